@@ -1,0 +1,9 @@
+namespace dratelor.fibudoc.ClientPlugin.Model
+{
+    public class BookingKey
+    {
+        public int BookingNumber { get; set; }
+        public int? BookingSplitNumber { get; set; }
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace cyravik.Licensing
+{
+    /// <summary>
+    /// Contains no members.
+    /// </summary>
+    public class AssemblyUtils
+    {
+    }
+}

@@ -1,0 +1,26 @@
+using System.Runtime.Serialization;
+
+using cyravik.Contract.OperationContract;
+using cyravik.Contract.Common;
+using Results;
+using cyravik.Contract.Dto;
+using cyravik.Contract.Dxo;
+using ServiceStack;
+
+
+namespace cyravik.Contract.Common
+{
+	[DataContract]
+	public class RightsGridFieldDefinition
+	{
+		/// <summary>
+		/// Order fixes each member's position in the serialized output, so renumbering changes the
+		/// layout readers expect.
+		/// </summary>
+		[DataMember(Order = 10)]
+		public string name { get; set;}
+
+		[DataMember(Order = 11)]
+		public string type { get; set;}
+	}
+}

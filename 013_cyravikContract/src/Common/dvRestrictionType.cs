@@ -1,0 +1,14 @@
+namespace cyravik.Contract.Common
+{
+	/// <summary>
+	/// Implicit values from 0, so reordering changes stored restriction codes.
+	/// </summary>
+	public enum dvRestrictionType
+	{
+		Client,
+		Server,
+		Operation,
+		ApiOperation,
+		OnlyGlobalAdminOperation
+	}
+}

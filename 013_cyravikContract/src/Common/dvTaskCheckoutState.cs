@@ -1,0 +1,15 @@
+using System.Runtime.Serialization;
+
+namespace cyravik.Contract.Common
+{
+	/// <summary>
+	/// Serialized through DataContract; Nothing is 0 and means no checkout action.
+	/// </summary>
+	[DataContract]
+	public enum dvTaskCheckoutState
+	{
+		Nothing,
+		TakeOverTask,
+		CloseTask
+	}
+}

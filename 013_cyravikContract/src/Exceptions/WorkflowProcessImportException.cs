@@ -1,0 +1,15 @@
+using cyravik.Contract.Common;
+
+namespace cyravik.Contract.Exceptions
+{
+    /// <summary>
+    /// The base class carries the user and the localized text.
+    /// </summary>
+    public class WorkflowProcessImportException : dvBaseApplicationException
+    {
+        /// <summary>
+        /// Forwards both arguments unchanged.
+        /// </summary>
+        public WorkflowProcessImportException(string userName, LocalizedServerMessage message) : base(userName, message) { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace cyravik.Contract.Plugins.WorkflowActionPlugin {
+    /// <summary>
+    /// Empty marker type.
+    /// </summary>
+    public class CloudServiceGateway {
+    }
+}

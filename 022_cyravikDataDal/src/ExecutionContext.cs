@@ -1,0 +1,8 @@
+namespace cyravik.Data.Dal
+{
+    public enum ExecutionContext
+    {
+        UserContext,
+        DvImportContext
+    }
+}

@@ -1,0 +1,12 @@
+namespace cyravik.AdminClient
+{
+    public enum AdministrationMode
+    {
+        NORMAL,
+        ADVANCED,
+        INSTALL,
+        UPDATE,
+        MIGRATE,
+        BACKUP
+    }
+}

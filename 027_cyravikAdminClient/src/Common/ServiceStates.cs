@@ -1,0 +1,9 @@
+namespace cyravik.AdminClient.Common
+{
+    public enum ServiceStates
+    {
+        CONNECTED,
+        WAITING,
+        OFFLINE
+    }
+}

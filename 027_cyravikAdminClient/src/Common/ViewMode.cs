@@ -1,0 +1,8 @@
+namespace cyravik.AdminClient.Common
+{
+    public enum ViewMode
+    {
+        ADVANCED,
+        INSTALL
+    }
+}

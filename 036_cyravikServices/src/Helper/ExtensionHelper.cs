@@ -1,0 +1,66 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Resources;
+using NHibernate.Criterion;
+using NHibernate.Util;
+
+namespace cyravik.Services.Helper
+{
+	public static class ExtensionHelper
+	{
+		public static MemoryStream GetMemoryStream(this ResourceManager resourceManager, string name)
+		{
+			var obj = resourceManager.GetObject(name);
+			if (obj is byte[])
+			{
+				return new MemoryStream((byte[]) obj);
+			}
+			else if (obj is System.Drawing.Bitmap)
+			{
+				var memoryStream = new MemoryStream();
+				((System.Drawing.Bitmap) obj).Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
+				return memoryStream;
+			}
+			else if (obj is Icon)
+			{
+				var memoryStream = new MemoryStream();
+				((Icon) obj).Save(memoryStream);
+				return memoryStream;
+			}
+
+			throw new InvalidCastException("The specified resource is not a binary resource.");
+		}
+
+		public static void WriteToStream(this ResourceManager resourceManager, Stream outputStream, string name)
+		{
+			var obj = resourceManager.GetObject(name);
+
+			if (obj is System.Drawing.Bitmap)
+			{
+				((System.Drawing.Bitmap) obj).Save(outputStream, System.Drawing.Imaging.ImageFormat.Png);
+			}
+			else
+			{
+				throw new InvalidCastException("The specified resource is not a binary resource.");
+			}
+		}
+
+		public static bool IsAccessibleFilePath(this string filePath)
+		{
+			return File.Exists(filePath);
+		}
+
+		public static byte[] SerializeDetachedCriteria(this DetachedCriteria dc)
+		{
+			var binaryData = SerializationHelper.Serialize(dc);
+			return binaryData;
+		}
+
+		public static DetachedCriteria DeserializeDetachedCriteria(this byte[] serializedDc)
+		{
+			var dc = SerializationHelper.Deserialize(serializedDc) as DetachedCriteria;
+			return dc;
+		}
+	}
+}

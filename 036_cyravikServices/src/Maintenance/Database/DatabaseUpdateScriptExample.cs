@@ -1,0 +1,38 @@
+using cyravik.Data.Dal;
+using System.Linq.Dynamic.Core;
+using cyravik.Contract;
+using cyravik.Contract.Dto.ApiRequests;
+using cyravik.Contract.Dto.ApiResults;
+using cyravik.Contract.Dto;
+using cyravik.Contract.Types;
+using cyravik.Services.Common;
+using cyravik.Contract.Common;
+using cyravik.AdminContract;
+using cyravik.AdminContract.ApiRequests;
+using cyravik.AdminContract.ApiResults;
+using cyravik.AdminContract.Dto.ApiRequests;
+using cyravik.AdminContract.Dto;
+using cyravik.AdminContract.Dto.ApiResults;
+using cyravik.AdminContract.Types;
+using NHibernate;
+using System.Runtime.Remoting.Messaging;
+
+namespace cyravik.Services.Maintenance.Database
+{
+    /// <summary>
+    /// This is a template for update scripts. The host property is assigned by
+    /// DatabaseUpdateScriptCaller before RunScript is called.
+    /// </summary>
+    class DatabaseUpdateScriptExample : IDatabaseUpdateScript
+    {
+        public IDatabaseUpdateScriptHost DatabaseUpdateScriptHost { get; set; }
+
+        /// <summary>
+        /// The empty body is the place a real script puts its update steps; as shown it does
+        /// nothing when run.
+        /// </summary>
+        public void RunScript()
+        {
+        }
+    }
+}

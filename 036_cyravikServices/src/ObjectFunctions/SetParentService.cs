@@ -1,0 +1,51 @@
+using cyravik.Contract.Exceptions;
+using cyravik.Contract.Operations.ObjectFunctions;
+using cyravik.Services.BackgroundTasks;
+using cyravik.Services.Common;
+using log4net;
+using ServiceStack;
+using System.Data;
+
+namespace cyravik.Services.ObjectFunctions
+{
+    /// <summary>
+    /// Locks every object being moved, reparents them, then always releases the locks. The
+    /// background task is triggered only after a successful move.
+    /// </summary>
+    public class SetParentService : dvBaseSessionSecuredService
+    {
+        public object Post(SetParent request)
+        {
+            var response = new SetParentResponse();
+
+            try
+            {
+                // A null id list still reaches SetParent; only the locking is skipped.
+                if (request.ObjectIds != null)
+                {
+                    foreach (int objectId in request.ObjectIds)
+                    {
+                        ObjectBackgroundTask.AddWriteLock(this, objectId);
+                    }
+                }
+
+                UnitOfWorkHelpers.RunBusiness(UnitOfWork, (_session, _business) =>
+                {
+                    _business.ObjectFunctions.SetParent(this, request.ObjectIds, request.NewParentObject);
+                }, IsolationLevel.ReadUncommitted);
+            }
+            finally
+            {
+                if (request.ObjectIds != null)
+                {
+                    foreach (int objectId in request.ObjectIds)
+                    {
+                        ObjectBackgroundTask.RemoveWriteLock(objectId);
+                    }
+                }
+            }
+            ObjectBackgroundTask.TriggerObjectBackgroundTask();
+            return response;
+        }
+    }
+}

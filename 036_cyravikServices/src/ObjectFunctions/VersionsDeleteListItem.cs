@@ -1,0 +1,55 @@
+using System;
+using cyravik.Contract.Operations.ObjectFunctions;
+using cyravik.Contract.Common;
+using cyravik.Data.Dal;
+using cyravik.Services.Helper;
+using NHibernate;
+using NHibernate.Linq;
+using ServiceStack;
+using cyravik.Models;
+using aku = cyravik.Services.LogWrapper<cyravik.Services.Common.BusinessDeleteObjects>;
+using System.Transactions;
+
+namespace cyravik.Services.ObjectFunctions
+{
+    public class VersionsDeleteListItem
+    {
+        public int Versionid { get; set; }
+        public int Objectid { get; set; }
+        public string Name { get; set; }
+        public string VersionComment { get; set; }
+        public DateTime? DeleteFlagSetDate { get; set; }
+        public string DeleteFlagSetBy { get; set; }
+        public int? DeleteReason { get; set; }
+
+        /// <summary>
+        /// Converts the stored reason code into localized text from the batch delete resources.
+        /// </summary>
+        public string DeleteReasonText
+        {
+            get
+            {
+                // A missing reason is shown as "Other", the same as an explicit Other code.
+                if (!DeleteReason.HasValue) return Resources.BatchDeleteTask.DvDeleteReason_Other;
+                switch (DeleteReason.Value)
+                {
+                    case (int)Objects.DvDeleteReason.Invalid:
+                        return Resources.BatchDeleteTask.DvDeleteReason_Invalid;
+                    case (int)Objects.DvDeleteReason.Duplicate:
+                        return Resources.BatchDeleteTask.DvDeleteReason_Duplicate;
+                    case (int)Objects.DvDeleteReason.Test:
+                        return Resources.BatchDeleteTask.DvDeleteReason_Test;
+                    case (int)Objects.DvDeleteReason.Expired:
+                        return Resources.BatchDeleteTask.DvDeleteReason_Expired;
+                    case (int)Objects.DvDeleteReason.Other:
+                    // Any code with no known reason also falls back to the "Other" text, so new
+                    // codes show as Other until they are added here.
+                    default:
+                        break;
+                }
+                return Resources.BatchDeleteTask.DvDeleteReason_Other;
+            }
+        }
+
+    }
+}

@@ -1,0 +1,3 @@
+namespace cyravik.Admin.Logic.ProductClient
+{
+}

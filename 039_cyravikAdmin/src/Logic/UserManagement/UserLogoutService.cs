@@ -1,0 +1,23 @@
+using ServiceStack;
+using cyravik.Admin.Common;
+using cyravik.AdminContract.Operations.UserManagement;
+using cyravik.Admin.Logic.UserManagement;
+
+namespace cyravik.Admin.Logic.UserManagement
+{
+    public class UserLogoutService : dvAdminBaseSessionSecuredService
+    {
+        public object Get(UserLogout request)
+        {
+            return Post(request);
+        }
+
+        public object Post(UserLogout request)
+        {
+            UserLogoutResponse response = new UserLogoutResponse();
+            response.Success = new BusinessUserManagement().UserLogout(ActiveUserSession.UserAuthId);
+            this.RemoveSession();
+            return response;
+        }
+    }
+}

@@ -1,0 +1,145 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Annotations
+{
+	/// <summary>
+	/// Represents the PDF markup annotation.
+	/// Markup annotations text that is intended to be 
+	/// displayed for either its meaning or its appearance.
+	/// @exclude
+	/// </summary>
+	public class PdfMarkupAnnotation : PdfAnnotation
+	{
+		private PdfAnnotation replyTo;
+
+		protected PdfMarkupAnnotation()
+		{
+			// New markup annotations record their creation time, and the default subject is the
+			// runtime class name, so subclasses get their own name.
+			DisposeClient[PdfNames.CreationDate] = new PdfCosString(ActionManager.DisposeSymbol(System.DateTime.Now));
+			Subject = GetType().Name;
+		}
+
+		internal PdfMarkupAnnotation(PdfCosDictionary variableToken)
+			: base(variableToken)
+		{
+		}
+
+		/// <summary>
+		/// Gets and sets opacity (alpha constant). The value can range from 0 to 1.
+		/// </summary>
+		public virtual double Opacity
+		{
+			get
+			{
+				// Values outside the 0 to 1 range are clamped both when read and when written. A
+				// missing /CA reads as 1.
+				double result = DisposeClient.CopyBitmap("/CA", 1);
+				if (result > 1)
+				{
+					result = 1;
+				}
+				if (result < 0)
+				{
+					result = 0;
+				}
+				return result;
+			}
+			set
+			{
+				// The comparison is made before clamping, so setting 5 on an opacity already at 1
+				// writes nothing and skips the redraw.
+				if (Opacity != value)
+				{
+					if (value > 1)
+					{
+						value = 1;
+					}
+					if (value < 0)
+					{
+						value = 0;
+					}
+					DisposeClient[PdfNames.CA] = new PdfCosNumber(value);
+					DeleteLine();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets and sets annotation author.
+		/// </summary>
+		public string Author
+		{
+			get
+			{
+				return DisposeClient.AllocateControl("/T", "");
+			}
+			set
+			{
+				if (value != Author)
+				{
+					DisposeClient[PdfNames.T] = new PdfCosString(value);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets and sets annotation subject.
+		/// </summary>
+		public string Subject
+		{
+			get
+			{
+				return DisposeClient.AllocateControl("/Subj", "");
+			}
+			set
+			{
+				if (value != Subject)
+				{
+					DisposeClient[PdfNames.Subj] = new PdfCosString(value);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets and sets annotation which markup annotation replies to.
+		/// </summary>
+		public PdfAnnotation InReplyTo
+		{
+			get
+			{
+				return replyTo;
+			}
+			set
+			{
+				// Setting a reply target hides this annotation and points /IRT at the target's
+				// dictionary. It also fills in /RT as R and copies the target's /Rect when they
+				// are missing. Clearing the target removes /IRT and /RT.
+				if (value != InReplyTo)
+				{
+					replyTo = value;
+					if (replyTo == null)
+					{
+						DisposeClient[PdfNames.IRT] = null;
+						DisposeClient[PdfNames.RT] = null;
+					}
+					else
+					{
+						DisposeClient[PdfNames.IRT] = replyTo.DisposeClient;
+						Hidden = true;
+						if (DisposeClient[PdfNames.RT] == null)
+						{
+							DisposeClient[PdfNames.RT] = PdfNames.R;
+						}
+						if (DisposeClient[PdfNames.Rect] == null)
+						{
+							DisposeClient[PdfNames.Rect] = replyTo.DisposeClient[PdfNames.Rect];
+						}
+					}
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,45 @@
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Content
+{
+    /// <summary>
+    /// Provides a mechanism for customizing content extraction.
+    /// </summary>
+    public class PdfContentExtractionContext
+    {
+        private CommandStream textExtractionFilter;
+        private XmlFileOptions renderOptions;
+
+        /// <summary>
+        /// Initializes a new instance of the PdfContentExtractionContext class that can be used to configure page content extraction.
+        /// </summary>
+        public PdfContentExtractionContext()
+        {
+            // The filter and render options start with no owner; the public options are read and
+            // written through the filter.
+            this.textExtractionFilter = new CommandStream(null);
+            this.renderOptions = new XmlFileOptions(null);
+        }
+
+        internal CommandStream BatchBuildMenu
+        {
+            get { return this.textExtractionFilter; }
+        }
+
+        /// <summary>
+        /// Gets or sets the text extraction options.
+        /// </summary>
+        public PdfTextExtractionOptions TextExtractionOptions
+        {
+            // Stored in the filter object, so a change here is applied when extraction runs.
+            get { return this.textExtractionFilter.PublishDevice; }
+
+            set { this.textExtractionFilter.PublishDevice = value; }
+        }
+
+        internal XmlFileOptions ConnectRegistry
+        {
+            get { return this.renderOptions; }
+        }
+    }
+}

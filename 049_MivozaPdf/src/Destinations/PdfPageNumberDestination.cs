@@ -1,0 +1,64 @@
+using System;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Destinations
+{
+    /// <summary>
+    /// Represents destination by page number.
+    /// </summary>
+    public class PdfPageNumberDestination : PdfPageDestination
+    {
+        #region Constructors
+
+        /// <summary>
+        /// Initializes a new instance of the PdfPageNumberDestination class.
+        /// </summary>
+        public PdfPageNumberDestination()
+            : base()
+        {
+            type = PdfDestinationType.PageNumberDestination;
+        }
+
+        internal PdfPageNumberDestination(Core.Cos.PdfCosArray destinationArray)
+            : base()
+        {
+            DisposeSymbol = destinationArray;
+            type = PdfDestinationType.PageNumberDestination;
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Gets and sets page number.
+        /// </summary>
+        public int PageNumber
+        {
+            get
+            {
+                // Throws if the first slot is not a number, for example after the default
+                // constructor, which leaves a null page there.
+                return (int)((DisposeSymbol[0] as PdfCosNumber).Value);
+            }
+            set
+            {
+                if (value < 0)
+                {
+                    throw new ArgumentOutOfRangeException("PageNumber", "PageNumber cannot be less than 0.");
+                }
+
+                // A non-numeric first slot is replaced with a new number before the value is set.
+                PdfCosNumber pageNumber = DisposeSymbol[0] as PdfCosNumber;
+                if (pageNumber == null)
+                {
+                    pageNumber = new PdfCosNumber();
+                    DisposeSymbol[0] = pageNumber;
+                }
+                pageNumber.Value = value;
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,228 @@
+using System;
+using System.Linq;
+using Mivoza.Pdf.Actions;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Text;
+using Mivoza.Pdf.Text;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Forms
+{
+    /// <summary>
+    /// Represents a PDF combo box widget.
+    /// </summary>
+    public class PdfComboBoxWidget : PdfFieldWidget
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PdfComboBoxWidget"/> class.
+        /// </summary>
+        public PdfComboBoxWidget() : base()
+        {
+        }
+
+        /// <summary>
+        /// Internal constructor.
+        /// </summary>
+        /// <param name="widgetDictionary"></param>
+        internal PdfComboBoxWidget(PdfCosDictionary widgetDictionary) : base(widgetDictionary)
+        {
+        }
+
+        internal PdfComboBoxField ExitForm
+        {
+            get
+            {
+                return Field as PdfComboBoxField;
+            }
+        }
+
+        internal override void DeleteLine()
+        {
+            // Nothing is drawn when this check on the widget rectangle is true.
+            if (ToggleServer.ConnectRegistry)
+            {
+                return;
+            }
+
+            PdfStandardRectangle rectangle = ToggleServer;
+
+            double width = rectangle.Width;
+            double height = rectangle.Height;
+
+            int rotation = Rotation;
+            // For a quarter-turn rotation, width and height swap so the appearance box matches the
+            // rotated widget.
+            switch (rotation)
+            {
+                case 90:
+                case 270:
+                case -90:
+                case -270:
+                    {
+                        double temp = width;
+                        width = height;
+                        height = temp;
+                        break;
+                    }
+            }
+
+            NormalAppearance = new PdfAnnotationAppearance(width, height);
+            NormalAppearance.Graphics.ConnectRegistry();
+
+            PdfCosArray matrix = UncheckTextFile();
+
+            appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
+            AllocateControl(appearance);
+
+            // factor gives the left, bottom, right and bottom insets used below, for example 1
+            // each on a 100x20 box, which leaves a 98x18 area.
+            double[] factor = ListPage(appearance, false);
+
+            FileProvider.ToggleDisk(appearance.Graphics.SaveToolbar.InternalStream, factor[0], factor[1], width - factor[0] - factor[2], height - factor[1] - factor[3], 0.0);
+            FileProvider.RebuildTreeNode(appearance.Graphics.SaveToolbar.InternalStream);
+
+            // With no font or no selected item, only the background and border are drawn and no
+            // text is added.
+            if (Font == null || ExitForm.SelectedIndex == -1)
+            {
+                return;
+            }
+
+            PdfCosDictionary defaultResources = DisposeClient[PdfNames.DR] as PdfCosDictionary;
+            if (defaultResources == null)
+            {
+                defaultResources = new PdfCosDictionary();
+                DisposeClient[PdfNames.DR] = defaultResources;
+            }
+
+            // The /Font entry under /DR is replaced with a new dictionary that holds only this
+            // widget's font.
+            PdfCosDictionary defaultFonts = new PdfCosDictionary();
+            defaultResources[PdfNames.Font] = defaultFonts;
+
+            defaultFonts[Font.SplitPage] = Font.DetachWindow;
+
+            string text = CopyBitmap(Font, TextColor);
+
+            // /DA is taken from the widget font, even when a copy of it is used below for drawing.
+            DisposeClient[PdfNames.DA] = new PdfCosString(text);
+
+            string selectedText = ExitForm.SelectedItem.Name;
+
+            PdfFont font = appearanceFont;
+
+            if (font == null)
+            {
+                font = Font;
+                PdfTrueTypeFont trueTypeFont = font as PdfTrueTypeFont;
+                if (trueTypeFont != null)
+                {
+                    // Any character above U+00FF cannot be shown with single-byte encoding, so the
+                    // TrueType font is cloned and the text registered in the clone.
+                    bool hasWideChars = false;
+                    for (int i = 0; i < selectedText.Length; i++)
+                    {
+                        if (selectedText[i] > '\u00ff')
+                        {
+                            hasWideChars = true;
+                            break;
+                        }
+                    }
+
+                    if (hasWideChars || !trueTypeFont.ClearBookmark.SortTextFile(selectedText))
+                    {
+                        font = trueTypeFont.CloneDrive();
+                        font.SearchSymbol(selectedText);
+                    }
+                }
+            }
+            else
+            {
+                // An explicit appearance font gets the selected text registered before it is
+                // written to resources.
+                font.SearchSymbol(selectedText);
+            }
+
+            PdfCosDictionary resources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
+            if (resources == null)
+            {
+                resources = new PdfCosDictionary();
+                appearance.ContentStreamContainer[PdfNames.Resources] = resources;
+            }
+
+            PdfCosDictionary fonts = resources[PdfNames.Font] as PdfCosDictionary;
+            if (fonts == null)
+            {
+                fonts = new PdfCosDictionary();
+                resources[PdfNames.Font] = fonts;
+            }
+
+            // The font used for drawing must be in the appearance's own resources, because the
+            // stream's Tf operator refers to it by name.
+            fonts[font.SplitPage] = font.DetachWindow;
+
+            PdfCosArray procSet = new PdfCosArray();
+            procSet.Add(PdfNames.PDF);
+            procSet.Add(PdfNames.Text);
+            procSet.Add(PdfNames.ImageC);
+            procSet.Add(PdfNames.ImageB);
+            procSet.Add(PdfNames.ImageI);
+
+            resources[PdfNames.ProcSet] = procSet;
+
+
+            // The text is wrapped in a /Tx marked-content block so viewers can tell which part of
+            // the appearance is the field text.
+            PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "/Tx BMC\nBT\n");
+
+            string text2 = CopyBitmap(font, TextColor);
+
+            // With size 0 (auto), the text is written at 10 and the size is then set back to 0, so
+            // the field keeps its auto setting.
+            if (font.Size == 0.0)
+            {
+                font.Size = 10.0;
+                text2 = CopyBitmap(font, TextColor);
+                font.Size = 0.0;
+            }
+
+            PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, text2);
+            PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "\n");
+
+            // The text is centred vertically: a height of 20 and a font value of 8 gives 6. If the
+            // text is taller than the box, it is placed 1 unit up.
+            double offsetY = (height - font.AttachStub) / 2.0;
+
+            if (offsetY < 0.0)
+            {
+                offsetY = 1.0;
+            }
+
+            // The left indent is twice the left inset, and never less than 2.
+            double offsetX = Math.Max(factor[0] * 2.0, 2.0);
+
+            PathQueue.ConnectRegistry(appearance.Graphics.SaveToolbar.InternalStream, new double[2]
+            {
+                offsetX,
+                offsetY
+            });
+
+            PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
+
+            // The text is encoded by the chosen font, so it has to be the same font that was
+            // registered in the resources above.
+            byte[] array = font.BuildControl(selectedText, false);
+
+            appearance.Graphics.SaveToolbar.InternalStream.Write(array, 0, array.Length);
+
+            PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
+            PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
+
+            // The marked block and BT/ET are closed before the stream is compressed and closed.
+            appearance.Graphics.CompressAndClose();
+        }
+    }
+}

@@ -1,0 +1,237 @@
+using System.Text;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics
+{
+    /// <summary>
+    /// Numeric barcode that packs each pair of digits into one symbol, so the data is expected to
+    /// hold decimal digits only; an odd-length value is padded with a leading zero before pairing.
+    /// </summary>
+    public class PdfCode128CBarcode : PdfCode128Barcode
+    {
+        #region Constructors
+
+        public PdfCode128CBarcode()
+        {
+        }
+
+        public PdfCode128CBarcode(string data) : base(data)
+        {
+        }
+
+        #endregion
+
+        #region PdfCode128Barcode Members
+
+        /// <summary>
+        /// Internal symbol keys above the digit-pair range; they map to symbol values 101 and 100
+        /// in the table below and are not produced by the digit-pair encoder.
+        /// </summary>
+        internal const char sessionCollection = (char) 250;
+        internal const char firstUri = (char) 251;
+
+        /// <summary>
+        /// Base initialization runs first so the assignments here replace whatever start symbol,
+        /// allowed set and table entries the base sets.
+        /// </summary>
+        protected override void Initialize()
+        {
+            base.Initialize();
+
+            // The start key 254 maps to symbol value 105, which also seeds the check sum.
+            startSymbol = (char) 254;
+            // Symbol 240 is allowed alongside the digits; it maps to symbol value 102.
+            allowedSymbols = "0123456789" + (char) 240;
+
+            // Keys 0 to 99 are digit pairs whose key equals their symbol value, so the encoded
+            // character and the check-sum weight line up directly.
+            previousPropStore[(char) 0] = new DeviceContext((char) 0, 0, new byte[] {2, 1, 2, 2, 2, 2});
+            previousPropStore[(char) 1] = new DeviceContext((char) 1, 1, new byte[] {2, 2, 2, 1, 2, 2});
+            previousPropStore[(char) 2] = new DeviceContext((char) 2, 2, new byte[] {2, 2, 2, 2, 2, 1});
+            previousPropStore[(char) 3] = new DeviceContext((char) 3, 3, new byte[] {1, 2, 1, 2, 2, 3});
+            previousPropStore[(char) 4] = new DeviceContext((char) 4, 4, new byte[] {1, 2, 1, 3, 2, 2});
+            previousPropStore[(char) 5] = new DeviceContext((char) 5, 5, new byte[] {1, 3, 1, 2, 2, 2});
+            previousPropStore[(char) 6] = new DeviceContext((char) 6, 6, new byte[] {1, 2, 2, 2, 1, 3});
+            previousPropStore[(char) 7] = new DeviceContext((char) 7, 7, new byte[] {1, 2, 2, 3, 1, 2});
+            previousPropStore[(char) 8] = new DeviceContext((char) 8, 8, new byte[] {1, 3, 2, 2, 1, 2});
+            previousPropStore[(char) 9] = new DeviceContext((char) 9, 9, new byte[] {2, 2, 1, 2, 1, 3});
+            previousPropStore[(char) 10] = new DeviceContext((char) 10, 10, new byte[] {2, 2, 1, 3, 1, 2});
+            previousPropStore[(char) 11] = new DeviceContext((char) 11, 11, new byte[] {2, 3, 1, 2, 1, 2});
+            previousPropStore[(char) 12] = new DeviceContext((char) 12, 12, new byte[] {1, 1, 2, 2, 3, 2});
+            previousPropStore[(char) 13] = new DeviceContext((char) 13, 13, new byte[] {1, 2, 2, 1, 3, 2});
+            previousPropStore[(char) 14] = new DeviceContext((char) 14, 14, new byte[] {1, 2, 2, 2, 3, 1});
+            previousPropStore[(char) 15] = new DeviceContext((char) 15, 15, new byte[] {1, 1, 3, 2, 2, 2});
+            previousPropStore[(char) 16] = new DeviceContext((char) 16, 16, new byte[] {1, 2, 3, 1, 2, 2});
+            previousPropStore[(char) 17] = new DeviceContext((char) 17, 17, new byte[] {1, 2, 3, 2, 2, 1});
+            previousPropStore[(char) 18] = new DeviceContext((char) 18, 18, new byte[] {2, 2, 3, 2, 1, 1});
+            previousPropStore[(char) 19] = new DeviceContext((char) 19, 19, new byte[] {2, 2, 1, 1, 3, 2});
+            previousPropStore[(char) 20] = new DeviceContext((char) 20, 20, new byte[] {2, 2, 1, 2, 3, 1});
+            previousPropStore[(char) 21] = new DeviceContext((char) 21, 21, new byte[] {2, 1, 3, 2, 1, 2});
+            previousPropStore[(char) 22] = new DeviceContext((char) 22, 22, new byte[] {2, 2, 3, 1, 1, 2});
+            previousPropStore[(char) 23] = new DeviceContext((char) 23, 23, new byte[] {3, 1, 2, 1, 3, 1});
+            previousPropStore[(char) 24] = new DeviceContext((char) 24, 24, new byte[] {3, 1, 1, 2, 2, 2});
+            previousPropStore[(char) 25] = new DeviceContext((char) 25, 25, new byte[] {3, 2, 1, 1, 2, 2});
+            previousPropStore[(char) 26] = new DeviceContext((char) 26, 26, new byte[] {3, 2, 1, 2, 2, 1});
+            previousPropStore[(char) 27] = new DeviceContext((char) 27, 27, new byte[] {3, 1, 2, 2, 1, 2});
+            previousPropStore[(char) 28] = new DeviceContext((char) 28, 28, new byte[] {3, 2, 2, 1, 1, 2});
+            previousPropStore[(char) 29] = new DeviceContext((char) 29, 29, new byte[] {3, 2, 2, 2, 1, 1});
+            previousPropStore[(char) 30] = new DeviceContext((char) 30, 30, new byte[] {2, 1, 2, 1, 2, 3});
+            previousPropStore[(char) 31] = new DeviceContext((char) 31, 31, new byte[] {2, 1, 2, 3, 2, 1});
+            previousPropStore[(char) 32] = new DeviceContext((char) 32, 32, new byte[] {2, 3, 2, 1, 2, 1});
+            previousPropStore[(char) 33] = new DeviceContext((char) 33, 33, new byte[] {1, 1, 1, 3, 2, 3});
+            previousPropStore[(char) 34] = new DeviceContext((char) 34, 34, new byte[] {1, 3, 1, 1, 2, 3});
+            previousPropStore[(char) 35] = new DeviceContext((char) 35, 35, new byte[] {1, 3, 1, 3, 2, 1});
+            previousPropStore[(char) 36] = new DeviceContext((char) 36, 36, new byte[] {1, 1, 2, 3, 1, 3});
+            previousPropStore[(char) 37] = new DeviceContext((char) 37, 37, new byte[] {1, 3, 2, 1, 1, 3});
+            previousPropStore[(char) 38] = new DeviceContext((char) 38, 38, new byte[] {1, 3, 2, 3, 1, 1});
+            previousPropStore[(char) 39] = new DeviceContext((char) 39, 39, new byte[] {2, 1, 1, 3, 1, 3});
+            previousPropStore[(char) 40] = new DeviceContext((char) 40, 40, new byte[] {2, 3, 1, 1, 1, 3});
+            previousPropStore[(char) 41] = new DeviceContext((char) 41, 41, new byte[] {2, 3, 1, 3, 1, 1});
+            previousPropStore[(char) 42] = new DeviceContext((char) 42, 42, new byte[] {1, 1, 2, 1, 3, 3});
+            previousPropStore[(char) 43] = new DeviceContext((char) 43, 43, new byte[] {1, 1, 2, 3, 3, 1});
+            previousPropStore[(char) 44] = new DeviceContext((char) 44, 44, new byte[] {1, 3, 2, 1, 3, 1});
+            previousPropStore[(char) 45] = new DeviceContext((char) 45, 45, new byte[] {1, 1, 3, 1, 2, 3});
+            previousPropStore[(char) 46] = new DeviceContext((char) 46, 46, new byte[] {1, 1, 3, 3, 2, 1});
+            previousPropStore[(char) 47] = new DeviceContext((char) 47, 47, new byte[] {1, 3, 3, 1, 2, 1});
+            previousPropStore[(char) 48] = new DeviceContext((char) 48, 48, new byte[] {3, 1, 3, 1, 2, 1});
+            previousPropStore[(char) 49] = new DeviceContext((char) 49, 49, new byte[] {2, 1, 1, 3, 3, 1});
+            previousPropStore[(char) 50] = new DeviceContext((char) 50, 50, new byte[] {2, 3, 1, 1, 3, 1});
+            previousPropStore[(char) 51] = new DeviceContext((char) 51, 51, new byte[] {2, 1, 3, 1, 1, 3});
+            previousPropStore[(char) 52] = new DeviceContext((char) 52, 52, new byte[] {2, 1, 3, 3, 1, 1});
+            previousPropStore[(char) 53] = new DeviceContext((char) 53, 53, new byte[] {2, 1, 3, 1, 3, 1});
+            previousPropStore[(char) 54] = new DeviceContext((char) 54, 54, new byte[] {3, 1, 1, 1, 2, 3});
+            previousPropStore[(char) 55] = new DeviceContext((char) 55, 55, new byte[] {3, 1, 1, 3, 2, 1});
+            previousPropStore[(char) 56] = new DeviceContext((char) 56, 56, new byte[] {3, 3, 1, 1, 2, 1});
+            previousPropStore[(char) 57] = new DeviceContext((char) 57, 57, new byte[] {3, 1, 2, 1, 1, 3});
+            previousPropStore[(char) 58] = new DeviceContext((char) 58, 58, new byte[] {3, 1, 2, 3, 1, 1});
+            previousPropStore[(char) 59] = new DeviceContext((char) 59, 59, new byte[] {3, 3, 2, 1, 1, 1});
+            previousPropStore[(char) 60] = new DeviceContext((char) 60, 60, new byte[] {3, 1, 4, 1, 1, 1});
+            previousPropStore[(char) 61] = new DeviceContext((char) 61, 61, new byte[] {2, 2, 1, 4, 1, 1});
+            previousPropStore[(char) 62] = new DeviceContext((char) 62, 62, new byte[] {4, 3, 1, 1, 1, 1});
+            previousPropStore[(char) 63] = new DeviceContext((char) 63, 63, new byte[] {1, 1, 1, 2, 2, 4});
+            previousPropStore[(char) 64] = new DeviceContext((char) 64, 64, new byte[] {1, 1, 1, 4, 2, 2});
+            previousPropStore[(char) 65] = new DeviceContext((char) 65, 65, new byte[] {1, 2, 1, 1, 2, 4});
+            previousPropStore[(char) 66] = new DeviceContext((char) 66, 66, new byte[] {1, 2, 1, 4, 2, 1});
+            previousPropStore[(char) 67] = new DeviceContext((char) 67, 67, new byte[] {1, 4, 1, 1, 2, 2});
+            previousPropStore[(char) 68] = new DeviceContext((char) 68, 68, new byte[] {1, 4, 1, 2, 2, 1});
+            previousPropStore[(char) 69] = new DeviceContext((char) 69, 69, new byte[] {1, 1, 2, 2, 1, 4});
+            previousPropStore[(char) 70] = new DeviceContext((char) 70, 70, new byte[] {1, 1, 2, 4, 1, 2});
+            previousPropStore[(char) 71] = new DeviceContext((char) 71, 71, new byte[] {1, 2, 2, 1, 1, 4});
+            previousPropStore[(char) 72] = new DeviceContext((char) 72, 72, new byte[] {1, 2, 2, 4, 1, 1});
+            previousPropStore[(char) 73] = new DeviceContext((char) 73, 73, new byte[] {1, 4, 2, 1, 1, 2});
+            previousPropStore[(char) 74] = new DeviceContext((char) 74, 74, new byte[] {1, 4, 2, 2, 1, 1});
+            previousPropStore[(char) 75] = new DeviceContext((char) 75, 75, new byte[] {2, 4, 1, 2, 1, 1});
+            previousPropStore[(char) 76] = new DeviceContext((char) 76, 76, new byte[] {2, 2, 1, 1, 1, 4});
+            previousPropStore[(char) 77] = new DeviceContext((char) 77, 77, new byte[] {4, 1, 3, 1, 1, 1});
+            previousPropStore[(char) 78] = new DeviceContext((char) 78, 78, new byte[] {2, 4, 1, 1, 1, 2});
+            previousPropStore[(char) 79] = new DeviceContext((char) 79, 79, new byte[] {1, 3, 4, 1, 1, 1});
+            previousPropStore[(char) 80] = new DeviceContext((char) 80, 80, new byte[] {1, 1, 1, 2, 4, 2});
+            previousPropStore[(char) 81] = new DeviceContext((char) 81, 81, new byte[] {1, 2, 1, 1, 4, 2});
+            previousPropStore[(char) 82] = new DeviceContext((char) 82, 82, new byte[] {1, 2, 1, 2, 4, 1});
+            previousPropStore[(char) 83] = new DeviceContext((char) 83, 83, new byte[] {1, 1, 4, 2, 1, 2});
+            previousPropStore[(char) 84] = new DeviceContext((char) 84, 84, new byte[] {1, 2, 4, 1, 1, 2});
+            previousPropStore[(char) 85] = new DeviceContext((char) 85, 85, new byte[] {1, 2, 4, 2, 1, 1});
+            previousPropStore[(char) 86] = new DeviceContext((char) 86, 86, new byte[] {4, 1, 1, 2, 1, 2});
+            previousPropStore[(char) 87] = new DeviceContext((char) 87, 87, new byte[] {4, 2, 1, 1, 1, 2});
+            previousPropStore[(char) 88] = new DeviceContext((char) 88, 88, new byte[] {4, 2, 1, 2, 1, 1});
+            previousPropStore[(char) 89] = new DeviceContext((char) 89, 89, new byte[] {2, 1, 2, 1, 4, 1});
+            previousPropStore[(char) 90] = new DeviceContext((char) 90, 90, new byte[] {2, 1, 4, 1, 2, 1});
+            previousPropStore[(char) 91] = new DeviceContext((char) 91, 91, new byte[] {4, 1, 2, 1, 2, 1});
+            previousPropStore[(char) 92] = new DeviceContext((char) 92, 92, new byte[] {1, 1, 1, 1, 4, 3});
+            previousPropStore[(char) 93] = new DeviceContext((char) 93, 93, new byte[] {1, 1, 1, 3, 4, 1});
+            previousPropStore[(char) 94] = new DeviceContext((char) 94, 94, new byte[] {1, 3, 1, 1, 4, 1});
+            previousPropStore[(char) 95] = new DeviceContext((char) 95, 95, new byte[] {1, 1, 4, 1, 1, 3});
+            previousPropStore[(char) 96] = new DeviceContext((char) 96, 96, new byte[] {1, 1, 4, 3, 1, 1});
+            previousPropStore[(char) 97] = new DeviceContext((char) 97, 97, new byte[] {4, 1, 1, 1, 1, 3});
+            previousPropStore[(char) 98] = new DeviceContext((char) 98, 98, new byte[] {4, 1, 1, 3, 1, 1});
+            previousPropStore[(char) 99] = new DeviceContext((char) 99, 99, new byte[] {1, 1, 3, 1, 4, 1});
+            // Keys 240, 250, 251 and 254 sit outside the pair range so they can never collide with
+            // an encoded pair value.
+            previousPropStore[(char) 240] = new DeviceContext((char) 240, 102, new byte[] {4, 1, 1, 1, 3, 1});
+            previousPropStore[(char) 250] = new DeviceContext((char) 250, 101, new byte[] {3, 1, 1, 1, 4, 1});
+            previousPropStore[(char) 251] = new DeviceContext((char) 251, 100, new byte[] {1, 1, 4, 1, 3, 1});
+            previousPropStore[(char) 254] = new DeviceContext((char) 254, 105, new byte[] {2, 1, 1, 2, 3, 2});
+            // Key 255 has seven widths, unlike the six of every other entry, and a value of -1, so
+            // it adds nothing to a check sum.
+            previousPropStore[(char) 255] = new DeviceContext((char) 255, -1, new byte[] {2, 3, 3, 1, 1, 1, 2});
+        }
+
+        /// <summary>
+        /// Returns one check symbol, or null when the check sum is disabled; the weighted total
+        /// starts with the start symbol's value at weight 1.
+        /// </summary>
+        protected internal override char[] GetCheckSumSymbols()
+        {
+            if (enableCheckSum)
+            {
+                DeviceContext bInst = previousPropStore[startSymbol];
+                int sumCode = bInst.DisposeSymbol;
+
+                string dataCheckSum = GetDataForChecksum();
+                // Padding here must match the padding in GetDataToEncode, otherwise the pairs
+                // weighed would differ from the pairs drawn.
+                if (dataCheckSum.Length%2 == 1)
+                {
+                    dataCheckSum = '0' + dataCheckSum;
+                }
+
+                for (int i = 0; i < dataCheckSum.Length; i += 2)
+                {
+                    // Throws FormatException on a non-digit pair; a pair always yields 0 to 99.
+                    int propVal = int.Parse(dataCheckSum.Substring(i, 2));
+                    bInst = previousPropStore[(char) propVal];
+                    // A key with no table entry contributes nothing instead of throwing.
+                    if (bInst != null)
+                    {
+                        // Each pair is weighted by its 1-based position after the start symbol.
+                        // Example: start 105 with "1234" gives 105 + 12*1 + 34*2 = 185, and 185 %
+                        // 103 = 82.
+                        sumCode += bInst.DisposeSymbol*(i/2 + 1);
+                    }
+                }
+
+                // The result always falls between 0 and 102, within the range of symbol values.
+                sumCode %= 103;
+                //check sum
+                char symbolCheckSum = (char) GetSymbolByValue(sumCode);
+
+                return new[] {symbolCheckSum};
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Hook so derived types can check-sum data that differs from what is drawn; by default it
+        /// is the raw data.
+        /// </summary>
+        protected internal virtual string GetDataForChecksum()
+        {
+            return data;
+        }
+
+        /// <summary>
+        /// Turns each pair of decimal digits into one character whose code is the pair's value.
+        /// Example: "12345" becomes "012345" and then characters 1, 23 and 45.
+        /// </summary>
+        protected override string GetDataToEncode(string originalData)
+        {
+            StringBuilder stringBuilder = new StringBuilder();
+
+            string modifratedData = originalData;
+            if (originalData.Length%2 == 1)
+            {
+                modifratedData = '0' + modifratedData;
+            }
+
+            for (int i = 0; i < modifratedData.Length; i += 2)
+            {
+                char currentSymbol = (char) int.Parse(modifratedData.Substring(i, 2));
+                stringBuilder.Append(currentSymbol);
+            }
+
+            return stringBuilder.ToString();
+        }
+
+        #endregion
+    }
+}

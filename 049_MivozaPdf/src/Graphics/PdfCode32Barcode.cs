@@ -1,0 +1,175 @@
+using System.Text;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics
+{
+	/// <summary>
+	/// Represents Code32 barcode.
+	/// </summary>
+	public class PdfCode32Barcode : PdfCode39Barcode
+	{
+		/// <summary>
+		/// These are the base 32 digit characters in ascending value order. A character's index
+		/// equals its value, and it must match the value given to the same character in Initialize.
+		/// The string has exactly 32 characters, and that length is the radix used in
+		/// GetDataToEncode.
+		/// </summary>
+		string timerSet = "0123456789BCDFGHJKLMNPQRSTUVWXYZ";
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="PdfCode32Barcode"/> class.
+		/// </summary>
+		public PdfCode32Barcode()
+		{ }
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="PdfCode32Barcode"/> class.
+		/// </summary>
+		/// <param name="data">The data.</param>
+		public PdfCode32Barcode(string data)
+		{
+			this.Data = data;
+		}
+
+		/// <summary>
+		/// Overridden. Initializes the Code32 object. 
+		/// Sets up the default values
+		/// </summary>
+		protected override void Initialize()
+		{
+			allowedSymbols = "0123456789";
+			startSymbol = '*';
+			stopSymbol = '*';
+			wideToNarrowRatio = 3;
+			// Exactly eight digits are expected. GetCheckSumSymbols reads indexes 0 to 7 without
+			// checking, so shorter data throws IndexOutOfRangeException.
+			requiredLength = new int[] { 8 };
+			showCheckSum = true;
+			// Keys are the characters in timerSet, with values equal to their index. The nine
+			// elements use 1 for narrow and 3 for wide, matching wideToNarrowRatio. '*' serves as
+			// both start and stop.
+			previousPropStore['0'] = new DeviceContext('0', 0, new byte[0x09] { 1, 1, 1, 3, 3, 1, 3, 1, 1 });
+			previousPropStore['1'] = new DeviceContext('1', 1, new byte[0x09] { 3, 1, 1, 3, 1, 1, 1, 1, 3 });
+			previousPropStore['2'] = new DeviceContext('2', 2, new byte[0x09] { 1, 1, 3, 3, 1, 1, 1, 1, 3 });
+			previousPropStore['3'] = new DeviceContext('3', 3, new byte[0x09] { 3, 1, 3, 3, 1, 1, 1, 1, 1 });
+			previousPropStore['4'] = new DeviceContext('4', 4, new byte[0x09] { 1, 1, 1, 3, 3, 1, 1, 1, 3 });
+			previousPropStore['5'] = new DeviceContext('5', 5, new byte[0x09] { 3, 1, 1, 3, 3, 1, 1, 1, 1 });
+			previousPropStore['6'] = new DeviceContext('6', 6, new byte[0x09] { 1, 1, 3, 3, 3, 1, 1, 1, 1 });
+			previousPropStore['7'] = new DeviceContext('7', 7, new byte[0x09] { 1, 1, 1, 3, 1, 1, 3, 1, 3 });
+			previousPropStore['8'] = new DeviceContext('8', 8, new byte[0x09] { 3, 1, 1, 3, 1, 1, 3, 1, 1 });
+			previousPropStore['9'] = new DeviceContext('9', 9, new byte[0x09] { 1, 1, 3, 3, 1, 1, 3, 1, 1 });
+			previousPropStore['B'] = new DeviceContext('B', 10, new byte[0x09] { 1, 1, 3, 1, 1, 3, 1, 1, 3 });
+			previousPropStore['C'] = new DeviceContext('C', 11, new byte[0x09] { 3, 1, 3, 1, 1, 3, 1, 1, 1 });
+			previousPropStore['D'] = new DeviceContext('D', 12, new byte[0x09] { 1, 1, 1, 1, 3, 3, 1, 1, 3 });
+			previousPropStore['F'] = new DeviceContext('F', 13, new byte[0x09] { 1, 1, 3, 1, 3, 3, 1, 1, 1 });
+			previousPropStore['G'] = new DeviceContext('G', 14, new byte[0x09] { 1, 1, 1, 1, 1, 3, 3, 1, 3 });
+			previousPropStore['H'] = new DeviceContext('H', 15, new byte[0x09] { 3, 1, 1, 1, 1, 3, 3, 1, 1 });
+			previousPropStore['J'] = new DeviceContext('J', 16, new byte[0x09] { 1, 1, 1, 1, 3, 3, 3, 1, 1 });
+			previousPropStore['K'] = new DeviceContext('K', 17, new byte[0x09] { 3, 1, 1, 1, 1, 1, 1, 3, 3 });
+			previousPropStore['L'] = new DeviceContext('L', 18, new byte[0x09] { 1, 1, 3, 1, 1, 1, 1, 3, 3 });
+			previousPropStore['M'] = new DeviceContext('M', 19, new byte[0x09] { 3, 1, 3, 1, 1, 1, 1, 3, 1 });
+			previousPropStore['N'] = new DeviceContext('N', 20, new byte[0x09] { 1, 1, 1, 1, 3, 1, 1, 3, 3 });
+			previousPropStore['P'] = new DeviceContext('P', 21, new byte[0x09] { 1, 1, 3, 1, 3, 1, 1, 3, 1 });
+			previousPropStore['Q'] = new DeviceContext('Q', 22, new byte[0x09] { 1, 1, 1, 1, 1, 1, 3, 3, 3 });
+			previousPropStore['R'] = new DeviceContext('R', 23, new byte[0x09] { 3, 1, 1, 1, 1, 1, 3, 3, 1 });
+			previousPropStore['S'] = new DeviceContext('S', 24, new byte[0x09] { 1, 1, 3, 1, 1, 1, 3, 3, 1 });
+			previousPropStore['T'] = new DeviceContext('T', 25, new byte[0x09] { 1, 1, 1, 1, 3, 1, 3, 3, 1 });
+			previousPropStore['U'] = new DeviceContext('U', 26, new byte[0x09] { 3, 3, 1, 1, 1, 1, 1, 1, 3 });
+			previousPropStore['V'] = new DeviceContext('V', 27, new byte[0x09] { 1, 3, 3, 1, 1, 1, 1, 1, 3 });
+			previousPropStore['W'] = new DeviceContext('W', 28, new byte[0x09] { 3, 3, 3, 1, 1, 1, 1, 1, 1 });
+			previousPropStore['X'] = new DeviceContext('X', 29, new byte[0x09] { 1, 3, 1, 1, 3, 1, 1, 1, 3 });
+			previousPropStore['Y'] = new DeviceContext('Y', 30, new byte[0x09] { 3, 3, 1, 1, 3, 1, 1, 1, 1 });
+			previousPropStore['Z'] = new DeviceContext('Z', 31, new byte[0x09] { 1, 3, 3, 1, 3, 1, 1, 1, 1 });
+			previousPropStore['*'] = new DeviceContext('*', 0, new byte[0x09] { 1, 3, 1, 1, 3, 1, 3, 1, 1 });
+		}
+
+		/// <summary>
+		/// Gets the check sum symbols.
+		/// </summary>
+		/// <returns></returns>
+		protected internal override char[] GetCheckSumSymbols()
+		{
+			// Digits at even indexes are taken as they are. Digits at odd indexes are doubled, and
+			// the two digits of each doubled value are summed. For example, "12345678" gives an
+			// odd-position sum of 1+3+5+7 = 16. The doubled values 4, 8, 12 and 16 give
+			// 4+8+(1+2)+(1+6) = 22. The total is 38, and 38 % 10 = 8.
+			int d1 = (data[0] - '0'),
+				d2 = 2 * (data[1] - '0'),
+				d3 = (data[2] - '0'),
+				d4 = 2 * (data[3] - '0'),
+				d5 = (data[4] - '0'),
+				d6 = 2 * (data[5] - '0'),
+				d7 = (data[6] - '0'),
+				d8 = 2 * (data[7] - '0');
+			int evenSum = (int)(d2 / 10 + d4 / 10 + d6 / 10 + d8 / 10 + d2 % 10 + d4 % 10 + d6 % 10 + d8 % 10),
+				oddSum = (int)d1 + d3 + d5 + d7,
+				sum = (evenSum + oddSum) % 10;
+			return new char[]
+			{
+				(char)(sum + '0')
+			};
+		}
+
+		/// <summary>
+		/// Gets the final symbols, which includes control symbols and data, which will be encoded into barcode.
+		/// </summary>
+		/// <returns></returns>
+		protected override string GetBarcodeSymbols()
+		{
+			string startSymbolStr = startSymbol == '\0' || !showStartStopCharacters ? "" : new string(startSymbol, 1);
+			string stopSymbolStr = stopSymbol == '\0' || !showStartStopCharacters ? "" : new string(stopSymbol, 1);
+			char[] checkSumChars = null;
+			string checkSumCharsStr = "";
+
+			checkSumChars = GetCheckSumSymbols();
+			if (checkSumChars != null)
+			{
+				for (int i = 0; i < checkSumChars.Length; i++)
+				{
+					checkSumCharsStr += checkSumChars[i];
+				}
+			}
+			return startSymbolStr +
+			GetDataToEncode(data
+				+ checkSumCharsStr)
+				+ stopSymbolStr;
+		}
+
+		/// <summary>
+		/// Gets the data to encode, by converting the value to base 32
+		/// and prefixing the result with "0".
+		/// </summary>
+		/// <param name="originalData">The original data.</param>
+		/// <returns></returns>
+		protected override string GetDataToEncode(string originalData)
+		{
+			StringBuilder formatedData = new StringBuilder();
+			// Eight digits plus one check digit is at most 999999999, which fits in an int.
+			// Parsing throws on non-digit characters or empty input.
+			int dataLength = int.Parse(originalData);
+			// Zero skips the loop, so the result is only the "0" prefix. Any other value yields at
+			// most six base 32 digits, because 32^6 is greater than 999999999. Shorter values are
+			// not padded.
+			while (dataLength != 0)
+			{
+				int remainder = dataLength % timerSet.Length;
+				dataLength = dataLength / timerSet.Length;
+				// Each remainder is inserted at the front, so the most significant digit comes
+				// first. For example, 33 = 1·32 + 1 gives "11", and the method returns "011".
+				formatedData.Insert(0, timerSet[remainder].ToString());
+			}
+			return '0' + formatedData.ToString();
+		}
+
+		/// <summary>
+		/// Gets the barcode text prefixed with "A".
+		/// </summary>
+		/// <returns></returns>
+		protected override string GetBarcodeText()
+		{
+			// The prefix is added only to the human-readable text. It is not part of the encoded
+			// symbols.
+			return "A" + base.GetBarcodeText();
+		}
+	}
+}

@@ -1,0 +1,78 @@
+using System;
+
+namespace Mivoza.Pdf.Graphics
+{
+	/// <summary>
+	/// Base for colour values. The colour space is required and fixed at construction.
+	/// </summary>
+	public abstract class PdfColor
+	{
+		private PdfColorSpace colorSpace;
+
+		public PdfColor(PdfColorSpace colorSpace)
+		{
+			if (colorSpace == null)
+			{
+				throw new ArgumentNullException("colorSpace", "colorSpace cannot be null.");
+			}
+			this.colorSpace = colorSpace;
+		}
+
+		public PdfColorSpace ColorSpace
+		{
+          get
+          {
+              return colorSpace;
+          }
+        }
+
+		/// <summary>
+		/// The buffer is sized from the space's component count, and PublishDevice must write no
+		/// more than that many values.
+		/// </summary>
+		internal double[] Uncheck
+		{
+			get
+			{
+				double[] color = new double[colorSpace.ColorComponentCount];
+				int count = this.PublishDevice(color, 0);
+
+				return color;
+			}
+		}
+
+		public override bool Equals(object obj)
+		{
+			return false;
+		}
+
+		public override int GetHashCode()
+		{
+			return base.GetHashCode();
+		}
+
+		internal virtual int PublishDevice(double[] color, int colorOffset)
+		{
+			return 0;
+		}
+
+		internal bool ListDevice(double[] color)
+		{
+			return false;
+		}
+
+		/// <summary>
+		/// Conversion is delegated to the colour space, using the components produced by
+		/// PublishDevice.
+		/// </summary>
+		public virtual PdfRgbColor ToRgbColor()
+		{
+			return colorSpace.PublishDevice(this.Uncheck);
+		}
+
+		public virtual PdfColor Copy()
+		{
+			return null;
+		}
+	}
+}

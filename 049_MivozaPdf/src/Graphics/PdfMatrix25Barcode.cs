@@ -1,0 +1,42 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics
+{
+	/// <summary>
+	/// Matrix 2 of 5: digits only, wide elements twice the narrow width.
+	/// </summary>
+	public class PdfMatrix25Barcode : PdfCode25Barcode
+	{
+        public PdfMatrix25Barcode()
+		{
+		}
+
+		public PdfMatrix25Barcode(string data)
+			: base(data)
+		{
+		}
+
+		protected override void Initialize()
+		{
+			// Start and stop share the 0xFF entry defined at the end of the table.
+			startSymbol = stopSymbol = Char.ConvertFromUtf32(255)[0];
+			allowedSymbols = "0123456789";
+			wideToNarrowRatio = 2.0;
+
+            previousPropStore['0'] = new DeviceContext('0', 0, new byte[] { 1, 1, 2, 2, 1 });
+            previousPropStore['1'] = new DeviceContext('1', 1, new byte[] { 2, 1, 1, 1, 2 });
+            previousPropStore['2'] = new DeviceContext('2', 2, new byte[] { 1, 2, 1, 1, 2 });
+            previousPropStore['3'] = new DeviceContext('3', 3, new byte[] { 2, 2, 1, 1, 1 });
+            previousPropStore['4'] = new DeviceContext('4', 4, new byte[] { 1, 1, 2, 1, 2 });
+            previousPropStore['5'] = new DeviceContext('5', 5, new byte[] { 2, 1, 2, 1, 1 });
+            previousPropStore['6'] = new DeviceContext('6', 6, new byte[] { 1, 2, 2, 1, 1 });
+            previousPropStore['7'] = new DeviceContext('7', 7, new byte[] { 1, 1, 1, 2, 2 });
+            previousPropStore['8'] = new DeviceContext('8', 8, new byte[] { 2, 1, 1, 2, 1 });
+            previousPropStore['9'] = new DeviceContext('9', 9, new byte[] { 1, 2, 1, 2, 1 });
+            // Each pattern lists five element widths, 1 narrow and 2 wide.
+            previousPropStore['\xff'] = new DeviceContext('\xff', 0, new byte[] { 2, 1, 1, 1, 1 }); //start, stop symbol
+		}
+    }
+}

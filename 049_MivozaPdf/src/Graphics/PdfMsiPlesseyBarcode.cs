@@ -1,0 +1,78 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics
+{
+	/// <summary>
+	/// MSI Plessey with a mod-11 check digit; 0xFE and 0xFF are start and stop.
+	/// </summary>
+	public class PdfMsiPlesseyBarcode : Pdf1DBarcode
+	{
+        public PdfMsiPlesseyBarcode()
+		{
+		}
+
+		public PdfMsiPlesseyBarcode(string data)
+			: base(data)
+		{
+		}
+
+		protected override void Initialize()
+        {
+            startSymbol = '\xfe';
+            stopSymbol = '\xff';
+			enableCheckSum = true;
+			allowedSymbols = "0123456789";
+			// No gap between symbols; the eight-element patterns run straight on.
+			intercharacterGapSize = 0.0;
+            previousPropStore['0'] = new DeviceContext('0', 0, new byte[] { 1, 2, 1, 2, 1, 2, 1, 2 });
+            previousPropStore['1'] = new DeviceContext('1', 1, new byte[] { 1, 2, 1, 2, 1, 2, 2, 1 });
+            previousPropStore['2'] = new DeviceContext('2', 2, new byte[] { 1, 2, 1, 2, 2, 1, 1, 2 });
+            previousPropStore['3'] = new DeviceContext('3', 3, new byte[] { 1, 2, 1, 2, 2, 1, 2, 1 });
+            previousPropStore['4'] = new DeviceContext('4', 4, new byte[] { 1, 2, 2, 1, 1, 2, 1, 2 });
+            previousPropStore['5'] = new DeviceContext('5', 5, new byte[] { 1, 2, 2, 1, 1, 2, 2, 1 });
+            previousPropStore['6'] = new DeviceContext('6', 6, new byte[] { 1, 2, 2, 1, 2, 1, 1, 2 });
+            previousPropStore['7'] = new DeviceContext('7', 7, new byte[] { 1, 2, 2, 1, 2, 1, 2, 1 });
+            previousPropStore['8'] = new DeviceContext('8', 8, new byte[] { 2, 1, 1, 2, 1, 2, 1, 2 });
+            previousPropStore['9'] = new DeviceContext('9', 9, new byte[] { 2, 1, 1, 2, 1, 2, 2, 1 });
+            previousPropStore['\xfe'] = new DeviceContext('\xfe', 0, new byte[] { 2, 1 });
+            previousPropStore['\xff'] = new DeviceContext('\xff', 0, new byte[] { 1, 2, 1 });
+		}
+
+		protected internal override Char[] GetCheckSumSymbols()
+		{
+			if (enableCheckSum)
+			{
+				var symbols = new Char[1];
+				var sum = 0;
+				var set = 2;
+				// Weights run 2 to 7 from the rightmost digit and then start again at 2.
+				for (var i = data.Length - 1; i >= 0; i--)
+				{
+					var value = data[i] - '0';
+					sum += value * set;
+					set++;
+					if (set > 7)
+					{
+						set = 2;
+					}
+				}
+
+				// A zero remainder gives check digit 0 instead of 11.
+				if (sum % 11 == 0)
+				{
+					symbols[0] = '0';
+				}
+				else
+				{
+					// Remainder 1 gives 11 - 1 = 10, so this yields the character after '9', ':',
+					// not a digit.
+					symbols[0] = (Char)('0' + (11 - sum % 11));
+				}
+				return symbols;
+			}
+			return null;
+		}
+	}
+}

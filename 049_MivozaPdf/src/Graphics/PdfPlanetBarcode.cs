@@ -1,0 +1,70 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics
+{
+	/// <summary>
+	/// PLANET: 12 or 14 digits plus a check digit, framed by '*' guard bars.
+	/// </summary>
+	public class PdfPlanetBarcode : PdfPostalBarcode
+    {
+        public PdfPlanetBarcode()
+		{
+		}
+
+		public PdfPlanetBarcode(string data)
+			: base(data)
+		{
+		}
+
+		protected override void Initialize()
+		{
+			base.Initialize();
+			startSymbol = stopSymbol = (Char)42;
+			enableCheckSum = true;
+			allowedSymbols = "0123456789";
+			// Lengths exclude the check digit added by GetCheckSumSymbols.
+			requiredLength = new[] {12, 14};
+
+			previousPropStore['0'] = new StoreHelper('0', 0, new byte[] { 2, 2, 1, 1, 1 });
+			previousPropStore['1'] = new StoreHelper('1', 1, new byte[] { 1, 1, 1, 2, 2 });
+			previousPropStore['2'] = new StoreHelper('2', 2, new byte[] { 1, 1, 2, 1, 2 });
+			previousPropStore['3'] = new StoreHelper('3', 3, new byte[] { 1, 1, 2, 2, 1 });
+			previousPropStore['4'] = new StoreHelper('4', 4, new byte[] { 1, 2, 1, 1, 2 });
+			previousPropStore['5'] = new StoreHelper('5', 5, new byte[] { 1, 2, 1, 2, 1 });
+			previousPropStore['6'] = new StoreHelper('6', 6, new byte[] { 1, 2, 2, 1, 1 });
+			previousPropStore['7'] = new StoreHelper('7', 7, new byte[] { 2, 1, 1, 1, 2 });
+			previousPropStore['8'] = new StoreHelper('8', 8, new byte[] { 2, 1, 1, 2, 1 });
+			previousPropStore['9'] = new StoreHelper('9', 9, new byte[] { 2, 1, 2, 1, 1 });
+			// Guard bar is one tall element.
+			previousPropStore['*'] = new StoreHelper('*', 0, new byte[] { 2 }); //start, stop symbol
+		}
+
+		protected internal override Char[] GetCheckSumSymbols()
+		{
+			if (enableCheckSum)
+			{
+				var chars = new Char[1];
+				var sum = 0;
+				for (var i = data.Length - 1; i >= 0; i--)
+				{
+					var charValue = data[i] - '0';
+					sum += charValue;
+				}
+				// The check makes the digit total a multiple of 10; for 1234 the sum is 10 and the
+				// check is 0.
+				if (sum % 10 == 0)
+				{
+					chars[0] = '0';
+				}
+				else
+				{
+					chars[0] = (Char)('0' + (10 - sum % 10)); 
+				}
+				return chars;
+			}
+			return null;
+		}
+    }
+}

@@ -1,0 +1,415 @@
+using System;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics
+{
+	public class PdfStandardFont : PdfFont
+	{
+		PdfStandardFontFace _fontFace;
+		EmulatorTree _embeddedType1Font;
+
+		internal PdfStandardFont(PdfCosDictionary dictionary)
+		{
+			DetachWindow = dictionary;
+
+			string baseFont = dictionary.AllocateControl("/BaseFont", null);
+
+			if (baseFont == "/Helvetica")
+			{
+				_fontFace = PdfStandardFontFace.Helvetica;
+			}
+			else if (baseFont == "/Helvetica-Bold")
+			{
+				_fontFace = PdfStandardFontFace.HelveticaBold;
+			}
+			else if (baseFont == "/Helvetica-Oblique")
+			{
+				_fontFace = PdfStandardFontFace.HelveticaItalic;
+			}
+			else if (baseFont == "/Helvetica-BoldOblique")
+			{
+				_fontFace = PdfStandardFontFace.HelveticaBoldItalic;
+			}
+			else if (baseFont == "/Times-Roman")
+			{
+				_fontFace = PdfStandardFontFace.TimesRoman;
+			}
+			else if (baseFont == "/Times-Bold")
+			{
+				_fontFace = PdfStandardFontFace.TimesRomanBold;
+			}
+			else if (baseFont == "/Times-Italic")
+			{
+				_fontFace = PdfStandardFontFace.TimesRomanItalic;
+			}
+			else if (baseFont == "/Times-BoldItalic")
+			{
+				_fontFace = PdfStandardFontFace.TimesRomanBoldItalic;
+			}
+			else if (baseFont == "/Courier")
+			{
+				_fontFace = PdfStandardFontFace.Courier;
+			}
+			else if (baseFont == "/Courier-Bold")
+			{
+				_fontFace = PdfStandardFontFace.CourierBold;
+			}
+			else if (baseFont == "/Courier-Oblique")
+			{
+				_fontFace = PdfStandardFontFace.CourierItalic;
+			}
+			else if (baseFont == "/Courier-BoldOblique")
+			{
+				_fontFace = PdfStandardFontFace.CourierBoldItalic;
+			}
+			else if (baseFont == "/Symbol")
+			{
+				_fontFace = PdfStandardFontFace.Symbol;
+			}
+			else if (baseFont == "/ZapfDingbats")
+			{
+				_fontFace = PdfStandardFontFace.ZapfDingbats;
+			}
+
+			InitFontMetrics();
+		}
+
+		public PdfStandardFont() : this(PdfStandardFontFace.Helvetica, 10)
+		{
+		}
+
+		public PdfStandardFont(PdfStandardFontFace fontFace, double size)
+		{
+			Size = size;
+
+			_fontFace = fontFace;
+
+			Underline = false;
+			Strikethrough = false;
+
+			DetachWindow = CreateFontDictionary();
+		}
+
+		public PdfStandardFont(PdfStandardFont font)
+		{
+			Size = font.Size;
+			_fontFace = font.FontFace;
+			Italic = font.Italic;
+			Bold = font.Bold;
+			Underline = font.Underline;
+			Strikethrough = font.Strikethrough;
+
+			DetachWindow = CreateFontDictionary();
+		}
+
+		public PdfStandardFontFace FontFace
+		{
+			get
+			{
+				return _fontFace;
+			}
+			set
+			{
+				if (_fontFace != value)
+				{
+					_fontFace = value;
+					DetachWindow = CreateFontDictionary();
+				}
+			}
+		}
+
+		public override bool Bold
+		{
+			get
+			{
+				var temp = true;
+
+				switch (_fontFace)
+				{
+					case PdfStandardFontFace.Helvetica:
+					case PdfStandardFontFace.HelveticaItalic:
+					case PdfStandardFontFace.TimesRoman:
+					case PdfStandardFontFace.TimesRomanItalic:
+					case PdfStandardFontFace.Courier:
+					case PdfStandardFontFace.CourierItalic:
+					case PdfStandardFontFace.Symbol:
+					case PdfStandardFontFace.ZapfDingbats:
+						temp = false;
+						break;
+				}
+
+				return temp;
+			}
+			set
+			{
+				base.Bold = value;
+
+				PdfStandardFontFace newFace = _fontFace;
+
+				switch (_fontFace)
+				{
+					case PdfStandardFontFace.Helvetica:
+						if (value)
+							newFace = PdfStandardFontFace.HelveticaBold;
+						break;
+					case PdfStandardFontFace.HelveticaBold:
+						if (!value)
+							newFace = PdfStandardFontFace.Helvetica;
+						break;
+					case PdfStandardFontFace.HelveticaItalic:
+						if (value)
+							newFace = PdfStandardFontFace.HelveticaBoldItalic;
+						break;
+					case PdfStandardFontFace.HelveticaBoldItalic:
+						if (!value)
+							newFace = PdfStandardFontFace.HelveticaItalic;
+						break;
+					case PdfStandardFontFace.Courier:
+						if (value)
+							newFace = PdfStandardFontFace.CourierBold;
+						break;
+					case PdfStandardFontFace.CourierBold:
+						if (!value)
+							newFace = PdfStandardFontFace.Courier;
+						break;
+					case PdfStandardFontFace.CourierItalic:
+						if (value)
+							newFace = PdfStandardFontFace.CourierBoldItalic;
+						break;
+					case PdfStandardFontFace.CourierBoldItalic:
+						if (!value)
+							newFace = PdfStandardFontFace.CourierItalic;
+						break;
+					case PdfStandardFontFace.TimesRoman:
+						if (value)
+							newFace = PdfStandardFontFace.TimesRomanBold;
+						break;
+					case PdfStandardFontFace.TimesRomanBold:
+						if (!value)
+							newFace = PdfStandardFontFace.TimesRoman;
+						break;
+					case PdfStandardFontFace.TimesRomanItalic:
+						if (value)
+							newFace = PdfStandardFontFace.TimesRomanBoldItalic;
+						break;
+					case PdfStandardFontFace.TimesRomanBoldItalic:
+						if (!value)
+							newFace = PdfStandardFontFace.TimesRomanItalic;
+						break;
+					case PdfStandardFontFace.Symbol:
+					case PdfStandardFontFace.ZapfDingbats:
+						newFace = _fontFace;
+						break;
+				}
+
+				if (newFace != _fontFace)
+				{
+					FontFace = newFace;
+				}
+			}
+		}
+
+		public override bool Italic
+		{
+			get
+			{
+				var temp = true;
+
+				switch (_fontFace)
+				{
+					case PdfStandardFontFace.Helvetica:
+					case PdfStandardFontFace.HelveticaBold:
+					case PdfStandardFontFace.TimesRoman:
+					case PdfStandardFontFace.TimesRomanBold:
+					case PdfStandardFontFace.Courier:
+					case PdfStandardFontFace.CourierBold:
+					case PdfStandardFontFace.Symbol:
+					case PdfStandardFontFace.ZapfDingbats:
+						temp = false;
+						break;
+				}
+
+				return temp;
+			}
+			set
+			{
+				base.Italic = value;
+
+				PdfStandardFontFace newFace = _fontFace;
+
+				switch (_fontFace)
+				{
+					case PdfStandardFontFace.Helvetica:
+						if (value)
+							newFace = PdfStandardFontFace.HelveticaItalic;
+						break;
+					case PdfStandardFontFace.HelveticaBold:
+						if (value)
+							newFace = PdfStandardFontFace.HelveticaBoldItalic;
+						break;
+					case PdfStandardFontFace.HelveticaItalic:
+						if (!value)
+							newFace = PdfStandardFontFace.Helvetica;
+						break;
+					case PdfStandardFontFace.HelveticaBoldItalic:
+						if (!value)
+							newFace = PdfStandardFontFace.HelveticaBold;
+						break;
+					case PdfStandardFontFace.Courier:
+						if (value)
+							newFace = PdfStandardFontFace.CourierItalic;
+						break;
+					case PdfStandardFontFace.CourierBold:
+						if (value)
+							newFace = PdfStandardFontFace.CourierBoldItalic;
+						break;
+					case PdfStandardFontFace.CourierItalic:
+						if (!value)
+							newFace = PdfStandardFontFace.Courier;
+						break;
+					case PdfStandardFontFace.CourierBoldItalic:
+						if (!value)
+							newFace = PdfStandardFontFace.CourierBold;
+						break;
+					case PdfStandardFontFace.TimesRoman:
+						if (value)
+							newFace = PdfStandardFontFace.TimesRomanItalic;
+						break;
+					case PdfStandardFontFace.TimesRomanBold:
+						if (value)
+							newFace = PdfStandardFontFace.TimesRomanBoldItalic;
+						break;
+					case PdfStandardFontFace.TimesRomanItalic:
+						if (!value)
+							newFace = PdfStandardFontFace.TimesRoman;
+						break;
+					case PdfStandardFontFace.TimesRomanBoldItalic:
+						if (!value)
+							newFace = PdfStandardFontFace.TimesRomanBold;
+						break;
+					case PdfStandardFontFace.Symbol:
+					case PdfStandardFontFace.ZapfDingbats:
+						newFace = _fontFace;
+						break;
+				}
+
+				if (newFace != _fontFace)
+				{
+					FontFace = newFace;
+				}
+			}
+		}
+
+		internal override double ListDevice(char charValue)
+		{
+
+			if (_embeddedType1Font == null)
+			{
+				byte[] buf = SymbolLoader.FreePlugin.DetachDatabase(charValue.ToString());
+
+				return AssemblyConverter.generatorLength[(int)_fontFace][buf[0]];
+			}
+			else
+			{
+				return _embeddedType1Font.OpenDialog(charValue);
+			}
+		}
+
+		internal override double AttachStub
+		{
+			get
+			{
+				return _embeddedType1Font == null ? Size  * AssemblyConverter.sessionCollection[(int)_fontFace] / 1000 : _embeddedType1Font.AttachStub;
+			}
+		}
+
+		internal override double HideServer
+		{
+			get
+			{
+				return _embeddedType1Font == null ? Size : _embeddedType1Font.HideServer;
+			}
+		}
+
+		internal override bool ViewAssistant
+		{
+			get
+			{
+				return _embeddedType1Font == null ? true : _embeddedType1Font.ViewAssistant;
+			}
+		}
+
+		private PdfCosDictionaryContainer CreateFontDictionary()
+		{
+			PdfCosDictionaryContainer dictionary = null;
+			int fontIndex = (int)_fontFace;
+			if (fontIndex < 100)
+			{
+				dictionary = new PdfCosDictionaryContainer
+				{
+					[PdfNames.Type] = PdfNames.Font,
+					[PdfNames.Subtype] = PdfNames.Type1
+				};
+				if (fontIndex < 12)
+				{
+					dictionary[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
+				}
+
+				dictionary[PdfNames.BaseFont] = new PdfCosName(AssemblyConverter.variableToken[fontIndex]);
+
+				encoding = new SymbolLoader();
+			}
+			else
+			{
+				_embeddedType1Font = new EmulatorTree(_fontFace, Size);
+				dictionary = _embeddedType1Font.DetachWindow as PdfCosDictionaryContainer;
+				encoding = new ServerTable();
+			}
+
+			InitFontMetrics();
+
+			return dictionary;
+		}
+
+		private void InitFontMetrics()
+		{
+			if (_embeddedType1Font == null)
+			{
+				int fontIndex = (int)_fontFace;
+				string name = AssemblyConverter.variableToken[fontIndex].Substring(1);
+				double[] boundingBox = AssemblyConverter.activeAddress[fontIndex];
+				double ascent = AssemblyConverter.filterList[fontIndex];
+				double descent = AssemblyConverter.firstUri[fontIndex];
+				double leading = 0;
+				double capHeight = AssemblyConverter.sessionCollection[fontIndex];
+				double xHeight = AssemblyConverter.nextVersion[fontIndex];
+
+				double stemV = 0;
+				double stemH = 0;
+				double averageWidth = AssemblyConverter.captionInstance[fontIndex];
+				double maxWidth = 0;
+
+				fontMetrics = new PdfFontMetrics(name, ascent, descent, leading, capHeight, xHeight, stemV, stemH, averageWidth, maxWidth, boundingBox);
+			}
+			else
+			{
+				fontMetrics = _embeddedType1Font.Metrics;
+			}
+		}
+
+		internal override byte[] BuildControl(string text, bool attach)
+		{
+			if (_embeddedType1Font == null)
+			{
+				text = "(" + ClearGroup(text) + ")";
+				return SymbolLoader.FreePlugin.DetachDatabase(text);
+			}
+			else
+			{
+				return _embeddedType1Font.BuildControl(text, attach);
+			}
+		}
+	}
+}

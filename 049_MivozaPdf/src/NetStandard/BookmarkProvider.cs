@@ -1,0 +1,128 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <remarks/>
+    internal class BookmarkProvider : DeviceSet
+    {
+        /// <remarks/>
+        private AspectSerializer[] captionInitialized;
+
+        /// <remarks/>
+        internal BookmarkProvider()
+        {
+        }
+
+        /// <remarks/>
+        internal AspectSerializer[] DisableIcon
+        {
+            get
+            {
+                return this.captionInitialized;
+            }
+        }
+
+        /// <remarks/>
+        internal static BookmarkProvider CheckTreeNode(Stream variableToken, int rootSession, ReferenceCollection userDataLength)
+        {
+            long offset = variableToken.Position;
+            BookmarkProvider retval = new BookmarkProvider();
+            if (rootSession > 0)
+            {
+                retval.IsValid = offset + rootSession <= variableToken.Length;
+            }
+            DeviceSet.HidePage(retval, variableToken);
+            retval.captionInitialized = new AspectSerializer[retval.rootQuery.Length];
+            for (int i = 0; i < retval.rootQuery.Length; ++i)
+            {
+                long lastOffset = variableToken.Seek(offset + retval.rootQuery[i], SeekOrigin.Begin);
+                switch (retval.queryID)
+                {
+                    case QueueProvider.propStoreInstance:
+                        continue;
+                    case QueueProvider.variableToken: // Simple
+                        retval.captionInitialized[i] = FunctionStream.CheckTreeNode(variableToken);
+                        continue;
+                    case QueueProvider.rootSession: // Multiple
+                        retval.captionInitialized[i] = VectorType.CheckTreeNode(variableToken);
+                        continue;
+                    case QueueProvider.userDataLength: // Alternate
+                        retval.captionInitialized[i] = CommandSerializer.CheckTreeNode(variableToken);
+                        continue;
+                    case QueueProvider.propStoreMap: // Ligature
+                        retval.captionInitialized[i] = PcitureService.CheckTreeNode(variableToken);
+                        continue;
+                    case QueueProvider.generatorAvailable: // Context
+                        retval.captionInitialized[i] = DeploymentDictionary.CheckTreeNode(variableToken, userDataLength);
+                        continue;
+                    case QueueProvider.captionHandle: // ChainingContext
+                        retval.captionInitialized[i] = PcitureToken.CheckTreeNode(variableToken, userDataLength);
+                        continue;
+                    case QueueProvider.urlHandle: // ExtensionSubstitution
+                        ushort eventStream;
+                        retval.captionInitialized[i] = DomainLoader.CheckTreeNode(variableToken, userDataLength, out eventStream);
+                        continue;
+                }
+            }
+            return retval;
+        }
+
+        /// <remarks/>
+        internal int CheckNode(int variableToken)
+        {
+            int rootMessage = variableToken;
+            for (int i = 0; i < this.captionInitialized.Length; ++i)
+            {
+                rootMessage = this.captionInitialized[i].CheckNode(rootMessage);
+            }
+            return rootMessage;
+        }
+
+        /// <remarks/>
+        internal ushort[] ReduceDomain(ushort[] variableToken)
+        {
+            ushort[] lastCancel = variableToken;
+            for (int i = 0; i < this.captionInitialized.Length; ++i)
+            {
+                lastCancel = this.captionInitialized[i].ReduceDomain(lastCancel);
+            }
+            return lastCancel;
+        }
+
+        /// <remarks/>
+        public virtual string AddAspect()
+        {
+            string retval = "Unknown lookup type";
+            switch (queryID)
+            {
+                case QueueProvider.variableToken:
+                    retval = "Single";
+                    break;
+                case QueueProvider.rootSession:
+                    retval = "Multiple";
+                    break;
+                case QueueProvider.userDataLength:
+                    retval = "Alternate";
+                    break;
+                case QueueProvider.propStoreMap:
+                    retval = "Ligature";
+                    break;
+                case QueueProvider.generatorAvailable:
+                    retval = "Context";
+                    break;
+                case QueueProvider.captionHandle:
+                    retval = "ChainingContext";
+                    break;
+                case QueueProvider.urlHandle:
+                    retval = "ExtensionSubstitution";
+                    break;
+                case QueueProvider.propStoreInstance:
+                    retval = "ReverseChainingContextSingle";
+                    break;
+            }
+            return retval;
+        }
+    }
+}

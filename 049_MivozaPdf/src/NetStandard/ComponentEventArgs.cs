@@ -1,0 +1,85 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard;
+
+/// <summary>
+/// A positioning lookup that parses each of its subtables by the lookup type.
+/// </summary>
+internal class ComponentEventArgs : DeviceSet
+{
+    private FileScope[] captionInitialized;
+
+    internal ComponentEventArgs()
+    {
+    }
+
+    internal FileScope[] DisableIcon
+    {
+        get { return captionInitialized; }
+    }
+
+    internal new static ComponentEventArgs CheckTreeNode(Stream variableToken, int rootSession, NetworkToken userDataLength)
+    {
+        long position = variableToken.Position;
+        var componentEventArgs = new ComponentEventArgs();
+        // A positive length marks the lookup invalid when it would run past the end of the stream;
+        // zero or less skips the check.
+        if (rootSession > 0)
+        {
+            componentEventArgs.IsValid = position + rootSession <= variableToken.Length;
+        }
+
+        // Fills in the lookup type and subtable offsets used by the loop below.
+        DeviceSet.HidePage(componentEventArgs, variableToken);
+        componentEventArgs.captionInitialized = new FileScope[componentEventArgs.rootQuery.Length];
+        for (int i = 0; i < componentEventArgs.rootQuery.Length; i++)
+        {
+            // Subtable offsets are relative to the lookup start.
+            variableToken.Seek(position + componentEventArgs.rootQuery[i], SeekOrigin.Begin);
+            ushort queryID = componentEventArgs.queryID;
+            switch (queryID)
+            {
+                case 1:
+                    componentEventArgs.captionInitialized[i] = ClientDesigner.CheckTreeNode(variableToken);
+                    break;
+                case 2:
+                    componentEventArgs.captionInitialized[i] = SymbolOptions.CheckTreeNode(variableToken);
+                    break;
+                case 3:
+                    componentEventArgs.captionInitialized[i] = DockingPaneList.CheckTreeNode(variableToken);
+                    break;
+                case 4:
+                    componentEventArgs.captionInitialized[i] = ViewEditor.CheckTreeNode(variableToken);
+                    break;
+                case 5:
+                    componentEventArgs.captionInitialized[i] = StreamSerializer.CheckTreeNode(variableToken);
+                    break;
+                case 6:
+                    componentEventArgs.captionInitialized[i] = StreamTree.CheckTreeNode(variableToken);
+                    break;
+                case 7:
+                    componentEventArgs.captionInitialized[i] = ProjectScope.CheckTreeNode(variableToken, userDataLength);
+                    break;
+                case 8:
+                    componentEventArgs.captionInitialized[i] = XmlFileInfo.CheckTreeNode(variableToken, userDataLength);
+                    break;
+                // Type 9 unwraps an extension subtable; the wrapped type returned through the out
+                // value is not used.
+                case 9:
+                    {
+                        ushort extensionType;
+                        componentEventArgs.captionInitialized[i] = PaneAttribute.CheckTreeNode(variableToken, userDataLength, out extensionType);
+                        break;
+                    }
+            }
+        }
+
+        return componentEventArgs;
+    }
+
+    public virtual string AddAspect()
+    {
+        return "Unknown lookup type";
+    }
+}

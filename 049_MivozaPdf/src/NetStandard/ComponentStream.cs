@@ -1,0 +1,129 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <remarks/>
+    internal class ComponentStream : DeploymentDictionary
+    {
+        /// <remarks/>
+        private BookmarkSerializer containerHeader;
+
+        /// <remarks/>
+        private ConditionCollection logLength;
+
+        /// <remarks/>
+        private DialogInvoker[][] timerCount;
+
+        /// <remarks/>
+        internal ComponentStream()
+        {
+        }
+
+        /// <remarks/>
+        internal static ComponentStream AllocateSelection(Stream variableToken)
+        {
+            long offset = variableToken.Position;
+            ComponentStream retval = new ComponentStream();
+            retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort statHandler = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort iconConfig = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort iconManager = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort[] pathLength = new ushort[iconManager];
+            OtfTable.BuildAssembly(variableToken, pathLength, ref retval.isValid);
+            if (statHandler > 0)
+            {
+                variableToken.Seek(offset + statHandler, SeekOrigin.Begin);
+                retval.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+            }
+            if (iconConfig > 0)
+            {
+                variableToken.Seek(offset + iconConfig, SeekOrigin.Begin);
+                retval.logLength = ConditionCollection.CheckTreeNode(variableToken);
+            }
+            retval.timerCount = new DialogInvoker[iconManager][];
+            for (int i = 0; i < iconManager; ++i)
+            {
+                if (pathLength[i] != 0)
+                {
+                    variableToken.Seek(offset + pathLength[i], SeekOrigin.Begin);
+                    ushort securityContext = OtfTable.ClearStream(variableToken, ref retval.isValid);
+                    ushort[] directoryPath = new ushort[securityContext];
+                    OtfTable.BuildAssembly(variableToken, directoryPath, ref retval.isValid);
+                    retval.timerCount[i] = new DialogInvoker[securityContext];
+                    for (int j = 0; j < securityContext; ++j)
+                    {
+                        variableToken.Seek(offset + pathLength[i] + directoryPath[j], SeekOrigin.Begin);
+                        retval.timerCount[i][j] = DialogInvoker.CheckTreeNode(variableToken);
+                    }
+                }
+            }
+            return retval;
+        }
+
+        /// <remarks/>
+        internal override ushort[] ReduceDomain(params ushort[] variableToken)
+        {
+            System.Collections.Generic.List<ushort> ruleCondition = new System.Collections.Generic.List<ushort>(variableToken.Length);
+            for (int delegateParameter = 0; delegateParameter < variableToken.Length; ++delegateParameter)
+            {
+                bool eventBinder = false;
+                int firewallConfig = this.containerHeader.ResolveDirectory(variableToken[delegateParameter]);
+                if ((firewallConfig != -1) && (firewallConfig < this.timerCount.Length))
+                {
+                    int iconConfig = this.logLength.RegisterView(variableToken[delegateParameter]);
+                    if ((iconConfig != -1) && (iconConfig < this.timerCount.Length))
+                    {
+                        foreach (DialogInvoker PropertiesManagerRegistration in this.timerCount[iconConfig])
+                        {
+                            int cacheAccess = 0;
+                            for (int i = delegateParameter + 1; (i < variableToken.Length) && (cacheAccess < PropertiesManagerRegistration.ProcessEmulator.Length); ++i, ++cacheAccess)
+                            {
+                                iconConfig = this.logLength.RegisterView(variableToken[i]);
+                                if (iconConfig != PropertiesManagerRegistration.ProcessEmulator[cacheAccess])
+                                {
+                                    break;
+                                }
+                            }
+                            if (cacheAccess == PropertiesManagerRegistration.ProcessEmulator.Length)
+                            {
+                                ushort[] keypadInput = PropertiesManagerRegistration.UnregisterTreeNode;
+                                cacheAccess = 0;
+                                for (; cacheAccess < keypadInput.Length; cacheAccess += 2)
+                                {
+                                    ushort buttonMenu = keypadInput[cacheAccess];
+                                    ushort requestTimeout = keypadInput[cacheAccess + 1];
+                                    if (buttonMenu > PropertiesManagerRegistration.ProcessEmulator.Length)
+                                    {
+                                        continue;
+                                    }
+                                    ushort imageFile = ((buttonMenu == 0) ? variableToken[delegateParameter] : (ushort)PropertiesManagerRegistration.ProcessEmulator[buttonMenu - 1]);
+                                    BookmarkProvider lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as BookmarkProvider;
+                                    if (lookupTable != null)
+                                    {
+                                        imageFile = (ushort)lookupTable.CheckNode((int)imageFile);
+                                    }
+                                    ruleCondition.Add(imageFile);
+                                }
+                                eventBinder = true;
+                                delegateParameter += PropertiesManagerRegistration.ProcessEmulator.Length;
+                                break;
+                            }
+                        }
+                    }
+                }
+                if (!eventBinder)
+                {
+                    ruleCondition.Add(variableToken[delegateParameter]);
+                }
+            }
+            return ruleCondition.ToArray();
+        }
+
+        /// <remarks/>
+        public override string AddAspect()
+        {
+            return "Context lookup - format 2";
+        }
+    }
+}

@@ -1,0 +1,83 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard;
+
+/// <summary>
+/// Parses a chaining context positioning subtable in format 3, with one coverage per glyph position
+/// in the backtrack, input and lookahead sequences.
+/// </summary>
+internal class DeploymentSet : XmlFileInfo
+{
+    private BookmarkSerializer[] lastKeywords;
+    private BookmarkSerializer[] parentLine;
+    private BookmarkSerializer[] lastHandler;
+    private ushort[] lastCancel;
+
+    internal DeploymentSet()
+    {
+    }
+
+    /// <summary>
+    /// The counts and offset arrays sit back to back, so each count has to be read before its array
+    /// and in this order.
+    /// </summary>
+    internal static DeploymentSet UpdateStub(Stream variableToken)
+    {
+        long position = variableToken.Position;
+        var deploymentSet = new DeploymentSet();
+        deploymentSet.generatorLength = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
+        ushort backtrackCount = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
+        ushort[] array = new ushort[(int)backtrackCount];
+        OtfTable.BuildAssembly(variableToken, array, ref deploymentSet.isValid);
+        deploymentSet.lastKeywords = new BookmarkSerializer[(int)backtrackCount];
+        ushort inputCount = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
+        ushort[] array2 = new ushort[(int)inputCount];
+        OtfTable.BuildAssembly(variableToken, array2, ref deploymentSet.isValid);
+        deploymentSet.parentLine = new BookmarkSerializer[(int)inputCount];
+        ushort lookaheadCount = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
+        ushort[] array3 = new ushort[(int)lookaheadCount];
+        OtfTable.BuildAssembly(variableToken, array3, ref deploymentSet.isValid);
+        deploymentSet.lastHandler = new BookmarkSerializer[(int)lookaheadCount];
+        ushort lookupCount = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
+        // Each lookup record is two ushorts, so 3 records take 6 entries, stored flat as read.
+        deploymentSet.lastCancel = new ushort[(int)lookupCount * 2];
+        OtfTable.BuildAssembly(variableToken, deploymentSet.lastCancel, ref deploymentSet.isValid);
+        // Coverage tables are parsed only after the whole header is read, since every seek moves
+        // away from it.
+        for (int i = 0; i < backtrackCount; i++)
+        {
+            // A zero offset leaves that coverage null.
+            if (array[i] > 0)
+            {
+                variableToken.Seek(position + array[i], SeekOrigin.Begin);
+                deploymentSet.lastKeywords[i] = BookmarkSerializer.CheckTreeNode(variableToken);
+            }
+        }
+
+        for (int j = 0; j < inputCount; j++)
+        {
+            if (array2[j] > 0)
+            {
+                variableToken.Seek(position + array2[j], SeekOrigin.Begin);
+                deploymentSet.parentLine[j] = BookmarkSerializer.CheckTreeNode(variableToken);
+            }
+        }
+
+        for (int k = 0; k < lookaheadCount; k++)
+        {
+            if (array3[k] > 0)
+            {
+                variableToken.Seek(position + array3[k], SeekOrigin.Begin);
+                deploymentSet.lastHandler[k] = BookmarkSerializer.CheckTreeNode(variableToken);
+            }
+        }
+
+        return deploymentSet;
+    }
+
+    public override string AddAspect()
+    {
+        return "Chaining context lookup - format 3";
+    }
+}

@@ -1,0 +1,100 @@
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+using System.IO ;
+
+namespace Mivoza.Pdf.NetStandard {
+	internal class DeploymentStack : OtfTable
+	{
+		/// <summary>
+		/// Number of device tables
+		/// </summary>
+		private ushort variableHandle;
+
+		private ushort[] filterCount;
+
+		private DeviceSet[] idEnabled;
+
+		internal DeploymentStack()
+		{
+		}
+
+		internal ushort ExitLine
+		{
+			get
+			{
+				return variableHandle;
+			}
+			set
+			{
+				variableHandle = value;
+			}
+		}
+
+		internal ushort[] CleanContext
+		{
+			get
+			{
+				return filterCount;
+			}
+			set
+			{
+				filterCount = value;
+			}
+		}
+
+		internal DeviceSet[] ViewDeployment
+		{
+			get
+			{
+				return idEnabled;
+			}
+			set
+			{
+				idEnabled = value;
+			}
+		}
+
+		/// <summary>
+		/// Offsets are relative to the entry position. A positive rootSession is treated as the
+		/// table length and is checked against the stream length.
+		/// </summary>
+		internal static DeploymentStack CheckTreeNode(Stream variableToken, int rootSession, ReferenceCollection userDataLength, NetworkToken propStoreMap)
+		{
+			long originalPos = variableToken.Position;
+			DeploymentStack table = new DeploymentStack();
+
+			if (rootSession > 0)
+				table.IsValid = (originalPos + rootSession <= variableToken.Length);
+
+			table.variableHandle = ClearStream(variableToken, ref  table.isValid);
+
+			// Device tables
+			table.filterCount = new ushort[table.variableHandle];
+			BuildAssembly(variableToken, table.filterCount, ref  table.isValid);
+
+			table.idEnabled = new DeviceSet[table.variableHandle];
+
+			// Only one of the two readers is used, and userDataLength takes precedence. If both
+			// are null, the array keeps null entries.
+			if (userDataLength != null)
+			{
+				for (int tableIndex = 0; tableIndex < table.variableHandle; tableIndex++)
+				{
+					// The offset array was read first, because each seek here leaves the stream
+					// inside a device table.
+					variableToken.Seek(originalPos + table.filterCount[tableIndex], System.IO.SeekOrigin.Begin);
+					table.idEnabled[tableIndex] = BookmarkProvider.CheckTreeNode(variableToken, 0, userDataLength);
+				}
+			}
+			else if (propStoreMap != null)
+			{
+				for (int tableIndex = 0; tableIndex < table.variableHandle; tableIndex++)
+				{
+					variableToken.Seek(originalPos + table.filterCount[tableIndex], System.IO.SeekOrigin.Begin);
+					table.idEnabled[tableIndex] = ComponentEventArgs.CheckTreeNode(variableToken, 0, propStoreMap);
+				}
+			}
+
+			return table;
+		}
+	}
+}

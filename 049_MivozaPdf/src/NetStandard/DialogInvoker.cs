@@ -1,0 +1,55 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// A SequenceRule table [SequenceContext format 1].
+    /// </summary>
+    internal class DialogInvoker : OtfTable
+    {
+        /// <remarks/>
+        private ushort queryList;// Number of glyphs in the input sequence
+        /// <remarks/>
+        private ushort[] rootMessage;// Array of input glyph IDs
+
+        /// <remarks/>
+        private ushort[] lastCancel;// Array of lookup records
+
+        /// <remarks/>
+        public DialogInvoker()
+        {
+        }
+
+        /// <remarks/>
+        internal ushort[] ProcessEmulator
+        {
+            get
+            {
+                return this.rootMessage;
+            }
+        }
+
+        /// <remarks/>
+        internal ushort[] UnregisterTreeNode
+        {
+            get
+            {
+                return this.lastCancel;
+            }
+        }
+
+        /// <remarks/>
+        internal static DialogInvoker CheckTreeNode(Stream variableToken)
+        {
+            DialogInvoker retval = new DialogInvoker();
+            retval.queryList = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort dataView = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.rootMessage = new ushort[retval.queryList - 1];
+            OtfTable.BuildAssembly(variableToken, retval.rootMessage, ref retval.isValid);
+            retval.lastCancel = new ushort[dataView * 2];
+            OtfTable.BuildAssembly(variableToken, retval.lastCancel, ref retval.isValid);
+            return retval;
+        }
+    }
+}

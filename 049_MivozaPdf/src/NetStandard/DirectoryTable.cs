@@ -1,0 +1,43 @@
+using System.IO;
+using System.Xml.Serialization;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    internal class DirectoryTable
+    {
+        private System.IO.Stream variableToken;
+        private DiskFactory rootSession;
+        private byte[] userDataLength = new byte[16 * 1024];
+
+        internal DirectoryTable(System.IO.Stream variableToken)
+        {
+            this.variableToken = variableToken;
+            rootSession = new DiskFactory(variableToken, ProjectLayout.variableToken, DialogSerializer.activeHandler);
+        }
+
+        /// <summary>
+        /// Copies the input in 16 KB chunks until Read returns 0, handing each chunk's actual byte
+        /// count to the encoder.
+        /// </summary>
+        internal void ConnectRegistry(System.IO.Stream variableToken)
+        {
+            int bytesRead = variableToken.Read(userDataLength, 0, userDataLength.Length);
+            while (bytesRead > 0)
+            {
+                int result = rootSession.HideOptions(userDataLength, 0, bytesRead);
+                bytesRead = variableToken.Read(userDataLength, 0, userDataLength.Length);
+            }
+        }
+
+        /// <summary>
+        /// The two encoder calls run before the stream is rewound to position 0, so a later read
+        /// starts from the beginning.
+        /// </summary>
+        internal void UpdateActivator()
+        {
+            rootSession.RemoveConfig();
+            rootSession.ResolveMemory();
+            variableToken.Position = 0;
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard;
+
+/// <summary>
+/// One mark record: a mark class and an anchor.
+/// </summary>
+internal class EditorContext : OtfTable
+{
+    private ushort pathInitialized;
+    private OptionsAttribute childFont;
+
+    public EditorContext()
+    {
+    }
+
+    internal static EditorContext CheckTreeNode(Stream variableToken, uint rootSession)
+    {
+        var editorContext = new EditorContext();
+        editorContext.pathInitialized = OtfTable.ClearStream(variableToken, ref editorContext.isValid);
+        ushort offset = OtfTable.ClearStream(variableToken, ref editorContext.isValid);
+        // A zero anchor offset leaves the anchor null.
+        if (offset != 0)
+        {
+            long position = variableToken.Position;
+            variableToken.Seek(rootSession + offset, SeekOrigin.Begin);
+            editorContext.childFont = OptionsAttribute.CheckTreeNode(variableToken);
+            // The position is restored after reading the anchor so that the next record is read in
+            // sequence.
+            variableToken.Position = position;
+        }
+
+        return editorContext;
+    }
+}

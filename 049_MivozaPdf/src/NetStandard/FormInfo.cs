@@ -1,0 +1,317 @@
+using System.IO;
+using Mivoza.Pdf.Core.Xml;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// One field read from the XML: name, a single value or an array of values, and nested child
+    /// fields.
+    /// </summary>
+    internal class SymbolDictionary
+    {
+        private string name;
+        private string value;
+        private string[] values;
+        private Solution children;
+
+        internal SymbolDictionary(string name, string value, string[] values)
+        {
+            this.name = name;
+            this.value = value;
+            this.values = values;
+        }
+
+        internal string UpdateActivator
+        {
+            get { return name; }
+            set { name = value; }
+        }
+
+        internal string DisposeSymbol
+        {
+            get { return value; }
+            set { this.value = value; }
+        }
+
+        internal string[] SaveToolbar
+        {
+            get { return values; }
+            set { values = value; }
+        }
+
+        internal Solution JoinProcess
+        {
+            get { return children; }
+            set { children = value; }
+        }
+    }
+
+    /// <summary>
+    /// A list of field entries; the owner argument is not kept.
+    /// </summary>
+    internal sealed class Solution : System.Collections.Generic.List<SymbolDictionary>
+    {
+        internal Solution(FormInfo owner)
+        {
+        }
+    }
+
+    internal class FormInfo
+    {
+        private string name;
+        private string fileReference;
+        private Solution fields;
+        /// <summary>
+        /// Starts locked, so AllocateCommand as shown never changes this value.
+        /// </summary>
+        private bool locked = true;
+
+        internal FormInfo()
+        {
+            name = "";
+        }
+
+        internal FormInfo(Stream stream)
+        {
+            name = "";
+            DetachDatabase(stream);
+        }
+
+        internal string UpdateActivator
+        {
+            get { return name; }
+            set { name = value; }
+        }
+
+        internal string DisposeSymbol
+        {
+            get { return fileReference; }
+        }
+
+        internal Solution SaveToolbar
+        {
+            get { return fields; }
+        }
+
+        internal static FormInfo JoinProcess(string fileName)
+        {
+            // The file stream is disposed by NavigateMemory, since the file name passed there is
+            // not null.
+            FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
+            return FormInfo.NavigateMemory(fileName, stream);
+        }
+
+        internal static FormInfo NavigateMemory(Stream stream)
+        {
+            // An empty name is not null, so the stream given here is disposed after reading as
+            // well.
+            return FormInfo.NavigateMemory("", stream);
+        }
+
+        internal static FormInfo NavigateMemory(string fileName, Stream stream)
+        {
+            FormInfo formInfo = new FormInfo();
+            try
+            {
+                formInfo.DetachDatabase(stream);
+            }
+            catch
+            {
+                throw;
+            }
+            finally
+            {
+                // Only a null file name leaves the stream open for the caller.
+                if (null != fileName)
+                {
+                    stream.Dispose();
+                }
+            }
+
+            return formInfo;
+        }
+
+        public void InsertGroup()
+        {
+            AllocateCommand(true);
+        }
+
+        protected void AllocateCommand(bool value)
+        {
+            if (false == this.locked)
+            {
+                if (name != "")
+                {
+                    this.locked = true;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads form information from Xml stream.
+        /// </summary>
+        protected void DetachDatabase(Stream stream)
+        {
+            XmlDocument document = new XmlDocument();
+            document.Load(stream);
+
+            QueueSettings reader = new QueueSettings(document);
+            reader.DisposeSymbol();
+
+            // Both values stay null when the XML has no f or fields element.
+            fields = reader.ConnectRegistry;
+            fileReference = reader.UpdateActivator;
+        }
+    }
+
+    internal class QueueSettings
+    {
+        private XmlDocument document;
+
+        private Solution fields;
+        private string fileReference;
+
+        internal QueueSettings(XmlDocument document)
+        {
+            this.document = document;
+        }
+
+        internal Solution ConnectRegistry
+        {
+            get { return fields; }
+        }
+
+        internal string UpdateActivator
+        {
+            get { return fileReference; }
+        }
+
+        internal void DisposeSymbol()
+        {
+            XmlNode root = document.Root;
+            XmlNode fileNode = root.SelectSingleNode("f");
+
+            XmlName hrefName = new XmlName("href");
+
+            if (null != fileNode)
+            {
+                if (fileNode.Attributes[hrefName] != null)
+                {
+                    // The f element's href, trimmed, becomes the file reference.
+                    this.fileReference = fileNode.Attributes[hrefName].Trim();
+                }
+            }
+
+            XmlNode fieldsNode = root.SelectSingleNode("fields");
+
+            if (null != fieldsNode)
+            {
+                this.fields = ParseFields(fieldsNode.ChildNodes);
+            }
+        }
+
+        private Solution ParseFields(System.Collections.Generic.List<XmlNode> nodes)
+        {
+            // The tree is read first and then flattened into dotted full names.
+            Solution result = ReadFields(nodes);
+            result = FlattenFields(result);
+            return result;
+        }
+
+        private Solution ReadFields(System.Collections.Generic.List<XmlNode> nodes)
+        {
+            Solution result = new Solution(null);
+            XmlName nameAttribute = new XmlName("name");
+
+            for (int n = 0; n < nodes.Count; ++n)
+            {
+                string fieldName = "";
+                string fieldValue = "";
+
+                XmlNode node = nodes[n];
+                if (node.Attributes[nameAttribute] != null)
+                {
+                    fieldName = node.Attributes[nameAttribute].Trim();
+                }
+
+                // Elements without a name or with a blank name are skipped along with all their
+                // children.
+                if (fieldName.Length > 0)
+                {
+                    SymbolDictionary field = new SymbolDictionary(fieldName, fieldValue, null);
+                    result.Add(field);
+
+                    System.Collections.Generic.List<XmlNode> childNodes =
+                        node.SelectNodes("field");
+
+                    // A field with child field elements is a group; its own value elements are
+                    // ignored.
+                    if (childNodes.Count > 0)
+                    {
+                        field.JoinProcess = ReadFields(childNodes);
+                    }
+                    else
+                    {
+                        System.Collections.Generic.List<XmlNode> valueNodes = node.SelectNodes("value");
+
+                        if (valueNodes.Count > 0)
+                        {
+                            // Several value elements fill the value array and leave the single
+                            // value empty; exactly one fills the single value.
+                            if (valueNodes.Count > 1)
+                            {
+                                string[] values = new string[valueNodes.Count];
+
+                                for (int x = 0; x < valueNodes.Count; ++x)
+                                {
+                                    values[x] = valueNodes[x].Content;
+                                }
+
+                                field.SaveToolbar = values;
+                            }
+                            else
+                            {
+                                field.DisposeSymbol = valueNodes[0].Content;
+                            }
+                        }
+                    }
+                }
+            }
+
+            return result;
+        }
+
+        private Solution FlattenFields(Solution fields)
+        {
+            Solution result = new Solution(null);
+
+            for (int x = 0; x < fields.Count; ++x)
+            {
+                AddField(result, fields[x].UpdateActivator, fields[x]);
+            }
+
+            return result;
+        }
+
+        private void AddField(Solution result, string fullName, SymbolDictionary field)
+        {
+            // Only leaves are emitted, e.g. a/b with value 1 becomes one entry named a.b with that
+            // value; an empty group emits nothing.
+            if (field.JoinProcess != null &&
+                field.JoinProcess.Count > 0)
+            {
+                for (int x = 0; x < field.JoinProcess.Count; ++x)
+                {
+                    this.AddField(result, fullName + "." + field.JoinProcess[x].UpdateActivator,
+                        field.JoinProcess[x]);
+                }
+            }
+            else
+            {
+                SymbolDictionary flatField = new SymbolDictionary(fullName,
+                    field.DisposeSymbol, field.SaveToolbar);
+                result.Add(flatField);
+            }
+        }
+    }
+}

@@ -1,0 +1,545 @@
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    internal class FileToken : OtfTable
+    {
+        private ushort colorCollection;
+        private ushort keywordsCollection;
+        private PageLoader captionDisposed;
+
+        internal ushort DeletePath
+        {
+            get
+            {
+                return colorCollection;
+            }
+        }
+
+        internal ushort NavigateOutline
+        {
+            get
+            {
+                return keywordsCollection;
+            }
+        }
+
+        internal PageLoader DetachXmlFile
+        {
+            get
+            {
+                return captionDisposed;
+            }
+        }
+
+
+        internal FileToken()
+        {
+
+        }
+
+
+
+        internal static FileToken CheckTreeNode(Stream variableToken, uint rootSession, uint userDataLength)
+        {
+            long startPosition = variableToken.Position;
+
+            FileToken test = new FileToken();
+
+            if (rootSession > 0)
+            {
+                test.IsValid = (startPosition + rootSession > variableToken.Length) ? false : true;
+            }
+
+            test.colorCollection = ClearStream(variableToken, ref test.isValid);
+            test.keywordsCollection = ClearStream(variableToken, ref test.isValid);
+            uint publishProxy = ListQueue(variableToken, ref test.isValid);
+
+            long dummy = variableToken.Seek(userDataLength + publishProxy, SeekOrigin.Begin);
+
+            test.captionDisposed = PageLoader.CheckTreeNode(variableToken, (uint)test.keywordsCollection - (uint)test.colorCollection + 1U);
+
+            return test;
+        }
+    }
+
+    internal class XmlFileFactory : OtfTable
+    {
+        private ushort timerHandle;
+        private ushort activeSession;
+        private uint propStoreCache;
+
+        internal ushort DeleteAddin
+        {
+            get
+            {
+                return timerHandle;
+            }
+        }
+
+        internal ushort UnregisterMenu
+        {
+            get
+            {
+                return activeSession;
+            }
+        }
+
+
+        internal uint ConnectAspect
+        {
+            get
+            {
+                return propStoreCache;
+            }
+        }
+
+        internal XmlFileFactory()
+        {
+
+        }
+
+        internal static XmlFileFactory CheckTreeNode(Stream variableToken, uint rootSession)
+        {
+            long startPosition = variableToken.Position;
+
+            XmlFileFactory categoryObject = new XmlFileFactory();
+
+            if (rootSession > 0)
+            {
+                categoryObject.IsValid = (startPosition + rootSession > variableToken.Length) ? false : true;
+            }
+
+            categoryObject.timerHandle = ClearStream(variableToken, ref categoryObject.isValid);
+            categoryObject.activeSession = ClearStream(variableToken, ref categoryObject.isValid);
+            categoryObject.propStoreCache = ListQueue(variableToken, ref categoryObject.isValid);
+
+            return categoryObject;
+        }
+    }
+
+    internal class PageLoader : OtfTable
+    {
+        protected XmlFileFactory nextAddress;
+
+        internal PageLoader()
+        {
+
+        }
+
+        internal XmlFileFactory ConnectSelection
+        {
+            get
+            {
+                return nextAddress;
+            }
+        }
+
+        static internal PageLoader CheckTreeNode(Stream variableToken, uint rootSession)
+        {
+            PageLoader stub = null;
+
+            XmlFileFactory header = XmlFileFactory.CheckTreeNode(variableToken, 0);
+
+            switch (header.DeleteAddin)
+            {
+                case 1:
+                    {
+                        stub = ResourceCollection.CheckTreeNode(variableToken, rootSession); break;
+                    }
+
+                case 2:
+                    {
+                        stub = ComponentTree.CheckTreeNode(variableToken); break;
+                    }
+
+                case 3:
+                    {
+                        stub = PathSettings.CheckTreeNode(variableToken, rootSession); break;
+                    }
+
+                case 4:
+                    {
+                        stub = ProcessList.CheckTreeNode(variableToken); break;
+                    }
+
+                case 5:
+                    {
+                        stub = QueueSite.CheckTreeNode(variableToken); break;
+                    }
+            }
+
+            if (stub != null)
+            {
+                stub.nextAddress = header;
+            }
+
+            return stub;
+        }
+
+        internal virtual uint NavigateTextFile(ushort variableToken, ushort rootSession)
+        {
+            return 0;
+        }
+    }
+
+    internal class ResourceCollection : PageLoader
+    {
+        private uint[] rootFont;
+
+        internal ResourceCollection()
+        {
+
+        }
+
+        static internal ResourceCollection CheckTreeNode(Stream variableToken, uint rootSession)
+        {
+            ResourceCollection stub = new ResourceCollection();
+
+            stub.rootFont = new uint[rootSession];
+
+            DisableMemory(variableToken, stub.rootFont, ref stub.isValid);
+
+            return stub;
+        }
+
+        internal override uint NavigateTextFile(ushort variableToken, ushort rootSession)
+        {
+            if (variableToken - rootSession >= rootFont.Length)
+            {
+                return 0;
+            }
+
+            return rootFont[variableToken - rootSession];
+
+        }
+    }
+
+    internal class ComponentTree : PageLoader
+    {
+        private uint rootPath;
+        private EditorSettings keywordsAvailable;
+
+        internal ComponentTree()
+        {
+
+        }
+
+        static internal ComponentTree CheckTreeNode(Stream variableToken)
+        {
+            ComponentTree stub = new ComponentTree();
+
+            stub.rootPath = ListQueue(variableToken, ref stub.isValid);
+
+            stub.keywordsAvailable = EditorSettings.CheckTreeNode(variableToken, 0);
+
+            return stub;
+        }
+
+        internal override uint NavigateTextFile(ushort variableToken, ushort rootSession)
+        {
+            return (uint)((variableToken - rootSession) * rootPath);
+        }
+    }
+
+    internal class PathSettings : PageLoader
+    {
+        private ushort[] rootFont;
+
+        internal PathSettings()
+        {
+
+        }
+
+        static internal PathSettings CheckTreeNode(Stream variableToken, uint rootSession)
+        {
+            PathSettings stub = new PathSettings();
+
+            stub.rootFont = new ushort[rootSession];
+
+            BuildAssembly(variableToken, stub.rootFont, ref stub.isValid);
+
+            return stub;
+        }
+
+        internal override uint NavigateTextFile(ushort variableToken, ushort rootSession)
+        {
+             if (variableToken - rootSession >= rootFont.Length)
+            {
+                return 0;
+            }
+
+            return rootFont[variableToken - rootSession];
+        }
+    }
+
+    internal class ProcessList : PageLoader
+    {
+        private Dictionary<ushort, ushort> parentUrl;
+
+        internal ProcessList()
+        {
+
+        }
+
+        static internal ProcessList CheckTreeNode(Stream variableToken)
+        {
+            ProcessList stub = new ProcessList();
+
+            long entryCount = (long)ListQueue(variableToken, ref stub.isValid) + 1;
+            long available = Math.Max(0L, variableToken.Length - variableToken.Position);
+
+            if (entryCount * 4 > available)
+            {
+                stub.IsValid = false;
+                entryCount = available / 4;
+            }
+
+            ushort[] tempLayer = new ushort[entryCount * 2];
+
+            BuildAssembly(variableToken, tempLayer, ref stub.isValid);
+
+            stub.parentUrl = new Dictionary<ushort, ushort>();
+
+            for (int i = 0; i < tempLayer.Length; i += 2)
+            {
+                stub.parentUrl[tempLayer[i]] = tempLayer[i + 1];
+            }
+
+            return stub;
+        }
+
+        internal override uint NavigateTextFile(ushort variableToken, ushort rootSession)
+        {
+            if (!parentUrl.ContainsKey(variableToken))
+            {
+                return 0;
+            }
+
+            return parentUrl[variableToken];
+        }
+    }
+
+    internal class QueueSite : PageLoader
+    {
+        private uint rootPath;
+        private EditorSettings keywordsAvailable;
+        private ushort[] categoryMap;
+
+        internal QueueSite()
+        {
+        }
+
+        static internal QueueSite CheckTreeNode(Stream variableToken)
+        {
+            QueueSite stub = new QueueSite();
+
+            stub.rootPath = ListQueue(variableToken, ref stub.isValid);
+
+            stub.keywordsAvailable = EditorSettings.CheckTreeNode(variableToken, 0);
+
+            uint itemCount = ListQueue(variableToken, ref stub.isValid);
+            long available = Math.Max(0L, variableToken.Length - variableToken.Position);
+
+            if ((long)itemCount * 2 > available)
+            {
+                stub.IsValid = false;
+                itemCount = (uint)(available / 2);
+            }
+
+            stub.categoryMap = new ushort[itemCount];
+
+            BuildAssembly(variableToken, stub.categoryMap, ref stub.isValid);
+
+            return stub;
+        }
+
+        internal override uint NavigateTextFile(ushort variableToken, ushort rootSession)
+        {
+            int pathIndex = Array.IndexOf(categoryMap, variableToken);
+
+            return (uint)(pathIndex != -1 ? pathIndex * rootPath : 0);
+        }
+    }
+
+    internal class EditorSettings : OtfTable
+    {
+        private byte previousFilter;
+        private byte nodeInstance;
+        private sbyte rootUrl;
+        private sbyte versionMap;
+        private byte reasonInstance;
+        private sbyte userDataCount;
+        private sbyte parentReason;
+        private byte firstVersion;
+
+        internal byte PublishConfig
+        {
+            get
+            {
+                return previousFilter;
+            }
+        }
+
+        internal byte ProcessPane
+        {
+            get
+            {
+                return nodeInstance;
+            }
+        }
+
+        internal sbyte FreeVector
+        {
+            get
+            {
+                return rootUrl;
+            }
+        }
+
+        internal sbyte PrintDeployment
+        {
+            get
+            {
+                return versionMap;
+            }
+        }
+
+        internal byte DisposeQueue
+        {
+            get
+            {
+                return reasonInstance;
+            }
+        }
+
+        internal sbyte ViewMemory
+        {
+            get
+            {
+                return userDataCount;
+            }
+        }
+
+        internal sbyte TestIcon
+        {
+            get
+            {
+                return parentReason;
+            }
+        }
+
+        internal byte SortSymbol
+        {
+            get
+            {
+                return firstVersion;
+            }
+        }
+
+        internal EditorSettings()
+        {
+            tag = OtfTableTag.Cblc;
+        }
+
+        internal static EditorSettings CheckTreeNode(Stream variableToken, uint rootSession)
+        {
+            long startPosition = variableToken.Position;
+
+            EditorSettings test = new EditorSettings();
+
+            if (rootSession > 0)
+            {
+                test.IsValid = (startPosition + rootSession > variableToken.Length) ? false : true;
+            }
+
+            test.previousFilter = ToggleDatabase(variableToken, ref test.isValid);
+            test.nodeInstance = ToggleDatabase(variableToken, ref test.isValid);
+            test.rootUrl = (sbyte)ToggleDatabase(variableToken, ref test.isValid);
+            test.versionMap = (sbyte)ToggleDatabase(variableToken, ref test.isValid);
+            test.reasonInstance = ToggleDatabase(variableToken, ref test.isValid);
+            test.userDataCount = (sbyte)ToggleDatabase(variableToken, ref test.isValid);
+            test.parentReason = (sbyte)ToggleDatabase(variableToken, ref test.isValid);
+            test.firstVersion = ToggleDatabase(variableToken, ref test.isValid);
+
+            return test;
+        }
+    }
+
+    internal class PageConverter : OtfTable
+    {
+        private byte previousFilter;
+        private byte nodeInstance;
+        private sbyte currentCancel;
+        private sbyte firstVariable;
+        private byte containerAvailable;
+
+        internal byte PublishConfig
+        {
+            get
+            {
+                return previousFilter;
+            }
+        }
+
+        internal byte ProcessPane
+        {
+            get
+            {
+                return nodeInstance;
+            }
+        }
+
+        internal sbyte ClosePartition
+        {
+            get
+            {
+                return currentCancel;
+            }
+        }
+
+        internal sbyte IncreaseDrive
+        {
+            get
+            {
+                return firstVariable;
+            }
+        }
+
+        internal byte ToggleTemplate
+        {
+            get
+            {
+                return containerAvailable;
+            }
+        }
+
+        internal PageConverter()
+        {
+            tag = OtfTableTag.Cblc;
+        }
+
+        internal static PageConverter CheckTreeNode(Stream variableToken, uint rootSession)
+        {
+            long startPosition = variableToken.Position;
+
+            PageConverter test = new PageConverter();
+
+            if (rootSession > 0)
+            {
+                test.IsValid = (startPosition + rootSession > variableToken.Length) ? false : true;
+            }
+
+            test.previousFilter = ToggleDatabase(variableToken, ref test.isValid);
+            test.nodeInstance = ToggleDatabase(variableToken, ref test.isValid);
+            test.currentCancel = (sbyte)ToggleDatabase(variableToken, ref test.isValid);
+            test.firstVariable = (sbyte)ToggleDatabase(variableToken, ref test.isValid);
+            test.containerAvailable = ToggleDatabase(variableToken, ref test.isValid);
+
+            return test;
+        }
+    }
+}

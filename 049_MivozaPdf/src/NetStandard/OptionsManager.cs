@@ -1,0 +1,115 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <remarks/>
+    internal class OptionsManager : DeploymentDictionary
+    {
+        /// <remarks/>
+        private BookmarkSerializer containerHeader;
+
+        /// <remarks/>
+        private DialogInvoker[][] timerCount;
+
+        /// <remarks/>
+        internal OptionsManager()
+        {
+        }
+
+        /// <remarks/>
+        internal static OptionsManager ReduceForm(Stream variableToken)
+        {
+            long offset = variableToken.Position;
+            OptionsManager retval = new OptionsManager();
+            retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort statHandler = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort cacheKey = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort[] pathLength = new ushort[cacheKey];
+            OtfTable.BuildAssembly(variableToken, pathLength, ref retval.isValid);
+            if (statHandler > 0)
+            {
+                variableToken.Seek(offset + statHandler, SeekOrigin.Begin);
+                retval.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+            }
+            retval.timerCount = new DialogInvoker[cacheKey][];
+            for (int i = 0; i < cacheKey; ++i)
+            {
+                if (pathLength[i] != 0)
+                {
+                    variableToken.Seek(offset + pathLength[i], SeekOrigin.Begin);
+                    ushort securityContext = OtfTable.ClearStream(variableToken, ref retval.isValid);
+                    ushort[] directoryPath = new ushort[securityContext];
+                    OtfTable.BuildAssembly(variableToken, directoryPath, ref retval.isValid);
+                    retval.timerCount[i] = new DialogInvoker[securityContext];
+                    for (int j = 0; j < securityContext; ++j)
+                    {
+                        variableToken.Seek(offset + pathLength[i] + directoryPath[j], SeekOrigin.Begin);
+                        retval.timerCount[i][j] = DialogInvoker.CheckTreeNode(variableToken);
+                    }
+                }
+            }
+            return retval;
+        }
+
+        /// <remarks/>
+        internal override ushort[] ReduceDomain(params ushort[] variableToken)
+        {
+            System.Collections.Generic.List<ushort> ruleCondition = new System.Collections.Generic.List<ushort>(variableToken.Length);
+            for (int delegateParameter = 0; delegateParameter < variableToken.Length; ++delegateParameter)
+            {
+                bool eventBinder = false;
+                int firewallConfig = this.containerHeader.ResolveDirectory(variableToken[delegateParameter]);
+                if ((firewallConfig != -1) && (firewallConfig < this.timerCount.Length))
+                {
+                    foreach (DialogInvoker PropertiesManagerRegistration in this.timerCount[firewallConfig])
+                    {
+                        int cacheAccess = 0;
+                        for (int i = delegateParameter + 1; (i < variableToken.Length) && (cacheAccess < PropertiesManagerRegistration.ProcessEmulator.Length); ++i, ++cacheAccess)
+                        {
+                            if (variableToken[i] != PropertiesManagerRegistration.ProcessEmulator[cacheAccess])
+                            {
+                                break;
+                            }
+                        }
+                        if (cacheAccess == PropertiesManagerRegistration.ProcessEmulator.Length)
+                        {
+                            ushort[] keypadInput = PropertiesManagerRegistration.UnregisterTreeNode;
+                            cacheAccess = 0;
+                            for (; cacheAccess < keypadInput.Length; cacheAccess += 2)
+                            {
+                                ushort buttonMenu = keypadInput[cacheAccess];
+                                ushort requestTimeout = keypadInput[cacheAccess + 1];
+                                if (buttonMenu > PropertiesManagerRegistration.ProcessEmulator.Length)
+                                {
+                                    continue;
+                                }
+                                ushort imageFile = ((buttonMenu == 0) ? variableToken[delegateParameter] : (ushort)PropertiesManagerRegistration.ProcessEmulator[buttonMenu - 1]);
+                                BookmarkProvider lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as BookmarkProvider;
+                                if (lookupTable != null)
+                                {
+                                    imageFile = (ushort)lookupTable.CheckNode((int)imageFile);
+                                }
+                                ruleCondition.Add(imageFile);
+                            }
+                            eventBinder = true;
+                            delegateParameter += PropertiesManagerRegistration.ProcessEmulator.Length;
+                            break;
+                        }
+                    }
+                }
+                if (!eventBinder)
+                {
+                    ruleCondition.Add(variableToken[delegateParameter]);
+                }
+            }
+            return ruleCondition.ToArray();
+        }
+
+        /// <remarks/>
+        public override string AddAspect()
+        {
+            return "Context lookup - format 1";
+        }
+    }
+}

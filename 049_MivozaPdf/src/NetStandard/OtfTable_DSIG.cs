@@ -1,0 +1,271 @@
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+using System;
+using System.IO;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    internal class VectorDictionary : OtfTable
+    {
+        private uint parentQuery;
+        private ushort windowID;
+        private ushort namesMap;
+        private OutlineContext[] fontCollection;
+
+
+        internal VectorDictionary()
+        {
+            tag = OtfTableTag.Dsig;
+        }
+
+        internal uint OrderFunction
+        {
+            get
+            {
+                return parentQuery;
+            }
+
+            set
+            {
+                parentQuery = value;
+            }
+        }
+
+        internal ushort ResolveCommand
+        {
+            get
+            {
+                return windowID;
+            }
+
+            set
+            {
+                windowID = value;
+            }
+        }
+
+        internal ushort FreeDomain
+        {
+            get
+            {
+                return namesMap;
+            }
+
+            set
+            {
+                namesMap= value;
+            }
+        }
+
+        internal OutlineContext[] EnableMemory
+        {
+            get
+            {
+                return fontCollection;
+            }
+
+            set
+            {
+                fontCollection = value;
+            }
+        }
+
+        internal static VectorDictionary CheckTreeNode(Stream variableToken, uint rootSession)
+        {
+            VectorDictionary test = new VectorDictionary();
+
+            if (rootSession > 0)
+            {
+                test.IsValid = ((variableToken.Position + rootSession > variableToken.Length) ? false : true);
+            }
+
+            long dataPosition = variableToken.Position;
+            test.parentQuery = ListQueue(variableToken, ref test.isValid);
+            test.windowID = ClearStream(variableToken, ref test.isValid);
+            test.namesMap = ClearStream(variableToken, ref test.isValid);
+
+            test.fontCollection = new OutlineContext[test.windowID];
+
+            for (int i = 0; i < test.windowID; i++)
+            {
+                test.fontCollection[i] = OutlineContext.CheckTreeNode(variableToken, 0, dataPosition);
+            }
+
+            return test;
+        }
+    }
+
+    internal class OutlineContext : OtfTable
+    {
+        private uint generatorLength;
+        private uint childPropStore;
+        private uint managerAvailable;
+        private VectorQueue firstCancel;
+
+        internal OutlineContext()
+        {
+
+        }
+
+        internal uint AllocateFile
+        {
+            get
+            {
+                return generatorLength;
+            }
+
+            set
+            {
+                generatorLength = value;
+            }
+        }
+
+        internal uint OpenPane
+        {
+            get
+            {
+                return childPropStore;
+            }
+
+            set
+            {
+                childPropStore = value;
+            }
+        }
+
+        internal uint DisconnectPartition
+        {
+            get
+            {
+                return managerAvailable;
+            }
+
+            set
+            {
+                managerAvailable = value;
+            }
+        }
+
+        internal VectorQueue ChangeDevice
+        {
+            get
+            {
+                return firstCancel;
+            }
+
+            set
+            {
+                firstCancel = value;
+            }
+        }
+
+        internal static OutlineContext CheckTreeNode(Stream variableToken, int rootSession, long userDataLength)
+        {
+            OutlineContext test = new OutlineContext();
+
+            if (rootSession > 0)
+            {
+                test.IsValid = ((variableToken.Position + rootSession > variableToken.Length) ? false : true);
+            }
+
+            test.generatorLength = ListQueue(variableToken, ref test.isValid);
+            test.childPropStore = ListQueue(variableToken, ref test.isValid);
+            test.managerAvailable = ListQueue(variableToken, ref test.isValid);
+
+            long dummy = variableToken.Seek(userDataLength + test.managerAvailable, SeekOrigin.Begin);
+
+            test.firstCancel = VectorQueue.CheckTreeNode(variableToken, 0);
+
+            return test;
+        }
+    }
+
+    internal class VectorQueue : OtfTable
+    {
+        private ushort syncObjectList;
+        private ushort dataDisposed;
+        private uint reasonID;
+        private byte[] valuesList;
+
+        internal ushort DeleteBookmark
+        {
+            get
+            {
+                return syncObjectList;
+            }
+
+            set
+            {
+                syncObjectList = value;
+            }
+        }
+
+        internal ushort ShowConnection
+        {
+            get
+            {
+                return dataDisposed;
+            }
+
+            set
+            {
+                dataDisposed = value;
+            }
+        }
+
+        internal uint CheckStream
+        {
+            get
+            {
+                return reasonID;
+            }
+
+            set
+            {
+                reasonID = value;
+            }
+        }
+
+        internal byte[] SelectControl
+        {
+            get
+            {
+                return valuesList;
+            }
+
+            set
+            {
+                valuesList = value;
+            }
+        }
+
+        internal VectorQueue()
+        {
+
+        }
+
+        internal static VectorQueue CheckTreeNode(Stream variableToken, int rootSession)
+        {
+            VectorQueue test = new VectorQueue();
+
+            if (rootSession > 0)
+            {
+                test.IsValid = ((variableToken.Position + rootSession > variableToken.Length) ? false : true);
+            }
+
+            test.syncObjectList = ClearStream(variableToken, ref test.isValid);
+            test.dataDisposed = ClearStream(variableToken, ref test.isValid);
+            test.reasonID = ListQueue(variableToken, ref test.isValid);
+            uint dataLength = test.reasonID;
+            long available = Math.Max(0L, variableToken.Length - variableToken.Position);
+            if (dataLength > available)
+            {
+                test.IsValid = false;
+                dataLength = (uint)available;
+            }
+            test.valuesList = new byte[dataLength]; ;
+            ChangeComponent(variableToken, test.valuesList, ref test.isValid);
+
+            return test;
+        }
+    }
+}

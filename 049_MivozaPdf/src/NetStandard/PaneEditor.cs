@@ -1,0 +1,65 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Represents PDF 'KERN' OTF table class.
+    /// </summary>
+    internal class PaneEditor : OtfTable
+    {
+        #region Fields
+
+        private ushort version;
+        private BuilderToken[] subtables;
+
+        #endregion Fields
+
+        #region Constructors
+
+        internal PaneEditor()
+        {
+            tag = OtfTableTag.Kern;
+        }
+
+        #endregion Constructors
+
+        #region Properties
+
+        internal BuilderToken[] DisableIcon
+        {
+            get { return subtables; }
+        }
+
+        #endregion Properties
+
+        #region Methods
+
+        /// <summary>
+        /// Reads the kern header version and subtable count, then each subtable in sequence; each
+        /// subtable leaves the stream at the end of its own pairs.
+        /// </summary>
+        internal static PaneEditor CheckTreeNode(Stream stream, uint tableLength, ushort unitsPerEm)
+        {
+            long start = stream.Position;
+            PaneEditor table = new PaneEditor();
+            if (tableLength > 0)
+                table.IsValid = (start + tableLength) <= stream.Length;
+
+            table.version = ClearStream(stream, ref table.isValid);
+            // A zero count yields an empty subtable array, never null.
+            ushort n = ClearStream(stream, ref table.isValid);
+            table.subtables = new BuilderToken[n];
+
+            for (int index = 0; index < n; index++)
+            {
+                table.subtables[index] = BuilderToken.CheckTreeNode(stream, 0, unitsPerEm);
+            }
+
+            return table;
+        }
+
+        #endregion Methods
+
+    }
+}

@@ -1,0 +1,91 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Represents PDF 'NAME' OTF table 'nameRecord' structure class.
+    /// </summary>
+    internal class PartitionSettings : OtfTable
+    {
+        #region Fields
+
+        private ushort platformId;
+        private ushort encodingId;
+        private ushort languageId;
+        private ushort nameId;
+        private ushort length;
+        private ushort offset;
+
+        #endregion Fields
+
+        #region Constructors
+
+        internal PartitionSettings()
+        {
+        }
+
+        #endregion Constructors
+
+        internal ushort ViewStore
+        {
+            get { return platformId; }
+            set { platformId = value; }
+        }
+
+        internal ushort BatchBuildAssembly
+        {
+            get { return encodingId; }
+            set { encodingId = value; }
+        }
+
+        internal ushort DisableToolbox
+        {
+            get { return languageId; }
+            set { languageId = value; }
+        }
+
+        internal ushort DetachToolbox
+        {
+            get { return nameId; }
+            set { nameId = value; }
+        }
+
+        internal ushort OpenPane
+        {
+            get { return length; }
+            set { length = value; }
+        }
+
+        internal ushort Connect
+        {
+            get { return offset; }
+            set { offset = value; }
+        }
+
+        #region Methods
+
+        /// <summary>
+        /// Reads one fixed 12-byte name record of six ushorts; string bytes are read later by the
+        /// name table.
+        /// </summary>
+        internal static PartitionSettings CheckTreeNode(Stream stream, int tableLength)
+        {
+            long start = stream.Position;
+            PartitionSettings record = new PartitionSettings();
+            if (tableLength > 0)
+                record.IsValid = (start + tableLength) <= stream.Length;
+
+            record.platformId = ClearStream(stream, ref record.isValid);
+            record.encodingId = ClearStream(stream, ref record.isValid);
+            record.languageId = ClearStream(stream, ref record.isValid);
+            record.nameId = ClearStream(stream, ref record.isValid);
+            // Length and offset are in bytes within the string storage area.
+            record.length = ClearStream(stream, ref record.isValid);
+            record.offset = ClearStream(stream, ref record.isValid);
+            return record;
+        }
+
+        #endregion Methods
+    }
+}

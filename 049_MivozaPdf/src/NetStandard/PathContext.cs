@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    internal class PathContext
+    {
+        bool hasCpal;
+        bool hasKern;
+        bool hasLang;
+        bool hasSalt;
+        bool hasDlig;
+        bool hasRclt;
+        bool hasRlig;
+        bool hasCalt;
+        bool hasLiga;
+        bool hasCswh;
+
+        public bool AllocateCommand
+        {
+            get
+            {
+                return hasCpal;
+            }
+            set
+            {
+                hasCpal = value;
+            }
+        }
+
+        public bool DetachDatabase
+        {
+            get
+            {
+                return hasKern;
+            }
+            set
+            {
+                hasKern = value;
+            }
+        }
+
+        public bool HideOptions
+        {
+            get
+            {
+                return hasLang;
+            }
+            set
+            {
+                hasLang = value;
+            }
+        }
+
+        public bool RemoveConfig
+        {
+            get
+            {
+                return hasSalt;
+            }
+            set
+            {
+                hasSalt = value;
+            }
+        }
+
+        public bool ResolveMemory
+        {
+            get
+            {
+                return hasDlig;
+            }
+            set
+            {
+                hasDlig = value;
+            }
+        }
+
+        public bool SortTextFile
+        {
+            get
+            {
+                return hasRclt;
+            }
+            set
+            {
+                hasRclt = value;
+            }
+        }
+
+        public bool FreePlugin
+        {
+            get
+            {
+                return hasRlig;
+            }
+            set
+            {
+                hasRlig = value;
+            }
+        }
+
+        public bool PublishDevice
+        {
+            get
+            {
+                return hasCalt;
+            }
+            set
+            {
+                hasCalt = value;
+            }
+        }
+
+        public bool Uncheck
+        {
+            get
+            {
+                return hasLiga;
+            }
+            set
+            {
+                hasLiga = value;
+            }
+        }
+
+        internal bool ListDevice
+        {
+            get
+            {
+                return hasCswh;
+            }
+            set
+            {
+                hasCswh = value;
+            }
+        }
+
+        internal OtfTableTag[] AttachStub()
+        {
+            HashSet<OtfTableTag> tableList = new HashSet<OtfTableTag>();
+
+            if (this.hasCpal)
+            {
+                tableList.Add(OtfTableTag.Cpal);
+                tableList.Add(OtfTableTag.Colr);
+                tableList.Add(OtfTableTag.Cblc);
+                tableList.Add(OtfTableTag.Cbdt);
+                tableList.Add(OtfTableTag.Svg);
+            }
+
+            if (this.hasKern)
+            {
+                tableList.Add(OtfTableTag.Kern);
+            }
+
+            if (this.hasLang || this.hasDlig || this.hasSalt || this.hasRclt || this.hasRlig || this.hasCalt || this.hasLiga || this.hasCswh)
+            {
+                tableList.Add(OtfTableTag.Gsub);
+            }
+
+            var otfTags = new OtfTableTag[tableList.Count];
+            tableList.CopyTo(otfTags, 0);
+            return otfTags;
+        }
+    }
+}

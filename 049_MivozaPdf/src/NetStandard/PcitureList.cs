@@ -1,0 +1,56 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <remarks/>
+    internal class PcitureList : OtfTable
+    {
+        /// <remarks/>
+        private ushort queryCache;// glyph ID of ligature to substitute
+
+        /// <remarks/>
+        private ushort[] pathLength;// Array of component glyph IDs — start with the second component, ordered in writing direction
+        /// <remarks/>
+        public PcitureList()
+        {
+        }
+
+        /// <remarks/>
+        internal ushort EnableLine
+        {
+            get
+            {
+                return this.queryCache;
+            }
+            set
+            {
+                this.queryCache = value;
+            }
+        }
+
+        /// <remarks/>
+        internal ushort[] ProcessMethod
+        {
+            get
+            {
+                return this.pathLength;
+            }
+            set
+            {
+                this.pathLength = value;
+            }
+        }
+
+        /// <remarks/>
+        internal static PcitureList CheckTreeNode(Stream variableToken)
+        {
+            PcitureList retval = new PcitureList();
+            retval.queryCache = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort statHandler = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.pathLength = new ushort[statHandler - 1];
+            OtfTable.BuildAssembly(variableToken, retval.pathLength, ref retval.isValid);
+            return retval;
+        }
+    }
+}

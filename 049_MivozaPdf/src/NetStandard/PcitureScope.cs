@@ -1,0 +1,150 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <remarks/>
+    internal class PcitureScope : PcitureToken
+    {
+        /// <remarks/>
+        private BookmarkSerializer[] lastKeywords;
+
+        /// <remarks/>
+        private BookmarkSerializer[] parentLine;
+
+        /// <remarks/>
+        private BookmarkSerializer[] lastHandler;
+
+        /// <remarks/>
+        private ushort[] lastCancel;
+
+        /// <remarks/>
+        internal PcitureScope()
+        {
+        }
+
+        /// <remarks/>
+        internal static PcitureScope UpdateStub(Stream variableToken)
+        {
+            long offset = variableToken.Position;
+            PcitureScope retval = new PcitureScope();
+            retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort backdrop = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort[] lastRequest = new ushort[backdrop];
+            OtfTable.BuildAssembly(variableToken, lastRequest, ref retval.isValid);
+            retval.lastKeywords = new BookmarkSerializer[backdrop];
+            ushort scenarioReader = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort[] cacheKey = new ushort[scenarioReader];
+            OtfTable.BuildAssembly(variableToken, cacheKey, ref retval.isValid);
+            retval.parentLine = new BookmarkSerializer[scenarioReader];
+            ushort relationshipTree = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort[] procedureStack = new ushort[relationshipTree];
+            OtfTable.BuildAssembly(variableToken, procedureStack, ref retval.isValid);
+            retval.lastHandler = new BookmarkSerializer[relationshipTree];
+            ushort queueManager = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.lastCancel = new ushort[queueManager * 2];
+            OtfTable.BuildAssembly(variableToken, retval.lastCancel, ref retval.isValid);
+            for (int i = 0; i < backdrop; ++i)
+            {
+                if (lastRequest[i] > 0)
+                {
+                    variableToken.Seek(offset + lastRequest[i], SeekOrigin.Begin);
+                    retval.lastKeywords[i] = BookmarkSerializer.CheckTreeNode(variableToken);
+                }
+            }
+            for (int i = 0; i < scenarioReader; ++i)
+            {
+                if (cacheKey[i] > 0)
+                {
+                    variableToken.Seek(offset + cacheKey[i], SeekOrigin.Begin);
+                    retval.parentLine[i] = BookmarkSerializer.CheckTreeNode(variableToken);
+                }
+            }
+            for (int i = 0; i < relationshipTree; ++i)
+            {
+                if (procedureStack[i] > 0)
+                {
+                    variableToken.Seek(offset + procedureStack[i], SeekOrigin.Begin);
+                    retval.lastHandler[i] = BookmarkSerializer.CheckTreeNode(variableToken);
+                }
+            }
+            return retval;
+        }
+
+        /// <remarks/>
+        internal override ushort[] ReduceDomain(params ushort[] variableToken)
+        {
+            System.Collections.Generic.List<ushort> ruleCondition = new System.Collections.Generic.List<ushort>(variableToken.Length);
+            for (int delegateParameter = 0; delegateParameter < variableToken.Length; ++delegateParameter)
+            {
+                bool fallbackTemplate = false;
+                int firewallConfig = 0;
+                int cacheAccess = delegateParameter;
+                for (; (cacheAccess < variableToken.Length) && (firewallConfig < this.parentLine.Length); ++cacheAccess, ++firewallConfig)
+                {
+                    if (this.parentLine[firewallConfig].ResolveDirectory(variableToken[cacheAccess]) == -1)
+                    {
+                        break;
+                    }
+                }
+                if (firewallConfig == this.parentLine.Length)
+                {
+                    firewallConfig = 0;
+                    cacheAccess = delegateParameter - 1;
+                    for (; (cacheAccess >= 0) && (firewallConfig < this.lastKeywords.Length); --cacheAccess, ++firewallConfig)
+                    {
+                        if (this.lastKeywords[firewallConfig].ResolveDirectory(variableToken[cacheAccess]) == -1)
+                        {
+                            break;
+                        }
+                    }
+                    if (firewallConfig == this.lastKeywords.Length)
+                    {
+                        firewallConfig = 0;
+                        cacheAccess = delegateParameter + this.parentLine.Length;
+                        for (; (cacheAccess < variableToken.Length) && (firewallConfig < this.lastHandler.Length); ++cacheAccess, ++firewallConfig)
+                        {
+                            if (this.lastHandler[firewallConfig].ResolveDirectory(variableToken[cacheAccess]) == -1)
+                            {
+                                break;
+                            }
+                        }
+                        if (firewallConfig == this.lastHandler.Length)
+                        {
+                            firewallConfig = 0;
+                            for (; firewallConfig < this.lastCancel.Length; firewallConfig += 2)
+                            {
+                                ushort buttonMenu = this.lastCancel[firewallConfig];
+                                ushort requestTimeout = this.lastCancel[firewallConfig + 1];
+                                if (delegateParameter + buttonMenu >= variableToken.Length)
+                                {
+                                    continue;
+                                }
+                                ushort eventTimestamp = variableToken[delegateParameter + buttonMenu];
+                                BookmarkProvider lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as BookmarkProvider;
+                                if (lookupTable != null)
+                                {
+                                    eventTimestamp = (ushort)lookupTable.CheckNode((int)eventTimestamp);
+                                }
+                                ruleCondition.Add(eventTimestamp);
+                            }
+                            fallbackTemplate = true;
+                            delegateParameter += this.parentLine.Length - 1;
+                        }
+                    }
+                }
+                if (!fallbackTemplate)
+                {
+                    ruleCondition.Add(variableToken[delegateParameter]);
+                }
+            }
+            return ruleCondition.ToArray();
+        }
+
+        /// <remarks/>
+        public override string AddAspect()
+        {
+            return "Chaining context lookup - format 3";
+        }
+    }
+}

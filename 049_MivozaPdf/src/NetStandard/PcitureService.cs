@@ -1,0 +1,167 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// A type of LookupType 4 subtable ("ligature substitution") that maps a sequence of
+    /// component glyphs to a single ligature glyph, providing a glyph-to-glyph mapping required
+    /// by advanced typographic connections in writing systems such as Latin, Arabic, Hebrew,
+    /// Devanagari, Gurmukhi, etc.
+    /// </summary>
+    internal class PcitureService : AspectSerializer
+    {
+        /// <remarks/>
+        private ushort generatorLength;
+        /// <remarks/>
+        private ushort logHeader;// Offset in bytes from the beginning of the substitution subtable to the coverage table for the first glyph of the sequence.
+        /// <remarks/>
+        private BookmarkSerializer containerHeader;// Coverage table for the first glyph in the sequence.
+        /// <remarks/>
+        private PcitureList[][] lastOutput;// For first glyph in the sequence, the array of ligatures
+
+        /// <remarks/>
+        public PcitureService()
+        {
+        }
+
+        /// <remarks/>
+        internal ushort AllocateFile
+        {
+            get
+            {
+                return this.generatorLength;
+            }
+            set
+            {
+                this.generatorLength = value;
+            }
+        }
+
+        /// <remarks/>
+        internal ushort AttachStore
+        {
+            get
+            {
+                return this.logHeader;
+            }
+            set
+            {
+                this.logHeader = value;
+            }
+        }
+
+        /// <remarks/>
+        internal BookmarkSerializer PrintControl
+        {
+            get
+            {
+                return this.containerHeader;
+            }
+            set
+            {
+                this.containerHeader = value;
+            }
+        }
+
+        /// <remarks/>
+        internal PcitureList[][] ShowSymbol
+        {
+            get
+            {
+                return this.lastOutput;
+            }
+            set
+            {
+                this.lastOutput = value;
+            }
+        }
+
+        /// <remarks/>
+        internal static PcitureService CheckTreeNode(Stream variableToken)
+        {
+            long offset = variableToken.Position;
+            PcitureService retval = new PcitureService();
+            retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.logHeader = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort cacheKey = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort[] pathLength = new ushort[cacheKey];
+            OtfTable.BuildAssembly(variableToken, pathLength, ref retval.isValid);
+            if (retval.logHeader > 0)
+            {
+                variableToken.Seek(offset + retval.logHeader, SeekOrigin.Begin);
+                retval.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+            }
+            retval.lastOutput = new PcitureList[cacheKey][];
+            for (int i = 0; i < cacheKey; ++i)
+            {
+                variableToken.Seek(offset + pathLength[i], SeekOrigin.Begin);
+                ushort securityContext = OtfTable.ClearStream(variableToken, ref retval.isValid);
+                ushort[] directoryPath = new ushort[securityContext];
+                OtfTable.BuildAssembly(variableToken, directoryPath, ref retval.isValid);
+                retval.lastOutput[i] = new PcitureList[securityContext];
+                for (int j = 0; j < securityContext; ++j)
+                {
+                    variableToken.Seek(offset + pathLength[i] + directoryPath[j], SeekOrigin.Begin);
+                    retval.lastOutput[i][j] = PcitureList.CheckTreeNode(variableToken);
+                }
+            }
+            return retval;
+        }
+
+        /// <remarks/>
+        internal override ushort[] ReduceDomain(params ushort[] variableToken)
+        {
+            System.Collections.Generic.List<ushort> processParam = new System.Collections.Generic.List<ushort>();
+            if (this.containerHeader != null)
+            {
+                for (int delegateParameter = 0; delegateParameter < variableToken.Length; ++delegateParameter)
+                {
+                    int statHandler = this.containerHeader.ResolveDirectory(variableToken[delegateParameter]);
+                    if (statHandler >= 0 && statHandler < this.lastOutput.Length)
+                    {
+                        PcitureList[] transformParams = this.lastOutput[statHandler];
+                        bool eventBinder = false;
+                        for (int queueProvider = 0; queueProvider < transformParams.Length; ++queueProvider)
+                        {
+                            int cacheAccess = 0;
+                            int i = delegateParameter + 1;
+                            while (i < variableToken.Length && cacheAccess < transformParams[queueProvider].ProcessMethod.Length)
+                            {
+                                if (variableToken[i] != transformParams[queueProvider].ProcessMethod[cacheAccess])
+                                {
+                                    break;
+                                }
+                                ++i;
+                                ++cacheAccess;
+                            }
+                            if (cacheAccess == transformParams[queueProvider].ProcessMethod.Length)
+                            {
+                                eventBinder = true;
+                                processParam.Add(transformParams[queueProvider].EnableLine);
+                                delegateParameter += cacheAccess;
+                                break;
+                            }
+                        }
+                        if (!eventBinder)
+                        {
+                            processParam.Add(variableToken[delegateParameter]);
+                        }
+                    }
+                    else
+                    {
+                        processParam.Add(variableToken[delegateParameter]);
+                    }
+                }
+                variableToken = processParam.ToArray();
+            }
+            return variableToken;
+        }
+
+        /// <remarks/>
+        public virtual string AddAspect()
+        {
+            return "Ligature lookup";// super class
+        }
+    }
+}

@@ -1,0 +1,76 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard;
+
+/// <summary>
+/// Context positioning subtable in format 2, with a coverage and a class definition, and rule sets
+/// indexed by class.
+/// </summary>
+internal class ProjectQueue : ProjectScope
+{
+    private BookmarkSerializer containerHeader;
+    private ConditionCollection logLength;
+    private DialogInvoker[][] timerCount;
+
+    internal ProjectQueue()
+    {
+    }
+
+    /// <summary>
+    /// All offsets are measured from the stream position on entry, which must be the subtable
+    /// start.
+    /// </summary>
+    internal static ProjectQueue AllocateSelection(Stream variableToken)
+    {
+        long position = variableToken.Position;
+        var projectQueue = new ProjectQueue();
+        projectQueue.generatorLength = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
+        ushort offset = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
+        ushort offset2 = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
+        ushort setCount = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
+        ushort[] array = new ushort[(int)setCount];
+        // The class set offsets are read before any seek, since seeking moves past the header.
+        OtfTable.BuildAssembly(variableToken, array, ref projectQueue.isValid);
+        if (offset > 0)
+        {
+            variableToken.Seek(position + offset, SeekOrigin.Begin);
+            projectQueue.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+        }
+
+        // A zero class definition offset leaves that field null.
+        if (offset2 > 0)
+        {
+            variableToken.Seek(position + offset2, SeekOrigin.Begin);
+            projectQueue.logLength = ConditionCollection.CheckTreeNode(variableToken);
+        }
+
+        projectQueue.timerCount = new DialogInvoker[(int)setCount][];
+        for (int i = 0; i < setCount; i++)
+        {
+            // Classes without rules have a zero offset and stay null.
+            if (array[i] != 0)
+            {
+                variableToken.Seek(position + array[i], SeekOrigin.Begin);
+                ushort ruleCount = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
+                ushort[] array2 = new ushort[(int)ruleCount];
+                OtfTable.BuildAssembly(variableToken, array2, ref projectQueue.isValid);
+                projectQueue.timerCount[i] = new DialogInvoker[(int)ruleCount];
+                for (int j = 0; j < ruleCount; j++)
+                {
+                    // Rule offsets are relative to their class set, so two offsets are added to
+                    // the subtable start.
+                    variableToken.Seek(position + array[i] + array2[j], SeekOrigin.Begin);
+                    projectQueue.timerCount[i][j] = DialogInvoker.CheckTreeNode(variableToken);
+                }
+            }
+        }
+
+        return projectQueue;
+    }
+
+    public override string AddAspect()
+    {
+        return "Context lookup - format 2";
+    }
+}

@@ -1,0 +1,100 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard;
+
+/// <summary>
+/// Mark-to-ligature attachment subtable in format 1.
+/// </summary>
+internal class StreamSerializer : FileScope
+{
+    protected ushort generatorLength;
+    private BookmarkSerializer cancelHandle;
+    private BookmarkSerializer queryCollection;
+    private EditorContext[] valuesCache;
+    private OptionsAttribute[][][] firstData;
+
+    public StreamSerializer()
+    {
+    }
+
+    internal ushort AllocateFile
+    {
+        get { return generatorLength; }
+        set { generatorLength = value; }
+    }
+
+    internal new static StreamSerializer CheckTreeNode(Stream variableToken)
+    {
+        // Every top-level offset is relative to this starting position.
+        long position = variableToken.Position;
+        var streamSerializer = new StreamSerializer();
+        streamSerializer.generatorLength = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
+        ushort markCoverageOffset = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
+        ushort ligatureCoverageOffset = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
+        ushort classCount = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
+        ushort offset = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
+        ushort ligatureArrayOffset = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
+        if (markCoverageOffset > 0)
+        {
+            variableToken.Seek(position + markCoverageOffset, SeekOrigin.Begin);
+            streamSerializer.cancelHandle = BookmarkSerializer.CheckTreeNode(variableToken);
+        }
+
+        if (ligatureCoverageOffset > 0)
+        {
+            variableToken.Seek(position + ligatureCoverageOffset, SeekOrigin.Begin);
+            streamSerializer.queryCollection = BookmarkSerializer.CheckTreeNode(variableToken);
+        }
+
+        if (offset > 0)
+        {
+            variableToken.Seek(position + offset, SeekOrigin.Begin);
+            streamSerializer.valuesCache = SymbolCollection.CheckTreeNode(variableToken);
+        }
+
+        if (ligatureArrayOffset > 0)
+        {
+            variableToken.Seek(position + ligatureArrayOffset, SeekOrigin.Begin);
+            ushort ligatureCount = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
+            ushort[] array = new ushort[(int)ligatureCount];
+            OtfTable.BuildAssembly(variableToken, array, ref streamSerializer.isValid);
+            // Indexed by ligature, then component, then mark class.
+            streamSerializer.firstData = new OptionsAttribute[(int)ligatureCount][][];
+            for (int i = 0; i < ligatureCount; i++)
+            {
+                // A ligature attach table offset is relative to the ligature array; a zero offset
+                // is not skipped here.
+                variableToken.Seek(position + ligatureArrayOffset + array[i], SeekOrigin.Begin);
+                ushort componentCount = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
+                streamSerializer.firstData[i] = new OptionsAttribute[(int)componentCount][];
+                // Anchors are row-major by component, so component j and class k are at index j
+                // times classCount plus k.
+                ushort[] array2 = new ushort[(int)componentCount * (int)classCount];
+                OtfTable.BuildAssembly(variableToken, array2, ref streamSerializer.isValid);
+                for (int j = 0; j < componentCount; j++)
+                {
+                    streamSerializer.firstData[i][j] = new OptionsAttribute[(int)classCount];
+                    for (int k = 0; k < classCount; k++)
+                    {
+                        // A zero anchor offset means that component has no anchor for the class.
+                        if (array2[j * (int)classCount + k] != 0)
+                        {
+                            // Anchor offsets are relative to their ligature attach table, so three
+                            // offsets are added to the subtable start.
+                            variableToken.Seek(position + ligatureArrayOffset + array[i] + array2[j * (int)classCount + k], SeekOrigin.Begin);
+                            streamSerializer.firstData[i][j][k] = OptionsAttribute.CheckTreeNode(variableToken);
+                        }
+                    }
+                }
+            }
+        }
+
+        return streamSerializer;
+    }
+
+    public virtual string AddAspect()
+    {
+        return "Mark-to-Ligature attachment lookup - format 1";
+    }
+}

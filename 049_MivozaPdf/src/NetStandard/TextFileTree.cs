@@ -1,0 +1,325 @@
+#nullable disable
+using System;
+using System.Collections.Generic;
+using Mivoza.Pdf.DigitalSignatures.Asn1;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class TextFileTree
+	{
+		internal static List<WindowDictionary> ToggleToolbox(byte[] variableToken, int rootSession)
+		{
+			List<WindowDictionary> list = new List<WindowDictionary>();
+			ToggleToolbox(variableToken, list, 0, rootSession);
+			return list;
+		}
+
+		private static void ToggleToolbox(byte[] variableToken, List<WindowDictionary> rootSession, int userDataLength, int propStoreMap)
+		{
+			// Depth at or past the limit returns with no elements, so a limit of 0 yields an empty
+			// list and deeper content stays unsplit.
+			if (userDataLength >= propStoreMap)
+			{
+				return;
+			}
+			int num = 0;
+			int num2 = 0;
+			while (num < variableToken.Length)
+			{
+				// Bit 0x20 marks a constructed element whose content is itself a run of encoded
+				// elements.
+				bool flag = (variableToken[num] & 0x20) != 0;
+				// Low five bits all set means the tag number continues in the following bytes for
+				// as long as their high bit is set; the loop stops on the last tag byte, which the
+				// next increment steps past.
+				if ((variableToken[num] & 0x1F) == 31)
+				{
+					byte[] array;
+					int num3;
+					do
+					{
+						array = variableToken;
+						num3 = num + 1;
+						num = num3;
+						if (num3 >= variableToken.Length)
+						{
+							throw new ArgumentException("Invalid ASN.1 encoding.");
+						}
+					}
+					while ((array[num3] & 0x80) != 0);
+				}
+				num++;
+				// All tag bytes are read as one big-endian number; a zero tag ends the walk, so
+				// anything after it is ignored.
+				int num4 = DisconnectSelection(variableToken, num2, num - num2);
+				if (num4 == 0)
+				{
+					break;
+				}
+				int num5 = ReadLength(variableToken, ref num, variableToken.Length);
+				// Example: for 30 03 02 01 05 the tag is at 0, the length is 3 and num ends at 5,
+				// so the header size passed on is 5 - 3 - 0 = 2.
+				num += num5;
+				byte[] array2 = new byte[num - num2];
+				Array.Copy(variableToken, num2, array2, 0, num - num2);
+				WindowDictionary windowDictionary = new WindowDictionary(num4, num5, num - num5 - num2, array2);
+				rootSession.Add(windowDictionary);
+				if (flag)
+				{
+					// Only constructed elements are split further, one level deeper each time.
+					ToggleToolbox(windowDictionary.JoinProcess, windowDictionary.NavigateMemory, userDataLength + 1, propStoreMap);
+				}
+				num2 = num;
+			}
+		}
+
+		private static int ReadLength(byte[] data, ref int offset, int end)
+		{
+			if (offset >= end)
+			{
+				throw new ArgumentException("Invalid ASN.1 encoding.");
+			}
+			int length;
+			// High bit set means the low bits give how many following bytes hold the length; at
+			// most four are accepted so the value fits an int.
+			if ((data[offset] & 0x80) != 0)
+			{
+				int count = data[offset] & 0x1F;
+				if (count > 4 || count > end - offset - 1)
+				{
+					throw new ArgumentException("Invalid ASN.1 encoding.");
+				}
+				length = DisconnectSelection(data, offset + 1, count);
+				offset += count + 1;
+			}
+			else
+			{
+				length = data[offset];
+				offset++;
+			}
+			// A four-byte length with the top bit set comes back negative, so it is rejected along
+			// with any length running past the end.
+			if (length < 0 || length > end - offset)
+			{
+				throw new ArgumentException("Invalid ASN.1 encoding.");
+			}
+			return length;
+		}
+
+		internal static int DisconnectSelection(byte[] variableToken, int rootSession, int userDataLength)
+		{
+			int num = 0;
+			for (int i = 0; i < userDataLength; i++)
+			{
+				// Big-endian accumulation; more than four bytes would overflow an int.
+				num = (num << 8) | variableToken[rootSession + i];
+			}
+			return num;
+		}
+
+		internal static List<Asn1Object> BatchBuildMenu(byte[] variableToken)
+		{
+			List<Asn1Object> list = new List<Asn1Object>();
+			BatchBuildMenu(variableToken, 0, variableToken.Length, list);
+			return list;
+		}
+
+		internal static void BatchBuildMenu(byte[] variableToken, int rootSession, int userDataLength, List<Asn1Object> propStoreMap)
+		{
+			int num = rootSession;
+			int num2 = rootSession;
+			// Walks only the given window, so nested calls never read past their parent's content.
+			while (num < rootSession + userDataLength)
+			{
+				bool flag = (variableToken[num] & 0x20) != 0;
+				if ((variableToken[num] & 0x1F) == 31)
+				{
+					byte[] array;
+					int num3;
+					do
+					{
+						array = variableToken;
+						num3 = num + 1;
+						num = num3;
+						if (num3 >= rootSession + userDataLength)
+						{
+							throw new ArgumentException("Invalid ASN.1 encoding.");
+						}
+					}
+					while ((array[num3] & 0x80) != 0);
+				}
+				num++;
+				Asn1Tag asn1Tag = (Asn1Tag)DisconnectSelection(variableToken, num2, num - num2);
+				if (flag)
+				{
+					// The constructed bit is cleared so the switch compares the tag without it.
+					asn1Tag = (Asn1Tag)((int)asn1Tag & ~0x20);
+				}
+				int num4 = ReadLength(variableToken, ref num, rootSession + userDataLength);
+				int num5 = num;
+				num += num4;
+				switch (asn1Tag)
+				{
+				case Asn1Tag.Sequence:
+				{
+					Asn1Sequence asn1Sequence = new Asn1Sequence();
+					propStoreMap.Add(asn1Sequence);
+					if (flag)
+					{
+						BatchBuildMenu(variableToken, num5, num4, asn1Sequence.DetachDatabase);
+					}
+					break;
+				}
+				case Asn1Tag.Set:
+				{
+					Asn1Set asn1Set = new Asn1Set();
+					propStoreMap.Add(asn1Set);
+					if (flag)
+					{
+						BatchBuildMenu(variableToken, num5, num4, asn1Set.DetachDatabase);
+					}
+					break;
+				}
+				default:
+					// Constructed elements with bit 0x80 set are treated as context-specific,
+					// keeping the low four bits as their number.
+					if (flag && (asn1Tag & (Asn1Tag)128) == (Asn1Tag)128)
+					{
+						Asn1ContextSpecificSequence asn1ContextSpecificSequence = new Asn1ContextSpecificSequence((int)asn1Tag & 0xF, create: true);
+						propStoreMap.Add(asn1ContextSpecificSequence);
+						BatchBuildMenu(variableToken, num5, num4, asn1ContextSpecificSequence.DetachDatabase);
+					}
+					else
+					{
+						// Anything else keeps its whole encoding, header included, rather than
+						// just the content.
+						byte[] array2 = new byte[num - num2];
+						Array.Copy(variableToken, num2, array2, 0, num - num2);
+						Asn1EncodedData item = new Asn1EncodedData(array2);
+						propStoreMap.Add(item);
+					}
+					break;
+				}
+				num2 = num;
+			}
+		}
+
+		/// <summary>
+		/// Maps an already split tree to typed objects; only the low five bits choose the type, so
+		/// class bits are ignored here.
+		/// </summary>
+		internal static void ConnectRegistry(List<WindowDictionary> variableToken, IList<Asn1Object> rootSession)
+		{
+			int i = 0;
+			while (i < variableToken.Count)
+			{
+				int disposeSymbol = variableToken[i].DisposeSymbol;
+				bool flag = (disposeSymbol & 0x20) != 0;
+				Asn1Tag asn1Tag = (Asn1Tag)(disposeSymbol & 0x1F);
+				if (flag)
+				{
+					switch (asn1Tag)
+					{
+					case Asn1Tag.Sequence:
+					{
+						Asn1Sequence asn1Sequence = new Asn1Sequence();
+						rootSession.Add(asn1Sequence);
+						ConnectRegistry(variableToken[i].NavigateMemory, asn1Sequence);
+						break;
+					}
+					case Asn1Tag.Set:
+					{
+						Asn1Set asn1Set = new Asn1Set();
+						rootSession.Add(asn1Set);
+						ConnectRegistry(variableToken[i].NavigateMemory, asn1Set);
+						break;
+					}
+					default:
+					{
+						// Any constructed element that is neither a sequence nor a set is kept as
+						// context-specific, carrying the full tag.
+						Asn1ContextSpecificSequence asn1ContextSpecificSequence = new Asn1ContextSpecificSequence(disposeSymbol, false);
+						rootSession.Add(asn1ContextSpecificSequence);
+						ConnectRegistry(variableToken[i].NavigateMemory, asn1ContextSpecificSequence);
+						break;
+					}
+					}
+				}
+				else
+				{
+					switch (asn1Tag)
+					{
+					case Asn1Tag.Null:
+					{
+						Asn1Null item3 = new Asn1Null();
+						rootSession.Add(item3);
+						break;
+					}
+					case Asn1Tag.ObjectIdentifier:
+					{
+						Asn1ObjectIdentifier item6 = new Asn1ObjectIdentifier(variableToken[i].JoinProcess);
+						rootSession.Add(item6);
+						break;
+					}
+					case Asn1Tag.Integer:
+					{
+						Asn1Integer item4 = new Asn1Integer(variableToken[i].JoinProcess);
+						rootSession.Add(item4);
+						break;
+					}
+					case Asn1Tag.Utf8String:
+					{
+						Asn1Utf8String item17 = new Asn1Utf8String(variableToken[i].JoinProcess);
+						rootSession.Add(item17);
+						break;
+					}
+					case Asn1Tag.IA5String:
+					{
+						ConfigTable item13 = new ConfigTable(variableToken[i].JoinProcess);
+						rootSession.Add(item13);
+						break;
+					}
+					case Asn1Tag.PrintableString:
+					{
+						Asn1PrintableString item16 = new Asn1PrintableString(variableToken[i].JoinProcess);
+						rootSession.Add(item16);
+						break;
+					}
+					case Asn1Tag.Boolean:
+					{
+						Connection item11 = new Connection(variableToken[i].JoinProcess);
+						rootSession.Add(item11);
+						break;
+					}
+					case Asn1Tag.UtcTime:
+					{
+						Asn1UtcTime item14 = new Asn1UtcTime(variableToken[i].JoinProcess);
+						rootSession.Add(item14);
+						break;
+					}
+					case Asn1Tag.OctetString:
+					{
+						Asn1OctetString item15 = new Asn1OctetString(variableToken[i].JoinProcess);
+						rootSession.Add(item15);
+						break;
+					}
+					case Asn1Tag.BitString:
+					{
+						Asn1BitString item12 = new Asn1BitString(variableToken[i].JoinProcess);
+						rootSession.Add(item12);
+						break;
+					}
+					default:
+					{
+						// Primitive types without a case here fall back to raw data.
+						Asn1EncodedData item10 = new Asn1EncodedData(variableToken[i].SaveToolbar);
+						rootSession.Add(item10);
+						break;
+					}
+					}
+				}
+				i++;
+			}
+		}
+	}
+}

@@ -1,0 +1,90 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard;
+
+/// <summary>
+/// Mark-to-base attachment subtable in format 1.
+/// </summary>
+internal class ViewEditor : FileScope
+{
+    protected ushort generatorLength;
+    private BookmarkSerializer cancelHandle;
+    private BookmarkSerializer generatorInstance;
+    private EditorContext[] valuesCache;
+    private OptionsAttribute[][] previousColor;
+
+    public ViewEditor()
+    {
+    }
+
+    internal ushort AllocateFile
+    {
+        get { return generatorLength; }
+        set { generatorLength = value; }
+    }
+
+    internal new static ViewEditor CheckTreeNode(Stream variableToken)
+    {
+        // Every top-level offset is relative to this starting position.
+        long position = variableToken.Position;
+        var viewEditor = new ViewEditor();
+        viewEditor.generatorLength = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
+        ushort markCoverageOffset = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
+        ushort baseCoverageOffset = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
+        ushort classCount = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
+        ushort offset = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
+        ushort baseArrayOffset = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
+        if (markCoverageOffset > 0)
+        {
+            variableToken.Seek(position + markCoverageOffset, SeekOrigin.Begin);
+            viewEditor.cancelHandle = BookmarkSerializer.CheckTreeNode(variableToken);
+        }
+
+        if (baseCoverageOffset > 0)
+        {
+            variableToken.Seek(position + baseCoverageOffset, SeekOrigin.Begin);
+            viewEditor.generatorInstance = BookmarkSerializer.CheckTreeNode(variableToken);
+        }
+
+        if (offset > 0)
+        {
+            variableToken.Seek(position + offset, SeekOrigin.Begin);
+            viewEditor.valuesCache = SymbolCollection.CheckTreeNode(variableToken);
+        }
+
+        // The base array holds a base count and then baseCount by classCount anchor offsets,
+        // row-major per base.
+        if (baseArrayOffset > 0)
+        {
+            variableToken.Seek(position + baseArrayOffset, SeekOrigin.Begin);
+            ushort baseCount = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
+            // For example, 3 bases and 2 classes give 6 offsets, and base 1, class 0 is at index
+            // 2.
+            ushort[] array = new ushort[(int)baseCount * (int)classCount];
+            OtfTable.BuildAssembly(variableToken, array, ref viewEditor.isValid);
+            viewEditor.previousColor = new OptionsAttribute[(int)baseCount][];
+            for (int i = 0; i < baseCount; i++)
+            {
+                viewEditor.previousColor[i] = new OptionsAttribute[(int)classCount];
+                for (int j = 0; j < classCount; j++)
+                {
+                    if (array[i * (int)classCount + j] != 0)
+                    {
+                        // Anchor offsets are relative to the base array, not to the subtable
+                        // start.
+                        variableToken.Seek(position + baseArrayOffset + array[i * (int)classCount + j], SeekOrigin.Begin);
+                        viewEditor.previousColor[i][j] = OptionsAttribute.CheckTreeNode(variableToken);
+                    }
+                }
+            }
+        }
+
+        return viewEditor;
+    }
+
+    public virtual string AddAspect()
+    {
+        return "Mark-to-Base attachment lookup - format 1";
+    }
+}

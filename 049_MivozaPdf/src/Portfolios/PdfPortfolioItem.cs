@@ -1,0 +1,247 @@
+using System;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Portfolios
+{
+  /// <summary>
+  /// Wraps one embedded file: a file specification that holds the file's bytes and dates, plus the
+  /// string key under which the collection stores it.
+  /// </summary>
+  public class PdfPortfolioItem
+  {
+    private ProcessTree fileSpecification;
+    private PdfCosString nameKey;
+    private PdfPortfolioItemAttributes attributes;
+    private PdfPortfolioFolder folder;
+
+    /// <summary>
+    /// Builds the whole chain of specification, embedded-file holder and file object up front, so
+    /// the getters below find values and do not fall back to null or MinValue.
+    /// </summary>
+    public PdfPortfolioItem()
+    {
+      var embeddedFile = new NodeLoader();
+      var embeddedFiles = new StubType();
+      embeddedFiles.ConnectRegistry = embeddedFile;
+      fileSpecification = new ProcessTree();
+      fileSpecification.DisposeSymbol = embeddedFiles;
+      nameKey = new PdfCosString();
+      var now = DateTime.Now;
+      CreationDate = now;
+      ModifyDate = now;
+    }
+
+    /// <summary>
+    /// Wraps an existing file specification dictionary. The name key starts empty and is filled in
+    /// afterwards by the collection.
+    /// </summary>
+    internal PdfPortfolioItem(PdfCosDictionary fileSpecificationDictionary)
+    {
+      nameKey = new PdfCosString();
+      this.fileSpecification = new ProcessTree(fileSpecificationDictionary);
+      var cosDictionary = fileSpecificationDictionary[Mivoza.Pdf.Core.PdfNames.CI] as PdfCosDictionary;
+      if (cosDictionary != null)
+        attributes = new PdfPortfolioItemAttributes(cosDictionary);
+      // These setters write through to the embedded file, so loading an item overwrites the dates
+      // stored with it.
+      var now = DateTime.Now;
+      CreationDate = now;
+      ModifyDate = now;
+    }
+
+    internal PdfPortfolioItem(byte[] data)
+      : this()
+    {
+      Payload = data;
+    }
+
+    internal ProcessTree FileSpecification
+    {
+      get
+      {
+        return fileSpecification;
+      }
+      set
+      {
+        fileSpecification = value;
+      }
+    }
+
+    internal PdfCosString NameKey
+    {
+      get
+      {
+        return nameKey;
+      }
+      set
+      {
+        nameKey = value;
+      }
+    }
+
+    public byte[] Payload
+    {
+      get
+      {
+        // Returns null when any link of the chain is missing, and never creates it.
+        byte[] numArray = null;
+        if (fileSpecification != null && fileSpecification.DisposeSymbol != null && fileSpecification.DisposeSymbol.ConnectRegistry != null)
+          numArray = fileSpecification.DisposeSymbol.ConnectRegistry.BatchBuildMenu;
+        return numArray;
+      }
+      set
+      {
+        // Null is rejected, but an empty array is accepted.
+        if (value == null)
+          throw new ArgumentNullException("Data");
+        // Creates any missing link of the chain so the assignment cannot fail on a partly built
+        // specification.
+        if (fileSpecification == null)
+          fileSpecification = new ProcessTree();
+        if (fileSpecification.DisposeSymbol == null)
+          fileSpecification.DisposeSymbol = new StubType();
+        if (fileSpecification.DisposeSymbol.ConnectRegistry == null)
+          fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
+        fileSpecification.DisposeSymbol.ConnectRegistry.BatchBuildMenu = value;
+        // Replacing the bytes resets both the creation date and the modification date to the
+        // current time.
+        fileSpecification.DisposeSymbol.ConnectRegistry.UpdateActivator = DateTime.Now;
+        fileSpecification.DisposeSymbol.ConnectRegistry.DisposeSymbol = DateTime.Now;
+      }
+    }
+
+    public string FileName
+    {
+      get
+      {
+        return fileSpecification.ConnectRegistry;
+      }
+      set
+      {
+        // Assigning the same name again skips the write. This leaves the name key alone, so an
+        // item's key only changes when the name really changes.
+        if (!(value != FileName))
+          return;
+        fileSpecification.ConnectRegistry = value;
+        // The name key follows the file name, so lookups by name and the sort order both use it.
+        nameKey.Value = value;
+      }
+    }
+
+    public string MimeType
+    {
+      get
+      {
+        string str = null;
+        if (fileSpecification != null && fileSpecification.DisposeSymbol != null && fileSpecification.DisposeSymbol.ConnectRegistry != null)
+          str = fileSpecification.DisposeSymbol.ConnectRegistry.ConnectRegistry;
+        return str;
+      }
+      set
+      {
+        if (fileSpecification == null)
+          fileSpecification = new ProcessTree();
+        if (fileSpecification.DisposeSymbol == null)
+          fileSpecification.DisposeSymbol = new StubType();
+        if (fileSpecification.DisposeSymbol.ConnectRegistry == null)
+          fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
+        // Setting the type counts as a change, so the modification date is bumped.
+        fileSpecification.DisposeSymbol.ConnectRegistry.ConnectRegistry = value;
+        fileSpecification.DisposeSymbol.ConnectRegistry.DisposeSymbol = DateTime.Now;
+      }
+    }
+
+    public string Description
+    {
+      get
+      {
+        // Unlike the getters above, this one does not check for null and relies on the
+        // specification existing.
+        return fileSpecification.UpdateActivator;
+      }
+      set
+      {
+        fileSpecification.UpdateActivator = value;
+        ModifyDate = DateTime.Now;
+      }
+    }
+
+    public DateTime CreationDate
+    {
+      get
+      {
+        // Reports MinValue when no embedded file exists yet, and never null.
+        DateTime dateTime = DateTime.MinValue;
+        if (fileSpecification != null && fileSpecification.DisposeSymbol != null && fileSpecification.DisposeSymbol.ConnectRegistry != null)
+          dateTime = fileSpecification.DisposeSymbol.ConnectRegistry.UpdateActivator;
+        return dateTime;
+      }
+      set
+      {
+        if (fileSpecification == null)
+          fileSpecification = new ProcessTree();
+        if (fileSpecification.DisposeSymbol == null)
+          fileSpecification.DisposeSymbol = new StubType();
+        if (fileSpecification.DisposeSymbol.ConnectRegistry == null)
+          fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
+        fileSpecification.DisposeSymbol.ConnectRegistry.UpdateActivator = value;
+      }
+    }
+
+    public DateTime ModifyDate
+    {
+      get
+      {
+        DateTime dateTime = DateTime.MinValue;
+        if (fileSpecification != null && fileSpecification.DisposeSymbol != null && fileSpecification.DisposeSymbol.ConnectRegistry != null)
+          dateTime = fileSpecification.DisposeSymbol.ConnectRegistry.DisposeSymbol;
+        return dateTime;
+      }
+      set
+      {
+        if (fileSpecification == null)
+          fileSpecification = new ProcessTree();
+        if (fileSpecification.DisposeSymbol == null)
+          fileSpecification.DisposeSymbol = new StubType();
+        if (fileSpecification.DisposeSymbol.ConnectRegistry == null)
+          fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
+        fileSpecification.DisposeSymbol.ConnectRegistry.DisposeSymbol = value;
+      }
+    }
+
+    public PdfPortfolioItemAttributes Attributes
+    {
+      get
+      {
+        return attributes;
+      }
+      set
+      {
+        // Reference check: assigning the same object again changes nothing in the specification.
+        if (attributes == value)
+          return;
+        attributes = value;
+        // The attributes dictionary is shared, not copied, so later edits to the attributes reach
+        // the specification directly.
+        if (attributes != null)
+          fileSpecification.BatchBuildMenu[Mivoza.Pdf.Core.PdfNames.CI] = attributes.Dictionary;
+        else
+          fileSpecification.BatchBuildMenu[Mivoza.Pdf.Core.PdfNames.CI] = null;
+      }
+    }
+
+    public PdfPortfolioFolder Folder
+    {
+      get
+      {
+        return folder;
+      }
+      set
+      {
+        folder = value;
+      }
+    }
+  }
+}

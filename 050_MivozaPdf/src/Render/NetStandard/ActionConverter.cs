@@ -1,0 +1,52 @@
+using System;
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// RenderingSurface <-> Memory Stream. Supports converting rendering surface to rgba. buffer
+    /// </summary>
+    internal class ActionConverter : MemoryOptions
+    {
+        private byte[] shifts; // shifting bits to get rgba
+        private int channelIndex;   // byte index within the pixel
+        private int pixelIndex;   // pixel index
+
+        internal ActionConverter(PdfArgbIntRenderingSurface surface) : base(surface) 
+        {
+            // channelIndex and pixelIndex carry over between calls, so a read may stop in the
+            // middle of a pixel and the next read continues from there.
+            channelIndex = pixelIndex = 0;
+            // Shifts follow an ARGB int: red at 16, green at 8, blue at 0 and alpha at 24, emitted
+            // in RGBA order.
+            shifts = new byte[] { 16, 8, 0, 24 };
+        }
+
+        public override int Read(byte[] buffer, int offset, int count)
+        {
+            if ((captionHandle == 0L) || (userDataLength == captionHandle))
+            {
+                return 0;
+            }
+
+            int readCount = (int)Math.Min(captionHandle - userDataLength, count);
+            count = readCount;
+            var surface = nextVersion as PdfArgbIntRenderingSurface;
+
+            while (count > 0)
+            {
+                buffer[offset] = (byte)((surface.Bitmap[pixelIndex] >> (shifts[channelIndex])) & 0xFF);
+                channelIndex++;
+                if (channelIndex == 4)
+                {
+                    channelIndex = 0;
+                    pixelIndex++;
+                }
+                count--;
+                offset++;
+            }
+            userDataLength += readCount;
+            return readCount;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Rendering;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// Callback for drawing a form XObject, also used for Type 3 glyphs.
+	/// </summary>
+	internal delegate void AddinContext(PdfCosStream formXObject, PdfRenderingGraphicsState gs, bool isType3Glyph);
+}

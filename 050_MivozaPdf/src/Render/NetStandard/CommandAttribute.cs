@@ -1,0 +1,35 @@
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Graphics;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	///  CommandAttribute.cs
+	/// </summary>
+	/// <exclude />
+	internal class CommandAttribute : QueueDesigner
+	{
+		#region Constructors
+
+		/// <summary>
+		/// Nearest palette sampler with one index byte per pixel.
+		/// </summary>
+		internal CommandAttribute(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity) : base(image, emulatorTable, image.Palette, opacity)
+		{
+			row = 1;
+		}
+
+		#endregion
+
+		#region Instance Methods
+
+		internal override int FormatBookmark(int x, int y)
+		{
+			// Rows are image.Width bytes with no padding.
+			return ((PdfImageStream)image.ImageStream).Strips[0][y * image.Width + x];
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,357 @@
+using System;
+
+using Mivoza.Pdf;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	internal class DeploymentInfo
+	{
+
+		#region Internal methods operating on rendering surfaces
+
+		/// <summary>
+		/// Selects a converter by source and target colour space; pairs without a direct routine go
+		/// through the RGB path in DisconnectSelection.
+		/// </summary>
+		internal static PdfRenderingSurface ToggleToolbox(PdfRenderingSurface variableToken, Int32 rootSession, Int32 userDataLength, PdfColorSpace propStoreMap)
+		{
+			PdfRenderingSurface result = null;
+			// Separation is treated like gray: both are read as one colour byte plus one alpha
+			// byte per pixel.
+			if (variableToken.ColorSpace.Type == PdfColorSpaceType.DeviceGray || variableToken.ColorSpace.Type == PdfColorSpaceType.Separation)
+			{
+				if (propStoreMap.Type == PdfColorSpaceType.DeviceRGB)
+				{
+					result = ConnectRegistry(variableToken, rootSession, userDataLength);
+				}
+				else if (propStoreMap.Type == PdfColorSpaceType.DeviceCMYK)
+				{
+					result = UpdateActivator(variableToken, rootSession, userDataLength);
+				}
+				else
+				{
+					result = DisconnectSelection(variableToken, rootSession, userDataLength, propStoreMap);
+				}
+			}
+			else if (variableToken.ColorSpace.Type == PdfColorSpaceType.DeviceRGB)
+			{
+				if (propStoreMap.Type == PdfColorSpaceType.DeviceGray)
+				{
+					result = DisposeSymbol(variableToken, rootSession, userDataLength);
+				}
+				else if (propStoreMap.Type == PdfColorSpaceType.DeviceCMYK)
+				{
+					result = SaveToolbar(variableToken, rootSession, userDataLength);
+				}
+				else
+				{
+					result = DisconnectSelection(variableToken, rootSession, userDataLength, propStoreMap);
+				}
+			}
+			else if (variableToken.ColorSpace.Type == PdfColorSpaceType.DeviceCMYK)
+			{
+				if (propStoreMap.Type == PdfColorSpaceType.DeviceGray)
+				{
+					result = JoinProcess(variableToken, rootSession, userDataLength);
+				}
+				else if (propStoreMap.Type == PdfColorSpaceType.DeviceRGB)
+				{
+					result = NavigateMemory(variableToken, rootSession, userDataLength);
+				}
+				else
+				{
+					result = DisconnectSelection(variableToken, rootSession, userDataLength, propStoreMap);
+				}
+			}
+			else
+			{
+				result = DisconnectSelection(variableToken, rootSession, userDataLength, propStoreMap);
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// General path: any source space is first expanded to 4-byte RGBA per pixel, then reduced
+		/// to gray or CMYK when the target calls for it.
+		/// </summary>
+		private static PdfRenderingSurface DisconnectSelection(PdfRenderingSurface variableToken, Int32 rootSession, Int32 userDataLength, PdfColorSpace propStoreMap)
+		{
+			PdfArgbIntRenderingSurface surfaceVariable = new PdfArgbIntRenderingSurface(rootSession, userDataLength);
+			PdfRenderingSurface result = surfaceVariable;
+			Byte[] bytes = new Byte[rootSession * 4];
+			Double[] propStoreHandle = new Double[variableToken.ColorSpace.ColorComponentCount];
+			// Each source pixel carries its colour components followed by one alpha byte.
+			Int32 componentCount = variableToken.ColorSpace.ColorComponentCount + 1;
+			Byte[] spans = new Byte[componentCount * rootSession];
+
+			// The colour space is initialised once before any pixel is converted.
+			variableToken.ColorSpace.Init();
+
+			for (Int32 loop = 0; loop < userDataLength; loop++)
+			{
+				variableToken.GetSpan(0, loop, rootSession, spans, 0);
+				for (Int32 loop1 = 0; loop1 < rootSession; loop1++)
+				{
+					// Converts the pixel's component bytes into doubles at the start of
+					// propStoreHandle, ready for ConvertToRgb.
+					BatchBuildMenu(variableToken.ColorSpace, spans, componentCount * loop1, variableToken.ColorSpace.ColorComponentCount, propStoreHandle, 0);
+					variableToken.ColorSpace.ConvertToRgb(propStoreHandle, 0, bytes, 4 * loop1);
+					// Alpha is the last byte of each source pixel, after the colour components.
+					bytes[4 * loop1 + 3] = spans[componentCount * loop1 + componentCount - 1];
+				}
+				surfaceVariable.SetSpan(0, loop, rootSession, bytes, 0);
+			}
+
+			// Any other target space returns the ARGB surface, so the result is RGB whatever
+			// propStoreMap asks for.
+			if (propStoreMap.Type == PdfColorSpaceType.DeviceGray)
+			{
+				result = DisposeSymbol(surfaceVariable, rootSession, userDataLength);
+			}
+			else if (propStoreMap.Type == PdfColorSpaceType.DeviceCMYK)
+			{
+				result = SaveToolbar(surfaceVariable, rootSession, userDataLength);
+			}
+
+			return result;
+		}
+
+		private static void BatchBuildMenu(PdfColorSpace variableToken, Byte[] rootSession, Int32 userDataLength, Int32 propStoreMap, Double[] generatorAvailable, Int32 captionHandle)
+		{
+			// DeviceN is not handled and throws, so any surface in that space fails here.
+			if (variableToken.Type == PdfColorSpaceType.DeviceN)
+			{
+				throw new NotSupportedException();
+			}
+			else if (variableToken.Type == PdfColorSpaceType.Indexed)
+			{
+				// Indexed components are palette indices, so they are copied unscaled; other
+				// spaces are normalised to 0..1.
+				for (Int32 loop = 0; loop < propStoreMap; loop++)
+				{
+					generatorAvailable[captionHandle + loop] = rootSession[userDataLength + loop];
+				}
+			}
+			else
+			{
+				for (Int32 loop = 0; loop < propStoreMap; loop++)
+				{
+					generatorAvailable[captionHandle + loop] = rootSession[userDataLength + loop] / 255d;
+				}
+			}
+		}
+
+		internal static PdfRenderingSurface ConnectRegistry(PdfRenderingSurface variableToken, Int32 rootSession, Int32 userDataLength)
+		{
+			PdfArgbIntRenderingSurface surfaceVariable = new PdfArgbIntRenderingSurface(rootSession, userDataLength);
+
+			Byte[] inBuffer = new Byte[rootSession * 2];
+			Byte[] outBuffer = new Byte[rootSession * 4];
+
+			for (Int32 loop = 0; loop < userDataLength; loop++)
+			{
+				variableToken.GetSpan(0, loop, rootSession, inBuffer, 0);
+				for (Int32 loop1 = 0; loop1 < rootSession; loop1++)
+				{
+					// Gray is replicated into the three colour bytes, and alpha is copied from the
+					// second input byte.
+					outBuffer[4 * loop1 + 0] = outBuffer[4 * loop1 + 1] = outBuffer[4 * loop1 + 2] = inBuffer[2 * loop1 + 0];
+					outBuffer[4 * loop1 + 3] = inBuffer[2 * loop1 + 1];
+				}
+				surfaceVariable.SetSpan(0, loop, rootSession, outBuffer, 0);
+			}
+
+			return surfaceVariable;
+		}
+
+		internal static PdfRenderingSurface UpdateActivator(PdfRenderingSurface variableToken, Int32 rootSession, Int32 userDataLength)
+		{
+			NChannelRenderingSurface surfaceVariable = new NChannelRenderingSurface(rootSession, userDataLength, 5);
+
+			Byte[] inBuffer = new Byte[rootSession * 2];
+			Byte[] outBuffer = new Byte[rootSession * 5];
+
+			for (Int32 loop = 0; loop < userDataLength; loop++)
+			{
+				variableToken.GetSpan(0, loop, rootSession, inBuffer, 0);
+				for (Int32 loop1 = 0; loop1 < rootSession; loop1++)
+				{
+					// Gray maps to pure black ink: C, M and Y stay zero and the gray byte becomes
+					// K.
+					outBuffer[5 * loop1 + 0] = outBuffer[5 * loop1 + 1] = outBuffer[5 * loop1 + 2] = 0;
+					outBuffer[5 * loop1 + 3] = inBuffer[2 * loop1 + 0];
+					outBuffer[5 * loop1 + 4] = inBuffer[2 * loop1 + 1];
+				}
+				surfaceVariable.SetSpan(0, loop, rootSession, outBuffer, 0);
+			}
+
+			return surfaceVariable;
+		}
+
+		internal static PdfRenderingSurface DisposeSymbol(PdfRenderingSurface variableToken, Int32 rootSession, Int32 userDataLength)
+		{
+			PdfGrayscaleByteRenderingSurface surfaceVariable = new PdfGrayscaleByteRenderingSurface(rootSession, userDataLength);
+
+			Byte[] inBuffer = new Byte[rootSession * 4];
+			Byte[] outBuffer = new Byte[rootSession * 2];
+
+			for (Int32 loop = 0; loop < userDataLength; loop++)
+			{
+				variableToken.GetSpan(0, loop, rootSession, inBuffer, 0);
+				for (Int32 loop1 = 0; loop1 < rootSession; loop1++)
+				{
+					outBuffer[2 * loop1 + 0] = AllocateCommand(inBuffer, 4 * loop1);
+					outBuffer[2 * loop1 + 1] = inBuffer[4 * loop1 + 3];
+				}
+				surfaceVariable.SetSpan(0, loop, rootSession, outBuffer, 0);
+			}
+
+			return surfaceVariable;
+		}
+
+		internal static PdfRenderingSurface SaveToolbar(PdfRenderingSurface variableToken, Int32 rootSession, Int32 userDataLength)
+		{
+			NChannelRenderingSurface surfaceVariable = new NChannelRenderingSurface(rootSession, userDataLength, 5);
+
+			Byte[] inBuffer = new Byte[rootSession * 4];
+			Byte[] outBuffer = new Byte[rootSession * 5];
+
+			{
+				Int32 r = 0, g = 0, b = 0, k = 0;
+				for (Int32 loop = 0; loop < userDataLength; loop++)
+				{
+					variableToken.GetSpan(0, loop, rootSession, inBuffer, 0);
+					for (Int32 loop1 = 0; loop1 < rootSession; loop1++)
+					{
+						// Inverting RGB gives the ink amounts, and k takes their common part so
+						// only the excess stays in C, M and Y; e.g. RGB (255,0,0) gives C=0,
+						// M=255, Y=255, K=0.
+						r = (255 - (inBuffer[4 * loop1 + 0] & 0xFF));
+						g = (255 - (inBuffer[4 * loop1 + 1] & 0xFF));
+						b = (255 - (inBuffer[4 * loop1 + 2] & 0xFF));
+						k = Math.Min(r, Math.Min(g, b));
+						outBuffer[5 * loop1 + 0] = (Byte)(r - k);
+						outBuffer[5 * loop1 + 1] = (Byte)(g - k);
+						outBuffer[5 * loop1 + 2] = (Byte)(b - k);
+						outBuffer[5 * loop1 + 3] = (Byte)(k);
+						outBuffer[5 * loop1 + 4] = inBuffer[4 * loop1 + 3];
+					}
+					surfaceVariable.SetSpan(0, loop, rootSession, outBuffer, 0);
+				}
+			}
+			return surfaceVariable;
+		}
+
+		internal static PdfRenderingSurface JoinProcess(PdfRenderingSurface variableToken, Int32 rootSession, Int32 userDataLength)
+		{
+			PdfGrayscaleByteRenderingSurface surfaceVariable = new PdfGrayscaleByteRenderingSurface(rootSession, userDataLength);
+
+			Byte[] inBuffer = new Byte[rootSession * 5];
+			Byte[] outBuffer = new Byte[rootSession * 2];
+
+			{
+				Int32 r = 0, g = 0, b = 0;
+				for (Int32 loop = 0; loop < userDataLength; loop++)
+				{
+					variableToken.GetSpan(0, loop, rootSession, inBuffer, 0);
+					for (Int32 loop1 = 0; loop1 < rootSession; loop1++)
+					{
+						r = PluginStack.SaveToolbar(inBuffer[5 * loop1 + 0], 77);
+						g = PluginStack.SaveToolbar(inBuffer[5 * loop1 + 1], 150);
+						b = PluginStack.SaveToolbar(inBuffer[5 * loop1 + 2], 28);
+						// Gray is 255 minus the weighted ink coverage plus black, clamped so heavy
+						// ink never goes below zero; e.g. C=M=Y=0, K=255 gives 0.
+						outBuffer[2 * loop1 + 0] = (Byte)(255 - Math.Min(r + g + b + inBuffer[5 * loop1 + 3], 255));
+						outBuffer[2 * loop1 + 1] = inBuffer[5 * loop1 + 4];
+					}
+					surfaceVariable.SetSpan(0, loop, rootSession, outBuffer, 0);
+				}
+			}
+			return surfaceVariable;
+		}
+
+		internal static PdfRenderingSurface NavigateMemory(PdfRenderingSurface variableToken, Int32 rootSession, Int32 userDataLength)
+		{
+			PdfArgbIntRenderingSurface surfaceVariable = new PdfArgbIntRenderingSurface(rootSession, userDataLength);
+
+			Byte[] inBuffer = new Byte[rootSession * 5];
+			Double[] flags = new Double[rootSession * 5];
+			Byte[] outBuffer = new Byte[rootSession * 4];
+
+			{
+				Double r = 0, g = 0, b = 0;
+				for (Int32 loop = 0; loop < userDataLength; loop++)
+				{
+					variableToken.GetSpan(0, loop, rootSession, inBuffer, 0);
+					// The whole row is normalised at once because ConvertCmykToRgb reads doubles
+					// at offset 5 * pixel.
+					for (Int32 loop1 = 0; loop1 < flags.Length; loop1++)
+					{
+						flags[loop1] = inBuffer[loop1] / 255d;
+					}
+					for (Int32 loop1 = 0; loop1 < rootSession; loop1++)
+					{
+						PdfColorUtility.ConvertCmykToRgb(flags, 5 * loop1, ref r, ref g, ref b);
+						// Adding 0.5 before the cast rounds to the nearest byte.
+						outBuffer[4 * loop1 + 0] = (Byte)(r * 255 + 0.5);
+						outBuffer[4 * loop1 + 1] = (Byte)(g * 255 + 0.5);
+						outBuffer[4 * loop1 + 2] = (Byte)(b * 255 + 0.5);
+						outBuffer[4 * loop1 + 3] = inBuffer[5 * loop1 + 4];
+					}
+					surfaceVariable.SetSpan(0, loop, rootSession, outBuffer, 0);
+				}
+			}
+			return surfaceVariable;
+		}
+
+		internal static void InsertGroup(PdfColorSpace variableToken, Double[] rootSession, Int32 userDataLength, PdfColorSpace propStoreMap, Double[] generatorAvailable, Int32 captionHandle)
+		{
+			if (propStoreMap.Type == PdfColorSpaceType.DeviceRGB)
+			{
+				if (variableToken.Type == PdfColorSpaceType.DeviceRGB)
+				{
+					// RGB to RGB is copied straight across, three doubles, with no byte round
+					// trip.
+					Array.Copy(rootSession, userDataLength, generatorAvailable, captionHandle, 3);
+				}
+				else
+				{
+					Byte[] rgb = new Byte[3];
+					// Other spaces pass through 8-bit RGB, so the result is quantised to steps of
+					// 1/255.
+					variableToken.ConvertToRgb(rootSession, userDataLength, rgb, 0);
+					generatorAvailable[captionHandle + 0] = (rgb[0] & 0xFF) / 255d;
+					generatorAvailable[captionHandle + 1] = (rgb[1] & 0xFF) / 255d;
+					generatorAvailable[captionHandle + 2] = (rgb[2] & 0xFF) / 255d;
+				}
+			}
+			else if (propStoreMap.Type == PdfColorSpaceType.DeviceGray)
+			{
+				Byte[] rgb = new Byte[3];
+				variableToken.ConvertToRgb(rootSession, userDataLength, rgb, 0);
+
+				Byte gray = AllocateCommand(rgb, 0);
+				generatorAvailable[captionHandle] = gray / 255d;
+			}
+			else
+			{
+				// Only RGB and gray targets are supported for single colour values.
+				throw new NotSupportedException();
+			}
+		}
+
+		internal static Byte AllocateCommand(Byte[] variableToken, Int32 rootSession)
+		{
+			// Integer luma approximation: weights 77+150+28 sum to 255, each channel is biased by
+			// one and the total shifted right by 8, so white (255,255,255) gives 65280>>8 = 255
+			// and black gives 255>>8 = 0.
+			return (Byte)((((variableToken[rootSession] & 0xFF) + 1) * 77 + ((variableToken[rootSession + 1] & 0xFF) + 1) * 150 + ((variableToken[rootSession + 2] & 0xFF) + 1) * 28) >> 8);
+		}
+
+		#endregion
+
+	}
+
+}

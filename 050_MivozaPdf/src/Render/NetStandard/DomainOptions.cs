@@ -1,0 +1,9 @@
+using Mivoza.Pdf.Rendering;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// Callback receiving the current graphics state.
+	/// </summary>
+	internal delegate void DomainOptions(PdfRenderingGraphicsState gs);
+}

@@ -1,0 +1,12 @@
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// Names three values: rad, cx1 and cy1.
+	/// </summary>
+	internal enum EmulatorSerializer
+	{
+		rad,
+		cx1,
+		cy1
+	}
+}

@@ -1,0 +1,117 @@
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Graphics;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// EmulatorTable
+	/// </summary>
+	/// <exclude />
+	internal class EmulatorTable
+	{
+		#region Constructors
+
+		/// <summary>
+		/// Maps destination pixels to image space in fixed point with 8 fraction bits, stepping
+		/// linearly along one span.
+		/// </summary>
+		internal EmulatorTable(PdfMatrix xform)
+		{
+			this.xform = xform;
+		}
+
+		private EmulatorTable(PdfMatrix xform, double dstx, double dsty, int ih) : this(xform)
+		{
+			SaveToolbar(dstx, dsty, ih);
+		}
+
+		#endregion
+
+		#region Instance Methods
+
+		/// <summary>
+		/// Only the span start and the point ih pixels to its right, on the same row, are
+		/// transformed. The steppers interpolate between them in ih steps, which assumes xform is
+		/// affine.
+		/// </summary>
+		internal void SaveToolbar(double dstx, double dsty, int ih)
+		{
+			var ex = dstx;
+			var ey = dsty;
+			xform.TransformPoint(ref ex, ref ey);
+			// Adding 0.5 and truncating rounds non-negative values to nearest. For example ex =
+			// 2.3 gives 588.8 + 0.5, which becomes 589.
+			var x0 = (int) (ex * maxval + (double) 0.5);
+			var y0 = (int) (ey * maxval + (double) 0.5);
+			ex = dstx + ih;
+			ey = dsty;
+			xform.TransformPoint(ref ex, ref ey);
+			var x1 = (int) (ex * maxval + (double) 0.5);
+			var y1 = (int) (ey * maxval + (double) 0.5);
+
+			xmap = new TextFileService(x0, x1, ih);
+			ymap = new TextFileService(y0, y1, ih);
+		}
+
+		/// <summary>
+		/// Continues both steppers from their current positions towards a new end point over ih
+		/// steps.
+		/// </summary>
+		internal void JoinProcess(double dstx, double dsty, int ih)
+		{
+			var x = dstx;
+			var y = dsty;
+			xform.TransformPoint(ref x, ref y);
+			xmap = new TextFileService(xmap.NavigateMemory, (int) (x * maxval + (double) 0.5), ih);
+			ymap = new TextFileService(ymap.NavigateMemory, (int) (y * maxval + (double) 0.5), ih);
+		}
+
+		/// <summary>
+		/// Reads the current position without advancing it.
+		/// </summary>
+		internal void InsertGroup(ref int x, ref int y)
+		{
+			x = xmap.NavigateMemory;
+			y = ymap.NavigateMemory;
+		}
+
+		#endregion
+
+		#region Instance Properties
+
+		internal PdfMatrix Matrix
+		{
+			get { return xform; }
+		}
+
+		#endregion
+
+		#region Static Method
+
+		// reference will be modified in this method
+		public static EmulatorTable NavigateMemory(EmulatorTable e)
+		{
+			// Both steppers advance in place, so the returned table is the same instance the
+			// caller passed in.
+			e.xmap = TextFileService.InsertGroup(e.xmap);
+			e.ymap = TextFileService.InsertGroup(e.ymap);
+			return e;
+		}
+
+		#endregion
+
+		#region Instance Data
+
+		private const int I = 8;
+		/// <summary>
+		/// Must equal the samplers' maxval, so that &gt;&gt; 8 yields whole pixels and &amp; 255
+		/// yields the fraction.
+		/// </summary>
+		private const int maxval = 1 << I;
+		private PdfMatrix xform;
+		private TextFileService xmap;
+		private TextFileService ymap;
+
+		#endregion
+	}
+}

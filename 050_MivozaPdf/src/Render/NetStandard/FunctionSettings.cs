@@ -1,0 +1,845 @@
+using System;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Rendering;
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Graphics;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	internal class FunctionSettings
+	{
+
+		/// <summary>
+		/// Composites the source surface onto the destination with a constant opacity, one row at a
+		/// time, over the area where the two surfaces overlap.
+		/// </summary>
+		static public void ToggleToolbox(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, byte[] propStoreMap)
+		{
+			BoundingBox b = BoundingBox.Intersect(variableToken.Bounds, rootSession.Bounds);
+
+			int x = b.X1;
+			int y = b.Y1;
+			int width = b.X2 - b.X1;
+			int height = b.Y2 - b.Y1;
+
+			// This exits early only when both extents are zero. A zero width with rows remaining
+			// still runs the loop, using empty spans.
+			if ((width | height) == 0)
+				return;
+
+			// One row buffer is allocated once and reused for every row. It is sized from the
+			// source's component count because GetSpan fills it from the source.
+			byte[] variableMap = new byte[width * rootSession.BuildControl];
+
+			while (height-- > 0)
+			{
+				rootSession.GetSpan(x - rootSession.X, y - rootSession.Y, width, variableMap, 0);
+
+				SaveToolbar(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, userDataLength, propStoreMap);
+
+				y++;
+			}
+		}
+
+		static public void DisconnectSelection(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, int propStoreMap, byte[] generatorAvailable)
+		{
+			// The source bounds are moved by the offset into destination space, and only then
+			// clipped against the destination.
+			BoundingBox b = new BoundingBox(rootSession.Bounds);
+
+			b.X1 += userDataLength;
+			b.Y1 += propStoreMap;
+			b.X2 += userDataLength;
+			b.Y2 += propStoreMap;
+			b = BoundingBox.Intersect(b, variableToken.Bounds);
+
+			int x = b.X1;
+			int y = b.Y1;
+			int width = b.X2 - b.X1;
+			int height = b.Y2 - b.Y1;
+
+			if (width == 0 || height == 0)
+				return;
+
+			byte[] variableMap = new byte[width * rootSession.BuildControl];
+
+			while (height-- > 0)
+			{
+				// The offset is subtracted again so the read uses the source's own coordinates for
+				// the same destination pixel.
+				rootSession.GetSpan(x - rootSession.X - userDataLength, y - rootSession.Y - propStoreMap, width, variableMap, 0);
+
+				// Without a colour space the source is composited at full opacity (255). With one,
+				// the bytes are used as coverage for the fill colour.
+				if (variableToken.ColorSpace != null)
+				{
+					ConnectRegistry(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, generatorAvailable);
+				}
+				else
+				{
+					SaveToolbar(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, 255, generatorAvailable);
+				}
+				y++;
+			}
+		}
+
+		static public void BatchBuildMenu(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, BoundingBox propStoreMap, byte[] generatorAvailable)
+		{
+			// The clip rectangle is narrowed to the part that lies inside both surfaces before the
+			// extents are taken from it.
+			BoundingBox.Intersect(propStoreMap, variableToken.Bounds, ref propStoreMap);
+
+			BoundingBox.Intersect(propStoreMap, rootSession.Bounds, ref propStoreMap);
+
+			int x = propStoreMap.X1;
+			int y = propStoreMap.Y1;
+
+			int width = propStoreMap.X2 - propStoreMap.X1;
+			int height = propStoreMap.Y2 - propStoreMap.Y1;
+
+			if (width == 0 || height == 0)
+				return;
+
+			byte[] variableMap = new byte[width * rootSession.BuildControl];
+
+
+			while (height-- > 0)
+			{
+				rootSession.GetSpan(x - rootSession.X, y - rootSession.Y, width, variableMap, 0);
+
+				SaveToolbar(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, userDataLength, generatorAvailable);
+
+				y++;
+			}
+		}
+
+		/// <summary>
+		/// Fills with a solid colour through a coverage span. Only 4-component and 2-component
+		/// destinations are handled; any other count throws.
+		/// </summary>
+		static public void ConnectRegistry(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
+		{
+			if (captionHandle == 4)
+			{
+				DisposeSymbol(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance);
+			}
+			else if (captionHandle == 2)
+			{
+				UpdateActivator(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance);
+			}
+			else
+				throw new NotImplementedException();
+		}
+
+		static public void UpdateActivator(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		{
+			// Adding the top bit maps 0..255 onto 0..256, so that 255 becomes exactly 256 and ">>
+			// 8" acts as a division by 256 with no loss at full value. For example, 255 -> 256,
+			// 128 -> 129 and 127 -> 127.
+			int la = urlHandle[1] + (urlHandle[1] >> 7);
+			int source = urlHandle[0];
+			int ta = 0;
+
+			byte[] variableMap = new byte[captionHandle * 2];
+
+			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, variableMap, 0);
+
+			for (int i = 0; i < captionHandle; i++)
+			{
+				ta = propStoreMap[generatorAvailable++];
+
+				// Coverage and colour alpha are combined into the same 0..256 range. The result
+				// reaches 256 only when both are 255, because (255 + 1) * 256 >> 8 = 256.
+				ta = (ta + (ta >> 7)) * la >> 8;
+
+				// Zero coverage leaves the destination byte untouched.
+				if (ta > 0)
+				{
+					if (ta != 256)
+					{
+						// Linear interpolation from the destination toward the colour: d + (s - d)
+						// * t / 256. For example, s = 200, d = 100, t = 128 gives (100 * 128 +
+						// 25600) >> 8 = 150.
+						variableMap[2 * i] = (byte)(((source - variableMap[2 * i]) * ta + (variableMap[2 * i] << 8)) >> 8);
+
+						// Alpha is interpolated toward fully opaque in the same way.
+						variableMap[2 * i + 1] = (byte)(((255 - variableMap[2 * i + 1]) * ta + (variableMap[2 * i + 1] << 8)) >> 8);
+					}
+					else
+					{
+						variableMap[2 * i] = (byte)source;
+						variableMap[2 * i + 1] = (byte)255;
+					}
+				}
+			}
+
+			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, variableMap, 0);
+		}
+
+		static public void DisposeSymbol(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		{
+			int a = urlHandle[3] + (urlHandle[3] >> 7);
+			int r = urlHandle[0];
+			int g = urlHandle[1];
+			int b = urlHandle[2];
+
+			int ta = 0;
+
+			byte[] variableMap = new byte[captionHandle * 4];
+
+			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, variableMap, 0);
+
+			for (int i = 0; i < captionHandle; i++)
+			{
+				ta = propStoreMap[generatorAvailable++];
+
+				ta = (ta + (ta >> 7)) * a >> 8;
+
+				if (ta > 0)
+				{
+					// The largest possible value here is 256, so "< 256" is equivalent to the "!=
+					// 256" test used in the 2-component fill.
+					if (ta < 256)
+					{
+						variableMap[4 * i] = (byte)(((r - variableMap[4 * i]) * ta + (variableMap[4 * i] << 8)) >> 8);
+
+						variableMap[4 * i + 1] = (byte)(((g - variableMap[4 * i + 1]) * ta + (variableMap[4 * i + 1] << 8)) >> 8);
+
+						variableMap[4 * i + 2] = (byte)(((b - variableMap[4 * i + 2]) * ta + (variableMap[4 * i + 2] << 8)) >> 8);
+
+						variableMap[4 * i + 3] = (byte)(((255 - variableMap[4 * i + 3]) * ta + (variableMap[4 * i + 3] << 8)) >> 8);
+					}
+					else
+					{
+						// At full coverage the colour bytes are copied directly instead of
+						// interpolated.
+						variableMap[4 * i] = urlHandle[0];
+						variableMap[4 * i + 1] = urlHandle[1];
+						variableMap[4 * i + 2] = urlHandle[2];
+						variableMap[4 * i + 3] = (byte)255;
+					}
+				}
+			}
+
+			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, variableMap, 0);
+		}
+
+		/// <summary>
+		/// Dispatch by opacity and component count. At 255 the opaque routines are chosen by 1, 2,
+		/// 4 or n components. Between 1 and 254 the scaled routines are used. At 0, or below,
+		/// nothing is written.
+		/// </summary>
+		static public void SaveToolbar(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, byte[] activeHandler)
+		{
+			if (propStoreInstance == 255)
+			{
+				if (captionHandle == 1)
+				{
+					JoinProcess(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, activeHandler);
+				}
+				else if (captionHandle == 2)
+				{
+					NavigateMemory(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, activeHandler);
+				}
+				else if (captionHandle == 4)
+				{
+					InsertGroup(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, activeHandler);
+				}
+				else
+				{
+					AllocateCommand(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, activeHandler);
+				}
+			}
+			else
+				if (propStoreInstance > 0)
+			{
+				if (captionHandle == 2)
+				{
+					DetachDatabase(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance, activeHandler);
+				}
+				else if (captionHandle == 4)
+				{
+					HideOptions(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance, activeHandler);
+				}
+				else
+				{
+					RemoveConfig(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler);
+				}
+			}
+		}
+
+		static public void JoinProcess(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		{
+			int ba = 0;
+			int j = 0;
+
+			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
+
+			while (j < captionHandle)
+			{
+				// The alpha byte is read at offset + 1 before the index is advanced.
+				ba = PluginStack.ToggleToolbox(255 - propStoreMap[generatorAvailable + 1]);
+				urlHandle[j] = (byte)(propStoreMap[generatorAvailable++] + PluginStack.DisconnectSelection(urlHandle[j], ba));
+				j++;
+			}
+
+			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
+		}
+
+		static public void NavigateMemory(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		{
+			int ba = 0;
+			int i = 0;
+
+			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
+
+			while (i < captionHandle)
+			{
+				// For 2-component pixels the alpha is the second byte of each pair. It is read
+				// before the two increments move the index past it.
+				ba = PluginStack.ToggleToolbox(255 - propStoreMap[generatorAvailable + 1]);
+
+				urlHandle[2 * i] = (byte)(propStoreMap[generatorAvailable++] + PluginStack.DisconnectSelection(urlHandle[2 * i], ba));
+				urlHandle[2 * i + 1] = (byte)(propStoreMap[generatorAvailable++] + PluginStack.DisconnectSelection(urlHandle[2 * i + 1], ba));
+				i++;
+			}
+
+			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
+		}
+
+		static public void InsertGroup(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		{
+			int ba = 0;
+			int j = 0;
+			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
+
+			while (j < captionHandle)
+			{
+				// For 4-component pixels the alpha is the fourth byte. All four channels share the
+				// factor computed from it.
+				ba = PluginStack.ToggleToolbox(255 - propStoreMap[generatorAvailable + 3]);
+				urlHandle[4 * j] = (byte)(propStoreMap[generatorAvailable++] + PluginStack.DisconnectSelection(urlHandle[4 * j], ba));
+				urlHandle[4 * j + 1] = (byte)(propStoreMap[generatorAvailable++] + PluginStack.DisconnectSelection(urlHandle[4 * j + 1], ba));
+				urlHandle[4 * j + 2] = (byte)(propStoreMap[generatorAvailable++] + PluginStack.DisconnectSelection(urlHandle[4 * j + 2], ba));
+				urlHandle[4 * j + 3] = (byte)(propStoreMap[generatorAvailable++] + PluginStack.DisconnectSelection(urlHandle[4 * j + 3], ba));
+
+				j++;
+			}
+
+			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
+		}
+
+		static public void AllocateCommand(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
+		{
+			int ba = 0;
+			int k = 0;
+			while (urlHandle-- > 0)
+			{
+				// The last component of each n-component pixel is taken as its alpha.
+				ba = PluginStack.ToggleToolbox(255 - propStoreMap[generatorAvailable + captionHandle - 1]);
+
+				k = 0;
+
+				// The pixel is read into the scratch buffer at offset 128 and the result is
+				// written from offset 0. The buffer must therefore hold at least 128 +
+				// component-count bytes, and the two areas must not overlap.
+				int apm = variableToken.GetPixel(rootSession, userDataLength, propStoreInstance, 128);
+
+				while (k < captionHandle)
+				{
+					propStoreInstance[k] = (byte)(propStoreMap[generatorAvailable++] + PluginStack.DisconnectSelection(propStoreInstance[128 + k], ba));
+					k++;
+				}
+
+				variableToken.SetPixel(rootSession, userDataLength, propStoreInstance, 0);
+				rootSession++;
+			}
+		}
+
+		static public void DetachDatabase(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
+		{
+			// The opacity is transformed once here, not once per pixel.
+			urlHandle = PluginStack.ToggleToolbox(urlHandle);
+
+			int ba = 0;
+
+			while (captionHandle-- > 0)
+			{
+				// The per-pixel factor combines the source alpha (second byte) with the
+				// transformed opacity.
+				ba = PluginStack.DisconnectSelection(propStoreMap[generatorAvailable + 1], urlHandle);
+
+				int apm = variableToken.GetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
+
+				propStoreInstance[0] = (byte)PluginStack.DisposeSymbol(propStoreMap[generatorAvailable++], propStoreInstance[0], ba);
+				propStoreInstance[1] = (byte)PluginStack.DisposeSymbol(propStoreMap[generatorAvailable++], propStoreInstance[1], ba);
+
+				variableToken.SetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
+				rootSession++;
+			}
+		}
+
+		static public void HideOptions(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
+		{
+			urlHandle = PluginStack.ToggleToolbox(urlHandle);
+
+			int ba = 0;
+
+			while (captionHandle-- > 0)
+			{
+				ba = PluginStack.DisconnectSelection(propStoreMap[generatorAvailable + 3], urlHandle);
+				int apm = variableToken.GetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
+
+				propStoreInstance[0] = (byte)PluginStack.DisposeSymbol(propStoreMap[generatorAvailable++], propStoreInstance[0], ba);
+				propStoreInstance[1] = (byte)PluginStack.DisposeSymbol(propStoreMap[generatorAvailable++], propStoreInstance[1], ba);
+				propStoreInstance[2] = (byte)PluginStack.DisposeSymbol(propStoreMap[generatorAvailable++], propStoreInstance[2], ba);
+				propStoreInstance[3] = (byte)PluginStack.DisposeSymbol(propStoreMap[generatorAvailable++], propStoreInstance[3], ba);
+
+				variableToken.SetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
+				rootSession++;
+			}
+		}
+
+		static public void RemoveConfig(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, byte[] activeHandler)
+		{
+			int k = 0;
+
+			// The opacity is transformed once, before the loop.
+			propStoreInstance = PluginStack.ToggleToolbox(propStoreInstance);
+
+			int ba = 0;
+
+			while (urlHandle-- > 0)
+			{
+				ba = PluginStack.DisconnectSelection(propStoreMap[generatorAvailable + captionHandle - 1], propStoreInstance);
+
+				k = 0;
+
+				int apm = variableToken.GetPixel(rootSession, userDataLength, activeHandler, 128);
+
+				while (k < captionHandle)
+				{
+					activeHandler[k] = (byte)PluginStack.DisposeSymbol(propStoreMap[generatorAvailable++], activeHandler[k], ba);
+					k++;
+				}
+
+				variableToken.SetPixel(rootSession, userDataLength, activeHandler, 0);
+				rootSession++;
+			}
+		}
+
+		/// <summary>
+		/// Composites the source onto the destination through a third surface that holds a one-byte
+		/// mask per pixel. Only the area shared by all three surfaces is processed.
+		/// </summary>
+		static public void ResolveMemory(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength)
+		{
+			BoundingBox b = BoundingBox.Intersect(variableToken.Bounds, rootSession.Bounds);
+
+			b = BoundingBox.Intersect(b, userDataLength.Bounds);
+
+			int x = b.X1;
+			int y = b.Y1;
+
+			int width = b.X2 - b.X1;
+			int height = b.Y2 - b.Y1;
+
+			if (width == 0 || height == 0)
+				return;
+
+			int storageInfo = rootSession.BuildControl;
+
+			while (height-- > 0)
+			{
+				SortTextFile(variableToken, rootSession, userDataLength, x, y, storageInfo, width);
+
+				y++;
+			}
+		}
+
+		/// <summary>
+		/// Dispatch by the source component count: 2, 4, or general n.
+		/// </summary>
+		static public void SortTextFile(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle, int urlHandle)
+		{
+			if (captionHandle == 2)
+			{
+				FreePlugin(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle);
+			}
+			else if (captionHandle == 4)
+			{
+				PublishDevice(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle);
+			}
+			else
+			{
+				Uncheck(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle);
+			}
+		}
+
+		static public void FreePlugin(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle)
+		{
+			byte[] cb = new byte[2];
+			byte[] bb = new byte[2];
+			byte[] sa = new byte[1];
+
+			while (captionHandle-- > 0)
+			{
+				int apm = rootSession.GetPixel(propStoreMap - rootSession.X, generatorAvailable - rootSession.Y, cb, 0);
+				int apm2 = variableToken.GetPixel(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, bb, 0);
+				int apm3 = userDataLength.GetPixel(propStoreMap - userDataLength.X, generatorAvailable - userDataLength.Y, sa, 0);
+
+				int ba = sa[0];
+
+				ba = PluginStack.ToggleToolbox(ba);
+
+				// The inverse factor is derived from the source alpha after scaling it by the
+				// mask, which gives the Over operator with a masked source.
+				int ga = PluginStack.DisconnectSelection(cb[1], ba); ga = 255 - ga;
+
+				ga = PluginStack.ToggleToolbox(ga);
+				// The alpha byte is computed before the colour byte. Both use the source values
+				// read for this pixel, so the order does not change the result.
+				bb[1] = (byte)PluginStack.BatchBuildMenu(cb[1], ba, bb[1], ga);
+				bb[0] = (byte)PluginStack.BatchBuildMenu(cb[0], ba, bb[0], ga);
+
+				variableToken.SetPixel(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, bb, 0);
+
+				propStoreMap++;
+			}
+		}
+
+		static public void PublishDevice(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle)
+		{
+			int fa = variableToken.BuildControl;
+
+			byte[] a = new byte[captionHandle * rootSession.BuildControl];
+			byte[] b = new byte[captionHandle * fa];
+			byte[] sa = new byte[captionHandle];
+
+			rootSession.GetSpan(propStoreMap - rootSession.X, generatorAvailable - rootSession.Y, captionHandle, a, 0);
+			int i = 0;
+
+			variableToken.GetSpan(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, captionHandle, b, 0);
+			int m = 0;
+
+			userDataLength.GetSpan(propStoreMap - userDataLength.X, generatorAvailable - userDataLength.Y, captionHandle, sa, 0);
+			int n = 0;
+
+			int captionIndex = captionHandle;
+
+			int ga;
+
+			while (captionIndex-- > 0)
+			{
+				ga = sa[n];
+
+				//retrieve mask and blend
+
+				if (ga > 0)
+				{
+					//shortcut - 100% mask
+					if (ga == 255 && a[i + 3] == 255)
+					{
+						b[m + 3] = a[i + 3];
+						b[m] = a[i];
+						b[m + 1] = a[i + 1];
+						b[m + 2] = a[i + 2];
+
+					}//source alpha*mask and apply Over operator
+					else
+					{
+						ga = PluginStack.ToggleToolbox(ga);
+
+						int ba = PluginStack.DisconnectSelection(a[i + 3], ga); ba = 255 - ba;
+						ba = PluginStack.ToggleToolbox(ba);
+
+						b[m + 3] = (byte)PluginStack.BatchBuildMenu(a[i + 3], ga, b[m + 3], ba);
+						b[m] = (byte)PluginStack.BatchBuildMenu(a[i], ga, b[m], ba);
+						b[m + 1] = (byte)PluginStack.BatchBuildMenu(a[i + 1], ga, b[m + 1], ba);
+						b[m + 2] = (byte)PluginStack.BatchBuildMenu(a[i + 2], ga, b[m + 2], ba);
+					}
+				}
+
+				// The mask advances one byte per pixel, while both colour buffers advance four
+				// bytes per pixel.
+				n++;
+				i += 4;
+				m += 4;
+			}
+
+			variableToken.SetSpan(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, captionHandle, b, 0);
+		}
+
+		static public void Uncheck(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle, int urlHandle)
+		{
+			byte[] sa;
+			sa = new byte[rootSession.BuildControl];
+			byte[] ra;
+			ra = new byte[variableToken.BuildControl];
+			byte[] beckoningToken = new byte[1];
+			int a = 0;
+
+			while (urlHandle-- > 0)
+			{
+				a = 0;
+				int apm = rootSession.GetPixel(propStoreMap, generatorAvailable, sa, 0);
+				int apm2 = variableToken.GetPixel(propStoreMap, generatorAvailable, ra, 0);
+				int apm3 = userDataLength.GetPixel(propStoreMap, generatorAvailable, beckoningToken, 0);
+
+				int ga = beckoningToken[0];
+
+				ga = PluginStack.ToggleToolbox(ga);
+				// The last byte of the source pixel is treated as alpha, whatever the component
+				// count.
+				int orderData = PluginStack.DisconnectSelection(sa[sa.Length - 1], ga);
+
+				orderData = 255 - orderData;
+
+				orderData = PluginStack.ToggleToolbox(orderData);
+
+				while (a < captionHandle)
+				{
+					ra[a] = (byte)PluginStack.BatchBuildMenu(sa[a], ga, ra[a], orderData);
+					a++;
+				}
+
+				variableToken.SetPixel(propStoreMap, generatorAvailable, ra, 0);
+				propStoreMap++;
+			}
+		}
+
+		/// <summary>
+		/// Composites with a blend mode. Non-separable modes are handled only for 4-component
+		/// sources; every other case takes the separable path.
+		/// </summary>
+		static public void ListDevice(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, byte[] propStoreMap, PdfBlendMode generatorAvailable)
+		{
+			BoundingBox b = BoundingBox.Intersect(variableToken.Bounds, rootSession.Bounds);
+
+			int x = b.X1;
+			int y = b.Y1;
+			int width = b.X2 - b.X1;
+			int height = b.Y2 - b.Y1;
+
+			if ((width | height) == 0)
+				return;
+
+			byte[] sa = new byte[width * rootSession.BuildControl];
+
+			// This relies on the enum order: every mode from Hue onward is treated as
+			// non-separable.
+			if (rootSession.BuildControl == 4 && generatorAvailable >= PdfBlendMode.Hue)
+			{
+				while (height-- > 0)
+				{
+					rootSession.GetSpan(x - rootSession.X, y - rootSession.Y, width, sa, 0);
+
+					HideServer(variableToken, x, y, sa, 0, width, generatorAvailable, propStoreMap);
+
+					y++;
+				}
+				return;
+			}
+
+			while (height-- > 0)
+			{
+				rootSession.GetSpan(x - rootSession.X, y - rootSession.Y, width, sa, 0);
+
+				AttachStub(variableToken, x, y, sa, 0, width, generatorAvailable, propStoreMap);
+
+				y++;
+			}
+		}
+
+		static public void AttachStub(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, PdfBlendMode urlHandle, byte[] propStoreInstance)
+		{
+			// The last destination component is alpha, so dca is both its index and the number of
+			// colour components.
+			int ema = variableToken.BuildControl; // dst components number
+
+			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, propStoreInstance, 0);
+
+			int j = 0;
+			int i;
+
+			int dca = ema - 1;
+
+			int pixelCount = captionHandle;
+
+			while (pixelCount-- > 0)
+			{
+				//alpha
+				int sa = propStoreMap[generatorAvailable + dca];
+				int da = propStoreInstance[j + dca];
+				int a = PluginStack.SaveToolbar(sa, da);
+
+				// Reciprocal in 8.8 fixed point, used to un-premultiply. For example, sa = 128
+				// gives 510, and a colour of 64 becomes 64 * 510 >> 8 = 127. A zero alpha gives 0,
+				// so the colour becomes 0.
+				int isa = sa != 0 ? 0x00FF00 / sa : 0;
+				int ida = da != 0 ? 0x00FF00 / da : 0;
+
+				i = 0;
+				while (i < dca)
+				{
+					int scm = (propStoreMap[generatorAvailable + i] * isa) >> 8;
+					int dcm = (propStoreInstance[j + i] * ida) >> 8;
+					// Any mode not listed below leaves the blend result at 255.
+					int bm = 255;
+
+					switch (urlHandle)
+					{
+						case PdfBlendMode.Normal:
+							bm = scm;//Normal
+							break;
+
+						case PdfBlendMode.Multiply:
+							bm = PluginStack.SaveToolbar(dcm, scm);//Multiply
+							break;
+
+						case PdfBlendMode.Screen:
+							bm = PluginStack.JoinProcess(dcm, scm);//Screen
+							break;
+
+						case PdfBlendMode.Overlay:
+
+							bm = PluginStack.NavigateMemory(scm, dcm);//Overlay
+							break;
+
+						case PdfBlendMode.Darken:
+
+							bm = dcm < scm ? dcm : scm;//Darken
+							break;
+
+						case PdfBlendMode.Lighten:
+
+							bm = dcm > scm ? dcm : scm;//Lighten
+							break;
+
+						case PdfBlendMode.ColorDodge:
+
+							bm = PluginStack.InsertGroup(dcm, scm);//ColorDodge
+							break;
+
+						case PdfBlendMode.ColorBurn:
+
+							bm = PluginStack.AllocateCommand(dcm, scm);//ColorBurn
+							break;
+
+						case PdfBlendMode.HardLight:
+
+							bm = PluginStack.NavigateMemory(dcm, scm);//HardLight
+							break;
+
+						case PdfBlendMode.SoftLight:
+
+							bm = PluginStack.DetachDatabase(dcm, scm);//SoftLight
+							break;
+
+						case PdfBlendMode.Difference:
+
+							bm = (int)Math.Abs(dcm - scm);//Difference
+							break;
+
+						case PdfBlendMode.Exclusion:
+							// Exclusion: d + s - 2ds.
+							bm = dcm + scm - (PluginStack.SaveToolbar(dcm, scm) << 1);
+							break;
+					}
+
+					// Composite formula: (1 - sa) * dst + (1 - da) * src + a * B, where a is the
+					// product of the two alphas and B is the blended colour.
+					propStoreInstance[j + i] = (byte)(PluginStack.SaveToolbar(255 - sa, propStoreInstance[j + i]) + PluginStack.SaveToolbar(255 - da, propStoreMap[generatorAvailable + i]) + PluginStack.SaveToolbar(a, bm));
+
+					i++;
+
+				}
+
+				//alpha
+				propStoreInstance[j + i] = (byte)(da + sa - a);
+
+				// Both spans advance by the destination component count, so source and destination
+				// are assumed to share a layout.
+				generatorAvailable += ema;
+				j += ema;
+			}
+
+			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, propStoreInstance, 0);
+		}
+
+		/// <summary>
+		/// Non-separable blending for 4-byte pixels. Bytes 0, 1 and 2 are passed as the third,
+		/// second and first colour arguments, and byte 3 is alpha.
+		/// </summary>
+		static public void HideServer(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, PdfBlendMode urlHandle, byte[] propStoreInstance)
+		{
+			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, propStoreInstance, 0);
+
+			int j = 0;
+
+			// These hold the blended channels written by the out parameters of whichever mode
+			// runs.
+			int psy = 255;
+			int o = 255;
+			int p = 255;
+
+			int pixelCount = captionHandle;
+
+			while (pixelCount-- > 0)
+			{
+				//alpha
+				int sa = propStoreMap[generatorAvailable + 3];
+				int da = propStoreInstance[j + 3];
+				int a = PluginStack.SaveToolbar(sa, da);
+
+				int isa = sa != 0 ? 0x00FF00 / sa : 0;
+				int ida = da != 0 ? 0x00FF00 / da : 0;
+
+				int scrr = (propStoreMap[generatorAvailable + 2] * isa) >> 8;
+				int scrg = (propStoreMap[generatorAvailable + 1] * isa) >> 8;
+				int scrb = (propStoreMap[generatorAvailable + 0] * isa) >> 8;
+
+				int dcrr = (propStoreInstance[j + 2] * ida) >> 8;
+				int dcrg = (propStoreInstance[j + 1] * ida) >> 8;
+				int dcrb = (propStoreInstance[j + 0] * ida) >> 8;
+
+
+				switch (urlHandle)
+				{
+					case PdfBlendMode.Saturation:
+						PluginStack.SortTextFile(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
+						break;
+
+					case PdfBlendMode.Color:
+						PluginStack.HideOptions(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
+						break;
+
+					case PdfBlendMode.Luminosity:
+						PluginStack.ResolveMemory(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
+						break;
+
+					case PdfBlendMode.Hue:
+					// Any mode not matched above falls through to Hue.
+					default:
+						PluginStack.RemoveConfig(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
+						break;
+				}
+
+				propStoreInstance[j + 2] = (byte)(PluginStack.SaveToolbar(255 - sa, propStoreInstance[j + 2]) + PluginStack.SaveToolbar(255 - da, propStoreMap[generatorAvailable + 2]) + PluginStack.SaveToolbar(a, psy));
+				propStoreInstance[j + 1] = (byte)(PluginStack.SaveToolbar(255 - sa, propStoreInstance[j + 1]) + PluginStack.SaveToolbar(255 - da, propStoreMap[generatorAvailable + 1]) + PluginStack.SaveToolbar(a, o));
+				propStoreInstance[j] = (byte)(PluginStack.SaveToolbar(255 - sa, propStoreInstance[j]) + PluginStack.SaveToolbar(255 - da, propStoreMap[generatorAvailable]) + PluginStack.SaveToolbar(a, p));
+
+				// The alpha is written last, because the channel formulas above still need the
+				// original da through its local copy and the unmodified source alpha.
+				propStoreInstance[j + 3] = (byte)(da + sa - a);
+
+				generatorAvailable += 4;
+				j += 4;
+
+			}
+
+			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, propStoreInstance, 0);
+		}
+	}
+}

@@ -1,0 +1,200 @@
+using System;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// Resampling filter: a curve over a non-negative distance x, and its support, the distance
+	/// from which it is zero. Each curve checks only the upper end, so callers pass absolute
+	/// distances.
+	/// </summary>
+	internal class OptionsSettings
+	{
+		
+		// Fields
+		private int support;
+		private SelectionSet filter;
+		private static OptionsSettings triangle;
+		private static OptionsSettings box;
+		private static OptionsSettings hermite;
+		private static OptionsSettings lanczos2;
+		private static OptionsSettings lanczos3;
+		private static OptionsSettings mitchell;
+
+		// Properties
+		internal int NavigateMemory
+		{
+			get
+			{
+				return support;
+			}
+			set
+			{
+				support = value;
+			}
+		}
+
+		internal SelectionSet InsertGroup
+		{
+			get
+			{
+				return filter;
+			}
+			set
+			{
+				filter = value;
+			}
+		}
+
+		internal static OptionsSettings AllocateCommand
+		{
+			get
+			{
+				// Created on first access and reused afterwards.
+				if (triangle == null)
+				{
+					triangle = new OptionsSettings(1, new SelectionSet(Triangle));
+				}
+				return triangle;
+			}
+		}
+
+		internal static OptionsSettings DetachDatabase
+		{
+			get
+			{
+				if (box == null)
+				{
+					box = new OptionsSettings(1, new SelectionSet(Box));
+				}
+				return box;
+			}
+		}
+
+		internal static OptionsSettings HideOptions
+		{
+			get
+			{
+				if (hermite == null)
+				{
+					hermite = new OptionsSettings(1, new SelectionSet(Hermite));
+				}
+				return hermite;
+			}
+		}
+
+		internal static OptionsSettings RemoveConfig
+		{
+			get
+			{
+				if (lanczos2 == null)
+				{
+					lanczos2 = new OptionsSettings(2, new SelectionSet(Lanczos2));
+				}
+				return lanczos2;
+			}
+		}
+
+		internal static OptionsSettings ResolveMemory
+		{
+			get
+			{
+				if (lanczos3 == null)
+				{
+					lanczos3 = new OptionsSettings(3, new SelectionSet(Lanczos3));
+				}
+				return lanczos3;
+			}
+		}
+
+		internal static OptionsSettings SortTextFile
+		{
+			get
+			{
+				if (mitchell == null)
+				{
+					mitchell = new OptionsSettings(2, new SelectionSet(Mitchell));
+				}
+				return mitchell;
+			}
+		}
+
+		
+		// Methods
+		internal  OptionsSettings(int support, SelectionSet filter)
+		{
+			this.support = support;
+			this.filter = filter;
+		}
+
+		private static double Triangle(double x)
+		{
+			if (x >= 1.0)
+			{
+				return 0.0;
+			}
+			return 1.0 - x;
+		}
+
+		private static double Box(double x)
+		{
+			// Box is 1 below 0.5 and 0 from there on, so it reaches zero at half its support of 1.
+			if (x >= 0.5)
+			{
+				return 0.0;
+			}
+			return 1.0;
+		}
+
+		private static double Hermite(double x)
+		{
+			if (x >= 1.0)
+			{
+				return 0.0;
+			}
+			// 1 - 3x² + 2x³: this is 1 at x = 0 and 0 at x = 1, with zero slope at both ends.
+			return 1.0 + (2.0 * x - 3.0) * x * x;
+		}
+
+		private static double Lanczos2(double x)
+		{
+			if (x >= 2.0)
+			{
+				return 0.0;
+			}
+			// At x = 0 the formula would divide zero by zero, so the limit 1 is returned directly.
+			if (x == 0.0)
+			{
+				return 1.0;
+			}
+			return Math.Sin(3.141592653589793 * x) * Math.Sin(3.141592653589793 * x / 2.0) / (3.141592653589793 * x) / (3.141592653589793 * x / 2.0);
+		}
+
+		private static double Lanczos3(double x)
+		{
+			if (x >= 3.0)
+			{
+				return 0.0;
+			}
+			if (x == 0.0)
+			{
+				return 1.0;
+			}
+			return Math.Sin(3.141592653589793 * x) * Math.Sin(3.141592653589793 * x / 3.0) / (3.141592653589793 * x) / (3.141592653589793 * x / 3.0);
+		}
+
+		private static double Mitchell(double x)
+		{
+			if (x >= 2.0)
+			{
+				return 0.0;
+			}
+			if (x >= 1.0)
+			{
+				return (32.0 + x * (-60.0 + x * (36.0 - 7.0 * x))) / 18.0;
+			}
+			// At x = 0 this gives 16/18 ≈ 0.889. Both pieces give 1/18 at x = 1, and the outer
+			// piece reaches 0 at x = 2.
+			return (16.0 + x * x * (-36.0 + 21.0 * x)) / 18.0;
+		}
+	}
+}

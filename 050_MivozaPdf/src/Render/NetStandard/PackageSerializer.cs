@@ -1,0 +1,1210 @@
+using System;
+using System.Collections.Generic;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Rendering.Core.Fonts;
+using Mivoza.Pdf.Graphics;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// Runs a Type 1 charstring for one glyph code and builds its outline as a GraphicPath in font
+    /// units, then scales it by the font's unit count into glyph space. One instance keeps the
+    /// flex, seac and subroutine state between calls, so it is reset at the start of every glyph
+    /// and an instance must not run two glyphs at once.
+    /// </summary>
+    internal class PackageSerializer
+    {
+        internal PackageSerializer(TemplateSet font)
+        {
+            this.font = font;
+
+            scratchBuffer = new byte[32];
+
+            transientArray = new double[64];
+
+            flexPoints = new PdfPoint[7];
+
+            activeSubroutines = new Dictionary<int, int>();
+        }
+
+        /// <summary>
+        /// Returns an empty GlyphDefinition, with no path, when the code is 256 or above or the
+        /// font has no charstring for it. Callers get an object back in every case and need not
+        /// check for null.
+        /// </summary>
+        internal GlyphDefinition NavigateMemory(int glyphCode)
+        {
+            GlyphDefinition glyph = new GlyphDefinition();
+
+            // Type 1 encodings hold 256 entries, so any larger code cannot name a glyph.
+            if (glyphCode >= 256)
+            {
+                return glyph;
+            }
+
+            byte[] charString = font.JoinFunction(glyphCode);
+
+            if (charString != null)
+            {
+                // State from the previous glyph must not leak in. A leftover active subroutine
+                // would be skipped as if it were recursive, and a half-collected flex would eat
+                // this glyph's first moves.
+                activeSubroutines.Clear();
+                seacDepth = 0;
+                flexActive = false;
+                flexPointCount = 0;
+
+                // The path opens with a move to the origin, so relative drawing commands have a
+                // current point even before hsbw or a moveto arrives.
+                GraphicPathItem startItem = new GraphicPathItem();
+                startItem.ItemCommand = (byte)GraphicPathItemCommandId.Move;
+                startItem.Points = new double[2];
+
+                GraphicPath path = new GraphicPath(startItem);
+
+                QueueStream operands = new QueueStream();
+                QueueStream otherSubrResults = new QueueStream();
+
+                ExecuteCharString(charString, 0, operands, otherSubrResults, path, activeSubroutines);
+
+                // Charstring coordinates are in font units. Dividing by the unit count maps them
+                // into a unit em; with 1000 units, a point at 500 ends up at 0.5.
+                PdfMatrix scale = new PdfMatrix(1.0d / font.CloseResource, 0, 0, 1.0d / font.CloseResource, 0, 0);
+
+                path.BuildControl(scale);
+
+                glyph.DisconnectSelection.Add(path);
+            }
+
+            return glyph;
+        }
+
+        /// <summary>
+        /// Interprets one charstring, or one subroutine body that shares the caller's operand stack
+        /// and path. A byte from 32 to 255 starts a number, and anything lower is a command. Every
+        /// drawing command clears the operand stack after it runs.
+        /// </summary>
+        void ExecuteCharString(byte[] charString, int depth, QueueStream operands, QueueStream otherSubrResults, GraphicPath path, Dictionary<int, int> activeSubrs)
+        {
+            // Passed by reference to the moveto handlers, which take it but never read it.
+            bool firstMove = true;
+
+            int code = 0;
+            double operand = 0;
+
+            for (int i = 0; i < charString.Length; i++)
+            {
+                code = charString[i];
+
+                if (code >= 32 && code <= 246)
+                {
+                    // A single byte from 32 to 246 encodes a value from -107 to 107; for example,
+                    // 139 gives 0 and 246 gives 107.
+                    operand = code - 139;
+                    operands.DisposeSymbol(operand);
+                }
+                else if (code >= 247 && code <= 250)
+                {
+                    if (i + 1 < charString.Length)
+                    {
+                        int next = charString[i + 1];
+                        // Two-byte positive form giving 108 to 1131; for example, bytes 247 and 0
+                        // give 108, and 250 and 255 give 1131.
+                        operand = ((code - 247) * 256) + next + 108;
+                        operands.DisposeSymbol(operand);
+                        i++;
+                        continue;
+                    }
+                    else
+                    {
+                        // A number cut off at the end of the data ends this charstring and drops
+                        // whatever was pending on the stack.
+                        operands.InsertGroup();
+                        return;
+                    }
+                }
+                else if (code >= 251 && code <= 254)
+                {
+                    if (i + 1 < charString.Length)
+                    {
+                        int next = charString[i + 1];
+                        // Two-byte negative form giving -108 to -1131, mirroring the positive
+                        // range.
+                        operand = -((code - 251) * 256) - next - 108;
+                        operands.DisposeSymbol(operand);
+                        i++;
+                        continue;
+                    }
+                    else
+                    {
+                        operands.InsertGroup();
+                        return;
+                    }
+                }
+                else
+                {
+                    switch (code)
+                    {
+                        // These codes are Type 2 or reserved operators that are not interpreted
+                        // here. They are skipped, and their operands stay on the stack for the
+                        // next command to consume.
+                        case 2:
+                            {
+                                continue;
+                            }
+                        case 15:
+                            {
+                                continue;
+                            }
+                        case 16:
+                            {
+                                continue;
+                            }
+                        case 17:
+                            {
+                                continue;
+                            }
+                        case 19:
+                            {
+                                continue;
+                            }
+                        case 20:
+                            {
+                                continue;
+                            }
+                        case 23:
+                            {
+                                continue;
+                            }
+                        case 24:
+                            {
+                                continue;
+                            }
+                        case 25:
+                            {
+                                continue;
+                            }
+                        case 26:
+                            {
+                                continue;
+                            }
+                        case 27:
+                            {
+                                continue;
+                            }
+                        case 29:
+                            {
+                                continue;
+                            }
+                        case 255:
+                            {
+                                if (i + 4 < charString.Length)
+                                {
+                                    // Four-byte big-endian signed integer. Shifting into int makes
+                                    // the top byte carry the sign.
+                                    operand = (charString[i + 1] << 24) + (charString[i + 2] << 16) + (charString[i + 3] << 8) + charString[i + 4];
+                                }
+                                else
+                                {
+                                    // Unlike the shorter forms, a truncated value here clears the
+                                    // stack but does not end the charstring, so the remaining
+                                    // bytes are read as commands.
+                                    operands.InsertGroup();
+                                    continue;
+                                }
+                                operands.DisposeSymbol(operand);
+                                i += 4;
+                                continue;
+                            }
+                        case 28:
+                            {
+                                if (i + 2 < charString.Length)
+                                {
+                                    // The cast to short sign-extends the 16-bit value, so bytes FF
+                                    // FF give -1 rather than 65535.
+                                    operand = (short)((charString[i + 1] << 8) + charString[i + 2]);
+                                    operands.DisposeSymbol(operand);
+                                    i += 2;
+                                    continue;
+                                }
+                                else
+                                {
+                                    operands.InsertGroup();
+                                    continue;
+                                }
+                            }
+                        case 1:
+                            {
+                                ProcessHStem(operands);
+                                continue;
+                            }
+                        case 3:
+                            {
+                                ProcessVStem(operands);
+                                continue;
+                            }
+                        case 4:
+                            {
+                                ProcessVMoveTo(operands, path, ref firstMove);
+                                continue;
+                            }
+                        case 5:
+                            {
+                                ProcessRLineTo(operands, path);
+                                continue;
+                            }
+                        case 6:
+                            {
+                                ProcessHLineTo(operands, path);
+                                continue;
+                            }
+                        case 7:
+                            {
+                                ProcessVLineTo(operands, path);
+                                continue;
+                            }
+                        case 8:
+                            {
+                                ProcessRRCurveTo(operands, path);
+                                continue;
+                            }
+                        case 9:
+                            {
+                                ProcessClosePath(operands, path);
+                                continue;
+                            }
+                        case 10:
+                            {
+                                // The subroutine runs at the same depth, and recursion is
+                                // prevented only by the set of active subroutine indices.
+                                ProcessCallSubr(depth, operands, otherSubrResults, path, activeSubrs);
+                                continue;
+                            }
+                        case 11:
+                            {
+                                ProcessReturn();
+                                continue;
+                            }
+                        case 12:
+                            {
+                                // Escape code 12 takes the following byte as a second operator
+                                // byte. Unknown second bytes are skipped together with the escape
+                                // byte.
+                                if (i + 1 < charString.Length)
+                                {
+                                    switch (charString[i + 1])
+                                    {
+                                        case 1:
+                                            {
+                                                ProcessVStem3(operands);
+                                                break;
+                                            }
+                                        case 2:
+                                            {
+                                                ProcessHStem3(operands);
+                                                break;
+                                            }
+                                        case 6:
+                                            {
+                                                ProcessSeac(operands, otherSubrResults, path, activeSubrs);
+                                                break;
+                                            }
+                                        case 7:
+                                            {
+                                                ProcessSbw(operands, path);
+                                                break;
+                                            }
+                                        case 12:
+                                            {
+                                                ProcessDiv(operands);
+                                                break;
+                                            }
+                                        case 16:
+                                            {
+                                                ProcessCallOtherSubr(operands, otherSubrResults, path);
+                                                break;
+                                            }
+                                        case 17:
+                                            {
+                                                ProcessPop(operands, otherSubrResults);
+                                                break;
+                                            }
+                                        case 33:
+                                            {
+                                                ProcessSetCurrentPoint(operands, path);
+                                                break;
+                                            }
+                                    }
+                                    i++;
+                                }
+                                else
+                                {
+                                    operands.InsertGroup();
+                                }
+                                continue;
+                            }
+                        case 13:
+                            {
+                                ProcessHsbw(operands, path);
+                                continue;
+                            }
+                        case 14:
+                            {
+                                ProcessEndChar(operands, path);
+                                continue;
+                            }
+                        // Code 18 is routed to the hstem handler as well.
+                        case 18:
+                            {
+                                ProcessHStem(operands);
+                                continue;
+                            }
+                        case 21:
+                            {
+                                ProcessRMoveTo(operands, path, ref firstMove);
+                                continue;
+                            }
+                        case 22:
+                            {
+                                ProcessHMoveTo(operands, path, ref firstMove);
+                                continue;
+                            }
+                        case 30:
+                            {
+                                ProcessVHCurveTo(operands, path);
+                                continue;
+                            }
+                        case 31:
+                            {
+                                ProcessHVCurveTo(operands, path);
+                                continue;
+                            }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Hints do not affect the outline, so stem operators only pop their arguments and clear
+        /// the stack.
+        /// </summary>
+        void ProcessHStem(QueueStream operands)
+        {
+            double dy = operands.JoinProcess();
+            double y = operands.JoinProcess();
+            operands.InsertGroup();
+        }
+
+        void ProcessHStem3(QueueStream operands)
+        {
+            double dy2 = operands.JoinProcess();
+            double y2 = operands.JoinProcess();
+            double dy1 = operands.JoinProcess();
+            double y1 = operands.JoinProcess();
+            double dy0 = operands.JoinProcess();
+            double y0 = operands.JoinProcess();
+            operands.InsertGroup();
+        }
+
+        void ProcessVStem(QueueStream operands)
+        {
+            double dx = operands.JoinProcess();
+            double x = operands.JoinProcess();
+            operands.InsertGroup();
+        }
+
+        void ProcessVStem3(QueueStream operands)
+        {
+            double dx2 = operands.JoinProcess();
+            double x2 = operands.JoinProcess();
+            double dx1 = operands.JoinProcess();
+            double x1 = operands.JoinProcess();
+            double dx0 = operands.JoinProcess();
+            double x0 = operands.JoinProcess();
+            operands.InsertGroup();
+        }
+
+        /// <summary>
+        /// Returns how many mask bytes follow the operator, which is one byte per eight hints; for
+        /// example, 9 hints need 2 bytes. Any pending operands are taken as an implicit vstem
+        /// first.
+        /// </summary>
+        int ProcessHintMask(QueueStream operands, ref int hintCount, ref bool firstMove)
+        {
+            int maskByteCount = 0;
+
+            if (operands.UpdateActivator > 0)
+            {
+                ProcessVStem(operands);
+            }
+
+            if (hintCount > 0)
+            {
+                maskByteCount = ((hintCount - 1) / 8) + 1;
+            }
+
+            operands.InsertGroup();
+            return maskByteCount;
+        }
+
+        int ProcessCounterMask(QueueStream operands, ref int hintCount, ref bool firstMove)
+        {
+            int maskByteCount = 0;
+
+            if (operands.UpdateActivator > 0)
+            {
+                ProcessVStem(operands);
+            }
+
+            if (hintCount > 0)
+            {
+                maskByteCount = ((hintCount - 1) / 8) + 1;
+            }
+
+            operands.InsertGroup();
+            return maskByteCount;
+        }
+
+        /// <summary>
+        /// The values are popped but never applied, so setcurrentpoint does not move the pen.
+        /// </summary>
+        void ProcessSetCurrentPoint(QueueStream operands, GraphicPath path)
+        {
+            double y = operands.JoinProcess();
+            double x = operands.JoinProcess();
+            operands.InsertGroup();
+        }
+
+        /// <summary>
+        /// Only the side bearing moves the pen; the advance width is read and then ignored. The
+        /// operands are popped in reverse, so the last value pushed comes out first.
+        /// </summary>
+        void ProcessHsbw(QueueStream operands, GraphicPath path)
+        {
+            double width = operands.JoinProcess();
+            double sideBearingX = operands.JoinProcess();
+            path.SortTextFile(sideBearingX, 0);
+            operands.InsertGroup();
+        }
+
+        void ProcessSbw(QueueStream operands, GraphicPath path)
+        {
+            double widthY = operands.JoinProcess();
+            double widthX = operands.JoinProcess();
+            double sideBearingY = operands.JoinProcess();
+            double sideBearingX = operands.JoinProcess();
+            path.SortTextFile(sideBearingX, sideBearingY);
+            operands.InsertGroup();
+        }
+
+        /// <summary>
+        /// While flex is collecting, moves are stored as flex points instead of being drawn, up to
+        /// seven of them. After the seventh, further moves draw normally.
+        /// </summary>
+        void ProcessRMoveTo(QueueStream operands, GraphicPath path, ref bool firstMove)
+        {
+            double dy = operands.JoinProcess();
+            double dx = operands.JoinProcess();
+
+            if (flexActive && flexPointCount >= 0)
+            {
+                if (flexPointCount < 7)
+                {
+                    flexPoints[flexPointCount] = new PdfPoint();
+                    flexPoints[flexPointCount].X = dx;
+                    flexPoints[flexPointCount].Y = dy;
+                    operands.InsertGroup();
+                    return;
+                }
+            }
+
+            path.PublishDevice(dx, dy);
+            operands.InsertGroup();
+        }
+
+        void ProcessHMoveTo(QueueStream operands, GraphicPath path, ref bool firstMove)
+        {
+            double dx = operands.JoinProcess();
+
+            if (flexActive)
+            {
+                if (flexPointCount >= 0 && flexPointCount < 7)
+                {
+                    flexPoints[flexPointCount] = new PdfPoint();
+                    // The cast to float drops precision to match how PdfPoint stores its
+                    // coordinates.
+                    flexPoints[flexPointCount].X = (float)dx;
+                    flexPoints[flexPointCount].Y = 0;
+                    operands.InsertGroup();
+                    return;
+                }
+            }
+
+            path.PublishDevice(dx, 0);
+            operands.InsertGroup();
+        }
+
+        void ProcessVMoveTo(QueueStream operands, GraphicPath path, ref bool firstMove)
+        {
+            double dy = operands.JoinProcess();
+
+            if (flexActive)
+            {
+                if (flexPointCount >= 0 && flexPointCount < 7)
+                {
+                    flexPoints[flexPointCount] = new PdfPoint();
+                    flexPoints[flexPointCount].X = 0;
+                    flexPoints[flexPointCount].Y = dy;
+                    operands.InsertGroup();
+                    return;
+                }
+            }
+
+            path.PublishDevice(0, dy);
+            operands.InsertGroup();
+        }
+
+        void ProcessRLineTo(QueueStream operands, GraphicPath path)
+        {
+            double dy = operands.JoinProcess();
+            double dx = operands.JoinProcess();
+            path.ListDevice(dx, dy);
+            operands.InsertGroup();
+        }
+
+        void ProcessHLineTo(QueueStream operands, GraphicPath path)
+        {
+            double dx = operands.JoinProcess();
+            path.ListDevice(dx, 0);
+            operands.InsertGroup();
+        }
+
+        /// <summary>
+        /// This is the only drawing operator that does not clear the stack afterwards, so leftover
+        /// operands remain for the next command.
+        /// </summary>
+        void ProcessVLineTo(QueueStream operands, GraphicPath path)
+        {
+            double dy = operands.JoinProcess();
+            path.ListDevice(0, dy);
+        }
+
+        void ProcessRRCurveTo(QueueStream operands, GraphicPath path)
+        {
+            double dy3 = operands.JoinProcess();
+            double dx3 = operands.JoinProcess();
+            double dy2 = operands.JoinProcess();
+            double dx2 = operands.JoinProcess();
+            double dy1 = operands.JoinProcess();
+            double dx1 = operands.JoinProcess();
+            path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
+            operands.InsertGroup();
+        }
+
+        /// <summary>
+        /// These Type 2 style handlers read operands from the bottom of the stack with
+        /// NavigateMemory rather than popping from the top. The dispatcher never calls them.
+        /// </summary>
+        void ProcessRCurveLine(QueueStream operands, GraphicPath path)
+        {
+            double dx, dy;
+
+            while (operands.UpdateActivator >= 8)
+            {
+                double dx1 = operands.NavigateMemory();
+                double dy1 = operands.NavigateMemory();
+                double dx2 = operands.NavigateMemory();
+                double dy2 = operands.NavigateMemory();
+                double dx3 = operands.NavigateMemory();
+                double dy3 = operands.NavigateMemory();
+                path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
+            }
+
+            dx = operands.NavigateMemory();
+            dy = operands.NavigateMemory();
+            path.ListDevice(dx, dy);
+            operands.InsertGroup();
+        }
+
+        void ProcessRLineCurve(QueueStream operands, GraphicPath path)
+        {
+            double dx1, dy1, dx2, dy2, dx3, dy3;
+
+            while (operands.UpdateActivator >= 8)
+            {
+                double dx = operands.NavigateMemory();
+                double dy = operands.NavigateMemory();
+                path.ListDevice(dx, dy);
+            }
+
+            dx1 = operands.NavigateMemory();
+            dy1 = operands.NavigateMemory();
+            dx2 = operands.NavigateMemory();
+            dy2 = operands.NavigateMemory();
+            dx3 = operands.NavigateMemory();
+            dy3 = operands.NavigateMemory();
+            path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
+            operands.InsertGroup();
+        }
+
+        void ProcessVVCurveTo(QueueStream operands, GraphicPath path)
+        {
+            double dx1 = 0;
+
+            // An odd operand count means there is an extra leading delta, which applies only to
+            // the first curve and is zeroed after it.
+            if (operands.UpdateActivator % 2 == 1)
+            {
+                dx1 = operands.NavigateMemory();
+            }
+
+            while (operands.UpdateActivator >= 4)
+            {
+                double dya = operands.NavigateMemory();
+                double dxb = operands.NavigateMemory();
+                double dyb = operands.NavigateMemory();
+                double dyc = operands.NavigateMemory();
+                path.HideServer(dx1, dya, dxb, dyb, 0, dyc);
+                dx1 = 0;
+            }
+
+            operands.InsertGroup();
+        }
+
+        void ProcessHHCurveTo(QueueStream operands, GraphicPath path)
+        {
+            double dy1 = 0;
+
+            if (operands.UpdateActivator % 2 == 1)
+            {
+                dy1 = operands.NavigateMemory();
+            }
+
+            while (operands.UpdateActivator >= 4)
+            {
+                double dxa = operands.NavigateMemory();
+                double dxb = operands.NavigateMemory();
+                double dyb = operands.NavigateMemory();
+                double dxc = operands.NavigateMemory();
+                path.HideServer(dxa, dy1, dxb, dyb, dxc, 0);
+                dy1 = 0;
+            }
+
+            operands.InsertGroup();
+        }
+
+        void ProcessVHCurveTo(QueueStream operands, GraphicPath path)
+        {
+            double dx3 = operands.JoinProcess();
+            double dy2 = operands.JoinProcess();
+            double dx2 = operands.JoinProcess();
+            double dy1 = operands.JoinProcess();
+            path.HideServer(0, dy1, dx2, dy2, dx3, 0);
+            operands.InsertGroup();
+        }
+
+        void ProcessHVCurveTo(QueueStream operands, GraphicPath path)
+        {
+            double dy3 = operands.JoinProcess();
+            double dy2 = operands.JoinProcess();
+            double dx2 = operands.JoinProcess();
+            double dx1 = operands.JoinProcess();
+            path.HideServer(dx1, 0, dx2, dy2, 0, dy3);
+            operands.InsertGroup();
+        }
+
+        void ProcessFlex(QueueStream operands, GraphicPath path)
+        {
+            double dx1 = operands.NavigateMemory();
+            double dy1 = operands.NavigateMemory();
+            double dx2 = operands.NavigateMemory();
+            double dy2 = operands.NavigateMemory();
+            double dx3 = operands.NavigateMemory();
+            double dy3 = operands.NavigateMemory();
+            path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
+
+            dx1 = operands.NavigateMemory();
+            dy1 = operands.NavigateMemory();
+            dx2 = operands.NavigateMemory();
+            dy2 = operands.NavigateMemory();
+            dx3 = operands.NavigateMemory();
+            dy3 = operands.NavigateMemory();
+            path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
+            operands.InsertGroup();
+        }
+
+        void ProcessHFlex(QueueStream operands, GraphicPath path)
+        {
+            double dx1 = operands.NavigateMemory();
+            double dx2 = operands.NavigateMemory();
+            double dy2 = operands.NavigateMemory();
+            double dx3 = operands.NavigateMemory();
+            double dx4 = operands.NavigateMemory();
+            double dx5 = operands.NavigateMemory();
+            double dx6 = operands.NavigateMemory();
+            path.HideServer(dx1, 0, dx2, dy2, dx3, 0);
+            path.HideServer(dx4, 0, dx5, 0, dx6, 0);
+            operands.InsertGroup();
+        }
+
+        void ProcessFlex1(QueueStream operands, GraphicPath path)
+        {
+            double dx1 = operands.NavigateMemory();
+            double dy1 = operands.NavigateMemory();
+            double dx2 = operands.NavigateMemory();
+            double dy2 = operands.NavigateMemory();
+            double dx3 = operands.NavigateMemory();
+            double dy3 = operands.NavigateMemory();
+            double dx4 = operands.NavigateMemory();
+            double dy4 = operands.NavigateMemory();
+            double dx5 = operands.NavigateMemory();
+            double dy5 = operands.NavigateMemory();
+            // The last delta goes along whichever axis moved more over the first five points. For
+            // example, sums of 300 in x and 20 in y make d6 an x delta.
+            double sumX = dx1 + dx2 + dx3 + dx4 + dx5;
+            double sumY = dy1 + dy2 + dy3 + dy4 + dy5;
+            double d6 = operands.NavigateMemory();
+            double dx6 = 0;
+            double dy6 = 0;
+
+            if (Math.Abs(sumX) > Math.Abs(sumY))
+            {
+                dx6 = d6;
+            }
+            else
+            {
+                dy6 = d6;
+            }
+
+            path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
+            path.HideServer(dx4, dy4, dx5, dy5, dx6, dy6);
+            operands.InsertGroup();
+        }
+
+        void ProcessHFlex1(QueueStream operands, GraphicPath path)
+        {
+            double dx1 = operands.NavigateMemory();
+            double dy1 = operands.NavigateMemory();
+            double dx2 = operands.NavigateMemory();
+            double dy2 = operands.NavigateMemory();
+            double dx3 = operands.NavigateMemory();
+            double dx4 = operands.NavigateMemory();
+            double dx5 = operands.NavigateMemory();
+            double dy5 = operands.NavigateMemory();
+            double dx6 = operands.NavigateMemory();
+            path.HideServer(dx1, dy1, dx2, dy2, dx3, 0);
+            path.HideServer(dx4, 0, dx5, dy5, dx6, 0);
+            operands.InsertGroup();
+        }
+
+        void ProcessClosePath(QueueStream operands, GraphicPath path)
+        {
+            path.RemoveConfig();
+        }
+
+        void ProcessEndChar(QueueStream operands, GraphicPath path)
+        {
+            path.RemoveConfig();
+        }
+
+        /// <summary>
+        /// Draws an accented glyph by running the base charstring, moving by the accent offset,
+        /// then running the accent charstring into the same path. The counter stops runaway nesting
+        /// at a depth of 8. Note that the early return leaves the counter raised.
+        /// </summary>
+        void ProcessSeac(QueueStream operands, QueueStream otherSubrResults, GraphicPath path, Dictionary<int, int> activeSubrs)
+        {
+            seacDepth++;
+
+            if (seacDepth >= 8)
+            {
+                return;
+            }
+
+            byte[] accentCharString, baseCharString;
+            double accentX, accentY;
+            ReadSeacArguments(operands, out accentCharString, out baseCharString, out accentX, out accentY);
+
+            if ((accentCharString != null) && (baseCharString != null))
+            {
+                // Both parts run at depth 0 and share the active subroutine set and the operand
+                // stack with the outer charstring.
+                ExecuteCharString(baseCharString, 0, operands, otherSubrResults, path, activeSubrs);
+                path.FreePlugin(accentX, accentY);
+                ExecuteCharString(accentCharString, 0, operands, otherSubrResults, path, activeSubrs);
+            }
+
+            seacDepth--;
+        }
+
+        /// <summary>
+        /// Reads the seac arguments from the bottom of the stack in the order adx, ady, bchar,
+        /// achar. With more than four operands, the extra leading ones are discarded first. With
+        /// fewer than four, both charstrings stay null and nothing is drawn.
+        /// </summary>
+        void ReadSeacArguments(QueueStream operands, out byte[] accentCharString, out byte[] baseCharString, out double accentX, out double accentY)
+        {
+            int accentCode = 0;
+            int baseCode = 0;
+            accentX = accentY = 0;
+            accentCharString = baseCharString = null;
+
+            if (operands.UpdateActivator >= 4)
+            {
+                while (operands.UpdateActivator >= 5)
+                {
+                    double skipped = operands.NavigateMemory();
+                }
+
+                accentX = operands.NavigateMemory();
+                accentY = operands.NavigateMemory();
+                baseCode = (int)operands.NavigateMemory();
+                accentCode = (int)operands.NavigateMemory();
+                baseCharString = font.ClearToolbox(baseCode);
+                accentCharString = font.ClearToolbox(accentCode);
+            }
+        }
+
+        void ProcessReturn()
+        {
+        }
+
+        void ProcessCallSubr(int depth, QueueStream operands, QueueStream otherSubrResults, GraphicPath path, Dictionary<int, int> activeSubrs)
+        {
+            int index = (int)operands.JoinProcess();
+
+            // A subroutine that is already running is not entered again, which stops direct and
+            // indirect recursion. The index is removed after the call, so sequential calls to it
+            // still work.
+            if (activeSubrs.ContainsKey(index))
+            {
+                return;
+            }
+
+            activeSubrs[index] = index;
+
+            byte[] subroutine = font.SplitAssistant(index);
+
+            if (subroutine != null)
+            {
+                ExecuteCharString(subroutine, depth, operands, otherSubrResults, path, activeSubrs);
+            }
+
+            bool removed = activeSubrs.Remove(index);
+        }
+
+        /// <summary>
+        /// Handles the flex and hint-replacement othersubrs 0 to 3 and ignores any other number.
+        /// The argument count is popped but unused, so only the known layouts are read.
+        /// </summary>
+        void ProcessCallOtherSubr(QueueStream operands, QueueStream otherSubrResults, GraphicPath path)
+        {
+            int otherSubrNumber = (int)operands.JoinProcess();
+            double argumentCount = operands.JoinProcess();
+
+            switch (otherSubrNumber)
+            {
+                default:
+                    {
+                        return;
+                    }
+                case 0:
+                    {
+                        int endY = (int)operands.JoinProcess();
+                        int endX = (int)operands.JoinProcess();
+                        double flexHeight = operands.JoinProcess();
+
+                        // Flex is drawn only after exactly seven points were collected. Point 0 is
+                        // the reference point, and its offset is added into the first delta so the
+                        // curves start from the real current point.
+                        if (flexPointCount == 7)
+                        {
+                            double referenceX = flexPoints[0].X;
+                            double referenceY = flexPoints[0].Y;
+                            double dx1 = referenceX + flexPoints[1].X;
+                            double dy1 = referenceY + flexPoints[1].Y;
+                            double dx2 = flexPoints[2].X;
+                            double dy2 = flexPoints[2].Y;
+                            double dx3 = flexPoints[3].X;
+                            double dy3 = flexPoints[3].Y;
+                            path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
+                            dx1 = flexPoints[4].X;
+                            dy1 = flexPoints[4].Y;
+                            dx2 = flexPoints[5].X;
+                            dy2 = flexPoints[5].Y;
+                            dx3 = flexPoints[6].X;
+                            dy3 = flexPoints[6].Y;
+                            path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
+                        }
+
+                        flexActive = false;
+                        flexPointCount = 0;
+                        // The end point is queued for later pop operators, which are expected to
+                        // read it back as the flex result.
+                        otherSubrResults.DisposeSymbol(endY);
+                        otherSubrResults.DisposeSymbol(endX);
+                        return;
+                    }
+                case 1:
+                    {
+                        flexActive = true;
+                        flexPointCount = 0;
+                        return;
+                    }
+                case 2:
+                    {
+                        flexPointCount++;
+                        return;
+                    }
+                case 3:
+                    {
+                        // Othersubr 3, hint replacement, returns 3, so a following pop and
+                        // callsubr runs subroutine 3.
+                        otherSubrResults.DisposeSymbol(3);
+                        return;
+                    }
+            }
+        }
+
+        void ProcessPop(QueueStream operands, QueueStream otherSubrResults)
+        {
+            // Pop takes values from the othersubr results and pushes 0 when there are none, so a
+            // mismatched number of pops never fails.
+            if (otherSubrResults.UpdateActivator > 0)
+            {
+                double value = otherSubrResults.JoinProcess();
+                operands.DisposeSymbol(value);
+                return;
+            }
+
+            operands.DisposeSymbol(0);
+        }
+
+        void ProcessAnd(QueueStream operands)
+        {
+            double first = operands.JoinProcess();
+
+            if (operands.JoinProcess() != 0)
+            {
+                if (first != 0)
+                {
+                    operands.DisposeSymbol(1);
+                    return;
+                }
+            }
+
+            operands.DisposeSymbol(0);
+        }
+
+        void ProcessOr(QueueStream operands)
+        {
+            double first = operands.JoinProcess();
+
+            if (operands.JoinProcess() != 0 || first != 0)
+            {
+                operands.DisposeSymbol(1);
+                return;
+            }
+
+            operands.DisposeSymbol(0);
+        }
+
+        void ProcessNot(QueueStream operands)
+        {
+            if (operands.JoinProcess() != 0)
+            {
+                operands.DisposeSymbol(0);
+                return;
+            }
+
+            operands.DisposeSymbol(1);
+        }
+
+        void ProcessEq(QueueStream operands)
+        {
+            double first = operands.JoinProcess();
+
+            if (operands.JoinProcess() == first)
+            {
+                operands.DisposeSymbol(1);
+                return;
+            }
+
+            operands.DisposeSymbol(0);
+        }
+
+        void ProcessIfElse(QueueStream operands)
+        {
+            double value2 = operands.JoinProcess();
+            double value1 = operands.JoinProcess();
+            double result2 = operands.JoinProcess();
+            double result1 = operands.JoinProcess();
+
+            if (value1 <= value2)
+            {
+                operands.DisposeSymbol(result1);
+                return;
+            }
+
+            operands.DisposeSymbol(result2);
+        }
+
+        void ProcessPut(QueueStream operands)
+        {
+            int index = (int)operands.JoinProcess();
+            double value = operands.JoinProcess();
+
+            if (index >= 0)
+            {
+                if (index < transientArray.Length)
+                {
+                    transientArray[index] = value;
+                }
+            }
+        }
+
+        void ProcessGet(QueueStream operands)
+        {
+            int index = (int)operands.JoinProcess();
+
+            if (index >= 0)
+            {
+                if (index < transientArray.Length)
+                {
+                    operands.DisposeSymbol(transientArray[index]);
+                }
+            }
+        }
+
+        void ProcessAbs(QueueStream operands)
+        {
+            double value = operands.JoinProcess();
+            operands.DisposeSymbol(Math.Abs(value));
+        }
+
+        void ProcessAdd(QueueStream operands)
+        {
+            double second = operands.JoinProcess();
+            double first = operands.JoinProcess();
+            operands.DisposeSymbol(first + second);
+        }
+
+        void ProcessSub(QueueStream operands)
+        {
+            double second = operands.JoinProcess();
+            double first = operands.JoinProcess();
+            operands.DisposeSymbol(first - second);
+        }
+
+        void ProcessDiv(QueueStream operands)
+        {
+            double divisor = operands.JoinProcess();
+            double dividend = operands.JoinProcess();
+
+            // Division by zero yields 0 instead of infinity or NaN, keeping coordinates finite.
+            if (divisor == 0)
+            {
+                operands.DisposeSymbol(0);
+                return;
+            }
+
+            operands.DisposeSymbol(dividend / divisor);
+        }
+
+        void ProcessNeg(QueueStream operands)
+        {
+            double value = operands.JoinProcess();
+            operands.DisposeSymbol(-value);
+        }
+
+        void ProcessRandom(QueueStream operands)
+        {
+            // Zero is swapped for 1 so the result lies in the range (0, 1].
+            double value = (float)new Random().NextDouble();
+
+            if (value == 0)
+            {
+                value = 1;
+            }
+
+            operands.DisposeSymbol(value);
+        }
+
+        void ProcessMul(QueueStream operands)
+        {
+            double second = operands.JoinProcess();
+            double first = operands.JoinProcess();
+            operands.DisposeSymbol(first * second);
+        }
+
+        void ProcessSqrt(QueueStream operands)
+        {
+            double value = operands.JoinProcess();
+
+            if (value < 0)
+            {
+                value = 0;
+            }
+
+            operands.DisposeSymbol((float)Math.Sqrt(value));
+        }
+
+        void ProcessDrop(QueueStream operands)
+        {
+            double value = operands.JoinProcess();
+        }
+
+        void ProcessExch(QueueStream operands)
+        {
+            double top = operands.JoinProcess();
+            double below = operands.JoinProcess();
+            operands.DisposeSymbol(top);
+            operands.DisposeSymbol(below);
+        }
+
+        void ProcessIndex(QueueStream operands)
+        {
+            int index = (int)operands.JoinProcess();
+
+            // An index outside the stack falls back to 0, which duplicates the top entry.
+            if (index < 0 || index >= operands.UpdateActivator)
+            {
+                index = 0;
+            }
+
+            operands.DisposeSymbol(operands[operands.UpdateActivator - index - 1]);
+        }
+
+        void ProcessRoll(QueueStream operands)
+        {
+            int shift = (int)operands.JoinProcess();
+            int count = (int)operands.JoinProcess();
+
+            if (count > 0)
+            {
+                operands.DetachDatabase(count, shift);
+            }
+        }
+
+        void ProcessDup(QueueStream operands)
+        {
+            operands.DisposeSymbol(operands.SaveToolbar());
+        }
+
+        Dictionary<int, int> activeSubroutines;
+
+        int seacDepth;
+
+        byte[] scratchBuffer;
+
+        TemplateSet font;
+
+        double[] transientArray;
+
+        bool flexActive;
+
+        PdfPoint[] flexPoints;
+
+        int flexPointCount;
+    }
+}

@@ -1,0 +1,701 @@
+using System;
+using System.ComponentModel;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Rendering;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Rendering.Core.Fonts;
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+namespace Mivoza.Pdf.Render.NetStandard  
+{
+	
+	/// <summary>
+	/// Builds page drawing as a singly linked chain of render nodes. The head is a fixed starting
+	/// node, and every append sets the tail's Next and then moves the tail to the new node.
+	/// </summary>
+	internal class PaneService
+	{ 
+		internal PaneService()
+		{
+			// The head is a None command with a fresh identity rendering matrix. The tail starts
+			// on it, so the first appended node becomes head.Next.
+			this.variableToken = new PdfRenderNode(PdfRenderCommand.None);
+			this.variableToken.RenderingMatrix = new PdfMatrix();
+			this.rootSession = (this.variableToken);
+			this.userDataLength = (false);
+		}
+		
+		/// <summary>
+		/// Returns the head node, where a walk of the chain starts.
+		/// </summary>
+		internal PdfRenderNode EnableFunction
+		{
+			get
+			{
+				return this.variableToken;
+			}
+		}
+		
+		/// <summary>
+		/// Returns the last node appended, or the head if nothing has been appended.
+		/// </summary>
+		internal PdfRenderNode ClearBookmark
+		{
+			get
+			{
+				return this.rootSession;
+			}
+		}
+		
+		internal bool DetachWindow
+		{
+			get
+			{
+				return this.userDataLength;
+			}
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal double[] SplitPage(GraphicPath variableToken, PdfGraphicsState rootSession, PdfMatrix userDataLength, bool propStoreMap)
+		{
+			double num = PaneEventArgs.ToggleToolbox(userDataLength);
+			// The flattening tolerance is scaled so that tolerance times num stays 0.3. For
+			// example, num 2 gives 0.15.
+			double iyoFlattenLength = 0.3 / num;
+			ProcessEditor processEditor = new ProcessEditor();
+			// The editor gets a ±999999 bounding box before any path segments are passed to it.
+			processEditor.NavigateMemory(new BoundingBox(-999999.0, -999999.0, 999999.0, 999999.0));
+			if (propStoreMap)
+			{
+				double pixelAdjustedWidth = rootSession.LineWidth;
+				// Any width whose product with num is under 0.3, zero included, is replaced by
+				// 1/num so that product becomes 1. For example, width 0.1 with num 2 gives 0.2, so
+				// the width becomes 0.5.
+				if (pixelAdjustedWidth * num < 0.3)
+				{
+					pixelAdjustedWidth = 1.0 / num;
+				}
+				
+				// Only a non-null, non-empty dash array takes the dashed branch. An empty array is
+				// stroked as a solid line.
+				if (rootSession.DashPattern != null && rootSession.DashPattern.Length != 0)
+				{
+					processEditor.SortTextFile(variableToken.Start, rootSession, userDataLength, iyoFlattenLength, pixelAdjustedWidth);
+				}
+				else
+				{
+					processEditor.ResolveMemory(variableToken.Start, rootSession, userDataLength, iyoFlattenLength, pixelAdjustedWidth);
+				}
+			}
+			else
+			{
+				// When not stroking, the path is only flattened. Line width and graphics state are
+				// not used.
+				processEditor.RemoveConfig(variableToken.Start, userDataLength, iyoFlattenLength);
+			}
+			// This runs after the path has been fed in and before SaveToolbar is read.
+			processEditor.InsertGroup();
+			return processEditor.SaveToolbar.ToArray();
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void DisposeSymbol(PdfRenderingGraphicsState variableToken, PdfMatrix rootSession)
+		{
+			// The save node takes the stroke colour, alpha and pattern, not the fill ones.
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.SaveGraphicsState);
+			pdfRenderNode.DisplayItem = variableToken.SearchDeployment;
+			pdfRenderNode.CTM = new PdfMatrix(variableToken.CTM);
+			pdfRenderNode.RenderingMatrix = rootSession;
+			pdfRenderNode.ColorSpace = variableToken.StrokeColorSpace;
+			pdfRenderNode.Color = variableToken.StrokeColor;
+			pdfRenderNode.Alpha = variableToken.StrokeAlpha;
+			pdfRenderNode.Pattern = variableToken.StrokePattern;
+			pdfRenderNode.BlendMode = variableToken.BlendMode;
+			pdfRenderNode.SoftMask = variableToken.UnregisterActivity;
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void SaveToolbar(PdfRenderingGraphicsState variableToken, PdfMatrix rootSession)
+		{
+			// Same fields as the save node, taken from the state passed in at restore time.
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.RestoreGraphicsState);
+			pdfRenderNode.DisplayItem = variableToken.SearchDeployment;
+			pdfRenderNode.CTM = new PdfMatrix(variableToken.CTM);
+			pdfRenderNode.RenderingMatrix = rootSession;
+			pdfRenderNode.ColorSpace = variableToken.StrokeColorSpace;
+			pdfRenderNode.Color = variableToken.StrokeColor;
+			pdfRenderNode.Alpha = variableToken.StrokeAlpha;
+			pdfRenderNode.Pattern = variableToken.StrokePattern;
+			pdfRenderNode.BlendMode = variableToken.BlendMode;
+			pdfRenderNode.SoftMask = variableToken.UnregisterActivity;
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void JoinProcess(PdfRenderingGraphicsState variableToken)
+		{
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.SetBlendMode);
+			pdfRenderNode.CTM = new PdfMatrix(variableToken.CTM);
+			pdfRenderNode.BlendMode = variableToken.BlendMode;
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void NavigateMemory(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, bool propStoreMap)
+		{
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.StrokePath);
+			variableToken.JoinProcess(ref pdfRenderNode.LLX, ref pdfRenderNode.LLY, ref pdfRenderNode.URX, ref pdfRenderNode.URY);
+			// Before transforming, the path box grows by half the line width on every side so the
+			// stroke's outer edge is included. For example, width 2 on a 0,0 to 10,10 path gives
+			// -1,-1 to 11,11.
+			double num = rootSession.LineWidth / 2.0;
+			pdfRenderNode.LLX -= num;
+			pdfRenderNode.LLY -= num;
+			pdfRenderNode.URX += num;
+			pdfRenderNode.URY += num;
+			// Only two corners are transformed, and the box is their min and max.
+			PdfPoint pdfPoint = rootSession.CTM.TransformPoint(pdfRenderNode.LLX, pdfRenderNode.LLY);
+			PdfPoint pdfPoint2 = rootSession.CTM.TransformPoint(pdfRenderNode.URX, pdfRenderNode.URY);
+			pdfRenderNode.LLX = Math.Min(pdfPoint.X, pdfPoint2.X);
+			pdfRenderNode.LLY = Math.Min(pdfPoint.Y, pdfPoint2.Y);
+			pdfRenderNode.URX = Math.Max(pdfPoint.X, pdfPoint2.X);
+			pdfRenderNode.URY = Math.Max(pdfPoint.Y, pdfPoint2.Y);
+			pdfRenderNode.DisplayItem = variableToken;
+			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
+			pdfRenderNode.RenderingMatrix = userDataLength;
+			if (propStoreMap)
+			{
+				// Flag value 1 is set only when requested. Otherwise the flags keep their initial
+				// value.
+				pdfRenderNode.Flags = 1U;
+			}
+			pdfRenderNode.ColorSpace = rootSession.StrokeColorSpace;
+			pdfRenderNode.Color = rootSession.StrokeColor;
+			pdfRenderNode.Alpha = rootSession.StrokeAlpha;
+			pdfRenderNode.Pattern = rootSession.StrokePattern;
+			pdfRenderNode.StrokeCtx = new StrokeContext();
+			pdfRenderNode.StrokeCtx.Ctm = userDataLength;
+			pdfRenderNode.StrokeCtx.LineJoin = rootSession.LineJoin;
+			pdfRenderNode.StrokeCtx.LineCap = rootSession.LineCap;
+			pdfRenderNode.StrokeCtx.LineWidth = rootSession.LineWidth;
+			pdfRenderNode.StrokeCtx.MiterLimit = rootSession.MiterLimit;
+			// Dash counters and toggles start at zero on each new stroke node.
+			pdfRenderNode.StrokeCtx.Sn = 0;
+			pdfRenderNode.StrokeCtx.Bn = 0;
+			pdfRenderNode.StrokeCtx.IsDot = false;
+			pdfRenderNode.StrokeCtx.DashPattern = rootSession.DashPattern;
+			pdfRenderNode.StrokeCtx.DashPhase = rootSession.DashPhase;
+			pdfRenderNode.StrokeCtx.Toggle = false;
+			pdfRenderNode.StrokeCtx.Offset = 0;
+			pdfRenderNode.StrokeCtx.Phase = 0.0;
+			pdfRenderNode.BlendMode = rootSession.BlendMode;
+			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void InsertGroup(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, PdfFillMode propStoreMap, bool generatorAvailable)
+		{
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.FillPath);
+			variableToken.JoinProcess(ref pdfRenderNode.LLX, ref pdfRenderNode.LLY, ref pdfRenderNode.URX, ref pdfRenderNode.URY);
+			PdfPoint pdfPoint = rootSession.CTM.TransformPoint(pdfRenderNode.LLX, pdfRenderNode.LLY);
+			PdfPoint pdfPoint2 = rootSession.CTM.TransformPoint(pdfRenderNode.URX, pdfRenderNode.URY);
+			pdfRenderNode.LLX = Math.Min(pdfPoint.X, pdfPoint2.X);
+			pdfRenderNode.LLY = Math.Min(pdfPoint.Y, pdfPoint2.Y);
+			pdfRenderNode.URX = Math.Max(pdfPoint.X, pdfPoint2.X);
+			pdfRenderNode.URY = Math.Max(pdfPoint.Y, pdfPoint2.Y);
+			pdfRenderNode.DisplayItem = variableToken;
+			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
+			pdfRenderNode.RenderingMatrix = userDataLength;
+			pdfRenderNode.ColorSpace = rootSession.FillColorSpace;
+			pdfRenderNode.Color = rootSession.FillColor;
+			pdfRenderNode.Alpha = rootSession.FillAlpha;
+			pdfRenderNode.Pattern = rootSession.FillPattern;
+			pdfRenderNode.BlendMode = rootSession.BlendMode;
+			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+			pdfRenderNode.Flags = 0U;
+			// Bit value 1 is generatorAvailable and bit value 2 is even-odd winding, so nonzero
+			// winding leaves bit 2 clear. Both together give 3.
+			if (generatorAvailable)
+			{
+				pdfRenderNode.Flags += 1U;
+			}
+			
+			if (propStoreMap == PdfFillMode.EvenOdd)
+			{
+				pdfRenderNode.Flags += 2U;
+			}
+			
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void AllocateCommand(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, PdfFillMode propStoreMap, bool generatorAvailable)
+		{
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void DetachDatabase(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, PdfFillMode propStoreMap, bool generatorAvailable)
+		{
+			// The clip depth is raised on the caller's state before the node is recorded. Each
+			// clip call adds one.
+			rootSession.ClipDepth = rootSession.ClipDepth + 1;
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.ClipPath);
+			pdfRenderNode.DisplayItem = variableToken;
+			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
+			pdfRenderNode.RenderingMatrix = userDataLength;
+			pdfRenderNode.ColorSpace = rootSession.FillColorSpace;
+			pdfRenderNode.Color = rootSession.FillColor;
+			pdfRenderNode.Alpha = rootSession.FillAlpha;
+			pdfRenderNode.BlendMode = rootSession.BlendMode;
+			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+			pdfRenderNode.Flags = 0U;
+			if (propStoreMap == PdfFillMode.EvenOdd)
+			{
+				pdfRenderNode.Flags += 2U;
+			}
+			
+			if (generatorAvailable)
+			{
+				pdfRenderNode.Flags += 1U;
+				// Only the low 8 bits of TestNetwork are kept and moved into bits 24 to 31,
+				// leaving bits 0 and 1 for the winding and flag bits. For example, TestNetwork
+				// 0x1234 with even-odd gives 0x34000003. The parts never overlap, so += here acts
+				// like a bitwise OR.
+				uint num = (uint)(rootSession.TestNetwork & 255);
+				pdfRenderNode.Flags += (num << 24);
+			}
+			
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void HideOptions(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
+		{
+			// A stroke clip raises the clip depth like a fill clip, but it takes its colour and
+			// stroke settings from the stroke side of the state.
+			rootSession.ClipDepth = rootSession.ClipDepth + 1;
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.ClipStrokePath);
+			pdfRenderNode.DisplayItem = variableToken;
+			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
+			pdfRenderNode.RenderingMatrix = userDataLength;
+			pdfRenderNode.ColorSpace = rootSession.StrokeColorSpace;
+			pdfRenderNode.Color = rootSession.StrokeColor;
+			pdfRenderNode.Alpha = rootSession.StrokeAlpha;
+			pdfRenderNode.StrokeCtx = new StrokeContext();
+			pdfRenderNode.StrokeCtx.Ctm = userDataLength;
+			pdfRenderNode.StrokeCtx.LineJoin = rootSession.LineJoin;
+			pdfRenderNode.StrokeCtx.LineCap = rootSession.LineCap;
+			pdfRenderNode.StrokeCtx.LineWidth = rootSession.LineWidth;
+			pdfRenderNode.StrokeCtx.MiterLimit = rootSession.MiterLimit;
+			pdfRenderNode.StrokeCtx.Sn = 0;
+			pdfRenderNode.StrokeCtx.Bn = 0;
+			pdfRenderNode.StrokeCtx.IsDot = false;
+			pdfRenderNode.StrokeCtx.DashPattern = rootSession.DashPattern;
+			pdfRenderNode.StrokeCtx.DashPhase = rootSession.DashPhase;
+			pdfRenderNode.StrokeCtx.Toggle = false;
+			pdfRenderNode.StrokeCtx.Offset = 0;
+			pdfRenderNode.StrokeCtx.Phase = 0.0;
+			pdfRenderNode.BlendMode = rootSession.BlendMode;
+			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void RemoveConfig()
+		{
+			// Carries no state; only a fresh rendering matrix is set.
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndClip);
+			pdfRenderNode.RenderingMatrix = new PdfMatrix();
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void ResolveMemory(GraphicShading variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, bool propStoreMap, bool generatorAvailable)
+		{
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.FillShading);
+			pdfRenderNode.DisplayItem = variableToken;
+			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
+			pdfRenderNode.RenderingMatrix = userDataLength;
+			// A stroke use of the shading takes the stroke alpha; otherwise the fill alpha is
+			// used.
+			pdfRenderNode.Alpha = ((!generatorAvailable) ? rootSession.FillAlpha : rootSession.StrokeAlpha);
+			pdfRenderNode.BlendMode = rootSession.BlendMode;
+			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+			if (propStoreMap)
+			{
+				// 4 is added to whatever flags the node was created with.
+				pdfRenderNode.Flags += 4U;
+			}
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void SortTextFile(GraphicImage variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
+		{
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.FillImage);
+			pdfRenderNode.DisplayItem = variableToken;
+			// For image nodes, CTM holds the image matrix and RenderingMatrix holds the state's
+			// CTM. Path nodes use the two fields the other way round.
+			pdfRenderNode.CTM = new PdfMatrix(userDataLength);
+			// Unit-square corners as x,y pairs. The image matrix maps them in place, and the box
+			// covers all four corners so rotated images are bounded too. For example, a scale of
+			// 100 by 50 plus a translate of 10,20 gives 10,20 to 110,70.
+			double[] array = new double[]
+			{
+				0.0,
+				0.0,
+				1.0,
+				0.0,
+				1.0,
+				1.0,
+				0.0,
+				1.0
+			};
+			userDataLength.TransformPoints(array);
+			pdfRenderNode.LLX = Math.Min(Math.Min(array[0], array[2]), Math.Min(array[4], array[6]));
+			pdfRenderNode.LLY = Math.Min(Math.Min(array[1], array[3]), Math.Min(array[5], array[7]));
+			pdfRenderNode.URX = Math.Max(Math.Max(array[0], array[2]), Math.Max(array[4], array[6]));
+			pdfRenderNode.URY = Math.Max(Math.Max(array[1], array[3]), Math.Max(array[5], array[7]));
+			pdfRenderNode.RenderingMatrix = new PdfMatrix(rootSession.CTM);
+			pdfRenderNode.Alpha = rootSession.FillAlpha;
+			pdfRenderNode.BlendMode = rootSession.BlendMode;
+			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+			// Marks image-fill nodes with bit value 16. Other bits set at construction are kept.
+			pdfRenderNode.Flags |= 16U;
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void FreePlugin(GraphicImage variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
+		{
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.ClipImageMask);
+			pdfRenderNode.DisplayItem = variableToken;
+			pdfRenderNode.CTM = new PdfMatrix(userDataLength);
+			pdfRenderNode.RenderingMatrix = new PdfMatrix(rootSession.CTM);
+			pdfRenderNode.Alpha = rootSession.FillAlpha;
+			pdfRenderNode.BlendMode = rootSession.BlendMode;
+			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void PublishDevice(GraphicImage variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
+		{
+			// variableToken.Image must be an ImageRenderingSurface. Otherwise the as-cast yields
+			// null and the next member access throws. The mask is wrapped as its own GraphicImage
+			// and stored second, after the source image.
+			GraphicImage displayItem = new GraphicImage(new ImageRenderingSurface((variableToken.Image as ImageRenderingSurface).PixelProvider.Image.Mask, true));
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.FillImageWithMask);
+			pdfRenderNode.DisplayItem = new object[]
+			{
+				variableToken,
+				displayItem
+			};
+			pdfRenderNode.CTM = new PdfMatrix(userDataLength);
+			pdfRenderNode.RenderingMatrix = new PdfMatrix(rootSession.CTM);
+			pdfRenderNode.Alpha = rootSession.FillAlpha;
+			pdfRenderNode.BlendMode = rootSession.BlendMode;
+			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void Uncheck(GraphicImage variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
+		{
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.FillImageMask);
+			pdfRenderNode.DisplayItem = variableToken;
+			pdfRenderNode.CTM = new PdfMatrix(userDataLength);
+			pdfRenderNode.RenderingMatrix = new PdfMatrix(rootSession.CTM);
+			pdfRenderNode.ColorSpace = rootSession.FillColorSpace;
+			pdfRenderNode.Color = rootSession.FillColor;
+			pdfRenderNode.Alpha = rootSession.FillAlpha;
+			pdfRenderNode.Pattern = rootSession.FillPattern;
+			pdfRenderNode.BlendMode = rootSession.BlendMode;
+			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void ListDevice(GraphicPattern variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
+		{
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.BeginPatternTile);
+			pdfRenderNode.DisplayItem = variableToken;
+			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
+			pdfRenderNode.RenderingMatrix = userDataLength;
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void AttachStub(GraphicPattern variableToken)
+		{
+			// Closes the tile opened by ListDevice, using fresh matrices rather than the state's.
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndPatternTile);
+			pdfRenderNode.RenderingMatrix = new PdfMatrix();
+			pdfRenderNode.DisplayItem = variableToken;
+			pdfRenderNode.CTM = new PdfMatrix();
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void HideServer(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, bool propStoreMap)
+		{
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.RenderPattern);
+			// Slot 0 is the path and slot 1 is the pattern.
+			object[] displayItems = new object[2];
+			displayItems[0] = variableToken;
+			int num = 1;
+			GraphicPattern graphicPattern;
+			if (!propStoreMap)
+			{
+				graphicPattern = rootSession.FillPattern;
+			}
+			else
+			{
+				graphicPattern = rootSession.StrokePattern;
+			}
+			displayItems[num] = graphicPattern;
+			pdfRenderNode.DisplayItem = displayItems;
+			pdfRenderNode.RenderingMatrix = userDataLength;
+			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
+			// Stroke use selects the stroke pattern, flag 8 and the stroke alpha; fill use selects
+			// the fill pattern, flag 0 and the fill alpha. Only width and miter limit go into the
+			// stroke context.
+			pdfRenderNode.Flags = ((!propStoreMap) ? 0U : 8U);
+			pdfRenderNode.StrokeCtx = new StrokeContext();
+			pdfRenderNode.StrokeCtx.LineWidth = rootSession.LineWidth;
+			pdfRenderNode.StrokeCtx.MiterLimit = rootSession.MiterLimit;
+			pdfRenderNode.Alpha = ((!propStoreMap) ? rootSession.FillAlpha : rootSession.StrokeAlpha);
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void ViewAssistant(double[] variableToken, PdfRenderingGraphicsState rootSession)
+		{
+			// Nothing is appended without a soft mask. BuildControl uses the same check, so begin
+			// and end nodes pair only when both see the same mask.
+			if (rootSession.UnregisterActivity != null)
+			{
+				PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.BeginSoftMask);
+				pdfRenderNode.RenderingMatrix = new PdfMatrix();
+				pdfRenderNode.DisplayItem = new object[]
+				{
+					rootSession.UnregisterActivity,
+					variableToken
+				};
+				pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
+				this.rootSession.Next = pdfRenderNode;
+				this.rootSession = pdfRenderNode;
+			}
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void BuildControl(PdfRenderingGraphicsState variableToken)
+		{
+			if (variableToken.UnregisterActivity != null)
+			{
+				PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndSoftMask);
+				pdfRenderNode.RenderingMatrix = new PdfMatrix();
+				pdfRenderNode.DisplayItem = variableToken.UnregisterActivity;
+				pdfRenderNode.CTM = new PdfMatrix(variableToken.CTM);
+				this.rootSession.Next = pdfRenderNode;
+				this.rootSession = pdfRenderNode;
+			}
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void RebuildTreeNode(PdfRenderingGraphicsState variableToken)
+		{
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.SetSoftMask);
+			pdfRenderNode.RenderingMatrix = new PdfMatrix();
+			pdfRenderNode.DisplayItem = variableToken.UnregisterActivity;
+			pdfRenderNode.CTM = new PdfMatrix(variableToken.CTM);
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void SearchView(double[] variableToken, PdfRenderingGraphicsState rootSession)
+		{
+			bool flag = false;
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.BeginGroup);
+			pdfRenderNode.RenderingMatrix = new PdfMatrix();
+			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
+			pdfRenderNode.DisplayItem = variableToken;
+			if (rootSession.UnregisterActivity != null)
+			{
+				pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+				flag = true;
+			}
+			
+			// A group is needed only for a soft mask, or for a blend mode other than Normal and
+			// other than the -1 value. With neither, the node is dropped and nothing is appended.
+			if (rootSession.BlendMode != PdfBlendMode.Normal && rootSession.BlendMode != (PdfBlendMode)(-1))
+			{
+				pdfRenderNode.BlendMode = rootSession.BlendMode;
+				flag = true;
+			}
+			
+			if (flag)
+			{
+				this.rootSession.Next = pdfRenderNode;
+				this.rootSession = pdfRenderNode;
+			}
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void ClearGroup(PdfRenderingGraphicsState variableToken)
+		{
+			bool flag = false;
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndGroup);
+			pdfRenderNode.RenderingMatrix = new PdfMatrix();
+			pdfRenderNode.CTM = new PdfMatrix(variableToken.CTM);
+			if (variableToken.UnregisterActivity != null)
+			{
+				pdfRenderNode.SoftMask = variableToken.UnregisterActivity;
+				flag = true;
+			}
+			
+			// Uses the same test as SearchView, so a Begin and End made from the same state are
+			// either both appended or both skipped.
+			if (variableToken.BlendMode != PdfBlendMode.Normal)
+			{
+				if (variableToken.BlendMode != (PdfBlendMode)(-1))
+				{
+					pdfRenderNode.BlendMode = variableToken.BlendMode;
+					flag = true;
+				}
+			}
+			
+			if (flag)
+			{
+				this.rootSession.Next = pdfRenderNode;
+				this.rootSession = pdfRenderNode;
+			}
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void SearchSymbol(double[] variableToken, double[] rootSession, PdfRenderingGraphicsState userDataLength, PdfMatrix propStoreMap, PdfTransparencyGroup generatorAvailable)
+		{
+			// Records the group's own alpha and blend mode in the node, then resets the caller's
+			// state to alpha 1.0, Normal blend and no soft mask, so content drawn inside the group
+			// does not apply them a second time. The node must be filled before the reset;
+			// reversed, it would always record 1.0 and Normal. The caller's state object is
+			// changed and stays changed.
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.BeginTransparencyGroup);
+			pdfRenderNode.DisplayItem = new object[]
+			{
+				generatorAvailable,
+				rootSession,
+				variableToken
+			};
+			pdfRenderNode.RenderingMatrix = propStoreMap;
+			pdfRenderNode.CTM = new PdfMatrix(userDataLength.CTM);
+			pdfRenderNode.Alpha = userDataLength.FillAlpha;
+			pdfRenderNode.BlendMode = userDataLength.BlendMode;
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+			userDataLength.FillAlpha = 1.0;
+			userDataLength.StrokeAlpha = 1.0;
+			userDataLength.BlendMode = PdfBlendMode.Normal;
+			userDataLength.UnregisterActivity = null;
+		}
+		
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void FormatBookmark(PdfRenderingGraphicsState variableToken, PdfTransparencyGroup rootSession)
+		{
+			// Alpha and blend mode come from the state passed here. If that is the same object
+			// SearchSymbol reset, they read 1.0 and Normal unless the caller restored them first.
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndTransparencyGroup);
+			pdfRenderNode.DisplayItem = rootSession;
+			pdfRenderNode.RenderingMatrix = new PdfMatrix();
+			pdfRenderNode.CTM = new PdfMatrix();
+			pdfRenderNode.Alpha = variableToken.FillAlpha;
+			pdfRenderNode.BlendMode = variableToken.BlendMode;
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		internal virtual void FormatEditor(PdfRenderingGraphicsState variableToken, PdfMatrix rootSession)
+		{
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.RenderType3Text);
+			pdfRenderNode.RenderingMatrix = rootSession;
+			pdfRenderNode.CTM = new PdfMatrix(variableToken.CTM);
+			// Holds three values taken from the state. Their order must match what the reader of
+			// this command expects.
+			object[] displayItems = new object[3];
+			displayItems[0] = variableToken.ReduceTextFile.RebuildTreeNode.NavigateMemory;
+			displayItems[1] = variableToken.UpdateWindow;
+			displayItems[2] = variableToken.FormatTemplate;
+			pdfRenderNode.DisplayItem = displayItems;
+			pdfRenderNode.ColorSpace = variableToken.FillColorSpace;
+			pdfRenderNode.Color = variableToken.FillColor;
+			pdfRenderNode.Alpha = variableToken.FillAlpha;
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual int OpenDialog(PdfStream variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, PdfMatrix propStoreMap)
+		{
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.BeginType3Glyph);
+			pdfRenderNode.RenderingMatrix = userDataLength;
+			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
+			// Slot 0 is the glyph stream, slot 1 the font dictionary and slot 2 the extra matrix.
+			object[] displayItems = new object[3];
+			displayItems[0] = variableToken;
+			displayItems[1] = rootSession.FontDictionary;
+			displayItems[2] = propStoreMap;
+			pdfRenderNode.DisplayItem = displayItems;
+			pdfRenderNode.ColorSpace = rootSession.FillColorSpace;
+			pdfRenderNode.Color = rootSession.FillColor;
+			pdfRenderNode.Alpha = rootSession.FillAlpha;
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+			// Always returns 0.
+			return 0;
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal virtual void DisconnectNetwork(GlyphDisplayContext variableToken)
+		{
+			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndType3Glyph);
+			pdfRenderNode.RenderingMatrix = new PdfMatrix();
+			pdfRenderNode.CTM = new PdfMatrix();
+			pdfRenderNode.DisplayItem = variableToken;
+			this.rootSession.Next = pdfRenderNode;
+			this.rootSession = pdfRenderNode;
+		}
+		
+		/// <summary>
+		/// Head of the chain. The constructor sets it.
+		/// </summary>
+		protected PdfRenderNode variableToken;
+
+		/// <summary>
+		/// Tail of the chain. Every append moves it forward.
+		/// </summary>
+		protected PdfRenderNode rootSession;
+
+		protected bool userDataLength;
+	}
+}

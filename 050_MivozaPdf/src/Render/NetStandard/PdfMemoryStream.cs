@@ -1,0 +1,196 @@
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+using System;
+using System.IO;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// Base for streams that expose a rendered surface as 4 bytes per pixel; captionHandle holds
+	/// the total byte length, e.g. a 100 x 50 surface gives 20000.
+	/// </summary>
+	internal abstract class MemoryOptions : DatabaseAttribute
+	{
+		internal MemoryOptions(PdfRenderingSurface surface)
+			: base(surface)
+		{
+			captionHandle = surface.captionHandle * surface.urlHandle * 4;
+		}
+
+
+		/// <summary>
+		/// Copies one row of 4-byte pixels per pass, then restores Position so the stream can be
+		/// read again after writing.
+		/// </summary>
+		public override void WriteTo(Stream stream)
+		{
+			var buffer = new byte[this.nextVersion.captionHandle * 4];
+			var height = this.nextVersion.urlHandle;
+			var position = this.Position;
+			while (height-- > 0)
+			{
+				this.Read(buffer, 0, buffer.Length);
+				stream.Write(buffer, 0, buffer.Length);
+			}
+			this.Position = position;
+		}
+	}
+
+	/// <summary>
+	/// Exposes an RGBA byte surface whose bitmap is already in the output layout, so reads are
+	/// plain array copies.
+	/// </summary>
+	internal class SelectionList : MemoryOptions
+	{
+		internal SelectionList(PdfRgbaByteRenderingSurface surface) : base(surface)
+		{
+		}
+
+		public override int Read(byte[] buffer, int offset, int count)
+		{
+			// An empty surface or a fully consumed stream reports end of stream by returning 0.
+			if (captionHandle == 0 || userDataLength == captionHandle)
+			{
+				return 0;
+			}
+
+			var read = (int) Math.Min(captionHandle - userDataLength, count);
+			count = read;
+
+			var surface = this.nextVersion as PdfRgbaByteRenderingSurface;
+			Array.Copy(surface.Bitmap, (int) userDataLength, buffer, offset, count);
+
+			userDataLength += read;
+			return read;
+		}
+
+		/// <summary>
+		/// Writes the whole bitmap in one call instead of reading row by row, and leaves the read
+		/// position untouched.
+		/// </summary>
+		public override void WriteTo(Stream stream)
+		{
+			var surface = this.nextVersion as PdfRgbaByteRenderingSurface;
+			stream.Write(surface.Bitmap, 0, (int) this.Length);
+		}
+	}
+
+
+	/// <summary>
+	/// Splits each packed int pixel into 4 bytes, most significant byte first.
+	/// </summary>
+	internal class ConfigStream : MemoryOptions
+	{
+		/// <summary>
+		/// byteIndex and pixelIndex carry over between calls, so a read may stop in the middle of a
+		/// pixel and the next one resumes there.
+		/// </summary>
+		private byte[] shifts;
+		private int byteIndex;
+		private int pixelIndex;
+
+		internal ConfigStream(PdfRgbaIntRenderingSurface surface) : base(surface)
+		{
+			byteIndex = pixelIndex = 0;
+			shifts = new byte[] { 24, 16, 8, 0 };
+		}
+
+		public override int Read(byte[] buffer, int offset, int count)
+		{
+			if (captionHandle == 0 || userDataLength == captionHandle)
+			{
+				return 0;
+			}
+
+			var read = (int) Math.Min(captionHandle - userDataLength, count);
+			count = read;
+
+			var surface = this.nextVersion as PdfRgbaIntRenderingSurface;
+
+			while (count > 0)
+			{
+				buffer[offset] = (byte) ((surface.Bitmap[pixelIndex] >> shifts[byteIndex]) & 0xFF);
+
+				byteIndex++;
+				if (byteIndex == 4)
+				{
+					byteIndex = 0;
+					pixelIndex++;
+				}
+				count--;
+				offset++;
+			}
+			userDataLength += read;
+			return read;
+		}
+	}
+
+	/// <summary>
+	/// Exposes an RGB surface as 3 bytes per pixel, with no conversion.
+	/// </summary>
+	internal class TemplateSite : DomainDesigner
+	{
+		internal TemplateSite(PdfRgbRenderingSurface surface) : base(surface)
+		{
+			captionHandle = surface.captionHandle * surface.urlHandle * 3;
+		}
+
+
+		public override int Read(byte[] buffer, int offset, int count)
+		{
+			if (captionHandle == 0 || userDataLength == captionHandle)
+			{
+				return 0;
+			}
+
+			var read = (int) Math.Min(captionHandle - userDataLength, count);
+			var surface = this.nextVersion as PdfRgbRenderingSurface;
+			Array.Copy(surface.Bitmap, (int) userDataLength, buffer, offset, read);
+
+			userDataLength += read;
+			return read;
+		}
+	}
+
+	/// <summary>
+	/// Widens an RGB surface to 4 bytes per pixel and sets the fourth byte to 255.
+	/// </summary>
+	internal class PaneSite : MemoryOptions
+	{
+		internal PaneSite(PdfRgbRenderingSurface surface) : base(surface)
+		{ }
+
+		public override int Read(byte[] buffer, int offset, int count)
+		{
+			if (captionHandle == 0 || userDataLength == captionHandle)
+			{
+				return 0;
+			}
+
+			var read = (int) Math.Min(captionHandle - userDataLength, count);
+			count = read;
+
+			// Maps the output offset back to the source: output byte 8 is pixel 2, which starts at
+			// source byte 6.
+			var imagePos = (int) (userDataLength/4)*3;
+
+			var surface = this.nextVersion as PdfRgbRenderingSurface;
+
+			// Writes whole pixels, so count is expected to be a multiple of 4 and the read to
+			// start on a pixel boundary.
+			while (count > 0)
+			{
+				buffer[offset] = surface.Bitmap[imagePos];
+				buffer[offset + 1] = surface.Bitmap[imagePos + 1];
+				buffer[offset + 2] = surface.Bitmap[imagePos + 2];
+				buffer[offset + 3] = 255;
+
+				imagePos += 3;
+				count -= 4;
+				offset += 4;
+			}
+
+			userDataLength += read;
+			return read;
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// Maps one double to another double.
+	/// </summary>
+	internal delegate double SelectionSet(double d);
+}

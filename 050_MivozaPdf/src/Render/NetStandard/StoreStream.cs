@@ -1,0 +1,40 @@
+using System;
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// RenderingSurface <-> Memory Stream. Supports converting rendering surface to rgba. buffer
+    /// </summary>
+    internal class StoreStream : MemoryOptions
+    {
+        internal StoreStream(PdfGrayscaleByteRenderingSurface surface) : base(surface) { }
+
+        public override int Read(byte[] buffer, int offset, int count)
+        {
+            if ((captionHandle == 0L) || (userDataLength == captionHandle))
+            {
+                return 0;
+            }
+
+            int readCount = (int)Math.Min(captionHandle - userDataLength, count);
+            count = readCount;
+            PdfGrayscaleByteRenderingSurface surface = nextVersion as PdfGrayscaleByteRenderingSurface;
+
+            while (count > 0)
+            {
+                // Each gray byte is repeated into R, G and B with opaque alpha; output position 12
+                // reads gray pixel 3.
+                buffer[offset] = buffer[offset + 1] = buffer[offset + 2] = surface.Bitmap[userDataLength / 4];
+                buffer[offset + 3] = 255;
+
+                // The position moves 4 bytes at a time, so reads should be multiples of 4.
+                userDataLength += 4;
+                count -= 4;
+                offset += 4;
+            }
+
+            return readCount;
+        }
+    }
+}

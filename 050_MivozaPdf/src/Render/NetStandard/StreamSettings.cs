@@ -1,0 +1,10 @@
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Rendering;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// Callback applying a pattern for either stroking or filling.
+	/// </summary>
+	internal delegate void StreamSettings(PdfCosDictionary cosPattern, PdfRenderingGraphicsState gs, bool isStroke);
+}

@@ -1,0 +1,50 @@
+using System;
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// RenderingSurface <-> Memory Stream. Supports converting rendering surface to rgba. buffer
+    /// </summary>
+    internal class StubOptions : MemoryOptions
+    {
+        private byte[] shifts; // shifting bits to get rgba
+        private int channelIndex;   // byte index within the pixel
+        private int pixelIndex;   // pixel index
+
+        internal StubOptions(VectorStack surface) : base(surface) 
+        {
+            channelIndex = pixelIndex = 0;
+            // Shifts follow an RGBA-packed int, with red in the top byte: red at 24, green at 16,
+            // blue at 8 and alpha at 0; the order here lists alpha first.
+            shifts = new byte[] { 8, 16, 24, 0 };
+        }
+
+        public override int Read(byte[] buffer, int offset, int count)
+        {
+            if ((captionHandle == 0L) || (userDataLength == captionHandle))
+            {
+                return 0;
+            }
+
+            int readCount = (int)Math.Min(captionHandle - userDataLength, count);
+            count = readCount;
+            var surface = nextVersion as VectorStack;
+
+            while (count > 0)
+            {
+                buffer[offset] = (byte)((surface.Bitmap[pixelIndex] >> (shifts[channelIndex])) & 0xFF);
+                channelIndex++;
+                if (channelIndex == 4)
+                {
+                    channelIndex = 0;
+                    pixelIndex++;
+                }
+                count--;
+                offset++;
+            }
+            userDataLength += readCount;
+            return readCount;
+        }
+    }
+}

@@ -1,0 +1,1165 @@
+using Mivoza.Pdf.Core.Encodings;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Rendering.Core.Fonts;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    internal class TemplateSet : FormHelper
+    {
+        private bool currentWrapper;
+        private PdfMatrix lineMap;
+        private byte[] variableToken;
+        private string[] idCollection;
+        private string[] generatorLength;
+        private int lastData;
+        private int[] previousUri;
+        private Dictionary<int, byte[]> nextTimer;
+        private Dictionary<string, byte[]> nextReason;
+        private OtfEncodingRecordTable[] filterList;
+
+        internal TemplateSet()
+        {
+            this.lineMap = new PdfMatrix();
+            this.variableToken = new byte[1024];
+            this.previousUri = new int[256];
+            this.lastData = 4;
+            this.nextTimer = new Dictionary<int, byte[]>();
+            this.nextReason = new Dictionary<string, byte[]>();
+
+            this.sessionCollection = MenuItemStack.rootSession;
+
+            SelectActivator();
+            CleanResource();
+        }
+
+        internal bool RemovePackage
+        {
+            get
+            {
+                return this.currentWrapper;
+            }
+        }
+
+        /// <summary>
+        /// This detects a Type 1 font by a marker in the first 24 bytes. It consumes those bytes
+        /// from the stream. A shorter stream leaves zero bytes, which are decoded along with the
+        /// rest.
+        /// </summary>
+        internal static bool PublishImage(Stream variableToken)
+        {
+
+            var rootSession = new byte[24];
+            int zCoverageHandle = variableToken.Read(rootSession, 0, rootSession.Length);
+            string dbIndex = System.Text.Encoding.UTF8.GetString(rootSession, 0, rootSession.Length);
+
+            if (dbIndex.IndexOf("%!FontType") != -1)
+                return true;
+            if (dbIndex.IndexOf("%!PS-AdobeFont") != -1)
+                return true;
+
+            return false;
+        }
+
+        /// <summary>
+        /// These are the default StandardEncoding glyph names for codes 0 to 255. Unassigned codes
+        /// are ".notdef". A custom /Encoding overwrites entries in HideResource.
+        /// </summary>
+        private void SelectActivator()
+        {
+            this.generatorLength = new string[256];
+
+            for (int immutableKey = 0; immutableKey < this.generatorLength.Length; immutableKey++)
+            {
+                this.generatorLength[immutableKey] = ".notdef";
+            }
+
+            this.generatorLength[32] = "space";
+            this.generatorLength[33] = "exclam";
+            this.generatorLength[34] = "quotedbl";
+            this.generatorLength[35] = "numbersign";
+            this.generatorLength[36] = "dollar";
+            this.generatorLength[37] = "percent";
+            this.generatorLength[38] = "ampersand";
+            this.generatorLength[39] = "quoteright";
+            this.generatorLength[40] = "parenleft";
+            this.generatorLength[41] = "parenright";
+            this.generatorLength[42] = "asterisk";
+            this.generatorLength[43] = "plus";
+            this.generatorLength[44] = "comma";
+            this.generatorLength[45] = "hyphen";
+            this.generatorLength[46] = "period";
+            this.generatorLength[47] = "slash";
+            this.generatorLength[48] = "zero";
+            this.generatorLength[49] = "one";
+            this.generatorLength[50] = "two";
+            this.generatorLength[51] = "three";
+            this.generatorLength[52] = "four";
+            this.generatorLength[53] = "five";
+            this.generatorLength[54] = "six";
+            this.generatorLength[55] = "seven";
+            this.generatorLength[56] = "eight";
+            this.generatorLength[57] = "nine";
+            this.generatorLength[58] = "colon";
+            this.generatorLength[59] = "semicolon";
+            this.generatorLength[60] = "less";
+            this.generatorLength[61] = "equal";
+            this.generatorLength[62] = "greater";
+            this.generatorLength[63] = "question";
+            this.generatorLength[64] = "at";
+            this.generatorLength[65] = "A";
+            this.generatorLength[66] = "B";
+            this.generatorLength[67] = "C";
+            this.generatorLength[68] = "D";
+            this.generatorLength[69] = "E";
+            this.generatorLength[70] = "F";
+            this.generatorLength[71] = "G";
+            this.generatorLength[72] = "H";
+            this.generatorLength[73] = "I";
+            this.generatorLength[74] = "J";
+            this.generatorLength[75] = "K";
+            this.generatorLength[76] = "L";
+            this.generatorLength[77] = "M";
+            this.generatorLength[78] = "N";
+            this.generatorLength[79] = "O";
+            this.generatorLength[80] = "P";
+            this.generatorLength[81] = "Q";
+            this.generatorLength[82] = "R";
+            this.generatorLength[83] = "S";
+            this.generatorLength[84] = "T";
+            this.generatorLength[85] = "U";
+            this.generatorLength[86] = "V";
+            this.generatorLength[87] = "W";
+            this.generatorLength[88] = "X";
+            this.generatorLength[89] = "Y";
+            this.generatorLength[90] = "Z";
+            this.generatorLength[91] = "bracketleft";
+            this.generatorLength[92] = "backslash";
+            this.generatorLength[93] = "bracketright";
+            this.generatorLength[94] = "asciicircum";
+            this.generatorLength[95] = "underscore";
+            this.generatorLength[96] = "quoteleft";
+            this.generatorLength[97] = "a";
+            this.generatorLength[98] = "b";
+            this.generatorLength[99] = "c";
+            this.generatorLength[100] = "d";
+            this.generatorLength[101] = "e";
+            this.generatorLength[102] = "f";
+            this.generatorLength[103] = "g";
+            this.generatorLength[104] = "h";
+            this.generatorLength[105] = "i";
+            this.generatorLength[106] = "j";
+            this.generatorLength[107] = "k";
+            this.generatorLength[108] = "l";
+            this.generatorLength[109] = "m";
+            this.generatorLength[110] = "n";
+            this.generatorLength[111] = "o";
+            this.generatorLength[112] = "p";
+            this.generatorLength[113] = "q";
+            this.generatorLength[114] = "r";
+            this.generatorLength[115] = "s";
+            this.generatorLength[116] = "t";
+            this.generatorLength[117] = "u";
+            this.generatorLength[118] = "v";
+            this.generatorLength[119] = "w";
+            this.generatorLength[120] = "x";
+            this.generatorLength[121] = "y";
+            this.generatorLength[122] = "z";
+            this.generatorLength[123] = "braceleft";
+            this.generatorLength[124] = "bar";
+            this.generatorLength[125] = "braceright";
+            this.generatorLength[126] = "asciitilde";
+            this.generatorLength[161] = "exclamdown";
+            this.generatorLength[162] = "cent";
+            this.generatorLength[163] = "sterling";
+            this.generatorLength[164] = "fraction";
+            this.generatorLength[165] = "yen";
+            this.generatorLength[166] = "florin";
+            this.generatorLength[167] = "section";
+            this.generatorLength[168] = "currency1";
+            this.generatorLength[169] = "quotesingle";
+            this.generatorLength[170] = "quotedblleft";
+            this.generatorLength[171] = "guillemotleft";
+            this.generatorLength[172] = "guilsinglleft";
+            this.generatorLength[173] = "guilsinglright";
+            this.generatorLength[174] = "fi";
+            this.generatorLength[175] = "fl";
+            this.generatorLength[177] = "endash";
+            this.generatorLength[178] = "dagger";
+            this.generatorLength[179] = "daggerdbl";
+            this.generatorLength[180] = "periodcentered";
+            this.generatorLength[182] = "paragraph";
+            this.generatorLength[183] = "bullet";
+            this.generatorLength[184] = "quotesinglbase";
+            this.generatorLength[185] = "quotedblbase";
+            this.generatorLength[186] = "quotedblright";
+            this.generatorLength[187] = "guillemotright";
+            this.generatorLength[188] = "ellipsis";
+            this.generatorLength[189] = "perthousand";
+            this.generatorLength[191] = "questiondown";
+            this.generatorLength[193] = "grave";
+            this.generatorLength[194] = "acute";
+            this.generatorLength[195] = "circumflex";
+            this.generatorLength[196] = "tilde";
+            this.generatorLength[197] = "macron";
+            this.generatorLength[198] = "breve";
+            this.generatorLength[199] = "dotaccent";
+            this.generatorLength[200] = "dieresis";
+            this.generatorLength[202] = "ring";
+            this.generatorLength[203] = "cedilla";
+            this.generatorLength[205] = "hungarumlaut";
+            this.generatorLength[206] = "ogonek";
+            this.generatorLength[207] = "caron";
+            this.generatorLength[208] = "emdash";
+            this.generatorLength[225] = "AE";
+            this.generatorLength[227] = "ordfeminine";
+            this.generatorLength[232] = "Lslash";
+            this.generatorLength[233] = "Oslash";
+            this.generatorLength[234] = "OE";
+            this.generatorLength[235] = "ordmasculine";
+            this.generatorLength[241] = "ae";
+            this.generatorLength[245] = "dotlessi";
+            this.generatorLength[248] = "lslash";
+            this.generatorLength[249] = "oslash";
+            this.generatorLength[250] = "oe";
+            this.generatorLength[251] = "germandbls";
+        }
+
+        internal override string[] SelectDisk
+        {
+            get
+            {
+                return this.generatorLength;
+            }
+        }
+
+        /// <summary>
+        /// This is a second copy of the same default names. It is kept separate and is updated in
+        /// step with the first copy by a custom /Encoding.
+        /// </summary>
+        private void CleanResource()
+        {
+            this.idCollection = new string[256];
+
+            for (int immutableKey = 0; immutableKey < this.idCollection.Length; immutableKey++)
+            {
+                this.idCollection[immutableKey] = ".notdef";
+            }
+
+            this.idCollection[32] = "space";
+            this.idCollection[33] = "exclam";
+            this.idCollection[34] = "quotedbl";
+            this.idCollection[35] = "numbersign";
+            this.idCollection[36] = "dollar";
+            this.idCollection[37] = "percent";
+            this.idCollection[38] = "ampersand";
+            this.idCollection[39] = "quoteright";
+            this.idCollection[40] = "parenleft";
+            this.idCollection[41] = "parenright";
+            this.idCollection[42] = "asterisk";
+            this.idCollection[43] = "plus";
+            this.idCollection[44] = "comma";
+            this.idCollection[45] = "hyphen";
+            this.idCollection[46] = "period";
+            this.idCollection[47] = "slash";
+            this.idCollection[48] = "zero";
+            this.idCollection[49] = "one";
+            this.idCollection[50] = "two";
+            this.idCollection[51] = "three";
+            this.idCollection[52] = "four";
+            this.idCollection[53] = "five";
+            this.idCollection[54] = "six";
+            this.idCollection[55] = "seven";
+            this.idCollection[56] = "eight";
+            this.idCollection[57] = "nine";
+            this.idCollection[58] = "colon";
+            this.idCollection[59] = "semicolon";
+            this.idCollection[60] = "less";
+            this.idCollection[61] = "equal";
+            this.idCollection[62] = "greater";
+            this.idCollection[63] = "question";
+            this.idCollection[64] = "at";
+            this.idCollection[65] = "A";
+            this.idCollection[66] = "B";
+            this.idCollection[67] = "C";
+            this.idCollection[68] = "D";
+            this.idCollection[69] = "E";
+            this.idCollection[70] = "F";
+            this.idCollection[71] = "G";
+            this.idCollection[72] = "H";
+            this.idCollection[73] = "I";
+            this.idCollection[74] = "J";
+            this.idCollection[75] = "K";
+            this.idCollection[76] = "L";
+            this.idCollection[77] = "M";
+            this.idCollection[78] = "N";
+            this.idCollection[79] = "O";
+            this.idCollection[80] = "P";
+            this.idCollection[81] = "Q";
+            this.idCollection[82] = "R";
+            this.idCollection[83] = "S";
+            this.idCollection[84] = "T";
+            this.idCollection[85] = "U";
+            this.idCollection[86] = "V";
+            this.idCollection[87] = "W";
+            this.idCollection[88] = "X";
+            this.idCollection[89] = "Y";
+            this.idCollection[90] = "Z";
+            this.idCollection[91] = "bracketleft";
+            this.idCollection[92] = "backslash";
+            this.idCollection[93] = "bracketright";
+            this.idCollection[94] = "asciicircum";
+            this.idCollection[95] = "underscore";
+            this.idCollection[96] = "quoteleft";
+            this.idCollection[97] = "a";
+            this.idCollection[98] = "b";
+            this.idCollection[99] = "c";
+            this.idCollection[100] = "d";
+            this.idCollection[101] = "e";
+            this.idCollection[102] = "f";
+            this.idCollection[103] = "g";
+            this.idCollection[104] = "h";
+            this.idCollection[105] = "i";
+            this.idCollection[106] = "j";
+            this.idCollection[107] = "k";
+            this.idCollection[108] = "l";
+            this.idCollection[109] = "m";
+            this.idCollection[110] = "n";
+            this.idCollection[111] = "o";
+            this.idCollection[112] = "p";
+            this.idCollection[113] = "q";
+            this.idCollection[114] = "r";
+            this.idCollection[115] = "s";
+            this.idCollection[116] = "t";
+            this.idCollection[117] = "u";
+            this.idCollection[118] = "v";
+            this.idCollection[119] = "w";
+            this.idCollection[120] = "x";
+            this.idCollection[121] = "y";
+            this.idCollection[122] = "z";
+            this.idCollection[123] = "braceleft";
+            this.idCollection[124] = "bar";
+            this.idCollection[125] = "braceright";
+            this.idCollection[126] = "asciitilde";
+            this.idCollection[161] = "exclamdown";
+            this.idCollection[162] = "cent";
+            this.idCollection[163] = "sterling";
+            this.idCollection[164] = "fraction";
+            this.idCollection[165] = "yen";
+            this.idCollection[166] = "florin";
+            this.idCollection[167] = "section";
+            this.idCollection[168] = "currency1";
+            this.idCollection[169] = "quotesingle";
+            this.idCollection[170] = "quotedblleft";
+            this.idCollection[171] = "guillemotleft";
+            this.idCollection[172] = "guilsinglleft";
+            this.idCollection[173] = "guilsinglright";
+            this.idCollection[174] = "fi";
+            this.idCollection[175] = "fl";
+            this.idCollection[177] = "endash";
+            this.idCollection[178] = "dagger";
+            this.idCollection[179] = "daggerdbl";
+            this.idCollection[180] = "periodcentered";
+            this.idCollection[182] = "paragraph";
+            this.idCollection[183] = "bullet";
+            this.idCollection[184] = "quotesinglbase";
+            this.idCollection[185] = "quotedblbase";
+            this.idCollection[186] = "quotedblright";
+            this.idCollection[187] = "guillemotright";
+            this.idCollection[188] = "ellipsis";
+            this.idCollection[189] = "perthousand";
+            this.idCollection[191] = "questiondown";
+            this.idCollection[193] = "grave";
+            this.idCollection[194] = "acute";
+            this.idCollection[195] = "circumflex";
+            this.idCollection[196] = "tilde";
+            this.idCollection[197] = "macron";
+            this.idCollection[198] = "breve";
+            this.idCollection[199] = "dotaccent";
+            this.idCollection[200] = "dieresis";
+            this.idCollection[202] = "ring";
+            this.idCollection[203] = "cedilla";
+            this.idCollection[205] = "hungarumlaut";
+            this.idCollection[206] = "ogonek";
+            this.idCollection[207] = "caron";
+            this.idCollection[208] = "emdash";
+            this.idCollection[225] = "AE";
+            this.idCollection[227] = "ordfeminine";
+            this.idCollection[232] = "Lslash";
+            this.idCollection[233] = "Oslash";
+            this.idCollection[234] = "OE";
+            this.idCollection[235] = "ordmasculine";
+            this.idCollection[241] = "ae";
+            this.idCollection[245] = "dotlessi";
+            this.idCollection[248] = "lslash";
+            this.idCollection[249] = "oslash";
+            this.idCollection[250] = "oe";
+            this.idCollection[251] = "germandbls";
+        }
+
+        internal override int NavigateMenu(int variableToken)
+        {
+            return variableToken;
+        }
+
+        protected override GlyphDefinition DisposeAddin(int variableToken)
+        {
+            var browseCommand = new PackageSerializer(this);
+            return browseCommand.NavigateMemory(variableToken);
+        }
+
+        /// <summary>
+        /// This returns the first code whose name matches. An unknown name gives 0, the same as
+        /// code 0.
+        /// </summary>
+        internal override int DisposePane(string variableToken)
+        {
+            int rootMenu = 0;
+
+            for (int immutableKey = 0; immutableKey < this.windowLength.Length; immutableKey++)
+            {
+                if (this.windowLength[immutableKey] == variableToken)
+                {
+                    rootMenu = immutableKey;
+                    break;
+                }
+            }
+
+            return rootMenu;
+        }
+
+        internal override OtfEncodingRecordTable[] FreeStore
+        {
+            get
+            {
+                return this.filterList;
+            }
+        }
+
+        /// <summary>
+        /// This looks up a glyph program by code through the windowLength name table. Codes outside
+        /// 0 to 255, or names with no CharStrings entry, give null.
+        /// </summary>
+        internal byte[] JoinFunction(int variableToken)
+        {
+            byte[] taskItem = null;
+
+            if ((variableToken >= 0) && (variableToken < 256))
+            {
+                string immutableKey = this.windowLength[variableToken];
+
+                if (immutableKey != null)
+                    this.nextReason.TryGetValue(immutableKey, out taskItem);
+            }
+
+            return taskItem;
+        }
+
+        internal byte[] ClearToolbox(int variableToken)
+        {
+            byte[] taskItem = null;
+
+            if ((variableToken >= 0) && (variableToken < 256))
+            {
+                string immutableKey = this.idCollection[variableToken];
+
+                if (immutableKey != null)
+                    this.nextReason.TryGetValue(immutableKey, out taskItem);
+            }
+
+            return taskItem;
+        }
+
+        /// <summary>
+        /// This gets a decrypted subroutine by its index, or null if it is absent.
+        /// </summary>
+        internal byte[] SplitAssistant(int variableToken)
+        {
+            this.nextTimer.TryGetValue(variableToken, out byte[] taskItem);
+            return taskItem;
+        }
+
+        internal void AttachCommand(Stream variableToken)
+        {
+            var manager = new byte[16384];
+
+            int activeData = EnableAction(variableToken, manager);
+
+            byte[] template = new byte[256000];
+
+            int previewFile = InsertDeployment(variableToken, template);
+            int aTransform = 0;
+
+            // A first byte of 128 followed by a segment type of 1 or 2 marks a binary segment
+            // header, which is skipped as 6 bytes (marker, type and a 4-byte length) before
+            // decrypting.
+            if (template[0] == 128)
+            {
+                if ((template[1] == 1) || (template[1] == 2))
+                {
+                    aTransform = 6;
+                }
+            }
+
+            // 55665 is the key for the encrypted private section. The 4 leading random bytes are
+            // discarded, which is why previewFile drops by 4 on the next line.
+            template = AttachBitmap(template, aTransform, previewFile, 55665, 4);
+            previewFile -= 4;
+
+            // Order matters here. The clear header is parsed before lenIV is read, and lenIV is
+            // read before Subrs and CharStrings, because those decrypt with this.lastData as the
+            // number of bytes to skip.
+            HideResource(manager, activeData);
+            DisconnectPage(template, previewFile);
+            LoadMemory(template, previewFile);
+            ClearTemplate(template, previewFile);
+
+            // ToggleBuilder and activeId are set only after glyph parsing has filled nextReason.
+            this.ToggleBuilder = this.nextReason.Count;
+
+            if (this.lineMap == null)
+            {
+                this.activeId = 1000;
+            }
+            else
+            {
+                // Units per em are taken as the reciprocal of the first matrix entry, rounded. A
+                // matrix of 0.001 gives 1000. lineMap is never null after construction, so the
+                // 1000 branch only runs if the field is cleared elsewhere. A zero M11 gives
+                // infinity before the ushort cast.
+                this.activeId = (ushort)((1 / this.lineMap.M11) + 0.5);
+            }
+
+            // A single Windows Unicode record (platform 3, encoding 1) is always exposed, whatever
+            // encoding the font declares.
+            this.filterList = new OtfEncodingRecordTable[1];
+
+            var userData = new OtfEncodingRecordTable();
+            userData.PlatformID = 3;
+            userData.EncodingID = 1;
+            userData.Encoding = PdfFontEncoding.Windows;
+            this.filterList[0] = userData;
+
+            this.colorSet = userData;
+        }
+
+        /// <summary>
+        /// This copies clear-text bytes into rootSession until the word "eexec" has just been read,
+        /// or until the stream or the buffer ends. It returns the number of bytes stored. On a
+        /// match, the final 'c' is not counted, and the stream is left just past it.
+        /// </summary>
+        private int EnableAction(Stream variableToken, byte[] rootSession)
+        {
+            int aTransform = 0;
+
+            for (; ;)
+            {
+                if (aTransform >= rootSession.Length)
+                    break;
+
+                int nextByte = variableToken.ReadByte();
+
+                if (nextByte == -1)
+                    break;
+
+                rootSession[aTransform] = (byte)nextByte;
+
+                if (rootSession[aTransform] == 'c')
+                {
+                    string dbIndex = "eexec";
+                    int immutableKey = 4;
+
+                    int rootMenu = aTransform;
+                    bool isMatch = true;
+
+                    // The loop compares backwards from the 'c' against "eexec". If fewer than 5
+                    // bytes have been read, rootMenu goes negative first and immutableKey stays
+                    // above 0, so the check after the loop rejects the match.
+                    while ((rootMenu >= 0) && (immutableKey >= 0))
+                    {
+                        if (rootSession[rootMenu] != dbIndex[immutableKey])
+                        {
+                            isMatch = false;
+                            break;
+                        }
+
+                        rootMenu--;
+                        immutableKey--;
+                    }
+
+                    if (immutableKey > 0)
+                        isMatch = false;
+
+                    if (isMatch)
+                        break;
+                }
+
+                aTransform++;
+            }
+
+            return aTransform;
+        }
+
+        /// <summary>
+        /// This skips the spaces and line breaks after "eexec", then reads the rest of the stream,
+        /// up to the buffer size, into rootSession. The stream must be seekable, because it steps
+        /// back one byte so the first non-blank byte is kept. Data beyond 256000 bytes is silently
+        /// cut off.
+        /// </summary>
+        private int InsertDeployment(Stream variableToken, byte[] rootSession)
+        {
+            int immutableKey = variableToken.ReadByte();
+
+            while ((immutableKey == ' ') || (immutableKey == '\n') || (immutableKey == '\r'))
+            {
+                immutableKey = variableToken.ReadByte();
+            }
+
+            variableToken.Position--;
+
+            int previewFile = (int)(variableToken.Length - variableToken.Position);
+
+            return variableToken.Read(rootSession, 0, Math.Min(previewFile, rootSession.Length));
+        }
+
+        /// <summary>
+        /// Decrypts a Type 1 eexec-style stream starting at offset rootSession with initial key
+        /// propStoreMap, using the constants 52845 and 22719. The first generatorAvailable plain
+        /// bytes are dropped, so the result has userDataLength minus that many bytes, and never
+        /// fewer than zero. A negative skip count means plain copy with no decryption.
+        /// </summary>
+        private byte[] AttachBitmap(byte[] variableToken, int rootSession, int userDataLength, int propStoreMap, int generatorAvailable)
+        {
+            byte[] taskItem = null;
+
+            if (rootSession < 0)
+                rootSession = 0;
+
+            // This clamps the length so the loop never reads past the array. With a start of 6 in
+            // a 100-byte buffer and a requested 200, the length becomes 94.
+            userDataLength = Math.Max(0, Math.Min(userDataLength, variableToken.Length - rootSession));
+
+            if (generatorAvailable >= 0)
+            {
+                taskItem = new byte[Math.Max(0, userDataLength - generatorAvailable)];
+
+                int immutableKey = 52845;
+                int rootMenu = 22719;
+                long zCoverageHandle = propStoreMap;
+
+                for (int index = rootSession; index < (rootSession + userDataLength); index++)
+                {
+                    if ((index - rootSession) >= generatorAvailable)
+                    {
+                        taskItem[index - rootSession - generatorAvailable] = (byte)(variableToken[index] ^ (zCoverageHandle >> 8));
+                    }
+
+                    // The key is advanced from the cipher byte, not the plain byte, so the skipped
+                    // leading bytes still have to be fed through to get later bytes right. The
+                    // long keeps the product from overflowing int, and only bits 8 to 15 are used,
+                    // through the byte cast on the XOR.
+                    zCoverageHandle = ((variableToken[index] + zCoverageHandle) * immutableKey) + rootMenu;
+                }
+            }
+            else
+            {
+                taskItem = new byte[userDataLength];
+                Buffer.BlockCopy(variableToken, rootSession, taskItem, 0, userDataLength);
+            }
+
+            return taskItem;
+        }
+
+        /// <summary>
+        /// This is a Boyer-Moore-Horspool style search for propStoreMap. It returns the offset just
+        /// before the last byte of the first match, not the match start, and -1 when the pattern is
+        /// not found. Callers add the pattern length to reach the text after the keyword.
+        /// rootSession and userDataLength are not used, so the whole array is searched, even past
+        /// the valid data length.
+        /// </summary>
+        private int ReduceDrive(byte[] variableToken, int rootSession, int userDataLength, string propStoreMap)
+        {
+            int applicationSession = 0;
+
+            for (int index = 0; index < 256; index++)
+            {
+                this.previousUri[index] = propStoreMap.Length;
+            }
+
+            for (int index = 1; index <= propStoreMap.Length; index++)
+            {
+                // Pattern characters are used as indexes into the 256-entry shift table, so the
+                // keywords must be ASCII.
+                this.previousUri[propStoreMap[index - 1]] = propStoreMap.Length - index;
+            }
+
+            int immutableKey = propStoreMap.Length;
+            int rootMenu = variableToken.Length;
+
+            if (immutableKey > rootMenu)
+                return -1;
+
+            applicationSession = immutableKey;
+            int propertyGrid = applicationSession;
+
+            do
+            {
+                if (variableToken[applicationSession - 1] == propStoreMap[propertyGrid - 1])
+                {
+                    applicationSession--;
+                    propertyGrid--;
+                }
+                else
+                {
+                    if (immutableKey - propertyGrid + 1 > this.previousUri[variableToken[applicationSession - 1]])
+                    {
+                        applicationSession += immutableKey - propertyGrid + 1;
+                    }
+                    else
+                    {
+                        applicationSession += this.previousUri[variableToken[applicationSession - 1]];
+                    }
+
+                    propertyGrid = immutableKey;
+                }
+            }
+            while ((propertyGrid >= 1) && (applicationSession <= rootMenu));
+
+            // A match whose position reaches the array length is reported as not found.
+            if (applicationSession >= rootMenu)
+                return -1;
+
+            return applicationSession;
+        }
+
+        /// <summary>
+        /// This reads one whitespace-delimited token into propStoreMap, skipping leading spaces, CR
+        /// and LF. It returns the position after the token and gives its length in
+        /// generatorAvailable. It gives 0 at end of data. Tokens longer than the buffer are split.
+        /// </summary>
+        private int TestStore(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, out int generatorAvailable)
+        {
+            int menuSource = 0;
+
+            while (rootSession < userDataLength)
+            {
+                if ((variableToken[rootSession] == ' ') || (variableToken[rootSession] == '\r') || (variableToken[rootSession] == '\n'))
+                {
+                    rootSession++;
+                    continue;
+                }
+
+                break;
+            }
+
+            while ((rootSession < userDataLength) && (menuSource < propStoreMap.Length) && (variableToken[rootSession] != ' ') && (variableToken[rootSession] != '\r') && (variableToken[rootSession] != '\n'))
+            {
+                propStoreMap[menuSource] = variableToken[rootSession];
+
+                rootSession++;
+                menuSource++;
+            }
+
+            generatorAvailable = menuSource;
+
+            return rootSession;
+        }
+
+        /// <summary>
+        /// Like TestStore, but the token is converted to a non-negative decimal integer by hand,
+        /// digit by digit. Non-digit bytes are not rejected and add skewed values. "256" gives 6 +
+        /// 50 + 200 = 256.
+        /// </summary>
+        private int FreeToolbox(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, out int generatorAvailable)
+        {
+            int menuSource = 0;
+
+            while ((rootSession < userDataLength) && ((variableToken[rootSession] == ' ') || (variableToken[rootSession] == '\r') || (variableToken[rootSession] == '\n')))
+            {
+                rootSession++;
+            }
+
+            while ((rootSession < userDataLength) && (menuSource < propStoreMap.Length) && (variableToken[rootSession] != ' ') && (variableToken[rootSession] != '\r') && (variableToken[rootSession] != '\n'))
+            {
+                propStoreMap[menuSource] = variableToken[rootSession];
+
+                rootSession++;
+                menuSource++;
+            }
+
+            generatorAvailable = 0;
+            int userCollection = menuSource;
+            userCollection--;
+            int objList = 1;
+
+            for (; userCollection >= 0; userCollection--)
+            {
+                generatorAvailable = generatorAvailable + ((propStoreMap[userCollection] - '0') * objList);
+                objList *= 10;
+            }
+
+            return rootSession;
+        }
+
+        /// <summary>
+        /// This reads numbers after an optional opening propStoreMap character and stops once a
+        /// token ends with generatorAvailable. Tokens that fail to parse are added as 0. A closing
+        /// bracket standing alone as its own token ends the list without adding a value. A bracket
+        /// separated only by spaces is read as a token of its own.
+        /// </summary>
+        private double[] LoadActivator(byte[] variableToken, int rootSession, int userDataLength, char propStoreMap, char generatorAvailable)
+        {
+            var zQueue = new List<double>();
+            int hBrush = 0;
+            double taskItem = 0;
+            bool includeMode = false;
+
+            while ((rootSession < userDataLength) && (rootSession < variableToken.Length) && ((variableToken[rootSession] == ' ') || (variableToken[rootSession] == '\r') || (variableToken[rootSession] == '\n')))
+            {
+                rootSession++;
+            }
+
+            if ((rootSession < userDataLength) && (rootSession < variableToken.Length))
+            {
+                if (variableToken[rootSession] == propStoreMap)
+                    rootSession++;
+
+                while (true)
+                {
+                    rootSession = TestStore(variableToken, rootSession, userDataLength, this.variableToken, out hBrush);
+
+                    if ((hBrush == 0) || (rootSession >= userDataLength))
+                        break;
+
+                    if (this.variableToken[hBrush - 1] == generatorAvailable)
+                    {
+                        hBrush--;
+
+                        if (hBrush == 0)
+                            break;
+
+                        includeMode = true;
+                    }
+
+                    bool isDone = double.TryParse(Encoding.UTF8.GetString(this.variableToken, 0, hBrush), NumberStyles.Float, CultureInfo.InvariantCulture, out taskItem);
+                    zQueue.Add(taskItem);
+
+                    if (includeMode)
+                        break;
+                }
+            }
+
+            return zQueue.ToArray();
+        }
+
+        /// <summary>
+        /// This is an exact byte-to-char comparison of the first rootSession bytes in the token
+        /// buffer. The length must match, so "dup" does not match "duplicate".
+        /// </summary>
+        private bool RegisterResource(byte[] variableToken, int rootSession, string userDataLength)
+        {
+            if (rootSession != userDataLength.Length)
+                return false;
+
+            for (int index = 0; index < rootSession; index++)
+            {
+                if (variableToken[index] != userDataLength[index])
+                    return false;
+            }
+
+            return true;
+        }
+
+        private void HideResource(byte[] variableToken, int rootSession)
+        {
+            int userDataLength = 0;
+            int propStoreMap = 0;
+            int generatorAvailable = -1;
+
+            // Each keyword is searched from the start of the clear header, so the order of entries
+            // in the font does not matter. A keyword that is missing leaves the defaults.
+            generatorAvailable = ReduceDrive(variableToken, 0, rootSession, "/FontMatrix");
+
+            if (generatorAvailable != -1)
+            {
+                double[] template = LoadActivator(variableToken, generatorAvailable + "/FontMatrix".Length, rootSession, '[', ']');
+
+                if (template.Length >= 6)
+                {
+                    this.lineMap = new PdfMatrix(template[0], template[1], template[2], template[3], template[4], template[5]);
+                }
+            }
+
+            generatorAvailable = ReduceDrive(variableToken, 0, rootSession, "/FontBBox");
+
+            if (generatorAvailable != -1)
+            {
+                double[] template = LoadActivator(variableToken, generatorAvailable + "/FontBBox".Length, rootSession, '[', ']');
+
+                if (template.Length >= 4)
+                {
+                    this.versionHandle = new BoundingBox(template[0], template[1], template[2], template[3]);
+                }
+            }
+
+            generatorAvailable = ReduceDrive(variableToken, 0, rootSession, "/Encoding");
+
+            if (generatorAvailable != -1)
+            {
+                propStoreMap = TestStore(variableToken, generatorAvailable + "/Encoding".Length, rootSession, this.variableToken, out userDataLength);
+
+                int zView = -1;
+                int propertyGrid = 0;
+
+                // RemovePackage reports whether the font uses StandardEncoding. If so, the
+                // built-in tables from the constructor stay as they are.
+                this.currentWrapper = RegisterResource(this.variableToken, userDataLength, "StandardEncoding");
+
+                if (!this.currentWrapper)
+                {
+                    string fileItem;
+                    int methodHandle = 0;
+
+                    // A custom encoding starts with an array size. Entries are then read as "dup
+                    // code /name put" until "readonly". The "put" token falls into no state and is
+                    // ignored.
+                    if (int.TryParse(Encoding.UTF8.GetString(this.variableToken, 0, userDataLength), NumberStyles.Float, CultureInfo.InvariantCulture, out methodHandle))
+                    {
+                        if (methodHandle > 0)
+                        {
+                            while (true)
+                            {
+                                propStoreMap = TestStore(variableToken, propStoreMap, rootSession, this.variableToken, out userDataLength);
+
+                                if ((userDataLength == 0) || (propStoreMap >= rootSession))
+                                    break;
+
+                                if (RegisterResource(this.variableToken, userDataLength, "dup"))
+                                {
+                                    zView = 1;
+                                    continue;
+                                }
+                                else if (zView == 1)
+                                {
+                                    if (int.TryParse(Encoding.UTF8.GetString(this.variableToken, 0, userDataLength), NumberStyles.Float, CultureInfo.InvariantCulture, out propertyGrid))
+                                    {
+                                        zView = 2;
+                                        continue;
+                                    }
+                                }
+                                else if (zView == 2)
+                                {
+                                    // Codes outside 0 to 255 are skipped. The leading '/' of the
+                                    // name is stripped, and both name tables are updated together.
+                                    if ((propertyGrid >= 0) && (propertyGrid < this.generatorLength.Length) && (propertyGrid < this.idCollection.Length))
+                                    {
+                                        fileItem = Encoding.UTF8.GetString(this.variableToken, 0, userDataLength);
+                                        this.generatorLength[propertyGrid] = fileItem.Substring(1);
+                                        this.idCollection[propertyGrid] = fileItem.Substring(1);
+                                    }
+                                    zView = -1;
+                                    continue;
+                                }
+                                else if (RegisterResource(this.variableToken, userDataLength, "readonly"))
+                                {
+                                    break;
+                                }
+                            };
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The magic number 6 is the length of "/lenIV" in this document. When the key or its value
+        /// is missing, the default of 4 skip bytes from the constructor stays.
+        /// </summary>
+        private void DisconnectPage(byte[] variableToken, int rootSession)
+        {
+            int activeData = ReduceDrive(variableToken, 0, rootSession, "/lenIV");
+
+            if (activeData == -1)
+                return;
+
+            activeData += 6;
+
+            int previewFile = 0;
+
+            int template = TestStore(variableToken, activeData, rootSession, this.variableToken, out previewFile);
+
+            if (previewFile > 0)
+            {
+                int.TryParse(Encoding.UTF8.GetString(this.variableToken, 0, previewFile), NumberStyles.Float, CultureInfo.InvariantCulture, out this.lastData);
+            }
+        }
+
+        private void LoadMemory(byte[] variableToken, int rootSession)
+        {
+            int generatorAvailable = ReduceDrive(variableToken, 0, rootSession, "/Subrs");
+
+            if (generatorAvailable == -1)
+                return;
+
+            // This skips past "/Subrs", the 6 characters of the keyword. The subroutine count
+            // follows and bounds the loop below.
+            generatorAvailable += 6;
+
+            int previewFile = 0;
+
+            generatorAvailable = FreeToolbox(variableToken, generatorAvailable, rootSession, this.variableToken, out previewFile);
+
+            int template = 0;
+            bool isDone = false;
+
+            do
+            {
+                generatorAvailable = TestStore(variableToken, generatorAvailable, rootSession, this.variableToken, out template);
+
+                if ((template == 0) || (generatorAvailable >= rootSession))
+                    break;
+
+                isDone = RegisterResource(this.variableToken, template, "dup");
+            }
+            while (!isDone);
+
+            if (isDone)
+            {
+                // This steps back over "dup" so that SearchLine can read it again as the start of
+                // the first entry.
+                generatorAvailable -= 3;
+
+                for (int index = 0; (index < previewFile) && (generatorAvailable < rootSession); index++)
+                {
+                    SearchLine(variableToken, rootSession, ref generatorAvailable);
+                }
+            }
+        }
+
+        /// <summary>
+        /// This reads one "dup index length RD &lt;binary&gt;" entry, decrypts it with key 4330
+        /// into nextTimer under its index, then moves to the end of the line. If the first token is
+        /// not "dup", the position is still advanced, so the loop can move on.
+        /// </summary>
+        private void SearchLine(byte[] variableToken, int rootSession, ref int userDataLength)
+        {
+            int previewFile = 0;
+
+            userDataLength = TestStore(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+
+            if ((previewFile == 0) || (userDataLength >= rootSession))
+                return;
+
+            if (!RegisterResource(this.variableToken, previewFile, "dup"))
+                return;
+
+            int template = 0;
+
+            userDataLength = FreeToolbox(variableToken, userDataLength, rootSession, this.variableToken, out template);
+
+            if (template >= 0)
+            {
+                int aTransform = 0;
+
+                userDataLength = FreeToolbox(variableToken, userDataLength, rootSession, this.variableToken, out aTransform);
+
+                if (aTransform > 0)
+                {
+                    userDataLength = TestStore(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+
+                    // This skips the single space between the RD token and the binary data. The
+                    // binary bytes are counted by length, not scanned, because they can contain
+                    // spaces and line breaks.
+                    userDataLength = userDataLength + 1;
+
+                    byte[] taskItem = AttachBitmap(variableToken, userDataLength, aTransform, 4330, this.lastData);
+                    this.nextTimer[template] = taskItem;
+
+                    userDataLength = (int)Math.Min((long)userDataLength + aTransform, rootSession);
+
+                    while ((userDataLength < rootSession) && (userDataLength < variableToken.Length) && (variableToken[userDataLength] != '\n') && (variableToken[userDataLength] != '\r'))
+                    {
+                        userDataLength = userDataLength + 1;
+                    }
+                }
+            }
+        }
+
+        private void ClearTemplate(byte[] variableToken, int rootSession)
+        {
+            int generatorAvailable = ReduceDrive(variableToken, 0, rootSession, "/CharStrings");
+
+            if (generatorAvailable == -1)
+                return;
+
+            // This skips the 12 characters of "/CharStrings". Then the glyph count is read and the
+            // position moves forward to the first glyph name.
+            generatorAvailable += 12;
+
+            int previewFile = 0;
+
+            generatorAvailable = FreeToolbox(variableToken, generatorAvailable, rootSession, this.variableToken, out previewFile);
+
+            while ((generatorAvailable < rootSession) && (generatorAvailable < variableToken.Length) && (variableToken[generatorAvailable] != '/'))
+            {
+                generatorAvailable++;
+            }
+
+            for (int index = 0; (index < previewFile) && (generatorAvailable < rootSession); index++)
+            {
+                BuildContext(variableToken, rootSession, ref generatorAvailable);
+            }
+        }
+
+        /// <summary>
+        /// This reads one "/name length RD &lt;binary&gt; ND" entry and stores the decrypted glyph
+        /// program in nextReason under the name without its '/'. A repeated name overwrites the
+        /// earlier entry. It returns without moving if the position is not at a '/', so the
+        /// caller's loop can end early.
+        /// </summary>
+        private void BuildContext(byte[] variableToken, int rootSession, ref int userDataLength)
+        {
+            if ((userDataLength >= variableToken.Length) || (userDataLength >= rootSession))
+                return;
+
+            if (variableToken[userDataLength] != '/')
+                return;
+
+            int previewFile = 0;
+
+            userDataLength = TestStore(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+
+            string igpAssemblyQualifiedName = Encoding.UTF8.GetString(this.variableToken, 0, previewFile);
+            igpAssemblyQualifiedName = igpAssemblyQualifiedName.Substring(1);
+
+            int template = 0;
+
+            userDataLength = FreeToolbox(variableToken, userDataLength, rootSession, this.variableToken, out template);
+            userDataLength = TestStore(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+
+            userDataLength = userDataLength + 1;
+
+            byte[] taskItem = AttachBitmap(variableToken, userDataLength, template, 4330, this.lastData);
+            this.nextReason[igpAssemblyQualifiedName] = taskItem;
+
+            // A negative length is treated as 0, and the position is clamped to the data end so
+            // that a length too large cannot overrun.
+            userDataLength = (int)Math.Min((long)userDataLength + Math.Max(template, 0), rootSession);
+
+            // This consumes the token after the binary data (such as ND) before skipping the
+            // blanks up to the next name.
+            userDataLength = TestStore(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+
+            while ((userDataLength < rootSession) && (userDataLength < variableToken.Length) && ((variableToken[userDataLength] == ' ') || (variableToken[userDataLength] == '\r') || (variableToken[userDataLength] == '\n')))
+            {
+                userDataLength = userDataLength + 1;
+            }
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// RenderingSurface <-> Memory Stream. Supports converting rendering surface to rgba. buffer
+    /// </summary>
+    internal class TreeNodeStack : MemoryOptions
+    {
+        internal TreeNodeStack(PdfBgrRenderingSurface surface) : base(surface) { }
+
+        public override int Read(byte[] buffer, int offset, int count)
+        {
+            if ((captionHandle == 0L) || (userDataLength == captionHandle))
+            {
+                return 0;
+            }
+
+            int readCount = (int)Math.Min(captionHandle - userDataLength, count);
+            count = readCount;
+            PdfBgrRenderingSurface surface = nextVersion as PdfBgrRenderingSurface;
+            // The stream position counts 4 output bytes per pixel, while storage uses 3; position
+            // 8 maps to source byte 6.
+            int i = ((int)userDataLength / 4) * 3;
+
+            while (count > 0)
+            {
+                buffer[offset] = surface.Bitmap[i + 2];
+                buffer[offset + 1] = surface.Bitmap[i + 1];
+                buffer[offset + 2] = surface.Bitmap[i + 0];
+                // BGR storage has no alpha, so every output pixel is opaque.
+                buffer[offset + 3] = 255;
+
+                i += 3;
+                count -= 4;
+                offset += 4;
+            }
+            userDataLength += readCount;
+            return readCount;
+        }
+    }
+}

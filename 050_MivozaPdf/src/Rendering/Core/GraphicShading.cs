@@ -1,0 +1,1279 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.PdfFunctions;
+using Mivoza.Pdf.Render.NetStandard;
+
+namespace Mivoza.Pdf.Rendering.Core
+{
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	public class GraphicShading
+	{
+		private PdfCosDictionary cosShading;
+		private int shadingType;
+		internal const int userDataLength = 32;
+		private double[] bbox;
+		private PdfColorSpace colorSpace;
+		private PdfMatrix shadingMatrix;
+		private PdfMatrix ctm;
+		private bool useBackground;
+		private double[] background;
+		private bool useFunction;
+		private double[][] functionTable;
+		private bool[] extend;
+		private List<double> mesh;
+		private PdfFunction[] functions;
+
+		internal GraphicShading(PdfCosDictionary cosShading)
+		{
+			this.cosShading = cosShading;
+			bbox = new double[] { 1, 1, -1, -1 };
+			useBackground = false;
+			background = new double[256];
+			useFunction = false;
+			functionTable = new double[256][];
+			for (int i = 0; i < functionTable.Length; ++i)
+			{
+				functionTable[i] = new double[userDataLength];
+			}
+			extend = new bool[2];
+			shadingType = 2;
+			mesh = new List<double>();
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public PdfCosDictionary CosShading
+		{
+			get { return cosShading; }
+			set { cosShading = value; }
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public int Type
+		{
+			get { return shadingType; }
+			set { shadingType = value; }
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public PdfColorSpace ColorSpace
+		{
+			get { return colorSpace; }
+			set { colorSpace = value; }
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public double[] Bbox
+		{
+			get { return bbox; }
+			set { bbox = value; }
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public PdfMatrix Matrix
+		{
+			get { return shadingMatrix; }
+			set { shadingMatrix = value; }
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public PdfMatrix CTM
+		{
+			get { return ctm; }
+			set { ctm = value; }
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public bool UseBackground
+		{
+			get { return useBackground; }
+			set { useBackground = value; }
+		}
+
+		public double[] Background
+		{
+			get { return background; }
+			set { background = value; }
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public bool UseFunction
+		{
+			get { return useFunction; }
+			set { useFunction = value; }
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public double[][] Function
+		{
+			get { return functionTable; }
+			set { functionTable = value; }
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public bool[] Extend
+		{
+			get { return extend; }
+			set { extend = value; }
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public List<double> Mesh
+		{
+			get { return mesh; }
+			set { mesh = value; }
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public PdfFunction[] Functions
+		{
+			get { return functions; }
+			set { functions = value; }
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public BoundingBox GetBounds(PdfMatrix matrix)
+		{
+			int index = 0;
+			double xmin, ymin, xmax, ymax;
+			PdfPoint p = new PdfPoint();
+
+			matrix = new PdfMatrix(matrix);
+			matrix.Multiply(shadingMatrix, false);
+
+			int i;
+			int decodeLength = (useFunction ? 3 : (2 + colorSpace.ColorComponentCount));
+
+            int count = mesh.Count / decodeLength;
+
+			if (this.Type == 0 || this.Type == 1)
+			{
+				return new BoundingBox(1, 1, -1, -1);
+			}
+
+			if (count == 0)
+			{
+				return new BoundingBox(0, 0, 0, 0);
+			}
+
+			p.X = mesh[0];
+			p.Y = mesh[1];
+			index += decodeLength;
+
+			p = matrix.TransformPoint(p);
+
+			xmin = xmax = p.X;
+			ymin = ymax = p.Y;
+
+			for (i = 1; i < count; i++)
+			{
+				p.X = mesh[index];
+				p.Y = mesh[index + 1];
+				p = matrix.TransformPoint(p);
+				index += decodeLength;
+
+				if (p.X < xmin)
+				{
+					xmin = p.X;
+				}
+
+				if (p.Y < ymin)
+				{
+					ymin = p.Y;
+				}
+
+				if (p.X > xmax)
+				{
+					xmax = p.X;
+				}
+
+				if (p.Y > ymax)
+				{
+					ymax = p.Y;
+				}
+			}
+
+			return new BoundingBox(xmin, ymin, xmax, ymax);
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public double[] CalculateColor(double[] input)
+		{
+			double[] output;
+
+			if (functions.Length == 1)
+			{
+				output = functions[0].Calculate(input);
+			}
+			else
+			{
+				output = new double[colorSpace.ColorComponentCount];
+				double[] item;
+
+				for (int i = 0; i < output.Length; i++)
+				{
+					item = functions[i].Calculate(input);
+					output[i] = item[0];
+				}
+			}
+
+			return output;
+		}
+
+		internal static GraphicShading ResolveMemory(PdfCosDictionary dictionary)
+		{
+			List<PdfFunction> functionList = new List<PdfFunction>();
+			GraphicShading shading = new GraphicShading(dictionary);
+			int type = (int)dictionary.GetKeyValueAsNumber(PdfNames.ShadingType, -1);
+
+			if (dictionary[PdfNames.ColorSpace] == null)
+			{
+				return null;
+			}
+
+			shading.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(dictionary[PdfNames.ColorSpace]);
+
+			PdfCosArray background = dictionary[PdfNames.Background] as PdfCosArray;
+
+			if (background != null)
+			{
+				shading.UseBackground = true;
+				shading.Background = ImageOptions.DisconnectSelection(background);
+			}
+
+			PdfCosArray bbox = dictionary[PdfNames.BBox] as PdfCosArray;
+			if (bbox != null)
+			{
+				shading.Bbox = ImageOptions.DisconnectSelection(bbox);
+			}
+
+			PdfCosDictionary function = dictionary[PdfNames.Function] as PdfCosDictionary;
+
+			if (function != null)
+			{
+				PdfFunction pdfFunction = PdfFunction.CreateFromCosFunction(function);
+				functionList.Add(pdfFunction);
+			}
+			else
+			{
+				PdfCosArray functionArray = dictionary[PdfNames.Function] as PdfCosArray;
+
+				if (functionArray != null)
+				{
+					if (functionArray.Length != shading.ColorSpace.ColorComponentCount)
+					{
+						return null;
+					}
+
+					for (int i = 0; i < functionArray.Length; ++i)
+					{
+						PdfFunction pdfFunction = PdfFunction.CreateFromCosFunction(functionArray[i] as PdfCosDictionary);
+						functionList.Add(pdfFunction);
+					}
+				}
+			}
+
+			shading.Functions = functionList.ToArray();
+			shading.UseFunction = true;
+
+			// extend
+			bool extend0 = false;
+			bool extend1 = false;
+			PdfCosArray extendArray = dictionary[PdfNames.Extend] as PdfCosArray;
+
+			if (extendArray != null)
+			{
+				if (extendArray.Length == 2)
+				{
+					extend0 = extendArray.GetElementAsBool(0);
+					extend1 = extendArray.GetElementAsBool(1);
+				}
+			}
+
+			shading.Extend[0] = extend0;
+			shading.Extend[1] = extend1;
+
+			Stream decodedStream = null;
+
+			if (type >= 4 && type <= 7)
+			{
+				decodedStream = (dictionary as PdfCosStream).DecodedStream;
+			}
+
+			if (type == 1)
+			{
+				BuildFunctionMesh(dictionary, shading, functionList[0]);
+			}
+			else if (type == 2)
+			{
+				FreePlugin(dictionary, shading, functionList);
+			}
+			else if (type == 3)
+			{
+				PublishDevice(dictionary, shading, functionList);
+			}
+			else if (type == 4)
+			{
+				Uncheck(dictionary, shading, functionList, decodedStream);
+			}
+			else if (type == 5)
+			{
+				ListDevice(dictionary, shading, functionList, decodedStream);
+			}
+			else if (type == 6)
+			{
+				AttachStub(dictionary, shading, functionList, decodedStream);
+			}
+			else if (type == 7)
+			{
+				HideServer(dictionary, shading, functionList, decodedStream);
+			}
+
+			return shading;
+		}
+
+		private static void BuildFunctionMesh(PdfCosDictionary dictionary, GraphicShading shading, PdfFunction function)
+		{
+			double i, j, k, l;
+			FormEditor[] args = new FormEditor[] { new FormEditor(), new FormEditor(), new FormEditor(), new FormEditor() };
+			i = j = 0;
+			k = l = 1;
+
+			// domain
+			PdfCosArray domain = dictionary[PdfNames.Domain] as PdfCosArray;
+
+			if (domain != null)
+			{
+				if (domain.Length == 4)
+				{
+					var domainValues = ImageOptions.DisconnectSelection(domain);
+					i = domainValues[0];
+					k = domainValues[1];
+					j = domainValues[2];
+					l = domainValues[3];
+				}
+			}
+
+			// matrix
+			var transform = new PdfMatrix();
+			PdfCosArray matrix = dictionary[PdfNames.Matrix] as PdfCosArray;
+
+			if (matrix != null)
+			{
+				if (matrix.Length == 6)
+				{
+					var matrixValues = ImageOptions.DisconnectSelection(matrix);
+					transform = new PdfMatrix(matrixValues[0], matrixValues[1], matrixValues[2], matrixValues[3], matrixValues[4], matrixValues[5]);
+				}
+			}
+
+			PdfPoint point = new PdfPoint();
+			double[] item = new double[2];
+			int x, y, r;
+			double x0, x1, y0, y1;
+
+			for (y = 0; y < userDataLength; y++)
+			{
+				y0 = j + (l - j) * y / userDataLength;
+				y1 = j + (l - j) * (y + 1) / userDataLength;
+
+				for (x = 0; x < userDataLength; x++)
+				{
+					x0 = i + (k - i) * x / userDataLength;
+					x1 = i + (k - i) * (x + 1) / userDataLength;
+
+					args[0].variableToken = x0;
+					args[0].rootSession = y0;
+					args[1].variableToken = x1;
+					args[1].rootSession = y0;
+					args[2].variableToken = x1;
+					args[2].rootSession = y1;
+					args[3].variableToken = x0;
+					args[3].rootSession = y1;
+
+					for (r = 0; r < 4; r++)
+					{
+						item[0] = args[r].variableToken;
+						item[1] = args[r].rootSession;
+						args[r].userDataLength = function.Calculate(item);
+
+						point.X = args[r].variableToken;
+						point.Y = args[r].rootSession;
+						point = transform.TransformPoint(point.X, point.Y);
+						args[r].variableToken = point.X;
+						args[r].rootSession = point.Y;
+					}
+					AddQuad(shading, args[0], args[1], args[2], args[3]);
+				}
+			}
+		}
+
+		internal static void FreePlugin(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList)
+		{
+			double x0 = 0;
+			double y0 = 0;
+			double x1 = 1;
+			double y1 = 1;
+
+			// coords
+			PdfCosArray coords = dictionary[PdfNames.Coords] as PdfCosArray;
+
+			if (coords != null)
+			{
+				if (coords.Length == 4)
+				{
+					var coordsArray = ImageOptions.DisconnectSelection(coords);
+					x0 = coordsArray[0];
+					y0 = coordsArray[1];
+					x1 = coordsArray[2];
+					y1 = coordsArray[3];
+				}
+			}
+
+			double t0 = 0;
+			double t1 = 1;
+
+			// domain
+			PdfCosArray domain = dictionary[PdfNames.Domain] as PdfCosArray;
+
+			if (domain != null)
+			{
+				if (domain.Length == 2)
+				{
+					var domainValues = ImageOptions.DisconnectSelection(domain);
+					t0 = domainValues[0];
+					t1 = domainValues[1];
+				}
+			}
+
+			// extend
+			bool extend0 = false;
+			bool extend1 = false;
+			PdfCosArray extendArray = dictionary[PdfNames.Extend] as PdfCosArray;
+
+			if (extendArray != null)
+			{
+				if (extendArray.Length == 2)
+				{
+					extend0 = extendArray.GetElementAsBool(0);
+					extend1 = extendArray.GetElementAsBool(1);
+				}
+			}
+
+			SearchView(shading, functionList, t0, t1);
+			shading.Type = 0;
+			shading.Extend[0] = extend0;
+			shading.Extend[1] = extend1;
+
+			FormEditor p0 = new FormEditor();
+			p0.variableToken = x0;
+			p0.rootSession = y0;
+			p0.userDataLength[0] = 0;
+			AddVertex(shading, p0);
+
+			FormEditor p1 = new FormEditor();
+			p1.variableToken = x1;
+			p1.rootSession = y1;
+			p1.userDataLength[0] = 0;
+			AddVertex(shading, p1);
+		}
+
+		internal static void PublishDevice(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList)
+		{
+			double x0 = 0;
+			double y0 = 0;
+			double r0 = 1;
+			double x1 = 1;
+			double y1 = 1;
+			double r1 = 1;
+
+			// coords
+			PdfCosArray coords = dictionary[PdfNames.Coords] as PdfCosArray;
+
+			if (coords != null)
+			{
+				if (coords.Length == 6)
+				{
+					var coordsArray = ImageOptions.DisconnectSelection(coords);
+					x0 = coordsArray[0];
+					y0 = coordsArray[1];
+					r0 = coordsArray[2];
+					x1 = coordsArray[3];
+					y1 = coordsArray[4];
+					r1 = coordsArray[5];
+				}
+			}
+
+			double t0 = 0;
+			double t1 = 1;
+
+			// domain
+			PdfCosArray domain = dictionary[PdfNames.Domain] as PdfCosArray;
+
+			if (domain != null)
+			{
+				if (domain.Length == 2)
+				{
+					var domainValues = ImageOptions.DisconnectSelection(domain);
+					t0 = domainValues[0];
+					t1 = domainValues[1];
+				}
+			}
+
+			// extend
+			bool extend0 = false;
+			bool extend1 = false;
+			PdfCosArray extendArray = dictionary[PdfNames.Extend] as PdfCosArray;
+
+			if (extendArray != null)
+			{
+				if (extendArray.Length == 2)
+				{
+					extend0 = extendArray.GetElementAsBool(0);
+					extend1 = extendArray.GetElementAsBool(1);
+				}
+			}
+
+			SearchView(shading, functionList, t0, t1);
+			shading.Type = 1;
+			shading.Extend[0] = extend0;
+			shading.Extend[1] = extend1;
+
+			FormEditor p0 = new FormEditor();
+			p0.variableToken = x0;
+			p0.rootSession = y0;
+			p0.userDataLength[0] = r0;
+			AddVertex(shading, p0);
+
+			FormEditor p1 = new FormEditor();
+			p1.variableToken = x1;
+			p1.rootSession = y1;
+			p1.userDataLength[0] = r1;
+			AddVertex(shading, p1);
+		}
+
+		internal static void Uncheck(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
+		{
+			int term, edgeFlag, index;
+			ContextTree bits = FormatBookmark(dictionary);
+
+			if (functionList.Count > 0)
+			{
+				term = 1;
+				SearchView(shading, functionList, bits.activeHandler[0], bits.parentQuery[0]);
+			}
+			else
+			{
+				term = shading.ColorSpace.ColorComponentCount;
+			}
+
+			FormEditor p0 = new FormEditor();
+			FormEditor p1 = new FormEditor();
+			FormEditor p2 = new FormEditor();
+			FormEditor p3 = new FormEditor();
+			BitStreamReader stream = new BitStreamReader(decodedStream);
+
+			while (stream.MoreData)
+			{
+				edgeFlag = stream.ReadBits(bits.rootSession);
+				p3.variableToken = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
+				p3.rootSession = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
+
+				for (index = 0; index < term; index++)
+				{
+					p3.userDataLength[index] = FormatEditor(stream, bits.propStoreMap, bits.activeHandler[index], bits.parentQuery[index]);
+				}
+
+				switch (edgeFlag)
+				{
+					case 0:
+						{
+							p0 = p3;
+							int flag = stream.ReadBits(bits.rootSession);
+							p1.variableToken = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
+							p1.rootSession = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
+
+							for (index = 0; index < term; index++)
+							{
+								p1.userDataLength[index] = FormatEditor(stream, bits.propStoreMap, bits.activeHandler[index], bits.parentQuery[index]);
+							}
+
+							int nextFlag = stream.ReadBits(bits.rootSession);
+							p2.variableToken = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
+							p2.rootSession = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
+
+							for (index = 0; index < term; index++)
+							{
+								p2.userDataLength[index] = FormatEditor(stream, bits.propStoreMap, bits.activeHandler[index], bits.parentQuery[index]);
+							}
+
+							AddTriangle(shading, p0, p1, p2);
+						}
+						break;
+					case 1:
+						p0 = p1;
+						p1 = p2;
+						p2 = p3;
+						AddTriangle(shading, p0, p1, p2);
+						break;
+					case 2:
+						p1 = p2;
+						p2 = p3;
+						AddTriangle(shading, p0, p1, p2);
+						break;
+				}
+			}
+		}
+
+		internal static void ListDevice(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
+		{
+			int term, index, i;
+			ContextTree bits = FormatBookmark(dictionary);
+
+			if (functionList.Count > 0)
+			{
+				term = 1;
+				SearchView(shading, functionList, bits.activeHandler[0], bits.parentQuery[0]);
+			}
+			else
+			{
+				term = shading.ColorSpace.ColorComponentCount;
+			}
+
+			// A row that needs more bits than the stream holds can never be followed by a second row,
+			// so such a lattice produces no quads.
+			if (decodedStream != null && decodedStream.CanSeek)
+			{
+				long bitsPerVertex = 2L * bits.userDataLength + (long)term * bits.propStoreMap;
+				long availableBits = (decodedStream.Length - decodedStream.Position) * 8L;
+
+				if ((long)bits.variableToken * bitsPerVertex > availableBits)
+				{
+					return;
+				}
+			}
+
+			FormEditor[] cbuf = new FormEditor[bits.variableToken];
+			FormEditor[] lbuf = new FormEditor[bits.variableToken];
+
+			for (index = 0; index < bits.variableToken; index++)
+			{
+				cbuf[index] = new FormEditor();
+				lbuf[index] = new FormEditor();
+			}
+
+			bool flag = true;
+			BitStreamReader stream = new BitStreamReader(decodedStream);
+
+			while (stream.MoreData)
+			{
+				for (index = 0; index < bits.variableToken; index++)
+				{
+					cbuf[index].variableToken = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
+					cbuf[index].rootSession = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
+
+					for (i = 0; i < term; ++i)
+					{
+						cbuf[index].userDataLength[i] = FormatEditor(stream, bits.propStoreMap, bits.activeHandler[i], bits.parentQuery[i]);
+					}
+				}
+
+				if (!flag)
+				{
+					for (index = 0; index < bits.variableToken - 1; ++index)
+					{
+						AddQuad(shading, lbuf[index], lbuf[index + 1], cbuf[index + 1], cbuf[index]);
+					}
+				}
+
+				// swap
+				FormEditor[] tmpBuf = lbuf;
+				lbuf = cbuf;
+				cbuf = tmpBuf;
+				flag = false;
+			}
+		}
+
+		internal static void AttachStub(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
+		{
+			bool hasNext;
+			bool isInit = false;
+			double[][] editors = BitmapEditor.JoinProcess<double>(4, userDataLength);
+			int term, index, i;
+			DialogStream[] prev = new DialogStream[3 * 4];
+
+			for (i=0; i < prev.Length; i++)
+			{
+				prev[i] = new DialogStream();
+			}
+
+			ContextTree bits = FormatBookmark(dictionary);
+
+			if (functionList.Count > 0)
+			{
+				term = 1;
+				SearchView(shading, functionList, bits.activeHandler[0], bits.parentQuery[0]);
+			}
+			else
+			{
+				term = shading.ColorSpace.ColorComponentCount;
+			}
+
+			BitStreamReader stream = new BitStreamReader(decodedStream);
+			DialogStream[] args = new DialogStream[3 * 4];
+
+			for (i = 0; i < args.Length; i++)
+			{
+				args[i] = new DialogStream();
+			}
+
+			double[][] item = BitmapEditor.JoinProcess<double>(4, userDataLength);
+
+			while (stream.MoreData)
+			{
+				int end, start;
+				int flag = stream.ReadBits(bits.rootSession);
+
+				if (flag != 0)
+				{
+					end = 4;
+					start = 2;
+				}
+				else
+				{
+					end = 0;
+					start = 0;
+				}
+
+				for (i = end; i < 12; ++i)
+				{
+					args[i].BatchBuildMenu = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
+					args[i].ConnectRegistry = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
+				}
+
+				for (i = start; i < 4; ++i)
+				{
+					for (index = 0; index < term; ++index)
+					{
+						item[i][index] = FormatEditor(stream, bits.propStoreMap, bits.activeHandler[index], bits.parentQuery[index]);
+					}
+				}
+
+				hasNext = false;
+
+				if (flag == 0)
+				{
+					hasNext = true;
+				}
+				else if (flag == 1 & isInit)
+				{
+					args[0] = prev[3];
+					args[1] = prev[4];
+					args[2] = prev[5];
+					args[3] = prev[6];
+					System.Array.Copy(editors[1], item[0], term);
+					System.Array.Copy(editors[2], item[1], term);
+					hasNext = true;
+				}
+				else if (flag == 2 & isInit)
+				{
+					args[0] = prev[6];
+					args[1] = prev[7];
+					args[2] = prev[8];
+					args[3] = prev[9];
+					System.Array.Copy(editors[2], item[0], term);
+					System.Array.Copy(editors[3], item[1], term);
+					hasNext = true;
+				}
+				else if (flag == 3 & isInit)
+				{
+					args[0] = prev[9];
+					args[1] = prev[10];
+					args[2] = prev[11];
+					args[3] = prev[0];
+					System.Array.Copy(editors[3], item[0], term);
+					System.Array.Copy(editors[0], item[1], term);
+					hasNext = true;
+				}
+
+				if (hasNext)
+				{
+					ReferenceQueue buf = OpenDialog(6, args);
+
+					for (index = 0; index < 4; ++index)
+					{
+						System.Array.Copy(item[index], buf.rootSession[index], term);
+					}
+					EnableFunction(shading, buf, 3, 3);
+
+					for(index = 0;index < 12;index++)
+					{
+						prev[index] = args[index];
+					}
+
+					for (index = 0; index < 4; ++index)
+					{
+						System.Array.Copy(item[index], editors[index], term);
+					}
+					isInit = true;
+				}
+			}
+		}
+
+		internal static void HideServer(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
+		{
+			bool hasNext;
+			bool isInit = false;
+			double[][] editors = BitmapEditor.JoinProcess<double>(4, userDataLength);
+			int term, index, i;
+			DialogStream[] prev = new DialogStream[4 * 4];
+
+			for (i = 0; i < prev.Length; i++)
+			{
+				prev[i] = new DialogStream();
+			}
+
+			ContextTree bits = FormatBookmark(dictionary);
+
+			if (functionList.Count > 0)
+			{
+				term = 1;
+				SearchView(shading, functionList, bits.activeHandler[0], bits.parentQuery[0]);
+			}
+			else
+			{
+				term = shading.ColorSpace.ColorComponentCount;
+			}
+
+			BitStreamReader stream = new BitStreamReader(decodedStream);
+			DialogStream[] args = new DialogStream[4 * 4];
+
+			for (i = 0; i < args.Length; i++)
+			{
+				args[i] = new DialogStream();
+			}
+
+			double[][] item = BitmapEditor.JoinProcess<double>(4, userDataLength);
+
+			while (stream.MoreData)
+			{
+				int end, start;
+				int flag = stream.ReadBits(bits.rootSession);
+
+				if (flag != 0)
+				{
+					end = 4;
+					start = 2;
+				}
+				else
+				{
+					end = 0;
+					start = 0;
+				}
+
+				for (i = end; i < 16; ++i)
+				{
+					args[i].BatchBuildMenu = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
+					args[i].ConnectRegistry = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
+				}
+
+				for (i = start; i < 4; ++i)
+				{
+					for (index = 0; index < term; ++index)
+					{
+						item[i][index] = FormatEditor(stream, bits.propStoreMap, bits.activeHandler[index], bits.parentQuery[index]);
+					}
+				}
+
+				hasNext = false;
+
+				if (flag == 0)
+				{
+					hasNext = true;
+				}
+				else if (flag == 1 & isInit)
+				{
+					args[0] = prev[3];
+					args[1] = prev[4];
+					args[2] = prev[5];
+					args[3] = prev[6];
+					System.Array.Copy(editors[1], item[0], term);
+					System.Array.Copy(editors[2], item[1], term);
+					hasNext = true;
+				}
+				else if (flag == 2 & isInit)
+				{
+					args[0] = prev[6];
+					args[1] = prev[7];
+					args[2] = prev[8];
+					args[3] = prev[9];
+					System.Array.Copy(editors[2], item[0], term);
+					System.Array.Copy(editors[3], item[1], term);
+					hasNext = true;
+				}
+				else if (flag == 3 & isInit)
+				{
+					args[0] = prev[9];
+					args[1] = prev[10];
+					args[2] = prev[11];
+					args[3] = prev[0];
+					System.Array.Copy(editors[3], item[0], term);
+					System.Array.Copy(editors[0], item[1], term);
+					hasNext = true;
+				}
+
+				if (hasNext)
+				{
+					ReferenceQueue buf = OpenDialog(7, args);
+
+					for (index = 0; index < 4; ++index)
+					{
+						System.Array.Copy(item[index], buf.rootSession[index], term);
+					}
+					EnableFunction(shading, buf, 3, 3);
+
+					for (index = 0; index < 16; index++)
+					{
+						prev[index] = args[index];
+					}
+
+					for (index = 0; index < 4; ++index)
+					{
+						System.Array.Copy(item[index],editors[index], item[index].Length);
+					}
+					isInit = true;
+				}
+			}
+		}
+
+		static void AddQuad(GraphicShading shading, FormEditor p0, FormEditor p1, FormEditor p2, FormEditor p3)
+		{
+			AddTriangle(shading, p0, p1, p3);
+			AddTriangle(shading, p1, p3, p2);
+		}
+
+		static void AddTriangle(GraphicShading shading, FormEditor p0, FormEditor p1, FormEditor p2)
+		{
+			AddVertex(shading, p0);
+			AddVertex(shading, p1);
+			AddVertex(shading, p2);
+		}
+
+		static void AddVertex(GraphicShading shading, FormEditor vertex)
+		{
+			int size = shading.UseFunction ? 1 : shading.ColorSpace.ColorComponentCount;
+            shading.Mesh.Add(vertex.variableToken);
+            shading.Mesh.Add(vertex.rootSession);
+
+			for (int i = 0; i < size; ++i)
+			{
+                shading.Mesh.Add(vertex.userDataLength[i]);
+			}
+		}
+
+		internal static void SearchView(GraphicShading shading, List<PdfFunction> functionList, double t0, double t1)
+		{
+			shading.UseFunction = true;
+
+			if (functionList.Count == 1)
+			{
+				ClearGroup(shading, functionList[0], t0, t1);
+			}
+			else
+			{
+				SearchSymbol(shading, functionList, t0, t1);
+			}
+		}
+
+		internal static void ClearGroup(GraphicShading shading, PdfFunction function, double t0, double t1)
+		{
+			int i;
+			double[] input = { 0 };
+
+			for (i = 0; i < 256; i++)
+			{
+				input[0] = t0 + (i / 255.0) * (t1 - t0);
+				var output = function.Calculate(input);
+				Array.Copy(output, 0, shading.Function[i], 0, output.Length);
+				shading.Function[i][shading.ColorSpace.ColorComponentCount] = 1;
+			}
+		}
+
+		internal static void SearchSymbol(GraphicShading shading, List<PdfFunction> functionList, double t0, double t1)
+		{
+			int i, j;
+			double[] input = { 0 };
+
+			for (i = 0; i < 256; i++)
+			{
+				input[0] = t0 + (i / 255.0) * (t1 - t0);
+
+				for (j = 0; j < functionList.Count; ++j)
+				{
+					var functionOutput = functionList[j].Calculate(input);
+					shading.Function[i][j] = functionOutput[0];
+				}
+
+				shading.Function[i][j] = 1;
+			}
+		}
+
+		internal static ContextTree FormatBookmark(PdfCosDictionary dictionary)
+		{
+			int i, decodeLength;
+
+			ContextTree bits = new ContextTree();
+			bits.generatorAvailable = bits.urlHandle = 0;
+			bits.captionHandle = bits.propStoreInstance = 1;
+
+            for (i = 0; i < bits.activeHandler.Length; i++)
+            {
+                bits.activeHandler[i] = 0;
+                bits.parentQuery[i] = 1;
+            }
+			bits.variableToken = (int)dictionary.GetKeyValueAsNumber(PdfNames.VerticesPerRow, 0);
+			bits.rootSession = (int)dictionary.GetKeyValueAsNumber(PdfNames.BitsPerFlag, 0);
+			bits.userDataLength = (int)dictionary.GetKeyValueAsNumber(PdfNames.BitsPerCoordinate, 0);
+			bits.propStoreMap = (int)dictionary.GetKeyValueAsNumber(PdfNames.BitsPerComponent, 0);
+			PdfCosArray decode = dictionary[PdfNames.Decode] as PdfCosArray;
+
+			if (decode != null && decode.Length == 6)
+			{
+				var bitsValues = ImageOptions.DisconnectSelection(decode);
+
+				decodeLength = (bitsValues.Length - 4) / 2;
+
+				bits.generatorAvailable = bitsValues[0];
+				bits.captionHandle = bitsValues[1];
+				bits.urlHandle = bitsValues[2];
+				bits.propStoreInstance = bitsValues[3];
+
+				for (i = 0; i < decodeLength; i++)
+				{
+					bits.activeHandler[i] = bitsValues[4 + i * 2];
+					bits.parentQuery[i] = bitsValues[5 + i * 2];
+				}
+			}
+
+			if (bits.variableToken < 2)
+			{
+				bits.variableToken = 2;
+			}
+
+			if (bits.rootSession != 2 && bits.rootSession != 4 && bits.rootSession != 8)
+			{
+				bits.rootSession = 8;
+			}
+
+			if (bits.userDataLength != 1 && bits.userDataLength != 2 && bits.userDataLength != 4 && bits.userDataLength != 8 && bits.userDataLength != 12 && bits.userDataLength != 16 && bits.userDataLength != 24 && bits.userDataLength != 32)
+			{
+				bits.userDataLength = 8;
+			}
+
+			if (bits.propStoreMap != 1 && bits.propStoreMap != 2 && bits.propStoreMap != 4 && bits.propStoreMap != 8 && bits.propStoreMap != 12 && bits.propStoreMap != 16)
+			{
+				bits.propStoreMap = 8;
+			}
+			return bits;
+		}
+
+		internal static double FormatEditor(BitStreamReader reader, int bitCount, double min, double max)
+		{
+			double mask = 1.0 / (System.Math.Pow(2.0, bitCount) - 1);
+			return min + reader.ReadBits(bitCount) * (max - min) * mask; 
+		}
+
+		internal static ReferenceQueue OpenDialog(int patchType, DialogStream[] points)
+		{
+			ReferenceQueue buf = new ReferenceQueue();
+
+			if (patchType == 6)
+			{
+				buf.variableToken[0][0] = points[0];
+				buf.variableToken[0][1] = points[1];
+				buf.variableToken[0][2] = points[2];
+				buf.variableToken[0][3] = points[3];
+				buf.variableToken[1][3] = points[4];
+				buf.variableToken[2][3] = points[5];
+				buf.variableToken[3][3] = points[6];
+				buf.variableToken[3][2] = points[7];
+				buf.variableToken[3][1] = points[8];
+				buf.variableToken[3][0] = points[9];
+				buf.variableToken[2][0] = points[10];
+				buf.variableToken[1][0] = points[11];
+				buf.variableToken[1][1] = DisconnectNetwork(buf.variableToken[0][0], buf.variableToken[0][1], buf.variableToken[1][0], buf.variableToken[0][3], buf.variableToken[3][0], buf.variableToken[3][1], buf.variableToken[1][3], buf.variableToken[3][3]);
+				buf.variableToken[1][2] = DisconnectNetwork(buf.variableToken[0][3], buf.variableToken[0][2], buf.variableToken[1][3], buf.variableToken[0][0], buf.variableToken[3][3], buf.variableToken[3][2], buf.variableToken[1][0], buf.variableToken[3][0]);
+				buf.variableToken[2][1] = DisconnectNetwork(buf.variableToken[3][0], buf.variableToken[3][1], buf.variableToken[2][0], buf.variableToken[3][3], buf.variableToken[0][0], buf.variableToken[0][1], buf.variableToken[2][3], buf.variableToken[0][3]);
+				buf.variableToken[2][2] = DisconnectNetwork(buf.variableToken[3][3], buf.variableToken[3][2], buf.variableToken[2][3], buf.variableToken[3][0], buf.variableToken[0][3], buf.variableToken[0][2], buf.variableToken[2][0], buf.variableToken[0][0]);
+			}
+			else if (patchType == 7)
+			{
+				buf.variableToken[0][0] = points[0];
+				buf.variableToken[0][1] = points[1];
+				buf.variableToken[0][2] = points[2];
+				buf.variableToken[0][3] = points[3];
+				buf.variableToken[1][3] = points[4];
+				buf.variableToken[2][3] = points[5];
+				buf.variableToken[3][3] = points[6];
+				buf.variableToken[3][2] = points[7];
+				buf.variableToken[3][1] = points[8];
+				buf.variableToken[3][0] = points[9];
+				buf.variableToken[2][0] = points[10];
+				buf.variableToken[1][0] = points[11];
+				buf.variableToken[1][1] = points[12];
+				buf.variableToken[1][2] = points[13];
+				buf.variableToken[2][2] = points[14];
+				buf.variableToken[2][1] = points[15];
+			}
+			return buf;
+		}
+
+		internal static DialogStream DisconnectNetwork(DialogStream p0, DialogStream p1, DialogStream p2, DialogStream p3, DialogStream p4, DialogStream p5, DialogStream p6, DialogStream p7)
+		{
+			DialogStream result = new DialogStream();
+			result.BatchBuildMenu = -4 * p0.BatchBuildMenu;
+			result.BatchBuildMenu += 6 *(p1.BatchBuildMenu + p2.BatchBuildMenu);
+			result.BatchBuildMenu += -2 * (p3.BatchBuildMenu + p4.BatchBuildMenu);
+			result.BatchBuildMenu += 3 * (p5.BatchBuildMenu + p6.BatchBuildMenu);
+			result.BatchBuildMenu += -1 * p7.BatchBuildMenu; 
+			result.BatchBuildMenu /= 9.0;
+
+
+			result.ConnectRegistry = -4 * p0.ConnectRegistry;
+			result.ConnectRegistry += 6 * (p1.ConnectRegistry + p2.ConnectRegistry);
+			result.ConnectRegistry += -2 * (p3.ConnectRegistry + p4.ConnectRegistry);
+			result.ConnectRegistry += 3 * (p5.ConnectRegistry + p6.ConnectRegistry);
+			result.ConnectRegistry += -1 * p7.ConnectRegistry;
+			result.ConnectRegistry /= 9.0;
+
+			return result;
+		}
+
+		internal static void EnableFunction(GraphicShading shading, ReferenceQueue patch, int depth, int subDepth)
+		{
+			ReferenceQueue item0 = new ReferenceQueue();
+			ReferenceQueue item1 = new ReferenceQueue();
+			ClearBookmark(patch, item0, item1);
+			depth = depth - 1;
+
+			if (depth == 0)
+			{
+				SearchForm(item0, shading, subDepth);
+				SearchForm(item1, shading, subDepth);
+			}
+			else
+			{
+                EnableFunction(shading, item0, depth, subDepth);
+                EnableFunction(shading, item1, depth, subDepth);
+			}
+		}
+
+		internal static void ClearBookmark(ReferenceQueue source, ReferenceQueue first, ReferenceQueue second)
+		{
+			SplitPage(source.variableToken[0], first.variableToken[0], second.variableToken[0], 1);
+			SplitPage(source.variableToken[1], first.variableToken[1], second.variableToken[1], 1);
+			SplitPage(source.variableToken[2], first.variableToken[2], second.variableToken[2], 1); 
+			SplitPage(source.variableToken[3], first.variableToken[3], second.variableToken[3], 1);
+			Array.Copy(source.rootSession[0], first.rootSession[0], source.rootSession[0].Length);
+			DetachWindow(first.rootSession[1], source.rootSession[0], source.rootSession[1]);
+			DetachWindow(first.rootSession[2], source.rootSession[2], source.rootSession[3]);
+			Array.Copy(source.rootSession[3], first.rootSession[3], source.rootSession[3].Length);
+			Array.Copy(first.rootSession[1], second.rootSession[0], first.rootSession[1].Length);
+			Array.Copy(source.rootSession[1], second.rootSession[1], source.rootSession[1].Length);
+			Array.Copy(source.rootSession[2], second.rootSession[2], source.rootSession[2].Length);
+			Array.Copy(first.rootSession[2], second.rootSession[3], first.rootSession[2].Length);
+		}
+
+		internal static void DetachWindow(double[] target, double[] first, double[] second)
+		{
+			int i;
+
+			for (i = 0; i < target.Length; ++i)
+			{
+				target[i] = (first[i] + second[i]) * 0.5;
+			}
+		}
+
+		internal static void SplitPage(DialogStream[] source, DialogStream[] first, DialogStream[] second, int step)
+		{
+			double p = (source[step].BatchBuildMenu + source[2 * step].BatchBuildMenu) * 0.5;
+			double q = (source[step].ConnectRegistry + source[2 * step].ConnectRegistry) * 0.5;
+			first[step].BatchBuildMenu = (source[0].BatchBuildMenu + source[step].BatchBuildMenu) * 0.5;
+			first[step].ConnectRegistry = (source[0].ConnectRegistry + source[step].ConnectRegistry) * 0.5;
+			second[2 * step].BatchBuildMenu = (source[2 * step].BatchBuildMenu + source[3 * step].BatchBuildMenu) * 0.5;
+			second[2 * step].ConnectRegistry = (source[2 * step].ConnectRegistry + source[3 * step].ConnectRegistry) * 0.5;
+			first[2 * step].BatchBuildMenu = (first[step].BatchBuildMenu + p) * 0.5;
+			first[2 * step].ConnectRegistry = (first[step].ConnectRegistry + q) * 0.5;
+			second[step].BatchBuildMenu = (p + second[2 * step].BatchBuildMenu) * 0.5;
+			second[step].ConnectRegistry = (q + second[2 * step].ConnectRegistry) * 0.5;
+			first[3 * step].BatchBuildMenu = (first[2 * step].BatchBuildMenu + second[step].BatchBuildMenu) * 0.5;
+			first[3 * step].ConnectRegistry = (first[2 * step].ConnectRegistry + second[step].ConnectRegistry) * 0.5;
+			second[0].BatchBuildMenu = (first[2 * step].BatchBuildMenu + second[step].BatchBuildMenu) * 0.5;
+			second[0].ConnectRegistry = (first[2 * step].ConnectRegistry + second[step].ConnectRegistry) * 0.5;
+			first[0].BatchBuildMenu = source[0].BatchBuildMenu; 
+			first[0].ConnectRegistry = source[0].ConnectRegistry;
+			second[3 * step].BatchBuildMenu = source[3 * step].BatchBuildMenu;
+			second[3 * step].ConnectRegistry = source[3 * step].ConnectRegistry;
+		}
+
+		internal static void SearchForm(ReferenceQueue patch, GraphicShading shading, int depth)
+		{
+			ReferenceQueue item0 = new ReferenceQueue();
+			ReferenceQueue item1 = new ReferenceQueue();
+			FreeDevice(patch, item0, item1);
+			depth = depth - 1;
+
+			if (depth == 0)
+			{
+				OpenProject(item0, shading);
+				OpenProject(item1, shading);
+			}
+			else
+			{
+				SearchForm(item0, shading, depth);
+				SearchForm(item1, shading, depth);
+			}
+		}
+
+		internal static void FreeDevice(ReferenceQueue source, ReferenceQueue first, ReferenceQueue second)
+		{
+			SplitPage(source.variableToken[0], first.variableToken[0], second.variableToken[0], 4);
+			SplitPage(source.variableToken[0], first.variableToken[0], second.variableToken[0], 4);
+			SplitPage(source.variableToken[0], first.variableToken[0], second.variableToken[0], 4);
+			SplitPage(source.variableToken[0], first.variableToken[0], second.variableToken[0], 4);
+			Array.Copy(source.rootSession[0], first.rootSession[0], source.rootSession[0].Length);
+			Array.Copy(source.rootSession[1], first.rootSession[1], source.rootSession[1].Length);
+			DetachWindow(first.rootSession[2], source.rootSession[1], source.rootSession[2]); 
+			DetachWindow(first.rootSession[3], source.rootSession[0], source.rootSession[3]);
+			Array.Copy(first.rootSession[3], second.rootSession[0], first.rootSession[3].Length); 
+			Array.Copy(first.rootSession[2], second.rootSession[1], first.rootSession[2].Length);
+			Array.Copy(source.rootSession[2], second.rootSession[2], source.rootSession[2].Length);
+			Array.Copy(source.rootSession[3], second.rootSession[3], source.rootSession[3].Length);
+		}
+
+		internal static void OpenProject(ReferenceQueue patch, GraphicShading shading)
+		{
+			FormEditor p0 = new FormEditor();
+			FormEditor p1 = new FormEditor();
+			FormEditor p2 = new FormEditor();
+			FormEditor p3 = new FormEditor();
+			p0.variableToken = patch.variableToken[0][0].BatchBuildMenu;
+			p0.rootSession = patch.variableToken[0][0].ConnectRegistry;
+			Array.Copy(patch.rootSession[0], p0.userDataLength, p0.userDataLength.Length);
+			p1.variableToken = patch.variableToken[0][3].BatchBuildMenu;
+			p1.rootSession = patch.variableToken[0][3].ConnectRegistry;
+			Array.Copy(patch.rootSession[1], p1.userDataLength, p1.userDataLength.Length);
+			p2.variableToken = patch.variableToken[3][3].BatchBuildMenu;
+			p2.rootSession = patch.variableToken[3][3].ConnectRegistry;
+			Array.Copy(patch.rootSession[2], p2.userDataLength, p2.userDataLength.Length);
+			p3.variableToken = patch.variableToken[3][0].BatchBuildMenu;
+			p3.rootSession = patch.variableToken[3][0].ConnectRegistry;
+			Array.Copy(patch.rootSession[3], p3.userDataLength, p3.userDataLength.Length);
+			AddQuad(shading, p0, p1, p2, p3);
+		}
+	}
+}

@@ -1,0 +1,14 @@
+namespace Mivoza.Pdf.Rendering
+{
+	/// <summary>
+	/// Output image formats available for a rendered page.
+	/// </summary>
+	public enum PdfPageImageFormat
+	{
+		Tiff,
+		TiffZipCompressed,
+		TiffLzwCompressed,
+		Png,
+		Raw
+	}
+}

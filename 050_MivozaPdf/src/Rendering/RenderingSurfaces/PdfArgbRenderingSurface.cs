@@ -1,0 +1,88 @@
+using System;
+using System.ComponentModel;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Render.NetStandard;
+
+namespace Mivoza.Pdf.Rendering.RenderingSurfaces
+{
+	/// <summary>
+	/// ARGB wrapper that chooses a byte or int backing surface from T and exposes its array through
+	/// Bitmap.
+	/// </summary>
+	public class PdfArgbRenderingSurface<T> : PdfRenderingSurface where T : struct
+	{
+		private object bitmapData;
+
+		public T[] Bitmap => bitmapData as T[];
+
+		public PdfArgbRenderingSurface(int width, int height)
+			: this(0, 0, width, height)
+		{
+		}
+
+		public PdfArgbRenderingSurface()
+			: this(0, 0, 0, 0)
+		{
+		}
+
+		internal PdfArgbRenderingSurface(int x, int y, int width, int height)
+			: this((T[])null, x, y, width, height)
+		{
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal PdfArgbRenderingSurface(T[] pixels, int x, int y, int width, int height)
+		{
+			hasAlphaChannel = true;
+			// T is checked at run time; any element type other than byte or int throws here.
+			if (typeof(T) == typeof(byte))
+			{
+				baseSurface = new DiskEventArgs(x, y, width, height);
+				// Bitmap returns the backing surface's own array, so changes through either are
+				// shared.
+				bitmapData = (baseSurface as DiskEventArgs).Bitmap;
+			}
+			else if (typeof(T) == typeof(int))
+			{
+				int[] intPixels = (object)pixels as int[];
+				baseSurface = new PdfArgbIntRenderingSurface(intPixels, x, y, width, height);
+				bitmapData = (baseSurface as PdfArgbIntRenderingSurface).Bitmap;
+			}
+			else
+			{
+				throw new ArgumentOutOfRangeException("Surface type can be only byte or int");
+			}
+			type = baseSurface.Type;
+			base.channelCount = baseSurface.BuildControl;
+			base.captionHandle = width;
+			base.urlHandle = height;
+		}
+
+		internal override void FreePlugin(int x, int y, int width, int height)
+		{
+			base.captionHandle = width;
+			base.urlHandle = height;
+			// After the backing surface reallocates, bitmapData is re-read so Bitmap does not keep
+			// the old array.
+			baseSurface.FreePlugin(x, y, width, height);
+			if (typeof(T) == typeof(byte))
+			{
+				bitmapData = (baseSurface as DiskEventArgs).Bitmap;
+			}
+			else if (typeof(T) == typeof(int))
+			{
+				bitmapData = (baseSurface as PdfArgbIntRenderingSurface).Bitmap;
+			}
+		}
+
+		internal override DatabaseAttribute AttachStub()
+		{
+			return baseSurface.AttachStub();
+		}
+
+		internal override bool HideServer(int width, int height)
+		{
+			return baseSurface.HideServer(width, height);
+		}
+	}
+}
