@@ -16,9 +16,10 @@ namespace cyravik.Licensing
     /// </summary>
     internal class AzureIMDSReader
     {
-        private const string ImdsServer       = "http://169.254.169.254";
-        private const string InstanceEndpoint = "http://169.254.169.254/metadata/instance";
-        private const string AttestedEndpoint = "http://169.254.169.254/metadata/attested/document";
+        // The setting "ImdsServer" of the program's config points the queries at another host.
+        private static readonly string ImdsServer       = System.Configuration.ConfigurationManager.AppSettings["ImdsServer"] ?? "http://169.254.169.254";
+        private static readonly string InstanceEndpoint = ImdsServer + "/metadata/instance";
+        private static readonly string AttestedEndpoint = ImdsServer + "/metadata/attested/document";
 
         /// <summary>
         /// The attested document must echo this exact value, or ValidateAttestedData rejects it.
