@@ -20,7 +20,25 @@ namespace cyravik.UpdateCommon
         UpdateStart = 13, //the java application is finished with the copy of the file, not the updater.exe can start
         Updating = 14,
         UpdateSuccessful = 15,//the update installation was successful
-        UpdateError = 16 //update error
+        UpdateError = 16, //update error
+
+        // States of the client viewer (033) and its update monitor
+        Default = 17,
+        UpdateCheck = 18,
+        UpdateAvailable = 19,
+        UpdateAccepted = 20,
+        NoUpdate = 21,
+        LockViewer = 22,
+        UnlockViewer = 23,
+        UpdateMonitorStarted = 24,
+
+        // States of the update caller (016)
+        AgentCalled = 25,
+        AgentCallFinished = 26,
+        UpdateInProgress = 27,
+        UpdateFinished = 28,
+        UpdateFailed = 29,
+        Finalize = 30
     }
 
     [System.Serializable]
@@ -31,7 +49,11 @@ namespace cyravik.UpdateCommon
         Caller,     //java-code caller unit (if exists)                
         Client,     //java-code client-unit (client exe)
         Monitor,    //client-launch monitoring unit (monitor py)
-        Setup
+        Setup = 5,
+        Updater = 6,    //update caller (016)
+        System = 7,
+        Viewer = 8,     //client viewer (033)
+        UpdateMonitor = 9
     }
 
 }
