@@ -1,3 +1,5 @@
+namespace cyravik.Data
+{
 public static class HashCodeHelper
 {
     public static int Combine(params int?[] hashCodes)
@@ -16,4 +18,5 @@ public static class HashCodeHelper
             return hash;
         }
     }
+}
 }
