@@ -5,10 +5,12 @@ using System.Security.Cryptography.X509Certificates;
 using System.Windows.Threading;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Microsoft.Win32;
-using ServiceStack.Text;
+using ServiceStack;
 using cyravik.Branding;
 using System.Windows;
 using System.Linq;
+
+[assembly: BootstrapperApplication(typeof(cyravik.Client.Setup.UI.ClientBA))]
 
 namespace cyravik.Client.Setup.UI
 {
@@ -95,6 +97,11 @@ namespace cyravik.Client.Setup.UI
             ViewModel.InstallDirectory = Engine.StringVariables["BundleInstallFolder"];
             DvSettingsHelper dvSettingsHelper = new DvSettingsHelper(this);
             dvSettingsHelper.ReadDvSettingsFile();
+            DetectRelatedMsiPackage += HandleExistingPackageDetected;
+            DetectRelatedBundle += HandleExistingBundleDetected;
+            DetectMsiFeature += HandleFeatureDetected;
+            DetectPackageComplete += HandlePackageDetected;
+            DetectComplete += HandleDetectComplete;
             // Detect runs after the saved settings are loaded.
             ViewModel.Bootstrapper.Engine.Detect();
 

@@ -1,5 +1,4 @@
 using CefSharp;
-using CefSharp.Web;
 
 namespace cyravik.AdminClient.CefShemes
 {

@@ -5,6 +5,8 @@ using GalaSoft.MvvmLight.Command;
 
 namespace cyravik.Client.Setup.UI.ViewModel
 {
+  using Resources = cyravik.Client.Setup.UI.Properties.Resources;
+
   /// <summary>
   /// Page for entering the server connection. Any change to host, SSL or port starts a new check,
   /// and the checker's events update the validity flags.

@@ -2,6 +2,8 @@ using cyravik.Client.Setup.UI.Properties;
 
 namespace cyravik.Client.Setup.UI.ViewModel
 {
+  using Resources = cyravik.Client.Setup.UI.Properties.Resources;
+
   /// <summary>
   /// Wizard page where the user picks the optional add-ins and auto-update; NextButtonText makes
   /// its forward button start the install.

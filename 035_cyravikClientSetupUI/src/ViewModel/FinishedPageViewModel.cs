@@ -6,6 +6,8 @@ using cyravik.Branding;
 
 namespace cyravik.Client.Setup.UI.ViewModel
 {
+    using Resources = cyravik.Client.Setup.UI.Properties.Resources;
+
     /// <summary>
     /// Last wizard page. It reads State, PlannedAction, Restart and Downgrade from the shared view
     /// model to pick its texts and exit options, and writes the two exit choices back to that

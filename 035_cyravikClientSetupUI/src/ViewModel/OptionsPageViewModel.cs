@@ -8,6 +8,8 @@ using cyravik.Branding;
 
 namespace cyravik.Client.Setup.UI.ViewModel
 {
+  using Resources = cyravik.Client.Setup.UI.Properties.Resources;
+
   /// <summary>
   /// Maintenance page, shown only when an installation is detected; offers repair, change and
   /// uninstall instead of the usual navigation buttons.

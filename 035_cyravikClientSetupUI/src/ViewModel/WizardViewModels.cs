@@ -866,7 +866,7 @@ namespace cyravik.Client.Setup.UI.ViewModel
         /// <param name="e"></param>
         private void PlanPackageComplete(object sender, PlanPackageCompleteEventArgs e)
         {
-            if (RequestState.None != e.Execute)
+            if (ActionState.None != e.Execute)
             {
                 lock (this)
                 {

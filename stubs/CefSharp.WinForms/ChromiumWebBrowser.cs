@@ -1,0 +1,60 @@
+// Stand-in for CefSharp.WinForms (not served): ChromiumWebBrowser as a plain WinForms control. A Chromium
+// engine is a host that can't be had here, so nothing renders and no script runs: Load keeps the address,
+// registered JS objects are kept, and script sent to the main frame is dropped.
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace CefSharp.WinForms
+{
+    public class ChromiumWebBrowser : Control, IWebBrowser
+    {
+        private readonly MainFrame _mainFrame = new MainFrame();
+
+        public ChromiumWebBrowser(string address)
+        {
+            Address = address;
+            JavascriptObjectRepository = new ObjectRepository();
+        }
+
+        public string Address { get; private set; }
+
+        public IRequestHandler RequestHandler { get; set; }
+
+        public ILifeSpanHandler LifeSpanHandler { get; set; }
+
+        public IJavascriptObjectRepository JavascriptObjectRepository { get; private set; }
+
+        public void Load(string url)
+        {
+            Address = url;
+        }
+
+        public IFrame GetMainFrame()
+        {
+            return _mainFrame;
+        }
+
+        private class MainFrame : IFrame
+        {
+            public void ExecuteJavaScriptAsync(string code, string scriptUrl = "about:blank", int startLine = 1)
+            {
+            }
+
+            public void Dispose()
+            {
+            }
+        }
+
+        private class ObjectRepository : IJavascriptObjectRepository
+        {
+            private readonly Dictionary<string, object> _objects = new Dictionary<string, object>();
+
+            public JavascriptBindingSettings Settings { get; } = new JavascriptBindingSettings();
+
+            public void Register(string name, object objectToBind, bool isAsync = false, object options = null)
+            {
+                _objects[name] = objectToBind;
+            }
+        }
+    }
+}
