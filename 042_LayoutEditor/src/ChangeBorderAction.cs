@@ -1,16 +1,10 @@
 using System;
-using NovaPDFComponent.BadgeComponentNamespace;
-using NovaPDFComponent.BarcodeComponentNamespace;
 using NovaPDFComponent.BordersComponentNamespace;
-using NovaPDFComponent.CompositeOverlaysComponentNamespace;
 using NovaPDFComponent.ImageWatermarksComponentNamespace;
 using NovaPDFComponent.LayoutComponentNamespace;
 using NovaPDFComponent.OverlaysComponentNamespace;
-using NovaPDFComponent.RedactionComponentNamespace;
 using NovaPDFComponent.SignaturesComponentNamespace;
-using NovaPDFComponent.ShadingsComponentNamespace;
 using NovaPDFComponent.TextWatermarksComponentNamespace;
-using NovaPDFComponent.TrimBoxComponentNamespace;
 using NovaPDFComponent;
 
 namespace LayoutEditor

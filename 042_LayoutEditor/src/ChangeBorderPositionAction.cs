@@ -1,5 +1,5 @@
 using System;
-using IxleFenComponent.LayoutComponentNamespace;
+using NovaPDFComponent.LayoutComponentNamespace;
 
 namespace LayoutEditor
 {
@@ -9,12 +9,12 @@ namespace LayoutEditor
     class ChangeBorderPositionAction : Action
     {
         public LayoutEditorControl LayoutEditor { get; set; }
-        public IxleFenUtils.NovaUtil.ComboData PreviousBorderPosition { get; set; }
+        public NovaPDFUtils.NovaUtil.ComboData PreviousBorderPosition { get; set; }
         /// <summary>
         /// ComboData values are compared by reference in IsEqualTo, so equivalent but distinct
         /// entries do not match.
         /// </summary>
-        public IxleFenUtils.NovaUtil.ComboData BorderPosition { get; set; }
+        public NovaPDFUtils.NovaUtil.ComboData BorderPosition { get; set; }
 
         public override void PerformAction(ActionType actionType)
         {

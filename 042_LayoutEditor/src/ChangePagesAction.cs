@@ -1,5 +1,5 @@
 using System;
-using IxleFenComponent.LayoutComponentNamespace;
+using NovaPDFComponent.LayoutComponentNamespace;
 
 namespace LayoutEditor
 {

@@ -108,7 +108,7 @@ namespace LayoutEditor
                     Boolean.TryParse(ModelLine[0], out result);
                     newForm.Custom = result;
 
-                    Boolean.TryParse(ModelLine[0], out result);
+                    Boolean.TryParse(ModelLine[1], out result);
                     newForm.Visible = result;
                     
                     newForm.FormNo = Convert.ToInt32(ModelLine[2]);

@@ -592,6 +592,7 @@ namespace LayoutEditor
             { }
 
             int counter = 0;
+            hiddenZIndexCount = 0;
             // A new collection replaces the cleared one, and the setter raises PropertyChanged.
             // The ListBox ItemsSource is reassigned below, so that it follows the new instance.
             LayoutEditorComponents = new ObservableCollection<LayoutItemTemplate>();
@@ -716,8 +717,7 @@ namespace LayoutEditor
                     else
                     {
                         // Objects the current edition cannot show are counted in hiddenZIndexCount
-                        // instead of being loaded, so their ZIndex slots stay accounted for. The
-                        // field is never reset in this method, so it grows with every refresh.
+                        // instead of being loaded, so their ZIndex slots stay accounted for.
                         hiddenZIndexCount += CurrentProfile.References["overlay"].Count;
                     }
                 }
@@ -871,10 +871,7 @@ namespace LayoutEditor
                                                 }
                                             );
 
-                                            // This indexes by counter rather than by the appended
-                                            // position. The two only match when counter equals the
-                                            // number of items added before the signature.
-                                            workspace.AddNewObjectPreview(LayoutEditorComponents[counter].LayoutComponent, selectedPreset as SignaturesPreset, SignaturesComponent);
+                                            workspace.AddNewObjectPreview(signature_layoutComponent, selectedPreset as SignaturesPreset, SignaturesComponent);
                                             workspace.SetBinding(signature_layoutComponent);
                                             signature_layoutComponent.Refresh += new WAFramework.Component.RefreshHandler(workspace.Redraw);
                                             signature_layoutComponent.PreModifyEvent += PreModifyHandler;                                            
@@ -1125,8 +1122,8 @@ namespace LayoutEditor
                 int max = GetMaxCounter(preset);
 
                 // Example: with max 4 the new name ends in "_05", and with max 12 it ends in
-                // "_13". Note that max 9 gives "_010".
-                if (max <= 9)
+                // "_13".
+                if (max < 9)
                 {
                     return preset.Metadata.Name + "_0" + (max + 1);
                 }
@@ -2823,9 +2820,7 @@ namespace LayoutEditor
         /// </summary>
         private void RedoButton_Click(object sender, RoutedEventArgs e)
         {
-            // The bound allows ActionIndex + 1 to equal Count, which would index past the end.
-            // CheckActionIndex normally disables the button before that point.
-            if (workspace.ActionIndex + 1 <= workspace.ActionList.Count)
+            if (workspace.ActionIndex + 1 < workspace.ActionList.Count)
             {
                 redo = true;
 
@@ -3258,7 +3253,7 @@ namespace LayoutEditor
         private void NameAtom_LostFocus(object sender, RoutedEventArgs e)
         {
             if (workspace.ActionList.Count > 0 && workspace.ActionList[workspace.ActionList.Count - 1] is RenameAction)
-                ((workspace.ActionList[workspace.ActionList.Count - 1] as RenameAction).NewName = (e.OriginalSource as TextBox).Text);
+                (workspace.ActionList[workspace.ActionList.Count - 1] as RenameAction).NewName = (e.OriginalSource as TextBox).Text;
         }
 
         private void SliderZoom_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)

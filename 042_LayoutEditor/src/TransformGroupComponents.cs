@@ -3,12 +3,11 @@ using System.Linq;
 using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows;
-using IxleFenComponent.LayoutComponentNamespace;
+using NovaPDFComponent.LayoutComponentNamespace;
 
-using Convertors = IxleFenComponent.LayoutComponentNamespace.Convertors;
+using Convertors = NovaPDFComponent.LayoutComponentNamespace.Convertors;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
-using IxleFenUtils;
 using System.Windows.Controls;
 
 namespace LayoutEditor
@@ -42,7 +41,7 @@ namespace LayoutEditor
             double yScaleFactor = Convert.ToDouble(values[6]);
             double pageSizeFactor = Convert.ToDouble(values[7]);
             double unitToDisplayFactor = Convert.ToDouble(values[8]);
-            MeasurementUnit unit = (MeasurementUnit)((NovaUtil.ComboData)values[9]).Index;
+            MeasurementUnit unit = (MeasurementUnit)((NovaPDFUtils.NovaUtil.ComboData)values[9]).Index;
 
             //used for location changes
             bool usesLeftAnchor = Convert.ToBoolean(values[10]);
@@ -71,7 +70,7 @@ namespace LayoutEditor
             HorizontalAnchorType horizontalAnchorType = (HorizontalAnchorType)values[31];
             VerticalAnchorType verticalAnchorType = (VerticalAnchorType)values[32];
             bool hasBorder = (bool)values[33];
-            BorderPosition borderPosition = (BorderPosition)(((NovaUtil.ComboData)values[34]).Index);
+            BorderPosition borderPosition = (BorderPosition)(((NovaPDFUtils.NovaUtil.ComboData)values[34]).Index);
             double borderWidth = Convert.ToDouble(values[35]);
             Convert.ToDouble(values[36]);
             Convert.ToDouble(values[37]);

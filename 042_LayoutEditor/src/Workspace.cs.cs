@@ -1713,7 +1713,7 @@ namespace LayoutEditor
         /// mouse handlers and registers it in PreviewData. It then derives its initial size and
         /// bounding box.
         /// </summary>
-        public void AddNewObjectPreview(LayoutComponent layoutComponent, Preset preset, Component component)
+        public void AddNewObjectPreview(LayoutComponent layoutComponent, Preset preset, WAFramework.Component component)
         {
             component.CurrentPreset = preset;
             GridContainer grid = new GridContainer();
