@@ -1,10 +1,7 @@
 using System.Runtime.Serialization;
 
-using cyravik.Contract.OperationContract;
 using cyravik.Contract.Common;
-using Results;
 using cyravik.Contract.Dto;
-using cyravik.Contract.Dxo;
 using ServiceStack;
 
 

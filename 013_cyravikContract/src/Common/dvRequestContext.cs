@@ -1,8 +1,5 @@
-using cyravik.Contract.OperationContract;
 using cyravik.Contract.Common;
-using Results;
 using cyravik.Contract.Dto;
-using cyravik.Contract.Dxo;
 using ServiceStack;
 using System.Net.Http;
 

@@ -9,6 +9,13 @@ namespace cyravik.Contract.Common
 		Server,
 		Operation,
 		ApiOperation,
-		OnlyGlobalAdminOperation
+		OnlyGlobalAdminOperation,
+		Always,
+		Never,
+		Hidden,
+		Disabled,
+		InactiveButAvailable,
+		InactiveOrUnavailable,
+		AllowedEnumValueName
 	}
 }

@@ -6,6 +6,7 @@ namespace cyravik.Contract.Common
 	public enum dvSystemCustomizationGenerationPurpose
 	{
 		Documentation,
-		Template
+		Template,
+		Regular
 	}
 }

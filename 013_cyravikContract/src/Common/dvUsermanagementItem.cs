@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 
-using cyravik.Contract.OperationContract;
 using cyravik.Contract.Common;
-using Results;
 using cyravik.Contract.Dto;
-using cyravik.Contract.Dxo;
 using ServiceStack;
 using System.Net.Http;
 

@@ -7,6 +7,9 @@ namespace cyravik.Contract.Common
 	public enum dvVersionIncrementStyle
 	{
 		NoVersionIncrement,
+		STRING,
+		NUMERIC,
+		LETTER_IN_BRACKETS,
 		IncrementMajor = 10,
 		IncrementMinor,
 		IncrementRevision,

@@ -10,6 +10,7 @@ namespace cyravik.Contract.Common
 	{
 		None = 0,
 		Start = 1,
-		Monitor = 2
+		Monitor = 2,
+		MaintenanceExecution = 4
 	}
 }

@@ -10,6 +10,17 @@ namespace cyravik.Contract.Documentation
 		Empty,
 		TableList,
 		Indicator,
-		Paragraph
+		Paragraph,
+		Heading,
+		List,
+		Hidden,
+		HeadAndValue,
+		KeyValue,
+		Value,
+		TableHead,
+		TableColumn,
+		TextList,
+		TextListHead,
+		Fixed
 	}
 }

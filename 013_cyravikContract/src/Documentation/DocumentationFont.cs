@@ -6,6 +6,7 @@ namespace cyravik.Contract.Documentation
 	public enum DocumentationFont
 	{
 		Helvetica,
-		Courier
+		Courier,
+		Bold
 	}
 }

@@ -9,6 +9,9 @@ namespace cyravik.Contract.Documentation
 		XML,
 		HTML,
 		Image,
-		SQLString
+		SQLString,
+		File,
+		Base64,
+		ConnectionString
 	}
 }

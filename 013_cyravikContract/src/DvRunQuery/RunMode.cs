@@ -15,6 +15,12 @@ namespace cyravik.Contract.DvRunQuery
 		Logout,
 		Search,
 		Workflow,
-		PrintToInbox
+		PrintToInbox,
+		ObjectQuery,
+		ObjectQueryByDvdNumber,
+		ObjectQueryByObjectRowid,
+		ObjectQueryWithVersioning,
+		QueryNew,
+		ShowUploadedFileInBrowser
 	}
 }

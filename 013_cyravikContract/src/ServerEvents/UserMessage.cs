@@ -1,4 +1,3 @@
-using cyravik.Contract.Static;
 using System;
 
 namespace cyravik.Contract.ServerEvents {

@@ -1,4 +1,3 @@
-using cyravik.Contract.Phaser;
 using System.Runtime.Serialization;
 
 namespace cyravik.Contract.WorkflowModel {

@@ -141,9 +141,9 @@ namespace cyravik.AdminContract.Common
             Progress = 0;
         }
         public int Progress { get; set; }
-        public AdminInformationEventMessageType? MessageType { get; set; }
+        public GlobalInformationEventMessageType? MessageType { get; set; }
         public string Message { get; set; }
-        public AdminInformationEventOperationType? OperationType { get; set; }
+        public GlobalInformationEventOperationType? OperationType { get; set; }
         public DateTime Datetime { get; set; }
         public dvProductType? ProductType { get; set; }
         public string ProductFolder { get; set; }

@@ -1,4 +1,3 @@
-using cyravik.AdminContract.Contracts;
 using cyravik.Contract;
 using ServiceStack;
 using System;

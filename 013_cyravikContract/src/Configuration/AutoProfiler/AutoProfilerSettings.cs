@@ -41,6 +41,7 @@ namespace cyravik.Contract.Configuration.AutoProfiler
 			CsvContentParser,
 			XRechnungContentParser,
 			ZUGFeRDContentParser,
+			JsonContentParser,
 		}
 
 		/// <summary>

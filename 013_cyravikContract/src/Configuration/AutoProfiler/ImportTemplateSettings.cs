@@ -1,8 +1,4 @@
-using cyravik.Contract.API;
-using cyravik.Contract.API.AutoProfiler;
 using cyravik.Contract.Dto;
-using cyravik.Contract.Types;
-using cyravik.Contract.Converters;
 using cyravik.Contract.Documentation;
 using System;
 using System.ComponentModel;
@@ -10,7 +6,6 @@ using ServiceStack;
 using System.Xml.XPath;
 using System.Xml.Serialization;
 using ServiceStack.Text;
-using cyravik.Contract.Configuration.AutoProfiler.Parser;
 
 namespace cyravik.Contract.Configuration.AutoProfiler
 {

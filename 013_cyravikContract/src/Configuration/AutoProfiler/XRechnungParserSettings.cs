@@ -1,6 +1,4 @@
 using System;
-using cyravik.Contract.Commands;
-using cyravik.Contract.Commands.AutoProfilerCommands;
 using cyravik.Contract.Documentation;
 
 namespace cyravik.Contract.Configuration.AutoProfiler

@@ -3,9 +3,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using ServiceStack;
 using System.ComponentModel;
-using Api = ServiceStack.Api;
-using Cfg = ServiceStack.Configuration;
-using Data = ServiceStack.Data;
 using ServiceStack.Web;
 using ServiceStack.Text;
 

@@ -3,7 +3,6 @@ using cyravik.Contract.Dto;
 using cyravik.Contract.Interfaces;
 using ServiceStack;
 using ServiceStack.DataAnnotations;
-using ServiceStack.Logging;
 using ServiceStack.Web;
 using System;
 using System.Collections.Generic;

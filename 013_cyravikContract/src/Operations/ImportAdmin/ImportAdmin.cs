@@ -251,19 +251,6 @@ namespace cyravik.Contract.Operations.ImportAdmin
 
 
 
-  [Description("Creates or updates (e.g. renames/disables) an import user")]
-  [Route("/importadmin_setimportcomment", Verbs = "POST")]
-  [DataContract]
-  public class ImportAdmin_SetImportComment : IRequiresDvSession
-  {
-    [DataMember(Order = 10)]
-    public int ImportId { get; set; }
-    [DataMember(Order = 11)]
-    public string Comment { get; set; }
-    [DataMember(Order = 1)]
-    public Guid SessionGuid { get; set; }
-
-  }
   [DataContract]
   public class ImportAdmin_SetImportCommentResponse : IHasResponseStatus
   {

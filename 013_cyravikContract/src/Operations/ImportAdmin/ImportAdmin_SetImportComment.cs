@@ -5,7 +5,6 @@ using ServiceStack;
 using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Interfaces;
-using cyravik.Contract.Interfaces.Session;
 
 namespace cyravik.Contract.Operations.ImportAdmin
 {

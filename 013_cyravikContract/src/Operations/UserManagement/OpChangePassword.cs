@@ -40,7 +40,7 @@ namespace cyravik.Contract.Operations.UserManagement
         public int AuthenticationModuleConfigurationId { get; set; }
 
         [DataMember(Order = 16)]
-        public IList<AuthenticationModulePlugin.AuthenticationInformationValue> AuthenticationInformation { get; set; }
+        public IList<Plugins.AuthenticationModulePlugin.AuthenticationInformationValue> AuthenticationInformation { get; set; }
 
         [DataMember(Order = 17)]
         public string UiCulture { get; set; }

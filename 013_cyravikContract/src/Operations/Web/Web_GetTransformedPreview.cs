@@ -7,7 +7,6 @@ using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Interfaces;
 using ServiceStack;
-using ServiceStack.IO;
 using ServiceStack.Web;
 using Stream = System.IO.Stream;
 

@@ -3,7 +3,6 @@ using ServiceStack.Text;
 using System.Collections.Generic;
 using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
-using cyravik.Contract.Operations.Base;
 using cyravik.Contract.Operations.Documents;
 using cyravik.Contract.WorkflowModel;
 using System.Net;
@@ -27,10 +26,9 @@ namespace cyravik.Contract.Plugins.WorkflowActionPlugin
         IWorkflowActionLogger ServerLog { get; }
         ICloudServiceGateway CloudServiceGateway { get; }
         /// <summary>
-        /// T names the request type to dispatch; the return is untyped, so callers must cast to the
-        /// expected response.
+        /// T names the expected response type; the response is returned as T.
         /// </summary>
-        object RunApiMethod<T>(object request);
+        T RunApiMethod<T>(object request);
         /// <summary>
         /// Returns the raw HTTP response; the caller owns it and must dispose it to release the
         /// connection.

@@ -1,4 +1,4 @@
-using cyravik.Admin.Licensing.LicenseContract;
+using cyravik.AdminContract.Common;
 using cyravik.AdminContract.Interfaces;
 using ServiceStack;
 using System;

@@ -3,8 +3,7 @@ using cyravik.AdminContract.Common;
 namespace cyravik.AdminContract.Operations.InstalledProducts
 {
     /// <summary>
-    /// No access modifier, so the enum is internal to this assembly; members run 0 (NONE) to 4
-    /// (ERROR).
+    /// Log levels of a product log, ordered; members run 0 (NONE) to 4 (ERROR).
     /// </summary>
-    enum DvLogLevel { NONE, DEBUG, INFO, WARN, ERROR };
+    public enum dvLogLevel { NONE, DEBUG, INFO, WARN, ERROR };
 }

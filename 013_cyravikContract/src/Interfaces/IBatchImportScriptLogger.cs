@@ -1,0 +1,24 @@
+namespace cyravik.Contract.Interfaces
+{
+	/// <summary>
+	/// Logger for batch import scripts; Format overloads take format arguments after the message.
+	/// </summary>
+	public interface IBatchImportScriptLogger
+	{
+		void Info(string message);
+
+		void InfoFormat(string message, params object[] args);
+
+		void Error(string message);
+
+		void ErrorFormat(string message, params object[] args);
+
+		void Warn(string message);
+
+		void WarnFormat(string message, params object[] args);
+
+		void Debug(string message);
+
+		void DebugFormat(string message, params object[] args);
+	}
+}
