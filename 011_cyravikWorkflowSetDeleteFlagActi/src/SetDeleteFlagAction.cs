@@ -58,16 +58,16 @@ namespace cyravik.Workflow.SetDeleteFlagAction
         internal IWorkflowActionHost _h => WorkflowActionHost;
 
         /// <summary>
-        /// Returns Error when there is no object or the API call throws; otherwise NoError.
+        /// Returns Failure when there is no object or the API call throws; otherwise Success.
         /// </summary>
         public WorkflowActionResult RunAction()
         {
-            var deleteReason = dvDeleteReason.Empty;
+            var deleteReason = dvDeleteReason.Other;
             //Check if host has any workflow objects
             if (_h.WorkflowObjects == null || _h.WorkflowObjects.Count == 0)
             {
                 _h.Log.Error("No object found");
-                return WorkflowActionResult.Error;
+                return WorkflowActionResult.Failure;
             }
 
             var objectId = _h.WorkflowObjects[0].ObjectId;
@@ -82,19 +82,19 @@ namespace cyravik.Workflow.SetDeleteFlagAction
                     objectName = nameProp.FieldValueString;
 
 
-                // A null or empty reason maps to Empty without parsing. Enum.Parse is
-                // case-sensitive here, so a lookup value whose text does not match a member name
-                // exactly throws ArgumentException and falls back to Empty.
+                // A null or empty reason maps to Other without parsing. Enum.Parse is
+                // case-sensitive here; spaces of the lookup texts are dropped, and a text that does
+                // not match a member name then throws ArgumentException and falls back to Other.
                 if (DeleteReason == null || DeleteReason.IsEmpty())
                 {
-                    deleteReason = dvDeleteReason.Empty;
+                    deleteReason = dvDeleteReason.Other;
                 }
-                else deleteReason = (dvDeleteReason)Enum.Parse(typeof(dvDeleteReason), DeleteReason);
+                else deleteReason = (dvDeleteReason)Enum.Parse(typeof(dvDeleteReason), DeleteReason.Replace(" ", ""));
             }
             catch (ArgumentException)
             {
-                deleteReason = dvDeleteReason.Empty;
-                _h.ServerLog.WarnFormat("Could not convert delete reason, therefore it will be set to {0}.", dvDeleteReason.Empty);
+                deleteReason = dvDeleteReason.Other;
+                _h.ServerLog.WarnFormat("Could not convert delete reason, therefore it will be set to {0}.", dvDeleteReason.Other);
             }
             catch (Exception ex)
             {
@@ -133,12 +133,12 @@ namespace cyravik.Workflow.SetDeleteFlagAction
                     var removeDeleteFlagAns = (RemoveDeleteFlagResponse)_h.RunApiMethod<RemoveDeleteFlagResponse>(removeDeleteFlag);
                     _h.Log.InfoFormat(Resources.SuccessRemoveDeleteFlag, objectName, objectId);
                 }
-                return WorkflowActionResult.NoError;
+                return WorkflowActionResult.Success;
             }
             catch (Exception e)
             {
                 _h.Log.ErrorFormat(Resources.Error, objectId, e.Message);
-                return WorkflowActionResult.Error;
+                return WorkflowActionResult.Failure;
             }
 
         }

@@ -25,8 +25,8 @@ namespace cyravik.Workflow.StartWorkflowAction
         /// </summary>
         public WorkflowActionResult RunAction()
         {
-            // Starts as Error so that any path that does not explicitly succeed reports failure.
-            var retVal = WorkflowActionResult.Error;
+            // Starts as Failure so that any path that does not explicitly succeed reports failure.
+            var retVal = WorkflowActionResult.Failure;
 
             try
             {
@@ -123,7 +123,7 @@ namespace cyravik.Workflow.StartWorkflowAction
                         if (workflowVersionIds.Count != workflowObjectIds.Count)
                         {
                             _wfh.Log.ErrorFormat(Properties.Resources.MismatchCountOfObjectAndVersionId, workflowObjectIds.Count, workflowVersionIds.Count);
-                            return WorkflowActionResult.Error;
+                            return WorkflowActionResult.Failure;
                         }
                     }
 
@@ -158,11 +158,11 @@ namespace cyravik.Workflow.StartWorkflowAction
                     if (startWorkflowResponse != null)
                     {
                         bool anyStarted = (startWorkflowResponse.WorkflowsStarted != null) && (startWorkflowResponse.WorkflowsStarted.Count > 0);
-                        // Reasons other than AlreadyRunning and OtherError make neither flag true.
-                        // Then, if nothing started, retVal keeps its initial Error without any log
+                        // Reasons other than Skipped and Error make neither flag true.
+                        // Then, if nothing started, retVal keeps its initial Failure without any log
                         // entry.
-                        bool anySkipped = (startWorkflowResponse.WorkflowsFailed != null) && (startWorkflowResponse.WorkflowsFailed.Where(x => x.Reason == WorkflowOperationResult.AlreadyRunning).Count() > 0);
-                        bool anyFailed = (startWorkflowResponse.WorkflowsFailed != null) && (startWorkflowResponse.WorkflowsFailed.Where(x => x.Reason == WorkflowOperationResult.OtherError).Count() > 0);
+                        bool anySkipped = (startWorkflowResponse.WorkflowsFailed != null) && (startWorkflowResponse.WorkflowsFailed.Where(x => x.Reason == WorkflowOperationResult.Skipped).Count() > 0);
+                        bool anyFailed = (startWorkflowResponse.WorkflowsFailed != null) && (startWorkflowResponse.WorkflowsFailed.Where(x => x.Reason == WorkflowOperationResult.Error).Count() > 0);
 
 
                         if (anyStarted)
@@ -170,19 +170,19 @@ namespace cyravik.Workflow.StartWorkflowAction
                             _wfh.Log.InfoFormat(Properties.Resources.WorkflowStarted,
                                                   WorkflowName,
                                                   String.Join(", ", startWorkflowResponse.WorkflowsStarted.Select(x => x.Firstobjectid)));
-                            retVal = WorkflowActionResult.Ok;
+                            retVal = WorkflowActionResult.Success;
                         }
 
                         // A skip counts as success, so a run where every object already had a
-                        // running workflow still returns Ok.
+                        // running workflow still returns Success.
                         if (anySkipped)
                         {
                             _wfh.Log.InfoFormat(Properties.Resources.WorkflowSkipped,
                                           WorkflowName,
-                                          String.Join(", ", startWorkflowResponse.WorkflowsFailed.Where(x => x.Reason == WorkflowOperationResult.AlreadyRunning).Select(x => x.Objectid)));
-                            retVal = WorkflowActionResult.Ok;
+                                          String.Join(", ", startWorkflowResponse.WorkflowsFailed.Where(x => x.Reason == WorkflowOperationResult.Skipped).Select(x => x.Objectid)));
+                            retVal = WorkflowActionResult.Success;
                         }
-                        // Failure is checked last so that any OtherError overrides an Ok set by
+                        // Failure is checked last so that any Error overrides a Success set by
                         // started or skipped entries. The message lists every failed entry,
                         // skipped ones included.
                         if (anyFailed)
@@ -194,7 +194,7 @@ namespace cyravik.Workflow.StartWorkflowAction
                             }
 
                             _wfh.Log.ErrorFormat(Properties.Resources.WorkflowNotStarted, WorkflowName, resultMessages);
-                            retVal = WorkflowActionResult.Error;
+                            retVal = WorkflowActionResult.Failure;
                         }
                     }
                     else
@@ -202,18 +202,18 @@ namespace cyravik.Workflow.StartWorkflowAction
                         // A null response is logged as "not found", the same message used when no
                         // model id was resolved.
                         _wfh.Log.ErrorFormat(Properties.Resources.WorkflowNotFound, WorkflowName);
-                        retVal = WorkflowActionResult.Error;
+                        retVal = WorkflowActionResult.Failure;
                     }
                 }
                 else
                 {
                     _wfh.Log.ErrorFormat(Properties.Resources.WorkflowNotFound, WorkflowName);
-                    retVal = WorkflowActionResult.Error;
+                    retVal = WorkflowActionResult.Failure;
                 }
             }
             catch (Exception)
             {
-                retVal = WorkflowActionResult.Error;
+                retVal = WorkflowActionResult.Failure;
             }
 
             return retVal;

@@ -24,7 +24,7 @@ namespace cyravik.Workflow.ScriptAction
         internal static WorkflowActionResult CallScriptFromFile(string scriptFile, bool debugMode, IWorkflowActionHost workflowActionHost)
         {
             // CreateObject("*") takes the first class the script defines; it must implement
-            // IWorkflowAction or the cast throws, and callers turn that into Failed.
+            // IWorkflowAction or the cast throws, and callers turn that into Failure.
             IWorkflowAction wa = (IWorkflowAction)CSScript.Load(scriptFile, null, debugMode).CreateObject("*");
             wa.WorkflowActionHost = workflowActionHost;
             return wa.RunAction();

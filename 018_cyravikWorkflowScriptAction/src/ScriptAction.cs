@@ -37,12 +37,12 @@ namespace cyravik.Workflow.ScriptAction
                     PyCaller.CallScriptFromString(this.ScriptCodePy, WorkflowActionHost);
                     // Python scripts return nothing, so success is reported whenever no exception
                     // escapes.
-                    return WorkflowActionResult.OKExecutionCompleted;
+                    return WorkflowActionResult.Success;
                 }
                 catch (Exception e)
                 {
                     WorkflowActionHost.Log.ErrorFormat(Resources.ErrorRunningScript, "<INTEGRATED SCRIPT CODE>", e.ToString());
-                    return WorkflowActionResult.Failed;
+                    return WorkflowActionResult.Failure;
                 }
             }
             else if (!string.IsNullOrEmpty(ScriptCodeCs))
@@ -54,7 +54,7 @@ namespace cyravik.Workflow.ScriptAction
                 catch (Exception e)
                 {
                     WorkflowActionHost.Log.ErrorFormat(Resources.ErrorRunningScript, "<INTEGRATED SCRIPT CODE>", e.ToString());
-                    return WorkflowActionResult.Failed;
+                    return WorkflowActionResult.Failure;
                 }
             }
 
@@ -79,7 +79,7 @@ namespace cyravik.Workflow.ScriptAction
                 {
                     // Logged as a warning with the configured name, not the resolved path.
                     WorkflowActionHost.Log.WarnFormat(Resources.ErrorScriptFileNotFound, this.ScriptFile);
-                    return WorkflowActionResult.Failed;
+                    return WorkflowActionResult.Failure;
                 }
 
             }
@@ -93,12 +93,12 @@ namespace cyravik.Workflow.ScriptAction
                 {
                     case "py":
                         PyCaller.CallScriptFromFile(sfinfo.FullName, WorkflowActionHost);
-                        return WorkflowActionResult.OKExecutionCompleted;
+                        return WorkflowActionResult.Success;
                     case "cs":
                         return CsCaller.CallScriptFromFile(sfinfo.FullName, Debug, WorkflowActionHost);
                     // Files with any other extension are not run yet still report success.
                     default:
-                        return WorkflowActionResult.OKExecutionCompleted;
+                        return WorkflowActionResult.Success;
                 }
 
                 
@@ -106,7 +106,7 @@ namespace cyravik.Workflow.ScriptAction
             catch (Exception e)
             {
                 WorkflowActionHost.Log.ErrorFormat(Resources.ErrorRunningScript, sfinfo.Name, e.ToString());
-                return WorkflowActionResult.Failed;
+                return WorkflowActionResult.Failure;
             }
         }
 

@@ -3,7 +3,6 @@ using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Exceptions;
 using cyravik.Contract.Helpers;
-using cyravik.Contract.Operations.Administration;
 using cyravik.Contract.Operations.Browsing;
 using cyravik.Contract.Operations.Documents;
 using cyravik.Contract.Plugins.WorkflowActionPlugin;
@@ -92,9 +91,9 @@ namespace cyravik.Workflow.EmailAction
             LookupValues =
                 new[]
                 {
-                        dvMailProvider.None.ToString(),
-                        dvMailProvider.SMTP.ToString(),
-                        dvMailProvider.Microsoft.ToString()
+                        nameof(dvMailProvider.None),
+                        nameof(dvMailProvider.SMTP),
+                        nameof(dvMailProvider.Microsoft)
                 },
             LookupValuesOnly = true)]
         public string MailProvider { get; set; }
@@ -131,9 +130,9 @@ namespace cyravik.Workflow.EmailAction
             LookupValues =
                 new[]
                 {
-                SmtpSecuritySetting.No_Encryption.ToString(),
-                SmtpSecuritySetting.Automatic_Best_Encryption.ToString(),
-                SmtpSecuritySetting.Enforce_TLS1_2.ToString()
+                nameof(SmtpSecuritySetting.No_Encryption),
+                nameof(SmtpSecuritySetting.Automatic_Best_Encryption),
+                nameof(SmtpSecuritySetting.Enforce_TLS1_2)
                 },
             LookupValuesOnly = true)]
         public string SmtpSecurity { get; set; }
@@ -159,8 +158,8 @@ namespace cyravik.Workflow.EmailAction
             LookupValues =
                 new[]
                 {
-                SmtpAuthenticationSetting.Default.ToString(),
-                SmtpAuthenticationSetting.NTLM.ToString()
+                nameof(SmtpAuthenticationSetting.Default),
+                nameof(SmtpAuthenticationSetting.NTLM)
                 },
             LookupValuesOnly = true)]
         public string SmtpAuthentication { get; set; }
@@ -435,17 +434,17 @@ namespace cyravik.Workflow.EmailAction
                         {
                             switch (WorkflowActionHost.CurrentMailConfiguration.SmtpSecurity)
                             {
-                                case dvMailConfiguration.dvSmtpSecurity.Default:
+                                case dvMailConfiguration.dvSmtpSecurity.Auto:
                                     {
                                         if (SmtpSecure)
                                             return SmtpSecuritySetting.Automatic_Best_Encryption.ToString();
                                         return SmtpSecuritySetting.No_Encryption.ToString();
                                     }
-                                case dvMailConfiguration.dvSmtpSecurity.No_Encryption:
+                                case dvMailConfiguration.dvSmtpSecurity.StartTlsWhenAvailable:
                                     return SmtpSecuritySetting.No_Encryption.ToString();
-                                case dvMailConfiguration.dvSmtpSecurity.Automatic_Best_Encryption:
+                                case dvMailConfiguration.dvSmtpSecurity.SslTls:
                                     return SmtpSecuritySetting.Automatic_Best_Encryption.ToString();
-                                case dvMailConfiguration.dvSmtpSecurity.Enforce_TLS1_2:
+                                case dvMailConfiguration.dvSmtpSecurity.StartTls:
                                     return SmtpSecuritySetting.Enforce_TLS1_2.ToString();
                                 default:
                                     break;
@@ -462,7 +461,7 @@ namespace cyravik.Workflow.EmailAction
                             {
                                 case dvMailConfiguration.dvSmtpAuthentication.Default:
                                     return SmtpAuthenticationSetting.Default.ToString();
-                                case dvMailConfiguration.dvSmtpAuthentication.NTLM:
+                                case dvMailConfiguration.dvSmtpAuthentication.Ntlm:
                                     return SmtpAuthenticationSetting.NTLM.ToString();
                                 default:
                                     break;
@@ -477,9 +476,9 @@ namespace cyravik.Workflow.EmailAction
                             {
                                 switch (WorkflowActionHost.CurrentMailConfiguration.MailProvider)
                                 {
-                                    case dvMailConfiguration.dvMailProvider.SMTP:
+                                    case dvMailConfiguration.dvMailProvider.LocalNetwork:
                                         return dvMailProvider.SMTP.ToString();
-                                    case dvMailConfiguration.dvMailProvider.Microsoft:
+                                    case dvMailConfiguration.dvMailProvider.GraphExchangeOnline:
                                         return dvMailProvider.Microsoft.ToString();
                                     default:
                                         return dvMailProvider.SMTP.ToString();
@@ -664,7 +663,7 @@ namespace cyravik.Workflow.EmailAction
                         }
                         catch { }
                     }
-                    return WorkflowActionResult.Error;
+                    return WorkflowActionResult.Failure;
                 }
             }
 
@@ -714,11 +713,11 @@ namespace cyravik.Workflow.EmailAction
                             {
                                 GetList listChildUser = new GetList()
                                 {
-                                    BrowseMode = dvBrowseMode.ChildrenOnly,
+                                    BrowseMode = dvBrowseMode.Default,
                                     FilterByObjectTypeIds = new List<int>() { objectTypeIdUser },
                                     PageNumber = page,
                                     PageSize = pageSize,
-                                    ResultSortConditions = new List<dvSort>() { new dvSort() { SortOrder = dvSortOrder.Ascending, SortProperty = dvStandardField.OBJECT_OBJECTNAME } },
+                                    ResultSortConditions = new List<dvSort>() { new dvSort() { SortOrder = dvSortOrder.Asc, SortProperty = dvStandardField.Object_Name } },
                                     Root = assigment.Objectid,
                                 };
                                 GetListResponse response = WorkflowActionHost.RunApiMethod<GetListResponse>(listChildUser);
@@ -794,7 +793,7 @@ namespace cyravik.Workflow.EmailAction
             {
                 WorkflowActionHost.Log.ErrorFormat(Resources.EMailActionGeneralErrorMessage, e.Message);
                 WorkflowActionHost.ServerLog.ErrorFormat("Unhandled exception in EmailAction.RunAction: {0}", e);
-                return WorkflowActionResult.Error;
+                return WorkflowActionResult.Failure;
             }
             finally
             {
@@ -808,7 +807,7 @@ namespace cyravik.Workflow.EmailAction
                     catch { }
                 }
             }
-            return result ? WorkflowActionResult.ActionPerformed : WorkflowActionResult.Error;
+            return result ? WorkflowActionResult.Success : WorkflowActionResult.Failure;
         }
         #endregion IWorkflowAction implementation
 
@@ -990,11 +989,11 @@ namespace cyravik.Workflow.EmailAction
         private void SendMailViaMicrosoftGraph(string recipients, string subject, string body, List<EmailAttachment> attachments)
         {
             // Validate OAuth settings
-            if (string.IsNullOrEmpty(TenantId)) throw new InvalidOperationException("OAuthTenantId must be specified for Microsoft OAuth.");
-            if (string.IsNullOrEmpty(ClientId)) throw new InvalidOperationException("OAuthClientId must be specified for Microsoft OAuth.");
-            if (string.IsNullOrEmpty(ClientSecret)) throw new InvalidOperationException("OAuthClientSecret must be specified for Microsoft OAuth.");
-            if (string.IsNullOrEmpty(FromAddress)) throw new InvalidOperationException("FromAddress must be specified for Microsoft Graph mail send.");
-            if (string.IsNullOrEmpty(recipients)) throw new InvalidOperationException("Recipients must be specified for Microsoft Graph mail send.");
+            if (string.IsNullOrEmpty(TenantId)) throw new System.InvalidOperationException("OAuthTenantId must be specified for Microsoft OAuth.");
+            if (string.IsNullOrEmpty(ClientId)) throw new System.InvalidOperationException("OAuthClientId must be specified for Microsoft OAuth.");
+            if (string.IsNullOrEmpty(ClientSecret)) throw new System.InvalidOperationException("OAuthClientSecret must be specified for Microsoft OAuth.");
+            if (string.IsNullOrEmpty(FromAddress)) throw new System.InvalidOperationException("FromAddress must be specified for Microsoft Graph mail send.");
+            if (string.IsNullOrEmpty(recipients)) throw new System.InvalidOperationException("Recipients must be specified for Microsoft Graph mail send.");
 
             // Determine scope: prefer custom URI if provided else default graph scope
             string scope = string.IsNullOrEmpty(MicrosoftOAuthUri) ? "https://graph.microsoft.com/.default" : MicrosoftOAuthUri;
@@ -1062,7 +1061,7 @@ namespace cyravik.Workflow.EmailAction
             GetObjectProperties requestObj = new GetObjectProperties()
             {
                 ObjectId = objectId,
-                Purpose = GetObjectProperties.RequestPurpose.Standard,
+                Purpose = GetObjectProperties.RequestPurpose.DisplayObject,
             };
             GetObjectPropertiesResponse response = WorkflowActionHost.RunApiMethod<GetObjectPropertiesResponse>(requestObj);
             if (response != null)
@@ -1102,7 +1101,7 @@ namespace cyravik.Workflow.EmailAction
                 GetObjectProperties requestObj = new GetObjectProperties()
                 {
                     ObjectId = version.Object,
-                    Purpose = GetObjectProperties.RequestPurpose.Standard,
+                    Purpose = GetObjectProperties.RequestPurpose.DisplayObject,
                 };
                 GetObjectPropertiesResponse response2 = WorkflowActionHost.RunApiMethod<GetObjectPropertiesResponse>(requestObj);
                 if (response2 != null)

@@ -20,7 +20,7 @@ namespace cyravik.Workflow.SetApprovalStatusAction
 
         public WorkflowActionResult RunAction()
         {
-            dvVersionStatus dvVersionStatus = dvVersionStatus.Draft;
+            dvVersionStatus dvVersionStatus = dvVersionStatus.Default;
             try
             {
                 dvVersionStatus = (dvVersionStatus)NewApprovalStatus;
@@ -28,10 +28,10 @@ namespace cyravik.Workflow.SetApprovalStatusAction
             catch
             {
                 this.WorkflowActionHost.Log.Error(Properties.Resources.InvalidApprovalStatus);
-                return WorkflowActionResult.Failed;
+                return WorkflowActionResult.Failure;
             }
 
-            WorkflowActionResult result = WorkflowActionResult.Successful;
+            WorkflowActionResult result = WorkflowActionResult.Success;
             // With no workflow objects, nothing is changed and the step reports success.
             if (this.WorkflowActionHost.WorkflowObjects != null)
             {
@@ -48,7 +48,7 @@ namespace cyravik.Workflow.SetApprovalStatusAction
                         this.WorkflowActionHost.Log.ErrorFormat(Properties.Resources.FailedToSetApprovalStatus, wfObject.ObjectId, wfObject.VersionId);
                         // Once any document fails, the step reports failure even if later
                         // documents succeed.
-                        result = WorkflowActionResult.Failed;
+                        result = WorkflowActionResult.Failure;
                     }
                 }
             }

@@ -41,7 +41,7 @@ namespace cyravik.Workflow.RunTaskAction
         public bool ProcessWait { get; set; }
 
         /// <summary>
-        /// Returns Failure for a missing file or any exception, and OK otherwise.
+        /// Returns Failure for a missing file or any exception, and Success otherwise.
         /// </summary>
         public WorkflowActionResult RunAction()
         {
@@ -78,8 +78,8 @@ namespace cyravik.Workflow.RunTaskAction
                 WorkflowActionHost.Log.ErrorFormat("Error performing RunTaskAction. Details: {0}", ex.Message);
                 return WorkflowActionResult.Failure;
             }
-            // OK means the process started. Its exit code is never read.
-            return WorkflowActionResult.OK;
+            // Success means the process started. Its exit code is never read.
+            return WorkflowActionResult.Success;
         }
 
         public IWorkflowActionHost WorkflowActionHost { get; set; }

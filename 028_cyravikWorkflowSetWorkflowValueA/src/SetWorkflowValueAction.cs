@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using cyravik.Workflow.SetWorkflowValueAction.Properties;
 using cyravik.Contract.Common;
-using cyravik.Contract.ContentRepository;
-using cyravik.Contract.DocumentRepository;
-using cyravik.Contract.GFC;
 using cyravik.Contract.Plugins.WorkflowActionPlugin;
 using cyravik.Contract.WorkflowModel;
-using cyravik.Contract.ObjectAccess;
 
 // needed for regex handling
 using System.Text.RegularExpressions;
@@ -170,11 +166,11 @@ namespace cyravik.Workflow.SetWorkflowValueAction
 				}
 				else {
 					// An empty FieldName is routed to the catch block so it is logged and reported
-					// as an Error result.
+					// as a Failure result.
 					throw new NullReferenceException();
 				}
 
-				return WorkflowActionResult.OK;
+				return WorkflowActionResult.Success;
 			}
 			catch (Exception ex)
 			{
@@ -183,7 +179,7 @@ namespace cyravik.Workflow.SetWorkflowValueAction
 				WorkflowActionHost.Log.ErrorFormat(Resources.ErrorEvaluatingWorkflowField, this.FieldName, this.FieldValue);
 				WorkflowActionHost.ServerLog.ErrorFormat(Resources.ErrorExceptionStacktrace, ex.ToString());
 
-				return WorkflowActionResult.Error;
+				return WorkflowActionResult.Failure;
 			}
 		}
         /// <summary>

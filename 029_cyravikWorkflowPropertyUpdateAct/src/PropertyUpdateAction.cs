@@ -16,7 +16,7 @@ namespace cyravik.Workflow.PropertyUpdateAction
          WorkflowActionClass = "cyravik.Workflow.PropertyUpdateAction",
          WorkflowActionName = "PropertyUpdateAction",
          WorkflowActionDescription = "Updates values in object properties from within a workflow",
-         ActionParameterEscapeConfiguration = FieldReplacementEscapeConfiguration.XMLEscape)]
+         ActionParameterEscapeConfiguration = FieldReplacementEscapeConfiguration.XmlAttributeEscape)]
     public class PropertyUpdateAction : IWorkflowAction
     {
         [WorkflowActionConfiguration(FieldName = "ObjectIndex",
@@ -83,7 +83,7 @@ namespace cyravik.Workflow.PropertyUpdateAction
                                     {
                                         ObjectId = toUpdate.ObjectId,
                                         ObjectTypeId = targetType.Objecttypeid,
-                                        Purpose = GetObjectProperties.RequestPurpose.ObjectLocked,
+                                        Purpose = GetObjectProperties.RequestPurpose.ChangeType,
                                     };
                                     GetObjectPropertiesResponse subresponse = (GetObjectPropertiesResponse)WorkflowActionHost.RunApiMethod<GetObjectPropertiesResponse>(gop);
 
@@ -164,11 +164,11 @@ namespace cyravik.Workflow.PropertyUpdateAction
                 {
                     // An empty attribute string counts as a failure, not as a completed step with
                     // nothing to do.
-                    return WorkflowActionResult.ActionFailed;
+                    return WorkflowActionResult.Failure;
                 }
                 
 
-                return WorkflowActionResult.ActionCompleted;
+                return WorkflowActionResult.Success;
             }
             catch (Exception e)
             {
@@ -184,7 +184,7 @@ namespace cyravik.Workflow.PropertyUpdateAction
                     workflowErrorMsg += e.Message;
                 }
                 WorkflowActionHost.Log.Error(workflowErrorMsg);
-                return WorkflowActionResult.ActionFailed;
+                return WorkflowActionResult.Failure;
             }
         }
 

@@ -7,7 +7,6 @@ namespace cyravik.Workflow.OdbcAction {
     using System.Text.RegularExpressions;
 
     using cyravik.Contract.Common;
-    using cyravik.Contract.Logging;
     using cyravik.Contract.Plugins.WorkflowActionPlugin;
     using cyravik.Contract.WorkflowModel;
     using cyravik.Workflow.OdbcAction.Properties;
@@ -36,11 +35,11 @@ namespace cyravik.Workflow.OdbcAction {
         /// <summary>
         /// Runs the select step first and the update step second on one open connection. The update
         /// can therefore see values the select has just written back into the workflow values. Any
-        /// exception ends the run with Error.
+        /// exception ends the run with Failure.
         /// </summary>
         public WorkflowActionResult RunAction() {
 
-            // Opened inside the try block so that a failing Open is logged and reported as Error
+            // Opened inside the try block so that a failing Open is logged and reported as Failure
             // like every other failure.
             OdbcConnection OdbcConnection = new OdbcConnection(this.ConnectionString);
             try {
@@ -135,7 +134,7 @@ namespace cyravik.Workflow.OdbcAction {
                 // full exception text.
                 this.WorkflowActionHost.Log.ErrorFormat("Error while running OdbcAction. Details: {0}", ex.ToString());
                 this.WorkflowActionHost.ServerLog.ErrorFormat(Resources.ErrorExceptionStacktrace, ex.ToString());
-                return WorkflowActionResult.Error;
+                return WorkflowActionResult.Failure;
             } finally {
                 // The connection is closed on success and on failure alike.
                 if (OdbcConnection != null) {

@@ -67,16 +67,16 @@ namespace cyravik.Workflow.AppendWorkflowLogAction
             string tmpFile = Path.GetTempFileName();
             string tmpFile3 = Path.GetTempFileName();
             string tmpFile2 = Path.GetTempFileName();
-            WorkflowActionResult result = WorkflowActionResult.NEXT;
+            WorkflowActionResult result = WorkflowActionResult.Success;
 
             try
             {
                 // Only the first workflow object is processed. Without one there is nothing to
-                // append to, so the step ends with CREATE_PATCH instead of throwing.
+                // append to, so the step ends with Failure instead of throwing.
                 if (_h.WorkflowObjects == null || _h.WorkflowObjects.Count == 0)
                 {
                     _h.Log.Error(Resources.ErrorNoPdfDocument);
-                    return WorkflowActionResult.CREATE_PATCH;
+                    return WorkflowActionResult.Failure;
                 }
 
                 GetVersionList getVersionListReq = new GetVersionList();
@@ -95,7 +95,7 @@ namespace cyravik.Workflow.AppendWorkflowLogAction
                 if (getVersionListResponse.ResultList == null || getVersionListResponse.ResultList.Count != 1)
                 {
                     _h.Log.Error(Resources.ErrorNoPdfDocument);
-                    return WorkflowActionResult.CREATE_PATCH;
+                    return WorkflowActionResult.Failure;
                 }
 
                 dtoVersions versionDto = getVersionListResponse.ResultList[0];
@@ -104,13 +104,13 @@ namespace cyravik.Workflow.AppendWorkflowLogAction
                 if (!versionDto.Fileextension.Equals("PDF", StringComparison.CurrentCultureIgnoreCase))
                 {
                     _h.Log.Error(Resources.ErrorNoPdfDocument);
-                    return WorkflowActionResult.CREATE_PATCH;
+                    return WorkflowActionResult.Failure;
                 }
 
                 GetObjectProperties getObjectPropertiesReq = new GetObjectProperties()
                 {
                     ObjectId = versionDto.Object,
-                    Purpose = GetObjectProperties.RequestPurpose.WorkflowTask
+                    Purpose = GetObjectProperties.RequestPurpose.DisplayObject
                 };
 
                 GetObjectPropertiesResponse getObjectPropertiesResponse = WorkflowActionHost.RunApiMethod<GetObjectPropertiesResponse>(getObjectPropertiesReq);
@@ -124,7 +124,7 @@ namespace cyravik.Workflow.AppendWorkflowLogAction
                 };
 
                 // The status check comes after the response stream is opened. Any status other
-                // than OK throws, which the outer catch turns into CREATE_PATCH.
+                // than OK throws, which the outer catch turns into Failure.
                 using (HttpWebResponse getDocumentResp = WorkflowActionHost.GetDocumentForWorkflow(getDocumentReq))
                 {
                     using (Stream responseStm = getDocumentResp.GetResponseStream())
@@ -732,13 +732,13 @@ namespace cyravik.Workflow.AppendWorkflowLogAction
                 WorkflowActionObject woNew = new WorkflowActionObject(versionDto.Object, versionDto.Versionid, null);
                 _h.WorkflowObjects.Add(woNew);
 
-                result = WorkflowActionResult.NEXT;
+                result = WorkflowActionResult.Success;
             }
             catch (Exception)
             {
                 // Any exception, including download, PDF or API failures, ends the step with
-                // CREATE_PATCH. The temp files are still cleaned up.
-                result = WorkflowActionResult.CREATE_PATCH;
+                // Failure. The temp files are still cleaned up.
+                result = WorkflowActionResult.Failure;
             }
             finally
             {

@@ -49,7 +49,7 @@ WorkflowActionName = "WordBookmarkReplacementAction",
 			if (_h.WorkflowObjects == null || _h.WorkflowObjects.Count == 0)
 			{
 				_h.Log.Error(Properties.Resources.ErrorNoWordDocument);
-				return WorkflowActionResult.UnknownError;
+				return WorkflowActionResult.Failure;
 			}
 
 			GetVersionList versionList = new GetVersionList()
@@ -60,7 +60,7 @@ WorkflowActionName = "WordBookmarkReplacementAction",
 			if (versionListResponse.ResultList == null || versionListResponse.ResultList.Count == 0)
 			{
 				_h.Log.Error(Properties.Resources.ErrorNoWordDocument);
-				return WorkflowActionResult.UnknownError;
+				return WorkflowActionResult.Failure;
 			}
 
 			Contract.Dto.dtoVersions doc = null;
@@ -83,7 +83,7 @@ WorkflowActionName = "WordBookmarkReplacementAction",
 				!doc.Fileextension.Equals("docx", StringComparison.CurrentCultureIgnoreCase))
 			{
 				_h.Log.Error(Properties.Resources.ErrorNoWordDocument);
-				return WorkflowActionResult.UnknownError;
+				return WorkflowActionResult.Failure;
 			}
 
 			// Case-insensitive keys, so "docversion" and "DOCVERSION" name one bookmark.
@@ -253,7 +253,7 @@ WorkflowActionName = "WordBookmarkReplacementAction",
 			catch (Exception ex)
 			{
 				_log.ErrorFormat("Error during word bookmark replacement action: {0}", ex.Message);
-				return WorkflowActionResult.UnknownError;
+				return WorkflowActionResult.Failure;
 
 			}
 			finally
