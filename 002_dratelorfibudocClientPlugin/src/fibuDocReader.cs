@@ -2,6 +2,7 @@ using Dapper;
 using dratelor.fibudoc.ClientPlugin.Model;
 using System;
 using System.Collections.Generic;
+using System.Data.Common;
 using System.Data.OleDb;
 using System.Linq;
 using static dratelor.fibudoc.ClientPlugin.clsSettings;
@@ -31,13 +32,13 @@ namespace dratelor.fibudoc.ClientPlugin
         {
         }
         private const string FIBUDOC_PASSWORD = "<FIBUDOC_DATABASE_PASSWORD>";
-        private OleDbConnection GetConnection()
+        private DbConnection GetConnection()
         {
-            OleDbConnection conn = null;
+            DbConnection conn = null;
             string connectionString = string.Format("Provider=Microsoft.Jet.OLEDB.4.0;Data Source={0};Jet OLEDB:Database Password={1};User Id=admin;Password=;", _selectedMandant.FibuDocMdb, FIBUDOC_PASSWORD);
             // Creating the connection does not open it; a null return makes the Open in the
             // callers throw.
-            try { conn = new OleDbConnection(connectionString); }
+            try { conn = new Microsoft.Jet.OLEDB.JetOleDbConnection(connectionString); }
             catch(Exception)
             {
                 return null;
@@ -54,7 +55,7 @@ namespace dratelor.fibudoc.ClientPlugin
             // resolved.
             _accounts = GetAccounts();
 
-            OleDbConnection conn = GetConnection();
+            DbConnection conn = GetConnection();
             conn.Open();
 
             // Dates are stored as yyyyMMdd integers; month 3 of 2023 gives 20230301 to 20230331.
@@ -106,7 +107,7 @@ namespace dratelor.fibudoc.ClientPlugin
         internal List<Account> GetAccounts()
         {
             IEnumerable<Account> a = null;
-            OleDbConnection conn = GetConnection();
+            DbConnection conn = GetConnection();
             conn.Open();
             a = conn.Query<Account>(@"
                 SELECT 

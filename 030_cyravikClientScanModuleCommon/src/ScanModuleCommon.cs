@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Security.Policy;
 using System.Threading;
 using System.Threading.Tasks;
-using cyravik.Client.ScanModuleCommon.cyravik.Client.ScanModuleCommon;
 using cyravik.Contract.Configuration.AutoProfiler;
 using cyravik.Contract.Dto;
 
@@ -443,7 +442,7 @@ namespace cyravik.Client.ScanModuleCommon
 
 }
 
-namespace cyravik.Client.ScanModuleCommon.cyravik.Client.ScanModuleCommon
+namespace cyravik.Client.ScanModuleCommon
 {
     public enum LogMode
     {
