@@ -1,5 +1,4 @@
 using cyravik.AdminContract.Common;
-using cyravik.Data.Mappings;
 using Mono.Unix;
 using NHibernate;
 using NHibernate.Tool.hbm2ddl;

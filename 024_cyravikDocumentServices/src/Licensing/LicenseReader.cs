@@ -5,6 +5,7 @@ using Mivoza.Pdf;
 using cyravik.Licensing;
 using r = cyravik.Licensing;
 using ServiceStack.Text;
+using ServiceStack;
 using System.Reflection;
 using cyravik.DocumentServices.Helper;
 

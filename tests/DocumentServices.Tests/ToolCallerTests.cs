@@ -1,0 +1,106 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using cyravik.DocumentServices.ToolCaller;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Graphics;
+using Xunit;
+
+/// <summary>
+/// The OCR tool caller as 014 starts it: a child process with /task:ocr, read by its exit code.
+/// </summary>
+public class ToolCallerTests : IDisposable
+{
+    private readonly string _dir = Path.Combine(Path.GetTempPath(), "ds_ocr_" + Guid.NewGuid().ToString("N"));
+
+    public ToolCallerTests()
+    {
+        Directory.CreateDirectory(_dir);
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(_dir, true);
+    }
+
+    private static int RunToolCaller(string arguments)
+    {
+        string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "cyravik.DocumentServices.ToolCaller.exe");
+        var psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments) { UseShellExecute = false, CreateNoWindow = true };
+        using (var p = Process.Start(psi))
+        {
+            Assert.True(p.WaitForExit(300000));
+            return p.ExitCode;
+        }
+    }
+
+    /// <summary>
+    /// A scanned page: black text on white at 200 dpi.
+    /// </summary>
+    private static Bitmap ScannedPage(string text)
+    {
+        var bmp = new Bitmap(1654, 2339);
+        bmp.SetResolution(200, 200);
+        using (var g = Graphics.FromImage(bmp))
+        using (var font = new Font(FontFamily.GenericSansSerif, 28))
+        {
+            g.Clear(Color.White);
+            g.DrawString(text, font, Brushes.Black, 150, 300);
+        }
+        return bmp;
+    }
+
+    /// <summary>
+    /// A scanned PDF: one page that is only the image of a scanned page.
+    /// </summary>
+    internal static void ScannedPdf(string file, string text)
+    {
+        using (var bmp = ScannedPage(text))
+        using (var png = new MemoryStream())
+        {
+            bmp.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+            png.Position = 0;
+            var doc = new PdfFixedDocument();
+            PdfPage page = doc.Pages.Add();
+            page.Graphics.DrawImage(PdfImage.Load(png), 0, 0, page.Width, page.Height);
+            using (var fs = File.Create(file))
+                doc.Save(fs);
+        }
+    }
+
+    private static string PdfText(string file)
+    {
+        using (var fs = File.OpenRead(file))
+        {
+            var doc = new PdfFixedDocument(fs);
+            return new PdfContentExtractor(doc.Pages[0]).ExtractText();
+        }
+    }
+
+    [Fact]
+    public void OcrsATiffAndAScannedPdfIntoSearchablePreviews()
+    {
+        string tif = Path.Combine(_dir, "scan.tif");
+        using (var bmp = ScannedPage("Invoice number 4711 from Zephyr Logistics"))
+            bmp.Save(tif, System.Drawing.Imaging.ImageFormat.Tiff);
+
+        string pdf = Path.Combine(_dir, "scan.pdf");
+        ScannedPdf(pdf, "Delivery note for Quasar Industries");
+
+        string tifPreview = Path.Combine(_dir, "tif_preview.pdf");
+        Assert.Equal((int)ExitCode.Success, RunToolCaller($"/task:ocr /sourcefile:\"{tif}\" /outputpreviewfile:\"{tifPreview}\" /language:eng"));
+        Assert.Contains("Zephyr Logistics", PdfText(tifPreview));
+
+        string pdfPreview = Path.Combine(_dir, "pdf_preview.pdf");
+        Assert.Equal((int)ExitCode.Success, RunToolCaller($"/task:ocr /sourcefile:\"{pdf}\" /outputpreviewfile:\"{pdfPreview}\" /language:eng"));
+        Assert.Contains("Quasar Industries", PdfText(pdfPreview));
+    }
+
+    [Fact]
+    public void AMissingSourceFileGivesItsExitCode()
+    {
+        Assert.Equal((int)ExitCode.MissingSourceFile, RunToolCaller($"/task:ocr /outputpreviewfile:\"{Path.Combine(_dir, "out.pdf")}\""));
+    }
+}
