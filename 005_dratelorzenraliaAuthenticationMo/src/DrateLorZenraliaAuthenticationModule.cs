@@ -1,5 +1,4 @@
 using cyravik.Contract.Common;
-using cyravik.Contract.Helper;
 using cyravik.Contract.Plugins.AuthenticationModulePlugin;
 using dratelor.zenralia.Common.Helper;
 using dratelor.zenralia.Common.Settings;
@@ -282,9 +281,24 @@ namespace dratelor.zenralia.AuthenticationModule
             get { return false; }
         }
 
+        public bool RedirectToLoginPage
+        {
+            get { return false; }
+        }
+
         public bool ReactivationSupported(int clientType)
         {
             return false;
+        }
+
+        public Guid InitializeOAuthLogin(int clientType, string culture)
+        {
+            throw new NotSupportedException();
+        }
+
+        public string GetRedirectToLoginPageUri(Guid contextGuid)
+        {
+            throw new NotSupportedException();
         }
 
         public TimeSpan GetSessionExpirationInterval()
@@ -358,7 +372,7 @@ namespace dratelor.zenralia.AuthenticationModule
                 {
                     search.Filter = string.Format("(&(objectClass=user)(objectCategory=person){0})", queryTermFilter);
                 }
-                else if(itemType == dvUsermanagementItemType.SingleUser)
+                else if(itemType == dvUsermanagementItemType.User)
                 {
                     search.Filter = string.Format("(&(objectClass=user)(objectCategory=person){0})", queryTermFilter);
                 }
@@ -367,7 +381,7 @@ namespace dratelor.zenralia.AuthenticationModule
                     // Group and All searches ignore queryTerm.
                     search.Filter = "(objectClass=group)";
                 }
-                else if (itemType == dvUsermanagementItemType.All)
+                else if (itemType == (dvUsermanagementItemType.Group | dvUsermanagementItemType.User))
                 {
                     search.Filter = "(|(&(objectClass=user)(objectCategory=person))(objectClass=group))";
                 }
@@ -417,7 +431,7 @@ namespace dratelor.zenralia.AuthenticationModule
                                 AuthenticationModuleHost.Log.DebugFormat("Could not determine mail address of user {0}", sr.Properties["samaccountname"][0].ToString());
                             }
                             result.IsLeaf = true;
-                            result.Type = dvUsermanagementItemType.SingleUser;
+                            result.Type = dvUsermanagementItemType.User;
                         }
                         else if (sr.Properties["objectclass"][1].ToString().Equals("group"))
                         {
@@ -435,9 +449,9 @@ namespace dratelor.zenralia.AuthenticationModule
                             result.Name = sr.Properties["samaccountname"][0].ToString();
                             result.Description = sr.Properties["displayname"][0].ToString();
                             result.IsLeaf = true;
-                            // Groups are reported with the SingleUser type and as leaves, the same
+                            // Groups are reported with the User type and as leaves, the same
                             // as users.
-                            result.Type = dvUsermanagementItemType.SingleUser;
+                            result.Type = dvUsermanagementItemType.User;
                         }
                         users.Add(result);
                     }
@@ -608,7 +622,7 @@ namespace dratelor.zenralia.AuthenticationModule
                             AuthenticationModuleHost.Log.DebugFormat("Could not determine mail address of user {0}", sr.Properties["samaccountname"][0].ToString());
                         }
                         result.IsLeaf = true;
-                        result.Type = dvUsermanagementItemType.SingleUser;
+                        result.Type = dvUsermanagementItemType.User;
                     }
                     catch (Exception ex)
                     {

@@ -4,7 +4,7 @@ using System.Data.Odbc;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using cyravik.Contract.Plugins;
+using SystemLinkPlugin = cyravik.Contract.Plugins.SystemLinkPlugin;
 using System.IO;
 
 namespace cyravik.SystemLink.ODBC
@@ -239,7 +239,7 @@ namespace cyravik.SystemLink.ODBC
                 {
                     // Query items are joined left to right with no parentheses, so mixed AND and
                     // OR follow SQL precedence.
-                    objSqlWhereClause.Append(qryItem.FieldConcatenator == SystemLinkPlugin.QueryItemParam.QueryItemConcatenator.And ? objOdbcObjectType.GetResultListAndConnector : objOdbcObjectType.GetResultListOrConnector);
+                    objSqlWhereClause.Append(qryItem.FieldConcatenator == SystemLinkPlugin.QueryItemParam.QueryItemConcatenator.AND ? objOdbcObjectType.GetResultListAndConnector : objOdbcObjectType.GetResultListOrConnector);
                 }
                 objSqlWhereClause.Append(" ");
                 // Split the external names by comma and append condition for these fields, concatenate by OR!
@@ -271,34 +271,34 @@ namespace cyravik.SystemLink.ODBC
 
                     // Select operator
                     int nIndex = 0;
-                    if (qryItem.FieldOperator == SystemLinkPlugin.QueryItemParam.QueryItemOperator.Contains)
+                    if (qryItem.FieldOperator == SystemLinkPlugin.QueryItemParam.QueryItemOperator.Equal)
                     {
                         // LIKE 
                         nIndex = 0;
                     }
-                    else if (qryItem.FieldOperator == SystemLinkPlugin.QueryItemParam.QueryItemOperator.DoesNotContain)
+                    else if (qryItem.FieldOperator == SystemLinkPlugin.QueryItemParam.QueryItemOperator.NotEqual)
                     {
                         // NOT LIKE
                         nIndex = 1;
                     }
+                    else if (qryItem.FieldOperator == SystemLinkPlugin.QueryItemParam.QueryItemOperator.SmallerOrEqual)
+                    {
+                        // SMALLEROREQUAL
+                        nIndex = 2;
+                    }
+                    else if (qryItem.FieldOperator == SystemLinkPlugin.QueryItemParam.QueryItemOperator.Smaller)
+                    {
+                        // SMALLER
+                        nIndex = 3;
+                    }
+                    else if (qryItem.FieldOperator == SystemLinkPlugin.QueryItemParam.QueryItemOperator.Greater)
+                    {
+                        // GREATER
+                        nIndex = 4;
+                    }
                     else if (qryItem.FieldOperator == SystemLinkPlugin.QueryItemParam.QueryItemOperator.GreaterOrEqual)
                     {
                         // GREATEROREQUAL
-                        nIndex = 2;
-                    }
-                    else if (qryItem.FieldOperator == SystemLinkPlugin.QueryItemParam.QueryItemOperator.GreaterThan)
-                    {
-                        // GREATERTHAN
-                        nIndex = 3;
-                    }
-                    else if (qryItem.FieldOperator == SystemLinkPlugin.QueryItemParam.QueryItemOperator.LessOrEqual)
-                    {
-                        // LESSOREQUAL
-                        nIndex = 4;
-                    }
-                    else if (qryItem.FieldOperator == SystemLinkPlugin.QueryItemParam.QueryItemOperator.LessThan)
-                    {
-                        // LESSTHAN
                         nIndex = 5;
                     }
 

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Linq;
 using System.Xml.Serialization;
-using cyravik.Contract.Plugins;
+using SystemLinkPlugin = cyravik.Contract.Plugins.SystemLinkPlugin;
 
 namespace cyravik.SystemLink.ODBC
 {
