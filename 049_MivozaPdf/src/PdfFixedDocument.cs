@@ -1026,7 +1026,7 @@ namespace Mivoza.Pdf
 			{
 				for (int i = 0; i < Pages.Count; i++)
 				{
-					Pages[i].UnregisterFunction();
+					Pages[i].CopyPath();
 				}
 			}
 		}
@@ -1614,7 +1614,7 @@ namespace Mivoza.Pdf
 		{
 			for (int i = 0; i < pages.Count; i++)
 			{
-				pages[i].UnregisterDockingPane();
+				pages[i].ResolveAnnotationStructure();
 				PdfAnnotationCollection annotations = pages[i].Annotations;
 				for (int j = 0; j < annotations.Count; j++)
 				{

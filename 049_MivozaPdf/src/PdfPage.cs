@@ -53,7 +53,7 @@ namespace Mivoza.Pdf
 			if (hasFields)
 			{
 				m_fields = new PdfFieldCollection(null);
-				m_fields.Page = this;
+				m_fields.UpdateActivator = this;
 				// fields will be loaded in ResolveAnnotationStructure and added to collection.
 			}
 
@@ -77,20 +77,20 @@ namespace Mivoza.Pdf
 			PdfCosArray contents = new PdfCosArray();
 			this.ContentStreamContainer[PdfNames.Contents] = contents;
 
-			contents.Add(m_defaultGraphics.EnterGraphicsStateContentStream);
-			contents.Add(m_defaultGraphics.ExecuteGraphicsStateContentStream);
-			contents.Add(m_defaultGraphics.ExitGraphicsStateContentStream);
+			contents.Add(m_defaultGraphics.HeaderStream);
+			contents.Add(m_defaultGraphics.SaveToolbar);
+			contents.Add(m_defaultGraphics.DataStream);
 
 
 			this.MediaBox = new PdfStandardRectangle(0, 0, 612, 792);
 
-			m_defaultGraphics.UpdateGraphicsSpace(m_cropBox != null ? m_cropBox : m_mediaBox);
+			m_defaultGraphics.StartContent(m_cropBox != null ? m_cropBox : m_mediaBox);
 
 			m_graphics = m_defaultGraphics;
 
 			m_annotations = new PdfAnnotationCollection(this);
 			m_fields = new PdfFieldCollection(null);
-			m_fields.Page = this;
+			m_fields.UpdateActivator = this;
 
 			m_ocgs = new PdfOptionalContentGroupCollection();
 		}
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf
 				resources[PdfNames.Type] = null; // will be set on save only if actually needed.
 			}
 
-			PdfCosArray mediaBoxPdfArray = PdfTypes.InheritablePropertyGetter(pageContainer, PdfNames.MediaBox) as PdfCosArray;
+			PdfCosArray mediaBoxPdfArray = GroupFactory.SaveToolbar(pageContainer, PdfNames.MediaBox) as PdfCosArray;
 			if (mediaBoxPdfArray != null)
 			{
 				if (mediaBoxPdfArray.Length == 4)
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf
 				this.MediaBox = new PdfStandardRectangle(0, 0, 612, 792);
 			}
 
-			PdfCosArray cropBoxPdfArray = PdfTypes.InheritablePropertyGetter(pageContainer, PdfNames.CropBox) as PdfCosArray;
+			PdfCosArray cropBoxPdfArray = GroupFactory.SaveToolbar(pageContainer, PdfNames.CropBox) as PdfCosArray;
 			if (cropBoxPdfArray != null)
 			{
 				if (cropBoxPdfArray.Length == 4)
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			PdfCosArray artBoxPdfArray = PdfTypes.InheritablePropertyGetter(pageContainer, PdfNames.ArtBox) as PdfCosArray;
+			PdfCosArray artBoxPdfArray = GroupFactory.SaveToolbar(pageContainer, PdfNames.ArtBox) as PdfCosArray;
 			if (artBoxPdfArray != null)
 			{
 				if (artBoxPdfArray.Length == 4)
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			PdfCosArray trimBoxPdfArray = PdfTypes.InheritablePropertyGetter(pageContainer, PdfNames.TrimBox) as PdfCosArray;
+			PdfCosArray trimBoxPdfArray = GroupFactory.SaveToolbar(pageContainer, PdfNames.TrimBox) as PdfCosArray;
 			if (trimBoxPdfArray != null)
 			{
 				if (trimBoxPdfArray.Length == 4)
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			PdfCosArray bleedBoxPdfArray = PdfTypes.InheritablePropertyGetter(pageContainer, PdfNames.BleedBox) as PdfCosArray;
+			PdfCosArray bleedBoxPdfArray = GroupFactory.SaveToolbar(pageContainer, PdfNames.BleedBox) as PdfCosArray;
 			if (bleedBoxPdfArray != null)
 			{
 				if (bleedBoxPdfArray.Length == 4)
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf
 			}
 
 			// Read page rotation.
-			PdfCosNumber rotationPdfNumber = PdfTypes.InheritablePropertyGetter(pageContainer, PdfNames.Rotate) as PdfCosNumber;
+			PdfCosNumber rotationPdfNumber = GroupFactory.SaveToolbar(pageContainer, PdfNames.Rotate) as PdfCosNumber;
 			if (rotationPdfNumber != null)
 			{
 				// Normalizes to 0..359 so negative and oversized values map onto the four legal
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf
 							if (prop.GetKeyValueAsString(PdfNames.Type, "") == "/OCG")
 							{
 								PdfOptionalContentGroup ocGroup = new PdfOptionalContentGroup((PdfCosDictionary)prop);
-								m_ocgs.AddInternal(propName, ocGroup);
+								m_ocgs.UpdateActivator(propName, ocGroup);
 
 								// Groups are matched by object number against the ON, OFF and
 								// Locked arrays. Only indirect references can match, so direct
@@ -345,8 +345,8 @@ namespace Mivoza.Pdf
 			if ((graphicsPosition & 2) == 2)
 			{
 				m_overlayGraphics = new PdfPageGraphics(this);
-				m_overlayGraphics.GraphicsState.StrokeColorSpace = null;
-				m_overlayGraphics.GraphicsState.FillColorSpace = null;
+				m_overlayGraphics.JoinProcess.StrokeColorSpace = null;
+				m_overlayGraphics.JoinProcess.FillColorSpace = null;
 				// When both bits are set, m_graphics is assigned the overlay layer first and then
 				// the default layer below, so the default layer becomes the active one.
 				m_graphics = m_overlayGraphics;
@@ -355,8 +355,8 @@ namespace Mivoza.Pdf
 			if ((graphicsPosition & 1) == 1)
 			{
 				m_defaultGraphics = new PdfPageGraphics(this);
-				m_defaultGraphics.GraphicsState.StrokeColorSpace = null;
-				m_defaultGraphics.GraphicsState.FillColorSpace = null;
+				m_defaultGraphics.JoinProcess.StrokeColorSpace = null;
+				m_defaultGraphics.JoinProcess.FillColorSpace = null;
 				m_graphics = m_defaultGraphics;
 			}
 
@@ -364,34 +364,34 @@ namespace Mivoza.Pdf
 			PdfCosStream envelopeStart = new PdfCosStream();
 			envelopeStart["/MIVOZA.Pdf:Type"] = new PdfCosName("/PageEnvelope");
 			envelopeStart.InternalStream = new PdfBlockStream();
-			PdfStreamHelper.WriteString(envelopeStart.InternalStream, " q\n");
+			PathQueue.DisconnectSelection(envelopeStart.InternalStream, " q\n");
 			// Inserted at index 0 before any layer streams are added. The overlay streams inserted
 			// next go in front of it and stay outside the envelope.
 			contents.Insert(0, envelopeStart);
 
 			PdfCosStream envelopeEnd = new PdfCosStream();
 			envelopeEnd.InternalStream = new PdfBlockStream();
-			PdfStreamHelper.WriteString(envelopeEnd.InternalStream, " Q\n");
+			PathQueue.DisconnectSelection(envelopeEnd.InternalStream, " Q\n");
 			contents.Add(envelopeEnd);
 
 			if ((graphicsPosition & 2) == 2)
 			{
 				// The three overlay streams take indexes 0 to 2, ahead of the envelope. This layer
 				// is therefore painted first, beneath the existing content.
-				contents.Insert(0, m_overlayGraphics.EnterGraphicsStateContentStream);
-				contents.Insert(1, m_overlayGraphics.ExecuteGraphicsStateContentStream);
-				contents.Insert(2, m_overlayGraphics.ExitGraphicsStateContentStream);
-				m_overlayGraphics.UpdateGraphicsSpace(m_cropBox != null ? m_cropBox : m_mediaBox);
+				contents.Insert(0, m_overlayGraphics.HeaderStream);
+				contents.Insert(1, m_overlayGraphics.SaveToolbar);
+				contents.Insert(2, m_overlayGraphics.DataStream);
+				m_overlayGraphics.StartContent(m_cropBox != null ? m_cropBox : m_mediaBox);
 			}
 
 			if ((graphicsPosition & 1) == 1)
 			{
 				// The default layer's streams are appended after the closing Q. They paint over
 				// the existing content, starting from a restored graphics state.
-				contents.Add(m_defaultGraphics.EnterGraphicsStateContentStream);
-				contents.Add(m_defaultGraphics.ExecuteGraphicsStateContentStream);
-				contents.Add(m_defaultGraphics.ExitGraphicsStateContentStream);
-				m_defaultGraphics.UpdateGraphicsSpace(m_cropBox != null ? m_cropBox : m_mediaBox);
+				contents.Add(m_defaultGraphics.HeaderStream);
+				contents.Add(m_defaultGraphics.SaveToolbar);
+				contents.Add(m_defaultGraphics.DataStream);
+				m_defaultGraphics.StartContent(m_cropBox != null ? m_cropBox : m_mediaBox);
 			}
 		}
 
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf
 				PdfCosIndirectReference annotsReference = this.ContentStreamContainer[PdfNames.Annots] as PdfCosIndirectReference;
 				if (annotsReference != null)
 				{
-					annots = m_document.CosDocument.ObjectReader.ReadIndirectObject(annotsReference, m_document.CosDocument.ObjectReader.CosDocument, true, "") as PdfCosArray;
+					annots = m_document.CloneDrive.SortTextFile.AllocateControl(annotsReference, m_document.CloneDrive.SecurityHandler, true, "") as PdfCosArray;
 				}
 			}
 
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf
 					PdfCosIndirectReference annotReference = annots[i] as PdfCosIndirectReference;
 					if (annotReference != null)
 					{
-						annotDictionary = m_document.CosDocument.ObjectReader.ReadIndirectObject(annotReference, m_document.CosDocument.ObjectReader.CosDocument, true, "") as PdfCosDictionary;
+						annotDictionary = m_document.CloneDrive.SortTextFile.AllocateControl(annotReference, m_document.CloneDrive.SecurityHandler, true, "") as PdfCosDictionary;
 					}
 				}
 
@@ -463,10 +463,10 @@ namespace Mivoza.Pdf
 					{
 						// A widget already known to a loaded field is reused, so the same
 						// dictionary is not wrapped twice.
-						annotation = m_fields.FindWidget(annotDictionary);
+						annotation = m_fields.InsertGroup(annotDictionary);
 						if (annotation == null)
 						{
-							PdfField field = PdfFieldFactory.CreateField(annotDictionary, false);
+							PdfField field = SolutionScope.JoinProcess(annotDictionary, false);
 							if (field.Widgets.Count > 0)
 							{
 								annotation = field.Widgets[0];
@@ -476,13 +476,13 @@ namespace Mivoza.Pdf
 
 					if (annotation == null)
 					{
-						annotation = PdfAnnotation.CreateAnnotation(annotDictionary);
+						annotation = PdfAnnotation.AllocatePackage(annotDictionary);
 					}
 
 					m_annotations.Add(annotation);
 					// The modified flag is reset after loading. Setting /P above does not by
 					// itself make the annotation count as changed.
-					annotDictionary.IsModified = false;
+					annotDictionary.SearchDeployment = false;
 				}
 			}
 
@@ -492,11 +492,11 @@ namespace Mivoza.Pdf
 				if (m_annotations[i].Type == PdfAnnotationType.Popup)
 				{
 					PdfPopupAnnotation popup = m_annotations[i] as PdfPopupAnnotation;
-					if (popup.AnnotationDictionary[PdfNames.Parent] != null)
+					if (popup.DisposeClient[PdfNames.Parent] != null)
 					{
 						for (int j = 0; j < m_annotations.Count; j++)
 						{
-							if (popup.AnnotationDictionary[PdfNames.Parent] == m_annotations[j].AnnotationDictionary)
+							if (popup.DisposeClient[PdfNames.Parent] == m_annotations[j].DisposeClient)
 							{
 								popup.Parent = m_annotations[j];
 								break;
@@ -513,24 +513,24 @@ namespace Mivoza.Pdf
 		/// </summary>
 		internal void LoadFields(PdfCosDictionary acroForm)
 		{
-			m_fields.IsLoading = true;
+			m_fields.ConnectRegistry = true;
 			for (int i = 0; i < m_annotations.Count; i++)
 			{
-				if (m_annotations[i].AnnotationDictionary.GetStringValue("/Subtype", "") == "/Widget")
+				if (m_annotations[i].DisposeClient.AllocateControl("/Subtype", "") == "/Widget")
 				{
-					PdfCosDictionary fieldDictionary = PdfFieldFactory.GetFieldDictionary(m_annotations[i].AnnotationDictionary);
+					PdfCosDictionary fieldDictionary = SolutionScope.UpdateActivator(m_annotations[i].DisposeClient);
 					if (fieldDictionary != null)
 					{
 						// The field dictionary is given a link to the AcroForm before the field is
 						// created.
 						fieldDictionary[PdfNames.AcroForm] = acroForm;
-						PdfField field = PdfFieldFactory.CreateField(fieldDictionary, true);
+						PdfField field = SolutionScope.JoinProcess(fieldDictionary, true);
 						m_annotations[i] = field.Widgets[0];
 						m_fields.Add(field);
 					}
 				}
 			}
-			m_fields.IsLoading = false;
+			m_fields.ConnectRegistry = false;
 		}
 
 		/// <summary>
@@ -552,7 +552,7 @@ namespace Mivoza.Pdf
 					PdfCosStream contentStream = contents[i] as PdfCosStream;
 					if (contentStream != null)
 					{
-						if (contentStream.GetKeyValueAsString(PdfCustomNames.ContentType, "") == PdfCustomNames.FlattenedFieldsContent.Value)
+						if (contentStream.GetKeyValueAsString(DeploymentToken.rootSession, "") == DeploymentToken.generatorAvailable.Value)
 						{
 							flattenedStream = contentStream;
 							isNewStream = false;
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf
 				if (flattenedStream == null)
 				{
 					flattenedStream = new PdfCosStream();
-					flattenedStream[PdfCustomNames.ContentType] = PdfCustomNames.FlattenedFieldsContent;
+					flattenedStream[DeploymentToken.rootSession] = DeploymentToken.generatorAvailable;
 					flattenedStream.InternalStream = new PdfBlockStream();
 				}
 
@@ -575,9 +575,9 @@ namespace Mivoza.Pdf
 					if (widget != null)
 					{
 						// Hidden widgets are removed but not drawn.
-						if (widget.Visibility == PdfFieldWidgetVisibility.Visible || widget.Visibility == PdfFieldWidgetVisibility.Default)
+						if (widget.Visibility == PdfFieldWidgetVisibility.Visible || widget.Visibility == PdfFieldWidgetVisibility.VisibleNonPrintable)
 						{
-							widget.Flatten(flattenedStream.InternalStream, renderDefaultAppearance);
+							widget.OrderSolution(flattenedStream.InternalStream, renderDefaultAppearance);
 							hasFlattenedContent = true;
 						}
 						// The index is not advanced after a removal, because the next annotation
@@ -602,39 +602,39 @@ namespace Mivoza.Pdf
 
 		internal void DetachFromDocument()
 		{
-			PdfCosDictionary resources = GetResources();
+			PdfCosDictionary resources = SearchDeployment();
 			if (resources != null)
 			{
 				// The visited map lets resource dictionaries that are shared or refer back to each
 				// other be handled once.
 				Dictionary<PdfCosDictionary, PdfCosDictionary> visited = new Dictionary<PdfCosDictionary, PdfCosDictionary>();
-				PdfTypes.DetachResources(resources, visited);
+				GroupFactory.UpdateActivator(resources, visited);
 			}
 
 			if (m_annotations != null)
 			{
 				for (int i = 0; i < m_annotations.Count; i++)
 				{
-					m_annotations[i].Detach();
+					m_annotations[i].DetachPath();
 				}
 			}
 		}
 
-		internal override void CloseGraphics()
+		internal override void DetachWindow()
 		{
-			PdfGraphicsStreamHelper.Close(m_graphics.ExecuteGraphicsStateContentStream.InternalStream);
+			FileProvider.BuildControl(m_graphics.SaveToolbar.InternalStream);
 		}
 
-		internal override void ResetGraphics()
+		internal override void SplitPage()
 		{
-			PdfGraphicsStreamHelper.Reset(m_graphics.ExecuteGraphicsStateContentStream.InternalStream);
+			m_graphics.SaveToolbar.InternalStream.SetLength(0);
 			// The page transform uses the crop box when one is set, otherwise the media box, plus
 			// the current rotation.
 			PdfStandardRectangle graphicsBox = m_cropBox != null ? m_cropBox : m_mediaBox;
-			PdfGraphicsStreamHelper.WritePageTransform(m_graphics.ExecuteGraphicsStateContentStream.InternalStream, graphicsBox.LLX, graphicsBox.LLY, graphicsBox.URX, graphicsBox.URY, this.Rotation);
+			FileProvider.ResolveMemory(m_graphics.SaveToolbar.InternalStream, graphicsBox.LLX, graphicsBox.LLY, graphicsBox.URX, graphicsBox.URY, this.Rotation);
 		}
 
-		internal override PdfOptionalContentGroup FindOptionalContentGroup(string name)
+		internal override PdfOptionalContentGroup SearchForm(string name)
 		{
 			return OptionalContentGroups[name];
 		}
@@ -668,7 +668,7 @@ namespace Mivoza.Pdf
 				if (m_mediaBox != value)
 				{
 					m_mediaBox = value;
-					this.ContentStreamContainer[PdfNames.MediaBox] = m_mediaBox.AsPdfCosArray;
+					this.ContentStreamContainer[PdfNames.MediaBox] = m_mediaBox.MediaBoxArray;
 				}
 
 				// Layers are refitted to the new media box only when no crop box is set. Otherwise
@@ -680,11 +680,11 @@ namespace Mivoza.Pdf
 
 					if (m_overlayGraphics != null)
 					{
-						m_overlayGraphics.UpdateGraphicsSpace(m_mediaBox);
+						m_overlayGraphics.StartContent(m_mediaBox);
 					}
 					if (m_defaultGraphics != null)
 					{
-						m_defaultGraphics.UpdateGraphicsSpace(m_mediaBox);
+						m_defaultGraphics.StartContent(m_mediaBox);
 					}
 				}
 			}
@@ -698,7 +698,7 @@ namespace Mivoza.Pdf
 				{
 					// Null removes /CropBox, so drawing space and Width/Height fall back to the
 					// media box.
-					this.ContentStreamContainer.DeleteKey("/CropBox");
+					this.ContentStreamContainer.ToggleServer("/CropBox");
 					m_cropBox = value;
 				}
 				else
@@ -706,7 +706,7 @@ namespace Mivoza.Pdf
 					if (m_cropBox != value)
 					{
 						m_cropBox = value;
-						this.ContentStreamContainer[PdfNames.CropBox] = m_cropBox.AsPdfCosArray;
+						this.ContentStreamContainer[PdfNames.CropBox] = m_cropBox.MediaBoxArray;
 					}
 				}
 
@@ -714,11 +714,11 @@ namespace Mivoza.Pdf
 				// what makes in-place edits followed by reassignment take effect.
 				if (m_overlayGraphics != null)
 				{
-					m_overlayGraphics.UpdateGraphicsSpace(m_cropBox != null ? m_cropBox : m_mediaBox);
+					m_overlayGraphics.StartContent(m_cropBox != null ? m_cropBox : m_mediaBox);
 				}
 				if (m_defaultGraphics != null)
 				{
-					m_defaultGraphics.UpdateGraphicsSpace(m_cropBox != null ? m_cropBox : m_mediaBox);
+					m_defaultGraphics.StartContent(m_cropBox != null ? m_cropBox : m_mediaBox);
 				}
 			}
 		}
@@ -730,7 +730,7 @@ namespace Mivoza.Pdf
 			{
 				if (value == null)
 				{
-					this.ContentStreamContainer.DeleteKey("/ArtBox");
+					this.ContentStreamContainer.ToggleServer("/ArtBox");
 					m_artBox = value;
 				}
 				else
@@ -738,7 +738,7 @@ namespace Mivoza.Pdf
 					if (m_artBox != value)
 					{
 						m_artBox = value;
-						this.ContentStreamContainer[PdfNames.ArtBox] = m_artBox.AsPdfCosArray;
+						this.ContentStreamContainer[PdfNames.ArtBox] = m_artBox.MediaBoxArray;
 					}
 				}
 			}
@@ -751,7 +751,7 @@ namespace Mivoza.Pdf
 			{
 				if (value == null)
 				{
-					this.ContentStreamContainer.DeleteKey("/TrimBox");
+					this.ContentStreamContainer.ToggleServer("/TrimBox");
 					m_trimBox = value;
 				}
 				else
@@ -759,7 +759,7 @@ namespace Mivoza.Pdf
 					if (m_trimBox != value)
 					{
 						m_trimBox = value;
-						this.ContentStreamContainer[PdfNames.TrimBox] = m_trimBox.AsPdfCosArray;
+						this.ContentStreamContainer[PdfNames.TrimBox] = m_trimBox.MediaBoxArray;
 					}
 				}
 			}
@@ -772,7 +772,7 @@ namespace Mivoza.Pdf
 			{
 				if (value == null)
 				{
-					this.ContentStreamContainer.DeleteKey("/BleedBox");
+					this.ContentStreamContainer.ToggleServer("/BleedBox");
 					m_bleedBox = value;
 				}
 				else
@@ -780,7 +780,7 @@ namespace Mivoza.Pdf
 					if (m_bleedBox != value)
 					{
 						m_bleedBox = value;
-						this.ContentStreamContainer[PdfNames.BleedBox] = m_bleedBox.AsPdfCosArray;
+						this.ContentStreamContainer[PdfNames.BleedBox] = m_bleedBox.MediaBoxArray;
 					}
 				}
 			}
@@ -914,7 +914,7 @@ namespace Mivoza.Pdf
 			{
 				// Rotate is inheritable, so a value set on a parent pages node applies here too.
 				// The result is always in 0..359, e.g. -90 gives 270.
-				PdfCosNumber rotationPdfNumber = PdfTypes.InheritablePropertyGetter(CosDictionary, PdfNames.Rotate) as PdfCosNumber;
+				PdfCosNumber rotationPdfNumber = GroupFactory.SaveToolbar(CosDictionary, PdfNames.Rotate) as PdfCosNumber;
 				int rotation = rotationPdfNumber != null ? (int)rotationPdfNumber.Value : 0;
 				rotation = rotation % 360;
 				if (rotation < 0) rotation = rotation + 360;
@@ -938,12 +938,12 @@ namespace Mivoza.Pdf
 
 							if (m_overlayGraphics != null)
 							{
-								m_overlayGraphics.UpdateGraphicsSpace(m_cropBox != null ? m_cropBox : m_mediaBox);
+								m_overlayGraphics.StartContent(m_cropBox != null ? m_cropBox : m_mediaBox);
 
 							}
 							if (m_defaultGraphics != null)
 							{
-								m_defaultGraphics.UpdateGraphicsSpace(m_cropBox != null ? m_cropBox : m_mediaBox);
+								m_defaultGraphics.StartContent(m_cropBox != null ? m_cropBox : m_mediaBox);
 							}
 						}
 						break;
@@ -964,7 +964,7 @@ namespace Mivoza.Pdf
 				m_viewports = value;
 				if (m_viewports != null)
 				{
-					this.CosDictionary[PdfNames.VP] = m_viewports.AsPdfCosArray;
+					this.CosDictionary[PdfNames.VP] = m_viewports.DisconnectSelection;
 				}
 				else
 				{
@@ -1033,7 +1033,7 @@ namespace Mivoza.Pdf
 				}
 
 				contentStream = new PdfCosStream();
-				contentStream.InternalStream = PdfFlateEncoder.Encode(blockStream);
+				contentStream.InternalStream = ViewSettings.InsertGroup(blockStream);
 				contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
 				CosDictionary[PdfNames.Contents] = contentStream;
@@ -1061,50 +1061,42 @@ namespace Mivoza.Pdf
 				throw new InvalidOperationException("The page must be included in a document before it can be saved.");
 			}
 
-			if (m_document.SaveDynamicObject == null)
+			if (m_document.SearchDeployment == null)
 			{
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the page.");
 			}
 
-			// Object-change observation is started before object numbers are assigned, so the
-			// orchestrator sees every change made during this save.
-			if (m_document.SaveDynamicObject.SaveOrchestrator != null)
-			{
-				// We are about to begin saving and have identified dynamic object that require supervisory control.
-				// We have to instruct object orchestrator to start observing object changes.
-				m_document.SaveDynamicObject.SaveOrchestrator.StartObservingObjectChanges(m_document, /*stopObservingObjectsAfterSave*/ false);
-			}
 			// Write the resource strams and register the stream offsets in crossReferenceTable.
 
-			Dictionary<PdfCommonObject, bool> dynamicObjects = m_document.CosDocument.DynamicObjectSource.GetDynamicObjectsReferencedByGraph(this.contentStreamContainer);
-			long saveOffset = m_document.SaveDynamicObject.SaveOffset;
+			Dictionary<AddinEditor, bool> dynamicObjects = BuilderQueue.GenerateBitmap(this.contentStreamContainer);
+			long saveOffset = m_document.SearchDeployment.HideOptions;
 
 			// All object numbers are assigned first so that cross-references between the written
 			// objects resolve. AllocateForwardOffset then reserves their table slots before
 			// anything is written.
-			foreach (KeyValuePair<PdfCommonObject, bool> dynamicObject in dynamicObjects)
+			foreach (KeyValuePair<AddinEditor, bool> dynamicObject in dynamicObjects)
 			{
-				saveOffset = dynamicObject.Key.AssignObjectNumber(m_document.SaveDynamicObject, saveOffset);
+				saveOffset = dynamicObject.Key.AssignObjectNumber(m_document.SearchDeployment, saveOffset);
 			}
 
 			// Generate empty data for cross reference table.
-			m_document.SaveDynamicObject.AllocateForwardOffset(saveOffset - 1);
+			m_document.SearchDeployment.ResolveMemory(saveOffset - 1);
 
 			PdfCosDictionaryContainer dynamicCosObject = null;
 
-			foreach (KeyValuePair<PdfCommonObject, bool> dynamicObject in dynamicObjects)
+			foreach (KeyValuePair<AddinEditor, bool> dynamicObject in dynamicObjects)
 			{
 				dynamicCosObject = dynamicObject.Key as PdfCosDictionaryContainer;
 				// Objects carrying an original object number already exist in the source file and
 				// are not written again.
-				if ((dynamicCosObject == null) || (dynamicCosObject[PdfCustomNames.OriginalObjectNumber] == null))
+				if ((dynamicCosObject == null) || (dynamicCosObject.RemoveStub == 0))
 				{
 					// Write only dynamic objects that do not represent existing document objects.
-					dynamicObject.Key.Write(m_document.SaveDynamicObject, dynamicObject.Key.Number);
+					dynamicObject.Key.Write(m_document.SearchDeployment, dynamicObject.Key.Number);
 				}
 			}
 
-			m_document.SaveDynamicObject.SaveOffset = saveOffset;
+			m_document.SearchDeployment.HideOptions = saveOffset;
 
 			m_annotations = null;
 			m_fields = null;
@@ -1116,7 +1108,7 @@ namespace Mivoza.Pdf
 			PdfCosObject memParent = contentStreamContainer[PdfNames.Parent];
 			// Parent and Resources are saved and then restored after ClearAll. Without this the
 			// page would lose its place in the page tree and its resources.
-			this.contentStreamContainer.ClearAll();
+			this.contentStreamContainer.JoinPackage();
 			this.contentStreamContainer[PdfNames.Parent] = memParent;
 			this.contentStreamContainer[PdfNames.Resources] = memResources;
 			this.contentStreamContainer[PdfNames.Type] = PdfNames.Page;
@@ -1170,12 +1162,12 @@ namespace Mivoza.Pdf
 				throw new InvalidOperationException("The page must be included in a document before images can be saved.");
 			}
 
-			if (m_document.SaveDynamicObject == null)
+			if (m_document.SearchDeployment == null)
 			{
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
 			}
 
-			List<PdfCommonObject> dynamicObjects = new List<PdfCommonObject>();
+			List<AddinEditor> dynamicObjects = new List<AddinEditor>();
 
 			// Get XObjects resource dictionary.
 			PdfCosDictionary resources = this.contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
@@ -1193,9 +1185,9 @@ namespace Mivoza.Pdf
 							// Get all dynamic objects referenced form xobject.
 							// For  gray image this will only return image stream, but different image typles can aslo reference 
 							// dynamic color space and dynamic matte.
-							Dictionary<PdfCommonObject, bool> xObjectDynamicObjects = m_document.CosDocument.DynamicObjectSource.GetDynamicObjectsReferencedByGraph(xObject);
+							Dictionary<AddinEditor, bool> xObjectDynamicObjects = BuilderQueue.GenerateBitmap(xObject);
 
-							foreach (KeyValuePair<PdfCommonObject, bool> dynamicObject in xObjectDynamicObjects)
+							foreach (KeyValuePair<AddinEditor, bool> dynamicObject in xObjectDynamicObjects)
 							{
 								dynamicObjects.Add(dynamicObject.Key);
 							}
@@ -1205,27 +1197,27 @@ namespace Mivoza.Pdf
 			}
 
 			// Registers resource offset in cross reference table. (no actual writing happens here);
-			long saveOffset = m_document.SaveDynamicObject.SaveOffset;
+			long saveOffset = m_document.SearchDeployment.HideOptions;
 
 			// As in Save, numbers are reserved for every object before any is written.
-			foreach (PdfCommonObject dynamicObject in dynamicObjects)
+			foreach (AddinEditor dynamicObject in dynamicObjects)
 			{
-				saveOffset = dynamicObject.AssignObjectNumber(m_document.SaveDynamicObject, saveOffset);
+				saveOffset = dynamicObject.AssignObjectNumber(m_document.SearchDeployment, saveOffset);
 			}
 
 			// Generate empty data for cross reference table.
-			m_document.SaveDynamicObject.AllocateForwardOffset(saveOffset - 1);
+			m_document.SearchDeployment.ResolveMemory(saveOffset - 1);
 
 			// Write resources
-			foreach (PdfCommonObject dynamicObject in dynamicObjects)
+			foreach (AddinEditor dynamicObject in dynamicObjects)
 			{
-				dynamicObject.Write(m_document.SaveDynamicObject, dynamicObject.Number);
+				dynamicObject.Write(m_document.SearchDeployment, dynamicObject.Number);
 			}
 
-			m_document.SaveDynamicObject.SaveOffset = saveOffset;
+			m_document.SearchDeployment.HideOptions = saveOffset;
 
 			// cleanup memory
-			foreach (PdfCommonObject dynamicObject in dynamicObjects)
+			foreach (AddinEditor dynamicObject in dynamicObjects)
 			{
 				PdfCosStream stream = dynamicObject as PdfCosStream;
 				if (stream != null)
@@ -1248,12 +1240,12 @@ namespace Mivoza.Pdf
 				throw new InvalidOperationException("The page must be included in a document before images can be saved.");
 			}
 
-			if (m_document.SaveDynamicObject == null)
+			if (m_document.SearchDeployment == null)
 			{
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
 			}
 
-			long saveOffset = m_document.SaveDynamicObject.SaveOffset;
+			long saveOffset = m_document.SearchDeployment.HideOptions;
 
 			PdfCosArray contents = contentStreamContainer[PdfNames.Contents] as PdfCosArray;
 			// Only content streams that have a /Filter are numbered and written here. Unfiltered
@@ -1265,13 +1257,13 @@ namespace Mivoza.Pdf
 				{
 					if (stream[PdfNames.Filter] != null)
 					{
-						saveOffset = stream.ReserveObjectNumber(m_document.SaveDynamicObject, saveOffset);
+						saveOffset = stream.ProcessDrive(m_document.SearchDeployment, saveOffset);
 					}
 				}
 			}
 
 			// Generate empty data for cross reference table.
-			m_document.SaveDynamicObject.AllocateForwardOffset(saveOffset - 1);
+			m_document.SearchDeployment.ResolveMemory(saveOffset - 1);
 
 			for (int i = 0; i < contents.Length; i++)
 			{
@@ -1280,7 +1272,7 @@ namespace Mivoza.Pdf
 				{
 					if (stream[PdfNames.Filter] != null)
 					{
-						stream.Save(m_document.SaveDynamicObject, stream.ObjectNumber);
+						stream.Save(m_document.SearchDeployment, stream.RegisterPane);
 						// Stream data is released after writing, so the stream cannot be written
 						// again with content.
 						stream.InternalStream = null;
@@ -1288,17 +1280,17 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			m_document.SaveDynamicObject.SaveOffset = saveOffset;
+			m_document.SearchDeployment.HideOptions = saveOffset;
 		}
 
 		public PdfPoint ConvertVisualPointToStandardPoint(PdfPoint point)
 		{
-			return point.DisplayToStandard(this);
+			return GroupFactory.DisconnectSelection(point, this);
 		}
 
 		public PdfPoint ConvertStandardPointToVisualPoint(PdfPoint point)
 		{
-			return point.StandardToDisplay(this);
+			return GroupFactory.ToggleToolbox(point, this);
 		}
 
 		public PdfStandardRectangle ConvertVisualRectangleToStandardRectangle(PdfVisualRectangle visualRectangle)

@@ -519,7 +519,7 @@ namespace Mivoza.Pdf.Annotations
           value.LLY = value.URY;
           value.URY = lly;
         }
-        annotationDictionary[PdfNames.Rect] = value.DisconnectSelection;
+        annotationDictionary[PdfNames.Rect] = value.MediaBoxArray;
       }
     }
 

@@ -555,7 +555,7 @@ namespace Mivoza.Pdf.Annotations
 		[SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification = "Refactoring this method would introduce additional complexity.")]
 		internal override void DeleteLine()
 		{
-			if (this.ToggleServer.ConnectRegistry)
+			if (this.ToggleServer.IsZeroArea)
 			{
 				return;
 			}

@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Annotations
                                 // With a page attached, each stored vertex goes through
                                 // ToggleToolbox with that page; without one, raw stored
                                 // coordinates are returned.
-                                points[i] = new PdfPoint(x, y).ToggleToolbox(Page);
+                                points[i] = GroupFactory.ToggleToolbox(new PdfPoint(x, y), Page);
                             }
                             else
                             {
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Annotations
                         // bounds.
                         if (value[i] != null)
                         {
-                            PdfPoint point = value[i].DisconnectSelection(Page);
+                            PdfPoint point = GroupFactory.DisconnectSelection(value[i], Page);
                             cosPoints.Add(new PdfCosNumber(point.X));
                             cosPoints.Add(new PdfCosNumber(point.Y));
                             if (point.X < minX) minX = point.X;
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.Annotations
             double[] arrBox = new double[] { 0, 0, width, height };
             cosStream[PdfNames.BBox] = new PdfCosArray(arrBox);
 
-            double[] arrM = arrBox.BatchBuildMenu(rotation);
+            double[] arrM = FileProvider.BatchBuildMenu(arrBox, rotation);
             cosStream[PdfNames.Matrix] = new PdfCosArray(arrM);
 
             double lineWidth = LineWidth;

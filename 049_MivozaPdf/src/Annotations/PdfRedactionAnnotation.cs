@@ -16,10 +16,10 @@ namespace Mivoza.Pdf.Annotations
 
         public PdfRedactionAnnotation()
         {
-            dict[PdfNames.Subtype] = PdfNames.Redact;
-            dict[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            dict[PdfNames.C] = new PdfCosArray(new double[3]);
-            dict[PdfNames.IC] = new PdfCosArray(new double[3]);
+            DisposeClient[PdfNames.Subtype] = PdfNames.Redact;
+            DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            DisposeClient[PdfNames.C] = new PdfCosArray(new double[3]);
+            DisposeClient[PdfNames.IC] = new PdfCosArray(new double[3]);
 
             this.annotationType = PdfAnnotationType.Redaction;
 
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfRgbColor result = null;
 
-                PdfCosArray arr = dict[PdfNames.IC] as PdfCosArray;
+                PdfCosArray arr = DisposeClient[PdfNames.IC] as PdfCosArray;
                 if (arr != null)
                 {
                     // Components are expected in the range 0..1 and scaled to bytes with rounding,
@@ -91,13 +91,13 @@ namespace Mivoza.Pdf.Annotations
                 {
                     if (value != null)
                     {
-                        dict[PdfNames.IC] = new PdfCosArray(value.Uncheck);
+                        DisposeClient[PdfNames.IC] = new PdfCosArray(value.Uncheck);
                     }
                     else
                     {
                         // A null color removes /IC, and the overlay rectangle is then drawn with
                         // no paint operator.
-                        dict[PdfNames.IC] = null;
+                        DisposeClient[PdfNames.IC] = null;
                     }
 
                     this.DeleteLine();
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfColor color = null;
 
-                PdfCosArray colArr = dict[PdfNames.C] as PdfCosArray;
+                PdfCosArray colArr = DisposeClient[PdfNames.C] as PdfCosArray;
                 if (colArr != null)
                 {
                     double[] comp = colArr.UnregisterDockingPane();
@@ -148,11 +148,11 @@ namespace Mivoza.Pdf.Annotations
                         value.ColorSpace.Type != PdfColorSpaceType.Cmyk)
                         throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
 
-                    dict[PdfNames.C] = new PdfCosArray(value.Uncheck);
+                    DisposeClient[PdfNames.C] = new PdfCosArray(value.Uncheck);
                 }
                 else
                 {
-                    dict[PdfNames.C] = null;
+                    DisposeClient[PdfNames.C] = null;
                 }
 
                 // The appearance is rebuilt on every set, even when the value has not changed.
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Without a /BS dictionary or a /W entry the width defaults to 1.
                 double width = 1;
-                PdfCosDictionary bs = dict[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary bs = DisposeClient[PdfNames.BS] as PdfCosDictionary;
                 if (bs != null)
                 {
                     width = bs.CopyBitmap("/W", 1);
@@ -184,13 +184,13 @@ namespace Mivoza.Pdf.Annotations
 
                 if (value != this.BorderWidth)
                 {
-                    PdfCosDictionary bs = dict[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary bs = DisposeClient[PdfNames.BS] as PdfCosDictionary;
                     if (bs == null)
                     {
                         // A new /BS dictionary is created on first use, so later reads find the
                         // width that was written here.
                         bs = new PdfCosDictionary();
-                        dict[PdfNames.BS] = bs;
+                        DisposeClient[PdfNames.BS] = bs;
                         bs[PdfNames.S] = PdfNames.S;
                     }
 
@@ -213,28 +213,28 @@ namespace Mivoza.Pdf.Annotations
                 this.previousPropStore = value;
                 if (this.previousPropStore != null)
                 {
-                    dict[PdfNames.RO] = this.previousPropStore.ContentStreamContainer;
+                    DisposeClient[PdfNames.RO] = this.previousPropStore.ContentStreamContainer;
                 }
                 else
                 {
-                    dict[PdfNames.RO] = null;
+                    DisposeClient[PdfNames.RO] = null;
                 }
             }
         }
 
         #endregion
 
-        internal override PdfStandardRectangle DisplayRectangle
+        internal override PdfStandardRectangle ToggleServer
         {
             get
             {
-                return base.DisplayRectangle;
+                return base.ToggleServer;
             }
             set
             {
                 // Moving or resizing changes the BBox, so the appearance streams are regenerated
                 // right after.
-                base.DisplayRectangle = value;
+                base.ToggleServer = value;
 
                 this.DeleteLine();
             }
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Annotations
 
             apNStream[PdfNames.Resources] = apResources;
 
-            PdfStandardRectangle box = this.DisplayRectangle;
+            PdfStandardRectangle box = this.ToggleServer;
             double width = box.Width;
             double height = box.Height;
 
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Annotations
             dict[PdfNames.R] = downState;
             dict[PdfNames.D] = downState;
 
-            this.dict[PdfNames.AP] = dict;
+            this.DisposeClient[PdfNames.AP] = dict;
 
             appearance = new PdfAnnotationAppearance(apNStream as PdfCosStream);
         }
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Annotations
 
             apNStream[PdfNames.Resources] = apResources;
 
-            PdfStandardRectangle box = this.DisplayRectangle;
+            PdfStandardRectangle box = this.ToggleServer;
             double width = box.Width;
             double height = box.Height;
 

@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Annotations
 
 				// A missing Condition reads as XA, and an unrecognised one also reads as
 				// ExplicitActivation.
-				string condition = _activationDictionary.GetName("/Condition", "/XA");
+				string condition = _activationDictionary.AllocateControl("/Condition", "/XA");
 
 				if (condition == "/XA")
 				{
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Annotations
 				// The configuration's dictionary is linked by reference, so later changes to the
 				// configuration appear in the activation. Setting null writes null to the
 				// Configuration entry.
-				_activationDictionary[PdfNames.Configuration] = _configuration != null ? _configuration.ConfigurationDictionary : null;
+				_activationDictionary[PdfNames.Configuration] = _configuration != null ? _configuration.BatchBuildMenu : null;
 			}
 		}
 	}

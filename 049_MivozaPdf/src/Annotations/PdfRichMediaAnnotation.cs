@@ -21,13 +21,13 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfRichMediaAnnotation()
         {
-            dict[PdfNames.Subtype] = PdfNames.RichMedia;
+            DisposeClient[PdfNames.Subtype] = PdfNames.RichMedia;
             this.annotationType = PdfAnnotationType.RichMedia;
             this.content = new PdfRichMediaContent();
-            dict[PdfNames.RichMediaContent] = this.content.Dictionary;
+            DisposeClient[PdfNames.RichMediaContent] = this.content.ConnectRegistry;
 
             this.settings = new PdfRichMediaSettings();
-            dict[PdfNames.RichMediaSettings] = this.settings.Dictionary;
+            DisposeClient[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
         }
 
         internal PdfRichMediaAnnotation(PdfCosDictionary dict)
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Annotations
         {
             this.annotationType = PdfAnnotationType.RichMedia;
 
-            PdfCosDictionary cosDict = dict[PdfNames.RichMediaSettings] as PdfCosDictionary;
+            PdfCosDictionary cosDict = DisposeClient[PdfNames.RichMediaSettings] as PdfCosDictionary;
             if (cosDict != null)
             {
                 this.settings = new PdfRichMediaSettings(cosDict);
@@ -45,18 +45,18 @@ namespace Mivoza.Pdf.Annotations
                 // Missing settings are created and written back into the dictionary, so Settings
                 // is never null after loading.
                 this.settings = new PdfRichMediaSettings();
-                dict[PdfNames.RichMediaSettings] = this.settings.Dictionary;
+                DisposeClient[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
             }
 
             // Content is only read here and is not created when missing; it stays null until
             // FlashPayload is set.
-            cosDict = dict[PdfNames.RichMediaContent] as PdfCosDictionary;
+            cosDict = DisposeClient[PdfNames.RichMediaContent] as PdfCosDictionary;
             if (cosDict != null)
             {
                 this.content = new PdfRichMediaContent(cosDict);
             }
 
-            cosDict = dict[PdfNames.MK] as PdfCosDictionary;
+            cosDict = DisposeClient[PdfNames.MK] as PdfCosDictionary;
             if (cosDict != null)
             {
                 PdfCosStream cosStream = cosDict[PdfNames.I] as PdfCosStream;
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
             internal set
             {
                 this.settings = value;
-                dict[PdfNames.RichMediaSettings] = this.settings != null ? this.settings.Dictionary : null;
+                DisposeClient[PdfNames.RichMediaSettings] = this.settings != null ? this.settings.ConnectRegistry : null;
             }
         }
 
@@ -110,11 +110,11 @@ namespace Mivoza.Pdf.Annotations
                     {
                         if (this.content.Assets.Count > 0)
                         {
-                            if (this.content.Assets[0].FileSpec != null)
+                            if (this.content.Assets[0].DisconnectSelection != null)
                             {
-                                if (this.content.Assets[0].FileSpec.EmbeddedFile != null)
+                                if (this.content.Assets[0].DisconnectSelection.DisposeSymbol != null)
                                 {
-                                    payload = this.content.Assets[0].FileSpec.EmbeddedFile.Stream.Data;
+                                    payload = this.content.Assets[0].DisconnectSelection.DisposeSymbol.ConnectRegistry.BatchBuildMenu;
                                 }
                             }
                         }
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.content == null)
                 {
                     this.content = new PdfRichMediaContent();
-                    dict[PdfNames.RichMediaContent] = this.content.Dictionary;
+                    DisposeClient[PdfNames.RichMediaContent] = this.content.ConnectRegistry;
                 }
 
                 PdfRichMediaAsset asset = new PdfRichMediaAsset("FlashData", value);
@@ -165,11 +165,11 @@ namespace Mivoza.Pdf.Annotations
                     {
                         if (this.content.Assets.Count > 0)
                         {
-                            if (this.content.Assets[0].FileSpec != null)
+                            if (this.content.Assets[0].DisconnectSelection != null)
                             {
-                                if (this.content.Assets[0].FileSpec.EmbeddedFile != null)
+                                if (this.content.Assets[0].DisconnectSelection.DisposeSymbol != null)
                                 {
-                                    file = this.content.Assets[0].FileSpec.File;
+                                    file = this.content.Assets[0].DisconnectSelection.ConnectRegistry;
                                 }
                             }
                         }
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // Only the file name part is kept, so a directory path is removed. This needs an
                 // asset to exist, which means FlashPayload must be set first.
-                this.content.Assets[0].FileSpec.File = System.IO.Path.GetFileName(value);
+                this.content.Assets[0].DisconnectSelection.ConnectRegistry = System.IO.Path.GetFileName(value);
                 this.content.Assets[0].AssetName = System.IO.Path.GetFileName(value);
             }
         }
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.settings == null)
                 {
                     this.settings = new PdfRichMediaSettings();
-                    dict[PdfNames.RichMediaSettings] = this.settings.Dictionary;
+                    DisposeClient[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
                 }
                 this.settings.MediaActivation.ActivationCondition = value;
             }
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.settings == null)
                 {
                     this.settings = new PdfRichMediaSettings();
-                    dict[PdfNames.RichMediaSettings] = this.settings.Dictionary;
+                    DisposeClient[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
                 }
                 this.settings.MediaDeactivation.DeactivationCondition = value;
             }
@@ -253,18 +253,18 @@ namespace Mivoza.Pdf.Annotations
                     this.placeholder = value;
                     if (this.placeholder != null)
                     {
-                        PdfCosDictionary MK = dict[PdfNames.MK] as PdfCosDictionary;
+                        PdfCosDictionary MK = DisposeClient[PdfNames.MK] as PdfCosDictionary;
                         if (MK == null)
                         {
                             MK = new PdfCosDictionary();
-                            dict[PdfNames.MK] = MK;
+                            DisposeClient[PdfNames.MK] = MK;
                         }
 
                         MK[PdfNames.I] = this.placeholder.ContentStreamContainer;
                     }
                     else
                     {
-                        PdfCosDictionary MK = dict[PdfNames.MK] as PdfCosDictionary;
+                        PdfCosDictionary MK = DisposeClient[PdfNames.MK] as PdfCosDictionary;
                         if (MK != null)
                         {
                             MK[PdfNames.I] = null;
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.Annotations
                             // dictionary is left behind.
                             if (MK.Count == 0)
                             {
-                                dict[PdfNames.MK] = null;
+                                DisposeClient[PdfNames.MK] = null;
                             }
                         }
                     }
@@ -304,10 +304,10 @@ namespace Mivoza.Pdf.Annotations
 
                     // With no rectangle the size stays 0x0, so the placeholder is drawn into an
                     // empty box.
-                    if (this.DisplayRectangle != null)
+                    if (this.VisualRectangle != null)
                     {
-                        width = this.DisplayRectangle.Width;
-                        height = this.DisplayRectangle.Height;
+                        width = this.VisualRectangle.Width;
+                        height = this.VisualRectangle.Height;
                     }
                     else if (this.VisualRectangle != null)
                     {
@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Annotations
             }
             else
             {
-                PdfCosArray matrix = this.CalculateMatrix();
+                PdfCosArray matrix = this.UncheckTextFile();
                 appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
             }
         }

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Annotations
 	/// </summary>
 	public class PdfRichMediaAsset
 	{
-		private FileSpecificationEntry _fileSpecification;
+		private ProcessTree _fileSpecification;
 
 		/// <summary>
 		/// Creates new instance of the PdfRichMediaAsset class.
@@ -19,9 +19,9 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// A new asset starts with an empty embedded file stream so the Content and Subtype
 			// setters have an object to write into.
-			_fileSpecification = new FileSpecificationEntry();
-			_fileSpecification.EmbeddedFiles = new EmbeddedFileEntries();
-			_fileSpecification.EmbeddedFiles.File = new EmbeddedFileStream();
+			_fileSpecification = new ProcessTree();
+			_fileSpecification.DisposeSymbol = new StubType();
+			_fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
 		}
 
 		/// <summary>
@@ -44,11 +44,11 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		internal PdfRichMediaAsset(string assetName, PdfCosDictionary fileSpecificationDictionary)
 		{
-			_fileSpecification = new FileSpecificationEntry(fileSpecificationDictionary);
+			_fileSpecification = new ProcessTree(fileSpecificationDictionary);
 			AssetName = assetName;
 		}
 
-		internal FileSpecificationEntry FileSpecification
+		internal ProcessTree DisconnectSelection
 		{
 			get
 			{
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return _fileSpecification.FileName;
+				return _fileSpecification.ConnectRegistry;
 			}
 			set
 			{
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					_fileSpecification.FileName = value;
+					_fileSpecification.ConnectRegistry = value;
 				}
 			}
 		}
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-					return _fileSpecification.EmbeddedFiles.File.Content;
+					return _fileSpecification.DisposeSymbol.ConnectRegistry.BatchBuildMenu;
 			}
 			set
 			{
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					_fileSpecification.EmbeddedFiles.File.Content = value;
+					_fileSpecification.DisposeSymbol.ConnectRegistry.BatchBuildMenu = value;
 				}
 			}
 		}
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return _fileSpecification.EmbeddedFiles.File.Subtype;
+				return _fileSpecification.DisposeSymbol.ConnectRegistry.ConnectRegistry;
 			}
 			set
 			{
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					_fileSpecification.EmbeddedFiles.File.Subtype = value;
+					_fileSpecification.DisposeSymbol.ConnectRegistry.ConnectRegistry = value;
 				}
 			}
 		}

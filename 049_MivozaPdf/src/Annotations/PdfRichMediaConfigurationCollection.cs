@@ -18,12 +18,12 @@ namespace Mivoza.Pdf.Annotations
 
 			// A missing Configurations array is created here so the overrides below can assume it
 			// exists.
-			PdfCosArray configurations = _richMediaContent.ContentDictionary[PdfNames.Configurations] as PdfCosArray;
+			PdfCosArray configurations = _richMediaContent.ConnectRegistry[PdfNames.Configurations] as PdfCosArray;
 
 			if (configurations == null)
 			{
 				configurations = new PdfCosArray();
-				_richMediaContent.ContentDictionary[PdfNames.Configurations] = configurations;
+				_richMediaContent.ConnectRegistry[PdfNames.Configurations] = configurations;
 			}
 
 			int index = 0;
@@ -56,12 +56,12 @@ namespace Mivoza.Pdf.Annotations
 			// appears at most once.
 			if (IndexOf(item) == -1)
 			{
-				PdfCosArray configurations = _richMediaContent.ContentDictionary[PdfNames.Configurations] as PdfCosArray;
+				PdfCosArray configurations = _richMediaContent.ConnectRegistry[PdfNames.Configurations] as PdfCosArray;
 
 				if (configurations == null)
 				{
 					configurations = new PdfCosArray();
-					_richMediaContent.ContentDictionary[PdfNames.Configurations] = configurations;
+					_richMediaContent.ConnectRegistry[PdfNames.Configurations] = configurations;
 				}
 
 				base.InsertItem(index, item);
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations
 				// The dictionary is appended to the end of the array whatever index was given. An
 				// insert in the middle therefore leaves the array in a different order from the
 				// collection.
-				configurations.Add(item.ConfigurationDictionary);
+				configurations.Add(item.BatchBuildMenu);
 			}
 		}
 
@@ -82,15 +82,15 @@ namespace Mivoza.Pdf.Annotations
 		{
 			base.SetItem(index, item);
 
-			PdfCosArray configurations = _richMediaContent.ContentDictionary[PdfNames.Configurations] as PdfCosArray;
+			PdfCosArray configurations = _richMediaContent.ConnectRegistry[PdfNames.Configurations] as PdfCosArray;
 
 			if (configurations == null)
 			{
 				configurations = new PdfCosArray();
-				_richMediaContent.ContentDictionary[PdfNames.Configurations] = configurations;
+				_richMediaContent.ConnectRegistry[PdfNames.Configurations] = configurations;
 			}
 
-			configurations[index] = item.ConfigurationDictionary;
+			configurations[index] = item.BatchBuildMenu;
 		}
 
 		/// <summary>
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			base.RemoveItem(index);
 
-			(_richMediaContent.ContentDictionary[PdfNames.Configurations] as PdfCosArray).RemoveAt(index);
+			(_richMediaContent.ConnectRegistry[PdfNames.Configurations] as PdfCosArray).RemoveAt(index);
 		}
 
 		/// <summary>
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// Clearing removes the whole Configurations entry rather than leaving an empty array.
 			// The next insert creates a new array.
-			_richMediaContent.ContentDictionary[PdfNames.Configurations] = null;
+			_richMediaContent.ConnectRegistry[PdfNames.Configurations] = null;
 			base.ClearItems();
 		}
 	}

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Annotations
 
 				// A missing Condition reads as XD, and unknown names also read as
 				// ExplicitDeactivation.
-				string condition = _deactivationDictionary.GetName("/Condition", "/XD");
+				string condition = _deactivationDictionary.AllocateControl("/Condition", "/XD");
 
 				if (condition == "/XD")
 				{

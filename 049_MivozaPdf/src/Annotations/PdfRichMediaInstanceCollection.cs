@@ -18,13 +18,13 @@ namespace Mivoza.Pdf.Annotations
 
 			// A missing Instances array is created so the configuration always holds one once this
 			// collection exists.
-			PdfCosArray instances = _configuration.ConfigurationDictionary[PdfNames.Instances] as PdfCosArray;
+			PdfCosArray instances = _configuration.BatchBuildMenu[PdfNames.Instances] as PdfCosArray;
 
 			if (instances == null)
 			{
 				instances = new PdfCosArray();
 
-				_configuration.ConfigurationDictionary[PdfNames.Instances] = instances;
+				_configuration.BatchBuildMenu[PdfNames.Instances] = instances;
 			}
 
 			int index = 0;
@@ -56,18 +56,18 @@ namespace Mivoza.Pdf.Annotations
 			// Duplicate instances are ignored.
 			if (IndexOf(item) == -1)
 			{
-				PdfCosArray instances = _configuration.ConfigurationDictionary[PdfNames.Instances] as PdfCosArray;
+				PdfCosArray instances = _configuration.BatchBuildMenu[PdfNames.Instances] as PdfCosArray;
 
 				if (instances == null)
 				{
 					instances = new PdfCosArray();
-					_configuration.ConfigurationDictionary[PdfNames.Instances] = instances;
+					_configuration.BatchBuildMenu[PdfNames.Instances] = instances;
 				}
 
 				base.InsertItem(index, item);
 
 				// The dictionary is appended to the end of the array whatever index was given.
-				instances.Add(item.InstanceDictionary);
+				instances.Add(item.ConnectRegistry);
 			}
 		}
 
@@ -80,15 +80,15 @@ namespace Mivoza.Pdf.Annotations
 		{
 			base.SetItem(index, item);
 
-			PdfCosArray instances = _configuration.ConfigurationDictionary[PdfNames.Instances] as PdfCosArray;
+			PdfCosArray instances = _configuration.BatchBuildMenu[PdfNames.Instances] as PdfCosArray;
 
 			if (instances == null)
 			{
 				instances = new PdfCosArray();
-				_configuration.ConfigurationDictionary[PdfNames.Instances] = instances;
+				_configuration.BatchBuildMenu[PdfNames.Instances] = instances;
 			}
 
-			instances[index] = item.InstanceDictionary;
+			instances[index] = item.ConnectRegistry;
 		}
 
 		/// <summary>
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			base.RemoveItem(index);
 
-			(_configuration.ConfigurationDictionary[PdfNames.Instances] as PdfCosArray).RemoveAt(index);
+			(_configuration.BatchBuildMenu[PdfNames.Instances] as PdfCosArray).RemoveAt(index);
 		}
 
 		/// <summary>
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Annotations
 		protected override void ClearItems()
 		{
 			// This drops the Instances entry entirely. A later insert recreates it.
-			_configuration.ConfigurationDictionary[PdfNames.Instances] = null;
+			_configuration.BatchBuildMenu[PdfNames.Instances] = null;
 			base.ClearItems();
 		}
 	}

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				mediaActivation = value;
 				// A null value removes /Activation.
-				cosDictionary[PdfNames.Activation] = mediaActivation?.BatchBuildMenu;
+				cosDictionary[PdfNames.Activation] = mediaActivation?.ActivationDictionary;
 			}
 		}
 
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Annotations
 			internal set
 			{
 				mediaDeactivation = value;
-				cosDictionary[PdfNames.Deactivation] = mediaDeactivation?.DisconnectSelection;
+				cosDictionary[PdfNames.Deactivation] = mediaDeactivation?.DeactivationDictionary;
 			}
 		}
 

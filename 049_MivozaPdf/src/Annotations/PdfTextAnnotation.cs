@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Annotations
                     // Only names that pass this check cause the appearance to be rebuilt. Other
                     // names are stored in a converted form, and the existing appearance is left as
                     // it is.
-                    if (PdfTextAnnotationName.ToggleToolbox(value))
+                    if (PdfTextAnnotationName.IsKnownName(value))
                     {
                         DisposeClient[PdfNames.Name] = new PdfCosName("/" + value);
                         DeleteLine();
@@ -362,7 +362,7 @@ namespace Mivoza.Pdf.Annotations
                             if (page != null)
                             {
                                 PdfStandardRectangle stdRect = GroupFactory.ConnectRegistry(visualRect, page);
-                                DisposeClient[PdfNames.Rect] = stdRect.DisconnectSelection;
+                                DisposeClient[PdfNames.Rect] = stdRect.MediaBoxArray;
                             }
                         }
                     }
@@ -419,10 +419,8 @@ namespace Mivoza.Pdf.Annotations
             appearanceStream[PdfNames.Type] = PdfNames.XObject;
             appearanceStream[PdfNames.Subtype] = PdfNames.Form;
             appearanceStream[PdfNames.FormType] = new PdfCosNumber(1d);
-            PdfCosArray procSetArray = new PdfCosArray
-            {
-                PdfNames.PDF
-            };
+            PdfCosArray procSetArray = new PdfCosArray();
+            procSetArray.Add(PdfNames.PDF);
             PdfCosDictionary contentResource = new PdfCosDictionary
             {
                 [PdfNames.ProcSet] = procSetArray

@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Core
                 PdfPoint cropBoxBottomRight = GroupFactory.DisconnectSelection(new PdfPoint(clipRectangle.Left + clipRectangle.Width, clipRectangle.Top + clipRectangle.Height), left, top, right, bottom, rotate);
                 PdfStandardRectangle finalCropBox = new PdfStandardRectangle(cropBoxTopLeft.X, cropBoxTopLeft.Y, cropBoxBottomRight.X, cropBoxBottomRight.Y);
 
-                cosPageDictionary[PdfNames.CropBox] = finalCropBox.DisconnectSelection;
+                cosPageDictionary[PdfNames.CropBox] = finalCropBox.MediaBoxArray;
             }
 
             if (includeAnnotations || includeFormFields)
@@ -700,10 +700,10 @@ namespace Mivoza.Pdf.Core
                 }
 
                 PdfPage page = new PdfPage(cosPageDictionary as PdfCosDictionaryContainer, 3, true, true);
-                page.UnregisterDockingPane();
+                page.ResolveAnnotationStructure();
                 this.ConvertLinkDestinations(page);
-                page.FormatTemplate(this.fileParser.CloseSolution);
-                page.ReduceTextFile(this.fileParser.UnregisterActivity);
+                page.LoadFields(this.fileParser.CloseSolution);
+                page.LoadOptionalContentGroups(this.fileParser.UnregisterActivity);
                 pages[i] = page;
             }
 

@@ -297,11 +297,11 @@ namespace Mivoza.Pdf.DigitalSignatures
 				if (list.Count > 0) {
 					Asn1Sequence sequence = list[0] as Asn1Sequence;
 					if (sequence != null) {
-						for (int i = 0; i < sequence.DetachDatabase.Count; i++) {
+						for (int i = 0; i < sequence.Data.Count; i++) {
 							bool method = false;
-							Asn1Sequence innerSequence = sequence.DetachDatabase[i] as Asn1Sequence;
-							for (int j = 0; j < innerSequence.DetachDatabase.Count; j++) {
-								Asn1EncodedData method1 = innerSequence.DetachDatabase[j] as Asn1EncodedData;
+							Asn1Sequence innerSequence = sequence.Data[i] as Asn1Sequence;
+							for (int j = 0; j < innerSequence.Data.Count; j++) {
+								Asn1EncodedData method1 = innerSequence.Data[j] as Asn1EncodedData;
 								// The access method OID is matched on its raw DER content bytes
 								// against a fixed 8-byte value, not on its dotted form.
 								if (method1 != null && method1.Tag == Asn1Tag.ObjectIdentifier) {
@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 			for (int i = 0; i < certChain.Count; i += 2) {
 				Asn1Sequence request = CreateOcspRequest(certChain[i], certChain[i + 1]);
 
-				PdfOcspEventData eventData = new PdfOcspEventData(stringOcspUrl, request.AllocateCommand());
+				PdfOcspEventData eventData = new PdfOcspEventData(stringOcspUrl, request.ComputeDer());
 				OnOcspInformationNeeded(eventData);
 				// A null response from the callback skips that pair without raising an error.
 				if (eventData.OcspResponse != null) {
@@ -356,28 +356,28 @@ namespace Mivoza.Pdf.DigitalSignatures
 		CreateOcspRequest(X509Certificate2 subjectCertificate, X509Certificate2 issuerCertificate) {
 			Asn1Sequence request = new Asn1Sequence();
 			Asn1Sequence array = new Asn1Sequence();
-			request.DetachDatabase.Add(array);
+			request.Data.Add(array);
 			Asn1Sequence version = new Asn1Sequence();
-			array.DetachDatabase.Add(version);
+			array.Data.Add(version);
 			Asn1Sequence requestList = new Asn1Sequence();
-			version.DetachDatabase.Add(requestList);
+			version.Data.Add(requestList);
 			Asn1Sequence cert = new Asn1Sequence();
-			requestList.DetachDatabase.Add(cert);
+			requestList.Data.Add(cert);
 			Asn1Sequence algorithm = new Asn1Sequence();
-			algorithm.DetachDatabase.Add(new Asn1ObjectIdentifier(PaneType.ResolveMemory(ocspDigestAlgorithm)));
-			algorithm.DetachDatabase.Add(new Asn1Null());
-			cert.DetachDatabase.Add(algorithm);
+			algorithm.Data.Add(new Asn1ObjectIdentifier(CmsSignatureBuilder.GetDigestString(ocspDigestAlgorithm)));
+			algorithm.Data.Add(new Asn1Null());
+			cert.Data.Add(algorithm);
 
-			using (HashAlgorithm method = PaneType.SearchView(ocspDigestAlgorithm)) {
+			using (HashAlgorithm method = CmsSignatureBuilder.CreateHashAlgorithm(ocspDigestAlgorithm)) {
 				// CertID hashes the issuer's DER subject name and its public key bytes with
 				// ocspDigestAlgorithm, and the same OID is written into the algorithm identifier
 				// above.
 				byte[] issuerNameHash = method.ComputeHash(issuerCertificate.SubjectName.RawData);
-				cert.DetachDatabase.Add(new Asn1OctetString(issuerNameHash));
+				cert.Data.Add(new Asn1OctetString(issuerNameHash));
 				byte[] issuerKeyHash = method.ComputeHash(issuerCertificate.GetPublicKey());
-				cert.DetachDatabase.Add(new Asn1OctetString(issuerKeyHash));
+				cert.Data.Add(new Asn1OctetString(issuerKeyHash));
 			}
-			cert.DetachDatabase.Add(new Asn1Integer(subjectCertificate.SerialNumber));
+			cert.Data.Add(new Asn1Integer(subjectCertificate.SerialNumber));
 			return request;
 		}
 
@@ -408,18 +408,18 @@ namespace Mivoza.Pdf.DigitalSignatures
 					if (list.Count > 0) {
 						Asn1Sequence sequence = list[0] as Asn1Sequence;
 						if (sequence != null) {
-							for (int i2 = 0; i2 < sequence.DetachDatabase.Count; i2++) {
-								Asn1Sequence sequence1 = sequence.DetachDatabase[i2] as Asn1Sequence;
-								if (sequence1 != null && sequence1.DetachDatabase.Count > 0) {
-									Asn1ContextSpecificSequence innerSequence = sequence1.DetachDatabase[0] as Asn1ContextSpecificSequence;
+							for (int i2 = 0; i2 < sequence.Data.Count; i2++) {
+								Asn1Sequence sequence1 = sequence.Data[i2] as Asn1Sequence;
+								if (sequence1 != null && sequence1.Data.Count > 0) {
+									Asn1ContextSpecificSequence innerSequence = sequence1.Data[0] as Asn1ContextSpecificSequence;
 									// Only the full-name form of a distribution point, nested in
 									// context-specific sequences, is walked. Other forms give no
 									// URL.
-									for (int j = 0; innerSequence != null && j < innerSequence.DetachDatabase.Count; j++) {
-										Asn1ContextSpecificSequence innerSequence2 = innerSequence.DetachDatabase[j] as Asn1ContextSpecificSequence;
+									for (int j = 0; innerSequence != null && j < innerSequence.Data.Count; j++) {
+										Asn1ContextSpecificSequence innerSequence2 = innerSequence.Data[j] as Asn1ContextSpecificSequence;
 										if (innerSequence2 != null) {
-											for (int k = 0; k < innerSequence2.DetachDatabase.Count; k++) {
-												Asn1EncodedData innerSequence3 = innerSequence2.DetachDatabase[k] as Asn1EncodedData;
+											for (int k = 0; k < innerSequence2.Data.Count; k++) {
+												Asn1EncodedData innerSequence3 = innerSequence2.Data[k] as Asn1EncodedData;
 												if (innerSequence3 != null) {
 													if (innerSequence3.Value.Length > 0) {
 														// A first encoded byte of 0x86 marks a URI
@@ -510,9 +510,9 @@ namespace Mivoza.Pdf.DigitalSignatures
 		internal override 
 		byte[] 
 		BatchBuildMenu(ProjectResolver resolver) {
-			PaneType cmsSignedData = new PaneType(resolver);
-			cmsSignedData.AllocateCommand(this);
-			return cmsSignedData.HideOptions();
+			CmsSignatureBuilder cmsSignedData = new CmsSignatureBuilder(resolver);
+			cmsSignedData.ComputeCmsSignature(this);
+			return cmsSignedData.GetSignedCmsBlobData();
 		}
 	}
 
@@ -763,10 +763,10 @@ namespace Mivoza.Pdf.DigitalSignatures
 		internal override
 			byte[]
 			BatchBuildMenu(ProjectResolver resolver) {
-			PaneType timestamp = new PaneType(resolver);
+			CmsSignatureBuilder timestamp = new CmsSignatureBuilder(resolver);
 			// The timestamp callback supplies the token, and it is hashed with
 			// timeStampDigestAlgorithm.
-			return timestamp.DetachDatabase(timeStampDigestAlgorithm, OnSignatureTimestampNeeded);
+			return timestamp.HandleSignatureTimestampNeeded(timeStampDigestAlgorithm, OnSignatureTimestampNeeded);
 
 		}
 	}

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 		/// Every signer property reads and writes this dictionary directly, so it must be assigned
 		/// before they are used.
 		/// </summary>
-		private PdfSignatureDictionary _signature;
+		private CommandFactory _signature;
 
 		/// <summary>
 		/// Certificate 
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 		}
 
 
-		internal PdfSignatureDictionary Signature
+		internal CommandFactory SaveToolbar
 		{
 			get
 			{
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
 				if (s != null)
 				{
-					return PdfCosDateConverter.DecodePdfCosDate(s);
+					return ActionManager.SaveToolbar(s);
 				}
 
 				return DateTime.MinValue;
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 			set
 			{
 				// Initialize date of signing.
-				var s = PdfCosDateConverter.EncodePdfCosDate(value == DateTime.MinValue ? DateTime.Now : value);
+				var s = ActionManager.DisposeSymbol(value == DateTime.MinValue ? DateTime.Now : value);
 				_signature[PdfNames.M] = new PdfCosString(s);
 			}
 		}
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 		/// and that means signing process will take longer and also entire PDF file will be hashed to calculate root hash. If you use signing method without attributes 
 		/// then only hash bytes will be signed like for the case if you guessed right. This is not the right way.
 		/// </remarks>    
-		internal int ContentsLength
+		internal int JoinProcess
 		{
 			get
 			{
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 		/// <value>
 		/// The memory stream position.
 		/// </value>
-		internal long MemoryStreamPosition
+		internal long NavigateMemory
 		{
 			get
 			{
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 		/// <value>
 		/// The memory stream byte range.
 		/// </value>
-		internal long MemoryStreamByteRange
+		internal long InsertGroup
 		{
 			get
 			{
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 		/// <value>
 		/// The content stream byte range.
 		/// </value>
-		internal long ContentStreamByteRange
+		internal long AllocateCommand
 		{
 			get
 			{
@@ -288,13 +288,13 @@ namespace Mivoza.Pdf.DigitalSignatures
 		}
 
 
-		internal virtual byte[] ComputeSignature(PdfSigningStream fileStream)
+		internal virtual byte[] BatchBuildMenu(ProjectResolver fileStream)
 		{
 			// Returns null here; derived signatures produce the signature bytes.
 			return null;
 		}
 
-		internal virtual int EstimateContentsLength()
+		internal virtual int ConnectRegistry()
 		{
 			// Default reserved size for the encoded signature. Derived classes adjust it to what
 			// they actually produce.

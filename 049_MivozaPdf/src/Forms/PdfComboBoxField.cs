@@ -148,14 +148,14 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void HideOptions(StoreStack options)
+        internal override void HideOptions(FdfFieldState options)
         {
             // ReadOnly is switched off around the SearchSymbol assignment and then restored, so a
             // read-only field can still take the new value.
             bool readOnly = ReadOnly;
             ReadOnly = false;
 
-            SearchSymbol = options.DetachDatabase;
+            SearchSymbol = options.Value;
 
             ReadOnly = readOnly;
 
@@ -163,32 +163,32 @@ namespace Mivoza.Pdf.Forms
             // options.
             base.HideOptions(options);
 
-            if (options.RemoveConfig != long.MaxValue)
+            if (options.FieldFlags != long.MaxValue)
             {
                 // Each combo box flag is assigned straight from its bit, so any bit that is not
                 // set clears that flag on the field.
-                Editable = (options.RemoveConfig & (int)Flags.ComboBoxEdit) == (int)Flags.ComboBoxEdit;
-                Sort = (options.RemoveConfig & (int)Flags.ComboBoxSort) == (int)Flags.ComboBoxSort;
-                EnableSpellCheck = !((options.RemoveConfig & (int)Flags.ComboBoxDontSpellCheck) == (int)Flags.ComboBoxDontSpellCheck);
-                CommitOnSelectionChange = (options.RemoveConfig & (int)Flags.ComboBoxCommitOnChange) == (int)Flags.ComboBoxCommitOnChange;
+                Editable = (options.FieldFlags & (int)Flags.ComboBoxEdit) == (int)Flags.ComboBoxEdit;
+                Sort = (options.FieldFlags & (int)Flags.ComboBoxSort) == (int)Flags.ComboBoxSort;
+                EnableSpellCheck = !((options.FieldFlags & (int)Flags.ComboBoxDontSpellCheck) == (int)Flags.ComboBoxDontSpellCheck);
+                CommitOnSelectionChange = (options.FieldFlags & (int)Flags.ComboBoxCommitOnChange) == (int)Flags.ComboBoxCommitOnChange;
                 return;
             }
-            else if (options.ResolveMemory != long.MaxValue)
+            else if (options.SetFieldFlags != long.MaxValue)
             {
-                Editable = (options.ResolveMemory & (int)Flags.ComboBoxEdit) == (int)Flags.ComboBoxEdit;
-                Sort = (options.ResolveMemory & (int)Flags.ComboBoxSort) == (int)Flags.ComboBoxSort;
-                EnableSpellCheck = !((options.ResolveMemory & (int)Flags.ComboBoxDontSpellCheck) == (int)Flags.ComboBoxDontSpellCheck);
-                CommitOnSelectionChange = (options.ResolveMemory & (int)Flags.ComboBoxCommitOnChange) == (int)Flags.ComboBoxCommitOnChange;
+                Editable = (options.SetFieldFlags & (int)Flags.ComboBoxEdit) == (int)Flags.ComboBoxEdit;
+                Sort = (options.SetFieldFlags & (int)Flags.ComboBoxSort) == (int)Flags.ComboBoxSort;
+                EnableSpellCheck = !((options.SetFieldFlags & (int)Flags.ComboBoxDontSpellCheck) == (int)Flags.ComboBoxDontSpellCheck);
+                CommitOnSelectionChange = (options.SetFieldFlags & (int)Flags.ComboBoxCommitOnChange) == (int)Flags.ComboBoxCommitOnChange;
             }
 
             // This set is inverted: a set bit turns Editable, Sort and commit-on-change off, and
             // turns spell checking on.
-            if (options.SortTextFile != long.MaxValue)
+            if (options.ClearFieldFlags != long.MaxValue)
             {
-                Editable = !((options.SortTextFile & (int)Flags.ComboBoxEdit) == (int)Flags.ComboBoxEdit);
-                Sort = !((options.SortTextFile & (int)Flags.ComboBoxSort) == (int)Flags.ComboBoxSort);
-                EnableSpellCheck = (options.SortTextFile & (int)Flags.ComboBoxDontSpellCheck) == (int)Flags.ComboBoxDontSpellCheck;
-                CommitOnSelectionChange = !((options.SortTextFile & (int)Flags.ComboBoxCommitOnChange) == (int)Flags.ComboBoxCommitOnChange);
+                Editable = !((options.ClearFieldFlags & (int)Flags.ComboBoxEdit) == (int)Flags.ComboBoxEdit);
+                Sort = !((options.ClearFieldFlags & (int)Flags.ComboBoxSort) == (int)Flags.ComboBoxSort);
+                EnableSpellCheck = (options.ClearFieldFlags & (int)Flags.ComboBoxDontSpellCheck) == (int)Flags.ComboBoxDontSpellCheck;
+                CommitOnSelectionChange = !((options.ClearFieldFlags & (int)Flags.ComboBoxCommitOnChange) == (int)Flags.ComboBoxCommitOnChange);
             }
         }
     }

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Forms
         internal override void DeleteLine()
         {
             // Nothing is drawn when this check on the widget rectangle is true.
-            if (ToggleServer.ConnectRegistry)
+            if (ToggleServer.IsZeroArea)
             {
                 return;
             }

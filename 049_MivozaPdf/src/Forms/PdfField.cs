@@ -743,31 +743,31 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal virtual void HideOptions(StoreStack options)
+        internal virtual void HideOptions(FdfFieldState options)
         {
             // The first set of bits sets all three flags directly and returns, so the third set is
             // ignored.
-            if (options.RemoveConfig != long.MaxValue)
+            if (options.FieldFlags != long.MaxValue)
             {
-                ReadOnly = (options.RemoveConfig & (int)Flags.ReadOnly) == (int)Flags.ReadOnly;
-                Required = (options.RemoveConfig & (int)Flags.Required) == (int)Flags.Required;
+                ReadOnly = (options.FieldFlags & (int)Flags.ReadOnly) == (int)Flags.ReadOnly;
+                Required = (options.FieldFlags & (int)Flags.Required) == (int)Flags.Required;
                 // Export is set to true when the NoExport bit is set.
-                Export = (options.RemoveConfig & (int)Flags.NoExport) == (int)Flags.NoExport;
+                Export = (options.FieldFlags & (int)Flags.NoExport) == (int)Flags.NoExport;
                 return;
             }
-            else if (options.ResolveMemory != long.MaxValue)
+            else if (options.SetFieldFlags != long.MaxValue)
             {
-                ReadOnly = (options.ResolveMemory & (int)Flags.ReadOnly) == (int)Flags.ReadOnly;
-                Required = (options.ResolveMemory & (int)Flags.Required) == (int)Flags.Required;
-                Export = (options.ResolveMemory & (int)Flags.NoExport) == (int)Flags.NoExport;
+                ReadOnly = (options.SetFieldFlags & (int)Flags.ReadOnly) == (int)Flags.ReadOnly;
+                Required = (options.SetFieldFlags & (int)Flags.Required) == (int)Flags.Required;
+                Export = (options.SetFieldFlags & (int)Flags.NoExport) == (int)Flags.NoExport;
             }
             // The third set is inverted: a set bit clears ReadOnly and Required, and sets Export
             // to false.
-            if (options.SortTextFile != long.MaxValue)
+            if (options.ClearFieldFlags != long.MaxValue)
             {
-                ReadOnly = !((options.SortTextFile & (int)Flags.ReadOnly) == (int)Flags.ReadOnly);
-                Required = !((options.SortTextFile & (int)Flags.Required) == (int)Flags.Required);
-                Export = !((options.SortTextFile & (int)Flags.NoExport) == (int)Flags.NoExport);
+                ReadOnly = !((options.ClearFieldFlags & (int)Flags.ReadOnly) == (int)Flags.ReadOnly);
+                Required = !((options.ClearFieldFlags & (int)Flags.Required) == (int)Flags.Required);
+                Export = !((options.ClearFieldFlags & (int)Flags.NoExport) == (int)Flags.NoExport);
             }
         }
 

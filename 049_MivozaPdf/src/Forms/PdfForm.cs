@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			if (dataFormat == PdfFormDataFormat.FDF)
 			{
-				PackageConverter fdfData = PackageConverter.JoinProcess(stream);
+				FdfDocument fdfData = FdfDocument.Load(stream);
 				SortTextFile(fdfData);
 			}
 			if (dataFormat == PdfFormDataFormat.XFDF)
@@ -425,13 +425,13 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal void SortTextFile(PackageConverter formData)
+		internal void SortTextFile(FdfDocument formData)
 		{
-			for (int i = 0; i < formData.UpdateActivator.Count; i++)
+			for (int i = 0; i < formData.Fields.Count; i++)
 			{
-				StoreStack item = formData.UpdateActivator[i];
+				FdfFieldState item = formData.Fields[i];
 				// Entries whose names match no field are skipped.
-				PdfField pdfField = fields[item.AllocateCommand];
+				PdfField pdfField = fields[item.Name];
 				if (pdfField == null)
 				{
 					continue;
@@ -822,7 +822,7 @@ namespace Mivoza.Pdf.Forms
 			bool cleanup = false;
 			for (int i = 0; i < document.Pages.Count; i++)
 			{
-				document.Pages[i].CheckAssembly(cleanup);
+				document.Pages[i].FlattenFields(cleanup);
 			}
 			RemoveConfig();
 		}

@@ -118,15 +118,15 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void HideOptions(StoreStack fieldData)
+		internal override void HideOptions(FdfFieldState fieldData)
 		{
 			var readOnly = this.ReadOnly;
 			// ReadOnly is lifted for the import, because SearchSymbol ignores writes while the
 			// field is read only, and it is restored afterwards.
 			this.ReadOnly = false;
-			if (fieldData.HideOptions == null)
+			if (fieldData.Values == null)
 			{
-				this.SearchSymbol = fieldData.DetachDatabase;
+				this.SearchSymbol = fieldData.Value;
 			}
 			else
 			{
@@ -134,9 +134,9 @@ namespace Mivoza.Pdf.Forms
 				// selection stays as it is.
 				var selectedIndexList = new List<int>();
 				int selectedIndex = -1;
-				for (int i = 0; i < fieldData.HideOptions.Length; i++)
+				for (int i = 0; i < fieldData.Values.Length; i++)
 				{
-					selectedIndex = this.parentQuery.ConnectRegistry(fieldData.HideOptions[i]);
+					selectedIndex = this.parentQuery.ConnectRegistry(fieldData.Values[i]);
 					if (selectedIndex != -1)
 					{
 						selectedIndexList.Add(selectedIndex);
@@ -153,21 +153,21 @@ namespace Mivoza.Pdf.Forms
 
 			// long.MaxValue means the value is absent, so each flag source is applied only when it
 			// is present.
-			if (fieldData.RemoveConfig != long.MaxValue)
+			if (fieldData.FieldFlags != long.MaxValue)
 			{
-				this.Sort = (fieldData.RemoveConfig & 0x80000) == 0x80000;
-				this.CommitOnSelectionChange = (fieldData.RemoveConfig & 0x4000000) == 0x4000000;
+				this.Sort = (fieldData.FieldFlags & 0x80000) == 0x80000;
+				this.CommitOnSelectionChange = (fieldData.FieldFlags & 0x4000000) == 0x4000000;
 				return;
 			}
-			else if (fieldData.ResolveMemory != long.MaxValue)
+			else if (fieldData.SetFieldFlags != long.MaxValue)
 			{
-				this.Sort = (fieldData.RemoveConfig & 0x80000) == 0x80000;
-				this.CommitOnSelectionChange = (fieldData.RemoveConfig & 0x4000000) == 0x4000000;
+				this.Sort = (fieldData.FieldFlags & 0x80000) == 0x80000;
+				this.CommitOnSelectionChange = (fieldData.FieldFlags & 0x4000000) == 0x4000000;
 			}
-			if (fieldData.SortTextFile != long.MaxValue)
+			if (fieldData.ClearFieldFlags != long.MaxValue)
 			{
-				this.Sort = !((fieldData.RemoveConfig & 0x80000) == 0x80000);
-				this.CommitOnSelectionChange = !((fieldData.RemoveConfig & 0x4000000) == 0x4000000);
+				this.Sort = !((fieldData.FieldFlags & 0x80000) == 0x80000);
+				this.CommitOnSelectionChange = !((fieldData.FieldFlags & 0x4000000) == 0x4000000);
 			}
 		}
 	}

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Forms
 
 		internal override void DeleteLine()
 		{
-			if (this.ToggleServer.ConnectRegistry)
+			if (this.ToggleServer.IsZeroArea)
 			{
 				return;
 			}

@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Forms
 				PdfPushButtonHighlightMode result = PdfPushButtonHighlightMode.None;
 
 				string mode = null;
-				mode = CosDictionary.GetValueInternal("/H", "");
+				mode = CosDictionary.AllocateControl("/H", "");
 
 				switch (mode)
 				{
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Forms
 				PdfCosDictionary mkDict = CosDictionary[PdfNames.MK] as PdfCosDictionary;
 				if (mkDict != null)
 				{
-					result = mkDict.GetValueInternal("/CA", "");
+					result = mkDict.AllocateControl("/CA", "");
 				}
 
 				return result;
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					// A missing /TP reads as layout 0; the enum value is written and read back as
 					// the raw number.
-					result = (PdfPushButtonIconLayout)mkDictionary.GetValueInternalInt("/TP", 0);
+					result = (PdfPushButtonIconLayout)mkDictionary.ConnectSymbol("/TP", 0);
 				}
 
 				return result;
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// A missing /Q reads as 1.
-				return (PdfStringHorizontalAlign)CosDictionary.GetValueInternalInt("/Q", 1);
+				return (PdfStringHorizontalAlign)CosDictionary.ConnectSymbol("/Q", 1);
 			}
 
 			set
@@ -507,16 +507,16 @@ namespace Mivoza.Pdf.Forms
 			// Calculate start point
 			double y = 0;
 
-			// The caption is centred vertically on Font.Point; when the text is taller than the
+			// The caption is centred vertically on Font.AttachStub; when the text is taller than the
 			// box, y is clamped to 1.
-			y = (height - Font.Point) / 2;
+			y = (height - Font.AttachStub) / 2;
 			if (y < 0)
 			{
 				y = 1;
 			}
 
 			// This default x is only kept when Align matches none of the cases below.
-			double x = (width - (left + 2) - (bottom + 2) - Font.GetStringWidth(caption)) / 2;
+			double x = (width - (left + 2) - (bottom + 2) - Font.FormatBookmark(caption)) / 2;
 
 			switch (Align)
 			{
@@ -527,11 +527,11 @@ namespace Mivoza.Pdf.Forms
 					break;
 
 				case PdfStringHorizontalAlign.Center:
-					x = (width - Font.GetStringWidth(caption)) / 2;
+					x = (width - Font.FormatBookmark(caption)) / 2;
 					break;
 
 				case PdfStringHorizontalAlign.Right:
-					x = (width - (right + 2) - Font.GetStringWidth(caption));
+					x = (width - (right + 2) - Font.FormatBookmark(caption));
 					break;
 
 				default:
@@ -552,20 +552,20 @@ namespace Mivoza.Pdf.Forms
 							// The icon and the caption are centred together as one block: with a
 							// height of 40, a point size of 10 and an icon 20 high, the icon sits
 							// at y = 5 and the text baseline at 36.
-							double iY = (height - Font.Point - mIconSize.Height) / 2;
+							double iY = (height - Font.AttachStub - mIconSize.Height) / 2;
 
 							appearance.Graphics.DrawFormXObject(mIcon, (appearance.Width - mIconSize.Width) / 2, iY, mIconSize.Width, mIconSize.Height);
-							y = iY + mIconSize.Height + Font.Point + 1;
+							y = iY + mIconSize.Height + Font.AttachStub + 1;
 						}
 
 						break;
 
 					case PdfPushButtonIconLayout.IconBottom:
 						{
-							double iY = (height - Font.Point - mIconSize.Height) / 2 + Font.Point + 1;
+							double iY = (height - Font.AttachStub - mIconSize.Height) / 2 + Font.AttachStub + 1;
 
 							appearance.Graphics.DrawFormXObject(mIcon, (appearance.Width - mIconSize.Width) / 2, iY, mIconSize.Width, mIconSize.Height);
-							y = iY - Font.Point;
+							y = iY - Font.AttachStub;
 						}
 
 						break;
@@ -608,17 +608,17 @@ namespace Mivoza.Pdf.Forms
 							{
 								case PdfStringHorizontalAlign.Left:
 								case PdfStringHorizontalAlign.Justified:
-									appearance.Graphics.DrawFormXObject(mIcon, x + Font.GetStringWidth(caption) + 1, iY, mIconSize.Width, mIconSize.Height);
+									appearance.Graphics.DrawFormXObject(mIcon, x + Font.FormatBookmark(caption) + 1, iY, mIconSize.Width, mIconSize.Height);
 									break;
 
 								case PdfStringHorizontalAlign.Center:
 									x -= (mIconSize.Width / 2);
-									appearance.Graphics.DrawFormXObject(mIcon, x + Font.GetStringWidth(caption) + 1, iY, mIconSize.Width, mIconSize.Height);
+									appearance.Graphics.DrawFormXObject(mIcon, x + Font.FormatBookmark(caption) + 1, iY, mIconSize.Width, mIconSize.Height);
 									break;
 
 								case PdfStringHorizontalAlign.Right:
 									x -= mIconSize.Width;
-									appearance.Graphics.DrawFormXObject(mIcon, x + Font.GetStringWidth(caption) + 1, iY, mIconSize.Width, mIconSize.Height);
+									appearance.Graphics.DrawFormXObject(mIcon, x + Font.FormatBookmark(caption) + 1, iY, mIconSize.Width, mIconSize.Height);
 									break;
 
 								default:

@@ -57,12 +57,12 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// Bit 14 (0x4000) is the NoToggleToOff flag.
-				return ((FieldFlags & (1 << 14)) == (1 << 14));
+				return ((Uncheck & (1 << 14)) == (1 << 14));
 			}
 
 			set
 			{
-				int flags = FieldFlags;
+				int flags = Uncheck;
 
 				if (value)
 				{
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Forms
 					flags &= ~(1 << 14);
 				}
 
-				FieldFlags = flags;
+				Uncheck = flags;
 			}
 		}
 
@@ -85,12 +85,12 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// Bit 25 is the RadiosInUnison flag.
-				return ((FieldFlags & (1 << 25)) == (1 << 25));
+				return ((Uncheck & (1 << 25)) == (1 << 25));
 			}
 
 			set
 			{
-				int flags = FieldFlags;
+				int flags = Uncheck;
 
 				if (value)
 				{
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Forms
 					flags &= ~(1 << 25);
 				}
 
-				FieldFlags = flags;
+				Uncheck = flags;
 			}
 		}
 
@@ -285,21 +285,21 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void ProcessRadioValueQueue(PdfFormFillingData formFillingData)
+		internal override void HideOptions(FdfFieldState formFillingData)
 		{
 			// ReadOnly is lifted for the duration of the assignment and restored afterwards.
 			bool tmpReadOnly = ReadOnly;
 			ReadOnly = false;
 
-			if (formFillingData.PdfFormRadioData.Length > 0)
+			if (formFillingData.Value.Length > 0)
 			{
 				// A leading slash is stripped, so "/Yes" selects export value "Yes".
-				int offset = formFillingData.PdfFormRadioData.StartsWith("/") ? 1 : 0;
-				SelectedValue = formFillingData.PdfFormRadioData.Substring(offset);
+				int offset = formFillingData.Value.StartsWith("/") ? 1 : 0;
+				SelectedValue = formFillingData.Value.Substring(offset);
 			}
 
 			ReadOnly = tmpReadOnly;
-			base.ProcessRadioValueQueue(formFillingData);
+			base.HideOptions(formFillingData);
 
 			if (formFillingData.FieldFlags != long.MaxValue)
 			{
@@ -309,19 +309,19 @@ namespace Mivoza.Pdf.Forms
 			{
 				// When both bounds are given, the max bound is applied last and decides the
 				// result.
-				if (formFillingData.FieldFlagsMin != long.MaxValue)
+				if (formFillingData.SetFieldFlags != long.MaxValue)
 				{
-					NoToggleToOff = ((formFillingData.FieldFlagsMin & 0x4000) == 0x4000);
+					NoToggleToOff = ((formFillingData.SetFieldFlags & 0x4000) == 0x4000);
 				}
 
-				if (formFillingData.FieldFlagsMax != long.MaxValue)
+				if (formFillingData.ClearFieldFlags != long.MaxValue)
 				{
-					NoToggleToOff = !((formFillingData.FieldFlagsMax & 0x4000) == 0x4000);
+					NoToggleToOff = !((formFillingData.ClearFieldFlags & 0x4000) == 0x4000);
 				}
 			}
 		}
 
-		internal override void FillForm(FormFillingDataResult formFillingData)
+		internal override void RemoveConfig(SymbolDictionary formFillingData)
 		{
 			bool tmpReadOnly = ReadOnly;
 

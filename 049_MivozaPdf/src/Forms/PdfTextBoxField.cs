@@ -358,14 +358,14 @@ namespace Mivoza.Pdf.Forms
         /// ReadOnly is lifted while the value is assigned and then put back, so import works on
         /// locked fields.
         /// </summary>
-        internal override void HideOptions(StoreStack fieldData)
+        internal override void HideOptions(FdfFieldState fieldData)
         {
             bool readOnly = ReadOnly;
 
             ReadOnly = false;
 
-            Value = fieldData.DetachDatabase;
-            Text = fieldData.DetachDatabase;
+            Value = fieldData.Value;
+            Text = fieldData.Value;
 
             ReadOnly = readOnly;
 
@@ -373,34 +373,34 @@ namespace Mivoza.Pdf.Forms
 
             // long.MaxValue means the value is not set. A full flag word wins and ends the method;
             // otherwise a set-flags word applies next and then a clear-flags word.
-            if (fieldData.RemoveConfig != long.MaxValue)
+            if (fieldData.FieldFlags != long.MaxValue)
             {
-                Multiline = (fieldData.RemoveConfig & 4096) == 4096;
-                Password = (fieldData.RemoveConfig & 8192) == 8192;
-                SpellCheck = !((fieldData.RemoveConfig & 4194304) == 4194304);
-                Scroll = !((fieldData.RemoveConfig & 8388608) == 8388608);
-                Comb = (fieldData.RemoveConfig & 16777216) == 16777216;
+                Multiline = (fieldData.FieldFlags & 4096) == 4096;
+                Password = (fieldData.FieldFlags & 8192) == 8192;
+                SpellCheck = !((fieldData.FieldFlags & 4194304) == 4194304);
+                Scroll = !((fieldData.FieldFlags & 8388608) == 8388608);
+                Comb = (fieldData.FieldFlags & 16777216) == 16777216;
                 return;
             }
 
-            if (fieldData.ResolveMemory != long.MaxValue)
+            if (fieldData.SetFieldFlags != long.MaxValue)
             {
-                Multiline = (fieldData.ResolveMemory & 4096) == 4096;
-                Password = (fieldData.ResolveMemory & 8192) == 8192;
-                SpellCheck = !((fieldData.ResolveMemory & 4194304) == 4194304);
-                Scroll = !((fieldData.ResolveMemory & 8388608) == 8388608);
-                Comb = (fieldData.ResolveMemory & 16777216) == 16777216;
+                Multiline = (fieldData.SetFieldFlags & 4096) == 4096;
+                Password = (fieldData.SetFieldFlags & 8192) == 8192;
+                SpellCheck = !((fieldData.SetFieldFlags & 4194304) == 4194304);
+                Scroll = !((fieldData.SetFieldFlags & 8388608) == 8388608);
+                Comb = (fieldData.SetFieldFlags & 16777216) == 16777216;
             }
 
             // This branch checks SortTextFile but reads its bits from RemoveConfig, which only
             // reaches here when RemoveConfig is long.MaxValue.
-            if (fieldData.SortTextFile != long.MaxValue)
+            if (fieldData.ClearFieldFlags != long.MaxValue)
             {
-                Multiline = !((fieldData.RemoveConfig & 4096) == 4096);
-                Password = !((fieldData.RemoveConfig & 8192) == 8192);
-                SpellCheck = (fieldData.RemoveConfig & 4194304) == 4194304;
-                Scroll = (fieldData.RemoveConfig & 8388608) == 8388608;
-                Comb = !((fieldData.RemoveConfig & 16777216) == 16777216);
+                Multiline = !((fieldData.FieldFlags & 4096) == 4096);
+                Password = !((fieldData.FieldFlags & 8192) == 8192);
+                SpellCheck = (fieldData.FieldFlags & 4194304) == 4194304;
+                Scroll = (fieldData.FieldFlags & 8388608) == 8388608;
+                Comb = !((fieldData.FieldFlags & 16777216) == 16777216);
             }
         }
         

@@ -386,7 +386,7 @@ namespace Mivoza.Pdf.Graphics
 			// case neither may function.
 			if (this.ColorSpace.Type == PdfColorSpaceType.Rgb)
 			{
-				this.function.DisposeSymbol(this.ColorSpace);
+				this.function.SetIndexedFunctionInput(this.ColorSpace);
 				this.ColorSpace = new PdfGrayColorSpace();
 			}
 		}

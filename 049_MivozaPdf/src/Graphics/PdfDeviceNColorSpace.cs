@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Graphics
             // 2, the tint transform at 3 and optional attributes at 4.
             PdfCosArray colorantsArray = (array[1] as PdfCosArray);
             m_colorantNames = new PdfDeviceNColorantNameCollection(colorantsArray);
-            PdfCosObject altLspace = array.GetItem(2);
+            PdfCosObject altLspace = array[2];
             m_colorspace = PdfColorSpace.CreateFromCosColorSpace(altLspace);
             PdfCosDictionary funDict = (array[3] as PdfCosDictionary);
             // If item 3 is not a dictionary, the tint transform stays null, and conversion would
@@ -72,14 +72,14 @@ namespace Mivoza.Pdf.Graphics
             // the document.
             m_colorantNames = new PdfDeviceNColorantNameCollection(colorantsArray);
             m_colorspace = new PdfCmykColorSpace();
-            this.Array.Add(m_colorspace.Value);
+            this.Array.Add(m_colorspace.ViewAssistant);
             // The default transform maps one input in [0, 1] to four CMYK outputs, matching the
             // CMYK alternate set just above.
             m_tintTransform = new PdfPostScriptFunction();
             m_tintTransform.Domain = new double[] { 0, 1 };
             m_tintTransform.Range = new double[] { 0, 1, 0, 1, 0, 1, 0, 1 };
             (m_tintTransform as PdfPostScriptFunction).PostScript = new byte[] { 0x7B, 0x64, 0x75, 0x70, 0x20, 0x64, 0x75, 0x70, 0x20, 0x64, 0x75, 0x70, 0x7D };
-            this.Array.Add(m_tintTransform.Value);
+            this.Array.Add(m_tintTransform.SaveToolbar);
 
             this.type = PdfColorSpaceType.DeviceN;
             this.strokeOperator = "SCN";
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal PdfCosArray Array
         {
-            get { return this.Value as PdfCosArray; }
+            get { return this.ViewAssistant as PdfCosArray; }
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics
                 m_tintTransform = value;
                 // Item 3 of the COS array is kept in step with the field so the written document
                 // matches.
-                Array[3] = m_tintTransform.Value;
+                Array[3] = m_tintTransform.SaveToolbar;
             }
         }
 
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Graphics
                 if (value == null) { throw new ArgumentNullException("AlternateColorSpace", "AlternateColorSpace cannot be null"); }
                 m_colorspace = value;
                 // Item 2 is replaced so the document's alternate space follows the field.
-                this.Array[2] = m_colorspace.Value;
+                this.Array[2] = m_colorspace.ViewAssistant;
             }
         }
 
@@ -182,13 +182,13 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets color space type for drawing with fill or stroke operators.
         /// </summary>
-        internal override PdfColorSpaceType RenderColorSpaceType
+        internal override PdfColorSpaceType RemoveConfig
         {
             get
             {
                 // Drawing uses the alternate space's operators, because devices do not know the
                 // colorants.
-                return m_colorspace.RenderColorSpaceType;
+                return m_colorspace.RemoveConfig;
             }
         }
 
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.Graphics
             m_colorspace.ResolveMemory(calc, 0, outColor, outColorOffset);
         }
 
-        internal override PdfColor ToColor(double[] colorComponents)
+        internal override PdfColor SortTextFile(double[] colorComponents)
         {
             PdfDeviceNColor color = new PdfDeviceNColor(this);
             // Only ColorComponentCount values are copied; extra input is ignored, and shorter

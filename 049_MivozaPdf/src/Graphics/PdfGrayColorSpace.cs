@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets the name of the color space.
         /// </summary>
-        internal override string SpecializedName
+        internal override string FreePlugin
         {
             get { return "/DeviceGray"; }
         }
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics
             get { return 1; }
         }
 
-        internal override PdfColorSpaceType RenderColorSpaceType
+        internal override PdfColorSpaceType RemoveConfig
         {
             get { return PdfColorSpaceType.Gray; }
         }
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics
             outColor[outColorOffset] = color[colorOffset];
         }
 
-        internal override PdfColor ToColor(double[] colorComponents)
+        internal override PdfColor SortTextFile(double[] colorComponents)
         {
             // Null or empty input yields black (gray 0).
             if (colorComponents == null || colorComponents.Length == 0)

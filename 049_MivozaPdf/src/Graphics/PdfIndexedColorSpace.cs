@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
         internal PdfIndexedColorSpace(PdfCosArray array)
             : base(array)
         {
-            PdfCosObject colorSpaceArray = array.GetItem(1);
+            PdfCosObject colorSpaceArray = array[1];
             m_colorspace = PdfColorSpace.CreateFromCosColorSpace(colorSpaceArray);
             // An ICC base is replaced by a plain device space of its alternate's type, so table
             // conversion needs no profile.
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
         {
             this.Array.Add(PdfNames.Indexed);
             this.m_colorspace = new PdfRgbColorSpace();
-            this.Array.Add(m_colorspace.Value);
+            this.Array.Add(m_colorspace.ViewAssistant);
             // hival is 0, meaning one colour; the table of 3 bytes holds that single RGB entry.
             this.Array.Add(new PdfCosNumber(0));
             PdfCosStream colortable = new PdfCosStream();
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal PdfCosArray Array
         {
-            get { return this.Value as PdfCosArray; }
+            get { return this.ViewAssistant as PdfCosArray; }
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 if (value == null) { throw new ArgumentNullException("BaseColorSpace", "BaseColorSpace cannot be null"); }
                 m_colorspace = value;
-                Array[1] = m_colorspace.Value;
+                Array[1] = m_colorspace.ViewAssistant;
             }
         }
 
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 // The reverse of the setter: hival + 1.
-                return this.Array.GetInt(2) + 1;
+                return this.Array.TestNetwork(2) + 1;
             }
         }
 
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Graphics
                 }
                 else
                 {
-                    cosString = this.Array.GetItem(3) as PdfCosString;
+                    cosString = this.Array[3] as PdfCosString;
                     if (cosString != null)
                     {
                         value = cosString.BinaryValue;
@@ -216,11 +216,11 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets color space type for drawing with fill or stroke operators.
         /// </summary>
-        internal override PdfColorSpaceType RenderColorSpaceType
+        internal override PdfColorSpaceType RemoveConfig
         {
             get
             {
-                return m_colorspace.RenderColorSpaceType;
+                return m_colorspace.RemoveConfig;
             }
         }
 
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override PdfColor ToColor(double[] colorComponents)
+        internal override PdfColor SortTextFile(double[] colorComponents)
         {
             // The single component is truncated to an integer index, for example 3.9 becomes 3.
             return new PdfIndexedColor(this) { ColorIndex = (int)colorComponents[0] };

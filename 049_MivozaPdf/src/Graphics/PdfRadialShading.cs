@@ -451,7 +451,7 @@ namespace Mivoza.Pdf.Graphics
 			// color space. ColorSpace must not be null, and for the RGB case neither may function.
 			if (this.ColorSpace.Type == PdfColorSpaceType.Rgb)
 			{
-				this.function.DisposeSymbol(this.ColorSpace);
+				this.function.SetIndexedFunctionInput(this.ColorSpace);
 				this.ColorSpace = new PdfGrayColorSpace();
 			}
 		}

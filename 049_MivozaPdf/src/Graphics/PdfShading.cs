@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal PdfCosDictionary ShadingDictionary
+        internal PdfCosDictionary SaveToolbar
         {
             get 
             {
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // A missing AntiAlias entry reads as false, so an unset flag and an explicit false
                 // look the same to callers.
-                return _shadingDictionary.GetBooleanOrDefault(PdfNames.AntiAlias, false);
+                return _shadingDictionary.GetKeyValueAsBool(PdfNames.AntiAlias, false);
             }
 
             set

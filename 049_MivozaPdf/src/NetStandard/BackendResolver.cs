@@ -238,14 +238,14 @@ namespace Mivoza.Pdf.NetStandard
                 PdfTextGlyph glyph = new PdfTextGlyph();
                 if (data[i] < 128)
                 {
-                    glyph.UpdateActivator = data[i];
+                    glyph.CharCode = data[i];
                     glyph.Text = new string(AllocateCommand(data[i]));
                 }
                 else
                 {
-                    glyph.UpdateActivator = data[i] * 256 + data[i + 1];
-                    glyph.DisposeSymbol = 2;
-                    glyph.Text = new string(AllocateCommand(glyph.UpdateActivator));
+                    glyph.CharCode = data[i] * 256 + data[i + 1];
+                    glyph.CharCodeSize = 2;
+                    glyph.Text = new string(AllocateCommand(glyph.CharCode));
                     // Skips the second byte, which is already part of the code above.
                     i++;
                 }

@@ -26,9 +26,9 @@ namespace Mivoza.Pdf.NetStandard
                 table.IsValid = (startPosition + tableLength) <= stream.Length;
             }
 
-            table._majorVersion = OtfTable.ReadUInt16(stream, ref table.isValid);
-            table._minorVersion = OtfTable.ReadUInt16(stream, ref table.isValid);
-            uint numSizes = OtfTable.ReadUInt32(stream, ref table.isValid);
+            table._majorVersion = OtfTable.ClearStream(stream, ref table.isValid);
+            table._minorVersion = OtfTable.ClearStream(stream, ref table.isValid);
+            uint numSizes = OtfTable.ListQueue(stream, ref table.isValid);
 
             // each bitmap size record is 48 bytes long
             long maxSizes = Math.Max(0L, stream.Length - stream.Position) / 48;

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal class CmsSignatureBuilder
 	{
-		private SignatureByteRangeStream dataStream;
+		private ProjectResolver dataStream;
 		private X509Certificate2 certificate;
 		private List<X509Certificate2> extraCerts;
 		private PdfDigitalSignatureDigestAlgorithm signatureDigestAlgorithm;
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
 		private List<byte[]> crlInformation;
 		private byte[] signatureTimestampToken;
 
-		internal CmsSignatureBuilder(SignatureByteRangeStream dataStream)
+		internal CmsSignatureBuilder(ProjectResolver dataStream)
 		{
 			this.dataStream = dataStream;
 		}
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal void ComputeCmsSignature(PdfCmsDigitalSignature digitalSignature)
 		{
 			this.certificate = digitalSignature.Certificate;
-			this.extraCerts = digitalSignature.GetOtherCertificates(false);
+			this.extraCerts = digitalSignature.DisposeSymbol(false);
 			this.signatureDigestAlgorithm = digitalSignature.SignatureDigestAlgorithm;
 			this.signaturePolicyIdentifier = digitalSignature.SignaturePolicyIdentifier;
 			this.ocspInformation = digitalSignature.OcspInformation;
@@ -482,7 +482,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		private byte[] GetContenthash(SignatureByteRangeStream dataStream, PdfDigitalSignatureDigestAlgorithm digestAlgorithm)
+		private byte[] GetContenthash(ProjectResolver dataStream, PdfDigitalSignatureDigestAlgorithm digestAlgorithm)
 		{
 			byte[] contenthash = null;
 			using (HashAlgorithm hashAlgorithm = CreateHashAlgorithm(digestAlgorithm))
@@ -580,16 +580,16 @@ namespace Mivoza.Pdf.NetStandard
 			// Any parse failure or unexpected shape yields null instead of an exception.
 			try
 			{
-				List<Asn1DerObject> timeStampResponseAsn1 = Asn1DerParser.ParseItems(timeStampResponse, 2);
-				List<Asn1DerObject> timeStampResponseStatus = Asn1DerParser.ParseItems(timeStampResponseAsn1[0].Items[0].Content, 1);
+				List<WindowDictionary> timeStampResponseAsn1 = TextFileTree.ToggleToolbox(timeStampResponse, 2);
+				List<WindowDictionary> timeStampResponseStatus = TextFileTree.ToggleToolbox(timeStampResponseAsn1[0].NavigateMemory[0].JoinProcess, 1);
 
-				// The status is an INTEGER: tag at RawData[0], a one-byte length at [1], and the
+				// The status is an INTEGER: tag at SaveToolbar[0], a one-byte length at [1], and the
 				// value at [2]. A value of 0 means granted.
-				if (timeStampResponseStatus[0].Tag == 2 && timeStampResponseStatus[0].RawData[2] == 0)
+				if (timeStampResponseStatus[0].DisposeSymbol == 2 && timeStampResponseStatus[0].SaveToolbar[2] == 0)
 				{
 					// The second item of the TimeStampResp is the token ContentInfo, which is
 					// taken whole, header included.
-					timeStampToken = timeStampResponseAsn1[0].Items[1].RawData;
+					timeStampToken = timeStampResponseAsn1[0].NavigateMemory[1].SaveToolbar;
 				}
 			}
 			catch

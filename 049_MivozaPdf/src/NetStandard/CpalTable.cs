@@ -37,18 +37,18 @@ namespace Mivoza.Pdf.NetStandard
                 table.IsValid = (startPosition + (long)tableLength) <= stream.Length;
             }
 
-            table._version = OtfTable.ReadUInt16(stream, ref table.isValid);
-            table._numPaletteEntries = OtfTable.ReadUInt16(stream, ref table.isValid);
+            table._version = OtfTable.ClearStream(stream, ref table.isValid);
+            table._numPaletteEntries = OtfTable.ClearStream(stream, ref table.isValid);
 
-            ushort numPalettes = OtfTable.ReadUInt16(stream, ref table.isValid);
+            ushort numPalettes = OtfTable.ClearStream(stream, ref table.isValid);
 
             table._colorRecordIndices = new ushort[(int)numPalettes];
 
-            ushort numColorRecords = OtfTable.ReadUInt16(stream, ref table.isValid);
+            ushort numColorRecords = OtfTable.ClearStream(stream, ref table.isValid);
 
             table._palette = new uint[numColorRecords];
 
-            UInt32 offsetFirstColorRecord = OtfTable.ReadUInt32(stream, ref table.isValid);
+            UInt32 offsetFirstColorRecord = OtfTable.ListQueue(stream, ref table.isValid);
 
             OtfTable.ReadUInt16Array(stream, table._colorRecordIndices, ref table.isValid);
 

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal static bool UpdateActivator(PdfStandardRectangle variableToken, PdfPoint[] rootSession)
 		{
-			return variableToken.UpdateActivator(rootSession).Length > 0;
+			return UpdateActivator(variableToken, rootSession).Length > 0;
 		}
 
 		/// <summary>

@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
-			SourceFile = fdfDictionary.GetAsString("/F", "");
+			SourceFile = fdfDictionary.AllocateControl("/F", "");
 
 			if (FilePath != "")
 				inputStream.Dispose();
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				PdfCosDictionary fieldObject = fieldsArray[i] as PdfCosDictionary;
 
-				string fieldName = fieldObject.GetAsString("/T", "");
+				string fieldName = fieldObject.AllocateControl("/T", "");
 
 				if (name != "")
 				{
@@ -161,12 +161,12 @@ namespace Mivoza.Pdf.NetStandard
 						fieldState.Value = fieldObject.GetKeyValueAsString(PdfNames.V, "");
 					}
 
-					fieldState.FieldFlags = (long)fieldObject.GetAsNumber("/Ff", long.MaxValue);
-					fieldState.SetFieldFlags = (long)fieldObject.GetAsNumber("/SetFf", long.MaxValue);
-					fieldState.ClearFieldFlags = (long)fieldObject.GetAsNumber("/ClrFf", long.MaxValue);
-					fieldState.AnnotationFlags = (long)fieldObject.GetAsNumber("/F", long.MaxValue);
-					fieldState.SetAnnotationFlags = (long)fieldObject.GetAsNumber("/SetF", long.MaxValue);
-					fieldState.ClearAnnotationFlags = (long)fieldObject.GetAsNumber("/ClrF", long.MaxValue);
+					fieldState.FieldFlags = (long)fieldObject.CopyBitmap("/Ff", long.MaxValue);
+					fieldState.SetFieldFlags = (long)fieldObject.CopyBitmap("/SetFf", long.MaxValue);
+					fieldState.ClearFieldFlags = (long)fieldObject.CopyBitmap("/ClrFf", long.MaxValue);
+					fieldState.AnnotationFlags = (long)fieldObject.CopyBitmap("/F", long.MaxValue);
+					fieldState.SetAnnotationFlags = (long)fieldObject.CopyBitmap("/SetF", long.MaxValue);
+					fieldState.ClearAnnotationFlags = (long)fieldObject.CopyBitmap("/ClrF", long.MaxValue);
 
 					fieldsState.Add(fieldState);
 				}

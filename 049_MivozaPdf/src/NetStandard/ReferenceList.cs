@@ -9,13 +9,13 @@ using System.IO;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class ReferenceList
+	internal static class ReferenceList
 	{
 		/// <summary>
 		/// Looks up a defs child whose id matches the url(#id) or #id reference, searching from the
 		/// parent upward.
 		/// </summary>
-		internal static XmlNode ToggleToolbox(XmlNode variableToken, XmlName rootSession)
+		internal static XmlNode ToggleToolbox(this XmlNode variableToken, XmlName rootSession)
 		{
 			XmlNode gradientNode = null;
 
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// direct children at any ancestor level or inside defs. The reference is read through
 		/// style resolution, not only the attribute.
 		/// </summary>
-		internal static XmlNode DisconnectSelection(XmlNode variableToken, XmlName rootSession, string userDataLength)
+		internal static XmlNode DisconnectSelection(this XmlNode variableToken, XmlName rootSession, string userDataLength)
 		{
 			XmlNode groupNode = null;
 
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Finds a clipPath by id, either directly under an ancestor or inside its defs. The
 		/// nearest ancestor level wins.
 		/// </summary>
-		internal static XmlNode BatchBuildMenu(XmlNode variableToken, XmlName rootSession)
+		internal static XmlNode BatchBuildMenu(this XmlNode variableToken, XmlName rootSession)
 		{
 			XmlNode clipPathNode = null;
 
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Loads a PNG or JPEG image from a base64 data URI or a local file. Other references,
 		/// including http ones, give null. A mask that points to an image becomes a soft mask.
 		/// </summary>
-		internal static PdfImage ConnectRegistry(XmlNode variableToken, XmlName rootSession, string userDataLength)
+		internal static PdfImage ConnectRegistry(this XmlNode variableToken, XmlName rootSession, string userDataLength)
 		{
 			PdfImage image = null;
 
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Finds a linear or radial gradient by id. Each level checks direct children and the
 		/// children of any defs. The nearest ancestor level that matches wins.
 		/// </summary>
-		internal static XmlNode UpdateActivator(XmlNode variableToken, XmlName rootSession)
+		internal static XmlNode UpdateActivator(this XmlNode variableToken, XmlName rootSession)
 		{
 			XmlNode gradientNode = null;
 
@@ -453,7 +453,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Returns a gradient pattern colour for a url() reference, or the fallback when no linear
 		/// or radial gradient with that id is found.
 		/// </summary>
-		internal static PdfColor SaveToolbar(XmlNode variableToken, XmlName rootSession, PdfVisualRectangle userDataLength, PdfColor propStoreMap)
+		internal static PdfColor SaveToolbar(this XmlNode variableToken, XmlName rootSession, PdfVisualRectangle userDataLength, PdfColor propStoreMap)
 		{
 			PdfColor color = propStoreMap;
 
@@ -633,7 +633,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// to none and fill defaults to black. A zero stroke width or a zero fill opacity leaves
 		/// the pen or the brush null.
 		/// </summary>
-		internal static void AllocateCommand(XmlNode variableToken, XmlName rootSession, XmlName userDataLength, PdfVisualRectangle propStoreMap, out PdfPen generatorAvailable, out PdfBrush captionHandle)
+		internal static void AllocateCommand(this XmlNode variableToken, XmlName rootSession, XmlName userDataLength, PdfVisualRectangle propStoreMap, out PdfPen generatorAvailable, out PdfBrush captionHandle)
 		{
 			PdfColor strokeColor = null;
 			string strokeHref = ListDevice(variableToken, rootSession);
@@ -768,7 +768,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// The default argument is not forwarded; 0 is passed instead, so unparsable text returns
 		/// 0.
 		/// </summary>
-		internal static double RemoveConfig(string variableToken, double rootSession)
+		internal static double RemoveConfig(this string variableToken, double rootSession)
 		{
 			bool usePercents;
 			return RemoveConfig(variableToken, 0, out usePercents);
@@ -779,7 +779,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// flag without scaling. cm, mm and in are converted at 72 points per inch, and pt, px and
 		/// em are taken as-is. Example: "2.54cm" gives 72. Text that fails to parse gives 0.
 		/// </summary>
-		internal static double RemoveConfig(string variableToken, double rootSession, out bool userDataLength)
+		internal static double RemoveConfig(this string variableToken, double rootSession, out bool userDataLength)
 		{
 			userDataLength = false;
 			double result = rootSession;
@@ -817,7 +817,7 @@ namespace Mivoza.Pdf.NetStandard
 			return result * scale;
 		}
 
-		internal static double ResolveMemory(XmlNode variableToken, XmlName rootSession, double userDataLength)
+		internal static double ResolveMemory(this XmlNode variableToken, XmlName rootSession, double userDataLength)
 		{
 			bool usePercent;
 			return ResolveMemory(variableToken, rootSession, userDataLength, out usePercent);
@@ -827,7 +827,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Reads a length attribute. The default is returned only when the attribute is missing,
 		/// and the out flag reports a percentage.
 		/// </summary>
-		internal static double ResolveMemory(XmlNode variableToken, XmlName rootSession, double userDataLength, out bool propStoreMap)
+		internal static double ResolveMemory(this XmlNode variableToken, XmlName rootSession, double userDataLength, out bool propStoreMap)
 		{
 			propStoreMap = false;
 
@@ -841,7 +841,7 @@ namespace Mivoza.Pdf.NetStandard
 			return result;
 		}
 
-		internal static PdfColor SortTextFile(XmlNode variableToken, XmlName rootSession, PdfColor userDataLength)
+		internal static PdfColor SortTextFile(this XmlNode variableToken, XmlName rootSession, PdfColor userDataLength)
 		{
 			PdfColor color = userDataLength;
 
@@ -1538,7 +1538,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// the parentheses leaves alternating names and argument strings, so each step reads a
 		/// pair. Unknown operations are skipped, and null is returned when the attribute is absent.
 		/// </summary>
-		internal static PdfMatrix Uncheck(XmlNode variableToken, XmlName rootSession)
+		internal static PdfMatrix Uncheck(this XmlNode variableToken, XmlName rootSession)
 		{
 			PdfMatrix matrix = null;
 
@@ -1614,7 +1614,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// style, then the ".class" CSS rule, then the element-name rule. If none is found the
 		/// search goes up through the ancestors. Returns "" and never null when nothing matches.
 		/// </summary>
-		internal static string ListDevice(XmlNode variableToken, XmlName rootSession)
+		internal static string ListDevice(this XmlNode variableToken, XmlName rootSession)
 		{
 			string result = "";
 			Dictionary<string, string> style = new Dictionary<string, string>();

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
 				if (variableToken[i] < 128)
 				{
 					pdfTextGlyph = new PdfTextGlyph();
-					pdfTextGlyph.UpdateActivator = variableToken[i];
+					pdfTextGlyph.CharCode = variableToken[i];
 					pdfTextGlyph.Text = ((char)variableToken[i]).ToString();
 				}
 				else if (((variableToken[i] >= 129 && variableToken[i] <= 132) || (variableToken[i] >= 135 && variableToken[i] <= 159) || (variableToken[i] >= 224 && variableToken[i] <= 234)))
@@ -27,8 +27,8 @@ namespace Mivoza.Pdf.NetStandard
 						if (propStoreMap != null && propStoreMap.TryGetValue(code, out unicode))
 						{
 							pdfTextGlyph = new PdfTextGlyph();
-							pdfTextGlyph.UpdateActivator = code;
-							pdfTextGlyph.DisposeSymbol = 2;
+							pdfTextGlyph.CharCode = code;
+							pdfTextGlyph.CharCodeSize = 2;
 							pdfTextGlyph.Text = ((char)unicode).ToString();
 						}
 						i++;
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
 					if (this.userDataLength != null && index < this.userDataLength.Length)
 					{
 						pdfTextGlyph = new PdfTextGlyph();
-						pdfTextGlyph.UpdateActivator = variableToken[i];
+						pdfTextGlyph.CharCode = variableToken[i];
 						pdfTextGlyph.Text = ((char)this.userDataLength[index]).ToString();
 					}
 				}

@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.NetStandard
 					propStoreMap.Add(asn1Sequence);
 					if (flag)
 					{
-						BatchBuildMenu(variableToken, num5, num4, asn1Sequence.DetachDatabase);
+						BatchBuildMenu(variableToken, num5, num4, asn1Sequence.Data);
 					}
 					break;
 				}
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.NetStandard
 					propStoreMap.Add(asn1Set);
 					if (flag)
 					{
-						BatchBuildMenu(variableToken, num5, num4, asn1Set.DetachDatabase);
+						BatchBuildMenu(variableToken, num5, num4, asn1Set.Data);
 					}
 					break;
 				}
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						Asn1ContextSpecificSequence asn1ContextSpecificSequence = new Asn1ContextSpecificSequence((int)asn1Tag & 0xF, create: true);
 						propStoreMap.Add(asn1ContextSpecificSequence);
-						BatchBuildMenu(variableToken, num5, num4, asn1ContextSpecificSequence.DetachDatabase);
+						BatchBuildMenu(variableToken, num5, num4, asn1ContextSpecificSequence.Data);
 					}
 					else
 					{
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					case Asn1Tag.Boolean:
 					{
-						Connection item11 = new Connection(variableToken[i].JoinProcess);
+						Asn1Boolean item11 = new Asn1Boolean(variableToken[i].JoinProcess);
 						rootSession.Add(item11);
 						break;
 					}

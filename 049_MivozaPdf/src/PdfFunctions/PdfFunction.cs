@@ -10,27 +10,27 @@ namespace Mivoza.Pdf.PdfFunctions
     /// </summary>
     public abstract class PdfFunction
     {
-        private PdfCosDictionary dictionary;
+        protected PdfCosDictionary _cosDictionary;
 
         internal PdfFunction(PdfCosDictionary dictionary)
         {
-            this.dictionary = dictionary;
+            this._cosDictionary = dictionary;
         }
 
         public PdfFunction()
         {
-            dictionary = new PdfCosDictionaryContainer();
+            _cosDictionary = new PdfCosDictionaryContainer();
         }
 
-        internal PdfCosDictionary CosDictionary
+        internal PdfCosDictionary SaveToolbar
         {
             get
             {
-                return dictionary;
+                return _cosDictionary;
             }
             set
             {
-                dictionary = value;
+                _cosDictionary = value;
             }
         }
 
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 double[] domain = null;
 
-                PdfCosArray domainArray = CosDictionary[PdfNames.Domain] as PdfCosArray;
+                PdfCosArray domainArray = SaveToolbar[PdfNames.Domain] as PdfCosArray;
 
                 if (domainArray != null)
                 {
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     throw new System.ArgumentNullException("Domain");
                 }
 
-                CosDictionary[PdfNames.Domain] = new PdfCosArray(value);
+                SaveToolbar[PdfNames.Domain] = new PdfCosArray(value);
             }
         }
 
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 double[] range = null;
 
-                PdfCosArray rangeArray = CosDictionary[PdfNames.Range] as PdfCosArray;
+                PdfCosArray rangeArray = SaveToolbar[PdfNames.Range] as PdfCosArray;
 
                 if (rangeArray != null)
                 {
@@ -119,11 +119,11 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 if (value != null)
                 {
-                    CosDictionary[PdfNames.Range] = new PdfCosArray(value);
+                    SaveToolbar[PdfNames.Range] = new PdfCosArray(value);
                 }
                 else
                 {
-                    CosDictionary[PdfNames.Range] = null;
+                    SaveToolbar[PdfNames.Range] = null;
                 }
             }
         }
@@ -164,6 +164,14 @@ namespace Mivoza.Pdf.PdfFunctions
             }
 
             return function;
+        }
+
+        /// <summary>
+        /// Turns the function's output into gray values; functions without samples keep their
+        /// output.
+        /// </summary>
+        internal virtual void ConvertToGray(PdfColorSpace parentColorSpace)
+        {
         }
 
         internal virtual void SetIndexedFunctionInput(PdfColorSpace baseColorSpace)

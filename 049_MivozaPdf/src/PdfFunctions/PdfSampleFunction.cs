@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				PdfCosArray sizeArray = _cosDictionary[PdfNames.Size] as PdfCosArray;
 
 				if (sizeArray != null)
-					size = sizeArray.ToIntArray();
+					size = sizeArray.UpdateWindow();
 
 				return size;
 			}
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				PdfCosArray encodeArray = _cosDictionary[PdfNames.Encode] as PdfCosArray;
 
 				if (encodeArray != null)
-					encode = encodeArray.ToDoubleArray();
+					encode = encodeArray.UnregisterDockingPane();
 
 				return encode;
 			}
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				PdfCosArray decodeArray = _cosDictionary[PdfNames.Decode] as PdfCosArray;
 
 				if (decodeArray != null)
-					decode = decodeArray.ToDoubleArray();
+					decode = decodeArray.UnregisterDockingPane();
 
 				return decode;
 			}

@@ -1,0 +1,44 @@
+using System;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+	/// <summary>
+	/// PDF null object.
+	/// </summary>
+	public class PdfCosNull : PdfCosObject
+	{
+		private static readonly PdfCosNull nullValue = new PdfCosNull();
+
+		/// <summary>
+		/// Creates a new null object.
+		/// </summary>
+		public PdfCosNull()
+		{
+			currentManager = PdfCosObjectType.Null;
+		}
+
+		/// <summary>
+		/// The shared null object.
+		/// </summary>
+		internal static PdfCosNull SaveImage
+		{
+			get { return nullValue; }
+		}
+
+		public override string ToString()
+		{
+			return "null";
+		}
+
+		internal override void Save(QueueSerializer saveContext, long objectNumber)
+		{
+			PathQueue.DisconnectSelection(saveContext.InsertGroup, "null");
+		}
+
+		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
+		{
+			return objectToMatch is PdfCosNull;
+		}
+	}
+}

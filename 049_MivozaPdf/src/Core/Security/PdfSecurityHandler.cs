@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Core.Security
+{
+	/// <summary>
+	/// Base class of the security handlers that encrypt and decrypt strings and streams.
+	/// </summary>
+	public abstract class PdfSecurityHandler
+	{
+		/// <summary>
+		/// First element of the document's /ID array, used in the key computation.
+		/// </summary>
+		protected byte[] documentID;
+
+		/// <summary>
+		/// Gets or sets the document ID used in the key computation.
+		/// </summary>
+		internal byte[] JoinPackage
+		{
+			get { return documentID; }
+			set { documentID = value; }
+		}
+
+		/// <summary>
+		/// Prepares the keys once passwords, permissions and document ID are set.
+		/// </summary>
+		internal virtual void EnableFunction()
+		{
+		}
+
+		/// <summary>
+		/// Encrypts data of the given object.
+		/// </summary>
+		internal abstract byte[] SearchView(byte[] data, int objectNumber, int generationNumber);
+
+		/// <summary>
+		/// Decrypts data of the given object.
+		/// </summary>
+		internal abstract byte[] ClearGroup(byte[] data, int objectNumber, int generationNumber);
+
+		/// <summary>
+		/// Encrypts stream data of the given object.
+		/// </summary>
+		internal abstract Stream SearchView(Stream data, int objectNumber, int generationNumber);
+
+		/// <summary>
+		/// Decrypts stream data of the given object.
+		/// </summary>
+		internal abstract Stream ClearGroup(Stream data, int objectNumber, int generationNumber);
+
+		/// <summary>
+		/// Builds the /Encrypt dictionary written to the file.
+		/// </summary>
+		internal abstract PdfCosDictionaryContainer DisconnectNetwork();
+	}
+}

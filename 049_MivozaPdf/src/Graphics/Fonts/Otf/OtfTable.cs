@@ -1,0 +1,145 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+
+namespace Mivoza.Pdf.Graphics.Fonts.Otf
+{
+    /// <summary>
+    /// Base class of the OpenType (TrueType/CFF) font tables, with the big-endian readers the
+    /// tables are parsed with. A read past the end of the data clears the valid flag passed to
+    /// the reader and yields 0.
+    /// </summary>
+    [EditorBrowsable(EditorBrowsableState.Never)]
+    public class OtfTable
+    {
+        /// <summary>
+        /// Tag of the table.
+        /// </summary>
+        protected internal OtfTableTag tag;
+
+        /// <summary>
+        /// False once the table data was found short or inconsistent.
+        /// </summary>
+        protected internal bool isValid = true;
+
+        /// <summary>
+        /// The raw bytes of the table as read from the font file.
+        /// </summary>
+        protected internal byte[] tableData;
+
+        internal OtfTable()
+        {
+        }
+
+        /// <summary>
+        /// Gets the table tag.
+        /// </summary>
+        internal OtfTableTag Tag
+        {
+            get { return tag; }
+        }
+
+        internal bool IsValid
+        {
+            get { return isValid; }
+            set { isValid = value; }
+        }
+
+        internal byte[] TableData
+        {
+            get { return tableData; }
+            set { tableData = value; }
+        }
+
+        /// <summary>
+        /// Reads a table the library keeps only as raw data.
+        /// </summary>
+        internal static OtfTable CheckTreeNode(Stream stream, uint tableLength)
+        {
+            OtfTable table = new OtfTable();
+            table.isValid = stream.Position + tableLength <= stream.Length;
+            return table;
+        }
+
+        /// <summary>
+        /// Reads an unsigned byte.
+        /// </summary>
+        internal static byte ReadByte(Stream stream, ref bool isValid)
+        {
+            int value = stream.ReadByte();
+            if (value < 0)
+            {
+                isValid = false;
+                return 0;
+            }
+            return (byte)value;
+        }
+
+        /// <summary>
+        /// Reads a big-endian unsigned 16-bit value (uint16, Offset16).
+        /// </summary>
+        internal static ushort ClearStream(Stream stream, ref bool isValid)
+        {
+            int high = stream.ReadByte();
+            int low = stream.ReadByte();
+            if (low < 0)
+            {
+                isValid = false;
+                return 0;
+            }
+            return (ushort)((high << 8) | low);
+        }
+
+        /// <summary>
+        /// Reads a big-endian signed 16-bit value (int16, FWORD).
+        /// </summary>
+        internal static short LoadDeployment(Stream stream, ref bool isValid)
+        {
+            return (short)ClearStream(stream, ref isValid);
+        }
+
+        /// <summary>
+        /// Reads a big-endian unsigned 32-bit value (uint32, Offset32, Tag).
+        /// </summary>
+        internal static uint ListQueue(Stream stream, ref bool isValid)
+        {
+            byte[] buffer = new byte[4];
+            if (stream.Read(buffer, 0, 4) < 4)
+            {
+                isValid = false;
+                return 0;
+            }
+            return ((uint)buffer[0] << 24) | ((uint)buffer[1] << 16) | ((uint)buffer[2] << 8) | buffer[3];
+        }
+
+        /// <summary>
+        /// Reads a 2.14 fixed-point value (F2DOT14).
+        /// </summary>
+        internal static double ListRegistry(Stream stream, ref bool isValid)
+        {
+            return LoadDeployment(stream, ref isValid) / 16384.0;
+        }
+
+        /// <summary>
+        /// Fills the array with big-endian unsigned 16-bit values.
+        /// </summary>
+        internal static void BuildAssembly(Stream stream, ushort[] values, ref bool isValid)
+        {
+            for (int i = 0; i < values.Length; i++)
+            {
+                values[i] = ClearStream(stream, ref isValid);
+            }
+        }
+
+        /// <summary>
+        /// Fills the array with big-endian unsigned 32-bit values.
+        /// </summary>
+        internal static void DisableMemory(Stream stream, uint[] values, ref bool isValid)
+        {
+            for (int i = 0; i < values.Length; i++)
+            {
+                values[i] = ListQueue(stream, ref isValid);
+            }
+        }
+    }
+}

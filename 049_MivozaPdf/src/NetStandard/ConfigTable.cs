@@ -1,0 +1,21 @@
+using System;
+using Mivoza.Pdf.DigitalSignatures.Asn1;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// ASN.1 IA5String (ASCII text, for example a URL in a certificate extension).
+	/// </summary>
+	internal class ConfigTable : Asn1String
+	{
+		internal ConfigTable(byte[] content)
+		{
+			this.content = content;
+		}
+
+		public override Asn1Tag Tag
+		{
+			get { return Asn1Tag.IA5String; }
+		}
+	}
+}

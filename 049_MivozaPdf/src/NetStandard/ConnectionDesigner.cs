@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Security;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Pass-through security handler of unencrypted files: data is returned unchanged.
+	/// </summary>
+	internal class ConnectionDesigner : PdfSecurityHandler
+	{
+		internal override byte[] SearchView(byte[] data, int objectNumber, int generationNumber)
+		{
+			return data;
+		}
+
+		internal override byte[] ClearGroup(byte[] data, int objectNumber, int generationNumber)
+		{
+			return data;
+		}
+
+		internal override Stream SearchView(Stream data, int objectNumber, int generationNumber)
+		{
+			return data;
+		}
+
+		internal override Stream ClearGroup(Stream data, int objectNumber, int generationNumber)
+		{
+			return data;
+		}
+
+		internal override PdfCosDictionaryContainer DisconnectNetwork()
+		{
+			return null;
+		}
+	}
+}

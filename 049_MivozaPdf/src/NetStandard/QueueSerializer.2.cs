@@ -1,0 +1,19 @@
+using System;
+using Mivoza.Pdf.Standards;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal partial class QueueSerializer
+	{
+		private PdfStandardFormatter standardFormatter;
+
+		/// <summary>
+		/// The standard (for example PDF/A) the streamed save prepares the document for.
+		/// </summary>
+		internal PdfStandardFormatter JoinProcess
+		{
+			get { return standardFormatter; }
+			set { standardFormatter = value; }
+		}
+	}
+}

@@ -1,0 +1,51 @@
+using System;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// The /EF dictionary of a file specification, holding the embedded file stream under /F.
+	/// </summary>
+	internal class StubType
+	{
+		private PdfCosDictionary efDictionary;
+		private NodeLoader embeddedFile;
+
+		internal StubType()
+			: this(new PdfCosDictionary())
+		{
+		}
+
+		internal StubType(PdfCosDictionary efDictionary)
+		{
+			this.efDictionary = efDictionary;
+			PdfCosStream fileStream = efDictionary[PdfNames.F] as PdfCosStream;
+			if (fileStream != null)
+			{
+				embeddedFile = new NodeLoader(fileStream);
+			}
+		}
+
+		/// <summary>
+		/// The /EF dictionary.
+		/// </summary>
+		internal PdfCosDictionary BatchBuildMenu
+		{
+			get { return efDictionary; }
+		}
+
+		/// <summary>
+		/// The embedded file; setting it writes /F (null removes it).
+		/// </summary>
+		internal NodeLoader ConnectRegistry
+		{
+			get { return embeddedFile; }
+			set
+			{
+				embeddedFile = value;
+				efDictionary[PdfNames.F] = embeddedFile != null ? embeddedFile.DisconnectSelection : null;
+			}
+		}
+	}
+}

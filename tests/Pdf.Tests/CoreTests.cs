@@ -1,0 +1,182 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.DigitalSignatures.Asn1;
+using Mivoza.Pdf.NetStandard;
+using Xunit;
+
+namespace Pdf.Tests
+{
+    /// <summary>
+    /// The core of Mivoza.Pdf that is in the build (issue 11): COS objects, writer, stream
+    /// filters, document information. PdfFile/PdfFixedDocument are not yet in the build.
+    /// </summary>
+    public class CoreTests
+    {
+        private static string Latin1(byte[] data)
+        {
+            return Encoding.GetEncoding(28591).GetString(data);
+        }
+
+        /// <summary>
+        /// A content stream that Ghostscript compressed (zlib) decodes through /FlateDecode.
+        /// </summary>
+        [Fact]
+        public void GhostscriptContentStreamDecodes()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "mivoza-gs-" + Guid.NewGuid().ToString("N") + ".pdf");
+            ProcessStartInfo start = new ProcessStartInfo("gs", "-q -dNOPAUSE -dBATCH -sDEVICE=pdfwrite -o \"" + file + "\" -c \"/Helvetica findfont 24 scalefont setfont 72 700 moveto (Hello Mivoza) show showpage\"");
+            start.UseShellExecute = false;
+            using (Process gs = Process.Start(start))
+            {
+                gs.WaitForExit();
+            }
+            string pdf = Latin1(File.ReadAllBytes(file));
+            File.Delete(file);
+
+            int dict = pdf.IndexOf("/Filter /FlateDecode", StringComparison.Ordinal);
+            int begin = pdf.IndexOf("stream\n", dict, StringComparison.Ordinal) + "stream\n".Length;
+            int end = pdf.IndexOf("endstream", begin, StringComparison.Ordinal);
+            byte[] raw = Encoding.GetEncoding(28591).GetBytes(pdf.Substring(begin, end - begin));
+
+            PdfCosStream stream = new PdfCosStream();
+            stream[PdfNames.Filter] = PdfNames.FlateDecode;
+            stream.InternalStream = new PdfBlockStream(new MemoryStream(raw));
+
+            Assert.Contains("(Hello Mivoza)", Latin1(stream.Stream));
+        }
+
+        /// <summary>
+        /// Objects are written in PDF syntax: names escaped, strings escaped, numbers without
+        /// exponent, indirect objects as references.
+        /// </summary>
+        [Fact]
+        public void ObjectsAreWrittenInPdfSyntax()
+        {
+            PdfCosDictionaryContainer page = new PdfCosDictionaryContainer();
+            PdfCosDictionary dictionary = new PdfCosDictionary();
+            dictionary[PdfNames.Type] = PdfNames.Catalog;
+            dictionary["/My Key"] = new PdfCosString("a(b)\\c");
+            dictionary[PdfNames.Count] = new PdfCosArray(0.5, 3, -0.0000001);
+            dictionary[PdfNames.Pages] = page;
+
+            MemoryStream output = new MemoryStream();
+            QueueSerializer context = new QueueSerializer(1, output, new ConnectionDesigner(), false);
+            context.ResolveMemory(5);
+            page.ProcessDrive(context, 5);
+            dictionary.Save(context, 0);
+
+            string text = Latin1(output.ToArray());
+            Assert.StartsWith("<<", text);
+            Assert.Contains("/Type /Catalog", text);
+            Assert.Contains("/My#20Key (a\\(b\\)\\\\c)", text);
+            Assert.Contains("/Count [0.5 3 0 ]", text);
+            Assert.Contains("/Pages 5 0 R", text);
+        }
+
+        /// <summary>
+        /// A stream saved compressed is zlib data (header, Adler-32) and reads back unchanged.
+        /// </summary>
+        [Fact]
+        public void CompressedStreamReadsBackIdentical()
+        {
+            byte[] content = Encoding.ASCII.GetBytes(string.Join("\n", new string[200]).Replace("\n", "0 0 m 100 100 l S\n"));
+            PdfCosStream stream = new PdfCosStream();
+            stream.InternalStream = ViewSettings.InsertGroup(new MemoryStream(content));
+            stream[PdfNames.Filter] = PdfNames.FlateDecode;
+
+            MemoryStream output = new MemoryStream();
+            QueueSerializer context = new QueueSerializer(1, output, new ConnectionDesigner(), false);
+            context.ResolveMemory(1);
+            stream.ProcessDrive(context, 1);
+            stream.WriteNoCheck(context, 1);
+
+            string text = Latin1(output.ToArray());
+            int begin = text.IndexOf("stream\n", StringComparison.Ordinal) + "stream\n".Length;
+            int end = text.IndexOf("\nendstream", StringComparison.Ordinal);
+            byte[] written = new byte[end - begin];
+            Array.Copy(output.ToArray(), begin, written, 0, written.Length);
+            Assert.StartsWith("1 0 obj\n<<", text);
+            Assert.Contains("/Length " + written.Length, text);
+
+            // zlib header and the Adler-32 of the content in the last four bytes
+            Assert.Equal(0x78, written[0]);
+            uint a = 1, b = 0;
+            foreach (byte x in content)
+            {
+                a = (a + x) % 65521;
+                b = (b + a) % 65521;
+            }
+            uint adler = ((uint)written[written.Length - 4] << 24) | ((uint)written[written.Length - 3] << 16) | ((uint)written[written.Length - 2] << 8) | written[written.Length - 1];
+            Assert.Equal((b << 16) | a, adler);
+
+            PdfCosStream read = new PdfCosStream();
+            read[PdfNames.Filter] = PdfNames.FlateDecode;
+            read.InternalStream = new PdfBlockStream(new MemoryStream(written));
+            Assert.Equal(content, read.Stream);
+        }
+
+        /// <summary>
+        /// A custom Info entry is read through CosDictionary with a string key and ToString(),
+        /// as the licence readers do; text in UTF-16BE with byte order mark is decoded.
+        /// </summary>
+        [Fact]
+        public void CustomInfoEntryReadsAsText()
+        {
+            PdfCosDictionaryContainer info = new PdfCosDictionaryContainer();
+            byte[] utf16 = new byte[] { 0xFE, 0xFF, 0x00, 0x34, 0x00, 0x32, 0x00, 0xC4 };
+            info["/dvLicenseGuid"] = new PdfCosString(ActionManager.DisconnectSelection(utf16, 0, utf16.Length));
+
+            PdfDocumentInformation documentInformation = new PdfDocumentInformation();
+            Assert.Null(documentInformation.CosDictionary["/dvLicenseGuid"]);
+            documentInformation.CosDictionary["/dvLicenseGuid"] = info["/dvLicenseGuid"];
+
+            Assert.Equal("42\u00C4", documentInformation.CosDictionary["/dvLicenseGuid"].ToString());
+            Assert.Equal("", documentInformation.Title);
+        }
+
+        /// <summary>
+        /// The PNG "Up" predictor of cross-reference streams is undone after inflating.
+        /// </summary>
+        [Fact]
+        public void PngPredictorIsUndone()
+        {
+            // two rows of 3 bytes, each with filter type 2 (Up)
+            byte[] filtered = new byte[] { 2, 1, 0, 16, 2, 0, 1, 1 };
+            MemoryStream deflated = new MemoryStream();
+            using (DeflateStream deflate = new DeflateStream(deflated, CompressionMode.Compress, true))
+            {
+                deflate.Write(filtered, 0, filtered.Length);
+            }
+
+            PdfCosDictionary parms = new PdfCosDictionary();
+            parms[PdfNames.Predictor] = new PdfCosNumber(12);
+            parms[PdfNames.Columns] = new PdfCosNumber(3);
+            PdfCosStream stream = new PdfCosStream();
+            stream[PdfNames.Filter] = PdfNames.FlateDecode;
+            stream[PdfNames.DecodeParms] = parms;
+            stream.InternalStream = new PdfBlockStream(new MemoryStream(deflated.ToArray()));
+
+            Assert.Equal(new byte[] { 1, 0, 16, 1, 1, 17 }, stream.Stream);
+        }
+
+        /// <summary>
+        /// Signature data is DER: object identifiers and integers encode as in X.690.
+        /// </summary>
+        [Fact]
+        public void SignatureDataIsDer()
+        {
+            Asn1Sequence sequence = new Asn1Sequence();
+            sequence.Data.Add(new Asn1ObjectIdentifier("1.2.840.113549.1.7.2"));
+            sequence.Data.Add(new Asn1Integer(128));
+            sequence.Data.Add(new Asn1Integer("FF"));
+
+            Assert.Equal(new byte[] { 0x30, 0x13, 0x06, 0x09, 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x07, 0x02, 0x02, 0x02, 0x00, 0x80, 0x02, 0x02, 0x00, 0xFF }, sequence.ComputeDer());
+        }
+    }
+}

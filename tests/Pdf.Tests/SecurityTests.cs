@@ -1,0 +1,184 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Exceptions;
+using Mivoza.Pdf.Core.Security;
+using Mivoza.Pdf.NetStandard;
+using Xunit;
+
+namespace Pdf.Tests
+{
+    /// <summary>
+    /// The standard security handler family: passwords checked against /O and /U, object data
+    /// decrypted with the per-object key; SASLprep of AES-256 passwords.
+    /// </summary>
+    public class SecurityTests
+    {
+        private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
+
+        /// <summary>
+        /// Reads a PDF literal string that starts at the '(' at position start.
+        /// </summary>
+        private static byte[] LiteralString(byte[] pdf, int start)
+        {
+            MemoryStream result = new MemoryStream();
+            int depth = 0;
+            for (int i = start; i < pdf.Length; i++)
+            {
+                byte c = pdf[i];
+                if (c == '\\')
+                {
+                    byte e = pdf[++i];
+                    if (e >= '0' && e <= '7')
+                    {
+                        int value = 0;
+                        int n = 0;
+                        while (n < 3 && pdf[i] >= '0' && pdf[i] <= '7')
+                        {
+                            value = value * 8 + (pdf[i] - '0');
+                            i++;
+                            n++;
+                        }
+                        i--;
+                        result.WriteByte((byte)value);
+                    }
+                    else if (e == 'n') result.WriteByte(10);
+                    else if (e == 'r') result.WriteByte(13);
+                    else if (e == 't') result.WriteByte(9);
+                    else if (e == 'b') result.WriteByte(8);
+                    else if (e == 'f') result.WriteByte(12);
+                    else if (e == '\r' || e == '\n')
+                    {
+                        if (e == '\r' && pdf[i + 1] == '\n') i++;
+                    }
+                    else result.WriteByte(e);
+                    continue;
+                }
+                if (c == '(')
+                {
+                    if (depth++ == 0) continue;
+                }
+                else if (c == ')')
+                {
+                    if (--depth == 0) break;
+                }
+                result.WriteByte(c);
+            }
+            return result.ToArray();
+        }
+
+        private static byte[] Hex(string hex)
+        {
+            byte[] data = new byte[hex.Length / 2];
+            for (int i = 0; i < data.Length; i++)
+            {
+                data[i] = Convert.ToByte(hex.Substring(2 * i, 2), 16);
+            }
+            return data;
+        }
+
+        /// <summary>
+        /// A file that Ghostscript encrypted (RC4 128-bit, revision 3) opens with the user and
+        /// the owner password, is refused with a wrong one, and its content stream decrypts.
+        /// </summary>
+        [Fact]
+        public void GhostscriptEncryptedFileDecrypts()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "mivoza-gs-enc-" + Guid.NewGuid().ToString("N") + ".pdf");
+            ProcessStartInfo start = new ProcessStartInfo("gs", "-q -dNOPAUSE -dBATCH -sDEVICE=pdfwrite -sOwnerPassword=owner -sUserPassword=user -dEncryptionR=3 -dKeyLength=128 -dPermissions=-4 -dCompressPages=true -o \"" + file + "\" -c \"/Helvetica findfont 24 scalefont setfont 72 700 moveto (Hello Mivoza) show showpage\"");
+            start.UseShellExecute = false;
+            using (Process gs = Process.Start(start))
+            {
+                gs.WaitForExit();
+            }
+            byte[] pdf = File.ReadAllBytes(file);
+            File.Delete(file);
+            string text = Latin1.GetString(pdf);
+
+            int encrypt = text.IndexOf("/Filter /Standard", StringComparison.Ordinal);
+            Assert.True(encrypt > 0);
+            int dictEnd = text.IndexOf("endobj", encrypt, StringComparison.Ordinal);
+            string head = text.Substring(encrypt, dictEnd - encrypt);
+            PdfCosDictionary dictionary = new PdfCosDictionary();
+            dictionary[PdfNames.Filter] = PdfNames.Standard;
+            dictionary[PdfNames.V] = new PdfCosNumber(int.Parse(Regex.Match(head, @"/V (\d+)").Groups[1].Value));
+            dictionary[PdfNames.R] = new PdfCosNumber(int.Parse(Regex.Match(head, @"/R (\d+)").Groups[1].Value));
+            dictionary[PdfNames.Length] = new PdfCosNumber(int.Parse(Regex.Match(head, @"/Length (\d+)").Groups[1].Value));
+            dictionary[PdfNames.P] = new PdfCosNumber(double.Parse(Regex.Match(head, @"/P (-?\d+)").Groups[1].Value));
+            dictionary[PdfNames.O] = new PdfCosString(LiteralString(pdf, text.IndexOf("/O (", encrypt, StringComparison.Ordinal) + 3));
+            dictionary[PdfNames.U] = new PdfCosString(LiteralString(pdf, text.IndexOf("/U (", encrypt, StringComparison.Ordinal) + 3));
+            byte[] id = Hex(Regex.Match(text, @"/ID \[<([0-9A-Fa-f]+)>").Groups[1].Value);
+
+            Assert.Throws<PdfInvalidPasswordException>(() => PdfStandardSecurityHandler.CloseSolution(dictionary, id, "wrong"));
+            Assert.IsType<PdfRc4SecurityHandler>(PdfStandardSecurityHandler.CloseSolution(dictionary, id, "owner"));
+            PdfSecurityHandler handler = PdfStandardSecurityHandler.CloseSolution(dictionary, id, "user");
+
+            // the page content is the first object, 5 0 obj, with its length in 6 0 obj
+            Match content = Regex.Match(text, @"(\d+) 0 obj\s*<</Length (\d+) 0 R/Filter /FlateDecode>>\s*stream\r?\n");
+            Assert.True(content.Success);
+            int objectNumber = int.Parse(content.Groups[1].Value);
+            int length = int.Parse(Regex.Match(text, content.Groups[2].Value + @" 0 obj\s*(\d+)").Groups[1].Value);
+            byte[] raw = new byte[length];
+            Array.Copy(pdf, content.Index + content.Length, raw, 0, length);
+
+            PdfCosStream stream = new PdfCosStream();
+            stream[PdfNames.Filter] = PdfNames.FlateDecode;
+            stream.InternalStream = new PdfBlockStream(new MemoryStream(handler.ClearGroup(raw, objectNumber, 0)));
+            Assert.Contains("(Hello Mivoza)", Latin1.GetString(stream.Stream));
+        }
+
+        /// <summary>
+        /// What a handler encrypts, a handler rebuilt from its /Encrypt dictionary decrypts.
+        /// </summary>
+        [Theory]
+        [InlineData(40)]
+        [InlineData(128)]
+        [InlineData(256)]
+        public void EncryptedDataDecryptsWithEitherPassword(int keySize)
+        {
+            PdfStandardSecurityHandler writer = keySize == 40 ? (PdfStandardSecurityHandler)new PdfRc4SecurityHandler() : new PdfAesSecurityHandler();
+            writer.KeySize = keySize;
+            writer.UserPassword = "user";
+            writer.OwnerPassword = "owner";
+            writer.EnablePrint = false;
+            byte[] id = Guid.NewGuid().ToByteArray();
+            writer.JoinPackage = id;
+            writer.EnableFunction();
+
+            byte[] plain = Encoding.ASCII.GetBytes("BT /F1 12 Tf 72 712 Td (secret) Tj ET");
+            byte[] encrypted = writer.SearchView(plain, 7, 0);
+            Assert.NotEqual(plain, encrypted);
+
+            PdfCosDictionary dictionary = writer.DisconnectNetwork();
+            foreach (string password in new string[] { "user", "owner" })
+            {
+                PdfStandardSecurityHandler reader = (PdfStandardSecurityHandler)PdfStandardSecurityHandler.CloseSolution(dictionary, id, password);
+                Assert.Equal(keySize, reader.KeySize);
+                Assert.False(reader.EnablePrint);
+                Assert.Equal(plain, reader.ClearGroup(encrypted, 7, 0));
+            }
+            Assert.Throws<PdfInvalidPasswordException>(() => PdfStandardSecurityHandler.CloseSolution(dictionary, id, "nobody"));
+        }
+
+        /// <summary>
+        /// AES-256 passwords are prepared with SASLprep (RFC 4013, section 3 examples).
+        /// </summary>
+        [Fact]
+        public void PasswordsArePreparedWithSaslPrep()
+        {
+            Assert.Equal("IX", DatabaseList.ToggleToolbox("I\u00ADX"));
+            Assert.Equal("user", DatabaseList.ToggleToolbox("user"));
+            Assert.Equal("USER", DatabaseList.ToggleToolbox("USER"));
+            Assert.Equal("a", DatabaseList.ToggleToolbox("\u00AA"));
+            Assert.Equal("IX", DatabaseList.ToggleToolbox("\u2168"));
+            Assert.Equal("a b", DatabaseList.ToggleToolbox("a\u00A0b"));
+            Assert.Equal("\uAC00", DatabaseList.ToggleToolbox("\u1100\u1161"));
+            Assert.Throws<ArgumentException>(() => DatabaseList.ToggleToolbox("\u0007"));
+            Assert.Throws<ArgumentException>(() => DatabaseList.ToggleToolbox("\u0627\u0031"));
+        }
+    }
+}
