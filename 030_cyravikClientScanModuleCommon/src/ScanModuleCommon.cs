@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Security.Policy;
 using System.Threading;
 using System.Threading.Tasks;
+using cyravik.Contract.Common;
 using cyravik.Contract.Configuration.AutoProfiler;
 using cyravik.Contract.Dto;
 
