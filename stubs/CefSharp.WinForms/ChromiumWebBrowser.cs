@@ -1,7 +1,10 @@
 // Stand-in for CefSharp.WinForms (not served): ChromiumWebBrowser as a plain WinForms control. A Chromium
 // engine is a host that can't be had here, so nothing renders and no script runs: Load keeps the address,
-// registered JS objects are kept, and script sent to the main frame is dropped.
+// registered JS objects are kept, script sent to the main frame is dropped and script evaluation
+// answers "not successful"; the page events are never raised.
+using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 
 namespace CefSharp.WinForms
@@ -22,6 +25,31 @@ namespace CefSharp.WinForms
 
         public ILifeSpanHandler LifeSpanHandler { get; set; }
 
+        public IDownloadHandler DownloadHandler { get; set; }
+
+        public IDialogHandler DialogHandler { get; set; }
+
+        public IKeyboardHandler KeyboardHandler { get; set; }
+
+        public IDragHandler DragHandler { get; set; }
+
+        public event EventHandler IsBrowserInitializedChanged;
+
+        public event EventHandler<LoadingStateChangedEventArgs> LoadingStateChanged;
+
+        public event EventHandler<ConsoleMessageEventArgs> ConsoleMessage;
+
+        public event EventHandler<LoadErrorEventArgs> LoadError;
+
+        public event EventHandler<FrameLoadStartEventArgs> FrameLoadStart;
+
+        public event EventHandler<FrameLoadEndEventArgs> FrameLoadEnd;
+
+        public Task<JavascriptResponse> EvaluateScriptAsync(string script, TimeSpan? timeout = null, bool useImmediatelyInvokedFuncExpression = false)
+        {
+            return Task.FromResult(new JavascriptResponse { Success = false, Message = "No browser engine: the script was not run." });
+        }
+
         public IJavascriptObjectRepository JavascriptObjectRepository { get; private set; }
 
         public void Load(string url)
@@ -36,6 +64,11 @@ namespace CefSharp.WinForms
 
         private class MainFrame : IFrame
         {
+            public bool IsMain
+            {
+                get { return true; }
+            }
+
             public void ExecuteJavaScriptAsync(string code, string scriptUrl = "about:blank", int startLine = 1)
             {
             }
@@ -50,6 +83,8 @@ namespace CefSharp.WinForms
             private readonly Dictionary<string, object> _objects = new Dictionary<string, object>();
 
             public JavascriptBindingSettings Settings { get; } = new JavascriptBindingSettings();
+
+            public event EventHandler<JavascriptBindingEventArgs> ResolveObject;
 
             public void Register(string name, object objectToBind, bool isAsync = false, object options = null)
             {

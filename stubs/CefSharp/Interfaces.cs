@@ -15,6 +15,7 @@ namespace CefSharp
 
     public interface IFrame : IDisposable
     {
+        bool IsMain { get; }
         void ExecuteJavaScriptAsync(string code, string scriptUrl = "about:blank", int startLine = 1);
     }
 
@@ -121,6 +122,61 @@ namespace CefSharp
     {
         JavascriptBindingSettings Settings { get; }
         void Register(string name, object objectToBind, bool isAsync = false, object options = null);
+        /// <summary>Raised when the page asks for an object not yet registered (legacy binding: "Legacy").</summary>
+        event EventHandler<JavascriptBindingEventArgs> ResolveObject;
+    }
+
+    public class JavascriptBindingEventArgs : EventArgs
+    {
+        public JavascriptBindingEventArgs(IJavascriptObjectRepository objectRepository, string name)
+        {
+            ObjectRepository = objectRepository;
+            ObjectName = name;
+        }
+
+        public IJavascriptObjectRepository ObjectRepository { get; private set; }
+        public string ObjectName { get; private set; }
+    }
+
+    /// <summary>The outcome of a script the page evaluated.</summary>
+    public class JavascriptResponse
+    {
+        public bool Success { get; set; }
+        public string Message { get; set; }
+        public object Result { get; set; }
+    }
+
+    public class LoadingStateChangedEventArgs : EventArgs
+    {
+        public bool IsLoading { get; set; }
+    }
+
+    public class ConsoleMessageEventArgs : EventArgs
+    {
+        public string Message { get; set; }
+        public string Source { get; set; }
+        public int Line { get; set; }
+    }
+
+    public class LoadErrorEventArgs : EventArgs
+    {
+        public IFrame Frame { get; set; }
+        public CefErrorCode ErrorCode { get; set; }
+        public string ErrorText { get; set; }
+        public string FailedUrl { get; set; }
+    }
+
+    public class FrameLoadStartEventArgs : EventArgs
+    {
+        public IFrame Frame { get; set; }
+        public string Url { get; set; }
+    }
+
+    public class FrameLoadEndEventArgs : EventArgs
+    {
+        public IFrame Frame { get; set; }
+        public string Url { get; set; }
+        public int HttpStatusCode { get; set; }
     }
 
     public class JavascriptBindingSettings

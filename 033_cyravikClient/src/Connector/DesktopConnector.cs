@@ -1,11 +1,12 @@
 using CefSharp;
 using CefSharp.WinForms;
-using cyravik.Client.Branding;
+using cyravik.Services.Branding;
 using cyravik.Client.Download;
 using cyravik.Client.Edit;
 using cyravik.Client.Handlers;
 using cyravik.Client.Helper;
 using cyravik.Client.Helper.UploadHelper;
+using UploadFile = cyravik.AutoProfiler.Logic.UploadHelper.UploadFile;
 using cyravik.Client.Inbox;
 using cyravik.Client.Mail;
 using cyravik.Client.Menu;

@@ -1,8 +1,6 @@
-using ConnectorLib;
 using cyravik.Client.Connector;
 using cyravik.Client.Download;
 using cyravik.Client.Helper;
-using cyravik.Client.Interface;
 using log4net;
 using ServiceStack;
 using System;

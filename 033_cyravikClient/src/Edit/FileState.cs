@@ -16,6 +16,8 @@ namespace cyravik.Client.Edit
         Synced,
         UnlockPending,
         UnlockError,
-        Unlocked
+        Unlocked,
+        Open,
+        Checkout
     }
 }

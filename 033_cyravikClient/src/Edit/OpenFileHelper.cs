@@ -1,4 +1,4 @@
-using cyravik.Client.Branding;
+using cyravik.Services.Branding;
 using cyravik.Client.Connector;
 using cyravik.Client.Download;
 using cyravik.Client.Properties;

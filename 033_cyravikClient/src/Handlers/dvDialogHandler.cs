@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Controls;
 using System.Windows.Resources;
-using cyravik.Client.Updates;
 using cyravik.Client.Helper;
 using log4net;
 using cyravik.Client.Handlers;

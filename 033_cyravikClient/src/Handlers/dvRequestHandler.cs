@@ -2,7 +2,7 @@ using System;
 using System.Security.Cryptography.X509Certificates;
 using CefSharp;
 using CefSharp.Enums;
-using cyravik.Client.CefShemes;
+using cyravik.AdminClient.CefShemes;
 using cyravik.Client.Connector;
 
 namespace cyravik.Client.Handlers

@@ -10,6 +10,7 @@ using System.Text;
 using System.Windows.Threading;
 using cyravik.Client.Connector;
 using cyravik.Client.Helper.UploadHelper;
+using UploadFile = cyravik.AutoProfiler.Logic.UploadHelper.UploadFile;
 using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.Documents;

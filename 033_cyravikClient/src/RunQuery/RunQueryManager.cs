@@ -5,7 +5,7 @@ using System.IO;
 using System.Threading;
 using CefSharp;
 using cyravik.Client.Connector;
-using cyravik.Client.Branding;
+using cyravik.Services.Branding;
 using ServiceStack;
 using cyravik.Contract.DvRunQuery;
 

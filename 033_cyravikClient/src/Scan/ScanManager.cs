@@ -58,7 +58,7 @@ namespace cyravik.Client.Scan
             // leaves that default.
             if (_scanClientVisible)
             {
-                _scanModuleCaller.CurrentImportMode = ScanModuleCommon.ImportMode.SingleDocumentFilesImport;
+                _scanModuleCaller.CurrentImportMode = ScanModuleCommon.ImportMode.Inbox;
                 _scanModuleCaller.CurrentParentObject = null;
                 if ((mode.EqualsIgnoreCase("CONTAINER")) || (mode.EqualsIgnoreCase("DOCUMENT")))
                 {
@@ -74,16 +74,16 @@ namespace cyravik.Client.Scan
 
                             if (mode.EqualsIgnoreCase("CONTAINER"))
                             {
-                                _scanModuleCaller.CurrentImportMode = ScanModuleCommon.ImportMode.ContentContainerAndDocumentFilesImport;
+                                _scanModuleCaller.CurrentImportMode = ScanModuleCommon.ImportMode.Create;
                             }
                             else if (mode.EqualsIgnoreCase("DOCUMENT"))
                             {
-                                _scanModuleCaller.CurrentImportMode = ScanModuleCommon.ImportMode.SingleContentFilesImport;
+                                _scanModuleCaller.CurrentImportMode = ScanModuleCommon.ImportMode.NewVersion;
                             }
                         }
                         else
                         {
-                            _scanModuleCaller.CurrentImportMode = ScanModuleCommon.ImportMode.SingleDocumentFilesImport;
+                            _scanModuleCaller.CurrentImportMode = ScanModuleCommon.ImportMode.Inbox;
                         }
                     }
                 }
@@ -117,32 +117,32 @@ namespace cyravik.Client.Scan
 
                     ScanModuleCommon.ServiceExtensionUploadRoute serviceExtensionUploadRoute = null;
                     Contract.Dto.dtoServiceextensionuploadroute serviceExtensionUploadRouteConfiguration = null;
-                    ScanModuleCommon.ScanModuleConfiguration.OutputFormat outputFormat = ScanModuleCommon.ScanModuleConfiguration.OutputFormat.TiffMultiPage;
+                    ScanModuleCommon.ScanModuleConfiguration.OutputFormat outputFormat = ScanModuleCommon.ScanModuleConfiguration.OutputFormat.TIF;
                     // A mode that matches none of the checks below keeps this default of a
                     // document import with no parent.
-                    ScanModuleCommon.ImportMode importMode = ScanModuleCommon.ImportMode.SingleDocumentFilesImport;
+                    ScanModuleCommon.ImportMode importMode = ScanModuleCommon.ImportMode.Inbox;
 
                     //
                     // Set Import-Target from mode
                     //
                     if (mode.EqualsIgnoreCase("DOCUMENT"))
                     {
-                        importMode = ScanModuleCommon.ImportMode.SingleContentFilesImport;
+                        importMode = ScanModuleCommon.ImportMode.NewVersion;
                     }
                     else if (mode.EqualsIgnoreCase("CONTAINER"))
                     {
-                        importMode = ScanModuleCommon.ImportMode.ContentContainerAndDocumentFilesImport;
+                        importMode = ScanModuleCommon.ImportMode.Create;
                     }
                     else if (mode.EqualsIgnoreCase("SERVICEEXTENSION"))
                     {
-                        importMode = ScanModuleCommon.ImportMode.ServiceExtensionRoute;
+                        importMode = ScanModuleCommon.ImportMode.ServiceExtension;
                     }
                     //
                     // Get spezial configuration for mode
                     //
                     switch (importMode)
                     {
-                        case ScanModuleCommon.ImportMode.ServiceExtensionRoute:
+                        case ScanModuleCommon.ImportMode.ServiceExtension:
                             {
                                 // The same JSON is read twice. Once as the module's route object,
                                 // and once as the full configuration, which is then attached to
@@ -261,7 +261,7 @@ namespace cyravik.Client.Scan
                     case ScanModuleCommon.LogMode.Info:
                         _log.Info(e.Message, e.Exception);
                         break;
-                    case ScanModuleCommon.LogMode.Warning:
+                    case ScanModuleCommon.LogMode.Warn:
                         _log.Warn(e.Message, e.Exception);
                         break;
                     default:
@@ -314,9 +314,9 @@ namespace cyravik.Client.Scan
             // Imports go ahead only when a container is known or the route is a service extension,
             // and never while the first file is still locked. Otherwise the scanned files are
             // dropped with no message, though the window can still be brought to front below.
-            if (((_currentContainerObject != null) || (_scanModuleCaller.CurrentImportMode == ScanModuleCommon.ImportMode.ServiceExtensionRoute)) && (!fileIsLocked))
+            if (((_currentContainerObject != null) || (_scanModuleCaller.CurrentImportMode == ScanModuleCommon.ImportMode.ServiceExtension)) && (!fileIsLocked))
             {
-                if (e.Mode == ScanModuleCommon.ImportMode.SingleContentFilesImport)
+                if (e.Mode == ScanModuleCommon.ImportMode.NewVersion)
                 {
                     var thisOpenFileObject = new Client.Edit.clsOpenFile()
                     {
@@ -337,7 +337,7 @@ namespace cyravik.Client.Scan
                 }
                 else
                 {
-                    if (e.Mode == ScanModuleCommon.ImportMode.ServiceExtensionRoute)
+                    if (e.Mode == ScanModuleCommon.ImportMode.ServiceExtension)
                     {
                         // Each file in a service extension import is sent as its own upload call.
                         // Container imports send one batch instead.
@@ -391,7 +391,7 @@ namespace cyravik.Client.Scan
                         string containerAsJson = _currentContainerObject.ToJson();
                         // In single-document mode the files go in without a parent, even if a
                         // container object is still set from an earlier selection.
-                        if (_scanModuleCaller.CurrentImportMode == ScanModuleCommon.ImportMode.SingleDocumentFilesImport)
+                        if (_scanModuleCaller.CurrentImportMode == ScanModuleCommon.ImportMode.Inbox)
                             containerAsJson = "null";
                         // The placeholders are swapped, so the container (or null) is the first
                         // JavaScript argument and the file list is the second.
