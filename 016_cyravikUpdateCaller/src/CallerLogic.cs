@@ -1,4 +1,5 @@
 using cyravik.UpdateCommon;
+using cyravik.Admin.Helpers;
 using System;
 using System.Diagnostics;
 using System.IO;

@@ -4,18 +4,9 @@ using cyravik.Admin.Events;
 using cyravik.Admin.Helpers;
 using cyravik.Admin.Logic.Installation;
 using cyravik.Admin.Logic.InstalledProducts;
-using cyravik.Admin.Logic.AdminSessionManagement;
-using cyravik.Admin.Logic.Users;
-using cyravik.Admin.Plugins;
-using cyravik.Admin.Registry;
 using cyravik.Admin.RequestFilters;
 using cyravik.Admin.Web;
 using cyravik.AdminContract.Common;
-using cyravik.AdminContract.Data;
-using cyravik.AdminContract.Operations.Errorhandler;
-using cyravik.AdminContract.Operations.InstalledProduct;
-using cyravik.AdminContract.Operations.Installer;
-using cyravik.AdminContract.Operations.System;
 using log4net;
 using ServiceStack;
 using ServiceStack.Caching;
@@ -31,7 +22,6 @@ using System.Reflection;
 using System.Web;
 using web = cyravik.AdminContract.Operations.Web;
 using cyravik.AdminContract.Interfaces;
-using cyravik.AdminContract.Operations.User;
 using cyravik.Branding;
 
 namespace cyravik.Admin

@@ -1,7 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
 using cyravik.Admin.BackgroundTasks;
-using cyravik.Admin.Data.DatabaseDataClasses;
 using cyravik.Admin.Helpers;
 using log4net;
 using ServiceStack;

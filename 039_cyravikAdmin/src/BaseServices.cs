@@ -2,13 +2,14 @@ using cyravik.Admin.Common;
 using cyravik.Admin.Data;
 using log4net;
 using ServiceStack;
+using ServiceStack.Auth;
 using System;
 using System.Globalization;
 using System.Linq;
 
 
 
-namespace cyravik.Admin
+namespace cyravik.Admin.Common
 {
     public abstract class dvAdminBaseService : Service
     {

@@ -13,17 +13,14 @@ using log4net.Config;
 using cyravik.Admin.Helpers;
 using cyravik.AdminContract.Configuration;
 using ServiceStack.Logging;
-using cyravik.Licensing.Licensing;
 using ServiceStack;
 using Mono.Unix;
 using Mono.Unix.Native;
-using cyravik.Contract.Licensing;
 using cyravik.Admin.BackgroundTasks;
 using cyravik.Admin.Logic.CronJobs;
 using System.Security.AccessControl;
 using cyravik.Admin.Data;
 using System.Linq;
-using cyravik.Admin.Data.DatabaseDataClasses;
 
 namespace cyravik.Admin
 {

@@ -1,4 +1,6 @@
 using cyravik.SetupUI.Common;
+using cyravik.Admin.Helpers;
+using cyravik.Contract.Common;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -124,6 +124,7 @@ namespace cyravik.AdminContract.Common
 	{
 		UNKNOWN,
 		Valid,
-		Invalid
+		Invalid,
+		ACTIVE
 	}
 }

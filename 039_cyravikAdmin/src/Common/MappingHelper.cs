@@ -1,7 +1,6 @@
 using AutoMapper;
-using cyravik.Admin.AdminServices;
 using cyravik.Admin.Data;
-using cyravik.Admin.Licensing.LicenseReader;
+using static cyravik.Admin.Licensing.LicenseReader;
 using cyravik.AdminContract.Common;
 using System;
 using dto = cyravik.AdminContract.Dto;

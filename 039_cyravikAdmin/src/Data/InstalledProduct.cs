@@ -1,3 +1,4 @@
+using ProductVersion = cyravik.Contract.Common.ProductVersion;
 using log4net;
 using cyravik.AdminContract.Common;
 using cyravik.AdminContract.Dto;
@@ -11,7 +12,7 @@ using System.Reflection;
 using System.Xml;
 using cyravik.Admin.Helpers;
 using cyravik.Admin.Licensing;
-using cyravik.Admin.Licensing.LicenseReader;
+using static cyravik.Admin.Licensing.LicenseReader;
 using cyravik.Admin.Common;
 using cyravik.Admin.Events;
 using ServiceStack.Text;
@@ -20,9 +21,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using cyravik.Admin.Logic.ProductClient;
 using cyravik.Admin.Logic.InstalledProducts;
-using cyravik.Admin.Licensing.LicenseReader.Struct;
-using cyravik.Admin.Common.Exceptions;
-using cyravik.Admin.Common.Build;
 namespace cyravik.Admin.Data
 {
     public class InstalledProduct : IDisposable
@@ -310,6 +308,17 @@ namespace cyravik.Admin.Data
                     _installedVersion = value;
                 }
             }
+        }
+
+        /// <summary>
+        /// True while an administrative operation (service installation, database update,
+        /// deployment, upgrade, uninstallation) runs on the product.
+        /// </summary>
+        public bool IsAdministrativeOperationInProgress()
+        {
+            var state = State;
+            return state == dvProductState.AdminOperation || state == dvProductState.DbUpdate || state == dvProductState.Deploying
+                || state == dvProductState.Undeploying || state == dvProductState.Upgrading || state == dvProductState.Uninstalling;
         }
 
         private dvProductState _state;
@@ -878,7 +887,7 @@ namespace cyravik.Admin.Data
                         InstalledProductType = dvProductType.CyraVikServices;
                         break;
                     case "CYRAVIK.ADMIN.EXE":
-                        InstalledProductType = dvProductType.Administration;
+                        InstalledProductType = dvProductType.Admin;
                         break;
                     default:
                         InstalledProductType = dvProductType.Undefined;

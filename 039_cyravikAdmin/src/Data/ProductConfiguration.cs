@@ -1040,7 +1040,7 @@ namespace cyravik.Admin.Data
                         break;
                     // Needs an HTTP port and a database connection, and the HTTPS port must be 0.
                     // DatabaseDirectory and DatabasePort are not checked for this type.
-                    case dvProductType.WebService:
+                    case dvProductType.Server:
                         if (productConfiguration.HttpPort <= 0 ||
                             productConfiguration.DatabaseConnectionReference == Guid.Empty)
                         {
@@ -1071,7 +1071,7 @@ namespace cyravik.Admin.Data
                         break;
                     // Needs a profiler URL and a positive interval, and no ports, password or
                     // database connection.
-                    case dvProductType.ProfilerService:
+                    case dvProductType.AutoProfiler:
                         if (string.IsNullOrEmpty(productConfiguration.AutoProfilerServerUrl) ||
                             productConfiguration.AutoProfilerInterval <= 0)
                         {
@@ -1087,7 +1087,7 @@ namespace cyravik.Admin.Data
                         break;
                     // Needs a directory and a positive port, and no HTTP ports, password, profiler
                     // settings or database connection.
-                    case dvProductType.EmbeddedDatabase:
+                    case dvProductType.Database:
                         if (string.IsNullOrEmpty(productConfiguration.DatabaseDirectory) ||
                             productConfiguration.DatabasePort <= 0)
                         {

@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Generic;
-using cyravik.Admin.AppCore;
 using ServiceStack;
 using cyravik.Admin.Logic.Installation;
 using log4net;
-using cyravik.Admin.Logic.Security;
-using cyravik.Binaries;
 using cyravik.Admin.Helper;
-using cyravik.Admin.AppCore.Settings;
-using cyravik.Admin.Logic.Archive;
 using cyravik.Admin.Logic.Backup;
 using cyravik.Contract.Common;
 using cyravik.AdminContract.Common;

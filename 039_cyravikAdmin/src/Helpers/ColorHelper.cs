@@ -1,3 +1,4 @@
+using cyravik.Contract.Common;
 using System;
 using System.Drawing;
 

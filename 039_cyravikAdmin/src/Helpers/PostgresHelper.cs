@@ -1,3 +1,5 @@
+using AdminInformationEventMessageType = cyravik.Contract.Common.GlobalInformationEventMessageType;
+using AdminInformationEventOperationType = cyravik.Contract.Common.GlobalInformationEventOperationType;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -75,15 +77,15 @@ namespace cyravik.Admin.Helpers
                 {
                     if (!info.ProductType.HasValue)
                     {
-                        info.ProductType = dvProductType.DatabaseService;
+                        info.ProductType = dvProductType.Database;
                     }
                     if (!info.MessageType.HasValue)
                     {
-                        info.MessageType = AdminInformationEventMessageType.Information;
+                        info.MessageType = AdminInformationEventMessageType.INFO;
                     }
                     if (!info.OperationType.HasValue)
                     {
-                        info.OperationType = AdminInformationEventOperationType.Installation;
+                        info.OperationType = AdminInformationEventOperationType.INSTALL;
                     }
                     ServerEventsManager.Instance.SendInformation(info);
                 };
@@ -95,7 +97,7 @@ namespace cyravik.Admin.Helpers
             {
                 if (!info.OperationType.HasValue)
                 {
-                    info.OperationType = AdminInformationEventOperationType.Installation;
+                    info.OperationType = AdminInformationEventOperationType.INSTALL;
                 }
                 _log.Debug(info.Message);
                 informationAction(info);
@@ -185,7 +187,7 @@ namespace cyravik.Admin.Helpers
                         );
 
                         currentDbConnection.ConnectionString = connectionString;
-                        currentDbConnection.ConnectionDatabaseEngine = dvDatabaseEngine.SQL_PGSQL_9;
+                        currentDbConnection.ConnectionDatabaseEngine = dvDatabaseEngine.PostgreSQL;
                         BusinessDatabaseConnections.EditDatabaseConnection(currentDbConnection, userSession);
                     }
                     else
@@ -193,7 +195,7 @@ namespace cyravik.Admin.Helpers
                         BusinessDatabaseConnections.AddDatabaseConnection(
                             new DatabaseConnection()
                             {
-                                ConnectionDatabaseEngine = dvDatabaseEngine.SQL_PGSQL_9,
+                                ConnectionDatabaseEngine = dvDatabaseEngine.PostgreSQL,
                                 ConnectionGuid = Guid.NewGuid(),
                                 ConnectionName = "Default",
                                 ConnectionString = connectionString
@@ -808,15 +810,15 @@ namespace cyravik.Admin.Helpers
                 {
                     if (!info.ProductType.HasValue)
                     {
-                        info.ProductType = dvProductType.DatabaseService;
+                        info.ProductType = dvProductType.Database;
                     }
                     if (!info.MessageType.HasValue)
                     {
-                        info.MessageType = AdminInformationEventMessageType.Information;
+                        info.MessageType = AdminInformationEventMessageType.INFO;
                     }
                     if (!info.OperationType.HasValue)
                     {
-                        info.OperationType = AdminInformationEventOperationType.Backup;
+                        info.OperationType = AdminInformationEventOperationType.BACKUP;
                     }
                     ServerEventsManager.Instance.SendInformation(info);
                 };
@@ -825,7 +827,7 @@ namespace cyravik.Admin.Helpers
             {
                 if (!info.OperationType.HasValue)
                 {
-                    info.OperationType = AdminInformationEventOperationType.Backup;
+                    info.OperationType = AdminInformationEventOperationType.BACKUP;
                 }
                 _log.Debug(info.Message);
                 informationAction(info);
@@ -851,7 +853,7 @@ namespace cyravik.Admin.Helpers
                 upgradeSuccess &= PostgresHelper.RegisterService(binDirectory, serviceName, dbServiceUsername, dbServicePassword, databaseDirectory, "DATA");
                 if (!upgradeSuccess)
                 {
-                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_BACKUP_CLUSTER_STEP_REGISTER_SERVICE_ERROR", MessageType = AdminInformationEventMessageType.Error });
+                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_BACKUP_CLUSTER_STEP_REGISTER_SERVICE_ERROR", MessageType = AdminInformationEventMessageType.ERROR });
                 }
             }
             // Start Service.
@@ -862,7 +864,7 @@ namespace cyravik.Admin.Helpers
                 databaseServiceStarted = upgradeSuccess;
                 if (!upgradeSuccess)
                 {
-                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_BACKUP_CLUSTER_STEP_START_SERVICE_ERROR", MessageType = AdminInformationEventMessageType.Error });
+                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_BACKUP_CLUSTER_STEP_START_SERVICE_ERROR", MessageType = AdminInformationEventMessageType.ERROR });
                 }
             }
             #endregion
@@ -874,7 +876,7 @@ namespace cyravik.Admin.Helpers
                 upgradeSuccess &= PostgresHelper.BackupCluster(databaseDirectory, binDirectory, dbServiceUsername, dbServicePassword, databasePort);
                 if (!upgradeSuccess)
                 {
-                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_BACKUP_CLUSTER_STEP_BACKUP_SERVICE_ERROR", MessageType = AdminInformationEventMessageType.Error });
+                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_BACKUP_CLUSTER_STEP_BACKUP_SERVICE_ERROR", MessageType = AdminInformationEventMessageType.ERROR });
                 }
             }
             #endregion
@@ -894,7 +896,7 @@ namespace cyravik.Admin.Helpers
                 upgradeSuccess &= servicesRemoved;
                 if (!upgradeSuccess)
                 {
-                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_BACKUP_CLUSTER_STEP_REMOVE_SERVICE_ERROR", MessageType = AdminInformationEventMessageType.Error });
+                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_BACKUP_CLUSTER_STEP_REMOVE_SERVICE_ERROR", MessageType = AdminInformationEventMessageType.ERROR });
                 }
 
             }
@@ -914,15 +916,15 @@ namespace cyravik.Admin.Helpers
                 {
                     if (!info.ProductType.HasValue)
                     {
-                        info.ProductType = dvProductType.DatabaseService;
+                        info.ProductType = dvProductType.Database;
                     }
                     if (!info.MessageType.HasValue)
                     {
-                        info.MessageType = AdminInformationEventMessageType.Information;
+                        info.MessageType = AdminInformationEventMessageType.INFO;
                     }
                     if (!info.OperationType.HasValue)
                     {
-                        info.OperationType = AdminInformationEventOperationType.Upgrade;
+                        info.OperationType = AdminInformationEventOperationType.UPGRADE;
                     }
                     ServerEventsManager.Instance.SendInformation(info);
                 };
@@ -931,7 +933,7 @@ namespace cyravik.Admin.Helpers
             {
                 if (!info.OperationType.HasValue)
                 {
-                    info.OperationType = AdminInformationEventOperationType.Upgrade;
+                    info.OperationType = AdminInformationEventOperationType.UPGRADE;
                 }
                 _log.Debug(info.Message);
                 informationAction(info);
@@ -943,7 +945,7 @@ namespace cyravik.Admin.Helpers
                  * 
                  * Refer to Confluence Documentation for more details
                  */
-            bool isMajorUpdate = new cyravik.AdminContract.Common.ProductVersion(oldVersion).Major == new cyravik.AdminContract.Common.ProductVersion(newVersion).Major;
+            bool isMajorUpdate = new cyravik.Contract.Common.ProductVersion(oldVersion).Major == new cyravik.Contract.Common.ProductVersion(newVersion).Major;
             // The caller's flag is compared with the versions. The values that this comparison
             // rejects stop every later step, because upgradeSuccess is false.
             if (isMajorUpdate == isMajorUpgrade)
@@ -974,7 +976,7 @@ namespace cyravik.Admin.Helpers
                     upgradeSuccess = PostgresHelper.RenameClusterDirectory(clusterPath, oldClusterPath);
                     if (!upgradeSuccess)
                     {
-                        sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_RELOCATE_DATA_DIRECTORY", MessageType = AdminInformationEventMessageType.Error });
+                        sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_RELOCATE_DATA_DIRECTORY", MessageType = AdminInformationEventMessageType.ERROR });
                     }
                 }
                 if (upgradeSuccess)
@@ -983,7 +985,7 @@ namespace cyravik.Admin.Helpers
                     upgradeSuccess &= PostgresHelper.MakeClusterDirectory(clusterPath, "DATA", "LOGS");
                     if (!upgradeSuccess)
                     {
-                        sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_RECREATE_DATA_DIRECTORY", MessageType = AdminInformationEventMessageType.Error });
+                        sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_RECREATE_DATA_DIRECTORY", MessageType = AdminInformationEventMessageType.ERROR });
                     }
                 }
                 // Step 2: Rebuild Database directory acces restrictions
@@ -993,7 +995,7 @@ namespace cyravik.Admin.Helpers
                     upgradeSuccess &= PostgresHelper.SetClusterDirectoryRights(Path.Combine(clusterPath, "DATA"), username, "nobody");
                     if (!upgradeSuccess)
                     {
-                        sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_SET_CLUSTER_DIRECTORY_RIGHTS", MessageType = AdminInformationEventMessageType.Error });
+                        sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_SET_CLUSTER_DIRECTORY_RIGHTS", MessageType = AdminInformationEventMessageType.ERROR });
                     }
                 }
                 // Step 3: Create new Database
@@ -1003,7 +1005,7 @@ namespace cyravik.Admin.Helpers
                     upgradeSuccess &= PostgresHelper.CreateCluster(newBinaryPath, username, password, clusterPath, "DATA", "LOGS", port);
                     if (!upgradeSuccess)
                     {
-                        sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_CREATE_CLUSTER", MessageType = AdminInformationEventMessageType.Error });
+                        sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_CREATE_CLUSTER", MessageType = AdminInformationEventMessageType.ERROR });
                     }
                 }
                 // Step 4.1: Check Upgrade Check for cluster if same major
@@ -1016,7 +1018,7 @@ namespace cyravik.Admin.Helpers
                     upgradeSuccess &= PostgresHelper.UpgradeCluster(Directory.GetParent(clusterPath).FullName, oldBinaryPath, newBinaryPath, oldClusterDataPath, newClusterDataPath, username, password, port);
                     if (!upgradeSuccess)
                     {
-                        sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_CHECK_CLUSTER_UPGRADE", MessageType = AdminInformationEventMessageType.Error });
+                        sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_CHECK_CLUSTER_UPGRADE", MessageType = AdminInformationEventMessageType.ERROR });
                     }
                 }
                 #endregion
@@ -1041,7 +1043,7 @@ namespace cyravik.Admin.Helpers
                 upgradeSuccess &= !PostgresHelper.IsServiceInstalled(serviceName);
                 if (!upgradeSuccess)
                 {
-                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_REMOVE_SERVICE", MessageType = AdminInformationEventMessageType.Error });
+                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_REMOVE_SERVICE", MessageType = AdminInformationEventMessageType.ERROR });
                 }
             }
             #endregion
@@ -1058,7 +1060,7 @@ namespace cyravik.Admin.Helpers
                     upgradeSuccess &= PostgresHelper.UpgradeCluster(Directory.GetParent(clusterPath).FullName, oldBinaryPath, newBinaryPath, oldClusterDataPath, newClusterDataPath, username, password, port, false);
                     if (!upgradeSuccess)
                     {
-                        sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_UPGRADE_CLUSTER", MessageType = AdminInformationEventMessageType.Error });
+                        sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_UPGRADE_CLUSTER", MessageType = AdminInformationEventMessageType.ERROR });
                     }
                 }
                 #endregion
@@ -1079,7 +1081,7 @@ namespace cyravik.Admin.Helpers
                 if (File.Exists(newSettingsFile) && File.Exists(oldSettingsFile)) File.Delete(oldSettingsFile);
                 if (!upgradeSuccess)
                 {
-                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_COPY_SETTINGS", MessageType = AdminInformationEventMessageType.Error });
+                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_COPY_SETTINGS", MessageType = AdminInformationEventMessageType.ERROR });
                 }
             }
             // For simple database upgrade only
@@ -1112,7 +1114,7 @@ namespace cyravik.Admin.Helpers
                     }
                     if (!upgradeSuccess)
                     {
-                        sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_DELETE_OLD_PATH", MessageType = AdminInformationEventMessageType.Error });
+                        sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_DELETE_OLD_PATH", MessageType = AdminInformationEventMessageType.ERROR });
                     }
                 }
             }
@@ -1126,7 +1128,7 @@ namespace cyravik.Admin.Helpers
                 upgradeSuccess &= PostgresHelper.RegisterService(newBinaryPath, serviceName, username, password, clusterPath, "DATA");
                 if (!upgradeSuccess)
                 {
-                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_REGISTER_SERVICE", MessageType = AdminInformationEventMessageType.Error });
+                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_ERROR_REGISTER_SERVICE", MessageType = AdminInformationEventMessageType.ERROR });
                 }
             }
             // Step 9: Start new service
@@ -1136,7 +1138,7 @@ namespace cyravik.Admin.Helpers
                 upgradeSuccess &= PostgresHelper.StartService(serviceName);
                 if (!upgradeSuccess)
                 {
-                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_STEP_START_SERVICE_ERROR", MessageType = AdminInformationEventMessageType.Error });
+                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_STEP_START_SERVICE_ERROR", MessageType = AdminInformationEventMessageType.ERROR });
                 }
             }
             #endregion
@@ -1163,15 +1165,15 @@ namespace cyravik.Admin.Helpers
                 {
                     if (!info.ProductType.HasValue)
                     {
-                        info.ProductType = dvProductType.DatabaseService;
+                        info.ProductType = dvProductType.Database;
                     }
                     if (!info.MessageType.HasValue)
                     {
-                        info.MessageType = AdminInformationEventMessageType.Information;
+                        info.MessageType = AdminInformationEventMessageType.INFO;
                     }
                     if (!info.OperationType.HasValue)
                     {
-                        info.OperationType = AdminInformationEventOperationType.Upgrade;
+                        info.OperationType = AdminInformationEventOperationType.UPGRADE;
                     }
                     ServerEventsManager.Instance.SendInformation(info);
                 };
@@ -1184,7 +1186,7 @@ namespace cyravik.Admin.Helpers
                 _log.Debug(info.Message);
                 if (!info.OperationType.HasValue)
                 {
-                    info.OperationType = AdminInformationEventOperationType.AfterInstallationConfiguration;
+                    info.OperationType = AdminInformationEventOperationType.INSTALL;
                 }
                 informationAction(info);
             };
@@ -1197,7 +1199,7 @@ namespace cyravik.Admin.Helpers
                 result &= PostgresHelper.StartService(serviceName);
                 if (!result)
                 {
-                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_OPTIMIZE_CLUSTER_STEP_START_SERVICE_ERROR", MessageType = AdminInformationEventMessageType.Error });
+                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_OPTIMIZE_CLUSTER_STEP_START_SERVICE_ERROR", MessageType = AdminInformationEventMessageType.ERROR });
                 }
             }
             #endregion
@@ -1210,7 +1212,7 @@ namespace cyravik.Admin.Helpers
                 result &= PostgresHelper.OptimizeCluster(clusterPath, binaryPath, username, password, port);
                 if (!result)
                 {
-                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_OPTIMIZE_CLUSTER_STEP_OPTIMIZE_CLUSTER_ERROR", MessageType = AdminInformationEventMessageType.Error });
+                    sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_OPTIMIZE_CLUSTER_STEP_OPTIMIZE_CLUSTER_ERROR", MessageType = AdminInformationEventMessageType.ERROR });
                 }
             }
             #endregion

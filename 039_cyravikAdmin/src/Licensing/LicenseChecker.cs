@@ -104,7 +104,7 @@ namespace cyravik.Admin.Licensing
                             // Checks are skipped while a backup or restore is running; the events
                             // from that period are already drained, so the next check waits for a
                             // later file change.
-                            if (Logic.Backup.BackupManager.Instance.OperationState == BackupManagerOperationState.NoOperation)
+                            if (Logic.Backup.BackupManager.Instance.OperationState == BackupManagerOperationState.Ready)
                                 CheckLicenses();
                         }
                         catch (Exception ex)

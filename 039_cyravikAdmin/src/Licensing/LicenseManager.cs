@@ -1,3 +1,4 @@
+using cyravik.AdminContract.Common;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +15,6 @@ using cyravik.Admin.Exceptions;
 using cyravik.Admin.Common;
 using cyravik.Admin.Licensing.LicenseContract;
 using cyravik.AdminContract.Dto;
-using cyravik.Admin.Logic.Helper;
 
 namespace cyravik.Admin.Licensing
 {

@@ -1,3 +1,6 @@
+using CheckLicenseRequest = cyravik.Licensing.LicensePortalModels.CheckLicenseRequest;
+using cyravik.AdminContract.Common;
+using CheckLicenseResponse = cyravik.Admin.Licensing.LicenseContract.CheckLicenseResponse;
 using cyravik.Admin.Licensing.Helper;
 using cyravik.Admin.Licensing.LicenseContract;
 using cyravik.Licensing;

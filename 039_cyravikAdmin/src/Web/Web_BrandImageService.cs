@@ -3,7 +3,6 @@ using cyravik.Admin.Common;
 using cyravik.Admin.Helper;
 using cyravik.AdminContract.Interfaces;
 using cyravik.AdminContract.Operations.Web;
-using cyravik.AdminContract.Operations.Web.Payment;
 using ServiceStack;
 using ServiceStack.Text;
 using System;

@@ -26,7 +26,7 @@ namespace cyravik.Admin.Web
         public object Post(Web_GetWindowsClient request)
         {
             // Only the progManager product's "client" folder is searched.
-            var product = Logic.InstalledProducts.BusinessInstalledProducts.CurrentInstalledProductList.FirstOrDefault(p => p.InstalledProductType == AdminContract.Common.dvProductType.progManager);
+            var product = Logic.InstalledProducts.BusinessInstalledProducts.CurrentInstalledProductList.FirstOrDefault(p => p.InstalledProductType == AdminContract.Common.dvProductType.DESKTOP);
             if (product != null)
             {
                 var clientDir = new DirectoryInfo(System.IO.Path.Combine(product.FullFolderName, "client"));

@@ -1,9 +1,7 @@
 using cyravik.Admin.Common;
-using cyravik.Admin.Resources.Web;
 using cyravik.AdminContract.Operations.Web;
 using cyravik.Licensing;
 using ServiceStack;
-using ServiceStack.Data;
 using ServiceStack.Text;
 using System;
 using System.Collections;

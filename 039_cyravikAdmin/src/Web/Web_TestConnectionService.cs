@@ -1,4 +1,3 @@
-using cyravik.AdminContract.Operations.File;
 using cyravik.Admin.Logic;
 using log4net;
 using ServiceStack;
@@ -6,12 +5,8 @@ using cyravik.Admin.Common;
 using cyravik.AdminContract.Operations.Web;
 using System.Net;
 using cyravik.Admin.Helpers;
+using Service = ServiceStack.Service;
 using cyravik.Admin.Logic.Installation;
-using cyravik.Admin.Logic.Users;
-using cyravik.AdminContract.Data;
-using cyravik.AdminContract.Operations.Errorhandler;
-using cyravik.AdminContract.Operations.Installer;
-using cyravik.AdminContract.Operations.User;
 
 namespace cyravik.Admin.Web
 {

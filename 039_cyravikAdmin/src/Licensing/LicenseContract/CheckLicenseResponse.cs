@@ -1,3 +1,4 @@
+using cyravik.AdminContract.Common;
 using cyravik.Licensing;
 using System;
 using System.Collections.Generic;

@@ -1,3 +1,5 @@
+using AdminInformationEventMessageType = cyravik.Contract.Common.GlobalInformationEventMessageType;
+using AdminInformationEventOperationType = cyravik.Contract.Common.GlobalInformationEventOperationType;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -9,7 +11,6 @@ using System.Threading;
 using cyravik.Contract.Common;
 using cyravik.Admin.Data;
 using cyravik.Admin.Helpers;
-using cyravik.Admin.Logic.AdminConfig;
 using cyravik.Admin.Logic.InstalledProducts;
 using cyravik.Admin.Logic.ProductClient;
 using cyravik.AdminContract.Common;
@@ -74,7 +75,7 @@ namespace cyravik.Admin.Logic.Backup
                     // server log gets the change.
                     if (_backupLog != null)
                     {
-                        RaiseBackupInformation(AdminInformationEventMessageType.Debug, $"Backup {_backup?.BackupName ?? "UNKNOWN"} changed state from {_state} to {value}", AdminInformationEventOperationType.Backup, _overallPercentFinished);
+                        RaiseBackupInformation(AdminInformationEventMessageType.DEBUG, $"Backup {_backup?.BackupName ?? "UNKNOWN"} changed state from {_state} to {value}", AdminInformationEventOperationType.BACKUP, _overallPercentFinished);
                     }
 
                     _serverLog.DebugFormat("Backup {0} changed state from {1} to {2}", _backup?.BackupName ?? "UNKNOWN", _state, value);
@@ -126,7 +127,7 @@ namespace cyravik.Admin.Logic.Backup
 
                 _serverBackups =
                     _backup.Instructions
-                        .Where(i => i.BackupProduct.InstalledProductType == dvProductType.SERVER)
+                        .Where(i => i.BackupProduct.InstalledProductType == dvProductType.Server)
                         .ToList();
 
                 // Server products get two steps each: one for their file backup in the first loop
@@ -143,7 +144,7 @@ namespace cyravik.Admin.Logic.Backup
                 State = BackupState.ERROR;
                 if (_backupLog != null)
                 {
-                    RaiseBackupInformation(AdminInformationEventMessageType.Error, $"Error while initializing backup {_backup?.BackupName ?? "UNKNOWN"}. Exception: {ex}", AdminInformationEventOperationType.Backup, _overallPercentFinished);
+                    RaiseBackupInformation(AdminInformationEventMessageType.ERROR, $"Error while initializing backup {_backup?.BackupName ?? "UNKNOWN"}. Exception: {ex}", AdminInformationEventOperationType.BACKUP, _overallPercentFinished);
                 }
 
                 _serverLog.Error($"Error while initializing backup {(_backup?.BackupName ?? "UNKNOWN")}", ex);
@@ -169,16 +170,16 @@ namespace cyravik.Admin.Logic.Backup
         {
             switch (e.MessageType)
             {
-                case AdminInformationEventMessageType.Error:
+                case AdminInformationEventMessageType.ERROR:
                     _backupLog.Error(e.Message);
                     break;
-                case AdminInformationEventMessageType.Info:
+                case AdminInformationEventMessageType.INFO:
                     _backupLog.Info(e.Message);
                     break;
-                case AdminInformationEventMessageType.Debug:
+                case AdminInformationEventMessageType.DEBUG:
                     _backupLog.Debug(e.Message);
                     break;
-                case AdminInformationEventMessageType.Warn:
+                case AdminInformationEventMessageType.WARN:
                     _backupLog.Warn(e.Message);
                     break;
                 default:
@@ -199,12 +200,12 @@ namespace cyravik.Admin.Logic.Backup
         }
 
         /// <summary>
-        /// The manager is marked RUNNING before the worker starts, which makes StartBackupService
-        /// reject a second backup. The completion handler sets it back to IDLE.
+        /// The manager is marked Backup before the worker starts, which makes StartBackupService
+        /// reject a second backup. The completion handler sets it back to Ready.
         /// </summary>
         public void Start()
         {
-            BackupManager.Instance.OperationState = BackupManagerOperationState.RUNNING;
+            BackupManager.Instance.OperationState = BackupManagerOperationState.Backup;
             _backupWorker.RunWorkerAsync();
         }
 
@@ -416,7 +417,7 @@ namespace cyravik.Admin.Logic.Backup
 
         private void ReportProgress()
         {
-            RaiseBackupInformation(AdminInformationEventMessageType.Info, $"Backupschritt {_currentStep} of {_backupSteps}", AdminInformationEventOperationType.Backup, _overallPercentFinished);
+            RaiseBackupInformation(AdminInformationEventMessageType.INFO, $"Backupschritt {_currentStep} of {_backupSteps}", AdminInformationEventOperationType.BACKUP, _overallPercentFinished);
             _serverLog.DebugFormat("Backup step {0} of {1}. {2}% Finished. {3}% overall", _currentStep, _backupSteps, _currentPercentInStepFinished, _overallPercentFinished);
         }
 
@@ -440,7 +441,7 @@ namespace cyravik.Admin.Logic.Backup
             LogHelper.DisposeLogger(_loggerName);
             ClearTempFiles();
 
-            BackupManager.Instance.OperationState = BackupManagerOperationState.IDLE;
+            BackupManager.Instance.OperationState = BackupManagerOperationState.Ready;
 
             // Cancellation and worker errors override whatever state the worker set, so Successful
             // is true only for a clean FINISHED.
@@ -542,7 +543,7 @@ namespace cyravik.Admin.Logic.Backup
                 files.Add(product.FullExePathName + ".log4net", product.FolderName);
                 files.Add(product.FullExePathName + ".crons", product.FolderName);
             }
-            else if( product.InstalledProductType == dvProductType.SERVER)
+            else if( product.InstalledProductType == dvProductType.Server)
             {
                 files.Add(product.FullExePathName + ".dvsettings", product.FolderName);
                 files.Add(product.FullExePathName + ".log4net", product.FolderName);
@@ -578,7 +579,7 @@ namespace cyravik.Admin.Logic.Backup
                     _serverLog.InfoFormat("No config folder found for product {0}.", product.FolderName);
                 }
             }
-             else if (product.InstalledProductType == dvProductType.ENTERPRISE_SEARCH)
+             else if (product.InstalledProductType == dvProductType.IndexingService)
             {
                 files.Add(product.FullExePathName + ".dvsettings", product.FolderName);
                 files.Add(product.FullExePathName + ".log4net", product.FolderName);
@@ -597,7 +598,7 @@ namespace cyravik.Admin.Logic.Backup
             instruction.Backupid = _backup.Id;
 
             dvBackupProduct product = instruction.BackupProduct;
-            RaiseBackupInformation(AdminInformationEventMessageType.Info, $"Produkt {product.FolderName} wird gesichert.", AdminInformationEventOperationType.Backup, _overallPercentFinished);
+            RaiseBackupInformation(AdminInformationEventMessageType.INFO, $"Produkt {product.FolderName} wird gesichert.", AdminInformationEventOperationType.BACKUP, _overallPercentFinished);
 
             var backupFiles = GatherProductBackupFiles(instruction);
 
@@ -624,13 +625,13 @@ namespace cyravik.Admin.Logic.Backup
 
         /// <summary>
         /// Only SERVER instructions that ask for data or documents do anything here. It blocks
-        /// until the remote server reports that it is no longer RUNNING.
+        /// until the remote server reports that it is no longer in Backup.
         /// </summary>
         private void BackupServer(dvProductBackupInstruction instruction)
         {
             dvBackupProduct product = instruction.BackupProduct;
 
-            if (product.InstalledProductType == dvProductType.SERVER)
+            if (product.InstalledProductType == dvProductType.Server)
             {
                 if ((instruction.IncludeData || instruction.IncludeDocs))
                 {
@@ -644,10 +645,10 @@ namespace cyravik.Admin.Logic.Backup
                     // other server messages are ignored.
                     cyravik.Admin.Logic.ProductClient.IncomingServerEventsHandler serverEvent = (object sender, cyravik.Contract.Common.GlobalInformationEventArgs e) =>
                     {
-                        if (e.MessageType == cyravik.Contract.Common.GlobalInformationEventMessageType.Operation)
+                        if (e.MessageType == cyravik.Contract.Common.GlobalInformationEventMessageType.PROGRESS)
                         {
-                            if (e.OperationType == cyravik.Contract.Common.GlobalInformationEventOperationType.Backup ||
-                                e.OperationType == cyravik.Contract.Common.GlobalInformationEventOperationType.DatastorageBackup)
+                            if (e.OperationType == cyravik.Contract.Common.GlobalInformationEventOperationType.BACKUP ||
+                                e.OperationType == cyravik.Contract.Common.GlobalInformationEventOperationType.BACKUP_DATABASE)
                             {
                                 SetStepProcess(e.Progress);
                             }
@@ -667,15 +668,16 @@ namespace cyravik.Admin.Logic.Backup
                         IncludeFilesytem = instruction.IncludeDocs,
                         BackupStoreFolder = _backup.ArchivFolder,
                         IncludeIndex = false,
-                        DatabaseEngine = runningProduct.CurrentConfiguration.ConnectionDatabaseEngine
+                        DatabaseEngine = runningProduct.CurrentConfiguration.ConnectionDatabaseEngine == dvDatabaseEngine.MSSQL ? DatabaseEngine.MSSQL
+                            : runningProduct.CurrentConfiguration.ConnectionDatabaseEngine == dvDatabaseEngine.PostgreSQL ? DatabaseEngine.PostgreSQL_Native : DatabaseEngine.None
                     };
                     client.Backup(serverInstruction);
                     // The short wait before the first poll gives the server time to switch to
-                    // RUNNING, so the loop does not see the previous idle state.
+                    // Backup, so the loop does not see the previous idle state.
                     Thread.Sleep(200);
-                    // The server is polled every 5 seconds. If it never leaves RUNNING, the loop
+                    // The server is polled every 5 seconds. If it never leaves Backup, the loop
                     // has no timeout.
-                    while (client.GetBackupInformation() == BackupManagerOperationState.RUNNING)
+                    while (client.GetBackupInformation() == BackupManagerOperationState.Backup)
                     {
                         Thread.Sleep(5000);
                     }
@@ -705,11 +707,11 @@ namespace cyravik.Admin.Logic.Backup
         {
             if (e.CurrentEntry != null)
             {
-                RaiseBackupInformation(AdminInformationEventMessageType.Warn, $"ZIP Error for file: {e.CurrentEntry.FileName} Exception: {e.Exception.ToString()}", AdminInformationEventOperationType.Backup, _overallPercentFinished);
+                RaiseBackupInformation(AdminInformationEventMessageType.WARN, $"ZIP Error for file: {e.CurrentEntry.FileName} Exception: {e.Exception.ToString()}", AdminInformationEventOperationType.BACKUP, _overallPercentFinished);
             }
             else
             {
-                RaiseBackupInformation(AdminInformationEventMessageType.Warn, $"ZIP Error: {e.Exception.ToString()}", AdminInformationEventOperationType.Backup, _overallPercentFinished);
+                RaiseBackupInformation(AdminInformationEventMessageType.WARN, $"ZIP Error: {e.Exception.ToString()}", AdminInformationEventOperationType.BACKUP, _overallPercentFinished);
             }
             _backupLog.Error("ZIP aborted");
             State = BackupState.ERROR;

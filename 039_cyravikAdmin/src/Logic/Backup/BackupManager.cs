@@ -1,3 +1,5 @@
+using AdminInformationEventMessageType = cyravik.Contract.Common.GlobalInformationEventMessageType;
+using AdminInformationEventOperationType = cyravik.Contract.Common.GlobalInformationEventOperationType;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -46,7 +48,7 @@ namespace cyravik.Admin.Logic.Backup {
         /// </summary>
         private readonly object lockBMstate = new object();
 
-        private BackupManagerOperationState _state = BackupManagerOperationState.IDLE;
+        private BackupManagerOperationState _state = BackupManagerOperationState.Ready;
 
         private ILog _currentBackupLog = null;
 
@@ -69,7 +71,7 @@ namespace cyravik.Admin.Logic.Backup {
                 // The event is raised outside the lock so a subscriber that reads OperationState
                 // again cannot block on lockBMstate. The message is re-read through the getter and
                 // may show a newer value if another thread set it in between.
-                RaiseBackupInformation(AdminInformationEventMessageType.INFORMATION, OperationState.ToString(), AdminInformationEventOperationType.BACKUPMANAGERALL);
+                RaiseBackupInformation(AdminInformationEventMessageType.INFO, OperationState.ToString(), AdminInformationEventOperationType.BACKUP);
             }
         }
 
@@ -77,9 +79,9 @@ namespace cyravik.Admin.Logic.Backup {
         /// Initializes a new instance of the <see cref="BackupManager"/> class.
         /// </summary>
         protected BackupManager() {
-            // Runs during construction, when nobody can have subscribed yet, so this first IDLE
+            // Runs during construction, when nobody can have subscribed yet, so this first Ready
             // notification reaches no one.
-            OperationState = BackupManagerOperationState.IDLE;
+            OperationState = BackupManagerOperationState.Ready;
         }
 
         /// <summary>
@@ -191,7 +193,7 @@ namespace cyravik.Admin.Logic.Backup {
                 foreach (var prod in BusinessInstalledProducts.CurrentInstalledProductList) {
                     backup.Instructions.Add(new dvProductBackupInstruction {
                         IncludeConfiguration = true,
-                        IncludeData = prod.InstalledProductType == dvProductType.SERVER ? true : false,
+                        IncludeData = prod.InstalledProductType == dvProductType.Server ? true : false,
                         IncludeDocs = false,
                         IncludeLicenses = true,
                         BackupProduct = MappingHelper.AutoMapperInstance.Map<dvBackupProduct>(prod)
@@ -225,7 +227,7 @@ namespace cyravik.Admin.Logic.Backup {
             // For SQL Server this returns the full path of sqlcmd.exe, but for PostgreSQL it
             // returns the containing folder, so callers must treat the result differently per
             // engine. Null means the tool was not found or the engine is not supported.
-            if (engine == dvDatabaseEngine.SQLSERVER) {
+            if (engine == dvDatabaseEngine.MSSQL) {
                 var executable = string.Empty;
                 executable = clsHelper.GetFullPath("sqlcmd.exe");
                 if (File.Exists(executable)) {
@@ -233,7 +235,7 @@ namespace cyravik.Admin.Logic.Backup {
                 } else {
                     return null;
                 }
-            } else if (engine == dvDatabaseEngine.POSTGRESQL) {
+            } else if (engine == dvDatabaseEngine.PostgreSQL) {
                 var pg_dump = string.Empty;
                 var pg_restore = string.Empty;
                 var installationPath = string.Empty;

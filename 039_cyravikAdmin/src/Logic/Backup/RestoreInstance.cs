@@ -1,3 +1,5 @@
+using AdminInformationEventMessageType = cyravik.Contract.Common.GlobalInformationEventMessageType;
+using AdminInformationEventOperationType = cyravik.Contract.Common.GlobalInformationEventOperationType;
 using System;
 using System.Collections.Generic;
 using cyravik.Admin.Common;
@@ -55,11 +57,11 @@ namespace cyravik.Admin.Logic.Backup
                     if (_restoreLog != null)
                     {
                         RaiseRestoreInformation(
-                            AdminInformationEventMessageType.Warning,
+                            AdminInformationEventMessageType.WARN,
                             string.Format("Backup {0} changed state from {1} to {2}",
                                 _backup != null ? _backup.BackupName : "UNKNOWN", _state,
                                 value),
-                            AdminInformationEventOperationType.Backup, _overallPercentFinished);
+                            AdminInformationEventOperationType.BACKUP, _overallPercentFinished);
                     }
                     _serverLog.DebugFormat("Backup {0} changed state from {1} to {2}",
                         _backup != null ? _backup.BackupName : "UNKNOWN",
@@ -106,9 +108,9 @@ namespace cyravik.Admin.Logic.Backup
                 State = BackupState.ERROR;
                 if (_restoreLog != null)
                 {
-                    RaiseRestoreInformation(AdminInformationEventMessageType.Error,
+                    RaiseRestoreInformation(AdminInformationEventMessageType.ERROR,
                         string.Format("Error while initializing backup {0}. Exception: {1}", _backup != null ? _backup.BackupName : "UNKNOWN", ex.ToString()),
-                        AdminInformationEventOperationType.Backup, _overallPercentFinished);
+                        AdminInformationEventOperationType.BACKUP, _overallPercentFinished);
                 }
                 _serverLog.Error(string.Format("Error while initializing backup {0}",
                     _backup != null ? _backup.BackupName : "UNKNOWN"), ex);
@@ -135,16 +137,16 @@ namespace cyravik.Admin.Logic.Backup
         {
             switch (e.MessageType)
             {
-                case AdminInformationEventMessageType.Error:
+                case AdminInformationEventMessageType.ERROR:
                     _restoreLog.Error(e.Message);
                     break;
-                case AdminInformationEventMessageType.Info:
+                case AdminInformationEventMessageType.INFO:
                     _restoreLog.Info(e.Message);
                     break;
-                case AdminInformationEventMessageType.Debug:
+                case AdminInformationEventMessageType.DEBUG:
                     _restoreLog.Debug(e.Message);
                     break;
-                case AdminInformationEventMessageType.Warning:
+                case AdminInformationEventMessageType.WARN:
                     _restoreLog.Warn(e.Message);
                     break;
                 default:
@@ -159,7 +161,7 @@ namespace cyravik.Admin.Logic.Backup
 
         public void Start()
         {
-            BackupManager.Instance.OperationState = BackupManagerOperationState.Running;
+            BackupManager.Instance.OperationState = BackupManagerOperationState.Restore;
             _restoreWorker.RunWorkerAsync();
         }
 
@@ -264,10 +266,10 @@ namespace cyravik.Admin.Logic.Backup
         private void ReportProgress()
         {
             RaiseRestoreInformation(
-                AdminInformationEventMessageType.Info,
+                AdminInformationEventMessageType.INFO,
                 string.Format("Wiederherstellungsschritt {0} of {1}", _currentStep, _restoreSteps
                     ),
-                AdminInformationEventOperationType.Backup,
+                AdminInformationEventOperationType.BACKUP,
                 _overallPercentFinished);
             _serverLog.DebugFormat("Restore step {0} of {1}. {2}% Finished. {3}% overall",
                 _currentStep, _restoreSteps, _currentPercentInStepFinished, _overallPercentFinished);
@@ -279,7 +281,7 @@ namespace cyravik.Admin.Logic.Backup
         {
             LogHelper.DisposeLogger(_loggerName);
             ClearTempFiles();
-            BackupManager.Instance.OperationState = BackupManagerOperationState.Nothing;
+            BackupManager.Instance.OperationState = BackupManagerOperationState.Ready;
         }
 
         private void ClearTempFiles()
@@ -329,9 +331,9 @@ namespace cyravik.Admin.Logic.Backup
             if (instanceProduct != null)
             {
                 RaiseRestoreInformation(
-                    AdminInformationEventMessageType.Info,
+                    AdminInformationEventMessageType.INFO,
                     string.Format("Produkt {0} wird gesichert.", backupProduct.FolderName),
-                    AdminInformationEventOperationType.Backup,
+                    AdminInformationEventOperationType.BACKUP,
                     _overallPercentFinished);
                 var restoreFiles = GatherProductRestoreFiles(zip, instruction);
                 foreach (var file in restoreFiles)
@@ -360,9 +362,9 @@ namespace cyravik.Admin.Logic.Backup
             else
             {
                 RaiseRestoreInformation(
-                    AdminInformationEventMessageType.Error,
+                    AdminInformationEventMessageType.ERROR,
                     string.Format("Keine Zuordnung für Backup von Produkt {0} zu einem installierten Produkt möglich.", backupProduct.FolderName),
-                    AdminInformationEventOperationType.Backup,
+                    AdminInformationEventOperationType.BACKUP,
                     _overallPercentFinished);
                 _serverLog.WarnFormat("Keine Zuordnung für Backup von Produkt {0} zu einem installierten Produkt möglich.", backupProduct.FolderName);
             }
@@ -441,43 +443,44 @@ namespace cyravik.Admin.Logic.Backup
                     else
                     {
                         RaiseRestoreInformation(
-                           AdminInformationEventMessageType.Error,
+                           AdminInformationEventMessageType.ERROR,
                            string.Format("Could not find server backup at {0}", backupfilename),
-                           AdminInformationEventOperationType.Backup,
+                           AdminInformationEventOperationType.BACKUP,
                            _overallPercentFinished);
                         _serverLog.Error(string.Format("Could not find server backup at {0}. Details:", backupfilename));
                     }
                 }
                 RaiseRestoreInformation(
-                    AdminInformationEventMessageType.Info,
+                    AdminInformationEventMessageType.INFO,
                     string.Format("Datenbank verbindung für Server {0} wird geprüft und eingerichtet.", backupProduct.FolderName),
-                    AdminInformationEventOperationType.Backup,
+                    AdminInformationEventOperationType.BACKUP,
                     _overallPercentFinished);
                 productConfiguration = instanceProduct.CurrentConfiguration.Clone();
                 
                 backupProduct.ServerBackupInstruction.BinaryFolder =
-                    BackupManager.GetDatabaseToolsPath(instruction.BackupProduct.ServerBackupInstruction.DatabaseEngine);
+                    BackupManager.GetDatabaseToolsPath(instruction.BackupProduct.ServerBackupInstruction.DatabaseEngine == DatabaseEngine.MSSQL ? dvDatabaseEngine.MSSQL
+                        : instruction.BackupProduct.ServerBackupInstruction.DatabaseEngine == DatabaseEngine.PostgreSQL_Native ? dvDatabaseEngine.PostgreSQL : dvDatabaseEngine.none);
                 if (backupProduct.ServerBackupInstruction.BinaryFolder != null)
                 {
                     RaiseRestoreInformation(
-                    AdminInformationEventMessageType.Info,
+                    AdminInformationEventMessageType.INFO,
                     string.Format("Benötigte Datenbanktools gefunden.", backupProduct.FolderName),
-                    AdminInformationEventOperationType.Backup,
+                    AdminInformationEventOperationType.BACKUP,
                     _overallPercentFinished);
                 }
                 else
                 {
                     RaiseRestoreInformation(
-                    AdminInformationEventMessageType.Error,
+                    AdminInformationEventMessageType.ERROR,
                     string.Format("Benötigte Datenbanktools konnten nicht gefunden werden.", backupProduct.FolderName),
-                    AdminInformationEventOperationType.Backup,
+                    AdminInformationEventOperationType.BACKUP,
                     _overallPercentFinished);
                 }
 
                 RaiseRestoreInformation(
-                    AdminInformationEventMessageType.Info,
+                    AdminInformationEventMessageType.INFO,
                     string.Format("Server {0} wird in den Maintenance modus gesetzt.", backupProduct.FolderName),
-                    AdminInformationEventOperationType.Backup,
+                    AdminInformationEventOperationType.BACKUP,
                     _overallPercentFinished);
                 productConfiguration = instanceProduct.CurrentConfiguration.Clone();
                 productConfiguration.StartInMaintenanceMode = true;
@@ -506,11 +509,11 @@ namespace cyravik.Admin.Logic.Backup
                 while (!productInfoClient.ServerEventsConnected && packageretries < 30)
                 {
                     RaiseRestoreInformation(
-                    AdminInformationEventMessageType.Info,
+                    AdminInformationEventMessageType.INFO,
                     string.Format(
                         "Server {0} wird neugestartet." + new String('.', packageretries % 3),
                         backupProduct.FolderName),
-                    AdminInformationEventOperationType.Backup,
+                    AdminInformationEventOperationType.BACKUP,
                     _overallPercentFinished);
                     System.Threading.Thread.Sleep(1000);
                     packageretries++;
@@ -519,17 +522,17 @@ namespace cyravik.Admin.Logic.Backup
                 if (!productInfoClient.ServerEventsConnected)
                 {
                     RaiseRestoreInformation(
-                    AdminInformationEventMessageType.Error,
+                    AdminInformationEventMessageType.ERROR,
                     string.Format(
                         "Could not reconnect to Server {0}.", backupProduct.FolderName),
-                    AdminInformationEventOperationType.Backup,
+                    AdminInformationEventOperationType.BACKUP,
                     _overallPercentFinished);
                 }
                 else
                 {
                     IncomingServerEventsHandler incomingServerEventsHandler = delegate(object sender, GlobalInformationEventArgs e)
                     {
-                        if (e.MessageType == GlobalInformationEventMessageType.Debug && (e.OperationType == GlobalInformationEventOperationType.ServerBackup || e.OperationType == GlobalInformationEventOperationType.ServerRestore))
+                        if (e.MessageType == GlobalInformationEventMessageType.DEBUG && (e.OperationType == GlobalInformationEventOperationType.BACKUP || e.OperationType == GlobalInformationEventOperationType.RESTORE))
                         {
                             this.SetStepProcess(e.Progress);
                         }
@@ -537,7 +540,7 @@ namespace cyravik.Admin.Logic.Backup
                     productInfoClient.IncomingServerEvent += incomingServerEventsHandler;
                     productInfoClient.Restore(backupProduct.ServerBackupInstruction);
                     System.Threading.Thread.Sleep(200);
-                    while (productInfoClient.GetBackupInformation() == BackupManagerOperationState.Running)
+                    while (productInfoClient.GetBackupInformation() == BackupManagerOperationState.Restore)
                     {
                         System.Threading.Thread.Sleep(5000);
                     }
@@ -563,11 +566,11 @@ namespace cyravik.Admin.Logic.Backup
                     while (!productInfoClient.ServerEventsConnected && packageretries < 30)
                     {
                         RaiseRestoreInformation(
-                        AdminInformationEventMessageType.Info,
+                        AdminInformationEventMessageType.INFO,
                         string.Format(
                             "Server {0} wird neugestartet." + new String('.', packageretries % 3),
                             backupProduct.FolderName),
-                        AdminInformationEventOperationType.Backup,
+                        AdminInformationEventOperationType.BACKUP,
                         _overallPercentFinished);
                         System.Threading.Thread.Sleep(1000);
                         packageretries++;
@@ -576,19 +579,19 @@ namespace cyravik.Admin.Logic.Backup
                     if (!productInfoClient.ServerEventsConnected)
                     {
                         RaiseRestoreInformation(
-                        AdminInformationEventMessageType.Error,
+                        AdminInformationEventMessageType.ERROR,
                         string.Format(
                             "Could not restart Server {0}.", backupProduct.FolderName),
-                        AdminInformationEventOperationType.Backup,
+                        AdminInformationEventOperationType.BACKUP,
                         _overallPercentFinished);
                     }
                     else
                     {
                         RaiseRestoreInformation(
-                        AdminInformationEventMessageType.Info,
+                        AdminInformationEventMessageType.INFO,
                         string.Format(
                            "Server {0} erfolgreich wiederhergestellt.", backupProduct.FolderName),
-                        AdminInformationEventOperationType.Backup,
+                        AdminInformationEventOperationType.BACKUP,
                         _overallPercentFinished);
                     }
                 }
@@ -642,19 +645,19 @@ namespace cyravik.Admin.Logic.Backup
             if (e.CurrentEntry != null)
             {
                 RaiseRestoreInformation(
-                    AdminInformationEventMessageType.Warning,
+                    AdminInformationEventMessageType.WARN,
                     string.Format("ZIP Error for file: {0} Exception: {1}", e.CurrentEntry.FileName,
                         e.Exception.ToString()),
-                        AdminInformationEventOperationType.Backup,
+                        AdminInformationEventOperationType.BACKUP,
                         _overallPercentFinished);
             }
             else
             {
                 RaiseRestoreInformation(
-                    AdminInformationEventMessageType.Warning,
+                    AdminInformationEventMessageType.WARN,
                     string.Format("ZIP Error: {0}",
                         e.Exception.ToString()),
-                        AdminInformationEventOperationType.Backup,
+                        AdminInformationEventOperationType.BACKUP,
                         _overallPercentFinished);
 
             }

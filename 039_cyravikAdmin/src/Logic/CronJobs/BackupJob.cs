@@ -41,7 +41,7 @@ namespace cyravik.Admin.Logic.CronJobs
             _backup = Config.FromJson<dvBackup>();
             _backup.Id = Entry.RunCount;
 
-            if (BackupManager.Instance.OperationState == Contract.Common.BackupManagerOperationState.ready)
+            if (BackupManager.Instance.OperationState == Contract.Common.BackupManagerOperationState.Ready)
             {
                 BackupInstance bInstance = BackupManager.Instance
                     .GenerateBackupInstance(_backup);
@@ -158,7 +158,7 @@ namespace cyravik.Admin.Logic.CronJobs
                 {
                     try
                     {
-                        var backupString = jsonFile.ReadAllText();
+                        var backupString = jsonFile.FullName.ReadAllText();
                         var isMatch = false;
                         var deserializedBackup = backupString.FromJson<cyravik.AdminContract.Common.dvBackup>();
                         isMatch = jsonFile.FullName.EndsWithIgnoreCase(backup.BackupName + ".json");

@@ -18,7 +18,6 @@ using Trigger.NET.WaitSources;
 using cyravik.AdminContract.Common;
 using cyravik.AdminContract.Configuration;
 using cyravik.Admin.Logic.Backup;
-using cyravik.Admin.Logic.License;
 using System.Threading;
 using System.ComponentModel;
 

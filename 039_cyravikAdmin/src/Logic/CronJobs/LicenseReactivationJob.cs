@@ -27,7 +27,7 @@ namespace cyravik.Admin.Logic.CronJobs
             _log.Debug("All products seem to be initialized... ");
 
             e.Result = true;
-            using (var service = new BusinessInstalledProducts(new Common.AdminUserSession()))
+            using (var service = new BusinessInstalledProducts(new Admin.Common.AdminUserSession()))
             {
                 foreach (var product in BusinessInstalledProducts.CurrentInstalledProductList)
                 {

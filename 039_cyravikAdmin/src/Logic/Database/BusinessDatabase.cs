@@ -2,10 +2,7 @@ using Npgsql;
 using log4net;
 using cyravik.Admin.Logic.Installation.Migration;
 using cyravik.Admin.Data;
-using cyravik.Admin.Logic.WebApi.ErrorCodes;
-using cyravik.WebApi.Admin.DbSources;
 using System.Windows.Forms;
-using cyravik.Admin.Activation;
 
 namespace cyravik.Admin.Logic.Database
 {

@@ -1,3 +1,4 @@
+using ProductVersion = cyravik.Contract.Common.ProductVersion;
 using cyravik.AdminContract.Common;
 using System;
 

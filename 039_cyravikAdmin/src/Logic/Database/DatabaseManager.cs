@@ -1,6 +1,5 @@
-using cyravik.Admin._Common;
+using ProductVersion = cyravik.Contract.Common.ProductVersion;
 using cyravik.Admin.Common;
-using cyravik.Admin.Common.Crypto;
 using cyravik.Admin.Data;
 using cyravik.AdminContract.Common;
 using System;
@@ -272,7 +271,7 @@ namespace cyravik.Admin.Logic.Database
                 case dvDatabaseType.POSTGRESQL_EMBEDDED:
                     source.DatabaseEngine = dvDatabaseEngine.PostgreSQL;
                     break;
-                case dvDatabaseType.MSSQL:
+                case dvDatabaseType.MsSql:
                     source.DatabaseEngine = dvDatabaseEngine.MSSQL;
                     break;
                 default:

@@ -1,3 +1,4 @@
+using ProductVersion = cyravik.Contract.Common.ProductVersion;
 using System;
 using System.Data.SqlClient;
 using System.Linq;

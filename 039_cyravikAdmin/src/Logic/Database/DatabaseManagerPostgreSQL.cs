@@ -1,3 +1,4 @@
+using ProductVersion = cyravik.Contract.Common.ProductVersion;
 using cyravik.Admin.Data;
 using cyravik.AdminContract.Common;
 using Npgsql;
@@ -53,7 +54,7 @@ namespace cyravik.Admin.Logic.Database
 
             // Only user authentication carries credentials; any other mode yields a string without
             // username or password, because PostgreSQL has no integrated security here.
-            if (source.Authentication == dvDatabaseAuthentication.User)
+            if (source.Authentication == dvDatabaseAuthentication.Credential)
             {
                 cs.Username = source.Username;
                 cs.Password = source.Password;

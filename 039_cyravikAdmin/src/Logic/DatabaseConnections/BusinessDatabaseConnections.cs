@@ -60,7 +60,7 @@ namespace cyravik.Admin.Logic.DatabaseConnections
             // The list is materialised first because EditDatabaseConnection rewrites the settings
             // file while this loop is still running.
             List<DatabaseConnection> connections = GetDatabaseConnections().ToList();
-            foreach (var connection in connections.Where(dc => dc.ConnectionDatabaseEngine == dvDatabaseEngine.PostGre))
+            foreach (var connection in connections.Where(dc => dc.ConnectionDatabaseEngine == dvDatabaseEngine.PostgreSQL))
             {
                 if (!string.IsNullOrEmpty(connection.ConnectionString))
                 {
@@ -103,7 +103,7 @@ namespace cyravik.Admin.Logic.DatabaseConnections
             // A new Guid is always assigned, so any Guid the caller already set is overwritten.
             connection.ConnectionGuid = Guid.NewGuid();
 
-            if (!string.IsNullOrEmpty(connection.ConnectionString) && connection.ConnectionDatabaseEngine == dvDatabaseEngine.PostGre)
+            if (!string.IsNullOrEmpty(connection.ConnectionString) && connection.ConnectionDatabaseEngine == dvDatabaseEngine.PostgreSQL)
             {
                 try
                 {
@@ -136,7 +136,7 @@ namespace cyravik.Admin.Logic.DatabaseConnections
         public static DatabaseConnection EditDatabaseConnection(DatabaseConnection connection, AdminUserSession session)
         {
             /* CORRECT CONNECTION STRING CHARACTERS */
-            if (!string.IsNullOrEmpty(connection.ConnectionString) && connection.ConnectionDatabaseEngine == dvDatabaseEngine.PostGre)
+            if (!string.IsNullOrEmpty(connection.ConnectionString) && connection.ConnectionDatabaseEngine == dvDatabaseEngine.PostgreSQL)
             {
                 try
                 {
@@ -197,7 +197,7 @@ namespace cyravik.Admin.Logic.DatabaseConnections
             if (fi.Exists)
             {
                 var text = File.ReadAllText(fi.FullName, Encoding.UTF8);
-                var json = SymmetricCryptoHelper.Decrypt(text, SettingsSalt, SettingsKey, SymmetricCryptoProvider.SymCryptoService.Aes256);
+                var json = SymmetricCryptoHelper.Decrypt(text, SettingsSalt, SettingsKey, SymmetricCryptoProvider.SymCryptoService.AES);
                 // The decrypted text must be JSON for a list of DatabaseConnection. If decryption
                 // or parsing fails, the exception propagates to every caller.
                 return JsonSerializer.DeserializeFromString<IList<DatabaseConnection>>(json);
@@ -209,7 +209,7 @@ namespace cyravik.Admin.Logic.DatabaseConnections
         {
             var fi = GetDatabaseConnectionsSettingsFilePath();
             var json = JsonSerializer.SerializeToString<IList<DatabaseConnection>>(settings);
-            var encryptedText = SymmetricCryptoHelper.Encrypt(json, SettingsSalt, SettingsKey, SymmetricCryptoProvider.SymCryptoService.Aes256);
+            var encryptedText = SymmetricCryptoHelper.Encrypt(json, SettingsSalt, SettingsKey, SymmetricCryptoProvider.SymCryptoService.AES);
             // Overwrites the whole file. With concurrent writers, the last one to write wins.
             File.WriteAllText(fi.FullName, encryptedText, Encoding.UTF8);
         }

@@ -2,7 +2,6 @@ using AutoMapper;
 using cyravik.Admin.Branding;
 using cyravik.Admin.Common;
 using cyravik.Admin.Data;
-using cyravik.Admin.Database;
 using cyravik.Admin.Exceptions;
 using cyravik.Admin.Helpers;
 using cyravik.AdminContract.Common;

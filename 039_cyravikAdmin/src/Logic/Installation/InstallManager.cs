@@ -1,3 +1,5 @@
+using AdminInformationEventMessageType = cyravik.Contract.Common.GlobalInformationEventMessageType;
+using AdminInformationEventOperationType = cyravik.Contract.Common.GlobalInformationEventOperationType;
 using cyravik.Admin.BackgroundTasks;
 using cyravik.Admin.Branding;
 using cyravik.Admin.Common;
@@ -142,10 +144,10 @@ namespace cyravik.Admin.Logic.Installation
                 // The event is raised after the lock is released, so handlers never run under
                 // lockIMstate. The value they read back through OperationState may already have
                 // been changed by another thread.
-                RaiseInstallProcessInformation(new AdminInformationEventArgs() {  OperationType=AdminInformationEventOperationType.Installprocess,
-                    MessageType=AdminInformationEventMessageType.Information,
+                RaiseInstallProcessInformation(new AdminInformationEventArgs() {  OperationType=AdminInformationEventOperationType.INSTALL,
+                    MessageType=AdminInformationEventMessageType.INFO,
                     Message = this.OperationState.ToString(),
-                    ProductType = dvProductType.ProductAdmin});
+                    ProductType = dvProductType.Admin});
             }
         }
         /// <summary>
@@ -240,7 +242,7 @@ namespace cyravik.Admin.Logic.Installation
                 if (this.OperationState != InstallManagerOperationState.Upgradeable)
                 {
                     if (installConfig.Migrate && _migrationManager.MigrationPossible)
-                        throw new InstallationValidationException(userSession.Culture, "Migration", MessagesResources.InstallationValidationException_Migration);
+                        throw new InstallationValidationException(userSession.UiCulture, "Migration", MessagesResources.InstallationValidationException_Migration);
                 }
 
                 CurrentInstallConfiguration = installConfig;
@@ -443,8 +445,8 @@ namespace cyravik.Admin.Logic.Installation
             }
             // The API user name is always "Api", whatever is passed in the first parameter.
             CurrentInstallConfiguration.Result_ApiConnection.ApiUserName = "Api";
-            CurrentInstallConfiguration.Result_ApiConnection.ApiUserPassword = SymmetricCryptoHelper.Decrypt(apiConnectionKey, "<CONNECTION_KEY_PASSWORD>", "<CONNECTION_KEY_SALT>", SymmetricCryptoProvider.SymCryptoService.RSACryptoServiceProvider);
-            CurrentInstallConfiguration.Result_ApiConnection.SystemPassword = SymmetricCryptoHelper.Decrypt(systemPassword, "<CONNECTION_KEY_PASSWORD>", "<CONNECTION_KEY_SALT>", SymmetricCryptoProvider.SymCryptoService.RSACryptoServiceProvider);
+            CurrentInstallConfiguration.Result_ApiConnection.ApiUserPassword = SymmetricCryptoHelper.Decrypt(apiConnectionKey, "<CONNECTION_KEY_PASSWORD>", "<CONNECTION_KEY_SALT>", SymmetricCryptoProvider.SymCryptoService.AES);
+            CurrentInstallConfiguration.Result_ApiConnection.SystemPassword = SymmetricCryptoHelper.Decrypt(systemPassword, "<CONNECTION_KEY_PASSWORD>", "<CONNECTION_KEY_SALT>", SymmetricCryptoProvider.SymCryptoService.AES);
         }
 
         internal string WriteApiConnectionFile()
@@ -462,7 +464,7 @@ namespace cyravik.Admin.Logic.Installation
                 connectionkey = SymmetricCryptoHelper.Encrypt(ic.ToJson(),
                     "<CONFIGURATION_KEY_PASSWORD>",
                     "<CONFIGURATION_KEY_SALT>",
-                    SymmetricCryptoProvider.SymCryptoService.RijndaelManaged);
+                    SymmetricCryptoProvider.SymCryptoService.Rijndael);
                 _log.Debug("Install-Configuration-Setup successfull.");
                 // The file is named after the normalized product name, e.g.
                 // "Product.installConfiguration", in the base installation folder.
@@ -475,8 +477,8 @@ namespace cyravik.Admin.Logic.Installation
                 if (CurrentInstallConfiguration.Result_ApiConnection != null)
                 {
                     var apic = CurrentInstallConfiguration.Result_ApiConnection;
-                    InstalledProduct adminProduct = BusinessInstalledProducts.CurrentInstalledProductList.FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductAdmin);
-                    InstalledProduct server = BusinessInstalledProducts.CurrentInstalledProductList.FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductServer);
+                    InstalledProduct adminProduct = BusinessInstalledProducts.CurrentInstalledProductList.FirstOrDefault(x => x.InstalledProductType == dvProductType.Admin);
+                    InstalledProduct server = BusinessInstalledProducts.CurrentInstalledProductList.FirstOrDefault(x => x.InstalledProductType == dvProductType.Server);
 
                     apic.ServiceEndpoints = ServiceEndpointHelper.GetAllServiceEndpoints(adminProduct.CurrentConfiguration.HttpsPort, server.CurrentConfiguration.HttpsAliasName, "services");
                     // 1 is the id of the default authentication configuration.
@@ -484,7 +486,7 @@ namespace cyravik.Admin.Logic.Installation
                     text = SymmetricCryptoHelper.Encrypt(apic.ToJson(),
                         "<CONFIGURATION_KEY_PASSWORD>",
                         "<CONFIGURATION_KEY_SALT>",
-                        SymmetricCryptoProvider.SymCryptoService.RijndaelManaged);
+                        SymmetricCryptoProvider.SymCryptoService.Rijndael);
                     _log.Debug("API-Connection-Setup successfull.");
 
                     string filepath = Path.Combine(CurrentInstallConfiguration.BaseInstallationFolder,
@@ -521,7 +523,7 @@ namespace cyravik.Admin.Logic.Installation
                     Executor = (ps, session) =>
                     {
                         var adminProduct = BusinessInstalledProducts.CurrentInstalledProductList
-                            .FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductAdmin);
+                            .FirstOrDefault(x => x.InstalledProductType == dvProductType.Admin);
                         // A fixed 3-second pause before the preparation work begins.
                         System.Threading.Thread.Sleep(3000);
                         //Update current adminProduct installation Folder.
@@ -723,9 +725,9 @@ namespace cyravik.Admin.Logic.Installation
                                                 {
                                                     _log.InfoFormat("Successfully activated license for product {0}", ip.InstalledProductType.ToString());
                                                     ps.Message += $"[ll::installationSteps.Activation.All.Message1::{ip.FolderName}]";
-                                                    if (ip.InstalledProductType == dvProductType.ProductServer)
+                                                    if (ip.InstalledProductType == dvProductType.Server)
                                                         serverActivated = true;
-                                                    if (ip.InstalledProductType == dvProductType.ProductSOLRIFEN)
+                                                    if (ip.InstalledProductType == dvProductType.IndexingService)
                                                         documentserverActivated = true;
                                                 }
                                                 else
@@ -743,9 +745,9 @@ namespace cyravik.Admin.Logic.Installation
                                                 {
                                                     ps.Message += $"[ll::installationSteps.Activation.All.Message2::{ip.FolderName}]";
                                                     _log.ErrorFormat("Could not activate license for {0}.", ip.InstalledProductType.ToString());
-                                                    if (ip.InstalledProductType == dvProductType.ProductServer)
+                                                    if (ip.InstalledProductType == dvProductType.Server)
                                                         ps.Abort = true;
-                                                    if (ip.InstalledProductType == dvProductType.ProductSOLRIFEN)
+                                                    if (ip.InstalledProductType == dvProductType.IndexingService)
                                                         ps.Abort = true;
                                                     ps.Successful = false;
                                                 }
@@ -756,9 +758,9 @@ namespace cyravik.Admin.Logic.Installation
                                     {
                                         _log.InfoFormat("Already activated license for product {0}", ip.InstalledProductType.ToString());
                                         ps.Message += $"[ll::installationSteps.Activation.All.Message1::{ip.FolderName}]";
-                                        if (ip.InstalledProductType == dvProductType.ProductServer)
+                                        if (ip.InstalledProductType == dvProductType.Server)
                                             serverActivated = true;
-                                        if (ip.InstalledProductType == dvProductType.ProductSOLRIFEN)
+                                        if (ip.InstalledProductType == dvProductType.IndexingService)
                                             documentserverActivated = true;
                                     }
                                 }
@@ -899,9 +901,9 @@ namespace cyravik.Admin.Logic.Installation
                             using (BusinessInstalledProducts BusinessDP = new BusinessInstalledProducts(session))
                             {
                                 //If there is already an database source chosen other as PGSQL, do not install the database, but create a backup source for it.
-                                if (ic.DatabaseType == dvDatabaseType.DatabasePostgreSql)
+                                if (ic.DatabaseType == dvDatabaseType.POSTGRESQL_EMBEDDED)
                                 {
-                                    var db = BusinessInstalledProducts.CurrentInstalledProductList.First(x => x.InstalledProductType == dvProductType.ProductDatabase);
+                                    var db = BusinessInstalledProducts.CurrentInstalledProductList.First(x => x.InstalledProductType == dvProductType.Database);
                                     if(!db.InstalledAsService)
                                     {
                                         var dtod = MappingHelper.AutoMapperInstance.Map<InstalledProduct, dtoInstalledProduct>(db);
@@ -1022,13 +1024,13 @@ namespace cyravik.Admin.Logic.Installation
                             using (BusinessInstalledProducts BusinessDP = new BusinessInstalledProducts(session))
                             {
                                 var server = BusinessInstalledProducts.CurrentInstalledProductList
-                                    .FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductServer);
+                                    .FirstOrDefault(x => x.InstalledProductType == dvProductType.Server);
                                 if (server != null)
                                 {
                                     if (server.CurrentConfiguration.ConnectionDatabaseEngine == dvDatabaseEngine.PostgreSQL)
                                     {
                                         var db = BusinessInstalledProducts.CurrentInstalledProductList
-                                            .First(x => x.InstalledProductType == dvProductType.ProductDatabase);
+                                            .First(x => x.InstalledProductType == dvProductType.Database);
                                         if (db != null)
                                         {
                                             // A running database whose installed version is newer
@@ -1163,7 +1165,7 @@ namespace cyravik.Admin.Logic.Installation
                             using (BusinessInstalledProducts BusinessDP = new BusinessInstalledProducts(session))
                             {
                                 var db = BusinessInstalledProducts.CurrentInstalledProductList
-                                       .First(x => x.InstalledProductType == dvProductType.ProductDatabase);
+                                       .First(x => x.InstalledProductType == dvProductType.Database);
                                 // The database tools are taken from the folder of the installed
                                 // database executable.
                                 binfolder = Path.GetDirectoryName(db.FullExePathName);
@@ -1291,7 +1293,7 @@ namespace cyravik.Admin.Logic.Installation
                     {
                         var ic = ps.Configuration;
                         var server = BusinessInstalledProducts.CurrentInstalledProductList
-                            .FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductServer);
+                            .FirstOrDefault(x => x.InstalledProductType == dvProductType.Server);
                         if (server != null)
                         {
                             ProductConfiguration config;
@@ -1379,21 +1381,21 @@ namespace cyravik.Admin.Logic.Installation
                                     {
                                         switch (ip.InstalledProductType)
                                         {
-                                            case dvProductType.ProductAdmin:
+                                            case dvProductType.Admin:
                                                 break;
-                                            case dvProductType.ProductServer:
+                                            case dvProductType.Server:
                                             // Server, Autoprofiler and SOLRIFEN share one branch: each
                                             // is installed as a service only when it is licensed.
-                                            case dvProductType.ProductAutoprofiler:
+                                            case dvProductType.AutoProfiler:
                                                 //Only install if licensed
-                                            case dvProductType.ProductSOLRIFEN:
+                                            case dvProductType.IndexingService:
                                                 if (ip.IsLicensed)
                                                 {
                                                     InstallServiceAndShowProcess(ps, ic, ip, dtoIp, ref password, BusinessDP);
                                                 }
 
                                                 break;
-                                            case dvProductType.ProductDatabase:
+                                            case dvProductType.Database:
                                                 break;
                                             default:
                                                 break;
@@ -1403,7 +1405,7 @@ namespace cyravik.Admin.Logic.Installation
                                     {
                                         // A failure for the server only adds a message. A failure
                                         // for any other product aborts the run.
-                                        if (ip.InstalledProductType == dvProductType.ProductServer)
+                                        if (ip.InstalledProductType == dvProductType.Server)
                                         {
                                             ps.Message += $"[ll::installationSteps.ServiceConfiguration.All.Message3::{ip.FolderName}]";
                                         }
@@ -1438,8 +1440,8 @@ namespace cyravik.Admin.Logic.Installation
                     {
                         var ic = ps.Configuration;
                         var server = BusinessInstalledProducts.CurrentInstalledProductList
-                            .FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductServer);
-                        var adminProduct = BusinessInstalledProducts.CurrentInstalledProductList.FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductAdmin);
+                            .FirstOrDefault(x => x.InstalledProductType == dvProductType.Server);
+                        var adminProduct = BusinessInstalledProducts.CurrentInstalledProductList.FirstOrDefault(x => x.InstalledProductType == dvProductType.Admin);
                         _log.InfoFormat("Waiting for installation of {0} service", server?.FolderName);
                         ps.Message = "[ll::installationSteps.ServerStart.All.Message1]";
                         ps.ReportProgress();
@@ -1451,7 +1453,7 @@ namespace cyravik.Admin.Logic.Installation
                             _log.InfoFormat("Waiting for installation of {0} service. Retry: {1}", server?.FolderName, cnt);
                             System.Threading.Thread.Sleep(1000);
                             server = BusinessInstalledProducts.CurrentInstalledProductList
-                           .FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductServer);
+                           .FirstOrDefault(x => x.InstalledProductType == dvProductType.Server);
                             cnt++;
                         }
                         if (cnt < 60)
@@ -1523,12 +1525,12 @@ namespace cyravik.Admin.Logic.Installation
                         
                         cnt = 0;
                         server = BusinessInstalledProducts.CurrentInstalledProductList
-                           .FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductServer);
+                           .FirstOrDefault(x => x.InstalledProductType == dvProductType.Server);
                         // The server product is looked up for up to 30 seconds.
                         while (server == null && cnt < 30)
                         {
                             server = BusinessInstalledProducts.CurrentInstalledProductList
-                           .FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductServer);
+                           .FirstOrDefault(x => x.InstalledProductType == dvProductType.Server);
                             cnt++;
                             System.Threading.Thread.Sleep(1000);
                         }
@@ -1599,7 +1601,7 @@ namespace cyravik.Admin.Logic.Installation
                         var ic = ps.Configuration;
                         ps.Successful = true;
                         var server = BusinessInstalledProducts.CurrentInstalledProductList
-                                .FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductServer);
+                                .FirstOrDefault(x => x.InstalledProductType == dvProductType.Server);
                         if (server != null)
                         {
                             try
@@ -1620,9 +1622,9 @@ namespace cyravik.Admin.Logic.Installation
                                         GetDatabaseInformationResponse serverState = null;
                                         int cnt = 0;
                                         // Database information is requested up to 30 times, one
-                                        // second apart, until the server reports OperationReady.
+                                        // second apart, until the server reports Ready.
                                         // Request errors count as retries.
-                                        while (cnt < 30 && (serverState == null || serverState.DatabaseManagerState != DatabaseManagerOperationState.OperationReady))
+                                        while (cnt < 30 && (serverState == null || serverState.DatabaseManagerState != DatabaseManagerOperationState.Ready))
                                         {
                                             try
                                             {
@@ -1634,7 +1636,7 @@ namespace cyravik.Admin.Logic.Installation
                                             }
                                             if (serverState != null)
                                             {
-                                                if (serverState.DatabaseManagerState == DatabaseManagerOperationState.OperationReady)
+                                                if (serverState.DatabaseManagerState == DatabaseManagerOperationState.Ready)
                                                 {
                                                     _log.Info("Server is ready for database update");
                                                 }
@@ -1651,7 +1653,7 @@ namespace cyravik.Admin.Logic.Installation
                                             // If all 30 requests failed, serverState is still null
                                             // here. The exception this causes is caught below and
                                             // reported as Message4.
-                                            if (serverState.DatabaseManagerState == DatabaseManagerOperationState.OperationReady)
+                                            if (serverState.DatabaseManagerState == DatabaseManagerOperationState.Ready)
                                             {
                                                 if (serverState.DatabaseInformation.UpdateOrCreatePossible)
                                                 {
@@ -1671,7 +1673,7 @@ namespace cyravik.Admin.Logic.Installation
                                                     serverState = boi.GetDatabaseInformation();
                                                     // The status is polled every 10 seconds for as long
                                                     // as an operation is running, with no upper limit.
-                                                    while (serverState.DatabaseManagerState == DatabaseManagerOperationState.OperationRunning)
+                                                    while (serverState.DatabaseManagerState == DatabaseManagerOperationState.Updating)
                                                     {
                                                         System.Threading.Thread.Sleep(10000);
                                                         serverState = boi.GetDatabaseInformation();
@@ -1754,7 +1756,7 @@ namespace cyravik.Admin.Logic.Installation
                     Executor = (ps, session) =>
                     {
                         var server = BusinessInstalledProducts.CurrentInstalledProductList
-                                .FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductServer);
+                                .FirstOrDefault(x => x.InstalledProductType == dvProductType.Server);
                         if (server != null)
                         {
                             try
@@ -1783,18 +1785,18 @@ namespace cyravik.Admin.Logic.Installation
 
                                             var serverState = boi.GetDatabaseInformation();
                                             // The status is polled every second while the database
-                                            // is NotReady, with no upper limit.
-                                            while(serverState.DatabaseManagerState == DatabaseManagerOperationState.NotReady)
+                                            // is Initializing, with no upper limit.
+                                            while(serverState.DatabaseManagerState == DatabaseManagerOperationState.Initializing)
                                             {
                                                 System.Threading.Thread.Sleep(1000);
                                                 serverState = boi.GetDatabaseInformation();
                                             }
-                                            if (serverState.DatabaseManagerState == DatabaseManagerOperationState.OperationReady)
+                                            if (serverState.DatabaseManagerState == DatabaseManagerOperationState.Ready)
                                             {
                                                 ps.Message = $"[ll::installationSteps.FullText.All.Message1]";
                                                 ps.ReportProgress();
                                                 _log.Info("Starting transfering index");
-                                                var response = boi.TransferOldIndex(indexpath);
+                                                boi.TransferOldIndex(indexpath);
                                             }
                                             else
                                             {
@@ -1810,7 +1812,7 @@ namespace cyravik.Admin.Logic.Installation
                                             serverState = boi.GetDatabaseInformation();
                                             // The status is polled every 5 seconds while the index
                                             // transfer is running, with no upper limit.
-                                            while (serverState.DatabaseManagerState == DatabaseManagerOperationState.IndexTransferRunning)
+                                            while (serverState.DatabaseManagerState == DatabaseManagerOperationState.Transferring)
                                             {
                                                 System.Threading.Thread.Sleep(5000);
                                                 serverState = boi.GetDatabaseInformation();
@@ -1905,7 +1907,7 @@ namespace cyravik.Admin.Logic.Installation
                                         Name = backupName,
                                         RunCount = 0,
                                         Cron = "00 03 * * *",
-                                        JobType = dvJobType.dvBackup,
+                                        JobType = dvJobType.Backup,
                                         Parameter = dvbackup.ToJson(),
                                         LastRunSuccessful = false,
                                         LastRunStarted = null,
@@ -1918,9 +1920,9 @@ namespace cyravik.Admin.Logic.Installation
                             System.Threading.Thread.Sleep(1000);
                         }
                         var server = BusinessInstalledProducts.CurrentInstalledProductList
-                            .FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductServer);
+                            .FirstOrDefault(x => x.InstalledProductType == dvProductType.Server);
                         var adminProduct = BusinessInstalledProducts.CurrentInstalledProductList
-                            .FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductAdmin);
+                            .FirstOrDefault(x => x.InstalledProductType == dvProductType.Admin);
                         bool serverConfigured = true;
                         bool solrifenConfigured = true;
                         bool autoprofilerConfigured = true;
@@ -1952,7 +1954,7 @@ namespace cyravik.Admin.Logic.Installation
                                     //Update services list
                                     ProductCheckerBackgroundTask.SyncProducts();
                                     server = BusinessInstalledProducts.CurrentInstalledProductList
-                                         .FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductServer);
+                                         .FirstOrDefault(x => x.InstalledProductType == dvProductType.Server);
                                     wasRunning = server.ServiceRunning;
                                     try
                                     {
@@ -2012,9 +2014,9 @@ namespace cyravik.Admin.Logic.Installation
                         System.Threading.Thread.Sleep(1000);
 
                         var solrifen = BusinessInstalledProducts.CurrentInstalledProductList
-                            .FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductSOLRIFEN);
+                            .FirstOrDefault(x => x.InstalledProductType == dvProductType.IndexingService);
                         server = BusinessInstalledProducts.CurrentInstalledProductList
-                            .FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductServer);
+                            .FirstOrDefault(x => x.InstalledProductType == dvProductType.Server);
                         // The document services are configured only after the server was
                         // configured successfully.
                         if (serverConfigured && solrifen != null)
@@ -2044,7 +2046,7 @@ namespace cyravik.Admin.Logic.Installation
                                     //Update services list
                                     ProductCheckerBackgroundTask.SyncProducts();
                                     solrifen = BusinessInstalledProducts.CurrentInstalledProductList
-                                         .FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductSOLRIFEN);
+                                         .FirstOrDefault(x => x.InstalledProductType == dvProductType.IndexingService);
                                     try
                                     {
                                         if (wasRunning)
@@ -2071,7 +2073,7 @@ namespace cyravik.Admin.Logic.Installation
                                         while (!solrifen.ServiceRunning && k < 120)
                                         {
                                             solrifen = BusinessInstalledProducts.CurrentInstalledProductList
-                                               .FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductSOLRIFEN);
+                                               .FirstOrDefault(x => x.InstalledProductType == dvProductType.IndexingService);
                                             ps.Message = $"[ll::installationSteps.ProductConfiguration.All.Message8::{new String('.', k % 3)}]";
                                             ps.ReportProgress();
                                             System.Threading.Thread.Sleep(1000);
@@ -2105,7 +2107,7 @@ namespace cyravik.Admin.Logic.Installation
                         System.Threading.Thread.Sleep(1000);
 
                         var autoprofiler = BusinessInstalledProducts.CurrentInstalledProductList
-                                    .FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductAutoprofiler);
+                                    .FirstOrDefault(x => x.InstalledProductType == dvProductType.AutoProfiler);
                         // The autoprofiler is configured only when the server is configured and
                         // the autoprofiler is present and licensed.
                         if (serverConfigured && autoprofiler != null && autoprofiler.IsLicensed)
@@ -2193,8 +2195,8 @@ namespace cyravik.Admin.Logic.Installation
                     Successmessage = "[ll::installationSteps.Finishing.All.Success]",
                     Executor = (ps, session) =>
                     {
-                        var adminProduct = BusinessInstalledProducts.CurrentInstalledProductList.FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductAdmin);
-                        var server = BusinessInstalledProducts.CurrentInstalledProductList.FirstOrDefault(x => x.InstalledProductType == dvProductType.ProductServer);
+                        var adminProduct = BusinessInstalledProducts.CurrentInstalledProductList.FirstOrDefault(x => x.InstalledProductType == dvProductType.Admin);
+                        var server = BusinessInstalledProducts.CurrentInstalledProductList.FirstOrDefault(x => x.InstalledProductType == dvProductType.Server);
                         Instance.CurrentInstallConfiguration.ClientUrl = $"https://localhost:{adminProduct.CurrentConfiguration.HttpsPort}/{server.CurrentConfiguration.HttpsAliasName}/services/web_getwindowsclient?mode=execute";
                         // The connection key is set only when the database step returned an API
                         // connection.

@@ -1,3 +1,4 @@
+using cyravik.AdminContract.Common;
 using cyravik.Admin.Common;
 using cyravik.Admin.Data;
 using cyravik.Admin.Events;
@@ -193,7 +194,7 @@ namespace cyravik.Admin.Logic.InstalledProducts
                         {
                             try
                             {
-                                cyravik.Admin.Data.ProductConfiguration config = Common.MappingHelper.AutoMapperInstance.Map<AdminContract.Dto.dtoProductConfiguration, cyravik.Admin.Data.ProductConfiguration>(request.Product.CurrentConfiguration);
+                                cyravik.Admin.Data.ProductConfiguration config = Admin.Common.MappingHelper.AutoMapperInstance.Map<AdminContract.Dto.dtoProductConfiguration, cyravik.Admin.Data.ProductConfiguration>(request.Product.CurrentConfiguration);
                                 ConfigureProduct(product, config);
 
                                 Task serviceInstallTask = PostgresHelper.InstallDatabaseService(Path.GetDirectoryName(product.FullExePathName), 
@@ -646,7 +647,7 @@ namespace cyravik.Admin.Logic.InstalledProducts
 
         public static IList<AdminContract.Dto.dtoInstalledProduct> GetProductList()
         {
-            return Common.MappingHelper.AutoMapperInstance.Map<IList<InstalledProduct>, IList<AdminContract.Dto.dtoInstalledProduct>>(CurrentInstalledProductList);
+            return Admin.Common.MappingHelper.AutoMapperInstance.Map<IList<InstalledProduct>, IList<AdminContract.Dto.dtoInstalledProduct>>(CurrentInstalledProductList);
         }
 
         public static void SetHttpInfoPortForAllRelevantProducts()
@@ -690,8 +691,8 @@ namespace cyravik.Admin.Logic.InstalledProducts
                         // Mapping to the DTO and back gives a separate configuration object.
                         // ConfigureProduct can then compare it with CurrentConfiguration and pick
                         // up the changed connection data.
-                        var dto = Common.MappingHelper.AutoMapperInstance.Map<cyravik.Admin.Data.ProductConfiguration, AdminContract.Dto.dtoProductConfiguration>(product.CurrentConfiguration);
-                        var pc = Common.MappingHelper.AutoMapperInstance.Map<AdminContract.Dto.dtoProductConfiguration, cyravik.Admin.Data.ProductConfiguration>(dto);
+                        var dto = Admin.Common.MappingHelper.AutoMapperInstance.Map<cyravik.Admin.Data.ProductConfiguration, AdminContract.Dto.dtoProductConfiguration>(product.CurrentConfiguration);
+                        var pc = Admin.Common.MappingHelper.AutoMapperInstance.Map<AdminContract.Dto.dtoProductConfiguration, cyravik.Admin.Data.ProductConfiguration>(dto);
                         ConfigureProduct(product, pc);                    
                 }
             }
@@ -915,9 +916,9 @@ namespace cyravik.Admin.Logic.InstalledProducts
                     if (!info.ProductType.HasValue)
                         info.ProductType = product.InstalledProductType;
                     if (!info.MessageType.HasValue)
-                        info.MessageType = AdminContract.Common.AdminInformationEventMessageType.Info;
+                        info.MessageType = cyravik.Contract.Common.GlobalInformationEventMessageType.INFO;
                     if (!info.OperationType.HasValue)
-                        info.OperationType = AdminContract.Common.AdminInformationEventOperationType.ProductUpgrade;
+                        info.OperationType = cyravik.Contract.Common.GlobalInformationEventOperationType.UPGRADE;
 
                     ServerEventsManager.Instance.SendInformation(info);
                     
@@ -1002,7 +1003,7 @@ namespace cyravik.Admin.Logic.InstalledProducts
                             "UpgradeProduct", MessagesResources.DatabaseUpgradeValidationException_ServerServiceNotFound);
                     }
 
-                    if (server.CurrentConfiguration.ConnectionDatabaseEngine != AdminContract.Common.dvDatabaseEngine.PgSql)
+                    if (server.CurrentConfiguration.ConnectionDatabaseEngine != AdminContract.Common.dvDatabaseEngine.PostgreSQL)
                     {
                         throw new DatabaseUpgradeValidationException(_userSession.UiCulture,
                             "UpgradeProduct", MessagesResources.DatabaseUpgradeValidationException_NoPgSQLConnectionFound);
@@ -1131,7 +1132,7 @@ namespace cyravik.Admin.Logic.InstalledProducts
                                 }
                                 catch (Exception)
                                 {
-                                    _aSEND(new AdminContract.Common.AdminInformationEventArgs { Message = "PGSQL_UPGRADE_STEP_CALCULATION_ERROR", MessageType = AdminContract.Common.AdminInformationEventMessageType.Error });
+                                    _aSEND(new AdminContract.Common.AdminInformationEventArgs { Message = "PGSQL_UPGRADE_STEP_CALCULATION_ERROR", MessageType = cyravik.Contract.Common.GlobalInformationEventMessageType.ERROR });
                                     throw new DatabaseUpgradeValidationException(defaultCulture,
                                         "UpgradeProduct", MessagesResources.DatabaseUpgradeValidationException_CalculatingFreeSpace);
                                 }
@@ -1142,7 +1143,7 @@ namespace cyravik.Admin.Logic.InstalledProducts
                                 // PGSQL_UPGRADE_STEP_ERROR.
                                 if (freeSpace < neccessarySpace)
                                 {
-                                    _aSEND(new AdminContract.Common.AdminInformationEventArgs { Message = "PGSQL_UPGRADE_STEP_CALCULATION_NOT_ENOUGH_SPACE_ERROR", MessageType = AdminContract.Common.AdminInformationEventMessageType.Error });
+                                    _aSEND(new AdminContract.Common.AdminInformationEventArgs { Message = "PGSQL_UPGRADE_STEP_CALCULATION_NOT_ENOUGH_SPACE_ERROR", MessageType = cyravik.Contract.Common.GlobalInformationEventMessageType.ERROR });
 
                                     throw new DatabaseUpgradeValidationException(defaultCulture,
                                         "UpgradeProduct", MessagesResources.DatabaseUpgradeValidationException_NotEnoughFreeSpace, clsHelper.FormatBytes(neccessarySpace));
@@ -1386,7 +1387,7 @@ namespace cyravik.Admin.Logic.InstalledProducts
                         }
                         else
                         {
-                            _aSEND(new AdminContract.Common.AdminInformationEventArgs { MessageType = AdminContract.Common.AdminInformationEventMessageType.Error, Message = "PGSQL_UPGRADE_STEP_ERROR" });
+                            _aSEND(new AdminContract.Common.AdminInformationEventArgs { MessageType = cyravik.Contract.Common.GlobalInformationEventMessageType.ERROR, Message = "PGSQL_UPGRADE_STEP_ERROR" });
                             _log.Error("PRODUCT UPGRADE: " + product.FolderName + ": FINISHED: with errors");
                         }
                         return allTasksFine;
@@ -1414,7 +1415,7 @@ namespace cyravik.Admin.Logic.InstalledProducts
                 // This handler only sees failures raised before the chain started, such as the
                 // Linux check, a concurrent operation or a failed prevalidation. Failures inside
                 // the tasks are logged and turned into false instead of being thrown.
-                _aSEND(new AdminContract.Common.AdminInformationEventArgs { MessageType = AdminContract.Common.AdminInformationEventMessageType.Error, Message = "PGSQL_UPGRADE_STEP_ERROR" });
+                _aSEND(new AdminContract.Common.AdminInformationEventArgs { MessageType = cyravik.Contract.Common.GlobalInformationEventMessageType.ERROR, Message = "PGSQL_UPGRADE_STEP_ERROR" });
                 product.State = AdminContract.Common.dvProductState.Normal;
                 throw;
             }
@@ -1999,7 +2000,7 @@ namespace cyravik.Admin.Logic.InstalledProducts
                     {
                         try
                         {
-                            AdminContract.Common.ProductVersion pv;
+                            cyravik.Contract.Common.ProductVersion pv;
                             pv = prod.RunningVersion ?? prod.InstalledVersion;
                             try
                             {

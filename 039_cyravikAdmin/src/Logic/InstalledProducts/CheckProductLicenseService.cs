@@ -14,7 +14,6 @@ using log4net.Appender;
 using log4net.Filter;
 using log4net.Layout;
 using cyravik.AdminContract.Common;
-using cyravik.AdminContract.Interface.Logging;
 
 namespace cyravik.Admin.Logic.InstalledProducts
 {

@@ -58,9 +58,9 @@ namespace cyravik.Admin.Logic.InstalledProducts
                     long fileSize = 0;
 
                     Stream stream = businessInstalledProducts.GetLog(installedProduct, request.LogName, request.LastModifiedDate, out fileSize, out fileName);
-                    // The GetLogResponse constructor sets contentFileExtension through ref, and
+                    // The GetLogResponse constructor sets contentFileExtension through out, and
                     // that extension then selects the content type below.
-                    response = new GetLogResponse(stream, request.LineOffset, request.LogLevelFilter, request.Append, fileSize, ref contentFileExtension);
+                    response = new GetLogResponse(stream, request.LineOffset, request.LogLevelFilter, request.Append, fileSize, out contentFileExtension);
 
                     var httpResponseHeader = new HttpResponseHeaderDetails()
                     {

@@ -38,7 +38,7 @@ namespace cyravik.Admin.Logic.InstalledProducts
 
                 // Only the server product carries a web certificate; other product types are
                 // rejected before anything is changed.
-                if (product.InstalledProductType != dvProductType.cyravikServer)
+                if (product.InstalledProductType != dvProductType.Server)
                     throw new WrongProductException(Culture, "ResetCertificateService", MessagesResources.WrongProductException);
 
                     // Files are reset before the configuration is saved, so the saved names always

@@ -14,8 +14,6 @@ using cyravik.AdminContract.Dto;
 using log4net.Appender;
 using log4net.Filter;
 using log4net.Layout;
-using cyravik.Admin.Common.Process;
-using cyravik.AdminContract.Security;
 
 namespace cyravik.Admin.Logic.InstalledProducts
 {

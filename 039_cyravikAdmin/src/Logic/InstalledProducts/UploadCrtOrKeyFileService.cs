@@ -37,7 +37,7 @@ namespace cyravik.Admin.Logic.InstalledProducts
                 if (product == null)
                     throw new ProductNotFoundException(this.Culture, "UploadCrtOrKeyFileService", MessagesResources.ProductNotFoundException);
 
-                if (product.InstalledProductType != dvProductType.cyravikServer)
+                if (product.InstalledProductType != dvProductType.Server)
                     throw new WrongProductException(Culture, "UploadCrtOrKeyFileService", MessagesResources.WrongProductException);
 
                 // Exactly two files are required, one key and one certificate; any other count is

@@ -1,6 +1,5 @@
 using cyravik.AdminContract.Operations.Common;
 using cyravik.AdminContract.Operations.InstalledProducts;
-using cyravik.AdminContract.Operations.Licenses;
 using cyravik.Admin.Logic.InstalledProducts;
 using cyravik.Admin.RequestFilters;
 using cyravik.Admin.Common;

@@ -4,7 +4,6 @@ using cyravik.Admin.Logic.InstalledProducts;
 using cyravik.Admin.Logic.ProductClient;
 using cyravik.AdminContract.Common;
 using cyravik.Contract.Common;
-using cyravik.Contract.Experimental.Branding;
 
 namespace cyravik.Admin.Logic.Maintenance
 {
@@ -25,7 +24,7 @@ namespace cyravik.Admin.Logic.Maintenance
             {
                 var product = bip.GetProduct(request.ProductFolderName);
 
-                if (product.InstalledProductType == dvProductType.WebClientServer)
+                if (product.InstalledProductType == dvProductType.Server)
                 {
                     var client = product.GetInfoClient();
                     if(client is ProductServerClient)

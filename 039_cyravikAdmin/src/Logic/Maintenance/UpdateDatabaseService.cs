@@ -20,7 +20,7 @@ namespace cyravik.Admin.Logic.Maintenance
             {
                 var product = bip.GetProduct(request.ProductFolderName);
 
-                if (product.InstalledProductType == dvProductType.WebClientServer)
+                if (product.InstalledProductType == dvProductType.Server)
                 {
                     var client = product.GetInfoClient();
                     if(client is ProductServerClient)

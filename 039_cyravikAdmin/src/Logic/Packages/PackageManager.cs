@@ -1,3 +1,4 @@
+using ProductVersion = cyravik.Contract.Common.ProductVersion;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -27,7 +28,7 @@ namespace cyravik.Admin.Logic.Packages {
 
             // Only database products have packages; for every other product type the result is
             // null rather than an empty list.
-            if (prod.InstalledProductType == dvProductType.DATABASE || prod.InstalledProductType == dvProductType.POSTGRESQLSERVER) {
+            if (prod.InstalledProductType == dvProductType.Database || prod.InstalledProductType == dvProductType.Database) {
                 packages = GetAvailablePostgreSQLPackages(prod.FullFolderName);
                 if (packages != null && packages.Count() > 0) {
                     foreach (var p in packages) {
@@ -99,7 +100,7 @@ namespace cyravik.Admin.Logic.Packages {
                             var m = Regex.IsMatch(dir.Name, @"^win-(x64|x32)(-\d+\.\d+(\.\d+)?)?$");
                             if (m) {
                                 var p = new ProductPackage();
-                                p.ProductType = dvProductType.POSTGRESQLSERVER;
+                                p.ProductType = dvProductType.Database;
                                 p.IsX64 = dir.Name.StartsWithIgnoreCase("win-x64");
                                 p.Path = dir.FullName;
                                 p.ProductPath = productPath;
@@ -193,7 +194,7 @@ namespace cyravik.Admin.Logic.Packages {
                 throw new IncompatiblePackageException("Deploy Product", MessagesResources.IncompatiblePackageException, package.ProductType, product.InstalledProductType);
             }
 
-            if (!(product.InstalledProductType == dvProductType.POSTGRESQLSERVER)) {
+            if (!(product.InstalledProductType == dvProductType.Database)) {
                 throw new WrongProductException("Deploy Product", MessagesResources.WrongProductException);
             }
             if (!package.PackageFileAvailable) {
@@ -223,7 +224,7 @@ namespace cyravik.Admin.Logic.Packages {
                 throw new IncompatiblePackageException("Undeploy Product", MessagesResources.IncompatiblePackageException, package.ProductType, product.InstalledProductType);
             }
 
-            if (!(product.InstalledProductType == dvProductType.POSTGRESQLSERVER)) {
+            if (!(product.InstalledProductType == dvProductType.Database)) {
                 throw new WrongProductException("Undeploy Product", MessagesResources.WrongProductException);
             }
             // Refuses to remove the package whose pg_ctl the running service uses; the comparison

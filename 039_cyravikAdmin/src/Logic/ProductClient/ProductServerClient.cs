@@ -1,3 +1,5 @@
+using AdminInformationEventMessageType = cyravik.Contract.Common.GlobalInformationEventMessageType;
+using AdminInformationEventOperationType = cyravik.Contract.Common.GlobalInformationEventOperationType;
 using cyravik.Admin.Data;
 using cyravik.Admin.Events;
 using ServiceStack;
@@ -31,17 +33,17 @@ namespace cyravik.Admin.Logic.ProductClient
             // Copying the delegate first means a subscriber removed during the call cannot turn
             // the field null between the check and the invoke.
             IncomingServerEventsHandler handler = IncomingServerEvent;
-            if (e.OperationType == GlobalInformationEventOperationType.setstate)
+            if (e.OperationType == GlobalInformationEventOperationType.STATUS)
             {
-                if (e.MessageType == GlobalInformationEventMessageType.state_running)
+                if (e.MessageType == GlobalInformationEventMessageType.DATABASE_MANAGER_OPERATION_STATE && e.Message == DatabaseManagerOperationState.Ready.ToString())
                 {
                     _product.State = dvProductState.Running;
                 }
-                else if (e.MessageType == GlobalInformationEventMessageType.state_dbupdate)
+                else if (e.MessageType == GlobalInformationEventMessageType.DATABASE_MANAGER_OPERATION_STATE && e.Message == DatabaseManagerOperationState.Updating.ToString())
                 {
                     _product.State = dvProductState.DbUpdate;
                 }
-                else if(e.MessageType == GlobalInformationEventMessageType.state_maintenance)
+                else if(e.MessageType == GlobalInformationEventMessageType.DATABASE_MANAGER_OPERATION_STATE && e.Message == DatabaseManagerOperationState.Transferring.ToString())
                 {
                     _product.State = dvProductState.Running;
                 }
@@ -369,26 +371,26 @@ namespace cyravik.Admin.Logic.ProductClient
         {
             ServerEventsManager.Instance.SendInformation(new cyravik.AdminContract.Common.AdminInformationEventArgs()
             {
-                ProductType = dvProductType.WebClientServer,
+                ProductType = dvProductType.Server,
                 ProductFolder = _product.FolderName,
-                MessageType = AdminInformationEventMessageType.databasemanager,
+                MessageType = AdminInformationEventMessageType.DATABASE_MANAGER_OPERATION_STATE,
                 Message = state.ToString(),
-                OperationType = AdminInformationEventOperationType.eventsevent
+                OperationType = AdminInformationEventOperationType.STATUS
             });
         }
         protected void SendConnectionState(string state)
         {
             ServerEventsManager.Instance.SendInformation(new cyravik.AdminContract.Common.AdminInformationEventArgs()
             {
-                ProductType = dvProductType.WebClientServer,
+                ProductType = dvProductType.Server,
                 Message = state,
-                MessageType = AdminInformationEventMessageType.connectionState,
-                OperationType = AdminInformationEventOperationType.eventsevent,
+                MessageType = AdminInformationEventMessageType.CONNECTION_STATE,
+                OperationType = AdminInformationEventOperationType.STATUS,
                 ProductFolder = _product.FolderName
             });
         }
         /// <summary>
-        /// On any error this reports NoOperation, so callers cannot tell a failure from an idle
+        /// On any error this reports Ready, so callers cannot tell a failure from an idle
         /// backup manager.
         /// </summary>
         public BackupManagerOperationState GetBackupInformation()
@@ -403,7 +405,7 @@ namespace cyravik.Admin.Logic.ProductClient
             catch (Exception ex)
             {
                 _log.Error("ProductServerClient:GetBackupInformation->Error", ex);
-                return BackupManagerOperationState.NoOperation;
+                return BackupManagerOperationState.Ready;
             }
         }
 

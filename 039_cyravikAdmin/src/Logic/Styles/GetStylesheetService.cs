@@ -1,5 +1,4 @@
 using cyravik.AdminContract.Operations.Common;
-using cyravik.AdminContract.Operations.Licenses;
 using cyravik.AdminContract.Operations.Styles;
 using cyravik.Admin.Logic.Licenses;
 using cyravik.Admin.RequestFilters;
@@ -15,7 +14,6 @@ using System.IO;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using cyravik.Admin.Exceptions;
-using cyravik.AdminContract.Alerting;
 using Npgsql;
 using cyravik.Admin.Licensing;
 using log4net;

@@ -1,4 +1,3 @@
-using cyravik.Admin.AppHosts;
 using cyravik.Admin.Common;
 using cyravik.Admin.Logic.CronJobs;
 using cyravik.AdminContract.Common;

@@ -1,7 +1,6 @@
 using Funq;
 using ServiceStack;
 using ServiceStack.VirtualPath;
-using cyravik.Admin.AppHosts;
 using cyravik.Admin.Common;
 using cyravik.Admin.Logic.Backup;
 using cyravik.AdminContract.Operations.Backup;

@@ -1,8 +1,6 @@
 using Funq;
 using ServiceStack;
-using ServiceStack.Configuration;
 using ServiceStack.VirtualPath;
-using cyravik.Admin.AppHosts;
 using cyravik.Admin.Common;
 using cyravik.Admin.Exceptions;
 using cyravik.Admin.Logic.Backup;
@@ -16,9 +14,9 @@ namespace cyravik.Admin.Services.BackupServices
         {
             StartBackupResponse retVal = new StartBackupResponse();
 
-            // Only one backup can run at a time. While the manager is not IDLE, a request is
+            // Only one backup can run at a time. While the manager is not Ready, a request is
             // rejected with a BackupException instead of being queued.
-            if(BackupManager.Instance.OperationState == Contract.Common.BackupManagerOperationState.IDLE)
+            if(BackupManager.Instance.OperationState == Contract.Common.BackupManagerOperationState.Ready)
             {
                 BackupInstance backupInstance = BackupManager.Instance.GenerateBackupInstance(request.Backup);
                 // Start returns at once, so the response is sent before the backup finishes.

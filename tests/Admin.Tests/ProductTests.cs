@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using System.Linq;
+using cyravik.Admin.BackgroundTasks;
+using cyravik.AdminContract.Configuration;
+using cyravik.AdminContract.Operations.InstalledProducts;
+using Xunit;
+
+namespace Admin.Tests
+{
+    [Collection("admin")]
+    public class ProductTests
+    {
+        private readonly AdminHost _host;
+
+        public ProductTests(AdminHost host)
+        {
+            _host = host;
+        }
+
+        [Fact]
+        public void ServerBesideAdminIsFoundAndItsPortChanged()
+        {
+            var folder = Path.Combine(_host.BaseFolder, "cyravik.Server");
+            Directory.CreateDirectory(folder);
+            var exe = Path.Combine(folder, "cyravik.Server.exe");
+            File.Copy(typeof(cyravik.Admin.Program).Assembly.Location, exe);
+            File.WriteAllText(exe + ".dvsettings",
+                "{\"HttpPort\":38080,\"HttpsAliasName\":\"cyravik\",\"RunningInAzure\":false,\"DatabaseConnectionReference\":\"" + Guid.NewGuid() + "\"}");
+            ProductCheckerBackgroundTask.SyncProducts();
+
+            var session = _host.Login();
+            using (var client = _host.Client())
+            {
+                var products = client.Send<GetInstalledProductsResponse>(new GetInstalledProducts { SessionGuid = session });
+                Assert.Contains(products.InstalledProducts, p => p.FolderName == "cyravik.Server");
+
+                var stored = client.Send<GetProductConfigurationResponse>(new GetProductConfiguration { FolderName = "cyravik.Server", SessionGuid = session }).StoredConfiguration;
+                Assert.Equal(38080, stored.HttpPort);
+
+                stored.HttpPort = 38090;
+                client.Send<SetProductConfigurationResponse>(new SetProductConfiguration { FolderName = "cyravik.Server", NewProductConfiguration = stored, SessionGuid = session });
+            }
+
+            Assert.Equal(38090, ProductConfigurationHelper.ReadProductConfiguration(exe + ".dvsettings").HttpPort);
+        }
+
+        [Fact]
+        public void ServiceStartAndStopAreRefusedOnLinux()
+        {
+            var adminFolder = new DirectoryInfo(Path.GetDirectoryName(typeof(cyravik.Admin.Program).Assembly.Location)).Name;
+            var session = _host.Login();
+            using (var client = _host.Client())
+            {
+                var start = Assert.Throws<ServiceStack.WebServiceException>(() => client.Send<StartServiceResponse>(new StartService { ProductFolderName = adminFolder, SessionGuid = session }));
+                Assert.Contains("not supported", start.Message);
+                var stop = Assert.Throws<ServiceStack.WebServiceException>(() => client.Send<StopServiceResponse>(new StopService { ProductFolderName = adminFolder, SessionGuid = session }));
+                Assert.Contains("not supported", stop.Message);
+            }
+        }
+    }
+}

@@ -1,0 +1,56 @@
+using System;
+using System.Linq;
+using cyravik.AdminContract.Operations.UserManagement;
+using ServiceStack;
+using Xunit;
+
+namespace Admin.Tests
+{
+    [Collection("admin")]
+    public class UserTests
+    {
+        private readonly AdminHost _host;
+
+        public UserTests(AdminHost host)
+        {
+            _host = host;
+        }
+
+        [Fact]
+        public void FirstLoginForcesPasswordChangeThenLoginWorks()
+        {
+            Assert.True(_host.InitialLoginNeeded);
+            Assert.NotNull(_host.DefaultLoginRefusal);
+
+            using (var client = _host.Client())
+            {
+                var login = client.Send<UserLoginResponse>(new UserLogin { UserName = "Administrator", UserPassword = AdminHost.Password });
+                var users = client.Send<GetUsersResponse>(new GetUsers { SessionGuid = Guid.Parse(login.UserSession.SessionId) });
+                Assert.Contains(users.UserList, u => u.UserName == "Administrator");
+
+                Assert.Throws<WebServiceException>(() => client.Send<UserLoginResponse>(new UserLogin { UserName = "Administrator", UserPassword = "wrong" }));
+            }
+        }
+
+        [Fact]
+        public void AdminCallWithoutSessionIsRefused()
+        {
+            using (var client = _host.Client())
+            {
+                var ex = Assert.Throws<WebServiceException>(() => client.Send<GetUsersResponse>(new GetUsers { SessionGuid = Guid.NewGuid() }));
+                Assert.Equal(401, ex.StatusCode);
+            }
+        }
+
+        [Fact]
+        public void WeakNewPasswordIsRefused()
+        {
+            using (var client = _host.Client())
+            {
+                var ex = Assert.Throws<WebServiceException>(() => client.Send<ChangePasswordResponse>(new ChangePassword { UserName = "Administrator", OldUserPassword = AdminHost.Password, NewUserPassword = "abc" }));
+                Assert.Contains("WeakPassword", ex.ResponseBody);
+                client.Send<UserLoginResponse>(new UserLogin { UserName = "Administrator", UserPassword = AdminHost.Password });
+            }
+        }
+    }
+}
