@@ -23,7 +23,7 @@ using cyravik.Services.Maintenance.Backup;
 using cyravik.Services.Maintenance.Database;
 using NHibernate;
 
-namespace cyravik.Services
+namespace cyravik.Services.Common
 {
     /// <summary>
     /// Process-wide shared state. The setters have no locking, so they are expected to be assigned

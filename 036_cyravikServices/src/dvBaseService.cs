@@ -5,7 +5,7 @@ using ServiceStack;
 using ServiceStack.Caching;
 using System.Linq;
 
-namespace cyravik.Services
+namespace cyravik.Services.Common
 {
     /// <summary>
     /// The base for all services: request and response plugins run around each call, and a database

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using cyravik.Data.Dal;
 using cyravik.Services.RequestFilters;
 
-namespace cyravik.Services
+namespace cyravik.Services.Common
 {
     /// <summary>
     /// Requires a valid user session; request filters store it under "ITEM_USERSESSION" before the

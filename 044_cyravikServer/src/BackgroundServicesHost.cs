@@ -45,9 +45,9 @@ namespace cyravik.Server
                     while (true)
                     {
                         BackgroundTaskResult result = _taskComposite.RunTask();
-                        if (result == BackgroundTaskResult.RunAgainWithoutWaiting)
+                        if (result == BackgroundTaskResult.Repeat)
                         {
-                            // RunAgainWithoutWaiting still pauses one second so the loop does not
+                            // Repeat still pauses one second so the loop does not
                             // spin.
                             System.Threading.Thread.Sleep(1000);
                         }

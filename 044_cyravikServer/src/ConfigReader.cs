@@ -104,7 +104,7 @@ namespace cyravik.Server
             {
                 if(result.CurrentBaseSettings.UseDeprecatedSpringExpressionEngine)
                 {
-                    result.CurrentBaseSettings.SelectedExpressionEvaluator = AdminContract.Common.dvConditionEvaluator.ExpressionEvaluator;
+                    result.CurrentBaseSettings.SelectedExpressionEvaluator = AdminContract.Common.dvConditionEvaluator.SpringNet;
                 }
                 else
                 {

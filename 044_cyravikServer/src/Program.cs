@@ -3,7 +3,6 @@ using System.ServiceProcess;
 using System.IO;
 using System.Reflection;
 using cyravik.Branding;
-using cyravik.Services.Banner;
 using cyravik.Services.Branding;
 using log4net;
 using log4net.Config;

@@ -13,7 +13,6 @@ using cyravik.Branding;
 using cyravik.Services.BackgroundTasks;
 using cyravik.Services.BatchImportAPI;
 using cyravik.Services.Branding;
-using cyravik.Services.Client;
 using cyravik.Services.Common;
 using cyravik.Services.Dashboard;
 using cyravik.Services.Helper;
@@ -60,7 +59,7 @@ namespace cyravik.Server
                 string error = null;
                 // This blocks startup until WMI answers, retrying every 5 seconds with no upper
                 // limit.
-                while (WmiHelper.GetProcessorId(ref error) == false)
+                while (WmiHelper.GetProcessorId(out error) == false)
                 {
                     _log.WarnFormat("Could not read from WMI. Retry in 5 seconds. Details:{0}", error);
                     System.Threading.Thread.Sleep(5 * 1000);
@@ -110,7 +109,7 @@ namespace cyravik.Server
 
             _log.Info("Starting OEM Startupcheck...");
             String reason = null;
-            if (ServerBrandManager.AppProfile.StartupCheck(ref reason))
+            if (ServerBrandManager.AppProfile.StartupCheck(out reason))
             {
                 _log.Info("OEM Startupcheck successful...");
             }
@@ -425,11 +424,11 @@ namespace cyravik.Server
 
         private void LicenseInfo_OnLicenseInfoUpdate(object sender, LicenseInfo.LicenseInfoUpdateEventArgs e)
         {
-            if(e.ActionToRun == LicenseInfo.LicenseAction.Information)
+            if(e.ActionToRun == LicenseInfo.LicenseAction.None)
             {
 				_log.Info(e.Message);
             }
-            else if(e.ActionToRun == LicenseInfo.LicenseAction.ShutdownApplication)
+            else if(e.ActionToRun == LicenseInfo.LicenseAction.TerminateProcess)
             {
                 _log.Error(e.Message);
                 // Background tasks are stopped before the server so they do not run against a

@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.AuthenticationModule;
-using cyravik.Contract.Operations.ProductContent;
 using cyravik.Data.Dal;
 using cyravik.Services.Common;
 using cyravik.Services.RequestFilters;

@@ -23,6 +23,7 @@ using cyravik.Services.RequestFilters;
 
 using cyravik.Data.Dal;
 using cyravik.Contract;
+using Task = System.Threading.Tasks.Task;
 
 namespace cyravik.Services.AuthenticationModule
 {
@@ -161,7 +162,7 @@ namespace cyravik.Services.AuthenticationModule
                     Usersessions usersession = this.ActiveUserSession;
                     // The execution context is set on the request's session object, which the
                     // background task keeps using after the response has been sent.
-                    usersession.CurrentExecutionContext = Data.Dal.ExecutionContext.AsyncUserSync;
+                    usersession.CurrentExecutionContext = Data.Dal.ExecutionContext.DvImportContext;
 
                     userPropertyLists = _business.AuthenticationModuleManagement.GetPropertyListsForUserSynchronisation(request.AuthenticationConfigurationId);
                 }, IsolationLevel.ReadUncommitted);
@@ -175,7 +176,7 @@ namespace cyravik.Services.AuthenticationModule
                     UnitOfWorkHelpers.RunBusiness(newUnitOfWork, delegate(ISession _session, BusinessConnector _business)
                     {
                         Usersessions usersession = this.ActiveUserSession;
-                        usersession.CurrentExecutionContext = Data.Dal.ExecutionContext.AsyncUserSync;
+                        usersession.CurrentExecutionContext = Data.Dal.ExecutionContext.DvImportContext;
                         _business.AuthenticationModuleManagement.SetUserSynchronisationData(userPropertyLists);
                     }, IsolationLevel.ReadUncommitted);
                 }
@@ -215,7 +216,7 @@ namespace cyravik.Services.AuthenticationModule
         {
             Admin_GetAuthenticationUsermanagementTreeResponse response = new Admin_GetAuthenticationUsermanagementTreeResponse();
             // This marks the session for the rest of the request, not only for the tree query.
-            this.ActiveUserSession.CurrentExecutionContext = Data.Dal.ExecutionContext.AsyncUserSync;
+            this.ActiveUserSession.CurrentExecutionContext = Data.Dal.ExecutionContext.DvImportContext;
 
             UnitOfWorkHelpers.RunBusiness(this.UnitOfWork, delegate(ISession _session, BusinessConnector _business)
             {

@@ -1,22 +1,16 @@
 #region using
 
-using cyravik.AdminContract.Requests.Administration.UserManagement;
 using cyravik.Contract;
 using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Exceptions;
-using cyravik.Contract.Operations.Common;
-using cyravik.Contract.Operations.Diagnostics;
 using cyravik.Contract.Operations.UserManagement;
 using cyravik.Contract.Plugins.AuthenticationModulePlugin;
-using cyravik.Contract.Plugins.AdminCommandModule;
 using cyravik.Data;
 using cyravik.Data.Dal;
-using cyravik.Services.AuthenticationModule.Common;
 using cyravik.Services.Common;
 using cyravik.Services.Helper;
 using cyravik.Services.Plugins.AuthenticationModulePlugin;
-using cyravik.Services.Storage;
 using log4net;
 using NHibernate;
 using NHibernate.Criterion;
@@ -31,15 +25,13 @@ using System.Net;
 using System.Reflection;
 using AccessRights = cyravik.Contract.Common.AccessRights;
 using System.Management;
-using ServiceStack.Data;
-using ServiceStack.OrmLite;
-using cyravik.Data.Dal.Extensions;
 using System.CodeDom;
 using System.Threading;
 using ServiceStack.DataAnnotations;
 using System.Security.Cryptography.X509Certificates;
 using System.Data;
 using System.Net.Security;
+using IAuthenticationModule = cyravik.Contract.Plugins.AuthenticationModulePlugin.IAuthenticationModule;
 
 #endregion
 
@@ -316,8 +308,8 @@ namespace cyravik.Services.AuthenticationModule
 
             // filter by remote ip address
 
-            resultList = resultList.Where(x => IpAddressHelper.IsInSubnetList(remoteIpAddress, x.Allowednetworks, whitelitsedDefaultReturnValue: true)).ToList();
-            resultList = resultList.Where(x => !IpAddressHelper.IsInSubnetList(remoteIpAddress, x.Blockednetworks, blacklistedDefaultReturnValue: false)).ToList();
+            resultList = resultList.Where(x => IpAddressHelper.IsInSubnetList(remoteIpAddress, x.Allowednetworks, emptyValue: true)).ToList();
+            resultList = resultList.Where(x => !IpAddressHelper.IsInSubnetList(remoteIpAddress, x.Blockednetworks, emptyValue: false)).ToList();
 
             // filter by authenticationconfiguratioFilter
             if (authenticationConfigurationFilter != null)
@@ -369,8 +361,8 @@ namespace cyravik.Services.AuthenticationModule
             Authenticationmoduleconfiguration amp = this.ActiveAuthenticationModuleConfigurations.Where(x => x.Configurationid == authenticationModuleConfigurationId).FirstOrDefault();
             if (amp != null)
             {
-                if (  IpAddressHelper.IsInSubnetList(remoteIpAddress, amp.Allowednetworks, whitelitsedDefaultReturnValue: true) &&
-                      !IpAddressHelper.IsInSubnetList(remoteIpAddress, amp.Blockednetworks, blacklistedDefaultReturnValue: false))
+                if (  IpAddressHelper.IsInSubnetList(remoteIpAddress, amp.Allowednetworks, emptyValue: true) &&
+                      !IpAddressHelper.IsInSubnetList(remoteIpAddress, amp.Blockednetworks, emptyValue: false))
                 {
                     return amp;
                 }
@@ -405,8 +397,8 @@ namespace cyravik.Services.AuthenticationModule
                 .Where(x => x.Systemreference == systemReferenceId && x.Authenticationmoduleclass.ToUpper() == "CYRAVIK.AUTHENTICATIONMODULE.STANDARD").FirstOrDefault();
             if (amp != null)
             {
-                if (IpAddressHelper.IsInSubnetList(remoteIpAddress, amp.Allowednetworks, whitelitsedDefaultReturnValue: true) &&
-                      !IpAddressHelper.IsInSubnetList(remoteIpAddress, amp.Blockednetworks, blacklistedDefaultReturnValue: false))
+                if (IpAddressHelper.IsInSubnetList(remoteIpAddress, amp.Allowednetworks, emptyValue: true) &&
+                      !IpAddressHelper.IsInSubnetList(remoteIpAddress, amp.Blockednetworks, emptyValue: false))
                 {
                     return amp;
                 }

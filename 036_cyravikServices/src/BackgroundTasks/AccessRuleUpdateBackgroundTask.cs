@@ -19,6 +19,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Constr = cyravik.Data.Dal.Constr;
+using Task = System.Threading.Tasks.Task;
 
 namespace cyravik.Services.BackgroundTasks
 {

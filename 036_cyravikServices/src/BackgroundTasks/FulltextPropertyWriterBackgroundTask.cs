@@ -228,7 +228,7 @@ namespace cyravik.Services.BackgroundTasks
                 Userloginname = "SYSTEM", 
                 IsAdmin = 1,
                 UiCulture = System.Threading.Thread.CurrentThread.CurrentUICulture.Name,
-                CurrentExecutionContext = (int)ExecutionContext.Automatic,
+                CurrentExecutionContext = (int)ExecutionContext.DvImportContext,
                 AllUserAndGroupIds = new List<int>()
             };
             return cS;

@@ -17,6 +17,7 @@ using log4net;
 using NHibernate;
 using NHibernate.Criterion;
 using Versions = cyravik.Data.Dal.Versions;
+using Task = System.Threading.Tasks.Task;
 
 namespace cyravik.Services.BackgroundTasks
 {
@@ -352,7 +353,7 @@ namespace cyravik.Services.BackgroundTasks
                 Usergroup = 0,
                 Userloginname = "SYSTEM",
                 UiCulture = "en-GB",
-                CurrentExecutionContext = cyravik.Data.Dal.ExecutionContext.IndexDataCollectorBackgroundTask
+                CurrentExecutionContext = cyravik.Data.Dal.ExecutionContext.DvImportContext
             };
             UnitOfWork uow = new UnitOfWork(sess, null, this);
             int currentObjectId = 0;

@@ -1,12 +1,10 @@
 using System;
 using cyravik.Services.Common;
 using ServiceStack;
-using ServiceStack.Redis;
 using log4net;
 using cyravik.Data.Dal;
 using System.Threading;
 using cyravik.Data.DocumentServices;
-using cyravik.Contract.Common.DocumentServices;
 using cyravik.Services.Helper;
 using NHibernate;
 using NHibernate.Criterion;

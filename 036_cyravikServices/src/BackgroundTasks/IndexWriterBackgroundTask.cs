@@ -609,11 +609,11 @@ namespace cyravik.Services.BackgroundTasks
                 UnitOfWorkHelpers.Run(uow, session =>
                     {
                         string sqlStmt = null;
-                        if (StaticObjects.GlobalDatabaseManager.DatabaseInformation.Engine == Contract.Common.DatabaseEngine.MsSQL)
+                        if (StaticObjects.GlobalDatabaseManager.DatabaseInformation.Engine == Contract.Common.DatabaseEngine.MSSQL)
                         {
                             sqlStmt = "INSERT INTO dwadmin.configuration (application, section, [key], value, description) VALUES ('Server', 'FullText', 'IndexVersion', :version, 'Version of the installed Lucene Index, starting with 4.8')";
                         }
-                        else if (StaticObjects.GlobalDatabaseManager.DatabaseInformation.Engine == Contract.Common.DatabaseEngine.Postgresql)
+                        else if (StaticObjects.GlobalDatabaseManager.DatabaseInformation.Engine == Contract.Common.DatabaseEngine.PostgreSQL_Native)
                         {
                             sqlStmt = "INSERT INTO dwadmin.configuration (application, section, \"key\", value, description) VALUES ('Server', 'FullText', 'IndexVersion', :version, 'Version of the installed Lucene Index, starting with 4.8')";
                         }

@@ -17,6 +17,7 @@ using cyravik.Services.ObjectFunctions;
 using log4net;
 using NHibernate;
 using NHibernate.Criterion;
+using Task = System.Threading.Tasks.Task;
 
 namespace cyravik.Services.BackgroundTasks
 {
@@ -292,7 +293,7 @@ namespace cyravik.Services.BackgroundTasks
                             // layer, using the object's own id as user and group.
                             dummyUserSession = new Usersessions
                             {
-                                CurrentExecutionContext = cyravik.Data.Dal.ExecutionContext.Client,
+                                CurrentExecutionContext = cyravik.Data.Dal.ExecutionContext.DvImportContext,
                                 IsAdmin = 1,
                                 User = o.Objectid,
                                 Usergroup = o.Objectid,

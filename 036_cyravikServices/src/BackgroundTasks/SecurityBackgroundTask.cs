@@ -1,7 +1,6 @@
 using cyravik.Data.Dal;
 using cyravik.Services.Common;
 using cyravik.Services.Constraints;
-using cyravik.Services.DataMapper;
 using NHibernate;
 using NHibernate.Criterion;
 using NHibernate.SqlCommand;
@@ -11,7 +10,6 @@ using System.Data;
 using System.Linq;
 using System.Timers;
 using NHibernate.Type;
-using cyravik.Data.Filters;
 using cyravik.Services.Helper;
 using cyravik.Services.Security;
 
@@ -410,7 +408,7 @@ namespace cyravik.Services.BackgroundTasks
                 // Both letter cases are listed so the match does not depend on how the database
                 // compares text.
                 completeListCriteria.Add(Restrictions.In(Projections.Property("Constrainttype"), new[] { "r", "R", "e", "E", "h", "H" }));
-                completeListCriteria.Add(Restrictions.Disjunction().Add(Restrictions.Not(Restrictions.Eq("Constrstatus", (int)ConstraintStatus.Invalid))).Add(Restrictions.IsNull("Constrstatus")));
+                completeListCriteria.Add(Restrictions.Disjunction().Add(Restrictions.Not(Restrictions.Eq("Constrstatus", (int)cyravik.Contract.Common.dvConstraintStatus.Error))).Add(Restrictions.IsNull("Constrstatus")));
                 var completeRuleList = completeListCriteria.List<Constr>();
                 ruleSet = GetRuleSetForSpecificRules(session, completeRuleList, true);
                 CacheHelper.Set("CACHEITEM_COMPLETERULESET", ruleSet, ConstValues.SecurityCacheItemPolicy, "CACHEREGION_SECURITY");
@@ -470,7 +468,7 @@ namespace cyravik.Services.BackgroundTasks
                         catch (Exception ex)
                         {
                             _log.ErrorFormat("Error while parsing access rule ID {0}. Details: {1}", rule.Constrid, ex.Message);
-                            rule.Constrstatus = (int)ConstraintStatus.Invalid;
+                            rule.Constrstatus = (int)cyravik.Contract.Common.dvConstraintStatus.Error;
                             session.Update(rule);
                         }
                         break;
@@ -503,7 +501,7 @@ namespace cyravik.Services.BackgroundTasks
                         catch (Exception ex)
                         {
                             _log.ErrorFormat("Error while parsing extended rule ID {0}. Details: {1}", rule.Constrid, ex.Message);
-                            rule.Constrstatus = (int)ConstraintStatus.Invalid;
+                            rule.Constrstatus = (int)cyravik.Contract.Common.dvConstraintStatus.Error;
                             session.Update(rule);
                         }
                         break;

@@ -299,7 +299,7 @@ namespace cyravik.Services.BackgroundTasks
                             if (w.Currenttask == -1)
                             {
                                 //Start workflow and create start task
-                                var taskTemplate = wfTemplate.TaskTemplates.Where(stt => stt.TaskTemplateType == cyravik.Contract.WorkflowModel.dvTaskTemplateTypes.WorkflowStartTask).First();
+                                var taskTemplate = wfTemplate.TaskTemplates.Where(stt => stt.TaskTemplateType == cyravik.Contract.WorkflowModel.dvTaskTemplateTypes.Start).First();
                                 t = CreateTask(session, wpi, w, workflowDummyUserSession, wfTemplate, taskTemplate);
                                 // Follows the state of the new task, so the staleness check below
                                 // accepts this instruction.
@@ -376,7 +376,7 @@ namespace cyravik.Services.BackgroundTasks
                                         );
                                 }
                                 // Global actions never run on the start or end task.
-                                if (wfTemplate.GlobalWorkflowActions != null && tt.TaskTemplateType != cyravik.Contract.WorkflowModel.dvTaskTemplateTypes.WorkflowStartTask && tt.TaskTemplateType != cyravik.Contract.WorkflowModel.dvTaskTemplateTypes.WorkflowEndTask)
+                                if (wfTemplate.GlobalWorkflowActions != null && tt.TaskTemplateType != cyravik.Contract.WorkflowModel.dvTaskTemplateTypes.Start && tt.TaskTemplateType != cyravik.Contract.WorkflowModel.dvTaskTemplateTypes.End)
                                 {
                                     taskActionTemplates.AddRange(
                                         wfTemplate.GlobalWorkflowActions.Where(a => a.TaskState == actionLookupTaskState && a.Enabled).ToList()
@@ -443,16 +443,16 @@ namespace cyravik.Services.BackgroundTasks
                                             break;
                                         case Contract.WorkflowModel.dvTaskState.TaskReady:
                                         case Contract.WorkflowModel.dvTaskState.TaskBeforeStartActions:
-                                            if (tt.TaskTemplateType == Contract.WorkflowModel.dvTaskTemplateTypes.UserTask
-                                                || tt.TaskTemplateType == Contract.WorkflowModel.dvTaskTemplateTypes.UserTaskMultiUser
-                                                || (tt.TaskTemplateType == Contract.WorkflowModel.dvTaskTemplateTypes.WorkflowAutoTask && tt.IsAutoTaskWaitForCompleteTask))
+                                            if (tt.TaskTemplateType == Contract.WorkflowModel.dvTaskTemplateTypes.SingleUser
+                                                || tt.TaskTemplateType == Contract.WorkflowModel.dvTaskTemplateTypes.MultiUser
+                                                || (tt.TaskTemplateType == Contract.WorkflowModel.dvTaskTemplateTypes.Auto && tt.IsAutoTaskWaitForCompleteTask))
                                             {
                                                 //Task waits for user input
                                                 if (t.TaskAssignments == null || t.TaskAssignments.Count == 0)
                                                 {
                                                     t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.BeforeCompleteTask;
                                                     Contract.Common.LocalizedServerMessage noAssignmentMessage = LocalizedMessageHelper.GetMessage(workflowDummyUserSession, "WorkflowEngine", "WorkflowEngine_NoTaskAssignment", t.Tasktemplate);
-                                                    CreateWorkflowLogEntry(session, w, t, Contract.WorkflowModel.dvTaskLogEntryType.Warning, noAssignmentMessage.LocalizedMessage, t.Lastactivityusername, null);
+                                                    CreateWorkflowLogEntry(session, w, t, Contract.WorkflowModel.dvTaskLogEntryType.Warn, noAssignmentMessage.LocalizedMessage, t.Lastactivityusername, null);
                                                 }
                                                 else
                                                 {
@@ -510,7 +510,7 @@ namespace cyravik.Services.BackgroundTasks
                                                 Taskassignment ta = t.TaskAssignments.Where(x => x.Taskassignmentid == wpi.Currenttaskassignment).FirstOrDefault();
                                                 if (!taskShouldComplete && wpi.CurrentValidationResult != null)
                                                 {
-                                                    taskShouldComplete = wpi.CurrentValidationResult.ValidationStatus == Contract.WorkflowModel.TaskFormValidationResult.TaskFormValidationStatus.ValidationOkComplete;    //Multiuser - Only validation button that completes workflow (hard coded in workflow form, user may not change that!)
+                                                    taskShouldComplete = wpi.CurrentValidationResult.ValidationStatus == Contract.WorkflowModel.TaskFormValidationResult.TaskFormValidationStatus.Success;    //Multiuser - Only validation button that completes workflow (hard coded in workflow form, user may not change that!)
                                                 }
                                                 if (!taskShouldComplete && ta != null && tt.MultiUserTaskAbortResults != null)
                                                     taskShouldComplete = tt.MultiUserTaskAbortResults.Any(s => s.Equals(ta.Resolvedtext, StringComparison.OrdinalIgnoreCase));    //Multiuser - Aborting task resolved text
@@ -875,18 +875,18 @@ namespace cyravik.Services.BackgroundTasks
             string logMetadata = null;
             switch (taskTemplate.TaskTemplateType)
             {
-                case Contract.WorkflowModel.dvTaskTemplateTypes.WorkflowStartTask:
+                case Contract.WorkflowModel.dvTaskTemplateTypes.Start:
                     localizedMessage = LocalizedMessageHelper.GetMessage(workflowDummyUserSession, "WorkflowEngine", "WorkflowEngine_StartTask");
                     logMetadata = wpi.Metadata;
                     break;
-                case Contract.WorkflowModel.dvTaskTemplateTypes.WorkflowEndTask:
+                case Contract.WorkflowModel.dvTaskTemplateTypes.End:
                     localizedMessage = LocalizedMessageHelper.GetMessage(workflowDummyUserSession, "WorkflowEngine", "WorkflowEngine_EndTask");
                     break;
-                case Contract.WorkflowModel.dvTaskTemplateTypes.UserTaskMultiUser:
+                case Contract.WorkflowModel.dvTaskTemplateTypes.MultiUser:
                     var fmtString = (string.IsNullOrEmpty(logedAssignments)) ? "WorkflowEngine_MultiUserTask" : "WorkflowEngine_MultiUserTaskAssignedTo";
                     localizedMessage = LocalizedMessageHelper.GetMessage(workflowDummyUserSession, "WorkflowEngine", fmtString, logedAssignments);
                     break;
-                case Contract.WorkflowModel.dvTaskTemplateTypes.WorkflowAutoTask:
+                case Contract.WorkflowModel.dvTaskTemplateTypes.Auto:
                     localizedMessage = LocalizedMessageHelper.GetMessage(workflowDummyUserSession, "WorkflowEngine", "WorkflowEngine_AutoTask");
                     break;
                 default:
@@ -1036,9 +1036,9 @@ namespace cyravik.Services.BackgroundTasks
                                     {
                                         var docSortOrder = new List<Contract.Common.dvSort>
                                     {
-                                        new Contract.Common.dvSort() { SortProperty = Contract.Common.dvStandardField.SysSortName, SortOrder = Contract.Common.dvSortOrder.Ascending }
+                                        new Contract.Common.dvSort() { SortProperty = Contract.Common.dvStandardField.SysSortName, SortOrder = Contract.Common.dvSortOrder.Asc }
                                     };
-                                        var allObjs = conn.Browsing.GetObjectsForRoot((int)assignedToObj.Objectid, filterdObjectTypes, cyravik.Contract.Common.dvBrowseMode.Standard, docSortOrder, pagingCount, pagingStart, out totalCount);
+                                        var allObjs = conn.Browsing.GetObjectsForRoot((int)assignedToObj.Objectid, filterdObjectTypes, cyravik.Contract.Common.dvBrowseMode.Default, docSortOrder, pagingCount, pagingStart, out totalCount);
                                         exportedUsers = allObjs.Count;
 
                                         foreach (var u in allObjs)
@@ -1205,7 +1205,7 @@ namespace cyravik.Services.BackgroundTasks
                 queryDeleteAcl.ExecuteUpdate();
             }
 
-            if (tt.TaskTemplateType == cyravik.Contract.WorkflowModel.dvTaskTemplateTypes.WorkflowEndTask)
+            if (tt.TaskTemplateType == cyravik.Contract.WorkflowModel.dvTaskTemplateTypes.End)
             {
                 //Task is completed and is End task
                 t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.NotStarted;
@@ -1460,7 +1460,7 @@ namespace cyravik.Services.BackgroundTasks
                     {
                         _log.DebugFormat("Successfully terminated workflow action {0} in workflow {1} (ID: {2}) / task {3} (ID: {4})", actionTemplateConfig.ActionClass, dtoW.Workflowname, dtoW.Workflowid, dtoT.Tasktemplate, dtoT.Taskid);
                     }
-                    else if (resultOfAction == Contract.Plugins.WorkflowActionPlugin.WorkflowActionResult.Failed)
+                    else if (resultOfAction == Contract.Plugins.WorkflowActionPlugin.WorkflowActionResult.Failure)
                     {
                         //The action returned 'Failed', stop running further actions
                         errorInAnyWorkflowAction = true;

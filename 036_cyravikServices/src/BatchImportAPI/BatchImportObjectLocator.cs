@@ -16,7 +16,7 @@ namespace cyravik.Services.BatchImportAPI
 		private BatchImportEventLogger _batchImportEventLogger = null;
 		private BatchImportWorker.ImportOperationMode _importOperationMode;
 		private Batchimportsessions _batchImportSession = null;
-		private Configuration.BusinessObjectTypes _businessObjectTypes = null;
+		private cyravik.Services.Configuration.BusinessObjectTypes _businessObjectTypes = null;
 
 		internal BatchImportObjectLocator(BusinessContext context, Batchimportsessions batchImportSession, BatchImportWorker.ImportOperationMode importOperationMode) : base(context)
 		{

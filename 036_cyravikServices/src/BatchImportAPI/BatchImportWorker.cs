@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml;
-using cyravik.Contract.BatchImport;
 using cyravik.Contract.Common;
 using cyravik.Contract.Exceptions;
 using cyravik.Data.Dal;
@@ -775,11 +774,11 @@ namespace cyravik.Services.BatchImportAPI
 														}
 														switch ((int)sf)
 														{
-															case (int)dvStandardField.OBJECT_NAME:
+															case (int)dvStandardField.Object_Name:
 																isProfileDirty = isProfileDirty || o.Name != kvp.Value;
 																o.Name = value;
 																break;
-															case (int)dvStandardField.OBJECT_DESCRIPTION:
+															case (int)dvStandardField.Object_Description:
 																isProfileDirty = isProfileDirty || o.Description != kvp.Value;
 																o.Description = value;
 																// An empty imported description falls back to the
@@ -789,59 +788,59 @@ namespace cyravik.Services.BatchImportAPI
 																	o.Description = ot.Defaultdescription;
 																}
 																break;
-															case (int)dvStandardField.OBJECT_BARCODE:
+															case (int)dvStandardField.Object_Barcode:
 																isProfileDirty = isProfileDirty || o.Barcode != kvp.Value;
 																o.Barcode = kvp.Value;
 																break;
-															case (int)dvStandardField.OBJECT_DOCUMENTTYPE:
+															case (int)dvStandardField.Object_Documenttype:
 																isProfileDirty = isProfileDirty || o.Documenttype != kvp.Value;
 																o.Documenttype = kvp.Value;
 																break;
-															case (int)dvStandardField.OBJECT_EXTVOUCHERNUM:
+															case (int)dvStandardField.Object_Externalvouchernumber:
 																isProfileDirty = isProfileDirty || o.Externalvouchernumber != kvp.Value;
 																o.Externalvouchernumber = kvp.Value;
 																break;
-															case (int)dvStandardField.OBJECT_MAILBCC:
+															case (int)dvStandardField.Object_Mailbcc:
 																isProfileDirty = isProfileDirty || o.Mailbcc != kvp.Value;
 																o.Mailbcc = kvp.Value;
 																break;
-															case (int)dvStandardField.OBJECT_MAILCC:
+															case (int)dvStandardField.Object_Mailcc:
 																isProfileDirty = isProfileDirty || o.Mailcc != kvp.Value;
 																o.Mailcc = kvp.Value;
 																break;
-															case (int)dvStandardField.OBJECT_MAILFROM:
+															case (int)dvStandardField.Object_Mailfrom:
 																isProfileDirty = isProfileDirty || o.Mailfrom != kvp.Value;
 																o.Mailfrom = kvp.Value;
 																break;
-															case (int)dvStandardField.OBJECT_MAILMESSAGEID:
+															case (int)dvStandardField.Object_Mailmessageid:
 																isProfileDirty = isProfileDirty || o.Mailmessageid != kvp.Value;
 																o.Mailmessageid = kvp.Value;
 																break;
-															case (int)dvStandardField.OBJECT_MAILSUBJECT:
+															case (int)dvStandardField.Object_Mailsubject:
 																isProfileDirty = isProfileDirty || o.Mailsubject != kvp.Value;
 																o.Mailsubject = kvp.Value;
 																break;
-															case (int)dvStandardField.OBJECT_MAILTO:
+															case (int)dvStandardField.Object_Mailto:
 																isProfileDirty = isProfileDirty || o.Mailto != kvp.Value;
 																o.Mailto = kvp.Value;
 																break;
-															case (int)dvStandardField.OBJECT_TRANSACTIONKEY:
+															case (int)dvStandardField.Object_Transactionkey:
 																isProfileDirty = isProfileDirty || o.Transactionkey != kvp.Value;
 																o.Transactionkey = kvp.Value;
 																break;
-															case (int)dvStandardField.OBJECT_TRANSACTIONTYPE:
+															case (int)dvStandardField.Object_Transactiontype:
 																isProfileDirty = isProfileDirty || o.Transactiontype != kvp.Value;
 																o.Transactiontype = kvp.Value;
 																break;
-															case (int)dvStandardField.OBJECT_VOUCHERNUMBER:
+															case (int)dvStandardField.Object_Vouchernumber:
 																isProfileDirty = isProfileDirty || o.Vouchernumber != kvp.Value;
 																o.Vouchernumber = kvp.Value;
 																break;
-															case (int)dvStandardField.OBJECT_VOUCHERTYPE:
+															case (int)dvStandardField.Object_Vouchertype:
 																isProfileDirty = isProfileDirty || o.Vouchertype != kvp.Value;
 																o.Vouchertype = kvp.Value;
 																break;
-															case (int)dvStandardField.OBJECT_MAILSENDDATE:
+															case (int)dvStandardField.Object_Mailsenddate:
 																// An empty value clears the date. Any other value
 																// must parse, or the element fails.
 																if (string.IsNullOrEmpty(kvp.Value))
@@ -856,7 +855,7 @@ namespace cyravik.Services.BatchImportAPI
 																	o.Mailsenddate = dt;
 																}
 																break;
-															case (int)dvStandardField.OBJECT_VALIDFROM:
+															case (int)dvStandardField.Object_Validfrom:
 																if (string.IsNullOrEmpty(kvp.Value))
 																{
 																	isProfileDirty = isProfileDirty || o.Validfrom.HasValue;
@@ -869,7 +868,7 @@ namespace cyravik.Services.BatchImportAPI
 																	o.Validfrom = dt;
 																}
 																break;
-															case (int)dvStandardField.OBJECT_VALIDUNTIL:
+															case (int)dvStandardField.Object_Validuntil:
 																if (string.IsNullOrEmpty(kvp.Value))
 																{
 																	isProfileDirty = isProfileDirty || o.Validuntil.HasValue;
@@ -882,7 +881,7 @@ namespace cyravik.Services.BatchImportAPI
 																	o.Validuntil = dt;
 																}
 																break;
-															case (int)dvStandardField.OBJECT_VOUCHERDATE:
+															case (int)dvStandardField.Object_Voucherdate:
 																if (string.IsNullOrEmpty(kvp.Value))
 																{
 																	isProfileDirty = isProfileDirty || o.Voucherdate.HasValue;
@@ -895,7 +894,7 @@ namespace cyravik.Services.BatchImportAPI
 																	o.Voucherdate = dt;
 																}
 																break;
-															case (int)dvStandardField.OBJECT_DATECREATED:
+															case (int)dvStandardField.Object_DateCreated:
 																// Unlike the other dates, an empty creation date is
 																// not allowed: it reaches GetDateTimeFromString and
 																// fails the element.
@@ -903,7 +902,7 @@ namespace cyravik.Services.BatchImportAPI
 																isProfileDirty = isProfileDirty || o.Datecreated != dcr;
 																o.Datecreated = dcr;
 																break;
-															case (int)dvStandardField.OBJECT_DOCUMENTDATE:
+															case (int)dvStandardField.Object_Documentdate:
 																// An empty document date leaves the stored value
 																// unchanged instead of clearing it.
 																if (!string.IsNullOrEmpty(kvp.Value))
@@ -1838,7 +1837,7 @@ namespace cyravik.Services.BatchImportAPI
 					Userloginname = "SYSTEM",
 					IsAdmin = 1,
 					UiCulture = Thread.CurrentThread.CurrentUICulture.Name,
-					CurrentExecutionContext = cyravik.Data.Dal.ExecutionContext.BATCH_IMPORT,
+					CurrentExecutionContext = cyravik.Data.Dal.ExecutionContext.DvImportContext,
 					AllUserAndGroupIds = new List<int>(),
 				};
 			}
@@ -1852,7 +1851,7 @@ namespace cyravik.Services.BatchImportAPI
 					Userloginname = oUserCreated.Name,
 					IsAdmin = 1,
 					UiCulture = Thread.CurrentThread.CurrentUICulture.Name,
-					CurrentExecutionContext = cyravik.Data.Dal.ExecutionContext.BATCH_IMPORT,
+					CurrentExecutionContext = cyravik.Data.Dal.ExecutionContext.DvImportContext,
 					AllUserAndGroupIds = new List<int>(),
 				};
 			}

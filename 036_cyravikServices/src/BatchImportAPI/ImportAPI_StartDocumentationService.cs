@@ -8,13 +8,11 @@ namespace cyravik.Services.BatchImportAPI
     using System.Reflection;
     using System.Text;
     using ServiceStack;
-    using cyravik.Contract.Browsing;
     using cyravik.Contract.Common;
     using cyravik.Contract.Configuration.AutoProfiler;
     using cyravik.Contract.Documentation;
     using cyravik.Contract.Dto;
     using cyravik.Contract.Exceptions;
-    using cyravik.Contract.Fulltextsearch;
     using cyravik.Contract.Operations.Browsing;
     using cyravik.Contract.Operations.Documents;
     using cyravik.Contract.Operations.Import;
@@ -314,7 +312,7 @@ namespace cyravik.Services.BatchImportAPI
                     Userloginname = "SYSTEM",
                     IsAdmin = 1,
                     UiCulture = registeredSystem.Defaultculture,
-                    CurrentExecutionContext = ExecutionContext.CLI,
+                    CurrentExecutionContext = ExecutionContext.DvImportContext,
                     AllUserAndGroupIds = new List<int>()
                 };
             }
@@ -341,10 +339,10 @@ namespace cyravik.Services.BatchImportAPI
                 // fetch registered Systems to read account
                 Registeredsystems regSystem = session.Get<Registeredsystems>(systemReference);
 
-                if (regSystem != null && regSystem.Systemstatus != (int)SystemStatus.Disabled && regSystem.Systemstatus != (int)SystemStatus.InTransitionToDisable)
+                if (regSystem != null && regSystem.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled && regSystem.Systemstatus != (int)SystemStatus.InTransitionToDisable)
                 {
                     // create dummy
-                    userSession = new Usersessions { CurrentExecutionContext = ExecutionContext.CLI, UiCulture = "en-GB", Systemreference = systemReference, User = regSystem.Importgroup, Userloginname = "SYSTEM", Usergroup = regSystem.Importgroup, Usergroupname = "SYSTEM", IsImportAdmin = 1, IsAdmin = 1 };
+                    userSession = new Usersessions { CurrentExecutionContext = ExecutionContext.DvImportContext, UiCulture = "en-GB", Systemreference = systemReference, User = regSystem.Importgroup, Userloginname = "SYSTEM", Usergroup = regSystem.Importgroup, Usergroupname = "SYSTEM", IsImportAdmin = 1, IsAdmin = 1 };
                 }
                 else
                 {

@@ -2,11 +2,9 @@ namespace cyravik.Services.BatchImportAPI
 {
     using System.Data;
     using ServiceStack;
-    using cyravik.Contract.Browsing;
     using cyravik.Contract.Common;
     using cyravik.Contract.Dto;
     using cyravik.Contract.Exceptions;
-    using cyravik.Contract.Fulltextsearch;
     using cyravik.Contract.Operations.Import;
     using cyravik.Data.Dal;
     using cyravik.Services.Common;

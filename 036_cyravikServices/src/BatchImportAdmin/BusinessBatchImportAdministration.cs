@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using ObjectNotFoundException = cyravik.Contract.Exceptions.ObjectNotFoundException;
 
 
 
@@ -327,10 +328,10 @@ namespace cyravik.Services.BatchImportAdmin
                         {
                             switch (sortCondition.SortOrder)
                             {
-                                case dvSortOrder.Ascending:
+                                case dvSortOrder.Asc:
                                     originalCriteria.AddOrder(Order.Asc(StringEnum.GetStringValue(sortCondition.SortProperty)));
                                     break;
-                                case dvSortOrder.Descending:
+                                case dvSortOrder.Desc:
                                     originalCriteria.AddOrder(Order.Desc(StringEnum.GetStringValue(sortCondition.SortProperty)));
                                     break;
                             }

@@ -31,19 +31,19 @@ namespace cyravik.Services.BatchImportAdmin
             var setType = string.Empty;
             switch (request.BatchimportSetType)
             {
-                case dvBatchimportSetDownloadType.SourceFiles:
+                case dvBatchimportSetDownloadType.Original:
                     setType = "SourceFiles";
                     break;
 
-                case dvBatchimportSetDownloadType.AllErrorFiles:
+                case dvBatchimportSetDownloadType.AllErrors:
                     setType = "AllErrorFiles";
                     break;
 
-                case dvBatchimportSetDownloadType.AutoProfilerErrorFiles:
+                case dvBatchimportSetDownloadType.AutoprofilerErrors:
                     setType = "AutoProfilerErrorFiles";
                     break;
 
-                case dvBatchimportSetDownloadType.ImportErrorFiles:
+                case dvBatchimportSetDownloadType.ImportErrors:
                     setType = "ImportErrorFiles";
                     break;
             }
@@ -80,7 +80,7 @@ namespace cyravik.Services.BatchImportAdmin
                     Batchimportsessions sessionAutoProfiler = null;
 
                     // Sessions
-                    if (_request.BatchimportSetType != dvBatchimportSetDownloadType.SourceFiles || _request.IncludeLog)
+                    if (_request.BatchimportSetType != dvBatchimportSetDownloadType.Original || _request.IncludeLog)
                     {
                         UnitOfWorkHelpers.Run(_uow,
                                                _session =>
@@ -97,7 +97,7 @@ namespace cyravik.Services.BatchImportAdmin
                     }
 
                     // Source Files
-                    if (_request.BatchimportSetType == dvBatchimportSetDownloadType.SourceFiles)
+                    if (_request.BatchimportSetType == dvBatchimportSetDownloadType.Original)
                     {
                         bizList.Add(new BatchimportZip
                         {
@@ -110,7 +110,7 @@ namespace cyravik.Services.BatchImportAdmin
                     }
 
                     // Import Errors
-                    if (_request.BatchimportSetType == dvBatchimportSetDownloadType.ImportErrorFiles || _request.BatchimportSetType == dvBatchimportSetDownloadType.AllErrorFiles)
+                    if (_request.BatchimportSetType == dvBatchimportSetDownloadType.ImportErrors || _request.BatchimportSetType == dvBatchimportSetDownloadType.AllErrors)
                     {
                         // The list is null when sessions were not loaded. The error set branches
                         // test for that before using it.
@@ -132,7 +132,7 @@ namespace cyravik.Services.BatchImportAdmin
                     }
 
                     // AutoProfiler Errors
-                    if (_request.BatchimportSetType == dvBatchimportSetDownloadType.AutoProfilerErrorFiles || _request.BatchimportSetType == dvBatchimportSetDownloadType.AllErrorFiles)
+                    if (_request.BatchimportSetType == dvBatchimportSetDownloadType.AutoprofilerErrors || _request.BatchimportSetType == dvBatchimportSetDownloadType.AllErrors)
                     {
                         if (biSessionList != null)
                         {

@@ -155,19 +155,19 @@ namespace cyravik.Services.Browsing {
                  sortConditions = new List<dvSort>();
                  sortConditions.Add(new dvSort
                 {
-                    SortOrder = dvSortOrder.DESC,
-                    SortProperty = dvStandardField.ObjObjectid
+                    SortOrder = dvSortOrder.Desc,
+                    SortProperty = dvStandardField.Object_ID
                 });
             }
 
             // A final ObjectId tiebreaker makes the ORDER BY deterministic. Without it, rows with
             // equal sort keys could shift between pages, so paging could repeat or skip objects.
             // It is only appended when the caller has not already sorted by ObjectId.
-            if(sortConditions.Where(x=>x.SortProperty == dvStandardField.ObjObjectid).Count() == 0) {
+            if(sortConditions.Where(x=>x.SortProperty == dvStandardField.Object_ID).Count() == 0) {
                 sortConditions.Add(new dvSort
                 {
-                    SortOrder = dvSortOrder.ASC,
-                    SortProperty = dvStandardField.ObjObjectid
+                    SortOrder = dvSortOrder.Asc,
+                    SortProperty = dvStandardField.Object_ID
                 });
             }
             
@@ -194,7 +194,7 @@ namespace cyravik.Services.Browsing {
                     // node. A child beyond that page can never be matched by name.
                     list = GetList((new GetList()
                     {
-                        BrowseMode = dvBrowseMode.Normal,
+                        BrowseMode = dvBrowseMode.Default,
                         PageNumber = 0,
                         PageSize = 1000,
                         Root = root.Objectid,
@@ -247,7 +247,7 @@ namespace cyravik.Services.Browsing {
             // A positive root or plain Normal mode (with no other flags) yields containers of the
             // classes C, W, E and G. On the top level, the flag checks below only apply when the
             // mode is not exactly Normal.
-            if (request.Root > 0 || request.BrowseMode == dvBrowseMode.Normal) {
+            if (request.Root > 0 || request.BrowseMode == dvBrowseMode.Default) {
                 typeIds.AddRange(StaticObjects.AutoMapperInstance.Map<IList<Objecttypes>, List<int>>(Business.ObjectTypes.GetObjectTypesByTypeIdentifier("C")));
                 typeIds.AddRange(StaticObjects.AutoMapperInstance.Map<IList<Objecttypes>, List<int>>(Business.ObjectTypes.GetObjectTypesByTypeIdentifier("W")));
                 typeIds.AddRange(StaticObjects.AutoMapperInstance.Map<IList<Objecttypes>, List<int>>(Business.ObjectTypes.GetObjectTypesByTypeIdentifier("E")));
@@ -268,17 +268,17 @@ namespace cyravik.Services.Browsing {
             if (sortConditions == null || sortConditions.Count == 0) {
                 sortConditions = new List<dvSort>();
                 sortConditions.Add(new dvSort {
-                    SortOrder = dvSortOrder.ASC,
-                    SortProperty = dvStandardField.ObjName
+                    SortOrder = dvSortOrder.Asc,
+                    SortProperty = dvStandardField.Object_Name
                 });
             }
 
             // ObjectId is appended as a tiebreaker so that objects with equal names keep a stable
             // order across pages and repeated calls.
-            if (sortConditions.Where(x => x.SortProperty == dvStandardField.ObjObjectid).Count() == 0) {
+            if (sortConditions.Where(x => x.SortProperty == dvStandardField.Object_ID).Count() == 0) {
                 sortConditions.Add(new dvSort {
-                    SortOrder = dvSortOrder.ASC,
-                    SortProperty = dvStandardField.ObjObjectid
+                    SortOrder = dvSortOrder.Asc,
+                    SortProperty = dvStandardField.Object_ID
                 });
             }
 
@@ -311,7 +311,7 @@ namespace cyravik.Services.Browsing {
                 // The rule-based visibility filter and the rights calculation run only for API
                 // sessions. WinApp sessions get full rights further down, and other contexts keep
                 // whatever AccessRight the rows already carry.
-                if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.API) {
+                if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.UserContext) {
                     // AccessRights(1) is the required right for visibility. It corresponds to the
                     // "secright & 1 = 1" test that the rule appendix applies to direct user rows.
                     var reqRights = new AccessRights(1);
@@ -341,10 +341,10 @@ namespace cyravik.Services.Browsing {
                 // same order. Both must keep identical filters, or the reported total will not
                 // match the rows that can be paged through.
                 string sql = GetRootLevelCount_SqlString;
-                if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.API) {
+                if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.UserContext) {
                     sql = sql + GetRootLevel_RuleAppendix_SqlString;
                 }
-                if (browseMode.HasFlag(dvBrowseMode.OnlyApproved)) {
+                if (browseMode.HasFlag(dvBrowseMode.ApprovedOnly)) {
                     sql = sql + GetRootLevel_OnlyApprovedAppendix_SqlString;
                 }
                 // The system reference filter is applied only on the top level (root 0). Below the
@@ -360,7 +360,7 @@ namespace cyravik.Services.Browsing {
                 query.SetInt32("deleteFlag", browseMode.HasFlag(dvBrowseMode.ShowDeleted) ? 0 : 2);
                 query.SetParameterList("otlist", requestedTypes);
 
-                if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.API) {
+                if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.UserContext) {
                     query.SetParameterList("secrules", ruleIds);
                     query.SetParameterList("denyrules", denyIds);
                     query.SetParameterList("users", userIds);
@@ -388,7 +388,7 @@ namespace cyravik.Services.Browsing {
                 string sortString = string.Empty;
                 if (sortConditions!=null && sortConditions.Count>0) {
                     foreach (var gos in sortConditions) {
-                        if (gos.SortOrder != dvSortOrder.NONE) {
+                        if (gos.SortOrder != dvSortOrder.NoOrder) {
                             sortString += string.Format("{0} {1},", gos.SortProperty.GetStringValue(), gos.SortOrder.ToString().ToUpper());
                         }
                     }
@@ -396,10 +396,10 @@ namespace cyravik.Services.Browsing {
                 sortString = sortString.Trim(',');
 
                 sql = GetRootLevel_SqlString;
-                if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.API) {
+                if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.UserContext) {
                     sql = sql + GetRootLevel_RuleAppendix_SqlString;
                 }
-                if (browseMode.HasFlag(dvBrowseMode.OnlyApproved)) {
+                if (browseMode.HasFlag(dvBrowseMode.ApprovedOnly)) {
                     sql = sql + GetRootLevel_OnlyApprovedAppendix_SqlString;
                 }
                 if (root == 0) {
@@ -417,7 +417,7 @@ namespace cyravik.Services.Browsing {
                 query.SetInt32("root", root);
                 query.SetParameterList("otlist", requestedTypes);
 
-                if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.API) {
+                if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.UserContext) {
                     query.SetParameterList("secrules", ruleIds);
                     query.SetParameterList("denyrules", denyIds);
                     query.SetParameterList("users", userIds);
@@ -443,7 +443,7 @@ namespace cyravik.Services.Browsing {
 
                 #region // rights checking
 
-                if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.API) {
+                if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.UserContext) {
 
                     Dictionary<int, Objects> selectedObjectDict = new Dictionary<int, Objects>();
                     foreach (Objects element in resultList)
@@ -496,7 +496,7 @@ namespace cyravik.Services.Browsing {
                         }
                     }
                 }
-                else if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.WinApp) {
+                else if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.DvImportContext) {
                     // In the WinApp context every listed object receives full access rights, and
                     // no ACL lookup is made.
                     var allRights = (int)AccessRights.CreateFullAccessRights().AccessRight;
@@ -700,7 +700,7 @@ namespace cyravik.Services.Browsing {
             string fieldPrompt = isUser ? LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, "USER_NAME") : LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName);
 
             p = new dvObjectProperty {
-                FieldId = (int)dvStandardField.ObjName,
+                FieldId = (int)dvStandardField.Object_Name,
                 FieldName = fieldName,
                 FieldPrompt = fieldPrompt,
                 FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -752,7 +752,7 @@ namespace cyravik.Services.Browsing {
             fieldName = "OBJ_DESCRIPTION";
             fieldPrompt = isUser ? LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, "USER_FULLNAME") : LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName);
             p = new dvObjectProperty {
-                FieldId = (int)dvStandardField.ObjDescription,
+                FieldId = (int)dvStandardField.Object_Description,
                 FieldName = fieldName,
                 FieldPrompt = fieldPrompt,
                 FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -857,7 +857,7 @@ namespace cyravik.Services.Browsing {
 
             fieldName = "OBJ_OBJECTTYPE";
             p = new dvObjectProperty {
-                FieldId = (int)(dvStandardField.ObjObjecttype),
+                FieldId = (int)(dvStandardField.Object_Objecttype),
                 FieldName = fieldName,
                 FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                 FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -889,7 +889,7 @@ namespace cyravik.Services.Browsing {
             #endregion // OBJ_OBJECTTYPE
             fieldName = "OBJ_OBJECTTYPENAME";
             p = new dvObjectProperty {
-                FieldId = (int)(dvStandardField.ObjObjecttypename),
+                FieldId = (int)(dvStandardField.Object_ObjecttypeName),
                 FieldName = fieldName,
                 FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                 FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -927,7 +927,7 @@ namespace cyravik.Services.Browsing {
             int? oid = null;
             if (o.Objectid > 0) oid = o.Objectid;
             p = new dvObjectProperty {
-                FieldId = (int)(dvStandardField.ObjObjectid),
+                FieldId = (int)(dvStandardField.Object_ID),
                 FieldName = fieldName,
                 FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                 FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -974,7 +974,7 @@ namespace cyravik.Services.Browsing {
 
             fieldName = "OBJ_DATECREATED";
             p = new dvObjectProperty {
-                FieldId = (int)(dvStandardField.ObjDatecreated),
+                FieldId = (int)(dvStandardField.Object_DateCreated),
                 FieldName = fieldName,
                 FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                 FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1021,7 +1021,7 @@ namespace cyravik.Services.Browsing {
 
             fieldName = "OBJ_USERCREATED";
             p = new dvObjectProperty {
-                FieldId = (int)dvStandardField.ObjUsercreated,
+                FieldId = (int)dvStandardField.Object_UserCreated,
                 FieldName = fieldName,
                 FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                 FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1065,7 +1065,7 @@ namespace cyravik.Services.Browsing {
             #region PARENTOBJECT
             fieldName = "OBJ_PARENTOBJECT";
             p = new dvObjectProperty {
-                FieldId = (int)dvStandardField.ObjParentobject,
+                FieldId = (int)dvStandardField.Object_Parentobject,
                 FieldName = fieldName,
                 FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                 FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1094,7 +1094,7 @@ namespace cyravik.Services.Browsing {
 
             fieldName = "OBJ_DATEEDITED";
             p = new dvObjectProperty {
-                FieldId = (int)(dvStandardField.ObjDateedited),
+                FieldId = (int)(dvStandardField.Object_DateEdited),
                 FieldName = fieldName,
                 FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                 FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1137,7 +1137,7 @@ namespace cyravik.Services.Browsing {
 
             fieldName = "OBJ_USEREDITED";
             p = new dvObjectProperty {
-                FieldId = (int)dvStandardField.ObjUseredited,
+                FieldId = (int)dvStandardField.Object_UserEdited,
                 FieldName = fieldName,
                 FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                 FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1178,7 +1178,7 @@ namespace cyravik.Services.Browsing {
 
             fieldName = "OBJ_SUBELEMENTOF";
             p = new dvObjectProperty {
-                FieldId = (int)dvStandardField.ObjSubelementOf,
+                FieldId = (int)dvStandardField.Object_SubElementOf,
                 FieldName = fieldName,
                 FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                 FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1218,7 +1218,7 @@ namespace cyravik.Services.Browsing {
 
             fieldName = "OBJ_DELETEFLAG";
             p = new dvObjectProperty {
-                FieldId = (int)(dvStandardField.ObjDeleteflag),
+                FieldId = (int)(dvStandardField.Object_DeleteFlag),
                 FieldName = fieldName,
                 FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                 FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1266,7 +1266,7 @@ namespace cyravik.Services.Browsing {
                 #region OBJ_DELETEFLAGSETDATE
                 fieldName = "OBJ_DELETEFLAGSETDATE";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjDeleteflagsetdate),
+                    FieldId = (int)(dvStandardField.Object_DeleteFlagSetDate),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1291,7 +1291,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_DELETEFLAGSETBY";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjDeleteflagsetby),
+                    FieldId = (int)(dvStandardField.Object_DeleteFlagSetBy),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1326,7 +1326,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_DELETEREASON";
                 p = new dvObjectProperty {
-                    FieldId = (int)dvStandardField.ObjDeletereason,
+                    FieldId = (int)dvStandardField.Object_DeleteReason,
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1371,7 +1371,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_STATUS";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjStatus),
+                    FieldId = (int)(dvStandardField.Object_Status),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1398,7 +1398,7 @@ namespace cyravik.Services.Browsing {
                 #region OBJ_APPROVALSTATUSCODE
                 fieldName = "OBJ_APPROVALSTATUSCODE";
                 p = new dvObjectProperty {
-                    FieldId = (int)dvStandardField.ObjApprovalstatuscode,
+                    FieldId = (int)dvStandardField.Object_Approvalstatuscode,
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1440,7 +1440,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_MAILFROM";
                 p = new dvObjectProperty {
-                    FieldId = (int)dvStandardField.ObjMailfrom,
+                    FieldId = (int)dvStandardField.Object_Mailfrom,
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1482,7 +1482,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_MAILTO";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjMailto),
+                    FieldId = (int)(dvStandardField.Object_Mailto),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1524,7 +1524,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_MAILCC";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjMailcc),
+                    FieldId = (int)(dvStandardField.Object_Mailcc),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1566,7 +1566,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_MAILSENDDATE";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjMailsenddate),
+                    FieldId = (int)(dvStandardField.Object_Mailsenddate),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1608,7 +1608,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_MAILSUBJECT";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjMailsubject),
+                    FieldId = (int)(dvStandardField.Object_Mailsubject),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1650,7 +1650,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_BARCODE";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjBarcode),
+                    FieldId = (int)(dvStandardField.Object_Barcode),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1692,7 +1692,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_DOCUMENTTYPE";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjDocumenttype),
+                    FieldId = (int)(dvStandardField.Object_Documenttype),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1734,7 +1734,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_EXTERNALVOUCHERNUMBER";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjExternalvouchernumber),
+                    FieldId = (int)(dvStandardField.Object_Externalvouchernumber),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1776,7 +1776,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_DOCUMENTDATE";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjDocumentdate),
+                    FieldId = (int)(dvStandardField.Object_Documentdate),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1816,7 +1816,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_VOUCHERNUMBER";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjVouchernumber),
+                    FieldId = (int)(dvStandardField.Object_Vouchernumber),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1858,7 +1858,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_VOUCHERTYPE";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjVouchertype),
+                    FieldId = (int)(dvStandardField.Object_Vouchertype),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1900,7 +1900,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_VOUCHERDATE";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjVoucherdate),
+                    FieldId = (int)(dvStandardField.Object_Voucherdate),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1942,7 +1942,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_TRANSACTIONKEY";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjTransactionkey),
+                    FieldId = (int)(dvStandardField.Object_Transactionkey),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -1984,7 +1984,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_TRANSACTIONTYPE";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjTransactiontype),
+                    FieldId = (int)(dvStandardField.Object_Transactiontype),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -2026,7 +2026,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_VALIDFROM";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjValidfrom),
+                    FieldId = (int)(dvStandardField.Object_Validfrom),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -2068,7 +2068,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_VALIDUNTIL";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjValiduntil),
+                    FieldId = (int)(dvStandardField.Object_Validuntil),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -2110,7 +2110,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_FILESIZE";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjFilesize),
+                    FieldId = (int)(dvStandardField.Object_Filesize),
                     FieldName = fieldName,
                     FieldType = "N",
                     FieldValueNumeric = o.Filesize,
@@ -2133,7 +2133,7 @@ namespace cyravik.Services.Browsing {
 
                 fieldName = "OBJ_FILEEXTENSION";
                 p = new dvObjectProperty {
-                    FieldId = (int)(dvStandardField.ObjFileextension),
+                    FieldId = (int)(dvStandardField.Object_Fileextension),
                     FieldName = fieldName,
                     FieldPrompt = LocalizedMessageHelper.GetFixedFieldPrompt(this.ActiveUserSession, fieldName),
                     FieldDescription = LocalizedMessageHelper.GetFixedFieldHelpText(this.ActiveUserSession, fieldName),
@@ -2189,7 +2189,7 @@ namespace cyravik.Services.Browsing {
                         // When editing, a caller with entry edit rights keeps the fixed object id
                         // field exactly as built above, and no definition settings are applied to
                         // it.
-                        if(rights.EditObjectEntry && p.FieldId == (int)dvStandardField.ObjObjectid && result.Contains(p)) {
+                        if(rights.EditObjectEntry && p.FieldId == (int)dvStandardField.Object_ID && result.Contains(p)) {
                             continue;
                         } else {
                             var skipCondition = true;
@@ -2371,7 +2371,7 @@ namespace cyravik.Services.Browsing {
                     }
 
                     if (p.FieldName == "AuthenticationConfigurationId") {
-                        p.FieldLookupType = dvFieldLookupType.AuthModuleConfigurationList;
+                        p.FieldLookupType = dvFieldLookupType.AuthenticationConfigurationList;
                     }
 
                     switch (def.Fieldtype.Fieldtypeid) {
@@ -2385,7 +2385,7 @@ namespace cyravik.Services.Browsing {
                             // default. Existing objects read the stored extension value.
                             if (requestPurpose == GetObjectProperties.RequestPurpose.NewObject || requestPurpose == GetObjectProperties.RequestPurpose.ChangeType) {
 
-                                if (!String.IsNullOrEmpty(def.Autocalcexpression) && ((Objecttypedefinition.AutoCalcMode)def.Autocalc).HasFlag(Objecttypedefinition.AutoCalcMode.ObjectCreation)) {
+                                if (!String.IsNullOrEmpty(def.Autocalcexpression) && ((Objecttypedefinition.AutoCalcMode)def.Autocalc).HasFlag(Objecttypedefinition.AutoCalcMode.AutoCalcForNew)) {
                                     p.FieldValueString = autoCalcProcessor.AutoCalcFieldValue(def) as String;
                                 } else if (!String.IsNullOrEmpty(def.Defaultvalue)) {
                                     var objectSpecificDefaultValue = Business.DefaultValueProcessor.ProcessDefaultValue(def.Defaultvalue);
@@ -2406,7 +2406,7 @@ namespace cyravik.Services.Browsing {
                             if (requestPurpose == GetObjectProperties.RequestPurpose.NewObject || requestPurpose == GetObjectProperties.RequestPurpose.ChangeType) {
                                 int? pval = default(int?);
                                 try {
-                                    if (!String.IsNullOrEmpty(def.Autocalcexpression) && ((Objecttypedefinition.AutoCalcMode)def.Autocalc).HasFlag(Objecttypedefinition.AutoCalcMode.ObjectCreation)) {
+                                    if (!String.IsNullOrEmpty(def.Autocalcexpression) && ((Objecttypedefinition.AutoCalcMode)def.Autocalc).HasFlag(Objecttypedefinition.AutoCalcMode.AutoCalcForNew)) {
                                         var r = autoCalcProcessor.AutoCalcFieldValue(def);
                                         if (r != null)
                                             pval = (int) r;
@@ -2433,7 +2433,7 @@ namespace cyravik.Services.Browsing {
                             if (requestPurpose == GetObjectProperties.RequestPurpose.NewObject || requestPurpose == GetObjectProperties.RequestPurpose.ChangeType) {
                                 DateTime? pval = default(DateTime?);
                                 try {
-                                    if (!String.IsNullOrEmpty(def.Autocalcexpression) && ((Objecttypedefinition.AutoCalcMode)def.Autocalc).HasFlag(Objecttypedefinition.AutoCalcMode.ObjectCreation)) {
+                                    if (!String.IsNullOrEmpty(def.Autocalcexpression) && ((Objecttypedefinition.AutoCalcMode)def.Autocalc).HasFlag(Objecttypedefinition.AutoCalcMode.AutoCalcForNew)) {
                                         var r = autoCalcProcessor.AutoCalcFieldValue(def);
                                         if (r != null)
                                             pval = (DateTime)r;
@@ -2458,7 +2458,7 @@ namespace cyravik.Services.Browsing {
                             if (requestPurpose == GetObjectProperties.RequestPurpose.NewObject || requestPurpose == GetObjectProperties.RequestPurpose.ChangeType) {
                                 double? pval = default(double?);
                                 try {
-                                    if (!String.IsNullOrEmpty(def.Autocalcexpression) && ((Objecttypedefinition.AutoCalcMode)def.Autocalc).HasFlag(Objecttypedefinition.AutoCalcMode.ObjectCreation)) {
+                                    if (!String.IsNullOrEmpty(def.Autocalcexpression) && ((Objecttypedefinition.AutoCalcMode)def.Autocalc).HasFlag(Objecttypedefinition.AutoCalcMode.AutoCalcForNew)) {
                                         var r = autoCalcProcessor.AutoCalcFieldValue(def);
                                         if (r != null)
                                             pval = (double)r;
@@ -2482,7 +2482,7 @@ namespace cyravik.Services.Browsing {
                             if (requestPurpose == GetObjectProperties.RequestPurpose.NewObject || requestPurpose == GetObjectProperties.RequestPurpose.ChangeType) {
                                 bool? pval = default(bool?);
                                 try {
-                                    if (!String.IsNullOrEmpty(def.Autocalcexpression) && ((Objecttypedefinition.AutoCalcMode)def.Autocalc).HasFlag(Objecttypedefinition.AutoCalcMode.ObjectCreation)) {
+                                    if (!String.IsNullOrEmpty(def.Autocalcexpression) && ((Objecttypedefinition.AutoCalcMode)def.Autocalc).HasFlag(Objecttypedefinition.AutoCalcMode.AutoCalcForNew)) {
                                         var r = autoCalcProcessor.AutoCalcFieldValue(def);
                                         if (r != null) pval = (bool)r;
                                     } else if (!String.IsNullOrEmpty(def.Defaultvalue)) {
@@ -2503,7 +2503,7 @@ namespace cyravik.Services.Browsing {
                         case (int)dvFieldtype.Text:
                             p.FieldType = "T";
                             if (requestPurpose == GetObjectProperties.RequestPurpose.NewObject || requestPurpose == GetObjectProperties.RequestPurpose.ChangeType) {
-                                if (!String.IsNullOrEmpty(def.Autocalcexpression) && ((Objecttypedefinition.AutoCalcMode)def.Autocalc).HasFlag(Objecttypedefinition.AutoCalcMode.ObjectCreation)) {
+                                if (!String.IsNullOrEmpty(def.Autocalcexpression) && ((Objecttypedefinition.AutoCalcMode)def.Autocalc).HasFlag(Objecttypedefinition.AutoCalcMode.AutoCalcForNew)) {
                                     p.FieldValueString = autoCalcProcessor.AutoCalcFieldValue(def) as String;
                                 } else if (!String.IsNullOrEmpty(def.Defaultvalue)) {
                                     var objectSpecificDefaultValue = Business.DefaultValueProcessor.ProcessDefaultValue(def.Defaultvalue);
@@ -2584,7 +2584,7 @@ namespace cyravik.Services.Browsing {
             }
 
             /*** Find objecttypeId ***/
-            pList = objectPropertyList.Where(oProp => oProp.FieldId == (int)(dvStandardField.ObjObjecttype) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjObjecttype.GetStringValue()));
+            pList = objectPropertyList.Where(oProp => oProp.FieldId == (int)(dvStandardField.Object_Objecttype) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Objecttype.GetStringValue()));
             if (pList != null && pList.Count() == 1) { // objecttype hat to be uniquely defined
                 dvObjectProperty p = pList.First();
                 objecttypeId = (p.FieldValueNumeric != null) ? (int)p.FieldValueNumeric.Value : 0;
@@ -2593,7 +2593,7 @@ namespace cyravik.Services.Browsing {
             Objecttypes ot = Business.ObjectTypes.GetObjectType(objecttypeId);
             IList<Objecttypedefinition> definitions = Business.ObjecttypeDefinition.GetObjectTypeDefinitionForType(objecttypeId, true);
             /*** Find objectId ***/
-            pList = objectPropertyList.Where(oProp => oProp.FieldId == (int)(dvStandardField.ObjObjectid) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjObjectid.GetStringValue()));
+            pList = objectPropertyList.Where(oProp => oProp.FieldId == (int)(dvStandardField.Object_ID) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_ID.GetStringValue()));
 
             // An object might already exist...
             if (pList != null && pList.Count() == 1) { // OBJ_OBJECTID has to be uniquely defined
@@ -2651,59 +2651,59 @@ namespace cyravik.Services.Browsing {
             foreach (dvObjectProperty oProp in objectPropertyList) {
                 // Skip objecttype and objecttypeId 
                 // because they were already evaluated ...
-                if (oProp.FieldId == (int)(dvStandardField.ObjObjectid) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjObjectid.GetStringValue()))
+                if (oProp.FieldId == (int)(dvStandardField.Object_ID) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_ID.GetStringValue()))
                     continue;
 
                 // always take objectID as parameter if there is any of this information
                 // objectType MUST be the same as the objectID tagert type, otherwise the
                 // method will throw an InvalidOperationException
                 if (oProp.FieldId != default(int) || !String.IsNullOrEmpty(oProp.FieldName)) {
-                    if (oProp.FieldId == (int)(dvStandardField.ObjName) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjName.GetStringValue())) {
+                    if (oProp.FieldId == (int)(dvStandardField.Object_Name) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Name.GetStringValue())) {
                         o.Name = oProp.FieldValueString;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjDescription) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjDescription.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Description) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Description.GetStringValue())) {
                         o.Description = oProp.FieldValueString;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjBarcode) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjBarcode.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Barcode) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Barcode.GetStringValue())) {
                         o.Barcode = oProp.FieldValueString;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjDocumenttype) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjDocumenttype.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Documenttype) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Documenttype.GetStringValue())) {
                         o.Documenttype = oProp.FieldValueString;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjExternalvouchernumber) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjExternalvouchernumber.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Externalvouchernumber) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Externalvouchernumber.GetStringValue())) {
                         o.Externalvouchernumber = oProp.FieldValueString;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjMailbcc) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjMailbcc.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Mailbcc) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Mailbcc.GetStringValue())) {
                         o.Mailbcc = oProp.FieldValueString;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjMailcc) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjMailcc.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Mailcc) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Mailcc.GetStringValue())) {
                         o.Mailcc = oProp.FieldValueString;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjMailfrom) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjMailfrom.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Mailfrom) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Mailfrom.GetStringValue())) {
                         o.Mailfrom = oProp.FieldValueString;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjMailmessageid) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjMailmessageid.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Mailmessageid) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Mailmessageid.GetStringValue())) {
                         o.Mailmessageid = oProp.FieldValueString;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjMailsubject) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjMailsubject.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Mailsubject) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Mailsubject.GetStringValue())) {
                         o.Mailsubject = oProp.FieldValueString;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjMailto) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjMailto.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Mailto) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Mailto.GetStringValue())) {
                         o.Mailto = oProp.FieldValueString;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjTransactionkey) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjTransactionkey.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Transactionkey) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Transactionkey.GetStringValue())) {
                         o.Transactionkey = oProp.FieldValueString;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjTransactiontype) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjTransactiontype.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Transactiontype) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Transactiontype.GetStringValue())) {
                         o.Transactiontype = oProp.FieldValueString;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjVouchernumber) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjVouchernumber.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Vouchernumber) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Vouchernumber.GetStringValue())) {
                         o.Vouchernumber = oProp.FieldValueString;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjVouchertype) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjVouchertype.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Vouchertype) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Vouchertype.GetStringValue())) {
                         o.Vouchertype = oProp.FieldValueString;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjDatecreated) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjDatecreated.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_DateCreated) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_DateCreated.GetStringValue())) {
                         // A null creation date keeps the existing value, which for new objects is
                         // the current time. Mail and validity dates, by contrast, accept null and
                         // clear the field.
                         o.Datecreated = (oProp.FieldValueDateTime != null) ? oProp.FieldValueDateTime.Value : o.Datecreated;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjDocumentdate) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjDocumentdate.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Documentdate) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Documentdate.GetStringValue())) {
                         o.Documentdate = (oProp.FieldValueDateTime != null) ? (Nullable<DateTime>)oProp.FieldValueDateTime.Value : o.Documentdate;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjMailsenddate) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjMailsenddate.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Mailsenddate) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Mailsenddate.GetStringValue())) {
                         o.Mailsenddate = oProp.FieldValueDateTime;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjValidfrom) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjValidfrom.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Validfrom) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Validfrom.GetStringValue())) {
                         o.Validfrom = oProp.FieldValueDateTime;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjValiduntil) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjValiduntil.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Validuntil) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Validuntil.GetStringValue())) {
                         o.Validuntil = oProp.FieldValueDateTime;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjVoucherdate) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjVoucherdate.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Voucherdate) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Voucherdate.GetStringValue())) {
                         o.Voucherdate = oProp.FieldValueDateTime;
-                    } else if (oProp.FieldId == (int)(dvStandardField.ObjParentobject) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjParentobject.GetStringValue())) {
+                    } else if (oProp.FieldId == (int)(dvStandardField.Object_Parentobject) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Parentobject.GetStringValue())) {
                         if (oProp.FieldValueNumeric.HasValue) {
                             o.Parentobject = oProp.FieldValueNumeric.Value;
                         }
@@ -2902,10 +2902,10 @@ namespace cyravik.Services.Browsing {
 
         internal void AddCoreDataForChangeType(IList<dvObjectProperty> objectPropertyList, Objects objectToSave) {
             foreach (dvObjectProperty oProp in objectPropertyList) {
-                if (oProp.FieldId == (int)(dvStandardField.ObjObjectid) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjObjectid.GetStringValue())) {
+                if (oProp.FieldId == (int)(dvStandardField.Object_ID) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_ID.GetStringValue())) {
                     // The cast from a nullable value throws if the property holds no number.
                     objectToSave.Objectid = (Int32)oProp.FieldValueNumeric;
-                } else if (oProp.FieldId == (int)(dvStandardField.ObjObjecttype) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.ObjObjecttype.GetStringValue())) {
+                } else if (oProp.FieldId == (int)(dvStandardField.Object_Objecttype) || oProp.FieldName.EqualsIgnoreCase(dvStandardField.Object_Objecttype.GetStringValue())) {
                     objectToSave.Objecttype = (Int32)oProp.FieldValueNumeric;
                 }
             }
@@ -2946,7 +2946,7 @@ namespace cyravik.Services.Browsing {
         internal void GeneratePropertyListForChangeTypeOperation(IList<dvObjectProperty> oldPropertyList, IList<dvObjectProperty> changeTypePropertyList) {
             // Type-change lists take the old values only where the new list has none. The object
             // type and type name are never taken from the old list.
-            MergePropertyList(changeTypePropertyList, oldPropertyList, new List<int> { (int)dvStandardField.ObjObjecttype, (int)dvStandardField.ObjObjecttypename }, true);
+            MergePropertyList(changeTypePropertyList, oldPropertyList, new List<int> { (int)dvStandardField.Object_Objecttype, (int)dvStandardField.Object_ObjecttypeName }, true);
         }
 
         internal Dictionary<string, string> GetKeyFieldsDictionaryForObject(Objects o, List<string> keyFields) {

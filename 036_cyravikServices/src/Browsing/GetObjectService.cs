@@ -6,7 +6,6 @@ using cyravik.Contract.Operations.Browsing;
 using cyravik.Services.Common;
 using NHibernate;
 using cyravik.Data.Dal;
-using cyravik.Services.Authentication;
 using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 

@@ -10,7 +10,6 @@ namespace cyravik.Services.CloudServiceGatewayPlugin
     using cyravik.Services.RequestFilters;
 
     using ServiceStack;
-    using ServiceStack.OrmLite;
 
     /// <summary>
     /// Non-administrators are rejected by this filter before Get or Post runs.

@@ -6,7 +6,6 @@ using cyravik.Data.Dal;
 using cyravik.Services.Common;
 using System;
 using cyravik.Contract.Exceptions;
-using cyravik.Contract.Enums;
 using cyravik.Services.Helper;
 using NHibernate;
 using cyravik.Services.MyWorkspaceFunctions;
@@ -297,7 +296,7 @@ namespace cyravik.Services.Common
                 // With no sort conditions given, results are sorted newest first by last change
                 // date, and the caller's list is changed in place.
                 if (sortConditions == null) sortConditions = new List<dvSort>();
-                sortConditions.Add(new dvSort() { SortOrder = dvSortOrder.Descending, SortProperty = dvStandardField.StandardFieldLastChangeDate });
+                sortConditions.Add(new dvSort() { SortOrder = dvSortOrder.Desc, SortProperty = dvStandardField.StandardFieldLastChangeDate });
             }
             result = SortHelper.SortObjectsList(result, sortConditions);
 

@@ -30,7 +30,7 @@ namespace cyravik.Services.Common
                     x.IsolationLevel = System.Data.IsolationLevel.ReadUncommitted;
                 });
             }
-            else if (StaticObjects.CurrentSettings.CurrentBaseSettings.ConnectionDatabaseEngine == cyravik.AdminContract.Common.dvDatabaseEngine.POSTGREQL)
+            else if (StaticObjects.CurrentSettings.CurrentBaseSettings.ConnectionDatabaseEngine == cyravik.AdminContract.Common.dvDatabaseEngine.PostgreSQL)
             {
                 cfg.DataBaseIntegration(x =>
                 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 namespace cyravik.Services.Common
 {
-    public class MappingHelper
+    public partial class MappingHelper
     {
         public static void CreateMappings()
         {

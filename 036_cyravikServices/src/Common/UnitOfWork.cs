@@ -1,5 +1,4 @@
 using cyravik.Contract.Exceptions;
-using cyravik.Contract.Exceptions.Resources;
 using cyravik.Data.Dal;
 using log4net;
 using NHibernate;

@@ -6,7 +6,6 @@ using ServiceStack;
 using log4net;
 using System;
 using cyravik.AdminContract.Operations;
-using cyravik.Security.Crypto;
 using cyravik.Contract.Dto;
 using cyravik.Data.Dal;
 using System.Globalization;

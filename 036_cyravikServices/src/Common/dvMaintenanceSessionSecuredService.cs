@@ -1,4 +1,3 @@
-using BounceMailParser.Configuration;
 using cyravik.AdminContract.Operations.Maintenance;
 using cyravik.Contract.Dto;
 using cyravik.Data.Dal;

@@ -72,7 +72,7 @@ namespace cyravik.Services.Configuration
 			}
 			catch
 			{
-				_log.DebugFormat("Trying to retrieve configuration value from dwadmin.configuration - value not found. Application={0} / Section={1} / Key={2}", application, section, key);
+				aku.DebugFormat("Trying to retrieve configuration value from dwadmin.configuration - value not found. Application={0} / Section={1} / Key={2}", application, section, key);
 			}
 
 			return result;
@@ -200,7 +200,7 @@ namespace cyravik.Services.Configuration
 			ISQLQuery query = base.Session.CreateSQLQuery("update dwadmin.objects set updateabspath=1");
 			query.SetTimeout(600);
 			updatedObject = query.ExecuteUpdate();
-			_log.InfoFormat("Setting updateabspath=1 for {0} objects.", updatedObject);
+			aku.InfoFormat("Setting updateabspath=1 for {0} objects.", updatedObject);
 			return updatedObject;
 		}
 

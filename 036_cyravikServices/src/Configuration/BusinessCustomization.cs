@@ -467,7 +467,7 @@ namespace cyravik.Services.Configuration
                 #region Initialize AccessRights
                 // A SYSTEM session is built per registered system. It carries that system's import
                 // group and culture, which are used for localized error messages.
-                _activeUserSession = new Usersessions() { Systemreference = regSystem.Systemreferenceid, User = regSystem.Importgroup, Usergroup = regSystem.Importgroup, Userloginname = "SYSTEM", IsAdmin = 1, UiCulture = regSystem.Defaultculture, CurrentExecutionContext = ExecutionContext.SystemContext, AllUserAndGroupIds = new List<int>() };
+                _activeUserSession = new Usersessions() { Systemreference = regSystem.Systemreferenceid, User = regSystem.Importgroup, Usergroup = regSystem.Importgroup, Userloginname = "SYSTEM", IsAdmin = 1, UiCulture = regSystem.Defaultculture, CurrentExecutionContext = ExecutionContext.DvImportContext, AllUserAndGroupIds = new List<int>() };
                 // These collections are rebuilt on every pass, so the exported assignments are
                 // those collected in the last pass. The queries use the whole system reference
                 // list each time.

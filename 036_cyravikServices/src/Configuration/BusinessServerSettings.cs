@@ -1,7 +1,6 @@
 using cyravik.Contract.Common;
 using cyravik.Contract.Exceptions;
 using cyravik.Data.Dal;
-using cyravik.Data.Helpers;
 using cyravik.Services.Common;
 using cyravik.Services.Helper;
 using NHibernate;
@@ -105,14 +104,14 @@ namespace cyravik.Services.Configuration
                     }
                     catch (Exception)
                     {
-                        Log.ErrorFormat("System: {0} | Illegal CyravikSecuredContentBaseConfiguration settings found or no master public key specified!", ActiveUserSession.Systemreference);
+                        aku.ErrorFormat("System: {0} | Illegal CyravikSecuredContentBaseConfiguration settings found or no master public key specified!", ActiveUserSession.Systemreference);
 
                         var message = LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetServerSetting", "SetServerSetting_NoMetadataException");
                         throw new InsufficientAccessRightsException(ActiveUserSession.Userloginname, message);
                     }
                     if (masterKeyConfig == null || string.IsNullOrEmpty(masterKeyConfig.MasterPublicKeyPem))
                     {
-                        Log.ErrorFormat("System: {0} | Illegal CyravikSecuredContentBaseConfiguration settings found or no master public key specified!", ActiveUserSession.Systemreference);
+                        aku.ErrorFormat("System: {0} | Illegal CyravikSecuredContentBaseConfiguration settings found or no master public key specified!", ActiveUserSession.Systemreference);
 
                         var message = LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetServerSetting", "SetServerSetting_NoMetadataException");
                         throw new InsufficientAccessRightsException(ActiveUserSession.Userloginname, message);

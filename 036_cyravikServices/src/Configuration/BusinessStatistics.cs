@@ -43,7 +43,7 @@ namespace cyravik.Services.Configuration
         internal int GetActiveUserSessionsCount(int systemReference)
         {
             var criteria = Session.CreateCriteria<Usersessions>()
-                .Add(Restrictions.Eq("Sessionstate", (int)SESSIONSTATE.ACTIVE))
+                .Add(Restrictions.Eq("Sessionstate", (int)cyravik.Contract.Common.dvSessionState.Connected))
                 .SetProjection(Projections.Count(Projections.Id()));
 
             if (systemReference > 0)
@@ -57,7 +57,7 @@ namespace cyravik.Services.Configuration
         internal int GetActiveWorkflowUserSessionsCount(int systemReference)
         {
             var criteria = Session.CreateCriteria<Usersessions>()
-                .Add(Restrictions.Eq("Sessionstate", (int)SESSIONSTATE.ACTIVE))
+                .Add(Restrictions.Eq("Sessionstate", (int)cyravik.Contract.Common.dvSessionState.Connected))
                 .Add(Restrictions.Eq("Workflowuserstatus", (int)WORKFLOW_USER_STATUS.ACTIVE))
                 .SetProjection(Projections.Count(Projections.Id()));
 

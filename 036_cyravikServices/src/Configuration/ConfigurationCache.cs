@@ -39,13 +39,13 @@ namespace cyravik.Services.Configuration
                     // Only designer templates are deserialized from the stored JSON and put in the
                     // cache. Internal templates come from resources on every cache miss and are
                     // never cached.
-                    if (workflowModelData.Workflowmodeltype == (int)WORKFLOWMODELTYPE.WORKFLOWDESIGNER)
+                    if (workflowModelData.Workflowmodeltype == (int)cyravik.Contract.WorkflowModel.dvWorkflowModelType.UserDefinedWorkflow)
                     {
                         templateDeserialized = workflowModelData.Workflowdefinition.FromJson<WorkflowTemplate>();
 
                         CacheHelper.Set(cacheKey, templateDeserialized, ConstValues.WorkflowModelCachePolicy, "CACHEREGION_WORKFLOW");
                     }
-                    else if (workflowModelData.Workflowmodeltype == (int)WORKFLOWMODELTYPE.INTERN_WORKFLOW)
+                    else if (workflowModelData.Workflowmodeltype == (int)cyravik.Contract.WorkflowModel.dvWorkflowModelType.SystemDefinedWorkflow)
                     {
 
                         // The GUID is compared as upper-case text, so the case labels must stay

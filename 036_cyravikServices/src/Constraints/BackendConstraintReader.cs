@@ -2,7 +2,6 @@ using cyravik.AdminContract.Common;
 using cyravik.Contract.Common;
 using cyravik.Contract.Exceptions;
 using cyravik.Data.Dal;
-using cyravik.Data.Licensing;
 using cyravik.Services.Common;
 using cyravik.Services.Helper;
 using NHibernate;
@@ -108,7 +107,7 @@ namespace cyravik.Services.Constraints
                     case "=":
                     case ">=":
                     case ">":
-                        field = (int)dvStandardField.DatabaseObjectid;
+                        field = (int)dvStandardField.Object_ID;
                         constrOperator = ">";
                         constrItemValue = "0";
                         break;
@@ -116,7 +115,7 @@ namespace cyravik.Services.Constraints
                     case "!=":
                     case "<=":
                     case "<":
-                        field = (int)dvStandardField.DatabaseObjectid;
+                        field = (int)dvStandardField.Object_ID;
                         constrOperator = "<";
                         constrItemValue = "0";
                         break;
@@ -165,97 +164,97 @@ namespace cyravik.Services.Constraints
 
                     switch (standardField)
                     {
-                        case dvStandardField.DatabaseObjectid:
+                        case dvStandardField.Object_ID:
                             whereClause = GetCriterionForInternalField_Int("obj.Objectid", constrOperator, value);
                             break;
-                        case dvStandardField.Name:
+                        case dvStandardField.Object_Name:
                             whereClause = GetCriterionForInternalField_String("obj.Name", constrOperator, value, jokerValue);
                             break;
-                        case dvStandardField.Description:
+                        case dvStandardField.Object_Description:
                             whereClause = GetCriterionForInternalField_String("obj.Description", constrOperator, value, jokerValue);
                             break;
-                        case dvStandardField.Datecreated:
+                        case dvStandardField.Object_DateCreated:
                             whereClause = GetCriterionForInternalField_DateTime("obj.Datecreated", constrOperator, value);
                             break;
-                        case dvStandardField.Usercreated:
+                        case dvStandardField.Object_UserCreated:
                             whereClause = GetCriterionForInternalField_Int("obj.Usercreated", constrOperator, value);
                             break;
-                        case dvStandardField.Dateedited:
+                        case dvStandardField.Object_DateEdited:
                             whereClause = GetCriterionForInternalField_DateTime("obj.Dateedited", constrOperator, value);
                             break;
-                        case dvStandardField.Useredited:
+                        case dvStandardField.Object_UserEdited:
                             whereClause = GetCriterionForInternalField_Int("obj.Useredited", constrOperator, value);
                             break;
-                        case dvStandardField.Deleteflag:
+                        case dvStandardField.Object_DeleteFlag:
                             whereClause = GetCriterionForInternalField_Int("obj.Deleteflag", constrOperator, value);
                             break;
-                        case dvStandardField.Status:
+                        case dvStandardField.Object_Status:
                             whereClause = GetCriterionForInternalField_Int("obj.Status", constrOperator, value);
                             break;
-                        case dvStandardField.Checkoutuser:
+                        case dvStandardField.Object_CheckOutUser:
                             whereClause = GetCriterionForInternalField_Int("obj.Checkoutuser", constrOperator, value);
                             break;
-                        case dvStandardField.Checkoutlocation:
+                        case dvStandardField.Object_CheckOutLocation:
                             whereClause = GetCriterionForInternalField_String("obj.Checkoutlocation", constrOperator, value, jokerValue);
                             break;
-                        case dvStandardField.Barcode:
+                        case dvStandardField.Object_Barcode:
                             whereClause = GetCriterionForInternalField_String("obj.Barcode", constrOperator, value, jokerValue);
                             break;
-                        case dvStandardField.Doctype:
+                        case dvStandardField.Object_Documenttype:
                             whereClause = GetCriterionForInternalField_String("obj.Documenttype", constrOperator, value, jokerValue);
                             break;
-                        case dvStandardField.Docdate:
+                        case dvStandardField.Object_Documentdate:
                             whereClause = GetCriterionForInternalField_DateTime("obj.Documentdate", constrOperator, value);
                             break;
-                        case dvStandardField.Voucherdate:
+                        case dvStandardField.Object_Voucherdate:
                             whereClause = GetCriterionForInternalField_DateTime("obj.Voucherdate", constrOperator, value);
                             break;
-                        case dvStandardField.Vouchertype:
+                        case dvStandardField.Object_Vouchertype:
                             whereClause = GetCriterionForInternalField_String("obj.Vouchertype", constrOperator, value, jokerValue);
                             break;
-                        case dvStandardField.Vouchernumber:
+                        case dvStandardField.Object_Vouchernumber:
                             whereClause = GetCriterionForInternalField_String("obj.Vouchernumber", constrOperator, value, jokerValue);
                             break;
-                        case dvStandardField.ExternalVouchernumber:
+                        case dvStandardField.Object_Externalvouchernumber:
                             whereClause = GetCriterionForInternalField_String("obj.Externalvouchernumber", constrOperator, value, jokerValue);
                             break;
-                        case dvStandardField.Transactionkey:
+                        case dvStandardField.Object_Transactionkey:
                             whereClause = GetCriterionForInternalField_String("obj.Transactionkey", constrOperator, value, jokerValue);
                             break;
-                        case dvStandardField.Transactiontype:
+                        case dvStandardField.Object_Transactiontype:
                             whereClause = GetCriterionForInternalField_String("obj.Transactiontype", constrOperator, value, jokerValue);
                             break;
-                        case dvStandardField.Validfrom:
+                        case dvStandardField.Object_Validfrom:
                             whereClause = GetCriterionForInternalField_DateTime("obj.Validfrom", constrOperator, value);
                             break;
-                        case dvStandardField.Validto:
+                        case dvStandardField.Object_Validuntil:
                             whereClause = GetCriterionForInternalField_DateTime("obj.Validuntil", constrOperator, value);
                             break;
-                        case dvStandardField.Mailfrom:
+                        case dvStandardField.Object_Mailfrom:
                             whereClause = GetCriterionForInternalField_String("obj.Mailfrom", constrOperator, value, jokerValue);
                             break;
-                        case dvStandardField.Mailto:
+                        case dvStandardField.Object_Mailto:
                             whereClause = GetCriterionForInternalField_String("obj.Mailto", constrOperator, value, jokerValue);
                             break;
-                        case dvStandardField.Mailcc:
+                        case dvStandardField.Object_Mailcc:
                             whereClause = GetCriterionForInternalField_String("obj.Mailcc", constrOperator, value, jokerValue);
                             break;
-                        case dvStandardField.Mailbcc:
+                        case dvStandardField.Object_Mailbcc:
                             whereClause = GetCriterionForInternalField_String("obj.Mailbcc", constrOperator, value, jokerValue);
                             break;
-                        case dvStandardField.Mailsubject:
+                        case dvStandardField.Object_Mailsubject:
                             whereClause = GetCriterionForInternalField_String("obj.Mailsubject", constrOperator, value, jokerValue);
                             break;
-                        case dvStandardField.Mailmessageid:
+                        case dvStandardField.Object_Mailmessageid:
                             whereClause = GetCriterionForInternalField_String("obj.Mailmessageid", constrOperator, value, jokerValue);
                             break;
-                        case dvStandardField.Mailsenddate:
+                        case dvStandardField.Object_Mailsenddate:
                             whereClause = GetCriterionForInternalField_DateTime("obj.Mailsenddate", constrOperator, value);
                             break;
-                        case dvStandardField.Parentobject:
+                        case dvStandardField.Object_Parentobject:
                             whereClause = GetCriterionForInternalField_Int("obj.Parentobject", constrOperator, value);
                             break;
-                        case dvStandardField.SubElementOf:
+                        case dvStandardField.Object_SubElementOf:
                             {
                                 // The value is the id of a folder object. Ids of 0 or less, and
                                 // "#USER." placeholders (which read as 0), return null here. That
@@ -297,13 +296,13 @@ namespace cyravik.Services.Constraints
                         case dvStandardField.Metadata:
                             whereClause = GetCriterionForInternalField_String("obj.Extmetadata", constrOperator, value, jokerValue);
                             break;
-                        case dvStandardField.ApprovalStatusCode:
+                        case dvStandardField.Object_Approvalstatuscode:
                             whereClause = GetCriterionForInternalField_Int("obj.Approvalstatuscode", constrOperator, value);
                             break;
-                        case dvStandardField.Extension:
+                        case dvStandardField.Object_Fileextension:
                             whereClause = GetCriterionForInternalField_String("obj.Fileextension", constrOperator, value, jokerValue);
                             break;
-                        case dvStandardField.VersionCount:
+                        case dvStandardField.Object_Versioncount:
                             whereClause = GetCriterionForInternalField_Int("obj.Versioncount", constrOperator, value);
                             break;
                         // This field and unknown built-in ids yield no criterion, so the item is

@@ -57,7 +57,7 @@ namespace cyravik.Services.Constraints
 
             switch (extendedRuleElement.RuleElementType)
             {
-                case dvExtendedRuleElementType.And:
+                case dvExtendedRuleElementType.AND:
                     var conjunction = Restrictions.Conjunction();
                     // A node with no sub-items yields an empty conjunction or disjunction.
                     foreach (var element in extendedRuleElement.SubItems)
@@ -66,7 +66,7 @@ namespace cyravik.Services.Constraints
                     }
 
                     return conjunction;
-                case dvExtendedRuleElementType.Or:
+                case dvExtendedRuleElementType.OR:
                     Disjunction disjunction = Restrictions.Disjunction();
                     foreach (var orElement in extendedRuleElement.SubItems)
                     {
@@ -163,28 +163,28 @@ namespace cyravik.Services.Constraints
                     switch (standardField)
                     {
                         // document specific fields
-                        case dvStandardField.Standardfield_Checkoutuser:
-                        case dvStandardField.Standardfield_Checkoutlocation:
-                        case dvStandardField.Standardfield_Approvalstatuscode:
-                        case dvStandardField.Standardfield_Documentdate:
-                        case dvStandardField.Standardfield_Barcode:
-                        case dvStandardField.Standardfield_Documenttype:
-                        case dvStandardField.Standardfield_Voucherdate:
-                        case dvStandardField.Standardfield_Vouchertype:
-                        case dvStandardField.Standardfield_Vouchernumber:
-                        case dvStandardField.Standardfield_ExternalVoucherNumber:
-                        case dvStandardField.Standardfield_Transactionkey:
-                        case dvStandardField.Standardfield_Transactiontype:
-                        case dvStandardField.Standardfield_Validfrom:
-                        case dvStandardField.Standardfield_Validuntil:
-                        case dvStandardField.Standardfield_Extmetadata:
-                        case dvStandardField.Standardfield_Mailfrom:
-                        case dvStandardField.Standardfield_Mailto:
-                        case dvStandardField.Standardfield_Mailcc:
-                        case dvStandardField.Standardfield_Mailbcc:
-                        case dvStandardField.Standardfield_Mailsubject:
-                        case dvStandardField.Standardfield_Mailmessageid:
-                        case dvStandardField.Standardfield_Mailsenddate:
+                        case dvStandardField.Object_CheckOutUser:
+                        case dvStandardField.Object_CheckOutLocation:
+                        case dvStandardField.Object_Approvalstatuscode:
+                        case dvStandardField.Object_Documentdate:
+                        case dvStandardField.Object_Barcode:
+                        case dvStandardField.Object_Documenttype:
+                        case dvStandardField.Object_Voucherdate:
+                        case dvStandardField.Object_Vouchertype:
+                        case dvStandardField.Object_Vouchernumber:
+                        case dvStandardField.Object_Externalvouchernumber:
+                        case dvStandardField.Object_Transactionkey:
+                        case dvStandardField.Object_Transactiontype:
+                        case dvStandardField.Object_Validfrom:
+                        case dvStandardField.Object_Validuntil:
+                        case dvStandardField.Object_Extmetadata:
+                        case dvStandardField.Object_Mailfrom:
+                        case dvStandardField.Object_Mailto:
+                        case dvStandardField.Object_Mailcc:
+                        case dvStandardField.Object_Mailbcc:
+                        case dvStandardField.Object_Mailsubject:
+                        case dvStandardField.Object_Mailmessageid:
+                        case dvStandardField.Object_Mailsenddate:
                             standardField = 0;
                             break;
                         default:
@@ -210,94 +210,94 @@ namespace cyravik.Services.Constraints
                 switch (standardField)
                 {
                     // applicable internal fields
-                    case dvStandardField.Standardfield_ID:
+                    case dvStandardField.Object_ID:
                         localCriterion = GetCriterionForInternalField_Int("obj.Objectid", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Name:
+                    case dvStandardField.Object_Name:
                         localCriterion = GetCriterionForInternalField_String("obj.Name", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Description:
+                    case dvStandardField.Object_Description:
                         localCriterion = GetCriterionForInternalField_String("obj.Description", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Datecreated:
+                    case dvStandardField.Object_DateCreated:
                         localCriterion = GetCriterionForInternalField_DateTime("obj.Datecreated", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Usercreated:
+                    case dvStandardField.Object_UserCreated:
                         localCriterion = GetCriterionForInternalField_Int("obj.Usercreated", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Dateedited:
+                    case dvStandardField.Object_DateEdited:
                         localCriterion = GetCriterionForInternalField_DateTime("obj.Dateedited", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Useredited:
+                    case dvStandardField.Object_UserEdited:
                         localCriterion = GetCriterionForInternalField_Int("obj.Useredited", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Deleted:
+                    case dvStandardField.Object_DeleteFlag:
                         localCriterion = GetCriterionForInternalField_Int("obj.Deleteflag", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Status:
+                    case dvStandardField.Object_Status:
                         localCriterion = GetCriterionForInternalField_Int("obj.Status", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Checkoutuser:
+                    case dvStandardField.Object_CheckOutUser:
                         localCriterion = GetCriterionForInternalField_Int("obj.Checkoutuser", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Checkoutlocation:
+                    case dvStandardField.Object_CheckOutLocation:
                         localCriterion = GetCriterionForInternalField_String("obj.Checkoutlocation", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Barcode:
+                    case dvStandardField.Object_Barcode:
                         localCriterion = GetCriterionForInternalField_String("obj.Barcode", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Documenttype:
+                    case dvStandardField.Object_Documenttype:
                         localCriterion = GetCriterionForInternalField_String("obj.Documenttype", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Documentdate:
+                    case dvStandardField.Object_Documentdate:
                         localCriterion = GetCriterionForInternalField_DateTime("obj.Documentdate", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Voucherdate:
+                    case dvStandardField.Object_Voucherdate:
                         localCriterion = GetCriterionForInternalField_DateTime("obj.Voucherdate", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Vouchertype:
+                    case dvStandardField.Object_Vouchertype:
                         localCriterion = GetCriterionForInternalField_String("obj.Vouchertype", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Vouchernumber:
+                    case dvStandardField.Object_Vouchernumber:
                         localCriterion = GetCriterionForInternalField_String("obj.Vouchernumber", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_ExternalVoucherNumber:
+                    case dvStandardField.Object_Externalvouchernumber:
                         localCriterion = GetCriterionForInternalField_String("obj.Externalvouchernumber", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Transactionkey:
+                    case dvStandardField.Object_Transactionkey:
                         localCriterion = GetCriterionForInternalField_String("obj.Transactionkey", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Transactiontype:
+                    case dvStandardField.Object_Transactiontype:
                         localCriterion = GetCriterionForInternalField_String("obj.Transactiontype", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Validfrom:
+                    case dvStandardField.Object_Validfrom:
                         localCriterion = GetCriterionForInternalField_DateTime("obj.Validfrom", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Validuntil:
+                    case dvStandardField.Object_Validuntil:
                         localCriterion = GetCriterionForInternalField_DateTime("obj.Validuntil", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Mailfrom:
+                    case dvStandardField.Object_Mailfrom:
                         localCriterion = GetCriterionForInternalField_String("obj.Mailfrom", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Mailto:
+                    case dvStandardField.Object_Mailto:
                         localCriterion = GetCriterionForInternalField_String("obj.Mailto", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Mailcc:
+                    case dvStandardField.Object_Mailcc:
                         localCriterion = GetCriterionForInternalField_String("obj.Mailcc", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Mailbcc:
+                    case dvStandardField.Object_Mailbcc:
                         localCriterion = GetCriterionForInternalField_String("obj.Mailbcc", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Mailsubject:
+                    case dvStandardField.Object_Mailsubject:
                         localCriterion = GetCriterionForInternalField_String("obj.Mailsubject", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Mailmessageid:
+                    case dvStandardField.Object_Mailmessageid:
                         localCriterion = GetCriterionForInternalField_String("obj.Mailmessageid", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Mailsenddate:
+                    case dvStandardField.Object_Mailsenddate:
                         localCriterion = GetCriterionForInternalField_DateTime("obj.Mailsenddate", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_ParentObject:
+                    case dvStandardField.Object_Parentobject:
                         localCriterion = GetCriterionForInternalField_Int("obj.Parentobject", expr.Operator, expr.Values);
                         break;
                     case dvStandardField.Standardfield_Path:
@@ -343,10 +343,10 @@ namespace cyravik.Services.Constraints
                         }
 
                         break;
-                    case dvStandardField.Standardfield_Extmetadata:
+                    case dvStandardField.Object_Extmetadata:
                         localCriterion = GetCriterionForInternalField_String("obj.Extmetadata", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Approvalstatuscode:
+                    case dvStandardField.Object_Approvalstatuscode:
                         localCriterion = GetCriterionForInternalField_Int("obj.Approvalstatuscode", expr.Operator, expr.Values);
                         break;
 

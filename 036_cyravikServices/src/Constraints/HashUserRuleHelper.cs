@@ -31,7 +31,7 @@ namespace cyravik.Services.Constraints
                 Userloginname = "SYSTEM",
                 IsAdmin = 1,
                 UiCulture = System.Threading.Thread.CurrentThread.CurrentUICulture.Name,
-                CurrentExecutionContext = ExecutionContext.INTERNAL,
+                CurrentExecutionContext = ExecutionContext.DvImportContext,
                 AllUserAndGroupIds = new List<int>()
             };
             _businessConnector = new BusinessConnector(session, _dummyUserSession);

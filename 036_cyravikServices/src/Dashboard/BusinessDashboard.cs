@@ -1,7 +1,6 @@
 using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.DashboardFunctions;
-using cyravik.Contract.Operations.DocumentFunctions;
 using cyravik.Contract.Operations.ImportAdmin;
 using cyravik.Contract.Operations.Workflow;
 using cyravik.Data.Dal;
@@ -56,8 +55,8 @@ namespace cyravik.Services.Dashboard
             IList<dvSort> defaultSortConditions =
                 new List<dvSort> {
                                     new dvSort {
-                                        SortOrder = dvSortOrder.Descending,
-                                        SortProperty = dvStandardField.Dateedited
+                                        SortOrder = dvSortOrder.Desc,
+                                        SortProperty = dvStandardField.Object_DateEdited
                                     }};
             var result = Business.RuleBasedSecurity.GetResultSetForCriteria(
                     docTypesArray1,
@@ -155,7 +154,7 @@ namespace cyravik.Services.Dashboard
             var criteria = DetachedCriteria.For<Objects>("obj")
                 .Add(Subqueries.PropertyIn("Objectid", subCriteria1));
             int recordCount;
-            IList<dvSort> defaultSortConditions = new List<dvSort>  { new dvSort  {  SortOrder = dvSortOrder.Descending, SortProperty = dvStandardField.Dateedited }};
+            IList<dvSort> defaultSortConditions = new List<dvSort>  { new dvSort  {  SortOrder = dvSortOrder.Desc, SortProperty = dvStandardField.Object_DateEdited }};
             var resultBase = Business.RuleBasedSecurity.GetResultSetForCriteria(
                     docTypesArray1,
                     criteria, _accessRights, defaultSortConditions, 1 * 1000, 0, false, out recordCount, 0);
@@ -282,7 +281,7 @@ namespace cyravik.Services.Dashboard
                     ResultSortConditions = (
                 new List<dvTaskSort>() {
                                             new dvTaskSort() {
-                                                SortOrder = dvSortOrder.Descending,
+                                                SortOrder = dvSortOrder.Desc,
                                                 SortProperty = dvTaskField.Datecreated }})
 
 

@@ -1,7 +1,6 @@
 using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.DashboardFunctions;
-using cyravik.Contract.Operations.DocumentFunctions;
 using cyravik.Contract.Operations.ObjectFunctions;
 using cyravik.Contract.Operations.Workflow;
 using cyravik.Data.Dal;

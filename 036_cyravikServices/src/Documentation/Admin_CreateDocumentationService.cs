@@ -8,12 +8,10 @@ using System.Net;
 using System.Reflection;
 using System.Resources;
 using cyravik.Contract.Common;
-using cyravik.Contract.Connector;
 using cyravik.Contract.Documentation;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Exceptions;
 using cyravik.Contract.Operations.Browsing;
-using cyravik.Contract.Operations.CodeProcessor;
 using cyravik.Contract.Operations.Configuration;
 using cyravik.Contract.Operations.Documentation;
 using cyravik.Contract.Operations.Documents;
@@ -23,7 +21,6 @@ using cyravik.Services.Configuration;
 using cyravik.Services.Documentation;
 using cyravik.Services.Documentation.Server;
 using cyravik.Services.Documents;
-using cyravik.Services.Documents.Common.Classes.EDocValidation;
 using cyravik.Services.Helper;
 using cyravik.Services.Maintenance.Database;
 using cyravik.Services.RequestFilters;
@@ -382,7 +379,7 @@ public class Admin_CreateDocumentationService : dvBaseSessionSecuredService
             {
                 userSession = new Usersessions
                 {
-                    CurrentExecutionContext = ExecutionContext.ImportTool,
+                    CurrentExecutionContext = ExecutionContext.DvImportContext,
                     UiCulture = registeredSystem.Defaultculture,
                     Systemreference = systemReference,
                     User = registeredSystem.Importgroup,

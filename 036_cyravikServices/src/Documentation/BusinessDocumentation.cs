@@ -1,5 +1,3 @@
-using cyravik.AdminContract.Documention;
-using cyravik.Contract.Diagnostics;
 using cyravik.Contract.Documentation;
 using log4net;
 using System;

@@ -13,7 +13,6 @@ using cyravik.Contract.Documentation;
 using Mivoza.Pdf.Graphics;
 using cyravik.Contract.Common;
 using cyravik.Services.Documentation.Server;
-using cyravik.Services.Resources.Documentation;
 using Mivoza.Pdf.FlowDocument;
 using Mivoza.Pdf.Fonts;
 using Mivoza.Pdf.Graphics.FormattedContent;
@@ -1252,7 +1251,7 @@ namespace cyravik.Services.Documentation
                     }
                 }
                     //Loads table 
-                else if (dv.Format.ValueType == DocumentationValueType.Base64 || dv.Format.ValueType == DocumentationValueType.Xml || dv.Format.ValueType == DocumentationValueType.ConnectionString)
+                else if (dv.Format.ValueType == DocumentationValueType.Base64 || dv.Format.ValueType == DocumentationValueType.XML || dv.Format.ValueType == DocumentationValueType.ConnectionString)
                 {
                     LoadGeneralCell(row.Cells[1] as PdfFlowTableStringCell, _xmlFont);
                 }

@@ -6,7 +6,6 @@ using cyravik.Contract.Exceptions;
 using cyravik.Contract.Operations.Documents;
 using cyravik.Contract.Operations.ServiceExtensionPlugin;
 using cyravik.Contract.Plugins.ServiceExtensionPlugin;
-using cyravik.Contract.Services;
 using cyravik.Services.Common;
 using cyravik.Services.Helper;
 using cyravik.Data.Dal;

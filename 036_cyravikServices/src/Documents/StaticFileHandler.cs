@@ -16,7 +16,6 @@ using cyravik.Contract.Operations.Documents;
 using cyravik.Data.Dal;
 using cyravik.Services.Common;
 using cyravik.Services.Helper;
-using cyravik.Services.Operatives.Loggings;
 
 using ServiceStack;
 

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using cyravik.Contract.Common;
-using cyravik.Contract.CustomExtensions;
 using cyravik.Contract.Exceptions;
 using cyravik.Contract.Operations.Download;
 using cyravik.Data.Dal;
-using cyravik.Data.Dal.System;
 using cyravik.Services.Common;
 using cyravik.Services.Helper;
 using cyravik.Services.History;
@@ -109,7 +107,7 @@ namespace cyravik.Services.DownloadFunctions
             if (doc == null)
             {
                 var msg = $"DownloadDocument: Unknown download document identifer {downloadDocIdentifier}";
-                logger.Error(msg);
+                aku.Error(msg);
                 throw new ApplicationException(msg);
             }
 
@@ -159,7 +157,7 @@ namespace cyravik.Services.DownloadFunctions
             var mailer = new MailHelper(Session, o.Systemreference);
             // Every type other than EditorPublic is validated as a mailed share, so any new type
             // value is subject to these mail checks too.
-            if (newDownload.Dltype != (int)dvExternalDownloadType.EditorPublic) 
+            if (newDownload.Dltype != (int)dvExternalDownloadType.Public) 
             {
                 if (mailer.CurrentMailConfiguration == null || string.IsNullOrEmpty(ActiveUserSession.Useremail) || string.IsNullOrEmpty(newDownload.Mailbody) ||
                     string.IsNullOrEmpty(newDownload.Mailsubject))
@@ -277,7 +275,7 @@ namespace cyravik.Services.DownloadFunctions
             try
             {
                 List<string> mailRecipientsName = new List<string>();
-                if (newDownload.Dltype == (int)dvExternalDownloadType.EditorPublic)
+                if (newDownload.Dltype == (int)dvExternalDownloadType.Public)
                 {
                     //set file for public download
                     newDownload.DownloadRecipients =
@@ -304,7 +302,7 @@ namespace cyravik.Services.DownloadFunctions
 
                     // Mail is only sent for the User type; every other type takes the public
                     // branch below.
-                    if (newDownload.Dltype == (int)dvExternalDownloadType.User)
+                    if (newDownload.Dltype == (int)dvExternalDownloadType.Private)
                     {
                         Data.Dal.Objects recipientUser = Business.UserManagement.GetUser(ActiveUserSession.Systemreference, recipient.Recipientuser);
 
@@ -339,7 +337,7 @@ namespace cyravik.Services.DownloadFunctions
                             // A failed send marks just this recipient as MailsentFailed and the
                             // loop continues; GetDownloadDocEntry refuses such recipients because
                             // it requires Mailsent.
-                            logger.ErrorFormat("Error sending mail with external download link (Downloadrecipientid:{2}) to user {0} with E-Mail address {1}. Details: {3}", recipientUser.Name, recipientUser.Mailfrom, recipient.Downloadrecipientid, ex);
+                            aku.ErrorFormat("Error sending mail with external download link (Downloadrecipientid:{2}) to user {0} with E-Mail address {1}. Details: {3}", recipientUser.Name, recipientUser.Mailfrom, recipient.Downloadrecipientid, ex);
                             recipient.Recipientuserstatus = (int)dvDownloadrecipientstatus.MailsentFailed;
                         }
                     }
@@ -362,20 +360,20 @@ namespace cyravik.Services.DownloadFunctions
                 Session.Save(newDownload);
 
                 string userDesc = "";
-                if (newDownload.Dltype == (int)dvExternalDownloadType.User)
+                if (newDownload.Dltype == (int)dvExternalDownloadType.Private)
                 {
                     // Only successfully mailed recipients appear in the event text.
                     userDesc = String.Join(", ", mailRecipientsName);
-                } else if (newDownload.Dltype == (int)dvExternalDownloadType.EditorPublic)
+                } else if (newDownload.Dltype == (int)dvExternalDownloadType.Public)
                 {
                     userDesc = "Public";
                 }
-                EventLogger.LogEvent(Session, o, 0, null, userDesc, ActiveUserSession, dvEvent.INSERT_DOWNLOAD); 
+                EventLogger.LogEvent(Session, o, 0, null, userDesc, ActiveUserSession, dvEvent.CreateExternalDownload); 
             }
             catch (Exception ex)
             {
 
-                logger.Error("Could not create download permission record and send e-mails.", ex);
+                aku.Error("Could not create download permission record and send e-mails.", ex);
             }
 
             return newDownload;
@@ -405,12 +403,12 @@ namespace cyravik.Services.DownloadFunctions
                 CacheHelper.Remove(cacheItem, "CACHEREGION_DOWNLOADDOC");
                 CacheHelper.Set(cacheItem, doc, ConstValues.DownloadDocCacheItemPolicy, "CACHEREGION_DOWNLOADDOC");
 
-                logger.DebugFormat("DownloadDoc: Created download token for downloaddocument {0}", doc.DownloadDocumentIdentifier);
+                aku.DebugFormat("DownloadDoc: Created download token for downloaddocument {0}", doc.DownloadDocumentIdentifier);
 
                 return token;
             } else
             {
-                logger.WarnFormat("External user {0}:{1} requested wrong url.", userObject?.Name, userObject?.Objectid);
+                aku.WarnFormat("External user {0}:{1} requested wrong url.", userObject?.Name, userObject?.Objectid);
                 //User not found or user requested unallowed link
                 return null;
             }
@@ -462,7 +460,7 @@ namespace cyravik.Services.DownloadFunctions
                 sucessCnt = qryDl2.ExecuteUpdate();
                 if (sucessCnt == 0)
                 {
-                    logger.WarnFormat("Deleting external download recipients for download ID {0}: row count was {1} (should be > 0)", downloadId, sucessCnt);
+                    aku.WarnFormat("Deleting external download recipients for download ID {0}: row count was {1} (should be > 0)", downloadId, sucessCnt);
                 }
 
                 var qryDl = Session.CreateQuery("DELETE FROM Downloads WHERE downloadid=:downloadId")
@@ -470,9 +468,9 @@ namespace cyravik.Services.DownloadFunctions
                 sucessCnt = qryDl.ExecuteUpdate();
                 if (sucessCnt != 1)
                 {
-                    logger.WarnFormat("Deleting external download with ID {0}: row count was {1} (should be 1)", downloadId, sucessCnt);
+                    aku.WarnFormat("Deleting external download with ID {0}: row count was {1} (should be 1)", downloadId, sucessCnt);
                 }
-                EventLogger.LogEvent(Session, o, 0, null, null, ActiveUserSession, dvEvent.DELETE_DOWNLOAD);
+                EventLogger.LogEvent(Session, o, 0, null, null, ActiveUserSession, dvEvent.DeletedExternalDownload);
             }
         }
 
@@ -572,7 +570,7 @@ namespace cyravik.Services.DownloadFunctions
             system = rSystem.Systemguid;
             dlType = (dvExternalDownloadType)download.Dltype;
             // Every non-public type is reported as an internal-user download.
-            isInternalUser = download.Dltype != (int)dvExternalDownloadType.EditorPublic;
+            isInternalUser = download.Dltype != (int)dvExternalDownloadType.Public;
 
             return true;
         }
@@ -627,7 +625,7 @@ namespace cyravik.Services.DownloadFunctions
             Session.Save(downloadOperation);
 
             Data.Dal.Objects recipientUser = Session.Get<Data.Dal.Objects>(recipient.Recipientuser);
-            if (d.Dltype == (int)dvExternalDownloadType.EditorPublic)
+            if (d.Dltype == (int)dvExternalDownloadType.Public)
             {
                 //Public download
                 //Userloginname isn't passed to the name pattern

@@ -70,8 +70,8 @@ namespace cyravik.Services.Export {
                 _exportSortConditions = new List<cyravik.Contract.Common.dvSort>(new[]
                                                                                   {
                                                                                       new cyravik.Contract.Common.dvSort {
-                                                                                                                              SortProperty = cyravik.Contract.Common.dvStandardField.ObjectName,
-                                                                                                                              SortOrder = cyravik.Contract.Common.dvSortOrder.Ascending
+                                                                                                                              SortProperty = cyravik.Contract.Common.dvStandardField.Object_Name,
+                                                                                                                              SortOrder = cyravik.Contract.Common.dvSortOrder.Asc
                                                                                                                           }
                                                                                   });
             }
@@ -324,7 +324,7 @@ namespace cyravik.Services.Export {
                                 _metadataGenerator.FinishMetadataRow();
                             }
                         } catch(System.Exception ex) {
-                            log.WarnFormat("Error during export. Details: {0}",
+                            aku.WarnFormat("Error during export. Details: {0}",
                                            ex);
                         }
                     }

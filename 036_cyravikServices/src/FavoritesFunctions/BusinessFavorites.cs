@@ -27,7 +27,7 @@ namespace cyravik.Services.FavoritesFunctions
             }
 
             if (sortCondition == null)
-                sortCondition = new List<dvSort>() { new dvSort() { SortOrder = dvSortOrder.Asc, SortProperty = dvStandardField.ObjectId } };
+                sortCondition = new List<dvSort>() { new dvSort() { SortOrder = dvSortOrder.Asc, SortProperty = dvStandardField.Object_ID } };
 
             AccessRights minAccessRights = new AccessRights(1);
 

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using cyravik.Contract.Common;
 
 namespace cyravik.Services.Helper
 {

@@ -1,4 +1,3 @@
-using cyravik.Services.DataAccess;
 using System;
 using System.Runtime.Caching;
 

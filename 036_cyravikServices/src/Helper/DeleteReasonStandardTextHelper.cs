@@ -14,7 +14,7 @@ namespace cyravik.Services.Helper
 				}
 				catch
 				{
-					return GetDeleteReasonStandardText(dvDeleteReason.dv_deletereason_Undefined);
+					return GetDeleteReasonStandardText(dvDeleteReason.Other);
 				}
 			}
 
@@ -22,17 +22,17 @@ namespace cyravik.Services.Helper
 			{
 				switch (deleteReason)
 				{
-					case dvDeleteReason.dv_deletereason_Undefined:
+					case dvDeleteReason.Other:
 						return BatchDeleteTask.DvDeleteReason_Other;
-					case dvDeleteReason.dv_deletereason_Invalid:
+					case dvDeleteReason.Invalid:
 						return BatchDeleteTask.DvDeleteReason_Invalid;
-					case dvDeleteReason.dv_deletereason_Duplicate:
+					case dvDeleteReason.Duplicate:
 						return BatchDeleteTask.DvDeleteReason_Duplicate;
-					case dvDeleteReason.dv_deletereason_Test:
+					case dvDeleteReason.Test:
 						return BatchDeleteTask.DvDeleteReason_Test;
-					case dvDeleteReason.dv_deletereason_Expired:
+					case dvDeleteReason.Expired:
 						return BatchDeleteTask.DvDeleteReason_Expired;
-					case dvDeleteReason.dv_deletereason_DataPrivacyProtection:
+					case dvDeleteReason.DataPrivacyProtection:
 						return BatchDeleteTask.DvDeleteReason_DataPrivacyProtection;
 				}
 

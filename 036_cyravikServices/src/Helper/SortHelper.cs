@@ -54,18 +54,18 @@ namespace cyravik.Services.Helper
             if (sortConditions != null && sortConditions.Count > 0)
             {
 
-                if (sortConditions[0].SortOrder == dvSortOrder.Ascending)
+                if (sortConditions[0].SortOrder == dvSortOrder.Asc)
                     orderedList = objectList.OrderBy(GetSortFunction(sortConditions[0].SortProperty));
-                else if (sortConditions[0].SortOrder == dvSortOrder.Descending)
+                else if (sortConditions[0].SortOrder == dvSortOrder.Desc)
                     orderedList = objectList.OrderByDescending(GetSortFunction(sortConditions[0].SortProperty));
 
                 if (orderedList != null)
                 {
                     for (int i = 1; i < sortConditions.Count; i++)
                     {
-                        if (sortConditions[i].SortOrder == dvSortOrder.Ascending)
+                        if (sortConditions[i].SortOrder == dvSortOrder.Asc)
                             orderedList = orderedList.ThenBy(GetSortFunction(sortConditions[i].SortProperty));
-                        else if (sortConditions[i].SortOrder == dvSortOrder.Descending)
+                        else if (sortConditions[i].SortOrder == dvSortOrder.Desc)
                             orderedList = orderedList.ThenByDescending(GetSortFunction(sortConditions[i].SortProperty));
                     }
 

@@ -39,7 +39,7 @@ namespace cyravik.Services.History
             // Check filter user
             int userIdToFilter = 0;
             // While a backup is being restored, only administrators may filter by user.
-            if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.restoreBackup
+            if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.DvImportContext
                  && !string.IsNullOrEmpty(request.FilterByUser) && ActiveUserSession.IsAdmin == 0)
             {
                 Throw<Contract.Exceptions.InsufficientAccessRightsException>("GetLoggings", null, request.FilterByUser);

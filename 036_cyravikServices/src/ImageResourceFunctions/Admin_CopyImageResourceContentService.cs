@@ -3,7 +3,6 @@ using cyravik.Services.Common;
 using NHibernate;
 using cyravik.Data.Dal;
 using cyravik.Services.Helper;
-using cyravik.Data.Dal.Type;
 using cyravik.Services.RequestFilters;
 using System.Data;
 

@@ -10,7 +10,6 @@ using cyravik.Data.Dal;
 using NHibernate;
 using ServiceStack.Text;
 using cyravik.Services.Helper;
-using cyravik.Data.Dal.Type;
 using cyravik.Services.RequestFilters;
 using System.Data;
 using ServiceStack.Web;
@@ -44,7 +43,7 @@ namespace cyravik.Services.ImageResourceFunctions
                 IsolationLevel.ReadUncommitted);
 
             // Check if image resource stream is requested
-            if(!String.IsNullOrEmpty(request.FilterByName) && request.ImageToStream != dvImageResourceContent.None)
+            if(!String.IsNullOrEmpty(request.FilterByName) && request.ImageToStream != dvImageResourceContent.NoContent)
             {
                 // We must have one element only
                 if (response.ImageResourceList.Count == 1)
@@ -54,23 +53,23 @@ namespace cyravik.Services.ImageResourceFunctions
                     byte[] actualResource = null;
                     switch(request.ImageToStream)
                     {
-                        case dvImageResourceContent.ImageSmallNormal:
+                        case dvImageResourceContent.Imgsmall:
                             actualResource = imageToStream.Imgsmall;
                             break;
 
-                        case dvImageResourceContent.ImageSmallSelected:
+                        case dvImageResourceContent.Imgsmallselected:
                             actualResource = imageToStream.Imgsmallselected;
                             break;
 
-                        case dvImageResourceContent.ImageMedium:
+                        case dvImageResourceContent.Imgmedium:
                             actualResource = imageToStream.Imgmedium;
                             break;
 
-                        case dvImageResourceContent.ImageLarge:
+                        case dvImageResourceContent.Imglarge:
                             actualResource = imageToStream.Imglarge;
                             break;
 
-                        case dvImageResourceContent.ImageXLarge:
+                        case dvImageResourceContent.Imgxlarge:
                             actualResource = imageToStream.Imgxlarge;
                             break;
                     }

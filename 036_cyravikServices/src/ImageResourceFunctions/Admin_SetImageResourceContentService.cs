@@ -3,7 +3,6 @@ using cyravik.Services.Common;
 using ServiceStack;
 using cyravik.Data.Dal;
 using cyravik.Services.Helper;
-using cyravik.Data.Dal.Type;
 using cyravik.Services.RequestFilters;
 using NHibernate;
 using System.Data;

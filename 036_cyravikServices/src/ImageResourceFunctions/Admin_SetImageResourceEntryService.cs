@@ -5,7 +5,6 @@ using NHibernate;
 using ServiceStack;
 using cyravik.Data.Dal;
 using cyravik.Services.Helper;
-using cyravik.Data.Dal.Type;
 using cyravik.Services.RequestFilters;
 using System.Data;
 

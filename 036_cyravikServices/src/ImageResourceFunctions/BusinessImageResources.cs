@@ -99,32 +99,32 @@ namespace cyravik.Services.ImageResourceFunctions
                     // stored without checking.
                     switch(imageToSet)
                     {
-                        case dvImageResourceContent.ImageSmallNormal:
+                        case dvImageResourceContent.Imgsmall:
                             if(imageToUpdate.Imagetype == (int)dvImageResourceType.IconResource) CheckIconResource(buffer, 16, 16);
                             imageToUpdate.Imgsmall = buffer;
                             break;
 
-                        case dvImageResourceContent.ImageSmallSelected:
+                        case dvImageResourceContent.Imgsmallselected:
                             if (imageToUpdate.Imagetype == (int)dvImageResourceType.IconResource) CheckIconResource(buffer, 16, 16);
                             imageToUpdate.Imgsmallselected = buffer;
                             break;
 
-                        case dvImageResourceContent.ImageMedium:
+                        case dvImageResourceContent.Imgmedium:
                             if (imageToUpdate.Imagetype == (int)dvImageResourceType.IconResource) CheckIconResource(buffer, 32, 32);
                             imageToUpdate.Imgmedium = buffer;
                             break;
 
-                        case dvImageResourceContent.ImageLarge:
+                        case dvImageResourceContent.Imglarge:
                             if (imageToUpdate.Imagetype == (int)dvImageResourceType.IconResource) CheckIconResource(buffer, 50, 50);
                             imageToUpdate.Imglarge = buffer;
                             break;
 
-                        case dvImageResourceContent.ImageXLarge:
+                        case dvImageResourceContent.Imgxlarge:
                             if (imageToUpdate.Imagetype == (int)dvImageResourceType.IconResource) CheckIconResource(buffer, 64, 64);
                             imageToUpdate.Imgxlarge = buffer;
                             break;
 
-                        case dvImageResourceContent.None:
+                        case dvImageResourceContent.NoContent:
                         default:
                             // None or an unknown slot returns before Update, so nothing is
                             // written.
@@ -218,48 +218,48 @@ namespace cyravik.Services.ImageResourceFunctions
 
                 switch (copyFrom)
                 {
-                    case dvImageResourceContent.ImageSmallNormal:
+                    case dvImageResourceContent.Imgsmall:
                         imageData = imageToUpdate.Imgsmall;
                         break;
 
-                    case dvImageResourceContent.ImageSmallSelected:
+                    case dvImageResourceContent.Imgsmallselected:
                         imageData = imageToUpdate.Imgsmallselected;
                         break;
 
-                    case dvImageResourceContent.ImageMedium:
+                    case dvImageResourceContent.Imgmedium:
                         imageData = imageToUpdate.Imgmedium;
                         break;
 
-                    case dvImageResourceContent.ImageLarge:
+                    case dvImageResourceContent.Imglarge:
                         imageData = imageToUpdate.Imglarge;
                         break;
 
-                    case dvImageResourceContent.ImageXLarge:
+                    case dvImageResourceContent.Imgxlarge:
                         imageData = imageToUpdate.Imgxlarge;
                         break;
                 }
 
                 switch (copyTo)
                 {
-                    case dvImageResourceContent.ImageSmallNormal:
+                    case dvImageResourceContent.Imgsmall:
                         // The target gets the same array reference as the source, so both slots
                         // hold identical content.
                         imageToUpdate.Imgsmall = imageData;
                         break;
 
-                    case dvImageResourceContent.ImageSmallSelected:
+                    case dvImageResourceContent.Imgsmallselected:
                         imageToUpdate.Imgsmallselected = imageData;
                         break;
 
-                    case dvImageResourceContent.ImageMedium:
+                    case dvImageResourceContent.Imgmedium:
                         imageToUpdate.Imgmedium = imageData;
                         break;
 
-                    case dvImageResourceContent.ImageLarge:
+                    case dvImageResourceContent.Imglarge:
                         imageToUpdate.Imglarge = imageData;
                         break;
 
-                    case dvImageResourceContent.ImageXLarge:
+                    case dvImageResourceContent.Imgxlarge:
                         imageToUpdate.Imgxlarge = imageData;
                         break;
                 }

@@ -1,8 +1,5 @@
 using cyravik.Contract.Dto;
-using cyravik.Contract.Dto.Database;
-using cyravik.Contract.Operations.Database;
 using cyravik.Services.Common;
-using cyravik.Services.Document;
 using cyravik.Services.Maintenance.Database;
 using ServiceStack;
 using ServiceStack.Text;

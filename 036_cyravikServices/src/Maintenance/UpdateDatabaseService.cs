@@ -41,7 +41,7 @@ namespace cyravik.Services.Maintenance
 
                         helpKey = Guid.NewGuid().ToString();
                         encryptedHelpKey = SymmetricCryptoHelper.Encrypt(helpKey, "<passphrase-1>", "<passphrase-2>",
-                                                AdminContract.Configuration.SymmetricCryptoProvider.SymCryptoService.AES128);
+                                                AdminContract.Configuration.SymmetricCryptoProvider.SymCryptoService.Rijndael);
 
                         // The second password is generated only if the GenerateUniquePassword
                         // restriction exists, otherwise it stays null.
@@ -49,7 +49,7 @@ namespace cyravik.Services.Maintenance
                         {
                             teamwareHelpKey = Guid.NewGuid().ToString();
                             encryptedTeamwareHelpKey = SymmetricCryptoHelper.Encrypt(teamwareHelpKey, "<passphrase-1>", "<passphrase-2>",
-                                                    AdminContract.Configuration.SymmetricCryptoProvider.SymCryptoService.AES128);
+                                                    AdminContract.Configuration.SymmetricCryptoProvider.SymCryptoService.Rijndael);
                         }
                     }
 

@@ -7,14 +7,11 @@ using System.Text;
 using cyravik.Contract;
 using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
-using cyravik.Contract.Operations.AuthenticationManagement;
 using cyravik.Contract.Operations.Browsing;
 using cyravik.Contract.Operations.ObjectFunctions;
 using cyravik.Data.Crypt;
 using cyravik.Data.Dal;
 using cyravik.Licensing;
-using cyravik.Licensing.Crypt;
-using cyravik.Licensing.Keys;
 using cyravik.Services.BatchImportAPI;
 using cyravik.Services.Common;
 using cyravik.Services.Helper;
@@ -55,7 +52,7 @@ namespace cyravik.Services.ObjectFunctions
             _activeUserSession = activeUserSession;
             // This sets the execution context on the caller's session object itself, so it is
             // still set after this instance is gone.
-            _activeUserSession.CurrentExecutionContext = ExecutionContext.BusinessServices;
+            _activeUserSession.CurrentExecutionContext = ExecutionContext.DvImportContext;
         }
 
         #endregion

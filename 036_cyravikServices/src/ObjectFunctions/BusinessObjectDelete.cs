@@ -212,7 +212,7 @@ namespace cyravik.Services.ObjectFunctions
             {
                 foreach (var sortOrder in sortConditions)
                 {
-                    if (sortOrder.SortOrder != dvSortOrder.None)
+                    if (sortOrder.SortOrder != dvSortOrder.NoOrder)
                     {
                         // Each active sort becomes "column ASC|DESC,"; the trailing comma is
                         // trimmed below, and the ORDER BY is left out when every sort is None.

@@ -1,27 +1,16 @@
-using cyravik.Contract.BusinessRules;
 using cyravik.Contract.Common;
-using cyravik.Contract.Constraints;
-using cyravik.Contract.Constraints.ReturnDatatypes;
 using cyravik.Contract.Exceptions;
-using cyravik.Contract.Hierarchies;
-using cyravik.Contract.Invoice;
-using cyravik.Contract.Keyfields;
-using cyravik.Contract.Objects;
 using cyravik.Contract.Operations.Documents;
-using cyravik.Contract.Operations.Objects;
 using cyravik.Contract.ServerEvents;
 using cyravik.Data.Dal;
 using cyravik.Licensing;
 using cyravik.Services.AuthenticationModule;
 using cyravik.Services.BatchImportAPI;
-using cyravik.Services.BusinessRules;
 using cyravik.Services.Common;
 using cyravik.Services.Constraints;
 using cyravik.Services.Helper;
-using cyravik.Services.Helper.FieldHelper;
 using cyravik.Services.Helper.SecuredContent;
 using cyravik.Services.History;
-using cyravik.Services.Keyfields;
 using cyravik.Services.Security;
 using NHibernate.Criterion;
 using ServiceStack;
@@ -29,7 +18,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using cyravik.Contract.Operations.Objecttypedefinitions;
+using InvalidOperationException = cyravik.Contract.Exceptions.InvalidOperationException;
 
 namespace cyravik.Services.ObjectFunctions
 {
@@ -55,7 +44,7 @@ namespace cyravik.Services.ObjectFunctions
 
             if (objectToSave == null)
             {
-                Throw<NoMetadataException>("SetObject");
+                Throw<NoMetadataException>("SetObject", null);
             }
 
             Data.Dal.Objecttypes objectTypeRecord = Business.ObjectTypes.GetObjectType(objectToSave.Objecttype);
@@ -482,14 +471,14 @@ namespace cyravik.Services.ObjectFunctions
                 throw new ObjectNotFoundException(ActiveUserSession.Userloginname, msg);
             }
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.NORMAL)
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.UserContext)
             {
                 // A parent still waiting for a path update only triggers a warning; the move goes
                 // ahead.
                 if (parentObject.Updateabspath > 0)
                 {
                     var msg =LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetParent", "SetParent_InvalidObjectOperationException_MaintenanceMode", parentObject.Name, parentObject.Objectid);
-                    log.Warn(msg.Message);
+                    aku.Warn(msg.Message);
                 }
             }
 
@@ -500,7 +489,7 @@ namespace cyravik.Services.ObjectFunctions
 
             // Allowed subtypes are only computed for the NORMAL context. In other contexts the
             // list stays empty, and the subtype check below is skipped as well.
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.NORMAL)
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.UserContext)
             {
                 var subtypes = Business.ObjectTypes.GetObjectTypes();
                 allowedSubTypes = Business.RuleBasedSecurity.GetAllowedSubTypes(parentObject.Objecttype, subtypes);
@@ -515,11 +504,11 @@ namespace cyravik.Services.ObjectFunctions
                 AccessRights accessRights = null;
                 // NORMAL uses rule-based rights, and EXTERNAL gets full rights. In any other
                 // context the object stays null and is reported as not found.
-                if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.NORMAL)
+                if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.UserContext)
                 {
                     accessRights = Business.RuleBasedSecurity.GetAccessRightsForObject(objectId, out objectToMove);
                 }
-                else if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL)
+                else if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext)
                 {
                     objectToMove = Session.Get<Data.Dal.Objects>(objectId);
                     accessRights = AccessRights.CreateFullAccessRights();
@@ -537,7 +526,7 @@ namespace cyravik.Services.ObjectFunctions
                     throw new ObjectNotFoundException(ActiveUserSession.Userloginname, msg);
                 }
 
-                if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.NORMAL)
+                if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.UserContext)
                 {
                     if (accessRights.NoAccess || !accessRights.EditObjectEntry)
                     {
@@ -569,7 +558,7 @@ namespace cyravik.Services.ObjectFunctions
 
                 Data.Dal.Objecttypes objectType = Business.ObjectTypes.GetObjectType(objectToMove.Objecttype);
 
-                if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.NORMAL)
+                if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.UserContext)
                 {
                     if (!allowedObjects.Contains(objectToMove.Objecttype))
                     {
@@ -607,7 +596,7 @@ namespace cyravik.Services.ObjectFunctions
                 if (sender is SetParentService || sender is BatchImportWorker)
                 {
                     //trigger autocalc and mail backup server when used by workflow manager or api function set parent
-                    var allObjectTypeDefinitions = Business.ObjecttypeDefinition.GetObjectTypeDefinitionForType(objectToMove.Objecttype, true).Where(x => x.Autocalc.HasFlag(cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode.UPDATE_ON_MOVE)).ToList();
+                    var allObjectTypeDefinitions = Business.ObjecttypeDefinition.GetObjectTypeDefinitionForType(objectToMove.Objecttype, true).Where(x => x.Autocalc.HasFlag(cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode.AutoCalcForRelocation)).ToList();
                     if (allObjectTypeDefinitions.Count > 0)
                     {
                         CopyAdvancedObjectProperties(ObjectOperation.SetParent, objectToMove, objectToMove);
@@ -661,7 +650,7 @@ namespace cyravik.Services.ObjectFunctions
         {
             Data.Dal.Objecttypes newObjectType = Business.ObjectTypes.GetObjectType(objectToSave.Objecttype);
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.NORMAL)
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.UserContext)
             {
                 if (!Business.RuleBasedSecurity.IsObjectCreationAllowed(objectToSave.Parentobject, objectToSave.Objecttype))
                 {
@@ -672,7 +661,7 @@ namespace cyravik.Services.ObjectFunctions
                 // In the NORMAL context, a new object may not be created as LOCKED, and only a
                 // global admin may create it as SYSTEM.
                 dvObjectStatus status = (dvObjectStatus)objectToSave.Status;
-                if (status.HasFlag(dvObjectStatus.LOCKED) || (status.HasFlag(dvObjectStatus.SYSTEM) && !ActiveUserSession.IsGlobalAdmin))
+                if (status.HasFlag(dvObjectStatus.Locked) || (status.HasFlag(dvObjectStatus.System) && !ActiveUserSession.IsGlobalAdmin))
                 {
                     var msg = LocalizedMessageHelper.GetMessage(ActiveUserSession, "CreateNewObject", "CreateNewObject_InsufficientAccessRightsException_LockedOrSystem", objectToSave.Objectid);
                     throw new InsufficientAccessRightsException(ActiveUserSession.Userloginname, msg);
@@ -731,9 +720,9 @@ namespace cyravik.Services.ObjectFunctions
 
             Session.Clear(); //important because optional full access rights will not work if original object without those rights are still in memory
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.NORMAL 
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.UserContext 
                 || (
-                    ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL
+                    ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext
                     && !ActiveUserSession.Userloginname.EqualsIgnoreCase("SYSTEM")
                     )
                 )
@@ -758,7 +747,7 @@ namespace cyravik.Services.ObjectFunctions
             }
 
             string objectMetadataDump = Business.Browsing.GetObjectMetadataDump(newObject);
-            EventLogger.LogEvent(Session, newObject, 0, objectMetadataDump, "INSERT", ActiveUserSession, dvEvent.OBJECT_CREATED);
+            EventLogger.LogEvent(Session, newObject, 0, objectMetadataDump, "INSERT", ActiveUserSession, dvEvent.CreateNewObject);
 
             return newObject;
         }
@@ -773,7 +762,7 @@ namespace cyravik.Services.ObjectFunctions
             Data.Dal.Objects oldObject = null;
             AccessRights currentUserAccessRights = null;
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.NORMAL)
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.UserContext)
             {
                 currentUserAccessRights = Business.RuleBasedSecurity.GetAccessRightsForObject(objectToSave.Objectid, out oldObject);
 
@@ -798,7 +787,7 @@ namespace cyravik.Services.ObjectFunctions
                     throw new InsufficientAccessRightsException(ActiveUserSession.Userloginname, msg);
                 }
             }
-            else if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL)
+            else if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext)
             {
                 oldObject = Session.Get<Data.Dal.Objects>(objectToSave.Objectid);
                 if (oldObject == null)
@@ -816,7 +805,7 @@ namespace cyravik.Services.ObjectFunctions
             }
 
             dvObjectStatus status = (dvObjectStatus)oldObject.Status;
-            if (status.HasFlag(dvObjectStatus.LOCKED) || (status.HasFlag(dvObjectStatus.SYSTEM) && !ActiveUserSession.IsGlobalAdmin))
+            if (status.HasFlag(dvObjectStatus.Locked) || (status.HasFlag(dvObjectStatus.System) && !ActiveUserSession.IsGlobalAdmin))
             {
                 var msg = LocalizedMessageHelper.GetMessage(ActiveUserSession, "EditObject", "EditObject_InsufficientAccessRightsException_LockedOrSystem", objectToSave.Objectid);
                 throw new InsufficientAccessRightsException(ActiveUserSession.Userloginname, msg);
@@ -829,9 +818,9 @@ namespace cyravik.Services.ObjectFunctions
             {
                 var msg = LocalizedMessageHelper.GetMessage(ActiveUserSession, "EditObject", "EditObject_ObjectModifiedException", objectToSave.Objectid);
 
-                if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL)
+                if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext)
                 {
-                    log.Warn(msg.Message);
+                    aku.Warn(msg.Message);
                 }
                 else
                 {
@@ -840,7 +829,7 @@ namespace cyravik.Services.ObjectFunctions
             }
 
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.NORMAL)
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.UserContext)
             {
                 // A type change must really change the type, may not switch between document and
                 // hierarchy types, and the new type must be allowed under the parent.
@@ -959,7 +948,7 @@ namespace cyravik.Services.ObjectFunctions
             {
                 // save event for changed secured content property
                 var editedContentProperties = String.Join(", ", detailsAndAdvancedPropertiesModifiedResult.EditedSecuredContentProperties.Select(x => x.Fieldname));
-                EventLogger.LogEvent(Session, oldObject, 0, null, editedContentProperties, ActiveUserSession, dvEvent.EDIT_SECURED_CONTENT);
+                EventLogger.LogEvent(Session, oldObject, 0, null, editedContentProperties, ActiveUserSession, dvEvent.EditSecuredContent);
             }
 
             return oldObject;
@@ -999,115 +988,115 @@ namespace cyravik.Services.ObjectFunctions
         {
             bool dirty = false;
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_BARCODE"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_BARCODE"))
             {
                 dirty = dirty || src.Barcode != dst.Barcode;
                 if (dirty) dst.Barcode = src.Barcode;
             }
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_DOCUMENTTYPE"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_DOCUMENTTYPE"))
             {
                 dirty = dirty || src.Documenttype != dst.Documenttype;
                 if (dirty) dst.Documenttype = src.Documenttype;
             }
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_EXTERNALVOUCHERNUMBER"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_EXTERNALVOUCHERNUMBER"))
             {
                 dirty = dirty || src.Externalvouchernumber != dst.Externalvouchernumber;
                 if (dirty) dst.Externalvouchernumber = src.Externalvouchernumber;
             }
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_EXTMETADATA"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_EXTMETADATA"))
             {
                 dirty = dirty || src.Extmetadata != dst.Extmetadata;
                 if (dirty) dst.Extmetadata = src.Extmetadata;
             }
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_TRANSACTIONKEY"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_TRANSACTIONKEY"))
             {
                 dirty = dirty || src.Transactionkey != dst.Transactionkey;
                 if (dirty) dst.Transactionkey = src.Transactionkey;
             }
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_TRANSACTIONTYPE"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_TRANSACTIONTYPE"))
             {
                 dirty = dirty || src.Transactiontype != dst.Transactiontype;
                 if (dirty) dst.Transactiontype = src.Transactiontype;
             }
             
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_VALIDFROM"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_VALIDFROM"))
             {
                 dirty = dirty || src.Validfrom != dst.Validfrom;
                 if (dirty) dst.Validfrom = src.Validfrom;
             }
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_VALIDUNTIL"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_VALIDUNTIL"))
             {
                 dirty = dirty || src.Validuntil != dst.Validuntil;
                 if (dirty) dst.Validuntil = src.Validuntil;
             }
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_VOUCHERDATE"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_VOUCHERDATE"))
             {
                 dirty = dirty || src.Voucherdate != dst.Voucherdate;
                 if (dirty) dst.Voucherdate = src.Voucherdate;
             }
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_VOUCHERNUMBER"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_VOUCHERNUMBER"))
             {
                 dirty = dirty || src.Vouchernumber != dst.Vouchernumber;
                 if (dirty) dst.Vouchernumber = src.Vouchernumber;
             }
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_VOUCHERTYPE"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_VOUCHERTYPE"))
             {
                 dirty = dirty || src.Vouchertype != dst.Vouchertype;
                 if (dirty) dst.Vouchertype = src.Vouchertype;
             }
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_MAILBCC"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_MAILBCC"))
             {
                 dirty = dirty || src.Mailbcc != dst.Mailbcc;
                 if (dirty) dst.Mailbcc = src.Mailbcc;
             }
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_MAILCC"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_MAILCC"))
             {
                 dirty = dirty || src.Mailcc != dst.Mailcc;
                 if (dirty) dst.Mailcc = src.Mailcc;
             }
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_MAILFROM"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_MAILFROM"))
             {
                 dirty = dirty || src.Mailfrom != dst.Mailfrom;
                 if (dirty) dst.Mailfrom = src.Mailfrom;
             }
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_MAILMESSAGEID"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_MAILMESSAGEID"))
             {
                 dirty = dirty || src.Mailmessageid != dst.Mailmessageid;
                 if (dirty) dst.Mailmessageid = src.Mailmessageid;
             }
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_MAILPARENTMAILID"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_MAILPARENTMAILID"))
             {
                 dirty = dirty || src.Mailparentmailid != dst.Mailparentmailid;
                 if (dirty) dst.Mailparentmailid = src.Mailparentmailid;
             }
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_MAILSENDDATE"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_MAILSENDDATE"))
             {
                 dirty = dirty || src.Mailsenddate != dst.Mailsenddate;
                 if (dirty) dst.Mailsenddate = src.Mailsenddate;
             }
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_MAILSUBJECT"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_MAILSUBJECT"))
             {
                 dirty = dirty || src.Mailsubject != dst.Mailsubject;
                 if (dirty) dst.Mailsubject = src.Mailsubject;
             }
 
-            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.EXTERNAL || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_MAILTO"))
+            if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.DvImportContext || !Business.ObjecttypeDefinition.IsCustomizedStandardFieldHidden(src.Objecttype, "OBJ_MAILTO"))
             {
                 dirty = dirty || src.Mailto != dst.Mailto;
                 if (dirty) dst.Mailto = src.Mailto;
@@ -1151,13 +1140,13 @@ namespace cyravik.Services.ObjectFunctions
 
                     // A rule only fires for the operation its flag names. For example, a rule
                     // marked only CREATE is ignored on updates.
-                    if ((otd.Autocalc.HasFlag(cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode.UPDATE)
+                    if ((otd.Autocalc.HasFlag(cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode.AutoCalcForUpdate)
                         && objectOperation == ObjectOperation.ObjectUpdate)
-                        || (otd.Autocalc.HasFlag(cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode.CREATE)
+                        || (otd.Autocalc.HasFlag(cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode.AutoCalcForNew)
                         && objectOperation == ObjectOperation.NewObject)
-                        || (otd.Autocalc.HasFlag(cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode.UPDATE_ON_MOVE)
+                        || (otd.Autocalc.HasFlag(cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode.AutoCalcForRelocation)
                         && objectOperation == ObjectOperation.SetParent)
-                        || (otd.Autocalc.HasFlag(Data.Dal.Objecttypedefinition.AutoCalcMode.UPDATE_ON_METADATA_MAINTENANCE)
+                        || (otd.Autocalc.HasFlag(Data.Dal.Objecttypedefinition.AutoCalcMode.AutoCalcForObjectMaintenance)
                         && objectOperation == ObjectOperation.ObjectMaintenance))
                     {
                         //autocalc rule matches object operation, execute and take result as field value
@@ -1166,7 +1155,7 @@ namespace cyravik.Services.ObjectFunctions
 
                     
                     // Read Only
-                    if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.NORMAL)
+                    if (ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.UserContext)
                     {
                         // In the NORMAL context, locked and hidden fields keep their stored value,
                         // but a computed autocalc value still overrides this.
@@ -1539,7 +1528,7 @@ namespace cyravik.Services.ObjectFunctions
                     {
                         // fields are not standard object fields
                         // check if valid or re-encode as secure content field
-                        if (otd.Fieldlookuptype == (int)dvFieldLookupType.SECURED_CONTENT)
+                        if (otd.Fieldlookuptype == (int)dvFieldLookupType.SecuredContent)
                         {
                             // In case of value within secured conten field, check if it is a account id to secure the password value
 
@@ -1841,7 +1830,7 @@ namespace cyravik.Services.ObjectFunctions
                     }
                     catch (Exception ex)
                     {
-                        log.WarnFormat("Error checking field format for field {0} (object type definition id: {1}) with field format regex {2} for value {3}. Details: {4}",
+                        aku.WarnFormat("Error checking field format for field {0} (object type definition id: {1}) with field format regex {2} for value {3}. Details: {4}",
                             otd.Fieldname, otd.Objecttypedefinitionid, otd.Fieldformat, valueToCheck, ex.Message);
                         isCorrect = false;
                     }

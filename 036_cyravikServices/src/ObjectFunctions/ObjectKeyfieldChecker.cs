@@ -134,14 +134,14 @@ namespace cyravik.Services.ObjectFunctions
                 if (dupes[0].Objectid == _o.Objectid)
                     return false;
 #if DEBUG
-                log.DebugFormat("ObjectKeyfieldChecker: Found a single duplicate \"{0}\"!", dupeQueryInfo);
+                aku.DebugFormat("ObjectKeyfieldChecker: Found a single duplicate \"{0}\"!", dupeQueryInfo);
 #endif
                 return true;
             }
             else if (dupes.Count > 1)
             {
                 //Ok, this failure basically should not happen. Log it for further analysis.
-                log.WarnFormat("ObjectKeyfieldChecker: Found {0} objects for key criteria \"{1}\"! Please check database consistency!", dupes.Count, dupeQueryInfo);
+                aku.WarnFormat("ObjectKeyfieldChecker: Found {0} objects for key criteria \"{1}\"! Please check database consistency!", dupes.Count, dupeQueryInfo);
 
                 //The constraint query did not work. Most probably not suitable constrainitem.Operator was used
                 //or the constraints could not be build up.
@@ -161,7 +161,7 @@ namespace cyravik.Services.ObjectFunctions
                 }
                 else
                 {
-                    log.WarnFormat("ObjectKeyfieldChecker: Found {0} results for unique object ID query {1}. Please check database consistency!", dupes.Count, dupeQueryInfo);
+                    aku.WarnFormat("ObjectKeyfieldChecker: Found {0} results for unique object ID query {1}. Please check database consistency!", dupes.Count, dupeQueryInfo);
                     return true;
                 }
             }

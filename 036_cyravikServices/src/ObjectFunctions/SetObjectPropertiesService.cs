@@ -4,7 +4,6 @@ using cyravik.Contract.Operations.ObjectFunctions;
 using cyravik.Services.Common;
 using cyravik.Contract.Dto;
 using cyravik.Services.RequestFilters;
-using cyravik.Stubless;
 using cyravik.Services.BackgroundTasks;
 using cyravik.Services.BatchImportAPI;
 

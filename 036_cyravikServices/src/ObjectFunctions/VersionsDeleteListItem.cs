@@ -6,8 +6,7 @@ using cyravik.Services.Helper;
 using NHibernate;
 using NHibernate.Linq;
 using ServiceStack;
-using cyravik.Models;
-using aku = cyravik.Services.LogWrapper<cyravik.Services.Common.BusinessDeleteObjects>;
+using aku = cyravik.Services.LogWrapper<cyravik.Services.ObjectFunctions.BusinessObjectDelete>;
 using System.Transactions;
 
 namespace cyravik.Services.ObjectFunctions

@@ -15,6 +15,7 @@ using System.Linq;
 using cyravik.Contract.Dto;
 using cyravik.Services.History;
 using CommonEnums = cyravik.Contract.Common;
+using ObjectNotFoundException = cyravik.Contract.Exceptions.ObjectNotFoundException;
 
 namespace cyravik.Services.ObjectRelationFunctions
 {
@@ -30,11 +31,11 @@ namespace cyravik.Services.ObjectRelationFunctions
 		  Objects obj = null;
 		  AccessRights accessRights = null;
 
-		  if (this.ActiveUserSession.CurrentExecutionContext == ExecutionContext.Ui)
+		  if (this.ActiveUserSession.CurrentExecutionContext == ExecutionContext.UserContext)
 		  {
 			 accessRights = Business.RuleBasedSecurity.GetAccessRightsForObject(sourceObjectId, out obj);
 		  }
-		  else if (this.ActiveUserSession.CurrentExecutionContext == ExecutionContext.Admin)
+		  else if (this.ActiveUserSession.CurrentExecutionContext == ExecutionContext.DvImportContext)
 		  {
 			 accessRights = AccessRights.CreateFullAccessRights();
 			 obj = Session.Get<Objects>(sourceObjectId);
@@ -55,11 +56,11 @@ namespace cyravik.Services.ObjectRelationFunctions
 			 Objects linkedObj = null;
 			 AccessRights accessRightsLinked = null;
 
-			 if (this.ActiveUserSession.CurrentExecutionContext == ExecutionContext.Ui)
+			 if (this.ActiveUserSession.CurrentExecutionContext == ExecutionContext.UserContext)
 			 {
 				accessRightsLinked = Business.RuleBasedSecurity.GetAccessRightsForObject(idToLink, out linkedObj);
 			 }
-			 else if (this.ActiveUserSession.CurrentExecutionContext == ExecutionContext.Admin)
+			 else if (this.ActiveUserSession.CurrentExecutionContext == ExecutionContext.DvImportContext)
 			 {
 				accessRightsLinked = AccessRights.CreateFullAccessRights();
 				linkedObj = Session.Get<Objects>(idToLink);
@@ -128,7 +129,7 @@ namespace cyravik.Services.ObjectRelationFunctions
 				this.Session.Update(relation);
 
 			 EventLogger.LogEvent(this.Session, linkedObj, (int)Constants.ObjectVersions.ActiveVersion, null, string.Format("SET RELATION TO OBJECTID: {0}", relation.Sourceobject.Objectid), ActiveUserSession,
-			CommonEnums.dvEvent.dvEvtRelationSet);
+			CommonEnums.dvEvent.SetRelations);
 
 			 linkedObj.Updateabspath = (int)CommonEnums.OptionalBoolean.True;
 		  }
@@ -171,11 +172,11 @@ namespace cyravik.Services.ObjectRelationFunctions
 				   Objects linkedObj = null;
 				AccessRights linkedObjectAccessRights = null;
 
-				if (this.ActiveUserSession.CurrentExecutionContext == ExecutionContext.Ui)
+				if (this.ActiveUserSession.CurrentExecutionContext == ExecutionContext.UserContext)
 				{
 				    linkedObjectAccessRights = Business.RuleBasedSecurity.GetAccessRightsForObject(idToLink, out linkedObj);
 				}
-				else if (this.ActiveUserSession.CurrentExecutionContext == ExecutionContext.Admin)
+				else if (this.ActiveUserSession.CurrentExecutionContext == ExecutionContext.DvImportContext)
 				{
 				    linkedObjectAccessRights = AccessRights.CreateFullAccessRights();
 				    linkedObj = Session.Get<Objects>(idToLink);
@@ -233,7 +234,7 @@ namespace cyravik.Services.ObjectRelationFunctions
 				this.Session.Update(linkedObj);
 
 				EventLogger.LogEvent(this.Session, linkedObj, (int)Constants.ObjectVersions.ActiveVersion, null, string.Format("REMOVE RELATION FROM OBJECTID: {0}", sourceObjectId), ActiveUserSession,
-			       CommonEnums.dvEvent.dvEvtRelationRemoved);
+			       CommonEnums.dvEvent.RemoveRelations);
 			 }
 		  }
 
@@ -276,7 +277,7 @@ namespace cyravik.Services.ObjectRelationFunctions
 			 sortConditions = new List<dvSort>();
 			 sortConditions.Add(new dvSort()
 			 {
-				SortOrder = dvSortOrder.dvSortAscending,
+				SortOrder = dvSortOrder.Asc,
 				SortProperty = (dvStandardField)Constants.StandardColumns.ObjectName
 			 });
 		  }

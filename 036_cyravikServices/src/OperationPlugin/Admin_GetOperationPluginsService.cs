@@ -1,10 +1,7 @@
 using cyravik.Contract;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.OperationPlugin;
-using cyravik.Contract.Operations.User;
 using cyravik.Services.Common;
-using cyravik.Services.Itree;
-using cyravik.Services.Itree.DBO;
 using cyravik.Services.Plugins.OperationPlugin;
 using cyravik.Services.RequestFilters;
 using ServiceStack;

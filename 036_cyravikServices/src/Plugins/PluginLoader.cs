@@ -1,6 +1,5 @@
 using cyravik.Contract;
 using cyravik.Contract.Plugins.AuthenticationModulePlugin;
-using cyravik.Contract.Plugins.BulkProcessPlugin;
 using cyravik.Contract.Plugins.CloudServiceGatewayPlugin;
 using cyravik.Contract.Plugins.LookupPlugin;
 using cyravik.Contract.Plugins.OperationPlugin;
@@ -23,6 +22,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using ServiceExtensionPluginInfoAttribute = cyravik.Contract.Plugins.ServiceExtensionPlugin.ServiceExtensionPluginInfoAttribute;
 
 namespace cyravik.Services.Plugins
 {

@@ -171,12 +171,12 @@ namespace cyravik.Services.RequestFilters
 							//if operation is marked as globalAdminRestricted, let's check permissions
 							if (!globalAdmin)
 							{
-								// GlobalAdminExclusive restrictions apply only to
+								// OnlyGlobalAdminOperation restrictions apply only to
 								// non-global-admins. Operation names are matched without regard to
 								// case.
 								var globalAdminRestricted = StaticObjects.Restrictions.Any(r =>
 									r.Key.EqualsIgnoreCase(req.OperationName) &&
-									r.Value.RestrictionType == dvRestrictionType.GlobalAdminExclusive);
+									r.Value.RestrictionType == dvRestrictionType.OnlyGlobalAdminOperation);
 								
 								if (globalAdminRestricted)
 								{
@@ -188,14 +188,14 @@ namespace cyravik.Services.RequestFilters
 							}
 
 							
-							// Users in the standard context are checked against UserRestricted and
-							// API users against ApiRestricted. Non-API sessions in any other
+							// Users in the standard context are checked against Operation and
+							// API users against ApiOperation. Non-API sessions in any other
 							// context are checked against neither.
-							if(activeSession.CurrentExecutionContext == ExecutionContext.Standard && !apiUser) //only check restrictions for standard user context
+							if(activeSession.CurrentExecutionContext == ExecutionContext.UserContext && !apiUser) //only check restrictions for standard user context
                             {
                                 var userRestricted = StaticObjects.Restrictions.Any(r =>
                                     r.Key.EqualsIgnoreCase(req.OperationName) &&
-                                    r.Value.RestrictionType == dvRestrictionType.UserRestricted);
+                                    r.Value.RestrictionType == dvRestrictionType.Operation);
 
                                 if (userRestricted)
                                 {
@@ -209,7 +209,7 @@ namespace cyravik.Services.RequestFilters
                             {
                                 var apiUserRestricted = StaticObjects.Restrictions.Any(r =>
                                     r.Key.EqualsIgnoreCase(req.OperationName) &&
-                                    r.Value.RestrictionType == dvRestrictionType.ApiRestricted);
+                                    r.Value.RestrictionType == dvRestrictionType.ApiOperation);
 
                                 if (apiUserRestricted)
                                 {

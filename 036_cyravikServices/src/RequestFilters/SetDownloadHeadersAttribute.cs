@@ -1,7 +1,5 @@
 using System;
 using System.Net;
-using cyravik.Contract.Base;
-using cyravik.Contract.Documents;
 using cyravik.Data.Dal;
 using cyravik.Services.Documents;
 using cyravik.Services.Helper;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using cyravik.Contract.System;
 using cyravik.Contract.Common;
-using cyravik.WebConsole;
 using ServiceStack;
 using cyravik.Contract.WorkflowModel;
 
@@ -58,8 +56,8 @@ namespace cyravik.Services.Resources
                     {
                         TaskTemplateName = "WF_SYS_FOLLOWUP_FollowupTask",
                         TaskTemplateDisplayName = "$$WF_SYS_FOLLOWUP_FollowupTask_DisplayName",
-                        TaskTemplateType = dvTaskTemplateTypes.Form,
-                        TaskFormType = dvTaskFormTypes.Workflow,
+                        TaskTemplateType = dvTaskTemplateTypes.SingleUser,
+                        TaskFormType = dvTaskFormTypes.PropertyGrid,
                         LogTaskAssignmentToUsersAndGroups = true,
                         TemporaryAccessRights = 63503,
                         TaskFormDefinition = new Func<string>(() =>
@@ -132,7 +130,7 @@ namespace cyravik.Services.Resources
                                 ActionClass = "cyravik.Workflow.SetWorkflowValueAction",
                                 Enabled = true,
                                 TaskState = dvTaskState.CurrentlyActive,
-                                StartConditionType =   dvActionStartConditionType.DVScript,
+                                StartConditionType =   dvActionStartConditionType.StartOnExpression,
                                 StartCondition = feedbackStartCondition,
                                 ActionConfig = new List<dvObjectProperty>
                                 {
@@ -164,8 +162,8 @@ namespace cyravik.Services.Resources
                     {
                         TaskTemplateName = "WF_SYS_FOLLOWUP_FeedbackTask",
                         TaskTemplateDisplayName = "$$WF_SYS_FOLLOWUP_FeedbackTask_DisplayName",
-                        TaskTemplateType = dvTaskTemplateTypes.Form,
-                        TaskFormType = dvTaskFormTypes.Workflow,
+                        TaskTemplateType = dvTaskTemplateTypes.SingleUser,
+                        TaskFormType = dvTaskFormTypes.PropertyGrid,
                         TaskAssignedToUsersAndGroups = "@@WORKFLOW.CREATEDUSERID@@",
                         LogTaskAssignmentToUsersAndGroups = true,
                         TaskFormDefinition = new Func<string>(() =>
@@ -277,8 +275,8 @@ namespace cyravik.Services.Resources
                         TaskTemplateDescription = "Bearbeitung des QM-Dokuments kontrollieren",
                         DisplayOptions = TaskDisplayOptions.QmsPathCreationProcess,
                         TaskAssignedToRoles = "QM-KONTROLLE",
-                        TaskTemplateType = dvTaskTemplateTypes.Form,
-                        TaskFormType = dvTaskFormTypes.Workflow,
+                        TaskTemplateType = dvTaskTemplateTypes.SingleUser,
+                        TaskFormType = dvTaskFormTypes.PropertyGrid,
 
                         TaskFormDefinition = new Func<string>(() =>
                         {
@@ -331,9 +329,9 @@ namespace cyravik.Services.Resources
                         TaskTemplateDisplayName = "QM: Freigabe",
                         TaskTemplateDescription = "QM-Dokument freigeben",
                         TaskAssignedToRoles = "QM-FREIGABE",
-                        TaskTemplateType = dvTaskTemplateTypes.Form,
+                        TaskTemplateType = dvTaskTemplateTypes.SingleUser,
                         DisplayOptions = TaskDisplayOptions.QmsPathCreationProcess,
-                        TaskFormType = dvTaskFormTypes.Workflow,
+                        TaskFormType = dvTaskFormTypes.PropertyGrid,
                         TaskFormDefinition = new Func<string>(() =>
                         {
 
@@ -398,8 +396,8 @@ namespace cyravik.Services.Resources
                         TaskTemplateDescription = "Kenntnisnahme des freigegebenen QM-Dokuments",
                         TaskAssignedToRoles = "QM-KENNTNISNAHME",
                         DisplayOptions = TaskDisplayOptions.QmsPathCreationProcess,
-                        TaskTemplateType = dvTaskTemplateTypes.Form,
-                        TaskFormType = dvTaskFormTypes.Workflow,
+                        TaskTemplateType = dvTaskTemplateTypes.SingleUser,
+                        TaskFormType = dvTaskFormTypes.PropertyGrid,
                         TaskFormDefinition = new Func<string>(() =>
                         {
 
@@ -442,8 +440,8 @@ namespace cyravik.Services.Resources
                         TaskTemplateDescription = "Kenntnisnahme einer abgebrochenen QM-Strecke",
                         TaskAssignedToRoles = "QM-ABBRUCH",
                         DisplayOptions = TaskDisplayOptions.QmsPathCreationProcess,
-                        TaskTemplateType = dvTaskTemplateTypes.Form,
-                        TaskFormType = dvTaskFormTypes.Workflow,
+                        TaskTemplateType = dvTaskTemplateTypes.SingleUser,
+                        TaskFormType = dvTaskFormTypes.PropertyGrid,
                         TaskFormDefinition = new Func<string>(() =>
                         {
 

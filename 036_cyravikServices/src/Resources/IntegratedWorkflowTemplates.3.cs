@@ -56,8 +56,8 @@ namespace cyravik.Services.Resources
                         TaskTemplateName = "WF_SYS_CLOUDRECOGNTION_PREPARE_DOCUMENT_RECOGNITION",
                         TaskTemplateDisplayName = "$$WF_SYS_CLOUDRECOGNTION_PREPARE_DOCUMENT_RECOGNITION_DisplayName",
                         TaskTemplateDescription = "$$WF_SYS_CLOUDRECOGNTION_PREPARE_DOCUMENT_RECOGNITION_Description",
-                        TaskTemplateType = dvTaskTemplateTypes.Action,
-                        TaskFormType = dvTaskFormTypes.Undefined,
+                        TaskTemplateType = dvTaskTemplateTypes.Auto,
+                        TaskFormType = dvTaskFormTypes.PropertyGrid,
                         TaskActions = new List<TaskActionTemplate>()
                         {
                             new TaskActionTemplate
@@ -455,7 +455,7 @@ namespace cyravik.WorkflowDefinitions {
                         TaskTemplateName = "END",
                         TaskTemplateDisplayName = "End",
                         TaskTemplateType = dvTaskTemplateTypes.End,
-                        TaskFormType = dvTaskFormTypes.Undefined,
+                        TaskFormType = dvTaskFormTypes.PropertyGrid,
                         TaskLayout= new TaskLayout
                         {
                             Top = 74 ,

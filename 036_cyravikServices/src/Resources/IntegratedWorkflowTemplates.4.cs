@@ -17,7 +17,7 @@ using System.Linq;
                             TaskTemplateName = "START",
                             TaskTemplateDisplayName = "Start",
                             TaskTemplateType = dvTaskTemplateTypes.Start,
-                            TaskFormType = dvTaskFormTypes.None,
+                            TaskFormType = dvTaskFormTypes.PropertyGrid,
                             TaskTransitions = new List<TaskTransitionTemplate>() {
                                 new TaskTransitionTemplate() {
                                     IsDefaultTransition = true,
@@ -34,8 +34,8 @@ using System.Linq;
                             TaskTemplateName = "WF_SYS_CLOUDVALIDATION_WAIT_FOR_EXTERNAL_FEEDBACK",
                             TaskTemplateDisplayName = "$$WF_SYS_CLOUDVALIDATION_WAIT_FOR_EXTERNAL_FEEDBACK_DisplayName",
                             TaskTemplateDescription = "$$WF_SYS_CLOUDVALIDATION_WAIT_FOR_EXTERNAL_FEEDBACK_Description",
-                            TaskTemplateType = dvTaskTemplateTypes.Inbox,
-                            TaskFormType = dvTaskFormTypes.None,
+                            TaskTemplateType = dvTaskTemplateTypes.SingleUser,
+                            TaskFormType = dvTaskFormTypes.PropertyGrid,
                             TaskFormDefinition = /* The form definition: a JSON array of a List<dvObjectProperty> with the fields shown in the task mask.
                                                     The local counters 'fieldIdCount' and 'fieldPositionCount' supply the field id and position of each dvObjectProperty record.
                                                  */
@@ -799,7 +799,7 @@ using System.Linq;
                                     ActionClass = "cyravik.Workflow.SetWorkflowValueAction",
                                     Enabled = true,
                                     TaskState = dvTaskState.Completed,
-                                    StartConditionType = dvActionStartConditionType.Formula,
+                                    StartConditionType = dvActionStartConditionType.StartOnExpression,
                                     StartCondition = "!String.IsNullOrEmpty(@@WF_SYS_CLOUDVALIDATION_CHECK_RECOGNITION_AND_VALIDATION.ErrorMessage@@)",
                                     ActionConfig = new List<dvObjectProperty>() {
                                         new dvObjectProperty {
@@ -822,7 +822,7 @@ using System.Linq;
                                     TaskState = dvTaskState.Completed,
                                     Enabled = true,
                                     ActionClass = "cyravik.Workflow.PropertyUpdateAction",
-                                    StartConditionType = dvActionStartConditionType.None,
+                                    StartConditionType = dvActionStartConditionType.NoCondition,
                                     ActionConfig = new List<dvObjectProperty>() {
                                         new dvObjectProperty()
                                         {
@@ -864,8 +864,8 @@ using System.Linq;
                     {
                             TaskTemplateName = "WF_SYS_CLOUDVALIDATION_CHECK_RECOGNITION_AND_VALIDATION",
                             TaskTemplateDisplayName = "$$WF_SYS_CLOUDVALIDATION_CHECK_RECOGNITION_AND_VALIDATION_Displayname",
-                            TaskTemplateType = dvTaskTemplateTypes.ManualEvaluation,
-                            TaskFormType = dvTaskFormTypes.None,
+                            TaskTemplateType = dvTaskTemplateTypes.SingleUser,
+                            TaskFormType = dvTaskFormTypes.PropertyGrid,
                             TaskAssignedToUsersAndGroups = "@@WORKFLOW.CREATEDUSERNAME@@",
                             TaskAssignedToRoles = "DV_CLOUD_VALIDATION",
                             TemporaryAccessRights = 16578575,
@@ -1630,7 +1630,7 @@ using System.Linq;
                                     TaskState = dvTaskState.Completed,
                                     Enabled = true,
                                     ActionClass = "cyravik.Workflow.PropertyUpdateAction",
-                                    StartConditionType = dvActionStartConditionType.TaskResult,
+                                    StartConditionType = dvActionStartConditionType.StartOnTaskResult,
                                     StartCondition = "$$CloudRecognitionObjecttypedefinitionPrompt_FACTUALLYCORRECT",
                                     ActionConfig = new List<dvObjectProperty>() {
                                         new dvObjectProperty()
@@ -1664,7 +1664,7 @@ using System.Linq;
                                 new TaskActionTemplate() {
                                     TaskState = dvTaskState.Completed,
                                     Enabled = true,
-                                    StartConditionType = dvActionStartConditionType.TaskResult,
+                                    StartConditionType = dvActionStartConditionType.StartOnTaskResult,
                                     StartCondition = "$$CloudRecognitionObjecttypedefinitionPrompt_FACTUALLYCORRECT",
                                     ActionDescription = "Create folder structure for year and month folder.",
                                     ActionClass = "cyravik.Workflow.ScriptAction",
@@ -2029,7 +2029,7 @@ namespace cyravik.WorkflowDefinitions {
                                      Enabled = true,
                                      TaskState = dvTaskState.Completed,
                                      ActionDescription = "",
-                                     StartConditionType = dvActionStartConditionType.TaskResult,
+                                     StartConditionType = dvActionStartConditionType.StartOnTaskResult,
                                      StartCondition = "$$CloudRecognitionObjecttypedefinitionPrompt_FACTUALLYCORRECT",
                                      ActionConfig = new List<dvObjectProperty>() {
                                         new dvObjectProperty {
@@ -2081,7 +2081,7 @@ namespace cyravik.WorkflowDefinitions {
                                     TaskState = dvTaskState.Completed,
                                     Enabled = true,
                                     ActionDescription = "Creates a workflow value for the FollowupWorkflowName extracted from the current cloudservicegatewayplugin.",
-                                    StartConditionType = dvActionStartConditionType.TaskResult,
+                                    StartConditionType = dvActionStartConditionType.StartOnTaskResult,
                                     StartCondition = "$$CloudRecognitionObjecttypedefinitionPrompt_FACTUALLYCORRECT",
                                     ActionClass = "cyravik.Workflow.ScriptAction",
                                     ActionConfig = new List<dvObjectProperty>() {
@@ -2173,7 +2173,7 @@ namespace cyravik.WorkflowDefinitions {
                                     TaskState = dvTaskState.Completed,
                                     Enabled = true,
                                     ActionClass = "cyravik.Workflow.StartWorkflowAction",
-                                    StartConditionType = dvActionStartConditionType.Formula,
+                                    StartConditionType = dvActionStartConditionType.StartOnExpression,
                                     StartCondition = "!String.IsNullOrEmpty(@@WF_SYS_CLOUDVALIDATION_CHECK_RECOGNITION_AND_VALIDATION.FollowUpWorkflowname@@) and @@TASK.Taskresult@@.Equals('$$CloudRecognitionObjecttypedefinitionPrompt_FACTUALLYCORRECT')",
                                     ActionConfig = new List<dvObjectProperty>() {
                                         new dvObjectProperty {
@@ -2220,7 +2220,7 @@ namespace cyravik.WorkflowDefinitions {
                                     TaskState = dvTaskState.Completed,
                                     Enabled = true,
                                     ActionDescription = "Moves the object to the garbage bin folder.",
-                                    StartConditionType = dvActionStartConditionType.TaskResult,
+                                    StartConditionType = dvActionStartConditionType.StartOnTaskResult,
                                     StartCondition = "$$CloudRecognitionObjecttypedefinitionPrompt_FACTUALLYNOTCORRECT",
                                     ActionClass = "cyravik.Workflow.ScriptAction",
                                     ActionConfig = new List<dvObjectProperty>() {
@@ -2480,7 +2480,7 @@ namespace cyravik.WorkflowDefinitions
                                      Enabled = true,
                                      TaskState = dvTaskState.Completed,
                                      ActionDescription = "",
-                                     StartConditionType = dvActionStartConditionType.Formula,
+                                     StartConditionType = dvActionStartConditionType.StartOnExpression,
                                      StartCondition = "@@WF_SYS_CLOUDVALIDATION_CHECK_RECOGNITION_AND_VALIDATION.GARBAGE_BIN_ID@@>0 and @@TASK.Taskresult@@.Equals('$$CloudRecognitionObjecttypedefinitionPrompt_FACTUALLYNOTCORRECT')",
                                      ActionConfig = new List<dvObjectProperty>() {
                                         new dvObjectProperty()

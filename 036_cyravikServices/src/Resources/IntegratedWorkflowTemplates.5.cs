@@ -37,7 +37,7 @@ namespace cyravik.Services.Resources
                         // name below.
                         TaskTemplateName = "START",
                         TaskTemplateDisplayName = "Start",
-                        TaskTemplateType = dvTaskTemplateTypes.START,
+                        TaskTemplateType = dvTaskTemplateTypes.Start,
                         TaskTransitions = new List<TaskTransitionTemplate>()
                         {
                             new TaskTransitionTemplate()
@@ -54,11 +54,11 @@ namespace cyravik.Services.Resources
                         TaskTemplateName = "WF_SYS_SIGN_PRAMS",
                         TaskTemplateDisplayName = "$$WF_SYS_SIGN_PARAMS_DisplayName",
                         TaskTemplateDescription = "$$WF_SYS_SIGN_PARAMS_Description",
-                        TaskTemplateType = dvTaskTemplateTypes.USER,
+                        TaskTemplateType = dvTaskTemplateTypes.SingleUser,
                         LogTaskAssignmentToUsersAndGroups = true,
                         TaskAssignedToRoles = "SIGN_START_WF",
                         TaskAssignedToUsersAndGroups = "@@WORKFLOW.CREATEDUSERID@@",
-                        TaskFormType = dvTaskFormTypes.EDIT,
+                        TaskFormType = dvTaskFormTypes.PropertyGrid,
                         TaskFormDefinition = new Func<string>(() =>
                         {
                             // Each lambda runs as soon as it is built (note the trailing "()"), in
@@ -79,7 +79,7 @@ namespace cyravik.Services.Resources
                                     FieldDescription = "$$WF_SYS_SIGN_CREATOR_DESCRIPTION",
                                     FieldType = "N",
                                     FieldValueString = "@@WORKFLOW.CREATEDUSERID@@",
-                                    FieldLookupType = dvFieldLookupType.USERS,
+                                    FieldLookupType = dvFieldLookupType.UserList,
                                     MultiLine = false,
                                     Visible = true,
                                     ReadOnly = false,
@@ -211,10 +211,10 @@ namespace cyravik.Services.Resources
                         TaskTemplateName = "WF_SYS_SIGN_INIT",
                         TaskTemplateDisplayName = "$$WF_SYS_SIGN_INIT_DisplayName",
                         TaskTemplateDescription = "$$WF_SYS_SIGN_INIT_Description",
-                        TaskTemplateType = dvTaskTemplateTypes.SYSTEM,
+                        TaskTemplateType = dvTaskTemplateTypes.Auto,
                         IsAutoTaskWaitForCompleteTask = true,
                         TaskAssignedToUsersAndGroups = "@@WORKFLOW.CREATEDUSERID@@",
-                        TaskFormType = dvTaskFormTypes.EDIT,
+                        TaskFormType = dvTaskFormTypes.PropertyGrid,
                         TaskFormDefinition = new Func<string>(() =>
                         {
                             // SIGN.STATE is declared again in WAIT and ANSWER under the same name
@@ -285,10 +285,10 @@ namespace cyravik.Services.Resources
                         TaskTemplateName = "WF_SYS_SIGN_WAIT",
                         TaskTemplateDisplayName = "$$WF_SYS_SIGN_WAIT_DisplayName",
                         TaskTemplateDescription = "$$WF_SYS_SIGN_WAIT_Description",
-                        TaskTemplateType = dvTaskTemplateTypes.SYSTEM,
+                        TaskTemplateType = dvTaskTemplateTypes.Auto,
                         IsAutoTaskWaitForCompleteTask = true,
                         TaskAssignedToUsersAndGroups = "@@WORKFLOW.CREATEDUSERID@@",
-                        TaskFormType = dvTaskFormTypes.EDIT,
+                        TaskFormType = dvTaskFormTypes.PropertyGrid,
                         TaskFormDefinition = new Func<string>(() =>
                         {
                             // WAIT shows only the state and its own result. The portfolio and
@@ -335,10 +335,10 @@ namespace cyravik.Services.Resources
                         TaskTemplateName = "WF_SYS_SIGN_ANSWER",
                         TaskTemplateDisplayName = "$$WF_SYS_SIGN_ANSWER_DisplayName",
                         TaskTemplateDescription = "$$WF_SYS_SIGN_ANSWER_Description",
-                        TaskTemplateType = dvTaskTemplateTypes.USER,
+                        TaskTemplateType = dvTaskTemplateTypes.SingleUser,
                         LogTaskAssignmentToUsersAndGroups = true,
                         TaskAssignedToUsersAndGroups = "@@SIGN.CREATOR@@",
-                        TaskFormType = dvTaskFormTypes.EDIT,
+                        TaskFormType = dvTaskFormTypes.PropertyGrid,
                         TaskFormDefinition = new Func<string>(() =>
                         {
                             // ANSWER is assigned through "@@SIGN.CREATOR@@", which names the
@@ -422,7 +422,7 @@ namespace cyravik.Services.Resources
                     {
                         TaskTemplateName = "END",
                         TaskTemplateDisplayName = "End",
-                        TaskTemplateType = dvTaskTemplateTypes.END
+                        TaskTemplateType = dvTaskTemplateTypes.End
                     }
                 }
             };

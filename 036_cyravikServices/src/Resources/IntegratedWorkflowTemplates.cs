@@ -11,7 +11,7 @@ namespace cyravik.Services.Resources
     /// Builds the built-in workflow templates in code. Each call returns a new object graph, so
     /// callers can change the result without affecting later calls.
     /// </summary>
-    internal class IntegratedWorkflowTemplates
+    internal partial class IntegratedWorkflowTemplates
     {
         /// <summary>
         /// Information workflow: START, then an information task for the chosen user, then either a
@@ -43,7 +43,7 @@ namespace cyravik.Services.Resources
                         // Renaming them breaks the routing.
                         TaskTemplateName = "START",
                         TaskTemplateDisplayName = "Start",
-                        TaskTemplateType = dvTaskTemplateTypes.StartTask,
+                        TaskTemplateType = dvTaskTemplateTypes.Start,
                         TaskTransitions = new List<TaskTransitionTemplate>
                         {
                             new TaskTransitionTemplate
@@ -60,9 +60,9 @@ namespace cyravik.Services.Resources
                     {
                         TaskTemplateName = "WF_SYS_INFORMATION_InformationTask",
                         TaskTemplateDisplayName = "$$WF_SYS_INFORMATION_InformationTask_DisplayName",
-                        TaskTemplateType = dvTaskTemplateTypes.NormalTask,
+                        TaskTemplateType = dvTaskTemplateTypes.SingleUser,
                         LogTaskAssignmentToUsersAndGroups = true,
-                        TaskFormType = dvTaskFormTypes.UseCustomDialog,
+                        TaskFormType = dvTaskFormTypes.HtmlForm,
                         TemporaryAccessRights = 63503,
                         TaskFormDefinition = new Func<string>(() =>
                         {
@@ -117,7 +117,7 @@ namespace cyravik.Services.Resources
                                 ActionClass = "cyravik.Workflow.SetWorkflowValueAction",
                                 Enabled = true,
                                 TaskState = dvTaskState.Completed,
-                                StartConditionType = dvActionStartConditionType.DefinedByCode,
+                                StartConditionType = dvActionStartConditionType.StartOnExpression,
                                 StartCondition = startCondition_InformationTaskFeedbackCondition,
                                 ActionConfig = new List<dvObjectProperty>
                                 {
@@ -166,8 +166,8 @@ namespace cyravik.Services.Resources
                     {
                         TaskTemplateName = "WF_SYS_INFORMATION_FeedbackTask",
                         TaskTemplateDisplayName = "$$WF_SYS_INFORMATION_FeedbackTask_DisplayName",
-                        TaskTemplateType = dvTaskTemplateTypes.NormalTask,
-                        TaskFormType = dvTaskFormTypes.UseCustomDialog,
+                        TaskTemplateType = dvTaskTemplateTypes.SingleUser,
+                        TaskFormType = dvTaskFormTypes.HtmlForm,
                         // The workflow creator is assigned to the task.
                         TaskAssignedToUsersAndGroups = "@@WORKFLOW.CREATEDUSERID@@",
                         LogTaskAssignmentToUsersAndGroups = true,
@@ -208,7 +208,7 @@ namespace cyravik.Services.Resources
                     {
                         TaskTemplateName = "END",
                         TaskTemplateDisplayName = "End",
-                        TaskTemplateType = dvTaskTemplateTypes.EndTask
+                        TaskTemplateType = dvTaskTemplateTypes.End
                     }
                 },
                 #region sys_information_values
@@ -229,7 +229,7 @@ namespace cyravik.Services.Resources
                         FieldType = "N",
                         Visible = true,
                         Required = true,
-                        FieldLookupType = dvFieldLookupType.User
+                        FieldLookupType = dvFieldLookupType.UserList
                     },
                     new dvObjectProperty
                     {
@@ -273,7 +273,7 @@ namespace cyravik.Services.Resources
                     {
                         TaskTemplateName = "START",
                         TaskTemplateDisplayName = "Start",
-                        TaskTemplateType = dvTaskTemplateTypes.StartTask,
+                        TaskTemplateType = dvTaskTemplateTypes.Start,
                         TaskTransitions = new List<TaskTransitionTemplate>
                         {
                             new TaskTransitionTemplate
@@ -287,8 +287,8 @@ namespace cyravik.Services.Resources
                     {
                         TaskTemplateName = "WF_SYS_APPROVAL_ApprovalTask",
                         TaskTemplateDisplayName = "$$WF_SYS_APPROVAL_ApprovalTask_DisplayName",
-                        TaskTemplateType = dvTaskTemplateTypes.NormalTask,
-                        TaskFormType = dvTaskFormTypes.UseCustomDialog,
+                        TaskTemplateType = dvTaskTemplateTypes.SingleUser,
+                        TaskFormType = dvTaskFormTypes.HtmlForm,
                         TemporaryAccessRights = 63503,
                         TaskFormDefinition = new Func<string>(() =>
                         {
@@ -364,7 +364,7 @@ namespace cyravik.Services.Resources
                                 ActionClass = "cyravik.Workflow.SetApprovalStatusAction",
                                 Enabled = true,
                                 TaskState = dvTaskState.Completed,
-                                StartConditionType = dvActionStartConditionType.TaskResult,
+                                StartConditionType = dvActionStartConditionType.StartOnTaskResult,
                                 StartCondition = "true",
                                 ActionConfig = new List<dvObjectProperty>
                                 {
@@ -385,7 +385,7 @@ namespace cyravik.Services.Resources
                                 ActionClass = "cyravik.Workflow.SetApprovalStatusAction",
                                 Enabled = true,
                                 TaskState = dvTaskState.Completed,
-                                StartConditionType = dvActionStartConditionType.TaskResult,
+                                StartConditionType = dvActionStartConditionType.StartOnTaskResult,
                                 StartCondition = "false",
                                 ActionConfig = new List<dvObjectProperty>
                                 {
@@ -419,7 +419,7 @@ namespace cyravik.Services.Resources
                     {
                         TaskTemplateName = "END",
                         TaskTemplateDisplayName = "End",
-                        TaskTemplateType = dvTaskTemplateTypes.EndTask
+                        TaskTemplateType = dvTaskTemplateTypes.End
                     }
                 },
                 WorkflowValueList = new List<dvObjectProperty>
@@ -437,7 +437,7 @@ namespace cyravik.Services.Resources
                         FieldType = "N",
                         Visible = true,
                         Required = true,
-                        FieldLookupType = dvFieldLookupType.User
+                        FieldLookupType = dvFieldLookupType.UserList
                     }
                 }
             };

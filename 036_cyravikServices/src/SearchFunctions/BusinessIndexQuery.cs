@@ -13,10 +13,8 @@ using cyravik.Contract.Exceptions;
 using cyravik.Data.Dal;
 using cyravik.Services.BackgroundTasks;
 using cyravik.Services.Common;
-using cyravik.Services.Contexts;
 using cyravik.Services.Helper;
 using cyravik.Services.Security;
-using cyravik.Services.Queries;
 using NHibernate;
 using NHibernate.Criterion;
 using Lucene.Net.QueryParsers.Classic;
@@ -122,7 +120,7 @@ namespace cyravik.Services.SearchFunctions
                 if (search.Constritems != null && search.Constritems.Count == 1)
                 {
                     var itemCond = search.Constritems[0];
-                    if ((itemCond.Field == (int)dvStandardField.ObjParentObject) && (itemCond.Operator == "="))
+                    if ((itemCond.Field == (int)dvStandardField.Object_Parentobject) && (itemCond.Operator == "="))
                     {
                         if (!int.TryParse(itemCond.Value, out folderFilterParent))
                         {
@@ -144,7 +142,7 @@ namespace cyravik.Services.SearchFunctions
                 // Rules are loaded only in the standard execution context; otherwise the lists
                 // stay empty and the dictionaries stay null. The later lookups against allRuleIds
                 // and allRuleDict run only in that same context.
-                if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.Standard)
+                if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.UserContext)
                 {
                     ruleDic = Business.RuleBasedSecurity.GetAccessRuleDictForQueryTypesAndRequiredRights(objTypeIds, requiredRights);
                     ruleIds = ruleDic.Keys.Select(x => x.Constrid).Distinct().ToList();
@@ -215,7 +213,7 @@ namespace cyravik.Services.SearchFunctions
 
                             // Sort fields are named "FLD" followed by the numeric field id, the
                             // same naming that BuildFieldDictionary adds for field aliases.
-                            var sortFld = new SortField($"FLD{(int)sortField.SortProperty}", sortType, sortField.SortOrder == dvSortOrder.Descending);
+                            var sortFld = new SortField($"FLD{(int)sortField.SortProperty}", sortType, sortField.SortOrder == dvSortOrder.Desc);
                             sortFields.Add(sortFld);
                         }
 
@@ -305,7 +303,7 @@ namespace cyravik.Services.SearchFunctions
                         indexedResults[retObj.Objectid] = retObj;
                     }
 
-                    if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.Standard)
+                    if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.UserContext)
                     {
                         // Two sets of ACL rows are read: rows tied to any rule for the queried
                         // types, and rows granted directly to the user or to one of the user's

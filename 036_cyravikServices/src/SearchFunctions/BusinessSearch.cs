@@ -5,7 +5,6 @@ using NHibernate;
 using NHibernate.Criterion;
 using cyravik.Contract.Common;
 using cyravik.Contract.Exceptions;
-using cyravik.Contract.Operations.Container;
 using cyravik.Contract.Operations.Search;
 using cyravik.Data.Dal;
 using cyravik.Services.Common;
@@ -14,6 +13,7 @@ using Constr = cyravik.Data.Dal.Constr;
 using Constritems = cyravik.Data.Dal.Constritems;
 using Objects = cyravik.Data.Dal.Objects;
 using AccessRights = cyravik.Contract.Common.AccessRights;
+using QueryException = cyravik.Contract.Exceptions.QueryException;
 namespace cyravik.Services.SearchFunctions
 { 
     /// <summary>
@@ -115,7 +115,7 @@ namespace cyravik.Services.SearchFunctions
             // other execution contexts every existing type passes this check.
             Contract.Operations.Configuration.GetObjecttypes getOts = new Contract.Operations.Configuration.GetObjecttypes()
             {
-                FilterByAccessibilityByCurrentUser = ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.RegularUser,
+                FilterByAccessibilityByCurrentUser = ActiveUserSession.CurrentExecutionContext == Data.Dal.ExecutionContext.UserContext,
                 FilterById = constr.Objecttype
             };
             var temp = Business.ObjectTypes.FilterObjectTypes(getOts);

@@ -1,6 +1,5 @@
 using cyravik.Services.Common;
 using ServiceStack;
-using ServiceStack.OrmLite;
 using log4net ;
 using NHibernate ;
 using System.Data ;

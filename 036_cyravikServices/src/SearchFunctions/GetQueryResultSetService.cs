@@ -1,15 +1,11 @@
 using cyravik.Contract.Common;
 using cyravik.Contract.Exceptions;
-using cyravik.Contract.Operations.Processes;
 using cyravik.Contract.Operations.Search;
 using cyravik.Services.Common;
 using cyravik.Services.Helper;
 using NHibernate;
 using System.Data;
 using cyravik.Services.RequestFilters;
-using cyravik.Contract.WebAPI;
-using cyravik.Data.Const;
-using cyravik.Tools.Log;
 using cyravik.Data.Dal;
 
 namespace cyravik.Services.SearchFunctions

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using cyravik.Services.Common;
 using ServiceStack;
-using ServiceStack.OrmLite;
 using log4net ;
 using NHibernate ;
 using System.Data ;

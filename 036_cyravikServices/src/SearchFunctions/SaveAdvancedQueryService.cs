@@ -1,11 +1,9 @@
 using cyravik.Services.Common;
 using ServiceStack;
-using ServiceStack.OrmLite;
 using log4net ;
 using NHibernate ;
 using System.Data ;
 using cyravik.Data.Dal;
-using cyravik.Services.Common.Logging;
 
 namespace cyravik.Services.SearchFunctions
 {

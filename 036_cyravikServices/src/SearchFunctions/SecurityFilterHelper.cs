@@ -40,7 +40,7 @@ namespace cyravik.Services.SearchFunctions
 
       // ACL tokens: "r<constrid>" grants through a rule, "u<id>" allows a user or group, and
       // "d<id>" denies one. A document needs at least one allow term and none of the deny terms.
-      if ((ExecutionContext)context.UserSession.CurrentExecutionContext == ExecutionContext.UserExecution)
+      if ((ExecutionContext)context.UserSession.CurrentExecutionContext == ExecutionContext.UserContext)
       {
         // Allowed terms (Logic: A OR B)
         List<Term> shouldTerms = new List<Term>();
@@ -79,7 +79,7 @@ namespace cyravik.Services.SearchFunctions
         booleanFilter.Add(new FilterClause(shouldTermsFilter, Occur.MUST));
         booleanFilter.Add(new FilterClause(mustNotTermsFilter, Occur.MUST_NOT));
       }
-      else if ((ExecutionContext)context.UserSession.CurrentExecutionContext == ExecutionContext.SystemExecution)
+      else if ((ExecutionContext)context.UserSession.CurrentExecutionContext == ExecutionContext.DvImportContext)
       {
         // A positive Systemreference on the Constr passed to the constructor wins. Otherwise the
         // session's value is used.

@@ -286,7 +286,7 @@ namespace cyravik.Services.Security
                         var ruleToBeUpdated = session.Get<Constr>(affectedRuleId);
                         // Runs only after every duplicate is gone. On error the status stays in
                         // progress, so the next check picks the rule up again.
-                        ruleToBeUpdated.Constrstatus = (int)ConstraintStatus.OK;
+                        ruleToBeUpdated.Constrstatus = (int)cyravik.Contract.Common.dvConstraintStatus.Normal;
                         session.Update(ruleToBeUpdated);
 
                         _log.InfoFormat("Finished health check for rule ID {0}", affectedRuleId);
@@ -373,11 +373,11 @@ namespace cyravik.Services.Security
                     string completeSql = null;
                     // Only SQL Server and PostgreSQL are covered here. For any other engine
                     // completeSql stays null.
-                    if (StaticObjects.GlobalDatabaseManager.DatabaseInformation.Engine == DatabaseEngine.SQLServer)
+                    if (StaticObjects.GlobalDatabaseManager.DatabaseInformation.Engine == DatabaseEngine.MSSQL)
                     {
                         completeSql = _cleanDuplicatesInBatch_MSSQL;
                     }
-                    else if (StaticObjects.GlobalDatabaseManager.DatabaseInformation.Engine == DatabaseEngine.PostGreSQL)
+                    else if (StaticObjects.GlobalDatabaseManager.DatabaseInformation.Engine == DatabaseEngine.PostgreSQL_Native)
                     {
                         completeSql = _cleanDuplicatesInBatch_PostgreSQL;
                     }

@@ -8,7 +8,6 @@ namespace cyravik.Services.Security
     using cyravik.Contract.Common;
 	using cyravik.Contract.Dto;
 	using cyravik.Contract.Exceptions;
-	using cyravik.Contract.Constants;
 	using cyravik.Data.Dal;
 	using cyravik.Services.Common;
 	using cyravik.Services.Constraints;

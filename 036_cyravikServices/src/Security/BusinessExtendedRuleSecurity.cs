@@ -9,7 +9,6 @@ using NHibernate.Criterion;
 using cyravik.Contract;
 using cyravik.Data;
 using cyravik.Data.Dal;
-using cyravik.Contract.Operations.DocumentFunctions;
 using cyravik.Contract.Operations.SecurityFunctions;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Common;
@@ -18,7 +17,6 @@ using cyravik.Services.Common;
 using cyravik.Contract.Exceptions;
 using cyravik.Services.Helper;
 using System.Text.RegularExpressions;
-using cyravik.Tools;
 using System.Runtime.Versioning;
 using ServiceStack;
 using ServiceStack.Text;
@@ -337,7 +335,7 @@ namespace cyravik.Services.Security
         /// </summary>
         private void ValidateExtendedRule(dvExtendedRuleElement c)
         {
-            if (c.RuleElementType == dvExtendedRuleElementType.FieldLikeStatement)
+            if (c.RuleElementType == dvExtendedRuleElementType.Expression)
             {
                 if (string.IsNullOrEmpty(c.Field) || string.IsNullOrEmpty(c.Operator)
                     || !_validOperators.Contains(c.Operator) || c.Values == null)

@@ -11,9 +11,7 @@ using ServiceStack;
 
 using cyravik.Contract.Common;
 using cyravik.Contract.Exceptions;
-using cyravik.Contract.Operations.CommonFunctions;
 using cyravik.Contract.Operations.SecurityFunctions;
-using cyravik.Data.Common;
 using cyravik.Data.Dal;
 using cyravik.Services.Common;
 using cyravik.Services.History;
@@ -136,7 +134,7 @@ namespace cyravik.Services.Security
                                     case (int)dvSecuredContentCollectionType.Personal:
                                         keyToUse = key;
                                         break;
-                                    case (int)dvSecuredContentCollectionType.General:
+                                    case (int)dvSecuredContentCollectionType.Collection:
 
                                         // A general collection has its own key pair. The member's
                                         // copy of its private key is stored in S3, encrypted for
@@ -154,7 +152,7 @@ namespace cyravik.Services.Security
 
                                 // The view is logged only after decryption succeeds, so failed
                                 // attempts leave no "viewed" event.
-                                EventLogger.LogEvent(Session, obj, 0, null, attr.Objecttypedefinition.Fieldname, ActiveUserSession, dvEvent.SecuredContent_Viewed);
+                                EventLogger.LogEvent(Session, obj, 0, null, attr.Objecttypedefinition.Fieldname, ActiveUserSession, dvEvent.ShowSecuredContent);
                             }
                             catch (System.Security.Cryptography.CryptographicException ce)
                             {
@@ -414,7 +412,7 @@ namespace cyravik.Services.Security
                         Usercreated = ActiveUserSession.User,
                         Createdusername = ActiveUserSession.Userloginname,
                         Coltype = (int)dvSecuredContentCollectionType.Personal,
-                        Colstatus = (int)dvSecuredContentCollectionStatus.Active,
+                        Colstatus = (int)dvSecuredContentCollectionStatus.Enabled,
                         Colpublickey = RsaKeyHelper.ExportPublicKey(rsa)
                     };
 
@@ -554,8 +552,8 @@ namespace cyravik.Services.Security
                         Usercreated = ActiveUserSession.User,
                         Createdusername = ActiveUserSession.Userloginname,
                         Systemreference = _regSys,
-                        Coltype = (int)dvSecuredContentCollectionType.General,
-                        Colstatus = (int)dvSecuredContentCollectionStatus.Active,
+                        Coltype = (int)dvSecuredContentCollectionType.Collection,
+                        Colstatus = (int)dvSecuredContentCollectionStatus.Enabled,
                         Colpublickey = RsaKeyHelper.ExportPublicKey(rsa)
                     };
 
@@ -591,7 +589,7 @@ namespace cyravik.Services.Security
 					throw new ApplicationException(string.Format("SetCollection: Collection ID {0} not found", collectionId));
 				}
 
-                if(existingCol.Coltype != (int)dvSecuredContentCollectionType.General)
+                if(existingCol.Coltype != (int)dvSecuredContentCollectionType.Collection)
                 {
 					throw new ApplicationException(string.Format("SetCollection: Collection ID {0} is a personal collection", collectionId));
 				}
@@ -694,7 +692,7 @@ namespace cyravik.Services.Security
 				throw new ApplicationException(string.Format("AddUserToCollection: Collection ID {0} not found", collectionId));
 			}
 
-			if (col.Coltype != (int)dvSecuredContentCollectionType.General)
+			if (col.Coltype != (int)dvSecuredContentCollectionType.Collection)
 			{
 				throw new ApplicationException(string.Format("AddUserToCollection: Collection ID {0} is a personal collection", collectionId));
 			}
@@ -809,7 +807,7 @@ namespace cyravik.Services.Security
 				throw new ApplicationException(string.Format("RemoveUserFromCollection: Collection ID {0} not found", collectionId));
 			}
 
-			if (col.Coltype != (int)dvSecuredContentCollectionType.General)
+			if (col.Coltype != (int)dvSecuredContentCollectionType.Collection)
 			{
 				throw new ApplicationException(string.Format("RemoveUserFromCollection: Collection ID {0} is a personal collection", collectionId));
 			}
@@ -912,7 +910,7 @@ namespace cyravik.Services.Security
 			var crit = Session.CreateCriteria<Sccollections>("col")
 				.Add(Restrictions.Eq("col.Name", collectionName).IgnoreCase())
                 .Add(Restrictions.Eq("col.Systemreference", _regSys))
-                .Add(Restrictions.Eq("col.Coltype", (int)dvSecuredContentCollectionType.General));
+                .Add(Restrictions.Eq("col.Coltype", (int)dvSecuredContentCollectionType.Collection));
 
 			return (Sccollections)crit.UniqueResult();
 		}

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.SecurityFunctions;
-using cyravik.Contract.Dto.RestDtos;
 using cyravik.Services.Common;
 using cyravik.Services.RequestFilters;
 using System.Data;

@@ -5,10 +5,8 @@ using System.Collections.Generic;
 using System.Data;
 using cyravik.Services.Common;
 using cyravik.Contract.Dto;
-using cyravik.Contract.Dto.RestDtos;
 using cyravik.Services.RequestFilters;
 using cyravik.Contract.Operations.SecurityFunctions;
-using cyravik.Contract.UserManagement;
 using dDAL = cyravik.Data.Dal;
 
 namespace cyravik.Services.Security

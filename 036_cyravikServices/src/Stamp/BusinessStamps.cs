@@ -6,7 +6,6 @@ using cyravik.Contract.Operations.Browsing;
 using NHibernate.Criterion;
 using cyravik.Contract.Operations.Stamp;
 using cyravik.Contract.Operations;
-using cyravik.Contract.Resources.Exceptions;
 
 namespace cyravik.Services.Stamp
 {
@@ -74,7 +73,7 @@ namespace cyravik.Services.Stamp
                                 
                 // This rejects an update to a stamp that belongs to another system reference.
                 if (stampInDB.Systemreference != ValidatedRequestContext.SystemReferenceId)
-                    Throw<InsufficientAccessRightsException>(nameof(SetStamp));
+                    Throw<InsufficientAccessRightsException>(nameof(SetStamp), null);
 
                 stampInDB.Name = stamp.Name;
                 stampInDB.Template = stamp.Template;
@@ -107,7 +106,7 @@ namespace cyravik.Services.Stamp
                 Throw<ObjectNotFoundException>(nameof(DeleteStamp), "StampNotFound");
 
             if (stampInDB.Systemreference != ValidatedRequestContext.SystemReferenceId)
-                Throw<InsufficientAccessRightsException>(nameof(DeleteStamp));
+                Throw<InsufficientAccessRightsException>(nameof(DeleteStamp), null);
 
             Session.Delete(stampInDB);
             Session.Flush();
@@ -125,7 +124,7 @@ namespace cyravik.Services.Stamp
                 Throw<ObjectNotFoundException>(nameof(GenerateStamp), "StampNotFound");
 
             if (stampInDB.Systemreference != ValidatedRequestContext.SystemReferenceId)
-                Throw<InsufficientAccessRightsException>(nameof(GenerateStamp));
+                Throw<InsufficientAccessRightsException>(nameof(GenerateStamp), null);
 
             return stampInDB;
         }

@@ -13,11 +13,9 @@ using System.Linq;
 using System.Net;
 using ServiceStack.Web;
 using log4net;
-using cyravik.Data.Const;
 using cyravik.Services.Documents;
 using System.Text.RegularExpressions;
 using System.Net.NetworkInformation;
-using cyravik.Contract.WebAPI;
 
 namespace cyravik.Services.Styles
 {

@@ -12,11 +12,8 @@ using System.IO;
 using System.Linq;
 using ServiceStack.Web;
 using log4net;
-using cyravik.Data.Const;
 using cyravik.Services.Documents;
 using System.Net.NetworkInformation;
-using cyravik.Contract.WebAPI;
-using cyravik.Data.Common;
 using cyravik.Data.Dal;
 
 namespace cyravik.Services.Styles

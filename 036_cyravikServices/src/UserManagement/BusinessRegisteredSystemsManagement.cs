@@ -5,30 +5,21 @@ using cyravik.Branding;
 using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Exceptions;
-using cyravik.Contract.Operations.BatchImport;
-using cyravik.Contract.Operations.Entities;
 using cyravik.Contract.Operations.Import;
-using cyravik.Contract.Operations.Objects;
 using cyravik.Contract.Operations.UserManagement;
 using cyravik.Data.Dal;
-using cyravik.Services.AccessManagement;
-using cyravik.Services.AdminClient;
-using cyravik.Services.Authentication;
 using cyravik.Services.BatchImportAPI;
 using cyravik.Services.BatchImportAdmin;
 using cyravik.Services.Common;
-using cyravik.Services.FileServices;
 using cyravik.Services.Helper;
 using cyravik.Services.Helper.PasswordHelper;
 using cyravik.Services.Licensing;
 using cyravik.Services.Maintenance;
-using cyravik.Services.Maintenance.SelfMonitoring;
 using cyravik.Services.Security;
-using cyravik.Services.Workflow.BasicObjects;
-using cyravik.Workflow;
 using NHibernate;
 using NHibernate.Criterion;
 using ServiceStack;
+using LicenseException = cyravik.Contract.Exceptions.LicenseException;
 
 namespace cyravik.Services.UserManagement
 {
@@ -80,21 +71,21 @@ namespace cyravik.Services.UserManagement
                         // allowance. So a system marked as overrun on an earlier rebuild stays
                         // overrun, even after the licence is raised, until its status is changed
                         // through SetRegisteredSystem.
-                        if (registeredsystem.Systemstatus != (int) dvRegisteredSystemStatus.Disabled && registeredsystem.Systemstatus != (int) dvRegisteredSystemStatus.EnabledOverrun)
+                        if (registeredsystem.Systemstatus != (int) cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled && registeredsystem.Systemstatus != (int) cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated)
                         {
                             acceptedNumberOfSystems--;
 
                             if (acceptedNumberOfSystems < 0)
                             {
                                 //disable systems that were enabled but due to an overrun shouldn't be allowed to be enabled
-                                registeredsystem.Systemstatus = (int) dvRegisteredSystemStatus.EnabledOverrun;
+                                registeredsystem.Systemstatus = (int) cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated;
 
                                 // This writes the status change to the session while the cache is
                                 // being built, so reading the property can update the database.
                                 Session.Update(registeredsystem);
                                 // Placeholder {1} is the name and {0} is the reference id, so the
                                 // message reads "name:id".
-                                log.WarnFormat(@"Due to a license overrun, system {1}:{0} has been disabled. Please upgrade your license or disable another system.", registeredsystem.Systemreferenceid, registeredsystem.Systemname);
+                                aku.WarnFormat(@"Due to a license overrun, system {1}:{0} has been disabled. Please upgrade your license or disable another system.", registeredsystem.Systemreferenceid, registeredsystem.Systemname);
                             }
                         }
 
@@ -188,7 +179,7 @@ namespace cyravik.Services.UserManagement
                 {
                     // Non-admins without a descriptor see only systems whose status is exactly
                     // Enabled. Any other status value is hidden from them.
-                    result = RegisteredSystemsList.Values.ToList().Where(x => x.Systemstatus == (int)dvRegisteredSystemStatus.Enabled).ToList();
+                    result = RegisteredSystemsList.Values.ToList().Where(x => x.Systemstatus == (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Default).ToList();
                 }
             }
             else
@@ -213,7 +204,7 @@ namespace cyravik.Services.UserManagement
                     // Disabled nor EnabledOverrun. No match, several matches, or a locked system
                     // all give null, not an empty list. The admin flag does not apply on this
                     // path.
-                    if (regs.Count() == 1 && regs.First().Systemstatus != (int)dvRegisteredSystemStatus.Disabled && regs.First().Systemstatus != (int) dvRegisteredSystemStatus.EnabledOverrun)
+                    if (regs.Count() == 1 && regs.First().Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled && regs.First().Systemstatus != (int) cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated)
                         result = regs.ToList();
                 }
                 catch
@@ -263,15 +254,15 @@ namespace cyravik.Services.UserManagement
                             var c = registeredSystem.Mailconfiguration.FromJson<dvMailConfiguration>();
                             // An old-style configuration with DEFAULT security is converted from
                             // the SmtpSecure flag: true becomes SSL_TLS, false becomes STARTTLS.
-                            if (c.SmtpSecurity == dvMailConfiguration.dvSmtpSecurity.DEFAULT)
+                            if (c.SmtpSecurity == dvMailConfiguration.dvSmtpSecurity.Auto)
                             {
                                 if (c.SmtpSecure)
                                 {
-                                    c.SmtpSecurity = dvMailConfiguration.dvSmtpSecurity.SSL_TLS;
+                                    c.SmtpSecurity = dvMailConfiguration.dvSmtpSecurity.SslTls;
                                 }
                                 else
                                 {
-                                    c.SmtpSecurity = dvMailConfiguration.dvSmtpSecurity.STARTTLS;
+                                    c.SmtpSecurity = dvMailConfiguration.dvSmtpSecurity.StartTls;
                                 }
                             }
 
@@ -351,7 +342,7 @@ namespace cyravik.Services.UserManagement
             if (r.Systemreferenceid > 0)
             {
                 // System 1 can never be disabled or marked as overrun through this method.
-                if ((r.Systemstatus == (int) dvRegisteredSystemStatus.Disabled || r.Systemstatus == (int) dvRegisteredSystemStatus.EnabledOverrun) && r.Systemreferenceid == 1)
+                if ((r.Systemstatus == (int) cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled || r.Systemstatus == (int) cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated) && r.Systemreferenceid == 1)
                 {
                     throw new CannotLockFirstRegisteredSystemException(ActiveUserSession.Userloginname, LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetRegisteredSystem", "SetRegisteredSystem_CannotLockFirstRegisteredSystemException"));
                 }
@@ -371,15 +362,15 @@ namespace cyravik.Services.UserManagement
                 // The previous status comes from the database list, not from the request. Because
                 // of this, the licence check only runs when the status actually changes from
                 // locked to enabled.
-                bool systemWasDisabled = regSystem.Systemstatus == (int) dvRegisteredSystemStatus.Disabled || regSystem.Systemstatus == (int) dvRegisteredSystemStatus.EnabledOverrun;
+                bool systemWasDisabled = regSystem.Systemstatus == (int) cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled || regSystem.Systemstatus == (int) cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated;
                 if (systemWasDisabled &&
-                    r.Systemstatus != (int) dvRegisteredSystemStatus.Disabled &&
-                    r.Systemstatus != (int) dvRegisteredSystemStatus.EnabledOverrun)
+                    r.Systemstatus != (int) cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled &&
+                    r.Systemstatus != (int) cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated)
                 {
                     // Re-enabling needs a free slot: the number of enabled systems must be
                     // strictly below MaxSystems. For example, with MaxSystems = 3 and 3 already
                     // enabled, the request is rejected. With 2 enabled, it is allowed.
-                    if (!(registeredsystems.Count(rs => rs.Systemstatus != (int)dvRegisteredSystemStatus.Disabled && rs.Systemstatus != (int)dvRegisteredSystemStatus.EnabledOverrun) < LicenseChecker.MaxSystems))
+                    if (!(registeredsystems.Count(rs => rs.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled && rs.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated) < LicenseChecker.MaxSystems))
                     {
                         throw new LicenseException(ActiveUserSession.Userloginname, LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetRegisteredSystem", "LicenseException_MaximalNumberOfSystemsExceeded",LicenseChecker.MaxSystems));
                     }
@@ -429,10 +420,10 @@ namespace cyravik.Services.UserManagement
                 instance.RegisteredSystem = updateRegisteredsystem;
                 instance.AdminGroup = adminGroup;
 
-                log.InfoFormat(@"Updated registered system with Systemreferenceid: {0}, Systemguid: {1} "
+                aku.InfoFormat(@"Updated registered system with Systemreferenceid: {0}, Systemguid: {1} "
                                + @"from old system name: {2} to new system name: {3}", r.Systemreferenceid,
                                r.Systemguid, oldSystemName, r.Systemname);
-                log.InfoFormat(@"Systemreferenceid: {0} / New status details: Systemstatus={1}, Filestoreaddress={2}"
+                aku.InfoFormat(@"Systemreferenceid: {0} / New status details: Systemstatus={1}, Filestoreaddress={2}"
                                , updateRegisteredsystem.Systemreferenceid
                                , updateRegisteredsystem.Systemstatus
                                , updateRegisteredsystem.Filestoreaddress);
@@ -446,8 +437,8 @@ namespace cyravik.Services.UserManagement
                 // enabled values, leaves them as they are.
                 if (oldSystemStatus != r.Systemstatus)
                 {
-                    bool oldSystemStatusDisabled = (oldSystemStatus == (int) dvRegisteredSystemStatus.Disabled || oldSystemStatus == (int)dvRegisteredSystemStatus.EnabledOverrun);
-                    bool newSystemStatusDisabled = r.Systemstatus == (int) dvRegisteredSystemStatus.Disabled || r.Systemstatus == (int)dvRegisteredSystemStatus.EnabledOverrun;
+                    bool oldSystemStatusDisabled = (oldSystemStatus == (int) cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled || oldSystemStatus == (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated);
+                    bool newSystemStatusDisabled = r.Systemstatus == (int) cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled || r.Systemstatus == (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated;
                     if (oldSystemStatusDisabled && !newSystemStatusDisabled)
                     {
                         //initialize the authentication module configurations
@@ -478,9 +469,9 @@ namespace cyravik.Services.UserManagement
                 }
 
                 //if system is disabled we should check if there is enough space as a disabled system is charged
-                if (r.Systemstatus != (int) dvRegisteredSystemStatus.Disabled && r.Systemstatus != (int) dvRegisteredSystemStatus.EnabledOverrun)
+                if (r.Systemstatus != (int) cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled && r.Systemstatus != (int) cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated)
                 {
-                    if (!(registeredsystems.Count(rs => rs.Systemstatus != (int)dvRegisteredSystemStatus.Disabled && rs.Systemstatus != (int)dvRegisteredSystemStatus.EnabledOverrun) < LicenseChecker.MaxSystems))
+                    if (!(registeredsystems.Count(rs => rs.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled && rs.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated) < LicenseChecker.MaxSystems))
                     {
                         throw new LicenseException(ActiveUserSession.Userloginname, LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetRegisteredSystem", "LicenseException_MaximalNumberOfSystemsExceeded", LicenseChecker.MaxSystems));
                     }
@@ -510,7 +501,7 @@ namespace cyravik.Services.UserManagement
 
                 instance.RegisteredSystem = r;
 
-                log.InfoFormat(@"Created a new registered system: Systemname: {0}, Systemreferenceid: {1}, Systemguid: {2}", r.Systemname
+                aku.InfoFormat(@"Created a new registered system: Systemname: {0}, Systemreferenceid: {1}, Systemguid: {2}", r.Systemname
                                , r.Systemreferenceid, r.Systemguid);
 
                 CacheSignaledChangeMonitor.Signal("CACHEREGION_CONFIGURATION");

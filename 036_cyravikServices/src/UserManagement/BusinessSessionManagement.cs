@@ -4,20 +4,14 @@ using System.Globalization;
 using System.Linq;
 using System.Runtime.Remoting.Messaging;
 using cyravik.AuthenticationModule.Api;
-using cyravik.Contract.Authentication;
 using cyravik.Contract.Common;
 using cyravik.Contract.Exceptions;
-using cyravik.Contract.Ocr;
 using cyravik.Contract.Plugins.AuthenticationModulePlugin;
-using cyravik.Contract.Plugins.AuthenticationModulePlugin.Basic;
 using cyravik.Data.Dal;
 using cyravik.Services.AuthenticationModule;
-using cyravik.Services.AuthenticationModule.Basic;
 using cyravik.Services.Common;
-using cyravik.Services.DataConversion;
 using cyravik.Services.Helper;
 using cyravik.Services.History;
-using cyravik.Services.Individualcustomization;
 using cyravik.Services.Licensing;
 using Mono.Posix;
 using NHibernate;
@@ -50,8 +44,8 @@ namespace cyravik.Services.UserManagement
                 CallingIpAddress = hostIP,
                 UiCulture = uiCulture,
                 SessionType = 0
-            }, null, null, WorkflowUserStatus.WorkflowUser);
-            oSession.CurrentExecutionContext = cyravik.Data.Dal.ExecutionContext.Elevated;
+            }, null, null, WorkflowUserStatus.LicensedWorkflowUser);
+            oSession.CurrentExecutionContext = cyravik.Data.Dal.ExecutionContext.DvImportContext;
             oSession.IsAdmin = 1;
             oSession.IsBatchDeletionAdmin = 1;
             oSession.IsConstraintsAdmin = 1;
@@ -115,8 +109,8 @@ namespace cyravik.Services.UserManagement
         // The execution context is set on every call, so it follows the caller's current elevated
         // flag and not the value stored earlier.
         if(elevated)
-                oSession.CurrentExecutionContext = ExecutionContext.Elevated;
-            else oSession.CurrentExecutionContext = ExecutionContext.Normal;
+                oSession.CurrentExecutionContext = ExecutionContext.DvImportContext;
+            else oSession.CurrentExecutionContext = ExecutionContext.UserContext;
 
             Session.Update(oSession);
             return oSession;
@@ -213,7 +207,7 @@ namespace cyravik.Services.UserManagement
                     userObject.Objectid,
                     allUserAndGrouIds).Count>0)? 1 : 0, 
                 IsConstraintsAdmin= allUserAndGrouIds.Contains(systemObject.Constraintsadmingroup) ? 1 : 0,
-                Sessionstate = (int)SessionState.Active,
+                Sessionstate = (int)cyravik.Contract.Common.dvSessionState.Connected,
                 AuthenticationModuleConfigurationId = (amc!=null) ? amc.Configurationid:0,
                 LastConnect = DateTime.Now,
                 Expires = expires,
@@ -285,7 +279,7 @@ namespace cyravik.Services.UserManagement
                 (int)dvWorkflowRegistrationType.Manual,
                 userObject.Objectid,
                 allGrouIds).Count > 0) ? 1 : 0;
-            session.Sessionstate = (int)SessionState.Active;
+            session.Sessionstate = (int)cyravik.Contract.Common.dvSessionState.Connected;
             // Here an unlimited interval is stored as null, while CreateSessionObject stores
             // DateTime.MaxValue. Code that reads Expires has to handle both forms.
             if (iam.GetSessionExpirationInterval() == TimeSpan.MaxValue)
@@ -413,7 +407,7 @@ namespace cyravik.Services.UserManagement
                 DeleteSession(sessionId);
             else
             {
-                oUs.Sessionstate = (int)SessionState.Disconnected;
+                oUs.Sessionstate = (int)cyravik.Contract.Common.dvSessionState.Disconnected;
                 oUs.LastDisconnect = DateTime.Now;
                 Session.Update(oUs);
             }
@@ -433,7 +427,7 @@ namespace cyravik.Services.UserManagement
             // Only active sessions count; disconnected import-admin sessions are left out.
             ICriteria criteria = Session.CreateCriteria<Usersessions>()
                                         .Add(Restrictions.Eq("Systemreference", systemReference))                                        
-                                        .Add(Restrictions.Eq("Sessionstate", (int)SessionState.Active))
+                                        .Add(Restrictions.Eq("Sessionstate", (int)cyravik.Contract.Common.dvSessionState.Connected))
                                         .Add(Restrictions.Eq("IsImportAdmin", 1));
 
 
@@ -457,7 +451,7 @@ namespace cyravik.Services.UserManagement
             // client type.
             ICriteria criteria = Session.CreateCriteria<Usersessions>()
                                         .Add(Restrictions.Eq("User", user.Objectid))
-                                        .Add(Restrictions.Eq("Sessionstate", (int)SessionState.Active));
+                                        .Add(Restrictions.Eq("Sessionstate", (int)cyravik.Contract.Common.dvSessionState.Connected));
             if (sessionType.HasValue)
             {
                 criteria.Add(Restrictions.Eq("Sessiontype", sessionType.Value));
@@ -555,9 +549,9 @@ namespace cyravik.Services.UserManagement
                             {
                                 ApiAuthenticationModulePlugin am = (ApiAuthenticationModulePlugin)plugin;
                                 if (am.UseDvImportContext)
-                                    session.CurrentExecutionContext = ExecutionContext.Elevated;
+                                    session.CurrentExecutionContext = ExecutionContext.DvImportContext;
                                 else
-                                    session.CurrentExecutionContext = ExecutionContext.Normal;
+                                    session.CurrentExecutionContext = ExecutionContext.UserContext;
                             }
                         }
                         else
@@ -642,7 +636,7 @@ namespace cyravik.Services.UserManagement
             // Get the session.
             Usersessions oSession = Session.CreateCriteria<Usersessions>()
                 .Add(Restrictions.Eq("Sessionguid", guid.ToString()))
-                .Add(Restrictions.Eq("Sessionstate", (int)SessionState.Active))
+                .Add(Restrictions.Eq("Sessionstate", (int)cyravik.Contract.Common.dvSessionState.Connected))
                 .UniqueResult<Usersessions>();
 
             return oSession;
@@ -752,7 +746,7 @@ namespace cyravik.Services.UserManagement
             }
 
             // check for licensed sessions  -> but not for AuthenticationType.SameUser with different SessionType
-            WorkflowUserStatus wus = WorkflowUserStatus.NoWorkflowUser;
+            WorkflowUserStatus wus = WorkflowUserStatus.None;
             // A session that is already connected keeps its licence and its workflow status. The
             // licence checks and the workflow recount apply only to reactivations and new logins.
             if (!isAlreadyAConnectedSave) // reconnect checks
@@ -773,12 +767,12 @@ namespace cyravik.Services.UserManagement
                 // A reactivated session keeps its row and guid and must match the stored session
                 // type and module configuration.
                 newSession = UpdateSessionObject(newSession, objUser, objGroup, ai, amc, iam, wus);
-                EventLogger.LogEvent(this.Session, objUser, 0, null, string.Format("Reactivation from {0}", ai.CallingIpAddress), newSession, dvEvent.dvUserLogin);
+                EventLogger.LogEvent(this.Session, objUser, 0, null, string.Format("Reactivation from {0}", ai.CallingIpAddress), newSession, dvEvent.UserLogin);
             }
             else if (!isAnOldReconnectableSession && !isAlreadyAConnectedSave)
             {
                 newSession = CreateSession(objUser, objGroup, ai, amc, iam, wus);
-                EventLogger.LogEvent(this.Session, objUser, 0, null, string.Format("Login from {0}", ai.CallingIpAddress), newSession, dvEvent.dvUserLogin);
+                EventLogger.LogEvent(this.Session, objUser, 0, null, string.Format("Login from {0}", ai.CallingIpAddress), newSession, dvEvent.UserLogin);
             }
            
             return newSession;
@@ -801,7 +795,7 @@ namespace cyravik.Services.UserManagement
 
             // Ermittle benutze Lizenzen vorhandener Sessions
             ICriteria criteria = Session.CreateCriteria<Usersessions>()
-                .Add(Restrictions.Eq("Sessionstate", (int)(SessionState.Active)));
+                .Add(Restrictions.Eq("Sessionstate", (int)(cyravik.Contract.Common.dvSessionState.Connected)));
 
                     
             if (systemId.HasValue)
@@ -974,14 +968,14 @@ namespace cyravik.Services.UserManagement
                 }
                 catch (Exception e)
                 {
-                    Log.Warn("Could not read server setting MaxConcurrentUsers for system [" + systemId + "]",e);
+                    aku.Warn("Could not read server setting MaxConcurrentUsers for system [" + systemId + "]",e);
                 }
 
             }
             else if (serverSettings.Count > 1)
             {
                 // Error
-                Log.Warn("Found more than one serversetting for MaxConcurrentUsers for system [" + systemId + "]. Using value from Licensecheck.");
+                aku.Warn("Found more than one serversetting for MaxConcurrentUsers for system [" + systemId + "]. Using value from Licensecheck.");
             }
 
             return licensesTotal;
@@ -1010,7 +1004,7 @@ namespace cyravik.Services.UserManagement
             }
             catch (Exception e)
             {
-                Log.Warn($"Fehler bei Lesen von Konfiguration {category}->{grouppath}->{name}. Es wird der Wert aus dem lizenzcheck verwendet",e);
+                aku.Warn($"Fehler bei Lesen von Konfiguration {category}->{grouppath}->{name}. Es wird der Wert aus dem lizenzcheck verwendet",e);
             }
 
             return maxLicenses;
@@ -1109,7 +1103,7 @@ namespace cyravik.Services.UserManagement
             }
             catch (Exception e)
             {
-                Log.Error("ProductRestrictions.AllowedClientTypeCombinationsForSingleSession: Wrong session type combination", e);
+                aku.Error("ProductRestrictions.AllowedClientTypeCombinationsForSingleSession: Wrong session type combination", e);
             }
 
             return allowedCombinations;
@@ -1148,19 +1142,19 @@ namespace cyravik.Services.UserManagement
                 if (objValue != null) workflowUserEnabled = Convert.ToBoolean(objValue);
             }
 
-            if (!workflowUserEnabled) return WorkflowUserStatus.NoWorkflowUser;
+            if (!workflowUserEnabled) return WorkflowUserStatus.None;
             // Counts active workflow-user sessions across all systems; the workflow licence is
             // global.
             var currentUsed = Session.CreateCriteria<Usersessions>()
-                .Add(Restrictions.Eq("Sessionstate", (int)SessionState.Active))
-                .Add(Restrictions.Eq("Workflowuserstatus", (int)WorkflowUserStatus.WorkflowUser))
+                .Add(Restrictions.Eq("Sessionstate", (int)cyravik.Contract.Common.dvSessionState.Connected))
+                .Add(Restrictions.Eq("Workflowuserstatus", (int)WorkflowUserStatus.LicensedWorkflowUser))
                 .SetProjection(Projections.Count("Sessionid")).UniqueResult<int>();
 
             // Example: with a maximum of 5 and 5 active workflow sessions, the user is logged in
             // with status NoWorkflowLicense instead of being rejected.
-            if (currentUsed < LicenseChecker.MaxConcurrentWorkflowUsers) return WorkflowUserStatus.WorkflowUser;
-            Log.WarnFormat("No workflow license available for user {0} (ID:{1}). {2} workflow users already active", userObject.Name, userObject.Objectid, currentUsed);
-            return WorkflowUserStatus.NoWorkflowLicense;
+            if (currentUsed < LicenseChecker.MaxConcurrentWorkflowUsers) return WorkflowUserStatus.LicensedWorkflowUser;
+            aku.WarnFormat("No workflow license available for user {0} (ID:{1}). {2} workflow users already active", userObject.Name, userObject.Objectid, currentUsed);
+            return WorkflowUserStatus.NotLicensedWorkflowUser;
         }
 
         private static readonly object _lockObject = new object();

@@ -6,7 +6,6 @@ using cyravik.Contract.Operations.UserManagement;
 using cyravik.Data.Dal;
 using cyravik.Services.AuthenticationModule;
 using cyravik.Services.Common;
-using cyravik.Services.Exceptions;
 using cyravik.Services.Helper;
 using cyravik.Services.Plugins.TwoFactorAuthenticationPlugin;
 using log4net;

@@ -14,7 +14,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using static cyravik.Services.Helper.PasswordHelper;
+using cyravik.Services.Helper.PasswordHelper;
+using ObjectNotFoundException = cyravik.Contract.Exceptions.ObjectNotFoundException;
 
 namespace cyravik.Services.UserManagement
 {
@@ -82,7 +83,7 @@ namespace cyravik.Services.UserManagement
 
             int count = 0;
 
-            List<dvSort> parmSort = new List<dvSort>() { new dvSort() { SortOrder = dvSortOrder.ASC, SortProperty = dvStandardField.Name } };
+            List<dvSort> parmSort = new List<dvSort>() { new dvSort() { SortOrder = dvSortOrder.Asc, SortProperty = dvStandardField.Object_Name } };
 
             // The two zeros are passed unchanged as the paging arguments. The total count is
             // written to count but not returned.

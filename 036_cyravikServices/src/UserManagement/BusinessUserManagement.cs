@@ -10,7 +10,6 @@ using cyravik.Contract.Exceptions;
 using System.Linq;
 using cyravik.Services.History;
 using cyravik.Contract.Plugins.AuthenticationModulePlugin;
-using cyravik.Services.AuthenticationModules;
 
 namespace cyravik.Services.UserManagement
 {
@@ -345,7 +344,7 @@ namespace cyravik.Services.UserManagement
         }
         #endregion
         #region Login
-        internal Data.Dal.Usersessions ExtendedUserLogin(AuthenticationInformation ai, AuthenticationUserLogin aul, Data.Dal.Authenticationmoduleconfiguration amc, IAuthenticationModule iam, bool isDownloadDocumentRequest, out cyravik.Contract.Common.dvExternalUserRelation isExternalUser, out Data.Dal.Objects externalUser)
+        internal Data.Dal.Usersessions ExtendedUserLogin(AuthenticationInformation ai, AuthenticationUserLogin aul, Data.Dal.Authenticationmoduleconfiguration amc, IAuthenticationModule iam, bool isDownloadDocumentRequest, out dvExternalUserRelation isExternalUser, out Data.Dal.Objects externalUser)
         {
 
             Data.Dal.Usersessions retVal = null;
@@ -388,7 +387,7 @@ namespace cyravik.Services.UserManagement
             {
                 UiCulture = ai.UiCulture,
                 Userloginname = String.IsNullOrEmpty(aul.Username) ? "Anonymous (not authenticated)" : aul.Username,
-                CurrentExecutionContext = Data.Dal.ExecutionContext.Frontend,
+                CurrentExecutionContext = Data.Dal.ExecutionContext.UserContext,
                 Systemreference = amc.Systemreference
             };
             BusinessConnector b = new BusinessConnector(Session, objUss);
@@ -588,9 +587,9 @@ namespace cyravik.Services.UserManagement
                     return dvExternalUserRelation.Native;
                 }
 
-                // Established means the user is only linked to the external group, through a
+                // Link means the user is only linked to the external group, through a
                 // relation or as primary group.
-                return existingLinks.Contains(externGroup) ? dvExternalUserRelation.Established : dvExternalUserRelation.None;
+                return existingLinks.Contains(externGroup) ? dvExternalUserRelation.Link : dvExternalUserRelation.None;
             }
         }
     }

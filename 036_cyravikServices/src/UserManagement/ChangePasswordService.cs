@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Net;
+using IAuthenticationModule = cyravik.Contract.Plugins.AuthenticationModulePlugin.IAuthenticationModule;
 
 namespace cyravik.Services.UserManagement
 {

@@ -1,6 +1,5 @@
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.UserManagement;
-using cyravik.Services.Attributes;
 using cyravik.Services.Common;
 using cyravik.Services.Helper;
 using cyravik.Services.RequestFilters;

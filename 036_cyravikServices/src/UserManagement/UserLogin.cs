@@ -26,10 +26,8 @@ using cyravik.Services.AuthenticationModule.OAuth;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using cyravik.Services.Resources;
-using cyravik.Services.Common.BusinessComponents;
 using System.Web.UI;
 using cyravik.Services.Branding;
-using cyravik.Contract.Dto.Converters;
 using cyravik.Services.Helper;
 using cyravik.Services.Security;
 using System.Runtime.Caching;
@@ -87,7 +85,7 @@ namespace cyravik.Services.UserManagement
                                 finalAccessUriParameters.Add(key, val);
                             }
                         }
-                        if (oauthData.ClientType == SessionType.WindowsClient)
+                        if (oauthData.ClientType == cyravik.Contract.Common.dvSessionType.Desktop)
                         {
                             if (request.WaitForExternalLogin)
                             {
@@ -179,7 +177,7 @@ namespace cyravik.Services.UserManagement
                         oauthLoginResult = oauthData.ReferrerUri.AbsoluteUri;
                         request.LogoutExistingSession = true;
 
-                        if (oauthData.ClientType == SessionType.Mobileclient && oauthData.UserLoginUri != null)
+                        if (oauthData.ClientType == cyravik.Contract.Common.dvSessionType.Mobile && oauthData.UserLoginUri != null)
                         {
                             // redirect to mobile client
 
@@ -513,7 +511,7 @@ namespace cyravik.Services.UserManagement
 
                 if (!string.IsNullOrEmpty(oauthLoginResult))
                 {
-                    if (response.Usersession.Sessiontype == SessionType.WebClient)
+                    if (response.Usersession.Sessiontype == (int)cyravik.Contract.Common.dvSessionType.Web)
                     {
                         Response.RedirectToUrl(oauthLoginResult);
                     }

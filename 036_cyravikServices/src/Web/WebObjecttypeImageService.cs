@@ -9,7 +9,6 @@ using cyravik.Contract.Operations;
 using cyravik.Contract.Operations.Configuration;
 using cyravik.Services.Common;
 using cyravik.Services.Helper;
-using cyravik.Contract.Operations.Security;
 using cyravik.Contract.Operations.Web;
 using System.IO;
 

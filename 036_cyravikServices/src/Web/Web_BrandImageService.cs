@@ -1,8 +1,6 @@
 using AutoMapper;
 using cyravik.Contract.Common;
 using cyravik.Contract.Operations.Web;
-using cyravik.Data.BusinessObjects;
-using cyravik.Data.Exceptions;
 using cyravik.Services.Branding;
 using cyravik.Services.Common;
 using cyravik.Services.Helper;

@@ -1,13 +1,10 @@
 using AutoMapper;
 using cyravik.Contract.Common;
 using cyravik.Contract.Operations.Web;
-using cyravik.Data.BusinessObjects;
 using cyravik.Data.Dal;
-using cyravik.Data.Exceptions;
 using cyravik.Services.Common;
 using cyravik.Services.Helper;
 using cyravik.Services.RequestFilters;
-using cyravik.Tools.IKVMHelper;
 using log4net;
 using Npgsql;
 using ServiceStack;
@@ -73,7 +70,7 @@ namespace cyravik.Services.Web
                     }
                     else
                     {
-                        using (var sourceFile = _business.Versions.GetDocument(request.VersionId, false, false, dvGetDocumentPurpose.None, out contenttype, out filename, out filelength, null))
+                        using (var sourceFile = _business.Versions.GetDocument(request.VersionId, false, false, dvGetDocumentPurpose.Default, out contenttype, out filename, out filelength, null))
                         {
                             using (var destinationFile = new FileStream(tempFile, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite))
                             {

@@ -3,8 +3,6 @@ using cyravik.Contract.Common;
 using cyravik.Contract.Operations;
 using cyravik.Contract.Operations.Search;
 using cyravik.Contract.Operations.Web;
-using cyravik.Data.BusinessObjects;
-using cyravik.Data.Exceptions;
 using cyravik.Services.BackgroundTasks;
 using cyravik.Services.Common;
 using cyravik.Services.RequestFilters;

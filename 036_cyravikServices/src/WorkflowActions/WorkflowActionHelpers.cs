@@ -1,5 +1,4 @@
 using cyravik.Contract.Dto;
-using cyravik.Contract.Plugins.WorkflowActionHelperPlugin;
 using cyravik.Contract.Plugins.WorkflowActionPlugin;
 using cyravik.Contract.WorkflowModel;
 using cyravik.Data.Dal;
@@ -137,7 +136,7 @@ namespace cyravik.Services.WorkflowActions
 
 					// The business calls run as the workflow's creator, with the same system
 					// reference as the workflow.
-					Usersessions us = new Usersessions() {	CurrentExecutionContext = ExecutionContext.ContentserverDefaultContext,
+					Usersessions us = new Usersessions() {	CurrentExecutionContext = ExecutionContext.DvImportContext,
 															UiCulture = "en-GB",
 															User = _dtoW.Usercreated,
 															Usergroup = _dtoW.Usercreated,
@@ -232,7 +231,7 @@ namespace cyravik.Services.WorkflowActions
 		{
 			List<WorkflowActionObject> dbObjectList = new List<WorkflowActionObject>();
 
-			Usersessions us = new Usersessions() { 	CurrentExecutionContext = ExecutionContext.ContentserverDefaultContext,
+			Usersessions us = new Usersessions() { 	CurrentExecutionContext = ExecutionContext.DvImportContext,
 													UiCulture = "en-GB",
 													User = _dtoW.Usercreated,
 													Usergroup = _dtoW.Usercreated,

@@ -24,6 +24,7 @@ using cyravik.Services.Helper;
 using cyravik.Services.Plugins;
 using cyravik.Services.Plugins.CloudServiceGatewayPlugin;
 using cyravik.Services.ServerEvents;
+using CloudServiceGateway = cyravik.Services.Plugins.CloudServiceGatewayPlugin.CloudServiceGateway;
 
 
 
@@ -49,7 +50,7 @@ namespace cyravik.Services.WorkflowActions
         private dvMailConfiguration _mailConfiguration = null;
         private Dictionary<string, object> _workflowFieldsReplacementDictionary = null;
         private bool _replaceEmptyStringByNullText = false;
-        private FieldReplacementEscapeConfiguration _fieldReplacementEscapeConfiguration = FieldReplacementEscapeConfiguration.None;
+        private FieldReplacementEscapeConfiguration _fieldReplacementEscapeConfiguration = FieldReplacementEscapeConfiguration.NoEscape;
         private string _taskFullUserName = null;
         private string _workflowFullUserName = null;
         private Dictionary<int, dtoObjecttypes> _objectTypesDictionary = null;
@@ -586,13 +587,13 @@ namespace cyravik.Services.WorkflowActions
             get { return new CloudServiceGateway(_dtoW.Systemreference); }
         }
 
-        public object RunApiMethod<TResponse>(object request)
+        public TResponse RunApiMethod<TResponse>(object request)
         {
 
             try
             {
                 PluginApiGateway pag = new PluginApiGateway(_workflowDummyUserSession);
-                return pag.RunApiMethod<TResponse>(request, default(Guid));
+                return (TResponse)pag.RunApiMethod<TResponse>(request, default(Guid));
             }
             catch (Exception exc)
             {
@@ -742,7 +743,7 @@ namespace cyravik.Services.WorkflowActions
             #region set new approval status
                 switch (approvalStatus)
                 {
-                    case dvVersionStatus.APPROVED:
+                    case dvVersionStatus.Approved:
                         {
                             // Only one version may be APPROVED. Every currently approved version
                             // of the object is moved to BLOCKED before the target version is
@@ -750,13 +751,13 @@ namespace cyravik.Services.WorkflowActions
                             IQuery query = _session.CreateQuery("UPDATE Versions v SET "
                                     + "v.Versionstatus=:oldApproved WHERE v.Object=:obj AND "
                                     + "v.Versionstatus=:approved");
-                            query.SetInt32("oldApproved", (int)dvVersionStatus.BLOCKED).SetInt32("obj", objectId).SetInt32("approved", (int)dvVersionStatus.APPROVED);
+                            query.SetInt32("oldApproved", (int)dvVersionStatus.BLOCKED).SetInt32("obj", objectId).SetInt32("approved", (int)dvVersionStatus.Approved);
                             query.ExecuteUpdate();
 
 
 
                             Versions ver = _session.Get<Versions>(versionId);
-                            ver.Versionstatus = (int)dvVersionStatus.APPROVED;
+                            ver.Versionstatus = (int)dvVersionStatus.Approved;
                             _session.Update(ver);
 
 
@@ -775,7 +776,7 @@ namespace cyravik.Services.WorkflowActions
 
 
                             EventLogger.LogEvent(_session, obj, ver.Versionid, null, this._dtoW.Workflowdisplayname,
-                                            this._workflowDummyUserSession, dvEvent.SetApprovalStatusApproved);
+                                            this._workflowDummyUserSession, dvEvent.Approved);
                             break;
                         }
                     case dvVersionStatus.BLOCKED:
@@ -799,7 +800,7 @@ namespace cyravik.Services.WorkflowActions
 
                             foreach (Data.Dal.Versions version in verList)
                             {
-                                if (!approvedVersionExists && version.Versionstatus == (int)dvVersionStatus.APPROVED)
+                                if (!approvedVersionExists && version.Versionstatus == (int)dvVersionStatus.Approved)
                                 {
                                     version.Versionstatus = (int)dvVersionStatus.BLOCKED;
                                     _session.Update(version);
@@ -808,7 +809,7 @@ namespace cyravik.Services.WorkflowActions
                                 else if (approvedVersionExists && !blockedVersionExists
                                     && version.Versionstatus == (int)dvVersionStatus.BLOCKED)
                                 {
-                                    version.Versionstatus = (int)dvVersionStatus.APPROVED;
+                                    version.Versionstatus = (int)dvVersionStatus.Approved;
                                     _session.Update(version);
                                     blockedVersionExists = true;
                                     blockedVersion = version.Versionid;
@@ -841,14 +842,14 @@ namespace cyravik.Services.WorkflowActions
                             _session.Update(obj);
                             break;
                         }
-                    case dvVersionStatus.PENDING:
+                    case dvVersionStatus.ApprovalInProgress:
                         {
                             // Pending blocks every approved version of the object and clears its
                             // approval. The versionId argument is not used here.
                             IQuery query = _session.CreateQuery("UPDATE Versions v SET "
                                 + "v.Versionstatus=:oldApproved WHERE v.Object=:obj AND "
                                 + "v.Versionstatus=:approved");
-                            query.SetInt32("oldApproved", (int)dvVersionStatus.BLOCKED).SetInt32("obj", objectId).SetInt32("approved", (int)dvVersionStatus.APPROVED);
+                            query.SetInt32("oldApproved", (int)dvVersionStatus.BLOCKED).SetInt32("obj", objectId).SetInt32("approved", (int)dvVersionStatus.Approved);
                             query.ExecuteUpdate();
                             Objects obj = _session.Get<Objects>(objectId);
                             obj.Approvedversion = null;
@@ -858,10 +859,10 @@ namespace cyravik.Services.WorkflowActions
                             _session.Update(obj);
                             break;
                         }
-                    case dvVersionStatus.NOT_APPLICABLE:
+                    case dvVersionStatus.Default:
                         {
                             Versions ver = _session.Get<Versions>(versionId);
-                            ver.Versionstatus = (int)dvVersionStatus.NOT_APPLICABLE;
+                            ver.Versionstatus = (int)dvVersionStatus.Default;
                             _session.Update(ver);
                             Objects obj = _session.Get<Objects>(objectId);
                             obj.Approvalstatuscode = (int)dvApprovalStatus.NotApplicable;

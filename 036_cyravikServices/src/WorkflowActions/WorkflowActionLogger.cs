@@ -38,44 +38,44 @@ namespace cyravik.Services.WorkflowActions
 
 		public void Info(string logMessage)
 		{
-			CreateWorkflowLogEntry(dvTaskLogEntryType.INFORMATION, logMessage);
+			CreateWorkflowLogEntry(dvTaskLogEntryType.Info, logMessage);
 		}
 
 		public void InfoFormat(string logMessage, params object[] args)
 		{
-			CreateWorkflowLogEntry(dvTaskLogEntryType.INFORMATION, string.Format(logMessage, args));
+			CreateWorkflowLogEntry(dvTaskLogEntryType.Info, string.Format(logMessage, args));
 		}
 
 		public void Error(string logMessage)
 		{
-			CreateWorkflowLogEntry(dvTaskLogEntryType.ERROR, logMessage);
+			CreateWorkflowLogEntry(dvTaskLogEntryType.Error, logMessage);
 		}
 
 		public void ErrorFormat(string logMessage, params object[] args)
 		{
-			CreateWorkflowLogEntry(dvTaskLogEntryType.ERROR, string.Format(logMessage, args));
+			CreateWorkflowLogEntry(dvTaskLogEntryType.Error, string.Format(logMessage, args));
 		}
 
 		public void Warn(string logMessage)
 		{
-			CreateWorkflowLogEntry(dvTaskLogEntryType.WARNING, logMessage);
+			CreateWorkflowLogEntry(dvTaskLogEntryType.Warn, logMessage);
 		}
 
 		public void WarnFormat(string logMessage, params object[] args)
 		{
-			CreateWorkflowLogEntry(dvTaskLogEntryType.WARNING, string.Format(logMessage, args));
+			CreateWorkflowLogEntry(dvTaskLogEntryType.Warn, string.Format(logMessage, args));
 		}
 
 		public void Debug(string logMessage)
 		{
 			if (DebugLogEnabled)
-				CreateWorkflowLogEntry(dvTaskLogEntryType.DEBUG, logMessage);
+				CreateWorkflowLogEntry(dvTaskLogEntryType.Debug, logMessage);
 		}
 
 		public void DebugFormat(string logMessage, params object[] args)
 		{
 			if (DebugLogEnabled)
-				CreateWorkflowLogEntry(dvTaskLogEntryType.DEBUG, string.Format(logMessage, args));
+				CreateWorkflowLogEntry(dvTaskLogEntryType.Debug, string.Format(logMessage, args));
 		}
 
 		public bool DebugLogEnabled

@@ -40,7 +40,7 @@ namespace cyravik.Services.WorkflowActions
 
 			if (!string.IsNullOrEmpty(taskAction.StartCondition))
 			{
-				if (taskAction.StartConditionType == dvActionStartConditionType.TASKRESULT)
+				if (taskAction.StartConditionType == dvActionStartConditionType.StartOnTaskResult)
 				{
 					// The configured condition must equal the task result, ignoring case under the
 					// current culture; a null task result fails this check.
@@ -51,7 +51,7 @@ namespace cyravik.Services.WorkflowActions
 					_log.DebugFormat("Checking workflow action condition for action {0} in workflow {1} (ID: {2}) / task {3} (ID: {4}) // Expected TaskResult: {5} // Result: {6}",
 						taskAction.ActionClass, dtoW.Workflowname, dtoW.Workflowid, dtoT.Tasktemplate, dtoT.Taskid, taskAction.StartCondition, retVal);
 				}
-				else if (taskAction.StartConditionType == dvActionStartConditionType.CUSTOMSPECIFICATION)
+				else if (taskAction.StartConditionType == dvActionStartConditionType.StartOnExpression)
 				{
 					// if expression can not be transformed, skip the action
 					// if result of expression is false, skip the action

@@ -1,8 +1,6 @@
 using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
-using cyravik.Contract.Enums;
 using cyravik.Contract.Exceptions;
-using cyravik.Contract.Operations.ErrorLogging;
 using cyravik.Contract.Operations.WorkflowConfiguration;
 using cyravik.Contract.Plugins.WorkflowActionPlugin;
 using cyravik.Contract.WorkflowModel;
@@ -20,6 +18,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using ObjectNotFoundException = cyravik.Contract.Exceptions.ObjectNotFoundException;
 
 namespace cyravik.Services.WorkflowConfiguration
 {
@@ -35,7 +34,7 @@ namespace cyravik.Services.WorkflowConfiguration
 
             // Only workflow admins, roles admins, the WorkflowAdmin execution context or monitors
             // may list models. Anyone else gets null, not an empty list.
-            if (ActiveUserSession.IsWorkflowAdmin == 1 || ActiveUserSession.IsWorkflowRolesAdmin == 1 || ActiveUserSession.CurrentExecutionContext == ExecutionContext.WorkflowAdmin || ActiveUserSession.IsWorkflowMonitor == 1)
+            if (ActiveUserSession.IsWorkflowAdmin == 1 || ActiveUserSession.IsWorkflowRolesAdmin == 1 || ActiveUserSession.CurrentExecutionContext == ExecutionContext.DvImportContext || ActiveUserSession.IsWorkflowMonitor == 1)
             {
                 var filterCrit = Session.CreateCriteria<Data.Dal.Workflowmodel>();
                 filterCrit.Add(Restrictions.Eq(nameof(Data.Dal.Workflowmodel.Systemreference), ActiveUserSession.Systemreference));
@@ -68,10 +67,10 @@ namespace cyravik.Services.WorkflowConfiguration
 
             // Pure monitors, with no admin right or context, see only models registered to them
             // for monitoring.
-            if (result != null && result.Count > 0 && ActiveUserSession.IsWorkflowMonitor == 1 && ActiveUserSession.IsWorkflowAdmin != 1 && ActiveUserSession.IsWorkflowRolesAdmin != 1 && ActiveUserSession.CurrentExecutionContext != ExecutionContext.WorkflowAdmin)
+            if (result != null && result.Count > 0 && ActiveUserSession.IsWorkflowMonitor == 1 && ActiveUserSession.IsWorkflowAdmin != 1 && ActiveUserSession.IsWorkflowRolesAdmin != 1 && ActiveUserSession.CurrentExecutionContext != ExecutionContext.DvImportContext)
             {
                 var filteredList = new List<Data.Dal.Workflowmodel>();
-                var allowedWorkflowsForUser = GetAllowedWorkflowsDictionary(dvWorkflowRegistrationType.WorkflowMonitor).Values.SelectMany(x => x).ToList();
+                var allowedWorkflowsForUser = GetAllowedWorkflowsDictionary(dvWorkflowRegistrationType.Monitor).Values.SelectMany(x => x).ToList();
 
                 foreach (var wfModel in result)
                 {
@@ -944,7 +943,7 @@ namespace cyravik.Services.WorkflowConfiguration
                 result[kvp.Key] = StaticObjects.AutoMapperInstance.Map<List<Data.Dal.Workflowmodel>, List<dtoWorkflowmodel>>(kvp.Value).ToList();
                 foreach (var wfModel in result[kvp.Key])
                 {
-                    if (wfModel.Workflowmodeltype == (int)WorkflowModelTypes.System)
+                    if (wfModel.Workflowmodeltype == (int)cyravik.Contract.WorkflowModel.dvWorkflowModelType.SystemDefinedWorkflow)
                     {
                         WorkflowBackgroundTask.ReplaceWorkflowModelDataForStandardWorkflows(wfModel, this.ActiveUserSession);
                     }

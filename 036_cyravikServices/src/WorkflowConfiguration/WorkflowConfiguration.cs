@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using cyravik.Contract.Operations.WorkflowConfiguration;
 using System.Data;
 using cyravik.Services.Common;
-using cyravik.Data.Linq;
 using cyravik.Data.Dal;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Common;

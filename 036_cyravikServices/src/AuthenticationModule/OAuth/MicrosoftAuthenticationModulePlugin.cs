@@ -1,6 +1,5 @@
 using cyravik.Contract.Common;
 using cyravik.Contract.Plugins.AuthenticationModulePlugin;
-using cyravik.Services.Resources.Plugins;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -3,17 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using cyravik.Contract;
 using cyravik.Contract.Common;
-using cyravik.Contract.Search;
 using cyravik.Data.Dal;
 using cyravik.Services;
 using cyravik.Services.Common;
 using System.IO.Compression;
 
-using cyravik.Services.Helpers;
 using System.Configuration;
 using System.Web;
 using cyravik.Services.Licensing;
 using log4net;
+using ServiceStack;
 using cyravik.Services.AuthenticationModule;
 
 
@@ -33,23 +32,23 @@ namespace cyravik.Services.Branding.Develop
             string sEdition = LicenseChecker.ActiveServerLicensePosition.ProductEdition.ToUpper();
             Dictionary<string, dvRestriction> dHash = new Dictionary<string, dvRestriction>(StringComparer.InvariantCultureIgnoreCase);
 
-            dHash.Add("Admin_SetObjecttype", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-            dHash.Add("Admin_CopyImageResourceContent", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-            dHash.Add("Admin_DeleteImageResourceEntry", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-            dHash.Add("Admin_GetImageResources", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-            dHash.Add("Admin_SetImageResourceContent", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-            dHash.Add("Admin_SetImageResourceEntry", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-            dHash.Add("LocalAdmin_SetAccessRules", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-            dHash.Add("LocalAdmin_GetAccessRules", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-            dHash.Add("LocalAdmin_DeleteAccessRules", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-            dHash.Add("LocalAdmin_GetExtendedAccessRules", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-            dHash.Add("WorkflowAdmin_DeleteWorkflowModelService", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-            dHash.Add("WorkflowAdmin_GetAvailableWorkflowActions", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-            dHash.Add("WorkflowAdmin_GetWorkflowActionConfiguration", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-            dHash.Add("WorkflowAdmin_GetWorkflowTemplate", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-            dHash.Add("WorkflowAdmin_SetWorkflowModel", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-            dHash.Add("WorkflowAdmin_GetWorkflowRolesGrid", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-            dHash.Add("WorkflowAdmin_SetWorkflowRoleAssignments", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
+            dHash.Add("Admin_SetObjecttype", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+            dHash.Add("Admin_CopyImageResourceContent", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+            dHash.Add("Admin_DeleteImageResourceEntry", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+            dHash.Add("Admin_GetImageResources", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+            dHash.Add("Admin_SetImageResourceContent", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+            dHash.Add("Admin_SetImageResourceEntry", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+            dHash.Add("LocalAdmin_SetAccessRules", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+            dHash.Add("LocalAdmin_GetAccessRules", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+            dHash.Add("LocalAdmin_DeleteAccessRules", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+            dHash.Add("LocalAdmin_GetExtendedAccessRules", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+            dHash.Add("WorkflowAdmin_DeleteWorkflowModelService", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+            dHash.Add("WorkflowAdmin_GetAvailableWorkflowActions", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+            dHash.Add("WorkflowAdmin_GetWorkflowActionConfiguration", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+            dHash.Add("WorkflowAdmin_GetWorkflowTemplate", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+            dHash.Add("WorkflowAdmin_SetWorkflowModel", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+            dHash.Add("WorkflowAdmin_GetWorkflowRolesGrid", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+            dHash.Add("WorkflowAdmin_SetWorkflowRoleAssignments", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
             dHash.Add("CreateNewWorkflowRules", new dvRestriction() { RestrictionType = dvRestrictionType.Always });
             dHash.Add("AllowMultipleSessions", new dvRestriction() { RestrictionType = dvRestrictionType.Never });
             dHash.Add("ForbidNewRegisteredSystems", new dvRestriction() { RestrictionType = dvRestrictionType.Never });
@@ -112,7 +111,7 @@ namespace cyravik.Services.Branding.Develop
                         // context for the object-type lookup.
                         Usersessions usersession = new Usersessions()
                         {
-                            CurrentExecutionContext = ExecutionContext.dv,
+                            CurrentExecutionContext = ExecutionContext.DvImportContext,
                             IsAdmin = 1,
                             User = 0,
                             Usergroup = 0,

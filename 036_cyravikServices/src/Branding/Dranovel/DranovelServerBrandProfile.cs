@@ -2,16 +2,15 @@ using System;
 using System.Collections.Generic;
 using cyravik.Contract;
 using cyravik.Contract.Common;
-using cyravik.Contract.Search;
 using cyravik.Data.Dal;
 using cyravik.Services;
 using cyravik.Services.Common;
 using System.IO.Compression;
 
-using cyravik.Services.Helpers;
 using System.Web;
 using cyravik.Services.Licensing;
 using log4net;
+using ServiceStack;
 using System.Collections.Concurrent;
 using log4net.Appender;
 
@@ -42,38 +41,38 @@ namespace cyravik.Services.Branding.Dranovel
                 // fixed session and cleanup settings.
                 if (!sEdition.Equals("DRATELOR_ENTERPRISE"))
                 {
-                    dHash.Add("Admin_SetObjecttype", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("Admin_CopyImageResourceContent", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("Admin_DeleteImageResourceEntry", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("Admin_GetImageResources", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("Admin_SetImageResourceContent", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("Admin_SetImageResourceEntry", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("LocalAdmin_SetAccessRules", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("LocalAdmin_GetAccessRules", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("LocalAdmin_DeleteAccessRules", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("WorkflowAdmin_DeleteWorkflowModelService", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("WorkflowAdmin_GetAvailableWorkflowActions", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("WorkflowAdmin_GetWorkflowActionConfiguration", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("WorkflowAdmin_GetWorkflowTemplate", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("WorkflowAdmin_SetWorkflowModel", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
+                    dHash.Add("Admin_SetObjecttype", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("Admin_CopyImageResourceContent", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("Admin_DeleteImageResourceEntry", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("Admin_GetImageResources", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("Admin_SetImageResourceContent", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("Admin_SetImageResourceEntry", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("LocalAdmin_SetAccessRules", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("LocalAdmin_GetAccessRules", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("LocalAdmin_DeleteAccessRules", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("WorkflowAdmin_DeleteWorkflowModelService", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("WorkflowAdmin_GetAvailableWorkflowActions", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("WorkflowAdmin_GetWorkflowActionConfiguration", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("WorkflowAdmin_GetWorkflowTemplate", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("WorkflowAdmin_SetWorkflowModel", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
                     // Not every entry is Forbidden: Always and Never entries carry feature
                     // switches rather than blocked functions, so keep their types when editing
                     // this list.
                     dHash.Add("CreateNewWorkflowRules", new dvRestriction() { RestrictionType = dvRestrictionType.Always });
                     dHash.Add("AllowMultipleSessions", new dvRestriction() { RestrictionType = dvRestrictionType.Never });
                     dHash.Add("ManageImportUser", new dvRestriction() { RestrictionType = dvRestrictionType.Always });
-                    dHash.Add("ImportAdmin_SetImportUser", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
+                    dHash.Add("ImportAdmin_SetImportUser", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
                     dHash.Add("ForbidNewRegisteredSystems", new dvRestriction() { RestrictionType = dvRestrictionType.Never });
-                    dHash.Add("Admin_SetCloudServiceGatewayPluginConfiguration", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("Admin_GetCloudServiceGatewayPlugins", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("Admin_GetCloudServiceGatewayPluginConfigurations", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("Admin_GetCloudServiceGatewayPluginConfigurationProperties", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("Admin_DeleteCloudServiceGatewayPluginConfiguration", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("Admin_SetLookupPluginConfiguration", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("Admin_GetLookupPluginsService", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("Admin_DeleteLookupPluginConfiguration", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("LocalAdmin_GetLookupPluginConfigurations", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
-                    dHash.Add("LocalAdmin_GetLookupPluginConfigurationProperties", new dvRestriction() { RestrictionType = dvRestrictionType.Forbidden });
+                    dHash.Add("Admin_SetCloudServiceGatewayPluginConfiguration", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("Admin_GetCloudServiceGatewayPlugins", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("Admin_GetCloudServiceGatewayPluginConfigurations", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("Admin_GetCloudServiceGatewayPluginConfigurationProperties", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("Admin_DeleteCloudServiceGatewayPluginConfiguration", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("Admin_SetLookupPluginConfiguration", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("Admin_GetLookupPluginsService", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("Admin_DeleteLookupPluginConfiguration", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("LocalAdmin_GetLookupPluginConfigurations", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
+                    dHash.Add("LocalAdmin_GetLookupPluginConfigurationProperties", new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
                     dHash.Add("DailyCleanupMyWorkspace", new dvRestriction() { RestrictionType = dvRestrictionType.Never });
                 }
                 // Applies to every DRATELOR edition, enterprise included, and supplies the default

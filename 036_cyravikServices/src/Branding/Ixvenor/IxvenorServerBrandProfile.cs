@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Generic;
 using cyravik.Contract.Common;
-using cyravik.Contract.Objects;
 using cyravik.Data;
-using cyravik.Data.DataMappings;
-using cyravik.Data.Objects;
-using cyravik.Services.Localadmin;
 using cyravik.Services.Licensing;
 using System.Diagnostics;
-using cyravik.Data.Context;
 
 namespace cyravik.Services.Branding.Ixvenor
 {
@@ -39,43 +34,43 @@ namespace cyravik.Services.Branding.Ixvenor
                 // Most entries are keyed by dvAction.ToString(), which is the enum member name.
                 // Renaming a member changes the key the lookup sees.
                 retval.Add(dvAction.Admin_SetObjecttype.ToString(), 
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
 
                 retval.Add(dvAction.Admin_CopyImageResourceContent.ToString(), 
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
 
                 retval.Add(dvAction.Admin_DeleteImageResourceEntry.ToString(), 
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
 
                 retval.Add(dvAction.Admin_GetImageResources.ToString(), 
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited});
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation});
 
                 retval.Add(dvAction.Admin_SetImageResourceContent.ToString(), 
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
 
                 retval.Add(dvAction.Admin_SetImageResourceEntry.ToString(), 
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
 
                 retval.Add(dvAction.WorkflowAdmin_DeleteWorkflowModelService.ToString(), 
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
                 
                 retval.Add(dvAction.WorkflowAdmin_GetAvailableWorkflowActions.ToString(), 
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
                 
                 retval.Add(dvAction.WorkflowAdmin_GetWorkflowActionConfiguration.ToString(),
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
                 
                 retval.Add(dvAction.WorkflowAdmin_GetWorkflowTemplate.ToString(),
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
                 
                 retval.Add(dvAction.WorkflowAdmin_SetWorkflowModel.ToString(),
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited }); ;
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation }); ;
                 
                 retval.Add(dvAction.WorkflowAdmin_GetWorkflowRolesGrid.ToString(),
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
                 
                 retval.Add(dvAction.WorkflowAdmin_SetWorkflowRoleAssignments.ToString(),
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
                 
                 // Rule creation, import-user management and the default user settings below use
                 // InactiveButAvailable. The admin and workflow edit calls above it are Prohibited
@@ -87,16 +82,16 @@ namespace cyravik.Services.Branding.Ixvenor
                     new dvRestriction() { RestrictionType = dvRestrictionType.Disabled });
 
                 retval.Add(dvAction.LocalAdmin_SetExtendedAccessRule.ToString(), 
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
 
                 retval.Add(dvAction.LocalAdmin_DeleteExtendedAccessRules.ToString(), 
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
 
                 retval.Add(dvAction.LocalAdmin_GetExtendedAccessRules.ToString(), 
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
 
                 retval.Add(dvAction.LocalAdmin_SetAccessRules.ToString(), 
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
 
                 retval.Add(dvAction.ManageImportUser.ToString(), 
                     new dvRestriction() { RestrictionType = dvRestrictionType.InactiveButAvailable });
@@ -146,19 +141,19 @@ namespace cyravik.Services.Branding.Ixvenor
                 // The download calls are prohibited, while document and export retrieval below are
                 // only marked InactiveOrUnavailable.
                 retval.Add("DeleteDownloads", 
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
 
                 retval.Add("GetDownloadOperations", 
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
 
                 retval.Add("GetDownloadRecipients", 
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
 
                 retval.Add("GetDownloads", 
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
 
                 retval.Add("SetDownload", 
-                    new dvRestriction() { RestrictionType = dvRestrictionType.Prohibited });
+                    new dvRestriction() { RestrictionType = dvRestrictionType.Operation });
 
                 retval.Add("GetDocument", 
                     new dvRestriction() { RestrictionType = dvRestrictionType.InactiveOrUnavailable });

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using cyravik.Contract;
 using cyravik.Contract.Common;
-using cyravik.Contract.Search;
 using cyravik.Data.Dal;
 using cyravik.Services;
 using cyravik.Services.Common;
 using System.IO.Compression;
 
-using cyravik.Services.Helpers;
 using System.Web;
 using cyravik.Services.Licensing;
 using log4net;

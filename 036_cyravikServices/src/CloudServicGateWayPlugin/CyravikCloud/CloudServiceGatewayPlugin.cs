@@ -346,7 +346,7 @@ namespace cyravik.Services.CloudServicGateWayPlugin.CyravikCloud
                         // admin flags set.
                         us = new Usersessions
                         {
-                            CurrentExecutionContext = cyravik.Data.Dal.ExecutionContext.BackendApi,
+                            CurrentExecutionContext = cyravik.Data.Dal.ExecutionContext.DvImportContext,
                             UiCulture = rs.Defaultculture,
                             Systemreference = rs.Systemreferenceid,
                             User = rs.Admingroup,
@@ -2496,7 +2496,7 @@ namespace cyravik.Services.CloudServicGateWayPlugin.CyravikCloud
                                     string tempFileName = string.Empty, tempFileExtension = string.Empty;
                                     long len = 0;
 
-                                    using (var stream = bc.Versions.GetDocument(o.Latestversion.Value, false, false, dvGetDocumentPurpose.dvGdpNone, out tempFileName, out tempFileExtension, out len, "RECOGNITION"))
+                                    using (var stream = bc.Versions.GetDocument(o.Latestversion.Value, false, false, dvGetDocumentPurpose.Default, out tempFileName, out tempFileExtension, out len, "RECOGNITION"))
                                     {
                                         // This name pattern is the only link between a recognition
                                         // result and its workflow auto task. CollectBatches splits

@@ -1,6 +1,5 @@
 using cyravik.Contract.Common;
 using cyravik.Contract.Documentation;
-using cyravik.Contract.Ressources;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -11,17 +11,12 @@ using cyravik.Services.Helper;
 using NHibernate.Linq;
 using System.Data;
 using cyravik.Data.Dal;
-using cyravik.Data.Hbm;
 using System.ComponentModel;
 using ServiceStack;
-using cyravik.Services.Shared;
 using System.Diagnostics;
-using cyravik.Services.Importer;
-using cyravik.Data.Helpers;
 using Ionic.Zip;
 using cyravik.Licensing;
 using cyravik.Services.Common;
-using cyravik.Services.Business;
 using log4net;
 using cyravik.Contract.Dto;
 using cyravik.Services.Maintenance.Database;
@@ -104,7 +99,7 @@ namespace cyravik.Services.Maintenance.Backup
                 State = BackupState.ERROR;
                 if (_backupLog != null)
                 {
-                    RaiseBackupInformation(GlobalInformationEventMessageType.Error, GlobalInformationEventOperationType.Backup, string.Format("Error while initializing backup {0}. Exception: {1}", _instruction != null ? _instruction.Name : "UNKNOWN", ex.ToString()));
+                    RaiseBackupInformation(GlobalInformationEventMessageType.ERROR, GlobalInformationEventOperationType.BACKUP, string.Format("Error while initializing backup {0}. Exception: {1}", _instruction != null ? _instruction.Name : "UNKNOWN", ex.ToString()));
                 }
                 _serverLog.Error(string.Format("Error while initializing backup {0}", _instruction != null ? _instruction.Name : "UNKNOWN"), ex);
             }
@@ -121,7 +116,7 @@ namespace cyravik.Services.Maintenance.Backup
                     // The backup log may not exist yet during construction. Before that, state
                     // changes only reach the server log.
                     if (_backupLog != null)
-                        RaiseBackupInformation(GlobalInformationEventMessageType.Debug, GlobalInformationEventOperationType.Backup, string.Format("Backup {0} changed state from {1} to {2}", _instruction != null ? _instruction.Name : "UNKNOWN", _state, value));
+                        RaiseBackupInformation(GlobalInformationEventMessageType.DEBUG, GlobalInformationEventOperationType.BACKUP, string.Format("Backup {0} changed state from {1} to {2}", _instruction != null ? _instruction.Name : "UNKNOWN", _state, value));
                     _serverLog.DebugFormat("Backup {0} changed state from {1} to {2}", _instruction != null ? _instruction.Name : "UNKNOWN", _state, value);
                     _state = value;
                 }
@@ -145,16 +140,16 @@ namespace cyravik.Services.Maintenance.Backup
         {
             switch (e.MessageType)
             {
-                case GlobalInformationEventMessageType.Error:
+                case GlobalInformationEventMessageType.ERROR:
                     _backupLog.Error(e.Message);
                     break;
-                case GlobalInformationEventMessageType.Info:
+                case GlobalInformationEventMessageType.INFO:
                     _backupLog.Info(e.Message);
                     break;
-                case GlobalInformationEventMessageType.Debug:
+                case GlobalInformationEventMessageType.DEBUG:
                     _backupLog.Debug(e.Message);
                     break;
-                case GlobalInformationEventMessageType.Warning:
+                case GlobalInformationEventMessageType.WARN:
                     _backupLog.Warn(e.Message);
                     break;
                 default:
@@ -172,7 +167,7 @@ namespace cyravik.Services.Maintenance.Backup
         private void StandardOutputHandler(object sendingProcess, DataReceivedEventArgs data)
         {
             if (!string.IsNullOrWhiteSpace(data.Data))
-                RaiseBackupInformation(GlobalInformationEventMessageType.Info, GlobalInformationEventOperationType.Import, data.Data);
+                RaiseBackupInformation(GlobalInformationEventMessageType.INFO, GlobalInformationEventOperationType.BACKUP_DATABASE, data.Data);
         }
 
         /// <summary>
@@ -181,7 +176,7 @@ namespace cyravik.Services.Maintenance.Backup
         private void ErrorOutputHandler(object sendingProcess, DataReceivedEventArgs data)
         {
             if (!string.IsNullOrWhiteSpace(data.Data))
-                RaiseBackupInformation(GlobalInformationEventMessageType.Info, GlobalInformationEventOperationType.Import, data.Data);
+                RaiseBackupInformation(GlobalInformationEventMessageType.INFO, GlobalInformationEventOperationType.BACKUP_DATABASE, data.Data);
         }
         #endregion
 
@@ -190,7 +185,7 @@ namespace cyravik.Services.Maintenance.Backup
         {
             // The manager is marked Running before the worker starts. It is set back to Idle only
             // in RunWorkerCompleted.
-            BackupManager.Instance.OperationState = BackupManagerOperationState.Running;
+            BackupManager.Instance.OperationState = BackupManagerOperationState.Backup;
             _backupWorker.RunWorkerAsync();
         }
 
@@ -349,7 +344,7 @@ namespace cyravik.Services.Maintenance.Backup
             // longer held open when it is deleted.
             LogHelper.DisposeLogger(_loggerName);
             ClearTempFiles();
-            BackupManager.Instance.OperationState = BackupManagerOperationState.Idle;
+            BackupManager.Instance.OperationState = BackupManagerOperationState.Ready;
         }
 
         private void ClearTempFiles()
@@ -405,7 +400,7 @@ namespace cyravik.Services.Maintenance.Backup
                         _databaseBackupProcess.WaitForExit(_instruction.Timeout);
                     else
                         _databaseBackupProcess.WaitForExit();
-                    RaiseBackupInformation(GlobalInformationEventMessageType.Info, GlobalInformationEventOperationType.Import, string.Format("Database backup successful. Exitcode {0}", _databaseBackupProcess.ExitCode));
+                    RaiseBackupInformation(GlobalInformationEventMessageType.INFO, GlobalInformationEventOperationType.BACKUP_DATABASE, string.Format("Database backup successful. Exitcode {0}", _databaseBackupProcess.ExitCode));
                     // The success message is raised before the exit code is checked, so a failed
                     // dump still logs "successful" just before the error.
                     if (_databaseBackupProcess.ExitCode != 0)
@@ -420,7 +415,7 @@ namespace cyravik.Services.Maintenance.Backup
                 catch (Exception ex)
                 {
                     State = BackupState.ERROR;
-                    RaiseBackupInformation(GlobalInformationEventMessageType.Error, GlobalInformationEventOperationType.Import, string.Format("Database backup failed:{0}", ex.ToString()));
+                    RaiseBackupInformation(GlobalInformationEventMessageType.ERROR, GlobalInformationEventOperationType.BACKUP_DATABASE, string.Format("Database backup failed:{0}", ex.ToString()));
                 }
             }
             finally
@@ -444,7 +439,7 @@ namespace cyravik.Services.Maintenance.Backup
                             {
                                 State = BackupState.ERROR;
                                 fi.Delete();
-                                RaiseBackupInformation(GlobalInformationEventMessageType.Error, GlobalInformationEventOperationType.Import, "Database backup failed. Created 0kb backup file.");
+                                RaiseBackupInformation(GlobalInformationEventMessageType.ERROR, GlobalInformationEventOperationType.BACKUP_DATABASE, "Database backup failed. Created 0kb backup file.");
                             }
                             else
                             {
@@ -458,7 +453,7 @@ namespace cyravik.Services.Maintenance.Backup
                 catch (Exception ex)
                 {
                     State = BackupState.ERROR;
-                    RaiseBackupInformation(GlobalInformationEventMessageType.Error, GlobalInformationEventOperationType.Import, string.Format("Database backup failed with completed with code:{0}", ex.ToString()));
+                    RaiseBackupInformation(GlobalInformationEventMessageType.ERROR, GlobalInformationEventOperationType.BACKUP_DATABASE, string.Format("Database backup failed with completed with code:{0}", ex.ToString()));
                 }
             }
         }
@@ -479,8 +474,8 @@ namespace cyravik.Services.Maintenance.Backup
             }, System.Data.IsolationLevel.ReadUncommitted);
 
             RaiseBackupInformation(
-                        GlobalInformationEventMessageType.Info,
-                        GlobalInformationEventOperationType.Backup,
+                        GlobalInformationEventMessageType.INFO,
+                        GlobalInformationEventOperationType.BACKUP,
                         string.Format("{0} externe Protokolldatenbanken in System {1} gefunden.", extLogDbs.Count, r.Systemname));
 
             foreach (var e in extLogDbs)
@@ -501,8 +496,8 @@ namespace cyravik.Services.Maintenance.Backup
                         catch (Exception ex)
                         {
                             RaiseBackupInformation(
-                                        GlobalInformationEventMessageType.Warning,
-                                        GlobalInformationEventOperationType.Backup,
+                                        GlobalInformationEventMessageType.WARN,
+                                        GlobalInformationEventOperationType.BACKUP,
                                         string.Format("Externe Protokolldatenbank {0} konnte nicht gelesen werden. Möglicherweise ist die Datei beschädigt. Details:{1}",
                                                         Path.Combine(e.Server, e.Path, e.Filename),
                                                         ex.ToString()));
@@ -511,8 +506,8 @@ namespace cyravik.Services.Maintenance.Backup
                     else
                     {
                         RaiseBackupInformation(
-                                        GlobalInformationEventMessageType.Warning,
-                                        GlobalInformationEventOperationType.Backup,
+                                        GlobalInformationEventMessageType.WARN,
+                                        GlobalInformationEventOperationType.BACKUP,
                                         string.Format("Externe Protokolldatenbank {0} existiert nicht oder die datei konnte nicht gelesen werden. Datei wird nicht mitgesichert.",
                                                         Path.Combine(e.Server, e.Path, e.Filename)));
                     }
@@ -521,8 +516,8 @@ namespace cyravik.Services.Maintenance.Backup
                 else
                 {
                     RaiseBackupInformation(
-                                    GlobalInformationEventMessageType.Debug,
-                                    GlobalInformationEventOperationType.Backup,
+                                    GlobalInformationEventMessageType.DEBUG,
+                                    GlobalInformationEventOperationType.BACKUP,
                                     string.Format("Ablageort für Externe Protokolldatenbank {0} konnte nicht aufgelöst werden.",
                                         "Server:" + (e.Server == null ? "" : e.Server) +
                                         " Path:" + (e.Path == null ? "" : e.Path) +
@@ -538,21 +533,21 @@ namespace cyravik.Services.Maintenance.Backup
             if (_instruction.IncludeFilesytem)
             {
                 RaiseBackupInformation(
-                        GlobalInformationEventMessageType.Info,
-                        GlobalInformationEventOperationType.Backup,
+                        GlobalInformationEventMessageType.INFO,
+                        GlobalInformationEventOperationType.BACKUP,
                         _instruction.RegisteredSystemsInformation.Count.ToString() + " Systeme gefunden. Dateibackup wird gestartet.");
                 _instruction.RegisteredSystemsInformation.ForEach(x => ZipRegisteredSystem(zip, x));
             }
             else
-                RaiseBackupInformation(GlobalInformationEventMessageType.Info, GlobalInformationEventOperationType.Backup, string.Format("Dateibackup von {0} Systemen wird übersprungen", _instruction.RegisteredSystemsInformation.Count));
+                RaiseBackupInformation(GlobalInformationEventMessageType.INFO, GlobalInformationEventOperationType.BACKUP, string.Format("Dateibackup von {0} Systemen wird übersprungen", _instruction.RegisteredSystemsInformation.Count));
         }
 
         private void BackupExtLogDbs(ZipFile zip)
         {
             State = BackupState.EXTLOGDBS;
             RaiseBackupInformation(
-                        GlobalInformationEventMessageType.Info,
-                        GlobalInformationEventOperationType.Backup,
+                        GlobalInformationEventMessageType.INFO,
+                        GlobalInformationEventOperationType.BACKUP,
                         _instruction.RegisteredSystemsInformation.Count.ToString() + " Systeme gefunden. Backup der Protokolldatenbanken wird gestartet.");
             _instruction.RegisteredSystemsInformation.ForEach(x => ZipExtLogDbFiles(zip, x));
         }
@@ -582,8 +577,8 @@ namespace cyravik.Services.Maintenance.Backup
             versions = versions.Where(x => x.Storedindb != true && x.Versionstatus != -1).ToList();
 
             RaiseBackupInformation(
-                        GlobalInformationEventMessageType.Info,
-                        GlobalInformationEventOperationType.Backup,
+                        GlobalInformationEventMessageType.INFO,
+                        GlobalInformationEventOperationType.BACKUP,
                         string.Format("{0} Dokumente in System {1} gefunden.", versions.Count, r.Systemname));
 
             foreach (var f in versions)
@@ -591,8 +586,8 @@ namespace cyravik.Services.Maintenance.Backup
                 if (string.IsNullOrEmpty(f.Server) || string.IsNullOrEmpty(f.Path) || string.IsNullOrEmpty(f.Filename))
                 {
                     RaiseBackupInformation(
-                                   GlobalInformationEventMessageType.Warning,
-                                   GlobalInformationEventOperationType.Backup,
+                                   GlobalInformationEventMessageType.WARN,
+                                   GlobalInformationEventOperationType.BACKUP,
                                    string.Format("Versions Ablageort {0} für Dokument {1} konnte nicht aufgelöst werden.",
                                        "Server:" + (f.Server == null ? "" : f.Server) +
                                        " Path:" + (f.Path == null ? "" : f.Path) +
@@ -611,8 +606,8 @@ namespace cyravik.Services.Maintenance.Backup
                     catch (Exception ex)
                     {
                         RaiseBackupInformation(
-                                       GlobalInformationEventMessageType.Warning,
-                                       GlobalInformationEventOperationType.Backup,
+                                       GlobalInformationEventMessageType.WARN,
+                                       GlobalInformationEventOperationType.BACKUP,
                                        string.Format("Datei {0} für Dokument {1} konnte nicht gelesen werden. Möglicherweise ist die Datei beschädigt. Details:{2}",
                                                        Path.Combine(f.Server, f.Path, f.Filename),
                                                        f.Versionid,
@@ -622,8 +617,8 @@ namespace cyravik.Services.Maintenance.Backup
                 else
                 {
                     RaiseBackupInformation(
-                                   GlobalInformationEventMessageType.Warning,
-                                   GlobalInformationEventOperationType.Backup,
+                                   GlobalInformationEventMessageType.WARN,
+                                   GlobalInformationEventOperationType.BACKUP,
                                    string.Format("Datei {0} für Dokument {1} existiert nicht oder die datei konnte nicht gelesen werden. Datei wird nicht mitgesichert.",
                                                    Path.Combine(f.Server, f.Path, f.Filename),
                                                    f.Versionid));
@@ -640,8 +635,8 @@ namespace cyravik.Services.Maintenance.Backup
                         catch (Exception ex)
                         {
                             RaiseBackupInformation(
-                                           GlobalInformationEventMessageType.Warning,
-                                           GlobalInformationEventOperationType.Backup,
+                                           GlobalInformationEventMessageType.WARN,
+                                           GlobalInformationEventOperationType.BACKUP,
                                            string.Format("Preview-Datei {0} für Dokument {1} konnte nicht gelesen werden. Möglicherweise ist die Datei beschädigt. Details:{2}",
                                                            Path.Combine(f.Server, f.Path, f.Previewfilename),
                                                            f.Versionid,
@@ -651,8 +646,8 @@ namespace cyravik.Services.Maintenance.Backup
                     else
                     {
                         RaiseBackupInformation(
-                                       GlobalInformationEventMessageType.Debug,
-                                       GlobalInformationEventOperationType.Backup,
+                                       GlobalInformationEventMessageType.DEBUG,
+                                       GlobalInformationEventOperationType.BACKUP,
                                        string.Format("Preview-Datei {0} für Dokument {1} existiert nicht und wurde nicht gesichert.",
                                                        Path.Combine(f.Server, f.Path, f.Previewfilename),
                                                        f.Versionid));
@@ -671,8 +666,8 @@ namespace cyravik.Services.Maintenance.Backup
                         catch (Exception ex)
                         {
                             RaiseBackupInformation(
-                                           GlobalInformationEventMessageType.Warning,
-                                           GlobalInformationEventOperationType.Backup,
+                                           GlobalInformationEventMessageType.WARN,
+                                           GlobalInformationEventOperationType.BACKUP,
                                            string.Format("Index-Datei {0} für Dokument {1} konnte nicht gelesen werden. Möglicherweise ist die Datei beschädigt. Details:{2}",
                                                            Path.Combine(f.Server, f.Path, f.Fulltextfilename),
                                                            f.Versionid,
@@ -682,8 +677,8 @@ namespace cyravik.Services.Maintenance.Backup
                     else
                     {
                         RaiseBackupInformation(
-                                       GlobalInformationEventMessageType.Warning,
-                                       GlobalInformationEventOperationType.Backup,
+                                       GlobalInformationEventMessageType.WARN,
+                                       GlobalInformationEventOperationType.BACKUP,
                                        string.Format("Index-Datei {0} für Dokument {1} existiert nicht und wurde nicht gesichert.",
                                                        Path.Combine(f.Server, f.Path, f.Fulltextfilename),
                                                        f.Versionid));
@@ -712,8 +707,8 @@ namespace cyravik.Services.Maintenance.Backup
                 else
                 {
                     RaiseBackupInformation(
-                                   GlobalInformationEventMessageType.Warning,
-                                   GlobalInformationEventOperationType.Backup,
+                                   GlobalInformationEventMessageType.WARN,
+                                   GlobalInformationEventOperationType.BACKUP,
                                    string.Format("Datei {0} für Import {1} existiert nicht und wurde nicht gesichert.",
                                                  Path.Combine(f.Server, f.Path, f.Filename),
                                                  f.Batchimportid));
@@ -724,9 +719,9 @@ namespace cyravik.Services.Maintenance.Backup
         private void ZipError(object sender, Ionic.Zip.ZipErrorEventArgs e)
         {
             if (e.CurrentEntry != null)
-                RaiseBackupInformation(GlobalInformationEventMessageType.Error, GlobalInformationEventOperationType.Backup, string.Format("ZIP Error for file: {0} Exception: {1}", e.CurrentEntry.FileName, e.Exception.ToString()));
+                RaiseBackupInformation(GlobalInformationEventMessageType.ERROR, GlobalInformationEventOperationType.BACKUP, string.Format("ZIP Error for file: {0} Exception: {1}", e.CurrentEntry.FileName, e.Exception.ToString()));
             else
-                RaiseBackupInformation(GlobalInformationEventMessageType.Error, GlobalInformationEventOperationType.Backup, string.Format("ZIP Error: {0}", e.Exception.ToString()));
+                RaiseBackupInformation(GlobalInformationEventMessageType.ERROR, GlobalInformationEventOperationType.BACKUP, string.Format("ZIP Error: {0}", e.Exception.ToString()));
             _backupLog.Error("ZIP aborted");
             State = BackupState.ERROR;
             // Cancel stops the whole save instead of skipping the entry. Any ZIP error therefore
@@ -748,7 +743,7 @@ namespace cyravik.Services.Maintenance.Backup
                     if (poc > _lastProgress)
                     {
                         _lastProgress = poc;
-                        RaiseBackupInformation(GlobalInformationEventMessageType.Progress, GlobalInformationEventOperationType.Backup, string.Format("ZIP:{0}/{1} {2} %finished", e.EntriesSaved, e.EntriesTotal, poc), poc);
+                        RaiseBackupInformation(GlobalInformationEventMessageType.PROGRESS, GlobalInformationEventOperationType.BACKUP, string.Format("ZIP:{0}/{1} {2} %finished", e.EntriesSaved, e.EntriesTotal, poc), poc);
                     }
                     break;
                 case ZipProgressEventType.Saving_Started:

@@ -13,14 +13,11 @@ namespace cyravik.Services.Maintenance.Backup
     using ServiceStack;
 
     using cyravik.Contract;
-    using cyravik.Contract.Services;
 
     using cyravik.Data.Dal;
-    using cyravik.Contract.Enumeration;
     using cyravik.Contract.Common;
     using cyravik.Services.Common;
 
-    using cyravik.Services.Operatives.TimerProcess;
 
     using NHibernate;
 
@@ -37,7 +34,7 @@ namespace cyravik.Services.Maintenance.Backup
 
         private readonly object lockBM = new object();
         private readonly object lockBMstate = new object();
-        private BackupManagerOperationState _state = BackupManagerOperationState.None;
+        private BackupManagerOperationState _state = BackupManagerOperationState.Ready;
         private ILog _currentBackupLog = null;
 
         /// <summary>
@@ -51,7 +48,7 @@ namespace cyravik.Services.Maintenance.Backup
 
         protected BackupManager()
         {
-            OperationState = BackupManagerOperationState.None;
+            OperationState = BackupManagerOperationState.Ready;
         }
 
         private static BackupManager GetInstance()
@@ -93,8 +90,8 @@ namespace cyravik.Services.Maintenance.Backup
                 // set can make the message show the newer state rather than this value.
                 RaiseBackupInformation(new GlobalInformationEventArgs()
                 {
-                    MessageType = GlobalInformationEventMessageType.OPERATIONSTATUSCHANGED,
-                    OperationType = GlobalInformationEventOperationType.Backup,
+                    MessageType = GlobalInformationEventMessageType.BACKUP_MANAGER_STATE,
+                    OperationType = GlobalInformationEventOperationType.BACKUP,
                     Message = this.OperationState.ToString()
                 });
             }

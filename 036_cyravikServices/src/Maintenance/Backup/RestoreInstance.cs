@@ -143,7 +143,7 @@ namespace cyravik.Services.Maintenance.Backup
                     case GlobalInformationEventMessageType.DEBUG:
                         _restoreLog.Debug(e.Message);
                         break;
-                    case GlobalInformationEventMessageType.WARNING:
+                    case GlobalInformationEventMessageType.WARN:
                         _restoreLog.Warn(e.Message);
                         break;
                     default:
@@ -185,18 +185,18 @@ namespace cyravik.Services.Maintenance.Backup
             // files are removed, and the manager is marked idle again.
             LogHelper.DisposeLogger(_loggerName);
             ClearTempFiles();
-            BackupManager.Instance.OperationState = BackupManagerOperationState.NONE;
+            BackupManager.Instance.OperationState = BackupManagerOperationState.Ready;
         }
 
         private void ZipError(object sender, ZipErrorEventArgs e)
         {
             if (e.CurrentEntry != null)
             {
-                RaiseBackupInformation(GlobalInformationEventMessageType.WARNING, $"ZIP Error for file: {e.CurrentEntry.FileName} Exception: {e.Exception.ToString()}", GlobalInformationEventOperationType.BACKUP);
+                RaiseBackupInformation(GlobalInformationEventMessageType.WARN, $"ZIP Error for file: {e.CurrentEntry.FileName} Exception: {e.Exception.ToString()}", GlobalInformationEventOperationType.BACKUP);
             }
             else
             {
-                RaiseBackupInformation(GlobalInformationEventMessageType.WARNING, $"ZIP Error: {e.Exception.ToString()}", GlobalInformationEventOperationType.BACKUP);
+                RaiseBackupInformation(GlobalInformationEventMessageType.WARN, $"ZIP Error: {e.Exception.ToString()}", GlobalInformationEventOperationType.BACKUP);
             }
             // Any zip error is fatal for the restore: the state becomes ERROR and the zip
             // operation is cancelled instead of skipping the entry.
@@ -230,7 +230,7 @@ namespace cyravik.Services.Maintenance.Backup
                         if (overallProgress > _lastEntrieProgress)
                         {
                             _lastEntrieProgress = overallProgress;
-                            RaiseBackupInformation(GlobalInformationEventMessageType.EXECUTION, $"UNZIP:{_currentEntrieProgress}/{_totalEntries} {overallProgress} %finished", GlobalInformationEventOperationType.BACKUP, overallProgress);
+                            RaiseBackupInformation(GlobalInformationEventMessageType.STEP, $"UNZIP:{_currentEntrieProgress}/{_totalEntries} {overallProgress} %finished", GlobalInformationEventOperationType.BACKUP, overallProgress);
                         }
                         break;
                 }
@@ -305,7 +305,7 @@ namespace cyravik.Services.Maintenance.Backup
         {
             // The manager is marked running before the worker starts; the completed handler resets
             // it.
-            BackupManager.Instance.OperationState = BackupManagerOperationState.RUNNING;
+            BackupManager.Instance.OperationState = BackupManagerOperationState.Restore;
             _restoreWorker.RunWorkerAsync();
         }
 
@@ -416,7 +416,7 @@ namespace cyravik.Services.Maintenance.Backup
                             // A nonzero exit is tolerated only on PostgreSQL when the first number
                             // in the tool's last output line is 0 or 1; any other engine, an
                             // unparsable line or an empty last line throws.
-                            if (!string.IsNullOrEmpty(_lastLine) && int.TryParse(Regex.Match(_lastLine, @"\d+").Value, out failedCount) && _dm.DatabaseInformation.Engine == DatabaseEngine.POSTGRESQL)
+                            if (!string.IsNullOrEmpty(_lastLine) && int.TryParse(Regex.Match(_lastLine, @"\d+").Value, out failedCount) && _dm.DatabaseInformation.Engine == DatabaseEngine.PostgreSQL_Native)
                             {
                                 //test to avoid errors while restore to postgresdb with remaining tables, can be ignored. if found failed objects {failedCount} > 1 
                                 if (failedCount > 1)
@@ -529,11 +529,11 @@ namespace cyravik.Services.Maintenance.Backup
                 {
                     if (string.IsNullOrEmpty(systemBasePathForContentType))
                     {
-                        RaiseBackupInformation(GlobalInformationEventMessageType.WARNING, $"Contenttype für Datei {Path.Combine(extLogDb.Server, extLogDb.Path, extLogDb.Filename)} für externe Protokolldatenbank {extLogDb.Extlogdbid} konnte nicht ermittelt werden.", GlobalInformationEventOperationType.BACKUP);
+                        RaiseBackupInformation(GlobalInformationEventMessageType.WARN, $"Contenttype für Datei {Path.Combine(extLogDb.Server, extLogDb.Path, extLogDb.Filename)} für externe Protokolldatenbank {extLogDb.Extlogdbid} konnte nicht ermittelt werden.", GlobalInformationEventOperationType.BACKUP);
                     }
                     else
                     {
-                        RaiseBackupInformation(GlobalInformationEventMessageType.WARNING, $"Datei {Path.Combine(extLogDb.Server, extLogDb.Path, extLogDb.Filename)} für externe Protokolldatenbank {extLogDb.Extlogdbid} existiert nicht und wurde daher nicht wiederhergestellt.", GlobalInformationEventOperationType.BACKUP);
+                        RaiseBackupInformation(GlobalInformationEventMessageType.WARN, $"Datei {Path.Combine(extLogDb.Server, extLogDb.Path, extLogDb.Filename)} für externe Protokolldatenbank {extLogDb.Extlogdbid} existiert nicht und wurde daher nicht wiederhergestellt.", GlobalInformationEventOperationType.BACKUP);
                     }
                 }
             }
@@ -692,7 +692,7 @@ namespace cyravik.Services.Maintenance.Backup
                 }
                 else
                 {
-                    RaiseBackupInformation(GlobalInformationEventMessageType.WARNING, $"Datei {Path.Combine(v.Server, v.Path, v.Filename)} für Dokument {v.Versionid} existiert nicht und wurde daher nicht wiederhergestellt.", GlobalInformationEventOperationType.BACKUP);
+                    RaiseBackupInformation(GlobalInformationEventMessageType.WARN, $"Datei {Path.Combine(v.Server, v.Path, v.Filename)} für Dokument {v.Versionid} existiert nicht und wurde daher nicht wiederhergestellt.", GlobalInformationEventOperationType.BACKUP);
                 }
                 // Preview and full text files live in the same folder as the document and are
                 // restored only when the version names one.
@@ -709,7 +709,7 @@ namespace cyravik.Services.Maintenance.Backup
                     }
                     else
                     {
-                        RaiseBackupInformation(GlobalInformationEventMessageType.WARNING, $"Preview-Datei {Path.Combine(v.Server, v.Path, v.Filename)} für Dokument {v.Versionid} existiert nicht im Backup und wurde daher nicht wiederhergestellt.", GlobalInformationEventOperationType.BACKUP);
+                        RaiseBackupInformation(GlobalInformationEventMessageType.WARN, $"Preview-Datei {Path.Combine(v.Server, v.Path, v.Filename)} für Dokument {v.Versionid} existiert nicht im Backup und wurde daher nicht wiederhergestellt.", GlobalInformationEventOperationType.BACKUP);
                     }
                 }
                 // A full text name of "B" means no index file was written, so nothing is looked up
@@ -728,7 +728,7 @@ namespace cyravik.Services.Maintenance.Backup
                     }
                     else
                     {
-                        RaiseBackupInformation(GlobalInformationEventMessageType.WARNING, $"Index-Datei {Path.Combine(v.Server, v.Path, v.Fulltextfilename)} für Dokument {v.Versionid} existiert nicht im Backup und wurde daher nicht wiederhergestellt.", GlobalInformationEventOperationType.BACKUP);
+                        RaiseBackupInformation(GlobalInformationEventMessageType.WARN, $"Index-Datei {Path.Combine(v.Server, v.Path, v.Fulltextfilename)} für Dokument {v.Versionid} existiert nicht im Backup und wurde daher nicht wiederhergestellt.", GlobalInformationEventOperationType.BACKUP);
                     }
                 }
             }
@@ -754,7 +754,7 @@ namespace cyravik.Services.Maintenance.Backup
                 }
                 else
                 {
-                    RaiseBackupInformation(GlobalInformationEventMessageType.WARNING, $"Datei {Path.Combine(i.Server, i.Path, i.Filename)} für Import {i.Batchimportid} existiert nicht und wurde nicht gesichert.", GlobalInformationEventOperationType.BACKUP);
+                    RaiseBackupInformation(GlobalInformationEventMessageType.WARN, $"Datei {Path.Combine(i.Server, i.Path, i.Filename)} für Import {i.Batchimportid} existiert nicht und wurde nicht gesichert.", GlobalInformationEventOperationType.BACKUP);
                 }
             }
         }
@@ -810,7 +810,7 @@ namespace cyravik.Services.Maintenance.Backup
                     }
                     else
                     {
-                        RaiseBackupInformation(GlobalInformationEventMessageType.WARNING, $"Could not check free space for temporary folder {_instruction.TempFolder}", GlobalInformationEventOperationType.BACKUP);
+                        RaiseBackupInformation(GlobalInformationEventMessageType.WARN, $"Could not check free space for temporary folder {_instruction.TempFolder}", GlobalInformationEventOperationType.BACKUP);
                         _serverLog.WarnFormat("Could not check free space for temporary folder {0}", _instruction.TempFolder);
                     }
                     if (!ok)

@@ -24,7 +24,7 @@ namespace cyravik.Services.Maintenance.Database
         private object __availableVersionLock = new object();
         private ProductVersion _availableversion = new ProductVersion(0, 0, 0, 0);
         private object _engineLock = new object();
-        private DatabaseEngine _engine = DatabaseEngine.SQLSERVER;
+        private DatabaseEngine _engine = DatabaseEngine.MSSQL;
         private object _nameLock = new object();
         private string _name;
         private object _connectionStringLock = new object();

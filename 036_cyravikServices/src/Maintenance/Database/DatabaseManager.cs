@@ -4,7 +4,6 @@ using cyravik.Contract.Common;
 using cyravik.Data.Dal;
 using cyravik.Services.Branding;
 using cyravik.Services.Common;
-using cyravik.Services.Contract;
 using cyravik.Services.Helper;
 using cyravik.Services.Maintenance.Index;
 using log4net;
@@ -19,6 +18,8 @@ using CyravikContract = cyravik.Contract.Common;
 
 namespace cyravik.Services.Maintenance.Database
 {
+    using Configuration = cyravik.Data.Dal.Configuration;
+
     /// <summary>
     /// Base for the per-engine managers. Each operation checks the engine and casts "this" to
     /// DatabaseManagerMSSQL or DatabaseManagerPostgreSQL, so a subclass for any other engine would
@@ -65,9 +66,9 @@ namespace cyravik.Services.Maintenance.Database
                 // could show up here instead.
                 RaiseDatabaseInformation(new CyravikContract.GlobalInformationEventArgs()
                 {
-                    MessageType = CyravikContract.GlobalInformationEventMessageType.State,
+                    MessageType = CyravikContract.GlobalInformationEventMessageType.DATABASE_MANAGER_OPERATION_STATE,
                     Message = OperationState.ToString(),
-                    OperationType = CyravikContract.GlobalInformationEventOperationType.Database
+                    OperationType = CyravikContract.GlobalInformationEventOperationType.STATUS
                 });
             }
         }
@@ -101,7 +102,7 @@ namespace cyravik.Services.Maintenance.Database
         /// Every manager starts Disconnected. CheckDatabase relies on this to run its first check
         /// synchronously.
         /// </summary>
-        private CyravikContract.DatabaseManagerOperationState _state = CyravikContract.DatabaseManagerOperationState.Disconnected;
+        private CyravikContract.DatabaseManagerOperationState _state = CyravikContract.DatabaseManagerOperationState.Initializing;
 
         private ILog _currentBackupLog = null;
 
@@ -119,11 +120,11 @@ namespace cyravik.Services.Maintenance.Database
             _ignoreIndex = ignoreIndex;
             // Setting this through the property already raises a State event. That is before
             // DatabaseInformation exists, and before any subscriber can have attached.
-            OperationState = CyravikContract.DatabaseManagerOperationState.Disconnected;
+            OperationState = CyravikContract.DatabaseManagerOperationState.Initializing;
 
             DatabaseInformation = new DatabaseInformation();
 
-            if (databaseEngine == DatabaseEngine.Postgres || databaseEngine == DatabaseEngine.SQLServer)
+            if (databaseEngine == DatabaseEngine.PostgreSQL_Native || databaseEngine == DatabaseEngine.MSSQL)
             {
                 DatabaseInformation.Engine = databaseEngine;
             }
@@ -182,11 +183,11 @@ namespace cyravik.Services.Maintenance.Database
             // only subscribe to one event.
             _indexManager.IndexInformationEvent += IndexManager_OnIndexInformation;
 
-            if (DatabaseInformation.Engine == DatabaseEngine.SQLServer)
+            if (DatabaseInformation.Engine == DatabaseEngine.MSSQL)
             {
                 DatabaseInformation.Administrationconnectionstring = (this as DatabaseManagerMSSQL).GetAdministrativeConnectionString();
             }
-            else if (DatabaseInformation.Engine == DatabaseEngine.Postgres)
+            else if (DatabaseInformation.Engine == DatabaseEngine.PostgreSQL_Native)
             {
                 DatabaseInformation.Administrationconnectionstring = (this as DatabaseManagerPostgreSQL).GetAdministrativeConnectionString();
             }
@@ -241,11 +242,11 @@ namespace cyravik.Services.Maintenance.Database
 
         private string GetDatabaseName()
         {
-            if (DatabaseInformation.Engine == DatabaseEngine.SQLServer)
+            if (DatabaseInformation.Engine == DatabaseEngine.MSSQL)
             {
                 return (this as DatabaseManagerMSSQL).GetDatabaseName();
             }
-            else if (DatabaseInformation.Engine == DatabaseEngine.Postgres)
+            else if (DatabaseInformation.Engine == DatabaseEngine.PostgreSQL_Native)
             {
                 return (this as DatabaseManagerPostgreSQL).GetDatabaseName();
             }
@@ -280,13 +281,13 @@ namespace cyravik.Services.Maintenance.Database
 
                 // Checked once without the lock to skip quickly while another operation is
                 // running, then again inside the lock because the state may change while waiting.
-                if (OperationState == CyravikContract.DatabaseManagerOperationState.Disconnected || OperationState == CyravikContract.DatabaseManagerOperationState.Connected)
+                if (OperationState == CyravikContract.DatabaseManagerOperationState.Initializing || OperationState == CyravikContract.DatabaseManagerOperationState.Ready)
                 {
                     lock (lockDM)
                     {
-                        if (OperationState == CyravikContract.DatabaseManagerOperationState.Disconnected || OperationState == CyravikContract.DatabaseManagerOperationState.Connected)
+                        if (OperationState == CyravikContract.DatabaseManagerOperationState.Initializing || OperationState == CyravikContract.DatabaseManagerOperationState.Ready)
                         {
-                            OperationState = CyravikContract.DatabaseManagerOperationState.CheckDatabase;
+                            OperationState = CyravikContract.DatabaseManagerOperationState.Checking;
 
                             // Server reachability must be stored first. TestDatabaseConnection
                             // uses Cancreatedatabase when computing whether creation is possible.
@@ -308,11 +309,11 @@ namespace cyravik.Services.Maintenance.Database
                     }
                     // Set after leaving the lock. Calls that saw a busy state at the outer check
                     // skip this and leave the state untouched.
-                    OperationState = CyravikContract.DatabaseManagerOperationState.Connected;
+                    OperationState = CyravikContract.DatabaseManagerOperationState.Ready;
                 }
             });
             _tmpStatusThread.Start();
-            if (opState == CyravikContract.DatabaseManagerOperationState.Disconnected || waitForResult)
+            if (opState == CyravikContract.DatabaseManagerOperationState.Initializing || waitForResult)
                 _tmpStatusThread.Join();
         }
 
@@ -326,11 +327,11 @@ namespace cyravik.Services.Maintenance.Database
 
             DatabaseInformation currentInforamtion = DatabaseInformation;
 
-            if (currentInforamtion.Engine == DatabaseEngine.SQLServer)
+            if (currentInforamtion.Engine == DatabaseEngine.MSSQL)
             {
                 result = (this as DatabaseManagerMSSQL).CheckDatabaseTools(binaryPath);
             }
-            else if (currentInforamtion.Engine == DatabaseEngine.Postgres)
+            else if (currentInforamtion.Engine == DatabaseEngine.PostgreSQL_Native)
             {
                 result = (this as DatabaseManagerPostgreSQL).CheckDatabaseTools(binaryPath);
             }
@@ -362,7 +363,7 @@ namespace cyravik.Services.Maintenance.Database
                 int position = 0;
                 var hostFunctions = new DatabaseUpdateScriptHost();
 
-                if (OperationState == CyravikContract.DatabaseManagerOperationState.Connected)
+                if (OperationState == CyravikContract.DatabaseManagerOperationState.Ready)
                 {
                     string lang = DatabaseInformation.Language;
                     if (String.IsNullOrEmpty(lang))
@@ -375,9 +376,9 @@ namespace cyravik.Services.Maintenance.Database
                     }
                     lock (lockDM)
                     {
-                        if (OperationState == CyravikContract.DatabaseManagerOperationState.Connected)
+                        if (OperationState == CyravikContract.DatabaseManagerOperationState.Ready)
                         {
-                            OperationState = CyravikContract.DatabaseManagerOperationState.DatabasUpgrade;
+                            OperationState = CyravikContract.DatabaseManagerOperationState.Updating;
                             Boolean success = false;
                             // Starts at 1 to reserve one progress step for the final version write
                             // after the loop.
@@ -430,9 +431,9 @@ namespace cyravik.Services.Maintenance.Database
 
                                     RaiseDatabaseInformation(new CyravikContract.GlobalInformationEventArgs()
                                     {
-                                        MessageType = CyravikContract.GlobalInformationEventMessageType.Information,
+                                        MessageType = CyravikContract.GlobalInformationEventMessageType.INFO,
                                         Message = s.Name,
-                                        OperationType = CyravikContract.GlobalInformationEventOperationType.DatabaseUpdate,
+                                        OperationType = CyravikContract.GlobalInformationEventOperationType.UPDATE_DATABASE,
                                         Progress = progress
                                     });
 
@@ -443,9 +444,9 @@ namespace cyravik.Services.Maintenance.Database
                                     {
                                         RaiseDatabaseInformation(new CyravikContract.GlobalInformationEventArgs()
                                         {
-                                            MessageType = CyravikContract.GlobalInformationEventMessageType.Error,
+                                            MessageType = CyravikContract.GlobalInformationEventMessageType.ERROR,
                                             Message = "Error executing command [Brand:" + s.Brand.ToString() + " Version:" + s.Version.ToString() + " Position:" + s.Position.ToString() + "]" + s.Name,
-                                            OperationType = CyravikContract.GlobalInformationEventOperationType.DatabaseUpdate,
+                                            OperationType = CyravikContract.GlobalInformationEventOperationType.UPDATE_DATABASE,
                                             Progress = progress
                                         });
                                         _log.Error("Updating database aborted.");
@@ -464,10 +465,10 @@ namespace cyravik.Services.Maintenance.Database
                                     {
                                         RaiseDatabaseInformation(new CyravikContract.GlobalInformationEventArgs()
                                         {
-                                            MessageType = CyravikContract.GlobalInformationEventMessageType.Error,
+                                            MessageType = CyravikContract.GlobalInformationEventMessageType.ERROR,
                                             Message = "Error executing command [Brand:" + tmpBrandupdate.ToString() + " Version:" + tmpVersionupdate.ToString() + " Position:" + position.ToString() + 1.ToString() + "]"
                                                          + "Updated database to" + tmpVersionupdate.ToString(),
-                                            OperationType = CyravikContract.GlobalInformationEventOperationType.DatabaseUpdate,
+                                            OperationType = CyravikContract.GlobalInformationEventOperationType.UPDATE_DATABASE,
                                             Progress = progress
                                         });
                                         _log.Error("Updating database aborted.");
@@ -477,12 +478,12 @@ namespace cyravik.Services.Maintenance.Database
                                 {
                                     RaiseDatabaseInformation(new CyravikContract.GlobalInformationEventArgs()
                                     {
-                                        MessageType = CyravikContract.GlobalInformationEventMessageType.Finished,
+                                        MessageType = CyravikContract.GlobalInformationEventMessageType.FINISH,
                                         Message = "Update successful",
-                                        OperationType = CyravikContract.GlobalInformationEventOperationType.DatabaseUpdate,
+                                        OperationType = CyravikContract.GlobalInformationEventOperationType.UPDATE_DATABASE,
                                         Progress = progress
                                     });
-                                    OperationState = CyravikContract.DatabaseManagerOperationState.Connected;
+                                    OperationState = CyravikContract.DatabaseManagerOperationState.Ready;
                                     // Runs a new check so DatabaseInformation reflects the version
                                     // and language just written.
                                     CheckDatabase();
@@ -492,7 +493,7 @@ namespace cyravik.Services.Maintenance.Database
                     }
                     // Restored outside the lock, so a call that found the manager busy leaves the
                     // state it saw.
-                    OperationState = CyravikContract.DatabaseManagerOperationState.Connected;
+                    OperationState = CyravikContract.DatabaseManagerOperationState.Ready;
                 }
             });
             _tmpStatusThread.Start();
@@ -523,11 +524,11 @@ namespace cyravik.Services.Maintenance.Database
             }
             else
             {
-                if (DatabaseInformation.Engine == DatabaseEngine.SQLServer)
+                if (DatabaseInformation.Engine == DatabaseEngine.MSSQL)
                 {
                     result = (this as DatabaseManagerMSSQL).ExecuteScriptEntry(s, apiGuid, password);
                 }
-                else if (DatabaseInformation.Engine == DatabaseEngine.Postgres)
+                else if (DatabaseInformation.Engine == DatabaseEngine.PostgreSQL_Native)
                 {
                     result = (this as DatabaseManagerPostgreSQL).ExecuteScriptEntry(s, apiGuid, password);
                 }
@@ -556,7 +557,7 @@ namespace cyravik.Services.Maintenance.Database
                     Brand = brand,
                     Position = position
                 };
-                if (DatabaseInformation.Engine == DatabaseEngine.SQLServer)
+                if (DatabaseInformation.Engine == DatabaseEngine.MSSQL)
                 {
                     // Keys are compared in upper case so the existing row matches regardless of
                     // how it was cased when stored.
@@ -564,7 +565,7 @@ namespace cyravik.Services.Maintenance.Database
                     newScript.Script += string.Format("INSERT INTO dwadmin.configuration SELECT 'Database', 'Model', 'Language', '{0}', '' WHERE NOT EXISTS (SELECT * FROM dwadmin.configuration WHERE UPPER([application])='DATABASE' AND UPPER([section])='MODEL' AND UPPER([key])='LANGUAGE');", safeLanguage);
                     result = (this as DatabaseManagerMSSQL).ExecuteScriptEntry(newScript, null, null);
                 }
-                else if (DatabaseInformation.Engine == DatabaseEngine.Postgres)
+                else if (DatabaseInformation.Engine == DatabaseEngine.PostgreSQL_Native)
                 {
                     // PostgreSQL form of the same two statements. The column names are
                     // double-quoted because "value", "section" and "key" need quoting as
@@ -589,20 +590,20 @@ namespace cyravik.Services.Maintenance.Database
         public Process GetBackupProcess(string binaryFolder, string backupFilename, string backupTempFolder)
         {
             Process result = null;
-            if (OperationState == CyravikContract.DatabaseManagerOperationState.Connected)
+            if (OperationState == CyravikContract.DatabaseManagerOperationState.Ready)
             {
                 lock (lockDM)
                 {
-                    if (OperationState == CyravikContract.DatabaseManagerOperationState.Connected)
+                    if (OperationState == CyravikContract.DatabaseManagerOperationState.Ready)
                     {
                         DatabaseInformation currentInformation = DatabaseInformation;
                         if (currentInformation.Databaseexists && currentInformation.Iscyravikdatabase)
                         {
-                            if (currentInformation.Engine == DatabaseEngine.SQLServer)
+                            if (currentInformation.Engine == DatabaseEngine.MSSQL)
                             {
                                 result = (this as DatabaseManagerMSSQL).InitializeBackupProcess(binaryFolder, backupFilename, backupTempFolder);
                             }
-                            else if (currentInformation.Engine == DatabaseEngine.Postgres)
+                            else if (currentInformation.Engine == DatabaseEngine.PostgreSQL_Native)
                             {
                                 result = (this as DatabaseManagerPostgreSQL).InitializeBackupProcess(binaryFolder, backupFilename, backupTempFolder);
                             }
@@ -613,7 +614,7 @@ namespace cyravik.Services.Maintenance.Database
                         }
                     }
                 }
-                OperationState = CyravikContract.DatabaseManagerOperationState.Connected;
+                OperationState = CyravikContract.DatabaseManagerOperationState.Ready;
             }
             return result;
         }
@@ -625,20 +626,20 @@ namespace cyravik.Services.Maintenance.Database
         public bool CreateOrReplaceDatabase()
         {
             bool result = true;
-            if (OperationState == CyravikContract.DatabaseManagerOperationState.Connected)
+            if (OperationState == CyravikContract.DatabaseManagerOperationState.Ready)
             {
                 lock (lockDM)
                 {
-                    if (OperationState == CyravikContract.DatabaseManagerOperationState.Connected)
+                    if (OperationState == CyravikContract.DatabaseManagerOperationState.Ready)
                     {
                         DatabaseInformation currentInformation = DatabaseInformation;
-                        if (currentInformation.Engine == DatabaseEngine.Postgres)
+                        if (currentInformation.Engine == DatabaseEngine.PostgreSQL_Native)
                         {
                             result = (this as DatabaseManagerPostgreSQL).CreateOrReplaceDatabase();
                         }
                     }
                 }
-                OperationState = CyravikContract.DatabaseManagerOperationState.Connected;
+                OperationState = CyravikContract.DatabaseManagerOperationState.Ready;
             }
             return result;
         }
@@ -650,20 +651,20 @@ namespace cyravik.Services.Maintenance.Database
         public Process GetRestoreProcess(string binaryFolder, string backupFilename, string backupTempFolder)
         {
             Process result = null;
-            if (OperationState == CyravikContract.DatabaseManagerOperationState.Connected)
+            if (OperationState == CyravikContract.DatabaseManagerOperationState.Ready)
             {
                 lock (lockDM)
                 {
-                    if (OperationState == CyravikContract.DatabaseManagerOperationState.Connected)
+                    if (OperationState == CyravikContract.DatabaseManagerOperationState.Ready)
                     {
                         DatabaseInformation currentInformation = DatabaseInformation;
                         if (currentInformation.Databaseexists && currentInformation.Iscyravikdatabase)
                         {
-                            if (currentInformation.Engine == DatabaseEngine.SQLServer)
+                            if (currentInformation.Engine == DatabaseEngine.MSSQL)
                             {
                                 result = (this as DatabaseManagerMSSQL).InitializeRestoreProcess(binaryFolder, backupFilename, backupTempFolder);
                             }
-                            else if (currentInformation.Engine == DatabaseEngine.Postgres)
+                            else if (currentInformation.Engine == DatabaseEngine.PostgreSQL_Native)
                             {
                                 result = (this as DatabaseManagerPostgreSQL).InitializeRestoreProcess(binaryFolder, backupFilename, backupTempFolder);
                             }
@@ -674,7 +675,7 @@ namespace cyravik.Services.Maintenance.Database
                         }
                     }
                 }
-                OperationState = CyravikContract.DatabaseManagerOperationState.Connected;
+                OperationState = CyravikContract.DatabaseManagerOperationState.Ready;
             }
             return result;
         }
@@ -683,12 +684,12 @@ namespace cyravik.Services.Maintenance.Database
 
         private bool TestServerConnection()
         {
-            if (DatabaseInformation.Engine == DatabaseEngine.SQLServer)
+            if (DatabaseInformation.Engine == DatabaseEngine.MSSQL)
             {
                 // Argument values 3 and 1000 are passed to the subclass.
                 return (this as DatabaseManagerMSSQL).TestServerConnection(3, 1000);
             }
-            else if (DatabaseInformation.Engine == DatabaseEngine.Postgres)
+            else if (DatabaseInformation.Engine == DatabaseEngine.PostgreSQL_Native)
             {
                 return (this as DatabaseManagerPostgreSQL).TestServerConnection(3, 1000);
             }
@@ -713,7 +714,7 @@ namespace cyravik.Services.Maintenance.Database
             string language = null;
             int countScripts = 0;
 
-            if (DatabaseInformation.Engine == DatabaseEngine.SQLServer)
+            if (DatabaseInformation.Engine == DatabaseEngine.MSSQL)
             {
                 result = (this as DatabaseManagerMSSQL).TestDatabaseConnection(3, 1000,
                                                                                 out iscyravikdatabase,
@@ -723,7 +724,7 @@ namespace cyravik.Services.Maintenance.Database
                                                                                 out brand,
                                                                                 out language);
             }
-            else if (DatabaseInformation.Engine == DatabaseEngine.Postgres)
+            else if (DatabaseInformation.Engine == DatabaseEngine.PostgreSQL_Native)
             {
                 result = (this as DatabaseManagerPostgreSQL).TestDatabaseConnection(3, 1000,
                                                                                 out iscyravikdatabase,
@@ -826,11 +827,11 @@ namespace cyravik.Services.Maintenance.Database
         {
             if (DatabaseInformation.Iscyravikdatabase)
             {
-                if (DatabaseInformation.Engine == DatabaseEngine.SQLServer)
+                if (DatabaseInformation.Engine == DatabaseEngine.MSSQL)
                 {
                     return (this as DatabaseManagerMSSQL).GetIndexInformation();
                 }
-                else if (DatabaseInformation.Engine == DatabaseEngine.Postgres)
+                else if (DatabaseInformation.Engine == DatabaseEngine.PostgreSQL_Native)
                 {
                     return (this as DatabaseManagerPostgreSQL).GetIndexInformation();
                 }
@@ -858,17 +859,17 @@ namespace cyravik.Services.Maintenance.Database
             AddIndex(repositoryPath);
             Thread result = new Thread(() =>
             {
-                if (OperationState == CyravikContract.DatabaseManagerOperationState.Connected)
+                if (OperationState == CyravikContract.DatabaseManagerOperationState.Ready)
                 {
                     lock (lockDM)
                     {
-                        if (OperationState == CyravikContract.DatabaseManagerOperationState.Connected)
+                        if (OperationState == CyravikContract.DatabaseManagerOperationState.Ready)
                         {
-                            OperationState = CyravikContract.DatabaseManagerOperationState.IndexHandling;
+                            OperationState = CyravikContract.DatabaseManagerOperationState.Transferring;
                             _indexManager.TransferIndexes();
                         }
                     }
-                    OperationState = CyravikContract.DatabaseManagerOperationState.Connected;
+                    OperationState = CyravikContract.DatabaseManagerOperationState.Ready;
                 }
             });
             result.Start();
@@ -1003,11 +1004,11 @@ namespace cyravik.Services.Maintenance.Database
             DatabaseManager result = null;
 
             ServerSettings settings = StaticObjects.CurrentSettings;
-            if (settings.CurrentBaseSettings.ConnectionDatabaseEngine == dvDatabaseEngine.dvDEngSQLServer)
+            if (settings.CurrentBaseSettings.ConnectionDatabaseEngine == dvDatabaseEngine.MSSQL)
             {
                 result = new DatabaseManagerMSSQL(settings.CurrentBaseSettings.ConnectionString);
             }
-            else if (settings.CurrentBaseSettings.ConnectionDatabaseEngine == dvDatabaseEngine.dvDEngPosgres)
+            else if (settings.CurrentBaseSettings.ConnectionDatabaseEngine == dvDatabaseEngine.PostgreSQL)
             {
                 result = new DatabaseManagerPostgreSQL(settings.CurrentBaseSettings.ConnectionString);
             }

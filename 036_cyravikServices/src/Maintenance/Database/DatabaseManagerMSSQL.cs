@@ -19,7 +19,7 @@ namespace cyravik.Services.Maintenance.Database
     {
 
         public DatabaseManagerMSSQL(string connectionString, bool ignoreIndex = false)
-            : base(DatabaseEngine.MICROSOFT_SQL, connectionString, ignoreIndex)
+            : base(DatabaseEngine.MSSQL, connectionString, ignoreIndex)
         {
 
         }

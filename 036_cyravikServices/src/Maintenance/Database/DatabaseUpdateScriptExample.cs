@@ -1,19 +1,11 @@
 using cyravik.Data.Dal;
 using System.Linq.Dynamic.Core;
 using cyravik.Contract;
-using cyravik.Contract.Dto.ApiRequests;
-using cyravik.Contract.Dto.ApiResults;
 using cyravik.Contract.Dto;
-using cyravik.Contract.Types;
 using cyravik.Services.Common;
 using cyravik.Contract.Common;
 using cyravik.AdminContract;
-using cyravik.AdminContract.ApiRequests;
-using cyravik.AdminContract.ApiResults;
-using cyravik.AdminContract.Dto.ApiRequests;
 using cyravik.AdminContract.Dto;
-using cyravik.AdminContract.Dto.ApiResults;
-using cyravik.AdminContract.Types;
 using NHibernate;
 using System.Runtime.Remoting.Messaging;
 

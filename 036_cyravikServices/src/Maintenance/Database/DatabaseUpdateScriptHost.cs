@@ -4,21 +4,13 @@ using System;
 using System.Threading;
 using System.Linq.Dynamic.Core;
 using cyravik.AdminContract;
-using cyravik.AdminContract.ApiRequests;
-using cyravik.AdminContract.ApiResults;
 using cyravik.AdminContract.Dto;
-using cyravik.AdminContract.Dto.ApiRequests;
-using cyravik.AdminContract.Dto.ApiResults;
-using cyravik.AdminContract.Types;
 using cyravik.Contract.Dto;
 using cyravik.Services.Plugins;
 using cyravik.Data.Dal;
 using cyravik.Services.Common;
 using AutoMapper;
 using cyravik.Contract;
-using cyravik.Contract.Dto.ApiRequests;
-using cyravik.Contract.Dto.ApiResults;
-using cyravik.Contract.Types;
 using cyravik.Services.Helper;
 
 namespace cyravik.Services.Maintenance.Database
@@ -52,7 +44,7 @@ namespace cyravik.Services.Maintenance.Database
                 {
                     userSession = new cyravik.Data.Dal.Usersessions()
                     {
-                        CurrentExecutionContext = Data.Dal.ExecutionContext.SERVER,
+                        CurrentExecutionContext = Data.Dal.ExecutionContext.DvImportContext,
                         UiCulture = "en-GB",
                         Systemreference = systemReference,
                         User = system.Importgroup,
@@ -99,7 +91,7 @@ namespace cyravik.Services.Maintenance.Database
             var mappedUsersession = mapper.Map<cyravik.Contract.Dto.dtoUsersessions, cyravik.Data.Dal.Usersessions>(userSession);
             if (mappedUsersession != null)
             {
-                mappedUsersession.CurrentExecutionContext = Data.Dal.ExecutionContext.CLIENT;
+                mappedUsersession.CurrentExecutionContext = Data.Dal.ExecutionContext.UserContext;
                 mappedUsersession.UiCulture = "en-GB";   // force english for printing card output
 
                 return RunApiMethod<TResponse>(request, mappedUsersession);

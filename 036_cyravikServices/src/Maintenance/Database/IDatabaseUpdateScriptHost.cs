@@ -1,4 +1,3 @@
-using cyravik.Services.Resources.Plugins;
 using System.Resources;
 
 namespace cyravik.Services.Maintenance.Database

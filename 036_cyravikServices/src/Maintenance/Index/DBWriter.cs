@@ -167,9 +167,9 @@ namespace cyravik.Services.Maintenance.Index
                         // e.g. 60 s for 1000 of 5000 gives 240 s.
                         RaiseDBWriterInformation(new GlobalInformationEventArgs()
                         {
-                            MessageType = GlobalInformationEventMessageType.Information,
+                            MessageType = GlobalInformationEventMessageType.INFO,
                             Message = string.Format("Transferring index {0:dd\\:hh\\:mm\\:ss}", new TimeSpan(0, 0, 0, 0, (int)Math.Round(timeElapsed.TotalMilliseconds / counter * (countDocuments - counter)))),
-                            OperationType = GlobalInformationEventOperationType.TransferIndex,
+                            OperationType = GlobalInformationEventOperationType.TRANSFER_INDEX,
                             Progress = counter * 100 / countDocuments
                         });
                     }

@@ -143,9 +143,9 @@ namespace cyravik.Services.Maintenance.Index
             RaiseIndexInformation(new GlobalInformationEventArgs()
             {
                 Progress = 100,
-                MessageType = GlobalInformationEventMessageType.Information,
+                MessageType = GlobalInformationEventMessageType.INFO,
                 Message = "Transferring index finished",
-                OperationType = GlobalInformationEventOperationType.TransferIndex
+                OperationType = GlobalInformationEventOperationType.TRANSFER_INDEX
 
             });
         }

@@ -7,7 +7,6 @@ using System.Linq;
 using cyravik.Data.Dal;
 using cyravik.Services.Common;
 using cyravik.Contract.Dto;
-using cyravik.Contract.Types;
 using cyravik.Services.Helper;
 
 namespace cyravik.Services.Maintenance.MaintenanceCommandLogic

@@ -1,14 +1,10 @@
 using CSScriptLibrary;
 using System.Data;
-using Spring.Context;
-using Spring.Context.Support;
 
 using dv = cyravik.Services;
 using dvr = cyravik.Services.Resources;
 using dw = cyravik.Contract.Common;
-using dwr = cyravik.Contract.Resources;
 using dt = cyravik.Contract.Dto;
-using dtEnum = cyravik.Contract.Enumerations;
 using dtat = cyravik.Contract.Plugins.AuthenticationModulePlugin;
 using dvop = cyravik.Contract.Operations;
 using df = cyravik.Data.Dal;
@@ -17,7 +13,6 @@ using dbr = cyravik.Data;
 using ddal = cyravik.Data.Dal;
 using NHibernate;
 using NHibernate.Criterion;
-using dci = cyravik.Contract.Core;
 using dvc = cyravik.Services.Common;
 using cyravik.Contract.Plugins.AuthenticationModulePlugin;
 using cyravik.Services.AuthenticationModule;

@@ -159,7 +159,7 @@ namespace cyravik.Services.Plugins.CloudServiceGatewayPlugin
                 // instance stays and the new one is dropped without Init.
                 if (added)
                 {
-                    _log.InfoFormat("Successfully instantiated cloud service gateway plugin {0} with configurationid {1}", csgpc.Cloudservicegatewaypluginclass, csgpc.Configurationid);
+                    aku.InfoFormat("Successfully instantiated cloud service gateway plugin {0} with configurationid {1}", csgpc.Cloudservicegatewaypluginclass, csgpc.Configurationid);
 
                     try
                     {
@@ -175,23 +175,23 @@ namespace cyravik.Services.Plugins.CloudServiceGatewayPlugin
 
                         icloudServiceGatewayPlugin.Init(new CloudServiceGatewayPluginConfig() { Values = configurationPropValues }, dtoCloudServiceGatewayPluginConfiguration);
 
-                        _log.InfoFormat("Successfully initialized cloud service gateway plugin {0} with configurationid {1}", csgpc.Cloudservicegatewaypluginclass, csgpc.Configurationid);
+                        aku.InfoFormat("Successfully initialized cloud service gateway plugin {0} with configurationid {1}", csgpc.Cloudservicegatewaypluginclass, csgpc.Configurationid);
 
                     }
                     catch (Exception ex2)
                     {
-                        _log.Error(string.Format("Error while initialising cloud service gateway plugin {0} with configurationid {1}", csgpc.Cloudservicegatewaypluginclass, csgpc.Configurationid), ex2);
+                        aku.Error(string.Format("Error while initialising cloud service gateway plugin {0} with configurationid {1}", csgpc.Cloudservicegatewaypluginclass, csgpc.Configurationid), ex2);
                     }
 
                 }
                 else
                 {
-                    _log.Debug(string.Format("Error while adding instance of cloud service gateway plugin {0} with configurationid {1} to instance list", csgpc.Cloudservicegatewaypluginclass, csgpc.Configurationid));
+                    aku.Debug(string.Format("Error while adding instance of cloud service gateway plugin {0} with configurationid {1} to instance list", csgpc.Cloudservicegatewaypluginclass, csgpc.Configurationid));
                 }
             }
             catch (Exception ex)
             {
-                _log.Error(string.Format("Could not create instance of cloud service gateway plugin {0} with configurationid {1}", csgpc.Cloudservicegatewaypluginclass, csgpc.Configurationid), ex);
+                aku.Error(string.Format("Could not create instance of cloud service gateway plugin {0} with configurationid {1}", csgpc.Cloudservicegatewaypluginclass, csgpc.Configurationid), ex);
             }
         }
 
@@ -230,7 +230,7 @@ namespace cyravik.Services.Plugins.CloudServiceGatewayPlugin
 
             if (!workflowServerLicenseAvailable)
             {
-                _log.Error("There is no valid workflow license for cloud service gateway plugin.");
+                aku.Error("There is no valid workflow license for cloud service gateway plugin.");
             }
 
             return workflowServerLicenseAvailable;
@@ -259,11 +259,11 @@ namespace cyravik.Services.Plugins.CloudServiceGatewayPlugin
                     try
                     {
                         icloudServiceGatewayPlugin.UnInit();
-                        _log.DebugFormat("Successfully removed cloud service gateway plugin {0} with configurationid {1}", csgpc.Cloudservicegatewaypluginclass, csgpc.Configurationid);
+                        aku.DebugFormat("Successfully removed cloud service gateway plugin {0} with configurationid {1}", csgpc.Cloudservicegatewaypluginclass, csgpc.Configurationid);
                     }
                     catch (Exception ex2)
                     {
-                        _log.Error(string.Format("Error while uninitialising cloud service gateway plugin {0} with configurationid {1}", csgpc.Cloudservicegatewaypluginclass, csgpc.Configurationid), ex2);
+                        aku.Error(string.Format("Error while uninitialising cloud service gateway plugin {0} with configurationid {1}", csgpc.Cloudservicegatewaypluginclass, csgpc.Configurationid), ex2);
                         LocalizedServerMessage localizedServerMessage = LocalizedMessageHelper.GetMessage(ActiveUserSession, "UnloadCloudServiceGatewayPluginConfiguration", "InvalidCloudServiceGatewayPluginConfigurationException", csgpc.Configurationid);
                         throw new InvalidCloudServiceGatewayPluginConfigurationException(ActiveUserSession.Userloginname, localizedServerMessage);
                     }
@@ -274,7 +274,7 @@ namespace cyravik.Services.Plugins.CloudServiceGatewayPlugin
                     // can happen when another thread re-adds it meanwhile.
                     if (StaticObjects.CloudServiceGatewayPluginInstances.ContainsKey(csgpc.Configurationid))
                     {
-                        _log.Debug(string.Format("Error while getting instance of cloud service gateway plugin {0} with configurationid {1} from instance list", csgpc.Cloudservicegatewaypluginclass, csgpc.Configurationid));
+                        aku.Debug(string.Format("Error while getting instance of cloud service gateway plugin {0} with configurationid {1} from instance list", csgpc.Cloudservicegatewaypluginclass, csgpc.Configurationid));
                         LocalizedServerMessage localizedServerMessage = LocalizedMessageHelper.GetMessage(ActiveUserSession, "UnloadCloudServiceGatewayPluginConfiguration", "InvalidCloudServiceGatewayPluginConfigurationException", csgpc.Configurationid);
                         throw new InvalidCloudServiceGatewayPluginConfigurationException(ActiveUserSession.Userloginname, localizedServerMessage);
                     }
@@ -282,7 +282,7 @@ namespace cyravik.Services.Plugins.CloudServiceGatewayPlugin
             }
             catch (Exception ex)
             {
-                _log.Error(string.Format("Could not remove instance of cloud service gateway plugin {0} with configurationid {1}", csgpc.Cloudservicegatewaypluginclass, csgpc.Configurationid), ex);
+                aku.Error(string.Format("Could not remove instance of cloud service gateway plugin {0} with configurationid {1}", csgpc.Cloudservicegatewaypluginclass, csgpc.Configurationid), ex);
                 LocalizedServerMessage localizedServerMessage = LocalizedMessageHelper.GetMessage(ActiveUserSession, "UnloadCloudServiceGatewayPluginConfiguration", "InvalidCloudServiceGatewayPluginConfigurationException", csgpc.Configurationid);
                 throw new InvalidCloudServiceGatewayPluginConfigurationException(ActiveUserSession.Userloginname, localizedServerMessage);
             }

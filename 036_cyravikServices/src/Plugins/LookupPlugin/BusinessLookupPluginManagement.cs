@@ -14,6 +14,8 @@ using cyravik.Services.Licensing;
 using NHibernate;
 using NHibernate.Criterion;
 using ServiceStack;
+using QueryException = cyravik.Contract.Exceptions.QueryException;
+using ObjectNotFoundException = cyravik.Contract.Exceptions.ObjectNotFoundException;
 
 namespace cyravik.Services.Plugins.LookupPlugin
 {
@@ -122,7 +124,7 @@ namespace cyravik.Services.Plugins.LookupPlugin
                bool addSuccess = StaticObjects.LookupPluginInstances.TryAdd(opc.Configurationid, instance);
                if (addSuccess)
                {
-                  Log.InfoFormat("Successfully instantiated Lookup plugin {0} with configurationid {1}", opc.Lookuppluginclass, opc.Configurationid);
+                  aku.InfoFormat("Successfully instantiated Lookup plugin {0} with configurationid {1}", opc.Lookuppluginclass, opc.Configurationid);
                   try
                   {
                      dtoLookuppluginconfiguration dtoOpc = StaticObjects.AutoMapperInstance.Map<Lookuppluginconfiguration, dtoLookuppluginconfiguration>(opc);
@@ -133,27 +135,27 @@ namespace cyravik.Services.Plugins.LookupPlugin
                      dtoOpc.Systemalias = bRegSys.RegisteredSystemsList[dtoOpc.Systemreference].Systemalias;
                      dtoOpc.Systemname = bRegSys.RegisteredSystemsList[dtoOpc.Systemreference].Systemname;
                      instance.Init(new LookupPluginConfig { Values = lookupPluginConfiguration,Fields = lookupPluginFieldConfiguration}, dtoOpc);
-                     Log.InfoFormat("Successfully initialized Lookup plugin {0} with configurationid {1}", opc.Lookuppluginclass, opc.Configurationid);
+                     aku.InfoFormat("Successfully initialized Lookup plugin {0} with configurationid {1}", opc.Lookuppluginclass, opc.Configurationid);
                   }
                   catch (Exception exInit)
                   {
-                     Log.Error(string.Format("Error while initialising Lookup plugin {0} with configurationid {1}", opc.Lookuppluginclass, opc.Configurationid), exInit);
+                     aku.Error(string.Format("Error while initialising Lookup plugin {0} with configurationid {1}", opc.Lookuppluginclass, opc.Configurationid), exInit);
                   }
                }
                else
                {
-                  Log.Debug(String.Format("Error while adding instance of Lookup plugin {0} with configurationid {1} to instance list", opc.Lookuppluginclass, opc.Configurationid));
+                  aku.Debug(String.Format("Error while adding instance of Lookup plugin {0} with configurationid {1} to instance list", opc.Lookuppluginclass, opc.Configurationid));
                }
             }
             catch (Exception ex)
             {
-               Log.Error(string.Format("Could not create instance of Lookup plugin {0} with configurationid {1}", opc.Lookuppluginclass, opc.Configurationid), ex);
+               aku.Error(string.Format("Could not create instance of Lookup plugin {0} with configurationid {1}", opc.Lookuppluginclass, opc.Configurationid), ex);
             }
          }
          else
          {
             //this system can no longer use the lookup provider plugin - deactivate lookup
-            Log.ErrorFormat("There is no valid lookup plugin license to run lookup {0}.", opc.Lookuppluginname);
+            aku.ErrorFormat("There is no valid lookup plugin license to run lookup {0}.", opc.Lookuppluginname);
             // Only the session is updated here. The change reaches the database when the caller's
             // session flushes.
             opc.Isactive = 0;
@@ -179,21 +181,21 @@ namespace cyravik.Services.Plugins.LookupPlugin
                try
                {
                   instance.UnInit();
-                  Log.DebugFormat("Successfully removed Lookup plugin {0} with configurationid {1}", opc.Lookuppluginclass, opc.Configurationid);
+                  aku.DebugFormat("Successfully removed Lookup plugin {0} with configurationid {1}", opc.Lookuppluginclass, opc.Configurationid);
                }
                catch (Exception exUnInit)
                {
-                  Log.Error(string.Format("Error while uninitialising Lookup plugin {0} with configurationid {1}", opc.Lookuppluginclass, opc.Configurationid), exUnInit);
+                  aku.Error(string.Format("Error while uninitialising Lookup plugin {0} with configurationid {1}", opc.Lookuppluginclass, opc.Configurationid), exUnInit);
                }
             }
             else
             {
-               Log.Debug(String.Format("Error while getting instance of Lookup plugin {0} with configurationid {1} from instance list", opc.Lookuppluginclass, opc.Configurationid));
+               aku.Debug(String.Format("Error while getting instance of Lookup plugin {0} with configurationid {1} from instance list", opc.Lookuppluginclass, opc.Configurationid));
             }
          }
          catch (Exception ex)
          {
-            Log.Error(string.Format("Could not remove instance of Lookup plugin {0} with configurationid {1}", opc.Lookuppluginclass, opc.Configurationid), ex);
+            aku.Error(string.Format("Could not remove instance of Lookup plugin {0} with configurationid {1}", opc.Lookuppluginclass, opc.Configurationid), ex);
          }
       }
 
@@ -289,7 +291,7 @@ namespace cyravik.Services.Plugins.LookupPlugin
          }
          catch (Exception ex)
          {
-            Log.ErrorFormat("Error running query for lookup plugin {0}. Details:{1}", request.LookupName, ex);
+            aku.ErrorFormat("Error running query for lookup plugin {0}. Details:{1}", request.LookupName, ex);
             throw GetException<LookupPluginRequestFailedException>("GetLookupPluginResultSet", "", request.LookupName);
          }
 
@@ -312,10 +314,10 @@ namespace cyravik.Services.Plugins.LookupPlugin
          }
          catch (Exception)
          {
-            Log.ErrorFormat("Could not find lookup plugin for objecttype {0} for external lookup.", constr.Objecttype);
+            aku.ErrorFormat("Could not find lookup plugin for objecttype {0} for external lookup.", constr.Objecttype);
             // Throw is expected not to return. If it did, LookupName would stay empty and the
             // method would go on to the not-found branch.
-            Throw<ObjecttypeNotFoundException>("GetExternalQueryResult", replace: new object[] { constr.Objecttype });
+            Throw<ObjecttypeNotFoundException>("GetExternalQueryResult", null, constr.Objecttype);
          }
 
          if (!LookupName.IsNullOrEmpty() && ActiveLookupPluginConfigurations.Exists(lp => lp.Lookuppluginname.EqualsIgnoreCase(LookupName) && lp.Systemreference == ValidatedRequestContext.SystemReferenceId))
@@ -358,8 +360,8 @@ namespace cyravik.Services.Plugins.LookupPlugin
          }
          else
          {
-            Log.ErrorFormat("Could not find lookup plugin for objecttype {0}.", constr.Objecttype);
-            Throw<LookupPluginNotFoundException>("GetExternalQueryResult", replace: new object[] { constr.Objecttype });
+            aku.ErrorFormat("Could not find lookup plugin for objecttype {0}.", constr.Objecttype);
+            Throw<LookupPluginNotFoundException>("GetExternalQueryResult", null, constr.Objecttype);
          }
 
          return result;
@@ -378,7 +380,7 @@ namespace cyravik.Services.Plugins.LookupPlugin
          }
          catch (Exception ex)
          {
-            Log.ErrorFormat("Error running GetColumnData for lookup plugin {0}. Details:{1}", lookupName, ex);
+            aku.ErrorFormat("Error running GetColumnData for lookup plugin {0}. Details:{1}", lookupName, ex);
             var lsm = LocalizedMessageHelper.GetMessage(ActiveUserSession, "GetColumnData", "GetColumnData_LookupPluginRequestFailed", lookupName);
             throw new LookupPluginRequestFailedException(ActiveUserSession.Userloginname, lsm);
          }
@@ -422,7 +424,7 @@ namespace cyravik.Services.Plugins.LookupPlugin
 
       private dvExtendedRuleElement ConvertConstr(IList<dvObjectProperty> columnData, Constr constr)
       {
-         dvExtendedRuleElement result = new dvExtendedRuleElement { RuleElementType = dvExtendedRuleElementType.And, SubItems = new List<dvExtendedRuleElement>() };
+         dvExtendedRuleElement result = new dvExtendedRuleElement { RuleElementType = dvExtendedRuleElementType.AND, SubItems = new List<dvExtendedRuleElement>() };
          dvExtendedRuleElement expressionRule = null;
          dvExtendedRuleElement subOrRule = null;
          // Items are walked from last to first and each one is inserted at index 0, so the
@@ -454,7 +456,7 @@ namespace cyravik.Services.Plugins.LookupPlugin
             {
                if (subOrRule == null)
                {
-                  subOrRule = new dvExtendedRuleElement { RuleElementType = dvExtendedRuleElementType.Or, SubItems = new List<dvExtendedRuleElement>() };
+                  subOrRule = new dvExtendedRuleElement { RuleElementType = dvExtendedRuleElementType.OR, SubItems = new List<dvExtendedRuleElement>() };
                   subOrRule.SubItems.Insert(0, expressionRule);
                }
                else
@@ -490,7 +492,7 @@ namespace cyravik.Services.Plugins.LookupPlugin
                }
                else
                {
-                  Log.WarnFormat("Could not convert standardfield {0} for lookup context", sort.SortProperty.GetStringValue());
+                  aku.WarnFormat("Could not convert standardfield {0} for lookup context", sort.SortProperty.GetStringValue());
                }
             }
          }
@@ -560,7 +562,7 @@ namespace cyravik.Services.Plugins.LookupPlugin
             }
             else
             {
-               Log.Warn(lsm.Message, ex);
+               aku.Warn(lsm.Message, ex);
             }
 
          }
@@ -622,7 +624,7 @@ namespace cyravik.Services.Plugins.LookupPlugin
                Session.Flush();
                Session.Clear();
                string objectEventDump = Business.Browsing.GetObjectMetadataDump(dbObject);
-               History.EventLogger.LogEvent(Session, dbObject, (int)dvEventGroup.ObjectAdministration, objectEventDump, "INSERT", ActiveUserSession, dvEvent.ObjectCreated);
+               History.EventLogger.LogEvent(Session, dbObject, (int)dvEventGroup.ObjectAdministration, objectEventDump, "INSERT", ActiveUserSession, dvEvent.CreateNewObject);
                //add acl entries so that the created user can access the object for 5 min
                Aclsecurity secEntry = new Aclsecurity
                {
@@ -929,7 +931,7 @@ namespace cyravik.Services.Plugins.LookupPlugin
             }
             catch (Exception)
             {
-               Log.WarnFormat("LookupProvider: Could not get object for external entry with lookupfield {0} for objecttype {1} (ID:{2})", item.Key, ot.Name, ot.Objecttypeid);
+               aku.WarnFormat("LookupProvider: Could not get object for external entry with lookupfield {0} for objecttype {1} (ID:{2})", item.Key, ot.Name, ot.Objecttypeid);
                throw;
             }
          }

@@ -1,4 +1,3 @@
-using cyravik.Chill;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.Documents;
 using cyravik.Contract.Plugins.CloudServiceGatewayPlugin;
@@ -44,11 +43,11 @@ namespace cyravik.Services.Plugins.LookupPlugin
          UnitOfWorkHelpers.Run(uow, delegate (ISession session)
          {
             Registeredsystems sys = session.Get<Registeredsystems>(systemReference);
-            if (sys != null && sys.Systemstatus != (int)RegisteredSystemStatus.OFFLINE && sys.Systemstatus != (int)RegisteredSystemStatus.ISREADONLY)
+            if (sys != null && sys.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled && sys.Systemstatus != (int)RegisteredSystemStatus.ISREADONLY)
             {
                userSession = new Usersessions()
                {
-                  CurrentExecutionContext = ExecutionContext.TASKEXECUTION,
+                  CurrentExecutionContext = ExecutionContext.DvImportContext,
                   UiCulture = "en-GB",
                   Systemreference = systemReference,
                   User = sys.Importgroup,
@@ -90,7 +89,7 @@ namespace cyravik.Services.Plugins.LookupPlugin
          Usersessions tmpSession = StaticObjects.AutoMapperInstance.Map<Usersessions>(userSession);
          if (tmpSession != null)
          {
-            tmpSession.CurrentExecutionContext = ExecutionContext.CONSOLE;
+            tmpSession.CurrentExecutionContext = ExecutionContext.UserContext;
             // Keeps the caller's culture and falls back to en-GB. GetDocument below always forces
             // en-GB.
             tmpSession.UiCulture = userSession.UiCulture ?? "en-GB";
@@ -132,7 +131,7 @@ namespace cyravik.Services.Plugins.LookupPlugin
          Usersessions tmpSession = StaticObjects.AutoMapperInstance.Map<Usersessions>(userSession);
          if (tmpSession != null)
          {
-            tmpSession.CurrentExecutionContext = ExecutionContext.CONSOLE;
+            tmpSession.CurrentExecutionContext = ExecutionContext.UserContext;
             tmpSession.UiCulture = "en-GB";
             return GetDocument(request, tmpSession);
          }

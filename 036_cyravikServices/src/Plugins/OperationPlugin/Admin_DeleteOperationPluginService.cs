@@ -1,4 +1,3 @@
-using cyravik.Contract.Dal;
 using cyravik.Contract.Operations.OperationPlugin;
 using cyravik.Services.Common;
 using cyravik.Services.RequestFilters;

@@ -1,4 +1,3 @@
-using cyravik.Contract.Dal;
 using cyravik.Contract.Operations.OperationPlugin;
 using cyravik.Data.Dal;
 using cyravik.Services.Common;

@@ -1,13 +1,13 @@
 using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Exceptions;
-using cyravik.Contract.Modules.Configuration;
 using cyravik.Contract.Plugins.OperationPlugin;
 using cyravik.Data.Dal;
 using cyravik.Services.Common;
 using cyravik.Services.Helper;
 using cyravik.Services.UserManagement;
 using log4net;
+using ServiceStack;
 using NHibernate;
 using NHibernate.Criterion;
 using System;

@@ -1,5 +1,4 @@
 using cyravik.Services.Common;
-using cyravik.Services.Plugins.User;
 using log4net;
 using NHibernate;
 using System.Data;

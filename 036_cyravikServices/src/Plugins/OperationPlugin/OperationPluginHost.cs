@@ -59,7 +59,7 @@ namespace cyravik.Services.Plugins.OperationPlugin
                 {
                     userSession = new Usersessions()
                     {
-                        CurrentExecutionContext = cyravik.Data.Dal.ExecutionContext.DataAccess,
+                        CurrentExecutionContext = cyravik.Data.Dal.ExecutionContext.DvImportContext,
                         UiCulture = "en-GB",
                         Systemreference = systemReference,
                         User = regsys.Importgroup,

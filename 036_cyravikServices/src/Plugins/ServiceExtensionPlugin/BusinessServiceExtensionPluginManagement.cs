@@ -52,26 +52,26 @@ namespace cyravik.Services.Plugins.ServiceExtensionPlugin
 
                 if (taken)
                 {
-                    _log.InfoFormat("Successfully instantiated service extension [{0}]", sep.ServiceExtensionPluginClassName);
+                    aku.InfoFormat("Successfully instantiated service extension [{0}]", sep.ServiceExtensionPluginClassName);
                     try
                     {
                         instance.Init();
 
-                        _log.InfoFormat("Successfully initialized service extension [{0}]", sep.ServiceExtensionPluginClassName);
+                        aku.InfoFormat("Successfully initialized service extension [{0}]", sep.ServiceExtensionPluginClassName);
                     }
                     catch (Exception ex)
                     {
-                        _log.Error(string.Format("Error while initialising service extension [{0}]", sep.ServiceExtensionPluginClassName), ex);
+                        aku.Error(string.Format("Error while initialising service extension [{0}]", sep.ServiceExtensionPluginClassName), ex);
                     }
                 }
                 else
                 {
-                    _log.Debug(string.Format("Error while adding instance of service extension [{0}] to instance list", sep.ServiceExtensionPluginClassName));
+                    aku.Debug(string.Format("Error while adding instance of service extension [{0}] to instance list", sep.ServiceExtensionPluginClassName));
                 }
             }
             catch (Exception ex)
             {
-                _log.Error(string.Format("Could not create instance of service extension [{0}]", sep.ServiceExtensionPluginClassName), ex);
+                aku.Error(string.Format("Could not create instance of service extension [{0}]", sep.ServiceExtensionPluginClassName), ex);
             }
         }
 
@@ -127,11 +127,11 @@ namespace cyravik.Services.Plugins.ServiceExtensionPlugin
                     {
                         instance.UnInit();
 
-                        _log.InfoFormat("Successfully unloaded service extension [{0}]", sep.ServiceExtensionPluginClassName);
+                        aku.InfoFormat("Successfully unloaded service extension [{0}]", sep.ServiceExtensionPluginClassName);
                     }
                     catch (Exception ex)
                     {
-                        _log.Error(string.Format("Error during UnInit of service extension plugin [{0}].", sep.ServiceExtensionPluginClassName), ex);
+                        aku.Error(string.Format("Error during UnInit of service extension plugin [{0}].", sep.ServiceExtensionPluginClassName), ex);
                     }
                 }
             }
@@ -145,7 +145,7 @@ namespace cyravik.Services.Plugins.ServiceExtensionPlugin
         {
             if (cacheObject == null)
             {
-                _log.Error("CreateUploadCacheObjectForServiceExtensionUpload: no cache object specified");
+                aku.Error("CreateUploadCacheObjectForServiceExtensionUpload: no cache object specified");
             }
             else
             {
@@ -154,7 +154,7 @@ namespace cyravik.Services.Plugins.ServiceExtensionPlugin
                 CacheHelper.Remove(cacheKey, "CACHEREGION_FILEUPLOAD");
                 CacheHelper.Set(cacheKey, cacheObject, ConstValues.FileUploadCacheItemPolicy, "CACHEREGION_FILEUPLOAD");
 
-                _log.DebugFormat("DocumentUpload: Created document upload object for GUID {0}", cacheObject.UploadGuid);
+                aku.DebugFormat("DocumentUpload: Created document upload object for GUID {0}", cacheObject.UploadGuid);
             }
         }
     }

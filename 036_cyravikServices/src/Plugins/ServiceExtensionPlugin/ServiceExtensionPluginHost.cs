@@ -10,7 +10,6 @@ using System;
 using System.Globalization;
 using System.Net;
 
-using df = cyravik.Services.ObjectManagement;
 
 namespace cyravik.Services.Plugins.ServiceExtensionPlugin
 {
@@ -58,7 +57,7 @@ namespace cyravik.Services.Plugins.ServiceExtensionPlugin
                 {
                     userSession = new Usersessions()
                     {
-                        CurrentExecutionContext = ExecutionContext.System,
+                        CurrentExecutionContext = ExecutionContext.DvImportContext,
                         //Client language will be set on request basis by ServiceExtensionPlugin
                         UiCulture =  "en-GB",
                         Systemreference = systemReference,
@@ -122,7 +121,7 @@ namespace cyravik.Services.Plugins.ServiceExtensionPlugin
 
             if (session != null)
             {
-                session.CurrentExecutionContext = ExecutionContext.API;
+                session.CurrentExecutionContext = ExecutionContext.UserContext;
                 //Client language will be set on request basis by ServiceExtensionPlugin
                 session.UiCulture = "en-GB";
                 return RunApiMethod<TResponse>(request, session);
@@ -177,7 +176,7 @@ namespace cyravik.Services.Plugins.ServiceExtensionPlugin
 
             if (session != null)
             {
-                session.CurrentExecutionContext = ExecutionContext.API;
+                session.CurrentExecutionContext = ExecutionContext.UserContext;
                 //Client language will be set on request basis by ServiceExtensionPlugin
                 session.UiCulture = "en-GB";
             

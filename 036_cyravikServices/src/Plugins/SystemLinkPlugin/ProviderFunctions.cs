@@ -9,15 +9,12 @@ using cyravik.Data.Dal;
 using s2industries.ZUGFeRD;
 using cyravik.Licensing;
 using cyravik.Services.Common;
-using cyravik.Data.DataProvider;
-using cyravik.Data.Interfaces;
 using cyravik.Services.Helper;
 using cyravik.Services.ObjectFunctions;
 using Microsoft.Win32;
 using System.Collections;
 using cyravik.Contract.Dto;
 using System.IO;
-using cyravik.Data.Emf;
 using System.Linq.Dynamic.Core;
 
 namespace cyravik.Services.Plugins.SystemLinkPlugin
@@ -100,26 +97,26 @@ namespace cyravik.Services.Plugins.SystemLinkPlugin
                 switch (q.Operator.Trim())
                 {
                     case "=":
-                        item.FieldOperator = QueryItemParam.QueryItemOperator.EQUALS;
+                        item.FieldOperator = QueryItemParam.QueryItemOperator.Equal;
                         break;
                     case "<>":
                     case "!=":
-                        item.FieldOperator = QueryItemParam.QueryItemOperator.NOTEQUAL;
+                        item.FieldOperator = QueryItemParam.QueryItemOperator.NotEqual;
                         break;
                     case ">":
-                        item.FieldOperator = QueryItemParam.QueryItemOperator.GREATER;
+                        item.FieldOperator = QueryItemParam.QueryItemOperator.Greater;
                         break;
                     case ">=":
-                        item.FieldOperator = QueryItemParam.QueryItemOperator.GREATEROREQUAL;
+                        item.FieldOperator = QueryItemParam.QueryItemOperator.GreaterOrEqual;
                         break;
                     case "<":
-                        item.FieldOperator = QueryItemParam.QueryItemOperator.LESS;
+                        item.FieldOperator = QueryItemParam.QueryItemOperator.Smaller;
                         break;
                     case "<=":
-                        item.FieldOperator = QueryItemParam.QueryItemOperator.LESSOREQUAL;
+                        item.FieldOperator = QueryItemParam.QueryItemOperator.SmallerOrEqual;
                         break;
                     default:
-                        item.FieldOperator = QueryItemParam.QueryItemOperator.EQUALS;
+                        item.FieldOperator = QueryItemParam.QueryItemOperator.Equal;
                         break;
                 }
                 item.FieldValue = q.Value;

@@ -1,4 +1,3 @@
-using cyravik.Contract.Core;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations;
 using cyravik.Contract.Operations.TwoFactorAuthenticationPlugin;

@@ -1,4 +1,3 @@
-using cyravik.Chill;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Plugins.TwoFactorAuthenticationPlugin;
 using cyravik.Data.Dal;
@@ -49,11 +48,11 @@ namespace cyravik.Services.Plugins.TwoFactorAuthenticationPlugin
          UnitOfWorkHelpers.Run(uow, delegate (ISession session)
          {
             Registeredsystems sys = session.Get<Registeredsystems>(systemReference);
-            if (sys != null && sys.Systemstatus != (int)RegisteredSystemStatus.OFFLINE)
+            if (sys != null && sys.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled)
             {
                userSession = new Usersessions()
                {
-                  CurrentExecutionContext = ExecutionContext.TASKEXECUTION,
+                  CurrentExecutionContext = ExecutionContext.DvImportContext,
                   UiCulture = "en-GB",
                   Systemreference = systemReference,
                   User = sys.Importgroup,
@@ -111,7 +110,7 @@ namespace cyravik.Services.Plugins.TwoFactorAuthenticationPlugin
          {
             // Marks the call as console-driven, unlike the TASKEXECUTION context of the synthetic
             // system session.
-            tmpSession.CurrentExecutionContext = ExecutionContext.CONSOLE;
+            tmpSession.CurrentExecutionContext = ExecutionContext.UserContext;
             tmpSession.UiCulture = "en-GB";
             return RunApiMethod<TResponse>(request, tmpSession);
          }

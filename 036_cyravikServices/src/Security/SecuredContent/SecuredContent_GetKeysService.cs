@@ -5,7 +5,6 @@ using System.Linq;
 using cyravik.Contract.Common;
 using cyravik.Contract.Operations.SecurityFunctions;
 using cyravik.Data.Dal;
-using cyravik.Data.HqlDtoQueryDefinitions;
 
 using cyravik.Services.Common;
 using cyravik.Services.RequestFilters;
@@ -47,7 +46,7 @@ namespace cyravik.Services.Security.SecuredContent
                     // The member list stays visible only when the active session user is listed as
                     // a member of type User; for everyone else it is cleared before the response
                     // leaves.
-                    var _isUserAllowed = _coll.Users != null && _coll.Users.Where(x => x.Scuser == this.ActiveUserSession.User && x.Membertype == dvSecuredContentCollectionMemberType.User).Count() > 0;
+                    var _isUserAllowed = _coll.Users != null && _coll.Users.Where(x => x.Scuser == this.ActiveUserSession.User && x.Membertype == dvSecuredContentCollectionMemberType.Member).Count() > 0;
                     if (!_isUserAllowed) _coll.Users = null;
                 }
             }

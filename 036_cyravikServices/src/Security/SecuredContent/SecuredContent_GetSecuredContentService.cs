@@ -1,7 +1,6 @@
 using System.Data;
 using cyravik.Contract.Operations.SecurityFunctions;
 using cyravik.Data.Dal;
-using cyravik.Data.HqlDtoQueryDefinitions;
 using cyravik.Services.Common;
 using NHibernate;
 

@@ -10,6 +10,7 @@ using System.Resources;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.Browsing;
@@ -19,7 +20,6 @@ using cyravik.Contract.Operations.WorkflowConfiguration;
 using cyravik.Contract.Plugins.CloudServiceGatewayPlugin;
 using cyravik.Data.Dal;
 using cyravik.Services.Common;
-using cyravik.Services.Plugins.CloudServicGateWayPlugin.CyravikSign;
 using Newtonsoft.Json;
 using NHibernate;
 

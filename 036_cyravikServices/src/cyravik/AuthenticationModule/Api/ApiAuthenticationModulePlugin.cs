@@ -11,7 +11,6 @@ using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Exceptions;
 using cyravik.Services.Helper;
-using cyravik.Services.Resources.Plugins;
 using cyravik.Services.UserManagement;
 using System.Runtime.Serialization;
 
@@ -378,7 +377,7 @@ namespace cyravik.AuthenticationModule.Api
                     // limited by the caller's rights.
                     userSession = new Usersessions
                     {
-                        CurrentExecutionContext = ExecutionContext.system,
+                        CurrentExecutionContext = ExecutionContext.DvImportContext,
                         UiCulture = "en-GB",
                         Systemreference = systemReference,
                         User = systemData.Importgroup,
@@ -541,5 +540,56 @@ namespace cyravik.AuthenticationModule.Api
             {
             }
         }
+        #region Members of IAuthenticationModule this module does not support
+
+        /// <summary>
+        /// Only modules with RedirectToLoginPage log in at an external identity provider.
+        /// </summary>
+        public Guid InitializeOAuthLogin(int clientType, string culture)
+        {
+            throw new NotSupportedException();
+        }
+
+        public string GetRedirectToLoginPageUri(Guid contextGuid)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// Sessions of this module are refreshed by the server, not by the module.
+        /// </summary>
+        public AuthenticationUserLogin Refresh()
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// There is nothing to end on this side, so logout always reports success.
+        /// </summary>
+        public bool Logout()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// UserManagementSupported is false, so the user management is not browsed here.
+        /// </summary>
+        public dvUsermanagementItem GetUsermanagementItem(string id)
+        {
+            throw new NotSupportedException();
+        }
+
+        public List<dvUsermanagementItem> GetUsermanagementList(string path, string queryTerm, dvUsermanagementItemType itemType)
+        {
+            throw new NotSupportedException();
+        }
+
+        public List<dvUsermanagementItem> GetUsermanagementPaths(string path)
+        {
+            throw new NotSupportedException();
+        }
+
+        #endregion
+
     }
 }

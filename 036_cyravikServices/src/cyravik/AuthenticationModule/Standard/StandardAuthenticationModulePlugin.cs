@@ -13,25 +13,18 @@ using System.Security.AccessControl;
 
 using cyravik.Contract.Common;
 using mcs = cyravik.Contract.Configuration;
-using mcp = cyravik.Contract.Plugins.ConnectionProviderPlugin;
 using dws = cyravik.Services;
 using dd = cyravik.Data;
 using cyravik.Contract.Plugins.AuthenticationModulePlugin;
-using dat = cyravik.Services.DataAccessBehavior.AccessRightCheck;
-using cyravik.Contract.Common.Web;
 using cyravik.Services.UserManagement;
 using cyravik.Services.Helper;
 using cyravik.Data.Dal;
-using cyravik.Services.Resources.Plugins;
 using NHibernate.Exceptions;
 using NHibernate.Util;
 using Npgsql;
 using cyravik.Contract.Exceptions;
 using cyravik.Services.Helper.PasswordHelper;
-using cyravik.Contract.Services.ServiceInterfaces;
-using cyravik.Services.Plugins.ConfigurationProviderPlugin.Standard;
 using cyravik.Services.Common;
-using cyravik.Services.DataAccessBehavior.AccessRightCheck;
 
 
 namespace cyravik.AuthenticationModule.Standard
@@ -508,5 +501,56 @@ namespace cyravik.AuthenticationModule.Standard
             {
             }
         }
+        #region Members of IAuthenticationModule this module does not support
+
+        /// <summary>
+        /// Only modules with RedirectToLoginPage log in at an external identity provider.
+        /// </summary>
+        public Guid InitializeOAuthLogin(int clientType, string culture)
+        {
+            throw new NotSupportedException();
+        }
+
+        public string GetRedirectToLoginPageUri(Guid contextGuid)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// Sessions of this module are refreshed by the server, not by the module.
+        /// </summary>
+        public AuthenticationUserLogin Refresh()
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// There is nothing to end on this side, so logout always reports success.
+        /// </summary>
+        public bool Logout()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// UserManagementSupported is false, so the user management is not browsed here.
+        /// </summary>
+        public dvUsermanagementItem GetUsermanagementItem(string id)
+        {
+            throw new NotSupportedException();
+        }
+
+        public List<dvUsermanagementItem> GetUsermanagementList(string path, string queryTerm, dvUsermanagementItemType itemType)
+        {
+            throw new NotSupportedException();
+        }
+
+        public List<dvUsermanagementItem> GetUsermanagementPaths(string path)
+        {
+            throw new NotSupportedException();
+        }
+
+        #endregion
+
     }
 }

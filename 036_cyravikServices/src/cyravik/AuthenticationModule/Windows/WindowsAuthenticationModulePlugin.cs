@@ -9,7 +9,6 @@ using System.Security.Principal;
 using cyravik.Contract.Common;
 using cyravik.Contract.Exceptions;
 using cyravik.Contract.Plugins.AuthenticationModulePlugin;
-using cyravik.Services.AuthenticationModule.Windows;
 using cyravik.Services.Helper;
 
 namespace cyravik.AuthenticationModule.Windows
@@ -383,5 +382,64 @@ namespace cyravik.AuthenticationModule.Windows
             {
             }
         }
+        #region Members of IAuthenticationModule this module does not support
+
+        /// <summary>
+        /// Only modules with RedirectToLoginPage log in at an external identity provider.
+        /// </summary>
+        public Guid InitializeOAuthLogin(int clientType, string culture)
+        {
+            throw new NotSupportedException();
+        }
+
+        public string GetRedirectToLoginPageUri(Guid contextGuid)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// Sessions of this module are refreshed by the server, not by the module.
+        /// </summary>
+        public AuthenticationUserLogin Refresh()
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// There is nothing to end on this side, so logout always reports success.
+        /// </summary>
+        public bool Logout()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// UserManagementSupported is false, so the user management is not browsed here.
+        /// </summary>
+        public dvUsermanagementItem GetUsermanagementItem(string id)
+        {
+            throw new NotSupportedException();
+        }
+
+        public List<dvUsermanagementItem> GetUsermanagementList(string path, string queryTerm, dvUsermanagementItemType itemType)
+        {
+            throw new NotSupportedException();
+        }
+
+        public List<dvUsermanagementItem> GetUsermanagementPaths(string path)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// CanChangePassword is false: passwords of Windows accounts are changed in Windows.
+        /// </summary>
+        public AuthenticationUserLogin ChangePassword(AuthenticationInformation changePasswordInformation)
+        {
+            throw new NotSupportedException();
+        }
+
+        #endregion
+
     }
 }

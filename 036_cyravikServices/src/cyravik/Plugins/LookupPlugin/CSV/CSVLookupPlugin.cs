@@ -263,7 +263,7 @@ namespace cyravik.Plugins.LookupPlugin.CSV
 
             if (filter != null)
             {
-                if (filter.RuleElementType == dvExtendedRuleElementType.Filter)
+                if (filter.RuleElementType == dvExtendedRuleElementType.Expression)
                 {
                     if (filter.Field.EqualsIgnoreCase(fileFieldName))
                     {
@@ -579,7 +579,7 @@ namespace cyravik.Plugins.LookupPlugin.CSV
                     var cfg = _config.Fields.FirstOrDefault(f => f.FieldId == s.FieldId);
                     if (first)
                     {
-                        if (s.SortOrder == dvSortOrder.Ascending)
+                        if (s.SortOrder == dvSortOrder.Asc)
                         {
                             // order first time (by first criteria)
                             items = sourceList.OrderBy(x => x[cfg.FieldName].ToString());
@@ -594,7 +594,7 @@ namespace cyravik.Plugins.LookupPlugin.CSV
                     }
                     else
                     {
-                        if (s.SortOrder == dvSortOrder.Ascending)
+                        if (s.SortOrder == dvSortOrder.Asc)
                         {
                             // order all following times (by all following criterias)
                             items = items.ThenBy(x => x[cfg.FieldName].ToString());
@@ -634,7 +634,7 @@ namespace cyravik.Plugins.LookupPlugin.CSV
             Expression<Func<Dictionary<string, object>, bool>> exp = null;
             if (filter != null)
             {
-                if (filter.RuleElementType == dvExtendedRuleElementType.Filter)
+                if (filter.RuleElementType == dvExtendedRuleElementType.Expression)
                 {
                     exp = BuildFilterExpression(filter);
                 }

@@ -406,7 +406,7 @@ public string DefaultSortOrder { get; set; }
                                                {
                                                    {
                                                        StringEnum.GetStringValue(
-                                                           dvStandardField.Objectid),
+                                                           dvStandardField.Object_ID),
                                                        element.Objectid
                                                    }
                                                };
@@ -469,7 +469,7 @@ public string DefaultSortOrder { get; set; }
                                          {
                                              {
                                                  StringEnum.GetStringValue(
-                                                     dvStandardField.Objectid),
+                                                     dvStandardField.Object_ID),
                                                  theObj.Objectid
                                              }
                                          };
@@ -557,7 +557,7 @@ public string DefaultSortOrder { get; set; }
                 // This session is built locally: admin, user and group 0, named SYSTEM, and bound
                 // to the configured system reference.
                 var session = new Usersessions();
-                session.CurrentExecutionContext = ExecutionContext.Import;
+                session.CurrentExecutionContext = ExecutionContext.DvImportContext;
                 session.IsAdmin = 1;
                 session.User = 0;
                 session.Usergroup = 0;
@@ -651,7 +651,7 @@ public string DefaultSortOrder { get; set; }
             // filter can only narrow the configured result set.
             newFilter = new dvExtendedRuleElement
             {
-                RuleElementType = dvExtendedRuleElementType.GroupAnd,
+                RuleElementType = dvExtendedRuleElementType.AND,
                 SubItems = new List<dvExtendedRuleElement>
                     {
                         queryDef,
@@ -777,8 +777,8 @@ public string DefaultSortOrder { get; set; }
                             {
                                 // get default sort order
                                 var defaultSortOrder = DefaultSortOrder.EqualsIgnoreCase("ASC")
-                                            ? dvSortOrder.Ascending
-                                            : dvSortOrder.Descending;
+                                            ? dvSortOrder.Asc
+                                            : dvSortOrder.Desc;
 
                                 result.Add(new dvSort
                                 {

@@ -425,7 +425,7 @@ namespace cyravik.Plugins.LookupPlugin.ODBC
                         throw new OdbcLookupPluginException(exc);
                     }
 
-                    newRow[dvStandardField.Id.GetStringValue()] = dictOdbcFields[IdField.ToUpper()];
+                    newRow[dvStandardField.Object_ID.GetStringValue()] = dictOdbcFields[IdField.ToUpper()];
 
                     foreach (LookupPluginFieldConfiguration objField in _config.Fields)
                     {
@@ -552,7 +552,7 @@ namespace cyravik.Plugins.LookupPlugin.ODBC
                         throw new OdbcLookupPluginException(exc);
                     }
 
-                    result[dvStandardField.Id.GetStringValue()] = dictOdbcFields[IdField.ToUpper()];
+                    result[dvStandardField.Object_ID.GetStringValue()] = dictOdbcFields[IdField.ToUpper()];
 
                     foreach (LookupPluginFieldConfiguration objField in _config.Fields)
                     {
@@ -665,7 +665,7 @@ namespace cyravik.Plugins.LookupPlugin.ODBC
                 for (int i = 0; i < sorting.Count; i++)
                 {
                     dvLookupSort so = sorting[i];
-                    if (so.SortOrder != dvSortOrder.NoSorting)
+                    if (so.SortOrder != dvSortOrder.NoOrder)
                     {
                         LookupPluginFieldConfiguration lpfc = _config.Fields.FirstOrDefault(f => f.FieldId == so.FieldId);
                         if (lpfc != null)
@@ -679,7 +679,7 @@ namespace cyravik.Plugins.LookupPlugin.ODBC
                                 {
                                     sbOrder.Append(sortFieldName);
                                     sbOrder.Append(" ");
-                                    if (so.SortOrder == dvSortOrder.Ascending)
+                                    if (so.SortOrder == dvSortOrder.Asc)
                                     {
                                         sbOrder.Append("ASC");
                                     }
@@ -745,7 +745,7 @@ namespace cyravik.Plugins.LookupPlugin.ODBC
             else
             {
                 string connector = this.SQLAndConnector;
-                if (ere.RuleElementType == dvExtendedRuleElementType.OrSubItems)
+                if (ere.RuleElementType == dvExtendedRuleElementType.OR)
                 {
                     connector = this.SQLOrConnector;
                 }

@@ -5,7 +5,6 @@ using cyravik.Contract.Plugins.TwoFactorAuthenticationPlugin;
 using cyravik.Services.Common;
 using cyravik.Services.Helper.PasswordHelper;
 using cyravik.Services.Plugins.TwoFactorAuthenticationPlugin.OTP;
-using cyravik.Services.Resources.Plugins;
 using NHibernate;
 using ServiceStack;
 using System;

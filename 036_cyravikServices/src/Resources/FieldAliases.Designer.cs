@@ -1,0 +1,40 @@
+namespace cyravik.Services.Resources {
+    using System;
+
+    /// <summary>
+    ///   A strongly-typed resource class, for looking up localized strings.
+    /// </summary>
+    internal class FieldAliases {
+
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        private static global::System.Globalization.CultureInfo resourceCulture;
+
+        internal FieldAliases() {
+        }
+
+        internal static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    resourceMan = new global::System.Resources.ResourceManager("cyravik.Services.Resources.FieldAliases", typeof(FieldAliases).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+
+        internal static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+
+        internal static string ActiveDirectoryUsersGenericGroup {
+            get {
+                return ResourceManager.GetString("ActiveDirectoryUsersGenericGroup", resourceCulture);
+            }
+        }
+    }
+}
