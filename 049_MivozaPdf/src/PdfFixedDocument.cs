@@ -983,7 +983,7 @@ namespace Mivoza.Pdf
 				markInformation = value;
 				if (markInformation != null)
 				{
-					base.CloneDrive.HideOptions[PdfNames.MarkInfo] = markInformation.DisconnectSelection;
+					base.CloneDrive.HideOptions[PdfNames.MarkInfo] = markInformation.CosDictionary;
 				}
 				else
 				{

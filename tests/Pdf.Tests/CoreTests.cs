@@ -14,7 +14,7 @@ namespace Pdf.Tests
 {
     /// <summary>
     /// The core of Mivoza.Pdf that is in the build (issue 11): COS objects, writer, stream
-    /// filters, document information. PdfFile/PdfFixedDocument are not yet in the build.
+    /// filters, document information.
     /// </summary>
     public class CoreTests
     {

@@ -403,7 +403,17 @@ namespace cyravik.Contract.Common
         /// <summary>
         /// Only shows published documents
         /// </summary>
-        ApprovedOnly = 0x10
+        ApprovedOnly = 0x10,
+        FilteredOnesAreLinks = 0x20,
+        IncludeSystemContainers = 0x40,
+        Recycle = 0x80,
+        ShowDeleted = 0x100,
+        ShowFolders = 0x200,
+        ConcatRootFolders = 0x400,
+        ShowObjects = 0x800,
+        InitialBrowse = 0x1000,
+        Children = 0x2000,
+        Search = 0x4000
 
     }
 
@@ -501,7 +511,8 @@ namespace cyravik.Contract.Common
         DeletePending = 12,
         HashUserCalculationPending = 13,
         HealthCheckPending = 14,
-        Error = 99
+        Error = 99,
+        AclDuplicateRemovalInProgress = 15
     }
 
 }

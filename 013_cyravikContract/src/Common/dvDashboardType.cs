@@ -15,6 +15,7 @@ namespace cyravik.Contract.Common
 		RecentlyEditedObjects = 8,
 		RecentlyEditedDocuments = 0x10,
 		MyRecentlySeenObjects = 0x20,
-		MyRecentlySeenDocuments = 0x40
+		MyRecentlySeenDocuments = 0x40,
+		BackendTasks = 0x80
 	}
 }

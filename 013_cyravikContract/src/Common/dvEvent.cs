@@ -50,6 +50,8 @@ namespace cyravik.Contract.Common
 		SetWorkflowRole,
 		RemoveWorkflowRole,
 		ShowSecuredContent,
-		EditSecuredContent
+		EditSecuredContent,
+		BatchObjectAutomatedDuplicateRemoval,
+		BatchObjectAutomatedDuplicateRemovalProvidingRecord
 	}
 }

@@ -7,6 +7,8 @@ namespace cyravik.Contract.Common
 	{
 		Private,
 		Page,
-		Public
+		Public,
+		Undefined,
+		UrlForDownloadOnCyravikServer
 	}
 }

@@ -14,6 +14,11 @@ namespace cyravik.Contract.Common
 		SubmitButton,
 		EmbeddedContent,
 		SecuredContent,
-		ObjecttypeList
+		ObjecttypeList,
+		ClassificationSet,
+		CustomStaticRedirect,
+		EncodedTextField,
+		UserAndGroup,
+		Password
 	}
 }

@@ -8,6 +8,7 @@ namespace cyravik.Contract.Common
 		Default,
 		Export,
 		Mail,
-		Attachment
+		Attachment,
+		Conversion
 	}
 }

@@ -17,6 +17,7 @@ namespace cyravik.Contract.Common
 		WorkflowRequiresVersioning = 0x20,
 		WorkflowBlocksProfileEdit = 0x40,
 		WorkflowAllowsProfileEdit = 0x80,
-		WorkflowRequiresProfileEdit = 0x100
+		WorkflowRequiresProfileEdit = 0x100,
+		LockedForBatchDelete = 0x200
 	}
 }

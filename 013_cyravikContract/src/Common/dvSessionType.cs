@@ -11,6 +11,7 @@ namespace cyravik.Contract.Common
 		IxveNor_WAWI = 670,
 		IxveNor_FIBU = 671,
 		IxveNor_Kassenbuch = 672,
-		MDSI_smadoX = 102
+		MDSI_smadoX = 102,
+		System
 	}
 }

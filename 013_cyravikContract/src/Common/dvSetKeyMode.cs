@@ -12,6 +12,7 @@ namespace cyravik.Contract.Common
 		SetCollection,
 		RemoveCollection,
 		AddUserToCollection,
-		RemoveUserFromCollection
+		RemoveUserFromCollection,
+		CreateUser
 	}
 }

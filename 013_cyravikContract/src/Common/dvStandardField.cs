@@ -101,6 +101,26 @@ namespace cyravik.Contract.Common
 		[StringValue("obj.DeleteReason")]
 		Object_DeleteReason = -308,
 		[StringValue("obj.DeleteReasonText")]
-		Object_DeleteReasonText = -309
+		Object_DeleteReasonText = -309,
+		[StringValue("obj.Abspath")]
+		ObjFullpath = -400,
+		[StringValue("obj.StartObject")]
+		ObjStartObjectField = -401,
+		[StringValue("obj.Rootid")]
+		RootId = -402,
+		[StringValue("INTERNALID")]
+		InternalId = -403,
+		[StringValue("EXTERNALREFERENCE")]
+		ExternalReference = -404,
+		[StringValue("obj.Password")]
+		Password = -405,
+		[StringValue("obj.ExchangePassword")]
+		ExchangePassword = -406,
+		[StringValue("USER_MAILADDRESS")]
+		UserMailaddress = -407,
+		[StringValue("obj.AdditionaloptionValue")]
+		AdditionaloptionValue = -408,
+		[StringValue("obj.GeneralMedia")]
+		StandardFieldGeneralMedia = -409
 	}
 }

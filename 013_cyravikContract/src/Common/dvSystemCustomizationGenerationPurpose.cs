@@ -7,6 +7,9 @@ namespace cyravik.Contract.Common
 	{
 		Documentation,
 		Template,
-		Regular
+		Regular,
+		Partial,
+		Administration,
+		ForServerCustomization
 	}
 }

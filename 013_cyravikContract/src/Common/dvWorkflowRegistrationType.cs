@@ -11,6 +11,7 @@ namespace cyravik.Contract.Common
 		None = 0,
 		Start = 1,
 		Monitor = 2,
-		MaintenanceExecution = 4
+		MaintenanceExecution = 4,
+		WorkflowExecution = 3
 	}
 }

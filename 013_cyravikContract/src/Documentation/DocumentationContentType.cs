@@ -21,6 +21,8 @@ namespace cyravik.Contract.Documentation
 		TableColumn,
 		TextList,
 		TextListHead,
-		Fixed
+		Fixed,
+		Head,
+		Header
 	}
 }

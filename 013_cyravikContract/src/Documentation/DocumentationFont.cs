@@ -7,6 +7,7 @@ namespace cyravik.Contract.Documentation
 	{
 		Helvetica,
 		Courier,
-		Bold
+		Bold,
+		Standard
 	}
 }

@@ -12,6 +12,8 @@ namespace cyravik.Contract.Documentation
 		SQLString,
 		File,
 		Base64,
-		ConnectionString
+		ConnectionString,
+		String,
+		Xelement
 	}
 }

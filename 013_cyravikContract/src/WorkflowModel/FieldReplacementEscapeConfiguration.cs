@@ -6,5 +6,5 @@ namespace cyravik.Contract.WorkflowModel
     /// <summary>
     /// Chooses how replaced field values are escaped for the target text, XML attribute or JSON.
     /// </summary>
-    public enum FieldReplacementEscapeConfiguration { NoEscape, XmlAttributeEscape, JsonEscape }
+    public enum FieldReplacementEscapeConfiguration { NoEscape, XmlAttributeEscape, JsonEscape, EscapeSingleQuotes }
 }

@@ -2,7 +2,7 @@ namespace cyravik.Contract.WorkflowModel
 {
     public enum dvWorkflowModelType { UserDefinedWorkflow, SystemDefinedWorkflow}
     public enum dvTaskTemplateTypes { End, Start, Auto, SingleUser, MultiUser}    
-    public enum dvTaskLogEntryType { Debug, Info, Warn, Error, TaskTransition, TaskCompleted, TaskCommented }
+    public enum dvTaskLogEntryType { Debug, Info, Warn, Error, TaskTransition, TaskCompleted, TaskCommented, TaskStarted, WorkflowStopped }
 
     public enum dvTaskState
     {
@@ -25,7 +25,21 @@ namespace cyravik.Contract.WorkflowModel
         ReminderActionsInProgress = 15,
         TimeoutActionsInProgress = 16,
         NotAssignedActionsInProgress = 17,
-        AfterCompleteTaskActionsInProgress = 18
+        AfterCompleteTaskActionsInProgress = 18,
+        NotStarted,
+        BeforeCompleteTask,
+        RunTaskBeforeCompleteActions,
+        Current,
+        CurrentlyActive,
+        Active,
+        Retry,
+        Running,
+        Deleted,
+        Failed,
+        Withdrawn,
+        NEW,
+        Unknown,
+        Undefined
     }
 
     public enum dvActionStartConditionType

@@ -557,14 +557,14 @@ namespace cyravik.Services.AuthenticationModule
 
             Objects groupObject = this.Session.Get<Objects>(groupObjectId);
 
-            Objecttypes objTypeUsers = Business.ObjectTypes.GetObjectType((int)ObjectTypeIds.User);
+            Objecttypes objTypeUsers = Business.ObjectTypes.GetObjectType((int)dvObjectType.User);
 
             Objecttypedefinition objTypDefAuthConfigId = Business.ObjecttypeDefinition.GetObjectTypeDefinitionByName(objTypeUsers, "AuthenticationConfigurationId", true);
 
             foreach (dvUsermanagementItem umi in usermanagementItems)
             {
                 Objects tempObject = new Objects();
-                tempObject.Objecttype = (int)ObjectTypeIds.User;
+                tempObject.Objecttype = (int)dvObjectType.User;
                 tempObject.AccessRight = (int)AccessRights.CreateFullAccessRights().AccessRight;
 
                 IList<dvObjectProperty> properties = null;
@@ -813,8 +813,8 @@ namespace cyravik.Services.AuthenticationModule
                 // neither are those whose system reference is not in the registered systems list.
                 bool validSystem =
                     authConfigSystem != null
-                    && authConfigSystem.Systemstatus != (int)RegisteredsystemsStatus.Archive
-                    && authConfigSystem.Systemstatus != (int)RegisteredsystemsStatus.Deaktiviert;
+                    && authConfigSystem.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled
+                    && authConfigSystem.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated;
 
                 // A configuration loads only when it is active and no instance is registered under
                 // its id yet, so calling this twice for the same id never replaces the running

@@ -174,12 +174,12 @@ namespace cyravik.Services.BackgroundTasks
                             if (rule.Constrstatus == 1 || rule.Constrstatus == 11)
                             {
                                 rule.Constrstatus = 11;
-                                resultRuleAccessRights = SecurityBackgroundTask.GetRuleSetForSpecificRules(session, new List<Constr> { rule }, isUpdate: true);
+                                resultRuleAccessRights = SecurityBackgroundTask.GetRuleSetForSpecificRules(session, new List<Constr> { rule }, parseAccessRules: true);
                             }
                             else if (rule.Constrstatus == 2 || rule.Constrstatus == 12)
                             {
                                 rule.Constrstatus = 12;
-                                resultRuleAccessRights = SecurityBackgroundTask.GetRuleSetForSpecificRules(session, new List<Constr> { rule }, isUpdate: false);
+                                resultRuleAccessRights = SecurityBackgroundTask.GetRuleSetForSpecificRules(session, new List<Constr> { rule }, parseAccessRules: false);
                             }
 
                             if (resultRuleAccessRights != null) normalRulesToProcess.AddRange(resultRuleAccessRights);

@@ -177,7 +177,7 @@ namespace cyravik.Services.BackgroundTasks
                                     // A history entry is written only when mail details were
                                     // actually changed.
                                     string objectDump = bB.GetObjectMetadataDump(o);
-                                    History.EventLogger.LogEvent(session, o, 0, objectDump, "UPDATE", cS, dvEvent.DocumentEdited);
+                                    History.EventLogger.LogEvent(session, o, 0, objectDump, "UPDATE", cS, dvEvent.EditObjectDetails);
                                 }
                             }, IsolationLevel.ReadUncommitted);
                         }
@@ -228,7 +228,7 @@ namespace cyravik.Services.BackgroundTasks
                 Userloginname = "SYSTEM", 
                 IsAdmin = 1,
                 UiCulture = System.Threading.Thread.CurrentThread.CurrentUICulture.Name,
-                CurrentExecutionContext = (int)ExecutionContext.DvImportContext,
+                CurrentExecutionContext = ExecutionContext.DvImportContext,
                 AllUserAndGroupIds = new List<int>()
             };
             return cS;

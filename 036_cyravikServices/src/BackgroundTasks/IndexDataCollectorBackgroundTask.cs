@@ -53,7 +53,7 @@ namespace cyravik.Services.BackgroundTasks
                             // command for the same object replaces the first. A New row is not
                             // selected by the main loop until ActivateIndexWorkerQueueCommand sets
                             // it to Ready.
-                            workerentry.Status = (int)IndexWorkerStatus.New;
+                            workerentry.Status = (int)cyravik.Contract.Common.dvIndexWorkerQueueStatus.None;
                             session.Update(workerentry);
                         }
                         else
@@ -62,7 +62,7 @@ namespace cyravik.Services.BackgroundTasks
                             {
                                 Idxobject = cmd.Idxobject,
                                 Taskpending = cmd.Taskpending,
-                                Status = (int)IndexWorkerStatus.New
+                                Status = (int)cyravik.Contract.Common.dvIndexWorkerQueueStatus.None
                             };
                             session.Save(workerentry);
                         }
@@ -89,7 +89,7 @@ namespace cyravik.Services.BackgroundTasks
                             session.Get<Indexworkerqueue>(objectId);
                         if (workerentry != null)
                         {
-                            workerentry.Status = (int)IndexWorkerStatus.Ready;
+                            workerentry.Status = (int)cyravik.Contract.Common.dvIndexWorkerQueueStatus.Waiting;
                             session.Update(workerentry);
                         }
                     }, IsolationLevel.ReadUncommitted);
@@ -144,9 +144,9 @@ namespace cyravik.Services.BackgroundTasks
                     // processed.
                     IQuery q = session.CreateQuery(
                         "UPDATE Indexworkerqueue q SET q.Status=:waitStatus WHERE q.Status IN (:noStatus,:inProgressStatus)");
-                    q.SetInt32("waitStatus", (int) IndexWorkerStatus.Ready);
-                    q.SetInt32("noStatus", (int)IndexWorkerStatus.New);
-                    q.SetInt32("inProgressStatus", (int) IndexWorkerStatus.InProgress);
+                    q.SetInt32("waitStatus", (int)cyravik.Contract.Common.dvIndexWorkerQueueStatus.Waiting);
+                    q.SetInt32("noStatus", (int)cyravik.Contract.Common.dvIndexWorkerQueueStatus.None);
+                    q.SetInt32("inProgressStatus", (int)cyravik.Contract.Common.dvIndexWorkerQueueStatus.InProgress);
                     q.SetTimeout(300);
                     var updatedRows = q.ExecuteUpdate();
                     if (updatedRows > 0)
@@ -254,7 +254,7 @@ namespace cyravik.Services.BackgroundTasks
                             // Highest object ids are taken first, up to _maxBatchSize rows per
                             // run.
                             workerList = session.CreateCriteria<Indexworkerqueue>()
-                                .Add(Restrictions.Eq("Status", (int)IndexWorkerStatus.Ready))
+                                .Add(Restrictions.Eq("Status", (int)cyravik.Contract.Common.dvIndexWorkerQueueStatus.Waiting))
                                 .SetMaxResults(_maxBatchSize)
                                 .AddOrder(Order.Desc("Idxobject"))
                                 .List<Indexworkerqueue>();
@@ -268,7 +268,7 @@ namespace cyravik.Services.BackgroundTasks
                                 {
                                     IQuery q2 = session.CreateQuery(
                                         "UPDATE Indexworkerqueue SET Status=:newStatus WHERE Idxobject IN (:chunkList)");
-                                    q2.SetInt32("newStatus", (int)IndexWorkerStatus.InProgress);
+                                    q2.SetInt32("newStatus", (int)cyravik.Contract.Common.dvIndexWorkerQueueStatus.InProgress);
                                     q2.SetParameterList("chunkList", chunk.Select(x => x.Idxobject));
                                     q2.SetTimeout(480);
                                     q2.ExecuteUpdate();

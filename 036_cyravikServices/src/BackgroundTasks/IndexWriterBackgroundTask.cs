@@ -575,12 +575,12 @@ namespace cyravik.Services.BackgroundTasks
 
             UnitOfWorkHelpers.Run(uow, session =>
                                            {
-                                               var criteria = session.CreateCriteria<Configuration>()
+                                               var criteria = session.CreateCriteria<cyravik.Data.Dal.Configuration>()
                                                    .Add(Restrictions.InsensitiveLike("Application", "Server"))
                                                    .Add(Restrictions.InsensitiveLike("Section", "FullText"))
                                                    .Add(Restrictions.InsensitiveLike("Key", "IndexVersion"));
 
-                                               IList<Configuration> ListOfIndexVersionConfig = criteria.List<Configuration>();
+                                               IList<cyravik.Data.Dal.Configuration> ListOfIndexVersionConfig = criteria.List<cyravik.Data.Dal.Configuration>();
 
                                                // The value must equal the LuceneVersion enum name
                                                // exactly, case included, while the key columns are
@@ -638,12 +638,12 @@ namespace cyravik.Services.BackgroundTasks
 
             UnitOfWorkHelpers.Run(uow, session =>
             {
-                var criteria = session.CreateCriteria<Configuration>()
+                var criteria = session.CreateCriteria<cyravik.Data.Dal.Configuration>()
                     .Add(Restrictions.InsensitiveLike("Application", "Server"))
                     .Add(Restrictions.InsensitiveLike("Section", "FullText"))
                     .Add(Restrictions.InsensitiveLike("Key", "IndexRepository"));
 
-                IList<Configuration> tempIndexDir = criteria.List<Configuration>();
+                IList<cyravik.Data.Dal.Configuration> tempIndexDir = criteria.List<cyravik.Data.Dal.Configuration>();
 
                 // Zero matching rows or more than one both fall back to the default folder. The
                 // default is returned without "mainindex" appended, unlike a configured path.

@@ -311,7 +311,7 @@ namespace cyravik.Services.BackgroundTasks
                                     myCompleteObject.Updateabspath = 2;
                                     session.Update(myCompleteObject);
                                     var dump = buCon.Browsing.GetObjectMetadataDump(myCompleteObject);
-                                    EventLogger.LogEvent(session, myCompleteObject, (int)DataConstants.REL_HIST_TYPES.EDIT, dump, "AUTOCALC", dummyUserSession, dvEvent.ObjectModified);
+                                    EventLogger.LogEvent(session, myCompleteObject, (int)DataConstants.REL_HIST_TYPES.EDIT, dump, "AUTOCALC", dummyUserSession, dvEvent.EditObjectDetails);
                                     if (!string.IsNullOrEmpty(objecttype.Xmltemplate))
                                     {
                                         xmlTemplateInstruction = new XmlTemplateProcessor.XmlTemplateProcessingInstruction
@@ -331,7 +331,7 @@ namespace cyravik.Services.BackgroundTasks
 
                         // The object's ancestors plus the object itself are the ids whose incoming
                         // links produce additional paths for it.
-                        var parentIds = o.Abspath.GetListFromCommaSeparatedStringOfNumbers().ToList();
+                        var parentIds = clsHelper.GetListFromCommaSeparatedStringOfNumbers(o.Abspath).ToList();
                         parentIds.Add(o.Objectid);
                         var myFoundPaths = new Dictionary<int, HashSet<string>>();
                         HashSet<string> abspaths = AddLinksToAbspathSet(session, parentIds, myFoundPaths, cachedAbspaths);
@@ -484,7 +484,7 @@ namespace cyravik.Services.BackgroundTasks
                         {
                             myAbspathSet[relatedObj] = new HashSet<string> { pathString };
                         }
-                        var subPathIds = pathString.GetListFromCommaSeparatedStringOfNumbers().ToList();
+                        var subPathIds = clsHelper.GetListFromCommaSeparatedStringOfNumbers(pathString).ToList();
                         var alreadyParsed = false;
                         // If any id on this path already has an entry, its links were resolved
                         // earlier in this pass, so recursion stops here; this is what keeps cyclic

@@ -218,8 +218,8 @@ namespace cyravik.Services.BackgroundTasks
                                         // Otpath and Abspath are parallel lists of types and ids
                                         // along the object's path, so an index into one addresses
                                         // the same ancestor in the other.
-                                        var tempObjTypeList = obj.Otpath.GetListFromCommaSeparatedStringOfNumbers().ToList();
-                                        var tempObjIdList = obj.Abspath.GetListFromCommaSeparatedStringOfNumbers().ToList();
+                                        var tempObjTypeList = clsHelper.GetListFromCommaSeparatedStringOfNumbers(obj.Otpath).ToList();
+                                        var tempObjIdList = clsHelper.GetListFromCommaSeparatedStringOfNumbers(obj.Abspath).ToList();
                                         if (rarc.Constr.IsHierarchic)
                                         {
                                             var objectIdsInHierarchy = new List<int>();
@@ -354,7 +354,7 @@ namespace cyravik.Services.BackgroundTasks
                                 // command, so a flag set to another value in the meantime is kept.
                                 var updateAllQuery = session.CreateQuery(@"UPDATE ObjectsMaintenanceParent omp SET Updateabspath=0 WHERE Objectid IN (:objIdList) AND Updateabspath=:abspathCommand")
                                 .SetParameterList("objIdList", objIdList)
-                                .SetInt32("abspathCommand", (int)UpdateAbsPathOptions.UpdateSecurityRules);
+                                .SetInt32("abspathCommand", (int)cyravik.Contract.Common.dvUpdateAbspathCommand.SecurityMaintenance);
 
                                 updateAllQuery.ExecuteUpdate();
 
@@ -374,7 +374,7 @@ namespace cyravik.Services.BackgroundTasks
                                 // entries are rebuilt.
                                 updateAllQuery = session.CreateQuery(@"DELETE FROM Aclsecurity a WHERE a.Secobject IN (:objIdList) AND a.Sectype=:tempSecType")
                                     .SetParameterList("objIdList", objIdList)
-                                    .SetInt32("tempSecType", (int)SecurityAccessRight.Temporary);
+                                    .SetInt32("tempSecType", (int)cyravik.Contract.Common.dvSecurityType.NewObjectTemporary);
                                 updateAllQuery.ExecuteUpdate();
                             }
 
@@ -451,7 +451,7 @@ namespace cyravik.Services.BackgroundTasks
                                 // Every rule is further limited to its own system reference,
                                 // undeleted objects and its object type.
                                 criteria.Add(Restrictions.Conjunction().Add(Restrictions.Eq("obj.Systemreference", rule.Systemreference))
-                                    .Add(Restrictions.Le("obj.Deleteflag", (int)DeletionStatus.Undeleted))
+                                    .Add(Restrictions.Le("obj.Deleteflag", (int)cyravik.Services.Common.dvDeleteFlag.NOTDELETED))
                                     .Add(Restrictions.Eq("obj.Objecttype", rule.Objecttype)));
                                 serializedRuleCriteria = criteria.SerializeDetachedCriteria();
                             }
@@ -483,7 +483,7 @@ namespace cyravik.Services.BackgroundTasks
                                 if (criteria != null)
                                 {
                                     criteria.Add(Restrictions.Conjunction().Add(Restrictions.Eq("obj.Systemreference", rule.Systemreference))
-                                        .Add(Restrictions.Le("obj.Deleteflag", (int)DeletionStatus.Undeleted))
+                                        .Add(Restrictions.Le("obj.Deleteflag", (int)cyravik.Services.Common.dvDeleteFlag.NOTDELETED))
                                         .Add(Restrictions.Eq("obj.Objecttype", ctr.Objecttype)));
                                     serializedRuleCriteria = criteria.SerializeDetachedCriteria();
                                 }

@@ -349,15 +349,15 @@ namespace cyravik.Services.BackgroundTasks
                             //Instruction may be not latest
                             if (t.Tasksystemstate != wpi.Tasksystemstate)
                             {
-                                if (wpi.Tasksystemstate != (int)Contract.WorkflowModel.dvTaskState.UserRemind && wpi.Tasksystemstate != (int)Contract.WorkflowModel.dvTaskState.UserTimeout)
+                                if (wpi.Tasksystemstate != (int)Contract.WorkflowModel.dvTaskState.Reminder && wpi.Tasksystemstate != (int)Contract.WorkflowModel.dvTaskState.Timeout)
                                     return;
                             }
 
                             //Set current state for running actions in this state
                             if (wpi.InstructionType == WorkflowInstructionType.Remind)
-                                t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.UserRemind;
+                                t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.Reminder;
                             if (wpi.InstructionType == WorkflowInstructionType.Timeout)
-                                t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.UserTimeout;
+                                t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.Timeout;
                             if (wpi.InstructionType == WorkflowInstructionType.AfterCompleteTask)
                                 t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.AfterCompleteTask;
 
@@ -368,7 +368,7 @@ namespace cyravik.Services.BackgroundTasks
                                 taskActionTemplates = new List<Contract.WorkflowModel.TaskActionTemplate>();
                                 // Error instructions run the actions configured for the
                                 // WorkflowError state instead of those of the current state.
-                                Contract.WorkflowModel.dvTaskState actionLookupTaskState = wpi.InstructionType == WorkflowInstructionType.Error ? Contract.WorkflowModel.dvTaskState.WorkflowError : currentTaskState;
+                                Contract.WorkflowModel.dvTaskState actionLookupTaskState = wpi.InstructionType == WorkflowInstructionType.Error ? Contract.WorkflowModel.dvTaskState.Error : currentTaskState;
                                 if (tt.TaskActions != null)
                                 {
                                     taskActionTemplates.AddRange(
@@ -396,27 +396,27 @@ namespace cyravik.Services.BackgroundTasks
                                     //Task starts action, update state to action start state and update entity. Do not continue
                                     switch (currentTaskState)
                                     {
-                                        case Contract.WorkflowModel.dvTaskState.TaskReady:
-                                            t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.TaskBeforeStartActions;
+                                        case Contract.WorkflowModel.dvTaskState.Init:
+                                            t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.InitActionsInProgress;
                                             break;
-                                        case Contract.WorkflowModel.dvTaskState.TaskCompleted:
-                                            t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.RunTaskCompletedActions;
+                                        case Contract.WorkflowModel.dvTaskState.Post:
+                                            t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.PostActionsInProgress;
                                             break;
-                                        case Contract.WorkflowModel.dvTaskState.WorkflowError:
-                                            t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.WorkflowErrorActions;
+                                        case Contract.WorkflowModel.dvTaskState.Error:
+                                            t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.ErrorActionsInProgress;
                                             break;
-                                        case Contract.WorkflowModel.dvTaskState.UserRemind:
-                                            t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.RunTaskRemindActions;
+                                        case Contract.WorkflowModel.dvTaskState.Reminder:
+                                            t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.ReminderActionsInProgress;
                                             t.Datesentreminder = DateTime.Now;
                                             break;
-                                        case Contract.WorkflowModel.dvTaskState.UserTimeout:
-                                            t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.RunTaskUserTimeoutActions;
+                                        case Contract.WorkflowModel.dvTaskState.Timeout:
+                                            t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.TimeoutActionsInProgress;
                                             break;
                                         case Contract.WorkflowModel.dvTaskState.BeforeCompleteTask:
                                             t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.RunTaskBeforeCompleteActions;
                                             break;
                                         case Contract.WorkflowModel.dvTaskState.AfterCompleteTask:
-                                            t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.RunTaskAfterCompleteActions;
+                                            t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.AfterCompleteTaskActionsInProgress;
                                             break;
                                     }
                                     session.Update(t);
@@ -439,10 +439,10 @@ namespace cyravik.Services.BackgroundTasks
                                     switch (currentTaskState)
                                     {
                                         case Contract.WorkflowModel.dvTaskState.NotStarted:
-                                            t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.TaskReady;
+                                            t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.Init;
                                             break;
-                                        case Contract.WorkflowModel.dvTaskState.TaskReady:
-                                        case Contract.WorkflowModel.dvTaskState.TaskBeforeStartActions:
+                                        case Contract.WorkflowModel.dvTaskState.Init:
+                                        case Contract.WorkflowModel.dvTaskState.InitActionsInProgress:
                                             if (tt.TaskTemplateType == Contract.WorkflowModel.dvTaskTemplateTypes.SingleUser
                                                 || tt.TaskTemplateType == Contract.WorkflowModel.dvTaskTemplateTypes.MultiUser
                                                 || (tt.TaskTemplateType == Contract.WorkflowModel.dvTaskTemplateTypes.Auto && tt.IsAutoTaskWaitForCompleteTask))
@@ -456,7 +456,7 @@ namespace cyravik.Services.BackgroundTasks
                                                 }
                                                 else
                                                 {
-                                                    t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.RunningTask;
+                                                    t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.Wait;
                                                     List<Contract.Dto.dtoObjectsBase> assignedUsers = new List<Contract.Dto.dtoObjectsBase>();
                                                     // dtoT is still null when no actions ran on this
                                                     // instruction.
@@ -486,11 +486,11 @@ namespace cyravik.Services.BackgroundTasks
                                             }
                                             else
                                             {
-                                                t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.TaskCompleted;
+                                                t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.Post;
                                             }
                                             break;
                                         case Contract.WorkflowModel.dvTaskState.AfterCompleteTask:
-                                        case Contract.WorkflowModel.dvTaskState.RunTaskAfterCompleteActions:
+                                        case Contract.WorkflowModel.dvTaskState.AfterCompleteTaskActionsInProgress:
                                             //Task ends user action, need to check OR or AND transition first
                                             bool taskShouldComplete = false;
                                             // Template types 2 and 3 complete at once. Type 4
@@ -519,18 +519,18 @@ namespace cyravik.Services.BackgroundTasks
                                             }
                                             if (taskShouldComplete)
                                             {
-                                                t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.TaskCompleted;
+                                                t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.Post;
                                             }
                                             else
                                             {
                                                 //Go back to running task state instead
-                                                t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.RunningTask;
+                                                t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.Wait;
                                                 session.Update(t);
                                                 return;
                                             }
                                             break;
-                                        case Contract.WorkflowModel.dvTaskState.TaskCompleted:
-                                        case Contract.WorkflowModel.dvTaskState.RunTaskCompletedActions:
+                                        case Contract.WorkflowModel.dvTaskState.Post:
+                                        case Contract.WorkflowModel.dvTaskState.PostActionsInProgress:
                                             reProcessWorkflow = RunTaskTransition(session, wpi, w, wfTemplate, t, tt, workflowDummyUserSession, out securityWriteLockAndIndexCommandList);
                                             // IsRunning is 0 once RunTaskTransition reached the
                                             // end task or found no transition.
@@ -555,7 +555,7 @@ namespace cyravik.Services.BackgroundTasks
                                                         Objects obj = workflowObject.Object;
                                                         if (obj != null)
                                                         {
-                                                            EventLogger.LogEvent(session, obj, workflowObject.Version, null, w.Workflowdisplayname, workflowDummyUserSession, cyravik.Contract.Common.dvEvent.WORKFLOW_ENDED);
+                                                            EventLogger.LogEvent(session, obj, workflowObject.Version, null, w.Workflowdisplayname, workflowDummyUserSession, cyravik.Contract.Common.dvEvent.WorkflowSuccessfulFinish);
                                                         }
                                                     }
                                                 }
@@ -568,31 +568,31 @@ namespace cyravik.Services.BackgroundTasks
                                             {
                                                 //Continuee with next task, no actions for new task
                                                 wpi.Currenttask = w.Currenttask;
-                                                wpi.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.TaskReady;
+                                                wpi.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.Init;
                                                 wpi.InstructionType = WorkflowInstructionType.Advance;
                                             }
                                             return;
-                                        case Contract.WorkflowModel.dvTaskState.UserRemind:
-                                        case Contract.WorkflowModel.dvTaskState.RunTaskRemindActions:
-                                            if (currentTaskState == Contract.WorkflowModel.dvTaskState.UserRemind)
+                                        case Contract.WorkflowModel.dvTaskState.Reminder:
+                                        case Contract.WorkflowModel.dvTaskState.ReminderActionsInProgress:
+                                            if (currentTaskState == Contract.WorkflowModel.dvTaskState.Reminder)
                                             {
                                                 //Set task reminder's done date
                                                 t.Datesentreminder = t.Datelastactivity;
                                             }
                                             //Waiting for task assigned user
-                                            t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.RunningTask;
+                                            t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.Wait;
                                             session.Update(t);
                                             return;
-                                        case Contract.WorkflowModel.dvTaskState.WorkflowError:
-                                        case Contract.WorkflowModel.dvTaskState.UserTimeout:
+                                        case Contract.WorkflowModel.dvTaskState.Error:
+                                        case Contract.WorkflowModel.dvTaskState.Timeout:
                                         case Contract.WorkflowModel.dvTaskState.BeforeCompleteTask:
-                                        case Contract.WorkflowModel.dvTaskState.WorkflowErrorActions:
-                                        case Contract.WorkflowModel.dvTaskState.RunTaskUserTimeoutActions:
+                                        case Contract.WorkflowModel.dvTaskState.ErrorActionsInProgress:
+                                        case Contract.WorkflowModel.dvTaskState.TimeoutActionsInProgress:
                                         case Contract.WorkflowModel.dvTaskState.RunTaskBeforeCompleteActions:
                                             // States with no further work here all go on to
                                             // completion, and the loop runs the completed actions
                                             // or the transition.
-                                            t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.TaskCompleted;
+                                            t.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.Post;
                                             session.Update(t);
                                             break;
                                     }
@@ -743,7 +743,7 @@ namespace cyravik.Services.BackgroundTasks
             var mappedTask = Common.StaticObjects.AutoMapperInstance.Map<Data.Dal.Task, Contract.Dto.dtoTask>(initTask);
             // A host used only to resolve field placeholders in the task's texts before the task
             // exists. No action runs in it.
-            WorkflowActionHost fakeActionHost = new WorkflowActionHost(mappedWf, mappedTask, null, Contract.WorkflowModel.dvTaskState.TaskReady, dtotsks, workflowDummyUserSession);
+            WorkflowActionHost fakeActionHost = new WorkflowActionHost(mappedWf, mappedTask, null, Contract.WorkflowModel.dvTaskState.Init, dtotsks, workflowDummyUserSession);
             fakeActionHost.InitActionHost(session);
             initTask.Taskformdefinition = fakeActionHost.ReplaceStringValues(taskTemplate.TaskFormDefinition,
                 Contract.WorkflowModel.FieldReplacementEscapeConfiguration.EscapeSingleQuotes, false);
@@ -860,7 +860,7 @@ namespace cyravik.Services.BackgroundTasks
             // preset was set. Otherwise the task stays NotStarted until the poller starts it.
             if (initTask.Datecreated == initTask.Datestarted)
             {
-                initTask.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.TaskReady;  //We can start immidiately, else poller start the task
+                initTask.Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.Init;  //We can start immidiately, else poller start the task
             }
 
             session.Save(initTask);
@@ -1036,7 +1036,7 @@ namespace cyravik.Services.BackgroundTasks
                                     {
                                         var docSortOrder = new List<Contract.Common.dvSort>
                                     {
-                                        new Contract.Common.dvSort() { SortProperty = Contract.Common.dvStandardField.SysSortName, SortOrder = Contract.Common.dvSortOrder.Asc }
+                                        new Contract.Common.dvSort() { SortProperty = Contract.Common.dvStandardField.Object_Name, SortOrder = Contract.Common.dvSortOrder.Asc }
                                     };
                                         var allObjs = conn.Browsing.GetObjectsForRoot((int)assignedToObj.Objectid, filterdObjectTypes, cyravik.Contract.Common.dvBrowseMode.Default, docSortOrder, pagingCount, pagingStart, out totalCount);
                                         exportedUsers = allObjs.Count;
@@ -1263,7 +1263,7 @@ namespace cyravik.Services.BackgroundTasks
                     foreach (Workflowobject workflowObject in w.WorkflowObjects)
                     {
                         Objects obj = session.Get<Objects>(workflowObject.Object.Objectid);
-                        EventLogger.LogEvent(session, obj, workflowObject.Version, null, w.Workflowdisplayname, workflowDummyUserSession, cyravik.Contract.Common.dvEvent.WORKFLOW_STOPPED);
+                        EventLogger.LogEvent(session, obj, workflowObject.Version, null, w.Workflowdisplayname, workflowDummyUserSession, cyravik.Contract.Common.dvEvent.WorkflowNonSuccessfulFinish);
                     }
                 }
 
@@ -1600,7 +1600,7 @@ namespace cyravik.Services.BackgroundTasks
                         .CreateAlias("Workflow", "wf", JoinType.InnerJoin)
                         .Add(Restrictions.Eq("wf.IsRunning", 1))
                         .Add(Restrictions.EqProperty("t.Taskid", "wf.Currenttask"))
-                        .Add(Restrictions.Eq("t.Tasksystemstate", (int)Contract.WorkflowModel.dvTaskState.RunningTask))
+                        .Add(Restrictions.Eq("t.Tasksystemstate", (int)Contract.WorkflowModel.dvTaskState.Wait))
                         .Add(Restrictions.IsNull("t.Datesentreminder"))
                         .Add(Restrictions.Le("t.Reminddate", DateTime.Now))
                         .SetMaxResults(maxBatchSize)
@@ -1615,7 +1615,7 @@ namespace cyravik.Services.BackgroundTasks
                         {
                             Currenttask = t.Taskid,
                             InstructionType = WorkflowInstructionType.Remind,
-                            Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.RunningTask,
+                            Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.Wait,
                             Workflowid = t.Workflow.Workflowid
                         });
                     }
@@ -1624,7 +1624,7 @@ namespace cyravik.Services.BackgroundTasks
                         .CreateAlias("Workflow", "wf", JoinType.InnerJoin)
                         .Add(Restrictions.Eq("wf.IsRunning", 1))
                         .Add(Restrictions.EqProperty("t.Taskid", "wf.Currenttask"))
-                        .Add(Restrictions.Eq("t.Tasksystemstate", (int)Contract.WorkflowModel.dvTaskState.RunningTask))
+                        .Add(Restrictions.Eq("t.Tasksystemstate", (int)Contract.WorkflowModel.dvTaskState.Wait))
                         .Add(Restrictions.Le("t.Timeoutdate", DateTime.Now))
                         .SetMaxResults(maxBatchSize)
                         .AddOrder(Order.Asc("t.Timeoutdate"));
@@ -1638,7 +1638,7 @@ namespace cyravik.Services.BackgroundTasks
                         {
                             Currenttask = t.Taskid,
                             InstructionType = WorkflowInstructionType.Timeout,
-                            Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.RunningTask,
+                            Tasksystemstate = (int)Contract.WorkflowModel.dvTaskState.Wait,
                             Workflowid = t.Workflow.Workflowid
                         });
                     }
@@ -1716,7 +1716,7 @@ namespace cyravik.Services.BackgroundTasks
                         .CreateAlias("Workflow", "wf", JoinType.InnerJoin)
                         .Add(Restrictions.Eq("wf.IsRunning", 1))
                         .Add(Restrictions.EqProperty("t.Taskid", "wf.Currenttask"))
-                        .Add(Restrictions.Eq("t.Tasksystemstate", (int)Contract.WorkflowModel.dvTaskState.RunningTask))
+                        .Add(Restrictions.Eq("t.Tasksystemstate", (int)Contract.WorkflowModel.dvTaskState.Wait))
                         .Add(Restrictions.IsNotNull("t.Reminddate"))
                         .Add(Restrictions.IsNull("t.Datesentreminder"))
                         .SetMaxResults(1)
@@ -1732,7 +1732,7 @@ namespace cyravik.Services.BackgroundTasks
                         .CreateAlias("Workflow", "wf", JoinType.InnerJoin)
                         .Add(Restrictions.Eq("wf.IsRunning", 1))
                         .Add(Restrictions.EqProperty("t.Taskid", "wf.Currenttask"))
-                        .Add(Restrictions.Eq("t.Tasksystemstate", (int)Contract.WorkflowModel.dvTaskState.RunningTask))
+                        .Add(Restrictions.Eq("t.Tasksystemstate", (int)Contract.WorkflowModel.dvTaskState.Wait))
                         .Add(Restrictions.IsNotNull("t.Timeoutdate"))
                         .SetMaxResults(1)
                         .AddOrder(Order.Asc("t.Timeoutdate"));

@@ -1136,7 +1136,7 @@ namespace cyravik.Services.BatchImportAPI
 												}
 											}
 											// check if makes sense to perform some more actions, e.g. create a version with document
-											BusinessConnector business = new BusinessConnector(new BusinessContext(session, _activeUserSession, biAPI: this));
+											BusinessConnector business = new BusinessConnector(new BusinessContext(session, _activeUserSession, caller: this));
 											// The condition is evaluated against the object after
 											// the imported field values have been applied, but
 											// before anything is saved. Returning here therefore

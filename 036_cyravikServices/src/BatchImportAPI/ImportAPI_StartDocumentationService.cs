@@ -162,7 +162,7 @@ namespace cyravik.Services.BatchImportAPI
                             Createdusername = _dvUserSession.Userloginname,
                             Systemreference = _dvUserSession.Systemreference,
                             Updateabspath = 1,
-                            Objecttype = (int)StandardObjectType.Folder,
+                            Objecttype = (int)dvObjectType.Folder,
                             Parentobject = _dvUserSession.Usergroup
                         };
                         _session.Save(dvApFolder);
@@ -185,7 +185,7 @@ namespace cyravik.Services.BatchImportAPI
                             Createdusername = _dvUserSession.Userloginname,
                             Systemreference = _dvUserSession.Systemreference,
                             Updateabspath = 1,
-                            Objecttype = (int)StandardObjectType.Folder,
+                            Objecttype = (int)dvObjectType.Folder,
                             Parentobject = dvApFolder.Objectid
                         };
                         _session.Save(dvHostFolder);
@@ -211,7 +211,7 @@ namespace cyravik.Services.BatchImportAPI
                             Createdusername = _dvUserSession.Userloginname,
                             Systemreference = _dvUserSession.Systemreference,
                             Updateabspath = 1,
-                            Objecttype = (int)StandardObjectType.Document,
+                            Objecttype = (int)dvObjectType.Document,
                             Parentobject = dvHostFolder.Objectid
                         };
 
@@ -263,7 +263,7 @@ namespace cyravik.Services.BatchImportAPI
 
                     // Reloaded by id because the session may have been cleared above.
                     this.docObject = _session.Get<Objects>(this.apDocObjectId);
-                    this.docObject.Status = (int)StandardObjectStatus.Enabled;
+                    this.docObject.Status = (int)cyravik.Contract.Common.dvObjectStatus.Default;
                     _session.Update(this.docObject);
 
                     // create aclsecurity for documentation object
@@ -273,7 +273,7 @@ namespace cyravik.Services.BatchImportAPI
                         Datecreated = DateTime.Now,
                         Secobject = this.docObject.Objectid,
                         Secrule = (int)SecurityRule.NA,
-                        Sectype = (int)StandardObjectType.Folder,
+                        Sectype = (int)dvSecurityType.NewObjectTemporary,
                         Validfrom = DateTime.Now,
                         Validto = DateTime.Now.AddMinutes(5),
                         Secright = (int)AccessRights.CreateFullAccessRights().AccessRight,
@@ -339,7 +339,7 @@ namespace cyravik.Services.BatchImportAPI
                 // fetch registered Systems to read account
                 Registeredsystems regSystem = session.Get<Registeredsystems>(systemReference);
 
-                if (regSystem != null && regSystem.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled && regSystem.Systemstatus != (int)SystemStatus.InTransitionToDisable)
+                if (regSystem != null && regSystem.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled && regSystem.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated)
                 {
                     // create dummy
                     userSession = new Usersessions { CurrentExecutionContext = ExecutionContext.DvImportContext, UiCulture = "en-GB", Systemreference = systemReference, User = regSystem.Importgroup, Userloginname = "SYSTEM", Usergroup = regSystem.Importgroup, Usergroupname = "SYSTEM", IsImportAdmin = 1, IsAdmin = 1 };

@@ -583,7 +583,7 @@ namespace cyravik.Services.Browsing {
 
                 // The view event is logged only after the rights check has passed, so denied
                 // requests leave no ViewElement entry.
-                EventLogger.LogEvent(Session, objects, 0, null, null, ActiveUserSession, dvEvent.ViewElement);
+                EventLogger.LogEvent(Session, objects, 0, null, null, ActiveUserSession, dvEvent.ShowObjectDetails);
                 objects.AccessRight = (int)rights.AccessRight;
 
                 // Objects of class "E" are refreshed through the provider that serves their type.

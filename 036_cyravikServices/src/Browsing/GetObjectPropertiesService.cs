@@ -30,7 +30,7 @@ namespace cyravik.Services.Browsing
 	        UnitOfWorkHelpers.RunBusiness(UnitOfWork, delegate(ISession _session, BusinessConnector _business)
 		        {
 			        _business.Browsing.IsReadOnly = true;
-			        if (request.Purpose == GetObjectProperties.RequestPurpose.View)
+			        if (request.Purpose == GetObjectProperties.RequestPurpose.DisplayObject)
 			        {
 				        Objects toBrowse = _business.Browsing.GetObject(request.ObjectId);
 				        response.ObjectPropertyList = _business.Browsing.GetObjectPropertyList(toBrowse, request.Purpose);
@@ -43,13 +43,13 @@ namespace cyravik.Services.Browsing
 						    response.IsWorkspace = _business.MyWorkspace.IsWorkspace(toBrowse.Objectid);
 				        }
 			        }
-					else if (request.Purpose == GetObjectProperties.RequestPurpose.ChangeObjectType)
+					else if (request.Purpose == GetObjectProperties.RequestPurpose.ChangeType)
 					{
 						// prop list for current object
 						Objects toBrowse = _business.Browsing.GetObject(request.ObjectId);
 						// Current properties are loaded in view mode and locked read-only, so only
 						// the new type's list can be edited.
-						response.ObjectPropertyList = _business.Browsing.GetObjectPropertyList(toBrowse, GetObjectProperties.RequestPurpose.View);
+						response.ObjectPropertyList = _business.Browsing.GetObjectPropertyList(toBrowse, GetObjectProperties.RequestPurpose.DisplayObject);
 						foreach (dvObjectProperty property in response.ObjectPropertyList)
 						{
 							property.ReadOnly = true;

@@ -91,7 +91,7 @@ namespace cyravik.Services.Browsing
 					foreach (dtoExtendedattributes ea in response.ResultObject.ExA.Values)
 					{
 						Objecttypedefinition otd = _business.ObjecttypeDefinition.GetObjectTypeDefinitionById(ea.Objecttypedefinition);
-						if (otd.Fieldlookuptype == (decimal)FieldLookupTypes.Password)
+						if (otd.Fieldlookuptype == (decimal)cyravik.Contract.Common.dvFieldLookupType.Password)
 						{
 							(ea as dtoExtendedtextattributes).Value = "●●●●●●●●●●";
 						}

@@ -29,7 +29,7 @@ namespace cyravik.Services.Common
         {
             // Only objects the user may search are returned, even if more are stored in the
             // workspace.
-            AccessRights searchRightsFilter = new AccessRights(AccessRightsFlag.Search);
+            AccessRights searchRightsFilter = new AccessRights((int)AccessPermission.ShowObjectEntry);
 
             // Build Subselect for 'workspace'
             var subSelect_Workspace = DetachedCriteria.For<Myworkspace>("myw")
@@ -221,9 +221,9 @@ namespace cyravik.Services.Common
             AccessRights accRights = new AccessRights(externalObject.AccessRight);
             // The edit flags are removed by subtracting them, and each is subtracted only if it is
             // set, so no bit can underflow.
-            if (accRights.EditObjectEntry) externalObject.AccessRight -= (int)AccessRightsFlag.EditObjectEntry;
-            if (accRights.EditObjectDetails) externalObject.AccessRight -= (int)AccessRightsFlag.EditObjectDetails;
-            if (accRights.EditDocument) externalObject.AccessRight -= (int)AccessRightsFlag.EditDocument;
+            if (accRights.EditObjectEntry) externalObject.AccessRight -= (int)AccessPermission.EditObjectEntry;
+            if (accRights.EditObjectDetails) externalObject.AccessRight -= (int)AccessPermission.EditObjectDetails;
+            if (accRights.EditDocument) externalObject.AccessRight -= (int)AccessPermission.EditDocument;
 
             return externalObject;
         }
@@ -296,7 +296,7 @@ namespace cyravik.Services.Common
                 // With no sort conditions given, results are sorted newest first by last change
                 // date, and the caller's list is changed in place.
                 if (sortConditions == null) sortConditions = new List<dvSort>();
-                sortConditions.Add(new dvSort() { SortOrder = dvSortOrder.Desc, SortProperty = dvStandardField.StandardFieldLastChangeDate });
+                sortConditions.Add(new dvSort() { SortOrder = dvSortOrder.Desc, SortProperty = dvStandardField.Object_DateEdited });
             }
             result = SortHelper.SortObjectsList(result, sortConditions);
 

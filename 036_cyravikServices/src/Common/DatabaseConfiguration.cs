@@ -19,7 +19,7 @@ namespace cyravik.Services.Common
         internal static ISessionFactory CreateSessionFactory(Dictionary<string, string> sessionFactoryProperties)
         {
             _log.Debug("Create database session factory");
-            var cfg = new Configuration();
+            var cfg = new NHibernate.Cfg.Configuration();
 
             if (StaticObjects.CurrentSettings.CurrentBaseSettings.ConnectionDatabaseEngine == cyravik.AdminContract.Common.dvDatabaseEngine.MSSQL)
             {

@@ -35,8 +35,8 @@ namespace cyravik.Services.Configuration
                 {
                     // The object and security maintenance queues share one query and differ only
                     // in the update-path state value.
-                    response.ObjectMaintenanceQueueCount = business.Statistics.GetObjectMaintenanceQueueCount(request.RegisteredSystem, (int)UPDATEABSPATH_STATE.NEED_UPDATE);
-                    response.SecurityMaintenanceQueueCount = business.Statistics.GetObjectMaintenanceQueueCount(request.RegisteredSystem, (int)UPDATEABSPATH_STATE.NEED_UPDATE_RIGHTS);
+                    response.ObjectMaintenanceQueueCount = business.Statistics.GetObjectMaintenanceQueueCount(request.RegisteredSystem, (int)cyravik.Contract.Common.dvUpdateAbspathCommand.ObjectAbspathMaintenance);
+                    response.SecurityMaintenanceQueueCount = business.Statistics.GetObjectMaintenanceQueueCount(request.RegisteredSystem, (int)cyravik.Contract.Common.dvUpdateAbspathCommand.SecurityMaintenance);
                     response.IndexMaintenanceQueueCount = business.Statistics.GetIndexMaintenanceQueueCount();
 
                     var fulltextIndexStatus = business.Statistics.GetFullTextStatusData();

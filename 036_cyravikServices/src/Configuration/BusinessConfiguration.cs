@@ -222,12 +222,12 @@ namespace cyravik.Services.Configuration
 				if (request.MailConfigurationForTest != null)
 				{
 					MailHelper mh = new MailHelper(request.MailConfigurationForTest);
-					mh.SendMail(null, new List<string> { request.ToAddress }, null, msgSubject.LocalizedMessage, msgBody.LocalizedMessage, deleteSendDocs: false, null, async: true);
+					mh.SendMail(null, new List<string> { request.ToAddress }, null, msgSubject.LocalizedMessage, msgBody.LocalizedMessage, isHtmlBody: false, null, throwError: true);
 				}
 				else if (request.UseStoredMailConfiguration)
 				{
 					MailHelper mh2 = new MailHelper(session, base.ActiveUserSession.Systemreference);
-					mh2.SendMail(null, new List<string> { request.ToAddress }, null, msgSubject.LocalizedMessage, msgBody.LocalizedMessage, deleteSendDocs: false, null, async: true);
+					mh2.SendMail(null, new List<string> { request.ToAddress }, null, msgSubject.LocalizedMessage, msgBody.LocalizedMessage, isHtmlBody: false, null, throwError: true);
 				}
 			}
 			catch (Exception ex)

@@ -325,12 +325,12 @@ namespace cyravik.Services.Configuration
 
             if (request.FilterByRegisteredSystemIds.Count == 1  && request.FilterByRegisteredSystemIds[0] == 0)
             {
-                registeredSystemRecordlist = Business.RegisteredSystemsManagement.GetRegisteredSystems(true);
+                registeredSystemRecordlist = Business.RegisteredSystemsManagement.GetRegisteredSystems(true, null);
                 allSystems = true;
             }
             else
             {
-                registeredSystemRecordlist = Business.RegisteredSystemsManagement.GetRegisteredSystems(true).Where(x => request.FilterByRegisteredSystemIds.Contains(x.Systemreferenceid)).ToList();
+                registeredSystemRecordlist = Business.RegisteredSystemsManagement.GetRegisteredSystems(true, null).Where(x => request.FilterByRegisteredSystemIds.Contains(x.Systemreferenceid)).ToList();
             }
 
             var systemReferenceList = registeredSystemRecordlist.Select(x => x.Systemreferenceid).ToList();
@@ -741,7 +741,7 @@ namespace cyravik.Services.Configuration
                 {
                     foreach (var user in request.ServerCustomization.ReferencedUsersList)
                     {
-                        if (user.Objecttype == (int)DvObjecttypeIdentifier.User)
+                        if (user.Objecttype == (int)cyravik.Services.Common.dvObjectType.User)
                         {
                             var systemUser = Business.UserManagement.GetUser(ActiveUserSession.Systemreference, user.Name);
                             if (systemUser != null)
@@ -754,7 +754,7 @@ namespace cyravik.Services.Configuration
                             }
                         }
                         else
-                        if (user.Objecttype == (int)DvObjecttypeIdentifier.Group)	
+                        if (user.Objecttype == (int)cyravik.Services.Common.dvObjectType.Group)	
                         {
                             var systemGroup = Business.UserManagement.GetGroup(ActiveUserSession.Systemreference, user.Name);
                             if (systemGroup != null)
@@ -794,7 +794,7 @@ namespace cyravik.Services.Configuration
                                 objt.Objecttypeid = 0;
                                 objt.Allowedparenttypes = null;
                             }
-                            Objecttypes otr = Business.ObjectTypes.SetObjectType(objt);
+                            Objecttypes otr = Business.ObjectTypes.SetObjectType(objt, null);
                             sourceAndDestObjectTypeIds[requestOtId] = otr.Objecttypeid;
                             allOttorsss[otr.Objecttypeid] = otr;
 
@@ -896,7 +896,7 @@ namespace cyravik.Services.Configuration
                                     // value is saved.
                                     parenttypes = parenttypes.Distinct().ToList();
                                     otr.Allowedparenttypes = string.Join(",", parenttypes);
-                                    otr = Business.ObjectTypes.SetObjectType(otr);
+                                    otr = Business.ObjectTypes.SetObjectType(otr, null);
                                     aku.Debug(string.Format("AllowedParenttypes:{0}:Objecttype {1}({2}) was set with  {3} parent types", ot.Name, otr.Name, otr.Objecttypeid, otr.Allowedparenttypes));
                                     // The flush makes the updated parent types visible to later
                                     // GetObjectTypeByName lookups in this same session.
@@ -1551,7 +1551,7 @@ namespace cyravik.Services.Configuration
                                     {
                                         item.Configurationid = 0;
                                         Lookuppluginconfiguration l = StaticObjects.AutoMapperInstance.Map<dtoLookuppluginconfiguration, Lookuppluginconfiguration>(item);
-                                        Business.LookupPluginManagement.SetLookupPluginConfiguration(l);
+                                        Business.LookupPluginManagement.SetLookupPluginConfiguration(l, null, null);
                                     }
                                     catch (Exception ex)
                                     {
@@ -1603,7 +1603,7 @@ namespace cyravik.Services.Configuration
                                     {
                                         item.Configurationid = 0;
                                         Authenticationmoduleconfiguration l = StaticObjects.AutoMapperInstance.Map<dtoAuthenticationmoduleconfiguration, Authenticationmoduleconfiguration>(item);
-                                        Business.AuthenticationModuleManagement.SetAuthenticationModuleConfiguration(l);
+                                        Business.AuthenticationModuleManagement.SetAuthenticationModuleConfiguration(l, null);
                                     }
                                     catch (Exception ex)
                                     {
@@ -1709,7 +1709,7 @@ namespace cyravik.Services.Configuration
                                                 .AutoMapperInstance
                                                 .Map<dtoTwofactorauthenticationpluginconfiguration,
                                                     Twofactorauthenticationpluginconfiguration>(item);
-                                        tfapm.SetTwoFactorAuthenticationPluginConfiguration(l);
+                                        tfapm.SetTwoFactorAuthenticationPluginConfiguration(l, null);
                                     }
                                     catch (Exception ex)
                                     {

@@ -58,7 +58,7 @@ namespace cyravik.Services.Configuration
         {
             var criteria = Session.CreateCriteria<Usersessions>()
                 .Add(Restrictions.Eq("Sessionstate", (int)cyravik.Contract.Common.dvSessionState.Connected))
-                .Add(Restrictions.Eq("Workflowuserstatus", (int)WORKFLOW_USER_STATUS.ACTIVE))
+                .Add(Restrictions.Eq("Workflowuserstatus", (int)cyravik.Contract.Common.WorkflowUserStatus.LicensedWorkflowUser))
                 .SetProjection(Projections.Count(Projections.Id()));
 
             if (systemReference > 0)
@@ -216,7 +216,7 @@ namespace cyravik.Services.Configuration
         internal int GetTotalRunningWorkflows(int registeredSystem)
         {
             var criteria = Session.CreateCriteria<Workflow>()
-                .Add(Restrictions.Eq("IsRunning", (int)IsRunning.Yes))
+                .Add(Restrictions.Eq("IsRunning", (int)cyravik.Contract.Common.OptionalBoolean.True))
                 .SetProjection(Projections.Count(Projections.Id()));
 
             if (registeredSystem > 0)
@@ -232,8 +232,8 @@ namespace cyravik.Services.Configuration
             var criteria = Session.CreateCriteria<Task>("t")
                 .CreateAlias("t.Workflow", "w")
                 .Add(Restrictions.EqProperty("t.Taskid", "w.Currenttask"))
-                .Add(Restrictions.Eq("w.IsRunning", (int)IsRunning.Yes))
-                .Add(Restrictions.Eq("t.Tasksystemstate", (int)TasksystemstateType.TaskActive))
+                .Add(Restrictions.Eq("w.IsRunning", (int)cyravik.Contract.Common.OptionalBoolean.True))
+                .Add(Restrictions.Eq("t.Tasksystemstate", (int)cyravik.Contract.WorkflowModel.dvTaskState.Wait))
                 .SetProjection(Projections.Count(Projections.Id()));
 
             if (registeredSystem > 0)
@@ -261,8 +261,8 @@ namespace cyravik.Services.Configuration
             var criteria = Session.CreateCriteria<Task>("t")
                 .CreateAlias("t.Workflow", "w")
                 .Add(Restrictions.EqProperty("t.Taskid", "w.Currenttask"))
-                .Add(Restrictions.Eq("w.IsRunning", (int)IsRunning.Yes))
-                .Add(Restrictions.Not(Restrictions.Eq("t.Tasksystemstate", (int)TasksystemstateType.TaskActive)))
+                .Add(Restrictions.Eq("w.IsRunning", (int)cyravik.Contract.Common.OptionalBoolean.True))
+                .Add(Restrictions.Not(Restrictions.Eq("t.Tasksystemstate", (int)cyravik.Contract.WorkflowModel.dvTaskState.Wait)))
                 .SetProjection(Projections.Count(Projections.Id()));
 
             if (registeredSystem > 0)

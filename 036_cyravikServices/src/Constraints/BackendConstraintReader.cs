@@ -293,7 +293,7 @@ namespace cyravik.Services.Constraints
                             }
 
                             break;
-                        case dvStandardField.Metadata:
+                        case dvStandardField.Object_Extmetadata:
                             whereClause = GetCriterionForInternalField_String("obj.Extmetadata", constrOperator, value, jokerValue);
                             break;
                         case dvStandardField.Object_Approvalstatuscode:

@@ -300,7 +300,7 @@ namespace cyravik.Services.Constraints
                     case dvStandardField.Object_Parentobject:
                         localCriterion = GetCriterionForInternalField_Int("obj.Parentobject", expr.Operator, expr.Values);
                         break;
-                    case dvStandardField.Standardfield_Path:
+                    case dvStandardField.ObjFullpath:
                         // A path condition needs exactly one value, an object id; with any other
                         // count it adds no condition. Convert.ToInt32 throws on a non-numeric
                         // value before the id check. An id of 0 or less returns null instead of a

@@ -208,7 +208,7 @@ public class Admin_CreateDocumentationService : dvBaseSessionSecuredService
                         Usercreated = _dvUserSession.User,
                         Createdusername = _dvUserSession.Userloginname,
                         Systemreference = _dvUserSession.Systemreference,
-                        Updateabspath = (int)OperationType.Add,
+                        Updateabspath = (int)cyravik.Contract.Common.dvUpdateAbspathCommand.ObjectAbspathMaintenance,
                         Objecttype = 4,
                         Parentobject = _dvUserSession.Usergroup,
                     };
@@ -234,7 +234,7 @@ public class Admin_CreateDocumentationService : dvBaseSessionSecuredService
                         Usercreated = _dvUserSession.User,
                         Createdusername = _dvUserSession.Userloginname,
                         Systemreference = _dvUserSession.Systemreference,
-                        Updateabspath = (int)OperationType.Add,
+                        Updateabspath = (int)cyravik.Contract.Common.dvUpdateAbspathCommand.ObjectAbspathMaintenance,
                         Objecttype = 4,
                         Parentobject = documentationFolder.Objectid,
                     };
@@ -270,7 +270,7 @@ public class Admin_CreateDocumentationService : dvBaseSessionSecuredService
                         Usercreated = _dvUserSession.User,
                         Createdusername = _dvUserSession.Userloginname,
                         Systemreference = _dvUserSession.Systemreference,
-                        Updateabspath = (int)OperationType.Add,
+                        Updateabspath = (int)cyravik.Contract.Common.dvUpdateAbspathCommand.ObjectAbspathMaintenance,
                         Objecttype = 3,
                         Parentobject = hostFolder.Objectid,
                     };
@@ -353,7 +353,7 @@ public class Admin_CreateDocumentationService : dvBaseSessionSecuredService
                     Sectype = 4,
                     Validfrom = DateTime.Now,
                     Validto = DateTime.Now.AddMinutes(5),
-                    Secright = AccessRights.CreateFullAccessRights().AccessRight,
+                    Secright = (int)AccessRights.CreateFullAccessRights().AccessRight,
                     Secuser = _dvUserSession.User,
                     Usercreated = _dvUserSession.User,
                 };
@@ -375,7 +375,7 @@ public class Admin_CreateDocumentationService : dvBaseSessionSecuredService
         UnitOfWorkHelpers.Run(uow, session =>
         {
             var registeredSystem = session.Get<Registeredsystems>(systemReference);
-            if (registeredSystem != null && registeredSystem.Systemstatus != (int)SystemStatus.RestoreOnLogin && registeredSystem.Systemstatus != (int)SystemStatus.Restoreing)
+            if (registeredSystem != null && registeredSystem.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled && registeredSystem.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated)
             {
                 userSession = new Usersessions
                 {

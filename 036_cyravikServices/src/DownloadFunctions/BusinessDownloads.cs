@@ -143,7 +143,7 @@ namespace cyravik.Services.DownloadFunctions
             else if (newDownload.Validuntil < newDownload.Datecreated)
             {
                 LocalizedServerMessage msg = LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetDownload", "SetDownload_InvalidDataFormatException_ValidUntilInPast");
-                throw new InvalidDataFormatException(Business.ActiveUserSession.Userloginname, msg);
+                throw new InvalidDataFormatException(ActiveUserSession.Userloginname, msg);
             }
 
             // Only new shares are accepted; an entity that already has an id is rejected so this
@@ -164,7 +164,7 @@ namespace cyravik.Services.DownloadFunctions
                 {
                     //At least some mail options weren't provided
                     LocalizedServerMessage msg = LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetDownload", "SetDownload_InvalidConfigurationException");
-                    throw new InvalidConfigurationException(Business.ActiveUserSession.Userloginname, msg);
+                    throw new InvalidConfigurationException(ActiveUserSession.Userloginname, msg);
                 }
 
                 // The link placeholder may sit in either the subject or the body; a share without
@@ -173,14 +173,14 @@ namespace cyravik.Services.DownloadFunctions
                 {
                     //At least some mail options weren't provided
                     LocalizedServerMessage msg = LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetDownload", "SetDownload_MissingLinkException");
-                    throw new InvalidConfigurationException(Business.ActiveUserSession.Userloginname, msg);
+                    throw new InvalidConfigurationException(ActiveUserSession.Userloginname, msg);
                 }
 
                 if (newDownload.DownloadRecipients == null || newDownload.DownloadRecipients.Count == 0)
                 {
                     //At least some mail options weren't provided
                     LocalizedServerMessage msg = LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetDownload", "SetDownload_InvalidDataFormatException_NoRecipients");
-                    throw new InvalidDataFormatException(Business.ActiveUserSession.Userloginname, msg);
+                    throw new InvalidDataFormatException(ActiveUserSession.Userloginname, msg);
                 }
                 
                 //if a mail recipient is specified by user it must be in external users object of this registered system
@@ -210,14 +210,14 @@ namespace cyravik.Services.DownloadFunctions
                             {
                                 //not mail address specified
                                 var msg = LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetDownload", "SetDownload_InvalidDataFormatException_NoMailAddress", recipientUser.Name);
-                                throw new InvalidDataFormatException(Business.ActiveUserSession.Userloginname, msg);
+                                throw new InvalidDataFormatException(ActiveUserSession.Userloginname, msg);
                             }
 
                             if (string.IsNullOrEmpty(recipientUser.Description))
                             {
                                 //no name specified
                                 var msg = LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetDownload", "SetDownload_InvalidDataFormatException_NoMailUserName", recipientUser.Name);
-                                throw new InvalidDataFormatException(Business.ActiveUserSession.Userloginname, msg);
+                                throw new InvalidDataFormatException(ActiveUserSession.Userloginname, msg);
                             }
 
                             Data.Dal.Registeredsystems workSystem = Session.Get<Data.Dal.Registeredsystems>(o.Systemreference);
@@ -255,7 +255,7 @@ namespace cyravik.Services.DownloadFunctions
                     }
                     // Pending is the state before mailing; the send loop below replaces it with
                     // Mailsent or MailsentFailed.
-                    recipient.Recipientuserstatus = (int)dvDownloadrecipientstatus.PendingRequest;
+                    recipient.Recipientuserstatus = (int)dvExternalDownloadStatus.Created;
                 }
 
 
@@ -328,8 +328,8 @@ namespace cyravik.Services.DownloadFunctions
                             //set carriage return for HTML mail
                             mailBody = mailBody.Replace("\n", "<br/>");
 
-                            mailer.SendMail(null, new List<string>() { recipientUser.Mailfrom }, null, mailSubject,  mailBody, true);
-                            recipient.Recipientuserstatus = (int)dvDownloadrecipientstatus.Mailsent;
+                            mailer.SendMail(null, new List<string>() { recipientUser.Mailfrom }, null, mailSubject,  mailBody, true, null);
+                            recipient.Recipientuserstatus = (int)dvExternalDownloadStatus.Sent;
                             mailRecipientsName.Add(recipientUser.Name);
                         }
                         catch (Exception ex)
@@ -338,13 +338,13 @@ namespace cyravik.Services.DownloadFunctions
                             // loop continues; GetDownloadDocEntry refuses such recipients because
                             // it requires Mailsent.
                             aku.ErrorFormat("Error sending mail with external download link (Downloadrecipientid:{2}) to user {0} with E-Mail address {1}. Details: {3}", recipientUser.Name, recipientUser.Mailfrom, recipient.Downloadrecipientid, ex);
-                            recipient.Recipientuserstatus = (int)dvDownloadrecipientstatus.MailsentFailed;
+                            recipient.Recipientuserstatus = (int)dvExternalDownloadStatus.Error;
                         }
                     }
                     else
                     {
                         //handle public download
-                        recipient.Recipientuserstatus = (int)dvDownloadrecipientstatus.Mailsent;
+                        recipient.Recipientuserstatus = (int)dvExternalDownloadStatus.Sent;
                         mailRecipientsName.Add("Public");
                         // For public shares Mailbody is overwritten with the URL token, so the
                         // stored body holds the public link id.
@@ -421,7 +421,7 @@ namespace cyravik.Services.DownloadFunctions
         internal void DeleteDownloads(List<int> downloadIds)
         {
             List<int> foundObjectIds = new List<int>();
-            AccessRights rightRequired = new AccessRights((int)StandardRightType.ShareDocuments);
+            AccessRights rightRequired = new AccessRights((int)cyravik.Contract.Common.AccessPermission.ShareDocument);
             foreach (var downloadId in downloadIds)
             {
                 var download = Session.Get<Downloads>(downloadId);
@@ -552,7 +552,7 @@ namespace cyravik.Services.DownloadFunctions
                 .Add(Restrictions.Eq("Url", downloadDocIdentifier).IgnoreCase());
 
             Downloadrecipients recipient = recipientCrtiteria.UniqueResult<Downloadrecipients>();
-            if (recipient != null && recipient.Recipientuserstatus == (int)dvDownloadrecipientstatus.Mailsent && recipient.Download.Downloadstatus == (int)dvDownloadstatus.Valid)
+            if (recipient != null && recipient.Recipientuserstatus == (int)dvExternalDownloadStatus.Sent && recipient.Download.Downloadstatus == (int)dvDownloadstatus.Valid)
             {
             } else
             {
@@ -637,7 +637,7 @@ namespace cyravik.Services.DownloadFunctions
                 ActiveUserSession.Userloginname = recipientUser.Name;
             }
 
-            EventLogger.LogEvent(Session, dOb, docVersion.Versionid, null, "EXT", ActiveUserSession, dvEvent.EXT_DOWNLOAD_CO); 
+            EventLogger.LogEvent(Session, dOb, docVersion.Versionid, null, "EXT", ActiveUserSession, dvEvent.DownloadedExternalDownload); 
 
             Stream result = null;
             if (docVersion.Storedindb.Value)
@@ -657,12 +657,12 @@ namespace cyravik.Services.DownloadFunctions
                     docVersion.Path), docFileName));
                 if (docFile.Exists)
                 {
-                    if (docVersion.Crypttype == (int)dvCrypttype.NotCrypted)
+                    if (docVersion.Crypttype == (int)cyravik.Data.Dal.Registeredsystems.dvFileCryptType.NoEncryption)
                     {
                         fileSize = docFile.Length;
                         result = System.IO.File.OpenRead(docFile.FullName);
                     }
-                    else if (docVersion.Crypttype == (int)dvCrypttype.AES256)
+                    else if (docVersion.Crypttype == (int)cyravik.Data.Dal.Registeredsystems.dvFileCryptType.AES)
                     {
                         // For encrypted files the size on disk differs from the plain content, so
                         // the stored plaintext size is reported instead.

@@ -303,7 +303,7 @@ namespace cyravik.Services.Export {
                                                                  null,
                                                                  null,
                                                                  ActiveUserSession,
-                                                                 cyravik.Contract.Common.dvEvent.ObjectExported);
+                                                                 cyravik.Contract.Common.dvEvent.MetadataExported);
                                 }
                             }
 

@@ -186,15 +186,15 @@ namespace cyravik.Services.Helper
                         {
                             var regSys = session.Get<Registeredsystems>(systemreference);
                             var generator = new PasswordHelper.PasswordGenerator(8, 15, 1, 1, 1, 1);
-                            string server = (() =>
+                            string server = ((Func<string>)(() =>
                             {
                                 switch (requestedContentType)
                                 {
                                     case ExtlogdbContentType.BatchImportLog: return regSys.Importlogdbaddress;
                                     case ExtlogdbContentType.ObjectLog: default: return regSys.Objectlogdbaddress;
                                 }
-                            })();
-                            string filename = (() =>
+                            }))();
+                            string filename = ((Func<string>)(() =>
                             {
                                 switch (requestedContentType)
                                 {
@@ -203,7 +203,7 @@ namespace cyravik.Services.Helper
                                     case ExtlogdbContentType.BatchImportLog: return $"implog_{systemreference}_{regSys.Systemguid}-{logYear}_{logMonth.ToString("d2")}.logdb";
                                     case ExtlogdbContentType.ObjectLog: default: return $"objlog_{systemreference}_{regSys.Systemguid}-{logYear}_{logMonth.ToString("d2")}.logdb";
                                 }
-                            })();
+                            }))();
 
                             extlogdb = new Extlogdb()
                             {
@@ -238,7 +238,7 @@ namespace cyravik.Services.Helper
 
                         // Force journal mode, otherwise temporary logdbjournal file required in folder
                         string connectionString = $"Filename={dbFile};journal=false;Password={extlogdb.Filepwd}";
-                        logdb = new LiteDatabase(connectionString, null, null);
+                        logdb = new LiteDatabase(connectionString);
 
                         // The cached instance is disposed by DisposeExtDb when it expires or is
                         // evicted, not by callers.

@@ -149,9 +149,9 @@ namespace cyravik.Services.Helper
             {
                 // IPv4
 
-                uint ip = BitConverter.ToUInt32(network.GetAddressBytes().Reverse().ToArray(), 0);
+                uint ip = BitConverter.ToUInt32(network.GetAddressBytes().AsEnumerable().Reverse().ToArray(), 0);
 
-                uint ipAddress = BitConverter.ToUInt32(address.GetAddressBytes().Reverse().ToArray(), 0);
+                uint ipAddress = BitConverter.ToUInt32(address.GetAddressBytes().AsEnumerable().Reverse().ToArray(), 0);
 
                 // Example: /24 gives 0xFFFFFF00.
                 uint mask = uint.MaxValue << (32 - prefixLength);
@@ -162,11 +162,11 @@ namespace cyravik.Services.Helper
             {
                 // IPv6
 
-                BitArray ip = new BitArray(network.GetAddressBytes().Reverse().ToArray());
+                BitArray ip = new BitArray(network.GetAddressBytes().AsEnumerable().Reverse().ToArray());
 
                 // After reversing, BitArray index 127 is the most significant bit of the first
                 // address byte, which is why the loop counts down from the top.
-                BitArray ipAddress = new BitArray(address.GetAddressBytes().Reverse().ToArray());
+                BitArray ipAddress = new BitArray(address.GetAddressBytes().AsEnumerable().Reverse().ToArray());
 
                 int length = ipAddress.Length;
 

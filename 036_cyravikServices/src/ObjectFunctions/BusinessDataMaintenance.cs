@@ -189,7 +189,7 @@ namespace cyravik.Services.ObjectFunctions
                                     processedObjectIds.Add(o.Objectid);
                                     // Full access rights are set on the loaded object before its
                                     // key fields are read and the duplicate query runs.
-                                    o.AccessRight = AccessRights.CreateFullAccessRights().AccessRight;
+                                    o.AccessRight = (int)AccessRights.CreateFullAccessRights().AccessRight;
                                     // The key field values of this object become the constraints
                                     // for the duplicate search. keyFieldsForObj is only used in
                                     // log messages.
@@ -362,7 +362,7 @@ namespace cyravik.Services.ObjectFunctions
                                                                         }
                                                                         else
                                                                         {
-                                                                            v.Needsindexing = (int)VdkIndexingStatus.Error;
+                                                                            v.Needsindexing = (int)NEEDSINDEXING.Error;
                                                                             session.Update(v);
                                                                             _log.ErrorFormat("File for version ID {0} / object ID {1} not found: {2}",
                                                                                 v.Versionid, v.Object, encryptedOriginalPath);
@@ -386,7 +386,7 @@ namespace cyravik.Services.ObjectFunctions
                                                                             }
                                                                             else
                                                                             {
-                                                                                v.Needsindexing = (int)VdkIndexingStatus.Error;
+                                                                                v.Needsindexing = (int)NEEDSINDEXING.Error;
                                                                                 session.Update(v);
                                                                                 _log.ErrorFormat("Preview file for version ID {0} / object ID {1} not found: {2}",
                                                                                     v.Versionid, v.Object, encryptedPreviewPath);
@@ -408,7 +408,7 @@ namespace cyravik.Services.ObjectFunctions
                                                                             }
                                                                             else
                                                                             {
-                                                                                v.Needsindexing = (int)VdkIndexingStatus.Error;
+                                                                                v.Needsindexing = (int)NEEDSINDEXING.Error;
                                                                                 session.Update(v);
                                                                                 _log.ErrorFormat("Fulltext file for version ID {0} / object ID {1} not found: {2}",
                                                                                     v.Versionid, v.Object, encryptedFulltextPath);
@@ -500,7 +500,7 @@ namespace cyravik.Services.ObjectFunctions
                                                             oFirst.Fileextension = latest.Fileextension;
                                                             oFirst.Filesize = latest.Filesize;
                                                             oFirst.Filehash = latest.Filehash;
-                                                            var approved = allVersions.OrderBy(v2 => v2.Versionid).Where(v2 => v2.Versionstatus == (int)dvObjectVersionStates.Approved).LastOrDefault();
+                                                            var approved = allVersions.OrderBy(v2 => v2.Versionid).Where(v2 => v2.Versionstatus == (int)cyravik.Contract.Common.dvVersionStatus.Approved).LastOrDefault();
                                                             if (approved != null)
                                                             {
                                                                 oFirst.Approvedversion = approved.Versionid;
@@ -562,10 +562,10 @@ namespace cyravik.Services.ObjectFunctions
                                                         // is flagged deleted with reason Duplication, and
                                                         // the user and time are recorded both as deleter and
                                                         // as editor.
-                                                        oDup.Deleteflag = (int)DeleteStates.DeletedSimpleFlag;
+                                                        oDup.Deleteflag = (int)cyravik.Services.Common.dvDeleteFlag.DeletedSimpleFlag;
                                                         oDup.Deleteflagsetby = _activeUserSession.User;
                                                         oDup.Deleteflagsetdate = DateTime.Now;
-                                                        oDup.Deletereason = (int)VdkObjectDeletionReasons.Duplication;
+                                                        oDup.Deletereason = (int)cyravik.Contract.Common.dvDeleteReason.Duplicate;
                                                         oDup.Dateedited = DateTime.Now;
                                                         oDup.Useredited = _activeUserSession.User;
                                                         oDup.Editedusername = _activeUserSession.Userloginname;
@@ -908,7 +908,7 @@ namespace cyravik.Services.ObjectFunctions
 
                         // Full access rights are set on the loaded object before its properties
                         // are read and saved.
-                        oToChange.AccessRight = AccessRights.CreateFullAccessRights().AccessRight;
+                        oToChange.AccessRight = (int)AccessRights.CreateFullAccessRights().AccessRight;
 
                         try
                         {

@@ -236,7 +236,7 @@ namespace cyravik.Services.ObjectFunctions
             }
 
             IList<Data.Dal.Objects> result = query.List<Data.Dal.Objects>();
-            var minimumRights = new AccessRights(AccessPermission.ShowObject);
+            var minimumRights = new AccessRights((int)AccessPermission.ShowObjectEntry);
 
             List<int> objectIds = StaticObjects.AutoMapperInstance.Map<IList<Data.Dal.Objects>, List<int>>(result);
 
@@ -269,12 +269,12 @@ namespace cyravik.Services.ObjectFunctions
                     AccessRights r = new AccessRights(o.AccessRight);
                     if (r.NoAccess)
                     {
-                        o.AccessRight = (int)new AccessRights(AccessPermission.ShowObject | AccessPermission.DeleteObject).AccessRight;
+                        o.AccessRight = (int)new AccessRights((int)(AccessPermission.ShowObjectEntry | AccessPermission.DeleteObject)).AccessRight;
                     }
                     else
                     {
                         if(!r.ShowObjectEntry)
-                            o.AccessRight = (int)r.MergeWith(AccessPermission.ShowObject).AccessRight;
+                            o.AccessRight = (int)r.MergeWith(AccessPermission.ShowObjectEntry).AccessRight;
                         if (!r.DeleteObject)
                             o.AccessRight = (int)r.MergeWith(AccessPermission.DeleteObject).AccessRight;
                     }

@@ -416,8 +416,8 @@ namespace cyravik.Services.ObjectFunctions
                 var msg = new UserMessage()
                 {
                     ReceiverId = ActiveUserSession.User,
-                    MsgScope = UserMessageScope.BUSINESS,
-                    MsgType = UserMessageType.OBJECTS_CHANGED
+                    MsgScope = UserMessageScope.Business,
+                    MsgType = UserMessageType.RefreshUI
                 };
                 ServerEventsManager.Instance.QueueMessage(msg);
             }
@@ -465,7 +465,7 @@ namespace cyravik.Services.ObjectFunctions
             }
 
             // An object whose Deleteflag is above TO_BE_ARCHIVED is reported as not found.
-            if (parentObject.Deleteflag > (int)dvDeleteType.TO_BE_ARCHIVED)
+            if (parentObject.Deleteflag > (int)dvDeleteFlag.TO_BE_ARCHIVED)
             {
                 var msg =LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetParent", "SetParent_ObjectNotFoundException", newParentObject);
                 throw new ObjectNotFoundException(ActiveUserSession.Userloginname, msg);
@@ -520,7 +520,7 @@ namespace cyravik.Services.ObjectFunctions
                     throw new ObjectNotFoundException(ActiveUserSession.Userloginname, msg);
                 }
 
-                if (objectToMove.Deleteflag > (int)dvDeleteType.TO_BE_ARCHIVED)
+                if (objectToMove.Deleteflag > (int)dvDeleteFlag.TO_BE_ARCHIVED)
                 {
                     var msg = LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetParent", "SetParent_ObjectNotFoundException", objectId);
                     throw new ObjectNotFoundException(ActiveUserSession.Userloginname, msg);
@@ -638,7 +638,7 @@ namespace cyravik.Services.ObjectFunctions
                 string objectMetadataDump = Business.Browsing.GetObjectMetadataDump(objectToMove);
                 // Logs old and new parent ids, for example "SETPARENT: 12 -> 40".
                 string operationInfo = string.Format("SETPARENT: {0} -> {1}", originalParentObject, objectToMove.Parentobject);
-                EventLogger.LogEvent(Session, objectToMove, 0, objectMetadataDump, operationInfo, ActiveUserSession, dvEvent.OBJECT_CHANGED);
+                EventLogger.LogEvent(Session, objectToMove, 0, objectMetadataDump, operationInfo, ActiveUserSession, dvEvent.EditObjectEntry);
             }
         }
 
@@ -687,7 +687,7 @@ namespace cyravik.Services.ObjectFunctions
             if (objectToSave.Parentobject > 0)
             {
                 Data.Dal.Objects parent = Session.Get<Data.Dal.Objects>(objectToSave.Parentobject);
-                if (parent == null || parent.Deleteflag > (int)dvDeleteType.TO_BE_ARCHIVED)
+                if (parent == null || parent.Deleteflag > (int)dvDeleteFlag.TO_BE_ARCHIVED)
                 {
                     Throw<ObjectCreationNotAllowedException>("CreateNewObject", "InvalidParent");
                 }
@@ -798,7 +798,7 @@ namespace cyravik.Services.ObjectFunctions
                 currentUserAccessRights = AccessRights.CreateFullAccessRights();
             }
 
-            if (oldObject.Deleteflag > (int)dvDeleteType.TO_BE_ARCHIVED)
+            if (oldObject.Deleteflag > (int)dvDeleteFlag.TO_BE_ARCHIVED)
             {
                 var msg = LocalizedMessageHelper.GetMessage(ActiveUserSession, "EditObject", "EditObject_ObjectNotFoundException", objectToSave.Objectid);
                 throw new ObjectNotFoundException(ActiveUserSession.Userloginname, msg);
@@ -919,7 +919,7 @@ namespace cyravik.Services.ObjectFunctions
 
             if (Caller is ChangeTypeService)
             {
-                dvEvent eventType = dvEvent.SUCCESS_SYNCRONIZATION;
+                dvEvent eventType = dvEvent.ChangeType;
                 string info = Business.Browsing.GetObjectMetadataDump(oldObject);
                 var shortEventComment = string.IsNullOrEmpty(eventComment) ? $"CHANGETYPE" : eventComment;
                 EventLogger.LogEvent(Session, oldObject, 0, info, shortEventComment, ActiveUserSession, eventType);
@@ -929,7 +929,7 @@ namespace cyravik.Services.ObjectFunctions
             {
                 // Holders of detail rights get the extended event type. An edit that changes
                 // nothing is still logged, as UPDATE_NOCHANGE.
-                dvEvent eventType = currentUserAccessRights.EditObjectDetails ? dvEvent.OBJECT_CHANGED_EXTENTDED : dvEvent.OBJECT_CHANGED;
+                dvEvent eventType = currentUserAccessRights.EditObjectDetails ? dvEvent.EditObjectDetails : dvEvent.EditObjectEntry;
 
                 if (somethingEdited)
                 {
@@ -1140,13 +1140,13 @@ namespace cyravik.Services.ObjectFunctions
 
                     // A rule only fires for the operation its flag names. For example, a rule
                     // marked only CREATE is ignored on updates.
-                    if ((otd.Autocalc.HasFlag(cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode.AutoCalcForUpdate)
+                    if ((((cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode)otd.Autocalc).HasFlag(cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode.AutoCalcForUpdate)
                         && objectOperation == ObjectOperation.ObjectUpdate)
-                        || (otd.Autocalc.HasFlag(cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode.AutoCalcForNew)
+                        || (((cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode)otd.Autocalc).HasFlag(cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode.AutoCalcForNew)
                         && objectOperation == ObjectOperation.NewObject)
-                        || (otd.Autocalc.HasFlag(cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode.AutoCalcForRelocation)
+                        || (((cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode)otd.Autocalc).HasFlag(cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode.AutoCalcForRelocation)
                         && objectOperation == ObjectOperation.SetParent)
-                        || (otd.Autocalc.HasFlag(Data.Dal.Objecttypedefinition.AutoCalcMode.AutoCalcForObjectMaintenance)
+                        || (((cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode)otd.Autocalc).HasFlag(Data.Dal.Objecttypedefinition.AutoCalcMode.AutoCalcForObjectMaintenance)
                         && objectOperation == ObjectOperation.ObjectMaintenance))
                     {
                         //autocalc rule matches object operation, execute and take result as field value
@@ -1161,11 +1161,11 @@ namespace cyravik.Services.ObjectFunctions
                         // but a computed autocalc value still overrides this.
                         if (fieldValueComputed == null)
                         {
-                            if ((dst.Objectid > 0 && otd.Lockstate == (int)Data.Dal.Objecttypedefinition.FieldLockState.LOCKED_ON_EDIT))
+                            if ((dst.Objectid > 0 && otd.Lockstate == (int)dvFieldLockState.UserLocked))
                             {
                                 continue;  // Field only correct if Visibility and Read Only is evaluated here
                             }
-                            else if (otd.Lockstate == (int)Data.Dal.Objecttypedefinition.FieldLockState.LOCKED_ALWAYS)
+                            else if (otd.Lockstate == (int)dvFieldLockState.AlwaysLocked)
                             {
                                 continue;  // Field only correct if Visibility and Read Only is evaluated here
                             }
@@ -1785,7 +1785,7 @@ namespace cyravik.Services.ObjectFunctions
             criteria.Add(Restrictions.Eq("Name", userOrGroupName).IgnoreCase())
                 .Add(Restrictions.Eq("Objecttype", ot.Objecttypeid))
                 .Add(Restrictions.Eq("Systemreference", systemReference))
-                .Add(Restrictions.Le("Deleteflag", (int)dvDeleteType.TO_BE_ARCHIVED));
+                .Add(Restrictions.Le("Deleteflag", (int)dvDeleteFlag.TO_BE_ARCHIVED));
 
             IList<Data.Dal.Objects> users = criteria.List<Data.Dal.Objects>();
 
@@ -1809,7 +1809,7 @@ namespace cyravik.Services.ObjectFunctions
         private bool CheckFieldFormatByRegex(Data.Dal.Objecttypedefinition otd, string valueToCheck)
         {
             bool isCorrect = false;
-            if (string.IsNullOrEmpty(otd.Fieldformat) || (otd.Fieldtype.Fieldtypeid == (int)dvFieldType.CURRENCY && System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.AllCultures).Any(culture => string.Equals(culture.Name, otd.Fieldformat, StringComparison.CurrentCultureIgnoreCase) ) ))
+            if (string.IsNullOrEmpty(otd.Fieldformat) || (otd.Fieldtype.Fieldtypeid == (int)cyravik.Services.Common.dvFieldtype.Currency && System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.AllCultures).Any(culture => string.Equals(culture.Name, otd.Fieldformat, StringComparison.CurrentCultureIgnoreCase) ) ))
             {
                 isCorrect = true;
             }

@@ -32,15 +32,15 @@ namespace cyravik.Services.ObjectFunctions
                 if (!DeleteReason.HasValue) return Resources.BatchDeleteTask.DvDeleteReason_Other;
                 switch (DeleteReason.Value)
                 {
-                    case (int)Objects.DvDeleteReason.Invalid:
+                    case (int)cyravik.Contract.Common.dvDeleteReason.Invalid:
                         return Resources.BatchDeleteTask.DvDeleteReason_Invalid;
-                    case (int)Objects.DvDeleteReason.Duplicate:
+                    case (int)cyravik.Contract.Common.dvDeleteReason.Duplicate:
                         return Resources.BatchDeleteTask.DvDeleteReason_Duplicate;
-                    case (int)Objects.DvDeleteReason.Test:
+                    case (int)cyravik.Contract.Common.dvDeleteReason.Test:
                         return Resources.BatchDeleteTask.DvDeleteReason_Test;
-                    case (int)Objects.DvDeleteReason.Expired:
+                    case (int)cyravik.Contract.Common.dvDeleteReason.Expired:
                         return Resources.BatchDeleteTask.DvDeleteReason_Expired;
-                    case (int)Objects.DvDeleteReason.Other:
+                    case (int)cyravik.Contract.Common.dvDeleteReason.Other:
                     // Any code with no known reason also falls back to the "Other" text, so new
                     // codes show as Other until they are added here.
                     default:

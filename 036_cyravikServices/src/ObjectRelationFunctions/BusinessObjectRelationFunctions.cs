@@ -74,11 +74,11 @@ namespace cyravik.Services.ObjectRelationFunctions
 			 if (linkedObj.Systemreference != ValidatedRequestContext.SystemReferenceId)
 				this.Throw<ObjectNotFoundException>("SetObjectRelations", null, idToLink);
 
-			 if (obj.Objecttype == (int)Constants.ObjectTypes.User ||
-				obj.Objecttype == (int)Constants.ObjectTypes.Group)
+			 if (obj.Objecttype == (int)dvObjectType.User ||
+				obj.Objecttype == (int)dvObjectType.Group)
 			 {
 				if ((ActiveUserSession.IsAdmin != (int)CommonEnums.OptionalBoolean.True) &&
-				   (linkedObj.Objecttype == (int)Constants.ObjectTypes.User || linkedObj.Objecttype == (int)Constants.ObjectTypes.Group))
+				   (linkedObj.Objecttype == (int)dvObjectType.User || linkedObj.Objecttype == (int)dvObjectType.Group))
 				{
 				    Registeredsystems regSystem = Business.RegisteredSystemsManagement.RegisteredSystemsList[ActiveUserSession.Systemreference];
 
@@ -128,7 +128,7 @@ namespace cyravik.Services.ObjectRelationFunctions
 			 else
 				this.Session.Update(relation);
 
-			 EventLogger.LogEvent(this.Session, linkedObj, (int)Constants.ObjectVersions.ActiveVersion, null, string.Format("SET RELATION TO OBJECTID: {0}", relation.Sourceobject.Objectid), ActiveUserSession,
+			 EventLogger.LogEvent(this.Session, linkedObj, 0, null, string.Format("SET RELATION TO OBJECTID: {0}", relation.Sourceobject.Objectid), ActiveUserSession,
 			CommonEnums.dvEvent.SetRelations);
 
 			 linkedObj.Updateabspath = (int)CommonEnums.OptionalBoolean.True;
@@ -205,11 +205,11 @@ namespace cyravik.Services.ObjectRelationFunctions
 					}
 				}
 
-				if (obj.Objecttype == (int)Constants.ObjectTypes.User ||
-				    obj.Objecttype == (int)Constants.ObjectTypes.Group)
+				if (obj.Objecttype == (int)dvObjectType.User ||
+				    obj.Objecttype == (int)dvObjectType.Group)
 				{
 				    if ((ActiveUserSession.IsAdmin != (int)CommonEnums.OptionalBoolean.True) &&
-					    (linkedObj.Objecttype == (int)Constants.ObjectTypes.User || linkedObj.Objecttype == (int)Constants.ObjectTypes.Group))
+					    (linkedObj.Objecttype == (int)dvObjectType.User || linkedObj.Objecttype == (int)dvObjectType.Group))
 				    {
 						Registeredsystems regSystem = Business.RegisteredSystemsManagement.RegisteredSystemsList[ActiveUserSession.Systemreference];
 					    if (regSystem.Admingroup == obj.Objectid ||
@@ -233,7 +233,7 @@ namespace cyravik.Services.ObjectRelationFunctions
 				linkedObj.Updateabspath = 1;
 				this.Session.Update(linkedObj);
 
-				EventLogger.LogEvent(this.Session, linkedObj, (int)Constants.ObjectVersions.ActiveVersion, null, string.Format("REMOVE RELATION FROM OBJECTID: {0}", sourceObjectId), ActiveUserSession,
+				EventLogger.LogEvent(this.Session, linkedObj, 0, null, string.Format("REMOVE RELATION FROM OBJECTID: {0}", sourceObjectId), ActiveUserSession,
 			       CommonEnums.dvEvent.RemoveRelations);
 			 }
 		  }
@@ -278,7 +278,7 @@ namespace cyravik.Services.ObjectRelationFunctions
 			 sortConditions.Add(new dvSort()
 			 {
 				SortOrder = dvSortOrder.Asc,
-				SortProperty = (dvStandardField)Constants.StandardColumns.ObjectName
+				SortProperty = dvStandardField.Object_Name
 			 });
 		  }
 
@@ -311,7 +311,7 @@ namespace cyravik.Services.ObjectRelationFunctions
 
 		  crit.Add(dis);
 
-		  var accessRights = new AccessRights((int)Constants.AccessRights.Search);
+		  var accessRights = new AccessRights((int)AccessPermission.ShowObjectEntry);
 
 		  var resultList = Business.RuleBasedSecurity.GetResultSetForCriteria
 			 (objectTypesToQuery, crit, accessRights, sortConditions, request.PageSize,

@@ -110,7 +110,7 @@ namespace cyravik.Services.RequestFilters
                         var bc = new BusinessConnector(_session);
                         userObj = _session.Get<Objects>(contextObject.UserId);
                     });
-                    if ((userObj != null) && (userObj.Objecttype == (int)eObjectType.DV_USER))
+                    if ((userObj != null) && (userObj.Objecttype == (int)dvObjectType.User))
                     {
                         contextObject.User = userObj;
 

@@ -365,7 +365,7 @@ namespace cyravik.Services.Resources
                                 ActionClass = "cyravik.Workflow.WordBookmarkReplacementAction",
                                 Enabled = true,
                                 TaskState = dvTaskState.CurrentlyActive,
-                                StartConditionType = dvActionStartConditionType.WorkflowResult,
+                                StartConditionType = dvActionStartConditionType.StartOnTaskResult,
                                 StartCondition = "OK",
                                 ActionConfig = new List<dvObjectProperty>(),
                             }

@@ -798,7 +798,7 @@ using System.Linq;
                                 new TaskActionTemplate() {
                                     ActionClass = "cyravik.Workflow.SetWorkflowValueAction",
                                     Enabled = true,
-                                    TaskState = dvTaskState.Completed,
+                                    TaskState = dvTaskState.Post,
                                     StartConditionType = dvActionStartConditionType.StartOnExpression,
                                     StartCondition = "!String.IsNullOrEmpty(@@WF_SYS_CLOUDVALIDATION_CHECK_RECOGNITION_AND_VALIDATION.ErrorMessage@@)",
                                     ActionConfig = new List<dvObjectProperty>() {
@@ -819,7 +819,7 @@ using System.Linq;
                                     }
                                 },
                                 new TaskActionTemplate() {
-                                    TaskState = dvTaskState.Completed,
+                                    TaskState = dvTaskState.Post,
                                     Enabled = true,
                                     ActionClass = "cyravik.Workflow.PropertyUpdateAction",
                                     StartConditionType = dvActionStartConditionType.NoCondition,
@@ -1627,7 +1627,7 @@ using System.Linq;
                             ))(),
                             TaskActions = new List<TaskActionTemplate>() {
                                 new TaskActionTemplate() {
-                                    TaskState = dvTaskState.Completed,
+                                    TaskState = dvTaskState.Post,
                                     Enabled = true,
                                     ActionClass = "cyravik.Workflow.PropertyUpdateAction",
                                     StartConditionType = dvActionStartConditionType.StartOnTaskResult,
@@ -1662,7 +1662,7 @@ using System.Linq;
                                     }
                                 },
                                 new TaskActionTemplate() {
-                                    TaskState = dvTaskState.Completed,
+                                    TaskState = dvTaskState.Post,
                                     Enabled = true,
                                     StartConditionType = dvActionStartConditionType.StartOnTaskResult,
                                     StartCondition = "$$CloudRecognitionObjecttypedefinitionPrompt_FACTUALLYCORRECT",
@@ -2027,7 +2027,7 @@ namespace cyravik.WorkflowDefinitions {
                                 new TaskActionTemplate(){
                                      ActionClass = "cyravik.Workflow.AppendZUGFeRDAction",
                                      Enabled = true,
-                                     TaskState = dvTaskState.Completed,
+                                     TaskState = dvTaskState.Post,
                                      ActionDescription = "",
                                      StartConditionType = dvActionStartConditionType.StartOnTaskResult,
                                      StartCondition = "$$CloudRecognitionObjecttypedefinitionPrompt_FACTUALLYCORRECT",
@@ -2078,7 +2078,7 @@ namespace cyravik.WorkflowDefinitions {
                                 },
                                 /* InitializeFollowUpWorkflowName - Start */
                                 new TaskActionTemplate() {
-                                    TaskState = dvTaskState.Completed,
+                                    TaskState = dvTaskState.Post,
                                     Enabled = true,
                                     ActionDescription = "Creates a workflow value for the FollowupWorkflowName extracted from the current cloudservicegatewayplugin.",
                                     StartConditionType = dvActionStartConditionType.StartOnTaskResult,
@@ -2170,7 +2170,7 @@ namespace cyravik.WorkflowDefinitions {
                                     }
                                 },
                                 new TaskActionTemplate(){
-                                    TaskState = dvTaskState.Completed,
+                                    TaskState = dvTaskState.Post,
                                     Enabled = true,
                                     ActionClass = "cyravik.Workflow.StartWorkflowAction",
                                     StartConditionType = dvActionStartConditionType.StartOnExpression,
@@ -2217,7 +2217,7 @@ namespace cyravik.WorkflowDefinitions {
                                     }
                                 },
                                 new TaskActionTemplate() {
-                                    TaskState = dvTaskState.Completed,
+                                    TaskState = dvTaskState.Post,
                                     Enabled = true,
                                     ActionDescription = "Moves the object to the garbage bin folder.",
                                     StartConditionType = dvActionStartConditionType.StartOnTaskResult,
@@ -2478,7 +2478,7 @@ namespace cyravik.WorkflowDefinitions
                                 {
                                      ActionClass = "cyravik.Workflow.PropertyUpdateAction",
                                      Enabled = true,
-                                     TaskState = dvTaskState.Completed,
+                                     TaskState = dvTaskState.Post,
                                      ActionDescription = "",
                                      StartConditionType = dvActionStartConditionType.StartOnExpression,
                                      StartCondition = "@@WF_SYS_CLOUDVALIDATION_CHECK_RECOGNITION_AND_VALIDATION.GARBAGE_BIN_ID@@>0 and @@TASK.Taskresult@@.Equals('$$CloudRecognitionObjecttypedefinitionPrompt_FACTUALLYNOTCORRECT')",

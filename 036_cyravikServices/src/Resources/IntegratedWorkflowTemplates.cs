@@ -116,7 +116,7 @@ namespace cyravik.Services.Resources
                                 // TaskResult below.
                                 ActionClass = "cyravik.Workflow.SetWorkflowValueAction",
                                 Enabled = true,
-                                TaskState = dvTaskState.Completed,
+                                TaskState = dvTaskState.Post,
                                 StartConditionType = dvActionStartConditionType.StartOnExpression,
                                 StartCondition = startCondition_InformationTaskFeedbackCondition,
                                 ActionConfig = new List<dvObjectProperty>
@@ -346,7 +346,7 @@ namespace cyravik.Services.Resources
                                 // approval status to 1 while the decision is pending.
                                 ActionClass = "cyravik.Workflow.SetApprovalStatusAction",
                                 Enabled = true,
-                                TaskState = dvTaskState.Created,
+                                TaskState = dvTaskState.Init,
                                 ActionConfig = new List<dvObjectProperty>
                                 {
                                     new dvObjectProperty
@@ -363,7 +363,7 @@ namespace cyravik.Services.Resources
                             {
                                 ActionClass = "cyravik.Workflow.SetApprovalStatusAction",
                                 Enabled = true,
-                                TaskState = dvTaskState.Completed,
+                                TaskState = dvTaskState.Post,
                                 StartConditionType = dvActionStartConditionType.StartOnTaskResult,
                                 StartCondition = "true",
                                 ActionConfig = new List<dvObjectProperty>
@@ -384,7 +384,7 @@ namespace cyravik.Services.Resources
                             {
                                 ActionClass = "cyravik.Workflow.SetApprovalStatusAction",
                                 Enabled = true,
-                                TaskState = dvTaskState.Completed,
+                                TaskState = dvTaskState.Post,
                                 StartConditionType = dvActionStartConditionType.StartOnTaskResult,
                                 StartCondition = "false",
                                 ActionConfig = new List<dvObjectProperty>

@@ -129,7 +129,7 @@ namespace cyravik.Services.SearchFunctions
                     }
                 }
 
-                var requiredRights = new AccessRights(AccessRight.BrowseObject);
+                var requiredRights = new AccessRights((int)cyravik.Contract.Common.AccessPermission.ShowObjectEntry);
                 var objTypeIds = StaticObjects.AutoMapperInstance.Map<IList<Objecttypes>, int[]>(objTs);
                 var securityRules = new List<RuleAccessRightElement>();
                 var deniedSecurityRules = new List<RuleAccessRightElement>();
@@ -294,7 +294,7 @@ namespace cyravik.Services.SearchFunctions
                 {
                     var subSearchCrit = Session.CreateCriteria<Objects>()
                         .Add(Restrictions.In("Objectid", batch.ToList()))
-                        .Add(Restrictions.Le("Deleteflag", (int)dvDeleted.Visible));
+                        .Add(Restrictions.Le("Deleteflag", (int)cyravik.Services.Common.dvDeleteFlag.TO_BE_ARCHIVED));
                     IList<Objects> subSearchResult = subSearchCrit.List<Objects>();
                     var subSearchResultObjects = StaticObjects.AutoMapperInstance.Map<IList<Objects>, IList<dtoObjectsBase>>(subSearchResult);
 
@@ -418,8 +418,8 @@ namespace cyravik.Services.SearchFunctions
         {
             if (string.IsNullOrEmpty(searchString)) return "*";
             var tmpQry = searchString.Replace(@"/", @"\/").Replace(":", @"\:");
-            tmpQry = tmpQry.Replace(" OR ", " || ", StringComparison.CurrentCultureIgnoreCase);
-            tmpQry = tmpQry.Replace(" NOT ", " !", StringComparison.CurrentCultureIgnoreCase);
+            tmpQry = System.Text.RegularExpressions.Regex.Replace(tmpQry, " OR ", " || ", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            tmpQry = System.Text.RegularExpressions.Regex.Replace(tmpQry, " NOT ", " !", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             tmpQry = tmpQry.Replace(" !*", "");
             return tmpQry;
         }

@@ -154,7 +154,7 @@ namespace cyravik.Services.Security
                     // for the constraints which have duplicate entries, we update the constrStatus to indicate that the
                     // duplicates are being removed
                     var identifiedRuleQuery = session.CreateQuery("UPDATE Constr SET Constrstatus=:dupRemovalStatus WHERE Constrid IN (:ruleList)");
-                    identifiedRuleQuery.SetInt32("dupRemovalStatus", (int)ConstraintStatus.AclDuplicateRemovalInProgress);
+                    identifiedRuleQuery.SetInt32("dupRemovalStatus", (int)cyravik.Contract.Common.dvConstraintStatus.AclDuplicateRemovalInProgress);
                     identifiedRuleQuery.SetParameterList("ruleList", rulesWithDuplicateAcls);
                     identifiedRuleQuery.ExecuteUpdate();
 
@@ -164,7 +164,7 @@ namespace cyravik.Services.Security
                     // constraints which are still showing flagged as in-progress but which are not present in the rule 
                     // list are no longer having duplicates (maybe they have been cleaned up already).
                     var resetPreviouslyFixedRulesQuery = session.CreateCriteria<Constr>()
-                        .Add(Restrictions.Eq("Constrstatus", (int)ConstraintStatus.AclDuplicateRemovalInProgress))
+                        .Add(Restrictions.Eq("Constrstatus", (int)cyravik.Contract.Common.dvConstraintStatus.AclDuplicateRemovalInProgress))
                         .Add(Restrictions.Not(Restrictions.In("Constrid", rulesWithDuplicateAcls.ToList())));
 
                     // Rules still flagged from an earlier run are added to the result even though

@@ -81,7 +81,7 @@ namespace cyravik.Services.Security
                     throw new AccessRuleException(this.ActiveUserSession.Userloginname, errMsg);
                 }
                 // A rule whose incoming status says a health check is running cannot be saved.
-                if (access.Constrstatus == (int)dDAL.Constr.ConstraintStatus.HealthCheckInProgress)
+                if (access.Constrstatus == (int)cyravik.Contract.Common.dvConstraintStatus.HealthCheckPending)
                 {
                     cyravik.Contract.Common.LocalizedServerMessage errMsg = LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetAccessRules", "SetAccessRules_AccessRuleException_NoUpdateDuringHealthCheck");
                     throw new AccessRuleException(this.ActiveUserSession.Userloginname, errMsg);
@@ -110,7 +110,7 @@ namespace cyravik.Services.Security
                     // update
                     persistentAccess = this.Session.Get<dDAL.Constr>(access.Constrid);
                     // Soft-deleted rules count as missing and cannot be revived by an update.
-                    if (persistentAccess == null || persistentAccess.Constrstatus == (int)dDAL.Constr.ConstraintStatus.MarkedAsDeleted)
+                    if (persistentAccess == null || persistentAccess.Constrstatus == (int)cyravik.Contract.Common.dvConstraintStatus.DeleteTriggered)
                     {
                         cyravik.Contract.Common.LocalizedServerMessage errMsg = LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetAccessRules", "SetAccessRules_AccessRuleException_ConstraintNotFound", access.Constrid);
                         throw new AccessRuleException(this.ActiveUserSession.Userloginname, errMsg);
@@ -151,7 +151,7 @@ namespace cyravik.Services.Security
                     persistentAccess.Systemreference = access.Systemreference;
 
                     // A successful update always marks the rule healthy.
-                    persistentAccess.Constrstatus = (int)dDAL.Constr.ConstraintStatus.Healthy;
+                    persistentAccess.Constrstatus = (int)cyravik.Contract.Common.dvConstraintStatus.Normal;
 
                     this.Session.Update(persistentAccess);
                     // Flushed at once because the session is cleared again for the next rule in
@@ -162,7 +162,7 @@ namespace cyravik.Services.Security
                 else
                 {
                     // New rules start healthy and get a fresh security token and creation stamp.
-                    access.Constrstatus = (int)dDAL.Constr.ConstraintStatus.Healthy;
+                    access.Constrstatus = (int)cyravik.Contract.Common.dvConstraintStatus.Normal;
                     access.Sectoken = Guid.NewGuid();
                     access.Datecreated = DateTime.Now;
                     access.Usercreated = this.ValidatedRequestContext.UserSession.User;
@@ -186,8 +186,8 @@ namespace cyravik.Services.Security
             {
                 Constr objToDelete = this.Session.Get<Constr>(constrId);
                 if (objToDelete == null
-                    || objToDelete.Constrstatus == (int)Constr.ConstraintStatus.MarkedAsDeleted
-                    || objToDelete.Constrstatus == (int)Constr.ConstraintStatus.DeletionInProgress)
+                    || objToDelete.Constrstatus == (int)cyravik.Contract.Common.dvConstraintStatus.DeleteTriggered
+                    || objToDelete.Constrstatus == (int)cyravik.Contract.Common.dvConstraintStatus.DeletePending)
                     continue;
                 // Foreign tenant or non-"R" rules throw rather than being skipped.
                 if (objToDelete.Systemreference != this.ValidatedRequestContext.SystemReferenceId)
@@ -216,7 +216,7 @@ namespace cyravik.Services.Security
                     throw new AccessRuleException(this.ActiveUserSession.Userloginname, errMsg);
                 }
 
-                objToDelete.Constrstatus = (int)dDAL.Constr.ConstraintStatus.MarkedAsDeleted;
+                objToDelete.Constrstatus = (int)cyravik.Contract.Common.dvConstraintStatus.DeleteTriggered;
                 this.Session.Update(objToDelete);
             }
         }
@@ -343,7 +343,7 @@ namespace cyravik.Services.Security
 
                     // The grantee must be a live user or user group in the caller's tenant.
                     Objects group = this.Session.Get<Objects>(ass.Group);
-                    if (group == null || (group.Objecttype != (int)Objects.ObjectType.USER && group.Objecttype != (int)Objects.ObjectType.USERGROUP) || group.Deleteflag > (int)Objects.DeleteFlag.NOTHING
+                    if (group == null || (group.Objecttype != (int)dvObjectType.User && group.Objecttype != (int)dvObjectType.Group) || group.Deleteflag > (int)dvDeleteFlag.NOTDELETED
                         || group.Systemreference != this.ValidatedRequestContext.SystemReferenceId)
                     {
                         cyravik.Contract.Common.LocalizedServerMessage errMsg = LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetAccessRuleAssignments", "SetAccessRuleAssignments_AccessRuleException_UserOrGroupNotFound",
@@ -404,7 +404,7 @@ namespace cyravik.Services.Security
                 if (hashQueryConverter.IsHashUserRule(persistentAss.Rule))
                 {
                     Constr rule = persistentAss.Rule;
-                    rule.Constrstatus = (int)dDAL.Constr.ConstraintStatus.Healthy;
+                    rule.Constrstatus = (int)cyravik.Contract.Common.dvConstraintStatus.Normal;
                     this.Session.Update(rule);
                 }
 
@@ -447,7 +447,7 @@ namespace cyravik.Services.Security
                 }
 
                 Objects group = this.Session.Get<Objects>(ass.Group);
-                if (group == null || (group.Objecttype != (int)Objects.ObjectType.USER && group.Objecttype != (int)Objects.ObjectType.USERGROUP) || group.Deleteflag > (int)Objects.DeleteFlag.NOTHING
+                if (group == null || (group.Objecttype != (int)dvObjectType.User && group.Objecttype != (int)dvObjectType.Group) || group.Deleteflag > (int)dvDeleteFlag.NOTDELETED
                     || group.Systemreference != this.ValidatedRequestContext.SystemReferenceId)
                 {
                     cyravik.Contract.Common.LocalizedServerMessage errMsg = LocalizedMessageHelper.GetMessage(ActiveUserSession, "DeleteAccessRuleAssignments", "DeleteAccessRuleAssignments_AccessRuleException_UserOrGroupNotFound",
@@ -464,7 +464,7 @@ namespace cyravik.Services.Security
                 if (hashQueryConverter.IsHashUserRule(persistentAss.Rule))
                 {
                     Constr rule = persistentAss.Rule;
-                    rule.Constrstatus = (int)dDAL.Constr.ConstraintStatus.Healthy;
+                    rule.Constrstatus = (int)cyravik.Contract.Common.dvConstraintStatus.Normal;
                     this.Session.Update(rule);
                 }
                 this.Session.Delete(persistentAss);

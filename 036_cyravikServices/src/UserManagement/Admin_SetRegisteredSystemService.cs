@@ -70,11 +70,11 @@ namespace cyravik.Services.UserManagement
                          {
                              // The operation is always logged as "INSERT", whether the call
                              // created the system or updated it.
-                             EventLogger.LogEvent(_session, operationResult.AdminGroup, 0, operationResult.MetadataAdminGroup, "INSERT", ActiveUserSession, dvEvent.ModifyMetadata);
+                             EventLogger.LogEvent(_session, operationResult.AdminGroup, 0, operationResult.MetadataAdminGroup, "INSERT", ActiveUserSession, dvEvent.EditObjectDetails);
                          }
                          if (!string.IsNullOrEmpty(operationResult.MetadataAdminUser))
                          {
-                             EventLogger.LogEvent(_session, operationResult.AdminUser, 0, operationResult.MetadataAdminUser, "INSERT", ActiveUserSession, dvEvent.ModifyMetadata);
+                             EventLogger.LogEvent(_session, operationResult.AdminUser, 0, operationResult.MetadataAdminUser, "INSERT", ActiveUserSession, dvEvent.EditObjectDetails);
                          }
                          // An upload id is created only on request, and only after the system has
                          // been saved, so the batch import always refers to a stored system.

@@ -284,13 +284,13 @@ namespace cyravik.Services.UserManagement
                     }
                     catch (Exception ex)
                     {
-                        this.log.Error("CorrectMailConfigurations: Error checking mail configuration", ex);
+                        this.aku.Error("CorrectMailConfigurations: Error checking mail configuration", ex);
                     }
                 }
             }
             catch (Exception ex)
             {
-                this.log.Error("CorrectMailConfigurations: Error checking mail configurations", ex);
+                this.aku.Error("CorrectMailConfigurations: Error checking mail configurations", ex);
             }
         }
 
@@ -517,7 +517,7 @@ namespace cyravik.Services.UserManagement
                     Name = request.AdministratorGroupName,
                     Parentobject = 0,
                     Systemreference = r.Systemreferenceid,
-                    Updateabspath = (int) dvAbspathStatus.NeedsUpdate,
+                    Updateabspath = (int)cyravik.Contract.Common.dvUpdateAbspathCommand.ObjectAbspathMaintenance,
                     Abspath = ".",
                     Createdusername = ActiveUserSession.Userloginname,
                     Usercreated = ActiveUserSession.User,
@@ -574,7 +574,7 @@ namespace cyravik.Services.UserManagement
                     Name = request.AdministratorUserName,
                     Parentobject = objAdminGroup.Objectid,
                     Systemreference = r.Systemreferenceid,
-                    Updateabspath = (int)dvAbspathStatus.NeedsUpdate,
+                    Updateabspath = (int)cyravik.Contract.Common.dvUpdateAbspathCommand.ObjectAbspathMaintenance,
                     Abspath = ".",
                     Createdusername = ActiveUserSession.Userloginname,
                     Usercreated = ActiveUserSession.User,
@@ -653,7 +653,7 @@ namespace cyravik.Services.UserManagement
                     Systemreference = r.Systemreferenceid,
                     Usercreated = 0,
                     Workflowmodelguid = new Guid("99B0C83A-7ADA-40F1-A789-3E7296F35E51"),
-                    Workflowmodeltype = (int)dvWorkflowmodeltype.Labeled,
+                    Workflowmodeltype = (int)cyravik.Contract.WorkflowModel.dvWorkflowModelType.SystemDefinedWorkflow,
                     Workflowmodelversion = 1,
                     Workflowdefinition = string.Empty
                 };
@@ -668,7 +668,7 @@ namespace cyravik.Services.UserManagement
                     Objecttype = (int)dvObjectType.Library,
                     Startbyrole = "*",
                     Workflowmodel = this.Session.Get<Data.Dal.Workflowmodel>(followupModel.Workflowmodelid),
-                    Registrationtype = (int)dvWorkflowmodelregistration.Startable,
+                    Registrationtype = (int)cyravik.Contract.Common.dvWorkflowRegistrationType.Start,
                 };
                 Session.Save(librarystartSignmodelreg);
 
@@ -685,7 +685,7 @@ namespace cyravik.Services.UserManagement
                     Systemreference = r.Systemreferenceid,
                     Usercreated = 0,
                     Workflowmodelguid = new Guid("9DD2DBC0-CCCF-472C-B39B-910B0E082C5F"),
-                    Workflowmodeltype = (int)dvWorkflowmodeltype.Labeled,
+                    Workflowmodeltype = (int)cyravik.Contract.WorkflowModel.dvWorkflowModelType.SystemDefinedWorkflow,
                     Workflowmodelversion = 1,
                     Workflowdefinition = string.Empty
                 };
@@ -697,7 +697,7 @@ namespace cyravik.Services.UserManagement
                     Objecttype = (int)dvObjectType.Library,
                     Startbyrole = "*",
                     Workflowmodel = this.Session.Get<Data.Dal.Workflowmodel>(informationModel.Workflowmodelid),
-                    Registrationtype = (int)dvWorkflowmodelregistration.Startable
+                    Registrationtype = (int)cyravik.Contract.Common.dvWorkflowRegistrationType.Start
                 };
                 Session.Save(librarystartInfomodelreg);
 
@@ -714,7 +714,7 @@ namespace cyravik.Services.UserManagement
                     Systemreference = r.Systemreferenceid,
                     Usercreated = 0,
                     Workflowmodelguid = new Guid("44E3AC8C-C252-42E9-985F-8291E55275D4"),
-                    Workflowmodeltype = (int)dvWorkflowmodeltype.Labeled,
+                    Workflowmodeltype = (int)cyravik.Contract.WorkflowModel.dvWorkflowModelType.SystemDefinedWorkflow,
                     Workflowmodelversion = 1,
                     Workflowdefinition = string.Empty
                 };
@@ -737,7 +737,7 @@ namespace cyravik.Services.UserManagement
                     Systemreference = r.Systemreferenceid,
                     Usercreated = 0,
                     Workflowmodelguid = new Guid("5B209E01-2119-4F01-80E5-95CD2D198441"),
-                    Workflowmodeltype = (int)dvWorkflowmodeltype.Labeled,
+                    Workflowmodeltype = (int)cyravik.Contract.WorkflowModel.dvWorkflowModelType.SystemDefinedWorkflow,
                     Workflowmodelversion = 1,
                     Workflowdefinition = string.Empty
                 };
@@ -782,7 +782,7 @@ namespace cyravik.Services.UserManagement
 
                 // The single condition objectid > 0 matches every stored object, so the rule
                 // covers the whole object type.
-                constraints.Constritems.Add(new Constritems() { Andor = 0, Constr = constraints, Field = (int)dvField.objectid, Operator = ">", Position = 0, Value = "0" });
+                constraints.Constritems.Add(new Constritems() { Andor = 0, Constr = constraints, Field = (int)cyravik.Contract.Common.dvStandardField.Object_ID, Operator = ">", Position = 0, Value = "0" });
 
                 Session.Save(constraints);
 

@@ -153,8 +153,8 @@ namespace cyravik.Services.UserManagement
                 .RegisteredSystemsList[userObject.Systemreference];
             // Logins are refused for both lock states; a LockedObjects system counts as locked
             // here as well.
-            if (systemObject.Systemstatus == (int)SystemState.Locked
-                || systemObject.Systemstatus == (int)SystemState.LockedObjects)
+            if (systemObject.Systemstatus == (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled
+                || systemObject.Systemstatus == (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated)
                 throw new ApplicationException("System is locked. Cannot proceed login procedure!");
 
             // Computed once and used both for the admin flags and as the cached
@@ -203,7 +203,7 @@ namespace cyravik.Services.UserManagement
                 IsWorkflowRolesAdmin=allUserAndGrouIds.Contains(systemObject.Workflowrolesadmingroup) ? 1 : 0,
                 IsRightsAdmin= allUserAndGrouIds.Contains(systemObject.Rightsadmingroup) ? 1 : 0, 
                 IsWorkflowMonitor= (Business.WorkflowConfiguration.GetAllowedWorkflowsDictionary(
-                    (int)dvWorkflowRegistrationType.Manual, 
+                    dvWorkflowRegistrationType.Monitor, 
                     userObject.Objectid,
                     allUserAndGrouIds).Count>0)? 1 : 0, 
                 IsConstraintsAdmin= allUserAndGrouIds.Contains(systemObject.Constraintsadmingroup) ? 1 : 0,
@@ -248,8 +248,8 @@ namespace cyravik.Services.UserManagement
             List<int> allGrouIds = GetAllGroupAndUserIdsForObject(userObject);
 
 
-            if (systemObject.Systemstatus == (int)SystemState.Locked
-                || systemObject.Systemstatus == (int)SystemState.LockedObjects)
+            if (systemObject.Systemstatus == (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled
+                || systemObject.Systemstatus == (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated)
                 throw new ApplicationException("System is locked. Cannot proceed session update procedure!");
 
             if (session.Sessiontype != ai.SessionType)
@@ -276,7 +276,7 @@ namespace cyravik.Services.UserManagement
             session.IsRightsAdmin = allGrouIds.Contains(systemObject.Rightsadmingroup) ? 1 : 0;
             session.IsWorkflowRolesAdmin = allGrouIds.Contains(systemObject.Workflowrolesadmingroup) ? 1 : 0;
             session.IsWorkflowMonitor = (Business.WorkflowConfiguration.GetAllowedWorkflowsDictionary(
-                (int)dvWorkflowRegistrationType.Manual,
+                dvWorkflowRegistrationType.Monitor,
                 userObject.Objectid,
                 allGrouIds).Count > 0) ? 1 : 0;
             session.Sessionstate = (int)cyravik.Contract.Common.dvSessionState.Connected;
@@ -530,7 +530,7 @@ namespace cyravik.Services.UserManagement
                         int amcId = session.AuthenticationModuleConfigurationId;
 
                         // Check for valid authenticationsModule
-                        if (!Business.AuthenticationModuleManagement.AllAuthenticationModuleConfigurations.Exists(amc => amc.Isactive == (int)dvAuthenticationModuleConfigurationActiveState.Active && amc.Configurationid == amcId))
+                        if (!Business.AuthenticationModuleManagement.AllAuthenticationModuleConfigurations.Exists(amc => amc.Isactive == (int)cyravik.Contract.Common.OptionalBoolean.True && amc.Configurationid == amcId))
                         {
                             // A session whose module configuration is missing or inactive is
                             // disconnected, and null is returned as if no session existed.
@@ -563,8 +563,8 @@ namespace cyravik.Services.UserManagement
                         Registeredsystems systemObject = Business.RegisteredSystemsManagement.RegisteredSystemsList[session.Systemreference];
                         // A system that was locked after login ends the session on the next cache
                         // miss.
-                        if (systemObject.Systemstatus == (int)SystemState.Locked
-                            || systemObject.Systemstatus == (int)SystemState.LockedObjects)
+                        if (systemObject.Systemstatus == (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled
+                            || systemObject.Systemstatus == (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated)
                         {
                             DisconnectSession(session.Sessionid);
                             return null;

@@ -492,7 +492,7 @@ namespace cyravik.Services.UserManagement
             else
             {
                 // Generate a new one!
-                var standardPasswordGenerator = new PasswordHelper.PasswordGenerator(minimumLengthPassword: 8,
+                var standardPasswordGenerator = new PasswordGenerator(minimumLengthPassword: 8,
                                                                                      maximumLengthPassword: 15,
                                                                                      minimumAlphabetCharacters: 1,
                                                                                      minimumCapitalLetters: 1,
@@ -577,7 +577,7 @@ namespace cyravik.Services.UserManagement
                 }
             }
 
-            EventLogger.LogEvent(Session, user, 0, null, "RESET_PASSWORD", ActiveUserSession, dvEvent.USERDATAMODIFICATION);
+            EventLogger.LogEvent(Session, user, 0, null, "RESET_PASSWORD", ActiveUserSession, dvEvent.ResetPassword);
         }
 
         /// <summary>

@@ -37,8 +37,8 @@ namespace cyravik.Services.UserManagement
             objUser = base.Session.CreateCriteria(typeof(cyravik.Data.Dal.Objects))
                 .Add(Restrictions.Eq("Name", userName).IgnoreCase())
                 .Add(Restrictions.Eq("Systemreference", systemReferenceId))
-                .Add(Restrictions.Le("Deleteflag", (int)dvDeleteType.IncludeRelationControlled))
-                .Add(Restrictions.Eq("Objecttype", (int)dvObjectType.Persons))
+                .Add(Restrictions.Le("Deleteflag", (int)dvDeleteFlag.TO_BE_ARCHIVED))
+                .Add(Restrictions.Eq("Objecttype", (int)dvObjectType.User))
                 .UniqueResult<Data.Dal.Objects>();
 
             return objUser;
@@ -50,8 +50,8 @@ namespace cyravik.Services.UserManagement
             objUser = base.Session.CreateCriteria(typeof(cyravik.Data.Dal.Objects))
                 .Add(Restrictions.Eq("Objectid", userId))
                 .Add(Restrictions.Eq("Systemreference", systemReferenceId))
-                .Add(Restrictions.Le("Deleteflag", (int)dvDeleteType.IncludeRelationControlled))
-                .Add(Restrictions.Eq("Objecttype", (int)dvObjectType.Persons))
+                .Add(Restrictions.Le("Deleteflag", (int)dvDeleteFlag.TO_BE_ARCHIVED))
+                .Add(Restrictions.Eq("Objecttype", (int)dvObjectType.User))
                 .UniqueResult<Data.Dal.Objects>();
 
             return objUser;
@@ -63,8 +63,8 @@ namespace cyravik.Services.UserManagement
             objGroup = base.Session.CreateCriteria(typeof(cyravik.Data.Dal.Objects))
                 .Add(Restrictions.Eq("Name", GroupName).IgnoreCase())
                 .Add(Restrictions.Eq("Systemreference", systemReferenceId))
-                .Add(Restrictions.Le("Deleteflag", (int)dvDeleteType.IncludeRelationControlled))
-                .Add(Restrictions.Eq("Objecttype", (int)dvObjectType.Groups))
+                .Add(Restrictions.Le("Deleteflag", (int)dvDeleteFlag.TO_BE_ARCHIVED))
+                .Add(Restrictions.Eq("Objecttype", (int)dvObjectType.Group))
                 .UniqueResult<Data.Dal.Objects>();
             return objGroup;
         }
@@ -75,8 +75,8 @@ namespace cyravik.Services.UserManagement
             objGroup = base.Session.CreateCriteria(typeof(cyravik.Data.Dal.Objects))
                 .Add(Restrictions.Eq("Objectid", groupId))
                 .Add(Restrictions.Eq("Systemreference", systemReferenceId))
-                .Add(Restrictions.Le("Deleteflag", (int)dvDeleteType.IncludeRelationControlled))
-                .Add(Restrictions.Eq("Objecttype", (int)dvObjectType.Groups))
+                .Add(Restrictions.Le("Deleteflag", (int)dvDeleteFlag.TO_BE_ARCHIVED))
+                .Add(Restrictions.Eq("Objecttype", (int)dvObjectType.Group))
                 .UniqueResult<Data.Dal.Objects>();
             return objGroup;
         }
@@ -135,7 +135,7 @@ namespace cyravik.Services.UserManagement
             {
                 if (aul.Groups == null || aul.Groups.Count < 1)
                 {
-                    this.logger.DebugFormat("Could not find any valid groups for user {0} in system {1}", aul.Username, amc.Systemreference);
+                    this.aku.DebugFormat("Could not find any valid groups for user {0} in system {1}", aul.Username, amc.Systemreference);
                     //If user found, but he could not be added to a group, then he is not allowed to login, so he can only visit the anonymous login page
                     return null;
                 }
@@ -168,12 +168,12 @@ namespace cyravik.Services.UserManagement
             var user = new Data.Dal.Objects()
             {
                 Name = aul.Username,
-                Objecttype = (int)dvObjectType.Persons,
+                Objecttype = (int)dvObjectType.User,
                 Datecreated = DateTime.Now,
                 Usercreated = (int)dvReservedObjectIds.ReservedSystemUser,
                 Createdusername = aul.Username,
  
-                Updateabspath = (int)dvUpdateAbsPath.NoUpdate,
+                Updateabspath = (int)cyravik.Contract.Common.dvUpdateAbspathCommand.None,
                 Parentobject = groupId,
  
                 Systemreference = amc.Systemreference,
@@ -189,7 +189,7 @@ namespace cyravik.Services.UserManagement
             user.ExBA.Add(objActivateUserTypeDef, new Extendedboolattributes() { Object = user, Objecttypedefinition = objActivateUserTypeDef, Value = true });
 
             //If user is created automatically then Login is allowed
-            var autItemObjectType = b.ObjectTypes.GetObjectType((int)dvObjectType.Persons);
+            var autItemObjectType = b.ObjectTypes.GetObjectType((int)dvObjectType.User);
             var configIdObjectTypeDef = b.ObjecttypeDefinition.GetObjectTypeDefinitionByName(autItemObjectType, "AuthenticationConfigurationId", true);
 
             user.ExNA = new Dictionary<Objecttypedefinition, Extendednumericattributes>();
@@ -217,7 +217,7 @@ namespace cyravik.Services.UserManagement
             };
 
             // Insert Entry in Eventlog
-            EventLogger.LogEvent(Session, user, 0, metaDataDump, amc.Authenticationmodulename, session, dvEvent.CreateNewUser);
+            EventLogger.LogEvent(Session, user, 0, metaDataDump, amc.Authenticationmodulename, session, dvEvent.CreateNewObject);
 
             return user;
         }
@@ -230,7 +230,7 @@ namespace cyravik.Services.UserManagement
             var groupCrit = Session.CreateCriteria<Data.Dal.Objects>();
 
             groupCrit.Add(Restrictions.In("Objectid", linkIds))
-                    .Add(Restrictions.Eq("Objecttype", (int)dvObjectType.Groups))
+                    .Add(Restrictions.Eq("Objecttype", (int)dvObjectType.Group))
             ;
 
             var existingLinks = groupCrit.List<Data.Dal.Objects>();
@@ -359,7 +359,7 @@ namespace cyravik.Services.UserManagement
             if (regMan.RegisteredSystemsList.ContainsKey(amc.Systemreference))
             {
                 Data.Dal.Registeredsystems regSys = regMan.RegisteredSystemsList[amc.Systemreference];
-                if (regSys.Systemstatus == (int)dvSystemStatus.Offline || regSys.Systemstatus == (int)dvSystemStatus.Maintenance)
+                if (regSys.Systemstatus == (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled || regSys.Systemstatus == (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated)
                 {
                     LocalizedServerMessage lsm = LocalizedMessageHelper.GetMessage(new Data.Dal.Usersessions(){UiCulture = ai.UiCulture}, "UserLogin", "UserLogin_InvalidSystemReferenceException_SystemLocked");
                     throw new InvalidSystemReferenceException(aul.Username, lsm);
@@ -407,7 +407,7 @@ namespace cyravik.Services.UserManagement
             {
                 if (objUser == null && aul != null)
                 {
-                    this.logger.DebugFormat("Create virtual user {0} in system {1}", aul.Username, amc.Systemreference);
+                    this.aku.DebugFormat("Create virtual user {0} in system {1}", aul.Username, amc.Systemreference);
                     objUser = this.CreateVirtualUser(b, amc, aul);
                 }
                 //if the user did not exists than it has been automatically created
@@ -417,8 +417,8 @@ namespace cyravik.Services.UserManagement
                     // Set full access rights for rights availability check
                     objUser.AccessRight = (int)AccessRights.CreateFullAccessRights().AccessRight;
 
-                    IList<dvObjectProperty> useProperties = b.Browsing.GetObjectPropertyList(objUser);
-                    b.Browsing.MergePropertyList(useProperties, aul.UserProperties);
+                    IList<dvObjectProperty> useProperties = b.Browsing.GetObjectPropertyList(objUser, cyravik.Contract.Operations.Browsing.GetObjectProperties.RequestPurpose.ModifyExisting);
+                    b.Browsing.MergePropertyList(useProperties, aul.UserProperties, null, false);
 
                     // The object rebuilt from the merged properties replaces objUser and is the
                     // one saved.
@@ -438,7 +438,7 @@ namespace cyravik.Services.UserManagement
                 // is judged only by their own allow-login flag here.
                 if (IsLoginAllowed(objUser, objGroup) == false)
                 {
-                    this.logger.DebugFormat("Login for user {0} is not allowed by allowlogin-property in system {1}", aul.Username, amc.Systemreference);
+                    this.aku.DebugFormat("Login for user {0} is not allowed by allowlogin-property in system {1}", aul.Username, amc.Systemreference);
                     LocalizedServerMessage lsm = LocalizedMessageHelper.GetMessage(new Data.Dal.Usersessions(){UiCulture = ai.UiCulture}, "UserLogin", "UserLogin_InvalidUserLoginException_LoginDenied", new object[] { objUser.Name });
                     throw new InvalidUserLoginException(aul.Username, lsm);
                 }
@@ -450,19 +450,19 @@ namespace cyravik.Services.UserManagement
                 // login error. The details are only logged.
                 try
                 {                    
-                    autItemObjectType = b.ObjectTypes.GetObjectType((int)dvObjectType.Persons);
+                    autItemObjectType = b.ObjectTypes.GetObjectType((int)dvObjectType.User);
                     configIdObjectTypeDef = b.ObjecttypeDefinition.GetObjectTypeDefinitionByName(autItemObjectType, "AuthenticationConfigurationId", true);
                 }
                 catch (Exception ex)
                 {
-                    this.logger.Warn("Error while checking AuthenticationConfigurationAssignment. Further Details:", ex);
+                    this.aku.Warn("Error while checking AuthenticationConfigurationAssignment. Further Details:", ex);
                     LocalizedServerMessage lsm = LocalizedMessageHelper.GetMessage(new Data.Dal.Usersessions(){UiCulture = ai.UiCulture}, "UserLogin", "UserLogin_InvalidUserLoginException");
                     throw new InvalidUserLoginException(aul.Username, lsm);
                 }
 
                 if (objUser.ExNA == null || !objUser.ExNA.ContainsKey(configIdObjectTypeDef))
                 {
-                    this.logger.WarnFormat("No AuthenticationConfigurationId-Field was specified for user {0}", aul.Username);
+                    this.aku.WarnFormat("No AuthenticationConfigurationId-Field was specified for user {0}", aul.Username);
                     LocalizedServerMessage lsm = LocalizedMessageHelper.GetMessage(new Data.Dal.Usersessions(){UiCulture = ai.UiCulture}, "UserLogin", "UserLogin_InvalidUserLoginException");
                     throw new InvalidUserLoginException(aul.Username, lsm);
                 }
@@ -471,7 +471,7 @@ namespace cyravik.Services.UserManagement
                 // them when they were created.
                 if (amc.Configurationid != (int)objUser.ExNA[configIdObjectTypeDef].Value)
                 {
-                    this.logger.WarnFormat("Authentication configuration assignment and login is invalid for user {0}", aul.Username);
+                    this.aku.WarnFormat("Authentication configuration assignment and login is invalid for user {0}", aul.Username);
                     LocalizedServerMessage lsm = LocalizedMessageHelper.GetMessage(new Data.Dal.Usersessions(){UiCulture = ai.UiCulture}, "UserLogin", "UserLogin_InvalidUserLoginException");
                     throw new InvalidUserLoginException(aul.Username, lsm);
                 }
@@ -490,14 +490,14 @@ namespace cyravik.Services.UserManagement
                             objGroup = primaryGroup;
                         else
                         {
-                            this.logger.DebugFormat("Could not find linked AD-Group for user {0} in system {1}", aul.Username, amc.Systemreference);
+                            this.aku.DebugFormat("Could not find linked AD-Group for user {0} in system {1}", aul.Username, amc.Systemreference);
                             LocalizedServerMessage lsm = LocalizedMessageHelper.GetMessage(new Data.Dal.Usersessions(){UiCulture = ai.UiCulture}, "UserLogin", "UserLogin_InvalidUserLoginException_LoginDenied", new object[] { objUser.Name });
                             throw new InvalidUserLoginException(aul.Username, lsm);
                         }
                     }
                     else
                     {
-                        this.logger.DebugFormat("Found user {0} in hierarchy in system {1} but he is not in a primary group", aul.Username, amc.Systemreference);
+                        this.aku.DebugFormat("Found user {0} in hierarchy in system {1} but he is not in a primary group", aul.Username, amc.Systemreference);
                         LocalizedServerMessage lsm = LocalizedMessageHelper.GetMessage(new Data.Dal.Usersessions(){UiCulture = ai.UiCulture}, "UserLogin", "UserLogin_InvalidUserLoginException_LoginDenied", new object[] { objUser.Name });
                         throw new InvalidUserLoginException(aul.Username, lsm);
                     }
@@ -520,7 +520,7 @@ namespace cyravik.Services.UserManagement
             else
             {
                 //User with such name could not be found within the authorized system hierarchy 
-                this.logger.DebugFormat("Could not find user {0} in system {1}", aul.Username, amc.Systemreference);
+                this.aku.DebugFormat("Could not find user {0} in system {1}", aul.Username, amc.Systemreference);
                 LocalizedServerMessage lsm = LocalizedMessageHelper.GetMessage(new Data.Dal.Usersessions(){UiCulture = ai.UiCulture}, "UserLogin", "UserLogin_InvalidUserLoginException");
                 throw new InvalidUserLoginException(aul.Username, lsm);
             }
@@ -567,7 +567,7 @@ namespace cyravik.Services.UserManagement
                 var groupCrit = Session.CreateCriteria<Data.Dal.Objects>();
 
                 groupCrit.Add(Restrictions.In("Objectid", allLinkIds))
-                        .Add(Restrictions.Eq("Objecttype", (int)dvObjectType.Groups))
+                        .Add(Restrictions.Eq("Objecttype", (int)dvObjectType.Group))
                 ;
 
                 //get list of all groups with a relation to this user

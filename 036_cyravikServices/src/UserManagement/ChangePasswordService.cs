@@ -152,7 +152,7 @@ namespace cyravik.Services.UserManagement
 
                 var addDownloadDocumentToken = !string.IsNullOrEmpty(request.DownloadDocumentIdentifier);
 
-                var downloadDocumentType = Contract.Dto.dvExternalUserRelation.None;
+                var downloadDocumentType = dvExternalUserRelation.None;
 
                 Objects downloadDocument = null;
 
@@ -254,7 +254,7 @@ namespace cyravik.Services.UserManagement
 
                 // A download token is only given when the login found a relation to the document;
                 // an empty token is handled as a failed login.
-                if (downloadDocumentType != Contract.Dto.dvExternalUserRelation.None &&
+                if (downloadDocumentType != dvExternalUserRelation.None &&
                     addDownloadDocumentToken)
                 {
                     var downloadTokenTemp = _business.Downloads.GetDownloadDocumentToken(downloadDocument,

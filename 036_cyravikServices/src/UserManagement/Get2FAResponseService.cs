@@ -23,7 +23,7 @@ namespace cyravik.Services.UserManagement
 
             UnitOfWorkHelpers.Run(UnitOfWork, (_session) =>
             {
-                var business = new BusinessTwoFactorAuthentication(_session, logger: null);
+                var business = new BusinessTwoFactorAuthentication(_session, activeUserSession: null);
 
                 response = business.GetValidatedResponse(request.TwoFactorToken, request.RequestToken);
 

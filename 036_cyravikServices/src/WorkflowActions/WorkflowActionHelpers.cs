@@ -249,7 +249,7 @@ namespace cyravik.Services.WorkflowActions
 				Objects o = r.Object;
 				// Grants create-subitem, delete and read rights to each loaded object, so the
 				// property list below can be built.
-				o.AccessRight = (int)AccessRights.CreateSubItem | (int)AccessRights.DeleteItem | (int)AccessRights.ReadItem;
+				o.AccessRight = (int)cyravik.Contract.Common.AccessPermission.CreateNewObject | (int)cyravik.Contract.Common.AccessPermission.DeleteObject | (int)cyravik.Contract.Common.AccessPermission.ShowObjectDetails;
 				// Skips objects from another system reference and objects that have a hidden date
 				// set. Such rows never enter the list and are never deleted by finalization.
 				if (o.Systemreference == _dtoW.Systemreference && o.Hiddenflagsetdate.HasValue == false)

@@ -201,11 +201,11 @@ namespace cyravik.Services.WorkflowActions
                         // The escape mode is either the action's default from the constructor or
                         // the one swapped in temporarily by the second ReplaceStringValues
                         // overload.
-                        if (_fieldReplacementEscapeConfiguration == FieldReplacementEscapeConfiguration.EscapeXml)
+                        if (_fieldReplacementEscapeConfiguration == FieldReplacementEscapeConfiguration.XmlAttributeEscape)
                         {
                             return SecurityElement.Escape(strRetVal);
                         }
-                        else if(_fieldReplacementEscapeConfiguration == FieldReplacementEscapeConfiguration.EscapeJsonString)
+                        else if(_fieldReplacementEscapeConfiguration == FieldReplacementEscapeConfiguration.JsonEscape)
                         {
                             return System.Web.HttpUtility.JavaScriptStringEncode(strRetVal, false);
                         }
@@ -751,7 +751,7 @@ namespace cyravik.Services.WorkflowActions
                             IQuery query = _session.CreateQuery("UPDATE Versions v SET "
                                     + "v.Versionstatus=:oldApproved WHERE v.Object=:obj AND "
                                     + "v.Versionstatus=:approved");
-                            query.SetInt32("oldApproved", (int)dvVersionStatus.BLOCKED).SetInt32("obj", objectId).SetInt32("approved", (int)dvVersionStatus.Approved);
+                            query.SetInt32("oldApproved", (int)dvVersionStatus.PreviouslyApproved).SetInt32("obj", objectId).SetInt32("approved", (int)dvVersionStatus.Approved);
                             query.ExecuteUpdate();
 
 
@@ -779,7 +779,7 @@ namespace cyravik.Services.WorkflowActions
                                             this._workflowDummyUserSession, dvEvent.Approved);
                             break;
                         }
-                    case dvVersionStatus.BLOCKED:
+                    case dvVersionStatus.PreviouslyApproved:
                         {
                             // Revoking approval makes the first APPROVED version BLOCKED, then
                             // restores the next BLOCKED version after it in list order to
@@ -802,12 +802,12 @@ namespace cyravik.Services.WorkflowActions
                             {
                                 if (!approvedVersionExists && version.Versionstatus == (int)dvVersionStatus.Approved)
                                 {
-                                    version.Versionstatus = (int)dvVersionStatus.BLOCKED;
+                                    version.Versionstatus = (int)dvVersionStatus.PreviouslyApproved;
                                     _session.Update(version);
                                     approvedVersionExists = true;
                                 }
                                 else if (approvedVersionExists && !blockedVersionExists
-                                    && version.Versionstatus == (int)dvVersionStatus.BLOCKED)
+                                    && version.Versionstatus == (int)dvVersionStatus.PreviouslyApproved)
                                 {
                                     version.Versionstatus = (int)dvVersionStatus.Approved;
                                     _session.Update(version);
@@ -849,7 +849,7 @@ namespace cyravik.Services.WorkflowActions
                             IQuery query = _session.CreateQuery("UPDATE Versions v SET "
                                 + "v.Versionstatus=:oldApproved WHERE v.Object=:obj AND "
                                 + "v.Versionstatus=:approved");
-                            query.SetInt32("oldApproved", (int)dvVersionStatus.BLOCKED).SetInt32("obj", objectId).SetInt32("approved", (int)dvVersionStatus.Approved);
+                            query.SetInt32("oldApproved", (int)dvVersionStatus.PreviouslyApproved).SetInt32("obj", objectId).SetInt32("approved", (int)dvVersionStatus.Approved);
                             query.ExecuteUpdate();
                             Objects obj = _session.Get<Objects>(objectId);
                             obj.Approvedversion = null;
@@ -911,7 +911,7 @@ namespace cyravik.Services.WorkflowActions
                     ServerEventsManager.Instance.QueueMessage(new cyravik.Contract.ServerEvents.UserMessage()
                     {
                         ReceiverId = receiverid,
-                        MsgScope = cyravik.Contract.ServerEvents.UserMessageScope.USER,
+                        MsgScope = cyravik.Contract.ServerEvents.UserMessageScope.User,
                         MsgType = cyravik.Contract.ServerEvents.UserMessageType.BEEP
                     });
                 }
@@ -1122,7 +1122,7 @@ namespace cyravik.Services.WorkflowActions
                         Batchimportguid = Guid.NewGuid(),
                         Name = batchImportName,
                         Datecreated = DateTime.Now,
-                        Status = (int)dvBatchImportProcessState.IMP_STATUS_PENDING,
+                        Status = (int)dvBatchImportStatusEnum.CREATED,
                         Owner = importUser,
                         Ownername = importUser.Username,
                         Server = string.Empty,
@@ -1174,7 +1174,7 @@ namespace cyravik.Services.WorkflowActions
                                 BatchImportWorker startImport;
                                 if(batchImport != null && batchImportSession != null)
                                 {
-                                    batchImport.Status = (int)dvBatchImportProcessState.IMP_STATUS_QUEUED;
+                                    batchImport.Status = (int)dvBatchImportStatusEnum.IMPORT_RUNNING;
                                     _session.Update(batchImport);
                                     startImport = new BatchImportWorker(this._workflowDummyUserSession, dontUsePi, batchImportSession);
                                 }
@@ -1217,7 +1217,7 @@ namespace cyravik.Services.WorkflowActions
 
                                 if (processingResult.ErrorCount > 0)
                                 {
-                                    batchImport.Status = (int)dvBatchImportProcessState.IMP_STATUS_ERROR;
+                                    batchImport.Status = (int)dvBatchImportStatusEnum.IMPORT_ERROR;
                                     batchImportSession.Percentfinished = 0;
                                     processedTxt = String.Format("with {0} errors", processingResult.ErrorCount);
                                 }
@@ -1225,12 +1225,12 @@ namespace cyravik.Services.WorkflowActions
                                 {
                                     if (processingResult.WarnCount > 0)
                                     {
-                                        batchImport.Status = (int)dvBatchImportProcessState.IMP_STATUS_WARN;
+                                        batchImport.Status = (int)dvBatchImportStatusEnum.IMPORT_WARNING;
                                         processedTxt = String.Format("with {0} warnings", processingResult.WarnCount);
                                     }
                                     else
                                     {
-                                        batchImport.Status = (int)dvBatchImportProcessState.IMP_STATUS_FINISHED;
+                                        batchImport.Status = (int)dvBatchImportStatusEnum.FINISHED;
                                         processedTxt = "successfully";
                                     }
                                     batchImportSession.Percentfinished = 100;
@@ -1238,7 +1238,7 @@ namespace cyravik.Services.WorkflowActions
                             }
                             else
                             {
-                                batchImport.Status = (int)dvBatchImportProcessState.IMP_STATUS_SUCCESSFULLY;
+                                batchImport.Status = (int)dvBatchImportStatusEnum.IMPORT_SUCCESSFUL;
                             }
                             batchImportEventLogger.Info("WORKFLOW", String.Format("{0} {1}", statusTxt, processedTxt), 0,null);
 

@@ -370,7 +370,7 @@ namespace cyravik.Services.WorkflowConfiguration
                                 // fails validation.
                                 switch (taskAction.TaskState)
                                 {
-                                    case dvTaskState.Completed:
+                                    case dvTaskState.Post:
                                     case dvTaskState.Retry:
                                     case dvTaskState.Running:
                                     case dvTaskState.Deleted:
@@ -851,7 +851,7 @@ namespace cyravik.Services.WorkflowConfiguration
             }
 
             var user = this.Session.Get<Data.Dal.Objects>(userObjectId);
-            var objTypeTypeUser = this.Business.ObjectTypes.GetObjectType((int)SystemObjectTypes.Users);
+            var objTypeTypeUser = this.Business.ObjectTypes.GetObjectType((int)dvObjectType.User);
 
             var wfRolesDef = (Data.Dal.Objecttypedefinition)null;
             // "*" is always in the role list, so role registrations with "*" apply to every user.
@@ -1027,7 +1027,7 @@ namespace cyravik.Services.WorkflowConfiguration
         {
             var result = new List<string>();
 
-            var objTypeTypeUser = this.Business.ObjectTypes.GetObjectType((int)SystemObjectTypes.Users);
+            var objTypeTypeUser = this.Business.ObjectTypes.GetObjectType((int)dvObjectType.User);
             var wfRolesDef = (Data.Dal.Objecttypedefinition)null;
 
             try
@@ -1117,7 +1117,7 @@ namespace cyravik.Services.WorkflowConfiguration
         {
             var result = new List<WorkflowRoleAssignment>();
 
-            var objTypeTypeUser = this.Business.ObjectTypes.GetObjectType((int)SystemObjectTypes.Users);
+            var objTypeTypeUser = this.Business.ObjectTypes.GetObjectType((int)dvObjectType.User);
             var wfRolesDef = (Data.Dal.Objecttypedefinition)null;
 
             try
@@ -1134,7 +1134,7 @@ namespace cyravik.Services.WorkflowConfiguration
                                     .CreateAlias("o.ExSA", "extS", NHibernate.SqlCommand.JoinType.InnerJoin, Restrictions.Eq("extS.Objecttypedefinition", wfRolesDef))
                                     .Add(Restrictions.Eq(nameof(Data.Dal.Objects.Systemreference), systemReference))
                                     .Add(Restrictions.Le(nameof(Data.Dal.Objects.Deleteflag), 2)) // only the standard and deactivated users
-                                    .Add(Restrictions.Eq(nameof(Data.Dal.Objects.Objecttype), (int)SystemObjectTypes.Users))
+                                    .Add(Restrictions.Eq(nameof(Data.Dal.Objects.Objecttype), (int)dvObjectType.User))
                                     .SetCacheMode(NHibernate.CacheMode.Get) // to access the L2 or LRU cache !!
                                     .SetCacheable(true); ;
 
@@ -1177,7 +1177,7 @@ namespace cyravik.Services.WorkflowConfiguration
             var removedRoles = new System.Collections.Generic.List<string>();
             var addedRoles = new System.Collections.Generic.List<string>();
 
-            var objTypeTypeUser = this.Business.ObjectTypes.GetObjectType((int)SystemObjectTypes.Users);
+            var objTypeTypeUser = this.Business.ObjectTypes.GetObjectType((int)dvObjectType.User);
             var wfRolesDef = (Data.Dal.Objecttypedefinition)null;
 
             try
@@ -1263,7 +1263,7 @@ namespace cyravik.Services.WorkflowConfiguration
                            null,
                            string.Join(",", removedRoles),
                            this.ActiveUserSession,
-                           dvEvent.ModifyWorkflowRolesExplicit);
+                           dvEvent.RemoveWorkflowRole);
                 }
 
                 if (addedRoles.Count > 0)
@@ -1275,7 +1275,7 @@ namespace cyravik.Services.WorkflowConfiguration
                            null,
                            string.Join(",", addedRoles),
                            this.ActiveUserSession,
-                           dvEvent.AddWorkflowRolesExplicit);
+                           dvEvent.SetWorkflowRole);
                 }
             }
 

@@ -3,7 +3,6 @@ namespace Mivoza.Pdf.Annotations
   using System;
 
   using Mivoza.Pdf;
-  using Mivoza.Pdf.Basic;
   using Mivoza.Pdf.Core;
   using Mivoza.Pdf.Core.Cos;
   using Mivoza.Pdf.Graphics;

@@ -4,7 +4,6 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.NetStandard;
-using Mivoza.Pdf.Structure;
 
 namespace Mivoza.Pdf.Annotations
 {

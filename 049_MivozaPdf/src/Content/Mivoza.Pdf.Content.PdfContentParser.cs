@@ -701,7 +701,7 @@ namespace Mivoza.Pdf.Content
 			else if(colorSpaceID.Value == "/Pattern")
 			{
 				gs.StrokePatternColorID = "/Pattern";
-				gs.StrokeColorSpace = new Mivoza.Pdf.Graphics.PdfPatternColorSpace(null);
+				gs.StrokeColorSpace = new Mivoza.Pdf.Graphics.PdfPatternColorSpace((Mivoza.Pdf.Graphics.PdfPattern)null);
 				gs.StrokeColorSpace.FreePlugin = colorSpaceID.Value;
 			}
 		}
@@ -784,7 +784,7 @@ namespace Mivoza.Pdf.Content
 			else if(colorSpaceID.Value == "/Pattern")
 			{
 				gs.FillPatternColorID = "/Pattern";
-				gs.FillColorSpace = new Mivoza.Pdf.Graphics.PdfPatternColorSpace(null);
+				gs.FillColorSpace = new Mivoza.Pdf.Graphics.PdfPatternColorSpace((Mivoza.Pdf.Graphics.PdfPattern)null);
 				gs.FillColorSpace.FreePlugin = colorSpaceID.Value;
 			}
 		}

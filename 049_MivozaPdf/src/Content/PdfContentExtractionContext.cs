@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Content
     /// </summary>
     public class PdfContentExtractionContext
     {
-        private CommandStream textExtractionFilter;
+        private TextExtractionContext textExtractionFilter;
         private XmlFileOptions renderOptions;
 
         /// <summary>
@@ -17,11 +17,11 @@ namespace Mivoza.Pdf.Content
         {
             // The filter and render options start with no owner; the public options are read and
             // written through the filter.
-            this.textExtractionFilter = new CommandStream(null);
+            this.textExtractionFilter = new TextExtractionContext(null);
             this.renderOptions = new XmlFileOptions(null);
         }
 
-        internal CommandStream BatchBuildMenu
+        internal TextExtractionContext BatchBuildMenu
         {
             get { return this.textExtractionFilter; }
         }
@@ -32,9 +32,9 @@ namespace Mivoza.Pdf.Content
         public PdfTextExtractionOptions TextExtractionOptions
         {
             // Stored in the filter object, so a change here is applied when extraction runs.
-            get { return this.textExtractionFilter.PublishDevice; }
+            get { return this.textExtractionFilter.Options; }
 
-            set { this.textExtractionFilter.PublishDevice = value; }
+            set { this.textExtractionFilter.Options = value; }
         }
 
         internal XmlFileOptions ConnectRegistry

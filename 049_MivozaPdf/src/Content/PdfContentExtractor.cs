@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.Content
                 throw new ArgumentNullException("context");
             }
 
-            return ExtractTextFragments<DockingPaneSite>(context);
+            return ExtractTextFragments<TextContentParser>(context);
         }
 
         private PdfTextFragmentCollection ExtractTextFragments<T>(PdfContentExtractionContext context) where T : new()
@@ -397,15 +397,15 @@ namespace Mivoza.Pdf.Content
             {
                 // Extraction bounds are converted against this page before parsing, so the parser
                 // can compare glyphs with them.
-                if (context.BatchBuildMenu.PublishDevice != null && context.BatchBuildMenu.PublishDevice.VisualExtractionBounds != null)
+                if (context.BatchBuildMenu.Options != null && context.BatchBuildMenu.Options.VisualExtractionBounds != null)
                 {
-                    context.BatchBuildMenu.PublishDevice.ConnectRegistry = GroupFactory.ConnectRegistry(context.BatchBuildMenu.PublishDevice.VisualExtractionBounds, this.page);
+                    context.BatchBuildMenu.Options.ConnectRegistry = GroupFactory.ConnectRegistry(context.BatchBuildMenu.Options.VisualExtractionBounds, this.page);
                 }
 
                 T parser = new T();
 
-                context.BatchBuildMenu.RemoveConfig = this.page.ContentStreamContainer;
-                context.BatchBuildMenu.FreePlugin = this.encodings;
+                context.BatchBuildMenu.Resources = this.page.ContentStreamContainer;
+                context.BatchBuildMenu.Encodings = this.encodings;
 
                 ((PdfContentParser)((object)parser)).Context = context.BatchBuildMenu;
 
@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.Content
 
                 // With extraction bounds set, fragments with no glyphs left inside the bounds are
                 // dropped. The loop runs backwards so removal is index-safe.
-                if (context.BatchBuildMenu.PublishDevice != null && context.BatchBuildMenu.PublishDevice.VisualExtractionBounds != null)
+                if (context.BatchBuildMenu.Options != null && context.BatchBuildMenu.Options.VisualExtractionBounds != null)
                 {
                     for (int i = ((BookmarkSet)((object)parser)).ExtractSymbol.Count - 1; i >= 0; --i)
                     {

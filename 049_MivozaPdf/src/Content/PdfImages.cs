@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Content
 
         if (_imageFormat == PdfVisualImageFormat.Jpeg || _imageFormat == PdfVisualImageFormat.Jpeg2000)
         {
-          imageStream = PdfImageDecoder.ToggleToolbox(_baseObject).ImageStream;
+          imageStream = PdfImageDecoder.Decode(_baseObject).ImageStream;
         }
 
         switch (imageSaveFormat)
@@ -506,7 +506,7 @@ namespace Mivoza.Pdf.Content
             if (_colorSpace.Type == PdfColorSpaceType.Indexed)
             {
               (_colorSpace as PdfIndexedColorSpace).Init();
-              encoder.NavigateMemory = (_colorSpace as PdfIndexedColorSpace).RgbColorTable;
+              encoder.Palette = (_colorSpace as PdfIndexedColorSpace).RgbColorTable;
             }
           }
 

@@ -113,21 +113,21 @@ namespace Mivoza.Pdf.Content
 					PdfContentStreamContainer container = _Owner;
 					// Walks up to the root container, which is expected to be a page; the as-cast
 					// result is used without a null check.
-					while (container.Parent != null)
+					while (container.JoinPackage != null)
 					{
-						container = container.Parent;
+						container = container.JoinPackage;
 					}
 
 					PdfPage page = container as PdfPage;
 					PdfStructureTree structureTree = page.Document.StructureTree;
 					if (structureTree != null)
 					{
-						int structParents = _Owner.StructParents;
-						var parentTree = structureTree.ParentTree;
+						int structParents = _Owner.SaveDialog;
+						var parentTree = structureTree.AllocateCommand;
 						// -1 in StructParents means the owner has no parent tree entry.
 						if (parentTree != null && structParents != -1)
 						{
-							PdfCosObject parentTreeEntry = parentTree.GetValue(structParents);
+							PdfCosObject parentTreeEntry = parentTree.UpdateActivator(structParents);
 							PdfCosDictionary markedContentDictionary = parentTreeEntry as PdfCosDictionary;
 							PdfCosArray markedContentArray = parentTreeEntry as PdfCosArray;
 							// An array entry is indexed by this object's key, and an out-of-range
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Content
 
 							if (markedContentDictionary != null)
 							{
-								page.Document.StructureElements.TryGetValue(markedContentDictionary, out _StructureElement);
+								page.Document.UnregisterActivity.TryGetValue(markedContentDictionary, out _StructureElement);
 							}
 						}
 					}

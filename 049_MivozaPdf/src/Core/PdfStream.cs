@@ -11,7 +11,14 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Returns the next byte without moving the position, or -1 at the end.
         /// </summary>
-        public abstract int Peek();
+        public virtual int Peek()
+        {
+            // The next byte without moving on; -1 at the end.
+            long position = Position;
+            int value = ReadByte();
+            Position = position;
+            return value;
+        }
 
         /// <summary>
         /// Writes the whole content of this stream to another stream; the position is kept.

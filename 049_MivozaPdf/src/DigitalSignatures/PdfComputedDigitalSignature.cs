@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.DigitalSignatures
                             {
                                 if (serialNumber.Equals(certificateSerialNumber))
                                 {
-                                    signingCertificate = new X509Certificate2(certificate.AllocateCommand());
+                                    signingCertificate = new X509Certificate2(certificate.ComputeDer());
                                     break;
                                 }
                             }

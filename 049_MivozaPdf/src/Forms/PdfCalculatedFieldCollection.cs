@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Forms
 
 				base.InsertItem(index, newItem);
 
-				coArray.Insert(index, newItem.IndirectReference);
+				coArray.Insert(index, newItem.CosDictionary);
 			}
 		}
 
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Forms
 				parentForm.CosDictionary[PdfNames.CO] = coArray;
 			}
 
-			coArray[index] = newItem.IndirectReference;
+			coArray[index] = newItem.CosDictionary;
 
 		}
 

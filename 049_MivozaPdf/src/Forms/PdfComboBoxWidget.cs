@@ -6,7 +6,6 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.Text;
-using Mivoza.Pdf.Text;
 using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Forms

@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using Mivoza.Pdf.Annotations;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.IO;
 
 namespace Mivoza.Pdf.Forms
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Mivoza.Pdf.Annotations;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.Fonts;
 using Mivoza.Pdf.NetStandard;
 using Mivoza.Pdf.Graphics;
 

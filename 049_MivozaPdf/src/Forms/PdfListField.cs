@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Mivoza.Pdf.Core;
-using Mivoza.Pdf.Exceptions;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.NetStandard;
 

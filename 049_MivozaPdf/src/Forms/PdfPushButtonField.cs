@@ -3,7 +3,6 @@ using System;
 using Mivoza.Pdf.Annotations;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.Fonts;
 using Mivoza.Pdf.NetStandard;
 using Mivoza.Pdf.Graphics;
 

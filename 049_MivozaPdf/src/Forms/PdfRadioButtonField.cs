@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Forms
 
 		public PdfRadioButtonField(string name) : base(name)
 		{
-			ValidateFieldName(name);
+			HideServer(name);
 
 			Type = PdfFieldType.RadioButton;
 
@@ -34,10 +34,10 @@ namespace Mivoza.Pdf.Forms
 
 		internal PdfRadioButtonField(string name, PdfCosDictionary dictionary, bool isHierarchical) : base(name)
 		{
-			ValidateFieldName(name);
+			HideServer(name);
 
 			Type = PdfFieldType.RadioButton;
-			CosDictionary = dictionary;
+			SortTextFile = dictionary;
 
 			// Only hierarchical fields keep the given name and attach to the scope.
 			if (isHierarchical)
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Forms
 				FreePlugin = SolutionScope.SaveToolbar(CosDictionary);
 			}
 
-			InitializeWidgetsArray();
+			ViewAssistant();
 		}
 
 		/// <summary>

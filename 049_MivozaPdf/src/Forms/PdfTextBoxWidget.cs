@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Forms
         internal override void DeleteLine()
         {
             // Nothing is drawn when the widget rectangle reports this state.
-            if (ToggleServer.ConnectRegistry)
+            if (ToggleServer.IsZeroArea)
             {
                 return;
             }

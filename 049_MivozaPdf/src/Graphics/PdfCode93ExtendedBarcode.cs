@@ -1,4 +1,3 @@
-using Mivoza.Pdf.Common.Internal;
 using System.Collections.Generic;
 using Mivoza.Pdf.NetStandard;
 using System.Text;

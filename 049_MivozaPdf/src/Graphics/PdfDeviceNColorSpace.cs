@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Graphics
                     }
                 }
                 m_attributes = value;
-                if (m_attributes != null) { this.Array[4] = m_attributes.Value; }
+                if (m_attributes != null) { this.Array[4] = m_attributes.DisconnectSelection; }
             }
         }
 

@@ -1,4 +1,3 @@
-using Mivoza.Pdf.Common.Internal;
 using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Graphics

@@ -35,6 +35,35 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 		/// <summary>
+		/// Wraps an image in a form of its logical size whose content draws the image turned and
+		/// mirrored as its orientation says, so it shows upright.
+		/// </summary>
+		internal PdfFormXObject(PdfImage image)
+			: this(image.LogicalWidth, image.LogicalHeight)
+		{
+			double w = image.LogicalWidth;
+			double h = image.LogicalHeight;
+			// Maps the image's unit square onto the form box for each stored orientation.
+			double[] matrix;
+			switch (image.Orientation)
+			{
+				case PdfImageOrientation.TopRight: matrix = new double[] { -w, 0, 0, h, w, 0 }; break;
+				case PdfImageOrientation.BottomRight: matrix = new double[] { -w, 0, 0, -h, w, h }; break;
+				case PdfImageOrientation.BottomLeft: matrix = new double[] { w, 0, 0, -h, 0, h }; break;
+				case PdfImageOrientation.LeftTop: matrix = new double[] { 0, -h, -w, 0, w, h }; break;
+				case PdfImageOrientation.RightTop: matrix = new double[] { 0, -h, w, 0, 0, h }; break;
+				case PdfImageOrientation.RightBottom: matrix = new double[] { 0, h, w, 0, 0, 0 }; break;
+				case PdfImageOrientation.LeftBottom: matrix = new double[] { 0, h, -w, 0, w, 0 }; break;
+				default: matrix = new double[] { w, 0, 0, h, 0, 0 }; break;
+			}
+			string imageName = SortFunction(image.DetachDatabase);
+			System.IO.Stream content = UnderlyingObject.InternalStream;
+			Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(content, "q\n");
+			Mivoza.Pdf.NetStandard.PathQueue.ConnectRegistry(content, matrix);
+			Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(content, "cm\n" + imageName + " Do\nQ\n");
+		}
+
+		/// <summary>
 		/// Gets the form stream.
 		/// </summary>
 		internal PdfCosStream UnderlyingObject

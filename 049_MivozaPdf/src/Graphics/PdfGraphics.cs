@@ -1605,7 +1605,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Lays out the content at the given width; a layout with no lines writes nothing, not
             // even the graphics state bracket below.
-            EditorLoader lines = formattedContent.AllocateCommand(width);
+            EditorLoader lines = formattedContent.Format(width);
             if(lines.ToggleToolbox<= 0)
             {
                 return;
@@ -1649,7 +1649,7 @@ namespace Mivoza.Pdf.Graphics
 			FileProvider.AttachStub(this.contentStream.InternalStream, 1, 0, 0, 1, 0, lineAdvance);
 			// Only the first lineCount lines fit the height. Every pass below uses this count, so
 			// clipping is the same for backgrounds, text, decorations and links.
-			int lineCount = formattedContent.DetachDatabase(height);
+			int lineCount = formattedContent.NumOfLines(height);
 
 			// Backgrounds are written before the text so the glyphs paint over them. They are
 			// tagged as artifacts so they never enter the logical structure.
@@ -1662,7 +1662,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 this.BeginStructureElement(formattedContent.StructureElement);
             }
-			this.DrawFormattedLines (lines, lineCount, formattedContent.SaveToolbar);
+			this.DrawFormattedLines (lines, lineCount, formattedContent.LastBoxWidth);
             if (formattedContent.StructureElement != null)
             {
                 this.EndStructureElement();
@@ -1681,7 +1681,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// The link rectangles need page coordinates, so they get the raw origin plus the
 			// first-line advance rather than the transform. Rotation is not applied to them.
-			this.CreateLinkAnnotations(lines, (x), (y + lineAdvance), lineCount, formattedContent.SaveToolbar, formattedContent.StructureElement);
+			this.CreateLinkAnnotations(lines, (x), (y + lineAdvance), lineCount, formattedContent.LastBoxWidth, formattedContent.StructureElement);
 		}
 
         private void DrawParagraphBackgrounds(EditorLoader lines, int lineCount, double contentWidth)
@@ -2763,7 +2763,7 @@ namespace Mivoza.Pdf.Graphics
 			PdfSvgDrawing svgDrawing = formXObject as PdfSvgDrawing;
 			// An SVG drawing is rendered into its content before it is registered, only while
 			// DeleteLine is false.
-			if (svgDrawing != null && !svgDrawing.DeleteLine) {
+			if (svgDrawing != null && !svgDrawing.IsFrozen) {
 				svgDrawing.RenderSvgDrawing ();
 			}
 

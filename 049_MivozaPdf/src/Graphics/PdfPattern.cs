@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics
 
 						if (shadingDictionary != null)
 						{
-							pattern = new PdfShadingPattern(PdfShading.JoinProcess(shadingDictionary));
+							pattern = new PdfShadingPattern(PdfShading.CreateFromCosDictionary(shadingDictionary));
 						}
 					}
 					break;

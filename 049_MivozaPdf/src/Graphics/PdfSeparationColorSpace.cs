@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics
             tintTransform = new PdfFunctions.PdfPostScriptFunction();
             tintTransform.Domain = new double[] { 0, 1 };
             tintTransform.Range = new double[] { 0, 1, 0, 1, 0, 1, 0, 1 };
-            ((tintTransform as PdfFunctions.PdfPostScriptFunction)).PostScript = "{dup dup dup}";
+            ((tintTransform as PdfFunctions.PdfPostScriptFunction)).PostScript = System.Text.Encoding.ASCII.GetBytes("{dup dup dup}");
 
             Content.Add(tintTransform.SaveToolbar);
 

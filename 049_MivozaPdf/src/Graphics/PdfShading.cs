@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics
             return result;
         }
 
-        internal virtual void Dispose()
+        internal virtual void DisposeSymbol()
         {
         }
     }

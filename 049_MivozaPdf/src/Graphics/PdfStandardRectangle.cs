@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal PdfPoint[] Imprint(PdfPoint[] points)
         {
-            return GraphicsTools.Imprint(new PdfPoint[] { new PdfPoint(this.LLX, this.LLY), new PdfPoint(this.URX, this.URY) }, points);
+            return FileProvider.DisposeSymbol(new PdfPoint[] { new PdfPoint(this.LLX, this.LLY), new PdfPoint(this.URX, this.URY) }, points);
         }
     }
 }

@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					OtfStreamParser parser = new OtfStreamParser(fontFile.DecodedStream, 0, null);
 					otfFont = parser.LoadFont();
-					fontName = otfFont.ListDevice;
+					fontName = otfFont.Family;
 				}
 				else
 				{
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// True if this font has kerning information and requested to apply this information.
 		/// </summary>
-		internal override bool SearchView => parentGenerator != null && parentGenerator.DetachDatabase && otfFont != null && otfFont.PublishDevice.ContainsKey(OtfTableTag.Kern);
+		internal override bool SearchView => parentGenerator != null && parentGenerator.DetachDatabase && otfFont != null && otfFont.Tables.ContainsKey(OtfTableTag.Kern);
 
 		internal bool JoinPackage
 		{
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics
 					subsetEnabled = value;
 					// Requires otfFont, which is always set when subsetEnabled is true, because
 					// only InitializeFromOtfFont turns it on.
-					otfFont.AttachStub = subsetEnabled;
+					otfFont.AllowGrowth = subsetEnabled;
 					if (!subsetEnabled)
 					{
 						// update names to subset name.
@@ -270,9 +270,9 @@ namespace Mivoza.Pdf.Graphics
 			subsetEnabled = true;
 			enableTextCopy = true;
 			encoding = SymbolLoader.FreePlugin;
-			fontName = otfFont.ListDevice;
+			fontName = otfFont.Family;
 
-			DetachWindow = otfFont.DetachWindow(embed, isUnicode);
+			DetachWindow = otfFont.CreateFontDictionary(embed, isUnicode);
 			InitializeMetrics();
 		}
 
@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.Graphics
 				clone.otfFont = otfFont;
 				// The clone is rebuilt as a composite font with embedding on, so it can address
 				// glyphs by identifier.
-				clone.DetachWindow = otfFont.DetachWindow(true, true);
+				clone.DetachWindow = otfFont.CreateFontDictionary(true, true);
 				clone.Size = this.Size;
 				// init widths and glyphs
 				clone.InitializeMetrics();
@@ -471,15 +471,15 @@ namespace Mivoza.Pdf.Graphics
 					}
 					else
 					{
-						previousGlyph = otfFont.RebuildTreeNode(text[0], parentGenerator);
-						width = otfFont.ViewAssistant(previousGlyph);
+						previousGlyph = otfFont.GetGlyphIndex(text[0], parentGenerator);
+						width = otfFont.GetGlyphWidth(previousGlyph);
 
 						for (int i = 1; i < text.Length; i++)
 						{
-							glyph = otfFont.RebuildTreeNode(text[i], parentGenerator);
-							glyphWidth = otfFont.ViewAssistant(glyph);
+							glyph = otfFont.GetGlyphIndex(text[i], parentGenerator);
+							glyphWidth = otfFont.GetGlyphWidth(glyph);
 							width += glyphWidth;
-							kerning = otfFont.HideServer(previousGlyph, glyph);
+							kerning = otfFont.GetKerning(previousGlyph, glyph);
 							// Kerning values are in the same thousandth-of-em units as widths and
 							// are added straight to the sum.
 							width += kerning;
@@ -522,7 +522,7 @@ namespace Mivoza.Pdf.Graphics
 				bytes = new byte[text.Length * 2];
 				for (int i = 0; i < text.Length; i++)
 				{
-					int glyph = otfFont.RebuildTreeNode(text[i], parentGenerator);
+					int glyph = otfFont.GetGlyphIndex(text[i], parentGenerator);
 					if (glyph >= 0)
 					{
 						bytes[2 * i] = (byte)((glyph >> 8) & 0xFF);
@@ -556,7 +556,7 @@ namespace Mivoza.Pdf.Graphics
 					int[] codePoints = SearchDeployment(text);
 					// Code points go through SearchDeployment, so surrogate pairs become one code
 					// point and one glyph each.
-					int[] glyphs = otfFont.ClearGroup(codePoints, parentGenerator);
+					int[] glyphs = otfFont.GetGlyphIndices(codePoints, parentGenerator);
 					if (kerning && glyphs.Length > 1)
 					{
 						/// position adjustment by glyph advance method
@@ -566,7 +566,7 @@ namespace Mivoza.Pdf.Graphics
 						for (int i = 1; i < glyphs.Length; i++)
 						{
 							int glyph = glyphs[i];
-							short kerningValue = otfFont.HideServer(previousGlyph, glyph);
+							short kerningValue = otfFont.GetKerning(previousGlyph, glyph);
 
 							if (kerningValue != 0)
 							{
@@ -643,13 +643,13 @@ namespace Mivoza.Pdf.Graphics
 				StringBuilder textBuilder = new StringBuilder("<");
 				if (kerning && text.Length > 1)
 				{
-					int previousGlyph = otfFont.RebuildTreeNode(text[0], parentGenerator);
+					int previousGlyph = otfFont.GetGlyphIndex(text[0], parentGenerator);
 					textBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}{1:X02}", (previousGlyph >> 8) & 0xFF, previousGlyph & 0xFF);
 
 					for (int i = 1; i < text.Length; i++)
 					{
-						int glyph = otfFont.RebuildTreeNode(text[i], parentGenerator);
-						short kerningValue = otfFont.HideServer(previousGlyph, glyph);
+						int glyph = otfFont.GetGlyphIndex(text[i], parentGenerator);
+						short kerningValue = otfFont.GetKerning(previousGlyph, glyph);
 
 						if (kerningValue != 0)
 						{
@@ -677,7 +677,7 @@ namespace Mivoza.Pdf.Graphics
 							textBuilder.Append(spaceAdjustment);
 						}
 
-						int glyph = otfFont.RebuildTreeNode(text[i], parentGenerator);
+						int glyph = otfFont.GetGlyphIndex(text[i], parentGenerator);
 						if (glyph == -1)
 							glyph = 0;
 
@@ -699,7 +699,7 @@ namespace Mivoza.Pdf.Graphics
 		internal void RegisterPane(int[] glyphs)
 		{
 			// use for widths, that means it is called always after hte encode_char
-			otfFont.SearchSymbol(glyphs);
+			otfFont.MarkUsed(glyphs);
 			if (!ViewAssistant)
 			{
 				// update width and glyphs
@@ -751,7 +751,7 @@ namespace Mivoza.Pdf.Graphics
 
 						if (!found)
 						{
-							double width = otfFont.ViewAssistant(glyph);
+							double width = otfFont.GetGlyphWidth(glyph);
 
 							PdfCosArray widthArray = new PdfCosArray(new double[] { width });
 							// New glyphs are added as "glyph [width]" pairs, so later checks see
@@ -770,13 +770,13 @@ namespace Mivoza.Pdf.Graphics
 			if (otfFont != null)
 			{
 				int[] codePoints = SearchDeployment(text);
-				int[] glyphs = otfFont.ClearGroup(codePoints, parentGenerator);
+				int[] glyphs = otfFont.GetGlyphIndices(codePoints, parentGenerator);
 
 				RegisterPane(glyphs);
 
 				// Records the text too, so the subset can map glyphs back to their characters.
 				if (enableTextCopy)
-					otfFont.SearchSymbol(text, parentGenerator);
+					otfFont.MarkUsed(text, parentGenerator);
 			}
 		}
 
@@ -786,7 +786,7 @@ namespace Mivoza.Pdf.Graphics
 			if (otfFont != null)
 			{
 				// Widths above 65535 wrap around because of the cast to ushort.
-				width = (ushort)otfFont.ViewAssistant(glyph);
+				width = (ushort)otfFont.GetGlyphWidth(glyph);
 			}
 
 			return width;
@@ -813,7 +813,7 @@ namespace Mivoza.Pdf.Graphics
 			int width = 0;
 			if (otfFont != null)
 			{
-				width = otfFont.BuildControl(glyph);
+				width = otfFont.GetRawAdvanceWidth(glyph);
 			}
 
 			return width;
@@ -847,8 +847,8 @@ namespace Mivoza.Pdf.Graphics
 
 			if (otfFont != null)
 			{
-				int glyph = otfFont.RebuildTreeNode(ch, parentGenerator);
-				width = otfFont.ViewAssistant(glyph);
+				int glyph = otfFont.GetGlyphIndex(ch, parentGenerator);
+				width = otfFont.GetGlyphWidth(glyph);
 			}
 			else
 			{

@@ -367,7 +367,7 @@ namespace Mivoza.Pdf.Imaging
 
             // Construct and returns PdfVisualImage
             PdfVisualImage result = new PdfVisualImage();
-            result.PublishDevice = imageObject;
+            result.BaseObject = imageObject;
             result.ImageFormat = format;
             result.ImageStream = imageStream;
             result.BitsPerComponent = bitsPerComponent;
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.Imaging
             if (sMask != null)
             {
                 PdfVisualImage alphaMask = new PdfVisualImage();
-                alphaMask.PublishDevice = imageObject;
+                alphaMask.BaseObject = imageObject;
                 alphaMask.ImageStream = sMask;
                 alphaMask.BitsPerComponent = 8;
                 alphaMask.ColorSpace = new PdfGrayColorSpace();

@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     newItem = "/" + newItem;
                 }
 
-                newItem = SymbolConversions.EscapeName(newItem, true);
+                newItem = DirectorySet.DisposeSymbol(newItem, true);
 
                 cosArray.Insert(index, new PdfCosName(newItem));
             }
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     newItem = "/" + newItem;
                 }
 
-                newItem = SymbolConversions.EscapeName(newItem, true);
+                newItem = DirectorySet.DisposeSymbol(newItem, true);
 
                 // Assumes cosArray exists; a collection built from a single name has none until an
                 // insert has happened.

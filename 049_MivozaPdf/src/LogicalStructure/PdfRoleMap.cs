@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 
                 if (mapping != null)
                 {
-                    mapping = SymbolConversions.UnescapeName(mapping.Substring(1));
+                    mapping = DirectorySet.SaveToolbar(mapping.Substring(1));
                 }
 
                 return mapping;
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
                 if (value != null)
                 {
-                    cosDict[structureType] = new PdfCosName(mapping + SymbolConversions.EscapeName(value, handledMapping));
+                    cosDict[structureType] = new PdfCosName(mapping + DirectorySet.DisposeSymbol(value, handledMapping));
                 }
                 else
                 {

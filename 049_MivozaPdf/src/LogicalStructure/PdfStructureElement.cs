@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				{
 					value = "/" + value;
 				}
-				value = DirectorySet.DisposeSymbol(value, dictionaryNode: true);
+				value = DirectorySet.DisposeSymbol(value, hasLeadingSlash: true);
 				cosDictionary[PdfNames.S] = new PdfCosName(value);
 			}
 		}
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			set
 			{
 				classNames = value;
-				cosDictionary[PdfNames.C] = ((classNames == null) ? null : classNames.BatchBuildMenu);
+				cosDictionary[PdfNames.C] = ((classNames == null) ? null : classNames.CosObject);
 			}
 		}
 

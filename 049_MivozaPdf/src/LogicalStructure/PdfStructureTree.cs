@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				identifierMap = value;
 				// Null removes the entry from the root dictionary, so the file never keeps a stale
 				// tree.
-				cosDictionary[PdfNames.IDTree] = identifierMap != null ? identifierMap.BatchBuildMenu : null;
+				cosDictionary[PdfNames.IDTree] = identifierMap != null ? identifierMap.CosObject : null;
 			}
 		}
 
@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			set
 			{
 				roleMap = value;
-				cosDictionary[PdfNames.RoleMap] = roleMap?.DisconnectSelection;
+				cosDictionary[PdfNames.RoleMap] = roleMap?.CosObject;
 			}
 		}
 

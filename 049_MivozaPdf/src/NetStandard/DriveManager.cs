@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard
             useTable = r;
         }
 
-        internal Dictionary<ActivityAttribute, TextFileScope> TiffDirEntries
+        internal Dictionary<ActivityAttribute, TextFileScope> RemoveConfig
         {
             get
             {
@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.NetStandard
                 TextFileScope map = Entries[ActivityAttribute.childUri];
                 colorChannels = new byte[map.InsertGroup];
 
-                int colors = map.InsertGroup / 3;
+                int colors = (int)map.InsertGroup / 3;
                 long re = writer.JoinProcess.Seek(map.JoinProcess, SeekOrigin.Begin);
                 byte[] temp = new byte[2];
                 for (int i = 0; i < colors; i++)

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			PdfMatrix objDesigner = new PdfMatrix(variableToken);
 
-			return objDesigner.JoinProcess();
+			return objDesigner.Expansion;
 		}
 
 		/// <summary>
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal static bool UpdateActivator(PdfStandardRectangle variableToken, PdfPoint[] rootSession)
 		{
-			return UpdateActivator(variableToken, rootSession).Length > 0;
+			return DisposeSymbol(new PdfPoint[] { variableToken.LL, variableToken.UR }, rootSession).Length > 0;
 		}
 
 		/// <summary>

@@ -204,15 +204,15 @@ namespace Mivoza.Pdf.NetStandard
                             // Identity-H fonts get a ToUnicode map so text can be extracted.
                             if (fontDictionary.AllocateControl("/Encoding", "") == "/Identity-H")
                             {
-                                fontDictionary["/ToUnicode"] = otfFont.ClearBookmark();
+                                fontDictionary["/ToUnicode"] = otfFont.BuildToUnicodeStream();
                             }
 
-                            if (otfFont.SortTextFile)
+                            if (otfFont.IsSubset)
                             {
                                 Mivoza.Pdf.Core.PdfBlockStream cidSet = new Mivoza.Pdf.Core.PdfBlockStream();
 
-                                Mivoza.Pdf.Core.PdfBlockStream fontData = otfFont.FormatBookmark(cidSet);
-                                bool keepSubsetName = otfFont.AttachStub;
+                                Mivoza.Pdf.Core.PdfBlockStream fontData = otfFont.CreateSubset(cidSet);
+                                bool keepSubsetName = otfFont.AllowGrowth;
                                 string baseFont = fontDictionary.AllocateControl("/BaseFont", "");
 
                                 // A subset prefix is six tag letters plus '+' after the leading

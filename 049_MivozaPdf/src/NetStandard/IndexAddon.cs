@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.NetStandard
                     // Decoders and metrics are cached per font dictionary and shared across nested
                     // forms through the context, so each font is built only once.
                     if (!contextLocal.FontDecoders.ContainsKey(graphicsState.FontDictionary))
-                        contextLocal.FontDecoders[graphicsState.FontDictionary] = new GroupSerializer(graphicsState.FontDictionary, contextLocal.Encodings);
+                        contextLocal.FontDecoders[graphicsState.FontDictionary] = new FontTextDecoder(graphicsState.FontDictionary, contextLocal.Encodings);
 
                     if (!contextLocal.FontMetrics.ContainsKey(graphicsState.FontDictionary))
                     {
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         List<PdfTextGlyph> glyphs = new List<PdfTextGlyph>();
 
-                        GroupSerializer rs = contextLocal.FontDecoders[graphicsState.FontDictionary];
+                        FontTextDecoder rs = contextLocal.FontDecoders[graphicsState.FontDictionary];
 
                         double widthFixup = 0;
 
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             if (textString != null)
                             {
-                                List<PdfTextGlyph> currGlyphs = rs.BatchBuildMenu(textString.BinaryValue);
+                                List<PdfTextGlyph> currGlyphs = rs.DecodeGlyphs(textString.BinaryValue);
 
                                 for (int j = 0; j < currGlyphs.Count; j++)
                                     currGlyphs[j].GlyphCorners[0].X = widthFixup;

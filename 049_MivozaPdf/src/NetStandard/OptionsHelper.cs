@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private PdfContentStreamContainer contentContainer;
 
-		private DockingPaneSite textParser;
+		private TextContentParser textParser;
 
 		private List<PdfPathItem> currentPath;
 
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard
 			: base(initialState)
 		{
 			visualObjects = new List<PdfVisualObject>();
-			textParser = new DockingPaneSite(initialState);
+			textParser = new TextContentParser(initialState);
 			currentPath = new List<PdfPathItem>();
 			this.markedContentId = markedContentId;
 			markedContentDepth = 0;
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								PdfVisualObject pdfVisualObject4 = new PdfShadingVisualObject(contentContainer)
 								{
-									Shading = PdfShading.JoinProcess(pdfCosDictionaryContainer2),
+									Shading = PdfShading.CreateFromCosDictionary(pdfCosDictionaryContainer2),
 									ShadingID = pdfCosName6.Value,
 									CTM = new PdfMatrix(pdfGraphicsState.CTM),
 									GraphicsState = new PdfVisualObjectGraphicsState()

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Writes the numbers, each followed by one space.
 		/// </summary>
-		internal static void ConnectRegistry(Stream stream, double[] values)
+		internal static void ConnectRegistry(Stream stream, params double[] values)
 		{
 			for (int i = 0; i < values.Length; i++)
 			{

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard {
     using Mivoza.Pdf.Core.Encodings;
     using Mivoza.Pdf.Redaction;
 
-    internal class DomainInfo : DockingPaneSite
+    internal class DomainInfo : TextContentParser
     {
         internal DomainInfo()
         {            
@@ -43,11 +43,11 @@ namespace Mivoza.Pdf.NetStandard {
             }
             else if (op == PdfContentStreamOperatorType.ShowText2)
             {
-                RedactTextArray(graphicsState.Peek(), context as CommandStream, objectOperands[0] as PdfCosArray);
+                RedactTextArray(graphicsState.Peek(), context as TextExtractionContext, objectOperands[0] as PdfCosArray);
             }
             else if (op == PdfContentStreamOperatorType.DisplayXObject)
             {
-                var resources = (context as CommandStream).RemoveConfig;
+                var resources = (context as TextExtractionContext).Resources;
                 var objectName = objectOperands[0] as PdfCosName;
                 PdfCosStream xobject = FindXObjectInResources(resources, objectName);
                 if (xobject != null)
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// A single shown string with matches is written as a TJ array. With no matches, the
         /// original operator bytes are copied instead.
         /// </summary>
-        protected internal override void RebuildSolution(PdfGraphicsState state, CommandStream contentStream, PdfCosString text, PdfContentStreamOperatorType textOperator)
+        protected internal override void RebuildSolution(PdfGraphicsState state, TextExtractionContext contentStream, PdfCosString text, PdfContentStreamOperatorType textOperator)
         {
             var redacted = RedactText(state, contentStream, text, 0);
             if (redacted != null)
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard {
             }            
         }        
 
-        private void RedactTextArray(PdfGraphicsState state, CommandStream contentStream, PdfCosArray textArray)
+        private void RedactTextArray(PdfGraphicsState state, TextExtractionContext contentStream, PdfCosArray textArray)
         {
             // The newline separates the rewritten array from whatever was written before it.
             PathQueue.DisconnectSelection(SplitOptions, "\n");
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// Returns null when the font has no entry in ResolveMemory or SortTextFile, or when no
         /// glyph falls in a text area. Callers then write the original string unchanged.
         /// </summary>
-        private PdfCosArray RedactText(PdfGraphicsState state, CommandStream contentStream, PdfCosString text, double offset)
+        private PdfCosArray RedactText(PdfGraphicsState state, TextExtractionContext contentStream, PdfCosString text, double offset)
         {
             PdfCosArray newArray = null;
             var dat = text.BinaryValue;
@@ -167,9 +167,9 @@ namespace Mivoza.Pdf.NetStandard {
             var rss = contentStream as ConditionStack;
             if (state.FontDictionary != null)
             {
-                if (contentStream.ResolveMemory.ContainsKey(state.FontDictionary))
+                if (contentStream.FontDecoders.ContainsKey(state.FontDictionary))
                 {
-                    var newGlyphs = contentStream.ResolveMemory[state.FontDictionary].BatchBuildMenu(dat);
+                    var newGlyphs = contentStream.FontDecoders[state.FontDictionary].BatchBuildMenu(dat);
 
                     for (int i = 0; i < newGlyphs.Count; i++)
                     {
@@ -189,9 +189,9 @@ namespace Mivoza.Pdf.NetStandard {
                         Glyphs = new PdfTextGlyphCollection(newGlyphs)
                     };
                     
-                    if (contentStream.SortTextFile.ContainsKey(state.FontDictionary))
+                    if (contentStream.FontMetrics.ContainsKey(state.FontDictionary))
                     {
-                        var fontInfo = contentStream.SortTextFile[state.FontDictionary];
+                        var fontInfo = contentStream.FontMetrics[state.FontDictionary];
                         SortMemory(tr, state, fontInfo, null);
 
                         // Walks backwards so that removing an entry does not shift the indices
@@ -677,7 +677,7 @@ namespace Mivoza.Pdf.NetStandard {
     /// The three lists run in parallel: index k gives an area, its content types, and its
     /// partial-match flag. They must stay the same length.
     /// </summary>
-    internal class ConditionStack : CommandStream
+    internal class ConditionStack : TextExtractionContext
     {
         internal ConditionStack(PdfCosDictionary dictionary) : base(dictionary)
         {

@@ -1570,13 +1570,13 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 }
                 tokenLength = this.parser.UpdateActivator.AllocateCommand(tokenBuffer, out tokenType);
-                if (tokenType != ConnectionStack.activeHandler)
+                if (tokenType != ConnectionStack.variableToken)
                 {
                     return false;
                 }
                 firstObject = (int)ActionManager.ConnectRegistry(tokenBuffer, 0, tokenLength);
                 tokenLength = this.parser.UpdateActivator.AllocateCommand(tokenBuffer, out tokenType);
-                if (tokenType != ConnectionStack.activeHandler)
+                if (tokenType != ConnectionStack.variableToken)
                 {
                     return false;
                 }
@@ -1589,13 +1589,13 @@ namespace Mivoza.Pdf.NetStandard
                 for (objectNumber = firstObject; objectNumber < firstObject + objectCount; objectNumber++)
                 {
                     tokenLength = this.parser.UpdateActivator.AllocateCommand(tokenBuffer, out tokenType);
-                    if (tokenType != ConnectionStack.activeHandler)
+                    if (tokenType != ConnectionStack.variableToken)
                     {
                         return false;
                     }
                     offset = (long)ActionManager.ConnectRegistry(tokenBuffer, 0, tokenLength);
                     tokenLength = this.parser.UpdateActivator.AllocateCommand(tokenBuffer, out tokenType);
-                    if (tokenType != ConnectionStack.activeHandler)
+                    if (tokenType != ConnectionStack.variableToken)
                     {
                         return false;
                     }
@@ -1820,12 +1820,12 @@ namespace Mivoza.Pdf.NetStandard
             for (int headerIndex = 0; headerIndex < objectCount; headerIndex++)
             {
                 int tokenLength = streamParser.UpdateActivator.AllocateCommand(buffer, out tokenType);
-                if (tokenType == ConnectionStack.activeHandler)
+                if (tokenType == ConnectionStack.variableToken)
                 {
                     objectNumbers[headerIndex] = (int)ActionManager.ConnectRegistry(buffer, 0, tokenLength);
                 }
                 tokenLength = streamParser.UpdateActivator.AllocateCommand(buffer, out tokenType);
-                if (tokenType == ConnectionStack.activeHandler)
+                if (tokenType == ConnectionStack.variableToken)
                 {
                     objectOffsets[headerIndex] = (int)ActionManager.ConnectRegistry(buffer, 0, tokenLength);
                 }
@@ -2118,7 +2118,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 tokenPosition = this.input.Position;
                 tokenLength = parser.UpdateActivator.AllocateCommand(buffer, out tokenType);
-                if (tokenType == ConnectionStack.activeHandler)
+                if (tokenType == ConnectionStack.variableToken)
                 {
                     previousNumberPosition = lastNumberPosition;
                     previousNumber = lastNumber;

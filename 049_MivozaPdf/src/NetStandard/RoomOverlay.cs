@@ -16,6 +16,7 @@ namespace Mivoza.Pdf.NetStandard {
         Graphics.FormattedContent.PdfFormattedParagraph paragraph;
         double left;
         double top;
+        double availableWidth;
 
         #endregion Private Fields
 
@@ -92,6 +93,11 @@ namespace Mivoza.Pdf.NetStandard {
         /// Gets or sets top position in the paragraph
         /// </summary>
         internal double FreePlugin { get => top; set => top = value; }
+
+        /// <summary>
+        /// Gets or sets the width the line's blocks may take up
+        /// </summary>
+        internal double AvailableWidth { get => availableWidth; set => availableWidth = value; }
 
         #endregion Public Properties
 
@@ -544,7 +550,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent {
             textColor = source.TextColor;
             backgroundColor = source.BackgroundColor;
             backgroundBaselineOffset = source.backgroundBaselineOffset;
-            action = source.Action;
+            m_action = source.Action;
             StructureElement = source.StructureElement;
             superscript = new List<PdfFormattedTextBlock>();
             superscript.AddRange(source.Superscript);
@@ -807,7 +813,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent {
             var result = false;
 
             if (block is PdfFormattedTextBlock textBlock) {
-                result = font == textBlock.Font && textColor == textBlock.TextColor && backgroundColor == textBlock.BackgroundColor && action == textBlock.Action;
+                result = font == textBlock.Font && textColor == textBlock.TextColor && backgroundColor == textBlock.BackgroundColor && m_action == textBlock.Action;
 
                 if (result && superscript.Count == 0 && subscript.Count == 0 && textBlock.superscript.Count == 0)
                     result = textBlock.superscript.Count == 0;

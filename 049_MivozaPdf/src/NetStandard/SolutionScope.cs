@@ -6,11 +6,9 @@ using System.Text;
 using Mivoza.Pdf.Annotations;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.Primitives;
 using Mivoza.Pdf.Forms;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.Fonts.Otf;
-using Mivoza.Pdf.Graphics.Fonts.Type2.CharacterStrings;
 
 namespace Mivoza.Pdf.NetStandard
 {
@@ -205,7 +203,7 @@ namespace Mivoza.Pdf.NetStandard
 					text2 = pdfCosDictionary.AllocateControl("/FT", "");
 				}
 				text = ((text != "") ? (text3 + "." + text) : text3);
-				using (IEnumerator<string> enumerator = pdfCosDictionary.Keys.GetEnumerator())
+				using (IEnumerator<string> enumerator = ((IEnumerable<string>)pdfCosDictionary.Keys).GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
@@ -490,7 +488,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else
 					{
-						pdfFont = new EmulatorTree(SolutionService.windowLength, variableToken.Size);
+						pdfFont = new EmulatorTree(PdfStandardFontFace.SinoTypeSongLight, variableToken.Size);
 						userDataLength["Font:SinoTypeSongLight"] = pdfFont;
 					}
 				}
@@ -506,7 +504,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else
 					{
-						pdfFont = new EmulatorTree(SolutionService.activeHandler, variableToken.Size);
+						pdfFont = new EmulatorTree(PdfStandardFontFace.KozMinProVIRegular, variableToken.Size);
 						userDataLength["Font:KozMinProVIRegular"] = pdfFont;
 					}
 				}
@@ -522,7 +520,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else
 					{
-						pdfFont = new EmulatorTree(SolutionService.categoryHandle, variableToken.Size);
+						pdfFont = new EmulatorTree(PdfStandardFontFace.HanyangSystemsGothicMedium, variableToken.Size);
 						userDataLength["Font:HanyangSystemsGothicMedium"] = pdfFont;
 					}
 				}

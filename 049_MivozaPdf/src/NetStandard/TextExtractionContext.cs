@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
     {
         private PdfCosDictionary resources;
 
-        private Dictionary<PdfCosDictionary, GroupSerializer> fontDecoders;
+        private Dictionary<PdfCosDictionary, FontTextDecoder> fontDecoders;
 
         private Dictionary<PdfCosDictionary, PdfFontMetrics> fontMetrics;
 
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard
 
             activeForms = new HashSet<PdfCosDictionary>();
 
-            fontDecoders = new Dictionary<PdfCosDictionary, GroupSerializer>();
+            fontDecoders = new Dictionary<PdfCosDictionary, FontTextDecoder>();
 
             fontMetrics = new Dictionary<PdfCosDictionary, PdfFontMetrics>();
         }
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
         internal PdfCosDictionary Resources { get { return resources; } set { resources = value; } }
 
 
-        internal Dictionary<PdfCosDictionary, GroupSerializer> FontDecoders => fontDecoders;
+        internal Dictionary<PdfCosDictionary, FontTextDecoder> FontDecoders => fontDecoders;
         
 
         internal Dictionary<PdfCosDictionary, PdfFontMetrics> FontMetrics => fontMetrics;

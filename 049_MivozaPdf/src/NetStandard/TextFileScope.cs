@@ -8,11 +8,13 @@ namespace Mivoza.Pdf.NetStandard
 
         internal ActivityAttribute Attribute { get; set; }
 
-        internal Control Control { get; set; }
+        internal Control SaveToolbar { get; set; }
 
-        internal uint Code { get; set; }
+        internal uint InsertGroup { get; set; }
 
-        internal double Value { get; set; }
+        internal uint JoinProcess { get; set; }
+
+        internal double NavigateMemory { get; set; }
 
         internal int Index {get; set;}
     }

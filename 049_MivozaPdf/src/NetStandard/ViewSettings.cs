@@ -154,6 +154,227 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
+		/// Collects the filters of an image stream and their decode parameters (a null entry where a
+		/// filter has none). Inline images may use the abbreviated keys /F and /DP.
+		/// </summary>
+		internal static void ToggleToolbox(PdfCosStream imageObject, PdfCosArray filters, PdfCosArray filterParams)
+		{
+			PdfCosObject filterObject = imageObject[PdfNames.Filter] ?? imageObject[PdfNames.F];
+			PdfCosObject parmsObject = imageObject[PdfNames.DecodeParms] ?? imageObject[PdfNames.DP];
+			PdfCosArray filterArray = filterObject as PdfCosArray;
+			PdfCosArray parmsArray = parmsObject as PdfCosArray;
+
+			if (filterArray != null)
+			{
+				for (int i = 0; i < filterArray.Length; i++)
+				{
+					filters.Add(filterArray[i]);
+					filterParams.Add(parmsArray != null && i < parmsArray.Length ? parmsArray[i] : PdfCosNull.SaveImage);
+				}
+			}
+			else if (filterObject is PdfCosName)
+			{
+				filters.Add(filterObject);
+				filterParams.Add(parmsObject is PdfCosDictionary ? parmsObject : PdfCosNull.SaveImage);
+			}
+		}
+
+		/// <summary>
+		/// Runs the image data through its filters and returns the samples. JPEG data is decoded
+		/// only when decodeJpeg is set; otherwise it, and the other image codecs' data (JPX, CCITT,
+		/// JBIG2), is returned still encoded. width and height are updated from a decoded JPEG.
+		/// </summary>
+		internal static PdfImageStream BatchBuildMenu(PdfStream data, PdfCosArray filters, PdfCosArray filterParams, bool decodeJpeg, bool inlineImage, bool noSMaskInData, int scanLineLength, ref int width, ref int height)
+		{
+			PdfStream current = data;
+			if (!inlineImage)
+			{
+				current.Position = 0;
+			}
+			current = current.Clone();
+			current.Position = 0;
+
+			for (int i = 0; i < filters.Length; i++)
+			{
+				PdfCosName filter = filters[i] as PdfCosName;
+				PdfCosDictionary decodeParms = filterParams[i] as PdfCosDictionary;
+				string name = filter != null ? filter.Value : "";
+				bool stop = false;
+				switch (name)
+				{
+					case "/FlateDecode":
+					case "/Fl":
+						current = Predict(NavigateMemory(current), decodeParms);
+						break;
+					case "/ASCIIHexDecode":
+					case "/AHx":
+						current = DecodeAsciiHex(current);
+						break;
+					case "/ASCII85Decode":
+					case "/A85":
+						current = DecodeAscii85(current);
+						break;
+					case "/RunLengthDecode":
+					case "/RL":
+						current = DecodeRunLength(current);
+						break;
+					case "/DCTDecode":
+					case "/DCT":
+						if (decodeJpeg)
+						{
+							current = DecodeJpeg(current, ref width, ref height);
+						}
+						stop = true;
+						break;
+					default:
+						stop = true;
+						break;
+				}
+				current.Position = 0;
+				if (stop)
+				{
+					break;
+				}
+			}
+
+			byte[] samples = current.ToArray();
+			int stride = scanLineLength > 0 ? scanLineLength : samples.Length;
+			int rows = stride > 0 ? Math.Max(1, (samples.Length + stride - 1) / stride) : 1;
+			PdfImageStream imageStream = new PdfImageStream(stride, rows);
+			imageStream.Write(samples, 0, samples.Length);
+			imageStream.Position = 0;
+			return imageStream;
+		}
+
+		/// <summary>
+		/// Decodes JPEG data to interleaved 8-bit samples (BitMiracle.LibJpeg.NET).
+		/// </summary>
+		private static PdfStream DecodeJpeg(PdfStream input, ref int width, ref int height)
+		{
+			input.Position = 0;
+			BitMiracle.LibJpeg.Classic.jpeg_decompress_struct decompressor = new BitMiracle.LibJpeg.Classic.jpeg_decompress_struct();
+			decompressor.jpeg_stdio_src(new MemoryStream(input.ToArray()));
+			decompressor.jpeg_read_header(true);
+			decompressor.jpeg_start_decompress();
+			width = decompressor.Output_width;
+			height = decompressor.Output_height;
+			int rowLength = decompressor.Output_width * decompressor.Output_components;
+			byte[][] row = new byte[1][] { new byte[rowLength] };
+			PdfBlockStream output = new PdfBlockStream();
+			while (decompressor.Output_scanline < decompressor.Output_height)
+			{
+				decompressor.jpeg_read_scanlines(row, 1);
+				output.Write(row[0], 0, rowLength);
+			}
+			decompressor.jpeg_finish_decompress();
+			output.Position = 0;
+			return output;
+		}
+
+		/// <summary>
+		/// Reverses the predictor named by the decode parameters and writes the rows to the output.
+		/// </summary>
+		internal static void AllocateCommand(PdfStream input, PdfCosDictionary decodeParms, PdfStream output)
+		{
+			PdfBlockStream data = input as PdfBlockStream;
+			if (data == null)
+			{
+				data = new PdfBlockStream();
+				input.Position = 0;
+				input.CopyTo(data);
+			}
+			data.Position = 0;
+			PdfStream result = Predict(data, decodeParms);
+			result.Position = 0;
+			result.CopyTo(output);
+		}
+
+		/// <summary>
+		/// Undoes the PNG row filters of an Adam7 interlaced image and writes the full image rows,
+		/// left to right and top to bottom, to the output. Pixels are whole bytes (bytesPerPixel).
+		/// </summary>
+		internal static PdfBlockStream RemoveConfig(PdfStream input, int width, int height, int bytesPerPixel, PdfStream output)
+		{
+			int[] startX = { 0, 4, 0, 2, 0, 1, 0 };
+			int[] startY = { 0, 0, 4, 0, 2, 0, 1 };
+			int[] stepX = { 8, 8, 4, 4, 2, 2, 1 };
+			int[] stepY = { 8, 8, 8, 4, 4, 2, 2 };
+
+			input.Position = 0;
+			MemoryStream source = new MemoryStream();
+			input.CopyTo(source);
+			byte[] data = source.ToArray();
+
+			int bitsPerPixel = bytesPerPixel * 8;
+			int fullRowLength = (width * bitsPerPixel + 7) / 8;
+			byte[] image = new byte[fullRowLength * height];
+			int pos = 0;
+
+			for (int pass = 0; pass < 7; pass++)
+			{
+				int passWidth = (width - startX[pass] + stepX[pass] - 1) / stepX[pass];
+				int passHeight = (height - startY[pass] + stepY[pass] - 1) / stepY[pass];
+				if (passWidth <= 0 || passHeight <= 0)
+				{
+					continue;
+				}
+				int rowLength = (passWidth * bitsPerPixel + 7) / 8;
+				byte[] previous = new byte[rowLength];
+				byte[] current = new byte[rowLength];
+				for (int row = 0; row < passHeight && pos + rowLength < data.Length + 1; row++)
+				{
+					int type = data[pos++];
+					Array.Copy(data, pos, current, 0, Math.Min(rowLength, data.Length - pos));
+					pos += rowLength;
+					for (int i = 0; i < rowLength; i++)
+					{
+						int left = i >= bytesPerPixel ? current[i - bytesPerPixel] : 0;
+						int up = previous[i];
+						int upLeft = i >= bytesPerPixel ? previous[i - bytesPerPixel] : 0;
+						switch (type)
+						{
+							case 1: current[i] = (byte)(current[i] + left); break;
+							case 2: current[i] = (byte)(current[i] + up); break;
+							case 3: current[i] = (byte)(current[i] + ((left + up) >> 1)); break;
+							case 4:
+								int p = left + up - upLeft;
+								int pa = Math.Abs(p - left), pb = Math.Abs(p - up), pc = Math.Abs(p - upLeft);
+								current[i] = (byte)(current[i] + ((pa <= pb && pa <= pc) ? left : (pb <= pc ? up : upLeft)));
+								break;
+						}
+					}
+
+					// Each pixel of the pass row goes to its place in the full image.
+					int y = startY[pass] + row * stepY[pass];
+					for (int x = 0; x < passWidth; x++)
+					{
+						int targetX = startX[pass] + x * stepX[pass];
+						for (int bit = 0; bit < bitsPerPixel; bit++)
+						{
+							int sourceBit = x * bitsPerPixel + bit;
+							int value = (current[sourceBit >> 3] >> (7 - (sourceBit & 7))) & 1;
+							int targetBit = targetX * bitsPerPixel + bit;
+							if (value != 0)
+							{
+								image[y * fullRowLength + (targetBit >> 3)] |= (byte)(0x80 >> (targetBit & 7));
+							}
+						}
+					}
+
+					byte[] swap = previous;
+					previous = current;
+					current = swap;
+				}
+			}
+
+			output.Write(image, 0, image.Length);
+			PdfBlockStream result = new PdfBlockStream();
+			result.Write(image, 0, image.Length);
+			result.Position = 0;
+			return result;
+		}
+
+		/// <summary>
 		/// Reverses a PNG (Predictor 10-15) or TIFF (Predictor 2, 8 bits) predictor.
 		/// </summary>
 		private static PdfStream Predict(PdfBlockStream data, PdfCosDictionary decodeParms)

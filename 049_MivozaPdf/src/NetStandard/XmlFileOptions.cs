@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.NetStandard
   /// Holds two flags over a dictionary passed to the base class; the flags themselves live only in
   /// fields and are never written to that dictionary.
   /// </summary>
-  internal class XmlFileOptions : CommandStream
+  internal class XmlFileOptions : TextExtractionContext
   {
     private bool uncheck;
     private bool listDevice;

@@ -103,8 +103,8 @@ namespace Mivoza.Pdf.PdfFunctions {
          [EditorBrowsable(EditorBrowsableState.Never)]
          public override double[] Calculate(double[] input) {
             OperandStack stack = new OperandStack();
-            int inputCount = JoinProcess;
-            int outputCount = UpdateActivator;
+            int inputCount = InputCount;
+            int outputCount = FunctionOutputCount;
             double[] output = new double[outputCount];
             double[] domain = Domain;
             double[] range = Range;

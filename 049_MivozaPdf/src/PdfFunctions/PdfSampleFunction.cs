@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			get
 			{
-				return _cosDictionary.GetAsInt("/BitsPerSample", 0);
+				return _cosDictionary.ConnectSymbol("/BitsPerSample", 0);
 			}
 			set
 			{
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			get
 			{
-				return (PdfFunctionInterpolationMode)_cosDictionary.GetAsInt("/Order", 1);
+				return (PdfFunctionInterpolationMode)_cosDictionary.ConnectSymbol("/Order", 1);
 			}
 			set
 			{
@@ -201,8 +201,8 @@ namespace Mivoza.Pdf.PdfFunctions
 			double[] dist = new double[32];
 
 			int[] size = Size;
-			int m = Arity;
-			int n = Rank;
+			int m = InputCount;
+			int n = FunctionOutputCount;
 
 			double[] output = new double[n];
 
@@ -319,8 +319,8 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			int i = 0;
 			int sampleCount = BitsPerSample;
-			int rank = Rank;
-			int arity = Arity;
+			int rank = FunctionOutputCount;
+			int arity = InputCount;
 
 			int[] size = Size;
 

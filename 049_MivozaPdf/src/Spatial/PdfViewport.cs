@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Spatial
 			if (cosBBoxArray != null)
 			{
 				cosBBox = new PdfStandardRectangle();
-				cosBBox.DisconnectSelection = cosBBoxArray;
+				cosBBox.MediaBoxArray = cosBBoxArray;
 			}
 
 			PdfCosDictionary cosMeasureDic = variableToken[PdfNames.Measure] as PdfCosDictionary;
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Spatial
 				cosBBox = value;
 				// The rectangle's own array is stored, so changes to that rectangle reach the
 				// viewport dictionary.
-				variableToken[PdfNames.BBox] = cosBBox.DisconnectSelection;
+				variableToken[PdfNames.BBox] = cosBBox.MediaBoxArray;
 			}
 		}
 

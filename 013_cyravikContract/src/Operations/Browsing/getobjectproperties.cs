@@ -65,7 +65,23 @@ namespace cyravik.Contract.Operations.Browsing
             MetadataGeneration,
             Sort,
             ChangeType,
-            Export
+            Export,
+            ModifyExisting,
+            CopyExisting,
+            PublicMetadata,
+            Api,
+            Generator,
+            CreateFolder,
+            CheckIn,
+            LoadForSave,
+            DataView,
+            ClientGet,
+            AdvancedQuery,
+            StandardReadAccess,
+            InternalIndexing,
+            ObjectApi,
+            ProcessBusinessProperties,
+            Undefined
         }
     }
 

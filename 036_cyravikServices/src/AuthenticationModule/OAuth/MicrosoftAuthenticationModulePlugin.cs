@@ -122,7 +122,7 @@ namespace cyravik.Services.AuthenticationModule.OAuth
 
         public AuthenticationInformation GetAuthenticationInformation(int clientType, string culture)
         {
-            var resourceManager = StandardAuthenticationModulePlugin.ResourceManager;
+            var resourceManager = cyravik.Services.Resources.Plugins.StandardAuthenticationModulePlugin.ResourceManager;
             // Throws for a null or unknown culture name before any information is built.
             CultureInfo objCulture = new CultureInfo(culture);
 
@@ -290,14 +290,14 @@ namespace cyravik.Services.AuthenticationModule.OAuth
                 {
                     new dvObjectProperty
                     {
-                        FieldId = (int)dvPredefinedObjectFields.ObjDescription,
+                        FieldId = (int)cyravik.Contract.Common.dvStandardField.Object_Description,
                         FieldName = "OBJ_DESCRIPTION",
                         FieldType = "S",
                         FieldValueString = profile.displayName,
                     },
                     new dvObjectProperty
                     {
-                        FieldId = (int)dvPredefinedObjectFields.ObjMailfrom,
+                        FieldId = (int)cyravik.Contract.Common.dvStandardField.Object_Mailfrom,
                         FieldName = "OBJ_MAILFROM",
                         FieldType = "S",
                         FieldValueString = profile.mail

@@ -21,9 +21,9 @@ namespace cyravik.Services.Branding.Cyravik
             // WebClient and MobileClient is paired with Notset, Server and Browser. With enum
             // values 1,2,3 and 0,1,2 it would read "1-0,1,2;2-0,1,2;3-0,1,2".
             string restriction = string.Format("{0}-{3},{4},{5};{1}-{3},{4},{5};{2}-{3},{4},{5}",
-                (int)cyravik.Data.Dal.SessionType.WindowsDesktop,
-                (int)cyravik.Data.Dal.SessionType.WebClient,
-                (int)cyravik.Data.Dal.SessionType.MobileClient,
+                (int)cyravik.Contract.Common.dvSessionType.Desktop,
+                (int)cyravik.Contract.Common.dvSessionType.Web,
+                (int)cyravik.Contract.Common.dvSessionType.Mobile,
                 (int)cyravik.Data.Dal.ClientEnvironment.Notset,
                 (int)cyravik.Data.Dal.ClientEnvironment.Server,
                 (int)cyravik.Data.Dal.ClientEnvironment.Browser);

@@ -117,7 +117,7 @@ namespace cyravik.Services.Branding.Develop
                             Usergroup = 0,
                             Userloginname = "SYSTEM",
                             Usergroupname = "SYSTEM",
-                            Sessiontype = (int)SessionType.System
+                            Sessiontype = (int)cyravik.Contract.Common.dvSessionType.System
                         };
                         BusinessContext businessContext = new BusinessContext(session, usersession);
                         BusinessConnector businessConnector = new BusinessConnector(businessContext);
@@ -133,7 +133,7 @@ namespace cyravik.Services.Branding.Develop
                             Usercreated = 2,
                             Createdusername = "SYSTEM",
                             Objecttype = 1,
-                            Status = (int)ObjectStatus.Live,
+                            Status = (int)cyravik.Contract.Common.dvObjectStatus.Default,
                             Systemreference = (int)SystemEntryType.System,
                             Updateabspath = 1
                         };

@@ -391,7 +391,7 @@ namespace cyravik.Services.CloudServicGateWayPlugin.CyravikCloud
                                 // A failed customization is logged and not rethrown. Workflows,
                                 // folder locking and the version setting below still run against
                                 // whatever structure exists.
-                                bc.Customization.SetSystemCustomization(new Admin_SetSystemCustomization { ServerCustomization = serverCustomization, SystemReferenceId = us.Systemreference }, checkRights: true, writeSystemCustomization: true);
+                                bc.Customization.SetSystemCustomization(new Admin_SetSystemCustomization { ServerCustomization = serverCustomization, SystemReferenceId = us.Systemreference }, isSystemContext: false, cloudRecognitionContext: true);
 
                             }
                             catch (Exception ex)
@@ -588,7 +588,7 @@ namespace cyravik.Services.CloudServicGateWayPlugin.CyravikCloud
         {
             if (ot != null)
             {
-                bc.ObjectTypes.SetObjectType(ot);
+                bc.ObjectTypes.SetObjectType(ot, null);
 
                 bc.CurrentSession.Update(ot);
 
@@ -602,7 +602,7 @@ namespace cyravik.Services.CloudServicGateWayPlugin.CyravikCloud
         /// </summary>
         private dtoServerCustomization RepairCloudRecognition(dtoServerCustomization serverCustomization, BusinessConnector bc)
         {
-            var serverSettingsRes = bc.ServerSettings.GetServerSettings();
+            var serverSettingsRes = bc.ServerSettings.GetServerSettings(null);
 
             // A setting is skipped only when both key and text match. A changed script text is
             // therefore written again on repair.

@@ -40,7 +40,7 @@ namespace cyravik.Services.Maintenance.Database
             UnitOfWorkHelpers.Run(uow, (session) =>
             {
                 var system = session.Get<Registeredsystems>(systemReference);
-                if (system != null && system.Systemstatus != (int)SystemLocationStatusType.Deleted && system.Systemstatus != (int)SystemLocationStatusType.Fake)
+                if (system != null && system.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled && system.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated)
                 {
                     userSession = new cyravik.Data.Dal.Usersessions()
                     {

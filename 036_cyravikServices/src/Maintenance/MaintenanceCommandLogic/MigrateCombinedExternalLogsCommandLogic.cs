@@ -70,7 +70,7 @@ namespace cyravik.Services.Maintenance.MaintenanceCommandLogic
                         {
 
                             //batchimportlog
-                            LiteDB.LiteCollection<dtoBatchimportlog> liteDbBatchimportlog = logDB.GetCollection<dtoBatchimportlog>("batchimportlog");
+                            LiteDB.ILiteCollection<dtoBatchimportlog> liteDbBatchimportlog = logDB.GetCollection<dtoBatchimportlog>("batchimportlog");
                             int recordCount = liteDbBatchimportlog.Count();
 
                             _log.InfoFormat("Migrating {0} batch import log records ", recordCount);
@@ -102,7 +102,7 @@ namespace cyravik.Services.Maintenance.MaintenanceCommandLogic
                             sw.Restart();
 
                             //loggingmetadata
-                            LiteDB.LiteCollection<dtoLoggingMetadata> liteDbLoggingMetadata = logDB.GetCollection<dtoLoggingMetadata>("loggingmetadata");
+                            LiteDB.ILiteCollection<dtoLoggingMetadata> liteDbLoggingMetadata = logDB.GetCollection<dtoLoggingMetadata>("loggingmetadata");
                             recordCount = liteDbLoggingMetadata.Count();
 
                             _log.InfoFormat("Migrating {0} object metadata log records ", recordCount);

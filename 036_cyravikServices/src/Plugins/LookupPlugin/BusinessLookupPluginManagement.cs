@@ -581,9 +581,9 @@ namespace cyravik.Services.Plugins.LookupPlugin
                Extmetadata = externalReference,
                Abspath = ".",
                Otpath = ".",
-               Updateabspath = (int)dvObjectsUpdateAbspath.UpdateOnlyThisObject,
+               Updateabspath = (int)cyravik.Contract.Common.dvUpdateAbspathCommand.ObjectAbspathMaintenance,
                Systemreference = systemReference,
-               Status = (int)dvObjectState.Available
+               Status = (int)cyravik.Contract.Common.dvObjectStatus.Default
             };
             isNewObject = true;
          }
@@ -594,7 +594,7 @@ namespace cyravik.Services.Plugins.LookupPlugin
             dbObject.Editedusername = ActiveUserSession.Userloginname;
             dbObject.Useredited = ActiveUserSession.User;
             dbObject.Dateedited = DateTime.Now;
-            dbObject.Updateabspath = (int)dvObjectsUpdateAbspath.UpdateOnlyThisObject;
+            dbObject.Updateabspath = (int)cyravik.Contract.Common.dvUpdateAbspathCommand.ObjectAbspathMaintenance;
             isNewObject = false;
          }
 

@@ -43,7 +43,7 @@ namespace cyravik.Services.Plugins.LookupPlugin
          UnitOfWorkHelpers.Run(uow, delegate (ISession session)
          {
             Registeredsystems sys = session.Get<Registeredsystems>(systemReference);
-            if (sys != null && sys.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled && sys.Systemstatus != (int)RegisteredSystemStatus.ISREADONLY)
+            if (sys != null && sys.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled && sys.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated)
             {
                userSession = new Usersessions()
                {

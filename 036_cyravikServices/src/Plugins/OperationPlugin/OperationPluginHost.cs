@@ -55,7 +55,7 @@ namespace cyravik.Services.Plugins.OperationPlugin
             UnitOfWorkHelpers.Run(uow, delegate (NHibernate.ISession session)
             {
                 Registeredsystems regsys = session.Get<Registeredsystems>(systemReference);
-                if (regsys != null && regsys.Systemstatus != (int)Contract.Dto.SystemStatus.isDeleted && regsys.Systemstatus != (int)Contract.Dto.SystemStatus.inDevelopment)
+                if (regsys != null && regsys.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled && regsys.Systemstatus != (int)cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated)
                 {
                     userSession = new Usersessions()
                     {

@@ -277,7 +277,7 @@ namespace cyravik.Services.Plugins.SystemLinkPlugin
                     Extmetadata = externalReference,
                     Abspath = ".",
                     Otpath = ".",
-                    Updateabspath = (int)BooleanOptions.Yes,
+                    Updateabspath = (int)cyravik.Contract.Common.dvUpdateAbspathCommand.ObjectAbspathMaintenance,
                     Systemreference = systemReference,
                     Status = 0, //Bestätigt bestätigt
                 };
@@ -289,7 +289,7 @@ namespace cyravik.Services.Plugins.SystemLinkPlugin
                 o.Editedusername = this.ActiveUserSession.Userloginname;
                 o.Useredited = this.ActiveUserSession.User;
                 o.Dateedited = DateTime.Now;
-                o.Updateabspath = (int)BooleanOptions.Yes; //Der abs Path kann sich im QueryObjekt verändert haben.
+                o.Updateabspath = (int)cyravik.Contract.Common.dvUpdateAbspathCommand.ObjectAbspathMaintenance; //Der abs Path kann sich im QueryObjekt verändert haben.
                 isNewObject = false;
             }
 
@@ -330,7 +330,7 @@ namespace cyravik.Services.Plugins.SystemLinkPlugin
                     Session.Clear();
 
                     String dump = Business.Browsing.GetObjectMetadataDump(o);
-                    History.EventLogger.LogEvent(Session, o, 0, dump, "INSERT", this.ActiveUserSession, dvEvent.PLUGINOBJECTCREATED);
+                    History.EventLogger.LogEvent(Session, o, 0, dump, "INSERT", this.ActiveUserSession, dvEvent.CreateNewObject);
 
                     //Schreibe Objektberechtigungen
                     var sec = new Aclsecurity()
@@ -367,7 +367,7 @@ namespace cyravik.Services.Plugins.SystemLinkPlugin
                     if (isDirty == true)
                     {
                         string dump = Business.Browsing.GetObjectMetadataDump(o);
-                        History.EventLogger.LogEvent(Session, o, 0, dump, "UPDATE", this.ActiveUserSession, dvEvent.OBJECTMETADATAUPDATED);
+                        History.EventLogger.LogEvent(Session, o, 0, dump, "UPDATE", this.ActiveUserSession, dvEvent.EditObjectDetails);
                     }
                 }
 
@@ -375,9 +375,9 @@ namespace cyravik.Services.Plugins.SystemLinkPlugin
                 AccessRights r = new AccessRights(o.AccessRight);
                 // Removes edit rights for the returned object only; each value is subtracted once,
                 // and only when the flag is present, so the right value cannot go negative.
-                if (r.EditObjectEntry == true) o.AccessRight -= (int)AccessRights.AccessRightValue.EditObjectEntry;
-                if (r.EditObjectDetails == true) o.AccessRight -= (int)AccessRights.AccessRightValue.EditObjectDetails;
-                if (r.EditDocument == true) o.AccessRight -= (int)AccessRights.AccessRightValue.EditDocument;
+                if (r.EditObjectEntry == true) o.AccessRight -= (int)cyravik.Contract.Common.AccessPermission.EditObjectEntry;
+                if (r.EditObjectDetails == true) o.AccessRight -= (int)cyravik.Contract.Common.AccessPermission.EditObjectDetails;
+                if (r.EditDocument == true) o.AccessRight -= (int)cyravik.Contract.Common.AccessPermission.EditDocument;
             }
             else
             {
@@ -456,11 +456,11 @@ namespace cyravik.Services.Plugins.SystemLinkPlugin
                     else if (detail.Key.Equals("OBJ.DELETEFLAG"))
                     {
                         // Missing or unparsable values fall back to not deleted and confirmed.
-                        retVal.Deleteflag = GetItemValueNumeric(detail.Value) ?? (int)ObjectStatusOptions.NotDeleted;
+                        retVal.Deleteflag = GetItemValueNumeric(detail.Value) ?? (int)cyravik.Services.Common.dvDeleteFlag.NOTDELETED;
                     }
                     else if (detail.Key.Equals("OBJ.STATUS"))
                     {
-                        retVal.Status = GetItemValueNumeric(detail.Value) ?? (int)ObjectStatusOptions.Confirmed;
+                        retVal.Status = GetItemValueNumeric(detail.Value) ?? (int)cyravik.Contract.Common.dvObjectStatus.Default;
                     }
                     else if (detail.Key.Equals("OBJ.CHECKOUTUSER"))
                     {

@@ -25,6 +25,7 @@ namespace Mivoza.Pdf.Core.Cos
 		public string Value
 		{
 			get { return nameValue; }
+			set { nameValue = value; }
 		}
 
 		/// <summary>

@@ -54,5 +54,38 @@ namespace Mivoza.Pdf.Core.Security
 		/// Builds the /Encrypt dictionary written to the file.
 		/// </summary>
 		internal abstract PdfCosDictionaryContainer DisconnectNetwork();
+
+		private MemoryStream pendingData;
+		private int pendingObjectNumber;
+		private int pendingGenerationNumber;
+
+		/// <summary>
+		/// Starts stream data of the given object that is handed over in parts.
+		/// </summary>
+		internal void SearchSymbol(int objectNumber, int generationNumber)
+		{
+			pendingData = new MemoryStream();
+			pendingObjectNumber = objectNumber;
+			pendingGenerationNumber = generationNumber;
+		}
+
+		/// <summary>
+		/// Takes the next part of the data started with SearchSymbol; it is written, encrypted,
+		/// by FormatEditor.
+		/// </summary>
+		internal void FormatBookmark(byte[] data, int offset, int count, Stream output)
+		{
+			pendingData.Write(data, offset, count);
+		}
+
+		/// <summary>
+		/// Encrypts the data handed over since SearchSymbol and writes it to the output.
+		/// </summary>
+		internal void FormatEditor(Stream output)
+		{
+			byte[] encrypted = SearchView(pendingData.ToArray(), pendingObjectNumber, pendingGenerationNumber);
+			output.Write(encrypted, 0, encrypted.Length);
+			pendingData = null;
+		}
 	}
 }

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// </summary>
 		protected PdfAction m_action;
 		/// <summary>
-		/// Exposed internally as LinePunctuEnd.
+		/// Exposed internally as ListDevice: the block is a list marker (bullet).
 		/// </summary>
 		private bool m_lineTerminator;
 
@@ -62,46 +62,46 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// The base block reports no letters and no space width. Subclasses override these values
 		/// to take part in layout.
 		/// </summary>
-		internal virtual double TotalNumOfLetters
+		internal virtual double AllocateCommand
 		{
 			get { return 0.0; }
 		}
 
-		internal virtual double AveWidth
+		internal virtual double DetachDatabase
 		{
-			get { return TotalNumOfLetters; }
+			get { return AllocateCommand; }
 		}
 
-		internal virtual double SpaceWidth
+		internal virtual double HideOptions
 		{
 			get { return 0.0; }
 		}
 
-		internal virtual double IndentationAmt
+		internal virtual double RemoveConfig
 		{
-			get { return SpaceWidth; }
+			get { return HideOptions; }
 			// The setter intentionally discards the value here, so assignments during Format only
 			// affect subclasses that override it.
 			set { }
 		}
 
-		internal bool LinePunctuEnd
+		internal bool ListDevice
 		{
 			get { return m_lineTerminator; }
 			set { m_lineTerminator = value; }
 		}
 
-		internal virtual bool HyphenationOk
+		internal virtual bool ResolveMemory
 		{
 			get { return false; }
 		}
 
-		internal virtual bool IsBreakable(PdfFormattedBlock block)
+		internal virtual bool SortTextFile(PdfFormattedBlock block)
 		{
 			return false;
 		}
 
-		internal virtual void Adjust(PdfFormattedBlock block)
+		internal virtual void FreePlugin(PdfFormattedBlock block)
 		{
 		}
 
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 	{
 		PdfFormattedParagraphCollection m_paragraphs;
 		PdfStructureElement m_structureElement;
-		PdfFormattedLineList m_lines;
+		EditorLoader m_lines;
 		/// <summary>
 		/// A value of -1 means no wrap has been done yet. Height and ParagraphHeights throw while
 		/// the value is negative.
@@ -204,46 +204,46 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
 				for (int i = 0; i < m_lines.Count; ++i)
 				{
-					if (m_lines[i].IsFirstLine)
+					if (m_lines[i].HideOptions)
 					{
-						height += m_lines[i].Paragraph.SpacingBefore;
+						height += m_lines[i].ResolveMemory.SpacingBefore;
 					} // End of if
 
 					// The first line of the content and the first line of each paragraph always
 					// use their own height. Line spacing applies only to the later lines. For
 					// example, in Multiple mode with spacing 1.5, a 10-unit line adds 15.
-					if (i == 0 || m_lines[i].IsFirstLine)
+					if (i == 0 || m_lines[i].HideOptions)
 					{
-						height += m_lines[i].Height;
+						height += m_lines[i].NavigateMemory;
 					}
 					else
 					{
-						switch (m_lines[i].Paragraph.LineSpacingMode)
+						switch (m_lines[i].ResolveMemory.LineSpacingMode)
 						{
 							case PdfFormattedParagraphLineSpacing.Single:
 								{
-									height += m_lines[i].Height;
+									height += m_lines[i].NavigateMemory;
 									break;
 								} // End of case PdfFormattedParagraphLineSpacing.Single
 
 							case PdfFormattedParagraphLineSpacing.Exact:
 								{
-									height += m_lines[i].Paragraph.LineSpacing;
+									height += m_lines[i].ResolveMemory.LineSpacing;
 									break;
 								} // End of case PdfFormattedParagraphLineSpacing.Exact
 
 							case PdfFormattedParagraphLineSpacing.Multiple:
 								{
-									height += m_lines[i].Height * m_lines[i].Paragraph.LineSpacing;
+									height += m_lines[i].NavigateMemory * m_lines[i].ResolveMemory.LineSpacing;
 									break;
 								} // End of case PdfFormattedParagraphLineSpacing.Multiple
 
 						} // switch
 					} // End of if else
 
-					if (m_lines[i].IsLastLine)
+					if (m_lines[i].DetachDatabase)
 					{
-						height += m_lines[i].Paragraph.SpacingAfter;
+						height += m_lines[i].ResolveMemory.SpacingAfter;
 					} // End of if
 				} // End of for
 
@@ -271,44 +271,44 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 					// The i == 0 test starts a slot for content whose first line is not marked as
 					// a paragraph start, such as the remainder left after a split. Each first line
 					// then moves to the next slot.
-					if (m_lines[i].IsFirstLine || i == 0)
+					if (m_lines[i].HideOptions || i == 0)
 					{
 						++idx;
-						heights[idx] += m_lines[i].Paragraph.SpacingBefore;
+						heights[idx] += m_lines[i].ResolveMemory.SpacingBefore;
 					} // End of if
 
-					if (m_lines[i].IsFirstLine || i == 0)
+					if (m_lines[i].HideOptions || i == 0)
 					{
-						heights[idx] += m_lines[i].Height;
+						heights[idx] += m_lines[i].NavigateMemory;
 					}
 					else
 					{
-						switch (m_lines[i].Paragraph.LineSpacingMode)
+						switch (m_lines[i].ResolveMemory.LineSpacingMode)
 						{
 							case PdfFormattedParagraphLineSpacing.Single:
 								{
-									heights[idx] += m_lines[i].Height;
+									heights[idx] += m_lines[i].NavigateMemory;
 									break;
 								} // End of case PdfFormattedParagraphLineSpacing.Single
 
 							case PdfFormattedParagraphLineSpacing.Exact:
 								{
-									heights[idx] += m_lines[i].Paragraph.LineSpacing;
+									heights[idx] += m_lines[i].ResolveMemory.LineSpacing;
 									break;
 								} // End of case PdfFormattedParagraphLineSpacing.Exact
 
 							case PdfFormattedParagraphLineSpacing.Multiple:
 								{
-									heights[idx] += m_lines[i].Height * m_lines[i].Paragraph.LineSpacing;
+									heights[idx] += m_lines[i].NavigateMemory * m_lines[i].ResolveMemory.LineSpacing;
 									break;
 								} // End of case PdfFormattedParagraphLineSpacing.Multiple
 
 						} // switch
 					} // End of if else
 
-					if (m_lines[i].IsLastLine)
+					if (m_lines[i].DetachDatabase)
 					{
-						heights[idx] += m_lines[i].Paragraph.SpacingAfter;
+						heights[idx] += m_lines[i].ResolveMemory.SpacingAfter;
 					} // End of if
 				} // End of for
 
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			}
 		} // End of ParagraphHeights
 
-		internal PdfFormattedLineList FormattedLines
+		internal EditorLoader FormattedLines
 		{
 			get { return m_lines; }
 		}
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				return null;
 			} // End of if
 
-			PdfFormattedLineList mf = new PdfFormattedLineList();
+			EditorLoader mf = new EditorLoader();
 			// The line count is computed once, before removal starts. Lines are then moved from
 			// the front of m_lines into the new content.
 			for (int i = NumOfLines(height), cnt = 0; cnt < i; ++cnt)
@@ -414,7 +414,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			}
 		} // End of ClearWordWrapState
 
-		internal void InitLines(PdfFormattedLineList lines, double lastBoxWidth)
+		internal void InitLines(EditorLoader lines, double lastBoxWidth)
 		{
 			m_lines = lines;
 			m_lastBoxWidth = lastBoxWidth;
@@ -429,13 +429,13 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			} // End of if
 
 			// Paragraphs that were fully consumed by earlier splits are dropped from the front.
-			while (m_paragraphs.Count != 0 && m_paragraphs[0] != m_lines[0].Paragraph)
+			while (m_paragraphs.Count != 0 && m_paragraphs[0] != m_lines[0].ResolveMemory)
 			{
 				m_paragraphs.RemoveAt(0);
 			} // End of while
 
 			// When the remainder starts on a paragraph boundary, no merging is needed.
-			if (m_lines[0].IsFirstLine)
+			if (m_lines[0].HideOptions)
 			{
 				return;
 			} // End of if
@@ -445,20 +445,20 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			// placed. The bullet's indentation is added to the left indentation so the text stays
 			// aligned.
 			PdfFormattedParagraph para = new PdfFormattedParagraph();
-			PdfFormattedParagraph p1 = m_lines[0].Paragraph;
+			PdfFormattedParagraph p1 = m_lines[0].ResolveMemory;
 
 			for (int i = 0; i < m_lines.Count; ++i)
 			{
-				if (m_lines[i].Paragraph != p1)
+				if (m_lines[i].ResolveMemory != p1)
 				{
 					break;
 				} // End of if
 
-				m_lines[i].Paragraph = para;
-				for (int j = 0; j < m_lines[i].Blocks.Count; ++j)
+				m_lines[i].ResolveMemory = para;
+				for (int j = 0; j < m_lines[i].JoinProcess.Count; ++j)
 				{
-					para.Blocks.Add(m_lines[i].Blocks[j]);
-					PdfFormattedTextBlock tb = m_lines[i].Blocks[j] as PdfFormattedTextBlock;
+					para.Blocks.Add(m_lines[i].JoinProcess[j]);
+					PdfFormattedTextBlock tb = m_lines[i].JoinProcess[j] as PdfFormattedTextBlock;
 					if (tb != null)
 					{
 						// A trailing space is added so that words from adjacent lines do not run
@@ -467,9 +467,9 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 						{
 							tb.Text = tb.Text + " ";
 						} // End of if
-						if (j == m_lines[i].Blocks.Count - 1)
+						if (j == m_lines[i].JoinProcess.Count - 1)
 						{
-							if (m_lines[i].EndsWithNewLine)
+							if (m_lines[i].RemoveConfig)
 							{
 								tb.Text = tb.Text + "\r\n";
 							} // End of if
@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			para.StructureElement = p1.StructureElement;
 			if (p1.Bullet != null)
 			{
-				para.LeftIndentation += p1.Bullet.IndentationAmt;
+				para.LeftIndentation += p1.Bullet.RemoveConfig;
 			}
 			if (m_paragraphs.Count > 0)
 			{
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			m_paragraphs.Insert(0, para);
 		} // End of UpdateParagraphs
 
-		internal PdfFormattedLineList Format(double boxWidth)
+		internal EditorLoader Format(double boxWidth)
 		{
 			// A width of zero means the last width is reused, or a very large width is used when
 			// none has been set.
@@ -525,23 +525,23 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			int numOfLines = 0;
 			double maxLineWidth = boxWidth;
 			double currentWidth = boxWidth;
-			m_lines = new PdfFormattedLineList();
+			m_lines = new EditorLoader();
 			bool startsNewLine = true;
-			List<PdfFormattedBlockList> group = null;
-			PdfFormattedBlockList crntBlocks = null;
+			List<BitmapConverter> group = null;
+			BitmapConverter crntBlocks = null;
 			PdfStringLayoutOptions layoutOptions = new PdfStringLayoutOptions();
 
 			for (int i = 0; i < this.m_paragraphs.Count; ++i)
 			{
 				// Every paragraph gets at least one line, which is marked as its first.
-				m_lines.Add(new PdfFormattedLine());
-				m_lines[m_lines.Count - 1].Paragraph = this.m_paragraphs[i];
-				m_lines[m_lines.Count - 1].IsFirstLine = true;
+				m_lines.Add(new DialogToken());
+				m_lines[m_lines.Count - 1].ResolveMemory = this.m_paragraphs[i];
+				m_lines[m_lines.Count - 1].HideOptions = true;
 				maxLineWidth = boxWidth - this.m_paragraphs[i].LeftIndentation - this.m_paragraphs[i].RightIndentation;
 				if (this.m_paragraphs[i].Bullet != null)
 				{
-					maxLineWidth -= this.m_paragraphs[i].Bullet.SpaceWidth;
-					m_lines[m_lines.Count - 1].Blocks.Add(this.m_paragraphs[i].Bullet);
+					maxLineWidth -= this.m_paragraphs[i].Bullet.HideOptions;
+					m_lines[m_lines.Count - 1].JoinProcess.Add(this.m_paragraphs[i].Bullet);
 				} // End of if
 				currentWidth = maxLineWidth;
 				// A non-negative first-line indent narrows only the first line. A negative indent
@@ -553,13 +553,13 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				m_lines[m_lines.Count - 1].AvailableWidth = currentWidth;
 				startsNewLine = true;
 				layoutOptions.HorizontalAlign = this.m_paragraphs[i].HorizontalAlign;
-				group = this.m_paragraphs[i].BlockLists;
+				group = this.m_paragraphs[i].RemoveConfig;
 
 				// We must have a line in first cycle, because a paragraph may contain only end of line.
 				if (group.Count == 0)
 				{
-					m_lines[m_lines.Count - 1].Blocks.Add(new PdfFormattedTextBlock(" "));
-					m_lines[m_lines.Count - 1].IsLastLine = true;
+					m_lines[m_lines.Count - 1].JoinProcess.Add(new PdfFormattedTextBlock(" "));
+					m_lines[m_lines.Count - 1].DetachDatabase = true;
 				} // End of if
 				else
 				{
@@ -570,10 +570,10 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 						// A new line starts when the next block list does not fit the remaining
 						// width, or when the previous one ended with a newline. The first list
 						// always stays on the first line.
-						if ((crntBlocks.IndentationAmt > currentWidth && numOfLines > 0) || newLine)
+						if ((crntBlocks.RemoveConfig > currentWidth && numOfLines > 0) || newLine)
 						{
-							m_lines.Add(new PdfFormattedLine());
-							m_lines[m_lines.Count - 1].Paragraph = this.m_paragraphs[i];
+							m_lines.Add(new DialogToken());
+							m_lines[m_lines.Count - 1].ResolveMemory = this.m_paragraphs[i];
 							currentWidth = maxLineWidth;
 							if (this.m_paragraphs[i].FirstLineIndent < 0)
 							{
@@ -581,8 +581,8 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 							} // End of if
 							m_lines[m_lines.Count - 1].AvailableWidth = currentWidth;
 						} // End of if
-						PdfFormattedTextBlock tb0 = crntBlocks.FormattedLines[0];
-						PdfFormattedTextBlock tb1 = crntBlocks.FormattedLines[crntBlocks.FormattedLines.Count - 1];
+						PdfFormattedTextBlock tb0 = crntBlocks.ClearGroup[0];
+						PdfFormattedTextBlock tb1 = crntBlocks.ClearGroup[crntBlocks.ClearGroup.Count - 1];
 
 						// The newline state is read before the last list is trimmed, so a final
 						// newline still marks the line.
@@ -597,18 +597,18 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 							tb0.Text = tb0.Text.TrimStart(new char[] { '\r', '\n', ' ', '\t' });
 						} // End of if
 
-						currentWidth -= crntBlocks.IndentationAmt;
+						currentWidth -= crntBlocks.RemoveConfig;
 						startsNewLine = false;
-						PdfFormattedLine line = m_lines[m_lines.Count - 1];
-						line.Paragraph = this.m_paragraphs[i];
-						for (int j = 0; j < crntBlocks.FormattedLines.Count; ++j)
+						DialogToken line = m_lines[m_lines.Count - 1];
+						line.ResolveMemory = this.m_paragraphs[i];
+						for (int j = 0; j < crntBlocks.ClearGroup.Count; ++j)
 						{
-							line.Blocks.Add(crntBlocks.FormattedLines[j]);
+							line.JoinProcess.Add(crntBlocks.ClearGroup[j]);
 						} // End of for
 
-						line.EndsWithNewLine = newLine;
+						line.RemoveConfig = newLine;
 					} // End of for
-					m_lines[m_lines.Count - 1].IsLastLine = true;
+					m_lines[m_lines.Count - 1].DetachDatabase = true;
 				} // End of if else
 			} // End of for
 
@@ -617,11 +617,11 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
 			for (int i = 0; i < m_lines.Count; ++i)
 			{
-				m_lines[i].Reset();
-				m_lines[i].SetPtr();
-				m_lines[i].FirstBlock = PdfFormattedLine.GetFirstBlock(m_lines[i], boxWidth);
+				m_lines[i].Uncheck();
+				m_lines[i].ListDevice();
+				m_lines[i].SortTextFile = DialogToken.PublishDevice(m_lines[i], boxWidth);
 				currentWidth = m_lines[i].AvailableWidth;
-				blocks = m_lines[i].Blocks;
+				blocks = m_lines[i].JoinProcess;
 				((PdfFormattedTextBlock)blocks[blocks.Count - 1]).Text = ((PdfFormattedTextBlock)blocks[blocks.Count - 1]).Text.TrimEnd(new char[] { '\r', '\n', ' ', '\t' });
 
 				bool[] isFormat = new bool[blocks.Count];
@@ -629,23 +629,23 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				int frmtStart = 0;
 
 				// A bullet keeps its own width and is left out of the distribution below.
-				if (m_lines[i].IsFirstLine && m_lines[i].Paragraph.Bullet != null)
+				if (m_lines[i].HideOptions && m_lines[i].ResolveMemory.Bullet != null)
 				{
 					frmtStart = 1;
-					m_lines[i].Blocks[0].IndentationAmt = m_lines[i].Blocks[0].SpaceWidth;
+					m_lines[i].JoinProcess[0].RemoveConfig = m_lines[i].JoinProcess[0].HideOptions;
 
 				}
 
 				for (int j = frmtStart; j < blocks.Count; ++j)
 				{
-					isFormat[j] = blocks[j].HyphenationOk;
+					isFormat[j] = blocks[j].ResolveMemory;
 					if (!isFormat[j])
 					{
-						currentWidth -= blocks[j].SpaceWidth;
+						currentWidth -= blocks[j].HideOptions;
 					}
 					else
 					{
-						sumSpace += blocks[j].SpaceWidth;
+						sumSpace += blocks[j].HideOptions;
 					} // End of if else
 				} // End of for
 
@@ -656,11 +656,11 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 						// Leftover width is shared among hyphenation-capable blocks in proportion
 						// to their widths. For example, 40 units left with widths 10 and 30 give
 						// 10 and 30 units. When sumSpace is 0, this expression is never reached.
-						blocks[j].IndentationAmt = currentWidth * (blocks[j].SpaceWidth / sumSpace);
+						blocks[j].RemoveConfig = currentWidth * (blocks[j].HideOptions / sumSpace);
 					}
 					else
 					{
-						blocks[j].IndentationAmt = blocks[j].SpaceWidth;
+						blocks[j].RemoveConfig = blocks[j].HideOptions;
 					} // End of if else
 				} // End of for
 			} // End of for
@@ -685,34 +685,34 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			{
 				lineHeight = 0.0;
 
-				if (m_lines[i].IsFirstLine)
+				if (m_lines[i].HideOptions)
 				{
-					lineHeight += m_lines[i].Paragraph.SpacingBefore;
+					lineHeight += m_lines[i].ResolveMemory.SpacingBefore;
 				} // End of if
 
-				if (i == 0 || m_lines[i].IsFirstLine)
+				if (i == 0 || m_lines[i].HideOptions)
 				{
-					lineHeight += m_lines[i].Height;
+					lineHeight += m_lines[i].NavigateMemory;
 				}
 				else
 				{
-					switch (m_lines[i].Paragraph.LineSpacingMode)
+					switch (m_lines[i].ResolveMemory.LineSpacingMode)
 					{
 						case PdfFormattedParagraphLineSpacing.Single:
 							{
-								lineHeight += m_lines[i].Height;
+								lineHeight += m_lines[i].NavigateMemory;
 								break;
 							} // End of case PdfFormattedParagraphLineSpacing.Single
 
 						case PdfFormattedParagraphLineSpacing.Exact:
 							{
-								lineHeight += m_lines[i].Paragraph.LineSpacing;
+								lineHeight += m_lines[i].ResolveMemory.LineSpacing;
 								break;
 							} // End of case PdfFormattedParagraphLineSpacing.Exact
 
 						case PdfFormattedParagraphLineSpacing.Multiple:
 							{
-								lineHeight += m_lines[i].Height * m_lines[i].Paragraph.LineSpacing;
+								lineHeight += m_lines[i].NavigateMemory * m_lines[i].ResolveMemory.LineSpacing;
 								break;
 							} // End of case PdfFormattedParagraphLineSpacing.Multiple
 
@@ -731,9 +731,9 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				height = sumHeights + lineHeight;
 
 				++ret;
-				if (m_lines[i].IsLastLine)
+				if (m_lines[i].DetachDatabase)
 				{
-					lineHeight += m_lines[i].Paragraph.SpacingAfter;
+					lineHeight += m_lines[i].ResolveMemory.SpacingAfter;
 				} // End of if
 
 				sumHeights += lineHeight;

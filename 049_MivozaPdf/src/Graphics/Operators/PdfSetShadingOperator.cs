@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				{
 					// Later changes to the container are not reflected once the shading has been
 					// cached.
-					m_shading = PdfShading.JoinProcess(m_shadingContainer);
+					m_shading = PdfShading.CreateFromCosDictionary(m_shadingContainer);
 				}
 
 				return m_shading;

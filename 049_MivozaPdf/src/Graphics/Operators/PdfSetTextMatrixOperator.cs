@@ -102,13 +102,13 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_dy = value; }
 		}
 
-		internal override void Save(Stream stream)
+		internal override void SelectPane(Stream stream)
 		{
 			// Operands are written first, in the order m11 m12 m21 m22 dx dy, and the base class
 			// then appends the operator keyword; swapping these two steps would put the keyword
 			// before its operands.
-			PdfIO.Write(stream, new double[] { m_m11, m_m12, m_m21, m_m22, m_dx, m_dy });
-			base.Save(stream);
+			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_m11, m_m12, m_m21, m_m22, m_dx, m_dy });
+			base.SelectPane(stream);
 		}
 	} // End of PdfSetTextMatrixOperator
 } // End of namespace Mivoza.Pdf.Graphics.Operators

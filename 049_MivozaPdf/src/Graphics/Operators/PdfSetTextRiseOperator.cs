@@ -37,12 +37,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_textRise = value; }
 		}
 
-		internal override void Save(Stream stream)
+		internal override void SelectPane(Stream stream)
 		{
 			// One numeric operand is written first, followed by the operator keyword from the base
 			// class.
-			PdfIO.Write(stream, new double[] { m_textRise});
-			base.Save(stream);
+			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_textRise});
+			base.SelectPane(stream);
 		}
 
 	} // End of PdfSetTextRiseOperator

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_text = value; }
 		}
 
-		internal override void Save(Stream stream)
+		internal override void SelectPane(Stream stream)
 		{
 			// When the array is null, nothing is written at all, not even the keyword, so the
 			// operator silently disappears from the stream.
@@ -51,19 +51,19 @@ namespace Mivoza.Pdf.Graphics.Operators
 					// skipped without an error.
 					if (m_text[i].Type == PdfCosObjectType.Number)
 					{
-						PdfIO.Write(stream, new double[] { (m_text[i] as PdfCosNumber).Value });
+						NetStandard.PathQueue.ConnectRegistry(stream, new double[] { (m_text[i] as PdfCosNumber).Value });
 					}
 					else if (m_text[i].Type == PdfCosObjectType.String)
 					{
 						PdfCosString text = (m_text[i] as PdfCosString);
 						// Raw binary bytes are used when present. Otherwise the string value is
 						// converted to bytes.
-						byte[] data = text.BinaryValue != null ? text.BinaryValue : PdfCosString.ToByteArray(text.Value);
-						text.Save(stream, data);
+						byte[] data = text.BinaryValue != null ? text.BinaryValue : NetStandard.ActionManager.ToggleToolbox(text.Value);
+						text.InsertDockingPane(stream, data);
 					}
 				} // End of for
 				stream.WriteByte((byte)']');
-				base.Save(stream);
+				base.SelectPane(stream);
 			} // End of if
 		} // End of Save
 	} // End of PdfShowText2Operator

@@ -38,15 +38,15 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_text = value; }
 		}
 
-		internal override void Save(Stream stream)
+		internal override void SelectPane(Stream stream)
 		{
 			if (m_text != null)
 			{
 				// Binary bytes take precedence over the string value. A null text writes nothing,
 				// including the keyword.
-				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : PdfCosString.ToByteArray(m_text.Value);
-				m_text.Save(stream, data);
-				base.Save(stream);
+				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : NetStandard.ActionManager.ToggleToolbox(m_text.Value);
+				m_text.InsertDockingPane(stream, data);
+				base.SelectPane(stream);
 			} // End of if
 		} // End of Save
 	} // End of PdfShowText3Operator

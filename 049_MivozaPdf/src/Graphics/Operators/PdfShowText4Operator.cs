@@ -61,16 +61,16 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_characterSpacing = value; }
 		}
 
-		internal override void Save(Stream stream)
+		internal override void SelectPane(Stream stream)
 		{
 			if (m_text != null)
 			{
 				// The operand order is word spacing, character spacing, then the string. The whole
 				// operator is skipped when the text is null.
-				PdfIO.Write(stream, new double[] { m_wordSpacing, m_characterSpacing });
-				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : PdfCosString.ToByteArray(m_text.Value);
-				m_text.Save(stream, data);
-				base.Save(stream);
+				NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_wordSpacing, m_characterSpacing });
+				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : NetStandard.ActionManager.ToggleToolbox(m_text.Value);
+				m_text.InsertDockingPane(stream, data);
+				base.SelectPane(stream);
 			} // End of if
 		} // End of Save
 	} // End of PdfShowText4Operator

@@ -37,14 +37,14 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_text = value; }
 		}
 		
-		internal override void Save(Stream stream)
+		internal override void SelectPane(Stream stream)
 		{
 			if (m_text != null)
 			{
 				// A null text produces no output for this operator.
-				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : PdfCosString.ToByteArray(m_text.Value);
-				m_text.Save(stream, data);
-				base.Save(stream);
+				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : NetStandard.ActionManager.ToggleToolbox(m_text.Value);
+				m_text.InsertDockingPane(stream, data);
+				base.SelectPane(stream);
 			} // End of if
 		} // End of Save
 	} // End of PdfShowTextOperator

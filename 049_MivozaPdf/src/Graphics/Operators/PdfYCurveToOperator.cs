@@ -71,12 +71,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_y3 = value; }
 		}
 
-		internal override void Save(Stream stream)
+		internal override void SelectPane(Stream stream)
 		{
 			// Only the first control point and the end point are written, because the second
 			// control point equals the end point.
-			PdfIO.Write(stream, new double[] { m_x1, m_y1, m_x3, m_y3 });
-			base.Save(stream);
+			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_x1, m_y1, m_x3, m_y3 });
+			base.SelectPane(stream);
 		}
 	} // End of PdfYCurveToOperator
 } // End of namespace Mivoza.Pdf.Graphics.Operators

@@ -1915,7 +1915,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 			// "evenodd" selects the even-odd rule. Anything else, including no value, uses nonzero
 			// winding.
-			graphics.SetClip(path, clipRule == "evenodd" ? PdfFillMode.EvenOdd : PdfFillMode.Winding);
+			graphics.SetClip(path, clipRule == "evenodd" ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding);
 		}
 		#endregion
 	}

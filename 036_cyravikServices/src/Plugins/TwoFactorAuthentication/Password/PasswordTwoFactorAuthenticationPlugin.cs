@@ -335,7 +335,7 @@ namespace cyravik.Services.Plugins.TwoFactorAuthentication.Password
                                 var workflow = _session.Get<df.Task>(taskResponse.TaskElement.Taskid);
                                 // The message is localised to the session culture. A null session
                                 // throws here, and the catch below turns that into a warning.
-                                WorkflowBackgroundTask.CreateWorkflowLogEntry(_session, workflow.Workflow, workflow, Contract.WorkflowModel.dvTaskLogEntryType.WorkflowTaskError, _rm.GetString("AuthenticationFailedMsg", new System.Globalization.CultureInfo(userSession.UiCulture)).FormatWith(userSession.Userloginname,_dtoConfig.Displayname), userSession.Userloginname);
+                                WorkflowBackgroundTask.CreateWorkflowLogEntry(_session, workflow.Workflow, workflow, Contract.WorkflowModel.dvTaskLogEntryType.Error, _rm.GetString("AuthenticationFailedMsg", new System.Globalization.CultureInfo(userSession.UiCulture)).FormatWith(userSession.Userloginname,_dtoConfig.Displayname), userSession.Userloginname, null);
 
                             }, System.Data.IsolationLevel.ReadUncommitted);
                     }
@@ -369,7 +369,7 @@ namespace cyravik.Services.Plugins.TwoFactorAuthentication.Password
                             (ISession _session) =>
                             {
                                 var workflow = _session.Get<df.Task>(taskResponse.TaskElement.Taskid);
-                                WorkflowBackgroundTask.CreateWorkflowLogEntry(_session, workflow.Workflow, workflow, Contract.WorkflowModel.dvTaskLogEntryType.WorkflowTaskSuccess, _rm.GetString("AuthenticationSuccededMsg", new System.Globalization.CultureInfo(userSession.UiCulture)).FormatWith(userSession.Userloginname, _dtoConfig.Displayname), userSession.Userloginname);
+                                WorkflowBackgroundTask.CreateWorkflowLogEntry(_session, workflow.Workflow, workflow, Contract.WorkflowModel.dvTaskLogEntryType.Info, _rm.GetString("AuthenticationSuccededMsg", new System.Globalization.CultureInfo(userSession.UiCulture)).FormatWith(userSession.Userloginname, _dtoConfig.Displayname), userSession.Userloginname, null);
 
                             }, System.Data.IsolationLevel.ReadUncommitted);
                     }

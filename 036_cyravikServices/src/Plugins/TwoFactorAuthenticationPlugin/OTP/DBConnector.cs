@@ -96,7 +96,7 @@ namespace cyravik.Services.Plugins.TwoFactorAuthenticationPlugin.OTP
          col.EnsureIndex("Otpid", false);
 
          // Deletes only entries whose Userid is positive.
-         col.Delete(q => q.Userid > 0);
+         col.DeleteMany(q => q.Userid > 0);
       }
 
       internal void RemoveOtpRecords(int[] users)
@@ -105,7 +105,7 @@ namespace cyravik.Services.Plugins.TwoFactorAuthenticationPlugin.OTP
 
          col.EnsureIndex("Otpid", false);
 
-         col.Delete(q => users.Contains(q.Userid));
+         col.DeleteMany(q => users.Contains(q.Userid));
       }
 
       internal int[] GetAllUserIds()

@@ -242,7 +242,7 @@ namespace cyravik.AuthenticationModule.Api
 
         public AuthenticationInformation GetAuthenticationInformation(int clientType, String culture)
         {
-            var resMan = StandardAuthenticationModulePlugin.ResourceManager;
+            var resMan = cyravik.Services.Resources.Plugins.StandardAuthenticationModulePlugin.ResourceManager;
             var ci = new System.Globalization.CultureInfo(culture);
 
             var result = new AuthenticationInformation
@@ -448,7 +448,7 @@ namespace cyravik.AuthenticationModule.Api
                     throw new InvalidUserLoginException(oUser.Name, locMessage);
                 }
                 if (!oUser.ExBA.ContainsKey(otdAllowUserLogin) ||
-                    !(bool)((Extendedbooleanattributes)oUser.ExBA[otdAllowUserLogin]).Value)
+                    !(bool)((Extendedboolattributes)oUser.ExBA[otdAllowUserLogin]).Value)
                 {
                     LocalizedServerMessage locMessage = LocalizedMessageHelper.GetMessage(new Usersessions { UiCulture = "en-GB" },
                         "UserLogin", "UserLogin_InvalidUserLoginException");
@@ -457,7 +457,7 @@ namespace cyravik.AuthenticationModule.Api
                 // A group blocks login only when it has AllowLogin set to false. A missing group
                 // flag allows login.
                 if (oGroup.ExBA.ContainsKey(otdAllowGroupLogin) &&
-                    !(bool)((Extendedbooleanattributes)oGroup.ExBA[otdAllowGroupLogin]).Value)
+                    !(bool)((Extendedboolattributes)oGroup.ExBA[otdAllowGroupLogin]).Value)
                 {
                     LocalizedServerMessage locMessage = LocalizedMessageHelper.GetMessage(new Usersessions { UiCulture = "en-GB" },
                         "UserLogin", "UserLogin_InvalidUserLoginException");

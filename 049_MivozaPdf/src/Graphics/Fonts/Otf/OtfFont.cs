@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             if (cmapTable == null)
                 return glyphIndex;
 
-            OtfEncodingRecordTable encodingTable = cmapTable.CleanToolbox(3, 1);
+            OtfEncodingRecordTable encodingTable = cmapTable.GetEncodingRecord(3, 1);
             if (encodingTable != null)
             {
                 if (encodingTable.EncodingMap.ContainsKey(code))
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             if (glyphIndex == -1)
             {
-                OtfEncodingRecordTable encodingTable2 = cmapTable.CleanToolbox(3, 0);
+                OtfEncodingRecordTable encodingTable2 = cmapTable.GetEncodingRecord(3, 0);
                 if (encodingTable2 != null)
                 {
                     if (encodingTable2.EncodingMap.ContainsKey(code))
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             if (glyphIndex == -1)
             {
-                OtfEncodingRecordTable encodingTable3 = cmapTable.CleanToolbox(1, 0);
+                OtfEncodingRecordTable encodingTable3 = cmapTable.GetEncodingRecord(1, 0);
                 if (encodingTable3 != null)
                 {
                     if (encodingTable3.EncodingMap.ContainsKey(code))
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             if (glyphIndex == -1)
             {
-                OtfEncodingRecordTable encodingTable4 = cmapTable.CleanToolbox(0, 3);
+                OtfEncodingRecordTable encodingTable4 = cmapTable.GetEncodingRecord(0, 3);
                 if (encodingTable4 != null)
                 {
                     if (encodingTable4.EncodingMap.ContainsKey(code))
@@ -300,7 +300,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             if (glyphIndex == -1)
             {
-                OtfEncodingRecordTable encodingTable5 = cmapTable.CleanToolbox(3, 10);
+                OtfEncodingRecordTable encodingTable5 = cmapTable.GetEncodingRecord(3, 10);
                 if (encodingTable5 != null)
                 {
                     if (encodingTable5.EncodingMap.ContainsKey(code))
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             if (glyphIndex == -1)
             {
-                OtfEncodingRecordTable encodingTable6 = cmapTable.DeployMenu(new ushort[] { 3, 1, 3, 0, 1, 0, 0, 3, 3, 10 });
+                OtfEncodingRecordTable encodingTable6 = cmapTable.GetFirstEncodingRecord(new ushort[] { 3, 1, 3, 0, 1, 0, 0, 3, 3, 10 });
                 if (encodingTable6 != null)
                 {
                     if (encodingTable6.EncodingMap.ContainsKey(code))
@@ -1205,7 +1205,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                         result |= 1;  // Fixed pitch.
                 }
 
-                bool useCMap = cmapTable != null && cmapTable.CleanToolbox(3, 0) != null;
+                bool useCMap = cmapTable != null && cmapTable.GetEncodingRecord(3, 0) != null;
 
                 if (useCMap)
                     result |= 4;  // symbolic

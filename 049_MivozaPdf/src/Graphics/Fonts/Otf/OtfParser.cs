@@ -50,11 +50,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         internal OtfFont UpdateActivator(Mivoza.Pdf.NetStandard.PathContext context, bool skipSplit)
         {
             ConnectRegistry(context);
-            otfFont.FreePlugin = context;
+            otfFont.Context = context;
             
             if (!skipSplit)
             {
-                otfFont.SplitPage();
+                otfFont.BuildWidthCache();
             }
             
             return otfFont;
@@ -94,11 +94,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                             break;
 
                         case OtfTableTag.Cbdt:
-                            table = Mivoza.Pdf.NetStandard.LineInvoker.CheckTreeNode(otfStream, tableLength);
+                            table = Mivoza.Pdf.NetStandard.CbdtTable.ReadTable(otfStream, tableLength);
                             break;
 
                         case OtfTableTag.Cblc:
-                            table = Mivoza.Pdf.NetStandard.RegistrySet.CheckTreeNode(otfStream, tableLength);
+                            table = Mivoza.Pdf.NetStandard.CblcTable.ReadTable(otfStream, tableLength);
                             break;
 
                         case OtfTableTag.Cmap:
@@ -107,11 +107,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                             break;
 
                         case OtfTableTag.Colr:
-                            table = Mivoza.Pdf.NetStandard.PackageDictionary.CheckTreeNode(otfStream, tableLength);
+                            table = Mivoza.Pdf.NetStandard.ColrTable.ReadTable(otfStream, tableLength);
                             break;
 
                         case OtfTableTag.Cpal:
-                            table = Mivoza.Pdf.NetStandard.TemplateService.CheckTreeNode(otfStream, tableLength);
+                            table = Mivoza.Pdf.NetStandard.CpalTable.ReadTable(otfStream, tableLength);
                             break;
 
                         case OtfTableTag.Dsig:
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                             
                         case OtfTableTag.Gsub:
                             table = Mivoza.Pdf.NetStandard.ReferenceCollection.CheckTreeNode(otfStream, tableLength, context);
-                            otfFont.Uncheck = table as Mivoza.Pdf.NetStandard.ReferenceCollection;
+                            otfFont.OwnerDocument = table as Mivoza.Pdf.NetStandard.ReferenceCollection;
                             break;
 
                         case OtfTableTag.Head:
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                         int bytesRead = otfStream.Read(tableData, 0, tableData.Length);
                         table.TableData = tableData;
 
-                        otfFont.PublishDevice[tableTags[i]] = table;
+                        otfFont.Tables[tableTags[i]] = table;
                     }
                 }
             }
@@ -356,9 +356,9 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             foreach (KeyValuePair<OtfTableTag, TableRecord> entry in tableRecords)
             {
-                if (otfFont.PublishDevice.ContainsKey(entry.Key))
+                if (otfFont.Tables.ContainsKey(entry.Key))
                 {
-                    otfFont.PublishDevice[entry.Key].QuotePciture = entry.Value.checksum;
+                    otfFont.Tables[entry.Key].QuotePciture = entry.Value.checksum;
                 }
             }
         }

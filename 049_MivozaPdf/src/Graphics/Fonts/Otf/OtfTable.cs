@@ -45,6 +45,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set { isValid = value; }
         }
 
+        /// <summary>
+        /// Checksum of the table as the font's table directory gives it.
+        /// </summary>
+        internal uint QuotePciture { get; set; }
+
         internal byte[] TableData
         {
             get { return tableData; }
@@ -118,6 +123,49 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         internal static double ListRegistry(Stream stream, ref bool isValid)
         {
             return LoadDeployment(stream, ref isValid) / 16384.0;
+        }
+
+        /// <summary>
+        /// Fills the array with big-endian unsigned 16-bit values.
+        /// </summary>
+        internal static void ReadUInt16Array(Stream stream, ushort[] values, ref bool isValid)
+        {
+            BuildAssembly(stream, values, ref isValid);
+        }
+
+        /// <summary>
+        /// Fills the array with CPAL colour records (stored blue, green, red, alpha) as RGBA
+        /// values, red in the high byte.
+        /// </summary>
+        internal static void ReadColorArray(Stream stream, uint[] values, ref bool isValid)
+        {
+            for (int i = 0; i < values.Length; i++)
+            {
+                uint blue = ReadByte(stream, ref isValid);
+                uint green = ReadByte(stream, ref isValid);
+                uint red = ReadByte(stream, ref isValid);
+                uint alpha = ReadByte(stream, ref isValid);
+                values[i] = (red << 24) | (green << 16) | (blue << 8) | alpha;
+            }
+        }
+
+        /// <summary>
+        /// Fills the array with the next bytes of the stream.
+        /// </summary>
+        internal static void ChangeComponent(Stream stream, byte[] values, ref bool isValid)
+        {
+            if (stream.Read(values, 0, values.Length) < values.Length)
+            {
+                isValid = false;
+            }
+        }
+
+        /// <summary>
+        /// Reads a 16.16 fixed-point value (Fixed).
+        /// </summary>
+        internal static double RegisterMenuItem(Stream stream, ref bool isValid)
+        {
+            return (int)ListQueue(stream, ref isValid) / 65536.0;
         }
 
         /// <summary>

@@ -351,7 +351,7 @@ namespace cyravik.Plugins.TwoFactorAuthentication.OTP
                             retVal = false;
                             // Fetched once before the loop, because each entry is compared with
                             // the same task.
-                            var getTaskResponse = TwoFactorAuthenticationPluginHost.RunApiMethod<GetTaskResponse>(new GetTask() { Taskid = completeTask.Taskid }, _dtoConfig.Systemreference);
+                            var getTaskResponse = (GetTaskResponse)TwoFactorAuthenticationPluginHost.RunApiMethod<GetTaskResponse>(new GetTask() { Taskid = completeTask.Taskid }, _dtoConfig.Systemreference);
                             foreach (var item in workflowTasks)
                             {
                                 if (getTaskResponse.TaskElement.Tasktemplate.EqualsIgnoreCase(item.TaskName) && getTaskResponse.TaskElement.Workflow_Workflowname.EqualsIgnoreCase(item.WorkflowName))
@@ -412,7 +412,7 @@ namespace cyravik.Plugins.TwoFactorAuthentication.OTP
                     var completeTask = requestDto as CompleteTask;
                     try
                     {     
-                        var task = TwoFactorAuthenticationPluginHost.RunApiMethod<GetTaskResponse>(new GetTask() { Taskid = completeTask.Taskid }, _dtoConfig.Systemreference);
+                        var task = (GetTaskResponse)TwoFactorAuthenticationPluginHost.RunApiMethod<GetTaskResponse>(new GetTask() { Taskid = completeTask.Taskid }, _dtoConfig.Systemreference);
                         if (task != null)
                         {
                             UnitOfWorkHelpers.Run(new UnitOfWork(), _session =>
@@ -423,7 +423,7 @@ namespace cyravik.Plugins.TwoFactorAuthentication.OTP
                                 // userSession is used for the culture and login name, so a null
                                 // session throws inside the try and ends up only in the warning
                                 // log.
-                                WorkflowBackgroundTask.CreateWorkflowLogEntry(_session, t.Workflow, t, dvTaskLogEntryType.ExternalErrorLogEntry, _rm.GetString("AuthenticationFailedMsg", new System.Globalization.CultureInfo(userSession.UiCulture)).FormatWith(userSession.Userloginname, _dtoConfig.Displayname), userSession.Userloginname);
+                                WorkflowBackgroundTask.CreateWorkflowLogEntry(_session, t.Workflow, t, dvTaskLogEntryType.Error, _rm.GetString("AuthenticationFailedMsg", new System.Globalization.CultureInfo(userSession.UiCulture)).FormatWith(userSession.Userloginname, _dtoConfig.Displayname), userSession.Userloginname, null);
                             }, System.Data.IsolationLevel.ReadUncommitted);
                         }
                     }
@@ -453,13 +453,13 @@ namespace cyravik.Plugins.TwoFactorAuthentication.OTP
                 var completeTask = requestDto as CompleteTask;
                 try
                 {
-                    var task = TwoFactorAuthenticationPluginHost.RunApiMethod<GetTaskResponse>(new GetTask() { Taskid = completeTask.Taskid }, _dtoConfig.Systemreference);
+                    var task = (GetTaskResponse)TwoFactorAuthenticationPluginHost.RunApiMethod<GetTaskResponse>(new GetTask() { Taskid = completeTask.Taskid }, _dtoConfig.Systemreference);
                     if (task != null)
                     {
                         UnitOfWorkHelpers.Run(new UnitOfWork(), _session =>
                         {
                             var t = _session.Get<Data.Dal.Task>(task.TaskElement.Taskid);
-                            WorkflowBackgroundTask.CreateWorkflowLogEntry(_session, t.Workflow, t, dvTaskLogEntryType.ExternalLogEntry, _rm.GetString("AuthenticationSuccededMsg", new System.Globalization.CultureInfo(userSession.UiCulture)).FormatWith(userSession.Userloginname, _dtoConfig.Displayname), userSession.Userloginname);
+                            WorkflowBackgroundTask.CreateWorkflowLogEntry(_session, t.Workflow, t, dvTaskLogEntryType.Info, _rm.GetString("AuthenticationSuccededMsg", new System.Globalization.CultureInfo(userSession.UiCulture)).FormatWith(userSession.Userloginname, _dtoConfig.Displayname), userSession.Userloginname, null);
                         }, System.Data.IsolationLevel.ReadUncommitted);
                     }
                 }

@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics
+{
+  /// <summary>
+  /// Builds a PDF image from PNG data; the pixel data is kept Flate-compressed with the PNG
+  /// predictors, palette and transparency become the colour space and a soft mask.
+  /// </summary>
+  public class PdfPngImage : PdfImage
+  {
+    /// <summary>
+    /// Initializes a new instance of the Mivoza.Pdf.Graphics.PdfPngImage class.
+    /// </summary>
+    /// <param name="fileName">File containing png image.</param>
+    public PdfPngImage(string fileName)
+    {
+      using (Stream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+      {
+        LoadImage(stream);
+      }
+    }
+
+    /// <summary>
+    /// Initializes a new instance of the Mivoza.Pdf.Graphics.PdfPngImage class.
+    /// </summary>
+    /// <param name="stream">Stream containing png image.</param>
+    public PdfPngImage(Stream stream)
+    {
+      LoadImage(stream);
+    }
+
+    private void LoadImage(Stream stream)
+    {
+      FormFactory pngDecoder = new FormFactory();
+      pngDecoder.Decode(stream);
+      DetachDatabase = pngDecoder.GetImage();
+      colorSpace = PdfColorSpace.CreateFromCosColorSpace(DetachDatabase[PdfNames.ColorSpace]);
+    }
+
+    public override int Width
+    {
+      get
+      {
+        return DetachDatabase.ConnectSymbol("/Width", 0);
+      }
+      set
+      {
+        if (value <= 0)
+        {
+          throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
+        }
+
+        DetachDatabase[PdfNames.Width] = new PdfCosNumber(value);
+      }
+    }
+
+    public override int Height
+    {
+      get
+      {
+        return DetachDatabase.ConnectSymbol("/Height", 0);
+      }
+      set
+      {
+        if (value <= 0)
+        {
+          throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
+        }
+
+        DetachDatabase[PdfNames.Height] = new PdfCosNumber(value);
+      }
+    }
+  }
+}

@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Represents the ScriptList of a GSUB/GPOS table: the script tags and, per script, the
+    /// feature indices of its default language system.
+    /// </summary>
+    internal class NetworkCollection : OtfTable
+    {
+        private ushort scriptCount;
+        private Dictionary<uint, ushort[]> scripts;
+
+        internal NetworkCollection()
+        {
+            scripts = new Dictionary<uint, ushort[]>();
+        }
+
+        internal ushort CheckConnection
+        {
+            get { return scriptCount; }
+        }
+
+        /// <summary>
+        /// Feature indices of the default language system by script tag.
+        /// </summary>
+        internal Dictionary<uint, ushort[]> ProcessMenu
+        {
+            get { return scripts; }
+        }
+
+        internal static NetworkCollection CheckTreeNode(Stream variableToken, int rootSession)
+        {
+            long originalPos = variableToken.Position;
+            NetworkCollection table = new NetworkCollection();
+
+            if (rootSession > 0)
+                table.IsValid = (originalPos + rootSession <= variableToken.Length);
+
+            table.scriptCount = ClearStream(variableToken, ref table.isValid);
+            uint[] tags = new uint[table.scriptCount];
+            ushort[] offsets = new ushort[table.scriptCount];
+            for (int i = 0; i < table.scriptCount && table.isValid; i++)
+            {
+                tags[i] = ListQueue(variableToken, ref table.isValid);
+                offsets[i] = ClearStream(variableToken, ref table.isValid);
+            }
+
+            for (int i = 0; i < table.scriptCount && table.isValid; i++)
+            {
+                long scriptStart = originalPos + offsets[i];
+                variableToken.Position = scriptStart;
+                ushort defaultLangSysOffset = ClearStream(variableToken, ref table.isValid);
+                ushort[] featureIndices = new ushort[0];
+                if (defaultLangSysOffset != 0)
+                {
+                    // LangSys: lookupOrder, requiredFeatureIndex, featureIndexCount, indices.
+                    variableToken.Position = scriptStart + defaultLangSysOffset + 4;
+                    ushort featureCount = ClearStream(variableToken, ref table.isValid);
+                    featureIndices = new ushort[featureCount];
+                    BuildAssembly(variableToken, featureIndices, ref table.isValid);
+                }
+                table.scripts[tags[i]] = featureIndices;
+            }
+
+            variableToken.Position = originalPos;
+            return table;
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// An OpenType anchor table (formats 1 to 3): the x and y coordinates of an attachment point,
+    /// format 2 with a contour point index. Device/variation offsets of format 3 are not followed.
+    /// </summary>
+    internal class OptionsAttribute : OtfTable
+    {
+        private ushort anchorFormat;
+        private short xCoordinate;
+        private short yCoordinate;
+        private ushort anchorPoint;
+
+        internal OptionsAttribute()
+        {
+        }
+
+        internal short AllocateCommand
+        {
+            get { return xCoordinate; }
+        }
+
+        internal short DetachDatabase
+        {
+            get { return yCoordinate; }
+        }
+
+        internal static OptionsAttribute CheckTreeNode(Stream variableToken)
+        {
+            OptionsAttribute anchor = new OptionsAttribute();
+            anchor.anchorFormat = ClearStream(variableToken, ref anchor.isValid);
+            anchor.xCoordinate = LoadDeployment(variableToken, ref anchor.isValid);
+            anchor.yCoordinate = LoadDeployment(variableToken, ref anchor.isValid);
+            if (anchor.anchorFormat == 2)
+            {
+                anchor.anchorPoint = ClearStream(variableToken, ref anchor.isValid);
+            }
+            return anchor;
+        }
+    }
+}

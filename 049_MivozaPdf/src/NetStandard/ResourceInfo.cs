@@ -1,0 +1,127 @@
+using System.Collections.Generic;
+using System.IO;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Reads values of a TIFF file in its byte order ("II" little endian, "MM" big endian).
+    /// </summary>
+    internal class IconService
+    {
+        private Stream stream;
+        private bool littleEndian;
+
+        internal IconService(Stream stream, bool littleEndian)
+        {
+            this.stream = stream;
+            this.littleEndian = littleEndian;
+        }
+
+        internal Stream JoinProcess
+        {
+            get { return stream; }
+        }
+
+        /// <summary>
+        /// Reads an unsigned 16-bit value (SHORT).
+        /// </summary>
+        internal uint ConnectRegistry()
+        {
+            int first = stream.ReadByte();
+            int second = stream.ReadByte();
+            if (second < 0)
+            {
+                return 0;
+            }
+            return littleEndian ? (uint)(first | (second << 8)) : (uint)((first << 8) | second);
+        }
+
+        /// <summary>
+        /// Reads an unsigned 32-bit value (LONG).
+        /// </summary>
+        internal uint DisposeSymbol()
+        {
+            uint first = ConnectRegistry();
+            uint second = ConnectRegistry();
+            return littleEndian ? first | (second << 16) : (first << 16) | second;
+        }
+    }
+
+    /// <summary>
+    /// TIFF file (or EXIF block): its image file directories, one frame each.
+    /// </summary>
+    internal class ResourceInfo
+    {
+        private List<DriveManager> frames = new List<DriveManager>();
+
+        internal ResourceInfo()
+        {
+        }
+
+        /// <summary>
+        /// Gets the frames (image file directories) in file order.
+        /// </summary>
+        internal List<DriveManager> DisconnectSelection
+        {
+            get { return frames; }
+        }
+
+        /// <summary>
+        /// Reads the header at position and every directory of the chain. Directory entries keep
+        /// their value, or the offset of their values, as stored; a RATIONAL entry also gets its
+        /// value. loadFrames is handed to each frame.
+        /// </summary>
+        internal void BatchBuildMenu(Stream stream, long position, bool firstOnly, bool loadFrames)
+        {
+            stream.Position = position;
+            int b0 = stream.ReadByte();
+            int b1 = stream.ReadByte();
+            if (!((b0 == 'I' && b1 == 'I') || (b0 == 'M' && b1 == 'M')))
+            {
+                throw new Imaging.Tiff.TiffDecodeException("Invalid TIFF image, unknown byte order.");
+            }
+            IconService reader = new IconService(stream, b0 == 'I');
+            if (reader.ConnectRegistry() != 42)
+            {
+                throw new Imaging.Tiff.TiffDecodeException("Invalid TIFF image, unknown TIFF signature.");
+            }
+
+            uint offset = reader.DisposeSymbol();
+            HashSet<uint> visited = new HashSet<uint>();
+            while (offset != 0 && position + offset < stream.Length && visited.Add(offset))
+            {
+                stream.Position = position + offset;
+                DriveManager frame = new DriveManager(reader, loadFrames);
+                uint count = reader.ConnectRegistry();
+                for (int i = 0; i < count; i++)
+                {
+                    TextFileScope entry = new TextFileScope();
+                    entry.Attribute = (ActivityAttribute)reader.ConnectRegistry();
+                    int type = (int)reader.ConnectRegistry();
+                    entry.SaveToolbar = (Control)type;
+                    entry.InsertGroup = reader.DisposeSymbol();
+                    entry.Index = i;
+                    long valuePosition = stream.Position;
+                    // A single SHORT (type 3) sits in the first half of the value field.
+                    entry.JoinProcess = (type == 3 && entry.InsertGroup == 1) ? reader.ConnectRegistry() : reader.DisposeSymbol();
+                    entry.NavigateMemory = entry.JoinProcess;
+                    if (type == 5 && position + entry.JoinProcess + 8 <= stream.Length)
+                    {
+                        stream.Position = position + entry.JoinProcess;
+                        uint numerator = reader.DisposeSymbol();
+                        uint denominator = reader.DisposeSymbol();
+                        entry.NavigateMemory = denominator != 0 ? (double)numerator / denominator : 0;
+                    }
+                    stream.Position = valuePosition + 4;
+                    frame.RemoveConfig[entry.Attribute] = entry;
+                }
+                frames.Add(frame);
+                offset = reader.DisposeSymbol();
+                if (firstOnly)
+                {
+                    break;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard;
+
+/// <summary>
+/// Base type for chaining context positioning subtables (lookup type 8); the format word selects
+/// the concrete subclass.
+/// </summary>
+internal class XmlFileInfo : FileScope
+{
+    protected ushort generatorLength;
+    private NetworkToken timerInstance;
+
+    public XmlFileInfo()
+    {
+    }
+
+    internal ushort AllocateFile
+    {
+        get { return generatorLength; }
+        set { generatorLength = value; }
+    }
+
+    internal NetworkToken OrderToolbar
+    {
+        get { return timerInstance; }
+        set { timerInstance = value; }
+    }
+
+    internal static XmlFileInfo CheckTreeNode(Stream variableToken, NetworkToken rootSession)
+    {
+        XmlFileInfo xmlFileInfo = null;
+        bool formatValid = true;
+        // The format is only peeked at; the stream is stepped back 2 bytes so the chosen parser
+        // reads it again as its own first field.
+        ushort format = OtfTable.ClearStream(variableToken, ref formatValid);
+        if (formatValid)
+        {
+            variableToken.Seek(-2L, SeekOrigin.Current);
+            switch (format)
+            {
+                case 1:
+                    xmlFileInfo = NodeInfo.ReduceForm(variableToken);
+                    break;
+                case 2:
+                    xmlFileInfo = BookmarkManager.AllocateSelection(variableToken);
+                    break;
+                case 3:
+                    xmlFileInfo = DeploymentSet.UpdateStub(variableToken);
+                    break;
+            }
+        }
+
+        if (xmlFileInfo != null)
+        {
+            xmlFileInfo.timerInstance = rootSession;
+        }
+
+        return xmlFileInfo;
+    }
+
+    public virtual string AddAspect()
+    {
+        return "Chained context lookup";
+    }
+}

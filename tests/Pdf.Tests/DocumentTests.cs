@@ -1,0 +1,207 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Exceptions;
+using Xunit;
+
+namespace Pdf.Tests
+{
+    /// <summary>
+    /// The document jobs of issue 11: open, inspect, split, merge, attachments, refusal of
+    /// damaged data and compressed saving, on PDFs the library makes and on one Ghostscript makes.
+    /// </summary>
+    public class DocumentTests
+    {
+        internal static byte[] LibraryPdf(int pages)
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            for (int i = 0; i < pages; i++)
+            {
+                document.Pages.Add();
+            }
+            document.DocumentInformation = new PdfDocumentInformation();
+            document.DocumentInformation.Title = "Mivoza test";
+            document.DocumentInformation.CosDictionary["/dvLicenseGuid"] = new PdfCosString("0f8fad5b-d9cb-469f-a165-70867728950e");
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+            return output.ToArray();
+        }
+
+        internal static byte[] GhostscriptPdf(int pages)
+        {
+            string program = "";
+            for (int i = 0; i < pages; i++)
+            {
+                program += "/Helvetica findfont 24 scalefont setfont 72 700 moveto (Page " + (i + 1) + ") show showpage ";
+            }
+            return GhostscriptPdf(program);
+        }
+
+        private static byte[] GhostscriptPdf(string program)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "mivoza-gs-doc-" + Guid.NewGuid().ToString("N") + ".pdf");
+            RunGhostscript("-sDEVICE=pdfwrite -o \"" + file + "\" -c \"" + program + "\"");
+            byte[] data = File.ReadAllBytes(file);
+            File.Delete(file);
+            return data;
+        }
+
+        /// <summary>
+        /// The text Ghostscript reads from a PDF, one line per text run.
+        /// </summary>
+        internal static string GhostscriptText(byte[] pdf)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "mivoza-gs-read-" + Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllBytes(file, pdf);
+            string text = RunGhostscript("-sDEVICE=txtwrite -o - \"" + file + "\"");
+            File.Delete(file);
+            return string.Join("|", text.Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries).Select(line => line.Trim()));
+        }
+
+        internal static string RunGhostscript(string arguments)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("gs", "-q -dNOPAUSE -dBATCH " + arguments);
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            using (Process gs = Process.Start(start))
+            {
+                string output = gs.StandardOutput.ReadToEnd();
+                gs.WaitForExit();
+                return output;
+            }
+        }
+
+        /// <summary>
+        /// The decoded content of a page (one stream or an array of streams).
+        /// </summary>
+        private static string Contents(PdfPage page)
+        {
+            PdfCosObject contents = page.CosDictionary["/Contents"];
+            PdfCosArray parts = contents as PdfCosArray;
+            string result = "";
+            for (int i = 0; i < (parts != null ? parts.Length : 1); i++)
+            {
+                PdfCosStream stream = (parts != null ? parts[i] : contents) as PdfCosStream;
+                result += Encoding.GetEncoding(28591).GetString(stream.Stream);
+            }
+            return result;
+        }
+
+        private static byte[] Save(PdfFixedDocument document, bool compressed)
+        {
+            MemoryStream output = new MemoryStream();
+            document.Save(output, compressed);
+            return output.ToArray();
+        }
+
+        [Fact]
+        public void OpensPdfAndReadsPageCountAndInformation()
+        {
+            PdfFile file = new PdfFile(new MemoryStream(LibraryPdf(3)));
+            Assert.Equal(3, file.PageCount);
+
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(LibraryPdf(2)));
+            Assert.Equal(2, document.Pages.Count);
+            Assert.Equal("0f8fad5b-d9cb-469f-a165-70867728950e", document.DocumentInformation.CosDictionary["/dvLicenseGuid"].ToString());
+            Assert.Equal("Mivoza test", document.DocumentInformation.Title);
+
+            Assert.Equal(2, new PdfFile(new MemoryStream(GhostscriptPdf(2))).PageCount);
+        }
+    
+        [Fact]
+        public void ExtractsPageAndRangeIntoNewDocument()
+        {
+            foreach (byte[] source in new[] { LibraryPdf(4), GhostscriptPdf(4) })
+            {
+                PdfFile file = new PdfFile(new MemoryStream(source));
+                PdfFixedDocument single = new PdfFixedDocument();
+                single.Pages.Add(file.ExtractPage(1));
+                Assert.Equal(1, new PdfFile(new MemoryStream(Save(single, false))).PageCount);
+
+                PdfFixedDocument range = new PdfFixedDocument();
+                foreach (PdfPage page in file.ExtractPages(1, 3))
+                {
+                    range.Pages.Add(page);
+                }
+                Assert.Equal(3, new PdfFile(new MemoryStream(Save(range, true))).PageCount);
+            }
+
+            // Page numbers count from 0: page 1 is the second page.
+            PdfFile gsFile = new PdfFile(new MemoryStream(GhostscriptPdf(4)));
+            PdfFixedDocument second = new PdfFixedDocument();
+            second.Pages.Add(gsFile.ExtractPage(1));
+            Assert.Equal("Page 2", GhostscriptText(Save(second, false)));
+        }
+
+        [Fact]
+        public void AppendsFiles()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.AppendFile(new MemoryStream(GhostscriptPdf(2)));
+            document.AppendFile(new MemoryStream(LibraryPdf(1)));
+            document.AppendFile(new MemoryStream(GhostscriptPdf(1)));
+            byte[] merged = Save(document, false);
+
+            Assert.Equal(4, new PdfFile(new MemoryStream(merged)).PageCount);
+            Assert.Equal("Page 1|Page 2|Page 1", GhostscriptText(merged));
+        }
+
+        [Fact]
+        public void ReadsEmbeddedFileAttachments()
+        {
+            byte[] gsPdf = GhostscriptPdf("[/_objdef {ef} /type /stream /OBJ pdfmark [{ef} <</Type /EmbeddedFile>> /PUT pdfmark [{ef} (Hello attachment) /PUT pdfmark " +
+                "[/Name (a.txt) /FS <</Type /Filespec /F (a.txt) /EF <</F {ef}>> >> /EMBED pdfmark showpage");
+            PdfDocumentFileAttachmentCollection fromGs = new PdfFile(new MemoryStream(gsPdf)).ExtractFileAttachments();
+            Assert.Single(fromGs);
+            Assert.Equal("a.txt", fromGs[0].FileName);
+            Assert.Equal("Hello attachment", Encoding.ASCII.GetString(fromGs[0].Payload));
+
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.FileAttachments.Add(new PdfDocumentFileAttachment(Encoding.UTF8.GetBytes("<Invoice/>"), "factur-x.xml"));
+            PdfDocumentFileAttachmentCollection fromLibrary = new PdfFile(new MemoryStream(Save(document, false))).ExtractFileAttachments();
+            Assert.Single(fromLibrary);
+            Assert.Equal("factur-x.xml", fromLibrary[0].FileName);
+            Assert.Equal("<Invoice/>", Encoding.UTF8.GetString(fromLibrary[0].Payload));
+        }
+
+        [Fact]
+        public void RefusesDamagedOrNonPdfData()
+        {
+            byte[] damaged = GhostscriptPdf(2);
+            for (int i = 200; i < damaged.Length - 200; i++)
+            {
+                damaged[i] = (byte)'x';
+            }
+
+            Assert.ThrowsAny<PdfException>(() => new PdfFile(new MemoryStream(Encoding.ASCII.GetBytes("This is not a PDF document."))));
+            Assert.ThrowsAny<PdfException>(() => new PdfFile(new MemoryStream(damaged)));
+        }
+
+        [Fact]
+        public void SavesCompressedAndReadsBackIdenticalObjects()
+        {
+            PdfFixedDocument source = new PdfFixedDocument(new MemoryStream(GhostscriptPdf(3)));
+            source.DocumentInformation.CosDictionary["/dvLicenseKey"] = new PdfCosString("KEY-1");
+            byte[] plain = Save(source, false);
+            byte[] packed = Save(source, true);
+
+            Assert.Contains("/ObjStm", Encoding.GetEncoding(28591).GetString(packed));
+            PdfFixedDocument a = new PdfFixedDocument(new MemoryStream(plain));
+            PdfFixedDocument b = new PdfFixedDocument(new MemoryStream(packed));
+            Assert.Equal(a.Pages.Count, b.Pages.Count);
+            Assert.Equal("KEY-1", b.DocumentInformation.CosDictionary["/dvLicenseKey"].ToString());
+            for (int i = 0; i < a.Pages.Count; i++)
+            {
+                Assert.Equal(a.Pages[i].MediaBox.ToString(), b.Pages[i].MediaBox.ToString());
+                Assert.Equal(Contents(a.Pages[i]), Contents(b.Pages[i]));
+            }
+            Assert.Equal("Page 1|Page 2|Page 3", GhostscriptText(packed));
+        }
+    }
+}
