@@ -28,6 +28,7 @@ namespace ServiceStack
         public virtual IVirtualPathProvider VirtualFileSources => HostContext.VirtualFileSources;
 
         public virtual IAuthSession GetSession(bool reload = false) => Request.GetSession(reload);
+        public virtual bool IsAuthenticated => GetSession()?.IsAuthenticated == true;
 
         public virtual void Dispose()
         {
