@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using cyravik.Client.ScanModule.ViewModels;
 using cyravik.Client.ScanModuleCommon;
 using Caliburn.Micro;
-using cyravik.Client.ScanModule.ViewModels.ModifyDocuments;
 
 namespace cyravik.Client.ScanModule
 {
@@ -54,12 +53,13 @@ namespace cyravik.Client.ScanModule
                     }
                 });
                 // Deactivation of the main window is reported to the host as OnClosed.
-                CurrentMainWindowViewModel.Deactivated += new System.EventHandler<Caliburn.Micro.DeactivationEventArgs>(delegate (object sender, Caliburn.Micro.DeactivationEventArgs deactivationEventArgs)
+                CurrentMainWindowViewModel.Deactivated += new Caliburn.Micro.AsyncEventHandler<Caliburn.Micro.DeactivationEventArgs>(delegate (object sender, Caliburn.Micro.DeactivationEventArgs deactivationEventArgs)
                 {
                     if (this.OnClosed != null && this.OnClosed.GetInvocationList().Length > 0)
                     {
                         this.OnClosed(this, new EventArgs());
                     }
+                    return System.Threading.Tasks.Task.CompletedTask;
                 });
 
             }
@@ -113,14 +113,14 @@ namespace cyravik.Client.ScanModule
         {
             get
             {
-                // Before the view model exists, this reports AddPagesToNewDocumentAndSaveIndex.
-                if (CurrentMainWindowViewModel == null) return ImportMode.AddPagesToNewDocumentAndSaveIndex;
+                // Before the view model exists, this reports Create.
+                if (CurrentMainWindowViewModel == null) return ImportMode.Create;
                 return CurrentMainWindowViewModel.CurrentImportMode;
             }
             set
             {
                 string tmplgMsg = $"Importmode-Enter[SET]:ENTER:CurrentImportMode={CurrentMainWindowViewModel?.CurrentImportMode} ;value={value} ;cfg={ScanModuleConfiguration?.ImportMode}";
-                OnLog(new LogEventArgs { Mode = LogMode.Detail, Message = tmplgMsg });
+                OnLog(new LogEventArgs { Mode = LogMode.Debug, Message = tmplgMsg });
 
                 if (ScanModuleConfiguration == null || CurrentMainWindowViewModel == null)
                 {
@@ -133,10 +133,10 @@ namespace cyravik.Client.ScanModule
                     // upload, the mode is locked and the value is ignored. Otherwise the value is
                     // applied only if AllowChangingParentObject is set. Every path logs an enter
                     // line and a leave line.
-                    if (ScanModuleConfiguration.ImportMode == ImportMode.UploadAsOriginalWithMetadataToServiceExtension && CurrentMainWindowViewModel.CurrentImportMode == ImportMode.UploadAsOriginalWithMetadataToServiceExtension)
+                    if (ScanModuleConfiguration.ImportMode == ImportMode.ServiceExtension && CurrentMainWindowViewModel.CurrentImportMode == ImportMode.ServiceExtension)
                     {
                         tmplgMsg = $"Importmode-Enter[SET]:NOCHANGE:ServiceExtension=true;CurrentImportMode={CurrentMainWindowViewModel.CurrentImportMode} ;value={value} ;cfg={ScanModuleConfiguration.ImportMode}";
-                        OnLog(new LogEventArgs { Mode = LogMode.Detail, Message = tmplgMsg });
+                        OnLog(new LogEventArgs { Mode = LogMode.Debug, Message = tmplgMsg });
                     }
                     else
                     {
@@ -148,13 +148,13 @@ namespace cyravik.Client.ScanModule
                         else
                         {
                             tmplgMsg = $"Importmode-Enter[SET]:NOCHANGE:AllowChangingParentObject=false;CurrentImportMode={CurrentMainWindowViewModel.CurrentImportMode} ;value={value} ;cfg={ScanModuleConfiguration.ImportMode}";
-                            OnLog(new LogEventArgs { Mode = LogMode.Detail, Message = tmplgMsg });
+                            OnLog(new LogEventArgs { Mode = LogMode.Debug, Message = tmplgMsg });
                         }
                     }
                     
                 }
                 tmplgMsg = $"Importmode-Enter[SET]:LEAVE:AllowChangingParentObject=false;CurrentImportMode={CurrentMainWindowViewModel?.CurrentImportMode} ;value={value} ;cfg={ScanModuleConfiguration?.ImportMode}";
-                OnLog(new LogEventArgs { Mode = LogMode.Detail, Message = tmplgMsg });
+                OnLog(new LogEventArgs { Mode = LogMode.Debug, Message = tmplgMsg });
             }
         }
 
@@ -170,7 +170,7 @@ namespace cyravik.Client.ScanModule
 
         public void Close()
         {
-            CurrentMainWindowViewModel.TryClose();
+            CurrentMainWindowViewModel.TryCloseAsync();
         }
 
         public void AddFiles(string[] filenames, bool deleteSourceFiles)

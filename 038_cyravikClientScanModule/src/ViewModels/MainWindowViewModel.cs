@@ -83,7 +83,7 @@ namespace cyravik.Client.ScanModule.ViewModels
 		{
 			get
 			{
-				return _baseImportMode == ImportMode.ToBarcodeRoute || CurrentImportMode == ImportMode.ToBarcodeRoute;
+				return _baseImportMode == ImportMode.ServiceExtension || CurrentImportMode == ImportMode.ServiceExtension;
 			}
 		}
 
@@ -124,7 +124,7 @@ namespace cyravik.Client.ScanModule.ViewModels
 				IsTifFormatAvailable = IsPdfFormatAvailable = true;
 			}
 			// When only TIF output is allowed, TIF is preselected through the menu handler. At
-			// this point the base mode is still NewDocument, so only the format and icon change.
+			// this point the base mode is still Create, so only the format and icon change.
 			if (IsTifFormatAvailable && !IsPdfFormatAvailable)
 				mnuImportAsTifClicked();
 
@@ -207,15 +207,15 @@ namespace cyravik.Client.ScanModule.ViewModels
 
 		private SinglePage _selectedThumbnail = null;
 
-		private ScanModuleConfiguration.OutputFormat _selectedOutputFormat = ScanModuleConfiguration.OutputFormat.Undefined;
+		private ScanModuleConfiguration.OutputFormat _selectedOutputFormat = ScanModuleConfiguration.OutputFormat.None;
 
 		private ParentObject _selectedParentObject = null;
 
-		private ImportMode _currentImportMode = ImportMode.NewDocument;
+		private ImportMode _currentImportMode = ImportMode.Create;
 
 		private BarcodeParserSettings _currentBarcodeSettings = null;
 
-		private ImportMode _baseImportMode = ImportMode.NewDocument;
+		private ImportMode _baseImportMode = ImportMode.Create;
 
 		public ParentObject SelectedParentObject
 		{
@@ -269,16 +269,16 @@ namespace cyravik.Client.ScanModule.ViewModels
 			}
 			set
 			{
-				// Without a parent object the mode falls back to NewDocument first. The requested
+				// Without a parent object the mode falls back to Create first. The requested
 				// value is taken only when the configuration allows changing the parent object or
 				// uses barcode routing. With no configuration the mode can therefore only stay or
 				// fall back.
 				if (_selectedParentObject == null)
 				{
-					_currentImportMode = ImportMode.NewDocument;
+					_currentImportMode = ImportMode.Create;
 				}
 
-				if (RemotableScanModule.ScanModuleConfiguration != null && (RemotableScanModule.ScanModuleConfiguration.AllowChangingParentObject || RemotableScanModule.ScanModuleConfiguration.ImportMode == ImportMode.ToBarcodeRoute))
+				if (RemotableScanModule.ScanModuleConfiguration != null && (RemotableScanModule.ScanModuleConfiguration.AllowChangingParentObject || RemotableScanModule.ScanModuleConfiguration.ImportMode == ImportMode.ServiceExtension))
 				{
 					_currentImportMode = value;
 				}
@@ -301,12 +301,12 @@ namespace cyravik.Client.ScanModule.ViewModels
 			var title = string.Empty;
 			var format = " {0} {1} (ID: {2})";
 
-			if (CurrentImportMode == ImportMode.ToInbox)
+			if (CurrentImportMode == ImportMode.Inbox)
 			{
 				format = " {0}";
 				title += string.Format(format, Resources.titleScanToInbox);
 			}
-			else if (CurrentImportMode == ImportMode.ToBarcodeRoute)
+			else if (CurrentImportMode == ImportMode.ServiceExtension)
 			{
 				// Uses the configured title as it is; the configuration must be set in this mode.
 				title = RemotableScanModule.ScanModuleConfiguration.WindowTitle;
@@ -315,7 +315,7 @@ namespace cyravik.Client.ScanModule.ViewModels
 			{
 				title += string.Format(format, Resources.titltScanNewVersion, _selectedParentObject.ObjectName, _selectedParentObject.ObjectId);
 			}
-			else if (CurrentImportMode == ImportMode.NewDocument && _selectedParentObject != null)
+			else if (CurrentImportMode == ImportMode.Create && _selectedParentObject != null)
 			{
 				title += string.Format(format, Resources.titleScanToFolder, _selectedParentObject.ObjectName, _selectedParentObject.ObjectId);
 			}
@@ -447,7 +447,7 @@ namespace cyravik.Client.ScanModule.ViewModels
 			//Switches between import mode standardImport and ToBarcodeRoute based on barcode in all pages undependet of selection
 			if (CurrentServiceExtensionUploadRoute != null && CurrentServiceExtensionUploadRoute.BarcodeObjecttype > 0)
 			{
-				if (RemotableScanModule.ScanModuleConfiguration.ImportMode == ImportMode.ToBarcodeRoute)
+				if (RemotableScanModule.ScanModuleConfiguration.ImportMode == ImportMode.ServiceExtension)
 				{
 					if (iCountPageErrors == iCountSelectedPages && iCountSelectedPages > 0)
 					{
@@ -455,7 +455,7 @@ namespace cyravik.Client.ScanModule.ViewModels
 						CurrentImportMode = _lastImportMode;
 						if (SelectedParentObject == null)
 						{
-							CurrentImportMode = ImportMode.ToInbox;
+							CurrentImportMode = ImportMode.Inbox;
 						}
 						CommandText = Resources.btnImport;
 					}
@@ -464,8 +464,8 @@ namespace cyravik.Client.ScanModule.ViewModels
 						RemotableScanModule.ScanModuleConfiguration.AllowChangingParentObject = false;
 						// Saves the mode only when it is not barcode routing, so a repeated call
 						// cannot overwrite the mode to return to.
-						if (CurrentImportMode != ImportMode.ToBarcodeRoute) _lastImportMode = CurrentImportMode;
-						CurrentImportMode = ImportMode.ToBarcodeRoute;
+						if (CurrentImportMode != ImportMode.ServiceExtension) _lastImportMode = CurrentImportMode;
+						CurrentImportMode = ImportMode.ServiceExtension;
 						CommandText = RemotableScanModule.ScanModuleConfiguration.CommandText;
 					}
 				}
@@ -798,7 +798,7 @@ namespace cyravik.Client.ScanModule.ViewModels
 								catch (Exception)
 								{
 									cannotDelete = true;
-									var model = new MessageBoxViewModel(string.Format("Die Datei {0} kan nicht gelöscht werden. Bitte stellen Sie sicher, dass Sie in keinem anderen Programm geöffnet ist.", Path.GetFileName(filename)), Resources.DeleteSourceFileTitle, "Wiederholen", "Überspringen", MessageBoxType.Warning);
+									var model = new MessageBoxViewModel(string.Format("Die Datei {0} kan nicht gelöscht werden. Bitte stellen Sie sicher, dass Sie in keinem anderen Programm geöffnet ist.", Path.GetFileName(filename)), Resources.DeleteSourceFileTitle, "Wiederholen", "Überspringen", MessageBoxType.Warn);
 									var retryResult = _windowManager.ShowDialog(model, null, null);
 									if (retryResult.HasValue && retryResult.Value)
 									{
@@ -1029,7 +1029,7 @@ namespace cyravik.Client.ScanModule.ViewModels
 						else
 						{
 							var infoTxt = GetValidationResultMessage(_pcrTest) + Environment.NewLine + Resources.OfferAutomaticFix;
-							MessageBoxViewModel msgBoxModel = new MessageBoxViewModel(infoTxt, Resources.btnValidate, Resources.btnFixAutomatic, Resources.Cancel, MessageBoxType.Warning);
+							MessageBoxViewModel msgBoxModel = new MessageBoxViewModel(infoTxt, Resources.btnValidate, Resources.btnFixAutomatic, Resources.Cancel, MessageBoxType.Warn);
 							var result = _windowManager.ShowDialog(msgBoxModel);
 							doRevalidate = result == true;
 						}
@@ -1240,7 +1240,7 @@ namespace cyravik.Client.ScanModule.ViewModels
 							if (worker.DestinationFileNames.All(f => File.Exists(f)))
 								OnImportDocument(new ImportDocumentEventArgs
 								{
-									BringClientToFront = CurrentImportMode != ImportMode.ToInbox || _baseImportMode != ImportMode.ToBarcodeRoute,
+									BringClientToFront = CurrentImportMode != ImportMode.Inbox || _baseImportMode != ImportMode.ServiceExtension,
 									DocFileNames = worker.DestinationFileNames.ToArray(),
 									Mode = worker.Mode,
 									SelectedParentObject = SelectedParentObject,
@@ -1276,7 +1276,7 @@ namespace cyravik.Client.ScanModule.ViewModels
 		{
 			// Returns to barcode routing only when at least one page has no error or the list is
 			// empty. If every page has an error, the inbox stays selected.
-			if (_baseImportMode == ImportMode.ToBarcodeRoute)
+			if (_baseImportMode == ImportMode.ServiceExtension)
 			{
 				//If there are pages and all of them have errors, dont allow menu selection
 				if (ThumbnailList.Count > 0 && ThumbnailList.All(p => p.HasErrors))
@@ -1284,7 +1284,7 @@ namespace cyravik.Client.ScanModule.ViewModels
 				}
 				else
 				{
-					CurrentImportMode = ImportMode.ToBarcodeRoute;
+					CurrentImportMode = ImportMode.ServiceExtension;
 					CommandText = _baseCommandText;
 				}
 			}
@@ -1297,9 +1297,9 @@ namespace cyravik.Client.ScanModule.ViewModels
 
 		public void mnuImportAsTifClicked()
 		{
-			if (_baseImportMode == ImportMode.ToBarcodeRoute)
+			if (_baseImportMode == ImportMode.ServiceExtension)
 			{
-				CurrentImportMode = ImportMode.ToBarcodeRoute;
+				CurrentImportMode = ImportMode.ServiceExtension;
 				CommandText = _baseCommandText;
 			}
 
@@ -1316,11 +1316,11 @@ namespace cyravik.Client.ScanModule.ViewModels
 
 			// Saves barcode routing and its command text only when leaving that mode, so the PDF
 			// and TIF menu entries can restore them.
-			if (CurrentImportMode == ImportMode.ToBarcodeRoute)
+			if (CurrentImportMode == ImportMode.ServiceExtension)
 			{
 				_baseImportMode = CurrentImportMode;
 				_baseCommandText = CommandText;
-				CurrentImportMode = ImportMode.ToInbox;
+				CurrentImportMode = ImportMode.Inbox;
 				CommandText = Resources.Inbox;
 			}
 
@@ -1381,7 +1381,7 @@ namespace cyravik.Client.ScanModule.ViewModels
 		/// With pages loaded, closing needs confirmation, or is refused when the configuration
 		/// forbids closing with images. Without a configuration, confirmation is enough.
 		/// </summary>
-		public override void CanClose(Action<bool> callback)
+		public override System.Threading.Tasks.Task<bool> CanCloseAsync(System.Threading.CancellationToken cancellationToken = default)
 		{
 			var result = false;
 			if (ThumbnailList.Count > 0)
@@ -1403,7 +1403,7 @@ namespace cyravik.Client.ScanModule.ViewModels
 				}
 				else
 				{
-					var model = new MessageBoxViewModel(Resources.CannotCloseMessage, Resources.CannotCloseTitle, Resources.OK, null, MessageBoxType.Warning);
+					var model = new MessageBoxViewModel(Resources.CannotCloseMessage, Resources.CannotCloseTitle, Resources.OK, null, MessageBoxType.Warn);
 					_windowManager.ShowDialog(model);
 					result = false;
 				}
@@ -1425,11 +1425,11 @@ namespace cyravik.Client.ScanModule.ViewModels
 					var deleteWorker = new DeletePagesWorker(null, ThumbnailList);
 					deleteWorker.DeleteSelectedPages();
 				}
-				callback(true);
+				return System.Threading.Tasks.Task.FromResult(true);
 			}
 			else
 			{
-				callback(false);
+				return System.Threading.Tasks.Task.FromResult(false);
 			}
 		}
 
@@ -1588,7 +1588,7 @@ namespace cyravik.Client.ScanModule.ViewModels
 					case MessageBoxType.Question:
 						msgBoxIcon = MessageBoxImage.Question;
 						break;
-					case MessageBoxType.Warning:
+					case MessageBoxType.Warn:
 						msgBoxIcon = MessageBoxImage.Warning;
 						break;
 				}
@@ -1606,7 +1606,7 @@ namespace cyravik.Client.ScanModule.ViewModels
 		/// <summary>
 		/// Mode to return to when barcode routing is left because every selected page has errors.
 		/// </summary>
-		private cyravik.Client.ScanModuleCommon.ImportMode _lastImportMode = cyravik.Client.ScanModuleCommon.ImportMode.NewDocument;
+		private cyravik.Client.ScanModuleCommon.ImportMode _lastImportMode = cyravik.Client.ScanModuleCommon.ImportMode.Create;
 		
 		/// <summary>
 		/// Result of the page check in btnValidate, read by its completion handler.

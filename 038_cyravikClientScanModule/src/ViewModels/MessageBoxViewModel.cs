@@ -27,7 +27,7 @@ namespace cyravik.Client.ScanModule.ViewModels
                 case MessageBoxType.Info:
                     MessageBoxIcon = @"..\Icons\icon_info_32.png";
                     break;
-                case MessageBoxType.Warning:
+                case MessageBoxType.Warn:
                     MessageBoxIcon = @"..\Icons\icon_warn_32.png";
                     break;
                 case MessageBoxType.Error:
@@ -93,12 +93,12 @@ namespace cyravik.Client.ScanModule.ViewModels
         /// </summary>
         public void OK()
         {
-            TryClose(true);
+            TryCloseAsync(true);
         }
 
         public void Cancel()
         {
-            TryClose(false);
+            TryCloseAsync(false);
         }
     }
 }

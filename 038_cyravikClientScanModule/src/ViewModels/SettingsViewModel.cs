@@ -20,7 +20,7 @@ namespace cyravik.Client.ScanModule.ViewModels
             // Bindings have already written into the current settings, so saving persists those
             // edits.
             SettingsHelper.Save();
-            TryClose(true);
+            TryCloseAsync(true);
         }
 
         public void Cancel()
@@ -28,7 +28,7 @@ namespace cyravik.Client.ScanModule.ViewModels
             // Bindings edit the shared settings directly, so reloading is what discards changes
             // made in this dialog.
             SettingsHelper.Load();
-            TryClose(true);
+            TryCloseAsync(true);
         }
 
         #region Bindings

@@ -73,7 +73,7 @@ namespace cyravik.Client.ScanModule.Workers
         }
 
         /// <summary>
-        /// In Standard mode all selected pages go into one file. In other modes a new file starts
+        /// In Create mode all selected pages go into one file. In other modes a new file starts
         /// at every first document page.
         /// </summary>
         public void ImportPages(ScanModuleConfiguration.OutputFormat outputFormat, ImportMode mode)
@@ -161,10 +161,10 @@ namespace cyravik.Client.ScanModule.Workers
 
                 // clean up and get destination file name
                 if ((tifToPdf == null && fiTargetTif == null)
-                  || (mode != ImportMode.Standard
+                  || (mode != ImportMode.Create
                      && sp.IsDocumentPage && sp.IsFirstDocumentPage))
                 {
-                    // A new file starts when no output is open yet or, outside Standard mode, at a
+                    // A new file starts when no output is open yet or, outside Create mode, at a
                     // first document page. The previous output is closed before the name is taken.
                     toCleanUp();
                     // The first file gets number 1.

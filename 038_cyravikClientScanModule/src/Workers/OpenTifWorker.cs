@@ -78,8 +78,8 @@ namespace cyravik.Client.ScanModule.Workers
                 tc.Close();
                 for (int pgIndex = 0; pgIndex < _pageCount; pgIndex++)
                 {
-                    string singlePageTifName = cyravik.Client.ScanModule.Helpers.clsHelper.GetUniqueFileName(
-                        cyravik.Client.ScanModule.Helpers.clsHelper.GetScanTempPath(), ".tif");
+                    string singlePageTifName = clsHelper.GetUniqueFileName(
+                        clsHelper.GetScanTempPath(), ".tif");
                     // The thumbnail name replaces the four-character ".tif" ending, e.g.
                     // "x\abc.tif" becomes "x\abc_t.jpg".
                     string singlePageThumbName = singlePageTifName.Substring(0, singlePageTifName.Length - 4) + "_t.jpg";
@@ -121,8 +121,8 @@ namespace cyravik.Client.ScanModule.Workers
             argsSplitTif.Add(singlePageTifName);
             Program.Main(argsSplitTif.ToArray());
 
-            string singlePageThumbTempName = cyravik.Client.ScanModule.Helpers.clsHelper.GetUniqueFileName(
-                cyravik.Client.ScanModule.Helpers.clsHelper.GetScanTempPath(), ".png");
+            string singlePageThumbTempName = clsHelper.GetUniqueFileName(
+                clsHelper.GetScanTempPath(), ".png");
 
             // The thumbnail fits inside 350 by 350 with the aspect ratio kept and is only ever
             // shrunk. For example, a 2480 by 3508 page becomes about 247 by 350.

@@ -1,4 +1,5 @@
 using Caliburn.Micro;
+using Action = System.Action;
 using cyravik.Client.ScanModule.Helpers;
 using cyravik.Client.ScanModule.Models;
 using cyravik.Client.ScanModule.ViewModels;
