@@ -374,5 +374,93 @@ namespace cyravik.Services.Helper
         }
 
         #endregion
+
+        #region Documents, users and systems
+
+        /// <summary>
+        /// The dated sub-folder (year/month/day) below a file store where new files are archived;
+        /// created where missing. Returns the full folder, the relative path in subFolder.
+        /// </summary>
+        public static DirectoryInfo CheckAndCreateDocumentSubFolder(string baseDirectory, out string subFolder)
+        {
+            DateTime now = DateTime.Now;
+            subFolder = Path.Combine(now.ToString("yyyy"), now.ToString("MM"), now.ToString("dd"));
+            DirectoryInfo di = new DirectoryInfo(Path.Combine(baseDirectory, subFolder));
+            if (!di.Exists)
+            {
+                di.Create();
+            }
+            return di;
+        }
+
+        /// <summary>
+        /// Pairs "key=value" separated by ';' (or line breaks), e.g. "A=1;B=two".
+        /// </summary>
+        public static List<KeyValuePair<string, string>> ParseKeyValuePairsFromString(string value)
+        {
+            var result = new List<KeyValuePair<string, string>>();
+            if (string.IsNullOrEmpty(value)) return result;
+
+            foreach (string pair in value.Split(new[] { ';', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int i = pair.IndexOf('=');
+                if (i <= 0) continue;
+                result.Add(new KeyValuePair<string, string>(pair.Substring(0, i).Trim(), pair.Substring(i + 1).Trim()));
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Documents locked by the system (status System) cannot be edited or deleted, whatever
+        /// the access rules grant.
+        /// </summary>
+        public static void FixAccessRightsForSystemRestrictedDocs(Objects o)
+        {
+            if (o != null && (o.Status & (int)cyravik.Contract.Common.dvObjectStatus.System) != 0)
+            {
+                o.AccessRight &= ~(int)(cyravik.Contract.Common.AccessPermission.EditObjectEntry
+                    | cyravik.Contract.Common.AccessPermission.EditObjectDetails
+                    | cyravik.Contract.Common.AccessPermission.EditDocument
+                    | cyravik.Contract.Common.AccessPermission.DeleteObject);
+            }
+        }
+
+        /// <summary>
+        /// The registered systems as shown to users who are not administrators: name, guid, alias,
+        /// culture, url and colours, without store addresses, mail, signature and password settings.
+        /// </summary>
+        public static IList<cyravik.Contract.Dto.dtoRegisteredsystems> MakeSystemsListPublic(IList<cyravik.Contract.Dto.dtoRegisteredsystems> systems)
+        {
+            if (systems == null) return null;
+            return systems.Select(x => new cyravik.Contract.Dto.dtoRegisteredsystems()
+            {
+                Systemreferenceid = x.Systemreferenceid,
+                Systemname = x.Systemname,
+                Systemguid = x.Systemguid,
+                Systemstatus = x.Systemstatus,
+                Systemalias = x.Systemalias,
+                Defaultculture = x.Defaultculture,
+                Systemurl = x.Systemurl,
+                Primarycolor = x.Primarycolor,
+                Secondarycolor = x.Secondarycolor,
+                Logosmall = x.Logosmall,
+                Logomedium = x.Logomedium,
+                Logolarge = x.Logolarge,
+                Logoxlarge = x.Logoxlarge
+            }).ToList();
+        }
+
+        /// <summary>
+        /// The name a user is shown with: the user object's description (full name), else its
+        /// login name.
+        /// </summary>
+        public static string GetUserDisplayName(int userId, NHibernate.ISession session)
+        {
+            Objects user = session.Get<Objects>(userId);
+            if (user == null) return null;
+            return string.IsNullOrEmpty(user.Description) ? user.Name : user.Description;
+        }
+
+        #endregion
     }
 }

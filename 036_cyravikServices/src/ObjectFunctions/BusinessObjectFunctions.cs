@@ -596,7 +596,7 @@ namespace cyravik.Services.ObjectFunctions
                 if (sender is SetParentService || sender is BatchImportWorker)
                 {
                     //trigger autocalc and mail backup server when used by workflow manager or api function set parent
-                    var allObjectTypeDefinitions = Business.ObjecttypeDefinition.GetObjectTypeDefinitionForType(objectToMove.Objecttype, true).Where(x => x.Autocalc.HasFlag(cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode.AutoCalcForRelocation)).ToList();
+                    var allObjectTypeDefinitions = Business.ObjecttypeDefinition.GetObjectTypeDefinitionForType(objectToMove.Objecttype, true).Where(x => ((cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode)x.Autocalc).HasFlag(cyravik.Data.Dal.Objecttypedefinition.AutoCalcMode.AutoCalcForRelocation)).ToList();
                     if (allObjectTypeDefinitions.Count > 0)
                     {
                         CopyAdvancedObjectProperties(ObjectOperation.SetParent, objectToMove, objectToMove);

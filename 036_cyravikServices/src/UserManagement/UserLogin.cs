@@ -85,7 +85,7 @@ namespace cyravik.Services.UserManagement
                                 finalAccessUriParameters.Add(key, val);
                             }
                         }
-                        if (oauthData.ClientType == cyravik.Contract.Common.dvSessionType.Desktop)
+                        if (oauthData.ClientType == (int)cyravik.Contract.Common.dvSessionType.Desktop)
                         {
                             if (request.WaitForExternalLogin)
                             {
@@ -177,7 +177,7 @@ namespace cyravik.Services.UserManagement
                         oauthLoginResult = oauthData.ReferrerUri.AbsoluteUri;
                         request.LogoutExistingSession = true;
 
-                        if (oauthData.ClientType == cyravik.Contract.Common.dvSessionType.Mobile && oauthData.UserLoginUri != null)
+                        if (oauthData.ClientType == (int)cyravik.Contract.Common.dvSessionType.Mobile && oauthData.UserLoginUri != null)
                         {
                             // redirect to mobile client
 

@@ -1,0 +1,10 @@
+namespace cyravik.Services.Helper.SecuredContent
+{
+    /// <summary>
+    /// Secured content settings record of the embedded store.
+    /// </summary>
+    public class EncryptedSecuredContentSettings
+    {
+        public int SettingId { get; set; }
+    }
+}
