@@ -236,7 +236,13 @@ namespace ServiceStack.Host.HttpListener
         public void SetCookie(Cookie cookie)
         {
             if (string.IsNullOrEmpty(cookie.Path)) cookie.Path = "/";
-            _response.SetCookie(cookie);
+            // Each cookie is its own Set-Cookie header: Mono's HttpListenerResponse.SetCookie sends only the last one.
+            var header = cookie.Name + "=" + cookie.Value + "; path=" + cookie.Path;
+            if (!string.IsNullOrEmpty(cookie.Domain)) header += "; domain=" + cookie.Domain;
+            if (cookie.Expires != DateTime.MinValue) header += "; expires=" + cookie.Expires.ToUniversalTime().ToString("R");
+            if (cookie.Secure) header += "; secure";
+            if (cookie.HttpOnly) header += "; HttpOnly";
+            _response.Headers.Add("Set-Cookie", header);
         }
 
         public void Redirect(string url)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using cyravik.Admin.BackgroundTasks;
 using cyravik.AdminContract.Common;
 using cyravik.AdminContract.Operations.Backup;
 using Xunit;
@@ -20,11 +21,17 @@ namespace Admin.Tests
         }
 
         [Fact]
-        public void BackupOfAProductIsWrittenAndItsInformationReadBack()
+        public void BackupOfAProductIsWrittenReadBackAndRestored()
         {
-            var productFolder = Path.Combine(_host.BaseFolder, "Backup.Product");
-            Directory.CreateDirectory(Path.Combine(productFolder, "license"));
-            File.WriteAllText(Path.Combine(productFolder, "license", "licence.txt"), "activation");
+            // An auto-profiler installed beside the admin, with a licence activation file.
+            var productFolder = Path.Combine(_host.BaseFolder, "cyravik.AutoProfiler");
+            var licence = Path.Combine(productFolder, "license", "licence.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(licence));
+            var exe = Path.Combine(productFolder, "cyravik.AutoProfiler.exe");
+            File.Copy(typeof(cyravik.Admin.Program).Assembly.Location, exe);
+            File.WriteAllText(exe + ".dvsettings", "{\"HttpPort\":38100,\"RunningInAzure\":false}");
+            File.WriteAllText(licence, "activation");
+            ProductCheckerBackgroundTask.SyncProducts();
             var target = Path.Combine(_host.BaseFolder, "backups");
 
             var session = _host.Login();
@@ -45,7 +52,7 @@ namespace Admin.Tests
                             new dvProductBackupInstruction
                             {
                                 IncludeLicenses = true,
-                                BackupProduct = new dvBackupProduct { FolderName = "Backup.Product", FullFolderName = productFolder }
+                                BackupProduct = new dvBackupProduct { FolderName = "cyravik.AutoProfiler", FullFolderName = productFolder, InstalledProductType = dvProductType.AutoProfiler }
                             }
                         }
                     }
@@ -72,7 +79,15 @@ namespace Admin.Tests
 
                 Assert.NotNull(information);
                 Assert.True(information.Successful);
-                Assert.Equal("Backup.Product", Assert.Single(information.Instructions).BackupProduct.FolderName);
+                Assert.Equal("cyravik.AutoProfiler", Assert.Single(information.Instructions).BackupProduct.FolderName);
+
+                // The licence file is lost and comes back from the backup.
+                File.Delete(licence);
+                client.Send<RestoreBackupResponse>(new RestoreBackup { SessionGuid = session, Backup = information });
+                watch.Restart();
+                while (!File.Exists(licence) && watch.Elapsed < TimeSpan.FromSeconds(30))
+                    Thread.Sleep(500);
+                Assert.Equal("activation", File.ReadAllText(licence));
             }
         }
 

@@ -1,3 +1,7 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+using cyravik.AdminContract.Dto;
 using cyravik.AdminContract.Operations.InstalledProducts;
 using Xunit;
 
@@ -14,7 +18,7 @@ namespace Admin.Tests
         }
 
         [Fact]
-        public void WizardStepsAreReturned()
+        public void WizardStepsAndParametersAreReturned()
         {
             var session = _host.Login();
             using (var client = _host.Client())
@@ -22,6 +26,37 @@ namespace Admin.Tests
                 var steps = client.Send<GetInstallProcessingStepsResponse>(new GetInstallProcessingSteps { SessionGuid = session }).Steps;
                 Assert.Equal(15, steps.Count);
                 Assert.Equal("[ll::installationSteps.Preparation.All.Title]", steps[0].Title);
+
+                var parameters = client.Send<GetInstallationParameterResponse>(new GetInstallationParameter { SessionGuid = session });
+                Assert.NotNull(parameters.InstallationParameter);
+                Assert.Contains("en", parameters.DatabaseLanguages);
+            }
+        }
+
+        [Fact]
+        public void ValidationStepRefusesUnknownServiceUser()
+        {
+            var session = _host.Login();
+            using (var client = _host.Client())
+            {
+                client.Send<StartInstallationResponse>(new StartInstallation { SessionGuid = session, Migrate = true, ServiceUser = "nosuchuser", ServicePassword = "secret" });
+
+                // The steps run in the background; the run ends when the validation step aborts it.
+                dtoInstallConfiguration run = null;
+                var watch = Stopwatch.StartNew();
+                while ((run == null || run.ServiceUser != "nosuchuser" || run.Progressing) && watch.Elapsed < TimeSpan.FromSeconds(30))
+                {
+                    Thread.Sleep(500);
+                    run = client.Send<GetInstallationParameterResponse>(new GetInstallationParameter { SessionGuid = session }).InstallationParameter;
+                }
+                Assert.False(run.Progressing);
+                Assert.False(run.Finished);
+
+                var steps = client.Send<GetInstallProcessingStepsResponse>(new GetInstallProcessingSteps { SessionGuid = session }).Steps;
+                Assert.True(steps[0].Successful);
+                Assert.NotNull(steps[1].Finished);
+                Assert.False(steps[1].Successful);
+                Assert.Null(steps[2].Started);
             }
         }
     }

@@ -26,9 +26,7 @@ namespace Admin.Tests
             var connected = new ManualResetEventSlim();
             using (var events = new ServerEventsClient(_host.BaseUrl, "admin"))
             {
-                // The event stream is open to logged-in users only; the client keeps its session id
-                // (ss-id) for the login and the stream.
-                events.ServiceClient.SetCookie("ss-id", Guid.NewGuid().ToString("N"));
+                // The event stream is open to logged-in users only; the login's session cookies serve the stream.
                 events.ServiceClient.Send<UserLoginResponse>(new UserLogin { UserName = "Administrator", UserPassword = AdminHost.Password });
                 events.OnConnect = c => connected.Set();
                 events.OnMessage = m =>

@@ -33,6 +33,22 @@ namespace Admin.Tests
         }
 
         [Fact]
+        public void AdminUserIsAddedListedAndRemoved()
+        {
+            var session = _host.Login();
+            using (var client = _host.Client())
+            {
+                Assert.True(client.Send<AddUserResponse>(new AddUser { SessionGuid = session, UserName = "jdoe", UserDomain = "WORKGROUP" }).Success);
+                var users = client.Send<GetUsersResponse>(new GetUsers { SessionGuid = session }).UserList;
+                Assert.Contains(users, u => u.UserName == "jdoe" && u.UserDomain == "WORKGROUP" && u.IsNtlmAccount);
+
+                Assert.True(client.Send<RemoveUserResponse>(new RemoveUser { SessionGuid = session, UserName = "jdoe", UserDomain = "WORKGROUP" }).Success);
+                users = client.Send<GetUsersResponse>(new GetUsers { SessionGuid = session }).UserList;
+                Assert.DoesNotContain(users, u => u.UserName == "jdoe");
+            }
+        }
+
+        [Fact]
         public void AdminCallWithoutSessionIsRefused()
         {
             using (var client = _host.Client())

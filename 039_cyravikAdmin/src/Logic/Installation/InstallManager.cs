@@ -332,8 +332,9 @@ namespace cyravik.Admin.Logic.Installation
             InstallConfiguration iparam = new InstallConfiguration { };
 
             // This takes the root of the system folder, e.g. "C:\". The base folder then becomes
-            // that root combined with the branded standard folder.
-            string driveLetter = Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System));
+            // that root combined with the branded standard folder. Linux has no system folder: there
+            // the file system root is taken.
+            string driveLetter = PlatformHelper.IsLinux ? "/" : Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System));
             // A possible migration takes precedence over the current operation state, including
             // during a running installation.
             if (MigrationManager.MigrationPossible)
