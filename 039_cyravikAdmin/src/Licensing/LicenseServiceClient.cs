@@ -27,12 +27,12 @@ namespace cyravik.Admin.Licensing
         /// Returns SUCCESS with the raw response as activationResponseKey for any body that is not
         /// a known error code.
         /// </summary>
-        public static ActivationResponse Activate(string activationRequestKey, string version, out string activationResponseKey, string activationServiceUrl = @"https://licensing.vendor.example/licensing_test/api/activation")
+        public static ActivationResponse Activate(string activationRequestKey, string version, out string activationResponseKey, string activationServiceUrl = null)
         {
             ActivationResponse result = ActivationResponse.ERROR;
-            // An empty URL falls back to the built-in default as well as an omitted one.
+            // An empty URL falls back to the configured default as well as an omitted one.
             if (string.IsNullOrEmpty(activationServiceUrl))
-                activationServiceUrl = @"https://licensing.vendor.example/licensing_test/api/activation";
+                activationServiceUrl = System.Configuration.ConfigurationManager.AppSettings["ActivationServiceUrl"];
 
             activationResponseKey = null;
 
@@ -114,13 +114,13 @@ namespace cyravik.Admin.Licensing
         /// Posts the license GUID encrypted and returns the server's response, or a response whose
         /// ErrorMessage is "TIMEOUT" or "CONNECTION_ERROR", values AquireNewLicense retries on.
         /// </summary>
-        public static CheckLicenseResponse CheckLicense(Guid licenseGuid, string activationServiceUrl = @"https://licensing.vendor.example/licensing/api/checklicense")
+        public static CheckLicenseResponse CheckLicense(Guid licenseGuid, string activationServiceUrl = null)
         {
 
             CheckLicenseResponse result = new CheckLicenseResponse() { LicenseStatus = dvLicenseStatus.UNKNOWN, ErrorMessage = "Unknown error while checking license." };
 
             if (string.IsNullOrEmpty(activationServiceUrl))
-                activationServiceUrl = @"https://licensing.vendor.example/licensing/api/checklicense";
+                activationServiceUrl = System.Configuration.ConfigurationManager.AppSettings["CheckLicenseServiceUrl"];
 
             // The given URL passes through LicenseHelper.GetCheckLicenseUrl before use.
             activationServiceUrl = LicenseHelper.GetCheckLicenseUrl(activationServiceUrl);

@@ -26,8 +26,8 @@ namespace cyravik.Admin.Logic.DatabaseConnections
     {
         private static ILog _log = LogManager.GetLogger("cyravik.Admin");
 
-        private const string SettingsSalt = "SALT_PLACEHOLDER";
-        private const string SettingsKey = "KEY_PLACEHOLDER";
+        private static readonly string SettingsSalt = System.Configuration.ConfigurationManager.AppSettings["DatabaseConnectionsSalt"];
+        private static readonly string SettingsKey = System.Configuration.ConfigurationManager.AppSettings["DatabaseConnectionsKey"];
 
         /// <summary>
         /// Reads the complete list. If there are no stored settings an empty list is returned.

@@ -446,8 +446,8 @@ namespace cyravik.Admin.Logic.Installation
             }
             // The API user name is always "Api", whatever is passed in the first parameter.
             CurrentInstallConfiguration.Result_ApiConnection.ApiUserName = "Api";
-            CurrentInstallConfiguration.Result_ApiConnection.ApiUserPassword = SymmetricCryptoHelper.Decrypt(apiConnectionKey, "<CONNECTION_KEY_PASSWORD>", "<CONNECTION_KEY_SALT>", SymmetricCryptoProvider.SymCryptoService.AES);
-            CurrentInstallConfiguration.Result_ApiConnection.SystemPassword = SymmetricCryptoHelper.Decrypt(systemPassword, "<CONNECTION_KEY_PASSWORD>", "<CONNECTION_KEY_SALT>", SymmetricCryptoProvider.SymCryptoService.AES);
+            CurrentInstallConfiguration.Result_ApiConnection.ApiUserPassword = SymmetricCryptoHelper.Decrypt(apiConnectionKey, System.Configuration.ConfigurationManager.AppSettings["ConnectionKeyPassword"], System.Configuration.ConfigurationManager.AppSettings["ConnectionKeySalt"], SymmetricCryptoProvider.SymCryptoService.AES);
+            CurrentInstallConfiguration.Result_ApiConnection.SystemPassword = SymmetricCryptoHelper.Decrypt(systemPassword, System.Configuration.ConfigurationManager.AppSettings["ConnectionKeyPassword"], System.Configuration.ConfigurationManager.AppSettings["ConnectionKeySalt"], SymmetricCryptoProvider.SymCryptoService.AES);
         }
 
         internal string WriteApiConnectionFile()
@@ -463,8 +463,8 @@ namespace cyravik.Admin.Logic.Installation
                 ic.ServicePassword = null;
                 ic.Result_ApiConnection = null;
                 connectionkey = SymmetricCryptoHelper.Encrypt(ic.ToJson(),
-                    "<CONFIGURATION_KEY_PASSWORD>",
-                    "<CONFIGURATION_KEY_SALT>",
+                    System.Configuration.ConfigurationManager.AppSettings["ConfigurationKeyPassword"],
+                    System.Configuration.ConfigurationManager.AppSettings["ConfigurationKeySalt"],
                     SymmetricCryptoProvider.SymCryptoService.Rijndael);
                 _log.Debug("Install-Configuration-Setup successfull.");
                 // The file is named after the normalized product name, e.g.
@@ -485,8 +485,8 @@ namespace cyravik.Admin.Logic.Installation
                     // 1 is the id of the default authentication configuration.
                     apic.AuthenticationConfigurationId = 1; //The Id of the default service name
                     text = SymmetricCryptoHelper.Encrypt(apic.ToJson(),
-                        "<CONFIGURATION_KEY_PASSWORD>",
-                        "<CONFIGURATION_KEY_SALT>",
+                        System.Configuration.ConfigurationManager.AppSettings["ConfigurationKeyPassword"],
+                        System.Configuration.ConfigurationManager.AppSettings["ConfigurationKeySalt"],
                         SymmetricCryptoProvider.SymCryptoService.Rijndael);
                     _log.Debug("API-Connection-Setup successfull.");
 

@@ -361,7 +361,7 @@ namespace cyravik.Admin.Logic.UserManagement
             if (settingsFilePath.Exists)
             {
                 string encryptedServiceContent = File.ReadAllText(settingsFilePath.FullName, Encoding.UTF8);
-                string plainServiceContent = SymmetricCryptoHelper.Decrypt(encryptedServiceContent, "<ENCRYPTION_PASSWORD>", "<ENCRYPTION_SALT>", SymmetricCryptoProvider.SymCryptoService.AES);
+                string plainServiceContent = SymmetricCryptoHelper.Decrypt(encryptedServiceContent, System.Configuration.ConfigurationManager.AppSettings["EncryptionPassword"], System.Configuration.ConfigurationManager.AppSettings["EncryptionSalt"], SymmetricCryptoProvider.SymCryptoService.AES);
                 return JsonSerializer.DeserializeFromString<AdminUserList>(plainServiceContent);
             }
             else
@@ -372,7 +372,7 @@ namespace cyravik.Admin.Logic.UserManagement
         {
             var settingsFilePath = GetUserSettingsFilePath();
             string plainService = JsonSerializer.SerializeToString(settings);
-            string encryptedService = SymmetricCryptoHelper.Encrypt(plainService, "<ENCRYPTION_PASSWORD>", "<ENCRYPTION_SALT>", SymmetricCryptoProvider.SymCryptoService.AES);
+            string encryptedService = SymmetricCryptoHelper.Encrypt(plainService, System.Configuration.ConfigurationManager.AppSettings["EncryptionPassword"], System.Configuration.ConfigurationManager.AppSettings["EncryptionSalt"], SymmetricCryptoProvider.SymCryptoService.AES);
             File.WriteAllText(settingsFilePath.FullName, encryptedService, Encoding.UTF8);
         }
     }
