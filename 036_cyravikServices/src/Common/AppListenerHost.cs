@@ -49,6 +49,8 @@ namespace cyravik.Services.Common
         public override void Configure(Container container)
         {
             container.Register<IUnitOfWork>(c => new UnitOfWork()).ReusedWithin(ReuseScope.None);
+            // The raw /fileupload requests are handed to this handler in ProcessRequestAsync.
+            container.RegisterAutoWired<cyravik.Services.Documents.FileUploadHandler>();
 
             // Define query parameters that must not appear in URLs (session tokens, sensitive identifiers, etc.)
             // which might be used for session fixation attacks or would bypass security measures
