@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Content;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Exceptions;
@@ -83,7 +85,7 @@ namespace Pdf.Tests
 
         /// <summary>
         /// A file that Ghostscript encrypted (RC4 128-bit, revision 3) opens with the user and
-        /// the owner password, is refused with a wrong one, and its content stream decrypts.
+        /// the owner password, is refused with a wrong one, and its page text reads back.
         /// </summary>
         [Fact]
         public void GhostscriptEncryptedFileDecrypts()
@@ -97,38 +99,12 @@ namespace Pdf.Tests
             }
             byte[] pdf = File.ReadAllBytes(file);
             File.Delete(file);
-            string text = Latin1.GetString(pdf);
-
-            int encrypt = text.IndexOf("/Filter /Standard", StringComparison.Ordinal);
-            Assert.True(encrypt > 0);
-            int dictEnd = text.IndexOf("endobj", encrypt, StringComparison.Ordinal);
-            string head = text.Substring(encrypt, dictEnd - encrypt);
-            PdfCosDictionary dictionary = new PdfCosDictionary();
-            dictionary[PdfNames.Filter] = PdfNames.Standard;
-            dictionary[PdfNames.V] = new PdfCosNumber(int.Parse(Regex.Match(head, @"/V (\d+)").Groups[1].Value));
-            dictionary[PdfNames.R] = new PdfCosNumber(int.Parse(Regex.Match(head, @"/R (\d+)").Groups[1].Value));
-            dictionary[PdfNames.Length] = new PdfCosNumber(int.Parse(Regex.Match(head, @"/Length (\d+)").Groups[1].Value));
-            dictionary[PdfNames.P] = new PdfCosNumber(double.Parse(Regex.Match(head, @"/P (-?\d+)").Groups[1].Value));
-            dictionary[PdfNames.O] = new PdfCosString(LiteralString(pdf, text.IndexOf("/O (", encrypt, StringComparison.Ordinal) + 3));
-            dictionary[PdfNames.U] = new PdfCosString(LiteralString(pdf, text.IndexOf("/U (", encrypt, StringComparison.Ordinal) + 3));
-            byte[] id = Hex(Regex.Match(text, @"/ID \[<([0-9A-Fa-f]+)>").Groups[1].Value);
-
-            Assert.Throws<PdfInvalidPasswordException>(() => PdfStandardSecurityHandler.CloseSolution(dictionary, id, "wrong"));
-            Assert.IsType<PdfRc4SecurityHandler>(PdfStandardSecurityHandler.CloseSolution(dictionary, id, "owner"));
-            PdfSecurityHandler handler = PdfStandardSecurityHandler.CloseSolution(dictionary, id, "user");
-
-            // the page content is the first object, 5 0 obj, with its length in 6 0 obj
-            Match content = Regex.Match(text, @"(\d+) 0 obj\s*<</Length (\d+) 0 R/Filter /FlateDecode>>\s*stream\r?\n");
-            Assert.True(content.Success);
-            int objectNumber = int.Parse(content.Groups[1].Value);
-            int length = int.Parse(Regex.Match(text, content.Groups[2].Value + @" 0 obj\s*(\d+)").Groups[1].Value);
-            byte[] raw = new byte[length];
-            Array.Copy(pdf, content.Index + content.Length, raw, 0, length);
-
-            PdfCosStream stream = new PdfCosStream();
-            stream[PdfNames.Filter] = PdfNames.FlateDecode;
-            stream.InternalStream = new PdfBlockStream(new MemoryStream(handler.ClearGroup(raw, objectNumber, 0)));
-            Assert.Contains("(Hello Mivoza)", Latin1.GetString(stream.Stream));
+            Assert.Throws<PdfInvalidPasswordException>(() => new PdfFixedDocument(new MemoryStream(pdf), "wrong"));
+            foreach (string password in new[] { "owner", "user" })
+            {
+                PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(pdf), password);
+                Assert.Contains("Hello Mivoza", new PdfContentExtractor(document.Pages[0]).ExtractText());
+            }
         }
 
         /// <summary>

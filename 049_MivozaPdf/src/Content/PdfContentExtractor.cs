@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Content
 
                     if (stream != null)
                     {
-                        parser.ParseContent(stream.DecodedStream);
+                        parser.ParseContent(stream.DecodedStream, false, false);
                     }
                 }
 
@@ -149,8 +149,8 @@ namespace Mivoza.Pdf.Content
 
                 // The context is pointed at this page's resources and encodings before parsing, so
                 // whatever it held before is overwritten.
-                context.ConnectRegistry.RemoveConfig = this.page.ContentStreamContainer;
-                context.ConnectRegistry.FreePlugin = this.encodings;
+                context.ConnectRegistry.Resources = this.page.ContentStreamContainer;
+                context.ConnectRegistry.Encodings = this.encodings;
                 context.ConnectRegistry.Uncheck = includeImageData;
                 context.ConnectRegistry.ListDevice = keepGraphicContainers;
                 parser.Context = context.ConnectRegistry;
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Content
                     if (stream != null)
                     {
                         long pos = stream.InternalStream.Position;
-                        visualSniffer.ParseContent(stream.DecodedStream);
+                        visualSniffer.ParseContent(stream.DecodedStream, false, false);
                         stream.InternalStream.Position = pos;
                     }
                 }
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Content
                     if (stream != null)
                     {
                         long pos = stream.InternalStream.Position;
-                        ocgParser.ParseContent(stream.DecodedStream);
+                        ocgParser.ParseContent(stream.DecodedStream, false, false);
                         stream.InternalStream.Position = pos;
                     }
                 }
@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.Content
                 // can compare glyphs with them.
                 if (context.BatchBuildMenu.Options != null && context.BatchBuildMenu.Options.VisualExtractionBounds != null)
                 {
-                    context.BatchBuildMenu.Options.ConnectRegistry = GroupFactory.ConnectRegistry(context.BatchBuildMenu.Options.VisualExtractionBounds, this.page);
+                    context.BatchBuildMenu.Options.StandardExtractionBounds = GroupFactory.ConnectRegistry(context.BatchBuildMenu.Options.VisualExtractionBounds, this.page);
                 }
 
                 T parser = new T();
@@ -438,16 +438,16 @@ namespace Mivoza.Pdf.Content
                 // dropped. The loop runs backwards so removal is index-safe.
                 if (context.BatchBuildMenu.Options != null && context.BatchBuildMenu.Options.VisualExtractionBounds != null)
                 {
-                    for (int i = ((BookmarkSet)((object)parser)).ExtractSymbol.Count - 1; i >= 0; --i)
+                    for (int i = ((TextContentParser)((object)parser)).Fragments.Count - 1; i >= 0; --i)
                     {
-                        if (((BookmarkSet)((object)parser)).ExtractSymbol[i].Glyphs.Count == 0)
+                        if (((TextContentParser)((object)parser)).Fragments[i].Glyphs.Count == 0)
                         {
-                            ((BookmarkSet)((object)parser)).ExtractSymbol.RemoveAt(i);
+                            ((TextContentParser)((object)parser)).Fragments.RemoveAt(i);
                         }
                     }
                 }
 
-                textFragments = new PdfTextFragmentCollection(((BookmarkSet)((object)parser)).ExtractSymbol);
+                textFragments = new PdfTextFragmentCollection(((TextContentParser)((object)parser)).Fragments);
 
                 // Glyph corners are mapped against the crop box when there is one, otherwise
                 // against the media box, together with the page rotation.
@@ -479,7 +479,7 @@ namespace Mivoza.Pdf.Content
                         }
                     }
 
-                    command.DetachDatabase();
+                    command.Adjust();
                 }
             }
 
@@ -508,7 +508,7 @@ namespace Mivoza.Pdf.Content
             }
 
             StringBuilder text = new StringBuilder();
-            PdfTextFragmentCollection commands = ExtractTextFragments<BookmarkSet>(context);
+            PdfTextFragmentCollection commands = ExtractTextFragments<TextContentParser>(context);
 
             for (int i = 0; i < commands.Count; ++i)
             {
@@ -561,7 +561,7 @@ namespace Mivoza.Pdf.Content
 
             List<PdfTextFragment> textFragments = new List<PdfTextFragment>();
 
-            PdfTextFragmentCollection commands = ExtractTextFragments<BookmarkSet>(context);
+            PdfTextFragmentCollection commands = ExtractTextFragments<TextContentParser>(context);
 
             for (int i = 0; i < commands.Count; ++i)
             {
@@ -575,7 +575,7 @@ namespace Mivoza.Pdf.Content
                         {
                             PdfTextLine line = new PdfTextLine();
                             line.TextFragments = new PdfTextFragmentCollection(textFragments);
-                            line.ConnectRegistry(this.spaceModifier);
+                            line.Parse(this.spaceModifier);
                             lines.Add(line);
                             textFragments = new List<PdfTextFragment>();
                         }
@@ -590,7 +590,7 @@ namespace Mivoza.Pdf.Content
             {
                 PdfTextLine line = new PdfTextLine();
                 line.TextFragments = new PdfTextFragmentCollection(textFragments);
-                line.ConnectRegistry(this.spaceModifier);
+                line.Parse(this.spaceModifier);
                 lines.Add(line);
             }
 
@@ -871,7 +871,7 @@ namespace Mivoza.Pdf.Content
                     // goes on from glyph 0 of the next fragment.
                     if (cmdEpIndex >= commands[cmdIndex].Glyphs.Count)
                     {
-                        thisCmd = commands[cmdIndex].AllocateCommand(cmdStartTemp, cmdEpIndex - cmdStartTemp);
+                        thisCmd = commands[cmdIndex].GetFragment(cmdStartTemp, cmdEpIndex - cmdStartTemp);
                         cmds.Add(thisCmd);
                         ++cmdIndex;
                         cmdStartTemp = 0;
@@ -881,7 +881,7 @@ namespace Mivoza.Pdf.Content
 
                 if (cmdStartTemp != cmdEpIndex)
                 {
-                    thisCmd = commands[cmdIndex].AllocateCommand(cmdStartTemp, cmdEpIndex - cmdStartTemp);
+                    thisCmd = commands[cmdIndex].GetFragment(cmdStartTemp, cmdEpIndex - cmdStartTemp);
                     cmds.Add(thisCmd);
                 }
 

@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Content
 		{
 			get
 			{
-				return _FormXObjectCorners.GetVisualRectangle();
+				return Mivoza.Pdf.NetStandard.DiskSettings.BatchBuildMenu(_FormXObjectCorners);
 			}
 		}
 

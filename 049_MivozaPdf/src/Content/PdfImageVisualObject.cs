@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Content
 		{
 			get
 			{
-				return _Image.ImageCorners.GetVisualRectangle();
+				return Mivoza.Pdf.NetStandard.DiskSettings.BatchBuildMenu(_Image.ImageCorners);
 			}
 		}
 

@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Content
 		{
 			get
 			{
-				return _TextFragment.FragmentCorners.GetVisualRectangle();
+				return Mivoza.Pdf.NetStandard.DiskSettings.BatchBuildMenu(_TextFragment.FragmentCorners);
 			}
 		}
 		#endregion Public methods and properties.

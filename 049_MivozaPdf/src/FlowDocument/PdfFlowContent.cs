@@ -241,8 +241,8 @@ namespace Mivoza.Pdf.FlowDocument
             return 1;
         }
 
-        internal virtual void UnregisterActivity(PdfGraphics graphics, double left, double top, double width, 
-			double height, double clientHeight, PdfVisualRectangle[] bounds)
+        internal virtual void UnregisterActivity(PdfGraphics graphics, double left, double top, double width,
+			double height, PdfVisualRectangle[] bounds)
         {
         }
 

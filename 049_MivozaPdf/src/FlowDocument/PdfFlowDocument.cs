@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.FlowDocument
 				page.Graphics.BeginMarkedContent("/Artifact", dict);
 			}
 
-			PdfFlowDocumentFooter footer = m_headfooters.RetrieveFooter(isfirst, iseven);
+			PdfFlowDocumentFooter footer = m_headfooters.GetCurrentFooter(isfirst, iseven);
 
 			if (footer != null)
 			{
@@ -523,7 +523,7 @@ namespace Mivoza.Pdf.FlowDocument
 				page.Graphics.BeginMarkedContent("/Artifact", dict2);
 			}
 
-			PdfFlowDocumentHeader header = m_headfooters.RetrieveHeader(isfirst, iseven);
+			PdfFlowDocumentHeader header = m_headfooters.GetCurrentHeader(isfirst, iseven);
 
 			if (header != null)
 			{
@@ -578,27 +578,27 @@ namespace Mivoza.Pdf.FlowDocument
 				}
 			}
 
-			content.CurrenHeadingNumbers = new int[content.Level];
+			content.SectionNumbers = new int[content.Level];
 
 			if (foundparent == true || innum == true)
 			{
 				// A parent contributes its own numbers, and the deeper levels start at 1. An
 				// auto-numbered sibling is copied in full and its last level is incremented. For
 				// example, after 2.3 the next heading at the same level becomes 2.4.
-				Array.Copy(m_uheadings[i].CurrenHeadingNumbers, content.CurrenHeadingNumbers, m_uheadings[i].CurrenHeadingNumbers.Length);
+				Array.Copy(m_uheadings[i].SectionNumbers, content.SectionNumbers, m_uheadings[i].SectionNumbers.Length);
 
 				if (foundparent == true)
 				{
-					i = m_uheadings[i].CurrenHeadingNumbers.Length;
-					while (i < content.CurrenHeadingNumbers.Length)
+					i = m_uheadings[i].SectionNumbers.Length;
+					while (i < content.SectionNumbers.Length)
 					{
-						content.CurrenHeadingNumbers[i] = 1;
+						content.SectionNumbers[i] = 1;
 						i++;
 					}
 				}
 				else
 				{
-					content.CurrenHeadingNumbers[content.Level - 1]++;
+					content.SectionNumbers[content.Level - 1]++;
 				}
 			}
 			else
@@ -606,19 +606,19 @@ namespace Mivoza.Pdf.FlowDocument
 				// With neither a parent nor a sibling, every level starts at 1, so the first
 				// level-2 heading is numbered 1.1.
 				i = 0;
-				while (i < content.CurrenHeadingNumbers.Length)
+				while (i < content.SectionNumbers.Length)
 				{
-					content.CurrenHeadingNumbers[i] = 1;
+					content.SectionNumbers[i] = 1;
 					i++;
 				}
 			}
 
 			// The number is placed in a copy of the first text block, so it takes that block's
 			// font and color.
-			PdfFormattedTextBlock tb = new PdfFormattedTextBlock(content.TocParagraph.Paragraphs[0].Blocks[0] as PdfFormattedTextBlock);
-			tb.Text = content.TocNumber + " ";
+			PdfFormattedTextBlock tb = new PdfFormattedTextBlock(content.FormattedContent.Paragraphs[0].Blocks[0] as PdfFormattedTextBlock);
+			tb.Text = content.SectionNumberText + " ";
 
-			content.TocParagraph.Paragraphs[0].Blocks.Insert(0, tb);
+			content.FormattedContent.Paragraphs[0].Blocks.Insert(0, tb);
 		}
 
 		void InsertContentsPage(PdfFlowDocumentTOCSettings tocSettings)
@@ -653,11 +653,11 @@ namespace Mivoza.Pdf.FlowDocument
 					ob.Title = m_uheadings[i].ToString();
 
 					PdfNamedDestination od = new PdfNamedDestination();
-					od.Name = m_uheadings[i].TocDestinationName;
+					od.Name = m_uheadings[i].HeadingDestinationName;
 					ob.Destination = od;
 
-					if (m_uheadings[i].TocParent != null)
-						headings = outlinerefarr[m_uheadings[i].TocParent].Items;
+					if (m_uheadings[i].ReplacementContent != null)
+						headings = outlinerefarr[m_uheadings[i].ReplacementContent].Items;
 
 					headings.Add(ob);
 					outlinerefarr[m_uheadings[i]] = ob;
@@ -685,16 +685,16 @@ namespace Mivoza.Pdf.FlowDocument
 					{
 						if (m_uheadings[i].Level <= tocSettings.MaxHeadingLevelForContentsPage || tocSettings.MaxHeadingLevelForContentsPage == 0)
 						{
-							PdfFormattedTextBlock tb = new PdfFormattedTextBlock(m_uheadings[i].TocParagraph.ToString(), tocSettings.ContentsTextFont);
+							PdfFormattedTextBlock tb = new PdfFormattedTextBlock(m_uheadings[i].FormattedContent.ToString(), tocSettings.ContentsTextFont);
 							tb.TextColor = tocSettings.ContentsTextColor;
 
-							string pagenum = string.Format("{0}", m_doc.Pages.IndexOf(m_uheadings[i].OwnerPage) + 1);
+							string pagenum = string.Format("{0}", m_doc.Pages.IndexOf(m_uheadings[i].Page) + 1);
 							if (tocSettings.ContentsPageNumbers != null)
 							{
-								if (tocSettings.ContentsPageNumbers.ContainsKey(m_uheadings[i].OwnerPage))
-									pagenum = tocSettings.ContentsPageNumbers[m_uheadings[i].OwnerPage];
+								if (tocSettings.ContentsPageNumbers.ContainsKey(m_uheadings[i].Page))
+									pagenum = tocSettings.ContentsPageNumbers[m_uheadings[i].Page];
 							}
-							PdfFormattedChar fc = new PdfFormattedChar(pagenum, tocSettings.ContentsTextFont);
+							SolutionSerializer fc = new SolutionSerializer(pagenum, tocSettings.ContentsTextFont);
 							fc.TextColor = tocSettings.ContentsTextColor;
 							fc.AttachStub = tocSettings.ContentsEntryFiller;
 
@@ -793,10 +793,10 @@ namespace Mivoza.Pdf.FlowDocument
 							// the named destination registered when the heading was drawn.
 							PdfGoToAction ga = new PdfGoToAction();
 							PdfNamedDestination nd = new PdfNamedDestination();
-							nd.Name = m_uheadings[i].TocDestinationName;
+							nd.Name = m_uheadings[i].HeadingDestinationName;
 							ga.Destination = nd;
 
-							PdfFormattedTextBlock tb = new PdfFormattedTextBlock(m_uheadings[i].TocParagraph.ToString(), tocSettings.ContentsTextFont);
+							PdfFormattedTextBlock tb = new PdfFormattedTextBlock(m_uheadings[i].FormattedContent.ToString(), tocSettings.ContentsTextFont);
 							tb.TextColor = tocSettings.ContentsTextColor;
 							tb.Action = ga;
 							tb.StructureElement = cse;
@@ -807,7 +807,7 @@ namespace Mivoza.Pdf.FlowDocument
 							// only convert to one-based numbers. For example, with a heading at
 							// index 4, an insert point of 2 and a two-page block, the printed
 							// number is 6.
-							int pagepos = m_doc.Pages.IndexOf(m_uheadings[i].OwnerPage);
+							int pagepos = m_doc.Pages.IndexOf(m_uheadings[i].Page);
 							if (pagepos > contentinsertpos)
 								pagepos += contentblocksize;
 							else
@@ -816,11 +816,11 @@ namespace Mivoza.Pdf.FlowDocument
 							string pagenum = string.Format("{0}", pagepos);
 							if (tocSettings.ContentsPageNumbers != null)
 							{
-								if(tocSettings.ContentsPageNumbers.ContainsKey(m_uheadings[i].OwnerPage))
-									pagenum = tocSettings.ContentsPageNumbers[m_uheadings[i].OwnerPage];
+								if(tocSettings.ContentsPageNumbers.ContainsKey(m_uheadings[i].Page))
+									pagenum = tocSettings.ContentsPageNumbers[m_uheadings[i].Page];
 							}
 
-							PdfFormattedChar fc = new PdfFormattedChar(pagenum, tocSettings.ContentsTextFont);
+							SolutionSerializer fc = new SolutionSerializer(pagenum, tocSettings.ContentsTextFont);
 							fc.TextColor = tocSettings.ContentsTextColor;
 							fc.AttachStub = tocSettings.ContentsEntryFiller;
 							fc.Action = ga;
@@ -841,7 +841,7 @@ namespace Mivoza.Pdf.FlowDocument
 					{
 						if (m_fdoptions.EnableAutomaticTagging)
 						{
-							tocSettings.ContentsTitle.SetFirstLineStructureElement(pdfse);
+							tocSettings.ContentsTitle.CloseSolution(pdfse);
 
 							double h = tocSettings.ContentsTitle.GetContentHeight(999999, true);
 						}
@@ -901,7 +901,7 @@ namespace Mivoza.Pdf.FlowDocument
 				{
 					if(m_uheadings[i].Level < headcontent.Level)
 					{
-						headcontent.TocParent = m_uheadings[i];
+						headcontent.ReplacementContent = m_uheadings[i];
 						break;
 					}
 				}
@@ -909,7 +909,7 @@ namespace Mivoza.Pdf.FlowDocument
 				m_uheadings.Add(headcontent);
 				// Names are built from the running count, so each heading gets a distinct
 				// destination name in document order.
-				headcontent.TocDestinationName = "HC" + m_uheadings.Count.ToString();
+				headcontent.HeadingDestinationName = "HC" + m_uheadings.Count.ToString();
 
 				if (headcontent.AutoNumber == true)
 					FixTocParagraphHeader(headcontent);
@@ -921,7 +921,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 
 			if (rootSession)
-				flowContent.SetFirstLineStructureElement(m_cpse);
+				flowContent.CloseSolution(m_cpse);
 
 			bool dnset = false;
 			bool nset = false;
@@ -930,7 +930,7 @@ namespace Mivoza.Pdf.FlowDocument
 			// The three rectangles are content, inner and outer bounds, and
 			// GetPreferredDrawingRectangle fills them for each slice drawn.
 			PdfVisualRectangle[] rects = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-			flowContent.InitializeResources();
+			flowContent.ToggleDisk();
 			// The loop repeats on fresh pages until the content reports that it has drawn
 			// completely. Partial and no-space results both close the page first.
 			do
@@ -939,7 +939,7 @@ namespace Mivoza.Pdf.FlowDocument
 				// loop goes straight to a new page.
 				if (ContentHeight > 0d)
 				{
-					r = flowContent.GetPreferredDrawingRectangle(m_cpoptions.Margins.Left, m_cy, ContentWidth, ContentHeight, rects, ref th);
+					r = flowContent.SearchDeployment(m_cpoptions.Margins.Left, m_cy, ContentWidth, ContentHeight, rects, ref th);
 				}
 				else
 				{
@@ -971,7 +971,7 @@ namespace Mivoza.Pdf.FlowDocument
 					if (nset == false && headcontent != null)
 					{
 						nset = true;
-						headcontent.OwnerPage = m_cp;
+						headcontent.Page = m_cp;
 						PdfPageDirectDestination destination = new PdfPageDirectDestination();
 						destination.Page = m_cp;
 						destination.ZoomMode = PdfDestinationZoomMode.XYZ;
@@ -980,7 +980,7 @@ namespace Mivoza.Pdf.FlowDocument
 						destination.Zoom = 0d;
 
 						PdfNamedDestination namedDes = new PdfNamedDestination();
-						namedDes.Name = headcontent.TocDestinationName;
+						namedDes.Name = headcontent.HeadingDestinationName;
 						namedDes.Destination = destination;
 
 						m_doc.NamedDestinations.Add(namedDes);
@@ -999,7 +999,7 @@ namespace Mivoza.Pdf.FlowDocument
 						m_content_before_draw(this, e);
 					}
 
-					flowContent.DrawContent(
+					flowContent.UnregisterActivity(
 						m_cp.Graphics,
 						m_cpoptions.Margins.Left,
 						m_cy,

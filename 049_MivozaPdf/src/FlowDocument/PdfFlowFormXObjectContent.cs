@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.FlowDocument
         }
 
         internal override void UnregisterActivity(PdfGraphics graphics, double left, double top, double width,
-			double height, double clientHeight, PdfVisualRectangle[] bounds)
+			double height, PdfVisualRectangle[] bounds)
         {
             // Assumes a page graphics object. A different PdfGraphics would make the cast null and
             // fail here.

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.FlowDocument
 		#region Internal Constructors
 
 		internal PdfFlowHeadingContent(PdfFlowHeadingContent source)
-			: base(new PdfFormattedContent(source.RemoveStub))
+			: base(new PdfFormattedContent(source.FormattedContent))
 		{
 			m_level = source.m_level;
 			m_autoNumber = source.m_autoNumber;

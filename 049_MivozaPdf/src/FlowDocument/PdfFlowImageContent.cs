@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.FlowDocument
 			return m_state;
 		}
 
-		internal override void UnregisterActivity(PdfGraphics graphics, double left, double top, double width, double height, double maxContentWidth, PdfVisualRectangle[] contentRectangles)
+		internal override void UnregisterActivity(PdfGraphics graphics, double left, double top, double width, double height, PdfVisualRectangle[] contentRectangles)
 		{
 			// This assumes the graphics object is page graphics. Any other kind makes the cast
 			// return null.

@@ -496,7 +496,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     double topPenAdditionalWidth = topPenWidth;
                     double bottomPenAdditionalWidth = bottomPenWidth;
-                    if (rightPen.LineCap != PdfLineCap.Butt)
+                    if (rightPen.LineCap != PdfLineCap.Flat)
                     {
                         topPenAdditionalWidth = 0;
                         bottomPenAdditionalWidth = 0;
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     double topPenAdditionalWidth = topPenWidth;
                     double bottomPenAdditionalWidth = bottomPenWidth;
-                    if (leftPen.LineCap != PdfLineCap.Butt)
+                    if (leftPen.LineCap != PdfLineCap.Flat)
                     {
                         topPenAdditionalWidth = 0;
                         bottomPenAdditionalWidth = 0;
@@ -530,7 +530,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// </summary>
         internal int GetIndex()
         {
-            return _row.Table.IndexOf(this);
+            return _row.Table.HideQueue(this);
         }
 
         /// <summary>
@@ -543,7 +543,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 return _borders.Left;
             }
-            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Left == null && !_borders.HasOwnLeft))
+            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Left == null && !_borders.DetachDatabase))
             {
                 if (_row != null && _row.Table != null)
                 {
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 return _borders.Top;
             }
-            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Top == null && !_borders.HasOwnTop))
+            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Top == null && !_borders.NavigateMemory))
             {
                 if (_row != null && _row.Table != null)
                 {
@@ -583,7 +583,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 return _borders.Right;
             }
-            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Right == null && !_borders.HasOwnRight))
+            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Right == null && !_borders.InsertGroup))
             {
                 if (_row != null && _row.Table != null)
                 {
@@ -603,7 +603,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 return _borders.Bottom;
             }
-            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Bottom == null && !_borders.HasOwnBottom))
+            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Bottom == null && !_borders.AllocateCommand))
             {
                 if (_row != null && _row.Table != null)
                 {

@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                 for (int i = 0; i < _content.Count; i++)
                 {
-                    _content[i].ResetOuterMargins();
+                    _content[i].ToggleDisk();
 
                     _cellHeight += _content[i].GetContentHeight(contentWidth);
                 }
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.FlowDocument
             }
             else if (breakIndex < _content.Count)
             {
-                PdfFlowContent[] itemParts = _content[breakIndex].BreakContent(contentWidth, contentHeight - currentHeight);
+                PdfFlowContent[] itemParts = _content[breakIndex].ToggleNode(contentWidth, contentHeight - currentHeight);
                 if (itemParts[0] == null && breakIndex == 0)
                 {
                     cell0 = (PdfFlowTableCompositeCell)CreateEmptyCopy();
@@ -286,10 +286,10 @@ namespace Mivoza.Pdf.FlowDocument
             for (int i = 0; i < _content.Count; i++)
             {
                 contentCellX = x + InnerMargins.Left + leftPenWidth;
-                _content[i].ResetOuterMargins();
+                _content[i].ToggleDisk();
 
-                _content[i].SetBounds(contentCellX, contentCellY, contentWidth, contentHeight, rectangles, ref heightOffset);
-                if (_content[i].GetPageBreakMode() == PdfFlowPageBreakMode.None)
+                int layout = _content[i].SearchDeployment(contentCellX, contentCellY, contentWidth, contentHeight, rectangles, ref heightOffset);
+                if (layout == 1)
                 {
                     PdfGraphicAlign hAlign = this.HorizontalAlign;
                     switch (hAlign)
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.FlowDocument
                     rectangles[1].Left = contentCellX + _content[i].OuterMargins.Left + _content[i].InnerMargins.Left;
                     rectangles[2].Left = contentCellX;
                 }
-                _content[i].DrawContent(g, contentCellX, contentCellY, contentWidth, contentHeight, rectangles);
+                _content[i].UnregisterActivity(g, contentCellX, contentCellY, contentWidth, contentHeight, rectangles);
 
                 contentCellY += heightOffset;
             }
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             for(int i = 0; i < _content.Count; i++)
             {
-                _content[i].SetStructureElement(_structureElement);
+                _content[i].CloseSolution(_structureElement);
             }
         }
 	}

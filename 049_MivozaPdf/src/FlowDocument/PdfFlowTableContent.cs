@@ -370,9 +370,9 @@ namespace Mivoza.Pdf.FlowDocument
                 newCell.Content = tempCell.Content;
                 newCell.Font = tempCell.Font;
                 newCell.HorizontalAlign = tempCell.HorizontalAlign;
-                newCell.SearchForm = tempCell.SearchForm;
+                newCell.ForceLongWordsWrap = tempCell.ForceLongWordsWrap;
                 newCell.VerticalAlign = tempCell.VerticalAlign;
-                newCell.FreeDevice = tempCell.FreeDevice;
+                newCell.OverflowMode = tempCell.OverflowMode;
                 // The margins are copied so that changing one cell does not change the default
                 // cell or other cells.
                 newCell.InnerMargins = new PdfFlowContentMargins(tempCell.InnerMargins);
@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.FlowDocument
                 // Rows are copied from layoutRows rather than rows, so split rows and spanning
                 // cell parts made during layout carry over into the two new tables.
                 for (int i = 0; i <= lastLayoutRow; i++)
-                    first.Rows.Add(layoutRows[i].DisposeSymbol());
+                    first.Rows.Add(layoutRows[i].Copy());
 
                 PdfFlowTableContent second = new PdfFlowTableContent(this.tableColumns);
                 second.DefaultCell = this.defaultCell;
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.FlowDocument
                 }
 
                 for (int i = lastLayoutRow + 1; i < layoutRows.Count; i++)
-                    second.Rows.Add(layoutRows[i].DisposeSymbol());
+                    second.Rows.Add(layoutRows[i].Copy());
 
                 continuationContents[0] = first;
                 // Both parts share one structure element, so tagged output treats them as a single
@@ -824,7 +824,7 @@ namespace Mivoza.Pdf.FlowDocument
                             }
                         }
 
-                        cell.DetachWindow(graphics, j, currentX, currentY, currentWidth, currentHeight);
+                        cell.DrawContent(graphics, j, currentX, currentY, currentWidth, currentHeight);
 
                         if (this.afterCellDraw != null)
                         {
@@ -1039,7 +1039,7 @@ namespace Mivoza.Pdf.FlowDocument
                         {
                             requiredColWidth += columnWidths[i];
                         }
-                        calculatedRowHeight = cell.EnableFunction(requiredColWidth);
+                        calculatedRowHeight = cell.GetCellHeight(requiredColWidth);
 
                         if (spanCells.ContainsKey(cell))
                         {
@@ -1214,12 +1214,12 @@ namespace Mivoza.Pdf.FlowDocument
                     {
                         fullRowHeight = adjustedRowHeight;
                     }
-                    PdfFlowTableCell[] rowSpanSplitDetail = info.cell.ClearBookmark(info.width, fullRowHeight);
+                    PdfFlowTableCell[] rowSpanSplitDetail = info.cell.BreakCell(info.width, fullRowHeight);
 
                     // A missing or unsplittable head part leaves the span whole when no row was
                     // split. If the row was split, the span must still break at the split row, so
                     // a separate head cell is made with DisconnectNetwork.
-                    if ((rowSpanSplitDetail[0] == null) || rowSpanSplitDetail[0].JoinPackage)
+                    if ((rowSpanSplitDetail[0] == null) || rowSpanSplitDetail[0].IsSeparator)
                     {
                         if (isSplit == false)
                         {
@@ -1228,7 +1228,7 @@ namespace Mivoza.Pdf.FlowDocument
                         }
                         else
                         {
-                            rowSpanSplitDetail[0] = info.cell.DisconnectNetwork();
+                            rowSpanSplitDetail[0] = info.cell.CreateEmptyCopy();
                         }
                     }
 
@@ -1328,7 +1328,7 @@ namespace Mivoza.Pdf.FlowDocument
                         // When the span began on an earlier row, that row is replaced by a copy
                         // made with DisposeSymbol before its cell is swapped for the head part.
                         // The row in the user's Rows collection is left unchanged.
-                        PdfFlowTableRow detachedRowFormat = layoutRows[info.orignalRow].DisposeSymbol();
+                        PdfFlowTableRow detachedRowFormat = layoutRows[info.orignalRow].Copy();
                         int cellIndex = layoutRows[info.orignalRow].Cells.IndexOf(info.cell);
                         layoutRows[info.orignalRow] = detachedRowFormat;
                         detachedRowFormat.Cells[cellIndex] = rowSpanInfo1.cell;
@@ -1460,7 +1460,7 @@ namespace Mivoza.Pdf.FlowDocument
                     int cellIndex = layoutRows[rowIndex].Cells.IndexOf(cell);
                     if (row.Cells[cellIndex] != null && info == null)
                     {
-                        splitDetails = row.Cells[cellIndex].ClearBookmark(width, height);
+                        splitDetails = row.Cells[cellIndex].BreakCell(width, height);
                     }
                     else
                     {
@@ -1469,7 +1469,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                     if (splitDetails[0] != null)
                     {
-                        isSplit |= !splitDetails[0].JoinPackage;
+                        isSplit |= !splitDetails[0].IsSeparator;
                     }
 
                     if (info != null)
@@ -1553,24 +1553,24 @@ namespace Mivoza.Pdf.FlowDocument
 
             for (int i = 0; i < headerTable.Rows.Count; i++)
             {
-                headerTable.Rows[i].JoinProcess(structureElement);
+                headerTable.Rows[i].BuildStructureElement(structureElement);
                 for (int j = 0; j < headerTable.Rows[i].Cells.Count; j++)
                 {
                     if (headerTable.Rows[i].Cells[j] != null)
                     {
-                        headerTable.Rows[i].Cells[j].SplitPage(headerTable.Rows[i].StructureElement, new PdfStructureElement("TH"));
+                        headerTable.Rows[i].Cells[j].SetStructureElement(headerTable.Rows[i].StructureElement, new PdfStructureElement("TH"));
                     }
                 }
             }
 
             for (int i = 0; i < rows.Count; i++)
             {
-                rows[i].JoinProcess(structureElement);
+                rows[i].BuildStructureElement(structureElement);
                 for (int j = 0; j < rows[i].Cells.Count; j++)
                 {
                     if (rows[i].Cells[j] != null)
                     {
-                        rows[i].Cells[j].SplitPage(rows[i].StructureElement, new PdfStructureElement("TD"));
+                        rows[i].Cells[j].SetStructureElement(rows[i].StructureElement, new PdfStructureElement("TD"));
                     }
                 }
             }

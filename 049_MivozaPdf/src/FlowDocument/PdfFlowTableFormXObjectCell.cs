@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Initializes a new instance of the <see cref="PdfFlowTableCell"/> class. 
         /// </summary>
         public PdfFlowTableFormXObjectCell() :
-            this(null)
+            this((PdfFormXObject)null)
         {
         }
 
@@ -82,14 +82,14 @@ namespace Mivoza.Pdf.FlowDocument
             if (source.Borders != null)
             {
                 this.Borders = new PdfFlowContentBorders(source.Borders);
-                this.BordersEnabled = source.BordersEnabled;
+                this.HasOwnBorders = source.HasOwnBorders;
             }
             this.HorizontalAlign = source.HorizontalAlign;
             // Text wrapping and shrinking are always turned off for this cell, whatever the source
             // has.
-            this.TextWrapEnabled = false;
+            this.HasHAlign = false;
             this.VerticalAlign = source.VerticalAlign;
-            this.ShrinkEnabled = false;
+            this.HasVAlign = false;
             this.imageBounds = new PdfSize();
 
             //copy span
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Gets the format editor.
         /// </summary>
         /// <value>The format editor.</value>
-        internal override bool FormatEditor
+        internal override bool IsDrawable
         {
             get
             {
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.FlowDocument
             }
         }
 
-        internal override PdfFlowTableCell Copy()
+        internal override PdfFlowTableCell Clone()
         {
             return new PdfFlowTableFormXObjectCell(this);
         }
@@ -249,9 +249,9 @@ namespace Mivoza.Pdf.FlowDocument
         /// A copy with the same formatting and span but no content, so it draws only its background
         /// and borders.
         /// </summary>
-        internal override PdfFlowTableCell CopyEmpty()
+        internal override PdfFlowTableCell CreateEmptyCopy()
         {
-            PdfFlowTableFormXObjectCell cell = this.Copy() as PdfFlowTableFormXObjectCell;
+            PdfFlowTableFormXObjectCell cell = this.Clone() as PdfFlowTableFormXObjectCell;
             cell.content = null;
             return cell;
         }
@@ -260,29 +260,29 @@ namespace Mivoza.Pdf.FlowDocument
         /// The result is cached for the last width. Only half of each border pen counts, since the
         /// stroke is centred on the cell edge.
         /// </summary>
-        internal override double GetHeight(double width)
+        internal override double GetCellHeight(double width)
         {
-            if (this.lastWidth != width)
+            if (this._widthForCellHeight != width)
             {
-                this.lastWidth = width;
-                this.lastHeight = 0;
+                this._widthForCellHeight = width;
+                this._cellHeight = 0;
 
-                PdfPen leftBorderPen = this.GetLeftBorderPen();
+                PdfPen leftBorderPen = this.GetLeftBorder();
                 double leftBorderWidth = leftBorderPen != null ? leftBorderPen.Width / 2 : 0;
-                PdfPen rightBorderPen = this.GetRightBorderPen();
+                PdfPen rightBorderPen = this.GetRightBorder();
                 double rightBorderWidth = rightBorderPen != null ? rightBorderPen.Width / 2 : 0;
-                PdfPen topBorderPen = this.GetTopBorderPen();
+                PdfPen topBorderPen = this.GetTopBorder();
                 double topBorderWidth = topBorderPen != null ? topBorderPen.Width / 2 : 0;
-                PdfPen bottomBorderPen = this.GetBottomBorderPen();
+                PdfPen bottomBorderPen = this.GetBottomBorder();
                 double bottomBorderWidth = bottomBorderPen != null ? bottomBorderPen.Width / 2 : 0;
 
                 this.UpdateContentBounds(width, leftBorderWidth, rightBorderWidth);
-                this.lastHeight = this.imageBounds.Height + this.InnerMargins.Top + this.InnerMargins.Bottom + topBorderWidth + bottomBorderWidth;
+                this._cellHeight = this.imageBounds.Height + this.InnerMargins.Top + this.InnerMargins.Bottom + topBorderWidth + bottomBorderWidth;
             }
-            return this.lastHeight;
+            return this._cellHeight;
         }
 
-        internal override PdfFlowTableCell[] Split(double width, double height)
+        internal override PdfFlowTableCell[] BreakCell(double width, double height)
         {
             PdfFlowTableFormXObjectCell frontPart = null;
             PdfFlowTableFormXObjectCell backPart = this;
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.FlowDocument
             // If the whole cell fits in the height given, the content stays in the front part and
             // an empty part goes on. Otherwise the front part is left empty and the content moves
             // whole into the back part, so a drawing is never cut.
-            if (this.GetHeight(width) < height)
+            if (this.GetCellHeight(width) < height)
             {
                 frontPart = new PdfFlowTableFormXObjectCell(this);
                 // The margin at the split is removed, so the two parts join without a gap.
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.FlowDocument
                 backPart.ColSpan = this.ColSpan;
                 backPart.RowSpan = this.RowSpan;
                 // Marks the part without content as a continuation of this cell.
-                backPart.FormallyContinued = true;
+                backPart.IsSeparator = true;
             }
             else
             {
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.FlowDocument
                 frontPart.InnerMargins.Bottom = 0;
                 frontPart.ColSpan = this.ColSpan;
                 frontPart.RowSpan = this.RowSpan;
-                frontPart.FormallyContinued = true;
+                frontPart.IsSeparator = true;
 
                 backPart = new PdfFlowTableFormXObjectCell(this);
                 backPart.InnerMargins.Top = 0;
@@ -325,29 +325,29 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 // Both parts share this cell's structure element, so the tagged content stays
                 // under one cell.
-                frontPart.StructureElement = this.structureElement;
+                frontPart.StructureElement = this._structureElement;
             }
 
             if (backPart != null)
             {
-                backPart.StructureElement = this.structureElement;
+                backPart.StructureElement = this._structureElement;
             }
 
             return new PdfFlowTableCell[] { frontPart, backPart };
         }
 
-        internal override void Draw(PdfGraphics graphics, int inRow, double x, double y, double cellWidth, double cellHeight)
+        internal override void DrawContent(PdfGraphics graphics, int inRow, double x, double y, double cellWidth, double cellHeight)
         {
             // The background is drawn first so the borders and content are painted over it.
-            this.DrawBackground(graphics, inRow, x, y, cellWidth, cellHeight);
+            this.DrawRectangle(graphics, inRow, x, y, cellWidth, cellHeight);
 
-            PdfPen leftBorderPen = this.GetLeftBorderPen();
+            PdfPen leftBorderPen = this.GetLeftBorder();
             double leftBorderWidth = leftBorderPen != null ? leftBorderPen.Width / 2 : 0;
-            PdfPen rightBorderPen = this.GetRightBorderPen();
+            PdfPen rightBorderPen = this.GetRightBorder();
             double rightBorderWidth = rightBorderPen != null ? rightBorderPen.Width / 2 : 0;
-            PdfPen topBorderPen = this.GetTopBorderPen();
+            PdfPen topBorderPen = this.GetTopBorder();
             double topBorderWidth = topBorderPen != null ? topBorderPen.Width / 2 : 0;
-            PdfPen bottomBorderPen = this.GetBottomBorderPen();
+            PdfPen bottomBorderPen = this.GetBottomBorder();
             double bottomBorderWidth = bottomBorderPen != null ? bottomBorderPen.Width / 2 : 0;
 
             this.DrawBorders(graphics, topBorderPen, rightBorderPen, bottomBorderPen, leftBorderPen, x, y, cellWidth, cellHeight);
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.FlowDocument
                 double drawX = x + this.InnerMargins.Left + leftBorderWidth;
                 double drawY = y + this.InnerMargins.Top + topBorderWidth;
                 //horizontal align
-                switch (this.GetHorizontalAlign(inRow))
+                switch (this.GetHAlign(inRow))
                 {
                     case PdfGraphicAlign.Center:
                         // Centring uses the whole cell width, so the margins and borders do not
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.FlowDocument
                 }
 
                 //vertical align
-                switch (this.GetVerticalAlign(inRow))
+                switch (this.GetVAlign(inRow))
                 {
                     case PdfGraphicAlign.Center:
                         drawY = y + cellHeight / 2 - this.imageBounds.Height / 2; break;
@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.FlowDocument
                 // The content is tagged only when the cell has its own structure element. A
                 // structure element already on the content is used as it is; otherwise a Figure is
                 // made and a marked section is opened around the drawing.
-                if (this.structureElement != null)
+                if (this._structureElement != null)
                 {
                     if (this.content.StructureElement != null)
                     {
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.FlowDocument
                         graphics.BeginStructureElement(formXObjectStructureElement);
                     }
 
-                    this.structureElement.AppendChild(formXObjectStructureElement);
+                    this._structureElement.AppendChild(formXObjectStructureElement);
                 }
 
                 graphics.DrawFormXObject(this.content, drawX, drawY, this.imageBounds.Width, this.imageBounds.Height);
@@ -409,12 +409,12 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     // The bounding box attribute is only added when drawing onto a page, since the
                     // rectangle has to be converted into that page's coordinates.
-                    PdfPage page = graphics.Owner as PdfPage;
+                    PdfPage page = graphics.DisposeSymbol as PdfPage;
                     if (page != null)
                     {
                         PdfStandardRectangle rectangle = page.ConvertVisualRectangleToStandardRectangle(new PdfVisualRectangle(drawX, drawY, this.imageBounds.Width, this.imageBounds.Height));
                         PdfStructureElementAttribute attribute = new PdfStructureElementAttribute();
-                        attribute.CosDictionary[PdfNames.BBox] = rectangle.CosArray;
+                        attribute.CosDictionary[PdfNames.BBox] = rectangle.MediaBoxArray;
                         if (formXObjectStructureElement.Attributes == null)
                         {
                             formXObjectStructureElement.Attributes = new PdfStructureElementAttributeCollection();

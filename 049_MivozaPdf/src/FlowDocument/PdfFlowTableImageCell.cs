@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Initializes a new instance of the <see cref="PdfFlowTableCell"/> class. 
         /// </summary>
         public PdfFlowTableImageCell() :
-            this(null)
+            this((PdfImage)null)
         {
         }
 
@@ -74,12 +74,12 @@ namespace Mivoza.Pdf.FlowDocument
             if (source.Borders != null)
             {
                 this.Borders = new PdfFlowContentBorders(source.Borders);
-                this.BordersEnabled = source.BordersEnabled;
+                this.HasOwnBorders = source.HasOwnBorders;
             }
             this.HorizontalAlign = source.HorizontalAlign;
-            this.TextWrapEnabled = false;
+            this.HasHAlign = false;
             this.VerticalAlign = source.VerticalAlign;
-            this.ShrinkEnabled = false;
+            this.HasVAlign = false;
             // Unlike the content cell, the copy keeps the bounds already worked out. The area
             // width is not copied, so the first GetHeight call works them out again.
             this.imageBounds = new PdfSize(source.imageBounds.Width, source.imageBounds.Height);
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Gets the format editor.
         /// </summary>
         /// <value>The format editor.</value>
-        internal override bool FormatEditor
+        internal override bool IsDrawable
         {
             get
             {
@@ -223,14 +223,14 @@ namespace Mivoza.Pdf.FlowDocument
             }
         }
 
-        internal override PdfFlowTableCell Copy()
+        internal override PdfFlowTableCell Clone()
         {
             return new PdfFlowTableImageCell(this);
         }
 
-        internal override PdfFlowTableCell CopyEmpty()
+        internal override PdfFlowTableCell CreateEmptyCopy()
         {
-            PdfFlowTableImageCell cell = this.Copy() as PdfFlowTableImageCell;
+            PdfFlowTableImageCell cell = this.Clone() as PdfFlowTableImageCell;
             cell.image = null;
             return cell;
         }
@@ -239,36 +239,36 @@ namespace Mivoza.Pdf.FlowDocument
         /// Cached per width. Half of each border pen counts, since the stroke is centred on the
         /// edge.
         /// </summary>
-        internal override double GetHeight(double width)
+        internal override double GetCellHeight(double width)
         {
-            if (this.lastWidth != width)
+            if (this._widthForCellHeight != width)
             {
-                this.lastWidth = width;
-                this.lastHeight = 0;
+                this._widthForCellHeight = width;
+                this._cellHeight = 0;
 
-                PdfPen leftBorderPen = this.GetLeftBorderPen();
+                PdfPen leftBorderPen = this.GetLeftBorder();
                 double leftBorderWidth = leftBorderPen != null ? leftBorderPen.Width / 2 : 0;
-                PdfPen rightBorderPen = this.GetRightBorderPen();
+                PdfPen rightBorderPen = this.GetRightBorder();
                 double rightBorderWidth = rightBorderPen != null ? rightBorderPen.Width / 2 : 0;
-                PdfPen topBorderPen = this.GetTopBorderPen();
+                PdfPen topBorderPen = this.GetTopBorder();
                 double topBorderWidth = topBorderPen != null ? topBorderPen.Width / 2 : 0;
-                PdfPen bottomBorderPen = this.GetBottomBorderPen();
+                PdfPen bottomBorderPen = this.GetBottomBorder();
                 double bottomBorderWidth = bottomBorderPen != null ? bottomBorderPen.Width / 2 : 0;
 
                 this.UpdateImageBounds(width, leftBorderWidth, rightBorderWidth);
-                this.lastHeight = this.imageBounds.Height + this.InnerMargins.Top + this.InnerMargins.Bottom + topBorderWidth + bottomBorderWidth;
+                this._cellHeight = this.imageBounds.Height + this.InnerMargins.Top + this.InnerMargins.Bottom + topBorderWidth + bottomBorderWidth;
             }
-            return this.lastHeight;
+            return this._cellHeight;
         }
 
-        internal override PdfFlowTableCell[] Split(double width, double height)
+        internal override PdfFlowTableCell[] BreakCell(double width, double height)
         {
             PdfFlowTableImageCell frontPart = null;
             PdfFlowTableImageCell backPart = this;
 
             // If the cell fits, the image stays in the front part; otherwise the image moves whole
             // into the back part, so an image is never cut between pages.
-            if (this.GetHeight(width) < height)
+            if (this.GetCellHeight(width) < height)
             {
                 frontPart = new PdfFlowTableImageCell(this);
                 frontPart.InnerMargins.Bottom = 0;
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.FlowDocument
                 backPart.InnerMargins.Top = 0;
                 backPart.ColSpan = this.ColSpan;
                 backPart.RowSpan = this.RowSpan;
-                backPart.FormallyContinued = true;
+                backPart.IsSeparator = true;
             }
             else
             {
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.FlowDocument
                 frontPart.InnerMargins.Bottom = 0;
                 frontPart.ColSpan = this.ColSpan;
                 frontPart.RowSpan = this.RowSpan;
-                frontPart.FormallyContinued = true;
+                frontPart.IsSeparator = true;
 
                 backPart = new PdfFlowTableImageCell(this);
                 backPart.InnerMargins.Top = 0;
@@ -301,28 +301,28 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 // Both parts keep this cell's structure element, so the image stays tagged under
                 // one cell.
-                frontPart.StructureElement = this.structureElement;
+                frontPart.StructureElement = this._structureElement;
             }
 
             if (backPart != null)
             {
-                backPart.StructureElement = this.structureElement;
+                backPart.StructureElement = this._structureElement;
             }
 
             return new PdfFlowTableCell[] { frontPart, backPart };
         }
 
-        internal override void Draw(PdfGraphics graphics, int inRow, double x, double y, double cellWidth, double cellHeight)
+        internal override void DrawContent(PdfGraphics graphics, int inRow, double x, double y, double cellWidth, double cellHeight)
         {
-            this.DrawBackground(graphics, inRow, x, y, cellWidth, cellHeight);
+            this.DrawRectangle(graphics, inRow, x, y, cellWidth, cellHeight);
 
-            PdfPen leftBorderPen = this.GetLeftBorderPen();
+            PdfPen leftBorderPen = this.GetLeftBorder();
             double leftBorderWidth = leftBorderPen != null ? leftBorderPen.Width / 2 : 0;
-            PdfPen rightBorderPen = this.GetRightBorderPen();
+            PdfPen rightBorderPen = this.GetRightBorder();
             double rightBorderWidth = rightBorderPen != null ? rightBorderPen.Width / 2 : 0;
-            PdfPen topBorderPen = this.GetTopBorderPen();
+            PdfPen topBorderPen = this.GetTopBorder();
             double topBorderWidth = topBorderPen != null ? topBorderPen.Width / 2 : 0;
-            PdfPen bottomBorderPen = this.GetBottomBorderPen();
+            PdfPen bottomBorderPen = this.GetBottomBorder();
             double bottomBorderWidth = bottomBorderPen != null ? bottomBorderPen.Width / 2 : 0;
 
             this.DrawBorders(graphics, topBorderPen, rightBorderPen, bottomBorderPen, leftBorderPen, x, y, cellWidth, cellHeight);
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.FlowDocument
                 double drawX = x + this.InnerMargins.Left + leftBorderWidth;
                 double drawY = y + this.InnerMargins.Top + topBorderWidth;
                 //horizontal align
-                switch (this.GetHorizontalAlign(inRow))
+                switch (this.GetHAlign(inRow))
                 {
                     case PdfGraphicAlign.Center:
                         drawX = x + cellWidth / 2 - this.imageBounds.Width / 2;
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.FlowDocument
                 }
 
                 //vertical align
-                switch (this.GetVerticalAlign(inRow))
+                switch (this.GetVAlign(inRow))
                 {
                     case PdfGraphicAlign.Center:
                         drawY = y + cellHeight / 2 - this.imageBounds.Height / 2; break;
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                 // A tag on the image itself is used as it is; otherwise a Figure is made and a
                 // marked section is opened, and closed below once the image is drawn.
-                if (this.structureElement != null)
+                if (this._structureElement != null)
                 {
                     if (this.image.StructureElement != null)
                     {
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.FlowDocument
                         graphics.BeginStructureElement(imageStructureElement);
                     }
 
-                    this.structureElement.AppendChild(imageStructureElement);
+                    this._structureElement.AppendChild(imageStructureElement);
                 }
 
                 PdfSize position = graphics.DrawImage(this.image, drawX, drawY, this.imageBounds.Width, this.imageBounds.Height);
@@ -379,12 +379,12 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     // The bounding box is only set on a page, where the position can be converted
                     // into page coordinates.
-                    PdfPage page = graphics.Owner as PdfPage;
+                    PdfPage page = graphics.DisposeSymbol as PdfPage;
                     if (page != null)
                     {
                         PdfStandardRectangle rectangle = page.ConvertVisualRectangleToStandardRectangle(new PdfVisualRectangle(drawX, drawY, this.imageBounds.Width, this.imageBounds.Height));
                         PdfStructureElementAttribute attribute = new PdfStructureElementAttribute();
-                        attribute.CosDictionary[PdfNames.BBox] = rectangle.CosArray;
+                        attribute.CosDictionary[PdfNames.BBox] = rectangle.MediaBoxArray;
                         if (imageStructureElement.Attributes == null)
                         {
                             imageStructureElement.Attributes = new PdfStructureElementAttributeCollection();

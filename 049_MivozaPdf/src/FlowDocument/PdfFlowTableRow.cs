@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     if (this.cells[i] != null)
                     {
-                        formatEditor = formatEditor || this.cells[i].FormatEditor;
+                        formatEditor = formatEditor || this.cells[i].IsDrawable;
                     }
                 }
                 return formatEditor;
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 if (this.cells[i] != null)
                 {
-                    row.Cells.Add(this.cells[i].Copy());
+                    row.Cells.Add(this.cells[i].Clone());
                 }
                 else
                 {

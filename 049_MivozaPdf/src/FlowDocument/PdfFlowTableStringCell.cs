@@ -64,13 +64,13 @@ namespace Mivoza.Pdf.FlowDocument
 			if (source.Borders != null)
 			{
 				Borders = new PdfFlowContentBorders(source.Borders);
-				BordersSet = source.BordersSet;
+				HasOwnBorders = source.HasOwnBorders;
 			}
 
 			HorizontalAlign = source.HorizontalAlign;
-			HorizontalAlignSet = source.HorizontalAlignSet;
+			HasHAlign = source.HasHAlign;
 			VerticalAlign = source.VerticalAlign;
-			VerticalAlignSet = source.VerticalAlignSet;
+			HasVAlign = source.HasVAlign;
 			ColSpan = source.ColSpan;
 			RowSpan = source.RowSpan;
 		}
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.FlowDocument
 			return new PdfFlowTableStringCell(this);
 		}
 
-		internal override PdfFlowTableCell Create()
+		internal override PdfFlowTableCell CreateEmptyCopy()
 		{
 			// Create reuses every layout setting of this cell but starts with empty text, so a new
 			// row inherits the styling and nothing else.
@@ -189,29 +189,29 @@ namespace Mivoza.Pdf.FlowDocument
 		/// The result is cached per width: a new width remeasures, a repeated width returns the
 		/// stored value. Changing Content or Font later does not reset the cache.
 		/// </summary>
-		internal override double GetHeight(double cellWidth)
+		internal override double GetCellHeight(double cellWidth)
 		{
 			// Check if height measured for specified width.
-			if (widthForCellHeight != cellWidth)
+			if (_widthForCellHeight != cellWidth)
 			{
-				widthForCellHeight = cellWidth;
-				cellHeight = 0;
+				_widthForCellHeight = cellWidth;
+				_cellHeight = 0;
 
-				var bt = GetBorderTopPen();
+				var bt = GetTopBorder();
 
 				// Only half of each border pen lies inside the cell, since a stroke is centred on
 				// the edge. A 2-point top pen takes 1 point of height.
 				var bt2 = bt != null ? bt.Width / 2 : 0;
 
-				var br = GetBorderRightPen();
+				var br = GetRightBorder();
 
 				var br2 = br != null ? br.Width / 2 : 0;
 
-				var bb = GetBorderBottomPen();
+				var bb = GetBottomBorder();
 
 				var bb2 = bb != null ? bb.Width / 2 : 0;
 
-				var bl = GetBorderLeftPen();
+				var bl = GetLeftBorder();
 
 				var bl2 = bl != null ? bl.Width / 2 : 0;
 
@@ -219,49 +219,49 @@ namespace Mivoza.Pdf.FlowDocument
 				if (!String.IsNullOrEmpty(_content) && _font != null)
 				{
 					// Calculate cell height.
-					cellHeight = InnerMargins.Top + InnerMargins.Bottom + bt2 + bb2;
+					_cellHeight = InnerMargins.Top + InnerMargins.Bottom + bt2 + bb2;
 
 					if (_multiline)
 					{
-						cellHeight += PdfTextEngine.GetStringHeight(_content, _font, cellWidth - InnerMargins.Left - InnerMargins.Right - bl2 - br2, _forceLongWordsWrap);
+						_cellHeight += PdfTextEngine.GetStringHeight(_content, _font, cellWidth - InnerMargins.Left - InnerMargins.Right - bl2 - br2, _forceLongWordsWrap);
 					}
 					else
 					{
 						// Single-line text counts exactly one font size of height, so a 10-point
 						// font adds 10 with no line spacing.
-						cellHeight += _font.Size;
+						_cellHeight += _font.Size;
 					}
 				}
 				else
 				{
-					cellHeight = base.GetHeight(cellWidth);
+					_cellHeight = base.GetCellHeight(cellWidth);
 				}
 			}
 
-			return cellHeight;
+			return _cellHeight;
 		}
 
 		/// <summary>
-		/// Returns two cells: the part that fits in cellHeight on this page, and the rest for the
+		/// Returns two cells: the part that fits in _cellHeight on this page, and the rest for the
 		/// next. The first keeps no bottom margin and the second no top margin, so the margins are
 		/// not doubled at the break.
 		/// </summary>
-		internal override PdfFlowTableCell[] Part(double cellWidth, double cellHeight)
+		internal override PdfFlowTableCell[] BreakCell(double cellWidth, double cellHeight)
 		{
 			PdfFlowTableStringCell cellParti = null;
 			PdfFlowTableStringCell cellPartii = this;
 
 			if (_multiline)
 			{
-				var bt = GetBorderTopPen();
+				var bt = GetTopBorder();
 
 				var bt2 = bt != null ? bt.Width / 2 : 0;
 
-				var bl = GetBorderLeftPen();
+				var bl = GetLeftBorder();
 
 				var bl2 = bl != null ? bl.Width / 2 : 0;
 
-				var br = GetBorderRightPen();
+				var br = GetRightBorder();
 
 				var br2 = br != null ? br.Width / 2 : 0;
 
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.FlowDocument
 					cellParti.InnerMargins.Bottom = 0;
 					cellParti.ColSpan = ColSpan;
 					cellParti.RowSpan = RowSpan;
-					cellParti.Join = true;
+					cellParti.IsSeparator = true;
 
 					cellPartii = new PdfFlowTableStringCell(this);
 					cellPartii.InnerMargins.Top = 0;
@@ -307,8 +307,8 @@ namespace Mivoza.Pdf.FlowDocument
 			{
 				// A single line is never split. It either fits completely and leaves an empty
 				// joined remainder, or it moves whole to the next part. GetHeight also refreshes
-				// this.cellHeight, which the second condition reads.
-				if (GetHeight(cellWidth) < cellHeight && this.cellHeight > 0)
+				// this._cellHeight, which the second condition reads.
+				if (GetCellHeight(cellWidth) < cellHeight && this._cellHeight > 0)
 				{
 					cellParti = new PdfFlowTableStringCell(this);
 					cellParti.InnerMargins.Bottom = 0;
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.FlowDocument
 					cellPartii.InnerMargins.Top = 0;
 					cellPartii.ColSpan = ColSpan;
 					cellPartii.RowSpan = RowSpan;
-					cellPartii.Join = true;
+					cellPartii.IsSeparator = true;
 				}
 				else
 				{
@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.FlowDocument
 					cellParti.InnerMargins.Bottom = 0;
 					cellParti.ColSpan = ColSpan;
 					cellParti.RowSpan = RowSpan;
-					cellParti.Join = true;
+					cellParti.IsSeparator = true;
 
 					cellPartii = new PdfFlowTableStringCell(this);
 					cellPartii.InnerMargins.Top = 0;
@@ -342,40 +342,40 @@ namespace Mivoza.Pdf.FlowDocument
 			// logical table cell.
 			if (cellParti != null)
 			{
-				cellParti.StructureElement = structureElement;
+				cellParti.StructureElement = _structureElement;
 			}
 
 			if (cellPartii != null)
 			{
-				cellPartii.StructureElement = structureElement;
+				cellPartii.StructureElement = _structureElement;
 			}
 
 			return new PdfFlowTableCell[2] { cellParti, cellPartii };
 		}
 
-		internal override void Draw(PdfGraphics graphics, int row, double left, double top, double tableWidth, double cellWidth, double cellHeight)
+		internal override void DrawContent(PdfGraphics graphics, int row, double left, double top, double cellWidth, double cellHeight)
 		{
-			DrawBorders(graphics, row, left, top, tableWidth, cellWidth, cellHeight);
+			DrawRectangle(graphics, row, left, top, cellWidth, cellHeight);
 
-			var bordertoppen = GetBorderTopPen();
+			var bordertoppen = GetTopBorder();
 			var bordertoppen2 = bordertoppen != null ? bordertoppen.Width / 2 : 0;
 
-			var borderrightpen = GetBorderRightPen();
+			var borderrightpen = GetRightBorder();
 			var borderrightpen2 = borderrightpen != null ? borderrightpen.Width / 2 : 0;
 
-			var borderbottompen = GetBorderBottomPen();
+			var borderbottompen = GetBottomBorder();
 			var borderbottompen2 = borderbottompen != null ? borderbottompen.Width / 2 : 0;
 
-			var borderleftpen = GetBorderLeftPen();
+			var borderleftpen = GetLeftBorder();
 			var borderleftpen2 = borderleftpen != null ? borderleftpen.Width / 2 : 0;
 
 			// Borders are stroked before the clip is set, so clipping never cuts off the border
 			// lines.
-			StrokeBorders(graphics, bordertoppen, borderrightpen, borderbottompen, borderleftpen, left, top, cellWidth, cellHeight);
+			DrawBorders(graphics, bordertoppen, borderrightpen, borderbottompen, borderleftpen, left, top, cellWidth, cellHeight);
 
 			// Clipping applies only to single-line cells; multiline text is already bounded by the
 			// layout width and height set below.
-			if (_overflowMode == PdfFlowTableStringCellOverflowMode.Clip && !_multiline)
+			if (_overflowMode == PdfFlowTableStringCellOverflowMode.NoOverflow && !_multiline)
 			{
 				// Set clipping.
 				graphics.SaveGraphicsState();
@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.FlowDocument
 				stringLayoutOptions.Y = top + InnerMargins.Top + bordertoppen2;
 
 				// Calculate horizontal alignment for text.
-				var ha = GetHorizontalAlign(row);
+				var ha = GetHAlign(row);
 
 				switch (ha)
 				{
@@ -430,7 +430,7 @@ namespace Mivoza.Pdf.FlowDocument
 				}
 
 				// Calculate vertical alignment for text.
-				var va = GetVerticalAlign(row);
+				var va = GetVAlign(row);
 
 				switch (va)
 				{
@@ -468,11 +468,11 @@ namespace Mivoza.Pdf.FlowDocument
 
 				PdfStructureElement text = null;
 
-				if (structureElement != null)
+				if (_structureElement != null)
 				{
-					// Create paragraph element for this cell text and attach it as child to structureElement.
+					// Create paragraph element for this cell text and attach it as child to _structureElement.
 					text = new PdfStructureElement("P");
-					structureElement.AppendChild(text);
+					_structureElement.AppendChild(text);
 				}
 
 				graphics.DrawString(_content, stringAppearanceOptions, stringLayoutOptions, text);
@@ -480,7 +480,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 			// This condition must match the one that saved the graphics state, or the save and
 			// restore stop pairing up.
-			if (_overflowMode == PdfFlowTableStringCellOverflowMode.Clip && !_multiline)
+			if (_overflowMode == PdfFlowTableStringCellOverflowMode.NoOverflow && !_multiline)
 			{
 				graphics.RestoreGraphicsState();
 			}

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 			// Unless paragraphs are joined to earlier content, wrapping starts fresh for this
 			// content.
-			if (!formattedContent.JoinParagraphs)
+			if (!formattedContent.IsSplit)
 			{
 				formattedContent.ClearWordWrapState();
 			}
@@ -82,11 +82,11 @@ namespace Mivoza.Pdf.FlowDocument
 			};
 
 				// Reset word wrapping state.
-				ClearWordWrapState();
+				ToggleDisk();
 
 				// A very large height limit makes all the text fit, so rs[2].Height gives the full
 				// height, including margins.
-				var status = GetContentContainer(0, 0, width, 999999999, rs, ref cl1);
+				var status = SearchDeployment(0, 0, width, 999999999, rs, ref cl1);
 
 				// The part counter is reset after measuring, so the next real layout starts as a
 				// first part again.
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <param name="width">Bound width.</param>
 		/// <param name="height">Bound height.</param>
 		/// <returns>Returns array with element of PdfLayoutContent class consist of two elements first part of splitted content and the rest of the content.</returns>
-		internal override PdfFlowContent[] SplitToBox(double width, double height)
+		internal override PdfFlowContent[] ToggleNode(double width, double height)
 		{
 			var parts = new PdfFlowContent[2];
 
@@ -117,11 +117,11 @@ namespace Mivoza.Pdf.FlowDocument
 		};
 
 			// Reset word wrapping state.
-			ClearWordWrapState();
+			ToggleDisk();
 
 			// Status 1 keeps this object whole, 0 splits it into a fitting part and a remainder,
 			// and -1 pushes everything to the next box.
-			var status = GetContentContainer(0, 0, width, height, rs, ref cl1);
+			var status = SearchDeployment(0, 0, width, height, rs, ref cl1);
 
 			_part = 0;
 
@@ -144,9 +144,9 @@ namespace Mivoza.Pdf.FlowDocument
 					{
 						// The fitted part ends at the box bottom, so spacing after its last
 						// paragraph is dropped to avoid a gap before the break.
-						if (newContent.FormattedParagraphs[newContent.FormattedParagraphs.Count - 1].AppendParagraphMargin)
+						if (newContent.Paragraphs[newContent.Paragraphs.Count - 1].SpacingAfter != 0)
 						{
-							newContent.FormattedParagraphs[newContent.FormattedParagraphs.Count - 1].Margins.SpacingAfter = 0;
+							newContent.Paragraphs[newContent.Paragraphs.Count - 1].SpacingAfter = 0;
 						}
 						parts[0] = new PdfFlowTextContent(newContent);
 						parts[0].StructureElement = structureElement;
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <summary>
 		/// Clears word wrapping state.
 		/// </summary>
-		internal override void ClearWordWrapState()
+		internal override void ToggleDisk()
 		{
 			_part = 0;
 		}
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <param name="contentBounds">Parent content layout container.</param>
 		/// <param name="currentHeight">Current drawing height for the content.</param>
 		/// <returns>Returns the possible layout area.</returns>
-		internal override int GetContentContainer(double left, double top, double widthLimit, double heightLimit, PdfVisualRectangle[] contentBounds, ref double currentHeight)
+		internal override int SearchDeployment(double left, double top, double widthLimit, double heightLimit, PdfVisualRectangle[] contentBounds, ref double currentHeight)
 		{
 			// Each call counts as a new box for this content, which is why callers reset _part
 			// between independent layouts.
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 				// A positive result means at least part of the text fits. contentHeight then holds
 				// the height of that part.
-				if (formattedContent.DetectDimensions(availableInnerHeight, out contentHeight) > 0)
+				if (formattedContent.NumOfLines(availableInnerHeight, out contentHeight) > 0)
 				{
 					contentBounds[0].Height = contentHeight;
 					contentBounds[1].Height = availableInnerHeight + newInnerTopMargin;
@@ -323,9 +323,9 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <param name="width">Target width of the content.</param>
 		/// <param name="height">Target height of the content.</param>
 		/// <param name="bounds">Bounds to draw the content.</param>
-		internal override void DrawToPageGraphics(PdfGraphics graphics, double left, double top, double width, double height, PdfVisualRectangle[] bounds)
+		internal override void UnregisterActivity(PdfGraphics graphics, double left, double top, double width, double height, PdfVisualRectangle[] bounds)
 		{
-			OnBeforeContentDraw((graphics as PdfPageGraphics).Page as PdfPage, bounds);
+			OnBeforeContentDraw((graphics as PdfPageGraphics).DisposeSymbol as PdfPage, bounds);
 
 			PdfFormattedContent fitContent = null;
 
@@ -355,14 +355,14 @@ namespace Mivoza.Pdf.FlowDocument
 				graphics.DrawFormattedContent(fitContent, bounds[0].Left, bounds[0].Top);
 			}
 
-			OnAfterContentDraw((graphics as PdfPageGraphics).Page as PdfPage, bounds);
+			OnAfterContentDraw((graphics as PdfPageGraphics).DisposeSymbol as PdfPage, bounds);
 		}
 
 		/// <summary>
 		/// Append layout shape content structure to tagged PDF logical structure.
 		/// </summary>
 		/// <param name="parentStructureElement">Structure element that structure of this layout content should be append to.</param>
-		internal override void AppendLogicalStructure(PdfStructureElement parentStructureElement)
+		internal override void CloseSolution(PdfStructureElement parentStructureElement)
 		{
 			if (structureElement == null)
 			{

@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Graphics
     }
 
     /// <summary>
-    /// Loads an image from a stream; the format (JPEG, PNG or BMP) is found from the
+    /// Loads an image from a stream; the format (JPEG, PNG, GIF, TIFF or BMP) is found from the
     /// data.
     /// </summary>
     /// <param name="stream">Stream holding the image.</param>
@@ -145,6 +145,14 @@ namespace Mivoza.Pdf.Graphics
       if (count >= 8 && header[0] == 0x89 && header[1] == 'P' && header[2] == 'N' && header[3] == 'G')
       {
         return new PdfPngImage(stream);
+      }
+      if (count >= 3 && header[0] == 'G' && header[1] == 'I' && header[2] == 'F')
+      {
+        return new PdfGifImage(stream);
+      }
+      if (count >= 2 && ((header[0] == 'I' && header[1] == 'I') || (header[0] == 'M' && header[1] == 'M')))
+      {
+        return new PdfTiffImage(stream);
       }
       if (count >= 2 && header[0] == 'B' && header[1] == 'M')
       {

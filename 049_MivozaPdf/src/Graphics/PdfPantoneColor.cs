@@ -7,6 +7,9 @@ namespace Mivoza.Pdf.Graphics {
     /// objects.
     /// </summary>
     public class PdfPantoneColor : PdfSeparationColor {
+        private PdfPantoneColor(PdfSeparationColorSpace colorSpace) : base(colorSpace) {
+        }
+
         public static PdfPantoneColor PANTONE802 {
             get {
                 // The same pattern repeats for every ink: an exponential function whose C1 holds

@@ -142,8 +142,16 @@ namespace Mivoza.Pdf.Graphics
 
     private void WriteImageData(Stream stream, QueueSerializer context, long length)
     {
-      // The length is cast to int, so images of 2 GB or more cannot be written through this path.
-      context.AllocateCommand.OpenDialog(stream, context.InsertGroup, (int) length, 0);
+      // The last argument is the number of the image object; the JPEG bytes are copied from the
+      // source stream through the security handler, which encrypts them for that object.
+      context.AllocateCommand.SearchSymbol((int) length, 0);
+      byte[] buffer = new byte[16384];
+      int count;
+      while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
+      {
+        context.AllocateCommand.FormatBookmark(buffer, 0, count, context.InsertGroup);
+      }
+      context.AllocateCommand.FormatEditor(context.InsertGroup);
     }
   }
 }

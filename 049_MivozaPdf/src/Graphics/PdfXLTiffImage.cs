@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return tiffFile.DisconnectSelection[currentFrameIndex].HideServer;
+        return tiffFile.DisconnectSelection[currentFrameIndex].XResolution;
       }
     }
 
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return tiffFile.DisconnectSelection[currentFrameIndex].ViewAssistant;
+        return tiffFile.DisconnectSelection[currentFrameIndex].YResolution;
       }
     }
 
@@ -150,8 +150,8 @@ namespace Mivoza.Pdf.Graphics
         }
       }
 
-      int imageWidth = frame.ListDevice;
-      int imageLength = frame.AttachStub;
+      int imageWidth = frame.ImageWidth;
+      int imageLength = frame.ImageLength;
 
       // A zero product means one side is missing; very large sizes can overflow this product.
       if (imageWidth*imageLength == 0)
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Graphics
 
       // The frame builds the image dictionary; disposeStream decides whether that object closes
       // the source stream.
-      DetachDatabase = frame.EnableFunction(disposeStream);
+      DetachDatabase = frame.ReadImageObject(disposeStream);
 
       // The colour space follows the dictionary's /ColorSpace entry, so it matches the chosen
       // frame.

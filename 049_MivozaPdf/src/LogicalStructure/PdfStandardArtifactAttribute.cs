@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.LogicalStructure
             get
             {
                 // A missing or unrecognised Type falls back to Layout.
-                return SymbolConversions.ToEnum(CosDictionary.GetKeyValueAsString(PdfNames.Type, ""), PdfStandardArtifactType.Layout);
+                return Mivoza.Pdf.NetStandard.PdfSyntaxUtility.ParseEnum(CosDictionary.GetKeyValueAsString(PdfNames.Type, ""), PdfStandardArtifactType.Layout);
             }
 
             set
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.LogicalStructure
             get
             {
                 // A missing or unrecognised Subtype falls back to Unknown.
-                return SymbolConversions.ToEnum(CosDictionary.GetKeyValueAsString(PdfNames.Subtype, ""), PdfStandardArtifactSubtype.Unknown);
+                return Mivoza.Pdf.NetStandard.PdfSyntaxUtility.ParseEnum(CosDictionary.GetKeyValueAsString(PdfNames.Subtype, ""), PdfStandardArtifactSubtype.Unknown);
             }
 
             set
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     // length gives null.
                     if (cosArr.Length == 4)
                     {
-                        result = new PdfStandardRectangle(cosArr.CosToDouble());
+                        result = new PdfStandardRectangle(cosArr.UnregisterDockingPane());
                     }
                 }
 
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.LogicalStructure
             {
                 // Assigning null writes null to BBox, which drops the bounding box from the
                 // dictionary.
-                CosDictionary[PdfNames.BBox] = value == null ? null : value.CosObject;
+                CosDictionary[PdfNames.BBox] = value == null ? null : value.MediaBoxArray;
             }
         }
     }

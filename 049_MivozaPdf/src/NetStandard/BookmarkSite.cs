@@ -55,14 +55,14 @@ namespace Mivoza.Pdf.NetStandard {
 
         internal bool Decode(Stream inputStream)
         {
-            var chars = new VectorOptions(inputStream);
+            var chars = new LittleEndianStreamReader(inputStream);
 
-            this.x = chars.ConnectRegistry();
-            this.y = chars.ConnectRegistry();
-            this.width = chars.ConnectRegistry();
-            this.height = chars.ConnectRegistry();
+            this.x = chars.ReadUInt16();
+            this.y = chars.ReadUInt16();
+            this.width = chars.ReadUInt16();
+            this.height = chars.ReadUInt16();
 
-            var flags = (byte)chars.SaveToolbar();
+            var flags = (byte)chars.ReadByte();
 
             this.localTableFlag = ((flags & 0x80) == 0x80);
             this.interlacedFlag = ((flags & 0x40) == 0x40);

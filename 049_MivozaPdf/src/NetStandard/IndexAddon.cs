@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (!contextLocal.FontMetrics.ContainsKey(graphicsState.FontDictionary))
                     {
-                        PdfFontMetrics fm = PdfFontMetrics.FreePlugin(graphicsState.FontDictionary, contextLocal.FontDecoders[graphicsState.FontDictionary].DisconnectSelection);
+                        PdfFontMetrics fm = PdfFontMetrics.Load(graphicsState.FontDictionary, contextLocal.FontDecoders[graphicsState.FontDictionary].Encoding);
                         
                         if (fm != null)
                             contextLocal.FontMetrics[graphicsState.FontDictionary] = fm;
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.NetStandard
                         
                         textMatrix.Multiply(graphicsState.Tm);
                         
-                        PdfPoint currentPointScale = textMatrix.InsertGroup();
+                        PdfPoint currentPointScale = textMatrix.GetScale();
 
                         PdfTextFragment fragment = new PdfTextFragment();
 
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         fragment.PostScriptFontName = graphicsState.ToggleDisk();
 
-                        fragment.InsertGroup = graphicsState.FontDictionary;
+                        fragment.FontDictionary = graphicsState.FontDictionary;
 
                         fragment.Glyphs = new PdfTextGlyphCollection(glyphs);
 
@@ -314,13 +314,13 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (extractionContext.FontDecoders.ContainsKey(state.FontDictionary))
                 {
-                    List<PdfTextGlyph> glyphs = extractionContext.FontDecoders[state.FontDictionary].BatchBuildMenu(textString);
+                    List<PdfTextGlyph> glyphs = extractionContext.FontDecoders[state.FontDictionary].DecodeGlyphs(textString);
 
                     PdfMatrix textMatrix = new PdfMatrix(state.CTM);
 
                     textMatrix.Multiply(state.Tm);
 
-                    PdfPoint currentPointScale = textMatrix.InsertGroup();
+                    PdfPoint currentPointScale = textMatrix.GetScale();
 
                     PdfTextFragment fragment = new PdfTextFragment();
 
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     fragment.PostScriptFontName = state.ToggleDisk();
 
-                    fragment.InsertGroup = state.FontDictionary;
+                    fragment.FontDictionary = state.FontDictionary;
 
                     fragment.Glyphs = new PdfTextGlyphCollection(glyphs);
 
@@ -387,12 +387,12 @@ namespace Mivoza.Pdf.NetStandard
             {
                 glyphCorners = glyphs[i].GlyphCorners;
 
-                glyphAdvance = metrics.SortTextFile(glyphs[i].UpdateActivator);
+                glyphAdvance = metrics.GetCharWidth(glyphs[i].CharCode);
 
                 // Word spacing applies only to a code 32 that also decodes to a single space. It
                 // is divided back into thousandths (spacing * 1000 / size) so it adds to the
                 // advance in the same units.
-                if (glyphs[i].UpdateActivator == 32)//space
+                if (glyphs[i].CharCode == 32)//space
                 {
                     if (glyphs[i].Text == " ")
                         glyphAdvance += state.WordSpacing * 1000 / state.FontSize;
@@ -442,8 +442,8 @@ namespace Mivoza.Pdf.NetStandard
             // never changes where the next string is placed.
             state.Tlm.Translate(offset * textSpaceTransform, 0);
 
-            if (options != null && options.ConnectRegistry != null)
-                glyphNaturalCoordinates = FilterGlyphsByArea(glyphs, options.ConnectRegistry, options.IncludePartialMatches, glyphNaturalCoordinates);
+            if (options != null && options.StandardExtractionBounds != null)
+                glyphNaturalCoordinates = FilterGlyphsByArea(glyphs, options.StandardExtractionBounds, options.IncludePartialMatches, glyphNaturalCoordinates);
             
             StringBuilder sb = new StringBuilder();
             
@@ -488,9 +488,9 @@ namespace Mivoza.Pdf.NetStandard
 
             space.Text = " ";
 
-            space.UpdateActivator = 0;
+            space.CharCode = 0;
 
-            space.DisposeSymbol = 1;
+            space.CharCodeSize = 1;
 
             space.GlyphCorners = new PdfPoint[] {
                 new PdfPoint(), new PdfPoint(), new PdfPoint(), new PdfPoint()
@@ -537,7 +537,7 @@ namespace Mivoza.Pdf.NetStandard
                 space.GlyphCorners[3].Y = glyphs[index - 1].GlyphCorners[2].Y;
             }
 
-            glyphs.ToggleToolbox(index, space);
+            glyphs.InsertItem(index, space);
         }
 
         private double[] FilterGlyphsByArea(PdfTextGlyphCollection glyphs, PdfStandardRectangle area, bool includePartialMatches, double[] coordinates)
@@ -574,7 +574,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    glyphs.DisconnectSelection(i);
+                    glyphs.RemoveItem(i);
                 }
             }
 

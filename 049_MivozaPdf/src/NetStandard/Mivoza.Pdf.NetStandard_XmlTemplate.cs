@@ -456,14 +456,14 @@ namespace Mivoza.Pdf.NetStandard
                 test.IsValid = (startPosition + rootSession > variableToken.Length) ? false : true;
             }
 
-            test.previousFilter = ToggleDatabase(variableToken, ref test.isValid);
-            test.nodeInstance = ToggleDatabase(variableToken, ref test.isValid);
-            test.rootUrl = (sbyte)ToggleDatabase(variableToken, ref test.isValid);
-            test.versionMap = (sbyte)ToggleDatabase(variableToken, ref test.isValid);
-            test.reasonInstance = ToggleDatabase(variableToken, ref test.isValid);
-            test.userDataCount = (sbyte)ToggleDatabase(variableToken, ref test.isValid);
-            test.parentReason = (sbyte)ToggleDatabase(variableToken, ref test.isValid);
-            test.firstVersion = ToggleDatabase(variableToken, ref test.isValid);
+            test.previousFilter = ReadByte(variableToken, ref test.isValid);
+            test.nodeInstance = ReadByte(variableToken, ref test.isValid);
+            test.rootUrl = (sbyte)ReadByte(variableToken, ref test.isValid);
+            test.versionMap = (sbyte)ReadByte(variableToken, ref test.isValid);
+            test.reasonInstance = ReadByte(variableToken, ref test.isValid);
+            test.userDataCount = (sbyte)ReadByte(variableToken, ref test.isValid);
+            test.parentReason = (sbyte)ReadByte(variableToken, ref test.isValid);
+            test.firstVersion = ReadByte(variableToken, ref test.isValid);
 
             return test;
         }
@@ -533,11 +533,11 @@ namespace Mivoza.Pdf.NetStandard
                 test.IsValid = (startPosition + rootSession > variableToken.Length) ? false : true;
             }
 
-            test.previousFilter = ToggleDatabase(variableToken, ref test.isValid);
-            test.nodeInstance = ToggleDatabase(variableToken, ref test.isValid);
-            test.currentCancel = (sbyte)ToggleDatabase(variableToken, ref test.isValid);
-            test.firstVariable = (sbyte)ToggleDatabase(variableToken, ref test.isValid);
-            test.containerAvailable = ToggleDatabase(variableToken, ref test.isValid);
+            test.previousFilter = ReadByte(variableToken, ref test.isValid);
+            test.nodeInstance = ReadByte(variableToken, ref test.isValid);
+            test.currentCancel = (sbyte)ReadByte(variableToken, ref test.isValid);
+            test.firstVariable = (sbyte)ReadByte(variableToken, ref test.isValid);
+            test.containerAvailable = ReadByte(variableToken, ref test.isValid);
 
             return test;
         }

@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						PdfCosName pdfCosName5 = objectOperands[0] as PdfCosName;
 						pdfGraphicsState.RegisterPane = pdfCosName5.Value;
-						PdfCosDictionary pdfCosDictionary3 = FindExtGStateInResources((context as XmlFileOptions).RemoveConfig, pdfCosName5);
+						PdfCosDictionary pdfCosDictionary3 = FindExtGStateInResources((context as XmlFileOptions).Resources, pdfCosName5);
 						if (pdfCosDictionary3 != null)
 						{
 							// Missing ca or CA keys fall back to the current alpha values, so they
@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.NetStandard
 				case PdfContentStreamOperatorType.DisplayXObject:
 					{
 						PdfCosName pdfCosName3 = objectOperands[0] as PdfCosName;
-						PdfCosStream pdfCosStream = FindXObjectInResources(xmlFileOptions.RemoveConfig, pdfCosName3);
+						PdfCosStream pdfCosStream = FindXObjectInResources(xmlFileOptions.Resources, pdfCosName3);
 						if (pdfCosStream == null)
 						{
 							break;
@@ -379,7 +379,7 @@ namespace Mivoza.Pdf.NetStandard
 							pdfVisualObject.GraphicsState.FillAlpha = pdfGraphicsState.FillAlpha;
 							pdfVisualObject.GraphicsState.StrokeAlpha = pdfGraphicsState.StrokeAlpha;
 							pdfVisualObject.GraphicsState.UpdateActivator = pdfGraphicsState.RegisterPane;
-							pdfVisualObject.EnableFunction = markedContentId;
+							pdfVisualObject.ResourceKey = markedContentId;
 							pdfVisualObject.OptionalContentGroup = NavigateMenu;
 							visualObjects.Add(pdfVisualObject);
 							break;
@@ -409,9 +409,9 @@ namespace Mivoza.Pdf.NetStandard
 							// while it is parsed, and RemoveConfig is switched to the form. Both
 							// are undone after parsing, in reverse order. Without this, names used
 							// inside the form would be looked up in the wrong resource dictionary.
-							pdfCosStream[PdfNames.Parent] = xmlFileOptions.RemoveConfig;
-							PdfCosDictionary removeConfig = xmlFileOptions.RemoveConfig;
-							xmlFileOptions.RemoveConfig = pdfCosStream;
+							pdfCosStream[PdfNames.Parent] = xmlFileOptions.Resources;
+							PdfCosDictionary removeConfig = xmlFileOptions.Resources;
+							xmlFileOptions.Resources = pdfCosStream;
 							optionsHelper.Context = xmlFileOptions;
 							// The child shares this same list rather than a copy, so a form that
 							// draws itself again further down the nesting is seen by IsFormActive
@@ -431,7 +431,7 @@ namespace Mivoza.Pdf.NetStandard
 								activeForms.RemoveAt(activeForms.Count - 1);
 							}
 							pdfCosStream[PdfNames.Parent] = null;
-							xmlFileOptions.RemoveConfig = removeConfig;
+							xmlFileOptions.Resources = removeConfig;
 							// When ListDevice is set, the form's items are wrapped in one form
 							// visual object. Otherwise they are added flat into this list, and the
 							// form leaves no item of its own.
@@ -486,7 +486,7 @@ namespace Mivoza.Pdf.NetStandard
 								{
 									pdfFormXObjectVisualObject.TransparencyGroup = PdfGroupXObject.BatchBuildMenu(pdfCosDictionary6);
 								}
-								pdfFormXObjectVisualObject.EnableFunction = markedContentId;
+								pdfFormXObjectVisualObject.ResourceKey = markedContentId;
 								pdfFormXObjectVisualObject.OptionalContentGroup = NavigateMenu;
 								visualObjects.Add(pdfFormXObjectVisualObject);
 							}
@@ -538,7 +538,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							pdfVisualImage2.DpiY = pdfVisualImage2.Height * 72 / pdfVisualImage2.DisplayHeight;
 						}
-						PdfVisualImage pdfVisualImage3 = HandleInlineImage(new PdfContentStreamContainer(xmlFileOptions.RemoveConfig as PdfCosDictionaryContainer), pdfCosDictionary, xmlFileOptions.Uncheck, null);
+						PdfVisualImage pdfVisualImage3 = HandleInlineImage(new PdfContentStreamContainer(xmlFileOptions.Resources as PdfCosDictionaryContainer), pdfCosDictionary, xmlFileOptions.Uncheck, null);
 						// When HandleInlineImage returns null, the image object is still added
 						// with its geometry but without a stream, colour space or bit depth.
 						if (pdfVisualImage3 != null)
@@ -554,17 +554,17 @@ namespace Mivoza.Pdf.NetStandard
 						pdfVisualObject2.GraphicsState.FillAlpha = pdfGraphicsState.FillAlpha;
 						pdfVisualObject2.GraphicsState.StrokeAlpha = pdfGraphicsState.StrokeAlpha;
 						pdfVisualObject2.GraphicsState.UpdateActivator = pdfGraphicsState.RegisterPane;
-						pdfVisualObject2.EnableFunction = markedContentId;
+						pdfVisualObject2.ResourceKey = markedContentId;
 						pdfVisualObject2.OptionalContentGroup = NavigateMenu;
 						visualObjects.Add(pdfVisualObject2);
 					}
 					else if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)
 					{
-						HandleSetStrokeColorSpace(pdfGraphicsState, xmlFileOptions.RemoveConfig, objectOperands[0] as PdfCosName);
+						HandleSetStrokeColorSpace(pdfGraphicsState, xmlFileOptions.Resources, objectOperands[0] as PdfCosName);
 					}
 					else if (op == PdfContentStreamOperatorType.SetFillColorSpace)
 					{
-						HandleSetFillColorSpace(pdfGraphicsState, xmlFileOptions.RemoveConfig, objectOperands[0] as PdfCosName);
+						HandleSetFillColorSpace(pdfGraphicsState, xmlFileOptions.Resources, objectOperands[0] as PdfCosName);
 					}
 					else if (op == PdfContentStreamOperatorType.SetStrokeColor)
 					{
@@ -580,7 +580,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							PdfCosName pdfCosName4 = objectOperands[0] as PdfCosName;
 							pdfGraphicsState.StrokePatternColorID = pdfCosName4.Value;
-							pdfGraphicsState.StrokeColorSpace = new PdfPatternColorSpace(null);
+							pdfGraphicsState.StrokeColorSpace = new PdfPatternColorSpace((PdfPattern)null);
 							pdfGraphicsState.StrokeColorSpace.FreePlugin = pdfCosName4.Value;
 						}
 					}
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							PdfCosName pdfCosName5 = objectOperands[0] as PdfCosName;
 							pdfGraphicsState.FillPatternColorID = pdfCosName5.Value;
-							pdfGraphicsState.FillColorSpace = new PdfPatternColorSpace(null);
+							pdfGraphicsState.FillColorSpace = new PdfPatternColorSpace((PdfPattern)null);
 							pdfGraphicsState.FillColorSpace.FreePlugin = pdfCosName5.Value;
 						}
 					}
@@ -630,7 +630,7 @@ namespace Mivoza.Pdf.NetStandard
 						if (objectOperands.Count > 0)
 						{
 							PdfCosName pdfCosName6 = objectOperands[0] as PdfCosName;
-							PdfCosDictionaryContainer pdfCosDictionaryContainer2 = FindShadingInResources(xmlFileOptions.RemoveConfig, pdfCosName6) as PdfCosDictionaryContainer;
+							PdfCosDictionaryContainer pdfCosDictionaryContainer2 = FindShadingInResources(xmlFileOptions.Resources, pdfCosName6) as PdfCosDictionaryContainer;
 							if (pdfCosDictionaryContainer2 != null)
 							{
 								PdfVisualObject pdfVisualObject4 = new PdfShadingVisualObject(contentContainer)
@@ -645,7 +645,7 @@ namespace Mivoza.Pdf.NetStandard
 										StrokeAlpha = pdfGraphicsState.StrokeAlpha,
 										UpdateActivator = pdfGraphicsState.RegisterPane
 									},
-									EnableFunction = markedContentId,
+									ResourceKey = markedContentId,
 									OptionalContentGroup = NavigateMenu
 								};
 								visualObjects.Add(pdfVisualObject4);
@@ -709,9 +709,9 @@ namespace Mivoza.Pdf.NetStandard
 						textParser.HandleOperator(op, doubleOperands, objectOperands);
 						// One text object is made for each run the parser produced. Each records
 						// the text and graphics state at the moment the show operator ran.
-						for (int i = 0; i < textParser.ExtractSymbol.Count; i++)
+						for (int i = 0; i < textParser.Fragments.Count; i++)
 						{
-							PdfTextVisualObject pdfTextVisualObject2 = new PdfTextVisualObject(textParser.ExtractSymbol[i], contentContainer)
+							PdfTextVisualObject pdfTextVisualObject2 = new PdfTextVisualObject(textParser.Fragments[i], contentContainer)
 							{
 								RenderingMode = pdfGraphicsState.TextRenderingMode,
 								CTM = new PdfMatrix(pdfGraphicsState.CTM),
@@ -728,16 +728,16 @@ namespace Mivoza.Pdf.NetStandard
 								HorizontalScaling = pdfGraphicsState.HorizontalScaling,
 								TextLeading = pdfGraphicsState.TextLeading,
 								TextRise = pdfGraphicsState.TextRise,
-								DisconnectNetwork = pdfGraphicsState.FontDictionary,
-								OpenDialog = pdfGraphicsState.FontDictionaryID,
-								EnableFunction = markedContentId,
+								Font = pdfGraphicsState.FontDictionary,
+								StringToEncode = pdfGraphicsState.FontDictionaryID,
+								ResourceKey = markedContentId,
 								OptionalContentGroup = NavigateMenu
 							};
 							visualObjects.Add(pdfTextVisualObject2);
 						}
 						// The runs are cleared after being copied, so the next show operator does
 						// not emit them a second time.
-						textParser.ExtractSymbol.Clear();
+						textParser.Fragments.Clear();
 					}
 					break;
 			}
@@ -795,7 +795,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
-			pdfPathVisualObject.EnableFunction = markedContentId;
+			pdfPathVisualObject.ResourceKey = markedContentId;
 			pdfPathVisualObject.OptionalContentGroup = NavigateMenu;
 			visualObjects.Add(pdfPathVisualObject);
 			// A new list is started rather than cleared, because the previous items are held by
@@ -809,7 +809,7 @@ namespace Mivoza.Pdf.NetStandard
 			PdfPathVisualObject pdfPathVisualObject = new PdfPathVisualObject(contentContainer);
 			pdfPathVisualObject.PathItems = new PdfPathItemCollection(list);
 			// Only f* maps to even-odd. f and F both use non-zero winding.
-			pdfPathVisualObject.FillMode = ((op == PdfContentStreamOperatorType.FillOddEven) ? PdfFillMode.AlternateFill : PdfFillMode.WindingFill);
+			pdfPathVisualObject.FillMode = ((op == PdfContentStreamOperatorType.FillOddEven) ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding);
 			if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
 			{
 				pdfPathVisualObject.Brush = new PdfPatternBrush(state.FillColorSpace.SortTextFile(state.FillColor) as PdfPatternColor);
@@ -824,7 +824,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
-			pdfPathVisualObject.EnableFunction = markedContentId;
+			pdfPathVisualObject.ResourceKey = markedContentId;
 			pdfPathVisualObject.OptionalContentGroup = NavigateMenu;
 			visualObjects.Add(pdfPathVisualObject);
 			currentPath = new List<PdfPathItem>();
@@ -837,7 +837,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.PathItems = new PdfPathItemCollection(list);
 			// Only B* and b* map to even-odd. For the closing variants, the enum value passed here
 			// decides the fill rule.
-			pdfPathVisualObject.FillMode = ((op == PdfContentStreamOperatorType.FillEvenOddStroke) ? PdfFillMode.AlternateFill : PdfFillMode.WindingFill);
+			pdfPathVisualObject.FillMode = ((op == PdfContentStreamOperatorType.FillEvenOddStroke) ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding);
 			SetPen(state, pdfPathVisualObject);
 			if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
 			{
@@ -853,7 +853,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
-			pdfPathVisualObject.EnableFunction = markedContentId;
+			pdfPathVisualObject.ResourceKey = markedContentId;
 			pdfPathVisualObject.OptionalContentGroup = NavigateMenu;
 			visualObjects.Add(pdfPathVisualObject);
 			currentPath = new List<PdfPathItem>();
@@ -864,7 +864,7 @@ namespace Mivoza.Pdf.NetStandard
 			List<PdfPathItem> list = TransformCurrentPath(state);
 			PdfPathVisualObject pdfPathVisualObject = new PdfPathVisualObject(contentContainer);
 			pdfPathVisualObject.PathItems = new PdfPathItemCollection(list);
-			pdfPathVisualObject.FillMode = ((op == PdfContentStreamOperatorType.SetClipEvenOdd) ? PdfFillMode.AlternateFill : PdfFillMode.WindingFill);
+			pdfPathVisualObject.FillMode = ((op == PdfContentStreamOperatorType.SetClipEvenOdd) ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding);
 			pdfPathVisualObject.IsClippingPath = true;
 			pdfPathVisualObject.CTM = new PdfMatrix(state.CTM);
 			pdfPathVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
@@ -872,7 +872,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
-			pdfPathVisualObject.EnableFunction = markedContentId;
+			pdfPathVisualObject.ResourceKey = markedContentId;
 			pdfPathVisualObject.OptionalContentGroup = NavigateMenu;
 			visualObjects.Add(pdfPathVisualObject);
 			// The clip is stored in the current state, so later items reference it and a Q
@@ -910,7 +910,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
-			pdfPathVisualObject.EnableFunction = markedContentId;
+			pdfPathVisualObject.ResourceKey = markedContentId;
 			pdfPathVisualObject.OptionalContentGroup = NavigateMenu;
 			visualObjects.Add(pdfPathVisualObject);
 			currentPath = new List<PdfPathItem>();

@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// A single shown string with matches is written as a TJ array. With no matches, the
         /// original operator bytes are copied instead.
         /// </summary>
-        protected internal override void RebuildSolution(PdfGraphicsState state, TextExtractionContext contentStream, PdfCosString text, PdfContentStreamOperatorType textOperator)
+        protected internal override void ShowTextString(PdfGraphicsState state, TextExtractionContext contentStream, PdfCosString text, PdfContentStreamOperatorType textOperator)
         {
             var redacted = RedactText(state, contentStream, text, 0);
             if (redacted != null)
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.NetStandard {
             {
                 if (contentStream.FontDecoders.ContainsKey(state.FontDictionary))
                 {
-                    var newGlyphs = contentStream.FontDecoders[state.FontDictionary].BatchBuildMenu(dat);
+                    var newGlyphs = contentStream.FontDecoders[state.FontDictionary].DecodeGlyphs(dat);
 
                     for (int i = 0; i < newGlyphs.Count; i++)
                     {
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.NetStandard {
 
                     var mat = new PdfMatrix(state.CTM);
                     mat.Multiply(state.Tm);
-                    var trnfsSize = mat.InsertGroup();
+                    var trnfsSize = mat.GetScale();
                     var tr = new PdfTextFragment
                     {
                         FontSize = state.FontSize,
@@ -192,18 +192,18 @@ namespace Mivoza.Pdf.NetStandard {
                     if (contentStream.FontMetrics.ContainsKey(state.FontDictionary))
                     {
                         var fontInfo = contentStream.FontMetrics[state.FontDictionary];
-                        SortMemory(tr, state, fontInfo, null);
+                        ComputeGlyphLayout(tr, state, fontInfo, null);
 
                         // Walks backwards so that removing an entry does not shift the indices
-                        // still to be visited. Space glyphs whose UpdateActivator is zero are
+                        // still to be visited. Space glyphs whose CharCode is zero are
                         // dropped from tr.Glyphs only; newGlyphs is unchanged.
                         for (int index = tr.Glyphs.Count - 1; index >= 0; index--)
                         {
-                            if (tr.Glyphs[index].UpdateActivator == 0)
+                            if (tr.Glyphs[index].CharCode == 0)
                             {
                                 if (tr.Glyphs[index].Text == " ")
                                 {
-                                    tr.Glyphs.DisconnectSelection(index);
+                                    tr.Glyphs.RemoveItem(index);
                                 }
                             }
                         }
@@ -266,13 +266,13 @@ namespace Mivoza.Pdf.NetStandard {
                                 for (int m = indexRight; m < ind; m++)
                                 {
                                     // Rebuilds the glyph's original code bytes from
-                                    // UpdateActivator, most significant byte first, using
-                                    // DisposeSymbol bytes. For a two-byte code 0x1234, shft starts
+                                    // CharCode, most significant byte first, using
+                                    // CharCodeSize bytes. For a two-byte code 0x1234, shft starts
                                     // at 8 and yields 0x12, then 0x34.
-                                    var shft = (newGlyphs[m].DisposeSymbol - 1) * 8;
-                                    for (int n = 0; n < newGlyphs[m].DisposeSymbol; n++)
+                                    var shft = (newGlyphs[m].CharCodeSize - 1) * 8;
+                                    for (int n = 0; n < newGlyphs[m].CharCodeSize; n++)
                                     {
-                                        outs.Add((byte)((newGlyphs[m].UpdateActivator >> shft) & 0xFF));
+                                        outs.Add((byte)((newGlyphs[m].CharCode >> shft) & 0xFF));
                                         shft -= 8;
                                     }
                                 }
@@ -311,10 +311,10 @@ namespace Mivoza.Pdf.NetStandard {
                             outs.Clear();
                             for (int m = indexRight; m < newGlyphs.Count; m++)
                             {
-                                var shft = (newGlyphs[m].DisposeSymbol - 1) * 8;
-                                for (int n = 0; n < newGlyphs[m].DisposeSymbol; n++)
+                                var shft = (newGlyphs[m].CharCodeSize - 1) * 8;
+                                for (int n = 0; n < newGlyphs[m].CharCodeSize; n++)
                                 {
-                                    outs.Add((byte)((newGlyphs[m].UpdateActivator >> shft) & 0xFF));
+                                    outs.Add((byte)((newGlyphs[m].CharCode >> shft) & 0xFF));
                                     shft -= 8;
                                 }
                             }
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.NetStandard {
             {
                 if ((contentStream.DetachDatabase[k] & PdfContentRedactType.Image) != 0)
                 {
-                    var vertices = contentStream.AllocateCommand[k].UpdateActivator(imgBounds);
+                    var vertices = contentStream.AllocateCommand[k].Imprint(imgBounds);
                     if (vertices != null && vertices.Length > 0)
                     {
                         // Mapping back through the inverse CTM returns the clipped polygon to
@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.NetStandard {
 
                         if (img == null)
                         {
-                            img = PdfImageDecoder.ToggleToolbox(imageStream);
+                            img = PdfImageDecoder.Decode(imageStream);
                         }
 
                         var minY = img.Height - 1;
@@ -682,7 +682,7 @@ namespace Mivoza.Pdf.NetStandard {
         internal ConditionStack(PdfCosDictionary dictionary) : base(dictionary)
         {
             redactionAreas = new List<PdfStandardRectangle>();
-            FreePlugin = new PdfEncodingCollection();
+            Encodings = new PdfEncodingCollection();
             redactTypes = new List<PdfContentRedactType>();
             partialFlags = new List<bool>();
         }

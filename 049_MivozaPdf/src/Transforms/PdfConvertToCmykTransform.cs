@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.Transforms
             }
             else
             {
-                PdfVisualImage visualImage = PdfImageDecoder.ToggleToolbox(image);
+                PdfVisualImage visualImage = PdfImageDecoder.Decode(image);
                 image = CreateCmykImage(visualImage, compress);
                 // The new stream is built from the decoded pixels without a mask, so the original
                 // soft mask is attached again here.

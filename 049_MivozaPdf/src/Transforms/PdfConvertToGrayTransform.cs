@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Transforms
             else
             {
                 // A non-indexed image is decoded to pixels and rebuilt as a new DeviceGray stream.
-                PdfVisualImage pdfImage = PdfImageDecoder.ToggleToolbox(imageXobject) as PdfVisualImage;
+                PdfVisualImage pdfImage = PdfImageDecoder.Decode(imageXobject) as PdfVisualImage;
 
                 imageXobject = CreateGrayImage(pdfImage, updateResource);
             }

@@ -13,6 +13,12 @@ namespace Mivoza.Pdf.Transforms
         private PdfContentStreamContainer context;
 
         /// <summary>
+        /// Buffer for one pixel of image data (up to 32 colour components) that the image
+        /// transforms read and convert in place.
+        /// </summary>
+        internal byte[] workBuffer = new byte[32];
+
+        /// <summary>
         /// Initializes a new instance of the PdfPageTransform class.
         /// </summary>
         protected PdfPageTransform()

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Transforms {
 						// Decoding happens only when DecodeOldImage is set, so handlers otherwise
 						// receive a null image.
 						Content.PdfVisualImage pdfVisualImage = (pdfCosStream != null) ?
-						(this.decodeOldImage ? ((Imaging.PdfImageDecoder.ToggleToolbox (pdfCosStream))) : (null)) : (null);
+						(this.decodeOldImage ? ((Imaging.PdfImageDecoder.Decode (pdfCosStream))) : (null)) : (null);
 						if(this.replaceImage != null){
 							PdfReplaceImageEventArgs pdfReplaceImageEventArgs = new PdfReplaceImageEventArgs (pdfVisualImage, pdfDisplayImageXObjectOperator.ImageID);
 							this.replaceImage (this, pdfReplaceImageEventArgs);

@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Transforms
 							if (cs != "" && cs != "/DeviceGray")
 							{
 
-								PdfVisualImage pdfImage = PdfImageDecoder.ToggleToolbox(image);
+								PdfVisualImage pdfImage = PdfImageDecoder.Decode(image);
 
 								PdfCosStream cosStream = ConvertToGray(pdfImage);
 
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Transforms
 			}
 			else if (visualImage.ColorSpace.Type == PdfColorSpaceType.CalGray)
 			{
-				gray = new PdfCosStream(visualImage.PublishDevice.CheckAssembly);
+				gray = new PdfCosStream(visualImage.BaseObject.CheckAssembly);
 				gray[PdfNames.Filter] = PdfNames.FlateDecode;
 				gray[PdfNames.ColorSpace] = PdfNames.DeviceGray;
 				// CalGray samples are already one gray component, so the data is reused and only
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Transforms
 			// Rewinds the stream so the data is read from the start when it is wrapped.
 			grayStream.Position = 0;
 
-			PdfCosStream cosStreamGray = new PdfCosStream(visualImage.PublishDevice.CheckAssembly)
+			PdfCosStream cosStreamGray = new PdfCosStream(visualImage.BaseObject.CheckAssembly)
 			{
 				[PdfNames.Filter] = PdfNames.FlateDecode,
 				[PdfNames.ColorSpace] = PdfNames.DeviceGray,
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Transforms
 			grayIndexedColorSpace.ColorCount = grayColorTable.Length;
 			grayIndexedColorSpace.ColorTable = grayColorTable;
 
-			PdfCosStream grayStream = new PdfCosStream(visualImage.PublishDevice.CheckAssembly)
+			PdfCosStream grayStream = new PdfCosStream(visualImage.BaseObject.CheckAssembly)
 			{
 				[PdfNames.Filter] = PdfNames.FlateDecode,
 				[PdfNames.ColorSpace] = grayIndexedColorSpace.ViewAssistant,
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Transforms
 
 			grayImageStream.Position = 0;
 
-			PdfCosStream cosStreamGray = new PdfCosStream(visualImage.PublishDevice.CheckAssembly)
+			PdfCosStream cosStreamGray = new PdfCosStream(visualImage.BaseObject.CheckAssembly)
 			{
 				[PdfNames.Filter] = PdfNames.FlateDecode,
 				[PdfNames.ColorSpace] = PdfNames.DeviceGray,

@@ -73,4 +73,12 @@ namespace Mivoza.Pdf.Core.Exceptions
 
         public PdfUnsupportedDataException(string message, Exception innerException) : base(message, innerException) { }
     }
+
+    /// <summary>
+    /// Flow content cannot be laid out as it is set up.
+    /// </summary>
+    public class PdfInvalidFlowLayoutException : PdfException
+    {
+        public PdfInvalidFlowLayoutException(string message) : base(message) { }
+    }
 }

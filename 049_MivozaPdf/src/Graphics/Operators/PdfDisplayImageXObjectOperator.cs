@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 if (_image == null)
                 {
                     if (_imageXObjectStream != null)
-                        _image = PdfImageDecoder.ToggleToolbox(_imageXObjectStream);
+                        _image = PdfImageDecoder.Decode(_imageXObjectStream);
                 }
 
                 return _image;

@@ -41,8 +41,8 @@ namespace Mivoza.Pdf.Graphics.Text
             // The height is the font height, so it is one line tall whatever the string holds,
             // line breaks included.
             PdfSize measuredSize = new PdfSize();
-            measuredSize.Width = font.MeasureWidth(s);
-            measuredSize.Height = font.Height;
+            measuredSize.Width = font.FormatBookmark(s);
+            measuredSize.Height = font.HideServer;
             return measuredSize;
         }
 
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics.Text
 
             // The helper splits on the layout width; with forceLongWordsWrap false, a word wider
             // than the width may be left on a line that is wider than the width.
-            List<string> linesArray = TextLayoutHelper.SplitIntoLines(s, font, stringFormat);
+            List<string> linesArray = MethodSet.UpdateActivator(s, font, stringFormat);
 
             for (int i = 0; i < linesArray.Count; i++)
             {
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Graphics.Text
 
                 // Every rectangle starts at 0,0 and has the font height, so the lines carry no
                 // vertical offset and callers have to stack them.
-                PdfTextLine textLine = new PdfTextLine(text, new PdfVisualRectangle(0.0, 0.0, font.MeasureWidth(text), font.Height));
+                PdfTextLine textLine = new PdfTextLine(text, new PdfVisualRectangle(0.0, 0.0, font.FormatBookmark(text), font.HideServer));
                 linesList.Add(textLine);
             }
 
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Graphics.Text
             PdfTextLineCollection layoutInfo = WrapString(s, font, width, forceLongWordsWrap);
             // The height is the line count times the font height, e.g. 3 lines at height 12 give
             // 36; an empty line list gives 0.
-            return (layoutInfo.Count * font.Height);
+            return (layoutInfo.Count * font.HideServer);
         }
 
         /// <summary>
@@ -247,12 +247,12 @@ namespace Mivoza.Pdf.Graphics.Text
             stringFormat.Width = width;
             stringFormat.ForceLongWordsWrap = forceLongWordsWrap;
 
-            List<string> linesArray = TextLayoutHelper.SplitIntoLines(s, font, stringFormat);
+            List<string> linesArray = MethodSet.UpdateActivator(s, font, stringFormat);
             // Only whole lines are kept: with a height of 40 and a font height of 12, 40 / 12 =
             // 3.33 is truncated to 3 lines. A height below one font height, or a negative height,
             // keeps none and returns an empty string, since the loop does not run for a count of 0
             // or less.
-            int count = Math.Min((int)(height / font.Height), linesArray.Count);
+            int count = Math.Min((int)(height / font.HideServer), linesArray.Count);
             StringBuilder sb = new StringBuilder();
 
             for (int i = 0; i < count; i++)

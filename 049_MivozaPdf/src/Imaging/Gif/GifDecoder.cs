@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Imaging.Gif
         #region Private Fields
 
         private byte[] buffer;
-        private VectorOptions reader;
+        private LittleEndianStreamReader reader;
         private int logicalScreenWidth;
         private int logicalScreenHeight;
         private byte[] globalColorTable;
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Imaging.Gif
 
         public void Decode(Stream input)
         {
-            this.reader = new VectorOptions(input);
+            this.reader = new LittleEndianStreamReader(input);
 
             // header and version
             if (!GifDecoder.IsValidGifSignature(input))
@@ -144,12 +144,12 @@ namespace Mivoza.Pdf.Imaging.Gif
             return false;
         }
 
-        private void ReadLogicalScreenDescriptor(VectorOptions reader)
+        private void ReadLogicalScreenDescriptor(LittleEndianStreamReader reader)
         {
-            this.logicalScreenWidth = reader.ConnectRegistry();
-            this.logicalScreenHeight = reader.ConnectRegistry();
+            this.logicalScreenWidth = reader.ReadUInt16();
+            this.logicalScreenHeight = reader.ReadUInt16();
 
-            var flags = reader.SaveToolbar();
+            var flags = reader.ReadByte();
 
             bool globalColorTableFlag = ((flags & 0x80) == 0x80); // 0|1 (1) bit
             int bitsPerColorEntry = (int)(flags & 0x07);
@@ -162,8 +162,8 @@ namespace Mivoza.Pdf.Imaging.Gif
             }
 
             this.colorTableSize = (byte)(((flags >> 4) & 0x07) + 1);
-            int backgroundColorIndex = (int)reader.SaveToolbar();
-            int pixelAspectRation = (int)reader.SaveToolbar();
+            int backgroundColorIndex = (int)reader.ReadByte();
+            int pixelAspectRation = (int)reader.ReadByte();
         }
     }
 }

@@ -1,33 +1,33 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	/// Names the fields of the mesh vertex reader.
+	/// Names the token kinds ControlResolver reads (keywords, strings, names, delimiters, end of data).
 	/// </summary>
 	internal enum AddinToken
 	{
-		x,
-		y,
-		r,
-		g,
-		b,
-		xmin,
-		xmax,
-		ymin,
-		ymax,
-		cmin,
-		cmax,
-		cspace,
-		func,
-		userData,
-		nColorComponents,
-		CoordBits,
-		ColorBits,
-		FlagBits,
-		CoordMask,
-		ColorMask,
-		cache_x,
-		cache_y,
-		yarray,
-		xbufs
+		variableToken,
+		rootSession,
+		userDataLength,
+		propStoreMap,
+		generatorAvailable,
+		captionHandle,
+		urlHandle,
+		propStoreInstance,
+		activeHandler,
+		parentQuery,
+		categoryHandle,
+		nextContainer,
+		dataAvailable,
+		idCount,
+		reasonHeader,
+		generator,
+		generatorLength,
+		filterList,
+		firstUri,
+		sessionCollection,
+		nextVersion,
+		captionInstance,
+		activeAddress,
+		parentGenerator
 	}
 }

@@ -699,7 +699,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     previousCTM = appearanceGraphicsState.CTM;
 
-                    ClipPathEvent(group, appearanceGraphicsState, PdfFillMode.Winding, false);
+                    ClipPathEvent(group, appearanceGraphicsState, PdfFillMode.NonZeroWinding, false);
 
                     PcitureTree contentParser = new PcitureTree(appearanceGraphicsState, freeVectorGlyphsMap, this.pageIndex, renderingErrors);
                     contentParser.EnableNode = errorHandling;
@@ -1019,43 +1019,43 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 // A pending text clip is applied before any text mode that does not clip, and then
                 // cleared. Clip-mode text only adds its outlines to the pending path.
-                if (graphicsState.TextRenderingMode != PdfTextRenderingMode.Clip)
+                if (graphicsState.TextRenderingMode != PdfTextRenderingMode.ClipText)
                 {
                     if (graphicsState.UnregisterDockingPane != null)
                     {
-                        ClipPathEvent(graphicsState.UnregisterDockingPane, graphicsState, PdfFillMode.Winding, false);
+                        ClipPathEvent(graphicsState.UnregisterDockingPane, graphicsState, PdfFillMode.NonZeroWinding, false);
                         graphicsState.UnregisterDockingPane = null;
                     }
                 }
 
                 switch (graphicsState.TextRenderingMode)
                 {
-                    case PdfTextRenderingMode.Fill:
-                        PaintPathEvent(textGp, graphicsState, PdfFillMode.Winding, true);
+                    case PdfTextRenderingMode.FillText:
+                        PaintPathEvent(textGp, graphicsState, PdfFillMode.NonZeroWinding, true);
                         break;
-                    case PdfTextRenderingMode.Stroke:
+                    case PdfTextRenderingMode.StrokeText:
                         RenderStrokeEvent(textGp, graphicsState, true);
                         break;
-                    case PdfTextRenderingMode.FillStroke:
-                        PaintPathEvent(textGp, graphicsState, PdfFillMode.Winding, true);
+                    case PdfTextRenderingMode.FillStrokeText:
+                        PaintPathEvent(textGp, graphicsState, PdfFillMode.NonZeroWinding, true);
                         RenderStrokeEvent(textGp, graphicsState, true);
                         break;
-                    case PdfTextRenderingMode.FillClip:
-                        PaintPathEvent(textGp, graphicsState, PdfFillMode.Winding, true);
-                        ClipPathEvent(textGp, graphicsState, PdfFillMode.Winding, true);
+                    case PdfTextRenderingMode.FillAndClipText:
+                        PaintPathEvent(textGp, graphicsState, PdfFillMode.NonZeroWinding, true);
+                        ClipPathEvent(textGp, graphicsState, PdfFillMode.NonZeroWinding, true);
                         break;
-                    case PdfTextRenderingMode.StrokeClip:
+                    case PdfTextRenderingMode.StrokeAndClipText:
                         RenderStrokeEvent(textGp, graphicsState, true);
-                        ClipPathEvent(textGp, graphicsState, PdfFillMode.Winding, true);
+                        ClipPathEvent(textGp, graphicsState, PdfFillMode.NonZeroWinding, true);
                         break;
-                    case PdfTextRenderingMode.FillStrokeClip:
-                        PaintPathEvent(textGp, graphicsState, PdfFillMode.Winding, true);
+                    case PdfTextRenderingMode.FillStrokeAndClipText:
+                        PaintPathEvent(textGp, graphicsState, PdfFillMode.NonZeroWinding, true);
                         RenderStrokeEvent(textGp, graphicsState, true);
-                        ClipPathEvent(textGp, graphicsState, PdfFillMode.Winding, true);
+                        ClipPathEvent(textGp, graphicsState, PdfFillMode.NonZeroWinding, true);
                         break;
                     // Clip-only text builds up outlines across text operations into one pending
                     // path instead of clipping at once.
-                    case PdfTextRenderingMode.Clip:
+                    case PdfTextRenderingMode.ClipText:
                         if (graphicsState.UnregisterDockingPane != null)
                         {
                             graphicsState.UnregisterDockingPane.InsertGroup(textGp);

@@ -1,4 +1,5 @@
 using Mivoza.Pdf.Rendering;
+using Mivoza.Pdf.Rendering.Core;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {

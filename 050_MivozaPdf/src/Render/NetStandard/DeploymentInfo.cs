@@ -20,13 +20,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfRenderingSurface result = null;
 			// Separation is treated like gray: both are read as one colour byte plus one alpha
 			// byte per pixel.
-			if (variableToken.ColorSpace.Type == PdfColorSpaceType.DeviceGray || variableToken.ColorSpace.Type == PdfColorSpaceType.Separation)
+			if (variableToken.ColorSpace.Type == PdfColorSpaceType.Gray || variableToken.ColorSpace.Type == PdfColorSpaceType.Separation)
 			{
-				if (propStoreMap.Type == PdfColorSpaceType.DeviceRGB)
+				if (propStoreMap.Type == PdfColorSpaceType.Rgb)
 				{
 					result = ConnectRegistry(variableToken, rootSession, userDataLength);
 				}
-				else if (propStoreMap.Type == PdfColorSpaceType.DeviceCMYK)
+				else if (propStoreMap.Type == PdfColorSpaceType.Cmyk)
 				{
 					result = UpdateActivator(variableToken, rootSession, userDataLength);
 				}
@@ -35,13 +35,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 					result = DisconnectSelection(variableToken, rootSession, userDataLength, propStoreMap);
 				}
 			}
-			else if (variableToken.ColorSpace.Type == PdfColorSpaceType.DeviceRGB)
+			else if (variableToken.ColorSpace.Type == PdfColorSpaceType.Rgb)
 			{
-				if (propStoreMap.Type == PdfColorSpaceType.DeviceGray)
+				if (propStoreMap.Type == PdfColorSpaceType.Gray)
 				{
 					result = DisposeSymbol(variableToken, rootSession, userDataLength);
 				}
-				else if (propStoreMap.Type == PdfColorSpaceType.DeviceCMYK)
+				else if (propStoreMap.Type == PdfColorSpaceType.Cmyk)
 				{
 					result = SaveToolbar(variableToken, rootSession, userDataLength);
 				}
@@ -50,13 +50,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 					result = DisconnectSelection(variableToken, rootSession, userDataLength, propStoreMap);
 				}
 			}
-			else if (variableToken.ColorSpace.Type == PdfColorSpaceType.DeviceCMYK)
+			else if (variableToken.ColorSpace.Type == PdfColorSpaceType.Cmyk)
 			{
-				if (propStoreMap.Type == PdfColorSpaceType.DeviceGray)
+				if (propStoreMap.Type == PdfColorSpaceType.Gray)
 				{
 					result = JoinProcess(variableToken, rootSession, userDataLength);
 				}
-				else if (propStoreMap.Type == PdfColorSpaceType.DeviceRGB)
+				else if (propStoreMap.Type == PdfColorSpaceType.Rgb)
 				{
 					result = NavigateMemory(variableToken, rootSession, userDataLength);
 				}
@@ -106,11 +106,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// Any other target space returns the ARGB surface, so the result is RGB whatever
 			// propStoreMap asks for.
-			if (propStoreMap.Type == PdfColorSpaceType.DeviceGray)
+			if (propStoreMap.Type == PdfColorSpaceType.Gray)
 			{
 				result = DisposeSymbol(surfaceVariable, rootSession, userDataLength);
 			}
-			else if (propStoreMap.Type == PdfColorSpaceType.DeviceCMYK)
+			else if (propStoreMap.Type == PdfColorSpaceType.Cmyk)
 			{
 				result = SaveToolbar(surfaceVariable, rootSession, userDataLength);
 			}
@@ -308,9 +308,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal static void InsertGroup(PdfColorSpace variableToken, Double[] rootSession, Int32 userDataLength, PdfColorSpace propStoreMap, Double[] generatorAvailable, Int32 captionHandle)
 		{
-			if (propStoreMap.Type == PdfColorSpaceType.DeviceRGB)
+			if (propStoreMap.Type == PdfColorSpaceType.Rgb)
 			{
-				if (variableToken.Type == PdfColorSpaceType.DeviceRGB)
+				if (variableToken.Type == PdfColorSpaceType.Rgb)
 				{
 					// RGB to RGB is copied straight across, three doubles, with no byte round
 					// trip.
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					generatorAvailable[captionHandle + 2] = (rgb[2] & 0xFF) / 255d;
 				}
 			}
-			else if (propStoreMap.Type == PdfColorSpaceType.DeviceGray)
+			else if (propStoreMap.Type == PdfColorSpaceType.Gray)
 			{
 				Byte[] rgb = new Byte[3];
 				variableToken.ConvertToRgb(rootSession, userDataLength, rgb, 0);

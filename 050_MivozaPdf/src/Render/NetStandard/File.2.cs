@@ -2,18 +2,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     partial class File
     {
-        internal string SaveToolbar { get; set; }
-        internal bool NavigateMemory { get; set; }
-        internal System.Collections.Generic.List<ConditionService> InsertGroup { get; } = new System.Collections.Generic.List<ConditionService>();
-        internal System.Collections.Generic.List<ToolbarSettings> AllocateCommand { get; } = new System.Collections.Generic.List<ToolbarSettings>();
-        internal System.Collections.Generic.List<ushort> DetachDatabase { get; } = new System.Collections.Generic.List<ushort>();
-
-        private static File JoinPackage()
+        private static File GetPredefinedCMAP_UniJis_ucs2_Hw_H()
         {
             File file = new File();
-            file.SaveToolbar = "UniJIS-UCS2-HW-H";
-            file.NavigateMemory = true;
-            file.InsertGroup.Add(new ConditionService(0, 0, 0));
+            file.Name = "UniJIS-UCS2-HW-H";
+            file.Predefined = true;
+            file.Codespaceranges.Add(new ConditionService(0, 0, 0));
             // Each row holds a character code, a packed value, and a glyph id.
             ushort[,] mappings = new ushort[,] { { 32, 237, 0xe7 }, { 92, 0, 0x220f }, { 93, 133, 0x124 }, { 0xa5, 0, 0x123 } };
             int count; ushort[] ids;
@@ -24,12 +18,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // The middle column packs two values: the upper bits shifted right by two, and
                     // the low two bits as the MethodContext. For example, 237 gives 59 and context
                     // 1, and 133 gives 33 and context 1.
-                    file.AllocateCommand.Add(new ToolbarSettings(mappings[index, 0], (ushort)(mappings[index, 1] >> 2), (MethodContext)(mappings[index, 1] & 3), mappings[index, 2]));
+                    file.Mappings.Add(new ToolbarSettings(mappings[index, 0], (ushort)(mappings[index, 1] >> 2), (MethodContext)(mappings[index, 1] & 3), mappings[index, 2]));
                 }
             }
             ids = new ushort[1];
             // The new array holds one element left at zero, so glyph id 0 is added.
-            file.DetachDatabase.AddRange(ids);
+            file.Dstringtable.AddRange(ids);
             return file;
         }
     }

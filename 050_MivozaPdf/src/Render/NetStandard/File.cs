@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return true;
         }
 
-        internal void AddPartialMapping(ushort srccodelo, ushort srccodehi, Method dstMapping, ushort dstloCid)
+        internal void AddPartialMapping(ushort srccodelo, ushort srccodehi, MethodContext dstMapping, ushort dstloCid)
         {
             if (srccodelo > srccodehi)
             {
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             var srcloMapped = srccodelo;
             var srchiMapped = srccodehi;
-            var dstMapping = srccodehi - srccodelo != 0 ? Method.Reset : Method.None;
+            var dstMapping = srccodehi - srccodelo != 0 ? MethodContext.y : MethodContext.x;
 
             AddPartialMapping(srcloMapped, srchiMapped, dstMapping, dstloCid);
         }
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 var rangeMapping1 = _mappings[j];
                 var rangeMapping2 = _mappings[i];
-                if (secondMapping.DstMapping == Method.Immediate)
+                if (secondMapping.DstMapping == MethodContext.g)
                 {
                     _mappings[++j] = _mappings[i];
                 }
@@ -117,16 +117,16 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     if (rangeMapping1.SrcCodeHi - rangeMapping1.SrcCodeLo + rangeMapping1.DstLoCid + 1 == rangeMapping2.DstLoCid)
                     {
-                        if (rangeMapping1.DstMapping == Method.None || rangeMapping1.DstMapping == Method.Reset)
+                        if (rangeMapping1.DstMapping == MethodContext.x || rangeMapping1.DstMapping == MethodContext.y)
                         {
                             if (rangeMapping2.SrcCodeHi - rangeMapping1.SrcCodeLo <= 16383)
                             {
-                                rangeMapping1.DstMapping = Method.Reset;
+                                rangeMapping1.DstMapping = MethodContext.y;
                                 rangeMapping1.NumBytes = (ushort)(rangeMapping2.SrcCodeHi - rangeMapping1.SrcCodeLo);
                                 continue;
                             }
                         }
-                        if (rangeMapping1.DstMapping == Method.Lookup && rangeMapping2.DstMapping == Method.None)
+                        if (rangeMapping1.DstMapping == MethodContext.r && rangeMapping2.DstMapping == MethodContext.x)
                         {
                             if (rangeMapping2.SrcCodeHi - rangeMapping1.SrcCodeLo <= 16383)
                             {
@@ -141,18 +141,18 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                     else
                     {
-                        if (rangeMapping1.DstMapping == Method.None && rangeMapping2.DstMapping == Method.None)
+                        if (rangeMapping1.DstMapping == MethodContext.x && rangeMapping2.DstMapping == MethodContext.x)
                         {
                             var result = AddCidToDstringtable(rangeMapping1.DstLoCid) | AddCidToDstringtable(rangeMapping2.DstLoCid);
                             if (!result)
                             {
-                                rangeMapping1.DstMapping = Method.Lookup;
+                                rangeMapping1.DstMapping = MethodContext.r;
                                 rangeMapping1.NumBytes = (ushort)(rangeMapping2.SrcCodeHi - rangeMapping1.SrcCodeLo);
                                 rangeMapping1.DstLoCid = (ushort)(_dstringtable.Count - 2);
                                 continue;
                             }
                         }
-                        else if (rangeMapping1.DstMapping == Method.Lookup && rangeMapping2.DstMapping == Method.None)
+                        else if (rangeMapping1.DstMapping == MethodContext.r && rangeMapping2.DstMapping == MethodContext.x)
                         {
                             if (rangeMapping2.SrcCodeHi - rangeMapping1.SrcCodeLo <= 16383)
                             {
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 else
                 {
                     var dscCid = srccodelo - _mappings[mid].SrcCodeLo + _mappings[mid].DstLoCid;
-                    if (_mappings[mid].DstMapping == Method.Lookup)
+                    if (_mappings[mid].DstMapping == MethodContext.r)
                     {
                         if (dscCid < 0 || dscCid >= _dstringtable.Count)
                         {
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                         return _dstringtable[dscCid];
                     }
-                    if (_mappings[mid].DstMapping == Method.Immediate)
+                    if (_mappings[mid].DstMapping == MethodContext.g)
                     {
                         return -1;
                     }
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     index = srccodelo - _mappings[mid].SrcCodeLo + _mappings[mid].DstLoCid;
 
-                    if (_mappings[mid].DstMapping == Method.Lookup)
+                    if (_mappings[mid].DstMapping == MethodContext.r)
                     {
                         if (index < 0 || index >= _dstringtable.Count || dst.Length < 1)
                         {
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         dst[0] = _dstringtable[index];
                         return 1;
                     }
-                    if (_mappings[mid].DstMapping == Method.Immediate)
+                    if (_mappings[mid].DstMapping == MethodContext.g)
                     {
                         cidIndex = _mappings[mid].DstLoCid;
                         if (cidIndex >= _dstringtable.Count)
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         if (inCidCharSection)
                         {
-                            file.AddPartialMapping(item[0], item[0], Method.None, item[2]);
+                            file.AddPartialMapping(item[0], item[0], MethodContext.x, item[2]);
                             tokenNum = 0;
                         }
                         else if (!inCidRangeSection)
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         if (inCidRangeSection)
                         {
-                            file.AddPartialMapping(item[0], item[2], Method.Reset, item[4]);
+                            file.AddPartialMapping(item[0], item[2], MethodContext.y, item[4]);
                         }
                         tokenNum = 0;
                     }

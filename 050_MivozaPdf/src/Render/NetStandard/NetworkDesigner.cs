@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 editor.AllocateCommand(y, ref edgeIndex);
                 if ((cellY >= bounds.Y1) && (cellY < bounds.Y2))
                 {
-                    if (fillMode == PdfFillMode.Alternate)
+                    if (fillMode == PdfFillMode.EvenOdd)
                     {
                         ConnectRegistry(editor, deltas, xStartFixed);
                     }

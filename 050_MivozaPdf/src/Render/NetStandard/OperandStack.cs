@@ -1,21 +1,21 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal class OperandStack
+    internal class QueueStream
     {
         private bool flag;
         private double[] items;
         private int top;
         private int bottom;
 
-        internal OperandStack() : this(128)
+        internal QueueStream() : this(128)
         {
         }
 
-        internal OperandStack(int capacity) : this(capacity, false)
+        internal QueueStream(int capacity) : this(capacity, false)
         {
         }
 
-        internal OperandStack(int capacity, bool flag)
+        internal QueueStream(int capacity, bool flag)
         {
             this.items = new double[capacity];
             top = -1;
@@ -23,12 +23,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.flag = flag;
         }
 
-        internal int Count
+        internal int UpdateActivator
         {
             get { return top - bottom + 1; }
         }
 
-        internal void Push(double value)
+        internal void DisposeSymbol(double value)
         {
             // Grows by 128 slots; slots below bottom are never reclaimed until the stack empties.
             if (top + 1 >= items.Length)
@@ -41,48 +41,48 @@ namespace Mivoza.Pdf.Render.NetStandard
             items[top] = value;
         }
 
-        internal double Peek()
+        internal double SaveToolbar()
         {
             // An empty stack yields 0 rather than throwing.
-            if (Count == 0)
+            if (UpdateActivator == 0)
             {
                 return 0;
             }
             return items[top];
         }
 
-        internal double Pop()
+        internal double JoinProcess()
         {
-            if (Count == 0)
+            if (UpdateActivator == 0)
             {
                 return 0;
             }
             double result = items[top];
             top--;
-            // Resetting once empty lets Push reuse the slots that Dequeue has passed.
-            if (Count == 0)
+            // Resetting once empty lets DisposeSymbol reuse the slots that NavigateMemory has passed.
+            if (UpdateActivator == 0)
             {
-                Clear();
+                InsertGroup();
             }
             return result;
         }
 
-        internal double Dequeue()
+        internal double NavigateMemory()
         {
-            if (Count == 0)
+            if (UpdateActivator == 0)
             {
                 return 0;
             }
             double result = items[bottom];
             bottom++;
-            if (Count == 0)
+            if (UpdateActivator == 0)
             {
-                Clear();
+                InsertGroup();
             }
             return result;
         }
 
-        internal void Clear()
+        internal void InsertGroup()
         {
             top = -1;
             bottom = 0;
@@ -99,9 +99,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// count. With [a,b,c], shift 1 gives [c,a,b] and shift -1 gives [b,c,a]. Does nothing when
         /// count is out of range or the shift is a whole number of turns.
         /// </summary>
-        internal void Roll(int count, int shift)
+        internal void DetachDatabase(int count, int shift)
         {
-            if (count <= 0 || count > Count || shift == 0 || shift % count == 0)
+            if (count <= 0 || count > UpdateActivator || shift == 0 || shift % count == 0)
             {
                 return;
             }

@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				return;
 			}
 
-			if (op == PdfContentStreamOperatorType.q || op == PdfContentStreamOperatorType.qq)
+			if (op == PdfContentStreamOperatorType.SaveGraphicsState || op == PdfContentStreamOperatorType.SaveGraphicsState2)
 			{
 				PdfGraphicsState currState = this.graphicsState.Peek();
 				this.graphicsState.Push(new PdfRenderingGraphicsState(currState as PdfRenderingGraphicsState));
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // state.
                 propStoreCache(graphicsState.Peek() as PdfRenderingGraphicsState);
             }
-			else if (op == PdfContentStreamOperatorType.Q)
+			else if (op == PdfContentStreamOperatorType.RestoreGraphicsState)
 			{
 				// A clip that was requested but not yet applied belongs to the state being
 				// discarded, so it is dropped.
@@ -194,22 +194,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 					return;
 				}
 			}
-			else if (op == PdfContentStreamOperatorType.gs)
+			else if (op == PdfContentStreamOperatorType.SetGraphicsState)
 			{
 				PdfCosName resName = objectOperands[0] as PdfCosName;
 				ConnectWindow(resName, this.graphicsState.Peek());
 			}
-			else if (op == PdfContentStreamOperatorType.CS)
+			else if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)
 			{
 				PdfCosName resName = objectOperands[0] as PdfCosName;
 				CopyPage(resName);
 			}
-			else if (op == PdfContentStreamOperatorType.cs)
+			else if (op == PdfContentStreamOperatorType.SetFillColorSpace)
 			{
 				PdfCosName resName = objectOperands[0] as PdfCosName;
 				DeployGroup(resName);
 			}
-			else if (op == PdfContentStreamOperatorType.SC)
+			else if (op == PdfContentStreamOperatorType.SetStrokeColor)
 			{
 				PdfGraphicsState currState = this.graphicsState.Peek();
 				double[] colorComponents = new double[currState.StrokeColorSpace.ColorComponentCount];
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
 				currState.StrokeColor = colorComponents;
 			}
-			else if(op == PdfContentStreamOperatorType.SCN)
+			else if(op == PdfContentStreamOperatorType.SetStrokeColorN)
 			{
 				PdfGraphicsState currState = this.graphicsState.Peek();
 
@@ -272,14 +272,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 				}
 			}
-			else if (op == PdfContentStreamOperatorType.sc)
+			else if (op == PdfContentStreamOperatorType.SetFillColor)
 			{
 				PdfGraphicsState currState = this.graphicsState.Peek();
 				double[] colorComponents = new double[currState.FillColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
 				currState.FillColor = colorComponents;
 			}
-			else if (op == PdfContentStreamOperatorType.scn)
+			else if (op == PdfContentStreamOperatorType.SetFillColorN)
 			{
 				PdfGraphicsState currState = this.graphicsState.Peek();
 
@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 				}
 			}
-			else if (op == PdfContentStreamOperatorType.RG)
+			else if (op == PdfContentStreamOperatorType.SetRgbStroke)
 			{
 				// The RG, K and G operators set the stroke color space before copying components,
 				// so the component count matches the new space: 3, 4 or 1.
@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
 				currState.StrokeColor = colorComponents;
 			}
-			else if (op == PdfContentStreamOperatorType.rg)
+			else if (op == PdfContentStreamOperatorType.SetRgbFill)
 			{
 				DeployGroup(PdfNames.DeviceRGB);
 				PdfGraphicsState currState = this.graphicsState.Peek();
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
 				currState.FillColor = colorComponents;
 			}
-			else if (op == PdfContentStreamOperatorType.K)
+			else if (op == PdfContentStreamOperatorType.SetCmykStroke)
 			{
 				CopyPage(PdfNames.DeviceCMYK);
 				PdfGraphicsState currState = this.graphicsState.Peek();
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
 				currState.StrokeColor = colorComponents;
 			}
-			else if (op == PdfContentStreamOperatorType.k)
+			else if (op == PdfContentStreamOperatorType.SetCmykFill)
 			{
 				DeployGroup(PdfNames.DeviceCMYK);
 				PdfGraphicsState currState = this.graphicsState.Peek();
@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
 				currState.FillColor = colorComponents;
 			}
-			else if (op == PdfContentStreamOperatorType.G)
+			else if (op == PdfContentStreamOperatorType.SetGrayStroke)
 			{
 				CopyPage(PdfNames.DeviceGray);
 				PdfGraphicsState currState = this.graphicsState.Peek();
@@ -368,7 +368,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
 				currState.StrokeColor = colorComponents;
 			}
-			else if (op == PdfContentStreamOperatorType.g)
+			else if (op == PdfContentStreamOperatorType.SetGrayFill)
 			{
 				DeployGroup(PdfNames.DeviceGray);
 				PdfGraphicsState currState = this.graphicsState.Peek();
@@ -376,14 +376,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
 				currState.FillColor = colorComponents;
 			}			
-			else if (op == PdfContentStreamOperatorType.cm)
+			else if (op == PdfContentStreamOperatorType.ConcatenateMatrix)
 			{
 				// Operands start at index 1 throughout this method. Each new matrix is multiplied
 				// into the CTM of the current state only, so Q undoes it.
 				PdfMatrix matrix = new PdfMatrix(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]);
 				this.graphicsState.Peek().CTM.Multiply(matrix, false);
 			}
-			else if (op == PdfContentStreamOperatorType.m)
+			else if (op == PdfContentStreamOperatorType.MoveTo)
 			{
                 // Repeated movetos replace the pending one, so a path never contains two movetos
                 // in a row.
@@ -397,12 +397,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                     childUri.AllocateCommand(graphicsPathItem);
                 }
 			}
-			else if (op == PdfContentStreamOperatorType.l)
+			else if (op == PdfContentStreamOperatorType.LineTo)
 			{
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 2, Points = new double[2] { doubleOperands[1], doubleOperands[2] } };
                 childUri.AllocateCommand(graphicsPathItem);
 			}
-			else if (op == PdfContentStreamOperatorType.re)
+			else if (op == PdfContentStreamOperatorType.Rectangle)
 			{
 				double x = doubleOperands[1];
 				double y = doubleOperands[2];
@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 graphicsPathItem = new GraphicPathItem { ItemCommand = 1, Points = new double[2] { x, y } };
                 childUri.AllocateCommand(graphicsPathItem);
 			}
-			else if (op == PdfContentStreamOperatorType.c)
+			else if (op == PdfContentStreamOperatorType.CCurveTo)
 			{
                 GraphicPathItem graphicsPathItem = new GraphicPathItem
                 {
@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 childUri.AllocateCommand(graphicsPathItem);
 			}
-			else if (op == PdfContentStreamOperatorType.v)
+			else if (op == PdfContentStreamOperatorType.VCurveTo)
 			{
                 // The v operator takes four operands, with the first control point taken from the
                 // current point, and uses command 4. The y operator uses command 5 with the second
@@ -463,17 +463,17 @@ namespace Mivoza.Pdf.Render.NetStandard
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 4, Points = new double[4] { doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4] } };
                 childUri.AllocateCommand(graphicsPathItem);
 			}
-			else if (op == PdfContentStreamOperatorType.y)
+			else if (op == PdfContentStreamOperatorType.YCurveTo)
 			{
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 5, Points = new double[4] { doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4] } };
                 childUri.AllocateCommand(graphicsPathItem);
 			}
-			else if (op == PdfContentStreamOperatorType.h)
+			else if (op == PdfContentStreamOperatorType.CloseSubpath)
 			{
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 6, Points = new double[0] };
                 childUri.AllocateCommand(graphicsPathItem);
 			}
-			else if (op == PdfContentStreamOperatorType.n)
+			else if (op == PdfContentStreamOperatorType.EndPath)
 			{
 				if (childGenerator != null)
 				{
@@ -486,28 +486,28 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// placeholder.
 				EditBuilder();
 			}
-			else if (op == PdfContentStreamOperatorType.w)
+			else if (op == PdfContentStreamOperatorType.SetLineWidth)
 			{
 				this.graphicsState.Peek().LineWidth = doubleOperands[1];
 			}
-			else if (op == PdfContentStreamOperatorType.j)
+			else if (op == PdfContentStreamOperatorType.SetLineJoin)
 			{
 				// Line join and line cap are read as doubles and cast to their enums without a
 				// range check.
 				this.graphicsState.Peek().LineJoin = (PdfLineJoin)(int)doubleOperands[1];
 			}
-			else if (op == PdfContentStreamOperatorType.J)
+			else if (op == PdfContentStreamOperatorType.SetLineCap)
 			{
 				this.graphicsState.Peek().LineCap = (PdfLineCap)(int)doubleOperands[1];                
 			}			
-			else if (op == PdfContentStreamOperatorType.d)
+			else if (op == PdfContentStreamOperatorType.SetLineDashPattern)
 			{
 				PdfGraphicsState currState = this.graphicsState.Peek();
 				currState.DashPhase = doubleOperands[1];
 				// An absent or non-array dash operand is passed on as null.
 				currState.DashPattern = ImageOptions.DisconnectSelection(objectOperands[0] as PdfCosArray);
 			}
-			else if (op == PdfContentStreamOperatorType.S)
+			else if (op == PdfContentStreamOperatorType.Stroke)
 			{
 				// Painting comes first and the pending clip afterwards, so the current path is
 				// drawn before it narrows the clip.
@@ -521,7 +521,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				EditBuilder();
 			}
-			else if (op == PdfContentStreamOperatorType.s)
+			else if (op == PdfContentStreamOperatorType.CloseStroke)
 			{
                 // The s, b and b* operators close the subpath before painting. S, B and B* paint
                 // the path as it is.
@@ -537,9 +537,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 EditBuilder();
 			}
-			else if (op == PdfContentStreamOperatorType.f || op == PdfContentStreamOperatorType.F)
+			else if (op == PdfContentStreamOperatorType.FillNonZero || op == PdfContentStreamOperatorType.FillNonZero2)
 			{
-				keywordsCollection(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.Winding, false);
+				keywordsCollection(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.NonZeroWinding, false);
 
                 if (childGenerator != null)
                 {
@@ -549,7 +549,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 EditBuilder();
 			}
-			else if (op == PdfContentStreamOperatorType.fStar)
+			else if (op == PdfContentStreamOperatorType.FillOddEven)
 			{
 				keywordsCollection(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.EvenOdd, false);
 
@@ -561,11 +561,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 EditBuilder();
 			}
-			else if (op == PdfContentStreamOperatorType.b)
+			else if (op == PdfContentStreamOperatorType.CloseFillNonZeroStroke)
 			{
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 6, Points = new double[0] };
                 childUri.AllocateCommand(graphicsPathItem);
-				captionDisposed(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.Winding, false);
+				captionDisposed(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.NonZeroWinding, false);
 
                 if (childGenerator != null)
                 {
@@ -575,7 +575,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 EditBuilder();
 			}
-			else if (op == PdfContentStreamOperatorType.bStar)
+			else if (op == PdfContentStreamOperatorType.CloseFillEvenOddStroke)
 			{
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 6, Points = new double[0] };
                 childUri.AllocateCommand(graphicsPathItem);
@@ -589,9 +589,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 EditBuilder();
 			}
-			else if (op == PdfContentStreamOperatorType.B)
+			else if (op == PdfContentStreamOperatorType.FillNonZeroStroke)
 			{
-				captionDisposed(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.Winding, false);
+				captionDisposed(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.NonZeroWinding, false);
 
                 if (childGenerator != null)
                 {
@@ -601,7 +601,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 EditBuilder();
 			}
-			else if (op == PdfContentStreamOperatorType.BStar)
+			else if (op == PdfContentStreamOperatorType.FillEvenOddStroke)
 			{
 				captionDisposed(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.EvenOdd, false);
 
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 EditBuilder();
 			}
-			else if (op == PdfContentStreamOperatorType.W)
+			else if (op == PdfContentStreamOperatorType.SetClipNonZero)
 			{
 			    // A path that is only the initial moveto has nothing to clip, so W is ignored and
 			    // no pending clip is set.
@@ -629,9 +629,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // painting or n operator, so the paint still uses the clip that was in effect
                 // before.
                 childGenerator = childUri;
-				propStoreInitialized = PdfFillMode.Winding;
+				propStoreInitialized = PdfFillMode.NonZeroWinding;
 			}
-			else if (op == PdfContentStreamOperatorType.WStar)
+			else if (op == PdfContentStreamOperatorType.SetClipEvenOdd)
 			{
 			    if (childUri.PointCount == 2 && childUri.Start.ItemCommand == 1)
 			    {
@@ -641,13 +641,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 				childGenerator = childUri;
 				propStoreInitialized = PdfFillMode.EvenOdd;
 			}
-			else if (op == PdfContentStreamOperatorType.sh)
+			else if (op == PdfContentStreamOperatorType.SetShading)
 			{
 				PdfCosName dictName = objectOperands[0] as PdfCosName;
 				GraphicShading activity = GenerateActivity(this.graphicsState.Peek(), dictName);
                 rootFont(activity, this.graphicsState.Peek() as PdfRenderingGraphicsState);
 			}
-			else if (op == PdfContentStreamOperatorType.Do)
+			else if (op == PdfContentStreamOperatorType.DisplayXObject)
 			{
 				PdfCosName resName = objectOperands[0] as PdfCosName;
 				PdfCosObject objectReference = (context as PdfContentStreamContainer).GetXObjectResource(resName);
@@ -825,7 +825,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 				}
 			}
-			else if (op == PdfContentStreamOperatorType.BI)
+			else if (op == PdfContentStreamOperatorType.BeginImage)
 			{
                 PdfVisualImage image = base.HandleInlineImage(context as PdfContentStreamContainer, null, true, nodeCollection);
 
@@ -880,7 +880,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 				}
 			}
-			else if (op == PdfContentStreamOperatorType.BT)
+			else if (op == PdfContentStreamOperatorType.BeginText)
 			{
 				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState)this.graphicsState.Peek();
 				// Each BT takes the next text-object number from a counter on the parser, so the
@@ -893,7 +893,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				state.Tlm = state.Tm;
 				state.CheckAssembly = new PdfMatrix();
 			}
-			else if (op == PdfContentStreamOperatorType.ET)
+			else if (op == PdfContentStreamOperatorType.EndText)
 			{
                 var state = this.graphicsState.Peek() as PdfRenderingGraphicsState;
 
@@ -901,10 +901,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
                     // A text clip gathered during the text object is applied with the nonzero rule
                     // when the text object ends.
-                    timerHandle.Invoke(state.UnregisterDockingPane, state, PdfFillMode.Winding, true);
+                    timerHandle.Invoke(state.UnregisterDockingPane, state, PdfFillMode.NonZeroWinding, true);
 				}
 			}
-			else if (op == PdfContentStreamOperatorType.Tm)
+			else if (op == PdfContentStreamOperatorType.SetTextMatrix)
 			{
 				PdfMatrix matrix = new PdfMatrix(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]);
 
@@ -915,39 +915,39 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// not change the text matrix.
 				renderingState.CheckAssembly = new PdfMatrix(matrix);
 			}
-			else if (op == PdfContentStreamOperatorType.Tr)
+			else if (op == PdfContentStreamOperatorType.SetTextRendering)
 			{
 				this.graphicsState.Peek().TextRenderingMode = (PdfTextRenderingMode)(int)doubleOperands[1];
 			}
-			else if (op == PdfContentStreamOperatorType.Tz)
+			else if (op == PdfContentStreamOperatorType.SetTextHorizontalScaling)
 			{
 				// Tz is given as a percentage, so 100 becomes a scale of 1.
 				this.graphicsState.Peek().HorizontalScaling = doubleOperands[1] / 100;
 			}
-			else if (op == PdfContentStreamOperatorType.Ts)
+			else if (op == PdfContentStreamOperatorType.SetTextRise)
 			{
 				this.graphicsState.Peek().TextRise = doubleOperands[1];
 			}			
-			else if (op == PdfContentStreamOperatorType.Tc)
+			else if (op == PdfContentStreamOperatorType.SetCharacterSpacing)
 			{
 				this.graphicsState.Peek().CharacterSpacing = doubleOperands[1];
 			}
-			else if (op == PdfContentStreamOperatorType.Tw)
+			else if (op == PdfContentStreamOperatorType.SetWordSpacing)
 			{
 				this.graphicsState.Peek().WordSpacing = doubleOperands[1];
 			}
-			else if (op == PdfContentStreamOperatorType.TL)
+			else if (op == PdfContentStreamOperatorType.SetTextLeading)
 			{
 				this.graphicsState.Peek().TextLeading = doubleOperands[1];
 			}
-			else if (op == PdfContentStreamOperatorType.Td)
+			else if (op == PdfContentStreamOperatorType.MoveTextPosition)
 			{
 				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState)this.graphicsState.Peek();
 				state.Tlm.Translate(doubleOperands[1], doubleOperands[2]);
 				(state).Tm = new PdfMatrix(state.Tlm);
 				state.CheckAssembly = new PdfMatrix(state.Tlm);
 			}
-			else if (op == PdfContentStreamOperatorType.TD)
+			else if (op == PdfContentStreamOperatorType.MoveTextPositionSetLeading)
 			{
 				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState)this.graphicsState.Peek();
 				// TD also sets the leading to minus its Y operand. For example, TD 0 -14 sets the
@@ -957,7 +957,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				(state).Tm = new PdfMatrix(state.Tlm);
 				state.CheckAssembly = new PdfMatrix(state.Tlm);
 			}
-			else if (op == PdfContentStreamOperatorType.T_star)
+			else if (op == PdfContentStreamOperatorType.MoveStartNextTextLine)
 			{
 				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState)this.graphicsState.Peek();
 				// T* moves down one line by the leading and resets the pen to the start of the new
@@ -966,7 +966,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				state.Tm = new PdfMatrix(state.Tlm);
 				state.CheckAssembly = new PdfMatrix(state.Tlm);
 			}
-			else if (op == PdfContentStreamOperatorType.Tf)
+			else if (op == PdfContentStreamOperatorType.SetTextFontAndSize)
 			{
 				PdfCosName fontName = objectOperands[0] as PdfCosName;
 				double size = doubleOperands[1];
@@ -975,11 +975,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 				state.ReduceTextFile = InsertConnection(state, fontName);
 				state.FontSize = size;
 			}
-			else if (op == PdfContentStreamOperatorType.Tj || op == PdfContentStreamOperatorType.TJ)
+			else if (op == PdfContentStreamOperatorType.ShowText || op == PdfContentStreamOperatorType.ShowText2)
 			{
 				BatchBuildToolbox(objectOperands[0]);
 			}
-			else if (op == PdfContentStreamOperatorType.Quote)
+			else if (op == PdfContentStreamOperatorType.ShowText3)
 			{
 				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState)this.graphicsState.Peek();
 				state.Tlm.Translate(0, -state.TextLeading);
@@ -987,7 +987,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				state.CheckAssembly = new PdfMatrix(state.Tlm);
 				BatchBuildToolbox(objectOperands[0]);
 			}
-			else if (op == PdfContentStreamOperatorType.DoubleQuote)
+			else if (op == PdfContentStreamOperatorType.ShowText4)
 			{
 				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState)this.graphicsState.Peek();
 				// For the " operator, the first operand is word spacing and the second is

@@ -1,5 +1,6 @@
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Rendering;
+using Mivoza.Pdf.Rendering.Core;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {

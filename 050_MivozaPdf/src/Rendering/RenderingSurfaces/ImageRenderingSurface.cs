@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			colorSpace = image.ColorSpace;
 			if(image.ColorSpace != null)
 			{
-				if (image.ColorSpace.Type == PdfColorSpaceType.Icc)
+				if (image.ColorSpace.Type == PdfColorSpaceType.IccBased)
 				{
 					colorSpace = ((PdfIccColorSpace) image.ColorSpace).AlternateColorSpace;
 				}

@@ -4,7 +4,6 @@ using System.Linq;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Rendering.Core;
 using Mivoza.Pdf.Rendering.Imaging;
-using Mivoza.Pdf.Rendering.Transformation;
 using Mivoza.Pdf.Render.NetStandard;
 
 namespace Mivoza.Pdf.Rendering.RenderingSurfaces

@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Rendering.Core.PixelProviders
         {
             PixelProvider pixelReader = null;
 
-            PdfColorSpaceType m_colorSpaceType = PdfColorSpaceType.DeviceGray;
+            PdfColorSpaceType m_colorSpaceType = PdfColorSpaceType.Gray;
             if (image.ColorSpace != null)
             {
                 m_colorSpaceType = image.ColorSpace.Type;
@@ -72,17 +72,17 @@ namespace Mivoza.Pdf.Rendering.Core.PixelProviders
                 // An ICCBased space is resolved to its alternate. If the alternate is also
                 // ICCBased, a component count of 1, 3 or 4 maps to gray, RGB or CMYK; any other
                 // count leaves it as ICCBased.
-                if (m_colorSpaceType == PdfColorSpaceType.ICCBased)
+                if (m_colorSpaceType == PdfColorSpaceType.IccBased)
                 {
                     PdfIccColorSpace iccColorSpace = image.ColorSpace as PdfIccColorSpace;
                     m_colorSpaceType = iccColorSpace.AlternateColorSpace.Type;
-                    if (m_colorSpaceType == PdfColorSpaceType.ICCBased)
+                    if (m_colorSpaceType == PdfColorSpaceType.IccBased)
                     {
                         switch (iccColorSpace.ColorComponents)
                         {
-                            case 1: m_colorSpaceType = PdfColorSpaceType.DeviceGray; break;
-                            case 3: m_colorSpaceType = PdfColorSpaceType.DeviceRGB; break;
-                            case 4: m_colorSpaceType = PdfColorSpaceType.DeviceCMYK; break;
+                            case 1: m_colorSpaceType = PdfColorSpaceType.Gray; break;
+                            case 3: m_colorSpaceType = PdfColorSpaceType.Rgb; break;
+                            case 4: m_colorSpaceType = PdfColorSpaceType.Cmyk; break;
                         }
                     }
                 }
@@ -90,16 +90,16 @@ namespace Mivoza.Pdf.Rendering.Core.PixelProviders
 
             switch (m_colorSpaceType)
             {
-                case PdfColorSpaceType.DeviceRGB:
-                case PdfColorSpaceType.CalRGB:
+                case PdfColorSpaceType.Rgb:
+                case PdfColorSpaceType.CalRgb:
                     pixelReader = new RgbPixelProvider(image);
                     break;
 
-                case PdfColorSpaceType.DeviceCMYK:
+                case PdfColorSpaceType.Cmyk:
                     pixelReader = new CmykPixelProvider(image);
                     break;
 
-                case PdfColorSpaceType.DeviceGray:
+                case PdfColorSpaceType.Gray:
                 case PdfColorSpaceType.CalGray:
                     pixelReader = new GrayPixelProvider(image, isMask);
                     break;
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Rendering.Core.PixelProviders
                     pixelReader = new DeviceNPixelProvider(image);
                     break;
 
-                case PdfColorSpaceType.ICCBased:
+                case PdfColorSpaceType.IccBased:
                     break;
 
                 // Color space types not listed above throw NotImplementedException.

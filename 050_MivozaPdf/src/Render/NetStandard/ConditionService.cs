@@ -1,0 +1,21 @@
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// One codespace range of a CMap: codes of NumBytes bytes between CodeLo and CodeHi.
+    /// </summary>
+    internal class ConditionService
+    {
+        internal ConditionService(ushort numBytes, ushort codeLo, ushort codeHi)
+        {
+            NumBytes = numBytes;
+            CodeLo = codeLo;
+            CodeHi = codeHi;
+        }
+
+        internal ushort NumBytes { get; set; }
+
+        internal ushort CodeLo { get; set; }
+
+        internal ushort CodeHi { get; set; }
+    }
+}

@@ -1,0 +1,39 @@
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// One range mapping of a CMap: the codes SrcCodeLo to SrcCodeLo + NumBytes map, by DstMapping,
+    /// from DstLoCid on.
+    /// </summary>
+    internal class ToolbarSettings
+    {
+        internal ToolbarSettings()
+        {
+        }
+
+        internal ToolbarSettings(ushort srcCodeLo, ushort numBytes, MethodContext dstMapping, ushort dstLoCid)
+        {
+            SrcCodeLo = srcCodeLo;
+            NumBytes = numBytes;
+            DstMapping = dstMapping;
+            DstLoCid = dstLoCid;
+        }
+
+        internal ushort SrcCodeLo { get; set; }
+
+        internal ushort NumBytes { get; set; }
+
+        internal int SrcCodeHi
+        {
+            get { return SrcCodeLo + NumBytes; }
+        }
+
+        internal MethodContext DstMapping { get; set; }
+
+        internal ushort DstLoCid { get; set; }
+
+        internal static int Compare(ToolbarSettings x, ToolbarSettings y)
+        {
+            return x.SrcCodeLo.CompareTo(y.SrcCodeLo);
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using System.IO;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Redaction;
+using Xunit;
+
+namespace Pdf.Tests
+{
+    /// <summary>
+    /// Text extraction (issue 12): PdfContentExtractor reads back the text of a page the library
+    /// draws and of a page Ghostscript writes (014's PDF parser, 017's OCR split and overlay).
+    /// </summary>
+    public class ContentTests
+    {
+        [Fact]
+        public void ExtractsTextOfDrawnPage()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfStandardFont font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 18);
+            PdfBrush brush = new PdfBrush(new PdfRgbColor(0, 0, 0));
+            page.Graphics.DrawString("Invoice 4711", font, brush, 72, 72);
+            page.Graphics.DrawLine(new PdfPen(new PdfRgbColor(255, 0, 0), 2), 72, 100, 300, 100);
+            page.Graphics.DrawString("Total 12.50", font, brush, 72, 140);
+            MemoryStream output = new MemoryStream();
+            document.Save(output, true);
+
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            string text = new PdfContentExtractor(saved.Pages[0]).ExtractText(new PdfContentExtractionContext());
+            Assert.Equal("Invoice 4711\r\nTotal 12.50", text);
+        }
+
+        [Fact]
+        public void ExtractsTextOfGhostscriptPage()
+        {
+            PdfFile file = new PdfFile(new MemoryStream(DocumentTests.GhostscriptPdf(2)));
+            Assert.Equal("Page 2", new PdfContentExtractor(file.ExtractPage(1)).ExtractText());
+        }
+
+        [Fact]
+        public void ExtractsImageOfScannedPageAsPng()
+        {
+            string pdf = Path.Combine(Path.GetTempPath(), "mivoza-scan-" + System.Guid.NewGuid().ToString("N") + ".pdf");
+            string png = Path.ChangeExtension(pdf, ".png");
+            File.WriteAllBytes(pdf, DocumentTests.GhostscriptPdf(1));
+            DocumentTests.RunGhostscript("-sDEVICE=pnggray -r30 -o \"" + png + "\" \"" + pdf + "\"");
+            PdfImage scan = PdfImage.Load(new MemoryStream(File.ReadAllBytes(png)));
+            File.Delete(pdf);
+            File.Delete(png);
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Graphics.DrawImage(scan, 0, 0, page.Width, page.Height);
+            MemoryStream output = new MemoryStream();
+            document.Save(output, true);
+
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            PdfVisualImageCollection images = new PdfContentExtractor(saved.Pages[0]).ExtractImages(true);
+            MemoryStream image = new MemoryStream();
+            images[0].Save(image, PdfVisualImageSaveFormat.Png);
+            PdfImage extracted = PdfImage.Load(new MemoryStream(image.ToArray()));
+            Assert.IsType<PdfPngImage>(extracted);
+            Assert.Equal(scan.Width, extracted.Width);
+            Assert.Equal(scan.Height, extracted.Height);
+        }
+    
+        [Fact]
+        public void RedactedTextIsRemovedFromPage()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfStandardFont font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 18);
+            PdfBrush brush = new PdfBrush(new PdfRgbColor(0, 0, 0));
+            page.Graphics.DrawString("Secret 4711", font, brush, 72, 72);
+            page.Graphics.DrawString("Public text", font, brush, 72, 200);
+            page.Graphics.CompressAndClose();
+
+            PdfContentRedactor redactor = new PdfContentRedactor(page);
+            redactor.BeginRedaction();
+            redactor.RedactArea(new PdfVisualRectangle(60, 60, 300, 40));
+            redactor.ApplyRedaction();
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal("Public text", new PdfContentExtractor(saved.Pages[0]).ExtractText().Trim());
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.FlowDocument;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.FormattedContent;
+using Xunit;
+
+namespace Pdf.Tests
+{
+    /// <summary>
+    /// A flow document as 036's documentation and 046's workflow log build it: header and footer,
+    /// a table with a header row, a spanning cell and borders, headings with a contents page and
+    /// an image; Ghostscript reads the saved pages back.
+    /// </summary>
+    public class FlowTests
+    {
+        [Fact]
+        public void SavesFlowDocumentWithTableHeadingsAndContents()
+        {
+            PdfStandardFont font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
+            PdfFlowDocument document = new PdfFlowDocument(new PdfFlowDocumentDefaults());
+            PdfFlowDocumentHeader header = new PdfFlowDocumentHeader();
+            header.Content.Add(new PdfFlowTextContent(new PdfFormattedContent("Workflow log")));
+            document.HeadersFooters.MainHeader = header;
+            PdfFlowDocumentFooter footer = new PdfFlowDocumentFooter();
+            footer.Content.Add(new PdfFlowTextContent(new PdfFormattedContent("Confidential")));
+            document.HeadersFooters.MainFooter = footer;
+
+            PdfFlowHeadingContent heading = new PdfFlowHeadingContent(new PdfFormattedContent("Approvals"));
+            heading.AutoNumber = true;
+            document.AddContent(heading);
+
+            PdfFlowTableContent table = new PdfFlowTableContent(2);
+            table.Border = new PdfPen(new PdfRgbColor(0, 0, 0), 1);
+            PdfFlowTableStringCell category = new PdfFlowTableStringCell("Invoice 4711");
+            category.Font = font;
+            category.Borders = new PdfFlowContentBorders(new PdfPen(new PdfRgbColor(0, 0, 0), 0.5));
+            category.ColSpan = 2;
+            table.HeaderRows.AddRowWithCells(category);
+            for (int i = 1; i <= 3; i++)
+            {
+                table.Rows.AddRowWithCells("Step " + i, "approved");
+            }
+            document.AddContent(table);
+
+            byte[] gif = Convert.FromBase64String("R0lGODlhBgAEAPABAAAAAP///yH5BAAAAAAALAAAAAAGAAQAAAIHhIMGyO1RAAA7");
+            document.AddContent(new PdfFlowImageContent(PdfImage.Load(new MemoryStream(gif)), 60, 40));
+
+            PdfFlowDocumentTOCSettings contents = new PdfFlowDocumentTOCSettings();
+            contents.GenerateContentsPage = true;
+            contents.ContentsTextFont = font;
+            contents.ContentsEntryFiller = '.';
+            document.GenerateTableOfContents(contents);
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+
+            PdfFile saved = new PdfFile(new MemoryStream(output.ToArray()));
+            Assert.Equal(2, saved.PageCount);
+            string text = DocumentTests.GhostscriptText(output.ToArray());
+            Assert.Contains("Workflow log", text);
+            Assert.Contains("Confidential", text);
+            Assert.Matches(@"1\. Approvals\.+2\|", text);
+            Assert.Contains("Invoice 4711", text);
+            Assert.Contains("Step 3", text);
+        }
+    }
+}

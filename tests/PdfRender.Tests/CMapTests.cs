@@ -1,0 +1,33 @@
+using Mivoza.Pdf.Render.NetStandard;
+using Xunit;
+
+namespace PdfRender.Tests
+{
+    public class CMapTests
+    {
+        [Fact]
+        public void PredefinedCMapByNameMapsUnicodeToCid()
+        {
+            File cmap = File.GetObject("/UniJIS-UCS2-H");
+
+            int numBytes;
+            int code = cmap.CodespaceMap(new byte[] { 0x30, 0x42 }, 0, out numBytes);
+
+            Assert.Equal(2, numBytes);
+            Assert.Equal(843, cmap.MappingIndex(code));   // HIRAGANA LETTER A in Adobe-Japan1
+            Assert.Equal(34, cmap.MappingIndex(0x41));    // 'A'
+        }
+
+        [Fact]
+        public void IdentityCMapMapsCodeToSameCid()
+        {
+            File cmap = File.GetPredefined(true, 2);
+
+            int numBytes;
+            int code = cmap.CodespaceMap(new byte[] { 0x12, 0x34 }, 0, out numBytes);
+
+            Assert.Equal("Identity-H", cmap.Name);
+            Assert.Equal(0x1234, cmap.MappingIndex(code));
+        }
+    }
+}
