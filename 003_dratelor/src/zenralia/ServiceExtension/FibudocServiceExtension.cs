@@ -1,8 +1,6 @@
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.ImportAdmin;
-using cyravik.Contract.Operations.ScanCommunication;
 using cyravik.Contract.Operations.UserManagement;
-using cyravik.Contract.Plugins.DocumentIndexing;
 using cyravik.Contract.Plugins.ServiceExtensionPlugin;
 using dratelor.fibudoc.Common.Helper;
 using dratelor.fibudoc.Common.Settings;
