@@ -104,7 +104,7 @@ namespace dratelor.fibudoc.Admin
                                                           </object>"
                                         }
                                     },
-                                    DocContentParser = AutoProfilerSettings.DocContentParsers.Barcode,
+                                    DocContentParser = AutoProfilerSettings.DocContentParsers.BarcodeContentParser,
                                     DocContentParserSettings = new BarcodeParserSettings()
                                     {
                                         AutomaticRecognition = true,
@@ -121,16 +121,16 @@ namespace dratelor.fibudoc.Admin
                                                  // others breaks the link between the scanned barcode
                                                  // and the new document.
                                                  BarcodeFieldName = "FIBUDOCBARCODE",
-                                                 BarcodeScanDirection = SingleBarcodeParserSettings.ScanDirection.FrontAndBackByScaningByFix,
+                                                 BarcodeScanDirection = SingleBarcodeParserSettings.ScanDirection.LeftToRight | SingleBarcodeParserSettings.ScanDirection.RightToLeft,
                                                  Description = null,
                                                  Name = "FIBUDOCBARCODE",
                                                  Enabled = true,
                                                  Pattern = @"\d{5}X\d{6}",
-                                                 RecognitionBarcodeType = SingleBarcodeParserSettings.BarcodeType.ExtendedCode128,
+                                                 RecognitionBarcodeType = SingleBarcodeParserSettings.BarcodeType.Code128,
                                             },
                                         }
                                     },
-                                    ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ImportManual,
+                                    ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseContent,
                                     RetryFailedUploads = true
                                 },
 
@@ -149,8 +149,8 @@ namespace dratelor.fibudoc.Admin
                                     Scripts = null,
                                     FieldPattern = string.Empty,
                                     FilePattern = @"*.dvImport",
-                                    DocContentParser = AutoProfilerSettings.DocContentParsers.Inline,
-                                    ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ImportManual,
+                                    DocContentParser = AutoProfilerSettings.DocContentParsers.DvImportContentParser,
+                                    ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseContent,
                                     RetryFailedUploads = true
                                 }
                             }

@@ -125,7 +125,7 @@ namespace dratelor.zenralia.Admin
                                     },
                                 DocContentParser = AutoProfilerSettings.DocContentParsers.None,
                                 DocContentParserSettings = null,
-                                ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.Watcher
+                                ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseNothing
                             },
                             new AutoProfilerSettings()
                             {
@@ -160,9 +160,9 @@ namespace dratelor.zenralia.Admin
                                             XmlContent = @"<dispatcher name=""dratelor.zenralia.AutoProfilerDispatcher"" />"
                                         }
                                     },
-                                DocContentParser = AutoProfilerSettings.DocContentParsers.Pdf,
+                                DocContentParser = AutoProfilerSettings.DocContentParsers.PdfContentParser,
                                 DocContentParserSettings = new PdfParserSettings(),
-                                ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.Daemon
+                                ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseContent
                             },
                             new AutoProfilerSettings()
                             {
@@ -181,7 +181,7 @@ namespace dratelor.zenralia.Admin
                                 FieldPattern = "",
                                 DataLookups = null,
                                 NewDocIndicator = null,
-                                DocContentParser = AutoProfilerSettings.DocContentParsers.DvImport,
+                                DocContentParser = AutoProfilerSettings.DocContentParsers.DvImportContentParser,
                                 DocContentParserSettings = new XmlParserSettings()
                                 {
                                     XsltPreparation = @"<?xml version=""1.0"" encoding=""utf-8""?>
@@ -203,7 +203,7 @@ namespace dratelor.zenralia.Admin
     </xsl:template>
 </xsl:stylesheet>"
                                 },
-                                ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.Once,
+                                ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseContent,
                                 Templates = new List<ImportTemplateSettings>()
                                     {
                                         new ImportTemplateSettings()
@@ -238,8 +238,8 @@ namespace dratelor.zenralia.Admin
                                 FieldPattern = "",
                                 DataLookups = null,
                                 NewDocIndicator = null,
-                                DocContentParser = AutoProfilerSettings.DocContentParsers.VcXmlDocuBased,
-                                ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.Once
+                                DocContentParser = AutoProfilerSettings.DocContentParsers.XmlContentParser,
+                                ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseContent
                             },
                             new AutoProfilerSettings()
                             {
@@ -269,13 +269,13 @@ namespace dratelor.zenralia.Admin
                                             XmlContent = @"<dispatcher name=""dratelor.zenralia.AutoProfilerDispatcher"" />"
                                         }
                                     },
-                                DocContentParser = AutoProfilerSettings.DocContentParsers.Word,
+                                DocContentParser = AutoProfilerSettings.DocContentParsers.WordContentParser,
                                 DocContentParserSettings = new WordParserSettings()
                                 {
                                     ExtractFulltext = false,
                                     ExtractMetadata = true
                                 },
-                                ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.Daemon
+                                ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseContent
                             },
                             new AutoProfilerSettings()
                             {
@@ -307,7 +307,7 @@ namespace dratelor.zenralia.Admin
                                             XmlContent = string.Format(@"<object type=""{0}"" obj.Barcode=""@@CKBARCODE@@"" doc.Filename=""@@Filename@@"" ver.Comment=""dratelor Barcodescan mit zenralia-Schnittstelle"" />", globalBarcodeDocumentDocumentType)
                                         }
                                     },
-                                DocContentParser = AutoProfilerSettings.DocContentParsers.Barcode,
+                                DocContentParser = AutoProfilerSettings.DocContentParsers.BarcodeContentParser,
                                 DocContentParserSettings = new BarcodeParserSettings()
                                 {
                                     AutomaticRecognition = true,
@@ -324,7 +324,7 @@ namespace dratelor.zenralia.Admin
                                             // followed by exactly eight digits, for example
                                             // CK12345678.
                                             BarcodeFieldName = "CKBARCODE",
-                                            BarcodeScanDirection = SingleBarcodeParserSettings.ScanDirection.AllDirections,
+                                            BarcodeScanDirection = SingleBarcodeParserSettings.ScanDirection.LeftToRight | SingleBarcodeParserSettings.ScanDirection.TopToBottom | SingleBarcodeParserSettings.ScanDirection.RightToLeft | SingleBarcodeParserSettings.ScanDirection.BottomToTop,
                                             Description = null,
                                             Name = "CK-Barcode",
                                             Enabled = true,
@@ -333,7 +333,7 @@ namespace dratelor.zenralia.Admin
                                         }
                                     }
                                 },
-                                ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.Once
+                                ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseContent
                             }
                         }
                         };

@@ -150,35 +150,39 @@ namespace cyravik.AutoProfiler.Logic
 
                     switch (apSettings.DocContentParser)
                     {
-                        case AutoProfilerSettings.DocContentParsers.Barcode:
+#if MIVOZA_PARSERS // the barcode and PDF parsers join the build with the PDF library's graphics and renderer issues
+                        case AutoProfilerSettings.DocContentParsers.BarcodeContentParser:
                             BarcodeParserSettings barcodeParserSettings = apSettings.DocContentParserSettings as BarcodeParserSettings;
                             docContentParser = new DocContent.Barcode.BarcodeContentParser();
                             break;
-                        case AutoProfilerSettings.DocContentParsers.Mail:
+#endif
+                        case AutoProfilerSettings.DocContentParsers.MailContentParser:
                             MailParserSettings mailParserSettings = apSettings.DocContentParserSettings as MailParserSettings;
                             docContentParser = new DocContent.Mail.MailContentParser();
                             break;
-                        case AutoProfilerSettings.DocContentParsers.Pdf:
+#if MIVOZA_PARSERS // the barcode and PDF parsers join the build with the PDF library's graphics and renderer issues
+                        case AutoProfilerSettings.DocContentParsers.PdfContentParser:
                             PdfParserSettings pdfParserSettins = apSettings.DocContentParserSettings as PdfParserSettings;
                             docContentParser = new DocContent.Pdf.PdfContentParser();
                             break;
 
-                        case AutoProfilerSettings.DocContentParsers.ZugferdInvoice:
+                        case AutoProfilerSettings.DocContentParsers.ZUGFeRDContentParser:
                             PdfParserSettings zugferdParserSettings = apSettings.DocContentParserSettings as PdfParserSettings;
                             docContentParser = new DocContent.Pdf.PdfContentParser();
                             break;
 
-                        case AutoProfilerSettings.DocContentParsers.Word:
+#endif
+                        case AutoProfilerSettings.DocContentParsers.WordContentParser:
                             docContentParser = new DocContent.Word.WordContentParser();
                             break;
-                        case AutoProfilerSettings.DocContentParsers.Xml:
+                        case AutoProfilerSettings.DocContentParsers.XmlContentParser:
                             docContentParser = new DocContent.Xml.XmlContentParser();
                             break;
-                        case AutoProfilerSettings.DocContentParsers.DvImport:
+                        case AutoProfilerSettings.DocContentParsers.DvImportContentParser:
                             docContentParser = new DocContent.DvImport.DvImportContentParser();
                             break;
 
-                        case AutoProfilerSettings.DocContentParsers.CSV:
+                        case AutoProfilerSettings.DocContentParsers.CsvContentParser:
                             CsvParserSettings parserSettings = apSettings.DocContentParserSettings as CsvParserSettings;
                             docContentParser = new DocContent.Csv.CsvContentParser();
                             // Forced to true for every CSV profile, and this changes the settings
@@ -186,7 +190,7 @@ namespace cyravik.AutoProfiler.Logic
                             apSettings.SplitAllPages = true; // no documents allowed for csv parser
                             break;
 
-                        case AutoProfilerSettings.DocContentParsers.XRechnung:
+                        case AutoProfilerSettings.DocContentParsers.XRechnungContentParser:
                             XRechnungParserSettings xrechnungParserSettings = apSettings.DocContentParserSettings as XRechnungParserSettings;
                             docContentParser = new DocContent.XRechnung.XRechnungContentParser();
                             break;
@@ -203,7 +207,7 @@ namespace cyravik.AutoProfiler.Logic
 
                     // DvImport content is already a full document. Other parsers return fragments,
                     // which are wrapped in <import><data> with an XML declaration.
-                    bool appendRegexExtractContent = apSettings.DocContentParser != AutoProfilerSettings.DocContentParsers.DvImport;
+                    bool appendRegexExtractContent = apSettings.DocContentParser != AutoProfilerSettings.DocContentParsers.DvImportContentParser;
 
                     AutoProfilerWorker apWorker = new AutoProfilerWorker(_cfg, apSettings, docContentParser);
 
@@ -266,7 +270,7 @@ namespace cyravik.AutoProfiler.Logic
 
                     // For PDF with SplitAllPages, only one document is done per cycle, and the
                     // rest wait for later cycles.
-                    if (cntDocResults > 1 && apSettings.SplitAllPages && apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.Pdf)
+                    if (cntDocResults > 1 && apSettings.SplitAllPages && apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.PdfContentParser)
                     {
                         cntDocResults = 1;
                         _log.Info(string.Format("SplitAllPages: Processing only one document per batch."));

@@ -235,9 +235,9 @@ namespace cyravik.AutoProfiler.Logic
 
                 // create instance of the ProcessDocument class
                 ProcessDocument cProcessDocument = new ProcessDocument(
-                    oAutoProfilerWorker: this,
-                    oParser: _parser,
-                    oFileInfo: fi
+                    parent: this,
+                    parser: _parser,
+                    sourceFile: fi
                     );
 
                 // get XML string representation of processed document

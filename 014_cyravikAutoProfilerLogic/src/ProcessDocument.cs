@@ -16,7 +16,7 @@ using cyravik.AutoProfiler.Logic.Dispatcher;
 
 using cyravik.Contract;
 using cyravik.Contract.Configuration.AutoProfiler;
-using cyravik.Contract.Configuration.AutoProfiler.ScriptSettings;
+using static cyravik.Contract.Configuration.AutoProfiler.ScriptSettings;
 
 namespace cyravik.AutoProfiler.Logic
 {
@@ -75,25 +75,25 @@ namespace cyravik.AutoProfiler.Logic
             // Without a content parser, content modes are downgraded so no page text is requested:
             // CONTENT becomes NONE and CONTENT_WITH_FILENAME becomes FILENAME. This mutates the
             // shared settings, so the downgrade persists for later files.
-            if (_apWorker.ProfilerSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.NONE)
+            if (_apWorker.ProfilerSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.None)
             {
-                if (_apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.CONTENT) _apWorker.ProfilerSettings.ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.NONE;
+                if (_apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.ParseContent) _apWorker.ProfilerSettings.ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseNothing;
             }
 
-            if (_apWorker.ProfilerSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.NONE)
+            if (_apWorker.ProfilerSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.None)
             {
-                if (_apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.CONTENT_WITH_FILENAME) _apWorker.ProfilerSettings.ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.FILENAME;
+                if (_apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.ParseAll) _apWorker.ProfilerSettings.ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseFilename;
             }
 
             // With neither a field nor a file pattern nothing can be extracted, so the source file
             // is finished as-is with only lookup results as fields.
-            if (_apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.NONE ||
+            if (_apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.ParseNothing ||
                 (string.IsNullOrEmpty(_apWorker.ProfilerSettings.FieldPattern) && string.IsNullOrEmpty(_apWorker.ProfilerSettings.FilePattern)))
             {
                 //no profiling, just complete quickly
                 _currentDocFilename = _nSourceFile.FullName;
                 _currentDocFields = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase);
-                Dictionary<string, string> dictRslt = _dataLookupCaller.RunDataLookups(_nSourceFile.FullName, _currentDocFilename, _currentDocFields, _lastDocFields, DataLookupSettings.AutoProfilerDataLookupType.DOC_UPLOAD, false);
+                Dictionary<string, string> dictRslt = _dataLookupCaller.RunDataLookups(_nSourceFile.FullName, _currentDocFilename, _currentDocFields, _lastDocFields, DataLookupSettings.AutoProfilerDataLookupType.PerDocument, false);
                 if (dictRslt != null && dictRslt.Count > 0)
                 {
                     foreach (KeyValuePair<string, string> pair in dictRslt)
@@ -107,19 +107,19 @@ namespace cyravik.AutoProfiler.Logic
 
             StringBuilder sbCombinedMapXml = new StringBuilder();
 
-            if (_apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.FILENAME || _apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.CONTENT_WITH_FILENAME)
+            if (_apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.ParseFilename || _apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.ParseAll)
             {
                 ParseDocFilename();
             }
 
-            if (_apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.FILENAME)
+            if (_apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.ParseFilename)
             {
                 // The filename fields dictionary itself becomes the document fields, so lookup
                 // results are written into it too.
                 _currentDocFields = _currentFilenameFields;
                 _currentDocFilename = _nSourceFile.FullName;
                 
-                Dictionary<string, string> dictRslt = _dataLookupCaller.RunDataLookups(_nSourceFile.FullName, _currentDocFilename, _currentDocFields, _lastDocFields, DataLookupSettings.AutoProfilerDataLookupType.DOC_UPLOAD, false);
+                Dictionary<string, string> dictRslt = _dataLookupCaller.RunDataLookups(_nSourceFile.FullName, _currentDocFilename, _currentDocFields, _lastDocFields, DataLookupSettings.AutoProfilerDataLookupType.PerDocument, false);
                 if (dictRslt != null && dictRslt.Count > 0)
                 {
                     foreach (KeyValuePair<string, string> pair in dictRslt)
@@ -132,7 +132,7 @@ namespace cyravik.AutoProfiler.Logic
             }
             else
             {
-                if (_apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.CONTENT || _apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.CONTENT_WITH_FILENAME)
+                if (_apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.ParseContent || _apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.ParseAll)
                 {
                     try
                     {
@@ -185,7 +185,7 @@ namespace cyravik.AutoProfiler.Logic
                             }
                             if (allFields.Count > 0)
                             {
-                                Dictionary<string, string> dictRslt = _dataLookupCaller.RunDataLookups(_nSourceFile.FullName, _currentDocFilename, allFields, _lastDocFields, DataLookupSettings.AutoProfilerDataLookupType.PAGE_CONTENT, true);
+                                Dictionary<string, string> dictRslt = _dataLookupCaller.RunDataLookups(_nSourceFile.FullName, _currentDocFilename, allFields, _lastDocFields, DataLookupSettings.AutoProfilerDataLookupType.PerPage, true);
                                 if (dictRslt != null && dictRslt.Count > 0)
                                 {
                                     foreach (KeyValuePair<string, string> pair in dictRslt)
@@ -199,7 +199,7 @@ namespace cyravik.AutoProfiler.Logic
                             }
 
                             //Script CALLs for content parsing
-                            ScriptCaller.CallScriptsForAutoProfiler(_apWorker.ProfilerSettings, _nSourceFile.FullName, _currentDocFilename, _currentPageFields, _currentPageText, AutoProfilerScriptType.PAGE_CONTENT);
+                            ScriptCaller.CallScriptsForAutoProfiler(_apWorker.ProfilerSettings, _nSourceFile.FullName, _currentDocFilename, _currentPageFields, _currentPageText, AutoProfilerScriptType.PerPage);
 
                             if (_currentPageFields != null && _currentPageFields.Count > 0)
                             {
@@ -331,7 +331,7 @@ namespace cyravik.AutoProfiler.Logic
         {
             // Only CONTENT_WITH_FILENAME copies filename fields into each document; plain CONTENT
             // keeps them out.
-            if (_apWorker.ProfilerSettings.ProfilerMode !=  AutoProfilerSettings.ProfilerOperationMode.CONTENT_WITH_FILENAME) return;
+            if (_apWorker.ProfilerSettings.ProfilerMode !=  AutoProfilerSettings.ProfilerOperationMode.ParseAll) return;
 
             if (_currentFilenameFields != null && _currentFilenameFields.Count > 0 && _currentDocFields != null)
             {
@@ -550,12 +550,12 @@ namespace cyravik.AutoProfiler.Logic
                 DispatcherResult dsResult = dipatcherCaller.GetDispatcherResult(_nSourceFile.FullName, _currentDocFilename, _currentDocFields);
                 // DELETE and BACKUP are returned as marker strings that FinishDocument compares
                 // against, not as XML.
-                if (dsResult.Action == DispatcherAction.DELETE)
+                if (dsResult.Action == DispatcherAction.Delete)
                 {
                     return _DELETE;
                 }
 
-                if (dsResult.Action == DispatcherAction.BACKUP)
+                if (dsResult.Action == DispatcherAction.Backup)
                 {
                     return _BACKUP;
                 }
@@ -607,7 +607,7 @@ namespace cyravik.AutoProfiler.Logic
                 // In content modes only the split target is deleted; the source is removed after
                 // all pages. In other modes the target is the source itself, so the source is
                 // deleted.
-                if (_apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.CONTENT || _apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.CONTENT_WITH_FILENAME)
+                if (_apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.ParseContent || _apWorker.ProfilerSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.ParseAll)
                 {
                     if (fiResultDoc.Exists) fiResultDoc.Delete();
                 }

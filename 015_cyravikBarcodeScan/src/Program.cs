@@ -50,7 +50,7 @@ namespace cyravik.BarcodeScan
                     _log.DebugFormat("Opening file:{0}", path);
                     barcodeContentParser.LoadSourceFile(path);
                     Dictionary<string, object> results = new Dictionary<string, object>();
-                    Dictionary<string, string> barcodeFields = barcodeContentParser.GetFieldsWithoutPattern(0, ref results);
+                    Dictionary<string, string> barcodeFields = barcodeContentParser.GetFieldsWithoutPattern(0, out results);
                     
                     SkipPageCheckResult skipResult = barcodeContentParser.CheckForSkipPage(0);
                     StandaloneBarcodeScanResults result = new StandaloneBarcodeScanResults()

@@ -1,8 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Forms;
-using cyravik.AutoProfiler.Contract;
 using ICSharpCode.TextEditor.Document;
-using cyravik.AutoProfiler.Agent.Scripting;
 using cyravik.AdminContract.Common;
 using ICSharpCode.TextEditor;
 

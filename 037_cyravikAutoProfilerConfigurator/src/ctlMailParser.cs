@@ -86,7 +86,7 @@ namespace cyravik.AutoProfiler.Configurator
                 // A NotSelected fetch mode makes the mode switch hide every group.
                 settings = new Contract.Configuration.AutoProfiler.MailParserSettings()
                 {
-                    FetchMode = Contract.Configuration.AutoProfiler.MailParserSettings.MailFetchMode.NotSelected
+                    FetchMode = Contract.Configuration.AutoProfiler.MailParserSettings.MailFetchMode.None
                 };
             }
 
@@ -220,7 +220,7 @@ namespace cyravik.AutoProfiler.Configurator
 
                 // In cloud mode the delete flag comes from the cloud control and overrides
                 // chkDeleteMails. Other modes drop any cloud settings.
-                if (_settings.FetchMode == Contract.Configuration.AutoProfiler.MailParserSettings.MailFetchMode.AZURE)
+                if (_settings.FetchMode == Contract.Configuration.AutoProfiler.MailParserSettings.MailFetchMode.MicrosoftAzure)
                 {
                     _settings.AzureMailRetrieval = azureMailFetcher.GetAzureSettings();
                     _settings.DeleteMail = azureMailFetcher.GetDeleteMailCheckedState();
@@ -276,7 +276,7 @@ namespace cyravik.AutoProfiler.Configurator
             switch ((Contract.Configuration.AutoProfiler.MailParserSettings.MailFetchMode)cboMailFetchType.SelectedItem)
             {
 
-                case Contract.Configuration.AutoProfiler.MailParserSettings.MailFetchMode.NotSelected:
+                case Contract.Configuration.AutoProfiler.MailParserSettings.MailFetchMode.None:
                     grpFetchMail.Visible = grpFetchMail.Enabled = false;
                     grpImapSpecialSettings.Visible = grpImapSpecialSettings.Enabled = false;
                     grpMailProcessSettings.Visible = grpMailProcessSettings.Enabled = false;
@@ -306,7 +306,7 @@ namespace cyravik.AutoProfiler.Configurator
                     azureMailFetcher.Visible = azureMailFetcher.Enabled = false;
                     break;
 
-                case Contract.Configuration.AutoProfiler.MailParserSettings.MailFetchMode.AZURE:
+                case Contract.Configuration.AutoProfiler.MailParserSettings.MailFetchMode.MicrosoftAzure:
                     grpFetchMail.Visible = grpFetchMail.Enabled = false;
                     grpImapSpecialSettings.Visible = grpImapSpecialSettings.Enabled = false;
                     grpMailProcessSettings.Visible = grpMailProcessSettings.Enabled = _isInConnectionTestMode == true ? false : true;

@@ -170,24 +170,24 @@ namespace cyravik.AutoProfiler.Configurator
 
             switch ((AutoProfilerSettings.DocContentParsers)cboDocContentParser.SelectedItem)
             {
-                case AutoProfilerSettings.DocContentParsers.PdfParser:
-                    _selectedAPSettings.DocContentParser = AutoProfilerSettings.DocContentParsers.PdfParser;
+                case AutoProfilerSettings.DocContentParsers.PdfContentParser:
+                    _selectedAPSettings.DocContentParser = AutoProfilerSettings.DocContentParsers.PdfContentParser;
                     _selectedAPSettings.DocContentParserSettings = new PdfParserSettings();
                     chkStartNewDocWhenSameFieldValueAppears.Visible = true;
                     chkSplitAllPages.Visible = true;
                     lblNewDocIndicator.Visible = true;
                     txtNewDocIndicator.Visible = true;
                     break;
-                case AutoProfilerSettings.DocContentParsers.ExtendedPdfParser:
-                    _selectedAPSettings.DocContentParser = AutoProfilerSettings.DocContentParsers.ExtendedPdfParser;
+                case AutoProfilerSettings.DocContentParsers.ZUGFeRDContentParser:
+                    _selectedAPSettings.DocContentParser = AutoProfilerSettings.DocContentParsers.ZUGFeRDContentParser;
                     _selectedAPSettings.DocContentParserSettings = new PdfParserSettings();
                     chkStartNewDocWhenSameFieldValueAppears.Visible = true;
                     chkSplitAllPages.Visible = true;
                     lblNewDocIndicator.Visible = true;
                     txtNewDocIndicator.Visible = true;
                     break;
-                case AutoProfilerSettings.DocContentParsers.BarcodeParser:
-                    _selectedAPSettings.DocContentParser = AutoProfilerSettings.DocContentParsers.BarcodeParser;
+                case AutoProfilerSettings.DocContentParsers.BarcodeContentParser:
+                    _selectedAPSettings.DocContentParser = AutoProfilerSettings.DocContentParsers.BarcodeContentParser;
                     // The barcode defaults are automatic recognition, one expected barcode, a scan
                     // interval of 1, conversion to PDF, and no PDF page rendering.
                     _selectedAPSettings.DocContentParserSettings = new BarcodeParserSettings() { AutomaticRecognition = true, ExpectedBarcodes = 1, RenderPdfPages = false, ConvertToPdf = true, ScanInterval = 1 };
@@ -196,40 +196,40 @@ namespace cyravik.AutoProfiler.Configurator
                     lblNewDocIndicator.Visible = true;
                     txtNewDocIndicator.Visible = true;
                     break;
-                case AutoProfilerSettings.DocContentParsers.CsvParser:
-                    _selectedAPSettings.DocContentParser = AutoProfilerSettings.DocContentParsers.CsvParser;
+                case AutoProfilerSettings.DocContentParsers.CsvContentParser:
+                    _selectedAPSettings.DocContentParser = AutoProfilerSettings.DocContentParsers.CsvContentParser;
                     _selectedAPSettings.DocContentParserSettings = new CsvParserSettings() { DataStartsAtRow = 1, DelimiterChar = ",", FirstLineContainsHeaders = false, QuoteChar = "\"" };
                     chkStartNewDocWhenSameFieldValueAppears.Visible = false;
                     chkSplitAllPages.Visible = false;
                     lblNewDocIndicator.Visible = false;
                     txtNewDocIndicator.Visible = false;
                     break;
-                case AutoProfilerSettings.DocContentParsers.XRechnungParser:
-                    _selectedAPSettings.DocContentParser = AutoProfilerSettings.DocContentParsers.XRechnungParser;
+                case AutoProfilerSettings.DocContentParsers.XRechnungContentParser:
+                    _selectedAPSettings.DocContentParser = AutoProfilerSettings.DocContentParsers.XRechnungContentParser;
                     _selectedAPSettings.DocContentParserSettings = new XRechnungParserSettings();
                     chkStartNewDocWhenSameFieldValueAppears.Visible = false;
                     chkSplitAllPages.Visible = false;
                     lblNewDocIndicator.Visible = false;
                     txtNewDocIndicator.Visible = false;
                     break;
-                case AutoProfilerSettings.DocContentParsers.MailParser:
-                    _selectedAPSettings.DocContentParser = AutoProfilerSettings.DocContentParsers.MailParser;
-                    _selectedAPSettings.DocContentParserSettings = new MailParserSettings() { AttachmentsOnly = false, DeleteMail = true, FetchMode = MailParserSettings.MailFetchMode.Unread, IgnoreInvalidCertificate = false, MailFileExtension = "EML", SecureMode = MailParserSettings.dvMailSecurity.ExplicitSSL, UnifyAttachmentNames = false };
+                case AutoProfilerSettings.DocContentParsers.MailContentParser:
+                    _selectedAPSettings.DocContentParser = AutoProfilerSettings.DocContentParsers.MailContentParser;
+                    _selectedAPSettings.DocContentParserSettings = new MailParserSettings() { AttachmentsOnly = false, DeleteMail = true, FetchMode = MailParserSettings.MailFetchMode.None, IgnoreInvalidCertificate = false, MailFileExtension = "EML", SecureMode = MailParserSettings.dvMailSecurity.Auto, UnifyAttachmentNames = false };
                     chkStartNewDocWhenSameFieldValueAppears.Visible = false;
                     chkSplitAllPages.Visible = false;
                     lblNewDocIndicator.Visible = false;
                     txtNewDocIndicator.Visible = false;
                     break;
-                case AutoProfilerSettings.DocContentParsers.WordParser:
-                    _selectedAPSettings.DocContentParser = AutoProfilerSettings.DocContentParsers.WordParser;
+                case AutoProfilerSettings.DocContentParsers.WordContentParser:
+                    _selectedAPSettings.DocContentParser = AutoProfilerSettings.DocContentParsers.WordContentParser;
                     _selectedAPSettings.DocContentParserSettings = new WordParserSettings(){ExtractFulltext = true, ExtractMetadata = true};
                     chkStartNewDocWhenSameFieldValueAppears.Visible = false;
                     chkSplitAllPages.Visible = false;
                     lblNewDocIndicator.Visible = false;
                     txtNewDocIndicator.Visible = false;
                     break;
-                case AutoProfilerSettings.DocContentParsers.XmlParser:
-                    _selectedAPSettings.DocContentParser = AutoProfilerSettings.DocContentParsers.XmlParser;
+                case AutoProfilerSettings.DocContentParsers.XmlContentParser:
+                    _selectedAPSettings.DocContentParser = AutoProfilerSettings.DocContentParsers.XmlContentParser;
                     _selectedAPSettings.DocContentParserSettings = new XmlParserSettings();
                     chkStartNewDocWhenSameFieldValueAppears.Visible = false;
                     chkSplitAllPages.Visible = false;
@@ -257,7 +257,7 @@ namespace cyravik.AutoProfiler.Configurator
         /// <summary>
         /// This rebuilds the detail panel from _selectedAPSettings and records the control in
         /// _currentDocContentParserControl, which SaveCurrentSettingsTo reads on OK.
-        /// ExtendedPdfParser reuses ctlPdfParser. The mail control receives its settings through
+        /// ZUGFeRDContentParser reuses ctlPdfParser. The mail control receives its settings through
         /// LoadMailParserConfiguration rather than its constructor.
         /// </summary>
         private void ShowDocContentParserDetails()
@@ -267,7 +267,7 @@ namespace cyravik.AutoProfiler.Configurator
             // branch brings it forward again.
             lblDocContentParserNoSettings.SendToBack();
             
-            if (_selectedAPSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.BarcodeParser)
+            if (_selectedAPSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.BarcodeContentParser)
             {
                 var barcodeSettingControl = new ctlBarcodeParser(this, _selectedAPSettings.DocContentParserSettings as BarcodeParserSettings);
                 pnlDocContentParserDetailSettings.Controls.Add(barcodeSettingControl);
@@ -275,7 +275,7 @@ namespace cyravik.AutoProfiler.Configurator
                 barcodeSettingControl.BringToFront();
                 _currentDocContentParserControl = barcodeSettingControl;
             }
-            else if (_selectedAPSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.MailParser)
+            else if (_selectedAPSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.MailContentParser)
             {
                 var mailSettingControl = new ctlMailParser(this);
                 mailSettingControl.LoadMailParserConfiguration(_selectedAPSettings.DocContentParserSettings as MailParserSettings);
@@ -284,7 +284,7 @@ namespace cyravik.AutoProfiler.Configurator
                 mailSettingControl.BringToFront();
                 _currentDocContentParserControl = mailSettingControl;
             }
-            else if (_selectedAPSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.PdfParser)
+            else if (_selectedAPSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.PdfContentParser)
             {
                 var pdfSettingControl = new ctlPdfParser(this, _selectedAPSettings.DocContentParserSettings as PdfParserSettings);
                 pnlDocContentParserDetailSettings.Controls.Add(pdfSettingControl);
@@ -292,7 +292,7 @@ namespace cyravik.AutoProfiler.Configurator
                 pdfSettingControl.BringToFront();
                 _currentDocContentParserControl = pdfSettingControl;
             }
-            else if (_selectedAPSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.ExtendedPdfParser)
+            else if (_selectedAPSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.ZUGFeRDContentParser)
             {
                 var extendedPdfSettingControl = new ctlPdfParser(this, _selectedAPSettings.DocContentParserSettings as PdfParserSettings);
                 pnlDocContentParserDetailSettings.Controls.Add(extendedPdfSettingControl);
@@ -300,7 +300,7 @@ namespace cyravik.AutoProfiler.Configurator
                 extendedPdfSettingControl.BringToFront();
                 _currentDocContentParserControl = extendedPdfSettingControl;
             }
-            else if (_selectedAPSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.WordParser)
+            else if (_selectedAPSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.WordContentParser)
             {
                 var wordSettingControl = new ctlWordParser(this, _selectedAPSettings.DocContentParserSettings as WordParserSettings);
                 pnlDocContentParserDetailSettings.Controls.Add(wordSettingControl);
@@ -308,7 +308,7 @@ namespace cyravik.AutoProfiler.Configurator
                 wordSettingControl.BringToFront();
                 _currentDocContentParserControl = wordSettingControl;
             }
-            else if (_selectedAPSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.XmlParser)
+            else if (_selectedAPSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.XmlContentParser)
             {
                 var xmlSettingControl = new ctlXmlParser(this, _selectedAPSettings.DocContentParserSettings as XmlParserSettings);
                 pnlDocContentParserDetailSettings.Controls.Add(xmlSettingControl);
@@ -316,7 +316,7 @@ namespace cyravik.AutoProfiler.Configurator
                 xmlSettingControl.BringToFront();
                 _currentDocContentParserControl = xmlSettingControl;
             }
-            else if (_selectedAPSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.XRechnungParser)
+            else if (_selectedAPSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.XRechnungContentParser)
             {
                 var xmlSettingControl = new ctlXRechnungParser(this, _selectedAPSettings.DocContentParserSettings as XRechnungParserSettings);
                 pnlDocContentParserDetailSettings.Controls.Add(xmlSettingControl);
@@ -324,7 +324,7 @@ namespace cyravik.AutoProfiler.Configurator
                 xmlSettingControl.BringToFront();
                 _currentDocContentParserControl = xmlSettingControl;
             }
-            else if (_selectedAPSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.CsvParser)
+            else if (_selectedAPSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.CsvContentParser)
             {
                 var csvSettingControl = new ctlCsvParser(this, _selectedAPSettings.DocContentParserSettings as CsvParserSettings);
                 pnlDocContentParserDetailSettings.Controls.Add(csvSettingControl);
@@ -1230,42 +1230,42 @@ namespace cyravik.AutoProfiler.Configurator
 
             // Settings are read from the detail control only when its type matches the selected
             // parser. Otherwise DocContentParserSettings keeps its current value. PdfParser and
-            // ExtendedPdfParser share ctlPdfParser.
+            // ZUGFeRDContentParser share ctlPdfParser.
             apSettings.DocContentParser = (AutoProfilerSettings.DocContentParsers)cboDocContentParser.SelectedItem;
                         
             if (apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.None)
             {
                 _selectedAPSettings.DocContentParserSettings = null;
             }
-            else if (apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.BarcodeParser && _currentDocContentParserControl is ctlBarcodeParser)
+            else if (apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.BarcodeContentParser && _currentDocContentParserControl is ctlBarcodeParser)
             {
                 apSettings.DocContentParserSettings = (_currentDocContentParserControl as ctlBarcodeParser).GetSettings();
             }
-            else if (apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.MailParser && _currentDocContentParserControl is ctlMailParser)
+            else if (apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.MailContentParser && _currentDocContentParserControl is ctlMailParser)
             {
                 apSettings.DocContentParserSettings = (_currentDocContentParserControl as ctlMailParser).GetSettings();
             }
-            else if (apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.PdfParser && _currentDocContentParserControl is ctlPdfParser)
+            else if (apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.PdfContentParser && _currentDocContentParserControl is ctlPdfParser)
             {
                 apSettings.DocContentParserSettings = (_currentDocContentParserControl as ctlPdfParser).GetSettings();
             }
-            else if (apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.ExtendedPdfParser && _currentDocContentParserControl is ctlPdfParser)
+            else if (apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.ZUGFeRDContentParser && _currentDocContentParserControl is ctlPdfParser)
             {
                 apSettings.DocContentParserSettings = (_currentDocContentParserControl as ctlPdfParser).GetSettings();
             }
-            else if (apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.WordParser && _currentDocContentParserControl is ctlWordParser)
+            else if (apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.WordContentParser && _currentDocContentParserControl is ctlWordParser)
             {
                 apSettings.DocContentParserSettings = (_currentDocContentParserControl as ctlWordParser).GetSettings();
             }
-            else if (apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.XmlParser && _currentDocContentParserControl is ctlXmlParser)
+            else if (apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.XmlContentParser && _currentDocContentParserControl is ctlXmlParser)
             {
                 apSettings.DocContentParserSettings = (_currentDocContentParserControl as ctlXmlParser).GetSettings();
             }
-            else if (apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.XRechnungParser && _currentDocContentParserControl is ctlXRechnungParser)
+            else if (apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.XRechnungContentParser && _currentDocContentParserControl is ctlXRechnungParser)
             {
                 apSettings.DocContentParserSettings = (_currentDocContentParserControl as ctlXRechnungParser).GetSettings();
             }
-            else if (apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.CsvParser && _currentDocContentParserControl is ctlCsvParser)
+            else if (apSettings.DocContentParser == AutoProfilerSettings.DocContentParsers.CsvContentParser && _currentDocContentParserControl is ctlCsvParser)
             {
                 apSettings.DocContentParserSettings = (_currentDocContentParserControl as ctlCsvParser).GetSettings();
             }
@@ -1278,8 +1278,8 @@ namespace cyravik.AutoProfiler.Configurator
         }
 
         /// <summary>
-        /// Every pattern and parser control is disabled first. Only ParseOnly and ParseAndUpload
-        /// turn them back on, so OnlyUpload and any other mode leave them off. This handler has no
+        /// Every pattern and parser control is disabled first. Only ParseContent and ParseAll
+        /// turn them back on, so ParseFilename, ParseNothing and any other mode leave them off. This handler has no
         /// _isLoading guard and also runs when Load sets the mode text. The dirty call at its end
         /// then returns early.
         /// </summary>
@@ -1297,8 +1297,8 @@ namespace cyravik.AutoProfiler.Configurator
         
             switch(op)
             {
-                case AutoProfilerSettings.ProfilerOperationMode.ParseOnly:
-                case AutoProfilerSettings.ProfilerOperationMode.ParseAndUpload:
+                case AutoProfilerSettings.ProfilerOperationMode.ParseContent:
+                case AutoProfilerSettings.ProfilerOperationMode.ParseAll:
                     txtAutoProfilerFieldPattern.Enabled = true;
                     tsBtnAutoProfilerFieldPatternInserter.Enabled = true;
                     txtNewDocIndicator.Enabled = true;
@@ -1306,7 +1306,7 @@ namespace cyravik.AutoProfiler.Configurator
                     chkSplitAllPages.Enabled = true;
                     chkStartNewDocWhenSameFieldValueAppears.Enabled = true;                    
                     break;
-                case AutoProfilerSettings.ProfilerOperationMode.OnlyUpload:
+                case AutoProfilerSettings.ProfilerOperationMode.ParseNothing:
                     break;
             }
 

@@ -28,7 +28,7 @@ namespace cyravik.AutoProfiler.Configurator
 			{
 				foreach (var page in testResults)
 				{
-					var pageTreeNode = new TreeNode(string.Format("{0} {1}", Configurator.Resources.TextResources.Page, page.Key + 1));
+					var pageTreeNode = new TreeNode(string.Format("{0} {1}", Properties.Resources.Page, page.Key + 1));
 					foreach (var parser in page.Value)
 					{
 						var parserNode = new TreeNode(parser.Key);

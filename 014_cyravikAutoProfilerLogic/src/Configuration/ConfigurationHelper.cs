@@ -15,6 +15,13 @@ namespace cyravik.AutoProfiler.Logic.Configuration
 {
     public class ConfigurationHelper
     {
+        static ConfigurationHelper()
+        {
+            // The parser settings travel as "__type"-hinted objects; ServiceStack.Text creates only
+            // runtime types it is allowed to, here the parser settings classes.
+            JsConfig.AllowRuntimeType = t => typeof(IDocContentParserSettings).IsAssignableFrom(t);
+        }
+
         public AutoProfilerConfiguration ReadAutoProfilerConfigurationFromFile(string configFile)
         {
             string encrypt = File.ReadAllText(configFile, Encoding.UTF8);
@@ -30,30 +37,30 @@ namespace cyravik.AutoProfiler.Logic.Configuration
                 {
                     if (apConfig[i]["DocContentParserSettings"] != null)
                     {
-                        if (apConfig[i].DocContentParser == AutoProfilerSettings.DocContentParsers.XML)
+                        if (apConfig[i].DocContentParser == AutoProfilerSettings.DocContentParsers.XmlContentParser)
                         {
                             // ServiceStack.Text reads "__type" as a type hint, so
                             // DocContentParserSettings becomes the concrete settings class. A
                             // parser kind not listed here gets no hint.
                             apConfig[i]["DocContentParserSettings"]["__type"] = "cyravik.Contract.Configuration.AutoProfiler.XmlParserSettings, cyravik.Contract";
                         }
-                        else if (apConfig[i].DocContentParser == AutoProfilerSettings.DocContentParsers.BarCode)
+                        else if (apConfig[i].DocContentParser == AutoProfilerSettings.DocContentParsers.BarcodeContentParser)
                         {
                             apConfig[i]["DocContentParserSettings"]["__type"] = "cyravik.Contract.Configuration.AutoProfiler.BarcodeParserSettings, cyravik.Contract";
                         }
-                        else if (apConfig[i].DocContentParser == AutoProfilerSettings.DocContentParsers.Csv)
+                        else if (apConfig[i].DocContentParser == AutoProfilerSettings.DocContentParsers.CsvContentParser)
                         {
                             apConfig[i]["DocContentParserSettings"]["__type"] = "cyravik.Contract.Configuration.AutoProfiler.CsvParserSettings, cyravik.Contract";
                         }
-                        else if (apConfig[i].DocContentParser == AutoProfilerSettings.DocContentParsers.Pdf)
+                        else if (apConfig[i].DocContentParser == AutoProfilerSettings.DocContentParsers.PdfContentParser)
                         {
                             apConfig[i]["DocContentParserSettings"]["__type"] = "cyravik.Contract.Configuration.AutoProfiler.PdfParserSettings, cyravik.Contract";
                         }
-                        else if (apConfig[i].DocContentParser == AutoProfilerSettings.DocContentParsers.Word)
+                        else if (apConfig[i].DocContentParser == AutoProfilerSettings.DocContentParsers.WordContentParser)
                         {
                             apConfig[i]["DocContentParserSettings"]["__type"] = "cyravik.Contract.Configuration.AutoProfiler.WordParserSettings, cyravik.Contract";
                         }
-                        else if (apConfig[i].DocContentParser == AutoProfilerSettings.DocContentParsers.Mail)
+                        else if (apConfig[i].DocContentParser == AutoProfilerSettings.DocContentParsers.MailContentParser)
                         {
                             apConfig[i]["DocContentParserSettings"]["__type"] = "cyravik.Contract.Configuration.AutoProfiler.MailParserSettings, cyravik.Contract";
                         }

@@ -121,10 +121,10 @@ namespace cyravik.AutoProfiler.Logic.Configuration
         {
           switch (xAttr.Value.ToUpper())
           {
-            case "PARSECONTENT": apSettings.ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.PushDocument; break; // >
-            case "PARSEFILENAME": apSettings.ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.PushAndImportDocument; break;
-            case "PARSEALL": apSettings.ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ImportDocument; break; // <
-            default: apSettings.ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.CutFiles; break;
+            case "PARSECONTENT": apSettings.ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseContent; break; // >
+            case "PARSEFILENAME": apSettings.ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseFilename; break;
+            case "PARSEALL": apSettings.ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseAll; break; // <
+            default: apSettings.ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseNothing; break;
           }
         }
       }
@@ -168,8 +168,8 @@ namespace cyravik.AutoProfiler.Logic.Configuration
       }
       else // Empfehlung: > immer PDF-Parser, <> Rückgabe Leer als Default
       {
-        if (apSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.PushAndImportDocument
-          || apSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.CutFiles)
+        if (apSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.ParseFilename
+          || apSettings.ProfilerMode == AutoProfilerSettings.ProfilerOperationMode.ParseNothing)
         {
           apSettings.DocContentParser = AutoProfilerSettings.DocContentParsers.None;
         }
@@ -366,10 +366,10 @@ namespace cyravik.AutoProfiler.Logic.Configuration
     {
       cyravik.Contract.Configuration.AutoProfiler.SingleBarcodeParserSettings sbcSettings = new SingleBarcodeParserSettings()
       {
-        BarcodeScanDirection = cyravik.Contract.Configuration.AutoProfiler.SingleBarcodeParserSettings.ScanDirection.BL |
-          cyravik.Contract.Configuration.AutoProfiler.SingleBarcodeParserSettings.ScanDirection.BR |
-          cyravik.Contract.Configuration.AutoProfiler.SingleBarcodeParserSettings.ScanDirection.TL |
-          cyravik.Contract.Configuration.AutoProfiler.SingleBarcodeParserSettings.ScanDirection.TR,
+        BarcodeScanDirection = cyravik.Contract.Configuration.AutoProfiler.SingleBarcodeParserSettings.ScanDirection.LeftToRight |
+          cyravik.Contract.Configuration.AutoProfiler.SingleBarcodeParserSettings.ScanDirection.RightToLeft |
+          cyravik.Contract.Configuration.AutoProfiler.SingleBarcodeParserSettings.ScanDirection.TopToBottom |
+          cyravik.Contract.Configuration.AutoProfiler.SingleBarcodeParserSettings.ScanDirection.BottomToTop,
         Enabled = true,
         Name = section.Name
       };
@@ -381,7 +381,7 @@ namespace cyravik.AutoProfiler.Logic.Configuration
             if (section.Attributes[attrIndex].Value.Length == 0) break;
             else if (section.Attributes[attrIndex].Value.ToUpper() == "ALL") 
             {
-              sbcSettings.RecognitionBarcodeType = Contract.Configuration.AutoProfiler.SingleBarcodeParserSettings.BarcodeType.SupportedBarcodes;
+              sbcSettings.RecognitionBarcodeType = (Contract.Configuration.AutoProfiler.SingleBarcodeParserSettings.BarcodeType)System.Linq.Enumerable.Aggregate(System.Linq.Enumerable.Cast<uint>(Enum.GetValues(typeof(Contract.Configuration.AutoProfiler.SingleBarcodeParserSettings.BarcodeType))), (a, b) => a | b);
             }
             else // specific barcodes as comma separated list
             {
@@ -422,7 +422,7 @@ namespace cyravik.AutoProfiler.Logic.Configuration
     {
       cyravik.Contract.Configuration.AutoProfiler.MailParserSettings mailSettings = new MailParserSettings()
       {
-        FetchMode = MailParserSettings.MailFetchMode.Filesystem
+        FetchMode = MailParserSettings.MailFetchMode.None
       };
       XmlNode xNode = apNode.SelectSingleNode("docContentParserOptions/mailFetchMode");
       if (xNode != null && xNode.Attributes.Count == 1)
@@ -437,11 +437,11 @@ namespace cyravik.AutoProfiler.Logic.Configuration
       }
 
       xNode = null;
-      if (mailSettings.FetchMode == cyravik.Contract.Configuration.AutoProfiler.MailParserSettings.MailFetchMode.Imap)
+      if (mailSettings.FetchMode == cyravik.Contract.Configuration.AutoProfiler.MailParserSettings.MailFetchMode.IMAP)
       {
         xNode = apNode.SelectSingleNode("docContentParserOptions/imapSettings");
       }
-      else if (mailSettings.FetchMode == cyravik.Contract.Configuration.AutoProfiler.MailParserSettings.MailFetchMode.Pop3)
+      else if (mailSettings.FetchMode == cyravik.Contract.Configuration.AutoProfiler.MailParserSettings.MailFetchMode.POP3)
       {
         xNode = apNode.SelectSingleNode("docContentParserOptions/pop3Settings");
       }
@@ -496,12 +496,12 @@ namespace cyravik.AutoProfiler.Logic.Configuration
         bool secure = Convert.ToBoolean(section.Attributes["secure"].Value);
         if (secure)
         {
-          pSettings.SecureMode = cyravik.Contract.Configuration.AutoProfiler.MailParserSettings.dvMailSecurity.SSL;
+          pSettings.SecureMode = cyravik.Contract.Configuration.AutoProfiler.MailParserSettings.dvMailSecurity.Auto;
         }
       }
       catch (Exception)
       {
-        pSettings.SecureMode = cyravik.Contract.Configuration.AutoProfiler.MailParserSettings.dvMailSecurity.TLS;
+        pSettings.SecureMode = cyravik.Contract.Configuration.AutoProfiler.MailParserSettings.dvMailSecurity.Tls12;
       }
       try
       {

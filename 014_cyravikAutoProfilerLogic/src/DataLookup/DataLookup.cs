@@ -1,5 +1,4 @@
 using cyravik.AutoProfiler.Logic.Helper;
-using cyravik.AutoProfiler.Logic.OptionsProvider;
 using System;
 using System.Collections.Generic;
 using System.Data;

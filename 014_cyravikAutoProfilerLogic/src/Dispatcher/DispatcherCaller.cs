@@ -33,7 +33,7 @@ namespace cyravik.AutoProfiler.Logic.Dispatcher
         {
             // first integrate the DataLookups
             DataLookup.DataLookupCaller datalookupcaller = new DataLookup.DataLookupCaller(_apSettings);
-            Dictionary<string, string> datalookupFields = datalookupcaller.RunDataLookups(sourceFilename, destinationFilename, dictFields, null, Contract.Configuration.AutoProfiler.DataLookupSettings.AutoProfilerDataLookupType.PRE_DISPATCHER_FINISHED, true);
+            Dictionary<string, string> datalookupFields = datalookupcaller.RunDataLookups(sourceFilename, destinationFilename, dictFields, null, Contract.Configuration.AutoProfiler.DataLookupSettings.AutoProfilerDataLookupType.PerDocument, true);
 
             if (datalookupFields != null && datalookupFields.Count > 0)
             {
@@ -45,9 +45,9 @@ namespace cyravik.AutoProfiler.Logic.Dispatcher
 
             string txt = null;
 
-            Scripting.ScriptCaller.CallScriptsForAutoProfiler(_apSettings, sourceFilename, destinationFilename, dictFields, txt, Contract.Configuration.AutoProfiler.ScriptSettings.AutoProfilerScriptType.POST_DATALOOKUP_PRE_DISPATCHER);
+            Scripting.ScriptCaller.CallScriptsForAutoProfiler(_apSettings, sourceFilename, destinationFilename, dictFields, txt, Contract.Configuration.AutoProfiler.ScriptSettings.AutoProfilerScriptType.PerDocument);
 
-            if (_apSettings.DocContentParser == cyravik.Contract.Configuration.AutoProfiler.AutoProfilerSettings.DocContentParsers.JSON)
+            if (_apSettings.DocContentParser == cyravik.Contract.Configuration.AutoProfiler.AutoProfilerSettings.DocContentParsers.JsonContentParser)
             {
                 // ok, for JSON we skip/ignore the templates in the file (they don't fit most cases).
                 // instead: read the file content and feed it as is to the dispatcher.

@@ -1,4 +1,3 @@
-using cyravik.AutoProfiler.Logic.ExceptionHandling;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -61,7 +61,7 @@ namespace cyravik.AutoProfiler.Logic.Scripting
                         //Get the evaluator and evaluate the expression
                         var evalContextFields = dictFields.ToDictionary(pair => pair.Key, pair => (object)pair.Value);
                         evalContextFields["FILENAME"] = sourceFilename; //mapping data file path to FILENAME metadata
-                        evalResult = ConditionHelper.ConditionEvaluator.Eval<Boolean>(null, script.Condition, evalContextFields);
+                        evalResult = Helper.ConditionHelper.ConditionEvaluator.Eval<Boolean>(null, script.Condition, evalContextFields);
                         log.DebugFormat("Script '{0}': Checking condition \"{1}\". Result: {2}", script.Name, script.Condition, evalResult);
                     }
 

@@ -37,12 +37,12 @@ namespace cyravik.AutoProfiler.Logic.Settings
                     bs.AutoProfilerInterval = 1;
                 }
                 bs.SelectedExpressionEvaluator = productConfig.SelectedExpressionEvaluator;
-                if (bs.SelectedExpressionEvaluator == dvConditionEvaluator.NONE)
+                if (bs.SelectedExpressionEvaluator == dvConditionEvaluator.NoEvaluation)
                 { //for backward compatibility: converting depracated setting (Spring) to corresponding dvConditionEvaluator type
                     if (productConfig.UseDeprecatedSpringExpressionEngine)
-                        bs.SelectedExpressionEvaluator = dvConditionEvaluator.CONDITIONAL;
+                        bs.SelectedExpressionEvaluator = dvConditionEvaluator.SpringNet;
                     else
-                        bs.SelectedExpressionEvaluator = dvConditionEvaluator.SCRIPTING;
+                        bs.SelectedExpressionEvaluator = dvConditionEvaluator.DynamicExpressoEvaluator;
                 }
                 // An unset RunningInAzure means false.
                 bs.RunningInAzure = (productConfig.RunningInAzure != null) ? productConfig.RunningInAzure.Value : false;

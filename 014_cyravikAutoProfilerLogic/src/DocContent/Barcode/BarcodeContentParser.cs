@@ -5,7 +5,6 @@ using cyravik.AutoProfiler.Logic.Licensing;
 using cyravik.Branding;
 using cyravik.Contract.Configuration.AutoProfiler;
 using log4net;
-using Spring.Objects.Factory.Config;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -439,9 +438,9 @@ namespace cyravik.AutoProfiler.Logic.DocContent.Barcode
 					if (!_isStandaloneBarcodeChecker)
 					{
 						if (((singleSetting.RecognitionBarcodeType.HasFlag(SingleBarcodeParserSettings.BarcodeType.TwoDimensional)
-							|| singleSetting.RecognitionBarcodeType.HasFlag(SingleBarcodeParserSettings.BarcodeType.QRCode)
+							|| singleSetting.RecognitionBarcodeType.HasFlag(SingleBarcodeParserSettings.BarcodeType.QR)
 							|| singleSetting.RecognitionBarcodeType.HasFlag(SingleBarcodeParserSettings.BarcodeType.DataMatrix)
-							|| singleSetting.RecognitionBarcodeType.HasFlag(SingleBarcodeParserSettings.BarcodeType.AztecCode))
+							|| singleSetting.RecognitionBarcodeType.HasFlag(SingleBarcodeParserSettings.BarcodeType.Aztec))
 							|| singleSetting.RecognitionBarcodeType.HasFlag(SingleBarcodeParserSettings.BarcodeType.Code128))
 							&& LicenseChecker.Active2dBarcodeLicense == null)
 						{

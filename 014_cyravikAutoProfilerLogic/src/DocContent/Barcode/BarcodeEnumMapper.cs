@@ -35,7 +35,7 @@ public static class BarcodeEnumMapper
         if (inputType.HasFlag(SingleBarcodeParserSettings.BarcodeType.UPCA))
             result |= BarcodeType.UPCA;
 
-        if (inputType.HasFlag(SingleBarcodeParserSettings.BarcodeType.Interleaved2Of5))
+        if (inputType.HasFlag(SingleBarcodeParserSettings.BarcodeType.Interleaved2of5))
             result |= BarcodeType.Interleaved2Of5;
 
         if (inputType.HasFlag(SingleBarcodeParserSettings.BarcodeType.EAN13))
@@ -43,10 +43,10 @@ public static class BarcodeEnumMapper
 
         // If Unknown is the zero value, HasFlag on it is always true and OR-ing it changes
         // nothing.
-        if (inputType.HasFlag(SingleBarcodeParserSettings.BarcodeType.Unknown))
+        if (inputType.HasFlag(SingleBarcodeParserSettings.BarcodeType.None))
             result |= BarcodeType.Unknown;
 
-        if (inputType.HasFlag(SingleBarcodeParserSettings.BarcodeType.Industrial2Of5))
+        if (inputType.HasFlag(SingleBarcodeParserSettings.BarcodeType.Standard2of5))
             result |= BarcodeType.Industrial2Of5;
 
         if (inputType.HasFlag(SingleBarcodeParserSettings.BarcodeType.UPCE))
@@ -76,7 +76,7 @@ public static class BarcodeEnumMapper
     /// </summary>
     public static SingleBarcodeParserSettings.BarcodeType ToSettingsType(this BarcodeType inputType)
     {
-        var result = SingleBarcodeParserSettings.BarcodeType.Unknown;
+        var result = SingleBarcodeParserSettings.BarcodeType.None;
 
         if (inputType.HasFlag(BarcodeType.Codabar))
             result |= SingleBarcodeParserSettings.BarcodeType.Codabar;
@@ -97,16 +97,16 @@ public static class BarcodeEnumMapper
             result |= SingleBarcodeParserSettings.BarcodeType.UPCA;
 
         if (inputType.HasFlag(BarcodeType.Interleaved2Of5))
-            result |= SingleBarcodeParserSettings.BarcodeType.Interleaved2Of5;
+            result |= SingleBarcodeParserSettings.BarcodeType.Interleaved2of5;
 
         if (inputType.HasFlag(BarcodeType.EAN13))
             result |= SingleBarcodeParserSettings.BarcodeType.EAN13;
 
         if (inputType.HasFlag(BarcodeType.Unknown))
-            result |= SingleBarcodeParserSettings.BarcodeType.Unknown;
+            result |= SingleBarcodeParserSettings.BarcodeType.None;
 
         if (inputType.HasFlag(BarcodeType.Industrial2Of5))
-            result |= SingleBarcodeParserSettings.BarcodeType.Industrial2Of5;
+            result |= SingleBarcodeParserSettings.BarcodeType.Standard2of5;
 
         if (inputType.HasFlag(BarcodeType.UPCE))
             result |= SingleBarcodeParserSettings.BarcodeType.UPCE;
@@ -122,17 +122,17 @@ public static class BarcodeEnumMapper
     {
         var result = ScanDirection.None;
 
-        if (inputDirection.HasFlag(SingleBarcodeParserSettings.ScanDirection.VerticalTopBottom))
+        if (inputDirection.HasFlag(SingleBarcodeParserSettings.ScanDirection.TopToBottom))
             result |= ScanDirection.VerticalTopBottom;
-        if (inputDirection.HasFlag(SingleBarcodeParserSettings.ScanDirection.VerticalBottomTop))
+        if (inputDirection.HasFlag(SingleBarcodeParserSettings.ScanDirection.BottomToTop))
             result |= ScanDirection.VerticalBottomTop;
 
-        if (inputDirection.HasFlag(SingleBarcodeParserSettings.ScanDirection.HorizontalLeftRight))
+        if (inputDirection.HasFlag(SingleBarcodeParserSettings.ScanDirection.LeftToRight))
             result |= ScanDirection.HorizontalLeftRight;
-        if (inputDirection.HasFlag(SingleBarcodeParserSettings.ScanDirection.HorizontalRightLeft))
+        if (inputDirection.HasFlag(SingleBarcodeParserSettings.ScanDirection.RightToLeft))
             result |= ScanDirection.HorizontalRightLeft;
 
-        if (inputDirection.HasFlag(SingleBarcodeParserSettings.ScanDirection.BackSlash))
+        if (inputDirection.HasFlag(SingleBarcodeParserSettings.ScanDirection.Angle45and135))
             result |= ScanDirection.BackSlash;
 
         // If None is the zero value, this check is always true and adds no bits.

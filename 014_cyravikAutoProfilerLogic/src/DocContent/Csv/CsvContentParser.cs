@@ -4,8 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 
-using Mivoza.Pdf;
-using Mivoza.Pdf.Content;
 using log4net;
 
 using cyravik.Contract.Configuration.AutoProfiler;
@@ -78,7 +76,7 @@ namespace cyravik.AutoProfiler.Logic.DocContent.Csv
                 case CsvFileEncoding.UTF8:
                     fileEncoding = System.Text.Encoding.UTF8;
                     break;
-                case CsvFileEncoding.Windows1252:
+                case CsvFileEncoding.Win1252:
                     fileEncoding = System.Text.Encoding.GetEncoding(1252);
                     break;
             }

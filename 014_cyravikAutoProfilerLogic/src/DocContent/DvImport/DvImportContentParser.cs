@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 
-using Mivoza.Pdf;
-using Mivoza.Pdf.Content;
 using log4net;
 using cyravik.AutoProfiler.Logic.Helper;
 

@@ -29,10 +29,10 @@ namespace cyravik.AutoProfiler.Logic.DocContent.Mail
         {
             _mailParserSettings = mailParserSettings;
 
-            if(_mailParserSettings.SecureMode == MailParserSettings.dvMailSecurity.Unknown)
+            if(_mailParserSettings.SecureMode == MailParserSettings.dvMailSecurity.NotSelected)
             {
                 if (_mailParserSettings.Secure || _mailParserSettings.SendStartTls)
-                    _mailParserSettings.SecureMode = MailParserSettings.dvMailSecurity.AutoNegotiate;
+                    _mailParserSettings.SecureMode = MailParserSettings.dvMailSecurity.Auto;
                 else
                     _mailParserSettings.SecureMode = MailParserSettings.dvMailSecurity.None;
             }
@@ -105,12 +105,12 @@ namespace cyravik.AutoProfiler.Logic.DocContent.Mail
 
             MailKit.Security.SecureSocketOptions sslOptions = MailKit.Security.SecureSocketOptions.None;
 
-            if (_mailParserSettings.SecureMode == MailParserSettings.dvMailSecurity.AutoNegotiate)
+            if (_mailParserSettings.SecureMode == MailParserSettings.dvMailSecurity.Auto)
             {
                 sslOptions = MailKit.Security.SecureSocketOptions.Auto;
                 _imapClient.SslProtocols = System.Security.Authentication.SslProtocols.Tls11 | System.Security.Authentication.SslProtocols.Tls12 | System.Security.Authentication.SslProtocols.Default;
             }
-            else if (_mailParserSettings.SecureMode == MailParserSettings.dvMailSecurity.StartTls)
+            else if (_mailParserSettings.SecureMode == MailParserSettings.dvMailSecurity.Tls12)
             {
                 sslOptions = MailKit.Security.SecureSocketOptions.StartTls;
                 _imapClient.SslProtocols = System.Security.Authentication.SslProtocols.Tls12;
@@ -121,9 +121,9 @@ namespace cyravik.AutoProfiler.Logic.DocContent.Mail
             {
                 switch (_mailParserSettings.SecureMode)
                 {
-                    case MailParserSettings.dvMailSecurity.AutoNegotiate:
+                    case MailParserSettings.dvMailSecurity.Auto:
                         return "Auto-negotiate best encryption (SSL / TLS)";
-                    case MailParserSettings.dvMailSecurity.StartTls:
+                    case MailParserSettings.dvMailSecurity.Tls12:
                         return "Enforce encryption using TLS 1.2";
                     default:
                         return "No encryption";

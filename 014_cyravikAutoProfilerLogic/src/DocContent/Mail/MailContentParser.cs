@@ -5,7 +5,6 @@ using System.IO;
 using MimeKit;
 using cyravik.Contract.Configuration.AutoProfiler;
 using System.Threading.Tasks;
-using cyravik.Contract.Error;
 using MailKit.Net.Imap;
 using MailKit.Search;
 using log4net;
@@ -222,7 +221,7 @@ namespace cyravik.AutoProfiler.Logic.DocContent.Mail {
                     fetcher.Disconnect();
                 }
             }
-            else if (_mailParserSettings.FetchMode == MailParserSettings.MailFetchMode.AzureMailService)
+            else if (_mailParserSettings.FetchMode == MailParserSettings.MailFetchMode.MicrosoftAzure)
             {
                 AzureMailFetcher azureFetcher = new AzureMailFetcher(_mailParserSettings, settings.SourceFolder, MailRetrievalMode.RetrieveMails);
 

@@ -135,11 +135,11 @@ namespace cyravik.AutoProfiler.Logic.DocContent.Pdf
                     {
                         // The exit code is cast straight to the enum. Codes with no enum member
                         // still reach the default branch and are logged as a number.
-                        IDispatcher.OcrRunnerResult result = (IDispatcher.OcrRunnerResult)p.ExitCode;
+                        global::IDispatcher.OcrRunnerResult result = (global::IDispatcher.OcrRunnerResult)p.ExitCode;
 
                         switch (result)
                         {
-                            case IDispatcher.OcrRunnerResult.Error:
+                            case global::IDispatcher.OcrRunnerResult.GeneralError:
                                 PdfContentParser.log.Error("OCR terminated with error.");
                                 break;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Mivoza.Pdf;
-using Mivoza.Pdf.Content;
 using log4net;
 using cyravik.AutoProfiler.Logic.Helper;
 

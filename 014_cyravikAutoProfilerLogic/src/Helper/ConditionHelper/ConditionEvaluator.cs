@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using DslExpressionEvaluator = cyravik.Services.Helper.ConditionHelper.DslExpressionEvaluator;
 
 namespace cyravik.AutoProfiler.Logic.Helper.ConditionHelper
 {
@@ -25,7 +26,7 @@ namespace cyravik.AutoProfiler.Logic.Helper.ConditionHelper
 				case dvConditionEvaluator.SpringNet:
 					var springNetConditionEvaluator = new SpringNetConditionEvaluator();
 					return springNetConditionEvaluator.Eval<T>(root, expression, dictValues);
-				case dvConditionEvaluator.ExpressionEvaluator:
+				case dvConditionEvaluator.DynamicExpressoEvaluator:
 					var dynamicConditionEvaluator = new DynamicExpressionConditionEvaluator();
 					return dynamicConditionEvaluator.Eval<T>(root, expression, dictValues);
 				case dvConditionEvaluator.InternalEvaluator:
