@@ -153,6 +153,17 @@ namespace ServiceStack
         }
     }
 
+    public static class EnumerableExtensions
+    {
+        /// <summary>Calls the action on every item (ServiceStack.Common's Each).</summary>
+        public static void Each<T>(this IEnumerable<T> values, Action<T> action)
+        {
+            if (values == null) return;
+            foreach (var value in values)
+                action(value);
+        }
+    }
+
     public static class ExecUtils
     {
         /// <summary>Calls the action on every instance; failures are logged and do not stop the others.</summary>

@@ -311,7 +311,7 @@ namespace cyravik.Services.BackgroundTasks
                                     myCompleteObject.Updateabspath = 2;
                                     session.Update(myCompleteObject);
                                     var dump = buCon.Browsing.GetObjectMetadataDump(myCompleteObject);
-                                    EventLogger.LogEvent(session, myCompleteObject, (int)DataConstants.REL_HIST_TYPES.EDIT, dump, "AUTOCALC", dummyUserSession, dvEvent.EditObjectDetails);
+                                    EventLogger.LogEvent(session, myCompleteObject, 0, dump, "AUTOCALC", dummyUserSession, dvEvent.EditObjectDetails);
                                     if (!string.IsNullOrEmpty(objecttype.Xmltemplate))
                                     {
                                         xmlTemplateInstruction = new XmlTemplateProcessor.XmlTemplateProcessingInstruction

@@ -1,8 +1,10 @@
 using AutoMapper;
+using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 using cyravik.Data.Dal;
 using System;
 using System.Linq.Expressions;
+using ServiceStack;
 
 namespace cyravik.Services.Common
 {
@@ -110,6 +112,56 @@ namespace cyravik.Services.Common
                 result.Objecttypedefinition = new Objecttypedefinition() { Objecttypedefinitionid = (int)source.Objecttypedefinition };
                 result.Value = source.Value;
                 return result;
+            }
+        }
+            /// <summary>The extended rule of a constraint is stored as JSON in Complexconstrtext.</summary>
+        internal class ResolveConstrExtendedrule : IValueResolver<Constr, dtoConstr, dvExtendedRuleElement>
+        {
+            public dvExtendedRuleElement Resolve(Constr source, dtoConstr destination, dvExtendedRuleElement destMember, ResolutionContext context)
+            {
+                return string.IsNullOrEmpty(source.Complexconstrtext) ? null : source.Complexconstrtext.FromJson<dvExtendedRuleElement>();
+            }
+        }
+
+        internal class ResolveConstrtextValue : IValueResolver<dtoConstr, Constr, string>
+        {
+            public string Resolve(dtoConstr source, Constr destination, string destMember, ResolutionContext context)
+            {
+                return source.Extendedconstr == null ? null : source.Extendedconstr.ToJson();
+            }
+        }
+
+        /// <summary>Field type and object type ids become id-only stub entities.</summary>
+        internal class ResolveObjecttypedefinitionFieldtype : IValueResolver<dtoObjecttypedefinition, Objecttypedefinition, Fieldtypes>
+        {
+            public Fieldtypes Resolve(dtoObjecttypedefinition source, Objecttypedefinition destination, Fieldtypes destMember, ResolutionContext context)
+            {
+                return new Fieldtypes() { Fieldtypeid = source.Fieldtype };
+            }
+        }
+
+        internal class ResolveObjecttypedefinitionObjecttypes : IValueResolver<dtoObjecttypedefinition, Objecttypedefinition, Objecttypes>
+        {
+            public Objecttypes Resolve(dtoObjecttypedefinition source, Objecttypedefinition destination, Objecttypes destMember, ResolutionContext context)
+            {
+                return new Objecttypes() { Objecttypeid = source.Objecttype };
+            }
+        }
+
+        /// <summary>Mail and signature settings travel as JSON strings on the registered system.</summary>
+        internal class ResolveMailConfiguration : IValueResolver<dtoRegisteredsystems, cyravik.Services.Documentation.Server.ServerDocumentationRegisteredsystem, dvMailConfiguration>
+        {
+            public dvMailConfiguration Resolve(dtoRegisteredsystems source, cyravik.Services.Documentation.Server.ServerDocumentationRegisteredsystem destination, dvMailConfiguration destMember, ResolutionContext context)
+            {
+                return string.IsNullOrEmpty(source.Mailconfiguration) ? null : source.Mailconfiguration.FromJson<dvMailConfiguration>();
+            }
+        }
+
+        internal class ResolveDigitalSignatureConfiguration : IValueResolver<dtoRegisteredsystems, cyravik.Services.Documentation.Server.ServerDocumentationRegisteredsystem, dvDigitalSignatureConfiguration>
+        {
+            public dvDigitalSignatureConfiguration Resolve(dtoRegisteredsystems source, cyravik.Services.Documentation.Server.ServerDocumentationRegisteredsystem destination, dvDigitalSignatureConfiguration destMember, ResolutionContext context)
+            {
+                return string.IsNullOrEmpty(source.Signatureconfig) ? null : source.Signatureconfig.FromJson<dvDigitalSignatureConfiguration>();
             }
         }
     }

@@ -349,7 +349,7 @@ public class Admin_CreateDocumentationService : dvBaseSessionSecuredService
                     Createdusername = _dvUserSession.Userloginname,
                     Datecreated = DateTime.Now,
                     Secobject = doc_ObjectToUpdate.Objectid,
-                    Secrule = (int)accessrule.Allow,
+                    Secrule = (int)SecurityRule.NA,
                     Sectype = 4,
                     Validfrom = DateTime.Now,
                     Validto = DateTime.Now.AddMinutes(5),

@@ -14,7 +14,6 @@ using Mivoza.Pdf.Graphics;
 using cyravik.Contract.Common;
 using cyravik.Services.Documentation.Server;
 using Mivoza.Pdf.FlowDocument;
-using Mivoza.Pdf.Fonts;
 using Mivoza.Pdf.Graphics.FormattedContent;
 using Mivoza.Pdf.Destinations;
 using Mivoza.Pdf.Actions;
@@ -262,26 +261,26 @@ namespace cyravik.Services.Documentation
             pftStringCell.Content = String.Format(ParseString(titleHead));
             pftStringCell.Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
             pftStringCell.Font.Italic = true;
-            pftStringCell.HorizontalAlign = PdfGraphicAlign.Left;
-            pftStringCell.VerticalAlign = PdfGraphicAlign.Middle;
+            pftStringCell.HorizontalAlign = PdfGraphicAlign.Near;
+            pftStringCell.VerticalAlign = PdfGraphicAlign.Center;
             pftStringCell.Color = new PdfBrush(PdfRgbColor.White);
             pftStringCell.InnerMargins.Left = 36;
             PdfFlowTableStringCell pftStringCellA = ftcf.Rows[0].Cells[1] as PdfFlowTableStringCell;
             pftStringCellA.Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
-            pftStringCellA.HorizontalAlign = PdfGraphicAlign.Right;
-            pftStringCellA.VerticalAlign = PdfGraphicAlign.Middle;
+            pftStringCellA.HorizontalAlign = PdfGraphicAlign.Far;
+            pftStringCellA.VerticalAlign = PdfGraphicAlign.Center;
             pftStringCellA.Color = new PdfBrush(PdfRgbColor.White);
             pftStringCellA.InnerMargins.Right = 36;
             PdfFlowTableStringCell pftStringCellB = ftcf.Rows[1].Cells[1] as PdfFlowTableStringCell;
             pftStringCellB.Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
-            pftStringCellB.HorizontalAlign = PdfGraphicAlign.Right;
-            pftStringCellB.VerticalAlign = PdfGraphicAlign.Middle;
+            pftStringCellB.HorizontalAlign = PdfGraphicAlign.Far;
+            pftStringCellB.VerticalAlign = PdfGraphicAlign.Center;
             pftStringCellB.Color = new PdfBrush(PdfRgbColor.White);
             pftStringCellB.InnerMargins.Right = 36;
             PdfFlowTableStringCell pftStringCellC = ftcf.Rows[2].Cells[1] as PdfFlowTableStringCell;
             pftStringCellC.Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
-            pftStringCellC.HorizontalAlign = PdfGraphicAlign.Right;
-            pftStringCellC.VerticalAlign = PdfGraphicAlign.Middle;
+            pftStringCellC.HorizontalAlign = PdfGraphicAlign.Far;
+            pftStringCellC.VerticalAlign = PdfGraphicAlign.Center;
             pftStringCellC.Color = new PdfBrush(PdfRgbColor.White);
             pftStringCellC.InnerMargins.Right = 36;
             fdf.Content.Add(ftcf);
@@ -298,15 +297,15 @@ namespace cyravik.Services.Documentation
             pftStringCell1.Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
             pftStringCell1.Font.Italic = true;
             pftStringCell1.Color = new PdfBrush(PdfRgbColor.White);
-            pftStringCell1.HorizontalAlign = PdfGraphicAlign.Left;
-            pftStringCell1.VerticalAlign = PdfGraphicAlign.Middle;
+            pftStringCell1.HorizontalAlign = PdfGraphicAlign.Near;
+            pftStringCell1.VerticalAlign = PdfGraphicAlign.Center;
             pftStringCell1.InnerMargins.Left = 36;
             PdfFlowTableStringCell pftStringCell2 = ftcfp1.Rows[0].Cells[1] as PdfFlowTableStringCell;
             pftStringCell2.Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
             pftStringCell2.Font.Italic = true;
             pftStringCell2.Color = new PdfBrush(PdfRgbColor.White);
-            pftStringCell2.HorizontalAlign = PdfGraphicAlign.Right;
-            pftStringCell2.VerticalAlign = PdfGraphicAlign.Middle;
+            pftStringCell2.HorizontalAlign = PdfGraphicAlign.Far;
+            pftStringCell2.VerticalAlign = PdfGraphicAlign.Center;
             fdfp1.Content.Add(ftcfp1);
 
             // Even pages use the same header and footer objects as odd pages, so the text set in
@@ -995,7 +994,7 @@ namespace cyravik.Services.Documentation
                 imageCell.ImageHeight = pdfImage.Height;
                 imageCell.ImageWidth = pdfImage.Width;
                 imageCell.HorizontalAlign = horizontalAlign;
-                imageCell.VerticalAlign = PdfGraphicAlign.Middle;
+                imageCell.VerticalAlign = PdfGraphicAlign.Center;
             }
         }
 
@@ -1013,8 +1012,8 @@ namespace cyravik.Services.Documentation
             cell.InnerMargins.Top = 4;
             cell.InnerMargins.Left = 3;
             cell.Color = _cyravikBlackColor;
-            cell.HorizontalAlign = PdfGraphicAlign.Left;
-            cell.VerticalAlign = PdfGraphicAlign.Top;
+            cell.HorizontalAlign = PdfGraphicAlign.Near;
+            cell.VerticalAlign = PdfGraphicAlign.Near;
         }
 
         /// <summary>
@@ -1065,8 +1064,8 @@ namespace cyravik.Services.Documentation
         private void LoadMainHeaderConfig(PdfFlowTableContent mainHeaderTable)
         {
             ((mainHeaderTable.Rows[0].Cells[0] as PdfFlowTableStringCell)).Color = new PdfBrush(PdfRgbColor.White);
-            (mainHeaderTable.Rows[0].Cells[0] as PdfFlowTableStringCell).HorizontalAlign = PdfGraphicAlign.Left;
-            (mainHeaderTable.Rows[0].Cells[0] as PdfFlowTableStringCell).VerticalAlign = PdfGraphicAlign.Middle;
+            (mainHeaderTable.Rows[0].Cells[0] as PdfFlowTableStringCell).HorizontalAlign = PdfGraphicAlign.Near;
+            (mainHeaderTable.Rows[0].Cells[0] as PdfFlowTableStringCell).VerticalAlign = PdfGraphicAlign.Center;
             (mainHeaderTable.Rows[0].Cells[0] as PdfFlowTableStringCell).Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 24);
             (mainHeaderTable.Rows[0].Cells[0] as PdfFlowTableStringCell).InnerMargins.Left = 36;
         }
@@ -1266,13 +1265,13 @@ namespace cyravik.Services.Documentation
                             if (_trueIcon)
                             {
                                 PdfFlowTableImageCell pftic = new PdfFlowTableImageCell(_yesPdfBmpImage);
-                                LoadImageCell(pftic, _yesPdfBmpImage, PdfGraphicAlign.Left);
+                                LoadImageCell(pftic, _yesPdfBmpImage, PdfGraphicAlign.Near);
                                 row.Cells[1] = pftic;
                             }
                             else
                             {
                                 PdfFlowTableImageCell pftic = new PdfFlowTableImageCell(_noPdfBmpImage);
-                                LoadImageCell(pftic, _noPdfBmpImage, PdfGraphicAlign.Left);
+                                LoadImageCell(pftic, _noPdfBmpImage, PdfGraphicAlign.Near);
                                 row.Cells[1] = pftic;
                             }
                             _trueIcon = false;
@@ -1286,7 +1285,7 @@ namespace cyravik.Services.Documentation
                                 ms.Position = 0;
                                 PdfImage pi = PdfImage.Load(ms);
                                 PdfFlowTableImageCell pftic = new PdfFlowTableImageCell(pi);
-                                LoadImageCell(pftic, pi, PdfGraphicAlign.Left);
+                                LoadImageCell(pftic, pi, PdfGraphicAlign.Near);
                                 row.Cells[1] = pftic;
                             }
                         }
@@ -1471,8 +1470,8 @@ namespace cyravik.Services.Documentation
                         PdfFlowTableCompositeCell compositeCell = new PdfFlowTableCompositeCell();
                         compositeCell.InnerMargins.Top = 4;
                         compositeCell.InnerMargins.Left = 3;
-                        compositeCell.HorizontalAlign = PdfGraphicAlign.Left;
-                        compositeCell.VerticalAlign = PdfGraphicAlign.Top;
+                        compositeCell.HorizontalAlign = PdfGraphicAlign.Near;
+                        compositeCell.VerticalAlign = PdfGraphicAlign.Near;
                         compositeCell.Content.Add(fct);
                         rows.Cells[1] = compositeCell;
                     }
@@ -1532,10 +1531,10 @@ namespace cyravik.Services.Documentation
                     pftc.Columns[1].Width = 60;
                     PdfFlowTableRow r = pftc.Rows.AddRowWithCells(ParseString(dv.Name) + ": ", "");
                     LoadGeneralCell(r.Cells[0] as PdfFlowTableStringCell, _standardFont);
-                    LoadImageCell(pftic, pi, PdfGraphicAlign.Left);
+                    LoadImageCell(pftic, pi, PdfGraphicAlign.Near);
                     r.Cells[1] = pftic;
-                    r.Cells[1].HorizontalAlign = PdfGraphicAlign.Left;
-                    r.Cells[1].VerticalAlign = PdfGraphicAlign.Top;
+                    r.Cells[1].HorizontalAlign = PdfGraphicAlign.Near;
+                    r.Cells[1].VerticalAlign = PdfGraphicAlign.Near;
                     r.MinHeight = 20;
                     if (dv.Format.LeftAlign > 0)
                     {

@@ -54,7 +54,7 @@ namespace cyravik.Services.Helper
                     // configured evaluator is an expression evaluator.
                     if (defaultValue.StartsWith("="))
                     {
-                        isExpression = StaticObjects.CurrentSettings.CurrentBaseSettings.SelectedExpressionEvaluator == AdminContract.Common.dvConditionEvaluator.Expression || StaticObjects.CurrentSettings.CurrentBaseSettings.SelectedExpressionEvaluator == AdminContract.Common.dvConditionEvaluator.ExpressionBoolResult;
+                        isExpression = StaticObjects.CurrentSettings.CurrentBaseSettings.SelectedExpressionEvaluator == AdminContract.Common.dvConditionEvaluator.DynamicExpressoEvaluator || StaticObjects.CurrentSettings.CurrentBaseSettings.SelectedExpressionEvaluator == AdminContract.Common.dvConditionEvaluator.InternalEvaluator;
                         defaultValue = defaultValue.Substring(1);
                     }
                 }

@@ -419,7 +419,7 @@ namespace cyravik.Services.ObjectFunctions
                     MsgScope = UserMessageScope.Business,
                     MsgType = UserMessageType.RefreshUI
                 };
-                ServerEventsManager.Instance.QueueMessage(msg);
+                ServerEvents.ServerEventsManager.Instance.QueueMessage(msg);
             }
 
             return resultObject;

@@ -224,7 +224,7 @@ namespace cyravik.Services.ObjectFunctions
                 if (Business.ProviderFunctions.IsSystemLinkQuery(_ot))
                 {
                     extItems = Business.ProviderFunctions.GetExternalQueryResult(_queryDefinition, 
-                        Contract.Operations.ObjectFunctions.GetObjectsByCriteria.RequestPurpose.Stamping,
+                        3,
                         0,
                         out totalCount);
                 }
@@ -232,7 +232,7 @@ namespace cyravik.Services.ObjectFunctions
                 {
                     extItems = Business.LookupPluginManagement.GetExternalQueryResult(_queryDefinition, 
                         new List<Contract.Common.dvSort>(),
-                        Contract.Operations.ObjectFunctions.GetObjectsByCriteria.RequestPurpose.Stamping,
+                        3,
                         0,
                         out totalCount);
                 }

@@ -243,7 +243,7 @@ namespace cyravik.Services.Security
                         {
                             Group = userId,
                             Rule = Int32.Parse(col.dataIndex),
-                            Right = (int)dDAL.Groupsandrules.AccessRight.DENY
+                            Right = (int)AccessPermission.NoAccess
                         });
                     }
                     else if (resAss.Count == 1)

@@ -1022,7 +1022,7 @@ namespace cyravik.Services.WorkflowActions
 
         public T Eval<T>(Object root, String expression, Dictionary<String, Object> dictValues)
         {
-            return ConditionHelper.ConditionEvaluator.Eval<T>(root, expression, dictValues);
+            return Helper.ConditionHelper.ConditionEvaluator.Eval<T>(root, expression, dictValues);
         }
 
 

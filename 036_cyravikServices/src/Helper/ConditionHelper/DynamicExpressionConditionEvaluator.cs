@@ -80,7 +80,7 @@ namespace cyravik.Services.Helper.ConditionHelper
             expressionEvaluator.TypesToBlock.Add(typeof(System.Type));
             expressionEvaluator.TypesToBlock.Add(typeof(System.Threading.Thread));
             expressionEvaluator.TypesToBlock.Add(typeof(System.Threading.Tasks.Task));
-            expressionEvaluator.TypesToBlock.Add(typeof(ExpressionEvaluator.ExpressionEvaluator));
+            expressionEvaluator.TypesToBlock.Add(typeof(CodingSeb.ExpressionEvaluator.ExpressionEvaluator));
             expressionEvaluator.OptionNewKeywordEvaluationActive = true;
             expressionEvaluator.OptionNewFunctionEvaluationActive = false;
             expressionEvaluator.OptionInlineNamespacesEvaluationActive = false;

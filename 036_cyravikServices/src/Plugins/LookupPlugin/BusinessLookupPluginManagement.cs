@@ -624,15 +624,15 @@ namespace cyravik.Services.Plugins.LookupPlugin
                Session.Flush();
                Session.Clear();
                string objectEventDump = Business.Browsing.GetObjectMetadataDump(dbObject);
-               History.EventLogger.LogEvent(Session, dbObject, (int)dvEventGroup.ObjectAdministration, objectEventDump, "INSERT", ActiveUserSession, dvEvent.CreateNewObject);
+               History.EventLogger.LogEvent(Session, dbObject, 0, objectEventDump, "INSERT", ActiveUserSession, dvEvent.CreateNewObject);
                //add acl entries so that the created user can access the object for 5 min
                Aclsecurity secEntry = new Aclsecurity
                {
                   Createdusername = ActiveUserSession.Userloginname,
                   Datecreated = DateTime.Now,
                   Secobject = dbObject.Objectid,
-                  Secrule = (int)dvAclRuleTypes.AccessType,
-                  Sectype = (int)dvAclSecurityItemType.Object,
+                  Secrule = (int)SecurityRule.NA,
+                  Sectype = (int)dvSecurityType.NewObjectTemporary,
                   Validfrom = DateTime.Now,
                   Validto = DateTime.Now.AddMinutes(5),
                   Secright = (int)AccessRights.CreateFullAccessRights().AccessRight,
@@ -661,7 +661,7 @@ namespace cyravik.Services.Plugins.LookupPlugin
                if (isDirty)
                {
                   string objectMetadataDump = Business.Browsing.GetObjectMetadataDump(dbObject);
-                  History.EventLogger.LogEvent(Session, dbObject, (int)dvEventGroup.ObjectAdministration, objectMetadataDump, "UPDATE", ActiveUserSession);
+                  History.EventLogger.LogEvent(Session, dbObject, 0, objectMetadataDump, "UPDATE", ActiveUserSession, dvEvent.EditObjectDetails);
                }
             }
          }

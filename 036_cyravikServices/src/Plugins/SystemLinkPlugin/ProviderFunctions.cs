@@ -81,10 +81,10 @@ namespace cyravik.Services.Plugins.SystemLinkPlugin
                 QueryItemParam item = new QueryItemParam();
                 switch (q.Andor)
                 {
-                    case ItemConcatenator.AND:
+                    case (int)AndOrValue.AND:
                         item.FieldConcatenator = QueryItemParam.QueryItemConcatenator.AND;
                         break;
-                    case ItemConcatenator.OR:
+                    case (int)AndOrValue.OR:
                     default:
                         item.FieldConcatenator = QueryItemParam.QueryItemConcatenator.OR;
                         break;
@@ -338,8 +338,8 @@ namespace cyravik.Services.Plugins.SystemLinkPlugin
                         Createdusername = this.ActiveUserSession.Userloginname,
                         Datecreated = DateTime.Now,
                         Secobject = o.Objectid,
-                        Secrule = (int)AclRules.ObjectRightSecurity,
-                        Sectype = (int)AclTypes.Object,
+                        Secrule = (int)SecurityRule.NA,
+                        Sectype = (int)dvSecurityType.NewObjectTemporary,
                         Validfrom = DateTime.Now,
                         Validto = DateTime.Now.AddMinutes(5),
                         Secright = (int)AccessRights.CreateFullAccessRights().AccessRight,
