@@ -576,7 +576,8 @@ namespace Mivoza.Pdf.Graphics
 		Indexed,
 		Separation,
 		DeviceN,
-		Pattern
+		Pattern,
+		ImageMask
 	}
 	/// <summary>
 	/// Neither member is 0, so default(PdfFillMode) is an unnamed value and equals neither

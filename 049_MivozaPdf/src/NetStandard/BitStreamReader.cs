@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Reads codes of 1 to 24 bits from a stream, most significant bit first (PDF LZW codes,
     /// sampled function tables).
     /// </summary>
-    internal class BitStreamReader
+    public class BitStreamReader
     {
         protected Stream input;
         protected int bitBuffer;
@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal BitStreamReader(Stream input)
+        public BitStreamReader(Stream input)
         {
             ConnectRegistry(input);
         }
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// True when no buffered bits are left.
         /// </summary>
-        internal bool NoMoreData
+        public bool NoMoreData
         {
             get { return bitCount == 0; }
         }
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Reads the next count bits; -1 when the stream ends first.
         /// </summary>
-        internal virtual int ReadBits(int count)
+        public virtual int ReadBits(int count)
         {
             while (bitCount < count)
             {
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal override int ReadBits(int count)
+        public override int ReadBits(int count)
         {
             while (bitCount < count)
             {

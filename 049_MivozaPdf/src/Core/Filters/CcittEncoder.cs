@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Core.Filters
     /// Compresses 1-bit image rows with CCITT Group 4 (T.6) fax coding, as /CCITTFaxDecode with
     /// /K -1 and /BlackIs1 false reads it back; the coding itself is done by LibTiff.NET.
     /// </summary>
-    internal class CcittEncoder
+    public class CcittEncoder
     {
         private int width;
         private int height;
@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Core.Filters
         private bool blackIs1;
 
         /// <param name="blackIs1">True when 1 bits of the rows are black, false when 0 bits are.</param>
-        internal CcittEncoder(int width, int height, PdfStream source, bool blackIs1)
+        public CcittEncoder(int width, int height, PdfStream source, bool blackIs1)
         {
             this.width = width;
             this.height = height;
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Core.Filters
         /// <summary>
         /// Returns the coded data of all rows (rows are whole bytes, padded at the end).
         /// </summary>
-        internal PdfStream Encode()
+        public PdfStream Encode()
         {
             int rowLength = (width + 7) / 8;
             source.Position = 0;

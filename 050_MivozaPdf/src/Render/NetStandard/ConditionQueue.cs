@@ -1,6 +1,7 @@
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.NetStandard;
 using Mivoza.Pdf.PdfFunctions;
 using Mivoza.Pdf.Rendering.Core;
 using Mivoza.Pdf.Rendering.RenderingSurfaces;

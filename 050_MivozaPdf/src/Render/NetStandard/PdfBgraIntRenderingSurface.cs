@@ -19,12 +19,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal PdfBgraIntRenderingSurface()
         {
-            InitializeSurface(0, 0, 0, 0);
+            FreePlugin(0, 0, 0, 0);
         }
 
         internal PdfBgraIntRenderingSurface(int x, int y, int width, int height)
         {
-            InitializeSurface(x, y, width, height);
+            FreePlugin(x, y, width, height);
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             InitializeSurface(bitmap, x, y, width, height);
         }
 
-        internal override void InitializeSurface(int x, int y, int width, int height)
+        internal override void FreePlugin(int x, int y, int width, int height)
         {
             InitializeSurface(null, x, y, width, height);
         }
@@ -43,8 +43,8 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal void InitializeSurface(int[] bitmap, int x, int y, int width, int height)
         {
             hasAlphaChannel = true;
-            this.width = width;
-            this.height = height;
+            this.captionHandle = width;
+            this.urlHandle = height;
 
             this.bitmap = bitmap;
             if (bitmap == null)
@@ -55,16 +55,16 @@ namespace Mivoza.Pdf.Render.NetStandard
             channelCount = 4;
             colorSpace = new PdfRgbColorSpace();
             type = PdfRenderingSurfaceType.BgraInt;
-            Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
+            Bounds = new BoundingBox(x, y, x + this.captionHandle, y + this.urlHandle);
         }
 
-        internal override PdfRenderingSurface CreateCompatibleEmptySurface()
+        internal override PdfRenderingSurface PublishDevice()
         {
             // The new surface shares this buffer by reference.
             return new PdfBgraIntRenderingSurface(0, 0) { bitmap = bitmap };
         }
 
-        internal override void ReverseChannelOrder()
+        internal override void SortTextFile()
         {
             byte r, g, b, a;
             for (int cnt = 0; cnt < bitmap.Length; cnt++)
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 for (int i = 0; i < height; i++)
                 {
                     // always copy only visible area
-                    Array.Copy(bitmap, ((y - Bounds.Y1 + i) * this.width) + (x - Bounds.X1),
+                    Array.Copy(bitmap, ((y - Bounds.Y1 + i) * this.captionHandle) + (x - Bounds.X1),
                         intRenderingSurface.bitmap, (i * width), width);
                 }
             }
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override int GetPixel(int x, int y, byte[] color, int colorOffset)
         {
-            int argb = bitmap[(y * width) + x];
+            int argb = bitmap[(y * captionHandle) + x];
             // Unpacks to R, G, B, A: red comes from bits 8-15 and alpha from the low byte.
             color[colorOffset] = (byte)((argb >> 8) & 0xFF);
             color[colorOffset + 1] = (byte)((argb >> 16) & 0xFF);
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         public override void SetPixel(int x, int y, byte[] color, int colorOffset)
         {
             int argb = (color[colorOffset + 2] << 24) + (color[colorOffset + 1] << 16) + (color[colorOffset] << 8) + (color[colorOffset + 3]);
-            bitmap[(y * width) + x] = argb;
+            bitmap[(y * captionHandle) + x] = argb;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal override void Save(Stream stream)
+        internal override void Uncheck(Stream stream)
         {
             // Writes blocks of up to 8192 pixels, producing R, G, B, A bytes in the same order as
             // GetPixel.
@@ -178,23 +178,23 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal override PdfDeviceBitmapAccessor CreateBitmapAccessor()
+        internal override MemoryOptions ListDevice()
         {
-            return new PdfBgraIntBitmapAccessor(this);
+            return new StubOptions(this);
         }
 
-        internal override BitmapContext CreateBitmapContext()
+        internal override DatabaseAttribute AttachStub()
         {
-            return new PdfBgraIntBitmapAccessor(this);
+            return new StubOptions(this);
         }
 
-        internal override bool CanHoldSize(int width, int height)
+        internal override bool HideServer(int width, int height)
         {
             // Compares pixel counts, not row shape.
             return width * height <= bitmap.Length;
         }
 
-        internal override void SetBitmap(object bitmap)
+        internal override void ViewAssistant(object bitmap)
         {
             this.bitmap = (int[])bitmap;
         }

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private int channelIndex;   // byte index within the pixel
         private int pixelIndex;   // pixel index
 
-        internal StubOptions(VectorStack surface) : base(surface) 
+        internal StubOptions(PdfBgraIntRenderingSurface surface) : base(surface) 
         {
             channelIndex = pixelIndex = 0;
             // Shifts follow an RGBA-packed int, with red in the top byte: red at 24, green at 16,
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             int readCount = (int)Math.Min(captionHandle - userDataLength, count);
             count = readCount;
-            var surface = nextVersion as VectorStack;
+            var surface = nextVersion as PdfBgraIntRenderingSurface;
 
             while (count > 0)
             {

@@ -5,6 +5,7 @@ using System.IO;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.NetStandard;
 using Mivoza.Pdf.PdfFunctions;
 using Mivoza.Pdf.Render.NetStandard;
 
@@ -577,7 +578,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			FormEditor p3 = new FormEditor();
 			BitStreamReader stream = new BitStreamReader(decodedStream);
 
-			while (stream.MoreData)
+			while (!stream.NoMoreData)
 			{
 				edgeFlag = stream.ReadBits(bits.rootSession);
 				p3.variableToken = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
@@ -669,7 +670,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			bool flag = true;
 			BitStreamReader stream = new BitStreamReader(decodedStream);
 
-			while (stream.MoreData)
+			while (!stream.NoMoreData)
 			{
 				for (index = 0; index < bits.variableToken; index++)
 				{
@@ -733,7 +734,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 			double[][] item = BitmapEditor.JoinProcess<double>(4, userDataLength);
 
-			while (stream.MoreData)
+			while (!stream.NoMoreData)
 			{
 				int end, start;
 				int flag = stream.ReadBits(bits.rootSession);
@@ -859,7 +860,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 			double[][] item = BitmapEditor.JoinProcess<double>(4, userDataLength);
 
-			while (stream.MoreData)
+			while (!stream.NoMoreData)
 			{
 				int end, start;
 				int flag = stream.ReadBits(bits.rootSession);

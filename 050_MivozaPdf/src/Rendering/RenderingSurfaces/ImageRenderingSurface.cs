@@ -39,8 +39,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				}
 			}
             
-			width = image.Width;
-			height = image.Height;
+			captionHandle = image.Width;
+			urlHandle = image.Height;
 
 			// A null colour space counts as one channel.
 			channelCount = colorSpace != null ? colorSpace.ColorComponentCount : 1;
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				channelCount++;
 			}
 
-			Bounds = new BoundingBox(0, 0, width, height);
+			Bounds = new BoundingBox(0, 0, captionHandle, urlHandle);
 
             interpolate = image.Interpolate;
 			pixelProvider = PixelProvider.Create(image, isMask);
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			get { return interpolate; }
 		}
 
-		internal override PdfRenderingSurface CreateCompatibleEmptySurface()
+		internal override PdfRenderingSurface PublishDevice()
 		{
 			// The new surface is built again from the same source image, not an empty buffer.
 			return new ImageRenderingSurface(pixelProvider.Image, isMask);
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			// The result reports channelCount; the provider decides how many bytes it actually
 			// writes.
-			pixelProvider.GetPixel(x, y, color, colorOffset);
+			pixelProvider.ReadPixel(x, y, color, colorOffset);
 
 			return channelCount;
 		}
@@ -141,10 +141,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			pixelProvider.GetStripe(x, y, width, span, spanOffset);
+			pixelProvider.ReadPixels(x, y, width, span, spanOffset);
 		}
 
-		internal override void Save(Stream stream)
+		internal override void Uncheck(Stream stream)
 		{
 			// Writes the image's stream as stored, not decoded pixels.
 			pixelProvider.Image.ImageStream.WriteTo(stream);
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			// Builds a new image from the current one and rebuilds the pixel provider, keeping the
 			// mask flag.
-			return new ImageRenderingSurface(new PdfVisualImage(pixelProvider.Image), pixelProvider.IsMask);
+			return new ImageRenderingSurface(new PdfVisualImage(pixelProvider.Image), pixelProvider.IsImageMask);
 		}
 	}
 }

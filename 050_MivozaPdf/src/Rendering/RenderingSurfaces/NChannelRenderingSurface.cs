@@ -35,8 +35,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public NChannelRenderingSurface(int x, int y, int width, int height, int channelCount)
 		{
-			this.width = width;
-			this.height = height;
+			this.captionHandle = width;
+			this.urlHandle = height;
 			// Pixels are interleaved: channelCount bytes for each pixel, stored row after row.
 			bitmap = new byte[width * height * channelCount];
 			this.channelCount = channelCount;
@@ -53,10 +53,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				colorSpace = new PdfGrayColorSpace();
 			}
 
-			Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
+			Bounds = new BoundingBox(x, y, x + this.captionHandle, y + this.urlHandle);
 		}
 
-		internal override PdfRenderingSurface CreateCompatibleEmptySurface()
+		internal override PdfRenderingSurface PublishDevice()
 		{
 			// A 0x0 surface that takes over this buffer by reference; note that its channelCount
 			// is 1.
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				{
 					// always copy only visible area
 					Array.Copy(bitmap,
-						(((y - Bounds.Y1 + cnt) * this.width) + (x - Bounds.X1)) * channelCount,
+						(((y - Bounds.Y1 + cnt) * this.captionHandle) + (x - Bounds.X1)) * channelCount,
 						nChannelRenderingSurface.bitmap,
 						cnt * width * channelCount,
 						width * channelCount);
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int pixelOffset = ((y * width) + x) * channelCount;
+			int pixelOffset = ((y * captionHandle) + x) * channelCount;
 
 			// Copies bytes in the order they are stored, with no reordering of channels.
 			Array.Copy(bitmap, pixelOffset, color, colorOffset, channelCount);
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int pixelOffset = ((y * width) + x) * channelCount;
+			int pixelOffset = ((y * captionHandle) + x) * channelCount;
 
 		    Array.Copy(color, colorOffset, bitmap, pixelOffset, channelCount);
 		}
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int pixelOffset = ((y * this.width) + x) * channelCount;
+			int pixelOffset = ((y * this.captionHandle) + x) * channelCount;
 			// One Array.Copy per row; a width that runs past the end of the row wraps into the
 			// next row.
 			Array.Copy(bitmap, pixelOffset, span, spanOffset, width * channelCount);
@@ -175,23 +175,23 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int pixelOffset = ((y * this.width) + x) * channelCount;
+			int pixelOffset = ((y * this.captionHandle) + x) * channelCount;
 			Array.Copy(span, spanOffset, bitmap, pixelOffset, width * channelCount);
 		}
 
-		internal override void Save(Stream stream)
+		internal override void Uncheck(Stream stream)
 		{
 			// Writes the raw interleaved bytes with no header.
 			stream.Write(bitmap, 0, bitmap.Length);
 		}
 
-		internal override bool CanHoldSize(int width, int height)
+		internal override bool HideServer(int width, int height)
 		{
 			// Compares sizes in bytes, using this surface's channel count.
 			return width * height * channelCount <= bitmap.Length;
 		}
 
-		internal override void SetBitmap(object bitmap)
+		internal override void ViewAssistant(object bitmap)
 		{
 			this.bitmap = (byte[])bitmap;
 		}

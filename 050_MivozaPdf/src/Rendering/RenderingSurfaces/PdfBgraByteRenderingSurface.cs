@@ -27,34 +27,34 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// </summary>
 		public PdfBgraByteRenderingSurface()
 		{
-			InitializeSurface(0, 0, 0, 0);
+			FreePlugin(0, 0, 0, 0);
 		}
 
 		internal PdfBgraByteRenderingSurface(int x, int y, int width, int height)
 		{
-			InitializeSurface(x, y, width, height);
+			FreePlugin(x, y, width, height);
 		}
 
-		internal override void InitializeSurface(int x, int y, int width, int height)
+		internal override void FreePlugin(int x, int y, int width, int height)
 		{
 			hasAlphaChannel = true;
 			channelCount = 4;
-			this.width = width;
-			this.height = height;
+			this.captionHandle = width;
+			this.urlHandle = height;
 			// Buffer bytes are stored B, G, R, A for each pixel.
 			bitmap = new byte[width * height * 4];
 			colorSpace = new PdfRgbColorSpace();
 			type = PdfRenderingSurfaceType.BgraByte;
-			Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
+			Bounds = new BoundingBox(x, y, x + this.captionHandle, y + this.urlHandle);
 		}
 
-		internal override PdfRenderingSurface CreateCompatibleEmptySurface()
+		internal override PdfRenderingSurface PublishDevice()
 		{
 			// The new surface shares this buffer by reference; it is not copied.
 			return new PdfBgraByteRenderingSurface(0, 0) {bitmap = bitmap};
 		}
 
-		internal override void SwapRedBlueChannels()
+		internal override void ResolveMemory()
 		{
 			byte temp;
 			// Exchanges bytes 0 and 2 of each pixel in place, so running it twice restores the
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				{
 					// always copy only visible area
 					Array.Copy(bitmap,
-						(((y - Bounds.Y1 + i) * this.width) + (x - Bounds.X1))*4,
+						(((y - Bounds.Y1 + i) * this.captionHandle) + (x - Bounds.X1))*4,
 						pdfBgraByteRenderingSurface.bitmap,
 						i * width*4,
 						width * 4);
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int pos = 4 * ((y * width) + x);
+			int pos = 4 * ((y * captionHandle) + x);
 			// Converts from stored BGRA to RGBA for the caller.
 			color[colorOffset] = bitmap[pos + 2];
 			color[colorOffset + 1] = bitmap[pos + 1];
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int pos = 4 * ((y * width) + x);
+			int pos = 4 * ((y * captionHandle) + x);
 			// Converts the caller's RGBA to stored BGRA.
 			bitmap[pos] = color[colorOffset + 2];
 			bitmap[pos + 1] = color[colorOffset + 1];
@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int firstPixelInRow =  4 * ((y * this.width) + x);
+			int firstPixelInRow =  4 * ((y * this.captionHandle) + x);
 			for (int i = 0; i < width; i++)
 			{
 				span[spanOffset] = bitmap[firstPixelInRow + 2];
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int firstPixelInRow = 4 * ((y * this.width) + x);
+			int firstPixelInRow = 4 * ((y * this.captionHandle) + x);
 			while (width-- > 0)
 			{
 				bitmap[firstPixelInRow] = span[spanOffset + 2];
@@ -201,16 +201,16 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override void Save(Stream stream)
+		internal override void Uncheck(Stream stream)
 		{
 			int pos = 0;
 			// A single row buffer is reused for every row, so the output is converted to RGBA row
 			// by row, using memory of one row only.
-			byte[] temp = new byte[4 * this.width];
-			for (int row = 0; row < height; row++)
+			byte[] temp = new byte[4 * this.captionHandle];
+			for (int row = 0; row < urlHandle; row++)
 			{
-				pos = 4 * row * this.width;
-				for (int col = 0; col < this.width; col++)
+				pos = 4 * row * this.captionHandle;
+				for (int col = 0; col < this.captionHandle; col++)
 				{
 					temp[4 * col] = bitmap[pos + 2];
 					temp[4 * col + 1] = bitmap[pos + 1];
@@ -222,22 +222,22 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-	    internal override PdfDeviceBitmapAccessor CreateBitmapAccessor()
+	    internal override MemoryOptions ListDevice()
 	    {
-	        return new PdfByteBitmapAccessor(this);
+	        return new DatabaseLayout(this);
 	    }
 
-		internal override BitmapContext CreateBitmapContext()
+		internal override DatabaseAttribute AttachStub()
 		{
-			return new PdfByteBitmapAccessor(this);
+			return new DatabaseLayout(this);
 		}
 
-		internal override bool CanHoldSize(int width, int height)
+		internal override bool HideServer(int width, int height)
 		{
 			return width * height * 4 <= bitmap.Length;
 		}
 
-		internal override void SetBitmap(object bitmap)
+		internal override void ViewAssistant(object bitmap)
 		{
 			this.bitmap = (byte[])bitmap;
 		}

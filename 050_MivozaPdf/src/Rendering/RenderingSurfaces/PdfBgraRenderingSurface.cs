@@ -45,8 +45,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			else if (typeof(T) == typeof(int))
 			{
 				int[] intPixels = (object)pixels as int[];
-				baseSurface = new VectorStack(intPixels, x, y, width, height);
-				bitmapData = (baseSurface as VectorStack).Bitmap;
+				baseSurface = new PdfBgraIntRenderingSurface(intPixels, x, y, width, height);
+				bitmapData = (baseSurface as PdfBgraIntRenderingSurface).Bitmap;
 			}
 			else
 			{
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 			else if (typeof(T) == typeof(int))
 			{
-				bitmapData = (baseSurface as VectorStack).Bitmap;
+				bitmapData = (baseSurface as PdfBgraIntRenderingSurface).Bitmap;
 			}
 		}
 

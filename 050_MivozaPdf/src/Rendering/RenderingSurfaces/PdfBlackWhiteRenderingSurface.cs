@@ -34,12 +34,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// </summary>
         public PdfBlackWhiteRenderingSurface()
         {
-            InitializeSurface(0, 0, 0, 0);
+            FreePlugin(0, 0, 0, 0);
         }
 
         internal PdfBlackWhiteRenderingSurface(int x, int y, int width, int height)
         {
-            InitializeSurface(x, y, width, height);
+            FreePlugin(x, y, width, height);
         }
 
         /// <summary>
@@ -63,21 +63,21 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void InitializeSurface(int x, int y, int width, int height)
+        internal override void FreePlugin(int x, int y, int width, int height)
         {
             hasAlphaChannel = false;
             // Each initialisation installs Floyd-Steinberg dithering as the filter, replacing any
             // filter set before.
             binarizationFilter = new PdfFloydSteinbergDitheringFilter();
-            this.width = width;
-            this.height = height;
+            this.captionHandle = width;
+            this.urlHandle = height;
             // One bit per pixel with every row rounded up to whole bytes; a width of 10 takes 2
             // bytes per row.
             bitmap = new byte[((width + 7) / 8) * height];
             channelCount = 1;
             colorSpace = new PdfGrayColorSpace();
             type = PdfRenderingSurfaceType.BlackWhite;
-            Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
+            Bounds = new BoundingBox(x, y, x + this.captionHandle, y + this.urlHandle);
         }
 
         /// <summary>

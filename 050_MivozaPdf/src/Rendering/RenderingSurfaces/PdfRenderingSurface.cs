@@ -70,27 +70,27 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             {
                 // Surface types not listed below throw NotImplementedException rather than falling
                 // back to this default.
-                EmulatorSerializer pfType = EmulatorSerializer.userDataLength;
+                EmulatorSerializer pfType = EmulatorSerializer.cy1;
 
                 switch (type)
                 {
                     case PdfRenderingSurfaceType.ArgbInt:
                     case PdfRenderingSurfaceType.RgbaInt:
                     case PdfRenderingSurfaceType.BgraInt:
-                        pfType = EmulatorSerializer.variableToken;
+                        pfType = EmulatorSerializer.rad;
                         break;
 
                     case PdfRenderingSurfaceType.ArgbByte:
                     case PdfRenderingSurfaceType.RgbaByte:
                     case PdfRenderingSurfaceType.BgraByte:
-                        pfType = EmulatorSerializer.rootSession;
+                        pfType = EmulatorSerializer.cx1;
                         break;
 
                     case PdfRenderingSurfaceType.RgbByte:
                     case PdfRenderingSurfaceType.BgrByte:
                     case PdfRenderingSurfaceType.Gray8:
                     case PdfRenderingSurfaceType.BlackWhite:
-                        pfType = EmulatorSerializer.userDataLength;
+                        pfType = EmulatorSerializer.cy1;
                         break;
 
                     default:
@@ -513,7 +513,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [Conditional("DEBUG")]
         public void Save(string name)
         {
-            var fs = File.OpenWrite(String.Format("{0}_W{1}_H{2}_CC{3}.raw", name, Width, Height, channelCount));
+            var fs = System.IO.File.OpenWrite(String.Format("{0}_W{1}_H{2}_CC{3}.raw", name, Width, Height, channelCount));
             Uncheck(fs);
             fs.Flush();
             fs.Close();

@@ -156,10 +156,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			bitmap = (byte[])data;
 		}
 
-		internal QueueList SearchSymbol()
+		internal GrayAlphaRenderingSurface SearchSymbol()
 		{
 			// Builds a two-channel gray-plus-alpha surface with the same bounds.
-			QueueList queueList = new QueueList(Bounds.X1, Bounds.Y1, Bounds.Width, Bounds.Height);
+			GrayAlphaRenderingSurface queueList = new GrayAlphaRenderingSurface(Bounds.X1, Bounds.Y1, Bounds.Width, Bounds.Height);
 			byte[] bitmap = queueList.Bitmap;
 			int num = base.captionHandle * base.urlHandle;
 			for (int i = 0; i < num; i++)

@@ -4,15 +4,15 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
     /// One component of a composite 'glyf' glyph: the referenced glyph, its flags, the offset (or
     /// point numbers) and the 2x2 transform.
     /// </summary>
-    internal class OtfCompositeGlyph
+    public class OtfCompositeGlyph
     {
-        internal ushort Flags;
-        internal ushort GlyphIndex;
-        internal int Argument1;
-        internal int Argument2;
-        internal double XScale;
-        internal double Scale01;
-        internal double Scale10;
-        internal double YScale;
+        public ushort Flags;
+        public ushort GlyphIndex;
+        public int Argument1;
+        public int Argument2;
+        public double XScale;
+        public double Scale01;
+        public double Scale10;
+        public double YScale;
     }
 }

@@ -1,0 +1,12 @@
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// A control point of a Coons or tensor-product patch: BatchBuildMenu is x, ConnectRegistry
+    /// is y.
+    /// </summary>
+    internal class DialogStream
+    {
+        internal double BatchBuildMenu;
+        internal double ConnectRegistry;
+    }
+}

@@ -1,0 +1,67 @@
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// Blends onto a surface of packed ARGB ints, one int per pixel; the fill colour (R, G, B, A
+	/// bytes) is packed once into every entry of lineBuffer.
+	/// </summary>
+	internal class DialogTable : ToolboxSerializer
+	{
+		private PdfIntRenderingSurface surface;
+		private int[] lineBuffer;
+		private const int LineBufferPixels = 32768;
+
+		internal DialogTable(PdfIntRenderingSurface surface, byte[] fillColor)
+		{
+			this.surface = surface;
+			this.lineBuffer = new int[LineBufferPixels];
+			if (fillColor != null)
+			{
+				int color = (fillColor[3] << 24) | (fillColor[0] << 16) | (fillColor[1] << 8) | fillColor[2];
+				for (int i = 0; i < LineBufferPixels; i++)
+				{
+					this.lineBuffer[i] = color;
+				}
+			}
+		}
+
+		internal override void NavigateMemory(FormList spans)
+		{
+			int y = spans.SortTextFile();
+			for (int i = spans.FreePlugin(), count = 1; count <= i; count++)
+			{
+				IconContext span = spans.activeHandler[count];
+				generatorAvailable.DisconnectSelection(surface.Bitmap, (y - surface.Bounds.Y1) * surface.captionHandle + (span.variableToken - surface.Bounds.X1), span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
+			}
+		}
+
+		internal override void InsertGroup(int x, int y, int length, int[] colors, int colorOffset, byte[] coverage, int coverageOffset)
+		{
+			generatorAvailable.DisconnectSelection(this.surface.Bitmap, (y - this.surface.Bounds.Y1) * this.surface.captionHandle + (x - this.surface.Bounds.X1), length, colors, colorOffset, coverage, coverageOffset);
+		}
+
+		internal override void AllocateCommand(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
+		{
+			int[] bitmap = (source as PdfIntRenderingSurface).Bitmap;
+
+			int maskX = sourceX;
+			int maskStride = source.captionHandle;
+			if (mask == null)
+			{
+				maskX = 0;
+				maskStride = 0;
+				mask = new byte[source.captionHandle];
+				for (int count = 0; count < source.captionHandle; count++)
+				{
+					mask[count] = 255;
+				}
+			}
+
+			for (int i = 0; i < height; i++)
+			{
+				generatorAvailable.DisconnectSelection(this.surface.Bitmap, (i + destY - this.surface.Bounds.Y1) * this.surface.captionHandle + (destX - this.surface.Bounds.X1), width, bitmap, (i + sourceY - source.Bounds.Y1) * source.captionHandle + sourceX, mask, i * maskStride + maskX);
+			}
+		}
+	}
+}

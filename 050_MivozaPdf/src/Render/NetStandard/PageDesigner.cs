@@ -1,0 +1,26 @@
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// A line segment from (variableToken, rootSession) to (userDataLength, propStoreMap) held in
+    /// ControlScope's pool. captionHandle links the pool; generatorAvailable and urlHandle link the
+    /// segment into the rasterizer's lists and are cleared when the node is reused.
+    /// </summary>
+    internal class PageDesigner
+    {
+        internal int variableToken;
+        internal int rootSession;
+        internal int userDataLength;
+        internal int propStoreMap;
+        internal PageDesigner captionHandle;
+        internal PageDesigner generatorAvailable;
+        internal PageDesigner urlHandle;
+
+        internal PageDesigner(int x1, int y1, int x2, int y2)
+        {
+            variableToken = x1;
+            rootSession = y1;
+            userDataLength = x2;
+            propStoreMap = y2;
+        }
+    }
+}
