@@ -212,7 +212,7 @@ namespace s2industries.ZUGFeRD
 
         private static List<TaxRegistration> CiiTaxRegistrations(XmlNode p)
         {
-            return L(p, "SpecifiedTaxRegistration").Select(r => new TaxRegistration { No = T(r, "ID"), SchemeID = A(N(r, "ID"), "schemeID") }).ToList();
+            return L(p, "SpecifiedTaxRegistration").Select(r => new TaxRegistration { No = T(r, "ID"), SchemeID = Scheme(A(N(r, "ID"), "schemeID")) }).ToList();
         }
 
         private static ReferencedDocument CiiReference(XmlNode r)
@@ -281,11 +281,11 @@ namespace s2industries.ZUGFeRD
             XmlNode seller = N(root, "AccountingSupplierParty/Party");
             d.Seller = UblParty(seller);
             d.SellerContact = UblContact(N(seller, "Contact"));
-            d.SellerTaxRegistration = L(seller, "PartyTaxScheme").Select(r => new TaxRegistration { No = T(r, "CompanyID"), SchemeID = T(r, "TaxScheme/ID") }).ToList();
+            d.SellerTaxRegistration = L(seller, "PartyTaxScheme").Select(r => new TaxRegistration { No = T(r, "CompanyID"), SchemeID = Scheme(T(r, "TaxScheme/ID")) }).ToList();
             XmlNode buyer = N(root, "AccountingCustomerParty/Party");
             d.Buyer = UblParty(buyer);
             d.BuyerContact = UblContact(N(buyer, "Contact"));
-            d.BuyerTaxRegistration = L(buyer, "PartyTaxScheme").Select(r => new TaxRegistration { No = T(r, "CompanyID"), SchemeID = T(r, "TaxScheme/ID") }).ToList();
+            d.BuyerTaxRegistration = L(buyer, "PartyTaxScheme").Select(r => new TaxRegistration { No = T(r, "CompanyID"), SchemeID = Scheme(T(r, "TaxScheme/ID")) }).ToList();
             d.Payee = UblParty(N(root, "PayeeParty"));
             d.ShipTo = UblParty(N(root, "Delivery/DeliveryParty"));
             d.ActualDeliveryDate = UblDate(T(root, "Delivery/ActualDeliveryDate"));
@@ -424,6 +424,18 @@ namespace s2industries.ZUGFeRD
         }
 
         private static string A(XmlNode n, string attribute) => n?.Attributes?[attribute]?.Value;
+
+        // CII writes FC/VA as schemeID; UBL names the VAT scheme "VAT" in TaxScheme/ID.
+        private static TaxRegistrationSchemeID Scheme(string s)
+        {
+            switch (s)
+            {
+                case "FC": return TaxRegistrationSchemeID.FC;
+                case "VA":
+                case "VAT": return TaxRegistrationSchemeID.VA;
+                default: return TaxRegistrationSchemeID.Unknown;
+            }
+        }
 
         private static decimal Dec(string s) => DecN(s) ?? 0m;
 

@@ -58,7 +58,15 @@ namespace s2industries.ZUGFeRD
     public class TaxRegistration
     {
         public string No { get; set; }
-        public Code SchemeID { get; set; }
+        public TaxRegistrationSchemeID SchemeID { get; set; }
+    }
+
+    /// <summary>Scheme of a tax registration: FC = tax number, VA = VAT identifier.</summary>
+    public enum TaxRegistrationSchemeID
+    {
+        Unknown,
+        FC,
+        VA
     }
 
     public class ReferencedDocument

@@ -9,6 +9,16 @@ namespace cyravik.Services.Helper
 {
 	public static class ExtensionHelper
 	{
+		/// <summary>
+		/// Rounds the amount to as many decimal places as the reference amount carries, e.g. a tax
+		/// amount 19.0035 against a basis amount 100.00 gives 19.00.
+		/// </summary>
+		public static decimal FlattenTo(this decimal value, decimal reference)
+		{
+			int decimals = (decimal.GetBits(reference)[3] >> 16) & 0xFF;
+			return Math.Round(value, decimals, MidpointRounding.AwayFromZero);
+		}
+
 		public static MemoryStream GetMemoryStream(this ResourceManager resourceManager, string name)
 		{
 			var obj = resourceManager.GetObject(name);

@@ -1,0 +1,12 @@
+namespace cyravik.Contract.Common
+{
+	/// <summary>
+	/// Update location setting of an object type (Objecttypes.Updateloctype). With NoLocationCheck
+	/// (1, file-bound documents) matches on the update key fields are searched everywhere, not only
+	/// within the object's parent.
+	/// </summary>
+	public enum VdkUpdateLocationOptions
+	{
+		NoLocationCheck = 1
+	}
+}
