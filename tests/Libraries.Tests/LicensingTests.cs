@@ -4,9 +4,6 @@ using System.IO;
 using cyravik.Licensing;
 using Xunit;
 
-// Mono 6.8 can deadlock when test classes load assemblies side by side; run them one after another.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 public class LicensingTests
 {
     [Fact]
