@@ -42,4 +42,13 @@ namespace cyravik.Services.Common
     {
         SendMail = 1
     }
+
+    /// <summary>
+    /// Object ids the user lookups take as their root: all user groups is the root object, for which
+    /// GetUsersByGroupAndAuthenticationConfigurationId adds no root restriction.
+    /// </summary>
+    public enum ObjectIdMappings
+    {
+        AllUserGroupsObjectId = dvStandardRoots.ROOT
+    }
 }

@@ -71,11 +71,11 @@ namespace cyravik.Services.DownloadFunctions
                                         
                                         if (ev.Success)
                                         {
-                                            dlOperation.Downloadoperationstatus = (int)dvDownloadOperationStatus.FinishedSuccessfully;
+                                            dlOperation.Downloadoperationstatus = (int)dvDownloadoperationstatus.FinishedSuccessfully;
                                         }
                                         else
                                         {
-                                            dlOperation.Downloadoperationstatus = (int)dvDownloadOperationStatus.DownloadError;
+                                            dlOperation.Downloadoperationstatus = (int)dvDownloadoperationstatus.DownloadError;
                                         }
 
                                         _eventSession.Update(dlOperation);

@@ -1204,11 +1204,11 @@ namespace cyravik.Services.ObjectFunctions
                             // throws if dst already holds an entry for the field.
                             if (dst.Objectid <= 0 && otd.Objecttype.Typeidentifier.ToUpper() == "U")
                             {
-                                switch ((Data.Dal.Attributes.Internalfieldnames)otd.Objecttypedefinitionid)
+                                switch ((dvStandardOtd)otd.Objecttypedefinitionid)
                                 {
-                                    case Data.Dal.Attributes.Internalfieldnames.USER_NAME:
+                                    case dvStandardOtd.USER_NAME:
                                         break;
-                                    case Data.Dal.Attributes.Internalfieldnames.USER_PASSWORD:
+                                    case dvStandardOtd.USER_PASSWORD:
                                         string userPassword = string.Empty;
 
                                         var regSys = Business.RegisteredSystemsManagement.RegisteredSystemsList[src.Systemreference];
@@ -1247,7 +1247,7 @@ namespace cyravik.Services.ObjectFunctions
                                         dst.ExSA.Add(otd, new Data.Dal.Extendedstringattributes { Object = dst, Objecttypedefinition = otd, Value = userPassword });
                                         break;
 
-                                    case Data.Dal.Attributes.Internalfieldnames.USER_EXPIRYDATE:
+                                    case dvStandardOtd.USER_EXPIRYDATE:
                                         DateTime? expirationDate = null;
                                         if (isApiAuth)
                                         {

@@ -112,7 +112,7 @@ namespace cyravik.Services.ObjectFunctions
             }
 
             //add parent object and similar check if not checked by other mechanisms
-            if (!_ot.Updateloctype.HasValue || _ot.Updateloctype.Value == (short)Contract.Common.dvUpdatelocationtype.Object)
+            if (!_ot.Updateloctype.HasValue || _ot.Updateloctype.Value == (short)Contract.Common.VdkUpdateLocationOptions.Object)
             {
                 string name = "obj.Parentobject";
                 AddConstraintRow(name, _o.Parentobject.ToString());

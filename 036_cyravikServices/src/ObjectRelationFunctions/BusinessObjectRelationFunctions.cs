@@ -110,7 +110,7 @@ namespace cyravik.Services.ObjectRelationFunctions
 				    Sourceobject = obj,
 				    Relatedobject = linkedObj,
 				    Datecreated = DateTime.Now,
-				    Relationtype = (int)Constants.ObjectRelationType.Standard,
+				    Relationtype = (int)dvRelationType.Standard,
 				    Usercreated = this.ActiveUserSession.User,
 				    Usercreatedname = this.ActiveUserSession.Userloginname
 				};

@@ -125,10 +125,8 @@ namespace cyravik.Services.Branding.Ixvenor
                 const int DOC_GED_DOCUMENT = 670;
                 const int VOU_GED_VOUCHER = 671;
                 const int TRN_GED_TRANSACTION = 672;
-                // Example output:
-                // "670-Web,Desktop,Console;671-Web,Desktop,Console;672-Web,Desktop,Console".
-                // Entries are split by ';', and each id is split from its client types by '-'. The
-                // client type names come from the enum's ToString.
+                // Example output: "670-1,0,3;671-1,0,3;672-1,0,3".
+                // Entries are split by ';', and each id is split from its client types by '-'.
                 string value = string.Format("{0}-{3},{4},{5};{1}-{3},{4},{5};{2}-{3},{4},{5}",
                                DOC_GED_DOCUMENT, VOU_GED_VOUCHER, TRN_GED_TRANSACTION,
                                dvClientTypes.Web, dvClientTypes.Desktop, dvClientTypes.Console);

@@ -136,6 +136,49 @@ namespace cyravik.AuthenticationModule.Api
             return Login(loginInformation, false);
         }
 
+        /// <summary>
+        /// An api user logs in with its name and the GUID password that ChangePassword stored (not
+        /// hashed; compared ignoring case, as ChangePassword compares it). An expired account is let
+        /// through only for a password change.
+        /// </summary>
+        public AuthenticationUserLogin Login(AuthenticationInformation loginInformation, bool isChangePasswordPurpose)
+        {
+            string username = loginInformation.Values.FirstOrDefault(x => x.FieldName.ToUpper() == "USERNAME")?.FieldValueString;
+            string password = loginInformation.Values.FirstOrDefault(x => x.FieldName.ToUpper() == "PASSWORD")?.FieldValueString;
+
+            AuthenticationUserLogin aul = null;
+            var uow = new UnitOfWork(null);
+            UnitOfWorkHelpers.Run(uow, session =>
+            {
+                Objects user = string.IsNullOrEmpty(username) ? null : new BusinessUserManagement(session).GetUser(_config.SystemReferenceId, username);
+                if (user == null)
+                    return;
+
+                string stored = user.ExSA.Values.Where(esa => esa.Objecttypedefinition.Fieldname.ToUpper() == "PASSWORD").Select(esa => esa.Value as string).FirstOrDefault();
+                DateTime expDate = user.ExDA.Values.Where(eda => eda.Objecttypedefinition.Fieldname.ToUpper() == "EXPIREDATE").Select(eda => (DateTime?)eda.Value).FirstOrDefault() ?? new DateTime(1900, 1, 1);
+
+                if (string.IsNullOrEmpty(stored) || !string.Equals(stored, password, StringComparison.OrdinalIgnoreCase))
+                {
+                    var message = LocalizedMessageHelper.GetMessage(new Usersessions() { UiCulture = loginInformation.UiCulture }, "UserLogin", "UserLogin_InvalidUserLoginException");
+                    throw new InvalidUserLoginException(username, message);
+                }
+                if (DateTime.Now >= expDate && !isChangePasswordPurpose)
+                {
+                    var message = LocalizedMessageHelper.GetMessage(new Usersessions() { UiCulture = loginInformation.UiCulture }, "UserLogin", "UserLogin_AccountExpiredException", expDate);
+                    throw new AccountExpiredException(username, message);
+                }
+
+                aul = new AuthenticationUserLogin()
+                {
+                    Username = user.Name,
+                    CreateUserIfNotFound = false,
+                    UserProperties = new List<dvObjectProperty>(),
+                    Userid = user.Objectid
+                };
+            }, System.Data.IsolationLevel.ReadUncommitted);
+            return aul;
+        }
+
         public AuthenticationUserLogin Reactivate(AuthenticationUserLogin reactivationInformation)
         {
             return reactivationInformation;
