@@ -40,16 +40,6 @@ public sealed class DatabaseFixture : IDisposable
 
         Configuration = CreateConfiguration(ConnectionString);
         SessionFactory = Configuration.BuildSessionFactory();
-
-        // The server knows users and groups as object types 1 and 2; the first two types saved
-        // into the fresh database get these ids.
-        using (ISession s = SessionFactory.OpenSession())
-        using (ITransaction tx = s.BeginTransaction())
-        {
-            s.Save(new cyravik.Data.Dal.Objecttypes { Name = "User", Typeidentifier = "U" });
-            s.Save(new cyravik.Data.Dal.Objecttypes { Name = "Group", Typeidentifier = "G" });
-            tx.Commit();
-        }
     }
 
     /// <summary>
@@ -71,10 +61,11 @@ public sealed class DatabaseFixture : IDisposable
     }
 
     /// <summary>
-    /// Interim stand-in for DatabaseManager.UpdateDatabase → DatabaseScriptManager, which are not in
-    /// the build yet: runs the PostgreSQL entries for every language and for Language in order of
-    /// version and position, then writes the version and language rows as ExecuteVersionScriptEntry
-    /// does.
+    /// Applies the script file straight to the fresh database (the product's own path, the
+    /// maintenance API's UpdateDatabase through DatabaseManager, is tried in Server.Tests): the
+    /// PostgreSQL entries for every language and for Language in order of version and position,
+    /// without the one that creates the database, then the version and language rows as
+    /// ExecuteVersionScriptEntry writes them.
     /// </summary>
     private void ApplyScripts()
     {
@@ -82,6 +73,7 @@ public sealed class DatabaseFixture : IDisposable
         var entries = XDocument.Load(file).Root.Elements("Script")
             .Where(e => (string)e.Attribute("Engine") == "PostgreSQL_Native")
             .Where(e => (string)e.Attribute("Culture") == "" || (string)e.Attribute("Culture") == Language)
+            .Where(e => (string)e.Attribute("NeedsAdministrativeConnection") != "true")
             .OrderBy(e => Version.Parse((string)e.Attribute("Version")))
             .ThenBy(e => (int)e.Attribute("Position"))
             .ToList();

@@ -40,6 +40,30 @@ namespace Pdf.Tests
         }
 
         [Fact]
+        public void OverlaysPageAsFormXObjectWithRotation()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            PdfFile ocrFile = new PdfFile(new MemoryStream(DocumentTests.GhostscriptPdf(1)));
+            PdfPageInfo pageInfo = ocrFile.ExtractPageInfo(0);
+            PdfPageContent pageContent = ocrFile.ExtractPageContent(0, false, false);
+
+            PdfPage target = document.Pages[0];
+            int rotation = target.Rotation - 90;
+            if (rotation < 0) rotation += 360;
+            target.Rotation = rotation;
+            target.Graphics.DrawFormXObject(pageContent, 0.0, 0.0, target.Width, target.Height);
+            Assert.Equal("Page 1", new PdfContentExtractor(document.Pages[0]).ExtractText().Trim());
+
+            MemoryStream output = new MemoryStream();
+            document.Save(output, true);
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal(270, saved.Pages[0].Rotation);
+            Assert.NotNull(pageInfo);
+            Assert.Equal("Page 1", DocumentTests.GhostscriptText(output.ToArray()));
+        }
+
+        [Fact]
         public void ExtractsImageOfScannedPageAsPng()
         {
             string pdf = Path.Combine(Path.GetTempPath(), "mivoza-scan-" + System.Guid.NewGuid().ToString("N") + ".pdf");

@@ -39,10 +39,10 @@ namespace Pdf.Tests
             {
                 program += "/Helvetica findfont 24 scalefont setfont 72 700 moveto (Page " + (i + 1) + ") show showpage ";
             }
-            return GhostscriptPdf(program);
+            return GhostscriptPdfProgram(program);
         }
 
-        private static byte[] GhostscriptPdf(string program)
+        internal static byte[] GhostscriptPdfProgram(string program)
         {
             string file = Path.Combine(Path.GetTempPath(), "mivoza-gs-doc-" + Guid.NewGuid().ToString("N") + ".pdf");
             RunGhostscript("-sDEVICE=pdfwrite -o \"" + file + "\" -c \"" + program + "\"");
@@ -154,7 +154,7 @@ namespace Pdf.Tests
         [Fact]
         public void ReadsEmbeddedFileAttachments()
         {
-            byte[] gsPdf = GhostscriptPdf("[/_objdef {ef} /type /stream /OBJ pdfmark [{ef} <</Type /EmbeddedFile>> /PUT pdfmark [{ef} (Hello attachment) /PUT pdfmark " +
+            byte[] gsPdf = GhostscriptPdfProgram("[/_objdef {ef} /type /stream /OBJ pdfmark [{ef} <</Type /EmbeddedFile>> /PUT pdfmark [{ef} (Hello attachment) /PUT pdfmark " +
                 "[/Name (a.txt) /FS <</Type /Filespec /F (a.txt) /EF <</F {ef}>> >> /EMBED pdfmark showpage");
             PdfDocumentFileAttachmentCollection fromGs = new PdfFile(new MemoryStream(gsPdf)).ExtractFileAttachments();
             Assert.Single(fromGs);

@@ -62,7 +62,7 @@ namespace cyravik.Services.Common
     {
         USER_NAME = dvStandardField.Object_Name,
         USER_PASSWORD = 1,
-        USER_EXPIRYDATE = 5
+        USER_EXPIRYDATE = 6
     }
 
     /// <summary>
@@ -70,7 +70,7 @@ namespace cyravik.Services.Common
     /// </summary>
     public enum dvOBA
     {
-        IsHidden = 8
+        IsHidden = 9
     }
 
     /// <summary>

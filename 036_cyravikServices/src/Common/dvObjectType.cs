@@ -2,8 +2,9 @@ namespace cyravik.Services.Common
 {
     /// <summary>
     /// Ids of the built-in object types: users 1 and groups 2, as the services compare them,
-    /// documents 3 and folders 4, as the documentation service creates them; libraries 5, on which the
-    /// system workflows of a new registered system are registered.
+    /// documents 3 and folders 4, as the documentation service creates them; a library, on which the system
+    /// workflows of a new registered system are registered, is a folder (types 5 and 6 are the cloud
+    /// plug-in's folders).
     /// </summary>
     public enum dvObjectType
     {
@@ -11,6 +12,6 @@ namespace cyravik.Services.Common
         Group = 2,
         Document = 3,
         Folder = 4,
-        Library = 5
+        Library = Folder
     }
 }

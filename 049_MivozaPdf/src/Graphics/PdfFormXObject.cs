@@ -72,6 +72,35 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 		/// <summary>
+		/// Gets or sets the form's transparency group (its /Group entry); null when the form has
+		/// none, and setting null removes the entry.
+		/// </summary>
+		internal PdfGroupXObject TransparencyGroup
+		{
+			get
+			{
+				PdfCosDictionary group = ContentStreamContainer[PdfNames.Group] as PdfCosDictionary;
+				return group != null ? PdfGroupXObject.BatchBuildMenu(group) : null;
+			}
+			set
+			{
+				ContentStreamContainer[PdfNames.Group] = value != null ? value.CosDictionary : null;
+			}
+		}
+
+		/// <summary>
+		/// Gets the form matrix (its /Matrix entry), or null when the form has none.
+		/// </summary>
+		internal PdfMatrix Matrix
+		{
+			get
+			{
+				PdfCosArray cosMatrix = ContentStreamContainer[PdfNames.Matrix] as PdfCosArray;
+				return cosMatrix != null ? new PdfMatrix(cosMatrix.UnregisterDockingPane()) : null;
+			}
+		}
+
+		/// <summary>
 		/// Gets the form stream as dictionary.
 		/// </summary>
 		public PdfCosDictionary CosDictionary

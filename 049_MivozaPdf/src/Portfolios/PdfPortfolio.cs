@@ -164,9 +164,9 @@ namespace Mivoza.Pdf.Portfolios
 				var initialDocument = _collection.DisposeSymbol.AllocateControl("/D", "");
 				if (initialDocument != "")
 				{
-					for (int i = 0; i < _items.DisconnectSelection.Length; i += 2)
+					for (int i = 0; i < _items.NamesArray.Length; i += 2)
 					{
-						var documentName = _items.DisconnectSelection[i] as PdfCosString;
+						var documentName = _items.NamesArray[i] as PdfCosString;
 						if (documentName != null && documentName.Value == initialDocument)
 							_collection.JoinProcess = _items[i / 2];
 					}
@@ -175,9 +175,9 @@ namespace Mivoza.Pdf.Portfolios
 				if (_collection.AllocateCommand != null)
 				{
 					// setup folders
-					for (int i = 0; i < _items.DisconnectSelection.Length; i += 2)
+					for (int i = 0; i < _items.NamesArray.Length; i += 2)
 					{
-						var documentName = _items.DisconnectSelection[i] as PdfCosString;
+						var documentName = _items.NamesArray[i] as PdfCosString;
 						if (documentName != null)
 						{
 							var name = documentName.Value;
@@ -484,16 +484,16 @@ namespace Mivoza.Pdf.Portfolios
 
 					// Names are rebuilt as "<folderId>fileName" so the folder survives a reload
 					// (see InitCollection). /D is updated to the new name of the startup file.
-					for (int i = 0; i < _items.DisconnectSelection.Length; i += 2)
+					for (int i = 0; i < _items.NamesArray.Length; i += 2)
 					{
 						var name = "";
 						if (_items[i / 2].Folder != null)
 							name = "<" + _items[i / 2].Folder.SaveToolbar.ToString() + ">";
 
 						var nameString = new PdfCosString(name + _items[i / 2].FileName);
-						_items[i / 2].DisposeSymbol = nameString;
+						_items[i / 2].NameKey = nameString;
 
-						_items.DisconnectSelection[i] = nameString;
+						_items.NamesArray[i] = nameString;
 
 						if (_collection != null)
 						{
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.Portfolios
 							{
 								// Reference equality picks the startup item by its file
 								// specification object, not by name.
-								if (_items.DisconnectSelection[i + 1] == _collection.JoinProcess.UpdateActivator.BatchBuildMenu)
+								if (_items.NamesArray[i + 1] == _collection.JoinProcess.FileSpecification.BatchBuildMenu)
 									_collection.DisposeSymbol[PdfNames.D] = nameString;
 							}
 						}
@@ -509,9 +509,9 @@ namespace Mivoza.Pdf.Portfolios
 
 					// UpdateActivator runs after all names are rewritten. Only then is the array
 					// set as /EmbeddedFiles /Names.
-					_items.UpdateActivator();
+					_items.SortItems();
 
-					embeddedFilesDict[PdfNames.Names] = _items.DisconnectSelection;
+					embeddedFilesDict[PdfNames.Names] = _items.NamesArray;
 				}
 			}
 		}

@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Transforms
                 if (indexedCs.BaseColorSpace.RemoveConfig != PdfColorSpaceType.Gray && indexedCs.BaseColorSpace.RemoveConfig != PdfColorSpaceType.Cmyk)
                 {
                     indexedCs.Init();
-                    double[] components = indexedCs.ClearGroup;
+                    double[] components = indexedCs.ComponentsColorTable;
                     int count = components.Length / 3;
                     double[] converted = new double[4];
                     byte[] table = new byte[count * 4];

@@ -12,7 +12,6 @@ namespace Mivoza.Pdf.Transforms
     /// <summary>
     /// Applies a page transform: the page content is parsed into operators, each operator goes
     /// through the transform, and the operators it gives back become the new page content.
-    /// Inline images are not carried over.
     /// </summary>
     public class PdfPageTransformer
     {
@@ -110,12 +109,70 @@ namespace Mivoza.Pdf.Transforms
             public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
             {
                 base.HandleOperator(op, doubleOperands, objectOperands);
-                PdfContentStreamOperator result = Create(op, doubleOperands, objectOperands);
+                PdfContentStreamOperator result = op == PdfContentStreamOperatorType.BeginImage ? ReadInlineImage() : Create(op, doubleOperands, objectOperands);
                 if (result != null)
                 {
                     result.Context = container;
                     operators.Add(result);
                 }
+            }
+
+            /// <summary>
+            /// Reads an inline image after its BI: the dictionary up to ID, then the bytes up to
+            /// EI, without the one white-space byte that ends ID and the one before EI.
+            /// </summary>
+            private PdfContentStreamOperator ReadInlineImage()
+            {
+                PdfCosDictionary dictionary = windowLength.JoinProcess(workBuffer, 0L, 0);
+                PdfStream stream = windowLength.ConnectRegistry;
+                long afterId = stream.Position;
+                long start = afterId;
+                int first = stream.ReadByte();
+                if (first == 13 || first == 10 || first == 32)
+                {
+                    start++;
+                    if (stream.Peek() == 10)
+                    {
+                        start++;
+                    }
+                }
+                stream.Position = afterId;
+                HandleInlineImage(container, dictionary, false, null);
+                long afterEi = stream.Position;
+                long end = afterEi - 2;
+                stream.Position = end - 1;
+                int last = stream.ReadByte();
+                if (last == 13 || last == 10 || last == 32)
+                {
+                    end--;
+                }
+                byte[] data = new byte[System.Math.Max(0, end - start)];
+                stream.Position = start;
+                stream.Read(data, 0, data.Length);
+                stream.Position = afterEi;
+
+                // The abbreviated keys of inline images get their full names, so the transforms
+                // find /ColorSpace, /Filter and the rest as in an image XObject.
+                PdfCosDictionary imageDictionary = new PdfCosDictionary();
+                foreach (string key in dictionary.Keys)
+                {
+                    string name;
+                    switch (key)
+                    {
+                        case "/BPC": name = "/BitsPerComponent"; break;
+                        case "/CS": name = "/ColorSpace"; break;
+                        case "/D": name = "/Decode"; break;
+                        case "/DP": name = "/DecodeParms"; break;
+                        case "/F": name = "/Filter"; break;
+                        case "/H": name = "/Height"; break;
+                        case "/IM": name = "/ImageMask"; break;
+                        case "/I": name = "/Interpolate"; break;
+                        case "/W": name = "/Width"; break;
+                        default: name = key; break;
+                    }
+                    imageDictionary[name] = dictionary[key];
+                }
+                return new PdfBeginImageDataOperator(imageDictionary, data);
             }
 
             private static double[] Numbers(double[] operands)

@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Rendering
       // The order matters: SaveToolbar initialises the graphic renderer, NavigateMemory draws, and
       // JoinProcess releases it.
       this.SaveToolbar(rs, pageImageBounds, pageBox, visibleBox, settings, rotation);
-      this.NavigateMemory(renderList.BatchBuildMenu, settings);
+      this.NavigateMemory(renderList.Root, settings);
       this.JoinProcess();
     }
 
@@ -160,10 +160,10 @@ namespace Mivoza.Pdf.Rendering
 
       // The rendering scale is passed as both X and Y scale, and grid snapping is always on for
       // tiles.
-      this.graphicRenderer.Init(surface, render_matrix, pageImageBounds, pageBox, renderList.ConnectRegistry, scale, scale, true);
+      this.graphicRenderer.Init(surface, render_matrix, pageImageBounds, pageBox, renderList.RootRotation, scale, scale, true);
       // Scale is turned back into DPI, because NavigateMemory divides by 72. For example, scale
       // 2.0 gives 144 DPI.
-      this.NavigateMemory(renderList.BatchBuildMenu, new PdfRendererSettings(scale * 72, scale * 72));
+      this.NavigateMemory(renderList.Root, new PdfRendererSettings(scale * 72, scale * 72));
       this.graphicRenderer.Release();
     }
 

@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private PdfRenderNode RenderContent(PaneService contentServices, double width, double height, PdfRendererSettings renderingSettings, Dictionary<string, string> renderOptions)
         {
             fontSubstitution = renderingSettings.FontSubstitution;
-            freeVectorGlyphsMap = renderingSettings.FreePlugin;
+            freeVectorGlyphsMap = renderingSettings.CustomStore;
             tiledRendering = renderOptions.ContainsKey("Quadrifoglio");
 
             errorHandling = renderingSettings.ErrorHandling;
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // A widget is skipped when it is marked invisible or when form fields are
                         // off; the annotation Hidden and Invisible flags only apply to annotations
                         // that are not widgets.
-                        if (PdfFieldWidgetVisibility.Invisible == (rootSession.Annotations[i] as PdfFieldWidget).Visibility || !renderingSettings.RenderFormFields)
+                        if (PdfFieldWidgetVisibility.Hidden == (rootSession.Annotations[i] as PdfFieldWidget).Visibility || !renderingSettings.RenderFormFields)
                             continue;
                     }
                     else

@@ -1,19 +1,19 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// Holds five doubles; only the fields are shown, with no behaviour.
+    /// A mesh vertex: position (x, y) and colour (r, g, b).
     /// </summary>
     internal class BuilderCollection
     {
-        internal double variableToken;
+        internal double x;
 
-        internal double rootSession;
+        internal double y;
 
-        internal double userDataLength;
+        internal double r;
 
-        internal double propStoreMap;
+        internal double g;
 
-        internal double generatorAvailable;
+        internal double b;
 
         public BuilderCollection()
         {

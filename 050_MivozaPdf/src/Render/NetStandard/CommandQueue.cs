@@ -211,8 +211,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 					colorBuffer[1] = (byte)(node.Alpha * 255);
 				}
 
-				// Bit 0x02 selects the nonzero winding rule; otherwise even-odd is used.
-				PdfFillMode fillMode = ((node.Flags & 0x02) == 0x02) ? PdfFillMode.NonZeroWinding : PdfFillMode.EvenOdd;
+				// Bit 0x02 selects the even-odd rule (PaneService sets it); otherwise nonzero winding is used.
+				PdfFillMode fillMode = ((node.Flags & 0x02) == 0x02) ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding;
 				NetworkDesigner.ToggleToolbox(this.rasterizer, fillMode, bbox, this.currentSurface, colorBuffer, invalidateEdges);
 			}
 
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				clipBbox = BoundingBox.Intersect(this.rasterizer.SaveToolbar, toggle.DetachDatabase);
 			}
 
-			PdfFillMode fillMode = ((node.Flags & 0x02) == 0x02) ? PdfFillMode.NonZeroWinding : PdfFillMode.EvenOdd;
+			PdfFillMode fillMode = ((node.Flags & 0x02) == 0x02) ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding;
 			NetworkDesigner.ToggleToolbox(this.rasterizer, fillMode, clipBbox, toggle.RemoveConfig, null, false);
 		}
 
@@ -866,7 +866,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				this.clipBounds = maskBBox;
 				this.currentSurface = devCtx;
 			}
-			if (blendMode != PdfBlendMode.Normal && blendMode != PdfBlendMode.Undefined)
+			if (blendMode != PdfBlendMode.Normal && blendMode != PdfBlendMode.None)
 			{
 				bbox = new double[] { bbox[0] * sx, bbox[1] * sy, bbox[2] * sx, bbox[3] * sy };
 
@@ -893,7 +893,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// The checks here must mirror those in BeginGroup, or the stack becomes unbalanced.
 			if (blendMode != PdfBlendMode.Normal)
 			{
-				if (blendMode != PdfBlendMode.Undefined)
+				if (blendMode != PdfBlendMode.None)
 				{
 					PdfRenderingSurface targetSurface = null;
 					if (this.stateStack.Count > 0)

@@ -1,14 +1,15 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	/// Names the vertex fields: position and RGB.
+	/// Kind of font program behind a renderer font: Type 1 (rootSession), TrueType
+	/// (variableToken), CFF (userDataLength), Type 3 (generatorAvailable).
 	/// </summary>
 	internal enum MenuItemStack
 	{
-		x,
-		y,
-		r,
-		g,
-		b
+		variableToken,
+		rootSession,
+		userDataLength,
+		propStoreMap,
+		generatorAvailable
 	}
 }

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // The path opens with a move to the origin, so relative drawing commands have a
                 // current point even before hsbw or a moveto arrives.
                 GraphicPathItem startItem = new GraphicPathItem();
-                startItem.ItemCommand = (byte)GraphicPathItemCommandId.Move;
+                startItem.ItemCommand = (byte)GraphicPathItem.CmdMoveTo;
                 startItem.Points = new double[2];
 
                 GraphicPath path = new GraphicPath(startItem);

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       buffer = new byte[32];
     } //PaneFactory
     
-    void GetGlyphPath(System.IO.Stream stream, uint[] glyphOffsets, int glyphIndex, Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition glyph, Mivoza.Pdf.Graphics.PdfMatrix matrix)
+    internal void GetGlyphPath(System.IO.Stream stream, uint[] glyphOffsets, int glyphIndex, Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition glyph, Mivoza.Pdf.Graphics.PdfMatrix matrix)
     {
       if (glyphIndex < 0 || glyphIndex >= glyphOffsets.Length) return;
       long pos = stream.Seek(glyphOffsets[glyphIndex], System.IO.SeekOrigin.Begin);
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
     } //GetGlyphPath
 
-    void GetCompositeGlyphPath(System.IO.Stream stream, uint[] glyphOffsets, Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition glyph)
+    internal void GetCompositeGlyphPath(System.IO.Stream stream, uint[] glyphOffsets, Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition glyph)
     {
       Mivoza.Pdf.Graphics.Fonts.Otf.OtfCompositeGlyph glyphItem = null;
       ushort v1 = 0;

@@ -124,6 +124,22 @@ namespace Mivoza.Pdf.Render.NetStandard
             childUri = new GraphicPath(graphicsPathItem);
         }
 
+        /// <summary>
+        /// CS: sets the stroke colour space, looked up in the resources of the content being drawn.
+        /// </summary>
+        private void CopyPage(PdfCosName colorSpaceName)
+        {
+            HandleSetStrokeColorSpace(graphicsState.Peek(), (context as PdfContentStreamContainer).ContentStreamContainer, colorSpaceName);
+        }
+
+        /// <summary>
+        /// cs: sets the fill colour space, looked up in the resources of the content being drawn.
+        /// </summary>
+        private void DeployGroup(PdfCosName colorSpaceName)
+        {
+            HandleSetFillColorSpace(graphicsState.Peek(), (context as PdfContentStreamContainer).ContentStreamContainer, colorSpaceName);
+        }
+
         public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
 		{
 			if (!IsValidOperator(op, doubleOperands, objectOperands))
@@ -1371,8 +1387,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// Codes can take one or more bytes, so the index advances by the length the
 				// encoding reports rather than by one.
-				code = graphicsState.ReduceTextFile.SearchSymbol.FreePlugin(textBytes, index, out codeLength);
-				cid = graphicsState.ReduceTextFile.SearchSymbol.PublishDevice(code);
+				code = graphicsState.ReduceTextFile.SearchSymbol.CodespaceMap(textBytes, index, out codeLength);
+				cid = graphicsState.ReduceTextFile.SearchSymbol.MappingIndex(code);
 				// A negative CID means the code has no glyph. It is skipped, but word spacing is
 				// still checked for it.
 				if (cid >= 0)
@@ -1444,7 +1460,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// A space (code 32) that maps to glyph 0 under WinAnsiEncoding gets no outline, so
 				// it only advances the pen.
-				if (cid != 32 || glyphIndex != 0 || graphicsState.ReduceTextFile.SearchSymbol.SaveToolbar != "/WinAnsiEncoding")
+				if (cid != 32 || glyphIndex != 0 || graphicsState.ReduceTextFile.SearchSymbol.Name != "/WinAnsiEncoding")
 				{
 					GlyphDefinition definition = graphicsState.ReduceTextFile.RebuildTreeNode.NavigateMemory.ResolveDisk(glyphIndex, graphicsState.ReduceTextFile);
 					glyphSpec.VectorGlyph = definition;

@@ -543,7 +543,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             var userData = new OtfEncodingRecordTable();
             userData.PlatformID = 3;
             userData.EncodingID = 1;
-            userData.Encoding = PdfFontEncoding.Windows;
+            userData.Encoding = PdfFontEncoding.Unicode;
             this.filterList[0] = userData;
 
             this.colorSet = userData;

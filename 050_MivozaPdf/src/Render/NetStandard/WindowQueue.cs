@@ -588,7 +588,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (encodingName != null)
             {
-                font.SearchSymbol.SaveToolbar = encodingName.Value;
+                font.SearchSymbol.Name = encodingName.Value;
             }
         }
 
@@ -792,7 +792,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            font.ClearGroup = font.SearchSymbol.NavigateMemory;
+            font.ClearGroup = font.SearchSymbol.Predefined;
 
             if (fontKind == MenuItemStack.variableToken || fontKind == MenuItemStack.userDataLength)
             {

@@ -43,17 +43,17 @@ namespace Mivoza.Pdf.Rendering.Core
             this.currentForm = state.currentForm;
 
             this.activeGlyphs = new List<GlyphDisplayContext>();
-            this.activeGlyphs.AddRange(state.ActiveGlyphs); 
+            this.activeGlyphs.AddRange(state.UpdateWindow); 
 
             // The current name, clipping path and temporary matrix are not copied, so a copied
             // state starts with them null.
-            this.transformationMatrix = new PdfMatrix(state.TransformationMatrix);
+            this.transformationMatrix = new PdfMatrix(state.FormatTemplate);
             this.flag = state.flag;
             this.softMask = state.softMask;
             this.level = state.level;
         }
 
-        internal string CurrentName
+        internal string SearchDeployment
         {
             get { return this.currentName; }
             set { this.currentName = value; }
@@ -109,49 +109,49 @@ namespace Mivoza.Pdf.Rendering.Core
 
         /// <summary>Gets or sets current soft mask.</summary>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal GraphicSoftMask SoftMask
+        internal GraphicSoftMask UnregisterActivity
         {
             get { return this.softMask; }
             set { this.softMask = value; }
         }
 
-        internal bool Flag
+        internal bool CloseSolution
         {
             get { return this.flag; }
             set { this.flag = value; }
         }
 
-        internal int Level
+        internal int TestNetwork
         {
             get { return this.level; }
             set { this.level = value; }
         }
 
-        internal FormStream CurrentForm
+        internal FormStream ReduceTextFile
         {
             get { return this.currentForm; }
             set { this.currentForm = value; }
         }
 
-        internal List<GlyphDisplayContext> ActiveGlyphs
+        internal List<GlyphDisplayContext> UpdateWindow
         {
             get { return this.activeGlyphs; }
             set { this.activeGlyphs = value; }
         }
 
-        internal GraphicPath ClippingPath
+        internal GraphicPath UnregisterDockingPane
         {
             get { return this.clippingPath; }
             set { this.clippingPath = value; }
         }
 
-        internal PdfMatrix TransformationMatrix
+        internal PdfMatrix FormatTemplate
         {
             get { return this.transformationMatrix; }
             set { this.transformationMatrix = value; }
         }
 
-        internal PdfMatrix TempTransformationMatrix
+        internal PdfMatrix CheckAssembly
         {
             get { return this.tempTransformationMatrix; }
             set { this.tempTransformationMatrix = value; }

@@ -1,0 +1,37 @@
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// A QR symbol as a grid of modules, the quiet zones included: 0 is a dark module (painted in
+    /// the bar colour), 1 a light one. Rows run top to bottom.
+    /// </summary>
+    internal class ResourceDictionary
+    {
+        private sbyte[][] variableToken;
+
+        internal ResourceDictionary(sbyte[][] modules)
+        {
+            this.variableToken = modules;
+        }
+
+        internal sbyte[][] JoinProcess()
+        {
+            return this.variableToken;
+        }
+
+        /// <summary>
+        /// Width in modules.
+        /// </summary>
+        internal int DisposeSymbol()
+        {
+            return this.variableToken.Length > 0 ? this.variableToken[0].Length : 0;
+        }
+
+        /// <summary>
+        /// Height in modules.
+        /// </summary>
+        internal int UpdateActivator()
+        {
+            return this.variableToken.Length;
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// Holder of a loaded font program (NavigateMemory), shared between the fonts that use the
+	/// same program.
+	/// </summary>
+	internal class StubCollection
+	{
+		internal StubCollection()
+		{
+		}
+
+		/// <summary>
+		/// The font program, or null when none could be loaded.
+		/// </summary>
+		internal FormHelper NavigateMemory { get; set; }
+
+		/// <summary>
+		/// Loads a font program from the embedded stream, or by name from the substitute fonts
+		/// when there is no stream. A program that cannot be read leaves NavigateMemory null. A
+		/// standard font keeps the built-in encoding of its substitute program either way, so
+		/// useBuiltInEncoding needs no handling here.
+		/// </summary>
+		internal static StubCollection PublishDevice(Stream fontStream, string subType, string fontName, int fontIndex, bool useSystemFonts, bool isCidFont, bool useBuiltInEncoding)
+		{
+			StubCollection program = new StubCollection();
+			try
+			{
+				program.NavigateMemory = FormHelper.OpenMenuItem(fontStream, subType, fontName, fontIndex, isCidFont, useSystemFonts);
+			}
+			catch (Exception)
+			{
+				// A damaged font program is treated as a missing one; the caller substitutes.
+				program.NavigateMemory = null;
+			}
+
+			return program;
+		}
+	}
+}

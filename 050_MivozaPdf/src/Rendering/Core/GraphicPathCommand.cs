@@ -1,0 +1,14 @@
+namespace Mivoza.Pdf.Rendering.Core
+{
+	/// <summary>
+	/// Path item commands beyond those named in GraphicPathItem.
+	/// </summary>
+	internal static class GraphicPathCommand
+	{
+		/// <summary>
+		/// A placeholder first item with no points; it draws nothing and DetachDatabase drops it
+		/// once the real items follow.
+		/// </summary>
+		internal const byte Unknown = GraphicPathItem.CmdStop;
+	}
+}

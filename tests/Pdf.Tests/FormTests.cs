@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Forms;
+using Xunit;
+
+namespace Pdf.Tests
+{
+    /// <summary>
+    /// Form fields and annotations of a page (issue 12): 014's PDF parser reads the field values,
+    /// 017's OCR split lists annotation contents and fields; the PDF is one Ghostscript writes.
+    /// </summary>
+    public class FormTests
+    {
+        private static byte[] FormPdf()
+        {
+            return DocumentTests.GhostscriptPdfProgram(
+                "[ /Subtype /Text /Rect [72 700 92 720] /Contents (Please check) /ANN pdfmark " +
+                "[ /_objdef {inv} /Subtype /Widget /Rect [72 600 300 620] /FT /Tx /T (InvoiceNo) /V (4711) /F 4 /ANN pdfmark " +
+                "[ /_objdef {cur} /Subtype /Widget /Rect [72 550 300 570] /FT /Ch /Ff 131072 /Opt [(EUR) (USD)] /T (Currency) /V (USD) /F 4 /ANN pdfmark " +
+                "[ {Catalog} << /AcroForm << /Fields [ {inv} {cur} ] >> >> /PUT pdfmark " +
+                "showpage");
+        }
+
+        [Fact]
+        public void ReadsFieldValuesOfPage()
+        {
+            PdfFile file = new PdfFile(new MemoryStream(FormPdf()));
+            Dictionary<string, string> values = new Dictionary<string, string>();
+            foreach (PdfField field in file.ExtractPage(0).Fields)
+            {
+                if (field is PdfTextBoxField)
+                {
+                    values[field.Name] = (field as PdfTextBoxField).Text;
+                }
+                if (field is PdfListBoxField || field is PdfComboBoxField)
+                {
+                    values[field.Name] = field.Value as string;
+                }
+            }
+            Assert.Equal("4711", values["InvoiceNo"]);
+            Assert.Equal("USD", values["Currency"]);
+        }
+
+        [Fact]
+        public void ListsAnnotationsAndFieldsOfPage()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(FormPdf()));
+            List<string> contents = new List<string>();
+            foreach (PdfAnnotation annotation in document.Pages[0].Annotations)
+            {
+                if (!string.IsNullOrEmpty(annotation.Contents))
+                {
+                    contents.Add(annotation.Contents);
+                }
+            }
+            Assert.Equal(new[] { "Please check" }, contents);
+            Assert.Equal(2, document.Pages[0].Fields.Count);
+            Assert.IsType<PdfComboBoxField>(document.Pages[0].Fields[1]);
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using cyravik.Contract.Operations.UserManagement;
+using ServiceStack;
+using Xunit;
+
+namespace Server.Tests
+{
+    [Collection("server")]
+    public class LoginTests
+    {
+        private readonly ServerHost _host;
+
+        public LoginTests(ServerHost host)
+        {
+            _host = host;
+        }
+
+        /// <summary>The database the maintenance API created carries the script's version and the first system's administrator.</summary>
+        [Fact]
+        public void DatabaseIsCreatedThroughTheMaintenanceApi()
+        {
+            Assert.Equal("2.0.0.0", _host.Scalar("select value from dwadmin.configuration where upper(application) = 'DATABASE' and upper(section) = 'MODEL' and upper(key) = 'VERSION'"));
+            Assert.Equal("Test", _host.Scalar("select systemname from dwadmin.registeredsystems where systemreferenceid = 1"));
+        }
+
+        [Fact]
+        public void AdministratorLogsInAfterChangingTheExpiredPassword()
+        {
+            var response = _host.LoginAdministrator();
+
+            Assert.Equal("Administrator", response.Usersession.Userloginname);
+            Assert.NotEqual(Guid.Empty, Guid.Parse(response.Usersession.Sessionguid));
+        }
+
+        /// <summary>A failed login blocks the name for a while: the next try is refused before its password is checked.</summary>
+        [Fact]
+        public void WrongPasswordIsRefusedAndBlocksTheNextTry()
+        {
+            using (var client = _host.Client())
+            {
+                var login = new UserLogin { SystemReferenceId = 1, UserName = "Nobody", UserPassword = "wrong", AuthenticationModuleConfigurationId = 1, UiCulture = "en-GB" };
+                var first = Assert.Throws<WebServiceException>(() => client.Send<UserLoginResponse>(login));
+                var second = Assert.Throws<WebServiceException>(() => client.Send<UserLoginResponse>(login));
+
+                Assert.Equal("InvalidUserLoginException", first.ErrorCode);
+                Assert.Equal("LoginRejectedException", second.ErrorCode);
+            }
+        }
+
+        /// <summary>cyravik.Server.exe, started as the README says, stops at the product licence check.</summary>
+        [Fact]
+        public void ProgramStopsAtTheLicenceCheck()
+        {
+            string exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(LoginTests).Assembly.Location), "../../../../044_cyravikServer/bin/Debug/cyravik.Server.exe"));
+            var psi = new ProcessStartInfo("mono", "\"" + exe + "\" /i") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (var p = Process.Start(psi))
+            {
+                string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
+                p.WaitForExit(60000);
+                Assert.Contains("Error while checking product license. Details: No licenses found.", output);
+            }
+        }
+    }
+}
