@@ -53,11 +53,6 @@ namespace cyravik.AutoProfiler.Configurator
             _barcodeParserList.ListChanged += (s, a) => TextChanged(s, a);
             dgvBarcodeParserList.DataSource = _barcodeParserList;
 
-#if !MIVOZA_PARSERS
-            // The barcode parser of cyravik.AutoProfiler.Logic waits for the PDF library; until it is
-            // in the build there is nothing to test with.
-            btnTestBarcodeParser.Visible = false;
-#endif
             _isLoading = false;
             _settingsLoaded = true;
         }
@@ -100,7 +95,6 @@ namespace cyravik.AutoProfiler.Configurator
         /// </summary>
         private void btnTestBarcodeParser_Click(object sender, EventArgs e)
         {
-#if MIVOZA_PARSERS
             using (var oFile = new OpenFileDialog() { Filter = "PDF, TIFF|*.pdf;*.tif;*.tiff", CheckFileExists = true })
             {
                 if (oFile.ShowDialog() != DialogResult.OK)
@@ -136,7 +130,6 @@ namespace cyravik.AutoProfiler.Configurator
                 frm.LoadTestResults(results);
                 frm.Show(this);
             }
-#endif
         }
     }
 }

@@ -45,12 +45,9 @@ namespace Vintasoft.Barcode
     {
         public static string ServerName { get; set; }
 
-        public static bool IsRegistered { get; private set; }
-
         /// <summary>No key is known to this stand-in, so the registration is refused and the reader stays unregistered.</summary>
         public static void RegisterBarcodeReader(string userName, string email, string key)
         {
-            IsRegistered = false;
             System.Diagnostics.Trace.TraceWarning("Vintasoft.Barcode: registration for {0} refused.", userName);
         }
     }
@@ -119,6 +116,9 @@ namespace Vintasoft.Barcode
         {
             var formats = Formats.Where(f => Settings.AutomaticRecognition || Settings.ScanBarcodeTypes.HasFlag(f.Key) && f.Key != BarcodeType.None)
                 .Select(f => f.Value).Distinct().ToList();
+            // No type to look for: nothing is read (an empty format list would make ZXing try every format).
+            if (formats.Count == 0)
+                return new IBarcodeInfo[0];
             var reader = new ZXing.BarcodeReader
             {
                 AutoRotate = (Settings.ScanDirection & (ScanDirection.VerticalTopBottom | ScanDirection.VerticalBottomTop | ScanDirection.BackSlash)) != 0,

@@ -391,7 +391,7 @@ namespace cyravik.AutoProfiler.Logic.DocContent.Pdf
                         {
                             foreach (PdfOutputIntent currentPdfOutput in pdf.OutputIntents)
                             {
-                                if (currentPdfOutput.Type == PdfOutputIntentType.DesignatedForPDFA)
+                                if (currentPdfOutput.Type == PdfOutputIntentType.GTS_PDFA1)
                                 {
                                     isPdfA = true;
                                     log.Debug("PDF is already in PDF/A format. Original file will be imported.");
@@ -482,7 +482,7 @@ namespace cyravik.AutoProfiler.Logic.DocContent.Pdf
             colorSpace.IccProfile = clsHelper.GetEmbeddedByteaResource("srgb.profile");
             
             PdfOutputIntent outputIntentInfo = new PdfOutputIntent();
-            outputIntentInfo.Type = PdfOutputIntentType.DesignatedForPDFA;
+            outputIntentInfo.Type = PdfOutputIntentType.GTS_PDFA1;
             outputIntentInfo.Info = "sRGB IEC61966-2.1";
             outputIntentInfo.OutputConditionIdentifier = "Custom";
             outputIntentInfo.DestinationOutputProfile = colorSpace;
@@ -501,7 +501,7 @@ namespace cyravik.AutoProfiler.Logic.DocContent.Pdf
                     // existing file, old bytes could remain after the end.
                     using (FileStream file = new FileStream(targetFileName, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite))
                     {
-                        PdfAFormatter.Save(p, file, PdfAFormat.A1b);
+                        PdfAFormatter.Save(p, file, PdfAFormat.PdfA1b);
                         file.Close();
                     }
                 }
