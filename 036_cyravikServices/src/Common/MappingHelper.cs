@@ -329,8 +329,9 @@ namespace cyravik.Services.Common
                 cfg.CreateMap<cyravik.Contract.Dto.dtoWorkflowmodel, cyravik.Data.Dal.Workflowmodel>();
                 cfg.CreateMap<cyravik.Contract.Dto.dtoWorkflowmodel, cyravik.Data.Dal.Workflowmodelfull>()
                    .ForMember(x => x.Workflowdefinition, opt => { opt.Ignore(); });
+                // The model id becomes a model reference; SetWorkflowModelRegistrations loads it.
                 cfg.CreateMap<cyravik.Contract.Dto.dtoWorkflowmodelregistration, cyravik.Data.Dal.Workflowmodelregistration>()
-                    .ForMember(x => x.Workflowmodel, opt => { opt.Ignore(); });
+                    .ForMember(x => x.Workflowmodel, opt => { opt.MapFrom(src => new cyravik.Data.Dal.Workflowmodel() { Workflowmodelid = src.Workflowmodel }); });
 
                 cfg.CreateMap<cyravik.Contract.Dto.dtoBatchimportlog, cyravik.Data.Dal.Batchimportlog>()
                     .ForMember(x => x.Batchimportsession, opt => { opt.Ignore(); });

@@ -8,6 +8,7 @@ using cyravik.Contract.Exceptions;
 using cyravik.Contract.Operations.Web;
 using cyravik.Contract.WorkflowModel;
 using cyravik.Data.Dal;
+using cyravik.Services.BackgroundTasks;
 using cyravik.Services.Common;
 using cyravik.Services.Configuration;
 using cyravik.Services.Helper;
@@ -190,6 +191,293 @@ namespace cyravik.Services.WorkflowRuntime
 
             int page = request.PageNumber > 0 ? request.PageNumber - 1 : 0;
             return tasks.Skip(page * request.PageSize).Take(request.PageSize).ToList();
+        }
+        #endregion
+
+        #region Runtime
+        /// <summary>
+        /// Who holds which task open (ToggleTaskCheckoutState); kept for the server's lifetime only.
+        /// </summary>
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<int, dvTaskCheckoutElement> _taskCheckouts = new System.Collections.Concurrent.ConcurrentDictionary<int, dvTaskCheckoutElement>();
+
+        /// <summary>
+        /// A workflow model may be started on an object when a start registration for its object
+        /// type (or all types) names the user, one of the user's groups or roles.
+        /// </summary>
+        internal void CheckWorkflowStartAllowed(int workflowModelId, IList<WorkflowObject> workflowObjects)
+        {
+            Workflowmodel model = Session.Get<Workflowmodel>(workflowModelId);
+            if (model == null || !model.Enabled || model.Systemreference != ActiveUserSession.Systemreference)
+            {
+                Throw<WorkflowRuntimeException>("StartWorkflow", "MissingWorkflowModel", workflowModelId);
+            }
+            if (workflowObjects == null || workflowObjects.Count == 0)
+            {
+                Throw<WorkflowRuntimeException>("StartWorkflow", "MissingObjectsForWorkflow", model.Name);
+            }
+
+            var allowed = Business.WorkflowConfiguration.GetAllowedWorkflowsDictionary(dvWorkflowRegistrationType.Start);
+            foreach (WorkflowObject wo in workflowObjects)
+            {
+                Objects o = Session.Get<Objects>(wo.ObjectId);
+                if (o == null || o.Systemreference != ActiveUserSession.Systemreference)
+                {
+                    Throw<WorkflowRuntimeException>("StartWorkflow", "NoAccessOnObject", wo.ObjectId);
+                }
+                if (!allowed.ContainsKey(o.Objecttype) || !allowed[o.Objecttype].Any(x => x.Workflowmodelid == workflowModelId))
+                {
+                    Throw<WorkflowRuntimeException>("StartWorkflow", "WorkflowStartNotAllowed", model.Name, o.Objectid);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A task of the user's system that is open for the user: assigned to the user, a group or
+        /// role of the user, or the user is workflow admin.
+        /// </summary>
+        internal Data.Dal.Task GetOpenTask(int taskId)
+        {
+            Data.Dal.Task t = Session.Get<Data.Dal.Task>(taskId);
+            if (t == null || t.Workflow.Systemreference != ActiveUserSession.Systemreference || t.Workflow.IsRunning != 1
+                || t.Workflow.Currenttask != t.Taskid || t.Tasksystemstate != (int)dvTaskState.Wait
+                || (ActiveUserSession.IsWorkflowAdmin != 1 && GetOpenAssignment(t) == null))
+            {
+                Throw<TaskNotFoundException>("GetTask", null, taskId);
+            }
+            return t;
+        }
+
+        /// <summary>
+        /// The user's unresolved assignment of the task: to the user, a group or a role of the user.
+        /// </summary>
+        private Taskassignment GetOpenAssignment(Data.Dal.Task t)
+        {
+            List<int> userAndGroups = ActiveUserSession.AllUserAndGroupIds ?? new List<int>() { ActiveUserSession.User, ActiveUserSession.Usergroup };
+            IList<string> roles = Business.WorkflowConfiguration.GetWorkflowRolesForUsers(new List<int>() { ActiveUserSession.User });
+            return t.TaskAssignments.Where(x => !x.Resolveddate.HasValue).FirstOrDefault(x =>
+                (x.Assignedtogrouporuser != null && userAndGroups.Contains(x.Assignedtogrouporuser.Objectid))
+                || (!string.IsNullOrEmpty(x.Assignedtorole) && roles.Any(r => string.Equals(r, x.Assignedtorole.Trim(), StringComparison.InvariantCultureIgnoreCase))));
+        }
+
+        /// <summary>
+        /// The task's form (TaskFormDefinition) with the current workflow values filled in.
+        /// </summary>
+        internal IList<dvObjectProperty> GetTaskProperties(Data.Dal.Task t)
+        {
+            List<dvObjectProperty> properties = string.IsNullOrEmpty(t.Taskformdefinition)
+                ? new List<dvObjectProperty>()
+                : ServiceStack.StringExtensions.FromJson<List<dvObjectProperty>>(t.Taskformdefinition);
+            foreach (dvObjectProperty p in properties.Where(x => !string.IsNullOrEmpty(x.FieldName)))
+            {
+                Workflowvalue v = t.Workflow.WorkflowValues.FirstOrDefault(x => x.Itemkey.Equals(p.FieldName, StringComparison.InvariantCultureIgnoreCase));
+                if (v == null) continue;
+                p.FieldValueString = v.Itemvaluestring;
+                p.FieldValueBool = v.Itemvaluebool;
+                p.FieldValueDateTime = v.Itemvaluedatetime;
+                p.FieldValueNumeric = v.Itemvaluenumeric;
+                p.FieldValueCurrency = v.Itemvaluecurrency;
+            }
+            return properties;
+        }
+
+        /// <summary>
+        /// The checkout of another user the task is held by, or null; TakeOverTask makes the user
+        /// the holder, CloseTask releases the user's hold.
+        /// </summary>
+        internal dvTaskCheckoutElement ToggleTaskCheckoutState(int taskId, dvTaskCheckoutState newState)
+        {
+            dvTaskCheckoutElement previous;
+            _taskCheckouts.TryGetValue(taskId, out previous);
+            if (newState == dvTaskCheckoutState.TakeOverTask)
+            {
+                _taskCheckouts[taskId] = new dvTaskCheckoutElement() { TaskId = taskId, UserId = ActiveUserSession.User, DateRetrieved = DateTime.Now };
+            }
+            else if (newState == dvTaskCheckoutState.CloseTask && previous != null && previous.UserId == ActiveUserSession.User)
+            {
+                _taskCheckouts.TryRemove(taskId, out previous);
+            }
+            return previous != null && previous.UserId != ActiveUserSession.User ? previous : null;
+        }
+
+        /// <summary>
+        /// Completes the user's part of a waiting task: the form values become workflow values
+        /// ("&lt;TaskTemplate&gt;.Taskresult" the task result), the user's assignment is resolved and the
+        /// completion logged. Returns the instruction the engine continues with after the commit.
+        /// </summary>
+        internal WorkflowProcessInstruction CompleteTask(int taskId, IList<dvObjectProperty> taskProperties)
+        {
+            Data.Dal.Task t = GetOpenTask(taskId);
+            Data.Dal.Workflow w = t.Workflow;
+            DateTime now = DateTime.Now;
+
+            if (taskProperties != null)
+            {
+                foreach (dvObjectProperty p in taskProperties.Where(x => !string.IsNullOrEmpty(x.FieldName)))
+                {
+                    if (p.FieldName.Equals(t.Tasktemplate + ".Taskresult", StringComparison.InvariantCultureIgnoreCase))
+                    {
+                        t.Taskresult = p.FieldValueString;
+                    }
+                    SetWorkflowValue(w, p);
+                }
+            }
+            if (string.IsNullOrEmpty(t.Taskresult))
+            {
+                aku.DebugFormat("CompleteTask: task {0} of workflow {1} completed without a task result", t.Taskid, w.Workflowid);
+            }
+
+            Taskassignment ta = GetOpenAssignment(t) ?? t.TaskAssignments.FirstOrDefault(x => !x.Resolveddate.HasValue);
+            if (ta != null)
+            {
+                ta.Resolveddate = now;
+                ta.Resolvedbyuser = ActiveUserSession.User;
+                ta.Resolvedbyusername = ActiveUserSession.Userloginname;
+                ta.Resolvedtext = t.Taskresult;
+                Session.Update(ta);
+            }
+
+            t.Datelastactivity = now;
+            t.Userlastactivity = ActiveUserSession.User;
+            t.Lastactivityusername = ActiveUserSession.Userloginname;
+            Session.Update(t);
+            w.Datelastactivity = now;
+            w.Userlastactivity = ActiveUserSession.User;
+            w.Lastactivityusername = ActiveUserSession.Userloginname;
+            Session.Update(w);
+
+            WorkflowBackgroundTask.CreateWorkflowLogEntry(Session, w, t, dvTaskLogEntryType.TaskCompleted, t.Taskdisplayname, ActiveUserSession.Userloginname, null);
+            _taskCheckouts.TryRemove(t.Taskid, out _);
+
+            return new WorkflowProcessInstruction()
+            {
+                Workflowid = w.Workflowid,
+                Currenttask = t.Taskid,
+                Currenttaskassignment = ta != null ? ta.Taskassignmentid : 0,
+                InstructionType = WorkflowInstructionType.AfterCompleteTask,
+                Tasksystemstate = t.Tasksystemstate
+            };
+        }
+
+        private void SetWorkflowValue(Data.Dal.Workflow w, dvObjectProperty p)
+        {
+            Workflowvalue v = w.WorkflowValues.FirstOrDefault(x => x.Itemkey.Equals(p.FieldName, StringComparison.InvariantCultureIgnoreCase));
+            if (v == null)
+            {
+                v = new Workflowvalue() { Workflow = w, Itemkey = p.FieldName.ToUpper(), Itemdatatype = string.IsNullOrEmpty(p.FieldType) ? "S" : p.FieldType.ToUpper() };
+                w.WorkflowValues.Add(v);
+            }
+            v.Itemvaluestring = p.FieldValueString;
+            v.Itemvaluebool = p.FieldValueBool;
+            v.Itemvaluedatetime = p.FieldValueDateTime;
+            v.Itemvaluenumeric = p.FieldValueNumeric;
+            v.Itemvaluecurrency = p.FieldValueCurrency;
+            Session.SaveOrUpdate(v);
+        }
+
+        /// <summary>
+        /// Adds the user's comment to a task open for the user and logs it.
+        /// </summary>
+        internal void CommentTask(int taskId, string comment)
+        {
+            Data.Dal.Task t = GetOpenTask(taskId);
+            t.Taskcomment = string.IsNullOrEmpty(t.Taskcomment) ? comment : t.Taskcomment + Environment.NewLine + comment;
+            t.Datelastactivity = DateTime.Now;
+            t.Userlastactivity = ActiveUserSession.User;
+            t.Lastactivityusername = ActiveUserSession.Userloginname;
+            Session.Update(t);
+            WorkflowBackgroundTask.CreateWorkflowLogEntry(Session, t.Workflow, t, dvTaskLogEntryType.TaskCommented, comment, ActiveUserSession.Userloginname, null);
+        }
+
+        /// <summary>
+        /// Ends a running workflow of the user's system at once; only its creator or a workflow
+        /// admin may. The current task is stopped, the objects' workflow counter released and the
+        /// stop logged with the comment.
+        /// </summary>
+        internal void StopWorkflow(int workflowId, string terminationComment)
+        {
+            Data.Dal.Workflow w = Session.Get<Data.Dal.Workflow>(workflowId);
+            if (w == null || w.IsRunning != 1)
+            {
+                Throw<WorkflowNotFoundException>("StopWorkflow", null, workflowId);
+            }
+            if (w.Systemreference != ActiveUserSession.Systemreference)
+            {
+                Throw<InvalidSystemReferenceException>("StopWorkflow", null, workflowId);
+            }
+            if (w.Usercreated != ActiveUserSession.User && ActiveUserSession.IsWorkflowAdmin != 1)
+            {
+                Throw<InsufficientAccessRightsException>("StopWorkflow", null, workflowId);
+            }
+
+            DateTime now = DateTime.Now;
+            Data.Dal.Task t = w.Currenttask > 0 ? Session.Get<Data.Dal.Task>(w.Currenttask) : null;
+            if (t != null)
+            {
+                t.Tasksystemstate = (int)dvTaskState.Stopped;
+                t.Datecompleted = now;
+                t.Datelastactivity = now;
+                t.Userlastactivity = ActiveUserSession.User;
+                t.Lastactivityusername = ActiveUserSession.Userloginname;
+                Session.Update(t);
+                if (w.WorkflowObjects != null && w.WorkflowObjects.Count > 0)
+                {
+                    Session.CreateSQLQuery("UPDATE dwadmin.objects SET activeworkflowcount = activeworkflowcount - 1 WHERE objectid IN (:objList) AND activeworkflowcount > 0")
+                        .SetParameterList("objList", w.WorkflowObjects.Select(x => x.Object.Objectid).ToList())
+                        .ExecuteUpdate();
+                }
+                LocalizedServerMessage message = LocalizedMessageHelper.GetMessage(ActiveUserSession, "StopWorkflow", "StopWorkflow_LogMessage", ActiveUserSession.Userloginname, terminationComment);
+                WorkflowBackgroundTask.CreateWorkflowLogEntry(Session, w, t, dvTaskLogEntryType.WorkflowStopped, string.IsNullOrEmpty(terminationComment) ? message.LocalizedMessage : terminationComment, ActiveUserSession.Userloginname, null);
+            }
+
+            w.IsRunning = 0;
+            w.Currenttask = 0;
+            w.Currenttaskdisplayname = null;
+            w.Currenttasktemplate = null;
+            w.Datelastactivity = now;
+            w.Userlastactivity = ActiveUserSession.User;
+            w.Lastactivityusername = ActiveUserSession.Userloginname;
+            Session.Update(w);
+            _taskCheckouts.TryRemove(t != null ? t.Taskid : 0, out _);
+        }
+
+        /// <summary>
+        /// Workflows of the user's system by the request's filters, newest first.
+        /// </summary>
+        internal IList<Data.Dal.Workflow> GetWorkflows(Contract.Operations.Workflow.GetWorkflows request)
+        {
+            ICriteria crit = Session.CreateCriteria<Data.Dal.Workflow>("w")
+                .Add(Restrictions.Eq("w.Systemreference", ActiveUserSession.Systemreference));
+            if (request.FilterByWorkflowId > 0)
+                crit.Add(Restrictions.Eq("w.Workflowid", request.FilterByWorkflowId));
+            if (request.FilterByObjectId > 0)
+                crit.Add(Subqueries.PropertyIn("w.Workflowid", DetachedCriteria.For<Workflowobject>("wo")
+                    .Add(Restrictions.Eq("wo.Object.Objectid", request.FilterByObjectId))
+                    .SetProjection(Projections.Property("wo.Workflow.Workflowid"))));
+            if (request.OnlyRunningWorkflows)
+                crit.Add(Restrictions.Eq("w.IsRunning", 1));
+            if (request.OnlyCompletedWorkflows)
+                crit.Add(Restrictions.Eq("w.IsRunning", 0));
+            if (request.FilterByWorkflowModelId != null && request.FilterByWorkflowModelId.Count > 0)
+                crit.Add(Restrictions.In("w.Workflowmodel.Workflowmodelid", request.FilterByWorkflowModelId.ToArray()));
+            if (request.FilterByCreatedUser != null && request.FilterByCreatedUser.Count > 0)
+                crit.Add(Restrictions.In("w.Usercreated", request.FilterByCreatedUser.ToArray()));
+            if (request.CreatedDateTo > request.CreatedDateFrom)
+                crit.Add(Restrictions.Between("w.Datecreated", request.CreatedDateFrom, request.CreatedDateTo));
+            return crit.AddOrder(Order.Desc("w.Workflowid")).List<Data.Dal.Workflow>();
+        }
+
+        /// <summary>
+        /// The log of a workflow of the user's system in order, optionally only some entry types.
+        /// </summary>
+        internal IList<Workflowlog> GetWorkflowLog(int workflowId, List<int> filterEvents)
+        {
+            ICriteria crit = Session.CreateCriteria<Workflowlog>("l")
+                .CreateAlias("l.Workflow", "w")
+                .Add(Restrictions.Eq("w.Workflowid", workflowId))
+                .Add(Restrictions.Eq("w.Systemreference", ActiveUserSession.Systemreference));
+            if (filterEvents != null && filterEvents.Count > 0)
+                crit.Add(Restrictions.In("l.Logentrytype", filterEvents.ToArray()));
+            return crit.AddOrder(Order.Asc("l.Workflowlogid")).List<Workflowlog>();
         }
         #endregion
 

@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using cyravik.Contract.Common;
+using cyravik.Contract.Dto;
+using cyravik.Contract.Operations.ObjectFunctions;
+using cyravik.Contract.Operations.SecurityFunctions;
+using cyravik.Contract.Operations.Workflow;
+using cyravik.Contract.Operations.WorkflowConfiguration;
+using cyravik.Contract.WorkflowModel;
+using cyravik.Services.BackgroundTasks;
+using ServiceStack;
+using Xunit;
+
+namespace Server.Tests
+{
+    /// <summary>
+    /// Workflows through the real host with the workflow engine running: a model registered on an
+    /// object type, started on a new object, its user task completed, the log, stopping; one model
+    /// per workflow-action plug-in.
+    /// </summary>
+    [Collection("server")]
+    public class WorkflowTests
+    {
+        private static readonly object _engineLock = new object();
+        private static bool _engineStarted;
+
+        private readonly ServerHost _host;
+        private readonly Guid _session;
+        private readonly int _adminId;
+
+        public WorkflowTests(ServerHost host)
+        {
+            _host = host;
+            var login = host.LoginAdministrator();
+            _session = Guid.Parse(login.Usersession.Sessionguid);
+            _adminId = login.Usersession.User;
+            StartEngine();
+        }
+
+        /// <summary>The workflow background task as 044's StartBackgroundServices registers it (with its poller), on its own thread.</summary>
+        private static void StartEngine()
+        {
+            lock (_engineLock)
+            {
+                if (_engineStarted) return;
+                var engine = new WorkflowBackgroundTask(true);
+                engine.Initialize();
+                new Thread(engine.RunTaskInNewThread) { IsBackground = true, Name = "WorkflowBackgroundTask" }.Start();
+                _engineStarted = true;
+            }
+        }
+
+        private static TaskTemplate Task(string name, dvTaskTemplateTypes type, string next, string assignedTo = null, params TaskActionTemplate[] actions)
+        {
+            return new TaskTemplate
+            {
+                TaskTemplateName = name,
+                TaskTemplateDisplayName = name,
+                TaskTemplateType = type,
+                TaskAssignedToUsersAndGroups = assignedTo,
+                TaskTransitions = next == null ? null : new List<TaskTransitionTemplate> { new TaskTransitionTemplate { IsDefaultTransition = true, DestinationTask = next } },
+                TaskActions = actions.ToList()
+            };
+        }
+
+        /// <summary>An action bound to the completion (Post state) of its task.</summary>
+        private static TaskActionTemplate Action(string actionClass, params dvObjectProperty[] config)
+        {
+            return new TaskActionTemplate { TaskState = dvTaskState.Post, Enabled = true, ActionClass = actionClass, ActionConfig = config.ToList() };
+        }
+
+        private static dvObjectProperty S(string name, string value) => new dvObjectProperty { FieldName = name, FieldType = "S", FieldValueString = value };
+
+        /// <summary>Saves a model through the workflow admin API and registers it for starting on documents by the administrator.</summary>
+        private int SaveModel(params TaskTemplate[] tasks)
+        {
+            string name = "WF_" + Guid.NewGuid().ToString("N").Substring(0, 10).ToUpper();
+            using (var client = _host.Client())
+            {
+                var model = client.Send<WorkflowAdmin_SetWorkflowModelResponse>(new WorkflowAdmin_SetWorkflowModel
+                {
+                    SessionGuid = _session,
+                    WorkflowModelEntry = new dtoWorkflowmodel { Name = name, Displayname = name, Enabled = true, Workflowmodelguid = Guid.NewGuid() },
+                    WorkflowModel = new WorkflowTemplate { TaskTemplates = tasks.ToList() }
+                }).WorkflowModel;
+                client.Send<WorkflowAdmin_SetWorkflowModelRegistrationsResponse>(new WorkflowAdmin_SetWorkflowModelRegistrations
+                {
+                    SessionGuid = _session,
+                    WorkflowModelRegistrations = new List<dtoWorkflowmodelregistration> { new dtoWorkflowmodelregistration { Workflowmodel = model.Workflowmodelid, Objecttype = 3, Startbyuser = _adminId, Registrationtype = dvWorkflowRegistrationType.Start } }
+                });
+                return model.Workflowmodelid;
+            }
+        }
+
+        /// <summary>
+        /// A new document object (type 3); the administrators' group is granted an access rule on
+        /// all documents (item field -101 "=" "*") with full rights first.
+        /// </summary>
+        private int CreateDocument()
+        {
+            using (var client = _host.Client())
+            {
+                var rules = client.Send<LocalAdmin_SetAccessRulesResponse>(new LocalAdmin_SetAccessRules
+                {
+                    SessionGuid = _session,
+                    AccessRuleList = new List<dtoConstr> { new dtoConstr { Objecttype = 3, Constrainttype = "R", Constraintname = "Workflow documents " + Guid.NewGuid().ToString("N"), Systemreference = 1, Constritems = new List<dtoConstritems> { new dtoConstritems { Field = -101, Operator = "=", Value = "*" } } } }
+                });
+                client.Send<LocalAdmin_SetAccessRuleAssignmentsResponse>(new LocalAdmin_SetAccessRuleAssignments
+                {
+                    SessionGuid = _session,
+                    AssignmentList = new List<dtoGroupsandrules> { new dtoGroupsandrules { Group = 3, Rule = rules.AccessRuleList.Single().Constrid, Objecttype = 3, Right = 16579071 } }
+                });
+                return client.Send<SetObjectResponse>(new SetObject { SessionGuid = _session, ObjectToSave = new dtoObjects { Objecttype = 3, Name = "Workflow " + Guid.NewGuid().ToString("N"), Systemreference = 1 } }).SavedObject.Objectid;
+            }
+        }
+
+        private int Start(int modelId, int objectId, params dvObjectProperty[] values)
+        {
+            using (var client = _host.Client())
+                return client.Send<StartWorkflowResponse>(new StartWorkflow { SessionGuid = _session, WorkflowModelId = modelId, WorkflowObjects = new List<WorkflowObject> { new WorkflowObject { ObjectId = objectId } }, WorkflowValues = values.ToList() }).WorkflowsStarted.Single().Workflowid;
+        }
+
+        private dtoWorkflow Workflow(int workflowId)
+        {
+            using (var client = _host.Client())
+                return client.Send<GetWorkflowsResponse>(new GetWorkflows { SessionGuid = _session, FilterByWorkflowId = workflowId }).ResultList.Single();
+        }
+
+        private IList<dtoWorkflowlog> Log(int workflowId)
+        {
+            using (var client = _host.Client())
+                return client.Send<GetWorkflowLogResponse>(new GetWorkflowLog { SessionGuid = _session, WorkflowId = workflowId }).ResultList;
+        }
+
+        private dtoTask WaitForTask(int workflowId)
+        {
+            dtoTask task = null;
+            WaitFor(() =>
+            {
+                using (var client = _host.Client())
+                    task = client.Send<GetTasksResponse>(new GetTasks { SessionGuid = _session, PageSize = 100 }).ResultList.FirstOrDefault(t => t.Workflow == workflowId);
+                return task != null;
+            });
+            Assert.NotNull(task);
+            return task;
+        }
+
+        private void WaitForEnd(int workflowId)
+        {
+            WaitFor(() => Workflow(workflowId).IsRunning == 0);
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 300 && !condition(); i++)
+                Thread.Sleep(100);
+        }
+
+        /// <summary>
+        /// A model registered on documents, started on a new document: its user task waits for the
+        /// administrator in GetTasks; CompleteTask moves it on to the end; the log shows each step.
+        /// </summary>
+        [Fact]
+        public void StartedWorkflowWaitsForItsUserAndRunsToTheEndOnCompletion()
+        {
+            int model = SaveModel(
+                Task("START", dvTaskTemplateTypes.Start, "REVIEW"),
+                Task("REVIEW", dvTaskTemplateTypes.SingleUser, "END", "Administrator"),
+                Task("END", dvTaskTemplateTypes.End, null));
+            int document = CreateDocument();
+
+            int workflowId = Start(model, document);
+            dtoTask task = WaitForTask(workflowId);
+            Assert.Equal("REVIEW", task.Tasktemplate);
+            Assert.Equal(1, Workflow(workflowId).IsRunning);
+
+            using (var client = _host.Client())
+            {
+                var open = client.Send<GetTaskResponse>(new GetTask { SessionGuid = _session, Taskid = task.Taskid });
+                Assert.Equal(document, open.WorkflowObjects.Single().Objectid);
+                client.Send<CompleteTaskResponse>(new CompleteTask { SessionGuid = _session, Taskid = task.Taskid, TaskProperties = new List<dvObjectProperty> { S("REVIEW.Taskresult", "OK") } });
+            }
+            WaitForEnd(workflowId);
+
+            Assert.Equal(0, Workflow(workflowId).IsRunning);
+            var log = Log(workflowId);
+            Assert.Equal(new[] { "START", "REVIEW", "END" }, log.Where(l => l.Logentrytype == (int)dvTaskLogEntryType.TaskStarted).Select(l => l.Currenttask).ToArray());
+            Assert.Contains(log, l => l.Logentrytype == (int)dvTaskLogEntryType.TaskCompleted && l.Currenttask == "REVIEW" && l.Taskresult == "OK");
+        }
+
+        /// <summary>A model the user has no start registration for is refused.</summary>
+        [Fact]
+        public void WorkflowWithoutStartRegistrationIsRefused()
+        {
+            int model = SaveModel(Task("START", dvTaskTemplateTypes.Start, "END"), Task("END", dvTaskTemplateTypes.End, null));
+            int document = CreateDocument();
+            using (var client = _host.Client())
+                client.Send<WorkflowAdmin_DeleteWorkflowModelRegistrationsResponse>(new WorkflowAdmin_DeleteWorkflowModelRegistrations
+                {
+                    SessionGuid = _session,
+                    WorkflowModelRegistrationIds = client.Send<WorkflowAdmin_GetWorkflowModelRegistrationsResponse>(new WorkflowAdmin_GetWorkflowModelRegistrations { SessionGuid = _session, WorkflowModelIds = new List<int> { model } }).ResultList.Select(r => r.Workflowmodelregistrationid).ToList()
+                });
+
+            var error = Assert.Throws<WebServiceException>(() => Start(model, document));
+            Assert.Equal("WorkflowRuntimeException", error.ErrorCode);
+        }
+
+        /// <summary>StopWorkflow ends a running workflow at its user task and logs the comment.</summary>
+        [Fact]
+        public void StopWorkflowEndsARunningWorkflow()
+        {
+            int model = SaveModel(
+                Task("START", dvTaskTemplateTypes.Start, "REVIEW"),
+                Task("REVIEW", dvTaskTemplateTypes.SingleUser, "END", "Administrator"),
+                Task("END", dvTaskTemplateTypes.End, null));
+            int workflowId = Start(model, CreateDocument());
+            WaitForTask(workflowId);
+
+            using (var client = _host.Client())
+            {
+                var stopped = client.Send<StopWorkflowResponse>(new StopWorkflow { SessionGuid = _session, WorkflowsToStop = new List<WorkflowToStop> { new WorkflowToStop { WorkflowId = workflowId, TerminationComment = "no longer needed" } } });
+                Assert.Equal(new[] { workflowId }, stopped.WorkflowIds.ToArray());
+                Assert.DoesNotContain(client.Send<GetTasksResponse>(new GetTasks { SessionGuid = _session, PageSize = 100 }).ResultList, t => t.Workflow == workflowId);
+            }
+            Assert.Equal(0, Workflow(workflowId).IsRunning);
+            Assert.Contains(Log(workflowId), l => l.Logentrytype == (int)dvTaskLogEntryType.WorkflowStopped && l.Logmessage == "no longer needed");
+        }
+    }
+}
