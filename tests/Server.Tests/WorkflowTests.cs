@@ -227,5 +227,100 @@ namespace Server.Tests
             Assert.Equal(0, Workflow(workflowId).IsRunning);
             Assert.Contains(Log(workflowId), l => l.Logentrytype == (int)dvTaskLogEntryType.WorkflowStopped && l.Logmessage == "no longer needed");
         }
+
+        private static dvObjectProperty B(string name, bool value) => new dvObjectProperty { FieldName = name, FieldType = "B", FieldValueBool = value };
+
+        private static dvObjectProperty N(string name, int value) => new dvObjectProperty { FieldName = name, FieldType = "N", FieldValueNumeric = value };
+
+        /// <summary>A model whose automatic task runs the actions, started on a new document and run to its end; returns the workflow id.</summary>
+        private int RunActions(int document, dvObjectProperty[] values, params TaskActionTemplate[] actions)
+        {
+            int model = SaveModel(
+                Task("START", dvTaskTemplateTypes.Start, "ACT"),
+                Task("ACT", dvTaskTemplateTypes.Auto, "END", null, actions),
+                Task("END", dvTaskTemplateTypes.End, null));
+            int workflowId = Start(model, document, values);
+            WaitForEnd(workflowId);
+            Assert.Equal(0, Workflow(workflowId).IsRunning);
+            return workflowId;
+        }
+
+        private object WorkflowValue(int workflowId, string key, string column)
+        {
+            return _host.Scalar("select " + column + " from dwadmin.workflowvalue where workflow = " + workflowId + " and upper(itemkey) = '" + key + "'");
+        }
+
+        /// <summary>011: the workflow's object gets its delete flag.</summary>
+        [Fact]
+        public void SetDeleteFlagActionFlagsTheObject()
+        {
+            int document = CreateDocument();
+            RunActions(document, new dvObjectProperty[0], Action("cyravik.Workflow.SetDeleteFlagAction", B("DeleteFlagValue", true), S("DeleteReason", "Test")));
+
+            Assert.NotEqual(0, Convert.ToInt32(_host.Scalar("select deleteflag from dwadmin.objects where objectid = " + document)));
+        }
+
+        /// <summary>028: a workflow value computed from another one.</summary>
+        [Fact]
+        public void SetWorkflowValueActionComputesAValue()
+        {
+            int workflowId = RunActions(CreateDocument(), new[] { N("A", 21) }, Action("cyravik.Workflow.SetWorkflowValueAction", S("FieldName", "RESULT"), S("FieldValue", "##A## * 2")));
+
+            Assert.Equal("42", WorkflowValue(workflowId, "RESULT", "itemvaluestring"));
+        }
+
+        /// <summary>029: a property of the workflow's object is updated.</summary>
+        [Fact]
+        public void PropertyUpdateActionUpdatesTheObject()
+        {
+            int document = CreateDocument();
+            RunActions(document, new dvObjectProperty[0], Action("cyravik.Workflow.PropertyUpdateAction", N("ObjectIndex", 0), S("PropertyUpdateAttributesString", "obj.Name=\"Updated by workflow\"")));
+
+            Assert.Equal("Updated by workflow", _host.Scalar("select name from dwadmin.objects where objectid = " + document));
+        }
+
+        /// <summary>018: an inline IronPython script changes a workflow value.</summary>
+        [Fact]
+        public void ScriptActionChangesAWorkflowValue()
+        {
+            string script = "v = workflowActionHost.WorkflowValues['GREETING']\nv.FieldValueString = v.FieldValueString + ' world'\n";
+            int workflowId = RunActions(CreateDocument(), new[] { S("GREETING", "hello") }, Action("cyravik.Workflow.ScriptAction", S("ScriptCodePy", script)));
+
+            Assert.Equal("hello world", WorkflowValue(workflowId, "GREETING", "itemvaluestring"));
+        }
+
+        /// <summary>026: a process is started on the server.</summary>
+        [Fact]
+        public void RunTaskActionStartsAProcess()
+        {
+            string file = System.IO.Path.Combine(_host.BaseFolder, Guid.NewGuid().ToString("N"));
+            RunActions(CreateDocument(), new dvObjectProperty[0], Action("cyravik.Workflow.RunTaskAction", S("ProcessFilename", "/bin/touch"), S("ProcessArgs", file), B("ProcessWait", true)));
+
+            Assert.True(System.IO.File.Exists(file));
+        }
+
+        /// <summary>A failing action (a missing program) faults its task: the workflow log shows the action's message as an error.</summary>
+        [Fact]
+        public void FailingActionLogsItsErrorInTheWorkflow()
+        {
+            int workflowId = RunActions(CreateDocument(), new dvObjectProperty[0], Action("cyravik.Workflow.RunTaskAction", S("ProcessFilename", "/nonexistent/program")));
+
+            Assert.Contains(Log(workflowId), l => l.Logentrytype == (int)dvTaskLogEntryType.Error && l.Logmessage.Contains("/nonexistent/program"));
+        }
+
+        /// <summary>012: a second workflow is started on the same object.</summary>
+        [Fact]
+        public void StartWorkflowActionStartsASecondWorkflow()
+        {
+            int second = SaveModel(Task("START", dvTaskTemplateTypes.Start, "END"), Task("END", dvTaskTemplateTypes.End, null));
+            string secondName;
+            using (var client = _host.Client())
+                secondName = client.Send<WorkflowAdmin_GetWorkflowModelEntriesResponse>(new WorkflowAdmin_GetWorkflowModelEntries { SessionGuid = _session, FilterByWorkflowModelId = second }).ResultList.Single().Name;
+            int document = CreateDocument();
+            RunActions(document, new dvObjectProperty[0], Action("cyravik.Workflow.StartWorkflowAction", S("WorkflowName", secondName)));
+
+            using (var client = _host.Client())
+                Assert.Single(client.Send<GetWorkflowsResponse>(new GetWorkflows { SessionGuid = _session, FilterByObjectId = document, FilterByWorkflowModelId = new List<int> { second } }).ResultList);
+        }
     }
 }

@@ -255,11 +255,11 @@ namespace cyravik.Services.WorkflowActions
 				if (o.Systemreference == _dtoW.Systemreference && o.Hiddenflagsetdate.HasValue == false)
 				{
 
-					// The properties are loaded as for a check-in, together with the object id and
-					// the stored version.
+					// The properties are loaded as for editing an existing object, together with the
+					// object id and the stored version.
 					dbObjectList.Add(new WorkflowActionObject(	o.Objectid,
 																r.Version,
-															  _business.Browsing.GetObjectPropertyList(o, Contract.Operations.Browsing.GetObjectProperties.RequestPurpose.CheckIn)));
+															  _business.Browsing.GetObjectPropertyList(o, Contract.Operations.Browsing.GetObjectProperties.RequestPurpose.ModifyExisting)));
 				}
 			}
 
