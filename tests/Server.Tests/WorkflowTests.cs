@@ -322,5 +322,69 @@ namespace Server.Tests
             using (var client = _host.Client())
                 Assert.Single(client.Send<GetWorkflowsResponse>(new GetWorkflows { SessionGuid = _session, FilterByObjectId = document, FilterByWorkflowModelId = new List<int> { second } }).ResultList);
         }
+
+        /// <summary>043: a value selected over ODBC (Debian's PostgreSQL driver) becomes a workflow value and is written back by the update.</summary>
+        [Fact]
+        public void OdbcActionSelectsAndUpdatesATable()
+        {
+            string table = "wf_odbc_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            _host.Scalar("create table " + table + " (id int, code varchar(20), copy varchar(20)); insert into " + table + " values (1, 'abc', null)");
+            string connection = "Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=5432;Database=" + _host.DatabaseName + ";Uid=cyravik;Pwd=cyravik;";
+
+            int workflowId = RunActions(CreateDocument(), new dvObjectProperty[0], Action("cyravik.Workflow.OdbcAction",
+                S("ConnectionString", connection), S("SelectStatement", "select code from " + table + " where id = 1"), S("UpdateStatement", "update " + table + " set copy = ##CODE## where id = 1")));
+
+            Assert.Equal("abc", WorkflowValue(workflowId, "CODE", "itemvaluestring"));
+            Assert.Equal("abc", _host.Scalar("select copy from " + table + " where id = 1"));
+        }
+
+        /// <summary>020: a mail is delivered over SMTP (MailKit) to a catcher on this machine.</summary>
+        [Fact]
+        public void EmailActionDeliversAMail()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            var received = System.Threading.Tasks.Task.Run(() => CatchOneMail(listener));
+
+            RunActions(CreateDocument(), new dvObjectProperty[0], Action("cyravik.Workflow.EmailAction",
+                S("MailProvider", "SMTP"), S("SmtpHost", "127.0.0.1"), N("SmtpPort", port), S("SmtpSecurity", "No_Encryption"),
+                S("FromAddress", "workflow@example.test"), S("ToAddress", "reviewer@example.test"), S("Subject", "Workflow mail"), S("Body", "Please review.")));
+            listener.Stop();
+
+            Assert.True(received.Wait(10000));
+            Assert.Contains("RCPT TO:<reviewer@example.test>", received.Result);
+            Assert.Contains("Subject: Workflow mail", received.Result);
+        }
+
+        /// <summary>A minimal SMTP server for one session: every command is accepted, the whole conversation returned.</summary>
+        private static string CatchOneMail(System.Net.Sockets.TcpListener listener)
+        {
+            var text = new System.Text.StringBuilder();
+            using (var client = listener.AcceptTcpClient())
+            using (var stream = client.GetStream())
+            using (var reader = new System.IO.StreamReader(stream))
+            using (var writer = new System.IO.StreamWriter(stream) { NewLine = "\r\n", AutoFlush = true })
+            {
+                writer.WriteLine("220 localhost ESMTP");
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    text.AppendLine(line);
+                    string command = line.ToUpperInvariant();
+                    if (command.StartsWith("QUIT")) { writer.WriteLine("221 Bye"); break; }
+                    if (command.StartsWith("DATA"))
+                    {
+                        writer.WriteLine("354 End data with <CR><LF>.<CR><LF>");
+                        while ((line = reader.ReadLine()) != null && line != ".")
+                            text.AppendLine(line);
+                        writer.WriteLine("250 OK");
+                    }
+                    else
+                        writer.WriteLine("250 OK");
+                }
+            }
+            return text.ToString();
+        }
     }
 }
