@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
+using cyravik.Contract.Operations.Documents;
 using cyravik.Contract.Operations.ObjectFunctions;
 using cyravik.Contract.Operations.SecurityFunctions;
 using cyravik.Contract.Operations.Workflow;
@@ -385,6 +386,50 @@ namespace Server.Tests
                 }
             }
             return text.ToString();
+        }
+
+        /// <summary>Uploads a version of the document as the clients do (SetVersion, then /fileupload?guid=); returns its version id.</summary>
+        private int UploadVersion(int document, string fileName, byte[] content)
+        {
+            string guid;
+            using (var client = _host.Client())
+                guid = client.Send<SetVersionResponse>(new SetVersion { SessionGuid = _session, ObjectId = document, VersionOriginalFilename = fileName, VersionComment = "workflow" }).DocUploadGuid;
+            string file = System.IO.Path.Combine(_host.BaseFolder, Guid.NewGuid().ToString("N") + "_" + fileName);
+            System.IO.File.WriteAllBytes(file, content);
+            using (var web = new System.Net.WebClient())
+                web.UploadFile(_host.BaseUrl + "/fileupload?guid=" + guid, "POST", file);
+            object id = null;
+            WaitFor(() => (id = _host.Scalar("select max(versionid) from dwadmin.versions where object = " + document)) != null);
+            return Convert.ToInt32(id);
+        }
+
+        private int StartOnVersion(int modelId, int document, int version)
+        {
+            using (var client = _host.Client())
+                return client.Send<StartWorkflowResponse>(new StartWorkflow { SessionGuid = _session, WorkflowModelId = modelId, WorkflowObjects = new List<WorkflowObject> { new WorkflowObject { ObjectId = document, VersionId = version } } }).WorkflowsStarted.Single().Workflowid;
+        }
+
+        private int RunActionsOnVersion(int document, int version, params TaskActionTemplate[] actions)
+        {
+            int model = SaveModel(
+                Task("START", dvTaskTemplateTypes.Start, "ACT"),
+                Task("ACT", dvTaskTemplateTypes.Auto, "END", null, actions),
+                Task("END", dvTaskTemplateTypes.End, null));
+            int workflowId = StartOnVersion(model, document, version);
+            WaitForEnd(workflowId);
+            Assert.Equal(0, Workflow(workflowId).IsRunning);
+            return workflowId;
+        }
+
+        /// <summary>021: the workflow's document version is approved.</summary>
+        [Fact]
+        public void SetApprovalStatusActionApprovesTheVersion()
+        {
+            int document = CreateDocument();
+            int version = UploadVersion(document, "note.txt", System.Text.Encoding.UTF8.GetBytes("approve me"));
+            RunActionsOnVersion(document, version, Action("cyravik.Workflow.SetApprovalStatusAction", N("NewApprovalStatus", (int)dvVersionStatus.Approved)));
+
+            Assert.Equal((int)dvVersionStatus.Approved, Convert.ToInt32(_host.Scalar("select versionstatus from dwadmin.versions where versionid = " + version)));
         }
     }
 }
