@@ -290,6 +290,20 @@ namespace Server.Tests
             Assert.Equal("hello world", WorkflowValue(workflowId, "GREETING", "itemvaluestring"));
         }
 
+        /// <summary>018: an inline C# script (through the CS-Script stand-in) changes a workflow value.</summary>
+        [Fact]
+        public void ScriptActionRunsInlineCSharp()
+        {
+            string script = "using cyravik.Contract.Plugins.WorkflowActionPlugin;\n" +
+                "public class SetGreeting : IWorkflowAction {\n" +
+                "  public IWorkflowActionHost WorkflowActionHost { get; set; }\n" +
+                "  public WorkflowActionResult RunAction() { WorkflowActionHost.WorkflowValues[\"GREETING\"].FieldValueString = \"from C#\"; return WorkflowActionResult.Success; }\n" +
+                "}\n";
+            int workflowId = RunActions(CreateDocument(), new[] { S("GREETING", "hello") }, Action("cyravik.Workflow.ScriptAction", S("ScriptCodeCs", script)));
+
+            Assert.Equal("from C#", WorkflowValue(workflowId, "GREETING", "itemvaluestring"));
+        }
+
         /// <summary>026: a process is started on the server.</summary>
         [Fact]
         public void RunTaskActionStartsAProcess()
