@@ -445,5 +445,91 @@ namespace Server.Tests
 
             Assert.Equal((int)dvVersionStatus.Approved, Convert.ToInt32(_host.Scalar("select versionstatus from dwadmin.versions where versionid = " + version)));
         }
+
+        /// <summary>A one-page PDF with its cross-reference table.</summary>
+        private static byte[] OnePagePdf()
+        {
+            string[] objects =
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << >> /Contents 4 0 R >>",
+                "<< /Length 0 >>\nstream\n\nendstream"
+            };
+            var pdf = new System.Text.StringBuilder("%PDF-1.4\n");
+            var offsets = new List<int>();
+            for (int i = 0; i < objects.Length; i++)
+            {
+                offsets.Add(pdf.Length);
+                pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
+            }
+            int xref = pdf.Length;
+            pdf.Append("xref\n0 ").Append(objects.Length + 1).Append("\n0000000000 65535 f \n");
+            foreach (int offset in offsets)
+                pdf.Append(offset.ToString("D10")).Append(" 00000 n \n");
+            pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
+            return System.Text.Encoding.ASCII.GetBytes(pdf.ToString());
+        }
+
+        /// <summary>046: the workflow's log is appended to the PDF as a new version.</summary>
+        [Fact(Skip = "Needs the GetVersionList service of issue 7 (branch h7); remove this Skip once that is merged")]
+        public void AppendWorkflowLogActionAddsTheLogToThePdf()
+        {
+            int document = CreateDocument();
+            int version = UploadVersion(document, "report.pdf", OnePagePdf());
+            RunActionsOnVersion(document, version, Action("cyravik.Workflow.AppendWorkflowLogAction", S("HeaderText", "Workflow log")));
+
+            object newVersion = null;
+            WaitFor(() => (newVersion = _host.Scalar("select max(versionid) from dwadmin.versions where object = " + document + " and versionid > " + version)) != null);
+            Assert.NotNull(newVersion);
+            Assert.Equal("pdf", ((string)_host.Scalar("select fileextension from dwadmin.versions where versionid = " + newVersion)).ToLowerInvariant());
+            Assert.True(Convert.ToInt32(_host.Scalar("select filesize from dwadmin.versions where versionid = " + newVersion)) > OnePagePdf().Length);
+        }
+
+        /// <summary>A .docx whose only paragraph holds the bookmark CUSTOMER around the text "placeholder".</summary>
+        private static byte[] DocxWithBookmark()
+        {
+            using (var stream = new System.IO.MemoryStream())
+            {
+                using (var doc = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Create(stream, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
+                {
+                    var main = doc.AddMainDocumentPart();
+                    main.Document = new DocumentFormat.OpenXml.Wordprocessing.Document(new DocumentFormat.OpenXml.Wordprocessing.Body(
+                        new DocumentFormat.OpenXml.Wordprocessing.Paragraph(
+                            new DocumentFormat.OpenXml.Wordprocessing.Run(new DocumentFormat.OpenXml.Wordprocessing.Text("Dear ")),
+                            new DocumentFormat.OpenXml.Wordprocessing.BookmarkStart { Name = "CUSTOMER", Id = "1" },
+                            new DocumentFormat.OpenXml.Wordprocessing.Run(new DocumentFormat.OpenXml.Wordprocessing.Text("placeholder")),
+                            new DocumentFormat.OpenXml.Wordprocessing.BookmarkEnd { Id = "1" })));
+                }
+                return stream.ToArray();
+            }
+        }
+
+        /// <summary>041: the bookmarks of the Word document are filled from the workflow values in a new version (brarenia.DocumentWorker stand-in).</summary>
+        [Fact(Skip = "Needs the GetVersionList service of issue 7 (branch h7); remove this Skip once that is merged")]
+        public void WordBookmarkReplacementActionFillsTheBookmarks()
+        {
+            int document = CreateDocument();
+            int version = UploadVersion(document, "letter.docx", DocxWithBookmark());
+            int model = SaveModel(
+                Task("START", dvTaskTemplateTypes.Start, "ACT"),
+                Task("ACT", dvTaskTemplateTypes.Auto, "END", null, Action("cyravik.Workflow.WordBookmarkReplacementAction", B("ConvertToPDF", false))),
+                Task("END", dvTaskTemplateTypes.End, null));
+            int workflowId;
+            using (var client = _host.Client())
+                workflowId = client.Send<StartWorkflowResponse>(new StartWorkflow { SessionGuid = _session, WorkflowModelId = model, WorkflowObjects = new List<WorkflowObject> { new WorkflowObject { ObjectId = document, VersionId = version } }, WorkflowValues = new List<dvObjectProperty> { S("CUSTOMER", "ACME Ltd") } }).WorkflowsStarted.Single().Workflowid;
+            WaitForEnd(workflowId);
+
+            object newVersion = _host.Scalar("select max(versionid) from dwadmin.versions where object = " + document + " and versionid > " + version);
+            Assert.NotNull(newVersion);
+            byte[] content;
+            using (var web = new System.Net.WebClient())
+            {
+                web.Headers[System.Net.HttpRequestHeader.ContentType] = "application/json";
+                content = web.UploadData(_host.BaseUrl + "/json/reply/GetDocument", "POST", System.Text.Encoding.UTF8.GetBytes(new GetDocument { SessionGuid = _session, VersionId = Convert.ToInt32(newVersion), DownloadAsAttachment = true }.ToJson()));
+            }
+            using (var doc = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(new System.IO.MemoryStream(content), false))
+                Assert.Equal("Dear ACME Ltd", doc.MainDocumentPart.Document.Body.InnerText);
+        }
     }
 }
