@@ -161,7 +161,7 @@ namespace Server.Tests
 
         /// <summary>
         /// A model registered on documents, started on a new document: its user task waits for the
-        /// administrator in GetTasks; CompleteTask moves it on to the end; the log shows each step.
+        /// administrator in GetTasks; a comment is logged, CompleteTask moves it on to the end and the task is then closed; the log shows each step.
         /// </summary>
         [Fact]
         public void StartedWorkflowWaitsForItsUserAndRunsToTheEndOnCompletion()
@@ -181,7 +181,11 @@ namespace Server.Tests
             {
                 var open = client.Send<GetTaskResponse>(new GetTask { SessionGuid = _session, Taskid = task.Taskid });
                 Assert.Equal(document, open.WorkflowObjects.Single().Objectid);
+                client.Send<CommentTaskResponse>(new CommentTask { SessionGuid = _session, Taskid = task.Taskid, Taskcomment = "looks fine" });
                 client.Send<CompleteTaskResponse>(new CompleteTask { SessionGuid = _session, Taskid = task.Taskid, TaskProperties = new List<dvObjectProperty> { S("REVIEW.Taskresult", "OK") } });
+                // A completed task is no longer open for anybody.
+                var again = Assert.Throws<WebServiceException>(() => client.Send<CompleteTaskResponse>(new CompleteTask { SessionGuid = _session, Taskid = task.Taskid }));
+                Assert.Equal("TaskNotFoundException", again.ErrorCode);
             }
             WaitForEnd(workflowId);
 
@@ -189,6 +193,22 @@ namespace Server.Tests
             var log = Log(workflowId);
             Assert.Equal(new[] { "START", "REVIEW", "END" }, log.Where(l => l.Logentrytype == (int)dvTaskLogEntryType.TaskStarted).Select(l => l.Currenttask).ToArray());
             Assert.Contains(log, l => l.Logentrytype == (int)dvTaskLogEntryType.TaskCompleted && l.Currenttask == "REVIEW" && l.Taskresult == "OK");
+            Assert.Contains(log, l => l.Logentrytype == (int)dvTaskLogEntryType.TaskCommented && l.Logmessage == "looks fine");
+        }
+
+        /// <summary>The workflow designer sees the eleven action plug-ins loaded from plugins/ and an action's configuration fields.</summary>
+        [Fact]
+        public void AdministrationListsTheLoadedActionsAndTheirConfiguration()
+        {
+            using (var client = _host.Client())
+            {
+                var actions = client.Send<WorkflowAdmin_GetAvailableWorkflowActionsResponse>(new WorkflowAdmin_GetAvailableWorkflowActions { SessionGuid = _session }).AvailableActionsList.Select(a => a.WorkflowActionClass).ToList();
+                var config = client.Send<WorkflowAdmin_GetWorkflowActionConfigurationResponse>(new WorkflowAdmin_GetWorkflowActionConfiguration { SessionGuid = _session, ActionClassName = "cyravik.Workflow.RunTaskAction" }).PropertiesList;
+
+                Assert.Equal(11, actions.Count(a => a.StartsWith("cyravik.Workflow.")));
+                Assert.Contains("cyravik.Workflow.WordBookmarkReplacementAction", actions);
+                Assert.Equal(new[] { "ProcessArgs", "ProcessFilename", "ProcessWait" }, config.Select(c => c.FieldName).OrderBy(n => n).ToArray());
+            }
         }
 
         /// <summary>A model the user has no start registration for is refused.</summary>
