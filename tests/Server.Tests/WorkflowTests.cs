@@ -287,7 +287,8 @@ namespace Server.Tests
         {
             int workflowId = RunActions(CreateDocument(), new[] { N("A", 21) }, Action("cyravik.Workflow.SetWorkflowValueAction", S("FieldName", "RESULT"), S("FieldValue", "##A## * 2")));
 
-            Assert.Equal("42", WorkflowValue(workflowId, "RESULT", "itemvaluestring"));
+            using (var client = _host.Client())
+                Assert.Equal("42", client.Send<GetWorkflowValuesResponse>(new GetWorkflowValues { SessionGuid = _session, FilterByWorkflowId = workflowId }).ResultList.Single(v => v.Itemkey == "RESULT").Itemvaluestring);
         }
 
         /// <summary>029: a property of the workflow's object is updated.</summary>

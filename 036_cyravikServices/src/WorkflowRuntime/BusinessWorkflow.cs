@@ -479,6 +479,19 @@ namespace cyravik.Services.WorkflowRuntime
                 crit.Add(Restrictions.In("l.Logentrytype", filterEvents.ToArray()));
             return crit.AddOrder(Order.Asc("l.Workflowlogid")).List<Workflowlog>();
         }
+
+        /// <summary>
+        /// The values of a workflow of the user's system (stopped or running).
+        /// </summary>
+        internal IList<Workflowvalue> GetWorkflowValues(int workflowId)
+        {
+            return Session.CreateCriteria<Workflowvalue>("v")
+                .CreateAlias("v.Workflow", "w")
+                .Add(Restrictions.Eq("w.Workflowid", workflowId))
+                .Add(Restrictions.Eq("w.Systemreference", ActiveUserSession.Systemreference))
+                .AddOrder(Order.Asc("v.Itemkey"))
+                .List<Workflowvalue>();
+        }
         #endregion
 
         #region Counts and images

@@ -249,6 +249,26 @@ namespace cyravik.Services.WorkflowRuntime
 		}
 	}
 
+	public class GetWorkflowValuesService : cyravik.Services.Common.dvBaseSessionSecuredService
+	{
+		public object Get(GetWorkflowValues request)
+		{
+			return Post(request);
+		}
+
+		public object Post(GetWorkflowValues request)
+		{
+			GetWorkflowValuesResponse response = new GetWorkflowValuesResponse();
+
+			UnitOfWorkHelpers.RunBusiness(UnitOfWork,
+				(_session, _business) => {
+					response.ResultList = StaticObjects.AutoMapperInstance.Map<IList<Workflowvalue>, IList<dtoWorkflowvalue>>(_business.Workflow.GetWorkflowValues(request.FilterByWorkflowId));
+				}, System.Data.IsolationLevel.ReadUncommitted);
+
+			return response;
+		}
+	}
+
 	/// <summary>
 	/// The workflow values a model asks for at its start (its template's WorkflowValueList).
 	/// </summary>
