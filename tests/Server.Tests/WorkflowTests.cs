@@ -552,5 +552,36 @@ namespace Server.Tests
             using (var doc = DocumentFormat.OpenXml.Packaging.WordprocessingDocument.Open(new System.IO.MemoryStream(content), false))
                 Assert.Equal("Dear ACME Ltd", doc.MainDocumentPart.Document.Body.InnerText);
         }
+
+        /// <summary>
+        /// The built-in approval workflow (template from IntegratedWorkflowTemplates, registered by
+        /// the administrator on documents): its start marks the document's approval as pending, the
+        /// approver's "yes" in the task form approves it.
+        /// </summary>
+        [Fact]
+        public void BuiltInApprovalWorkflowApprovesTheVersion()
+        {
+            int model = Convert.ToInt32(_host.Scalar("select workflowmodelid from dwadmin.workflowmodel where systemreference = 1 and name = 'WF_SYS_APPROVAL'"));
+            using (var client = _host.Client())
+                client.Send<WorkflowAdmin_SetWorkflowModelRegistrationsResponse>(new WorkflowAdmin_SetWorkflowModelRegistrations
+                {
+                    SessionGuid = _session,
+                    WorkflowModelRegistrations = new List<dtoWorkflowmodelregistration> { new dtoWorkflowmodelregistration { Workflowmodel = model, Objecttype = 3, Startbyuser = _adminId, Registrationtype = dvWorkflowRegistrationType.Start } }
+                });
+            int document = CreateDocument();
+            int version = UploadVersion(document, "contract.txt", System.Text.Encoding.UTF8.GetBytes("terms"));
+
+            int workflowId;
+            using (var client = _host.Client())
+                workflowId = client.Send<StartWorkflowResponse>(new StartWorkflow { SessionGuid = _session, WorkflowModelId = model, WorkflowObjects = new List<WorkflowObject> { new WorkflowObject { ObjectId = document, VersionId = version } }, WorkflowValues = new List<dvObjectProperty> { N("WF_SYS_APPROVAL_ApprovalTask.Assignedtogrouporuser", _adminId) } }).WorkflowsStarted.Single().Workflowid;
+            dtoTask task = WaitForTask(workflowId);
+            Assert.Equal((int)cyravik.Services.Common.dvApprovalStatus.Pending, Convert.ToInt32(_host.Scalar("select approvalstatuscode from dwadmin.objects where objectid = " + document)));
+
+            using (var client = _host.Client())
+                client.Send<CompleteTaskResponse>(new CompleteTask { SessionGuid = _session, Taskid = task.Taskid, TaskProperties = new List<dvObjectProperty> { B("WF_SYS_APPROVAL_ApprovalTask.Taskresult", true) } });
+            WaitForEnd(workflowId);
+
+            Assert.Equal((int)dvVersionStatus.Approved, Convert.ToInt32(_host.Scalar("select versionstatus from dwadmin.versions where versionid = " + version)));
+        }
     }
 }

@@ -316,7 +316,8 @@ namespace cyravik.Services.WorkflowRuntime
                 {
                     if (p.FieldName.Equals(t.Tasktemplate + ".Taskresult", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        t.Taskresult = p.FieldValueString;
+                        // A yes/no result (type B, as the approval form has it) reads "True"/"False".
+                        t.Taskresult = string.Equals(p.FieldType, "B", StringComparison.InvariantCultureIgnoreCase) && p.FieldValueBool.HasValue ? p.FieldValueBool.Value.ToString() : p.FieldValueString;
                     }
                     SetWorkflowValue(w, p);
                 }
