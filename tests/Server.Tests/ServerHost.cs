@@ -77,7 +77,8 @@ namespace Server.Tests
                     new cyravik.Licensing.LicensePosition { ProductCode = "DVSERVER", ProductEdition = "STANDARD", Quantity = 1 },
                     new cyravik.Licensing.LicensePosition { ProductCode = "DVCLIENT", Quantity = 5 },
                     new cyravik.Licensing.LicensePosition { ProductCode = "DVWORKFLOWSERVER", ProductEdition = "STANDARD", Quantity = 1 },
-                    new cyravik.Licensing.LicensePosition { ProductCode = "DVWORKFLOWCLIENT", Quantity = 5 }
+                    new cyravik.Licensing.LicensePosition { ProductCode = "DVWORKFLOWCLIENT", Quantity = 5 },
+                    new cyravik.Licensing.LicensePosition { ProductCode = "DVLOOKUPPROVIDER", Quantity = 1 }
                 }
             };
             typeof(LicenseReader).GetProperty(nameof(LicenseReader.AvailableProductLicenses)).SetValue(null, new List<LicenseReader.LicenseReaderElement>

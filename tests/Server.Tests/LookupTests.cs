@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using cyravik.Contract.Common;
+using cyravik.Contract.Dto;
+using cyravik.Contract.Operations.LookupPlugin;
+using cyravik.Contract.Plugins.LookupPlugin;
+using ServiceStack;
+using Xunit;
+
+namespace Server.Tests
+{
+    [Collection("server")]
+    public class LookupTests
+    {
+        private readonly ServerHost _host;
+
+        public LookupTests(ServerHost host)
+        {
+            _host = host;
+        }
+
+        /// <summary>A CSV lookup configured by the admin answers a query on one of its columns with the matching rows.</summary>
+        [Fact]
+        public void CsvLookupReturnsMatchingRows()
+        {
+            string file = Path.Combine(_host.BaseFolder, "customers.csv");
+            File.WriteAllText(file, "Number;Name;City\n1001;Miller;Bern\n1002;Smith;Basel\n1003;Millford;Bern\n");
+
+            var rows = ConfigureAndQuery("CsvCustomers", "cyravik.Plugins.LookupPlugin.CSV", new List<LookupPluginConfigurationValue>
+            {
+                Value("File", "S", file),
+                Value("DelimiterChar", "S", ";"),
+                Value("FileEncoding", "S", "UTF8"),
+                new LookupPluginConfigurationValue { FieldName = "FirstLineContainsHeaders", FieldType = "B", FieldValueBool = true },
+                Value("IdField", "S", "Number")
+            }, null);
+
+            Assert.Equal(new[] { "Miller", "Millford" }, rows.Select(r => r["Name"].ToString()).OrderBy(n => n));
+        }
+
+        /// <summary>An ODBC lookup on a PostgreSQL table (unixODBC, DSN-less connection string) answers the same kind of query.</summary>
+        [Fact]
+        public void OdbcLookupReturnsMatchingRows()
+        {
+            _host.Scalar("create table public.lookup_articles (artno varchar(10), title varchar(50), price numeric(8,2))");
+            _host.Scalar("insert into public.lookup_articles values ('A1', 'Blue chair', 40.5), ('A2', 'Red table', 120), ('A3', 'Blue table', 99)");
+            string connection = "Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=5432;Database=" + _host.DatabaseName + ";Uid=cyravik;Pwd=cyravik;";
+
+            var rows = ConfigureAndQuery("OdbcArticles", "cyravik.Plugins.LookupPlugin.ODBC", new List<LookupPluginConfigurationValue>
+            {
+                Value("ConnectionString", "S", connection),
+                Value("SQLStatement", "S", "SELECT artno, title, price FROM public.lookup_articles"),
+                Value("SQLCountStatement", "S", "SELECT COUNT(*) FROM public.lookup_articles"),
+                Value("SQLAndConnector", "S", "AND"),
+                Value("SQLOrConnector", "S", "OR"),
+                Value("IdField", "S", "artno")
+            }, "title");
+
+            Assert.Equal(new[] { "Blue chair", "Blue table" }, rows.Select(r => r["Title"].ToString()).OrderBy(n => n));
+        }
+
+        private IList<Dictionary<string, object>> ConfigureAndQuery(string name, string pluginClass, List<LookupPluginConfigurationValue> values, string titleColumn)
+        {
+            var session = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                var fields = titleColumn == null
+                    ? new List<LookupPluginFieldConfiguration> { Field(1, "Number", null), Field(2, "Name", null), Field(3, "City", null) }
+                    : new List<LookupPluginFieldConfiguration> { Field(1, "Artno", "artno"), Field(2, "Title", titleColumn) };
+                client.Send<Admin_SetLookupPluginConfigurationResponse>(new Admin_SetLookupPluginConfiguration
+                {
+                    SessionGuid = session,
+                    LookupPluginConfiguration = new dtoLookuppluginconfiguration { Systemreference = 1, Lookuppluginclass = pluginClass, Lookuppluginname = name, Displayname = name, Isactive = 1 },
+                    ConfigurationPropertyList = values,
+                    FieldConfigurationList = fields
+                });
+
+                var configurations = client.Send<Admin_GetLookupPluginConfigurationsResponse>(new Admin_GetLookupPluginConfigurations { SessionGuid = session, RegisteredSystem = 1 });
+                Assert.Contains(configurations.ResultList, c => c.Lookuppluginname == name && c.Lookuppluginclass == pluginClass);
+
+                string filterField = titleColumn == null ? "Name" : "Title";
+                var result = client.Send<GetLookupPluginResultSetResponse>(new GetLookupPluginResultSet
+                {
+                    SessionGuid = session,
+                    LookupName = name,
+                    QueryDetails = new dvExtendedRuleElement { RuleElementType = dvExtendedRuleElementType.Expression, Field = filterField, Operator = "=", Values = new List<string> { titleColumn == null ? "mill" : "Blue" } },
+                    PageSize = 10
+                });
+                Assert.Equal(2, result.TotalItemCount);
+                return result.ResultList;
+            }
+        }
+
+        private static LookupPluginConfigurationValue Value(string name, string type, string value)
+        {
+            return new LookupPluginConfigurationValue { FieldName = name, FieldType = type, FieldValueString = value };
+        }
+
+        private static LookupPluginFieldConfiguration Field(int id, string name, string ext)
+        {
+            var extended = new List<LookupPluginExtendedFieldConfigurationValue>();
+            if (ext != null)
+                extended.Add(new LookupPluginExtendedFieldConfigurationValue { FieldName = "Ext", FieldType = "S", FieldValueString = ext });
+            return new LookupPluginFieldConfiguration { FieldId = id, FieldName = name, FieldType = "S", Position = id, Visible = true, ExtendedConfigurationValues = extended };
+        }
+    }
+}
