@@ -103,12 +103,28 @@ namespace Server.Tests
             StaticObjects.GlobalDatabaseManager.CheckDatabase(true);
             StaticObjects.CurrentSettings.CurrentBaseSettings.StartInMaintenanceMode = false;
             Start();
+            WriteFibudocSettings();
             _serviceHost = new cyravik.Server.ServiceHost();
             _serviceHost.LoadPlugins();
             ServerBrandManager.AppProfile.Initialisation();
         }
 
         private cyravik.Server.ServiceHost _serviceHost;
+
+        /// <summary>Transfer folder of system 1 in the fibu-doc service extension's settings.</summary>
+        public string FibudocTransferPath => Path.Combine(BaseFolder, "fibudoc");
+
+        private static string FibudocSettingsFile => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(ServerHost).Assembly.Location), "..", "dratelor.AutoProfiler", "Dispatchers", "dratelor.fibudoc.settings.xml"));
+
+        /// <summary>
+        /// The fibu-doc settings file the 003 service extension reads at its start from the
+        /// AutoProfiler's Dispatchers folder two levels above plugins/ (written by 001's admin tool).
+        /// </summary>
+        private void WriteFibudocSettings()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(FibudocSettingsFile));
+            File.WriteAllText(FibudocSettingsFile, "<?xml version=\"1.0\" encoding=\"utf-8\"?><FibudocSettings><ServerUrl>" + BaseUrl + "</ServerUrl><SystemSettings><FibudocSystemSettings><DratelorSystemId>1</DratelorSystemId><SystemName>Test</SystemName><TransferPath>" + FibudocTransferPath + "</TransferPath></FibudocSystemSettings></SystemSettings></FibudocSettings>");
+        }
 
         public string BaseFolder { get; }
         public string BaseUrl { get; }
@@ -200,6 +216,7 @@ namespace Server.Tests
         public void Dispose()
         {
             _serviceHost?.UnloadPlugins();
+            try { File.Delete(FibudocSettingsFile); } catch (IOException) { }
             Stop();
             NpgsqlConnection.ClearAllPools();
             try
