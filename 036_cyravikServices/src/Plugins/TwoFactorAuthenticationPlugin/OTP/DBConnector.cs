@@ -13,7 +13,7 @@ namespace cyravik.Services.Plugins.TwoFactorAuthenticationPlugin.OTP
    {
       private object _liteDbLockObject = new object();
       private LiteDatabase _otpDb = null;
-      private const string DB_PASSWORD = "<OTP_DB_PASSWORD>";
+      private static readonly string DB_PASSWORD = System.Configuration.ConfigurationManager.AppSettings["OtpDbPassword"];
 
       public DBConnector(string path, string systemGuid)
       {
@@ -69,9 +69,9 @@ namespace cyravik.Services.Plugins.TwoFactorAuthenticationPlugin.OTP
       {
          var col = _otpDb.GetCollection<OTPEntry>("otpentry");
 
-         // Match is case-insensitive; keys are written as "{systemreference}-{userId}", e.g.
-         // "3-42".
-         var result = col.FindOne(x => x.Otpid.EqualsIgnoreCase(otpUserKey));
+         // Match is case-insensitive (LiteDB's default collation ignores case); keys are written
+         // as "{systemreference}-{userId}", e.g. "3-42".
+         var result = col.FindOne(x => x.Otpid == otpUserKey);
 
          return result;
       }  
