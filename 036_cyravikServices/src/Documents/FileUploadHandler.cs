@@ -149,14 +149,14 @@ namespace cyravik.Services.Documents
             {
                 try
                 {
-                    RunImportSetStep(importSet, (worker) =>
+                    Batchimports imports = null;
+                    RunImportSetStep(importSet, (worker) => imports = worker.FinishImportsetUpload(file, importSet));
+                    // Queued only once the finished upload is committed: the queue task reads the
+                    // import set's file name in its own unit of work.
+                    if (importSet.StartImportAfterUpload)
                     {
-                        Batchimports imports = worker.FinishImportsetUpload(file, importSet);
-                        if (importSet.StartImportAfterUpload)
-                        {
-                            worker.StartImport(new List<int>() { imports.Batchimportid });
-                        }
-                    });
+                        RunImportSetStep(importSet, (worker) => worker.StartImport(new List<int>() { imports.Batchimportid }));
+                    }
                 }
                 catch (Exception)
                 {

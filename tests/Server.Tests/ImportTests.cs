@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net.Http;
+using System.Threading;
+using cyravik.Contract.Dto;
+using cyravik.Contract.Operations.Import;
+using cyravik.Contract.Operations.ImportAdmin;
+using cyravik.Services.BackgroundTasks;
+using Xunit;
+
+namespace Server.Tests
+{
+    [Collection("server")]
+    public class ImportTests
+    {
+        private static readonly object QueueLock = new object();
+        private static bool _queueRunning;
+        private readonly ServerHost _host;
+
+        public ImportTests(ServerHost host)
+        {
+            _host = host;
+        }
+
+        /// <summary>
+        /// An import user uploads an import set (ImportAPI_UploadImportSet + /fileupload); the batch
+        /// import queue task unzips and imports it: the folder it describes exists, and the import
+        /// shows in the admin's import list with its sessions and log.
+        /// </summary>
+        [Fact]
+        public void UploadedImportSetIsImportedByTheQueueTask()
+        {
+            StartImportQueue();
+            var admin = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                client.Send<ImportAdmin_SetImportUserResponse>(new ImportAdmin_SetImportUser { SessionGuid = admin, ImportUser = new dtoBatchimportusers { Username = "h10import", NewPassword = "Imp0rt!Passw0rd#", Allowlogin = true, Systemreference = 1 } });
+                var upload = client.Send<ImportAPI_UploadImportSetResponse>(new ImportAPI_UploadImportSet { UserName = "h10import", Password = "Imp0rt!Passw0rd#", SystemReference = 1, ImportName = "H10 set", ImportTagName = "h10", BatchImportGuid = Guid.NewGuid().ToString(), StartImportAfterUpload = true });
+                Post(upload.UploadGuid, ImportSet("<import><data><object type=\"Folder\" obj.name=\"H10 imported folder\" /></data></import>"));
+
+                dtoBatchimports import = null;
+                for (int i = 0; i < 300 && (import == null || import.Status < 128); i++)
+                {
+                    Thread.Sleep(100);
+                    import = client.Send<ImportAdmin_GetImportListResponse>(new ImportAdmin_GetImportList { SessionGuid = admin, ImportStatusMask = 0x7FFF, PageSize = 50 }).ImportList.FirstOrDefault(x => x.Batchimportid == upload.BatchImport.Batchimportid);
+                }
+                Assert.Equal("H10 set", import.Name);
+                Assert.Equal(128, import.Status & 0x780);
+
+                var sessions = client.Send<ImportAdmin_GetImportSessionsResponse>(new ImportAdmin_GetImportSessions { SessionGuid = admin, BatchImportId = import.Batchimportid }).SessionList;
+                Assert.Equal(new[] { "UPLOAD", "UNZIP", "IMPORT" }, sessions.OrderBy(s => s.Batchimportsessionid).Select(s => s.Operationmode));
+                var log = client.Send<ImportAdmin_GetImportLogResponse>(new ImportAdmin_GetImportLog { SessionGuid = admin, BatchImportId = import.Batchimportid, BatchImportSessionId = sessions.Single(s => s.Operationmode == "IMPORT").Batchimportsessionid, PageSize = 100 }).LogList;
+                Assert.Contains(log, l => l.Message == "IMPORT finished successfully");
+            }
+            Assert.Equal(1L, _host.Scalar("select count(*) from dwadmin.objects where name = 'H10 imported folder'"));
+        }
+
+        /// <summary>As 044's background tasks run it: one consumer of the batch import queue.</summary>
+        private static void StartImportQueue()
+        {
+            lock (QueueLock)
+            {
+                if (_queueRunning) return;
+                new Thread(new BatchImportQueueBackgroundTask().RunTaskInNewThread) { IsBackground = true }.Start();
+                _queueRunning = true;
+            }
+        }
+
+        private static byte[] ImportSet(string dvImport)
+        {
+            using (var stream = new MemoryStream())
+            {
+                using (var zip = new ZipArchive(stream, ZipArchiveMode.Create, true))
+                using (var writer = new StreamWriter(zip.CreateEntry("set.dvImport").Open()))
+                    writer.Write(dvImport);
+                return stream.ToArray();
+            }
+        }
+
+        private void Post(string guid, byte[] content)
+        {
+            using (var http = new HttpClient())
+            using (var form = new MultipartFormDataContent("----h10import"))
+            {
+                // As 014's HttpUploadHelper sends it: boundary unquoted, a content type per part.
+                form.Headers.ContentType.Parameters.Single(p => p.Name == "boundary").Value = "----h10import";
+                var part = new ByteArrayContent(content);
+                part.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/zip");
+                form.Add(part, "file", "set.zip");
+                var answer = http.PostAsync(_host.BaseUrl + "/fileupload?guid=" + guid, form).Result;
+                Assert.True(answer.IsSuccessStatusCode, answer.Content.ReadAsStringAsync().Result);
+            }
+        }
+    }
+}
