@@ -1,6 +1,9 @@
 using System;
+using System.IO;
+using System.Threading;
 using cyravik.Contract.Common;
 using cyravik.Contract.Operations.Maintenance;
+using cyravik.Services.Common;
 using ServiceStack;
 using Xunit;
 
@@ -44,6 +47,55 @@ namespace Server.Tests
                 Assert.Equal("InvalidUserLoginException", refused.ErrorCode);
 
                 Assert.Throws<WebServiceException>(() => client.Send<GetDatabaseInformationResponse>(new GetDatabaseInformation { SessionGuid = Guid.NewGuid() }));
+            }
+        }
+        /// <summary>
+        /// A backup (pg_dump into the code's zip) is restored (pg_restore) while the server runs in
+        /// maintenance mode: the database is replaced by an empty one and the backup restored into
+        /// it, so the objects are back as they were.
+        /// </summary>
+        [Fact]
+        public void BackupIsRestoredIntoAnEmptyDatabase()
+        {
+            string folder = Path.Combine(_host.BaseFolder, "backup");
+            object objects = _host.Scalar("select count(*) from dwadmin.objects");
+            var settings = StaticObjects.CurrentSettings.CurrentBaseSettings;
+            using (var client = _host.Client())
+            {
+                var session = client.Send<MaintenanceLoginResponse>(new MaintenanceLogin { Username = "Administrator", Password = ServerHost.MaintenancePassword, Language = "en" }).MaintenanceSession.SessionGuid;
+                client.Send<StartBackupResponse>(new StartBackup { SessionGuid = session, BackupInstruction = new dvBackupInstruction { Name = "h10backup", BackupFolder = folder, BackupStoreFolder = folder, TempFolder = Path.Combine(_host.BaseFolder, "backuptemp"), PartSize = 100 } });
+                WaitUntilReady(client, session);
+                string file = Path.Combine(folder, "h10backup.dvServerBackup");
+                Assert.True(File.Exists(file));
+
+                // Changes after the backup; the admin restarts the server in maintenance mode to restore.
+                _host.Scalar("update dwadmin.objects set name = 'changed after backup'");
+                _host.Scalar("create table public.h10_after_backup (id int)");
+                settings.StartInMaintenanceMode = true;
+                try
+                {
+                    var instruction = client.Send<ReadBackupFileResponse>(new ReadBackupFile { SessionGuid = session, BackupFile = file }).BackupInstruction;
+                    client.Send<StartBackupResponse>(new StartRestore { SessionGuid = session, BackupInstruction = instruction });
+                    WaitUntilReady(client, session);
+                }
+                finally
+                {
+                    settings.StartInMaintenanceMode = false;
+                    StaticObjects.GlobalDatabaseManager.CheckDatabase(true);
+                }
+            }
+            Assert.Equal(objects, _host.Scalar("select count(*) from dwadmin.objects"));
+            Assert.Equal(0L, _host.Scalar("select count(*) from dwadmin.objects where name = 'changed after backup'"));
+            Assert.Null(_host.Scalar("select to_regclass('public.h10_after_backup')"));
+        }
+
+        private static void WaitUntilReady(ServiceStack.JsonServiceClient client, Guid session)
+        {
+            for (int i = 0; i < 600; i++)
+            {
+                Thread.Sleep(100);
+                if (client.Send<GetBackupInformationResponse>(new GetBackupInformation { SessionGuid = session }).BackupManagerState == BackupManagerOperationState.Ready)
+                    return;
             }
         }
     }
