@@ -2,10 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.LookupPlugin;
 using cyravik.Contract.Plugins.LookupPlugin;
+using cyravik.Contract.Plugins.SystemLinkPlugin;
+using cyravik.Services.Common;
 using ServiceStack;
 using Xunit;
 
@@ -59,6 +63,37 @@ namespace Server.Tests
             }, "title");
 
             Assert.Equal(new[] { "Blue chair", "Blue table" }, rows.Select(r => r["Title"].ToString()).OrderBy(n => n));
+        }
+
+        /// <summary>
+        /// 040's ODBC system link, loaded by the server from plugins/ and configured through its
+        /// .dll.config (read again when the file changes), answers a query on an external type.
+        /// </summary>
+        [Fact]
+        public void SystemLinkFromThePluginFolderAnswersALookup()
+        {
+            _host.Scalar("create table public.systemlink_customers (custno varchar(10), custname varchar(50))");
+            _host.Scalar("insert into public.systemlink_customers values ('K1', 'Alpine Ltd'), ('K2', 'Baltic AG'), ('K3', 'Alpine Tours')");
+            string connection = "Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=5432;Database=" + _host.DatabaseName + ";Uid=cyravik;Pwd=cyravik;";
+            var links = (Dictionary<string, ISystemLink>)typeof(StaticObjects).GetProperty("SystemLinkPluginTypes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            ISystemLink link = links.Values.Single(l => l.GetType().FullName == "cyravik.SystemLink.ODBC.ODBC");
+            string config = Path.Combine(Path.GetDirectoryName(link.GetType().Assembly.Location), "cyravik.SystemLink.ODBC.dll.config");
+            string shipped = File.ReadAllText(config);
+            try
+            {
+                File.WriteAllText(config, shipped.Replace("<objecttypes>", "<objecttypes><objecttype name=\"H10Customer\" ext=\"customers\" idfield=\"custno\" connectionString=\"" + connection + "\" sqlStatement=\"SELECT custno, custname FROM public.systemlink_customers WHERE\" idWhereClause=\"custno = '@@Id@@'\"><field name=\"Name\" ext=\"custname\" /></objecttype>"));
+                for (int i = 0; i < 100 && !(link.GetProviderDescription()?.ProvidedTypes ?? new string[0]).Contains("H10CUSTOMER"); i++)
+                    Thread.Sleep(100);
+
+                var result = link.GetResultList(new QueryParam { RequestedType = "H10CUSTOMER", QueryDetails = new List<QueryItemParam> { new QueryItemParam { FieldName = "NAME", FieldValue = "Alpine" } } });
+
+                Assert.Equal(new[] { "K1", "K3" }, result.Select(r => r.ExternalReference).OrderBy(r => r));
+                Assert.Equal("Alpine Tours", result.Single(r => r.ExternalReference == "K3").ObjectDetails["NAME"]);
+            }
+            finally
+            {
+                File.WriteAllText(config, shipped);
+            }
         }
 
         private IList<Dictionary<string, object>> ConfigureAndQuery(string name, string pluginClass, List<LookupPluginConfigurationValue> values, string titleColumn)
