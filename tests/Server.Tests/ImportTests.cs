@@ -57,6 +57,21 @@ namespace Server.Tests
             Assert.Equal(1L, _host.Scalar("select count(*) from dwadmin.objects where name = 'H10 imported folder'"));
         }
 
+        /// <summary>The import API refuses a wrong import-user password (401) before anything is announced.</summary>
+        [Fact]
+        public void WrongImportUserPasswordIsRefused()
+        {
+            var admin = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                client.Send<ImportAdmin_SetImportUserResponse>(new ImportAdmin_SetImportUser { SessionGuid = admin, ImportUser = new dtoBatchimportusers { Username = "h10refused", NewPassword = "Imp0rt!Passw0rd#", Allowlogin = true, Systemreference = 1 } });
+                var refused = Assert.Throws<ServiceStack.WebServiceException>(() => client.Send<ImportAPI_UploadImportSetResponse>(new ImportAPI_UploadImportSet { UserName = "h10refused", Password = "wrong", SystemReference = 1, ImportName = "refused", BatchImportGuid = Guid.NewGuid().ToString() }));
+
+                Assert.Equal(401, refused.StatusCode);
+                Assert.Equal(0L, _host.Scalar("select count(*) from dwadmin.batchimports where name = 'refused'"));
+            }
+        }
+
         /// <summary>As 044's background tasks run it: one consumer of the batch import queue.</summary>
         private static void StartImportQueue()
         {

@@ -96,6 +96,19 @@ namespace Server.Tests
             }
         }
 
+        /// <summary>A query for a lookup name configured nowhere is refused.</summary>
+        [Fact]
+        public void UnknownLookupIsRefused()
+        {
+            var session = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                var refused = Assert.Throws<WebServiceException>(() => client.Send<GetLookupPluginResultSetResponse>(new GetLookupPluginResultSet { SessionGuid = session, LookupName = "NoSuchLookup", PageSize = 10 }));
+
+                Assert.Equal("LookupPluginNotFoundException", refused.ErrorCode);
+            }
+        }
+
         private IList<Dictionary<string, object>> ConfigureAndQuery(string name, string pluginClass, List<LookupPluginConfigurationValue> values, string titleColumn)
         {
             var session = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
