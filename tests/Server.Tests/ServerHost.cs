@@ -77,7 +77,8 @@ namespace Server.Tests
                     new cyravik.Licensing.LicensePosition { ProductCode = "DVSERVER", ProductEdition = "STANDARD", Quantity = 1 },
                     new cyravik.Licensing.LicensePosition { ProductCode = "DVCLIENT", Quantity = 5 },
                     new cyravik.Licensing.LicensePosition { ProductCode = "DVWORKFLOWSERVER", ProductEdition = "STANDARD", Quantity = 1 },
-                    new cyravik.Licensing.LicensePosition { ProductCode = "DVWORKFLOWCLIENT", Quantity = 5 }
+                    new cyravik.Licensing.LicensePosition { ProductCode = "DVWORKFLOWCLIENT", Quantity = 5 },
+                    new cyravik.Licensing.LicensePosition { ProductCode = "DVLOOKUPPROVIDER", Quantity = 1 }
                 }
             };
             typeof(LicenseReader).GetProperty(nameof(LicenseReader.AvailableProductLicenses)).SetValue(null, new List<LicenseReader.LicenseReaderElement>
@@ -102,12 +103,28 @@ namespace Server.Tests
             StaticObjects.GlobalDatabaseManager.CheckDatabase(true);
             StaticObjects.CurrentSettings.CurrentBaseSettings.StartInMaintenanceMode = false;
             Start();
+            WriteFibudocSettings();
             _serviceHost = new cyravik.Server.ServiceHost();
             _serviceHost.LoadPlugins();
             ServerBrandManager.AppProfile.Initialisation();
         }
 
         private cyravik.Server.ServiceHost _serviceHost;
+
+        /// <summary>Transfer folder of system 1 in the fibu-doc service extension's settings.</summary>
+        public string FibudocTransferPath => Path.Combine(BaseFolder, "fibudoc");
+
+        private static string FibudocSettingsFile => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(ServerHost).Assembly.Location), "..", "dratelor.AutoProfiler", "Dispatchers", "dratelor.fibudoc.settings.xml"));
+
+        /// <summary>
+        /// The fibu-doc settings file the 003 service extension reads at its start from the
+        /// AutoProfiler's Dispatchers folder two levels above plugins/ (written by 001's admin tool).
+        /// </summary>
+        private void WriteFibudocSettings()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(FibudocSettingsFile));
+            File.WriteAllText(FibudocSettingsFile, "<?xml version=\"1.0\" encoding=\"utf-8\"?><FibudocSettings><ServerUrl>" + BaseUrl + "</ServerUrl><SystemSettings><FibudocSystemSettings><DratelorSystemId>1</DratelorSystemId><SystemName>Test</SystemName><TransferPath>" + FibudocTransferPath + "</TransferPath></FibudocSystemSettings></SystemSettings></FibudocSettings>");
+        }
 
         public string BaseFolder { get; }
         public string BaseUrl { get; }
@@ -199,6 +216,7 @@ namespace Server.Tests
         public void Dispose()
         {
             _serviceHost?.UnloadPlugins();
+            try { File.Delete(FibudocSettingsFile); } catch (IOException) { }
             Stop();
             NpgsqlConnection.ClearAllPools();
             try

@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using System.Threading;
+using cyravik.Contract.Common;
+using cyravik.Contract.Operations.Maintenance;
+using cyravik.Services.Common;
+using ServiceStack;
+using Xunit;
+
+namespace Server.Tests
+{
+    [Collection("server")]
+    public class MaintenanceTests
+    {
+        private readonly ServerHost _host;
+
+        public MaintenanceTests(ServerHost host)
+        {
+            _host = host;
+        }
+
+        /// <summary>The maintenance login opens a session that reads the database information: the created database, its version and languages.</summary>
+        [Fact]
+        public void MaintenanceLoginReadsTheDatabaseInformation()
+        {
+            using (var client = _host.Client())
+            {
+                var login = client.Send<MaintenanceLoginResponse>(new MaintenanceLogin { Username = "administrator", Password = ServerHost.MaintenancePassword, Language = "en" });
+                var info = client.Send<GetDatabaseInformationResponse>(new GetDatabaseInformation { SessionGuid = login.MaintenanceSession.SessionGuid });
+
+                Assert.Equal(DatabaseManagerOperationState.Ready, info.DatabaseManagerState);
+                Assert.True(info.DatabaseInformation.Databaseexists);
+                Assert.True(info.DatabaseInformation.Iscyravikdatabase);
+                Assert.False(info.DatabaseInformation.Isemptydatabase);
+                Assert.Equal(2, info.DatabaseInformation.Version.Major);
+                Assert.NotEmpty(info.DatabaseLanguages);
+            }
+        }
+
+        /// <summary>A wrong maintenance password is refused, and a made-up session reads nothing.</summary>
+        [Fact]
+        public void WrongMaintenancePasswordIsRefused()
+        {
+            using (var client = _host.Client())
+            {
+                var refused = Assert.Throws<WebServiceException>(() => client.Send<MaintenanceLoginResponse>(new MaintenanceLogin { Username = "Administrator", Password = "wrong", Language = "en" }));
+                Assert.Equal("InvalidUserLoginException", refused.ErrorCode);
+
+                Assert.Throws<WebServiceException>(() => client.Send<GetDatabaseInformationResponse>(new GetDatabaseInformation { SessionGuid = Guid.NewGuid() }));
+            }
+        }
+        /// <summary>
+        /// A backup (pg_dump into the code's zip) is restored (pg_restore) while the server runs in
+        /// maintenance mode: the database is replaced by an empty one and the backup restored into
+        /// it, so the objects are back as they were.
+        /// </summary>
+        [Fact]
+        public void BackupIsRestoredIntoAnEmptyDatabase()
+        {
+            string folder = Path.Combine(_host.BaseFolder, "backup");
+            object objects = _host.Scalar("select count(*) from dwadmin.objects");
+            var settings = StaticObjects.CurrentSettings.CurrentBaseSettings;
+            using (var client = _host.Client())
+            {
+                var session = client.Send<MaintenanceLoginResponse>(new MaintenanceLogin { Username = "Administrator", Password = ServerHost.MaintenancePassword, Language = "en" }).MaintenanceSession.SessionGuid;
+                client.Send<StartBackupResponse>(new StartBackup { SessionGuid = session, BackupInstruction = new dvBackupInstruction { Name = "h10backup", BackupFolder = folder, BackupStoreFolder = folder, TempFolder = Path.Combine(_host.BaseFolder, "backuptemp"), PartSize = 100 } });
+                WaitUntilReady(client, session);
+                string file = Path.Combine(folder, "h10backup.dvServerBackup");
+                Assert.True(File.Exists(file));
+
+                // Changes after the backup; the admin restarts the server in maintenance mode to restore.
+                _host.Scalar("update dwadmin.objects set name = 'changed after backup'");
+                _host.Scalar("create table public.h10_after_backup (id int)");
+                settings.StartInMaintenanceMode = true;
+                try
+                {
+                    var instruction = client.Send<ReadBackupFileResponse>(new ReadBackupFile { SessionGuid = session, BackupFile = file }).BackupInstruction;
+                    client.Send<StartBackupResponse>(new StartRestore { SessionGuid = session, BackupInstruction = instruction });
+                    WaitUntilReady(client, session);
+                }
+                finally
+                {
+                    settings.StartInMaintenanceMode = false;
+                    StaticObjects.GlobalDatabaseManager.CheckDatabase(true);
+                }
+            }
+            Assert.Equal(objects, _host.Scalar("select count(*) from dwadmin.objects"));
+            Assert.Equal(0L, _host.Scalar("select count(*) from dwadmin.objects where name = 'changed after backup'"));
+            Assert.Null(_host.Scalar("select to_regclass('public.h10_after_backup')"));
+        }
+
+        private static void WaitUntilReady(ServiceStack.JsonServiceClient client, Guid session)
+        {
+            for (int i = 0; i < 600; i++)
+            {
+                Thread.Sleep(100);
+                if (client.Send<GetBackupInformationResponse>(new GetBackupInformation { SessionGuid = session }).BackupManagerState == BackupManagerOperationState.Ready)
+                    return;
+            }
+        }
+    }
+}
