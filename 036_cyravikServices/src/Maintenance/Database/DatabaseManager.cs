@@ -972,14 +972,15 @@ namespace cyravik.Services.Maintenance.Database
 
         /// <summary>
         /// Replaces the script placeholders. A null password falls back to the default admin
-        /// password, and a hash of it is replaced as well. The API GUID is parsed only when its
+        /// password (appSettings DefaultAdminPassword), and a hash of it is replaced as well; the
+        /// database password is appSettings DefaultDatabasePassword. The API GUID is parsed only when its
         /// placeholder occurs, so a missing or malformed GUID throws only for scripts that use it.
         /// </summary>
         protected string ParseSqlCommand(string sqlCommand, string apiGuid, string password)
         {
             if (password == null)
             {
-                password = "<DEFAULT_ADMIN_PASSWORD>";
+                password = System.Configuration.ConfigurationManager.AppSettings["DefaultAdminPassword"];
             }
 
             var passwordHash = CryptoHelper.ConvertPasswordToHash(password);
@@ -990,7 +991,7 @@ namespace cyravik.Services.Maintenance.Database
             return sqlCommand.Replace("@@DATABASENAME@@", DatabaseInformation.Name)
                              .Replace("@@PASSWORD@@", password)
                              .Replace("@@PASSWORDHASH@@", passwordHash)
-                             .Replace("@@DATABASEPASSWORD@@", "<DEFAULT_DATABASE_PASSWORD>");
+                             .Replace("@@DATABASEPASSWORD@@", System.Configuration.ConfigurationManager.AppSettings["DefaultDatabasePassword"]);
         }
 
         /// <summary>

@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using cyravik.Contract.Dto;
+using cyravik.Contract.Operations.Configuration;
+using cyravik.Contract.Operations.SecurityFunctions;
+using ServiceStack;
+using Xunit;
+
+namespace Server.Tests
+{
+    [Collection("server")]
+    public class ObjectTypeTests
+    {
+        private readonly ServerHost _host;
+
+        public ObjectTypeTests(ServerHost host)
+        {
+            _host = host;
+        }
+
+        [Fact]
+        public void AdminDefinesAnObjectTypeWithFields()
+        {
+            int typeId = TestTypes.Create(_host, "Contract type", "C");
+            var session = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                var fieldTypes = client.Send<GetFieldTypesResponse>(new GetFieldTypes { SessionGuid = session }).FieldTypesList;
+                Assert.Contains(fieldTypes, f => f.Name == "String");
+
+                var fields = client.Send<GetObjecttypeDefinitionResponse>(new GetObjecttypeDefinition { SessionGuid = session, FilterByObjectTypeId = typeId }).ObjecttypedefinitionList;
+                Assert.Equal(new[] { "ContractNo", "Amount" }, fields.Select(f => f.Fieldname).ToArray());
+                Assert.True(fields[0].Required);
+
+                var type = client.Send<GetObjecttypesResponse>(new GetObjecttypes { SessionGuid = session, FilterById = typeId }).ObjecttypeList.Single();
+                Assert.Equal("Contract type", type.Displayname);
+            }
+        }
+
+        [Fact]
+        public void NonAdminIsRefusedToDefineObjectTypes()
+        {
+            var login = TestUsers.Login(_host, TestUsers.Create(_host, "types.nonadmin"));
+            try
+            {
+                using (var client = _host.Client())
+                {
+                    var refused = Assert.Throws<WebServiceException>(() => client.Send<Admin_SetObjecttypeResponse>(new Admin_SetObjecttype { SessionGuid = Guid.Parse(login.Usersession.Sessionguid), Objecttype = new dtoObjecttypes { Name = "Refused", Typeidentifier = "C" } }));
+                    Assert.Equal(401, refused.StatusCode);
+                }
+                Assert.Equal(0L, _host.Scalar("select count(*) from dwadmin.objecttypes where name = 'Refused'"));
+            }
+            finally
+            {
+                TestUsers.Logout(_host, login);
+            }
+        }
+    }
+
+    /// <summary>Object types of the tests, defined by the administrator as the admin client does it.</summary>
+    internal static class TestTypes
+    {
+        /// <summary>A type needs an icon: a 1x1 PNG.</summary>
+        private static readonly byte[] Icon = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+
+        /// <summary>
+        /// Creates an object type with a required string field ContractNo and a numeric field
+        /// Amount, and an access rule on it (every object) that gives the administrators and the
+        /// tests' users full rights.
+        /// </summary>
+        public static int Create(ServerHost host, string name, string typeIdentifier, int rightForUsers = 16777215)
+        {
+            var session = Guid.Parse(host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = host.Client())
+            {
+                var type = client.Send<Admin_SetObjecttypeResponse>(new Admin_SetObjecttype { SessionGuid = session, Objecttype = new dtoObjecttypes { Name = name + " " + Guid.NewGuid().ToString("N").Substring(0, 6), Displayname = name, Typeidentifier = typeIdentifier, Icon = Icon, Iconselected = Icon } }).Objecttype;
+                client.Send<Admin_SetObjecttypeDefinitionResponse>(new Admin_SetObjecttypeDefinition
+                {
+                    SessionGuid = session,
+                    ObjecttypedefinitionList = new List<dtoObjecttypedefinition>
+                    {
+                        new dtoObjecttypedefinition { Objecttype = type.Objecttypeid, Fieldtype = 1, Fieldname = "ContractNo", Prompt = "Contract number", Required = true, System = false, Public = true, Position = 1 },
+                        new dtoObjecttypedefinition { Objecttype = type.Objecttypeid, Fieldtype = 2, Fieldname = "Amount", Prompt = "Amount", Required = false, System = false, Public = true, Position = 2 }
+                    }
+                });
+                var rule = client.Send<LocalAdmin_SetAccessRulesResponse>(new LocalAdmin_SetAccessRules
+                {
+                    SessionGuid = session,
+                    AccessRuleList = new List<dtoConstr>
+                    {
+                        new dtoConstr { Constraintname = type.Name, Constrainttype = "R", Objecttype = type.Objecttypeid, Systemreference = 1, Constritems = new List<dtoConstritems> { new dtoConstritems { Field = -100, Operator = ">", Value = "0" } } }
+                    }
+                }).AccessRuleList.Single();
+                client.Send<LocalAdmin_SetAccessRuleAssignmentsResponse>(new LocalAdmin_SetAccessRuleAssignments
+                {
+                    SessionGuid = session,
+                    AssignmentList = new List<dtoGroupsandrules>
+                    {
+                        new dtoGroupsandrules { Group = 3, Rule = rule.Constrid, Objecttype = type.Objecttypeid, Right = 16777215 },
+                        new dtoGroupsandrules { Group = TestUsers.GroupId(host), Rule = rule.Constrid, Objecttype = type.Objecttypeid, Right = rightForUsers }
+                    }
+                });
+                return type.Objecttypeid;
+            }
+        }
+    }
+}
