@@ -71,6 +71,7 @@ namespace Server.Tests
         /// </summary>
         public static int Create(ServerHost host, string name, string typeIdentifier, int rightForUsers = 16777215)
         {
+            int usersGroup = TestUsers.GroupId(host);
             var session = Guid.Parse(host.LoginAdministrator().Usersession.Sessionguid);
             using (var client = host.Client())
             {
@@ -98,7 +99,7 @@ namespace Server.Tests
                     AssignmentList = new List<dtoGroupsandrules>
                     {
                         new dtoGroupsandrules { Group = 3, Rule = rule.Constrid, Objecttype = type.Objecttypeid, Right = 16777215 },
-                        new dtoGroupsandrules { Group = TestUsers.GroupId(host), Rule = rule.Constrid, Objecttype = type.Objecttypeid, Right = rightForUsers }
+                        new dtoGroupsandrules { Group = usersGroup, Rule = rule.Constrid, Objecttype = type.Objecttypeid, Right = rightForUsers }
                     }
                 });
                 return type.Objecttypeid;

@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using cyravik.Contract.Common;
+using cyravik.Contract.Dto;
+using cyravik.Contract.Operations.Browsing;
+using cyravik.Contract.Operations.ObjectFunctions;
+using cyravik.Contract.Operations.ObjectRelations;
+using ServiceStack;
+using Xunit;
+
+namespace Server.Tests
+{
+    [Collection("server")]
+    public class ObjectTests
+    {
+        private readonly ServerHost _host;
+
+        public ObjectTests(ServerHost host)
+        {
+            _host = host;
+        }
+
+        private Guid AdminSession()
+        {
+            return Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+        }
+
+        private static dtoObjects Save(JsonServiceClient client, Guid session, dtoObjects obj)
+        {
+            return client.Send<SetObjectResponse>(new SetObject { SessionGuid = session, ObjectToSave = obj }).SavedObject;
+        }
+
+        private static dtoObjects Folder(string name, int parent)
+        {
+            return new dtoObjects { Name = name, Objecttype = 4, Parentobject = parent, Systemreference = 1 };
+        }
+
+        private static dtoObjects Contract(int type, int parent, string contractNo)
+        {
+            int field = FieldId(type, "ContractNo");
+            return new dtoObjects { Name = "Contract " + contractNo, Objecttype = type, Parentobject = parent, Systemreference = 1, ExSA = new Dictionary<int, dtoExtendedstringattributes> { { field, new dtoExtendedstringattributes { Objecttypedefinition = field, Value = contractNo } } } };
+        }
+
+        private static Dictionary<string, int> _fields;
+
+        private static int FieldId(int type, string name)
+        {
+            return _fields[type + "/" + name];
+        }
+
+        private int ContractType()
+        {
+            int type = TestTypes.Create(_host, "Contract", "C");
+            if (_fields == null)
+                _fields = new Dictionary<string, int>();
+            foreach (var name in new[] { "ContractNo", "Amount" })
+                _fields[type + "/" + name] = Convert.ToInt32(_host.Scalar("select objecttypedefinitionid from dwadmin.objecttypedefinition where objecttype = " + type + " and fieldname = '" + name + "'"));
+            return type;
+        }
+
+        [Fact]
+        public void TreeAndListBelowTheRoot()
+        {
+            var session = AdminSession();
+            using (var client = _host.Client())
+            {
+                var folder = Save(client, session, Folder("Tree folder", 0));
+                var child = Save(client, session, Folder("Tree child", folder.Objectid));
+
+                var tree = client.Send<GetTreeResponse>(new GetTree { SessionGuid = session, Root = 0 });
+                Assert.Contains(tree.ResultList, o => o.Objectid == folder.Objectid);
+                var list = client.Send<GetListResponse>(new GetList { SessionGuid = session, Root = folder.Objectid });
+                Assert.Equal(new[] { child.Objectid }, list.ResultList.Select(o => o.Objectid).ToArray());
+            }
+        }
+
+        /// <summary>The type's required field left empty is refused; filled, the object is saved and its properties edited.</summary>
+        [Fact]
+        public void ObjectOfATypeIsCreatedAndItsPropertiesSet()
+        {
+            int type = ContractType();
+            var session = AdminSession();
+            using (var client = _host.Client())
+            {
+                var missing = Assert.Throws<WebServiceException>(() => Save(client, session, Contract(type, 0, null)));
+                Assert.Equal("RequiredFieldMissingException", missing.ErrorCode);
+
+                var saved = Save(client, session, Contract(type, 0, "C-1"));
+                var properties = client.Send<GetObjectPropertiesResponse>(new GetObjectProperties { SessionGuid = session, ObjectId = saved.Objectid, Purpose = GetObjectProperties.RequestPurpose.DisplayObject }).ObjectPropertyList;
+                Assert.Equal("C-1", properties.Single(p => p.FieldName == "ContractNo").FieldValueString);
+
+                var changes = new List<dvObjectProperty>
+                {
+                    new dvObjectProperty { FieldId = (int)dvStandardField.Object_ID, FieldName = "OBJ_OBJECTID", FieldType = "N", FieldValueNumeric = saved.Objectid },
+                    new dvObjectProperty { FieldId = (int)dvStandardField.Object_Objecttype, FieldName = "OBJ_OBJECTTYPE", FieldType = "N", FieldValueNumeric = type },
+                    new dvObjectProperty { FieldId = FieldId(type, "Amount"), FieldName = "Amount", FieldType = "N", FieldValueNumeric = 250 }
+                };
+                client.Send<SetObjectPropertiesResponse>(new SetObjectProperties { SessionGuid = session, ObjectPropertyList = changes });
+                Assert.Equal(250, Convert.ToInt32(_host.Scalar("select value from dwadmin.extendednumericattributes where object = " + saved.Objectid + " and objecttypedefinition = " + FieldId(type, "Amount"))));
+            }
+        }
+
+        [Fact]
+        public void ObjectIsMovedAndItsTypeChanged()
+        {
+            int type = ContractType();
+            int otherType = ContractType();
+            var session = AdminSession();
+            using (var client = _host.Client())
+            {
+                var target = Save(client, session, Folder("Move target", 0));
+                var obj = Save(client, session, Contract(type, 0, "C-2"));
+
+                client.Send<SetParentResponse>(new SetParent { SessionGuid = session, ObjectIds = new List<int> { obj.Objectid }, NewParentObject = target.Objectid });
+                Assert.Equal(target.Objectid, _host.Scalar("select parentobject from dwadmin.objects where objectid = " + obj.Objectid));
+
+                var properties = client.Send<GetObjectPropertiesResponse>(new GetObjectProperties { SessionGuid = session, ObjectId = obj.Objectid, ObjectTypeId = otherType, Purpose = GetObjectProperties.RequestPurpose.ChangeType }).NewObjectPropertyList;
+                Assert.Equal("C-2", properties.Single(p => p.FieldName == "ContractNo").FieldValueString);
+                var changed = client.Send<ChangeTypeResponse>(new ChangeType { SessionGuid = session, ObjectPropertyList = properties, TypeChangeComment = "test" });
+                Assert.Equal(otherType, changed.ObjectsElement.Objecttype);
+                Assert.Equal(otherType, _host.Scalar("select objecttype from dwadmin.objects where objectid = " + obj.Objectid));
+            }
+        }
+
+        [Fact]
+        public void DeleteFlagIsSetAndRemoved()
+        {
+            var session = AdminSession();
+            using (var client = _host.Client())
+            {
+                var obj = Save(client, session, Folder("Flagged", 0));
+                var element = new List<dvDeleteFlagElement> { new dvDeleteFlagElement { ObjectId = obj.Objectid, DeleteReason = dvDeleteReason.Test } };
+
+                client.Send<SetDeleteFlagResponse>(new SetDeleteFlag { SessionGuid = session, DeleteFlagElements = element });
+                Assert.Equal(1, _host.Scalar("select deleteflag from dwadmin.objects where objectid = " + obj.Objectid));
+                client.Send<RemoveDeleteFlagResponse>(new RemoveDeleteFlag { SessionGuid = session, DeleteFlagElements = element });
+                Assert.Equal(0, _host.Scalar("select deleteflag from dwadmin.objects where objectid = " + obj.Objectid));
+            }
+        }
+
+        [Fact]
+        public void TwoObjectsAreRelated()
+        {
+            var session = AdminSession();
+            using (var client = _host.Client())
+            {
+                var source = Save(client, session, Folder("Relation source", 0));
+                var related = Save(client, session, Folder("Relation target", 0));
+
+                client.Send<SetObjectRelationsResponse>(new SetObjectRelations { SessionGuid = session, SourceObjectId = source.Objectid, RelatedObjectIds = new List<int> { related.Objectid } });
+                var relations = client.Send<GetObjectRelationsResponse>(new GetObjectRelations { SessionGuid = session, ObjectId = source.Objectid, IncludeLinksFromObject = true });
+                Assert.Equal(new[] { related.Objectid }, relations.ResultList.Select(o => o.Objectid).ToArray());
+            }
+        }
+    }
+}
