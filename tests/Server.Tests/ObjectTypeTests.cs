@@ -4,6 +4,9 @@ using System.Linq;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.Configuration;
 using cyravik.Contract.Operations.SecurityFunctions;
+using cyravik.Contract.Operations.UserManagement;
+using cyravik.Services.Branding;
+using cyravik.Services.Common;
 using ServiceStack;
 using Xunit;
 
@@ -54,6 +57,55 @@ namespace Server.Tests
             finally
             {
                 TestUsers.Logout(_host, login);
+            }
+        }
+
+        /// <summary>The customization of a type is read, its display name changed and written back.</summary>
+        [Fact]
+        public void SystemCustomizationIsReadAndWritten()
+        {
+            int typeId = TestTypes.Create(_host, "Customized type", "C");
+            var session = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                var customization = client.Send<Admin_GetSystemCustomizationResponse>(new Admin_GetSystemCustomization { SessionGuid = session, FilterByRegisteredSystemIds = new List<int> { 1 }, FilterByObjectTypeIds = new List<int> { typeId }, IncludeStandardAccessRules = true }).ServerCustomization;
+                var type = customization.ObjecttypeList.Single(t => t.Objecttypeid == typeId);
+                Assert.Contains(customization.ObjecttypedefinitionList, d => d.Objecttype == typeId && d.Fieldname == "ContractNo");
+
+                type.Displayname = "Customized again";
+                client.Send<Admin_SetSystemCustomizationResponse>(new Admin_SetSystemCustomization { SessionGuid = session, SystemReferenceId = 1, ServerCustomization = customization });
+                Assert.Equal("Customized again", _host.Scalar("select displayname from dwadmin.objecttypes where objecttypeid = " + typeId));
+            }
+        }
+
+        /// <summary>A server setting is written and read back; the licensed user limit cannot be written.</summary>
+        [Fact]
+        public void ServerSettingIsWrittenAndRead()
+        {
+            var session = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                client.Send<LocalAdmin_SetServerSettingResponse>(new LocalAdmin_SetServerSetting { SessionGuid = session, ServerSetting = new dtoServersettings { Settingkey = "Issue6Setting", Settingtext = "on" } });
+                var settings = client.Send<LocalAdmin_GetServerSettingsResponse>(new LocalAdmin_GetServerSettings { SessionGuid = session, FilterBySettingKey = "Issue6Setting" }).SettingsList;
+                Assert.Equal("on", settings.Single().Settingtext);
+
+                var refused = Assert.Throws<WebServiceException>(() => client.Send<LocalAdmin_SetServerSettingResponse>(new LocalAdmin_SetServerSetting { SessionGuid = session, ServerSetting = new dtoServersettings { Settingkey = "MaxConcurrentUsers", Settingtext = "100" } }));
+                Assert.Equal("InsufficientAccessRightsException", refused.ErrorCode);
+            }
+        }
+
+        [Fact]
+        public void WebReturnsTheLoginPage()
+        {
+            // The colours the server's ConfigReader takes from the brand when the settings name none.
+            var settings = StaticObjects.CurrentSettings.CurrentBaseSettings;
+            settings.Color1 = settings.Color1 ?? ServerBrandManager.GlobalProfile.ProductColor1;
+            settings.Color2 = settings.Color2 ?? ServerBrandManager.GlobalProfile.ProductColor2;
+            using (var web = new System.Net.WebClient())
+            {
+                web.Headers["Accept"] = "text/html";
+                string page = web.DownloadString(_host.BaseUrl + "/web");
+                Assert.Contains("<form method=\"post\" action=\"/cyravik/services/userlogin\">", page);
             }
         }
     }

@@ -43,10 +43,13 @@ namespace cyravik.Services.Configuration
 			if (items == null || refresh)
 			{
 				// Manual flush mode keeps this read from flushing pending session changes to the
-				// database first.
+				// database first; the session's own mode is restored afterwards, so those changes
+				// are still written when the unit of work commits.
+				FlushMode flushMode = base.Session.FlushMode;
 				base.Session.FlushMode = FlushMode.Manual;
 				ICriteria criteria = base.Session.CreateCriteria<Configuration>();
 				items = criteria.List<Configuration>();
+				base.Session.FlushMode = flushMode;
 				CacheHelper.Set("CACHEITEM_CONFIGURATION", items, ConstValues.ConfigurationCacheItemPolicy, "CACHEREGION_CONFIGURATION");
 			}
 

@@ -258,8 +258,8 @@ namespace cyravik.Services.Configuration
             // before any data is read.
             if (request.FilterByRegisteredSystemIds == null || request.FilterByRegisteredSystemIds.Count == 0)
             {
-                LocalizedServerMessage s = LocalizedMessageHelper.GetMessage(_activeUserSession, "Admin_GetSystemCustomization", "ServerCustomizationException_ServerCustomizationRegistredSystemIdIsNull");
-                throw new ServerCustomizationException(_activeUserSession.Userloginname, s);
+                LocalizedServerMessage s = LocalizedMessageHelper.GetMessage(ActiveUserSession, "Admin_GetSystemCustomization", "ServerCustomizationException_ServerCustomizationRegistredSystemIdIsNull");
+                throw new ServerCustomizationException(ActiveUserSession.Userloginname, s);
             }
 
             Admin_GetSystemCustomizationResponse response = new Admin_GetSystemCustomizationResponse();
@@ -821,7 +821,9 @@ namespace cyravik.Services.Configuration
                         }
                     }
                     // The cache is cleared after all types are saved, so the name and id lookups
-                    // in the parent-type pass see the new records.
+                    // in the parent-type pass see the new records. The saved types are flushed
+                    // first: the access rule import below clears the session.
+                    Session.Flush();
                     ConfigurationCache.ClearConfigurationCache();
 
                     int[] otIds = null;
