@@ -4,6 +4,7 @@ using System.Linq;
 using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.Browsing;
+using cyravik.Contract.Operations.Documents;
 using cyravik.Contract.Operations.ObjectFunctions;
 using cyravik.Contract.Operations.ObjectRelations;
 using ServiceStack;
@@ -136,6 +137,26 @@ namespace Server.Tests
                 Assert.Equal(1, _host.Scalar("select deleteflag from dwadmin.objects where objectid = " + obj.Objectid));
                 client.Send<RemoveDeleteFlagResponse>(new RemoveDeleteFlag { SessionGuid = session, DeleteFlagElements = element });
                 Assert.Equal(0, _host.Scalar("select deleteflag from dwadmin.objects where objectid = " + obj.Objectid));
+            }
+        }
+
+        /// <summary>
+        /// A document checked out (the check-out state set as the document download leaves it) is
+        /// released by Unlock; unlocking it again is refused.
+        /// </summary>
+        [Fact]
+        public void CheckedOutDocumentIsUnlocked()
+        {
+            var session = AdminSession();
+            using (var client = _host.Client())
+            {
+                var document = Save(client, session, new dtoObjects { Name = "Checked out", Objecttype = 3, Parentobject = 0, Systemreference = 1 });
+                _host.Scalar("update dwadmin.objects set status = status | 1, checkoutuser = 4, checkoutlocation = 'test' where objectid = " + document.Objectid + " returning objectid");
+
+                client.Send<UnlockResponse>(new Unlock { SessionGuid = session, ObjectId = document.Objectid });
+                Assert.Equal(0, _host.Scalar("select status & 1 from dwadmin.objects where objectid = " + document.Objectid));
+                var again = Assert.Throws<WebServiceException>(() => client.Send<UnlockResponse>(new Unlock { SessionGuid = session, ObjectId = document.Objectid }));
+                Assert.Equal("UnlockException", again.ErrorCode);
             }
         }
 

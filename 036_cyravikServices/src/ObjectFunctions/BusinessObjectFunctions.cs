@@ -955,6 +955,36 @@ namespace cyravik.Services.ObjectFunctions
         }
 
         /// <summary>
+        /// Releases the check-out of a document without a new version: only the user who checked
+        /// it out may, and only with the right to edit the document.
+        /// </summary>
+        internal void Unlock(int objectId)
+        {
+            Data.Dal.Objects obj;
+            AccessRights rights = Business.RuleBasedSecurity.GetAccessRightsForObject(objectId, out obj);
+            if (obj == null || !rights.EditDocument)
+            {
+                Throw<InsufficientAccessRightsException>("Unlock", "MissingPermissions");
+            }
+            if ((obj.Status & (int)dvObjectStatus.CheckedOut) == 0)
+            {
+                Throw<UnlockException>("Unlock", null);
+            }
+            if (obj.Checkoutuser.HasValue && obj.Checkoutuser.Value != ActiveUserSession.User)
+            {
+                Throw<InsufficientAccessRightsException>("Unlock", "WrongUser");
+            }
+
+            obj.Status &= ~(int)dvObjectStatus.CheckedOut;
+            obj.Checkoutuser = null;
+            obj.Checkoutlocation = null;
+            obj.Dateedited = DateTime.Now;
+            obj.Useredited = ActiveUserSession.User;
+            obj.Editedusername = ActiveUserSession.Userloginname;
+            Session.Update(obj);
+        }
+
+        /// <summary>
         /// Copies name, description and creation date. It returns true and writes all three only if
         /// one of them differs. A creation date before 1900-01-01 counts as unset and is never
         /// copied.
