@@ -60,6 +60,46 @@ namespace Server.Tests
             }
         }
 
+        /// <summary>A type that still has fields is not deleted; one without is.</summary>
+        [Fact]
+        public void ObjectTypeIsDeletedOnlyWithoutFields()
+        {
+            int withFields = TestTypes.Create(_host, "Type with fields", "C");
+            var session = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                var refused = Assert.Throws<WebServiceException>(() => client.Send<Admin_DeleteObjecttypeResponse>(new Admin_DeleteObjecttype { SessionGuid = session, ObjectTypeId = withFields }));
+                Assert.Equal("DeleteObjecttypeException", refused.ErrorCode);
+
+                var bare = client.Send<Admin_SetObjecttypeResponse>(new Admin_SetObjecttype { SessionGuid = session, Objecttype = new dtoObjecttypes { Name = "Bare type", Typeidentifier = "C", Icon = TestTypes.Icon, Iconselected = TestTypes.Icon } }).Objecttype;
+                client.Send<Admin_DeleteObjecttypeResponse>(new Admin_DeleteObjecttype { SessionGuid = session, ObjectTypeId = bare.Objecttypeid });
+                Assert.Equal(0L, _host.Scalar("select count(*) from dwadmin.objecttypes where objecttypeid = " + bare.Objecttypeid));
+            }
+        }
+
+        /// <summary>The administrators may create folders in folders (the first system's basic rules); a user without a grant on folders may not.</summary>
+        [Fact]
+        public void AllowedTypesForCreationFollowTheGrants()
+        {
+            var login = TestUsers.Login(_host, TestUsers.Create(_host, "types.allowed"));
+            var admin = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            try
+            {
+                using (var client = _host.Client())
+                {
+                    var forAdmin = client.Send<GetAllowedObjectTypeIdsForCreationResponse>(new GetAllowedObjectTypeIdsForCreation { SessionGuid = admin });
+                    Assert.Contains(4, forAdmin.AllowedTypesDictionary[4]);
+                    Assert.Contains(4, forAdmin.AllowedLocationTypesDictionary[4]);
+                    var forUser = client.Send<GetAllowedObjectTypeIdsForCreationResponse>(new GetAllowedObjectTypeIdsForCreation { SessionGuid = Guid.Parse(login.Usersession.Sessionguid) });
+                    Assert.DoesNotContain(4, forUser.AllowedTypesDictionary[4]);
+                }
+            }
+            finally
+            {
+                TestUsers.Logout(_host, login);
+            }
+        }
+
         /// <summary>The customization of a type is read, its display name changed and written back.</summary>
         [Fact]
         public void SystemCustomizationIsReadAndWritten()
@@ -114,7 +154,7 @@ namespace Server.Tests
     internal static class TestTypes
     {
         /// <summary>A type needs an icon: a 1x1 PNG.</summary>
-        private static readonly byte[] Icon = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+        public static readonly byte[] Icon = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
 
         /// <summary>
         /// Creates an object type with a required string field ContractNo and a numeric field
