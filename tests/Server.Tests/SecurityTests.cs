@@ -5,6 +5,7 @@ using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.Browsing;
 using cyravik.Contract.Operations.ObjectFunctions;
 using cyravik.Contract.Operations.SecurityFunctions;
+using cyravik.Services.BackgroundTasks;
 using ServiceStack;
 using Xunit;
 
@@ -59,6 +60,62 @@ namespace Server.Tests
                     var refused = Assert.Throws<WebServiceException>(() => client.Send<GetObjectResponse>(new GetObject { SessionGuid = session, ObjectId = denied }));
                     Assert.Equal("InsufficientAccessRightsException", refused.ErrorCode);
                 }
+            }
+            finally
+            {
+                TestUsers.Logout(_host, login);
+            }
+        }
+
+        /// <summary>
+        /// Objects of a type reach the tests' group through the type's access rule; a user whose
+        /// own assignment of that rule grants nothing does not see them. The rule rows are
+        /// written by the server's security task once the object is flagged (here by its ACLs).
+        /// </summary>
+        [Fact]
+        public void AccessRuleGivesAGroupObjectsOfATypeAndADenyingAssignmentTakesThemAway()
+        {
+            string allowedName = TestUsers.Create(_host, "rule.allowed");
+            string deniedName = TestUsers.Create(_host, "rule.denied");
+            int type = TestTypes.Create(_host, "Ruled", "C");
+            int rule = Convert.ToInt32(_host.Scalar("select constrid from dwadmin.constr where objecttype = " + type));
+            int deniedUser = Convert.ToInt32(_host.Scalar("select objectid from dwadmin.objects where objecttype = 1 and name = 'rule.denied'"));
+            int field = Convert.ToInt32(_host.Scalar("select objecttypedefinitionid from dwadmin.objecttypedefinition where objecttype = " + type + " and fieldname = 'ContractNo'"));
+            var admin = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            int obj;
+            using (var client = _host.Client())
+            {
+                client.Send<LocalAdmin_SetAccessRuleAssignmentsResponse>(new LocalAdmin_SetAccessRuleAssignments { SessionGuid = admin, AssignmentList = new List<dtoGroupsandrules> { new dtoGroupsandrules { Group = deniedUser, Rule = rule, Objecttype = type, Right = 0 } } });
+                obj = client.Send<SetObjectResponse>(new SetObject { SessionGuid = admin, ObjectToSave = new dtoObjects { Name = "Ruled object", Objecttype = type, Parentobject = 0, Systemreference = 1, ExSA = new Dictionary<int, dtoExtendedstringattributes> { { field, new dtoExtendedstringattributes { Objecttypedefinition = field, Value = "R-1" } } } } }).SavedObject.Objectid;
+                client.Send<SetAclsResponse>(new SetAcls { SessionGuid = admin, AclList = new List<dtoAclsecurity> { Acl(obj, 3, FullRights) } });
+            }
+
+            var task = new SecurityBackgroundTask();
+            task.Initialize();
+            task.RunTaskInNewThread();
+            try
+            {
+                SecurityBackgroundTask.TriggerSecurityJob();
+                for (int i = 0; i < 100 && Convert.ToInt64(_host.Scalar("select count(*) from dwadmin.aclsecurity where secobject = " + obj + " and secrule = " + rule)) == 0; i++)
+                    System.Threading.Thread.Sleep(100);
+            }
+            finally
+            {
+                task.Cleanup();
+            }
+
+            Assert.Equal(new[] { obj }, ListOfType(allowedName, type));
+            Assert.Empty(ListOfType(deniedName, type));
+        }
+
+        /// <summary>The objects of the type at the top level the user lists.</summary>
+        private int[] ListOfType(string user, int type)
+        {
+            var login = TestUsers.Login(_host, user);
+            try
+            {
+                using (var client = _host.Client())
+                    return client.Send<GetListResponse>(new GetList { SessionGuid = Guid.Parse(login.Usersession.Sessionguid), Root = 0, FilterByObjectTypeIds = new List<int> { type } }).ResultList.Select(o => o.Objectid).ToArray();
             }
             finally
             {
