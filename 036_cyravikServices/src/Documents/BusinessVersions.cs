@@ -14,7 +14,7 @@ using cyravik.Data.Dal;
 using cyravik.Services.Common;
 using cyravik.Services.Helper;
 using cyravik.Services.History;
-using MimeKit;
+using cyravik.Client.Viewer.MailParser;
 using NHibernate;
 using NHibernate.Criterion;
 using ServiceStack.Host;
@@ -544,32 +544,38 @@ namespace cyravik.Services.Documents
 
         #region Mail
         /// <summary>
-        /// Header, body and attachment names of an archived e-mail (or of a posted mail file).
+        /// Header, body and attachment names of an archived e-mail (EML or MSG), or of a posted
+        /// mail file, read by the viewer's mail reader.
         /// </summary>
         internal GetMailPreviewResponse GetMailPreview(int versionId, HttpFile mailFile)
         {
             int objectId = 0;
             string format;
-            MimeMessage message = LoadMail(versionId, mailFile, "GetMailPreview", out objectId, out format);
-
-            GetMailPreviewResponse response = new GetMailPreviewResponse()
+            string mailTempFile = LoadMail(versionId, mailFile, "GetMailPreview", out objectId, out format);
+            try
             {
-                ObjectId = objectId,
-                VersionId = versionId,
-                MailFrom = message.From.ToString(),
-                MailTo = message.To.ToString(),
-                MailCc = message.Cc.ToString(),
-                MailBcc = message.Bcc.ToString(),
-                MailSubject = message.Subject,
-                MailSendDate = message.Date.LocalDateTime,
-                MailMessageId = message.MessageId,
-                MailBodyIsHtml = message.HtmlBody != null,
-                MailBody = message.HtmlBody ?? message.TextBody,
-                MailAttachments = message.Attachments.Select(GetAttachmentName).Where(x => x != null).ToList(),
-                FileFormat = format
-            };
-
-            return response;
+                MailProperties mail = ReadMail(mailTempFile, format, false);
+                return new GetMailPreviewResponse()
+                {
+                    ObjectId = objectId,
+                    VersionId = versionId,
+                    MailFrom = mail.From,
+                    MailTo = mail.To,
+                    MailCc = mail.Cc,
+                    MailBcc = mail.Bcc,
+                    MailSubject = mail.Subject,
+                    MailSendDate = mail.Date,
+                    MailMessageId = mail.MessageId,
+                    MailBodyIsHtml = mail.IsHTML,
+                    MailBody = mail.Body,
+                    MailAttachments = mail.AttachmentList ?? new List<string>(),
+                    FileFormat = format
+                };
+            }
+            finally
+            {
+                File.Delete(mailTempFile);
+            }
         }
 
         /// <summary>
@@ -580,52 +586,64 @@ namespace cyravik.Services.Documents
         {
             int objectId;
             string format;
-            MimeMessage message = LoadMail(versionId, mailFile, "GetMailAttachment", out objectId, out format);
-
             mimeType = null;
             fileName = null;
-            MimeEntity entity = message.Attachments.FirstOrDefault(x => string.Equals(GetAttachmentName(x), attachmentName, StringComparison.InvariantCultureIgnoreCase));
-            if (entity == null)
+            string mailTempFile = LoadMail(versionId, mailFile, "GetMailAttachment", out objectId, out format);
+            try
             {
-                aku.WarnFormat("GetMailAttachment: attachment {0} not found in version {1}", attachmentName, versionId);
-                return null;
-            }
-
-            fileName = GetAttachmentName(entity);
-            mimeType = entity.ContentType.MimeType;
-            string tempFile = Path.GetTempFileName();
-            using (FileStream fs = File.Create(tempFile))
-            {
-                if (entity is MessagePart rfc822)
+                MailFileReader reader = new MailFileReader(mailTempFile);
+                List<string> names = ReadMail(mailTempFile, format, true).AttachmentList ?? new List<string>();
+                int index = names.FindIndex(x => string.Equals(x, attachmentName, StringComparison.InvariantCultureIgnoreCase));
+                if (index < 0)
                 {
-                    rfc822.Message.WriteTo(fs);
+                    aku.WarnFormat("GetMailAttachment: attachment {0} not found in version {1}", attachmentName, versionId);
+                    return null;
+                }
+
+                fileName = names[index];
+                mimeType = clsHelper.GetContentTypeForFileExtension(Path.GetExtension(fileName).Trim('.'));
+                string tempFile = Path.GetTempFileName();
+                if (format == "MSG")
+                {
+                    reader.SaveAttachmentFromMSG(index, tempFile);
                 }
                 else
                 {
-                    ((MimePart)entity).Content.DecodeTo(fs);
+                    reader.SaveAttachmentFromEML(index, tempFile);
                 }
+                return tempFile;
             }
-            return tempFile;
+            finally
+            {
+                File.Delete(mailTempFile);
+            }
         }
 
-        private static string GetAttachmentName(MimeEntity entity)
+        private static MailProperties ReadMail(string mailTempFile, string format, bool headerOnly)
         {
-            if (entity is MimePart part) return part.FileName;
-            if (entity is MessagePart msg) return entity.ContentDisposition?.FileName ?? ((msg.Message?.Subject ?? "message") + ".eml");
-            return null;
+            MailFileReader reader = new MailFileReader(mailTempFile);
+            return format == "MSG" ? reader.GetMSGProperties(headerOnly) : reader.GetEMLProperties(headerOnly);
         }
 
-        private MimeMessage LoadMail(int versionId, HttpFile mailFile, string method, out int objectId, out string format)
+        /// <summary>
+        /// Copies the posted mail file or the file of the version to a temp file for the mail
+        /// reader and returns its path; the caller deletes it.
+        /// </summary>
+        private string LoadMail(int versionId, HttpFile mailFile, string method, out int objectId, out string format)
         {
             objectId = 0;
-            format = "EML";
+            string tempFile = Path.GetTempFileName();
             try
             {
                 if (mailFile != null)
                 {
                     format = Path.GetExtension(mailFile.FileName ?? string.Empty).Trim('.').ToUpperInvariant();
                     CheckMailFormat(format, method);
-                    return MimeMessage.Load(mailFile.InputStream);
+                    using (FileStream fs = File.Create(tempFile))
+                    {
+                        mailFile.InputStream.CopyTo(fs);
+                    }
+                    return tempFile;
                 }
 
                 Versions ver = Session.Get<Versions>(versionId);
@@ -640,20 +658,22 @@ namespace cyravik.Services.Documents
                 string contentType, fileName;
                 long len;
                 using (Stream s = GetDocument(versionId, false, false, dvGetDocumentPurpose.Default, out contentType, out fileName, out len, null))
+                using (FileStream fs = File.Create(tempFile))
                 {
-                    return MimeMessage.Load(s);
+                    s.CopyTo(fs);
                 }
+                return tempFile;
             }
-            catch (FormatException)
+            catch (Exception)
             {
-                Throw<InvalidDocumentFormatException>("GetMailPreviewResponse", null);
-                return null;
+                File.Delete(tempFile);
+                throw;
             }
         }
 
         private void CheckMailFormat(string format, string method)
         {
-            if (format != "EML")
+            if (format != "EML" && format != "MSG")
             {
                 Throw<InvalidDocumentFormatException>("GetMailPreviewResponse", null);
             }
