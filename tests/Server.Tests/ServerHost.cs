@@ -62,6 +62,8 @@ namespace Server.Tests
                     TempDirectory = Path.Combine(BaseFolder, "temp"),
                     SuppressHttpsBackgroundTask = true,
                     SuppressPerformanceBackgroundTask = true,
+                    // What ConfigReader leaves when no evaluator is chosen and the deprecated Spring flag is off.
+                    SelectedExpressionEvaluator = dvConditionEvaluator.DynamicExpressoEvaluator,
                     RunningInAzure = false
                 }
             };
