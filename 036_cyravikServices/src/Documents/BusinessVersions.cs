@@ -470,14 +470,26 @@ namespace cyravik.Services.Documents
 
         #region Thumbnail
         /// <summary>
-        /// PNG thumbnail of the latest version of an object, or null where none can be made.
-        /// Images are scaled down here.
+        /// PNG thumbnail of an object: the preview the document services stored with the object
+        /// (objects.thumbnailpreview); without one, an image document's latest version scaled
+        /// down here. Null where there is none.
         /// </summary>
         internal byte[] GetThumbnail(int objectId)
         {
             Objects obj = null;
             AccessRights rights = Business.RuleBasedSecurity.GetAccessRightsForObject(objectId, out obj);
-            if (obj == null || !rights.ShowDocumentPreview || !obj.Latestversion.HasValue)
+            if (obj == null || !rights.ShowDocumentPreview)
+            {
+                return null;
+            }
+
+            ObjectsThumbnail stored = Session.Get<ObjectsThumbnail>(objectId);
+            if (stored != null && stored.Thumbnailpreview != null && stored.Thumbnailpreview.Length > 0)
+            {
+                return stored.Thumbnailpreview;
+            }
+
+            if (!obj.Latestversion.HasValue)
             {
                 return null;
             }
