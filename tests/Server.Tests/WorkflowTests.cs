@@ -288,7 +288,7 @@ namespace Server.Tests
             int workflowId = RunActions(CreateDocument(), new[] { N("A", 21) }, Action("cyravik.Workflow.SetWorkflowValueAction", S("FieldName", "RESULT"), S("FieldValue", "##A## * 2")));
 
             using (var client = _host.Client())
-                Assert.Equal("42", client.Send<GetWorkflowValuesResponse>(new GetWorkflowValues { SessionGuid = _session, FilterByWorkflowId = workflowId }).ResultList.Single(v => v.Itemkey == "RESULT").Itemvaluestring);
+                Assert.Equal(42, client.Send<GetWorkflowValuesResponse>(new GetWorkflowValues { SessionGuid = _session, FilterByWorkflowId = workflowId }).ResultList.Single(v => v.Itemkey == "RESULT").Itemvaluenumeric);
         }
 
         /// <summary>029: a property of the workflow's object is updated.</summary>
@@ -493,7 +493,7 @@ namespace Server.Tests
         }
 
         /// <summary>046: the workflow's log is appended to the PDF as a new version.</summary>
-        [Fact(Skip = "Needs the GetVersionList service of issue 7 (branch h7); remove this Skip once that is merged")]
+        [Fact]
         public void AppendWorkflowLogActionAddsTheLogToThePdf()
         {
             int document = CreateDocument();
@@ -527,7 +527,7 @@ namespace Server.Tests
         }
 
         /// <summary>041: the bookmarks of the Word document are filled from the workflow values in a new version (brarenia.DocumentWorker stand-in).</summary>
-        [Fact(Skip = "Needs the GetVersionList service of issue 7 (branch h7); remove this Skip once that is merged")]
+        [Fact]
         public void WordBookmarkReplacementActionFillsTheBookmarks()
         {
             int document = CreateDocument();
