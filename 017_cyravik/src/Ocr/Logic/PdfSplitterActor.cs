@@ -74,10 +74,10 @@ namespace cyravik.Ocr.Logic
                 {
                     var contentImages = extractor.ExtractImages(false);
 
-                    // Exactly one 1-bit Flate image on the first page counts as a black-and-white
+                    // Exactly one 1-bit Flate image (Mivoza: Raw) on the first page counts as a black-and-white
                     // scan; any other image-only layout counts as undefined, and both are sent to
                     // OCR.
-                    if (contentImages.Count == 1 && contentImages[0].ImageFormat == PdfVisualImageFormat.Flate && contentImages[0].BitsPerComponent == 1)
+                    if (contentImages.Count == 1 && contentImages[0].ImageFormat == PdfVisualImageFormat.Raw && contentImages[0].BitsPerComponent == 1)
                     {
                         msg.DocData.OriginalFileFormat = FileFormat.PdfScannedBw;
                     }
