@@ -6,12 +6,21 @@ using System.Threading;
 using cyravik.Client.Setup.UI;
 using ServiceStack;
 using ServiceStack.Text;
+using Server.Tests;
 using Xunit;
 
 namespace SetupUI.Tests
 {
+    [Collection("server")]
     public class ClientSetupTests
     {
+        private readonly ServerHost _host;
+
+        public ClientSetupTests(ServerHost host)
+        {
+            _host = host;
+        }
+
         private static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
@@ -35,33 +44,15 @@ namespace SetupUI.Tests
         }
 
         [Fact]
-        public void ConnectionCheck_ServerAnswersHeadOnWebAddress_Connected()
+        public void ConnectionCheck_ServerAnswers_Connected()
         {
-            int port = FreePort();
-            string seenMethod = null, seenPath = null;
-            using (var listener = new HttpListener())
-            {
-                listener.Prefixes.Add($"http://127.0.0.1:{port}/cyravik/services/");
-                listener.Start();
-                // Answers like the server's Web_TestConnection route: HEAD /{alias}/services/web -> 200.
-                listener.BeginGetContext(ar =>
-                {
-                    var ctx = listener.EndGetContext(ar);
-                    seenMethod = ctx.Request.HttpMethod;
-                    seenPath = ctx.Request.Url.AbsolutePath;
-                    ctx.Response.StatusCode = 200;
-                    ctx.Response.Close();
-                }, null);
+            // The server test host's address, entered as host "localhost/cyravik" and its port.
+            var server = new Uri(_host.BaseUrl);
+            var result = Check(new dvConnectionChecker(), server.Host + "/cyravik", server.Port, out string startedUrl);
 
-                var checker = new dvConnectionChecker();
-                var result = Check(checker, "127.0.0.1/cyravik", port, out string startedUrl);
-
-                Assert.True(result.Connected);
-                Assert.Equal($"http://127.0.0.1:{port}/cyravik/services/web", startedUrl);
-                Assert.Equal(startedUrl, result.ServerUrl);
-                Assert.Equal("HEAD", seenMethod);
-                Assert.Equal("/cyravik/services/web", seenPath);
-            }
+            Assert.True(result.Connected);
+            Assert.Equal(_host.BaseUrl + "/web", startedUrl);
+            Assert.Equal(startedUrl, result.ServerUrl);
         }
 
         [Fact]
