@@ -143,8 +143,9 @@ namespace Mivoza.Pdf.FlowDocument
 					if (newContent != null)
 					{
 						// The fitted part ends at the box bottom, so spacing after its last
-						// paragraph is dropped to avoid a gap before the break.
-						if (newContent.Paragraphs[newContent.Paragraphs.Count - 1].SpacingAfter != 0)
+						// paragraph is dropped to avoid a gap before the break. A part split off
+						// by lines (SplitByBox) carries no paragraphs of its own.
+						if (newContent.Paragraphs.Count > 0 && newContent.Paragraphs[newContent.Paragraphs.Count - 1].SpacingAfter != 0)
 						{
 							newContent.Paragraphs[newContent.Paragraphs.Count - 1].SpacingAfter = 0;
 						}

@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Linq;
+using cyravik.Contract.Operations.Documentation;
+using cyravik.Contract.Operations.UserManagement;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Content;
+using Xunit;
+
+namespace Server.Tests
+{
+    [Collection("server")]
+    public class DocumentationTests
+    {
+        private readonly ServerHost _host;
+
+        public DocumentationTests(ServerHost host)
+        {
+            _host = host;
+        }
+
+        /// <summary>
+        /// Admin_CreateDocumentation renders the server's configuration into a PDF and files it as a
+        /// document; the stored PDF names the registered system and the object types.
+        /// </summary>
+        [Fact]
+        public void CreatesTheServerDocumentationPdf()
+        {
+            var session = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            Admin_CreateDocumentationResponse response;
+            using (var client = _host.Client())
+            {
+                // The documentation is titled and filed by the system's alias, which the first
+                // system lacks until an administrator gives it one.
+                var system = client.Send<RegisteredSystemsResponse>(new RegisteredSystems { SessionGuid = session }).SystemsList.Single(x => x.Systemreferenceid == 1);
+                if (string.IsNullOrEmpty(system.Systemalias))
+                {
+                    if (string.IsNullOrEmpty(system.Defaultpassword))
+                        system.Defaultpassword = "Initial!Passw0rd";
+                    system.Defaultculture = "en";
+                    system.Systemalias = "TestAlias";
+                    client.Send<Admin_SetRegisteredSystemResponse>(new Admin_SetRegisteredSystem { SessionGuid = session, RegisteredSystem = system });
+                }
+                response = client.Send<Admin_CreateDocumentationResponse>(new Admin_CreateDocumentation { SessionGuid = session });
+            }
+
+            int objectId = response.DocumentationObject.Objectid;
+            Assert.Equal(3, response.DocumentationObject.Objecttype);
+            string stored = Path.Combine((string)_host.Scalar("select server || '/' || path from dwadmin.versions where object = " + objectId + " order by versionid desc limit 1"),
+                (string)_host.Scalar("select filename from dwadmin.versions where object = " + objectId + " order by versionid desc limit 1"));
+            var pdf = new PdfFixedDocument(new MemoryStream(File.ReadAllBytes(stored)));
+            string text = string.Join("\n", pdf.Pages.Cast<PdfPage>().Select(p => new PdfContentExtractor(p).ExtractText()));
+
+            Assert.Contains("RegistredSystem: " + _host.Scalar("select systemname from dwadmin.registeredsystems where systemreferenceid = 1"), text);
+            Assert.Contains("Objecttype: Folder", text);
+        }
+    }
+}
