@@ -98,7 +98,7 @@ public class ToolCallerTests : IDisposable
     /// <summary>
     /// The scanned PDF keeps its page and gets tesseract's text layer laid over it as a form XObject.
     /// </summary>
-    [Fact(Skip = "049: text in a form XObject whose /Resources (or fonts in them) are indirect objects is not extracted from a loaded file - the overlay's text is in the preview, but Mivoza.Pdf does not read it back")]
+    [Fact]
     public void OcrsAScannedPdfIntoASearchablePreview()
     {
         string pdf = Path.Combine(_dir, "scan.pdf");

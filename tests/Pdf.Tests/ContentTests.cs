@@ -64,6 +64,22 @@ namespace Pdf.Tests
         }
 
         [Fact]
+        public void ExtractsTextOfFormXObjectInLoadedFile()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            PdfFile overlay = new PdfFile(new MemoryStream(DocumentTests.GhostscriptPdf(1)));
+            document.Pages[0].Graphics.DrawFormXObject(overlay.ExtractPageContent(0, false, false), 0, 0, 612, 792);
+            MemoryStream output = new MemoryStream();
+            document.Save(output, true);
+
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal("Page 1", new PdfContentExtractor(saved.Pages[0]).ExtractText().Trim());
+            PdfFile file = new PdfFile(new MemoryStream(output.ToArray()));
+            Assert.Equal("Page 1", new PdfContentExtractor(file.ExtractPage(0)).ExtractText().Trim());
+        }
+
+        [Fact]
         public void ExtractsImageOfScannedPageAsPng()
         {
             string pdf = Path.Combine(Path.GetTempPath(), "mivoza-scan-" + System.Guid.NewGuid().ToString("N") + ".pdf");

@@ -1862,6 +1862,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             case PdfCosObjectType.Cos:
                             case PdfCosObjectType.Dictionary:
+                            case PdfCosObjectType.Stream:
                                 ResolveDictionary(xrefEntries[objectNumber].ReferencedObject as PdfCosDictionary);
                                 break;
 
@@ -2009,6 +2010,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     case PdfCosObjectType.Cos:
                     case PdfCosObjectType.Dictionary:
+                    case PdfCosObjectType.Stream:
                         if (current.Type == PdfCosObjectType.Cos)
                         {
                             if (detach)
@@ -2029,7 +2031,7 @@ namespace Mivoza.Pdf.NetStandard
                                 if (current != null)
                                 {
                                     PdfCosObject reference = dictionary[keys[keyIndex]];
-                                    valueType = current.Type;
+                                    valueType = current.Type == PdfCosObjectType.Stream ? PdfCosObjectType.Dictionary : current.Type;
                                     dictionary[keys[keyIndex]] = current;
                                     if (current.Type == PdfCosObjectType.Cos)
                                     {
