@@ -275,10 +275,10 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                                                 ushort glyphIndex = 0;
                                                 if (idRangeOffsets[j] > 0)
                                                 {
-                                                    int index = (int)(((idRangeOffsets[j] + (j + 1) * 2) / 2 - (segCountX2 + 1) + (i2 - startCodes[j]) + idDeltas[j]) % 65536);
+                                                    int index = (int)(((idRangeOffsets[j] + (j + 1) * 2) / 2 - (segCountX2 + 1) + (i2 - startCodes[j])) % 65536);
                                                     if (index >= 0 && index < glyphIndexArray.Length)
                                                     {
-                                                        glyphIndex = glyphIndexArray[index];
+                                                        glyphIndex = glyphIndexArray[index] == 0 ? (ushort)0 : (ushort)((glyphIndexArray[index] + idDeltas[j]) % 65536);
                                                     }
                                                 }
                                                 else

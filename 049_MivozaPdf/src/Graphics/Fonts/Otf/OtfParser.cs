@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                             break;
 
                         case OtfTableTag.Cmap:
-                            table = OtfCmapTable.CheckTreeNode(otfStream, tableLength);
+                            table = OtfCmapTable.ReadTable(otfStream, tableLength);
                             otfFont.CmapTable = table as OtfCmapTable;
                             break;
 
