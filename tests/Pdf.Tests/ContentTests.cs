@@ -80,6 +80,17 @@ namespace Pdf.Tests
         }
 
         [Fact]
+        public void ExtractsInlineImageOfGhostscriptPage()
+        {
+            // Ghostscript writes a small image inline (BI /CS/RGB /W 4 /H 4 /BPC 8 /F/Fl /DP ... ID ... EI).
+            byte[] pdf = DocumentTests.GhostscriptPdfProgram("100 100 translate 50 50 scale 4 4 8 [4 0 0 -4 0 4] {<" + string.Concat(System.Linq.Enumerable.Repeat("ff000000ff000000ffffffff", 4)) + ">} false 3 colorimage showpage");
+            PdfFile file = new PdfFile(new MemoryStream(pdf));
+            PdfVisualImageCollection images = new PdfContentExtractor(file.ExtractPage(0)).ExtractImages(true);
+            Assert.Equal(4, images[0].Width);
+            Assert.Equal(new byte[] { 255, 0, 0, 0, 255, 0, 0, 0, 255 }, System.Linq.Enumerable.Take(images[0].ImageStream.ToArray(), 9));
+        }
+
+        [Fact]
         public void ExtractsImageOfScannedPageAsPng()
         {
             string pdf = Path.Combine(Path.GetTempPath(), "mivoza-scan-" + System.Guid.NewGuid().ToString("N") + ".pdf");

@@ -193,6 +193,24 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			current = current.Clone();
 			current.Position = 0;
+			if (inlineImage)
+			{
+				// Inline image data runs from the stream position to the white space before EI;
+				// the stream is left on that white space for the parser's EI scan.
+				current = new PdfBlockStream();
+				for (int b = data.ReadByte(); b != -1; b = data.ReadByte())
+				{
+					long end = data.Position - 1;
+					if (DirectorySet.ConnectRegistry(b) && data.ReadByte() == 'E' && data.ReadByte() == 'I' && (data.Peek() == -1 || DirectorySet.ConnectRegistry(data.Peek())))
+					{
+						data.Position = end;
+						break;
+					}
+					data.Position = end + 1;
+					current.WriteByte((byte)b);
+				}
+				current.Position = 0;
+			}
 
 			for (int i = 0; i < filters.Length; i++)
 			{
