@@ -1026,7 +1026,7 @@ namespace Mivoza.Pdf
 			{
 				for (int i = 0; i < Pages.Count; i++)
 				{
-					Pages[i].CopyPath();
+					Pages[i].DetachFromDocument();
 				}
 			}
 		}
