@@ -105,6 +105,11 @@ namespace Server.Tests
             _serviceHost = new cyravik.Server.ServiceHost();
             _serviceHost.LoadPlugins();
             ServerBrandManager.AppProfile.Initialisation();
+
+            // The background tasks as ServiceHost.StartServer's caller registers them in the app host's
+            // container and runs them through BackgroundTaskComposite.
+            typeof(cyravik.Server.ServiceHost).GetField("_appHost", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_serviceHost, _appHost);
+            _serviceHost.StartBackgroundServices();
         }
 
         private cyravik.Server.ServiceHost _serviceHost;
@@ -166,8 +171,11 @@ namespace Server.Tests
                     return info.DatabaseManagerState == DatabaseManagerOperationState.Ready && info.DatabaseInformation.Iscyravikdatabase;
                 });
                 client.Send<SetFirstRegisteredSystemResponse>(new SetFirstRegisteredSystem { SessionGuid = session, Systemname = "Test", FileStoreAddress = Path.Combine(BaseFolder, "files"), ImportStoreAddress = Path.Combine(BaseFolder, "import") });
+                // The search index of this test database in its own folder, as the admin sets it in maintenance mode.
+                client.Send<SetIndexDirectoryResponse>(new SetIndexDirectory { SessionGuid = session, IndexDirectory = Path.Combine(BaseFolder, "index") });
             }
             WaitFor(() => Scalar("select filestoreaddress from dwadmin.registeredsystems where systemreferenceid = 1") != null);
+            WaitFor(() => Scalar("select value from dwadmin.configuration where upper(key) = 'INDEXREPOSITORY'") != null);
         }
 
         /// <summary>Reads one value straight from the test database.</summary>
@@ -198,6 +206,7 @@ namespace Server.Tests
 
         public void Dispose()
         {
+            _serviceHost?.StopBackgroundServices();
             _serviceHost?.UnloadPlugins();
             Stop();
             NpgsqlConnection.ClearAllPools();

@@ -388,7 +388,9 @@ namespace cyravik.Services.BackgroundTasks
                     Dictionary<int, IList<dvObjectProperty>> fieldLookup = new Dictionary<int, IList<dvObjectProperty>>();
                     foreach (Objects currentObj in objList)
                     {
-                        fieldLookup.Add(currentObj.Objectid, bConnector.Browsing.GetObjectPropertyList(currentObj, Contract.Operations.Browsing.GetObjectProperties.RequestPurpose.InternalIndexing));
+                        // All fields with their values, read-only, as the API gets them (the property list has no
+                        // case of its own for indexing, and the writer needs the standard fields such as -203).
+                        fieldLookup.Add(currentObj.Objectid, bConnector.Browsing.GetObjectPropertyList(currentObj, Contract.Operations.Browsing.GetObjectProperties.RequestPurpose.Api));
                     }
 
                     // Only entries valid at this moment are used, so a rule starting or ending

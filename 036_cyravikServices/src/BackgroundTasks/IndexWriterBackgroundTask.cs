@@ -147,7 +147,7 @@ namespace cyravik.Services.BackgroundTasks
             }
 
             // declare these fields once and only modify the values for the indexdoc (improved performance)
-            var field_objectid = new Int32Field("object", 0, Field.Store.NO);
+            var field_objectid = new Int32Field("object", 0, Field.Store.YES);
             var field_objecttype = new Int32Field("objecttype", 0, Field.Store.YES);
             var field_systemref = new Int32Field("systemreference", 0, Field.Store.YES);
             var field_parentid = new Int32Field("parentobject", 0, Field.Store.YES);

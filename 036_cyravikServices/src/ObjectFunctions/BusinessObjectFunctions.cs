@@ -1190,9 +1190,9 @@ namespace cyravik.Services.ObjectFunctions
                             || (otd.Objecttype.Typeidentifier.ToUpper() == "U" && otd.Fieldname.Equals("AuthenticationConfigurationId")))
                         {
                             bool isStdAuth = false, isApiAuth = false;
-                            if (src.ExNA != null && src.ExNA.Keys.ToList().Exists(otdAuth => otdAuth.Fieldname.Equals("AuthenticationConfigurationId", StringComparison.CurrentCultureIgnoreCase)))
+                            if (src.ExNA != null && src.ExNA.Keys.ToList().Exists(otdAuth => allObjectTypeDefinitions.Any(d => d.Equals(otdAuth) && d.Fieldname.Equals("AuthenticationConfigurationId", StringComparison.CurrentCultureIgnoreCase))))
                             {
-                                var otdAuthUserObj = src.ExNA.Keys.Where(x => x.Fieldname.Equals("AuthenticationConfigurationId", StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault();
+                                var otdAuthUserObj = src.ExNA.Keys.Where(x => allObjectTypeDefinitions.Any(d => d.Equals(x) && d.Fieldname.Equals("AuthenticationConfigurationId", StringComparison.CurrentCultureIgnoreCase))).FirstOrDefault();
                                 int intAuthUserObjConf = (int)src.ExNA[otdAuthUserObj].Value;
 
                                 isApiAuth = new BusinessAuthenticationModuleManagement(Session).AllAuthenticationModuleConfigurations

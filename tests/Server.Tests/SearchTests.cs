@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using cyravik.Contract.Dto;
+using cyravik.Contract.Operations.Configuration;
+using cyravik.Contract.Operations.ObjectFunctions;
+using cyravik.Contract.Operations.Search;
+using cyravik.Contract.Operations.UserManagement;
+using ServiceStack;
+using Xunit;
+
+namespace Server.Tests
+{
+    [Collection("server")]
+    public class SearchTests
+    {
+        private readonly ServerHost _host;
+
+        public SearchTests(ServerHost host)
+        {
+            _host = host;
+        }
+
+        /// <summary>
+        /// A folder saved with a description is found by the full-text search once the background
+        /// tasks have set its paths and rights and indexed it; a user whose group has no rule on
+        /// folders does not find it.
+        /// </summary>
+        [Fact]
+        public void SavedObjectIsFoundAfterTheIndexTasksRanButNotByAUserWithoutRights()
+        {
+            Guid admin = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                var saved = client.Send<SetObjectResponse>(new SetObject { SessionGuid = admin, ObjectToSave = new dtoObjects { Objecttype = 4, Parentobject = 0, Systemreference = 1, Name = "Quokka folder", Description = "Zebrinaword" } });
+                var found = Poll(() => Search(client, admin, "zebrinaword"), r => r.ResultList != null && r.ResultList.Count > 0);
+
+                Assert.Equal(saved.SavedObject.Objectid, found.ResultList.Single().Objectid);
+
+                var user = SearchUsers.Login(_host, SearchUsers.Create(_host, "searcher"));
+                var notFound = Search(client, Guid.Parse(user.Usersession.Sessionguid), "zebrinaword");
+                Assert.True(notFound.ResultList == null || notFound.ResultList.Count == 0);
+            }
+        }
+
+        private static GetQueryResultSetResponse Search(JsonServiceClient client, Guid session, string text)
+        {
+            return client.Send<GetQueryResultSetResponse>(new GetQueryResultSet { SessionGuid = session, QueryDetails = new dtoConstr { Constrainttype = "F", Constraintname = text }, PageNumber = 0, PageSize = 10 });
+        }
+
+        internal static T Poll<T>(Func<T> call, Func<T, bool> done)
+        {
+            T result = call();
+            for (int i = 0; i < 90 && !done(result); i++)
+            {
+                Thread.Sleep(1000);
+                result = call();
+            }
+            return result;
+        }
+    }
+
+    /// <summary>Users of these tests in their own group (no access rules), made by the administrator through SetObject.</summary>
+    internal static class SearchUsers
+    {
+        public const string Password = "S3arch!Passw0rd";
+        private static int _groupId;
+
+        private static int GroupId(ServerHost host)
+        {
+            if (_groupId != 0)
+                return _groupId;
+            var session = Guid.Parse(host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = host.Client())
+            {
+                var system = client.Send<RegisteredSystemsResponse>(new RegisteredSystems { SessionGuid = session }).SystemsList[0];
+                if (string.IsNullOrEmpty(system.Defaultpassword))
+                {
+                    system.Defaultpassword = "Initial!Passw0rd";
+                    system.Defaultculture = "en";
+                    client.Send<Admin_SetRegisteredSystemResponse>(new Admin_SetRegisteredSystem { SessionGuid = session, RegisteredSystem = system });
+                }
+                var group = new dtoObjects { Name = "Search users", Objecttype = 2, Parentobject = 0, Systemreference = 1, ExBA = new Dictionary<int, dtoExtendedboolattributes> { { 5, new dtoExtendedboolattributes { Objecttypedefinition = 5, Value = true } } } };
+                _groupId = client.Send<SetObjectResponse>(new SetObject { SessionGuid = session, ObjectToSave = group }).SavedObject.Objectid;
+            }
+            return _groupId;
+        }
+
+        /// <summary>Creates a user of the standard module in the group and changes its expired first password.</summary>
+        public static string Create(ServerHost host, string name)
+        {
+            int groupId = GroupId(host);
+            var session = Guid.Parse(host.LoginAdministrator().Usersession.Sessionguid);
+            string initial;
+            using (var client = host.Client())
+            {
+                initial = client.Send<RegisteredSystemsResponse>(new RegisteredSystems { SessionGuid = session }).SystemsList[0].Defaultpassword;
+                var user = new dtoObjects
+                {
+                    Name = name, Objecttype = 1, Parentobject = groupId, Systemreference = 1,
+                    ExBA = new Dictionary<int, dtoExtendedboolattributes> { { 2, new dtoExtendedboolattributes { Objecttypedefinition = 2, Value = true } } },
+                    ExNA = new Dictionary<int, dtoExtendednumericattributes> { { 8, new dtoExtendednumericattributes { Objecttypedefinition = 8, Value = 1 } } }
+                };
+                client.Send<SetObjectResponse>(new SetObject { SessionGuid = session, ObjectToSave = user });
+                var changed = client.Send<ChangePasswordResponse>(new ChangePassword { SystemReferenceId = 1, UserName = name, OldUserPassword = initial, NewUserPassword = Password, AuthenticationModuleConfigurationId = 1, UiCulture = "en-GB" });
+                client.Send<UserLogoutResponse>(new UserLogout { SessionGuid = Guid.Parse(changed.Usersession.Sessionguid) });
+            }
+            return name;
+        }
+
+        public static UserLoginResponse Login(ServerHost host, string name)
+        {
+            using (var client = host.Client())
+                return client.Send<UserLoginResponse>(new UserLogin { SystemReferenceId = 1, UserName = name, UserPassword = Password, AuthenticationModuleConfigurationId = 1, UiCulture = "en-GB" });
+        }
+    }
+}
