@@ -44,6 +44,48 @@ namespace Server.Tests
             }
         }
 
+        /// <summary>A word of an indexed object's name is suggested for its first letters.</summary>
+        [Fact]
+        public void AutocompleteSuggestsAnIndexedWord()
+        {
+            Guid admin = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                client.Send<SetObjectResponse>(new SetObject { SessionGuid = admin, ObjectToSave = new dtoObjects { Objecttype = 4, Parentobject = 0, Systemreference = 1, Name = "Wombatique" } });
+                var suggested = Poll(() => client.Send<GetAutocompleteSuggestionsResponse>(new GetAutocompleteSuggestions { SessionGuid = admin, SearchTerm = "wombat" }),
+                    r => r.SuggestionList != null && r.SuggestionList.Count > 0);
+
+                Assert.Contains(suggested.SuggestionList, x => x.IndexOf("wombatique", StringComparison.OrdinalIgnoreCase) >= 0);
+            }
+        }
+
+        /// <summary>A simple and an advanced query are saved for the user, listed and deleted.</summary>
+        [Fact]
+        public void SimpleAndAdvancedQueriesAreSavedListedAndDeleted()
+        {
+            var login = _host.LoginAdministrator();
+            Guid admin = Guid.Parse(login.Usersession.Sessionguid);
+            int user = login.Usersession.User;
+            using (var client = _host.Client())
+            {
+                var simple = client.Send<SaveSimpleQueryResponse>(new SaveSimpleQuery { SessionGuid = admin, UsersandqueriesObject = new dtoUsersandqueries { Userid = user, Querytype = "F", Querydescription = "Simple saved", Simplequerytext = "zebra" } }).SavedQuery;
+                var advanced = client.Send<SaveAdvancedQueryResponse>(new SaveAdvancedQuery
+                {
+                    SessionGuid = admin,
+                    UsersandqueriesObject = new dtoUsersandqueries { Userid = user, Querytype = "Q", Querydescription = "Advanced saved" },
+                    QueryDefinition = new dtoConstr { Objecttype = 4, Constrainttype = "Q", Constraintname = "Advanced saved", Systemreference = 1, Constritems = new List<dtoConstritems> { new dtoConstritems { Field = -101, Operator = "=", Value = "Quokka*" } } }
+                }).SavedQuery;
+
+                var listed = client.Send<GetSavedQueriesResponse>(new GetSavedQueries { SessionGuid = admin, IncludeQueryDetails = true }).SavedQueries.Select(x => x.Usersandqueriesid).ToList();
+                Assert.Contains(simple.Usersandqueriesid, listed);
+                Assert.Contains(advanced.Usersandqueriesid, listed);
+
+                client.Send<DeleteSavedQueriesResponse>(new DeleteSavedQueries { SessionGuid = admin, UsersAndQueriesIds = new List<int> { simple.Usersandqueriesid, advanced.Usersandqueriesid } });
+                var left = client.Send<GetSavedQueriesResponse>(new GetSavedQueries { SessionGuid = admin }).SavedQueries ?? new List<dtoUsersandqueries>();
+                Assert.DoesNotContain(left, x => x.Usersandqueriesid == simple.Usersandqueriesid || x.Usersandqueriesid == advanced.Usersandqueriesid);
+            }
+        }
+
         private static GetQueryResultSetResponse Search(JsonServiceClient client, Guid session, string text)
         {
             return client.Send<GetQueryResultSetResponse>(new GetQueryResultSet { SessionGuid = session, QueryDetails = new dtoConstr { Constrainttype = "F", Constraintname = text }, PageNumber = 0, PageSize = 10 });

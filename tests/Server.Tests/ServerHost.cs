@@ -102,6 +102,8 @@ namespace Server.Tests
             StaticObjects.GlobalDatabaseManager.CheckDatabase(true);
             StaticObjects.CurrentSettings.CurrentBaseSettings.StartInMaintenanceMode = false;
             Start();
+            // The server events of the restarted host (the manager keeps the first host's once resolved).
+            typeof(cyravik.Services.ServerEvents.ServerEventsManager).GetField("_serverEvents", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             _serviceHost = new cyravik.Server.ServiceHost();
             _serviceHost.LoadPlugins();
             ServerBrandManager.AppProfile.Initialisation();
