@@ -62,6 +62,9 @@ namespace Server.Tests
                     TempDirectory = Path.Combine(BaseFolder, "temp"),
                     SuppressHttpsBackgroundTask = true,
                     SuppressPerformanceBackgroundTask = true,
+                    // Background tasks the jobs here do not need, kept off through the settings the server offers.
+                    SuppressWorkflowPollerBackgroundTask = true,
+                    SuppressDigitalSignatureBackgroundTask = true,
                     RunningInAzure = false
                 }
             };

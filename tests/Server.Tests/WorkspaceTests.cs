@@ -86,7 +86,8 @@ namespace Server.Tests
             {
                 int folder = NewFolder(client, admin, "Dashboard folder");
                 var dashboard = client.Send<GetDashboardResponse>(new GetDashboard { SessionGuid = admin });
-                Assert.NotNull(dashboard.Counters);
+                Assert.Contains("MyTotalOpenTasks", dashboard.Counters.Keys);
+                Assert.Contains("TotalImportsLast7d", dashboard.Counters.Keys);
 
                 var content = SearchTests.Poll(() => client.Send<GetDashboardContentResponse>(new GetDashboardContent { SessionGuid = admin, DashboardContentType = dvDashboardType.MyRecentlyEditedObjects }),
                     r => r.MyRecentlyEditedObjectsList != null && r.MyRecentlyEditedObjectsList.Any(x => x.Objectid == folder));
