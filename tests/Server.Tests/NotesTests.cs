@@ -45,5 +45,21 @@ namespace Server.Tests
                 Assert.Empty(client.Send<GetNotesResponse>(new GetNotes { SessionGuid = admin, FilterByObjectId = folder }).ResultNotes ?? new List<dtoNotes>());
             }
         }
+
+        /// <summary>A user without rights on an object may not read its notes.</summary>
+        [Fact]
+        public void UserWithoutRightsCannotReadTheNotes()
+        {
+            var user = SearchUsers.Login(_host, SearchUsers.Create(_host, "notereader"));
+            Guid admin = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                int folder = client.Send<SetObjectResponse>(new SetObject { SessionGuid = admin, ObjectToSave = new dtoObjects { Objecttype = 4, Parentobject = 0, Systemreference = 1, Name = "Private notes folder" } }).SavedObject.Objectid;
+                client.Send<SetNoteResponse>(new SetNote { SessionGuid = admin, NoteToSave = new dtoNotes { Object = folder, Notetext = "Private" } });
+
+                var refused = Assert.Throws<WebServiceException>(() => client.Send<GetNotesResponse>(new GetNotes { SessionGuid = Guid.Parse(user.Usersession.Sessionguid), FilterByObjectId = folder }));
+                Assert.Equal("InsufficientAccessRightsException", refused.ErrorCode);
+            }
+        }
     }
 }

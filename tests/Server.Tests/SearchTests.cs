@@ -86,6 +86,19 @@ namespace Server.Tests
             }
         }
 
+        /// <summary>A user who is no administrator may save queries only for himself or his groups.</summary>
+        [Fact]
+        public void UserCannotSaveAQueryForAnotherUser()
+        {
+            int administrator = _host.LoginAdministrator().Usersession.User;
+            var user = SearchUsers.Login(_host, SearchUsers.Create(_host, "querysaver"));
+            using (var client = _host.Client())
+            {
+                var refused = Assert.Throws<WebServiceException>(() => client.Send<SaveSimpleQueryResponse>(new SaveSimpleQuery { SessionGuid = Guid.Parse(user.Usersession.Sessionguid), UsersandqueriesObject = new dtoUsersandqueries { Userid = administrator, Querytype = "F", Querydescription = "Not mine", Simplequerytext = "zebra" } }));
+                Assert.Equal("InvalidUserException", refused.ErrorCode);
+            }
+        }
+
         private static GetQueryResultSetResponse Search(JsonServiceClient client, Guid session, string text)
         {
             return client.Send<GetQueryResultSetResponse>(new GetQueryResultSet { SessionGuid = session, QueryDetails = new dtoConstr { Constrainttype = "F", Constraintname = text }, PageNumber = 0, PageSize = 10 });
