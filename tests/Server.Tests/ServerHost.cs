@@ -62,12 +62,12 @@ namespace Server.Tests
                     TempDirectory = Path.Combine(BaseFolder, "temp"),
                     SuppressHttpsBackgroundTask = true,
                     SuppressPerformanceBackgroundTask = true,
-                    // Background tasks the jobs here do not need, kept off through the settings the server offers.
-                    SuppressWorkflowPollerBackgroundTask = true,
-                    SuppressDigitalSignatureBackgroundTask = true,
                     RunningInAzure = false
                 }
             };
+            // Background tasks the jobs here do not need, kept off through the settings the server offers.
+            StaticObjects.CurrentSettings.CurrentBaseSettings.SuppressWorkflowPollerBackgroundTask = true;
+            StaticObjects.CurrentSettings.CurrentBaseSettings.SuppressDigitalSignatureBackgroundTask = true;
             BaseUrl = string.Format("http://localhost:{0}/cyravik/services", port);
 
             // What LicenseReader.ReadLicenses leaves when it has found a valid, activated licence
@@ -105,12 +105,12 @@ namespace Server.Tests
             StaticObjects.GlobalDatabaseManager.CheckDatabase(true);
             StaticObjects.CurrentSettings.CurrentBaseSettings.StartInMaintenanceMode = false;
             Start();
-            // The server events of the restarted host (the manager keeps the first host's once resolved).
-            typeof(cyravik.Services.ServerEvents.ServerEventsManager).GetField("_serverEvents", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             _serviceHost = new cyravik.Server.ServiceHost();
             _serviceHost.LoadPlugins();
             ServerBrandManager.AppProfile.Initialisation();
 
+            // The server events of the restarted host (the manager keeps the first host's once resolved).
+            typeof(cyravik.Services.ServerEvents.ServerEventsManager).GetField("_serverEvents", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             // The background tasks as ServiceHost.StartServer's caller registers them in the app host's
             // container and runs them through BackgroundTaskComposite.
             typeof(cyravik.Server.ServiceHost).GetField("_appHost", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_serviceHost, _appHost);
