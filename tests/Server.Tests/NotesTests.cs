@@ -58,6 +58,7 @@ namespace Server.Tests
                 client.Send<SetNoteResponse>(new SetNote { SessionGuid = admin, NoteToSave = new dtoNotes { Object = folder, Notetext = "Private" } });
 
                 var refused = Assert.Throws<WebServiceException>(() => client.Send<GetNotesResponse>(new GetNotes { SessionGuid = Guid.Parse(user.Usersession.Sessionguid), FilterByObjectId = folder }));
+                SearchUsers.Logout(_host, user);
                 Assert.Equal("InsufficientAccessRightsException", refused.ErrorCode);
             }
         }

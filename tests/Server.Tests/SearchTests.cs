@@ -40,6 +40,7 @@ namespace Server.Tests
 
                 var user = SearchUsers.Login(_host, SearchUsers.Create(_host, "searcher"));
                 var notFound = Search(client, Guid.Parse(user.Usersession.Sessionguid), "zebrinaword");
+                SearchUsers.Logout(_host, user);
                 Assert.True(notFound.ResultList == null || notFound.ResultList.Count == 0);
             }
         }
@@ -95,6 +96,7 @@ namespace Server.Tests
             using (var client = _host.Client())
             {
                 var refused = Assert.Throws<WebServiceException>(() => client.Send<SaveSimpleQueryResponse>(new SaveSimpleQuery { SessionGuid = Guid.Parse(user.Usersession.Sessionguid), UsersandqueriesObject = new dtoUsersandqueries { Userid = administrator, Querytype = "F", Querydescription = "Not mine", Simplequerytext = "zebra" } }));
+                SearchUsers.Logout(_host, user);
                 Assert.Equal("InvalidUserException", refused.ErrorCode);
             }
         }
@@ -168,6 +170,13 @@ namespace Server.Tests
         {
             using (var client = host.Client())
                 return client.Send<UserLoginResponse>(new UserLogin { SystemReferenceId = 1, UserName = name, UserPassword = Password, AuthenticationModuleConfigurationId = 1, UiCulture = "en-GB" });
+        }
+
+        /// <summary>Ends the session, so that the tests' users do not hold the licensed concurrent sessions.</summary>
+        public static void Logout(ServerHost host, UserLoginResponse login)
+        {
+            using (var client = host.Client())
+                client.Send<UserLogoutResponse>(new UserLogout { SessionGuid = Guid.Parse(login.Usersession.Sessionguid) });
         }
     }
 }

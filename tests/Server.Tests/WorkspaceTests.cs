@@ -120,6 +120,7 @@ namespace Server.Tests
                     Assert.True(received.TryTake(out message, TimeSpan.FromSeconds(30)));
                 }
                 while (message.Selector != "cmd.sendChat");
+                SearchUsers.Logout(_host, login);
                 Assert.Contains("Hello chatter", message.Json);
             }
         }
