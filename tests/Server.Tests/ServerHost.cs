@@ -67,6 +67,9 @@ namespace Server.Tests
                     RunningInAzure = false
                 }
             };
+            // Background tasks the jobs here do not need, kept off through the settings the server offers.
+            StaticObjects.CurrentSettings.CurrentBaseSettings.SuppressWorkflowPollerBackgroundTask = true;
+            StaticObjects.CurrentSettings.CurrentBaseSettings.SuppressDigitalSignatureBackgroundTask = true;
             BaseUrl = string.Format("http://localhost:{0}/cyravik/services", port);
 
             // What LicenseReader.ReadLicenses leaves when it has found a valid, activated licence
@@ -109,6 +112,13 @@ namespace Server.Tests
             _serviceHost = new cyravik.Server.ServiceHost();
             _serviceHost.LoadPlugins();
             ServerBrandManager.AppProfile.Initialisation();
+
+            // The server events of the restarted host (the manager keeps the first host's once resolved).
+            typeof(cyravik.Services.ServerEvents.ServerEventsManager).GetField("_serverEvents", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // The background tasks as ServiceHost.StartServer's caller registers them in the app host's
+            // container and runs them through BackgroundTaskComposite.
+            typeof(cyravik.Server.ServiceHost).GetField("_appHost", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_serviceHost, _appHost);
+            _serviceHost.StartBackgroundServices();
         }
 
         private cyravik.Server.ServiceHost _serviceHost;
@@ -185,8 +195,11 @@ namespace Server.Tests
                     return info.DatabaseManagerState == DatabaseManagerOperationState.Ready && info.DatabaseInformation.Iscyravikdatabase;
                 });
                 client.Send<SetFirstRegisteredSystemResponse>(new SetFirstRegisteredSystem { SessionGuid = session, Systemname = "Test", FileStoreAddress = Path.Combine(BaseFolder, "files"), ImportStoreAddress = Path.Combine(BaseFolder, "import") });
+                // The search index of this test database in its own folder, as the admin sets it in maintenance mode.
+                client.Send<SetIndexDirectoryResponse>(new SetIndexDirectory { SessionGuid = session, IndexDirectory = Path.Combine(BaseFolder, "index") });
             }
             WaitFor(() => Scalar("select filestoreaddress from dwadmin.registeredsystems where systemreferenceid = 1") != null);
+            WaitFor(() => Scalar("select value from dwadmin.configuration where upper(key) = 'INDEXREPOSITORY'") != null);
         }
 
         /// <summary>Reads one value straight from the test database.</summary>
@@ -217,6 +230,7 @@ namespace Server.Tests
 
         public void Dispose()
         {
+            _serviceHost?.StopBackgroundServices();
             _serviceHost?.UnloadPlugins();
             try { File.Delete(FibudocSettingsFile); } catch (IOException) { }
             Stop();
