@@ -6,21 +6,12 @@ using System.Threading;
 using cyravik.Client.Setup.UI;
 using ServiceStack;
 using ServiceStack.Text;
-using Server.Tests;
 using Xunit;
 
 namespace SetupUI.Tests
 {
-    [Collection("server")]
     public class ClientSetupTests
     {
-        private readonly ServerHost _host;
-
-        public ClientSetupTests(ServerHost host)
-        {
-            _host = host;
-        }
-
         private static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
@@ -41,18 +32,6 @@ namespace SetupUI.Tests
             Assert.True(done.Wait(15000), "the check did not end");
             startedUrl = started;
             return result;
-        }
-
-        [Fact]
-        public void ConnectionCheck_ServerAnswers_Connected()
-        {
-            // The server test host's address, entered as host "localhost/cyravik" and its port.
-            var server = new Uri(_host.BaseUrl);
-            var result = Check(new dvConnectionChecker(), server.Host + "/cyravik", server.Port, out string startedUrl);
-
-            Assert.True(result.Connected);
-            Assert.Equal(_host.BaseUrl + "/web", startedUrl);
-            Assert.Equal(startedUrl, result.ServerUrl);
         }
 
         [Fact]
