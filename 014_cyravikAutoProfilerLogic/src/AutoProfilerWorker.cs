@@ -416,8 +416,8 @@ namespace cyravik.AutoProfiler.Logic
 
 					HttpWebResponse webResponse = HttpUploadHelper.Upload(httpWebRequest, new[] { file }, nvc);
 
-					// Read stream from HTTP response to complete the HTTP call.
-					webResponse.GetResponseStream().ReadFully();
+					// Read stream from HTTP response to complete the HTTP call; closing it frees the connection.
+					using (Stream responseStream = webResponse.GetResponseStream()) responseStream.ReadFully();
 
 					// Only a successful upload removes the local ZIP file
 					if (webResponse.StatusCode == HttpStatusCode.OK)

@@ -73,7 +73,7 @@ namespace Server.Tests
         }
 
         /// <summary>As 044's background tasks run it: one consumer of the batch import queue.</summary>
-        private static void StartImportQueue()
+        internal static void StartImportQueue()
         {
             lock (QueueLock)
             {

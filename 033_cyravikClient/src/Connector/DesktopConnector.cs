@@ -876,7 +876,7 @@ namespace cyravik.Client.Connector
                     wr.KeepAlive = true;
                     wr.AllowWriteStreamBuffering = false;
                     HttpWebResponse webResponse = HttpUploadHelper.Upload(wr, new UploadFile[] { uploadfile }, nvc, uploadId, UpdateProgress);
-                    byte[] responseBuffer = webResponse.GetResponseStream().ReadFully();
+                    using (Stream responseStream = webResponse.GetResponseStream()) responseStream.ReadFully();
                     success = webResponse.StatusCode == HttpStatusCode.OK && webResponse.StatusDescription == "OK";
                     if (webResponse.StatusCode != HttpStatusCode.OK)
                     {

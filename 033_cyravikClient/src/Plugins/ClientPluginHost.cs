@@ -268,7 +268,7 @@ namespace cyravik.Client.Plugins
             uploadRequest.AllowWriteStreamBuffering = false;
 
             var resp = HttpUploadHelper.Upload(uploadRequest, new[] { uploadFile }, nvc);
-            var bytes = resp.GetResponseStream().ReadFully();
+            using (var responseStream = resp.GetResponseStream()) responseStream.ReadFully();
 
             // Both the status code and the reason phrase must be OK for the upload to count as
             // successful.

@@ -180,7 +180,15 @@ namespace cyravik.Services.Documents
                         }
                         else
                         {
-                            throw new ApplicationException("Cannot perform file upload. End boundary not found.");
+                            // A short read (the request body arrives in pieces) left no more than
+                            // a boundary's length: read on behind it; only the end of the stream
+                            // means the boundary is missing.
+                            int read = docStream.Read(buffer, len, bufferLen - len);
+                            if (read == 0)
+                            {
+                                throw new ApplicationException("Cannot perform file upload. End boundary not found.");
+                            }
+                            len += read;
                         }
                     }
 
