@@ -100,60 +100,11 @@ namespace cyravik.Services.Plugins.LookupPlugin
       }
    }
 
-   /// <summary>
-   /// Every line is prefixed with the system, module name and configuration id, e.g. "System:3 |
-   /// Name[7] | msg".
-   /// </summary>
-   internal class LookupPluginLogger : ILookupPluginLogger
+   internal class LookupPluginLogger : PluginConfigurationLogger, ILookupPluginLogger
    {
-      protected ILog _log = LogManager.GetLogger("cyravik.Server");
-      private Lookuppluginconfiguration _cfg = null;
-      private string LoggingHead { get; set; }
-
       public LookupPluginLogger(Lookuppluginconfiguration config)
+         : base(config.Systemreference, config.Lookuppluginname, config.Configurationid)
       {
-         _cfg = config;
-         LoggingHead = "System:" + _cfg.Systemreference.ToString() + " | " + _cfg.Lookuppluginname + "[" + _cfg.Configurationid.ToString() + "] | ";
-      }
-
-      public void Info(string message)
-      {
-         _log.Info(LoggingHead + message);
-      }
-
-      public void InfoFormat(string message, params object[] args)
-      {
-         _log.Info(string.Format(LoggingHead + message, args));
-      }
-
-      public void Error(string message)
-      {
-         _log.Error(LoggingHead + message);
-      }
-
-      public void ErrorFormat(string message, params object[] args)
-      {
-         _log.Error(string.Format(LoggingHead + message, args));
-      }
-
-      public void Warn(string message)
-      {
-         _log.Warn(LoggingHead + message);
-      }
-
-      public void WarnFormat(string message, params object[] args)
-      {
-         _log.Warn(string.Format(LoggingHead + message, args));
-      }
-
-      public void Debug(string message)
-      {
-         _log.Debug(LoggingHead + message);
-      }
-
-      public void DebugFormat(string message, params object[] args)
-      {
-         _log.Debug(string.Format(LoggingHead + message, args));
       }
    }
 }
