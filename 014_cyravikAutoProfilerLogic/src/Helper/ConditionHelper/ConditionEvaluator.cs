@@ -128,7 +128,7 @@ namespace cyravik.AutoProfiler.Logic.Helper.ConditionHelper
 			MatchEvaluator evaluator = new MatchEvaluator(ContentEvaluator);
 			string replaced = Regex.Replace(expression, clsHelper.InternalAnalyzerRegexString, evaluator);
 			
-			var eval = new ExpressionEvaluator.dvExpressionEvaluator();
+			var eval = new cyravik.Services.Helper.ConditionHelper.ExpressionEvaluator.dvExpressionEvaluator();
 			// Type resolution is limited to mscorlib, System and System.Core.
 			eval.Assemblies.Clear();
 			eval.Assemblies.Add(typeof(DateTime).Assembly); // mscorlib
