@@ -123,6 +123,42 @@ namespace AutoProfiler.Tests
             }
         }
 
+        /// <summary>A PDF that is only a scanned page: with RunOcr the PDF parser has the tool caller (laid out as by 025's build) make it searchable first.</summary>
+        [Fact]
+        public void PdfProfileWithOcrReadsTextOfScannedPage()
+        {
+            using (var host = new AutoProfilerHost())
+            {
+                var png = new MemoryStream();
+                using (var bmp = new Bitmap(1654, 2339))
+                {
+                    bmp.SetResolution(200, 200);
+                    using (var g = Graphics.FromImage(bmp))
+                    using (var font = new Font(FontFamily.GenericSansSerif, 28))
+                    {
+                        g.Clear(Color.White);
+                        g.DrawString("Lieferschein 4711", font, Brushes.Black, 150, 300);
+                    }
+                    bmp.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                }
+                png.Position = 0;
+                var pdf = new PdfFixedDocument();
+                PdfPage page = pdf.Pages.Add();
+                page.Graphics.DrawImage(new PdfPngImage(png), 0, 0, page.Width, page.Height);
+                using (var file = File.Create(Path.Combine(host.Folder("in"), "scan.pdf")))
+                    pdf.Save(file);
+                var ap = host.Profile("ocr", "*.pdf", "<object type=\"Scan\" No=\"@@NO@@\" />");
+                ap.ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseContent;
+                ap.DocContentParser = AutoProfilerSettings.DocContentParsers.PdfContentParser;
+                ap.DocContentParserSettings = new PdfParserSettings { RunOcr = true };
+                ap.FieldPattern = @"Lieferschein\s+(?<NO>\d+)";
+
+                host.RunCycle(ap);
+
+                Assert.Equal("4711", (string)XDocument.Parse(host.DvImport()).Root.Element("data").Element("object").Attribute("No"));
+            }
+        }
+
         [Fact]
         public void PdfProfileReadsPageTextAndZugferdAttachment()
         {
