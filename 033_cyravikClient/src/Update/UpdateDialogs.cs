@@ -29,8 +29,9 @@ namespace cyravik.Client.Update
     }
 
     /// <summary>
-    /// Shown while the update runs; the updater ends the client when it installs. Cancel
-    /// (DialogResult false) is reported to the updater as an update error.
+    /// Shown while the update runs; Done (DialogResult true) closes it when the updater reports
+    /// LockViewer, before it ends the client to install. Cancel (DialogResult false) is reported
+    /// to the updater as an update error.
     /// </summary>
     public class UpdateProgress : Window
     {
@@ -47,6 +48,14 @@ namespace cyravik.Client.Update
             panel.Children.Add(new ProgressBar { IsIndeterminate = true, Height = 16, Margin = new Thickness(6) });
             panel.Children.Add(cancel);
             Content = panel;
+        }
+
+        public void Done()
+        {
+            if (IsVisible)
+            {
+                DialogResult = true;
+            }
         }
     }
 }

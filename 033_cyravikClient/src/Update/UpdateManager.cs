@@ -156,6 +156,8 @@ namespace cyravik.Client.Update
 
                     if (data.State == UpdateState.LockViewer && data.CommittedBy == UpdateUnit.Updater)
                     {
+                        // The updater is done: the progress dialog closes with success.
+                        _connector.CurrentMainWindow.Dispatcher.BeginInvoke(new Action(() => _progressDialog?.Done()));
                         // The monitor is started before UpdateMonitorStarted is sent. Message
                         // carries the viewer's assembly path.
                         StartUpdateMonitor();
