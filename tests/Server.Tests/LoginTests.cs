@@ -34,7 +34,7 @@ namespace Server.Tests
             Assert.NotEqual(Guid.Empty, Guid.Parse(response.Usersession.Sessionguid));
         }
 
-        /// <summary>A failed login blocks the name for a while: the next try is refused before its password is checked.</summary>
+        /// <summary>A failed login blocks the name for a while: the next try is refused before its password is checked. Both refusals name their values.</summary>
         [Fact]
         public void WrongPasswordIsRefusedAndBlocksTheNextTry()
         {
@@ -46,6 +46,8 @@ namespace Server.Tests
 
                 Assert.Equal("InvalidUserLoginException", first.ErrorCode);
                 Assert.Equal("LoginRejectedException", second.ErrorCode);
+                Assert.Equal("User login: invalid user login exception: blocked for 2 seconds", first.ErrorMessage);
+                Assert.Equal("Create session: login rejected exception: user blocked (Nobody)", second.ErrorMessage);
             }
         }
 

@@ -105,7 +105,7 @@ namespace cyravik.Services.Configuration
             Objecttypedefinition otd = GetObjectTypeDefinitionById(objectTypeDefinitionId);
             if (otd == null)
             {
-                Throw<ObjecttypedefinitionNotFoundException>("GetFieldNameForObjectTypeDefinitionId", "FieldIdNotFo", objectTypeDefinitionId);
+                Throw<ObjecttypedefinitionNotFoundException>("GetFieldNameForObjectTypeDefinitionId", "FieldIdNotFound", objectTypeDefinitionId);
             }
             if (otd.Objecttype == null || otd.Objecttype.Objecttypeid != objectType.Objecttypeid)
             {

@@ -324,7 +324,7 @@ namespace cyravik.Services.Documents
             string docFile = Path.Combine(Path.Combine(ver.Server, ver.Path), previewRequested ? ver.Previewfilename : ver.Filename);
             if (!File.Exists(docFile))
             {
-                LocalizedServerMessage msg = LocalizedMessageHelper.GetMessage(ActiveUserSession, "GetDocument", "GetDocument_FileNotFoundException");
+                LocalizedServerMessage msg = LocalizedMessageHelper.GetMessage(ActiveUserSession, "GetDocument", "GetDocument_FileNotFoundException", obj.Name, obj.Objectid, ver.Versionid);
                 throw new cyravik.Contract.Exceptions.FileNotFoundException(ActiveUserSession.Userloginname, msg);
             }
 
