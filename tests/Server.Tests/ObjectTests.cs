@@ -174,5 +174,21 @@ namespace Server.Tests
                 Assert.Equal(new[] { related.Objectid }, relations.ResultList.Select(o => o.Objectid).ToArray());
             }
         }
+
+        /// <summary>A folder moved below its own child is refused (the child's stored path names the folder).</summary>
+        [Fact]
+        public void FolderIsNotMovedBelowItsChild()
+        {
+            var session = AdminSession();
+            using (var client = _host.Client())
+            {
+                var folder = Save(client, session, Folder("Moved folder", 0));
+                var child = Save(client, session, Folder("Its child", folder.Objectid));
+
+                var error = Assert.Throws<WebServiceException>(() => client.Send<SetParentResponse>(new SetParent { SessionGuid = session, ObjectIds = new List<int> { folder.Objectid }, NewParentObject = child.Objectid }));
+                Assert.Equal("InvalidObjectOperationException", error.ErrorCode);
+                Assert.Equal(0, _host.Scalar("select parentobject from dwadmin.objects where objectid = " + folder.Objectid));
+            }
+        }
     }
 }

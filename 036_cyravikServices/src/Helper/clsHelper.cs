@@ -320,11 +320,12 @@ namespace cyravik.Services.Helper
         }
 
         /// <summary>
-        /// The numbers of a comma separated list; entries that are no numbers are skipped.
+        /// The numbers of a comma separated list or of a stored path (".14.15."); entries that are
+        /// no numbers are skipped.
         /// </summary>
         public static IEnumerable<int> GetListFromCommaSeparatedStringOfNumbers(string value)
         {
-            foreach (var entry in GetListFromCommaSeparatedString(value))
+            foreach (var entry in GetListFromCommaSeparatedString((value ?? string.Empty).Replace('.', ',')))
             {
                 if (int.TryParse(entry, NumberStyles.Integer, CultureInfo.InvariantCulture, out var number))
                 {
