@@ -337,6 +337,10 @@ namespace cyravik.Services.WorkflowRuntime
                 Session.Update(ta);
             }
 
+            // The completed task stops being open in this commit (the engine goes on from this
+            // state); a multi-user task stays open while other assignments are unresolved.
+            if (t.Tasktemplatetype != (int)dvTaskTemplateTypes.MultiUser || t.TaskAssignments.All(x => x.Resolvedbyuser.HasValue))
+                t.Tasksystemstate = (int)dvTaskState.AfterCompleteTask;
             t.Datelastactivity = now;
             t.Userlastactivity = ActiveUserSession.User;
             t.Lastactivityusername = ActiveUserSession.Userloginname;
