@@ -196,6 +196,32 @@ namespace Server.Tests
             Assert.Contains(log, l => l.Logentrytype == (int)dvTaskLogEntryType.TaskCommented && l.Logmessage == "looks fine");
         }
 
+        /// <summary>The workflow list applies the current task, error entry, assigned user, open/completed task and value filters.</summary>
+        [Fact]
+        public void WorkflowListAppliesItsFilters()
+        {
+            int model = SaveModel(
+                Task("START", dvTaskTemplateTypes.Start, "REVIEW"),
+                Task("REVIEW", dvTaskTemplateTypes.SingleUser, "END", "Administrator"),
+                Task("END", dvTaskTemplateTypes.End, null));
+            WaitForTask(Start(model, CreateDocument(), S("CUSTOMER", "ACME")));
+            Func<GetWorkflows, int> count = request =>
+            {
+                request.SessionGuid = _session;
+                request.FilterByWorkflowModelId = new List<int> { model };
+                using (var client = _host.Client())
+                    return client.Send<GetWorkflowsResponse>(request).ResultList.Count;
+            };
+
+            Assert.Equal(1, count(new GetWorkflows { FilterByCurrentTask = "view" }));
+            Assert.Equal(0, count(new GetWorkflows { FilterByCurrentTask = "unknown" }));
+            Assert.Equal(0, count(new GetWorkflows { FilterByErrorEntryExists = true }));
+            Assert.Equal(1, count(new GetWorkflows { FilterByAssignedUser = new List<int> { _adminId }, OnlyOpenTasks = true }));
+            Assert.Equal(0, count(new GetWorkflows { FilterByAssignedUser = new List<int> { _adminId }, OnlyCompletedTasks = true }));
+            Assert.Equal(1, count(new GetWorkflows { FilterByWorkflowValues = new List<dtoWorkflowvalue> { new dtoWorkflowvalue { Itemkey = "customer", Itemvaluestring = "ACME" } } }));
+            Assert.Equal(0, count(new GetWorkflows { FilterByWorkflowValues = new List<dtoWorkflowvalue> { new dtoWorkflowvalue { Itemkey = "customer", Itemvaluestring = "OTHER" } } }));
+        }
+
         /// <summary>The workflow designer sees the eleven action plug-ins loaded from plugins/ and an action's configuration fields.</summary>
         [Fact]
         public void AdministrationListsTheLoadedActionsAndTheirConfiguration()

@@ -468,7 +468,77 @@ namespace cyravik.Services.WorkflowRuntime
                 crit.Add(Restrictions.In("w.Usercreated", request.FilterByCreatedUser.ToArray()));
             if (request.CreatedDateTo > request.CreatedDateFrom)
                 crit.Add(Restrictions.Between("w.Datecreated", request.CreatedDateFrom, request.CreatedDateTo));
+            if (request.LastActivityDateFrom.HasValue)
+                crit.Add(Restrictions.Ge("w.Datelastactivity", request.LastActivityDateFrom.Value));
+            if (request.LastActivityDateTo.HasValue)
+                crit.Add(Restrictions.Le("w.Datelastactivity", request.LastActivityDateTo.Value));
+            if (request.FilterByLastActivityUser != null && request.FilterByLastActivityUser.Count > 0)
+                crit.Add(Restrictions.In("w.Userlastactivity", request.FilterByLastActivityUser.ToArray()));
+            if (!string.IsNullOrEmpty(request.FilterByCurrentTask))
+                crit.Add(Restrictions.InsensitiveLike("w.Currenttaskdisplayname", request.FilterByCurrentTask, MatchMode.Anywhere));
+            if (request.FilterByErrorEntryExists)
+                crit.Add(Subqueries.PropertyIn("w.Workflowid", LogEntries(dvTaskLogEntryType.Error)));
+            if (request.FilterByWarnEntryExists)
+                crit.Add(Subqueries.PropertyIn("w.Workflowid", LogEntries(dvTaskLogEntryType.Warn)));
+            // Each value given matches exactly on the key and the values it sets.
+            foreach (Contract.Dto.dtoWorkflowvalue v in request.FilterByWorkflowValues ?? new List<Contract.Dto.dtoWorkflowvalue>())
+            {
+                DetachedCriteria values = DetachedCriteria.For<Workflowvalue>("v").SetProjection(Projections.Property("v.Workflow.Workflowid"));
+                if (!string.IsNullOrEmpty(v.Itemkey)) values.Add(Restrictions.Eq("v.Itemkey", v.Itemkey.ToUpper()));
+                if (v.Itemvaluestring != null) values.Add(Restrictions.Eq("v.Itemvaluestring", v.Itemvaluestring));
+                if (v.Itemvaluebool.HasValue) values.Add(Restrictions.Eq("v.Itemvaluebool", v.Itemvaluebool.Value));
+                if (v.Itemvaluenumeric.HasValue) values.Add(Restrictions.Eq("v.Itemvaluenumeric", v.Itemvaluenumeric.Value));
+                if (v.Itemvaluecurrency.HasValue) values.Add(Restrictions.Eq("v.Itemvaluecurrency", v.Itemvaluecurrency.Value));
+                if (v.Itemvaluedatetime.HasValue) values.Add(Restrictions.Eq("v.Itemvaluedatetime", v.Itemvaluedatetime.Value));
+                crit.Add(Subqueries.PropertyIn("w.Workflowid", values));
+            }
+            // The task filter: a task assigned to the users (with their groups and workflow roles
+            // when resolved) or roles, resolved by the users, due in the period, open or completed.
+            DetachedCriteria assignments = DetachedCriteria.For<Taskassignment>("ta").SetProjection(Projections.Property("ta.Task.Taskid"));
+            DetachedCriteria tasks = DetachedCriteria.For<Data.Dal.Task>("t").SetProjection(Projections.Property("t.Workflow.Workflowid"));
+            bool byAssignment = false;
+            if (request.FilterByAssignedUser != null && request.FilterByAssignedUser.Count > 0)
+            {
+                List<int> ids = request.FilterByAssignedUser.ToList();
+                Disjunction who = Restrictions.Disjunction();
+                if (request.ResolveGroupsAndRolesForAssignedUser)
+                {
+                    ids.AddRange(request.FilterByAssignedUser.Select(x => Session.Get<Objects>(x)).Where(x => x != null && x.Parentobject > 0).Select(x => x.Parentobject));
+                    IList<string> roles = Business.WorkflowConfiguration.GetWorkflowRolesForUsers(request.FilterByAssignedUser);
+                    if (roles.Count > 0) who.Add(Restrictions.In(Projections.SqlFunction("upper", NHibernateUtil.String, Projections.Property("ta.Assignedtorole")), roles.ToArray()));
+                }
+                who.Add(Restrictions.In("ta.Assignedtogrouporuser.Objectid", ids.ToArray()));
+                assignments.Add(who);
+                byAssignment = true;
+            }
+            if (request.FilterByAssignedWorkflowRole != null && request.FilterByAssignedWorkflowRole.Count > 0)
+            {
+                assignments.Add(Restrictions.In(Projections.SqlFunction("upper", NHibernateUtil.String, Projections.Property("ta.Assignedtorole")), request.FilterByAssignedWorkflowRole.Select(x => x.ToUpper()).ToArray()));
+                byAssignment = true;
+            }
+            if (request.FilterByResolvingUser != null && request.FilterByResolvingUser.Count > 0)
+            {
+                assignments.Add(Restrictions.In("ta.Resolvedbyuser", request.FilterByResolvingUser.ToArray()));
+                byAssignment = true;
+            }
+            if (byAssignment)
+                tasks.Add(Subqueries.PropertyIn("t.Taskid", assignments));
+            if (request.OnlyCompletedTasks)
+                tasks.Add(Restrictions.IsNotNull("t.Datecompleted"));
+            if (request.OnlyOpenTasks)
+                tasks.Add(Restrictions.IsNull("t.Datecompleted"));
+            if (request.TaskDueDateFrom.HasValue)
+                tasks.Add(Restrictions.Ge("t.Duedate", request.TaskDueDateFrom.Value));
+            if (request.TaskDueDateTo.HasValue)
+                tasks.Add(Restrictions.Le("t.Duedate", request.TaskDueDateTo.Value));
+            if (byAssignment || request.OnlyCompletedTasks || request.OnlyOpenTasks || request.TaskDueDateFrom.HasValue || request.TaskDueDateTo.HasValue)
+                crit.Add(Subqueries.PropertyIn("w.Workflowid", tasks));
             return crit.AddOrder(Order.Desc("w.Workflowid")).List<Data.Dal.Workflow>();
+        }
+
+        private static DetachedCriteria LogEntries(dvTaskLogEntryType type)
+        {
+            return DetachedCriteria.For<Workflowlog>("l").Add(Restrictions.Eq("l.Logentrytype", (int)type)).SetProjection(Projections.Property("l.Workflow.Workflowid"));
         }
 
         /// <summary>
