@@ -64,7 +64,7 @@ namespace dratelor.fibudoc.Admin
                             PartnerId = 2,
                             IsNtlmUserAccount = false,
                             UserName = @"dratelor.fibudoc",
-                            UserPassword = @"<PASSWORD>",
+                            UserPassword = dratelor.fibudoc.Common.Helper.SettingsHelper.FIBUDOC_USERPASSWORD,
                             SystemReference = sysSettings.DratelorSystemId,
                             ConfigurationFileVersion = Application.ProductVersion,
                             AutoProfilers = new List<AutoProfilerSettings>

@@ -15,6 +15,7 @@ namespace dratelor.fibudoc.Common.Helper
   /// </summary>
   public class SettingsHelper
   {
+    public const string FIBUDOC_USERPASSWORD = "<IMPORT_USER_PASSWORD>";
     private readonly string _settingsFile;
     private FileSystemWatcher _settingsFsw;
 

@@ -228,7 +228,7 @@ namespace dratelor.zenralia.ServiceExtension
                                 {
                                     usr = new dtoBatchimportusers();
                                     usr.Allowlogin = true;
-                                    usr.NewPassword = "<IMPORT_USER_PASSWORD>";
+                                    usr.NewPassword = SettingsHelper.FIBUDOC_USERPASSWORD;
                                     usr.Systemreference = regSys.Systemreferenceid;
                                     usr.Username = "dratelor.fibudoc";
                                     // A failure to create the account is logged per system and
