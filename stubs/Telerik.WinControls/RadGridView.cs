@@ -54,15 +54,21 @@ namespace Telerik.WinControls.UI
 
         public event ContextMenuOpeningEventHandler ContextMenuOpening;
 
-        protected override void OnRowValidating(DataGridViewCellCancelEventArgs e)
+        // Telerik validates the current row when another row becomes current, and keeps it when the
+        // handler cancels. Mono's DataGridView never raises its own RowValidating: every change of the
+        // current cell passes here, so the pending edit is committed and the row asked first. A row
+        // deleted from the bound list (one item short of the rows then) is moved off unasked.
+        protected override bool SetCurrentCellAddressCore(int columnIndex, int rowIndex, bool setAnchorCellAddress, bool validateCurrentCell, bool throughMouseClick)
         {
-            base.OnRowValidating(e);
-            if (RowValidating != null && e.RowIndex >= 0 && e.RowIndex < Rows.Count)
+            if (RowValidating != null && base.CurrentRow != null && rowIndex >= 0 && rowIndex != base.CurrentRow.Index
+                && (DataSource == null || BindingContext[DataSource, DataMember].Count == Rows.Count))
             {
-                var args = new RowValidatingEventArgs(new GridViewRowInfo(Rows[e.RowIndex]));
+                if (IsCurrentCellInEditMode && !EndEdit()) return false;
+                var args = new RowValidatingEventArgs(new GridViewRowInfo(base.CurrentRow));
                 RowValidating(this, args);
-                e.Cancel = args.Cancel;
+                if (args.Cancel) return false;
             }
+            return base.SetCurrentCellAddressCore(columnIndex, rowIndex, setAnchorCellAddress, validateCurrentCell, throughMouseClick);
         }
 
         protected override void OnCellMouseDown(DataGridViewCellMouseEventArgs e)
@@ -250,9 +256,12 @@ namespace Telerik.WinControls.UI
 
         public object DataBoundItem { get { return _row.DataBoundItem; } }
 
+        /// <summary>Deletes the row; a bound row's item leaves its list, which takes the row off the grid.</summary>
         public void Delete()
         {
-            _row.DataGridView.Rows.Remove(_row);
+            var grid = _row.DataGridView;
+            if (grid.DataSource == null) grid.Rows.Remove(_row);
+            else grid.BindingContext[grid.DataSource, grid.DataMember].RemoveAt(_row.Index);
         }
     }
 

@@ -59,6 +59,7 @@ namespace WinForms.Tests
             Assert.Equal(7, cfg.SystemReference);
             Assert.Equal(new[] { "Barcode_in", "dvImport_in" }, cfg.AutoProfilers.Select(x => new DirectoryInfo(x.SourceFolder).Name));
             Assert.Equal(AutoProfilerSettings.DocContentParsers.BarcodeContentParser, cfg.AutoProfilers[0].DocContentParser);
+            Assert.Equal(dratelor.fibudoc.Common.Helper.SettingsHelper.FIBUDOC_USERPASSWORD, cfg.UserPassword);
             Assert.True(File.Exists(Path.Combine(Directory.GetParent(_exeFolder).FullName, "cyravik.AutoProfiler.exe.dvsettings")));
         }
 
@@ -86,6 +87,59 @@ namespace WinForms.Tests
             Assert.Equal(6, cfg.AutoProfilers.Count);
             Assert.Equal(Path.Combine(_transferPath, "Patient"), cfg.AutoProfilers[0].SourceFolder);
             Assert.True(Directory.Exists(Path.Combine(_transferPath, "Barcode")));
+        }
+
+        /// <summary>A custom mapping row with a TemplateId below 10000 is kept current and not marked for saving; once mended it is left and saved on closing.</summary>
+        [Fact]
+        public void ZenraliaAdminRefusesABadMappingRow()
+        {
+            var file = Path.Combine(_exeFolder, "dratelor.zenralia.settings.xml");
+            File.Delete(file);
+            int boxes = 0;
+            Ui.Run(() =>
+            {
+                using (var main = new dratelor.zenralia.Admin.frmMain())
+                {
+                    main.Show();
+                    Ui.Click(main, "tsAddNewConfig_Click");
+                    Ui.Get<dratelor.zenralia.Common.Settings.CKSystemSettings>(main, "_currentSystemSettings").TransferPath = _transferPath;
+                    Ui.Get<RadioButton>(main, "radCustomMappings").Checked = true;
+                    Ui.Click(main, "btnAddRow_Click");
+                    Ui.Click(main, "btnAddRow_Click");
+                    Ui.Click(main, "btnSave_Click");
+                    var grid = Ui.Get<DataGridView>(main, "dgvMain");
+                    Action<string, string> edit = (column, text) =>
+                    {
+                        grid.CurrentCell = grid.Rows[0].Cells[column];
+                        grid.BeginEdit(true);
+                        grid.EditingControl.Text = text;
+                    };
+                    // The handler's message boxes (and the closing's question) are answered with Yes.
+                    var timer = new Timer { Interval = 100 };
+                    timer.Tick += (s, e) => { foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList()) { boxes++; box.DialogResult = DialogResult.Yes; } };
+                    timer.Start();
+
+                    edit("DocType", "PATIENT");
+                    edit("TemplateId", "5");
+                    grid.CurrentCell = grid.Rows[1].Cells["TemplateId"];
+                    Assert.Equal(0, grid.CurrentCell.RowIndex);
+                    Assert.Equal(1, boxes);
+                    Assert.False(Ui.Get<bool>(main, "_settingsDirty"));
+
+                    edit("TemplateId", "10005");
+                    grid.CurrentCell = grid.Rows[1].Cells["TemplateId"];
+                    Assert.Equal(1, grid.CurrentCell.RowIndex);
+                    // The second row (no type yet) is deleted unasked.
+                    Ui.Click(main, "deleteCommand_Click");
+                    main.Close();
+                    timer.Stop();
+                }
+            });
+
+            Assert.Equal(2, boxes);
+            var saved = new dratelor.zenralia.Common.Helper.SettingsHelper(file).ReadSettings().SystemSettings[0].CustomMappings.Single();
+            Assert.Equal(10005, saved.TemplateId);
+            Assert.Equal("PATIENT", saved.DocType);
         }
     }
 }
