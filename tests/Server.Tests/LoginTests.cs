@@ -34,7 +34,7 @@ namespace Server.Tests
             Assert.NotEqual(Guid.Empty, Guid.Parse(response.Usersession.Sessionguid));
         }
 
-        /// <summary>A failed login blocks the name for a while: the next try is refused before its password is checked. Both refusals name their values.</summary>
+        /// <summary>A failed login blocks the name for a while (2 seconds, from the 4th failure 60): a try within the block is refused before its password is checked. Both refusals name their values.</summary>
         [Fact]
         public void WrongPasswordIsRefusedAndBlocksTheNextTry()
         {
@@ -42,12 +42,22 @@ namespace Server.Tests
             {
                 var login = new UserLogin { SystemReferenceId = 1, UserName = "Nobody", UserPassword = "wrong", AuthenticationModuleConfigurationId = 1, UiCulture = "en-GB" };
                 var first = Assert.Throws<WebServiceException>(() => client.Send<UserLoginResponse>(login));
-                var second = Assert.Throws<WebServiceException>(() => client.Send<UserLoginResponse>(login));
-
                 Assert.Equal("InvalidUserLoginException", first.ErrorCode);
-                Assert.Equal("LoginRejectedException", second.ErrorCode);
                 Assert.Equal("User login: invalid user login exception: blocked for 2 seconds", first.ErrorMessage);
-                Assert.Equal("Create session: login rejected exception: user blocked (Nobody)", second.ErrorMessage);
+
+                // Tries go on until a failure blocks for 60 seconds, so the next try surely falls within the block.
+                WebServiceException failure;
+                int tries = 0;
+                do
+                {
+                    System.Threading.Thread.Sleep(500);
+                    failure = Assert.Throws<WebServiceException>(() => client.Send<UserLoginResponse>(login));
+                }
+                while (failure.ErrorMessage != "User login: invalid user login exception: blocked for 60 seconds" && ++tries < 100);
+                var blocked = Assert.Throws<WebServiceException>(() => client.Send<UserLoginResponse>(login));
+
+                Assert.Equal("LoginRejectedException", blocked.ErrorCode);
+                Assert.Equal("Create session: login rejected exception: user blocked (Nobody)", blocked.ErrorMessage);
             }
         }
 
