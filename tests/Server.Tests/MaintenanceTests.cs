@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading;
 using cyravik.Contract.Common;
+using cyravik.Contract.Operations.Configuration;
 using cyravik.Contract.Operations.Maintenance;
 using cyravik.Services.Common;
 using ServiceStack;
@@ -87,6 +88,23 @@ namespace Server.Tests
             Assert.Equal(objects, _host.Scalar("select count(*) from dwadmin.objects"));
             Assert.Equal(0L, _host.Scalar("select count(*) from dwadmin.objects where name = 'changed after backup'"));
             Assert.Null(_host.Scalar("select to_regclass('public.h10_after_backup')"));
+        }
+
+        /// <summary>
+        /// The statistics of one registered system count its objects and its running workflows
+        /// (read from the database before and after, as workflows may end meanwhile).
+        /// </summary>
+        [Fact]
+        public void StatisticsOfOneSystemCountItsWorkflows()
+        {
+            Func<int> running = () => Convert.ToInt32(_host.Scalar("select count(*) from dwadmin.workflow where isrunning = 1 and systemreference = 1"));
+            int before = running();
+            using (var client = _host.Client())
+            {
+                var statistics = client.Send<Admin_GetStatisticsResponse>(new Admin_GetStatistics { SessionGuid = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid), RegisteredSystem = 1 });
+                Assert.True(statistics.TotalObjectsCount > 0);
+                Assert.InRange(statistics.TotalRunningWorkflows, running(), before);
+            }
         }
 
         private static void WaitUntilReady(ServiceStack.JsonServiceClient client, Guid session)

@@ -174,5 +174,26 @@ namespace Server.Tests
                 Assert.Equal(new[] { related.Objectid }, relations.ResultList.Select(o => o.Objectid).ToArray());
             }
         }
+
+        /// <summary>Displaying an edited folder and document lists their fixed fields with their values: name, description and dates.</summary>
+        [Fact]
+        public void DisplayedFolderAndDocumentListTheirFixedFields()
+        {
+            var session = AdminSession();
+            using (var client = _host.Client())
+            {
+                foreach (int type in new[] { 4, 3 })
+                {
+                    var saved = Save(client, session, new dtoObjects { Name = "Shown " + type, Objecttype = type, Parentobject = 0, Systemreference = 1 });
+                    saved.Description = "Shown description";
+                    saved = Save(client, session, saved);
+                    var properties = client.Send<GetObjectPropertiesResponse>(new GetObjectProperties { SessionGuid = session, ObjectId = saved.Objectid, Purpose = GetObjectProperties.RequestPurpose.DisplayObject }).ObjectPropertyList;
+                    Assert.Equal("Shown " + type, properties.Single(p => p.FieldName == "OBJ_NAME").FieldValueString);
+                    Assert.Equal("Shown description", properties.Single(p => p.FieldName == "OBJ_DESCRIPTION").FieldValueString);
+                    Assert.NotNull(properties.Single(p => p.FieldName == "OBJ_DATECREATED").FieldValueDateTime);
+                    Assert.NotNull(properties.Single(p => p.FieldName == "OBJ_DATEEDITED").FieldValueDateTime);
+                }
+            }
+        }
     }
 }

@@ -660,6 +660,30 @@ namespace cyravik.Services.Browsing {
         /// indicates what the meatadata is needed for
         /// </param>
         internal IList<dvObjectProperty> GetObjectPropertyList(Objects o, GetObjectProperties.RequestPurpose requestPurpose) {
+
+            // The callers send 013's purposes; the switches below spell those of another version.
+            // Each is read as the one giving what its callers read: an existing object's fields
+            // as shown and edited (with its type and id, as a save needs them), the read-only set
+            // with the document fields of every type (an export's index columns), or a new object.
+            switch (requestPurpose) {
+                case GetObjectProperties.RequestPurpose.DisplayObject:
+                case GetObjectProperties.RequestPurpose.DataView:
+                case GetObjectProperties.RequestPurpose.StandardReadAccess:
+                case GetObjectProperties.RequestPurpose.ClientGet:
+                case GetObjectProperties.RequestPurpose.Undefined:
+                    requestPurpose = GetObjectProperties.RequestPurpose.ModifyExisting;
+                    break;
+                case GetObjectProperties.RequestPurpose.Export:
+                case GetObjectProperties.RequestPurpose.AdvancedQuery:
+                case GetObjectProperties.RequestPurpose.ObjectApi:
+                    requestPurpose = GetObjectProperties.RequestPurpose.Api;
+                    break;
+                case GetObjectProperties.RequestPurpose.CreateFolder:
+                case GetObjectProperties.RequestPurpose.LoadForSave:
+                case GetObjectProperties.RequestPurpose.ProcessBusinessProperties:
+                    requestPurpose = GetObjectProperties.RequestPurpose.NewObject;
+                    break;
+            }
             
             // The list is built in two stages. First come the fixed standard fields, each with
             // visibility and read-only set per request purpose. Then come the object type

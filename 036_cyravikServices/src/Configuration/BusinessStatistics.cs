@@ -221,7 +221,7 @@ namespace cyravik.Services.Configuration
 
             if (registeredSystem > 0)
             {
-                criteria.Add(Restrictions.Eq("Registeredsystem", registeredSystem));
+                criteria.Add(Restrictions.Eq("Systemreference", registeredSystem));
             }
 
             return criteria.UniqueResult<int>();
@@ -238,7 +238,7 @@ namespace cyravik.Services.Configuration
 
             if (registeredSystem > 0)
             {
-                criteria.Add(Restrictions.Eq("w.Registeredsystem", registeredSystem));
+                criteria.Add(Restrictions.Eq("w.Systemreference", registeredSystem));
             }
 
             return criteria.UniqueResult<int>();
@@ -267,7 +267,7 @@ namespace cyravik.Services.Configuration
 
             if (registeredSystem > 0)
             {
-                criteria.Add(Restrictions.Eq("w.Registeredsystem", registeredSystem));
+                criteria.Add(Restrictions.Eq("w.Systemreference", registeredSystem));
             }
 
             return criteria.UniqueResult<int>();
