@@ -48,6 +48,27 @@ namespace Admin.Tests
             }
         }
 
+        /// <summary>Logging out after a password change ends the new session, with a user added who never logged in.</summary>
+        [Fact]
+        public void LogoutAfterPasswordChangeEndsTheSession()
+        {
+            var session = _host.Login();
+            using (var client = _host.Client())
+            {
+                client.Send<AddUserResponse>(new AddUser { SessionGuid = session, UserName = "nologin", UserDomain = "WORKGROUP" });
+                try
+                {
+                    var changed = Guid.Parse(client.Send<ChangePasswordResponse>(new ChangePassword { UserName = "Administrator", OldUserPassword = AdminHost.Password, NewUserPassword = AdminHost.Password }).UserSession.SessionId);
+                    Assert.True(client.Send<UserLogoutResponse>(new UserLogout { SessionGuid = changed }).Success);
+                    Assert.Equal(401, Assert.Throws<WebServiceException>(() => client.Send<GetUsersResponse>(new GetUsers { SessionGuid = changed })).StatusCode);
+                }
+                finally
+                {
+                    client.Send<RemoveUserResponse>(new RemoveUser { SessionGuid = _host.Login(), UserName = "nologin", UserDomain = "WORKGROUP" });
+                }
+            }
+        }
+
         [Fact]
         public void AdminCallWithoutSessionIsRefused()
         {

@@ -15,7 +15,7 @@ namespace cyravik.Admin.Logic.UserManagement
         public object Post(UserLogout request)
         {
             UserLogoutResponse response = new UserLogoutResponse();
-            response.Success = new BusinessUserManagement().UserLogout(ActiveUserSession.UserAuthId);
+            response.Success = new BusinessUserManagement().UserLogout(ActiveUserSession.SessionId);
             this.RemoveSession();
             return response;
         }
