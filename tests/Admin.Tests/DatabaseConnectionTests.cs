@@ -58,6 +58,15 @@ namespace Admin.Tests
             }
         }
 
+        /// <summary>The wizard's source check reaches the local PostgreSQL, which offers SSL with a self-signed certificate.</summary>
+        [Fact]
+        public void SourceCheckReachesPostgreSqlOfferingSsl()
+        {
+            var source = new dtoDatabaseSource { DatabaseEngine = dvDatabaseEngine.PostgreSQL, Host = "127.0.0.1", Port = 5432, Database = "admin_check_" + Guid.NewGuid().ToString("N"), Username = "cyravik", Password = "cyravik", Authentication = dvDatabaseAuthentication.Credential };
+            using (var client = _host.Client())
+                Assert.True(client.Send<CheckDatabaseSourceResponse>(new CheckDatabaseSource { SessionGuid = _host.Login(), DatabaseSource = source }).Success);
+        }
+
         private static void Execute(string sql)
         {
             using (var connection = new NpgsqlConnection(Server + ";Database=postgres;Pooling=false"))

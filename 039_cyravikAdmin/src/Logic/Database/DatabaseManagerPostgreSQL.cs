@@ -42,6 +42,7 @@ namespace cyravik.Admin.Logic.Database
             cs.Enlist = false;
             cs.Timeout = 15;  // connection timeout in seconds
             cs.SslMode = SslMode.Prefer;
+            cs.TrustServerCertificate = true;  // encrypt when offered, without checking the certificate
             cs.Port = source.Port;
             cs.Host = source.Host;
             cs.Database = source.Database;
