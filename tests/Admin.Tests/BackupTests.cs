@@ -114,5 +114,24 @@ namespace Admin.Tests
                 Assert.DoesNotContain(jobs, j => j.Guid == added.Guid);
             }
         }
+
+        /// <summary>The built-in licence reactivation job, started when the cron jobs are first read, runs and records its run.</summary>
+        [Fact]
+        public void LicenceReactivationJobRuns()
+        {
+            var session = _host.Login();
+            using (var client = _host.Client())
+            {
+                dvCronJobEntry job = null;
+                var watch = Stopwatch.StartNew();
+                while (job?.LastRunEnded == null && watch.Elapsed < TimeSpan.FromMinutes(2))
+                {
+                    Thread.Sleep(500);
+                    job = client.Send<GetCronJobsResponse>(new GetCronJobs { SessionGuid = session }).ResultList.Find(j => j.Name == "LicenseReactivation");
+                }
+                Assert.Equal(dvJobType.LicenseReactivation, job.JobType);
+                Assert.NotNull(job.LastRunEnded);
+            }
+        }
     }
 }

@@ -85,7 +85,6 @@ namespace cyravik.AdminContract.Common
 	public enum dvJobType
 	{
 		Backup,
-		License,
 		LicenseReactivation
 	}
 

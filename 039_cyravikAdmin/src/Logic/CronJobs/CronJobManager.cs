@@ -85,21 +85,21 @@ namespace cyravik.Admin.Logic.CronJobs
                 this.AddCronJob(cronJob);
             }
             dvCronJob licenceJob = null;
-            if (!jobs.Exists(j=>j.Entry.JobType==dvJobType.License))
+            if (!jobs.Exists(j=>j.Entry.JobType==dvJobType.LicenseReactivation))
             {
                 this._log.Debug("Createlicense reaction job.");
                 licenceJob = this.SetCronJob(new dvCronJob(
                     new dvCronJobEntry()
                     {
                         Name = "LicenseReactivation",
-                        JobType = dvJobType.License,
+                        JobType = dvJobType.LicenseReactivation,
                         Cron = "00 01 * * *",
                         Parameter = new dvCronJobParameter().ToJson()
                     }));
             }
             else
             {
-                licenceJob = jobs.First(j => j.Entry.JobType == dvJobType.License);
+                licenceJob = jobs.First(j => j.Entry.JobType == dvJobType.LicenseReactivation);
             }
             StartCronJob(licenceJob.Entry.Guid);
         }
@@ -137,7 +137,7 @@ namespace cyravik.Admin.Logic.CronJobs
                 jobConfiguration.SetupJob(_scheduler);
 
             }
-            else if (job.Entry.JobType == dvJobType.License)
+            else if (job.Entry.JobType == dvJobType.LicenseReactivation)
             {
                 JobSetup jsLicense = new JobSetup();
                 var jobConfLicense = new JobConfiguration<dvCronJob>();
@@ -440,7 +440,7 @@ namespace cyravik.Admin.Logic.CronJobs
             IList<dvCronJob> jobs = this.GetCronJobs();
 
             var job = jobs.FirstOrDefault(j => j.Entry.Guid.Equals(cronJobGuid));
-            if (job != null && (job.Entry.JobType == dvJobType.Backup || job.Entry.JobType == dvJobType.License))
+            if (job != null && (job.Entry.JobType == dvJobType.Backup || job.Entry.JobType == dvJobType.LicenseReactivation))
             {
                 var jobSetup = new JobSetup();
                 var jobConfiguration = new JobConfiguration<dvCronJob>();
