@@ -45,6 +45,28 @@ namespace Admin.Tests
             Assert.Equal(38090, ProductConfigurationHelper.ReadProductConfiguration(exe + ".dvsettings").HttpPort);
         }
 
+        /// <summary>The document services' settings (a database connection, no ports) are saved.</summary>
+        [Fact]
+        public void DocumentServicesSettingsAreSaved()
+        {
+            var folder = Path.Combine(_host.BaseFolder, "cyravik.DocumentServices");
+            Directory.CreateDirectory(folder);
+            var exe = Path.Combine(folder, "cyravik.DocumentServices.exe");
+            File.Copy(typeof(cyravik.Admin.Program).Assembly.Location, exe, true);
+            File.WriteAllText(exe + ".dvsettings", "{\"RunningInAzure\":false,\"DatabaseConnectionReference\":\"" + Guid.NewGuid() + "\"}");
+            ProductCheckerBackgroundTask.SyncProducts();
+
+            var session = _host.Login();
+            using (var client = _host.Client())
+            {
+                var stored = client.Send<GetProductConfigurationResponse>(new GetProductConfiguration { FolderName = "cyravik.DocumentServices", SessionGuid = session }).StoredConfiguration;
+                stored.SuppressDailyOptimizeBackgroundTask = true;
+                client.Send<SetProductConfigurationResponse>(new SetProductConfiguration { FolderName = "cyravik.DocumentServices", NewProductConfiguration = stored, SessionGuid = session });
+            }
+
+            Assert.True(ProductConfigurationHelper.ReadProductConfiguration(exe + ".dvsettings").SuppressDailyOptimizeBackgroundTask);
+        }
+
         [Fact]
         public void ServiceStartAndStopAreRefusedOnLinux()
         {

@@ -1053,8 +1053,25 @@ namespace cyravik.Admin.Data
                             throw new InvalidConfigurationException();
                         }
                         break;
+                    // Needs the HTTP and HTTPS ports ConfigureProduct gives it, and no profiler
+                    // settings, database connection or maintenance password.
+                    case dvProductType.Admin:
+                        if (productConfiguration.HttpPort <= 0 ||
+                            productConfiguration.HttpsPort <= 0)
+                        {
+                            throw new InvalidConfigurationException();
+                        }
+                        if (!string.IsNullOrEmpty(productConfiguration.AutoProfilerServerUrl) ||
+                            productConfiguration.AutoProfilerInterval > 0 ||
+                            productConfiguration.DatabaseConnectionReference != Guid.Empty ||
+                            !string.IsNullOrEmpty(productConfiguration.MaintenancePassword))
+                        {
+                            throw new InvalidConfigurationException();
+                        }
+                        break;
                     // Needs a database connection and no listening ports, password or profiler
-                    // settings.
+                    // settings; the document services are set up like a background task host.
+                    case dvProductType.CyraVikServices:
                     case dvProductType.BackgroundTaskHost:
                         if (productConfiguration.DatabaseConnectionReference == Guid.Empty)
                         {
