@@ -46,5 +46,48 @@ namespace Admin.Tests
                 Assert.Contains("<fileinfo linecount=\"2\"", html);
             }
         }
+
+        /// <summary>
+        /// A log written through the log4net configuration the admin writes for a product (here its
+        /// own, on a changed log level) shows its levels in the viewer: a WARN filter keeps the warning only.
+        /// </summary>
+        [Fact]
+        public void LogOfTheWrittenConfigurationIsFilteredByLevel()
+        {
+            var product = BusinessInstalledProducts.AdminProduct;
+            var files = new[] { product.FullExePathName + ".log4net", product.ConfigurationFilename };
+            var shipped = Array.ConvertAll(files, File.ReadAllBytes);
+            var session = _host.Login();
+            var run = Guid.NewGuid().ToString("N");
+            try
+            {
+                using (var client = _host.Client())
+                {
+                    var stored = client.Send<GetProductConfigurationResponse>(new GetProductConfiguration { FolderName = product.FolderName, SessionGuid = session }).StoredConfiguration;
+                    stored.LogLevel = "DEBUG";
+                    client.Send<SetProductConfigurationResponse>(new SetProductConfiguration { FolderName = product.FolderName, NewProductConfiguration = stored, SessionGuid = session });
+                }
+                var repository = log4net.LogManager.CreateRepository(Guid.NewGuid().ToString());
+                log4net.Config.XmlConfigurator.Configure(repository, new FileInfo(files[0]));
+                log4net.LogManager.GetLogger(repository.Name, "cyravik.Admin").Info(run + " started");
+                log4net.LogManager.GetLogger(repository.Name, "cyravik.Admin").Warn(run + " disk almost full");
+                // The viewer shows file information in place of the last line.
+                log4net.LogManager.GetLogger(repository.Name, "cyravik.Admin").Info(run + " stopped");
+                repository.Shutdown();
+            }
+            finally
+            {
+                for (int i = 0; i < files.Length; i++)
+                    File.WriteAllBytes(files[i], shipped[i]);
+            }
+
+            using (var web = new WebClient())
+            {
+                web.Headers.Add(HttpRequestHeader.Cookie, "Sessionguid=" + session);
+                var html = web.DownloadString(string.Format("{0}/getlog?ProductFolderName={1}&LogName=cyravik.Admin.exe&LogLevelFilter=WARN", _host.BaseUrl, product.FolderName));
+                Assert.Contains("| WARN | cyravik.Admin - " + run + " disk almost full", html);
+                Assert.DoesNotContain(run + " started", html);
+            }
+        }
     }
 }

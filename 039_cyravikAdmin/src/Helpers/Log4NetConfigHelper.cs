@@ -30,7 +30,7 @@ namespace cyravik.Admin.Helpers
                 WriteValue(writer, "staticLogFileName", "true");
                 writer.WriteStartElement("layout");
                 writer.WriteAttributeString("type", "log4net.Layout.PatternLayout");
-                WriteValue(writer, "conversionPattern", "%date [%thread] %-5level %logger - %message%newline");
+                WriteValue(writer, "conversionPattern", "%date [%thread] | %level | %logger - %message%newline");
                 writer.WriteEndElement();
                 writer.WriteEndElement();
 
