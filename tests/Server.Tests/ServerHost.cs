@@ -40,7 +40,12 @@ namespace Server.Tests
         private readonly string _databaseName;
         private AppListenerHost _appHost;
 
-        public ServerHost()
+        public ServerHost() : this(true)
+        {
+        }
+
+        /// <summary>Without <paramref name="createDatabase"/> the host stays as its first start leaves it: in maintenance mode, without a database.</summary>
+        internal ServerHost(bool createDatabase)
         {
             BaseFolder = Path.Combine(Path.GetTempPath(), "cyravik-server-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(BaseFolder);
@@ -101,6 +106,8 @@ namespace Server.Tests
             MappingHelper.CreateMappings();
 
             Start();
+            if (!createDatabase)
+                return;
             CreateDatabase();
 
             // As after the admin's restart: out of maintenance mode, with the plug-ins.
