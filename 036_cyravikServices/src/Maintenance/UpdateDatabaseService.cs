@@ -40,7 +40,7 @@ namespace cyravik.Services.Maintenance
                         language = request.Language;
 
                         helpKey = Guid.NewGuid().ToString();
-                        encryptedHelpKey = SymmetricCryptoHelper.Encrypt(helpKey, "<passphrase-1>", "<passphrase-2>",
+                        encryptedHelpKey = SymmetricCryptoHelper.Encrypt(helpKey, System.Configuration.ConfigurationManager.AppSettings["ConnectionKeyPassword"], System.Configuration.ConfigurationManager.AppSettings["ConnectionKeySalt"],
                                                 AdminContract.Configuration.SymmetricCryptoProvider.SymCryptoService.Rijndael);
 
                         // The second password is generated only if the GenerateUniquePassword
@@ -48,7 +48,7 @@ namespace cyravik.Services.Maintenance
                         if (StaticObjects.Restrictions.ContainsKey("GenerateUniquePassword"))
                         {
                             teamwareHelpKey = Guid.NewGuid().ToString();
-                            encryptedTeamwareHelpKey = SymmetricCryptoHelper.Encrypt(teamwareHelpKey, "<passphrase-1>", "<passphrase-2>",
+                            encryptedTeamwareHelpKey = SymmetricCryptoHelper.Encrypt(teamwareHelpKey, System.Configuration.ConfigurationManager.AppSettings["ConnectionKeyPassword"], System.Configuration.ConfigurationManager.AppSettings["ConnectionKeySalt"],
                                                     AdminContract.Configuration.SymmetricCryptoProvider.SymCryptoService.Rijndael);
                         }
                     }
