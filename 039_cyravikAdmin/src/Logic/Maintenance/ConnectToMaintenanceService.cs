@@ -25,7 +25,7 @@ namespace cyravik.Admin.Logic.Maintenance
                     var client = product.GetInfoClient();
                     if(client is cyravik.Admin.Logic.ProductClient.ProductServerClient)
                     {
-                       
+                        client.Connect();
                     }
                 }            
             }
