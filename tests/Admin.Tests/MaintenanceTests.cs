@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using cyravik.Admin.BackgroundTasks;
 using cyravik.Admin.Data;
 using cyravik.Admin.Logic.InstalledProducts;
@@ -69,7 +68,7 @@ namespace Admin.Tests
                 + "\",\"StartInMaintenanceMode\":true,\"RunningInAzure\":false,\"DatabaseConnectionReference\":\"" + Guid.NewGuid() + "\"}");
             ProductCheckerBackgroundTask.SyncProducts();
             _product = BusinessInstalledProducts.CurrentInstalledProductList.Single(p => p.InstalledProductType == dvProductType.Server);
-            WaitFor(() => _product.GetInfoClient().ServerEventsConnected);
+            Server.Tests.ServerHost.WaitFor(() => _product.GetInfoClient().ServerEventsConnected);
         }
 
         /// <summary>
@@ -96,7 +95,7 @@ namespace Admin.Tests
                 InstallManager.Instance.CurrentInstallConfiguration = null;
             }
             const string sql = "select systemname || '|' || filestoreaddress || '|' || importstoreaddress from dwadmin.registeredsystems where systemreferenceid = 1";
-            WaitFor(() => _server.Scalar(sql) != null);
+            Server.Tests.ServerHost.WaitFor(() => _server.Scalar(sql) != null);
             Assert.Equal("Installed|" + configuration.DocumentsFolder + "|" + configuration.ImportFolder, _server.Scalar(sql));
         }
 
@@ -114,12 +113,6 @@ namespace Admin.Tests
         {
             File.Delete(_exe);
             ProductCheckerBackgroundTask.SyncProducts();
-        }
-
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 600 && !condition(); i++)
-                Thread.Sleep(100);
         }
     }
 }

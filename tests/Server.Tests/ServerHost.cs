@@ -220,7 +220,7 @@ namespace Server.Tests
             }
         }
 
-        private static void WaitFor(Func<bool> condition)
+        internal static void WaitFor(Func<bool> condition)
         {
             for (int i = 0; i < 600 && !condition(); i++)
                 Thread.Sleep(100);
