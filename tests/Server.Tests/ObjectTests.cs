@@ -175,6 +175,37 @@ namespace Server.Tests
             }
         }
 
+        /// <summary>An edited object is edited again as GetObject returns it; a copy taken before another edit is refused.</summary>
+        [Fact]
+        public void ObjectIsEditedAgainAndAStaleCopyRefused()
+        {
+            var session = AdminSession();
+            using (var client = _host.Client())
+            {
+                var folder = Save(client, session, Folder("Edited", 0));
+                Func<dtoObjects> get = () => client.Send<GetObjectResponse>(new GetObject { SessionGuid = session, ObjectId = folder.Objectid }).ResultObject;
+                var first = get();
+                first.Description = "first edit";
+                Save(client, session, first);
+                var second = get();
+                second.Description = "second edit";
+                Save(client, session, second);
+                Assert.Equal("second edit", _host.Scalar("select description from dwadmin.objects where objectid = " + folder.Objectid));
+
+                // The other edit falls in a later second than the stale copy's date.
+                var stale = get();
+                var edited = (DateTime)_host.Scalar("select dateedited from dwadmin.objects where objectid = " + folder.Objectid);
+                ServerHost.WaitFor(() => DateTime.Now >= edited.AddSeconds(1));
+                var other = get();
+                other.Description = "other edit";
+                Save(client, session, other);
+                stale.Description = "stale edit";
+                var refused = Assert.Throws<WebServiceException>(() => Save(client, session, stale));
+                Assert.Equal("ObjectModifiedException", refused.ErrorCode);
+                Assert.Equal("other edit", _host.Scalar("select description from dwadmin.objects where objectid = " + folder.Objectid));
+            }
+        }
+
         /// <summary>A folder moved below its own child is refused (the child's stored path names the folder).</summary>
         [Fact]
         public void FolderIsNotMovedBelowItsChild()
