@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Threading;
+using cyravik.Admin.BackgroundTasks;
 using cyravik.AdminContract.Dto;
 using cyravik.AdminContract.Operations.InstalledProducts;
 using Xunit;
@@ -57,6 +59,43 @@ namespace Admin.Tests
                 Assert.NotNull(steps[1].Finished);
                 Assert.False(steps[1].Successful);
                 Assert.Null(steps[2].Started);
+            }
+        }
+
+        /// <summary>With the server and the document services beside the admin, the licence activation (step 3) passes and the run goes on.</summary>
+        [Fact]
+        public void WizardRunsPastActivationWithServerAndDocumentServices()
+        {
+            var exes = new[] { Path.Combine(_host.BaseFolder, "cyravik.Server", "cyravik.Server.exe"), Path.Combine(_host.BaseFolder, "cyravik.DocumentServices", "cyravik.DocumentServices.exe") };
+            foreach (var exe in exes)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(exe));
+                File.Copy(typeof(cyravik.Admin.Program).Assembly.Location, exe, true);
+                File.WriteAllText(exe + ".dvsettings", "{\"RunningInAzure\":false}");
+            }
+            ProductCheckerBackgroundTask.SyncProducts();
+            try
+            {
+                var session = _host.Login();
+                using (var client = _host.Client())
+                {
+                    client.Send<StartInstallationResponse>(new StartInstallation { SessionGuid = session, ServiceUser = "wizard" });
+                    // The steps run in the background; wait for the run to end.
+                    Server.Tests.ServerHost.WaitFor(() =>
+                    {
+                        var run = client.Send<GetInstallationParameterResponse>(new GetInstallationParameter { SessionGuid = session }).InstallationParameter;
+                        return run != null && run.ServiceUser == "wizard" && !run.Progressing;
+                    });
+
+                    var steps = client.Send<GetInstallProcessingStepsResponse>(new GetInstallProcessingSteps { SessionGuid = session }).Steps;
+                    Assert.NotNull(steps[4].Started);
+                }
+            }
+            finally
+            {
+                foreach (var exe in exes)
+                    File.Delete(exe);
+                ProductCheckerBackgroundTask.SyncProducts();
             }
         }
     }

@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using cyravik.Admin.BackgroundTasks;
+using cyravik.AdminContract.Common;
 using cyravik.AdminContract.Configuration;
+using cyravik.AdminContract.Dto;
+using cyravik.AdminContract.Operations.DatabaseConnections;
 using cyravik.AdminContract.Operations.InstalledProducts;
 using Xunit;
 
@@ -45,26 +48,32 @@ namespace Admin.Tests
             Assert.Equal(38090, ProductConfigurationHelper.ReadProductConfiguration(exe + ".dvsettings").HttpPort);
         }
 
-        /// <summary>The document services' settings (a database connection, no ports) are saved.</summary>
+        /// <summary>The document services' settings (a database connection, no ports) are saved with the string of the connection they reference.</summary>
         [Fact]
-        public void DocumentServicesSettingsAreSaved()
+        public void DocumentServicesSettingsAreSavedWithTheirConnection()
         {
             var folder = Path.Combine(_host.BaseFolder, "cyravik.DocumentServices");
             Directory.CreateDirectory(folder);
             var exe = Path.Combine(folder, "cyravik.DocumentServices.exe");
             File.Copy(typeof(cyravik.Admin.Program).Assembly.Location, exe, true);
-            File.WriteAllText(exe + ".dvsettings", "{\"RunningInAzure\":false,\"DatabaseConnectionReference\":\"" + Guid.NewGuid() + "\"}");
-            ProductCheckerBackgroundTask.SyncProducts();
 
             var session = _host.Login();
+            dtoDatabaseConnection connection;
             using (var client = _host.Client())
             {
+                connection = client.Send<SetDatabaseConnectionResponse>(new SetDatabaseConnection { SessionGuid = session, NewDatabaseConnection = new dtoDatabaseConnection
+                    { ConnectionName = "documentservices", ConnectionDatabaseEngine = dvDatabaseEngine.PostgreSQL, ConnectionString = "Host=127.0.0.1;Database=documentservices" } }).ResultDatabaseConnection;
+                File.WriteAllText(exe + ".dvsettings", "{\"RunningInAzure\":false,\"DatabaseConnectionReference\":\"" + connection.ConnectionGuid + "\"}");
+                ProductCheckerBackgroundTask.SyncProducts();
+
                 var stored = client.Send<GetProductConfigurationResponse>(new GetProductConfiguration { FolderName = "cyravik.DocumentServices", SessionGuid = session }).StoredConfiguration;
                 stored.SuppressDailyOptimizeBackgroundTask = true;
                 client.Send<SetProductConfigurationResponse>(new SetProductConfiguration { FolderName = "cyravik.DocumentServices", NewProductConfiguration = stored, SessionGuid = session });
             }
 
-            Assert.True(ProductConfigurationHelper.ReadProductConfiguration(exe + ".dvsettings").SuppressDailyOptimizeBackgroundTask);
+            var written = ProductConfigurationHelper.ReadProductConfiguration(exe + ".dvsettings");
+            Assert.True(written.SuppressDailyOptimizeBackgroundTask);
+            Assert.Equal(connection.ConnectionString, written.ConnectionString);
         }
 
         [Fact]

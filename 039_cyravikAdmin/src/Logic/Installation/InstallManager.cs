@@ -728,7 +728,7 @@ namespace cyravik.Admin.Logic.Installation
                                                     ps.Message += $"[ll::installationSteps.Activation.All.Message1::{ip.FolderName}]";
                                                     if (ip.InstalledProductType == dvProductType.Server)
                                                         serverActivated = true;
-                                                    if (ip.InstalledProductType == dvProductType.IndexingService)
+                                                    if (ip.InstalledProductType == dvProductType.CyraVikServices)
                                                         documentserverActivated = true;
                                                 }
                                                 else
@@ -748,7 +748,7 @@ namespace cyravik.Admin.Logic.Installation
                                                     _log.ErrorFormat("Could not activate license for {0}.", ip.InstalledProductType.ToString());
                                                     if (ip.InstalledProductType == dvProductType.Server)
                                                         ps.Abort = true;
-                                                    if (ip.InstalledProductType == dvProductType.IndexingService)
+                                                    if (ip.InstalledProductType == dvProductType.CyraVikServices)
                                                         ps.Abort = true;
                                                     ps.Successful = false;
                                                 }
@@ -761,7 +761,7 @@ namespace cyravik.Admin.Logic.Installation
                                         ps.Message += $"[ll::installationSteps.Activation.All.Message1::{ip.FolderName}]";
                                         if (ip.InstalledProductType == dvProductType.Server)
                                             serverActivated = true;
-                                        if (ip.InstalledProductType == dvProductType.IndexingService)
+                                        if (ip.InstalledProductType == dvProductType.CyraVikServices)
                                             documentserverActivated = true;
                                     }
                                 }
@@ -1389,7 +1389,7 @@ namespace cyravik.Admin.Logic.Installation
                                             // is installed as a service only when it is licensed.
                                             case dvProductType.AutoProfiler:
                                                 //Only install if licensed
-                                            case dvProductType.IndexingService:
+                                            case dvProductType.CyraVikServices:
                                                 if (ip.IsLicensed)
                                                 {
                                                     InstallServiceAndShowProcess(ps, ic, ip, dtoIp, ref password, BusinessDP);
@@ -2015,7 +2015,7 @@ namespace cyravik.Admin.Logic.Installation
                         System.Threading.Thread.Sleep(1000);
 
                         var solrifen = BusinessInstalledProducts.CurrentInstalledProductList
-                            .FirstOrDefault(x => x.InstalledProductType == dvProductType.IndexingService);
+                            .FirstOrDefault(x => x.InstalledProductType == dvProductType.CyraVikServices);
                         server = BusinessInstalledProducts.CurrentInstalledProductList
                             .FirstOrDefault(x => x.InstalledProductType == dvProductType.Server);
                         // The document services are configured only after the server was
@@ -2047,7 +2047,7 @@ namespace cyravik.Admin.Logic.Installation
                                     //Update services list
                                     ProductCheckerBackgroundTask.SyncProducts();
                                     solrifen = BusinessInstalledProducts.CurrentInstalledProductList
-                                         .FirstOrDefault(x => x.InstalledProductType == dvProductType.IndexingService);
+                                         .FirstOrDefault(x => x.InstalledProductType == dvProductType.CyraVikServices);
                                     try
                                     {
                                         if (wasRunning)
@@ -2074,7 +2074,7 @@ namespace cyravik.Admin.Logic.Installation
                                         while (!solrifen.ServiceRunning && k < 120)
                                         {
                                             solrifen = BusinessInstalledProducts.CurrentInstalledProductList
-                                               .FirstOrDefault(x => x.InstalledProductType == dvProductType.IndexingService);
+                                               .FirstOrDefault(x => x.InstalledProductType == dvProductType.CyraVikServices);
                                             ps.Message = $"[ll::installationSteps.ProductConfiguration.All.Message8::{new String('.', k % 3)}]";
                                             ps.ReportProgress();
                                             System.Threading.Thread.Sleep(1000);

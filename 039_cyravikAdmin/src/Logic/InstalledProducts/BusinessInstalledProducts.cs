@@ -861,6 +861,18 @@ namespace cyravik.Admin.Logic.InstalledProducts
                 }
             }
 
+            if (product.InstalledProductType == AdminContract.Common.dvProductType.CyraVikServices)
+            {
+                // The document services read the connection their reference names, as the server does.
+                dbc = Logic.DatabaseConnections.BusinessDatabaseConnections.GetDatabaseConnections().Where(x => x.ConnectionGuid == pc.DatabaseConnectionReference).FirstOrDefault();
+                if (dbc != null)
+                {
+                    pc.ConnectionName = dbc.ConnectionName;
+                    pc.ConnectionString = dbc.ConnectionString;
+                    pc.ConnectionDatabaseEngine = dbc.ConnectionDatabaseEngine;
+                }
+            }
+
             if (product.InstalledProductType == AdminContract.Common.dvProductType.Installer)
             {
                 string newLogLevel = product.CurrentConfiguration == null ? null : product.CurrentConfiguration.LogLevel;
