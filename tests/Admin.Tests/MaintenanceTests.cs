@@ -72,7 +72,7 @@ namespace Admin.Tests
         }
 
         /// <summary>
-        /// The installation's database step (11; a whole run stops at the licence activation, step 3) creates the
+        /// The installation's database step (11; a whole run here stops before it, at the backup, step 4) creates the
         /// database on the server in maintenance mode, reads the API key the server hands back, and names the first
         /// system with its folders.
         /// </summary>
@@ -99,14 +99,16 @@ namespace Admin.Tests
             Assert.Equal("Installed|" + configuration.DocumentsFolder + "|" + configuration.ImportFolder, _server.Scalar(sql));
         }
 
-        /// <summary>"Connect to maintenance" logs the admin's disconnected client in to the server again.</summary>
+        /// <summary>"Connect to maintenance" logs the admin's disconnected client in to the server again and starts its event stream again.</summary>
         [Fact]
-        public void ConnectToMaintenanceLogsTheClientIn()
+        public void ConnectToMaintenanceLogsTheClientInAndReconnectsTheEventStream()
         {
             _product.GetInfoClient().Disconnect();
             using (var client = _host.Client())
                 client.Send<ConnectToMaintenanceResponse>(new ConnectToMaintenance { SessionGuid = _host.Login(), ProductFolderName = _product.FolderName });
             Assert.True(_product.GetInfoClient().Connected);
+            Server.Tests.ServerHost.WaitFor(() => _product.GetInfoClient().ServerEventsConnected);
+            Assert.True(_product.GetInfoClient().ServerEventsConnected);
         }
 
         public void Dispose()

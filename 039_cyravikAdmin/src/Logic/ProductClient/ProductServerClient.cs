@@ -194,8 +194,8 @@ namespace cyravik.Admin.Logic.ProductClient
                             configuration);
                     }
                     _log.Debug("ProductServerClient->Starting Event Client");
-                    // Start is called only once per client; later logins reuse the running event
-                    // stream.
+                    // Start is called once until Disconnect stops the stream; later logins reuse
+                    // the running event stream.
                     if(!_sseStarted)
                     { 
                             _serverEventClient.Start();
@@ -252,6 +252,7 @@ namespace cyravik.Admin.Logic.ProductClient
                 _session = null;
                 _connected = false;
                 _connecting = false;
+                _sseStarted = false;
             }
         }
         public GetDatabaseInformationResponse GetDatabaseInformation()
