@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using cyravik.Admin.BackgroundTasks;
 using cyravik.Admin.Logic.InstalledProducts;
 using cyravik.AdminContract.Operations.InstalledProducts;
 using Xunit;
@@ -87,6 +88,29 @@ namespace Admin.Tests
                 var html = web.DownloadString(string.Format("{0}/getlog?ProductFolderName={1}&LogName=cyravik.Admin.exe&LogLevelFilter=WARN", _host.BaseUrl, product.FolderName));
                 Assert.Contains("| WARN | cyravik.Admin - " + run + " disk almost full", html);
                 Assert.DoesNotContain(run + " started", html);
+            }
+        }
+
+        /// <summary>The log check replaces an old log configuration of a product; the file it wrote is kept by the next check.</summary>
+        [Fact]
+        public void WrittenLogConfigurationIsNotRewrittenByTheNextCheck()
+        {
+            var file = BusinessInstalledProducts.AdminProduct.FullExePathName + ".log4net";
+            var shipped = File.ReadAllBytes(file);
+            try
+            {
+                File.WriteAllText(file, "<log4net />");
+                ProductCheckerBackgroundTask.SyncProducts();
+                Assert.Contains("RollingFile", File.ReadAllText(file));
+
+                var written = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                File.SetLastWriteTimeUtc(file, written);
+                ProductCheckerBackgroundTask.SyncProducts();
+                Assert.Equal(written, File.GetLastWriteTimeUtc(file));
+            }
+            finally
+            {
+                File.WriteAllBytes(file, shipped);
             }
         }
     }

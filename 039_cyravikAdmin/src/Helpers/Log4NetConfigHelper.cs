@@ -1,5 +1,6 @@
 using cyravik.AdminContract.Common;
 using System.IO;
+using System.Reflection;
 using System.Xml;
 
 namespace cyravik.Admin.Helpers
@@ -42,6 +43,11 @@ namespace cyravik.Admin.Helpers
                 writer.WriteEndElement();
 
                 writer.WriteComment(" product type: " + productType + " ");
+                // Read back by InstalledProduct.MaintainLogConfiguration: a file of this version is kept.
+                writer.WriteStartElement("cyravik");
+                WriteValue(writer, "autoUpdate", "true");
+                WriteValue(writer, "version", Assembly.GetExecutingAssembly().GetName().Version.ToString());
+                writer.WriteEndElement();
                 writer.WriteEndElement();
                 writer.WriteEndDocument();
             }
