@@ -88,7 +88,8 @@ namespace Admin.Tests
                     });
 
                     var steps = client.Send<GetInstallProcessingStepsResponse>(new GetInstallProcessingSteps { SessionGuid = session }).Steps;
-                    Assert.NotNull(steps[4].Started);
+                    Assert.Null(steps[4].Started); // the backup is a migration step
+                    Assert.NotNull(steps[5].Started);
                 }
             }
             finally

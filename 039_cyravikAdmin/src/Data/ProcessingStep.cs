@@ -53,10 +53,13 @@ namespace cyravik.Admin.Data
         public event InstallProcessEventHandler InstallProcessEvent;
 
         /// <summary>
-        /// Runs the step. An exception of the executor fails and aborts the step.
+        /// Runs the step. An exception of the executor fails and aborts the step. A step that is
+        /// a migration step only runs only when the run migrates.
         /// </summary>
         public void Execute(AdminUserSession userSession, InstallConfiguration configuration)
         {
+            if (!IsInstallationStep && !configuration.Migrate)
+                return;
             Configuration = configuration;
             Started = DateTime.Now;
             Finished = null;
