@@ -260,6 +260,8 @@ namespace Telerik.WinControls.UI
         public void Delete()
         {
             var grid = _row.DataGridView;
+            // The row's open edit is dropped with it, not left for the row that takes its place.
+            if (grid.CurrentCell != null && grid.CurrentCell.RowIndex == _row.Index) grid.CancelEdit();
             if (grid.DataSource == null) grid.Rows.Remove(_row);
             else grid.BindingContext[grid.DataSource, grid.DataMember].RemoveAt(_row.Index);
         }

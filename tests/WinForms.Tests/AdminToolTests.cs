@@ -141,5 +141,40 @@ namespace WinForms.Tests
             Assert.Equal(10005, saved.TemplateId);
             Assert.Equal("PATIENT", saved.DocType);
         }
+
+        /// <summary>"Löschen" on the current row while one of its cells is in edit: its pending text goes with it, not into the row that moves up.</summary>
+        [Fact]
+        public void ZenraliaAdminDeletesARowInEdit()
+        {
+            var file = Path.Combine(_exeFolder, "dratelor.zenralia.settings.xml");
+            File.Delete(file);
+            Ui.Run(() =>
+            {
+                using (var main = new dratelor.zenralia.Admin.frmMain())
+                {
+                    main.Show();
+                    Ui.Click(main, "tsAddNewConfig_Click");
+                    Ui.Get<dratelor.zenralia.Common.Settings.CKSystemSettings>(main, "_currentSystemSettings").TransferPath = _transferPath;
+                    Ui.Get<RadioButton>(main, "radCustomMappings").Checked = true;
+                    var grid = Ui.Get<DataGridView>(main, "dgvMain");
+                    foreach (var name in new[] { "Patienten", "Rechnungen", "Roentgen" })
+                    {
+                        Ui.Click(main, "btnAddRow_Click");
+                        grid.Rows[grid.Rows.Count - 1].Cells["DocType"].Value = "PATIENT";
+                        grid.Rows[grid.Rows.Count - 1].Cells["FolderLevel1"].Value = name;
+                    }
+                    grid.CurrentCell = grid.Rows[1].Cells["FolderLevel1"];
+                    grid.BeginEdit(true);
+                    grid.EditingControl.Text = "Befunde";
+                    Ui.Click(main, "deleteCommand_Click");
+                    grid.CurrentCell = grid.Rows[0].Cells["FolderLevel1"];
+                    Ui.Click(main, "btnSave_Click");
+                    main.Hide();
+                }
+            });
+
+            var saved = new dratelor.zenralia.Common.Helper.SettingsHelper(file).ReadSettings().SystemSettings[0].CustomMappings;
+            Assert.Equal(new[] { "10000 Patienten", "10002 Roentgen" }, saved.Select(x => x.TemplateId + " " + x.FolderLevel1));
+        }
     }
 }
