@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.Browsing;
 using cyravik.Contract.Operations.ObjectFunctions;
@@ -106,6 +107,53 @@ namespace Server.Tests
 
             Assert.Equal(new[] { obj }, ListOfType(allowedName, type));
             Assert.Empty(ListOfType(deniedName, type));
+        }
+
+        /// <summary>
+        /// An extended rule on folders naming one folder, granted to the tests' group: a user of
+        /// the group lists and opens that folder but not the one the rule leaves out. The rule rows
+        /// are written by the server's security task once the new folders' paths are maintained.
+        /// </summary>
+        [Fact]
+        public void ExtendedRuleGivesAGroupTheFolderItNamesOnly()
+        {
+            string name = TestUsers.Create(_host, "extended.rule");
+            int group = TestUsers.GroupId(_host);
+            string named = "Extended named " + Guid.NewGuid().ToString("N");
+            var admin = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            int folder, leftOut;
+            var task = new SecurityBackgroundTask();
+            task.Initialize();
+            task.RunTaskInNewThread();
+            try
+            {
+                using (var client = _host.Client())
+                {
+                    client.Send<LocalAdmin_SetExtendedAccessRuleResponse>(new LocalAdmin_SetExtendedAccessRule
+                    {
+                        SessionGuid = admin,
+                        ExtendedRule = new dvExtendedRule
+                        {
+                            RuleElement = new dtoConstr { Constraintname = named, Constrainttype = "E", Systemreference = 1, Extendedconstr = new dvExtendedRuleElement { RuleElementType = dvExtendedRuleElementType.Expression, Field = "obj.Name", Operator = "=", Values = new List<string> { named } } },
+                            UserOrGroup = group,
+                            ObjectTypeAccessRightList = new List<dvExtendedRuleObjectTypeAccessRight> { new dvExtendedRuleObjectTypeAccessRight { ObjectType = 4, AssignedAccessRight = FullRights } }
+                        }
+                    });
+                    folder = Save(client, admin, named, 0);
+                    leftOut = Save(client, admin, "Extended left out", 0);
+                }
+                int rule = Convert.ToInt32(_host.Scalar("select constrid from dwadmin.constr where constraintname = '" + named + "'"));
+                SecurityBackgroundTask.TriggerSecurityJob();
+                ServerHost.WaitFor(() => Convert.ToInt64(_host.Scalar("select count(*) from dwadmin.aclsecurity where secobject = " + folder + " and secrule = " + rule)) > 0);
+            }
+            finally
+            {
+                task.Cleanup();
+            }
+
+            var listed = ListOfType(name, 4);
+            Assert.Contains(folder, listed);
+            Assert.DoesNotContain(leftOut, listed);
         }
 
         /// <summary>The objects of the type at the top level the user lists.</summary>

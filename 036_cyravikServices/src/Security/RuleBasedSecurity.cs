@@ -98,7 +98,7 @@ namespace cyravik.Services.Security
 
             var result = new Dictionary<RuleAndObjecttypeIdentifier, RuleAccessRightElement>();
 
-            string query = "FROM Groupsandrules g WHERE g.Group IN (:groups) AND UPPER(g.Rule.Constrainttype) = 'R'";
+            string query = "FROM Groupsandrules g WHERE g.Group IN (:groups) AND UPPER(g.Rule.Constrainttype) IN ('R', 'H', 'E')";
             if (systemReference > 0)
             {
                 query += " AND g.Rule.Systemreference = :sysref";
