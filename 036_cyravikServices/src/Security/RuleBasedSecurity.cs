@@ -228,7 +228,8 @@ namespace cyravik.Services.Security
 
         /// <summary>
         /// The rights of the active user on one object. The object is returned in obj (null when it
-        /// does not exist, with no access). Outside the user context (import) every right is given.
+        /// does not exist, with no access) carrying these rights in AccessRight. Outside the user
+        /// context (import) every right is given.
         /// </summary>
         internal AccessRights GetAccessRightsForObject(int objectId, out Objects obj)
         {
@@ -236,12 +237,19 @@ namespace cyravik.Services.Security
             if (obj == null)
                 return new AccessRights();
 
+            AccessRights rights;
             if (ActiveUserSession.CurrentExecutionContext != ExecutionContext.UserContext)
-                return AccessRights.CreateFullAccessRights();
-
-            var rules = GetGrantedRules(new[] { obj.Objecttype });
-            var rows = GetValidAclRows(new List<int>() { objectId }, rules.Keys.Select(x => x.Constrid).Distinct().ToList());
-            return MergeAclRights(rows, obj.Objecttype, rules);
+            {
+                rights = AccessRights.CreateFullAccessRights();
+            }
+            else
+            {
+                var rules = GetGrantedRules(new[] { obj.Objecttype });
+                var rows = GetValidAclRows(new List<int>() { objectId }, rules.Keys.Select(x => x.Constrid).Distinct().ToList());
+                rights = MergeAclRights(rows, obj.Objecttype, rules);
+            }
+            obj.AccessRight = (int)rights.AccessRight;
+            return rights;
         }
 
         /// <summary>
