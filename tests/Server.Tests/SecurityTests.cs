@@ -110,9 +110,10 @@ namespace Server.Tests
         }
 
         /// <summary>
-        /// An extended rule on folders naming one folder, granted to the tests' group: a user of
-        /// the group lists and opens that folder but not the one the rule leaves out. The rule rows
-        /// are written by the server's security task once the new folders' paths are maintained.
+        /// An extended rule on folders naming one folder, granted to the tests' group as readers
+        /// (creating folders stays refused to them): a user of the group lists that folder but not
+        /// the one the rule leaves out. The rule rows are written by the server's security task
+        /// once the new folders' paths are maintained.
         /// </summary>
         [Fact]
         public void ExtendedRuleGivesAGroupTheFolderItNamesOnly()
@@ -136,7 +137,7 @@ namespace Server.Tests
                         {
                             RuleElement = new dtoConstr { Constraintname = named, Constrainttype = "E", Systemreference = 1, Extendedconstr = new dvExtendedRuleElement { RuleElementType = dvExtendedRuleElementType.Expression, Field = "obj.Name", Operator = "=", Values = new List<string> { named } } },
                             UserOrGroup = group,
-                            ObjectTypeAccessRightList = new List<dvExtendedRuleObjectTypeAccessRight> { new dvExtendedRuleObjectTypeAccessRight { ObjectType = 4, AssignedAccessRight = FullRights } }
+                            ObjectTypeAccessRightList = new List<dvExtendedRuleObjectTypeAccessRight> { new dvExtendedRuleObjectTypeAccessRight { ObjectType = 4, AssignedAccessRight = (int)cyravik.Services.Common.SecurityAccessRight.Reader } }
                         }
                     });
                     folder = Save(client, admin, named, 0);
