@@ -111,6 +111,25 @@ namespace cyravik.Services.Documentation
         /// CultureInfo for translation
         /// </summary>
         private CultureInfo ci = new CultureInfo("");
+        /// <summary>
+        /// The server documentation classes (Documentation/Server) mark their members with the kinds of
+        /// another version; each is drawn as the kind of the same shape: a name with its value as a table
+        /// row, a list as the list table, a heading as a heading and a head line as a paragraph.
+        /// </summary>
+        private static readonly Dictionary<DocumentationContentType, DocumentationContentType> _drawnAs = new Dictionary<DocumentationContentType, DocumentationContentType>
+        {
+            { DocumentationContentType.KeyValue, DocumentationContentType.Table },
+            { DocumentationContentType.Value, DocumentationContentType.Table },
+            { DocumentationContentType.HeadAndValue, DocumentationContentType.Table },
+            { DocumentationContentType.TextList, DocumentationContentType.Table },
+            { DocumentationContentType.Fixed, DocumentationContentType.Table },
+            { DocumentationContentType.TableColumn, DocumentationContentType.List },
+            { DocumentationContentType.TableList, DocumentationContentType.List },
+            { DocumentationContentType.Head, DocumentationContentType.Heading },
+            { DocumentationContentType.Header, DocumentationContentType.Heading },
+            { DocumentationContentType.TextListHead, DocumentationContentType.Heading },
+            { DocumentationContentType.TableHead, DocumentationContentType.Paragraph }
+        };
         #endregion
 
         #region member methods
@@ -660,6 +679,11 @@ namespace cyravik.Services.Documentation
                 }
                 foreach (var v in rvg)
                 {
+                    DocumentationContentType drawnAs;
+                    if (_drawnAs.TryGetValue(v.Format.ContentType, out drawnAs))
+                    {
+                        v.Format.ContentType = drawnAs;
+                    }
                     if (_ptc != null)
                     {
                         // A heading value also ends the pending list table, so the heading appears
