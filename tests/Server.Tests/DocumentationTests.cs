@@ -26,6 +26,30 @@ namespace Server.Tests
         [Fact]
         public void CreatesTheServerDocumentationPdf()
         {
+            var response = CreateDocumentation(out string text);
+
+            Assert.Equal(3, response.DocumentationObject.Objecttype);
+            Assert.Contains("RegistredSystem: " + _host.Scalar("select systemname from dwadmin.registeredsystems where systemreferenceid = 1"), text);
+            Assert.Contains("Objecttype: Folder", text);
+        }
+
+        /// <summary>
+        /// The server sections hold what their headings name: an object type's fields and a
+        /// registered system's settings with their values.
+        /// </summary>
+        [Fact]
+        public void DocumentationSectionsShowTheirContent()
+        {
+            TestTypes.Create(_host, "Documented", "C");
+            CreateDocumentation(out string text);
+
+            Assert.Contains("ContractNo Contract number", text);
+            Assert.Contains("Systemalias " + _host.Scalar("select systemalias from dwadmin.registeredsystems where systemreferenceid = 1"), text);
+            Assert.Contains("Defaultculture " + _host.Scalar("select defaultculture from dwadmin.registeredsystems where systemreferenceid = 1"), text);
+        }
+
+        private Admin_CreateDocumentationResponse CreateDocumentation(out string text)
+        {
             var session = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
             Admin_CreateDocumentationResponse response;
             using (var client = _host.Client())
@@ -45,14 +69,11 @@ namespace Server.Tests
             }
 
             int objectId = response.DocumentationObject.Objectid;
-            Assert.Equal(3, response.DocumentationObject.Objecttype);
             string stored = Path.Combine((string)_host.Scalar("select server || '/' || path from dwadmin.versions where object = " + objectId + " order by versionid desc limit 1"),
                 (string)_host.Scalar("select filename from dwadmin.versions where object = " + objectId + " order by versionid desc limit 1"));
             var pdf = new PdfFixedDocument(new MemoryStream(File.ReadAllBytes(stored)));
-            string text = string.Join("\n", pdf.Pages.Cast<PdfPage>().Select(p => new PdfContentExtractor(p).ExtractText()));
-
-            Assert.Contains("RegistredSystem: " + _host.Scalar("select systemname from dwadmin.registeredsystems where systemreferenceid = 1"), text);
-            Assert.Contains("Objecttype: Folder", text);
+            text = string.Join("\n", pdf.Pages.Cast<PdfPage>().Select(p => new PdfContentExtractor(p).ExtractText()));
+            return response;
         }
     }
 }
