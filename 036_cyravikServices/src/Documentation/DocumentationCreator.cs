@@ -898,6 +898,9 @@ namespace cyravik.Services.Documentation
             // head. While a table is pending, later head values are ignored.
             if (!string.IsNullOrEmpty(dv.Format.TableHeads))
             {
+                // The head value opens each row's object, so values still buffered from members
+                // without a list of their own do not join its row.
+                _dvRow = new List<DocumentationValue>();
                 //only one head must be there
                 if (_ptc == null)
                 {
