@@ -1,10 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using cyravik.Contract.Common;
 using cyravik.Contract.Operations.Documentation;
 using cyravik.Contract.Operations.UserManagement;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Content;
+using ServiceStack;
 using Xunit;
 
 namespace Server.Tests
@@ -35,20 +37,21 @@ namespace Server.Tests
 
         /// <summary>
         /// The server sections hold what their headings name: an object type's fields and a
-        /// registered system's settings with their values.
+        /// registered system's settings with their values, also for a system that mails (the mail
+        /// configuration's members, marked with no kind, stay out of the list tables' rows).
         /// </summary>
         [Fact]
         public void DocumentationSectionsShowTheirContent()
         {
             TestTypes.Create(_host, "Documented", "C");
-            CreateDocumentation(out string text);
+            CreateDocumentation(out string text, new dvMailConfiguration { MailProvider = dvMailConfiguration.dvMailProvider.LocalNetwork, SmtpHost = "127.0.0.1", SmtpPort = 25 }.ToJson());
 
             Assert.Contains("ContractNo Contract number", text);
             Assert.Contains("Systemalias " + _host.Scalar("select systemalias from dwadmin.registeredsystems where systemreferenceid = 1"), text);
             Assert.Contains("Defaultculture " + _host.Scalar("select defaultculture from dwadmin.registeredsystems where systemreferenceid = 1"), text);
         }
 
-        private Admin_CreateDocumentationResponse CreateDocumentation(out string text)
+        private Admin_CreateDocumentationResponse CreateDocumentation(out string text, string mailConfiguration = null)
         {
             var session = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
             Admin_CreateDocumentationResponse response;
@@ -57,12 +60,14 @@ namespace Server.Tests
                 // The documentation is titled and filed by the system's alias, which the first
                 // system lacks until an administrator gives it one.
                 var system = client.Send<RegisteredSystemsResponse>(new RegisteredSystems { SessionGuid = session }).SystemsList.Single(x => x.Systemreferenceid == 1);
-                if (string.IsNullOrEmpty(system.Systemalias))
+                if (string.IsNullOrEmpty(system.Systemalias) || mailConfiguration != null)
                 {
                     if (string.IsNullOrEmpty(system.Defaultpassword))
                         system.Defaultpassword = "Initial!Passw0rd";
                     system.Defaultculture = "en";
-                    system.Systemalias = "TestAlias";
+                    if (string.IsNullOrEmpty(system.Systemalias))
+                        system.Systemalias = "TestAlias";
+                    system.Mailconfiguration = mailConfiguration ?? system.Mailconfiguration;
                     client.Send<Admin_SetRegisteredSystemResponse>(new Admin_SetRegisteredSystem { SessionGuid = session, RegisteredSystem = system });
                 }
                 response = client.Send<Admin_CreateDocumentationResponse>(new Admin_CreateDocumentation { SessionGuid = session });
