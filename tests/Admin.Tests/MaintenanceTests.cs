@@ -28,8 +28,8 @@ namespace Admin.Tests
 
         public void Dispose()
         {
+            // The domain is not unloaded: after an unload, Mono 6.8 crashes the test host in later Npgsql work.
             Host.Dispose();
-            AppDomain.Unload(_domain);
         }
 
         public class Remote : MarshalByRefObject, IDisposable
@@ -72,7 +72,7 @@ namespace Admin.Tests
         }
 
         /// <summary>
-        /// The installation's database step (11; a whole run here stops before it, at the backup, step 4) creates the
+        /// The installation's database step (11; a whole run here stops before it, at step 5, with no database product beside the admin) creates the
         /// database on the server in maintenance mode, reads the API key the server hands back, and names the first
         /// system with its folders.
         /// </summary>
