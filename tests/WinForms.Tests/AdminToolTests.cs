@@ -100,10 +100,7 @@ namespace WinForms.Tests
             {
                 using (var main = new dratelor.zenralia.Admin.frmMain())
                 {
-                    main.Show();
-                    Ui.Click(main, "tsAddNewConfig_Click");
-                    Ui.Get<dratelor.zenralia.Common.Settings.CKSystemSettings>(main, "_currentSystemSettings").TransferPath = _transferPath;
-                    Ui.Get<RadioButton>(main, "radCustomMappings").Checked = true;
+                    ShowCustomMappings(main);
                     Ui.Click(main, "btnAddRow_Click");
                     Ui.Click(main, "btnAddRow_Click");
                     Ui.Click(main, "btnSave_Click");
@@ -142,6 +139,15 @@ namespace WinForms.Tests
             Assert.Equal("PATIENT", saved.DocType);
         }
 
+        /// <summary>Shows the window with a new configuration on its custom mappings.</summary>
+        private void ShowCustomMappings(dratelor.zenralia.Admin.frmMain main)
+        {
+            main.Show();
+            Ui.Click(main, "tsAddNewConfig_Click");
+            Ui.Get<dratelor.zenralia.Common.Settings.CKSystemSettings>(main, "_currentSystemSettings").TransferPath = _transferPath;
+            Ui.Get<RadioButton>(main, "radCustomMappings").Checked = true;
+        }
+
         /// <summary>"Löschen" on the current row while one of its cells is in edit: its pending text goes with it, not into the row that moves up.</summary>
         [Fact]
         public void ZenraliaAdminDeletesARowInEdit()
@@ -152,10 +158,7 @@ namespace WinForms.Tests
             {
                 using (var main = new dratelor.zenralia.Admin.frmMain())
                 {
-                    main.Show();
-                    Ui.Click(main, "tsAddNewConfig_Click");
-                    Ui.Get<dratelor.zenralia.Common.Settings.CKSystemSettings>(main, "_currentSystemSettings").TransferPath = _transferPath;
-                    Ui.Get<RadioButton>(main, "radCustomMappings").Checked = true;
+                    ShowCustomMappings(main);
                     var grid = Ui.Get<DataGridView>(main, "dgvMain");
                     foreach (var name in new[] { "Patienten", "Rechnungen", "Roentgen" })
                     {
