@@ -76,9 +76,10 @@ namespace cyravik.DocumentServices.ToolCaller
                 return (int)ExitCode.MissingOutputFile;
             }
 
+            Ocr.Logic.OcrActorSystemManager ocrActorSystemManager = null;
             try
             {
-                var ocrActorSystemManager = new Ocr.Logic.OcrActorSystemManager();
+                ocrActorSystemManager = new Ocr.Logic.OcrActorSystemManager();
                 var startMessage = new Ocr.Logic.StartProcessMessage() { OriginalFilename = S.SourceFile, Language = S.Language, SkipPageRotation = S.SkipPageRotation };
                 // A null result means the OCR run produced no final message; it is reported as a
                 // general error.
@@ -112,6 +113,12 @@ namespace cyravik.DocumentServices.ToolCaller
             {
                 Console.WriteLine("General error occured: {0}", ex.Message);
                 return (int)ExitCode.GeneralError;
+            }
+            finally
+            {
+                // The actor system is shut down before the program ends; left to the end of the
+                // process, its shutdown starts a timer thread that Mono refuses there and aborts.
+                ocrActorSystemManager?.Dispose();
             }
         }
     }
