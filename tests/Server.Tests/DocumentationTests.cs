@@ -49,6 +49,9 @@ namespace Server.Tests
             Assert.Contains("ContractNo Contract number", text);
             Assert.Contains("Systemalias " + _host.Scalar("select systemalias from dwadmin.registeredsystems where systemreferenceid = 1"), text);
             Assert.Contains("Defaultculture " + _host.Scalar("select defaultculture from dwadmin.registeredsystems where systemreferenceid = 1"), text);
+            // Coded values show their text (the type identifier "C"), and no value is left as its raw key.
+            Assert.Contains("Typeidentifier Container", text);
+            Assert.DoesNotContain("Documentation.", text);
         }
 
         private Admin_CreateDocumentationResponse CreateDocumentation(out string text, string mailConfiguration = null)
