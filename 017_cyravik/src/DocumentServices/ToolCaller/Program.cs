@@ -76,10 +76,9 @@ namespace cyravik.DocumentServices.ToolCaller
                 return (int)ExitCode.MissingOutputFile;
             }
 
-            Ocr.Logic.OcrActorSystemManager ocrActorSystemManager = null;
             try
             {
-                ocrActorSystemManager = new Ocr.Logic.OcrActorSystemManager();
+                var ocrActorSystemManager = new Ocr.Logic.OcrActorSystemManager();
                 var startMessage = new Ocr.Logic.StartProcessMessage() { OriginalFilename = S.SourceFile, Language = S.Language, SkipPageRotation = S.SkipPageRotation };
                 // A null result means the OCR run produced no final message; it is reported as a
                 // general error.
@@ -116,9 +115,9 @@ namespace cyravik.DocumentServices.ToolCaller
             }
             finally
             {
-                // The actor system is shut down before the program ends; left to the end of the
-                // process, its shutdown starts a timer thread that Mono refuses there and aborts.
-                ocrActorSystemManager?.Dispose();
+                // The actor system ends before the program does: left to the end of the process,
+                // its shutdown starts a timer thread that Mono refuses there and aborts.
+                Ocr.Logic.OcrActorSystemManager._actorSystem?.Terminate().Wait();
             }
         }
     }
