@@ -53,8 +53,8 @@ namespace cyravik.Admin.Data
         public event InstallProcessEventHandler InstallProcessEvent;
 
         /// <summary>
-        /// Runs the step. An exception of the executor fails and aborts the step. A step that is
-        /// a migration step only runs only when the run migrates.
+        /// Runs the step. An exception of the executor fails and aborts the step. A migration-only
+        /// step runs only when the run migrates.
         /// </summary>
         public void Execute(AdminUserSession userSession, InstallConfiguration configuration)
         {
