@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.LookupPlugin;
@@ -82,8 +81,7 @@ namespace Server.Tests
             try
             {
                 File.WriteAllText(config, shipped.Replace("<objecttypes>", "<objecttypes><objecttype name=\"H10Customer\" ext=\"customers\" idfield=\"custno\" connectionString=\"" + connection + "\" sqlStatement=\"SELECT custno, custname FROM public.systemlink_customers WHERE\" idWhereClause=\"custno = '@@Id@@'\"><field name=\"Name\" ext=\"custname\" /></objecttype>"));
-                for (int i = 0; i < 100 && !(link.GetProviderDescription()?.ProvidedTypes ?? new string[0]).Contains("H10CUSTOMER"); i++)
-                    Thread.Sleep(100);
+                ServerHost.WaitFor(() => (link.GetProviderDescription()?.ProvidedTypes ?? new string[0]).Contains("H10CUSTOMER"));
 
                 var result = link.GetResultList(new QueryParam { RequestedType = "H10CUSTOMER", QueryDetails = new List<QueryItemParam> { new QueryItemParam { FieldName = "NAME", FieldValue = "Alpine" } } });
 
@@ -92,7 +90,8 @@ namespace Server.Tests
             }
             finally
             {
-                File.WriteAllText(config, shipped);
+                // The plug-in may still be reading the file after the change; the shipped text goes back once it is done.
+                ServerHost.WaitFor(() => { try { File.WriteAllText(config, shipped); return true; } catch (IOException) { return false; } });
             }
         }
 
