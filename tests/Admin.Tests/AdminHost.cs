@@ -94,6 +94,19 @@ namespace Admin.Tests
             return new JsonServiceClient(BaseUrl);
         }
 
+        /// <summary>
+        /// Puts a product beside the admin, as the product checker finds one: the admin's own assembly under the
+        /// product's exe name in its folder, with its settings. Returns the exe's path.
+        /// </summary>
+        public string PlaceProduct(string folderName, string exeName, string settings)
+        {
+            var exe = Path.Combine(BaseFolder, folderName, exeName);
+            Directory.CreateDirectory(Path.GetDirectoryName(exe));
+            File.Copy(typeof(Program).Assembly.Location, exe, true);
+            File.WriteAllText(exe + ".dvsettings", settings);
+            return exe;
+        }
+
         private static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

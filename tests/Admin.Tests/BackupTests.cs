@@ -24,12 +24,10 @@ namespace Admin.Tests
         public void BackupOfAProductIsWrittenReadBackAndRestored()
         {
             // An auto-profiler installed beside the admin, with a licence activation file.
-            var productFolder = Path.Combine(_host.BaseFolder, "cyravik.AutoProfiler");
+            var exe = _host.PlaceProduct("cyravik.AutoProfiler", "cyravik.AutoProfiler.exe", "{\"HttpPort\":38100,\"RunningInAzure\":false}");
+            var productFolder = Path.GetDirectoryName(exe);
             var licence = Path.Combine(productFolder, "license", "licence.txt");
             Directory.CreateDirectory(Path.GetDirectoryName(licence));
-            var exe = Path.Combine(productFolder, "cyravik.AutoProfiler.exe");
-            File.Copy(typeof(cyravik.Admin.Program).Assembly.Location, exe);
-            File.WriteAllText(exe + ".dvsettings", "{\"HttpPort\":38100,\"RunningInAzure\":false}");
             File.WriteAllText(licence, "activation");
             ProductCheckerBackgroundTask.SyncProducts();
             var target = Path.Combine(_host.BaseFolder, "backups");
@@ -123,12 +121,7 @@ namespace Admin.Tests
             using (var client = _host.Client())
             {
                 dvCronJobEntry job = null;
-                var watch = Stopwatch.StartNew();
-                while (job?.LastRunEnded == null && watch.Elapsed < TimeSpan.FromMinutes(2))
-                {
-                    Thread.Sleep(500);
-                    job = client.Send<GetCronJobsResponse>(new GetCronJobs { SessionGuid = session }).ResultList.Find(j => j.Name == "LicenseReactivation");
-                }
+                Server.Tests.ServerHost.WaitFor(() => (job = client.Send<GetCronJobsResponse>(new GetCronJobs { SessionGuid = session }).ResultList.Find(j => j.Name == "LicenseReactivation"))?.LastRunEnded != null);
                 Assert.Equal(dvJobType.LicenseReactivation, job.JobType);
                 Assert.NotNull(job.LastRunEnded);
             }

@@ -66,13 +66,8 @@ namespace Admin.Tests
         [Fact]
         public void WizardRunsPastActivationWithServerAndDocumentServices()
         {
-            var exes = new[] { Path.Combine(_host.BaseFolder, "cyravik.Server", "cyravik.Server.exe"), Path.Combine(_host.BaseFolder, "cyravik.DocumentServices", "cyravik.DocumentServices.exe") };
-            foreach (var exe in exes)
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(exe));
-                File.Copy(typeof(cyravik.Admin.Program).Assembly.Location, exe, true);
-                File.WriteAllText(exe + ".dvsettings", "{\"RunningInAzure\":false}");
-            }
+            var exes = new[] { _host.PlaceProduct("cyravik.Server", "cyravik.Server.exe", "{\"RunningInAzure\":false}"),
+                _host.PlaceProduct("cyravik.DocumentServices", "cyravik.DocumentServices.exe", "{\"RunningInAzure\":false}") };
             ProductCheckerBackgroundTask.SyncProducts();
             try
             {

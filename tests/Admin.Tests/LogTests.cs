@@ -70,10 +70,11 @@ namespace Admin.Tests
                 }
                 var repository = log4net.LogManager.CreateRepository(Guid.NewGuid().ToString());
                 log4net.Config.XmlConfigurator.Configure(repository, new FileInfo(files[0]));
-                log4net.LogManager.GetLogger(repository.Name, "cyravik.Admin").Info(run + " started");
-                log4net.LogManager.GetLogger(repository.Name, "cyravik.Admin").Warn(run + " disk almost full");
+                var log = log4net.LogManager.GetLogger(repository.Name, "cyravik.Admin");
+                log.Info(run + " started");
+                log.Warn(run + " disk almost full");
                 // The viewer shows file information in place of the last line.
-                log4net.LogManager.GetLogger(repository.Name, "cyravik.Admin").Info(run + " stopped");
+                log.Info(run + " stopped");
                 repository.Shutdown();
             }
             finally

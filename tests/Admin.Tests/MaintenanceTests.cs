@@ -17,11 +17,10 @@ namespace Admin.Tests
     /// </summary>
     public class MaintenanceServer : IDisposable
     {
-        private readonly AppDomain _domain = AppDomain.CreateDomain("server", null, AppDomain.CurrentDomain.SetupInformation);
-
         public MaintenanceServer()
         {
-            Host = (Remote)_domain.CreateInstanceAndUnwrap(typeof(Remote).Assembly.FullName, typeof(Remote).FullName);
+            var domain = AppDomain.CreateDomain("server", null, AppDomain.CurrentDomain.SetupInformation);
+            Host = (Remote)domain.CreateInstanceAndUnwrap(typeof(Remote).Assembly.FullName, typeof(Remote).FullName);
         }
 
         public Remote Host { get; }
@@ -59,12 +58,9 @@ namespace Admin.Tests
         {
             _host = host;
             _server = server.Host;
-            _exe = Path.Combine(host.BaseFolder, "cyravik.Server", "cyravik.Server.exe");
-            Directory.CreateDirectory(Path.GetDirectoryName(_exe));
-            File.Delete(_exe);
+            File.Delete(Path.Combine(host.BaseFolder, "cyravik.Server", "cyravik.Server.exe"));
             ProductCheckerBackgroundTask.SyncProducts();
-            File.Copy(typeof(cyravik.Admin.Program).Assembly.Location, _exe);
-            File.WriteAllText(_exe + ".dvsettings", "{\"HttpPort\":" + _server.Port + ",\"HttpsAliasName\":\"cyravik\",\"MaintenancePassword\":\"" + Server.Tests.ServerHost.MaintenancePassword
+            _exe = host.PlaceProduct("cyravik.Server", "cyravik.Server.exe", "{\"HttpPort\":" + _server.Port + ",\"HttpsAliasName\":\"cyravik\",\"MaintenancePassword\":\"" + Server.Tests.ServerHost.MaintenancePassword
                 + "\",\"StartInMaintenanceMode\":true,\"RunningInAzure\":false,\"DatabaseConnectionReference\":\"" + Guid.NewGuid() + "\"}");
             ProductCheckerBackgroundTask.SyncProducts();
             _product = BusinessInstalledProducts.CurrentInstalledProductList.Single(p => p.InstalledProductType == dvProductType.Server);

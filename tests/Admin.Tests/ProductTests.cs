@@ -24,11 +24,7 @@ namespace Admin.Tests
         [Fact]
         public void ServerBesideAdminIsFoundAndItsPortChanged()
         {
-            var folder = Path.Combine(_host.BaseFolder, "cyravik.Server");
-            Directory.CreateDirectory(folder);
-            var exe = Path.Combine(folder, "cyravik.Server.exe");
-            File.Copy(typeof(cyravik.Admin.Program).Assembly.Location, exe);
-            File.WriteAllText(exe + ".dvsettings",
+            var exe = _host.PlaceProduct("cyravik.Server", "cyravik.Server.exe",
                 "{\"HttpPort\":38080,\"HttpsAliasName\":\"cyravik\",\"RunningInAzure\":false,\"DatabaseConnectionReference\":\"" + Guid.NewGuid() + "\"}");
             ProductCheckerBackgroundTask.SyncProducts();
 
@@ -52,18 +48,14 @@ namespace Admin.Tests
         [Fact]
         public void DocumentServicesSettingsAreSavedWithTheirConnection()
         {
-            var folder = Path.Combine(_host.BaseFolder, "cyravik.DocumentServices");
-            Directory.CreateDirectory(folder);
-            var exe = Path.Combine(folder, "cyravik.DocumentServices.exe");
-            File.Copy(typeof(cyravik.Admin.Program).Assembly.Location, exe, true);
-
             var session = _host.Login();
             dtoDatabaseConnection connection;
+            string exe;
             using (var client = _host.Client())
             {
                 connection = client.Send<SetDatabaseConnectionResponse>(new SetDatabaseConnection { SessionGuid = session, NewDatabaseConnection = new dtoDatabaseConnection
                     { ConnectionName = "documentservices", ConnectionDatabaseEngine = dvDatabaseEngine.PostgreSQL, ConnectionString = "Host=127.0.0.1;Database=documentservices" } }).ResultDatabaseConnection;
-                File.WriteAllText(exe + ".dvsettings", "{\"RunningInAzure\":false,\"DatabaseConnectionReference\":\"" + connection.ConnectionGuid + "\"}");
+                exe = _host.PlaceProduct("cyravik.DocumentServices", "cyravik.DocumentServices.exe", "{\"RunningInAzure\":false,\"DatabaseConnectionReference\":\"" + connection.ConnectionGuid + "\"}");
                 ProductCheckerBackgroundTask.SyncProducts();
 
                 var stored = client.Send<GetProductConfigurationResponse>(new GetProductConfiguration { FolderName = "cyravik.DocumentServices", SessionGuid = session }).StoredConfiguration;
