@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using cyravik.Admin.BackgroundTasks;
 using cyravik.AdminContract.Common;
+using cyravik.AdminContract.Dto;
 using cyravik.AdminContract.Operations.Backup;
+using cyravik.AdminContract.Operations.DatabaseConnections;
 using Xunit;
 
 namespace Admin.Tests
@@ -21,20 +24,27 @@ namespace Admin.Tests
         }
 
         [Fact]
-        public void BackupOfAProductIsWrittenReadBackAndRestored()
+        public void BackupOfProductsIsWrittenReadBackAndRestored()
         {
-            // An auto-profiler installed beside the admin, with a licence activation file.
+            // An auto-profiler with a licence activation file and the document services installed beside the admin.
             var exe = _host.PlaceProduct("cyravik.AutoProfiler", "cyravik.AutoProfiler.exe", "{\"HttpPort\":38100,\"RunningInAzure\":false}");
             var productFolder = Path.GetDirectoryName(exe);
             var licence = Path.Combine(productFolder, "license", "licence.txt");
             Directory.CreateDirectory(Path.GetDirectoryName(licence));
             File.WriteAllText(licence, "activation");
+            _host.PlaceProduct("cyravik.DocumentServices", "cyravik.DocumentServices.exe", "{\"RunningInAzure\":false}");
             ProductCheckerBackgroundTask.SyncProducts();
+            var adminFolder = new DirectoryInfo(Path.GetDirectoryName(typeof(cyravik.Admin.Program).Assembly.Location)).Name;
+            var folders = new[] { "cyravik.AutoProfiler", adminFolder, "cyravik.DocumentServices" };
             var target = Path.Combine(_host.BaseFolder, "backups");
 
             var session = _host.Login();
             using (var client = _host.Client())
             {
+                // The admin keeps a database connection; a new backup's template has an instruction for each installed product.
+                client.Send<SetDatabaseConnectionResponse>(new SetDatabaseConnection { SessionGuid = session, NewDatabaseConnection = new dtoDatabaseConnection
+                    { ConnectionName = "backup", ConnectionDatabaseEngine = dvDatabaseEngine.PostgreSQL, ConnectionString = "Host=127.0.0.1;Database=backup" } });
+                var template = client.Send<GetBackupResponse>(new GetBackup { SessionGuid = session }).Backup;
                 client.Send<StartBackupResponse>(new StartBackup
                 {
                     SessionGuid = session,
@@ -45,14 +55,7 @@ namespace Admin.Tests
                         TargetFolder = target,
                         ArchivFolder = Path.Combine(_host.BaseFolder, "archive"),
                         PartSize = 100,
-                        Instructions = new List<dvProductBackupInstruction>
-                        {
-                            new dvProductBackupInstruction
-                            {
-                                IncludeLicenses = true,
-                                BackupProduct = new dvBackupProduct { FolderName = "cyravik.AutoProfiler", FullFolderName = productFolder, InstalledProductType = dvProductType.AutoProfiler }
-                            }
-                        }
+                        Instructions = template.Instructions.FindAll(i => folders.Contains(i.BackupProduct.FolderName))
                     }
                 });
 
@@ -77,10 +80,18 @@ namespace Admin.Tests
 
                 Assert.NotNull(information);
                 Assert.True(information.Successful);
-                Assert.Equal("cyravik.AutoProfiler", Assert.Single(information.Instructions).BackupProduct.FolderName);
+                Assert.Equal(folders.OrderBy(f => f), information.Instructions.Select(i => i.BackupProduct.FolderName).OrderBy(f => f));
 
-                // The licence file is lost and comes back from the backup.
+                // The archive holds the admin's own connections and the document services' settings.
+                using (var archive = Ionic.Zip.ZipFile.Read(file))
+                {
+                    Assert.Contains(adminFolder + "/cyravik.Admin.exe.connections", archive.EntryFileNames);
+                    Assert.Contains("cyravik.DocumentServices/cyravik.DocumentServices.exe.dvsettings", archive.EntryFileNames);
+                }
+
+                // The auto-profiler's licence file is lost and comes back from the backup.
                 File.Delete(licence);
+                information.Instructions.RemoveAll(i => i.BackupProduct.FolderName != "cyravik.AutoProfiler");
                 client.Send<RestoreBackupResponse>(new RestoreBackup { SessionGuid = session, Backup = information });
                 watch.Restart();
                 while (!File.Exists(licence) && watch.Elapsed < TimeSpan.FromSeconds(30))

@@ -533,9 +533,9 @@ namespace cyravik.Admin.Logic.Backup
                 _serverLog.InfoFormat("No license folder found for product {0}.", product.FolderName);
             }
             
-            if (product.InstalledProductType == dvProductType.DESKTOP)
+            if (product.InstalledProductType == dvProductType.Admin)
             {
-                // Desktop products also back up their connection, user and cron files next to the
+                // The admin also backs up its connection, user and cron files next to the
                 // executable.
                 files.Add(product.FullExePathName + ".connections", product.FolderName);
                 files.Add(product.FullExePathName + ".dvsettings", product.FolderName);
@@ -579,7 +579,7 @@ namespace cyravik.Admin.Logic.Backup
                     _serverLog.InfoFormat("No config folder found for product {0}.", product.FolderName);
                 }
             }
-             else if (product.InstalledProductType == dvProductType.IndexingService)
+             else if (product.InstalledProductType == dvProductType.CyraVikServices)
             {
                 files.Add(product.FullExePathName + ".dvsettings", product.FolderName);
                 files.Add(product.FullExePathName + ".log4net", product.FolderName);
