@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using cyravik.Contract.Common;
+using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.Documentation;
+using cyravik.Contract.Operations.SecurityFunctions;
 using cyravik.Contract.Operations.UserManagement;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Content;
@@ -36,14 +39,26 @@ namespace Server.Tests
         }
 
         /// <summary>
-        /// The server sections hold what their headings name: an object type's fields and a
+        /// The server sections hold what their headings name: an object type's fields, a
         /// registered system's settings with their values, also for a system that mails (the mail
-        /// configuration's members, marked with no kind, stay out of the list tables' rows).
+        /// configuration's members, marked with no kind, stay out of the list tables' rows), and an
+        /// extended rule's items.
         /// </summary>
         [Fact]
         public void DocumentationSectionsShowTheirContent()
         {
             TestTypes.Create(_host, "Documented", "C");
+            using (var client = _host.Client())
+                client.Send<LocalAdmin_SetExtendedAccessRuleResponse>(new LocalAdmin_SetExtendedAccessRule
+                {
+                    SessionGuid = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid),
+                    ExtendedRule = new dvExtendedRule
+                    {
+                        RuleElement = new dtoConstr { Constraintname = "Documented rule", Constrainttype = "E", Systemreference = 1, Extendedconstr = new dvExtendedRuleElement { RuleElementType = dvExtendedRuleElementType.Expression, Field = "obj.Description", Operator = "=", Values = new List<string> { "public" } } },
+                        UserOrGroup = TestUsers.GroupId(_host),
+                        ObjectTypeAccessRightList = new List<dvExtendedRuleObjectTypeAccessRight> { new dvExtendedRuleObjectTypeAccessRight { ObjectType = 4, AssignedAccessRight = 15 } }
+                    }
+                });
             CreateDocumentation(out string text, new dvMailConfiguration { MailProvider = dvMailConfiguration.dvMailProvider.LocalNetwork, SmtpHost = "127.0.0.1", SmtpPort = 25 }.ToJson());
 
             Assert.Contains("ContractNo Contract number", text);
@@ -51,6 +66,7 @@ namespace Server.Tests
             Assert.Contains("Defaultculture " + _host.Scalar("select defaultculture from dwadmin.registeredsystems where systemreferenceid = 1"), text);
             // Coded values show their text (the type identifier "C"), and no value is left as its raw key.
             Assert.Contains("Typeidentifier Container", text);
+            Assert.Contains("Expression obj.Description = public", text);
             Assert.DoesNotContain("Documentation.", text);
         }
 

@@ -1,7 +1,7 @@
 namespace cyravik.Contract.Documentation
 {
 	/// <summary>
-	/// Text is 0, the value type of an unset entry.
+	/// Text is 0, the value type of an unset entry; String is another name for it.
 	/// </summary>
 	public enum DocumentationValueType
 	{
@@ -13,7 +13,7 @@ namespace cyravik.Contract.Documentation
 		File,
 		Base64,
 		ConnectionString,
-		String,
-		Xelement
+		Xelement,
+		String = Text
 	}
 }

@@ -388,6 +388,15 @@ namespace cyravik.Services.Documentation
 
             //start documentation creation
             CreateDocumentationObject(docuObject, 1);
+            // A list table still pending at the end (the last rule's items) is added too.
+            if (_ptc != null)
+            {
+                foreach (PdfFlowTableRow row in _listValueRow)
+                {
+                    _ptc.Rows.Add(row);
+                }
+                _pdf.AddContent(_ptc);
+            }
             //create the rule legend
             if (titleHead == "cyravik.Server")
             {
