@@ -1,11 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using cyravik.Contract.Common;
-using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.Documentation;
-using cyravik.Contract.Operations.SecurityFunctions;
 using cyravik.Contract.Operations.UserManagement;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Content;
@@ -49,16 +46,7 @@ namespace Server.Tests
         {
             TestTypes.Create(_host, "Documented", "C");
             using (var client = _host.Client())
-                client.Send<LocalAdmin_SetExtendedAccessRuleResponse>(new LocalAdmin_SetExtendedAccessRule
-                {
-                    SessionGuid = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid),
-                    ExtendedRule = new dvExtendedRule
-                    {
-                        RuleElement = new dtoConstr { Constraintname = "Documented rule", Constrainttype = "E", Systemreference = 1, Extendedconstr = new dvExtendedRuleElement { RuleElementType = dvExtendedRuleElementType.Expression, Field = "obj.Description", Operator = "=", Values = new List<string> { "public" } } },
-                        UserOrGroup = TestUsers.GroupId(_host),
-                        ObjectTypeAccessRightList = new List<dvExtendedRuleObjectTypeAccessRight> { new dvExtendedRuleObjectTypeAccessRight { ObjectType = 4, AssignedAccessRight = 15 } }
-                    }
-                });
+                SecurityTests.SetExtendedRule(client, Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid), "Documented rule", "obj.Description", "public", TestUsers.GroupId(_host), 15);
             CreateDocumentation(out string text, new dvMailConfiguration { MailProvider = dvMailConfiguration.dvMailProvider.LocalNetwork, SmtpHost = "127.0.0.1", SmtpPort = 25 }.ToJson());
 
             Assert.Contains("ContractNo Contract number", text);

@@ -130,16 +130,7 @@ namespace Server.Tests
             {
                 using (var client = _host.Client())
                 {
-                    client.Send<LocalAdmin_SetExtendedAccessRuleResponse>(new LocalAdmin_SetExtendedAccessRule
-                    {
-                        SessionGuid = admin,
-                        ExtendedRule = new dvExtendedRule
-                        {
-                            RuleElement = new dtoConstr { Constraintname = named, Constrainttype = "E", Systemreference = 1, Extendedconstr = new dvExtendedRuleElement { RuleElementType = dvExtendedRuleElementType.Expression, Field = "obj.Name", Operator = "=", Values = new List<string> { named } } },
-                            UserOrGroup = group,
-                            ObjectTypeAccessRightList = new List<dvExtendedRuleObjectTypeAccessRight> { new dvExtendedRuleObjectTypeAccessRight { ObjectType = 4, AssignedAccessRight = (int)cyravik.Services.Common.SecurityAccessRight.Reader } }
-                        }
-                    });
+                    SetExtendedRule(client, admin, named, "obj.Name", named, group, (int)cyravik.Services.Common.SecurityAccessRight.Reader);
                     folder = Save(client, admin, named, 0);
                     leftOut = Save(client, admin, "Extended left out", 0);
                 }
@@ -175,6 +166,21 @@ namespace Server.Tests
         private static int Save(JsonServiceClient client, Guid session, string name, int parent)
         {
             return client.Send<SetObjectResponse>(new SetObject { SessionGuid = session, ObjectToSave = new dtoObjects { Name = name, Objecttype = 4, Parentobject = parent, Systemreference = 1 } }).SavedObject.Objectid;
+        }
+
+        /// <summary>An extended rule "field = value" on folders that gives the user or group the right.</summary>
+        internal static void SetExtendedRule(JsonServiceClient client, Guid session, string name, string field, string value, int userOrGroup, int right)
+        {
+            client.Send<LocalAdmin_SetExtendedAccessRuleResponse>(new LocalAdmin_SetExtendedAccessRule
+            {
+                SessionGuid = session,
+                ExtendedRule = new dvExtendedRule
+                {
+                    RuleElement = new dtoConstr { Constraintname = name, Constrainttype = "E", Systemreference = 1, Extendedconstr = new dvExtendedRuleElement { RuleElementType = dvExtendedRuleElementType.Expression, Field = field, Operator = "=", Values = new List<string> { value } } },
+                    UserOrGroup = userOrGroup,
+                    ObjectTypeAccessRightList = new List<dvExtendedRuleObjectTypeAccessRight> { new dvExtendedRuleObjectTypeAccessRight { ObjectType = 4, AssignedAccessRight = right } }
+                }
+            });
         }
 
         private static dtoAclsecurity Acl(int obj, int userOrGroup, int right)

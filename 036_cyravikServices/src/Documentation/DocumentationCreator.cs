@@ -389,14 +389,7 @@ namespace cyravik.Services.Documentation
             //start documentation creation
             CreateDocumentationObject(docuObject, 1);
             // A list table still pending at the end (the last rule's items) is added too.
-            if (_ptc != null)
-            {
-                foreach (PdfFlowTableRow row in _listValueRow)
-                {
-                    _ptc.Rows.Add(row);
-                }
-                _pdf.AddContent(_ptc);
-            }
+            AddPendingListTable();
             //create the rule legend
             if (titleHead == "cyravik.Server")
             {
@@ -641,6 +634,24 @@ namespace cyravik.Services.Documentation
         }
 
         /// <summary>
+        /// Adds the pending list table, with its buffered rows, if one was created.
+        /// </summary>
+        private void AddPendingListTable()
+        {
+            if (_ptc != null)
+            {
+                foreach (PdfFlowTableRow row in _listValueRow)
+                {
+                    _ptc.Rows.Add(row);
+                }
+                _listValueRow = new List<PdfFlowTableRow>();
+                _pdf.AddContent(_ptc);
+                _ptc = null;
+                _firstItem = false;
+            }
+        }
+
+        /// <summary>
         /// This method reads out the docu and makes the regiontitle chapters
         /// </summary>
         private void CreateDocumentationObject(DocumentationObject docu, int level)
@@ -667,18 +678,7 @@ namespace cyravik.Services.Documentation
                     if (_regionKeys != rvg.Key)
                     {
                         _saveFirstKey = true;
-                        //check if PdfFlowTableContent was created
-                        if (_ptc != null)
-                        {                            
-                            foreach(PdfFlowTableRow row in _listValueRow)
-                            {
-                                _ptc.Rows.Add(row);
-                            }
-                            _listValueRow = new List<PdfFlowTableRow>();
-                            _pdf.AddContent(_ptc);
-                            _ptc = null;
-                            _firstItem = false;
-                        }
+                        AddPendingListTable();
                     }
                     // Every region key used by a value must have a matching entry in Regions,
                     // otherwise First throws.
@@ -693,21 +693,11 @@ namespace cyravik.Services.Documentation
                     {
                         v.Format.ContentType = drawnAs;
                     }
-                    if (_ptc != null)
+                    // A heading value also ends the pending list table, so the heading appears
+                    // after that table and not inside it.
+                    if (v.Format.ContentType == DocumentationContentType.Heading)
                     {
-                        // A heading value also ends the pending list table, so the heading appears
-                        // after that table and not inside it.
-                        if (v.Format.ContentType == DocumentationContentType.Heading)
-                        {
-                            foreach (PdfFlowTableRow row in _listValueRow)
-                            {
-                                _ptc.Rows.Add(row);
-                            }
-                            _listValueRow = new List<PdfFlowTableRow>();
-                            _pdf.AddContent(_ptc);
-                            _ptc = null;
-                            _firstItem = false;
-                        }
+                        AddPendingListTable();
                     }
                     if (v.Value is List<DocumentationObject>)
                     {
