@@ -122,6 +122,17 @@ namespace Pdf.Tests
         }
 
         /// <summary>
+        /// A stream with no bytes is compressed to the zlib data of no bytes: header, a final empty
+        /// block, the Adler-32 of nothing.
+        /// </summary>
+        [Fact]
+        public void EmptyStreamCompressesToValidZlibData()
+        {
+            PdfBlockStream compressed = ViewSettings.InsertGroup(new MemoryStream());
+            Assert.Equal(new byte[] { 0x78, 0x9C, 0x03, 0x00, 0x00, 0x00, 0x00, 0x01 }, compressed.ToArray());
+        }
+
+        /// <summary>
         /// A custom Info entry is read through CosDictionary with a string key and ToString(),
         /// as the licence readers do; text in UTF-16BE with byte order mark is decoded.
         /// </summary>

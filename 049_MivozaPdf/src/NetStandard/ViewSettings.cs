@@ -54,6 +54,12 @@ namespace Mivoza.Pdf.NetStandard
 					deflate.Write(buffer, 0, read);
 				}
 			}
+			// an empty input gets a final empty block, which the deflate stream may not write
+			if (output.Position == start + 2)
+			{
+				output.WriteByte(0x03);
+				output.WriteByte(0x00);
+			}
 
 			uint adler = (b << 16) | a;
 			output.WriteByte((byte)(adler >> 24));
