@@ -95,7 +95,7 @@ namespace dratelor.fibudoc.ClientPlugin
                     case "BOOKINGYEAR":
                         return this._selectedMandant.FibuDocBookingYear.ToString();
                     case "BOOKINGMONTH":
-                        return this._tempBooking.GetBookingDate().Value.Month.ToString("0#");
+                        return this._tempBooking.GetBookingDate().HasValue ? this._tempBooking.GetBookingDate().Value.Month.ToString("0#") : string.Empty;
                     case "DOCTYPE":
                         return this.XmlEncodeFieldValue(this._tempBooking.TextForBookingType);
                     case "POSTINGTEXT":
