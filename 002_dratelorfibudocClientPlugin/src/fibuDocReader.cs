@@ -120,8 +120,8 @@ namespace dratelor.fibudoc.ClientPlugin
                 WHERE fldACAccountCategoryID IS NOT NULL
                 ORDER BY fldACNo
             ");
-           // Stores the list so that Accounts shows the last loaded set; the connection is never
-           // closed here.
+           // Stores the list so that Accounts shows the last loaded set.
+           conn.Close();
            _accounts= a.ToList();
             return a.ToList();
         }
