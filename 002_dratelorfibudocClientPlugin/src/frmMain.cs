@@ -38,7 +38,8 @@ namespace dratelor.fibudoc.ClientPlugin
 
         private void btnStart_Click(object sender, EventArgs e)
         {
-            RunProcess();
+            if (tabMain.SelectedTab == tabSettings) SaveSettings();
+            else RunProcess();
         }
 
         private void btnRead_Click(object sender, EventArgs e)
@@ -378,6 +379,7 @@ namespace dratelor.fibudoc.ClientPlugin
 
         private void RunProcess()
         {
+            if (!ValidateSettings()) return;
             ReadAccounts();
 
             TransferProcess trp = new TransferProcess(_settings);
