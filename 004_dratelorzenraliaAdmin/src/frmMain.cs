@@ -230,6 +230,10 @@ Datenbankname: \tab\f1 DentalDB\par
                         // Configs are written in ascending DratelorSystemId order. OrderBy builds a
                         // new list that replaces the stored one.
                         _settings.SystemSettings = _settings.SystemSettings.OrderBy(x => x.DratelorSystemId).ToList();
+                        _ckInterfaceSystemsList = new BindingList<CKSystemSettings>(_settings.SystemSettings);
+                        CKSystemSettings selectedSystemSettings = _currentSystemSettings;
+                        cboConfigs.ComboBox.DataSource = _ckInterfaceSystemsList;
+                        cboConfigs.SelectedItem = selectedSystemSettings;
                     }
                     _settingsHelper.SaveSettings(_settings);                    
                     CfgGenerator.GenerateCfg(_settings);
@@ -802,8 +806,8 @@ Datenbankname: \tab\f1 DentalDB\par
 
                 if (MessageBox.Show((IWin32Window)null, question, "dratelor zenralia Schnittstellenadministration", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                 {
-                    ckInterfaceSystemSettings.CustomMappings = _ckInterfaceSystemsList[0].CustomMappings;
-                    ckInterfaceSystemSettings.DefaultMappings = _ckInterfaceSystemsList[0].DefaultMappings;
+                    ckInterfaceSystemSettings.CustomMappings = CopyMappings(_ckInterfaceSystemsList[0].CustomMappings);
+                    ckInterfaceSystemSettings.DefaultMappings = CopyMappings(_ckInterfaceSystemsList[0].DefaultMappings);
                 }
 
                 // Only the first config keeps GlobalImport true. Later ones start with it off.
@@ -818,6 +822,23 @@ Datenbankname: \tab\f1 DentalDB\par
             // With a single entry the handler is called explicitly to bind it. With more entries
             // the SelectedItem change above triggers it.
             if (_ckInterfaceSystemsList.Count == 1) cboConfigs_SelectedIndexChanged(sender, e);            
+        }
+
+        private List<CKImportMapping> CopyMappings(IEnumerable<CKImportMapping> source)
+        {
+            if (source == null) return null;
+            return source.Select(m => new CKImportMapping()
+            {
+                TemplateId = m.TemplateId,
+                DocType = m.DocType,
+                Activated = m.Activated,
+                Description = m.Description,
+                DocumentType = m.DocumentType,
+                FolderLevel1 = m.FolderLevel1,
+                FolderLevel2 = m.FolderLevel2,
+                FolderLevel3 = m.FolderLevel3,
+                FolderType = m.FolderType
+            }).ToList();
         }
 
         private void tsRemoveConfig_Click(object sender, EventArgs e)

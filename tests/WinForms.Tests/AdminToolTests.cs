@@ -179,5 +179,66 @@ namespace WinForms.Tests
             var saved = new dratelor.zenralia.Common.Helper.SettingsHelper(file).ReadSettings().SystemSettings[0].CustomMappings;
             Assert.Equal(new[] { "10000 Patienten", "10002 Roentgen" }, saved.Select(x => x.TemplateId + " " + x.FolderLevel1));
         }
+
+        /// <summary>A configuration added after a save is in the next save's settings file too.</summary>
+        [Fact]
+        public void ZenraliaAdminSavesAConfigAddedAfterASave()
+        {
+            var file = Path.Combine(_exeFolder, "dratelor.zenralia.settings.xml");
+            File.Delete(file);
+            Ui.Run(() =>
+            {
+                using (var main = new dratelor.zenralia.Admin.frmMain())
+                {
+                    main.Show();
+                    Ui.Click(main, "tsAddNewConfig_Click");
+                    Ui.Get<dratelor.zenralia.Common.Settings.CKSystemSettings>(main, "_currentSystemSettings").TransferPath = _transferPath;
+                    Ui.Click(main, "btnSave_Click");
+                    AddSecondConfig(main, DialogResult.No);
+                    Ui.Click(main, "btnSave_Click");
+                    main.Hide();
+                }
+            });
+
+            var saved = new dratelor.zenralia.Common.Helper.SettingsHelper(file).ReadSettings().SystemSettings;
+            Assert.Equal(new[] { 1, 2 }, saved.Select(x => x.DratelorSystemId));
+        }
+
+        /// <summary>A configuration that takes over the first one's mappings gets copies: editing them leaves the first one's alone.</summary>
+        [Fact]
+        public void ZenraliaAdminCopiesTheFirstConfigsMappings()
+        {
+            var file = Path.Combine(_exeFolder, "dratelor.zenralia.settings.xml");
+            File.Delete(file);
+            Ui.Run(() =>
+            {
+                using (var main = new dratelor.zenralia.Admin.frmMain())
+                {
+                    ShowCustomMappings(main);
+                    var grid = Ui.Get<DataGridView>(main, "dgvMain");
+                    Ui.Click(main, "btnAddRow_Click");
+                    grid.Rows[0].Cells["DocType"].Value = "PATIENT";
+                    grid.Rows[0].Cells["FolderLevel1"].Value = "Patienten";
+                    AddSecondConfig(main, DialogResult.Yes);
+                    grid.Rows[0].Cells["FolderLevel1"].Value = "Befunde";
+                    Ui.Click(main, "btnSave_Click");
+                    main.Hide();
+                }
+            });
+
+            var saved = new dratelor.zenralia.Common.Helper.SettingsHelper(file).ReadSettings().SystemSettings;
+            Assert.Equal(new[] { "Patienten", "Befunde" }, saved.Select(x => x.CustomMappings.Single().FolderLevel1));
+        }
+
+        /// <summary>Adds a configuration beside the first, answering the question whether to take over its mappings.</summary>
+        private void AddSecondConfig(dratelor.zenralia.Admin.frmMain main, DialogResult takeOver)
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList()) box.DialogResult = takeOver; };
+            timer.Start();
+            Ui.Click(main, "tsAddNewConfig_Click");
+            timer.Dispose();
+            Ui.Get<dratelor.zenralia.Common.Settings.CKSystemSettings>(main, "_currentSystemSettings").TransferPath = _transferPath;
+        }
     }
 }
