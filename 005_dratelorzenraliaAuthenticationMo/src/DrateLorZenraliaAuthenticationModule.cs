@@ -104,7 +104,7 @@ namespace dratelor.zenralia.AuthenticationModule
             // entirely. userTag and institutionNumberTag are dereferenced without a null check
             // here, so a request carrying a Hash must also carry Username and ZenraliaMandant, or
             // a NullReferenceException escapes instead of the module's own exception.
-            if (!string.IsNullOrEmpty(cachedHashTag.FieldValueString))
+            if (cachedHashTag != null && !string.IsNullOrEmpty(cachedHashTag.FieldValueString))
             {
                 // The seed is the upper-cased user name, then the mandant number, then
                 // CKDbInstitutionPassword from the settings file, then today's local date as
@@ -194,6 +194,10 @@ namespace dratelor.zenralia.AuthenticationModule
                     // being unreachable, collapses into one message-less exception. The caller
                     // cannot tell these cases apart.
                     throw new DrateLorZenraliaAuthenticationModuleException();
+                }
+                finally
+                {
+                    directory.Dispose();
                 }
             }
 
@@ -402,6 +406,8 @@ namespace dratelor.zenralia.AuthenticationModule
                 string guid = null;
                 dvUsermanagementItem result = null;
 
+                using (search)
+                using (results)
                 foreach (SearchResult sr in results)
                 {
                     try
@@ -471,6 +477,10 @@ namespace dratelor.zenralia.AuthenticationModule
                 // empty result.
                 AuthenticationModuleHost.Log.ErrorFormat("Error while querying {0} Details:{1}", path, ex.Message);
             }
+            finally
+            {
+                directory.Dispose();
+            }
 
             return users;
         }
@@ -522,6 +532,8 @@ namespace dratelor.zenralia.AuthenticationModule
 
                 string strguid = null;
 
+                using (search)
+                using (results)
                 foreach (SearchResult sr in results)
                 {
                     try
@@ -551,6 +563,10 @@ namespace dratelor.zenralia.AuthenticationModule
             catch (Exception ex)
             {
                 AuthenticationModuleHost.Log.ErrorFormat("Error while querying {0} Details:{1}", guid, ex.Message);
+            }
+            finally
+            {
+                directory.Dispose();
             }
 
             return users;
@@ -634,6 +650,10 @@ namespace dratelor.zenralia.AuthenticationModule
             catch (Exception ex)
             {
                 AuthenticationModuleHost.Log.ErrorFormat("Error while querying {0} Details:{1}", id, ex.Message);
+            }
+            finally
+            {
+                directory.Dispose();
             }
 
             // The result is null when no user matches or the query fails. It can also be partly
