@@ -329,7 +329,7 @@ namespace dratelor.zenralia.AutoProfilerDispatcher
 							xw.WriteStartElement("object");
 							xw.WriteAttributeString("type", folderType);
 							xw.WriteAttributeString("obj.Name", mapping.FolderLevel3);
-							AppendStandardDocument(xw, dictFields, mapping, docFilename);
+							AppendStandardDocument(xw, dictFields, mapping, docFilename, deleteControlFile);
 							xw.WriteEndElement();
 						}
 						else
@@ -337,9 +337,11 @@ namespace dratelor.zenralia.AutoProfilerDispatcher
 						xw.WriteEndElement();
 					}
 					else
-						AppendStandardDocument(xw, dictFields, mapping, docFilename);
+						AppendStandardDocument(xw, dictFields, mapping, docFilename, deleteControlFile);
 					xw.WriteEndElement();
 				}
+				else
+					AppendStandardDocument(xw, dictFields, mapping, docFilename, deleteControlFile);
 				xw.WriteEndElement();
 			}
 
@@ -418,7 +420,7 @@ namespace dratelor.zenralia.AutoProfilerDispatcher
 
 			xw.WriteAttributeString("Barcode", "@@Barcode@@" );
 			xw.WriteAttributeString("doc.Filename", "@@Filename@@");
-			xw.WriteAttributeString("doc.FileDelete", "Automatischer Import Standarddokument von CK");
+			xw.WriteAttributeString("doc.FileDelete", XmlConvert.ToString(deleteControlFile));
 			xw.WriteAttributeString("ver.Comment", "Automatischer Import Standarddokument von CK");
 
 			xw.WriteEndElement();

@@ -94,5 +94,38 @@ namespace AutoProfiler.Tests
                 Assert.Equal("importer", helper.ReadAutoProfilerConfigurationFromFile(backup).UserName);
             }
         }
+
+        /// <summary>A standard document whose mapping sets no folder level is written into the doc-type folder itself.</summary>
+        [Fact]
+        public void ZenraliaDispatcherWritesADocumentWithoutFolderLevels()
+        {
+            using (var host = new AutoProfilerHost())
+            {
+                var plugin = Dispatchers.DispatcherPlugins.Single(d => d.GetType().Assembly.GetName().Name == "dratelor.zenralia.AutoProfilerDispatcher");
+                string settingsFile = Path.Combine(Path.GetDirectoryName(plugin.GetType().Assembly.Location), "dratelor.zenralia.settings.xml");
+                var mapping = new CKImportMapping { TemplateId = 12, DocType = "BRIEF", Activated = true };
+                var system = new CKSystemSettings { DratelorSystemId = 1, TransferPath = host.Root, DefaultMappings = new List<CKImportMapping> { mapping } };
+                new SettingsHelper(settingsFile).SaveSettings(new CKSettings { SystemSettings = new List<CKSystemSettings> { system } });
+
+                string inFolder = host.Folder("in");
+                File.WriteAllText(Path.Combine(inFolder, "letter.pdf"), "%PDF-1.4 letter");
+                File.WriteAllText(Path.Combine(inFolder, "order.dvImport"),
+                    "<import><data><object type=\"Patient-CK\" Patientennummer=\"0\">"
+                    + "<object type=\"Patient-Dokument\" doc.filename=\"letter.pdf\" TEMPLATE=\"12\" TITEL=\"Arztbrief\" /></object></data></import>");
+
+                var ap = host.Profile("zenralia dvImport", "*.dvImport", "<dispatcher name=\"dratelor.zenralia.AutoProfilerDispatcher\" />");
+                ap.ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseContent;
+                ap.DocContentParser = AutoProfilerSettings.DocContentParsers.XmlContentParser;
+                ap.DocContentParserSettings = new XmlParserSettings { XsltPreparation = DocumentFieldsXslt };
+
+                host.RunCycle(ap);
+
+                XElement folder = XDocument.Parse(host.DvImport()).Root.Element("data").Element("object");
+                Assert.Equal("BRIEF-Akte", (string)folder.Attribute("type"));
+                XElement document = Assert.Single(folder.Elements("object"));
+                Assert.Equal("BRIEF-Dokument", (string)document.Attribute("type"));
+                Assert.Equal("Arztbrief", (string)document.Attribute("obj.Name"));
+            }
+        }
     }
 }
