@@ -292,6 +292,7 @@ namespace dratelor.zenralia.AutoProfilerDispatcher
 					// destination's. A failing file is moved there so it is not processed again
 					// and again.
 					string backupDir = Path.Combine(new DirectoryInfo(Path.GetDirectoryName(sourceFilename)).Parent.FullName, "backup");
+					Directory.CreateDirectory(backupDir);
 					string backupFilename = GetUniqueFileName(backupDir, Path.GetFileNameWithoutExtension(destinationFilename), Path.GetExtension(destinationFilename));
 					File.Move(destinationFilename, backupFilename);
 				}
