@@ -92,7 +92,7 @@ namespace dratelor.zenralia.OperationPlugin
             // were created by the barcode scan version. Documents that already have a GUID from
             // another path are not reported again.
             if (e != null && e.DtoObject != null && e.DtoObject.Objecttype == OT_PATIENT_DOK &&
-                ((!e.DtoObject.ExSA.ContainsKey(OTD_PATIENT_DOK_GUID) || string.IsNullOrEmpty(e.DtoObject.ExSA[OTD_PATIENT_DOK_GUID].Value)) || e.DtoVersion.Versioncomment.Equals("dratelor Barcodescan mit zenralia-Schnittstelle")))
+                ((!e.DtoObject.ExSA.ContainsKey(OTD_PATIENT_DOK_GUID) || string.IsNullOrEmpty(e.DtoObject.ExSA[OTD_PATIENT_DOK_GUID].Value)) || (e.DtoVersion != null && string.Equals(e.DtoVersion.Versioncomment, "dratelor Barcodescan mit zenralia-Schnittstelle"))))
             {
                 OperationPluginHost.Log.DebugFormat("Patientenakte wird gesucht.");
                 var patientenAkte = GetPatientenAkte(e.DtoObject);
@@ -144,6 +144,11 @@ namespace dratelor.zenralia.OperationPlugin
 
         private void UpdatePostBuch(dtoObjects obj, dtoObjects patObj, dtoVersions ver)
         {
+            if (_settings == null)
+            {
+                OperationPluginHost.Log.WarnFormat("Keine Einstellungen geladen. Postbuch wird nicht aktualisiert.");
+                return;
+            }
             // ID des Mandanten im zenralia-System raussuchen
             CKSystemSettings systemSetting = _settings.SystemSettings.FirstOrDefault(s => s.DratelorSystemId == obj.Systemreference);
 
@@ -368,7 +373,8 @@ namespace dratelor.zenralia.OperationPlugin
 
                 // Looks up the patient file from the new parent, not from the moved objects, so
                 // all moved documents are reported against the same patient.
-                var patObj = GetPatientenAkte(GetObject(setParentRequest.NewParentObject, _config.Config.Systemreference));
+                var parentObj = GetObject(setParentRequest.NewParentObject, _config.Config.Systemreference);
+                var patObj = parentObj != null ? GetPatientenAkte(parentObj) : null;
                 if (patObj != null)
                 {
                     foreach (int objId in setParentRequest.ObjectIds)
