@@ -67,7 +67,7 @@ namespace OfficeHostExample
             var reply = Mail(outlook, "Order confirmation", "We confirm your order.");
             reply.Display();
             var saveCopy = OfficeHost.Ribbon(module, ADXRibbons.msrOutlookMailCompose).OfType<ADXRibbonCheckBox>().First();
-            OfficeHost.GetPressed(module, saveCopy, reply);
+            OfficeHost.GetPressed(module, saveCopy, new Inspector(reply));
             Console.WriteLine("Outlook: compose, tick \"" + saveCopy.Caption + "\" and send");
             OfficeHost.Click(module, saveCopy, reply, pressed: true);
             reply.Send();

@@ -139,6 +139,13 @@ namespace Microsoft.Office.Interop.Outlook
         public IEnumerator GetEnumerator() { return _list.GetEnumerator(); }
     }
 
+    /// <summary>The window an item is opened in; the context of the compose and read ribbons.</summary>
+    public class Inspector
+    {
+        public Inspector(object item) { CurrentItem = item; }
+        public object CurrentItem { get; }
+    }
+
     public class MailItem
     {
         private readonly ApplicationClass _application;

@@ -267,16 +267,18 @@ namespace cyravik.Client.OutlookAddin {
 
         /// <summary>
         /// Stamps the number property SaveToCyravikSOLRIFEN onto the mail with the stored setting (0 or
-        /// 1). This only happens when the checkbox is enabled and the sender is a MailItem.
+        /// 1). This only happens when the checkbox is enabled and the inspector of its ribbon holds a MailItem.
         /// </summary>
         private void cyravikRibbonCheckBoxSaveToInbox_PropertyChanging(object sender, AddinExpress.MSO.ADXRibbonPropertyChangingEventArgs e)
         {
             if (cyravikRibbonCheckBoxSaveToInbox.Enabled)
             {
                 //Get the MailItem and add the custom value 
-                if (sender is MailItem)
+                Inspector insp = e.Context as Inspector;
+                MailItem mail = insp != null ? insp.CurrentItem as MailItem : null;
+                if (mail != null)
                 {
-                    UserProperty prop = (sender as MailItem).UserProperties.Add("SaveToCyravikSOLRIFEN", OlUserPropertyType.olNumber, Type.Missing, Type.Missing);
+                    UserProperty prop = mail.UserProperties.Add("SaveToCyravikSOLRIFEN", OlUserPropertyType.olNumber, Type.Missing, Type.Missing);
                     prop.Value = GetSaveItemOnSendSettingFromRegistry();
                 }
             }
