@@ -215,5 +215,38 @@ namespace Server.Tests
                 _listener.Stop();
             }
         }
+
+        /// <summary>
+        /// A reader of a document (all read rights, no ShareDocument) may not delete its share.
+        /// </summary>
+        [Fact]
+        public void ShareIsNotDeletedByAReaderOfTheDocument()
+        {
+            string name = TestUsers.Create(_host, "share.reader");
+            int group = TestUsers.GroupId(_host);
+            var admin = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            int objectId;
+            using (var client = _host.Client())
+            {
+                objectId = Save(client, admin, new dtoObjects { Name = "Reader share", Objecttype = 3, Systemreference = 1 });
+                client.Send<SetAclsResponse>(new SetAcls { SessionGuid = admin, AclList = new List<dtoAclsecurity> { new dtoAclsecurity { Secobject = objectId, Secuser = group, Secright = (int)cyravik.Services.Common.SecurityAccessRight.Reader, Validfrom = DateTime.Now.AddDays(-1), Validto = DateTime.Now.AddYears(1) } } });
+            }
+            int download = Convert.ToInt32(_host.Scalar("insert into dwadmin.downloads (object, version, datecreated, usercreated, dltype, name, validuntil, alloweddlqty, downloadstatus) values (" + objectId + ", 0, now(), 0, 2, 'Public', '1753-01-01', 0, 1) returning downloadid"));
+
+            var login = TestUsers.Login(_host, name);
+            try
+            {
+                using (var client = _host.Client())
+                {
+                    var refused = Assert.Throws<WebServiceException>(() => client.Send<DeleteDownloadsResponse>(new DeleteDownloads { SessionGuid = Guid.Parse(login.Usersession.Sessionguid), DownloadIds = new List<int> { download } }));
+                    Assert.Equal("InsufficientAccessRightsException", refused.ErrorCode);
+                }
+            }
+            finally
+            {
+                TestUsers.Logout(_host, login);
+            }
+            Assert.Equal(1L, Convert.ToInt64(_host.Scalar("select count(*) from dwadmin.downloads where downloadid = " + download)));
+        }
     }
 }

@@ -190,9 +190,16 @@ namespace cyravik.Contract.Common
             if( compareRights.DownloadDocument && ! this.DownloadDocument ) result = false;
             if( compareRights.MailDocument && ! this.MailDocument ) result = false;
             if( compareRights.OpenDocument && ! this.OpenDocument ) result = false;
+            if( compareRights.ShareDocument && ! this.ShareDocument ) result = false;
+            if( compareRights.ShowApprovedDocumentPreview && ! this.ShowApprovedDocumentPreview ) result = false;
+            if( compareRights.ShowNotes && ! this.ShowNotes ) result = false;
+            if( compareRights.EditNotes && ! this.EditNotes ) result = false;
+            if( compareRights.ShowVersionList && ! this.ShowVersionList ) result = false;
+            if( compareRights.ShowHistory && ! this.ShowHistory ) result = false;
+            if( compareRights.ShowWorkflowLog && ! this.ShowWorkflowLog ) result = false;
+            if( compareRights.EditObjectRelations && ! this.EditObjectRelations ) result = false;
 
-            // Only the sixteen flags from ShowObjectEntry through OpenDocument are compared above.
-            // ShareDocument and the later flags do not affect the result.
+            // All twenty-four flags from ShowObjectEntry through EditObjectRelations are compared above.
             return result;
         }
 
