@@ -8,7 +8,9 @@ namespace cyravik.Contract.Common
 	[DataContract]
 	public enum dvSecuredContentCollectionMemberType
 	{
+		[EnumMember]
 		Member,
+		[EnumMember]
 		Owner
 	}
 }
