@@ -8,8 +8,8 @@ namespace cyravik.Contract.Common
 	[DataContract]
 	public enum dvTaskCheckoutState
 	{
-		Nothing,
-		TakeOverTask,
-		CloseTask
+		[EnumMember] Nothing,
+		[EnumMember] TakeOverTask,
+		[EnumMember] CloseTask
 	}
 }
