@@ -61,6 +61,7 @@ namespace cyravik.Contract.Dto
         /// <summary>
         /// Full list of extended rules assignments
         /// </summary>
+        [DataMember]
         public IList<dtoGroupsandrules> ExtendedRulesAssignments { get; set; }
 
         /// <summary>
