@@ -105,6 +105,6 @@ namespace cyravik.Contract.Dto
         /// label is empty or null.
         /// </summary>
         [DataMember(Order = 28)]
-        public string Versionname { get { string s = string.Format("{0}.{1}", this.Versionmajor, this.Versionminor); if (this.Versionrevision > 0) s += string.Format(".{0}", this.Versionrevision); if (s == "0.0") return this.Versionlabel; else return string.Format("{0} {1}", s, this.Versionlabel).Trim(); } }
+        public string Versionname { get { string s = string.Format("{0}.{1}", this.Versionmajor, this.Versionminor); if (this.Versionrevision > 0) s += string.Format(".{0}", this.Versionrevision); if (s == "0.0") return this.Versionlabel; else return string.Format("{0} {1}", s, this.Versionlabel).Trim(); } private set { } }
     }
 }

@@ -121,7 +121,8 @@ namespace cyravik.Services.Common
                 // Maps a queue entry to Idxobject, not to its own key, so a list of entries
                 // becomes a list of object ids.
                 cfg.CreateMap<cyravik.Data.Dal.Indexworkerqueue, int>().ConstructUsing(src => src.Idxobject);
-                cfg.CreateMap<cyravik.Data.Dal.Versions, cyravik.Contract.Dto.dtoVersions>();
+                cfg.CreateMap<cyravik.Data.Dal.Versions, cyravik.Contract.Dto.dtoVersions>()
+                    .ForMember(x => x.Versionname, opt => opt.Ignore());
 
                 // The extended rule is built by a resolver rather than copied from a property.
                 cfg.CreateMap<cyravik.Data.Dal.Constr, cyravik.Contract.Dto.dtoConstr>()
