@@ -83,7 +83,7 @@ namespace cyravik.Contract.Operations.Download
         // always close and clean the streams!
         _fileContentStream.Close();
         // Notify the outside world that the download is finished.
-        OnDownloadFinished.Invoke(this, new DownloadFinishedEventArgs() { Success = success });
+        OnDownloadFinished?.Invoke(this, new DownloadFinishedEventArgs() { Success = success });
       }
     }
 
