@@ -120,8 +120,7 @@ namespace cyravik.AutoProfiler.Logic
                     Guid newGuid = Guid.NewGuid();
 
                     // logHelper stays null in test mode or when there is no log folder. In that
-                    // case the later call to StopBinaryLogging in the non-simulation path would
-                    // fail with a null reference.
+                    // case the later non-simulation path skips the binary log.
                     if (!_cfg.Runtime_IsInConfiguratorTestMode && 
                         !string.IsNullOrEmpty(apSettings.LogFolder) && Directory.Exists(apSettings.LogFolder))
                     {
@@ -302,6 +301,7 @@ namespace cyravik.AutoProfiler.Logic
                        
 
                         bool targetFileCreated = false;
+                        bool contentCopyFailed = false;
                         //Apply matching content parsers
 
                         //NEW with dvImport support
@@ -360,6 +360,7 @@ namespace cyravik.AutoProfiler.Logic
                                     }
                                     catch (Exception ex1)
                                     {
+                                        contentCopyFailed = true;
                                         _log.Error(ex1.Message);
                                     }        
                                 }
@@ -367,7 +368,7 @@ namespace cyravik.AutoProfiler.Logic
                                 {
                                     // The write state must be read before Close. Closing the
                                     // writer flushes it before the stream itself is closed.
-                                    bool dvImportWritingFailed = ohXW.WriteState == WriteState.Error;
+                                    bool dvImportWritingFailed = contentCopyFailed || ohXW.WriteState == WriteState.Error;
                                     //Important to close this frist!
                                     ohXW.Close();
                                     ohFS.Close();
@@ -407,9 +408,9 @@ namespace cyravik.AutoProfiler.Logic
                             else
                             {
 
-                                FileInfo binaryLogZipFile = logHelper.StopBinaryLogging();
+                                FileInfo binaryLogZipFile = logHelper != null ? logHelper.StopBinaryLogging() : null;
 
-                                if (logHelper.BinaryLogWasUsed)
+                                if (logHelper != null && logHelper.BinaryLogWasUsed)
                                 {
                                     apWorker.LogFileList.Add(binaryLogZipFile);
                                 }
