@@ -66,7 +66,7 @@ namespace cyravik.AutoProfiler.Logic.Configuration
         }
         catch (Exception ex)
         {
-          break;
+          throw new InvalidDataException(string.Format("Fehler beim Lesen von autoprofiler{0} in \"{1}\"", i, fileName), ex);
         }
       }
       return apCfg;
