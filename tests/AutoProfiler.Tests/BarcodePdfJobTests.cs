@@ -187,5 +187,34 @@ namespace AutoProfiler.Tests
                 Assert.Equal("Lieferant GmbH", (string)obj.Attribute("Seller"));
             }
         }
+
+        /// <summary>A PDF in one cycle makes PDF output; a TIFF in the next cycle, with the same settings and TIFF output configured, stays a TIFF.</summary>
+        [Fact]
+        public void TiffAfterPdfKeepsTheConfiguredTiffOutput()
+        {
+            using (var host = new AutoProfilerHost())
+            {
+                string pdfFile = Path.Combine(host.Folder("in"), "scan.pdf"), tifFile = Path.Combine(host.Folder("in"), "scan.tif");
+                var pdf = new PdfFixedDocument();
+                pdf.Pages.Add();
+                using (var file = File.Create(pdfFile))
+                    pdf.Save(file);
+                WriteTiff(tifFile, "DOC-1001");
+                var ap = new AutoProfilerSettings { DocContentParser = AutoProfilerSettings.DocContentParsers.BarcodeContentParser, DocContentParserSettings = new BarcodeParserSettings { ConvertToPdf = false } };
+
+                var first = new cyravik.AutoProfiler.Logic.DocContent.Barcode.BarcodeContentParser();
+                first.Init(ap);
+                first.LoadSourceFile(pdfFile);
+                first.UnloadSourceFile();
+                first.UnInit();
+                var second = new cyravik.AutoProfiler.Logic.DocContent.Barcode.BarcodeContentParser();
+                second.Init(ap);
+                second.LoadSourceFile(tifFile);
+                string target = Path.Combine(host.Folder("out"), "scan.tif");
+                second.StartNewTargetDocument(ref target);
+
+                Assert.EndsWith("scan.tif", target);
+            }
+        }
     }
 }

@@ -55,6 +55,7 @@ namespace cyravik.AutoProfiler.Logic.DocContent.Barcode
 		private bool _currentPageIsBlank = false;
 		private bool _currentPageHasNoBcValues = false;
 		private int _pageCount = 0;
+		private bool _configuredConvertToPdf = false;
 
 		public BarcodeContentParser()
 		{
@@ -753,10 +754,13 @@ namespace cyravik.AutoProfiler.Logic.DocContent.Barcode
 		{
 			_apSettings = apSettings;
 			_barcodeParserSettings = apSettings.DocContentParserSettings as BarcodeParserSettings;
+			_configuredConvertToPdf = _barcodeParserSettings != null && _barcodeParserSettings.ConvertToPdf;
 		}
 
 		public void UnInit()
 		{
+			// The next cycle's parser reads the same settings object in Init.
+			if (_barcodeParserSettings != null) _barcodeParserSettings.ConvertToPdf = _configuredConvertToPdf;
 		}
 
 		public void LoadSourceFile(string fileName)
@@ -772,6 +776,7 @@ namespace cyravik.AutoProfiler.Logic.DocContent.Barcode
 			{
 				case "TIF":
 				case "TIFF":
+					_barcodeParserSettings.ConvertToPdf = _configuredConvertToPdf;
 					if (_barcodeParserSettings.ConvertToPdf)
 					{
 						_operationMode = FileTypeOperationMode.TiffToPdf;
