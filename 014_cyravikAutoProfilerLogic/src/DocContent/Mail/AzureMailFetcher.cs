@@ -146,6 +146,7 @@ namespace cyravik.AutoProfiler.Logic.DocContent.Mail
 								// Need to treat attachment of content attachment of type eml that is part of a signed message
 								// (which itself is an attachment of the parent Microsoft message, but we need to get the attachments of this content attachment)
 								MimeHelper mh = new MimeHelper(log, _mailParserSettings);
+								try {
 								using (FileStream fsSignedMailContents = new FileStream(a.FullDownloadFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 								{
 									MimeMessage mimeMessage = MimeMessage.Load(fsSignedMailContents);
@@ -155,6 +156,9 @@ namespace cyravik.AutoProfiler.Logic.DocContent.Mail
 									fsSignedMailContents.Close();
 								}
 								File.Delete(a.FullDownloadFileName);
+								} catch (Exception ex) {
+									log.ErrorFormat("Extraction of signed content attachment {0} failed for message {1}: {2}", a.FullDownloadFileName, m.Id.Truncate(15, "…"), ex.Message);
+								}
 							}
 						}
 					}
