@@ -304,7 +304,7 @@ namespace cyravik.AutoProfiler.Logic.DocContent.Mail
                                     }
                                     catch (UnauthorizedAccessException)
                                     {
-                                        downloadMailBool = true;
+                                        downloadMailBool = false;
                                         log.Error("Error loading mail file. Check Anti-Virus software!");
                                         if (File.Exists(tempFile))
                                         {
