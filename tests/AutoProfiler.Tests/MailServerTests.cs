@@ -101,5 +101,41 @@ namespace AutoProfiler.Tests
                 Assert.True(expunged);
             }
         }
+
+        /// <summary>The configurator's mailbox test logs the IMAP dialogue; the password stays out of that log.</summary>
+        [Fact]
+        public void ImapProtocolLogMasksThePassword()
+        {
+            const string Caps = "IMAP4rev1";
+            var memory = new log4net.Appender.MemoryAppender();
+            var root = ((log4net.Repository.Hierarchy.Hierarchy)log4net.LogManager.GetRepository()).Root;
+            log4net.Config.BasicConfigurator.Configure(memory);
+            try
+            {
+                using (var server = new FakeMailServer("* OK [CAPABILITY " + Caps + "] ready\r\n", line =>
+                {
+                    string[] parts = line.Split(' ');
+                    string cmd = parts.Length > 1 ? parts[1].ToUpperInvariant() : "";
+                    if (cmd == "CAPABILITY") return "* CAPABILITY " + Caps + "\r\n" + parts[0] + " OK done\r\n";
+                    if (cmd == "LOGOUT") return "* BYE\r\n" + parts[0] + " OK done\r\n";
+                    return parts[0] + " OK done\r\n";
+                }))
+                {
+                    var settings = new MailParserSettings { FetchMode = MailParserSettings.MailFetchMode.IMAP, ServerName = "127.0.0.1", Port = server.Port, Username = "import", Password = "secret", SecureMode = MailParserSettings.dvMailSecurity.None };
+                    var fetcher = new cyravik.AutoProfiler.Logic.DocContent.Mail.IMAPMailFetcher(settings, null, cyravik.AutoProfiler.Logic.DocContent.Mail.MailContentParser.MailRetrievalMode.RetrieveMailCountForTest, true);
+                    fetcher.Connect();
+                    fetcher.Disconnect();
+                }
+                string log = "";
+                foreach (var e in memory.GetEvents())
+                    log += e.RenderedMessage + "\n";
+                Assert.Contains("LOGIN", log);
+                Assert.DoesNotContain("secret", log);
+            }
+            finally
+            {
+                root.RemoveAppender(memory);
+            }
+        }
     }
 }

@@ -23,7 +23,16 @@ namespace cyravik.AutoProfiler.Logic.DocContent.Mail
 
         public void LogClient(byte[] buffer, int offset, int count)
         {
-            Logger.InfoFormat("{0}\n{1}", clientPrefix, System.Text.Encoding.UTF8.GetString(buffer, offset, count));
+            var data = buffer;
+            var secrets = AuthenticationSecretDetector?.DetectSecrets(buffer, offset, count);
+            if (secrets != null && secrets.Count > 0)
+            {
+                data = (byte[])buffer.Clone();
+                foreach (var secret in secrets)
+                    for (int i = secret.StartIndex; i < secret.StartIndex + secret.Length; i++)
+                        data[i] = (byte)'*';
+            }
+            Logger.InfoFormat("{0}\n{1}", clientPrefix, System.Text.Encoding.UTF8.GetString(data, offset, count));
         }
 
         public void LogConnect(Uri uri)
