@@ -118,7 +118,7 @@ namespace cyravik.AutoProfiler.Logic.DocContent.Mail {
             if (dvMail.MAILSENDDATE.HasValue)
                 res["MAILSENDDATE_LOCAL"] = dvMail.MAILSENDDATE.Value.ToString("yyyy-MM-ddTHH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture);
             if (dvMail.MAILSENDDATE.HasValue)
-                res["MAILSENDDATE_UTC"] = dvMail.MAILSENDDATE.Value.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:sszzz", System.Globalization.CultureInfo.InvariantCulture);
+                res["MAILSENDDATE_UTC"] = dvMail.MAILSENDDATE.Value.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss'+00:00'", System.Globalization.CultureInfo.InvariantCulture);
             if (dvMail.MAILSENDDATE.HasValue)
                 res["MAILSENDDATE_YEAR"] = (dvMail.MAILSENDDATE.Value).Year.ToString();
             if (dvMail.MAILSENDDATE.HasValue)
