@@ -176,5 +176,29 @@ namespace AutoProfiler.Tests
                 Assert.Equal("4711", (string)obj.Attribute("No"));
             }
         }
+
+        /// <summary>Spring conditions reach fields whose names are not upper case, such as one a script sets.</summary>
+        [Fact]
+        public void SpringConditionReadsAMixedCaseField()
+        {
+            using (var host = new AutoProfilerHost("SpringNet"))
+            {
+                File.WriteAllText(Path.Combine(host.Folder("in"), "INV_4711_2024.pdf"), "%PDF-1.4 test");
+                var ap = host.Profile("script", @"^INV_(?<NO>\d+)_(?<YEAR>\d{4})\.pdf$", null);
+                ap.ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseFilename;
+                ap.Scripts = new List<ScriptSettings>
+                {
+                    new ScriptSettings { Name = "kind", Enabled = true, ScriptType = ScriptSettings.AutoProfilerScriptType.PerDocument, ScriptCode = "fieldValues['Kind'] = 'INV'" }
+                };
+                ap.Templates = new List<ImportTemplateSettings>
+                {
+                    new ImportTemplateSettings { Name = "invoices", Enabled = true, Condition = "@@Kind@@ == 'INV'", XmlContent = "<object type=\"Invoice\" />" }
+                };
+
+                host.RunCycle(ap);
+
+                Assert.Equal("Invoice", (string)XDocument.Parse(host.DvImport()).Root.Element("data").Element("object").Attribute("type"));
+            }
+        }
     }
 }

@@ -222,11 +222,10 @@ namespace cyravik.AutoProfiler.Logic.Helper.ConditionHelper
 		{
 			if (dictValues != null)
 			{
-				// Unlike the other evaluator, keys are not upper-cased here, while
-				// ContentEvaluator upper-cases names, so only upper-case keys are reachable;
-				// unmatched names are added as null.
+				// As in the other evaluator, keys are upper-cased here to match the names
+				// ContentEvaluator writes; unmatched names are added as null.
 				_dictValues = dictValues.ToDictionary(
-					x => x.Key.Replace(".", "_").Replace(":", "_"),
+					x => x.Key.ToUpper().Replace(".", "_").Replace(":", "_"),
 					x => x.Value
 				);
 			}
