@@ -322,7 +322,7 @@ namespace cyravik.AutoProfiler.Logic.Helper
                             infofieldvalues[$"Z_TRADELINEITEMS_{i}_ADDITIONALREFERENCEDDOCUMENTS_{j}_ISSUERASSIGNEDID"] = invoiceStream.TradeLineItems[i].AdditionalReferencedDocuments[j].ID;
                             infofieldvalues[$"Z_TRADELINEITEMS_{i}_ADDITIONALREFERENCEDDOCUMENTS_{j}_NAME"] = invoiceStream.TradeLineItems[i].AdditionalReferencedDocuments[j].Name;
                             infofieldvalues[$"Z_TRADELINEITEMS_{i}_ADDITIONALREFERENCEDDOCUMENTS_{j}_REFERENCETYPECODE"] = invoiceStream.TradeLineItems[i].AdditionalReferencedDocuments[j].ReferenceTypeCode.ToString();
-                            infofieldvalues[$"Z_TRADELINEITEMS_{i}_ADDITIONALREFERENCEDDOCUMENTS_{j}_ID"] = invoiceStream.TradeLineItems[i].AdditionalReferencedDocuments[j].TypeCode.ToString();
+                            infofieldvalues[$"Z_TRADELINEITEMS_{i}_ADDITIONALREFERENCEDDOCUMENTS_{j}_TYPECODE"] = invoiceStream.TradeLineItems[i].AdditionalReferencedDocuments[j].TypeCode.ToString();
                         }
                         // The line ID comes from the line's associated document.
                         infofieldvalues[$"Z_TRADELINEITEMS_{i}_ASSOCIATEDDOCUMENT_LINEID"] = invoiceStream.TradeLineItems[i].AssociatedDocument.LineID;
