@@ -40,7 +40,7 @@ namespace cyravik.AutoProfiler.Logic.Logger
         /// <param name="logPath"></param>
         public void StartLogging(string logPath)
         {
-            string entryAssemblyFile = Assembly.GetExecutingAssembly().Location;
+            string entryAssemblyFile = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).Location;
             string log4netConfigFile = entryAssemblyFile + ".log4net";
 
             var log4netCfg = new FileInfo(log4netConfigFile);
@@ -151,11 +151,11 @@ namespace cyravik.AutoProfiler.Logic.Logger
             //Start writing binary version of log file
             if (!string.IsNullOrEmpty(_protoBufLogFile))
             {
-                // OpenOrCreate does not truncate, so new records overwrite an existing file from
-                // its start without clearing leftover bytes past the new end.
+                // Create truncates an existing file, so no leftover bytes remain past the new
+                // records.
                 _fsBinaryLog = new FileStream(
                        _protoBufLogFile,
-                       FileMode.OpenOrCreate,
+                       FileMode.Create,
                        FileAccess.Write,
                        FileShare.ReadWrite);
             }
@@ -358,7 +358,7 @@ namespace cyravik.AutoProfiler.Logic.Logger
                         // On a name clash the numeric suffix is dropped and ".error-N.log" is
                         // appended, trying N from 0 until a free name is found.
                         int counter = 0;
-                        string destnameWoNumIFF = destnameWoNum;
+                        string destnameWoNumIFF = destname;
 
                         //Create filename that does not exist
                         while (File.Exists(destnameWoNumIFF))
