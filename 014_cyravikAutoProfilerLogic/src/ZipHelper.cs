@@ -26,9 +26,8 @@ namespace cyravik.AutoProfiler.Logic
             // process.
             ZipConstants.DefaultCodePage = 850;
 
-            // OpenOrCreate does not truncate, so an existing longer file keeps stale bytes after
-            // the new archive.
-            using (FileStream fsWriter = new FileStream(zipFile, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite))
+            // Create truncates an existing file, so no stale bytes remain after the new archive.
+            using (FileStream fsWriter = new FileStream(zipFile, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
             {
                 using (ZipOutputStream z = new ZipOutputStream(fsWriter))
                 {
@@ -60,6 +59,27 @@ namespace cyravik.AutoProfiler.Logic
                         fsWriter.Close();
                     }
                 }
+            }
+
+            //Remove zipped files as they are in the finished zip file now
+            DeleteZippedFiles(targetFileList);
+            if (!_apSettings.KeepErrorBackupLocal)
+            {
+                DeleteZippedFiles(backupFileList);
+            }
+            DeleteZippedFiles(logFileList);
+        }
+
+        private void DeleteZippedFiles(List<FileInfo> fileList)
+        {
+            if (fileList == null)
+            {
+                return;
+            }
+
+            foreach (FileInfo currFile in fileList)
+            {
+                TryFileDelete(currFile);
             }
         }
 
@@ -104,9 +124,6 @@ namespace cyravik.AutoProfiler.Logic
 
                     fsReader.Close();
                 }
-
-                //Remove toprocess file as it is in the zip file now
-                TryFileDelete(currFile);
             }
         }
 
