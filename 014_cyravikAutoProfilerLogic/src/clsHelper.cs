@@ -296,6 +296,7 @@ namespace cyravik.AutoProfiler.Logic
 
             // Load it
             xmlDoc.LoadXml(sbBuilder.ToString());
+            if (!xmlDoc.DocumentElement.HasChildNodes) return String.Empty;
 
             // Write formatted content into string buffer
             using (StringWriter sw = new StringWriter())
