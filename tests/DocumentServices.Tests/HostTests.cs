@@ -140,4 +140,41 @@ public class HostTests : IClassFixture<DatabaseFixture>, IDisposable
             Assert.DoesNotContain("Server started", output);
         }
     }
+
+    /// <summary>
+    /// A text PDF of two pages, each page with its own line.
+    /// </summary>
+    private void TextPdf(string fileName, string page1, string page2)
+    {
+        var doc = new Mivoza.Pdf.PdfFixedDocument();
+        var font = new Mivoza.Pdf.Graphics.PdfStandardFont(Mivoza.Pdf.Graphics.PdfStandardFontFace.Helvetica, 18);
+        var brush = new Mivoza.Pdf.Graphics.PdfBrush(new Mivoza.Pdf.Graphics.PdfRgbColor(0, 0, 0));
+        doc.Pages.Add().Graphics.DrawString(page1, font, brush, 72, 72);
+        doc.Pages.Add().Graphics.DrawString(page2, font, brush, 72, 72);
+        using (var fs = File.Create(Path.Combine(_store, "docs", fileName)))
+            doc.Save(fs);
+    }
+
+    [Fact]
+    public void ANewHostStillReadsPdfsAfterAnEarlierOneWasStopped()
+    {
+        TextPdf("before.pdf", "Delivery note Quasar 815", "Page two");
+        QueueVersion("before.pdf");
+        var stopped = new DocumentServicesHost();
+        stopped.LoadExtractors();
+        Assert.Equal(1, stopped.ProcessQueue());
+        stopped.StopServer();
+
+        TextPdf("after.pdf", "Invoice Zephyr 4711", "Page two");
+        int versionId = QueueVersion("after.pdf");
+        var host = new DocumentServicesHost();
+        host.LoadExtractors();
+        var run = System.Threading.Tasks.Task.Run(() => host.ProcessQueue());
+        // A text PDF takes seconds; the bound only ends a run that would otherwise never return.
+        Assert.True(run.Wait(TimeSpan.FromMinutes(5)), "the OCR run of the new host never returned");
+        Assert.Equal(1, run.Result);
+
+        using (ISession s = _db.SessionFactory.OpenSession())
+            Assert.Contains("Zephyr 4711", File.ReadAllText(Path.Combine(_store, "docs", s.Get<Versions>(versionId).Fulltextfilename)));
+    }
 }

@@ -67,19 +67,22 @@ namespace cyravik.Ocr.Logic
 
         /// <summary>
         /// Stops the shared job control actor and terminates the shared actor system for all
-        /// instances, not just this one.
+        /// instances, not just this one; the next constructor creates new ones. A finalizer leaves
+        /// them alone.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
             if (!_disposed)
             {
-                if (_actorSystem != null)
+                if (disposing && _actorSystem != null)
                 {
                     if (_jobControlActor != null)
                     {
                         _actorSystem.Stop(_jobControlActor);
                     }
                     _actorSystem.Terminate();
+                    _actorSystem = null;
+                    _jobControlActor = null;
                 }
 
                 _disposed = true;
