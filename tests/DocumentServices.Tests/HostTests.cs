@@ -156,6 +156,24 @@ public class HostTests : IClassFixture<DatabaseFixture>, IDisposable
     }
 
     [Fact]
+    public void TheHostWritesTheTextOfEveryPageOfAQueuedTextPdf()
+    {
+        TextPdf("text.pdf", "Delivery note Quasar 815", "Invoice Zephyr 4711");
+        int versionId = QueueVersion("text.pdf");
+
+        var host = new DocumentServicesHost();
+        host.LoadExtractors();
+        Assert.Equal(1, host.ProcessQueue());
+
+        using (ISession s = _db.SessionFactory.OpenSession())
+        {
+            string fullText = File.ReadAllText(Path.Combine(_store, "docs", s.Get<Versions>(versionId).Fulltextfilename));
+            Assert.Contains("Quasar 815", fullText);
+            Assert.Contains("Zephyr 4711", fullText);
+        }
+    }
+
+    [Fact]
     public void ANewHostStillReadsPdfsAfterAnEarlierOneWasStopped()
     {
         TextPdf("before.pdf", "Delivery note Quasar 815", "Page two");

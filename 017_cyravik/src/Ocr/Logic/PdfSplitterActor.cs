@@ -187,7 +187,7 @@ namespace cyravik.Ocr.Logic
                         };
                         Sender.Tell(srMsg);
                     }
-                    else if (!String.IsNullOrEmpty(pdfPageText))
+                    else if (!String.IsNullOrEmpty(pdfPageText = extractor.ExtractText(new PdfContentExtractionContext())))
                     {
                         sbText.AppendLine(pdfPageText);
                     }
