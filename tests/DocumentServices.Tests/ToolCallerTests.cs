@@ -114,4 +114,18 @@ public class ToolCallerTests : IDisposable
     {
         Assert.Equal((int)ExitCode.MissingSourceFile, RunToolCaller($"/task:ocr /outputpreviewfile:\"{Path.Combine(_dir, "out.pdf")}\""));
     }
+
+    /// <summary>
+    /// No tesseract data is installed for French: the engine cannot start, and the run ends with
+    /// an error instead of waiting for the page for ever.
+    /// </summary>
+    [Fact]
+    public void ALanguageWithoutDataGivesAGeneralError()
+    {
+        string tif = Path.Combine(_dir, "scan.tif");
+        using (var bmp = ScannedPage("Facture 4711"))
+            bmp.Save(tif, System.Drawing.Imaging.ImageFormat.Tiff);
+
+        Assert.Equal((int)ExitCode.GeneralError, RunToolCaller($"/task:ocr /sourcefile:\"{tif}\" /outputpreviewfile:\"{Path.Combine(_dir, "out.pdf")}\" /language:fra"));
+    }
 }

@@ -15,22 +15,29 @@ namespace cyravik.Ocr.Logic
     {
         protected static log4net.ILog _log = log4net.LogManager.GetLogger(typeof(ProcessOcrActor));
         Engine _ocrEngine = null;
+        string _ocrEngineLanguage = null;
 
         public ProcessOcrActor()
         {
             Receive<PageProgressMessage>(msg =>
             {
-                // The engine is made on the first message and then kept, so its language is the
-                // one from the first document this actor sees.
-                if (_ocrEngine == null)
-                {
-                    _ocrEngine = StartEngine(msg.DocData.StartMessage.Language);
-                }
-
                 _log.DebugFormat("{0}: ProcessOcr processing page {1}", msg.DocData.ProcessGuid, msg.PageNumber);
 
                 try
                 {
+                    // The engine is made on the first message and kept while the requested
+                    // language stays the same; a different language gets a new engine.
+                    if (_ocrEngine == null || _ocrEngineLanguage != msg.DocData.StartMessage.Language)
+                    {
+                        if (_ocrEngine != null)
+                        {
+                            _ocrEngine.Dispose();
+                            _ocrEngine = null;
+                        }
+                        _ocrEngine = StartEngine(msg.DocData.StartMessage.Language);
+                        _ocrEngineLanguage = msg.DocData.StartMessage.Language;
+                    }
+
                     Run(msg);
                 }
                 catch (Exception ex)
