@@ -85,24 +85,26 @@ namespace cyravik.Ocr.Logic
                         // original.
                         if (img.Depth == 16 || img.Depth == 24 || img.Depth == 32)
                         {
-                            imgForOsd = img
-                                        .ConvertRGBToGray()
-                                        .RemoveLines()
-                                        .Rotate90(RotationDirection.Clockwise)
-                                        .RemoveLines()
-                                        .Rotate90(RotationDirection.AntiClockwise)
-                                        .BinarizeSauvolaTiled(50, 0.35f, 8, 8)
-                                        .Deskew();
+                            using (var gray = img.ConvertRGBToGray())
+                            using (var noLines1 = gray.RemoveLines())
+                            using (var rotatedCw = noLines1.Rotate90(RotationDirection.Clockwise))
+                            using (var noLines2 = rotatedCw.RemoveLines())
+                            using (var rotatedAcw = noLines2.Rotate90(RotationDirection.AntiClockwise))
+                            using (var binarized = rotatedAcw.BinarizeSauvolaTiled(50, 0.35f, 8, 8))
+                            {
+                                imgForOsd = binarized.Deskew();
+                            }
                         }
                         else if (img.Depth == 8)
                         {
-                            imgForOsd = img
-                                        .RemoveLines()
-                                        .Rotate90(RotationDirection.Clockwise)
-                                        .RemoveLines()
-                                        .Rotate90(RotationDirection.AntiClockwise)
-                                        .BinarizeSauvolaTiled(50, 0.35f, 8, 8)
-                                        .Deskew();
+                            using (var noLines1 = img.RemoveLines())
+                            using (var rotatedCw = noLines1.Rotate90(RotationDirection.Clockwise))
+                            using (var noLines2 = rotatedCw.RemoveLines())
+                            using (var rotatedAcw = noLines2.Rotate90(RotationDirection.AntiClockwise))
+                            using (var binarized = rotatedAcw.BinarizeSauvolaTiled(50, 0.35f, 8, 8))
+                            {
+                                imgForOsd = binarized.Deskew();
+                            }
                         }
                         else if (img.Depth == 1)
                         {
@@ -151,7 +153,8 @@ namespace cyravik.Ocr.Logic
                                     break;
 
                                 case 180:
-                                    using (var rotatedImg = img.Rotate90(RotationDirection.Clockwise).Rotate90(RotationDirection.Clockwise))
+                                    using (var rotatedOnce = img.Rotate90(RotationDirection.Clockwise))
+                                    using (var rotatedImg = rotatedOnce.Rotate90(RotationDirection.Clockwise))
                                     {
                                         rotatedImg.Save(msg.PageImageFilename, ImageFormat.Png);
                                     }
