@@ -278,7 +278,7 @@ namespace cyravik.Client.Viewer.MailParser
             // FileMode.Create overwrites an existing target file.
             using (var fs = new FileStream(targetFile, FileMode.Create, FileAccess.Write, FileShare.None))
             {
-                mime.Attachments[attachmentIndex].Save(fs);
+                mime.Attachments.Where(x => x.IsAttachment).ElementAt(attachmentIndex).Save(fs);
             }
         }
 
@@ -303,7 +303,7 @@ namespace cyravik.Client.Viewer.MailParser
                 }
                 else
                 {
-                    var attachment = msg.Attachments[attachmentIndex] as Storage.Attachment;
+                    var attachment = msg.Attachments.OfType<Storage.Attachment>().ElementAt(attachmentIndex);
                     // WriteAllBytes replaces any existing target file.
                     File.WriteAllBytes(targetFile, attachment.Data);
                 }

@@ -125,4 +125,46 @@ public class MailParserTests
             foreach (byte[] e in entries) s.Write(e, 0, e.Length);
         }
     }
+
+    [Fact]
+    public void MsgAttachmentBesideAnEmbeddedMessageIsSavedByItsListedIndex()
+    {
+        string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".msg");
+        string target = file + ".part";
+        using (var root = RootStorage.Create(file))
+        {
+            WriteString(root, 0x001A, "IPM.Note");
+            WriteString(root, 0x0037, "Forwarded report");
+            WriteProperties(root, true, 0, 2, new byte[0][]);
+            var nameId = root.CreateStorage("__nameid_version1.0");
+            foreach (string s in new[] { "__substg1.0_00020102", "__substg1.0_00030102", "__substg1.0_00040102" })
+                nameId.CreateStream(s).Dispose();
+
+            // The first attachment is a mail of its own (attach method 5), the second a file.
+            var forwarded = root.CreateStorage("__attach_version1.0_#00000000");
+            WriteString(forwarded, 0x3001, "Earlier mail");
+            WriteProperties(forwarded, false, 0, 0, new[] { Long(0x3705, 5) });
+            var inner = forwarded.CreateStorage("__substg1.0_3701000D");
+            WriteString(inner, 0x001A, "IPM.Note");
+            WriteString(inner, 0x0037, "Earlier mail");
+            using (var s = inner.CreateStream("__properties_version1.0"))
+                s.Write(new byte[24], 0, 24);
+
+            var attach = root.CreateStorage("__attach_version1.0_#00000001");
+            WriteString(attach, 0x3707, "report.txt");
+            WriteString(attach, 0x3704, "report.txt");
+            using (var s = attach.CreateStream("__substg1.0_37010102"))
+            {
+                byte[] data = Encoding.ASCII.GetBytes("figures");
+                s.Write(data, 0, data.Length);
+            }
+            WriteProperties(attach, false, 0, 0, new[] { Long(0x3705, 1) });
+        }
+
+        var reader = new MailFileReader(file);
+        int index = reader.GetMSGProperties(true).AttachmentList.IndexOf("report.txt");
+        reader.SaveAttachmentFromMSG(index, target);
+
+        Assert.Equal("figures", File.ReadAllText(target));
+    }
 }
