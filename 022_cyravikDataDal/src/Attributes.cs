@@ -47,10 +47,11 @@ namespace cyravik.Data.Dal
 		public virtual object Value
 		{
 			get { return _value; }
-			// This setter never touches the change flag, so assigning Value alone leaves IsChanged
-			// false. Only Object, Objecttypedefinition and MarkAsDeleted set it.
+			// Assigning a different Value sets the change flag, as Object, Objecttypedefinition
+			// and MarkAsDeleted do.
 			set
 			{
+				_isChanged = _isChanged || !object.Equals(_value, value);
                 		_value=value;
 			}
 		}
