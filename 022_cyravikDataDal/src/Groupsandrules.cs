@@ -91,7 +91,7 @@ namespace cyravik.Data.Dal
       			
 			return other != null
 				&& _group == other.Group
-				&& (object)_rule == (object)other.Rule
+				&& Equals(_rule?.Constrid, other.Rule?.Constrid)
 				&& _objecttype == other.Objecttype;
 		}
 
