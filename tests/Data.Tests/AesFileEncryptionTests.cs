@@ -38,4 +38,33 @@ public class AesFileEncryptionTests
             Directory.Delete(dir, true);
         }
     }
+
+    [Fact]
+    public void ShorterFileEncryptedOverAnOldOneReadsBackWithoutItsTail()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "cyravik-aes-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        try
+        {
+            var version = new Versions { Versionid = 13, Object = 345, Usercreated = 6, Cryptkey = Enumerable.Range(1, 32).Select(i => (byte)i).ToArray() };
+            string plain = Path.Combine(dir, "doc.bin"), stored = Path.Combine(dir, "doc.enc");
+            File.WriteAllBytes(plain, new byte[5000]);
+            AesFileEncryption.AesEncryptFile(version, plain, stored);
+            byte[] content = Enumerable.Range(0, 1000).Select(i => (byte)i).ToArray();
+            File.WriteAllBytes(plain, content);
+
+            AesFileEncryption.AesEncryptFile(version, plain, stored);
+
+            using (var decrypted = AesFileEncryption.GetAesDecryptStream(version, stored))
+            using (var copy = new MemoryStream())
+            {
+                decrypted.CopyTo(copy);
+                Assert.Equal(content, copy.ToArray());
+            }
+        }
+        finally
+        {
+            Directory.Delete(dir, true);
+        }
+    }
 }

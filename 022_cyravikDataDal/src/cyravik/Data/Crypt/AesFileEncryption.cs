@@ -15,7 +15,7 @@ namespace cyravik.Data.Crypt
         {
             byte[] salt = GenerateRandomSalt();
 
-            using (FileStream fStreamDoc = new FileStream(outputFile, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite))
+            using (FileStream fStreamDoc = new FileStream(outputFile, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
             {
                 byte[] counter = GetCounter(ver);
                 Aes128CounterMode aesCounterMode = new Aes128CounterMode(counter);
