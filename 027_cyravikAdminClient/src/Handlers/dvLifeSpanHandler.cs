@@ -32,7 +32,9 @@ namespace cyravik.AdminClient.Handlers
             ref bool noJavascriptAccess,
             out IWebBrowser newBrowser )
         {
-            Process.Start( targetUrl );
+            if ( System.Uri.TryCreate( targetUrl, System.UriKind.Absolute, out System.Uri uri )
+                && ( uri.Scheme == System.Uri.UriSchemeHttp || uri.Scheme == System.Uri.UriSchemeHttps ) )
+                Process.Start( targetUrl );
 
             newBrowser = null;  
             return true;
