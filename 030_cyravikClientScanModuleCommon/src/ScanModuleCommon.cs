@@ -376,8 +376,16 @@ namespace cyravik.Client.ScanModuleCommon
             // This assignment is what releases the polling loop in CallScanModule. The domain is
             // published before the executable starts, so CreateInstanceAndUnwrap can run while the
             // module is still starting.
-            _scanModuleDomain = AppDomain.CreateDomain("ScanModuleDomain", null, _scanModuleDomainSetup);
-            _scanModuleDomain.ExecuteAssembly(_scanModuleExe);
+            AppDomain scanModuleDomain = AppDomain.CreateDomain("ScanModuleDomain", null, _scanModuleDomainSetup);
+            _scanModuleDomain = scanModuleDomain;
+            try
+            {
+                scanModuleDomain.ExecuteAssembly(_scanModuleExe);
+            }
+            catch (Exception e)
+            {
+                OnLog?.Invoke(new LogEventArgs() { Mode = LogMode.Error, Message = "Error while executing scan module", Exception = e });
+            }
 
             try
             {
@@ -390,7 +398,7 @@ namespace cyravik.Client.ScanModuleCommon
                 OnLog?.Invoke(new LogEventArgs() { Mode = LogMode.Debug, Message = "Unloading AppDomain:START" });
                 // Unload can throw, for example when a thread in the domain refuses to abort. The
                 // error is only logged because this thread has nothing left to do.
-                AppDomain.Unload(_scanModuleDomain);
+                AppDomain.Unload(scanModuleDomain);
                 OnLog?.Invoke(new LogEventArgs() { Mode = LogMode.Debug, Message = "Unloading AppDomain:END" });
             }
             catch (Exception e)
