@@ -24,11 +24,16 @@ namespace cyravik.UpdateCommon
 
         public IPCHandler(UpdateUnit unit)
         {
+            // Everyone may read and write; the creator (OWNER RIGHTS, S-1-3-4) keeps full control.
             customMMFSecurity = new MemoryMappedFileSecurity();
             customMMFSecurity.AddAccessRule(new AccessRule<MemoryMappedFileRights>(new SecurityIdentifier(
-                WellKnownSidType.WorldSid, null), MemoryMappedFileRights.FullControl, AccessControlType.Allow));
+                WellKnownSidType.WorldSid, null), MemoryMappedFileRights.ReadWrite, AccessControlType.Allow));
+            customMMFSecurity.AddAccessRule(new AccessRule<MemoryMappedFileRights>(new SecurityIdentifier("S-1-3-4"),
+                MemoryMappedFileRights.FullControl, AccessControlType.Allow));
             customMSecurity = new MutexSecurity();
             customMSecurity.AddAccessRule(new MutexAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null),
+                MutexRights.Synchronize | MutexRights.Modify, AccessControlType.Allow));
+            customMSecurity.AddAccessRule(new MutexAccessRule(new SecurityIdentifier("S-1-3-4"),
                 MutexRights.FullControl, AccessControlType.Allow));
 
             this._updateUnit = unit;
