@@ -1182,7 +1182,7 @@ namespace cyravik.Client.Connector
             bool res = false;
             string script = $"cyravik.logic.DesktopConnector.validateScanTarget({targetDtoObj.Objectid});";
             var task = Browser.EvaluateScriptAsync(script, TimeSpan.FromSeconds(30), false);
-            _mainWindow.Dispatcher.BeginInvoke(new Action(() =>
+            _mainWindow.Dispatcher.Invoke(new Action(() =>
             {
                 Task continuation = task.ContinueWith(t =>
                 {
