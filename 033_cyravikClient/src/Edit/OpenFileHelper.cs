@@ -242,6 +242,11 @@ namespace cyravik.Client.Edit
         {
             Dictionary<string, OpenFileSettings> ret = new Dictionary<string, OpenFileSettings>(StringComparer.OrdinalIgnoreCase);
 
+            Dictionary<string, OpenFileSettings> lookup = new Dictionary<string, OpenFileSettings>(StringComparer.OrdinalIgnoreCase);
+            foreach (var kvp in settings2)
+                lookup[kvp.Key] = kvp.Value;
+            settings2 = lookup;
+
             foreach (var kvp1 in settings1)
             {
                 OpenFileSettings set = kvp1.Value;
