@@ -98,8 +98,8 @@ namespace cyravik.Client.Edit
 
             }
             // Settings depend on the document extension, so they are only resolved when the proc
-            // file could be read. OnDoWork uses _settings in its non-Unlocked and Error branches
-            // without a null check.
+            // file could be read. Otherwise OnDoWork resolves them once a later round loads the
+            // proc file.
             if (this._fto != null)
             {
                 this._extension = Path.GetExtension(this._fto.FullPathFileName);
@@ -170,6 +170,11 @@ namespace cyravik.Client.Edit
                         SwLog("Loading procfile", "OBSERVER-MAIN");
                         this.LoadProcFile();
                         SwLog("Procfile loaded", "OBSERVER-MAIN");
+                        if (this._fto != null && this._settings == null)
+                        {
+                            this._extension = Path.GetExtension(this._fto.FullPathFileName);
+                            this._settings = this._desktopConnector.CurrentOpenFileHelper.GetSettings(this._extension);
+                        }
 
                     }
                     catch (Exception ex)
@@ -205,7 +210,7 @@ namespace cyravik.Client.Edit
                                 {
                                     // set upload error if upload is expected but started in another session
                                     SwLog("Upload error check start", "OBSERVER-MAIN");
-                                    this._fto = this.SetState(this._fto.ProcFileName, FileState.Error);
+                                    this._fto = this.SetState(this._fto.ProcFileName, FileState.Error) ?? this._fto;
                                     SwLog("Upload error check end", "OBSERVER-MAIN");
                                 }
                                 // An unlock left pending from before this observer started is
@@ -214,7 +219,7 @@ namespace cyravik.Client.Edit
                                 {
                                     // set unlock error if unlock pending reached from previous session
                                     SwLog("Checkout error check start", "OBSERVER-MAIN");
-                                    this._fto = this.SetState(this._fto.ProcFileName, FileState.UnlockError);
+                                    this._fto = this.SetState(this._fto.ProcFileName, FileState.UnlockError) ?? this._fto;
                                     SwLog("Checkout error check end", "OBSERVER-MAIN");
                                 }
                                 // Retries the unlock on every round while the state stays
@@ -223,7 +228,7 @@ namespace cyravik.Client.Edit
                                 if (this._fto.State == FileState.UnlockError)
                                 {
                                     SwLog("Unlock retry start", "OBSERVER-MAIN");
-                                    this._fto = this.SetState(this._fto.ProcFileName, FileState.UnlockPending);
+                                    this._fto = this.SetState(this._fto.ProcFileName, FileState.UnlockPending) ?? this._fto;
                                     this._desktopConnector.UnlockObject(this._fto);
                                     SwLog("Unlock retry end", "OBSERVER-MAIN");
                                 }
@@ -243,11 +248,11 @@ namespace cyravik.Client.Edit
                                         ProcFileWhereNewVersionInProgress = null;
                                         if (this._fto.State == FileState.Synced || this._fto.State == FileState.Aborted)
                                         {
-                                            this._fto = this.SetHash(this._fto.ProcFileName, FileHashHelper.GenerateFileHash(this._fto.FullPathFileName));
+                                            this._fto = this.SetHash(this._fto.ProcFileName, FileHashHelper.GenerateFileHash(this._fto.FullPathFileName)) ?? this._fto;
                                             // The state goes back to Unlocked for opened files or
                                             // Checkout for checked-out files, so observing
                                             // continues in the right mode.
-                                            this._fto = this.SetState(this._fto.ProcFileName, this._fto.Purpose == DownloadPurpose.Open ? FileState.Unlocked : FileState.Checkout);
+                                            this._fto = this.SetState(this._fto.ProcFileName, this._fto.Purpose == DownloadPurpose.Open ? FileState.Unlocked : FileState.Checkout) ?? this._fto;
                                         }
                                     }
                                 }
@@ -257,7 +262,7 @@ namespace cyravik.Client.Edit
                                 // re-upload path.
                                 if (this._fto.State == FileState.Rescued)
                                 {
-                                    this._fto = this.SetState(this._fto.ProcFileName, FileState.Error);
+                                    this._fto = this.SetState(this._fto.ProcFileName, FileState.Error) ?? this._fto;
                                     SwLog("File rescued", "OBSERVER-MAIN");
 
                                 }
@@ -679,7 +684,7 @@ namespace cyravik.Client.Edit
             {
                 if (!(this._fto.State != FileState.Locked && this._fto.State != FileState.Synced) || this._fto.State == FileState.Aborted)
                 {
-                    this._fto = this.SetState(this._fto.ProcFileName, FileState.UnlockPending);
+                    this._fto = this.SetState(this._fto.ProcFileName, FileState.UnlockPending) ?? this._fto;
                     this._desktopConnector.UnlockObject(this._fto);
                     return true;
                 }
@@ -699,8 +704,8 @@ namespace cyravik.Client.Edit
 
         /// <summary>
         /// Re-reads the proc file, sets the state and writes it back. It does not use _fto, so
-        /// changes made by other writers are kept. Returns null on failure, and callers assign that
-        /// to _fto.
+        /// changes made by other writers are kept. Returns null on failure, and callers then keep
+        /// their current _fto.
         /// </summary>
         public clsOpenFile SetState(String procFile, FileState newState)
         {
@@ -711,9 +716,9 @@ namespace cyravik.Client.Edit
                 fto = contentOfProcFile.FromJson<clsOpenFile>();
                 fto.IsLoggingEnabled = true;
                 fto.State = newState;
-                // A new upload restarts the Created timestamp; the stale-upload check and the
+                // A new upload or unlock restarts the Created timestamp; the stale checks and the
                 // change-detection delay compare against it.
-                if (newState == FileState.UploadPending)
+                if (newState == FileState.UploadPending || newState == FileState.UnlockPending)
                 {
                     fto.Created = DateTime.Now;
                 }
