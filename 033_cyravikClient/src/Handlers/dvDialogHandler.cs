@@ -106,9 +106,14 @@ namespace cyravik.Client.Handlers
                 }
             }
             lstFiles = null;
-            // True is returned on every path, so CEF never shows its own chooser. For other modes
-            // or a cancelled dialog, the callback is not continued here.
-            return true;
+            // A cancelled Open dialog cancels the callback. Other modes return false so CEF shows
+            // its own chooser.
+            if (mode == CefFileDialogMode.Open)
+            {
+                callback.Cancel();
+                return true;
+            }
+            return false;
         }
 
         internal void SetNextInboxFile(string filename)
