@@ -134,6 +134,7 @@ namespace cyravik.Client.Handlers
                         string n = string.Empty;
                         for (int i = 0; i < filenames.Length; i++)
                         {
+                            filenames[i] = Path.GetFileName(filenames[i]);
                             n = filenames[i];
                             //make filenames unique
                             int nameCounter = 0;
