@@ -154,7 +154,7 @@ namespace cyravik.Client.RunQuery
                         try
                         {
                             cyravik.Contract.DvRunQuery.RunQueryCommand qryCmd = content.FromJson<cyravik.Contract.DvRunQuery.RunQueryCommand>();
-                            _log.DebugFormat("processing dvRunQuery with mode {0} and parameters:{1}", qryCmd.QueryRunMode, string.Join(",",qryCmd.QueryParameters.Select( x=> x.Key + "=" + x.Value))); 
+                            _log.DebugFormat("processing dvRunQuery with mode {0} and parameters:{1}", qryCmd == null ? (object)String.Empty : qryCmd.QueryRunMode, (qryCmd == null || qryCmd.QueryParameters == null) ? String.Empty : string.Join(",",qryCmd.QueryParameters.Select( x=> x.Key + "=" + x.Value))); 
 
                             //Determine what should be done
                             if (qryCmd != null)
@@ -200,7 +200,7 @@ namespace cyravik.Client.RunQuery
                                             }
 
                                             //Collection auf Login configurable Parameters
-                                            if (_desktopConnector.ClientPluginManager.ClientPluginInstances.ContainsKey(qryCmd.QueryParameters["MODULE"]))
+                                            if (qryCmd.QueryParameters.ContainsKey("MODULE") && _desktopConnector.ClientPluginManager.ClientPluginInstances.ContainsKey(qryCmd.QueryParameters["MODULE"]))
                                             {
                                                 var plgin = _desktopConnector.ClientPluginManager.ClientPluginInstances[qryCmd.QueryParameters["MODULE"]];
                                                 var filter = plgin.GetAuthenticationConfigurationFilter(qryCmd.QueryParameters);
@@ -380,7 +380,7 @@ namespace cyravik.Client.RunQuery
                                                 }
 
                                                 //Collection auf Login configurable Parameters
-                                                if (_desktopConnector.ClientPluginManager.ClientPluginInstances.ContainsKey(qryCmd.QueryParameters["MODULE"]))
+                                                if (qryCmd.QueryParameters.ContainsKey("MODULE") && _desktopConnector.ClientPluginManager.ClientPluginInstances.ContainsKey(qryCmd.QueryParameters["MODULE"]))
                                                 {
                                                     var plgin = _desktopConnector.ClientPluginManager.ClientPluginInstances[qryCmd.QueryParameters["MODULE"]];
                                                     var filter = plgin.GetAuthenticationConfigurationFilter(qryCmd.QueryParameters);
