@@ -114,5 +114,27 @@ namespace Admin.Tests
                 File.WriteAllBytes(file, shipped);
             }
         }
+
+        /// <summary>A log line holding braces (here a JSON payload) is shown as written.</summary>
+        [Fact]
+        public void LogLineWithBracesIsShown()
+        {
+            var product = BusinessInstalledProducts.AdminProduct;
+            var logFolder = Path.Combine(product.CurrentConfiguration.LogBaseDirectory, product.FolderName);
+            Directory.CreateDirectory(logFolder);
+            File.WriteAllLines(Path.Combine(logFolder, "cyravik.Admin.exe.payload.log"), new[]
+            {
+                "2026-12-13 10:00:00 | INFO | request {\"id\":1}",
+                "2026-12-13 10:00:01 | INFO | admin stopped"
+            });
+
+            var session = _host.Login();
+            using (var web = new WebClient())
+            {
+                web.Headers.Add(HttpRequestHeader.Cookie, "Sessionguid=" + session);
+                var html = web.DownloadString(string.Format("{0}/getlog?ProductFolderName={1}&LogName=cyravik.Admin.exe.payload", _host.BaseUrl, product.FolderName));
+                Assert.Contains("| INFO | request {&quot;id&quot;:1}</code>", html);
+            }
+        }
     }
 }

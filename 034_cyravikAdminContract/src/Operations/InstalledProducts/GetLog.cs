@@ -229,7 +229,7 @@ namespace cyravik.AdminContract.Operations.InstalledProducts
                     + "</style></head><body style=\"font-family:'Courier New', Arial;white-space: nowrap;font-weight:bolder;\">";
                 if (lineLogLevel >= logLevelFilter)
                 {
-                    newLine += string.Format(@"<code class=""{1}"" style=""color:{0};"">" + encodedLine + "</code><br/>", colors[lineLogLevel], cssClass);
+                    newLine += string.Format(@"<code class=""{1}"" style=""color:{0};"">", colors[lineLogLevel], cssClass) + encodedLine + "</code><br/>";
                 }
             }
             else if (lineLogLevel != dvLogLevel.NONE)
@@ -249,7 +249,7 @@ namespace cyravik.AdminContract.Operations.InstalledProducts
                 {
                     try
                     {
-                        newLine = string.Format(@"<code class=""{1}"" style=""color:{0};margin-left:4em;"">" + encodedLine + "</code><br/>", colors[lineLogLevel], cssClass);
+                        newLine = string.Format(@"<code class=""{1}"" style=""color:{0};margin-left:4em;"">", colors[lineLogLevel], cssClass) + encodedLine + "</code><br/>";
                     }
                     catch
                     {
