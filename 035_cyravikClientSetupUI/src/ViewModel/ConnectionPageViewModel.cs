@@ -246,8 +246,8 @@ namespace cyravik.Client.Setup.UI.ViewModel
       {
           _serverSingleSignOn = value;
           BootstrapperApp.ViewModel.ServerSystemAliasSingleSignOn = value;
-          // The event is raised as "SingleSignOn", not as the property name ServerSingleSignOn.
-          RaisePropertyChanged("SingleSignOn");
+          // The event is raised under the property name ServerSingleSignOn.
+          RaisePropertyChanged("ServerSingleSignOn");
       }
     }
 
