@@ -161,7 +161,8 @@ namespace cyravik.Services.AuthenticationModule
                     // The system and the provider class of a saved configuration are fixed; an
                     // update may change name, position, networks, active flag and settings, but an
                     // id whose stored row differs in either of these two fields is rejected.
-                    if (dalObject.Systemreference != checkDalObject.Systemreference
+                    if (checkDalObject == null
+                        || dalObject.Systemreference != checkDalObject.Systemreference
                         || dalObject.Authenticationmoduleclass != checkDalObject.Authenticationmoduleclass)
                     {
                         LocalizedServerMessage message = LocalizedMessageHelper.GetMessage(this.ActiveUserSession, "SetAuthenticationModuleConfiguration", "SetAuthenticationModuleConfiguration_InvalidAuthenticationConfigurationException");
@@ -182,7 +183,7 @@ namespace cyravik.Services.AuthenticationModule
             }
             catch (Exception e)
             {
-
+                throw;
             }
 
 
