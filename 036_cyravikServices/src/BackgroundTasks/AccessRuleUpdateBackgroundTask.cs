@@ -693,6 +693,7 @@ namespace cyravik.Services.BackgroundTasks
                 // TryAdd fails when another caller already holds the lock for this object id;
                 // without waitForAdding the method returns false at once and the caller must not
                 // write.
+                element.DateAdded = DateTime.Now;
                 result = AclSecurityWriteLockDictionary.TryAdd(objectId, element);
 
                 // With waitForAdding the loop retries every 200 ms until the lock is free or has
