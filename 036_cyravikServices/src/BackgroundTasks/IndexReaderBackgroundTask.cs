@@ -61,16 +61,21 @@ namespace cyravik.Services.BackgroundTasks
                         {
                             try
                             {
-                                // Returns null when nothing changed, which also keeps this loop
-                                // going.
+                                // Returns null when nothing changed; the loop then ends.
                                 newDr = DirectoryReader.OpenIfChanged(IndexWriterBackgroundTask.IndexReaderInstance);
+                                if (newDr == null)
+                                {
+                                    break;
+                                }
                                 if (newDr != null)
                                 {
                                     _lastRuntime = DateTime.Now;
-                                    // The previous reader is replaced without being disposed here.
+                                    // The previous reader is disposed once replaced.
+                                    var oldDr = IndexWriterBackgroundTask.IndexReaderInstance;
                                     IndexWriterBackgroundTask.IndexReaderInstance = newDr;
                                     IndexWriterBackgroundTask.IndexSearcherInstance = new IndexSearcher(newDr);
                                     IndexWriterBackgroundTask.IndexReaderTimestamp = _lastRuntime;
+                                    oldDr.Dispose();
                                     if (loghere)
                                     {
                                         _log.Info("Successfully re-initialized index reader");
