@@ -201,7 +201,7 @@ namespace cyravik.Services.BackgroundTasks
                             ReInitializeIndexWriter();
 
                         // still invalid?
-                        if(_indexWriter is null) return;
+                        if(_indexWriter is null) continue;
 
                         if (objIndexEntry.Taskpending.ToUpper() == "CHK")
                         {
@@ -304,11 +304,10 @@ namespace cyravik.Services.BackgroundTasks
 
                             // Special case, since we do not include the default "Scanbasestoragearea" fields, we can't find the object based on its filename.
                             var content_path = objIndexEntry.Fields.FirstOrDefault(p => p.FieldId == -203);
-                            // Throws NullReferenceException when no field with id -203 is present,
-                            // because FirstOrDefault then yields null; the outer catch only logs
-                            // it, so that entry is never indexed or handed to the remover queue.
+                            // path_given is null when no field with id -203 is present, because
+                            // FirstOrDefault then yields null.
                             // path_given itself is not read later on.
-                            var path_given = content_path.FieldValueString;
+                            var path_given = content_path?.FieldValueString;
 
                             field_objectid.SetInt32Value(objIndexEntry.Objectid);
                             doc_new.Add(field_objectid);
@@ -733,11 +732,12 @@ namespace cyravik.Services.BackgroundTasks
                 try
                 {
                     // OpenIfChanged returns null when nothing changed, and then the old reader
-                    // stays. When a new reader comes back the old one is not disposed here, unlike
-                    // in TryRunMaintenance.
+                    // stays. When a new reader comes back the old one is disposed, as in
+                    // TryRunMaintenance.
                     var reopenedReader = DirectoryReader.OpenIfChanged(IndexReaderInstance);
                     if (reopenedReader is not null)
                     {
+                        IndexReaderInstance.Dispose();
                         IndexReaderInstance = reopenedReader;
                         IndexSearcherInstance = new IndexSearcher(reopenedReader);
                         IndexReaderTimestamp = DateTime.Now;
@@ -759,8 +759,8 @@ namespace cyravik.Services.BackgroundTasks
 
         private void ReInitializeIndexWriter()
         {
-            // Without a usable directory the writer stays null; the caller then returns, which
-            // ends the worker thread.
+            // Without a usable directory the writer stays null; the caller then skips the entry
+            // and the worker thread keeps running.
             if (_indexDirectory == null || !_indexDirectory.Directory.Exists) return;
 
             // if anything'd happened while running, no problem. signal old one to close its writer and start again
