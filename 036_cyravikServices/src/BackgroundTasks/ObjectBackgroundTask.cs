@@ -70,6 +70,8 @@ namespace cyravik.Services.BackgroundTasks
                     {
                         SubItemFlagElement element = enumerator.Current;
                         var unitOfWork = new UnitOfWork(null);
+                        try
+                        {
                         UnitOfWorkHelpers.Run(unitOfWork, subThreadSession =>
                         {
                             int flaggedItems = 0;
@@ -84,6 +86,11 @@ namespace cyravik.Services.BackgroundTasks
                             }
                             _log.DebugFormat("ObjectMaintainerBackgroundTask: Triggered {0} sub items (or links) for object {1}", flaggedItems, element.ObjectId);
                         }, IsolationLevel.ReadUncommitted);
+                        }
+                        catch (Exception ex)
+                        {
+                            _log.Error($"ObjectMaintainerBackgroundTask: Error flagging sub items for object {element.ObjectId}", ex);
+                        }
                     }
                 }
             }, TaskCreationOptions.LongRunning);
