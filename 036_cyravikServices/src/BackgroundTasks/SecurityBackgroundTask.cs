@@ -254,6 +254,8 @@ namespace cyravik.Services.BackgroundTasks
                                                 {
                                                     _log.DebugFormat("Delaying calculation of hierarchic rule for object ID {0} until next iteration", obj.Objectid);
                                                     objIdList.Remove(obj.Objectid);
+                                                    foreach (var keptAcl in oldAclEntries.Where(a => a.Secobject == obj.Objectid).ToList())
+                                                        oldAclEntries.Remove(keptAcl);
                                                     itemsProcessedCount--;
                                                     // Skipping here also keeps this object's old entries
                                                     // from being matched for this rule.
@@ -334,8 +336,8 @@ namespace cyravik.Services.BackgroundTasks
                                 }
                             }
 
-                            // Whatever was not matched by a satisfied rule is stale, including
-                            // entries for objects postponed above. Deletes run in chunks of 500
+                            // Whatever was not matched by a satisfied rule is stale; entries
+                            // for objects postponed above are kept. Deletes run in chunks of 500
                             // ids to keep the IN list bounded.
                             var kickalist = StaticObjects.AutoMapperInstance.Map<IList<Aclsecurity>, List<int>>(oldAclEntries);
                             if (kickalist.Count > 0)
