@@ -227,11 +227,13 @@ namespace cyravik.Services.BackgroundTasks
                                 _log.ErrorFormat("Workflow engine error: Could not process workflow instruction for workflow ID {0}. Workflow not running.", wpi.Workflowid);
                                 return;
                             }
-                            // A task mismatch is only logged here. A stale instruction is dropped
-                            // further down by the state comparison.
+                            // A task mismatch drops reminder and timeout instructions here. Other
+                            // stale instructions are dropped further down by the state comparison.
                             if (w.Currenttask != wpi.Currenttask)
                             {
                                 _log.WarnFormat("Workflow engine warning: Workflow {0} cannot process instruction on task {1}. Workflow is now on task {2}", w.Workflowid, wpi.Currenttask, w.Currenttask);
+                                if (wpi.InstructionType == WorkflowInstructionType.Remind || wpi.InstructionType == WorkflowInstructionType.Timeout)
+                                    return;
                             }
 
                             var regsysMan = new BusinessRegisteredSystemsManagement(session);
@@ -601,10 +603,10 @@ namespace cyravik.Services.BackgroundTasks
                         }
                         catch (Exception ex)
                         {
-                            // The exception is caught inside the unit of work. So
-                            // UnitOfWorkHelpers.Run sees no failure, and changes made before the
-                            // error can still be committed.
+                            // The exception is logged and rethrown, so UnitOfWorkHelpers.Run sees
+                            // the failure and changes made before the error are not committed.
                             _log.Error(string.Format("Workflow engine error: Unhandled exception while processing workflow ID {0}", wpi.Workflowid), ex);
+                            throw;
                         }
                     }, System.Data.IsolationLevel.ReadUncommitted);
                 }
