@@ -108,5 +108,25 @@ namespace Server.Tests
                 Assert.True(answer.IsSuccessStatusCode, answer.Content.ReadAsStringAsync().Result);
             }
         }
+
+        /// <summary>A control file that cannot be read fails the import and is kept in the import set's backup folder, not deleted.</summary>
+        [Fact]
+        public void UnreadableControlFileIsKeptInTheBackupFolder()
+        {
+            StartImportQueue();
+            var admin = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                client.Send<ImportAdmin_SetImportUserResponse>(new ImportAdmin_SetImportUser { SessionGuid = admin, ImportUser = new dtoBatchimportusers { Username = "h10unreadable", NewPassword = "Imp0rt!Passw0rd#", Allowlogin = true, Systemreference = 1 } });
+                var upload = client.Send<ImportAPI_UploadImportSetResponse>(new ImportAPI_UploadImportSet { UserName = "h10unreadable", Password = "Imp0rt!Passw0rd#", SystemReference = 1, ImportName = "H10 unreadable set", ImportTagName = "h10", BatchImportGuid = Guid.NewGuid().ToString(), StartImportAfterUpload = true });
+                Post(upload.UploadGuid, ImportSet("not an import"));
+
+                dtoBatchimports import = null;
+                ServerHost.WaitFor(() => (import = client.Send<ImportAdmin_GetImportListResponse>(new ImportAdmin_GetImportList { SessionGuid = admin, ImportStatusMask = 0x7FFF, PageSize = 50 }).ImportList.FirstOrDefault(x => x.Batchimportid == upload.BatchImport.Batchimportid)) != null && import.Status >= 128);
+                Assert.Equal(0x100, import.Status & 0x100);
+                string folder = (string)_host.Scalar("select server || '/' || path from dwadmin.batchimports where batchimportid = " + import.Batchimportid);
+                Assert.Equal("not an import", File.ReadAllText(Path.Combine(folder, "backup", "set.dvImport")));
+            }
+        }
     }
 }

@@ -627,6 +627,11 @@ namespace cyravik.Services.BatchImportAPI
                     CreateLogEntry(batchImportSession, $"Import control file {fiCtl.FullName} contains no valid dvImport data", "IMPORT", fiCtl.FullName, BatchImportLogLevel.ERROR);
                 }                
             }
+            catch
+            {
+                result.ErrorCount++;
+                throw;
+            }
             finally
             {
                 //Always close the reader.
@@ -687,7 +692,10 @@ namespace cyravik.Services.BatchImportAPI
             {
                 // create log entry
                 BatchImportEventLogger bel = new BatchImportEventLogger(_session, bis, ImportOperationMode.BatchImport);
-                bel.Info(action, message, 0, originalFilename);
+                if (level == BatchImportLogLevel.ERROR)
+                    bel.Error(action, message, 0, originalFilename, exception);
+                else
+                    bel.Info(action, message, 0, originalFilename);
 
             }, System.Data.IsolationLevel.ReadUncommitted);
         }
