@@ -564,7 +564,7 @@ namespace cyravik.Services.BatchImportAPI
 													}
 													// A loctype that finds nothing aborts this element,
 													// and through the catch block its children as well.
-													if (parentId == 0)
+													if (locTypeSearchResult == null)
 													{
 														string errMsg = string.Format("No valid object found for loctype={0} | locvalue={1}", strLocType, strLocValue);
 														throw new ApplicationException(errMsg);
@@ -1730,7 +1730,7 @@ namespace cyravik.Services.BatchImportAPI
 											ObjectId = parentId3,
 											IncludeLinksFromObject = true,
 											IncludeLinksToObject = false,
-											PageNumber = pageIndex++,
+											PageNumber = pageIndex,
 											PageSize = pageSize
 										}, out count);
 										// The relation objects are mapped to a plain id list for
@@ -1761,7 +1761,7 @@ namespace cyravik.Services.BatchImportAPI
 											ObjectId = parentId3,
 											IncludeLinksFromObject = false,
 											IncludeLinksToObject = true,
-											PageNumber = pageIndex++,
+											PageNumber = pageIndex,
 											PageSize = pageSize
 										}, out count);
 										var relationIds = StaticObjects.AutoMapperInstance.Map<IList<Objects>, List<int>>(relations);
