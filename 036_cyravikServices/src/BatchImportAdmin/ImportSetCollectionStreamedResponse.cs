@@ -69,6 +69,7 @@ namespace cyravik.Services.BatchImportAdmin
             // DotNetZip opens each source entry and runs each log writer only when Save runs at
             // the end, so every reader and log query happens while the response streams, after the
             // loops have finished.
+            var sourceArchives = new List<ZipFile>();
             using (var zip = new ZipFile())
             {
                 foreach (var bi in bis)
@@ -157,10 +158,10 @@ namespace cyravik.Services.BatchImportAdmin
                         // entries are skipped with it.
                         if (!string.IsNullOrEmpty(biz.Filename) && File.Exists(biz.Filename))
                         {
-                            // The source archive is disposed at the end of this block, yet its
-                            // entries are read only later, when Save runs. The delegate keeps ze,
-                            // but not the open archive, alive.
-                            using (var zf = ZipFile.Read(biz.Filename))
+                            // The source archive stays open until Save has run, since its
+                            // entries are read only then.
+                            var zf = ZipFile.Read(biz.Filename);
+                            sourceArchives.Add(zf);
                             {
                                 foreach (var ze in zf.Entries)
                                 {
@@ -201,7 +202,15 @@ namespace cyravik.Services.BatchImportAdmin
                     }
                 }
 
-                zip.Save(responseStream);
+                try
+                {
+                    zip.Save(responseStream);
+                }
+                finally
+                {
+                    foreach (var sourceArchive in sourceArchives)
+                        sourceArchive.Dispose();
+                }
             }
         }
 
