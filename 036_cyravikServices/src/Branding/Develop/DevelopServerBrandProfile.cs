@@ -85,7 +85,9 @@ namespace cyravik.Services.Branding.Develop
             UnitOfWork uoW = new UnitOfWork();
             bool initializationResult = true;
             // Runs in one unit of work at ReadUncommitted isolation; an exception inside is logged
-            // and swallowed, so the method still returns true.
+            // and rethrown so the unit of work is not committed, and the method returns false.
+            try
+            {
             UnitOfWorkHelpers.Run(uoW, (session) =>
             {
                 BusinessAuthenticationModuleManagement businessAuthenticationModuleManagement = new BusinessAuthenticationModuleManagement(session);
@@ -153,12 +155,19 @@ namespace cyravik.Services.Branding.Develop
                         businessAuthenticationModuleManagement.LoadAndInitAuthenticationModuleConfiguration(apiConfig);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    // The exception detail is discarded; only this fixed message reaches the log.
-                    _log.Error("Error while creating api authentication module.");
+                    // The exception detail is logged together with this fixed message.
+                    _log.Error("Error while creating api authentication module.", ex);
+                    initializationResult = false;
+                    throw;
                 }
             }, System.Data.IsolationLevel.ReadUncommitted);
+            }
+            catch (Exception)
+            {
+                initializationResult = false;
+            }
             return initializationResult;
         }
         protected ILog _log = LogManager.GetLogger("cyravik.Server");
