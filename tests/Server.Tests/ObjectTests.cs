@@ -242,5 +242,24 @@ namespace Server.Tests
                 }
             }
         }
+
+        /// <summary>A folder's child flagged as deleted is left out of the folder's list, and listed again when deleted objects are asked for.</summary>
+        [Fact]
+        public void DeletedChildIsListedOnlyWhenDeletedObjectsAreShown()
+        {
+            var session = AdminSession();
+            using (var client = _host.Client())
+            {
+                var folder = Save(client, session, Folder("Deleted child's folder", 0));
+                var kept = Save(client, session, Folder("Kept child", folder.Objectid));
+                var deleted = Save(client, session, Folder("Deleted child", folder.Objectid));
+                client.Send<SetDeleteFlagResponse>(new SetDeleteFlag { SessionGuid = session, DeleteFlagElements = new List<dvDeleteFlagElement> { new dvDeleteFlagElement { ObjectId = deleted.Objectid, DeleteReason = dvDeleteReason.Test } } });
+
+                var list = client.Send<GetListResponse>(new GetList { SessionGuid = session, Root = folder.Objectid });
+                Assert.Equal(new[] { kept.Objectid }, list.ResultList.Select(o => o.Objectid).ToArray());
+                list = client.Send<GetListResponse>(new GetList { SessionGuid = session, Root = folder.Objectid, BrowseMode = dvBrowseMode.ShowDeleted });
+                Assert.Equal(new[] { kept.Objectid, deleted.Objectid }, list.ResultList.Select(o => o.Objectid).OrderBy(id => id).ToArray());
+            }
+        }
     }
 }

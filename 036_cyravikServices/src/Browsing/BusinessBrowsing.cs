@@ -357,7 +357,7 @@ namespace cyravik.Services.Browsing {
                 query.SetInt32("root", root);
                 // deleteflag <= 0 keeps only rows whose delete flag is 0, which is the normal
                 // view. ShowDeleted raises the bound to 2, so flags 0 to 2 are all returned.
-                query.SetInt32("deleteFlag", browseMode.HasFlag(dvBrowseMode.ShowDeleted) ? 0 : 2);
+                query.SetInt32("deleteFlag", browseMode.HasFlag(dvBrowseMode.ShowDeleted) ? 2 : 0);
                 query.SetParameterList("otlist", requestedTypes);
 
                 if (ActiveUserSession.CurrentExecutionContext == ExecutionContext.UserContext) {
@@ -413,7 +413,7 @@ namespace cyravik.Services.Browsing {
 
                 query.AddEntity("obj", typeof(Objects));
 
-                query.SetInt32("deleteFlag", browseMode.HasFlag(dvBrowseMode.ShowDeleted) ? 0 : 2);
+                query.SetInt32("deleteFlag", browseMode.HasFlag(dvBrowseMode.ShowDeleted) ? 2 : 0);
                 query.SetInt32("root", root);
                 query.SetParameterList("otlist", requestedTypes);
 
