@@ -47,6 +47,7 @@ namespace cyravik.Services.Browsing
 					{
 						// prop list for current object
 						Objects toBrowse = _business.Browsing.GetObject(request.ObjectId);
+						if (toBrowse == null) return;
 						// Current properties are loaded in view mode and locked read-only, so only
 						// the new type's list can be edited.
 						response.ObjectPropertyList = _business.Browsing.GetObjectPropertyList(toBrowse, GetObjectProperties.RequestPurpose.DisplayObject);
