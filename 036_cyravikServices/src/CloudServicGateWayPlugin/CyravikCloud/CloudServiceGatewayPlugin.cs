@@ -2427,11 +2427,14 @@ namespace cyravik.Services.CloudServicGateWayPlugin.CyravikCloud
             if (this._batchCollectorTask.Status == TaskStatus.Running || this._batchCollectorTask.Status == TaskStatus.WaitingForActivation)
             {
                 _batchCollectorCTS.Cancel(false);
-                // The wait is attempted only while the task reports Running. A collector parked in
-                // Task.Delay reports WaitingForActivation and is disposed without waiting.
-                if (_batchCollectorTask.Status == TaskStatus.Running)
+                // The collector is waited for until it has ended. The cancellation that
+                // Task.Delay raises surfaces here and is expected.
+                try
                 {
                     _batchCollectorTask.Wait();
+                }
+                catch (AggregateException)
+                {
                 }
                 _batchCollectorTask.Dispose();
                 _batchCollectorTask = null;
@@ -3003,7 +3006,7 @@ namespace cyravik.Services.CloudServicGateWayPlugin.CyravikCloud
                 {
                     LogDebug($"Could not find ZUGFeRD Data in recognition data for field at position {props.Count()}");
                 }
-                if (!string.IsNullOrEmpty(zugferdInvoice.PaymentTerms.Description))
+                if (zugferdInvoice.PaymentTerms != null && !string.IsNullOrEmpty(zugferdInvoice.PaymentTerms.Description))
                 {
                     props.Add(new dvObjectProperty { FieldId = props.Count(), FieldName = "WF_SYS_CLOUDVALIDATION_CHECK_RECOGNITION_AND_VALIDATION.PaymentTerms", FieldType = "S", FieldValueString = zugferdInvoice.PaymentTerms.Description });
                 }
