@@ -603,7 +603,7 @@ namespace cyravik.Services.Common
                 if (StaticObjects.CurrentSettings.CurrentBaseSettings.UseBufferedRequestStreams)
                 {
                     // Create a memory stream to buffer the request body
-                    using (var bufferedStream = new MemoryStream())
+                    var bufferedStream = new MemoryStream();
                     {
                         
                         if (context.Request.ContentLength64 > 0)
@@ -622,6 +622,7 @@ namespace cyravik.Services.Common
                         }
 
                         processTask = base.ProcessRequestAsync(context);
+                        processTask.ContinueWith(_ => bufferedStream.Dispose());
                     }
                 }
                 else
