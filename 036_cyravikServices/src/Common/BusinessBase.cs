@@ -91,9 +91,9 @@ namespace cyravik.Services.Common
             }
 
             // TException's first constructor must accept (login name, LocalizedServerMessage).
-            // ActiveUserSession must be set here.
+            // The login name is null when there is no ActiveUserSession.
             var constructors = etype.GetConstructors();
-            object exception = constructors[0].Invoke(new object[] { ActiveUserSession.Userloginname, message });
+            object exception = constructors[0].Invoke(new object[] { ActiveUserSession?.Userloginname, message });
 
             throw exception as Exception;
         }
@@ -111,7 +111,7 @@ namespace cyravik.Services.Common
 
             var message = LocalizedMessageHelper.GetMessage(ActiveUserSession, method, ID, args);
             var constructors = etype.GetConstructors();
-            object exception = constructors[0].Invoke(new object[] { ActiveUserSession.Userloginname, message });
+            object exception = constructors[0].Invoke(new object[] { ActiveUserSession?.Userloginname, message });
             return exception as Exception;
         }
     }
