@@ -49,10 +49,16 @@ namespace cyravik.Services.Common
         /// <returns></returns>
         public IEnumerable<string> GetConnections(T key)
         {
-            HashSet<string> connections;
-            if (_connections.TryGetValue(key, out connections))
+            lock (_connections)
             {
-                return connections;
+                HashSet<string> connections;
+                if (_connections.TryGetValue(key, out connections))
+                {
+                    lock (connections)
+                    {
+                        return connections.ToList();
+                    }
+                }
             }
 
             return Enumerable.Empty<string>();
