@@ -190,10 +190,12 @@ namespace cyravik.Services.Configuration
 
                 foreach (var otId in accessableObjectTypesWithObjects)
                 {
-                    // Throws KeyNotFoundException if an id returned by the SQL query is missing
-                    // from the dictionary, which happens for types listed under
-                    // ForbiddenObjecttypes, because the dictionary leaves them out.
-                    Objecttypes oType = ObjectTypesDictionary[otId];
+                    // Skips ids returned by the SQL query that are missing from the dictionary,
+                    // which happens for types listed under ForbiddenObjecttypes, because the
+                    // dictionary leaves them out.
+                    Objecttypes oType = GetObjectType(otId);
+                    if (oType == null)
+                        continue;
 
                     if (request.FilterById > 0 && oType.Objecttypeid != request.FilterById)
                         continue;
@@ -203,7 +205,7 @@ namespace cyravik.Services.Configuration
                         continue;
 
                     if (!string.IsNullOrEmpty(request.FilterByInternalName) &&
-                        !(oType.Internalname.Equals(request.FilterByInternalName, StringComparison.CurrentCultureIgnoreCase)))
+                        !(string.Equals(oType.Internalname, request.FilterByInternalName, StringComparison.CurrentCultureIgnoreCase)))
                         continue;
 
                     if (!request.IncludeHiddenTypes && oType.Typehidden.HasValue && oType.Typehidden.Value > 0)
