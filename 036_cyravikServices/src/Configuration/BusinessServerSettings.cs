@@ -84,9 +84,9 @@ namespace cyravik.Services.Configuration
                 throw new InsufficientAccessRightsException(ActiveUserSession.Userloginname, message);
             }
 
-            // This is an exact, case-sensitive key comparison. The text must be non-empty JSON
+            // This is a case-insensitive key comparison, like the stored lookup. The text must be non-empty JSON
             // with a MasterPublicKeyPem.
-            if (setting.Settingkey == "CyravikSecuredContentBaseConfiguration")
+            if (setting.Settingkey.Equals("CyravikSecuredContentBaseConfiguration", StringComparison.OrdinalIgnoreCase))
             {
                 if (string.IsNullOrEmpty(setting.Settingtext))
                 {
@@ -121,7 +121,7 @@ namespace cyravik.Services.Configuration
 
             // An existing setting with empty text is deleted; non-empty text replaces the stored
             // value.
-            var serversettingsSetting = GetServerSettings(setting.Settingkey, ValidatedRequestContext.SystemReferenceId);
+            var serversettingsSetting = GetServerSettings(setting.Settingkey, setting.Systemreference);
             if (serversettingsSetting.Count == 1)
             {
                 if (string.IsNullOrEmpty(setting.Settingtext))
