@@ -27,10 +27,10 @@ namespace cyravik.Services.Configuration
             UnitOfWorkHelpers.RunBusiness(this.UnitOfWork, (_session, _business) =>
             {
                 var activeSessions = _business.UserFunctions.GetActiveUsersessions(true, true);
-                var activeUserSession = new Data.Dal.Usersessions();
+                Data.Dal.Usersessions activeUserSession = null;
 
                 // The last active session whose GUID matches the request's SessionGuid string
-                // wins. If none matches, the empty Usersessions created above is kept.
+                // wins. If none matches, activeUserSession stays null.
                 foreach (var item in activeSessions)
                 {
                     if (item.Sessionguid == request.SessionGuid.ToString())
