@@ -124,7 +124,7 @@ namespace cyravik.Services.Constraints
                 }
             }
 
-            string currentConstraintItemValue = constrItemValue;
+            string currentConstraintItemValue = constrItemValue ?? string.Empty;
             
 
             string jokerValue = "%";
@@ -577,8 +577,9 @@ namespace cyravik.Services.Constraints
                         // the next midnight. "<" and ">=" keep midnight as it is, so they already
                         // mean before and from that day.
                         if (currentValue.Hour == 0 && currentValue.Minute == 0 && currentValue.Second == 0)
-                            currentValue = currentValue.Date.AddDays(1.0);
-                        whereClause = Restrictions.Gt(propertyName, currentValue);
+                            whereClause = Restrictions.Ge(propertyName, currentValue.Date.AddDays(1.0));
+                        else
+                            whereClause = Restrictions.Gt(propertyName, currentValue);
                         break;
                     case ">=":
                         whereClause = Restrictions.Ge(propertyName, currentValue);

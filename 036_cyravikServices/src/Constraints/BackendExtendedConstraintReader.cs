@@ -675,9 +675,10 @@ namespace cyravik.Services.Constraints
                             // A midnight value is moved to D+1 00:00, so "> D" excludes all of D.
                             // "<" and ">=" keep midnight as given, which already marks the start
                             // of D.
-                            dtVal = dtVal.Date.AddDays(1);
+                            localCriterion = Restrictions.Ge(propertyName, dtVal.Date.AddDays(1));
                         }
-                        localCriterion = Restrictions.Gt(propertyName, dtVal);
+                        else
+                            localCriterion = Restrictions.Gt(propertyName, dtVal);
                         break;
 
                     case ">=":
