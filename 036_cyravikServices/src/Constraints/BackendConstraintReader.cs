@@ -457,18 +457,18 @@ namespace cyravik.Services.Constraints
 
                         break;
                     case "<=":
-                        // Range operators compare strings. The wildcard conversion and the joker
-                        // suffix are applied here too, so the comparison value can end in "%".
-                        whereClause = Restrictions.Le(propertyName, currentConstraintItemValue.Replace("*", "%").Replace("\\", "\\\\") + jokerValue).IgnoreCase();
+                        // Range operators compare strings with the value as given, without the
+                        // wildcard conversion and the joker suffix.
+                        whereClause = Restrictions.Le(propertyName, currentConstraintItemValue).IgnoreCase();
                         break;
                     case "<":
-                        whereClause = Restrictions.Lt(propertyName, currentConstraintItemValue.Replace("*", "%").Replace("\\", "\\\\") + jokerValue).IgnoreCase();
+                        whereClause = Restrictions.Lt(propertyName, currentConstraintItemValue).IgnoreCase();
                         break;
                     case ">":
-                        whereClause = Restrictions.Gt(propertyName, currentConstraintItemValue.Replace("*", "%").Replace("\\", "\\\\") + jokerValue).IgnoreCase();
+                        whereClause = Restrictions.Gt(propertyName, currentConstraintItemValue).IgnoreCase();
                         break;
                     case ">=":
-                        whereClause = Restrictions.Ge(propertyName, currentConstraintItemValue.Replace("*", "%").Replace("\\", "\\\\") + jokerValue).IgnoreCase();
+                        whereClause = Restrictions.Ge(propertyName, currentConstraintItemValue).IgnoreCase();
                         break;
                 }
             }

@@ -8,6 +8,7 @@ using NHibernate.SqlCommand;
 using ServiceStack;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace cyravik.Services.Constraints
@@ -466,9 +467,11 @@ namespace cyravik.Services.Constraints
                 // check if value is enclosed with ""
                 var valString = values[0];
                 var valEnd = "";
-                // A value in double quotes is used as it is given, with no wildcards added;
+                // A value in double quotes is used without its quotes, with no wildcards added;
                 // otherwise "*" becomes "%", backslashes are doubled, and "%" is appended.
                 var isQuoted = valString.StartsWith("\"") && valString.EndsWith("\"");
+                if (isQuoted) valString = valString.Trim('"');
+                var compareString = valString;
 
                 // add additional criterion to search with wildcard
                 if (!isQuoted)
@@ -495,16 +498,16 @@ namespace cyravik.Services.Constraints
                                          .Add(Restrictions.IsNull(propertyName));
                         break;
                     case "<=":
-                        localCriterion = Restrictions.Le(propertyName, valString).IgnoreCase();
+                        localCriterion = Restrictions.Le(propertyName, compareString).IgnoreCase();
                         break;
                     case "<":
-                        localCriterion = Restrictions.Lt(propertyName, valString).IgnoreCase();
+                        localCriterion = Restrictions.Lt(propertyName, compareString).IgnoreCase();
                         break;
                     case ">":
-                        localCriterion = Restrictions.Gt(propertyName, valString).IgnoreCase();
+                        localCriterion = Restrictions.Gt(propertyName, compareString).IgnoreCase();
                         break;
                     case ">=":
-                        localCriterion = Restrictions.Ge(propertyName, valString).IgnoreCase();
+                        localCriterion = Restrictions.Ge(propertyName, compareString).IgnoreCase();
                         break;
                 }
             }
@@ -631,12 +634,14 @@ namespace cyravik.Services.Constraints
                 switch (constrOperator)
                 {
                     case "=":
-                        // A value at midnight stands for the whole day. For a day D, Between
-                        // covers D 00:00 through D+1 00:00, both ends inclusive. A value with a
+                        // A value at midnight stands for the whole day. For a day D, the range
+                        // covers D 00:00 up to but not including D+1 00:00. A value with a
                         // time of day is compared exactly.
                         if (dtVal.Hour == 0 && dtVal.Minute == 0 && dtVal.Second == 0)
                         {
-                            localCriterion = Restrictions.Between(propertyName, dtVal, dtVal.AddDays(1));
+                            localCriterion = Restrictions.Conjunction()
+                                             .Add(Restrictions.Ge(propertyName, dtVal))
+                                             .Add(Restrictions.Lt(propertyName, dtVal.AddDays(1)));
                         }
                         else
                         {
@@ -788,11 +793,11 @@ namespace cyravik.Services.Constraints
                 {
                     var v = values[i];
 
-                    // A value with exactly one dot has it replaced by a comma, so "12.50" becomes
-                    // "12,50". Under a culture that uses a comma as the decimal separator, this
+                    // Under a culture that uses a comma as the decimal separator, a value with
+                    // exactly one dot has it replaced by a comma, so "12.50" becomes "12,50" and
                     // parses as 12.5. A value with two or more dots is left unchanged. The
                     // replacement writes back into the caller's list.
-                    if ((v.Length - v.Replace(".", "").Length) == 1)
+                    if (CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == "," && (v.Length - v.Replace(".", "").Length) == 1)
                     {
                         values[i] = v.Replace(".", ",");
                     }
