@@ -50,9 +50,8 @@ namespace cyravik.Services.Constraints
             {
                 foreach (var constrItem in c.Constritems)
                 {
-                    // A condition item with a null Value throws here, because Value is
-                    // dereferenced without a check.
-                    if (constrItem.Value.IndexOf("#USER.", System.StringComparison.OrdinalIgnoreCase) >= 0)
+                    // A condition item with a null Value is skipped.
+                    if (constrItem.Value != null && constrItem.Value.IndexOf("#USER.", System.StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         isHashUserRule = true;
                         break;
@@ -402,7 +401,7 @@ namespace cyravik.Services.Constraints
         /// <summary>
         /// Returns true with a null list when a #USER property cannot be resolved. For example,
         /// "%#USER.OBJ.NAME%" for user "Smith" becomes "%Smith%". Here materializedRule.Constritems
-        /// must be non-null, because line 496 reads its Count.
+        /// may be null for a new copy.
         /// </summary>
         private bool BuildMaterializedConstritems(HashUserRuleMaintenanceElement hashUserMaintenance, Groupsandrules materializedRuleAssignment, Constr materializedRule, out IList<Constritems> materializedConstritems)
         {
@@ -477,9 +476,8 @@ namespace cyravik.Services.Constraints
                             string autFieldname = autResolvedHashUserProperty.Substring(6);
                             Objecttypedefinition otd = _businessConnector.ObjecttypeDefinition.GetObjectTypeDefinitionByName(hashUserMaintenance.User.Objecttype, autFieldname, true);
 
-                            // If the type definition is not found, otd is null and this line
-                            // throws.
-                            if (!hashUserMaintenance.User.ExA.ContainsKey(otd.Objecttypedefinitionid))
+                            // If the type definition is not found, the properties do not match.
+                            if (otd == null || !hashUserMaintenance.User.ExA.ContainsKey(otd.Objecttypedefinitionid))
                             {
                                 materializedConstritems = null;
                                 return true; // properties do not match 
@@ -540,7 +538,7 @@ namespace cyravik.Services.Constraints
             
             // A copy that now holds more items than the rebuilt list must shrink, so this also
             // counts as a change.
-            hasChanged = hasChanged || (materializedRule.Constritems.Count > 0 && materializedRule.Constritems.Count > materializedConstritems.Count);
+            hasChanged = hasChanged || (materializedRule.Constritems != null && materializedRule.Constritems.Count > 0 && materializedRule.Constritems.Count > materializedConstritems.Count);
             // A changed access right alone is enough to rewrite the copy.
             hasChanged = hasChanged || (hashUserMaintenance.AccessRight != materializedRuleAssignment.Right);
 
