@@ -90,7 +90,7 @@ namespace cyravik.Services.Dashboard
                 {
                     PageSize = 0,
                     UserId = this.ActiveUserSession.User,
-                    TaskDateCreatedFrom = DateTime.Now.AddDays(- 3),
+                    TaskDateCreatedFrom = DateTime.Now.AddDays(-1),
                     TaskDateCreatedTo = DateTime.Now,
                 }, out itemsCount, out validationMessages);
             result["MyOpenTasksLast24h"] = itemsCount;
@@ -191,15 +191,15 @@ namespace cyravik.Services.Dashboard
                     {
                         case "D":
                             if (AllEditEvents.Contains(ra.Loggingevent))
-                                response.MyRecentlyEditedDocumentsList.Add(StaticObjects.AutoMapperInstance.Map<Objects, dtoObjectsBase>(obj));
+                                response.MyRecentlyEditedDocumentsList?.Add(StaticObjects.AutoMapperInstance.Map<Objects, dtoObjectsBase>(obj));
                             else
-                                response.MyRecentlySeenDocumentsList.Add(StaticObjects.AutoMapperInstance.Map<Objects, dtoObjectsBase>(obj));
+                                response.MyRecentlySeenDocumentsList?.Add(StaticObjects.AutoMapperInstance.Map<Objects, dtoObjectsBase>(obj));
                             break;
                         default:
                             if (AllEditEvents.Contains(ra.Loggingevent))
-                                response.MyRecentlyEditedObjectsList.Add(StaticObjects.AutoMapperInstance.Map<Objects, dtoObjectsBase>(obj));
+                                response.MyRecentlyEditedObjectsList?.Add(StaticObjects.AutoMapperInstance.Map<Objects, dtoObjectsBase>(obj));
                             else
-                                response.MyRecentlySeenObjectsList.Add(StaticObjects.AutoMapperInstance.Map<Objects, dtoObjectsBase>(obj));
+                                response.MyRecentlySeenObjectsList?.Add(StaticObjects.AutoMapperInstance.Map<Objects, dtoObjectsBase>(obj));
                             break;
                     }
 
