@@ -58,7 +58,7 @@ public class Admin_CreateDocumentationService : dvBaseSessionSecuredService
     {
         var response = new Admin_CreateDocumentationResponse();
 
-        var _dvUserSession = GetDummyUsersession();
+        var _dvUserSession = GetDummyUsersession(ActiveUserSession.Systemreference);
         DatabaseManager _databaseManager = StaticObjects.GlobalDatabaseManager;
         DatabaseInformation _databaseInformation = _databaseManager.DatabaseInformation;
 
