@@ -32,9 +32,10 @@ namespace cyravik.Services.Documentation
 
         /// <summary>
         /// Holds the parent of the most recent nested object. A child property pointing back to
-        /// that parent is treated as a cycle, which catches only one level of back-reference.
+        /// that parent is treated as a cycle; deeper cycles are caught through _ancestors.
         /// </summary>
         object _lastObject = null;
+        List<object> _ancestors = new List<object>();
         protected ILog _log = LogManager.GetLogger("cyravik.Server");
 
         /// <summary>
@@ -52,6 +53,14 @@ namespace cyravik.Services.Documentation
 
             foreach (object item in configurationList)
             {
+                if (item != null && IsSimpleType(item.GetType()))
+                {
+                    var simpleItem = new DocumentationObject() { HeadFormat = new DocumentationHeadAttribute() { DocumentationHeadString = "", CreateIndex = false }, Key = item.GetType().Name, Name = "" };
+                    simpleItem.Regions = new List<DocumentationRegionAttribute>() { new DocumentationRegionAttribute() { CreateIndex = false, Title = "", TopLevel = false, ID = 0 } };
+                    simpleItem.Values = new List<DocumentationValue>() { new DocumentationValue() { Key = item.GetType().Namespace + " " + item.GetType().Name, Name = item.GetType().Name, Format = new DocumentationAttribute() { ContentType = DocumentationContentType.List, FontColor = "blue", FontSize = 30, Region = 0 }, Head = simpleItem, Value = item is byte[] ? (object)Convert.ToBase64String((byte[])item) : item } };
+                    documentationObjects.Add(simpleItem);
+                    continue;
+                }
 
                 documentationObjects.Add(parseConfigurationForDocumentation(item));
 
@@ -113,6 +122,7 @@ namespace cyravik.Services.Documentation
 
 
             var myProperties = configurationItem.GetType().GetProperties();
+            _ancestors.Add(configurationItem);
 
             foreach (PropertyInfo item1 in myProperties)
             {
@@ -169,7 +179,7 @@ namespace cyravik.Services.Documentation
                         }
                         result.Values.Add(new DocumentationValue() { Key = value.GetType().Namespace + " " + item1.Name, Name = item1.Name, Format = MyPropertyAttribute  ? MyPropertyAttributeArray[0] : DefaultAttribute, Head = result, Value = output });
                     }
-                    else if ((configurationItem != value && value != configurationItem.GetType() && value != _lastObject))
+                    else if ((configurationItem != value && value != configurationItem.GetType() && value != _lastObject && !_ancestors.Any(a => ReferenceEquals(a, value))))
                     {
                         // Records this item as the parent before descending, so a child that
                         // points straight back to it is stopped.
@@ -192,9 +202,9 @@ namespace cyravik.Services.Documentation
                             _log.Debug("Found possible circular reference in servedocumentation parser. Reason: PREVIOUS OBJECT :" + configurationItem.GetType().Name + ":" + item1.PropertyType?.ToString() + ":" + item1.Name);
                         }
 
-                        // This leaves the loop, so every property after a detected cycle is
-                        // dropped from this object, not just the looping one.
-                        break;
+                        // Only the looping property is skipped; the remaining properties are
+                        // still parsed.
+                        continue;
                     }
 
                 }
@@ -211,6 +221,7 @@ namespace cyravik.Services.Documentation
 
 
 
+            _ancestors.RemoveAt(_ancestors.Count - 1);
             return result;
         }
         #endregion
