@@ -559,7 +559,7 @@ namespace cyravik.Services.Documentation
                 (row1.Cells[0] as PdfFlowTableStringCell).Content = intToString;
                 (row1.Cells[0] as PdfFlowTableStringCell).Background = pb;
                 LoadGeneralCell(row1.Cells[0] as PdfFlowTableStringCell, _headingFont);
-                (row1.Cells[1] as PdfFlowTableStringCell).Content = ParseString(lsdartrue[0].RightName);
+                (row1.Cells[1] as PdfFlowTableStringCell).Content = lsdartrue.Count > 0 ? ParseString(lsdartrue[0].RightName) : "";
                 (row1.Cells[1] as PdfFlowTableStringCell).Background = pb;
                 LoadGeneralCell(row1.Cells[1] as PdfFlowTableStringCell, _standardFont);
                 ftc.Rows.Add(row1);
@@ -588,7 +588,10 @@ namespace cyravik.Services.Documentation
         {
             // The caller has already printed the first right in the header row. Removing it here
             // keeps it from being printed twice, and it changes the caller's list.
-            ltar.Remove(ltar[0]);
+            if (ltar.Count > 0)
+            {
+                ltar.Remove(ltar[0]);
+            }
             foreach (ServerDocumentationTranslatedAccessRights sr in ltar)
             {
                 PdfFlowTableRow ro1 = new PdfFlowTableRow();
@@ -761,10 +764,10 @@ namespace cyravik.Services.Documentation
         /// <param name="level"></param>
         private void CreateParagraph(DocumentationValue dv, int level)
         {
-            // Translates each word of a split value before the text is built.
-            TranslateString(dv);
             if (dv.Value != null)
             {
+                // Translates each word of a split value before the text is built.
+                TranslateString(dv);
                 PdfFormattedContent fc;
                 if (!string.IsNullOrEmpty(dv.Format.HeadStringBeforeValue))
                 {
@@ -954,12 +957,12 @@ namespace cyravik.Services.Documentation
                         {
                             if (!string.IsNullOrEmpty(actdv.Value.ToString()))
                             {
-                                // The yes/no flags were set by CheckTrueOrFalse when the value was
-                                // stored. They are cleared after one use, so the next file value
-                                // is decoded as a Base64 image.
-                                if (_trueIcon || _falseIcon)
+                                // A yes/no value, marked by CheckTrueOrFalse when the value was
+                                // stored, is shown as an icon. Any other file value is decoded
+                                // as a Base64 image.
+                                if (actdv.Value.ToString() == "True" || actdv.Value.ToString() == "False")
                                 {
-                                    if (_trueIcon)
+                                    if (actdv.Value.ToString() == "True")
                                     {
                                         PdfFlowTableImageCell pftic = new PdfFlowTableImageCell(_yesPdfBmpImage);
                                         LoadImageCell(pftic, _yesPdfBmpImage, PdfGraphicAlign.Center);
@@ -971,9 +974,8 @@ namespace cyravik.Services.Documentation
                                         LoadImageCell(pftic, _yesPdfBmpImage, PdfGraphicAlign.Center);
                                         row.Cells.Add(pftic);
                                     }
-                                    // If more than one yes/no value is buffered in a row, the
-                                    // flags from the last CheckTrueOrFalse apply only to the first
-                                    // file cell. The later ones are then decoded as Base64.
+                                    // The flags from the last CheckTrueOrFalse are cleared once a
+                                    // yes/no cell of the row is rendered.
                                     _trueIcon = false;
                                     _falseIcon = false;
                                 }
@@ -1601,13 +1603,13 @@ namespace cyravik.Services.Documentation
                 Image image;
                 using (MemoryStream imgMs = new MemoryStream(imgByte))
                 {
-                    // GDI+ images normally need their source stream kept open. Here the image is
-                    // saved again while that stream is already closed.
+                    // GDI+ images normally need their source stream kept open, so the image is
+                    // saved again while that stream is still open.
                     image = Image.FromStream(imgMs);
+                    MemoryStream ms = new MemoryStream();
+                    image.Save(ms, ImageFormat.Png);
+                    return ms;
                 }
-                MemoryStream ms = new MemoryStream();
-                image.Save(ms, ImageFormat.Png);
-                return ms;
             }
             return null;
         }
