@@ -72,7 +72,8 @@ namespace cyravik.Services.Documents
                     // The last boundaryLen bytes are kept at the front so a boundary split across
                     // reads is still found.
                     Array.Copy(buffer, len - boundaryLen, buffer, 0, boundaryLen);
-                    len = docStream.Read(buffer, boundaryLen, bufferLen - boundaryLen);
+                    int read = docStream.Read(buffer, boundaryLen, bufferLen - boundaryLen);
+                    len = read == 0 ? 0 : read + boundaryLen;
                 }
             }
 
@@ -94,17 +95,18 @@ namespace cyravik.Services.Documents
                         throw new ApplicationException("Cannot perform file upload. Preamble of file stream not found.");
                     }
 
-                    // Searches the whole buffer from startPos, not only the bytes read.
-                    startPos = Array.IndexOf(buffer, encoding.GetBytes("\n")[0], startPos);
+                    // Searches only the bytes read so far, from startPos.
+                    int nlPos = Array.IndexOf(buffer, encoding.GetBytes("\n")[0], startPos, len - startPos);
 
-                    if (startPos >= 0)
+                    if (nlPos >= 0)
                     {
-                        startPos++;
+                        startPos = nlPos + 1;
                         break;
                     }
                     else
                     {
-                        len = docStream.Read(buffer, 0, bufferLen);
+                        int read = docStream.Read(buffer, len, bufferLen - len);
+                        len = read == 0 ? 0 : len + read;
                     }
                 }
             }
@@ -211,8 +213,7 @@ namespace cyravik.Services.Documents
                 }
             }
 
-            // On failure the temp file is deleted, but its path is still returned and the hash and
-            // extension are null.
+            // On failure the temp file is deleted and the error is thrown again.
             if (ex != null)
             {
                 if (File.Exists(tempFile))
@@ -226,6 +227,8 @@ namespace cyravik.Services.Documents
                         throw new ApplicationException("Could not delete temp file '" + tempFile + "' after upload error. Details:", ex2);
                     }
                 }
+
+                throw new ApplicationException("Cannot perform file upload. Details:", ex);
             }
 
             return tempFile;
