@@ -92,7 +92,7 @@ namespace cyravik.Services.Documents
 
 
                 // Streams in 64 KB chunks; disposing the writer also closes the response stream.
-                using (var input = new FileStream(fileInfo.FullName, FileMode.Open))
+                using (var input = new FileStream(fileInfo.FullName, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     var buffer = new byte[0x10000];
                     int length;
