@@ -58,7 +58,7 @@ namespace cyravik.Services.Export
 			rowData.Add(clsHelper.StringToCSVCell(originalFile));
 
 			foreach (var prop in propList) {
-				if (prop.FieldId > 0) {
+				if (prop.FieldId != 0) {
 					if (!_columnDictionary.ContainsKey(prop.FieldId)) {
 						ExportColumn newColumn = new ExportColumn() { ColumnId = prop.FieldId, ColumnIndex = _columnCounter++, ColumnHeader = clsHelper.StringToCSVCell(prop.FieldPrompt), ColumnCategory = prop.Category };
 						_columnDictionary[prop.FieldId] = newColumn;
@@ -81,7 +81,12 @@ namespace cyravik.Services.Export
 					prop.FieldValueString = prop.FieldValueNumeric.HasValue ? prop.FieldValueNumeric.ToString() : string.Empty;
 					break;
 				}
-				rowData.Add(clsHelper.StringToCSVCell(prop.FieldValueString));
+				ExportColumn column;
+				if (prop.FieldId != 0 && _columnDictionary.TryGetValue(prop.FieldId, out column)) {
+					while (rowData.Count <= column.ColumnIndex)
+						rowData.Add(string.Empty);
+					rowData[column.ColumnIndex] = clsHelper.StringToCSVCell(prop.FieldValueString);
+				}
 			}
 
 			_csvDataWriter.WriteLine(String.Join(Thread.CurrentThread.CurrentUICulture.TextInfo.ListSeparator, rowData));
