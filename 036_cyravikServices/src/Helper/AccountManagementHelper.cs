@@ -33,9 +33,9 @@ namespace cyravik.Services.Helper
             if (!string.IsNullOrEmpty(userName))
             {
 
+                PrincipalContext oPrincipalContext = null;
                 try
                 {
-                    PrincipalContext oPrincipalContext = null;
 
                     // Comparing with the machine name picks a local account store over a domain;
                     // case is ignored on both sides.
@@ -117,6 +117,10 @@ namespace cyravik.Services.Helper
 
                     _log.ErrorFormat("Could not lookup user {0}. Details: {1}", userName, ex);
 
+                }
+                finally
+                {
+                    oPrincipalContext?.Dispose();
                 }
 
             }
