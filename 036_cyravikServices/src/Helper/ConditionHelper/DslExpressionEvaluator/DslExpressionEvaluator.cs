@@ -165,7 +165,12 @@ namespace cyravik.Services.Helper.ConditionHelper.DslExpressionEvaluator
                 return null!;
             }
 
-            return System.Convert.ChangeType(value, targetType, CultureInfo.InvariantCulture);
+            if (targetType.IsInstanceOfType(value))
+            {
+                return value;
+            }
+
+            return System.Convert.ChangeType(value, Nullable.GetUnderlyingType(targetType) ?? targetType, CultureInfo.InvariantCulture);
         }
 
         private static int ToInt(object value)
@@ -831,10 +836,20 @@ namespace cyravik.Services.Helper.ConditionHelper.DslExpressionEvaluator
 
         public override object Evaluate(EvaluationContext ctx)
         {
-            // Both operands are always evaluated before the operator is applied, so And and Or do
-            // not short-circuit. For example, "x != null && x.Length > 0" still evaluates x.Length
-            // when x is null.
+            // And and Or short-circuit: the right operand is evaluated only when the left one does
+            // not decide the result. For example, "x != null && x.Length > 0" skips x.Length when
+            // x is null.
             var left = _left.Evaluate(ctx);
+            if (_op == BinaryOperator.And && !ToBoolean(left))
+            {
+                return false;
+            }
+
+            if (_op == BinaryOperator.Or && ToBoolean(left))
+            {
+                return true;
+            }
+
             var right = _right.Evaluate(ctx);
 
             switch (_op)
