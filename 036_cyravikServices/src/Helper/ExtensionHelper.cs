@@ -30,12 +30,14 @@ namespace cyravik.Services.Helper
 			{
 				var memoryStream = new MemoryStream();
 				((System.Drawing.Bitmap) obj).Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
+				memoryStream.Position = 0;
 				return memoryStream;
 			}
 			else if (obj is Icon)
 			{
 				var memoryStream = new MemoryStream();
 				((Icon) obj).Save(memoryStream);
+				memoryStream.Position = 0;
 				return memoryStream;
 			}
 
