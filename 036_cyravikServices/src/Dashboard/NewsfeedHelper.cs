@@ -77,8 +77,8 @@ namespace cyravik.Services.Dashboard
                         // thumbnail source.
                         dashboardNewsItem.Content = sanitizer.GetSanitizedHtmlWithoutLastParagraph(entry.Content, out readMoreLink);
 
-                        // get and store thumbnail from external url or logo from current brand
-                        if (!string.IsNullOrEmpty(readMoreLink))
+                        // get and store thumbnail from a whitelisted url or logo from current brand
+                        if (!string.IsNullOrEmpty(readMoreLink) && HtmlHelper.IsWhitelistedImageUrl(readMoreLink))
                         {
                             // Any download failure throws into the catch below, which drops the
                             // whole batch rather than just this item.

@@ -141,7 +141,7 @@ namespace cyravik.Services.Helper
 							_firstImageUrl = subNode.Attributes ["src"].Value;
 							removeNode = subNode;
 						}
-						else if(subNode.HasAttributes && subNode.Attributes.Contains("src"))
+						else if(subNode.HasAttributes && subNode.Attributes.Contains("src") && IsWhitelistedImageUrl(subNode.Attributes["src"].Value))
 						{
 							HtmlAttribute attribute = subNode.Attributes ["src"];
 							var src = HttpUtils.GetBytesFromUrl (attribute.Value, "*/*");
@@ -165,6 +165,18 @@ namespace cyravik.Services.Helper
 				if(removeNode != null)
 					node.ChildNodes.Remove(removeNode);
 			}
+		}
+
+		internal static bool IsWhitelistedImageUrl(string value)
+		{
+			Uri uri;
+			if (!Uri.TryCreate(value, UriKind.Absolute, out uri) || uri.Scheme.ToLower() != "https")
+				return false;
+			var hostParts = uri.Host.Split('.');
+			if (hostParts.Length < 2)
+				return false;
+			var url = (hostParts[hostParts.Length - 2] + "." + hostParts[hostParts.Length - 1]).ToLower();
+			return _whitelistedUrls.Contains(url);
 		}
 
 		public bool CheckForValidLink(HtmlNode anchorNode)
@@ -262,7 +274,7 @@ namespace cyravik.Services.Helper
 					switch (node.Name)
 					{
 						case "img":
-							if(string.IsNullOrEmpty(_firstImageUrl))
+							if(string.IsNullOrEmpty(_firstImageUrl) && node.Attributes.Contains("src"))
 							{
 								_firstImageUrl = node.Attributes ["src"].Value;
 							}
