@@ -22,9 +22,11 @@ namespace cyravik.Services.Helper
             if (icon.Length != 0)
             {
                 using (MemoryStream ms = new MemoryStream(icon))
+                using (Image loaded = Image.FromStream(ms))
                 {
-                    img = Image.FromStream(ms);
+                    img = new Bitmap(loaded);
                 }
+                temporaryImage.Dispose();
                 temporaryImage = new Bitmap(img.Width, img.Height);
                 size = img.Width;
             }
@@ -40,6 +42,7 @@ namespace cyravik.Services.Helper
                     g.DrawImage(img, 0, 0, size, size);
                     img.Dispose();
                 }
+                g.Dispose();
             }
             catch (Exception)
             {
@@ -49,6 +52,7 @@ namespace cyravik.Services.Helper
 
             // Work around for for GDI+ problem with bitmap
             Bitmap resultImage = new Bitmap(temporaryImage, size, size);
+            temporaryImage.Dispose();
 
             return resultImage;
         }
@@ -66,6 +70,7 @@ namespace cyravik.Services.Helper
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 
             g.DrawImage(over, new Point(diffx, diffy));
+            g.Dispose();
 
             Bitmap back = new Bitmap(bmp, height, width);
 
