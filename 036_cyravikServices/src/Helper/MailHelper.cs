@@ -72,8 +72,8 @@ namespace cyravik.Services.Helper
         {
             int attachments = (attachmentList == null) ? 0 : attachmentList.Count;
 
-            string sendFrom = string.IsNullOrEmpty(fromAddress) ? _mailConfig.FromAddress : fromAddress;
-            MailboxAddress from = MailboxAddress.Parse(sendFrom);
+            string sendFrom = string.IsNullOrEmpty(fromAddress) ? _mailConfig?.FromAddress : fromAddress;
+            MailboxAddress from = (_mailConfig == null && string.IsNullOrEmpty(sendFrom)) ? null : MailboxAddress.Parse(sendFrom);
             InternetAddressList recipients = new InternetAddressList();
             string toReceivers = string.Empty;
             if (recipientList != null && recipientList.Count > 0)
@@ -151,6 +151,10 @@ namespace cyravik.Services.Helper
                     {
                         secureSocketOptions = SecureSocketOptions.StartTls;
                         client.SslProtocols = SslProtocols.Tls12;
+                    }
+                    else if (_mailConfig.SmtpSecurity == dvMailConfiguration.dvSmtpSecurity.StartTlsWhenAvailable)
+                    {
+                        secureSocketOptions = SecureSocketOptions.StartTlsWhenAvailable;
                     }
 
                     client.Connect(_mailConfig.SmtpHost, _mailConfig.SmtpPort, secureSocketOptions);
