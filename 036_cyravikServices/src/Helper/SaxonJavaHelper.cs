@@ -119,9 +119,10 @@ namespace cyravik.Services.Helper
         {
             while (!token.IsCancellationRequested)
             {
+                TransformationRequest nextItem = null;
                 try
                 {
-                    var nextItem = _queue.Take(token);
+                    nextItem = _queue.Take(token);
 
                     // The process is checked only after an item is taken. A restart replaces the
                     // writer and reader used by TransformSaxon.
@@ -142,6 +143,7 @@ namespace cyravik.Services.Helper
                 catch (Exception ex)
                 {
                     _log.Error($"Error processing file: {ex.Message}");
+                    nextItem?.TaskCompletionSource.TrySetException(ex);
                 }
             }
         }
