@@ -87,6 +87,7 @@ namespace cyravik.Services.Maintenance.Backup
                 _logFile = Path.Combine(instruction.TempFolder, string.Format("{0}.log", _backupFilename));
                 _backupLog = LogHelper.CreateLogger(_loggerName, _logFile);
                 _backupWorker = new BackgroundWorker();
+                _backupWorker.WorkerSupportsCancellation = true;
                 _backupWorker.DoWork += BackupWorker_DoWork;
                 _backupWorker.RunWorkerCompleted += BackupWorker_RunWorkerCompleted;
                 _dm = StaticObjects.GlobalDatabaseManager;
@@ -305,8 +306,7 @@ namespace cyravik.Services.Maintenance.Backup
 
                     _instruction.BackupEnded = DateTime.Now;
                     // This is evaluated before zip.Save. An error raised by ZipError during saving
-                    // therefore does not show up in the JSON summary or in the archived copy of
-                    // it.
+                    // therefore does not show up in the archived copy of the JSON summary.
                     _instruction.Successful = State != BackupState.ERROR && State != BackupState.ABORT;
                     // The summary entry captures the JSON at this moment. The later change to
                     // BackupEnded only reaches the separate file in BackupStoreFolder.
@@ -314,13 +314,14 @@ namespace cyravik.Services.Maintenance.Backup
                     // The log file is added by path and read during Save. Log lines written during
                     // saving may or may not be in the archived copy.
                     zip.AddFile(_logFile, "log");
-                    var JSONFilename = Path.Combine(_instruction.BackupStoreFolder, _backupFilename + ".json");
-                    _instruction.BackupEnded = DateTime.Now;
-                    File.WriteAllText(JSONFilename, _instruction.ToJson());
                     // Nothing is written to disk before this call. All added files are read here,
                     // so missing or locked sources show up as ZipError events at this point, not
                     // when they were added.
                     zip.Save(Path.Combine(_instruction.BackupFolder, _backupFilename + ".dvServerBackup"));
+                    _instruction.Successful = State != BackupState.ERROR && State != BackupState.ABORT;
+                    var JSONFilename = Path.Combine(_instruction.BackupStoreFolder, _backupFilename + ".json");
+                    _instruction.BackupEnded = DateTime.Now;
+                    File.WriteAllText(JSONFilename, _instruction.ToJson());
                 }
 
                 if (State != BackupState.ABORT && State != BackupState.ERROR)
@@ -330,6 +331,7 @@ namespace cyravik.Services.Maintenance.Backup
             }
             catch (Exception ex)
             {
+                State = BackupState.ERROR;
                 _backupLog.Error("Unknown Error while running backupworker.", ex);
                 _serverLog.Error("Unknown Error while running backupworker.", ex);
             }
@@ -393,11 +395,17 @@ namespace cyravik.Services.Maintenance.Backup
                     _databaseBackupProcess.Start();
                     _databaseBackupProcess.BeginOutputReadLine();
                     _databaseBackupProcess.BeginErrorReadLine();
-                    // A positive Timeout is in milliseconds. When it elapses the process keeps
-                    // running, and reading ExitCode below then throws, which lands in the generic
-                    // catch as ERROR.
+                    // A positive Timeout is in milliseconds. When it elapses the process is
+                    // killed and the timeout lands in the generic catch as ERROR.
                     if (_instruction.Timeout > 0)
-                        _databaseBackupProcess.WaitForExit(_instruction.Timeout);
+                    {
+                        if (!_databaseBackupProcess.WaitForExit(_instruction.Timeout))
+                        {
+                            _databaseBackupProcess.Kill();
+                            _databaseBackupProcess.WaitForExit();
+                            throw new TimeoutException("Database backup timed out after " + _instruction.Timeout + " ms");
+                        }
+                    }
                     else
                         _databaseBackupProcess.WaitForExit();
                     RaiseBackupInformation(GlobalInformationEventMessageType.INFO, GlobalInformationEventOperationType.BACKUP_DATABASE, string.Format("Database backup successful. Exitcode {0}", _databaseBackupProcess.ExitCode));
