@@ -116,5 +116,41 @@ namespace Server.Tests
                     return;
             }
         }
+
+        /// <summary>
+        /// A backup file renamed after it was made holds no database dump under its new name: its
+        /// restore ends without touching the database, which keeps what was changed meanwhile.
+        /// </summary>
+        [Fact]
+        public void RestoreOfARenamedBackupFileLeavesTheDatabase()
+        {
+            string folder = Path.Combine(_host.BaseFolder, "renamedbackup");
+            var settings = StaticObjects.CurrentSettings.CurrentBaseSettings;
+            using (var client = _host.Client())
+            {
+                var session = client.Send<MaintenanceLoginResponse>(new MaintenanceLogin { Username = "Administrator", Password = ServerHost.MaintenancePassword, Language = "en" }).MaintenanceSession.SessionGuid;
+                client.Send<StartBackupResponse>(new StartBackup { SessionGuid = session, BackupInstruction = new dvBackupInstruction { Name = "h10monday", BackupFolder = folder, BackupStoreFolder = folder, TempFolder = Path.Combine(_host.BaseFolder, "renamedbackuptemp"), PartSize = 100 } });
+                WaitUntilReady(client, session);
+                string renamed = Path.Combine(folder, "h10monday-copy.dvServerBackup");
+                File.Copy(Path.Combine(folder, "h10monday.dvServerBackup"), renamed);
+
+                _host.Scalar("create table public.h10_kept_after_restore (id int)");
+                object objects = _host.Scalar("select count(*) from dwadmin.objects");
+                settings.StartInMaintenanceMode = true;
+                try
+                {
+                    var instruction = client.Send<ReadBackupFileResponse>(new ReadBackupFile { SessionGuid = session, BackupFile = renamed }).BackupInstruction;
+                    client.Send<StartBackupResponse>(new StartRestore { SessionGuid = session, BackupInstruction = instruction });
+                    WaitUntilReady(client, session);
+                }
+                finally
+                {
+                    settings.StartInMaintenanceMode = false;
+                    StaticObjects.GlobalDatabaseManager.CheckDatabase(true);
+                }
+                Assert.Equal(objects, _host.Scalar("select count(*) from dwadmin.objects"));
+                Assert.NotNull(_host.Scalar("select to_regclass('public.h10_kept_after_restore')::text"));
+            }
+        }
     }
 }

@@ -94,6 +94,7 @@ namespace cyravik.Services.Maintenance.Backup
                 _logFile = Path.Combine(instruction.TempFolder, _backupFilename + "_restore.log");
                 _restoreLog = LogHelper.CreateLogger(_loggerName, _logFile);
                 _restoreWorker = new BackgroundWorker();
+                _restoreWorker.WorkerSupportsCancellation = true;
                 _restoreWorker.DoWork += new DoWorkEventHandler(RestoreWorker_DoWork);
                 _restoreWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(RestoreWorker_RunWorkerCompleted);
                 
@@ -370,18 +371,17 @@ namespace cyravik.Services.Maintenance.Backup
             // name and a .bak extension.
             string databaseBackupFilename = Path.GetFileName(Path.ChangeExtension(_instruction.Name, ".bak"));
             string databaseBackupFullname = Path.Combine(_instruction.TempFolder, databaseBackupFilename);
-            // OpenWrite creates the file even when no matching entry exists, so the File.Exists
-            // check below is true even for a missing entry, and an empty dump is handed to the
-            // tool.
+            // OpenWrite creates the file even when no matching entry exists, so the check below
+            // also requires the entry to have been found.
+            ZipEntry? databaseBackupEntry = zip.FirstOrDefault(e => e.FileName == String.Join("/", "database", databaseBackupFilename));
             using (FileStream fs1 = File.OpenWrite(databaseBackupFullname))
             {
-                ZipEntry? databaseBackupEntry = zip.FirstOrDefault(e => e.FileName == String.Join("/", "database", databaseBackupFilename));
                 if (databaseBackupEntry != null)
                 {
                     databaseBackupEntry.Extract(fs1);
                 }
             }
-            if (File.Exists(databaseBackupFullname))
+            if (databaseBackupEntry != null && File.Exists(databaseBackupFullname))
             {
                 // The target database is created or replaced before the restore tool runs, so
                 // existing data is lost even if the restore then fails.
@@ -398,10 +398,14 @@ namespace cyravik.Services.Maintenance.Backup
                         _databaseRestoreProcess.BeginErrorReadLine();
                         if (_instruction.Timeout > 0)
                         {
-                            // With a positive timeout, WaitForExit returns after that many
-                            // milliseconds even if the tool is still running; reading ExitCode
-                            // then throws, which lands in the generic catch and sets ERROR.
-                            _databaseRestoreProcess.WaitForExit(_instruction.Timeout);
+                            // With a positive timeout, a tool still running after that many
+                            // milliseconds is killed and the restore ends in the generic catch
+                            // with ERROR.
+                            if (!_databaseRestoreProcess.WaitForExit(_instruction.Timeout))
+                            {
+                                _databaseRestoreProcess.Kill();
+                                throw new TimeoutException("Database restore exceeded timeout of " + _instruction.Timeout + " ms");
+                            }
                         }
                         else
                         {
