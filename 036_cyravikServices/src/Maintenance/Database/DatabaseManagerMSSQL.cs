@@ -608,9 +608,9 @@ namespace cyravik.Services.Maintenance.Database
 		public Process InitializeRestoreProcess(string binaryPath, string backupFilename, string backupTempFolder)
 		{
 			SqlConnectionStringBuilder tmpBuilder = new SqlConnectionStringBuilder(DatabaseInformation.Connectionstring);
-			// Spaces are removed from the whole combined path, folder included, so the script file
-			// may end up in a different directory than backupTempFolder.
-			string processCommandFile = Path.Combine(backupTempFolder, Path.GetFileNameWithoutExtension(backupFilename) + ".sql").Replace(" ","");
+			// Spaces are removed from the script file name only, so the script file stays in
+			// backupTempFolder.
+			string processCommandFile = Path.Combine(backupTempFolder, Path.GetFileNameWithoutExtension(backupFilename).Replace(" ","") + ".sql");
 			// create batch file
 			StreamWriter streamWriter = File.CreateText(processCommandFile);
 			streamWriter.WriteLine(string.Format("RESTORE DATABASE {0} FROM DISK = '{1}' WITH REPLACE", QuoteSqlName(tmpBuilder.InitialCatalog), EscapeSqlLiteral(backupFilename)));
