@@ -82,7 +82,7 @@ namespace cyravik.Services.Maintenance.MaintenanceCommandLogic
                                 // Records are read in pages of at most 10000, e.g. 25000 records
                                 // give pages of 10000, 10000 and 5000.
                                 nrOfElements = Math.Min(10000, recordCount - startIndex);
-                                IEnumerable<dtoBatchimportlog> batchimportlogRecords = liteDbBatchimportlog.Find(x => x.Batchimportlogid > 0, startIndex, nrOfElements);
+                                IEnumerable<dtoBatchimportlog> batchimportlogRecords = liteDbBatchimportlog.Find(x => x.Batchimportlogid > 0, startIndex, nrOfElements).ToList();
 
                                 foreach (dtoBatchimportlog batchImportLogEntry in batchimportlogRecords)
                                 {
