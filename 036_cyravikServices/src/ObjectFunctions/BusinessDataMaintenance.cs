@@ -1010,6 +1010,12 @@ namespace cyravik.Services.ObjectFunctions
                                 // The request's log comment goes into the save. The returned
                                 // object and message are not used here.
                                 var changedObj = dvObjectFunctions.SetObject(dvObject, null, null, request.LogComment, null, null, out loggedMessage);
+                                if (cOp.DestinationSystemReferenceId != cOp.SourceSystemReferenceId)
+                                {
+                                    var movedObj = session.Get<Objects>(oToChange.Objectid);
+                                    movedObj.Systemreference = cOp.DestinationSystemReferenceId;
+                                    session.Update(movedObj);
+                                }
 
                                 sbLogPart.Append("... OK!");
                             } else
