@@ -1797,7 +1797,7 @@ namespace cyravik.Services.ObjectFunctions
                     {
                         if (!pSrc.HasNullValue())
                         {
-                            dirty = dirty || dst.Where(p => p.FieldId == pSrc.FieldId).First().OverwriteValue(pSrc);
+                            dirty = dst.Where(p => p.FieldId == pSrc.FieldId).First().OverwriteValue(pSrc) || dirty;
                         }
                     }
                 }
