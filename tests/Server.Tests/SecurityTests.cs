@@ -187,5 +187,39 @@ namespace Server.Tests
         {
             return new dtoAclsecurity { Secobject = obj, Secuser = userOrGroup, Secright = right, Validfrom = DateTime.Now.AddDays(-1), Validto = DateTime.Now.AddYears(1) };
         }
+
+        /// <summary>
+        /// A user who may only read an object may not relate other objects to it, though it may
+        /// edit the object to be linked: the relation is refused and none is stored.
+        /// </summary>
+        [Fact]
+        public void ReaderOfTheSourceObjectMayNotRelateObjectsToIt()
+        {
+            string name = TestUsers.Create(_host, "relation.reader");
+            int group = TestUsers.GroupId(_host);
+            var admin = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            int source, target;
+            using (var client = _host.Client())
+            {
+                source = Save(client, admin, "Read-only relation source", 0);
+                target = Save(client, admin, "Editable relation target", 0);
+                client.Send<SetAclsResponse>(new SetAcls { SessionGuid = admin, AclList = new List<dtoAclsecurity> { Acl(source, group, (int)cyravik.Services.Common.SecurityAccessRight.Reader), Acl(target, group, FullRights) } });
+            }
+
+            var login = TestUsers.Login(_host, name);
+            try
+            {
+                using (var client = _host.Client())
+                {
+                    var refused = Assert.Throws<WebServiceException>(() => client.Send<cyravik.Contract.Operations.ObjectRelations.SetObjectRelationsResponse>(new cyravik.Contract.Operations.ObjectRelations.SetObjectRelations { SessionGuid = Guid.Parse(login.Usersession.Sessionguid), SourceObjectId = source, RelatedObjectIds = new List<int> { target } }));
+                    Assert.Equal("InsufficientAccessRightsException", refused.ErrorCode);
+                }
+            }
+            finally
+            {
+                TestUsers.Logout(_host, login);
+            }
+            Assert.Equal(0L, _host.Scalar("select count(*) from dwadmin.objectrelations where sourceobject = " + source));
+        }
     }
 }

@@ -47,6 +47,9 @@ namespace cyravik.Services.ObjectRelationFunctions
 		  if (obj.Systemreference != ValidatedRequestContext.SystemReferenceId)
 			 this.Throw<ObjectNotFoundException>("SetObjectRelations", null, obj.Objectid);
 
+		  if (!accessRights.EditObjectRelations)
+			 this.Throw<InsufficientAccessRightsException>("SetObjectRelations", null, sourceObjectId);
+
 		  Objecttypes sourceObjectType = Business.ObjectTypes.GetObjectType(obj.Objecttype);
 
 		  if (objectIdsToLink == null) return;
@@ -162,6 +165,9 @@ namespace cyravik.Services.ObjectRelationFunctions
 
 		  if (obj.Systemreference != ValidatedRequestContext.SystemReferenceId)
 			 this.Throw<ObjectNotFoundException>("DeleteObjectRelations", null, obj.Objectid);
+
+		  if (this.ActiveUserSession.CurrentExecutionContext == ExecutionContext.UserContext && !accessRights.EditObjectRelations)
+			 this.Throw<InsufficientAccessRightsException>("DeleteObjectRelations", null, sourceObjectId);
 
 		  Objecttypes objType = Business.ObjectTypes.GetObjectType(obj.Objecttype);
 
