@@ -377,7 +377,7 @@ namespace cyravik.Services.Plugins.CloudServiceGatewayPlugin
         /// <summary>
         /// Validates the configuration, checks licenses, serialises the values to JSON, then saves
         /// and loads a new configuration or reloads and updates an existing one. Any exception
-        /// after validation is swallowed, so the returned object may be unsaved or unloaded.
+        /// after validation is logged and passed on to the caller.
         /// </summary>
         public Cloudservicegatewaypluginconfiguration SetCloudServiceGatewayPluginConfiguration(Cloudservicegatewaypluginconfiguration config, IList<CloudServiceGatewayPluginConfigurationValue> configurationProperties)
         {
@@ -430,7 +430,10 @@ namespace cyravik.Services.Plugins.CloudServiceGatewayPlugin
                 {
                     Session.Save(spc);
 
-                    LoadAndInitCloudServiceGatewayPluginConfiguration(spc);
+                    if (spc.Isactive == 1)
+                    {
+                        LoadAndInitCloudServiceGatewayPluginConfiguration(spc);
+                    }
                 }
                 else
                 {
@@ -438,12 +441,19 @@ namespace cyravik.Services.Plugins.CloudServiceGatewayPlugin
                     // finds the key and keeps the stale instance.
                     UnloadCloudServiceGatewayPluginConfiguration(spc);
 
-                    LoadAndInitCloudServiceGatewayPluginConfiguration(spc);
+                    if (spc.Isactive == 1)
+                    {
+                        LoadAndInitCloudServiceGatewayPluginConfiguration(spc);
+                    }
 
                     Session.Update(spc);
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                aku.Error(string.Format("Could not store cloud service gateway plugin configuration {0} with configurationid {1}", spc.Cloudservicegatewaypluginclass, spc.Configurationid), ex);
+                throw;
+            }
 
             return spc;
         }
