@@ -112,6 +112,8 @@ namespace cyravik.Services.Plugins.CloudServiceGateWayPlugin.CyravikSign
 
         private List<string> _keys = new List<string>();
 
+        private int _signBatchesActive = 0;
+
         private static System.Resources.ResourceManager _docResourceManager =
             new System.Resources.ResourceManager("cyravik.Services.Resources.CloudServiceGateway", Assembly.GetExecutingAssembly());
 
@@ -344,7 +346,10 @@ namespace cyravik.Services.Plugins.CloudServiceGateWayPlugin.CyravikSign
                 }
 
                 // Dispose the CT task
-                _batchCollectorTask.Dispose();
+                if (_batchCollectorTask.IsCompleted)
+                {
+                    _batchCollectorTask.Dispose();
+                }
                 _batchCollectorTask = null;
 
                 // Dispose the CTS instance
@@ -428,6 +433,11 @@ namespace cyravik.Services.Plugins.CloudServiceGateWayPlugin.CyravikSign
 
         public async void SignBatches(string wfmn, string wftt)
         {
+            if (Interlocked.CompareExchange(ref _signBatchesActive, 1, 0) != 0)
+            {
+                LogDebug("Sign batches still in progress, pass skipped.");
+                return;
+            }
             try
             {                
                 LogDebug("Sign batches...");
@@ -466,6 +476,10 @@ namespace cyravik.Services.Plugins.CloudServiceGateWayPlugin.CyravikSign
             catch (Exception ex)
             {
                 LogError($"Error while collecting batches. WorkflowTask: {wftt} Details: {ex}");
+            }
+            finally
+            {
+                Interlocked.Exchange(ref _signBatchesActive, 0);
             }
         }
 
