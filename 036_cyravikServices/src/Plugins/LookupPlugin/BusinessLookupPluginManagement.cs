@@ -1090,11 +1090,12 @@ namespace cyravik.Services.Plugins.LookupPlugin
                Session.Update(opc);
             }
          }
-         catch (Exception)
+         catch (Exception ex)
          {
+            aku.Error(string.Format("Error while saving Lookup plugin configuration {0} for class {1}", opc.Configurationid, opc.Lookuppluginclass), ex);
+            throw;
          }
-         // The empty catch above means save or load errors are not reported, and the configuration
-         // is returned as it is.
+         // Save or load errors are logged in the catch above and passed on to the caller.
          return opc;
       }
 
