@@ -40,16 +40,22 @@ namespace cyravik.Services.Plugins.OperationPlugin
 
                 foreach (var opc in response.ResultList)
                 {
-                    // Assumes the referenced system exists; a dangling reference makes this null
-                    // and the next lines throw.
+                    // A dangling reference makes this null; the system fields are then left unset.
                     tmpSystem = _session.Get<Registeredsystems>(opc.Systemreference);
                     // The plugin class must be registered in the loaded types under its
-                    // upper-cased name, otherwise the lookup throws.
-                    tmpPluginInfo = StaticObjects.OperationPluginTypes[opc.Operationpluginclass.ToUpper()].OperationPluginInfo;
+                    // upper-cased name, otherwise the description is left unset.
+                    tmpPluginInfo = null;
+                    string tmpPluginKey = opc.Operationpluginclass?.ToUpper();
+                    if (tmpPluginKey != null && StaticObjects.OperationPluginTypes.ContainsKey(tmpPluginKey))
+                        tmpPluginInfo = StaticObjects.OperationPluginTypes[tmpPluginKey].OperationPluginInfo;
 
-                    opc.Systemalias = tmpSystem.Systemalias;
-                    opc.Systemname = tmpSystem.Systemname;
-                    opc.Operationplugindescription = tmpPluginInfo.OperationPluginDescription;
+                    if (tmpSystem != null)
+                    {
+                        opc.Systemalias = tmpSystem.Systemalias;
+                        opc.Systemname = tmpSystem.Systemname;
+                    }
+                    if (tmpPluginInfo != null)
+                        opc.Operationplugindescription = tmpPluginInfo.OperationPluginDescription;
                 }
 
             }, IsolationLevel.ReadUncommitted);
