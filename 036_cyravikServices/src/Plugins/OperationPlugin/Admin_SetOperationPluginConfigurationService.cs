@@ -25,8 +25,7 @@ namespace cyravik.Services.Plugins.OperationPlugin
                 // and update.
                 Operationpluginconfiguration operationPluginConfiguration = StaticObjects.AutoMapperInstance.Map<Operationpluginconfiguration>(request.OperationPluginConfiguration);
 
-                // Validation failures throw, but errors after validation are swallowed by the
-                // business layer.
+                // Validation failures throw, and so do errors after validation.
                 bopm.SetOperationPluginConfiguration(operationPluginConfiguration, request.ConfigurationPropertyList);
             }, IsolationLevel.ReadUncommitted);
 

@@ -25,7 +25,7 @@ namespace cyravik.Services.Plugins.OperationPlugin
         NHibernate.ISession _session = null;
 
         /// <summary>
-        /// Without an active user session, any validation failure dereferences a null session when
+        /// Without an active user session, a failed delete dereferences a null session when
         /// building the exception.
         /// </summary>
         public BusinessOperationPluginManagement(NHibernate.ISession session) : this(session, null)
@@ -220,18 +220,18 @@ namespace cyravik.Services.Plugins.OperationPlugin
 
             if ((config == null))
             {
-                LocalizedServerMessage lsm = LocalizedMessageHelper.GetMessage(_activeUserSession, "SetOperationPluginConfiguration", "SetOperationPluginConfiguration_InvalidOperationPluginConfigurationException");
-                throw new InvalidOperationPluginConfigurationException(_activeUserSession.Userloginname, lsm);
+                LocalizedServerMessage lsm = LocalizedMessageHelper.GetMessage(_activeUserSession?.UiCulture, "SetOperationPluginConfiguration", "SetOperationPluginConfiguration_InvalidOperationPluginConfigurationException");
+                throw new InvalidOperationPluginConfigurationException((_activeUserSession != null ? _activeUserSession.Userloginname : null), lsm);
             }
             else if (string.IsNullOrWhiteSpace(config.Operationpluginclass))
             {
-                LocalizedServerMessage lsm = LocalizedMessageHelper.GetMessage(_activeUserSession, "SetOperationPluginConfigurationConfiguration", "SetOperationPluginConfiguration_InvalidOperationPluginConfigurationException");
-                throw new InvalidOperationPluginConfigurationException(_activeUserSession.Userloginname, lsm);
+                LocalizedServerMessage lsm = LocalizedMessageHelper.GetMessage(_activeUserSession?.UiCulture, "SetOperationPluginConfigurationConfiguration", "SetOperationPluginConfiguration_InvalidOperationPluginConfigurationException");
+                throw new InvalidOperationPluginConfigurationException((_activeUserSession != null ? _activeUserSession.Userloginname : null), lsm);
             }
             else if (config.Systemreference <= 0)
             {
-                LocalizedServerMessage lsm = LocalizedMessageHelper.GetMessage(_activeUserSession, "SetOperationPluginConfigurationConfiguration", "SetOperationPluginConfiguration_InvalidOperationPluginConfigurationException");
-                throw new InvalidOperationPluginConfigurationException(_activeUserSession.Userloginname, lsm);
+                LocalizedServerMessage lsm = LocalizedMessageHelper.GetMessage(_activeUserSession?.UiCulture, "SetOperationPluginConfigurationConfiguration", "SetOperationPluginConfiguration_InvalidOperationPluginConfigurationException");
+                throw new InvalidOperationPluginConfigurationException((_activeUserSession != null ? _activeUserSession.Userloginname : null), lsm);
             }
 
             try
@@ -248,19 +248,26 @@ namespace cyravik.Services.Plugins.OperationPlugin
                     // Save must run first so the generated id exists before the instance is keyed
                     // by it.
                     _session.Save(newConfig);
-                    LoadAndInitOperationPluginConfiguration(newConfig);
+                    if (newConfig.Isactive == 1)
+                    {
+                        LoadAndInitOperationPluginConfiguration(newConfig);
+                    }
                 }
                 else
                 {
                     // Stops the old instance first so TryAdd for the same id can succeed with the
                     // new settings.
                     UnloadOperationPluginConfiguration(newConfig);
-                    LoadAndInitOperationPluginConfiguration(newConfig);
+                    if (newConfig.Isactive == 1)
+                    {
+                        LoadAndInitOperationPluginConfiguration(newConfig);
+                    }
                     _session.Update(newConfig);
                 }
             }
             catch (Exception)
             {
+                throw;
             }
 
             return newConfig;
