@@ -139,12 +139,12 @@ namespace cyravik.Services.Plugins.SystemLinkPlugin
                     var desc = plugin.GetProviderDescription();
                     for (int idx2 = 0; idx2 < desc.ProvidedTypes.Length; idx2++)
                     {
-                        // hit is overwritten for each provided type and each add-on, so after the
-                        // loops it reflects only the last comparison made. The break leaves only
-                        // the inner loop; later add-ons are still asked.
-                        hit = desc.ProvidedTypes[idx2].ToUpper() == param.RequestedType.ToUpper();
-                        if (hit == true)
+                        // hit becomes true once any provided type of any add-on matches. The break
+                        // leaves only the inner loop; later add-ons are still asked.
+                        bool hitPlugin = desc.ProvidedTypes[idx2].ToUpper() == param.RequestedType.ToUpper();
+                        if (hitPlugin == true)
                         {
+                            hit = true;
                             var res = plugin.GetResultList(param);
                             foreach (var o in res)
                             {
@@ -228,9 +228,10 @@ namespace cyravik.Services.Plugins.SystemLinkPlugin
                     var desc = plugin.GetProviderDescription();
                     for (int idx = 0; idx < desc.ProvidedTypes.Length; idx++)
                     {
-                        hit = desc.ProvidedTypes[idx].ToUpper() == param.RequestedType.ToUpper();
-                        if (hit == true)
+                        bool hitPlugin = desc.ProvidedTypes[idx].ToUpper() == param.RequestedType.ToUpper();
+                        if (hitPlugin == true)
                         {
+                            hit = true;
                             try
                             {
                                 var ex = plugin.GetObjectByReference(param);
@@ -255,7 +256,7 @@ namespace cyravik.Services.Plugins.SystemLinkPlugin
                 }
             }
 
-            // hit again holds only the last comparison made by the loops above.
+            // hit is true when any add-on in the loops above provides the requested type.
             if (!hit) //Kein Zuordnung zu einem Provider für die gesamte Objektart
             {
                 var message = LocalizedMessageHelper.GetMessage(this.ActiveUserSession, "GetExternalObjectByReference", "GetExternalObjectByReference_ExternalReferenceNotFoundException", new object[] { param.RequestedType });
