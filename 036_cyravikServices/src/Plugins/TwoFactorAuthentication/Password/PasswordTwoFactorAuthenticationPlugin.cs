@@ -291,9 +291,9 @@ namespace cyravik.Services.Plugins.TwoFactorAuthentication.Password
                     catch (Exception ex)
                     {
                         TwoFactorAuthenticationPluginHost.Log.WarnFormat("Could not compare against WorkflowTasks configuration of 2fa plugin {0}. Details:{1}", _dtoConfig.Displayname, ex);
-                        // A configuration that cannot be read or compared leaves the task without
+                        // A configuration that cannot be read or compared makes the task need
                         // the second factor, and a warning is logged.
-                        retVal = false;
+                        retVal = true;
                     }
                 }
             }

@@ -364,10 +364,10 @@ namespace cyravik.Plugins.TwoFactorAuthentication.OTP
                     }
                     catch (Exception ex)
                     {
-                        // Invalid JSON or a failed task lookup makes the request unsupported
-                        // instead of breaking the request.
+                        // Invalid JSON or a failed task lookup makes the request need the
+                        // second factor instead of breaking the request.
                         this.TwoFactorAuthenticationPluginHost.Log.WarnFormat("Could not compare against WorkflowTasks configuration of 2fa plugin {0}. Details:{1}", _dtoConfig.Displayname, ex);
-                        retVal = false;
+                        retVal = true;
                     }
                 }
 
