@@ -156,8 +156,10 @@ namespace cyravik.Services.Plugins.TwoFactorAuthenticationPlugin
 
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _log.Error(string.Format("Error while saving TwoFactorAuthentication plugin configuration {0}", retval.Configurationid), ex);
+                throw;
             }
 
             // Returns the same object that was passed in, now holding the serialized
