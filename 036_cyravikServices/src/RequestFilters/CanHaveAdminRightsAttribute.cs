@@ -32,10 +32,10 @@ namespace cyravik.Services.RequestFilters
                 {
                     var sessionguidString = req.Cookies["Sessionguid"].Value;
                     Guid sessionguidParsed = Guid.Empty;
-                    if (Guid.TryParse(sessionguidString, out sessionguidParsed)) requiresSessionObject.SessionGuid = sessionguidParsed;
+                    if (requiresSessionObject != null && Guid.TryParse(sessionguidString, out sessionguidParsed)) requiresSessionObject.SessionGuid = sessionguidParsed;
                 }
             }
-            bool isPluginApiOperation = NeedsDvSessionAttribute.PluginApiUsersessionsDict.TryRemove(requiresSessionObject.SessionGuid, out activeSession);
+            bool isPluginApiOperation = requiresSessionObject != null && NeedsDvSessionAttribute.PluginApiUsersessionsDict.TryRemove(requiresSessionObject.SessionGuid, out activeSession);
 
             if (requiresSessionObject != null | isPluginApiOperation)
             {
