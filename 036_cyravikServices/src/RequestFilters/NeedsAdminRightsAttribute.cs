@@ -47,7 +47,7 @@ namespace cyravik.Services.RequestFilters
 
         public void RequestFilter(IRequest req, IResponse res, object requestDto)
         {
-            Usersessions usersession = req.Items["ITEM_USERSESSION"] as Usersessions;
+            Usersessions usersession = req.Items.TryGetValue("ITEM_USERSESSION", out var sessionItem) ? sessionItem as Usersessions : null;
 
             if (usersession != null)
             {
@@ -90,7 +90,7 @@ namespace cyravik.Services.RequestFilters
 
         public void RequestFilter(IRequest req, IResponse res, object requestDto)
         {
-            Usersessions usersession = req.Items["ITEM_USERSESSION"] as Usersessions;
+            Usersessions usersession = req.Items.TryGetValue("ITEM_USERSESSION", out var sessionItem) ? sessionItem as Usersessions : null;
 
             if (usersession != null)
             {
@@ -133,7 +133,7 @@ namespace cyravik.Services.RequestFilters
 
         public void RequestFilter(IRequest req, IResponse res, object requestDto)
         {
-            Usersessions usersession = req.Items["ITEM_USERSESSION"] as Usersessions;
+            Usersessions usersession = req.Items.TryGetValue("ITEM_USERSESSION", out var sessionItem) ? sessionItem as Usersessions : null;
 
             if (usersession != null)
             {

@@ -41,7 +41,7 @@ namespace cyravik.Services.RequestFilters
 		{
 			// A missing key and a value that is not a Usersessions are handled the same way: 401,
 			// then return before any rights check.
-			if (!(req.Items["ITEM_USERSESSION"] is Usersessions sessionSecuredRequest))
+			if (!(req.Items.TryGetValue("ITEM_USERSESSION", out var sessionItem) && sessionItem is Usersessions sessionSecuredRequest))
 			{
 				res.StatusCode = 401;
 				res.StatusDescription = "No valid session GUID passed to process this request.";
