@@ -37,6 +37,11 @@ namespace cyravik.Services.RequestFilters
                 {
                     usersSession = (Usersessions)req.Items["ITEM_USERSESSION"];
                 }
+                if (usersSession == null)
+                {
+                    this.SetInvalidContextResponse(res, "Session error: No valid user session.");
+                    return;
+                }
                 usersAuthId = usersSession.AuthenticationModuleConfigurationId;
             }
             UnitOfWorkHelpers.Run(UnitOfWork, (_session) =>
