@@ -141,7 +141,7 @@ namespace cyravik.WorkflowDefinitions {
 
       public WorkflowActionResult RunAction() {
           int cloudServicePluginConfigurationId = 0;
-          string technicalTaskName = """";
+          string technicalTaskName = String.Format( ""{0}{1}"", _dvTechnicalTaskNamePrefix, _dvCustomTechnicalTaskName );
           string customValidationWorkflowModelName = """";
 
           #region Get customized cloud service gateway plugin configuration
@@ -360,7 +360,7 @@ namespace cyravik.WorkflowDefinitions {
                   FieldType = ""S"",
                   FieldValueString = batchId
                 } );
-                foreach( dtoObjectsBase document in docList ) {
+                foreach( dtoObjectsBase document in docList.Where( d => _documentTaskIds.Any( t => t.ObjectId == d.Objectid ) ) ) {
                   #region save guid to properties 
                   SetObjectProperties sopRequest = new SetObjectProperties() {
                       ObjectPropertyList = new List<dvObjectProperty>() {
