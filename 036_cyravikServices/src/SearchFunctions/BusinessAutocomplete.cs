@@ -154,8 +154,8 @@ namespace cyravik.Services.SearchFunctions
                 //ignore sort (resulting from volume focus filter query) - just sort by score here
                 SecurityFilterHelper filterHelper = new SecurityFilterHelper();
                 Filter sf = filterHelper.GetSecurityFilter(this.ValidatedRequestContext, null, _enabled, _disabled);
-                // A null field with SCORE sorts by relevance; true reverses that order.
-                Sort sort = new Sort(new SortField(null, SortFieldType.SCORE, true));
+                // A null field with SCORE sorts by relevance, best first.
+                Sort sort = new Sort(new SortField(null, SortFieldType.SCORE, false));
 
                 // Only the ten best documents are read, so at most ten sources feed the
                 // suggestions.
@@ -327,7 +327,7 @@ namespace cyravik.Services.SearchFunctions
             finalQuery.Add(valueQuery, Occur.MUST);
             finalQuery.Add(boostingQuery, Occur.MUST);
 
-            var sort = new Sort(new SortField(null, SortFieldType.SCORE, true));
+            var sort = new Sort(new SortField(null, SortFieldType.SCORE, false));
             // Twenty documents are fetched because the field value and the token pass both draw
             // from this one set.
             var top = IndexWriterBackgroundTask.IndexSearcherInstance.Search(finalQuery, sf, 20, sort);
