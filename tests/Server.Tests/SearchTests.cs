@@ -116,6 +116,39 @@ namespace Server.Tests
             }
             return result;
         }
+
+        /// <summary>
+        /// A folder still in the index whose record was deleted (flag past to-be-archived) while
+        /// a user's own ACL row on it stays is left out of that user's results; the search itself
+        /// goes on.
+        /// </summary>
+        [Fact]
+        public void DeletedRecordStillInTheIndexIsLeftOutOfAUsersResults()
+        {
+            string name = SearchUsers.Create(_host, "deletedsearcher");
+            Guid admin = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            int user = Convert.ToInt32(_host.Scalar("select objectid from dwadmin.objects where objecttype = 1 and name = '" + name + "'"));
+            var login = SearchUsers.Login(_host, name);
+            try
+            {
+                using (var client = _host.Client())
+                {
+                    int folder = client.Send<SetObjectResponse>(new SetObject { SessionGuid = admin, ObjectToSave = new dtoObjects { Objecttype = 4, Parentobject = 0, Systemreference = 1, Name = "Numbat folder", Description = "Numbatword" } }).SavedObject.Objectid;
+                    client.Send<cyravik.Contract.Operations.SecurityFunctions.SetAclsResponse>(new cyravik.Contract.Operations.SecurityFunctions.SetAcls { SessionGuid = admin, AclList = new List<dtoAclsecurity> { new dtoAclsecurity { Secobject = folder, Secuser = user, Secright = 16777215, Validfrom = DateTime.Now.AddDays(-1), Validto = DateTime.Now.AddYears(1) } } });
+                    Guid session = Guid.Parse(login.Usersession.Sessionguid);
+                    var found = Poll(() => Search(client, session, "numbatword"), r => r.ResultList != null && r.ResultList.Count > 0);
+                    Assert.Equal(folder, found.ResultList.Single().Objectid);
+
+                    _host.Scalar("update dwadmin.objects set deleteflag = 3 where objectid = " + folder);
+                    var afterDelete = Search(client, session, "numbatword");
+                    Assert.True(afterDelete.ResultList == null || afterDelete.ResultList.Count == 0);
+                }
+            }
+            finally
+            {
+                SearchUsers.Logout(_host, login);
+            }
+        }
     }
 
     /// <summary>Users of these tests in their own group (no access rules), made by the administrator through SetObject.</summary>

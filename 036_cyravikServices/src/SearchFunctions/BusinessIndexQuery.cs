@@ -320,12 +320,13 @@ namespace cyravik.Services.SearchFunctions
 
                         aclSecurityFound.AddRange(aclSecurityFoundSecObj);
 
-                        // Rights are merged in parallel into shared dictionary entries. A rule row
-                        // assumes its object was loaded and its rule exists in allRuleDict;
-                        // otherwise the indexer throws.
-                        Parallel.ForEach(aclSecurityFound, acl =>
+                        // Rights are merged one row at a time into shared dictionary entries. Rows
+                        // whose object was not loaded are skipped. A rule row assumes its rule
+                        // exists in allRuleDict; otherwise the indexer throws.
+                        foreach (var acl in aclSecurityFound)
                         {
                             var objId = acl.Secobject;
+                            if (!indexedResults.ContainsKey(objId)) continue;
                             if (acl.Secrule > 0)
                             {
                                 var ruleIdent = new RuleBasedSecurity.RuleAndObjecttypeIdentifier(acl.Secrule, indexedResults[objId].Objecttype);
@@ -352,7 +353,7 @@ namespace cyravik.Services.SearchFunctions
                                     indexedResults[objId].AccessRight = (int)new AccessRights(acl.Secright).AccessRight;
                                 }
                             }
-                        });
+                        }
 
                         // Results are added in index-hit order within the batch. Ids that were not
                         // loaded from the database, such as deleted records, are dropped.
