@@ -457,14 +457,14 @@ namespace cyravik.Services.SearchFunctions
         else if (fieldType.Equals("D", StringComparison.OrdinalIgnoreCase))
         {
           // Remove trailing wildcards / spaces from part values before parsing
-          string p1Raw = part1.TrimEnd('*', '?').Trim();
-          string p2Raw = part2.TrimEnd('*', '?').Trim();
+          string p1Raw = (part1 ?? string.Empty).TrimEnd('*', '?').Trim();
+          string p2Raw = (part2 ?? string.Empty).TrimEnd('*', '?').Trim();
 
           // Support special/formatted date markers (TODAY, NOW, yyyyMMdd, yyyyMMddHHmmss)
           DateTime p1, p2;
           bool p1HasTime = false, p2HasTime = false;
-          bool validP1_Special = TryParseSpecialOrFormattedDate(p1Raw, out p1, out p1HasTime);
-          bool validP2_Special = TryParseSpecialOrFormattedDate(p2Raw, out p2, out p2HasTime);
+          bool validP1_Special = TryParseSpecialOrFormattedDate(p1Raw, out p1, out p1HasTime) || part1 == null;
+          bool validP2_Special = TryParseSpecialOrFormattedDate(p2Raw, out p2, out p2HasTime) || part2 == null;
 
           if (validP1_Special && validP2_Special)
           {
@@ -474,8 +474,8 @@ namespace cyravik.Services.SearchFunctions
             // of that day.
             if (!p2HasTime) p2 = p2.Date.AddHours(23).AddMinutes(59).AddSeconds(59);
 
-            long l1 = p1.Ticks / TimeSpan.TicksPerMillisecond;
-            long l2 = p2.Ticks / TimeSpan.TicksPerMillisecond;
+            long? l1 = part1 == null ? (long?)null : p1.Ticks / TimeSpan.TicksPerMillisecond;
+            long? l2 = part2 == null ? (long?)null : p2.Ticks / TimeSpan.TicksPerMillisecond;
             return NumericRangeQuery.NewInt64Range(indexField, l1, l2, startInclusive, endInclusive);
           }
 
@@ -515,6 +515,15 @@ namespace cyravik.Services.SearchFunctions
       }
 
       string term = termStr != null ? termStr.ToLowerInvariant() : string.Empty;
+      if (string.IsNullOrWhiteSpace(field))
+      {
+        BooleanQuery prefixQuery = new BooleanQuery();
+        foreach (string defaultMultiField in DefaultMultiFields)
+        {
+          prefixQuery.Add(new PrefixQuery(new Term(defaultMultiField, term)), Occur.SHOULD);
+        }
+        return prefixQuery;
+      }
       return new PrefixQuery(new Term(indexField, term));
     }
 
