@@ -221,5 +221,34 @@ namespace Server.Tests
             }
             Assert.Equal(0L, _host.Scalar("select count(*) from dwadmin.objectrelations where sourceobject = " + source));
         }
+
+        /// <summary>
+        /// The duplicate fix of a rule removes the extra rule rows (type 1) of an object and keeps
+        /// the first one and the object's rows of other types, even with higher ids.
+        /// </summary>
+        [Fact]
+        public void DuplicateFixOfARuleKeepsRowsOfOtherTypes()
+        {
+            int rule = Convert.ToInt32(_host.Scalar("insert into dwadmin.constr (constraintname, objecttype, constrainttype, systemreference, constrstatus) values ('Duplicate fix', 4, 'R', 1, 15) returning constrid"));
+            const int obj = 987654;
+            foreach (int type in new[] { 1, 1, 1, 2 })
+                _host.Scalar("insert into dwadmin.aclsecurity (secobject, secuser, secrule, sectype, secright) values (" + obj + ", 0, " + rule + ", " + type + ", " + FullRights + ")");
+
+            try
+            {
+                var uow = new cyravik.Services.Common.UnitOfWork();
+                var helperType = typeof(cyravik.Services.Common.UnitOfWork).Assembly.GetType("cyravik.Services.Security.AclSecurityDuplicateHelper");
+                object helper = Activator.CreateInstance(helperType, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new object[] { uow }, null);
+                helperType.GetMethod("PerformHealthFix", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(helper, new object[] { uow, rule });
+
+                Assert.Equal(1L, _host.Scalar("select count(*) from dwadmin.aclsecurity where secobject = " + obj + " and sectype = 1"));
+                Assert.Equal(1L, _host.Scalar("select count(*) from dwadmin.aclsecurity where secobject = " + obj + " and sectype = 2"));
+            }
+            finally
+            {
+                _host.Scalar("delete from dwadmin.aclsecurity where secrule = " + rule);
+                _host.Scalar("delete from dwadmin.constr where constrid = " + rule);
+            }
+        }
     }
 }

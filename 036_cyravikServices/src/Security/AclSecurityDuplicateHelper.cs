@@ -51,13 +51,13 @@ namespace cyravik.Services.Security
         /// deleted.
         /// </summary>
         private const string _cleanDuplicatesInBatch_MSSQL = @"DELETE FROM dwadmin.aclsecurity WHERE securityid IN
-            (SELECT TOP 500 securityid FROM dwadmin.aclsecurity WHERE secrule=:ruleId AND secobject=:objId AND securityid>:minSecurityId)";
+            (SELECT TOP 500 securityid FROM dwadmin.aclsecurity WHERE sectype=1 AND secrule=:ruleId AND secobject=:objId AND securityid>:minSecurityId)";
         /// <summary>
         /// Same batch delete as the SQL Server version, written with LIMIT because PostgreSQL has
         /// no TOP.
         /// </summary>
         private const string _cleanDuplicatesInBatch_PostgreSQL = @"DELETE FROM dwadmin.aclsecurity WHERE securityid IN
-            (SELECT securityid FROM dwadmin.aclsecurity WHERE secrule=:ruleId AND secobject=:objId AND securityid>:minSecurityId LIMIT 500)";
+            (SELECT securityid FROM dwadmin.aclsecurity WHERE sectype=1 AND secrule=:ruleId AND secobject=:objId AND securityid>:minSecurityId LIMIT 500)";
 
         private UnitOfWork _uow = null;
 
