@@ -51,6 +51,7 @@ namespace cyravik.Services.Security
                 .Where(Restrictions.And(
                 Restrictions.Eq("c.Constrainttype", "E").IgnoreCase(),
                 Restrictions.Eq("c.Systemreference", ActiveUserSession.Systemreference)))
+                .And(Restrictions.Not(Restrictions.Eq("c.Constrstatus", 12)))
                 .SelectList(list => list
                     .SelectGroup(p => p.Group)
                     .SelectCountDistinct(p => p.Rule));
@@ -82,6 +83,7 @@ namespace cyravik.Services.Security
                     .Add(Restrictions.And(
                     Restrictions.Eq("c.Constrainttype", "E").IgnoreCase(),
                     Restrictions.Eq("c.Systemreference", ActiveUserSession.Systemreference)))
+                    .Add(Restrictions.Not(Restrictions.Eq("c.Constrstatus", 12)))
                     .AddOrder(Order.Asc("g.Group"));
 
                 if (filterByUserId > 0)
