@@ -539,6 +539,11 @@ namespace cyravik.Services.Security
 				}
             }
 
+            if(collectionId == 0 && existingCol != null)
+            {
+                throw new ApplicationException(string.Format("SetCollection: Cannot create collection: collection {0} exists with this name ({1})", existingCol.Sccollectionid, collectionName));
+            }
+
             if(collectionId == 0)
             {
                 // A new collection gets its own key pair. The creator's copy of the private key is
