@@ -118,7 +118,7 @@ namespace cyravik.Services.ServerEvents
             // sender's login name.
             if (chatRequest.ChatRecipientUser > 0)
             {
-                ServerEvents.NotifyUserName(chatRequest.ChatRecipientUser.ToString(), "cmd.sendChat", chatRequest.ChatMessage, "test");
+                ServerEvents.NotifyUserName(chatRequest.ChatRecipientUser.ToString(), "cmd.sendChat", chatRequest.ChatMessage);
             }
             else
             {
@@ -128,7 +128,7 @@ namespace cyravik.Services.ServerEvents
 
         internal void SendUserMessage(UserMessage userMessage)
         {
-            ServerEvents.NotifyUserName(userMessage.ReceiverId.ToString(), "cmd.sendUserMessage", userMessage, "test");
+            ServerEvents.NotifyUserName(userMessage.ReceiverId.ToString(), "cmd.sendUserMessage", userMessage);
         }
 
         /// <summary>
