@@ -17,12 +17,14 @@ namespace cyravik.Services.Stamp
     /// </summary>
     public class GenerateStampService : dvBaseSessionSecuredService
     {
+        [DataContract]
         private class StampTemplate
         {
             [DataMember(Name = "lines")]
             public List<StampLine> Lines { get; set; }
         }
 
+        [DataContract]
         private class StampLine
         {
             [DataMember(Name = "text")]
