@@ -468,6 +468,12 @@ namespace cyravik.Services.UserManagement
                     throw new Contract.Exceptions.InvalidOperationException(ActiveUserSession.Userloginname, LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetRegisteredSystem", "SetRegisteredSystem_InvalidOperationException"));
                 }
 
+                // The admin user created below gets the default password, so it is required on create.
+                if (string.IsNullOrEmpty(request.RegisteredSystem.Defaultpassword))
+                {
+                    throw new RequiredFieldMissingException(ActiveUserSession.Userloginname, LocalizedMessageHelper.GetMessage(ActiveUserSession, "SetRegisteredSystem", "SetRegisteredSystem_RequiredFieldMissingException"));
+                }
+
                 //if system is disabled we should check if there is enough space as a disabled system is charged
                 if (r.Systemstatus != (int) cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Disabled && r.Systemstatus != (int) cyravik.Data.Dal.Registeredsystems.RegisteredSystemStatus.Deactivated)
                 {
