@@ -245,6 +245,12 @@ namespace cyravik.Services.UserManagement
         {
             TwoFactorCacheObject obj = GetCacheObject(twoFactorGuid);
 
+            if (obj == null)
+            {
+                LocalizedServerMessage message = LocalizedMessageHelper.GetMessage((string)null, "Validate2FARequest", "Validate2FARequest_TwoFactorAuthenticationRejectedException");
+                throw new TwoFactorAuthenticationRejectedException(null, twoFactorGuid, message);
+            }
+
             var plugin = StaticObjects.TwoFactorAuthenticationPluginInstances[obj.ConfigurationId];
 
             List<dvObjectProperty> dop = plugin.GetTwoFactorAuthenticationProperties(obj.UserObject,
@@ -279,6 +285,7 @@ namespace cyravik.Services.UserManagement
                 {
                     obj.Validated = true;
                     obj.Initialized = true;
+                    success = true;
 
                     plugin.AuthenticationSucceeded(obj.RequestDto, obj.UserObject, obj.UserSession);
 
@@ -368,7 +375,7 @@ namespace cyravik.Services.UserManagement
                     uiCulture = (requestDto as UserLogin).UiCulture;
                     // extract username
                     username = (requestDto as UserLogin).AuthenticationInformation
-                        .FirstOrDefault(x => x.FieldName.ToUpper() == "USERNAME")?.FieldValueString;
+                        ?.FirstOrDefault(x => x.FieldName.ToUpper() == "USERNAME")?.FieldValueString;
 
                     if (String.IsNullOrEmpty(username))
                     {

@@ -139,8 +139,8 @@ namespace cyravik.Services.Plugins.TwoFactorAuthentication.Password
             var retVal = false;
 
             // During login no session exists yet, so the user name comes from the request's
-            // USERNAME field.
-            var username = request.AuthenticationInformation.FirstOrDefault(x => x.FieldName.ToUpper() == "USERNAME")?.FieldValueString;
+            // USERNAME field, or from its UserName where it has no fields.
+            var username = request.AuthenticationInformation?.FirstOrDefault(x => x.FieldName.ToUpper() == "USERNAME")?.FieldValueString ?? request.UserName;
 
             retVal = Validate(username, password, request.SystemReferenceId);
 
