@@ -442,7 +442,7 @@ namespace cyravik.Services.UserManagement
                 }
             }
 
-            var registeredSystem = Business.RegisteredSystemsManagement.RegisteredSystemsList[ActiveUserSession.Systemreference];
+            var registeredSystem = Business.RegisteredSystemsManagement.RegisteredSystemsList[user.Systemreference];
             // Check if user has any admin rights.
             if (ActiveUserSession.IsAdmin != 1)
             {
