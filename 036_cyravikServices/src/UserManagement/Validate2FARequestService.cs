@@ -21,6 +21,10 @@ namespace cyravik.Services.UserManagement
                     {
                         // perform a validate 
                         bool result = busTfa.Validate2FARequest(request.TwoFactorToken, request.ValidationInformation);
+                        if (!result)
+                        {
+                            error = HttpError.Unauthorized("Two-factor validation failed.");
+                        }
                     }
                     catch(Exception ex)
                     {
