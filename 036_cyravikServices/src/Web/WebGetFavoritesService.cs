@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Contract = cyravik.Contract.Operations;
+using Contract = cyravik.Contract;
 using Common = cyravik.Services.Common;
 using cyravik.Services.Common;
 using System.Data;
