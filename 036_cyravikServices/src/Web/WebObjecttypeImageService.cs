@@ -78,8 +78,12 @@ namespace cyravik.Services.Web
             {
                 // The overlay is applied before the null check, so GetLinkIcon may receive a null
                 // bitmap.
+                Bitmap iconBmp = bmp;
                 bmp = ImageHelper.GetLinkIcon(bmp, img);
+                if (iconBmp != null && !ReferenceEquals(iconBmp, bmp))
+                    iconBmp.Dispose();
             }
+            img.Dispose();
             
             if (bmp == null)
                 return new HttpResult(HttpStatusCode.NotFound, "Icon not found");
@@ -88,6 +92,7 @@ namespace cyravik.Services.Web
             // HttpResult, which writes the response.
             MemoryStream stream = new MemoryStream();
             bmp.Save(stream, ImageFormat.Png);
+            bmp.Dispose();
 
             return new HttpResult(stream, "image/png");
         }        
