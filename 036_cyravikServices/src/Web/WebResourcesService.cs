@@ -43,16 +43,19 @@ namespace cyravik.Services.Web
             var key = request.Language.ToUpper();
 
             // make caching of localization
-            if (!request.IsMobile && _webResourceDictionariesDict.ContainsKey(key))
+            lock (_lockObject)
             {
-                response.ResourceDictionary = _webResourceDictionariesDict[key];
-                return response;
-            }
+                if (!request.IsMobile && _webResourceDictionariesDict.ContainsKey(key))
+                {
+                    response.ResourceDictionary = _webResourceDictionariesDict[key];
+                    return response;
+                }
 
-            if (request.IsMobile && _mobileResourceDictionariesDict.ContainsKey(key))
-            {
-                response.ResourceDictionary = _mobileResourceDictionariesDict[key];
-                return response;
+                if (request.IsMobile && _mobileResourceDictionariesDict.ContainsKey(key))
+                {
+                    response.ResourceDictionary = _mobileResourceDictionariesDict[key];
+                    return response;
+                }
             }
 
             // Two requests that miss the cache at the same time each rebuild the dictionary, and
