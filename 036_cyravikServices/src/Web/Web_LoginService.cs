@@ -48,6 +48,7 @@ namespace cyravik.Services.Web
             response.UrlPrefix = "/" + StaticObjects.CurrentSettings.CurrentBaseSettings.HttpsAliasName + "/services";
 
             string lng;
+            CultureInfo culture;
             // A missing Accept-Language header throws here, and the fallback is then English.
             try
             {
@@ -59,12 +60,13 @@ namespace cyravik.Services.Web
                 {
                     lng = Request.Headers["Accept-Language"].Split(new char[] { ',' })[0];
                 }
+                culture = new CultureInfo(lng);
             }
             catch (Exception)
             {
                 lng = "en";
+                culture = new CultureInfo(lng);
             }
-            var culture = new CultureInfo(lng);
             // Swiss German keeps its region, while every other culture is reduced to its
             // two-letter language code.
             if (culture.Name.EqualsIgnoreCase("de-CH"))
