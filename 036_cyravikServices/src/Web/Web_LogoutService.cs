@@ -58,9 +58,12 @@ namespace cyravik.Services.Web
             }
             else
             {
-                lng = Request.Headers["Accept-Language"].Split(new char[] { ',' })[0];
+                lng = (Request.Headers["Accept-Language"] ?? "").Split(new char[] { ',' })[0];
             }
-            var culture = new System.Globalization.CultureInfo(lng);
+            System.Globalization.CultureInfo culture;
+            // An unknown culture name such as "*" falls back to English.
+            try { culture = new System.Globalization.CultureInfo(lng); }
+            catch (System.Globalization.CultureNotFoundException) { culture = new System.Globalization.CultureInfo("en"); }
 
             IList<cyravik.Data.Dal.Registeredsystems> list = null;          
             UnitOfWorkHelpers.Run(UnitOfWork, (NHibernate.ISession _session) =>
