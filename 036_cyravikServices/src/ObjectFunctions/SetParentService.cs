@@ -17,6 +17,7 @@ namespace cyravik.Services.ObjectFunctions
         public object Post(SetParent request)
         {
             var response = new SetParentResponse();
+            var lockedIds = new System.Collections.Generic.List<int>();
 
             try
             {
@@ -26,6 +27,7 @@ namespace cyravik.Services.ObjectFunctions
                     foreach (int objectId in request.ObjectIds)
                     {
                         ObjectBackgroundTask.AddWriteLock(this, objectId);
+                        lockedIds.Add(objectId);
                     }
                 }
 
@@ -36,12 +38,9 @@ namespace cyravik.Services.ObjectFunctions
             }
             finally
             {
-                if (request.ObjectIds != null)
+                foreach (int objectId in lockedIds)
                 {
-                    foreach (int objectId in request.ObjectIds)
-                    {
-                        ObjectBackgroundTask.RemoveWriteLock(objectId);
-                    }
+                    ObjectBackgroundTask.RemoveWriteLock(objectId);
                 }
             }
             ObjectBackgroundTask.TriggerObjectBackgroundTask();

@@ -24,6 +24,7 @@ namespace cyravik.Services.Web
 
             // Ids are deduplicated so each user is locked once and unlocked once.
             var lockUsers = new List<Int32>();
+            var lockedUsers = new List<Int32>();
             try
             {
                 foreach (var item in request.AssignmentList)
@@ -39,6 +40,7 @@ namespace cyravik.Services.Web
                 foreach (var user in lockUsers)
                 {
                     ObjectBackgroundTask.AddWriteLock(this, user);
+                    lockedUsers.Add(user);
                 }
                 UnitOfWorkHelpers.RunBusiness(UnitOfWork, (_session, _business) =>
                 {
@@ -56,7 +58,7 @@ namespace cyravik.Services.Web
             {
                 // Locks are released in finally, so a failed save never leaves a user locked. This
                 // loop only covers locks added before the failure.
-                foreach (var user in lockUsers)
+                foreach (var user in lockedUsers)
                 {
                     ObjectBackgroundTask.RemoveWriteLock(user);
                 }
