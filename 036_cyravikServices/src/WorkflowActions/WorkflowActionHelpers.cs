@@ -96,6 +96,7 @@ namespace cyravik.Services.WorkflowActions
 
 		private List<WorkflowActionObject> _cacheList = null;
 		private dtoWorkflow _dtoW = null;
+		private bool _loadFailed = false;
 
 		public WorkflowActionObjectList(dtoWorkflow dtoW)
 		{
@@ -107,6 +108,7 @@ namespace cyravik.Services.WorkflowActions
 			// The list is created before the load so it is never null. If the load fails, actions
 			// see an empty list.
 			_cacheList = new List<WorkflowActionObject>();
+			_loadFailed = false;
 
 				try
 				{
@@ -119,6 +121,7 @@ namespace cyravik.Services.WorkflowActions
 				catch (System.Exception e)
 				{
 					_log.Error("Error while retrieving workflow object list for action.", e);
+					_loadFailed = true;
 				}
 				
 		}
@@ -201,8 +204,9 @@ namespace cyravik.Services.WorkflowActions
 						}
 					}
 
-					// Rows that are in the database but were removed from the cache are deleted.
-					List<WorkflowActionObject> idNotInModel = newList.Except(_cacheList).ToList();
+					// Rows that are in the database but were removed from the cache are deleted,
+					// unless the initial load failed and the cache has no baseline.
+					List<WorkflowActionObject> idNotInModel = _loadFailed ? new List<WorkflowActionObject>() : newList.Except(_cacheList).ToList();
 					foreach (WorkflowActionObject rq in idNotInModel)
 					{
 						var q = session.CreateCriteria(typeof(Workflowobject)).Add(NHibernate.Criterion.Restrictions.Eq("Workflow.Workflowid", _dtoW.Workflowid))
