@@ -89,6 +89,7 @@ namespace cyravik.Services.WorkflowActions
 						 .Add(Restrictions.Eq("Workflow", hchWorkflow))
 						 .Add(Restrictions.Eq("Itemkey", entry.Key).IgnoreCase())
 						 .AddOrder(NHibernate.Criterion.Order.Desc("Workflowvalueid"))
+						 .SetMaxResults(1)
 						 .UniqueResult<Workflowvalue>();
 
 						if (persistedWv != null)
@@ -179,12 +180,11 @@ namespace cyravik.Services.WorkflowActions
 				{
 					if (!_cacheDictionary.ContainsKey(entry.Key.ToUpper()))
 					{
-						// delete field in db
-						Workflowvalue persistedWv = session.CreateCriteria<Workflowvalue>()
+						// delete field in db, every row whose key differs only by case
+						foreach (Workflowvalue persistedWv in session.CreateCriteria<Workflowvalue>()
 						 .Add(Restrictions.Eq("Workflow", hchWorkflow))
 						 .Add(Restrictions.Eq("Itemkey", entry.Key).IgnoreCase())
-						 .UniqueResult<Workflowvalue>();
-						if (persistedWv != null)
+						 .List<Workflowvalue>())
 						{
 							session.Delete(persistedWv);
 						}
