@@ -19,9 +19,10 @@ namespace cyravik.Services.WorkflowConfiguration
                 response.WorkflowTemplate = _business.WorkflowConfiguration.GetWorkflowTemplate(request.WorkflowModelId, request.WorkflowId);
 
                 // remove some properties that are not needed at this point
-                response.WorkflowTemplate.WorkflowValueList = null;
+                if (response.WorkflowTemplate != null)
+                    response.WorkflowTemplate.WorkflowValueList = null;
 
-                if (response.WorkflowTemplate.TaskTemplates != null)
+                if (response.WorkflowTemplate != null && response.WorkflowTemplate.TaskTemplates != null)
                 {
                     // Tasks are only touched when the list exists; a null TaskTemplates is left as
                     // null.
