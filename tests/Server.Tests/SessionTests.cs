@@ -87,6 +87,24 @@ namespace Server.Tests
                     TestUsers.Logout(_host, session);
             }
         }
+
+        /// <summary>
+        /// A user with a password but no expire date value (counted as expired at login) changes
+        /// the password and then logs in with the new one.
+        /// </summary>
+        [Fact]
+        public void PasswordChangeOfAUserWithoutExpireDateLetsTheUserLogIn()
+        {
+            string name = TestUsers.Create(_host, "session.noexpiry");
+            _host.Scalar("delete from dwadmin.extendeddatetimeattributes where object = (select objectid from dwadmin.objects where objecttype = 1 and name = '" + name + "') and objecttypedefinition = (select objecttypedefinitionid from dwadmin.objecttypedefinition where objecttype = 1 and lower(fieldname) = 'expiredate')");
+            using (var client = _host.Client())
+            {
+                var changed = client.Send<ChangePasswordResponse>(new ChangePassword { SystemReferenceId = 1, UserName = name, OldUserPassword = TestUsers.Password, NewUserPassword = "An0ther!Passw0rd", AuthenticationModuleConfigurationId = 1, UiCulture = "en-GB" });
+                client.Send<UserLogoutResponse>(new UserLogout { SessionGuid = Guid.Parse(changed.Usersession.Sessionguid) });
+                var login = client.Send<UserLoginResponse>(new UserLogin { SystemReferenceId = 1, UserName = name, UserPassword = "An0ther!Passw0rd", AuthenticationModuleConfigurationId = 1, UiCulture = "en-GB" });
+                TestUsers.Logout(_host, login);
+            }
+        }
     }
 
     /// <summary>Users of the tests, made by the administrator through SetObject as the admin client does.</summary>

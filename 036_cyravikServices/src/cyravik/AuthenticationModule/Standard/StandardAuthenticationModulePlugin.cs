@@ -271,12 +271,25 @@ namespace cyravik.AuthenticationModule.Standard
                     }
                 }
 
+                // A user without an expire date value counts as expired at login, so the value is
+                // added here.
+                if (foundPasswordField && !foundExpireDateField)
+                {
+                    var expireDateDefinition = new BusinessConnector(session).ObjecttypeDefinition.GetObjectTypeDefinitionByName(user.Objecttype, "ExpireDate");
+                    user.ExDA.Add(expireDateDefinition, new Extendeddatetimeattributes { Object = user, Objecttypedefinition = expireDateDefinition, Value = DateTime.Today.AddDays(36000) });
+                    foundExpireDateField = true;
+                }
+
                 // The user is saved only when both a password and an expire date value were found.
-                // Otherwise the method still returns aul, but nothing is written.
+                // Otherwise nothing is written and the change is reported as an error.
                 if (foundPasswordField && foundExpireDateField)
                 {
                     session.Update(user);
                     session.Flush();
+                }
+                else
+                {
+                    throw new AuthenticationModuleStandardChangePasswordException("Error changing password / Fehler beim Ändern des Passwortes");
                 }
 
             }, System.Data.IsolationLevel.ReadUncommitted);
