@@ -391,6 +391,9 @@ namespace cyravik.Plugins.LookupPlugin.CSV
                 columnHeaders = new List<string>();
                 foreach (var field in _config.Fields)
                 {
+                    // In multi-file mode the file field is not a column of the csv file; its
+                    // column is appended separately.
+                    if (_isMultiCsvConfiguration && field == GetFieldByExtThenByName(File)) continue;
                     var name = field.FieldName;
                     var extConfig = field.ExtendedConfigurationValues.FirstOrDefault(
                         x => x.FieldName.EqualsIgnoreCase("EXT"));
