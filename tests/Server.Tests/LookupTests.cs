@@ -152,5 +152,39 @@ namespace Server.Tests
                 extended.Add(new LookupPluginExtendedFieldConfigurationValue { FieldName = "Ext", FieldType = "S", FieldValueString = ext });
             return new LookupPluginFieldConfiguration { FieldId = id, FieldName = name, FieldType = "S", Position = id, Visible = true, ExtendedConfigurationValues = extended };
         }
+
+        /// <summary>
+        /// An internal lookup on folders limited by its query definition to one name hands out that
+        /// folder by its id and refuses a folder outside the definition.
+        /// </summary>
+        [Fact]
+        public void InternalLookupByReferenceKeepsToItsQueryDefinition()
+        {
+            var session = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            int permitted, outside;
+            using (var client = _host.Client())
+            {
+                permitted = client.Send<cyravik.Contract.Operations.ObjectFunctions.SetObjectResponse>(new cyravik.Contract.Operations.ObjectFunctions.SetObject { SessionGuid = session, ObjectToSave = new dtoObjects { Name = "Lookup permitted", Objecttype = 4, Parentobject = 0, Systemreference = 1 } }).SavedObject.Objectid;
+                outside = client.Send<cyravik.Contract.Operations.ObjectFunctions.SetObjectResponse>(new cyravik.Contract.Operations.ObjectFunctions.SetObject { SessionGuid = session, ObjectToSave = new dtoObjects { Name = "Lookup outside", Objecttype = 4, Parentobject = 0, Systemreference = 1 } }).SavedObject.Objectid;
+                client.Send<Admin_SetLookupPluginConfigurationResponse>(new Admin_SetLookupPluginConfiguration
+                {
+                    SessionGuid = session,
+                    LookupPluginConfiguration = new dtoLookuppluginconfiguration { Systemreference = 1, Lookuppluginclass = "cyravik.Plugins.LookupPlugin.Internal", Lookuppluginname = "InternalFolders", Displayname = "InternalFolders", Isactive = 1 },
+                    ConfigurationPropertyList = new List<LookupPluginConfigurationValue>
+                    {
+                        new LookupPluginConfigurationValue { FieldName = "UseDvImportContext", FieldType = "B", FieldValueBool = true },
+                        Value("QueryDefinition", "S", "{\"RuleElementType\":\"Expression\",\"Field\":\"obj.Name\",\"Operator\":\"=\",\"Values\":[\"Lookup permitted\"],\"SubItems\":[]}"),
+                        new LookupPluginConfigurationValue { FieldName = "Objecttype", FieldType = "N", FieldValueNumeric = 4 }
+                    },
+                    FieldConfigurationList = new List<LookupPluginFieldConfiguration> { Field(1, "Name", "obj.Name") }
+                });
+            }
+            int configuration = Convert.ToInt32(_host.Scalar("select configurationid from dwadmin.lookuppluginconfiguration where lookuppluginname = 'InternalFolders'"));
+            var instances = (System.Collections.Concurrent.ConcurrentDictionary<int, ILookupPlugin>)typeof(StaticObjects).GetProperty("LookupPluginInstances", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+            Assert.Equal(permitted, Convert.ToInt32(instances[configuration].GetObjectByReference(permitted.ToString(), null)["obj.Objectid"]));
+            var refused = Assert.ThrowsAny<Exception>(() => instances[configuration].GetObjectByReference(outside.ToString(), null));
+            Assert.Contains("Object is not available in this lookup.", refused.ToString());
+        }
     }
 }

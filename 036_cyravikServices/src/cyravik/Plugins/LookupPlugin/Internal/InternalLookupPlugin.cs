@@ -456,7 +456,32 @@ public string DefaultSortOrder { get; set; }
                     {
                         try
                         {
-                            var theObj = business.Browsing.GetObject(int.Parse(externalReference));
+                            var objectId = int.Parse(externalReference);
+
+                            // The object must match the configured base rule and object type.
+                            var idRule = new dvExtendedRuleElement
+                            {
+                                RuleElementType = dvExtendedRuleElementType.Expression,
+                                Field = "obj.objectid",
+                                Operator = "=",
+                                Values = new List<string> { objectId.ToString() },
+                                SubItems = new List<dvExtendedRuleElement>()
+                            };
+                            int matchCount;
+                            var permitted = business.Search.GetAdvancedQueryResults(
+                                    GetValidatedQueryDefinition(Objecttype, QueryDefinition, idRule),
+                                    new List<dvSort>(),
+                                    1,
+                                    0,
+                                    out matchCount)
+                                .Any(x => x.Objectid == objectId);
+
+                            if (!permitted)
+                            {
+                                throw new InternalLookupPluginException("Object is not available in this lookup.");
+                            }
+
+                            var theObj = business.Browsing.GetObject(objectId);
 
                             // get all properties from bus-layer
                             var objectFields =
