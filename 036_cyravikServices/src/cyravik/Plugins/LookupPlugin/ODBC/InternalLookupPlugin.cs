@@ -329,7 +329,7 @@ namespace cyravik.Plugins.LookupPlugin.ODBC
             int currentRow = 0;
             bool emulatePaging = !HasPagingParameters();
             // The offset is a zero-based page number times the page size. Example: page 2 with
-            // size 25 gives 50. Emulated paging ignores the offset and always returns the first
+            // size 25 gives 50. Emulated paging skips the first offset rows and returns the next
             // PageSize rows.
             int offset = request.PageNumber * request.PageSize;
             dvExtendedRuleElement qd = request.QueryDetails;
@@ -395,10 +395,13 @@ namespace cyravik.Plugins.LookupPlugin.ODBC
                 rd = cmd.ExecuteReader();
                 Log("Statement executed. Reading results...");
                 // The emulatePaging test must come after rd.Read(), and currentRow is incremented
-                // only under emulation. This stops the loop after PageSize rows. Without emulation
-                // every row returned by the database is read.
-                while (rd.Read() && (!emulatePaging ||(emulatePaging && (currentRow++) < request.PageSize)))
+                // only under emulation. This skips the first offset rows and stops the loop after
+                // offset plus PageSize rows. Without emulation every row returned by the database
+                // is read.
+                while (rd.Read() && (!emulatePaging ||(emulatePaging && (currentRow++) < offset + request.PageSize)))
                 {
+                    if (emulatePaging && currentRow <= offset)
+                        continue;
                     Dictionary<string, object> dictOdbcFields = new Dictionary<string, object>();
                     for (int i = 0; i < rd.VisibleFieldCount; i++)
                     {
@@ -927,7 +930,7 @@ namespace cyravik.Plugins.LookupPlugin.ODBC
 
                         case "D":
                             operators =
-                                "=@@Field@@;<>@@Field@@;<=@@Field@@;<@@Field@@;>@@Field@@;>=@@Field@@";
+                                "='@@Field@@';<>'@@Field@@';<='@@Field@@';<'@@Field@@';>'@@Field@@';>='@@Field@@'";
                             break;
 
                         // For string and unknown types, "=" maps to a contains match and "<>" to a
