@@ -39,6 +39,10 @@ namespace cyravik.Plugins.LookupPlugin.ODBC
 
             set
             {
+                ODBCField old = (ODBCField)Dictionary[internalName];
+                if (old != null && ReferenceEquals(_externalNamesTable[old.ExternalName], old))
+                    _externalNamesTable.Remove(old.ExternalName);
+
                 Dictionary[internalName] = value;
 
                 ODBCField o = value;
