@@ -68,7 +68,9 @@ namespace cyravik.AutoProfiler.Configurator
         {
             if (_settingsLoaded)
             {
-                _settings.DataStartsAtRow = Convert.ToInt32(txtDataStartsAtRow.Text);
+                int dataStartsAtRow;
+                if (int.TryParse(txtDataStartsAtRow.Text, out dataStartsAtRow))
+                    _settings.DataStartsAtRow = dataStartsAtRow;
 
                 // Exactly one character is accepted. Empty or longer input reverts to the default,
                 // e.g. "; " becomes ",".

@@ -165,5 +165,33 @@ namespace WinForms.Tests
                 }
             });
         }
+
+        /// <summary>A cleared data-start-row box does not stop the CSV settings from being saved.</summary>
+        [Fact]
+        public void AClearedCsvDataStartRowKeepsItsValueOnOk()
+        {
+            WriteConfig();
+            Ui.Run(() =>
+            {
+                using (var main = new frmMain(_configFolder))
+                {
+                    main.Show();
+                    Ui.Get<ListBox>(main, "lstConfigFiles").SelectedIndex = 0;
+                    var settings = new AutoProfilerSettings() { Name = "x", ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseContent,
+                        DocContentParser = AutoProfilerSettings.DocContentParsers.CsvContentParser,
+                        DocContentParserSettings = new CsvParserSettings() { DataStartsAtRow = 3, DelimiterChar = ";", QuoteChar = "\"" } };
+                    using (var dialog = new frmAutoProfiler(main, settings, new AutoProfilerConfiguration()))
+                    {
+                        dialog.Show();
+                        Ui.Get<TabControl>(dialog, "tabAutoProfilerSettings").SelectedTab = Ui.Get<TabPage>(dialog, "tabDocContentParser");
+                        var csv = Ui.Get<ctlCsvParser>(dialog, "_currentDocContentParserControl");
+                        Ui.Get<TextBox>(csv, "txtDataStartsAtRow").Text = "";
+                        Ui.Click(dialog, "btnOK_Click");
+                        Assert.Equal(3, ((CsvParserSettings)settings.DocContentParserSettings).DataStartsAtRow);
+                    }
+                    main.Hide();
+                }
+            });
+        }
     }
 }
