@@ -75,8 +75,9 @@ namespace cyravik.AutoProfiler.Configurator
             // Before Load has run, the settings come back untouched.
             if (_settingsLoaded)
             {
-                _settings.ScanInterval = (txtScanInterval.Text.Length > 0) ? Convert.ToInt32(txtScanInterval.Text) : 0;
-                _settings.ExpectedBarcodes = (txtExpectedBarcodes.Text.Length > 0) ? Convert.ToInt32(txtExpectedBarcodes.Text) : 0;
+                int value;
+                _settings.ScanInterval = (txtScanInterval.Text.Length > 0) ? (int.TryParse(txtScanInterval.Text, out value) ? value : _settings.ScanInterval) : 0;
+                _settings.ExpectedBarcodes = (txtExpectedBarcodes.Text.Length > 0) ? (int.TryParse(txtExpectedBarcodes.Text, out value) ? value : _settings.ExpectedBarcodes) : 0;
                 _settings.AutomaticRecognition = chkAutomaticRecognition.Checked;
                 _settings.RenderPdfPages = chkRenderPdfPages.Checked;
                 _settings.ConvertToPdf = chkConvertToPdf.Checked;

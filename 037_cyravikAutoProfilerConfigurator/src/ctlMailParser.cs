@@ -202,9 +202,10 @@ namespace cyravik.AutoProfiler.Configurator
                     _settings.MailFileExtension = ".eml";
 
                 _settings.ServerName = txtServerName.Text;
-                // An empty box gives port 0. Convert.ToInt32 throws for text that is not a number
-                // or exceeds Int32.MaxValue.
-                _settings.Port = (txtServerPort.Text.Length > 0) ? Convert.ToInt32(txtServerPort.Text) : 0;
+                // An empty box gives port 0. Text that is not a number or exceeds Int32.MaxValue
+                // keeps the current port.
+                int port;
+                _settings.Port = (txtServerPort.Text.Length > 0) ? (int.TryParse(txtServerPort.Text, out port) ? port : _settings.Port) : 0;
                 _settings.IgnoreInvalidCertificate = chkIgnoreInvalidCertificate.Checked;
                 _settings.SecureMode = (cboMailSecurity.SelectedItem as MailServerSecurity).MailSecurityValue;
                 _settings.Username = txtUserName.Text;

@@ -579,6 +579,7 @@ namespace cyravik.AutoProfiler.Configurator
             _dataLookupList.Add(dl);
 
             cboDataLookups.SelectedItem = dl;
+            AutoProfiler_SettingChanged(sender, e);
 
             // For the first item in the list, the handler is called directly. This fills and
             // enables the fields even if selecting it raised no index change.
@@ -783,6 +784,7 @@ namespace cyravik.AutoProfiler.Configurator
             _scriptList.Add(dl);
 
             cboScripts.SelectedItem = dl;
+            AutoProfiler_SettingChanged(sender, e);
 
 
             if (_scriptList.Count == 1)
@@ -1005,6 +1007,7 @@ namespace cyravik.AutoProfiler.Configurator
             _templateList.Add(dl);
 
             cboTemplates.SelectedItem = dl;
+            AutoProfiler_SettingChanged(sender, e);
 
 
             if (_templateList.Count == 1)
@@ -1208,9 +1211,9 @@ namespace cyravik.AutoProfiler.Configurator
             apSettings.AllowEmptyFiles = chkAllowEmptyFiles.Checked;
             apSettings.IgnoreDocReferences = chkIgnoreDocReferences.Checked;
             // An empty box gives 0. KeyPress filtering does not stop pasted text, so a non-digit
-            // text makes Convert.ToInt32 throw FormatException. A value above Int32.MaxValue, such
-            // as "3000000000", makes it throw OverflowException.
-            apSettings.MinAgeOfFile = (txtMinAgeOfFile.Text.Length > 0) ? Convert.ToInt32(txtMinAgeOfFile.Text) : 0;
+            // text or a value above Int32.MaxValue keeps the current value.
+            int minAgeOfFile;
+            apSettings.MinAgeOfFile = (txtMinAgeOfFile.Text.Length > 0) ? (int.TryParse(txtMinAgeOfFile.Text, out minAgeOfFile) ? minAgeOfFile : apSettings.MinAgeOfFile) : 0;
             apSettings.RetryFailedUploads = chkRetryFailedUploads.Checked;
             apSettings.TargetFilename = txtAutoProfilerTargetFilename.Text;
             apSettings.TargetFolder = txtAutoProfilerTargetFolder.Text;

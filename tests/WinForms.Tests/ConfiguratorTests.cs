@@ -193,5 +193,30 @@ namespace WinForms.Tests
                 }
             });
         }
+
+        /// <summary>A data lookup added and nothing else edited is kept when OK is pressed.</summary>
+        [Fact]
+        public void ANewDataLookupIsSavedOnOk()
+        {
+            WriteConfig();
+            Ui.Run(() =>
+            {
+                using (var main = new frmMain(_configFolder))
+                {
+                    main.Show();
+                    Ui.Get<ListBox>(main, "lstConfigFiles").SelectedIndex = 0;
+                    var settings = new AutoProfilerSettings() { Name = "x", ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseFilename };
+                    using (var dialog = new frmAutoProfiler(main, settings, new AutoProfilerConfiguration()))
+                    {
+                        dialog.Show();
+                        Ui.Click(dialog, "tsAddNewDataLookup_Click");
+                        Ui.Click(dialog, "btnOK_Click");
+                        Assert.True(dialog.IsDirty);
+                        Assert.Single(settings.DataLookups);
+                    }
+                    main.Hide();
+                }
+            });
+        }
     }
 }
