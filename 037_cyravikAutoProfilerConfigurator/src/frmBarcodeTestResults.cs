@@ -105,7 +105,7 @@ namespace cyravik.AutoProfiler.Configurator
 
 				// The box is the image's pixel size times the scale, so an 800×600 image at 0.5
 				// gives 400×300.
-				this.pbBarcode.Size = new Size((int)(pbBarcode.Image.Width * ImageScale), (int)(pbBarcode.Image.Height * ImageScale));
+				if (pbBarcode.Image != null) this.pbBarcode.Size = new Size((int)(pbBarcode.Image.Width * ImageScale), (int)(pbBarcode.Image.Height * ImageScale));
 
 			}
 		}
@@ -163,7 +163,7 @@ namespace cyravik.AutoProfiler.Configurator
 			if (node.FirstNode != null && !IsChildOf(start, node))
 			{
 				node.Expand();
-				return GetPrevTreeNode(node.FirstNode, start);
+				return GetPrevTreeNode(node.LastNode, start);
 			}
 			else
 			{
@@ -214,7 +214,7 @@ namespace cyravik.AutoProfiler.Configurator
 			if (barcode == null)
 			{
 				barcode = this._currentDisplayedBarcode;
-				if (barcode == null) return;
+				if (barcode == null || barcode.Position == null) return;
 
 				// Box centre in scaled pixels minus half the panel. For x from 100 to 300 at scale
 				// 0.5 in a 400 wide panel, 100 − 200 is clamped to 0.
@@ -251,7 +251,7 @@ namespace cyravik.AutoProfiler.Configurator
 			this.ImageScale += overrideDelta * 0.000833333333333333f;
 			if (this.ImageScale < 0.0f) this.ImageScale = 0f;
 
-			this.pbBarcode.Size = new Size((int)(pbBarcode.Image.Width * ImageScale), (int)(pbBarcode.Image.Height * ImageScale));
+			if (pbBarcode.Image != null) this.pbBarcode.Size = new Size((int)(pbBarcode.Image.Width * ImageScale), (int)(pbBarcode.Image.Height * ImageScale));
 		}
 
 		private void tsbBCZoomOut_Click(object sender, EventArgs e)
@@ -260,7 +260,7 @@ namespace cyravik.AutoProfiler.Configurator
 			this.ImageScale += overrideDelta * 0.000833333333333333f;
 			if (this.ImageScale < 0.0f) this.ImageScale = 0f;
 
-			this.pbBarcode.Size = new Size((int)(pbBarcode.Image.Width * ImageScale), (int)(pbBarcode.Image.Height * ImageScale));
+			if (pbBarcode.Image != null) this.pbBarcode.Size = new Size((int)(pbBarcode.Image.Width * ImageScale), (int)(pbBarcode.Image.Height * ImageScale));
 		}
 
 		BarcodeParserTestResult _currentDisplayedBarcode = null;
@@ -272,7 +272,7 @@ namespace cyravik.AutoProfiler.Configurator
 				_currentDisplayedBarcode = e.Node.Tag as BarcodeParserTestResult;
 
 				this.lblBCTempFileName.Text = _currentDisplayedBarcode.TempImageFile;
-				this.lblBCAngle.Text = _currentDisplayedBarcode.Position.Angle.ToString("F");
+				this.lblBCAngle.Text = _currentDisplayedBarcode.Position?.Angle.ToString("F");
 				this.lblBCValue.Text = _currentDisplayedBarcode.Value;
 				this.lblBCType.Text = _currentDisplayedBarcode.MatchType.ToString();
 				this.lblBCConfidence.Text = _currentDisplayedBarcode.Confidence.ToString("N");

@@ -218,5 +218,21 @@ namespace WinForms.Tests
                 }
             });
         }
+
+        /// <summary>Zooming the barcode preview before any barcode is selected leaves it empty.</summary>
+        [Fact]
+        public void BarcodePreviewZoomsWithoutAnImage()
+        {
+            Ui.Run(() =>
+            {
+                using (var results = new frmBarcodeTestResults())
+                {
+                    results.Show();
+                    Ui.Click(results, "tsbBCZoomIn_Click");
+                    Assert.Null(Ui.Get<PictureBox>(results, "pbBarcode").Image);
+                    results.Hide();
+                }
+            });
+        }
     }
 }
