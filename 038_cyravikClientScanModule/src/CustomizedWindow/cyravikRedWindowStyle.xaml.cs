@@ -119,7 +119,7 @@ namespace cyravik.Client.ScanModule.CustomizedWindow
                         _systemMenuSingleClick = false;
                         // SC_KEYMENU with 0x20, the space character, opens the window's system
                         // menu, the same as Alt+Space.
-                        sender.ForWindowFromTemplate(w => SendMessage(w.GetWindowHandle(), WM_SYSCOMMAND, (IntPtr)SC_KEYMENU, (IntPtr)0x20));
+                        _systemMenuTimer.Tag.ForWindowFromTemplate(w => SendMessage(w.GetWindowHandle(), WM_SYSCOMMAND, (IntPtr)SC_KEYMENU, (IntPtr)0x20));
                     }
                 };
             }
@@ -128,6 +128,7 @@ namespace cyravik.Client.ScanModule.CustomizedWindow
             {
                 // Start Doubleclick-timeout
                 _systemMenuSingleClick = true;
+                _systemMenuTimer.Tag = sender;
                 _systemMenuTimer.Start();
             }
             else if (e.ClickCount == 2)
