@@ -155,9 +155,9 @@ namespace cyravik.Client.ScanModule.UI
             // if dragged near the bottom of the listview, scroll down
             else if (draggedOffset > container.ActualHeight - draggingRange)
             {
-                // This branch has no factor of 10. At the bottom edge each DragOver scrolls about
-                // 0.49 px, and at 30 px from the edge about 0.11 px.
-                double diff = (Math.Pow(Math.E, (draggingRange - (container.ActualHeight - draggedOffset)) / 100) - 1);
+                // The step mirrors the upward one. At the bottom edge each DragOver scrolls about
+                // 4.9 px, and at 30 px from the edge about 1.05 px.
+                double diff = (Math.Pow(Math.E, (draggingRange - (container.ActualHeight - draggedOffset)) / 100) - 1) * 10;
                 scrollViewer.ScrollToVerticalOffset(scrollViewer.VerticalOffset + diff);
             }
 
