@@ -6,8 +6,8 @@ namespace cyravik.Client.ScanModule.UI
 {
     /// <summary>
     /// This is the insertion marker: a red line along the top or bottom edge of a thumbnail with a
-    /// circle at each end. It adds itself to the layer on construction, and Remove only collapses
-    /// it.
+    /// circle at each end. It adds itself to the layer on construction, and Remove collapses it and
+    /// takes it off the layer.
     /// </summary>
     class ThumbnailListViewAdorner : Adorner
     {
@@ -23,6 +23,8 @@ namespace cyravik.Client.ScanModule.UI
 
         internal void Update()
         {
+            if (VisualParent == null)
+                adornerLayer.Add(this);
             adornerLayer.Update(AdornedElement);
             this.Visibility = Visibility.Visible;
         }
@@ -30,6 +32,7 @@ namespace cyravik.Client.ScanModule.UI
         public void Remove()
         {
             this.Visibility = Visibility.Collapsed;
+            adornerLayer.Remove(this);
         }
 
         protected override void OnRender(DrawingContext drawingContext)
