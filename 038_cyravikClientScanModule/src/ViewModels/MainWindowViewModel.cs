@@ -725,7 +725,7 @@ namespace cyravik.Client.ScanModule.ViewModels
 				{
 					CanPressSourceButtons = true;
 					NotifyOfPropertyChange(() => CanPressSourceButtons);
-					yield return null;
+					yield break;
 				}
 				filenames = ofd.FileNames;
 			}
@@ -735,7 +735,7 @@ namespace cyravik.Client.ScanModule.ViewModels
 			{
 				CanPressSourceButtons = true;
 				NotifyOfPropertyChange(() => CanPressSourceButtons);
-				yield return null;
+				yield break;
 			}
 
 			yield return new AbstractBackgroundWork(
@@ -1190,7 +1190,7 @@ namespace cyravik.Client.ScanModule.ViewModels
 		{
 			if (CanPressActionButtons == false)
 			{
-				yield return null;
+				yield break;
 			}
 
 			// Repeats the page check without progress reporting, so an import cannot bypass the
@@ -1204,7 +1204,7 @@ namespace cyravik.Client.ScanModule.ViewModels
 					var infoText = Resources.CannotImport + Environment.NewLine + Environment.NewLine + GetValidationResultMessage(pcrTest);
 					MessageBoxViewModel msgBoxModel = new MessageBoxViewModel(infoText, Resources.btnImport, null, Resources.Cancel, MessageBoxType.Error);
 					var result = _windowManager.ShowDialog(msgBoxModel);
-					yield return null;
+					yield break;
 				}
 			}
 
