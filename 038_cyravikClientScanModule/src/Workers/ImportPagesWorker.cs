@@ -181,8 +181,7 @@ namespace cyravik.Client.ScanModule.Workers
                         case PageTypes.Tif:
                             // TIFF pages are copied directly. PDF and PNG pages are taken from the
                             // rendered large image, converted to a temporary TIFF. The finally
-                            // below deletes whatever file was passed, which for a TIFF page is the
-                            // source itself.
+                            // below deletes only that temporary TIFF, never the source itself.
                             tempTiffToImport = sp.SourceFile;
                             break;
                         case PageTypes.Pdf:
@@ -218,7 +217,7 @@ namespace cyravik.Client.ScanModule.Workers
                     }
                     finally
                     {
-                        if (File.Exists(tempTiffToImport)) File.Delete(tempTiffToImport);
+                        if (tempTiffToImport != sp.SourceFile && File.Exists(tempTiffToImport)) File.Delete(tempTiffToImport);
                     }
                 }
                 else if (outputFormat == ScanModuleConfiguration.OutputFormat.PDF)
