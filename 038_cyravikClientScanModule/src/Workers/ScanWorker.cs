@@ -268,7 +268,8 @@ namespace cyravik.Client.ScanModule.Workers
                         }
                         catch(Exception ex)
                         {
-                            CloseTwainDevice();
+                            if (_device != null)
+                                CloseTwainDevice();
                             CloseTwainDeviceManager();
                             // A failure closes the device and manager and is reported as a
                             // cancelled result with the error, not rethrown.
