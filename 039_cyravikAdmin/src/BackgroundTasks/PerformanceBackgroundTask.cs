@@ -67,7 +67,15 @@ namespace cyravik.Admin.BackgroundTasks
                         // it; it is picked up on a later pass once it has a Pid.
                         if (installedProduct.Pid > 0)
                         {
-                            reportingPorcess = Process.GetProcessById(installedProduct.Pid);
+                            try
+                            {
+                                reportingPorcess = Process.GetProcessById(installedProduct.Pid);
+                            }
+                            catch (ArgumentException)
+                            {
+                                // The process has already exited; it is tried again on a later pass.
+                                continue;
+                            }
                             _log.DebugFormat("Adding new performancecounter for {0}", installedProduct.ServiceName);
                             // The counter is created from the process name, not the Pid, so two
                             // processes sharing one name map to the same instance.
