@@ -662,7 +662,7 @@ namespace cyravik.Admin.Data
             if (InstalledProductType == dvProductType.WebSite && CurrentConfiguration != null)
             {
                 // update data verion information
-                var pgversion = Path.Combine(CurrentConfiguration?.DatabaseDirectory, "DATA", "PG_VERSION");
+                var pgversion = string.IsNullOrEmpty(CurrentConfiguration.DatabaseDirectory) ? null : Path.Combine(CurrentConfiguration.DatabaseDirectory, "DATA", "PG_VERSION");
                 // DataVersion is the content of DATA/PG_VERSION under the database directory. It
                 // is null when there is no such file, and the deprecated and outdated handlers
                 // then stop without acting.
