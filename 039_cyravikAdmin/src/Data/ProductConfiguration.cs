@@ -26,6 +26,10 @@ namespace cyravik.Admin.Data
         /// instances never contend.
         /// </summary>
         private object thisLock = new Object();
+        /// <summary>
+        /// Taken by Equals before the instance lock, so two instances never wait on each other.
+        /// </summary>
+        private static readonly object equalsLock = new Object();
         private bool _isChanged;
         private DateTime? _needsRestart;
         private int _httpPort;
@@ -1141,6 +1145,7 @@ namespace cyravik.Admin.Data
         /// </summary>
         public override bool Equals(object obj)
         {
+            lock (equalsLock)
             lock (thisLock)
             {
                 if (Object.ReferenceEquals(this, obj)) return true;
@@ -1279,12 +1284,12 @@ namespace cyravik.Admin.Data
                     57 * 27 * this._autoProfilerInterval ^ (_autoProfilerServerlUrl == null ? 0 : _autoProfilerServerlUrl.GetHashCode())
                     ^ this._databaseConnectionReference.GetHashCode()
                     ^ this._connectionDatabaseEngine.GetHashCode()
-                    ^ this._connectionString.GetHashCode()
-                    ^ this._httpsAliasName.GetHashCode()
+                    ^ (this._connectionString == null ? 0 : this._connectionString.GetHashCode())
+                    ^ (this._httpsAliasName == null ? 0 : this._httpsAliasName.GetHashCode())
                     ^ this._httpPort.GetHashCode()
                     ^ this._httpsPort.GetHashCode()
-                    ^ this._color1.GetHashCode()
-                    ^ this._color2.GetHashCode()
+                    ^ (this._color1 == null ? 0 : this._color1.GetHashCode())
+                    ^ (this._color2 == null ? 0 : this._color2.GetHashCode())
                     ^ this._suppressSecurityBackgroundTask.GetHashCode()
                     ^ this._suppressObjectBackgroundTask.GetHashCode()
                     ^ this._suppressHttpsBackgroundTask.GetHashCode()
@@ -1292,26 +1297,26 @@ namespace cyravik.Admin.Data
                     ^ this._suppressWorkflowPollerBackgroundTask.GetHashCode()
                     ^ this._suppressDigitalSignatureBackgroundTask.GetHashCode()
                     ^ this._suppressPreviewFileStorage.GetHashCode()
-                    ^ this._maintenancePassword.GetHashCode()
+                    ^ (this._maintenancePassword == null ? 0 : this._maintenancePassword.GetHashCode())
                     ^ this._startInMaintenenanceMode.GetHashCode()
                     ^ this._suppressDailyOptimizeBackgroundTask.GetHashCode()
                     ^ this._suppressPerformanceBackgroundTask.GetHashCode()
-                    ^ this._logBaseDirectory.GetHashCode()
-                    ^ this._tempDirectory.GetHashCode()
-                    ^ this._databaseDirectory.GetHashCode()
+                    ^ (this._logBaseDirectory == null ? 0 : this._logBaseDirectory.GetHashCode())
+                    ^ (this._tempDirectory == null ? 0 : this._tempDirectory.GetHashCode())
+                    ^ (this._databaseDirectory == null ? 0 : this._databaseDirectory.GetHashCode())
                     ^ this._databasePort.GetHashCode()
-                    ^ this._crtFile.GetHashCode()
-                    ^ this._keyFile.GetHashCode()
-                    ^ this._logLevel.GetHashCode()
+                    ^ (this._crtFile == null ? 0 : this._crtFile.GetHashCode())
+                    ^ (this._keyFile == null ? 0 : this._keyFile.GetHashCode())
+                    ^ (this._logLevel == null ? 0 : this._logLevel.GetHashCode())
                     ^ this._runningInAzure.GetHashCode()
                     ^ this._skipPageRotation.GetHashCode()
                     ^ this._useDeprecatedSpringExpressionEngine.GetHashCode()
                     ^ this._useBufferedRequestStreams.GetHashCode()
-                    ^ this._corsOrigins.GetHashCode()
+                    ^ (this._corsOrigins == null ? 0 : this._corsOrigins.GetHashCode())
                     ^ this._ignoreClientConnectionIssues.GetHashCode()
                     ^ this._supportDeprecatedTLS.GetHashCode()
                     ^ this._selectedExpressionEvaluator.GetHashCode()
-                    ^ this._forceDatabaseVersion.GetHashCode()
+                    ^ (this._forceDatabaseVersion == null ? 0 : this._forceDatabaseVersion.GetHashCode())
                     ;
                 return iresult;
             }
