@@ -657,7 +657,7 @@ namespace cyravik.Admin.Helpers
                         _log.Info("service: " + serviceName + " started.");
 
                         // Starting database usually takes 3-5 seconds.
-                        sc.WaitForStatus(ServiceControllerStatus.StartPending);
+                        sc.Refresh();
                         _log.Info("service start pending");
 
                         try
@@ -1029,6 +1029,20 @@ namespace cyravik.Admin.Helpers
             if (upgradeSuccess)
             {
                 sendInformation(new AdminInformationEventArgs() { Message = "PGSQL_UPGRADE_STEP_REMOVE_SERVICE" });
+                // After a major upgrade's backup the service is already gone.
+                if (PostgresHelper.IsServiceInstalled(serviceName))
+                {
+                    PostgresHelper.TerminateService(serviceName, wait: true);
+                    try
+                    {
+                        PostgresHelper.UninstallService(serviceName);
+                    }
+                    catch (Exception)
+                    {
+                        // UninstallService has already logged the details.
+                    }
+                }
+                upgradeSuccess &= !PostgresHelper.IsServiceInstalled(serviceName);
                 // find "free" servicename
                 var service = ServiceController.GetServices().FirstOrDefault(s => s.ServiceName.Equals(serviceName, StringComparison.CurrentCultureIgnoreCase));
                 int i = 0;
