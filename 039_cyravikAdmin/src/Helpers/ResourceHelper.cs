@@ -11,6 +11,10 @@ namespace cyravik.Admin.Helpers
         /// "[ll:x::KEY::A,,B]" looks up KEY with the arguments "A" and "B".
         /// </summary>
         private static string extendedLang(string tag) {
+            return extendedLang(tag, null);
+        }
+
+        private static string extendedLang(string tag, CultureInfo ci) {
             // This will remove first and last bracket [...], so that you could just pass ll:RESSOURCEID::TEXT,,AARG1::ARG2
             var tagLang = tag.Substring(1, tag.Length - 2);
             var tagLangParams = tagLang.Split(new[] { "::" }, System.StringSplitOptions.None);
@@ -23,8 +27,8 @@ namespace cyravik.Admin.Helpers
                 var langArgsString = tagLangParams[2];
                 langArgs = langArgsString.Split(new[] { ",," }, System.StringSplitOptions.None);
             }
-            // This binds to the params overload, so nested tags always resolve in English.
-            return GetWebResource(langTag, langArgs);
+            // Nested tags resolve in the given culture, or in English when none is given.
+            return GetWebResource(langTag, ci, langArgs);
         }
 
         public static string GetWebResource(string tag, params string[] args) {
@@ -54,17 +58,17 @@ namespace cyravik.Admin.Helpers
 
                 if (tagArray.Length > 1) {
                     // We Need to extract the first tag and complete its closing bracket
-                    resource = extendedLang(tagArray[0] + "]");
+                    resource = extendedLang(tagArray[0] + "]", ci);
                     // Splitting "[ll:A][ll:B][ll:C]" gives "[ll:A", "B" and "C]". Each piece gets
                     // back whatever the split removed, and the results are joined in order.
                     for (int i = 1, loopTo = tagArray.Length - 2; i <= loopTo; i++) {
                         var tempLangTag = "[ll:" + tagArray[i] + "]";
-                        resource += extendedLang(tempLangTag);
+                        resource += extendedLang(tempLangTag, ci);
                     }
-                    resource += extendedLang("[ll:" + tagArray[tagArray.Length - 1]);
+                    resource += extendedLang("[ll:" + tagArray[tagArray.Length - 1], ci);
                 }
                 else {
-                    resource = extendedLang(tag);
+                    resource = extendedLang(tag, ci);
                 }
             }
             else {
