@@ -231,7 +231,7 @@ namespace Server.Tests
                 objectId = Save(client, admin, new dtoObjects { Name = "Reader share", Objecttype = 3, Systemreference = 1 });
                 client.Send<SetAclsResponse>(new SetAcls { SessionGuid = admin, AclList = new List<dtoAclsecurity> { new dtoAclsecurity { Secobject = objectId, Secuser = group, Secright = (int)cyravik.Services.Common.SecurityAccessRight.Reader, Validfrom = DateTime.Now.AddDays(-1), Validto = DateTime.Now.AddYears(1) } } });
             }
-            int download = Convert.ToInt32(_host.Scalar("insert into dwadmin.downloads (object, version, datecreated, usercreated, dltype, name, validuntil, alloweddlqty, downloadstatus) values (" + objectId + ", 0, now(), 0, 2, 'Public', '1753-01-01', 0, 1) returning downloadid"));
+            int download = Convert.ToInt32(_host.Scalar("insert into dwadmin.downloads (object, version, datecreated, usercreated, dltype, name, validuntil, alloweddlqty, downloadstatus) values (@p0, 0, now(), 0, 2, 'Public', '1753-01-01', 0, 1) returning downloadid", objectId));
 
             var login = TestUsers.Login(_host, name);
             try
@@ -246,7 +246,7 @@ namespace Server.Tests
             {
                 TestUsers.Logout(_host, login);
             }
-            Assert.Equal(1L, Convert.ToInt64(_host.Scalar("select count(*) from dwadmin.downloads where downloadid = " + download)));
+            Assert.Equal(1L, Convert.ToInt64(_host.Scalar("select count(*) from dwadmin.downloads where downloadid = @p0", download)));
         }
     }
 }

@@ -124,7 +124,7 @@ namespace Server.Tests
                 dtoBatchimports import = null;
                 ServerHost.WaitFor(() => (import = client.Send<ImportAdmin_GetImportListResponse>(new ImportAdmin_GetImportList { SessionGuid = admin, ImportStatusMask = 0x7FFF, PageSize = 50 }).ImportList.FirstOrDefault(x => x.Batchimportid == upload.BatchImport.Batchimportid)) != null && import.Status >= 128);
                 Assert.Equal(0x100, import.Status & 0x100);
-                string folder = (string)_host.Scalar("select server || '/' || path from dwadmin.batchimports where batchimportid = " + import.Batchimportid);
+                string folder = (string)_host.Scalar("select server || '/' || path from dwadmin.batchimports where batchimportid = @p0", import.Batchimportid);
                 Assert.Equal("not an import", File.ReadAllText(Path.Combine(folder, "backup", "set.dvImport")));
             }
         }

@@ -127,7 +127,7 @@ namespace Server.Tests
         {
             string name = SearchUsers.Create(_host, "deletedsearcher");
             Guid admin = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
-            int user = Convert.ToInt32(_host.Scalar("select objectid from dwadmin.objects where objecttype = 1 and name = '" + name + "'"));
+            int user = Convert.ToInt32(_host.Scalar("select objectid from dwadmin.objects where objecttype = 1 and name = @p0", name));
             var login = SearchUsers.Login(_host, name);
             try
             {
@@ -139,7 +139,7 @@ namespace Server.Tests
                     var found = Poll(() => Search(client, session, "numbatword"), r => r.ResultList != null && r.ResultList.Count > 0);
                     Assert.Equal(folder, found.ResultList.Single().Objectid);
 
-                    _host.Scalar("update dwadmin.objects set deleteflag = 3 where objectid = " + folder);
+                    _host.Scalar("update dwadmin.objects set deleteflag = 3 where objectid = @p0", folder);
                     var afterDelete = Search(client, session, "numbatword");
                     Assert.True(afterDelete.ResultList == null || afterDelete.ResultList.Count == 0);
                 }

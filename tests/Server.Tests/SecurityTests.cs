@@ -219,7 +219,7 @@ namespace Server.Tests
             {
                 TestUsers.Logout(_host, login);
             }
-            Assert.Equal(0L, _host.Scalar("select count(*) from dwadmin.objectrelations where sourceobject = " + source));
+            Assert.Equal(0L, _host.Scalar("select count(*) from dwadmin.objectrelations where sourceobject = @p0", source));
         }
 
         /// <summary>
@@ -232,7 +232,7 @@ namespace Server.Tests
             int rule = Convert.ToInt32(_host.Scalar("insert into dwadmin.constr (constraintname, objecttype, constrainttype, systemreference, constrstatus) values ('Duplicate fix', 4, 'R', 1, 15) returning constrid"));
             const int obj = 987654;
             foreach (int type in new[] { 1, 1, 1, 2 })
-                _host.Scalar("insert into dwadmin.aclsecurity (secobject, secuser, secrule, sectype, secright) values (" + obj + ", 0, " + rule + ", " + type + ", " + FullRights + ")");
+                _host.Scalar("insert into dwadmin.aclsecurity (secobject, secuser, secrule, sectype, secright) values (@p0, 0, @p1, @p2, @p3)", obj, rule, type, FullRights);
 
             try
             {
@@ -241,13 +241,13 @@ namespace Server.Tests
                 object helper = Activator.CreateInstance(helperType, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new object[] { uow }, null);
                 helperType.GetMethod("PerformHealthFix", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(helper, new object[] { uow, rule });
 
-                Assert.Equal(1L, _host.Scalar("select count(*) from dwadmin.aclsecurity where secobject = " + obj + " and sectype = 1"));
-                Assert.Equal(1L, _host.Scalar("select count(*) from dwadmin.aclsecurity where secobject = " + obj + " and sectype = 2"));
+                Assert.Equal(1L, _host.Scalar("select count(*) from dwadmin.aclsecurity where secobject = @p0 and sectype = 1", obj));
+                Assert.Equal(1L, _host.Scalar("select count(*) from dwadmin.aclsecurity where secobject = @p0 and sectype = 2", obj));
             }
             finally
             {
-                _host.Scalar("delete from dwadmin.aclsecurity where secrule = " + rule);
-                _host.Scalar("delete from dwadmin.constr where constrid = " + rule);
+                _host.Scalar("delete from dwadmin.aclsecurity where secrule = @p0", rule);
+                _host.Scalar("delete from dwadmin.constr where constrid = @p0", rule);
             }
         }
     }

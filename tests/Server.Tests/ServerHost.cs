@@ -209,13 +209,16 @@ namespace Server.Tests
             WaitFor(() => Scalar("select value from dwadmin.configuration where upper(key) = 'INDEXREPOSITORY'") != null);
         }
 
-        /// <summary>Reads one value straight from the test database.</summary>
-        public object Scalar(string sql)
+        /// <summary>Reads one value straight from the test database; the values are its parameters @p0, @p1, ….</summary>
+        public object Scalar(string sql, params object[] values)
         {
             using (var conn = new NpgsqlConnection(StaticObjects.CurrentSettings.CurrentBaseSettings.ConnectionString))
             {
                 conn.Open();
-                var value = new NpgsqlCommand(sql, conn).ExecuteScalar();
+                var command = new NpgsqlCommand(sql, conn);
+                for (int i = 0; i < values.Length; i++)
+                    command.Parameters.AddWithValue("p" + i, values[i]);
+                var value = command.ExecuteScalar();
                 return value is DBNull ? null : value;
             }
         }

@@ -96,7 +96,7 @@ namespace Server.Tests
         public void PasswordChangeOfAUserWithoutExpireDateLetsTheUserLogIn()
         {
             string name = TestUsers.Create(_host, "session.noexpiry");
-            _host.Scalar("delete from dwadmin.extendeddatetimeattributes where object = (select objectid from dwadmin.objects where objecttype = 1 and name = '" + name + "') and objecttypedefinition = (select objecttypedefinitionid from dwadmin.objecttypedefinition where objecttype = 1 and lower(fieldname) = 'expiredate')");
+            _host.Scalar("delete from dwadmin.extendeddatetimeattributes where object = (select objectid from dwadmin.objects where objecttype = 1 and name = @p0) and objecttypedefinition = (select objecttypedefinitionid from dwadmin.objecttypedefinition where objecttype = 1 and lower(fieldname) = 'expiredate')", name);
             using (var client = _host.Client())
             {
                 var changed = client.Send<ChangePasswordResponse>(new ChangePassword { SystemReferenceId = 1, UserName = name, OldUserPassword = TestUsers.Password, NewUserPassword = "An0ther!Passw0rd", AuthenticationModuleConfigurationId = 1, UiCulture = "en-GB" });
