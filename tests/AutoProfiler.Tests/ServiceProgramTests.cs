@@ -9,7 +9,9 @@ namespace AutoProfiler.Tests
     {
         /// <summary>
         /// `mono cyravik.AutoProfiler.exe /i` from 025's build output: one cycle in the console, which
-        /// stops at the daily licence check because no licence exists (none is made).
+        /// stops at the daily licence check because no licence exists (none is made). The looper leaves
+        /// that check for the hours after 00:59 local time, so the program runs in a zone six hours from
+        /// UTC whose local hour is nowhere near midnight now.
         /// </summary>
         [Fact]
         public void OneCycleStopsAtTheLicenceCheck()
@@ -22,6 +24,7 @@ namespace AutoProfiler.Tests
                 CreateNoWindow = true,
                 WorkingDirectory = Path.GetDirectoryName(exe)
             };
+            psi.EnvironmentVariables["TZ"] = DateTime.UtcNow.Hour < 12 ? "Etc/GMT-6" : "Etc/GMT+6";
             using (Process p = Process.Start(psi))
             {
                 string output = p.StandardOutput.ReadToEnd();
