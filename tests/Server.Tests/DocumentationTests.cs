@@ -81,8 +81,8 @@ namespace Server.Tests
             }
 
             int objectId = response.DocumentationObject.Objectid;
-            string stored = Path.Combine((string)_host.Scalar("select server || '/' || path from dwadmin.versions where object = " + objectId + " order by versionid desc limit 1"),
-                (string)_host.Scalar("select filename from dwadmin.versions where object = " + objectId + " order by versionid desc limit 1"));
+            string stored = Path.Combine((string)_host.Scalar("select server || '/' || path from dwadmin.versions where object = @p0 order by versionid desc limit 1", objectId),
+                (string)_host.Scalar("select filename from dwadmin.versions where object = @p0 order by versionid desc limit 1", objectId));
             var pdf = new PdfFixedDocument(new MemoryStream(File.ReadAllBytes(stored)));
             text = string.Join("\n", pdf.Pages.Cast<PdfPage>().Select(p => new PdfContentExtractor(p).ExtractText()));
             return response;

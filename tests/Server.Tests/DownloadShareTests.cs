@@ -61,7 +61,7 @@ namespace Server.Tests
                 string sharer = CreateUser(client, admin, "sharer" + suffix, sharers);
                 string external = CreateUser(client, admin, "extern" + suffix, externals);
                 client.Send<ChangePasswordResponse>(new ChangePassword { SystemReferenceId = 1, UserName = sharer, OldUserPassword = FirstPassword, NewUserPassword = Password, AuthenticationModuleConfigurationId = 1, UiCulture = "en-GB" });
-                int externalId = Convert.ToInt32(_host.Scalar("select objectid from dwadmin.objects where name = 'extern" + suffix + "'"));
+                int externalId = Convert.ToInt32(_host.Scalar("select objectid from dwadmin.objects where name = @p0", "extern" + suffix));
 
                 // The sharer stores a document and shares it with the external user.
                 var session = Guid.Parse(client.Send<UserLoginResponse>(new UserLogin { SystemReferenceId = 1, UserName = sharer, UserPassword = Password, AuthenticationModuleConfigurationId = 1, UiCulture = "en-GB", LogoutExistingSession = true }).Usersession.Sessionguid);

@@ -56,7 +56,7 @@ namespace Server.Tests
             if (_fields == null)
                 _fields = new Dictionary<string, int>();
             foreach (var name in new[] { "ContractNo", "Amount" })
-                _fields[type + "/" + name] = Convert.ToInt32(_host.Scalar("select objecttypedefinitionid from dwadmin.objecttypedefinition where objecttype = " + type + " and fieldname = '" + name + "'"));
+                _fields[type + "/" + name] = Convert.ToInt32(_host.Scalar("select objecttypedefinitionid from dwadmin.objecttypedefinition where objecttype = @p0 and fieldname = @p1", type, name));
             return type;
         }
 
@@ -98,7 +98,7 @@ namespace Server.Tests
                     new dvObjectProperty { FieldId = FieldId(type, "Amount"), FieldName = "Amount", FieldType = "N", FieldValueNumeric = 250 }
                 };
                 client.Send<SetObjectPropertiesResponse>(new SetObjectProperties { SessionGuid = session, ObjectPropertyList = changes });
-                Assert.Equal(250, Convert.ToInt32(_host.Scalar("select value from dwadmin.extendednumericattributes where object = " + saved.Objectid + " and objecttypedefinition = " + FieldId(type, "Amount"))));
+                Assert.Equal(250, Convert.ToInt32(_host.Scalar("select value from dwadmin.extendednumericattributes where object = @p0 and objecttypedefinition = @p1", saved.Objectid, FieldId(type, "Amount"))));
             }
         }
 
@@ -114,13 +114,13 @@ namespace Server.Tests
                 var obj = Save(client, session, Contract(type, 0, "C-2"));
 
                 client.Send<SetParentResponse>(new SetParent { SessionGuid = session, ObjectIds = new List<int> { obj.Objectid }, NewParentObject = target.Objectid });
-                Assert.Equal(target.Objectid, _host.Scalar("select parentobject from dwadmin.objects where objectid = " + obj.Objectid));
+                Assert.Equal(target.Objectid, _host.Scalar("select parentobject from dwadmin.objects where objectid = @p0", obj.Objectid));
 
                 var properties = client.Send<GetObjectPropertiesResponse>(new GetObjectProperties { SessionGuid = session, ObjectId = obj.Objectid, ObjectTypeId = otherType, Purpose = GetObjectProperties.RequestPurpose.ChangeType }).NewObjectPropertyList;
                 Assert.Equal("C-2", properties.Single(p => p.FieldName == "ContractNo").FieldValueString);
                 var changed = client.Send<ChangeTypeResponse>(new ChangeType { SessionGuid = session, ObjectPropertyList = properties, TypeChangeComment = "test" });
                 Assert.Equal(otherType, changed.ObjectsElement.Objecttype);
-                Assert.Equal(otherType, _host.Scalar("select objecttype from dwadmin.objects where objectid = " + obj.Objectid));
+                Assert.Equal(otherType, _host.Scalar("select objecttype from dwadmin.objects where objectid = @p0", obj.Objectid));
             }
         }
 
@@ -134,9 +134,9 @@ namespace Server.Tests
                 var element = new List<dvDeleteFlagElement> { new dvDeleteFlagElement { ObjectId = obj.Objectid, DeleteReason = dvDeleteReason.Test } };
 
                 client.Send<SetDeleteFlagResponse>(new SetDeleteFlag { SessionGuid = session, DeleteFlagElements = element });
-                Assert.Equal(1, _host.Scalar("select deleteflag from dwadmin.objects where objectid = " + obj.Objectid));
+                Assert.Equal(1, _host.Scalar("select deleteflag from dwadmin.objects where objectid = @p0", obj.Objectid));
                 client.Send<RemoveDeleteFlagResponse>(new RemoveDeleteFlag { SessionGuid = session, DeleteFlagElements = element });
-                Assert.Equal(0, _host.Scalar("select deleteflag from dwadmin.objects where objectid = " + obj.Objectid));
+                Assert.Equal(0, _host.Scalar("select deleteflag from dwadmin.objects where objectid = @p0", obj.Objectid));
             }
         }
 
@@ -151,10 +151,10 @@ namespace Server.Tests
             using (var client = _host.Client())
             {
                 var document = Save(client, session, new dtoObjects { Name = "Checked out", Objecttype = 3, Parentobject = 0, Systemreference = 1 });
-                _host.Scalar("update dwadmin.objects set status = status | 1, checkoutuser = 4, checkoutlocation = 'test' where objectid = " + document.Objectid + " returning objectid");
+                _host.Scalar("update dwadmin.objects set status = status | 1, checkoutuser = 4, checkoutlocation = 'test' where objectid = @p0 returning objectid", document.Objectid);
 
                 client.Send<UnlockResponse>(new Unlock { SessionGuid = session, ObjectId = document.Objectid });
-                Assert.Equal(0, _host.Scalar("select status & 1 from dwadmin.objects where objectid = " + document.Objectid));
+                Assert.Equal(0, _host.Scalar("select status & 1 from dwadmin.objects where objectid = @p0", document.Objectid));
                 var again = Assert.Throws<WebServiceException>(() => client.Send<UnlockResponse>(new Unlock { SessionGuid = session, ObjectId = document.Objectid }));
                 Assert.Equal("UnlockException", again.ErrorCode);
             }
@@ -190,11 +190,11 @@ namespace Server.Tests
                 var second = get();
                 second.Description = "second edit";
                 Save(client, session, second);
-                Assert.Equal("second edit", _host.Scalar("select description from dwadmin.objects where objectid = " + folder.Objectid));
+                Assert.Equal("second edit", _host.Scalar("select description from dwadmin.objects where objectid = @p0", folder.Objectid));
 
                 // The other edit falls in a later second than the stale copy's date.
                 var stale = get();
-                var edited = (DateTime)_host.Scalar("select dateedited from dwadmin.objects where objectid = " + folder.Objectid);
+                var edited = (DateTime)_host.Scalar("select dateedited from dwadmin.objects where objectid = @p0", folder.Objectid);
                 ServerHost.WaitFor(() => DateTime.Now >= edited.AddSeconds(1));
                 var other = get();
                 other.Description = "other edit";
@@ -202,7 +202,7 @@ namespace Server.Tests
                 stale.Description = "stale edit";
                 var refused = Assert.Throws<WebServiceException>(() => Save(client, session, stale));
                 Assert.Equal("ObjectModifiedException", refused.ErrorCode);
-                Assert.Equal("other edit", _host.Scalar("select description from dwadmin.objects where objectid = " + folder.Objectid));
+                Assert.Equal("other edit", _host.Scalar("select description from dwadmin.objects where objectid = @p0", folder.Objectid));
             }
         }
 
@@ -218,7 +218,7 @@ namespace Server.Tests
 
                 var error = Assert.Throws<WebServiceException>(() => client.Send<SetParentResponse>(new SetParent { SessionGuid = session, ObjectIds = new List<int> { folder.Objectid }, NewParentObject = child.Objectid }));
                 Assert.Equal("InvalidObjectOperationException", error.ErrorCode);
-                Assert.Equal(0, _host.Scalar("select parentobject from dwadmin.objects where objectid = " + folder.Objectid));
+                Assert.Equal(0, _host.Scalar("select parentobject from dwadmin.objects where objectid = @p0", folder.Objectid));
             }
         }
 

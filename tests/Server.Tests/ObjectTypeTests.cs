@@ -73,7 +73,7 @@ namespace Server.Tests
 
                 var bare = client.Send<Admin_SetObjecttypeResponse>(new Admin_SetObjecttype { SessionGuid = session, Objecttype = new dtoObjecttypes { Name = "Bare type", Typeidentifier = "C", Icon = TestTypes.Icon, Iconselected = TestTypes.Icon } }).Objecttype;
                 client.Send<Admin_DeleteObjecttypeResponse>(new Admin_DeleteObjecttype { SessionGuid = session, ObjectTypeId = bare.Objecttypeid });
-                Assert.Equal(0L, _host.Scalar("select count(*) from dwadmin.objecttypes where objecttypeid = " + bare.Objecttypeid));
+                Assert.Equal(0L, _host.Scalar("select count(*) from dwadmin.objecttypes where objecttypeid = @p0", bare.Objecttypeid));
             }
         }
 
@@ -114,7 +114,7 @@ namespace Server.Tests
 
                 type.Displayname = "Customized again";
                 client.Send<Admin_SetSystemCustomizationResponse>(new Admin_SetSystemCustomization { SessionGuid = session, SystemReferenceId = 1, ServerCustomization = customization });
-                Assert.Equal("Customized again", _host.Scalar("select displayname from dwadmin.objecttypes where objecttypeid = " + typeId));
+                Assert.Equal("Customized again", _host.Scalar("select displayname from dwadmin.objecttypes where objecttypeid = @p0", typeId));
             }
         }
 

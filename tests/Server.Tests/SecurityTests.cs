@@ -79,9 +79,9 @@ namespace Server.Tests
             string allowedName = TestUsers.Create(_host, "rule.allowed");
             string deniedName = TestUsers.Create(_host, "rule.denied");
             int type = TestTypes.Create(_host, "Ruled", "C");
-            int rule = Convert.ToInt32(_host.Scalar("select constrid from dwadmin.constr where objecttype = " + type));
+            int rule = Convert.ToInt32(_host.Scalar("select constrid from dwadmin.constr where objecttype = @p0", type));
             int deniedUser = Convert.ToInt32(_host.Scalar("select objectid from dwadmin.objects where objecttype = 1 and name = 'rule.denied'"));
-            int field = Convert.ToInt32(_host.Scalar("select objecttypedefinitionid from dwadmin.objecttypedefinition where objecttype = " + type + " and fieldname = 'ContractNo'"));
+            int field = Convert.ToInt32(_host.Scalar("select objecttypedefinitionid from dwadmin.objecttypedefinition where objecttype = @p0 and fieldname = 'ContractNo'", type));
             var admin = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
             int obj;
             using (var client = _host.Client())
@@ -97,7 +97,7 @@ namespace Server.Tests
             try
             {
                 SecurityBackgroundTask.TriggerSecurityJob();
-                for (int i = 0; i < 100 && Convert.ToInt64(_host.Scalar("select count(*) from dwadmin.aclsecurity where secobject = " + obj + " and secrule = " + rule)) == 0; i++)
+                for (int i = 0; i < 100 && Convert.ToInt64(_host.Scalar("select count(*) from dwadmin.aclsecurity where secobject = @p0 and secrule = @p1", obj, rule)) == 0; i++)
                     System.Threading.Thread.Sleep(100);
             }
             finally
@@ -134,9 +134,9 @@ namespace Server.Tests
                     folder = Save(client, admin, named, 0);
                     leftOut = Save(client, admin, "Extended left out", 0);
                 }
-                int rule = Convert.ToInt32(_host.Scalar("select constrid from dwadmin.constr where constraintname = '" + named + "'"));
+                int rule = Convert.ToInt32(_host.Scalar("select constrid from dwadmin.constr where constraintname = @p0", named));
                 SecurityBackgroundTask.TriggerSecurityJob();
-                ServerHost.WaitFor(() => Convert.ToInt64(_host.Scalar("select count(*) from dwadmin.aclsecurity where secobject = " + folder + " and secrule = " + rule)) > 0);
+                ServerHost.WaitFor(() => Convert.ToInt64(_host.Scalar("select count(*) from dwadmin.aclsecurity where secobject = @p0 and secrule = @p1", folder, rule)) > 0);
             }
             finally
             {

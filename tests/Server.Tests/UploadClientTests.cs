@@ -108,7 +108,7 @@ namespace Server.Tests
             new ClientPluginHost(Guid.NewGuid(), "HUP").ImportLocalFileWithUploadGuid(file, saved.DocUploadGuid);
 
             string md5 = string.Concat(System.Security.Cryptography.MD5.Create().ComputeHash(content).Select(b => b.ToString("x2")));
-            Assert.Equal(1L, _host.Scalar("select count(*) from dwadmin.versions where object = " + saved.SavedObject.Objectid + " and filesize = 1500000 and filehash = '" + md5 + "'"));
+            Assert.Equal(1L, _host.Scalar("select count(*) from dwadmin.versions where object = @p0 and filesize = 1500000 and filehash = @p1", saved.SavedObject.Objectid, md5));
         }
     }
 }

@@ -294,7 +294,7 @@ namespace Server.Tests
 
         private object WorkflowValue(int workflowId, string key, string column)
         {
-            return _host.Scalar("select " + column + " from dwadmin.workflowvalue where workflow = " + workflowId + " and upper(itemkey) = '" + key + "'");
+            return _host.Scalar("select " + column + " from dwadmin.workflowvalue where workflow = @p0 and upper(itemkey) = @p1", workflowId, key);
         }
 
         /// <summary>011: the workflow's object gets its delete flag.</summary>
@@ -304,7 +304,7 @@ namespace Server.Tests
             int document = CreateDocument();
             RunActions(document, new dvObjectProperty[0], Action("cyravik.Workflow.SetDeleteFlagAction", B("DeleteFlagValue", true), S("DeleteReason", "Test")));
 
-            Assert.NotEqual(0, Convert.ToInt32(_host.Scalar("select deleteflag from dwadmin.objects where objectid = " + document)));
+            Assert.NotEqual(0, Convert.ToInt32(_host.Scalar("select deleteflag from dwadmin.objects where objectid = @p0", document)));
         }
 
         /// <summary>028: a workflow value computed from another one.</summary>
@@ -324,7 +324,7 @@ namespace Server.Tests
             int document = CreateDocument();
             RunActions(document, new dvObjectProperty[0], Action("cyravik.Workflow.PropertyUpdateAction", N("ObjectIndex", 0), S("PropertyUpdateAttributesString", "obj.Name=\"Updated by workflow\"")));
 
-            Assert.Equal("Updated by workflow", _host.Scalar("select name from dwadmin.objects where objectid = " + document));
+            Assert.Equal("Updated by workflow", _host.Scalar("select name from dwadmin.objects where objectid = @p0", document));
         }
 
         /// <summary>018: an inline IronPython script changes a workflow value.</summary>
@@ -460,7 +460,7 @@ namespace Server.Tests
             using (var web = new System.Net.WebClient())
                 web.UploadFile(_host.BaseUrl + "/fileupload?guid=" + guid, "POST", file);
             object id = null;
-            WaitFor(() => (id = _host.Scalar("select max(versionid) from dwadmin.versions where object = " + document)) != null);
+            WaitFor(() => (id = _host.Scalar("select max(versionid) from dwadmin.versions where object = @p0", document)) != null);
             return Convert.ToInt32(id);
         }
 
@@ -490,7 +490,7 @@ namespace Server.Tests
             int version = UploadVersion(document, "note.txt", System.Text.Encoding.UTF8.GetBytes("approve me"));
             RunActionsOnVersion(document, version, Action("cyravik.Workflow.SetApprovalStatusAction", N("NewApprovalStatus", (int)dvVersionStatus.Approved)));
 
-            Assert.Equal((int)dvVersionStatus.Approved, Convert.ToInt32(_host.Scalar("select versionstatus from dwadmin.versions where versionid = " + version)));
+            Assert.Equal((int)dvVersionStatus.Approved, Convert.ToInt32(_host.Scalar("select versionstatus from dwadmin.versions where versionid = @p0", version)));
         }
 
         /// <summary>A one-page PDF with its cross-reference table.</summary>
@@ -527,10 +527,10 @@ namespace Server.Tests
             RunActionsOnVersion(document, version, Action("cyravik.Workflow.AppendWorkflowLogAction", S("HeaderText", "Workflow log")));
 
             object newVersion = null;
-            WaitFor(() => (newVersion = _host.Scalar("select max(versionid) from dwadmin.versions where object = " + document + " and versionid > " + version)) != null);
+            WaitFor(() => (newVersion = _host.Scalar("select max(versionid) from dwadmin.versions where object = @p0 and versionid > @p1", document, version)) != null);
             Assert.NotNull(newVersion);
-            Assert.Equal("pdf", ((string)_host.Scalar("select fileextension from dwadmin.versions where versionid = " + newVersion)).ToLowerInvariant());
-            Assert.True(Convert.ToInt32(_host.Scalar("select filesize from dwadmin.versions where versionid = " + newVersion)) > OnePagePdf().Length);
+            Assert.Equal("pdf", ((string)_host.Scalar("select fileextension from dwadmin.versions where versionid = @p0", newVersion)).ToLowerInvariant());
+            Assert.True(Convert.ToInt32(_host.Scalar("select filesize from dwadmin.versions where versionid = @p0", newVersion)) > OnePagePdf().Length);
         }
 
         /// <summary>A .docx whose only paragraph holds the bookmark CUSTOMER around the text "placeholder".</summary>
@@ -567,7 +567,7 @@ namespace Server.Tests
                 workflowId = client.Send<StartWorkflowResponse>(new StartWorkflow { SessionGuid = _session, WorkflowModelId = model, WorkflowObjects = new List<WorkflowObject> { new WorkflowObject { ObjectId = document, VersionId = version } }, WorkflowValues = new List<dvObjectProperty> { S("CUSTOMER", "ACME Ltd") } }).WorkflowsStarted.Single().Workflowid;
             WaitForEnd(workflowId);
 
-            object newVersion = _host.Scalar("select max(versionid) from dwadmin.versions where object = " + document + " and versionid > " + version);
+            object newVersion = _host.Scalar("select max(versionid) from dwadmin.versions where object = @p0 and versionid > @p1", document, version);
             Assert.NotNull(newVersion);
             byte[] content;
             using (var web = new System.Net.WebClient())
@@ -601,13 +601,13 @@ namespace Server.Tests
             using (var client = _host.Client())
                 workflowId = client.Send<StartWorkflowResponse>(new StartWorkflow { SessionGuid = _session, WorkflowModelId = model, WorkflowObjects = new List<WorkflowObject> { new WorkflowObject { ObjectId = document, VersionId = version } }, WorkflowValues = new List<dvObjectProperty> { N("WF_SYS_APPROVAL_ApprovalTask.Assignedtogrouporuser", _adminId) } }).WorkflowsStarted.Single().Workflowid;
             dtoTask task = WaitForTask(workflowId);
-            Assert.Equal((int)cyravik.Services.Common.dvApprovalStatus.Pending, Convert.ToInt32(_host.Scalar("select approvalstatuscode from dwadmin.objects where objectid = " + document)));
+            Assert.Equal((int)cyravik.Services.Common.dvApprovalStatus.Pending, Convert.ToInt32(_host.Scalar("select approvalstatuscode from dwadmin.objects where objectid = @p0", document)));
 
             using (var client = _host.Client())
                 client.Send<CompleteTaskResponse>(new CompleteTask { SessionGuid = _session, Taskid = task.Taskid, TaskProperties = new List<dvObjectProperty> { B("WF_SYS_APPROVAL_ApprovalTask.Taskresult", true) } });
             WaitForEnd(workflowId);
 
-            Assert.Equal((int)dvVersionStatus.Approved, Convert.ToInt32(_host.Scalar("select versionstatus from dwadmin.versions where versionid = " + version)));
+            Assert.Equal((int)dvVersionStatus.Approved, Convert.ToInt32(_host.Scalar("select versionstatus from dwadmin.versions where versionid = @p0", version)));
         }
     }
 }

@@ -135,9 +135,9 @@ namespace Server.Tests
             string name = SearchUsers.Create(_host, "idler");
             var login = SearchUsers.Login(_host, name);
             string guid = login.Usersession.Sessionguid;
-            _host.Scalar("update dwadmin.usersessions set lastactivity = now() - interval '30 minutes' where sessionguid = '" + guid + "'");
+            _host.Scalar("update dwadmin.usersessions set lastactivity = now() - interval '30 minutes' where sessionguid = @p0", guid);
 
-            SearchTests.Poll(() => _host.Scalar("select coalesce(sessionstate, -1) from dwadmin.usersessions where sessionguid = '" + guid + "'"), state => state == null || Convert.ToInt32(state) == 0);
+            SearchTests.Poll(() => _host.Scalar("select coalesce(sessionstate, -1) from dwadmin.usersessions where sessionguid = @p0", guid), state => state == null || Convert.ToInt32(state) == 0);
 
             using (var client = _host.Client())
                 Assert.Throws<WebServiceException>(() => client.Send<GetFavoritesResponse>(new GetFavorites { SessionGuid = Guid.Parse(guid) }));
