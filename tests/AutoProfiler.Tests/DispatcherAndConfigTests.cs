@@ -23,38 +23,13 @@ namespace AutoProfiler.Tests
         [Fact]
         public void ZenraliaDispatcherTurnsADvImportOrderIntoTheImport()
         {
-            using (var host = new AutoProfilerHost())
-            {
-                // The plug-in reads its settings beside its DLL in Dispatchers/; the transfer path is
-                // the parent of the profile's target folder.
-                var plugin = Dispatchers.DispatcherPlugins.Single(d => d.GetType().Assembly.GetName().Name == "dratelor.zenralia.AutoProfilerDispatcher");
-                string settingsFile = Path.Combine(Path.GetDirectoryName(plugin.GetType().Assembly.Location), "dratelor.zenralia.settings.xml");
-                var mapping = new CKImportMapping { TemplateId = 12, DocType = "BRIEF", FolderLevel1 = "Briefe", Activated = true };
-                var system = new CKSystemSettings { DratelorSystemId = 1, TransferPath = host.Root, DefaultMappings = new List<CKImportMapping> { mapping } };
-                new SettingsHelper(settingsFile).SaveSettings(new CKSettings { SystemSettings = new List<CKSystemSettings> { system } });
-
-                string inFolder = host.Folder("in");
-                File.WriteAllText(Path.Combine(inFolder, "letter.pdf"), "%PDF-1.4 letter");
-                File.WriteAllText(Path.Combine(inFolder, "order.dvImport"),
-                    "<import><data><object type=\"Patient-CK\" Patientennummer=\"0\">"
-                    + "<object type=\"Patient-Dokument\" doc.filename=\"letter.pdf\" TEMPLATE=\"12\" TITEL=\"Arztbrief\" /></object></data></import>");
-
-                var ap = host.Profile("zenralia dvImport", "*.dvImport", "<dispatcher name=\"dratelor.zenralia.AutoProfilerDispatcher\" />");
-                ap.ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseContent;
-                ap.DocContentParser = AutoProfilerSettings.DocContentParsers.XmlContentParser;
-                ap.DocContentParserSettings = new XmlParserSettings { XsltPreparation = DocumentFieldsXslt };
-
-                host.RunCycle(ap);
-
-                XElement folder = XDocument.Parse(host.DvImport()).Root.Element("data").Element("object");
-                Assert.Equal("BRIEF-Akte", (string)folder.Attribute("type"));
-                XElement subFolder = folder.Element("object");
-                Assert.Equal("Briefe", (string)subFolder.Attribute("obj.Name"));
-                XElement document = subFolder.Element("object");
-                Assert.Equal("BRIEF-Dokument", (string)document.Attribute("type"));
-                Assert.Equal("Arztbrief", (string)document.Attribute("obj.Name"));
-                Assert.False(File.Exists(Path.Combine(inFolder, "order.dvImport")));
-            }
+            XElement folder = RunZenraliaDispatcher(new CKImportMapping { TemplateId = 12, DocType = "BRIEF", FolderLevel1 = "Briefe", Activated = true });
+            Assert.Equal("BRIEF-Akte", (string)folder.Attribute("type"));
+            XElement subFolder = folder.Element("object");
+            Assert.Equal("Briefe", (string)subFolder.Attribute("obj.Name"));
+            XElement document = subFolder.Element("object");
+            Assert.Equal("BRIEF-Dokument", (string)document.Attribute("type"));
+            Assert.Equal("Arztbrief", (string)document.Attribute("obj.Name"));
         }
 
         [Fact]
@@ -99,11 +74,25 @@ namespace AutoProfiler.Tests
         [Fact]
         public void ZenraliaDispatcherWritesADocumentWithoutFolderLevels()
         {
+            XElement folder = RunZenraliaDispatcher(new CKImportMapping { TemplateId = 12, DocType = "BRIEF", Activated = true });
+            Assert.Equal("BRIEF-Akte", (string)folder.Attribute("type"));
+            XElement document = Assert.Single(folder.Elements("object"));
+            Assert.Equal("BRIEF-Dokument", (string)document.Attribute("type"));
+            Assert.Equal("Arztbrief", (string)document.Attribute("obj.Name"));
+        }
+
+        /// <summary>
+        /// One auto-profiler cycle of a dvImport order (a letter of template 12) through the zenralia
+        /// dispatcher with the given mapping; returns the written import's top folder.
+        /// </summary>
+        private static XElement RunZenraliaDispatcher(CKImportMapping mapping)
+        {
             using (var host = new AutoProfilerHost())
             {
+                // The plug-in reads its settings beside its DLL in Dispatchers/; the transfer path is
+                // the parent of the profile's target folder.
                 var plugin = Dispatchers.DispatcherPlugins.Single(d => d.GetType().Assembly.GetName().Name == "dratelor.zenralia.AutoProfilerDispatcher");
                 string settingsFile = Path.Combine(Path.GetDirectoryName(plugin.GetType().Assembly.Location), "dratelor.zenralia.settings.xml");
-                var mapping = new CKImportMapping { TemplateId = 12, DocType = "BRIEF", Activated = true };
                 var system = new CKSystemSettings { DratelorSystemId = 1, TransferPath = host.Root, DefaultMappings = new List<CKImportMapping> { mapping } };
                 new SettingsHelper(settingsFile).SaveSettings(new CKSettings { SystemSettings = new List<CKSystemSettings> { system } });
 
@@ -120,11 +109,8 @@ namespace AutoProfiler.Tests
 
                 host.RunCycle(ap);
 
-                XElement folder = XDocument.Parse(host.DvImport()).Root.Element("data").Element("object");
-                Assert.Equal("BRIEF-Akte", (string)folder.Attribute("type"));
-                XElement document = Assert.Single(folder.Elements("object"));
-                Assert.Equal("BRIEF-Dokument", (string)document.Attribute("type"));
-                Assert.Equal("Arztbrief", (string)document.Attribute("obj.Name"));
+                Assert.False(File.Exists(Path.Combine(inFolder, "order.dvImport")));
+                return XDocument.Parse(host.DvImport()).Root.Element("data").Element("object");
             }
         }
     }

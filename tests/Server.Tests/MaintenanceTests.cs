@@ -60,7 +60,6 @@ namespace Server.Tests
         {
             string folder = Path.Combine(_host.BaseFolder, "backup");
             object objects = _host.Scalar("select count(*) from dwadmin.objects");
-            var settings = StaticObjects.CurrentSettings.CurrentBaseSettings;
             using (var client = _host.Client())
             {
                 var session = client.Send<MaintenanceLoginResponse>(new MaintenanceLogin { Username = "Administrator", Password = ServerHost.MaintenancePassword, Language = "en" }).MaintenanceSession.SessionGuid;
@@ -72,18 +71,7 @@ namespace Server.Tests
                 // Changes after the backup; the admin restarts the server in maintenance mode to restore.
                 _host.Scalar("update dwadmin.objects set name = 'changed after backup'");
                 _host.Scalar("create table public.h10_after_backup (id int)");
-                settings.StartInMaintenanceMode = true;
-                try
-                {
-                    var instruction = client.Send<ReadBackupFileResponse>(new ReadBackupFile { SessionGuid = session, BackupFile = file }).BackupInstruction;
-                    client.Send<StartBackupResponse>(new StartRestore { SessionGuid = session, BackupInstruction = instruction });
-                    WaitUntilReady(client, session);
-                }
-                finally
-                {
-                    settings.StartInMaintenanceMode = false;
-                    StaticObjects.GlobalDatabaseManager.CheckDatabase(true);
-                }
+                Restore(client, session, file);
             }
             Assert.Equal(objects, _host.Scalar("select count(*) from dwadmin.objects"));
             Assert.Equal(0L, _host.Scalar("select count(*) from dwadmin.objects where name = 'changed after backup'"));
@@ -107,6 +95,24 @@ namespace Server.Tests
             }
         }
 
+        /// <summary>Restores a backup file as the admin does: with the server restarted in maintenance mode, and back.</summary>
+        private static void Restore(ServiceStack.JsonServiceClient client, Guid session, string file)
+        {
+            var settings = StaticObjects.CurrentSettings.CurrentBaseSettings;
+            settings.StartInMaintenanceMode = true;
+            try
+            {
+                var instruction = client.Send<ReadBackupFileResponse>(new ReadBackupFile { SessionGuid = session, BackupFile = file }).BackupInstruction;
+                client.Send<StartBackupResponse>(new StartRestore { SessionGuid = session, BackupInstruction = instruction });
+                WaitUntilReady(client, session);
+            }
+            finally
+            {
+                settings.StartInMaintenanceMode = false;
+                StaticObjects.GlobalDatabaseManager.CheckDatabase(true);
+            }
+        }
+
         private static void WaitUntilReady(ServiceStack.JsonServiceClient client, Guid session)
         {
             for (int i = 0; i < 600; i++)
@@ -125,7 +131,6 @@ namespace Server.Tests
         public void RestoreOfARenamedBackupFileLeavesTheDatabase()
         {
             string folder = Path.Combine(_host.BaseFolder, "renamedbackup");
-            var settings = StaticObjects.CurrentSettings.CurrentBaseSettings;
             using (var client = _host.Client())
             {
                 var session = client.Send<MaintenanceLoginResponse>(new MaintenanceLogin { Username = "Administrator", Password = ServerHost.MaintenancePassword, Language = "en" }).MaintenanceSession.SessionGuid;
@@ -136,18 +141,7 @@ namespace Server.Tests
 
                 _host.Scalar("create table public.h10_kept_after_restore (id int)");
                 object objects = _host.Scalar("select count(*) from dwadmin.objects");
-                settings.StartInMaintenanceMode = true;
-                try
-                {
-                    var instruction = client.Send<ReadBackupFileResponse>(new ReadBackupFile { SessionGuid = session, BackupFile = renamed }).BackupInstruction;
-                    client.Send<StartBackupResponse>(new StartRestore { SessionGuid = session, BackupInstruction = instruction });
-                    WaitUntilReady(client, session);
-                }
-                finally
-                {
-                    settings.StartInMaintenanceMode = false;
-                    StaticObjects.GlobalDatabaseManager.CheckDatabase(true);
-                }
+                Restore(client, session, renamed);
                 Assert.Equal(objects, _host.Scalar("select count(*) from dwadmin.objects"));
                 Assert.NotNull(_host.Scalar("select to_regclass('public.h10_kept_after_restore')::text"));
             }

@@ -127,6 +127,17 @@ namespace WinForms.Tests
         [Fact]
         public void ProfilerModeWithoutContentParsingLocksTheParserChoice()
         {
+            WithProfilerDialog(new AutoProfilerSettings() { Name = "x", ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseFilename }, dialog =>
+            {
+                Assert.False(Ui.Get<ComboBox>(dialog, "cboDocContentParser").Enabled);
+                Ui.Get<ComboBox>(dialog, "cboAutoProfilerMode").Text = "ParseAll";
+                Assert.True(Ui.Get<ComboBox>(dialog, "cboDocContentParser").Enabled);
+            });
+        }
+
+        /// <summary>The profile dialog for the given settings, opened from the main window on the first config file.</summary>
+        private void WithProfilerDialog(AutoProfilerSettings settings, Action<frmAutoProfiler> act)
+        {
             WriteConfig();
             Ui.Run(() =>
             {
@@ -134,13 +145,10 @@ namespace WinForms.Tests
                 {
                     main.Show();
                     Ui.Get<ListBox>(main, "lstConfigFiles").SelectedIndex = 0;
-                    var settings = new AutoProfilerSettings() { Name = "x", ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseFilename };
                     using (var dialog = new frmAutoProfiler(main, settings, new AutoProfilerConfiguration()))
                     {
                         dialog.Show();
-                        Assert.False(Ui.Get<ComboBox>(dialog, "cboDocContentParser").Enabled);
-                        Ui.Get<ComboBox>(dialog, "cboAutoProfilerMode").Text = "ParseAll";
-                        Assert.True(Ui.Get<ComboBox>(dialog, "cboDocContentParser").Enabled);
+                        act(dialog);
                         dialog.Hide();
                     }
                     main.Hide();
@@ -170,27 +178,16 @@ namespace WinForms.Tests
         [Fact]
         public void AClearedCsvDataStartRowKeepsItsValueOnOk()
         {
-            WriteConfig();
-            Ui.Run(() =>
+            var settings = new AutoProfilerSettings() { Name = "x", ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseContent,
+                DocContentParser = AutoProfilerSettings.DocContentParsers.CsvContentParser,
+                DocContentParserSettings = new CsvParserSettings() { DataStartsAtRow = 3, DelimiterChar = ";", QuoteChar = "\"" } };
+            WithProfilerDialog(settings, dialog =>
             {
-                using (var main = new frmMain(_configFolder))
-                {
-                    main.Show();
-                    Ui.Get<ListBox>(main, "lstConfigFiles").SelectedIndex = 0;
-                    var settings = new AutoProfilerSettings() { Name = "x", ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseContent,
-                        DocContentParser = AutoProfilerSettings.DocContentParsers.CsvContentParser,
-                        DocContentParserSettings = new CsvParserSettings() { DataStartsAtRow = 3, DelimiterChar = ";", QuoteChar = "\"" } };
-                    using (var dialog = new frmAutoProfiler(main, settings, new AutoProfilerConfiguration()))
-                    {
-                        dialog.Show();
-                        Ui.Get<TabControl>(dialog, "tabAutoProfilerSettings").SelectedTab = Ui.Get<TabPage>(dialog, "tabDocContentParser");
-                        var csv = Ui.Get<ctlCsvParser>(dialog, "_currentDocContentParserControl");
-                        Ui.Get<TextBox>(csv, "txtDataStartsAtRow").Text = "";
-                        Ui.Click(dialog, "btnOK_Click");
-                        Assert.Equal(3, ((CsvParserSettings)settings.DocContentParserSettings).DataStartsAtRow);
-                    }
-                    main.Hide();
-                }
+                Ui.Get<TabControl>(dialog, "tabAutoProfilerSettings").SelectedTab = Ui.Get<TabPage>(dialog, "tabDocContentParser");
+                var csv = Ui.Get<ctlCsvParser>(dialog, "_currentDocContentParserControl");
+                Ui.Get<TextBox>(csv, "txtDataStartsAtRow").Text = "";
+                Ui.Click(dialog, "btnOK_Click");
+                Assert.Equal(3, ((CsvParserSettings)settings.DocContentParserSettings).DataStartsAtRow);
             });
         }
 
@@ -198,24 +195,13 @@ namespace WinForms.Tests
         [Fact]
         public void ANewDataLookupIsSavedOnOk()
         {
-            WriteConfig();
-            Ui.Run(() =>
+            var settings = new AutoProfilerSettings() { Name = "x", ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseFilename };
+            WithProfilerDialog(settings, dialog =>
             {
-                using (var main = new frmMain(_configFolder))
-                {
-                    main.Show();
-                    Ui.Get<ListBox>(main, "lstConfigFiles").SelectedIndex = 0;
-                    var settings = new AutoProfilerSettings() { Name = "x", ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseFilename };
-                    using (var dialog = new frmAutoProfiler(main, settings, new AutoProfilerConfiguration()))
-                    {
-                        dialog.Show();
-                        Ui.Click(dialog, "tsAddNewDataLookup_Click");
-                        Ui.Click(dialog, "btnOK_Click");
-                        Assert.True(dialog.IsDirty);
-                        Assert.Single(settings.DataLookups);
-                    }
-                    main.Hide();
-                }
+                Ui.Click(dialog, "tsAddNewDataLookup_Click");
+                Ui.Click(dialog, "btnOK_Click");
+                Assert.True(dialog.IsDirty);
+                Assert.Single(settings.DataLookups);
             });
         }
 
