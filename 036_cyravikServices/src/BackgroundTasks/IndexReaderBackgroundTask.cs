@@ -63,10 +63,6 @@ namespace cyravik.Services.BackgroundTasks
                             {
                                 // Returns null when nothing changed; the loop then ends.
                                 newDr = DirectoryReader.OpenIfChanged(IndexWriterBackgroundTask.IndexReaderInstance);
-                                if (newDr == null)
-                                {
-                                    break;
-                                }
                                 if (newDr != null)
                                 {
                                     _lastRuntime = DateTime.Now;
@@ -80,6 +76,10 @@ namespace cyravik.Services.BackgroundTasks
                                     {
                                         _log.Info("Successfully re-initialized index reader");
                                     }
+                                }
+                                else
+                                {
+                                    break;
                                 }
                             }
                             catch (Exception exc)

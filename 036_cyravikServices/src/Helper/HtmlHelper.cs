@@ -170,12 +170,15 @@ namespace cyravik.Services.Helper
 		internal static bool IsWhitelistedImageUrl(string value)
 		{
 			Uri uri;
-			if (!Uri.TryCreate(value, UriKind.Absolute, out uri) || uri.Scheme.ToLower() != "https")
-				return false;
+			return Uri.TryCreate(value, UriKind.Absolute, out uri) && uri.Scheme.ToLower() == "https" && IsWhitelistedHost(uri);
+		}
+
+		private static bool IsWhitelistedHost(Uri uri)
+		{
 			var hostParts = uri.Host.Split('.');
-			if (hostParts.Length < 2)
-				return false;
-			var url = (hostParts[hostParts.Length - 2] + "." + hostParts[hostParts.Length - 1]).ToLower();
+			var uriWithoutTLD = hostParts.Length >= 2 ? hostParts[hostParts.Length - 2] : "";
+			var topLevelDomain = hostParts.Length >= 1 ? hostParts[hostParts.Length - 1] : "";
+			var url = (uriWithoutTLD + "." + topLevelDomain).ToLower();
 			return _whitelistedUrls.Contains(url);
 		}
 
@@ -189,12 +192,8 @@ namespace cyravik.Services.Helper
 				if (!Uri.TryCreate(anchorNode.Attributes["href"].Value, UriKind.Absolute, out uri))
 					return false;
 				var protocol = uri.Scheme.ToLower();
-				var hostParts = uri.Host.Split('.');
-				var uriWithoutTLD = hostParts.Length >= 2 ? hostParts[hostParts.Length - 2] : "";
-				var topLevelDomain = hostParts.Length >= 1 ? hostParts[hostParts.Length - 1] : "";
-				var url = (uriWithoutTLD + "." + topLevelDomain).ToLower();
 
-				if(_whitelistedProtocols.Contains(protocol) && _whitelistedUrls.Contains(url))
+				if(_whitelistedProtocols.Contains(protocol) && IsWhitelistedHost(uri))
 					result = true;
 			}
 

@@ -41,7 +41,7 @@ namespace cyravik.Services.RequestFilters
 		{
 			// A missing key and a value of another type both end in 401 and return before the
 			// admin flag is read.
-			if (!req.Items.TryGetValue("ITEM_USERSESSION", out var sessionItem) || !(sessionItem is Usersessions sessionSecuredRequest))
+			if (!(req.Items.TryGetValue("ITEM_USERSESSION", out var sessionItem) && sessionItem is Usersessions sessionSecuredRequest))
 			{
 				res.StatusCode = 401;
 				res.StatusDescription = "No valid session GUID passed to process this request.";

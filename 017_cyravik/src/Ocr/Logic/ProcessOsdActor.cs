@@ -71,6 +71,22 @@ namespace cyravik.Ocr.Logic
             return new Engine(TesseractConfigHelper.TesseractDataPath, "osd", EngineMode.Default);
         }
 
+        /// <summary>
+        /// An 8-bit image cleaned of lines in both directions, binarised and deskewed for
+        /// detection; each step's image is disposed once the next one is made.
+        /// </summary>
+        private static TesseractOCR.Pix.Image PrepareGrayForOsd(TesseractOCR.Pix.Image gray)
+        {
+            using (var noLines1 = gray.RemoveLines())
+            using (var rotatedCw = noLines1.Rotate90(RotationDirection.Clockwise))
+            using (var noLines2 = rotatedCw.RemoveLines())
+            using (var rotatedAcw = noLines2.Rotate90(RotationDirection.AntiClockwise))
+            using (var binarized = rotatedAcw.BinarizeSauvolaTiled(50, 0.35f, 8, 8))
+            {
+                return binarized.Deskew();
+            }
+        }
+
         private void Run(PageProgressMessage msg)
         {
             if (!msg.DocData.StartMessage.SkipPageRotation)
@@ -86,25 +102,13 @@ namespace cyravik.Ocr.Logic
                         if (img.Depth == 16 || img.Depth == 24 || img.Depth == 32)
                         {
                             using (var gray = img.ConvertRGBToGray())
-                            using (var noLines1 = gray.RemoveLines())
-                            using (var rotatedCw = noLines1.Rotate90(RotationDirection.Clockwise))
-                            using (var noLines2 = rotatedCw.RemoveLines())
-                            using (var rotatedAcw = noLines2.Rotate90(RotationDirection.AntiClockwise))
-                            using (var binarized = rotatedAcw.BinarizeSauvolaTiled(50, 0.35f, 8, 8))
                             {
-                                imgForOsd = binarized.Deskew();
+                                imgForOsd = PrepareGrayForOsd(gray);
                             }
                         }
                         else if (img.Depth == 8)
                         {
-                            using (var noLines1 = img.RemoveLines())
-                            using (var rotatedCw = noLines1.Rotate90(RotationDirection.Clockwise))
-                            using (var noLines2 = rotatedCw.RemoveLines())
-                            using (var rotatedAcw = noLines2.Rotate90(RotationDirection.AntiClockwise))
-                            using (var binarized = rotatedAcw.BinarizeSauvolaTiled(50, 0.35f, 8, 8))
-                            {
-                                imgForOsd = binarized.Deskew();
-                            }
+                            imgForOsd = PrepareGrayForOsd(img);
                         }
                         else if (img.Depth == 1)
                         {

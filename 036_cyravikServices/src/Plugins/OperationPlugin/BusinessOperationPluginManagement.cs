@@ -221,17 +221,17 @@ namespace cyravik.Services.Plugins.OperationPlugin
             if ((config == null))
             {
                 LocalizedServerMessage lsm = LocalizedMessageHelper.GetMessage(_activeUserSession?.UiCulture, "SetOperationPluginConfiguration", "SetOperationPluginConfiguration_InvalidOperationPluginConfigurationException");
-                throw new InvalidOperationPluginConfigurationException((_activeUserSession != null ? _activeUserSession.Userloginname : null), lsm);
+                throw new InvalidOperationPluginConfigurationException(_activeUserSession?.Userloginname, lsm);
             }
             else if (string.IsNullOrWhiteSpace(config.Operationpluginclass))
             {
                 LocalizedServerMessage lsm = LocalizedMessageHelper.GetMessage(_activeUserSession?.UiCulture, "SetOperationPluginConfigurationConfiguration", "SetOperationPluginConfiguration_InvalidOperationPluginConfigurationException");
-                throw new InvalidOperationPluginConfigurationException((_activeUserSession != null ? _activeUserSession.Userloginname : null), lsm);
+                throw new InvalidOperationPluginConfigurationException(_activeUserSession?.Userloginname, lsm);
             }
             else if (config.Systemreference <= 0)
             {
                 LocalizedServerMessage lsm = LocalizedMessageHelper.GetMessage(_activeUserSession?.UiCulture, "SetOperationPluginConfigurationConfiguration", "SetOperationPluginConfiguration_InvalidOperationPluginConfigurationException");
-                throw new InvalidOperationPluginConfigurationException((_activeUserSession != null ? _activeUserSession.Userloginname : null), lsm);
+                throw new InvalidOperationPluginConfigurationException(_activeUserSession?.Userloginname, lsm);
             }
 
             try
