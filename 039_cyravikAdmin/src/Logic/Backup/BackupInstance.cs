@@ -120,6 +120,7 @@ namespace cyravik.Admin.Logic.Backup
                 _backupLog = LogHelper.CreateLogger(_loggerName, _logFile);
 
                 _backupWorker = new BackgroundWorker();
+                _backupWorker.WorkerSupportsCancellation = true;
                 _backupWorker.DoWork += BackupWorker_DoWork;
                 _backupWorker.RunWorkerCompleted += BackupWorker_RunWorkerCompleted;
 
@@ -277,6 +278,13 @@ namespace cyravik.Admin.Logic.Backup
 
                     foreach (var instruction in _backup.Instructions)
                     {
+                        if (_backupWorker.CancellationPending)
+                        {
+                            State = BackupState.ABORT;
+                            e.Cancel = true;
+                            break;
+                        }
+
                         // Each product is its own progress step. A failure in one product marks
                         // the whole backup as ERROR but does not stop the other products.
                         NextStep();
@@ -298,6 +306,13 @@ namespace cyravik.Admin.Logic.Backup
                     // the archive is saved at the end.
                     foreach (var serverBackup in _serverBackups)
                     {
+                        if (_backupWorker.CancellationPending)
+                        {
+                            State = BackupState.ABORT;
+                            e.Cancel = true;
+                            break;
+                        }
+
                         NextStep();
 
                         try
@@ -314,14 +329,26 @@ namespace cyravik.Admin.Logic.Backup
                     }
 
                     _backup.Ended = DateTime.Now;
-                    // Successful is fixed here, before zip.Save. A ZIP error during the save later
-                    // changes State but not the record already written.
+                    // Successful is fixed here for the copy inside the archive. The record in the
+                    // archive folder is updated again after zip.Save.
                     _backup.Successful = State != BackupState.ABORT && State != BackupState.ERROR;
                     var backupJson = _backup.ToJson();
                     zip.AddEntry("BackupInformation.json", backupJson,Encoding.UTF8);
                     // The log file is added to the zip, but it is read only at Save time, so log
                     // lines written up to the save are included.
                     zip.AddFile(_logFile, "log");
+
+                    try
+                    {
+                        zip.Save(Path.Combine(_backup.TargetFolder, _backup.TargetFilename + ".dvBackup"));
+                    }
+                    catch (Exception ex)
+                    {
+                        State = BackupState.ERROR;
+                        _backupLog.Error("Error while saving backup archive.", ex);
+                        _serverLog.Error("Error while saving backup archive.", ex);
+                    }
+                    _backup.Successful = State != BackupState.ABORT && State != BackupState.ERROR;
 
                     var backupFile = Path.Combine(_backup.ArchivFolder, _backup.TargetFilename) + ".json";
                     var written = false;
@@ -349,8 +376,6 @@ namespace cyravik.Admin.Logic.Backup
                     {
                         _serverLog.ErrorFormat("Fehler beim Schreiben der Datei: {0} konnte auch nach mehrmaligen versuchen nicht beschrieben werden. Details:{1}", backupFile, lastException);
                     }
-
-                    zip.Save(Path.Combine(_backup.TargetFolder, _backup.TargetFilename + ".dvBackup"));
                 }
 
                 // FINISHED is set only when nothing failed earlier. An ERROR or ABORT state is
