@@ -90,6 +90,7 @@ namespace cyravik.Admin.Logic.Backup
                 _restoreLog = LogHelper.CreateLogger(_loggerName, _logFile);
                 _session = session;
                 _restoreWorker = new BackgroundWorker();
+                _restoreWorker.WorkerSupportsCancellation = true;
                 _restoreWorker.DoWork += RestoreWorker_DoWork;
                 _restoreWorker.RunWorkerCompleted += RestoreWorker_RunWorkerCompleted;
                 _fullBackupFilename = Path.Combine(backup.TempFolder, _backupFilename + ".bak");
@@ -191,6 +192,7 @@ namespace cyravik.Admin.Logic.Backup
                 {
                     _restoreLog.Error("Error validating backupinstruction. Restore cancelled.");
                     _serverLog.Error("Error validating backupinstruction. Restore cancelled.");
+                    return;
                 }
 
                 using (ZipFile zip = ZipFile.Read(_backupFilename))
@@ -200,12 +202,22 @@ namespace cyravik.Admin.Logic.Backup
                     zip.ZipError += ZipError;
                     foreach (var product in _backup.Instructions)
                     {
+                        if (_restoreWorker.CancellationPending)
+                        {
+                            State = BackupState.ABORT;
+                            break;
+                        }
                         NextStep();
                         RestoreProduct(zip, product);
                         FinishStep();
                     }
                     foreach (var product in _serverBackups)
                     {
+                        if (_restoreWorker.CancellationPending)
+                        {
+                            State = BackupState.ABORT;
+                            break;
+                        }
                         NextStep();
                         RestoreServer(product);
                         FinishStep();
@@ -219,6 +231,7 @@ namespace cyravik.Admin.Logic.Backup
             }
             catch (Exception ex)
             {
+                State = BackupState.ERROR;
                 _restoreLog.Error("Unknown Error while running restoreworker.", ex);
                 _serverLog.Error("Unknown Error while running restoreworker.", ex);
             }
@@ -448,6 +461,8 @@ namespace cyravik.Admin.Logic.Backup
                            AdminInformationEventOperationType.BACKUP,
                            _overallPercentFinished);
                         _serverLog.Error(string.Format("Could not find server backup at {0}. Details:", backupfilename));
+                        State = BackupState.ERROR;
+                        return;
                     }
                 }
                 RaiseRestoreInformation(
