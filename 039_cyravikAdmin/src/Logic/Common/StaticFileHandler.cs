@@ -72,7 +72,7 @@ namespace cyravik.Admin.Logic.Common
                 context.Response.ContentType = contentType;
                 context.Response.ContentLength64 = file.Length;
                 // Content length is set from the file size before streaming, in 64 KB chunks.
-                using (var fileStream = new FileStream(file.FullName, FileMode.Open)) {
+                using (var fileStream = new FileStream(file.FullName, FileMode.Open, FileAccess.Read, FileShare.Read)) {
                     var buffer = new byte[65536];
                     int bytesRead;
                     using (var writer = new BinaryWriter(context.Response.OutputStream)) {
