@@ -124,6 +124,35 @@ namespace Admin.Tests
             }
         }
 
+        /// <summary>A new cron job is refused while the cron jobs file cannot be read, and the file with the jobs it holds stays.</summary>
+        [Fact]
+        public void NewCronJobKeepsAnUnreadableJobsFile()
+        {
+            var session = _host.Login();
+            var file = Path.Combine(Path.GetDirectoryName(typeof(cyravik.Admin.Program).Assembly.Location), "cyravik.Admin.exe.crons");
+            using (var client = _host.Client())
+            {
+                // The built-in licence reactivation job has recorded its first run, so no run writes the file meanwhile.
+                Server.Tests.ServerHost.WaitFor(() => client.Send<GetCronJobsResponse>(new GetCronJobs { SessionGuid = session }).ResultList.Find(j => j.Name == "LicenseReactivation")?.LastRunEnded != null);
+                var stored = File.ReadAllBytes(file);
+                try
+                {
+                    File.WriteAllText(file, "unreadable");
+                    var backup = new dvBackup { BackupName = "weekly", TargetFolder = Path.Combine(_host.BaseFolder, "weekly"), PartSize = 100, Instructions = new List<dvProductBackupInstruction>() };
+                    Assert.Throws<ServiceStack.WebServiceException>(() => client.Send<SetCronJobResponse>(new SetCronJob
+                    {
+                        SessionGuid = session,
+                        CronJob = new dvCronJobEntry { Name = "weekly", JobType = dvJobType.Backup, Cron = "00 04 * * 0", Parameter = ServiceStack.StringExtensions.ToJson(backup) }
+                    }));
+                    Assert.Equal("unreadable", File.ReadAllText(file));
+                }
+                finally
+                {
+                    File.WriteAllBytes(file, stored);
+                }
+            }
+        }
+
         /// <summary>The built-in licence reactivation job, started when the cron jobs are first read, runs and records its run.</summary>
         [Fact]
         public void LicenceReactivationJobRuns()

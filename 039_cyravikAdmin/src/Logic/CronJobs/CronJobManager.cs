@@ -78,7 +78,18 @@ namespace cyravik.Admin.Logic.CronJobs
 
         protected CronJobManager()
         {
-            var jobs=this.GetCronJobs();
+            List<dvCronJob> jobs;
+            try
+            {
+                jobs = this.GetCronJobs(true);
+            }
+            catch (Exception)
+            {
+                // An unreadable file is replaced at start, so the licence reactivation job below
+                // is written and runs.
+                jobs = new List<dvCronJob>();
+                WriteCronJobs(jobs);
+            }
             var initJobs = this.GetCronJobs();
             foreach (dvCronJob cronJob in initJobs)
             {
@@ -412,6 +423,15 @@ namespace cyravik.Admin.Logic.CronJobs
         /// </summary>
         public List<dvCronJob> GetCronJobs()
         {
+            return GetCronJobs(false);
+        }
+
+        /// <summary>
+        /// An unreadable file gives an empty list; for an update it throws instead, so the list
+        /// written back does not drop the jobs the file holds.
+        /// </summary>
+        private List<dvCronJob> GetCronJobs(bool forUpdate)
+        {
             var jobs = new List<dvCronJob>();
             try
             {
@@ -425,6 +445,10 @@ namespace cyravik.Admin.Logic.CronJobs
             catch (Exception ex)
             {
                 this._log.Error($"Error while reading cron jobs file 'cyravik.Admin.exe.crons' in program directory. Try to delete it and recreate your cron jobs/backups. Details:{ex}");
+                if (forUpdate)
+                {
+                    throw;
+                }
             }
 
             return jobs;
@@ -465,7 +489,7 @@ namespace cyravik.Admin.Logic.CronJobs
         /// <returns></returns>
         public dvCronJob SetCronJob(dvCronJob cronJob)
         {
-            IList<dvCronJob> jobs = this.GetCronJobs();
+            IList<dvCronJob> jobs = this.GetCronJobs(true);
 
             dvCronJob newjob = null;
             dvCronJob oldjob = null;
@@ -477,19 +501,19 @@ namespace cyravik.Admin.Logic.CronJobs
             else
             {
                 
+                oldjob = Instance.GetCronJobs(true).FirstOrDefault(j => j.Entry.Guid.Equals(cronJob.Entry.Guid));
+                RemoveCronJob(cronJob.Entry.Guid);
+
                 newjob = AddCronJob(cronJob);
 
-                oldjob = Instance.GetCronJobs().FirstOrDefault(j => j.Entry.Guid.Equals(cronJob.Entry.Guid));
                 newjob.Entry.RunCount = oldjob.Entry.RunCount;
                 newjob.Entry.LastRunSuccessful = oldjob.Entry.LastRunSuccessful;
                 newjob.Entry.LastRunStarted = oldjob.Entry.LastRunStarted;
                 newjob.Entry.LastRunEnded = oldjob.Entry.LastRunEnded;
                 newjob.Entry.LastSuccessfulRunStarted = oldjob.Entry.LastSuccessfulRunStarted;
                 newjob.Entry.LastSuccessfulRunEnded = oldjob.Entry.LastSuccessfulRunEnded;
-                newjob.Entry.NextRun = oldjob.Entry.NextRun;
 
-                RemoveCronJob(cronJob.Entry.Guid);
-                jobs = Instance.GetCronJobs();
+                jobs = Instance.GetCronJobs(true);
                 jobs.Add(newjob);
             }
             WriteCronJobs(jobs);
@@ -505,6 +529,12 @@ namespace cyravik.Admin.Logic.CronJobs
             IList<dvCronJob> jobs = this.GetCronJobs();
             var removedJob = jobs.Where(x => x.Entry.Guid == cronJobGuid).First();
             jobs.Remove(removedJob);
+            try
+            {
+                _scheduler.RemoveJob(cronJobGuid);
+            }
+            catch (Exception)
+            { }
 
             WriteCronJobs(jobs);
             return removedJob;
