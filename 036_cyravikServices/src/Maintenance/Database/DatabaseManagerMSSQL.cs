@@ -158,8 +158,8 @@ namespace cyravik.Services.Maintenance.Database
 		/// database exists, whether it is empty, whether it holds the configuration version, and
 		/// its brand and language. A missing or unparsable brand or language is written back to
 		/// dwadmin.configuration, so calling this method can change the database. It returns false
-		/// when the connection string cannot be parsed, when any attempt throws, or when disposing
-		/// the connection fails. It can return false even after a connection later succeeds.
+		/// when the connection string cannot be parsed, when the last attempt throws, or when
+		/// disposing the connection fails.
 		/// </summary>
 		public bool TestDatabaseConnection(int attempts, int sleepMsBetweenAttempts, out bool isCyravikDatabase, out bool isEmptyDatabase, out bool databaseExists, out ProductVersion version, out OemBrand brand, out string language)
 		{
@@ -215,6 +215,7 @@ namespace cyravik.Services.Maintenance.Database
 						// below ends the retry loop after this one attempt. The later catch then
 						// only sets returnValue to false.
 						connected = true;
+						returnValue = true;
 						_databaseExists = true; // keep in mind connections can only exist to existing databases
                         SqlCommand cmd = new SqlCommand(@"SELECT COUNT(*) FROM [sysobjects] WHERE [type] = 'U'", openConnection);
                         if ((int)cmd.ExecuteScalar() == 0)

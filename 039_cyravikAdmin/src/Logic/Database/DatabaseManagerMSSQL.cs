@@ -167,7 +167,7 @@ namespace cyravik.Admin.Logic.Database
         /// <summary>
         /// Connects to the target database and collects its state in the out values. It can write a
         /// missing or unreadable brand or language back into dwadmin.configuration. The return
-        /// value is false on any connection or dispose error.
+        /// value is false on an error of the last attempt or a dispose error.
         /// </summary>
         public bool TestDatabaseConnection(int attempts, int sleepMsBetweenAttempts, out bool isCyravikDatabase, out bool isEmptyDatabase, out bool databaseExists, out ProductVersion version, out OemBrand brand, out string language)
         {
@@ -214,7 +214,7 @@ namespace cyravik.Admin.Logic.Database
                         // A successful Open proves the database exists. If it fails,
                         // _databaseExists stays false, but the cause could also be rights or the
                         // network.
-                        connection.Open(); connected = true; _databaseExists = true;
+                        connection.Open(); connected = true; _databaseExists = true; res = true;
 
                         // Counts user tables (type 'U'). Zero means the database exists but holds
                         // no schema.

@@ -180,9 +180,9 @@ namespace cyravik.Services.Maintenance.Database
             string tmpBrand;
             string tmpLanguage;
 
-            // res starts true and turns false only on a connection string error, a failed attempt
-            // or a failed dispose; it does not report whether the database holds the product
-            // schema.
+            // res starts true and turns false only on a connection string error, a failed last
+            // attempt or a failed dispose; it does not report whether the database holds the
+            // product schema.
             bool res = true;
             bool connected = false;
             ProductVersion _version = new ProductVersion(0, 0, 0, 0);
@@ -229,6 +229,7 @@ namespace cyravik.Services.Maintenance.Database
                         cnn.Open();
                         connected = true;
                         _databaseExists = true;
+                        res = true;
 
 
                         // Compares catalog and schema in upper case so that the match ignores how
