@@ -379,7 +379,7 @@ namespace cyravik.Admin.Logic.InstalledProducts
             ServiceErrorCodes returnCode = ServiceErrorCodes.Success;
 
             //Service Umbenennen oder User ändern --> Zusätzlicher Aufruf für Übergabe des Passwortes
-            if (request.Product.ServiceName != product.ServiceName || request.Product.ServiceUser != product.ServiceName)
+            if (request.Product.ServiceName != product.ServiceName || request.Product.ServiceUser != product.ServiceUser)
             {
                 string exePathWithPotentialQuotes = product.FullExePathName;
                 if (!exePathWithPotentialQuotes.StartsWith("\"") && !exePathWithPotentialQuotes.EndsWith("\""))
