@@ -177,7 +177,7 @@ namespace cyravik.Admin.Logic.UserManagement
                 throw new InvalidUserLoginException();
             }
 
-            AdminUserSession session = _users.UserList.FirstOrDefault(x => x.SessionId.Equals(sessionId));
+            AdminUserSession session = _users.UserList.FirstOrDefault(x => x.SessionId != null && x.SessionId.Equals(sessionId));
             if (session != null)
             {
                 session.LastAccessAt = DateTime.Now;
@@ -250,7 +250,7 @@ namespace cyravik.Admin.Logic.UserManagement
 
         internal bool UserLogout(string sessionId)
         {
-            AdminUserSession session = _users.UserList.FirstOrDefault(x => x.SessionId.Equals(sessionId));
+            AdminUserSession session = _users.UserList.FirstOrDefault(x => x.SessionId != null && x.SessionId.Equals(sessionId));
             if (session != null)
             {
                 session.SessionId = string.Empty;
