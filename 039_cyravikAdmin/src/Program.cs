@@ -124,8 +124,8 @@ namespace cyravik.Admin
             TaskScheduler.UnobservedTaskException += TaskScheduler_UnobservedTaskException;
              
 
-            // Enforce Accept all Server Certificates & use Tls12
-            ServicePointManager.ServerCertificateValidationCallback += (sender, certificate, chain, sslPolicyErrors) => true;
+            // Validate Server Certificates & use Tls12
+            ServicePointManager.ServerCertificateValidationCallback += (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
             ServicePointManager.Expect100Continue = true;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12 ;
 
