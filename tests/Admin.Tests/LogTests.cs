@@ -115,6 +115,25 @@ namespace Admin.Tests
             }
         }
 
+        /// <summary>Chrome downloads a log whose name holds a space under that name.</summary>
+        [Fact]
+        public void LogNamedWithASpaceIsDownloadedUnderItsName()
+        {
+            var product = BusinessInstalledProducts.AdminProduct;
+            var logFolder = Path.Combine(product.CurrentConfiguration.LogBaseDirectory, product.FolderName);
+            Directory.CreateDirectory(logFolder);
+            File.WriteAllLines(Path.Combine(logFolder, "cyravik.Admin.exe old.log"), new[] { "2026-12-13 10:00:00 | INFO | admin started" });
+
+            var session = _host.Login();
+            using (var web = new WebClient())
+            {
+                web.Headers.Add(HttpRequestHeader.Cookie, "Sessionguid=" + session);
+                web.Headers.Add(HttpRequestHeader.UserAgent, "Mozilla/5.0 (X11; Linux x86_64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/120.0.0.0 Safari/537.36");
+                web.DownloadString(string.Format("{0}/getlog?ProductFolderName={1}&LogName=cyravik.Admin.exe%20old", _host.BaseUrl, product.FolderName));
+                Assert.EndsWith("filename=cyravik.Admin.exe%20old.log", web.ResponseHeaders["Content-disposition"]);
+            }
+        }
+
         /// <summary>A log line holding braces (here a JSON payload) is shown as written.</summary>
         [Fact]
         public void LogLineWithBracesIsShown()

@@ -63,9 +63,9 @@ namespace cyravik.Admin.RequestFilters
                     //Encode Filename for Chrome, so special characters like öäü aren't messed up
                     if (!String.IsNullOrEmpty(req.UserAgent) && req.UserAgent.IndexOf("Chrome/", StringComparison.CurrentCultureIgnoreCase) > 0)
                     {
-                        // UrlEncode turns spaces into '+', so a name like "a b.pdf" arrives as
-                        // "a+b.pdf".
-                        filename = HttpUtility.UrlEncode(responseDetails.FileName);
+                        // UrlEncode turns spaces into '+', so they are written as "%20" to keep a
+                        // name like "a b.pdf" intact.
+                        filename = HttpUtility.UrlEncode(responseDetails.FileName).Replace("+", "%20");
                     }
                     response2.Headers["Content-disposition"] = string.Format("{0}; filename={1}",
                             contentDisposition, filename);
