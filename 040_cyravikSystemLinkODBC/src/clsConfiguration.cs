@@ -42,8 +42,9 @@ namespace cyravik.SystemLink.ODBC
                             _providerConfiguration = new Dictionary<string, string>();
                             foreach (XmlNode objXmlSettings in objXmlNode.ChildNodes)
                             {
-                                // Every child must carry key and value attributes; a comment node
-                                // or other child without them throws here.
+                                // Comment nodes are skipped; every other child must carry key and
+                                // value attributes, and one without them throws here.
+                                if (objXmlSettings.NodeType == XmlNodeType.Comment) continue;
                                 _providerConfiguration[objXmlSettings.Attributes["key"].Value] = objXmlSettings.Attributes["value"].Value;
                             }
                             break;

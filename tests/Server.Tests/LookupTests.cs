@@ -95,6 +95,27 @@ namespace Server.Tests
             }
         }
 
+        /// <summary>A comment inside the system link's appSettings does not keep its configuration from loading.</summary>
+        [Fact]
+        public void SystemLinkConfigurationWithACommentInItsSettingsLoads()
+        {
+            var links = (Dictionary<string, ISystemLink>)typeof(StaticObjects).GetProperty("SystemLinkPluginTypes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            ISystemLink link = links.Values.Single(l => l.GetType().FullName == "cyravik.SystemLink.ODBC.ODBC");
+            string config = Path.Combine(Path.GetDirectoryName(link.GetType().Assembly.Location), "cyravik.SystemLink.ODBC.dll.config");
+            string shipped = File.ReadAllText(config);
+            try
+            {
+                File.WriteAllText(config, shipped.Replace("<appSettings>", "<appSettings><!-- settings of the ODBC system link -->").Replace("<objecttypes>", "<objecttypes><objecttype name=\"H43Supplier\" ext=\"suppliers\" idfield=\"suppno\" connectionString=\"Driver={PostgreSQL Unicode}\" sqlStatement=\"SELECT suppno FROM suppliers WHERE\" idWhereClause=\"suppno = '@@Id@@'\"><field name=\"Name\" ext=\"suppname\" /></objecttype>"));
+                ServerHost.WaitFor(() => (link.GetProviderDescription()?.ProvidedTypes ?? new string[0]).Contains("H43SUPPLIER"));
+
+                Assert.Contains("H43SUPPLIER", link.GetProviderDescription().ProvidedTypes);
+            }
+            finally
+            {
+                ServerHost.WaitFor(() => { try { File.WriteAllText(config, shipped); return true; } catch (IOException) { return false; } });
+            }
+        }
+
         /// <summary>A query for a lookup name configured nowhere is refused.</summary>
         [Fact]
         public void UnknownLookupIsRefused()
