@@ -79,7 +79,8 @@ WorkflowActionName = "WordBookmarkReplacementAction",
 			// DOCVERSION and is not read from the server.
 			int docVersion = versionListResponse.ResultList.Count + 1;
 
-			if (!doc.Fileextension.Equals("doc", StringComparison.CurrentCultureIgnoreCase) &&
+			if (doc == null ||
+				!doc.Fileextension.Equals("doc", StringComparison.CurrentCultureIgnoreCase) &&
 				!doc.Fileextension.Equals("docx", StringComparison.CurrentCultureIgnoreCase))
 			{
 				_h.Log.Error(Properties.Resources.ErrorNoWordDocument);
