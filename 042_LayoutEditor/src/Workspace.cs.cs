@@ -898,9 +898,9 @@ namespace LayoutEditor
                                                 data.PreviewComponent.RightAnchorPercentView,
                                                 (MeasurementUnit)data.PreviewComponent.UnitView.Index,
                                                 data.PreviewComponent.FormWidthView);
-
-                                        data.PreviewComponent.ToBeUpdated = true;
                                     }
+
+                                    data.PreviewComponent.ToBeUpdated = true;
                                 }
 
                                 this.Redraw(data.PreviewComponent, "Bottom");
@@ -931,8 +931,8 @@ namespace LayoutEditor
                             double prevImageBoundingRectangleHeight = Utils.GetBoundingRectangleHeight(prevImageWidth, prevImageHeight, data.PreviewComponent.RotationView);
                             // Without aspect-ratio locking, the axis is chosen by comparing the
                             // new width against the previous bounding width with the new height
-                            // against the old page height.
-                            if (Math.Abs(newWidth / prevImageBoundingRectangleWidth) <= Math.Abs(newHeight / oldPageHeight))
+                            // against the previous bounding height.
+                            if (Math.Abs(newWidth / prevImageBoundingRectangleWidth) <= Math.Abs(newHeight / prevImageBoundingRectangleHeight))
                             {
                                 prevImageWidth = data.PreviewComponent.PreviousObjectWidth * oldPageWidth;
                                 prevImageHeight = data.PreviewComponent.PreviousObjectHeight * oldPageHeight;
@@ -1323,9 +1323,8 @@ namespace LayoutEditor
 			if (_layoutEditor != null)
 			{
 				this.ZoomOutPage();
+				_layoutEditor.SetLayoutPageSize();
 			}
-
-			_layoutEditor.SetLayoutPageSize();
 		}
 
         /// <summary>
@@ -2536,6 +2535,7 @@ namespace LayoutEditor
             }
             else if (currentPreset is SignaturesPreset)
             {
+                _layoutEditor.PagesAtom.Enable(true);
                 _layoutEditor.AllPagesAtom.Enable(false);
 
                 // A single page number such as "3"; lists and ranges are rejected.
