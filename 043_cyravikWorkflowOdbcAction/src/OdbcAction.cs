@@ -219,9 +219,11 @@ namespace cyravik.Workflow.OdbcAction {
 
         /// <summary>
         /// The parameter type follows the property's FieldType code: B is Bit, C is Double, D is
-        /// DateTime, N is Int and S is VarChar. Other codes add no parameter.
+        /// DateTime, N is Int and S is VarChar. A missing value or another code adds a NULL
+        /// parameter, so every "?" marker keeps its own parameter.
         /// </summary>
         private void CreateOdbcParameter(dvObjectProperty dvObjectProperty) {
+            var parameterCount = _odbcCommand.Parameters.Count;
             switch (dvObjectProperty.FieldType.ToUpper()) {
                 case "B":
                     if (dvObjectProperty.FieldValueBool != null) {
@@ -252,8 +254,8 @@ namespace cyravik.Workflow.OdbcAction {
                     }
                     break;
                 case "S":
-                    // Unlike the other types, an empty string is treated like null here, so no
-                    // parameter is added for it.
+                    // Unlike the other types, an empty string is treated like null here and bound
+                    // as NULL.
                     if (!String.IsNullOrEmpty(dvObjectProperty.FieldValueString)) {
                         OdbcParameter odbcStrParameter = new OdbcParameter(dvObjectProperty.FieldName, OdbcType.VarChar);
                         odbcStrParameter.Value = dvObjectProperty.FieldValueString;
@@ -262,6 +264,9 @@ namespace cyravik.Workflow.OdbcAction {
                     break;
                 default:
                     break;
+            }
+            if (_odbcCommand.Parameters.Count == parameterCount) {
+                _odbcCommand.Parameters.Add(new OdbcParameter(dvObjectProperty.FieldName, DBNull.Value));
             }
         }
     }

@@ -400,6 +400,21 @@ namespace Server.Tests
             Assert.Equal("abc", _host.Scalar("select copy from " + table + " where id = 1"));
         }
 
+        /// <summary>043: an empty workflow value is bound as NULL, and the placeholder after it keeps its own value.</summary>
+        [Fact]
+        public void OdbcActionBindsAnEmptyValueAsNull()
+        {
+            string table = "wf_odbc_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            _host.Scalar("create table " + table + " (id int, copy varchar(20)); insert into " + table + " values (1, 'old'), (2, 'old')");
+            string connection = "Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=5432;Database=" + _host.DatabaseName + ";Uid=cyravik;Pwd=cyravik;";
+
+            RunActions(CreateDocument(), new[] { S("NOTE", ""), N("ROW", 2) }, Action("cyravik.Workflow.OdbcAction",
+                S("ConnectionString", connection), S("UpdateStatement", "update " + table + " set copy = ##NOTE## where id = ##ROW##")));
+
+            Assert.Null(_host.Scalar("select copy from " + table + " where id = 2"));
+            Assert.Equal("old", _host.Scalar("select copy from " + table + " where id = 1"));
+        }
+
         /// <summary>020: a mail is delivered over SMTP (MailKit) to a catcher on this machine.</summary>
         [Fact]
         public void EmailActionDeliversAMail()
