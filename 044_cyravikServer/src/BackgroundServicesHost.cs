@@ -1,5 +1,6 @@
 using cyravik.Services.BackgroundTasks;
 using cyravik.Services.Common;
+using log4net;
 using System.Threading.Tasks;
 
 namespace cyravik.Server
@@ -9,6 +10,8 @@ namespace cyravik.Server
     /// </summary>
     class BackgroundServicesHost
     {
+        private static ILog _log = LogManager.GetLogger("cyravik.Server");
+
         /// <summary>
         /// Wait between the task runs
         /// </summary>
@@ -34,17 +37,31 @@ namespace cyravik.Server
             if (!StaticObjects.CurrentSettings.CurrentBaseSettings.StartInMaintenanceMode)
             {
                 // Initialize runs once on a pool thread; the loop continuation starts only after
-                // it completes, whether it succeeded or threw.
+                // it completes, and the loop runs only if it succeeded.
                 Task.Factory.StartNew(() =>
                 {
                     _taskComposite.Initialize();
                 }).ContinueWith((t) =>
                 {
-                    // The loop never exits, and an exception thrown by RunTask ends the
-                    // continuation and stops all further runs.
+                    if (t.IsFaulted)
+                    {
+                        _log.Error("Could not initialize the background tasks. Details: " + t.Exception.ToString());
+                        return;
+                    }
+                    // The loop runs until RunTask throws, which only the composite's licence and
+                    // OEM checks do; the error is logged and no further runs follow.
                     while (true)
                     {
-                        BackgroundTaskResult result = _taskComposite.RunTask();
+                        BackgroundTaskResult result;
+                        try
+                        {
+                            result = _taskComposite.RunTask();
+                        }
+                        catch (System.Exception ex)
+                        {
+                            _log.Error("Background tasks stopped. Details: " + ex.ToString());
+                            return;
+                        }
                         if (result == BackgroundTaskResult.Repeat)
                         {
                             // Repeat still pauses one second so the loop does not
