@@ -195,7 +195,7 @@ namespace cyravik.Server
                     if (info.Databaseexists == false || info.Cancreatedatabase == false)
                     {
                         _log.Error("The Server will not be able to install a database on his own. Please provide a working administrative connectionstring or create a database on your own.");
-                        _log.ErrorFormat("Current administrative connectionstring:{0}", info.Administrationconnectionstring);
+                        _log.ErrorFormat("Current administrative connectionstring is {0}.", string.IsNullOrEmpty(info.Administrationconnectionstring) ? "not set" : "set but not usable");
                         tryAgain = !StaticObjects.CurrentSettings.CurrentBaseSettings.StartInMaintenanceMode;
                     }
                 }
