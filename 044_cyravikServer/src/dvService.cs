@@ -45,7 +45,7 @@ namespace cyravik.Server
                 try
                 {
                     success = _serviceHost.StartServer();
-                    _serviceHost.StartBackgroundServices();
+                    if (success) _serviceHost.StartBackgroundServices();
                 }
                 catch (System.Exception ex)
                 {
