@@ -21,7 +21,7 @@ namespace Org.Mentalis.Multimedia
 		protected override string GetOpenString() 
 		{
 			// The file is opened with the MPEGVideo device type, under this instance's alias.
-			return "OPEN " + File + " TYPE MPEGVideo ALIAS " + Alias ;						
+			return "OPEN \"" + File + "\" TYPE MPEGVideo ALIAS " + Alias ;						
 		}
 	}
 }
