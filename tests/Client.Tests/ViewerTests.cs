@@ -153,6 +153,27 @@ namespace Client.Tests
             Assert.Equal(1, viewer.FirstPage());
         }
 
+        [Fact]
+        public void ImageViewer_WheelScrollsDownFromTheCurrentPosition()
+        {
+            string png = Path.Combine(_dir, "large.png");
+            using (Bitmap bmp = new Bitmap(2000, 2000)) bmp.Save(png, ImageFormat.Png);
+
+            cyravik.Client.Viewer.ImageViewer.ImageViewer viewer = Show(new cyravik.Client.Viewer.ImageViewer.ImageViewer());
+            viewer.fncShowImage(Image.FromFile(png));
+            for (int i = 0; i < 4; i++) viewer.ZoomIn();
+            Pump(200); // painting sizes the scroll area for the zoom
+            Panel panel = viewer.Controls.OfType<Panel>().Single();
+            panel.AutoScrollPosition = new Point(300, 200); // as after a drag or the scrollbars
+
+            // The wheel handler sits on the parent form; one notch down scrolls 24 pixels
+            System.Reflection.MethodInfo wheel = viewer.GetType().GetMethod("ImageViewer_MouseWheel",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            wheel.Invoke(viewer, new object[] { _form, new MouseEventArgs(MouseButtons.None, 0, 10, 10, -120) });
+
+            Assert.Equal(new Point(-300, -224), panel.AutoScrollPosition);
+        }
+
         /// <summary>Writes an uncompressed RGB TIFF with the given number of pages.</summary>
         private static void WriteTiff(string path, int pages, int width, int height)
         {

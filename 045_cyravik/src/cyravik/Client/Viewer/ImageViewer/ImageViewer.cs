@@ -59,6 +59,10 @@ namespace cyravik.Client.Viewer.ImageViewer
             {
                 if (components != null)
                     components.Dispose();
+                if (img != null)
+                    img.Dispose();
+                if (img_bak != null)
+                    img_bak.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -115,7 +119,7 @@ namespace cyravik.Client.Viewer.ImageViewer
             if (pnlImage.Bounds.Contains(e.X, e.Y))
             {
                 // One wheel notch (Delta 120) moves 24 pixels. A positive delta scrolls up.
-                Point p = new Point(e.X, AutoScrollOriginY - (e.Delta / 5));
+                Point p = new Point(Math.Abs(pnlImage.AutoScrollPosition.X), Math.Abs(pnlImage.AutoScrollPosition.Y) - (e.Delta / 5));
                 pnlImage.AutoScrollPosition = p;
                 AutoScrollOriginY = Math.Abs(pnlImage.AutoScrollPosition.Y);
             }
@@ -320,6 +324,7 @@ namespace cyravik.Client.Viewer.ImageViewer
         {
             if ((img != null) && (CurrentPage != 0))
             {
+                img.Dispose();
                 img = (Image)img_bak.Clone();
                 // Load First Page
                 img.SelectActiveFrame(FrameDimension.Page, 0);
@@ -335,6 +340,7 @@ namespace cyravik.Client.Viewer.ImageViewer
             {
                 if (CurrentPage > 0)
                 {
+                    img.Dispose();
                     img = (Image)img_bak.Clone();
                     // Set Current Page
                     CurrentPage -= 1;
@@ -351,6 +357,7 @@ namespace cyravik.Client.Viewer.ImageViewer
             {
                 if (CurrentPage < (TotalPages - 1))
                 {
+                    img.Dispose();
                     img = (Image)img_bak.Clone();
                     // Set Current Page
                     CurrentPage += 1;
@@ -365,6 +372,7 @@ namespace cyravik.Client.Viewer.ImageViewer
         {
             if ((img != null) && (CurrentPage != (TotalPages - 1)))
             {
+                img.Dispose();
                 img = (Image)img_bak.Clone();
                 // Load Last Page
                 img.SelectActiveFrame(FrameDimension.Page, TotalPages - 1);
