@@ -192,6 +192,11 @@ namespace cyravik.Workflow.AppendWorkflowLogAction
                         if (!string.IsNullOrEmpty(HeaderText))
                         {
                             PdfStandardFont boldFont = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 10);
+                            PdfBrush headerBrush = new PdfBrush(PdfRgbColor.Black);
+                            if (HeaderTextSize > 0)
+                            {
+                                boldFont.Size = HeaderTextSize;
+                            }
 
                             if (!string.IsNullOrEmpty(HeaderTextColor))
                             {
@@ -200,14 +205,7 @@ namespace cyravik.Workflow.AppendWorkflowLogAction
                                     var col = System.Drawing.ColorTranslator.FromHtml(HeaderTextColor);
 
                                     PdfRgbColor rgbColor = new PdfRgbColor(col.R, col.G, col.B);
-                                    if (HeaderTextSize > 0)
-                                    {
-                                        boldFont.Size = HeaderTextSize;
-                                    }
-                                    else
-                                    {
-                                        boldFont = fontBold;
-                                    }
+                                    headerBrush = new PdfBrush(rgbColor);
                                 }
                                 catch (Exception ex)
                                 {
@@ -215,7 +213,12 @@ namespace cyravik.Workflow.AppendWorkflowLogAction
                                 }
                             }
 
-                            PdfFormattedContent pfcHeader = new PdfFormattedContent(HeaderText);
+                            PdfFormattedContent pfcHeader = new PdfFormattedContent();
+                            PdfFormattedTextBlock headerBlock = new PdfFormattedTextBlock(HeaderText, boldFont);
+                            headerBlock.TextColor = headerBrush;
+                            PdfFormattedParagraph headerParagraph = new PdfFormattedParagraph();
+                            headerParagraph.Blocks.Add(headerBlock);
+                            pfcHeader.Paragraphs.Add(headerParagraph);
                             PdfFlowContent contentHeader = new PdfFlowTextContent(pfcHeader);
 
                             flowDocument.AddContent(contentHeader);

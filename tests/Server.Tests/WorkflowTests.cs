@@ -548,6 +548,34 @@ namespace Server.Tests
             Assert.True(Convert.ToInt32(_host.Scalar("select filesize from dwadmin.versions where versionid = @p0", newVersion)) > OnePagePdf().Length);
         }
 
+        /// <summary>046: the header text of the appended log is drawn in the configured colour and size.</summary>
+        [Fact]
+        public void AppendWorkflowLogActionDrawsTheHeaderInItsColourAndSize()
+        {
+            int document = CreateDocument();
+            int version = UploadVersion(document, "report.pdf", OnePagePdf());
+            RunActionsOnVersion(document, version, Action("cyravik.Workflow.AppendWorkflowLogAction", S("HeaderText", "Workflow log"), S("HeaderTextColor", "#FF0000"), N("HeaderTextSize", 20)));
+
+            object newVersion = null;
+            WaitFor(() => (newVersion = _host.Scalar("select max(versionid) from dwadmin.versions where object = @p0 and versionid > @p1", document, version)) != null);
+            Assert.NotNull(newVersion);
+            byte[] content;
+            using (var web = new System.Net.WebClient())
+            {
+                web.Headers[System.Net.HttpRequestHeader.ContentType] = "application/json";
+                content = web.UploadData(_host.BaseUrl + "/json/reply/GetDocument", "POST", System.Text.Encoding.UTF8.GetBytes(new GetDocument { SessionGuid = _session, VersionId = Convert.ToInt32(newVersion), DownloadAsAttachment = true }.ToJson()));
+            }
+            var page = new Mivoza.Pdf.PdfFixedDocument(new System.IO.MemoryStream(content)).Pages[1];
+            var contents = page.CosDictionary["/Contents"];
+            var parts = contents as Mivoza.Pdf.Core.Cos.PdfCosArray;
+            string drawn = "";
+            for (int i = 0; i < (parts != null ? parts.Length : 1); i++)
+                using (var reader = new System.IO.StreamReader(((Mivoza.Pdf.Core.Cos.PdfCosStream)(parts != null ? parts[i] : contents)).DecodedStream, System.Text.Encoding.GetEncoding(28591)))
+                    drawn += reader.ReadToEnd();
+            // Red fill, then the header shown in a 20 pt font, with no other text between.
+            Assert.Matches(@"1 0 0 sc\s[^\[]*/F\d+ 20 Tf\s\[\(Workflow log\)\] TJ", drawn);
+        }
+
         /// <summary>A .docx whose only paragraph holds the bookmark CUSTOMER around the text "placeholder".</summary>
         private static byte[] DocxWithBookmark()
         {
