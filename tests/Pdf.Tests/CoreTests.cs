@@ -189,5 +189,26 @@ namespace Pdf.Tests
 
             Assert.Equal(new byte[] { 0x30, 0x13, 0x06, 0x09, 0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x07, 0x02, 0x02, 0x02, 0x00, 0x80, 0x02, 0x02, 0x00, 0xFF }, sequence.ComputeDer());
         }
+
+        /// <summary>
+        /// Replacing a follow-up action replaces its dictionary in the /Next array.
+        /// </summary>
+        [Fact]
+        public void ReplacedFollowUpActionIsWrittenToNext()
+        {
+            Mivoza.Pdf.Actions.PdfUriAction action = new Mivoza.Pdf.Actions.PdfUriAction();
+            action.URI = "http://a.example/";
+            action.Actions = new Mivoza.Pdf.Actions.PdfActionCollection();
+            Mivoza.Pdf.Actions.PdfUriAction next = new Mivoza.Pdf.Actions.PdfUriAction();
+            next.URI = "http://b.example/";
+            action.Actions.Add(next);
+            Mivoza.Pdf.Actions.PdfUriAction other = new Mivoza.Pdf.Actions.PdfUriAction();
+            other.URI = "http://c.example/";
+            action.Actions[0] = other;
+
+            PdfCosArray nextArray = (PdfCosArray)action.CosAction[PdfNames.Next];
+            Assert.Equal(1, nextArray.Length);
+            Assert.Same(other.CosAction, nextArray[0]);
+        }
     }
 }

@@ -44,18 +44,32 @@ namespace Mivoza.Pdf.Actions
 		}
 
 		/// <summary>
-		/// Only the list changes here. The COS array is left unchanged.
+		/// Replaces the item in the list and its dictionary in the COS array.
 		/// </summary>
 		protected override void SetItem(int index, PdfAction action)
 		{
+			PdfAction oldAction = base[index];
 			base.SetItem(index, action);
+			int pos = oldAction != null ? cosArray.IndexOf(oldAction.CosAction) : index;
+			if (pos >= 0 && pos < cosArray.Length && cosArray[pos] is PdfCosDictionary oldDictionary)
+			{
+				cosArray.Remove(oldDictionary);
+				cosArray.Insert(pos, action.CosAction);
+			}
 		}
 
 		protected override void RemoveItem(int index)
 		{
 			PdfAction action = base[index];
 			base.RemoveItem(index);
-			cosArray.Remove(action.CosAction);
+			if (action != null)
+			{
+				cosArray.Remove(action.CosAction);
+			}
+			else if (index < cosArray.Length && cosArray[index] is PdfCosDictionary unmappedDictionary)
+			{
+				cosArray.Remove(unmappedDictionary);
+			}
 		}
 
 		protected override void ClearItems()
