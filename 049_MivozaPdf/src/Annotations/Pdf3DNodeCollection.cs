@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Annotations
 					if ((value[i] as PdfCosDictionary) != null)
 					{
 						Pdf3DNode item = new Pdf3DNode((PdfCosDictionary)value[i]);
-						Add(item);
+						Items.Add(item);
 					}
 				}
 			}
