@@ -591,6 +591,12 @@ namespace Mivoza.Pdf.Annotations
           PdfCosStream flattenStream = null;
           bool isNewStream = true;
           PdfCosArray contentsArray = (Page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray);
+          if (contentsArray == null && Page.ContentStreamContainer[PdfNames.Contents] is PdfCosStream singleStream)
+          {
+            contentsArray = new PdfCosArray(new double[0]);
+            contentsArray.Add(singleStream);
+            Page.ContentStreamContainer[PdfNames.Contents] = contentsArray;
+          }
           int index = 0;
           // Looks for a content stream marked by an earlier flatten, so that repeated flattens add
           // to one stream and do not append a new stream each time. If several streams carry the
