@@ -638,9 +638,10 @@ namespace Mivoza.Pdf.Annotations
 			}
 			
 			// When there is no Font, the appearance keeps its border and fill but gets no text.
-			// CompressAndClose is not reached on this path.
+			// The stream is still closed on this path.
 			if (this.Font == null)
 			{
+				this.appearance.Graphics.CompressAndClose();
 				return;
 			}
 
