@@ -83,6 +83,7 @@ namespace Mivoza.Pdf.Annotations
 				if (value == null)
 				{
 					DisposeClient[PdfNames.InkList] = null;
+					DeleteLine();
 				}
 				else
 				{
@@ -435,9 +436,8 @@ namespace Mivoza.Pdf.Annotations
 								}
 
 								// Coordinates are read in x,y pairs starting after the first
-								// point; an odd trailing value would index past the end, so each
-								// stroke array is expected to hold an even count.
-								for (int j = 2; j < points.Length; j += 2)
+								// point; an odd trailing value is ignored.
+								for (int j = 2; j + 1 < points.Length; j += 2)
 								{
 									double x = points[j] - rect.LLX;
 									double y = points[j + 1] - rect.LLY;
