@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Annotations
 				// Setting a reply target hides this annotation and points /IRT at the target's
 				// dictionary. It also fills in /RT as R and copies the target's /Rect when they
 				// are missing. Clearing the target removes /IRT and /RT.
-				if (value != InReplyTo)
+				if (value != InReplyTo || (value == null && DisposeClient[PdfNames.IRT] != null))
 				{
 					replyTo = value;
 					if (replyTo == null)
