@@ -137,5 +137,23 @@ namespace Pdf.Tests
             PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
             Assert.Equal("Public text", new PdfContentExtractor(saved.Pages[0]).ExtractText().Trim());
         }
+
+        /// <summary>
+        /// A Bates number written on a loaded page, after its unpartitioned content streams, is
+        /// removed again.
+        /// </summary>
+        [Fact]
+        public void BatesNumberIsRemovedFromLoadedPage()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(DocumentTests.GhostscriptPdf(1)));
+            PdfBatesNumber.WriteBatesNumber(document, new PdfBatesNumberProvider(), new PdfBatesNumberAppearance());
+            Assert.Equal("000001", PdfBatesNumber.ReadBatesNumber(document.Pages[0]));
+
+            PdfBatesNumber.RemoveBatesNumber(document.Pages[0]);
+            Assert.Equal("", PdfBatesNumber.ReadBatesNumber(document.Pages[0]));
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+            Assert.Equal("Page 1", DocumentTests.GhostscriptText(output.ToArray()));
+        }
     }
 }

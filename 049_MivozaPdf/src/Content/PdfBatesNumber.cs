@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Content
                         // Streams with CheckPartition false are accumulated and parsed together,
                         // since one operator or block may span several of them; the run is merged
                         // into a single Flate stream when the next stream with CheckPartition true
-                        // is reached.
+                        // is reached, or after the last stream.
                         if (!contentStream.CheckPartition)
                         {
                             if (firstPendingIndex == -1)
@@ -180,8 +180,10 @@ namespace Mivoza.Pdf.Content
                                     contents.RemoveAt(firstPendingIndex);
                                 }
                                 contents.Insert(firstPendingIndex, contentStream);
+                                index = firstPendingIndex + 1;
                                 firstPendingIndex = -1;
                                 pendingContent.SetLength(0L);
+                                continue;
                             }
                             else
                             {
@@ -202,6 +204,21 @@ namespace Mivoza.Pdf.Content
                         }
                     }
                     index++;
+                }
+                if (pendingContent.Position > 0L)
+                {
+                    pendingContent.Position = 0L;
+                    parser.OutputStream = new PdfBlockStream();
+                    parser.ParseContent(pendingContent, true, true);
+                    parser.OutputStream.Position = 0L;
+                    PdfCosStream mergedStream = new PdfCosStream();
+                    mergedStream[PdfNames.Filter] = PdfNames.FlateDecode;
+                    mergedStream.InternalStream = ViewSettings.InsertGroup(parser.OutputStream);
+                    for (; pendingCount > 0; pendingCount--)
+                    {
+                        contents.RemoveAt(firstPendingIndex);
+                    }
+                    contents.Insert(firstPendingIndex, mergedStream);
                 }
             }
         }
