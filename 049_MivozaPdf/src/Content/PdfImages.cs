@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.Content
         {
           if (hasSeparateImageMask == true)
           {
-            if (_colorSpace.Type == PdfColorSpaceType.Rgb || _colorSpace.Type == PdfColorSpaceType.CalRgb)
+            if (colorSpaceType == PdfColorSpaceType.Rgb || colorSpaceType == PdfColorSpaceType.CalRgb)
             {
               byte[] pixel = new byte[4];
               source.Position = 0;
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.Content
           }
           else
           {
-            encoder.ColorSpaceType = _colorSpace.Type;
+            encoder.ColorSpaceType = colorSpaceType;
 
             if (_colorSpace.Type == PdfColorSpaceType.Indexed)
             {
@@ -668,7 +668,7 @@ namespace Mivoza.Pdf.Content
       int count = Math.Min(span, 8 - bitPosition);
 
       int bitMask = 0xff >> bitPosition;
-      bitMask = bitMask << (8 - (bitPosition + count));
+      bitMask = bitMask & (0xff << (8 - (bitPosition + count)));
       bitMask = ~bitMask;
 
       stream.Strips[0][index] = (byte)(mask & bitMask);
