@@ -331,6 +331,8 @@ namespace Mivoza.Pdf.Content
             var fragment = new PdfTextFragment();
             fragment.PostScriptFontName = fontName;
             fragment.FontSize = fontSize;
+            fragment.TransformedFontSize = transFontSize;
+            fragment.FontDictionary = fontDict;
 
             fragment.Pen = pen;
             fragment.Brush = brush;
