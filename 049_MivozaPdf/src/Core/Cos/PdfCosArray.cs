@@ -216,7 +216,8 @@ namespace Mivoza.Pdf.Core.Cos
 
 			// Goes through Add, so null checks and the self check apply to each element; the flag
 			// is set afterwards even when the source is empty.
-			for(int i = 0; i < array.Length; i++)
+			int count = array.Length;
+			for(int i = 0; i < count; i++)
 				Add(array[i]);
 
             isModified = true;
