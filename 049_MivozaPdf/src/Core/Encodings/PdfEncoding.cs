@@ -101,6 +101,7 @@ namespace Mivoza.Pdf.Core.Encodings
 									char glyph = (char)PdfAdobeGlyphList.LookupGlyphCode(pdfCosName2.Value.Substring(1));
 									pdfEncoding.RemoveConfig(code, glyph.ToString());
 								}
+								code++;
 							}
 							index++;
 						}
