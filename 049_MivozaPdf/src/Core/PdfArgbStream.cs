@@ -73,9 +73,9 @@ namespace Mivoza.Pdf.Core
                 return -1;
             }
 
-            // This indexes the int array by the byte position and returns the int cast to int, not
-            // a single byte. The end test compares against the byte length.
-            return this.pixels[this.position++];
+            // This reads the single byte at the byte position within the int array. The end test
+            // compares against the byte length.
+            return System.Buffer.GetByte(this.pixels, (int)this.position++);
         }
 
         /// <summary>
@@ -141,13 +141,13 @@ namespace Mivoza.Pdf.Core
 
         public override int Peek()
         {
-            // This compares against the int count, not the byte length used by Read and ReadByte.
-            if (this.position == this.pixels.Length)
+            // This compares against the byte length used by Read and ReadByte.
+            if (this.position == (this.pixels.Length * 4))
             {
                 return -1;
             }
 
-            return this.pixels[this.position];
+            return System.Buffer.GetByte(this.pixels, (int)this.position);
         }
 
         public override void WriteTo(Stream stream)
