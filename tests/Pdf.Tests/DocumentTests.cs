@@ -203,5 +203,35 @@ namespace Pdf.Tests
             }
             Assert.Equal("Page 1|Page 2|Page 3", GhostscriptText(packed));
         }
+
+        /// <summary>
+        /// A streamed incremental save of a file with a cross-reference stream gives its own
+        /// cross-reference stream a number of its own.
+        /// </summary>
+        [Fact]
+        public void StreamedIncrementalSaveNumbersEachObjectOnce()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.DocumentInformation = new PdfDocumentInformation();
+            document.DocumentInformation.Title = "first";
+            byte[] original = Save(document, true);
+
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(original), new PdfDocumentFeatures());
+            loaded.DocumentInformation.Title = "second";
+            loaded.Pages.Add();
+            MemoryStream output = new MemoryStream();
+            output.Write(original, 0, original.Length);
+            loaded.BeginSave(output);
+            loaded.EndSave();
+
+            string update = Encoding.GetEncoding(28591).GetString(output.ToArray(), original.Length, (int)output.Length - original.Length);
+            string[] numbers = System.Text.RegularExpressions.Regex.Matches(update, @"(?m)^(\d+) 0 obj").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value).ToArray();
+            Assert.Contains("/XRef", update);
+            Assert.Equal(numbers.Length, numbers.Distinct().Count());
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal(2, saved.Pages.Count);
+            Assert.Equal("second", saved.DocumentInformation.Title);
+        }
     }
 }

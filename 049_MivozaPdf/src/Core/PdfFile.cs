@@ -1383,6 +1383,14 @@ namespace Mivoza.Pdf.Core
                 objectNumber = entry.Key.AssignObjectNumber(serializer, objectNumber);
             }
 
+            serializer.HideOptions = objectNumber;
+            // When the previous file used an xref stream, one more slot is reserved beyond the new
+            // objects, for the xref stream itself.
+            if (this.previousXrefOffset < 0)
+            {
+                objectNumber++;
+            }
+
             // The table is sized to the last assigned number, because objectNumber already points
             // one past it.
             serializer.ResolveMemory(objectNumber - 1);
