@@ -33,9 +33,8 @@ namespace Mivoza.Pdf.Core
 
         internal PdfImageStream(PdfImageStream source)
         {
-            // The clone's stripSize becomes the whole source length. With more than one strip,
-            // index math differs from the source.
-            this.stripSize = (int)source.Length;
+            // The clone uses the same strip size as the source, so index math matches.
+            this.stripSize = source.stripSize;
             this.stripHeight = source.stripHeight;
             // The strip arrays are shared with the source, not copied.
             this.strips = source.strips;
@@ -225,7 +224,7 @@ namespace Mivoza.Pdf.Core
 
                 case SeekOrigin.End:
                     {
-                        this.position = this.length - offset;
+                        this.position = this.length + offset;
                         break;
                     }
             }
