@@ -119,9 +119,9 @@ namespace Mivoza.Pdf.Core
 
                 case SeekOrigin.End:
                     {
-                        // End offsets are subtracted, so a positive offset moves back from the
-                        // end. The result is then clamped to 0 through Length.
-                        this.position = (this.pixels.Length * 4) - offset;
+                        // End offsets are added, so a negative offset moves back from the end.
+                        // The result is then clamped to 0 through Length.
+                        this.position = (this.pixels.Length * 4) + offset;
                         break;
                     }
             }

@@ -282,8 +282,7 @@ namespace Mivoza.Pdf.Core
 
                 case SeekOrigin.End:
                     {
-                        // The offset is subtracted from length, so positive values move backward.
-                        this.position = this.length - offset;
+                        this.position = this.length + offset;
                         break;
                     }
             }

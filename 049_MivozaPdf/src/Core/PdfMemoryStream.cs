@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Core
 
                 case SeekOrigin.End:
                     {
-                        this.position = this.data.Length - offset;
+                        this.position = this.data.Length + offset;
                         break;
                     }
             }
