@@ -156,5 +156,27 @@ namespace Pdf.Tests
             Assert.Throws<ArgumentException>(() => DatabaseList.ToggleToolbox("\u0007"));
             Assert.Throws<ArgumentException>(() => DatabaseList.ToggleToolbox("\u0627\u0031"));
         }
+
+        /// <summary>
+        /// An AES-256 /Encrypt dictionary without /StmF still gives the AES handler.
+        /// </summary>
+        [Fact]
+        public void AesDictionaryWithoutStreamFilterOpens()
+        {
+            PdfAesSecurityHandler writer = new PdfAesSecurityHandler();
+            writer.KeySize = 256;
+            writer.UserPassword = "user";
+            byte[] id = Guid.NewGuid().ToByteArray();
+            writer.JoinPackage = id;
+            writer.EnableFunction();
+            byte[] plain = Encoding.ASCII.GetBytes("(secret)");
+            byte[] encrypted = writer.SearchView(plain, 7, 0);
+
+            PdfCosDictionary dictionary = writer.DisconnectNetwork();
+            dictionary[PdfNames.StmF] = null;
+            PdfStandardSecurityHandler reader = (PdfStandardSecurityHandler)PdfStandardSecurityHandler.CloseSolution(dictionary, id, "user");
+            Assert.Equal(256, reader.KeySize);
+            Assert.Equal(plain, reader.ClearGroup(encrypted, 7, 0));
+        }
     }
 }

@@ -950,6 +950,10 @@ namespace Mivoza.Pdf.Core.Security
 						}
 					}
 				}
+				if (shandler == null)
+				{
+					shandler = v == 5 ? (PdfStandardSecurityHandler)new PdfAesSecurityHandler() { UseEnhancedPasswordValidation = r == 6 } : new PdfRc4SecurityHandler();
+				}
 				shandler.EncryptMetadata = encryptDictionary.ListPage(PdfNames.EncryptMetadata, true);
 			}
 			else
