@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Core.Xml
                             key = rule[0].Trim();
                             // Empty declarations, as after a trailing semicolon, are skipped. A
                             // later declaration of the same property overwrites an earlier one.
-                            if (key != "")
+                            if (key != "" && rule.Length > 1)
                             {
                                 style[key] = rule[1].Trim();
                             }
