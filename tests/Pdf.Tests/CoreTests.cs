@@ -210,5 +210,23 @@ namespace Pdf.Tests
             Assert.Equal(1, nextArray.Length);
             Assert.Same(other.CosAction, nextArray[0]);
         }
+
+        /// <summary>
+        /// CSS rules of a style block and of a style attribute keep values with colons and skip
+        /// declarations without one.
+        /// </summary>
+        [Fact]
+        public void StyleRulesKeepValuesWithColons()
+        {
+            string svg = "<svg><style><![CDATA[rect{fill:url(http://a.example/p);stray}]]></style><rect style=\"fill:url(http://b.example/p);stray\"/></svg>";
+            Mivoza.Pdf.Core.Xml.XmlDocument document = new Mivoza.Pdf.Core.Xml.XmlDocument();
+            document.Load(new MemoryStream(Encoding.UTF8.GetBytes(svg)));
+
+            Assert.Equal("url(http://a.example/p)", document.Css["rect"]["fill"]);
+            Assert.Single(document.Css["rect"]);
+            Mivoza.Pdf.Core.Xml.XmlNode rect = document.Root.ChildNodes.Find(node => node.Name.LocalName == "rect");
+            Assert.Equal("url(http://b.example/p)", rect.Style["fill"]);
+            Assert.Single(rect.Style);
+        }
     }
 }

@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Core.Xml
                         string key = "";
                         for (int j = 0; j < rules.Length; j++)
                         {
-                            string[] rule = rules[j].Split(':');
+                            string[] rule = rules[j].Split(new char[] { ':' }, 2);
                             key = rule[0].Trim();
                             // Empty declarations, as after a trailing semicolon, are skipped. A
                             // later declaration of the same property overwrites an earlier one.

@@ -150,9 +150,9 @@ namespace Mivoza.Pdf.Core.Xml
                             string key = "";
                             for (int i = 0; i < rules.Length; i++)
                             {
-                                string[] pair = rules[i].Split(':');
+                                string[] pair = rules[i].Split(new char[] { ':' }, 2);
                                 key = pair[0].Trim();
-                                if (key != "")
+                                if (key != "" && pair.Length > 1)
                                 {
                                     style[key] = pair[1].Trim();
                                 }
