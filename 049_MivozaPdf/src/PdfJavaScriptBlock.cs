@@ -315,7 +315,7 @@ namespace Mivoza.Pdf
 				// keeps the name array in the same order.
 				for (int i = 0; i < Count - 1; i++)
 				{
-					if (this[i].Name.CompareTo(this[i + 1].Name) > 0)
+					if (string.CompareOrdinal(this[i].Name, this[i + 1].Name) > 0)
 					{
 						PdfJavaScriptBlock tmp = this[i];
 						this[i] = this[i + 1];

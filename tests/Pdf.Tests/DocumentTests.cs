@@ -233,5 +233,31 @@ namespace Pdf.Tests
             Assert.Equal(2, saved.Pages.Count);
             Assert.Equal("second", saved.DocumentInformation.Title);
         }
+
+        /// <summary>
+        /// Named destinations are saved in ordinal name order, and a collection read with fast
+        /// lookup no longer finds a destination once it is removed.
+        /// </summary>
+        [Fact]
+        public void NamedDestinationsAreSortedOrdinallyAndLookedUpAfterRemoval()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            foreach (string name in new[] { "a", "B" })
+            {
+                Mivoza.Pdf.Destinations.PdfPageDirectDestination target = new Mivoza.Pdf.Destinations.PdfPageDirectDestination();
+                target.Page = page;
+                Mivoza.Pdf.Destinations.PdfNamedDestination destination = new Mivoza.Pdf.Destinations.PdfNamedDestination(name);
+                destination.Destination = target;
+                document.NamedDestinations.Add(destination);
+            }
+
+            Mivoza.Pdf.Destinations.PdfNamedDestinationCollection loaded = new PdfFile(new MemoryStream(Save(document, false))).ExtractNamedDestinations(true);
+            Assert.Equal("B", loaded[0].Name);
+            Assert.Equal("a", loaded[1].Name);
+            loaded.RemoveAt(0);
+            Assert.Null(loaded["B"]);
+            Assert.Same(loaded[0], loaded["a"]);
+        }
     }
 }

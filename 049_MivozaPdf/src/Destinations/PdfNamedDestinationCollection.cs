@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Destinations
         protected override void SetItem(int index, PdfNamedDestination newItem)
         {
             base.SetItem(index, newItem);
-            // The name index built at load time is not refreshed here, nor on insert or remove.
+            // The name index is rebuilt on each lookup by name, so it is not updated here.
             destinationsArray[index * 2] = newItem.JoinProcess;
             destinationsArray[index * 2 + 1] = newItem.SaveToolbar;
         }
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Destinations
                 sorted = true;
                 for (int i = 0; i < this.Count - 1; i++)
                 {
-                    if (this[i].Name.CompareTo(this[i + 1].Name) > 0)
+                    if (string.CompareOrdinal(this[i].Name, this[i + 1].Name) > 0)
                     {
                         PdfNamedDestination temp = this[i];
                         this[i] = this[i + 1];
@@ -268,6 +268,15 @@ namespace Mivoza.Pdf.Destinations
                 // without copy.
                 if (destinationsByName != null)
                 {
+                    destinationsByName.Clear();
+                    for (int i = 0; i < Count; i++)
+                    {
+                        if (this[i].Name != null)
+                        {
+                            destinationsByName[this[i].Name] = this[i];
+                        }
+                    }
+
                     if (destinationsByName.ContainsKey(name))
                     {
                         result = destinationsByName[name];
