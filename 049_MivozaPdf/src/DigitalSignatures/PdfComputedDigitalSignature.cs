@@ -360,11 +360,11 @@ namespace Mivoza.Pdf.DigitalSignatures
             {
                 return (digestAlgorithm);
             }
-            // Index 2 of SignerInfo is the digest AlgorithmIdentifier. It must have exactly two
-            // elements, the OID followed by its parameters.
+            // Index 2 of SignerInfo is the digest AlgorithmIdentifier. It must have one or two
+            // elements, the OID optionally followed by its parameters.
             Asn1Sequence digestAlgorithmSequence = signerInfo[2] as Asn1Sequence;
             if (digestAlgorithmSequence == null ||
-                digestAlgorithmSequence.Count != 2)
+                digestAlgorithmSequence.Count < 1 || digestAlgorithmSequence.Count > 2)
             {
                 return (digestAlgorithm);
             }
