@@ -65,5 +65,23 @@ namespace Pdf.Tests
             Assert.Contains("Invoice 4711", text);
             Assert.Contains("Step 3", text);
         }
+
+        /// <summary>
+        /// An annotation taller than a page, in a table cell, is moved on once and then placed.
+        /// </summary>
+        [Fact]
+        public void PlacesAnnotationTallerThanPageInTableCell()
+        {
+            PdfFlowDocument document = new PdfFlowDocument(new PdfFlowDocumentDefaults());
+            PdfFlowTableContent table = new PdfFlowTableContent(1);
+            PdfFlowTableCompositeCell cell = new PdfFlowTableCompositeCell();
+            cell.Content.Add(new PdfFlowAnnotationContent(new Mivoza.Pdf.Annotations.PdfSquareAnnotation(), 100, 2000));
+            table.Rows.Add().Cells.Add(cell);
+            document.AddContent(table);
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+
+            Assert.True(new PdfFile(new MemoryStream(output.ToArray())).PageCount >= 2);
+        }
     }
 }

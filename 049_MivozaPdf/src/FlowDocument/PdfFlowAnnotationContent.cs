@@ -163,10 +163,12 @@ namespace Mivoza.Pdf.FlowDocument
             PdfVisualRectangle[] rectangles = new PdfVisualRectangle[3]
             { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-            ToggleDisk(); // Resets counter
             int layout = SearchDeployment(0, 0, width, height,
                 rectangles, ref verticalOffset);
-            layoutCount = 0;
+            if (1 == layout)
+            {
+                layoutCount = 0;
+            }
 
             // When the annotation fits it is placed whole here; otherwise all of it moves on, it
             // is never split.

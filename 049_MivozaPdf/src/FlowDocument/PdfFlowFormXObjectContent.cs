@@ -171,11 +171,13 @@ namespace Mivoza.Pdf.FlowDocument
             double actualHeight = 0;
             var bounds = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-            // Each fit test starts from a first attempt. The counter is zeroed afterwards so the
-            // next call also starts fresh.
-            ToggleDisk();
+            // The counter is zeroed only after a fit, so a piece that failed once is placed on the
+            // next call instead of being pushed on forever.
             var result = SearchDeployment(0, 0, clientWidth, clientHeight, bounds, ref actualHeight);
-            _iToggleCount = 0;
+            if (result == 1)
+            {
+                _iToggleCount = 0;
+            }
 
             // Slot 0 holds content placed here and slot 1 content pushed on. The piece is never
             // split; it lands wholly in one slot.

@@ -188,11 +188,12 @@ namespace Mivoza.Pdf.FlowDocument
 			double dummy = 0;
 			PdfVisualRectangle[] contentRectangles = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-			ToggleDisk();
-
 			int contentMove = SearchDeployment(0, 0, width, height, contentRectangles, ref dummy);
 
-			m_line = 0;
+			if (contentMove == 1)
+			{
+				m_line = 0;
+			}
 
 			if (contentMove == 1)
 			{
