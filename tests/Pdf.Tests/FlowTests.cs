@@ -83,5 +83,23 @@ namespace Pdf.Tests
 
             Assert.True(new PdfFile(new MemoryStream(output.ToArray())).PageCount >= 2);
         }
+
+        /// <summary>
+        /// A table with a column that shares the remaining width reports the whole width as its bounds.
+        /// </summary>
+        [Fact]
+        public void TableBoundsIncludeColumnsSharingTheWidth()
+        {
+            PdfFlowDocumentDefaults defaults = new PdfFlowDocumentDefaults();
+            PdfFlowDocument document = new PdfFlowDocument(defaults);
+            PdfFlowTableContent table = new PdfFlowTableContent(new[] { new PdfFlowTableColumn(100), new PdfFlowTableColumn() });
+            table.Rows.AddRowWithCells("Step 1", "approved");
+            double width = 0;
+            document.AfterContentDraw += (sender, e) => width = e.ContentBounds.Width;
+            document.AddContent(table);
+
+            PdfFlowPageDefaults page = defaults.PageDefaults;
+            Assert.Equal(page.Width - page.Margins.Left - page.Margins.Right, width, 3);
+        }
     }
 }

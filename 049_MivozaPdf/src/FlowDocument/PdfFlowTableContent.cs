@@ -946,7 +946,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 
         /// <summary>
-        /// Returns the total width of the fixed and percentage columns. Columns with Width 0 share
+        /// Returns the total width of all columns. Columns with Width 0 share
         /// whatever width remains. For example, with width 500, one fixed column of 100, one at 20%
         /// (100), and two at 0, each zero-width column gets (500 - 200) / 2 = 150.
         /// </summary>
@@ -1002,6 +1002,7 @@ namespace Mivoza.Pdf.FlowDocument
                     if (tableColumns[i].Width == 0)
                     {
                         columnWidths[i] = tempcolwidth;
+                        temp += tempcolwidth;
                     }
                 }
             }
