@@ -220,6 +220,10 @@ namespace Mivoza.Pdf.FlowDocument
                     // With no fixed size, the image fills the usable width.
                     this.imageBounds = new PdfSize(imageMaxWidth, imageMaxWidth / ratio);
                 }
+                else
+                {
+                    this.imageBounds = new PdfSize();
+                }
             }
         }
 
