@@ -3,6 +3,7 @@ using System.IO;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Annotations;
 using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Forms;
 using Xunit;
 
@@ -59,6 +60,28 @@ namespace Pdf.Tests
             Assert.Equal(new[] { "Please check" }, contents);
             Assert.Equal(2, document.Pages[0].Fields.Count);
             Assert.IsType<PdfComboBoxField>(document.Pages[0].Fields[1]);
+        }
+
+        [Fact]
+        public void CheckedAppearanceOfEscapedExportValueMatchesItsState()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfCheckBoxField field = new PdfCheckBoxField("agree");
+            PdfCheckBoxWidget widget = new PdfCheckBoxWidget();
+            field.Widgets.Add(widget);
+            page.Fields.Add(field);
+            widget.ExportValue = "A B";
+            widget.CheckedStateNormalAppearance = new PdfAnnotationAppearance(10, 10);
+            widget.Checked = true;
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            PdfCosDictionary annotation = saved.Pages[0].Annotations[0].CosDictionary;
+            PdfCosDictionary normal = (PdfCosDictionary)((PdfCosDictionary)annotation["/AP"])["/N"];
+            Assert.Equal("/A B", annotation["/AS"].ToString());
+            Assert.IsType<PdfCosStream>(normal["/A B"]);
         }
     }
 }

@@ -297,11 +297,12 @@ namespace Mivoza.Pdf.Forms
                     throw new ArgumentException("ExportValue cannot be null or an empty string for a check widget.");
                 }
 
-                // When the value is not mapped into /Opt, the /N entry under the old encoded name
-                // is moved to the new name, so the checked appearance follows the renamed state.
+                // When the value is not mapped into /Opt, the /N entry under the old name is moved
+                // to the new name, so the checked appearance follows the renamed state. Keys are
+                // unescaped names, as /AS holds them.
                 if (m_radioFieldValue == -1)
                 {                    
-                    String exportName = "/" + DirectorySet.DisposeSymbol(exportValue);
+                    String exportName = "/" + exportValue;
 
                     exportValue = value;
 
@@ -319,7 +320,7 @@ namespace Mivoza.Pdf.Forms
 
                             n.ToggleServer(exportName);
 
-                            n["/" + DirectorySet.DisposeSymbol(exportValue)] = temp;
+                            n["/" + exportValue] = temp;
                         }
                     }
                 }
@@ -346,8 +347,8 @@ namespace Mivoza.Pdf.Forms
             {
                 if (this.m_radioFieldValue == -1)
                 {
-                    // Compared against the raw export value, not ExportName. An export value that
-                    // changes when encoded will therefore not match its stored /AS.
+                    // Compared against the raw export value, not ExportName, because /AS holds
+                    // the unescaped name.
                     return (this.ApState == "/" + this.ExportValue);
                 }
                 else
@@ -554,10 +555,9 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         private void RebuildAppearanceDictionaryView(String aPState, String exportState, PdfAnnotationAppearance ap)
         {
-            // The name is re-encoded after stripping the slash, so callers pass an unencoded name
-            // such as ExportName or "/Off".
-            exportState = exportState.Substring(1); // remove /
-            exportState = DirectorySet.DisposeSymbol(exportState);
+            // Callers pass an encoded name such as ExportName or "/Off". It is decoded after
+            // stripping the slash, as /AS holds it; the writer escapes the key when saving.
+            exportState = DirectorySet.SaveToolbar(exportState.Substring(1)); // remove / and decode
             exportState = "/" + exportState;
             
             if (ap != null)
