@@ -83,5 +83,24 @@ namespace Pdf.Tests
             Assert.Equal("/A B", annotation["/AS"].ToString());
             Assert.IsType<PdfCosStream>(normal["/A B"]);
         }
+
+        [Fact]
+        public void ReplacedAndClearedWidgetsLeaveTheirField()
+        {
+            PdfTextBoxField first = new PdfTextBoxField("first");
+            PdfTextBoxWidget replaced = new PdfTextBoxWidget();
+            PdfTextBoxWidget cleared = new PdfTextBoxWidget();
+            first.Widgets.Add(replaced);
+            first.Widgets[first.Widgets.IndexOf(replaced)] = cleared;
+            PdfCosArray kids = (PdfCosArray)first.CosDictionary["/Kids"];
+            Assert.Equal(-1, kids.IndexOf(replaced.CosDictionary));
+            Assert.NotEqual(-1, kids.IndexOf(cleared.CosDictionary));
+
+            first.Widgets.Clear();
+            PdfTextBoxField second = new PdfTextBoxField("second");
+            second.Widgets.Add(replaced);
+            second.Widgets.Add(cleared);
+            Assert.Equal(0, kids.Length);
+        }
     }
 }

@@ -104,11 +104,10 @@ namespace Mivoza.Pdf.Forms
 
 		protected override void SetItem (int index, PdfFieldWidget newItem)
 		{
-			// The replaced widget is detached from the field, but its dictionary stays in the kids
+			// The replaced widget is detached from the field and its dictionary leaves the kids
 			// array.
-			this.Items[index].Field = null;
-			base.SetItem (index, newItem);
-			newItem.Field = this.field;
+			this.RemoveItem (index);
+			this.InsertItem (index, newItem);
 		}
 
 		protected override void RemoveItem (int index)
@@ -132,6 +131,11 @@ namespace Mivoza.Pdf.Forms
 
 		protected override void ClearItems ()
 		{
+			while (this.Count > 0)
+			{
+				this.RemoveItem (this.Count - 1);
+			}
+
 			base.ClearItems ();
 		}
 	}
