@@ -102,5 +102,21 @@ namespace Pdf.Tests
             second.Widgets.Add(cleared);
             Assert.Equal(0, kids.Length);
         }
+
+        [Fact]
+        public void XmlDataOfDigitNamedFieldRoundTrips()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfTextBoxField field = new PdfTextBoxField("1st");
+            field.Widgets.Add(new PdfTextBoxWidget());
+            document.Pages.Add().Fields.Add(field);
+            field.Text = "4711";
+            MemoryStream data = new MemoryStream();
+            document.Form.ExportData(data, PdfFormDataFormat.XML, "form.pdf");
+
+            field.Text = "0";
+            document.Form.ImportData(new MemoryStream(data.ToArray()), PdfFormDataFormat.XML);
+            Assert.Equal("4711", field.Text);
+        }
     }
 }

@@ -778,7 +778,7 @@ namespace Mivoza.Pdf.Forms
 			if (char.IsDigit(text[0]))
 			{
 				xmlWriter.WriteStartElement("field");
-				xmlWriter.WriteAttributeString("xfdf:original", text);
+				xmlWriter.WriteAttributeString("xfdf", "original", "http://ns.adobe.com/xfdf/", text);
 			}
 			else
 			{
