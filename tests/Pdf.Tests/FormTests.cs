@@ -118,5 +118,25 @@ namespace Pdf.Tests
             document.Form.ImportData(new MemoryStream(data.ToArray()), PdfFormDataFormat.XML);
             Assert.Equal("4711", field.Text);
         }
+
+        [Fact]
+        public void ListFieldSelectionChangesKeepTheNewValue()
+        {
+            PdfComboBoxField currency = new PdfComboBoxField("currency");
+            currency.Editable = true;
+            currency.Items.Add(new PdfListItem("EUR", "EUR"));
+            currency.Items.Add(new PdfListItem("USD", "USD"));
+            currency.SelectedIndex = 0;
+            currency.Value = "CHF";
+            Assert.Equal("CHF", currency.Value);
+
+            PdfListBoxField countries = new PdfListBoxField("countries");
+            countries.MultiSelect = true;
+            countries.Items.Add(new PdfListItem("Germany", "DE"));
+            countries.Items.Add(new PdfListItem("France", "FR"));
+            countries.SelectedIndexes = new int[] { 0, 1 };
+            countries.SelectedIndexes = null;
+            Assert.Equal(-1, countries.SelectedIndex);
+        }
     }
 }

@@ -212,6 +212,11 @@ namespace Mivoza.Pdf.Forms
 						this.selectedIndexes = null;
 					}
 				}
+				else
+				{
+					this.selectedIndex = -1;
+					this.selectedIndexes = null;
+				}
 
 				this.SortTextFile[PdfNames.I] = selectedIndexes;
 				this.SortTextFile[PdfNames.V] = selectedValues;
@@ -301,12 +306,12 @@ namespace Mivoza.Pdf.Forms
 					{
 						// An unmatched value is kept as free text only for editable fields. In
 						// every case the index selection is cleared.
+						this.SelectedIndexInternal = -1;
 						if (this.edit)
 						{
 							this.isUnlistedValue = true;
 							base.SetFieldValue(value);
 						}
-						this.SelectedIndexInternal = -1;
 					}
 				}
 			}
