@@ -5,6 +5,7 @@ using Mivoza.Pdf.Annotations;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Forms;
+using Mivoza.Pdf.Graphics;
 using Xunit;
 
 namespace Pdf.Tests
@@ -137,6 +138,24 @@ namespace Pdf.Tests
             countries.SelectedIndexes = new int[] { 0, 1 };
             countries.SelectedIndexes = null;
             Assert.Equal(-1, countries.SelectedIndex);
+        }
+
+        [Fact]
+        public void LoadedButtonWithIconTakesNewCaption()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPushButtonField print = new PdfPushButtonField("print");
+            document.Pages.Add().Fields.Add(print);
+            PdfPushButtonWidget button = (PdfPushButtonWidget)print.Widgets[0];
+            button.VisualRectangle = new PdfVisualRectangle(72, 72, 120, 30);
+            button.Icon = new PdfFormXObject(16, 16);
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            PdfPushButtonWidget loaded = (PdfPushButtonWidget)saved.Pages[0].Fields[0].Widgets[0];
+            loaded.Caption = "Print";
+            Assert.Equal("Print", loaded.Caption);
         }
     }
 }

@@ -395,6 +395,7 @@ namespace Mivoza.Pdf.Forms
 				if (iconStream != null)
 				{
 					mIcon = new PdfFormXObject(iconStream);
+					mIconSize = new PdfSize(mIcon.Width, mIcon.Height);
 				}
 			}
 		}
