@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                 }
             }
 
-            if (platform == 0 && encoding == -1)
+            if (platform == 0)
             {
                 return PdfFontEncoding.Unicode;
             }
