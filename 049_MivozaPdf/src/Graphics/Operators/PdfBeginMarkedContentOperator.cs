@@ -54,7 +54,8 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (_tag != null)
             {
-                PathQueue.DisconnectSelection(stream, _tag.Value);
+                // The value holds the leading slash; the rest is escaped as the name syntax needs.
+                PathQueue.DisconnectSelection(stream, DirectorySet.DisposeSymbol(_tag.Value, true));
                 // Byte 32 is an ASCII space and separates the tag operand from the operator text.
                 stream.WriteByte(32);
             }

@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (_tag != null)
             {
-                PathQueue.DisconnectSelection(stream, _tag.Value);
+                PathQueue.DisconnectSelection(stream, DirectorySet.DisposeSymbol(_tag.Value, true));
                 stream.WriteByte(32);
             }
 
