@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The value is rounded to the nearest table index. For example, 0.5 gives 128; values
             // outside 0-1 are clamped to 0 or 255.
-            int index = (int)(color[0] * 255 + 0.5);
+            int index = (int)(color[colorOffset] * 255 + 0.5);
             if (index > 255) index = 255;
             if (index < 0) index = 0;
             // The alpha byte is skipped and only red, green and blue are taken from the packed
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal override void ResolveMemory(double[] deviceContext, int offset, double[] dc, int doffset)
         {
-            int index = (int)(deviceContext[0] * 255 + 0.5);
+            int index = (int)(deviceContext[offset] * 255 + 0.5);
             if (index > 255) index = 255;
             if (index < 0) index = 0;
             // The three channels are averaged with integer division before scaling back to 0-1, so
