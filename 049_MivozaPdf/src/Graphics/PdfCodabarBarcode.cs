@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
       previousPropStore['.'] = new NetStandard.DeviceContext('.', 0, new byte[] { 2, 1, 2, 1, 2, 1, 1 });
       previousPropStore['+'] = new NetStandard.DeviceContext('+', 0, new byte[] { 1, 1, 2, 1, 2, 1, 2 });
       previousPropStore['A'] = new NetStandard.DeviceContext('A', 0, new byte[] { 1, 1, 2, 2, 1, 2, 1 });
-      previousPropStore['B'] = new NetStandard.DeviceContext('B', 0, new byte[] { 1, 1, 1, 2, 1, 2, 2 });
+      previousPropStore['B'] = new NetStandard.DeviceContext('B', 0, new byte[] { 1, 2, 1, 2, 1, 1, 2 });
     }
   }
 }
