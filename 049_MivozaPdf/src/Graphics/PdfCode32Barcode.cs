@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Graphics
 
 		/// <summary>
 		/// Gets the data to encode, by converting the value to base 32
-		/// and prefixing the result with "0".
+		/// and padding the result with leading "0" to six digits.
 		/// </summary>
 		/// <param name="originalData">The original data.</param>
 		/// <returns></returns>
@@ -147,18 +147,17 @@ namespace Mivoza.Pdf.Graphics
 			// Eight digits plus one check digit is at most 999999999, which fits in an int.
 			// Parsing throws on non-digit characters or empty input.
 			int dataLength = int.Parse(originalData);
-			// Zero skips the loop, so the result is only the "0" prefix. Any other value yields at
-			// most six base 32 digits, because 32^6 is greater than 999999999. Shorter values are
-			// not padded.
-			while (dataLength != 0)
+			// The loop always yields exactly six base 32 digits, because 32^6 is greater than
+			// 999999999. Shorter values are padded with leading "0".
+			while (formatedData.Length < 6)
 			{
 				int remainder = dataLength % timerSet.Length;
 				dataLength = dataLength / timerSet.Length;
 				// Each remainder is inserted at the front, so the most significant digit comes
-				// first. For example, 33 = 1·32 + 1 gives "11", and the method returns "011".
+				// first. For example, 33 = 1·32 + 1 gives "11", and the method returns "000011".
 				formatedData.Insert(0, timerSet[remainder].ToString());
 			}
-			return '0' + formatedData.ToString();
+			return formatedData.ToString();
 		}
 
 		/// <summary>
