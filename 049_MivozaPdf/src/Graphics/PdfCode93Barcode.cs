@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics
 			previousPropStore['1'] = new DeviceContext('1', 1, new byte[6] { 1, 1, 1, 2, 1, 3 });
 			previousPropStore['2'] = new DeviceContext('2', 2, new byte[6] { 1, 1, 1, 3, 1, 2 });
 			previousPropStore['3'] = new DeviceContext('3', 3, new byte[6] { 1, 1, 1, 4, 1, 1 });
-			previousPropStore['4'] = new DeviceContext('4', 4, new byte[6] { 1, 2, 1, 1, 1, 2 });
+			previousPropStore['4'] = new DeviceContext('4', 4, new byte[6] { 1, 2, 1, 1, 1, 3 });
 			previousPropStore['5'] = new DeviceContext('5', 5, new byte[6] { 1, 2, 1, 2, 1, 2 });
 			previousPropStore['6'] = new DeviceContext('6', 6, new byte[6] { 1, 2, 1, 3, 1, 1 });
 			previousPropStore['7'] = new DeviceContext('7', 7, new byte[6] { 1, 1, 1, 1, 1, 4 });
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics
 			previousPropStore['ÿ'] = new DeviceContext('ÿ', 0, new byte[7] { 1, 1, 1, 1, 4, 1, 1 });
 			// The values 43 to 46 belong to characters that are not in allowedSymbols. They are
 			// still needed so that checksum results from 43 to 46 map to a symbol.
-			previousPropStore['û'] = new DeviceContext('û', 43, new byte[6] { 1, 2, 1, 2, 2, 0 });
+			previousPropStore['û'] = new DeviceContext('û', 43, new byte[6] { 1, 2, 1, 2, 2, 1 });
 			previousPropStore['ü'] = new DeviceContext('ü', 44, new byte[6] { 3, 1, 2, 1, 1, 1 });
 			previousPropStore['ý'] = new DeviceContext('ý', 45, new byte[6] { 3, 1, 1, 1, 2, 1 });
 			previousPropStore['þ'] = new DeviceContext('þ', 46, new byte[6] { 1, 2, 2, 2, 1, 1 });
