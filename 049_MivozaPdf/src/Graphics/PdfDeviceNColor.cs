@@ -114,9 +114,8 @@ namespace Mivoza.Pdf.Graphics
 		public override PdfColor Copy()
 		{
 			PdfDeviceNColor clone = new PdfDeviceNColor(this.ColorSpace as PdfDeviceNColorSpace);
-			// Assigned through the setter, so the length check against the colorant names applies
-			// to the copy too.
-			clone.ColorComponents = new double[this.colorComponents.Length];
+			// Assigned to the field directly, so the copy keeps the source's component count.
+			clone.colorComponents = new double[this.colorComponents.Length];
 
 			System.Array.Copy(this.colorComponents, clone.ColorComponents, this.colorComponents.Length);
 
