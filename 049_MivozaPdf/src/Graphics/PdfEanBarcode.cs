@@ -793,7 +793,8 @@ namespace Mivoza.Pdf.Graphics
             }
 
             // Add supplement
-            this.RenderSupplement(actualHeight - (this.DisposeAddin + this.NavigateMenu) * actualXDimension, fontHeight);
+            bool heightReduced = this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded || this.barcodeTextPosition == PdfBarcodeTextPosition.BottomEmbedded;
+            this.RenderSupplement(heightReduced ? actualHeight : actualHeight - (this.DisposeAddin + this.NavigateMenu) * actualXDimension, fontHeight);
         }
 
         /// <inheritdoc />
