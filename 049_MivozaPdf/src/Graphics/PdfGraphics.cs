@@ -1306,9 +1306,9 @@ namespace Mivoza.Pdf.Graphics
 
 				double lineWidth = letterIWidth == letterMWidth ? letterIWidth / 10 : letterIWidth / 3;
 
-				// The decoration colour is taken from the brush, so a pen-only string with
-				// underline or strikethrough needs a brush.
-				PdfPen decorationPen = new PdfPen (brush.Color, lineWidth * 0.75);
+				// The decoration colour is taken from the brush, or from the pen when there is
+				// no brush.
+				PdfPen decorationPen = new PdfPen (brush != null ? brush.Color : pen.Color, lineWidth * 0.75);
 
 				if (font.Underline) {
 
@@ -1495,8 +1495,8 @@ namespace Mivoza.Pdf.Graphics
                     double lineWidth = letterIWidth == letterMWidth ? letterIWidth / 10 : letterIWidth / 3;
 
 					// This pen is not scaled by 0.75, unlike the single-line and formatted-content
-					// decorations. It also needs a brush, because only the brush colour is read.
-					PdfPen decorationPen = new PdfPen (appearanceOptions.Brush.Color, lineWidth);
+					// decorations. Its colour comes from the brush, or from the pen when there is no brush.
+					PdfPen decorationPen = new PdfPen (appearanceOptions.Brush != null ? appearanceOptions.Brush.Color : appearanceOptions.Pen.Color, lineWidth);
 
 					for (int i = 0; i < lineInfoData.Count; i += 3) {
 						if (appearanceOptions.Font.Underline) {
