@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 PdfIndexedColorSpace cs = this.ColorSpace as PdfIndexedColorSpace;
                 // The bound is the space's ColorCount, for example 0..255 for 256 entries.
-                if (m_index < 0 || m_index >= cs.ColorCount)
+                if (value < 0 || value >= cs.ColorCount)
                 {
                     throw new ArgumentOutOfRangeException("ColorIndex", "ColorIndex cannot be less than 0 or greater than number of colors defined in the colorspace.");
                 }
