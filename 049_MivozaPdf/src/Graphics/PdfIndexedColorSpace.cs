@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Graphics
                                 {
                                     tempColor[j] = colorTable[i * numComponents + j] / 255.0;
                                 }
-                                m_colorspace.ResolveMemory(tempColor, 0, this.m_componentsColorTable, i * numComponents);
+                                m_colorspace.ResolveMemory(tempColor, 0, this.m_componentsColorTable, i * targetCompCount);
                             }
                             break;
                         }
