@@ -185,9 +185,9 @@ namespace Mivoza.Pdf.Graphics
     [EditorBrowsable(EditorBrowsableState.Never)]
     public override void ConvertToRgb(double[] color, int colorOffset, byte[] rgb, int rgbOffset)
     {
-      double l = color[0];
-      double a = color[1];
-      double b = color[2];
+      double l = color[colorOffset];
+      double a = color[colorOffset + 1];
+      double b = color[colorOffset + 2];
 
       // L* alone sets Y. For L=100, a=0, b=0, fx=fy=fz=1, so x=y=z=1. Red comes to about
       // (3.240449−1.537136−0.498531)·0.830026 ≈ 1.0, which gives white at 255.
@@ -218,9 +218,9 @@ namespace Mivoza.Pdf.Graphics
 
     internal override void ResolveMemory(double[] color, int colorOffset, double[] rgb, int rgbOffset)
     {
-      double l = color[0];
-      double a = color[1];
-      double b = color[2];
+      double l = color[colorOffset];
+      double a = color[colorOffset + 1];
+      double b = color[colorOffset + 2];
 
       double fy = (l + 16.0) / 116.0;
       double fx = fy + a / 500.0;
