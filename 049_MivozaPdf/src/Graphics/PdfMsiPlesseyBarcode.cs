@@ -64,10 +64,13 @@ namespace Mivoza.Pdf.Graphics
 				{
 					symbols[0] = '0';
 				}
+				else if (sum % 11 == 1)
+				{
+					// Remainder 1 gives 11 - 1 = 10, which is written as the two digits '1' and '0'.
+					symbols = new Char[] { '1', '0' };
+				}
 				else
 				{
-					// Remainder 1 gives 11 - 1 = 10, so this yields the character after '9', ':',
-					// not a digit.
 					symbols[0] = (Char)('0' + (11 - sum % 11));
 				}
 				return symbols;
