@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				contentStreams = pageDictionary[PdfNames.Contents] as PdfCosArray;
 
-				if (contentStreams == null)
+				if (contentStreams == null || contentStreams.Length == 0)
 				{
 					contentStreams = new PdfCosArray();
 					contentStreams.Add(new PdfCosStream());
