@@ -187,8 +187,11 @@ namespace Mivoza.Pdf.Graphics
 				throw new ArgumentNullException("points", "points cannot be null or empty.");
 			}
 
-			// The first vertex is not added to the bounds, and it does not update subpathStart.
+			// The first vertex starts the subpath and is added to the bounds.
 			FileProvider.SaveDialog(this.pathStream, points[0].X, points[0].Y);
+			this.subpathStart.X = points[0].X;
+			this.subpathStart.Y = points[0].Y;
+			this.UpdateBounds(points[0].X, points[0].Y);
 			
 			for (int i = 1; i < points.Length; i++)
 			{
