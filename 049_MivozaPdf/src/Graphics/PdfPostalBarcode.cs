@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (this.barcodeTextPosition == PdfBarcodeTextPosition.Top || this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded)
                 {
-                    actualTop = this.activeUrl + fontHeight + 1; // padding 1 is between text and bars
+                    actualTop = this.activeUrl + (this.DisposeAddin * this.xDimension) + fontHeight + 1; // padding 1 is between text and bars
                 }
             }
 
