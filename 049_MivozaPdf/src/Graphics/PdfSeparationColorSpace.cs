@@ -152,10 +152,10 @@ namespace Mivoza.Pdf.Graphics
         {
             byte[] saveRgbValue;
 
-            // The cache is keyed by color[0] only, not color[colorOffset].
-            if (convertedColorCache.ContainsKey(color[0]))
+            // The cache is keyed by the tint at color[colorOffset].
+            if (convertedColorCache.ContainsKey(color[colorOffset]))
             {
-                saveRgbValue = convertedColorCache[color[0]];
+                saveRgbValue = convertedColorCache[color[colorOffset]];
                 rgb[rgbOffset] = saveRgbValue[0];
                 rgb[rgbOffset + 1] = saveRgbValue[1];
                 rgb[rgbOffset + 2] = saveRgbValue[2];
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Graphics
 
             byte[] saveRgb = new byte[3];
 
-            double[] alternateColor = tintTransform.Calculate(color);
+            double[] alternateColor = tintTransform.Calculate(new double[] { color[colorOffset] });
             // The alternate result is written directly into the caller's buffer and then copied
             // for the cache.
             alternateColorSpace.ConvertToRgb(alternateColor, 0, rgb, rgbOffset);
@@ -175,12 +175,12 @@ namespace Mivoza.Pdf.Graphics
 
             // Each cached entry is its own three-byte array, so a later call cannot alter a stored
             // entry.
-            convertedColorCache[color[0]] = saveRgb;
+            convertedColorCache[color[colorOffset]] = saveRgb;
         }
 
         internal override void ResolveMemory(double[] variableToken, int rootSession, double[] userDataLength, int propStoreMap)
         {
-            double[] destKeyId = tintTransform.Calculate(variableToken);
+            double[] destKeyId = tintTransform.Calculate(new double[] { variableToken[rootSession] });
             alternateColorSpace.ResolveMemory(destKeyId, 0, userDataLength, propStoreMap);
         }
 
