@@ -360,6 +360,7 @@ namespace Mivoza.Pdf.Graphics
 				dictionary[PdfNames.BaseFont] = new PdfCosName(AssemblyConverter.variableToken[fontIndex]);
 
 				encoding = new SymbolLoader();
+				_embeddedType1Font = null;
 			}
 			else
 			{
