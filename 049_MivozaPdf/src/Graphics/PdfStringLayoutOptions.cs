@@ -47,8 +47,8 @@ namespace Mivoza.Pdf.Graphics
 			this.y = source.Y;
 			this.width = source.Width;
 			this.height = source.Height;
-			// LineSpacingAdjustment is not copied, so the new object keeps zero whatever the
-			// source holds.
+			// LineSpacingAdjustment is copied from the source.
+			this.lineSpacingAdjustment = source.LineSpacingAdjustment;
 			this.rotation = source.Rotation;
 			this.forceLongWordsWrap = source.ForceLongWordsWrap;
 		}
