@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			double adjustment = (1000 * (width - FormatBookmark(text))) / spaceCount / size;
-			string separator = string.Format(CultureInfo.InvariantCulture, ") -{0:0.######} (", adjustment);
+			string separator = string.Format(CultureInfo.InvariantCulture, ") {0:0.######} (", -adjustment);
 			StringBuilder sb = new StringBuilder("(");
 			string[] words = text.Split(' ');
 			for (int i = 0; i < words.Length; i++)

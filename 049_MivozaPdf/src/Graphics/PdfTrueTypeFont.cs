@@ -112,6 +112,7 @@ namespace Mivoza.Pdf.Graphics
 			otfFont = font.OpenProject;
 			DetachWindow = font.DetachWindow;
 			fontMetrics = font.fontMetrics;
+			widthRanges = font.widthRanges;
 			encoding = font.ClearBookmark;
 			enableTextCopy = font.enableTextCopy;
 			// The clone gets a new default context instead of sharing the source's; kerning
@@ -637,7 +638,7 @@ namespace Mivoza.Pdf.Graphics
 					// 100, measured 88, 3 spaces and Size 12 give 1000 * 12 / 3 / 12 ≈ 333.33,
 					// written as ">-333.333333<".
 					double adjustment = (1000 * (width - FormatBookmark(text))) / spaceCount / Size;
-					spaceAdjustment = string.Format(CultureInfo.InvariantCulture, ">-{0:0.######}<", adjustment);
+					spaceAdjustment = string.Format(CultureInfo.InvariantCulture, ">{0:0.######}<", -adjustment);
 				}
 
 				StringBuilder textBuilder = new StringBuilder("<");
