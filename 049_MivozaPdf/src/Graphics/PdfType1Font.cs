@@ -66,6 +66,8 @@ namespace Mivoza.Pdf.Graphics
                     widths[i] = myarray[j];
                 }
             }
+            else
+                widths = new double[256];
 
             encoding = PdfEncoding.ViewAssistant(fontDictionary[PdfNames.Encoding]);
 
@@ -226,7 +228,8 @@ namespace Mivoza.Pdf.Graphics
 
                 PdfCosDictionary fontDescriptorDict = DetachWindow[PdfNames.FontDescriptor] as PdfCosDictionary;
                 // Try capHeight first, if it is not found try ascent.
-                fontAscent = fontDescriptorDict.CopyBitmap("/CapHeight", -1);
+                if (fontDescriptorDict != null)
+                    fontAscent = fontDescriptorDict.CopyBitmap("/CapHeight", -1);
 
                 if (fontAscent < 0)
                 {
