@@ -48,10 +48,10 @@ namespace Mivoza.Pdf.Graphics
         protected override string GetBarcodeText()
         {
             string originalData = this.GetDataForChecksum();
-            // Numbers starting with "91" use a 4-4-4-4-4 grouping with the rest at the end. All
-            // others use a 3-5-4-4-4-4-4 grouping, which needs at least 28 characters including
-            // the check digit.
-            if (originalData.StartsWith("91"))
+            // Numbers starting with "91", and numbers shorter than 28 characters including the
+            // check digit, use a 4-4-4-4-4 grouping with the rest at the end. All others use a
+            // 3-5-4-4-4-4-4 grouping.
+            if (originalData.StartsWith("91") || originalData.Length < 28)
             {
                 return originalData.Substring(0, 4) + " " + originalData.Substring(4, 4) + " " + originalData.Substring(8, 4) + " " +
                originalData.Substring(12, 4) + " " + originalData.Substring(16, 4) + " " + originalData.Substring(20);
