@@ -1548,8 +1548,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 		}
 
 		/// <summary>
-		/// Draws the points as one subpath. Points are separated by whitespace, and within a token
-		/// x and y are split by a comma, as in "1,2 3,4".
+		/// Draws the points as one subpath. Numbers are separated by whitespace and/or a comma and
+		/// taken as x, y pairs, as in "1,2 3,4".
 		/// </summary>
 		private void Data_Polygon_Polyline(PdfGraphics graphics, XmlNode node, bool closePath)
 		{
@@ -1563,18 +1563,17 @@ namespace Mivoza.Pdf.Graphics.Svg
 			{
 				pointsString = node.Attributes[cache.GetName("points")];
 			}
-			string[] tokens = pointsString.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+			string[] tokens = pointsString.Split(new char[] { ' ', ',', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 			bool first = true;
-			for (int i = 0; i < tokens.Length; i++)
+			for (int i = 0; i < tokens.Length; i += 2)
 			{
-				string[] pair = tokens[i].Split(new char[] { ',' });
 				double x = 0;
-				bool ok1 = double.TryParse(pair[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+				bool ok1 = double.TryParse(tokens[i], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
 				double y = 0;
-				// A token without a comma gives y = 0, and a value that cannot be parsed gives 0.
-				if (pair.Length > 1)
+				// A last number without a partner gives y = 0, and a value that cannot be parsed gives 0.
+				if (i + 1 < tokens.Length)
 				{
-					bool ok2 = double.TryParse(pair[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+					bool ok2 = double.TryParse(tokens[i + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
 				}
 
 				if (first)
