@@ -157,6 +157,13 @@ namespace Mivoza.Pdf.Imaging
                                 imageObject[PdfNames.Decode] = null;
                                 colorComponentCount = 4;
                             }
+
+                            if (imageStream.Length == imageWidth * imageHeight)
+                            {
+                                colorSpace = new PdfGrayColorSpace();
+                                imageObject[PdfNames.Decode] = null;
+                                colorComponentCount = 1;
+                            }
                         }
 
 
@@ -247,7 +254,7 @@ namespace Mivoza.Pdf.Imaging
                                             {
                                                 for (int jj = 0; jj < segs[ii].Length; jj += 4)
                                                 {
-                                                    segs[ii][jj] = 255;
+                                                    segs[ii][jj + 3] = 255;
                                                 }
                                             }
                                         }
@@ -699,7 +706,7 @@ namespace Mivoza.Pdf.Imaging
                         case 16:
 
                             // 16-bit-per-component images are reduced to 8-bit-per-component precision
-                            image = ConvertRgb16ToRgb8(image, toBgr && !isMaskPresent, alignStride);
+                            image = ConvertRgb16ToRgb8(image, toBgr && !isMaskPresent, alignStride && !isMaskPresent);
 
                             if (isMaskPresent)
                             {
@@ -806,7 +813,7 @@ namespace Mivoza.Pdf.Imaging
 
                                 if (chromaKeyMask != null)
                                 {
-                                    chromaKeyMask = new int[6] { chromaKeyMask[0], chromaKeyMask[0], chromaKeyMask[0], chromaKeyMask[1], chromaKeyMask[1], chromaKeyMask[1] };
+                                    chromaKeyMask = new int[6] { chromaKeyMask[0], chromaKeyMask[1], chromaKeyMask[0], chromaKeyMask[1], chromaKeyMask[0], chromaKeyMask[1] };
                                 }
                             }
                             else
@@ -918,7 +925,7 @@ namespace Mivoza.Pdf.Imaging
                     }
                     if (isMaskPresent)
                     {
-                        image = Expand8BitToRgba(image, palette);
+                        image = image.BitsPerComponent == 1 ? Expand1BitToRgba(image, palette) : Expand8BitToRgba(image, palette);
                     }
                     else
                     {
@@ -1622,7 +1629,7 @@ namespace Mivoza.Pdf.Imaging
 
             for (int i = 0; i < bytes.Length; i += 4)
             {
-                if (bytes[i] >= chromaKeyMask[0] && bytes[i] <= chromaKeyMask[3] && bytes[i + 1] >= chromaKeyMask[1] && bytes[i + 1] <= chromaKeyMask[4] && bytes[i + 2] >= chromaKeyMask[2] && bytes[i + 2] <= chromaKeyMask[5])
+                if (bytes[i] >= chromaKeyMask[0] && bytes[i] <= chromaKeyMask[1] && bytes[i + 1] >= chromaKeyMask[2] && bytes[i + 1] <= chromaKeyMask[3] && bytes[i + 2] >= chromaKeyMask[4] && bytes[i + 2] <= chromaKeyMask[5])
                 {
                     bytes[i + 3] = 0;
                 }
