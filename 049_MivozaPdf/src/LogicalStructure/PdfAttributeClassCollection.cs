@@ -139,9 +139,16 @@ namespace Mivoza.Pdf.LogicalStructure
 
                 newItem = DirectorySet.DisposeSymbol(newItem, true);
 
-                // Assumes cosArray exists; a collection built from a single name has none until an
-                // insert has happened.
-                cosArray[index] = new PdfCosName(newItem);
+                // A collection built from a single name has no array until an insert has happened,
+                // so its single name is replaced instead.
+                if (cosArray == null)
+                {
+                    cosName = new PdfCosName(newItem);
+                }
+                else
+                {
+                    cosArray[index] = new PdfCosName(newItem);
+                }
             }
         }
 
@@ -150,13 +157,29 @@ namespace Mivoza.Pdf.LogicalStructure
             base.RemoveItem(index);
             // Removes from both sides at the same index, so both must hold the same order and
             // count.
-            cosArray.RemoveAt(index);
+            if (cosArray == null)
+            {
+                cosName = null;
+                cosArray = new PdfCosArray();
+            }
+            else
+            {
+                cosArray.RemoveAt(index);
+            }
         }
 
         protected override void ClearItems()
         {
             base.ClearItems();
-            cosArray.Clear();
+            if (cosArray == null)
+            {
+                cosName = null;
+                cosArray = new PdfCosArray();
+            }
+            else
+            {
+                cosArray.Clear();
+            }
         }
     }
 }
