@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			{
 				var structureElementContent = PdfStructureElement.PublishDevice(parent, array[i], document);
 				if (structureElementContent != null)
-					base.InsertItem(i, structureElementContent);
+					base.InsertItem(Count, structureElementContent);
 			}
 		}
 
