@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				keyValuePair.Key[PdfNames.StructParent] = new PdfCosNumber(nextKey);
 
 				// Add content stream to page resource ParentTree no matter where is the element placed in structure tree.
-				parentTree.BatchBuildMenu(nextKey, keyValuePair.Value.CosDictionary);
+				EnsureParentTree().BatchBuildMenu(nextKey, keyValuePair.Value.CosDictionary);
 				nextKey++;
 			}
 
@@ -280,6 +280,16 @@ namespace Mivoza.Pdf.LogicalStructure
 
 			// Update next key.
 			DetachDatabase = nextKey;
+		}
+
+		private SelectionConverter EnsureParentTree()
+		{
+			if (parentTree == null)
+			{
+				parentTree = new SelectionConverter();
+				cosDictionary[PdfNames.ParentTree] = parentTree.DisconnectSelection;
+			}
+			return parentTree;
 		}
 
 		/// <summary>
@@ -309,7 +319,7 @@ namespace Mivoza.Pdf.LogicalStructure
 					parentTreeKey = dictionary.ConnectSymbol(PdfNames.StructParents, 0);
 				}
 
-				var parentTreeArray = parentTree.UpdateActivator(parentTreeKey) as PdfCosArray;
+				var parentTreeArray = EnsureParentTree().UpdateActivator(parentTreeKey) as PdfCosArray;
 				if (parentTreeArray == null)
 					parentTreeArray = new PdfCosArray();
 
