@@ -129,17 +129,21 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Writes go straight to the base stream without updating the cache, so cached bytes can be
-        /// out of date.
+        /// Writes go straight to the base stream at Position, and the window then reloads from the
+        /// end of the written bytes.
         /// </summary>
         public override void Write(byte[] buffer, int offset, int count)
         {
+            this.baseStream.Position = this.Position;
             this.baseStream.Write(buffer, offset, count);
+            this.cacheStart = this.baseStream.Position;
+            this.cacheOffset = 0;
+            this.cacheLength = this.baseStream.Read(this.cache, 0, this.cache.Length);
         }
 
         public override void WriteByte(byte value)
         {
-            this.baseStream.WriteByte(value);
+            this.Write(new byte[] { value }, 0, 1);
         }
 
         public override void SetLength(long value)
@@ -190,8 +194,12 @@ namespace Mivoza.Pdf.NetStandard
                     if (value == 10)
                     {
                         value = this.ReadByte();
-                        line[count] = (byte)value;
-                        count++;
+
+                        if (count < line.Length)
+                        {
+                            line[count] = (byte)value;
+                            count++;
+                        }
                     }
                     else
                     {
