@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.NetStandard
             for (int i = 0; i < data.Length; i++)
             {
                 PdfTextGlyph glyph = new PdfTextGlyph();
-                if (data[i] < 128)
+                if (data[i] < 128 || i + 1 >= data.Length)
                 {
                     glyph.CharCode = data[i];
                     glyph.Text = new string(AllocateCommand(data[i]));
