@@ -225,13 +225,14 @@ namespace Mivoza.Pdf.NetStandard {
 
                     firstCodeInPreviousGroup = suffix[workCode];
 
-                    if (firstAvailableEntry > 4096) break;
-
                     encodedPixelsStack[pixelToPopCount++] = (byte)firstCodeInPreviousGroup;
 
-                    prefix[firstAvailableEntry] = oldCode;
-                    suffix[firstAvailableEntry] = (byte)firstCodeInPreviousGroup;
-                    firstAvailableEntry++;
+                    if (firstAvailableEntry < 4096)
+                    {
+                        prefix[firstAvailableEntry] = oldCode;
+                        suffix[firstAvailableEntry] = (byte)firstCodeInPreviousGroup;
+                        firstAvailableEntry++;
+                    }
 
                     if (firstAvailableEntry == bitMask + 1 && firstAvailableEntry < 4096)
                     {
