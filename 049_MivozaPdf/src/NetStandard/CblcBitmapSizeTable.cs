@@ -90,6 +90,7 @@ namespace Mivoza.Pdf.NetStandard
                 table._numberOfIndexSubTables = (uint)maxIndexSubTables;
             }
 
+            long recordEndPosition = stream.Position;
             long pos = stream.Seek(offset + table._indexSubTableArrayOffset, SeekOrigin.Begin);
             table._indexSubTables = new CblcIndexSubTableArray[table._numberOfIndexSubTables];
             for (uint i = 0; i < table._numberOfIndexSubTables; i++)
@@ -98,6 +99,7 @@ namespace Mivoza.Pdf.NetStandard
                 table._indexSubTables[i] = CblcIndexSubTableArray.ReadTable(stream, 0, (uint)(offset + table._indexSubTableArrayOffset));
             }
 
+            stream.Seek(recordEndPosition, SeekOrigin.Begin);
             return table;
         }
     }
