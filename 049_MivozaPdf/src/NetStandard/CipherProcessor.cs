@@ -15,11 +15,6 @@ namespace Mivoza.Pdf.NetStandard
             cipher = new ResourceProvider();
             // Argument order here is iv before key.
             cipher.DisposeSymbol(forEncryption, iv, key);
-            // In encryption mode only, the IV goes through the cipher before any caller data.
-            if (forEncryption)
-            {
-                ProcessBytes(iv, 0, iv.Length);
-            }
         }
         
         internal byte[] ProcessBytes(byte[] data)
