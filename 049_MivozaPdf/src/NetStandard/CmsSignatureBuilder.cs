@@ -90,8 +90,12 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								dsa.PersistKeyInCsp = false;
 								dsa.ImportParameters(dsaKeyProvider.ExportParameters(true));
-								this.signature = dsa.SignHash(contentHash, signatureOid);
+								this.signature = SignDsaHash(dsa, contentHash);
 							}
+						}
+						else if (rsaKey is DSA)
+						{
+							this.signature = SignDsaHash((DSA)rsaKey, contentHash);
 						}
 						else
 						{
@@ -514,6 +518,47 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			return contenthash;
+		}
+
+		private static byte[] SignDsaHash(DSA dsa, byte[] hash)
+		{
+			// DSA uses only the leftmost bytes of the digest that fit the subgroup order.
+			int qLength = dsa.ExportParameters(false).Q.Length;
+			byte[] truncatedHash = hash;
+			if (hash.Length > qLength)
+			{
+				truncatedHash = new byte[qLength];
+				Array.Copy(hash, truncatedHash, qLength);
+			}
+
+			// CreateSignature returns r||s, which CMS carries as a DER SEQUENCE of two INTEGERs.
+			byte[] rs = dsa.CreateSignature(truncatedHash);
+			int half = rs.Length / 2;
+			byte[] r = EncodeDerInteger(rs, 0, half);
+			byte[] s = EncodeDerInteger(rs, half, half);
+			byte[] result = new byte[2 + r.Length + s.Length];
+			result[0] = 0x30;
+			result[1] = (byte)(r.Length + s.Length);
+			Array.Copy(r, 0, result, 2, r.Length);
+			Array.Copy(s, 0, result, 2 + r.Length, s.Length);
+			return result;
+		}
+
+		private static byte[] EncodeDerInteger(byte[] data, int offset, int length)
+		{
+			int start = offset;
+			int end = offset + length;
+			while (start < end - 1 && data[start] == 0)
+			{
+				start++;
+			}
+
+			int pad = (data[start] & 0x80) != 0 ? 1 : 0;
+			byte[] result = new byte[2 + pad + end - start];
+			result[0] = 0x02;
+			result[1] = (byte)(pad + end - start);
+			Array.Copy(data, start, result, 2 + pad, end - start);
+			return result;
 		}
 
 		internal static HashAlgorithm CreateHashAlgorithm(PdfDigitalSignatureDigestAlgorithm signatureDigestAlgorithm)
