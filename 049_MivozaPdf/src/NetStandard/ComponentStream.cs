@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
                 if ((firewallConfig != -1) && (firewallConfig < this.timerCount.Length))
                 {
                     int iconConfig = this.logLength.RegisterView(variableToken[delegateParameter]);
-                    if ((iconConfig != -1) && (iconConfig < this.timerCount.Length))
+                    if ((iconConfig != -1) && (iconConfig < this.timerCount.Length) && (this.timerCount[iconConfig] != null))
                     {
                         foreach (DialogInvoker PropertiesManagerRegistration in this.timerCount[iconConfig])
                         {
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.NetStandard
                                     {
                                         continue;
                                     }
-                                    ushort imageFile = ((buttonMenu == 0) ? variableToken[delegateParameter] : (ushort)PropertiesManagerRegistration.ProcessEmulator[buttonMenu - 1]);
+                                    ushort imageFile = ((buttonMenu == 0) ? variableToken[delegateParameter] : variableToken[delegateParameter + buttonMenu]);
                                     BookmarkProvider lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as BookmarkProvider;
                                     if (lookupTable != null)
                                     {
