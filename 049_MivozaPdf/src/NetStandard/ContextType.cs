@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.NetStandard
 				var firstImageMask = firstImage.GetKeyValueAsString(PdfNames.ImageMask, "false");
 				var secondImageMask = secondImage.GetKeyValueAsString(PdfNames.ImageMask, "false");
 
-				if (firstImageMask != secondImageMask || (firstImageMask == secondImageMask && firstColorSpace == "false"))
+				if (firstImageMask != secondImageMask || (firstImageMask == secondImageMask && firstImageMask == "false"))
 				{
 					return false;
 				}
