@@ -27,6 +27,7 @@ namespace Mivoza.Pdf.NetStandard
         byte[] colorChannels;
         uint[] bitsPerSample;
         uint[] minSampleValue;
+        bool alphaHasTransparency;
 
         internal DriveManager(IconService w, bool r)
         {
@@ -205,7 +206,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (Entries.ContainsKey(ActivityAttribute.nodeCollection))
                 {
-                    TextFileScope specMax = Entries[ActivityAttribute.generatorLength];
+                    TextFileScope specMax = Entries[ActivityAttribute.lockEnabled];
                     if (specMax.InsertGroup != 1 && !IsWithinStream(specMax.JoinProcess, 2L * specMax.InsertGroup))
                     {
                         return;
@@ -232,7 +233,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
 
-                    TextFileScope specMin = Entries[ActivityAttribute.nextVersion];
+                    TextFileScope specMin = Entries[ActivityAttribute.nodeCollection];
                     if (specMin.InsertGroup != 1 && !IsWithinStream(specMin.JoinProcess, 2L * specMin.InsertGroup))
                     {
                         return;
@@ -592,6 +593,7 @@ namespace Mivoza.Pdf.NetStandard
             if (minSampleValue != null)
             {
                 alphaStream = new PdfBlockStream();
+                alphaHasTransparency = false;
             }
 
             PdfBlockStream decoder = new PdfBlockStream();
@@ -764,6 +766,11 @@ namespace Mivoza.Pdf.NetStandard
                     break;
             }
 
+            if (alphaStream != null && !alphaHasTransparency)
+            {
+                alphaStream.SetLength(0);
+            }
+
             if ((alphaStream != null && alphaStream.Length > 0) || (useTable && minSampleValue != null))
             {
                 PdfCosStream smask = null;
@@ -834,9 +841,9 @@ namespace Mivoza.Pdf.NetStandard
                 sb.Write(encoded_line, 0, encoded_line.Length);
             }
 
-            if (!hasTransparency)
+            if (hasTransparency)
             {
-                alpha.SetLength(0);
+                alphaHasTransparency = true;
             }
 
             return sb;
@@ -997,7 +1004,7 @@ namespace Mivoza.Pdf.NetStandard
                         int[] predictorState = new int[4];
                         int row = 0;
                         int col = 0;
-                        int bps = 0;
+                        int bps = 1;
                         ConfigSerializer photometric = photometricType;
                         switch (photometric)
                         {
