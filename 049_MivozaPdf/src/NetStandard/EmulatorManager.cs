@@ -239,12 +239,12 @@ namespace Mivoza.Pdf.NetStandard
                 string maxS = (limits[1] as PdfCosString).Value;
                 if (string.CompareOrdinal(key, minS) < 0)
                 {
-                    (limits[0] as PdfCosString).Value = key;
+                    limits[0] = new PdfCosString(key);
                     limits.SearchDeployment = true;
                 }
                 if (string.CompareOrdinal(key, maxS) > 0)
                 {
-                    (limits[1] as PdfCosString).Value = key;
+                    limits[1] = new PdfCosString(key);
                     limits.SearchDeployment = true;
                 }
             }
