@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.NetStandard
 			// Control-point distance for one segment, equal to 4/3*tan(angle/4) in another form. A
 			// 90-degree segment gives about 0.5523. Abs makes it unsigned, so the sign branch
 			// below decides which way the control points lean.
-			double objBuilder = (double)System.Math.Abs((4 * (1 - System.Math.Cos(tmwParaMix))) / (3 * System.Math.Sin(tmwParaMix)));
+			double objBuilder = tmwParaMix == 0 ? 0 : (double)System.Math.Abs((4 * (1 - System.Math.Cos(tmwParaMix))) / (3 * System.Math.Sin(tmwParaMix)));
 
 			for (int i = 0; i < cacheManager; i++)
 			{
@@ -1182,7 +1182,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			double tmwParaMix = (double)(maxCount * System.Math.PI / 360);
 
-			double objBuilder = (double)System.Math.Abs((4 * (1 - System.Math.Cos(tmwParaMix))) / (3 * System.Math.Sin(tmwParaMix)));
+			double objBuilder = tmwParaMix == 0 ? 0 : (double)System.Math.Abs((4 * (1 - System.Math.Cos(tmwParaMix))) / (3 * System.Math.Sin(tmwParaMix)));
 
 			bool portalUrl = true;
 
