@@ -201,7 +201,8 @@ namespace Mivoza.Pdf.NetStandard
                         switch (this.bitsPerComponent)
                         {
                             case 4:
-                                for (int i = 0; i < this.width*this.height; i += 2)
+                                for (int row = 0; row < this.height; row++)
+                                for (int i = 0; i < this.width; i += 2)
                                 {
                                     var mixedImageData = imageStream.ReadByte();
                                     int value = (mixedImageData >> 4) & 0x0f;
@@ -213,6 +214,8 @@ namespace Mivoza.Pdf.NetStandard
                                     {
                                         alphaImageStream.WriteByte(0xff);
                                     }
+                                    if (i + 1 >= this.width)
+                                        continue;
                                     value = mixedImageData & 0x0f;
                                     if (value >= 0 && value < alpha.Length)
                                     {
@@ -325,7 +328,7 @@ namespace Mivoza.Pdf.NetStandard
                             case 16:
                                 var bb = buffer[i*(colorComponents + 1)*16/8 + colorComponents*16/8];
                                 var cc = buffer[i*(colorComponents + 1)*16/8 + colorComponents*16/8 + 1];
-                                alpha = (byte)((bb + cc)/2);
+                                alpha = bb;
                                 break;
                         }
                         alphaStream.WriteByte(alpha);
