@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.NetStandard {
 		}
 
 		/// <summary>
-		/// Format 1 adds the delta without a coverage check, so it applies to every glyph; for
+		/// Format 1 adds the delta only to glyphs listed in the coverage table; for
 		/// example, glyph 10 with a delta of -3 gives 7.
 		/// </summary>
 		internal override int CheckNode(int variableToken)
@@ -164,7 +164,10 @@ namespace Mivoza.Pdf.NetStandard {
 			switch (generatorLength)
 			{
 				case 1:
-					substitute = variableToken + outputCollection;
+					if (containerHeader != null && containerHeader.ResolveDirectory(variableToken) >= 0)
+					{
+						substitute = variableToken + outputCollection;
+					}
 					break;
 
 				case 2:
