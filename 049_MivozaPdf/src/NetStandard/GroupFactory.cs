@@ -230,17 +230,16 @@ namespace Mivoza.Pdf.NetStandard
                                 if (descriptor == null)
                                 {
                                     // Composite fonts keep their descriptor on the first
-                                    // descendant font; from here fontDictionary refers to that
-                                    // descendant.
+                                    // descendant font.
                                     var descendants = fontDictionary[Mivoza.Pdf.Core.PdfNames.DescendantFonts] as PdfCosArray;
 
                                     if (descendants != null)
                                     {
-                                        fontDictionary = descendants[0] as PdfCosDictionary;
+                                        var descendantFont = descendants[0] as PdfCosDictionary;
 
-                                        if (fontDictionary != null)
+                                        if (descendantFont != null)
                                         {
-                                            descriptor = fontDictionary[Mivoza.Pdf.Core.PdfNames.FontDescriptor] as PdfCosDictionary;
+                                            descriptor = descendantFont[Mivoza.Pdf.Core.PdfNames.FontDescriptor] as PdfCosDictionary;
                                         }
                                     }
                                 }
