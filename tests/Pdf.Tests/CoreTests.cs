@@ -228,5 +228,19 @@ namespace Pdf.Tests
             Assert.Equal("url(http://b.example/p)", rect.Style["fill"]);
             Assert.Single(rect.Style);
         }
+
+        /// LZW data without an end-of-data code keeps its last code when that code ends on the last
+        /// input byte (TIFF strips).
+        /// </summary>
+        [Fact]
+        public void LzwDataWithoutEndCodeKeepsLastCode()
+        {
+            // 9-bit codes: clear, then 'A' to 'G'; 72 bits fill exactly 9 bytes.
+            byte[] lzw = new byte[] { 0x80, 0x10, 0x48, 0x44, 0x32, 0x21, 0x14, 0x8C, 0x47 };
+
+            PdfBlockStream decoded = new ControlContext((PdfCosDictionary)null).HideOptions(new MemoryStream(lzw));
+
+            Assert.Equal("ABCDEFG", Latin1(decoded.ToArray()));
+        }
     }
 }

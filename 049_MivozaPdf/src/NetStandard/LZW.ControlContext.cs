@@ -142,7 +142,6 @@ namespace Mivoza.Pdf.NetStandard
                     if (this.bitReader.NoMoreData)
                     {
                         this.state.AllocateCommand = true;
-                        return;
                     }
                 }
 
