@@ -53,6 +53,10 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     decoded.WriteByte(alpha);
                 }
+                else
+                {
+                    decoded.WriteByte(0);
+                }
             }
 
             softMask.InternalStream = ViewSettings.InsertGroup(decoded);
