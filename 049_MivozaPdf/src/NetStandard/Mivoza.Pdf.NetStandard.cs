@@ -263,6 +263,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				catch
 				{
+					throw;
 				}
 				// The length here counts every component, and the output is only ever lengthened,
 				// never shrunk.
