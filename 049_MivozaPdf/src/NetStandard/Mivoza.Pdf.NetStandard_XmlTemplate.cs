@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.NetStandard
 
             long dummy = variableToken.Seek(userDataLength + publishProxy, SeekOrigin.Begin);
 
-            test.captionDisposed = PageLoader.CheckTreeNode(variableToken, (uint)test.keywordsCollection - (uint)test.colorCollection + 1U);
+            test.captionDisposed = PageLoader.CheckTreeNode(variableToken, (uint)test.keywordsCollection - (uint)test.colorCollection + 2U);
 
             return test;
         }
