@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 bool eventBinder = false;
                 int firewallConfig = this.containerHeader.ResolveDirectory(variableToken[delegateParameter]);
-                if ((firewallConfig != -1) && (firewallConfig < this.timerCount.Length))
+                if ((firewallConfig != -1) && (firewallConfig < this.timerCount.Length) && (this.timerCount[firewallConfig] != null))
                 {
                     foreach (DialogInvoker PropertiesManagerRegistration in this.timerCount[firewallConfig])
                     {
