@@ -155,11 +155,14 @@ namespace Mivoza.Pdf.NetStandard
             table.nameDisposed = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             table.activeGenerator = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            ushort[] setOffsets = new ushort[(int)setCount];
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, setOffsets, ref table.isValid);
             table.valuesSet = new NetworkEventArgs[(int)setCount][];
-            // Pair sets are read one after another from the current position. Each one is a count
+            // Each pair set is read at its offset from the subtable start. Each one is a count
             // followed by that many pair records.
             for (int set = 0; set < setCount; set++)
             {
+                variableToken.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
                 ushort pairCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
                 table.valuesSet[set] = new NetworkEventArgs[(int)pairCount];
                 for (int pair = 0; pair < pairCount; pair++)
@@ -823,12 +826,12 @@ namespace Mivoza.Pdf.NetStandard
                 int coverageIndex = containerHeader.ResolveDirectory(variableToken[index]);
                 // Coverage only decides whether the glyph is a candidate. The set index comes from
                 // the class below.
-                if (coverageIndex != -1 && coverageIndex < fontHeader.Length)
+                if (coverageIndex != -1)
                 {
                     int glyphClass = lastUserData.RegisterView(variableToken[index]);
                     // The class is checked against the number of rule sets, since a class past the
                     // last set has no rules.
-                    if (glyphClass != -1 && glyphClass < fontHeader.Length)
+                    if (glyphClass != -1 && glyphClass < fontHeader.Length && fontHeader[glyphClass] != null)
                     {
                         foreach (GroupSite rule in fontHeader[glyphClass])
                         {
@@ -880,9 +883,9 @@ namespace Mivoza.Pdf.NetStandard
                                                 continue;
                                             }
                                             // As in format 1, sequence index 0 takes the current
-                                            // glyph. Other indexes take the rule's input entry,
-                                            // which here is a class value.
-                                            ushort glyph = sequenceIndex == 0 ? variableToken[index] : rule.ProcessEmulator[sequenceIndex - 1];
+                                            // glyph. Other indexes take the matched input glyph
+                                            // at that position.
+                                            ushort glyph = variableToken[index + sequenceIndex];
                                             System.Collections.IList lookups = OrderToolbar.CopyDatabase.ViewDeployment as System.Collections.IList;
                                             BookmarkProvider lookup = lookups != null && lookupIndex < lookups.Count ? lookups[(int)lookupIndex] as BookmarkProvider : null;
                                             if (lookup != null)
