@@ -171,9 +171,11 @@ namespace Mivoza.Pdf.NetStandard
             test.childPropStore = ListQueue(variableToken, ref test.isValid);
             test.managerAvailable = ListQueue(variableToken, ref test.isValid);
 
+            long recordEnd = variableToken.Position;
             long dummy = variableToken.Seek(userDataLength + test.managerAvailable, SeekOrigin.Begin);
 
             test.firstCancel = VectorQueue.CheckTreeNode(variableToken, 0);
+            variableToken.Seek(recordEnd, SeekOrigin.Begin);
 
             return test;
         }
