@@ -155,5 +155,23 @@ namespace Pdf.Tests
             document.Save(output);
             Assert.Equal("Page 1", DocumentTests.GhostscriptText(output.ToArray()));
         }
+
+        [Fact]
+        public void ExtractsTextNextToDamagedInlineImage()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Graphics.DrawString("Invoice 4711", new PdfStandardFont(PdfStandardFontFace.Helvetica, 18), new PdfBrush(new PdfRgbColor(0, 0, 0)), 72, 72);
+            MemoryStream output = new MemoryStream();
+            document.Save(output, true);
+
+            // An inline image whose dictionary holds a stray number: readers skip the image.
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Mivoza.Pdf.Core.Cos.PdfCosStream image = new Mivoza.Pdf.Core.Cos.PdfCosStream();
+            image.InternalStream = new PdfBlockStream(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("BI /W 1 /H 1 2 /BPC 8 /CS /G ID x EI\n")));
+            (saved.Pages[0].CosDictionary[PdfNames.Contents] as Mivoza.Pdf.Core.Cos.PdfCosArray).Add(image);
+            Assert.Equal("Invoice 4711", new PdfContentExtractor(saved.Pages[0]).ExtractText().Trim());
+            Assert.Single(new PdfContentExtractor(saved.Pages[0]).ExtractImages(false));
+        }
     }
 }

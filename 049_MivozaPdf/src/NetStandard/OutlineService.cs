@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				case ConnectionStack.filterList:
 				{
-					PdfCosDictionary pdfCosDictionary = JoinProcess(buffer, objectNumber, generation);
+					PdfCosDictionary pdfCosDictionary = ParseNestedDictionary(buffer, objectNumber, generation);
 					if (pdfCosDictionary == null)
 					{
 						return null;
@@ -184,6 +184,20 @@ namespace Mivoza.Pdf.NetStandard
 		internal PdfCosDictionary JoinProcess(byte[] buffer, long objectNumber, int generation)
 		{
 			Dictionary<PdfCosName, PdfCosObject> value = NavigateMemory(buffer, objectNumber, generation);
+			return new PdfCosDictionary(value);
+		}
+
+		/// <summary>
+		/// Wraps the entries of a dictionary inside an array, dictionary or object; a null entry map
+		/// gives null, so the value that holds it is rejected.
+		/// </summary>
+		private PdfCosDictionary ParseNestedDictionary(byte[] buffer, long objectNumber, int generation)
+		{
+			Dictionary<PdfCosName, PdfCosObject> value = NavigateMemory(buffer, objectNumber, generation);
+			if (value == null)
+			{
+				return null;
+			}
 			return new PdfCosDictionary(value);
 		}
 
@@ -242,7 +256,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 						break;
 					case ConnectionStack.filterList:
-						node = JoinProcess(buffer, objectNumber, generation);
+						node = ParseNestedDictionary(buffer, objectNumber, generation);
 						if (node == null)
 						{
 							return null;
@@ -445,7 +459,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				break;
 			case ConnectionStack.filterList:
-				pdfCosObject = JoinProcess(buffer, objectNumber, generation);
+				pdfCosObject = ParseNestedDictionary(buffer, objectNumber, generation);
 				if (pdfCosObject == null)
 				{
 					return null;
