@@ -87,6 +87,8 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             if (cacheAccess == PropertiesManagerRegistration.ProcessEmulator.Length)
                             {
+                                ushort[] matchedGlyphs = new ushort[PropertiesManagerRegistration.ProcessEmulator.Length + 1];
+                                System.Array.Copy(variableToken, delegateParameter, matchedGlyphs, 0, matchedGlyphs.Length);
                                 ushort[] keypadInput = PropertiesManagerRegistration.UnregisterTreeNode;
                                 cacheAccess = 0;
                                 for (; cacheAccess < keypadInput.Length; cacheAccess += 2)
@@ -97,14 +99,15 @@ namespace Mivoza.Pdf.NetStandard
                                     {
                                         continue;
                                     }
-                                    ushort imageFile = ((buttonMenu == 0) ? variableToken[delegateParameter] : variableToken[delegateParameter + buttonMenu]);
+                                    ushort imageFile = matchedGlyphs[buttonMenu];
                                     BookmarkProvider lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as BookmarkProvider;
                                     if (lookupTable != null)
                                     {
                                         imageFile = (ushort)lookupTable.CheckNode((int)imageFile);
                                     }
-                                    ruleCondition.Add(imageFile);
+                                    matchedGlyphs[buttonMenu] = imageFile;
                                 }
+                                ruleCondition.AddRange(matchedGlyphs);
                                 eventBinder = true;
                                 delegateParameter += PropertiesManagerRegistration.ProcessEmulator.Length;
                                 break;

@@ -64,23 +64,26 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 if (firewallConfig == this.syncObjectEnabled.Length)
                 {
+                    ushort[] matchedGlyphs = new ushort[firewallConfig];
+                    System.Array.Copy(variableToken, delegateParameter, matchedGlyphs, 0, firewallConfig);
                     firewallConfig = 0;
                     for (; firewallConfig < this.lastCancel.Length; firewallConfig += 2)
                     {
                         ushort buttonMenu = this.lastCancel[firewallConfig];
                         ushort requestTimeout = this.lastCancel[firewallConfig + 1];
-                        if (delegateParameter + buttonMenu >= variableToken.Length)
+                        if (buttonMenu >= matchedGlyphs.Length)
                         {
                             continue;
                         }
-                        ushort eventTimestamp = variableToken[delegateParameter + buttonMenu];
+                        ushort eventTimestamp = matchedGlyphs[buttonMenu];
                         BookmarkProvider lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as BookmarkProvider;
                         if (lookupTable != null)
                         {
                             eventTimestamp = (ushort)lookupTable.CheckNode((int)eventTimestamp);
                         }
-                        ruleCondition.Add(eventTimestamp);
+                        matchedGlyphs[buttonMenu] = eventTimestamp;
                     }
+                    ruleCondition.AddRange(matchedGlyphs);
                     eventBinder = true;
                     delegateParameter += this.syncObjectEnabled.Length - 1;
                 }
