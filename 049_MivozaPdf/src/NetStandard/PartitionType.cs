@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.NetStandard
                 int bpc = dict.ConnectSymbol("/BPC", 0);
                 string cs = dict.AllocateControl("/CS", "/Mask");
 
-                if (w > 0 && h > 0 && bpc != 0)
+                if (w > 0 && h > 0 && bpc != 0 && dict["/F"] == null && dict["/Filter"] == null)
                 {
                     if (bpc == 8)
                     {
