@@ -682,6 +682,8 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                                 if (count == rule.RebuildPciture.Length)
                                 {
+                                    ushort[] matchedInput = new ushort[rule.ProcessEmulator.Length + 1];
+                                    System.Array.Copy(variableToken, index, matchedInput, 0, matchedInput.Length);
                                     ushort[] records = rule.UnregisterTreeNode;
                                     count = 0;
                                     // Records come in pairs of sequence index and lookup index. A
@@ -692,26 +694,25 @@ namespace Mivoza.Pdf.NetStandard
                                         // glyph of the rule's input sequence.
                                         ushort sequenceIndex = records[count];
                                         ushort lookupIndex = records[count + 1];
-                                        // A sequence index past the input length skips the record
-                                        // and emits nothing for it.
+                                        // A sequence index past the input length skips the record.
                                         if (sequenceIndex > rule.ProcessEmulator.Length)
                                         {
                                             continue;
                                         }
-                                        ushort glyph = sequenceIndex == 0 ? variableToken[index] : rule.ProcessEmulator[sequenceIndex - 1];
+                                        ushort glyph = matchedInput[sequenceIndex];
                                         System.Collections.IList lookups = OrderToolbar.CopyDatabase.ViewDeployment as System.Collections.IList;
                                         // A lookup index out of range, or an entry that is not
-                                        // that lookup type, leaves the glyph unchanged but still
-                                        // emits it.
+                                        // that lookup type, leaves the glyph unchanged.
                                         BookmarkProvider lookup = lookups != null && lookupIndex < lookups.Count ? lookups[(int)lookupIndex] as BookmarkProvider : null;
                                         if (lookup != null)
                                         {
                                             glyph = (ushort)(lookup.CheckNode(glyph));
                                         }
-                                        // Output holds only one glyph per record. Matched input
-                                        // glyphs that no record names do not appear in the result.
-                                        result.Add(glyph);
+                                        matchedInput[sequenceIndex] = glyph;
                                     }
+                                    // Every matched input glyph is emitted, with the records'
+                                    // substitutions applied.
+                                    result.AddRange(matchedInput);
                                     matched = true;
                                     // Skips the matched input glyphs. Together with the loop's
                                     // increment, the next pass starts after the whole input
@@ -872,6 +873,8 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                                     if (count == rule.RebuildPciture.Length)
                                     {
+                                        ushort[] matchedInput = new ushort[rule.ProcessEmulator.Length + 1];
+                                        System.Array.Copy(variableToken, index, matchedInput, 0, matchedInput.Length);
                                         ushort[] records = rule.UnregisterTreeNode;
                                         count = 0;
                                         for (; count + 1 < records.Length; count += 2)
@@ -885,15 +888,16 @@ namespace Mivoza.Pdf.NetStandard
                                             // As in format 1, sequence index 0 takes the current
                                             // glyph. Other indexes take the matched input glyph
                                             // at that position.
-                                            ushort glyph = variableToken[index + sequenceIndex];
+                                            ushort glyph = matchedInput[sequenceIndex];
                                             System.Collections.IList lookups = OrderToolbar.CopyDatabase.ViewDeployment as System.Collections.IList;
                                             BookmarkProvider lookup = lookups != null && lookupIndex < lookups.Count ? lookups[(int)lookupIndex] as BookmarkProvider : null;
                                             if (lookup != null)
                                             {
                                                 glyph = (ushort)(lookup.CheckNode(glyph));
                                             }
-                                            result.Add(glyph);
+                                            matchedInput[sequenceIndex] = glyph;
                                         }
+                                        result.AddRange(matchedInput);
                                         matched = true;
                                         index += rule.ProcessEmulator.Length;
                                         break;

@@ -112,22 +112,25 @@ namespace Mivoza.Pdf.NetStandard
                         if (firewallConfig == this.lastHandler.Length)
                         {
                             firewallConfig = 0;
+                            ushort[] matchedInput = new ushort[this.parentLine.Length];
+                            System.Array.Copy(variableToken, delegateParameter, matchedInput, 0, matchedInput.Length);
                             for (; firewallConfig < this.lastCancel.Length; firewallConfig += 2)
                             {
                                 ushort buttonMenu = this.lastCancel[firewallConfig];
                                 ushort requestTimeout = this.lastCancel[firewallConfig + 1];
-                                if (delegateParameter + buttonMenu >= variableToken.Length)
+                                if (buttonMenu >= matchedInput.Length)
                                 {
                                     continue;
                                 }
-                                ushort eventTimestamp = variableToken[delegateParameter + buttonMenu];
+                                ushort eventTimestamp = matchedInput[buttonMenu];
                                 BookmarkProvider lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as BookmarkProvider;
                                 if (lookupTable != null)
                                 {
                                     eventTimestamp = (ushort)lookupTable.CheckNode((int)eventTimestamp);
                                 }
-                                ruleCondition.Add(eventTimestamp);
+                                matchedInput[buttonMenu] = eventTimestamp;
                             }
+                            ruleCondition.AddRange(matchedInput);
                             fallbackTemplate = true;
                             delegateParameter += this.parentLine.Length - 1;
                         }
