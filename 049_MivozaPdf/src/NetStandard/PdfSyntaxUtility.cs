@@ -118,7 +118,19 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (PdfSyntaxUtility.IsDelimiter((int)value[i]) || PdfSyntaxUtility.IsWhiteSpace((int)value[i]) || value[i] > 127 || value[i] == '#' || value[i] == '%')
                 {
-                    stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "#{0:X2}", (byte)value[i]);
+                    if (value[i] > 255)
+                    {
+                        int n = char.IsHighSurrogate(value[i]) && i + 1 < value.Length && char.IsLowSurrogate(value[i + 1]) ? 2 : 1;
+                        foreach (byte b in Encoding.UTF8.GetBytes(value.Substring(i, n)))
+                        {
+                            stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "#{0:X2}", b);
+                        }
+                        i += n - 1;
+                    }
+                    else
+                    {
+                        stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "#{0:X2}", (byte)value[i]);
+                    }
                 }
                 else
                 {
