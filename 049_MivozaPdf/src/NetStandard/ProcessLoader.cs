@@ -231,6 +231,12 @@ namespace Mivoza.Pdf.NetStandard
 					if (high == -1)
 					{
 						// Here high is -1, so the cast stores 0xFF after the '#'.
+						if (num + 2 > buffer.Length)
+						{
+							this.stream.Seek(-1L, SeekOrigin.Current);
+							flag = true;
+							break;
+						}
 						buffer[num++] = 35;
 						buffer[num++] = (byte)high;
 						flag = true;
@@ -238,8 +244,14 @@ namespace Mivoza.Pdf.NetStandard
 					else if (!ProcessLoader.DisconnectSelection(high))
 					{
 						// A '#' not followed by a hex digit is kept literally. Two or three bytes
-						// are written per escape with no check against buffer length, so a nearly
-						// full buffer can overflow.
+						// are written per escape; if they do not fit, the escape is returned to
+						// the stream and the name ends.
+						if (num + 2 > buffer.Length)
+						{
+							this.stream.Seek(-2L, SeekOrigin.Current);
+							flag = true;
+							break;
+						}
 						buffer[num++] = 35;
 						buffer[num++] = (byte)high;
 					}
@@ -248,12 +260,24 @@ namespace Mivoza.Pdf.NetStandard
 						int low = this.stream.ReadByte();
 						if (low == -1)
 						{
+							if (num + 2 > buffer.Length)
+							{
+								this.stream.Seek(-2L, SeekOrigin.Current);
+								flag = true;
+								break;
+							}
 							buffer[num++] = 35;
 							buffer[num++] = (byte)high;
 							flag = true;
 						}
 						else if (!ProcessLoader.DisconnectSelection(low))
 						{
+							if (num + 3 > buffer.Length)
+							{
+								this.stream.Seek(-3L, SeekOrigin.Current);
+								flag = true;
+								break;
+							}
 							buffer[num++] = 35;
 							buffer[num++] = (byte)high;
 							buffer[num++] = (byte)low;
