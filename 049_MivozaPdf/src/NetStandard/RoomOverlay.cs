@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent {
 
                 if (blocks.Count > 0) {
                     for (var i = 0; i < blocks.Count; i++) {
-                        var textBlocks = (blocks[i] as PdfFormattedTextBlock).SearchView();
+                        var textBlocks = (blocks[i] as PdfFormattedTextBlock)?.SearchView() ?? new List<PdfFormattedTextBlock>();
 
                         if (textBlocks.Count > 0) {
                             var index = 0;
