@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.NetStandard
                     this.Position = this.Position + offset;
                     break;
                 case SeekOrigin.End:
-                    this.Position = this.baseStream.Length - offset;
+                    this.Position = this.baseStream.Length + offset;
                     break;
             }
 

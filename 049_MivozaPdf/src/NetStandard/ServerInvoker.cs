@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.NetStandard
                     this.Position = this.Position + offset;
                     break;
                 case SeekOrigin.End:
-                    this.Position = this.length - offset;
+                    this.Position = this.length + offset;
                     break;
             }
 
