@@ -633,8 +633,12 @@ namespace Mivoza.Pdf.NetStandard
 			if (pdfCosStream != null && num3 > 0.0 && num4 > 0.0)
 			{
 				PdfCosDictionary pdfCosDictionary3 = rootSession[PdfNames.P] as PdfCosDictionary;
-				// This dereferences /P unconditionally, so the widget must carry a /P page
-				// reference when drawing happens.
+				// A widget without a /P page reference has no page resources to write into, so
+				// it is not drawn.
+				if (pdfCosDictionary3 == null)
+				{
+					return;
+				}
 				PdfCosDictionary pdfCosDictionary4 = pdfCosDictionary3[PdfNames.Resources] as PdfCosDictionary;
 				if (pdfCosDictionary4 == null)
 				{
