@@ -1,7 +1,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// The values run consecutively from 0 to 30, so the member count is used as a dense index
+    /// The values run consecutively from 0 to 31, so the member count is used as a dense index
     /// range. A numeric value can be shared by two names, in which case ToString and parsing return
     /// only one of them.
     /// </summary>
@@ -38,6 +38,6 @@ namespace Mivoza.Pdf.NetStandard
         windowLength = 28,
         versionHandle = 29,
         activeId = 30,
-        variableInitialized = 21
+        variableInitialized = 31
     }
 }
