@@ -1341,6 +1341,10 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public void EndSave()
 		{
+			if (structureTree != null)
+			{
+				structureTree.HideOptions();
+			}
 			PrepareFormFields();
 			CleanupOutlines();
 			CleanupPageLabels();
@@ -1842,7 +1846,7 @@ namespace Mivoza.Pdf
 			if (pdfFile.HideOptions[PdfNames.OCProperties] is PdfCosDictionary propertiesDictionary)
 			{
 				optionalContentProperties = new PdfOptionalContentProperties(propertiesDictionary);
-				for (int i = 0; i < pages.Count; i++)
+				for (int i = 0; pages != null && i < pages.Count; i++)
 				{
 					if (!(pages[i].CosDictionary[PdfNames.Resources] is PdfCosDictionary pdfCosDictionary) || !(pdfCosDictionary[PdfNames.Properties] is PdfCosDictionary pageProperties))
 					{
