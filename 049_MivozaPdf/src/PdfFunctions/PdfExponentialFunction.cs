@@ -169,19 +169,24 @@ namespace Mivoza.Pdf.PdfFunctions
 			if (c1 == null)
 			{
 				c1 = new double[outputCount];
+
+				for (int i = 0; i < c1.Length; i++)
+				{
+					c1[i] = 1.0;
+				}
 			}
 
 			double[] range = this.Range;
 
 			if (range == null)
 			{
-				// With no Range, each output is clamped to [0, 1].
+				// With no Range, outputs are not clamped.
 				range = new double[2 * outputCount];
 
 				for (int i = 0; i < range.Length; i += 2)
 				{
-					range[i] = 0;
-					range[i + 1] = 1;
+					range[i] = double.NegativeInfinity;
+					range[i + 1] = double.PositiveInfinity;
 				}
 			}
 
