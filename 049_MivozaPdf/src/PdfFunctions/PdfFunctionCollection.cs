@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				if (cosItem != null)
 				{
 					PdfFunction function = PdfFunction.CreateFromCosFunction(cosItem);
-					base.InsertItem(i, function);
+					base.InsertItem(Count, function);
 				}
 			}
 		}
