@@ -114,6 +114,7 @@ namespace Mivoza.Pdf.PdfFunctions {
                stack.PushNumber(value);
             }
 
+            ParseProgram();
             Execute(program, stack);
 
             for (int i = outputCount - 1; i >= 0; i--) {
@@ -342,7 +343,7 @@ namespace Mivoza.Pdf.PdfFunctions {
                            stack.PushNumber(Math.Cos(numA * Math.PI / 180));
                            break;
                         case "cvi":
-                           stack.PushNumber(stack.PopNumber());
+                           stack.PushNumber((int)stack.PopNumber());
                            break;
                         case "cvr":
                            stack.PushNumber(stack.PopNumber());
