@@ -414,7 +414,11 @@ namespace Mivoza.Pdf.PdfFunctions
 						yDecode[1] = 0.2126 * decode[1] + 0.7152 * decode[3] + 0.0722 * decode[5];
 					}
 
-					int size = Size[0];
+					int[] sizes = Size;
+					int size = 1;
+
+					for (int j = 0; j < sizes.Length; j++)
+						size *= sizes[j];
 
 					byte[] ySamples = null;
 					byte[] rgbSamples = Samples;
