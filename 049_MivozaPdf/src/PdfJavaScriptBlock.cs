@@ -128,12 +128,12 @@ namespace Mivoza.Pdf
 
 				PdfCosStream jsStream = this.actionDictionary[PdfNames.JS] as PdfCosStream;
 				// Scripts of 32 bytes or less are stored uncompressed, since compression would not
-				// pay off at that size.
-				if (decodedStream.Length > 32)
+				// pay off at that size, unless the stream already declares a filter.
+				if (decodedStream.Length > 32 || jsStream[PdfNames.Filter] != null)
 				{
 					decodedStream = ViewSettings.InsertGroup(decodedStream);
-					// Filter is set only when compressing, so reassigning a short script to a
-					// stream that already has FlateDecode leaves that entry as it was.
+					// Filter is set only when compressing; a stream that already has a filter is
+					// always compressed, so the entry matches the data.
 					jsStream[PdfNames.Filter] = PdfNames.FlateDecode;
 				}
 				jsStream.InternalStream = decodedStream;
@@ -269,7 +269,8 @@ namespace Mivoza.Pdf
 				{
 					// An unnamed block gets a name built from the current ticks and count so names
 					// do not clash, e.g. "638000000000000000" followed by "3".
-					namesArray.Insert(index * 2, new PdfCosString(DateTime.Now.Ticks.ToString() + Count.ToString()));
+					newItem.ConnectRegistry = new PdfCosString(DateTime.Now.Ticks.ToString() + Count.ToString());
+					namesArray.Insert(index * 2, newItem.ConnectRegistry);
 				}
 				else
 				{

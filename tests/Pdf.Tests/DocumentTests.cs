@@ -259,5 +259,28 @@ namespace Pdf.Tests
             Assert.Null(loaded["B"]);
             Assert.Same(loaded[0], loaded["a"]);
         }
+
+        /// <summary>
+        /// A short script set after a long one reads back, and a block added without a name is
+        /// saved and found under the name the collection gave it.
+        /// </summary>
+        [Fact]
+        public void JavaScriptBlocksKeepScriptAndGivenName()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            PdfJavaScriptBlock block = new PdfJavaScriptBlock("app.alert('" + new string('x', 40) + "');");
+            block.Name = "main";
+            block.SourceCode = "app.alert(1);";
+            Assert.Equal("app.alert(1);", block.SourceCode);
+            document.JavaScriptBlocks.Add(block);
+            document.JavaScriptBlocks.Add("var total = 0;");
+            string given = document.JavaScriptBlocks[1].Name;
+            Assert.NotEqual("", given);
+
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(Save(document, false)));
+            Assert.Equal("app.alert(1);", saved.JavaScriptBlocks["main"].SourceCode);
+            Assert.Equal("var total = 0;", saved.JavaScriptBlocks[given].SourceCode);
+        }
     }
 }
