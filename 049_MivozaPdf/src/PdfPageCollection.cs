@@ -25,8 +25,8 @@ namespace Mivoza.Pdf
 
 		#region PdfPageCollection()
 		/// <summary>
-		/// Builds the collection from the pages already in the document. The page count starts from
-		/// the root's /Count entry and is replaced by the list length when that list is present.
+		/// Builds the collection from the pages already in the document. The page count is the
+		/// list length when that list is present, and zero otherwise.
 		/// </summary>
 		internal PdfPageCollection(PdfFixedDocument document, bool root, bool progress, bool enableRegistry)
 		{
@@ -50,11 +50,14 @@ namespace Mivoza.Pdf
 			{
 				count = document.CloneDrive.SortTextFile.UpdateWindow.Count;
 			}
+			else
+			{
+				count = 0;
+			}
 
 			for (int i = 0; i < count; i++)
 			{
-				// If the list used for the count is absent but /Count is positive, this line
-				// dereferences null.
+				// The loop only runs when the list used for the count is present.
 				PdfCosDictionaryContainer pageDictionary = document.CloneDrive.SortTextFile.UpdateWindow[i] as PdfCosDictionaryContainer;
 				int depth = root ? 3 : 0;
 				PdfPage pdfPage = new PdfPage(pageDictionary, depth, progress, enableRegistry);
@@ -166,14 +169,26 @@ namespace Mivoza.Pdf
 				throw new InvalidOperationException("Page already belongs to a document.");
 			}
 
-			// Unlike insert, replace writes straight into the root's /Kids at the same index. It
-			// assumes a flat tree in which list index equals kids index.
+			// Replace puts the new page in the old page's slot within the old page's parent node.
+			// Without such a slot it writes into the root's /Kids at the same index.
+			PdfPage oldItem = this[index];
 			base.SetItem(index, newItem);
 
-			PdfCosArray kids = _actualRoot[PdfNames.Kids] as PdfCosArray;
-			kids[index] = newItem.ContentStreamContainer;
-			newItem.ContentStreamContainer[PdfNames.Parent] = _actualRoot;
-			_actualRoot[PdfNames.Count] = new PdfCosNumber(kids.Length);
+			PdfCosDictionary parent = oldItem.CosDictionary[PdfNames.Parent] as PdfCosDictionary;
+			PdfCosArray kids = parent != null ? parent[PdfNames.Kids] as PdfCosArray : null;
+			int kidIndex = kids != null ? kids.IndexOf(oldItem.CosDictionary) : -1;
+			if (kidIndex != -1)
+			{
+				kids[kidIndex] = newItem.CosDictionary;
+				newItem.CosDictionary[PdfNames.Parent] = parent;
+			}
+			else
+			{
+				kids = _actualRoot[PdfNames.Kids] as PdfCosArray;
+				kids[index] = newItem.ContentStreamContainer;
+				newItem.ContentStreamContainer[PdfNames.Parent] = _actualRoot;
+				_actualRoot[PdfNames.Count] = new PdfCosNumber(kids.Length);
+			}
 			newItem.Document = _document;
 		}
 		#endregion

@@ -282,5 +282,41 @@ namespace Pdf.Tests
             Assert.Equal("app.alert(1);", saved.JavaScriptBlocks["main"].SourceCode);
             Assert.Equal("var total = 0;", saved.JavaScriptBlocks[given].SourceCode);
         }
+
+        /// <summary>
+        /// A page replaced in a page tree with an intermediate node takes the old page's place
+        /// in that node.
+        /// </summary>
+        [Fact]
+        public void ReplacesPageUnderIntermediateNode()
+        {
+            string[] objects =
+            {
+                "<</Type /Catalog /Pages 2 0 R>>",
+                "<</Type /Pages /Kids [3 0 R] /Count 2>>",
+                "<</Type /Pages /Parent 2 0 R /Kids [4 0 R 5 0 R] /Count 2>>",
+                "<</Type /Page /Parent 3 0 R /MediaBox [0 0 100 100]>>",
+                "<</Type /Page /Parent 3 0 R /MediaBox [0 0 200 200]>>",
+            };
+            StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
+            StringBuilder xref = new StringBuilder("xref\n0 6\n0000000000 65535 f \n");
+            for (int i = 0; i < objects.Length; i++)
+            {
+                xref.AppendFormat("{0:D10} 00000 n \n", pdf.Length);
+                pdf.AppendFormat("{0} 0 obj\n{1}\nendobj\n", i + 1, objects[i]);
+            }
+            int start = pdf.Length;
+            pdf.Append(xref).Append("trailer\n<</Size 6 /Root 1 0 R>>\nstartxref\n").Append(start).Append("\n%%EOF\n");
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(Encoding.ASCII.GetBytes(pdf.ToString())));
+
+            PdfPage page = new PdfPage();
+            page.Width = 300;
+            document.Pages[1] = page;
+
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(Save(document, false)));
+            Assert.Equal(2, saved.Pages.Count);
+            Assert.Equal(100, saved.Pages[0].Width);
+            Assert.Equal(300, saved.Pages[1].Width);
+        }
     }
 }
