@@ -361,6 +361,7 @@ namespace Mivoza.Pdf
 
                 // The stream is truncated before writing so no bytes of the old packet remain. The
                 // order is xpacket header, then the XML, then the xpacket trailer.
+                this.stream[PdfNames.Filter] = null;
                 this.stream.InternalStream.SetLength(0L);
                 PathQueue.DisconnectSelection(this.stream.InternalStream,
                     "<?xpacket begin=\"\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>\r\n");
