@@ -8,6 +8,7 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Exceptions;
 using Xunit;
+using Mivoza.Pdf.Portfolios;
 
 namespace Pdf.Tests
 {
@@ -317,6 +318,24 @@ namespace Pdf.Tests
             Assert.Equal(2, saved.Pages.Count);
             Assert.Equal(100, saved.Pages[0].Width);
             Assert.Equal(300, saved.Pages[1].Width);
+        }
+
+        [Fact]
+        public void KeepsDatesOfEmbeddedFilesInLoadedPortfolio()
+        {
+            PdfPortfolio portfolio = new PdfPortfolio();
+            PdfPortfolioItem item = new PdfPortfolioItem();
+            item.FileName = "invoice.txt";
+            item.Payload = Encoding.ASCII.GetBytes("4711");
+            item.CreationDate = new DateTime(2020, 1, 2, 3, 4, 5);
+            item.ModifyDate = new DateTime(2021, 6, 7, 8, 9, 10);
+            portfolio.Items.Add(item);
+            MemoryStream output = new MemoryStream();
+            portfolio.Save(output);
+
+            PdfPortfolio loaded = new PdfPortfolio(new MemoryStream(output.ToArray()));
+            Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), loaded.Items[0].CreationDate);
+            Assert.Equal(new DateTime(2021, 6, 7, 8, 9, 10), loaded.Items[0].ModifyDate);
         }
     }
 }

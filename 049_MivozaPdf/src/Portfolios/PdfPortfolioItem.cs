@@ -44,11 +44,13 @@ namespace Mivoza.Pdf.Portfolios
       var cosDictionary = fileSpecificationDictionary[Mivoza.Pdf.Core.PdfNames.CI] as PdfCosDictionary;
       if (cosDictionary != null)
         attributes = new PdfPortfolioItemAttributes(cosDictionary);
-      // These setters write through to the embedded file, so loading an item overwrites the dates
-      // stored with it.
+      // These setters write through to the embedded file, so only dates the item lacks are filled
+      // in and the dates stored with it are kept.
       var now = DateTime.Now;
-      CreationDate = now;
-      ModifyDate = now;
+      if (CreationDate == DateTime.MinValue)
+        CreationDate = now;
+      if (ModifyDate == DateTime.MinValue)
+        ModifyDate = now;
     }
 
     internal PdfPortfolioItem(byte[] data)
