@@ -173,5 +173,20 @@ namespace Pdf.Tests
             Assert.Equal("Invoice 4711", new PdfContentExtractor(saved.Pages[0]).ExtractText().Trim());
             Assert.Single(new PdfContentExtractor(saved.Pages[0]).ExtractImages(false));
         }
+
+        [Fact]
+        public void RedactsTextDrawnOnLoadedPage()
+        {
+            // The loaded page's own content and the text drawn on it sit in different streams of /Contents
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(DocumentTests.GhostscriptPdf(1)));
+            PdfPage page = document.Pages[0];
+            page.Graphics.DrawString("Stamp", new PdfStandardFont(PdfStandardFontFace.Helvetica, 18), new PdfBrush(new PdfRgbColor(0, 0, 0)), 72, 300);
+
+            PdfContentRedactor redactor = new PdfContentRedactor(page);
+            redactor.BeginRedaction();
+            redactor.RedactArea(new PdfVisualRectangle(0, 0, page.Width, page.Height));
+            redactor.ApplyRedaction();
+            Assert.Equal("", new PdfContentExtractor(page).ExtractText().Trim());
+        }
     }
 }

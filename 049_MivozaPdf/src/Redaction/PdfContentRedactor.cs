@@ -203,10 +203,12 @@ namespace Mivoza.Pdf.Redaction
 		/// </summary>
 		private void RedactContent(List<PdfStandardRectangle> areas, List<PdfColor> colors, List<PdfContentRedactType> redactTypes, List<bool> partialCharacters)
 		{
-			// Only a /Contents array is rewritten here; when /Contents is a single stream or
+			// A /Contents array or a single /Contents stream is rewritten here; when /Contents is
 			// missing, this block is skipped and only the fill rectangles are drawn.
-			var contentsArray = redactedPage.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
-			if (contentsArray != null)
+			var contentsObject = redactedPage.ContentStreamContainer[PdfNames.Contents];
+			var contentsArray = contentsObject as PdfCosArray;
+			var singleContentStream = contentsObject as PdfCosStream;
+			if (contentsArray != null || singleContentStream != null)
 			{
 				var contentStreamParser = new DomainInfo();
 				var redactionContext = new ConditionStack(redactedPage.ContentStreamContainer);
@@ -221,15 +223,16 @@ namespace Mivoza.Pdf.Redaction
 				var streamIndex = 0;
 				var previousPartitionIndex = -1;
 				var partitionElementCount = 0;
-				while (streamIndex < contentsArray.Length)
+				while (streamIndex < (contentsArray != null ? contentsArray.Length : 1) || decodedStream.Position > 0)
 				{
-					var contentStream = contentsArray[streamIndex] as PdfCosStream;
-					if (contentStream != null)
+					var atEnd = streamIndex >= (contentsArray != null ? contentsArray.Length : 1);
+					var contentStream = atEnd ? null : (contentsArray != null ? contentsArray[streamIndex] as PdfCosStream : singleContentStream);
+					if (contentStream != null || atEnd)
 					{
 						// Streams without the partition flag are joined into one buffer, with a
 						// space between them, so that an operator split across two streams is
-						// parsed as a whole. A flagged stream closes the run.
-						if (!contentStream.CheckPartition)
+						// parsed as a whole. A flagged stream or the end of the array closes the run.
+						if (!atEnd && !contentStream.CheckPartition && contentsArray != null)
 						{
 							if (previousPartitionIndex == -1)
 								previousPartitionIndex = streamIndex;
@@ -253,8 +256,8 @@ namespace Mivoza.Pdf.Redaction
 
 							// The run of joined streams is replaced by one Flate-compressed stream
 							// at the index of its first element. For example, joined streams at 2,
-							// 3 and 4 become a single stream at 2. The loop index then still
-							// points at the flagged stream, which gets no other handling.
+							// 3 and 4 become a single stream at 2. The loop index then moves to
+							// the element after it, so the flagged stream is parsed on its own.
 							while (partitionElementCount > 0)
 							{
 								contentsArray.RemoveAt(previousPartitionIndex);
@@ -262,10 +265,12 @@ namespace Mivoza.Pdf.Redaction
 							}
 							contentsArray.Insert(previousPartitionIndex, contentStream);
 
+							streamIndex = previousPartitionIndex + 1;
 							previousPartitionIndex = -1;
 							// The buffer is reset so the next run starts empty. A run still in the
-							// buffer when the array ends is never written back.
+							// buffer when the array ends is written back the same way.
 							decodedStream.SetLength(0);
+							continue;
 						}
 						else
 						{
