@@ -54,9 +54,9 @@ namespace Mivoza.Pdf.Services
 
         public static double ReadFixed(Stream stream, byte[] buffer)
         {
-            // 16.16 fixed point: 0x00018000 gives 1.5. Read as unsigned, so negative values come
-            // out large.
-            return ReadUInt(stream, buffer) / 65536.0f;
+            // 16.16 fixed point: 0x00018000 gives 1.5. Read as signed, so negative values come
+            // out negative.
+            return ReadInt(stream, buffer) / 65536.0f;
         }
 
         public static ushort ReadUShort(Stream stream, byte[] buffer)
