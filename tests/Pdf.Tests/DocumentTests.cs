@@ -9,6 +9,7 @@ using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Exceptions;
 using Xunit;
 using Mivoza.Pdf.Portfolios;
+using Mivoza.Pdf.Spatial;
 
 namespace Pdf.Tests
 {
@@ -336,6 +337,26 @@ namespace Pdf.Tests
             PdfPortfolio loaded = new PdfPortfolio(new MemoryStream(output.ToArray()));
             Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), loaded.Items[0].CreationDate);
             Assert.Equal(new DateTime(2021, 6, 7, 8, 9, 10), loaded.Items[0].ModifyDate);
+        }
+
+        [Fact]
+        public void LoadsViewportsAfterOtherEntryAndSavesReplacedViewport()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfCosArray viewports = new PdfCosArray();
+            viewports.Add(new PdfCosNumber(0));
+            viewports.Add(new PdfViewport { Name = "Plan" }.UpdateActivator);
+            document.Pages.Add().CosDictionary[PdfNames.VP] = viewports;
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal("Plan", loaded.Pages[0].Viewports.Single().Name);
+            loaded.Pages[0].Viewports[0] = new PdfViewport { Name = "Map" };
+            output = new MemoryStream();
+            loaded.Save(output);
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal("Map", saved.Pages[0].Viewports.Single().Name);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			variableToken = viewports;
 
-			// The index check is needed because non-dictionary entries are skipped, so i can pass
+			// Count is used as the index because non-dictionary entries are skipped, so i can pass
 			// Count and base.InsertItem would throw.
 			for (int i = 0; i < viewports.Length; i++)
 			{
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Spatial
 
 					// The base method is called so the array, which already holds these entries,
 					// is not changed while loading.
-					base.InsertItem(i, pdfViewport);
+					base.InsertItem(Count, pdfViewport);
 				}
 			}
 		}
@@ -74,9 +74,15 @@ namespace Mivoza.Pdf.Spatial
 		/// <param name="viewport">The viewport to update.</param>
 		protected override void SetItem(int index, PdfViewport viewport)
 		{
-			// Only the managed list changes here; the array keeps the old viewport's dictionary at
-			// that position.
+			// The old viewport's dictionary in the array is replaced by the new one at its position.
+			PdfViewport oldViewport = this[index];
+			int arrayIndex = variableToken.IndexOf(oldViewport.UpdateActivator);
 			base.SetItem(index, viewport);
+			if (arrayIndex != -1)
+			{
+				variableToken.Remove(oldViewport.UpdateActivator);
+				variableToken.Insert(arrayIndex, viewport.UpdateActivator);
+			}
 		}
 
 		/// <summary>
