@@ -218,11 +218,13 @@ namespace Mivoza.Pdf.Standards
         /// <summary>
         /// Only output intents whose /S is /GTS_PDFA1 count. The /N value of the profile decides
         /// the flag: 3 components mark an RGB profile and 4 mark a CMYK profile. Any other count,
-        /// or a missing profile stream, leaves both flags as they were. The flags are only ever set
-        /// to true here, never cleared, and several intents can set both.
+        /// or a missing profile stream, leaves both flags as they were. Both flags are cleared
+        /// first for each document, and several intents can set both.
         /// </summary>
         void ReadOutputIntents(PdfCosDictionary catalog)
         {
+            hasRgbOutputProfile = false;
+            hasCmykOutputProfile = false;
             var outputIntents = catalog[PdfNames.OutputIntents] as PdfCosArray;
             if (outputIntents != null)
             {
@@ -261,19 +263,33 @@ namespace Mivoza.Pdf.Standards
                 var kids = pages[PdfNames.Kids] as PdfCosArray;
                 if (kids != null)
                 {
-                    // pageIndex counts every entry in /Kids, including ones that are not
-                    // dictionaries, so it stays aligned with the array position. Only the top
-                    // level of /Kids is visited here.
-                    for (var i = 0; i < kids.Length; i++)
-                    {
-                        var page = kids[i] as PdfCosDictionary;
-                        if (page != null)
-                        {
-                            VerifyPage(page, pageIndex, verifyTrueTypeFonts, format, standardName);
-                        }
-                        pageIndex++;
-                    }
+                    // pageIndex counts every leaf entry in /Kids, including ones that are not
+                    // dictionaries. Intermediate /Pages nodes are walked recursively and are
+                    // not counted themselves.
+                    VerifyPageKids(kids, ref pageIndex, new HashSet<PdfCosDictionary>(), verifyTrueTypeFonts, format, standardName);
                 }
+            }
+        }
+
+        void VerifyPageKids(PdfCosArray kids, ref int pageIndex, HashSet<PdfCosDictionary> visited, bool verifyTrueTypeFonts, PdfAFormat format, string standardName)
+        {
+            for (var i = 0; i < kids.Length; i++)
+            {
+                var page = kids[i] as PdfCosDictionary;
+                var subKids = page != null ? page[PdfNames.Kids] as PdfCosArray : null;
+                if (subKids != null)
+                {
+                    if (visited.Add(page))
+                    {
+                        VerifyPageKids(subKids, ref pageIndex, visited, verifyTrueTypeFonts, format, standardName);
+                    }
+                    continue;
+                }
+                if (page != null)
+                {
+                    VerifyPage(page, pageIndex, verifyTrueTypeFonts, format, standardName);
+                }
+                pageIndex++;
             }
         }
 
