@@ -188,5 +188,16 @@ namespace Pdf.Tests
             redactor.ApplyRedaction();
             Assert.Equal("", new PdfContentExtractor(page).ExtractText().Trim());
         }
+
+        [Fact]
+        public void ConvertsInlineImagesToCmyk()
+        {
+            PdfFixedDocument document = InlineImagesPage();
+            new PdfPageTransformer(document.Pages[0]).ApplyTransform(new PdfConvertToCmykTransform());
+
+            byte[][] images = ImagesAfterSave(document);
+            Assert.Equal(new byte[] { 0, 255, 255, 0, 255, 0, 255, 0, 255, 255, 0, 0, 0, 0, 0, 0 }, System.Linq.Enumerable.Take(images[0], 16));
+            Assert.Equal(new byte[] { 0, 255, 255, 0, 0, 255, 255, 0, 0, 0, 0, 0, 0, 0, 0, 255 }, System.Linq.Enumerable.Take(images[1], 16));
+        }
     }
 }

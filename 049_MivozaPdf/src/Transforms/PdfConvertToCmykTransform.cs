@@ -329,12 +329,17 @@ namespace Mivoza.Pdf.Transforms
                         PdfCosStream stream = new PdfCosStream(imgBegin.ImageDictionary.CheckAssembly);
                         stream.InternalStream = new PdfBlockStream();
                         stream.InternalStream.Write(imgBegin.ImageData, 0, imgBegin.ImageData.Length);
+                        stream.InternalStream.Position = 0;
                         // compress is false because inline data is written back as raw bytes taken
                         // from DecodedStream, and the dictionary gets the new color space to
                         // match.
                         PdfCosStream cleanImage = ConvertImageToCmyk(stream, cs, false);
                         imgBegin.ImageData = (cleanImage.DecodedStream as PdfBlockStream).ToArray();
                         imgBegin.ImageDictionary[PdfNames.ColorSpace] = cleanImage[PdfNames.ColorSpace];
+                        imgBegin.ImageDictionary[PdfNames.BitsPerComponent] = cleanImage[PdfNames.BitsPerComponent];
+                        // ImageData holds decoded bytes, also for an indexed picture whose table
+                        // alone was rewritten, so no filter is left.
+                        imgBegin.ImageDictionary[PdfNames.Filter] = null;
                     }
                 }
             }
