@@ -5,6 +5,7 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Redaction;
 using Xunit;
+using Mivoza.Pdf.Transforms;
 
 namespace Pdf.Tests
 {
@@ -198,6 +199,36 @@ namespace Pdf.Tests
             byte[][] images = ImagesAfterSave(document);
             Assert.Equal(new byte[] { 0, 255, 255, 0, 255, 0, 255, 0, 255, 255, 0, 0, 0, 0, 0, 0 }, System.Linq.Enumerable.Take(images[0], 16));
             Assert.Equal(new byte[] { 0, 255, 255, 0, 0, 255, 255, 0, 0, 0, 0, 0, 0, 0, 0, 255 }, System.Linq.Enumerable.Take(images[1], 16));
+        }
+
+        /// <summary>
+        /// A page with two inline RGB images as Ghostscript writes them: red, green, blue, white at
+        /// 8 bits (Flate-compressed) and red, red, white, black at 4 bits per component.
+        /// </summary>
+        private static PdfFixedDocument InlineImagesPage()
+        {
+            return new PdfFixedDocument(new MemoryStream(DocumentTests.GhostscriptPdfProgram(
+                "100 100 translate 50 50 scale 4 4 8 [4 0 0 -4 0 4] {<" + string.Concat(System.Linq.Enumerable.Repeat("ff000000ff000000ffffffff", 4)) + ">} false 3 colorimage " +
+                "0 2 translate 4 4 4 [4 0 0 -4 0 4] {<" + string.Concat(System.Linq.Enumerable.Repeat("f00f00fff000", 4)) + ">} false 3 colorimage showpage")));
+        }
+
+        private static byte[][] ImagesAfterSave(PdfFixedDocument document)
+        {
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(new PdfContentExtractor(saved.Pages[0]).ExtractImages(true), i => i.ImageStream.ToArray()));
+        }
+
+        [Fact]
+        public void ConvertsInlineImagesToGray()
+        {
+            PdfFixedDocument document = InlineImagesPage();
+            new PdfPageTransformer(document.Pages[0]).ApplyTransform(new PdfConvertToGrayTransform());
+
+            byte[][] images = ImagesAfterSave(document);
+            Assert.Equal(new byte[] { 0x36, 0xB8, 0x12, 0xFF }, System.Linq.Enumerable.Take(images[0], 4));
+            Assert.Equal(new byte[] { 0x36, 0x36, 0xFF, 0x00 }, System.Linq.Enumerable.Take(images[1], 4));
         }
     }
 }

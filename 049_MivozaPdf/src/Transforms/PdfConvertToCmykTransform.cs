@@ -447,23 +447,28 @@ namespace Mivoza.Pdf.Transforms
 
         private PdfCosStream CreateCmykImage(PdfVisualImage image, bool compress)
         {
-            // pixel and workBuffer are the same array, so each read overwrites it and the
-            // converted CMYK bytes are written back into its first four slots.
+            // pixel is the shared workBuffer; the converted CMYK bytes are written into its first
+            // four slots.
             byte[] pixel = workBuffer;
             PdfBlockStream stream = new PdfBlockStream();
             int componentCount = image.ColorSpace.ColorComponentCount;
-            // Only 8-bit pictures are converted. With any other depth the loop is skipped and the
-            // result has the dictionary entries but no pixel data.
-            if (image.BitsPerComponent == 8)
+            int bpc = image.BitsPerComponent;
+            // Pictures with 1, 2, 4, 8 or 16 bits per component are converted. With any other
+            // depth the loop is skipped and the result has the dictionary entries but no pixel data.
+            if (bpc == 1 || bpc == 2 || bpc == 4 || bpc == 8 || bpc == 16)
             {
                 double[] components = new double[componentCount];
                 double[] converted = new double[4];
-                // Reading stops at the first short read, so a trailing partial pixel is dropped.
-                while (image.ImageStream.Read(workBuffer, 0, componentCount) == componentCount)
+                // One row holds Width × componentCount samples, packed into whole bytes. Reading
+                // stops at the first short row, so a trailing partial row is dropped.
+                byte[] rowData = new byte[(image.Width * componentCount * bpc + 7) / 8];
+                for (int p = 0; p < image.Width * image.Height; p++)
                 {
+                    if (p % image.Width == 0 && image.ImageStream.Read(rowData, 0, rowData.Length) < rowData.Length)
+                        break;
                     for (int i = 0; i < componentCount; i++)
                     {
-                        components[i] = pixel[i] / 255.0;
+                        components[i] = PdfConvertToGrayTransform.ReadSample(rowData, p % image.Width * componentCount + i, bpc);
                     }
                     image.ColorSpace.ResolveMemory(components, 0, pixelBuffer, 0);
                     if (image.ColorSpace.RemoveConfig == PdfColorSpaceType.Rgb)

@@ -359,6 +359,10 @@ namespace Mivoza.Pdf.Transforms
                         PdfCosStream grey = ConvertImageToGray(imageXObject, colorSpace, false);
 
                         op.ImageData = (grey.DecodedStream as PdfBlockStream).ToArray();
+                        op.ImageDictionary[PdfNames.BitsPerComponent] = grey[PdfNames.BitsPerComponent];
+                        // ImageData holds decoded bytes, also for an indexed image whose palette
+                        // alone was rewritten, so no filter is left.
+                        op.ImageDictionary[PdfNames.Filter] = null;
                         // The color space entry is replaced as well, so the dictionary describes
                         // the new one-byte-per-pixel data.
                         op.ImageDictionary[PdfNames.ColorSpace] = grey[PdfNames.ColorSpace];
@@ -472,6 +476,18 @@ namespace Mivoza.Pdf.Transforms
             return imageXobject;
         }
 
+        internal static double ReadSample(byte[] data, int index, int bitsPerComponent)
+        {
+            if (bitsPerComponent == 16)
+            {
+                return ((data[2 * index] << 8) | data[2 * index + 1]) / 65535.0;
+            }
+            int bitOffset = index * bitsPerComponent;
+            int max = (1 << bitsPerComponent) - 1;
+            int shift = 8 - bitsPerComponent - (bitOffset & 7);
+            return ((data[bitOffset >> 3] >> shift) & max) / (double)max;
+        }
+
         private PdfCosStream CreateGrayImage(PdfVisualImage pdfImage, bool init)
         {
             PdfBlockStream compressedStream = new PdfBlockStream();
@@ -479,10 +495,11 @@ namespace Mivoza.Pdf.Transforms
             int componentCount = pdfImage.ColorSpace.ColorComponentCount;
             int width = pdfImage.Width;
             int height = pdfImage.Height;
-            // RGB pixels take a direct path on raw bytes, with no resolve through the color space.
-            bool isRgb = pdfImage.ColorSpace.Type == PdfColorSpaceType.Rgb;
+            // 8-bit RGB pixels take a direct path on raw bytes, with no resolve through the color space.
+            bool isRgb = pdfImage.ColorSpace.Type == PdfColorSpaceType.Rgb && pdfImage.BitsPerComponent == 8;
+            int bpc = pdfImage.BitsPerComponent;
 
-            if (pdfImage.BitsPerComponent == 8)
+            if (bpc == 1 || bpc == 2 || bpc == 4 || bpc == 8 || bpc == 16)
             {
                 double[] val = new double[componentCount];
                 double r = 0;
@@ -491,9 +508,9 @@ namespace Mivoza.Pdf.Transforms
                 double a = 0;
 
 
-                // One row of 8-bit samples holds Width × componentCount bytes. The code assumes
-                // that rows have no padding beyond that.
-                byte[] rowData = new byte[pdfImage.Width * componentCount];
+                // One row holds Width × componentCount samples, packed into whole bytes. The code
+                // assumes that rows have no padding beyond the last partial byte.
+                byte[] rowData = new byte[(pdfImage.Width * componentCount * bpc + 7) / 8];
 
                 for (int i = 0; i < height; i++)
                 {
@@ -514,7 +531,7 @@ namespace Mivoza.Pdf.Transforms
                             {
                                 // Samples are scaled to the range 0 to 1 before ResolveMemory,
                                 // which is the form of input used by the operator paths above.
-                                val[k] = rowData[j * componentCount + k] / 255.0;
+                                val[k] = ReadSample(rowData, j * componentCount + k, bpc);
                             }
 
                             pdfImage.ColorSpace.ResolveMemory(val, 0, rgb, 0);
