@@ -98,7 +98,10 @@ namespace Mivoza.Pdf.Transforms
 
 								// The resource entry is replaced, not the operator, so every use
 								// of this image name in this container draws the gray version.
-								xObject[disImageOper.ImageID] = (PdfCosObject)cosStream;
+								if (cosStream != null)
+								{
+									xObject[disImageOper.ImageID] = (PdfCosObject)cosStream;
+								}
 							}
 						}
 					}
@@ -204,6 +207,10 @@ namespace Mivoza.Pdf.Transforms
 					}
 				}
 			}
+			else
+			{
+				return null;
+			}
 
 			// Rewinds the stream so the data is read from the start when it is wrapped.
 			grayStream.Position = 0;
@@ -276,6 +283,10 @@ namespace Mivoza.Pdf.Transforms
 					byte gray = (byte)(0.21 * workBuffer[0] + 0.72 * workBuffer[1] + 0.07 * workBuffer[2] + 0.5);
 					grayImageStream.WriteByte(gray);
 				}
+			}
+			else
+			{
+				return null;
 			}
 
 			grayImageStream.Position = 0;
