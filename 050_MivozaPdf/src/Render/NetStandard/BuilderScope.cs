@@ -432,7 +432,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						Array.Resize(ref array, (int)Math.Min((long)array.Length * 2, total));
 					}
 					array[i] = new BuilderCollection();
-					if (!conditionQueue.HideServer(array, i, 1, mtx))
+					if (i < num && !conditionQueue.HideServer(array, i, 1, mtx))
 					{
 						return;
 					}
