@@ -359,9 +359,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (shading.UseBackground == true)
 			{
 				shading.ColorSpace.ConvertToRgb(shading.Background, 0, colorBuffer, 0);
-				// Alpha is written just after the colour components, so its index depends on the
-				// colour space's component count.
-				colorBuffer[shading.ColorSpace.ColorComponentCount] = 255;
+				// The colour is converted to RGB, so alpha is written at slot 3 whatever the
+				// source colour space.
+				colorBuffer[3] = 255;
 				if (shadingSurface.Type == PdfRenderingSurfaceType.Gray8 || shadingSurface.BuildControl == 2)
 				{
 					colorBuffer[0] = DeploymentInfo.AllocateCommand(colorBuffer, 0);
