@@ -121,8 +121,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// Maps the raw integer linearly onto [xmin, xmax]; with 8 bits, raw 255 gives xmax and
 			// raw 0 gives xmin.
-			x = xmin + userData.ReadBits(CoordBits) * (xmax - xmin) / (double)CoordMask;
-			y = ymin + userData.ReadBits(CoordBits) * (ymax - ymin) / (double)CoordMask;
+			x = xmin + userData.ReadBits(CoordBits) * (xmax - xmin) / (double)(uint)CoordMask;
+			y = ymin + userData.ReadBits(CoordBits) * (ymax - ymin) / (double)(uint)CoordMask;
 		}
 
 		private void ProcessColor(ref double r, ref double g, ref double b)
@@ -134,10 +134,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 				array[i] = cmin[i] + userData.ReadBits(ColorBits) * (cmax[i] - cmin[i]) / (double)ColorMask;
 			}
 			byte[] array2 = new byte[3];
-			if (func.Length != 0)
+			if (func.Length == 1)
 			{
-				// Only the last function is applied.
-				array = func[func.Length - 1].Calculate(array);
+				// A single function yields all colour components.
+				array = func[0].Calculate(array);
+			}
+			else if (func.Length > 1)
+			{
+				// One single-output function per colour component.
+				double[] outputs = new double[8];
+				for (int j = 0; j < func.Length && j < outputs.Length; j++)
+				{
+					outputs[j] = func[j].Calculate(array)[0];
+				}
+				array = outputs;
 			}
 			cspace.ConvertToRgb(array, 0, array2, 0);
 			r = (double)(int)array2[0] / 255.0;
