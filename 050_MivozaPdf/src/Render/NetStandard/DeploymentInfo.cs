@@ -178,10 +178,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 				variableToken.GetSpan(0, loop, rootSession, inBuffer, 0);
 				for (Int32 loop1 = 0; loop1 < rootSession; loop1++)
 				{
-					// Gray maps to pure black ink: C, M and Y stay zero and the gray byte becomes
-					// K.
+					// Gray maps to pure black ink: C, M and Y stay zero and the inverted gray byte
+					// becomes K.
 					outBuffer[5 * loop1 + 0] = outBuffer[5 * loop1 + 1] = outBuffer[5 * loop1 + 2] = 0;
-					outBuffer[5 * loop1 + 3] = inBuffer[2 * loop1 + 0];
+					outBuffer[5 * loop1 + 3] = (Byte)(255 - inBuffer[2 * loop1 + 0]);
 					outBuffer[5 * loop1 + 4] = inBuffer[2 * loop1 + 1];
 				}
 				surfaceVariable.SetSpan(0, loop, rootSession, outBuffer, 0);
