@@ -62,11 +62,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
       for (int i = 0; i < this.bitmap.Length; i += 4)
       {
-        temp = this.bitmap[i + 3];
-        this.bitmap[i + 3] = this.bitmap[i + 2]; // b
-        this.bitmap[i + 2] = this.bitmap[i + 1]; // g
-        this.bitmap[i + 1] = this.bitmap[i]; // r
-        this.bitmap[i] = temp; // a
+        temp = this.bitmap[i];
+        this.bitmap[i] = this.bitmap[i + 1]; // r
+        this.bitmap[i + 1] = this.bitmap[i + 2]; // g
+        this.bitmap[i + 2] = this.bitmap[i + 3]; // b
+        this.bitmap[i + 3] = temp; // a
       }
     }
 
