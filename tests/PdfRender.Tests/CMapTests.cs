@@ -19,6 +19,20 @@ namespace PdfRender.Tests
         }
 
         [Fact]
+        public void LongRunOfSingleCodesKeepsEachCid()
+        {
+            // A cidchar section as a large embedded CMap has it: 40000 consecutive codes, each
+            // onto a CID that does not follow its neighbour's.
+            File cmap = new File();
+            for (int code = 0; code < 40000; code++)
+                cmap.AddPartialMapping((ushort)code, (ushort)code, MethodContext.x, (ushort)(code * 3));
+            cmap.SortMapping();
+
+            for (int code = 0; code < 40000; code++)
+                Assert.Equal((ushort)(code * 3), cmap.MappingIndex(code));
+        }
+
+        [Fact]
         public void IdentityCMapMapsCodeToSameCid()
         {
             File cmap = File.GetPredefined(true, 2);

@@ -143,8 +143,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         if (rangeMapping1.DstMapping == MethodContext.x && rangeMapping2.DstMapping == MethodContext.x)
                         {
-                            var result = AddCidToDstringtable(rangeMapping1.DstLoCid) | AddCidToDstringtable(rangeMapping2.DstLoCid);
-                            if (!result)
+                            var result = AddCidToDstringtable(rangeMapping1.DstLoCid) & AddCidToDstringtable(rangeMapping2.DstLoCid);
+                            if (result)
                             {
                                 rangeMapping1.DstMapping = MethodContext.r;
                                 rangeMapping1.NumBytes = (ushort)(rangeMapping2.SrcCodeHi - rangeMapping1.SrcCodeLo);
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         {
                             if (rangeMapping2.SrcCodeHi - rangeMapping1.SrcCodeLo <= 16383)
                             {
-                                if (!AddCidToDstringtable(rangeMapping2.DstLoCid))
+                                if (AddCidToDstringtable(rangeMapping2.DstLoCid))
                                 {
                                     rangeMapping1.NumBytes = (ushort)(rangeMapping2.SrcCodeHi - rangeMapping1.SrcCodeLo);
                                     continue;
