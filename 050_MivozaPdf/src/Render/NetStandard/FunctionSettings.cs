@@ -278,8 +278,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			while (j < captionHandle)
 			{
-				// The alpha byte is read at offset + 1 before the index is advanced.
-				ba = PluginStack.ToggleToolbox(255 - propStoreMap[generatorAvailable + 1]);
+				// The single component is read as the alpha before the index is advanced.
+				ba = PluginStack.ToggleToolbox(255 - propStoreMap[generatorAvailable]);
 				urlHandle[j] = (byte)(propStoreMap[generatorAvailable++] + PluginStack.DisconnectSelection(urlHandle[j], ba));
 				j++;
 			}
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// The pixel is read into the scratch buffer at offset 128 and the result is
 				// written from offset 0. The buffer must therefore hold at least 128 +
 				// component-count bytes, and the two areas must not overlap.
-				int apm = variableToken.GetPixel(rootSession, userDataLength, propStoreInstance, 128);
+				int apm = variableToken.GetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 128);
 
 				while (k < captionHandle)
 				{
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					k++;
 				}
 
-				variableToken.SetPixel(rootSession, userDataLength, propStoreInstance, 0);
+				variableToken.SetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
 				rootSession++;
 			}
 		}
@@ -416,15 +416,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				k = 0;
 
-				int apm = variableToken.GetPixel(rootSession, userDataLength, activeHandler, 128);
+				int apm = variableToken.GetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, activeHandler, 128);
 
 				while (k < captionHandle)
 				{
-					activeHandler[k] = (byte)PluginStack.DisposeSymbol(propStoreMap[generatorAvailable++], activeHandler[k], ba);
+					activeHandler[k] = (byte)PluginStack.DisposeSymbol(propStoreMap[generatorAvailable++], activeHandler[128 + k], ba);
 					k++;
 				}
 
-				variableToken.SetPixel(rootSession, userDataLength, activeHandler, 0);
+				variableToken.SetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, activeHandler, 0);
 				rootSession++;
 			}
 		}
@@ -583,9 +583,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			while (urlHandle-- > 0)
 			{
 				a = 0;
-				int apm = rootSession.GetPixel(propStoreMap, generatorAvailable, sa, 0);
-				int apm2 = variableToken.GetPixel(propStoreMap, generatorAvailable, ra, 0);
-				int apm3 = userDataLength.GetPixel(propStoreMap, generatorAvailable, beckoningToken, 0);
+				int apm = rootSession.GetPixel(propStoreMap - rootSession.X, generatorAvailable - rootSession.Y, sa, 0);
+				int apm2 = variableToken.GetPixel(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, ra, 0);
+				int apm3 = userDataLength.GetPixel(propStoreMap - userDataLength.X, generatorAvailable - userDataLength.Y, beckoningToken, 0);
 
 				int ga = beckoningToken[0];
 
@@ -604,7 +604,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					a++;
 				}
 
-				variableToken.SetPixel(propStoreMap, generatorAvailable, ra, 0);
+				variableToken.SetPixel(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, ra, 0);
 				propStoreMap++;
 			}
 		}
