@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else if (image.BitsPerComponent == 2)
             {
-                int length = (count + 3) / 4;
+                int length = (count + (X % 4) + 3) / 4;
                 byte[] result1 = new byte[length];
 
                 mPosition = Y * this.mLineLength + (X / 4);
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     for (int i = 0; i < count; i++)
                     {
                         // The 2-bit values 0..3 are multiplied by 85, giving 0, 85, 170 and 255.
-                        bytes[stream + 2 * i] = (byte)(((result1[i / 4] >> (2 * (3 - (X % 4)))) & 0x3) * 85);
+                        bytes[stream + 2 * i] = (byte)(((result1[((X % 4) + i) / 4] >> (2 * (3 - ((X + i) % 4)))) & 0x3) * 85);
                         bytes[stream + 2 * i + 1] = 0xFF;
                     }
                 }
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     for (int i = 0; i < count; i++)
                     {
-                        bytes[stream + i] = (byte)(((result1[i / 4] >> (2 * (3 - (X % 4)))) & 0x3) * 85);
+                        bytes[stream + i] = (byte)(((result1[((X % 4) + i) / 4] >> (2 * (3 - ((X + i) % 4)))) & 0x3) * 85);
                     }
                 }
 
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else if (image.BitsPerComponent == 4)
             {
-                int length = (count + 1) / 2;
+                int length = (count + (X % 2) + 1) / 2;
                 byte[] result1 = new byte[length];
 
                 mPosition = Y * this.mLineLength + (X / 2);
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     for (int i = 0; i < count; i++)
                     {
-                        bytes[stream + 2 * i] = (byte)((((result1[i / 2]) >> (4 * (1 - (i % 2)))) & 0xF));
+                        bytes[stream + 2 * i] = (byte)((((result1[((X % 2) + i) / 2]) >> (4 * (1 - ((X + i) % 2)))) & 0xF));
                         // Copying the nibble into the high half maps 0..15 onto 0..255. For
                         // example, 0xA becomes 0xAA (170).
                         bytes[stream + 2 * i] = (byte)(bytes[stream + 2 * i] + (bytes[stream + 2 * i] << 4));
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     for (int i = 0; i < count; i++)
                     {
-                        bytes[stream + i] = (byte)((((result1[i / 2]) >> (4 * (1 - (i % 2)))) & 0xF));
+                        bytes[stream + i] = (byte)((((result1[((X % 2) + i) / 2]) >> (4 * (1 - ((X + i) % 2)))) & 0xF));
                         bytes[stream + i] = (byte)(bytes[stream + i] + (bytes[stream + i] << 4));
                     }
                 }
