@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (image.BitsPerComponent == 1)
             {
-                int length = ((count + 7) / 8);
+                int length = ((X % 8 + count + 7) / 8);
                 byte[] result1 = new byte[length];
 
                 mPosition = Y * this.mLineLength + (X / 8);
@@ -57,15 +57,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 for (int i = 0; i < count; i++)
                 {
-                    bytes[stream + 2 * i] = (byte)((result1[i / 8] >> (7 - (i % 8))) & 0x1);
-                    // Alpha is 0 when the index equals mask[0]; both bounds of the test use
-                    // mask[0].
-                    bytes[stream + 2 * i + 1] = (byte)((bytes[stream + 2 * i] >= mask[0] && bytes[stream + 2 * i] <= mask[0]) ? 0x0 : 0xFF);
+                    bytes[stream + 2 * i] = (byte)((result1[(i + X % 8) / 8] >> (7 - ((i + X) % 8))) & 0x1);
+                    // Alpha is 0 when the index lies within the range mask[0] to mask[1],
+                    // inclusive.
+                    bytes[stream + 2 * i + 1] = (byte)((bytes[stream + 2 * i] >= mask[0] && bytes[stream + 2 * i] <= mask[1]) ? 0x0 : 0xFF);
                 }
             }
             else if (image.BitsPerComponent == 2)
             {
-                int length = (count + 3) / 4;
+                int length = (X % 4 + count + 3) / 4;
                 byte[] result1 = new byte[length];
 
                 mPosition = Y * this.mLineLength + (X / 4);
@@ -76,13 +76,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     // 2-bit fields are read most significant first, and (i + X) % 4 selects the
                     // field within the byte.
-                    bytes[stream + 2 * i] = (byte)((result1[i / 4] >> (2 * (3 - ((i + X) % 4)))) & 0x3);
-                    bytes[stream + 2 * i + 1] = (byte)((bytes[stream + 2 * i] >= mask[0] && bytes[stream + 2 * i] <= mask[0]) ? 0x0 : 0xFF);
+                    bytes[stream + 2 * i] = (byte)((result1[(i + X % 4) / 4] >> (2 * (3 - ((i + X) % 4)))) & 0x3);
+                    bytes[stream + 2 * i + 1] = (byte)((bytes[stream + 2 * i] >= mask[0] && bytes[stream + 2 * i] <= mask[1]) ? 0x0 : 0xFF);
                 }
             }
             else if (image.BitsPerComponent == 4)
             {
-                int length = (count + 1) / 2;
+                int length = (X % 2 + count + 1) / 2;
                 byte[] result1 = new byte[length];
 
                 mPosition = Y * this.mLineLength + (X / 2);
@@ -91,9 +91,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 for (int i = 0; i < count; i++)
                 {
-                    bytes[stream + 2 * i] = (byte)(((result1[i / 2]) >> (4 * (1 - (i % 2)))) & 0xF);
+                    bytes[stream + 2 * i] = (byte)(((result1[(i + X % 2) / 2]) >> (4 * (1 - ((i + X) % 2)))) & 0xF);
 
-                    bytes[stream + 2 * i + 1] = (byte)((bytes[stream + 2 * i] >= mask[0] && bytes[stream + 2 * i] <= mask[0]) ? 0x0 : 0xFF);
+                    bytes[stream + 2 * i + 1] = (byte)((bytes[stream + 2 * i] >= mask[0] && bytes[stream + 2 * i] <= mask[1]) ? 0x0 : 0xFF);
                 }
             }
             else if (image.BitsPerComponent == 8)
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 for (int i = 0; i < count; i++)
                 {
                     bytes[stream + 2 * i] = result[i];
-                    bytes[stream + 2 * i + 1] = (byte)((bytes[stream + 2 * i] >= mask[0] && bytes[stream + 2 * i] <= mask[0]) ? 0x0 : 0xFF);
+                    bytes[stream + 2 * i + 1] = (byte)((bytes[stream + 2 * i] >= mask[0] && bytes[stream + 2 * i] <= mask[1]) ? 0x0 : 0xFF);
                 }
             }
         }
