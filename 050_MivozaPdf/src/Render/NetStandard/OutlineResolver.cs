@@ -25,13 +25,17 @@ namespace Mivoza.Pdf.Render.NetStandard
             Array.Copy((nextVersion as PdfBgrRenderingSurface).Bitmap, (int)userDataLength, buffer, offset, readCount);
 
             byte swaper;
-            // Only whole triples are swapped; this assumes each read starts on a pixel boundary,
-            // otherwise the wrong bytes are exchanged.
-            for (int i = 0; i < readCount - 2; i += 3)
+            // Each byte's channel follows from its absolute position, so reads may start mid-pixel.
+            for (int i = 0; i < readCount; i++)
             {
-                swaper = buffer[offset + i];
-                buffer[offset + i] = buffer[offset + i + 2];
-                buffer[offset + i + 2] = swaper;
+                int position = (int)userDataLength + i;
+                int channel = position % 3;
+                if (channel == 1)
+                {
+                    continue;
+                }
+                swaper = (nextVersion as PdfBgrRenderingSurface).Bitmap[position + 2 - 2 * channel];
+                buffer[offset + i] = swaper;
             }
             userDataLength += readCount;
             return readCount;
