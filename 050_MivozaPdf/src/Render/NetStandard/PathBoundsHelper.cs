@@ -105,17 +105,23 @@ namespace Mivoza.Pdf.Render.NetStandard
                 item = item.Next;
             }
 
-            // Widens every side by half the stroke width so that the line's outer edge is
-            // included. Example: lineWidth 4 moves each side out by 2.
+            // Widens every side by half the stroke width times the miter limit, mapped to device
+            // space, so that the line's outer edge and mitered corners are included. Example:
+            // lineWidth 4 with miter limit 1 and an identity matrix moves each side out by 2.
             if (forStroke)
             {
-                // Width is not scaled by the matrix, so this is in device units, using the larger
-                // of the width and the sine term.
-                double sr = (Math.Max(Math.Sin(miterLimit * 0.5), lineWidth)) * 0.5;
-                array[0] = array[0] - sr;
-                array[1] = array[1] - sr;
-                array[2] = array[2] + sr;
-                array[3] = array[3] + sr;
+                // Width is in user units, so it is scaled per axis by the matrix; the miter
+                // limit bounds how far a mitered corner can reach from its vertex.
+                double sr = (Math.Max(miterLimit, 1.0) * lineWidth) * 0.5;
+                PdfPoint o = matrix.TransformPoint(new PdfPoint { X = 0, Y = 0 });
+                PdfPoint ux = matrix.TransformPoint(new PdfPoint { X = 1, Y = 0 });
+                PdfPoint uy = matrix.TransformPoint(new PdfPoint { X = 0, Y = 1 });
+                double sx = sr * Math.Sqrt((ux.X - o.X) * (ux.X - o.X) + (uy.X - o.X) * (uy.X - o.X));
+                double sy = sr * Math.Sqrt((ux.Y - o.Y) * (ux.Y - o.Y) + (uy.Y - o.Y) * (uy.Y - o.Y));
+                array[0] = array[0] - sx;
+                array[1] = array[1] - sy;
+                array[2] = array[2] + sx;
+                array[3] = array[3] + sy;
             }
 
             return array;
