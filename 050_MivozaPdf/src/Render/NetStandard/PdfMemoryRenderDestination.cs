@@ -54,9 +54,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 				this.lineBuffer[4 * count + 1] = (byte)((colors[colorOffset + count] >> 8) & 0xFF);
 				this.lineBuffer[4 * count + 2] = (byte)((colors[colorOffset + count]) & 0xFF);
 			}
-			// Colours are written from buffer index 0, yet the buffer offset passed on is
-			// colorOffset * 4, so the two agree only when colorOffset is 0.
-			generatorAvailable.DisconnectSelection(this.surface.Bitmap, ((y - this.surface.Bounds.Y1) * this.surface.captionHandle + (x - this.surface.Bounds.X1)) * 4, length, this.lineBuffer, colorOffset * 4, coverage, coverageOffset);
+			// Colours are written from buffer index 0, so the buffer offset passed on is 0 as
+			// well.
+			generatorAvailable.DisconnectSelection(this.surface.Bitmap, ((y - this.surface.Bounds.Y1) * this.surface.captionHandle + (x - this.surface.Bounds.X1)) * 4, length, this.lineBuffer, 0, coverage, coverageOffset);
 		}
 
 		internal override void AllocateCommand(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					this.lineBuffer[2 * currentGroup + 1] = alpha;
 				}
 			}
-			generatorAvailable.ConnectRegistry(this.surface.Bitmap, ((y - this.surface.Bounds.Y1) * this.surface.captionHandle + (x - this.surface.Bounds.X1)) * 2, length, this.lineBuffer, colorOffset * 2, coverage, coverageOffset);
+			generatorAvailable.ConnectRegistry(this.surface.Bitmap, ((y - this.surface.Bounds.Y1) * this.surface.captionHandle + (x - this.surface.Bounds.X1)) * 2, length, this.lineBuffer, 0, coverage, coverageOffset);
 		}
 
 		internal override void AllocateCommand(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					this.lineBuffer[2 * currentGroup + 1] = alpha;
 				}
 			}
-			generatorAvailable.BatchBuildMenu(this.surface.Bitmap, (y - this.surface.Bounds.Y1) * this.surface.captionHandle + (x - this.surface.Bounds.X1), length, this.lineBuffer, colorOffset * 2, coverage, coverageOffset);
+			generatorAvailable.BatchBuildMenu(this.surface.Bitmap, (y - this.surface.Bounds.Y1) * this.surface.captionHandle + (x - this.surface.Bounds.X1), length, this.lineBuffer, 0, coverage, coverageOffset);
 		}
 
 		internal override void AllocateCommand(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				this.lineBuffer[4 * count + 1] = (byte)((colors[colorOffset + count] >> 8) & 0xFF);
 				this.lineBuffer[4 * count + 2] = (byte)((colors[colorOffset + count])& 0xFF);
 			}
-			generatorAvailable.UpdateActivator(this.surface.Bitmap, ((y-this.surface.Bounds.Y1)*this.surface.captionHandle + (x - this.surface.Bounds.X1))*3, length, this.lineBuffer, colorOffset * 4, coverage, coverageOffset);
+			generatorAvailable.UpdateActivator(this.surface.Bitmap, ((y-this.surface.Bounds.Y1)*this.surface.captionHandle + (x - this.surface.Bounds.X1))*3, length, this.lineBuffer, 0, coverage, coverageOffset);
 		}
 
 		internal override void AllocateCommand(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
