@@ -28,8 +28,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			var position = this.Position;
 			while (height-- > 0)
 			{
-				this.Read(buffer, 0, buffer.Length);
-				stream.Write(buffer, 0, buffer.Length);
+				var read = this.Read(buffer, 0, buffer.Length);
+				stream.Write(buffer, 0, read);
 			}
 			this.Position = position;
 		}
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	internal class ConfigStream : MemoryOptions
 	{
 		/// <summary>
-		/// byteIndex and pixelIndex carry over between calls, so a read may stop in the middle of a
+		/// byteIndex and pixelIndex follow the read position, so a read may stop in the middle of a
 		/// pixel and the next one resumes there.
 		/// </summary>
 		private byte[] shifts;
@@ -105,6 +105,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			count = read;
 
 			var surface = this.nextVersion as PdfRgbaIntRenderingSurface;
+			pixelIndex = (int) (userDataLength / 4);
+			byteIndex = (int) (userDataLength % 4);
 
 			while (count > 0)
 			{
