@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		/// <summary>
 		/// Hard light: the source is doubled and used to multiply when dark and to screen when
-		/// light; above 127 the doubled source exceeds 255.
+		/// light; above 127 the screen takes the doubled source less 255.
 		/// </summary>
 		internal static int NavigateMemory(int backdrop, int source)
 		{
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else
 			{
-				return JoinProcess(backdrop, amt2);
+				return JoinProcess(backdrop, amt2 - 255);
 			}
 		}
 
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				int visibility;
 				if(backdrop < 64)
 				{
-					visibility = SaveToolbar(SaveToolbar((backdrop << 4) - 12, backdrop) + 4, backdrop);
+					visibility = SaveToolbar(SaveToolbar((backdrop << 4) - 12*255, backdrop) + 4*255, backdrop);
 				}
 				else
 				{
@@ -166,8 +166,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal static void HideOptions(int red1, int green1, int blue1, int red2, int green2, int blue2, out int resultRed, out int resultGreen, out int resultBlue)
 		{
-			// Luminosity takes the hue and saturation of the first color and the luminance of the
-			// second, so the arguments are swapped here.
+			// Color keeps the hue and saturation of the second color and the luminance of the
+			// first, so the arguments are swapped here.
 			ResolveMemory(red2, green2, blue2, red1, green1, blue1, out resultRed, out resultGreen, out resultBlue);
 			return;		
 		}
