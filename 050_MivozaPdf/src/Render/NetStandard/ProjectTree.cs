@@ -26,8 +26,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                     sg = (byte)((propStoreMap[generatorAvailable + index] >> 8) & 0xff); // c_green
                     sb = (byte)((propStoreMap[generatorAvailable + index]) & 0xff); // c_blue
 
-                    // Here colour and alpha are both scaled by the mask before premultiplying by
-                    // alpha again.
+                    // Here colour and alpha are both scaled by the mask before premultiplying the
+                    // colour by the unmasked source alpha.
                     if (captionHandle[urlHandle + index] < 255)
                     {
                         sr = (byte)(((sr * captionHandle[urlHandle + index]) + 255) >> 8);
@@ -38,9 +38,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (sa != 0)
                     {
-                        byte sr_ = (byte)(((sr * sa) + 255) >> 8);
-                        byte sg_ = (byte)(((sg * sa) + 255) >> 8);
-                        byte sb_ = (byte)(((sb * sa) + 255) >> 8);
+                        byte sr_ = (byte)(((sr * ((propStoreMap[generatorAvailable + index] >> 24) & 0xff)) + 255) >> 8);
+                        byte sg_ = (byte)(((sg * ((propStoreMap[generatorAvailable + index] >> 24) & 0xff)) + 255) >> 8);
+                        byte sb_ = (byte)(((sb * ((propStoreMap[generatorAvailable + index] >> 24) & 0xff)) + 255) >> 8);
                         alpha = (byte)((variableToken[rootSession + index] >> 24) & 0xff);
                         red = (byte)((variableToken[rootSession + index] >> 16) & 0xff);
                         green = (byte)((variableToken[rootSession + index] >> 8) & 0xff);
@@ -53,12 +53,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                         byte ca_ = (byte)(255 - alpha);
                         byte sa_ = (byte)(255 - sa);
 
-                        // Dark backdrop (2*red < alpha) uses the doubled product; otherwise the
+                        // Dark backdrop (2*cr < alpha) uses the doubled product; otherwise the
                         // screen-like form subtracts alpha * sa, with +255 rounding only in that
                         // branch.
-                        red = (byte)(((2 * red < alpha ? (2 * sr_ * cr + sr_ * ca_ + cr * sa_) : sr_ * (255 + alpha) + cr * (255 + sa) - 2 * cr * sr_ - alpha * sa + 255)) >> 8);
-                        green = (byte)((2 * green < alpha ? (2 * sg_ * cg + sg_ * ca_ + cg * sa_) : sg_ * (255 + alpha) + cg * (255 + sa) - 2 * cg * sg_ - alpha * sa + 255) >> 8);
-                        blue = (byte)((2 * blue < alpha ? (2 * sb_ * cb + sb_ * ca_ + cb * sa_) : (sb_ * (255 + alpha) + cb * (255 + sa) - 2 * cb * sb_ - alpha * sa + 0xff)) >> 8);
+                        red = (byte)(((2 * cr < alpha ? (2 * sr_ * cr + sr_ * ca_ + cr * sa_) : sr_ * (255 + alpha) + cr * (255 + sa) - 2 * cr * sr_ - alpha * sa + 255)) >> 8);
+                        green = (byte)((2 * cg < alpha ? (2 * sg_ * cg + sg_ * ca_ + cg * sa_) : sg_ * (255 + alpha) + cg * (255 + sa) - 2 * cg * sg_ - alpha * sa + 255) >> 8);
+                        blue = (byte)((2 * cb < alpha ? (2 * sb_ * cb + sb_ * ca_ + cb * sa_) : (sb_ * (255 + alpha) + cb * (255 + sa) - 2 * cb * sb_ - alpha * sa + 0xff)) >> 8);
 
                         // Alpha union of source and backdrop.
                         alpha = (byte)(sa + alpha - ((sa * alpha + 255) >> 8));
