@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
                         // channel is handled after the loop with 255 as its target, so alpha
                         // builds up toward opaque.
                         for (currentFormat = 0; currentFormat < availableTransfer - 1; currentFormat++) {
-                            userInfo[currentFormat] = (byte)PluginStack.DisposeSymbol(parentQuery[currentFormat], userInfo[currentFormat], previousRoot);
+                            userInfo[currentFormat] = (byte)PluginStack.DisposeSymbol(parentQuery[dataAvailable + currentFormat], userInfo[currentFormat], previousRoot);
                         }
                         userInfo[currentFormat] = (byte)PluginStack.DisposeSymbol(255, userInfo[currentFormat], previousRoot);
                         variableToken.SetNthPixel(nextPosition, userInfo, 0);
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
                                 // left at the loop's end index is the alpha, which moves toward
                                 // 255.
                                 for (currentFormat = 0; currentFormat < availableTransfer - 1; currentFormat++) {
-                                    propStoreParts[propertyRespond + currentFormat] = (byte)PluginStack.DisposeSymbol(parentQuery[currentFormat], propStoreParts[propertyRespond + currentFormat], categoryHandle);
+                                    propStoreParts[propertyRespond + currentFormat] = (byte)PluginStack.DisposeSymbol(parentQuery[dataAvailable + currentFormat], propStoreParts[propertyRespond + currentFormat], categoryHandle);
                                 }
                                 propStoreParts[propertyRespond + currentFormat] = (byte)PluginStack.DisposeSymbol(255, propStoreParts[propertyRespond + currentFormat], categoryHandle);
                             }
