@@ -230,5 +230,23 @@ namespace Pdf.Tests
             Assert.Equal(new byte[] { 0x36, 0xB8, 0x12, 0xFF }, System.Linq.Enumerable.Take(images[0], 4));
             Assert.Equal(new byte[] { 0x36, 0x36, 0xFF, 0x00 }, System.Linq.Enumerable.Take(images[1], 4));
         }
+
+        [Fact]
+        public void ExtractedImageCornersFollowPlacement()
+        {
+            byte[] gif = System.Convert.FromBase64String("R0lGODlhBgAEAPABAAAAAP///yH5BAAAAAAALAAAAAAGAAQAAAIHhIMGyO1RAAA7");
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Graphics.DrawImage(PdfImage.Load(new MemoryStream(gif)), 100, 200, 60, 40);
+            MemoryStream output = new MemoryStream();
+            document.Save(output, true);
+
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            PdfPoint[] corners = new PdfContentExtractor(saved.Pages[0]).ExtractImages(false)[0].ImageCorners;
+            Assert.Equal(100, corners[0].X, 3);
+            Assert.Equal(240, corners[0].Y, 3);
+            Assert.Equal(160, corners[2].X, 3);
+            Assert.Equal(200, corners[2].Y, 3);
+        }
     }
 }
