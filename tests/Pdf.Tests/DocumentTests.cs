@@ -358,5 +358,19 @@ namespace Pdf.Tests
             PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
             Assert.Equal("Map", saved.Pages[0].Viewports.Single().Name);
         }
+
+        [Fact]
+        public void WritesAttachmentMimeTypeEscapedOnce()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            PdfDocumentFileAttachment attachment = new PdfDocumentFileAttachment(Encoding.UTF8.GetBytes("<Invoice/>"), "factur-x.xml");
+            attachment.MimeType = "text/xml";
+            document.FileAttachments.Add(attachment);
+            byte[] saved = Save(document, false);
+
+            Assert.Contains("/Subtype /text#2Fxml", Encoding.GetEncoding(28591).GetString(saved));
+            Assert.Equal("text/xml", new PdfFile(new MemoryStream(saved)).ExtractFileAttachments()[0].MimeType);
+        }
     }
 }
