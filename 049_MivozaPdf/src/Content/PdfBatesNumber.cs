@@ -165,21 +165,7 @@ namespace Mivoza.Pdf.Content
                         {
                             if (pendingContent.Position > 0L)
                             {
-                                pendingContent.Position = 0L;
-                                parser.OutputStream = new PdfBlockStream();
-                                parser.ParseContent(pendingContent, true, true);
-                                parser.OutputStream.Position = 0L;
-                                contentStream = new PdfCosStream();
-                                contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                                contentStream.InternalStream = ViewSettings.InsertGroup(parser.OutputStream);
-                                // The run is removed from its first index and replaced by the
-                                // merged stream, so the following indexes shift back by
-                                // pendingCount minus one.
-                                for (; pendingCount > 0; pendingCount--)
-                                {
-                                    contents.RemoveAt(firstPendingIndex);
-                                }
-                                contents.Insert(firstPendingIndex, contentStream);
+                                MergePendingRun();
                                 index = firstPendingIndex + 1;
                                 firstPendingIndex = -1;
                                 pendingContent.SetLength(0L);
@@ -206,6 +192,14 @@ namespace Mivoza.Pdf.Content
                     index++;
                 }
                 if (pendingContent.Position > 0L)
+                {
+                    MergePendingRun();
+                }
+
+                // Parses the pending run as one and puts a single Flate stream in its place. The
+                // run is removed from its first index, so the following indexes shift back by
+                // pendingCount minus one.
+                void MergePendingRun()
                 {
                     pendingContent.Position = 0L;
                     parser.OutputStream = new PdfBlockStream();

@@ -193,10 +193,6 @@ namespace Mivoza.Pdf.FlowDocument
 			if (contentMove == 1)
 			{
 				m_line = 0;
-			}
-
-			if (contentMove == 1)
-			{
 				contentDivision[0] = this;
 				contentDivision[1] = null;
 			}
