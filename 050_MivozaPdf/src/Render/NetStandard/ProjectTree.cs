@@ -62,6 +62,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                         // Alpha union of source and backdrop.
                         alpha = (byte)(sa + alpha - ((sa * alpha + 255) >> 8));
+                        red = (byte)System.Math.Min(255, (red * 255 + alpha / 2) / alpha);
+                        green = (byte)System.Math.Min(255, (green * 255 + alpha / 2) / alpha);
+                        blue = (byte)System.Math.Min(255, (blue * 255 + alpha / 2) / alpha);
 
                         variableToken[rootSession + index] = ((alpha << 24) + (red << 16) + (green << 8) + blue);
                     }

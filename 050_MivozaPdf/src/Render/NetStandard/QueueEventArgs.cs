@@ -57,6 +57,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                         green = (byte)(sg_ + cg - ((sg_ * cg + 255) >> 8));
                         // Alpha uses the same screen formula, which is the alpha union.
                         alpha = (byte)(sa + alpha - ((sa * alpha + 255) >> 8));
+                        red = (byte)System.Math.Min(255, (red * 255 + alpha / 2) / alpha);
+                        green = (byte)System.Math.Min(255, (green * 255 + alpha / 2) / alpha);
+                        blue = (byte)System.Math.Min(255, (blue * 255 + alpha / 2) / alpha);
                         variableToken[rootSession + index] = ((alpha << 24) + (red << 16) + (green << 8) + blue);
                     }
                 }
@@ -107,6 +110,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                         red = (byte)(sr_ + cr - ((sr_ * cr + 255) >> 8));
                         green = (byte)(sg_ + cg - ((sg_ * cg + 255) >> 8));
                         alpha = (byte)(sa + alpha - ((sa * alpha + 255) >> 8));
+                        red = (byte)System.Math.Min(255, (red * 255 + alpha / 2) / alpha);
+                        green = (byte)System.Math.Min(255, (green * 255 + alpha / 2) / alpha);
+                        blue = (byte)System.Math.Min(255, (blue * 255 + alpha / 2) / alpha);
 
                         variableToken[rootSession + 4 * index] = red;
                         variableToken[rootSession + 4 * index + 1] = green;

@@ -59,6 +59,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                         // Alpha union, e.g. 255 and any backdrop gives 255.
                         alpha = (byte)(sa + alpha - ((sa * alpha + 255) >> 8));
+                        red = (byte)System.Math.Min(255, (red * 255 + alpha / 2) / alpha);
+                        green = (byte)System.Math.Min(255, (green * 255 + alpha / 2) / alpha);
+                        blue = (byte)System.Math.Min(255, (blue * 255 + alpha / 2) / alpha);
 
                         variableToken[rootSession + index] = ((alpha << 24) + (red << 16) + (green << 8) + blue);
                     }
@@ -109,6 +112,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                         blue = (byte)((sb_ * cb + sb_ * (255 - alpha) + cb * (255 - sa) + 255) >> 8);
 
                         alpha = (byte)(sa + alpha - ((sa * alpha + 255) >> 8));
+                        red = (byte)System.Math.Min(255, (red * 255 + alpha / 2) / alpha);
+                        green = (byte)System.Math.Min(255, (green * 255 + alpha / 2) / alpha);
+                        blue = (byte)System.Math.Min(255, (blue * 255 + alpha / 2) / alpha);
 
                         variableToken[rootSession + 4 * index] = red;
                         variableToken[rootSession + 4 * index + 1] = green;
