@@ -69,6 +69,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // up.
                         alpha = (byte)(sa + alpha - ((sa * alpha + 255) >> 8));
 
+                        red = (byte)Math.Min(255, (red * 255 + alpha / 2) / alpha);
+                        green = (byte)Math.Min(255, (green * 255 + alpha / 2) / alpha);
+                        blue = (byte)Math.Min(255, (blue * 255 + alpha / 2) / alpha);
+
                         variableToken[rootSession + index] = ((alpha << 24) + (red << 16) + (green << 8) + blue);
                     }
                 }
@@ -121,6 +125,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                         blue = (byte)((Math.Max(sb_ * alpha, cb * sa) + sb_ * ca_ + cb * sa_ + 255) >> 8);
 
                         alpha = (byte)(sa + alpha - ((sa * alpha + 255) >> 8));
+
+                        red = (byte)Math.Min(255, (red * 255 + alpha / 2) / alpha);
+                        green = (byte)Math.Min(255, (green * 255 + alpha / 2) / alpha);
+                        blue = (byte)Math.Min(255, (blue * 255 + alpha / 2) / alpha);
 
                         variableToken[rootSession + 4 * index] = red;
                         variableToken[rootSession + 4 * index + 1] = green;
