@@ -741,7 +741,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// inclusive, so a tile that only touches an edge is still composited.
 					if (im.Bounds.Y2 >= surfaceBBox.Y1 && im.Bounds.Y1 <= surfaceBBox.Y2 && im.Bounds.X2 >= surfaceBBox.X1 && im.Bounds.X1 <= surfaceBBox.X2)
 					{
-						FunctionSettings.BatchBuildMenu(this.currentSurface, im, 255, surfaceBBox, colorBuffer);
+						FunctionSettings.BatchBuildMenu(this.currentSurface, im, (int)(node.Alpha * 255.0 + 0.5), surfaceBBox, colorBuffer);
 					}
 				}
 			}

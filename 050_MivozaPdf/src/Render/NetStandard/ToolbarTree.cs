@@ -791,20 +791,29 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            if (mask != null)
+            byte alpha = (byte)((255.0d * opacity) + 0.5d);
+            // Without a clip bitmap the opacity alone becomes a uniform mask.
+            if (mask == null && alpha != 255)
             {
-                byte alpha = (byte)((255.0d * opacity) + 0.5d);
+                mask = new byte[bounds.Width * bounds.Height];
+                for (int index = 0; index < mask.Length; index++)
+                {
+                    mask[index] = alpha;
+                }
+            }
+            else if (mask != null)
+            {
                 // When alpha is 255 (full opacity) the mask is used as it is, which skips a pass
                 // over every byte.
                 if (alpha != 255)
                 {
+                    mask = (byte[])mask.Clone();
                     for (int index = 0; index < mask.Length; index++)
                     {
                         // Scales each mask byte by alpha/256, with 255 added so that rounding goes
                         // upward. For example, a mask byte of 255 with alpha 128 gives (255 +
-                        // 32640) >> 8 = 128, and a mask byte of 0 stays 0. This writes into the
-                        // live clip bitmap of the current state, so the clip mask for later
-                        // drawing is scaled too.
+                        // 32640) >> 8 = 128, and a mask byte of 0 stays 0. A copy is scaled, so
+                        // the clip bitmap of the current state is left as it is.
                         mask[index] = (byte)(((255 + (mask[index] * alpha))) >> 8);
                     }
                 }

@@ -205,7 +205,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				this.fillContext.urlHandle = null;
 			}
+			this.fillContext.captionHandle = antiAlias;
 			new SelectionScope().DisconnectSelection(networkEditor, this.fillContext, toolboxSerializer, false);
+			this.fillContext.captionHandle = false;
 			pcitureDictionary.variableToken = false;
 		}
 
@@ -773,13 +775,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 				}
 			}
-			// The opacity is folded into the clip bitmap in place; for alpha 128 a byte of 255
-			// becomes (255+255*128)>>8 = 128.
-			if (mask != null)
+			// The opacity is folded into a copy of the clip bitmap, or into a uniform mask when
+			// there is none; for alpha 128 a byte of 255 becomes (255+255*128)>>8 = 128.
+			byte alpha = (byte)(255.0 * opacity + 0.5);
+			if (mask == null && alpha != 255)
 			{
-				byte alpha = (byte)(255.0 * opacity + 0.5);
+				mask = new byte[bounds.Width * bounds.Height];
+				for (int index = 0; index < mask.Length; index++)
+				{
+					mask[index] = alpha;
+				}
+			}
+			else if (mask != null)
+			{
 				if (alpha != 255)
 				{
+					mask = (byte[])mask.Clone();
 					for (int index = 0; index < mask.Length; index++)
 					{
 						mask[index] = (byte)((255 + mask[index] * alpha) >> 8);
