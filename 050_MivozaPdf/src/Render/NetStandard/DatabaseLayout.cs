@@ -36,16 +36,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             while (count > 0)
             {
-                // B and R are swapped to give RGBA; the position moves 4 bytes at a time, so
-                // counts are expected to be multiples of 4.
-                buffer[offset] = surface.Bitmap[userDataLength + 2];
-                buffer[offset + 1] = surface.Bitmap[userDataLength + 1];
-                buffer[offset + 2] = surface.Bitmap[userDataLength + 0];
-                buffer[offset + 3] = surface.Bitmap[userDataLength + 3];
+                // B and R are swapped to give RGBA; each byte's channel follows from the position,
+                // so reads may start and end mid-pixel.
+                int c = (int)(userDataLength % 4);
+                buffer[offset] = surface.Bitmap[userDataLength - c + (c == 3 ? 3 : 2 - c)];
 
-                count -= 4;
-                offset += 4;
-                userDataLength += 4;
+                count--;
+                offset++;
+                userDataLength++;
             }
             return readCount;
         }

@@ -25,14 +25,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // Each gray byte is copied into R, G and B; the output position divided by 4 gives
                 // the source pixel.
-                buffer[offset] = buffer[offset + 1] = buffer[offset + 2] = surface.Bitmap[userDataLength / 4];
-                buffer[offset + 3] = 255;
+                buffer[offset] = (userDataLength % 4 == 3) ? (byte)255 : surface.Bitmap[userDataLength / 4];
 
-                // The position only moves in steps of 4, so a count that is not a multiple of 4
-                // still writes a whole pixel.
-                userDataLength += 4;
-                count -= 4;
-                offset += 4;
+                userDataLength++;
+                count--;
+                offset++;
             }
 
             return readCount;

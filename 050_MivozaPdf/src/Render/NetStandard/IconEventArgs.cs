@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         public override int Read(byte[] buffer, int offset, int count)
         {
             // The stream holds a surface with 4 bytes per pixel stored as alpha first; each pixel
-            // is rotated to RGBA. Reads are assumed to be multiples of 4 bytes.
+            // is rotated to RGBA, one byte at a time, so reads may start and end mid-pixel.
             if ((captionHandle == 0L) || (userDataLength == captionHandle))
             {
                 return 0;
@@ -25,14 +25,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             while (count > 0)
             {
-                buffer[offset] = surface.Bitmap[userDataLength + 1];
-                buffer[offset + 1] = surface.Bitmap[userDataLength + 2];
-                buffer[offset + 2] = surface.Bitmap[userDataLength + 3];
-                buffer[offset + 3] = surface.Bitmap[userDataLength + 0];
+                int c = (int)(userDataLength % 4);
+                buffer[offset] = surface.Bitmap[userDataLength - c + (c + 1) % 4];
 
-                count -= 4;
-                offset += 4;
-                userDataLength += 4;
+                count--;
+                offset++;
+                userDataLength++;
             }
             return readCount;
         }

@@ -174,21 +174,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// Maps the output offset back to the source: output byte 8 is pixel 2, which starts at
 			// source byte 6.
 			var imagePos = (int) (userDataLength/4)*3;
+			var channel = (int) (userDataLength%4);
 
 			var surface = this.nextVersion as PdfRgbRenderingSurface;
 
-			// Writes whole pixels, so count is expected to be a multiple of 4 and the read to
-			// start on a pixel boundary.
+			// Writes one byte at a time, so a read may start and end mid-pixel.
 			while (count > 0)
 			{
-				buffer[offset] = surface.Bitmap[imagePos];
-				buffer[offset + 1] = surface.Bitmap[imagePos + 1];
-				buffer[offset + 2] = surface.Bitmap[imagePos + 2];
-				buffer[offset + 3] = 255;
+				buffer[offset] = channel == 3 ? (byte) 255 : surface.Bitmap[imagePos + channel];
 
-				imagePos += 3;
-				count -= 4;
-				offset += 4;
+				channel++;
+				if (channel == 4)
+				{
+					channel = 0;
+					imagePos += 3;
+				}
+				count--;
+				offset++;
 			}
 
 			userDataLength += read;

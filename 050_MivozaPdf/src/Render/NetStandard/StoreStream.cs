@@ -25,13 +25,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // Each gray byte is repeated into R, G and B with opaque alpha; output position 12
                 // reads gray pixel 3.
-                buffer[offset] = buffer[offset + 1] = buffer[offset + 2] = surface.Bitmap[userDataLength / 4];
-                buffer[offset + 3] = 255;
+                buffer[offset] = (userDataLength % 4 == 3) ? (byte)255 : surface.Bitmap[userDataLength / 4];
 
-                // The position moves 4 bytes at a time, so reads should be multiples of 4.
-                userDataLength += 4;
-                count -= 4;
-                offset += 4;
+                userDataLength++;
+                count--;
+                offset++;
             }
 
             return readCount;

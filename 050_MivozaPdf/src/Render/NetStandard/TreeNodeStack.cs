@@ -23,18 +23,21 @@ namespace Mivoza.Pdf.Render.NetStandard
             // The stream position counts 4 output bytes per pixel, while storage uses 3; position
             // 8 maps to source byte 6.
             int i = ((int)userDataLength / 4) * 3;
+            int c = (int)userDataLength % 4;
 
             while (count > 0)
             {
-                buffer[offset] = surface.Bitmap[i + 2];
-                buffer[offset + 1] = surface.Bitmap[i + 1];
-                buffer[offset + 2] = surface.Bitmap[i + 0];
                 // BGR storage has no alpha, so every output pixel is opaque.
-                buffer[offset + 3] = 255;
+                buffer[offset] = (c == 3) ? (byte)255 : surface.Bitmap[i + 2 - c];
 
-                i += 3;
-                count -= 4;
-                offset += 4;
+                c++;
+                if (c == 4)
+                {
+                    c = 0;
+                    i += 3;
+                }
+                count--;
+                offset++;
             }
             userDataLength += readCount;
             return readCount;
