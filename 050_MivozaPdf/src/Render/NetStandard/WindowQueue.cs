@@ -928,8 +928,8 @@ namespace Mivoza.Pdf.Render.NetStandard
           
             if (fontMatrix != null)
             {
-                // A matrix or box of any length other than six is ignored, and the program's own
-                // defaults are kept.
+                // A matrix of any length other than six, or a box of any length other than four,
+                // is ignored, and the program's own defaults are kept.
                 if (fontMatrix.Length == 6)
                 {
                     var values = ImageOptions.DisconnectSelection(fontMatrix);
@@ -941,7 +941,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (fontBBox != null)
             {
-                if (fontBBox.Length == 6)
+                if (fontBBox.Length == 4)
                 {
                     var box = ImageOptions.DisconnectSelection(fontBBox);
                     type3Font.HideStub = box;
