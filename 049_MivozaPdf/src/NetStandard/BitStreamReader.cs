@@ -31,11 +31,11 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// True when no buffered bits are left.
+        /// True when no buffered bits are left and the stream is read to its end.
         /// </summary>
         public bool NoMoreData
         {
-            get { return bitCount == 0; }
+            get { return bitCount == 0 && input.Position >= input.Length; }
         }
 
         /// <summary>

@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 
 			shading.Functions = functionList.ToArray();
-			shading.UseFunction = true;
+			shading.UseFunction = false;
 
 			// extend
 			bool extend0 = false;
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Rendering.Core
 					{
 						item[0] = args[r].variableToken;
 						item[1] = args[r].rootSession;
-						args[r].userDataLength = function.Calculate(item);
+						args[r].userDataLength = shading.CalculateColor(item);
 
 						point.X = args[r].variableToken;
 						point.Y = args[r].rootSession;
@@ -580,6 +580,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 			while (!stream.NoMoreData)
 			{
+				p3 = new FormEditor();
 				edgeFlag = stream.ReadBits(bits.rootSession);
 				p3.variableToken = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
 				p3.rootSession = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
@@ -813,7 +814,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 					for(index = 0;index < 12;index++)
 					{
-						prev[index] = args[index];
+						prev[index] = new DialogStream { BatchBuildMenu = args[index].BatchBuildMenu, ConnectRegistry = args[index].ConnectRegistry };
 					}
 
 					for (index = 0; index < 4; ++index)
@@ -939,7 +940,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 					for (index = 0; index < 16; index++)
 					{
-						prev[index] = args[index];
+						prev[index] = new DialogStream { BatchBuildMenu = args[index].BatchBuildMenu, ConnectRegistry = args[index].ConnectRegistry };
 					}
 
 					for (index = 0; index < 4; ++index)
@@ -1042,7 +1043,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			bits.propStoreMap = (int)dictionary.GetKeyValueAsNumber(PdfNames.BitsPerComponent, 0);
 			PdfCosArray decode = dictionary[PdfNames.Decode] as PdfCosArray;
 
-			if (decode != null && decode.Length == 6)
+			if (decode != null && decode.Length >= 6)
 			{
 				var bitsValues = ImageOptions.DisconnectSelection(decode);
 
@@ -1242,10 +1243,10 @@ namespace Mivoza.Pdf.Rendering.Core
 
 		internal static void FreeDevice(ReferenceQueue source, ReferenceQueue first, ReferenceQueue second)
 		{
-			SplitPage(source.variableToken[0], first.variableToken[0], second.variableToken[0], 4);
-			SplitPage(source.variableToken[0], first.variableToken[0], second.variableToken[0], 4);
-			SplitPage(source.variableToken[0], first.variableToken[0], second.variableToken[0], 4);
-			SplitPage(source.variableToken[0], first.variableToken[0], second.variableToken[0], 4);
+			SplitPage(Column(source, 0), Column(first, 0), Column(second, 0), 1);
+			SplitPage(Column(source, 1), Column(first, 1), Column(second, 1), 1);
+			SplitPage(Column(source, 2), Column(first, 2), Column(second, 2), 1);
+			SplitPage(Column(source, 3), Column(first, 3), Column(second, 3), 1);
 			Array.Copy(source.rootSession[0], first.rootSession[0], source.rootSession[0].Length);
 			Array.Copy(source.rootSession[1], first.rootSession[1], source.rootSession[1].Length);
 			DetachWindow(first.rootSession[2], source.rootSession[1], source.rootSession[2]); 
@@ -1254,6 +1255,11 @@ namespace Mivoza.Pdf.Rendering.Core
 			Array.Copy(first.rootSession[2], second.rootSession[1], first.rootSession[2].Length);
 			Array.Copy(source.rootSession[2], second.rootSession[2], source.rootSession[2].Length);
 			Array.Copy(source.rootSession[3], second.rootSession[3], source.rootSession[3].Length);
+		}
+
+		private static DialogStream[] Column(ReferenceQueue patch, int column)
+		{
+			return new DialogStream[] { patch.variableToken[0][column], patch.variableToken[1][column], patch.variableToken[2][column], patch.variableToken[3][column] };
 		}
 
 		internal static void OpenProject(ReferenceQueue patch, GraphicShading shading)
