@@ -24,8 +24,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		private double[] backdropColor;
 
 		private PdfRenderingSurface softMaskSurface;
-		[ThreadStatic]
-		private static BoundingBox softMaskBounds;
+		private BoundingBox softMaskBounds;
 		[ThreadStatic]
 		private object canvas;
 		private int[] bounds;
