@@ -178,8 +178,8 @@ namespace Mivoza.Pdf.Rendering
             if (surface != null)
             {
                 // A black-and-white target is drawn first into an 8-bit gray surface;
-                // WritePngImage and WriteTiffImage binarise it into the caller's surface
-                // afterwards.
+                // WritePngImage and WriteTiffImage, or the no-stream path below, binarise it
+                // into the caller's surface afterwards.
                 surface = surface.BaseSurface;
                 if (surface.Type == PdfRenderingSurfaceType.BlackWhite)
                 {
@@ -240,6 +240,12 @@ namespace Mivoza.Pdf.Rendering
             // Blocks until drawing ends; writing the stream before this would encode a partly
             // drawn surface.
             renderer.JoinProcess();
+
+            if (stream == null && settings.RenderingSurface != null && settings.RenderingSurface.Type == PdfRenderingSurfaceType.BlackWhite)
+            {
+                PdfBlackWhiteRenderingSurface bwSurface = settings.RenderingSurface as PdfBlackWhiteRenderingSurface;
+                bwSurface.BinarizationFilter.DisposeSymbol(surface as PdfByteRenderingSurface, bwSurface);
+            }
 
             if (stream != null)
             {
@@ -407,6 +413,12 @@ namespace Mivoza.Pdf.Rendering
             // Draws the prepared list; RenderingErrors is left as it is and not updated by this
             // method.
             renderer.RenderSurface(surface, box, rect, rect, settings, renderList, this._page.Rotation);
+
+            if (stream == null && settings.RenderingSurface != null && settings.RenderingSurface.Type == PdfRenderingSurfaceType.BlackWhite)
+            {
+                PdfBlackWhiteRenderingSurface bwSurface = settings.RenderingSurface as PdfBlackWhiteRenderingSurface;
+                bwSurface.BinarizationFilter.DisposeSymbol(surface as PdfByteRenderingSurface, bwSurface);
+            }
 
             if (stream != null)
             {
