@@ -103,9 +103,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 			if (colorSpace.Type == PdfColorSpaceType.Cmyk)
 			{
-				// CMYK sources get a surface with 2 channels, which is a gray plus alpha layout
-				// rather than five CMYK channels.
-				return new NChannelRenderingSurface(x, y, width, height, 2);
+				// CMYK sources get a surface with the same channel count as the source (CMYK plus alpha).
+				return new NChannelRenderingSurface(x, y, width, height, channelCount);
 			}
 
 			// we want similar (not same) format as source
