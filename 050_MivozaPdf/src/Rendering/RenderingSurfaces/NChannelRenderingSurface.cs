@@ -58,9 +58,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		internal override PdfRenderingSurface PublishDevice()
 		{
-			// A 0x0 surface that takes over this buffer by reference; note that its channelCount
-			// is 1.
-			return new NChannelRenderingSurface(0,0,1) {bitmap = bitmap};
+			// A 0x0 surface that takes over this buffer by reference, with the same channelCount.
+			return new NChannelRenderingSurface(0,0,channelCount) {bitmap = bitmap};
 		}
 
 		/// <summary>
@@ -105,11 +104,11 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			// no cmyk yet
 			byte colorComponent = (byte)((r + g + b) / 3);
-			// Every byte, alpha included, gets the RGB average and the a argument is ignored; for
-			// example (255, 0, 0) fills every byte with 85.
+			// Every byte gets the RGB average, except the alpha bytes of a gray plus alpha surface,
+			// which get a; for example (255, 0, 0) fills every colour byte with 85.
 			for (var i = 0; i < bitmap.Length; i++)
 			{
-				bitmap[i] = colorComponent;
+				bitmap[i] = (channelCount == 2 && i % 2 == 1) ? a : colorComponent;
 			}
 		}
 
