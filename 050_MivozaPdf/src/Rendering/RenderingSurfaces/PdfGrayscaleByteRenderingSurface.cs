@@ -162,7 +162,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			{
 				return this;
 			}
-			PdfGrayscaleByteRenderingSurface pdfGrayscaleByteRenderingSurface = new PdfGrayscaleByteRenderingSurface(aabb.Width, aabb.Height);
+			PdfGrayscaleByteRenderingSurface pdfGrayscaleByteRenderingSurface = new PdfGrayscaleByteRenderingSurface(aabb.X1, aabb.Y1, aabb.Width, aabb.Height)
+			{
+				hasAlphaChannel = false
+			};
 			int height = aabb.Height;
 			int width = aabb.Width;
 			int num = aabb.Y1 - Bounds.Y1;
@@ -182,7 +185,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			int height = bounds.Height;
 			int width = bounds.Width;
-			PdfGrayscaleByteRenderingSurface pdfGrayscaleByteRenderingSurface = new PdfGrayscaleByteRenderingSurface(width, height);
+			PdfGrayscaleByteRenderingSurface pdfGrayscaleByteRenderingSurface = new PdfGrayscaleByteRenderingSurface(bounds.X1, bounds.Y1, width, height)
+			{
+				hasAlphaChannel = false
+			};
 			int num = bounds.X1 - Bounds.X1;
 			int num2 = bounds.Y1 - Bounds.Y1;
 			int width2 = Bounds.Width;
