@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 			if (type == 1)
 			{
-				BuildFunctionMesh(dictionary, shading, functionList[0]);
+				BuildFunctionMesh(dictionary, shading);
 			}
 			else if (type == 2)
 			{
@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			return shading;
 		}
 
-		private static void BuildFunctionMesh(PdfCosDictionary dictionary, GraphicShading shading, PdfFunction function)
+		private static void BuildFunctionMesh(PdfCosDictionary dictionary, GraphicShading shading)
 		{
 			double i, j, k, l;
 			FormEditor[] args = new FormEditor[] { new FormEditor(), new FormEditor(), new FormEditor(), new FormEditor() };
