@@ -29,7 +29,7 @@ namespace AutoProfiler.Tests
                 var parsers = new BarcodeParserSettings { BarcodeParserList = new List<SingleBarcodeParserSettings> { BarcodePdfJobTests.Parser("BOX", SingleBarcodeParserSettings.BarcodeType.QR) } };
                 string settings = Convert.ToBase64String(Encoding.UTF8.GetBytes(parsers.ToJson()));
 
-                string exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(AutoProfilerHost).Assembly.Location), "../../../../015_cyravikBarcodeScan/bin/Debug/cyravik.BarcodeScan.exe"));
+                string exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(AutoProfilerHost).Assembly.Location), "../../../../cyravik.BarcodeScan/bin/Debug/cyravik.BarcodeScan.exe"));
                 var psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + settings)
                 {
                     UseShellExecute = false,

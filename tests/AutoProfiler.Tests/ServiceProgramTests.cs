@@ -16,7 +16,7 @@ namespace AutoProfiler.Tests
         [Fact]
         public void OneCycleStopsAtTheLicenceCheck()
         {
-            string exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(AutoProfilerHost).Assembly.Location), "../../../../025_cyravikAutoProfiler/bin/Debug/cyravik.AutoProfiler.exe"));
+            string exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(AutoProfilerHost).Assembly.Location), "../../../../cyravik.AutoProfiler/bin/Debug/cyravik.AutoProfiler.exe"));
             var psi = new ProcessStartInfo("mono", "\"" + exe + "\" /i")
             {
                 UseShellExecute = false,

@@ -11,7 +11,7 @@ using NhConfiguration = NHibernate.Cfg.Configuration;
 
 /// <summary>
 /// A fresh PostgreSQL database per test run, given the schema by the server's script file
-/// (036_cyravikServices/DatabaseScripts/DatabaseScripts.xml) and opened through NHibernate the way
+/// (cyravik.Services/DatabaseScripts/DatabaseScripts.xml) and opened through NHibernate the way
 /// 036's DatabaseConfiguration does it. Dropped again at the end.
 /// </summary>
 public sealed class DatabaseFixture : IDisposable

@@ -65,7 +65,7 @@ namespace Server.Tests
         [Fact]
         public void ProgramStopsAtTheLicenceCheck()
         {
-            string exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(LoginTests).Assembly.Location), "../../../../044_cyravikServer/bin/Debug/cyravik.Server.exe"));
+            string exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(LoginTests).Assembly.Location), "../../../../cyravik.Server/bin/Debug/cyravik.Server.exe"));
             var psi = new ProcessStartInfo("mono", "\"" + exe + "\" /i") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             using (var p = Process.Start(psi))
             {
