@@ -149,7 +149,7 @@ namespace cyravik.AutoProfiler.Logic
 
                     switch (apSettings.DocContentParser)
                     {
-#if MIVOZA_PARSERS // the barcode and PDF parsers join the build with the PDF library's graphics and renderer issues
+#if MIVOZA_PARSERS // set when the project builds with WithPdfParts (Mivoza.Pdf whole and Mivoza.Pdf.Render), which the barcode and PDF parsers need
                         case AutoProfilerSettings.DocContentParsers.BarcodeContentParser:
                             BarcodeParserSettings barcodeParserSettings = apSettings.DocContentParserSettings as BarcodeParserSettings;
                             docContentParser = new DocContent.Barcode.BarcodeContentParser();
@@ -159,7 +159,7 @@ namespace cyravik.AutoProfiler.Logic
                             MailParserSettings mailParserSettings = apSettings.DocContentParserSettings as MailParserSettings;
                             docContentParser = new DocContent.Mail.MailContentParser();
                             break;
-#if MIVOZA_PARSERS // the barcode and PDF parsers join the build with the PDF library's graphics and renderer issues
+#if MIVOZA_PARSERS // set when the project builds with WithPdfParts (Mivoza.Pdf whole and Mivoza.Pdf.Render), which the barcode and PDF parsers need
                         case AutoProfilerSettings.DocContentParsers.PdfContentParser:
                             PdfParserSettings pdfParserSettins = apSettings.DocContentParserSettings as PdfParserSettings;
                             docContentParser = new DocContent.Pdf.PdfContentParser();

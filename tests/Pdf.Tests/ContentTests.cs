@@ -10,7 +10,7 @@ using Mivoza.Pdf.Transforms;
 namespace Pdf.Tests
 {
     /// <summary>
-    /// Text extraction (issue 12): PdfContentExtractor reads back the text of a page the library
+    /// Text extraction: PdfContentExtractor reads back the text of a page the library
     /// draws and of a page Ghostscript writes (014's PDF parser, 017's OCR split and overlay).
     /// </summary>
     public class ContentTests

@@ -13,7 +13,7 @@ using Xunit;
 namespace Pdf.Tests
 {
     /// <summary>
-    /// The core of Mivoza.Pdf that is in the build (issue 11): COS objects, writer, stream
+    /// The core of Mivoza.Pdf that is in the build: COS objects, writer, stream
     /// filters, document information.
     /// </summary>
     public class CoreTests

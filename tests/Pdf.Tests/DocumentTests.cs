@@ -14,7 +14,7 @@ using Mivoza.Pdf.Spatial;
 namespace Pdf.Tests
 {
     /// <summary>
-    /// The document jobs of issue 11: open, inspect, split, merge, attachments, refusal of
+    /// The document jobs: open, inspect, split, merge, attachments, refusal of
     /// damaged data and compressed saving, on PDFs the library makes and on one Ghostscript makes.
     /// </summary>
     public class DocumentTests

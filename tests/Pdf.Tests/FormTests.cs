@@ -11,7 +11,7 @@ using Xunit;
 namespace Pdf.Tests
 {
     /// <summary>
-    /// Form fields and annotations of a page (issue 12): 014's PDF parser reads the field values,
+    /// Form fields and annotations of a page: 014's PDF parser reads the field values,
     /// 017's OCR split lists annotation contents and fields; the PDF is one Ghostscript writes.
     /// </summary>
     public class FormTests
