@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using cyravik.Services.Common;
 using NHibernate.Linq;
 using cyravik.Services.Helper.ConditionHelper;
-using aku = cyravik.Services.LogWrapper<cyravik.Services.ObjectFunctions.BusinessAutoCalcProcessor>;
+using Log = cyravik.Services.LogWrapper<cyravik.Services.ObjectFunctions.BusinessAutoCalcProcessor>;
 using cyravik.Services.Helper;
 using cyravik.Contract.Common;
 using cyravik.Contract.Operations.Browsing;
@@ -80,7 +80,7 @@ namespace cyravik.Services.ObjectFunctions
             }
             catch (Exception exc)
             {
-                aku.ErrorFormat("Error trying to auto-calculate field value {0}. Details: {1}",
+                Log.ErrorFormat("Error trying to auto-calculate field value {0}. Details: {1}",
                     otd.Autocalcexpression, exc.Message);
             }
 
@@ -114,7 +114,7 @@ namespace cyravik.Services.ObjectFunctions
             }
             catch (Exception exc)
             {
-                aku.WarnFormat("Error evaluating field expression {0}. Details: {1}", expression, exc.Message);
+                Log.WarnFormat("Error evaluating field expression {0}. Details: {1}", expression, exc.Message);
                 // A failing placeholder becomes empty text so the rest of the expression can still
                 // be substituted.
                 return string.Empty;
@@ -133,7 +133,7 @@ namespace cyravik.Services.ObjectFunctions
             }
             catch (Exception exc)
             {
-                aku.ErrorFormat("Error trying to calculate if-attribute {0}. Details: {1}", ifCondition, exc.Message);
+                Log.ErrorFormat("Error trying to calculate if-attribute {0}. Details: {1}", ifCondition, exc.Message);
                 return false;
             }
         }
@@ -251,7 +251,7 @@ namespace cyravik.Services.ObjectFunctions
                     }
                     else
                     {
-                        aku.WarnFormat("Requested AutoCalc expression references unknown type {0}", typeName);
+                        Log.WarnFormat("Requested AutoCalc expression references unknown type {0}", typeName);
                         return string.Empty;
                     }
                 }
@@ -336,7 +336,7 @@ namespace cyravik.Services.ObjectFunctions
                     }
                     else
                     {
-                        aku.WarnFormat("Requested AutoCalc expression references unknown type {0}", typeName);
+                        Log.WarnFormat("Requested AutoCalc expression references unknown type {0}", typeName);
                         return string.Empty;
                     }
                 }

@@ -6,7 +6,7 @@ using cyravik.Services.Helper;
 using NHibernate;
 using NHibernate.Linq;
 using ServiceStack;
-using aku = cyravik.Services.LogWrapper<cyravik.Services.ObjectFunctions.BusinessObjectDelete>;
+using Log = cyravik.Services.LogWrapper<cyravik.Services.ObjectFunctions.BusinessObjectDelete>;
 using System.Transactions;
 
 namespace cyravik.Services.ObjectFunctions
