@@ -1189,8 +1189,8 @@ namespace LayoutEditor
                 // Width and height fall back to 1 pixel, because RenderTargetBitmap rejects zero
                 // sizes. The DPI is scaled by the main window's device transform, so the bitmap
                 // matches screen pixels. Example: a device transform of 1.25 gives 120 DPI.
-                int width = (int)formatter.MinWidth > 0 ? (int)Math.Max(formatter.TextGeometry.Bounds.Width, formatter.MinWidth) : (int)1;
-                int height = (int)formatter.MinHeight > 0 ? (int)formatter.MinHeight : (int)1;
+                int width = (int)formatter.MinWidth > 0 ? (int)Math.Max(formatter.TextGeometry.Bounds.Width, formatter.MinWidth) : 1;
+                int height = (int)formatter.MinHeight > 0 ? (int)formatter.MinHeight : 1;
                 RenderTargetBitmap rtb = new RenderTargetBitmap(
                     width,
                     height,

@@ -274,7 +274,7 @@ namespace cyravik.Services.Common
                 int itemCounter = 0; //Counter aus der Suche -macht eigenlich keinen Sinn, weil beim merging mehrere provider addiert werden muessen
                 // Each type contributes at most 50 hits, but the provider's full count is added to
                 // the total, so the total can exceed the list that is paged.
-                IList<Objects> tmpResult = Business.Search.GetAdvancedQueryResults(constr, sortConditions, (int)50, 0, out itemCounter);
+                IList<Objects> tmpResult = Business.Search.GetAdvancedQueryResults(constr, sortConditions, 50, 0, out itemCounter);
 
                 if (tmpResult != null && tmpResult.Count > 0)
                 {
