@@ -622,7 +622,7 @@ namespace Mivoza.Pdf
 
 		internal override void DetachWindow()
 		{
-			FileProvider.BuildControl(m_graphics.SaveToolbar.InternalStream);
+			ContentStreamWriter.BuildControl(m_graphics.SaveToolbar.InternalStream);
 		}
 
 		internal override void SplitPage()
@@ -631,7 +631,7 @@ namespace Mivoza.Pdf
 			// The page transform uses the crop box when one is set, otherwise the media box, plus
 			// the current rotation.
 			PdfStandardRectangle graphicsBox = m_cropBox != null ? m_cropBox : m_mediaBox;
-			FileProvider.ResolveMemory(m_graphics.SaveToolbar.InternalStream, graphicsBox.LLX, graphicsBox.LLY, graphicsBox.URX, graphicsBox.URY, this.Rotation);
+			ContentStreamWriter.ResolveMemory(m_graphics.SaveToolbar.InternalStream, graphicsBox.LLX, graphicsBox.LLY, graphicsBox.URX, graphicsBox.URY, this.Rotation);
 		}
 
 		internal override PdfOptionalContentGroup SearchForm(string name)

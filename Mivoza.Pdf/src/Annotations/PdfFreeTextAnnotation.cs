@@ -625,8 +625,8 @@ namespace Mivoza.Pdf.Annotations
 			double[] team = this.DrawBorder(this.appearance, false);
 			// The clip rectangle is inset by the border on each side. With width 100, height 50
 			// and a border of 1, the clip is at (1,1) with size 98 x 48.
-			FileProvider.ToggleDisk(this.appearance.Graphics.SaveToolbar.InternalStream, team[0], team[1], width - team[0] - team[2], height - team[1] - team[3], 0d);
-			FileProvider.RebuildTreeNode(this.appearance.Graphics.SaveToolbar.InternalStream);
+			ContentStreamWriter.ToggleDisk(this.appearance.Graphics.SaveToolbar.InternalStream, team[0], team[1], width - team[0] - team[2], height - team[1] - team[3], 0d);
+			ContentStreamWriter.RebuildTreeNode(this.appearance.Graphics.SaveToolbar.InternalStream);
 
 			// fill color bounding
 			PdfColor rect = this.InteriorColor;
@@ -788,18 +788,18 @@ namespace Mivoza.Pdf.Annotations
 				double height = token.Height;
 				// The stroke path sits half a border width inside each edge, so the whole line
 				// stays inside the box.
-				FileProvider.SaveDialog(token.Graphics.SaveToolbar.InternalStream, borderWidth / 2, borderWidth / 2);
-				FileProvider.SortFunction(token.Graphics.SaveToolbar.InternalStream, width - borderWidth / 2, borderWidth / 2);
-				FileProvider.SortFunction(token.Graphics.SaveToolbar.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
-				FileProvider.SortFunction(token.Graphics.SaveToolbar.InternalStream, borderWidth / 2, height - borderWidth / 2);
-				FileProvider.JoinPackage(token.Graphics.SaveToolbar.InternalStream);
-				FileProvider.ClearGroup(token.Graphics.SaveToolbar.InternalStream, borderColor.ColorSpace.FreePlugin);
+				ContentStreamWriter.SaveDialog(token.Graphics.SaveToolbar.InternalStream, borderWidth / 2, borderWidth / 2);
+				ContentStreamWriter.SortFunction(token.Graphics.SaveToolbar.InternalStream, width - borderWidth / 2, borderWidth / 2);
+				ContentStreamWriter.SortFunction(token.Graphics.SaveToolbar.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
+				ContentStreamWriter.SortFunction(token.Graphics.SaveToolbar.InternalStream, borderWidth / 2, height - borderWidth / 2);
+				ContentStreamWriter.JoinPackage(token.Graphics.SaveToolbar.InternalStream);
+				ContentStreamWriter.ClearGroup(token.Graphics.SaveToolbar.InternalStream, borderColor.ColorSpace.FreePlugin);
 				// doubleBuffer is shared by the border and the fill, and each call reads only the
 				// number of components just written.
 				int colorComponents = borderColor.PublishDevice(doubleBuffer, 0);
-				FileProvider.FormatBookmark(token.Graphics.SaveToolbar.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, colorComponents);
-				FileProvider.SortTextFile(token.Graphics.SaveToolbar.InternalStream, borderWidth);
-				FileProvider.EnableFunction(token.Graphics.SaveToolbar.InternalStream);
+				ContentStreamWriter.FormatBookmark(token.Graphics.SaveToolbar.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, colorComponents);
+				ContentStreamWriter.SortTextFile(token.Graphics.SaveToolbar.InternalStream, borderWidth);
+				ContentStreamWriter.EnableFunction(token.Graphics.SaveToolbar.InternalStream);
 				left = right = top = bottom = borderWidth;
 			}
 
@@ -815,15 +815,15 @@ namespace Mivoza.Pdf.Annotations
 		{
 			double width = token.Width, height = token.Height;
 
-			FileProvider.SaveDialog(token.Graphics.SaveToolbar.InternalStream, 0.0d, 0.0d);
-			FileProvider.SortFunction(token.Graphics.SaveToolbar.InternalStream, width, 0.0d);
-			FileProvider.SortFunction(token.Graphics.SaveToolbar.InternalStream, width, height);
-			FileProvider.SortFunction(token.Graphics.SaveToolbar.InternalStream, 0.0d, height);
-			FileProvider.JoinPackage(token.Graphics.SaveToolbar.InternalStream);
-			FileProvider.SearchSymbol(token.Graphics.SaveToolbar.InternalStream, color.ColorSpace.FreePlugin);
+			ContentStreamWriter.SaveDialog(token.Graphics.SaveToolbar.InternalStream, 0.0d, 0.0d);
+			ContentStreamWriter.SortFunction(token.Graphics.SaveToolbar.InternalStream, width, 0.0d);
+			ContentStreamWriter.SortFunction(token.Graphics.SaveToolbar.InternalStream, width, height);
+			ContentStreamWriter.SortFunction(token.Graphics.SaveToolbar.InternalStream, 0.0d, height);
+			ContentStreamWriter.JoinPackage(token.Graphics.SaveToolbar.InternalStream);
+			ContentStreamWriter.SearchSymbol(token.Graphics.SaveToolbar.InternalStream, color.ColorSpace.FreePlugin);
 			int colorComponents = color.PublishDevice(doubleBuffer, 0);
-			FileProvider.OpenDialog(token.Graphics.SaveToolbar.InternalStream, color.ColorSpace, doubleBuffer, 0, colorComponents);
-			FileProvider.ClearBookmark(token.Graphics.SaveToolbar.InternalStream);
+			ContentStreamWriter.OpenDialog(token.Graphics.SaveToolbar.InternalStream, color.ColorSpace, doubleBuffer, 0, colorComponents);
+			ContentStreamWriter.ClearBookmark(token.Graphics.SaveToolbar.InternalStream);
 		}
 	}
 }

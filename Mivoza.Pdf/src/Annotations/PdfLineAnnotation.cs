@@ -577,7 +577,7 @@ namespace Mivoza.Pdf.Annotations
 
             // Set transform matrix.
 
-            double[] matrixLM = FileProvider.BatchBuildMenu(bboxRectangle, rotation);
+            double[] matrixLM = ContentStreamWriter.BatchBuildMenu(bboxRectangle, rotation);
             lineAppearanceStream[PdfNames.Matrix] = new PdfCosArray(matrixLM);
 
             // Set line color.

@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Annotations
             }
             cosStreamForm[PdfNames.Resources] = resourceDictionary;
             cosStreamForm.InternalStream = new PdfBlockStream();
-            FileProvider.HideServer(cosStreamForm.InternalStream, gState);
+            ContentStreamWriter.HideServer(cosStreamForm.InternalStream, gState);
             double[] rectArr = ToggleServer.GetValues();
             // The box is taken from the absolute size of the rectangle, so it starts at the origin
             // whatever the corner order is.
@@ -231,28 +231,28 @@ namespace Mivoza.Pdf.Annotations
                 bboxArr[3] = tmp;
             }
             cosStreamForm[PdfNames.BBox] = new PdfCosArray(bboxArr);
-            double[] matrixArr = FileProvider.BatchBuildMenu(bboxArr, Rotation);
+            double[] matrixArr = ContentStreamWriter.BatchBuildMenu(bboxArr, Rotation);
             cosStreamForm[PdfNames.Matrix] = new PdfCosArray(matrixArr);
             // Nothing is drawn without a colour, leaving a stream that holds only the optional
             // graphics state.
             if (Color != null)
             {
                 int len = Color.PublishDevice(doubleBuffer, 0);
-                FileProvider.SearchSymbol(cosStreamForm.InternalStream, Color.ColorSpace.FreePlugin);
-                FileProvider.OpenDialog(cosStreamForm.InternalStream, Color.ColorSpace, doubleBuffer, 0, len);
-                FileProvider.ClearGroup(cosStreamForm.InternalStream, Color.ColorSpace.FreePlugin);
-                FileProvider.FormatBookmark(cosStreamForm.InternalStream, Color.ColorSpace, doubleBuffer, 0, len);
-                FileProvider.SortTextFile(cosStreamForm.InternalStream, 1);
+                ContentStreamWriter.SearchSymbol(cosStreamForm.InternalStream, Color.ColorSpace.FreePlugin);
+                ContentStreamWriter.OpenDialog(cosStreamForm.InternalStream, Color.ColorSpace, doubleBuffer, 0, len);
+                ContentStreamWriter.ClearGroup(cosStreamForm.InternalStream, Color.ColorSpace.FreePlugin);
+                ContentStreamWriter.FormatBookmark(cosStreamForm.InternalStream, Color.ColorSpace, doubleBuffer, 0, len);
+                ContentStreamWriter.SortTextFile(cosStreamForm.InternalStream, 1);
                 // The frame is inset one unit and drawn with a one-unit line, so the stroke stays
                 // inside the box.
-                FileProvider.UnregisterActivity(cosStreamForm.InternalStream, 1, 1, bboxArr[2] - 2, bboxArr[3] - 2, 5, 5, 0);
-                FileProvider.EnableFunction(cosStreamForm.InternalStream);
+                ContentStreamWriter.UnregisterActivity(cosStreamForm.InternalStream, 1, 1, bboxArr[2] - 2, bboxArr[3] - 2, 5, 5, 0);
+                ContentStreamWriter.EnableFunction(cosStreamForm.InternalStream);
                 // This flips the y axis for the label form that follows. The 10 matches the
                 // 10-point title font size.
-                FileProvider.AttachStub(cosStreamForm.InternalStream, 1, 0, 0, -1, 0, 10);
+                ContentStreamWriter.AttachStub(cosStreamForm.InternalStream, 1, 0, 0, -1, 0, 10);
                 // The label is offset 4 units and scaled to the box width minus 8, leaving 4 units
                 // of margin on each side.
-                FileProvider.CheckAssembly(cosStreamForm.InternalStream, "/StampText", 4, 0, headerGraphics.Width, headerGraphics.Height, 0, (bboxArr[2] - 8) / headerGraphics.Width, bboxArr[3] / headerGraphics.Height, 1, 1);
+                ContentStreamWriter.CheckAssembly(cosStreamForm.InternalStream, "/StampText", 4, 0, headerGraphics.Width, headerGraphics.Height, 0, (bboxArr[2] - 8) / headerGraphics.Width, bboxArr[3] / headerGraphics.Height, 1, 1);
                 cosStreamForm.InternalStream = ViewSettings.InsertGroup(cosStreamForm.InternalStream);
                 cosStreamForm[PdfNames.Filter] = PdfNames.FlateDecode;
             }

@@ -3,7 +3,7 @@ using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
 using Foo = Mivoza.Pdf.NetStandard.PathQueue;
 using Bar = Mivoza.Pdf.NetStandard.ViewSettings;
-using Baz = Mivoza.Pdf.NetStandard.FileProvider;
+using Baz = Mivoza.Pdf.NetStandard.ContentStreamWriter;
 
 namespace Mivoza.Pdf.Annotations
 {

@@ -83,9 +83,9 @@ namespace Mivoza.Pdf.Forms
 			// these, and is passed along as x, y, width, height.
 			double[] cropBoxMargins = this.ListPage(this.appearance, false);
 
-			FileProvider.ToggleDisk(this.appearance.Graphics.SaveToolbar.InternalStream, cropBoxMargins[0], cropBoxMargins[1], width - cropBoxMargins[0] - cropBoxMargins[2], height - cropBoxMargins[1] - cropBoxMargins[3], 0);
+			ContentStreamWriter.ToggleDisk(this.appearance.Graphics.SaveToolbar.InternalStream, cropBoxMargins[0], cropBoxMargins[1], width - cropBoxMargins[0] - cropBoxMargins[2], height - cropBoxMargins[1] - cropBoxMargins[3], 0);
 
-			FileProvider.RebuildTreeNode(this.appearance.Graphics.SaveToolbar.InternalStream);
+			ContentStreamWriter.RebuildTreeNode(this.appearance.Graphics.SaveToolbar.InternalStream);
 
 			if (this.Font != null)
 			{

@@ -449,8 +449,8 @@ namespace Mivoza.Pdf.Forms
 			double right = borders[2];
 			double top = borders[3];
 
-			FileProvider.ToggleDisk(appearance.Graphics.SaveToolbar.InternalStream, left, bottom, width - left - right, height - bottom - top, 0);
-			FileProvider.RebuildTreeNode(appearance.Graphics.SaveToolbar.InternalStream);
+			ContentStreamWriter.ToggleDisk(appearance.Graphics.SaveToolbar.InternalStream, left, bottom, width - left - right, height - bottom - top, 0);
+			ContentStreamWriter.RebuildTreeNode(appearance.Graphics.SaveToolbar.InternalStream);
 
 			string caption = Caption;
 			// With no font or no caption, only the background and border are drawn, and no text

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         internal void Rectangle(double x, double y, double width, double height)
         {
-            FileProvider.ToggleDisk(this.Stream, x, y, width, height, 0);
+            ContentStreamWriter.ToggleDisk(this.Stream, x, y, width, height, 0);
         }
 
         /// <summary>
@@ -56,11 +56,11 @@ namespace Mivoza.Pdf.Graphics
         {
             if (fillMode == PdfFillMode.EvenOdd)
             {
-                FileProvider.DetachWindow(this.Stream);
+                ContentStreamWriter.DetachWindow(this.Stream);
             }
             else
             {
-                FileProvider.ClearBookmark(this.Stream);
+                ContentStreamWriter.ClearBookmark(this.Stream);
             }
         }
     }

@@ -119,8 +119,8 @@ namespace Mivoza.Pdf.Graphics
 				// The pen is written through the current state, so it is emitted before the path
 				// that uses it.
 				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
-				FileProvider.ToggleNode (this.contentStream.InternalStream, x1, y1, x2, y2);
-				FileProvider.EnableFunction (this.contentStream.InternalStream);
+				ContentStreamWriter.ToggleNode (this.contentStream.InternalStream, x1, y1, x2, y2);
+				ContentStreamWriter.EnableFunction (this.contentStream.InternalStream);
 			}
 		}
 
@@ -219,16 +219,16 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null || brush != null) {
 				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
 				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
-				FileProvider.ToggleDisk (this.contentStream.InternalStream, x, y, width, height, rotation);
+				ContentStreamWriter.ToggleDisk (this.contentStream.InternalStream, x, y, width, height, rotation);
 
 				// Pen and brush together, pen alone and brush alone each finish the path with a
 				// different call. The same three-way choice appears in every shape method below.
 				if (pen != null && brush != null) {
-					FileProvider.SplitPage (this.contentStream.InternalStream);
+					ContentStreamWriter.SplitPage (this.contentStream.InternalStream);
 				} else if (pen != null) {
-					FileProvider.EnableFunction (this.contentStream.InternalStream);
+					ContentStreamWriter.EnableFunction (this.contentStream.InternalStream);
 				} else {
-					FileProvider.ClearBookmark (this.contentStream.InternalStream);
+					ContentStreamWriter.ClearBookmark (this.contentStream.InternalStream);
 				}
 			}
 		}
@@ -328,14 +328,14 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null || brush != null) {
 				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
 				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
-				FileProvider.UnregisterActivity (this.contentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
+				ContentStreamWriter.UnregisterActivity (this.contentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
 
 				if (pen != null && brush != null) {
-					FileProvider.SplitPage (this.contentStream.InternalStream);
+					ContentStreamWriter.SplitPage (this.contentStream.InternalStream);
 				} else if (pen != null) {
-					FileProvider.EnableFunction (this.contentStream.InternalStream);
+					ContentStreamWriter.EnableFunction (this.contentStream.InternalStream);
 				} else {
-					FileProvider.ClearBookmark (this.contentStream.InternalStream);
+					ContentStreamWriter.ClearBookmark (this.contentStream.InternalStream);
 				}
 			}
 		}
@@ -406,17 +406,17 @@ namespace Mivoza.Pdf.Graphics
 					// The fill rule matters only when there is a brush; a stroke-only path ignores
 					// fillMode.
 					if (fillMode == PdfFillMode.NonZeroWinding) {
-						FileProvider.SplitPage (this.contentStream.InternalStream);
+						ContentStreamWriter.SplitPage (this.contentStream.InternalStream);
 					} else {
-						FileProvider.SearchForm (this.contentStream.InternalStream);
+						ContentStreamWriter.SearchForm (this.contentStream.InternalStream);
 					}
 				} else if (pen != null) {  // pen => !brush
-					FileProvider.EnableFunction (this.contentStream.InternalStream);
+					ContentStreamWriter.EnableFunction (this.contentStream.InternalStream);
 				} else { // brush => !pen
 					if (fillMode == PdfFillMode.NonZeroWinding) {
-						FileProvider.ClearBookmark (this.contentStream.InternalStream);
+						ContentStreamWriter.ClearBookmark (this.contentStream.InternalStream);
 					} else {
-						FileProvider.DetachWindow (this.contentStream.InternalStream);
+						ContentStreamWriter.DetachWindow (this.contentStream.InternalStream);
 					}
 				}
 			}
@@ -505,14 +505,14 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null || brush != null) {
 				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
 				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
-				FileProvider.ReduceTextFile (this.contentStream.InternalStream, x, y, width, height, rotation);
+				ContentStreamWriter.ReduceTextFile (this.contentStream.InternalStream, x, y, width, height, rotation);
 
 				if (pen != null && brush != null) {
-					FileProvider.SplitPage (this.contentStream.InternalStream);
+					ContentStreamWriter.SplitPage (this.contentStream.InternalStream);
 				} else if (pen != null) {
-					FileProvider.EnableFunction (this.contentStream.InternalStream);
+					ContentStreamWriter.EnableFunction (this.contentStream.InternalStream);
 				} else {
-					FileProvider.ClearBookmark (this.contentStream.InternalStream);
+					ContentStreamWriter.ClearBookmark (this.contentStream.InternalStream);
 				}
 			}
 		}
@@ -613,14 +613,14 @@ namespace Mivoza.Pdf.Graphics
 				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
 				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
 				// The final argument selects the shape: 0 for an arc, 1 for a pie, 2 for a chord.
-				FileProvider.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 0);
+				ContentStreamWriter.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 0);
 
 				if (pen != null && brush != null) {
-					FileProvider.SplitPage (contentStream.InternalStream);
+					ContentStreamWriter.SplitPage (contentStream.InternalStream);
 				} else if (pen != null) {
-					FileProvider.EnableFunction (contentStream.InternalStream);
+					ContentStreamWriter.EnableFunction (contentStream.InternalStream);
 				} else {
-					FileProvider.ClearBookmark (contentStream.InternalStream);
+					ContentStreamWriter.ClearBookmark (contentStream.InternalStream);
 				}
 			}
 		}
@@ -720,14 +720,14 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null || brush != null) {
 				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
 				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
-				FileProvider.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 1);
+				ContentStreamWriter.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 1);
 
 				if (pen != null && brush != null) {
-					FileProvider.SplitPage (contentStream.InternalStream);
+					ContentStreamWriter.SplitPage (contentStream.InternalStream);
 				} else if (pen != null) {
-					FileProvider.EnableFunction (contentStream.InternalStream);
+					ContentStreamWriter.EnableFunction (contentStream.InternalStream);
 				} else {
-					FileProvider.ClearBookmark (contentStream.InternalStream);
+					ContentStreamWriter.ClearBookmark (contentStream.InternalStream);
 				}
 			}
 		}
@@ -827,14 +827,14 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null || brush != null) {
 				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
 				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
-				FileProvider.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 2);
+				ContentStreamWriter.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 2);
 
 				if (pen != null && brush != null) {
-					FileProvider.SplitPage (contentStream.InternalStream);
+					ContentStreamWriter.SplitPage (contentStream.InternalStream);
 				} else if (pen != null) {
-					FileProvider.EnableFunction (contentStream.InternalStream);
+					ContentStreamWriter.EnableFunction (contentStream.InternalStream);
 				} else {
-					FileProvider.ClearBookmark (contentStream.InternalStream);
+					ContentStreamWriter.ClearBookmark (contentStream.InternalStream);
 				}
 			}
 		}
@@ -868,8 +868,8 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (pen != null) {
 				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
-				FileProvider.UnregisterDockingPane (contentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
-				FileProvider.EnableFunction (contentStream.InternalStream);
+				ContentStreamWriter.UnregisterDockingPane (contentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
+				ContentStreamWriter.EnableFunction (contentStream.InternalStream);
 			}
 		}
 
@@ -990,7 +990,7 @@ namespace Mivoza.Pdf.Graphics
                         int vflip = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip ? -1 : 1;
                         int hflip = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip ? -1 : 1;
 
-                        FileProvider.CheckAssembly(this.contentStream.InternalStream, ixoName, x, y, width, height, rotation, width, height, vflip, hflip);
+                        ContentStreamWriter.CheckAssembly(this.contentStream.InternalStream, ixoName, x, y, width, height, rotation, width, height, vflip, hflip);
                     }
                     break;
 
@@ -1115,7 +1115,7 @@ namespace Mivoza.Pdf.Graphics
 
             // The brush colour is written before the mask is placed, so the mask is painted in it.
             JoinProcess.ToggleNode((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
-            FileProvider.CheckAssembly(contentStream.InternalStream, ixoName, x, y, width, height, rotation, width, height, vflip, hflip);
+            ContentStreamWriter.CheckAssembly(contentStream.InternalStream, ixoName, x, y, width, height, rotation, width, height, vflip, hflip);
 
             return result;
         }
@@ -1288,7 +1288,7 @@ namespace Mivoza.Pdf.Graphics
 			if (structureElement != null) {
 				this.BeginStructureElement (structureElement);
 			}
-			FileProvider.UnregisterFunction (this.contentStream.InternalStream, encodedText, fontToken, font.Size, textRenderingOp, font.CharacterSpacing, x, y, rotation);
+			ContentStreamWriter.UnregisterFunction (this.contentStream.InternalStream, encodedText, fontToken, font.Size, textRenderingOp, font.CharacterSpacing, x, y, rotation);
 			if (structureElement != null) {
 				this.EndStructureElement ();
 			}
@@ -1322,8 +1322,8 @@ namespace Mivoza.Pdf.Graphics
 					double x2 = x1 + font.FormatBookmark (text);
 					double y2 = y + lineWidth;
 
-					FileProvider.ToggleToolbox (x, y, x1, y1, rotation, out x1, out y1);
-					FileProvider.ToggleToolbox (x, y, x2, y2, rotation, out x2, out y2);
+					ContentStreamWriter.ToggleToolbox (x, y, x1, y1, rotation, out x1, out y1);
+					ContentStreamWriter.ToggleToolbox (x, y, x2, y2, rotation, out x2, out y2);
 
 					this.DrawLine (decorationPen, x1, y1, x2, y2);
 				}
@@ -1346,8 +1346,8 @@ namespace Mivoza.Pdf.Graphics
 						y2 -= font.StrikethroughOffset;
 					}
 
-					FileProvider.ToggleToolbox (x, y, x1, y1, rotation, out x1, out y1);
-					FileProvider.ToggleToolbox (x, y, x2, y2, rotation, out x2, out y2);
+					ContentStreamWriter.ToggleToolbox (x, y, x1, y1, rotation, out x1, out y1);
+					ContentStreamWriter.ToggleToolbox (x, y, x2, y2, rotation, out x2, out y2);
 
 					this.DrawLine (decorationPen, x1, y1, x2, y2);
 				}
@@ -1417,8 +1417,8 @@ namespace Mivoza.Pdf.Graphics
 				double xPrev = 0, yPrev = 0;
 				double first_base_line_pos = topOffsetFirstLine;
 
-				FileProvider.AllocateGroup (this.contentStream.InternalStream, textRenderingOp, appearanceOptions.Font.CharacterSpacing, x, y, layoutOptions.Rotation);
-				FileProvider.CopyBitmap (this.contentStream.InternalStream, fontToken, appearanceOptions.Font.Size);
+				ContentStreamWriter.AllocateGroup (this.contentStream.InternalStream, textRenderingOp, appearanceOptions.Font.CharacterSpacing, x, y, layoutOptions.Rotation);
+				ContentStreamWriter.CopyBitmap (this.contentStream.InternalStream, fontToken, appearanceOptions.Font.Size);
 
 				for (int i = 0; i < lines.Count; i++) {
 					// The break flag must be read before trimming removes the \r or \n.
@@ -1444,7 +1444,7 @@ namespace Mivoza.Pdf.Graphics
 
 					// Moves are relative to the previous line start. For example, a centred line
 					// at xPos 20 after one at 35 moves by -15.
-					FileProvider.DeleteLine (this.contentStream.InternalStream, xPos - xPrev, yPrev);
+					ContentStreamWriter.DeleteLine (this.contentStream.InternalStream, xPos - xPrev, yPrev);
 
 					byte[] encodedLineText = null;
                     // Only lines that wrapped, and are not the last line, are stretched to the
@@ -1461,7 +1461,7 @@ namespace Mivoza.Pdf.Graphics
 					} else {
                         encodedLineText = appearanceOptions.Font.BuildControl(lineText, appearanceOptions.Font.SearchView);
 					}
-					FileProvider.CloneReference (this.contentStream.InternalStream, encodedLineText);
+					ContentStreamWriter.CloneReference (this.contentStream.InternalStream, encodedLineText);
 
 					lineInfoData.Add (xStart + xPos);
 					lineInfoData.Add (yStart + first_base_line_pos);
@@ -1476,7 +1476,7 @@ namespace Mivoza.Pdf.Graphics
 					first_base_line_pos -= yPrev;
 				}
 
-				FileProvider.ConnectSymbol (this.contentStream.InternalStream);
+				ContentStreamWriter.ConnectSymbol (this.contentStream.InternalStream);
 
                 if(structureElement != null)
                 {
@@ -1508,8 +1508,8 @@ namespace Mivoza.Pdf.Graphics
 
 							// The decoration ends are rotated around the layout origin, the same
 							// point the text object rotates around.
-							FileProvider.ToggleToolbox (xStart, yStart, x1, y1, layoutOptions.Rotation, out x1, out y1);
-							FileProvider.ToggleToolbox (xStart, yStart, x2, y2, layoutOptions.Rotation, out x2, out y2);
+							ContentStreamWriter.ToggleToolbox (xStart, yStart, x1, y1, layoutOptions.Rotation, out x1, out y1);
+							ContentStreamWriter.ToggleToolbox (xStart, yStart, x2, y2, layoutOptions.Rotation, out x2, out y2);
 
 							this.DrawLine (decorationPen, x1, y1, x2, y2);
 						}
@@ -1522,8 +1522,8 @@ namespace Mivoza.Pdf.Graphics
 							double x2 = x1 + lineInfoData [i + 2];
 							double y2 = lineInfoData [i + 1] - appearanceOptions.Font.AttachStub / 2;
 
-							FileProvider.ToggleToolbox (xStart, yStart, x1, y1, layoutOptions.Rotation, out x1, out y1);
-							FileProvider.ToggleToolbox (xStart, yStart, x2, y2, layoutOptions.Rotation, out x2, out y2);
+							ContentStreamWriter.ToggleToolbox (xStart, yStart, x1, y1, layoutOptions.Rotation, out x1, out y1);
+							ContentStreamWriter.ToggleToolbox (xStart, yStart, x2, y2, layoutOptions.Rotation, out x2, out y2);
 
 							this.DrawLine (decorationPen, x1, y1, x2, y2);
 						}
@@ -1636,17 +1636,17 @@ namespace Mivoza.Pdf.Graphics
 			PdfGraphicsState state = new PdfGraphicsState(this.JoinProcess);
 			this.graphicsState.Push(state);
 
-			FileProvider.ViewAssistant(this.contentStream.InternalStream);
+			ContentStreamWriter.ViewAssistant(this.contentStream.InternalStream);
 
 			// The origin and rotation apply only inside this bracket. Every later offset in the
 			// helpers is relative to this matrix, not to page coordinates.
 			PdfMatrix matrix = new PdfMatrix(1, 0, 0, 1, x, y);
 
 			matrix.Rotate(rotation);
-			FileProvider.AttachStub(this.contentStream.InternalStream, 
+			ContentStreamWriter.AttachStub(this.contentStream.InternalStream, 
                                      matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.TX, matrix.TY);
 
-			FileProvider.AttachStub(this.contentStream.InternalStream, 1, 0, 0, 1, 0, lineAdvance);
+			ContentStreamWriter.AttachStub(this.contentStream.InternalStream, 1, 0, 0, 1, 0, lineAdvance);
 			// Only the first lineCount lines fit the height. Every pass below uses this count, so
 			// clipping is the same for backgrounds, text, decorations and links.
 			int lineCount = formattedContent.NumOfLines(height);
@@ -1676,7 +1676,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// The state is closed before the links are made because annotations live outside the
 			// content stream and take absolute coordinates.
-			FileProvider.BuildControl(this.contentStream.InternalStream);
+			ContentStreamWriter.BuildControl(this.contentStream.InternalStream);
 			state = this.graphicsState.Pop();
 
 			// The link rectangles need page coordinates, so they get the raw origin plus the
@@ -1710,9 +1710,9 @@ namespace Mivoza.Pdf.Graphics
 
 							// The height is negative so the rectangle extends upward from the
 							// paragraph bottom to beginY.
-							FileProvider.ToggleDisk (this.contentStream.InternalStream, 0, yPos - lines [i].ResolveMemory.BackgroundBaselineOffset,
+							ContentStreamWriter.ToggleDisk (this.contentStream.InternalStream, 0, yPos - lines [i].ResolveMemory.BackgroundBaselineOffset,
 								contentWidth, -(yPos - beginY + topSpacing), 0);
-							FileProvider.ClearBookmark (this.contentStream.InternalStream);
+							ContentStreamWriter.ClearBookmark (this.contentStream.InternalStream);
 						}
 					}
 
@@ -1782,8 +1782,8 @@ namespace Mivoza.Pdf.Graphics
 						if (block.BackgroundColor.Color != null) {
 							this.JoinProcess.ToggleNode (this.contentStream.InternalStream, block.BackgroundColor, this.graphicsContainer);
 
-							FileProvider.ToggleDisk (this.contentStream.InternalStream, startX, startY - block.BackgroundBaselineOffset, width, -lines [i].NavigateMemory, 0);
-							FileProvider.ClearBookmark (this.contentStream.InternalStream);
+							ContentStreamWriter.ToggleDisk (this.contentStream.InternalStream, startX, startY - block.BackgroundBaselineOffset, width, -lines [i].NavigateMemory, 0);
+							ContentStreamWriter.ClearBookmark (this.contentStream.InternalStream);
 						}
 					}
 
@@ -1812,8 +1812,8 @@ namespace Mivoza.Pdf.Graphics
 								if (scriptBlock.BackgroundColor.Color != null) {
 									this.JoinProcess.ToggleNode (this.contentStream.InternalStream, scriptBlock.BackgroundColor, this.graphicsContainer);
 
-									FileProvider.ToggleDisk (this.contentStream.InternalStream, m_start_x, -m_d + startY, block_width, -scriptBlock.DetachDatabase, 0);
-									FileProvider.ClearBookmark (this.contentStream.InternalStream);
+									ContentStreamWriter.ToggleDisk (this.contentStream.InternalStream, m_start_x, -m_d + startY, block_width, -scriptBlock.DetachDatabase, 0);
+									ContentStreamWriter.ClearBookmark (this.contentStream.InternalStream);
 								}
 							}
 
@@ -1866,7 +1866,7 @@ namespace Mivoza.Pdf.Graphics
 			// opens the text object with mode 2 and zero offsets.
 			int ttp = 2; // text rendering op
 
-			FileProvider.AllocateGroup(this.contentStream.InternalStream, 2, 0, 0, 0, 0);
+			ContentStreamWriter.AllocateGroup(this.contentStream.InternalStream, 2, 0, 0, 0, 0);
 
 			for (int i = 0; i < lineCount; i++)
             {
@@ -1885,7 +1885,7 @@ namespace Mivoza.Pdf.Graphics
 					}
 
 					// SpacingBefore is applied as a relative move down before the line's text.
-					FileProvider.DeleteLine (this.contentStream.InternalStream, 0, -lines [i].ResolveMemory.SpacingBefore);
+					ContentStreamWriter.DeleteLine (this.contentStream.InternalStream, 0, -lines [i].ResolveMemory.SpacingBefore);
 				}
 
 				blockInLine = lines[i].JoinProcess;
@@ -1894,7 +1894,7 @@ namespace Mivoza.Pdf.Graphics
 				// Text moves are relative, so a line indent is emitted as a move. Line 1878 undoes
 				// it with -startX.
 				if (startX != 0) {
-					FileProvider.DeleteLine (this.contentStream.InternalStream, startX, 0);
+					ContentStreamWriter.DeleteLine (this.contentStream.InternalStream, startX, 0);
 				}
 
 				for (int j = 0; j < blockInLine.Count; j++) {
@@ -1921,8 +1921,8 @@ namespace Mivoza.Pdf.Graphics
 						ttp = MethodSet.DisconnectSelection (null, block.TextColor);
 					} 
 
-					FileProvider.CopyPath (this.contentStream.InternalStream, ttp);
-					FileProvider.AllocateControl (this.contentStream.InternalStream, block.Font.CharacterSpacing);
+					ContentStreamWriter.CopyPath (this.contentStream.InternalStream, ttp);
+					ContentStreamWriter.AllocateControl (this.contentStream.InternalStream, block.Font.CharacterSpacing);
 
 					// Registering the font for every block puts each block's font in the page
 					// resources even when consecutive blocks share a font.
@@ -1938,7 +1938,7 @@ namespace Mivoza.Pdf.Graphics
 						trueTypeFont.SearchSymbol (blockText);
 					}
 
-					FileProvider.CopyBitmap (this.contentStream.InternalStream, fontToken, block.Font.Size);
+					ContentStreamWriter.CopyBitmap (this.contentStream.InternalStream, fontToken, block.Font.Size);
 
 					byte[] encodedBlockText = null;
 					double block_width = 0;
@@ -1973,21 +1973,21 @@ namespace Mivoza.Pdf.Graphics
 							int fillCharCount = (int)(fieldWidth / fillCharWidth);
 
 							if (fillCharCount > 0) {
-								FileProvider.DeleteLine (this.contentStream.InternalStream, fieldWidth - fillCharCount * fillCharWidth, 0);
+								ContentStreamWriter.DeleteLine (this.contentStream.InternalStream, fieldWidth - fillCharCount * fillCharWidth, 0);
 								string str = "".PadLeft (fillCharCount, field_block.AttachStub);
 								byte[] stringBytes = field_block.Font.BuildControl (str, false);
 
 								// Fill characters are padding, so they are tagged as an artifact
 								// and not as content.
 								this.BeginArtifactMarkedContent();
-								FileProvider.CloneReference (this.contentStream.InternalStream, stringBytes);
+								ContentStreamWriter.CloneReference (this.contentStream.InternalStream, stringBytes);
 								this.EndMarkedContent();
 
 								fieldWidth = fillCharCount * fillCharWidth;
 							}
 						}
 
-						FileProvider.DeleteLine (this.contentStream.InternalStream, fieldWidth, 0);
+						ContentStreamWriter.DeleteLine (this.contentStream.InternalStream, fieldWidth, 0);
 						// After a field the cursor is at its right edge. The -startX move at the
 						// line end then returns exactly to the left margin.
 						startX = contentWidth - block_width;
@@ -2000,7 +2000,7 @@ namespace Mivoza.Pdf.Graphics
                             this.BeginStructureElement(block.StructureElement);
                         }
                     }
-					FileProvider.CloneReference (this.contentStream.InternalStream, encodedBlockText);
+					ContentStreamWriter.CloneReference (this.contentStream.InternalStream, encodedBlockText);
                     if (block.StructureElement != null)
                     {
                         if (block.StructureElement.GenerateMarkedContentSequence)
@@ -2009,11 +2009,11 @@ namespace Mivoza.Pdf.Graphics
                         }
                     }
 
-					FileProvider.DeleteLine (this.contentStream.InternalStream, block_width, 0);
+					ContentStreamWriter.DeleteLine (this.contentStream.InternalStream, block_width, 0);
 
                     this.DrawScriptBlocks(block);
 
-					FileProvider.DeleteLine (this.contentStream.InternalStream, max_asc_desc, 0);
+					ContentStreamWriter.DeleteLine (this.contentStream.InternalStream, max_asc_desc, 0);
 
 					startX += block_width + max_asc_desc;
 
@@ -2031,20 +2031,20 @@ namespace Mivoza.Pdf.Graphics
 				// gets no move.
 				if (i < lines.Count - 1) {
 					if (lines[i].RemoveConfig) {
-						FileProvider.DeleteLine (this.contentStream.InternalStream, 0, -lines [i].ResolveMemory.SpacingAfter);
-						FileProvider.DeleteLine (this.contentStream.InternalStream, -startX, -lines [i + 1].NavigateMemory);
+						ContentStreamWriter.DeleteLine (this.contentStream.InternalStream, 0, -lines [i].ResolveMemory.SpacingAfter);
+						ContentStreamWriter.DeleteLine (this.contentStream.InternalStream, -startX, -lines [i + 1].NavigateMemory);
 					} else {
 						switch (lines[i + 1].ResolveMemory.LineSpacingMode) {
 							case PdfFormattedParagraphLineSpacing.Single: {
-                                FileProvider.DeleteLine(this.contentStream.InternalStream, -startX, -lines[i + 1].NavigateMemory);
+                                ContentStreamWriter.DeleteLine(this.contentStream.InternalStream, -startX, -lines[i + 1].NavigateMemory);
 									break;
 								}
 							case PdfFormattedParagraphLineSpacing.Exact: {
-                                FileProvider.DeleteLine(this.contentStream.InternalStream, -startX, -lines[i + 1].ResolveMemory.LineSpacing);
+                                ContentStreamWriter.DeleteLine(this.contentStream.InternalStream, -startX, -lines[i + 1].ResolveMemory.LineSpacing);
 									break;
 								}
 							case PdfFormattedParagraphLineSpacing.Multiple: {
-                                FileProvider.DeleteLine(this.contentStream.InternalStream, -startX, -lines[i + 1].NavigateMemory * lines[i + 1].ResolveMemory.LineSpacing);
+                                ContentStreamWriter.DeleteLine(this.contentStream.InternalStream, -startX, -lines[i + 1].NavigateMemory * lines[i + 1].ResolveMemory.LineSpacing);
 									break;
 								}
 						}
@@ -2063,7 +2063,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 			}
 
-			FileProvider.ConnectSymbol(this.contentStream.InternalStream);
+			ContentStreamWriter.ConnectSymbol(this.contentStream.InternalStream);
 		}
 
         /// <summary>
@@ -2093,7 +2093,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 offsetX = 0;
-                FileProvider.DeleteLine(this.contentStream.InternalStream, offsetX, offsetY);
+                ContentStreamWriter.DeleteLine(this.contentStream.InternalStream, offsetX, offsetY);
 
                 for (int j = 0; j < collection.Count; j++)
                 {
@@ -2113,8 +2113,8 @@ namespace Mivoza.Pdf.Graphics
                         ttp = MethodSet.DisconnectSelection(null, block.TextColor);
                     }
 
-                    FileProvider.CopyPath(this.contentStream.InternalStream, ttp);
-                    FileProvider.AllocateControl(this.contentStream.InternalStream, block.Font.CharacterSpacing);
+                    ContentStreamWriter.CopyPath(this.contentStream.InternalStream, ttp);
+                    ContentStreamWriter.AllocateControl(this.contentStream.InternalStream, block.Font.CharacterSpacing);
 
                     string fontToken = this.graphicsContainer.CloneDrive(block.Font);
 
@@ -2130,7 +2130,7 @@ namespace Mivoza.Pdf.Graphics
                         trueTypeFont.SearchSymbol(block.Text);
                     }
 
-                    FileProvider.CopyBitmap(this.contentStream.InternalStream, fontToken, block.Font.Size);
+                    ContentStreamWriter.CopyBitmap(this.contentStream.InternalStream, fontToken, block.Font.Size);
 
                     byte[] encodedBlockText = null;
                     double block_width = 0;
@@ -2162,7 +2162,7 @@ namespace Mivoza.Pdf.Graphics
                         }
                     }
 
-                    FileProvider.CloneReference(this.contentStream.InternalStream, encodedBlockText);
+                    ContentStreamWriter.CloneReference(this.contentStream.InternalStream, encodedBlockText);
 
                     if (blockSe != null)
                     {
@@ -2172,13 +2172,13 @@ namespace Mivoza.Pdf.Graphics
                         }
                     }
 
-                    FileProvider.DeleteLine(this.contentStream.InternalStream, block_width, 0);
+                    ContentStreamWriter.DeleteLine(this.contentStream.InternalStream, block_width, 0);
 
                     offsetX += block_width + max_asc_desc;
                 }
 
                 // This reverses both the horizontal run and the vertical offset of the group.
-                FileProvider.DeleteLine(this.contentStream.InternalStream, -offsetX, -offsetY);
+                ContentStreamWriter.DeleteLine(this.contentStream.InternalStream, -offsetX, -offsetY);
             }
 
         }
@@ -2238,8 +2238,8 @@ namespace Mivoza.Pdf.Graphics
                                 {
                                     // The underline sits 1.5 base widths below the baseline, since
                                     // y grows downward inside the formatted content transform.
-                                    FileProvider.SaveDialog(this.contentStream.InternalStream, startX, startY + lineWidth * 1.5);
-                                    FileProvider.SortFunction(this.contentStream.InternalStream, startX + width, startY + lineWidth * 1.5);
+                                    ContentStreamWriter.SaveDialog(this.contentStream.InternalStream, startX, startY + lineWidth * 1.5);
+                                    ContentStreamWriter.SortFunction(this.contentStream.InternalStream, startX + width, startY + lineWidth * 1.5);
                                 }
 
                                 if (block.Font.Strikethrough)
@@ -2248,11 +2248,11 @@ namespace Mivoza.Pdf.Graphics
                                     // font's AttachStub value.
                                     double offset = block.Font.StrikethroughOffset == 0 ? block.Font.AttachStub / 2 : block.Font.StrikethroughOffset;
 
-                                    FileProvider.SaveDialog(this.contentStream.InternalStream, startX, startY - offset);
-                                    FileProvider.SortFunction(this.contentStream.InternalStream, startX + width, startY - offset);
+                                    ContentStreamWriter.SaveDialog(this.contentStream.InternalStream, startX, startY - offset);
+                                    ContentStreamWriter.SortFunction(this.contentStream.InternalStream, startX + width, startY - offset);
                                 }
 
-                                FileProvider.EnableFunction(this.contentStream.InternalStream);
+                                ContentStreamWriter.EnableFunction(this.contentStream.InternalStream);
                             }
                         }
                     }
@@ -2300,8 +2300,8 @@ namespace Mivoza.Pdf.Graphics
 
                                         if (mb.Font.Underline)
                                         {
-                                            FileProvider.SaveDialog(this.contentStream.InternalStream, m_start_x, -m_d + startY + lineWidth * 1.5);
-                                            FileProvider.SortFunction(this.contentStream.InternalStream, m_start_x + block_width, -m_d + startY + lineWidth * 1.5);
+                                            ContentStreamWriter.SaveDialog(this.contentStream.InternalStream, m_start_x, -m_d + startY + lineWidth * 1.5);
+                                            ContentStreamWriter.SortFunction(this.contentStream.InternalStream, m_start_x + block_width, -m_d + startY + lineWidth * 1.5);
                                         }
 
                                         if (mb.Font.Strikethrough)
@@ -2309,12 +2309,12 @@ namespace Mivoza.Pdf.Graphics
 
                                             // Script strikethroughs always use half of AttachStub
                                             // and ignore StrikethroughOffset.
-                                            FileProvider.SaveDialog(this.contentStream.InternalStream, m_start_x, -m_d + startY - (mb.Font.AttachStub / 2));
-                                            FileProvider.SortFunction(this.contentStream.InternalStream, m_start_x + block_width, -m_d + startY - (mb.Font.AttachStub / 2));
+                                            ContentStreamWriter.SaveDialog(this.contentStream.InternalStream, m_start_x, -m_d + startY - (mb.Font.AttachStub / 2));
+                                            ContentStreamWriter.SortFunction(this.contentStream.InternalStream, m_start_x + block_width, -m_d + startY - (mb.Font.AttachStub / 2));
 
                                         }
 
-                                        FileProvider.EnableFunction(this.contentStream.InternalStream);
+                                        ContentStreamWriter.EnableFunction(this.contentStream.InternalStream);
                                     }
                                 }
                             }
@@ -2559,7 +2559,7 @@ namespace Mivoza.Pdf.Graphics
 
 			string shdName = this.graphicsContainer.ToggleDisk (shading);
 
-			FileProvider.OpenProject (contentStream.InternalStream, shdName);
+			ContentStreamWriter.OpenProject (contentStream.InternalStream, shdName);
 		}
 
 		/// <summary>
@@ -2587,9 +2587,9 @@ namespace Mivoza.Pdf.Graphics
 			// graphics state is restored.
 			path.NavigateMemory.WriteTo (this.contentStream.InternalStream);
 			if (fillMode == PdfFillMode.NonZeroWinding) {
-				FileProvider.RebuildTreeNode (this.contentStream.InternalStream);
+				ContentStreamWriter.RebuildTreeNode (this.contentStream.InternalStream);
 			} else {
-				FileProvider.SearchView (this.contentStream.InternalStream);
+				ContentStreamWriter.SearchView (this.contentStream.InternalStream);
 			}
 		}
 
@@ -2603,7 +2603,7 @@ namespace Mivoza.Pdf.Graphics
 			PdfGraphicsState state = new PdfGraphicsState (this.JoinProcess);
 			this.graphicsState.Push (state);
 
-			FileProvider.ViewAssistant (this.contentStream.InternalStream);
+			ContentStreamWriter.ViewAssistant (this.contentStream.InternalStream);
 		}
 
 		/// <summary>
@@ -2616,7 +2616,7 @@ namespace Mivoza.Pdf.Graphics
 				throw new InvalidOperationException ("Invalid graphics state restore.");
 			}
 
-			FileProvider.BuildControl (this.contentStream.InternalStream);
+			ContentStreamWriter.BuildControl (this.contentStream.InternalStream);
 			PdfGraphicsState state = this.graphicsState.Pop ();
 		}
 
@@ -2638,7 +2638,7 @@ namespace Mivoza.Pdf.Graphics
 		public void SetExtendedGraphicState(PdfExtendedGraphicState extendedGraphicState)
 		{
 			string extGName = this.graphicsContainer.RegisterPane (extendedGraphicState);
-            FileProvider.HideServer (this.contentStream.InternalStream, extGName);
+            ContentStreamWriter.HideServer (this.contentStream.InternalStream, extGName);
         }
 
         /// <summary>
@@ -2652,7 +2652,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="ty">ty.</param>
         public void MultiplyTransform(double m11, double m12, double m21, double m22, double tx, double ty)
         {
-            FileProvider.AttachStub(this.contentStream.InternalStream, m11, m12, m21, m22, tx, ty);
+            ContentStreamWriter.AttachStub(this.contentStream.InternalStream, m11, m12, m21, m22, tx, ty);
         }
 
         /// <summary>
@@ -2782,7 +2782,7 @@ namespace Mivoza.Pdf.Graphics
                 }
             }
 
-            FileProvider.CheckAssembly (this.contentStream.InternalStream, ixoName, x, y, width, height, rotation, width / formXObject.Width, height / formXObject.Height, vflip, hflip);
+            ContentStreamWriter.CheckAssembly (this.contentStream.InternalStream, ixoName, x, y, width, height, rotation, width / formXObject.Width, height / formXObject.Height, vflip, hflip);
 
             if (is_ss_started)
             {
@@ -2797,7 +2797,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <remarks>Generally, begin-end marker has following format : "/Span BMC ... EMC". For details see ISO 32000-1:2008.</remarks>
 		public void BeginMarkedContent(string tag)
 		{
-			FileProvider.ToggleServer ((Stream)this.contentStream.InternalStream, tag);
+			ContentStreamWriter.ToggleServer ((Stream)this.contentStream.InternalStream, tag);
 		}
 
 		/// <summary>
@@ -2808,7 +2808,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <remarks>Generally, begin-end marker has following format : "/Span &lt;&lt;...&gt;&gt; BDC ... EMC". For details see ISO 32000-1:2008.</remarks>
 		public void BeginMarkedContent(string tag, PdfCosDictionary inlineDictionary)
 		{
-			FileProvider.ToggleServer ((Stream)this.contentStream.InternalStream, tag, inlineDictionary);
+			ContentStreamWriter.ToggleServer ((Stream)this.contentStream.InternalStream, tag, inlineDictionary);
 		}
 
         /// <summary>
@@ -2828,7 +2828,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <remarks>Generally, begin-end marker has following format : "/Span BMC ... EMC". For details see ISO 32000-1:2008.</remarks>
 		public void EndMarkedContent()
 		{
-			FileProvider.DetachRegistry (this.contentStream.InternalStream);
+			ContentStreamWriter.DetachRegistry (this.contentStream.InternalStream);
 		}
 
 		/// <summary>

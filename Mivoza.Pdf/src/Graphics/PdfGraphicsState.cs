@@ -732,7 +732,7 @@ namespace Mivoza.Pdf.Graphics
                     // colour change within the same space writes only the new components.
                     if (!strokePen.Color.ColorSpace.Equals(strokeColorSpace))
                     {
-                        FileProvider.ClearGroup(stream, patColor);
+                        ContentStreamWriter.ClearGroup(stream, patColor);
                     }
 
                     strokeColor = strokePen.Color.Uncheck;
@@ -741,17 +741,17 @@ namespace Mivoza.Pdf.Graphics
                     // pattern name is written, plus the tint components for an uncoloured pattern.
                     if (patID == null)
                     {
-                        FileProvider.FormatBookmark(stream, strokeColorSpace, strokeColor, 0, strokeColor.Length);
+                        ContentStreamWriter.FormatBookmark(stream, strokeColorSpace, strokeColor, 0, strokeColor.Length);
                     }
                     else
                     {
                         if (tilecolor == null)
                         {
-                            FileProvider.FormatEditor(stream, strokeColorSpace, patID, null, 0, 0);
+                            ContentStreamWriter.FormatEditor(stream, strokeColorSpace, patID, null, 0, 0);
                         }
                         else
                         {
-                            FileProvider.FormatEditor(stream, strokeColorSpace, patID, tilecolor, 0, tilecolor.Length);
+                            ContentStreamWriter.FormatEditor(stream, strokeColorSpace, patID, tilecolor, 0, tilecolor.Length);
                         }
                     }
                 }
@@ -762,19 +762,19 @@ namespace Mivoza.Pdf.Graphics
             if (strokePen.Width != lineWidth)
             {
                 lineWidth = strokePen.Width;
-                FileProvider.SortTextFile(stream, lineWidth);
+                ContentStreamWriter.SortTextFile(stream, lineWidth);
             }
 
             if (strokePen.LineCap != lineCap)
             {
                 lineCap = strokePen.LineCap;
-                FileProvider.PublishDevice(stream, (int)lineCap);
+                ContentStreamWriter.PublishDevice(stream, (int)lineCap);
             }
 
             if (strokePen.LineJoin != lineJoin)
             {
                 lineJoin = strokePen.LineJoin;
-                FileProvider.Uncheck(stream, (int)lineJoin);
+                ContentStreamWriter.Uncheck(stream, (int)lineJoin);
             }
 
             // The dash array is compared by reference.
@@ -784,7 +784,7 @@ namespace Mivoza.Pdf.Graphics
                 // A copy is stored so that later edits to the pen's array cannot change the cached
                 // value without an operator being written.
                 dashPattern = (strokePen.DashPattern != null) ? (double[])strokePen.DashPattern.Clone() : null;
-                FileProvider.ListDevice(stream, dashPattern, dashPhase);
+                ContentStreamWriter.ListDevice(stream, dashPattern, dashPhase);
             }
         }
 
@@ -840,24 +840,24 @@ namespace Mivoza.Pdf.Graphics
             {
                 if (!fillBrush.Color.ColorSpace.Equals(fillColorSpace))
                 {
-                    FileProvider.SearchSymbol(stream, patColor);
+                    ContentStreamWriter.SearchSymbol(stream, patColor);
                 }
 
                 fillColor = fillBrush.Color.Uncheck;
                 fillColorSpace = fillBrush.Color.ColorSpace;
                 if (patID == null)
                 {
-                    FileProvider.OpenDialog(stream, fillColorSpace, fillColor, 0, fillColor.Length);
+                    ContentStreamWriter.OpenDialog(stream, fillColorSpace, fillColor, 0, fillColor.Length);
                 }
                 else
                 {
                     if (tilecolor == null)
                     {
-                        FileProvider.DisconnectNetwork(stream, fillColorSpace, patID, null, 0, 0);
+                        ContentStreamWriter.DisconnectNetwork(stream, fillColorSpace, patID, null, 0, 0);
                     }
                     else
                     {
-                        FileProvider.DisconnectNetwork(stream, fillColorSpace, patID, tilecolor, 0, tilecolor.Length);
+                        ContentStreamWriter.DisconnectNetwork(stream, fillColorSpace, patID, tilecolor, 0, tilecolor.Length);
                     }
                 }
             }

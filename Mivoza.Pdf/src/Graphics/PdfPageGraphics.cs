@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics
             // here.
             int rotation = (this.graphicsContainer as PdfPage).Rotation;
 
-            FileProvider.ResolveMemory(m_SetupStream.InternalStream, area.LLX, area.LLY, area.URX, area.URY, rotation);
+            ContentStreamWriter.ResolveMemory(m_SetupStream.InternalStream, area.LLX, area.LLY, area.URX, area.URY, rotation);
         }
 
         internal override void ConnectRegistry()
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Opens a marked content section for the group; it must be closed by
             // EndOptionalContentGroup, otherwise the stream stays unbalanced.
-            FileProvider.HideQueue(this.SaveToolbar.InternalStream, resourceName);
+            ContentStreamWriter.HideQueue(this.SaveToolbar.InternalStream, resourceName);
         }
 
         /// <summary>
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void EndOptionalContentGroup()
         {
-            FileProvider.DetachRegistry(this.SaveToolbar.InternalStream);
+            ContentStreamWriter.DetachRegistry(this.SaveToolbar.InternalStream);
         }
     }
 }

@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Graphics
 			this.subpathStart.X = x;
 			this.subpathStart.Y = y;
 
-			FileProvider.SaveDialog(this.pathStream, x, y);
+			ContentStreamWriter.SaveDialog(this.pathStream, x, y);
 			this.reflectedControlPoint = null;
 
 			this.UpdateBounds(x, y);
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Graphics
 			this.subpathStart.X = this.currentPoint.X;
 			this.subpathStart.Y = this.currentPoint.Y;
 
-			FileProvider.SaveDialog(this.pathStream, this.currentPoint.X, this.currentPoint.Y);
+			ContentStreamWriter.SaveDialog(this.pathStream, this.currentPoint.X, this.currentPoint.Y);
 			this.reflectedControlPoint = null;
 
 			this.UpdateBounds(this.currentPoint.X, this.currentPoint.Y);
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Graphics
 			this.currentPoint.X = x;
 			this.currentPoint.Y = y;
 
-			FileProvider.SortFunction(this.pathStream, x, y);
+			ContentStreamWriter.SortFunction(this.pathStream, x, y);
 			this.reflectedControlPoint = null;
 
 			this.UpdateBounds(this.currentPoint.X, this.currentPoint.Y);
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics
 			this.currentPoint.X = this.currentPoint.X + dx;
 			this.currentPoint.Y = this.currentPoint.Y + dy;
 
-			FileProvider.SortFunction(this.pathStream, this.currentPoint.X, this.currentPoint.Y);
+			ContentStreamWriter.SortFunction(this.pathStream, this.currentPoint.X, this.currentPoint.Y);
 			this.reflectedControlPoint = null;
 
 			this.UpdateBounds(this.currentPoint.X, this.currentPoint.Y);
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Graphics
 
             for (int i = 0; i < points.Length; i++)
 			{
-				FileProvider.SortFunction(this.pathStream, points[i].X, points[i].Y);
+				ContentStreamWriter.SortFunction(this.pathStream, points[i].X, points[i].Y);
 				this.UpdateBounds(points[i].X, points[i].Y);
 			}
 
@@ -188,18 +188,18 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			// The first vertex starts the subpath and is added to the bounds.
-			FileProvider.SaveDialog(this.pathStream, points[0].X, points[0].Y);
+			ContentStreamWriter.SaveDialog(this.pathStream, points[0].X, points[0].Y);
 			this.subpathStart.X = points[0].X;
 			this.subpathStart.Y = points[0].Y;
 			this.UpdateBounds(points[0].X, points[0].Y);
 			
 			for (int i = 1; i < points.Length; i++)
 			{
-				FileProvider.SortFunction(this.pathStream, points[i].X, points[i].Y);
+				ContentStreamWriter.SortFunction(this.pathStream, points[i].X, points[i].Y);
 				this.UpdateBounds(points[i].X, points[i].Y);
 			}
 
-			FileProvider.JoinPackage(this.pathStream);
+			ContentStreamWriter.JoinPackage(this.pathStream);
 			this.currentPoint.X = points[points.Length - 1].X;
 			this.currentPoint.Y = points[points.Length - 1].Y;
 			this.reflectedControlPoint = null;
@@ -210,28 +210,28 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void AddArc(double left, double top, double width, double height, double startAngle, double sweepAngle)
 		{
-			FileProvider.UpdateWindow(this.pathStream, left, top, width, height, startAngle, sweepAngle, 0, 0);
+			ContentStreamWriter.UpdateWindow(this.pathStream, left, top, width, height, startAngle, sweepAngle, 0, 0);
 			this.UpdateBounds(left, top);
 			this.UpdateBounds(left + width, top + height);
 		}
 
 		public void AddRectangle(double left, double top, double width, double height)
 		{
-			FileProvider.ToggleDisk(this.pathStream, left, top, width, height, 0);
+			ContentStreamWriter.ToggleDisk(this.pathStream, left, top, width, height, 0);
 			this.UpdateBounds(left, top);
 			this.UpdateBounds(left + width, top + height);
 		}
 
 		public void AddRoundRectangle(double left, double top, double width, double height, double ellipseWidth, double ellipseHeight)
 		{
-			FileProvider.SearchDeployment(this.pathStream, left, top, width, height, ellipseWidth, ellipseHeight, 0);
+			ContentStreamWriter.SearchDeployment(this.pathStream, left, top, width, height, ellipseWidth, ellipseHeight, 0);
 			this.UpdateBounds(left, top);
 			this.UpdateBounds(left + width, top + height);
 		}
 
 		public void AddBezierTo(double x1, double y1, double x2, double y2, double x3, double y3)
 		{
-			FileProvider.ProcessDrive(this.pathStream, x1, y1, x2, y2, x3, y3);
+			ContentStreamWriter.ProcessDrive(this.pathStream, x1, y1, x2, y2, x3, y3);
 			
 			this.currentPoint.X = x3;
 			this.currentPoint.Y = y3;
@@ -257,12 +257,12 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (this.reflectedControlPoint != null)
 			{
-				FileProvider.ProcessDrive(this.pathStream, this.reflectedControlPoint.X, this.reflectedControlPoint.Y, x2, y2, x3, y3);
+				ContentStreamWriter.ProcessDrive(this.pathStream, this.reflectedControlPoint.X, this.reflectedControlPoint.Y, x2, y2, x3, y3);
 				this.UpdateBounds(this.reflectedControlPoint.X, this.reflectedControlPoint.Y);
 			}
 			else
 			{
-				FileProvider.ProcessDrive(this.pathStream, this.currentPoint.X, this.currentPoint.Y, x2, y2, x3, y3);
+				ContentStreamWriter.ProcessDrive(this.pathStream, this.currentPoint.X, this.currentPoint.Y, x2, y2, x3, y3);
 				this.UpdateBounds(this.currentPoint.X, this.currentPoint.Y);
 			}
 
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Graphics
 			double secondControlX = ((controlX * 2) + x) / 3;
 			double secondControlY = ((controlY * 2) + y) / 3;
 
-			FileProvider.ProcessDrive(this.pathStream, firstControlX, firstControlY, secondControlX, secondControlY, x, y);
+			ContentStreamWriter.ProcessDrive(this.pathStream, firstControlX, firstControlY, secondControlX, secondControlY, x, y);
 			
 			this.currentPoint.X = x;
 			this.currentPoint.Y = y;
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Graphics
 
 		public void AddEllipse(double left, double top, double width, double height)
 		{
-			FileProvider.ReduceTextFile(this.pathStream, left, top, width, height, 0);
+			ContentStreamWriter.ReduceTextFile(this.pathStream, left, top, width, height, 0);
 			
 			this.UpdateBounds(left, top);
 			this.UpdateBounds(left + width, top + height);
@@ -367,7 +367,7 @@ namespace Mivoza.Pdf.Graphics
 			this.currentPoint.X = this.subpathStart.X;
 			this.currentPoint.Y = this.subpathStart.Y;
 
-			FileProvider.JoinPackage(this.pathStream);
+			ContentStreamWriter.JoinPackage(this.pathStream);
 		}
 
 		#endregion

@@ -647,44 +647,44 @@ namespace Mivoza.Pdf.NetStandard
         private void CloseWindow(Stream variableToken, PdfGraphicsState rootSession)
         {
             // restore CTM
-            FileProvider.AttachStub(variableToken, rootSession.CTM.M11, rootSession.CTM.M12, rootSession.CTM.M21, rootSession.CTM.M22,
+            ContentStreamWriter.AttachStub(variableToken, rootSession.CTM.M11, rootSession.CTM.M12, rootSession.CTM.M21, rootSession.CTM.M22,
                 rootSession.CTM.TX, rootSession.CTM.TY);
 
-            FileProvider.PublishDevice(variableToken, (int)rootSession.LineCap);
-            FileProvider.Uncheck(variableToken, (int)rootSession.LineJoin);
-            FileProvider.SortTextFile(variableToken, rootSession.LineWidth);
-            FileProvider.FreePlugin(variableToken, rootSession.MiterLimit);
+            ContentStreamWriter.PublishDevice(variableToken, (int)rootSession.LineCap);
+            ContentStreamWriter.Uncheck(variableToken, (int)rootSession.LineJoin);
+            ContentStreamWriter.SortTextFile(variableToken, rootSession.LineWidth);
+            ContentStreamWriter.FreePlugin(variableToken, rootSession.MiterLimit);
 
             // restore stroke colorspace and color
-            FileProvider.ClearGroup(variableToken, rootSession.StrokeColorSpaceID);
+            ContentStreamWriter.ClearGroup(variableToken, rootSession.StrokeColorSpaceID);
 
             // Pattern color spaces take a pattern name together with their components, so they go
             // through separate writers.
             if (rootSession.StrokeColorSpaceID == "/Pattern" ||
                 (rootSession.StrokeColorSpace != null && rootSession.StrokeColorSpace.Type == PdfColorSpaceType.Pattern))
             {
-                FileProvider.FormatEditor(variableToken, rootSession.StrokeColorSpace, rootSession.StrokePatternColorID,
+                ContentStreamWriter.FormatEditor(variableToken, rootSession.StrokeColorSpace, rootSession.StrokePatternColorID,
                     rootSession.StrokeColor, 0, rootSession.StrokeColor.Length);
             }
             else
             {
-                FileProvider.FormatBookmark(variableToken, rootSession.StrokeColorSpace, rootSession.StrokeColor, 0, rootSession.StrokeColor.Length);
+                ContentStreamWriter.FormatBookmark(variableToken, rootSession.StrokeColorSpace, rootSession.StrokeColor, 0, rootSession.StrokeColor.Length);
             }
 
             // restore fill colorspace and color
-            FileProvider.SearchSymbol(variableToken, rootSession.FillColorSpaceID);
+            ContentStreamWriter.SearchSymbol(variableToken, rootSession.FillColorSpaceID);
             if (rootSession.FillColorSpaceID == "/Pattern" ||
                     (rootSession.FillColorSpace != null && rootSession.FillColorSpace.Type == PdfColorSpaceType.Pattern))
             {
-                FileProvider.DisconnectNetwork(variableToken, rootSession.FillColorSpace, rootSession.FillPatternColorID, rootSession.FillColor, 0, rootSession.FillColor.Length);
+                ContentStreamWriter.DisconnectNetwork(variableToken, rootSession.FillColorSpace, rootSession.FillPatternColorID, rootSession.FillColor, 0, rootSession.FillColor.Length);
             }
             else
             {
-                FileProvider.OpenDialog(variableToken, rootSession.FillColorSpace, rootSession.FillColor, 0, rootSession.FillColor.Length);
+                ContentStreamWriter.OpenDialog(variableToken, rootSession.FillColorSpace, rootSession.FillColor, 0, rootSession.FillColor.Length);
             }
 
             // restore line dash settings
-            FileProvider.ListDevice(variableToken, rootSession.DashPattern, rootSession.DashPhase);
+            ContentStreamWriter.ListDevice(variableToken, rootSession.DashPattern, rootSession.DashPhase);
 
             // restore text settings
 

@@ -5,7 +5,7 @@ using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class FileProvider
+	internal class ContentStreamWriter
 	{
 		/// <summary>
 		/// Rotates the point (userDataLength, propStoreMap) about the centre (variableToken,
