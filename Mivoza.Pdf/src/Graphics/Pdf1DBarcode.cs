@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Graphics
 
     protected string allowedSymbols;
 
-    internal Dictionary<char, DeviceContext> previousPropStore;
+    internal Dictionary<char, BarcodeSymbol> previousPropStore;
 
     public Pdf1DBarcode()
     {
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics
       startSymbol = '\0';
       stopSymbol = '\0';
       allowedSymbols = "";
-      previousPropStore = new Dictionary<char, DeviceContext>();
+      previousPropStore = new Dictionary<char, BarcodeSymbol>();
       barWidthReduction = 0;
       // This runs last so the subclass override can overwrite the defaults set above and fill the
       // symbol table.
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Graphics
       set { allowedSymbols = value; }
     }
 
-    internal Dictionary<char, DeviceContext> ResolveAddin
+    internal Dictionary<char, BarcodeSymbol> ResolveAddin
     {
       get { return previousPropStore; }
       set { previousPropStore = value; }

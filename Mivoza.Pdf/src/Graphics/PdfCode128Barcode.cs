@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics
 			// gives 105 + 12*1 = 117, and 117 % 103 = 14.
 			int weightedSum = 0;
 
-			DeviceContext symbol = null;
+			BarcodeSymbol symbol = null;
 
 			PdfCode128ABarcode aBarcode = new PdfCode128ABarcode();
 			PdfCode128BBarcode bBarcode = new PdfCode128BBarcode();

@@ -48,39 +48,39 @@ namespace Mivoza.Pdf.Graphics
 			// Keys are the characters in timerSet, with values equal to their index. The nine
 			// elements use 1 for narrow and 3 for wide, matching wideToNarrowRatio. '*' serves as
 			// both start and stop.
-			previousPropStore['0'] = new DeviceContext('0', 0, new byte[0x09] { 1, 1, 1, 3, 3, 1, 3, 1, 1 });
-			previousPropStore['1'] = new DeviceContext('1', 1, new byte[0x09] { 3, 1, 1, 3, 1, 1, 1, 1, 3 });
-			previousPropStore['2'] = new DeviceContext('2', 2, new byte[0x09] { 1, 1, 3, 3, 1, 1, 1, 1, 3 });
-			previousPropStore['3'] = new DeviceContext('3', 3, new byte[0x09] { 3, 1, 3, 3, 1, 1, 1, 1, 1 });
-			previousPropStore['4'] = new DeviceContext('4', 4, new byte[0x09] { 1, 1, 1, 3, 3, 1, 1, 1, 3 });
-			previousPropStore['5'] = new DeviceContext('5', 5, new byte[0x09] { 3, 1, 1, 3, 3, 1, 1, 1, 1 });
-			previousPropStore['6'] = new DeviceContext('6', 6, new byte[0x09] { 1, 1, 3, 3, 3, 1, 1, 1, 1 });
-			previousPropStore['7'] = new DeviceContext('7', 7, new byte[0x09] { 1, 1, 1, 3, 1, 1, 3, 1, 3 });
-			previousPropStore['8'] = new DeviceContext('8', 8, new byte[0x09] { 3, 1, 1, 3, 1, 1, 3, 1, 1 });
-			previousPropStore['9'] = new DeviceContext('9', 9, new byte[0x09] { 1, 1, 3, 3, 1, 1, 3, 1, 1 });
-			previousPropStore['B'] = new DeviceContext('B', 10, new byte[0x09] { 1, 1, 3, 1, 1, 3, 1, 1, 3 });
-			previousPropStore['C'] = new DeviceContext('C', 11, new byte[0x09] { 3, 1, 3, 1, 1, 3, 1, 1, 1 });
-			previousPropStore['D'] = new DeviceContext('D', 12, new byte[0x09] { 1, 1, 1, 1, 3, 3, 1, 1, 3 });
-			previousPropStore['F'] = new DeviceContext('F', 13, new byte[0x09] { 1, 1, 3, 1, 3, 3, 1, 1, 1 });
-			previousPropStore['G'] = new DeviceContext('G', 14, new byte[0x09] { 1, 1, 1, 1, 1, 3, 3, 1, 3 });
-			previousPropStore['H'] = new DeviceContext('H', 15, new byte[0x09] { 3, 1, 1, 1, 1, 3, 3, 1, 1 });
-			previousPropStore['J'] = new DeviceContext('J', 16, new byte[0x09] { 1, 1, 1, 1, 3, 3, 3, 1, 1 });
-			previousPropStore['K'] = new DeviceContext('K', 17, new byte[0x09] { 3, 1, 1, 1, 1, 1, 1, 3, 3 });
-			previousPropStore['L'] = new DeviceContext('L', 18, new byte[0x09] { 1, 1, 3, 1, 1, 1, 1, 3, 3 });
-			previousPropStore['M'] = new DeviceContext('M', 19, new byte[0x09] { 3, 1, 3, 1, 1, 1, 1, 3, 1 });
-			previousPropStore['N'] = new DeviceContext('N', 20, new byte[0x09] { 1, 1, 1, 1, 3, 1, 1, 3, 3 });
-			previousPropStore['P'] = new DeviceContext('P', 21, new byte[0x09] { 1, 1, 3, 1, 3, 1, 1, 3, 1 });
-			previousPropStore['Q'] = new DeviceContext('Q', 22, new byte[0x09] { 1, 1, 1, 1, 1, 1, 3, 3, 3 });
-			previousPropStore['R'] = new DeviceContext('R', 23, new byte[0x09] { 3, 1, 1, 1, 1, 1, 3, 3, 1 });
-			previousPropStore['S'] = new DeviceContext('S', 24, new byte[0x09] { 1, 1, 3, 1, 1, 1, 3, 3, 1 });
-			previousPropStore['T'] = new DeviceContext('T', 25, new byte[0x09] { 1, 1, 1, 1, 3, 1, 3, 3, 1 });
-			previousPropStore['U'] = new DeviceContext('U', 26, new byte[0x09] { 3, 3, 1, 1, 1, 1, 1, 1, 3 });
-			previousPropStore['V'] = new DeviceContext('V', 27, new byte[0x09] { 1, 3, 3, 1, 1, 1, 1, 1, 3 });
-			previousPropStore['W'] = new DeviceContext('W', 28, new byte[0x09] { 3, 3, 3, 1, 1, 1, 1, 1, 1 });
-			previousPropStore['X'] = new DeviceContext('X', 29, new byte[0x09] { 1, 3, 1, 1, 3, 1, 1, 1, 3 });
-			previousPropStore['Y'] = new DeviceContext('Y', 30, new byte[0x09] { 3, 3, 1, 1, 3, 1, 1, 1, 1 });
-			previousPropStore['Z'] = new DeviceContext('Z', 31, new byte[0x09] { 1, 3, 3, 1, 3, 1, 1, 1, 1 });
-			previousPropStore['*'] = new DeviceContext('*', 0, new byte[0x09] { 1, 3, 1, 1, 3, 1, 3, 1, 1 });
+			previousPropStore['0'] = new BarcodeSymbol('0', 0, new byte[0x09] { 1, 1, 1, 3, 3, 1, 3, 1, 1 });
+			previousPropStore['1'] = new BarcodeSymbol('1', 1, new byte[0x09] { 3, 1, 1, 3, 1, 1, 1, 1, 3 });
+			previousPropStore['2'] = new BarcodeSymbol('2', 2, new byte[0x09] { 1, 1, 3, 3, 1, 1, 1, 1, 3 });
+			previousPropStore['3'] = new BarcodeSymbol('3', 3, new byte[0x09] { 3, 1, 3, 3, 1, 1, 1, 1, 1 });
+			previousPropStore['4'] = new BarcodeSymbol('4', 4, new byte[0x09] { 1, 1, 1, 3, 3, 1, 1, 1, 3 });
+			previousPropStore['5'] = new BarcodeSymbol('5', 5, new byte[0x09] { 3, 1, 1, 3, 3, 1, 1, 1, 1 });
+			previousPropStore['6'] = new BarcodeSymbol('6', 6, new byte[0x09] { 1, 1, 3, 3, 3, 1, 1, 1, 1 });
+			previousPropStore['7'] = new BarcodeSymbol('7', 7, new byte[0x09] { 1, 1, 1, 3, 1, 1, 3, 1, 3 });
+			previousPropStore['8'] = new BarcodeSymbol('8', 8, new byte[0x09] { 3, 1, 1, 3, 1, 1, 3, 1, 1 });
+			previousPropStore['9'] = new BarcodeSymbol('9', 9, new byte[0x09] { 1, 1, 3, 3, 1, 1, 3, 1, 1 });
+			previousPropStore['B'] = new BarcodeSymbol('B', 10, new byte[0x09] { 1, 1, 3, 1, 1, 3, 1, 1, 3 });
+			previousPropStore['C'] = new BarcodeSymbol('C', 11, new byte[0x09] { 3, 1, 3, 1, 1, 3, 1, 1, 1 });
+			previousPropStore['D'] = new BarcodeSymbol('D', 12, new byte[0x09] { 1, 1, 1, 1, 3, 3, 1, 1, 3 });
+			previousPropStore['F'] = new BarcodeSymbol('F', 13, new byte[0x09] { 1, 1, 3, 1, 3, 3, 1, 1, 1 });
+			previousPropStore['G'] = new BarcodeSymbol('G', 14, new byte[0x09] { 1, 1, 1, 1, 1, 3, 3, 1, 3 });
+			previousPropStore['H'] = new BarcodeSymbol('H', 15, new byte[0x09] { 3, 1, 1, 1, 1, 3, 3, 1, 1 });
+			previousPropStore['J'] = new BarcodeSymbol('J', 16, new byte[0x09] { 1, 1, 1, 1, 3, 3, 3, 1, 1 });
+			previousPropStore['K'] = new BarcodeSymbol('K', 17, new byte[0x09] { 3, 1, 1, 1, 1, 1, 1, 3, 3 });
+			previousPropStore['L'] = new BarcodeSymbol('L', 18, new byte[0x09] { 1, 1, 3, 1, 1, 1, 1, 3, 3 });
+			previousPropStore['M'] = new BarcodeSymbol('M', 19, new byte[0x09] { 3, 1, 3, 1, 1, 1, 1, 3, 1 });
+			previousPropStore['N'] = new BarcodeSymbol('N', 20, new byte[0x09] { 1, 1, 1, 1, 3, 1, 1, 3, 3 });
+			previousPropStore['P'] = new BarcodeSymbol('P', 21, new byte[0x09] { 1, 1, 3, 1, 3, 1, 1, 3, 1 });
+			previousPropStore['Q'] = new BarcodeSymbol('Q', 22, new byte[0x09] { 1, 1, 1, 1, 1, 1, 3, 3, 3 });
+			previousPropStore['R'] = new BarcodeSymbol('R', 23, new byte[0x09] { 3, 1, 1, 1, 1, 1, 3, 3, 1 });
+			previousPropStore['S'] = new BarcodeSymbol('S', 24, new byte[0x09] { 1, 1, 3, 1, 1, 1, 3, 3, 1 });
+			previousPropStore['T'] = new BarcodeSymbol('T', 25, new byte[0x09] { 1, 1, 1, 1, 3, 1, 3, 3, 1 });
+			previousPropStore['U'] = new BarcodeSymbol('U', 26, new byte[0x09] { 3, 3, 1, 1, 1, 1, 1, 1, 3 });
+			previousPropStore['V'] = new BarcodeSymbol('V', 27, new byte[0x09] { 1, 3, 3, 1, 1, 1, 1, 1, 3 });
+			previousPropStore['W'] = new BarcodeSymbol('W', 28, new byte[0x09] { 3, 3, 3, 1, 1, 1, 1, 1, 1 });
+			previousPropStore['X'] = new BarcodeSymbol('X', 29, new byte[0x09] { 1, 3, 1, 1, 3, 1, 1, 1, 3 });
+			previousPropStore['Y'] = new BarcodeSymbol('Y', 30, new byte[0x09] { 3, 3, 1, 1, 3, 1, 1, 1, 1 });
+			previousPropStore['Z'] = new BarcodeSymbol('Z', 31, new byte[0x09] { 1, 3, 3, 1, 3, 1, 1, 1, 1 });
+			previousPropStore['*'] = new BarcodeSymbol('*', 0, new byte[0x09] { 1, 3, 1, 1, 3, 1, 3, 1, 1 });
 		}
 
 		/// <summary>

@@ -44,8 +44,8 @@ namespace Mivoza.Pdf.Graphics
 
             // Only the first width counts: above 1 means a wide bar drawn at wideToNarrowRatio
             // times the narrow width.
-            previousPropStore['0'] = new DeviceContext('0', 0, new byte[] {3});
-            previousPropStore['1'] = new DeviceContext('1', 1, new byte[] {1});
+            previousPropStore['0'] = new BarcodeSymbol('0', 0, new byte[] {3});
+            previousPropStore['1'] = new BarcodeSymbol('1', 1, new byte[] {1});
 		}
 
         internal override double UnregisterDockingPane(Char symbolChar, double x, double y, double height, double narrowWidth)

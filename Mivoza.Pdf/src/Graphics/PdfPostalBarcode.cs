@@ -98,8 +98,8 @@ namespace Mivoza.Pdf.Graphics
         internal override double UnregisterDockingPane(char symbol, double symbolLeft, double symbolTop, double barHeight, double moduleWidth)
         {
             // The cast assumes every entry in previousPropStore for a postal barcode is a
-            // StoreHelper; any other type throws an InvalidCastException.
-            StoreHelper deviceContext = (StoreHelper)this.previousPropStore[symbol];
+            // PostalBarcodeSymbol; any other type throws an InvalidCastException.
+            PostalBarcodeSymbol deviceContext = (PostalBarcodeSymbol)this.previousPropStore[symbol];
 
             double startLeft = symbolLeft;
             symbolLeft = this.left + symbolLeft;

@@ -1,9 +1,9 @@
 namespace Mivoza.Pdf.NetStandard
 {
-  internal class VectorSet
+  internal class ReedSolomonEncoder
   {
 
-    protected VectorSet()
+    protected ReedSolomonEncoder()
     {
 
     }
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.NetStandard
   /// <summary>
   /// Describes the bar pattern of a barcode symbol.
   /// </summary>
-  internal class DeviceContext
+  internal class BarcodeSymbol
   {
     protected char variableToken;
 
@@ -151,12 +151,12 @@ namespace Mivoza.Pdf.NetStandard
 
     protected byte[] userDataLength;
 
-    internal DeviceContext()
+    internal BarcodeSymbol()
     {
       
     }
 
-    internal DeviceContext(char symbol, int symbolValue, byte[] widths)
+    internal BarcodeSymbol(char symbol, int symbolValue, byte[] widths)
     {
       this.variableToken = symbol;
       this.rootSession = symbolValue;
@@ -226,15 +226,15 @@ namespace Mivoza.Pdf.NetStandard
     }
   }
 
-  internal class StoreHelper : DeviceContext
+  internal class PostalBarcodeSymbol : BarcodeSymbol
   {
 
-    internal StoreHelper()
+    internal PostalBarcodeSymbol()
     {
     }
 
     // ReSharper disable once TooManyDependencies
-    internal StoreHelper(char symbol, int symbolValue, byte[] widths) : base(symbol, symbolValue, widths)
+    internal PostalBarcodeSymbol(char symbol, int symbolValue, byte[] widths) : base(symbol, symbolValue, widths)
     {
     }
 
