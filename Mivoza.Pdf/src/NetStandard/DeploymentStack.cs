@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard {
 
 		private ushort[] filterCount;
 
-		private DeviceSet[] idEnabled;
+		private LookupTable[] idEnabled;
 
 		internal DeploymentStack()
 		{
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard {
 			}
 		}
 
-		internal DeviceSet[] ViewDeployment
+		internal LookupTable[] ViewDeployment
 		{
 			get
 			{
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard {
 			table.filterCount = new ushort[table.variableHandle];
 			BuildAssembly(variableToken, table.filterCount, ref  table.isValid);
 
-			table.idEnabled = new DeviceSet[table.variableHandle];
+			table.idEnabled = new LookupTable[table.variableHandle];
 
 			// Only one of the two readers is used, and userDataLength takes precedence. If both
 			// are null, the array keeps null entries.
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.NetStandard {
 					// The offset array was read first, because each seek here leaves the stream
 					// inside a device table.
 					variableToken.Seek(originalPos + table.filterCount[tableIndex], System.IO.SeekOrigin.Begin);
-					table.idEnabled[tableIndex] = BookmarkProvider.CheckTreeNode(variableToken, 0, userDataLength);
+					table.idEnabled[tableIndex] = SubstitutionLookup.CheckTreeNode(variableToken, 0, userDataLength);
 				}
 			}
 			else if (propStoreMap != null)
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.NetStandard {
 				for (int tableIndex = 0; tableIndex < table.variableHandle; tableIndex++)
 				{
 					variableToken.Seek(originalPos + table.filterCount[tableIndex], System.IO.SeekOrigin.Begin);
-					table.idEnabled[tableIndex] = ComponentEventArgs.CheckTreeNode(variableToken, 0, propStoreMap);
+					table.idEnabled[tableIndex] = PositioningLookup.CheckTreeNode(variableToken, 0, propStoreMap);
 				}
 			}
 

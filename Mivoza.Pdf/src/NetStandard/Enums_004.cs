@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
     /// The five low members are single bits and may be combined with |.
     /// </summary>
     [System.Flags]
-    enum DeviceTree
+    enum LookupFlags
     {
         variableToken = 1,
         rootSession = 2,

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard;
 /// </summary>
 internal class NodeInfo : XmlFileInfo
 {
-    private BookmarkSerializer containerHeader;
+    private CoverageTable containerHeader;
     private MethodSerializer[][] logCache;
 
     internal NodeInfo()
@@ -34,7 +34,7 @@ internal class NodeInfo : XmlFileInfo
         if (offset > 0)
         {
             variableToken.Seek(position + offset, SeekOrigin.Begin);
-            nodeInfo.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+            nodeInfo.containerHeader = CoverageTable.CheckTreeNode(variableToken);
         }
 
         nodeInfo.logCache = new MethodSerializer[(int)setCount][];

@@ -4,13 +4,13 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <remarks/>
-    internal class OptionsManager : DeploymentDictionary
+    internal class OptionsManager : ContextSubstitutionSubtable
     {
         /// <remarks/>
-        private BookmarkSerializer containerHeader;
+        private CoverageTable containerHeader;
 
         /// <remarks/>
-        private DialogInvoker[][] timerCount;
+        private SequenceRule[][] timerCount;
 
         /// <remarks/>
         internal OptionsManager()
@@ -30,9 +30,9 @@ namespace Mivoza.Pdf.NetStandard
             if (statHandler > 0)
             {
                 variableToken.Seek(offset + statHandler, SeekOrigin.Begin);
-                retval.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+                retval.containerHeader = CoverageTable.CheckTreeNode(variableToken);
             }
-            retval.timerCount = new DialogInvoker[cacheKey][];
+            retval.timerCount = new SequenceRule[cacheKey][];
             for (int i = 0; i < cacheKey; ++i)
             {
                 if (pathLength[i] != 0)
@@ -41,11 +41,11 @@ namespace Mivoza.Pdf.NetStandard
                     ushort securityContext = OtfTable.ClearStream(variableToken, ref retval.isValid);
                     ushort[] directoryPath = new ushort[securityContext];
                     OtfTable.BuildAssembly(variableToken, directoryPath, ref retval.isValid);
-                    retval.timerCount[i] = new DialogInvoker[securityContext];
+                    retval.timerCount[i] = new SequenceRule[securityContext];
                     for (int j = 0; j < securityContext; ++j)
                     {
                         variableToken.Seek(offset + pathLength[i] + directoryPath[j], SeekOrigin.Begin);
-                        retval.timerCount[i][j] = DialogInvoker.CheckTreeNode(variableToken);
+                        retval.timerCount[i][j] = SequenceRule.CheckTreeNode(variableToken);
                     }
                 }
             }
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
                 int firewallConfig = this.containerHeader.ResolveDirectory(variableToken[delegateParameter]);
                 if ((firewallConfig != -1) && (firewallConfig < this.timerCount.Length) && (this.timerCount[firewallConfig] != null))
                 {
-                    foreach (DialogInvoker PropertiesManagerRegistration in this.timerCount[firewallConfig])
+                    foreach (SequenceRule PropertiesManagerRegistration in this.timerCount[firewallConfig])
                     {
                         int cacheAccess = 0;
                         for (int i = delegateParameter + 1; (i < variableToken.Length) && (cacheAccess < PropertiesManagerRegistration.ProcessEmulator.Length); ++i, ++cacheAccess)
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.NetStandard
                                     continue;
                                 }
                                 ushort imageFile = matchedGlyphs[buttonMenu];
-                                BookmarkProvider lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as BookmarkProvider;
+                                SubstitutionLookup lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as SubstitutionLookup;
                                 if (lookupTable != null)
                                 {
                                     imageFile = (ushort)lookupTable.CheckNode((int)imageFile);

@@ -4,13 +4,13 @@ namespace Mivoza.Pdf.NetStandard
     /// Reads a mark-to-mark attachment subtable. Every offset in the header is relative to the
     /// subtable start, and an offset of zero means that part is absent and its field stays null.
     /// </summary>
-    internal class StreamTree : FileScope
+    internal class StreamTree : PositioningSubtable
     {
         protected ushort generatorLength;
 
-        private BookmarkSerializer filterSet;
-        private BookmarkSerializer lockHeader;
-        private EditorContext[] nodeHandle;
+        private CoverageTable filterSet;
+        private CoverageTable lockHeader;
+        private MarkRecord[] nodeHandle;
         private OptionsAttribute[][] versionLength;
 
         public StreamTree()
@@ -38,14 +38,14 @@ namespace Mivoza.Pdf.NetStandard
             {
                 variableToken.Seek(start + firstCoverageOffset, System.IO.SeekOrigin.Begin);
                 // Coverage of the first (attaching) mark.
-                table.filterSet = BookmarkSerializer.CheckTreeNode(variableToken);
+                table.filterSet = CoverageTable.CheckTreeNode(variableToken);
             }
 
             if (secondCoverageOffset > 0)
             {
                 variableToken.Seek(start + secondCoverageOffset, System.IO.SeekOrigin.Begin);
                 // Coverage of the base mark that the first mark attaches to.
-                table.lockHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+                table.lockHeader = CoverageTable.CheckTreeNode(variableToken);
             }
 
             if (firstArrayOffset > 0)
@@ -92,12 +92,12 @@ namespace Mivoza.Pdf.NetStandard
         }
     }
 
-    internal class SymbolOptions : FileScope
+    internal class SymbolOptions : PositioningSubtable
     {
         protected ushort generatorLength;
         protected ushort nameDisposed;
         protected ushort activeGenerator;
-        protected BookmarkSerializer containerHeader;
+        protected CoverageTable containerHeader;
 
         public SymbolOptions()
         {
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.NetStandard
             if (coverageOffset > 0)
             {
                 variableToken.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
-                table.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+                table.containerHeader = CoverageTable.CheckTreeNode(variableToken);
             }
             return table;
         }
@@ -184,8 +184,8 @@ namespace Mivoza.Pdf.NetStandard
     }
     internal class DialogManager : SymbolOptions
     {
-        private ConditionCollection childId;
-        private ConditionCollection nameHandle;
+        private ClassDefinitionTable childId;
+        private ClassDefinitionTable nameHandle;
         private NetworkEventArgs[][] pathCache;
 
         internal DialogManager()
@@ -223,19 +223,19 @@ namespace Mivoza.Pdf.NetStandard
             if (coverageOffset > 0)
             {
                 variableToken.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
-                table.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+                table.containerHeader = CoverageTable.CheckTreeNode(variableToken);
             }
 
             if (firstClassOffset > 0)
             {
                 variableToken.Seek(start + firstClassOffset, System.IO.SeekOrigin.Begin);
-                table.childId = ConditionCollection.CheckTreeNode(variableToken);
+                table.childId = ClassDefinitionTable.CheckTreeNode(variableToken);
             }
 
             if (secondClassOffset > 0)
             {
                 variableToken.Seek(start + secondClassOffset, System.IO.SeekOrigin.Begin);
-                table.nameHandle = ConditionCollection.CheckTreeNode(variableToken);
+                table.nameHandle = ClassDefinitionTable.CheckTreeNode(variableToken);
             }
             return table;
         }
@@ -283,11 +283,11 @@ namespace Mivoza.Pdf.NetStandard
             return record;
         }
     }
-    internal class ClientDesigner : FileScope
+    internal class ClientDesigner : PositioningSubtable
     {
         protected ushort generatorLength;
         protected ushort nodePosition;
-        protected BookmarkSerializer containerHeader;
+        protected CoverageTable containerHeader;
 
         public ClientDesigner()
         {
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.NetStandard
             if (coverageOffset > 0)
             {
                 variableToken.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
-                table.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+                table.containerHeader = CoverageTable.CheckTreeNode(variableToken);
             }
             return table;
         }
@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.NetStandard
             if (coverageOffset > 0)
             {
                 variableToken.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
-                table.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+                table.containerHeader = CoverageTable.CheckTreeNode(variableToken);
             }
             return table;
         }
@@ -425,11 +425,11 @@ namespace Mivoza.Pdf.NetStandard
             return value;
         }
     }
-    internal class CommandSerializer : AspectSerializer
+    internal class CommandSerializer : SubstitutionSubtable
     {
         private ushort generatorLength;
         private ushort logHeader;
-        private BookmarkSerializer containerHeader;
+        private CoverageTable containerHeader;
         private ushort[][] handlerInitialized;
 
         public CommandSerializer()
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal ushort AllocateFile { get => generatorLength; set => generatorLength = value; }
         internal ushort AttachStore { get => logHeader; set => logHeader = value; }
-        internal BookmarkSerializer PrintControl { get => containerHeader; set => containerHeader = value; }
+        internal CoverageTable PrintControl { get => containerHeader; set => containerHeader = value; }
         internal ushort[][] GenerateWindow { get => handlerInitialized; set => handlerInitialized = value; }
 
         /// <summary>
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.NetStandard
             if (table.logHeader > 0)
             {
                 variableToken.Seek(start + table.logHeader, System.IO.SeekOrigin.Begin);
-                table.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+                table.containerHeader = CoverageTable.CheckTreeNode(variableToken);
             }
             table.handlerInitialized = new ushort[(int)setCount][];
 
@@ -510,7 +510,7 @@ namespace Mivoza.Pdf.NetStandard
             return "Alternate lookup";
         }
     }
-    internal class PcitureToken : AspectSerializer
+    internal class PcitureToken : SubstitutionSubtable
     {
         protected ushort generatorLength;
 
@@ -577,7 +577,7 @@ namespace Mivoza.Pdf.NetStandard
 
     internal class DockingPaneType : PcitureToken
     {
-        private BookmarkSerializer containerHeader;
+        private CoverageTable containerHeader;
         private MethodSerializer[][] logCache;
 
         internal DockingPaneType()
@@ -599,7 +599,7 @@ namespace Mivoza.Pdf.NetStandard
             if (coverageOffset > 0)
             {
                 variableToken.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
-                table.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+                table.containerHeader = CoverageTable.CheckTreeNode(variableToken);
             }
             table.logCache = new MethodSerializer[(int)setCount][];
             for (int set = 0; set < setCount; set++)
@@ -703,7 +703,7 @@ namespace Mivoza.Pdf.NetStandard
                                         System.Collections.IList lookups = OrderToolbar.CopyDatabase.ViewDeployment as System.Collections.IList;
                                         // A lookup index out of range, or an entry that is not
                                         // that lookup type, leaves the glyph unchanged.
-                                        BookmarkProvider lookup = lookups != null && lookupIndex < lookups.Count ? lookups[(int)lookupIndex] as BookmarkProvider : null;
+                                        SubstitutionLookup lookup = lookups != null && lookupIndex < lookups.Count ? lookups[(int)lookupIndex] as SubstitutionLookup : null;
                                         if (lookup != null)
                                         {
                                             glyph = (ushort)(lookup.CheckNode(glyph));
@@ -740,11 +740,11 @@ namespace Mivoza.Pdf.NetStandard
     }
     internal class PcitureSet : PcitureToken
     {
-        private BookmarkSerializer containerHeader;
-        private ConditionCollection nextLock;
-        private ConditionCollection lastUserData;
-        private ConditionCollection queryCount;
-        private GroupSite[][] fontHeader;
+        private CoverageTable containerHeader;
+        private ClassDefinitionTable nextLock;
+        private ClassDefinitionTable lastUserData;
+        private ClassDefinitionTable queryCount;
+        private ChainedSequenceRule[][] fontHeader;
 
         internal PcitureSet()
         {
@@ -772,27 +772,27 @@ namespace Mivoza.Pdf.NetStandard
             if (coverageOffset > 0)
             {
                 variableToken.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
-                table.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+                table.containerHeader = CoverageTable.CheckTreeNode(variableToken);
             }
 
             if (backtrackClassOffset > 0)
             {
                 variableToken.Seek(start + backtrackClassOffset, System.IO.SeekOrigin.Begin);
-                table.nextLock = ConditionCollection.CheckTreeNode(variableToken);
+                table.nextLock = ClassDefinitionTable.CheckTreeNode(variableToken);
             }
 
             if (inputClassOffset > 0)
             {
                 variableToken.Seek(start + inputClassOffset, System.IO.SeekOrigin.Begin);
-                table.lastUserData = ConditionCollection.CheckTreeNode(variableToken);
+                table.lastUserData = ClassDefinitionTable.CheckTreeNode(variableToken);
             }
 
             if (lookaheadClassOffset > 0)
             {
                 variableToken.Seek(start + lookaheadClassOffset, System.IO.SeekOrigin.Begin);
-                table.queryCount = ConditionCollection.CheckTreeNode(variableToken);
+                table.queryCount = ClassDefinitionTable.CheckTreeNode(variableToken);
             }
-            table.fontHeader = new GroupSite[(int)setCount][];
+            table.fontHeader = new ChainedSequenceRule[(int)setCount][];
 
             for (int set = 0; set < setCount; set++)
             {
@@ -802,11 +802,11 @@ namespace Mivoza.Pdf.NetStandard
                     ushort ruleCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
                     ushort[] ruleOffsets = new ushort[(int)ruleCount];
                     Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, ruleOffsets, ref table.isValid);
-                    table.fontHeader[set] = new GroupSite[(int)ruleCount];
+                    table.fontHeader[set] = new ChainedSequenceRule[(int)ruleCount];
                     for (int rule = 0; rule < ruleCount; rule++)
                     {
                         variableToken.Seek(start + setOffsets[set] + ruleOffsets[rule], System.IO.SeekOrigin.Begin);
-                        table.fontHeader[set][rule] = GroupSite.CheckTreeNode(variableToken);
+                        table.fontHeader[set][rule] = ChainedSequenceRule.CheckTreeNode(variableToken);
                     }
                 }
             }
@@ -834,7 +834,7 @@ namespace Mivoza.Pdf.NetStandard
                     // last set has no rules.
                     if (glyphClass != -1 && glyphClass < fontHeader.Length && fontHeader[glyphClass] != null)
                     {
-                        foreach (GroupSite rule in fontHeader[glyphClass])
+                        foreach (ChainedSequenceRule rule in fontHeader[glyphClass])
                         {
                             int count = 0;
                             int position = index + 1;
@@ -890,7 +890,7 @@ namespace Mivoza.Pdf.NetStandard
                                             // at that position.
                                             ushort glyph = matchedInput[sequenceIndex];
                                             System.Collections.IList lookups = OrderToolbar.CopyDatabase.ViewDeployment as System.Collections.IList;
-                                            BookmarkProvider lookup = lookups != null && lookupIndex < lookups.Count ? lookups[(int)lookupIndex] as BookmarkProvider : null;
+                                            SubstitutionLookup lookup = lookups != null && lookupIndex < lookups.Count ? lookups[(int)lookupIndex] as SubstitutionLookup : null;
                                             if (lookup != null)
                                             {
                                                 glyph = (ushort)(lookup.CheckNode(glyph));

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Each glyph in the input sequence is matched against its own coverage table.
     /// </summary> 
-    internal class PageStack : DeploymentDictionary
+    internal class PageStack : ContextSubstitutionSubtable
     {
         /// <summary>
         /// Array of lookup records
@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Array of Coverage tables
         /// </summary>
-        private BookmarkSerializer[] syncObjectEnabled;
+        private CoverageTable[] syncObjectEnabled;
 
         /// <remarks/>
         internal PageStack()
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
             ushort dataView = OtfTable.ClearStream(variableToken, ref retval.isValid);
             ushort[] lastRequest = new ushort[backdrop];
             OtfTable.BuildAssembly(variableToken, lastRequest, ref retval.isValid);
-            retval.syncObjectEnabled = new BookmarkSerializer[backdrop];
+            retval.syncObjectEnabled = new CoverageTable[backdrop];
             retval.lastCancel = new ushort[dataView * 2];
             OtfTable.BuildAssembly(variableToken, retval.lastCancel, ref retval.isValid);
             for (int i = 0; i < lastRequest.Length; ++i)
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (lastRequest[i] > 0)
                 {
                     variableToken.Seek(offset + lastRequest[i], SeekOrigin.Begin);
-                    retval.syncObjectEnabled[i] = BookmarkSerializer.CheckTreeNode(variableToken);
+                    retval.syncObjectEnabled[i] = CoverageTable.CheckTreeNode(variableToken);
                 }
             }
             return retval;
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard
                             continue;
                         }
                         ushort eventTimestamp = matchedGlyphs[buttonMenu];
-                        BookmarkProvider lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as BookmarkProvider;
+                        SubstitutionLookup lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as SubstitutionLookup;
                         if (lookupTable != null)
                         {
                             eventTimestamp = (ushort)lookupTable.CheckNode((int)eventTimestamp);

@@ -7,13 +7,13 @@ namespace Mivoza.Pdf.NetStandard;
 /// Extension positioning subtable, which points on to a subtable of another lookup type through a
 /// 32-bit offset.
 /// </summary>
-internal class PaneAttribute : AspectSerializer
+internal class PaneAttribute : SubstitutionSubtable
 {
     public PaneAttribute()
     {
     }
 
-    internal static FileScope CheckTreeNode(Stream variableToken, NetworkToken rootSession, out ushort userDataLength)
+    internal static PositioningSubtable CheckTreeNode(Stream variableToken, NetworkToken rootSession, out ushort userDataLength)
     {
         long position = variableToken.Position;
         bool generatorAvailable = true;
@@ -31,7 +31,7 @@ internal class PaneAttribute : AspectSerializer
             case 2:
                 return SymbolOptions.CheckTreeNode(variableToken);
             case 3:
-                return DockingPaneList.CheckTreeNode(variableToken);
+                return CursiveAttachmentSubtable.CheckTreeNode(variableToken);
             case 4:
                 return ViewEditor.CheckTreeNode(variableToken);
             case 5:

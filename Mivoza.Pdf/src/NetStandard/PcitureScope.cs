@@ -7,13 +7,13 @@ namespace Mivoza.Pdf.NetStandard
     internal class PcitureScope : PcitureToken
     {
         /// <remarks/>
-        private BookmarkSerializer[] lastKeywords;
+        private CoverageTable[] lastKeywords;
 
         /// <remarks/>
-        private BookmarkSerializer[] parentLine;
+        private CoverageTable[] parentLine;
 
         /// <remarks/>
-        private BookmarkSerializer[] lastHandler;
+        private CoverageTable[] lastHandler;
 
         /// <remarks/>
         private ushort[] lastCancel;
@@ -32,15 +32,15 @@ namespace Mivoza.Pdf.NetStandard
             ushort backdrop = OtfTable.ClearStream(variableToken, ref retval.isValid);
             ushort[] lastRequest = new ushort[backdrop];
             OtfTable.BuildAssembly(variableToken, lastRequest, ref retval.isValid);
-            retval.lastKeywords = new BookmarkSerializer[backdrop];
+            retval.lastKeywords = new CoverageTable[backdrop];
             ushort scenarioReader = OtfTable.ClearStream(variableToken, ref retval.isValid);
             ushort[] cacheKey = new ushort[scenarioReader];
             OtfTable.BuildAssembly(variableToken, cacheKey, ref retval.isValid);
-            retval.parentLine = new BookmarkSerializer[scenarioReader];
+            retval.parentLine = new CoverageTable[scenarioReader];
             ushort relationshipTree = OtfTable.ClearStream(variableToken, ref retval.isValid);
             ushort[] procedureStack = new ushort[relationshipTree];
             OtfTable.BuildAssembly(variableToken, procedureStack, ref retval.isValid);
-            retval.lastHandler = new BookmarkSerializer[relationshipTree];
+            retval.lastHandler = new CoverageTable[relationshipTree];
             ushort queueManager = OtfTable.ClearStream(variableToken, ref retval.isValid);
             retval.lastCancel = new ushort[queueManager * 2];
             OtfTable.BuildAssembly(variableToken, retval.lastCancel, ref retval.isValid);
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (lastRequest[i] > 0)
                 {
                     variableToken.Seek(offset + lastRequest[i], SeekOrigin.Begin);
-                    retval.lastKeywords[i] = BookmarkSerializer.CheckTreeNode(variableToken);
+                    retval.lastKeywords[i] = CoverageTable.CheckTreeNode(variableToken);
                 }
             }
             for (int i = 0; i < scenarioReader; ++i)
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (cacheKey[i] > 0)
                 {
                     variableToken.Seek(offset + cacheKey[i], SeekOrigin.Begin);
-                    retval.parentLine[i] = BookmarkSerializer.CheckTreeNode(variableToken);
+                    retval.parentLine[i] = CoverageTable.CheckTreeNode(variableToken);
                 }
             }
             for (int i = 0; i < relationshipTree; ++i)
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (procedureStack[i] > 0)
                 {
                     variableToken.Seek(offset + procedureStack[i], SeekOrigin.Begin);
-                    retval.lastHandler[i] = BookmarkSerializer.CheckTreeNode(variableToken);
+                    retval.lastHandler[i] = CoverageTable.CheckTreeNode(variableToken);
                 }
             }
             return retval;
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.NetStandard
                                     continue;
                                 }
                                 ushort eventTimestamp = matchedInput[buttonMenu];
-                                BookmarkProvider lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as BookmarkProvider;
+                                SubstitutionLookup lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as SubstitutionLookup;
                                 if (lookupTable != null)
                                 {
                                     eventTimestamp = (ushort)lookupTable.CheckNode((int)eventTimestamp);

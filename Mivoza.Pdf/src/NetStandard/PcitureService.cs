@@ -9,14 +9,14 @@ namespace Mivoza.Pdf.NetStandard
     /// by advanced typographic connections in writing systems such as Latin, Arabic, Hebrew,
     /// Devanagari, Gurmukhi, etc.
     /// </summary>
-    internal class PcitureService : AspectSerializer
+    internal class PcitureService : SubstitutionSubtable
     {
         /// <remarks/>
         private ushort generatorLength;
         /// <remarks/>
         private ushort logHeader;// Offset in bytes from the beginning of the substitution subtable to the coverage table for the first glyph of the sequence.
         /// <remarks/>
-        private BookmarkSerializer containerHeader;// Coverage table for the first glyph in the sequence.
+        private CoverageTable containerHeader;// Coverage table for the first glyph in the sequence.
         /// <remarks/>
         private PcitureList[][] lastOutput;// For first glyph in the sequence, the array of ligatures
 
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal BookmarkSerializer PrintControl
+        internal CoverageTable PrintControl
         {
             get
             {
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.NetStandard
             if (retval.logHeader > 0)
             {
                 variableToken.Seek(offset + retval.logHeader, SeekOrigin.Begin);
-                retval.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+                retval.containerHeader = CoverageTable.CheckTreeNode(variableToken);
             }
             retval.lastOutput = new PcitureList[cacheKey][];
             for (int i = 0; i < cacheKey; ++i)

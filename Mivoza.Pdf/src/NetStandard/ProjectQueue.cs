@@ -9,9 +9,9 @@ namespace Mivoza.Pdf.NetStandard;
 /// </summary>
 internal class ProjectQueue : ProjectScope
 {
-    private BookmarkSerializer containerHeader;
-    private ConditionCollection logLength;
-    private DialogInvoker[][] timerCount;
+    private CoverageTable containerHeader;
+    private ClassDefinitionTable logLength;
+    private SequenceRule[][] timerCount;
 
     internal ProjectQueue()
     {
@@ -35,17 +35,17 @@ internal class ProjectQueue : ProjectScope
         if (offset > 0)
         {
             variableToken.Seek(position + offset, SeekOrigin.Begin);
-            projectQueue.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+            projectQueue.containerHeader = CoverageTable.CheckTreeNode(variableToken);
         }
 
         // A zero class definition offset leaves that field null.
         if (offset2 > 0)
         {
             variableToken.Seek(position + offset2, SeekOrigin.Begin);
-            projectQueue.logLength = ConditionCollection.CheckTreeNode(variableToken);
+            projectQueue.logLength = ClassDefinitionTable.CheckTreeNode(variableToken);
         }
 
-        projectQueue.timerCount = new DialogInvoker[(int)setCount][];
+        projectQueue.timerCount = new SequenceRule[(int)setCount][];
         for (int i = 0; i < setCount; i++)
         {
             // Classes without rules have a zero offset and stay null.
@@ -55,13 +55,13 @@ internal class ProjectQueue : ProjectScope
                 ushort ruleCount = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
                 OtfTable.BuildAssembly(variableToken, array2, ref projectQueue.isValid);
-                projectQueue.timerCount[i] = new DialogInvoker[(int)ruleCount];
+                projectQueue.timerCount[i] = new SequenceRule[(int)ruleCount];
                 for (int j = 0; j < ruleCount; j++)
                 {
                     // Rule offsets are relative to their class set, so two offsets are added to
                     // the subtable start.
                     variableToken.Seek(position + array[i] + array2[j], SeekOrigin.Begin);
-                    projectQueue.timerCount[i][j] = DialogInvoker.CheckTreeNode(variableToken);
+                    projectQueue.timerCount[i][j] = SequenceRule.CheckTreeNode(variableToken);
                 }
             }
         }

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard;
 /// <summary>
 /// Base type for context positioning subtables; the format word selects the concrete subclass.
 /// </summary>
-internal class ProjectScope : FileScope
+internal class ProjectScope : PositioningSubtable
 {
     protected ushort generatorLength;
     private NetworkToken timerInstance;

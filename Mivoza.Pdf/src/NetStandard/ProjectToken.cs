@@ -8,8 +8,8 @@ namespace Mivoza.Pdf.NetStandard;
 /// </summary>
 internal class ProjectToken : ProjectScope
 {
-    private BookmarkSerializer containerHeader;
-    private DialogInvoker[][] timerCount;
+    private CoverageTable containerHeader;
+    private SequenceRule[][] timerCount;
 
     internal ProjectToken()
     {
@@ -32,10 +32,10 @@ internal class ProjectToken : ProjectScope
         if (offset > 0)
         {
             variableToken.Seek(position + offset, SeekOrigin.Begin);
-            projectToken.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+            projectToken.containerHeader = CoverageTable.CheckTreeNode(variableToken);
         }
 
-        projectToken.timerCount = new DialogInvoker[(int)setCount][];
+        projectToken.timerCount = new SequenceRule[(int)setCount][];
         for (int i = 0; i < setCount; i++)
         {
             // A zero rule set offset leaves that slot null.
@@ -45,13 +45,13 @@ internal class ProjectToken : ProjectScope
                 ushort ruleCount = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
                 OtfTable.BuildAssembly(variableToken, array2, ref projectToken.isValid);
-                projectToken.timerCount[i] = new DialogInvoker[(int)ruleCount];
+                projectToken.timerCount[i] = new SequenceRule[(int)ruleCount];
                 for (int j = 0; j < ruleCount; j++)
                 {
                     // Rule offsets are relative to their rule set, e.g. subtable 200 + set 30 +
                     // rule 4 = 234.
                     variableToken.Seek(position + array[i] + array2[j], SeekOrigin.Begin);
-                    projectToken.timerCount[i][j] = DialogInvoker.CheckTreeNode(variableToken);
+                    projectToken.timerCount[i][j] = SequenceRule.CheckTreeNode(variableToken);
                 }
             }
         }

@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (colorIndex < previousUri.ViewDeployment.Length)
                     {
-                        hashIndex = (previousUri.ViewDeployment[colorIndex] as BookmarkProvider).CheckNode(hashIndex);
+                        hashIndex = (previousUri.ViewDeployment[colorIndex] as SubstitutionLookup).CheckNode(hashIndex);
                     }
                 }
 
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (colorIndex < previousUri.ViewDeployment.Length)
                     {
-                        hashIndex = (previousUri.ViewDeployment[colorIndex] as BookmarkProvider).CheckNode(hashIndex);
+                        hashIndex = (previousUri.ViewDeployment[colorIndex] as SubstitutionLookup).CheckNode(hashIndex);
                     }
                 }
 
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (colorIndex < previousUri.ViewDeployment.Length)
                     {
-                        hashIndex = (previousUri.ViewDeployment[colorIndex] as BookmarkProvider).CheckNode(hashIndex);
+                        hashIndex = (previousUri.ViewDeployment[colorIndex] as SubstitutionLookup).CheckNode(hashIndex);
                     }
                 }
 
@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (colorIndex < previousUri.ViewDeployment.Length)
                     {
-                        hashIndex = (previousUri.ViewDeployment[colorIndex] as BookmarkProvider).CheckNode(hashIndex);
+                        hashIndex = (previousUri.ViewDeployment[colorIndex] as SubstitutionLookup).CheckNode(hashIndex);
                     }
                 }
                 i++;
@@ -341,7 +341,7 @@ namespace Mivoza.Pdf.NetStandard
                 int colorIndex = colorInstance[i];
                 if ((colorIndex >= 0) && (colorIndex < previousUri.ViewDeployment.Length))
                 {
-                    hashIndex = (previousUri.ViewDeployment[colorIndex] as BookmarkProvider).CheckNode(hashIndex);
+                    hashIndex = (previousUri.ViewDeployment[colorIndex] as SubstitutionLookup).CheckNode(hashIndex);
                 }
             }
 
@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (colorIndex < previousUri.ViewDeployment.Length)
                     {
-                        hashIndex = (previousUri.ViewDeployment[colorIndex] as BookmarkProvider).CheckNode(hashIndex);
+                        hashIndex = (previousUri.ViewDeployment[colorIndex] as SubstitutionLookup).CheckNode(hashIndex);
                     }
                 }
                 i++;
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (colorIndex < previousUri.ViewDeployment.Length)
                     {
-                        hashSet = (previousUri.ViewDeployment[colorIndex] as BookmarkProvider).ReduceDomain(hashSet);
+                        hashSet = (previousUri.ViewDeployment[colorIndex] as SubstitutionLookup).ReduceDomain(hashSet);
                     }
                 }
                 i++;
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (colorIndex < previousUri.ViewDeployment.Length)
                     {
-                        hashSet = (previousUri.ViewDeployment[colorIndex] as BookmarkProvider).ReduceDomain(hashSet);
+                        hashSet = (previousUri.ViewDeployment[colorIndex] as SubstitutionLookup).ReduceDomain(hashSet);
                     }
                 }
                 i++;

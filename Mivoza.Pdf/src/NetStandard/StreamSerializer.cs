@@ -6,12 +6,12 @@ namespace Mivoza.Pdf.NetStandard;
 /// <summary>
 /// Mark-to-ligature attachment subtable in format 1.
 /// </summary>
-internal class StreamSerializer : FileScope
+internal class StreamSerializer : PositioningSubtable
 {
     protected ushort generatorLength;
-    private BookmarkSerializer cancelHandle;
-    private BookmarkSerializer queryCollection;
-    private EditorContext[] valuesCache;
+    private CoverageTable cancelHandle;
+    private CoverageTable queryCollection;
+    private MarkRecord[] valuesCache;
     private OptionsAttribute[][][] firstData;
 
     public StreamSerializer()
@@ -38,13 +38,13 @@ internal class StreamSerializer : FileScope
         if (markCoverageOffset > 0)
         {
             variableToken.Seek(position + markCoverageOffset, SeekOrigin.Begin);
-            streamSerializer.cancelHandle = BookmarkSerializer.CheckTreeNode(variableToken);
+            streamSerializer.cancelHandle = CoverageTable.CheckTreeNode(variableToken);
         }
 
         if (ligatureCoverageOffset > 0)
         {
             variableToken.Seek(position + ligatureCoverageOffset, SeekOrigin.Begin);
-            streamSerializer.queryCollection = BookmarkSerializer.CheckTreeNode(variableToken);
+            streamSerializer.queryCollection = CoverageTable.CheckTreeNode(variableToken);
         }
 
         if (offset > 0)

@@ -12,18 +12,18 @@ internal class SymbolCollection : OtfTable
     {
     }
 
-    internal static EditorContext[] CheckTreeNode(Stream variableToken)
+    internal static MarkRecord[] CheckTreeNode(Stream variableToken)
     {
-        EditorContext[] array = null;
+        MarkRecord[] array = null;
         var generatorAvailable = true;
         // Anchor offsets in the records are relative to the array start, so it is passed to each
         // record.
         uint start = (uint)variableToken.Position;
         ushort count = OtfTable.ClearStream(variableToken, ref generatorAvailable);
-        array = new EditorContext[(int)count];
+        array = new MarkRecord[(int)count];
         for (ushort i = 0; i < count; i++)
         {
-            array[(int)i] = EditorContext.CheckTreeNode(variableToken, start);
+            array[(int)i] = MarkRecord.CheckTreeNode(variableToken, start);
         }
 
         return array;

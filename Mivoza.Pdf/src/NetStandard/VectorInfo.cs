@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard;
 /// </summary>
 internal class VectorInfo : ProjectScope
 {
-    private BookmarkSerializer[] syncObjectEnabled;
+    private CoverageTable[] syncObjectEnabled;
     private ushort[] lastCancel;
 
     internal VectorInfo()
@@ -27,7 +27,7 @@ internal class VectorInfo : ProjectScope
         ushort lookupCount = OtfTable.ClearStream(variableToken, ref vectorInfo.isValid);
         ushort[] array = new ushort[(int)glyphCount];
         OtfTable.BuildAssembly(variableToken, array, ref vectorInfo.isValid);
-        vectorInfo.syncObjectEnabled = new BookmarkSerializer[(int)glyphCount];
+        vectorInfo.syncObjectEnabled = new CoverageTable[(int)glyphCount];
         // Each lookup record is two ushorts, so the flat array holds twice the lookup count.
         vectorInfo.lastCancel = new ushort[(int)lookupCount * 2];
         OtfTable.BuildAssembly(variableToken, vectorInfo.lastCancel, ref vectorInfo.isValid);
@@ -37,7 +37,7 @@ internal class VectorInfo : ProjectScope
             if (array[i] > 0)
             {
                 variableToken.Seek(position + array[i], SeekOrigin.Begin);
-                vectorInfo.syncObjectEnabled[i] = BookmarkSerializer.CheckTreeNode(variableToken);
+                vectorInfo.syncObjectEnabled[i] = CoverageTable.CheckTreeNode(variableToken);
             }
         }
 

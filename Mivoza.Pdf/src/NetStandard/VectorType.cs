@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard {
 	/// <summary>
 	/// Multiple substitution subtable
 	/// </summary>
-	internal class VectorType : AspectSerializer
+	internal class VectorType : SubstitutionSubtable
 	{
 		/// <summary>
 		/// Format identifier
@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// </summary>
 		private ushort logHeader;
 
-		private BookmarkSerializer containerHeader;
+		private CoverageTable containerHeader;
 
 		private ushort[][] rootUri;
 
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard {
 			}
 		}
 
-		internal BookmarkSerializer PrintControl
+		internal CoverageTable PrintControl
 		{
 			get
 			{
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.NetStandard {
 		   {
 			   variableToken.Seek(originalPos + table.logHeader, System.IO.SeekOrigin.Begin);
 
-			   table.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+			   table.containerHeader = CoverageTable.CheckTreeNode(variableToken);
 		   }
 
 		   table.rootUri = new ushort[rangeCount][];

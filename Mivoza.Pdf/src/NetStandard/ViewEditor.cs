@@ -6,12 +6,12 @@ namespace Mivoza.Pdf.NetStandard;
 /// <summary>
 /// Mark-to-base attachment subtable in format 1.
 /// </summary>
-internal class ViewEditor : FileScope
+internal class ViewEditor : PositioningSubtable
 {
     protected ushort generatorLength;
-    private BookmarkSerializer cancelHandle;
-    private BookmarkSerializer generatorInstance;
-    private EditorContext[] valuesCache;
+    private CoverageTable cancelHandle;
+    private CoverageTable generatorInstance;
+    private MarkRecord[] valuesCache;
     private OptionsAttribute[][] previousColor;
 
     public ViewEditor()
@@ -38,13 +38,13 @@ internal class ViewEditor : FileScope
         if (markCoverageOffset > 0)
         {
             variableToken.Seek(position + markCoverageOffset, SeekOrigin.Begin);
-            viewEditor.cancelHandle = BookmarkSerializer.CheckTreeNode(variableToken);
+            viewEditor.cancelHandle = CoverageTable.CheckTreeNode(variableToken);
         }
 
         if (baseCoverageOffset > 0)
         {
             variableToken.Seek(position + baseCoverageOffset, SeekOrigin.Begin);
-            viewEditor.generatorInstance = BookmarkSerializer.CheckTreeNode(variableToken);
+            viewEditor.generatorInstance = CoverageTable.CheckTreeNode(variableToken);
         }
 
         if (offset > 0)

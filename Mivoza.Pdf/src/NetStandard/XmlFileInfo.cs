@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard;
 /// Base type for chaining context positioning subtables (lookup type 8); the format word selects
 /// the concrete subclass.
 /// </summary>
-internal class XmlFileInfo : FileScope
+internal class XmlFileInfo : PositioningSubtable
 {
     protected ushort generatorLength;
     private NetworkToken timerInstance;
@@ -44,10 +44,10 @@ internal class XmlFileInfo : FileScope
                     xmlFileInfo = NodeInfo.ReduceForm(variableToken);
                     break;
                 case 2:
-                    xmlFileInfo = BookmarkManager.AllocateSelection(variableToken);
+                    xmlFileInfo = ChainedContextPositioningFormat2.AllocateSelection(variableToken);
                     break;
                 case 3:
-                    xmlFileInfo = DeploymentSet.UpdateStub(variableToken);
+                    xmlFileInfo = ChainedContextPositioningFormat3.UpdateStub(variableToken);
                     break;
             }
         }

@@ -5,9 +5,9 @@ namespace Mivoza.Pdf.NetStandard;
 /// <summary>
 /// Common base for the positioning subtables.
 /// </summary>
-internal class FileScope : OtfTable
+internal class PositioningSubtable : OtfTable
 {
-    public FileScope()
+    public PositioningSubtable()
     {
     }
 }

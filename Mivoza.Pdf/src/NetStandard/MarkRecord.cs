@@ -6,18 +6,18 @@ namespace Mivoza.Pdf.NetStandard;
 /// <summary>
 /// One mark record: a mark class and an anchor.
 /// </summary>
-internal class EditorContext : OtfTable
+internal class MarkRecord : OtfTable
 {
     private ushort pathInitialized;
     private OptionsAttribute childFont;
 
-    public EditorContext()
+    public MarkRecord()
     {
     }
 
-    internal static EditorContext CheckTreeNode(Stream variableToken, uint rootSession)
+    internal static MarkRecord CheckTreeNode(Stream variableToken, uint rootSession)
     {
-        var editorContext = new EditorContext();
+        var editorContext = new MarkRecord();
         editorContext.pathInitialized = OtfTable.ClearStream(variableToken, ref editorContext.isValid);
         ushort offset = OtfTable.ClearStream(variableToken, ref editorContext.isValid);
         // A zero anchor offset leaves the anchor null.

@@ -4,7 +4,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <remarks/>
-    internal class DeploymentDictionary : AspectSerializer
+    internal class ContextSubstitutionSubtable : SubstitutionSubtable
     {
         /// <remarks/>
         protected ushort generatorLength;
@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
         private ReferenceCollection timerInstance;
 
         /// <remarks/>
-        public DeploymentDictionary()
+        public ContextSubstitutionSubtable()
         {
         }
 
@@ -43,10 +43,10 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static DeploymentDictionary CheckTreeNode(Stream variableToken, ReferenceCollection rootSession)
+        internal static ContextSubstitutionSubtable CheckTreeNode(Stream variableToken, ReferenceCollection rootSession)
         {
             long cacheSize = variableToken.Position;
-            DeploymentDictionary bannerFrame = null;
+            ContextSubstitutionSubtable bannerFrame = null;
             bool isValid = true;
             ushort symbolGenerator = OtfTable.ClearStream(variableToken, ref isValid);
             if (isValid)
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.NetStandard
                         bannerFrame = OptionsManager.ReduceForm(variableToken);
                         break;
                     case 2:
-                        bannerFrame = ComponentStream.AllocateSelection(variableToken);
+                        bannerFrame = ContextSubstitutionFormat2.AllocateSelection(variableToken);
                         break;
                     case 3:
                         bannerFrame = PageStack.UpdateStub(variableToken);

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// A SequenceRule table [SequenceContext format 1].
     /// </summary>
-    internal class DialogInvoker : OtfTable
+    internal class SequenceRule : OtfTable
     {
         /// <remarks/>
         private ushort queryList;// Number of glyphs in the input sequence
@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
         private ushort[] lastCancel;// Array of lookup records
 
         /// <remarks/>
-        public DialogInvoker()
+        public SequenceRule()
         {
         }
 
@@ -40,9 +40,9 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static DialogInvoker CheckTreeNode(Stream variableToken)
+        internal static SequenceRule CheckTreeNode(Stream variableToken)
         {
-            DialogInvoker retval = new DialogInvoker();
+            SequenceRule retval = new SequenceRule();
             retval.queryList = OtfTable.ClearStream(variableToken, ref retval.isValid);
             ushort dataView = OtfTable.ClearStream(variableToken, ref retval.isValid);
             retval.rootMessage = new ushort[retval.queryList - 1];

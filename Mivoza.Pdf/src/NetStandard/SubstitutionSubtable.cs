@@ -3,10 +3,10 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <remarks/>
-    internal class AspectSerializer : OtfTable
+    internal class SubstitutionSubtable : OtfTable
     {
         /// <remarks/>
-        public AspectSerializer()
+        public SubstitutionSubtable()
         {
         }
 

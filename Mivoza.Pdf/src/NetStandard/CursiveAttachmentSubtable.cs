@@ -6,13 +6,13 @@ namespace Mivoza.Pdf.NetStandard;
 /// <summary>
 /// Cursive attachment subtable; each covered glyph has an entry and an exit anchor.
 /// </summary>
-internal class DockingPaneList : FileScope
+internal class CursiveAttachmentSubtable : PositioningSubtable
 {
     protected ushort generatorLength;
-    protected BookmarkSerializer containerHeader;
+    protected CoverageTable containerHeader;
     protected OptionsAttribute[] containerInitialized;
 
-    public DockingPaneList()
+    public CursiveAttachmentSubtable()
     {
     }
 
@@ -22,10 +22,10 @@ internal class DockingPaneList : FileScope
         set { generatorLength = value; }
     }
 
-    internal new static DockingPaneList CheckTreeNode(Stream variableToken)
+    internal new static CursiveAttachmentSubtable CheckTreeNode(Stream variableToken)
     {
         long position = variableToken.Position;
-        var dockingPaneList = new DockingPaneList();
+        var dockingPaneList = new CursiveAttachmentSubtable();
         dockingPaneList.generatorLength = OtfTable.ClearStream(variableToken, ref dockingPaneList.isValid);
         ushort offset = OtfTable.ClearStream(variableToken, ref dockingPaneList.isValid);
         ushort entryCount = OtfTable.ClearStream(variableToken, ref dockingPaneList.isValid);
@@ -37,7 +37,7 @@ internal class DockingPaneList : FileScope
         if (offset > 0)
         {
             variableToken.Seek(position + offset, SeekOrigin.Begin);
-            dockingPaneList.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+            dockingPaneList.containerHeader = CoverageTable.CheckTreeNode(variableToken);
         }
 
         for (int i = 0; i < array.Length; i++)

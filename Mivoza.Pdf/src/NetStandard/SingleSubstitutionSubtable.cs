@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.NetStandard {
 	/// <summary>
 	/// Single substitution subtable
 	/// </summary>
-	internal class FunctionStream : AspectSerializer
+	internal class SingleSubstitutionSubtable : SubstitutionSubtable
 	{
 		/// <summary>
 		/// Format identifier
@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// </summary>
 		private ushort logHeader;
 
-		private BookmarkSerializer containerHeader;
+		private CoverageTable containerHeader;
 
 		private short outputCollection;
 
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard {
 
 		private ushort[] firstWindow;
 
-		public FunctionStream()
+		public SingleSubstitutionSubtable()
 		{
 
 		}
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard {
 			}
 		}
 
-		internal BookmarkSerializer PrintControl
+		internal CoverageTable PrintControl
 		{
 			get
 			{
@@ -113,10 +113,10 @@ namespace Mivoza.Pdf.NetStandard {
 		/// <summary>
 		/// Offsets are relative to the stream position on entry, which is captured before any read.
 		/// </summary>
-		internal static FunctionStream CheckTreeNode(Stream variableToken)
+		internal static SingleSubstitutionSubtable CheckTreeNode(Stream variableToken)
 		{
 			long originalPos = variableToken.Position;
-			FunctionStream table = new FunctionStream();
+			SingleSubstitutionSubtable table = new SingleSubstitutionSubtable();
 
 			table.generatorLength = ClearStream(variableToken, ref  table.isValid);
 
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.NetStandard {
 			{
 				variableToken.Seek(originalPos + table.logHeader, System.IO.SeekOrigin.Begin);
 
-				table.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+				table.containerHeader = CoverageTable.CheckTreeNode(variableToken);
 			}
 
 			return table;

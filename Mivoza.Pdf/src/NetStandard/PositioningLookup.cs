@@ -6,23 +6,23 @@ namespace Mivoza.Pdf.NetStandard;
 /// <summary>
 /// A positioning lookup that parses each of its subtables by the lookup type.
 /// </summary>
-internal class ComponentEventArgs : DeviceSet
+internal class PositioningLookup : LookupTable
 {
-    private FileScope[] captionInitialized;
+    private PositioningSubtable[] captionInitialized;
 
-    internal ComponentEventArgs()
+    internal PositioningLookup()
     {
     }
 
-    internal FileScope[] DisableIcon
+    internal PositioningSubtable[] DisableIcon
     {
         get { return captionInitialized; }
     }
 
-    internal new static ComponentEventArgs CheckTreeNode(Stream variableToken, int rootSession, NetworkToken userDataLength)
+    internal new static PositioningLookup CheckTreeNode(Stream variableToken, int rootSession, NetworkToken userDataLength)
     {
         long position = variableToken.Position;
-        var componentEventArgs = new ComponentEventArgs();
+        var componentEventArgs = new PositioningLookup();
         // A positive length marks the lookup invalid when it would run past the end of the stream;
         // zero or less skips the check.
         if (rootSession > 0)
@@ -31,8 +31,8 @@ internal class ComponentEventArgs : DeviceSet
         }
 
         // Fills in the lookup type and subtable offsets used by the loop below.
-        DeviceSet.HidePage(componentEventArgs, variableToken);
-        componentEventArgs.captionInitialized = new FileScope[componentEventArgs.rootQuery.Length];
+        LookupTable.HidePage(componentEventArgs, variableToken);
+        componentEventArgs.captionInitialized = new PositioningSubtable[componentEventArgs.rootQuery.Length];
         for (int i = 0; i < componentEventArgs.rootQuery.Length; i++)
         {
             // Subtable offsets are relative to the lookup start.
@@ -47,7 +47,7 @@ internal class ComponentEventArgs : DeviceSet
                     componentEventArgs.captionInitialized[i] = SymbolOptions.CheckTreeNode(variableToken);
                     break;
                 case 3:
-                    componentEventArgs.captionInitialized[i] = DockingPaneList.CheckTreeNode(variableToken);
+                    componentEventArgs.captionInitialized[i] = CursiveAttachmentSubtable.CheckTreeNode(variableToken);
                     break;
                 case 4:
                     componentEventArgs.captionInitialized[i] = ViewEditor.CheckTreeNode(variableToken);

@@ -7,14 +7,14 @@ namespace Mivoza.Pdf.NetStandard;
 /// Parses a chaining context positioning subtable in format 3, with one coverage per glyph position
 /// in the backtrack, input and lookahead sequences.
 /// </summary>
-internal class DeploymentSet : XmlFileInfo
+internal class ChainedContextPositioningFormat3 : XmlFileInfo
 {
-    private BookmarkSerializer[] lastKeywords;
-    private BookmarkSerializer[] parentLine;
-    private BookmarkSerializer[] lastHandler;
+    private CoverageTable[] lastKeywords;
+    private CoverageTable[] parentLine;
+    private CoverageTable[] lastHandler;
     private ushort[] lastCancel;
 
-    internal DeploymentSet()
+    internal ChainedContextPositioningFormat3()
     {
     }
 
@@ -22,23 +22,23 @@ internal class DeploymentSet : XmlFileInfo
     /// The counts and offset arrays sit back to back, so each count has to be read before its array
     /// and in this order.
     /// </summary>
-    internal static DeploymentSet UpdateStub(Stream variableToken)
+    internal static ChainedContextPositioningFormat3 UpdateStub(Stream variableToken)
     {
         long position = variableToken.Position;
-        var deploymentSet = new DeploymentSet();
+        var deploymentSet = new ChainedContextPositioningFormat3();
         deploymentSet.generatorLength = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
         ushort backtrackCount = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
         ushort[] array = new ushort[(int)backtrackCount];
         OtfTable.BuildAssembly(variableToken, array, ref deploymentSet.isValid);
-        deploymentSet.lastKeywords = new BookmarkSerializer[(int)backtrackCount];
+        deploymentSet.lastKeywords = new CoverageTable[(int)backtrackCount];
         ushort inputCount = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
         ushort[] array2 = new ushort[(int)inputCount];
         OtfTable.BuildAssembly(variableToken, array2, ref deploymentSet.isValid);
-        deploymentSet.parentLine = new BookmarkSerializer[(int)inputCount];
+        deploymentSet.parentLine = new CoverageTable[(int)inputCount];
         ushort lookaheadCount = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
         ushort[] array3 = new ushort[(int)lookaheadCount];
         OtfTable.BuildAssembly(variableToken, array3, ref deploymentSet.isValid);
-        deploymentSet.lastHandler = new BookmarkSerializer[(int)lookaheadCount];
+        deploymentSet.lastHandler = new CoverageTable[(int)lookaheadCount];
         ushort lookupCount = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
         // Each lookup record is two ushorts, so 3 records take 6 entries, stored flat as read.
         deploymentSet.lastCancel = new ushort[(int)lookupCount * 2];
@@ -51,7 +51,7 @@ internal class DeploymentSet : XmlFileInfo
             if (array[i] > 0)
             {
                 variableToken.Seek(position + array[i], SeekOrigin.Begin);
-                deploymentSet.lastKeywords[i] = BookmarkSerializer.CheckTreeNode(variableToken);
+                deploymentSet.lastKeywords[i] = CoverageTable.CheckTreeNode(variableToken);
             }
         }
 
@@ -60,7 +60,7 @@ internal class DeploymentSet : XmlFileInfo
             if (array2[j] > 0)
             {
                 variableToken.Seek(position + array2[j], SeekOrigin.Begin);
-                deploymentSet.parentLine[j] = BookmarkSerializer.CheckTreeNode(variableToken);
+                deploymentSet.parentLine[j] = CoverageTable.CheckTreeNode(variableToken);
             }
         }
 
@@ -69,7 +69,7 @@ internal class DeploymentSet : XmlFileInfo
             if (array3[k] > 0)
             {
                 variableToken.Seek(position + array3[k], SeekOrigin.Begin);
-                deploymentSet.lastHandler[k] = BookmarkSerializer.CheckTreeNode(variableToken);
+                deploymentSet.lastHandler[k] = CoverageTable.CheckTreeNode(variableToken);
             }
         }
 

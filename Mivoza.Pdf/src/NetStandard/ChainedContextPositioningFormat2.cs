@@ -7,15 +7,15 @@ namespace Mivoza.Pdf.NetStandard;
 /// Parses a chaining context positioning subtable in format 2, which uses three class definitions
 /// for backtrack, input and lookahead glyphs.
 /// </summary>
-internal class BookmarkManager : XmlFileInfo
+internal class ChainedContextPositioningFormat2 : XmlFileInfo
 {
-    private BookmarkSerializer containerHeader;
-    private ConditionCollection nextLock;
-    private ConditionCollection lastUserData;
-    private ConditionCollection queryCount;
-    private GroupSite[][] fontHeader;
+    private CoverageTable containerHeader;
+    private ClassDefinitionTable nextLock;
+    private ClassDefinitionTable lastUserData;
+    private ClassDefinitionTable queryCount;
+    private ChainedSequenceRule[][] fontHeader;
 
-    internal BookmarkManager()
+    internal ChainedContextPositioningFormat2()
     {
     }
 
@@ -23,10 +23,10 @@ internal class BookmarkManager : XmlFileInfo
     /// All offsets are relative to the stream position on entry; the header fields must be read in
     /// the order shown.
     /// </summary>
-    internal static BookmarkManager AllocateSelection(Stream variableToken)
+    internal static ChainedContextPositioningFormat2 AllocateSelection(Stream variableToken)
     {
         long position = variableToken.Position;
-        var topicToken = new BookmarkManager();
+        var topicToken = new ChainedContextPositioningFormat2();
         topicToken.generatorLength = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
         ushort offset = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
         ushort offset2 = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
@@ -40,29 +40,29 @@ internal class BookmarkManager : XmlFileInfo
         if (offset > 0)
         {
             variableToken.Seek(position + offset, SeekOrigin.Begin);
-            topicToken.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+            topicToken.containerHeader = CoverageTable.CheckTreeNode(variableToken);
         }
 
         // Each class definition is optional; a zero offset leaves its field null.
         if (offset2 > 0)
         {
             variableToken.Seek(position + offset2, SeekOrigin.Begin);
-            topicToken.nextLock = ConditionCollection.CheckTreeNode(variableToken);
+            topicToken.nextLock = ClassDefinitionTable.CheckTreeNode(variableToken);
         }
 
         if (offset3 > 0)
         {
             variableToken.Seek(position + offset3, SeekOrigin.Begin);
-            topicToken.lastUserData = ConditionCollection.CheckTreeNode(variableToken);
+            topicToken.lastUserData = ClassDefinitionTable.CheckTreeNode(variableToken);
         }
 
         if (offset4 > 0)
         {
             variableToken.Seek(position + offset4, SeekOrigin.Begin);
-            topicToken.queryCount = ConditionCollection.CheckTreeNode(variableToken);
+            topicToken.queryCount = ClassDefinitionTable.CheckTreeNode(variableToken);
         }
 
-        topicToken.fontHeader = new GroupSite[(int)setCount][];
+        topicToken.fontHeader = new ChainedSequenceRule[(int)setCount][];
         for (int i = 0; i < setCount; i++)
         {
             // A zero class set offset means no rules for that class, so that entry stays null.
@@ -72,13 +72,13 @@ internal class BookmarkManager : XmlFileInfo
                 ushort ruleCount = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
                 OtfTable.BuildAssembly(variableToken, array2, ref topicToken.isValid);
-                topicToken.fontHeader[i] = new GroupSite[(int)ruleCount];
+                topicToken.fontHeader[i] = new ChainedSequenceRule[(int)ruleCount];
                 for (int j = 0; j < ruleCount; j++)
                 {
                     // Class rule offsets are relative to their class set, so both offsets are
                     // added to the subtable start.
                     variableToken.Seek(position + array[i] + array2[j], SeekOrigin.Begin);
-                    topicToken.fontHeader[i][j] = GroupSite.CheckTreeNode(variableToken);
+                    topicToken.fontHeader[i][j] = ChainedSequenceRule.CheckTreeNode(variableToken);
                 }
             }
         }

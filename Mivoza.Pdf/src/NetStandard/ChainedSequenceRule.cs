@@ -5,7 +5,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <remarks/>
-    internal class GroupSite : OtfTable
+    internal class ChainedSequenceRule : OtfTable
     {
         /// <remarks/>
         private ushort[] containerList;
@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
         private ushort[] lastCancel;// Array of lookup records
 
         /// <remarks/>
-        public GroupSite()
+        public ChainedSequenceRule()
         {
         }
 
@@ -60,9 +60,9 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static GroupSite CheckTreeNode(Stream variableToken)
+        internal static ChainedSequenceRule CheckTreeNode(Stream variableToken)
         {
-            GroupSite retval = new GroupSite();
+            ChainedSequenceRule retval = new ChainedSequenceRule();
             ushort backdrop = OtfTable.ClearStream(variableToken, ref retval.isValid);
             retval.containerList = new ushort[backdrop];
             OtfTable.BuildAssembly(variableToken, retval.containerList, ref retval.isValid);

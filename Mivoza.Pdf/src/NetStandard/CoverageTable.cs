@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// OpenType coverage table: the glyphs a lookup applies to, as a sorted glyph list
 	/// (format 1) or as glyph ranges (format 2).
 	/// </summary>
-	internal class BookmarkSerializer
+	internal class CoverageTable
 	{
 		private ushort[] glyphs;
 		private ushort[] rangeStarts;
@@ -18,9 +18,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Reads a coverage table at the current position.
 		/// </summary>
-		internal static BookmarkSerializer CheckTreeNode(Stream stream)
+		internal static CoverageTable CheckTreeNode(Stream stream)
 		{
-			BookmarkSerializer coverage = new BookmarkSerializer();
+			CoverageTable coverage = new CoverageTable();
 			bool isValid = true;
 			ushort format = OtfTable.ClearStream(stream, ref isValid);
 			ushort count = OtfTable.ClearStream(stream, ref isValid);

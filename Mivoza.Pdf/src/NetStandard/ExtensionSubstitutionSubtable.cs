@@ -4,15 +4,15 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <remarks/>
-    internal class DomainLoader : AspectSerializer
+    internal class ExtensionSubstitutionSubtable : SubstitutionSubtable
     {
         /// <remarks/>
-        public DomainLoader()
+        public ExtensionSubstitutionSubtable()
         {
         }
 
         /// <remarks/>
-        internal static AspectSerializer CheckTreeNode(Stream variableToken, ReferenceCollection rootSession, out ushort userDataLength)
+        internal static SubstitutionSubtable CheckTreeNode(Stream variableToken, ReferenceCollection rootSession, out ushort userDataLength)
         {
             long offset = variableToken.Position;
             bool eventBinder = true;
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
             switch (userDataLength)
             {
                 case 1:
-                    return FunctionStream.CheckTreeNode(variableToken);
+                    return SingleSubstitutionSubtable.CheckTreeNode(variableToken);
                 case 2:
                     return VectorType.CheckTreeNode(variableToken);
                 case 3:
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.NetStandard
                 case 4:
                     return PcitureService.CheckTreeNode(variableToken);
                 case 5:
-                    return DeploymentDictionary.CheckTreeNode(variableToken, rootSession);
+                    return ContextSubstitutionSubtable.CheckTreeNode(variableToken, rootSession);
                 case 6:
                     return PcitureToken.CheckTreeNode(variableToken, rootSession);
                 case 7:

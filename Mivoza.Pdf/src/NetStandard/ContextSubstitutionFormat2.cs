@@ -4,27 +4,27 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <remarks/>
-    internal class ComponentStream : DeploymentDictionary
+    internal class ContextSubstitutionFormat2 : ContextSubstitutionSubtable
     {
         /// <remarks/>
-        private BookmarkSerializer containerHeader;
+        private CoverageTable containerHeader;
 
         /// <remarks/>
-        private ConditionCollection logLength;
+        private ClassDefinitionTable logLength;
 
         /// <remarks/>
-        private DialogInvoker[][] timerCount;
+        private SequenceRule[][] timerCount;
 
         /// <remarks/>
-        internal ComponentStream()
+        internal ContextSubstitutionFormat2()
         {
         }
 
         /// <remarks/>
-        internal static ComponentStream AllocateSelection(Stream variableToken)
+        internal static ContextSubstitutionFormat2 AllocateSelection(Stream variableToken)
         {
             long offset = variableToken.Position;
-            ComponentStream retval = new ComponentStream();
+            ContextSubstitutionFormat2 retval = new ContextSubstitutionFormat2();
             retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
             ushort statHandler = OtfTable.ClearStream(variableToken, ref retval.isValid);
             ushort iconConfig = OtfTable.ClearStream(variableToken, ref retval.isValid);
@@ -34,14 +34,14 @@ namespace Mivoza.Pdf.NetStandard
             if (statHandler > 0)
             {
                 variableToken.Seek(offset + statHandler, SeekOrigin.Begin);
-                retval.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
+                retval.containerHeader = CoverageTable.CheckTreeNode(variableToken);
             }
             if (iconConfig > 0)
             {
                 variableToken.Seek(offset + iconConfig, SeekOrigin.Begin);
-                retval.logLength = ConditionCollection.CheckTreeNode(variableToken);
+                retval.logLength = ClassDefinitionTable.CheckTreeNode(variableToken);
             }
-            retval.timerCount = new DialogInvoker[iconManager][];
+            retval.timerCount = new SequenceRule[iconManager][];
             for (int i = 0; i < iconManager; ++i)
             {
                 if (pathLength[i] != 0)
@@ -50,11 +50,11 @@ namespace Mivoza.Pdf.NetStandard
                     ushort securityContext = OtfTable.ClearStream(variableToken, ref retval.isValid);
                     ushort[] directoryPath = new ushort[securityContext];
                     OtfTable.BuildAssembly(variableToken, directoryPath, ref retval.isValid);
-                    retval.timerCount[i] = new DialogInvoker[securityContext];
+                    retval.timerCount[i] = new SequenceRule[securityContext];
                     for (int j = 0; j < securityContext; ++j)
                     {
                         variableToken.Seek(offset + pathLength[i] + directoryPath[j], SeekOrigin.Begin);
-                        retval.timerCount[i][j] = DialogInvoker.CheckTreeNode(variableToken);
+                        retval.timerCount[i][j] = SequenceRule.CheckTreeNode(variableToken);
                     }
                 }
             }
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
                     int iconConfig = this.logLength.RegisterView(variableToken[delegateParameter]);
                     if ((iconConfig != -1) && (iconConfig < this.timerCount.Length) && (this.timerCount[iconConfig] != null))
                     {
-                        foreach (DialogInvoker PropertiesManagerRegistration in this.timerCount[iconConfig])
+                        foreach (SequenceRule PropertiesManagerRegistration in this.timerCount[iconConfig])
                         {
                             int cacheAccess = 0;
                             for (int i = delegateParameter + 1; (i < variableToken.Length) && (cacheAccess < PropertiesManagerRegistration.ProcessEmulator.Length); ++i, ++cacheAccess)
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.NetStandard
                                         continue;
                                     }
                                     ushort imageFile = matchedGlyphs[buttonMenu];
-                                    BookmarkProvider lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as BookmarkProvider;
+                                    SubstitutionLookup lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as SubstitutionLookup;
                                     if (lookupTable != null)
                                     {
                                         imageFile = (ushort)lookupTable.CheckNode((int)imageFile);

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard {
 	/// <summary>
 	/// Table 54 DeviceOrVariationIndex subtable
 	/// </summary>
-	internal class DeviceSet : OtfTable
+	internal class LookupTable : OtfTable
 	{
 		/// <summary>
 		/// Smallest size to correct, in ppem
@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// <summary>
 		/// Format, = 1, 2, or 3
 		/// </summary>
-		protected DeviceTree addressID;
+		protected LookupFlags addressID;
 
 		/// <summary>
 		/// Largest size to correct, in ppem
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// </summary>
 		protected ushort pathPosition;
 
-		internal DeviceSet()
+		internal LookupTable()
 		{
 		}
 
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// <summary>
 		/// Format, = 1, 2, or 3
 		/// </summary>
-		internal DeviceTree UpdateBitmap
+		internal LookupFlags UpdateBitmap
 		{
 			get
 			{
@@ -117,10 +117,10 @@ namespace Mivoza.Pdf.NetStandard {
 		/// Fills an existing instance from the stream's current position, so the caller chooses
 		/// where reading starts.
 		/// </summary>
-		internal static void HidePage(DeviceSet variableToken, Stream rootSession)
+		internal static void HidePage(LookupTable variableToken, Stream rootSession)
 		{
 			variableToken.queryID = ClearStream(rootSession, ref variableToken.isValid);
-			variableToken.addressID = (DeviceTree)ClearStream(rootSession, ref  variableToken.isValid);
+			variableToken.addressID = (LookupFlags)ClearStream(rootSession, ref  variableToken.isValid);
 
 			variableToken.optionsCache = ClearStream(rootSession, ref  variableToken.isValid);
 			// The array length is taken from the largest-size field as read, so a zero value gives
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.NetStandard {
 			BuildAssembly(rootSession, variableToken.rootQuery, ref  variableToken.isValid);
 
 			// The trailing field is read only when the format carries the generatorAvailable flag.
-			if ((variableToken.UpdateBitmap & DeviceTree.generatorAvailable) == DeviceTree.generatorAvailable)
+			if ((variableToken.UpdateBitmap & LookupFlags.generatorAvailable) == LookupFlags.generatorAvailable)
 			{
 				variableToken.pathPosition = ClearStream( rootSession, ref  variableToken.isValid);
 			}

@@ -5,18 +5,18 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <remarks/>
-    internal class BookmarkProvider : DeviceSet
+    internal class SubstitutionLookup : LookupTable
     {
         /// <remarks/>
-        private AspectSerializer[] captionInitialized;
+        private SubstitutionSubtable[] captionInitialized;
 
         /// <remarks/>
-        internal BookmarkProvider()
+        internal SubstitutionLookup()
         {
         }
 
         /// <remarks/>
-        internal AspectSerializer[] DisableIcon
+        internal SubstitutionSubtable[] DisableIcon
         {
             get
             {
@@ -25,16 +25,16 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static BookmarkProvider CheckTreeNode(Stream variableToken, int rootSession, ReferenceCollection userDataLength)
+        internal static SubstitutionLookup CheckTreeNode(Stream variableToken, int rootSession, ReferenceCollection userDataLength)
         {
             long offset = variableToken.Position;
-            BookmarkProvider retval = new BookmarkProvider();
+            SubstitutionLookup retval = new SubstitutionLookup();
             if (rootSession > 0)
             {
                 retval.IsValid = offset + rootSession <= variableToken.Length;
             }
-            DeviceSet.HidePage(retval, variableToken);
-            retval.captionInitialized = new AspectSerializer[retval.rootQuery.Length];
+            LookupTable.HidePage(retval, variableToken);
+            retval.captionInitialized = new SubstitutionSubtable[retval.rootQuery.Length];
             for (int i = 0; i < retval.rootQuery.Length; ++i)
             {
                 long lastOffset = variableToken.Seek(offset + retval.rootQuery[i], SeekOrigin.Begin);
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
                     case QueueProvider.propStoreInstance:
                         continue;
                     case QueueProvider.variableToken: // Simple
-                        retval.captionInitialized[i] = FunctionStream.CheckTreeNode(variableToken);
+                        retval.captionInitialized[i] = SingleSubstitutionSubtable.CheckTreeNode(variableToken);
                         continue;
                     case QueueProvider.rootSession: // Multiple
                         retval.captionInitialized[i] = VectorType.CheckTreeNode(variableToken);
@@ -55,14 +55,14 @@ namespace Mivoza.Pdf.NetStandard
                         retval.captionInitialized[i] = PcitureService.CheckTreeNode(variableToken);
                         continue;
                     case QueueProvider.generatorAvailable: // Context
-                        retval.captionInitialized[i] = DeploymentDictionary.CheckTreeNode(variableToken, userDataLength);
+                        retval.captionInitialized[i] = ContextSubstitutionSubtable.CheckTreeNode(variableToken, userDataLength);
                         continue;
                     case QueueProvider.captionHandle: // ChainingContext
                         retval.captionInitialized[i] = PcitureToken.CheckTreeNode(variableToken, userDataLength);
                         continue;
                     case QueueProvider.urlHandle: // ExtensionSubstitution
                         ushort eventStream;
-                        retval.captionInitialized[i] = DomainLoader.CheckTreeNode(variableToken, userDataLength, out eventStream);
+                        retval.captionInitialized[i] = ExtensionSubstitutionSubtable.CheckTreeNode(variableToken, userDataLength, out eventStream);
                         continue;
                 }
             }

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// OpenType class definition table: assigns glyphs to classes, as a class array from a
 	/// start glyph (format 1) or as glyph ranges (format 2). Glyphs not listed are class 0.
 	/// </summary>
-	internal class ConditionCollection
+	internal class ClassDefinitionTable
 	{
 		private ushort startGlyph;
 		private ushort[] classValues;
@@ -19,9 +19,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Reads a class definition table at the current position.
 		/// </summary>
-		internal static ConditionCollection CheckTreeNode(Stream stream)
+		internal static ClassDefinitionTable CheckTreeNode(Stream stream)
 		{
-			ConditionCollection classDef = new ConditionCollection();
+			ClassDefinitionTable classDef = new ClassDefinitionTable();
 			bool isValid = true;
 			ushort format = OtfTable.ClearStream(stream, ref isValid);
 			if (format == 1)
