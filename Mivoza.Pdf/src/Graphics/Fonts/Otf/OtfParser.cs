@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                             break;
 
                         case OtfTableTag.Svg:
-                            table = Mivoza.Pdf.NetStandard.BitmapTable.CheckTreeNode(otfStream, tableLength);
+                            table = Mivoza.Pdf.NetStandard.SvgTable.CheckTreeNode(otfStream, tableLength);
                             break;
 
                     }

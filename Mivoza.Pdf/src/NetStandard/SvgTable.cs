@@ -7,14 +7,14 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Represents the OTF 'SVG ' table: SVG documents that give the glyphs of a glyph range.
     /// </summary>
-    internal class BitmapTable : OtfTable
+    internal class SvgTable : OtfTable
     {
         private ushort version;
         private List<ushort> startGlyphs = new List<ushort>();
         private List<ushort> endGlyphs = new List<ushort>();
         private List<byte[]> documents = new List<byte[]>();
 
-        internal BitmapTable()
+        internal SvgTable()
         {
             tag = OtfTableTag.Svg;
         }
@@ -34,10 +34,10 @@ namespace Mivoza.Pdf.NetStandard
             return null;
         }
 
-        internal static BitmapTable CheckTreeNode(Stream stream, uint tableLength)
+        internal static SvgTable CheckTreeNode(Stream stream, uint tableLength)
         {
             long start = stream.Position;
-            BitmapTable table = new BitmapTable();
+            SvgTable table = new SvgTable();
             if (tableLength > 0)
                 table.IsValid = (start + tableLength) <= stream.Length;
 
