@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
         #region Fields
 
         private ushort version;
-        private BuilderToken[] subtables;
+        private KernSubtable[] subtables;
 
         #endregion Fields
 
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
 
         #region Properties
 
-        internal BuilderToken[] DisableIcon
+        internal KernSubtable[] DisableIcon
         {
             get { return subtables; }
         }
@@ -49,11 +49,11 @@ namespace Mivoza.Pdf.NetStandard
             table.version = ClearStream(stream, ref table.isValid);
             // A zero count yields an empty subtable array, never null.
             ushort n = ClearStream(stream, ref table.isValid);
-            table.subtables = new BuilderToken[n];
+            table.subtables = new KernSubtable[n];
 
             for (int index = 0; index < n; index++)
             {
-                table.subtables[index] = BuilderToken.CheckTreeNode(stream, 0, unitsPerEm);
+                table.subtables[index] = KernSubtable.CheckTreeNode(stream, 0, unitsPerEm);
             }
 
             return table;

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Represents PDF KERN table 'subtables' class.
     /// </summary>
-    internal class BuilderToken : Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable
+    internal class KernSubtable : Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable
     {
         #region Fields
 
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
 
         #region Constructors
 
-        internal BuilderToken()
+        internal KernSubtable()
         {
             kerningPairs = new Dictionary<uint, short>();
         }
@@ -46,10 +46,10 @@ namespace Mivoza.Pdf.NetStandard
         /// Parses one kern subtable; only format 0 yields pairs, other formats return an empty
         /// dictionary with the stream left after the coverage field.
         /// </summary>
-        internal static BuilderToken CheckTreeNode(Stream stream, uint tableLength, ushort unitsPerEm)
+        internal static KernSubtable CheckTreeNode(Stream stream, uint tableLength, ushort unitsPerEm)
         {
             long start = stream.Position;
-            BuilderToken table = new BuilderToken();
+            KernSubtable table = new KernSubtable();
             if (tableLength > 0)
                 table.IsValid = (start + tableLength) <= stream.Length;
 
