@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosNumber colors = new PdfCosNumber(3);
             decodeParm[PdfNames.Colors] = colors;
 
-            AspectTable decoder = new AspectTable(input);
+            PngChunkReader decoder = new PngChunkReader(input);
 
             int length = buffer.Length;
             int bytesRead = 0, interlaceMethod = 0;

@@ -5,11 +5,11 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Big-endian reader of PNG chunk headers and fields; reads past the end give 0.
     /// </summary>
-    internal class AspectTable
+    internal class PngChunkReader
     {
         private Stream input;
 
-        internal AspectTable(Stream input)
+        internal PngChunkReader(Stream input)
         {
             this.input = input;
         }
