@@ -1,7 +1,7 @@
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
-using Foo = Mivoza.Pdf.NetStandard.DirectorySet;
+using Foo = Mivoza.Pdf.NetStandard.PdfSyntaxHelper;
 using Bar = Mivoza.Pdf.NetStandard.GroupFactory;
 using Baz = Mivoza.Pdf.NetStandard.ViewSettings;
 

@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				if (resourceName == null)
 				{
-					resourceName = "/F" + DirectorySet.InsertGroup(5);
+					resourceName = "/F" + PdfSyntaxHelper.InsertGroup(5);
 				}
 				return resourceName;
 			}

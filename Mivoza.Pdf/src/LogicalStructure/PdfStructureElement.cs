@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				{
 					text = text.Substring(1);
 				}
-				text = DirectorySet.SaveToolbar(text);
+				text = PdfSyntaxHelper.SaveToolbar(text);
 				return text;
 			}
 			set
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				{
 					value = "/" + value;
 				}
-				value = DirectorySet.DisposeSymbol(value, hasLeadingSlash: true);
+				value = PdfSyntaxHelper.DisposeSymbol(value, hasLeadingSlash: true);
 				cosDictionary[PdfNames.S] = new PdfCosName(value);
 			}
 		}

@@ -1470,7 +1470,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void ToggleServer(System.IO.Stream variableToken, string rootSession)
 		{
-			string gridRow = DirectorySet.DisposeSymbol(rootSession, rootSession.StartsWith("/"));
+			string gridRow = PdfSyntaxHelper.DisposeSymbol(rootSession, rootSession.StartsWith("/"));
 
 			PathQueue.DisconnectSelection(variableToken, gridRow + " BMC\n");
 		}
@@ -1481,7 +1481,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void ToggleServer(System.IO.Stream variableToken, string rootSession, Core.Cos.PdfCosDictionary userDataLength)
 		{
-			string inTransit = DirectorySet.DisposeSymbol(rootSession, rootSession.StartsWith("/"));
+			string inTransit = PdfSyntaxHelper.DisposeSymbol(rootSession, rootSession.StartsWith("/"));
 
 			PathQueue.DisconnectSelection(variableToken, inTransit + " ");
 

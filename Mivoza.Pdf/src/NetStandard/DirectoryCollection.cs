@@ -154,9 +154,9 @@ namespace Mivoza.Pdf.NetStandard
                         currentByte = windowLength.ConnectRegistry.ReadByte();
                         if (currentByte == 73)
                         {
-                            if (DirectorySet.ConnectRegistry(windowLength.ConnectRegistry.Peek()))
+                            if (PdfSyntaxHelper.ConnectRegistry(windowLength.ConnectRegistry.Peek()))
                             {
-                                if (DirectorySet.ConnectRegistry(previousByte) || previousByte == 62 || previousByte == 126)
+                                if (PdfSyntaxHelper.ConnectRegistry(previousByte) || previousByte == 62 || previousByte == 126)
                                 {
                                     break;
                                 }

@@ -379,9 +379,9 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (b == 'I')
                         {
-                            if (DirectorySet.ConnectRegistry(this.windowLength.ConnectRegistry.Peek()))
+                            if (PdfSyntaxHelper.ConnectRegistry(this.windowLength.ConnectRegistry.Peek()))
                             {
-                                if (DirectorySet.ConnectRegistry(lastByte) || (lastByte == '>') || (lastByte == '~'))
+                                if (PdfSyntaxHelper.ConnectRegistry(lastByte) || (lastByte == '>') || (lastByte == '~'))
                                 {
                                     if (filterList > 0)
                                     {

@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.NetStandard
 			do
 			{
 				num = this.stream.ReadByte();
-				flag = DirectorySet.ConnectRegistry(num);
+				flag = PdfSyntaxHelper.ConnectRegistry(num);
 			}
 			while (flag);
 			if (num != -1)

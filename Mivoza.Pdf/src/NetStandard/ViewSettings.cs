@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.NetStandard
 				for (int b = data.ReadByte(); b != -1; b = data.ReadByte())
 				{
 					long end = data.Position - 1;
-					if (DirectorySet.ConnectRegistry(b) && data.ReadByte() == 'E' && data.ReadByte() == 'I' && (data.Peek() == -1 || DirectorySet.ConnectRegistry(data.Peek())))
+					if (PdfSyntaxHelper.ConnectRegistry(b) && data.ReadByte() == 'E' && data.ReadByte() == 'I' && (data.Peek() == -1 || PdfSyntaxHelper.ConnectRegistry(data.Peek())))
 					{
 						data.Position = end;
 						break;

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Byte-level helpers of the PDF syntax: white space, byte search, name escaping.
 	/// </summary>
-	internal static class DirectorySet
+	internal static class PdfSyntaxHelper
 	{
 		private static readonly Random nameRandom = new Random();
 
