@@ -101,8 +101,8 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public DateTime CreationDate
 		{
-			get { return ActionManager.SaveToolbar(infoDictionary.AllocateControl("/CreationDate", "")); }
-			set { infoDictionary[PdfNames.CreationDate] = value == DateTime.MinValue ? null : new PdfCosString(ActionManager.DisposeSymbol(value)); }
+			get { return PdfTokenConverter.SaveToolbar(infoDictionary.AllocateControl("/CreationDate", "")); }
+			set { infoDictionary[PdfNames.CreationDate] = value == DateTime.MinValue ? null : new PdfCosString(PdfTokenConverter.DisposeSymbol(value)); }
 		}
 
 		/// <summary>
@@ -110,8 +110,8 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public DateTime ModifyDate
 		{
-			get { return ActionManager.SaveToolbar(infoDictionary.AllocateControl("/ModDate", "")); }
-			set { infoDictionary[PdfNames.ModDate] = value == DateTime.MinValue ? null : new PdfCosString(ActionManager.DisposeSymbol(value)); }
+			get { return PdfTokenConverter.SaveToolbar(infoDictionary.AllocateControl("/ModDate", "")); }
+			set { infoDictionary[PdfNames.ModDate] = value == DateTime.MinValue ? null : new PdfCosString(PdfTokenConverter.DisposeSymbol(value)); }
 		}
 
 		/// <summary>

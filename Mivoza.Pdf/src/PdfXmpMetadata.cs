@@ -560,9 +560,9 @@ namespace Mivoza.Pdf
                 createDateNode.ParentNode = description;
             }
 
-            // Both dates are converted to text by ActionManager.UpdateActivator before being
+            // Both dates are converted to text by PdfTokenConverter.UpdateActivator before being
             // stored.
-            createDateNode.Content = ActionManager.UpdateActivator(documentInfo.CreationDate);
+            createDateNode.Content = PdfTokenConverter.UpdateActivator(documentInfo.CreationDate);
 
             var modifyDateNode = description.SelectSingleNode("xmp:ModifyDate");
 
@@ -574,7 +574,7 @@ namespace Mivoza.Pdf
                 modifyDateNode.ParentNode = description;
             }
 
-            modifyDateNode.Content = ActionManager.UpdateActivator(documentInfo.ModifyDate);
+            modifyDateNode.Content = PdfTokenConverter.UpdateActivator(documentInfo.ModifyDate);
         }
 
         private void UpdatePdfUaId(XmlNode description, XmlNameCache nameCache)

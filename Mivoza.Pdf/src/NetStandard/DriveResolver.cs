@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
 	/// PDFDocEncoding (PDF 32000-1, Annex D) as a font encoding: Latin-1 with the codes 0x18-0x1F
-	/// and 0x80-0xA0 taken from the PDFDocEncoding table that ActionManager uses for text strings.
+	/// and 0x80-0xA0 taken from the PDFDocEncoding table that PdfTokenConverter uses for text strings.
 	/// </summary>
 	internal class DriveResolver : TextFileOptions
 	{
@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.NetStandard
 			char[] chars = new char[256];
 			for (int code = 0; code < 256; code++)
 			{
-				chars[code] = ActionManager.DisconnectSelection(codes, code, 1)[0];
+				chars[code] = PdfTokenConverter.DisconnectSelection(codes, code, 1)[0];
 			}
 			this.urlHandle = new string(chars);
 		}

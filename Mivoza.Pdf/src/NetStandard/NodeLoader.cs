@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					string creationDate = dict.AllocateControl("/CreationDate", "");
 					if (creationDate != "")
-						result = ActionManager.SaveToolbar(creationDate);
+						result = PdfTokenConverter.SaveToolbar(creationDate);
 				}
 
 				return result;
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.NetStandard
 					this.fileStream[PdfNames.Params] = dict;
 				}
 
-				dict[PdfNames.CreationDate] = new PdfCosString(ActionManager.DisposeSymbol(value));
+				dict[PdfNames.CreationDate] = new PdfCosString(PdfTokenConverter.DisposeSymbol(value));
 			}
 		}
 
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.NetStandard
 					string modDate = dict.AllocateControl("/ModDate", "");
 					if (modDate != "")
 					{
-						result = ActionManager.SaveToolbar(modDate);
+						result = PdfTokenConverter.SaveToolbar(modDate);
 					}
 				}
 
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.NetStandard
 					this.fileStream[PdfNames.Params] = dict;
 				}
 
-				dict[PdfNames.ModDate] = new PdfCosString(ActionManager.DisposeSymbol(value));
+				dict[PdfNames.ModDate] = new PdfCosString(PdfTokenConverter.DisposeSymbol(value));
 			}
 		}
 	}

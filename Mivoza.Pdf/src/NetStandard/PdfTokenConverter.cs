@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Conversions between PDF tokens and .NET values: numbers, text strings, dates, hex strings.
 	/// </summary>
-	internal static class ActionManager
+	internal static class PdfTokenConverter
 	{
 		// PDFDocEncoding characters 0x18-0x1F and 0x80-0xA0 that differ from Latin-1.
 		private static readonly char[] pdfDocLow = new char[] { '\u02D8', '\u02C7', '\u02C6', '\u02D9', '\u02DD', '\u02DB', '\u02DA', '\u02DC' };
