@@ -2,7 +2,7 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
 using Foo = Mivoza.Pdf.NetStandard.PdfSyntaxHelper;
-using Bar = Mivoza.Pdf.NetStandard.GroupFactory;
+using Bar = Mivoza.Pdf.NetStandard.PdfPageHelper;
 using Baz = Mivoza.Pdf.NetStandard.ViewSettings;
 
 namespace Mivoza.Pdf.Annotations {

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Converts between page coordinates (origin at lower left, y up) and visual coordinates
     /// (origin at top left, y down), taking page rotation into account.
     /// </summary>
-    internal class GroupFactory
+    internal class PdfPageHelper
     {
         internal static Mivoza.Pdf.Graphics.PdfPoint ToggleToolbox(PdfPoint point, PdfPage page)
         {
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
             // A copy is made because the overload below changes the point it is given.
             Mivoza.Pdf.Graphics.PdfPoint result = new Mivoza.Pdf.Graphics.PdfPoint(point.X, point.Y);
 
-            GroupFactory.ToggleToolbox(result, box.LLX, box.LLY, box.URX, box.URY, page.Rotation);
+            PdfPageHelper.ToggleToolbox(result, box.LLX, box.LLY, box.URX, box.URY, page.Rotation);
 
             return result;
         }
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.NetStandard
             double ury = box.URY;
             int rotation = page.Rotation;
 
-            return GroupFactory.DisconnectSelection(point, llx, lly, urx, ury, rotation);
+            return PdfPageHelper.DisconnectSelection(point, llx, lly, urx, ury, rotation);
         }
 
         /// <summary>
@@ -141,8 +141,8 @@ namespace Mivoza.Pdf.NetStandard
 
         internal static Mivoza.Pdf.Graphics.PdfVisualRectangle BatchBuildMenu(PdfStandardRectangle rectangle, PdfPage page)
         {
-            var lowerLeft = GroupFactory.ToggleToolbox(rectangle.LL, page);
-            var upperRight = GroupFactory.ToggleToolbox(rectangle.UR, page);
+            var lowerLeft = PdfPageHelper.ToggleToolbox(rectangle.LL, page);
+            var upperRight = PdfPageHelper.ToggleToolbox(rectangle.UR, page);
 
             // Rotation can swap or mirror the corners, so min and abs rebuild a rectangle with a
             // positive size.
@@ -158,8 +158,8 @@ namespace Mivoza.Pdf.NetStandard
 
         internal static Mivoza.Pdf.Graphics.PdfStandardRectangle ConnectRegistry(PdfVisualRectangle rectangle, PdfPage page)
         {
-            var topLeft = GroupFactory.DisconnectSelection(new Mivoza.Pdf.Graphics.PdfPoint(rectangle.Left, rectangle.Top), page);
-            var bottomRight = GroupFactory.DisconnectSelection(new Mivoza.Pdf.Graphics.PdfPoint(rectangle.Left + rectangle.Width, rectangle.Top + rectangle.Height), page);
+            var topLeft = PdfPageHelper.DisconnectSelection(new Mivoza.Pdf.Graphics.PdfPoint(rectangle.Left, rectangle.Top), page);
+            var bottomRight = PdfPageHelper.DisconnectSelection(new Mivoza.Pdf.Graphics.PdfPoint(rectangle.Left + rectangle.Width, rectangle.Top + rectangle.Height), page);
 
             // Corners are passed in order without sorting; after rotation the lower-left may
             // exceed the upper-right.
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 // Form XObjects carry their own resources, so their fonts are
                                 // handled through recursion.
-                                GroupFactory.UpdateActivator(formResources, visited);
+                                PdfPageHelper.UpdateActivator(formResources, visited);
                             }
                         }
                     }
@@ -321,21 +321,21 @@ namespace Mivoza.Pdf.NetStandard
         {
             Mivoza.Pdf.Core.Cos.PdfCosDictionary merged = new PdfCosDictionary();
 
-            GroupFactory.DisposeSymbol("/Font", merged, first);
-            GroupFactory.DisposeSymbol("/XObject", merged, first);
-            GroupFactory.DisposeSymbol("/ExtGState", merged, first);
-            GroupFactory.DisposeSymbol("/Shading", merged, first);
-            GroupFactory.DisposeSymbol("/Pattern", merged, first);
-            GroupFactory.DisposeSymbol("/Properties", merged, first);
-            GroupFactory.DisposeSymbol("/ColorSpace", merged, first);
+            PdfPageHelper.DisposeSymbol("/Font", merged, first);
+            PdfPageHelper.DisposeSymbol("/XObject", merged, first);
+            PdfPageHelper.DisposeSymbol("/ExtGState", merged, first);
+            PdfPageHelper.DisposeSymbol("/Shading", merged, first);
+            PdfPageHelper.DisposeSymbol("/Pattern", merged, first);
+            PdfPageHelper.DisposeSymbol("/Properties", merged, first);
+            PdfPageHelper.DisposeSymbol("/ColorSpace", merged, first);
 
-            GroupFactory.DisposeSymbol("/Font", merged, second);
-            GroupFactory.DisposeSymbol("/XObject", merged, second);
-            GroupFactory.DisposeSymbol("/ExtGState", merged, second);
-            GroupFactory.DisposeSymbol("/Shading", merged, second);
-            GroupFactory.DisposeSymbol("/Pattern", merged, second);
-            GroupFactory.DisposeSymbol("/Properties", merged, second);
-            GroupFactory.DisposeSymbol("/ColorSpace", merged, second);
+            PdfPageHelper.DisposeSymbol("/Font", merged, second);
+            PdfPageHelper.DisposeSymbol("/XObject", merged, second);
+            PdfPageHelper.DisposeSymbol("/ExtGState", merged, second);
+            PdfPageHelper.DisposeSymbol("/Shading", merged, second);
+            PdfPageHelper.DisposeSymbol("/Pattern", merged, second);
+            PdfPageHelper.DisposeSymbol("/Properties", merged, second);
+            PdfPageHelper.DisposeSymbol("/ColorSpace", merged, second);
 
             Mivoza.Pdf.Core.Cos.PdfCosArray procSet = new PdfCosArray();
 
@@ -430,11 +430,11 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static PdfCosArray JoinProcess(PdfCosDictionary page)
         {
-            var box = GroupFactory.SaveToolbar(page, Mivoza.Pdf.Core.PdfNames.CropBox) as PdfCosArray;
+            var box = PdfPageHelper.SaveToolbar(page, Mivoza.Pdf.Core.PdfNames.CropBox) as PdfCosArray;
 
             if (box == null)
             {
-                box = GroupFactory.SaveToolbar(page, Mivoza.Pdf.Core.PdfNames.MediaBox) as PdfCosArray;
+                box = PdfPageHelper.SaveToolbar(page, Mivoza.Pdf.Core.PdfNames.MediaBox) as PdfCosArray;
             }
 
             return box;
