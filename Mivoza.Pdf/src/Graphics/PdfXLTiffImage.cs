@@ -140,11 +140,11 @@ namespace Mivoza.Pdf.Graphics
 
       if (frame.RemoveConfig.ContainsKey(ActivityAttribute.captionHandle))
       {
-        PageDictionary photometricInterpretation = (PageDictionary) (int) frame.RemoveConfig[ActivityAttribute.captionHandle].JoinProcess;
-        // These three PageDictionary values are refused for the frame.
-        if (photometricInterpretation == PageDictionary.captionHandle ||
-            photometricInterpretation == PageDictionary.urlHandle ||
-            photometricInterpretation == PageDictionary.parentQuery)
+        TiffCompression photometricInterpretation = (TiffCompression) (int) frame.RemoveConfig[ActivityAttribute.captionHandle].JoinProcess;
+        // These three TiffCompression values are refused for the frame.
+        if (photometricInterpretation == TiffCompression.captionHandle ||
+            photometricInterpretation == TiffCompression.urlHandle ||
+            photometricInterpretation == TiffCompression.parentQuery)
         {
           throw new TiffDecodeException("Unsupported compression mode in TIFF image.");
         }

@@ -12,8 +12,8 @@ namespace Mivoza.Pdf.NetStandard {
 		/// </summary>
 		internal PdfBlockStream ToggleNode() {
 			PdfBlockStream result = new PdfBlockStream();
-			Compression compression = categorySet == PageDictionary.rootSession ? Compression.CCITTRLE
-				: (categorySet == PageDictionary.userDataLength ? Compression.CCITTFAX3 : Compression.CCITTFAX4);
+			Compression compression = categorySet == TiffCompression.rootSession ? Compression.CCITTRLE
+				: (categorySet == TiffCompression.userDataLength ? Compression.CCITTFAX3 : Compression.CCITTFAX4);
 			int remaining = rootSession;
 			for (int i = 0; i < propStoreMap.Count && remaining > 0; i++) {
 				int rows = userDataLength > 0 ? System.Math.Min(userDataLength, remaining) : remaining;

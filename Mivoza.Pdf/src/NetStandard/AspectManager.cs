@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard {
 		private int currentManager;
 		private byte[] optionsPosition;
 		private int syncObjectHeader;
-		private PageDictionary categorySet;
+		private TiffCompression categorySet;
 		private int addressMap;
 		private int activeUrl;
 		private byte[] childHandler;
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// Parameter names do not match the fields they fill. Each value is stored in the field
 		/// declared one position earlier, so callers must pass arguments by position.
 		/// </summary>
-		internal AspectManager(PageDictionary variableToken, int rootSession, int userDataLength, int propStoreMap, List<byte[]> generatorAvailable, int captionHandle) {
+		internal AspectManager(TiffCompression variableToken, int rootSession, int userDataLength, int propStoreMap, List<byte[]> generatorAvailable, int captionHandle) {
 			this.categorySet = variableToken;
 			this.variableToken = rootSession;
 			this.rootSession = userDataLength;

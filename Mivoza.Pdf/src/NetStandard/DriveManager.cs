@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 
         ConfigSerializer photometricType;
 
-        PageDictionary compressionType;
+        TiffCompression compressionType;
         int predictor;
 
         IconService writer;
@@ -490,12 +490,12 @@ namespace Mivoza.Pdf.NetStandard
             }
             photometricType = (ConfigSerializer)hd.JoinProcess;
 
-            compressionType = PageDictionary.variableToken;
+            compressionType = TiffCompression.variableToken;
             TextFileScope compEntry;
             if (Entries.ContainsKey(ActivityAttribute.captionHandle))
             {
                 compEntry = Entries[ActivityAttribute.captionHandle];
-                compressionType = (PageDictionary)compEntry.JoinProcess;
+                compressionType = (TiffCompression)compEntry.JoinProcess;
             }
 
             predictor = 1;
@@ -555,7 +555,7 @@ namespace Mivoza.Pdf.NetStandard
             return imgobj;
         }
 
-        PdfCosStream UpdateDecodeParams(PageDictionary compression, int predictorValue, ConfigSerializer photometric, bool isSMask)
+        PdfCosStream UpdateDecodeParams(TiffCompression compression, int predictorValue, ConfigSerializer photometric, bool isSMask)
         {
 
             PdfCosStream imgobj;
@@ -579,7 +579,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 imgobj[PdfNames.BitsPerComponent] = new PdfCosNumber(bitsPerSample[0]);
             }
-            else if (compression == PageDictionary.userDataLength || compression == PageDictionary.propStoreMap)
+            else if (compression == TiffCompression.userDataLength || compression == TiffCompression.propStoreMap)
             {
                 imgobj[PdfNames.BitsPerComponent] = new PdfCosNumber(1);
             }
@@ -600,7 +600,7 @@ namespace Mivoza.Pdf.NetStandard
 
             switch (compression)
             {
-                case PageDictionary.variableToken:
+                case TiffCompression.variableToken:
                     {
                         if (!useTable)
                         {
@@ -625,8 +625,8 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     break;
 
-                case PageDictionary.propStoreInstance:
-                case PageDictionary.activeHandler:
+                case TiffCompression.propStoreInstance:
+                case TiffCompression.activeHandler:
 
                     {
                         if (!useTable)
@@ -649,7 +649,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     break;
 
-                case PageDictionary.generatorAvailable:
+                case TiffCompression.generatorAvailable:
                     {
                         imgobj[PdfNames.Filter] = PdfNames.FlateDecode;
 
@@ -708,18 +708,18 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         break;
                     }
-                case PageDictionary.rootSession:
-                case PageDictionary.userDataLength:
-                case PageDictionary.propStoreMap:
+                case TiffCompression.rootSession:
+                case TiffCompression.userDataLength:
+                case TiffCompression.propStoreMap:
                     {
                         PdfCosDictionary parms = new PdfCosDictionary();
                         parms[PdfNames.Columns] = new PdfCosNumber(ImageWidth);
-                        parms[PdfNames.K] = new PdfCosNumber(compression == PageDictionary.rootSession ? 1 : (compression == PageDictionary.userDataLength ? 0 : -1));
+                        parms[PdfNames.K] = new PdfCosNumber(compression == TiffCompression.rootSession ? 1 : (compression == TiffCompression.userDataLength ? 0 : -1));
                         parms[PdfNames.BlackIs1] = new PdfCosBoolean(photometric == ConfigSerializer.variableToken);
 
                         if (!useTable)
                         {
-                            if (compression == PageDictionary.propStoreMap || compression == PageDictionary.rootSession)
+                            if (compression == TiffCompression.propStoreMap || compression == TiffCompression.rootSession)
                             {
                                 int rowsPerStrip = 0;
                                 int fillOrder = 1;
@@ -760,9 +760,9 @@ namespace Mivoza.Pdf.NetStandard
                         imgobj[PdfNames.DecodeParms] = parms;
                     }
                     break;
-                case PageDictionary.captionHandle:
+                case TiffCompression.captionHandle:
                     break;
-                case PageDictionary.urlHandle:
+                case TiffCompression.urlHandle:
                     break;
             }
 
@@ -868,7 +868,7 @@ namespace Mivoza.Pdf.NetStandard
 
             switch (this.compressionType)
             {
-                case PageDictionary.variableToken:
+                case TiffCompression.variableToken:
                     {
                         output.AllocateCommand.SearchSymbol((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
@@ -908,8 +908,8 @@ namespace Mivoza.Pdf.NetStandard
                         output.AllocateCommand.FormatEditor(output.InsertGroup);
                     }
                     break;
-                case PageDictionary.propStoreInstance:
-                case PageDictionary.activeHandler:
+                case TiffCompression.propStoreInstance:
+                case TiffCompression.activeHandler:
                     {
                         byte[] outbuff = null;
                         long outcount = 0;
@@ -993,7 +993,7 @@ namespace Mivoza.Pdf.NetStandard
                         output.AllocateCommand.FormatEditor(output.InsertGroup);
                     }
                     break;
-                case PageDictionary.generatorAvailable:
+                case TiffCompression.generatorAvailable:
                     {
                         byte[] outbuff = null;
                         long outcount = 0;
@@ -1088,14 +1088,14 @@ namespace Mivoza.Pdf.NetStandard
                         output.AllocateCommand.FormatEditor(output.InsertGroup);
                     }
                     break;
-                case PageDictionary.rootSession:
-                case PageDictionary.userDataLength:
-                case PageDictionary.propStoreMap:
+                case TiffCompression.rootSession:
+                case TiffCompression.userDataLength:
+                case TiffCompression.propStoreMap:
                     {
                         PdfCosDictionary parms = new PdfCosDictionary();
                         parms[PdfNames.Columns] = new PdfCosNumber(ImageWidth);
-                        parms[PdfNames.K] = new PdfCosNumber(this.compressionType == PageDictionary.rootSession
-                           ? 1 : (this.compressionType == PageDictionary.userDataLength ? 0 : -1));
+                        parms[PdfNames.K] = new PdfCosNumber(this.compressionType == TiffCompression.rootSession
+                           ? 1 : (this.compressionType == TiffCompression.userDataLength ? 0 : -1));
                         parms[PdfNames.BlackIs1] = new PdfCosBoolean(false);
 
 
@@ -1144,7 +1144,7 @@ namespace Mivoza.Pdf.NetStandard
 
             switch (this.compressionType)
             {
-                case PageDictionary.variableToken:
+                case TiffCompression.variableToken:
                     {
                         output.AllocateCommand.SearchSymbol((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
@@ -1175,8 +1175,8 @@ namespace Mivoza.Pdf.NetStandard
                         output.AllocateCommand.FormatEditor(output.InsertGroup);
                     }
                     break;
-                case PageDictionary.propStoreInstance:
-                case PageDictionary.activeHandler:
+                case TiffCompression.propStoreInstance:
+                case TiffCompression.activeHandler:
                     {
                         byte[] outbuff = null;
                         long outcount = 0;
@@ -1236,7 +1236,7 @@ namespace Mivoza.Pdf.NetStandard
                         output.AllocateCommand.FormatEditor(output.InsertGroup);
                     }
                     break;
-                case PageDictionary.generatorAvailable:
+                case TiffCompression.generatorAvailable:
                     {
                         byte[] outbuff = null;
                         long outcount = 0;

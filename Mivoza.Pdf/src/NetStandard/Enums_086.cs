@@ -342,10 +342,10 @@ namespace Mivoza.Pdf.NetStandard
         captionHandle = 5
     }
     /// <summary>
-    /// Numbering starts at 1, so default(PageDictionary), which is 0, matches no named member. The
+    /// Numbering starts at 1, so default(TiffCompression), which is 0, matches no named member. The
     /// last two members leave the 1-to-8 run: 32946 is 0x80B2 and 32773 is 0x8005.
     /// </summary>
-    enum PageDictionary
+    enum TiffCompression
     {
         variableToken = 1,
         rootSession = 2,
