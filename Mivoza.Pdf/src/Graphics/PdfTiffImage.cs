@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics
         frameIndex = 0;
       }
 
-      DriveManager frame = tiffFile.DisconnectSelection[frameIndex];
+      TiffFrame frame = tiffFile.DisconnectSelection[frameIndex];
       if (frame.ImageWidth * frame.ImageLength == 0)
       {
         throw new TiffDecodeException("Invalid TIFF image, width or height is zero.");

@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Graphics
 
       currentFrameIndex = frameIndex;
 
-      DriveManager frame = tiffFile.DisconnectSelection[frameIndex];
+      TiffFrame frame = tiffFile.DisconnectSelection[frameIndex];
 
       if (frame.RemoveConfig.ContainsKey(ActivityAttribute.captionHandle))
       {

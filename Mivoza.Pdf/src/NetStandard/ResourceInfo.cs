@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class ResourceInfo
     {
-        private List<DriveManager> frames = new List<DriveManager>();
+        private List<TiffFrame> frames = new List<TiffFrame>();
 
         internal ResourceInfo()
         {
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Gets the frames (image file directories) in file order.
         /// </summary>
-        internal List<DriveManager> DisconnectSelection
+        internal List<TiffFrame> DisconnectSelection
         {
             get { return frames; }
         }
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.NetStandard
             while (offset != 0 && position + offset < stream.Length && visited.Add(offset))
             {
                 stream.Position = position + offset;
-                DriveManager frame = new DriveManager(reader, loadFrames);
+                TiffFrame frame = new TiffFrame(reader, loadFrames);
                 uint count = reader.ConnectRegistry();
                 for (int i = 0; i < count; i++)
                 {

@@ -8,7 +8,7 @@ using Mivoza.Pdf.Imaging.Tiff;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    class DriveManager
+    class TiffFrame
     {
         private bool useTable;
 
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
         uint[] minSampleValue;
         bool alphaHasTransparency;
 
-        internal DriveManager(IconService w, bool r)
+        internal TiffFrame(IconService w, bool r)
         {
             writer = w;
             useTable = r;
