@@ -731,7 +731,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     fillOrder = (int)Entries[ActivityAttribute.dataAvailable].JoinProcess;
                                 }
-                                AspectManager imgdecdr = new AspectManager(compression, ImageWidth, ImageLength, rowsPerStrip, stripsData, fillOrder);
+                                TiffFaxDecoder imgdecdr = new TiffFaxDecoder(compression, ImageWidth, ImageLength, rowsPerStrip, stripsData, fillOrder);
                                 decoder = imgdecdr.ToggleNode();
                             }
                             else

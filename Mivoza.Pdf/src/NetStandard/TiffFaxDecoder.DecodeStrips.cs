@@ -2,7 +2,7 @@ using Mivoza.Pdf.Core;
 using BitMiracle.LibTiff.Classic;
 
 namespace Mivoza.Pdf.NetStandard {
-	internal partial class AspectManager {
+	internal partial class TiffFaxDecoder {
 		/// <summary>
 		/// Decodes the strips of a fax-coded TIFF frame (compression 2: modified Huffman, 3: T.4,
 		/// 4: T.6) into rows of the frame's width, 1 bits for black. The fields hold what the

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 namespace Mivoza.Pdf.NetStandard {
-	internal partial class AspectManager {
+	internal partial class TiffFaxDecoder {
 		private int variableToken;
 		private int rootSession;
 		private int userDataLength;
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// Parameter names do not match the fields they fill. Each value is stored in the field
 		/// declared one position earlier, so callers must pass arguments by position.
 		/// </summary>
-		internal AspectManager(TiffCompression variableToken, int rootSession, int userDataLength, int propStoreMap, List<byte[]> generatorAvailable, int captionHandle) {
+		internal TiffFaxDecoder(TiffCompression variableToken, int rootSession, int userDataLength, int propStoreMap, List<byte[]> generatorAvailable, int captionHandle) {
 			this.categorySet = variableToken;
 			this.variableToken = rootSession;
 			this.rootSession = userDataLength;
