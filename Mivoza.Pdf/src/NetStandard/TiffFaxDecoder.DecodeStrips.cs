@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard {
 			int remaining = rootSession;
 			for (int i = 0; i < propStoreMap.Count && remaining > 0; i++) {
 				int rows = userDataLength > 0 ? System.Math.Min(userDataLength, remaining) : remaining;
-				byte[] decoded = ConnectionService.DecodeFax(propStoreMap[i], variableToken, rows, compression, false, false, generatorAvailable);
+				byte[] decoded = CcittFaxDecoder.DecodeFax(propStoreMap[i], variableToken, rows, compression, false, false, generatorAvailable);
 				result.Write(decoded, 0, decoded.Length);
 				remaining -= rows;
 			}

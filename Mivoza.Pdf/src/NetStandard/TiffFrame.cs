@@ -740,7 +740,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     parms[PdfNames.Rows] = new PdfCosNumber(Entries[ActivityAttribute.sessionCollection].JoinProcess);
                                 }
-                                ConnectionService fl = new ConnectionService(parms);
+                                CcittFaxDecoder fl = new CcittFaxDecoder(parms);
                                 for (int i = 0; i < stripsData.Count; i++)
                                 {
                                     PdfBlockStream temp = new PdfBlockStream();
@@ -1100,8 +1100,8 @@ namespace Mivoza.Pdf.NetStandard
 
 
                         PdfBlockStream sb = new PdfBlockStream();
-                        ConnectionService p0_decoder =
-                            new ConnectionService(parms);
+                        CcittFaxDecoder p0_decoder =
+                            new CcittFaxDecoder(parms);
 
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
     /// CCITT fax decoder (/CCITTFaxDecode with /K, /Columns, /Rows, /BlackIs1, /EncodedByteAlign);
     /// the decoding itself is done by LibTiff.NET on a one-strip TIFF made around the data.
     /// </summary>
-    internal class ConnectionService
+    internal class CcittFaxDecoder
     {
         private int k;
         private int columns;
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
         private bool blackIs1;
         private bool byteAlign;
 
-        internal ConnectionService(PdfCosDictionary parms)
+        internal CcittFaxDecoder(PdfCosDictionary parms)
         {
             k = parms != null ? parms.ConnectSymbol("/K", 0) : 0;
             columns = parms != null ? parms.ConnectSymbol("/Columns", 1728) : 1728;
