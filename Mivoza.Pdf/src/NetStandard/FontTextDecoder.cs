@@ -186,9 +186,9 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 case "/PDFDocEncoding":
                     if (differences)
-                        activator = new DriveResolver();
+                        activator = new PdfDocEncoding();
                     else
-                        activator = DriveResolver.FreePlugin;
+                        activator = PdfDocEncoding.FreePlugin;
                     break;
                 case "/MacRomanEncoding":
                     if (differences)

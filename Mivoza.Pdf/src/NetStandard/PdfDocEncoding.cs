@@ -4,11 +4,11 @@ namespace Mivoza.Pdf.NetStandard
 	/// PDFDocEncoding (PDF 32000-1, Annex D) as a font encoding: Latin-1 with the codes 0x18-0x1F
 	/// and 0x80-0xA0 taken from the PDFDocEncoding table that PdfTokenConverter uses for text strings.
 	/// </summary>
-	internal class DriveResolver : TextFileOptions
+	internal class PdfDocEncoding : TextFileOptions
 	{
-		private static readonly DriveResolver instance = new DriveResolver();
+		private static readonly PdfDocEncoding instance = new PdfDocEncoding();
 
-		internal DriveResolver()
+		internal PdfDocEncoding()
 		{
 			byte[] codes = new byte[256];
 			for (int code = 0; code < 256; code++)
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Shared instance for conversions that do not change the table.
 		/// </summary>
-		internal static DriveResolver FreePlugin
+		internal static PdfDocEncoding FreePlugin
 		{
 			get { return instance; }
 		}
