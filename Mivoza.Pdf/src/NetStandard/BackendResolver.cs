@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Maps codes straight to UTF-16 characters and encodes text as two bytes per char. One shared
     /// instance is exposed through FreePlugin.
     /// </summary>
-    internal class ServerTable : LineResolver
+    internal class ServerTable : MultiByteEncoding
     {
         public ServerTable() 
         { 
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard
         }
     }
 
-    internal class ActivatorStack : LineResolver
+    internal class ActivatorStack : MultiByteEncoding
     {
         private Dictionary<int, int> codeLengths;
         private Dictionary<int, string> mappings;
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.NetStandard
         internal override string HideOptions(byte[] data, int offset, int userDataLength) => null;
     }
 
-    internal class Memory : LineResolver
+    internal class Memory : MultiByteEncoding
     {
         private Dictionary<int, string> mappings;
 

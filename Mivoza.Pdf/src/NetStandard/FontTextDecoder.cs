@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
                     glyphs.Add(glyph);
                 }
             }
-            else if (activator is LineResolver || activator is ServerTable)
+            else if (activator is MultiByteEncoding || activator is ServerTable)
             {
                 for (int i = 0; i < data.Length / 2; i++)
                 {

@@ -1,9 +1,9 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	using Mivoza.Pdf.Core.Encodings;
-	internal class LineResolver : PdfEncoding
+	internal class MultiByteEncoding : PdfEncoding
 	{
-		public LineResolver()
+		public MultiByteEncoding()
 		{
 		}
 		internal override void RemoveConfig(int variableToken, string rootSession)
