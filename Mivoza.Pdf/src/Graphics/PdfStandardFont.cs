@@ -366,7 +366,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				_embeddedType1Font = new EmulatorTree(_fontFace, Size);
 				dictionary = _embeddedType1Font.DetachWindow as PdfCosDictionaryContainer;
-				encoding = new ServerTable();
+				encoding = new Ucs2Encoding();
 			}
 
 			InitFontMetrics();

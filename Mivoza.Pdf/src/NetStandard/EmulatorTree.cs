@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
 			font[PdfNames.DescendantFonts] = descendants;
 			DetachWindow = font;
 
-			encoding = ServerTable.FreePlugin;
+			encoding = Ucs2Encoding.FreePlugin;
 			fontMetrics = new PdfFontMetrics(baseFonts[index] + styles[style], 880, -120, 0, 700, 500, 80, 0, 1000, 1000, new double[] { -100, -150, 1100, 900 });
 		}
 

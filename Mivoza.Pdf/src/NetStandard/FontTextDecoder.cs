@@ -37,14 +37,14 @@ namespace Mivoza.Pdf.NetStandard
                     glyphs.Add(glyph);
                 }
             }
-            else if (activator is Memory)
+            else if (activator is CodeMapEncoding)
             {
-                Memory encoding = activator as Memory;
+                CodeMapEncoding encoding = activator as CodeMapEncoding;
                 glyphs.AddRange(encoding.ResolveMemory(data));
             }
-            else if (activator is ActivatorStack)
+            else if (activator is ToUnicodeEncoding)
             {
-                ActivatorStack encoding = activator as ActivatorStack;
+                ToUnicodeEncoding encoding = activator as ToUnicodeEncoding;
 
                 for (int i = 0; i < data.Length; i++)
                 {
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
                     glyphs.Add(glyph);
                 }
             }
-            else if (activator is MultiByteEncoding || activator is ServerTable)
+            else if (activator is MultiByteEncoding || activator is Ucs2Encoding)
             {
                 for (int i = 0; i < data.Length / 2; i++)
                 {
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (!simpleType && pdfCosToUnicode != null)
             {
-                activator = new ActivatorStack(activator as TextFileOptions); // alter encoding
+                activator = new ToUnicodeEncoding(activator as TextFileOptions); // alter encoding
                 ParseToUnicodeMap(pdfCosToUnicode);
             }
 
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.NetStandard
                 case "/UniKS-UTF16-V":
                 case "/Identity-H":
                 case "/Identity-V":
-                    activator = ServerTable.FreePlugin;
+                    activator = Ucs2Encoding.FreePlugin;
                     break;
                 case "/90ms-RKSJ-H":
                 case "/90ms-RKSJ-V":
@@ -550,7 +550,7 @@ namespace Mivoza.Pdf.NetStandard
                         string initial = new string(chrList.ToArray());
                         activator.RemoveConfig(i, initial);
 
-                        (activator as ActivatorStack).AttachStub(i, len[0]);
+                        (activator as ToUnicodeEncoding).AttachStub(i, len[0]);
 
                         last++;
                         chrList[chrList.Count - 1] = (char)last;
@@ -564,7 +564,7 @@ namespace Mivoza.Pdf.NetStandard
                     string initial = new string(list[i - index[0]].ToArray());
                     activator.RemoveConfig(i, initial);
 
-                    (activator as ActivatorStack).AttachStub(i, len[0]);
+                    (activator as ToUnicodeEncoding).AttachStub(i, len[0]);
                 }
             }
         }
@@ -632,7 +632,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 string initial = new string(list[0].ToArray());
                 activator.RemoveConfig(index[0], initial);
-                (activator as ActivatorStack).AttachStub(index[0], len[0]);
+                (activator as ToUnicodeEncoding).AttachStub(index[0], len[0]);
             }
         }
         #endregion

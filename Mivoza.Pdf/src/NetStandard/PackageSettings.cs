@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.NetStandard
 			// The text goes into a literal string in parentheses and is encoded with one fixed
 			// encoding; kerning is ignored.
 			text = $"({ClearGroup(text)})";
-			return ServerTable.FreePlugin.DetachDatabase(text);
+			return Ucs2Encoding.FreePlugin.DetachDatabase(text);
 		}
 
 		internal override double ListDevice(char ch)

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Core.Encodings
 		}
 		public static PdfEncoding CreateEncoding(Stream stream)
 		{
-			Memory memory = new Memory();
+			CodeMapEncoding memory = new CodeMapEncoding();
 			byte[] buffer = new byte[32];
 			int length = 0;
 			int value;
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Core.Encodings
 				case "/UniCNS-UTF16-H":
 				case "/UniGB-UCS2-H":
 				case "/UniGB-UTF16-H":
-					pdfEncoding = new ServerTable();
+					pdfEncoding = new Ucs2Encoding();
 					break;
 			}
 			return pdfEncoding;

@@ -10,13 +10,13 @@ namespace Mivoza.Pdf.NetStandard
     /// Maps codes straight to UTF-16 characters and encodes text as two bytes per char. One shared
     /// instance is exposed through FreePlugin.
     /// </summary>
-    internal class ServerTable : MultiByteEncoding
+    internal class Ucs2Encoding : MultiByteEncoding
     {
-        public ServerTable() 
+        public Ucs2Encoding() 
         { 
         }
 
-        private static ServerTable instance = new ServerTable();
+        private static Ucs2Encoding instance = new Ucs2Encoding();
 
         internal override int InsertGroup(char character) => -1;
 
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal override string HideOptions(byte[] data, int offset, int userDataLength) => null;
 
-        internal static ServerTable FreePlugin
+        internal static Ucs2Encoding FreePlugin
         {
             get
             {
@@ -76,12 +76,12 @@ namespace Mivoza.Pdf.NetStandard
         }
     }
 
-    internal class ActivatorStack : MultiByteEncoding
+    internal class ToUnicodeEncoding : MultiByteEncoding
     {
         private Dictionary<int, int> codeLengths;
         private Dictionary<int, string> mappings;
 
-        internal ActivatorStack()
+        internal ToUnicodeEncoding()
         {
             mappings = new Dictionary<int, string>();
             codeLengths = new Dictionary<int, int>();
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Seeds codes 0 to 255 from the base encoding, each marked one byte long. Later
         /// RemoveConfig calls overwrite these entries.
         /// </summary>
-        internal ActivatorStack(TextFileOptions baseEncoding)
+        internal ToUnicodeEncoding(TextFileOptions baseEncoding)
             : this()
         {
             if (baseEncoding != null)
@@ -192,11 +192,11 @@ namespace Mivoza.Pdf.NetStandard
         internal override string HideOptions(byte[] data, int offset, int userDataLength) => null;
     }
 
-    internal class Memory : MultiByteEncoding
+    internal class CodeMapEncoding : MultiByteEncoding
     {
         private Dictionary<int, string> mappings;
 
-        internal Memory()
+        internal CodeMapEncoding()
         {
             mappings = new Dictionary<int, string>();
         }
