@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				byte[] buf = SymbolLoader.FreePlugin.DetachDatabase(charValue.ToString());
 
-				return AssemblyConverter.generatorLength[(int)_fontFace][buf[0]];
+				return StandardFontMetrics.generatorLength[(int)_fontFace][buf[0]];
 			}
 			else
 			{
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return _embeddedType1Font == null ? Size  * AssemblyConverter.sessionCollection[(int)_fontFace] / 1000 : _embeddedType1Font.AttachStub;
+				return _embeddedType1Font == null ? Size  * StandardFontMetrics.sessionCollection[(int)_fontFace] / 1000 : _embeddedType1Font.AttachStub;
 			}
 		}
 
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.Graphics
 					dictionary[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
 				}
 
-				dictionary[PdfNames.BaseFont] = new PdfCosName(AssemblyConverter.variableToken[fontIndex]);
+				dictionary[PdfNames.BaseFont] = new PdfCosName(StandardFontMetrics.variableToken[fontIndex]);
 
 				encoding = new SymbolLoader();
 				_embeddedType1Font = null;
@@ -379,17 +379,17 @@ namespace Mivoza.Pdf.Graphics
 			if (_embeddedType1Font == null)
 			{
 				int fontIndex = (int)_fontFace;
-				string name = AssemblyConverter.variableToken[fontIndex].Substring(1);
-				double[] boundingBox = AssemblyConverter.activeAddress[fontIndex];
-				double ascent = AssemblyConverter.filterList[fontIndex];
-				double descent = AssemblyConverter.firstUri[fontIndex];
+				string name = StandardFontMetrics.variableToken[fontIndex].Substring(1);
+				double[] boundingBox = StandardFontMetrics.activeAddress[fontIndex];
+				double ascent = StandardFontMetrics.filterList[fontIndex];
+				double descent = StandardFontMetrics.firstUri[fontIndex];
 				double leading = 0;
-				double capHeight = AssemblyConverter.sessionCollection[fontIndex];
-				double xHeight = AssemblyConverter.nextVersion[fontIndex];
+				double capHeight = StandardFontMetrics.sessionCollection[fontIndex];
+				double xHeight = StandardFontMetrics.nextVersion[fontIndex];
 
 				double stemV = 0;
 				double stemH = 0;
-				double averageWidth = AssemblyConverter.captionInstance[fontIndex];
+				double averageWidth = StandardFontMetrics.captionInstance[fontIndex];
 				double maxWidth = 0;
 
 				fontMetrics = new PdfFontMetrics(name, ascent, descent, leading, capHeight, xHeight, stemV, stemH, averageWidth, maxWidth, boundingBox);

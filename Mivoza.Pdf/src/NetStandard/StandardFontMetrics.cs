@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// descent, cap height, x-height, average width and bounding box, in thousandths of the
 	/// font size. The figures are those of the metric-compatible URW base 35 fonts.
 	/// </summary>
-	internal static class AssemblyConverter
+	internal static class StandardFontMetrics
 	{
 		internal static readonly string[] variableToken = new string[] { "/Helvetica", "/Helvetica-Bold", "/Helvetica-Oblique", "/Helvetica-BoldOblique", "/Times-Roman", "/Times-Bold", "/Times-Italic", "/Times-BoldItalic", "/Courier", "/Courier-Bold", "/Courier-Oblique", "/Courier-BoldOblique", "/Symbol", "/ZapfDingbats" };
 
