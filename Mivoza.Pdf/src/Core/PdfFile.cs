@@ -142,8 +142,8 @@ namespace Mivoza.Pdf.Core
 
             if (pdfDocument.CloneDrive != null)
             {
-                // ConnectionDesigner is the pass-through handler, so it counts as unencrypted.
-                if (pdfDocument.CloneDrive is ConnectionDesigner)
+                // PdfNullSecurityHandler is the pass-through handler, so it counts as unencrypted.
+                if (pdfDocument.CloneDrive is PdfNullSecurityHandler)
                 {
                     algorithm = PdfEncryptionAlgorithm.None;
                 }
@@ -1141,7 +1141,7 @@ namespace Mivoza.Pdf.Core
 
         private QueueSerializer WriteObjects(Stream stream, PdfSecurityHandler handler, bool useXrefStream)
         {
-            PdfSecurityHandler writeHandler = handler ?? new ConnectionDesigner();
+            PdfSecurityHandler writeHandler = handler ?? new PdfNullSecurityHandler();
             QueueSerializer serializer = new QueueSerializer(this.randomGenerator.Next(), stream, writeHandler, false);
             long objectNumber = 1;
             serializer.HideOptions = objectNumber;
@@ -1175,7 +1175,7 @@ namespace Mivoza.Pdf.Core
             if (this.encryptDictionary != null)
             {
                 writeHandler = serializer.AllocateCommand;
-                serializer.AllocateCommand = new ConnectionDesigner();
+                serializer.AllocateCommand = new PdfNullSecurityHandler();
                 this.encryptDictionary.Save(serializer, this.encryptDictionary.RegisterPane);
                 serializer.AllocateCommand = writeHandler;
             }
@@ -1307,7 +1307,7 @@ namespace Mivoza.Pdf.Core
                 xrefStream[PdfNames.ID] = idArray;
                 // The cross-reference stream is never encrypted, so it is written with the
                 // pass-through handler.
-                serializer.AllocateCommand = new ConnectionDesigner();
+                serializer.AllocateCommand = new PdfNullSecurityHandler();
                 xrefStream.Save(serializer, 0);
             }
 
@@ -1333,7 +1333,7 @@ namespace Mivoza.Pdf.Core
             }
 
             Random serializerRandom = new Random();
-            handler = handler ?? new ConnectionDesigner();
+            handler = handler ?? new PdfNullSecurityHandler();
             QueueSerializer serializer = new QueueSerializer(serializerRandom.Next(), stream, handler, incremental);
             PdfCosDictionaryContainer pages = this.catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
             objectNumber = this.AssignPageTreeNumbers(pages, serializer, objectNumber);
@@ -1402,7 +1402,7 @@ namespace Mivoza.Pdf.Core
             if (this.encryptDictionary != null)
             {
                 PdfSecurityHandler writeHandler = serializer.AllocateCommand;
-                serializer.AllocateCommand = new ConnectionDesigner();
+                serializer.AllocateCommand = new PdfNullSecurityHandler();
                 this.encryptDictionary.Save(serializer, this.encryptDictionary.RegisterPane);
                 serializer.AllocateCommand = writeHandler;
             }
@@ -1439,7 +1439,7 @@ namespace Mivoza.Pdf.Core
         private QueueSerializer WriteIncrementalObjects(Stream stream, PdfSecurityHandler handler, long objectNumber)
         {
             Random serializerRandom = new Random();
-            handler = handler ?? new ConnectionDesigner();
+            handler = handler ?? new PdfNullSecurityHandler();
             QueueSerializer serializer = new QueueSerializer(serializerRandom.Next(), stream, handler, true);
             serializer.HideOptions = objectNumber;
 
@@ -1662,7 +1662,7 @@ namespace Mivoza.Pdf.Core
             List<PdfCosStream> objectStreams = new List<PdfCosStream>();
             int count = 0;
             PdfBlockStream objectData = new PdfBlockStream();
-            QueueSerializer objectSerializer = new QueueSerializer(this.randomGenerator.Next(), objectData, new ConnectionDesigner(), false);
+            QueueSerializer objectSerializer = new QueueSerializer(this.randomGenerator.Next(), objectData, new PdfNullSecurityHandler(), false);
             StringBuilder offsets = new StringBuilder();
 
             for (int i = 0; i < objects.Count; i++)

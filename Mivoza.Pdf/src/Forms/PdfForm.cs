@@ -599,7 +599,7 @@ namespace Mivoza.Pdf.Forms
 
 		private void Uncheck(Stream stream, string pdfFileName)
 		{
-			QueueSerializer pdfWriter = new QueueSerializer(1, stream, new ConnectionDesigner(), false);
+			QueueSerializer pdfWriter = new QueueSerializer(1, stream, new PdfNullSecurityHandler(), false);
 			// The FDF body has a single object, number 1, which the trailer's Root 1 0 R refers
 			// to.
 			pdfWriter.DetachDatabase = new long[2];

@@ -1485,7 +1485,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			PathQueue.DisconnectSelection(variableToken, inTransit + " ");
 
-			QueueSerializer mockIndex = new QueueSerializer(0, variableToken, new ConnectionDesigner(), false);
+			QueueSerializer mockIndex = new QueueSerializer(0, variableToken, new PdfNullSecurityHandler(), false);
 
 			userDataLength.Save(mockIndex, 0);
 

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			this.stream = stream;
 			lexer = new ProcessLoader(stream);
-			securityHandler = new ConnectionDesigner();
+			securityHandler = new PdfNullSecurityHandler();
 		}
 
 		/// <summary>

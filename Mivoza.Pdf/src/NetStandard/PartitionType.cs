@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
             this.nextVersion = new PdfBlockStream();
             // Operands and inline image dictionaries are serialized through this into the output
             // stream.
-            this.sessionCollection = new QueueSerializer(0, this.nextVersion, new ConnectionDesigner(), false);
+            this.sessionCollection = new QueueSerializer(0, this.nextVersion, new PdfNullSecurityHandler(), false);
             this.filterList = 0;
             firstUri = false;
             activeAddress = new PdfCosDictionary();

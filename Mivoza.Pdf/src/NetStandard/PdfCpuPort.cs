@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.NetStandard {
             var redacted = RedactText(state, contentStream, text, 0);
             if (redacted != null)
             {
-                var writer = new QueueSerializer(0, SplitOptions, new ConnectionDesigner(), false);
+                var writer = new QueueSerializer(0, SplitOptions, new PdfNullSecurityHandler(), false);
                 redacted.Save(writer, 0);
                 PathQueue.DisconnectSelection(SplitOptions, "TJ\n");
             }
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.NetStandard {
                 }
             }
 
-            var writer1 = new QueueSerializer(0, SplitOptions, new ConnectionDesigner(), false);
+            var writer1 = new QueueSerializer(0, SplitOptions, new PdfNullSecurityHandler(), false);
             newArray.Save(writer1, 0);
             PathQueue.DisconnectSelection(SplitOptions, "TJ\n");
         }

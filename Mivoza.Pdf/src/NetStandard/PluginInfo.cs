@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             PdfCosDictionary encryptDictionary = null;
-            this.securityHandler = new ConnectionDesigner();
+            this.securityHandler = new PdfNullSecurityHandler();
             PdfCosIndirectReference encryptReference = trailers[0]["/Encrypt"] as PdfCosIndirectReference;
             if (encryptReference != null)
             {
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.NetStandard
         internal bool Uncheck(String password, int checkKind)
         {
             bool result = true;
-            this.securityHandler = new ConnectionDesigner();
+            this.securityHandler = new PdfNullSecurityHandler();
             PdfCosIndirectReference encryptReference = trailers[0]["/Encrypt"] as PdfCosIndirectReference;
             if (encryptReference != null)
             {

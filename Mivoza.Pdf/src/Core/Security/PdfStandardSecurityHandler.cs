@@ -847,7 +847,7 @@ namespace Mivoza.Pdf.Core.Security
 		{
 			if (encryptDictionary == null)
 			{
-				return new Mivoza.Pdf.NetStandard.ConnectionDesigner();
+				return new Mivoza.Pdf.NetStandard.PdfNullSecurityHandler();
 			}
 
 			byte[] vs;

@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             PathQueue.DisconnectSelection(stream, "BI\n");
             if (_imageDictionary != null)
             {
-                ConnectionDesigner session = new ConnectionDesigner();
+                PdfNullSecurityHandler session = new PdfNullSecurityHandler();
                 QueueSerializer serializer = new QueueSerializer(0, stream, session, false);
                 _imageDictionary.AllocateGroup(serializer, 0);
             }

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal override void SelectPane(Stream stream)
         {
-            ConnectionDesigner session = new ConnectionDesigner();
+            PdfNullSecurityHandler session = new PdfNullSecurityHandler();
             QueueSerializer serializer = new QueueSerializer(0, stream, session, false);
 
             if (_tag != null)

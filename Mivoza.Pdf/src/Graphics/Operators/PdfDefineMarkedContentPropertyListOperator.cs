@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             if (_properties != null)
             {
                 // A serializer is only created when there is a property list to write.
-                ConnectionDesigner session = new ConnectionDesigner();
+                PdfNullSecurityHandler session = new PdfNullSecurityHandler();
                 QueueSerializer serializer = new QueueSerializer(0, stream, session, false);
                 _properties.Save(serializer, 0);
                 stream.WriteByte(32);

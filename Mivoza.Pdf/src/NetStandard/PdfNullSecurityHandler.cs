@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Pass-through security handler of unencrypted files: data is returned unchanged.
 	/// </summary>
-	internal class ConnectionDesigner : PdfSecurityHandler
+	internal class PdfNullSecurityHandler : PdfSecurityHandler
 	{
 		internal override byte[] SearchView(byte[] data, int objectNumber, int generationNumber)
 		{
