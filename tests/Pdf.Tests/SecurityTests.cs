@@ -146,15 +146,15 @@ namespace Pdf.Tests
         [Fact]
         public void PasswordsArePreparedWithSaslPrep()
         {
-            Assert.Equal("IX", DatabaseList.ToggleToolbox("I\u00ADX"));
-            Assert.Equal("user", DatabaseList.ToggleToolbox("user"));
-            Assert.Equal("USER", DatabaseList.ToggleToolbox("USER"));
-            Assert.Equal("a", DatabaseList.ToggleToolbox("\u00AA"));
-            Assert.Equal("IX", DatabaseList.ToggleToolbox("\u2168"));
-            Assert.Equal("a b", DatabaseList.ToggleToolbox("a\u00A0b"));
-            Assert.Equal("\uAC00", DatabaseList.ToggleToolbox("\u1100\u1161"));
-            Assert.Throws<ArgumentException>(() => DatabaseList.ToggleToolbox("\u0007"));
-            Assert.Throws<ArgumentException>(() => DatabaseList.ToggleToolbox("\u0627\u0031"));
+            Assert.Equal("IX", SaslPrep.ToggleToolbox("I\u00ADX"));
+            Assert.Equal("user", SaslPrep.ToggleToolbox("user"));
+            Assert.Equal("USER", SaslPrep.ToggleToolbox("USER"));
+            Assert.Equal("a", SaslPrep.ToggleToolbox("\u00AA"));
+            Assert.Equal("IX", SaslPrep.ToggleToolbox("\u2168"));
+            Assert.Equal("a b", SaslPrep.ToggleToolbox("a\u00A0b"));
+            Assert.Equal("\uAC00", SaslPrep.ToggleToolbox("\u1100\u1161"));
+            Assert.Throws<ArgumentException>(() => SaslPrep.ToggleToolbox("\u0007"));
+            Assert.Throws<ArgumentException>(() => SaslPrep.ToggleToolbox("\u0627\u0031"));
         }
 
         /// <summary>

@@ -3,7 +3,7 @@ using System.Text;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class DatabaseList
+	internal class SaslPrep
 	{
 		/// <summary>
 		/// Prepares a password for encryption, throwing ArgumentException if it holds unassigned
@@ -18,13 +18,13 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			StringBuilder stringBuilder = new StringBuilder(input);
 			// Unassigned code points are checked on the raw input, before any removal or mapping.
-			if (DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.variableToken))
+			if (SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.variableToken))
 			{
 				throw new ArgumentException("Password contains unassigned codepoints.");
 			}
 			// Characters in this set are dropped entirely, so the string can shrink, possibly to
 			// empty.
-			DatabaseList.RemoveAll(stringBuilder, ProcessInvoker.rootSession);
+			SaslPrep.RemoveAll(stringBuilder, ProcessInvoker.rootSession);
 			for (int i = 0; i < stringBuilder.Length; i++)
 			{
 				// Characters found in propStoreInstance become a plain space here. The same set is
@@ -37,12 +37,12 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			// The prohibited and direction checks below run on the normalised text, not the input.
 			stringBuilder = new StringBuilder(DeviceResolver.InsertGroup(stringBuilder.ToString()));
-			if (DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.propStoreInstance) || DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.activeHandler) || DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.parentQuery) || DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.dataAvailable) || DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.nextContainer) || DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.categoryHandle) || DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.idCount) || DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.parentGenerator) || DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.generatorLength))
+			if (SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.propStoreInstance) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.activeHandler) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.parentQuery) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.dataAvailable) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.nextContainer) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.categoryHandle) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.idCount) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.parentGenerator) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.generatorLength))
 			{
 				throw new ArgumentException("Password contains prohibited characters.");
 			}
-			bool flag = DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.filterList);
-			bool flag2 = DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.firstUri);
+			bool flag = SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.filterList);
+			bool flag2 = SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.firstUri);
 			if (flag && flag2)
 			{
 				throw new ArgumentException("Password contains an invalid combination or LTR and RTL characters.");
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
 			// range.
 			if (flag)
 			{
-				if (!DatabaseList.ContainsAny(stringBuilder[0], ProcessInvoker.filterList) || !DatabaseList.ContainsAny(stringBuilder[stringBuilder.Length - 1], ProcessInvoker.filterList))
+				if (!SaslPrep.ContainsAny(stringBuilder[0], ProcessInvoker.filterList) || !SaslPrep.ContainsAny(stringBuilder[stringBuilder.Length - 1], ProcessInvoker.filterList))
 				{
 					throw new ArgumentException("Password contains an invalid combination or LTR and RTL characters.");
 				}
