@@ -10,12 +10,12 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Replaces duplicate image streams in page resources with a single shared image stream.
 	/// </summary>
-	internal sealed class ContextType 
+	internal sealed class ImageDeduplicator 
 	{
 		/// <summary>
-		/// Initializes a new instance of the <see cref="ContextType"/> class.
+		/// Initializes a new instance of the <see cref="ImageDeduplicator"/> class.
 		/// </summary>
-		internal ContextType() : base()
+		internal ImageDeduplicator() : base()
 		{ }
 
 		/// <summary>
