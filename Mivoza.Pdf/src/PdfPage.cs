@@ -552,7 +552,7 @@ namespace Mivoza.Pdf
 					PdfCosStream contentStream = contents[i] as PdfCosStream;
 					if (contentStream != null)
 					{
-						if (contentStream.GetKeyValueAsString(DeploymentToken.rootSession, "") == DeploymentToken.generatorAvailable.Value)
+						if (contentStream.GetKeyValueAsString(PdfLibraryNames.rootSession, "") == PdfLibraryNames.generatorAvailable.Value)
 						{
 							flattenedStream = contentStream;
 							isNewStream = false;
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf
 				if (flattenedStream == null)
 				{
 					flattenedStream = new PdfCosStream();
-					flattenedStream[DeploymentToken.rootSession] = DeploymentToken.generatorAvailable;
+					flattenedStream[PdfLibraryNames.rootSession] = PdfLibraryNames.generatorAvailable;
 					flattenedStream.InternalStream = new PdfBlockStream();
 				}
 

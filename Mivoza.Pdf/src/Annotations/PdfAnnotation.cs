@@ -604,7 +604,7 @@ namespace Mivoza.Pdf.Annotations
           while (index < contentsArray.Length)
           {
             PdfCosStream contentStream = contentsArray[index] as PdfCosStream;
-            if (contentStream.GetKeyValueAsString(DeploymentToken.rootSession, "") == DeploymentToken.propStoreMap.Value)
+            if (contentStream.GetKeyValueAsString(PdfLibraryNames.rootSession, "") == PdfLibraryNames.propStoreMap.Value)
             {
               flattenStream = contentStream;
               isNewStream = false;
@@ -614,7 +614,7 @@ namespace Mivoza.Pdf.Annotations
           if (flattenStream == null)
           {
             flattenStream = new PdfCosStream();
-            flattenStream[DeploymentToken.rootSession] = DeploymentToken.propStoreMap;
+            flattenStream[PdfLibraryNames.rootSession] = PdfLibraryNames.propStoreMap;
             flattenStream.InternalStream = new PdfBlockStream();
           }
           if (structureElement != null)

@@ -371,7 +371,7 @@ namespace Mivoza.Pdf.Core
                 if (contentStream == null)
                 {
                     contentStream = new PdfCosStream();
-                    contentStream[DeploymentToken.rootSession] = DeploymentToken.generatorAvailable;
+                    contentStream[PdfLibraryNames.rootSession] = PdfLibraryNames.generatorAvailable;
                     contentStream.InternalStream = new PdfBlockStream();
                 }
 

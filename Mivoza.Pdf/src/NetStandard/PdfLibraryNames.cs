@@ -5,9 +5,9 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// PDF name keys used by the library for its own entries.
     /// </summary>
-    internal class DeploymentToken
+    internal class PdfLibraryNames
     {
-        public DeploymentToken()
+        public PdfLibraryNames()
         {
         }
 
