@@ -11,10 +11,10 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal static PdfCosName variableToken = new FileQueue("/XFSPDF:StructureElements");
-        internal static PdfCosName rootSession = new FileQueue("/XFSPDF:Type");
-        internal static PdfCosName userDataLength = new FileQueue("/XFSPDF:TrueTypeParser");
-        internal static PdfCosName propStoreMap = new FileQueue("/AnnotationsLayer");
-        internal static PdfCosName generatorAvailable = new FileQueue("/FormFieldsLayer");
+        internal static PdfCosName variableToken = new PdfLibraryName("/XFSPDF:StructureElements");
+        internal static PdfCosName rootSession = new PdfLibraryName("/XFSPDF:Type");
+        internal static PdfCosName userDataLength = new PdfLibraryName("/XFSPDF:TrueTypeParser");
+        internal static PdfCosName propStoreMap = new PdfLibraryName("/AnnotationsLayer");
+        internal static PdfCosName generatorAvailable = new PdfLibraryName("/FormFieldsLayer");
     }
 }

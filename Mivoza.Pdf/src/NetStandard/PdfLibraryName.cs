@@ -6,9 +6,9 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// A name the library uses for its own marker entries (for example "/XFSPDF:Type").
 	/// </summary>
-	internal class FileQueue : PdfCosName
+	internal class PdfLibraryName : PdfCosName
 	{
-		internal FileQueue(string value)
+		internal PdfLibraryName(string value)
 			: base(value)
 		{
 		}
