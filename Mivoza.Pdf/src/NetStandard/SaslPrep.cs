@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 			// The prohibited and direction checks below run on the normalised text, not the input.
-			stringBuilder = new StringBuilder(DeviceResolver.InsertGroup(stringBuilder.ToString()));
+			stringBuilder = new StringBuilder(UnicodeNormalizer.InsertGroup(stringBuilder.ToString()));
 			if (SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.propStoreInstance) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.activeHandler) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.parentQuery) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.dataAvailable) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.nextContainer) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.categoryHandle) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.idCount) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.parentGenerator) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.generatorLength))
 			{
 				throw new ArgumentException("Password contains prohibited characters.");

@@ -2,7 +2,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>Full compatibility decompositions (NFKD) of the BMP characters that have one.</summary>
-	internal static class CommandStack
+	internal static class CompatibilityDecompositions
 	{
 		internal static readonly string[] variableToken = new string[]
 		{
@@ -459,8 +459,8 @@ namespace Mivoza.Pdf.NetStandard
 		};
 	}
 
-	/// <summary>Pairs of character and index into CommandStack.variableToken, sorted by character.</summary>
-	internal static class StreamSite
+	/// <summary>Pairs of character and index into CompatibilityDecompositions.variableToken, sorted by character.</summary>
+	internal static class CompatibilityDecompositionIndex
 	{
 		internal static readonly int[] variableToken = new int[]
 		{
@@ -921,7 +921,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// Canonical combining classes: rootSession maps the high byte of a character to a row of
 	/// variableToken (or -1 when every class in the block is 0); the low byte picks the column.
 	/// </summary>
-	internal static class TemplateCollection
+	internal static class CombiningClasses
 	{
 		internal static readonly int[] rootSession = new int[]
 		{
@@ -969,10 +969,10 @@ namespace Mivoza.Pdf.NetStandard
 
 	/// <summary>
 	/// Tables for joining compatibility jamo. No block is loaded (urlHandle is empty), so every
-	/// lookup reports no match and only the conjoining-jamo rules of DeviceResolver apply; the
+	/// lookup reports no match and only the conjoining-jamo rules of UnicodeNormalizer apply; the
 	/// compatibility jamo themselves reach those rules through their decompositions.
 	/// </summary>
-	internal static class XmlFileSite
+	internal static class CompositionTables
 	{
 		internal static readonly int[] urlHandle = new int[0];
 		internal static readonly int[,] propStoreInstance = new int[0, 256];

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class DeviceResolver
+	internal class UnicodeNormalizer
 	{
 		/// <summary>
 		/// Unicode Hangul syllable block constants: first syllable, the count per leading consonant
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				// The range reaches past the last syllable (44032 + 11172 - 1); SortTextFile
 				// returns the extra characters unchanged.
-				if (ch >= DeviceResolver.variableToken && ch <= '\uD7AF')
+				if (ch >= UnicodeNormalizer.variableToken && ch <= '\uD7AF')
 				{
 					a.Append(SortTextFile(ch));
 					continue;
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
 				if (loc == -1)
 					a.Append(ch); //No change.
 				else
-					a.Append(CommandStack.variableToken[loc]);
+					a.Append(CompatibilityDecompositions.variableToken[loc]);
 			}
 
 			HideOptions(a); //Reorder characters.
@@ -107,17 +107,17 @@ namespace Mivoza.Pdf.NetStandard
 			int lb = 0;
 			// The table holds pairs of character and index sorted by character, so the search runs
 			// over pair numbers.
-			int rb = StreamSite.variableToken.Length / 2;
+			int rb = CompatibilityDecompositionIndex.variableToken.Length / 2;
 			int nb;
 
 			while (true)
 			{
 				nb = (lb + rb) / 2;
 
-				int wc = StreamSite.variableToken[nb * 2];
+				int wc = CompatibilityDecompositionIndex.variableToken[nb * 2];
 
 				if (variableToken == wc)
-					return StreamSite.variableToken[nb * 2 + 1];
+					return CompatibilityDecompositionIndex.variableToken[nb * 2 + 1];
 
 				// The window has shrunk to one pair that did not match.
 				if (nb == lb)
@@ -139,10 +139,10 @@ namespace Mivoza.Pdf.NetStandard
 			int hb = variableToken >> 8;
 			int lb = variableToken & 0xFF;
 
-			int se = TemplateCollection.rootSession[hb];
+			int se = CombiningClasses.rootSession[hb];
 
 			if (se > -1)
-				return TemplateCollection.variableToken[se, lb];
+				return CombiningClasses.variableToken[se, lb];
 
 			return 0;
 		}
@@ -195,14 +195,14 @@ namespace Mivoza.Pdf.NetStandard
 		private static int RemoveConfig(char variableToken)
 		{
 			//Get the block.
-			if (variableToken >> 8 >= XmlFileSite.urlHandle.Length)
+			if (variableToken >> 8 >= CompositionTables.urlHandle.Length)
 				return -1;
 
-			int bl = XmlFileSite.urlHandle[variableToken >> 8];
+			int bl = CompositionTables.urlHandle[variableToken >> 8];
 
 			if (bl == -1) return -1; //Not loaded.
 
-			return XmlFileSite.propStoreInstance[bl, variableToken & 0xFF];
+			return CompositionTables.propStoreInstance[bl, variableToken & 0xFF];
 		}
 
 		//Attempt to combine two consecutive hangul characters into a precomposed hangul character.
@@ -218,33 +218,33 @@ namespace Mivoza.Pdf.NetStandard
 
 			// Types from generatorAvailable up to captionHandle only combine with one fixed second
 			// character from their table row.
-			if (ep >= XmlFileSite.generatorAvailable && ep < XmlFileSite.captionHandle)
+			if (ep >= CompositionTables.generatorAvailable && ep < CompositionTables.captionHandle)
 			{
-				if (rootSession == XmlFileSite.rootSession[ep - XmlFileSite.generatorAvailable, 0])
+				if (rootSession == CompositionTables.rootSession[ep - CompositionTables.generatorAvailable, 0])
 				{
-					return XmlFileSite.rootSession[ep - XmlFileSite.generatorAvailable, 1];
+					return CompositionTables.rootSession[ep - CompositionTables.generatorAvailable, 1];
 				}
 				return -1;
 			}
 
-			if (mx >= XmlFileSite.captionHandle)
+			if (mx >= CompositionTables.captionHandle)
 			{
-				if (variableToken == XmlFileSite.userDataLength[mx - XmlFileSite.captionHandle, 0])
+				if (variableToken == CompositionTables.userDataLength[mx - CompositionTables.captionHandle, 0])
 				{
-					return XmlFileSite.userDataLength[mx - XmlFileSite.captionHandle, 1];
+					return CompositionTables.userDataLength[mx - CompositionTables.captionHandle, 1];
 				}
 				return -1;
 			}
 
 			// Types below propStoreMap combine with types from propStoreMap to generatorAvailable
 			// through a lookup grid where 0 means no combination.
-			if (ep >= 0 && ep < XmlFileSite.propStoreMap && mx >= XmlFileSite.propStoreMap && mx < XmlFileSite.generatorAvailable)
+			if (ep >= 0 && ep < CompositionTables.propStoreMap && mx >= CompositionTables.propStoreMap && mx < CompositionTables.generatorAvailable)
 			{
-				char[] arr = XmlFileSite.variableToken[ep];
+				char[] arr = CompositionTables.variableToken[ep];
 
-				if (mx - XmlFileSite.propStoreMap < arr.Length)
+				if (mx - CompositionTables.propStoreMap < arr.Length)
 				{
-					char sp = arr[mx - XmlFileSite.propStoreMap];
+					char sp = arr[mx - CompositionTables.propStoreMap];
 
 					if (sp == 0) return -1;
 					return sp;
@@ -257,22 +257,22 @@ namespace Mivoza.Pdf.NetStandard
 		//Returns the jamos of a precomposed hangul syllable.
 		private static String SortTextFile(char variableToken)
 		{
-			int idx = variableToken - DeviceResolver.variableToken;
+			int idx = variableToken - UnicodeNormalizer.variableToken;
 			if (idx < 0 || idx >= activeHandler)
 				return variableToken.ToString(); //Unaffected.
 
 			StringBuilder res = new StringBuilder();
 			// For 44033, idx 1 gives leading 4352, vowel 4449 and trailing 4520.
-			int en = DeviceResolver.rootSession + idx / propStoreInstance;
-			int va = DeviceResolver.userDataLength + idx % propStoreInstance / urlHandle;
-			int stc = DeviceResolver.propStoreMap + idx % urlHandle;
+			int en = UnicodeNormalizer.rootSession + idx / propStoreInstance;
+			int va = UnicodeNormalizer.userDataLength + idx % propStoreInstance / urlHandle;
+			int stc = UnicodeNormalizer.propStoreMap + idx % urlHandle;
 
 			res.Append((char)en);
 			res.Append((char)va);
 
 			// A trailing value equal to the base means there is no final consonant, so it is left
 			// out.
-			if (stc != DeviceResolver.propStoreMap)
+			if (stc != UnicodeNormalizer.propStoreMap)
 				res.Append((char)stc);
 
 			return res.ToString();
@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.NetStandard
 		//Try to find a precomposed hangul character from two jamos; return -1 on failure.
 		private static int FreePlugin(char variableToken, char rootSession)
 		{
-			int em = variableToken - DeviceResolver.rootSession;
+			int em = variableToken - UnicodeNormalizer.rootSession;
 			if (0 <= em)
 			{
 				if (em < generatorAvailable)
@@ -290,14 +290,14 @@ namespace Mivoza.Pdf.NetStandard
 					if (0 <= mm && mm < captionHandle)
 					{
 						// For example, leading 4352 and vowel 4449 give 44032.
-						return DeviceResolver.variableToken + (em * captionHandle + mm) * urlHandle;
+						return UnicodeNormalizer.variableToken + (em * captionHandle + mm) * urlHandle;
 					}
 				}
 			}
 
-			int li = variableToken - DeviceResolver.variableToken;
+			int li = variableToken - UnicodeNormalizer.variableToken;
 			// Only syllables with no final consonant take a trailing jamo.
-			if (0 <= li && li < DeviceResolver.activeHandler && li % DeviceResolver.urlHandle == 0)
+			if (0 <= li && li < UnicodeNormalizer.activeHandler && li % UnicodeNormalizer.urlHandle == 0)
 			{
 				int lst = rootSession - propStoreMap;
 
