@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 		PdfDigitalSignature(PdfCosDictionary cosDictionary)
 
 		{
-			SaveToolbar = new CommandFactory(cosDictionary);
+			SaveToolbar = new PdfSignatureDictionary(cosDictionary);
 			SaveToolbar.SearchDeployment = false;
 		}
 
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 			: base()
 
 		{
-			SaveToolbar = new CommandFactory(this);
+			SaveToolbar = new PdfSignatureDictionary(this);
 
 			// The ByteRange holds only spaces as a fixed-width placeholder, so the real offsets
 			// can be written over it later without shifting any byte after it.

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 		/// Every signer property reads and writes this dictionary directly, so it must be assigned
 		/// before they are used.
 		/// </summary>
-		private CommandFactory _signature;
+		private PdfSignatureDictionary _signature;
 
 		/// <summary>
 		/// Certificate 
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 		}
 
 
-		internal CommandFactory SaveToolbar
+		internal PdfSignatureDictionary SaveToolbar
 		{
 			get
 			{

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         /// </summary>
         internal PdfComputedDigitalSignature(PdfCosDictionary signatureFormField)
         {
-            SaveToolbar = new CommandFactory(signatureFormField);
+            SaveToolbar = new PdfSignatureDictionary(signatureFormField);
             SaveToolbar.SearchDeployment = false;
         }
         public PdfCosDictionary CosDictionary

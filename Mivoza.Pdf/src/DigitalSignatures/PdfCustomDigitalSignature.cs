@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         protected PdfCustomDigitalSignature(int signatureSize)
         {
             contentsLength = signatureSize;
-            SaveToolbar = new CommandFactory(this);
+            SaveToolbar = new PdfSignatureDictionary(this);
             // ByteRange starts as a fixed-width placeholder of spaces inside brackets rather than
             // as an array of numbers.
             SaveToolbar[PdfNames.ByteRange] = new PdfCosRawString("[                                ]");

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// string and the /ByteRange placeholder landed in the output, so that the document can
 	/// patch both after the whole file is written.
 	/// </summary>
-	internal class CommandFactory : PdfCosDictionaryContainer
+	internal class PdfSignatureDictionary : PdfCosDictionaryContainer
 	{
 		private PdfBaseDigitalSignature owner;
 		private long contentsStart;
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Creates the dictionary of a new signature.
 		/// </summary>
-		internal CommandFactory(PdfBaseDigitalSignature owner)
+		internal PdfSignatureDictionary(PdfBaseDigitalSignature owner)
 		{
 			this.owner = owner;
 		}
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Wraps the entries of a signature dictionary read from a file.
 		/// </summary>
-		internal CommandFactory(PdfCosDictionary dictionary)
+		internal PdfSignatureDictionary(PdfCosDictionary dictionary)
 			: base(dictionary)
 		{
 		}
