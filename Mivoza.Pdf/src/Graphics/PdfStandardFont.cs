@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Graphics
 	public class PdfStandardFont : PdfFont
 	{
 		PdfStandardFontFace _fontFace;
-		EmulatorTree _embeddedType1Font;
+		PdfStandardCjkFont _embeddedType1Font;
 
 		internal PdfStandardFont(PdfCosDictionary dictionary)
 		{
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			else
 			{
-				_embeddedType1Font = new EmulatorTree(_fontFace, Size);
+				_embeddedType1Font = new PdfStandardCjkFont(_fontFace, Size);
 				dictionary = _embeddedType1Font.DetachWindow as PdfCosDictionaryContainer;
 				encoding = new Ucs2Encoding();
 			}

@@ -484,11 +484,11 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else if (userDataLength.ContainsKey("Font:SinoTypeSongLight"))
 					{
-						pdfFont = (userDataLength["Font:SinoTypeSongLight"] as EmulatorTree);
+						pdfFont = (userDataLength["Font:SinoTypeSongLight"] as PdfStandardCjkFont);
 					}
 					else
 					{
-						pdfFont = new EmulatorTree(PdfStandardFontFace.SinoTypeSongLight, variableToken.Size);
+						pdfFont = new PdfStandardCjkFont(PdfStandardFontFace.SinoTypeSongLight, variableToken.Size);
 						userDataLength["Font:SinoTypeSongLight"] = pdfFont;
 					}
 				}
@@ -500,11 +500,11 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else if (userDataLength.ContainsKey("Font:KozMinProVIRegular"))
 					{
-						pdfFont = (userDataLength["Font:KozMinProVIRegular"] as EmulatorTree);
+						pdfFont = (userDataLength["Font:KozMinProVIRegular"] as PdfStandardCjkFont);
 					}
 					else
 					{
-						pdfFont = new EmulatorTree(PdfStandardFontFace.KozMinProVIRegular, variableToken.Size);
+						pdfFont = new PdfStandardCjkFont(PdfStandardFontFace.KozMinProVIRegular, variableToken.Size);
 						userDataLength["Font:KozMinProVIRegular"] = pdfFont;
 					}
 				}
@@ -516,11 +516,11 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else if (userDataLength.ContainsKey("Font:HanyangSystemsGothicMedium"))
 					{
-						pdfFont = (userDataLength["Font:HanyangSystemsGothicMedium"] as EmulatorTree);
+						pdfFont = (userDataLength["Font:HanyangSystemsGothicMedium"] as PdfStandardCjkFont);
 					}
 					else
 					{
-						pdfFont = new EmulatorTree(PdfStandardFontFace.HanyangSystemsGothicMedium, variableToken.Size);
+						pdfFont = new PdfStandardCjkFont(PdfStandardFontFace.HanyangSystemsGothicMedium, variableToken.Size);
 						userDataLength["Font:HanyangSystemsGothicMedium"] = pdfFont;
 					}
 				}

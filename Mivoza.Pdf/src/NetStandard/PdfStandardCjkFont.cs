@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// Adobe CJK font packs, not embedded, written with a UCS-2 CMap. Characters below 0x7F are
 	/// half width, all others full width.
 	/// </summary>
-	internal class EmulatorTree : PdfFont
+	internal class PdfStandardCjkFont : PdfFont
 	{
 		private static readonly string[] baseFonts = new string[]
 		{
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
 		private static readonly string[] cmaps = new string[] { "/UniJIS-UCS2-H", "/UniJIS-UCS2-H", "/UniJIS-UCS2-H", "/UniKS-UCS2-H", "/UniKS-UCS2-H", "/UniCNS-UCS2-H", "/UniCNS-UCS2-H", "/UniGB-UCS2-H" };
 		private static readonly string[] styles = new string[] { "", ",Bold", ",Italic", ",BoldItalic" };
 
-		internal EmulatorTree(PdfStandardFontFace fontFace, double size)
+		internal PdfStandardCjkFont(PdfStandardFontFace fontFace, double size)
 		{
 			Size = size;
 			int index = ((int)fontFace - 100) / 4;
