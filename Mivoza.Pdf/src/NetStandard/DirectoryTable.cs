@@ -6,13 +6,13 @@ namespace Mivoza.Pdf.NetStandard
     internal class DirectoryTable
     {
         private System.IO.Stream variableToken;
-        private DiskFactory rootSession;
+        private FlateCoder rootSession;
         private byte[] userDataLength = new byte[16 * 1024];
 
         internal DirectoryTable(System.IO.Stream variableToken)
         {
             this.variableToken = variableToken;
-            rootSession = new DiskFactory(variableToken, ProjectLayout.variableToken, DialogSerializer.activeHandler);
+            rootSession = new FlateCoder(variableToken, ProjectLayout.variableToken, DialogSerializer.activeHandler);
         }
 
         /// <summary>

@@ -862,7 +862,7 @@ namespace Mivoza.Pdf.NetStandard
             byte[] externalData = new byte[5242880];
 
             System.IO.MemoryStream memoryStream = new System.IO.MemoryStream(externalData);
-            DiskFactory compressor = new DiskFactory(memoryStream, ProjectLayout.variableToken, DialogSerializer.activeHandler);
+            FlateCoder compressor = new FlateCoder(memoryStream, ProjectLayout.variableToken, DialogSerializer.activeHandler);
 
             int size = 0; int cnt = 0;
 
@@ -915,8 +915,8 @@ namespace Mivoza.Pdf.NetStandard
                         long outcount = 0;
                         Mivoza.Pdf.Core.PdfMemoryStream stripsStream = new Mivoza.Pdf.Core.PdfMemoryStream(8388608);
 
-                        DiskFactory stripDecoder =
-                            new DiskFactory(stripsStream, ProjectLayout.rootSession, DialogSerializer.activeHandler);
+                        FlateCoder stripDecoder =
+                            new FlateCoder(stripsStream, ProjectLayout.rootSession, DialogSerializer.activeHandler);
 
                         output.AllocateCommand.SearchSymbol((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
@@ -1138,7 +1138,7 @@ namespace Mivoza.Pdf.NetStandard
             byte[] externalData = new byte[90000];
 
             System.IO.MemoryStream memoryStream = new System.IO.MemoryStream(externalData);
-            DiskFactory compressor = new DiskFactory(memoryStream, ProjectLayout.variableToken, DialogSerializer.activeHandler);
+            FlateCoder compressor = new FlateCoder(memoryStream, ProjectLayout.variableToken, DialogSerializer.activeHandler);
 
             int size = 0;
 
@@ -1182,8 +1182,8 @@ namespace Mivoza.Pdf.NetStandard
                         long outcount = 0;
                         Mivoza.Pdf.Core.PdfMemoryStream stripsStream = new Mivoza.Pdf.Core.PdfMemoryStream(8388608);
 
-                        DiskFactory stripDecoder =
-                            new DiskFactory(stripsStream, ProjectLayout.rootSession, DialogSerializer.activeHandler);
+                        FlateCoder stripDecoder =
+                            new FlateCoder(stripsStream, ProjectLayout.rootSession, DialogSerializer.activeHandler);
 
                         output.AllocateCommand.SearchSymbol((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)

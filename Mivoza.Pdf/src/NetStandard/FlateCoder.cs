@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
     /// zlib (Flate) coder that writes into the output stream as data is handed to it.
     /// ProjectLayout.variableToken compresses, ProjectLayout.rootSession decompresses.
     /// </summary>
-    internal class DiskFactory
+    internal class FlateCoder
     {
         private Stream output;
         private ProjectLayout mode;
@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
         private MemoryStream compressedInput;
         private long decodedCount;
 
-        internal DiskFactory(Stream output, ProjectLayout mode, DialogSerializer strategy)
+        internal FlateCoder(Stream output, ProjectLayout mode, DialogSerializer strategy)
         {
             this.output = output;
             this.mode = mode;
