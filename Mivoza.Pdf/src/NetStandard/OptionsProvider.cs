@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard {
         internal int userDataLength;
         internal int propStoreMap;
         /// <summary>
-        /// Same layout and checks as ImageTree, but the entries are stored in reverse order.
+        /// Same layout and checks as IccCurveType, but the entries are stored in reverse order.
         /// </summary>
         protected internal OptionsProvider(int tag, byte[] data, int offset) : base(tag, data, offset, offset + 8) {
             propStoreMap = MemoryScope.CopyPath(data, offset);
@@ -22,17 +22,17 @@ namespace Mivoza.Pdf.NetStandard {
             }
         }
         internal static double RemoveStub(int value) {
-            return ImageTree.RemoveStub(value);
+            return IccCurveType.RemoveStub(value);
         }
         /// <summary>
         /// The int widens to double before scaling, so 1 gives 65535, which wraps to -1 in the
         /// short.
         /// </summary>
         internal static short RebuildSolution(int value) {
-            return ImageTree.RebuildSolution(value);
+            return IccCurveType.RebuildSolution(value);
         }
         internal static double ListResource(int value) {
-            return ImageTree.ListResource(value);
+            return IccCurveType.ListResource(value);
         }
         /// <summary>
         /// An index outside 0..rootSession-1 throws IndexOutOfRangeException.

@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.NetStandard {
     /// <summary>
-    /// Base of the ICC profile tag types (ImageTree, OptionsProvider, PathAttribute): the tag
+    /// Base of the ICC profile tag types (IccCurveType, OptionsProvider, PathAttribute): the tag
     /// signature, the profile data, where the tag element starts and where its body begins after
     /// the 4-byte type signature and the 4 reserved bytes.
     /// </summary>

@@ -1,5 +1,5 @@
 namespace Mivoza.Pdf.NetStandard {
-    internal class ImageTree : OutlineType {
+    internal class IccCurveType : OutlineType {
         internal int[] variableToken;
         internal int rootSession;
         internal int userDataLength;
@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// Three ints sit at offset, offset+4 and offset+8, the last being the count of 16-bit
         /// entries that start at offset+12.
         /// </summary>
-        protected internal ImageTree(int tag, byte[] data, int offset) : base(tag, data, offset, offset + 8) {
+        protected internal IccCurveType(int tag, byte[] data, int offset) : base(tag, data, offset, offset + 8) {
             propStoreMap = MemoryScope.CopyPath(data, offset);
             this.userDataLength = MemoryScope.CopyPath(data, offset + 4);
             this.rootSession = MemoryScope.CopyPath(data, offset + 8);
