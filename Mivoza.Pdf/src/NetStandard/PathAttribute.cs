@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.NetStandard {
     internal class PathAttribute : OutlineType {
-        internal LineCollection captionHandle;
+        internal IccXyzNumber captionHandle;
         internal int urlHandle;
         internal int propStoreInstance;
         internal int activeHandler;

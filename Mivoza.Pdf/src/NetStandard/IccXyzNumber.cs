@@ -1,13 +1,13 @@
 namespace Mivoza.Pdf.NetStandard {
-    internal class LineCollection {
+    internal class IccXyzNumber {
         internal static readonly int variableToken;
         internal int rootSession;
         internal int userDataLength;
         internal int propStoreMap;
-        static LineCollection() {
+        static IccXyzNumber() {
             variableToken = 12;
         }
-        internal LineCollection(int firstValue, int secondValue, int thirdValue) {
+        internal IccXyzNumber(int firstValue, int secondValue, int thirdValue) {
             this.rootSession = firstValue;
             this.userDataLength = secondValue;
             propStoreMap = thirdValue;
