@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			this.urlHandle = variableToken;
 			this.propStoreInstance = rootSession;
-			DomainFactory domainFactory = new DomainFactory(new PdfCosNumber());
+			PdfIndirectObject domainFactory = new PdfIndirectObject(new PdfCosNumber());
 			this[PdfNames.Length] = domainFactory;
 		}
 		internal bool ToggleDisk
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
 			long endPosition = queueSerializer.InsertGroup.Position;
 			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.activeId, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.variableInitialized);
 			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.colorDisposed, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.colorSet);
-			((this[PdfNames.Length] as DomainFactory).CloneDrive as PdfCosNumber).Value = (double)(endPosition - position);
+			((this[PdfNames.Length] as PdfIndirectObject).CloneDrive as PdfCosNumber).Value = (double)(endPosition - position);
 			if (this.propStoreInstance)
 			{
 				this.urlHandle.Dispose();

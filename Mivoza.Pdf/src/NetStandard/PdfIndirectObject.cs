@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.NetStandard
 	using Mivoza.Pdf.Core;
 	using Mivoza.Pdf.Core.Cos;
 	using Mivoza.Pdf.Core.Encodings;
-	internal class DomainFactory : PdfCosObject, AddinEditor
+	internal class PdfIndirectObject : PdfCosObject, AddinEditor
 	{
 		private PdfCosObject variableToken;
 		private long rootSession;
@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
 		private int propStoreMap;
 		private int generatorAvailable;
 		private int captionHandle;
-		internal DomainFactory(PdfCosObject variableToken)
+		internal PdfIndirectObject(PdfCosObject variableToken)
 		{
 			this.currentManager = PdfCosObjectType.CosContainer;
 			this.variableToken = variableToken;
