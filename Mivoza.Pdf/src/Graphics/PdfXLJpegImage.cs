@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
       // the later write starts at the same place.
       long position = stream.Position;
 
-      ActionAttribute imageStream = new ActionAttribute(stream, disposeStream);
+      PdfDeferredStream imageStream = new PdfDeferredStream(stream, disposeStream);
 
       // WriteImageData is called at save time to copy the image bytes into the output.
       imageStream.activeHandler += new ConfigStack(WriteImageData);

@@ -567,7 +567,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             else
             {
-                ActionAttribute lazyStream = new ActionAttribute(writer.JoinProcess, minSampleValue != null ? false : isSMask);
+                PdfDeferredStream lazyStream = new PdfDeferredStream(writer.JoinProcess, minSampleValue != null ? false : isSMask);
                 lazyStream.activeHandler += new ConfigStack(DecodeImageStrips);
                 imgobj = lazyStream;
             }
@@ -776,7 +776,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosStream smask = null;
                 if (useTable)
                 {
-                    ActionAttribute lazyMask = new ActionAttribute(writer.JoinProcess, isSMask);
+                    PdfDeferredStream lazyMask = new PdfDeferredStream(writer.JoinProcess, isSMask);
                     lazyMask.activeHandler += new ConfigStack(DecodeImageSMaskStrips);
                     smask = lazyMask;
                 }

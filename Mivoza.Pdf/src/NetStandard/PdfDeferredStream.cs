@@ -6,12 +6,12 @@ namespace Mivoza.Pdf.NetStandard
 	using Mivoza.Pdf.Core;
 	using Mivoza.Pdf.Core.Cos;
 	using Mivoza.Pdf.Core.Encodings;
-	internal class ActionAttribute : PdfCosStream
+	internal class PdfDeferredStream : PdfCosStream
 	{
 		protected Stream urlHandle;
 		private bool propStoreInstance;
 		internal ConfigStack activeHandler;
-		internal ActionAttribute(Stream variableToken, bool rootSession)
+		internal PdfDeferredStream(Stream variableToken, bool rootSession)
 		{
 			this.urlHandle = variableToken;
 			this.propStoreInstance = rootSession;
