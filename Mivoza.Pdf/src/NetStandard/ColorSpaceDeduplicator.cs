@@ -10,12 +10,12 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Replaces duplicate color spaces in page resources with a single shared color space.
 	/// </summary>
-	internal sealed class ConfigContext 
+	internal sealed class ColorSpaceDeduplicator 
 	{
 		/// <summary>
-		/// Initializes a new instance of the <see cref="ConfigContext"/> class.
+		/// Initializes a new instance of the <see cref="ColorSpaceDeduplicator"/> class.
 		/// </summary>
-		internal ConfigContext() : base()
+		internal ColorSpaceDeduplicator() : base()
 		{ }
 
 		/// <summary>
