@@ -10,12 +10,12 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Replaces duplicate font dictionaries in page resources with a single shared font dictionary.
 	/// </summary>
-	internal sealed class AssemblySet 
+	internal sealed class FontDeduplicator 
 	{
 		/// <summary>
-		/// Initializes a new instance of the <see cref="AssemblySet"/> class.
+		/// Initializes a new instance of the <see cref="FontDeduplicator"/> class.
 		/// </summary>
-		internal AssemblySet() : base()
+		internal FontDeduplicator() : base()
 		{ }
 
 		/// <summary>
