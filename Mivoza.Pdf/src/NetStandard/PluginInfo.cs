@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal class PluginInfo
     {
-        AssistantStack input;
+        CachedInputStream input;
         OutlineService parser;
         PdfSecurityHandler securityHandler;
         string version;
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal PluginInfo(Stream stream)
         {
-            this.input = new AssistantStack(stream);
+            this.input = new CachedInputStream(stream);
             this.parser = new OutlineService(this.input);
             trailers = new List<PdfCosStream>();
             pages = new List<PdfCosObject>();

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Read cache over a seekable stream. A 64 KB window starts at cacheStart, and Position equals
     /// cacheStart plus cacheOffset.
     /// </summary>
-    internal class AssistantStack : PdfStream
+    internal class CachedInputStream : PdfStream
     {
         private Stream baseStream;
         private byte[] cache;
@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
         private int cacheOffset;
         private long cacheStart;
 
-        internal AssistantStack(Stream stream)
+        internal CachedInputStream(Stream stream)
         {
             this.baseStream = stream;
             this.cacheOffset = 0;
