@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Core.Security
 		private byte[] encryptionKey;
 		private long permissions;
 		private int objectKeyLength;
-		internal ClientSerializer captionInstance;
+		internal Md5Digest captionInstance;
 
 		/// <summary>
 		/// Creates new instance of standard security handler.
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Core.Security
 
 		internal virtual void RebuildTreeNode(byte[] loadedOwnerKey)
 		{
-			captionInstance = new ClientSerializer();
+			captionInstance = new Md5Digest();
 			PreparePaddedPasswords();
 			ComputeOwnerKey(loadedOwnerKey);
 			ComputeEncryptionKey();
@@ -694,7 +694,7 @@ namespace Mivoza.Pdf.Core.Security
 				return valid;
 			}
 
-			captionInstance = new ClientSerializer();
+			captionInstance = new Md5Digest();
 			PreparePaddedPasswords();
 
 			byte[] k = captionInstance.RegisterPane(userKeyEncrypt);

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// MD5 digests for the key computations of the standard security handler.
 	/// </summary>
-	internal class ClientSerializer
+	internal class Md5Digest
 	{
 		private MD5 md5 = MD5.Create();
 
