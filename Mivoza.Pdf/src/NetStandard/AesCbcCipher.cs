@@ -6,11 +6,11 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Wraps one ResourceProvider, set for encryption or decryption at construction.
     /// </summary>
-    internal class CipherProcessor
+    internal class AesCbcCipher
     {
         private ResourceProvider cipher;
 
-        public CipherProcessor(bool forEncryption, byte[] key, byte[] iv)
+        public AesCbcCipher(bool forEncryption, byte[] key, byte[] iv)
         {
             cipher = new ResourceProvider();
             // Argument order here is iv before key.
