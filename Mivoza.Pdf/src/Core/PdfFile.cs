@@ -1687,7 +1687,7 @@ namespace Mivoza.Pdf.Core
                     PdfCosStream objectStream = new PdfCosStream();
                     byte[] header = SymbolLoader.FreePlugin.DetachDatabase(offsets.ToString());
                     PdfBlockStream compressedData = new PdfBlockStream();
-                    DirectoryTable compressor = new DirectoryTable(compressedData);
+                    FlateCompressor compressor = new FlateCompressor(compressedData);
                     compressor.ConnectRegistry(new MemoryStream(header));
                     objectData.Position = 0;
                     compressor.ConnectRegistry(objectData);

@@ -3,13 +3,13 @@ using System.Xml.Serialization;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class DirectoryTable
+    internal class FlateCompressor
     {
         private System.IO.Stream variableToken;
         private FlateCoder rootSession;
         private byte[] userDataLength = new byte[16 * 1024];
 
-        internal DirectoryTable(System.IO.Stream variableToken)
+        internal FlateCompressor(System.IO.Stream variableToken)
         {
             this.variableToken = variableToken;
             rootSession = new FlateCoder(variableToken, ProjectLayout.variableToken, DialogSerializer.activeHandler);
