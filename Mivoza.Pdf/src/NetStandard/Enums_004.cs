@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Several names share a value (0, 1, 6 and 9 each appear twice), so ToString cannot tell the
     /// paired names apart.
     /// </summary>
-    enum DialogSerializer
+    enum ZlibCompressionLevel
     {
         variableToken = 0,
         rootSession = 0,

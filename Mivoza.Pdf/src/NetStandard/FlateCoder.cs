@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
         private MemoryStream compressedInput;
         private long decodedCount;
 
-        internal FlateCoder(Stream output, ProjectLayout mode, DialogSerializer strategy)
+        internal FlateCoder(Stream output, ProjectLayout mode, ZlibCompressionLevel strategy)
         {
             this.output = output;
             this.mode = mode;

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
         internal FlateCompressor(System.IO.Stream variableToken)
         {
             this.variableToken = variableToken;
-            rootSession = new FlateCoder(variableToken, ProjectLayout.variableToken, DialogSerializer.activeHandler);
+            rootSession = new FlateCoder(variableToken, ProjectLayout.variableToken, ZlibCompressionLevel.activeHandler);
         }
 
         /// <summary>
