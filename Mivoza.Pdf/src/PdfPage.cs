@@ -1068,7 +1068,7 @@ namespace Mivoza.Pdf
 
 			// Write the resource strams and register the stream offsets in crossReferenceTable.
 
-			Dictionary<AddinEditor, bool> dynamicObjects = BuilderQueue.GenerateBitmap(this.contentStreamContainer);
+			Dictionary<AddinEditor, bool> dynamicObjects = PdfCatalog.GenerateBitmap(this.contentStreamContainer);
 			long saveOffset = m_document.SearchDeployment.HideOptions;
 
 			// All object numbers are assigned first so that cross-references between the written
@@ -1185,7 +1185,7 @@ namespace Mivoza.Pdf
 							// Get all dynamic objects referenced form xobject.
 							// For  gray image this will only return image stream, but different image typles can aslo reference 
 							// dynamic color space and dynamic matte.
-							Dictionary<AddinEditor, bool> xObjectDynamicObjects = BuilderQueue.GenerateBitmap(xObject);
+							Dictionary<AddinEditor, bool> xObjectDynamicObjects = PdfCatalog.GenerateBitmap(xObject);
 
 							foreach (KeyValuePair<AddinEditor, bool> dynamicObject in xObjectDynamicObjects)
 							{

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Core
     {
         private Random randomGenerator;
         private long previousXrefOffset;
-        private BuilderQueue catalog;
+        private PdfCatalog catalog;
         private PdfCosDictionaryContainer documentInfo;
         private PdfCosDictionaryContainer encryptDictionary;
         private PdfSecurityHandler securityHandler;
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Core
             pages[PdfNames.Type] = PdfNames.Pages;
             pages[PdfNames.Count] = new PdfCosNumber(0d);
 
-            this.catalog = new BuilderQueue();
+            this.catalog = new PdfCatalog();
             this.catalog[PdfNames.Type] = PdfNames.Catalog;
             this.catalog[PdfNames.Version] = new PdfCosName("/1.4");
             this.catalog[PdfNames.Pages] = pages;
@@ -893,7 +893,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal BuilderQueue HideOptions
+        internal PdfCatalog HideOptions
         {
             get
             {

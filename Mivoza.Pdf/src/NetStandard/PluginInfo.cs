@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
         bool xrefKindKnown;
         bool xrefIsStream;
         List<PdfCosStream> trailers;
-        BuilderQueue catalog;
+        PdfCatalog catalog;
         PdfCosDictionary ocProperties;
         PdfCosDictionary acroForm;
         PdfCosDictionaryContainer documentInfo;
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 throw new PdfInvalidDataException("Root object is missing in Pdf file.");
             }
-            catalog = new BuilderQueue(root);
+            catalog = new PdfCatalog(root);
             catalog.RemoveStub = root.RemoveStub;
             catalog.OriginalObjectNumber = root.RemoveStub;
             xrefEntries[root.RemoveStub].ReferencedObject = catalog;
@@ -1327,7 +1327,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal bool ToggleDisk { get { return xrefIsStream; } }
 
-        internal BuilderQueue SearchDeployment { get { return catalog; } }
+        internal PdfCatalog SearchDeployment { get { return catalog; } }
 
         internal PdfCosDictionary UnregisterActivity
         {
@@ -2317,7 +2317,7 @@ namespace Mivoza.Pdf.NetStandard
             if (rootReference != null)
             {
                 PdfXrefEntry rootEntry = xrefEntries[rootReference.ObjectNumber];
-                catalog = new BuilderQueue(rootEntry.ReferencedObject as PdfCosDictionary);
+                catalog = new PdfCatalog(rootEntry.ReferencedObject as PdfCosDictionary);
             }
         }
     }

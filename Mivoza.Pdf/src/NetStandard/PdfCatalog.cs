@@ -8,19 +8,19 @@ namespace Mivoza.Pdf.NetStandard
 	/// The document catalog. Besides its entries it collects the indirect objects reachable
 	/// from it, which are the objects a save writes.
 	/// </summary>
-	internal class BuilderQueue : PdfCosDictionaryContainer
+	internal class PdfCatalog : PdfCosDictionaryContainer
 	{
 		/// <summary>
 		/// Creates an empty catalog.
 		/// </summary>
-		internal BuilderQueue()
+		internal PdfCatalog()
 		{
 		}
 
 		/// <summary>
 		/// Creates the catalog from the root dictionary of a loaded file.
 		/// </summary>
-		internal BuilderQueue(PdfCosDictionary root)
+		internal PdfCatalog(PdfCosDictionary root)
 			: base(root)
 		{
 		}
