@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics
                 afmInfo = PartitionResolver.ToggleToolbox(metricsStream);
             else
             {
-                CommandScope pfmData = new CommandScope("");
+                PfmReader pfmData = new PfmReader("");
                 afmInfo = pfmData.DisconnectSelection(metricsStream);
             }
 
