@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Graphics
 
     public class PdfQrBarcode : Pdf2DBarcode
     {
-        private ContextEventArgs qrEncoder;
+        private QrCodeEncoder qrEncoder;
         private ResourceDictionary qrSymbol;
 
         private PdfQrBarcodeErrorCorrectionLevel errorCorrectionLevel;
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
             characterSet = PdfQrBarcodeCharacterSet.ISO88591;
 
             data = " ";
-            qrEncoder = new ContextEventArgs();
+            qrEncoder = new QrCodeEncoder();
 
             this.QuietZones.Left = this.QuietZones.Right = this.QuietZones.Top = this.QuietZones.Bottom = 4;
         }

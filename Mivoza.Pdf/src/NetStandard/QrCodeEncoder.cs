@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
     /// QR encoder of PdfQrBarcode: the symbol itself (mode, version, error correction, mask) is
     /// built by ZXing.Net; this adds the quiet zones and turns it into a ResourceDictionary.
     /// </summary>
-    internal class ContextEventArgs
+    internal class QrCodeEncoder
     {
         /// <summary>
         /// Encodes raw bytes in byte mode.
