@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Standards
             }
             bool usesRgbColors = false;
             bool usesCmykColors = false;
-            DiskAttribute contentParser = new DiskAttribute();
+            DeviceColorUsageParser contentParser = new DeviceColorUsageParser();
             contentParser.Context = page;
             for (var i = 0; i < contents.Length; i++)
             {

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard {
 	/// Records whether a content stream uses device RGB, CMYK or gray colour, including inside
 	/// nested form XObjects.
 	/// </summary>
-	internal class DiskAttribute : Content.PdfContentParser {
+	internal class DeviceColorUsageParser : Content.PdfContentParser {
 		bool usesRgb;
 		bool usesCmyk;
 		bool usesGray;
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard {
 				// Only form XObjects are walked; image XObjects carry no drawing operators to
 				// inspect.
 				if(pdfCosStream != null && pdfCosStream.AllocateControl ("/Subtype", "") == "/Form"){
-					DiskAttribute pdfPageStructureAnalysis = new DiskAttribute();
+					DeviceColorUsageParser pdfPageStructureAnalysis = new DeviceColorUsageParser();
 					// Parent is set for the nested parse so resource lookup can fall back to this
 					// context, then cleared so the stream is left as found.
 					pdfCosStream[PdfNames.Parent] = this.context as PdfCosDictionary;
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.NetStandard {
 			}
 		}
 		
-		internal DiskAttribute ()
+		internal DeviceColorUsageParser ()
 		{
 		}
 	}
