@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Content
             PdfCosArray contents = (page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray);
             if (contents != null)
             {
-                DirectoryCollection parser = new DirectoryCollection();
+                BatesNumberParser parser = new BatesNumberParser();
                 parser.Context = page.ContentStreamContainer;
                 for (int index = 0; index < contents.Length; index++)
                 {
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Content
             PdfCosArray contents = (page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray);
             if (contents != null)
             {
-                DirectoryCollection parser = new DirectoryCollection();
+                BatesNumberParser parser = new BatesNumberParser();
                 parser.Context = page.ContentStreamContainer;
                 parser.RemoveMode = true;
                 PdfBlockStream pendingContent = new PdfBlockStream();

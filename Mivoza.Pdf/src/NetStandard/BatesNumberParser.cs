@@ -12,9 +12,9 @@ namespace Mivoza.Pdf.NetStandard
     /// or, in remove mode, copies every operator except those inside a Bates-tagged marked-content
     /// block to OutputStream.
     /// </summary>
-    internal class DirectoryCollection : PdfContentParser
+    internal class BatesNumberParser : PdfContentParser
     {
-        internal DirectoryCollection()
+        internal BatesNumberParser()
         {
             _batesNumbers = new List<string>();
             _outputStream=new PdfBlockStream();
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard
                     // images are ignored.
                     if (xObject.AllocateControl("/Subtype", "") == "/Form")
                     {
-                        DirectoryCollection formParser = new DirectoryCollection();
+                        BatesNumberParser formParser = new BatesNumberParser();
                         // The form gets a temporary Parent so resource lookups inside it can fall
                         // back to the page resources; the link is removed again after parsing so
                         // the document is left as it was.
