@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					case Asn1Tag.IA5String:
 					{
-						ConfigTable item13 = new ConfigTable(variableToken[i].JoinProcess);
+						Asn1Ia5String item13 = new Asn1Ia5String(variableToken[i].JoinProcess);
 						rootSession.Add(item13);
 						break;
 					}

@@ -6,9 +6,9 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// ASN.1 IA5String (ASCII text, for example a URL in a certificate extension).
 	/// </summary>
-	internal class ConfigTable : Asn1String
+	internal class Asn1Ia5String : Asn1String
 	{
-		internal ConfigTable(byte[] content)
+		internal Asn1Ia5String(byte[] content)
 		{
 			this.content = content;
 		}
