@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Copies of page dictionaries for extracted pages.
 	/// </summary>
-	internal static class DomainEventArgs
+	internal static class PageDictionaryCopier
 	{
 		/// <summary>
 		/// Copies a dictionary into a new indirect object. Direct dictionaries and arrays are
