@@ -10,12 +10,12 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Replaces duplicate graphic states in page resources with a single shared graphic state.
 	/// </summary>
-	internal sealed class DriveEditor 
+	internal sealed class GraphicsStateDeduplicator 
 	{
 		/// <summary>
-		/// Initializes a new instance of the <see cref="DriveEditor"/> class.
+		/// Initializes a new instance of the <see cref="GraphicsStateDeduplicator"/> class.
 		/// </summary>
-		internal DriveEditor() : base()
+		internal GraphicsStateDeduplicator() : base()
 		{ }
 
 		/// <summary>
