@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
     /// of child nodes, each with a two-entry "Limits" array of min and max key. When the root
     /// itself has "Names", the tree is treated as flat and no limits are used.
     /// </summary>
-    internal class EmulatorManager
+    internal class PdfNameTree
     {
         private PdfCosDictionary root;
 
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Starts with a root that has one empty leaf whose limits are both empty strings, so the
         /// first insert widens them to its key.
         /// </summary>
-        internal EmulatorManager()
+        internal PdfNameTree()
         {
             PdfCosDictionary dict = new PdfCosDictionaryContainer();
             dict[PdfNames.Names] = new PdfCosArray();
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
             root[PdfNames.Kids] = kids;
         }
 
-        internal EmulatorManager(PdfCosDictionary root)
+        internal PdfNameTree(PdfCosDictionary root)
         {
             this.root = root;
         }
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.NetStandard
         /// needed before ordered use. When this root has no flat names, it takes the other's array
         /// by reference.
         /// </summary>
-        internal void DisposeSymbol(EmulatorManager other)
+        internal void DisposeSymbol(PdfNameTree other)
         {
             PdfCosArray save = root[PdfNames.Names] as PdfCosArray;
             PdfCosArray toIns = other.DisconnectSelection[PdfNames.Names] as PdfCosArray;
