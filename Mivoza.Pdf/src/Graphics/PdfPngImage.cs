@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics
 
     private void LoadImage(Stream stream)
     {
-      FormFactory pngDecoder = new FormFactory();
+      PngDecoder pngDecoder = new PngDecoder();
       pngDecoder.Decode(stream);
       DetachDatabase = pngDecoder.GetImage();
       colorSpace = PdfColorSpace.CreateFromCosColorSpace(DetachDatabase[PdfNames.ColorSpace]);

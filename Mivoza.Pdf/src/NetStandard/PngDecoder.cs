@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     using Mivoza.Pdf.Core.Cos;
     using Mivoza.Pdf.Imaging.Png;
 
-    internal class FormFactory     {
+    internal class PngDecoder     {
 
         #region Private Fields
 
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
 
         #region Constructors
 
-        internal FormFactory()
+        internal PngDecoder()
         {            
             imageStream = new PdfBlockStream();
         }
