@@ -771,7 +771,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal virtual void RemoveConfig(SymbolDictionary data)
+        internal virtual void RemoveConfig(XfdfField data)
         {
             Value = data.DisposeSymbol;
         }

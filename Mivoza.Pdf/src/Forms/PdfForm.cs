@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.Forms
 			}
 			if (dataFormat == PdfFormDataFormat.XFDF)
 			{
-				FormInfo xfdfData = FormInfo.NavigateMemory(stream);
+				XfdfDocument xfdfData = XfdfDocument.NavigateMemory(stream);
 				SortTextFile(xfdfData);
 			}
 			if (dataFormat == PdfFormDataFormat.XML)
@@ -448,9 +448,9 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal void SortTextFile(FormInfo formData)
+		internal void SortTextFile(XfdfDocument formData)
 		{
-			Solution fieldList = formData.SaveToolbar;
+			XfdfFieldCollection fieldList = formData.SaveToolbar;
 			if (fieldList == null)
 			{
 				return;

@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.Forms
 			this.SearchSymbol = value.ToString();
 		}
 
-		internal override void RemoveConfig(SymbolDictionary fieldData)
+		internal override void RemoveConfig(XfdfField fieldData)
 		{
 			var readOnly = this.ReadOnly;
 			this.ReadOnly = false;

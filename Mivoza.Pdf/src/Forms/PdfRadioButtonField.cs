@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void RemoveConfig(SymbolDictionary formFillingData)
+		internal override void RemoveConfig(XfdfField formFillingData)
 		{
 			bool tmpReadOnly = ReadOnly;
 

@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.Forms
         /// <summary>
         /// Imports only the value; ReadOnly is lifted and restored the same way as in HideOptions.
         /// </summary>
-        internal override void RemoveConfig(SymbolDictionary fieldData)
+        internal override void RemoveConfig(XfdfField fieldData)
         {
             bool readOnly = ReadOnly;
 

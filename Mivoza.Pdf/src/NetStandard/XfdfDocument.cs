@@ -7,14 +7,14 @@ namespace Mivoza.Pdf.NetStandard
     /// One field read from the XML: name, a single value or an array of values, and nested child
     /// fields.
     /// </summary>
-    internal class SymbolDictionary
+    internal class XfdfField
     {
         private string name;
         private string value;
         private string[] values;
-        private Solution children;
+        private XfdfFieldCollection children;
 
-        internal SymbolDictionary(string name, string value, string[] values)
+        internal XfdfField(string name, string value, string[] values)
         {
             this.name = name;
             this.value = value;
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
             set { values = value; }
         }
 
-        internal Solution JoinProcess
+        internal XfdfFieldCollection JoinProcess
         {
             get { return children; }
             set { children = value; }
@@ -49,29 +49,29 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// A list of field entries; the owner argument is not kept.
     /// </summary>
-    internal sealed class Solution : System.Collections.Generic.List<SymbolDictionary>
+    internal sealed class XfdfFieldCollection : System.Collections.Generic.List<XfdfField>
     {
-        internal Solution(FormInfo owner)
+        internal XfdfFieldCollection(XfdfDocument owner)
         {
         }
     }
 
-    internal class FormInfo
+    internal class XfdfDocument
     {
         private string name;
         private string fileReference;
-        private Solution fields;
+        private XfdfFieldCollection fields;
         /// <summary>
         /// Starts locked, so AllocateCommand as shown never changes this value.
         /// </summary>
         private bool locked = true;
 
-        internal FormInfo()
+        internal XfdfDocument()
         {
             name = "";
         }
 
-        internal FormInfo(Stream stream)
+        internal XfdfDocument(Stream stream)
         {
             name = "";
             DetachDatabase(stream);
@@ -88,29 +88,29 @@ namespace Mivoza.Pdf.NetStandard
             get { return fileReference; }
         }
 
-        internal Solution SaveToolbar
+        internal XfdfFieldCollection SaveToolbar
         {
             get { return fields; }
         }
 
-        internal static FormInfo JoinProcess(string fileName)
+        internal static XfdfDocument JoinProcess(string fileName)
         {
             // The file stream is disposed by NavigateMemory, since the file name passed there is
             // not null.
             FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
-            return FormInfo.NavigateMemory(fileName, stream);
+            return XfdfDocument.NavigateMemory(fileName, stream);
         }
 
-        internal static FormInfo NavigateMemory(Stream stream)
+        internal static XfdfDocument NavigateMemory(Stream stream)
         {
             // An empty name is not null, so the stream given here is disposed after reading as
             // well.
-            return FormInfo.NavigateMemory("", stream);
+            return XfdfDocument.NavigateMemory("", stream);
         }
 
-        internal static FormInfo NavigateMemory(string fileName, Stream stream)
+        internal static XfdfDocument NavigateMemory(string fileName, Stream stream)
         {
-            FormInfo formInfo = new FormInfo();
+            XfdfDocument formInfo = new XfdfDocument();
             try
             {
                 formInfo.DetachDatabase(stream);
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.NetStandard
             XmlDocument document = new XmlDocument();
             document.Load(stream);
 
-            QueueSettings reader = new QueueSettings(document);
+            XfdfReader reader = new XfdfReader(document);
             reader.DisposeSymbol();
 
             // Both values stay null when the XML has no f or fields element.
@@ -164,19 +164,19 @@ namespace Mivoza.Pdf.NetStandard
         }
     }
 
-    internal class QueueSettings
+    internal class XfdfReader
     {
         private XmlDocument document;
 
-        private Solution fields;
+        private XfdfFieldCollection fields;
         private string fileReference;
 
-        internal QueueSettings(XmlDocument document)
+        internal XfdfReader(XmlDocument document)
         {
             this.document = document;
         }
 
-        internal Solution ConnectRegistry
+        internal XfdfFieldCollection ConnectRegistry
         {
             get { return fields; }
         }
@@ -210,17 +210,17 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private Solution ParseFields(System.Collections.Generic.List<XmlNode> nodes)
+        private XfdfFieldCollection ParseFields(System.Collections.Generic.List<XmlNode> nodes)
         {
             // The tree is read first and then flattened into dotted full names.
-            Solution result = ReadFields(nodes);
+            XfdfFieldCollection result = ReadFields(nodes);
             result = FlattenFields(result);
             return result;
         }
 
-        private Solution ReadFields(System.Collections.Generic.List<XmlNode> nodes)
+        private XfdfFieldCollection ReadFields(System.Collections.Generic.List<XmlNode> nodes)
         {
-            Solution result = new Solution(null);
+            XfdfFieldCollection result = new XfdfFieldCollection(null);
             XmlName nameAttribute = new XmlName("name");
 
             for (int n = 0; n < nodes.Count; ++n)
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.NetStandard
                 // children.
                 if (fieldName.Length > 0)
                 {
-                    SymbolDictionary field = new SymbolDictionary(fieldName, fieldValue, null);
+                    XfdfField field = new XfdfField(fieldName, fieldValue, null);
                     result.Add(field);
 
                     System.Collections.Generic.List<XmlNode> childNodes =
@@ -281,9 +281,9 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        private Solution FlattenFields(Solution fields)
+        private XfdfFieldCollection FlattenFields(XfdfFieldCollection fields)
         {
-            Solution result = new Solution(null);
+            XfdfFieldCollection result = new XfdfFieldCollection(null);
 
             for (int x = 0; x < fields.Count; ++x)
             {
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        private void AddField(Solution result, string fullName, SymbolDictionary field)
+        private void AddField(XfdfFieldCollection result, string fullName, XfdfField field)
         {
             // Only leaves are emitted, e.g. a/b with value 1 becomes one entry named a.b with that
             // value; an empty group emits nothing.
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             else
             {
-                SymbolDictionary flatField = new SymbolDictionary(fullName,
+                XfdfField flatField = new XfdfField(fullName,
                     field.DisposeSymbol, field.SaveToolbar);
                 result.Add(flatField);
             }
