@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Each value is a 32-bit tag code that must match the numbers read elsewhere exactly. Keep
     /// every value unchanged even when a name is edited.
     /// </summary>
-    enum OptionsLoader
+    enum FeatureTag
     {
         variableToken = 1633774708,
         rootSession = 1633842790,
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.NetStandard
         outputLength = 1768843636,
         lastCaption = 1769172844,
         /// <summary>
-        /// propStoreDisposed equals ControlSite.nextNames numerically. Converting between the two
+        /// propStoreDisposed equals ScriptTag.nextNames numerically. Converting between the two
         /// enums through int keeps the number but not the name.
         /// </summary>
         propStoreDisposed = 1769234796,

@@ -16,8 +16,8 @@ namespace Mivoza.Pdf.NetStandard
         private ushort featureListOffset;
         private ushort lookupListOffset;
         private NetworkCollection scriptList;
-        private ActivatorDictionary featureList;
-        private DeploymentStack lookupList;
+        private FeatureListTable featureList;
+        private LookupListTable lookupList;
 
         #endregion Fields
 
@@ -68,13 +68,13 @@ namespace Mivoza.Pdf.NetStandard
             set { scriptList = value; }
         }
 
-        internal ActivatorDictionary UnregisterServer
+        internal FeatureListTable UnregisterServer
         {
             get { return featureList; }
             set { featureList = value; }
         }
 
-        internal DeploymentStack CopyDatabase
+        internal LookupListTable CopyDatabase
         {
             get { return lookupList; }
             set { lookupList = value; }
@@ -110,12 +110,12 @@ namespace Mivoza.Pdf.NetStandard
             table.scriptList = NetworkCollection.CheckTreeNode(stream, 0);
 
             stream.Seek(start + table.featureListOffset, SeekOrigin.Begin);
-            table.featureList = ActivatorDictionary.CheckTreeNode(stream, 0, context);
+            table.featureList = FeatureListTable.CheckTreeNode(stream, 0, context);
 
             stream.Seek(start + table.lookupListOffset, SeekOrigin.Begin);
             // The lookup list receives this table as its owner, so the three lists must be read in
             // this order with the header fields already set.
-            table.lookupList = DeploymentStack.CheckTreeNode(stream, 0, null, table);
+            table.lookupList = LookupListTable.CheckTreeNode(stream, 0, null, table);
             return table;
         }
 

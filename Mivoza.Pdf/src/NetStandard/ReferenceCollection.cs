@@ -13,8 +13,8 @@ namespace Mivoza.Pdf.NetStandard
         private ushort currentWrapper;
         private ushort lineMap;
         private NetworkCollection idCollection;
-        private ActivatorDictionary lastData;
-        private DeploymentStack previousUri;
+        private FeatureListTable lastData;
+        private LookupListTable previousUri;
         private List<int> nextTimer;
         private List<int> nextReason;
         private List<int> outputInstance;
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal ActivatorDictionary UnregisterServer
+        internal FeatureListTable UnregisterServer
         {
             get
             {
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal DeploymentStack CopyDatabase
+        internal LookupListTable CopyDatabase
         {
             get
             {
@@ -164,56 +164,56 @@ namespace Mivoza.Pdf.NetStandard
 
             dataPosition = variableToken.Seek(initialPosition + test.currentWrapper, SeekOrigin.Begin);
 
-            test.lastData = ActivatorDictionary.CheckTreeNode(variableToken, 0, userDataLength);
+            test.lastData = FeatureListTable.CheckTreeNode(variableToken, 0, userDataLength);
 
             if (userDataLength.HideOptions)
             {
-                test.ReduceStream(test.nextTimer, OptionsLoader.containerInitialized);
+                test.ReduceStream(test.nextTimer, FeatureTag.containerInitialized);
             }
 
             if (userDataLength.RemoveConfig)
             {
-                test.ReduceStream(test.nextReason, OptionsLoader.handlerDisposed);
+                test.ReduceStream(test.nextReason, FeatureTag.handlerDisposed);
             }
 
             if (userDataLength.ResolveMemory)
             {
-                test.ReduceStream(test.outputInstance, OptionsLoader.fontMap);
+                test.ReduceStream(test.outputInstance, FeatureTag.fontMap);
             }
 
             if (userDataLength.SortTextFile)
             {
-                test.ReduceStream(test.optionsHandle, OptionsLoader.activeTimer);
+                test.ReduceStream(test.optionsHandle, FeatureTag.activeTimer);
             }
 
             if (userDataLength.FreePlugin)
             {
-                test.ReduceStream(test.colorInstance, OptionsLoader.parentLine);
+                test.ReduceStream(test.colorInstance, FeatureTag.parentLine);
             }
 
             if (userDataLength.PublishDevice)
             {
-                test.ReduceStream(test.versionCache, OptionsLoader.firstKeywords);
+                test.ReduceStream(test.versionCache, FeatureTag.firstKeywords);
             }
 
             if (userDataLength.Uncheck)
             {
-                test.ReduceStream(test.timerDisposed, OptionsLoader.dataCount);
+                test.ReduceStream(test.timerDisposed, FeatureTag.dataCount);
             }
 
             if (userDataLength.ListDevice)
             {
-                test.ReduceStream(test.childFilter, OptionsLoader.pathAvailable);
+                test.ReduceStream(test.childFilter, FeatureTag.pathAvailable);
             }
 
             dataPosition = variableToken.Seek(initialPosition + test.lineMap, SeekOrigin.Begin);
 
-            test.previousUri = DeploymentStack.CheckTreeNode(variableToken, 0, test, null);
+            test.previousUri = LookupListTable.CheckTreeNode(variableToken, 0, test, null);
 
             return test;
         }
 
-        internal void AttachView(List<ConfigInfo> variableToken, OptionsLoader rootSession)
+        internal void AttachView(List<FeatureRecord> variableToken, FeatureTag rootSession)
         {
             for (int i = 0; i < lastData.ProcessMenu.Count; i++)
             {
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void ReduceStream(List<int> variableToken, OptionsLoader rootSession)
+        internal void ReduceStream(List<int> variableToken, FeatureTag rootSession)
         {
             HashSet<int> tempSet = new HashSet<int>();
 

@@ -4,16 +4,16 @@ using System.Collections.Generic;
 
 namespace Mivoza.Pdf.NetStandard {
 
-	internal class ActivatorDictionary : OtfTable
+	internal class FeatureListTable : OtfTable
 	{
 		private ushort handlerID;           
 
 		/// <summary>
 		/// Device tables
 		/// </summary>
-		private List<ConfigInfo> urlMap;
+		private List<FeatureRecord> urlMap;
 		
-		internal ActivatorDictionary()
+		internal FeatureListTable()
 		{
 		}
 
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// <summary>
 		/// Device tables
 		/// </summary>
-		internal List<ConfigInfo> ProcessMenu
+		internal List<FeatureRecord> ProcessMenu
 		{
 			get
 			{
@@ -48,10 +48,10 @@ namespace Mivoza.Pdf.NetStandard {
 		/// Entries whose type is not enabled in userDataLength come back null and are skipped, so
 		/// the list count can be smaller than handlerID.
 		/// </summary>
-		internal static ActivatorDictionary CheckTreeNode(Stream variableToken, int rootSession, PathContext userDataLength)
+		internal static FeatureListTable CheckTreeNode(Stream variableToken, int rootSession, PathContext userDataLength)
 		{
 			long originalPos = variableToken.Position;
-			ActivatorDictionary table = new ActivatorDictionary();
+			FeatureListTable table = new FeatureListTable();
 
 			if (rootSession > 0)
 				table.IsValid = (originalPos + rootSession <= variableToken.Length);
@@ -60,13 +60,13 @@ namespace Mivoza.Pdf.NetStandard {
 		   
 			table.handlerID = ClearStream( variableToken, ref  table.isValid);
 
-			table.urlMap = new List<ConfigInfo>();
+			table.urlMap = new List<FeatureRecord>();
 
 			for (int i = 0; i < table.handlerID; i++)
 			{
 				// Records are read one after another; each one restores the stream position after
 				// following its own offset, which keeps the loop in step.
-				ConfigInfo deviceTable = ConfigInfo.CheckTreeNode(variableToken, 0, originalPos, userDataLength);
+				FeatureRecord deviceTable = FeatureRecord.CheckTreeNode(variableToken, 0, originalPos, userDataLength);
 
 				if (deviceTable != null)
 				{

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard {
     /// <summary>
     /// TableVariationIndex subtable
     /// </summary>
-    internal class ContextEditor : OtfTable
+    internal class FeatureTable : OtfTable
     {
         /// <summary>
         /// VariationIndex table containing delta-set index pair.
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// </summary>
         private ushort[] firstUserData;
         
-        internal ContextEditor()
+        internal FeatureTable()
         {
         }
 
@@ -75,10 +75,10 @@ namespace Mivoza.Pdf.NetStandard {
         /// Reads the two fields and then the descriptor array at the current position. A positive
         /// rootSession is checked as a length against the end of the stream.
         /// </summary>
-        internal static ContextEditor CheckTreeNode(Stream variableToken, int rootSession)
+        internal static FeatureTable CheckTreeNode(Stream variableToken, int rootSession)
         {
             long originalPos = variableToken.Position;
-            ContextEditor table = new ContextEditor();
+            FeatureTable table = new FeatureTable();
 
             if (rootSession > 0)
                 table.IsValid = (originalPos + rootSession <= variableToken.Length);

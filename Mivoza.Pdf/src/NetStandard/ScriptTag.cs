@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
     /// must be kept exactly as written. Values are not in ascending order, so code must not rely on
     /// member order.
     /// </summary>
-    internal enum ControlSite
+    internal enum ScriptTag
     {
         /// <summary>
         /// Casting any Int32 to this enum compiles, so a code missing from this list still converts

@@ -6,25 +6,25 @@ namespace Mivoza.Pdf.NetStandard {
 	/// <summary>
 	/// Table 54 DeviceOrVariationIndex subtable
 	/// </summary>
-	internal class ConfigInfo : OtfTable
+	internal class FeatureRecord : OtfTable
 	{
 		/// <summary>
 		/// Format, = 1, 2, or 3
 		/// </summary>
-		private OptionsLoader currentOptions;
+		private FeatureTag currentOptions;
 
 		/// <summary>
 		/// VariationIndex table containing delta-set index pair.
 		/// </summary>
 		private ushort rootUserData;
 
-		private ContextEditor parentPath;
+		private FeatureTable parentPath;
 
-		internal ConfigInfo()
+		internal FeatureRecord()
 		{
 		}
 
-		internal OptionsLoader RemoveConnection
+		internal FeatureTag RemoveConnection
 		{
 			get
 			{
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard {
 			}
 		}
 
-		internal ContextEditor PrintStub
+		internal FeatureTable PrintStub
 		{
 			get
 			{
@@ -67,33 +67,33 @@ namespace Mivoza.Pdf.NetStandard {
 		/// userDataLength is the absolute base that the record's offset is added to, not a length.
 		/// The record returns null when its type is not enabled in propStoreMap.
 		/// </summary>
-		internal static ConfigInfo CheckTreeNode(Stream variableToken, int rootSession, long userDataLength, PathContext propStoreMap)
+		internal static FeatureRecord CheckTreeNode(Stream variableToken, int rootSession, long userDataLength, PathContext propStoreMap)
 		{
 			long originalPos = variableToken.Position;
-			ConfigInfo table = new ConfigInfo();
+			FeatureRecord table = new FeatureRecord();
 
 			if (rootSession > 0)
 				table.IsValid = (originalPos + rootSession <= variableToken.Length);
 
-			table.currentOptions = (OptionsLoader)ListQueue( variableToken, ref table.isValid);
+			table.currentOptions = (FeatureTag)ListQueue( variableToken, ref table.isValid);
 			table.rootUserData = ClearStream( variableToken, ref table.isValid);
 
 			if (
-				(table.currentOptions == OptionsLoader.containerInitialized && propStoreMap.HideOptions)
-				|| (table.currentOptions == OptionsLoader.handlerDisposed && propStoreMap.RemoveConfig)
-				|| (table.currentOptions == OptionsLoader.fontMap && propStoreMap.ResolveMemory)
-				|| (table.currentOptions == OptionsLoader.activeTimer && propStoreMap.SortTextFile)
-				|| (table.currentOptions == OptionsLoader.parentLine && propStoreMap.FreePlugin)
-				|| (table.currentOptions == OptionsLoader.firstKeywords && propStoreMap.PublishDevice)
-				|| (table.currentOptions == OptionsLoader.dataCount && propStoreMap.Uncheck)
-				|| table.currentOptions == OptionsLoader.pathAvailable && propStoreMap.ListDevice)
+				(table.currentOptions == FeatureTag.containerInitialized && propStoreMap.HideOptions)
+				|| (table.currentOptions == FeatureTag.handlerDisposed && propStoreMap.RemoveConfig)
+				|| (table.currentOptions == FeatureTag.fontMap && propStoreMap.ResolveMemory)
+				|| (table.currentOptions == FeatureTag.activeTimer && propStoreMap.SortTextFile)
+				|| (table.currentOptions == FeatureTag.parentLine && propStoreMap.FreePlugin)
+				|| (table.currentOptions == FeatureTag.firstKeywords && propStoreMap.PublishDevice)
+				|| (table.currentOptions == FeatureTag.dataCount && propStoreMap.Uncheck)
+				|| table.currentOptions == FeatureTag.pathAvailable && propStoreMap.ListDevice)
 			{
 								// The position is saved so the caller can continue with the next
 								// sequential record after the seek below.
 								long currItemPos = variableToken.Position;
 				variableToken.Seek(userDataLength + table.rootUserData, System.IO.SeekOrigin.Begin);
 
-				table.parentPath = ContextEditor.CheckTreeNode( variableToken, 0);
+				table.parentPath = FeatureTable.CheckTreeNode( variableToken, 0);
 
 				variableToken.Position = currItemPos;
 			}

@@ -2,7 +2,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 using System.IO ;
 
 namespace Mivoza.Pdf.NetStandard {
-	internal class DeploymentStack : OtfTable
+	internal class LookupListTable : OtfTable
 	{
 		/// <summary>
 		/// Number of device tables
@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard {
 
 		private LookupTable[] idEnabled;
 
-		internal DeploymentStack()
+		internal LookupListTable()
 		{
 		}
 
@@ -57,10 +57,10 @@ namespace Mivoza.Pdf.NetStandard {
 		/// Offsets are relative to the entry position. A positive rootSession is treated as the
 		/// table length and is checked against the stream length.
 		/// </summary>
-		internal static DeploymentStack CheckTreeNode(Stream variableToken, int rootSession, ReferenceCollection userDataLength, NetworkToken propStoreMap)
+		internal static LookupListTable CheckTreeNode(Stream variableToken, int rootSession, ReferenceCollection userDataLength, NetworkToken propStoreMap)
 		{
 			long originalPos = variableToken.Position;
-			DeploymentStack table = new DeploymentStack();
+			LookupListTable table = new LookupListTable();
 
 			if (rootSession > 0)
 				table.IsValid = (originalPos + rootSession <= variableToken.Length);
