@@ -4,7 +4,7 @@ using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    class ControlContext
+    class LzwCoder
     {
         PluginScope state;
 
@@ -18,11 +18,11 @@ namespace Mivoza.Pdf.NetStandard
         int nextCode;
         int sequenceLength;
 
-        internal ControlContext(PdfCosDictionary decodeParms) : this(decodeParms, false)
+        internal LzwCoder(PdfCosDictionary decodeParms) : this(decodeParms, false)
         {
         }
 
-        internal ControlContext(PdfCosDictionary decodeParms, bool alternateReader)
+        internal LzwCoder(PdfCosDictionary decodeParms, bool alternateReader)
         {
             InsertGroup(decodeParms, alternateReader);
         }
