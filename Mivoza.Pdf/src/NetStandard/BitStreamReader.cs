@@ -63,9 +63,9 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Bit reader taking the least significant bit first (old-style TIFF LZW).
     /// </summary>
-    internal class XmlFileAttribute : BitStreamReader
+    internal class LsbBitStreamReader : BitStreamReader
     {
-        internal XmlFileAttribute()
+        internal LsbBitStreamReader()
         {
         }
 

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (alternateReader)
             {
-                this.bitReader = new XmlFileAttribute();
+                this.bitReader = new LsbBitStreamReader();
             }
             else
             {
