@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// One LZW table entry: the sequence is its prefix entry followed by one byte.
     /// </summary>
-    internal class AssemblyEventArgs
+    internal class LzwTableEntry
     {
         /// <summary>Last byte of the sequence.</summary>
         internal byte SaveToolbar;

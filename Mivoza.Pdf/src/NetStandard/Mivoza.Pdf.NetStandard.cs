@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private int captionHandle;
 
-		private AssemblyEventArgs[] urlHandle;
+		private LzwTableEntry[] urlHandle;
 
 		private byte[] propStoreInstance;
 
@@ -25,10 +25,10 @@ namespace Mivoza.Pdf.NetStandard
 		internal PluginScope()
 		{
 			// Every slot is filled up front, so FreePlugin never returns a null element.
-			this.urlHandle = new AssemblyEventArgs[8192];
+			this.urlHandle = new LzwTableEntry[8192];
 			for (int i = 0; i < this.urlHandle.Length; i++)
 			{
-				this.urlHandle[i] = new AssemblyEventArgs();
+				this.urlHandle[i] = new LzwTableEntry();
 			}
 			this.propStoreInstance = new byte[4097];
 		}
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal AssemblyEventArgs[] FreePlugin
+		internal LzwTableEntry[] FreePlugin
 		{
 			get
 			{
