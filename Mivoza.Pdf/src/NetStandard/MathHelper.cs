@@ -2,7 +2,7 @@ using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class DiskSettings
+    internal class MathHelper
     {
         /// <summary>
         /// Multiplies two 0..255 values and divides by 255 with rounding, using shifts instead of
