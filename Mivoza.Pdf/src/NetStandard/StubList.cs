@@ -34,18 +34,18 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			this.variableToken = DateTime.Now;
 			ServerEditor reader = new OptionsResolver(input);
-			FormDesigner parameters = new FormDesigner(this.DisposeSymbol());
-			PageSettings fileFormat = new PageSettings(reader);
+			Jpeg2000DecoderOptions parameters = new Jpeg2000DecoderOptions(this.DisposeSymbol());
+			Jp2FileFormatReader fileFormat = new Jp2FileFormatReader(reader);
 			fileFormat.JoinProcess();
 			if (fileFormat.variableToken)
 			{
 				reader.FreeDevice(fileFormat.DisposeSymbol);
 			}
-			MemorySet decoderSpecs = new MemorySet();
-			XmlFileToken header;
+			DecoderSpecifications decoderSpecs = new DecoderSpecifications();
+			CodestreamMainHeader header;
 			try
 			{
-				header = new XmlFileToken(reader, parameters, decoderSpecs);
+				header = new CodestreamMainHeader(reader, parameters, decoderSpecs);
 			}
 			catch (IOException ex)
 			{
@@ -59,10 +59,10 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				bitDepths[index] = header.ListPage(index);
 			}
-			ToolbarLayout bitstreamReader;
+			Jpeg2000BitstreamReader bitstreamReader;
 			try
 			{
-				bitstreamReader = ToolbarLayout.IncreaseLine(reader, header, parameters, info, false, decoderSpecs);
+				bitstreamReader = Jpeg2000BitstreamReader.IncreaseLine(reader, header, parameters, info, false, decoderSpecs);
 			}
 			catch (IOException ex)
 			{
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new Exception("Cannot instantiate bit stream reader.", ex);
 			}
-			ContextSite entropyDecoder;
+			EntropyDecoder entropyDecoder;
 			try
 			{
 				entropyDecoder = header.CheckAssembly(bitstreamReader, parameters);
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new Exception("Cannot instantiate entropy decoder.", ex);
 			}
-			EditorToken roiDescaler;
+			RoiDescaler roiDescaler;
 			try
 			{
 				roiDescaler = header.ReduceConfig(entropyDecoder, parameters, info);
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new Exception("Cannot instantiate roi de-scaler.", ex);
 			}
-			Vector dequantizer;
+			Dequantizer dequantizer;
 			try
 			{
 				dequantizer = header.DetachRegistry(roiDescaler, bitDepths, info);
@@ -99,10 +99,10 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new Exception("Cannot instantiate dequantizer.", ex);
 			}
-			ServerLayout inverseWavelet;
+			InverseWavelet inverseWavelet;
 			try
 			{
-				inverseWavelet = ServerLayout.CloneDockingPane(dequantizer, info);
+				inverseWavelet = InverseWavelet.CloneDockingPane(dequantizer, info);
 			}
 			catch (ArgumentException ex)
 			{
@@ -112,19 +112,19 @@ namespace Mivoza.Pdf.NetStandard
 			// The resolution level is taken from the bit-stream reader and must be set on the
 			// inverse transform before the converter wraps it.
 			inverseWavelet.AllocateReference = resolutionLevel;
-			ResourceConverter converter = new ResourceConverter(new MenuSettings(inverseWavelet, 0), info, bitDepths, parameters);
-			PageService colorSpace;
+			ResourceConverter converter = new ResourceConverter(new InverseComponentTransform(inverseWavelet, 0), info, bitDepths, parameters);
+			Jp2ColorSpecification colorSpace;
 			ActivatorType step1;
 			ActivatorType step2;
 			ActivatorType step3;
 			ActivatorType processed;
-			// The colour stages run only when PageSettings set its flag and "nocolorspace" is
+			// The colour stages run only when Jp2FileFormatReader set its flag and "nocolorspace" is
 			// still "Off", which is its default in DisposeSymbol.
 			if (fileFormat.variableToken && parameters.ConnectRegistry("nocolorspace").Equals("Off"))
 			{
 				try
 				{
-					colorSpace = new PageService(reader, header, parameters);
+					colorSpace = new Jp2ColorSpecification(reader, header, parameters);
 					step1 = header.AllocateGroup(converter, colorSpace);
 					step2 = header.CloneReference(step1, colorSpace);
 					step3 = header.CopyPath(step2, colorSpace);
@@ -162,18 +162,18 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			this.variableToken = DateTime.Now;
 			ServerEditor reader = new OptionsResolver(input);
-			FormDesigner parameters = new FormDesigner(this.DisposeSymbol());
-			PageSettings fileFormat = new PageSettings(reader);
+			Jpeg2000DecoderOptions parameters = new Jpeg2000DecoderOptions(this.DisposeSymbol());
+			Jp2FileFormatReader fileFormat = new Jp2FileFormatReader(reader);
 			fileFormat.JoinProcess();
 			if (fileFormat.variableToken)
 			{
 				reader.FreeDevice(fileFormat.DisposeSymbol);
 			}
-			MemorySet decoderSpecs = new MemorySet();
-			XmlFileToken header;
+			DecoderSpecifications decoderSpecs = new DecoderSpecifications();
+			CodestreamMainHeader header;
 			try
 			{
-				header = new XmlFileToken(reader, parameters, decoderSpecs);
+				header = new CodestreamMainHeader(reader, parameters, decoderSpecs);
 			}
 			catch (IOException ex)
 			{
@@ -187,10 +187,10 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				bitDepths[index] = header.ListPage(index);
 			}
-			ToolbarLayout bitstreamReader;
+			Jpeg2000BitstreamReader bitstreamReader;
 			try
 			{
-				bitstreamReader = ToolbarLayout.IncreaseLine(reader, header, parameters, info, false, decoderSpecs);
+				bitstreamReader = Jpeg2000BitstreamReader.IncreaseLine(reader, header, parameters, info, false, decoderSpecs);
 			}
 			catch (IOException ex)
 			{
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new Exception("Cannot instantiate bit stream reader.", ex);
 			}
-			ContextSite entropyDecoder;
+			EntropyDecoder entropyDecoder;
 			try
 			{
 				entropyDecoder = header.CheckAssembly(bitstreamReader, parameters);
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new Exception("Cannot instantiate entropy decoder.", ex);
 			}
-			EditorToken roiDescaler;
+			RoiDescaler roiDescaler;
 			try
 			{
 				roiDescaler = header.ReduceConfig(entropyDecoder, parameters, info);
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new Exception("Cannot instantiate roi de-scaler.", ex);
 			}
-			Vector dequantizer;
+			Dequantizer dequantizer;
 			try
 			{
 				dequantizer = header.DetachRegistry(roiDescaler, bitDepths, info);
@@ -227,10 +227,10 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new Exception("Cannot instantiate dequantizer.", ex);
 			}
-			ServerLayout inverseWavelet;
+			InverseWavelet inverseWavelet;
 			try
 			{
-				inverseWavelet = ServerLayout.CloneDockingPane(dequantizer, info);
+				inverseWavelet = InverseWavelet.CloneDockingPane(dequantizer, info);
 			}
 			catch (ArgumentException ex)
 			{
@@ -238,8 +238,8 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			int resolutionLevel = bitstreamReader.HideResource;
 			inverseWavelet.AllocateReference = resolutionLevel;
-			ResourceConverter converter = new ResourceConverter(new MenuSettings(inverseWavelet, 0), info, bitDepths, parameters);
-			PageService colorSpace;
+			ResourceConverter converter = new ResourceConverter(new InverseComponentTransform(inverseWavelet, 0), info, bitDepths, parameters);
+			Jp2ColorSpecification colorSpace;
 			ActivatorType step1;
 			ActivatorType step2;
 			ActivatorType step3;
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				try
 				{
-					colorSpace = new PageService(reader, header, parameters);
+					colorSpace = new Jp2ColorSpecification(reader, header, parameters);
 					step1 = header.AllocateGroup(converter, colorSpace);
 					step2 = header.CloneReference(step1, colorSpace);
 					step3 = header.CopyPath(step2, colorSpace);
@@ -395,9 +395,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// A new option set is built for each call, so one decode's parameters never carry over to
 		/// the next.
 		/// </summary>
-		internal FormDesigner DisposeSymbol()
+		internal Jpeg2000DecoderOptions DisposeSymbol()
 		{
-			return new FormDesigner
+			return new Jpeg2000DecoderOptions
 			{
 				{ "Cverber", "on" },
 				{ "Cer", "on" },

@@ -7,12 +7,12 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class PaneProvider : VectorSerializer
     {
-        protected internal PaneProvider(ActivatorType variableToken, PageService rootSession) : base(variableToken,
+        protected internal PaneProvider(ActivatorType variableToken, Jp2ColorSpecification rootSession) : base(variableToken,
             rootSession)
         {
         }
 
-        internal static ActivatorType CloneDockingPane(ActivatorType variableToken, PageService rootSession)
+        internal static ActivatorType CloneDockingPane(ActivatorType variableToken, Jp2ColorSpecification rootSession)
         {
             return new PaneProvider(variableToken, rootSession);
         }
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class ClientSettings : VectorSerializer
     {
-        protected internal ClientSettings(ActivatorType variableToken, PageService rootSession) : base(variableToken,
+        protected internal ClientSettings(ActivatorType variableToken, Jp2ColorSpecification rootSession) : base(variableToken,
             rootSession)
         {
         }
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Has the same signature as PaneProvider.CloneDockingPane, so either wrapper can be built
         /// the same way.
         /// </summary>
-        internal static ActivatorType CloneDockingPane(ActivatorType variableToken, PageService rootSession)
+        internal static ActivatorType CloneDockingPane(ActivatorType variableToken, Jp2ColorSpecification rootSession)
         {
             return new ClientSettings(variableToken, rootSession);
         }
