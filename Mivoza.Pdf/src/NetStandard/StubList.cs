@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal void ConnectRegistry(Stream input, out int width, out int height, out int components)
 		{
 			this.variableToken = DateTime.Now;
-			ServerEditor reader = new OptionsResolver(input);
+			ServerEditor reader = new Jpeg2000StreamReader(input);
 			Jpeg2000DecoderOptions parameters = new Jpeg2000DecoderOptions(this.DisposeSymbol());
 			Jp2FileFormatReader fileFormat = new Jp2FileFormatReader(reader);
 			fileFormat.JoinProcess();
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
 				throw new Exception("Codestream too short or bad header, unable to decode.", ex);
 			}
 			int componentCount = header.ToggleNode;
-			LineSettings info = header.UnregisterActivity;
+			CodestreamImageInfo info = header.UnregisterActivity;
 			int[] bitDepths = new int[componentCount];
 			int index;
 			for (index = 0; index < componentCount; index++)
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard
 			// The resolution level is taken from the bit-stream reader and must be set on the
 			// inverse transform before the converter wraps it.
 			inverseWavelet.AllocateReference = resolutionLevel;
-			ResourceConverter converter = new ResourceConverter(new InverseComponentTransform(inverseWavelet, 0), info, bitDepths, parameters);
+			ImageGeometryStage converter = new ImageGeometryStage(new InverseComponentTransform(inverseWavelet, 0), info, bitDepths, parameters);
 			Jp2ColorSpecification colorSpace;
 			ActivatorType step1;
 			ActivatorType step2;
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal void UpdateActivator(Stream input, PdfStream output, ref int width, ref int height)
 		{
 			this.variableToken = DateTime.Now;
-			ServerEditor reader = new OptionsResolver(input);
+			ServerEditor reader = new Jpeg2000StreamReader(input);
 			Jpeg2000DecoderOptions parameters = new Jpeg2000DecoderOptions(this.DisposeSymbol());
 			Jp2FileFormatReader fileFormat = new Jp2FileFormatReader(reader);
 			fileFormat.JoinProcess();
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.NetStandard
 				throw new Exception("Codestream too short or bad header, unable to decode.", ex);
 			}
 			int componentCount = header.ToggleNode;
-			LineSettings info = header.UnregisterActivity;
+			CodestreamImageInfo info = header.UnregisterActivity;
 			int[] bitDepths = new int[componentCount];
 			int index;
 			for (index = 0; index < componentCount; index++)
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			int resolutionLevel = bitstreamReader.HideResource;
 			inverseWavelet.AllocateReference = resolutionLevel;
-			ResourceConverter converter = new ResourceConverter(new InverseComponentTransform(inverseWavelet, 0), info, bitDepths, parameters);
+			ImageGeometryStage converter = new ImageGeometryStage(new InverseComponentTransform(inverseWavelet, 0), info, bitDepths, parameters);
 			Jp2ColorSpecification colorSpace;
 			ActivatorType step1;
 			ActivatorType step2;
@@ -290,14 +290,14 @@ namespace Mivoza.Pdf.NetStandard
 					// quotient. For example, 5 over 2 subtracts 3.
 					int tileLeft = source.CopyPage(0) - (int)Math.Ceiling((float)source.AllocateMethod / (float)source.TogglePage(0));
 					int tileTop = source.DeployGroup(0) - (int)Math.Ceiling((float)source.EnableStub / (float)source.AttachCommand(0));
-					AssistantCollection[] blocks = new AssistantCollection[numComponents];
+					SampleBlock[] blocks = new SampleBlock[numComponents];
 					int[] levelShifts = new int[numComponents];
 					int[] maxValues = new int[numComponents];
 					int[] fractionBits = new int[numComponents];
 					int initIndex;
 					for (initIndex = 0; initIndex < numComponents; initIndex++)
 					{
-						blocks[initIndex] = new AssistantCollection();
+						blocks[initIndex] = new SampleBlock();
 						// The shift binds looser than the subtraction, so this is 1 << (depth -
 						// 1): for an 8-bit depth the level shift is 128 and the maximum is 255.
 						// The depth of component 0 is used for every component here.

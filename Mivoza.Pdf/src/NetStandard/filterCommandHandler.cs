@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
     /// forwarding it. Results come back from nextContainer unchanged, so only the inputs are
     /// translated.
     /// </summary>
-    internal class PaneProvider : VectorSerializer
+    internal class PaneProvider : ChainedImageStage
     {
         protected internal PaneProvider(ActivatorType variableToken, Jp2ColorSpecification rootSession) : base(variableToken,
             rootSession)
@@ -85,9 +85,9 @@ namespace Mivoza.Pdf.NetStandard
     }
     /// <summary>
     /// Forwards to nextContainer without translating anything. Only these two methods are
-    /// overridden here, so every other member keeps the VectorSerializer behaviour.
+    /// overridden here, so every other member keeps the ChainedImageStage behaviour.
     /// </summary>
-    internal class ClientSettings : VectorSerializer
+    internal class ClientSettings : ChainedImageStage
     {
         protected internal ClientSettings(ActivatorType variableToken, Jp2ColorSpecification rootSession) : base(variableToken,
             rootSession)
