@@ -29,10 +29,10 @@ namespace Mivoza.Pdf.Imaging.Gif
         private byte[] globalColorTable;
         private byte colorTableSize;
 
-        private List<BookmarkSite> blockList;
+        private List<GifImageBlock> blockList;
         #endregion
 
-        internal List<BookmarkSite> Blocks
+        internal List<GifImageBlock> Blocks
         {
             get
             {
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Imaging.Gif
         public GifDecoder()
         {            
             this.buffer = new byte[1024];
-            this.blockList = new List<BookmarkSite>();
+            this.blockList = new List<GifImageBlock>();
         }
         #endregion
 
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Imaging.Gif
                 {
                     case 0x2C: // Image Separator
 
-                        BookmarkSite block = new BookmarkSite(this.colorTableSize, transparentColorIndex, this.globalColorTable);
+                        GifImageBlock block = new GifImageBlock(this.colorTableSize, transparentColorIndex, this.globalColorTable);
                         if (block.Decode(input))
                             this.blockList.Add(block);
                         else

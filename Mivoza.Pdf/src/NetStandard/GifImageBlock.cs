@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard {
 	/// <summary>
 	/// Gif block class.
 	/// </summary>    
-	internal class BookmarkSite
+	internal class GifImageBlock
     {
         #region Private Fields
 
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard {
 
         #region Constructors
 
-        internal BookmarkSite(int bitsPerColorEntry, int transparentColorIndex, byte[] globalColorTable) {
+        internal GifImageBlock(int bitsPerColorEntry, int transparentColorIndex, byte[] globalColorTable) {
 			this.bitsPerColorEntry = bitsPerColorEntry;
 			this.globalColorTable = globalColorTable;
 			this.transparentColorIndex = transparentColorIndex;
