@@ -606,7 +606,7 @@ namespace Mivoza.Pdf.Imaging
             // Decode JPEG data into RGB format
             imageObject.InternalStream.Position = 0;
 
-            new ActivityTable(imageObject) { UpdateActivator = false }.SaveToolbar(imageObject.InternalStream, imageStream, true, false);
+            new DctDecoder(imageObject) { UpdateActivator = false }.SaveToolbar(imageObject.InternalStream, imageStream, true, false);
 
             return imageStream;
         }

@@ -4,7 +4,7 @@ using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class ActivityTable
+    internal class DctDecoder
     {
         private PdfCosDictionary variableToken;
         private bool rootSession;
@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// With a null dictionary the CMYK flag stays false and the height stays 0.
         /// </summary>
-        internal ActivityTable(PdfCosDictionary variableToken)
+        internal DctDecoder(PdfCosDictionary variableToken)
         {
             this.variableToken = variableToken;
             if (this.variableToken != null)
