@@ -622,7 +622,7 @@ namespace Mivoza.Pdf
 
 		internal override void DetachWindow()
 		{
-			ContentStreamWriter.BuildControl(m_graphics.SaveToolbar.InternalStream);
+			ContentStreamWriter.RestoreGraphicsState(m_graphics.SaveToolbar.InternalStream);
 		}
 
 		internal override void SplitPage()

@@ -626,7 +626,7 @@ namespace Mivoza.Pdf.Annotations
 			// The clip rectangle is inset by the border on each side. With width 100, height 50
 			// and a border of 1, the clip is at (1,1) with size 98 x 48.
 			ContentStreamWriter.ToggleDisk(this.appearance.Graphics.SaveToolbar.InternalStream, team[0], team[1], width - team[0] - team[2], height - team[1] - team[3], 0d);
-			ContentStreamWriter.RebuildTreeNode(this.appearance.Graphics.SaveToolbar.InternalStream);
+			ContentStreamWriter.ClipNonZero(this.appearance.Graphics.SaveToolbar.InternalStream);
 
 			// fill color bounding
 			PdfColor rect = this.InteriorColor;
@@ -788,18 +788,18 @@ namespace Mivoza.Pdf.Annotations
 				double height = token.Height;
 				// The stroke path sits half a border width inside each edge, so the whole line
 				// stays inside the box.
-				ContentStreamWriter.SaveDialog(token.Graphics.SaveToolbar.InternalStream, borderWidth / 2, borderWidth / 2);
-				ContentStreamWriter.SortFunction(token.Graphics.SaveToolbar.InternalStream, width - borderWidth / 2, borderWidth / 2);
-				ContentStreamWriter.SortFunction(token.Graphics.SaveToolbar.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
-				ContentStreamWriter.SortFunction(token.Graphics.SaveToolbar.InternalStream, borderWidth / 2, height - borderWidth / 2);
-				ContentStreamWriter.JoinPackage(token.Graphics.SaveToolbar.InternalStream);
-				ContentStreamWriter.ClearGroup(token.Graphics.SaveToolbar.InternalStream, borderColor.ColorSpace.FreePlugin);
+				ContentStreamWriter.MoveTo(token.Graphics.SaveToolbar.InternalStream, borderWidth / 2, borderWidth / 2);
+				ContentStreamWriter.LineTo(token.Graphics.SaveToolbar.InternalStream, width - borderWidth / 2, borderWidth / 2);
+				ContentStreamWriter.LineTo(token.Graphics.SaveToolbar.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
+				ContentStreamWriter.LineTo(token.Graphics.SaveToolbar.InternalStream, borderWidth / 2, height - borderWidth / 2);
+				ContentStreamWriter.ClosePath(token.Graphics.SaveToolbar.InternalStream);
+				ContentStreamWriter.SetStrokeColorSpace(token.Graphics.SaveToolbar.InternalStream, borderColor.ColorSpace.FreePlugin);
 				// doubleBuffer is shared by the border and the fill, and each call reads only the
 				// number of components just written.
 				int colorComponents = borderColor.PublishDevice(doubleBuffer, 0);
-				ContentStreamWriter.FormatBookmark(token.Graphics.SaveToolbar.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, colorComponents);
-				ContentStreamWriter.SortTextFile(token.Graphics.SaveToolbar.InternalStream, borderWidth);
-				ContentStreamWriter.EnableFunction(token.Graphics.SaveToolbar.InternalStream);
+				ContentStreamWriter.SetStrokeColor(token.Graphics.SaveToolbar.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, colorComponents);
+				ContentStreamWriter.SetLineWidth(token.Graphics.SaveToolbar.InternalStream, borderWidth);
+				ContentStreamWriter.Stroke(token.Graphics.SaveToolbar.InternalStream);
 				left = right = top = bottom = borderWidth;
 			}
 
@@ -815,15 +815,15 @@ namespace Mivoza.Pdf.Annotations
 		{
 			double width = token.Width, height = token.Height;
 
-			ContentStreamWriter.SaveDialog(token.Graphics.SaveToolbar.InternalStream, 0.0d, 0.0d);
-			ContentStreamWriter.SortFunction(token.Graphics.SaveToolbar.InternalStream, width, 0.0d);
-			ContentStreamWriter.SortFunction(token.Graphics.SaveToolbar.InternalStream, width, height);
-			ContentStreamWriter.SortFunction(token.Graphics.SaveToolbar.InternalStream, 0.0d, height);
-			ContentStreamWriter.JoinPackage(token.Graphics.SaveToolbar.InternalStream);
-			ContentStreamWriter.SearchSymbol(token.Graphics.SaveToolbar.InternalStream, color.ColorSpace.FreePlugin);
+			ContentStreamWriter.MoveTo(token.Graphics.SaveToolbar.InternalStream, 0.0d, 0.0d);
+			ContentStreamWriter.LineTo(token.Graphics.SaveToolbar.InternalStream, width, 0.0d);
+			ContentStreamWriter.LineTo(token.Graphics.SaveToolbar.InternalStream, width, height);
+			ContentStreamWriter.LineTo(token.Graphics.SaveToolbar.InternalStream, 0.0d, height);
+			ContentStreamWriter.ClosePath(token.Graphics.SaveToolbar.InternalStream);
+			ContentStreamWriter.SetFillColorSpace(token.Graphics.SaveToolbar.InternalStream, color.ColorSpace.FreePlugin);
 			int colorComponents = color.PublishDevice(doubleBuffer, 0);
-			ContentStreamWriter.OpenDialog(token.Graphics.SaveToolbar.InternalStream, color.ColorSpace, doubleBuffer, 0, colorComponents);
-			ContentStreamWriter.ClearBookmark(token.Graphics.SaveToolbar.InternalStream);
+			ContentStreamWriter.SetFillColor(token.Graphics.SaveToolbar.InternalStream, color.ColorSpace, doubleBuffer, 0, colorComponents);
+			ContentStreamWriter.Fill(token.Graphics.SaveToolbar.InternalStream);
 		}
 	}
 }

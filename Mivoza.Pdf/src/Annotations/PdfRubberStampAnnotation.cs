@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Annotations
             }
             cosStreamForm[PdfNames.Resources] = resourceDictionary;
             cosStreamForm.InternalStream = new PdfBlockStream();
-            ContentStreamWriter.HideServer(cosStreamForm.InternalStream, gState);
+            ContentStreamWriter.SetGraphicsState(cosStreamForm.InternalStream, gState);
             double[] rectArr = ToggleServer.GetValues();
             // The box is taken from the absolute size of the rectangle, so it starts at the origin
             // whatever the corner order is.
@@ -238,21 +238,21 @@ namespace Mivoza.Pdf.Annotations
             if (Color != null)
             {
                 int len = Color.PublishDevice(doubleBuffer, 0);
-                ContentStreamWriter.SearchSymbol(cosStreamForm.InternalStream, Color.ColorSpace.FreePlugin);
-                ContentStreamWriter.OpenDialog(cosStreamForm.InternalStream, Color.ColorSpace, doubleBuffer, 0, len);
-                ContentStreamWriter.ClearGroup(cosStreamForm.InternalStream, Color.ColorSpace.FreePlugin);
-                ContentStreamWriter.FormatBookmark(cosStreamForm.InternalStream, Color.ColorSpace, doubleBuffer, 0, len);
-                ContentStreamWriter.SortTextFile(cosStreamForm.InternalStream, 1);
+                ContentStreamWriter.SetFillColorSpace(cosStreamForm.InternalStream, Color.ColorSpace.FreePlugin);
+                ContentStreamWriter.SetFillColor(cosStreamForm.InternalStream, Color.ColorSpace, doubleBuffer, 0, len);
+                ContentStreamWriter.SetStrokeColorSpace(cosStreamForm.InternalStream, Color.ColorSpace.FreePlugin);
+                ContentStreamWriter.SetStrokeColor(cosStreamForm.InternalStream, Color.ColorSpace, doubleBuffer, 0, len);
+                ContentStreamWriter.SetLineWidth(cosStreamForm.InternalStream, 1);
                 // The frame is inset one unit and drawn with a one-unit line, so the stroke stays
                 // inside the box.
                 ContentStreamWriter.UnregisterActivity(cosStreamForm.InternalStream, 1, 1, bboxArr[2] - 2, bboxArr[3] - 2, 5, 5, 0);
-                ContentStreamWriter.EnableFunction(cosStreamForm.InternalStream);
+                ContentStreamWriter.Stroke(cosStreamForm.InternalStream);
                 // This flips the y axis for the label form that follows. The 10 matches the
                 // 10-point title font size.
-                ContentStreamWriter.AttachStub(cosStreamForm.InternalStream, 1, 0, 0, -1, 0, 10);
+                ContentStreamWriter.ConcatenateMatrix(cosStreamForm.InternalStream, 1, 0, 0, -1, 0, 10);
                 // The label is offset 4 units and scaled to the box width minus 8, leaving 4 units
                 // of margin on each side.
-                ContentStreamWriter.CheckAssembly(cosStreamForm.InternalStream, "/StampText", 4, 0, headerGraphics.Width, headerGraphics.Height, 0, (bboxArr[2] - 8) / headerGraphics.Width, bboxArr[3] / headerGraphics.Height, 1, 1);
+                ContentStreamWriter.DrawXObject(cosStreamForm.InternalStream, "/StampText", 4, 0, headerGraphics.Width, headerGraphics.Height, 0, (bboxArr[2] - 8) / headerGraphics.Width, bboxArr[3] / headerGraphics.Height, 1, 1);
                 cosStreamForm.InternalStream = ViewSettings.InsertGroup(cosStreamForm.InternalStream);
                 cosStreamForm[PdfNames.Filter] = PdfNames.FlateDecode;
             }

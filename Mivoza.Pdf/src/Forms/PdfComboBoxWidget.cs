@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Forms
             double[] factor = ListPage(appearance, false);
 
             ContentStreamWriter.ToggleDisk(appearance.Graphics.SaveToolbar.InternalStream, factor[0], factor[1], width - factor[0] - factor[2], height - factor[1] - factor[3], 0.0);
-            ContentStreamWriter.RebuildTreeNode(appearance.Graphics.SaveToolbar.InternalStream);
+            ContentStreamWriter.ClipNonZero(appearance.Graphics.SaveToolbar.InternalStream);
 
             // With no font or no selected item, only the background and border are drawn and no
             // text is added.

@@ -786,16 +786,16 @@ namespace Mivoza.Pdf.Forms
                 double width = appearance.Width;
                 double height = appearance.Height;
 
-                ContentStreamWriter.SaveDialog(appearance.Graphics.SaveToolbar.InternalStream, 0, 0);
-                ContentStreamWriter.SortFunction(appearance.Graphics.SaveToolbar.InternalStream, width, 0);
-                ContentStreamWriter.SortFunction(appearance.Graphics.SaveToolbar.InternalStream, width, height);
-                ContentStreamWriter.SortFunction(appearance.Graphics.SaveToolbar.InternalStream, 0, height);
-                ContentStreamWriter.JoinPackage(appearance.Graphics.SaveToolbar.InternalStream);
-                ContentStreamWriter.SearchSymbol(appearance.Graphics.SaveToolbar.InternalStream, color.ColorSpace.FreePlugin);
+                ContentStreamWriter.MoveTo(appearance.Graphics.SaveToolbar.InternalStream, 0, 0);
+                ContentStreamWriter.LineTo(appearance.Graphics.SaveToolbar.InternalStream, width, 0);
+                ContentStreamWriter.LineTo(appearance.Graphics.SaveToolbar.InternalStream, width, height);
+                ContentStreamWriter.LineTo(appearance.Graphics.SaveToolbar.InternalStream, 0, height);
+                ContentStreamWriter.ClosePath(appearance.Graphics.SaveToolbar.InternalStream);
+                ContentStreamWriter.SetFillColorSpace(appearance.Graphics.SaveToolbar.InternalStream, color.ColorSpace.FreePlugin);
 
                 int componentCount = color.PublishDevice(doubleBuffer, 0);
-                ContentStreamWriter.OpenDialog(appearance.Graphics.SaveToolbar.InternalStream, color.ColorSpace, doubleBuffer, 0, componentCount);
-                ContentStreamWriter.ClearBookmark(appearance.Graphics.SaveToolbar.InternalStream);
+                ContentStreamWriter.SetFillColor(appearance.Graphics.SaveToolbar.InternalStream, color.ColorSpace, doubleBuffer, 0, componentCount);
+                ContentStreamWriter.Fill(appearance.Graphics.SaveToolbar.InternalStream);
             }
         }
 
@@ -817,17 +817,17 @@ namespace Mivoza.Pdf.Forms
                 double areaWidth = appearance.Width;
                 double areaHeight = appearance.Height;
 
-                ContentStreamWriter.SaveDialog(appearance.Graphics.SaveToolbar.InternalStream, width / 2, width / 2);
-                ContentStreamWriter.SortFunction(appearance.Graphics.SaveToolbar.InternalStream, areaWidth - width / 2, width / 2);
-                ContentStreamWriter.SortFunction(appearance.Graphics.SaveToolbar.InternalStream, areaWidth - width / 2, areaHeight - width / 2);
-                ContentStreamWriter.SortFunction(appearance.Graphics.SaveToolbar.InternalStream, width / 2, areaHeight - width / 2);
-                ContentStreamWriter.JoinPackage(appearance.Graphics.SaveToolbar.InternalStream);
-                ContentStreamWriter.ClearGroup(appearance.Graphics.SaveToolbar.InternalStream, color.ColorSpace.FreePlugin);
+                ContentStreamWriter.MoveTo(appearance.Graphics.SaveToolbar.InternalStream, width / 2, width / 2);
+                ContentStreamWriter.LineTo(appearance.Graphics.SaveToolbar.InternalStream, areaWidth - width / 2, width / 2);
+                ContentStreamWriter.LineTo(appearance.Graphics.SaveToolbar.InternalStream, areaWidth - width / 2, areaHeight - width / 2);
+                ContentStreamWriter.LineTo(appearance.Graphics.SaveToolbar.InternalStream, width / 2, areaHeight - width / 2);
+                ContentStreamWriter.ClosePath(appearance.Graphics.SaveToolbar.InternalStream);
+                ContentStreamWriter.SetStrokeColorSpace(appearance.Graphics.SaveToolbar.InternalStream, color.ColorSpace.FreePlugin);
 
                 int componentCount = color.PublishDevice(doubleBuffer, 0);
-                ContentStreamWriter.FormatBookmark(appearance.Graphics.SaveToolbar.InternalStream, color.ColorSpace, doubleBuffer, 0, componentCount);
-                ContentStreamWriter.SortTextFile(appearance.Graphics.SaveToolbar.InternalStream, width);
-                ContentStreamWriter.EnableFunction(appearance.Graphics.SaveToolbar.InternalStream);
+                ContentStreamWriter.SetStrokeColor(appearance.Graphics.SaveToolbar.InternalStream, color.ColorSpace, doubleBuffer, 0, componentCount);
+                ContentStreamWriter.SetLineWidth(appearance.Graphics.SaveToolbar.InternalStream, width);
+                ContentStreamWriter.Stroke(appearance.Graphics.SaveToolbar.InternalStream);
 
                 // Returns the inset on each side, the full border width; all zeros when no border
                 // is drawn. With width 2, a 100 by 20 box is stroked from (1,1) to (99,19) and the

@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Forms
 
 			ContentStreamWriter.ToggleDisk(this.appearance.Graphics.SaveToolbar.InternalStream, cropBoxMargins[0], cropBoxMargins[1], width - cropBoxMargins[0] - cropBoxMargins[2], height - cropBoxMargins[1] - cropBoxMargins[3], 0);
 
-			ContentStreamWriter.RebuildTreeNode(this.appearance.Graphics.SaveToolbar.InternalStream);
+			ContentStreamWriter.ClipNonZero(this.appearance.Graphics.SaveToolbar.InternalStream);
 
 			if (this.Font != null)
 			{

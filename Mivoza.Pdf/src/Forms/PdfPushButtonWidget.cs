@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.Forms
 			double top = borders[3];
 
 			ContentStreamWriter.ToggleDisk(appearance.Graphics.SaveToolbar.InternalStream, left, bottom, width - left - right, height - bottom - top, 0);
-			ContentStreamWriter.RebuildTreeNode(appearance.Graphics.SaveToolbar.InternalStream);
+			ContentStreamWriter.ClipNonZero(appearance.Graphics.SaveToolbar.InternalStream);
 
 			string caption = Caption;
 			// With no font or no caption, only the background and border are drawn, and no text

@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Forms
 
             Mivoza.Pdf.NetStandard.ContentStreamWriter.ToggleDisk(appearance.Graphics.SaveToolbar.InternalStream, padding[0], padding[1],
                 width - padding[0] - padding[2], height - padding[1] - padding[3], 0);
-            Mivoza.Pdf.NetStandard.ContentStreamWriter.RebuildTreeNode(appearance.Graphics.SaveToolbar.InternalStream);
+            Mivoza.Pdf.NetStandard.ContentStreamWriter.ClipNonZero(appearance.Graphics.SaveToolbar.InternalStream);
 
             double cellWidth = 0;
 

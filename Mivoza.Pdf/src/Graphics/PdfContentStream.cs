@@ -56,11 +56,11 @@ namespace Mivoza.Pdf.Graphics
         {
             if (fillMode == PdfFillMode.EvenOdd)
             {
-                ContentStreamWriter.DetachWindow(this.Stream);
+                ContentStreamWriter.FillEvenOdd(this.Stream);
             }
             else
             {
-                ContentStreamWriter.ClearBookmark(this.Stream);
+                ContentStreamWriter.Fill(this.Stream);
             }
         }
     }

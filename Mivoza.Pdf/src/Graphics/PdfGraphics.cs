@@ -119,8 +119,8 @@ namespace Mivoza.Pdf.Graphics
 				// The pen is written through the current state, so it is emitted before the path
 				// that uses it.
 				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
-				ContentStreamWriter.ToggleNode (this.contentStream.InternalStream, x1, y1, x2, y2);
-				ContentStreamWriter.EnableFunction (this.contentStream.InternalStream);
+				ContentStreamWriter.DrawLine (this.contentStream.InternalStream, x1, y1, x2, y2);
+				ContentStreamWriter.Stroke (this.contentStream.InternalStream);
 			}
 		}
 
@@ -224,11 +224,11 @@ namespace Mivoza.Pdf.Graphics
 				// Pen and brush together, pen alone and brush alone each finish the path with a
 				// different call. The same three-way choice appears in every shape method below.
 				if (pen != null && brush != null) {
-					ContentStreamWriter.SplitPage (this.contentStream.InternalStream);
+					ContentStreamWriter.FillAndStroke (this.contentStream.InternalStream);
 				} else if (pen != null) {
-					ContentStreamWriter.EnableFunction (this.contentStream.InternalStream);
+					ContentStreamWriter.Stroke (this.contentStream.InternalStream);
 				} else {
-					ContentStreamWriter.ClearBookmark (this.contentStream.InternalStream);
+					ContentStreamWriter.Fill (this.contentStream.InternalStream);
 				}
 			}
 		}
@@ -331,11 +331,11 @@ namespace Mivoza.Pdf.Graphics
 				ContentStreamWriter.UnregisterActivity (this.contentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
 
 				if (pen != null && brush != null) {
-					ContentStreamWriter.SplitPage (this.contentStream.InternalStream);
+					ContentStreamWriter.FillAndStroke (this.contentStream.InternalStream);
 				} else if (pen != null) {
-					ContentStreamWriter.EnableFunction (this.contentStream.InternalStream);
+					ContentStreamWriter.Stroke (this.contentStream.InternalStream);
 				} else {
-					ContentStreamWriter.ClearBookmark (this.contentStream.InternalStream);
+					ContentStreamWriter.Fill (this.contentStream.InternalStream);
 				}
 			}
 		}
@@ -406,17 +406,17 @@ namespace Mivoza.Pdf.Graphics
 					// The fill rule matters only when there is a brush; a stroke-only path ignores
 					// fillMode.
 					if (fillMode == PdfFillMode.NonZeroWinding) {
-						ContentStreamWriter.SplitPage (this.contentStream.InternalStream);
+						ContentStreamWriter.FillAndStroke (this.contentStream.InternalStream);
 					} else {
-						ContentStreamWriter.SearchForm (this.contentStream.InternalStream);
+						ContentStreamWriter.FillAndStrokeEvenOdd (this.contentStream.InternalStream);
 					}
 				} else if (pen != null) {  // pen => !brush
-					ContentStreamWriter.EnableFunction (this.contentStream.InternalStream);
+					ContentStreamWriter.Stroke (this.contentStream.InternalStream);
 				} else { // brush => !pen
 					if (fillMode == PdfFillMode.NonZeroWinding) {
-						ContentStreamWriter.ClearBookmark (this.contentStream.InternalStream);
+						ContentStreamWriter.Fill (this.contentStream.InternalStream);
 					} else {
-						ContentStreamWriter.DetachWindow (this.contentStream.InternalStream);
+						ContentStreamWriter.FillEvenOdd (this.contentStream.InternalStream);
 					}
 				}
 			}
@@ -508,11 +508,11 @@ namespace Mivoza.Pdf.Graphics
 				ContentStreamWriter.ReduceTextFile (this.contentStream.InternalStream, x, y, width, height, rotation);
 
 				if (pen != null && brush != null) {
-					ContentStreamWriter.SplitPage (this.contentStream.InternalStream);
+					ContentStreamWriter.FillAndStroke (this.contentStream.InternalStream);
 				} else if (pen != null) {
-					ContentStreamWriter.EnableFunction (this.contentStream.InternalStream);
+					ContentStreamWriter.Stroke (this.contentStream.InternalStream);
 				} else {
-					ContentStreamWriter.ClearBookmark (this.contentStream.InternalStream);
+					ContentStreamWriter.Fill (this.contentStream.InternalStream);
 				}
 			}
 		}
@@ -616,11 +616,11 @@ namespace Mivoza.Pdf.Graphics
 				ContentStreamWriter.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 0);
 
 				if (pen != null && brush != null) {
-					ContentStreamWriter.SplitPage (contentStream.InternalStream);
+					ContentStreamWriter.FillAndStroke (contentStream.InternalStream);
 				} else if (pen != null) {
-					ContentStreamWriter.EnableFunction (contentStream.InternalStream);
+					ContentStreamWriter.Stroke (contentStream.InternalStream);
 				} else {
-					ContentStreamWriter.ClearBookmark (contentStream.InternalStream);
+					ContentStreamWriter.Fill (contentStream.InternalStream);
 				}
 			}
 		}
@@ -723,11 +723,11 @@ namespace Mivoza.Pdf.Graphics
 				ContentStreamWriter.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 1);
 
 				if (pen != null && brush != null) {
-					ContentStreamWriter.SplitPage (contentStream.InternalStream);
+					ContentStreamWriter.FillAndStroke (contentStream.InternalStream);
 				} else if (pen != null) {
-					ContentStreamWriter.EnableFunction (contentStream.InternalStream);
+					ContentStreamWriter.Stroke (contentStream.InternalStream);
 				} else {
-					ContentStreamWriter.ClearBookmark (contentStream.InternalStream);
+					ContentStreamWriter.Fill (contentStream.InternalStream);
 				}
 			}
 		}
@@ -830,11 +830,11 @@ namespace Mivoza.Pdf.Graphics
 				ContentStreamWriter.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 2);
 
 				if (pen != null && brush != null) {
-					ContentStreamWriter.SplitPage (contentStream.InternalStream);
+					ContentStreamWriter.FillAndStroke (contentStream.InternalStream);
 				} else if (pen != null) {
-					ContentStreamWriter.EnableFunction (contentStream.InternalStream);
+					ContentStreamWriter.Stroke (contentStream.InternalStream);
 				} else {
-					ContentStreamWriter.ClearBookmark (contentStream.InternalStream);
+					ContentStreamWriter.Fill (contentStream.InternalStream);
 				}
 			}
 		}
@@ -869,7 +869,7 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null) {
 				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
 				ContentStreamWriter.UnregisterDockingPane (contentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
-				ContentStreamWriter.EnableFunction (contentStream.InternalStream);
+				ContentStreamWriter.Stroke (contentStream.InternalStream);
 			}
 		}
 
@@ -990,7 +990,7 @@ namespace Mivoza.Pdf.Graphics
                         int vflip = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip ? -1 : 1;
                         int hflip = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip ? -1 : 1;
 
-                        ContentStreamWriter.CheckAssembly(this.contentStream.InternalStream, ixoName, x, y, width, height, rotation, width, height, vflip, hflip);
+                        ContentStreamWriter.DrawXObject(this.contentStream.InternalStream, ixoName, x, y, width, height, rotation, width, height, vflip, hflip);
                     }
                     break;
 
@@ -1115,7 +1115,7 @@ namespace Mivoza.Pdf.Graphics
 
             // The brush colour is written before the mask is placed, so the mask is painted in it.
             JoinProcess.ToggleNode((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
-            ContentStreamWriter.CheckAssembly(contentStream.InternalStream, ixoName, x, y, width, height, rotation, width, height, vflip, hflip);
+            ContentStreamWriter.DrawXObject(contentStream.InternalStream, ixoName, x, y, width, height, rotation, width, height, vflip, hflip);
 
             return result;
         }
@@ -1417,8 +1417,8 @@ namespace Mivoza.Pdf.Graphics
 				double xPrev = 0, yPrev = 0;
 				double first_base_line_pos = topOffsetFirstLine;
 
-				ContentStreamWriter.AllocateGroup (this.contentStream.InternalStream, textRenderingOp, appearanceOptions.Font.CharacterSpacing, x, y, layoutOptions.Rotation);
-				ContentStreamWriter.CopyBitmap (this.contentStream.InternalStream, fontToken, appearanceOptions.Font.Size);
+				ContentStreamWriter.BeginTextObject (this.contentStream.InternalStream, textRenderingOp, appearanceOptions.Font.CharacterSpacing, x, y, layoutOptions.Rotation);
+				ContentStreamWriter.SetFont (this.contentStream.InternalStream, fontToken, appearanceOptions.Font.Size);
 
 				for (int i = 0; i < lines.Count; i++) {
 					// The break flag must be read before trimming removes the \r or \n.
@@ -1444,7 +1444,7 @@ namespace Mivoza.Pdf.Graphics
 
 					// Moves are relative to the previous line start. For example, a centred line
 					// at xPos 20 after one at 35 moves by -15.
-					ContentStreamWriter.DeleteLine (this.contentStream.InternalStream, xPos - xPrev, yPrev);
+					ContentStreamWriter.MoveTextPosition (this.contentStream.InternalStream, xPos - xPrev, yPrev);
 
 					byte[] encodedLineText = null;
                     // Only lines that wrapped, and are not the last line, are stretched to the
@@ -1461,7 +1461,7 @@ namespace Mivoza.Pdf.Graphics
 					} else {
                         encodedLineText = appearanceOptions.Font.BuildControl(lineText, appearanceOptions.Font.SearchView);
 					}
-					ContentStreamWriter.CloneReference (this.contentStream.InternalStream, encodedLineText);
+					ContentStreamWriter.ShowGlyphArray (this.contentStream.InternalStream, encodedLineText);
 
 					lineInfoData.Add (xStart + xPos);
 					lineInfoData.Add (yStart + first_base_line_pos);
@@ -1476,7 +1476,7 @@ namespace Mivoza.Pdf.Graphics
 					first_base_line_pos -= yPrev;
 				}
 
-				ContentStreamWriter.ConnectSymbol (this.contentStream.InternalStream);
+				ContentStreamWriter.EndText (this.contentStream.InternalStream);
 
                 if(structureElement != null)
                 {
@@ -1636,17 +1636,17 @@ namespace Mivoza.Pdf.Graphics
 			PdfGraphicsState state = new PdfGraphicsState(this.JoinProcess);
 			this.graphicsState.Push(state);
 
-			ContentStreamWriter.ViewAssistant(this.contentStream.InternalStream);
+			ContentStreamWriter.SaveGraphicsState(this.contentStream.InternalStream);
 
 			// The origin and rotation apply only inside this bracket. Every later offset in the
 			// helpers is relative to this matrix, not to page coordinates.
 			PdfMatrix matrix = new PdfMatrix(1, 0, 0, 1, x, y);
 
 			matrix.Rotate(rotation);
-			ContentStreamWriter.AttachStub(this.contentStream.InternalStream, 
+			ContentStreamWriter.ConcatenateMatrix(this.contentStream.InternalStream, 
                                      matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.TX, matrix.TY);
 
-			ContentStreamWriter.AttachStub(this.contentStream.InternalStream, 1, 0, 0, 1, 0, lineAdvance);
+			ContentStreamWriter.ConcatenateMatrix(this.contentStream.InternalStream, 1, 0, 0, 1, 0, lineAdvance);
 			// Only the first lineCount lines fit the height. Every pass below uses this count, so
 			// clipping is the same for backgrounds, text, decorations and links.
 			int lineCount = formattedContent.NumOfLines(height);
@@ -1676,7 +1676,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// The state is closed before the links are made because annotations live outside the
 			// content stream and take absolute coordinates.
-			ContentStreamWriter.BuildControl(this.contentStream.InternalStream);
+			ContentStreamWriter.RestoreGraphicsState(this.contentStream.InternalStream);
 			state = this.graphicsState.Pop();
 
 			// The link rectangles need page coordinates, so they get the raw origin plus the
@@ -1712,7 +1712,7 @@ namespace Mivoza.Pdf.Graphics
 							// paragraph bottom to beginY.
 							ContentStreamWriter.ToggleDisk (this.contentStream.InternalStream, 0, yPos - lines [i].ResolveMemory.BackgroundBaselineOffset,
 								contentWidth, -(yPos - beginY + topSpacing), 0);
-							ContentStreamWriter.ClearBookmark (this.contentStream.InternalStream);
+							ContentStreamWriter.Fill (this.contentStream.InternalStream);
 						}
 					}
 
@@ -1783,7 +1783,7 @@ namespace Mivoza.Pdf.Graphics
 							this.JoinProcess.ToggleNode (this.contentStream.InternalStream, block.BackgroundColor, this.graphicsContainer);
 
 							ContentStreamWriter.ToggleDisk (this.contentStream.InternalStream, startX, startY - block.BackgroundBaselineOffset, width, -lines [i].NavigateMemory, 0);
-							ContentStreamWriter.ClearBookmark (this.contentStream.InternalStream);
+							ContentStreamWriter.Fill (this.contentStream.InternalStream);
 						}
 					}
 
@@ -1813,7 +1813,7 @@ namespace Mivoza.Pdf.Graphics
 									this.JoinProcess.ToggleNode (this.contentStream.InternalStream, scriptBlock.BackgroundColor, this.graphicsContainer);
 
 									ContentStreamWriter.ToggleDisk (this.contentStream.InternalStream, m_start_x, -m_d + startY, block_width, -scriptBlock.DetachDatabase, 0);
-									ContentStreamWriter.ClearBookmark (this.contentStream.InternalStream);
+									ContentStreamWriter.Fill (this.contentStream.InternalStream);
 								}
 							}
 
@@ -1866,7 +1866,7 @@ namespace Mivoza.Pdf.Graphics
 			// opens the text object with mode 2 and zero offsets.
 			int ttp = 2; // text rendering op
 
-			ContentStreamWriter.AllocateGroup(this.contentStream.InternalStream, 2, 0, 0, 0, 0);
+			ContentStreamWriter.BeginTextObject(this.contentStream.InternalStream, 2, 0, 0, 0, 0);
 
 			for (int i = 0; i < lineCount; i++)
             {
@@ -1885,7 +1885,7 @@ namespace Mivoza.Pdf.Graphics
 					}
 
 					// SpacingBefore is applied as a relative move down before the line's text.
-					ContentStreamWriter.DeleteLine (this.contentStream.InternalStream, 0, -lines [i].ResolveMemory.SpacingBefore);
+					ContentStreamWriter.MoveTextPosition (this.contentStream.InternalStream, 0, -lines [i].ResolveMemory.SpacingBefore);
 				}
 
 				blockInLine = lines[i].JoinProcess;
@@ -1894,7 +1894,7 @@ namespace Mivoza.Pdf.Graphics
 				// Text moves are relative, so a line indent is emitted as a move. Line 1878 undoes
 				// it with -startX.
 				if (startX != 0) {
-					ContentStreamWriter.DeleteLine (this.contentStream.InternalStream, startX, 0);
+					ContentStreamWriter.MoveTextPosition (this.contentStream.InternalStream, startX, 0);
 				}
 
 				for (int j = 0; j < blockInLine.Count; j++) {
@@ -1921,8 +1921,8 @@ namespace Mivoza.Pdf.Graphics
 						ttp = MethodSet.DisconnectSelection (null, block.TextColor);
 					} 
 
-					ContentStreamWriter.CopyPath (this.contentStream.InternalStream, ttp);
-					ContentStreamWriter.AllocateControl (this.contentStream.InternalStream, block.Font.CharacterSpacing);
+					ContentStreamWriter.SetTextRenderMode (this.contentStream.InternalStream, ttp);
+					ContentStreamWriter.SetCharacterSpacing (this.contentStream.InternalStream, block.Font.CharacterSpacing);
 
 					// Registering the font for every block puts each block's font in the page
 					// resources even when consecutive blocks share a font.
@@ -1938,7 +1938,7 @@ namespace Mivoza.Pdf.Graphics
 						trueTypeFont.SearchSymbol (blockText);
 					}
 
-					ContentStreamWriter.CopyBitmap (this.contentStream.InternalStream, fontToken, block.Font.Size);
+					ContentStreamWriter.SetFont (this.contentStream.InternalStream, fontToken, block.Font.Size);
 
 					byte[] encodedBlockText = null;
 					double block_width = 0;
@@ -1973,21 +1973,21 @@ namespace Mivoza.Pdf.Graphics
 							int fillCharCount = (int)(fieldWidth / fillCharWidth);
 
 							if (fillCharCount > 0) {
-								ContentStreamWriter.DeleteLine (this.contentStream.InternalStream, fieldWidth - fillCharCount * fillCharWidth, 0);
+								ContentStreamWriter.MoveTextPosition (this.contentStream.InternalStream, fieldWidth - fillCharCount * fillCharWidth, 0);
 								string str = "".PadLeft (fillCharCount, field_block.AttachStub);
 								byte[] stringBytes = field_block.Font.BuildControl (str, false);
 
 								// Fill characters are padding, so they are tagged as an artifact
 								// and not as content.
 								this.BeginArtifactMarkedContent();
-								ContentStreamWriter.CloneReference (this.contentStream.InternalStream, stringBytes);
+								ContentStreamWriter.ShowGlyphArray (this.contentStream.InternalStream, stringBytes);
 								this.EndMarkedContent();
 
 								fieldWidth = fillCharCount * fillCharWidth;
 							}
 						}
 
-						ContentStreamWriter.DeleteLine (this.contentStream.InternalStream, fieldWidth, 0);
+						ContentStreamWriter.MoveTextPosition (this.contentStream.InternalStream, fieldWidth, 0);
 						// After a field the cursor is at its right edge. The -startX move at the
 						// line end then returns exactly to the left margin.
 						startX = contentWidth - block_width;
@@ -2000,7 +2000,7 @@ namespace Mivoza.Pdf.Graphics
                             this.BeginStructureElement(block.StructureElement);
                         }
                     }
-					ContentStreamWriter.CloneReference (this.contentStream.InternalStream, encodedBlockText);
+					ContentStreamWriter.ShowGlyphArray (this.contentStream.InternalStream, encodedBlockText);
                     if (block.StructureElement != null)
                     {
                         if (block.StructureElement.GenerateMarkedContentSequence)
@@ -2009,11 +2009,11 @@ namespace Mivoza.Pdf.Graphics
                         }
                     }
 
-					ContentStreamWriter.DeleteLine (this.contentStream.InternalStream, block_width, 0);
+					ContentStreamWriter.MoveTextPosition (this.contentStream.InternalStream, block_width, 0);
 
                     this.DrawScriptBlocks(block);
 
-					ContentStreamWriter.DeleteLine (this.contentStream.InternalStream, max_asc_desc, 0);
+					ContentStreamWriter.MoveTextPosition (this.contentStream.InternalStream, max_asc_desc, 0);
 
 					startX += block_width + max_asc_desc;
 
@@ -2031,20 +2031,20 @@ namespace Mivoza.Pdf.Graphics
 				// gets no move.
 				if (i < lines.Count - 1) {
 					if (lines[i].RemoveConfig) {
-						ContentStreamWriter.DeleteLine (this.contentStream.InternalStream, 0, -lines [i].ResolveMemory.SpacingAfter);
-						ContentStreamWriter.DeleteLine (this.contentStream.InternalStream, -startX, -lines [i + 1].NavigateMemory);
+						ContentStreamWriter.MoveTextPosition (this.contentStream.InternalStream, 0, -lines [i].ResolveMemory.SpacingAfter);
+						ContentStreamWriter.MoveTextPosition (this.contentStream.InternalStream, -startX, -lines [i + 1].NavigateMemory);
 					} else {
 						switch (lines[i + 1].ResolveMemory.LineSpacingMode) {
 							case PdfFormattedParagraphLineSpacing.Single: {
-                                ContentStreamWriter.DeleteLine(this.contentStream.InternalStream, -startX, -lines[i + 1].NavigateMemory);
+                                ContentStreamWriter.MoveTextPosition(this.contentStream.InternalStream, -startX, -lines[i + 1].NavigateMemory);
 									break;
 								}
 							case PdfFormattedParagraphLineSpacing.Exact: {
-                                ContentStreamWriter.DeleteLine(this.contentStream.InternalStream, -startX, -lines[i + 1].ResolveMemory.LineSpacing);
+                                ContentStreamWriter.MoveTextPosition(this.contentStream.InternalStream, -startX, -lines[i + 1].ResolveMemory.LineSpacing);
 									break;
 								}
 							case PdfFormattedParagraphLineSpacing.Multiple: {
-                                ContentStreamWriter.DeleteLine(this.contentStream.InternalStream, -startX, -lines[i + 1].NavigateMemory * lines[i + 1].ResolveMemory.LineSpacing);
+                                ContentStreamWriter.MoveTextPosition(this.contentStream.InternalStream, -startX, -lines[i + 1].NavigateMemory * lines[i + 1].ResolveMemory.LineSpacing);
 									break;
 								}
 						}
@@ -2063,7 +2063,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 			}
 
-			ContentStreamWriter.ConnectSymbol(this.contentStream.InternalStream);
+			ContentStreamWriter.EndText(this.contentStream.InternalStream);
 		}
 
         /// <summary>
@@ -2093,7 +2093,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 offsetX = 0;
-                ContentStreamWriter.DeleteLine(this.contentStream.InternalStream, offsetX, offsetY);
+                ContentStreamWriter.MoveTextPosition(this.contentStream.InternalStream, offsetX, offsetY);
 
                 for (int j = 0; j < collection.Count; j++)
                 {
@@ -2113,8 +2113,8 @@ namespace Mivoza.Pdf.Graphics
                         ttp = MethodSet.DisconnectSelection(null, block.TextColor);
                     }
 
-                    ContentStreamWriter.CopyPath(this.contentStream.InternalStream, ttp);
-                    ContentStreamWriter.AllocateControl(this.contentStream.InternalStream, block.Font.CharacterSpacing);
+                    ContentStreamWriter.SetTextRenderMode(this.contentStream.InternalStream, ttp);
+                    ContentStreamWriter.SetCharacterSpacing(this.contentStream.InternalStream, block.Font.CharacterSpacing);
 
                     string fontToken = this.graphicsContainer.CloneDrive(block.Font);
 
@@ -2130,7 +2130,7 @@ namespace Mivoza.Pdf.Graphics
                         trueTypeFont.SearchSymbol(block.Text);
                     }
 
-                    ContentStreamWriter.CopyBitmap(this.contentStream.InternalStream, fontToken, block.Font.Size);
+                    ContentStreamWriter.SetFont(this.contentStream.InternalStream, fontToken, block.Font.Size);
 
                     byte[] encodedBlockText = null;
                     double block_width = 0;
@@ -2162,7 +2162,7 @@ namespace Mivoza.Pdf.Graphics
                         }
                     }
 
-                    ContentStreamWriter.CloneReference(this.contentStream.InternalStream, encodedBlockText);
+                    ContentStreamWriter.ShowGlyphArray(this.contentStream.InternalStream, encodedBlockText);
 
                     if (blockSe != null)
                     {
@@ -2172,13 +2172,13 @@ namespace Mivoza.Pdf.Graphics
                         }
                     }
 
-                    ContentStreamWriter.DeleteLine(this.contentStream.InternalStream, block_width, 0);
+                    ContentStreamWriter.MoveTextPosition(this.contentStream.InternalStream, block_width, 0);
 
                     offsetX += block_width + max_asc_desc;
                 }
 
                 // This reverses both the horizontal run and the vertical offset of the group.
-                ContentStreamWriter.DeleteLine(this.contentStream.InternalStream, -offsetX, -offsetY);
+                ContentStreamWriter.MoveTextPosition(this.contentStream.InternalStream, -offsetX, -offsetY);
             }
 
         }
@@ -2238,8 +2238,8 @@ namespace Mivoza.Pdf.Graphics
                                 {
                                     // The underline sits 1.5 base widths below the baseline, since
                                     // y grows downward inside the formatted content transform.
-                                    ContentStreamWriter.SaveDialog(this.contentStream.InternalStream, startX, startY + lineWidth * 1.5);
-                                    ContentStreamWriter.SortFunction(this.contentStream.InternalStream, startX + width, startY + lineWidth * 1.5);
+                                    ContentStreamWriter.MoveTo(this.contentStream.InternalStream, startX, startY + lineWidth * 1.5);
+                                    ContentStreamWriter.LineTo(this.contentStream.InternalStream, startX + width, startY + lineWidth * 1.5);
                                 }
 
                                 if (block.Font.Strikethrough)
@@ -2248,11 +2248,11 @@ namespace Mivoza.Pdf.Graphics
                                     // font's AttachStub value.
                                     double offset = block.Font.StrikethroughOffset == 0 ? block.Font.AttachStub / 2 : block.Font.StrikethroughOffset;
 
-                                    ContentStreamWriter.SaveDialog(this.contentStream.InternalStream, startX, startY - offset);
-                                    ContentStreamWriter.SortFunction(this.contentStream.InternalStream, startX + width, startY - offset);
+                                    ContentStreamWriter.MoveTo(this.contentStream.InternalStream, startX, startY - offset);
+                                    ContentStreamWriter.LineTo(this.contentStream.InternalStream, startX + width, startY - offset);
                                 }
 
-                                ContentStreamWriter.EnableFunction(this.contentStream.InternalStream);
+                                ContentStreamWriter.Stroke(this.contentStream.InternalStream);
                             }
                         }
                     }
@@ -2300,8 +2300,8 @@ namespace Mivoza.Pdf.Graphics
 
                                         if (mb.Font.Underline)
                                         {
-                                            ContentStreamWriter.SaveDialog(this.contentStream.InternalStream, m_start_x, -m_d + startY + lineWidth * 1.5);
-                                            ContentStreamWriter.SortFunction(this.contentStream.InternalStream, m_start_x + block_width, -m_d + startY + lineWidth * 1.5);
+                                            ContentStreamWriter.MoveTo(this.contentStream.InternalStream, m_start_x, -m_d + startY + lineWidth * 1.5);
+                                            ContentStreamWriter.LineTo(this.contentStream.InternalStream, m_start_x + block_width, -m_d + startY + lineWidth * 1.5);
                                         }
 
                                         if (mb.Font.Strikethrough)
@@ -2309,12 +2309,12 @@ namespace Mivoza.Pdf.Graphics
 
                                             // Script strikethroughs always use half of AttachStub
                                             // and ignore StrikethroughOffset.
-                                            ContentStreamWriter.SaveDialog(this.contentStream.InternalStream, m_start_x, -m_d + startY - (mb.Font.AttachStub / 2));
-                                            ContentStreamWriter.SortFunction(this.contentStream.InternalStream, m_start_x + block_width, -m_d + startY - (mb.Font.AttachStub / 2));
+                                            ContentStreamWriter.MoveTo(this.contentStream.InternalStream, m_start_x, -m_d + startY - (mb.Font.AttachStub / 2));
+                                            ContentStreamWriter.LineTo(this.contentStream.InternalStream, m_start_x + block_width, -m_d + startY - (mb.Font.AttachStub / 2));
 
                                         }
 
-                                        ContentStreamWriter.EnableFunction(this.contentStream.InternalStream);
+                                        ContentStreamWriter.Stroke(this.contentStream.InternalStream);
                                     }
                                 }
                             }
@@ -2559,7 +2559,7 @@ namespace Mivoza.Pdf.Graphics
 
 			string shdName = this.graphicsContainer.ToggleDisk (shading);
 
-			ContentStreamWriter.OpenProject (contentStream.InternalStream, shdName);
+			ContentStreamWriter.PaintShading (contentStream.InternalStream, shdName);
 		}
 
 		/// <summary>
@@ -2587,9 +2587,9 @@ namespace Mivoza.Pdf.Graphics
 			// graphics state is restored.
 			path.NavigateMemory.WriteTo (this.contentStream.InternalStream);
 			if (fillMode == PdfFillMode.NonZeroWinding) {
-				ContentStreamWriter.RebuildTreeNode (this.contentStream.InternalStream);
+				ContentStreamWriter.ClipNonZero (this.contentStream.InternalStream);
 			} else {
-				ContentStreamWriter.SearchView (this.contentStream.InternalStream);
+				ContentStreamWriter.ClipEvenOdd (this.contentStream.InternalStream);
 			}
 		}
 
@@ -2603,7 +2603,7 @@ namespace Mivoza.Pdf.Graphics
 			PdfGraphicsState state = new PdfGraphicsState (this.JoinProcess);
 			this.graphicsState.Push (state);
 
-			ContentStreamWriter.ViewAssistant (this.contentStream.InternalStream);
+			ContentStreamWriter.SaveGraphicsState (this.contentStream.InternalStream);
 		}
 
 		/// <summary>
@@ -2616,7 +2616,7 @@ namespace Mivoza.Pdf.Graphics
 				throw new InvalidOperationException ("Invalid graphics state restore.");
 			}
 
-			ContentStreamWriter.BuildControl (this.contentStream.InternalStream);
+			ContentStreamWriter.RestoreGraphicsState (this.contentStream.InternalStream);
 			PdfGraphicsState state = this.graphicsState.Pop ();
 		}
 
@@ -2638,7 +2638,7 @@ namespace Mivoza.Pdf.Graphics
 		public void SetExtendedGraphicState(PdfExtendedGraphicState extendedGraphicState)
 		{
 			string extGName = this.graphicsContainer.RegisterPane (extendedGraphicState);
-            ContentStreamWriter.HideServer (this.contentStream.InternalStream, extGName);
+            ContentStreamWriter.SetGraphicsState (this.contentStream.InternalStream, extGName);
         }
 
         /// <summary>
@@ -2652,7 +2652,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="ty">ty.</param>
         public void MultiplyTransform(double m11, double m12, double m21, double m22, double tx, double ty)
         {
-            ContentStreamWriter.AttachStub(this.contentStream.InternalStream, m11, m12, m21, m22, tx, ty);
+            ContentStreamWriter.ConcatenateMatrix(this.contentStream.InternalStream, m11, m12, m21, m22, tx, ty);
         }
 
         /// <summary>
@@ -2782,7 +2782,7 @@ namespace Mivoza.Pdf.Graphics
                 }
             }
 
-            ContentStreamWriter.CheckAssembly (this.contentStream.InternalStream, ixoName, x, y, width, height, rotation, width / formXObject.Width, height / formXObject.Height, vflip, hflip);
+            ContentStreamWriter.DrawXObject (this.contentStream.InternalStream, ixoName, x, y, width, height, rotation, width / formXObject.Width, height / formXObject.Height, vflip, hflip);
 
             if (is_ss_started)
             {
@@ -2797,7 +2797,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <remarks>Generally, begin-end marker has following format : "/Span BMC ... EMC". For details see ISO 32000-1:2008.</remarks>
 		public void BeginMarkedContent(string tag)
 		{
-			ContentStreamWriter.ToggleServer ((Stream)this.contentStream.InternalStream, tag);
+			ContentStreamWriter.BeginMarkedContent ((Stream)this.contentStream.InternalStream, tag);
 		}
 
 		/// <summary>
@@ -2808,7 +2808,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <remarks>Generally, begin-end marker has following format : "/Span &lt;&lt;...&gt;&gt; BDC ... EMC". For details see ISO 32000-1:2008.</remarks>
 		public void BeginMarkedContent(string tag, PdfCosDictionary inlineDictionary)
 		{
-			ContentStreamWriter.ToggleServer ((Stream)this.contentStream.InternalStream, tag, inlineDictionary);
+			ContentStreamWriter.BeginMarkedContent ((Stream)this.contentStream.InternalStream, tag, inlineDictionary);
 		}
 
         /// <summary>
@@ -2828,7 +2828,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <remarks>Generally, begin-end marker has following format : "/Span BMC ... EMC". For details see ISO 32000-1:2008.</remarks>
 		public void EndMarkedContent()
 		{
-			ContentStreamWriter.DetachRegistry (this.contentStream.InternalStream);
+			ContentStreamWriter.EndMarkedContent (this.contentStream.InternalStream);
 		}
 
 		/// <summary>

@@ -732,7 +732,7 @@ namespace Mivoza.Pdf.Graphics
                     // colour change within the same space writes only the new components.
                     if (!strokePen.Color.ColorSpace.Equals(strokeColorSpace))
                     {
-                        ContentStreamWriter.ClearGroup(stream, patColor);
+                        ContentStreamWriter.SetStrokeColorSpace(stream, patColor);
                     }
 
                     strokeColor = strokePen.Color.Uncheck;
@@ -741,17 +741,17 @@ namespace Mivoza.Pdf.Graphics
                     // pattern name is written, plus the tint components for an uncoloured pattern.
                     if (patID == null)
                     {
-                        ContentStreamWriter.FormatBookmark(stream, strokeColorSpace, strokeColor, 0, strokeColor.Length);
+                        ContentStreamWriter.SetStrokeColor(stream, strokeColorSpace, strokeColor, 0, strokeColor.Length);
                     }
                     else
                     {
                         if (tilecolor == null)
                         {
-                            ContentStreamWriter.FormatEditor(stream, strokeColorSpace, patID, null, 0, 0);
+                            ContentStreamWriter.SetStrokeColorWithPattern(stream, strokeColorSpace, patID, null, 0, 0);
                         }
                         else
                         {
-                            ContentStreamWriter.FormatEditor(stream, strokeColorSpace, patID, tilecolor, 0, tilecolor.Length);
+                            ContentStreamWriter.SetStrokeColorWithPattern(stream, strokeColorSpace, patID, tilecolor, 0, tilecolor.Length);
                         }
                     }
                 }
@@ -762,19 +762,19 @@ namespace Mivoza.Pdf.Graphics
             if (strokePen.Width != lineWidth)
             {
                 lineWidth = strokePen.Width;
-                ContentStreamWriter.SortTextFile(stream, lineWidth);
+                ContentStreamWriter.SetLineWidth(stream, lineWidth);
             }
 
             if (strokePen.LineCap != lineCap)
             {
                 lineCap = strokePen.LineCap;
-                ContentStreamWriter.PublishDevice(stream, (int)lineCap);
+                ContentStreamWriter.SetLineCap(stream, (int)lineCap);
             }
 
             if (strokePen.LineJoin != lineJoin)
             {
                 lineJoin = strokePen.LineJoin;
-                ContentStreamWriter.Uncheck(stream, (int)lineJoin);
+                ContentStreamWriter.SetLineJoin(stream, (int)lineJoin);
             }
 
             // The dash array is compared by reference.
@@ -784,7 +784,7 @@ namespace Mivoza.Pdf.Graphics
                 // A copy is stored so that later edits to the pen's array cannot change the cached
                 // value without an operator being written.
                 dashPattern = (strokePen.DashPattern != null) ? (double[])strokePen.DashPattern.Clone() : null;
-                ContentStreamWriter.ListDevice(stream, dashPattern, dashPhase);
+                ContentStreamWriter.SetDashPattern(stream, dashPattern, dashPhase);
             }
         }
 
@@ -840,24 +840,24 @@ namespace Mivoza.Pdf.Graphics
             {
                 if (!fillBrush.Color.ColorSpace.Equals(fillColorSpace))
                 {
-                    ContentStreamWriter.SearchSymbol(stream, patColor);
+                    ContentStreamWriter.SetFillColorSpace(stream, patColor);
                 }
 
                 fillColor = fillBrush.Color.Uncheck;
                 fillColorSpace = fillBrush.Color.ColorSpace;
                 if (patID == null)
                 {
-                    ContentStreamWriter.OpenDialog(stream, fillColorSpace, fillColor, 0, fillColor.Length);
+                    ContentStreamWriter.SetFillColor(stream, fillColorSpace, fillColor, 0, fillColor.Length);
                 }
                 else
                 {
                     if (tilecolor == null)
                     {
-                        ContentStreamWriter.DisconnectNetwork(stream, fillColorSpace, patID, null, 0, 0);
+                        ContentStreamWriter.SetFillColorWithPattern(stream, fillColorSpace, patID, null, 0, 0);
                     }
                     else
                     {
-                        ContentStreamWriter.DisconnectNetwork(stream, fillColorSpace, patID, tilecolor, 0, tilecolor.Length);
+                        ContentStreamWriter.SetFillColorWithPattern(stream, fillColorSpace, patID, tilecolor, 0, tilecolor.Length);
                     }
                 }
             }

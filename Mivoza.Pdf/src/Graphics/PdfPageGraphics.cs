@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Opens a marked content section for the group; it must be closed by
             // EndOptionalContentGroup, otherwise the stream stays unbalanced.
-            ContentStreamWriter.HideQueue(this.SaveToolbar.InternalStream, resourceName);
+            ContentStreamWriter.BeginOptionalContent(this.SaveToolbar.InternalStream, resourceName);
         }
 
         /// <summary>
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void EndOptionalContentGroup()
         {
-            ContentStreamWriter.DetachRegistry(this.SaveToolbar.InternalStream);
+            ContentStreamWriter.EndMarkedContent(this.SaveToolbar.InternalStream);
         }
     }
 }

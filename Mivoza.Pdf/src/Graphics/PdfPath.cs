@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Graphics
 			this.subpathStart.X = x;
 			this.subpathStart.Y = y;
 
-			ContentStreamWriter.SaveDialog(this.pathStream, x, y);
+			ContentStreamWriter.MoveTo(this.pathStream, x, y);
 			this.reflectedControlPoint = null;
 
 			this.UpdateBounds(x, y);
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Graphics
 			this.subpathStart.X = this.currentPoint.X;
 			this.subpathStart.Y = this.currentPoint.Y;
 
-			ContentStreamWriter.SaveDialog(this.pathStream, this.currentPoint.X, this.currentPoint.Y);
+			ContentStreamWriter.MoveTo(this.pathStream, this.currentPoint.X, this.currentPoint.Y);
 			this.reflectedControlPoint = null;
 
 			this.UpdateBounds(this.currentPoint.X, this.currentPoint.Y);
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Graphics
 			this.currentPoint.X = x;
 			this.currentPoint.Y = y;
 
-			ContentStreamWriter.SortFunction(this.pathStream, x, y);
+			ContentStreamWriter.LineTo(this.pathStream, x, y);
 			this.reflectedControlPoint = null;
 
 			this.UpdateBounds(this.currentPoint.X, this.currentPoint.Y);
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics
 			this.currentPoint.X = this.currentPoint.X + dx;
 			this.currentPoint.Y = this.currentPoint.Y + dy;
 
-			ContentStreamWriter.SortFunction(this.pathStream, this.currentPoint.X, this.currentPoint.Y);
+			ContentStreamWriter.LineTo(this.pathStream, this.currentPoint.X, this.currentPoint.Y);
 			this.reflectedControlPoint = null;
 
 			this.UpdateBounds(this.currentPoint.X, this.currentPoint.Y);
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Graphics
 
             for (int i = 0; i < points.Length; i++)
 			{
-				ContentStreamWriter.SortFunction(this.pathStream, points[i].X, points[i].Y);
+				ContentStreamWriter.LineTo(this.pathStream, points[i].X, points[i].Y);
 				this.UpdateBounds(points[i].X, points[i].Y);
 			}
 
@@ -188,18 +188,18 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			// The first vertex starts the subpath and is added to the bounds.
-			ContentStreamWriter.SaveDialog(this.pathStream, points[0].X, points[0].Y);
+			ContentStreamWriter.MoveTo(this.pathStream, points[0].X, points[0].Y);
 			this.subpathStart.X = points[0].X;
 			this.subpathStart.Y = points[0].Y;
 			this.UpdateBounds(points[0].X, points[0].Y);
 			
 			for (int i = 1; i < points.Length; i++)
 			{
-				ContentStreamWriter.SortFunction(this.pathStream, points[i].X, points[i].Y);
+				ContentStreamWriter.LineTo(this.pathStream, points[i].X, points[i].Y);
 				this.UpdateBounds(points[i].X, points[i].Y);
 			}
 
-			ContentStreamWriter.JoinPackage(this.pathStream);
+			ContentStreamWriter.ClosePath(this.pathStream);
 			this.currentPoint.X = points[points.Length - 1].X;
 			this.currentPoint.Y = points[points.Length - 1].Y;
 			this.reflectedControlPoint = null;
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Graphics
 
 		public void AddBezierTo(double x1, double y1, double x2, double y2, double x3, double y3)
 		{
-			ContentStreamWriter.ProcessDrive(this.pathStream, x1, y1, x2, y2, x3, y3);
+			ContentStreamWriter.CurveTo(this.pathStream, x1, y1, x2, y2, x3, y3);
 			
 			this.currentPoint.X = x3;
 			this.currentPoint.Y = y3;
@@ -257,12 +257,12 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (this.reflectedControlPoint != null)
 			{
-				ContentStreamWriter.ProcessDrive(this.pathStream, this.reflectedControlPoint.X, this.reflectedControlPoint.Y, x2, y2, x3, y3);
+				ContentStreamWriter.CurveTo(this.pathStream, this.reflectedControlPoint.X, this.reflectedControlPoint.Y, x2, y2, x3, y3);
 				this.UpdateBounds(this.reflectedControlPoint.X, this.reflectedControlPoint.Y);
 			}
 			else
 			{
-				ContentStreamWriter.ProcessDrive(this.pathStream, this.currentPoint.X, this.currentPoint.Y, x2, y2, x3, y3);
+				ContentStreamWriter.CurveTo(this.pathStream, this.currentPoint.X, this.currentPoint.Y, x2, y2, x3, y3);
 				this.UpdateBounds(this.currentPoint.X, this.currentPoint.Y);
 			}
 
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Graphics
 			double secondControlX = ((controlX * 2) + x) / 3;
 			double secondControlY = ((controlY * 2) + y) / 3;
 
-			ContentStreamWriter.ProcessDrive(this.pathStream, firstControlX, firstControlY, secondControlX, secondControlY, x, y);
+			ContentStreamWriter.CurveTo(this.pathStream, firstControlX, firstControlY, secondControlX, secondControlY, x, y);
 			
 			this.currentPoint.X = x;
 			this.currentPoint.Y = y;
@@ -367,7 +367,7 @@ namespace Mivoza.Pdf.Graphics
 			this.currentPoint.X = this.subpathStart.X;
 			this.currentPoint.Y = this.subpathStart.Y;
 
-			ContentStreamWriter.JoinPackage(this.pathStream);
+			ContentStreamWriter.ClosePath(this.pathStream);
 		}
 
 		#endregion

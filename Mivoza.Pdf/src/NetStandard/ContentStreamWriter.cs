@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Line width, w.
 		/// </summary>
-		internal static void SortTextFile(System.IO.Stream variableToken, double rootSession)
+		internal static void SetLineWidth(System.IO.Stream variableToken, double rootSession)
 		{
 			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
 
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Miter limit, M.
 		/// </summary>
-		internal static void FreePlugin(System.IO.Stream variableToken, double rootSession)
+		internal static void SetMiterLimit(System.IO.Stream variableToken, double rootSession)
 		{
 			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
 
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Line cap style, J.
 		/// </summary>
-		internal static void PublishDevice(System.IO.Stream variableToken, int rootSession)
+		internal static void SetLineCap(System.IO.Stream variableToken, int rootSession)
 		{
 			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
 
@@ -511,7 +511,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Line join style, j.
 		/// </summary>
-		internal static void Uncheck(System.IO.Stream variableToken, int rootSession)
+		internal static void SetLineJoin(System.IO.Stream variableToken, int rootSession)
 		{
 			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
 
@@ -521,7 +521,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Dash pattern, d. A null array writes the solid-line form [] 0 d.
 		/// </summary>
-		internal static void ListDevice(System.IO.Stream variableToken, double[] rootSession, double userDataLength)
+		internal static void SetDashPattern(System.IO.Stream variableToken, double[] rootSession, double userDataLength)
 		{
 			if (rootSession == null)
 			{
@@ -544,7 +544,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Concatenates the six matrix values onto the current transform with cm.
 		/// </summary>
-		internal static void AttachStub(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle)
+		internal static void ConcatenateMatrix(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle)
 		{
 			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
 
@@ -555,7 +555,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Applies the named graphics state dictionary with gs. rootSession must already be a
 		/// resource name.
 		/// </summary>
-		internal static void HideServer(System.IO.Stream variableToken, string rootSession)
+		internal static void SetGraphicsState(System.IO.Stream variableToken, string rootSession)
 		{
 			PathQueue.DisconnectSelection(variableToken, rootSession);
 
@@ -565,12 +565,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Saves the graphics state. Each q must be matched by a later Q in the same stream.
 		/// </summary>
-		internal static void ViewAssistant(System.IO.Stream variableToken)
+		internal static void SaveGraphicsState(System.IO.Stream variableToken)
 		{
 			PathQueue.DisconnectSelection(variableToken, "q\n");
 		}
 
-		internal static void BuildControl(System.IO.Stream variableToken)
+		internal static void RestoreGraphicsState(System.IO.Stream variableToken)
 		{
 			PathQueue.DisconnectSelection(variableToken, "Q\n");
 		}
@@ -579,34 +579,34 @@ namespace Mivoza.Pdf.NetStandard
 		/// Intersects the clip with the current path using the nonzero rule. n then ends the path
 		/// without painting it.
 		/// </summary>
-		internal static void RebuildTreeNode(System.IO.Stream variableToken)
+		internal static void ClipNonZero(System.IO.Stream variableToken)
 		{
 			PathQueue.DisconnectSelection(variableToken, "W\nn\n");
 		}
 
 		/// <summary>
-		/// Same as RebuildTreeNode but with the even-odd rule.
+		/// Same as ClipNonZero but with the even-odd rule.
 		/// </summary>
-		internal static void SearchView(System.IO.Stream variableToken)
+		internal static void ClipEvenOdd(System.IO.Stream variableToken)
 		{
 			PathQueue.DisconnectSelection(variableToken, "W*\nn\n");
 		}
 
-		internal static void ClearGroup(System.IO.Stream variableToken, string rootSession)
+		internal static void SetStrokeColorSpace(System.IO.Stream variableToken, string rootSession)
 		{
 			PathQueue.DisconnectSelection(variableToken, rootSession);
 
 			PathQueue.DisconnectSelection(variableToken, " CS\n");
 		}
 
-		internal static void SearchSymbol(System.IO.Stream variableToken, string rootSession)
+		internal static void SetFillColorSpace(System.IO.Stream variableToken, string rootSession)
 		{
 			PathQueue.DisconnectSelection(variableToken, rootSession);
 
 			PathQueue.DisconnectSelection(variableToken, " cs\n");
 		}
 
-		internal static void FormatBookmark(System.IO.Stream variableToken, PdfColorSpace rootSession, double[] userDataLength, int propStoreMap, int generatorAvailable)
+		internal static void SetStrokeColor(System.IO.Stream variableToken, PdfColorSpace rootSession, double[] userDataLength, int propStoreMap, int generatorAvailable)
 		{
 			PathQueue.ConnectRegistry(variableToken, userDataLength, propStoreMap, generatorAvailable);
 
@@ -617,7 +617,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Stroke colour with SCN. The components are written first, then the pattern name if one
 		/// is given, because the operands must come before the operator.
 		/// </summary>
-		internal static void FormatEditor(System.IO.Stream variableToken, PdfColorSpace rootSession, string userDataLength, double[] propStoreMap, int generatorAvailable, int captionHandle)
+		internal static void SetStrokeColorWithPattern(System.IO.Stream variableToken, PdfColorSpace rootSession, string userDataLength, double[] propStoreMap, int generatorAvailable, int captionHandle)
 		{
 			if (propStoreMap != null)
 			{
@@ -632,7 +632,7 @@ namespace Mivoza.Pdf.NetStandard
 			PathQueue.DisconnectSelection(variableToken, "SCN\n");
 		}
 
-		internal static void OpenDialog(System.IO.Stream variableToken, PdfColorSpace rootSession, double[] userDataLength, int propStoreMap, int generatorAvailable)
+		internal static void SetFillColor(System.IO.Stream variableToken, PdfColorSpace rootSession, double[] userDataLength, int propStoreMap, int generatorAvailable)
 		{
 			PathQueue.ConnectRegistry(variableToken, userDataLength, propStoreMap, generatorAvailable);
 
@@ -640,9 +640,9 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Fill colour counterpart of FormatEditor, using scn.
+		/// Fill colour counterpart of SetStrokeColorWithPattern, using scn.
 		/// </summary>
-		internal static void DisconnectNetwork(System.IO.Stream variableToken, PdfColorSpace rootSession, string userDataLength, double[] propStoreMap, int generatorAvailable, int captionHandle)
+		internal static void SetFillColorWithPattern(System.IO.Stream variableToken, PdfColorSpace rootSession, string userDataLength, double[] propStoreMap, int generatorAvailable, int captionHandle)
 		{
 			if (propStoreMap != null)
 			{
@@ -660,44 +660,44 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The painting operators below each end the current path.
 		/// </summary>
-		internal static void EnableFunction(System.IO.Stream variableToken)
+		internal static void Stroke(System.IO.Stream variableToken)
 		{
 			PathQueue.DisconnectSelection(variableToken, "S\n");
 		}
 
-		internal static void ClearBookmark(System.IO.Stream variableToken)
+		internal static void Fill(System.IO.Stream variableToken)
 		{
 			PathQueue.DisconnectSelection(variableToken, "f\n");
 		}
 
-		internal static void DetachWindow(System.IO.Stream variableToken)
+		internal static void FillEvenOdd(System.IO.Stream variableToken)
 		{
 			PathQueue.DisconnectSelection(variableToken, "f*\n");
 		}
 
-		internal static void SplitPage(System.IO.Stream variableToken)
+		internal static void FillAndStroke(System.IO.Stream variableToken)
 		{
 			PathQueue.DisconnectSelection(variableToken, "B\n");
 		}
 
-		internal static void SearchForm(System.IO.Stream variableToken)
+		internal static void FillAndStrokeEvenOdd(System.IO.Stream variableToken)
 		{
 			PathQueue.DisconnectSelection(variableToken, "B*\n");
 		}
 
-		internal static void FreeDevice(System.IO.Stream variableToken)
+		internal static void EndPath(System.IO.Stream variableToken)
 		{
 			PathQueue.DisconnectSelection(variableToken, "n\n");
 		}
 
-		internal static void OpenProject(System.IO.Stream variableToken, string rootSession)
+		internal static void PaintShading(System.IO.Stream variableToken, string rootSession)
 		{
 			PathQueue.DisconnectSelection(variableToken, rootSession);
 
 			PathQueue.DisconnectSelection(variableToken, " sh\n");
 		}
 
-		internal static void JoinPackage(System.IO.Stream variableToken)
+		internal static void ClosePath(System.IO.Stream variableToken)
 		{
 			PathQueue.DisconnectSelection(variableToken, "h\n");
 		}
@@ -705,21 +705,21 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// m starts a new subpath. l, c, v and y below all extend the current one.
 		/// </summary>
-		internal static void SaveDialog(System.IO.Stream variableToken, double rootSession, double userDataLength)
+		internal static void MoveTo(System.IO.Stream variableToken, double rootSession, double userDataLength)
 		{
 			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
 
 			PathQueue.DisconnectSelection(variableToken, "m\n");
 		}
 
-		internal static void SortFunction(System.IO.Stream variableToken, double rootSession, double userDataLength)
+		internal static void LineTo(System.IO.Stream variableToken, double rootSession, double userDataLength)
 		{
 			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
 
 			PathQueue.DisconnectSelection(variableToken, "l\n");
 		}
 
-		internal static void ProcessDrive(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle)
+		internal static void CurveTo(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle)
 		{
 			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
 
@@ -730,7 +730,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// v curve: the first control point is the current point, so only the second control point
 		/// and the end point are written.
 		/// </summary>
-		internal static void CloneDrive(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
+		internal static void CurveToV(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
 		{
 			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
 
@@ -740,7 +740,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// y curve: the second control point is the end point itself.
 		/// </summary>
-		internal static void RegisterPane(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
+		internal static void CurveToY(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
 		{
 			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
 
@@ -750,11 +750,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// A single straight segment, written as move then line.
 		/// </summary>
-		internal static void ToggleNode(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
+		internal static void DrawLine(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
 		{
-			SaveDialog(variableToken, rootSession, userDataLength);
+			MoveTo(variableToken, rootSession, userDataLength);
 
-			SortFunction(variableToken, propStoreMap, generatorAvailable);
+			LineTo(variableToken, propStoreMap, generatorAvailable);
 		}
 
 		/// <summary>
@@ -776,15 +776,15 @@ namespace Mivoza.Pdf.NetStandard
 
 			ToggleToolbox(rootSession, userDataLength, rootSession, userDataLength + generatorAvailable, captionHandle, out railsConfig, out screenHeader);
 
-			SaveDialog(variableToken, rootSession, userDataLength);
+			MoveTo(variableToken, rootSession, userDataLength);
 
-			SortFunction(variableToken, nonStyleX, nonStyleY);
+			LineTo(variableToken, nonStyleX, nonStyleY);
 
-			SortFunction(variableToken, deferredComparer, viewAssistant);
+			LineTo(variableToken, deferredComparer, viewAssistant);
 
-			SortFunction(variableToken, railsConfig, screenHeader);
+			LineTo(variableToken, railsConfig, screenHeader);
 
-			JoinPackage(variableToken);
+			ClosePath(variableToken);
 		}
 
 		/// <summary>
@@ -867,23 +867,23 @@ namespace Mivoza.Pdf.NetStandard
 
 			// The path starts just right of the top-left corner and goes clockwise on the page.
 			// The last y curve ends back at this start point, so no h is written.
-			SaveDialog(variableToken, userHost, railsConfig);
+			MoveTo(variableToken, userHost, railsConfig);
 
-			SortFunction(variableToken, clientData, sqlCaption);
+			LineTo(variableToken, clientData, sqlCaption);
 
-			RegisterPane(variableToken, dataAvailable, nonStyleY, jsonStringify, monitorPassword);
+			CurveToY(variableToken, dataAvailable, nonStyleY, jsonStringify, monitorPassword);
 
-			SortFunction(variableToken, parseTree, nuunitAttribute);
+			LineTo(variableToken, parseTree, nuunitAttribute);
 
-			RegisterPane(variableToken, deferredComparer, viewAssistant, qsqlResult, errorPackets);
+			CurveToY(variableToken, deferredComparer, viewAssistant, qsqlResult, errorPackets);
 
-			SortFunction(variableToken, clsCompound, plotType);
+			LineTo(variableToken, clsCompound, plotType);
 
-			RegisterPane(variableToken, captionSession, screenHeader, captionService, formatError);
+			CurveToY(variableToken, captionSession, screenHeader, captionService, formatError);
 
-			SortFunction(variableToken, smqAttribute, keyboardRow);
+			LineTo(variableToken, smqAttribute, keyboardRow);
 
-			RegisterPane(variableToken, rootSession, userDataLength, userHost, railsConfig);
+			CurveToY(variableToken, rootSession, userDataLength, userHost, railsConfig);
 		}
 
 		/// <summary>
@@ -1003,23 +1003,23 @@ namespace Mivoza.Pdf.NetStandard
 			// Order: start after the top-left radius, top edge, top-right curve, then right,
 			// bottom and left edges, each followed by its corner. The last curve returns to the
 			// start, and no h is written.
-			SaveDialog(variableToken, plotLimits, plotModule);
+			MoveTo(variableToken, plotLimits, plotModule);
 
-			SortFunction(variableToken, xlsWorkbook, xlsFormat);
+			LineTo(variableToken, xlsWorkbook, xlsFormat);
 
-			ProcessDrive(variableToken, xlsxStyle, pstStyle, tinySlider, gridConstant, mtxMatrix, cachConnected);
+			CurveTo(variableToken, xlsxStyle, pstStyle, tinySlider, gridConstant, mtxMatrix, cachConnected);
 
-			SortFunction(variableToken, zoomFactor, menuPage);
+			LineTo(variableToken, zoomFactor, menuPage);
 
-			ProcessDrive(variableToken, myspreadModule, freebsdDirective, credentialsParameters, msqMemory, vttClient, dgramBase);
+			CurveTo(variableToken, myspreadModule, freebsdDirective, credentialsParameters, msqMemory, vttClient, dgramBase);
 
-			SortFunction(variableToken, formatCaption, openDocument);
+			LineTo(variableToken, formatCaption, openDocument);
 
-			ProcessDrive(variableToken, myfilesEngine, unixClient, environmentCmd, tablesName, sqliteToken, sqlserverFilter);
+			CurveTo(variableToken, myfilesEngine, unixClient, environmentCmd, tablesName, sqliteToken, sqlserverFilter);
 
-			SortFunction(variableToken, pgroupsGlue, oracleParser);
+			LineTo(variableToken, pgroupsGlue, oracleParser);
 
-			ProcessDrive(variableToken, sskNumber, tcpClient, sshPacket, userEvent, rtfContent, propStoreCore);
+			CurveTo(variableToken, sskNumber, tcpClient, sshPacket, userEvent, rtfContent, propStoreCore);
 		}
 
 		/// <summary>
@@ -1028,14 +1028,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void CloseSolution(System.IO.Stream variableToken, double[] rootSession)
 		{
-			SaveDialog(variableToken, rootSession[0], rootSession[1]);
+			MoveTo(variableToken, rootSession[0], rootSession[1]);
 
 			for (int i = 2; i < rootSession.Length; i = i + 2)
 			{
-				SortFunction(variableToken, rootSession[i], rootSession[i + 1]);
+				LineTo(variableToken, rootSession[i], rootSession[i + 1]);
 			}
 
-			JoinPackage(variableToken);
+			ClosePath(variableToken);
 		}
 
 		/// <summary>
@@ -1141,15 +1141,15 @@ namespace Mivoza.Pdf.NetStandard
 
 			ToggleToolbox(rootSession, userDataLength, carouselToolbar, netlistName, captionHandle, out carouselToolbar, out netlistName);
 
-			SaveDialog(variableToken, convCoords, convServer);
+			MoveTo(variableToken, convCoords, convServer);
 
-			ProcessDrive(variableToken, viewRobot, faxDocument, socketFilter, identifierSession, brandManager, sendcharHelper);
+			CurveTo(variableToken, viewRobot, faxDocument, socketFilter, identifierSession, brandManager, sendcharHelper);
 
-			ProcessDrive(variableToken, indexMax, billCount, engineOn, quitParent, escapeParsed, extractColor);
+			CurveTo(variableToken, indexMax, billCount, engineOn, quitParent, escapeParsed, extractColor);
 
-			ProcessDrive(variableToken, escapeChild, extractArray, appAccess, userPassword, responseData, responseCur);
+			CurveTo(variableToken, escapeChild, extractArray, appAccess, userPassword, responseData, responseCur);
 
-			ProcessDrive(variableToken, calloutCurrent, anchorArgument, shmSegment, factoryImage, carouselToolbar, netlistName);
+			CurveTo(variableToken, calloutCurrent, anchorArgument, shmSegment, factoryImage, carouselToolbar, netlistName);
 		}
 
 		/// <summary>
@@ -1247,14 +1247,14 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						case 0:
 						case 2:
-							SaveDialog(variableToken, sourceRow[0], sourceRow[1]);
+							MoveTo(variableToken, sourceRow[0], sourceRow[1]);
 
 							break;
 
 						case 1:
-							SaveDialog(variableToken, backupState, drawData);
+							MoveTo(variableToken, backupState, drawData);
 
-							SortFunction(variableToken, sourceRow[0], sourceRow[1]);
+							LineTo(variableToken, sourceRow[0], sourceRow[1]);
 
 							break;
 					}
@@ -1262,14 +1262,14 @@ namespace Mivoza.Pdf.NetStandard
 					portalUrl = false;
 				}
 
-				ProcessDrive(variableToken, sourceRow[2], sourceRow[3], sourceRow[4], sourceRow[5], sourceRow[6], sourceRow[7]);
+				CurveTo(variableToken, sourceRow[2], sourceRow[3], sourceRow[4], sourceRow[5], sourceRow[6], sourceRow[7]);
 			}
 
 			// Mode 1 closes from the arc end back to the centre. Mode 2 closes straight back to
 			// the arc start.
 			if (activeHandler == 1 || activeHandler == 2)
 			{
-				JoinPackage(variableToken);
+				ClosePath(variableToken);
 			}
 		}
 
@@ -1278,9 +1278,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void UnregisterDockingPane(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, double activeHandler)
 		{
-			SaveDialog(variableToken, rootSession, userDataLength);
+			MoveTo(variableToken, rootSession, userDataLength);
 
-			ProcessDrive(variableToken, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler);
+			CurveTo(variableToken, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler);
 		}
 
 		/// <summary>
@@ -1289,14 +1289,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void FormatTemplate(System.IO.Stream variableToken, double[] rootSession)
 		{
-			SaveDialog(variableToken, rootSession[0], rootSession[1]);
+			MoveTo(variableToken, rootSession[0], rootSession[1]);
 
 			for (int i = 2; i < rootSession.Length; i = i + 6)
 			{
-				ProcessDrive(variableToken, rootSession[i], rootSession[i + 1], rootSession[i + 2], rootSession[i + 3], rootSession[i + 4], rootSession[i + 5]);
+				CurveTo(variableToken, rootSession[i], rootSession[i + 1], rootSession[i + 2], rootSession[i + 3], rootSession[i + 4], rootSession[i + 5]);
 			}
 
-			JoinPackage(variableToken);
+			ClosePath(variableToken);
 		}
 
 		/// <summary>
@@ -1305,7 +1305,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// dataAvailable multiply the scale, so -1 mirrors the image along that axis. The image is
 		/// wrapped in q/Q so the matrices do not leak to later content.
 		/// </summary>
-		internal static void CheckAssembly(System.IO.Stream variableToken, string rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, double activeHandler, int parentQuery, int dataAvailable)
+		internal static void DrawXObject(System.IO.Stream variableToken, string rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, double activeHandler, int parentQuery, int dataAvailable)
 		{
 			// The angle is negated because the page y axis points down, so a positive caller angle
 			// turns the same way as ToggleToolbox.
@@ -1361,21 +1361,21 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void UnregisterFunction(System.IO.Stream variableToken, byte[] rootSession, string userDataLength, double propStoreMap, int generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, double activeHandler)
 		{
-			AllocateGroup(variableToken, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler);
+			BeginTextObject(variableToken, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler);
 
-			CopyBitmap(variableToken, userDataLength, propStoreMap);
+			SetFont(variableToken, userDataLength, propStoreMap);
 
-			CloneReference(variableToken, rootSession);
+			ShowGlyphArray(variableToken, rootSession);
 
-			ConnectSymbol(variableToken);
+			EndText(variableToken);
 		}
 
 		/// <summary>
 		/// Opens a text object and sets the text matrix: a rotation with its y part negated so
 		/// glyphs stay upright in the flipped system. It also sets render mode and character
-		/// spacing. The text object stays open until ConnectSymbol writes ET.
+		/// spacing. The text object stays open until EndText writes ET.
 		/// </summary>
-		internal static void AllocateGroup(System.IO.Stream variableToken, int rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle)
+		internal static void BeginTextObject(System.IO.Stream variableToken, int rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle)
 		{
 			captionHandle = -captionHandle;
 
@@ -1391,13 +1391,13 @@ namespace Mivoza.Pdf.NetStandard
 
 			PathQueue.DisconnectSelection(variableToken, rootSession.ToString() + " Tr\n");
 
-			AllocateControl(variableToken, userDataLength);
+			SetCharacterSpacing(variableToken, userDataLength);
 		}
 
 		/// <summary>
 		/// Render mode only, written as an integer.
 		/// </summary>
-		internal static void CopyPath(System.IO.Stream variableToken, int rootSession)
+		internal static void SetTextRenderMode(System.IO.Stream variableToken, int rootSession)
 		{
 			PathQueue.UpdateActivator(variableToken, new long[] { rootSession });
 
@@ -1408,7 +1408,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Writes '[' and then the bytes as they are. rootSession must already hold encoded TJ
 		/// array contents.
 		/// </summary>
-		internal static void CloneReference(System.IO.Stream variableToken, byte[] rootSession)
+		internal static void ShowGlyphArray(System.IO.Stream variableToken, byte[] rootSession)
 		{
 			variableToken.WriteByte((byte)(91));
 
@@ -1417,21 +1417,21 @@ namespace Mivoza.Pdf.NetStandard
 			PathQueue.DisconnectSelection(variableToken, "] TJ\n");
 		}
 
-		internal static void ReduceConfig(System.IO.Stream variableToken, double rootSession)
+		internal static void SetWordSpacing(System.IO.Stream variableToken, double rootSession)
 		{
 			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
 
 			PathQueue.DisconnectSelection(variableToken, "Tw\n");
 		}
 
-		internal static void DeleteLine(System.IO.Stream variableToken, double rootSession, double userDataLength)
+		internal static void MoveTextPosition(System.IO.Stream variableToken, double rootSession, double userDataLength)
 		{
 			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
 
 			PathQueue.DisconnectSelection(variableToken, "Td\n");
 		}
 
-		internal static void CopyBitmap(System.IO.Stream variableToken, string rootSession, double userDataLength)
+		internal static void SetFont(System.IO.Stream variableToken, string rootSession, double userDataLength)
 		{
 			PathQueue.DisconnectSelection(variableToken, rootSession + " ");
 
@@ -1440,7 +1440,7 @@ namespace Mivoza.Pdf.NetStandard
 			PathQueue.DisconnectSelection(variableToken, "Tf\n");
 		}
 
-		internal static void ConnectSymbol(System.IO.Stream variableToken)
+		internal static void EndText(System.IO.Stream variableToken)
 		{
 			PathQueue.DisconnectSelection(variableToken, "ET\n");
 		}
@@ -1448,7 +1448,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Character spacing, Tc.
 		/// </summary>
-		internal static void AllocateControl(System.IO.Stream variableToken, double rootSession)
+		internal static void SetCharacterSpacing(System.IO.Stream variableToken, double rootSession)
 		{
 			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
 
@@ -1458,7 +1458,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Horizontal scaling, Tz, as a percentage.
 		/// </summary>
-		internal static void ListPage(System.IO.Stream variableToken, double rootSession)
+		internal static void SetHorizontalScaling(System.IO.Stream variableToken, double rootSession)
 		{
 			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
 
@@ -1466,9 +1466,9 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Begins a marked-content sequence with BMC. It must be closed by DetachRegistry.
+		/// Begins a marked-content sequence with BMC. It must be closed by EndMarkedContent.
 		/// </summary>
-		internal static void ToggleServer(System.IO.Stream variableToken, string rootSession)
+		internal static void BeginMarkedContent(System.IO.Stream variableToken, string rootSession)
 		{
 			string gridRow = PdfSyntaxHelper.DisposeSymbol(rootSession, rootSession.StartsWith("/"));
 
@@ -1479,7 +1479,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Same as above with a properties dictionary written inline before BDC, so the dictionary
 		/// is serialized straight into this stream.
 		/// </summary>
-		internal static void ToggleServer(System.IO.Stream variableToken, string rootSession, Core.Cos.PdfCosDictionary userDataLength)
+		internal static void BeginMarkedContent(System.IO.Stream variableToken, string rootSession, Core.Cos.PdfCosDictionary userDataLength)
 		{
 			string inTransit = PdfSyntaxHelper.DisposeSymbol(rootSession, rootSession.StartsWith("/"));
 
@@ -1495,12 +1495,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Optional content marked by a properties resource name. It must be closed with EMC.
 		/// </summary>
-		internal static void HideQueue(System.IO.Stream variableToken, string rootSession)
+		internal static void BeginOptionalContent(System.IO.Stream variableToken, string rootSession)
 		{
 			PathQueue.DisconnectSelection(variableToken, "/OC " + rootSession + " BDC\n");
 		}
 
-		internal static void DetachRegistry(System.IO.Stream variableToken)
+		internal static void EndMarkedContent(System.IO.Stream variableToken)
 		{
 			PathQueue.DisconnectSelection(variableToken, "EMC\n");
 		}

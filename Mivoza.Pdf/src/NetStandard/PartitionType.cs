@@ -647,44 +647,44 @@ namespace Mivoza.Pdf.NetStandard
         private void CloseWindow(Stream variableToken, PdfGraphicsState rootSession)
         {
             // restore CTM
-            ContentStreamWriter.AttachStub(variableToken, rootSession.CTM.M11, rootSession.CTM.M12, rootSession.CTM.M21, rootSession.CTM.M22,
+            ContentStreamWriter.ConcatenateMatrix(variableToken, rootSession.CTM.M11, rootSession.CTM.M12, rootSession.CTM.M21, rootSession.CTM.M22,
                 rootSession.CTM.TX, rootSession.CTM.TY);
 
-            ContentStreamWriter.PublishDevice(variableToken, (int)rootSession.LineCap);
-            ContentStreamWriter.Uncheck(variableToken, (int)rootSession.LineJoin);
-            ContentStreamWriter.SortTextFile(variableToken, rootSession.LineWidth);
-            ContentStreamWriter.FreePlugin(variableToken, rootSession.MiterLimit);
+            ContentStreamWriter.SetLineCap(variableToken, (int)rootSession.LineCap);
+            ContentStreamWriter.SetLineJoin(variableToken, (int)rootSession.LineJoin);
+            ContentStreamWriter.SetLineWidth(variableToken, rootSession.LineWidth);
+            ContentStreamWriter.SetMiterLimit(variableToken, rootSession.MiterLimit);
 
             // restore stroke colorspace and color
-            ContentStreamWriter.ClearGroup(variableToken, rootSession.StrokeColorSpaceID);
+            ContentStreamWriter.SetStrokeColorSpace(variableToken, rootSession.StrokeColorSpaceID);
 
             // Pattern color spaces take a pattern name together with their components, so they go
             // through separate writers.
             if (rootSession.StrokeColorSpaceID == "/Pattern" ||
                 (rootSession.StrokeColorSpace != null && rootSession.StrokeColorSpace.Type == PdfColorSpaceType.Pattern))
             {
-                ContentStreamWriter.FormatEditor(variableToken, rootSession.StrokeColorSpace, rootSession.StrokePatternColorID,
+                ContentStreamWriter.SetStrokeColorWithPattern(variableToken, rootSession.StrokeColorSpace, rootSession.StrokePatternColorID,
                     rootSession.StrokeColor, 0, rootSession.StrokeColor.Length);
             }
             else
             {
-                ContentStreamWriter.FormatBookmark(variableToken, rootSession.StrokeColorSpace, rootSession.StrokeColor, 0, rootSession.StrokeColor.Length);
+                ContentStreamWriter.SetStrokeColor(variableToken, rootSession.StrokeColorSpace, rootSession.StrokeColor, 0, rootSession.StrokeColor.Length);
             }
 
             // restore fill colorspace and color
-            ContentStreamWriter.SearchSymbol(variableToken, rootSession.FillColorSpaceID);
+            ContentStreamWriter.SetFillColorSpace(variableToken, rootSession.FillColorSpaceID);
             if (rootSession.FillColorSpaceID == "/Pattern" ||
                     (rootSession.FillColorSpace != null && rootSession.FillColorSpace.Type == PdfColorSpaceType.Pattern))
             {
-                ContentStreamWriter.DisconnectNetwork(variableToken, rootSession.FillColorSpace, rootSession.FillPatternColorID, rootSession.FillColor, 0, rootSession.FillColor.Length);
+                ContentStreamWriter.SetFillColorWithPattern(variableToken, rootSession.FillColorSpace, rootSession.FillPatternColorID, rootSession.FillColor, 0, rootSession.FillColor.Length);
             }
             else
             {
-                ContentStreamWriter.OpenDialog(variableToken, rootSession.FillColorSpace, rootSession.FillColor, 0, rootSession.FillColor.Length);
+                ContentStreamWriter.SetFillColor(variableToken, rootSession.FillColorSpace, rootSession.FillColor, 0, rootSession.FillColor.Length);
             }
 
             // restore line dash settings
-            ContentStreamWriter.ListDevice(variableToken, rootSession.DashPattern, rootSession.DashPhase);
+            ContentStreamWriter.SetDashPattern(variableToken, rootSession.DashPattern, rootSession.DashPhase);
 
             // restore text settings
 
