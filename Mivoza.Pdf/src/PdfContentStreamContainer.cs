@@ -32,7 +32,7 @@ namespace Mivoza.Pdf
         public PdfContentStreamContainer(PdfCosDictionaryContainer contentStreamContainer)
         {
             this.contentStreamContainer = contentStreamContainer;
-            variableToken = Mivoza.Pdf.NetStandard.PdfSyntaxHelper.InsertGroup(5);
+            variableToken = Mivoza.Pdf.NetStandard.PdfSyntaxHelper.RandomName(5);
             rootSession = 0;
         }
 

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A missing name reads as "/" and yields an empty string. The leading slash of the
                 // PDF name is stripped before decoding.
-                return PdfSyntaxHelper.SaveToolbar(CosDictionary.AllocateControl("/Name", "/").Substring(1));
+                return PdfSyntaxHelper.UnescapeName(CosDictionary.AllocateControl("/Name", "/").Substring(1));
             }
             set
             {
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Annotations
                     }
                     else
                     {
-                        CosDictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + PdfSyntaxHelper.DisposeSymbol(value));
+                        CosDictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + PdfSyntaxHelper.EscapeName(value));
                     }
                 }
             }

@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Annotations {
             get {
                 // The stored name keeps its leading slash, so Substring(1) strips it; a missing
                 // Name falls back to "/", which yields an empty string before decoding.
-                return Foo.SaveToolbar(DisposeClient.AllocateControl("/Name", "/").Substring(1));
+                return Foo.UnescapeName(DisposeClient.AllocateControl("/Name", "/").Substring(1));
             }
 
             set {
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Annotations {
 
                 if (value != IconName) {
                     // Recognised icon names are stored verbatim and trigger an appearance rebuild;
-                    // any other name goes through Foo.DisposeSymbol and leaves the appearance as
+                    // any other name goes through Foo.EscapeName and leaves the appearance as
                     // it is.
                     if (PdfTextAnnotationName.IsKnownName(value)) {
                         DisposeClient[PdfNames.Name] = new PdfCosName("/" + value);
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Annotations {
                         return;
                     }
 
-                    DisposeClient[PdfNames.Name] = new PdfCosName("/" + Foo.DisposeSymbol(value));
+                    DisposeClient[PdfNames.Name] = new PdfCosName("/" + Foo.EscapeName(value));
                 }
             }
         }

@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Annotations
                 // The default "/" makes Substring(1) yield an empty string when /Name is absent,
                 // so the Substring call cannot throw on a missing entry.
                 string name = DisposeClient.AllocateControl("/Name", "/");
-                return PdfSyntaxHelper.SaveToolbar(name.Substring(1));
+                return PdfSyntaxHelper.UnescapeName(name.Substring(1));
             }
             set
             {
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Annotations
                     }
                     else
                     {
-                        DisposeClient[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.DisposeSymbol(value));
+                        DisposeClient[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(value));
                     }
                 }
             }

@@ -1283,7 +1283,7 @@ namespace Mivoza.Pdf.Content
 				if(currentByte == 69)
 				{
 					currentByte = this.windowLength.ConnectRegistry.ReadByte();
-					if(currentByte == 73 && Mivoza.Pdf.NetStandard.PdfSyntaxHelper.ConnectRegistry(this.windowLength.ConnectRegistry.Peek()) && (Mivoza.Pdf.NetStandard.PdfSyntaxHelper.ConnectRegistry(previousByte) || previousByte == 62 || previousByte == 126))
+					if(currentByte == 73 && Mivoza.Pdf.NetStandard.PdfSyntaxHelper.IsWhiteSpace(this.windowLength.ConnectRegistry.Peek()) && (Mivoza.Pdf.NetStandard.PdfSyntaxHelper.IsWhiteSpace(previousByte) || previousByte == 62 || previousByte == 126))
 					{
 						break;
 					}

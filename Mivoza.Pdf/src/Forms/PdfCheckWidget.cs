@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Forms
                             // Key names in the normal appearance dictionary carry a leading slash,
                             // so it is cut off before decoding. Any key other than /Off is taken
                             // as the checked state's export name.
-                            exportValue = PdfSyntaxHelper.SaveToolbar(name.Substring(1));
+                            exportValue = PdfSyntaxHelper.UnescapeName(name.Substring(1));
 
                             // The widget's own /Opt is preferred. The parent field's /Opt is the
                             // fallback.
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Forms
                 // value. Otherwise it is the /Opt index as a decimal string, such as "/2".
                 if (m_radioFieldValue == -1)
                 {
-                    exportName = "/" + PdfSyntaxHelper.DisposeSymbol(exportValue);
+                    exportName = "/" + PdfSyntaxHelper.EscapeName(exportValue);
                 }
                 else
                 {
@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.Forms
                         // ends up as the last matching widget's state.
                         if (childWidget.ExportValue == ExportValue)
                         {
-                            childWidget.ApState = PdfSyntaxHelper.SaveToolbar(childWidget.ExportName);
+                            childWidget.ApState = PdfSyntaxHelper.UnescapeName(childWidget.ExportName);
                             fields[PdfNames.V] = new PdfCosName(childWidget.ApState);
                         }
                         else
@@ -557,7 +557,7 @@ namespace Mivoza.Pdf.Forms
         {
             // Callers pass an encoded name such as ExportName or "/Off". It is decoded after
             // stripping the slash, as /AS holds it; the writer escapes the key when saving.
-            exportState = PdfSyntaxHelper.SaveToolbar(exportState.Substring(1)); // remove / and decode
+            exportState = PdfSyntaxHelper.UnescapeName(exportState.Substring(1)); // remove / and decode
             exportState = "/" + exportState;
             
             if (ap != null)

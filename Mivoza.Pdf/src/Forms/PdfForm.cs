@@ -732,7 +732,7 @@ namespace Mivoza.Pdf.Forms
 				if (text2.StartsWith("/"))
 				{
 					text2 = text2.Substring(1);
-					text2 = PdfSyntaxHelper.SaveToolbar(text2);
+					text2 = PdfSyntaxHelper.UnescapeName(text2);
 				}
 				xmlWriter.WriteString(text2);
 				xmlWriter.WriteEndElement();
@@ -806,7 +806,7 @@ namespace Mivoza.Pdf.Forms
 				if (text2.StartsWith("/"))
 				{
 					text2 = text2.Substring(1);
-					text2 = PdfSyntaxHelper.SaveToolbar(text2);
+					text2 = PdfSyntaxHelper.UnescapeName(text2);
 				}
 				xmlWriter.WriteString(text2);
 			}

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Graphics
 {
     /// <summary>
     /// Colorant names kept in step with the underlying COS array. Every change is mirrored into it
-    /// through PdfSyntaxHelper.DisposeSymbol.
+    /// through PdfSyntaxHelper.EscapeName.
     /// </summary>
     public class PdfDeviceNColorantNameCollection : Collection<string>
     {
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosName name = token.CloseSolution(i) as PdfCosName;
                 if (name != null)
                 {
-                    string nameValue = Mivoza.Pdf.NetStandard.PdfSyntaxHelper.SaveToolbar(name.Value.Substring(1));
+                    string nameValue = Mivoza.Pdf.NetStandard.PdfSyntaxHelper.UnescapeName(name.Value.Substring(1));
                     // base.InsertItem is called here on purpose: the override would also insert
                     // into the array being read, duplicating each entry.
                     base.InsertItem(count, nameValue);
@@ -36,13 +36,13 @@ namespace Mivoza.Pdf.Graphics
         protected override void InsertItem(int index, string newItem)
         {
             base.InsertItem(index, newItem);
-            token.Insert(index, new PdfCosName("/" + NetStandard.PdfSyntaxHelper.DisposeSymbol(newItem)));
+            token.Insert(index, new PdfCosName("/" + NetStandard.PdfSyntaxHelper.EscapeName(newItem)));
         }
 
         protected override void SetItem(int index, string newItem)
         {
             base.SetItem(index, newItem);
-            token[index] = new PdfCosName("/" + NetStandard.PdfSyntaxHelper.DisposeSymbol(newItem));
+            token[index] = new PdfCosName("/" + NetStandard.PdfSyntaxHelper.EscapeName(newItem));
         }
 
         protected override void RemoveItem(int index)

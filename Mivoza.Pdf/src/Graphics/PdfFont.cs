@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				if (resourceName == null)
 				{
-					resourceName = "/F" + PdfSyntaxHelper.InsertGroup(5);
+					resourceName = "/F" + PdfSyntaxHelper.RandomName(5);
 				}
 				return resourceName;
 			}

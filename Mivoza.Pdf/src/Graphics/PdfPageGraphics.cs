@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Graphics
 
             // The page's Properties resource maps the group name to its object, which the
             // marked-content operator written below refers to.
-            string resourceName = "/" + PdfSyntaxHelper.DisposeSymbol(ocg.Name);
+            string resourceName = "/" + PdfSyntaxHelper.EscapeName(ocg.Name);
             props[resourceName] = ocg.UpdateActivator;
 
             // Added to the document list on each call; only the page list is checked for

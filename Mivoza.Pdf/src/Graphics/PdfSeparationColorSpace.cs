@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return NetStandard.PdfSyntaxHelper.SaveToolbar(Content.GetElementAsString(1).Substring(1));
+                return NetStandard.PdfSyntaxHelper.UnescapeName(Content.GetElementAsString(1).Substring(1));
             }
 
             set
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentNullException("Colorant", "Colorant cannot be null or empty.");
                 }
 
-                Content[1] = new Core.Cos.PdfCosName("/" + NetStandard.PdfSyntaxHelper.DisposeSymbol(value));
+                Content[1] = new Core.Cos.PdfCosName("/" + NetStandard.PdfSyntaxHelper.EscapeName(value));
             }
         }
 

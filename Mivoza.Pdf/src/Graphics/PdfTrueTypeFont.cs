@@ -300,7 +300,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (descriptor != null)
 			{
-				var descriptorFontName = PdfSyntaxHelper.SaveToolbar(descriptor.AllocateControl(PdfNames.FontName, "/").Substring(1));
+				var descriptorFontName = PdfSyntaxHelper.UnescapeName(descriptor.AllocateControl(PdfNames.FontName, "/").Substring(1));
 				var bbox = descriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (bbox == null)
 				{

@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Graphics
             }
             PdfCosDictionaryContainer fontDescriptorDict = new PdfCosDictionaryContainer();
             fontDescriptorDict[PdfNames.Type] = PdfNames.FontDescriptor;
-            fontDescriptorDict[PdfNames.FontName] = new PdfCosName("/" + PdfSyntaxHelper.DisposeSymbol(afmInfo.ViewAssistant));
+            fontDescriptorDict[PdfNames.FontName] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(afmInfo.ViewAssistant));
             fontDescriptorDict[PdfNames.CapHeight] = new PdfCosNumber(afmInfo.ClearBookmark);
             fontDescriptorDict[PdfNames.Ascent] = new PdfCosNumber(afmInfo.SplitPage);
             fontDescriptorDict[PdfNames.Descent] = new PdfCosNumber(afmInfo.SearchForm);
@@ -175,8 +175,8 @@ namespace Mivoza.Pdf.Graphics
                 {
                     [PdfNames.Type] = PdfNames.Font,
                     [PdfNames.Subtype] = PdfNames.Type1,
-                    [PdfNames.BaseFont] = new PdfCosName("/" + PdfSyntaxHelper.DisposeSymbol(afmInfo.ViewAssistant)),
-                    [PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.DisposeSymbol(afmInfo.ViewAssistant)),
+                    [PdfNames.BaseFont] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(afmInfo.ViewAssistant)),
+                    [PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(afmInfo.ViewAssistant)),
                     [PdfNames.Encoding] = PdfNames.WinAnsiEncoding,
                     [PdfNames.FirstChar] = new PdfCosNumber(0),
                     [PdfNames.LastChar] = new PdfCosNumber(255)
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (fontDescriptorDict != null)
             {
-                string fontName = PdfSyntaxHelper.SaveToolbar(fontDescriptorDict.AllocateControl("/FontName", "/").Substring(1));
+                string fontName = PdfSyntaxHelper.UnescapeName(fontDescriptorDict.AllocateControl("/FontName", "/").Substring(1));
 
                 PdfCosArray fontBBox = fontDescriptorDict[PdfNames.FontBBox] as PdfCosArray;
                 if (fontBBox == null)

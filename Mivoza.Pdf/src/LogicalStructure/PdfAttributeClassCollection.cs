@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     newItem = "/" + newItem;
                 }
 
-                newItem = PdfSyntaxHelper.DisposeSymbol(newItem, true);
+                newItem = PdfSyntaxHelper.EscapeName(newItem, true);
 
                 cosArray.Insert(index, new PdfCosName(newItem));
             }
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     newItem = "/" + newItem;
                 }
 
-                newItem = PdfSyntaxHelper.DisposeSymbol(newItem, true);
+                newItem = PdfSyntaxHelper.EscapeName(newItem, true);
 
                 // A collection built from a single name has no array until an insert has happened,
                 // so its single name is replaced instead.

@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 name = "/" + name;
             }
 
-            name = PdfSyntaxHelper.DisposeSymbol(name, true);
+            name = PdfSyntaxHelper.EscapeName(name, true);
 
             cosDict[name] = attribute.CosDictionary;
         }
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 name = "/" + name;
             }
 
-            name = PdfSyntaxHelper.DisposeSymbol(name, true);
+            name = PdfSyntaxHelper.EscapeName(name, true);
 
             // Stores the collection's Cos object, which is a single name or an array depending on
             // how the collection was built.
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 name = "/" + name;
             }
 
-            name = PdfSyntaxHelper.DisposeSymbol(name, true);
+            name = PdfSyntaxHelper.EscapeName(name, true);
 
             // Uses the same normalisation as CreateMapping, so a name removes the entry it
             // created.

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 
                 if (mapping != null)
                 {
-                    mapping = PdfSyntaxHelper.SaveToolbar(mapping.Substring(1));
+                    mapping = PdfSyntaxHelper.UnescapeName(mapping.Substring(1));
                 }
 
                 return mapping;
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
                 if (value != null)
                 {
-                    cosDict[structureType] = new PdfCosName(mapping + PdfSyntaxHelper.DisposeSymbol(value, handledMapping));
+                    cosDict[structureType] = new PdfCosName(mapping + PdfSyntaxHelper.EscapeName(value, handledMapping));
                 }
                 else
                 {

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				string keyValueAsString = base.CosDictionary.GetKeyValueAsString(Core.PdfNames.ListNumbering, "");
 				// An absent or empty entry yields an empty string here, which maps to None rather
 				// than failing.
-				return NetStandard.PdfSyntaxHelper.AllocateCommand(keyValueAsString, PdfStandardListNumbering.None);
+				return NetStandard.PdfSyntaxHelper.ParseEnumName(keyValueAsString, PdfStandardListNumbering.None);
 			}
 			set
 			{

@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			{
 				string keyValueAsString = CosDictionary.GetKeyValueAsString(Core.PdfNames.Scope, "");
 				// A missing or unrecognized scope reads back as Both.
-				return NetStandard.PdfSyntaxHelper.AllocateCommand(keyValueAsString, PdfStandardTableScope.Both);
+				return NetStandard.PdfSyntaxHelper.ParseEnumName(keyValueAsString, PdfStandardTableScope.Both);
 			}
 			set
 			{

@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				{
 					text = text.Substring(1);
 				}
-				text = PdfSyntaxHelper.SaveToolbar(text);
+				text = PdfSyntaxHelper.UnescapeName(text);
 				return text;
 			}
 			set
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				{
 					value = "/" + value;
 				}
-				value = PdfSyntaxHelper.DisposeSymbol(value, hasLeadingSlash: true);
+				value = PdfSyntaxHelper.EscapeName(value, hasLeadingSlash: true);
 				cosDictionary[PdfNames.S] = new PdfCosName(value);
 			}
 		}

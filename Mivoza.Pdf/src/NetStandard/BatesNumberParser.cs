@@ -154,9 +154,9 @@ namespace Mivoza.Pdf.NetStandard
                         currentByte = windowLength.ConnectRegistry.ReadByte();
                         if (currentByte == 73)
                         {
-                            if (PdfSyntaxHelper.ConnectRegistry(windowLength.ConnectRegistry.Peek()))
+                            if (PdfSyntaxHelper.IsWhiteSpace(windowLength.ConnectRegistry.Peek()))
                             {
-                                if (PdfSyntaxHelper.ConnectRegistry(previousByte) || previousByte == 62 || previousByte == 126)
+                                if (PdfSyntaxHelper.IsWhiteSpace(previousByte) || previousByte == 62 || previousByte == 126)
                                 {
                                     break;
                                 }

@@ -1470,7 +1470,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void BeginMarkedContent(System.IO.Stream variableToken, string rootSession)
 		{
-			string gridRow = PdfSyntaxHelper.DisposeSymbol(rootSession, rootSession.StartsWith("/"));
+			string gridRow = PdfSyntaxHelper.EscapeName(rootSession, rootSession.StartsWith("/"));
 
 			PathQueue.DisconnectSelection(variableToken, gridRow + " BMC\n");
 		}
@@ -1481,7 +1481,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void BeginMarkedContent(System.IO.Stream variableToken, string rootSession, Core.Cos.PdfCosDictionary userDataLength)
 		{
-			string inTransit = PdfSyntaxHelper.DisposeSymbol(rootSession, rootSession.StartsWith("/"));
+			string inTransit = PdfSyntaxHelper.EscapeName(rootSession, rootSession.StartsWith("/"));
 
 			PathQueue.DisconnectSelection(variableToken, inTransit + " ");
 

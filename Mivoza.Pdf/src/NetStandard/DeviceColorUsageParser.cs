@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.NetStandard {
 					// The end marker is accepted only when the byte after it passes the
 					// PdfSyntaxHelper check and the byte before it passes the same check or is '>' or
 					// '~', so those two bytes inside data are not mistaken for it.
-					if(num == 69 && (num = this.windowLength.ConnectRegistry.ReadByte()) == 73 && PdfSyntaxHelper.ConnectRegistry (this.windowLength.ConnectRegistry.Peek ()) && (PdfSyntaxHelper.ConnectRegistry (num2) || num2 == 62 || num2 == 126)){
+					if(num == 69 && (num = this.windowLength.ConnectRegistry.ReadByte()) == 73 && PdfSyntaxHelper.IsWhiteSpace (this.windowLength.ConnectRegistry.Peek ()) && (PdfSyntaxHelper.IsWhiteSpace (num2) || num2 == 62 || num2 == 126)){
 							break;
 					}
 					num2 = num;

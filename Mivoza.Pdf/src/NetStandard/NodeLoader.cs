@@ -85,14 +85,14 @@ namespace Mivoza.Pdf.NetStandard
 				// before conversion, and an absent subtype yields an empty string.
 				if (mimeType.Length > 0)
 				{
-					mimeType = PdfSyntaxHelper.SaveToolbar(mimeType.Substring(1));
+					mimeType = PdfSyntaxHelper.UnescapeName(mimeType.Substring(1));
 				}
 
 				return mimeType;
 			}
 			set
 			{
-				string mimeType = PdfSyntaxHelper.DisposeSymbol(value);
+				string mimeType = PdfSyntaxHelper.EscapeName(value);
 
 				// The raw value, not the converted one, is written after a leading slash.
 				this.fileStream[PdfNames.Subtype] = new PdfCosName("/" + value);

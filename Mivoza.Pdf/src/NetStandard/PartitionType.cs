@@ -379,9 +379,9 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (b == 'I')
                         {
-                            if (PdfSyntaxHelper.ConnectRegistry(this.windowLength.ConnectRegistry.Peek()))
+                            if (PdfSyntaxHelper.IsWhiteSpace(this.windowLength.ConnectRegistry.Peek()))
                             {
-                                if (PdfSyntaxHelper.ConnectRegistry(lastByte) || (lastByte == '>') || (lastByte == '~'))
+                                if (PdfSyntaxHelper.IsWhiteSpace(lastByte) || (lastByte == '>') || (lastByte == '~'))
                                 {
                                     if (filterList > 0)
                                     {

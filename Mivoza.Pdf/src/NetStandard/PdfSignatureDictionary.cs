@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
 			PathQueue.DisconnectSelection(saveContext.InsertGroup, "<<");
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in CheckAssembly)
 			{
-				PathQueue.DisconnectSelection(saveContext.InsertGroup, PdfSyntaxHelper.DisposeSymbol(pair.Key.Value, true));
+				PathQueue.DisconnectSelection(saveContext.InsertGroup, PdfSyntaxHelper.EscapeName(pair.Key.Value, true));
 				saveContext.InsertGroup.WriteByte((byte)' ');
 
 				AddinEditor reference = pair.Value as AddinEditor;

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// True for the PDF white-space characters NUL, TAB, LF, FF, CR and SPACE.
 		/// </summary>
-		internal static bool ConnectRegistry(int value)
+		internal static bool IsWhiteSpace(int value)
 		{
 			return (value == 0) || (value == 9) || (value == 10) || (value == 12) || (value == 13) || (value == 32);
 		}
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Compares count bytes of two buffers starting at the given offsets.
 		/// </summary>
-		internal static bool BatchBuildMenu(byte[] first, int firstOffset, byte[] second, int secondOffset, int count)
+		internal static bool BytesEqual(byte[] first, int firstOffset, byte[] second, int secondOffset, int count)
 		{
 			if ((firstOffset + count > first.Length) || (secondOffset + count > second.Length))
 			{
@@ -44,11 +44,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// Returns the index of the first occurrence of pattern in buffer at or after offset, or
 		/// -1.
 		/// </summary>
-		internal static int DisconnectSelection(byte[] buffer, int offset, byte[] pattern)
+		internal static int IndexOf(byte[] buffer, int offset, byte[] pattern)
 		{
 			for (int i = offset; i <= buffer.Length - pattern.Length; i++)
 			{
-				if (BatchBuildMenu(buffer, i, pattern, 0, pattern.Length))
+				if (BytesEqual(buffer, i, pattern, 0, pattern.Length))
 				{
 					return i;
 				}
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Escapes a name for writing: delimiters, white space, '#' and bytes outside 33-126 are
 		/// written as #xx. Without the slash flag the name has no leading slash.
 		/// </summary>
-		internal static string DisposeSymbol(string name, bool hasLeadingSlash)
+		internal static string EscapeName(string name, bool hasLeadingSlash)
 		{
 			if (name == null)
 			{
@@ -97,15 +97,15 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Escapes a name given without its leading slash.
 		/// </summary>
-		internal static string DisposeSymbol(string name)
+		internal static string EscapeName(string name)
 		{
-			return DisposeSymbol(name, false);
+			return EscapeName(name, false);
 		}
 
 		/// <summary>
 		/// Reverses the #xx escapes of a name (for example "text#2Fplain" gives "text/plain").
 		/// </summary>
-		internal static string SaveToolbar(string name)
+		internal static string UnescapeName(string name)
 		{
 			if ((name == null) || (name.IndexOf('#') < 0))
 			{
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Returns a random name of the given length made of upper-case letters, used for new
 		/// resource names.
 		/// </summary>
-		internal static string InsertGroup(int length)
+		internal static string RandomName(int length)
 		{
 			char[] chars = new char[length];
 			lock (nameRandom)
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Reads an enum member from a name value ("/Row" or "Row"); an empty or unknown value
 		/// gives the default.
 		/// </summary>
-		internal static T AllocateCommand<T>(string value, T defaultValue) where T : struct
+		internal static T ParseEnumName<T>(string value, T defaultValue) where T : struct
 		{
 			if (string.IsNullOrEmpty(value))
 			{

@@ -684,7 +684,7 @@ namespace Mivoza.Pdf.NetStandard
                                     {
                                         pendingStream.InternalStream.Position = end;
                                         int bytesRead = pendingStream.InternalStream.Read(candidate, 0, candidate.Length);
-                                        if (PdfSyntaxHelper.BatchBuildMenu(endStreamKeyword, 0, candidate, 0, endStreamKeyword.Length))
+                                        if (PdfSyntaxHelper.BytesEqual(endStreamKeyword, 0, candidate, 0, endStreamKeyword.Length))
                                         {
                                             break;
                                         }
@@ -1422,7 +1422,7 @@ namespace Mivoza.Pdf.NetStandard
                 37, 80, 68, 70, 45
                 }
                 ;
-            int headerOffset = PdfSyntaxHelper.DisconnectSelection(buffer, 0, headerSignature);
+            int headerOffset = PdfSyntaxHelper.IndexOf(buffer, 0, headerSignature);
             if (headerOffset >= 0)
             {
                 version = SymbolLoader.FreePlugin.HideOptions(buffer, headerOffset + 5, 3);
@@ -1453,10 +1453,10 @@ namespace Mivoza.Pdf.NetStandard
                     ;
                 for (int index = bytesRead - startXrefKeyword.Length; index >= 0; index--)
                 {
-                    if (PdfSyntaxHelper.BatchBuildMenu(tail, index, startXrefKeyword, 0, startXrefKeyword.Length))
+                    if (PdfSyntaxHelper.BytesEqual(tail, index, startXrefKeyword, 0, startXrefKeyword.Length))
                     {
                         index += 9;
-                        while (index < bytesRead && PdfSyntaxHelper.ConnectRegistry(tail[index])) index++;
+                        while (index < bytesRead && PdfSyntaxHelper.IsWhiteSpace(tail[index])) index++;
                         int numberStart = index;
                         for (;
                         index < bytesRead &&
@@ -1514,7 +1514,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 long position = this.input.Seek(xrefOffset, SeekOrigin.Begin);
                 int current = this.input.ReadByte();
-                while (PdfSyntaxHelper.ConnectRegistry(current)) current = this.input.ReadByte();
+                while (PdfSyntaxHelper.IsWhiteSpace(current)) current = this.input.ReadByte();
                 this.input.Seek(-1, SeekOrigin.Current);
                 if (current == 'x')
                 {
@@ -2102,7 +2102,7 @@ namespace Mivoza.Pdf.NetStandard
                 37, 80, 68, 70, 45
                 }
                 ;
-            int headerOffset = PdfSyntaxHelper.DisconnectSelection(buffer, 0, headerSignature);
+            int headerOffset = PdfSyntaxHelper.IndexOf(buffer, 0, headerSignature);
             if (headerOffset >= 0)
             {
                 this.input.Position = start + headerOffset + 8;
@@ -2290,7 +2290,7 @@ namespace Mivoza.Pdf.NetStandard
                         byte[] endObjectKeyword = new byte[] { 101, 110, 100, 111, 98, 106 };
                         int keywordLength = endObjectKeyword.Length;
                         this.input.Read(buffer, 0, keywordLength);
-                        while (!PdfSyntaxHelper.BatchBuildMenu(buffer, 0, endStreamKeyword, 0, keywordLength) && !PdfSyntaxHelper.BatchBuildMenu(buffer, 0,
+                        while (!PdfSyntaxHelper.BytesEqual(buffer, 0, endStreamKeyword, 0, keywordLength) && !PdfSyntaxHelper.BytesEqual(buffer, 0,
                         endObjectKeyword, 0, keywordLength))
                         {
                             current = this.input.ReadByte();

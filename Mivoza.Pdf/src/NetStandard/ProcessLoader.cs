@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.NetStandard
 			do
 			{
 				num = this.stream.ReadByte();
-				flag = PdfSyntaxHelper.ConnectRegistry(num);
+				flag = PdfSyntaxHelper.IsWhiteSpace(num);
 			}
 			while (flag);
 			if (num != -1)

@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.NetStandard
 				for (int b = data.ReadByte(); b != -1; b = data.ReadByte())
 				{
 					long end = data.Position - 1;
-					if (PdfSyntaxHelper.ConnectRegistry(b) && data.ReadByte() == 'E' && data.ReadByte() == 'I' && (data.Peek() == -1 || PdfSyntaxHelper.ConnectRegistry(data.Peek())))
+					if (PdfSyntaxHelper.IsWhiteSpace(b) && data.ReadByte() == 'E' && data.ReadByte() == 'I' && (data.Peek() == -1 || PdfSyntaxHelper.IsWhiteSpace(data.Peek())))
 					{
 						data.Position = end;
 						break;

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Portfolios
           throw new ArgumentNullException("attributeKey", "Attribute key cannot be null or empty.");
         // The key is encoded before the slash is added. The Keys property decodes it back, so
         // callers always see the plain key.
-        attributeKey = "/" + PdfSyntaxHelper.DisposeSymbol(attributeKey);
+        attributeKey = "/" + PdfSyntaxHelper.EscapeName(attributeKey);
         return dictionary[attributeKey];
       }
       set
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Portfolios
         // storing a null.
         if (attributeKey == "Type")
           throw new ArgumentException("attributeKey", "'Type' is a reserved key, it cannot be used as an attribute key.");
-        attributeKey = "/" + PdfSyntaxHelper.DisposeSymbol(attributeKey);
+        attributeKey = "/" + PdfSyntaxHelper.EscapeName(attributeKey);
         if (value != null)
           dictionary[attributeKey] = value;
         else
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Portfolios
           // The type entry is hidden from callers, because the setter refuses that key.
           if (key != "/Type")
           {
-            string attributeKey = PdfSyntaxHelper.SaveToolbar(key.Substring(1));
+            string attributeKey = PdfSyntaxHelper.UnescapeName(key.Substring(1));
             list.Add(attributeKey);
           }
         }

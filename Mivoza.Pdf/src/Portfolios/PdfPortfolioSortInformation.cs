@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Portfolios
             // encodes and then adds the slash.
             if (elementAsString.StartsWith("/"))
               elementAsString = elementAsString.Substring(1);
-            string str = PdfSyntaxHelper.SaveToolbar(elementAsString);
+            string str = PdfSyntaxHelper.UnescapeName(elementAsString);
             strArray[index] = str;
           }
         }
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Portfolios
         var pdfCosArray = new PdfCosArray();
         for (int index = 0; index < value.Length; ++index)
         {
-          string str = "/" + PdfSyntaxHelper.DisposeSymbol(value[index]);
+          string str = "/" + PdfSyntaxHelper.EscapeName(value[index]);
           pdfCosArray.Add(new PdfCosName(str));
         }
         dictionary[Mivoza.Pdf.Core.PdfNames.S] = pdfCosArray;

@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Core.Cos
             foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in items)
             {
                 // Writes the key in PDF name syntax followed by one space before its value.
-                PathQueue.DisconnectSelection(saveContext.InsertGroup, PdfSyntaxHelper.DisposeSymbol(pair.Key.Value, true));
+                PathQueue.DisconnectSelection(saveContext.InsertGroup, PdfSyntaxHelper.EscapeName(pair.Key.Value, true));
                 saveContext.InsertGroup.WriteByte((byte)' ');
 
                 // Objects that can be referenced indirectly are written as "n 0 R" rather than

@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(QueueSerializer saveContext, long objectNumber)
 		{
-			PathQueue.DisconnectSelection(saveContext.InsertGroup, PdfSyntaxHelper.DisposeSymbol(nameValue, true));
+			PathQueue.DisconnectSelection(saveContext.InsertGroup, PdfSyntaxHelper.EscapeName(nameValue, true));
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

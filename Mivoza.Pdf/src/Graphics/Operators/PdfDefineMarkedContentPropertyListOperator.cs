@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (_tag != null)
             {
-                PathQueue.DisconnectSelection(stream, PdfSyntaxHelper.DisposeSymbol(_tag.Value, true));
+                PathQueue.DisconnectSelection(stream, PdfSyntaxHelper.EscapeName(_tag.Value, true));
                 stream.WriteByte(32);
             }
 
