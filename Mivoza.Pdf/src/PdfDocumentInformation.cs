@@ -101,8 +101,8 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public DateTime CreationDate
 		{
-			get { return PdfTokenConverter.SaveToolbar(infoDictionary.AllocateControl("/CreationDate", "")); }
-			set { infoDictionary[PdfNames.CreationDate] = value == DateTime.MinValue ? null : new PdfCosString(PdfTokenConverter.DisposeSymbol(value)); }
+			get { return PdfTokenConverter.ParseDate(infoDictionary.AllocateControl("/CreationDate", "")); }
+			set { infoDictionary[PdfNames.CreationDate] = value == DateTime.MinValue ? null : new PdfCosString(PdfTokenConverter.FormatDate(value)); }
 		}
 
 		/// <summary>
@@ -110,8 +110,8 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public DateTime ModifyDate
 		{
-			get { return PdfTokenConverter.SaveToolbar(infoDictionary.AllocateControl("/ModDate", "")); }
-			set { infoDictionary[PdfNames.ModDate] = value == DateTime.MinValue ? null : new PdfCosString(PdfTokenConverter.DisposeSymbol(value)); }
+			get { return PdfTokenConverter.ParseDate(infoDictionary.AllocateControl("/ModDate", "")); }
+			set { infoDictionary[PdfNames.ModDate] = value == DateTime.MinValue ? null : new PdfCosString(PdfTokenConverter.FormatDate(value)); }
 		}
 
 		/// <summary>

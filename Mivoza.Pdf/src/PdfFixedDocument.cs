@@ -1501,7 +1501,7 @@ namespace Mivoza.Pdf
 							Array.Copy(signatureBytes, paddedBytes, signatureBytes.Length);
 							signatureBytes = paddedBytes;
 						}
-						string signatureText = PdfTokenConverter.BatchBuildMenu(signatureBytes);
+						string signatureText = PdfTokenConverter.FormatHexString(signatureBytes);
 						// The Contents value is overwritten in place, so the stream must be
 						// seekable and writable; WriteSignatures therefore runs only after the
 						// whole file has been serialized.

@@ -112,7 +112,7 @@ namespace Mivoza.Pdf
 				// Assumes JS holds a stream; every constructor replaces a missing or string entry
 				// with one.
 				byte[] streamData = (((actionDictionary[PdfNames.JS] as PdfCosStream).DecodedStream) as PdfBlockStream).ToArray();
-				return PdfTokenConverter.DisconnectSelection(streamData, 0, streamData.Length);
+				return PdfTokenConverter.DecodeTextString(streamData, 0, streamData.Length);
 			}
 			set
 			{

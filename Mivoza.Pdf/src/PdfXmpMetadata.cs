@@ -560,9 +560,9 @@ namespace Mivoza.Pdf
                 createDateNode.ParentNode = description;
             }
 
-            // Both dates are converted to text by PdfTokenConverter.UpdateActivator before being
+            // Both dates are converted to text by PdfTokenConverter.FormatXmpDate before being
             // stored.
-            createDateNode.Content = PdfTokenConverter.UpdateActivator(documentInfo.CreationDate);
+            createDateNode.Content = PdfTokenConverter.FormatXmpDate(documentInfo.CreationDate);
 
             var modifyDateNode = description.SelectSingleNode("xmp:ModifyDate");
 
@@ -574,7 +574,7 @@ namespace Mivoza.Pdf
                 modifyDateNode.ParentNode = description;
             }
 
-            modifyDateNode.Content = PdfTokenConverter.UpdateActivator(documentInfo.ModifyDate);
+            modifyDateNode.Content = PdfTokenConverter.FormatXmpDate(documentInfo.ModifyDate);
         }
 
         private void UpdatePdfUaId(XmlNode description, XmlNameCache nameCache)

@@ -141,7 +141,7 @@ namespace Pdf.Tests
         {
             PdfCosDictionaryContainer info = new PdfCosDictionaryContainer();
             byte[] utf16 = new byte[] { 0xFE, 0xFF, 0x00, 0x34, 0x00, 0x32, 0x00, 0xC4 };
-            info["/dvLicenseGuid"] = new PdfCosString(PdfTokenConverter.DisconnectSelection(utf16, 0, utf16.Length));
+            info["/dvLicenseGuid"] = new PdfCosString(PdfTokenConverter.DecodeTextString(utf16, 0, utf16.Length));
 
             PdfDocumentInformation documentInformation = new PdfDocumentInformation();
             Assert.Null(documentInformation.CosDictionary["/dvLicenseGuid"]);

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Actions
 				if (stream != null)
 				{
 					byte[] data = stream.Stream;
-					return PdfTokenConverter.DisconnectSelection(data, 0, data.Length);
+					return PdfTokenConverter.DecodeTextString(data, 0, data.Length);
 				}
 				PdfCosDictionary fileSpecification = value as PdfCosDictionary;
 				if (fileSpecification != null)

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Annotations
       // Flags start as 4, which is the Print bit read by the Print property, so a new annotation
       // prints by default.
       annotationDictionary[PdfNames.F] = new PdfCosNumber(4);
-      annotationDictionary[PdfNames.M] = new PdfCosString(PdfTokenConverter.DisposeSymbol(DateTime.Now));
+      annotationDictionary[PdfNames.M] = new PdfCosString(PdfTokenConverter.FormatDate(DateTime.Now));
       annotationDictionary[PdfNames.NM] = new PdfCosString(System.Guid.NewGuid().ToString("D"));
       // Starts as a 1x1 rectangle at the origin so that Rect is always present; the Page setter
       // replaces it once the annotation is placed on a page.
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        return PdfTokenConverter.SaveToolbar(annotationDictionary.AllocateControl("/CreationDate", ""));
+        return PdfTokenConverter.ParseDate(annotationDictionary.AllocateControl("/CreationDate", ""));
       }
       set
       {
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Annotations
         // so a first assignment always writes.
         if (value != CreationDate)
         {
-          annotationDictionary[PdfNames.CreationDate] = new PdfCosString(PdfTokenConverter.DisposeSymbol(value));
+          annotationDictionary[PdfNames.CreationDate] = new PdfCosString(PdfTokenConverter.FormatDate(value));
         }
       }
     }
@@ -352,13 +352,13 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        return PdfTokenConverter.SaveToolbar(annotationDictionary.AllocateControl("/M", ""));
+        return PdfTokenConverter.ParseDate(annotationDictionary.AllocateControl("/M", ""));
       }
       set
       {
         if (value != ModifiedDate)
         {
-          annotationDictionary[PdfNames.M] = new PdfCosString(PdfTokenConverter.DisposeSymbol(value));
+          annotationDictionary[PdfNames.M] = new PdfCosString(PdfTokenConverter.FormatDate(value));
         }
       }
 

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// New markup annotations record their creation time, and the default subject is the
 			// runtime class name, so subclasses get their own name.
-			DisposeClient[PdfNames.CreationDate] = new PdfCosString(PdfTokenConverter.DisposeSymbol(System.DateTime.Now));
+			DisposeClient[PdfNames.CreationDate] = new PdfCosString(PdfTokenConverter.FormatDate(System.DateTime.Now));
 			Subject = GetType().Name;
 		}
 

@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Content
 							throw new Mivoza.Pdf.Core.Exceptions.PdfInvalidPageContentException("Too many operands in page content stream.");
 						}
 						this.numericOperands[0] += 1.0;
-						this.numericOperands[(int)this.numericOperands[0]] = Mivoza.Pdf.NetStandard.PdfTokenConverter.ConnectRegistry(this.workBuffer, 0, tokenLength);
+						this.numericOperands[(int)this.numericOperands[0]] = Mivoza.Pdf.NetStandard.PdfTokenConverter.ParseNumber(this.workBuffer, 0, tokenLength);
 						break;
 					case Mivoza.Pdf.NetStandard.ConnectionStack.generator:
 					{

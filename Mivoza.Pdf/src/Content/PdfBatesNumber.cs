@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Content
                 // Any earlier Bates entry in PieceInfo is replaced; /Private /BatesN is the marker
                 // RemovePieceInfo looks for.
                 pieceInfo["/MIVOZA.PDF:BatesNumber"] = applicationData;
-                applicationData["/LastModified"] = new PdfCosString(PdfTokenConverter.DisposeSymbol(DateTime.Now));
+                applicationData["/LastModified"] = new PdfCosString(PdfTokenConverter.FormatDate(DateTime.Now));
                 applicationData["/Private"] = new PdfCosName("/BatesN");
                 applicationData["/DocSettings"] = new PdfCosString(settings);
             }

@@ -84,11 +84,11 @@ namespace Mivoza.Pdf.DigitalSignatures
 			SaveToolbar[PdfNames.Type] = PdfNames.Sig;
 			SaveToolbar[PdfNames.Filter] = new PdfCosName("/Adobe.PPKLite");
 			SaveToolbar[PdfNames.SubFilter] = new PdfCosName("/adbe.pkcs7.detached");
-			SaveToolbar[PdfNames.M] = new PdfCosString(PdfTokenConverter.DisposeSymbol(DateTime.Now));
+			SaveToolbar[PdfNames.M] = new PdfCosString(PdfTokenConverter.FormatDate(DateTime.Now));
 
 			// Contents is reserved as contentsLength zero bytes, so the signature written later
 			// must fit inside this space.
-			string data = PdfTokenConverter.BatchBuildMenu(new byte[contentsLength]);
+			string data = PdfTokenConverter.FormatHexString(new byte[contentsLength]);
 			SaveToolbar[PdfNames.Contents] = new PdfCosRawString(data);
 
 

@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
 				if (s != null)
 				{
-					return PdfTokenConverter.SaveToolbar(s);
+					return PdfTokenConverter.ParseDate(s);
 				}
 
 				return DateTime.MinValue;
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 			set
 			{
 				// Initialize date of signing.
-				var s = PdfTokenConverter.DisposeSymbol(value == DateTime.MinValue ? DateTime.Now : value);
+				var s = PdfTokenConverter.FormatDate(value == DateTime.MinValue ? DateTime.Now : value);
 				_signature[PdfNames.M] = new PdfCosString(s);
 			}
 		}

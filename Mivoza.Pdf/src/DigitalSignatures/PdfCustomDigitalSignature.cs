@@ -23,10 +23,10 @@ namespace Mivoza.Pdf.DigitalSignatures
             SaveToolbar[PdfNames.SubFilter] = new PdfCosName("/adbe.pkcs7.detached");
             // The signing time uses the local clock at construction, not the time CreateSignature
             // runs.
-            SaveToolbar[PdfNames.M] = new PdfCosString(PdfTokenConverter.DisposeSymbol(DateTime.Now));
+            SaveToolbar[PdfNames.M] = new PdfCosString(PdfTokenConverter.FormatDate(DateTime.Now));
             // Contents is reserved from signatureSize zero bytes. That size is also the length
             // reported through ConnectRegistry.
-            string signatureReserveBlock = PdfTokenConverter.BatchBuildMenu(new byte[signatureSize]);
+            string signatureReserveBlock = PdfTokenConverter.FormatHexString(new byte[signatureSize]);
             SaveToolbar[PdfNames.Contents] = new PdfCosRawString(signatureReserveBlock);
         }
         internal override byte[] BatchBuildMenu(ProjectResolver contentStream)

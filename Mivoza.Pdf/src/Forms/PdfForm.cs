@@ -609,7 +609,7 @@ namespace Mivoza.Pdf.Forms
 			PdfCosDictionary pdfCosDictionary = new PdfCosDictionary();
 			pdfCosDictionary[PdfNames.F] = new PdfCosString(pdfFileName);
 			PdfCosArray pdfCosArray = new PdfCosArray();
-			PdfCosRawString pdfCosRawString = new PdfCosRawString(PdfTokenConverter.BatchBuildMenu(document.ID));
+			PdfCosRawString pdfCosRawString = new PdfCosRawString(PdfTokenConverter.FormatHexString(document.ID));
 			// The same ID string is added twice, as both the original and the modified identifier.
 			pdfCosArray.Add(pdfCosRawString);
 			pdfCosArray.Add(pdfCosRawString);
@@ -672,7 +672,7 @@ namespace Mivoza.Pdf.Forms
 			xmlWriter.WriteAttributeString("href", pdfFileName);
 			xmlWriter.WriteEndElement();
 			xmlWriter.WriteStartElement("ids");
-			string value = PdfTokenConverter.BatchBuildMenu(document.ID);
+			string value = PdfTokenConverter.FormatHexString(document.ID);
 			// The first and last characters of the ID string are removed before it is written as
 			// an attribute.
 			value = value.Substring(1, value.Length - 2);

@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Forms
 
             if (dateObject != null)
             {
-                dateString = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}", PdfTokenConverter.SaveToolbar(dateObject.Value));
+                dateString = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}", PdfTokenConverter.ParseDate(dateObject.Value));
             }
 
             double contactStringWidth = signatureFont.FormatBookmark(contactString);

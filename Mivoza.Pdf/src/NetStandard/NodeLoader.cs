@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					string creationDate = dict.AllocateControl("/CreationDate", "");
 					if (creationDate != "")
-						result = PdfTokenConverter.SaveToolbar(creationDate);
+						result = PdfTokenConverter.ParseDate(creationDate);
 				}
 
 				return result;
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.NetStandard
 					this.fileStream[PdfNames.Params] = dict;
 				}
 
-				dict[PdfNames.CreationDate] = new PdfCosString(PdfTokenConverter.DisposeSymbol(value));
+				dict[PdfNames.CreationDate] = new PdfCosString(PdfTokenConverter.FormatDate(value));
 			}
 		}
 
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.NetStandard
 					string modDate = dict.AllocateControl("/ModDate", "");
 					if (modDate != "")
 					{
-						result = PdfTokenConverter.SaveToolbar(modDate);
+						result = PdfTokenConverter.ParseDate(modDate);
 					}
 				}
 
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.NetStandard
 					this.fileStream[PdfNames.Params] = dict;
 				}
 
-				dict[PdfNames.ModDate] = new PdfCosString(PdfTokenConverter.DisposeSymbol(value));
+				dict[PdfNames.ModDate] = new PdfCosString(PdfTokenConverter.FormatDate(value));
 			}
 		}
 	}

@@ -100,11 +100,11 @@ namespace Mivoza.Pdf.NetStandard
 				case ConnectionStack.variableToken:
 					if (pendingNumbers == 0)
 					{
-						firstNumber = (int)PdfTokenConverter.ConnectRegistry(buffer, 0, tokenLength);
+						firstNumber = (int)PdfTokenConverter.ParseNumber(buffer, 0, tokenLength);
 					}
 					if (pendingNumbers == 1)
 					{
-						secondNumber = (int)PdfTokenConverter.ConnectRegistry(buffer, 0, tokenLength);
+						secondNumber = (int)PdfTokenConverter.ParseNumber(buffer, 0, tokenLength);
 					}
 					pendingNumbers++;
 					break;
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.NetStandard
 					pdfCosArray.Add(PdfNames.GetMatchingName("/" + SymbolLoader.FreePlugin.HideOptions(buffer, 0, tokenLength)));
 					break;
 				case ConnectionStack.rootSession:
-					pdfCosArray.Add(new PdfCosNumber(PdfTokenConverter.ConnectRegistry(buffer, 0, tokenLength)));
+					pdfCosArray.Add(new PdfCosNumber(PdfTokenConverter.ParseNumber(buffer, 0, tokenLength)));
 					break;
 				case ConnectionStack.generator:
 				{
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						data = new byte[0];
 					}
-					PdfCosString pdfCosString = new PdfCosString(PdfTokenConverter.DisconnectSelection(data, 0, data.Length))
+					PdfCosString pdfCosString = new PdfCosString(PdfTokenConverter.DecodeTextString(data, 0, data.Length))
 					{
 						BinaryValue = data
 					};
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.NetStandard
 						node = PdfNames.GetMatchingName("/" + SymbolLoader.FreePlugin.HideOptions(buffer, 0, tokenLength));
 						break;
 					case ConnectionStack.rootSession:
-						node = new PdfCosNumber(PdfTokenConverter.ConnectRegistry(buffer, 0, tokenLength));
+						node = new PdfCosNumber(PdfTokenConverter.ParseNumber(buffer, 0, tokenLength));
 						break;
 					case ConnectionStack.generator:
 					{
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.NetStandard
 						data = securityHandler.ClearGroup(data, (int)objectNumber, generation);
 						// Unlike arrays, a failed decryption here stores a string built with no
 						// data.
-						node = ((data == null) ? ((PdfCosObject)new PdfCosString()) : ((PdfCosObject)new PdfCosString(PdfTokenConverter.DisconnectSelection(data, 0, data.Length)) { BinaryValue = data }));
+						node = ((data == null) ? ((PdfCosObject)new PdfCosString()) : ((PdfCosObject)new PdfCosString(PdfTokenConverter.DecodeTextString(data, 0, data.Length)) { BinaryValue = data }));
 						break;
 					}
 					case ConnectionStack.propStoreMap:
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.NetStandard
 						break;
 					case ConnectionStack.variableToken:
 					{
-						long firstNumber = (long)PdfTokenConverter.ConnectRegistry(buffer, 0, tokenLength);
+						long firstNumber = (long)PdfTokenConverter.ParseNumber(buffer, 0, tokenLength);
 						tokenLength = lexer.AllocateCommand(buffer, out tokenType);
 						if (tokenLength < 0)
 						{
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 						if (tokenType == ConnectionStack.variableToken)
 						{
-							long secondNumber = (long)PdfTokenConverter.ConnectRegistry(buffer, 0, tokenLength);
+							long secondNumber = (long)PdfTokenConverter.ParseNumber(buffer, 0, tokenLength);
 							tokenLength = lexer.AllocateCommand(buffer, out tokenType);
 							if (tokenLength < 0)
 							{
@@ -375,10 +375,10 @@ namespace Mivoza.Pdf.NetStandard
 				break;
 			case ConnectionStack.variableToken:
 			case ConnectionStack.rootSession:
-				pdfCosObject = new PdfCosNumber(PdfTokenConverter.ConnectRegistry(buffer, 0, tokenLength));
+				pdfCosObject = new PdfCosNumber(PdfTokenConverter.ParseNumber(buffer, 0, tokenLength));
 				break;
 			case ConnectionStack.generator:
-				pdfCosObject = new PdfCosString(PdfTokenConverter.DisconnectSelection(buffer, 0, tokenLength));
+				pdfCosObject = new PdfCosString(PdfTokenConverter.DecodeTextString(buffer, 0, tokenLength));
 				break;
 			case ConnectionStack.propStoreMap:
 				pdfCosObject = new PdfCosBoolean(true);
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.NetStandard
 				return null;
 			}
 			// Numbers are truncated to int when cast, so fractional input is not rejected.
-			objectNumber = (int)PdfTokenConverter.ConnectRegistry(buffer, 0, tokenLength);
+			objectNumber = (int)PdfTokenConverter.ParseNumber(buffer, 0, tokenLength);
 			tokenLength = lexer.AllocateCommand(buffer, out tokenType);
 			if (tokenLength < 0)
 			{
@@ -427,7 +427,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				return null;
 			}
-			generation = (int)PdfTokenConverter.ConnectRegistry(buffer, 0, tokenLength);
+			generation = (int)PdfTokenConverter.ParseNumber(buffer, 0, tokenLength);
 			tokenLength = lexer.AllocateCommand(buffer, out tokenType);
 			if (tokenLength < 0)
 			{
@@ -469,7 +469,7 @@ namespace Mivoza.Pdf.NetStandard
 				pdfCosObject = PdfNames.GetMatchingName("/" + SymbolLoader.FreePlugin.HideOptions(buffer, 0, tokenLength));
 				break;
 			case ConnectionStack.rootSession:
-				pdfCosObject = new PdfCosNumber(PdfTokenConverter.ConnectRegistry(buffer, 0, tokenLength));
+				pdfCosObject = new PdfCosNumber(PdfTokenConverter.ParseNumber(buffer, 0, tokenLength));
 				break;
 			case ConnectionStack.generator:
 			{
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.NetStandard
 				data = securityHandler.ClearGroup(data, (int)objectNumber, generation);
 				if (data != null)
 				{
-					pdfCosObject = new PdfCosString(PdfTokenConverter.DisconnectSelection(data, 0, data.Length))
+					pdfCosObject = new PdfCosString(PdfTokenConverter.DecodeTextString(data, 0, data.Length))
 					{
 						BinaryValue = data
 					};
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.NetStandard
 				break;
 			case ConnectionStack.variableToken:
 			{
-				int firstNumber = (int)PdfTokenConverter.ConnectRegistry(buffer, 0, tokenLength);
+				int firstNumber = (int)PdfTokenConverter.ParseNumber(buffer, 0, tokenLength);
 				tokenLength = lexer.AllocateCommand(buffer, out tokenType);
 				if (tokenLength < 0)
 				{
@@ -517,7 +517,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				if (tokenType == ConnectionStack.variableToken)
 				{
-					int secondNumber = (int)PdfTokenConverter.ConnectRegistry(buffer, 0, tokenLength);
+					int secondNumber = (int)PdfTokenConverter.ParseNumber(buffer, 0, tokenLength);
 					tokenLength = lexer.AllocateCommand(buffer, out tokenType);
 					if (tokenLength < 0)
 					{

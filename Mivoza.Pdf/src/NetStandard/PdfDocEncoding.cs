@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.NetStandard
 			char[] chars = new char[256];
 			for (int code = 0; code < 256; code++)
 			{
-				chars[code] = PdfTokenConverter.DisconnectSelection(codes, code, 1)[0];
+				chars[code] = PdfTokenConverter.DecodeTextString(codes, code, 1)[0];
 			}
 			this.urlHandle = new string(chars);
 		}

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Reads a PDF number token, for example "12", "-3.5", ".25" or "+4.".
 		/// </summary>
-		internal static double ConnectRegistry(byte[] buffer, int offset, int length)
+		internal static double ParseNumber(byte[] buffer, int offset, int length)
 		{
 			bool negative = false;
 			double value = 0;
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Decodes a PDF text string: UTF-16BE or UTF-8 when it starts with a byte order mark,
 		/// otherwise PDFDocEncoding.
 		/// </summary>
-		internal static string DisconnectSelection(byte[] data, int offset, int length)
+		internal static string DecodeTextString(byte[] data, int offset, int length)
 		{
 			if ((length >= 2) && (data[offset] == 0xFE) && (data[offset + 1] == 0xFF))
 			{
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Encodes a text string: PDFDocEncoding when every character has a code there, otherwise
 		/// UTF-16BE with byte order mark. Null gives null.
 		/// </summary>
-		internal static byte[] ToggleToolbox(string text)
+		internal static byte[] EncodeTextString(string text)
 		{
 			if (text == null)
 			{
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Formats a date as a PDF date string, for example "D:20240131142500+01'00'".
 		/// </summary>
-		internal static string DisposeSymbol(DateTime value)
+		internal static string FormatDate(DateTime value)
 		{
 			string text = "D:" + value.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture);
 			if (value.Kind == DateTimeKind.Utc)
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Formats a date for XMP, for example "2024-01-31T14:25:00+01:00".
 		/// </summary>
-		internal static string UpdateActivator(DateTime value)
+		internal static string FormatXmpDate(DateTime value)
 		{
 			if (value.Kind == DateTimeKind.Utc)
 			{
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Reads a PDF date string ("D:YYYYMMDDHHmmSSOHH'mm'", every part after the year optional)
 		/// as local time. Text that is no date gives DateTime.MinValue.
 		/// </summary>
-		internal static DateTime SaveToolbar(string text)
+		internal static DateTime ParseDate(string text)
 		{
 			if (string.IsNullOrEmpty(text))
 			{
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Formats bytes as a PDF hex string with its angle brackets, for example "&lt;0AFF&gt;".
 		/// </summary>
-		internal static string BatchBuildMenu(byte[] data)
+		internal static string FormatHexString(byte[] data)
 		{
 			StringBuilder sb = new StringBuilder(data.Length * 2 + 2);
 			sb.Append('<');

@@ -1463,7 +1463,7 @@ namespace Mivoza.Pdf.NetStandard
                         tail[index] >= 48 && tail[index] <= 57;
                         index++)
                             ;
-                        startXref = (long)PdfTokenConverter.ConnectRegistry(tail, numberStart, index - numberStart);
+                        startXref = (long)PdfTokenConverter.ParseNumber(tail, numberStart, index - numberStart);
                         break;
                     }
                 }
@@ -1574,13 +1574,13 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     return false;
                 }
-                firstObject = (int)PdfTokenConverter.ConnectRegistry(tokenBuffer, 0, tokenLength);
+                firstObject = (int)PdfTokenConverter.ParseNumber(tokenBuffer, 0, tokenLength);
                 tokenLength = this.parser.UpdateActivator.AllocateCommand(tokenBuffer, out tokenType);
                 if (tokenType != ConnectionStack.variableToken)
                 {
                     return false;
                 }
-                objectCount = (int)PdfTokenConverter.ConnectRegistry(tokenBuffer, 0, tokenLength);
+                objectCount = (int)PdfTokenConverter.ParseNumber(tokenBuffer, 0, tokenLength);
                 if (firstObject < 0 || objectCount < 0 || (long)firstObject + objectCount > this.input.Length)
                 {
                     return false;
@@ -1593,13 +1593,13 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         return false;
                     }
-                    offset = (long)PdfTokenConverter.ConnectRegistry(tokenBuffer, 0, tokenLength);
+                    offset = (long)PdfTokenConverter.ParseNumber(tokenBuffer, 0, tokenLength);
                     tokenLength = this.parser.UpdateActivator.AllocateCommand(tokenBuffer, out tokenType);
                     if (tokenType != ConnectionStack.variableToken)
                     {
                         return false;
                     }
-                    generation = (int)PdfTokenConverter.ConnectRegistry(tokenBuffer, 0, tokenLength);
+                    generation = (int)PdfTokenConverter.ParseNumber(tokenBuffer, 0, tokenLength);
                     tokenLength = this.parser.UpdateActivator.AllocateCommand(tokenBuffer, out tokenType);
                     entryType = (char)tokenBuffer[0];
 
@@ -1822,12 +1822,12 @@ namespace Mivoza.Pdf.NetStandard
                 int tokenLength = streamParser.UpdateActivator.AllocateCommand(buffer, out tokenType);
                 if (tokenType == ConnectionStack.variableToken)
                 {
-                    objectNumbers[headerIndex] = (int)PdfTokenConverter.ConnectRegistry(buffer, 0, tokenLength);
+                    objectNumbers[headerIndex] = (int)PdfTokenConverter.ParseNumber(buffer, 0, tokenLength);
                 }
                 tokenLength = streamParser.UpdateActivator.AllocateCommand(buffer, out tokenType);
                 if (tokenType == ConnectionStack.variableToken)
                 {
-                    objectOffsets[headerIndex] = (int)PdfTokenConverter.ConnectRegistry(buffer, 0, tokenLength);
+                    objectOffsets[headerIndex] = (int)PdfTokenConverter.ParseNumber(buffer, 0, tokenLength);
                 }
             }
             for (int objectIndex = 0; objectIndex < objectCount; objectIndex++)
@@ -2125,7 +2125,7 @@ namespace Mivoza.Pdf.NetStandard
                     previousNumberPosition = lastNumberPosition;
                     previousNumber = lastNumber;
                     lastNumberPosition = tokenPosition;
-                    lastNumber = (int)PdfTokenConverter.ConnectRegistry(buffer, 0, tokenLength);
+                    lastNumber = (int)PdfTokenConverter.ParseNumber(buffer, 0, tokenLength);
                 }
                 if (tokenType == ConnectionStack.urlHandle)
                 {

@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.PdfFunctions {
                      break;
                   case ConnectionStack.variableToken:
                   case ConnectionStack.rootSession:
-                     double number = PdfTokenConverter.ConnectRegistry(buffer, 0, length);
+                     double number = PdfTokenConverter.ParseNumber(buffer, 0, length);
                      operation = new Operation(OperationType.Number, number);
                      block.Add(operation);
                      break;
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.PdfFunctions {
                      break;
                   case ConnectionStack.variableToken:
                   case ConnectionStack.rootSession:
-                     double number = PdfTokenConverter.ConnectRegistry(buffer, 0, length);
+                     double number = PdfTokenConverter.ParseNumber(buffer, 0, length);
                      operation = new Operation(OperationType.Number, number);
                      program.Add(operation);
                      break;

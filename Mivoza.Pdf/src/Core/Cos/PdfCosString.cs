@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // Bytes from the string are computed first and then replaced by binaryValue when that
             // is set.
-            byte[] veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries = Mivoza.Pdf.NetStandard.PdfTokenConverter.ToggleToolbox(stringValue);
+            byte[] veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries = Mivoza.Pdf.NetStandard.PdfTokenConverter.EncodeTextString(stringValue);
             if (binaryValue != null)
                 veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries = binaryValue;
             // A null byte array skips the encryption step and is written as an empty literal "()".

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 						PdfCosString text = (m_text[i] as PdfCosString);
 						// Raw binary bytes are used when present. Otherwise the string value is
 						// converted to bytes.
-						byte[] data = text.BinaryValue != null ? text.BinaryValue : NetStandard.PdfTokenConverter.ToggleToolbox(text.Value);
+						byte[] data = text.BinaryValue != null ? text.BinaryValue : NetStandard.PdfTokenConverter.EncodeTextString(text.Value);
 						text.InsertDockingPane(stream, data);
 					}
 				} // End of for

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			{
 				// Binary bytes take precedence over the string value. A null text writes nothing,
 				// including the keyword.
-				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : NetStandard.PdfTokenConverter.ToggleToolbox(m_text.Value);
+				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : NetStandard.PdfTokenConverter.EncodeTextString(m_text.Value);
 				m_text.InsertDockingPane(stream, data);
 				base.SelectPane(stream);
 			} // End of if

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				// The operand order is word spacing, character spacing, then the string. The whole
 				// operator is skipped when the text is null.
 				NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_wordSpacing, m_characterSpacing });
-				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : NetStandard.PdfTokenConverter.ToggleToolbox(m_text.Value);
+				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : NetStandard.PdfTokenConverter.EncodeTextString(m_text.Value);
 				m_text.InsertDockingPane(stream, data);
 				base.SelectPane(stream);
 			} // End of if

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			if (m_text != null)
 			{
 				// A null text produces no output for this operator.
-				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : NetStandard.PdfTokenConverter.ToggleToolbox(m_text.Value);
+				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : NetStandard.PdfTokenConverter.EncodeTextString(m_text.Value);
 				m_text.InsertDockingPane(stream, data);
 				base.SelectPane(stream);
 			} // End of if
