@@ -1061,7 +1061,7 @@ namespace Mivoza.Pdf
 						PdfCosDictionary pdfCosDictionary3 = pdfCosDictionary2[PdfNames.DR] as PdfCosDictionary;
 						if (pdfCosDictionary3 != null)
 						{
-							pdfCosDictionary = PdfPageHelper.DisposeSymbol(pdfCosDictionary, pdfCosDictionary3);
+							pdfCosDictionary = PdfPageHelper.MergeResources(pdfCosDictionary, pdfCosDictionary3);
 						}
 					}
 				}

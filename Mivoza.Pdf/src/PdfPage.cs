@@ -105,7 +105,7 @@ namespace Mivoza.Pdf
 				resources[PdfNames.Type] = null; // will be set on save only if actually needed.
 			}
 
-			PdfCosArray mediaBoxPdfArray = PdfPageHelper.SaveToolbar(pageContainer, PdfNames.MediaBox) as PdfCosArray;
+			PdfCosArray mediaBoxPdfArray = PdfPageHelper.GetInheritedAttribute(pageContainer, PdfNames.MediaBox) as PdfCosArray;
 			if (mediaBoxPdfArray != null)
 			{
 				if (mediaBoxPdfArray.Length == 4)
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf
 				this.MediaBox = new PdfStandardRectangle(0, 0, 612, 792);
 			}
 
-			PdfCosArray cropBoxPdfArray = PdfPageHelper.SaveToolbar(pageContainer, PdfNames.CropBox) as PdfCosArray;
+			PdfCosArray cropBoxPdfArray = PdfPageHelper.GetInheritedAttribute(pageContainer, PdfNames.CropBox) as PdfCosArray;
 			if (cropBoxPdfArray != null)
 			{
 				if (cropBoxPdfArray.Length == 4)
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			PdfCosArray artBoxPdfArray = PdfPageHelper.SaveToolbar(pageContainer, PdfNames.ArtBox) as PdfCosArray;
+			PdfCosArray artBoxPdfArray = PdfPageHelper.GetInheritedAttribute(pageContainer, PdfNames.ArtBox) as PdfCosArray;
 			if (artBoxPdfArray != null)
 			{
 				if (artBoxPdfArray.Length == 4)
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			PdfCosArray trimBoxPdfArray = PdfPageHelper.SaveToolbar(pageContainer, PdfNames.TrimBox) as PdfCosArray;
+			PdfCosArray trimBoxPdfArray = PdfPageHelper.GetInheritedAttribute(pageContainer, PdfNames.TrimBox) as PdfCosArray;
 			if (trimBoxPdfArray != null)
 			{
 				if (trimBoxPdfArray.Length == 4)
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			PdfCosArray bleedBoxPdfArray = PdfPageHelper.SaveToolbar(pageContainer, PdfNames.BleedBox) as PdfCosArray;
+			PdfCosArray bleedBoxPdfArray = PdfPageHelper.GetInheritedAttribute(pageContainer, PdfNames.BleedBox) as PdfCosArray;
 			if (bleedBoxPdfArray != null)
 			{
 				if (bleedBoxPdfArray.Length == 4)
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf
 			}
 
 			// Read page rotation.
-			PdfCosNumber rotationPdfNumber = PdfPageHelper.SaveToolbar(pageContainer, PdfNames.Rotate) as PdfCosNumber;
+			PdfCosNumber rotationPdfNumber = PdfPageHelper.GetInheritedAttribute(pageContainer, PdfNames.Rotate) as PdfCosNumber;
 			if (rotationPdfNumber != null)
 			{
 				// Normalizes to 0..359 so negative and oversized values map onto the four legal
@@ -608,7 +608,7 @@ namespace Mivoza.Pdf
 				// The visited map lets resource dictionaries that are shared or refer back to each
 				// other be handled once.
 				Dictionary<PdfCosDictionary, PdfCosDictionary> visited = new Dictionary<PdfCosDictionary, PdfCosDictionary>();
-				PdfPageHelper.UpdateActivator(resources, visited);
+				PdfPageHelper.WriteEmbeddedFonts(resources, visited);
 			}
 
 			if (m_annotations != null)
@@ -914,7 +914,7 @@ namespace Mivoza.Pdf
 			{
 				// Rotate is inheritable, so a value set on a parent pages node applies here too.
 				// The result is always in 0..359, e.g. -90 gives 270.
-				PdfCosNumber rotationPdfNumber = PdfPageHelper.SaveToolbar(CosDictionary, PdfNames.Rotate) as PdfCosNumber;
+				PdfCosNumber rotationPdfNumber = PdfPageHelper.GetInheritedAttribute(CosDictionary, PdfNames.Rotate) as PdfCosNumber;
 				int rotation = rotationPdfNumber != null ? (int)rotationPdfNumber.Value : 0;
 				rotation = rotation % 360;
 				if (rotation < 0) rotation = rotation + 360;
@@ -1285,12 +1285,12 @@ namespace Mivoza.Pdf
 
 		public PdfPoint ConvertVisualPointToStandardPoint(PdfPoint point)
 		{
-			return PdfPageHelper.DisconnectSelection(point, this);
+			return PdfPageHelper.VisualToPage(point, this);
 		}
 
 		public PdfPoint ConvertStandardPointToVisualPoint(PdfPoint point)
 		{
-			return PdfPageHelper.ToggleToolbox(point, this);
+			return PdfPageHelper.PageToVisual(point, this);
 		}
 
 		public PdfStandardRectangle ConvertVisualRectangleToStandardRectangle(PdfVisualRectangle visualRectangle)

@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Annotations
         {
           if (visualRectangle != null)
           {
-            ToggleServer = PdfPageHelper.ConnectRegistry(visualRectangle, page);
+            ToggleServer = PdfPageHelper.VisualToPageRectangle(visualRectangle, page);
           }
           // The page rotation is copied only when no rotation is set and the dictionary has no /P
           // entry yet. An annotation that is being loaded or re-attached keeps its stored
@@ -533,14 +533,14 @@ namespace Mivoza.Pdf.Annotations
         {
           return visualRectangle;
         }
-        return PdfPageHelper.BatchBuildMenu(ToggleServer, Page);
+        return PdfPageHelper.PageToVisualRectangle(ToggleServer, Page);
       }
       set
       {
         visualRectangle = value;
         if (page != null)
         {
-          ToggleServer = PdfPageHelper.ConnectRegistry(value, page);
+          ToggleServer = PdfPageHelper.VisualToPageRectangle(value, page);
         }
       }
     }
@@ -887,7 +887,7 @@ namespace Mivoza.Pdf.Annotations
       {
         if (appearanceDictionary[PdfNames.Resources] is PdfCosDictionary resDic)
         {
-          PdfPageHelper.UpdateActivator(resDic, resources);
+          PdfPageHelper.WriteEmbeddedFonts(resDic, resources);
         }
         return;
       }
@@ -900,7 +900,7 @@ namespace Mivoza.Pdf.Annotations
         {
           if (appDic[PdfNames.Resources] is PdfCosDictionary resDic)
           {
-            PdfPageHelper.UpdateActivator(resDic, resources);
+            PdfPageHelper.WriteEmbeddedFonts(resDic, resources);
           }
         }
       }

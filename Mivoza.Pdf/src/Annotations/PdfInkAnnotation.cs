@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Annotations
 									double y = arr.GetElementAsNumber((2 * j) + 1);
 									if (Page != null)
 									{
-										points[i][j] = PdfPageHelper.ToggleToolbox(new PdfPoint(x, y), Page);
+										points[i][j] = PdfPageHelper.PageToVisual(new PdfPoint(x, y), Page);
 									}
 									else
 									{
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Annotations
 									// Points are converted into page coordinates before storing,
 									// the reverse of the conversion the getter applies, so a set
 									// followed by a get returns the caller's coordinates.
-									PdfPoint point = PdfPageHelper.DisconnectSelection(value[i][j], Page);
+									PdfPoint point = PdfPageHelper.VisualToPage(value[i][j], Page);
 									cosArray.Add(new PdfCosNumber(point.X));
 									cosArray.Add(new PdfCosNumber(point.Y));
 

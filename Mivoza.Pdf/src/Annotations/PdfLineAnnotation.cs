@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Annotations
                         // before setting a point.
                         if (this.Page != null)
                         {
-                            point = PdfPageHelper.ToggleToolbox(point, this.Page);
+                            point = PdfPageHelper.PageToVisual(point, this.Page);
                         }
                     }
                 }
@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // The value is converted back to stored page coordinates before it is written into
                 // /L and used for the Rect.
-                value = PdfPageHelper.DisconnectSelection(value, this.Page);
+                value = PdfPageHelper.VisualToPage(value, this.Page);
 
                 lineCoordinates[0] = new PdfCosNumber(value.X);
                 lineCoordinates[1] = new PdfCosNumber(value.Y);
@@ -458,7 +458,7 @@ namespace Mivoza.Pdf.Annotations
 
                         if (this.Page != null)
                         {
-                            point = PdfPageHelper.ToggleToolbox(point, this.Page);
+                            point = PdfPageHelper.PageToVisual(point, this.Page);
                         }
                     }
                 }
@@ -489,7 +489,7 @@ namespace Mivoza.Pdf.Annotations
                     this.DisposeClient[PdfNames.L] = lineCoordinates;
                 }
 
-                value = PdfPageHelper.DisconnectSelection(value, this.Page);
+                value = PdfPageHelper.VisualToPage(value, this.Page);
 
                 lineCoordinates[2] = new PdfCosNumber(value.X);
                 lineCoordinates[3] = new PdfCosNumber(value.Y);

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Annotations
                                 // With a page attached, each stored vertex goes through
                                 // ToggleToolbox with that page; without one, raw stored
                                 // coordinates are returned.
-                                points[i] = PdfPageHelper.ToggleToolbox(new PdfPoint(x, y), Page);
+                                points[i] = PdfPageHelper.PageToVisual(new PdfPoint(x, y), Page);
                             }
                             else
                             {
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Annotations
                         // bounds.
                         if (value[i] != null)
                         {
-                            PdfPoint point = PdfPageHelper.DisconnectSelection(value[i], Page);
+                            PdfPoint point = PdfPageHelper.VisualToPage(value[i], Page);
                             cosPoints.Add(new PdfCosNumber(point.X));
                             cosPoints.Add(new PdfCosNumber(point.Y));
                             if (point.X < minX) minX = point.X;

@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Annotations {
                             vRect.Width = appearance.Width;
                             vRect.Height = appearance.Height;
                             if (page != null) {
-                                PdfStandardRectangle rect = Bar.ConnectRegistry(vRect, page);
+                                PdfStandardRectangle rect = Bar.VisualToPageRectangle(vRect, page);
                                 DisposeClient[PdfNames.Rect] = rect.MediaBoxArray;
                             }
                         }

@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Annotations
                             visualRect.Height = appearance.Height;
                             if (page != null)
                             {
-                                PdfStandardRectangle stdRect = PdfPageHelper.ConnectRegistry(visualRect, page);
+                                PdfStandardRectangle stdRect = PdfPageHelper.VisualToPageRectangle(visualRect, page);
                                 DisposeClient[PdfNames.Rect] = stdRect.MediaBoxArray;
                             }
                         }

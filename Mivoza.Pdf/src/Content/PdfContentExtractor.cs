@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Content
 
                     for (int n = 0; n < imgVisualObject.Image.ImageCorners.Length; ++n)
                     {
-                        imgVisualObject.Image.ImageCorners[n] = PdfPageHelper.ToggleToolbox(imgVisualObject.Image.ImageCorners[n], this.page);
+                        imgVisualObject.Image.ImageCorners[n] = PdfPageHelper.PageToVisual(imgVisualObject.Image.ImageCorners[n], this.page);
                     }
                 }
                 else if (symList[i].Type == PdfVisualObjectType.FormXObject)
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Content
 
                     for (int n = 0; n < frmVisualObject.FormXObjectCorners.Length; ++n)
                     {
-                        frmVisualObject.FormXObjectCorners[n] = PdfPageHelper.ToggleToolbox(frmVisualObject.FormXObjectCorners[n], this.page);
+                        frmVisualObject.FormXObjectCorners[n] = PdfPageHelper.PageToVisual(frmVisualObject.FormXObjectCorners[n], this.page);
                     }
 
                     FixBounds(frmVisualObject.VisualObjects);
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Content
 
                         for (int j = 0; j < glyph.GlyphCorners.Length; ++j)
                         {
-                            glyph.GlyphCorners[j] = PdfPageHelper.ToggleToolbox(glyph.GlyphCorners[j], this.page);
+                            glyph.GlyphCorners[j] = PdfPageHelper.PageToVisual(glyph.GlyphCorners[j], this.page);
                         }
                     }
 
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Content
                         {
                             for (int p = 0; p < pathVisualObject.PathItems[n].Points.Length; ++p)
                             {
-                                pathVisualObject.PathItems[n].Points[p] = PdfPageHelper.ToggleToolbox(pathVisualObject.PathItems[n].Points[p], this.page);
+                                pathVisualObject.PathItems[n].Points[p] = PdfPageHelper.PageToVisual(pathVisualObject.PathItems[n].Points[p], this.page);
                             }
                         }
 
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Content
                 {
                     for (int n = 0; n < visualSniffer.RegisterNode[i].ImageCorners.Length; ++n)
                     {
-                        visualSniffer.RegisterNode[i].ImageCorners[n] = PdfPageHelper.ToggleToolbox(visualSniffer.RegisterNode[i].ImageCorners[n], page);
+                        visualSniffer.RegisterNode[i].ImageCorners[n] = PdfPageHelper.PageToVisual(visualSniffer.RegisterNode[i].ImageCorners[n], page);
                     }
                 }
 
@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.Content
                 // can compare glyphs with them.
                 if (context.BatchBuildMenu.Options != null && context.BatchBuildMenu.Options.VisualExtractionBounds != null)
                 {
-                    context.BatchBuildMenu.Options.StandardExtractionBounds = PdfPageHelper.ConnectRegistry(context.BatchBuildMenu.Options.VisualExtractionBounds, this.page);
+                    context.BatchBuildMenu.Options.StandardExtractionBounds = PdfPageHelper.VisualToPageRectangle(context.BatchBuildMenu.Options.VisualExtractionBounds, this.page);
                 }
 
                 T parser = new T();
@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.Content
 
                         for (int j = 0; j < glyph.GlyphCorners.Length; ++j)
                         {
-                            PdfPageHelper.ToggleToolbox(glyph.GlyphCorners[j], minX, minY, maxX, maxY, rotation);
+                            PdfPageHelper.PageToVisual(glyph.GlyphCorners[j], minX, minY, maxX, maxY, rotation);
                         }
                     }
 

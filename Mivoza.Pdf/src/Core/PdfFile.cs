@@ -348,8 +348,8 @@ namespace Mivoza.Pdf.Core
 
                 // The clip rectangle is mapped into page space using the box and the rotation, and
                 // then replaces the CropBox.
-                PdfPoint cropBoxTopLeft = PdfPageHelper.DisconnectSelection(new PdfPoint(clipRectangle.Left, clipRectangle.Top), left, top, right, bottom, rotate);
-                PdfPoint cropBoxBottomRight = PdfPageHelper.DisconnectSelection(new PdfPoint(clipRectangle.Left + clipRectangle.Width, clipRectangle.Top + clipRectangle.Height), left, top, right, bottom, rotate);
+                PdfPoint cropBoxTopLeft = PdfPageHelper.VisualToPage(new PdfPoint(clipRectangle.Left, clipRectangle.Top), left, top, right, bottom, rotate);
+                PdfPoint cropBoxBottomRight = PdfPageHelper.VisualToPage(new PdfPoint(clipRectangle.Left + clipRectangle.Width, clipRectangle.Top + clipRectangle.Height), left, top, right, bottom, rotate);
                 PdfStandardRectangle finalCropBox = new PdfStandardRectangle(cropBoxTopLeft.X, cropBoxTopLeft.Y, cropBoxBottomRight.X, cropBoxBottomRight.Y);
 
                 cosPageDictionary[PdfNames.CropBox] = finalCropBox.MediaBoxArray;

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class PdfPageHelper
     {
-        internal static Mivoza.Pdf.Graphics.PdfPoint ToggleToolbox(PdfPoint point, PdfPage page)
+        internal static Mivoza.Pdf.Graphics.PdfPoint PageToVisual(PdfPoint point, PdfPage page)
         {
             // The crop box defines the visible area; the media box is used only when the page has
             // none.
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
             // A copy is made because the overload below changes the point it is given.
             Mivoza.Pdf.Graphics.PdfPoint result = new Mivoza.Pdf.Graphics.PdfPoint(point.X, point.Y);
 
-            PdfPageHelper.ToggleToolbox(result, box.LLX, box.LLY, box.URX, box.URY, page.Rotation);
+            PdfPageHelper.PageToVisual(result, box.LLX, box.LLY, box.URX, box.URY, page.Rotation);
 
             return result;
         }
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Changes the point in place from page to visual coordinates. A rotation other than 0 or a
         /// multiple of 90 in ±270 gives (0, 0).
         /// </summary>
-        internal static void ToggleToolbox(Mivoza.Pdf.Graphics.PdfPoint point, double llx, double lly, double urx, double ury, int rotation)
+        internal static void PageToVisual(Mivoza.Pdf.Graphics.PdfPoint point, double llx, double lly, double urx, double ury, int rotation)
         {
             double x = 0;
             double y = 0;
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.NetStandard
             point.Y = y;
         }
 
-        internal static Mivoza.Pdf.Graphics.PdfPoint DisconnectSelection(PdfPoint point, PdfPage page)
+        internal static Mivoza.Pdf.Graphics.PdfPoint VisualToPage(PdfPoint point, PdfPage page)
         {
             Mivoza.Pdf.Graphics.PdfStandardRectangle box = page.CropBox;
 
@@ -92,14 +92,14 @@ namespace Mivoza.Pdf.NetStandard
             double ury = box.URY;
             int rotation = page.Rotation;
 
-            return PdfPageHelper.DisconnectSelection(point, llx, lly, urx, ury, rotation);
+            return PdfPageHelper.VisualToPage(point, llx, lly, urx, ury, rotation);
         }
 
         /// <summary>
         /// Inverse of the in-place overload above: turns visual coordinates back into page
         /// coordinates for the same box and rotation.
         /// </summary>
-        internal static Mivoza.Pdf.Graphics.PdfPoint DisconnectSelection(PdfPoint point, double llx, double lly, double urx, double ury, int rotation)
+        internal static Mivoza.Pdf.Graphics.PdfPoint VisualToPage(PdfPoint point, double llx, double lly, double urx, double ury, int rotation)
         {
             double x = 0;
             double y = 0;
@@ -139,10 +139,10 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        internal static Mivoza.Pdf.Graphics.PdfVisualRectangle BatchBuildMenu(PdfStandardRectangle rectangle, PdfPage page)
+        internal static Mivoza.Pdf.Graphics.PdfVisualRectangle PageToVisualRectangle(PdfStandardRectangle rectangle, PdfPage page)
         {
-            var lowerLeft = PdfPageHelper.ToggleToolbox(rectangle.LL, page);
-            var upperRight = PdfPageHelper.ToggleToolbox(rectangle.UR, page);
+            var lowerLeft = PdfPageHelper.PageToVisual(rectangle.LL, page);
+            var upperRight = PdfPageHelper.PageToVisual(rectangle.UR, page);
 
             // Rotation can swap or mirror the corners, so min and abs rebuild a rectangle with a
             // positive size.
@@ -156,10 +156,10 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        internal static Mivoza.Pdf.Graphics.PdfStandardRectangle ConnectRegistry(PdfVisualRectangle rectangle, PdfPage page)
+        internal static Mivoza.Pdf.Graphics.PdfStandardRectangle VisualToPageRectangle(PdfVisualRectangle rectangle, PdfPage page)
         {
-            var topLeft = PdfPageHelper.DisconnectSelection(new Mivoza.Pdf.Graphics.PdfPoint(rectangle.Left, rectangle.Top), page);
-            var bottomRight = PdfPageHelper.DisconnectSelection(new Mivoza.Pdf.Graphics.PdfPoint(rectangle.Left + rectangle.Width, rectangle.Top + rectangle.Height), page);
+            var topLeft = PdfPageHelper.VisualToPage(new Mivoza.Pdf.Graphics.PdfPoint(rectangle.Left, rectangle.Top), page);
+            var bottomRight = PdfPageHelper.VisualToPage(new Mivoza.Pdf.Graphics.PdfPoint(rectangle.Left + rectangle.Width, rectangle.Top + rectangle.Height), page);
 
             // Corners are passed in order without sorting; after rotation the lower-left may
             // exceed the upper-right.
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.NetStandard
         /// data. The visited map stops repeated work and endless loops on shared or cyclic
         /// resources.
         /// </summary>
-        internal static void UpdateActivator(PdfCosDictionary resources, Dictionary<PdfCosDictionary, PdfCosDictionary> visited)
+        internal static void WriteEmbeddedFonts(PdfCosDictionary resources, Dictionary<PdfCosDictionary, PdfCosDictionary> visited)
         {
             if (visited.ContainsKey(resources))
             {
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 // Form XObjects carry their own resources, so their fonts are
                                 // handled through recursion.
-                                PdfPageHelper.UpdateActivator(formResources, visited);
+                                PdfPageHelper.WriteEmbeddedFonts(formResources, visited);
                             }
                         }
                     }
@@ -317,25 +317,25 @@ namespace Mivoza.Pdf.NetStandard
         /// Merges the resource categories of two dictionaries into a new one. Entries from the
         /// second are copied later and win on equal names. Either argument may be null.
         /// </summary>
-        internal static PdfCosDictionary DisposeSymbol(PdfCosDictionary first, PdfCosDictionary second)
+        internal static PdfCosDictionary MergeResources(PdfCosDictionary first, PdfCosDictionary second)
         {
             Mivoza.Pdf.Core.Cos.PdfCosDictionary merged = new PdfCosDictionary();
 
-            PdfPageHelper.DisposeSymbol("/Font", merged, first);
-            PdfPageHelper.DisposeSymbol("/XObject", merged, first);
-            PdfPageHelper.DisposeSymbol("/ExtGState", merged, first);
-            PdfPageHelper.DisposeSymbol("/Shading", merged, first);
-            PdfPageHelper.DisposeSymbol("/Pattern", merged, first);
-            PdfPageHelper.DisposeSymbol("/Properties", merged, first);
-            PdfPageHelper.DisposeSymbol("/ColorSpace", merged, first);
+            PdfPageHelper.MergeResources("/Font", merged, first);
+            PdfPageHelper.MergeResources("/XObject", merged, first);
+            PdfPageHelper.MergeResources("/ExtGState", merged, first);
+            PdfPageHelper.MergeResources("/Shading", merged, first);
+            PdfPageHelper.MergeResources("/Pattern", merged, first);
+            PdfPageHelper.MergeResources("/Properties", merged, first);
+            PdfPageHelper.MergeResources("/ColorSpace", merged, first);
 
-            PdfPageHelper.DisposeSymbol("/Font", merged, second);
-            PdfPageHelper.DisposeSymbol("/XObject", merged, second);
-            PdfPageHelper.DisposeSymbol("/ExtGState", merged, second);
-            PdfPageHelper.DisposeSymbol("/Shading", merged, second);
-            PdfPageHelper.DisposeSymbol("/Pattern", merged, second);
-            PdfPageHelper.DisposeSymbol("/Properties", merged, second);
-            PdfPageHelper.DisposeSymbol("/ColorSpace", merged, second);
+            PdfPageHelper.MergeResources("/Font", merged, second);
+            PdfPageHelper.MergeResources("/XObject", merged, second);
+            PdfPageHelper.MergeResources("/ExtGState", merged, second);
+            PdfPageHelper.MergeResources("/Shading", merged, second);
+            PdfPageHelper.MergeResources("/Pattern", merged, second);
+            PdfPageHelper.MergeResources("/Properties", merged, second);
+            PdfPageHelper.MergeResources("/ColorSpace", merged, second);
 
             Mivoza.Pdf.Core.Cos.PdfCosArray procSet = new PdfCosArray();
 
@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Copies one resource category from source into target, creating the category in target on
         /// first use.
         /// </summary>
-        private static void DisposeSymbol(string key, PdfCosDictionary target, PdfCosDictionary source)
+        private static void MergeResources(string key, PdfCosDictionary target, PdfCosDictionary source)
         {
             if (source == null || source[key] == null)
             {
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Looks up a key that a page may inherit, climbing the Parent chain until a value is
         /// found.
         /// </summary>
-        internal static Mivoza.Pdf.Core.Cos.PdfCosObject SaveToolbar(PdfCosDictionary dictionary, Mivoza.Pdf.Core.Cos.PdfCosName key)
+        internal static Mivoza.Pdf.Core.Cos.PdfCosObject GetInheritedAttribute(PdfCosDictionary dictionary, Mivoza.Pdf.Core.Cos.PdfCosName key)
         {
             var value = dictionary[key];
 
@@ -428,13 +428,13 @@ namespace Mivoza.Pdf.NetStandard
         /// Visible box of a page dictionary, inherited if needed: the crop box, or the media box
         /// when there is no crop box. May return null.
         /// </summary>
-        internal static PdfCosArray JoinProcess(PdfCosDictionary page)
+        internal static PdfCosArray GetVisibleBox(PdfCosDictionary page)
         {
-            var box = PdfPageHelper.SaveToolbar(page, Mivoza.Pdf.Core.PdfNames.CropBox) as PdfCosArray;
+            var box = PdfPageHelper.GetInheritedAttribute(page, Mivoza.Pdf.Core.PdfNames.CropBox) as PdfCosArray;
 
             if (box == null)
             {
-                box = PdfPageHelper.SaveToolbar(page, Mivoza.Pdf.Core.PdfNames.MediaBox) as PdfCosArray;
+                box = PdfPageHelper.GetInheritedAttribute(page, Mivoza.Pdf.Core.PdfNames.MediaBox) as PdfCosArray;
             }
 
             return box;

@@ -1260,7 +1260,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (resources != inheritedResources)
                 {
-                    resources = PdfPageHelper.DisposeSymbol(resources, inheritedResources);
+                    resources = PdfPageHelper.MergeResources(resources, inheritedResources);
                 }
             }
             else

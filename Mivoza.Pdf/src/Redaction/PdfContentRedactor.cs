@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Redaction
 				includePartialCharacters.Clear();
 			}
 
-			var redactAreaPdf = PdfPageHelper.ConnectRegistry(redactionArea, redactedPage);
+			var redactAreaPdf = PdfPageHelper.VisualToPageRectangle(redactionArea, redactedPage);
 
 			// The four lists are read in parallel by index, so one entry must go into each list
 			// for every area, keeping their counts equal.
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.Redaction
 				// A null colour means the area is cleared but not filled.
 				if (colors[rectIndex] != null)
 				{
-					var annotationRectangle = PdfPageHelper.BatchBuildMenu(areas[rectIndex], this.redactedPage);
+					var annotationRectangle = PdfPageHelper.PageToVisualRectangle(areas[rectIndex], this.redactedPage);
 
 					rectBrush.Color = colors[rectIndex];
 					this.redactedPage.Graphics.DrawRectangle(rectBrush, annotationRectangle.Left, annotationRectangle.Top, annotationRectangle.Width, annotationRectangle.Height);
