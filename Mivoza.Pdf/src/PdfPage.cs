@@ -631,7 +631,7 @@ namespace Mivoza.Pdf
 			// The page transform uses the crop box when one is set, otherwise the media box, plus
 			// the current rotation.
 			PdfStandardRectangle graphicsBox = m_cropBox != null ? m_cropBox : m_mediaBox;
-			ContentStreamWriter.ResolveMemory(m_graphics.SaveToolbar.InternalStream, graphicsBox.LLX, graphicsBox.LLY, graphicsBox.URX, graphicsBox.URY, this.Rotation);
+			ContentStreamWriter.WritePageTransform(m_graphics.SaveToolbar.InternalStream, graphicsBox.LLX, graphicsBox.LLY, graphicsBox.URX, graphicsBox.URY, this.Rotation);
 		}
 
 		internal override PdfOptionalContentGroup SearchForm(string name)

@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Annotations
 
       double[] boundingBox = new double[4] { 0, 0, width, height };
       stream[PdfNames.BBox] = new PdfCosArray(boundingBox);
-      double[] matrix = Mivoza.Pdf.NetStandard.ContentStreamWriter.BatchBuildMenu(boundingBox, rotation);
+      double[] matrix = Mivoza.Pdf.NetStandard.ContentStreamWriter.PageRotationMatrix(boundingBox, rotation);
       stream[PdfNames.Matrix] = new PdfCosArray(matrix);
       stream.InternalStream = new PdfBlockStream();
       // The opacity operator is written before any colour or path, so it applies to both the

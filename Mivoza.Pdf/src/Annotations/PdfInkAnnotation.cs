@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.Annotations
 			double[] bbox = new double[] { 0, 0, width, height };
 			streamCos[PdfNames.BBox] = new PdfCosArray(bbox);
 
-			double[] matrix = ContentStreamWriter.BatchBuildMenu(bbox, angle);
+			double[] matrix = ContentStreamWriter.PageRotationMatrix(bbox, angle);
 
 			streamCos[PdfNames.Matrix] = new PdfCosArray(matrix);
 

@@ -577,7 +577,7 @@ namespace Mivoza.Pdf.Annotations
 
             // Set transform matrix.
 
-            double[] matrixLM = ContentStreamWriter.BatchBuildMenu(bboxRectangle, rotation);
+            double[] matrixLM = ContentStreamWriter.PageRotationMatrix(bboxRectangle, rotation);
             lineAppearanceStream[PdfNames.Matrix] = new PdfCosArray(matrixLM);
 
             // Set line color.

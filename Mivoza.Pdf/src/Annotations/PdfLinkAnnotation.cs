@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 			double[] BBox = new double[] { 0, 0, width, height };
 			CosAppearanceStream[PdfNames.BBox] = new PdfCosArray(BBox);
-			double[] matrixArray = ContentStreamWriter.BatchBuildMenu(BBox, rotation);
+			double[] matrixArray = ContentStreamWriter.PageRotationMatrix(BBox, rotation);
 			CosAppearanceStream[PdfNames.Matrix] = new PdfCosArray(matrixArray);
 			CosAppearanceStream.InternalStream = new PdfBlockStream();
 			double border = 0;

@@ -368,7 +368,7 @@ namespace Mivoza.Pdf.Annotations
             double[] arrBox = new double[] { 0, 0, width, height };
             cosStream[PdfNames.BBox] = new PdfCosArray(arrBox);
 
-            double[] arrM = ContentStreamWriter.BatchBuildMenu(arrBox, rotation);
+            double[] arrM = ContentStreamWriter.PageRotationMatrix(arrBox, rotation);
             cosStream[PdfNames.Matrix] = new PdfCosArray(arrM);
 
             double lineWidth = LineWidth;

@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Annotations
 
             double[] BBox = new double[4] { 0, 0, width, height };
             apNStream[PdfNames.BBox] = new PdfCosArray(BBox);
-            double[] matrix = ContentStreamWriter.BatchBuildMenu(BBox, rotation);
+            double[] matrix = ContentStreamWriter.PageRotationMatrix(BBox, rotation);
             apNStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
             apNStream.InternalStream = new PdfBlockStream();
@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Annotations
 
             double[] BBox = new double[4] { 0, 0, width, height };
             apNStream[PdfNames.BBox] = new PdfCosArray(BBox);
-            double[] matrix = ContentStreamWriter.BatchBuildMenu(BBox, rotation);
+            double[] matrix = ContentStreamWriter.PageRotationMatrix(BBox, rotation);
             apNStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
             apNStream.InternalStream = new PdfBlockStream();

@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Annotations
                 bboxArr[3] = tmp;
             }
             cosStreamForm[PdfNames.BBox] = new PdfCosArray(bboxArr);
-            double[] matrixArr = ContentStreamWriter.BatchBuildMenu(bboxArr, Rotation);
+            double[] matrixArr = ContentStreamWriter.PageRotationMatrix(bboxArr, Rotation);
             cosStreamForm[PdfNames.Matrix] = new PdfCosArray(matrixArr);
             // Nothing is drawn without a colour, leaving a stream that holds only the optional
             // graphics state.

@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Annotations
 
             double[] boxo = { 0, 0, width, height };
             stream[PdfNames.BBox] = new PdfCosArray(boxo);
-            double[] matrix = Baz.BatchBuildMenu(boxo, rotate);
+            double[] matrix = Baz.PageRotationMatrix(boxo, rotate);
             stream[PdfNames.Matrix] = new PdfCosArray(matrix);
             stream.InternalStream = new PdfBlockStream();
             Foo.DisconnectSelection(stream.InternalStream, extGState);

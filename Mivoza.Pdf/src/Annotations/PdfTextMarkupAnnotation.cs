@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Annotations
 
 			apStream[PdfNames.BBox] = new PdfCosArray(bbox);
 
-			apStream[PdfNames.Matrix] = new PdfCosArray(ContentStreamWriter.BatchBuildMenu(bbox, angle));
+			apStream[PdfNames.Matrix] = new PdfCosArray(ContentStreamWriter.PageRotationMatrix(bbox, angle));
 
 			apStream.InternalStream = new PdfBlockStream();
 			// The gs operator must come first so the blend mode or opacity applies to everything

@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Content
 		{
 			get
 			{
-				return Mivoza.Pdf.NetStandard.MathHelper.BatchBuildMenu(_FormXObjectCorners);
+				return Mivoza.Pdf.NetStandard.MathHelper.BoundingBox(_FormXObjectCorners);
 			}
 		}
 

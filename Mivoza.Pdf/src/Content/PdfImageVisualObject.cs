@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Content
 		{
 			get
 			{
-				return Mivoza.Pdf.NetStandard.MathHelper.BatchBuildMenu(_Image.ImageCorners);
+				return Mivoza.Pdf.NetStandard.MathHelper.BoundingBox(_Image.ImageCorners);
 			}
 		}
 

@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Content
 		{
 			get
 			{
-				return Mivoza.Pdf.NetStandard.MathHelper.BatchBuildMenu(_TextFragment.FragmentCorners);
+				return Mivoza.Pdf.NetStandard.MathHelper.BoundingBox(_TextFragment.FragmentCorners);
 			}
 		}
 		#endregion Public methods and properties.

@@ -1322,8 +1322,8 @@ namespace Mivoza.Pdf.Graphics
 					double x2 = x1 + font.FormatBookmark (text);
 					double y2 = y + lineWidth;
 
-					ContentStreamWriter.ToggleToolbox (x, y, x1, y1, rotation, out x1, out y1);
-					ContentStreamWriter.ToggleToolbox (x, y, x2, y2, rotation, out x2, out y2);
+					ContentStreamWriter.RotatePoint (x, y, x1, y1, rotation, out x1, out y1);
+					ContentStreamWriter.RotatePoint (x, y, x2, y2, rotation, out x2, out y2);
 
 					this.DrawLine (decorationPen, x1, y1, x2, y2);
 				}
@@ -1346,8 +1346,8 @@ namespace Mivoza.Pdf.Graphics
 						y2 -= font.StrikethroughOffset;
 					}
 
-					ContentStreamWriter.ToggleToolbox (x, y, x1, y1, rotation, out x1, out y1);
-					ContentStreamWriter.ToggleToolbox (x, y, x2, y2, rotation, out x2, out y2);
+					ContentStreamWriter.RotatePoint (x, y, x1, y1, rotation, out x1, out y1);
+					ContentStreamWriter.RotatePoint (x, y, x2, y2, rotation, out x2, out y2);
 
 					this.DrawLine (decorationPen, x1, y1, x2, y2);
 				}
@@ -1508,8 +1508,8 @@ namespace Mivoza.Pdf.Graphics
 
 							// The decoration ends are rotated around the layout origin, the same
 							// point the text object rotates around.
-							ContentStreamWriter.ToggleToolbox (xStart, yStart, x1, y1, layoutOptions.Rotation, out x1, out y1);
-							ContentStreamWriter.ToggleToolbox (xStart, yStart, x2, y2, layoutOptions.Rotation, out x2, out y2);
+							ContentStreamWriter.RotatePoint (xStart, yStart, x1, y1, layoutOptions.Rotation, out x1, out y1);
+							ContentStreamWriter.RotatePoint (xStart, yStart, x2, y2, layoutOptions.Rotation, out x2, out y2);
 
 							this.DrawLine (decorationPen, x1, y1, x2, y2);
 						}
@@ -1522,8 +1522,8 @@ namespace Mivoza.Pdf.Graphics
 							double x2 = x1 + lineInfoData [i + 2];
 							double y2 = lineInfoData [i + 1] - appearanceOptions.Font.AttachStub / 2;
 
-							ContentStreamWriter.ToggleToolbox (xStart, yStart, x1, y1, layoutOptions.Rotation, out x1, out y1);
-							ContentStreamWriter.ToggleToolbox (xStart, yStart, x2, y2, layoutOptions.Rotation, out x2, out y2);
+							ContentStreamWriter.RotatePoint (xStart, yStart, x1, y1, layoutOptions.Rotation, out x1, out y1);
+							ContentStreamWriter.RotatePoint (xStart, yStart, x2, y2, layoutOptions.Rotation, out x2, out y2);
 
 							this.DrawLine (decorationPen, x1, y1, x2, y2);
 						}

@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics
             // here.
             int rotation = (this.graphicsContainer as PdfPage).Rotation;
 
-            ContentStreamWriter.ResolveMemory(m_SetupStream.InternalStream, area.LLX, area.LLY, area.URX, area.URY, rotation);
+            ContentStreamWriter.WritePageTransform(m_SetupStream.InternalStream, area.LLX, area.LLY, area.URX, area.URY, rotation);
         }
 
         internal override void ConnectRegistry()

@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal PdfPoint[] Imprint(PdfPoint[] points)
         {
-            return ContentStreamWriter.DisposeSymbol(new PdfPoint[] { new PdfPoint(this.LLX, this.LLY), new PdfPoint(this.URX, this.URY) }, points);
+            return ContentStreamWriter.ClipPolygonToRectangle(new PdfPoint[] { new PdfPoint(this.LLX, this.LLY), new PdfPoint(this.URX, this.URY) }, points);
         }
     }
 }

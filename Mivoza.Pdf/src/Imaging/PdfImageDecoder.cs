@@ -586,7 +586,7 @@ namespace Mivoza.Pdf.Imaging
                     {
                         newColor = imageStream.Peek();
 
-                        newColor = _iDecodeBase[i] + MathHelper.ToggleToolbox(newColor, _iDecodeStep[i]);
+                        newColor = _iDecodeBase[i] + MathHelper.MultiplyDivide255(newColor, _iDecodeStep[i]);
 
                         if (newColor > 255)
                             newColor = 255;

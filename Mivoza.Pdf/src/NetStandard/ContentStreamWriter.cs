@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// parameters. The y axis points down, so the angle is measured with y negated. For
 		/// example, centre (0,0), point (10,0) and 90 degrees give (0,-10).
 		/// </summary>
-		internal static void ToggleToolbox(double variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, out double captionHandle, out double urlHandle)
+		internal static void RotatePoint(double variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, out double captionHandle, out double urlHandle)
 		{
 			// The out values are assigned first because C# requires every out parameter to be set
 			// before the method returns.
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
 			urlHandle = rootSession - dllHandler * System.Math.Sin(variableServer * System.Math.PI / 180d);
 		}
 
-		internal static double DisconnectSelection(double[] variableToken)
+		internal static double MatrixExpansion(double[] variableToken)
 		{
 			PdfMatrix objDesigner = new PdfMatrix(variableToken);
 
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// to 3 of variableToken as translation terms. Any other angle leaves the result null, so
 		/// callers must handle a null return.
 		/// </summary>
-		internal static double[] BatchBuildMenu(double[] variableToken, int rootSession)
+		internal static double[] PageRotationMatrix(double[] variableToken, int rootSession)
 		{
 			double[] dbWorkspace = null;
 
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// True only if every point lies inside the rectangle. An empty point array gives true.
 		/// </summary>
-		internal static bool ConnectRegistry(PdfStandardRectangle variableToken, PdfPoint[] rootSession)
+		internal static bool ContainsAllPoints(PdfStandardRectangle variableToken, PdfPoint[] rootSession)
 		{
 			bool result = true;
 
@@ -91,9 +91,9 @@ namespace Mivoza.Pdf.NetStandard
 			return result;
 		}
 
-		internal static bool UpdateActivator(PdfStandardRectangle variableToken, PdfPoint[] rootSession)
+		internal static bool IntersectsPolygon(PdfStandardRectangle variableToken, PdfPoint[] rootSession)
 		{
-			return DisposeSymbol(new PdfPoint[] { variableToken.LL, variableToken.UR }, rootSession).Length > 0;
+			return ClipPolygonToRectangle(new PdfPoint[] { variableToken.LL, variableToken.UR }, rootSession).Length > 0;
 		}
 
 		/// <summary>
@@ -102,19 +102,19 @@ namespace Mivoza.Pdf.NetStandard
 		/// edge at a time, and each pass feeds its output to the next. variableToken needs at least
 		/// two points. A polygon entirely outside the rectangle comes back empty.
 		/// </summary>
-		internal static PdfPoint[] DisposeSymbol(PdfPoint[] variableToken, PdfPoint[] rootSession)
+		internal static PdfPoint[] ClipPolygonToRectangle(PdfPoint[] variableToken, PdfPoint[] rootSession)
 		{
 			//Split using horizontal rectangle line
-			List<PdfPoint> dictMetric = SaveToolbar(variableToken[1].Y, new List<PdfPoint>(rootSession));
+			List<PdfPoint> dictMetric = ClipToMaxY(variableToken[1].Y, new List<PdfPoint>(rootSession));
 
 			//Split using vertical rectangle line
-			dictMetric = JoinProcess(variableToken[1].X, dictMetric);
+			dictMetric = ClipToMaxX(variableToken[1].X, dictMetric);
 
 			//Split using horizontal rectangle line
-			dictMetric = NavigateMemory(variableToken[0].Y, dictMetric);
+			dictMetric = ClipToMinY(variableToken[0].Y, dictMetric);
 
 			//Split using vertical rectangle line
-			dictMetric = InsertGroup(variableToken[0].X, dictMetric);
+			dictMetric = ClipToMinX(variableToken[0].X, dictMetric);
 
 			return dictMetric.ToArray();
 		}
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Keeps the part of the polygon with Y &lt;= the line. Consecutive points are edges, and
 		/// the last point wraps to the first to close the polygon.
 		/// </summary>
-		private static List<PdfPoint> SaveToolbar(double variableToken, List<PdfPoint> rootSession)
+		private static List<PdfPoint> ClipToMaxY(double variableToken, List<PdfPoint> rootSession)
 		{
 			//Clip polygon over horizontal line
 			List<PdfPoint> pathQueue = new List<PdfPoint>();
@@ -144,14 +144,14 @@ namespace Mivoza.Pdf.NetStandard
 				if (navForm.Y < variableToken && mailMessage.Y > variableToken || navForm.Y > variableToken && mailMessage.Y < variableToken)
 				{
 					// A vertical edge has no finite slope. Its crossing point is taken directly so
-					// that DetachDatabase is never asked to divide by an infinite slope.
+					// that IntersectHorizontal is never asked to divide by an infinite slope.
 					if (navForm.X == mailMessage.X)
 					{
 						pathQueue.Add(new PdfPoint(navForm.X, variableToken));
 					}
 					else
 					{
-						PdfPoint pdfData = DetachDatabase(variableToken, navForm, mailMessage);
+						PdfPoint pdfData = IntersectHorizontal(variableToken, navForm, mailMessage);
 
 						pathQueue.Add(pdfData);
 					}
@@ -163,9 +163,9 @@ namespace Mivoza.Pdf.NetStandard
 
 		/// <summary>
 		/// Keeps the part of the polygon with X &lt;= the line. This is the vertical counterpart of
-		/// SaveToolbar.
+		/// ClipToMaxY.
 		/// </summary>
-		private static List<PdfPoint> JoinProcess(double variableToken, List<PdfPoint> rootSession)
+		private static List<PdfPoint> ClipToMaxX(double variableToken, List<PdfPoint> rootSession)
 		{
 			//Clip polygon over vertical line
 			List<PdfPoint> pathQueue = new List<PdfPoint>();
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else
 					{
-						PdfPoint pdfData = AllocateCommand(variableToken, navForm, mailMessage);
+						PdfPoint pdfData = IntersectVertical(variableToken, navForm, mailMessage);
 
 						pathQueue.Add(pdfData);
 					}
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Keeps the part of the polygon with Y &gt;= the line, for the opposite rectangle edge.
 		/// </summary>
-		private static List<PdfPoint> NavigateMemory(double variableToken, List<PdfPoint> rootSession)
+		private static List<PdfPoint> ClipToMinY(double variableToken, List<PdfPoint> rootSession)
 		{
 			//Clip polygon over horizontal line
 			List<PdfPoint> pathQueue = new List<PdfPoint>();
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.NetStandard
 					else
 					{
 
-						PdfPoint pdfData = DetachDatabase(variableToken, navForm, mailMessage);
+						PdfPoint pdfData = IntersectHorizontal(variableToken, navForm, mailMessage);
 
 						pathQueue.Add(pdfData);
 					}
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Keeps the part of the polygon with X &gt;= the line.
 		/// </summary>
-		private static List<PdfPoint> InsertGroup(double variableToken, List<PdfPoint> rootSession)
+		private static List<PdfPoint> ClipToMinX(double variableToken, List<PdfPoint> rootSession)
 		{
 			//Clip polygon over vertical line
 			List<PdfPoint> pathQueue = new List<PdfPoint>();
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else
 					{
-						PdfPoint pdfData = AllocateCommand(variableToken, navForm, mailMessage);
+						PdfPoint pdfData = IntersectVertical(variableToken, navForm, mailMessage);
 
 						pathQueue.Add(pdfData);
 					}
@@ -278,11 +278,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// variableToken. The callers only reach this when the edge's X values differ, so the slope
 		/// is finite.
 		/// </summary>
-		private static PdfPoint AllocateCommand(double variableToken, PdfPoint rootSession, PdfPoint userDataLength)
+		private static PdfPoint IntersectVertical(double variableToken, PdfPoint rootSession, PdfPoint userDataLength)
 		{
 			double queueListener, overrideHash;
 
-			HideOptions(rootSession, userDataLength, out queueListener, out overrideHash);
+			SlopeIntercept(rootSession, userDataLength, out queueListener, out overrideHash);
 
 			return new PdfPoint { X = variableToken, Y = queueListener * variableToken + overrideHash };
 		}
@@ -291,11 +291,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// Point where the edge meets the horizontal line y = variableToken, found by solving y =
 		/// m*x + b for x. A crossing edge is never horizontal, so m is not zero.
 		/// </summary>
-		private static PdfPoint DetachDatabase(double variableToken, PdfPoint rootSession, PdfPoint userDataLength)
+		private static PdfPoint IntersectHorizontal(double variableToken, PdfPoint rootSession, PdfPoint userDataLength)
 		{
 			double queueListener, overrideHash;
 
-			HideOptions(rootSession, userDataLength, out queueListener, out overrideHash);
+			SlopeIntercept(rootSession, userDataLength, out queueListener, out overrideHash);
 
 			return new PdfPoint { X = (variableToken - overrideHash) / queueListener, Y = variableToken };
 		}
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Slope and intercept of the line through two points. For example, (0,0) and (2,4) give
 		/// slope 2 and intercept 0. The two X values must differ.
 		/// </summary>
-		private static void HideOptions(PdfPoint variableToken, PdfPoint rootSession, out double userDataLength, out double propStoreMap)
+		private static void SlopeIntercept(PdfPoint variableToken, PdfPoint rootSession, out double userDataLength, out double propStoreMap)
 		{
 			userDataLength = (rootSession.Y - variableToken.Y) / (rootSession.X - variableToken.X);
 
@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// generatorAvailable degrees and sweeps captionHandle degrees. Each segment adds 8 values:
 		/// start point, two control points and end point.
 		/// </summary>
-		internal static double[] RemoveConfig(double variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle)
+		internal static double[] EllipticalArcToBeziers(double variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle)
 		{
 			double maxCount;
 
@@ -421,7 +421,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// captionHandle degrees. The translation is written first because each cm applies before
 		/// what is already set. Angles other than 0, 90, 180, 270 and -90 write nothing.
 		/// </summary>
-		internal static void ResolveMemory(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, int captionHandle)
+		internal static void WritePageTransform(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, int captionHandle)
 		{
 			//Coordinate system coincides with PDF (top-left)
 			if (captionHandle == 0)
@@ -770,11 +770,11 @@ namespace Mivoza.Pdf.NetStandard
 
 			double railsConfig, screenHeader;
 
-			ToggleToolbox(rootSession, userDataLength, rootSession + propStoreMap, userDataLength, captionHandle, out nonStyleX, out nonStyleY);
+			RotatePoint(rootSession, userDataLength, rootSession + propStoreMap, userDataLength, captionHandle, out nonStyleX, out nonStyleY);
 
-			ToggleToolbox(rootSession, userDataLength, rootSession + propStoreMap, userDataLength + generatorAvailable, captionHandle, out deferredComparer, out viewAssistant);
+			RotatePoint(rootSession, userDataLength, rootSession + propStoreMap, userDataLength + generatorAvailable, captionHandle, out deferredComparer, out viewAssistant);
 
-			ToggleToolbox(rootSession, userDataLength, rootSession, userDataLength + generatorAvailable, captionHandle, out railsConfig, out screenHeader);
+			RotatePoint(rootSession, userDataLength, rootSession, userDataLength + generatorAvailable, captionHandle, out railsConfig, out screenHeader);
 
 			MoveTo(variableToken, rootSession, userDataLength);
 
@@ -843,27 +843,27 @@ namespace Mivoza.Pdf.NetStandard
 
 			double keyboardRow = nonStyleX + urlHandle / 2;
 
-			ToggleToolbox(rootSession, userDataLength, dataAvailable, nonStyleY, propStoreInstance, out dataAvailable, out nonStyleY);
+			RotatePoint(rootSession, userDataLength, dataAvailable, nonStyleY, propStoreInstance, out dataAvailable, out nonStyleY);
 
-			ToggleToolbox(rootSession, userDataLength, deferredComparer, viewAssistant, propStoreInstance, out deferredComparer, out viewAssistant);
+			RotatePoint(rootSession, userDataLength, deferredComparer, viewAssistant, propStoreInstance, out deferredComparer, out viewAssistant);
 
-			ToggleToolbox(rootSession, userDataLength, captionSession, screenHeader, propStoreInstance, out captionSession, out screenHeader);
+			RotatePoint(rootSession, userDataLength, captionSession, screenHeader, propStoreInstance, out captionSession, out screenHeader);
 
-			ToggleToolbox(rootSession, userDataLength, userHost, railsConfig, propStoreInstance, out userHost, out railsConfig);
+			RotatePoint(rootSession, userDataLength, userHost, railsConfig, propStoreInstance, out userHost, out railsConfig);
 
-			ToggleToolbox(rootSession, userDataLength, clientData, sqlCaption, propStoreInstance, out clientData, out sqlCaption);
+			RotatePoint(rootSession, userDataLength, clientData, sqlCaption, propStoreInstance, out clientData, out sqlCaption);
 
-			ToggleToolbox(rootSession, userDataLength, jsonStringify, monitorPassword, propStoreInstance, out jsonStringify, out monitorPassword);
+			RotatePoint(rootSession, userDataLength, jsonStringify, monitorPassword, propStoreInstance, out jsonStringify, out monitorPassword);
 
-			ToggleToolbox(rootSession, userDataLength, parseTree, nuunitAttribute, propStoreInstance, out parseTree, out nuunitAttribute);
+			RotatePoint(rootSession, userDataLength, parseTree, nuunitAttribute, propStoreInstance, out parseTree, out nuunitAttribute);
 
-			ToggleToolbox(rootSession, userDataLength, qsqlResult, errorPackets, propStoreInstance, out qsqlResult, out errorPackets);
+			RotatePoint(rootSession, userDataLength, qsqlResult, errorPackets, propStoreInstance, out qsqlResult, out errorPackets);
 
-			ToggleToolbox(rootSession, userDataLength, clsCompound, plotType, propStoreInstance, out clsCompound, out plotType);
+			RotatePoint(rootSession, userDataLength, clsCompound, plotType, propStoreInstance, out clsCompound, out plotType);
 
-			ToggleToolbox(rootSession, userDataLength, captionService, formatError, propStoreInstance, out captionService, out formatError);
+			RotatePoint(rootSession, userDataLength, captionService, formatError, propStoreInstance, out captionService, out formatError);
 
-			ToggleToolbox(rootSession, userDataLength, smqAttribute, keyboardRow, propStoreInstance, out smqAttribute, out keyboardRow);
+			RotatePoint(rootSession, userDataLength, smqAttribute, keyboardRow, propStoreInstance, out smqAttribute, out keyboardRow);
 
 			// The path starts just right of the top-left corner and goes clockwise on the page.
 			// The last y curve ends back at this start point, so no h is written.
@@ -966,39 +966,39 @@ namespace Mivoza.Pdf.NetStandard
 
 			double propStoreCore = userDataLength;
 
-			ToggleToolbox(rootSession, userDataLength, plotLimits, plotModule, propStoreInstance, out plotLimits, out plotModule);
+			RotatePoint(rootSession, userDataLength, plotLimits, plotModule, propStoreInstance, out plotLimits, out plotModule);
 
-			ToggleToolbox(rootSession, userDataLength, xlsWorkbook, xlsFormat, propStoreInstance, out xlsWorkbook, out xlsFormat);
+			RotatePoint(rootSession, userDataLength, xlsWorkbook, xlsFormat, propStoreInstance, out xlsWorkbook, out xlsFormat);
 
-			ToggleToolbox(rootSession, userDataLength, xlsxStyle, pstStyle, propStoreInstance, out xlsxStyle, out pstStyle);
+			RotatePoint(rootSession, userDataLength, xlsxStyle, pstStyle, propStoreInstance, out xlsxStyle, out pstStyle);
 
-			ToggleToolbox(rootSession, userDataLength, tinySlider, gridConstant, propStoreInstance, out tinySlider, out gridConstant);
+			RotatePoint(rootSession, userDataLength, tinySlider, gridConstant, propStoreInstance, out tinySlider, out gridConstant);
 
-			ToggleToolbox(rootSession, userDataLength, mtxMatrix, cachConnected, propStoreInstance, out mtxMatrix, out cachConnected);
+			RotatePoint(rootSession, userDataLength, mtxMatrix, cachConnected, propStoreInstance, out mtxMatrix, out cachConnected);
 
-			ToggleToolbox(rootSession, userDataLength, zoomFactor, menuPage, propStoreInstance, out zoomFactor, out menuPage);
+			RotatePoint(rootSession, userDataLength, zoomFactor, menuPage, propStoreInstance, out zoomFactor, out menuPage);
 
-			ToggleToolbox(rootSession, userDataLength, myspreadModule, freebsdDirective, propStoreInstance, out myspreadModule, out freebsdDirective);
+			RotatePoint(rootSession, userDataLength, myspreadModule, freebsdDirective, propStoreInstance, out myspreadModule, out freebsdDirective);
 
-			ToggleToolbox(rootSession, userDataLength, credentialsParameters, msqMemory, propStoreInstance, out credentialsParameters, out msqMemory);
+			RotatePoint(rootSession, userDataLength, credentialsParameters, msqMemory, propStoreInstance, out credentialsParameters, out msqMemory);
 
-			ToggleToolbox(rootSession, userDataLength, vttClient, dgramBase, propStoreInstance, out vttClient, out dgramBase);
+			RotatePoint(rootSession, userDataLength, vttClient, dgramBase, propStoreInstance, out vttClient, out dgramBase);
 
-			ToggleToolbox(rootSession, userDataLength, formatCaption, openDocument, propStoreInstance, out formatCaption, out openDocument);
+			RotatePoint(rootSession, userDataLength, formatCaption, openDocument, propStoreInstance, out formatCaption, out openDocument);
 
-			ToggleToolbox(rootSession, userDataLength, myfilesEngine, unixClient, propStoreInstance, out myfilesEngine, out unixClient);
+			RotatePoint(rootSession, userDataLength, myfilesEngine, unixClient, propStoreInstance, out myfilesEngine, out unixClient);
 
-			ToggleToolbox(rootSession, userDataLength, environmentCmd, tablesName, propStoreInstance, out environmentCmd, out tablesName);
+			RotatePoint(rootSession, userDataLength, environmentCmd, tablesName, propStoreInstance, out environmentCmd, out tablesName);
 
-			ToggleToolbox(rootSession, userDataLength, sqliteToken, sqlserverFilter, propStoreInstance, out sqliteToken, out sqlserverFilter);
+			RotatePoint(rootSession, userDataLength, sqliteToken, sqlserverFilter, propStoreInstance, out sqliteToken, out sqlserverFilter);
 
-			ToggleToolbox(rootSession, userDataLength, pgroupsGlue, oracleParser, propStoreInstance, out pgroupsGlue, out oracleParser);
+			RotatePoint(rootSession, userDataLength, pgroupsGlue, oracleParser, propStoreInstance, out pgroupsGlue, out oracleParser);
 
-			ToggleToolbox(rootSession, userDataLength, sskNumber, tcpClient, propStoreInstance, out sskNumber, out tcpClient);
+			RotatePoint(rootSession, userDataLength, sskNumber, tcpClient, propStoreInstance, out sskNumber, out tcpClient);
 
-			ToggleToolbox(rootSession, userDataLength, sshPacket, userEvent, propStoreInstance, out sshPacket, out userEvent);
+			RotatePoint(rootSession, userDataLength, sshPacket, userEvent, propStoreInstance, out sshPacket, out userEvent);
 
-			ToggleToolbox(rootSession, userDataLength, rtfContent, propStoreCore, propStoreInstance, out rtfContent, out propStoreCore);
+			RotatePoint(rootSession, userDataLength, rtfContent, propStoreCore, propStoreInstance, out rtfContent, out propStoreCore);
 
 			// Order: start after the top-left radius, top edge, top-right curve, then right,
 			// bottom and left edges, each followed by its corner. The last curve returns to the
@@ -1115,31 +1115,31 @@ namespace Mivoza.Pdf.NetStandard
 
 			double netlistName = userDataLength + searchForm;
 
-			ToggleToolbox(rootSession, userDataLength, convCoords, convServer, captionHandle, out convCoords, out convServer);
+			RotatePoint(rootSession, userDataLength, convCoords, convServer, captionHandle, out convCoords, out convServer);
 
-			ToggleToolbox(rootSession, userDataLength, viewRobot, faxDocument, captionHandle, out viewRobot, out faxDocument);
+			RotatePoint(rootSession, userDataLength, viewRobot, faxDocument, captionHandle, out viewRobot, out faxDocument);
 
-			ToggleToolbox(rootSession, userDataLength, socketFilter, identifierSession, captionHandle, out socketFilter, out identifierSession);
+			RotatePoint(rootSession, userDataLength, socketFilter, identifierSession, captionHandle, out socketFilter, out identifierSession);
 
-			ToggleToolbox(rootSession, userDataLength, brandManager, sendcharHelper, captionHandle, out brandManager, out sendcharHelper);
+			RotatePoint(rootSession, userDataLength, brandManager, sendcharHelper, captionHandle, out brandManager, out sendcharHelper);
 
-			ToggleToolbox(rootSession, userDataLength, indexMax, billCount, captionHandle, out indexMax, out billCount);
+			RotatePoint(rootSession, userDataLength, indexMax, billCount, captionHandle, out indexMax, out billCount);
 
-			ToggleToolbox(rootSession, userDataLength, engineOn, quitParent, captionHandle, out engineOn, out quitParent);
+			RotatePoint(rootSession, userDataLength, engineOn, quitParent, captionHandle, out engineOn, out quitParent);
 
-			ToggleToolbox(rootSession, userDataLength, escapeParsed, extractColor, captionHandle, out escapeParsed, out extractColor);
+			RotatePoint(rootSession, userDataLength, escapeParsed, extractColor, captionHandle, out escapeParsed, out extractColor);
 
-			ToggleToolbox(rootSession, userDataLength, escapeChild, extractArray, captionHandle, out escapeChild, out extractArray);
+			RotatePoint(rootSession, userDataLength, escapeChild, extractArray, captionHandle, out escapeChild, out extractArray);
 
-			ToggleToolbox(rootSession, userDataLength, appAccess, userPassword, captionHandle, out appAccess, out userPassword);
+			RotatePoint(rootSession, userDataLength, appAccess, userPassword, captionHandle, out appAccess, out userPassword);
 
-			ToggleToolbox(rootSession, userDataLength, responseData, responseCur, captionHandle, out responseData, out responseCur);
+			RotatePoint(rootSession, userDataLength, responseData, responseCur, captionHandle, out responseData, out responseCur);
 
-			ToggleToolbox(rootSession, userDataLength, calloutCurrent, anchorArgument, captionHandle, out calloutCurrent, out anchorArgument);
+			RotatePoint(rootSession, userDataLength, calloutCurrent, anchorArgument, captionHandle, out calloutCurrent, out anchorArgument);
 
-			ToggleToolbox(rootSession, userDataLength, shmSegment, factoryImage, captionHandle, out shmSegment, out factoryImage);
+			RotatePoint(rootSession, userDataLength, shmSegment, factoryImage, captionHandle, out shmSegment, out factoryImage);
 
-			ToggleToolbox(rootSession, userDataLength, carouselToolbar, netlistName, captionHandle, out carouselToolbar, out netlistName);
+			RotatePoint(rootSession, userDataLength, carouselToolbar, netlistName, captionHandle, out carouselToolbar, out netlistName);
 
 			MoveTo(variableToken, convCoords, convServer);
 
@@ -1155,7 +1155,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Elliptical arc turned propStoreInstance degrees about (rootSession, userDataLength).
 		/// activeHandler 0 draws an open arc, 1 a pie slice from the centre, and 2 a chord closed
-		/// by h. Segments are split as in RemoveConfig.
+		/// by h. Segments are split as in EllipticalArcToBeziers.
 		/// </summary>
 		internal static void UpdateWindow(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, int activeHandler)
 		{
@@ -1229,15 +1229,15 @@ namespace Mivoza.Pdf.NetStandard
 
 				// The centre is rotated on every pass, although only mode 1 uses it, and only on
 				// the first segment.
-				ToggleToolbox(rootSession, userDataLength, backupState, drawData, propStoreInstance, out backupState, out drawData);
+				RotatePoint(rootSession, userDataLength, backupState, drawData, propStoreInstance, out backupState, out drawData);
 
-				ToggleToolbox(rootSession, userDataLength, sourceRow[0], sourceRow[1], propStoreInstance, out sourceRow[0], out sourceRow[1]);
+				RotatePoint(rootSession, userDataLength, sourceRow[0], sourceRow[1], propStoreInstance, out sourceRow[0], out sourceRow[1]);
 
-				ToggleToolbox(rootSession, userDataLength, sourceRow[2], sourceRow[3], propStoreInstance, out sourceRow[2], out sourceRow[3]);
+				RotatePoint(rootSession, userDataLength, sourceRow[2], sourceRow[3], propStoreInstance, out sourceRow[2], out sourceRow[3]);
 
-				ToggleToolbox(rootSession, userDataLength, sourceRow[4], sourceRow[5], propStoreInstance, out sourceRow[4], out sourceRow[5]);
+				RotatePoint(rootSession, userDataLength, sourceRow[4], sourceRow[5], propStoreInstance, out sourceRow[4], out sourceRow[5]);
 
-				ToggleToolbox(rootSession, userDataLength, sourceRow[6], sourceRow[7], propStoreInstance, out sourceRow[6], out sourceRow[7]);
+				RotatePoint(rootSession, userDataLength, sourceRow[6], sourceRow[7], propStoreInstance, out sourceRow[6], out sourceRow[7]);
 
 				// Only the first segment begins a subpath. Later segments continue from the
 				// previous end point, which equals their start.
@@ -1308,7 +1308,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal static void DrawXObject(System.IO.Stream variableToken, string rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, double activeHandler, int parentQuery, int dataAvailable)
 		{
 			// The angle is negated because the page y axis points down, so a positive caller angle
-			// turns the same way as ToggleToolbox.
+			// turns the same way as RotatePoint.
 			urlHandle = -urlHandle;
 
 			double yahooValidator = System.Math.Sin(System.Math.PI * urlHandle / 180);
@@ -1323,11 +1323,11 @@ namespace Mivoza.Pdf.NetStandard
 			double sessionFormat = propStoreMap + captionHandle * browserElement;
 
 			// When the image is mirrored, the origin moves to the opposite corner so that the
-			// mirrored image still covers the same box. ToggleToolbox turns that corner by the
+			// mirrored image still covers the same box. RotatePoint turns that corner by the
 			// original angle.
 			if (parentQuery == -1 && dataAvailable == -1)
 			{
-				ToggleToolbox(userDataLength, propStoreMap, userDataLength + generatorAvailable, propStoreMap, -urlHandle, out builderOf, out sessionFormat);
+				RotatePoint(userDataLength, propStoreMap, userDataLength + generatorAvailable, propStoreMap, -urlHandle, out builderOf, out sessionFormat);
 			}
 			else if (parentQuery == -1)
 			{
@@ -1337,7 +1337,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			else if (dataAvailable == -1)
 			{
-				ToggleToolbox(userDataLength, propStoreMap, userDataLength + generatorAvailable, propStoreMap + captionHandle, -urlHandle, out builderOf, out sessionFormat);
+				RotatePoint(userDataLength, propStoreMap, userDataLength + generatorAvailable, propStoreMap + captionHandle, -urlHandle, out builderOf, out sessionFormat);
 			}
 
 			PathQueue.DisconnectSelection(variableToken, "q\n");

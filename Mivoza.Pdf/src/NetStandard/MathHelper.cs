@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Multiplies two 0..255 values and divides by 255 with rounding, using shifts instead of
         /// division. Example: 255 * 255 + 128 = 65153, plus 254 then shifted gives 255.
         /// </summary>
-        internal static int ToggleToolbox(int value, int factor)
+        internal static int MultiplyDivide255(int value, int factor)
         {
             int product = value * factor + 128;
             int result = (product + (product >> 8)) >> 8;
@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Linear interpolation of y at x on the line through (x0, y0) and (x1, y1).
         /// </summary>
-        internal static double DisconnectSelection(double x, double x0, double x1, double y0, double y1)
+        internal static double Interpolate(double x, double x0, double x1, double y0, double y1)
         {
             // Equal x ends would divide by zero, so the start value is returned instead.
             if (x0 == x1)
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Axis-aligned bounding box of the points. An empty array leaves the sentinels in place
         /// and gives a huge negative width.
         /// </summary>
-        internal static Mivoza.Pdf.Graphics.PdfVisualRectangle BatchBuildMenu(Mivoza.Pdf.Graphics.PdfPoint[] points)
+        internal static Mivoza.Pdf.Graphics.PdfVisualRectangle BoundingBox(Mivoza.Pdf.Graphics.PdfPoint[] points)
         {
             double minX = 999999999;
             double maxX = -999999999;

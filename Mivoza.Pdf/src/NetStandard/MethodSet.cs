@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.NetStandard
             double shiftedX = x - offsetX;
             double shiftedY = y + offsetY;
 
-            ContentStreamWriter.ToggleToolbox(x, y, shiftedX, shiftedY, angle, out x, out y);
+            ContentStreamWriter.RotatePoint(x, y, shiftedX, shiftedY, angle, out x, out y);
         }
 
         /// <summary>

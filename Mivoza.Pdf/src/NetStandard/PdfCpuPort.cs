@@ -218,8 +218,8 @@ namespace Mivoza.Pdf.NetStandard {
                                     // When HideOptions is set for an area, the glyph is tested
                                     // with UpdateActivator; otherwise it is tested with
                                     // ConnectRegistry.
-                                    if ((rss.HideOptions[k] && ContentStreamWriter.UpdateActivator(rss.AllocateCommand[k], newGlyphs[s].GlyphCorners)) ||
-                                        (!rss.HideOptions[k] && ContentStreamWriter.ConnectRegistry(rss.AllocateCommand[k], newGlyphs[s].GlyphCorners)))
+                                    if ((rss.HideOptions[k] && ContentStreamWriter.IntersectsPolygon(rss.AllocateCommand[k], newGlyphs[s].GlyphCorners)) ||
+                                        (!rss.HideOptions[k] && ContentStreamWriter.ContainsAllPoints(rss.AllocateCommand[k], newGlyphs[s].GlyphCorners)))
                                     {
                                         // indices holds (start, count) pairs of consecutive glyphs
                                         // to remove. A glyph that directly follows the last run

@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 					contentStreamContainer[PdfNames.BBox] = bbox;
 
 					Graphics.SaveToolbar.InternalStream = new PdfBlockStream();
-					ContentStreamWriter.ResolveMemory(Graphics.SaveToolbar.InternalStream, 0, 0, width, height, 0);
+					ContentStreamWriter.WritePageTransform(Graphics.SaveToolbar.InternalStream, 0, 0, width, height, 0);
 				}
 
 				PdfGraphics graphics = Graphics;
@@ -1340,7 +1340,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 								double alpha1 = -point1[4];
 								double alpha2 = -point1[5];
 
-								point2 = ContentStreamWriter.RemoveConfig(r1, r2, r1x, r2y, alpha1, alpha2);
+								point2 = ContentStreamWriter.EllipticalArcToBeziers(r1, r2, r1x, r2y, alpha1, alpha2);
 
 								// The curve points are moved so that (px, py) is the origin,
 								// rotated by the arc rotation, then moved back. The ellipse is
