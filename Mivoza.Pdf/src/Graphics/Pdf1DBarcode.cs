@@ -283,21 +283,21 @@ namespace Mivoza.Pdf.Graphics
       x = left + x;
       if (deviceContext != null)
       {
-        for (var i = 0; i < deviceContext.SaveToolbar.Length; i++)
+        for (var i = 0; i < deviceContext.Widths.Length; i++)
         {
           // Even entries are bars and odd entries are spaces; every pattern begins with a bar.
           if (i % 2 == 0)
           {
             // Reduction is split evenly across both edges, and a bar it would shrink to nothing or
             // less is skipped.
-            if (deviceContext.SaveToolbar[i] * unitWidth - barWidthReduction > 0)
+            if (deviceContext.Widths[i] * unitWidth - barWidthReduction > 0)
             {
               addressMap.ConnectRegistry(x + barWidthReduction / 2, top,
-                      deviceContext.SaveToolbar[i] * unitWidth - barWidthReduction, barHeight, barColor);
+                      deviceContext.Widths[i] * unitWidth - barWidthReduction, barHeight, barColor);
             }
           }
           // Spacing always uses the full width, so reduction never changes the total symbol width.
-          x += deviceContext.SaveToolbar[i] * unitWidth;
+          x += deviceContext.Widths[i] * unitWidth;
         }
       }
       return x - left - unitX;
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Graphics
       if (previousPropStore.ContainsKey(symbol))
       {
         // A ratio of 1 returns the plain sum of the module widths.
-        encodedSymbolWidth = previousPropStore[symbol].ConnectRegistry(1);
+        encodedSymbolWidth = previousPropStore[symbol].GetWidth(1);
       }
       return encodedSymbolWidth;
     }
@@ -338,11 +338,11 @@ namespace Mivoza.Pdf.Graphics
     {
       foreach (var keyValuePair in previousPropStore)
       {
-        if (keyValuePair.Value.DisposeSymbol == checkValue)
+        if (keyValuePair.Value.SymbolValue == checkValue)
         {
           // If two entries share a value, which one is returned depends on dictionary order; '\0'
           // means no match.
-          return keyValuePair.Value.UpdateActivator;
+          return keyValuePair.Value.Symbol;
         }
       }
       return '\0';

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics
           var deviceContext = previousPropStore[data1[i]];
           if (deviceContext != null)
           {
-            checkValue += deviceContext.DisposeSymbol * weight;
+            checkValue += deviceContext.SymbolValue * weight;
           }
         }
         checkValue %= 11;
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics
             var deviceContext = previousPropStore[data1[i]];
             if (deviceContext != null)
             {
-              checkValue += deviceContext.DisposeSymbol * weight;
+              checkValue += deviceContext.SymbolValue * weight;
             }
           }
           checkValue %= 11;

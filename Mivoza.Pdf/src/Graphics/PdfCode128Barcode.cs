@@ -66,12 +66,12 @@ namespace Mivoza.Pdf.Graphics
 				// This recomputes the same sum as GetDataToEncode, seeding it with the start
 				// symbol's value and weighting each symbol by its 1-based position, including set
 				// switch and shift symbols.
-				int weightedSum = previousPropStore[startSymbol].DisposeSymbol;
+				int weightedSum = previousPropStore[startSymbol].SymbolValue;
 				for (int i = 0; i < dataToEncode.Length; i++)
 				{
 					if (previousPropStore.ContainsKey(dataToEncode[i]))
 					{
-						weightedSum += previousPropStore[dataToEncode[i]].DisposeSymbol * (i+1);
+						weightedSum += previousPropStore[dataToEncode[i]].SymbolValue * (i+1);
 					}
 				}
 
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics
 
 					previousPropStore[originalData[0]] = aBarcode.ResolveAddin[originalData[0]];
 					symbol = aBarcode.ResolveAddin[originalData[0]];
-					weightedSum = (weightedSum + symbol.DisposeSymbol) % 103;
+					weightedSum = (weightedSum + symbol.SymbolValue) % 103;
 
 					char symbol1 = aBarcode.GetSymbolByValue(weightedSum);
 
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Graphics
 
 					previousPropStore[originalData[0]] = bBarcode.ResolveAddin[originalData[0]];
 					symbol = bBarcode.ResolveAddin[originalData[0]];
-					weightedSum = (weightedSum + symbol.DisposeSymbol) % 103;
+					weightedSum = (weightedSum + symbol.SymbolValue) % 103;
 
 					char symbol1 = bBarcode.GetSymbolByValue(weightedSum);
 
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Graphics
 
 				position += 2;
 				symbol = cBarcode.ResolveAddin[digitPair];
-				weightedSum += symbol.DisposeSymbol * index;
+				weightedSum += symbol.SymbolValue * index;
 				index++;
 			}
 			else if (bBarcode.EnableStub.IndexOf(originalData[0]) != -1 && bBarcode.EnableStub.IndexOf(originalData[1]) != -1)
@@ -237,10 +237,10 @@ namespace Mivoza.Pdf.Graphics
 
 				position += 2;
 				symbol = bBarcode.ResolveAddin[originalData[0]];
-				weightedSum += symbol.DisposeSymbol * index;
+				weightedSum += symbol.SymbolValue * index;
 				index++;
 				symbol = bBarcode.ResolveAddin[originalData[1]];
-				weightedSum += symbol.DisposeSymbol * index;
+				weightedSum += symbol.SymbolValue * index;
 				index++;
 			}
 			else if (aBarcode.EnableStub.IndexOf(originalData[0]) != -1 && aBarcode.EnableStub.IndexOf(originalData[1]) != -1)
@@ -261,10 +261,10 @@ namespace Mivoza.Pdf.Graphics
 
 				position += 2;
 				symbol = aBarcode.ResolveAddin[originalData[0]];
-				weightedSum += symbol.DisposeSymbol * index;
+				weightedSum += symbol.SymbolValue * index;
 				index++;
 				symbol = aBarcode.ResolveAddin[originalData[1]];
-				weightedSum += symbol.DisposeSymbol * index;
+				weightedSum += symbol.SymbolValue * index;
 				index++;
 			}
 			else if (bBarcode.EnableStub.IndexOf(originalData[0]) != -1)
@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.Graphics
 
 				position++;
 				symbol = bBarcode.ResolveAddin[originalData[0]];
-				weightedSum += symbol.DisposeSymbol * index;
+				weightedSum += symbol.SymbolValue * index;
 				index++;
 			}
 			else
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Graphics
 
 				position++;
 				symbol = aBarcode.ResolveAddin[originalData[0]];
-				weightedSum += symbol.DisposeSymbol * index;
+				weightedSum += symbol.SymbolValue * index;
 				index++;
 			}
 
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.Graphics
 						previousPropStore['ü'] = aBarcode.ResolveAddin['ü'];
 
 						symbol = aBarcode.ResolveAddin['ü'];
-						weightedSum += symbol.DisposeSymbol * index;
+						weightedSum += symbol.SymbolValue * index;
 						index++;
 
 						continue;
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Graphics
 						previousPropStore[pIndex] = aBarcode.ResolveAddin[originalData[position]];
 
 						symbol = aBarcode.ResolveAddin[originalData[position]];
-						weightedSum += symbol.DisposeSymbol * index;
+						weightedSum += symbol.SymbolValue * index;
 						index++;
 
 						position++;
@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Graphics
 							previousPropStore['û'] = aBarcode.ResolveAddin['û'];
 
 							symbol = aBarcode.ResolveAddin['û'];
-							weightedSum += symbol.DisposeSymbol * index;
+							weightedSum += symbol.SymbolValue * index;
 							index++;
 
 							continue;
@@ -376,10 +376,10 @@ namespace Mivoza.Pdf.Graphics
 						previousPropStore[pIndex] = bBarcode.ResolveAddin[originalData[position]];
 
 						symbol = aBarcode.ResolveAddin['ô'];
-						weightedSum += symbol.DisposeSymbol * index;
+						weightedSum += symbol.SymbolValue * index;
 						index++;
 						symbol = bBarcode.ResolveAddin[originalData[position]];
-						weightedSum += symbol.DisposeSymbol * index;
+						weightedSum += symbol.SymbolValue * index;
 						index++;
 
 						position++;
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.Graphics
 						previousPropStore['ü'] = bBarcode.ResolveAddin['ü'];
 
 						symbol = bBarcode.ResolveAddin['ü'];
-						weightedSum += symbol.DisposeSymbol * index;
+						weightedSum += symbol.SymbolValue * index;
 						index++;
 
 						continue;
@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.Graphics
 						previousPropStore[pIndex] = bBarcode.ResolveAddin[originalData[position]];
 
 						symbol = bBarcode.ResolveAddin[originalData[position]];
-						weightedSum += symbol.DisposeSymbol * index;
+						weightedSum += symbol.SymbolValue * index;
 						index++;
 
 						position++;
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Graphics
 							previousPropStore['ú'] = bBarcode.ResolveAddin['ú'];
 
 							symbol = bBarcode.ResolveAddin['ú'];
-							weightedSum += symbol.DisposeSymbol * index;
+							weightedSum += symbol.SymbolValue * index;
 							index++;
 
 							continue;
@@ -448,10 +448,10 @@ namespace Mivoza.Pdf.Graphics
 						previousPropStore[pIndex] = aBarcode.ResolveAddin[originalData[position]];
 
 						symbol = bBarcode.ResolveAddin['ô'];
-						weightedSum += symbol.DisposeSymbol * index;
+						weightedSum += symbol.SymbolValue * index;
 						index++;
 						symbol = aBarcode.ResolveAddin[originalData[position]];
-						weightedSum += symbol.DisposeSymbol * index;
+						weightedSum += symbol.SymbolValue * index;
 						index++;
 
 						position++;
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.Graphics
 
 						position += 2;
 						symbol = cBarcode.ResolveAddin[digitPair];
-						weightedSum += symbol.DisposeSymbol * index;
+						weightedSum += symbol.SymbolValue * index;
 						index++;
 
 						continue;
@@ -483,7 +483,7 @@ namespace Mivoza.Pdf.Graphics
 						previousPropStore['û'] = cBarcode.ResolveAddin['û'];
 
 						symbol = cBarcode.ResolveAddin['û'];
-						weightedSum += symbol.DisposeSymbol * index;
+						weightedSum += symbol.SymbolValue * index;
 						index++;
 
 						continue;
@@ -496,7 +496,7 @@ namespace Mivoza.Pdf.Graphics
 						previousPropStore['ú'] = cBarcode.ResolveAddin['ú'];
 
 						symbol = cBarcode.ResolveAddin['ú'];
-						weightedSum += symbol.DisposeSymbol * index;
+						weightedSum += symbol.SymbolValue * index;
 						index++;
 
 						continue;
@@ -512,7 +512,7 @@ namespace Mivoza.Pdf.Graphics
 						previousPropStore['û'] = cBarcode.ResolveAddin['û'];
 
 						symbol = cBarcode.ResolveAddin['û'];
-						weightedSum += symbol.DisposeSymbol * index;
+						weightedSum += symbol.SymbolValue * index;
 						index++;
 					}
 					else
@@ -522,7 +522,7 @@ namespace Mivoza.Pdf.Graphics
 						previousPropStore['ú'] = cBarcode.ResolveAddin['ú'];
 
 						symbol = cBarcode.ResolveAddin['ú'];
-						weightedSum += symbol.DisposeSymbol * index;
+						weightedSum += symbol.SymbolValue * index;
 						index++;
 					}
 				}

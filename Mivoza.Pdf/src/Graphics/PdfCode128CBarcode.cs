@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Graphics
             if (enableCheckSum)
             {
                 BarcodeSymbol bInst = previousPropStore[startSymbol];
-                int sumCode = bInst.DisposeSymbol;
+                int sumCode = bInst.SymbolValue;
 
                 string dataCheckSum = GetDataForChecksum();
                 // Padding here must match the padding in GetDataToEncode, otherwise the pairs
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Graphics
                         // Each pair is weighted by its 1-based position after the start symbol.
                         // Example: start 105 with "1234" gives 105 + 12*1 + 34*2 = 185, and 185 %
                         // 103 = 82.
-                        sumCode += bInst.DisposeSymbol*(i/2 + 1);
+                        sumCode += bInst.SymbolValue*(i/2 + 1);
                     }
                 }
 

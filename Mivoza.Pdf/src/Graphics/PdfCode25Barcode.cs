@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Graphics
                 return 0;
             }
 
-            return content.ConnectRegistry(wideToNarrowRatio);
+            return content.GetWidth(wideToNarrowRatio);
         }
 
         #endregion
@@ -144,11 +144,11 @@ namespace Mivoza.Pdf.Graphics
 
             if (componentRef != null)
             {
-                for (int i = 0; i < componentRef.SaveToolbar.Length; i++)
+                for (int i = 0; i < componentRef.Widths.Length; i++)
                 {
                     if (i%2 == 0)
                     {
-                        if (componentRef.SaveToolbar[i] > 1)
+                        if (componentRef.Widths[i] > 1)
                         {
                             addressMap.ConnectRegistry(startX + barWidthReduction/2d, top,
                                 moduleWidth*wideToNarrowRatio - barWidthReduction, height, barColor);
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Graphics
                             startX += moduleWidth;
                         }
                     }
-                    else if (componentRef.SaveToolbar[i] > 1)
+                    else if (componentRef.Widths[i] > 1)
                     {
                         startX += moduleWidth*wideToNarrowRatio;
                     }

@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Graphics
 				BarcodeSymbol deviceContext = previousPropStore[dataToEncode[i]];
 				if (deviceContext != null)
 				{
-					sum += deviceContext.DisposeSymbol;
+					sum += deviceContext.SymbolValue;
 				}
 			}
 			char symbol = GetSymbolByValue(sum % 43);

@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Graphics
 					BarcodeSymbol deviceContext = previousPropStore[dataToEncode[i]];
 					if (deviceContext != null)
 					{
-						sum += deviceContext.DisposeSymbol * weight;
+						sum += deviceContext.SymbolValue * weight;
 					}
 				}
 				// Example for "AB" (A=10, B=11): 10*2 + 11*1 = 31, and 31 % 47 = 31, which is 'V'.
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Graphics
 					BarcodeSymbol deviceContext = previousPropStore[dataToEncode[i]];
 					if (deviceContext != null)
 					{
-						sum += deviceContext.DisposeSymbol * weight;
+						sum += deviceContext.SymbolValue * weight;
 					}
 				}
 				// Continuing the example, "ABV" gives 10*3 + 11*2 + 31*1 = 83, and 83 % 47 = 36,

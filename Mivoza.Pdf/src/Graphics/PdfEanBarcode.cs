@@ -620,7 +620,7 @@ namespace Mivoza.Pdf.Graphics
                         BarcodeSymbol dContextSymbol = this.previousPropStore[symbol[i]];
                         // Each symbol width is counted in modules and then multiplied by
                         // xDimension.
-                        width += dContextSymbol.ConnectRegistry(1.0) * this.xDimension;
+                        width += dContextSymbol.GetWidth(1.0) * this.xDimension;
                     }
 
                     // The gap and the right quiet zone are added only when a supplement is
@@ -869,23 +869,23 @@ namespace Mivoza.Pdf.Graphics
             {
                 double barHeightReduction = moduleWidth * correction;
 
-                for (int i = 0; i < deviceContext.SaveToolbar.Length; i++)
+                for (int i = 0; i < deviceContext.Widths.Length; i++)
                 {
                     if (i % 2 == 0)
                     {
                         // Even-indexed elements are bars; a bar is drawn only when it is still
                         // wider than the reduction.
-                        if (((deviceContext.SaveToolbar[i] * moduleWidth) - this.barWidthReduction) > 0)
+                        if (((deviceContext.Widths[i] * moduleWidth) - this.barWidthReduction) > 0)
                         {
-                            this.addressMap.ConnectRegistry(symbolLeft + this.barWidthReduction / 2.0, symbolTop, (deviceContext.SaveToolbar[i] * moduleWidth) - this.barWidthReduction - barHeightReduction, barHeight, this.barColor);
+                            this.addressMap.ConnectRegistry(symbolLeft + this.barWidthReduction / 2.0, symbolTop, (deviceContext.Widths[i] * moduleWidth) - this.barWidthReduction - barHeightReduction, barHeight, this.barColor);
                         }
                     }
 
                     // Zero-width elements do not move the position or change the direction, so a
                     // leading zero keeps the alternation of the correction in step.
-                    if (deviceContext.SaveToolbar[i] > 0)
+                    if (deviceContext.Widths[i] > 0)
                     {
-                        symbolLeft = symbolLeft + deviceContext.SaveToolbar[i] * moduleWidth + direction * barHeightReduction;
+                        symbolLeft = symbolLeft + deviceContext.Widths[i] * moduleWidth + direction * barHeightReduction;
                         direction = -direction;
                     }
                 }

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics
 
             x += left;
 
-            if (symbol.SaveToolbar[0] > 1)
+            if (symbol.Widths[0] > 1)
             {
                 addressMap.ConnectRegistry(x + barWidthReduction / 2, y, narrowWidth * wideToNarrowRatio - barWidthReduction, height, barColor);
                 x += narrowWidth * wideToNarrowRatio;

@@ -106,31 +106,31 @@ namespace Mivoza.Pdf.Graphics
 
             if (deviceContext != null)
             {
-                for (int i = 0; i < deviceContext.SaveToolbar.Length; i++)
+                for (int i = 0; i < deviceContext.Widths.Length; i++)
                 {
                     // Value 1 draws the lower half of the bar, 2 the full height, 3 the top 62.5%,
                     // 0 the middle quarter, and 6 the lower 62.5% starting at 37.5% of the height.
-                    if (deviceContext.SaveToolbar[i] == 1)
+                    if (deviceContext.Widths[i] == 1)
                     {
                         this.addressMap.ConnectRegistry(symbolLeft + this.barWidthReduction / 2.0, symbolTop + (barHeight / 2), moduleWidth - this.barWidthReduction, barHeight / 2, this.barColor);
                     }
 
-                    if (deviceContext.SaveToolbar[i] == 2)
+                    if (deviceContext.Widths[i] == 2)
                     {
                         this.addressMap.ConnectRegistry(symbolLeft + this.barWidthReduction / 2.0, symbolTop, moduleWidth - this.barWidthReduction, barHeight, this.barColor);
                     }
 
-                    if (deviceContext.SaveToolbar[i] == 3)
+                    if (deviceContext.Widths[i] == 3)
                     {
                         this.addressMap.ConnectRegistry(symbolLeft + this.barWidthReduction / 2.0, symbolTop, moduleWidth - this.barWidthReduction, 0.625 * barHeight, this.barColor);
                     }
 
-                    if (deviceContext.SaveToolbar[i] == 0)
+                    if (deviceContext.Widths[i] == 0)
                     {
                         this.addressMap.ConnectRegistry(symbolLeft + this.barWidthReduction / 2.0, symbolTop + (0.375 * barHeight), moduleWidth - this.barWidthReduction, 0.25 * barHeight, this.barColor);
                     }
 
-                    if (deviceContext.SaveToolbar[i] == 6)
+                    if (deviceContext.Widths[i] == 6)
                     {
                         this.addressMap.ConnectRegistry(symbolLeft + this.barWidthReduction / 2.0, symbolTop + (0.375 * barHeight), moduleWidth - this.barWidthReduction, 0.625 * barHeight, this.barColor);
                     }
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Graphics
 
                     // Each bar is one module wide, followed by a one-module space, except after
                     // the last bar, so a symbol with n bars is 2n - 1 modules wide.
-                    if (i != (deviceContext.SaveToolbar.Length - 1))
+                    if (i != (deviceContext.Widths.Length - 1))
                     {
                         symbolLeft += moduleWidth;
                     }

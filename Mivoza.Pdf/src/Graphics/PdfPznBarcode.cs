@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Graphics
 			for (var i = 0; i < value.Length; i++)
 			{
                 var ctx = previousPropStore[value[i]];
-				sum += ctx.DisposeSymbol*factor;
+				sum += ctx.SymbolValue*factor;
 				factor++;
 			}
 			sum %= 11;

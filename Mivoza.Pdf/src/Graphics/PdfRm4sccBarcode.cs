@@ -98,8 +98,8 @@ namespace Mivoza.Pdf.Graphics
                     var ctx = (PostalBarcodeSymbol)previousPropStore[data[i]];
 					// For "1A" the rows add 1 + 1 = 2 and the columns 2 + 5 = 7, which gives 1
 					// after mod 6, so the check is checkValues[2][1] = '6'.
-					row += ctx.DisposeSymbol >> 8;
-					column += ctx.DisposeSymbol & 0xff; //2^8-1 = 0xff
+					row += ctx.SymbolValue >> 8;
+					column += ctx.SymbolValue & 0xff; //2^8-1 = 0xff
 				}
 
 				row %= 6;

@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Gets or sets the symbol character.
     /// </summary>
-    internal char UpdateActivator
+    internal char Symbol
     {
       get { return variableToken; }
       set { variableToken = value; }
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Gets or sets the symbol value.
     /// </summary>
-    internal int DisposeSymbol
+    internal int SymbolValue
     {
       get { return rootSession; }
       set { rootSession = value; }
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Gets or sets the widths of the bars and spaces.
     /// </summary>
-    internal byte[] SaveToolbar
+    internal byte[] Widths
     {
       get { return userDataLength; }
       set { userDataLength = value; }
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.NetStandard
     /// With a ratio of 1 this sums the module widths; otherwise each wide element counts as ratio
     /// and each narrow one as 1.
     /// </summary>
-    internal virtual double ConnectRegistry(double ratio)
+    internal virtual double GetWidth(double ratio)
     {
       double temp = 0;
       double rest = 1;
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Every element counts as one module plus a one-module space between elements, ignoring ratio;
     /// for 5 elements that gives 9.
     /// </summary>
-    internal override double ConnectRegistry(double ratio)
+    internal override double GetWidth(double ratio)
     {
       double temp = 0;
       if (userDataLength != null)
