@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Class of the glyph.
 		/// </summary>
-		internal int RegisterView(int glyph)
+		internal int GetClass(int glyph)
 		{
 			if (classValues != null)
 			{

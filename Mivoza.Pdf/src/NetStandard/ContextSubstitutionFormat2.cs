@@ -68,10 +68,10 @@ namespace Mivoza.Pdf.NetStandard
             for (int delegateParameter = 0; delegateParameter < variableToken.Length; ++delegateParameter)
             {
                 bool eventBinder = false;
-                int firewallConfig = this.containerHeader.ResolveDirectory(variableToken[delegateParameter]);
+                int firewallConfig = this.containerHeader.GetCoverageIndex(variableToken[delegateParameter]);
                 if ((firewallConfig != -1) && (firewallConfig < this.timerCount.Length))
                 {
-                    int iconConfig = this.logLength.RegisterView(variableToken[delegateParameter]);
+                    int iconConfig = this.logLength.GetClass(variableToken[delegateParameter]);
                     if ((iconConfig != -1) && (iconConfig < this.timerCount.Length) && (this.timerCount[iconConfig] != null))
                     {
                         foreach (SequenceRule PropertiesManagerRegistration in this.timerCount[iconConfig])
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.NetStandard
                             int cacheAccess = 0;
                             for (int i = delegateParameter + 1; (i < variableToken.Length) && (cacheAccess < PropertiesManagerRegistration.ProcessEmulator.Length); ++i, ++cacheAccess)
                             {
-                                iconConfig = this.logLength.RegisterView(variableToken[i]);
+                                iconConfig = this.logLength.GetClass(variableToken[i]);
                                 if (iconConfig != PropertiesManagerRegistration.ProcessEmulator[cacheAccess])
                                 {
                                     break;

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Coverage index of the glyph, or -1 when the table does not cover it.
 		/// </summary>
-		internal int ResolveDirectory(int glyph)
+		internal int GetCoverageIndex(int glyph)
 		{
 			if (glyphs != null)
 			{

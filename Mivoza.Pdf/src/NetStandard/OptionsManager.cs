@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.NetStandard
             for (int delegateParameter = 0; delegateParameter < variableToken.Length; ++delegateParameter)
             {
                 bool eventBinder = false;
-                int firewallConfig = this.containerHeader.ResolveDirectory(variableToken[delegateParameter]);
+                int firewallConfig = this.containerHeader.GetCoverageIndex(variableToken[delegateParameter]);
                 if ((firewallConfig != -1) && (firewallConfig < this.timerCount.Length) && (this.timerCount[firewallConfig] != null))
                 {
                     foreach (SequenceRule PropertiesManagerRegistration in this.timerCount[firewallConfig])

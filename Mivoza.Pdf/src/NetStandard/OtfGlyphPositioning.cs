@@ -489,7 +489,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 for (int index = 0; index < variableToken.Length; index++)
                 {
-                    int coverageIndex = containerHeader.ResolveDirectory(variableToken[index]);
+                    int coverageIndex = containerHeader.GetCoverageIndex(variableToken[index]);
                     // A coverage index beyond the loaded sets is treated like an uncovered glyph.
                     if (coverageIndex >= 0 && coverageIndex < handlerInitialized.Length)
                     {
@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.NetStandard
             for (int index = 0; index < variableToken.Length; index++)
             {
                 bool matched = false;
-                int coverageIndex = containerHeader.ResolveDirectory(variableToken[index]);
+                int coverageIndex = containerHeader.GetCoverageIndex(variableToken[index]);
                 if (coverageIndex != -1 && coverageIndex < logCache.Length)
                 {
                     foreach (MethodSerializer rule in logCache[coverageIndex])
@@ -824,12 +824,12 @@ namespace Mivoza.Pdf.NetStandard
             for (int index = 0; index < variableToken.Length; index++)
             {
                 bool matched = false;
-                int coverageIndex = containerHeader.ResolveDirectory(variableToken[index]);
+                int coverageIndex = containerHeader.GetCoverageIndex(variableToken[index]);
                 // Coverage only decides whether the glyph is a candidate. The set index comes from
                 // the class below.
                 if (coverageIndex != -1)
                 {
-                    int glyphClass = lastUserData.RegisterView(variableToken[index]);
+                    int glyphClass = lastUserData.GetClass(variableToken[index]);
                     // The class is checked against the number of rule sets, since a class past the
                     // last set has no rules.
                     if (glyphClass != -1 && glyphClass < fontHeader.Length && fontHeader[glyphClass] != null)
@@ -843,7 +843,7 @@ namespace Mivoza.Pdf.NetStandard
                                 // Input glyphs are classified with the input class definition,
                                 // backtrack glyphs with the backtrack one, and lookahead glyphs
                                 // with the lookahead one.
-                                glyphClass = lastUserData.RegisterView(variableToken[position]);
+                                glyphClass = lastUserData.GetClass(variableToken[position]);
                                 if (glyphClass != rule.ProcessEmulator[count])
                                     break;
                             }
@@ -853,7 +853,7 @@ namespace Mivoza.Pdf.NetStandard
                                 position = index - 1;
                                 while (position >= 0 && count < rule.ToggleWindow.Length)
                                 {
-                                    glyphClass = nextLock.RegisterView(variableToken[position]);
+                                    glyphClass = nextLock.GetClass(variableToken[position]);
                                     if (glyphClass != rule.ToggleWindow[count])
                                         break;
                                     position--;
@@ -865,7 +865,7 @@ namespace Mivoza.Pdf.NetStandard
                                     position = index + rule.ProcessEmulator.Length + 1;
                                     while (position < variableToken.Length && count < rule.RebuildPciture.Length)
                                     {
-                                        glyphClass = queryCount.RegisterView(variableToken[position]);
+                                        glyphClass = queryCount.GetClass(variableToken[position]);
                                         if (glyphClass != rule.RebuildPciture[count])
                                             break;
                                         position++;

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
                 int firewallConfig = 0;
                 for (int i = delegateParameter; (i < variableToken.Length) && (firewallConfig < this.syncObjectEnabled.Length); ++i, ++firewallConfig)
                 {
-                    if (this.syncObjectEnabled[firewallConfig].ResolveDirectory(variableToken[i]) == -1)
+                    if (this.syncObjectEnabled[firewallConfig].GetCoverageIndex(variableToken[i]) == -1)
                     {
                         break;
                     }

@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.NetStandard
                 int cacheAccess = delegateParameter;
                 for (; (cacheAccess < variableToken.Length) && (firewallConfig < this.parentLine.Length); ++cacheAccess, ++firewallConfig)
                 {
-                    if (this.parentLine[firewallConfig].ResolveDirectory(variableToken[cacheAccess]) == -1)
+                    if (this.parentLine[firewallConfig].GetCoverageIndex(variableToken[cacheAccess]) == -1)
                     {
                         break;
                     }
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
                     cacheAccess = delegateParameter - 1;
                     for (; (cacheAccess >= 0) && (firewallConfig < this.lastKeywords.Length); --cacheAccess, ++firewallConfig)
                     {
-                        if (this.lastKeywords[firewallConfig].ResolveDirectory(variableToken[cacheAccess]) == -1)
+                        if (this.lastKeywords[firewallConfig].GetCoverageIndex(variableToken[cacheAccess]) == -1)
                         {
                             break;
                         }
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.NetStandard
                         cacheAccess = delegateParameter + this.parentLine.Length;
                         for (; (cacheAccess < variableToken.Length) && (firewallConfig < this.lastHandler.Length); ++cacheAccess, ++firewallConfig)
                         {
-                            if (this.lastHandler[firewallConfig].ResolveDirectory(variableToken[cacheAccess]) == -1)
+                            if (this.lastHandler[firewallConfig].GetCoverageIndex(variableToken[cacheAccess]) == -1)
                             {
                                 break;
                             }

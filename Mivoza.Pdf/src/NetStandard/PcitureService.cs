@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 for (int delegateParameter = 0; delegateParameter < variableToken.Length; ++delegateParameter)
                 {
-                    int statHandler = this.containerHeader.ResolveDirectory(variableToken[delegateParameter]);
+                    int statHandler = this.containerHeader.GetCoverageIndex(variableToken[delegateParameter]);
                     if (statHandler >= 0 && statHandler < this.lastOutput.Length)
                     {
                         PcitureList[] transformParams = this.lastOutput[statHandler];

@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.NetStandard {
 			switch (generatorLength)
 			{
 				case 1:
-					if (containerHeader != null && containerHeader.ResolveDirectory(variableToken) >= 0)
+					if (containerHeader != null && containerHeader.GetCoverageIndex(variableToken) >= 0)
 					{
 						substitute = variableToken + outputCollection;
 					}
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.NetStandard {
 					// glyph unchanged.
 					if (containerHeader != null)
 					{
-						int index = containerHeader.ResolveDirectory(variableToken);
+						int index = containerHeader.GetCoverageIndex(variableToken);
 
 						if (index >= 0 && index < firstWindow.Length)
 						{

@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.NetStandard {
 
 				for (int i = 0; i < variableToken.Length; i++)
 				{
-					int index = containerHeader.ResolveDirectory(variableToken[i]);
+					int index = containerHeader.GetCoverageIndex(variableToken[i]);
 
 					// Coverage indexes past the sequence array are treated as uncovered, and the
 					// glyph passes through unchanged.
