@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Graphics
 					0, 0, 0, 0, new double[4]);
 
 				standardFontMetrics.CharWidthTable = new int[256];
-				int[] standardFontWidthTable = StandardFontMetrics.generatorLength[8];
+				int[] standardFontWidthTable = StandardFontMetrics.Widths[8];
 
 				PdfCosArray widthsArray = dictionary[PdfNames.Widths] as PdfCosArray;
 				if (widthsArray != null)
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Graphics
 					fontDescriptor = dictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 					if (fontDescriptor == null)
 					{
-						int fontIndex = Array.IndexOf(StandardFontMetrics.variableToken, name);
+						int fontIndex = Array.IndexOf(StandardFontMetrics.FontNames, name);
 						if (fontIndex == -1)
 						{
 							switch (name)
@@ -215,17 +215,17 @@ namespace Mivoza.Pdf.Graphics
 
 						if (fontIndex != -1)
 						{
-							var builtInMetrics = new SimpleFontMetrics(name, StandardFontMetrics.filterList[fontIndex], StandardFontMetrics.firstUri[fontIndex], 0,
-								StandardFontMetrics.sessionCollection[fontIndex], StandardFontMetrics.nextVersion[fontIndex],	0,	0, 
-								StandardFontMetrics.captionInstance[fontIndex], 0,
-								StandardFontMetrics.activeAddress[fontIndex])
+							var builtInMetrics = new SimpleFontMetrics(name, StandardFontMetrics.Ascent[fontIndex], StandardFontMetrics.Descent[fontIndex], 0,
+								StandardFontMetrics.CapHeight[fontIndex], StandardFontMetrics.XHeight[fontIndex],	0,	0, 
+								StandardFontMetrics.AverageWidth[fontIndex], 0,
+								StandardFontMetrics.BoundingBox[fontIndex])
 							{
-								CharWidthTable = (int[])StandardFontMetrics.generatorLength[fontIndex].Clone()
+								CharWidthTable = (int[])StandardFontMetrics.Widths[fontIndex].Clone()
 							};
 
 							if (fontIndex >= 0 && fontIndex < 8)
 							{
-								Dictionary<char, int> hueristic = StandardFontMetrics.SearchForm(fontIndex);
+								Dictionary<char, int> hueristic = StandardFontMetrics.GetCharacterWidths(fontIndex);
 
 								for (int i = 0; i < 256; i++)
 								{
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Graphics
 
 						standardFontMetrics.CharWidthTable = new int[256];
 
-						int[] standardFontWidthTable = StandardFontMetrics.generatorLength[0];
+						int[] standardFontWidthTable = StandardFontMetrics.Widths[0];
 
 						PdfCosArray widthsArray = dictionary[PdfNames.Widths] as PdfCosArray;
 						if (widthsArray != null)

@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				byte[] buf = SymbolLoader.FreePlugin.DetachDatabase(charValue.ToString());
 
-				return StandardFontMetrics.generatorLength[(int)_fontFace][buf[0]];
+				return StandardFontMetrics.Widths[(int)_fontFace][buf[0]];
 			}
 			else
 			{
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return _embeddedType1Font == null ? Size  * StandardFontMetrics.sessionCollection[(int)_fontFace] / 1000 : _embeddedType1Font.AttachStub;
+				return _embeddedType1Font == null ? Size  * StandardFontMetrics.CapHeight[(int)_fontFace] / 1000 : _embeddedType1Font.AttachStub;
 			}
 		}
 
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.Graphics
 					dictionary[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
 				}
 
-				dictionary[PdfNames.BaseFont] = new PdfCosName(StandardFontMetrics.variableToken[fontIndex]);
+				dictionary[PdfNames.BaseFont] = new PdfCosName(StandardFontMetrics.FontNames[fontIndex]);
 
 				encoding = new SymbolLoader();
 				_embeddedType1Font = null;
@@ -379,17 +379,17 @@ namespace Mivoza.Pdf.Graphics
 			if (_embeddedType1Font == null)
 			{
 				int fontIndex = (int)_fontFace;
-				string name = StandardFontMetrics.variableToken[fontIndex].Substring(1);
-				double[] boundingBox = StandardFontMetrics.activeAddress[fontIndex];
-				double ascent = StandardFontMetrics.filterList[fontIndex];
-				double descent = StandardFontMetrics.firstUri[fontIndex];
+				string name = StandardFontMetrics.FontNames[fontIndex].Substring(1);
+				double[] boundingBox = StandardFontMetrics.BoundingBox[fontIndex];
+				double ascent = StandardFontMetrics.Ascent[fontIndex];
+				double descent = StandardFontMetrics.Descent[fontIndex];
 				double leading = 0;
-				double capHeight = StandardFontMetrics.sessionCollection[fontIndex];
-				double xHeight = StandardFontMetrics.nextVersion[fontIndex];
+				double capHeight = StandardFontMetrics.CapHeight[fontIndex];
+				double xHeight = StandardFontMetrics.XHeight[fontIndex];
 
 				double stemV = 0;
 				double stemH = 0;
-				double averageWidth = StandardFontMetrics.captionInstance[fontIndex];
+				double averageWidth = StandardFontMetrics.AverageWidth[fontIndex];
 				double maxWidth = 0;
 
 				fontMetrics = new PdfFontMetrics(name, ascent, descent, leading, capHeight, xHeight, stemV, stemH, averageWidth, maxWidth, boundingBox);

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				face = ClosestFace(fontName);
 			}
 
-			this.SortFile = face == 12 ? "Symbol" : (face == 13 ? "ZapfDingbats" : StandardFontMetrics.variableToken[face].Substring(1));
+			this.SortFile = face == 12 ? "Symbol" : (face == 13 ? "ZapfDingbats" : StandardFontMetrics.FontNames[face].Substring(1));
 			// Font descriptor flags: 4 symbolic, 32 non-symbolic.
 			this.PrintAddin = face >= 12 ? 4 : 32;
 
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				face = 0;
 			}
 
-			Dictionary<char, int> widthsByCharacter = face < 8 ? StandardFontMetrics.SearchForm(face) : null;
+			Dictionary<char, int> widthsByCharacter = face < 8 ? StandardFontMetrics.GetCharacterWidths(face) : null;
 			List<int> ranges = new List<int>();
 
 			for (int code = 0; code < 256; code++)
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (face >= 12)
 				{
 					// Symbol and ZapfDingbats are measured in their built-in encoding.
-					width = StandardFontMetrics.generatorLength[face][code];
+					width = StandardFontMetrics.Widths[face][code];
 				}
 				else if (face >= 8)
 				{
