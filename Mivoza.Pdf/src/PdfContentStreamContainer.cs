@@ -448,11 +448,11 @@ namespace Mivoza.Pdf
             {
                 throw new ArgumentNullException("structureElement");
             }
-            PdfCosArray structParentsArray = contentStreamContainer[Mivoza.Pdf.NetStandard.PdfLibraryNames.variableToken] as PdfCosArray;
+            PdfCosArray structParentsArray = contentStreamContainer[Mivoza.Pdf.NetStandard.PdfLibraryNames.StructureElements] as PdfCosArray;
             if (structParentsArray == null)
             {
                 structParentsArray = new PdfCosArray();
-                contentStreamContainer[Mivoza.Pdf.NetStandard.PdfLibraryNames.variableToken] = structParentsArray;
+                contentStreamContainer[Mivoza.Pdf.NetStandard.PdfLibraryNames.StructureElements] = structParentsArray;
             }
             // Entries are appended as identifier and element pairs in a flat array; adding the
             // same identifier twice leaves duplicate pairs.

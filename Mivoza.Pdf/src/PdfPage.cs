@@ -552,7 +552,7 @@ namespace Mivoza.Pdf
 					PdfCosStream contentStream = contents[i] as PdfCosStream;
 					if (contentStream != null)
 					{
-						if (contentStream.GetKeyValueAsString(PdfLibraryNames.rootSession, "") == PdfLibraryNames.generatorAvailable.Value)
+						if (contentStream.GetKeyValueAsString(PdfLibraryNames.Type, "") == PdfLibraryNames.FormFieldsLayer.Value)
 						{
 							flattenedStream = contentStream;
 							isNewStream = false;
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf
 				if (flattenedStream == null)
 				{
 					flattenedStream = new PdfCosStream();
-					flattenedStream[PdfLibraryNames.rootSession] = PdfLibraryNames.generatorAvailable;
+					flattenedStream[PdfLibraryNames.Type] = PdfLibraryNames.FormFieldsLayer;
 					flattenedStream.InternalStream = new PdfBlockStream();
 				}
 

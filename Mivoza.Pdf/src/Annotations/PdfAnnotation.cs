@@ -604,7 +604,7 @@ namespace Mivoza.Pdf.Annotations
           while (index < contentsArray.Length)
           {
             PdfCosStream contentStream = contentsArray[index] as PdfCosStream;
-            if (contentStream.GetKeyValueAsString(PdfLibraryNames.rootSession, "") == PdfLibraryNames.propStoreMap.Value)
+            if (contentStream.GetKeyValueAsString(PdfLibraryNames.Type, "") == PdfLibraryNames.AnnotationsLayer.Value)
             {
               flattenStream = contentStream;
               isNewStream = false;
@@ -614,7 +614,7 @@ namespace Mivoza.Pdf.Annotations
           if (flattenStream == null)
           {
             flattenStream = new PdfCosStream();
-            flattenStream[PdfLibraryNames.rootSession] = PdfLibraryNames.propStoreMap;
+            flattenStream[PdfLibraryNames.Type] = PdfLibraryNames.AnnotationsLayer;
             flattenStream.InternalStream = new PdfBlockStream();
           }
           if (structureElement != null)

@@ -371,7 +371,7 @@ namespace Mivoza.Pdf.Core
                 if (contentStream == null)
                 {
                     contentStream = new PdfCosStream();
-                    contentStream[PdfLibraryNames.rootSession] = PdfLibraryNames.generatorAvailable;
+                    contentStream[PdfLibraryNames.Type] = PdfLibraryNames.FormFieldsLayer;
                     contentStream.InternalStream = new PdfBlockStream();
                 }
 

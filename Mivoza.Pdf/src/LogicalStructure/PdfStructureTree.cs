@@ -299,12 +299,12 @@ namespace Mivoza.Pdf.LogicalStructure
 		private void UpdateParentTree(PdfCosDictionary dictionary, ref int nextKey)
 		{
 			// Process StructParents.
-			var structParents = dictionary[PdfLibraryNames.variableToken] as PdfCosArray;
+			var structParents = dictionary[PdfLibraryNames.StructureElements] as PdfCosArray;
 			if (structParents != null)
 			{
 				// The pending entry is removed, so running this again does not add the same pairs
 				// twice.
-				dictionary[PdfLibraryNames.variableToken] = null;
+				dictionary[PdfLibraryNames.StructureElements] = null;
 
 				var parentTreeKey = -1;
 				// An existing key is reused, so the new pairs join that key's array.

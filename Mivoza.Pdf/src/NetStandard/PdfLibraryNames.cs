@@ -11,10 +11,10 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal static PdfCosName variableToken = new PdfLibraryName("/XFSPDF:StructureElements");
-        internal static PdfCosName rootSession = new PdfLibraryName("/XFSPDF:Type");
-        internal static PdfCosName userDataLength = new PdfLibraryName("/XFSPDF:TrueTypeParser");
-        internal static PdfCosName propStoreMap = new PdfLibraryName("/AnnotationsLayer");
-        internal static PdfCosName generatorAvailable = new PdfLibraryName("/FormFieldsLayer");
+        internal static PdfCosName StructureElements = new PdfLibraryName("/XFSPDF:StructureElements");
+        internal static PdfCosName Type = new PdfLibraryName("/XFSPDF:Type");
+        internal static PdfCosName TrueTypeParser = new PdfLibraryName("/XFSPDF:TrueTypeParser");
+        internal static PdfCosName AnnotationsLayer = new PdfLibraryName("/AnnotationsLayer");
+        internal static PdfCosName FormFieldsLayer = new PdfLibraryName("/FormFieldsLayer");
     }
 }

@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (fontDictionary != null)
                     {
-                        var layout = fontDictionary[PdfLibraryNames.userDataLength] as PartitionLayout;
+                        var layout = fontDictionary[PdfLibraryNames.TrueTypeParser] as PartitionLayout;
 
                         if (layout != null)
                         {
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 // Clears the internal layout entry so the font is not embedded
                                 // again and the entry is not written out.
-                                fontDictionary[PdfLibraryNames.userDataLength] = null;
+                                fontDictionary[PdfLibraryNames.TrueTypeParser] = null;
                             }
                         }
                     }

@@ -1032,7 +1032,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             isSubset = subset;
 
-            result[PdfLibraryNames.userDataLength] = new PartitionLayout(this);
+            result[PdfLibraryNames.TrueTypeParser] = new PartitionLayout(this);
             return result;
         }
 
@@ -1103,7 +1103,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             font[PdfNames.FontBBox] = new PdfCosArray(rect);
 
             font[PdfNames.Flags] = new PdfCosNumber(Flags);
-            font[PdfLibraryNames.userDataLength] = PdfCosNull.SaveImage;
+            font[PdfLibraryNames.TrueTypeParser] = PdfCosNull.SaveImage;
 
             PdfCosDictionaryContainer fontDict = new PdfCosDictionaryContainer();
             fontDict[PdfNames.Type] = PdfNames.Font;
@@ -1154,7 +1154,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             font[PdfNames.FontBBox] = new PdfCosArray(rect);
 
             font[PdfNames.Flags] = new PdfCosNumber(Flags);
-            font[PdfLibraryNames.userDataLength] = PdfCosNull.SaveImage;
+            font[PdfLibraryNames.TrueTypeParser] = PdfCosNull.SaveImage;
 
             PdfCosDictionary sprops = new PdfCosDictionary();
             sprops[PdfNames.Registry] = new PdfCosString("Adobe");
