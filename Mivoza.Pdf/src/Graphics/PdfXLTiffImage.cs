@@ -138,9 +138,9 @@ namespace Mivoza.Pdf.Graphics
 
       TiffFrame frame = tiffFile.DisconnectSelection[frameIndex];
 
-      if (frame.RemoveConfig.ContainsKey(ActivityAttribute.captionHandle))
+      if (frame.Tags.ContainsKey(ActivityAttribute.captionHandle))
       {
-        TiffCompression photometricInterpretation = (TiffCompression) (int) frame.RemoveConfig[ActivityAttribute.captionHandle].JoinProcess;
+        TiffCompression photometricInterpretation = (TiffCompression) (int) frame.Tags[ActivityAttribute.captionHandle].JoinProcess;
         // These three TiffCompression values are refused for the frame.
         if (photometricInterpretation == TiffCompression.captionHandle ||
             photometricInterpretation == TiffCompression.urlHandle ||

@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.NetStandard
                         entry.NavigateMemory = denominator != 0 ? (double)numerator / denominator : 0;
                     }
                     stream.Position = valuePosition + 4;
-                    frame.RemoveConfig[entry.Attribute] = entry;
+                    frame.Tags[entry.Attribute] = entry;
                 }
                 frames.Add(frame);
                 offset = reader.DisposeSymbol();

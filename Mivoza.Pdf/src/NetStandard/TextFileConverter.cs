@@ -1583,7 +1583,7 @@ namespace Mivoza.Pdf.NetStandard
 
             TextFileScope scope = null;
 
-            if (info.DisconnectSelection[0].RemoveConfig.TryGetValue(ActivityAttribute.filterList, out scope))
+            if (info.DisconnectSelection[0].Tags.TryGetValue(ActivityAttribute.filterList, out scope))
             {
                 orientation = (int)scope.JoinProcess;
             }

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
             useTable = r;
         }
 
-        internal Dictionary<ActivityAttribute, TextFileScope> RemoveConfig
+        internal Dictionary<ActivityAttribute, TextFileScope> Tags
         {
             get
             {
