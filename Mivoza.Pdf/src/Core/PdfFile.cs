@@ -1688,10 +1688,10 @@ namespace Mivoza.Pdf.Core
                     byte[] header = SymbolLoader.FreePlugin.DetachDatabase(offsets.ToString());
                     PdfBlockStream compressedData = new PdfBlockStream();
                     FlateCompressor compressor = new FlateCompressor(compressedData);
-                    compressor.ConnectRegistry(new MemoryStream(header));
+                    compressor.Compress(new MemoryStream(header));
                     objectData.Position = 0;
-                    compressor.ConnectRegistry(objectData);
-                    compressor.UpdateActivator();
+                    compressor.Compress(objectData);
+                    compressor.Finish();
 
                     objectStream.InternalStream = compressedData;
                     objectStream[PdfNames.Filter] = PdfNames.FlateDecode;

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Decodes the data read from the input to the end into the output.
         /// </summary>
-        internal void UnregisterActivity(Stream input, Stream output)
+        internal void Decode(Stream input, Stream output)
         {
             MemoryStream data = new MemoryStream();
             input.CopyTo(data);
@@ -50,10 +50,10 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Decodes the data read from the input to the end and returns it.
         /// </summary>
-        internal PdfBlockStream UnregisterActivity(Stream input)
+        internal PdfBlockStream Decode(Stream input)
         {
             PdfBlockStream output = new PdfBlockStream();
-            UnregisterActivity(input, output);
+            Decode(input, output);
             output.Position = 0;
             return output;
         }
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Ends a strip: the next data is decoded from a fresh start.
         /// </summary>
-        internal void JoinPackage()
+        internal void EndStrip()
         {
         }
 

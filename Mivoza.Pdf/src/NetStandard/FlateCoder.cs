@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Codes count bytes of the buffer into the output and returns the number of bytes taken.
         /// </summary>
-        internal int HideOptions(byte[] buffer, int offset, int count)
+        internal int Write(byte[] buffer, int offset, int count)
         {
             if (mode == ProjectLayout.variableToken)
             {
@@ -85,13 +85,13 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Ends the coded data (compression writes the last block and the Adler-32 checksum).
         /// </summary>
-        internal void RemoveConfig()
+        internal void Finish()
         {
             if (mode == ProjectLayout.variableToken)
             {
                 if (deflate == null)
                 {
-                    HideOptions(new byte[0], 0, 0);
+                    Write(new byte[0], 0, 0);
                 }
                 deflate.Dispose();
                 deflate = null;
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Releases the coder; the output stream stays open.
         /// </summary>
-        internal void ResolveMemory()
+        internal void Close()
         {
             output.Flush();
             compressedInput = null;

@@ -19,12 +19,12 @@ namespace Mivoza.Pdf.NetStandard
         /// Copies the input in 16 KB chunks until Read returns 0, handing each chunk's actual byte
         /// count to the encoder.
         /// </summary>
-        internal void ConnectRegistry(System.IO.Stream variableToken)
+        internal void Compress(System.IO.Stream variableToken)
         {
             int bytesRead = variableToken.Read(userDataLength, 0, userDataLength.Length);
             while (bytesRead > 0)
             {
-                int result = rootSession.HideOptions(userDataLength, 0, bytesRead);
+                int result = rootSession.Write(userDataLength, 0, bytesRead);
                 bytesRead = variableToken.Read(userDataLength, 0, userDataLength.Length);
             }
         }
@@ -33,10 +33,10 @@ namespace Mivoza.Pdf.NetStandard
         /// The two encoder calls run before the stream is rewound to position 0, so a later read
         /// starts from the beginning.
         /// </summary>
-        internal void UpdateActivator()
+        internal void Finish()
         {
-            rootSession.RemoveConfig();
-            rootSession.ResolveMemory();
+            rootSession.Finish();
+            rootSession.Close();
             variableToken.Position = 0;
         }
     }

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// rootSession the height, userDataLength the rows per strip, propStoreMap the strips and
 		/// generatorAvailable the fill order.
 		/// </summary>
-		internal PdfBlockStream ToggleNode() {
+		internal PdfBlockStream DecodeStrips() {
 			PdfBlockStream result = new PdfBlockStream();
 			Compression compression = categorySet == TiffCompression.rootSession ? Compression.CCITTRLE
 				: (categorySet == TiffCompression.userDataLength ? Compression.CCITTFAX3 : Compression.CCITTFAX4);

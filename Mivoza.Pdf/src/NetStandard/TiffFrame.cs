@@ -666,7 +666,7 @@ namespace Mivoza.Pdf.NetStandard
                             while (i < stripsData.Count)
                             {
                                 p0_decoder.InsertGroup(null, false);
-                                PdfBlockStream sb = p0_decoder.HideOptions(new MemoryStream(stripsData[i]));
+                                PdfBlockStream sb = p0_decoder.Decode(new MemoryStream(stripsData[i]));
                                 if (predictorValue == 2)
                                 {
                                     PdfBlockStream temp
@@ -732,7 +732,7 @@ namespace Mivoza.Pdf.NetStandard
                                     fillOrder = (int)Entries[ActivityAttribute.dataAvailable].JoinProcess;
                                 }
                                 TiffFaxDecoder imgdecdr = new TiffFaxDecoder(compression, ImageWidth, ImageLength, rowsPerStrip, stripsData, fillOrder);
-                                decoder = imgdecdr.ToggleNode();
+                                decoder = imgdecdr.DecodeStrips();
                             }
                             else
                             {
@@ -744,9 +744,9 @@ namespace Mivoza.Pdf.NetStandard
                                 for (int i = 0; i < stripsData.Count; i++)
                                 {
                                     PdfBlockStream temp = new PdfBlockStream();
-                                    fl.UnregisterActivity(new PdfMemoryStream(stripsData[i]), temp);
+                                    fl.Decode(new PdfMemoryStream(stripsData[i]), temp);
                                     temp.WriteTo(decoder);
-                                    fl.JoinPackage();
+                                    fl.EndStrip();
                                 }
                                 parms[PdfNames.Rows] = null;
                             }
@@ -888,21 +888,21 @@ namespace Mivoza.Pdf.NetStandard
                                         encodedBuffer[cnt++] = unencodedBuffer[j + 2];
                                     }
                                     memoryStream.Position = 0;
-                                    compressor.HideOptions(encodedBuffer, 0, cnt);
+                                    compressor.Write(encodedBuffer, 0, cnt);
                                     output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 }
                                 else
                                 {
                                     memoryStream.Position = 0;
-                                    int decodedCount = compressor.HideOptions(unencodedBuffer, 0, size);
+                                    int decodedCount = compressor.Write(unencodedBuffer, 0, size);
                                     output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 }
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
                         }
                         memoryStream.Position = 0;
-                        compressor.RemoveConfig();
-                        compressor.ResolveMemory();
+                        compressor.Finish();
+                        compressor.Close();
 
                         output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                         output.AllocateCommand.FormatEditor(output.InsertGroup);
@@ -927,7 +927,7 @@ namespace Mivoza.Pdf.NetStandard
                             while (size > 0)
                             {
                                 stripsStream.Position = 0;
-                                int decodedCount = stripDecoder.HideOptions(unencodedBuffer, 0, size);
+                                int decodedCount = stripDecoder.Write(unencodedBuffer, 0, size);
                                 outbuff = stripsStream.Buffer;
                                 outcount = stripsStream.Position;
                                 if (minSampleValue != null)
@@ -943,21 +943,21 @@ namespace Mivoza.Pdf.NetStandard
                                     }
 
                                     memoryStream.Position = 0;
-                                    compressor.HideOptions(encodedBuffer, 0, cnt);
+                                    compressor.Write(encodedBuffer, 0, cnt);
                                     output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 }
                                 else
                                 {
                                     memoryStream.Position = 0;
-                                    compressor.HideOptions(outbuff, 0, (int)outcount);
+                                    compressor.Write(outbuff, 0, (int)outcount);
                                     output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 }
 
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
                             stripsStream.Position = 0;
-                            stripDecoder.RemoveConfig();
-                            stripDecoder.ResolveMemory();
+                            stripDecoder.Finish();
+                            stripDecoder.Close();
                             outbuff = stripsStream.Buffer;
                             outcount = stripsStream.Position;
                             if (outcount > 0)
@@ -975,20 +975,20 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                                     memoryStream.Position = 0;
 
-                                    int decodedCount = compressor.HideOptions(encodedBuffer, 0, cnt);
+                                    int decodedCount = compressor.Write(encodedBuffer, 0, cnt);
                                     output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 }
                                 else
                                 {
                                     memoryStream.Position = 0;
-                                    int decodedCount = compressor.HideOptions(outbuff, 0, (int)outcount);
+                                    int decodedCount = compressor.Write(outbuff, 0, (int)outcount);
                                     output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 }
                             }
                         }
                         memoryStream.Position = 0;
-                        compressor.RemoveConfig();
-                        compressor.ResolveMemory();
+                        compressor.Finish();
+                        compressor.Close();
                         output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                         output.AllocateCommand.FormatEditor(output.InsertGroup);
                     }
@@ -1035,7 +1035,7 @@ namespace Mivoza.Pdf.NetStandard
                                 unencoded_stream.Position = 0;
                                 encoded_stream.Position = 0;
                                 p0_decoder.AllocateCommand();
-                                p0_decoder.HideOptions(unencoded_stream, encoded_stream);
+                                p0_decoder.Decode(unencoded_stream, encoded_stream);
                                 outbuff = encoded_stream.Buffer;
                                 outcount = encoded_stream.Position;
 
@@ -1069,21 +1069,21 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                                     memoryStream.Position = 0;
 
-                                    int decodedCount = compressor.HideOptions(encodedBuffer, 0, cnt);
+                                    int decodedCount = compressor.Write(encodedBuffer, 0, cnt);
                                     output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 }
                                 else
                                 {
                                     memoryStream.Position = 0;
-                                    compressor.HideOptions(outbuff, 0, (int)outcount);
+                                    compressor.Write(outbuff, 0, (int)outcount);
                                     output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 }
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
                         }
                         memoryStream.Position = 0;
-                        compressor.RemoveConfig();
-                        compressor.ResolveMemory();
+                        compressor.Finish();
+                        compressor.Close();
                         output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                         output.AllocateCommand.FormatEditor(output.InsertGroup);
                     }
@@ -1107,7 +1107,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
                             ServerInvoker reader = new ServerInvoker(val, stripByteCounts[i]);
-                            p0_decoder.UnregisterActivity(reader).WriteTo(sb);
+                            p0_decoder.Decode(reader).WriteTo(sb);
                         }
                         sb.Position = 0;
 
@@ -1162,15 +1162,15 @@ namespace Mivoza.Pdf.NetStandard
                                 }
 
                                 memoryStream.Position = 0;
-                                int decodedCount = compressor.HideOptions(encodedBuffer, 0, localPosition);
+                                int decodedCount = compressor.Write(encodedBuffer, 0, localPosition);
                                 output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
                         }
 
                         memoryStream.Position = 0;
-                        compressor.RemoveConfig();
-                        compressor.ResolveMemory();
+                        compressor.Finish();
+                        compressor.Close();
                         output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                         output.AllocateCommand.FormatEditor(output.InsertGroup);
                     }
@@ -1195,7 +1195,7 @@ namespace Mivoza.Pdf.NetStandard
                             while (size > 0)
                             {
                                 stripsStream.Position = 0;
-                                int decodedCount = stripDecoder.HideOptions(unencodedBuffer, 0, size);
+                                int decodedCount = stripDecoder.Write(unencodedBuffer, 0, size);
                                 outbuff = stripsStream.Buffer;
                                 outcount = stripsStream.Position;
                                 localPosition = 0;
@@ -1205,13 +1205,13 @@ namespace Mivoza.Pdf.NetStandard
                                         encodedBuffer[localPosition++] = outbuff[j + 3];
                                 }
                                 memoryStream.Position = 0;
-                                decodedCount = compressor.HideOptions(encodedBuffer, 0, localPosition);
+                                decodedCount = compressor.Write(encodedBuffer, 0, localPosition);
                                 output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
                             stripsStream.Position = 0;
-                            stripDecoder.RemoveConfig();
-                            stripDecoder.ResolveMemory();
+                            stripDecoder.Finish();
+                            stripDecoder.Close();
                             outbuff = stripsStream.Buffer;
                             outcount = stripsStream.Position;
                             if (outcount > 0)
@@ -1225,13 +1225,13 @@ namespace Mivoza.Pdf.NetStandard
                                 }
 
                                 memoryStream.Position = 0;
-                                int decodedCount = compressor.HideOptions(encodedBuffer, 0, localPosition);
+                                int decodedCount = compressor.Write(encodedBuffer, 0, localPosition);
                                 output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                             }
                         }
                         memoryStream.Position = 0;
-                        compressor.RemoveConfig();
-                        compressor.ResolveMemory();
+                        compressor.Finish();
+                        compressor.Close();
                         output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                         output.AllocateCommand.FormatEditor(output.InsertGroup);
                     }
@@ -1267,7 +1267,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 unencoded_stream.Position = 0;
                                 encoded_stream.Position = 0;
-                                p0_decoder.HideOptions(unencoded_stream, encoded_stream);
+                                p0_decoder.Decode(unencoded_stream, encoded_stream);
                                 outbuff = encoded_stream.Buffer;
                                 outcount = encoded_stream.Position;
                                 if (predictor == 2)
@@ -1294,14 +1294,14 @@ namespace Mivoza.Pdf.NetStandard
                                         encodedBuffer[localPosition++] = outbuff[j + 3];
                                 }
                                 memoryStream.Position = 0;
-                                int decodedCount = compressor.HideOptions(encodedBuffer, 0, localPosition);
+                                int decodedCount = compressor.Write(encodedBuffer, 0, localPosition);
                                 output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
                         }
                         memoryStream.Position = 0;
-                        compressor.RemoveConfig();
-                        compressor.ResolveMemory();
+                        compressor.Finish();
+                        compressor.Close();
                         output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                         output.AllocateCommand.FormatEditor(output.InsertGroup);
                     }
