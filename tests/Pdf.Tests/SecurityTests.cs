@@ -146,15 +146,15 @@ namespace Pdf.Tests
         [Fact]
         public void PasswordsArePreparedWithSaslPrep()
         {
-            Assert.Equal("IX", SaslPrep.ToggleToolbox("I\u00ADX"));
-            Assert.Equal("user", SaslPrep.ToggleToolbox("user"));
-            Assert.Equal("USER", SaslPrep.ToggleToolbox("USER"));
-            Assert.Equal("a", SaslPrep.ToggleToolbox("\u00AA"));
-            Assert.Equal("IX", SaslPrep.ToggleToolbox("\u2168"));
-            Assert.Equal("a b", SaslPrep.ToggleToolbox("a\u00A0b"));
-            Assert.Equal("\uAC00", SaslPrep.ToggleToolbox("\u1100\u1161"));
-            Assert.Throws<ArgumentException>(() => SaslPrep.ToggleToolbox("\u0007"));
-            Assert.Throws<ArgumentException>(() => SaslPrep.ToggleToolbox("\u0627\u0031"));
+            Assert.Equal("IX", SaslPrep.Prepare("I\u00ADX"));
+            Assert.Equal("user", SaslPrep.Prepare("user"));
+            Assert.Equal("USER", SaslPrep.Prepare("USER"));
+            Assert.Equal("a", SaslPrep.Prepare("\u00AA"));
+            Assert.Equal("IX", SaslPrep.Prepare("\u2168"));
+            Assert.Equal("a b", SaslPrep.Prepare("a\u00A0b"));
+            Assert.Equal("\uAC00", SaslPrep.Prepare("\u1100\u1161"));
+            Assert.Throws<ArgumentException>(() => SaslPrep.Prepare("\u0007"));
+            Assert.Throws<ArgumentException>(() => SaslPrep.Prepare("\u0627\u0031"));
         }
 
         /// <summary>

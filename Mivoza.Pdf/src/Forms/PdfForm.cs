@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.Forms
 			}
 			if (dataFormat == PdfFormDataFormat.XFDF)
 			{
-				XfdfDocument xfdfData = XfdfDocument.NavigateMemory(stream);
+				XfdfDocument xfdfData = XfdfDocument.Load(stream);
 				SortTextFile(xfdfData);
 			}
 			if (dataFormat == PdfFormDataFormat.XML)

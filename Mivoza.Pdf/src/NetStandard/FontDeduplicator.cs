@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Converts joined font dictionaries to fewer dictionaries as font instances.
 		/// </summary>
-		internal static void ToggleToolbox(PluginInfo document)
+		internal static void Deduplicate(PluginInfo document)
 		{
 			// Shared for the whole document, so a font first seen on one page is reused by all
 			// later pages and forms. Keyed by base font name: only the first font seen under a
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Converts joined font dictionaries to fewer dictionaries as font instances.
 		/// </summary>
-		internal static void ToggleToolbox(PdfFixedDocument document)
+		internal static void Deduplicate(PdfFixedDocument document)
 		{
 			var fonts = new Dictionary<string, PdfCosDictionary>();
 			int i = 0;

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Converts joined graphic states to fewer graphic states.
 		/// </summary>
-		internal static void ToggleToolbox(PluginInfo document)
+		internal static void Deduplicate(PluginInfo document)
 		{
 			// This works like the colour space pass, but over ExtGState. All pages and forms share
 			// one collection, and entries are matched by IsLogicalMatch in a linear scan.
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Converts joined graphic states to fewer graphic states.
 		/// </summary>
-		internal static void ToggleToolbox(PdfFixedDocument document)
+		internal static void Deduplicate(PdfFixedDocument document)
 		{
 			var graphicStates = new Dictionary<string, PdfCosObject>();
 			int pageIndex = 0;

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Copies a dictionary into a new indirect object. Direct dictionaries and arrays are
 		/// copied too; indirect objects and references are shared.
 		/// </summary>
-		internal static PdfCosDictionary ToggleToolbox(PdfCosDictionary source)
+		internal static PdfCosDictionary CopyPage(PdfCosDictionary source)
 		{
 			PdfCosDictionaryContainer copy = new PdfCosDictionaryContainer();
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in source.CheckAssembly)

@@ -1030,7 +1030,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     long originalObjectNumber = (page as
                     PdfCosDictionaryContainer).OriginalObjectNumber;
-                    page = PageDictionaryCopier.ToggleToolbox(page);
+                    page = PageDictionaryCopier.CopyPage(page);
                     (page as PdfCosDictionaryContainer).OriginalObjectNumber = originalObjectNumber;
                     ResolveReferences(page, true);
                     PdfCosArray annotations = page[PdfNames.Annots] as PdfCosArray;

@@ -4,7 +4,7 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// The SASLprep (RFC 4013) tables used by SaslPrep.ToggleToolbox to prepare AES-256
+	/// The SASLprep (RFC 4013) tables used by SaslPrep.Prepare to prepare AES-256
 	/// passwords.
 	/// </summary>
 	internal static class ProcessInvoker

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// code points, prohibited characters or invalid mixed-direction text. Throws
 		/// ArgumentNullException on null.
 		/// </summary>
-		internal static string ToggleToolbox(string input)
+		internal static string Prepare(string input)
 		{
 			if (input == null)
 			{
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 			// The prohibited and direction checks below run on the normalised text, not the input.
-			stringBuilder = new StringBuilder(UnicodeNormalizer.InsertGroup(stringBuilder.ToString()));
+			stringBuilder = new StringBuilder(UnicodeNormalizer.NormalizeNfkc(stringBuilder.ToString()));
 			if (SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.propStoreInstance) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.activeHandler) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.parentQuery) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.dataAvailable) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.nextContainer) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.categoryHandle) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.idCount) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.parentGenerator) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.generatorLength))
 			{
 				throw new ArgumentException("Password contains prohibited characters.");

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
 		private const int urlHandle = 28;
 
 		//Decompose a string, reorder its jamos and recombine them where possible.
-		internal static String InsertGroup(String variableToken)
+		internal static String NormalizeNfkc(String variableToken)
 		{
 			StringBuilder a = new StringBuilder();
 

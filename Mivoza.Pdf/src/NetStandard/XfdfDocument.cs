@@ -93,22 +93,22 @@ namespace Mivoza.Pdf.NetStandard
             get { return fields; }
         }
 
-        internal static XfdfDocument JoinProcess(string fileName)
+        internal static XfdfDocument Load(string fileName)
         {
-            // The file stream is disposed by NavigateMemory, since the file name passed there is
+            // The file stream is disposed by Load, since the file name passed there is
             // not null.
             FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
-            return XfdfDocument.NavigateMemory(fileName, stream);
+            return XfdfDocument.Load(fileName, stream);
         }
 
-        internal static XfdfDocument NavigateMemory(Stream stream)
+        internal static XfdfDocument Load(Stream stream)
         {
             // An empty name is not null, so the stream given here is disposed after reading as
             // well.
-            return XfdfDocument.NavigateMemory("", stream);
+            return XfdfDocument.Load("", stream);
         }
 
-        internal static XfdfDocument NavigateMemory(string fileName, Stream stream)
+        internal static XfdfDocument Load(string fileName, Stream stream)
         {
             XfdfDocument formInfo = new XfdfDocument();
             try

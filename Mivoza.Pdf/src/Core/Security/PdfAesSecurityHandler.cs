@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Core.Security
 
 		private static byte[] PasswordBytes(string password)
 		{
-			byte[] bytes = Encoding.UTF8.GetBytes(SaslPrep.ToggleToolbox(password ?? ""));
+			byte[] bytes = Encoding.UTF8.GetBytes(SaslPrep.Prepare(password ?? ""));
 			return bytes.Length > 127 ? Range(bytes, 0, 127) : bytes;
 		}
 

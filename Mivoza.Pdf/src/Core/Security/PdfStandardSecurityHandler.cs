@@ -588,7 +588,7 @@ namespace Mivoza.Pdf.Core.Security
 				Array.Copy(userKeyValue, 40, ks, 0, 8);
 
 				string password = (userPassword ?? "");
-				string password16 = Mivoza.Pdf.NetStandard.SaslPrep.ToggleToolbox(password);
+				string password16 = Mivoza.Pdf.NetStandard.SaslPrep.Prepare(password);
 				byte[] bytes = Encoding.UTF8.GetBytes(password16);
 				int count = bytes.Length > 127 ? 127 : bytes.Length;
 				byte[] key = new byte[count + 8];
@@ -648,7 +648,7 @@ namespace Mivoza.Pdf.Core.Security
 				Array.Copy(ownerKeyValue, 40, ks, 0, 8);
 
 				string password = (ownerPassword ?? "");
-				string password16 = Mivoza.Pdf.NetStandard.SaslPrep.ToggleToolbox(password);
+				string password16 = Mivoza.Pdf.NetStandard.SaslPrep.Prepare(password);
 
 				byte[] bytes = Encoding.UTF8.GetBytes(password16);
 				int count = bytes.Length > 127 ? 127 : bytes.Length;
