@@ -1061,7 +1061,7 @@ namespace Mivoza.Pdf
 						PdfCosDictionary pdfCosDictionary3 = pdfCosDictionary2[PdfNames.DR] as PdfCosDictionary;
 						if (pdfCosDictionary3 != null)
 						{
-							pdfCosDictionary = GroupFactory.DisposeSymbol(pdfCosDictionary, pdfCosDictionary3);
+							pdfCosDictionary = PdfPageHelper.MergeResources(pdfCosDictionary, pdfCosDictionary3);
 						}
 					}
 				}
@@ -1501,7 +1501,7 @@ namespace Mivoza.Pdf
 							Array.Copy(signatureBytes, paddedBytes, signatureBytes.Length);
 							signatureBytes = paddedBytes;
 						}
-						string signatureText = ActionManager.BatchBuildMenu(signatureBytes);
+						string signatureText = PdfTokenConverter.FormatHexString(signatureBytes);
 						// The Contents value is overwritten in place, so the stream must be
 						// seekable and writable; WriteSignatures therefore runs only after the
 						// whole file has been serialized.

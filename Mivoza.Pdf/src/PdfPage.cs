@@ -105,7 +105,7 @@ namespace Mivoza.Pdf
 				resources[PdfNames.Type] = null; // will be set on save only if actually needed.
 			}
 
-			PdfCosArray mediaBoxPdfArray = GroupFactory.SaveToolbar(pageContainer, PdfNames.MediaBox) as PdfCosArray;
+			PdfCosArray mediaBoxPdfArray = PdfPageHelper.GetInheritedAttribute(pageContainer, PdfNames.MediaBox) as PdfCosArray;
 			if (mediaBoxPdfArray != null)
 			{
 				if (mediaBoxPdfArray.Length == 4)
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf
 				this.MediaBox = new PdfStandardRectangle(0, 0, 612, 792);
 			}
 
-			PdfCosArray cropBoxPdfArray = GroupFactory.SaveToolbar(pageContainer, PdfNames.CropBox) as PdfCosArray;
+			PdfCosArray cropBoxPdfArray = PdfPageHelper.GetInheritedAttribute(pageContainer, PdfNames.CropBox) as PdfCosArray;
 			if (cropBoxPdfArray != null)
 			{
 				if (cropBoxPdfArray.Length == 4)
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			PdfCosArray artBoxPdfArray = GroupFactory.SaveToolbar(pageContainer, PdfNames.ArtBox) as PdfCosArray;
+			PdfCosArray artBoxPdfArray = PdfPageHelper.GetInheritedAttribute(pageContainer, PdfNames.ArtBox) as PdfCosArray;
 			if (artBoxPdfArray != null)
 			{
 				if (artBoxPdfArray.Length == 4)
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			PdfCosArray trimBoxPdfArray = GroupFactory.SaveToolbar(pageContainer, PdfNames.TrimBox) as PdfCosArray;
+			PdfCosArray trimBoxPdfArray = PdfPageHelper.GetInheritedAttribute(pageContainer, PdfNames.TrimBox) as PdfCosArray;
 			if (trimBoxPdfArray != null)
 			{
 				if (trimBoxPdfArray.Length == 4)
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			PdfCosArray bleedBoxPdfArray = GroupFactory.SaveToolbar(pageContainer, PdfNames.BleedBox) as PdfCosArray;
+			PdfCosArray bleedBoxPdfArray = PdfPageHelper.GetInheritedAttribute(pageContainer, PdfNames.BleedBox) as PdfCosArray;
 			if (bleedBoxPdfArray != null)
 			{
 				if (bleedBoxPdfArray.Length == 4)
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf
 			}
 
 			// Read page rotation.
-			PdfCosNumber rotationPdfNumber = GroupFactory.SaveToolbar(pageContainer, PdfNames.Rotate) as PdfCosNumber;
+			PdfCosNumber rotationPdfNumber = PdfPageHelper.GetInheritedAttribute(pageContainer, PdfNames.Rotate) as PdfCosNumber;
 			if (rotationPdfNumber != null)
 			{
 				// Normalizes to 0..359 so negative and oversized values map onto the four legal
@@ -552,7 +552,7 @@ namespace Mivoza.Pdf
 					PdfCosStream contentStream = contents[i] as PdfCosStream;
 					if (contentStream != null)
 					{
-						if (contentStream.GetKeyValueAsString(DeploymentToken.rootSession, "") == DeploymentToken.generatorAvailable.Value)
+						if (contentStream.GetKeyValueAsString(PdfLibraryNames.Type, "") == PdfLibraryNames.FormFieldsLayer.Value)
 						{
 							flattenedStream = contentStream;
 							isNewStream = false;
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf
 				if (flattenedStream == null)
 				{
 					flattenedStream = new PdfCosStream();
-					flattenedStream[DeploymentToken.rootSession] = DeploymentToken.generatorAvailable;
+					flattenedStream[PdfLibraryNames.Type] = PdfLibraryNames.FormFieldsLayer;
 					flattenedStream.InternalStream = new PdfBlockStream();
 				}
 
@@ -608,7 +608,7 @@ namespace Mivoza.Pdf
 				// The visited map lets resource dictionaries that are shared or refer back to each
 				// other be handled once.
 				Dictionary<PdfCosDictionary, PdfCosDictionary> visited = new Dictionary<PdfCosDictionary, PdfCosDictionary>();
-				GroupFactory.UpdateActivator(resources, visited);
+				PdfPageHelper.WriteEmbeddedFonts(resources, visited);
 			}
 
 			if (m_annotations != null)
@@ -622,7 +622,7 @@ namespace Mivoza.Pdf
 
 		internal override void DetachWindow()
 		{
-			FileProvider.BuildControl(m_graphics.SaveToolbar.InternalStream);
+			ContentStreamWriter.RestoreGraphicsState(m_graphics.SaveToolbar.InternalStream);
 		}
 
 		internal override void SplitPage()
@@ -631,7 +631,7 @@ namespace Mivoza.Pdf
 			// The page transform uses the crop box when one is set, otherwise the media box, plus
 			// the current rotation.
 			PdfStandardRectangle graphicsBox = m_cropBox != null ? m_cropBox : m_mediaBox;
-			FileProvider.ResolveMemory(m_graphics.SaveToolbar.InternalStream, graphicsBox.LLX, graphicsBox.LLY, graphicsBox.URX, graphicsBox.URY, this.Rotation);
+			ContentStreamWriter.WritePageTransform(m_graphics.SaveToolbar.InternalStream, graphicsBox.LLX, graphicsBox.LLY, graphicsBox.URX, graphicsBox.URY, this.Rotation);
 		}
 
 		internal override PdfOptionalContentGroup SearchForm(string name)
@@ -914,7 +914,7 @@ namespace Mivoza.Pdf
 			{
 				// Rotate is inheritable, so a value set on a parent pages node applies here too.
 				// The result is always in 0..359, e.g. -90 gives 270.
-				PdfCosNumber rotationPdfNumber = GroupFactory.SaveToolbar(CosDictionary, PdfNames.Rotate) as PdfCosNumber;
+				PdfCosNumber rotationPdfNumber = PdfPageHelper.GetInheritedAttribute(CosDictionary, PdfNames.Rotate) as PdfCosNumber;
 				int rotation = rotationPdfNumber != null ? (int)rotationPdfNumber.Value : 0;
 				rotation = rotation % 360;
 				if (rotation < 0) rotation = rotation + 360;
@@ -1068,7 +1068,7 @@ namespace Mivoza.Pdf
 
 			// Write the resource strams and register the stream offsets in crossReferenceTable.
 
-			Dictionary<AddinEditor, bool> dynamicObjects = BuilderQueue.GenerateBitmap(this.contentStreamContainer);
+			Dictionary<AddinEditor, bool> dynamicObjects = PdfCatalog.GenerateBitmap(this.contentStreamContainer);
 			long saveOffset = m_document.SearchDeployment.HideOptions;
 
 			// All object numbers are assigned first so that cross-references between the written
@@ -1185,7 +1185,7 @@ namespace Mivoza.Pdf
 							// Get all dynamic objects referenced form xobject.
 							// For  gray image this will only return image stream, but different image typles can aslo reference 
 							// dynamic color space and dynamic matte.
-							Dictionary<AddinEditor, bool> xObjectDynamicObjects = BuilderQueue.GenerateBitmap(xObject);
+							Dictionary<AddinEditor, bool> xObjectDynamicObjects = PdfCatalog.GenerateBitmap(xObject);
 
 							foreach (KeyValuePair<AddinEditor, bool> dynamicObject in xObjectDynamicObjects)
 							{
@@ -1285,12 +1285,12 @@ namespace Mivoza.Pdf
 
 		public PdfPoint ConvertVisualPointToStandardPoint(PdfPoint point)
 		{
-			return GroupFactory.DisconnectSelection(point, this);
+			return PdfPageHelper.VisualToPage(point, this);
 		}
 
 		public PdfPoint ConvertStandardPointToVisualPoint(PdfPoint point)
 		{
-			return GroupFactory.ToggleToolbox(point, this);
+			return PdfPageHelper.PageToVisual(point, this);
 		}
 
 		public PdfStandardRectangle ConvertVisualRectangleToStandardRectangle(PdfVisualRectangle visualRectangle)

@@ -66,7 +66,7 @@ namespace Pdf.Tests
             dictionary[PdfNames.Pages] = page;
 
             MemoryStream output = new MemoryStream();
-            QueueSerializer context = new QueueSerializer(1, output, new ConnectionDesigner(), false);
+            QueueSerializer context = new QueueSerializer(1, output, new PdfNullSecurityHandler(), false);
             context.ResolveMemory(5);
             page.ProcessDrive(context, 5);
             dictionary.Save(context, 0);
@@ -91,7 +91,7 @@ namespace Pdf.Tests
             stream[PdfNames.Filter] = PdfNames.FlateDecode;
 
             MemoryStream output = new MemoryStream();
-            QueueSerializer context = new QueueSerializer(1, output, new ConnectionDesigner(), false);
+            QueueSerializer context = new QueueSerializer(1, output, new PdfNullSecurityHandler(), false);
             context.ResolveMemory(1);
             stream.ProcessDrive(context, 1);
             stream.WriteNoCheck(context, 1);
@@ -141,7 +141,7 @@ namespace Pdf.Tests
         {
             PdfCosDictionaryContainer info = new PdfCosDictionaryContainer();
             byte[] utf16 = new byte[] { 0xFE, 0xFF, 0x00, 0x34, 0x00, 0x32, 0x00, 0xC4 };
-            info["/dvLicenseGuid"] = new PdfCosString(ActionManager.DisconnectSelection(utf16, 0, utf16.Length));
+            info["/dvLicenseGuid"] = new PdfCosString(PdfTokenConverter.DecodeTextString(utf16, 0, utf16.Length));
 
             PdfDocumentInformation documentInformation = new PdfDocumentInformation();
             Assert.Null(documentInformation.CosDictionary["/dvLicenseGuid"]);
@@ -238,7 +238,7 @@ namespace Pdf.Tests
             // 9-bit codes: clear, then 'A' to 'G'; 72 bits fill exactly 9 bytes.
             byte[] lzw = new byte[] { 0x80, 0x10, 0x48, 0x44, 0x32, 0x21, 0x14, 0x8C, 0x47 };
 
-            PdfBlockStream decoded = new ControlContext((PdfCosDictionary)null).HideOptions(new MemoryStream(lzw));
+            PdfBlockStream decoded = new LzwCoder((PdfCosDictionary)null).Decode(new MemoryStream(lzw));
 
             Assert.Equal("ABCDEFG", Latin1(decoded.ToArray()));
         }

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Annotations
       // Flags start as 4, which is the Print bit read by the Print property, so a new annotation
       // prints by default.
       annotationDictionary[PdfNames.F] = new PdfCosNumber(4);
-      annotationDictionary[PdfNames.M] = new PdfCosString(ActionManager.DisposeSymbol(DateTime.Now));
+      annotationDictionary[PdfNames.M] = new PdfCosString(PdfTokenConverter.FormatDate(DateTime.Now));
       annotationDictionary[PdfNames.NM] = new PdfCosString(System.Guid.NewGuid().ToString("D"));
       // Starts as a 1x1 rectangle at the origin so that Rect is always present; the Page setter
       // replaces it once the annotation is placed on a page.
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Annotations
         {
           if (visualRectangle != null)
           {
-            ToggleServer = GroupFactory.ConnectRegistry(visualRectangle, page);
+            ToggleServer = PdfPageHelper.VisualToPageRectangle(visualRectangle, page);
           }
           // The page rotation is copied only when no rotation is set and the dictionary has no /P
           // entry yet. An annotation that is being loaded or re-attached keeps its stored
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        return ActionManager.SaveToolbar(annotationDictionary.AllocateControl("/CreationDate", ""));
+        return PdfTokenConverter.ParseDate(annotationDictionary.AllocateControl("/CreationDate", ""));
       }
       set
       {
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Annotations
         // so a first assignment always writes.
         if (value != CreationDate)
         {
-          annotationDictionary[PdfNames.CreationDate] = new PdfCosString(ActionManager.DisposeSymbol(value));
+          annotationDictionary[PdfNames.CreationDate] = new PdfCosString(PdfTokenConverter.FormatDate(value));
         }
       }
     }
@@ -352,13 +352,13 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        return ActionManager.SaveToolbar(annotationDictionary.AllocateControl("/M", ""));
+        return PdfTokenConverter.ParseDate(annotationDictionary.AllocateControl("/M", ""));
       }
       set
       {
         if (value != ModifiedDate)
         {
-          annotationDictionary[PdfNames.M] = new PdfCosString(ActionManager.DisposeSymbol(value));
+          annotationDictionary[PdfNames.M] = new PdfCosString(PdfTokenConverter.FormatDate(value));
         }
       }
 
@@ -533,14 +533,14 @@ namespace Mivoza.Pdf.Annotations
         {
           return visualRectangle;
         }
-        return GroupFactory.BatchBuildMenu(ToggleServer, Page);
+        return PdfPageHelper.PageToVisualRectangle(ToggleServer, Page);
       }
       set
       {
         visualRectangle = value;
         if (page != null)
         {
-          ToggleServer = GroupFactory.ConnectRegistry(value, page);
+          ToggleServer = PdfPageHelper.VisualToPageRectangle(value, page);
         }
       }
     }
@@ -604,7 +604,7 @@ namespace Mivoza.Pdf.Annotations
           while (index < contentsArray.Length)
           {
             PdfCosStream contentStream = contentsArray[index] as PdfCosStream;
-            if (contentStream.GetKeyValueAsString(DeploymentToken.rootSession, "") == DeploymentToken.propStoreMap.Value)
+            if (contentStream.GetKeyValueAsString(PdfLibraryNames.Type, "") == PdfLibraryNames.AnnotationsLayer.Value)
             {
               flattenStream = contentStream;
               isNewStream = false;
@@ -614,7 +614,7 @@ namespace Mivoza.Pdf.Annotations
           if (flattenStream == null)
           {
             flattenStream = new PdfCosStream();
-            flattenStream[DeploymentToken.rootSession] = DeploymentToken.propStoreMap;
+            flattenStream[PdfLibraryNames.Type] = PdfLibraryNames.AnnotationsLayer;
             flattenStream.InternalStream = new PdfBlockStream();
           }
           if (structureElement != null)
@@ -887,7 +887,7 @@ namespace Mivoza.Pdf.Annotations
       {
         if (appearanceDictionary[PdfNames.Resources] is PdfCosDictionary resDic)
         {
-          GroupFactory.UpdateActivator(resDic, resources);
+          PdfPageHelper.WriteEmbeddedFonts(resDic, resources);
         }
         return;
       }
@@ -900,7 +900,7 @@ namespace Mivoza.Pdf.Annotations
         {
           if (appDic[PdfNames.Resources] is PdfCosDictionary resDic)
           {
-            GroupFactory.UpdateActivator(resDic, resources);
+            PdfPageHelper.WriteEmbeddedFonts(resDic, resources);
           }
         }
       }

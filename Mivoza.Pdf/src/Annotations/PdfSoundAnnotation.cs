@@ -1,8 +1,8 @@
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
-using Foo = Mivoza.Pdf.NetStandard.DirectorySet;
-using Bar = Mivoza.Pdf.NetStandard.GroupFactory;
+using Foo = Mivoza.Pdf.NetStandard.PdfSyntaxHelper;
+using Bar = Mivoza.Pdf.NetStandard.PdfPageHelper;
 using Baz = Mivoza.Pdf.NetStandard.ViewSettings;
 
 namespace Mivoza.Pdf.Annotations {
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Annotations {
             get {
                 // The stored name keeps its leading slash, so Substring(1) strips it; a missing
                 // Name falls back to "/", which yields an empty string before decoding.
-                return Foo.SaveToolbar(DisposeClient.AllocateControl("/Name", "/").Substring(1));
+                return Foo.UnescapeName(DisposeClient.AllocateControl("/Name", "/").Substring(1));
             }
 
             set {
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Annotations {
 
                 if (value != IconName) {
                     // Recognised icon names are stored verbatim and trigger an appearance rebuild;
-                    // any other name goes through Foo.DisposeSymbol and leaves the appearance as
+                    // any other name goes through Foo.EscapeName and leaves the appearance as
                     // it is.
                     if (PdfTextAnnotationName.IsKnownName(value)) {
                         DisposeClient[PdfNames.Name] = new PdfCosName("/" + value);
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Annotations {
                         return;
                     }
 
-                    DisposeClient[PdfNames.Name] = new PdfCosName("/" + Foo.DisposeSymbol(value));
+                    DisposeClient[PdfNames.Name] = new PdfCosName("/" + Foo.EscapeName(value));
                 }
             }
         }
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Annotations {
                             vRect.Width = appearance.Width;
                             vRect.Height = appearance.Height;
                             if (page != null) {
-                                PdfStandardRectangle rect = Bar.ConnectRegistry(vRect, page);
+                                PdfStandardRectangle rect = Bar.VisualToPageRectangle(vRect, page);
                                 DisposeClient[PdfNames.Rect] = rect.MediaBoxArray;
                             }
                         }

@@ -3,7 +3,7 @@ using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
 using Foo = Mivoza.Pdf.NetStandard.PathQueue;
 using Bar = Mivoza.Pdf.NetStandard.ViewSettings;
-using Baz = Mivoza.Pdf.NetStandard.FileProvider;
+using Baz = Mivoza.Pdf.NetStandard.ContentStreamWriter;
 
 namespace Mivoza.Pdf.Annotations
 {
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Annotations
 
             double[] boxo = { 0, 0, width, height };
             stream[PdfNames.BBox] = new PdfCosArray(boxo);
-            double[] matrix = Baz.BatchBuildMenu(boxo, rotate);
+            double[] matrix = Baz.PageRotationMatrix(boxo, rotate);
             stream[PdfNames.Matrix] = new PdfCosArray(matrix);
             stream.InternalStream = new PdfBlockStream();
             Foo.DisconnectSelection(stream.InternalStream, extGState);

@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Content
 							throw new Mivoza.Pdf.Core.Exceptions.PdfInvalidPageContentException("Too many operands in page content stream.");
 						}
 						this.numericOperands[0] += 1.0;
-						this.numericOperands[(int)this.numericOperands[0]] = Mivoza.Pdf.NetStandard.ActionManager.ConnectRegistry(this.workBuffer, 0, tokenLength);
+						this.numericOperands[(int)this.numericOperands[0]] = Mivoza.Pdf.NetStandard.PdfTokenConverter.ParseNumber(this.workBuffer, 0, tokenLength);
 						break;
 					case Mivoza.Pdf.NetStandard.ConnectionStack.generator:
 					{
@@ -1283,7 +1283,7 @@ namespace Mivoza.Pdf.Content
 				if(currentByte == 69)
 				{
 					currentByte = this.windowLength.ConnectRegistry.ReadByte();
-					if(currentByte == 73 && Mivoza.Pdf.NetStandard.DirectorySet.ConnectRegistry(this.windowLength.ConnectRegistry.Peek()) && (Mivoza.Pdf.NetStandard.DirectorySet.ConnectRegistry(previousByte) || previousByte == 62 || previousByte == 126))
+					if(currentByte == 73 && Mivoza.Pdf.NetStandard.PdfSyntaxHelper.IsWhiteSpace(this.windowLength.ConnectRegistry.Peek()) && (Mivoza.Pdf.NetStandard.PdfSyntaxHelper.IsWhiteSpace(previousByte) || previousByte == 62 || previousByte == 126))
 					{
 						break;
 					}

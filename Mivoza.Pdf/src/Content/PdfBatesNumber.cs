@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Content
                 // Any earlier Bates entry in PieceInfo is replaced; /Private /BatesN is the marker
                 // RemovePieceInfo looks for.
                 pieceInfo["/MIVOZA.PDF:BatesNumber"] = applicationData;
-                applicationData["/LastModified"] = new PdfCosString(ActionManager.DisposeSymbol(DateTime.Now));
+                applicationData["/LastModified"] = new PdfCosString(PdfTokenConverter.FormatDate(DateTime.Now));
                 applicationData["/Private"] = new PdfCosName("/BatesN");
                 applicationData["/DocSettings"] = new PdfCosString(settings);
             }
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Content
             PdfCosArray contents = (page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray);
             if (contents != null)
             {
-                DirectoryCollection parser = new DirectoryCollection();
+                BatesNumberParser parser = new BatesNumberParser();
                 parser.Context = page.ContentStreamContainer;
                 for (int index = 0; index < contents.Length; index++)
                 {
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Content
             PdfCosArray contents = (page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray);
             if (contents != null)
             {
-                DirectoryCollection parser = new DirectoryCollection();
+                BatesNumberParser parser = new BatesNumberParser();
                 parser.Context = page.ContentStreamContainer;
                 parser.RemoveMode = true;
                 PdfBlockStream pendingContent = new PdfBlockStream();

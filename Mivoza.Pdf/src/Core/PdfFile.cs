@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Core
     {
         private Random randomGenerator;
         private long previousXrefOffset;
-        private BuilderQueue catalog;
+        private PdfCatalog catalog;
         private PdfCosDictionaryContainer documentInfo;
         private PdfCosDictionaryContainer encryptDictionary;
         private PdfSecurityHandler securityHandler;
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Core
             pages[PdfNames.Type] = PdfNames.Pages;
             pages[PdfNames.Count] = new PdfCosNumber(0d);
 
-            this.catalog = new BuilderQueue();
+            this.catalog = new PdfCatalog();
             this.catalog[PdfNames.Type] = PdfNames.Catalog;
             this.catalog[PdfNames.Version] = new PdfCosName("/1.4");
             this.catalog[PdfNames.Pages] = pages;
@@ -142,8 +142,8 @@ namespace Mivoza.Pdf.Core
 
             if (pdfDocument.CloneDrive != null)
             {
-                // ConnectionDesigner is the pass-through handler, so it counts as unencrypted.
-                if (pdfDocument.CloneDrive is ConnectionDesigner)
+                // PdfNullSecurityHandler is the pass-through handler, so it counts as unencrypted.
+                if (pdfDocument.CloneDrive is PdfNullSecurityHandler)
                 {
                     algorithm = PdfEncryptionAlgorithm.None;
                 }
@@ -348,8 +348,8 @@ namespace Mivoza.Pdf.Core
 
                 // The clip rectangle is mapped into page space using the box and the rotation, and
                 // then replaces the CropBox.
-                PdfPoint cropBoxTopLeft = GroupFactory.DisconnectSelection(new PdfPoint(clipRectangle.Left, clipRectangle.Top), left, top, right, bottom, rotate);
-                PdfPoint cropBoxBottomRight = GroupFactory.DisconnectSelection(new PdfPoint(clipRectangle.Left + clipRectangle.Width, clipRectangle.Top + clipRectangle.Height), left, top, right, bottom, rotate);
+                PdfPoint cropBoxTopLeft = PdfPageHelper.VisualToPage(new PdfPoint(clipRectangle.Left, clipRectangle.Top), left, top, right, bottom, rotate);
+                PdfPoint cropBoxBottomRight = PdfPageHelper.VisualToPage(new PdfPoint(clipRectangle.Left + clipRectangle.Width, clipRectangle.Top + clipRectangle.Height), left, top, right, bottom, rotate);
                 PdfStandardRectangle finalCropBox = new PdfStandardRectangle(cropBoxTopLeft.X, cropBoxTopLeft.Y, cropBoxBottomRight.X, cropBoxBottomRight.Y);
 
                 cosPageDictionary[PdfNames.CropBox] = finalCropBox.MediaBoxArray;
@@ -371,7 +371,7 @@ namespace Mivoza.Pdf.Core
                 if (contentStream == null)
                 {
                     contentStream = new PdfCosStream();
-                    contentStream[DeploymentToken.rootSession] = DeploymentToken.generatorAvailable;
+                    contentStream[PdfLibraryNames.Type] = PdfLibraryNames.FormFieldsLayer;
                     contentStream.InternalStream = new PdfBlockStream();
                 }
 
@@ -893,7 +893,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal BuilderQueue HideOptions
+        internal PdfCatalog HideOptions
         {
             get
             {
@@ -1141,7 +1141,7 @@ namespace Mivoza.Pdf.Core
 
         private QueueSerializer WriteObjects(Stream stream, PdfSecurityHandler handler, bool useXrefStream)
         {
-            PdfSecurityHandler writeHandler = handler ?? new ConnectionDesigner();
+            PdfSecurityHandler writeHandler = handler ?? new PdfNullSecurityHandler();
             QueueSerializer serializer = new QueueSerializer(this.randomGenerator.Next(), stream, writeHandler, false);
             long objectNumber = 1;
             serializer.HideOptions = objectNumber;
@@ -1175,7 +1175,7 @@ namespace Mivoza.Pdf.Core
             if (this.encryptDictionary != null)
             {
                 writeHandler = serializer.AllocateCommand;
-                serializer.AllocateCommand = new ConnectionDesigner();
+                serializer.AllocateCommand = new PdfNullSecurityHandler();
                 this.encryptDictionary.Save(serializer, this.encryptDictionary.RegisterPane);
                 serializer.AllocateCommand = writeHandler;
             }
@@ -1307,7 +1307,7 @@ namespace Mivoza.Pdf.Core
                 xrefStream[PdfNames.ID] = idArray;
                 // The cross-reference stream is never encrypted, so it is written with the
                 // pass-through handler.
-                serializer.AllocateCommand = new ConnectionDesigner();
+                serializer.AllocateCommand = new PdfNullSecurityHandler();
                 xrefStream.Save(serializer, 0);
             }
 
@@ -1333,7 +1333,7 @@ namespace Mivoza.Pdf.Core
             }
 
             Random serializerRandom = new Random();
-            handler = handler ?? new ConnectionDesigner();
+            handler = handler ?? new PdfNullSecurityHandler();
             QueueSerializer serializer = new QueueSerializer(serializerRandom.Next(), stream, handler, incremental);
             PdfCosDictionaryContainer pages = this.catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
             objectNumber = this.AssignPageTreeNumbers(pages, serializer, objectNumber);
@@ -1402,7 +1402,7 @@ namespace Mivoza.Pdf.Core
             if (this.encryptDictionary != null)
             {
                 PdfSecurityHandler writeHandler = serializer.AllocateCommand;
-                serializer.AllocateCommand = new ConnectionDesigner();
+                serializer.AllocateCommand = new PdfNullSecurityHandler();
                 this.encryptDictionary.Save(serializer, this.encryptDictionary.RegisterPane);
                 serializer.AllocateCommand = writeHandler;
             }
@@ -1439,7 +1439,7 @@ namespace Mivoza.Pdf.Core
         private QueueSerializer WriteIncrementalObjects(Stream stream, PdfSecurityHandler handler, long objectNumber)
         {
             Random serializerRandom = new Random();
-            handler = handler ?? new ConnectionDesigner();
+            handler = handler ?? new PdfNullSecurityHandler();
             QueueSerializer serializer = new QueueSerializer(serializerRandom.Next(), stream, handler, true);
             serializer.HideOptions = objectNumber;
 
@@ -1662,7 +1662,7 @@ namespace Mivoza.Pdf.Core
             List<PdfCosStream> objectStreams = new List<PdfCosStream>();
             int count = 0;
             PdfBlockStream objectData = new PdfBlockStream();
-            QueueSerializer objectSerializer = new QueueSerializer(this.randomGenerator.Next(), objectData, new ConnectionDesigner(), false);
+            QueueSerializer objectSerializer = new QueueSerializer(this.randomGenerator.Next(), objectData, new PdfNullSecurityHandler(), false);
             StringBuilder offsets = new StringBuilder();
 
             for (int i = 0; i < objects.Count; i++)
@@ -1687,11 +1687,11 @@ namespace Mivoza.Pdf.Core
                     PdfCosStream objectStream = new PdfCosStream();
                     byte[] header = SymbolLoader.FreePlugin.DetachDatabase(offsets.ToString());
                     PdfBlockStream compressedData = new PdfBlockStream();
-                    DirectoryTable compressor = new DirectoryTable(compressedData);
-                    compressor.ConnectRegistry(new MemoryStream(header));
+                    FlateCompressor compressor = new FlateCompressor(compressedData);
+                    compressor.Compress(new MemoryStream(header));
                     objectData.Position = 0;
-                    compressor.ConnectRegistry(objectData);
-                    compressor.UpdateActivator();
+                    compressor.Compress(objectData);
+                    compressor.Finish();
 
                     objectStream.InternalStream = compressedData;
                     objectStream[PdfNames.Filter] = PdfNames.FlateDecode;

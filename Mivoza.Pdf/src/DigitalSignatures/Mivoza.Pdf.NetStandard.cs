@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 		PdfDigitalSignature(PdfCosDictionary cosDictionary)
 
 		{
-			SaveToolbar = new CommandFactory(cosDictionary);
+			SaveToolbar = new PdfSignatureDictionary(cosDictionary);
 			SaveToolbar.SearchDeployment = false;
 		}
 
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 			: base()
 
 		{
-			SaveToolbar = new CommandFactory(this);
+			SaveToolbar = new PdfSignatureDictionary(this);
 
 			// The ByteRange holds only spaces as a fixed-width placeholder, so the real offsets
 			// can be written over it later without shifting any byte after it.
@@ -84,11 +84,11 @@ namespace Mivoza.Pdf.DigitalSignatures
 			SaveToolbar[PdfNames.Type] = PdfNames.Sig;
 			SaveToolbar[PdfNames.Filter] = new PdfCosName("/Adobe.PPKLite");
 			SaveToolbar[PdfNames.SubFilter] = new PdfCosName("/adbe.pkcs7.detached");
-			SaveToolbar[PdfNames.M] = new PdfCosString(ActionManager.DisposeSymbol(DateTime.Now));
+			SaveToolbar[PdfNames.M] = new PdfCosString(PdfTokenConverter.FormatDate(DateTime.Now));
 
 			// Contents is reserved as contentsLength zero bytes, so the signature written later
 			// must fit inside this space.
-			string data = ActionManager.BatchBuildMenu(new byte[contentsLength]);
+			string data = PdfTokenConverter.FormatHexString(new byte[contentsLength]);
 			SaveToolbar[PdfNames.Contents] = new PdfCosRawString(data);
 
 

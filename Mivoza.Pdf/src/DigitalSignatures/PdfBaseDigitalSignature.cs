@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 		/// Every signer property reads and writes this dictionary directly, so it must be assigned
 		/// before they are used.
 		/// </summary>
-		private CommandFactory _signature;
+		private PdfSignatureDictionary _signature;
 
 		/// <summary>
 		/// Certificate 
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 		}
 
 
-		internal CommandFactory SaveToolbar
+		internal PdfSignatureDictionary SaveToolbar
 		{
 			get
 			{
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
 				if (s != null)
 				{
-					return ActionManager.SaveToolbar(s);
+					return PdfTokenConverter.ParseDate(s);
 				}
 
 				return DateTime.MinValue;
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 			set
 			{
 				// Initialize date of signing.
-				var s = ActionManager.DisposeSymbol(value == DateTime.MinValue ? DateTime.Now : value);
+				var s = PdfTokenConverter.FormatDate(value == DateTime.MinValue ? DateTime.Now : value);
 				_signature[PdfNames.M] = new PdfCosString(s);
 			}
 		}

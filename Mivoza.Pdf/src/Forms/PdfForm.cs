@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.Forms
 			}
 			if (dataFormat == PdfFormDataFormat.XFDF)
 			{
-				FormInfo xfdfData = FormInfo.NavigateMemory(stream);
+				XfdfDocument xfdfData = XfdfDocument.Load(stream);
 				SortTextFile(xfdfData);
 			}
 			if (dataFormat == PdfFormDataFormat.XML)
@@ -448,9 +448,9 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal void SortTextFile(FormInfo formData)
+		internal void SortTextFile(XfdfDocument formData)
 		{
-			Solution fieldList = formData.SaveToolbar;
+			XfdfFieldCollection fieldList = formData.SaveToolbar;
 			if (fieldList == null)
 			{
 				return;
@@ -599,7 +599,7 @@ namespace Mivoza.Pdf.Forms
 
 		private void Uncheck(Stream stream, string pdfFileName)
 		{
-			QueueSerializer pdfWriter = new QueueSerializer(1, stream, new ConnectionDesigner(), false);
+			QueueSerializer pdfWriter = new QueueSerializer(1, stream, new PdfNullSecurityHandler(), false);
 			// The FDF body has a single object, number 1, which the trailer's Root 1 0 R refers
 			// to.
 			pdfWriter.DetachDatabase = new long[2];
@@ -609,7 +609,7 @@ namespace Mivoza.Pdf.Forms
 			PdfCosDictionary pdfCosDictionary = new PdfCosDictionary();
 			pdfCosDictionary[PdfNames.F] = new PdfCosString(pdfFileName);
 			PdfCosArray pdfCosArray = new PdfCosArray();
-			PdfCosRawString pdfCosRawString = new PdfCosRawString(ActionManager.BatchBuildMenu(document.ID));
+			PdfCosRawString pdfCosRawString = new PdfCosRawString(PdfTokenConverter.FormatHexString(document.ID));
 			// The same ID string is added twice, as both the original and the modified identifier.
 			pdfCosArray.Add(pdfCosRawString);
 			pdfCosArray.Add(pdfCosRawString);
@@ -672,7 +672,7 @@ namespace Mivoza.Pdf.Forms
 			xmlWriter.WriteAttributeString("href", pdfFileName);
 			xmlWriter.WriteEndElement();
 			xmlWriter.WriteStartElement("ids");
-			string value = ActionManager.BatchBuildMenu(document.ID);
+			string value = PdfTokenConverter.FormatHexString(document.ID);
 			// The first and last characters of the ID string are removed before it is written as
 			// an attribute.
 			value = value.Substring(1, value.Length - 2);
@@ -732,7 +732,7 @@ namespace Mivoza.Pdf.Forms
 				if (text2.StartsWith("/"))
 				{
 					text2 = text2.Substring(1);
-					text2 = DirectorySet.SaveToolbar(text2);
+					text2 = PdfSyntaxHelper.UnescapeName(text2);
 				}
 				xmlWriter.WriteString(text2);
 				xmlWriter.WriteEndElement();
@@ -806,7 +806,7 @@ namespace Mivoza.Pdf.Forms
 				if (text2.StartsWith("/"))
 				{
 					text2 = text2.Substring(1);
-					text2 = DirectorySet.SaveToolbar(text2);
+					text2 = PdfSyntaxHelper.UnescapeName(text2);
 				}
 				xmlWriter.WriteString(text2);
 			}

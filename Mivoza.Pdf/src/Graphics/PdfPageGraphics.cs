@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics
             // here.
             int rotation = (this.graphicsContainer as PdfPage).Rotation;
 
-            FileProvider.ResolveMemory(m_SetupStream.InternalStream, area.LLX, area.LLY, area.URX, area.URY, rotation);
+            ContentStreamWriter.WritePageTransform(m_SetupStream.InternalStream, area.LLX, area.LLY, area.URX, area.URY, rotation);
         }
 
         internal override void ConnectRegistry()
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Graphics
 
             // The page's Properties resource maps the group name to its object, which the
             // marked-content operator written below refers to.
-            string resourceName = "/" + DirectorySet.DisposeSymbol(ocg.Name);
+            string resourceName = "/" + PdfSyntaxHelper.EscapeName(ocg.Name);
             props[resourceName] = ocg.UpdateActivator;
 
             // Added to the document list on each call; only the page list is checked for
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Opens a marked content section for the group; it must be closed by
             // EndOptionalContentGroup, otherwise the stream stays unbalanced.
-            FileProvider.HideQueue(this.SaveToolbar.InternalStream, resourceName);
+            ContentStreamWriter.BeginOptionalContent(this.SaveToolbar.InternalStream, resourceName);
         }
 
         /// <summary>
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void EndOptionalContentGroup()
         {
-            FileProvider.DetachRegistry(this.SaveToolbar.InternalStream);
+            ContentStreamWriter.EndMarkedContent(this.SaveToolbar.InternalStream);
         }
     }
 }

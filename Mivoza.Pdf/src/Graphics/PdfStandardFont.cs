@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Graphics
 	public class PdfStandardFont : PdfFont
 	{
 		PdfStandardFontFace _fontFace;
-		EmulatorTree _embeddedType1Font;
+		PdfStandardCjkFont _embeddedType1Font;
 
 		internal PdfStandardFont(PdfCosDictionary dictionary)
 		{
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				byte[] buf = SymbolLoader.FreePlugin.DetachDatabase(charValue.ToString());
 
-				return AssemblyConverter.generatorLength[(int)_fontFace][buf[0]];
+				return StandardFontMetrics.Widths[(int)_fontFace][buf[0]];
 			}
 			else
 			{
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return _embeddedType1Font == null ? Size  * AssemblyConverter.sessionCollection[(int)_fontFace] / 1000 : _embeddedType1Font.AttachStub;
+				return _embeddedType1Font == null ? Size  * StandardFontMetrics.CapHeight[(int)_fontFace] / 1000 : _embeddedType1Font.AttachStub;
 			}
 		}
 
@@ -357,16 +357,16 @@ namespace Mivoza.Pdf.Graphics
 					dictionary[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
 				}
 
-				dictionary[PdfNames.BaseFont] = new PdfCosName(AssemblyConverter.variableToken[fontIndex]);
+				dictionary[PdfNames.BaseFont] = new PdfCosName(StandardFontMetrics.FontNames[fontIndex]);
 
 				encoding = new SymbolLoader();
 				_embeddedType1Font = null;
 			}
 			else
 			{
-				_embeddedType1Font = new EmulatorTree(_fontFace, Size);
+				_embeddedType1Font = new PdfStandardCjkFont(_fontFace, Size);
 				dictionary = _embeddedType1Font.DetachWindow as PdfCosDictionaryContainer;
-				encoding = new ServerTable();
+				encoding = new Ucs2Encoding();
 			}
 
 			InitFontMetrics();
@@ -379,17 +379,17 @@ namespace Mivoza.Pdf.Graphics
 			if (_embeddedType1Font == null)
 			{
 				int fontIndex = (int)_fontFace;
-				string name = AssemblyConverter.variableToken[fontIndex].Substring(1);
-				double[] boundingBox = AssemblyConverter.activeAddress[fontIndex];
-				double ascent = AssemblyConverter.filterList[fontIndex];
-				double descent = AssemblyConverter.firstUri[fontIndex];
+				string name = StandardFontMetrics.FontNames[fontIndex].Substring(1);
+				double[] boundingBox = StandardFontMetrics.BoundingBox[fontIndex];
+				double ascent = StandardFontMetrics.Ascent[fontIndex];
+				double descent = StandardFontMetrics.Descent[fontIndex];
 				double leading = 0;
-				double capHeight = AssemblyConverter.sessionCollection[fontIndex];
-				double xHeight = AssemblyConverter.nextVersion[fontIndex];
+				double capHeight = StandardFontMetrics.CapHeight[fontIndex];
+				double xHeight = StandardFontMetrics.XHeight[fontIndex];
 
 				double stemV = 0;
 				double stemH = 0;
-				double averageWidth = AssemblyConverter.captionInstance[fontIndex];
+				double averageWidth = StandardFontMetrics.AverageWidth[fontIndex];
 				double maxWidth = 0;
 
 				fontMetrics = new PdfFontMetrics(name, ascent, descent, leading, capHeight, xHeight, stemV, stemH, averageWidth, maxWidth, boundingBox);

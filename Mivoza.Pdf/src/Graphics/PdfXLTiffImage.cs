@@ -136,15 +136,15 @@ namespace Mivoza.Pdf.Graphics
 
       currentFrameIndex = frameIndex;
 
-      DriveManager frame = tiffFile.DisconnectSelection[frameIndex];
+      TiffFrame frame = tiffFile.DisconnectSelection[frameIndex];
 
-      if (frame.RemoveConfig.ContainsKey(ActivityAttribute.captionHandle))
+      if (frame.Tags.ContainsKey(ActivityAttribute.captionHandle))
       {
-        PageDictionary photometricInterpretation = (PageDictionary) (int) frame.RemoveConfig[ActivityAttribute.captionHandle].JoinProcess;
-        // These three PageDictionary values are refused for the frame.
-        if (photometricInterpretation == PageDictionary.captionHandle ||
-            photometricInterpretation == PageDictionary.urlHandle ||
-            photometricInterpretation == PageDictionary.parentQuery)
+        TiffCompression photometricInterpretation = (TiffCompression) (int) frame.Tags[ActivityAttribute.captionHandle].JoinProcess;
+        // These three TiffCompression values are refused for the frame.
+        if (photometricInterpretation == TiffCompression.captionHandle ||
+            photometricInterpretation == TiffCompression.urlHandle ||
+            photometricInterpretation == TiffCompression.parentQuery)
         {
           throw new TiffDecodeException("Unsupported compression mode in TIFF image.");
         }

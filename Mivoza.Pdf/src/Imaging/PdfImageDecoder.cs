@@ -586,7 +586,7 @@ namespace Mivoza.Pdf.Imaging
                     {
                         newColor = imageStream.Peek();
 
-                        newColor = _iDecodeBase[i] + DiskSettings.ToggleToolbox(newColor, _iDecodeStep[i]);
+                        newColor = _iDecodeBase[i] + MathHelper.MultiplyDivide255(newColor, _iDecodeStep[i]);
 
                         if (newColor > 255)
                             newColor = 255;
@@ -606,7 +606,7 @@ namespace Mivoza.Pdf.Imaging
             // Decode JPEG data into RGB format
             imageObject.InternalStream.Position = 0;
 
-            new ActivityTable(imageObject) { UpdateActivator = false }.SaveToolbar(imageObject.InternalStream, imageStream, true, false);
+            new DctDecoder(imageObject) { UpdateActivator = false }.SaveToolbar(imageObject.InternalStream, imageStream, true, false);
 
             return imageStream;
         }

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
     /// The five low members are single bits and may be combined with |.
     /// </summary>
     [System.Flags]
-    enum DeviceTree
+    enum LookupFlags
     {
         variableToken = 1,
         rootSession = 2,
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Several names share a value (0, 1, 6 and 9 each appear twice), so ToString cannot tell the
     /// paired names apart.
     /// </summary>
-    enum DialogSerializer
+    enum ZlibCompressionLevel
     {
         variableToken = 0,
         rootSession = 0,

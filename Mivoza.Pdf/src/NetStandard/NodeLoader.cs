@@ -85,14 +85,14 @@ namespace Mivoza.Pdf.NetStandard
 				// before conversion, and an absent subtype yields an empty string.
 				if (mimeType.Length > 0)
 				{
-					mimeType = DirectorySet.SaveToolbar(mimeType.Substring(1));
+					mimeType = PdfSyntaxHelper.UnescapeName(mimeType.Substring(1));
 				}
 
 				return mimeType;
 			}
 			set
 			{
-				string mimeType = DirectorySet.DisposeSymbol(value);
+				string mimeType = PdfSyntaxHelper.EscapeName(value);
 
 				// The raw value, not the converted one, is written after a leading slash.
 				this.fileStream[PdfNames.Subtype] = new PdfCosName("/" + value);
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					string creationDate = dict.AllocateControl("/CreationDate", "");
 					if (creationDate != "")
-						result = ActionManager.SaveToolbar(creationDate);
+						result = PdfTokenConverter.ParseDate(creationDate);
 				}
 
 				return result;
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.NetStandard
 					this.fileStream[PdfNames.Params] = dict;
 				}
 
-				dict[PdfNames.CreationDate] = new PdfCosString(ActionManager.DisposeSymbol(value));
+				dict[PdfNames.CreationDate] = new PdfCosString(PdfTokenConverter.FormatDate(value));
 			}
 		}
 
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.NetStandard
 					string modDate = dict.AllocateControl("/ModDate", "");
 					if (modDate != "")
 					{
-						result = ActionManager.SaveToolbar(modDate);
+						result = PdfTokenConverter.ParseDate(modDate);
 					}
 				}
 
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.NetStandard
 					this.fileStream[PdfNames.Params] = dict;
 				}
 
-				dict[PdfNames.ModDate] = new PdfCosString(ActionManager.DisposeSymbol(value));
+				dict[PdfNames.ModDate] = new PdfCosString(PdfTokenConverter.FormatDate(value));
 			}
 		}
 	}

@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				// FontName is stored with its leading slash; the default "/" gives an empty name
 				// after Substring(1).
-				var fontName = DirectorySet.SaveToolbar(descriptor.AllocateControl(PdfNames.FontName, "/").Substring(1));
+				var fontName = PdfSyntaxHelper.UnescapeName(descriptor.AllocateControl(PdfNames.FontName, "/").Substring(1));
 				var bbox = descriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (bbox == null)
 				{
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.NetStandard
 			// The text goes into a literal string in parentheses and is encoded with one fixed
 			// encoding; kerning is ignored.
 			text = $"({ClearGroup(text)})";
-			return ServerTable.FreePlugin.DetachDatabase(text);
+			return Ucs2Encoding.FreePlugin.DetachDatabase(text);
 		}
 
 		internal override double ListDevice(char ch)

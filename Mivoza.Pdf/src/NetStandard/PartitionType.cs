@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
             this.nextVersion = new PdfBlockStream();
             // Operands and inline image dictionaries are serialized through this into the output
             // stream.
-            this.sessionCollection = new QueueSerializer(0, this.nextVersion, new ConnectionDesigner(), false);
+            this.sessionCollection = new QueueSerializer(0, this.nextVersion, new PdfNullSecurityHandler(), false);
             this.filterList = 0;
             firstUri = false;
             activeAddress = new PdfCosDictionary();
@@ -379,9 +379,9 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (b == 'I')
                         {
-                            if (DirectorySet.ConnectRegistry(this.windowLength.ConnectRegistry.Peek()))
+                            if (PdfSyntaxHelper.IsWhiteSpace(this.windowLength.ConnectRegistry.Peek()))
                             {
-                                if (DirectorySet.ConnectRegistry(lastByte) || (lastByte == '>') || (lastByte == '~'))
+                                if (PdfSyntaxHelper.IsWhiteSpace(lastByte) || (lastByte == '>') || (lastByte == '~'))
                                 {
                                     if (filterList > 0)
                                     {
@@ -647,44 +647,44 @@ namespace Mivoza.Pdf.NetStandard
         private void CloseWindow(Stream variableToken, PdfGraphicsState rootSession)
         {
             // restore CTM
-            FileProvider.AttachStub(variableToken, rootSession.CTM.M11, rootSession.CTM.M12, rootSession.CTM.M21, rootSession.CTM.M22,
+            ContentStreamWriter.ConcatenateMatrix(variableToken, rootSession.CTM.M11, rootSession.CTM.M12, rootSession.CTM.M21, rootSession.CTM.M22,
                 rootSession.CTM.TX, rootSession.CTM.TY);
 
-            FileProvider.PublishDevice(variableToken, (int)rootSession.LineCap);
-            FileProvider.Uncheck(variableToken, (int)rootSession.LineJoin);
-            FileProvider.SortTextFile(variableToken, rootSession.LineWidth);
-            FileProvider.FreePlugin(variableToken, rootSession.MiterLimit);
+            ContentStreamWriter.SetLineCap(variableToken, (int)rootSession.LineCap);
+            ContentStreamWriter.SetLineJoin(variableToken, (int)rootSession.LineJoin);
+            ContentStreamWriter.SetLineWidth(variableToken, rootSession.LineWidth);
+            ContentStreamWriter.SetMiterLimit(variableToken, rootSession.MiterLimit);
 
             // restore stroke colorspace and color
-            FileProvider.ClearGroup(variableToken, rootSession.StrokeColorSpaceID);
+            ContentStreamWriter.SetStrokeColorSpace(variableToken, rootSession.StrokeColorSpaceID);
 
             // Pattern color spaces take a pattern name together with their components, so they go
             // through separate writers.
             if (rootSession.StrokeColorSpaceID == "/Pattern" ||
                 (rootSession.StrokeColorSpace != null && rootSession.StrokeColorSpace.Type == PdfColorSpaceType.Pattern))
             {
-                FileProvider.FormatEditor(variableToken, rootSession.StrokeColorSpace, rootSession.StrokePatternColorID,
+                ContentStreamWriter.SetStrokeColorWithPattern(variableToken, rootSession.StrokeColorSpace, rootSession.StrokePatternColorID,
                     rootSession.StrokeColor, 0, rootSession.StrokeColor.Length);
             }
             else
             {
-                FileProvider.FormatBookmark(variableToken, rootSession.StrokeColorSpace, rootSession.StrokeColor, 0, rootSession.StrokeColor.Length);
+                ContentStreamWriter.SetStrokeColor(variableToken, rootSession.StrokeColorSpace, rootSession.StrokeColor, 0, rootSession.StrokeColor.Length);
             }
 
             // restore fill colorspace and color
-            FileProvider.SearchSymbol(variableToken, rootSession.FillColorSpaceID);
+            ContentStreamWriter.SetFillColorSpace(variableToken, rootSession.FillColorSpaceID);
             if (rootSession.FillColorSpaceID == "/Pattern" ||
                     (rootSession.FillColorSpace != null && rootSession.FillColorSpace.Type == PdfColorSpaceType.Pattern))
             {
-                FileProvider.DisconnectNetwork(variableToken, rootSession.FillColorSpace, rootSession.FillPatternColorID, rootSession.FillColor, 0, rootSession.FillColor.Length);
+                ContentStreamWriter.SetFillColorWithPattern(variableToken, rootSession.FillColorSpace, rootSession.FillPatternColorID, rootSession.FillColor, 0, rootSession.FillColor.Length);
             }
             else
             {
-                FileProvider.OpenDialog(variableToken, rootSession.FillColorSpace, rootSession.FillColor, 0, rootSession.FillColor.Length);
+                ContentStreamWriter.SetFillColor(variableToken, rootSession.FillColorSpace, rootSession.FillColor, 0, rootSession.FillColor.Length);
             }
 
             // restore line dash settings
-            FileProvider.ListDevice(variableToken, rootSession.DashPattern, rootSession.DashPhase);
+            ContentStreamWriter.SetDashPattern(variableToken, rootSession.DashPattern, rootSession.DashPhase);
 
             // restore text settings
 

@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.NetStandard {
             var redacted = RedactText(state, contentStream, text, 0);
             if (redacted != null)
             {
-                var writer = new QueueSerializer(0, SplitOptions, new ConnectionDesigner(), false);
+                var writer = new QueueSerializer(0, SplitOptions, new PdfNullSecurityHandler(), false);
                 redacted.Save(writer, 0);
                 PathQueue.DisconnectSelection(SplitOptions, "TJ\n");
             }
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.NetStandard {
                 }
             }
 
-            var writer1 = new QueueSerializer(0, SplitOptions, new ConnectionDesigner(), false);
+            var writer1 = new QueueSerializer(0, SplitOptions, new PdfNullSecurityHandler(), false);
             newArray.Save(writer1, 0);
             PathQueue.DisconnectSelection(SplitOptions, "TJ\n");
         }
@@ -218,8 +218,8 @@ namespace Mivoza.Pdf.NetStandard {
                                     // When HideOptions is set for an area, the glyph is tested
                                     // with UpdateActivator; otherwise it is tested with
                                     // ConnectRegistry.
-                                    if ((rss.HideOptions[k] && FileProvider.UpdateActivator(rss.AllocateCommand[k], newGlyphs[s].GlyphCorners)) ||
-                                        (!rss.HideOptions[k] && FileProvider.ConnectRegistry(rss.AllocateCommand[k], newGlyphs[s].GlyphCorners)))
+                                    if ((rss.HideOptions[k] && ContentStreamWriter.IntersectsPolygon(rss.AllocateCommand[k], newGlyphs[s].GlyphCorners)) ||
+                                        (!rss.HideOptions[k] && ContentStreamWriter.ContainsAllPoints(rss.AllocateCommand[k], newGlyphs[s].GlyphCorners)))
                                     {
                                         // indices holds (start, count) pairs of consecutive glyphs
                                         // to remove. A glyph that directly follows the last run

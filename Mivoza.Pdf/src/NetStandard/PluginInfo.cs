@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal class PluginInfo
     {
-        AssistantStack input;
+        CachedInputStream input;
         OutlineService parser;
         PdfSecurityHandler securityHandler;
         string version;
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
         bool xrefKindKnown;
         bool xrefIsStream;
         List<PdfCosStream> trailers;
-        BuilderQueue catalog;
+        PdfCatalog catalog;
         PdfCosDictionary ocProperties;
         PdfCosDictionary acroForm;
         PdfCosDictionaryContainer documentInfo;
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal PluginInfo(Stream stream)
         {
-            this.input = new AssistantStack(stream);
+            this.input = new CachedInputStream(stream);
             this.parser = new OutlineService(this.input);
             trailers = new List<PdfCosStream>();
             pages = new List<PdfCosObject>();
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             PdfCosDictionary encryptDictionary = null;
-            this.securityHandler = new ConnectionDesigner();
+            this.securityHandler = new PdfNullSecurityHandler();
             PdfCosIndirectReference encryptReference = trailers[0]["/Encrypt"] as PdfCosIndirectReference;
             if (encryptReference != null)
             {
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.NetStandard
         internal bool Uncheck(String password, int checkKind)
         {
             bool result = true;
-            this.securityHandler = new ConnectionDesigner();
+            this.securityHandler = new PdfNullSecurityHandler();
             PdfCosIndirectReference encryptReference = trailers[0]["/Encrypt"] as PdfCosIndirectReference;
             if (encryptReference != null)
             {
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 throw new PdfInvalidDataException("Root object is missing in Pdf file.");
             }
-            catalog = new BuilderQueue(root);
+            catalog = new PdfCatalog(root);
             catalog.RemoveStub = root.RemoveStub;
             catalog.OriginalObjectNumber = root.RemoveStub;
             xrefEntries[root.RemoveStub].ReferencedObject = catalog;
@@ -684,7 +684,7 @@ namespace Mivoza.Pdf.NetStandard
                                     {
                                         pendingStream.InternalStream.Position = end;
                                         int bytesRead = pendingStream.InternalStream.Read(candidate, 0, candidate.Length);
-                                        if (DirectorySet.BatchBuildMenu(endStreamKeyword, 0, candidate, 0, endStreamKeyword.Length))
+                                        if (PdfSyntaxHelper.BytesEqual(endStreamKeyword, 0, candidate, 0, endStreamKeyword.Length))
                                         {
                                             break;
                                         }
@@ -1030,7 +1030,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     long originalObjectNumber = (page as
                     PdfCosDictionaryContainer).OriginalObjectNumber;
-                    page = DomainEventArgs.ToggleToolbox(page);
+                    page = PageDictionaryCopier.CopyPage(page);
                     (page as PdfCosDictionaryContainer).OriginalObjectNumber = originalObjectNumber;
                     ResolveReferences(page, true);
                     PdfCosArray annotations = page[PdfNames.Annots] as PdfCosArray;
@@ -1260,7 +1260,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (resources != inheritedResources)
                 {
-                    resources = GroupFactory.DisposeSymbol(resources, inheritedResources);
+                    resources = PdfPageHelper.MergeResources(resources, inheritedResources);
                 }
             }
             else
@@ -1327,7 +1327,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal bool ToggleDisk { get { return xrefIsStream; } }
 
-        internal BuilderQueue SearchDeployment { get { return catalog; } }
+        internal PdfCatalog SearchDeployment { get { return catalog; } }
 
         internal PdfCosDictionary UnregisterActivity
         {
@@ -1422,7 +1422,7 @@ namespace Mivoza.Pdf.NetStandard
                 37, 80, 68, 70, 45
                 }
                 ;
-            int headerOffset = DirectorySet.DisconnectSelection(buffer, 0, headerSignature);
+            int headerOffset = PdfSyntaxHelper.IndexOf(buffer, 0, headerSignature);
             if (headerOffset >= 0)
             {
                 version = SymbolLoader.FreePlugin.HideOptions(buffer, headerOffset + 5, 3);
@@ -1453,17 +1453,17 @@ namespace Mivoza.Pdf.NetStandard
                     ;
                 for (int index = bytesRead - startXrefKeyword.Length; index >= 0; index--)
                 {
-                    if (DirectorySet.BatchBuildMenu(tail, index, startXrefKeyword, 0, startXrefKeyword.Length))
+                    if (PdfSyntaxHelper.BytesEqual(tail, index, startXrefKeyword, 0, startXrefKeyword.Length))
                     {
                         index += 9;
-                        while (index < bytesRead && DirectorySet.ConnectRegistry(tail[index])) index++;
+                        while (index < bytesRead && PdfSyntaxHelper.IsWhiteSpace(tail[index])) index++;
                         int numberStart = index;
                         for (;
                         index < bytesRead &&
                         tail[index] >= 48 && tail[index] <= 57;
                         index++)
                             ;
-                        startXref = (long)ActionManager.ConnectRegistry(tail, numberStart, index - numberStart);
+                        startXref = (long)PdfTokenConverter.ParseNumber(tail, numberStart, index - numberStart);
                         break;
                     }
                 }
@@ -1514,7 +1514,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 long position = this.input.Seek(xrefOffset, SeekOrigin.Begin);
                 int current = this.input.ReadByte();
-                while (DirectorySet.ConnectRegistry(current)) current = this.input.ReadByte();
+                while (PdfSyntaxHelper.IsWhiteSpace(current)) current = this.input.ReadByte();
                 this.input.Seek(-1, SeekOrigin.Current);
                 if (current == 'x')
                 {
@@ -1574,13 +1574,13 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     return false;
                 }
-                firstObject = (int)ActionManager.ConnectRegistry(tokenBuffer, 0, tokenLength);
+                firstObject = (int)PdfTokenConverter.ParseNumber(tokenBuffer, 0, tokenLength);
                 tokenLength = this.parser.UpdateActivator.AllocateCommand(tokenBuffer, out tokenType);
                 if (tokenType != ConnectionStack.variableToken)
                 {
                     return false;
                 }
-                objectCount = (int)ActionManager.ConnectRegistry(tokenBuffer, 0, tokenLength);
+                objectCount = (int)PdfTokenConverter.ParseNumber(tokenBuffer, 0, tokenLength);
                 if (firstObject < 0 || objectCount < 0 || (long)firstObject + objectCount > this.input.Length)
                 {
                     return false;
@@ -1593,13 +1593,13 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         return false;
                     }
-                    offset = (long)ActionManager.ConnectRegistry(tokenBuffer, 0, tokenLength);
+                    offset = (long)PdfTokenConverter.ParseNumber(tokenBuffer, 0, tokenLength);
                     tokenLength = this.parser.UpdateActivator.AllocateCommand(tokenBuffer, out tokenType);
                     if (tokenType != ConnectionStack.variableToken)
                     {
                         return false;
                     }
-                    generation = (int)ActionManager.ConnectRegistry(tokenBuffer, 0, tokenLength);
+                    generation = (int)PdfTokenConverter.ParseNumber(tokenBuffer, 0, tokenLength);
                     tokenLength = this.parser.UpdateActivator.AllocateCommand(tokenBuffer, out tokenType);
                     entryType = (char)tokenBuffer[0];
 
@@ -1822,12 +1822,12 @@ namespace Mivoza.Pdf.NetStandard
                 int tokenLength = streamParser.UpdateActivator.AllocateCommand(buffer, out tokenType);
                 if (tokenType == ConnectionStack.variableToken)
                 {
-                    objectNumbers[headerIndex] = (int)ActionManager.ConnectRegistry(buffer, 0, tokenLength);
+                    objectNumbers[headerIndex] = (int)PdfTokenConverter.ParseNumber(buffer, 0, tokenLength);
                 }
                 tokenLength = streamParser.UpdateActivator.AllocateCommand(buffer, out tokenType);
                 if (tokenType == ConnectionStack.variableToken)
                 {
-                    objectOffsets[headerIndex] = (int)ActionManager.ConnectRegistry(buffer, 0, tokenLength);
+                    objectOffsets[headerIndex] = (int)PdfTokenConverter.ParseNumber(buffer, 0, tokenLength);
                 }
             }
             for (int objectIndex = 0; objectIndex < objectCount; objectIndex++)
@@ -2102,7 +2102,7 @@ namespace Mivoza.Pdf.NetStandard
                 37, 80, 68, 70, 45
                 }
                 ;
-            int headerOffset = DirectorySet.DisconnectSelection(buffer, 0, headerSignature);
+            int headerOffset = PdfSyntaxHelper.IndexOf(buffer, 0, headerSignature);
             if (headerOffset >= 0)
             {
                 this.input.Position = start + headerOffset + 8;
@@ -2125,7 +2125,7 @@ namespace Mivoza.Pdf.NetStandard
                     previousNumberPosition = lastNumberPosition;
                     previousNumber = lastNumber;
                     lastNumberPosition = tokenPosition;
-                    lastNumber = (int)ActionManager.ConnectRegistry(buffer, 0, tokenLength);
+                    lastNumber = (int)PdfTokenConverter.ParseNumber(buffer, 0, tokenLength);
                 }
                 if (tokenType == ConnectionStack.urlHandle)
                 {
@@ -2290,7 +2290,7 @@ namespace Mivoza.Pdf.NetStandard
                         byte[] endObjectKeyword = new byte[] { 101, 110, 100, 111, 98, 106 };
                         int keywordLength = endObjectKeyword.Length;
                         this.input.Read(buffer, 0, keywordLength);
-                        while (!DirectorySet.BatchBuildMenu(buffer, 0, endStreamKeyword, 0, keywordLength) && !DirectorySet.BatchBuildMenu(buffer, 0,
+                        while (!PdfSyntaxHelper.BytesEqual(buffer, 0, endStreamKeyword, 0, keywordLength) && !PdfSyntaxHelper.BytesEqual(buffer, 0,
                         endObjectKeyword, 0, keywordLength))
                         {
                             current = this.input.ReadByte();
@@ -2317,7 +2317,7 @@ namespace Mivoza.Pdf.NetStandard
             if (rootReference != null)
             {
                 PdfXrefEntry rootEntry = xrefEntries[rootReference.ObjectNumber];
-                catalog = new BuilderQueue(rootEntry.ReferencedObject as PdfCosDictionary);
+                catalog = new PdfCatalog(rootEntry.ReferencedObject as PdfCosDictionary);
             }
         }
     }

@@ -33,36 +33,36 @@ namespace Mivoza.Pdf.NetStandard
 		internal void ConnectRegistry(Stream input, out int width, out int height, out int components)
 		{
 			this.variableToken = DateTime.Now;
-			ServerEditor reader = new OptionsResolver(input);
-			FormDesigner parameters = new FormDesigner(this.DisposeSymbol());
-			PageSettings fileFormat = new PageSettings(reader);
+			ServerEditor reader = new Jpeg2000StreamReader(input);
+			Jpeg2000DecoderOptions parameters = new Jpeg2000DecoderOptions(this.DisposeSymbol());
+			Jp2FileFormatReader fileFormat = new Jp2FileFormatReader(reader);
 			fileFormat.JoinProcess();
 			if (fileFormat.variableToken)
 			{
 				reader.FreeDevice(fileFormat.DisposeSymbol);
 			}
-			MemorySet decoderSpecs = new MemorySet();
-			XmlFileToken header;
+			DecoderSpecifications decoderSpecs = new DecoderSpecifications();
+			CodestreamMainHeader header;
 			try
 			{
-				header = new XmlFileToken(reader, parameters, decoderSpecs);
+				header = new CodestreamMainHeader(reader, parameters, decoderSpecs);
 			}
 			catch (IOException ex)
 			{
 				throw new Exception("Codestream too short or bad header, unable to decode.", ex);
 			}
 			int componentCount = header.ToggleNode;
-			LineSettings info = header.UnregisterActivity;
+			CodestreamImageInfo info = header.UnregisterActivity;
 			int[] bitDepths = new int[componentCount];
 			int index;
 			for (index = 0; index < componentCount; index++)
 			{
 				bitDepths[index] = header.ListPage(index);
 			}
-			ToolbarLayout bitstreamReader;
+			Jpeg2000BitstreamReader bitstreamReader;
 			try
 			{
-				bitstreamReader = ToolbarLayout.IncreaseLine(reader, header, parameters, info, false, decoderSpecs);
+				bitstreamReader = Jpeg2000BitstreamReader.IncreaseLine(reader, header, parameters, info, false, decoderSpecs);
 			}
 			catch (IOException ex)
 			{
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new Exception("Cannot instantiate bit stream reader.", ex);
 			}
-			ContextSite entropyDecoder;
+			EntropyDecoder entropyDecoder;
 			try
 			{
 				entropyDecoder = header.CheckAssembly(bitstreamReader, parameters);
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new Exception("Cannot instantiate entropy decoder.", ex);
 			}
-			EditorToken roiDescaler;
+			RoiDescaler roiDescaler;
 			try
 			{
 				roiDescaler = header.ReduceConfig(entropyDecoder, parameters, info);
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new Exception("Cannot instantiate roi de-scaler.", ex);
 			}
-			Vector dequantizer;
+			Dequantizer dequantizer;
 			try
 			{
 				dequantizer = header.DetachRegistry(roiDescaler, bitDepths, info);
@@ -99,10 +99,10 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new Exception("Cannot instantiate dequantizer.", ex);
 			}
-			ServerLayout inverseWavelet;
+			InverseWavelet inverseWavelet;
 			try
 			{
-				inverseWavelet = ServerLayout.CloneDockingPane(dequantizer, info);
+				inverseWavelet = InverseWavelet.CloneDockingPane(dequantizer, info);
 			}
 			catch (ArgumentException ex)
 			{
@@ -112,19 +112,19 @@ namespace Mivoza.Pdf.NetStandard
 			// The resolution level is taken from the bit-stream reader and must be set on the
 			// inverse transform before the converter wraps it.
 			inverseWavelet.AllocateReference = resolutionLevel;
-			ResourceConverter converter = new ResourceConverter(new MenuSettings(inverseWavelet, 0), info, bitDepths, parameters);
-			PageService colorSpace;
+			ImageGeometryStage converter = new ImageGeometryStage(new InverseComponentTransform(inverseWavelet, 0), info, bitDepths, parameters);
+			Jp2ColorSpecification colorSpace;
 			ActivatorType step1;
 			ActivatorType step2;
 			ActivatorType step3;
 			ActivatorType processed;
-			// The colour stages run only when PageSettings set its flag and "nocolorspace" is
+			// The colour stages run only when Jp2FileFormatReader set its flag and "nocolorspace" is
 			// still "Off", which is its default in DisposeSymbol.
 			if (fileFormat.variableToken && parameters.ConnectRegistry("nocolorspace").Equals("Off"))
 			{
 				try
 				{
-					colorSpace = new PageService(reader, header, parameters);
+					colorSpace = new Jp2ColorSpecification(reader, header, parameters);
 					step1 = header.AllocateGroup(converter, colorSpace);
 					step2 = header.CloneReference(step1, colorSpace);
 					step3 = header.CopyPath(step2, colorSpace);
@@ -161,36 +161,36 @@ namespace Mivoza.Pdf.NetStandard
 		internal void UpdateActivator(Stream input, PdfStream output, ref int width, ref int height)
 		{
 			this.variableToken = DateTime.Now;
-			ServerEditor reader = new OptionsResolver(input);
-			FormDesigner parameters = new FormDesigner(this.DisposeSymbol());
-			PageSettings fileFormat = new PageSettings(reader);
+			ServerEditor reader = new Jpeg2000StreamReader(input);
+			Jpeg2000DecoderOptions parameters = new Jpeg2000DecoderOptions(this.DisposeSymbol());
+			Jp2FileFormatReader fileFormat = new Jp2FileFormatReader(reader);
 			fileFormat.JoinProcess();
 			if (fileFormat.variableToken)
 			{
 				reader.FreeDevice(fileFormat.DisposeSymbol);
 			}
-			MemorySet decoderSpecs = new MemorySet();
-			XmlFileToken header;
+			DecoderSpecifications decoderSpecs = new DecoderSpecifications();
+			CodestreamMainHeader header;
 			try
 			{
-				header = new XmlFileToken(reader, parameters, decoderSpecs);
+				header = new CodestreamMainHeader(reader, parameters, decoderSpecs);
 			}
 			catch (IOException ex)
 			{
 				throw new Exception("Codestream too short or bad header, unable to decode.", ex);
 			}
 			int componentCount = header.ToggleNode;
-			LineSettings info = header.UnregisterActivity;
+			CodestreamImageInfo info = header.UnregisterActivity;
 			int[] bitDepths = new int[componentCount];
 			int index;
 			for (index = 0; index < componentCount; index++)
 			{
 				bitDepths[index] = header.ListPage(index);
 			}
-			ToolbarLayout bitstreamReader;
+			Jpeg2000BitstreamReader bitstreamReader;
 			try
 			{
-				bitstreamReader = ToolbarLayout.IncreaseLine(reader, header, parameters, info, false, decoderSpecs);
+				bitstreamReader = Jpeg2000BitstreamReader.IncreaseLine(reader, header, parameters, info, false, decoderSpecs);
 			}
 			catch (IOException ex)
 			{
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new Exception("Cannot instantiate bit stream reader.", ex);
 			}
-			ContextSite entropyDecoder;
+			EntropyDecoder entropyDecoder;
 			try
 			{
 				entropyDecoder = header.CheckAssembly(bitstreamReader, parameters);
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new Exception("Cannot instantiate entropy decoder.", ex);
 			}
-			EditorToken roiDescaler;
+			RoiDescaler roiDescaler;
 			try
 			{
 				roiDescaler = header.ReduceConfig(entropyDecoder, parameters, info);
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new Exception("Cannot instantiate roi de-scaler.", ex);
 			}
-			Vector dequantizer;
+			Dequantizer dequantizer;
 			try
 			{
 				dequantizer = header.DetachRegistry(roiDescaler, bitDepths, info);
@@ -227,10 +227,10 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				throw new Exception("Cannot instantiate dequantizer.", ex);
 			}
-			ServerLayout inverseWavelet;
+			InverseWavelet inverseWavelet;
 			try
 			{
-				inverseWavelet = ServerLayout.CloneDockingPane(dequantizer, info);
+				inverseWavelet = InverseWavelet.CloneDockingPane(dequantizer, info);
 			}
 			catch (ArgumentException ex)
 			{
@@ -238,8 +238,8 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			int resolutionLevel = bitstreamReader.HideResource;
 			inverseWavelet.AllocateReference = resolutionLevel;
-			ResourceConverter converter = new ResourceConverter(new MenuSettings(inverseWavelet, 0), info, bitDepths, parameters);
-			PageService colorSpace;
+			ImageGeometryStage converter = new ImageGeometryStage(new InverseComponentTransform(inverseWavelet, 0), info, bitDepths, parameters);
+			Jp2ColorSpecification colorSpace;
 			ActivatorType step1;
 			ActivatorType step2;
 			ActivatorType step3;
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				try
 				{
-					colorSpace = new PageService(reader, header, parameters);
+					colorSpace = new Jp2ColorSpecification(reader, header, parameters);
 					step1 = header.AllocateGroup(converter, colorSpace);
 					step2 = header.CloneReference(step1, colorSpace);
 					step3 = header.CopyPath(step2, colorSpace);
@@ -290,14 +290,14 @@ namespace Mivoza.Pdf.NetStandard
 					// quotient. For example, 5 over 2 subtracts 3.
 					int tileLeft = source.CopyPage(0) - (int)Math.Ceiling((float)source.AllocateMethod / (float)source.TogglePage(0));
 					int tileTop = source.DeployGroup(0) - (int)Math.Ceiling((float)source.EnableStub / (float)source.AttachCommand(0));
-					AssistantCollection[] blocks = new AssistantCollection[numComponents];
+					SampleBlock[] blocks = new SampleBlock[numComponents];
 					int[] levelShifts = new int[numComponents];
 					int[] maxValues = new int[numComponents];
 					int[] fractionBits = new int[numComponents];
 					int initIndex;
 					for (initIndex = 0; initIndex < numComponents; initIndex++)
 					{
-						blocks[initIndex] = new AssistantCollection();
+						blocks[initIndex] = new SampleBlock();
 						// The shift binds looser than the subtraction, so this is 1 << (depth -
 						// 1): for an 8-bit depth the level shift is 128 and the maximum is 255.
 						// The depth of component 0 is used for every component here.
@@ -395,9 +395,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// A new option set is built for each call, so one decode's parameters never carry over to
 		/// the next.
 		/// </summary>
-		internal FormDesigner DisposeSymbol()
+		internal Jpeg2000DecoderOptions DisposeSymbol()
 		{
-			return new FormDesigner
+			return new Jpeg2000DecoderOptions
 			{
 				{ "Cverber", "on" },
 				{ "Cer", "on" },

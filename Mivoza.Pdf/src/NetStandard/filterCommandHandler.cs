@@ -5,14 +5,14 @@ namespace Mivoza.Pdf.NetStandard
     /// forwarding it. Results come back from nextContainer unchanged, so only the inputs are
     /// translated.
     /// </summary>
-    internal class PaneProvider : VectorSerializer
+    internal class PaneProvider : ChainedImageStage
     {
-        protected internal PaneProvider(ActivatorType variableToken, PageService rootSession) : base(variableToken,
+        protected internal PaneProvider(ActivatorType variableToken, Jp2ColorSpecification rootSession) : base(variableToken,
             rootSession)
         {
         }
 
-        internal static ActivatorType CloneDockingPane(ActivatorType variableToken, PageService rootSession)
+        internal static ActivatorType CloneDockingPane(ActivatorType variableToken, Jp2ColorSpecification rootSession)
         {
             return new PaneProvider(variableToken, rootSession);
         }
@@ -85,11 +85,11 @@ namespace Mivoza.Pdf.NetStandard
     }
     /// <summary>
     /// Forwards to nextContainer without translating anything. Only these two methods are
-    /// overridden here, so every other member keeps the VectorSerializer behaviour.
+    /// overridden here, so every other member keeps the ChainedImageStage behaviour.
     /// </summary>
-    internal class ClientSettings : VectorSerializer
+    internal class ClientSettings : ChainedImageStage
     {
-        protected internal ClientSettings(ActivatorType variableToken, PageService rootSession) : base(variableToken,
+        protected internal ClientSettings(ActivatorType variableToken, Jp2ColorSpecification rootSession) : base(variableToken,
             rootSession)
         {
         }
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Has the same signature as PaneProvider.CloneDockingPane, so either wrapper can be built
         /// the same way.
         /// </summary>
-        internal static ActivatorType CloneDockingPane(ActivatorType variableToken, PageService rootSession)
+        internal static ActivatorType CloneDockingPane(ActivatorType variableToken, Jp2ColorSpecification rootSession)
         {
             return new ClientSettings(variableToken, rootSession);
         }

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Core.Security
 		private byte[] encryptionKey;
 		private long permissions;
 		private int objectKeyLength;
-		internal ClientSerializer captionInstance;
+		internal Md5Digest captionInstance;
 
 		/// <summary>
 		/// Creates new instance of standard security handler.
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Core.Security
 
 		internal virtual void RebuildTreeNode(byte[] loadedOwnerKey)
 		{
-			captionInstance = new ClientSerializer();
+			captionInstance = new Md5Digest();
 			PreparePaddedPasswords();
 			ComputeOwnerKey(loadedOwnerKey);
 			ComputeEncryptionKey();
@@ -588,7 +588,7 @@ namespace Mivoza.Pdf.Core.Security
 				Array.Copy(userKeyValue, 40, ks, 0, 8);
 
 				string password = (userPassword ?? "");
-				string password16 = Mivoza.Pdf.NetStandard.DatabaseList.ToggleToolbox(password);
+				string password16 = Mivoza.Pdf.NetStandard.SaslPrep.Prepare(password);
 				byte[] bytes = Encoding.UTF8.GetBytes(password16);
 				int count = bytes.Length > 127 ? 127 : bytes.Length;
 				byte[] key = new byte[count + 8];
@@ -648,7 +648,7 @@ namespace Mivoza.Pdf.Core.Security
 				Array.Copy(ownerKeyValue, 40, ks, 0, 8);
 
 				string password = (ownerPassword ?? "");
-				string password16 = Mivoza.Pdf.NetStandard.DatabaseList.ToggleToolbox(password);
+				string password16 = Mivoza.Pdf.NetStandard.SaslPrep.Prepare(password);
 
 				byte[] bytes = Encoding.UTF8.GetBytes(password16);
 				int count = bytes.Length > 127 ? 127 : bytes.Length;
@@ -694,7 +694,7 @@ namespace Mivoza.Pdf.Core.Security
 				return valid;
 			}
 
-			captionInstance = new ClientSerializer();
+			captionInstance = new Md5Digest();
 			PreparePaddedPasswords();
 
 			byte[] k = captionInstance.RegisterPane(userKeyEncrypt);
@@ -847,7 +847,7 @@ namespace Mivoza.Pdf.Core.Security
 		{
 			if (encryptDictionary == null)
 			{
-				return new Mivoza.Pdf.NetStandard.ConnectionDesigner();
+				return new Mivoza.Pdf.NetStandard.PdfNullSecurityHandler();
 			}
 
 			byte[] vs;

@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <remarks/>
+    internal class ChainedSequenceRule : OtfTable
+    {
+        /// <remarks/>
+        private ushort[] containerList;
+        /// <remarks/>
+        private ushort queryList;// Number of glyphs in the input sequence
+        /// <remarks/>
+        private ushort[] rootMessage;// Array of input glyph IDs
+        /// <remarks/>
+        private ushort[] categoryCache;
+        /// <remarks/>
+        private ushort[] lastCancel;// Array of lookup records
+
+        /// <remarks/>
+        public ChainedSequenceRule()
+        {
+        }
+
+        /// <remarks/>
+        internal ushort[] ToggleWindow
+        {
+            get
+            {
+                return this.containerList;
+            }
+        }
+
+        /// <remarks/>
+        internal ushort[] ProcessEmulator
+        {
+            get
+            {
+                return this.rootMessage;
+            }
+        }
+
+        /// <remarks/>
+        internal ushort[] RebuildPciture
+        {
+            get
+            {
+                return this.categoryCache;
+            }
+        }
+
+        /// <remarks/>
+        internal ushort[] UnregisterTreeNode
+        {
+            get
+            {
+                return this.lastCancel;
+            }
+        }
+
+        /// <remarks/>
+        internal static ChainedSequenceRule CheckTreeNode(Stream variableToken)
+        {
+            ChainedSequenceRule retval = new ChainedSequenceRule();
+            ushort backdrop = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.containerList = new ushort[backdrop];
+            OtfTable.BuildAssembly(variableToken, retval.containerList, ref retval.isValid);
+            retval.queryList = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.rootMessage = new ushort[retval.queryList - 1];
+            OtfTable.BuildAssembly(variableToken, retval.rootMessage, ref retval.isValid);
+            ushort thumbnailPath = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.categoryCache = new ushort[thumbnailPath];
+            OtfTable.BuildAssembly(variableToken, retval.categoryCache, ref retval.isValid);
+            ushort dataView = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.lastCancel = new ushort[dataView * 2];
+            OtfTable.BuildAssembly(variableToken, retval.lastCancel, ref retval.isValid);
+            return retval;
+        }
+    }
+}

@@ -1,0 +1,105 @@
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    internal class DctDecoder
+    {
+        private PdfCosDictionary variableToken;
+        private bool rootSession;
+        private int userDataLength;
+        private bool propStoreMap;
+
+        /// <summary>
+        /// With a null dictionary the CMYK flag stays false and the height stays 0.
+        /// </summary>
+        internal DctDecoder(PdfCosDictionary variableToken)
+        {
+            this.variableToken = variableToken;
+            if (this.variableToken != null)
+            {
+
+                string colorSpace = this.variableToken.AllocateControl("/ColorSpace", "");
+
+                rootSession = DisposeSymbol(this.variableToken);
+
+                // A missing /Height is stored as -1.
+                userDataLength = this.variableToken.ConnectSymbol(PdfNames.Height, -1);
+            }
+        }
+
+        internal bool UpdateActivator
+        {
+            get { return propStoreMap; }
+            set { propStoreMap = value; }
+        }
+
+        /// <summary>
+        /// Returns true when /ColorSpace is the name /DeviceCMYK or /CMYK, or an /ICCBased array
+        /// whose profile stream has /N equal to 4. Any other form, or no /ColorSpace entry, gives
+        /// false.
+        /// </summary>
+        private bool DisposeSymbol(PdfCosDictionary variableToken)
+        {
+            bool iccCmyk = false;
+
+            PdfCosName nameToken = variableToken[PdfNames.ColorSpace] as PdfCosName;
+            if (nameToken != null)
+            {
+                iccCmyk = (nameToken.Value == "/DeviceCMYK" || nameToken.Value == "/CMYK");
+            }
+            else
+            {
+                PdfCosArray colorSpaceArray = variableToken[PdfNames.ColorSpace] as PdfCosArray;
+                if (colorSpaceArray != null)
+                {
+                    if (colorSpaceArray.Length > 0)
+                    {
+                        nameToken = colorSpaceArray[0] as PdfCosName;
+                        if (nameToken != null)
+                        {
+                            // Only the first array element is checked for length; element 1 is
+                            // read without a bounds check, so the array is expected to hold the
+                            // profile stream after the /ICCBased name.
+                            if (nameToken.Value == "/ICCBased")
+                            {
+                                PdfCosStream profile = colorSpaceArray[1] as PdfCosStream;
+                                if (profile != null)
+                                {
+                                    // A profile without /N falls back to 0 and so counts as not
+                                    // CMYK.
+                                    iccCmyk = (profile.ConnectSymbol(PdfNames.N, 0) == 4);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+
+            return iccCmyk;
+        }
+
+        /// <summary>
+        /// Creates a new block stream, fills it through the overload below and returns it.
+        /// </summary>
+        internal PdfStream SaveToolbar(Stream variableToken, bool rootSession, bool userDataLength)
+        {
+            PdfBlockStream newStream = new PdfBlockStream();
+            SaveToolbar(variableToken, newStream, rootSession, userDataLength);
+            return newStream;
+        }
+
+        internal void SaveToolbar(Stream variableToken, PdfStream rootSession,
+            bool userDataLength, bool propStoreMap)
+        {
+            TextFileConverter converter = new TextFileConverter(variableToken);
+
+            // Uses the CMYK flag and height captured at construction, not the method parameters of
+            // the same names.
+            bool colorSpaceSpecified = converter.UnregisterFunction(this.rootSession, this.userDataLength);
+
+            converter.AllocateGroup(rootSession, userDataLength);
+        }
+    }
+}

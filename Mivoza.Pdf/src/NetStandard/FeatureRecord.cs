@@ -1,0 +1,114 @@
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+using System.IO ;
+
+namespace Mivoza.Pdf.NetStandard {
+
+	/// <summary>
+	/// Table 54 DeviceOrVariationIndex subtable
+	/// </summary>
+	internal class FeatureRecord : OtfTable
+	{
+		/// <summary>
+		/// Format, = 1, 2, or 3
+		/// </summary>
+		private FeatureTag currentOptions;
+
+		/// <summary>
+		/// VariationIndex table containing delta-set index pair.
+		/// </summary>
+		private ushort rootUserData;
+
+		private FeatureTable parentPath;
+
+		internal FeatureRecord()
+		{
+		}
+
+		internal FeatureTag RemoveConnection
+		{
+			get
+			{
+				return currentOptions;
+			}
+			set
+			{
+				currentOptions = value;
+			}
+		}
+
+		/// <summary>
+		/// VariationIndex table containing delta-set index pair.
+		/// </summary>
+		internal ushort ReplaceRegistry
+		{
+			get
+			{
+				return rootUserData;
+			}
+			set
+			{
+				rootUserData = value;
+			}
+		}
+
+		internal FeatureTable PrintStub
+		{
+			get
+			{
+				return parentPath;
+			}
+			set
+			{
+				parentPath = value;
+			}
+		}
+
+		/// <summary>
+		/// userDataLength is the absolute base that the record's offset is added to, not a length.
+		/// The record returns null when its type is not enabled in propStoreMap.
+		/// </summary>
+		internal static FeatureRecord CheckTreeNode(Stream variableToken, int rootSession, long userDataLength, PathContext propStoreMap)
+		{
+			long originalPos = variableToken.Position;
+			FeatureRecord table = new FeatureRecord();
+
+			if (rootSession > 0)
+				table.IsValid = (originalPos + rootSession <= variableToken.Length);
+
+			table.currentOptions = (FeatureTag)ListQueue( variableToken, ref table.isValid);
+			table.rootUserData = ClearStream( variableToken, ref table.isValid);
+
+			if (
+				(table.currentOptions == FeatureTag.containerInitialized && propStoreMap.HideOptions)
+				|| (table.currentOptions == FeatureTag.handlerDisposed && propStoreMap.RemoveConfig)
+				|| (table.currentOptions == FeatureTag.fontMap && propStoreMap.ResolveMemory)
+				|| (table.currentOptions == FeatureTag.activeTimer && propStoreMap.SortTextFile)
+				|| (table.currentOptions == FeatureTag.parentLine && propStoreMap.FreePlugin)
+				|| (table.currentOptions == FeatureTag.firstKeywords && propStoreMap.PublishDevice)
+				|| (table.currentOptions == FeatureTag.dataCount && propStoreMap.Uncheck)
+				|| table.currentOptions == FeatureTag.pathAvailable && propStoreMap.ListDevice)
+			{
+								// The position is saved so the caller can continue with the next
+								// sequential record after the seek below.
+								long currItemPos = variableToken.Position;
+				variableToken.Seek(userDataLength + table.rootUserData, System.IO.SeekOrigin.Begin);
+
+				table.parentPath = FeatureTable.CheckTreeNode( variableToken, 0);
+
+				variableToken.Position = currItemPos;
+			}
+			else
+			{
+				// Disabled types return null, but the record's fields have still been consumed
+				// from the stream.
+				table = null;
+			}
+
+			return table;
+		}
+		
+		public virtual string AddAspect() {
+			return currentOptions.ToString();
+		}
+	}
+}

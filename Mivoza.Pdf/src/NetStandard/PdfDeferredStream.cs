@@ -1,0 +1,79 @@
+namespace Mivoza.Pdf.NetStandard
+{
+	using System.ComponentModel;
+	using System.Globalization;
+	using System.IO;
+	using Mivoza.Pdf.Core;
+	using Mivoza.Pdf.Core.Cos;
+	using Mivoza.Pdf.Core.Encodings;
+	internal class PdfDeferredStream : PdfCosStream
+	{
+		protected Stream urlHandle;
+		private bool propStoreInstance;
+		internal ConfigStack activeHandler;
+		internal PdfDeferredStream(Stream variableToken, bool rootSession)
+		{
+			this.urlHandle = variableToken;
+			this.propStoreInstance = rootSession;
+			PdfIndirectObject domainFactory = new PdfIndirectObject(new PdfCosNumber());
+			this[PdfNames.Length] = domainFactory;
+		}
+		internal bool ToggleDisk
+		{
+			get
+			{
+				return this.propStoreInstance;
+			}
+			set
+			{
+				this.propStoreInstance = value;
+			}
+		}
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", new object[]
+			{
+				this.RegisterPane,
+				this.ToggleNode,
+				base.ToString()
+			});
+		}
+		internal override void Save(QueueSerializer saveContext, long objectNumber)
+		{
+			if (SearchDeployment || !saveContext.RemoveConfig)
+			{
+				if (saveContext.NavigateMemory != this.saveContextID)
+				{
+					this.WriteNoCheck(saveContext, objectNumber);
+				}
+			}
+		}
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public override void WriteNoCheck(object saveContextObj, long objectNumber)
+		{
+			QueueSerializer queueSerializer = saveContextObj as QueueSerializer;
+			this.saveContextID = queueSerializer.NavigateMemory;
+			queueSerializer.DetachDatabase[this.RegisterPane] = queueSerializer.InsertGroup.Position;
+			PathQueue.UpdateActivator(queueSerializer.InsertGroup, new long[]
+			{
+				this.RegisterPane
+			});
+			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.parentValues, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.lastWrapper);
+			this.UnregisterFunction(queueSerializer, this.RegisterPane);
+			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.windowLength, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.versionHandle);
+			long position = queueSerializer.InsertGroup.Position;
+			if (this.activeHandler != null)
+			{
+				this.activeHandler(this.urlHandle, queueSerializer, this.RegisterPane);
+			}
+			long endPosition = queueSerializer.InsertGroup.Position;
+			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.activeId, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.variableInitialized);
+			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.colorDisposed, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.colorSet);
+			((this[PdfNames.Length] as PdfIndirectObject).CloneDrive as PdfCosNumber).Value = (double)(endPosition - position);
+			if (this.propStoreInstance)
+			{
+				this.urlHandle.Dispose();
+			}
+		}
+	}
+}
