@@ -19,7 +19,7 @@ namespace Mivoza.Pdf
 {
 	public class PdfFixedDocument : PdfDocument
 	{
-		private QueueSerializer saveSerializer;
+		private PdfSaveContext saveSerializer;
 
 		private PdfDocumentFeatures features;
 
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf
 			}
 		}
 
-		internal QueueSerializer SearchDeployment
+		internal PdfSaveContext SearchDeployment
 		{
 			get
 			{

@@ -66,7 +66,7 @@ namespace Pdf.Tests
             dictionary[PdfNames.Pages] = page;
 
             MemoryStream output = new MemoryStream();
-            QueueSerializer context = new QueueSerializer(1, output, new ConnectionDesigner(), false);
+            PdfSaveContext context = new PdfSaveContext(1, output, new ConnectionDesigner(), false);
             context.ResolveMemory(5);
             page.ProcessDrive(context, 5);
             dictionary.Save(context, 0);
@@ -91,7 +91,7 @@ namespace Pdf.Tests
             stream[PdfNames.Filter] = PdfNames.FlateDecode;
 
             MemoryStream output = new MemoryStream();
-            QueueSerializer context = new QueueSerializer(1, output, new ConnectionDesigner(), false);
+            PdfSaveContext context = new PdfSaveContext(1, output, new ConnectionDesigner(), false);
             context.ResolveMemory(1);
             stream.ProcessDrive(context, 1);
             stream.WriteNoCheck(context, 1);

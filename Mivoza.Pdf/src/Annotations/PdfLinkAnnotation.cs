@@ -343,15 +343,15 @@ namespace Mivoza.Pdf.Annotations
 			if (BorderColor != null && border > 0)
 			{
 				int colorSpaceIndex = BorderColor.PublishDevice(doubleBuffer, 0);
-				PathQueue.ToggleToolbox(CosAppearanceStream.InternalStream, doubleBuffer, 0, colorSpaceIndex,
+				PdfTokenWriter.ToggleToolbox(CosAppearanceStream.InternalStream, doubleBuffer, 0, colorSpaceIndex,
 							    true);
-				PathQueue.ConnectRegistry(CosAppearanceStream.InternalStream, new double[] { border });
-				PathQueue.DisconnectSelection(CosAppearanceStream.InternalStream, "w\n");
+				PdfTokenWriter.ConnectRegistry(CosAppearanceStream.InternalStream, new double[] { border });
+				PdfTokenWriter.DisconnectSelection(CosAppearanceStream.InternalStream, "w\n");
 				// The rectangle is inset by half the line width so the whole stroke stays inside
 				// the BBox. For example, a border of 2 in a 100 by 20 box gives re 1 1 98 18.
-				PathQueue.ConnectRegistry(CosAppearanceStream.InternalStream,
+				PdfTokenWriter.ConnectRegistry(CosAppearanceStream.InternalStream,
 							  new double[] { border / 2, border / 2, width - border, height - border });
-				PathQueue.DisconnectSelection(CosAppearanceStream.InternalStream, "re S\n");
+				PdfTokenWriter.DisconnectSelection(CosAppearanceStream.InternalStream, "re S\n");
 			}
 			CosAppearanceStream.InternalStream = ViewSettings.InsertGroup(CosAppearanceStream.InternalStream);
 			// The compressed stream is marked FlateDecode. This is set after InsertGroup replaces

@@ -1,7 +1,7 @@
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
-using Foo = Mivoza.Pdf.NetStandard.PathQueue;
+using Foo = Mivoza.Pdf.NetStandard.PdfTokenWriter;
 using Bar = Mivoza.Pdf.NetStandard.ViewSettings;
 using Baz = Mivoza.Pdf.NetStandard.FileProvider;
 

@@ -459,16 +459,16 @@ namespace Mivoza.Pdf.Annotations
             appearanceStream.InternalStream = new PdfBlockStream();
             // The opacity operator is written first so that it applies to every color and path
             // that follows; an empty string writes nothing.
-            PathQueue.DisconnectSelection(appearanceStream.InternalStream, opacityContent);
+            PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, opacityContent);
             // Colors.
             int res = OutlineColor.PublishDevice(doubleBuffer, 0);
-            PathQueue.ToggleToolbox(appearanceStream.InternalStream, doubleBuffer, 0, res, true);
+            PdfTokenWriter.ToggleToolbox(appearanceStream.InternalStream, doubleBuffer, 0, res, true);
             // InteriorColor can be null after its setter receives null, and then no fill color is
             // emitted at all.
             if (InteriorColor != null)
             {
                 res = InteriorColor.PublishDevice(doubleBuffer, 0);
-                PathQueue.ToggleToolbox(appearanceStream.InternalStream, doubleBuffer, 0, res, false);
+                PdfTokenWriter.ToggleToolbox(appearanceStream.InternalStream, doubleBuffer, 0, res, false);
             }
             // IconName is read back from the dictionary rather than passed in, so whatever the
             // setter stored decides the graphic. A name matching none of the branches below leaves
@@ -476,63 +476,63 @@ namespace Mivoza.Pdf.Annotations
             string iconName = IconName;
             if (iconName == "Check")
             {
-                PathQueue.DisconnectSelection(appearanceStream.InternalStream, checkIconContent);
+                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, checkIconContent);
             }
             else if (iconName == "Circle")
             {
-                PathQueue.DisconnectSelection(appearanceStream.InternalStream, circleIconContent);
+                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, circleIconContent);
             }
             else if (iconName == "Comment" || iconName == "Comments")
             {
-                PathQueue.DisconnectSelection(appearanceStream.InternalStream, commentIconContent);
+                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, commentIconContent);
             }
             else if (iconName == "Cross")
             {
-                PathQueue.DisconnectSelection(appearanceStream.InternalStream, crossIconContent);
+                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, crossIconContent);
             }
             else if (iconName == "Help")
             {
-                PathQueue.DisconnectSelection(appearanceStream.InternalStream, helpIconContent);
+                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, helpIconContent);
             }
             else if (iconName == "Insert")
             {
-                PathQueue.DisconnectSelection(appearanceStream.InternalStream, insertIconContent);
+                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, insertIconContent);
             }
             else if (iconName == "Key")
             {
-                PathQueue.DisconnectSelection(appearanceStream.InternalStream, keyIconContent);
+                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, keyIconContent);
             }
             else if (iconName == "NewParagraph")
             {
-                PathQueue.DisconnectSelection(appearanceStream.InternalStream, newParagraphIconContent);
+                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, newParagraphIconContent);
             }
             else if (iconName == "Note")
             {
-                PathQueue.DisconnectSelection(appearanceStream.InternalStream, noteIconContent);
+                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, noteIconContent);
             }
             else if (iconName == "Paragraph")
             {
-                PathQueue.DisconnectSelection(appearanceStream.InternalStream, paragraphIconContent);
+                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, paragraphIconContent);
             }
             else if (iconName == "RightArrow")
             {
-                PathQueue.DisconnectSelection(appearanceStream.InternalStream, rightArrowIconContent);
+                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, rightArrowIconContent);
             }
             else if (iconName == "RightPointer")
             {
-                PathQueue.DisconnectSelection(appearanceStream.InternalStream, rightPointerIconContent);
+                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, rightPointerIconContent);
             }
             else if (iconName == "Star")
             {
-                PathQueue.DisconnectSelection(appearanceStream.InternalStream, starIconContent);
+                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, starIconContent);
             }
             else if (iconName == "UpArrow")
             {
-                PathQueue.DisconnectSelection(appearanceStream.InternalStream, upArrowIconContent);
+                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, upArrowIconContent);
             }
             else if (iconName == "UpLeftArrow")
             {
-                PathQueue.DisconnectSelection(appearanceStream.InternalStream, upLeftArrowIconContent);
+                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, upLeftArrowIconContent);
             }
             // The stream is reassigned to whatever InsertGroup returns. The Filter entry is set
             // right after it so that the declared filter sits next to the replaced stream; keep

@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Annotations
 			apStream.InternalStream = new PdfBlockStream();
 			// The gs operator must come first so the blend mode or opacity applies to everything
 			// drawn after it. It is empty when no state is defined.
-			PathQueue.DisconnectSelection(apStream.InternalStream, opacityName);
+			PdfTokenWriter.DisconnectSelection(apStream.InternalStream, opacityName);
 
 			PdfColor color = this.TextMarkupColor;
 
@@ -247,38 +247,38 @@ namespace Mivoza.Pdf.Annotations
 				switch (this.TextMarkupType)
 				{
 					case PdfTextMarkupAnnotationType.Highlight:
-						PathQueue.ToggleToolbox(apStream.InternalStream, doubleBuffer, 0, colorLength, false);
-						PathQueue.DisconnectSelection(apStream.InternalStream, "0 0 ");
-						PathQueue.ConnectRegistry(apStream.InternalStream, new double[] { width, height });
-						PathQueue.DisconnectSelection(apStream.InternalStream, "re f");
+						PdfTokenWriter.ToggleToolbox(apStream.InternalStream, doubleBuffer, 0, colorLength, false);
+						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "0 0 ");
+						PdfTokenWriter.ConnectRegistry(apStream.InternalStream, new double[] { width, height });
+						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "re f");
 						break;
 					case PdfTextMarkupAnnotationType.Underline:
-						PathQueue.DisconnectSelection(apStream.InternalStream, "1 w "); //line width 1
+						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "1 w "); //line width 1
 
-						PathQueue.ToggleToolbox(apStream.InternalStream, doubleBuffer, 0, colorLength, true);
+						PdfTokenWriter.ToggleToolbox(apStream.InternalStream, doubleBuffer, 0, colorLength, true);
 
 						// The underline is drawn at y 0.5, half the 1-unit line width, so the
 						// stroke stays inside the BBox and is not clipped.
-						PathQueue.DisconnectSelection(apStream.InternalStream, "0 0.5 m ");
+						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "0 0.5 m ");
 
-						PathQueue.ConnectRegistry(apStream.InternalStream, new double[] { width });
+						PdfTokenWriter.ConnectRegistry(apStream.InternalStream, new double[] { width });
 
-						PathQueue.DisconnectSelection(apStream.InternalStream, "0.5 l S");
+						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "0.5 l S");
 						break;
 					case PdfTextMarkupAnnotationType.StrikeOut:
-						PathQueue.ToggleToolbox(apStream.InternalStream, doubleBuffer, 0, colorLength, true);
-						PathQueue.DisconnectSelection(apStream.InternalStream, "0 ");
+						PdfTokenWriter.ToggleToolbox(apStream.InternalStream, doubleBuffer, 0, colorLength, true);
+						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "0 ");
 
-						PathQueue.ConnectRegistry(apStream.InternalStream, new double[] { height / 2 });
-						PathQueue.DisconnectSelection(apStream.InternalStream, "m ");
+						PdfTokenWriter.ConnectRegistry(apStream.InternalStream, new double[] { height / 2 });
+						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "m ");
 
-						PathQueue.ConnectRegistry(apStream.InternalStream, new double[] { width, height / 2 });
-						PathQueue.DisconnectSelection(apStream.InternalStream, " l S");
+						PdfTokenWriter.ConnectRegistry(apStream.InternalStream, new double[] { width, height / 2 });
+						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, " l S");
 						break;
 					case PdfTextMarkupAnnotationType.Squiggly:
-						PathQueue.ToggleToolbox(apStream.InternalStream, doubleBuffer, 0, colorLength, true);
+						PdfTokenWriter.ToggleToolbox(apStream.InternalStream, doubleBuffer, 0, colorLength, true);
 
-						PathQueue.DisconnectSelection(apStream.InternalStream, "0 0 m ");
+						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "0 0 m ");
 
 						bool draw = true;
 
@@ -288,13 +288,13 @@ namespace Mivoza.Pdf.Annotations
 						// less it draws only the moveto.
 						for (double i = amplitude; i < width; i += amplitude)
 						{
-							PathQueue.ConnectRegistry(apStream.InternalStream, new double[] { i, draw ? amplitude : 0.0 });
-							PathQueue.DisconnectSelection(apStream.InternalStream, "l ");
+							PdfTokenWriter.ConnectRegistry(apStream.InternalStream, new double[] { i, draw ? amplitude : 0.0 });
+							PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "l ");
 
 							draw = !draw;
 						}
 
-						PathQueue.DisconnectSelection(apStream.InternalStream, "S");
+						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "S");
 						
 						break;
 				}

@@ -1246,7 +1246,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// The callback receives the source stream, the save context and the object number being
 	/// written.
 	/// </summary>
-	internal delegate void ConfigStack(Stream sourceStream, QueueSerializer saveContext, long objectNumber);
+	internal delegate void ConfigStack(Stream sourceStream, PdfSaveContext saveContext, long objectNumber);
 	/// <summary>
 	/// All members are implicit, from variableToken at 0 to generator at 23. Reordering renumbers
 	/// them.

@@ -446,13 +446,13 @@ namespace Mivoza.Pdf.Core
                     // Prepend content stream with 'q'.
                     PdfCosStream qStream = new PdfCosStream();
                     qStream.InternalStream = new PdfBlockStream();
-                    PathQueue.DisconnectSelection(qStream.InternalStream, "q\r\n");
+                    PdfTokenWriter.DisconnectSelection(qStream.InternalStream, "q\r\n");
                     contentArray.Insert(0, qStream);
 
                     // Append content stream with 'Q'.
                     PdfCosStream QStream = new PdfCosStream();
                     QStream.InternalStream = new PdfBlockStream();
-                    PathQueue.DisconnectSelection(QStream.InternalStream, " Q\r\n");
+                    PdfTokenWriter.DisconnectSelection(QStream.InternalStream, " Q\r\n");
                     contentArray.Add(QStream);
 
                     contentArray.Add(contentStream);
@@ -1120,7 +1120,7 @@ namespace Mivoza.Pdf.Core
         internal void AttachStub(Stream stream, byte[] fileId, PdfSecurityHandler handler, bool useXrefStream)
         {
             this.WriteHeader(stream);
-            QueueSerializer serializer = this.WriteObjects(stream, handler, useXrefStream);
+            PdfSaveContext serializer = this.WriteObjects(stream, handler, useXrefStream);
             long xrefOffset = 0;
             if (!useXrefStream)
             {
@@ -1136,13 +1136,13 @@ namespace Mivoza.Pdf.Core
             // The version is stored as a name such as "/1.4", so the leading slash is dropped
             // before the header is written.
             version = version.Substring(1);
-            PathQueue.DisposeSymbol(stream, version);
+            PdfTokenWriter.DisposeSymbol(stream, version);
         }
 
-        private QueueSerializer WriteObjects(Stream stream, PdfSecurityHandler handler, bool useXrefStream)
+        private PdfSaveContext WriteObjects(Stream stream, PdfSecurityHandler handler, bool useXrefStream)
         {
             PdfSecurityHandler writeHandler = handler ?? new ConnectionDesigner();
-            QueueSerializer serializer = new QueueSerializer(this.randomGenerator.Next(), stream, writeHandler, false);
+            PdfSaveContext serializer = new PdfSaveContext(this.randomGenerator.Next(), stream, writeHandler, false);
             long objectNumber = 1;
             serializer.HideOptions = objectNumber;
 
@@ -1229,24 +1229,24 @@ namespace Mivoza.Pdf.Core
             return serializer;
         }
 
-        private long WriteXrefTable(QueueSerializer serializer)
+        private long WriteXrefTable(PdfSaveContext serializer)
         {
             long xrefOffset = serializer.InsertGroup.Position;
             string header = string.Format(CultureInfo.InvariantCulture, "xref\r\n0 {0}\r\n", serializer.DetachDatabase.Length);
-            PathQueue.DisconnectSelection(serializer.InsertGroup, header);
-            PathQueue.DisconnectSelection(serializer.InsertGroup, "0000000000 65535 f\r\n");
+            PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, header);
+            PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, "0000000000 65535 f\r\n");
             // Entry 0 was written above as the free-list head, so entries start at object 1.
             // Offsets are zero-padded to ten digits as the fixed 20-byte entry format requires.
             for (int i = 1; i < serializer.DetachDatabase.Length; i++)
             {
                 string entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", serializer.DetachDatabase[i]);
-                PathQueue.DisconnectSelection(serializer.InsertGroup, entry);
+                PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, entry);
             }
 
             return xrefOffset;
         }
 
-        private void WriteTrailer(QueueSerializer serializer, long xrefOffset, long previousOffset, byte[] fileId, bool useXrefStream)
+        private void WriteTrailer(PdfSaveContext serializer, long xrefOffset, long previousOffset, byte[] fileId, bool useXrefStream)
         {
             // The ID is the first 16 bytes of fileId as uppercase hex, and the same value is used
             // for both array elements. fileId must hold at least 16 bytes.
@@ -1260,7 +1260,7 @@ namespace Mivoza.Pdf.Core
             // output, or a negative previous offset, takes the stream path instead.
             if ((previousOffset >= 0) && !useXrefStream)
             {
-                PathQueue.DisconnectSelection(serializer.InsertGroup, "trailer\r\n");
+                PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, "trailer\r\n");
                 PdfCosDictionary trailer = new PdfCosDictionary();
                 trailer[PdfNames.Size] = new PdfCosNumber((double)serializer.DetachDatabase.Length);
                 trailer[PdfNames.Root] = this.catalog;
@@ -1311,12 +1311,12 @@ namespace Mivoza.Pdf.Core
                 xrefStream.Save(serializer, 0);
             }
 
-            PathQueue.DisconnectSelection(serializer.InsertGroup, "\r\nstartxref\r\n");
-            PathQueue.UpdateActivator(serializer.InsertGroup, new long[] { xrefOffset });
-            PathQueue.DisconnectSelection(serializer.InsertGroup, "\r\n%%EOF\r\n");
+            PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, "\r\nstartxref\r\n");
+            PdfTokenWriter.UpdateActivator(serializer.InsertGroup, new long[] { xrefOffset });
+            PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, "\r\n%%EOF\r\n");
         }
 
-        internal QueueSerializer SearchView(Stream stream, PdfSecurityHandler handler, long objectNumber)
+        internal PdfSaveContext SearchView(Stream stream, PdfSecurityHandler handler, long objectNumber)
         {
             bool incremental = true;
             // Object number 1 means writing starts from a fresh file, so the header is written and
@@ -1334,7 +1334,7 @@ namespace Mivoza.Pdf.Core
 
             Random serializerRandom = new Random();
             handler = handler ?? new ConnectionDesigner();
-            QueueSerializer serializer = new QueueSerializer(serializerRandom.Next(), stream, handler, incremental);
+            PdfSaveContext serializer = new PdfSaveContext(serializerRandom.Next(), stream, handler, incremental);
             PdfCosDictionaryContainer pages = this.catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
             objectNumber = this.AssignPageTreeNumbers(pages, serializer, objectNumber);
             serializer.HideOptions = objectNumber;
@@ -1346,7 +1346,7 @@ namespace Mivoza.Pdf.Core
         /// The page tree is numbered depth-first, with each node before its kids, so page objects
         /// get numbers before the rest of the catalog.
         /// </summary>
-        private long AssignPageTreeNumbers(PdfCosDictionaryContainer node, QueueSerializer serializer, long objectNumber)
+        private long AssignPageTreeNumbers(PdfCosDictionaryContainer node, PdfSaveContext serializer, long objectNumber)
         {
             objectNumber = node.ProcessDrive(serializer, objectNumber);
             PdfCosArray kids = node[PdfNames.Kids] as PdfCosArray;
@@ -1365,7 +1365,7 @@ namespace Mivoza.Pdf.Core
             return objectNumber;
         }
 
-        internal void SearchSymbol(QueueSerializer serializer, byte[] fileId)
+        internal void SearchSymbol(PdfSaveContext serializer, byte[] fileId)
         {
             long objectNumber = serializer.HideOptions;
             if (this.documentInfo != null)
@@ -1431,16 +1431,16 @@ namespace Mivoza.Pdf.Core
             // new objects apart from a trailing %%EOF.
             stream.Seek(0, SeekOrigin.End);
             stream.WriteByte(10);
-            QueueSerializer serializer = this.WriteIncrementalObjects(stream, handler, objectNumber);
+            PdfSaveContext serializer = this.WriteIncrementalObjects(stream, handler, objectNumber);
             long xrefOffset = this.WriteIncrementalXrefTable(serializer, this.previousXrefOffset < 0);
             this.WriteTrailer(serializer, xrefOffset, this.previousXrefOffset, fileId, false);
         }
 
-        private QueueSerializer WriteIncrementalObjects(Stream stream, PdfSecurityHandler handler, long objectNumber)
+        private PdfSaveContext WriteIncrementalObjects(Stream stream, PdfSecurityHandler handler, long objectNumber)
         {
             Random serializerRandom = new Random();
             handler = handler ?? new ConnectionDesigner();
-            QueueSerializer serializer = new QueueSerializer(serializerRandom.Next(), stream, handler, true);
+            PdfSaveContext serializer = new PdfSaveContext(serializerRandom.Next(), stream, handler, true);
             serializer.HideOptions = objectNumber;
 
             if (this.documentInfo != null)
@@ -1476,14 +1476,14 @@ namespace Mivoza.Pdf.Core
             return serializer;
         }
 
-        private long WriteIncrementalXrefTable(QueueSerializer serializer, bool skipTable)
+        private long WriteIncrementalXrefTable(PdfSaveContext serializer, bool skipTable)
         {
             long xrefOffset = serializer.InsertGroup.Position;
             // A negative previous offset means the loaded file used an xref stream. In that case
             // no classic table is written here.
             if (!skipTable)
             {
-                PathQueue.DisconnectSelection(serializer.InsertGroup, "xref\n");
+                PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, "xref\n");
                 int i = 1;
                 // Zero slots separate subsections. Each run of non-zero offsets becomes one "start
                 // count" header followed by its entries.
@@ -1500,11 +1500,11 @@ namespace Mivoza.Pdf.Core
                         }
 
                         string section = string.Format(CultureInfo.InvariantCulture, "{0} {1}\n", i, count);
-                        PathQueue.DisconnectSelection(serializer.InsertGroup, section);
+                        PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, section);
                         for (j = i; j < i + count; j++)
                         {
                             string entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", serializer.DetachDatabase[j]);
-                            PathQueue.DisconnectSelection(serializer.InsertGroup, entry);
+                            PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, entry);
                         }
 
                         i += count;
@@ -1516,7 +1516,7 @@ namespace Mivoza.Pdf.Core
                 // added so the section is never left bare.
                 if (serializer.InsertGroup.Position - xrefOffset <= 5)
                 {
-                    PathQueue.DisconnectSelection(serializer.InsertGroup, "0 0\n");
+                    PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, "0 0\n");
                 }
             }
 
@@ -1536,7 +1536,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        private PdfCosStream CreateXrefStream(QueueSerializer serializer, long xrefOffset)
+        private PdfCosStream CreateXrefStream(PdfSaveContext serializer, long xrefOffset)
         {
             // The last slot is reserved for the cross-reference stream itself, so it is given the
             // stream's own offset before field widths are computed.
@@ -1600,7 +1600,7 @@ namespace Mivoza.Pdf.Core
             return xrefStream;
         }
 
-        private PdfCosStream CreateIncrementalXrefStream(QueueSerializer serializer)
+        private PdfCosStream CreateIncrementalXrefStream(PdfSaveContext serializer)
         {
             // The widest offset is taken from the second-to-last slot. This relies on the last
             // slot being unused here and on objects being written in increasing offset order.
@@ -1657,12 +1657,12 @@ namespace Mivoza.Pdf.Core
             return xrefStream;
         }
 
-        private List<PdfCosStream> CreateObjectStreams(QueueSerializer serializer, List<AddinEditor> objects, ref long objectNumber)
+        private List<PdfCosStream> CreateObjectStreams(PdfSaveContext serializer, List<AddinEditor> objects, ref long objectNumber)
         {
             List<PdfCosStream> objectStreams = new List<PdfCosStream>();
             int count = 0;
             PdfBlockStream objectData = new PdfBlockStream();
-            QueueSerializer objectSerializer = new QueueSerializer(this.randomGenerator.Next(), objectData, new ConnectionDesigner(), false);
+            PdfSaveContext objectSerializer = new PdfSaveContext(this.randomGenerator.Next(), objectData, new ConnectionDesigner(), false);
             StringBuilder offsets = new StringBuilder();
 
             for (int i = 0; i < objects.Count; i++)

@@ -599,11 +599,11 @@ namespace Mivoza.Pdf.Forms
 
 		private void Uncheck(Stream stream, string pdfFileName)
 		{
-			QueueSerializer pdfWriter = new QueueSerializer(1, stream, new ConnectionDesigner(), false);
+			PdfSaveContext pdfWriter = new PdfSaveContext(1, stream, new ConnectionDesigner(), false);
 			// The FDF body has a single object, number 1, which the trailer's Root 1 0 R refers
 			// to.
 			pdfWriter.DetachDatabase = new long[2];
-			PathQueue.DisconnectSelection(stream, "%FDF-1.2\n");
+			PdfTokenWriter.DisconnectSelection(stream, "%FDF-1.2\n");
 			PdfCosDictionaryContainer pdfCosDictionaryContainer = new PdfCosDictionaryContainer();
 			long num = pdfCosDictionaryContainer.ProcessDrive(pdfWriter, 1L);
 			PdfCosDictionary pdfCosDictionary = new PdfCosDictionary();
@@ -627,7 +627,7 @@ namespace Mivoza.Pdf.Forms
 			}
 			pdfCosDictionaryContainer[PdfNames.FDF] = pdfCosDictionary;
 			pdfCosDictionaryContainer.Save(pdfWriter, 1L);
-			PathQueue.DisconnectSelection(stream, "trailer\n<</Root 1 0 R>>\n");
+			PdfTokenWriter.DisconnectSelection(stream, "trailer\n<</Root 1 0 R>>\n");
 			stream.Flush();
 		}
 

@@ -58,9 +58,9 @@ namespace Mivoza.Pdf.Graphics
 			}
 			string imageName = SortFunction(image.DetachDatabase);
 			System.IO.Stream content = UnderlyingObject.InternalStream;
-			Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(content, "q\n");
-			Mivoza.Pdf.NetStandard.PathQueue.ConnectRegistry(content, matrix);
-			Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(content, "cm\n" + imageName + " Do\nQ\n");
+			Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(content, "q\n");
+			Mivoza.Pdf.NetStandard.PdfTokenWriter.ConnectRegistry(content, matrix);
+			Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(content, "cm\n" + imageName + " Do\nQ\n");
 		}
 
 		/// <summary>

@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Graphics
       }
     }
 
-    private void WriteImageData(Stream stream, QueueSerializer context, long length)
+    private void WriteImageData(Stream stream, PdfSaveContext context, long length)
     {
       // The last argument is the number of the image object; the JPEG bytes are copied from the
       // source stream through the security handler, which encrypts them for that object.

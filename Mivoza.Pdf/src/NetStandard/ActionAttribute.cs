@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
 				base.ToString()
 			});
 		}
-		internal override void Save(QueueSerializer saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
 			if (SearchDeployment || !saveContext.RemoveConfig)
 			{
@@ -51,10 +51,10 @@ namespace Mivoza.Pdf.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void WriteNoCheck(object saveContextObj, long objectNumber)
 		{
-			QueueSerializer queueSerializer = saveContextObj as QueueSerializer;
+			PdfSaveContext queueSerializer = saveContextObj as PdfSaveContext;
 			this.saveContextID = queueSerializer.NavigateMemory;
 			queueSerializer.DetachDatabase[this.RegisterPane] = queueSerializer.InsertGroup.Position;
-			PathQueue.UpdateActivator(queueSerializer.InsertGroup, new long[]
+			PdfTokenWriter.UpdateActivator(queueSerializer.InsertGroup, new long[]
 			{
 				this.RegisterPane
 			});

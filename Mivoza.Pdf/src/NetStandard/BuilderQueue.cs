@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Returns the catalog and every indirect object reachable from it, each once and in the
 		/// order met (depth first), marking them as processed in the save context.
 		/// </summary>
-		internal LinkedList<AddinEditor> GenerateBitmap(QueueSerializer saveContext)
+		internal LinkedList<AddinEditor> GenerateBitmap(PdfSaveContext saveContext)
 		{
 			LinkedList<AddinEditor> result = new LinkedList<AddinEditor>();
 			Stack<PdfCosObject> pending = new Stack<PdfCosObject>();

@@ -62,24 +62,24 @@ namespace Mivoza.Pdf.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void WriteNoCheck(object saveContextObj, long objectNumber)
 		{
-			QueueSerializer saveContext = saveContextObj as QueueSerializer;
+			PdfSaveContext saveContext = saveContextObj as PdfSaveContext;
 
 			saveContextID = saveContext.NavigateMemory;
 			saveContext.DetachDatabase[RegisterPane] = saveContext.InsertGroup.Position;
-			PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { RegisterPane });
+			PdfTokenWriter.UpdateActivator(saveContext.InsertGroup, new long[] { RegisterPane });
 			saveContext.InsertGroup.Write(parentValues, 0, lastWrapper);
 
-			PathQueue.DisconnectSelection(saveContext.InsertGroup, "<<");
+			PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, "<<");
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in CheckAssembly)
 			{
-				PathQueue.DisconnectSelection(saveContext.InsertGroup, DirectorySet.DisposeSymbol(pair.Key.Value, true));
+				PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, DirectorySet.DisposeSymbol(pair.Key.Value, true));
 				saveContext.InsertGroup.WriteByte((byte)' ');
 
 				AddinEditor reference = pair.Value as AddinEditor;
 				if (reference != null)
 				{
-					PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { reference.Number });
-					PathQueue.DisconnectSelection(saveContext.InsertGroup, "0 R");
+					PdfTokenWriter.UpdateActivator(saveContext.InsertGroup, new long[] { reference.Number });
+					PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, "0 R");
 					continue;
 				}
 
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.NetStandard
 					pair.Value.Save(saveContext, RegisterPane);
 				}
 			}
-			PathQueue.DisconnectSelection(saveContext.InsertGroup, ">>");
+			PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, ">>");
 
 			saveContext.InsertGroup.Write(colorDisposed, 0, colorSet);
 		}

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
 				this.userDataLength = value;
 			}
 		}
-		internal long ProcessDrive(QueueSerializer variableToken, long rootSession)
+		internal long ProcessDrive(PdfSaveContext variableToken, long rootSession)
 		{
 			if (variableToken.NavigateMemory != this.propStoreMap)
 			{
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 		public bool ProcessObject(object saveContext)
 		{
-			QueueSerializer queueSerializer = saveContext as QueueSerializer;
+			PdfSaveContext queueSerializer = saveContext as PdfSaveContext;
 			bool result = this.captionHandle != queueSerializer.NavigateMemory;
 			this.captionHandle = queueSerializer.NavigateMemory;
 			return result;
@@ -77,22 +77,22 @@ namespace Mivoza.Pdf.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumber(object saveContext, long objectNumber)
 		{
-			return this.ProcessDrive(saveContext as QueueSerializer, objectNumber);
+			return this.ProcessDrive(saveContext as PdfSaveContext, objectNumber);
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
 		{
-			this.propStoreMap = (saveContext as QueueSerializer).NavigateMemory;
+			this.propStoreMap = (saveContext as PdfSaveContext).NavigateMemory;
 			this.rootSession = objectNumber;
 			return objectNumber += 1L;
 		}
-		internal override void Save(QueueSerializer saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
 			if (saveContext.NavigateMemory != this.generatorAvailable)
 			{
 				this.generatorAvailable = saveContext.NavigateMemory;
 				saveContext.DetachDatabase[this.rootSession] = saveContext.InsertGroup.Position;
-				PathQueue.UpdateActivator(saveContext.InsertGroup, new long[]
+				PdfTokenWriter.UpdateActivator(saveContext.InsertGroup, new long[]
 				{
 					this.rootSession
 				});
@@ -104,12 +104,12 @@ namespace Mivoza.Pdf.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void Write(object saveContext, long objectNumber)
 		{
-			this.Save(saveContext as QueueSerializer, objectNumber);
+			this.Save(saveContext as PdfSaveContext, objectNumber);
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void WriteNoCheck(object saveContext, long objectNumber)
 		{
-			this.Save(saveContext as QueueSerializer, objectNumber);
+			this.Save(saveContext as PdfSaveContext, objectNumber);
 		}
 	}
 }

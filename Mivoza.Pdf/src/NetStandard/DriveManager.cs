@@ -849,7 +849,7 @@ namespace Mivoza.Pdf.NetStandard
             return sb;
         }
 
-        void DecodeImageStrips(System.IO.Stream val, QueueSerializer output, long user_obj)
+        void DecodeImageStrips(System.IO.Stream val, PdfSaveContext output, long user_obj)
         {
             ReadStripInformation();
 
@@ -1121,7 +1121,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        void DecodeImageSMaskStrips(System.IO.Stream val, QueueSerializer output, long user_obj)
+        void DecodeImageSMaskStrips(System.IO.Stream val, PdfSaveContext output, long user_obj)
         {
             if (stripOffsets == null)
             {

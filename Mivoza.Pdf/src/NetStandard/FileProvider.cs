@@ -426,55 +426,55 @@ namespace Mivoza.Pdf.NetStandard
 			//Coordinate system coincides with PDF (top-left)
 			if (captionHandle == 0)
 			{
-				PathQueue.DisconnectSelection(variableToken, "1 0 0 1 ");
+				PdfTokenWriter.DisconnectSelection(variableToken, "1 0 0 1 ");
 
-				PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, generatorAvailable });
+				PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession, generatorAvailable });
 
-				PathQueue.DisconnectSelection(variableToken, "cm\n");
+				PdfTokenWriter.DisconnectSelection(variableToken, "cm\n");
 
-				PathQueue.DisconnectSelection(variableToken, "1 0 0 -1 0 0 cm\n");
+				PdfTokenWriter.DisconnectSelection(variableToken, "1 0 0 -1 0 0 cm\n");
 			}
 
 			//Coordinate system rotated clockwise by 90 degree
 			if (captionHandle == 90)
 			{
-				PathQueue.DisconnectSelection(variableToken, "1 0 0 1 ");
+				PdfTokenWriter.DisconnectSelection(variableToken, "1 0 0 1 ");
 
-				PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
+				PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
 
-				PathQueue.DisconnectSelection(variableToken, "cm\n");
+				PdfTokenWriter.DisconnectSelection(variableToken, "cm\n");
 
-				PathQueue.DisconnectSelection(variableToken, "0 1 -1 0 0 0 cm\n");
+				PdfTokenWriter.DisconnectSelection(variableToken, "0 1 -1 0 0 0 cm\n");
 
-				PathQueue.DisconnectSelection(variableToken, "1 0 0 -1 0 0 cm\n");
+				PdfTokenWriter.DisconnectSelection(variableToken, "1 0 0 -1 0 0 cm\n");
 			}
 
 			//Coordinate system rotated clockwise by 180 degree
 			if (captionHandle == 180)
 			{
-				PathQueue.DisconnectSelection(variableToken, "1 0 0 1 ");
+				PdfTokenWriter.DisconnectSelection(variableToken, "1 0 0 1 ");
 
-				PathQueue.ConnectRegistry(variableToken, new double[] { propStoreMap, userDataLength });
+				PdfTokenWriter.ConnectRegistry(variableToken, new double[] { propStoreMap, userDataLength });
 
-				PathQueue.DisconnectSelection(variableToken, "cm\n");
+				PdfTokenWriter.DisconnectSelection(variableToken, "cm\n");
 
 				// -1 0 0 1 equals a 180-degree turn followed by the y flip, so this case needs no
 				// separate flip line.
-				PathQueue.DisconnectSelection(variableToken, "-1 0 0 1 0 0 cm\n");
+				PdfTokenWriter.DisconnectSelection(variableToken, "-1 0 0 1 0 0 cm\n");
 			}
 
 			//Coordinate system rotated clockwise by 270 degree
 			if (captionHandle == 270 || captionHandle == -90)
 			{
-				PathQueue.DisconnectSelection(variableToken, "1 0 0 1 ");
+				PdfTokenWriter.DisconnectSelection(variableToken, "1 0 0 1 ");
 
-				PathQueue.ConnectRegistry(variableToken, new double[] { propStoreMap, generatorAvailable });
+				PdfTokenWriter.ConnectRegistry(variableToken, new double[] { propStoreMap, generatorAvailable });
 
-				PathQueue.DisconnectSelection(variableToken, "cm\n");
+				PdfTokenWriter.DisconnectSelection(variableToken, "cm\n");
 
-				PathQueue.DisconnectSelection(variableToken, "0 -1 1 0 0 0 cm\n");
+				PdfTokenWriter.DisconnectSelection(variableToken, "0 -1 1 0 0 0 cm\n");
 
-				PathQueue.DisconnectSelection(variableToken, "1 0 0 -1 0 0 cm\n");
+				PdfTokenWriter.DisconnectSelection(variableToken, "1 0 0 -1 0 0 cm\n");
 			}
 		}
 
@@ -483,9 +483,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void SortTextFile(System.IO.Stream variableToken, double rootSession)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession });
 
-			PathQueue.DisconnectSelection(variableToken, "w\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "w\n");
 		}
 
 		/// <summary>
@@ -493,9 +493,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void FreePlugin(System.IO.Stream variableToken, double rootSession)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession });
 
-			PathQueue.DisconnectSelection(variableToken, "M\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "M\n");
 		}
 
 		/// <summary>
@@ -503,9 +503,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void PublishDevice(System.IO.Stream variableToken, int rootSession)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession });
 
-			PathQueue.DisconnectSelection(variableToken, "J\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "J\n");
 		}
 
 		/// <summary>
@@ -513,9 +513,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void Uncheck(System.IO.Stream variableToken, int rootSession)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession });
 
-			PathQueue.DisconnectSelection(variableToken, "j\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "j\n");
 		}
 
 		/// <summary>
@@ -525,19 +525,19 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (rootSession == null)
 			{
-				PathQueue.DisconnectSelection(variableToken, "[] 0 d\n");
+				PdfTokenWriter.DisconnectSelection(variableToken, "[] 0 d\n");
 			}
 			else
 			{
-				PathQueue.DisconnectSelection(variableToken, "[");
+				PdfTokenWriter.DisconnectSelection(variableToken, "[");
 
-				PathQueue.ConnectRegistry(variableToken, rootSession);
+				PdfTokenWriter.ConnectRegistry(variableToken, rootSession);
 
-				PathQueue.DisconnectSelection(variableToken, "] ");
+				PdfTokenWriter.DisconnectSelection(variableToken, "] ");
 
-				PathQueue.ConnectRegistry(variableToken, new double[] { userDataLength });
+				PdfTokenWriter.ConnectRegistry(variableToken, new double[] { userDataLength });
 
-				PathQueue.DisconnectSelection(variableToken, "d\n");
+				PdfTokenWriter.DisconnectSelection(variableToken, "d\n");
 			}
 		}
 
@@ -546,9 +546,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void AttachStub(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
+			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
 
-			PathQueue.DisconnectSelection(variableToken, "cm\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "cm\n");
 		}
 
 		/// <summary>
@@ -557,9 +557,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void HideServer(System.IO.Stream variableToken, string rootSession)
 		{
-			PathQueue.DisconnectSelection(variableToken, rootSession);
+			PdfTokenWriter.DisconnectSelection(variableToken, rootSession);
 
-			PathQueue.DisconnectSelection(variableToken, " gs\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, " gs\n");
 		}
 
 		/// <summary>
@@ -567,12 +567,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void ViewAssistant(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "q\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "q\n");
 		}
 
 		internal static void BuildControl(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "Q\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "Q\n");
 		}
 
 		/// <summary>
@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void RebuildTreeNode(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "W\nn\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "W\nn\n");
 		}
 
 		/// <summary>
@@ -589,28 +589,28 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void SearchView(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "W*\nn\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "W*\nn\n");
 		}
 
 		internal static void ClearGroup(System.IO.Stream variableToken, string rootSession)
 		{
-			PathQueue.DisconnectSelection(variableToken, rootSession);
+			PdfTokenWriter.DisconnectSelection(variableToken, rootSession);
 
-			PathQueue.DisconnectSelection(variableToken, " CS\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, " CS\n");
 		}
 
 		internal static void SearchSymbol(System.IO.Stream variableToken, string rootSession)
 		{
-			PathQueue.DisconnectSelection(variableToken, rootSession);
+			PdfTokenWriter.DisconnectSelection(variableToken, rootSession);
 
-			PathQueue.DisconnectSelection(variableToken, " cs\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, " cs\n");
 		}
 
 		internal static void FormatBookmark(System.IO.Stream variableToken, PdfColorSpace rootSession, double[] userDataLength, int propStoreMap, int generatorAvailable)
 		{
-			PathQueue.ConnectRegistry(variableToken, userDataLength, propStoreMap, generatorAvailable);
+			PdfTokenWriter.ConnectRegistry(variableToken, userDataLength, propStoreMap, generatorAvailable);
 
-			PathQueue.DisconnectSelection(variableToken, rootSession.AttachStub + "\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, rootSession.AttachStub + "\n");
 		}
 
 		/// <summary>
@@ -621,22 +621,22 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (propStoreMap != null)
 			{
-				PathQueue.ConnectRegistry(variableToken, propStoreMap, generatorAvailable, captionHandle);
+				PdfTokenWriter.ConnectRegistry(variableToken, propStoreMap, generatorAvailable, captionHandle);
 			}
 
 			if (userDataLength != null)
 			{
-				PathQueue.DisconnectSelection(variableToken, userDataLength + " ");
+				PdfTokenWriter.DisconnectSelection(variableToken, userDataLength + " ");
 			}
 
-			PathQueue.DisconnectSelection(variableToken, "SCN\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "SCN\n");
 		}
 
 		internal static void OpenDialog(System.IO.Stream variableToken, PdfColorSpace rootSession, double[] userDataLength, int propStoreMap, int generatorAvailable)
 		{
-			PathQueue.ConnectRegistry(variableToken, userDataLength, propStoreMap, generatorAvailable);
+			PdfTokenWriter.ConnectRegistry(variableToken, userDataLength, propStoreMap, generatorAvailable);
 
-			PathQueue.DisconnectSelection(variableToken, rootSession.HideServer + "\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, rootSession.HideServer + "\n");
 		}
 
 		/// <summary>
@@ -646,15 +646,15 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (propStoreMap != null)
 			{
-				PathQueue.ConnectRegistry(variableToken, propStoreMap, generatorAvailable, captionHandle);
+				PdfTokenWriter.ConnectRegistry(variableToken, propStoreMap, generatorAvailable, captionHandle);
 			}
 
 			if (userDataLength != null)
 			{
-				PathQueue.DisconnectSelection(variableToken, userDataLength + " ");
+				PdfTokenWriter.DisconnectSelection(variableToken, userDataLength + " ");
 			}
 
-			PathQueue.DisconnectSelection(variableToken, "scn\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "scn\n");
 		}
 
 		/// <summary>
@@ -662,44 +662,44 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void EnableFunction(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "S\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "S\n");
 		}
 
 		internal static void ClearBookmark(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "f\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "f\n");
 		}
 
 		internal static void DetachWindow(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "f*\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "f*\n");
 		}
 
 		internal static void SplitPage(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "B\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "B\n");
 		}
 
 		internal static void SearchForm(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "B*\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "B*\n");
 		}
 
 		internal static void FreeDevice(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "n\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "n\n");
 		}
 
 		internal static void OpenProject(System.IO.Stream variableToken, string rootSession)
 		{
-			PathQueue.DisconnectSelection(variableToken, rootSession);
+			PdfTokenWriter.DisconnectSelection(variableToken, rootSession);
 
-			PathQueue.DisconnectSelection(variableToken, " sh\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, " sh\n");
 		}
 
 		internal static void JoinPackage(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "h\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "h\n");
 		}
 
 		/// <summary>
@@ -707,23 +707,23 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void SaveDialog(System.IO.Stream variableToken, double rootSession, double userDataLength)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
+			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
 
-			PathQueue.DisconnectSelection(variableToken, "m\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "m\n");
 		}
 
 		internal static void SortFunction(System.IO.Stream variableToken, double rootSession, double userDataLength)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
+			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
 
-			PathQueue.DisconnectSelection(variableToken, "l\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "l\n");
 		}
 
 		internal static void ProcessDrive(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
+			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
 
-			PathQueue.DisconnectSelection(variableToken, "c\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "c\n");
 		}
 
 		/// <summary>
@@ -732,9 +732,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void CloneDrive(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
+			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
 
-			PathQueue.DisconnectSelection(variableToken, "v\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "v\n");
 		}
 
 		/// <summary>
@@ -742,9 +742,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void RegisterPane(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
+			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
 
-			PathQueue.DisconnectSelection(variableToken, "y\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "y\n");
 		}
 
 		/// <summary>
@@ -1340,19 +1340,19 @@ namespace Mivoza.Pdf.NetStandard
 				ToggleToolbox(userDataLength, propStoreMap, userDataLength + generatorAvailable, propStoreMap + captionHandle, -urlHandle, out builderOf, out sessionFormat);
 			}
 
-			PathQueue.DisconnectSelection(variableToken, "q\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "q\n");
 
-			PathQueue.ConnectRegistry(variableToken, new double[] { browserElement, yahooValidator, -yahooValidator, browserElement, builderOf, sessionFormat });
+			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { browserElement, yahooValidator, -yahooValidator, browserElement, builderOf, sessionFormat });
 
-			PathQueue.DisconnectSelection(variableToken, "cm\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "cm\n");
 
 			// Scales the unit square to width and height, applying the mirror signs. The height is
 			// negated so the image is not upside down in the y-down system.
-			PathQueue.ConnectRegistry(variableToken, new double[] { propStoreInstance * dataAvailable, 0, 0, -activeHandler * parentQuery, 0, 0 });
+			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { propStoreInstance * dataAvailable, 0, 0, -activeHandler * parentQuery, 0, 0 });
 
-			PathQueue.DisconnectSelection(variableToken, "cm\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "cm\n");
 
-			PathQueue.DisconnectSelection(variableToken, rootSession + " Do\nQ\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, rootSession + " Do\nQ\n");
 		}
 
 		/// <summary>
@@ -1383,13 +1383,13 @@ namespace Mivoza.Pdf.NetStandard
 
 			double browserElement = System.Math.Cos(System.Math.PI * captionHandle / 180);
 
-			PathQueue.DisconnectSelection(variableToken, "BT\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "BT\n");
 
-			PathQueue.ConnectRegistry(variableToken, new double[] { browserElement, yahooValidator, yahooValidator, -browserElement, propStoreMap, generatorAvailable });
+			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { browserElement, yahooValidator, yahooValidator, -browserElement, propStoreMap, generatorAvailable });
 
-			PathQueue.DisconnectSelection(variableToken, "Tm\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "Tm\n");
 
-			PathQueue.DisconnectSelection(variableToken, rootSession.ToString() + " Tr\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, rootSession.ToString() + " Tr\n");
 
 			AllocateControl(variableToken, userDataLength);
 		}
@@ -1399,9 +1399,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void CopyPath(System.IO.Stream variableToken, int rootSession)
 		{
-			PathQueue.UpdateActivator(variableToken, new long[] { rootSession });
+			PdfTokenWriter.UpdateActivator(variableToken, new long[] { rootSession });
 
-			PathQueue.DisconnectSelection(variableToken, "Tr\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "Tr\n");
 		}
 
 		/// <summary>
@@ -1414,35 +1414,35 @@ namespace Mivoza.Pdf.NetStandard
 
 			variableToken.Write(rootSession, 0, rootSession.Length);
 
-			PathQueue.DisconnectSelection(variableToken, "] TJ\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "] TJ\n");
 		}
 
 		internal static void ReduceConfig(System.IO.Stream variableToken, double rootSession)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession });
 
-			PathQueue.DisconnectSelection(variableToken, "Tw\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "Tw\n");
 		}
 
 		internal static void DeleteLine(System.IO.Stream variableToken, double rootSession, double userDataLength)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
+			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
 
-			PathQueue.DisconnectSelection(variableToken, "Td\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "Td\n");
 		}
 
 		internal static void CopyBitmap(System.IO.Stream variableToken, string rootSession, double userDataLength)
 		{
-			PathQueue.DisconnectSelection(variableToken, rootSession + " ");
+			PdfTokenWriter.DisconnectSelection(variableToken, rootSession + " ");
 
-			PathQueue.ConnectRegistry(variableToken, new double[] { userDataLength });
+			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { userDataLength });
 
-			PathQueue.DisconnectSelection(variableToken, "Tf\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "Tf\n");
 		}
 
 		internal static void ConnectSymbol(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "ET\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "ET\n");
 		}
 
 		/// <summary>
@@ -1450,9 +1450,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void AllocateControl(System.IO.Stream variableToken, double rootSession)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession });
 
-			PathQueue.DisconnectSelection(variableToken, "Tc\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "Tc\n");
 		}
 
 		/// <summary>
@@ -1460,9 +1460,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void ListPage(System.IO.Stream variableToken, double rootSession)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession });
 
-			PathQueue.DisconnectSelection(variableToken, "Tz\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "Tz\n");
 		}
 
 		/// <summary>
@@ -1472,7 +1472,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			string gridRow = DirectorySet.DisposeSymbol(rootSession, rootSession.StartsWith("/"));
 
-			PathQueue.DisconnectSelection(variableToken, gridRow + " BMC\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, gridRow + " BMC\n");
 		}
 
 		/// <summary>
@@ -1483,13 +1483,13 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			string inTransit = DirectorySet.DisposeSymbol(rootSession, rootSession.StartsWith("/"));
 
-			PathQueue.DisconnectSelection(variableToken, inTransit + " ");
+			PdfTokenWriter.DisconnectSelection(variableToken, inTransit + " ");
 
-			QueueSerializer mockIndex = new QueueSerializer(0, variableToken, new ConnectionDesigner(), false);
+			PdfSaveContext mockIndex = new PdfSaveContext(0, variableToken, new ConnectionDesigner(), false);
 
 			userDataLength.Save(mockIndex, 0);
 
-			PathQueue.DisconnectSelection(variableToken, " BDC\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, " BDC\n");
 		}
 
 		/// <summary>
@@ -1497,12 +1497,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void HideQueue(System.IO.Stream variableToken, string rootSession)
 		{
-			PathQueue.DisconnectSelection(variableToken, "/OC " + rootSession + " BDC\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "/OC " + rootSession + " BDC\n");
 		}
 
 		internal static void DetachRegistry(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "EMC\n");
+			PdfTokenWriter.DisconnectSelection(variableToken, "EMC\n");
 		}
 	}
 }

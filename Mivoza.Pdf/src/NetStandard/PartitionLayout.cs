@@ -46,9 +46,9 @@ namespace Mivoza.Pdf.NetStandard
             return "null";
         }
 
-        internal override void Save(QueueSerializer saveContext, long objectNumber)
+        internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
-            PathQueue.DisconnectSelection(saveContext.InsertGroup, "null");
+            PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, "null");
         }
 
         #endregion

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
         /// close one of its own.
         /// </summary>
         private bool firstUri;
-        private QueueSerializer sessionCollection;
+        private PdfSaveContext sessionCollection;
         private PdfBlockStream nextVersion;
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
             this.nextVersion = new PdfBlockStream();
             // Operands and inline image dictionaries are serialized through this into the output
             // stream.
-            this.sessionCollection = new QueueSerializer(0, this.nextVersion, new ConnectionDesigner(), false);
+            this.sessionCollection = new PdfSaveContext(0, this.nextVersion, new ConnectionDesigner(), false);
             this.filterList = 0;
             firstUri = false;
             activeAddress = new PdfCosDictionary();
@@ -259,9 +259,9 @@ namespace Mivoza.Pdf.NetStandard
                 if (filterList > 0)
                 {
                     // write inline image
-                    PathQueue.DisconnectSelection(this.nextVersion, "\nBI\n");
+                    PdfTokenWriter.DisconnectSelection(this.nextVersion, "\nBI\n");
                     dict.AllocateGroup(this.sessionCollection, 0L);
-                    PathQueue.DisconnectSelection(this.nextVersion, "\nID");
+                    PdfTokenWriter.DisconnectSelection(this.nextVersion, "\nID");
                 }
 
                 // next byte must be whitespace
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             // first level OCG start,
                             // need to reset graphics state to beginning
-                            PathQueue.DisconnectSelection(this.nextVersion, "\n");
+                            PdfTokenWriter.DisconnectSelection(this.nextVersion, "\n");
                             int graphicsStateStepCounter = this.graphicsState.Count;
                             List<PdfGraphicsState> tempGState = new List<PdfGraphicsState>();
 
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.NetStandard
                             for (int i = 0; i < graphicsStateStepCounter - 1; i++)
                             {
                                 this.CloseWindow(this.nextVersion, tempGState[i]);
-                                PathQueue.DisconnectSelection(this.nextVersion, "q\n");
+                                PdfTokenWriter.DisconnectSelection(this.nextVersion, "q\n");
                             }
 
                             for (int i = 0; i < tempGState.Count; i++)
@@ -530,19 +530,19 @@ namespace Mivoza.Pdf.NetStandard
                             // font, render mode and text matrix are set again.
                             if (this.firstUri)
                             {
-                                PathQueue.DisconnectSelection(this.nextVersion, "BT\n");
+                                PdfTokenWriter.DisconnectSelection(this.nextVersion, "BT\n");
 
                                 if (!string.IsNullOrEmpty(currentGraphicsState.FontDictionaryID))
                                 {
-                                    PathQueue.DisconnectSelection(this.nextVersion, currentGraphicsState.FontDictionaryID + " ");
-                                    PathQueue.ConnectRegistry((Stream)this.nextVersion, new double[] { currentGraphicsState.FontSize });
-                                    PathQueue.DisconnectSelection(this.nextVersion, "Tf\n");
+                                    PdfTokenWriter.DisconnectSelection(this.nextVersion, currentGraphicsState.FontDictionaryID + " ");
+                                    PdfTokenWriter.ConnectRegistry((Stream)this.nextVersion, new double[] { currentGraphicsState.FontSize });
+                                    PdfTokenWriter.DisconnectSelection(this.nextVersion, "Tf\n");
                                 }
 
-                                PathQueue.UpdateActivator(this.nextVersion, new long[] { (int)currentGraphicsState.TextRenderingMode });
-                                PathQueue.DisconnectSelection(this.nextVersion, "Tr\n");
+                                PdfTokenWriter.UpdateActivator(this.nextVersion, new long[] { (int)currentGraphicsState.TextRenderingMode });
+                                PdfTokenWriter.DisconnectSelection(this.nextVersion, "Tr\n");
 
-                                PathQueue.ConnectRegistry((Stream)this.nextVersion, new double[] {
+                                PdfTokenWriter.ConnectRegistry((Stream)this.nextVersion, new double[] {
                                     currentGraphicsState.Tm.M11,
                                     currentGraphicsState.Tm.M12,
                                     currentGraphicsState.Tm.M21,
@@ -550,7 +550,7 @@ namespace Mivoza.Pdf.NetStandard
                                     currentGraphicsState.Tm.TX,
                                     currentGraphicsState.Tm.TY });
 
-                                PathQueue.DisconnectSelection(this.nextVersion, "Tm\n");
+                                PdfTokenWriter.DisconnectSelection(this.nextVersion, "Tm\n");
                             }
                         }
                     }
@@ -584,14 +584,14 @@ namespace Mivoza.Pdf.NetStandard
                     if (this.firstUri)
                     {
                         // end potentially opened text
-                        PathQueue.DisconnectSelection(this.nextVersion, "ET\n");
+                        PdfTokenWriter.DisconnectSelection(this.nextVersion, "ET\n");
                     }
 
-                    PathQueue.DisconnectSelection(this.nextVersion, "\nEMC\n");
+                    PdfTokenWriter.DisconnectSelection(this.nextVersion, "\nEMC\n");
 
                     for (int i = 0; i < this.graphicsState.Count - 1; i++)
                     {
-                        PathQueue.DisconnectSelection(this.nextVersion, "Q\n");
+                        PdfTokenWriter.DisconnectSelection(this.nextVersion, "Q\n");
                     }
                 }
 
@@ -611,7 +611,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (doubleOperands[0] > 0)
                     {
-                        PathQueue.ConnectRegistry((Stream)this.nextVersion, doubleOperands, 1, (int)doubleOperands[0]);
+                        PdfTokenWriter.ConnectRegistry((Stream)this.nextVersion, doubleOperands, 1, (int)doubleOperands[0]);
                     }
 
                     for (int i = 0; i < objectOperands.Count; i++)
@@ -630,12 +630,12 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (doubleOperands[0] > 0)
                     {
-                        PathQueue.ConnectRegistry((Stream)this.nextVersion, doubleOperands, 1, (int)doubleOperands[0]);
+                        PdfTokenWriter.ConnectRegistry((Stream)this.nextVersion, doubleOperands, 1, (int)doubleOperands[0]);
                     }
                 }
 
                 string operatorKeyword = PdfContentStreamOperator.GenerateBitmap(op);
-                PathQueue.DisconnectSelection(this.nextVersion, operatorKeyword + "\n");
+                PdfTokenWriter.DisconnectSelection(this.nextVersion, operatorKeyword + "\n");
             }
         }
 
@@ -688,19 +688,19 @@ namespace Mivoza.Pdf.NetStandard
 
             // restore text settings
 
-            PathQueue.DisconnectSelection(variableToken, "BT\n");
+            PdfTokenWriter.DisconnectSelection(variableToken, "BT\n");
 
             if (!string.IsNullOrEmpty(rootSession.FontDictionaryID))
             {
-                PathQueue.DisconnectSelection(variableToken, rootSession.FontDictionaryID + " ");
-                PathQueue.ConnectRegistry(variableToken, new double[] { rootSession.FontSize });
-                PathQueue.DisconnectSelection(variableToken, "Tf\n");
+                PdfTokenWriter.DisconnectSelection(variableToken, rootSession.FontDictionaryID + " ");
+                PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession.FontSize });
+                PdfTokenWriter.DisconnectSelection(variableToken, "Tf\n");
             }
 
-            PathQueue.UpdateActivator(variableToken, new long[] { (int)rootSession.TextRenderingMode });
-            PathQueue.DisconnectSelection(variableToken, "Tr\n");
+            PdfTokenWriter.UpdateActivator(variableToken, new long[] { (int)rootSession.TextRenderingMode });
+            PdfTokenWriter.DisconnectSelection(variableToken, "Tr\n");
 
-            PathQueue.ConnectRegistry(variableToken, new double[] {
+            PdfTokenWriter.ConnectRegistry(variableToken, new double[] {
                 rootSession.Tm.M11,
                 rootSession.Tm.M12,
                 rootSession.Tm.M21,
@@ -708,9 +708,9 @@ namespace Mivoza.Pdf.NetStandard
                 rootSession.Tm.TX,
                 rootSession.Tm.TY });
 
-            PathQueue.DisconnectSelection(variableToken, "Tm\n");
+            PdfTokenWriter.DisconnectSelection(variableToken, "Tm\n");
 
-            PathQueue.DisconnectSelection(variableToken, "ET\n");
+            PdfTokenWriter.DisconnectSelection(variableToken, "ET\n");
         }
     }
 }

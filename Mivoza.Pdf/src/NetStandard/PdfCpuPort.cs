@@ -58,12 +58,12 @@ namespace Mivoza.Pdf.NetStandard {
                         RedactImage(graphicsState.Peek(), context as ConditionStack, xobject);
                         // The Do operator is written again after redaction, so the object stays
                         // drawn but its content has been changed in place.
-                        PathQueue.DisconnectSelection(SplitOptions, objectName.Value + " Do\n");
+                        PdfTokenWriter.DisconnectSelection(SplitOptions, objectName.Value + " Do\n");
                     }
                     else if (typeName == "/Form")
                     {
                         RedactForm(graphicsState.Peek(), context as ConditionStack, xobject);
-                        PathQueue.DisconnectSelection(SplitOptions, objectName.Value + " Do\n");
+                        PdfTokenWriter.DisconnectSelection(SplitOptions, objectName.Value + " Do\n");
                     }
                 }
             }
@@ -94,9 +94,9 @@ namespace Mivoza.Pdf.NetStandard {
             var redacted = RedactText(state, contentStream, text, 0);
             if (redacted != null)
             {
-                var writer = new QueueSerializer(0, SplitOptions, new ConnectionDesigner(), false);
+                var writer = new PdfSaveContext(0, SplitOptions, new ConnectionDesigner(), false);
                 redacted.Save(writer, 0);
-                PathQueue.DisconnectSelection(SplitOptions, "TJ\n");
+                PdfTokenWriter.DisconnectSelection(SplitOptions, "TJ\n");
             }
             else
             {
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.NetStandard {
         private void RedactTextArray(PdfGraphicsState state, TextExtractionContext contentStream, PdfCosArray textArray)
         {
             // The newline separates the rewritten array from whatever was written before it.
-            PathQueue.DisconnectSelection(SplitOptions, "\n");
+            PdfTokenWriter.DisconnectSelection(SplitOptions, "\n");
 
             var newArray = new PdfCosArray();
             double offset = 0;
@@ -150,9 +150,9 @@ namespace Mivoza.Pdf.NetStandard {
                 }
             }
 
-            var writer1 = new QueueSerializer(0, SplitOptions, new ConnectionDesigner(), false);
+            var writer1 = new PdfSaveContext(0, SplitOptions, new ConnectionDesigner(), false);
             newArray.Save(writer1, 0);
-            PathQueue.DisconnectSelection(SplitOptions, "TJ\n");
+            PdfTokenWriter.DisconnectSelection(SplitOptions, "TJ\n");
         }
 
         /// <summary>

@@ -423,10 +423,10 @@ namespace Mivoza.Pdf.Core.Cos
 		/// Writes Cos Array to a stream.
 		/// </summary>
 		/// <param name="saveContext"></param>
-		internal override void Save(QueueSerializer saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
 			// Write beginning of array.
-            PathQueue.DisconnectSelection(saveContext.InsertGroup, "[");
+            PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, "[");
 
 			for(int i = 0; i < elements.Count; i++)
 			{
@@ -436,8 +436,8 @@ namespace Mivoza.Pdf.Core.Cos
                 // Indirect objects are written as references.
                 if (dic != null)
                 {
-                    PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { dic.RegisterPane });
-                    PathQueue.DisconnectSelection(saveContext.InsertGroup, "0 R ");
+                    PdfTokenWriter.UpdateActivator(saveContext.InsertGroup, new long[] { dic.RegisterPane });
+                    PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, "0 R ");
                     continue;
                 }
 
@@ -445,11 +445,11 @@ namespace Mivoza.Pdf.Core.Cos
 				elements[i].Save(saveContext, objectNumber);
 				// Each direct element is followed by a space, which keeps tokens such as two
 				// numbers apart.
-				PathQueue.DisconnectSelection(saveContext.InsertGroup, " ");
+				PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, " ");
 			}
 
 			// Writes end of array.
-			PathQueue.DisconnectSelection(saveContext.InsertGroup, "]");
+			PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, "]");
 		}
 
 		/// <summary>

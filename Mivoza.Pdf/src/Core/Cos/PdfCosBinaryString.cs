@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		#region Internal code
 
-		internal override void Save(QueueSerializer saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
 			string charMap = "0123456789ABCDEF";
 

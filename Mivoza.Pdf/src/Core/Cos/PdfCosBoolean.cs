@@ -79,10 +79,10 @@ namespace Mivoza.Pdf.Core.Cos
 
 		#endregion
 
-		internal override void Save(QueueSerializer saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
 			// Writes the PDF keywords true or false in lowercase.
-			PathQueue.DisconnectSelection(saveContext.InsertGroup, (boolValue) ? "true" : "false");
+			PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, (boolValue) ? "true" : "false");
 		}
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

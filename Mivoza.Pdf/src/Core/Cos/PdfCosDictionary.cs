@@ -218,30 +218,30 @@ namespace Mivoza.Pdf.Core.Cos
 
 		#region Internal code
 
-		internal override void Save(QueueSerializer saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
 			UnregisterFunction(saveContext, objectNumber);
 		}
 
-        internal void UnregisterFunction(QueueSerializer saveContext, long objectNumber)
+        internal void UnregisterFunction(PdfSaveContext saveContext, long objectNumber)
         {
-            PathQueue.DisconnectSelection(saveContext.InsertGroup, "<<");
+            PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, "<<");
 
             AllocateGroup(saveContext, objectNumber);
             
-            PathQueue.DisconnectSelection(saveContext.InsertGroup, ">>");
+            PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, ">>");
         }
 
         /// <summary>
         /// Writes only the entries without the brackets, so subclasses can wrap them in their own
         /// output.
         /// </summary>
-        internal void AllocateGroup(QueueSerializer saveContext, long objectNumber)
+        internal void AllocateGroup(PdfSaveContext saveContext, long objectNumber)
         {
             foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in items)
             {
                 // Writes the key in PDF name syntax followed by one space before its value.
-                PathQueue.DisconnectSelection(saveContext.InsertGroup, DirectorySet.DisposeSymbol(pair.Key.Value, true));
+                PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, DirectorySet.DisposeSymbol(pair.Key.Value, true));
                 saveContext.InsertGroup.WriteByte((byte)' ');
 
                 // Objects that can be referenced indirectly are written as "n 0 R" rather than
@@ -249,8 +249,8 @@ namespace Mivoza.Pdf.Core.Cos
                 AddinEditor obj = pair.Value as AddinEditor;
                 if (obj != null)
                 { 
-                    PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { obj.Number });
-                    PathQueue.DisconnectSelection(saveContext.InsertGroup, "0 R");
+                    PdfTokenWriter.UpdateActivator(saveContext.InsertGroup, new long[] { obj.Number });
+                    PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, "0 R");
                 }
                 else
                     pair.Value.Save(saveContext, objectNumber);

@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// 0, it takes the next number; otherwise it reuses the stub. For example, with no stub and
 		/// objectNumber 7 it takes 7 and returns 8.
 		/// </summary>
-		internal virtual long ProcessDrive(QueueSerializer saveContext, long objectNumber)
+		internal virtual long ProcessDrive(PdfSaveContext saveContext, long objectNumber)
 		{
 			// Check if object is in the stream. If not assign it a number.
 			// if its in the stream use its registered number.
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Core.Cos
         
 		public bool ProcessObject(object saveContext)
 		{
-			QueueSerializer context = saveContext as QueueSerializer;
+			PdfSaveContext context = saveContext as PdfSaveContext;
 			// True only on the first call in a context, so each object is processed once per save.
 			bool retVal = !(processContextID == context.NavigateMemory);
 			processContextID = context.NavigateMemory;
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Core.Cos
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumber(object saveContext, long objectNumber)
 		{
-			return ProcessDrive(saveContext as QueueSerializer, objectNumber);
+			return ProcessDrive(saveContext as PdfSaveContext, objectNumber);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			// Numbers the object even if it already has a number in this context, and marks it so
 			// ProcessDrive will not renumber it.
-			setObjectNumberContextID = (saveContext as QueueSerializer).NavigateMemory;
+			setObjectNumberContextID = (saveContext as PdfSaveContext).NavigateMemory;
 			RegisterPane = objectNumber;
 			return objectNumber = objectNumber + 1;
 		}
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		#region Internal code
 
-		internal override void Save(QueueSerializer saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
 			// Skipped only when stub reuse is on, the object is unchanged and it kept its stub
 			// number; otherwise it is written at most once per save context.
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Core.Cos
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void Write(object saveContext, long objectNumber)
 		{
-			Save(saveContext as QueueSerializer, objectNumber);
+			Save(saveContext as PdfSaveContext, objectNumber);
 		}
 
 		/// <summary>
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Core.Cos
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public virtual void WriteNoCheck(object saveContextObj, long objectNumber)
 		{
-			QueueSerializer saveContext = saveContextObj as QueueSerializer;
+			PdfSaveContext saveContext = saveContextObj as PdfSaveContext;
 
 			saveContextID = saveContext.NavigateMemory;
 
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Core.Cos
             saveContext.DetachDatabase[RegisterPane] = saveContext.InsertGroup.Position;
 
 			// Write the indirect object header.
-            PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { RegisterPane });
+            PdfTokenWriter.UpdateActivator(saveContext.InsertGroup, new long[] { RegisterPane });
 
 			// Writes the "obj" string.
 			saveContext.InsertGroup.Write(parentValues, 0, lastWrapper);

@@ -43,9 +43,9 @@ namespace Mivoza.Pdf.Core.Cos
 			return string.Format(CultureInfo.InvariantCulture, "{0} {1} R", objectNumber, generationNumber);
 		}
 
-		internal override void Save(QueueSerializer saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			PathQueue.DisconnectSelection(saveContext.InsertGroup, this.ToString());
+			PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, this.ToString());
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

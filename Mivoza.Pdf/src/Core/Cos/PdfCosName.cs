@@ -52,9 +52,9 @@ namespace Mivoza.Pdf.Core.Cos
 			return nameValue == null ? 0 : nameValue.GetHashCode();
 		}
 
-		internal override void Save(QueueSerializer saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			PathQueue.DisconnectSelection(saveContext.InsertGroup, DirectorySet.DisposeSymbol(nameValue, true));
+			PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, DirectorySet.DisposeSymbol(nameValue, true));
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

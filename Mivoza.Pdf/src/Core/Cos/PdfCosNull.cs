@@ -31,9 +31,9 @@ namespace Mivoza.Pdf.Core.Cos
 			return "null";
 		}
 
-		internal override void Save(QueueSerializer saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			PathQueue.DisconnectSelection(saveContext.InsertGroup, "null");
+			PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, "null");
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

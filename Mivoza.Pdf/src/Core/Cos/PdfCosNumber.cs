@@ -38,12 +38,12 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public override string ToString()
 		{
-			return PathQueue.DisposeSymbol(numberValue);
+			return PdfTokenWriter.DisposeSymbol(numberValue);
 		}
 
-		internal override void Save(QueueSerializer saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			PathQueue.DisconnectSelection(saveContext.InsertGroup, PathQueue.DisposeSymbol(numberValue));
+			PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, PdfTokenWriter.DisposeSymbol(numberValue));
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

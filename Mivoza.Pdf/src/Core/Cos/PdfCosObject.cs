@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// Writes the object in PDF syntax to the save context's output.
 		/// </summary>
-		internal abstract void Save(QueueSerializer saveContext, long objectNumber);
+		internal abstract void Save(PdfSaveContext saveContext, long objectNumber);
 
 		/// <summary>
 		/// True when the given object holds the same value.

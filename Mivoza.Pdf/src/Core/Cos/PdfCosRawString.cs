@@ -32,9 +32,9 @@ namespace Mivoza.Pdf.Core.Cos
 			return rawValue;
 		}
 
-		internal override void Save(QueueSerializer saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			PathQueue.DisconnectSelection(saveContext.InsertGroup, rawValue);
+			PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, rawValue);
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

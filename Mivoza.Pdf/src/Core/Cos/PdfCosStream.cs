@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Core.Cos
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void WriteNoCheck(object saveContextObj, long objectNumber)
 		{
-			QueueSerializer saveContext = saveContextObj as QueueSerializer;
+			PdfSaveContext saveContext = saveContextObj as PdfSaveContext;
 
 			saveContextID = saveContext.NavigateMemory;
 			saveContext.DetachDatabase[RegisterPane] = saveContext.InsertGroup.Position;
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Core.Cos
 			data = saveContext.AllocateCommand.SearchView(data, (int)RegisterPane, 0);
 			this[PdfNames.Length] = new PdfCosNumber(data.Length);
 
-			PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { RegisterPane });
+			PdfTokenWriter.UpdateActivator(saveContext.InsertGroup, new long[] { RegisterPane });
 			saveContext.InsertGroup.Write(parentValues, 0, lastWrapper);
 			UnregisterFunction(saveContext, RegisterPane);
 			saveContext.InsertGroup.Write(windowLength, 0, versionHandle);

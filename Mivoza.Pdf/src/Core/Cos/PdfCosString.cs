@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Core.Cos
             return stringValue;
         }
 
-        internal override void Save(Mivoza.Pdf.NetStandard.QueueSerializer saveContext, long objectNumber)
+        internal override void Save(Mivoza.Pdf.NetStandard.PdfSaveContext saveContext, long objectNumber)
         {
             // Bytes from the string are computed first and then replaced by binaryValue when that
             // is set.

@@ -49,21 +49,21 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         internal override void SelectPane(Stream stream)
         {
-            PathQueue.DisconnectSelection(stream, "BI\n");
+            PdfTokenWriter.DisconnectSelection(stream, "BI\n");
             if (_imageDictionary != null)
             {
                 ConnectionDesigner session = new ConnectionDesigner();
-                QueueSerializer serializer = new QueueSerializer(0, stream, session, false);
+                PdfSaveContext serializer = new PdfSaveContext(0, stream, session, false);
                 _imageDictionary.AllocateGroup(serializer, 0);
             }
-            PathQueue.DisconnectSelection(stream, "\n");
+            PdfTokenWriter.DisconnectSelection(stream, "\n");
             base.SelectPane(stream);
             stream.WriteByte(10);
             if (_imageData != null)
             {
                 stream.Write(_imageData, 0, _imageData.Length);
             }
-            PathQueue.DisconnectSelection(stream, "\nEI");
+            PdfTokenWriter.DisconnectSelection(stream, "\nEI");
         }
     }
 }

@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void SelectPane(Stream stream)
         {
             ConnectionDesigner session = new ConnectionDesigner();
-            QueueSerializer serializer = new QueueSerializer(0, stream, session, false);
+            PdfSaveContext serializer = new PdfSaveContext(0, stream, session, false);
 
             if (_tag != null)
                 _tag.Save(serializer, 0);

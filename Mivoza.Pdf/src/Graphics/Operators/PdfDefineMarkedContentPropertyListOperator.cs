@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (_tag != null)
             {
-                PathQueue.DisconnectSelection(stream, DirectorySet.DisposeSymbol(_tag.Value, true));
+                PdfTokenWriter.DisconnectSelection(stream, DirectorySet.DisposeSymbol(_tag.Value, true));
                 stream.WriteByte(32);
             }
 
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 // A serializer is only created when there is a property list to write.
                 ConnectionDesigner session = new ConnectionDesigner();
-                QueueSerializer serializer = new QueueSerializer(0, stream, session, false);
+                PdfSaveContext serializer = new PdfSaveContext(0, stream, session, false);
                 _properties.Save(serializer, 0);
                 stream.WriteByte(32);
             }

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal override void SelectPane(Stream stream)
         {
-            PathQueue.ConnectRegistry(stream, new double[] { _tx, _ty });
+            PdfTokenWriter.ConnectRegistry(stream, new double[] { _tx, _ty });
             base.SelectPane(stream);
         }        
     }

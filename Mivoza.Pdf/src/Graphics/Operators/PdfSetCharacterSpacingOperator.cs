@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The single value is written unchanged. Zero means no extra spacing, and negative
             // values bring glyphs closer together.
-            PathQueue.ConnectRegistry(stream, new double[] { _characterSpacing });
+            PdfTokenWriter.ConnectRegistry(stream, new double[] { _characterSpacing });
             base.SelectPane(stream);
         }        
     }

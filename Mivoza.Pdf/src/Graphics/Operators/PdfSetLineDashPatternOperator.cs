@@ -54,13 +54,13 @@ namespace Mivoza.Pdf.Graphics.Operators
 			stream.WriteByte(Convert.ToByte('['));
 			if (m_dashArray != null)
 			{
-				NetStandard.PathQueue.ConnectRegistry(stream, m_dashArray);
+				NetStandard.PdfTokenWriter.ConnectRegistry(stream, m_dashArray);
 			}
 			stream.WriteByte(Convert.ToByte(']'));
 			stream.WriteByte(Convert.ToByte(' '));
 			// The phase follows the array after a space. Neither value is checked for being
 			// negative.
-			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_dashPhase });
+			NetStandard.PdfTokenWriter.ConnectRegistry(stream, new double[] { m_dashPhase });
 			base.SelectPane(stream);
 		}
 	}

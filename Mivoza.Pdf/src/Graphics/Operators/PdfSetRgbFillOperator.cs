@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		internal override void SelectPane(Stream stream)
 		{
-			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_r, m_g, m_b });
+			NetStandard.PdfTokenWriter.ConnectRegistry(stream, new double[] { m_r, m_g, m_b });
 			base.SelectPane(stream);
 		}
 	}

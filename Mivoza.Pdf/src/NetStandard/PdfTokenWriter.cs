@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Writes PDF tokens (text, numbers, file header) to an output stream.
 	/// </summary>
-	internal static class PathQueue
+	internal static class PdfTokenWriter
 	{
 		private static readonly byte[] headerMarker = new byte[] { (byte)'%', 0xE2, 0xE3, 0xCF, 0xD3, (byte)'\n' };
 

@@ -3,7 +3,7 @@ using Mivoza.Pdf.Standards;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal partial class QueueSerializer
+	internal partial class PdfSaveContext
 	{
 		private PdfStandardFormatter standardFormatter;
 

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// Save context: the output stream, the security handler, the offsets of the written
 	/// indirect objects and the id that marks objects already handled in this save.
 	/// </summary>
-	internal partial class QueueSerializer
+	internal partial class PdfSaveContext
 	{
 		private int contextId;
 		private Stream output;
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Creates a save context. An incremental context keeps the numbers objects had in the
 		/// loaded file.
 		/// </summary>
-		internal QueueSerializer(int contextId, Stream output, PdfSecurityHandler securityHandler, bool incremental)
+		internal PdfSaveContext(int contextId, Stream output, PdfSecurityHandler securityHandler, bool incremental)
 		{
 			this.contextId = contextId;
 			this.output = output;
