@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Annotations
             PdfTokenWriter.ConnectRegistry(apNStream.InternalStream, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
             PdfTokenWriter.DisconnectSelection(apNStream.InternalStream, "re\n");
             PdfTokenWriter.DisconnectSelection(apNStream.InternalStream, apStates[apStateIndex] + "\n");
-            apNStream.InternalStream = ViewSettings.InsertGroup(apNStream.InternalStream);
+            apNStream.InternalStream = PdfStreamFilters.InsertGroup(apNStream.InternalStream);
 
             apNStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfTokenWriter.DisconnectSelection(apNStream.InternalStream, apStates[apStateIndex] + "\n");
             }
 
-            apNStream.InternalStream = ViewSettings.InsertGroup(apNStream.InternalStream);
+            apNStream.InternalStream = PdfStreamFilters.InsertGroup(apNStream.InternalStream);
             apNStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
             return apNStream;

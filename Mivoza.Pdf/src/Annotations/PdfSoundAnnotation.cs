@@ -3,7 +3,7 @@ using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
 using Foo = Mivoza.Pdf.NetStandard.DirectorySet;
 using Bar = Mivoza.Pdf.NetStandard.GroupFactory;
-using Baz = Mivoza.Pdf.NetStandard.ViewSettings;
+using Baz = Mivoza.Pdf.NetStandard.PdfStreamFilters;
 
 namespace Mivoza.Pdf.Annotations {
     /// <summary>

@@ -2,7 +2,7 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
 using Foo = Mivoza.Pdf.NetStandard.PdfTokenWriter;
-using Bar = Mivoza.Pdf.NetStandard.ViewSettings;
+using Bar = Mivoza.Pdf.NetStandard.PdfStreamFilters;
 using Baz = Mivoza.Pdf.NetStandard.FileProvider;
 
 namespace Mivoza.Pdf.Annotations

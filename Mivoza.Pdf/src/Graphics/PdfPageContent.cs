@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Graphics
 					formStream.InternalStream.WriteByte(0x20);
 				}
 
-				formStream.InternalStream = ViewSettings.InsertGroup(formStream.InternalStream);
+				formStream.InternalStream = PdfStreamFilters.InsertGroup(formStream.InternalStream);
 				formStream[PdfNames.Filter] = (PdfCosObject)PdfNames.FlateDecode;
 			}
 			else

@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Graphics
                 int[] mySizes = new int[3];
                 PdfBlockStream pdf = XmlFileTable.ToggleToolbox(fontStream, out mySizes);
                 PdfCosStream fontData = new PdfCosStream();
-                fontData.InternalStream = ViewSettings.InsertGroup(pdf);
+                fontData.InternalStream = PdfStreamFilters.InsertGroup(pdf);
                 pdf.Dispose();
                 pdf = null;
 

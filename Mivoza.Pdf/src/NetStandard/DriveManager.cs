@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             PdfCosStream baseStream = new PdfCosStream();
                             baseStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                            baseStream.InternalStream = ViewSettings.InsertGroup(new MemoryStream(colorChannels));
+                            baseStream.InternalStream = PdfStreamFilters.InsertGroup(new MemoryStream(colorChannels));
                             PdfCosArray indexedColorSpaceArr = new PdfCosArray();
                             indexedColorSpaceArr.Add(PdfNames.Indexed);
                             indexedColorSpaceArr.Add(PdfNames.DeviceRGB);
@@ -619,7 +619,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                             }
                             decoder.Position = 0;
-                            imgobj.InternalStream = ViewSettings.InsertGroup(decoder);
+                            imgobj.InternalStream = PdfStreamFilters.InsertGroup(decoder);
                         }
                         imgobj[PdfNames.Filter] = PdfNames.FlateDecode;
                     }
@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.NetStandard
                             int i = 0;
                             while (i < stripsData.Count)
                             {
-                                PdfBlockStream sb = ViewSettings.NavigateMemory(new MemoryStream(stripsData[i]));
+                                PdfBlockStream sb = PdfStreamFilters.NavigateMemory(new MemoryStream(stripsData[i]));
                                 if (minSampleValue != null)
                                 {
                                     sb = this.DecodeImageStrips(sb, photometric, alphaStream);
@@ -643,7 +643,7 @@ namespace Mivoza.Pdf.NetStandard
                                 i++;
                             }
                             decoder.Position = 0;
-                            imgobj.InternalStream = ViewSettings.InsertGroup(decoder);
+                            imgobj.InternalStream = PdfStreamFilters.InsertGroup(decoder);
                         }
                         imgobj[PdfNames.Filter] = PdfNames.FlateDecode;
                     }
@@ -671,7 +671,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     PdfBlockStream temp
                                         = new PdfBlockStream();
-                                    ViewSettings
+                                    PdfStreamFilters
                                         .AllocateCommand(sb, parms2, temp);
                                     sb = temp;
                                 }
@@ -703,7 +703,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             else
                             {
-                                imgobj.InternalStream = ViewSettings.InsertGroup(decoder);
+                                imgobj.InternalStream = PdfStreamFilters.InsertGroup(decoder);
                             }
                         }
                         break;
@@ -794,7 +794,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (!useTable)
                 {
-                    smask.InternalStream = ViewSettings.InsertGroup(alphaStream);
+                    smask.InternalStream = PdfStreamFilters.InsertGroup(alphaStream);
                 }
 
                 imgobj[PdfNames.SMask] = smask;

@@ -474,14 +474,14 @@ namespace Mivoza.Pdf.NetStandard {
                             }
                         }
 
-                        imageStream.InternalStream = ViewSettings.InsertGroup(img.ImageStream);
+                        imageStream.InternalStream = PdfStreamFilters.InsertGroup(img.ImageStream);
                         imageStream[PdfNames.Filter] = PdfNames.FlateDecode;
                         imageStream[PdfNames.DecodeParms] = null;
                     }
                 }
                 else
                 {
-                    imageStream.InternalStream = ViewSettings.InsertGroup(img.ImageStream);
+                    imageStream.InternalStream = PdfStreamFilters.InsertGroup(img.ImageStream);
                     imageStream[PdfNames.Filter] = PdfNames.FlateDecode;
                     imageStream[PdfNames.DecodeParms] = null;
                 }
@@ -669,7 +669,7 @@ namespace Mivoza.Pdf.NetStandard {
             t.SplitOptions.Position = 0;
 
             form[PdfNames.Filter] = PdfNames.FlateDecode;
-            form.InternalStream = ViewSettings.InsertGroup(t.SplitOptions);
+            form.InternalStream = PdfStreamFilters.InsertGroup(t.SplitOptions);
         }
     }
 

@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Core.Cos
 					return new PdfBlockStream();
 				}
 
-				return ViewSettings.DecodeStream(this, internalStream);
+				return PdfStreamFilters.DecodeStream(this, internalStream);
 			}
 		}
 

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// Stream filters: Flate (zlib format, RFC 1950, with its Adler-32 check) through
 	/// System.IO.Compression, and the decoding chain of stream objects.
 	/// </summary>
-	internal static class ViewSettings
+	internal static class PdfStreamFilters
 	{
 		/// <summary>
 		/// Compresses the whole input (from position 0 when it can seek) into a new stream.
