@@ -1470,7 +1470,7 @@ namespace Mivoza.Pdf
 						byteRange = byteRange.PadRight(34, ' ');
 					}
 					long seekPosition = stream.Seek(byteRangeOffset, SeekOrigin.Begin);
-					byte[] bytes = SymbolLoader.FreePlugin.DetachDatabase(byteRange);
+					byte[] bytes = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(byteRange);
 					stream.Write(bytes, 0, bytes.Length);
 				}
 				bool hasComputeHandler = pdfSignatureField.Signature is PdfCmsDigitalSignature && ((PdfCmsDigitalSignature)pdfSignatureField.Signature).OnComputeSignature != null;
@@ -1506,7 +1506,7 @@ namespace Mivoza.Pdf
 						// seekable and writable; WriteSignatures therefore runs only after the
 						// whole file has been serialized.
 						long contentsPosition = stream.Seek(contentsStart, SeekOrigin.Begin);
-						byte[] bytes2 = SymbolLoader.FreePlugin.DetachDatabase(signatureText);
+						byte[] bytes2 = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(signatureText);
 						stream.Write(bytes2, 0, bytes2.Length);
 					}
 				}

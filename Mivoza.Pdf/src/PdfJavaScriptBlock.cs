@@ -121,7 +121,7 @@ namespace Mivoza.Pdf
 					throw new ArgumentNullException("Script", "script cannot be null.");
 				}
 
-				byte[] scriptData = SymbolLoader.FreePlugin.DetachDatabase(value);
+				byte[] scriptData = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(value);
 				PdfBlockStream decodedStream = new PdfBlockStream();
 				decodedStream.Write(scriptData, 0, scriptData.Length);
 				scriptData = null;

@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Content
 						this.objectOperandList.Add(pdfCosObject);
 						break;
 					case Mivoza.Pdf.NetStandard.ConnectionStack.reasonHeader:
-						pdfCosObject = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + Mivoza.Pdf.NetStandard.SymbolLoader.FreePlugin.HideOptions(this.workBuffer, 0, tokenLength));
+						pdfCosObject = Mivoza.Pdf.Core.PdfNames.GetMatchingName("/" + Mivoza.Pdf.NetStandard.PdfWinAnsiEncoding.FreePlugin.HideOptions(this.workBuffer, 0, tokenLength));
 						this.objectOperandList.Add(pdfCosObject);
 						break;
 					case Mivoza.Pdf.NetStandard.ConnectionStack.variableToken:

@@ -1685,7 +1685,7 @@ namespace Mivoza.Pdf.Core
                 if ((count > 255) || (i == objects.Count - 1))
                 {
                     PdfCosStream objectStream = new PdfCosStream();
-                    byte[] header = SymbolLoader.FreePlugin.DetachDatabase(offsets.ToString());
+                    byte[] header = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(offsets.ToString());
                     PdfBlockStream compressedData = new PdfBlockStream();
                     DirectoryTable compressor = new DirectoryTable(compressedData);
                     compressor.ConnectRegistry(new MemoryStream(header));

@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Graphics
 				sb.Append(ClearGroup(words[i]));
 			}
 			sb.Append(')');
-			return (encoding ?? SymbolLoader.FreePlugin).DetachDatabase(sb.ToString());
+			return (encoding ?? PdfWinAnsiEncoding.FreePlugin).DetachDatabase(sb.ToString());
 		}
 
 		/// <summary>

@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (_embeddedType1Font == null)
 			{
-				byte[] buf = SymbolLoader.FreePlugin.DetachDatabase(charValue.ToString());
+				byte[] buf = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(charValue.ToString());
 
 				return AssemblyConverter.generatorLength[(int)_fontFace][buf[0]];
 			}
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Graphics
 
 				dictionary[PdfNames.BaseFont] = new PdfCosName(AssemblyConverter.variableToken[fontIndex]);
 
-				encoding = new SymbolLoader();
+				encoding = new PdfWinAnsiEncoding();
 				_embeddedType1Font = null;
 			}
 			else
@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Graphics
 			if (_embeddedType1Font == null)
 			{
 				text = "(" + ClearGroup(text) + ")";
-				return SymbolLoader.FreePlugin.DetachDatabase(text);
+				return PdfWinAnsiEncoding.FreePlugin.DetachDatabase(text);
 			}
 			else
 			{

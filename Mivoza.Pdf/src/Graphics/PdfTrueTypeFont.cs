@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Graphics
 			// get embedded.
 			subsetEnabled = true;
 			enableTextCopy = true;
-			encoding = SymbolLoader.FreePlugin;
+			encoding = PdfWinAnsiEncoding.FreePlugin;
 			fontName = otfFont.Family;
 
 			DetachWindow = otfFont.CreateFontDictionary(embed, isUnicode);
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.Graphics
 			if (ViewAssistant)
 			{
 				text = ClearGroup(text);
-				bytes = SymbolLoader.FreePlugin.DetachDatabase(text);
+				bytes = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(text);
 			}
 			else if (otfFont != null)
 			{
@@ -606,7 +606,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				textBuilder.Append(">");
-				bytes = SymbolLoader.FreePlugin.DetachDatabase(textBuilder.ToString());
+				bytes = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(textBuilder.ToString());
 			}
 
 			return bytes;
@@ -687,7 +687,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				textBuilder.Append(">");
-				bytes = SymbolLoader.FreePlugin.DetachDatabase(textBuilder.ToString());
+				bytes = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(textBuilder.ToString());
 			}
 
 			return bytes;

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics
 
             DetachWindow = DisconnectNetwork(afmInfo, embed ? fontStream : null);
 
-            encoding = SymbolLoader.FreePlugin;
+            encoding = PdfWinAnsiEncoding.FreePlugin;
 
             FontClosed();
         }
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal override double ListDevice(char charCode)
         {
-            byte[] bytes = SymbolLoader.FreePlugin.DetachDatabase(charCode.ToString());
+            byte[] bytes = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(charCode.ToString());
             double v = 0;
             if (bytes[0] < widths.Length)
                 v = widths[bytes[0]];

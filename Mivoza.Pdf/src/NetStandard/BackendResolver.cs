@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Seeds codes 0 to 255 from the base encoding, each marked one byte long. Later
         /// RemoveConfig calls overwrite these entries.
         /// </summary>
-        internal ActivatorStack(TextFileOptions baseEncoding)
+        internal ActivatorStack(PdfSingleByteEncoding baseEncoding)
             : this()
         {
             if (baseEncoding != null)

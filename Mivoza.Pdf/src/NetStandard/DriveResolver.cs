@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// PDFDocEncoding (PDF 32000-1, Annex D) as a font encoding: Latin-1 with the codes 0x18-0x1F
 	/// and 0x80-0xA0 taken from the PDFDocEncoding table that ActionManager uses for text strings.
 	/// </summary>
-	internal class DriveResolver : TextFileOptions
+	internal class DriveResolver : PdfSingleByteEncoding
 	{
 		private static readonly DriveResolver instance = new DriveResolver();
 

@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.NetStandard
 				sb.Append(((int)text[i]).ToString("X4", CultureInfo.InvariantCulture));
 			}
 			sb.Append('>');
-			return SymbolLoader.FreePlugin.DetachDatabase(sb.ToString());
+			return PdfWinAnsiEncoding.FreePlugin.DetachDatabase(sb.ToString());
 		}
 	}
 }

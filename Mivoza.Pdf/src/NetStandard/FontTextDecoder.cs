@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             List<PdfTextGlyph> glyphs = new List<PdfTextGlyph>();
 
-            if (activator is TextFileOptions)
+            if (activator is PdfSingleByteEncoding)
             {
                 for (int i = 0; i < data.Length; i++)
                 {
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (!simpleType && pdfCosToUnicode != null)
             {
-                activator = new ActivatorStack(activator as TextFileOptions); // alter encoding
+                activator = new ActivatorStack(activator as PdfSingleByteEncoding); // alter encoding
                 ParseToUnicodeMap(pdfCosToUnicode);
             }
 
@@ -180,9 +180,9 @@ namespace Mivoza.Pdf.NetStandard
                 case "/AdobeStandardEncoding":
                 case "/WinAnsiEncoding":
                     if (differences)
-                        activator = new PluginFactory();
+                        activator = new PdfWinAnsiDifferencesEncoding();
                     else
-                        activator = SymbolLoader.FreePlugin;
+                        activator = PdfWinAnsiEncoding.FreePlugin;
                     break;
                 case "/PDFDocEncoding":
                     if (differences)
@@ -192,9 +192,9 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 case "/MacRomanEncoding":
                     if (differences)
-                        activator = new PcitureProvider();
+                        activator = new PdfMacRomanEncoding();
                     else
-                        activator = PcitureProvider.FreePlugin;
+                        activator = PdfMacRomanEncoding.FreePlugin;
                     break;
                 case "/UniGB-UCS2-H":
                 case "/UniGB-UCS2-V":
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         break;
                     case ConnectionStack.idCount:
-                        string tokenName = SymbolLoader.FreePlugin.HideOptions(currentData, 0, CurrentDataLength);
+                        string tokenName = PdfWinAnsiEncoding.FreePlugin.HideOptions(currentData, 0, CurrentDataLength);
                         if (tokenName == "beginbfchar")
                         {
                             bchar = true;

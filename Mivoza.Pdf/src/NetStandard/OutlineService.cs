@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.NetStandard
 					break;
 				}
 				case ConnectionStack.reasonHeader:
-					pdfCosArray.Add(PdfNames.GetMatchingName("/" + SymbolLoader.FreePlugin.HideOptions(buffer, 0, tokenLength)));
+					pdfCosArray.Add(PdfNames.GetMatchingName("/" + PdfWinAnsiEncoding.FreePlugin.HideOptions(buffer, 0, tokenLength)));
 					break;
 				case ConnectionStack.rootSession:
 					pdfCosArray.Add(new PdfCosNumber(ActionManager.ConnectRegistry(buffer, 0, tokenLength)));
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						return null;
 					}
-					keyName = SymbolLoader.FreePlugin.HideOptions(buffer, 0, tokenLength);
+					keyName = PdfWinAnsiEncoding.FreePlugin.HideOptions(buffer, 0, tokenLength);
 					tokenLength = lexer.AllocateCommand(buffer, out tokenType);
 					if (tokenLength < 0)
 					{
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 						break;
 					case ConnectionStack.reasonHeader:
-						node = PdfNames.GetMatchingName("/" + SymbolLoader.FreePlugin.HideOptions(buffer, 0, tokenLength));
+						node = PdfNames.GetMatchingName("/" + PdfWinAnsiEncoding.FreePlugin.HideOptions(buffer, 0, tokenLength));
 						break;
 					case ConnectionStack.rootSession:
 						node = new PdfCosNumber(ActionManager.ConnectRegistry(buffer, 0, tokenLength));
@@ -371,7 +371,7 @@ namespace Mivoza.Pdf.NetStandard
 				break;
 			}
 			case ConnectionStack.reasonHeader:
-				pdfCosObject = PdfNames.GetMatchingName("/" + SymbolLoader.FreePlugin.HideOptions(buffer, 0, tokenLength));
+				pdfCosObject = PdfNames.GetMatchingName("/" + PdfWinAnsiEncoding.FreePlugin.HideOptions(buffer, 0, tokenLength));
 				break;
 			case ConnectionStack.variableToken:
 			case ConnectionStack.rootSession:
@@ -466,7 +466,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				break;
 			case ConnectionStack.reasonHeader:
-				pdfCosObject = PdfNames.GetMatchingName("/" + SymbolLoader.FreePlugin.HideOptions(buffer, 0, tokenLength));
+				pdfCosObject = PdfNames.GetMatchingName("/" + PdfWinAnsiEncoding.FreePlugin.HideOptions(buffer, 0, tokenLength));
 				break;
 			case ConnectionStack.rootSession:
 				pdfCosObject = new PdfCosNumber(ActionManager.ConnectRegistry(buffer, 0, tokenLength));

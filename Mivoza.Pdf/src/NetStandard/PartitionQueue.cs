@@ -119,12 +119,12 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        str = SymbolLoader.FreePlugin.HideOptions(stringBytes, 0, stringBytes.Length);
+                        str = PdfWinAnsiEncoding.FreePlugin.HideOptions(stringBytes, 0, stringBytes.Length);
                     }
                 }
                 else
                 {
-                    str = SymbolLoader.FreePlugin.HideOptions(stringBytes, 0, stringBytes.Length);
+                    str = PdfWinAnsiEncoding.FreePlugin.HideOptions(stringBytes, 0, stringBytes.Length);
                 }
 
                 // The first match for each ID wins; later records with the same ID are ignored.

@@ -1425,7 +1425,7 @@ namespace Mivoza.Pdf.NetStandard
             int headerOffset = DirectorySet.DisconnectSelection(buffer, 0, headerSignature);
             if (headerOffset >= 0)
             {
-                version = SymbolLoader.FreePlugin.HideOptions(buffer, headerOffset + 5, 3);
+                version = PdfWinAnsiEncoding.FreePlugin.HideOptions(buffer, headerOffset + 5, 3);
             }
             return headerOffset;
         }

@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.PdfFunctions {
                      block.Add(operation);
                      return true;
                   case ConnectionStack.idCount:
-                     string name = SymbolLoader.FreePlugin.HideOptions(buffer, 0, length);
+                     string name = PdfWinAnsiEncoding.FreePlugin.HideOptions(buffer, 0, length);
                      int operatorIndex = Array.IndexOf(operatorNames, name);
                      if (operatorIndex < 0) {
                         success = false;
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.PdfFunctions {
                               }
                            }
                            if (tokenType == ConnectionStack.idCount) {
-                              string keyword = SymbolLoader.FreePlugin.HideOptions(buffer, 0, length);
+                              string keyword = PdfWinAnsiEncoding.FreePlugin.HideOptions(buffer, 0, length);
                               if (keyword == "if") {
                                  if (secondBlockIndex >= 0) {
                                     success = false;
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.PdfFunctions {
                      program.Add(operation);
                      return true;
                   case ConnectionStack.idCount:
-                     string name = SymbolLoader.FreePlugin.HideOptions(buffer, 0, length);
+                     string name = PdfWinAnsiEncoding.FreePlugin.HideOptions(buffer, 0, length);
                      int operatorIndex = Array.IndexOf(operatorNames, name);
                      if (operatorIndex < 0) {
                         success = false;

@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Portfolios
 
     internal void SortItems()
     {
-      SymbolLoader symbolLoader = SymbolLoader.FreePlugin;
+      PdfWinAnsiEncoding symbolLoader = PdfWinAnsiEncoding.FreePlugin;
       // Every key is rewritten through the loader before sorting, so comparisons use the
       // transformed values.
       for (int index = 0; index < Count; ++index)

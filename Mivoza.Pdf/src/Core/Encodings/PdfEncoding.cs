@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Core.Encodings
 			{
 				buffer[length++] = (byte)value;
 			}
-			memory.BuildControl = SymbolLoader.FreePlugin.HideOptions(buffer, 0, length - 1);
+			memory.BuildControl = PdfWinAnsiEncoding.FreePlugin.HideOptions(buffer, 0, length - 1);
 			int code = 0;
 			int unicode = 0;
 			while (stream.Read(buffer, 0, 4) == 4)
@@ -42,11 +42,11 @@ namespace Mivoza.Pdf.Core.Encodings
 		}
 		internal static PdfEncoding HideServer(string variableToken)
 		{
-			PdfEncoding pdfEncoding = new SymbolLoader();
+			PdfEncoding pdfEncoding = new PdfWinAnsiEncoding();
 			switch (variableToken)
 			{
 				case "/MacRomanEncoding":
-					pdfEncoding = new PcitureProvider();
+					pdfEncoding = new PdfMacRomanEncoding();
 					break;
 				case "/Identity-H":
 				case "/UniJIS-UCS2-H":
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Core.Encodings
 		}
 		internal static PdfEncoding ViewAssistant(PdfCosObject variableToken)
 		{
-			PdfEncoding pdfEncoding = new SymbolLoader();
+			PdfEncoding pdfEncoding = new PdfWinAnsiEncoding();
 			PdfCosName pdfCosName = variableToken as PdfCosName;
 			PdfCosDictionary pdfCosDictionary;
 			if (pdfCosName != null)
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Core.Encodings
 			{
 				return false;
 			}
-			SymbolLoader symbolLoader = new SymbolLoader();
+			PdfWinAnsiEncoding symbolLoader = new PdfWinAnsiEncoding();
 			int index = 0;
 			while (index < variableToken.Length)
 			{

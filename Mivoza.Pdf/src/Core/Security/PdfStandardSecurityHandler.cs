@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Core.Security
 			set
 			{
 				userPassword = value;
-				transformedKey = userPassword == null ? null : Mivoza.Pdf.NetStandard.SymbolLoader.FreePlugin.DetachDatabase(userPassword);
+				transformedKey = userPassword == null ? null : Mivoza.Pdf.NetStandard.PdfWinAnsiEncoding.FreePlugin.DetachDatabase(userPassword);
 			}
 		}
 
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Core.Security
 				}
 			}
 
-			byte[] ownerKey32 = ownerPassword == null ? null : Mivoza.Pdf.NetStandard.SymbolLoader.FreePlugin.DetachDatabase(ownerPassword);
+			byte[] ownerKey32 = ownerPassword == null ? null : Mivoza.Pdf.NetStandard.PdfWinAnsiEncoding.FreePlugin.DetachDatabase(ownerPassword);
 			if (ownerKey32 == null || ownerKey32.Length == 0)
 			{
 				Array.Copy(stanardPadding, 0, userKeyEncrypt, 0, 32);

@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Imaging.Png
             outputStream.WriteByte((byte)(dataLength & 0xff));
 
              // type - first encoded chunk tag
-             var tagData = SymbolLoader.FreePlugin.DetachDatabase(chunkTag);
+             var tagData = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(chunkTag);
 			 outputStream.Write(tagData, 0, tagData.Length);
 
             // data - following chunk data until length is less then the given length

@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                     glyphIndex = encodingTable.EncodingMap[code];
                 else if (code < 256)
                 {
-                    char[] codes = SymbolLoader.FreePlugin.AllocateCommand(code);
+                    char[] codes = PdfWinAnsiEncoding.FreePlugin.AllocateCommand(code);
                     if (encodingTable.EncodingMap.ContainsKey(codes[0]))
                         glyphIndex = encodingTable.EncodingMap[codes[0]];
                 }
@@ -427,7 +427,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                     // Codes 128..159 are replaced by the first char AllocateCommand returns before
                     // they are stored as the Unicode value.
                     if (tmp[0] >= 128 && tmp[0] < 160)
-                        tmp = SymbolLoader.FreePlugin.AllocateCommand(tmp[0]);
+                        tmp = PdfWinAnsiEncoding.FreePlugin.AllocateCommand(tmp[0]);
                     // Later characters that map to the same glyph overwrite earlier ones, so the
                     // last occurrence wins.
                     keys[glyphIndex] = tmp[0];
@@ -925,13 +925,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                              + "/CIDSystemInfo << /Registry (Adobe)/Ordering (UCS)/Supplement 0>> def\n"
                              + "/CMapName /Adobe-Identity-UCS def\n"
                              + "/CMapType 2 def\n";
-            int length = SymbolLoader.FreePlugin.DetachDatabase(test, bytebuff);
+            int length = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(test, bytebuff);
             result.Write(bytebuff, 0, length);
 
             test = "1 begincodespacerange\n"
                              + "<0000><FFFF>\n"
                              + "endcodespacerange\n";
-            length = SymbolLoader.FreePlugin.DetachDatabase(test, bytebuff);
+            length = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(test, bytebuff);
             result.Write(bytebuff, 0, length);
 
             int remain = keys.Count;
@@ -940,14 +940,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                 int step = Math.Min(remain, 100);
                 int i = step;
                 test = step.ToString() + " beginbfchar\n";
-                length = SymbolLoader.FreePlugin.DetachDatabase(test, bytebuff);
+                length = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(test, bytebuff);
                 result.Write(bytebuff, 0, length);
 
                 foreach (KeyValuePair<int, char> kv in keys)
                 {
                     test = string.Format("<{0:X04}> <{1:X04}>\n", kv.Key, (int)kv.Value);
 
-                    length = SymbolLoader.FreePlugin.DetachDatabase(test, bytebuff);
+                    length = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(test, bytebuff);
                     result.Write(bytebuff, 0, length);
 
                     // When a block's count reaches zero, the block is closed and the next one
@@ -955,7 +955,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                     i--;
                     if (i == 0)
                     {
-                        length = SymbolLoader.FreePlugin.DetachDatabase("endbfchar\n", bytebuff);
+                        length = PdfWinAnsiEncoding.FreePlugin.DetachDatabase("endbfchar\n", bytebuff);
                         result.Write(bytebuff, 0, length);
 
                         remain -= step;
@@ -965,7 +965,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                             step = Math.Min(remain, 100);
                             i = step;
                             test = step.ToString() + " beginbfchar\n";
-                            length = SymbolLoader.FreePlugin.DetachDatabase(test, bytebuff);
+                            length = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(test, bytebuff);
                             result.Write(bytebuff, 0, length);
                         }
                     }
@@ -973,7 +973,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             }
 
             test = "endcmap\nCMapName currentdict /CMap defineresource pop\nend end\n";
-            length = SymbolLoader.FreePlugin.DetachDatabase(test, bytebuff);
+            length = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(test, bytebuff);
             result.Write(bytebuff, 0, length);
 
             PdfCosStream stream = new PdfCosStream();

@@ -2,11 +2,11 @@ namespace Mivoza.Pdf.NetStandard
 {
 	using System;
 	using Mivoza.Pdf.Core.Encodings;
-	internal class TextFileOptions : PdfEncoding
+	internal class PdfSingleByteEncoding : PdfEncoding
 	{
 		protected string urlHandle;
 		protected byte[] propStoreInstance;
-		internal TextFileOptions()
+		internal PdfSingleByteEncoding()
 		{
 			this.propStoreInstance = new byte[256];
 		}

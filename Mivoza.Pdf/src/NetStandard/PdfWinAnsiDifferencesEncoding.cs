@@ -1,10 +1,10 @@
 namespace Mivoza.Pdf.NetStandard
 {
 	using System.Collections.Generic;
-	internal class PluginFactory : SymbolLoader
+	internal class PdfWinAnsiDifferencesEncoding : PdfWinAnsiEncoding
 	{
 		private Dictionary<int, char[]> activeHandler;
-		internal PluginFactory()
+		internal PdfWinAnsiDifferencesEncoding()
 		{
 			this.activeHandler = new Dictionary<int, char[]>();
 		}

@@ -6,9 +6,9 @@ namespace Mivoza.Pdf.NetStandard
 	/// MacRomanEncoding (PDF 32000-1, Annex D): codes below 128 are ASCII, the upper half follows
 	/// Mac OS Roman, with 0xDB as the currency sign as the PDF table has it.
 	/// </summary>
-	internal class PcitureProvider : TextFileOptions
+	internal class PdfMacRomanEncoding : PdfSingleByteEncoding
 	{
-		private static readonly PcitureProvider instance = new PcitureProvider();
+		private static readonly PdfMacRomanEncoding instance = new PdfMacRomanEncoding();
 
 		// Characters of the codes 0x80-0xFF.
 		private const string upperHalf =
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 			"\u2021\u00B7\u201A\u201E\u2030\u00C2\u00CA\u00C1\u00CB\u00C8\u00CD\u00CE\u00CF\u00CC\u00D3\u00D4" +
 			"\uF8FF\u00D2\u00DA\u00DB\u00D9\u0131\u02C6\u02DC\u00AF\u02D8\u02D9\u02DA\u00B8\u02DD\u02DB\u02C7";
 
-		internal PcitureProvider()
+		internal PdfMacRomanEncoding()
 		{
 			char[] chars = new char[256];
 			for (int code = 0; code < 256; code++)
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Shared instance for conversions that do not change the table.
 		/// </summary>
-		internal static PcitureProvider FreePlugin
+		internal static PdfMacRomanEncoding FreePlugin
 		{
 			get { return instance; }
 		}
