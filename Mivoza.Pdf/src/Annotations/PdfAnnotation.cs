@@ -758,7 +758,7 @@ namespace Mivoza.Pdf.Annotations
 
     internal virtual PdfCosStream HideQueue()
     {
-      return SolutionScope.AllocateCommand(this, annotationDictionary);
+      return PdfFormFieldHelper.AllocateCommand(this, annotationDictionary);
     }
 
     internal virtual void DeleteLine()
@@ -839,7 +839,7 @@ namespace Mivoza.Pdf.Annotations
 
     internal void OrderSolution(Stream stream, bool flag)
     {
-      SolutionScope.DetachDatabase(this, annotationDictionary, stream, flag);
+      PdfFormFieldHelper.DetachDatabase(this, annotationDictionary, stream, flag);
     }
 
     internal void DetachPath()

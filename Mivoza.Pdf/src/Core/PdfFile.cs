@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Core
                                 {
                                     // /P is set so drawing the appearance can use the owning page.
                                     annotDict[PdfNames.P] = cosPageDictionary;
-                                    SolutionScope.DetachDatabase(null, annotDict, contentStream.InternalStream, false);
+                                    PdfFormFieldHelper.DetachDatabase(null, annotDict, contentStream.InternalStream, false);
                                     hasContent = true;
                                     annots.Remove(annotDict);
                                 }
@@ -424,7 +424,7 @@ namespace Mivoza.Pdf.Core
                                 if (annotDict.GetKeyValueAsString(PdfNames.Subtype, "") == "/Widget")
                                 {
                                     annotDict[PdfNames.P] = cosPageDictionary;
-                                    SolutionScope.DetachDatabase(null, annotDict, contentStream.InternalStream, false);
+                                    PdfFormFieldHelper.DetachDatabase(null, annotDict, contentStream.InternalStream, false);
                                     hasContent = true;
                                     annots.Remove(annotDict);
                                 }

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Graphics
     public class PdfQrBarcode : Pdf2DBarcode
     {
         private ContextEventArgs qrEncoder;
-        private ResourceDictionary qrSymbol;
+        private QrModuleMatrix qrSymbol;
 
         private PdfQrBarcodeErrorCorrectionLevel errorCorrectionLevel;
         private PdfQrBarcodeCharacterSet characterSet;

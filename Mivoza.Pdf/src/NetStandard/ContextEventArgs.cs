@@ -7,14 +7,14 @@ namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
     /// QR encoder of PdfQrBarcode: the symbol itself (mode, version, error correction, mask) is
-    /// built by ZXing.Net; this adds the quiet zones and turns it into a ResourceDictionary.
+    /// built by ZXing.Net; this adds the quiet zones and turns it into a QrModuleMatrix.
     /// </summary>
     internal class ContextEventArgs
     {
         /// <summary>
         /// Encodes raw bytes in byte mode.
         /// </summary>
-        internal ResourceDictionary DisconnectSelection(byte[] data, PdfQrBarcodeErrorCorrectionLevel level, int left, int right, int top, int bottom)
+        internal QrModuleMatrix DisconnectSelection(byte[] data, PdfQrBarcodeErrorCorrectionLevel level, int left, int right, int top, int bottom)
         {
             // ISO-8859-1 maps every byte to the character of the same code, so byte mode carries
             // the bytes unchanged.
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Encodes text in the given character set.
         /// </summary>
-        internal ResourceDictionary DisconnectSelection(string data, PdfQrBarcodeErrorCorrectionLevel level, PdfQrBarcodeCharacterSet characterSet, int left, int right, int top, int bottom)
+        internal QrModuleMatrix DisconnectSelection(string data, PdfQrBarcodeErrorCorrectionLevel level, PdfQrBarcodeCharacterSet characterSet, int left, int right, int top, int bottom)
         {
             string encoding;
             switch (characterSet)
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard
             return DisconnectSelection(data, level, encoding, left, right, top, bottom);
         }
 
-        private static ResourceDictionary DisconnectSelection(string data, PdfQrBarcodeErrorCorrectionLevel level, string encoding, int left, int right, int top, int bottom)
+        private static QrModuleMatrix DisconnectSelection(string data, PdfQrBarcodeErrorCorrectionLevel level, string encoding, int left, int right, int top, int bottom)
         {
             ErrorCorrectionLevel ecLevel;
             switch (level)
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard
                     modules[row][column] = (sbyte)(dark ? 0 : 1);
                 }
             }
-            return new ResourceDictionary(modules);
+            return new QrModuleMatrix(modules);
         }
     }
 }

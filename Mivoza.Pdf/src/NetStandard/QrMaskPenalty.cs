@@ -8,15 +8,15 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Scores a candidate mask by the standard QR penalty rules; a lower total means a better mask.
     /// </summary>
-    internal sealed class MethodInvoker
+    internal sealed class QrMaskPenalty
     {
-        private MethodInvoker()
+        private QrMaskPenalty()
         {
         }
         /// <summary>
         /// Rule 1 (same-value runs), summed over rows and then columns.
         /// </summary>
-        internal static int ToggleToolbox(ResourceDictionary symbol)
+        internal static int ToggleToolbox(QrModuleMatrix symbol)
         {
             return DisposeSymbol(symbol, true) + DisposeSymbol(symbol, false);
         }
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Rule 2: each 2x2 block of one value adds 3. Blocks overlap, so a 3x3 area of one value
         /// holds four blocks and scores 12.
         /// </summary>
-        internal static int DisconnectSelection(ResourceDictionary symbol)
+        internal static int DisconnectSelection(QrModuleMatrix symbol)
         {
             int num = 0;
 
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Rule 3: the run 1,0,1,1,1,0,1 with four 0 cells on either side adds 40, checked along
         /// rows and along columns.
         /// </summary>
-        internal static int BatchBuildMenu(ResourceDictionary symbol)
+        internal static int BatchBuildMenu(QrModuleMatrix symbol)
         {
             int num = 0;
             sbyte[][] matrix = symbol.JoinProcess();
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Rule 4: 10 points for each full 5% that the share of 1 cells lies away from 50%.
         /// </summary>
-        internal static int ConnectRegistry(ResourceDictionary symbol)
+        internal static int ConnectRegistry(QrModuleMatrix symbol)
         {
             int num = 0;
             sbyte[][] matrix = symbol.JoinProcess();
@@ -111,11 +111,11 @@ namespace Mivoza.Pdf.NetStandard
 
         /// <summary>
         /// Returns true when the mask condition for the pattern holds at this cell. A pattern
-        /// rejected by StoreInfo.DetachWindow, or any pattern outside 0..7, never holds.
+        /// rejected by QrMaskPatternCheck.DetachWindow, or any pattern outside 0..7, never holds.
         /// </summary>
         internal static bool UpdateActivator(int maskPattern, int column, int row)
         {
-            if (!StoreInfo.DetachWindow(maskPattern))
+            if (!QrMaskPatternCheck.DetachWindow(maskPattern))
             {
                 return false;
             }
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.NetStandard
         /// In horizontal mode each row is scanned left to right. Otherwise each column is scanned
         /// top to bottom.
         /// </summary>
-        private static int DisposeSymbol(ResourceDictionary symbol, bool horizontal)
+        private static int DisposeSymbol(QrModuleMatrix symbol, bool horizontal)
         {
             int num = 0;
             int num2 = 0;

@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// QR symbol constants and checks.
     /// </summary>
-    internal static class StoreInfo
+    internal static class QrMaskPatternCheck
     {
         /// <summary>
         /// QR codes have eight mask patterns, 0 to 7.

@@ -12,9 +12,9 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class SolutionScope
+	internal class PdfFormFieldHelper
 	{
-		public SolutionScope()
+		public PdfFormFieldHelper()
 		{
 		}
 
@@ -43,16 +43,16 @@ namespace Mivoza.Pdf.NetStandard
 				pdfCosDictionaryContainer[PdfNames.Subtype] = PdfNames.Widget;
 				pdfCosDictionaryContainer[PdfNames.Parent] = variableToken;
 				pdfCosArray.Add(pdfCosDictionaryContainer);
-				SolutionScope.DisconnectSelection("/Type", variableToken, pdfCosDictionaryContainer);
-				SolutionScope.DisconnectSelection("/Subtype", variableToken, pdfCosDictionaryContainer);
-				SolutionScope.DisconnectSelection("/Rect", variableToken, pdfCosDictionaryContainer);
-				SolutionScope.DisconnectSelection("/AP", variableToken, pdfCosDictionaryContainer);
-				SolutionScope.DisconnectSelection("/AA", variableToken, pdfCosDictionaryContainer);
-				SolutionScope.DisconnectSelection("/AS", variableToken, pdfCosDictionaryContainer);
-				SolutionScope.DisconnectSelection("/F", variableToken, pdfCosDictionaryContainer);
-				SolutionScope.DisconnectSelection("/MK", variableToken, pdfCosDictionaryContainer);
-				SolutionScope.DisconnectSelection("/BS", variableToken, pdfCosDictionaryContainer);
-				SolutionScope.DisconnectSelection("/P", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.DisconnectSelection("/Type", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.DisconnectSelection("/Subtype", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.DisconnectSelection("/Rect", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.DisconnectSelection("/AP", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.DisconnectSelection("/AA", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.DisconnectSelection("/AS", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.DisconnectSelection("/F", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.DisconnectSelection("/MK", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.DisconnectSelection("/BS", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.DisconnectSelection("/P", variableToken, pdfCosDictionaryContainer);
 			}
 			return pdfCosDictionaryContainer;
 		}
@@ -281,11 +281,11 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					if (flag)
 					{
-						SolutionScope.DisposeSymbol(pdfCosArray, rootSession);
+						PdfFormFieldHelper.DisposeSymbol(pdfCosArray, rootSession);
 					}
 					else
 					{
-						PdfField value = SolutionScope.JoinProcess(pdfCosDictionary, false);
+						PdfField value = PdfFormFieldHelper.JoinProcess(pdfCosDictionary, false);
 						rootSession.JoinProcess(value);
 					}
 				}
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.NetStandard
 			string keyValueAsString = variableToken.AllocateControl("/T", "");
 			string keyValueAsString2 = variableToken.AllocateControl("/FT", "");
 			int num = variableToken.ConnectSymbol("/Ff", 0);
-			PdfFieldType pdfFieldType = SolutionScope.NavigateMemory(keyValueAsString2, num);
+			PdfFieldType pdfFieldType = PdfFormFieldHelper.NavigateMemory(keyValueAsString2, num);
 			if (pdfFieldType == PdfFieldType.Unknown && variableToken[PdfNames.Parent] != null)
 			{
 				PdfCosDictionary pdfCosDictionary = variableToken[PdfNames.Parent] as PdfCosDictionary;
@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.NetStandard
 					keyValueAsString = pdfCosDictionary.AllocateControl("/T", "");
 					string keyValueAsString3 = pdfCosDictionary.AllocateControl("/FT", "");
 					num = pdfCosDictionary.ConnectSymbol("/Ff", 0);
-					pdfFieldType = SolutionScope.NavigateMemory(keyValueAsString3, num);
+					pdfFieldType = PdfFormFieldHelper.NavigateMemory(keyValueAsString3, num);
 				}
 			}
 			if (keyValueAsString == "")
@@ -629,7 +629,7 @@ namespace Mivoza.Pdf.NetStandard
 			double num2 = Math.Min(elementAsNumber2, elementAsNumber4);
 			double num3 = Math.Abs(elementAsNumber3 - elementAsNumber);
 			double num4 = Math.Abs(elementAsNumber4 - elementAsNumber2);
-			PdfCosStream pdfCosStream = SolutionScope.AllocateCommand(variableToken, rootSession);
+			PdfCosStream pdfCosStream = PdfFormFieldHelper.AllocateCommand(variableToken, rootSession);
 			if (pdfCosStream != null && num3 > 0.0 && num4 > 0.0)
 			{
 				PdfCosDictionary pdfCosDictionary3 = rootSession[PdfNames.P] as PdfCosDictionary;

@@ -4,11 +4,11 @@ namespace Mivoza.Pdf.NetStandard
     /// A QR symbol as a grid of modules, the quiet zones included: 0 is a dark module (painted in
     /// the bar colour), 1 a light one. Rows run top to bottom.
     /// </summary>
-    internal class ResourceDictionary
+    internal class QrModuleMatrix
     {
         private sbyte[][] variableToken;
 
-        internal ResourceDictionary(sbyte[][] modules)
+        internal QrModuleMatrix(sbyte[][] modules)
         {
             this.variableToken = modules;
         }
