@@ -9,7 +9,7 @@ namespace Mivoza.Pdf
 	/// </summary>
 	public class PdfDocumentFileAttachment
 	{
-		private ProcessTree fileSpecification;
+		private PdfFileSpecification fileSpecification;
 		private PdfCosString nameKey;
 
 		/// <summary>
@@ -17,9 +17,9 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public PdfDocumentFileAttachment()
 		{
-			fileSpecification = new ProcessTree();
-			fileSpecification.DisposeSymbol = new StubType();
-			fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
+			fileSpecification = new PdfFileSpecification();
+			fileSpecification.DisposeSymbol = new PdfEmbeddedFileDictionary();
+			fileSpecification.DisposeSymbol.ConnectRegistry = new PdfEmbeddedFileStream();
 			nameKey = new PdfCosString();
 		}
 
@@ -35,11 +35,11 @@ namespace Mivoza.Pdf
 
 		internal PdfDocumentFileAttachment(PdfCosDictionary fileSpecificationDictionary)
 		{
-			fileSpecification = new ProcessTree(fileSpecificationDictionary);
+			fileSpecification = new PdfFileSpecification(fileSpecificationDictionary);
 			nameKey = new PdfCosString();
 		}
 
-		internal ProcessTree FileSpecification
+		internal PdfFileSpecification FileSpecification
 		{
 			get { return fileSpecification; }
 		}
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				NodeLoader file = EmbeddedFile(false);
+				PdfEmbeddedFileStream file = EmbeddedFile(false);
 				return file != null ? file.BatchBuildMenu : null;
 			}
 			set
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf
 				{
 					throw new ArgumentNullException("Payload");
 				}
-				NodeLoader file = EmbeddedFile(true);
+				PdfEmbeddedFileStream file = EmbeddedFile(true);
 				file.BatchBuildMenu = value;
 				file.UpdateActivator = DateTime.Now;
 			}
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				NodeLoader file = EmbeddedFile(false);
+				PdfEmbeddedFileStream file = EmbeddedFile(false);
 				return file != null ? file.ConnectRegistry : null;
 			}
 			set { EmbeddedFile(true).ConnectRegistry = value; }
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				NodeLoader file = EmbeddedFile(false);
+				PdfEmbeddedFileStream file = EmbeddedFile(false);
 				return file != null ? file.UpdateActivator : DateTime.MinValue;
 			}
 			set { EmbeddedFile(true).UpdateActivator = value; }
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				NodeLoader file = EmbeddedFile(false);
+				PdfEmbeddedFileStream file = EmbeddedFile(false);
 				return file != null ? file.DisposeSymbol : DateTime.MinValue;
 			}
 			set { EmbeddedFile(true).DisposeSymbol = value; }
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf
 		/// <summary>
 		/// Returns the embedded file, creating the missing links when asked to.
 		/// </summary>
-		private NodeLoader EmbeddedFile(bool create)
+		private PdfEmbeddedFileStream EmbeddedFile(bool create)
 		{
 			if (fileSpecification.DisposeSymbol == null)
 			{
@@ -144,11 +144,11 @@ namespace Mivoza.Pdf
 				{
 					return null;
 				}
-				fileSpecification.DisposeSymbol = new StubType();
+				fileSpecification.DisposeSymbol = new PdfEmbeddedFileDictionary();
 			}
 			if ((fileSpecification.DisposeSymbol.ConnectRegistry == null) && create)
 			{
-				fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
+				fileSpecification.DisposeSymbol.ConnectRegistry = new PdfEmbeddedFileStream();
 			}
 			return fileSpecification.DisposeSymbol.ConnectRegistry;
 		}

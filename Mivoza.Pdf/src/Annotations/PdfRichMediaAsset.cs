@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Annotations
 	/// </summary>
 	public class PdfRichMediaAsset
 	{
-		private ProcessTree _fileSpecification;
+		private PdfFileSpecification _fileSpecification;
 
 		/// <summary>
 		/// Creates new instance of the PdfRichMediaAsset class.
@@ -19,9 +19,9 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// A new asset starts with an empty embedded file stream so the Content and Subtype
 			// setters have an object to write into.
-			_fileSpecification = new ProcessTree();
-			_fileSpecification.DisposeSymbol = new StubType();
-			_fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
+			_fileSpecification = new PdfFileSpecification();
+			_fileSpecification.DisposeSymbol = new PdfEmbeddedFileDictionary();
+			_fileSpecification.DisposeSymbol.ConnectRegistry = new PdfEmbeddedFileStream();
 		}
 
 		/// <summary>
@@ -44,11 +44,11 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		internal PdfRichMediaAsset(string assetName, PdfCosDictionary fileSpecificationDictionary)
 		{
-			_fileSpecification = new ProcessTree(fileSpecificationDictionary);
+			_fileSpecification = new PdfFileSpecification(fileSpecificationDictionary);
 			AssetName = assetName;
 		}
 
-		internal ProcessTree DisconnectSelection
+		internal PdfFileSpecification DisconnectSelection
 		{
 			get
 			{

@@ -29,9 +29,9 @@ namespace Mivoza.Pdf.Annotations
             renditionAction.Annotation = this;
             renditionAction.Rendition = new MediaRendition();
             renditionAction.Rendition.MediaClip = new MediaClipData();
-            renditionAction.Rendition.MediaClip.FileSpecification = new ProcessTree();
-            renditionAction.Rendition.MediaClip.FileSpecification.DisposeSymbol = new StubType();
-            renditionAction.Rendition.MediaClip.FileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
+            renditionAction.Rendition.MediaClip.FileSpecification = new PdfFileSpecification();
+            renditionAction.Rendition.MediaClip.FileSpecification.DisposeSymbol = new PdfEmbeddedFileDictionary();
+            renditionAction.Rendition.MediaClip.FileSpecification.DisposeSymbol.ConnectRegistry = new PdfEmbeddedFileStream();
             // The action is stored as the annotation's /A entry so that activating the annotation
             // plays the rendition.
             CosDictionary[PdfNames.A] = renditionAction.CosAction;

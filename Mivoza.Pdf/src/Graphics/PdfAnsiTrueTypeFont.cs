@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="size">Font size.</param>
 		/// <param name="embed">Specifies whether font file will be embedded to output. Setting this property to 'false' will reduce size of output but could cause missing font problem during third party document viewing or printing.</param>
 		public PdfAnsiTrueTypeFont(string path, int index, double size, bool embed)
-			: base(path, index, size, embed, false, new PathContext())
+			: base(path, index, size, embed, false, new OtfFeatureOptions())
 		{
 		}
 
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="size">Font size.</param>
 		/// <param name="embed">Specifies whether font file will be embedded to output. Setting this property to 'false' will reduce size of output but could cause missing font problem during third party document viewing or printing.</param>
 		public PdfAnsiTrueTypeFont(Stream stream, int index, double size, bool embed)
-			: base(stream, index, size, embed, false, new PathContext())
+			: base(stream, index, size, embed, false, new OtfFeatureOptions())
 		{
 		}
 

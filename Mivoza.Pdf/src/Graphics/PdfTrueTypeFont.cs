@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Graphics
 		/// fall back to widthRanges or to encoding.
 		/// </summary>
 		OtfFont otfFont;
-		internal PathContext parentGenerator;
+		internal OtfFeatureOptions parentGenerator;
 		/// <summary>
 		/// Flat triples (first code, last code, width); ListDevice steps through them three at a
 		/// time.
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfTrueTypeFont(PdfCosDictionary fontDictionary, bool loadFontFile)
 		{
 			// A default context that carries no custom table tags.
-			parentGenerator = new PathContext();
+			parentGenerator = new OtfFeatureOptions();
 			DetachWindow = fontDictionary;
 
 			/// load descriptor
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics
 			InitializeMetrics();
 		}
 
-		internal PdfTrueTypeFont(string path, int index, double size, bool embed, bool isUnicode, PathContext context)
+		internal PdfTrueTypeFont(string path, int index, double size, bool embed, bool isUnicode, OtfFeatureOptions context)
 		{
 			// The file is closed once parsing ends, so the parser must have read everything it
 			// needs by then.
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal PdfTrueTypeFont(Stream stream, int index, double size, bool embed, bool isUnicode, PathContext context)
+		internal PdfTrueTypeFont(Stream stream, int index, double size, bool embed, bool isUnicode, OtfFeatureOptions context)
 		{
 			InitializeFromStream(stream, index, size, embed, isUnicode, context);
 		}
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics
 			enableTextCopy = font.enableTextCopy;
 			// The clone gets a new default context instead of sharing the source's; kerning
 			// therefore depends on that default context.
-			parentGenerator = new PathContext();
+			parentGenerator = new OtfFeatureOptions();
 		}
 
 		/// <summary>
@@ -229,14 +229,14 @@ namespace Mivoza.Pdf.Graphics
 
 		public string Name => fontName;
 
-		private void InitializeFromStream(Stream stream, int index, double size, bool embed, bool isUnicode, PathContext context)
+		private void InitializeFromStream(Stream stream, int index, double size, bool embed, bool isUnicode, OtfFeatureOptions context)
 		{
 			Size = size;
 
 			if (context == null)
 			{
 				// empty context if required
-				context = new PathContext();
+				context = new OtfFeatureOptions();
 			}
 
 			parentGenerator = context;

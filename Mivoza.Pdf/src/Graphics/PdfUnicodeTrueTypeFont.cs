@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="size">Font size in points.</param>
         /// <param name="embed">True if you want to embed font file to generated PDF document, false otherwise.</param>
         public PdfUnicodeTrueTypeFont(string path, double size, bool embed)
-            : base(path, 0, size, embed, true, (PathContext)null)
+            : base(path, 0, size, embed, true, (OtfFeatureOptions)null)
         {
 
         }
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="size">Font size in points.</param>
         /// <param name="embed">True if you want to embed font file to generated PDF document, false otherwise.</param>
         public PdfUnicodeTrueTypeFont(string path, int index, double size, bool embed)
-            : base(path, index, size, embed, true, (PathContext)null)
+            : base(path, index, size, embed, true, (OtfFeatureOptions)null)
         {
 
         }
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="size">Font size in points.</param>
         /// <param name="embed">True if you want to embed font file to generated PDF document, false otherwise.</param>
         public PdfUnicodeTrueTypeFont(Stream stream, double size, bool embed)
-            : base(stream, 0, size, embed, true, (PathContext)null)
+            : base(stream, 0, size, embed, true, (OtfFeatureOptions)null)
         {
 
         }
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="size">Font size in points.</param>
         /// <param name="embed">True if you want to embed font file to generated PDF document, false otherwise.</param>
         public PdfUnicodeTrueTypeFont(Stream stream, int index, double size, bool embed)
-            : base(stream, index, size, embed, true, (PathContext)null)
+            : base(stream, index, size, embed, true, (OtfFeatureOptions)null)
         {
 
         }

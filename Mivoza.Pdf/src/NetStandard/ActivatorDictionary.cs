@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// Entries whose type is not enabled in userDataLength come back null and are skipped, so
 		/// the list count can be smaller than handlerID.
 		/// </summary>
-		internal static ActivatorDictionary CheckTreeNode(Stream variableToken, int rootSession, PathContext userDataLength)
+		internal static ActivatorDictionary CheckTreeNode(Stream variableToken, int rootSession, OtfFeatureOptions userDataLength)
 		{
 			long originalPos = variableToken.Position;
 			ActivatorDictionary table = new ActivatorDictionary();

@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// userDataLength is the absolute base that the record's offset is added to, not a length.
 		/// The record returns null when its type is not enabled in propStoreMap.
 		/// </summary>
-		internal static ConfigInfo CheckTreeNode(Stream variableToken, int rootSession, long userDataLength, PathContext propStoreMap)
+		internal static ConfigInfo CheckTreeNode(Stream variableToken, int rootSession, long userDataLength, OtfFeatureOptions propStoreMap)
 		{
 			long originalPos = variableToken.Position;
 			ConfigInfo table = new ConfigInfo();

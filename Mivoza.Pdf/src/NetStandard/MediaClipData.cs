@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
   internal class MediaClipData
   {
     private PdfCosDictionaryContainer dictionary;
-    private ProcessTree fileSpecification;
+    private PdfFileSpecification fileSpecification;
 
     internal MediaClipData()
     {
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
       }
     }
 
-    internal ProcessTree FileSpecification
+    internal PdfFileSpecification FileSpecification
     {
       get
       {

@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard
         /// the table start, so the stream must be positioned at the table start on entry. The
         /// stream is left wherever the lookup list parse ends, not after the header.
         /// </summary>
-        internal static NetworkToken CheckTreeNode(Stream stream, uint tableLength, PathContext context)
+        internal static NetworkToken CheckTreeNode(Stream stream, uint tableLength, OtfFeatureOptions context)
         {
             long start = stream.Position;
             NetworkToken table = new NetworkToken();

@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.NetStandard
             childFilter = new List<int>();
         }
 
-        internal static ReferenceCollection CheckTreeNode(Stream variableToken, uint rootSession, PathContext userDataLength)
+        internal static ReferenceCollection CheckTreeNode(Stream variableToken, uint rootSession, OtfFeatureOptions userDataLength)
         {
             long initialPosition = variableToken.Position;
             ReferenceCollection test = new ReferenceCollection();

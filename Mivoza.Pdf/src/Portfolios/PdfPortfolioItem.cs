@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Portfolios
   /// </summary>
   public class PdfPortfolioItem
   {
-    private ProcessTree fileSpecification;
+    private PdfFileSpecification fileSpecification;
     private PdfCosString nameKey;
     private PdfPortfolioItemAttributes attributes;
     private PdfPortfolioFolder folder;
@@ -22,10 +22,10 @@ namespace Mivoza.Pdf.Portfolios
     /// </summary>
     public PdfPortfolioItem()
     {
-      var embeddedFile = new NodeLoader();
-      var embeddedFiles = new StubType();
+      var embeddedFile = new PdfEmbeddedFileStream();
+      var embeddedFiles = new PdfEmbeddedFileDictionary();
       embeddedFiles.ConnectRegistry = embeddedFile;
-      fileSpecification = new ProcessTree();
+      fileSpecification = new PdfFileSpecification();
       fileSpecification.DisposeSymbol = embeddedFiles;
       nameKey = new PdfCosString();
       var now = DateTime.Now;
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Portfolios
     internal PdfPortfolioItem(PdfCosDictionary fileSpecificationDictionary)
     {
       nameKey = new PdfCosString();
-      this.fileSpecification = new ProcessTree(fileSpecificationDictionary);
+      this.fileSpecification = new PdfFileSpecification(fileSpecificationDictionary);
       var cosDictionary = fileSpecificationDictionary[Mivoza.Pdf.Core.PdfNames.CI] as PdfCosDictionary;
       if (cosDictionary != null)
         attributes = new PdfPortfolioItemAttributes(cosDictionary);
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Portfolios
       Payload = data;
     }
 
-    internal ProcessTree FileSpecification
+    internal PdfFileSpecification FileSpecification
     {
       get
       {
@@ -101,11 +101,11 @@ namespace Mivoza.Pdf.Portfolios
         // Creates any missing link of the chain so the assignment cannot fail on a partly built
         // specification.
         if (fileSpecification == null)
-          fileSpecification = new ProcessTree();
+          fileSpecification = new PdfFileSpecification();
         if (fileSpecification.DisposeSymbol == null)
-          fileSpecification.DisposeSymbol = new StubType();
+          fileSpecification.DisposeSymbol = new PdfEmbeddedFileDictionary();
         if (fileSpecification.DisposeSymbol.ConnectRegistry == null)
-          fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
+          fileSpecification.DisposeSymbol.ConnectRegistry = new PdfEmbeddedFileStream();
         fileSpecification.DisposeSymbol.ConnectRegistry.BatchBuildMenu = value;
         // Replacing the bytes resets both the creation date and the modification date to the
         // current time.
@@ -144,11 +144,11 @@ namespace Mivoza.Pdf.Portfolios
       set
       {
         if (fileSpecification == null)
-          fileSpecification = new ProcessTree();
+          fileSpecification = new PdfFileSpecification();
         if (fileSpecification.DisposeSymbol == null)
-          fileSpecification.DisposeSymbol = new StubType();
+          fileSpecification.DisposeSymbol = new PdfEmbeddedFileDictionary();
         if (fileSpecification.DisposeSymbol.ConnectRegistry == null)
-          fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
+          fileSpecification.DisposeSymbol.ConnectRegistry = new PdfEmbeddedFileStream();
         // Setting the type counts as a change, so the modification date is bumped.
         fileSpecification.DisposeSymbol.ConnectRegistry.ConnectRegistry = value;
         fileSpecification.DisposeSymbol.ConnectRegistry.DisposeSymbol = DateTime.Now;
@@ -183,11 +183,11 @@ namespace Mivoza.Pdf.Portfolios
       set
       {
         if (fileSpecification == null)
-          fileSpecification = new ProcessTree();
+          fileSpecification = new PdfFileSpecification();
         if (fileSpecification.DisposeSymbol == null)
-          fileSpecification.DisposeSymbol = new StubType();
+          fileSpecification.DisposeSymbol = new PdfEmbeddedFileDictionary();
         if (fileSpecification.DisposeSymbol.ConnectRegistry == null)
-          fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
+          fileSpecification.DisposeSymbol.ConnectRegistry = new PdfEmbeddedFileStream();
         fileSpecification.DisposeSymbol.ConnectRegistry.UpdateActivator = value;
       }
     }
@@ -204,11 +204,11 @@ namespace Mivoza.Pdf.Portfolios
       set
       {
         if (fileSpecification == null)
-          fileSpecification = new ProcessTree();
+          fileSpecification = new PdfFileSpecification();
         if (fileSpecification.DisposeSymbol == null)
-          fileSpecification.DisposeSymbol = new StubType();
+          fileSpecification.DisposeSymbol = new PdfEmbeddedFileDictionary();
         if (fileSpecification.DisposeSymbol.ConnectRegistry == null)
-          fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
+          fileSpecification.DisposeSymbol.ConnectRegistry = new PdfEmbeddedFileStream();
         fileSpecification.DisposeSymbol.ConnectRegistry.DisposeSymbol = value;
       }
     }

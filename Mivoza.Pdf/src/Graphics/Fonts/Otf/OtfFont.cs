@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         OtfPostTable postTable;
         bool isSubset;
         byte[] rawData;
-        PathContext context;
+        OtfFeatureOptions context;
         ReferenceCollection ownerDocument;
         bool isDocumentSpecificData = true;
         Dictionary<int, char> keys;
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             get { return isSubset; }
         }
 
-        internal PathContext Context
+        internal OtfFeatureOptions Context
         {
             get { return context; }
             set { context = value; }
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
         }
 
-        internal int GetGlyphIndex(char ch, PathContext state)
+        internal int GetGlyphIndex(char ch, OtfFeatureOptions state)
         {
             return LookupGlyphIndex(ch, state);
         }
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// (3,10), then whatever DeployMenu picks from the same list. It returns -1 when none maps
         /// the code or there is no cmap.
         /// </summary>
-        internal int LookupGlyphIndex(int code, PathContext state)
+        internal int LookupGlyphIndex(int code, OtfFeatureOptions state)
         {
             int glyphIndex = -1;
             if (cmapTable == null)
@@ -355,7 +355,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// Maps each code to a glyph, then may run whole-sequence substitutions that can change the
         /// sequence length. Unmapped -1 entries become 65535 when cast to ushort for those passes.
         /// </summary>
-        internal int[] GetGlyphIndices(int[] codes, PathContext state)
+        internal int[] GetGlyphIndices(int[] codes, OtfFeatureOptions state)
         {
             int[] result = new int[codes.Length];
 
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                 keys[glyphIndices[k]] = '*';
         }
 
-        internal void MarkUsed(string text, PathContext state)
+        internal void MarkUsed(string text, OtfFeatureOptions state)
         {
             char[] tmp = new char[1];
             for (int i = 0; i < text.Length; i++)
@@ -1043,7 +1043,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// </summary>
         internal void BuildWidthCache()
         {
-            PathContext state = new PathContext();
+            OtfFeatureOptions state = new OtfFeatureOptions();
 
             widthCache = new double[256];
             for (int i = 0; i < 256; i++)

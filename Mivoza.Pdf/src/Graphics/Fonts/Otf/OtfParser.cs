@@ -38,16 +38,16 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             otfFont = new OtfFont();
         }
         
-        internal virtual void ConnectRegistry(Mivoza.Pdf.NetStandard.PathContext context)
+        internal virtual void ConnectRegistry(Mivoza.Pdf.NetStandard.OtfFeatureOptions context)
         {}
         
         [EditorBrowsable(EditorBrowsableState.Never)]
         public OtfFont LoadFont()
         {
-            return UpdateActivator(new Mivoza.Pdf.NetStandard.PathContext(), false);
+            return UpdateActivator(new Mivoza.Pdf.NetStandard.OtfFeatureOptions(), false);
         }
         
-        internal OtfFont UpdateActivator(Mivoza.Pdf.NetStandard.PathContext context, bool skipSplit)
+        internal OtfFont UpdateActivator(Mivoza.Pdf.NetStandard.OtfFeatureOptions context, bool skipSplit)
         {
             ConnectRegistry(context);
             otfFont.Context = context;
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             return false;
         }
         
-        internal void DisposeSymbol(Mivoza.Pdf.NetStandard.PathContext context)
+        internal void DisposeSymbol(Mivoza.Pdf.NetStandard.OtfFeatureOptions context)
         {
             for (int i = 0; i < tableTags.Length; i++)
             {
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             tableRecords = new Dictionary<OtfTableTag, TableRecord>();
         }
 
-        internal override void ConnectRegistry(Mivoza.Pdf.NetStandard.PathContext context)
+        internal override void ConnectRegistry(Mivoza.Pdf.NetStandard.OtfFeatureOptions context)
         {
             bool isValid = true;
 

@@ -7,23 +7,23 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// The /EF dictionary of a file specification, holding the embedded file stream under /F.
 	/// </summary>
-	internal class StubType
+	internal class PdfEmbeddedFileDictionary
 	{
 		private PdfCosDictionary efDictionary;
-		private NodeLoader embeddedFile;
+		private PdfEmbeddedFileStream embeddedFile;
 
-		internal StubType()
+		internal PdfEmbeddedFileDictionary()
 			: this(new PdfCosDictionary())
 		{
 		}
 
-		internal StubType(PdfCosDictionary efDictionary)
+		internal PdfEmbeddedFileDictionary(PdfCosDictionary efDictionary)
 		{
 			this.efDictionary = efDictionary;
 			PdfCosStream fileStream = efDictionary[PdfNames.F] as PdfCosStream;
 			if (fileStream != null)
 			{
-				embeddedFile = new NodeLoader(fileStream);
+				embeddedFile = new PdfEmbeddedFileStream(fileStream);
 			}
 		}
 
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The embedded file; setting it writes /F (null removes it).
 		/// </summary>
-		internal NodeLoader ConnectRegistry
+		internal PdfEmbeddedFileStream ConnectRegistry
 		{
 			get { return embeddedFile; }
 			set

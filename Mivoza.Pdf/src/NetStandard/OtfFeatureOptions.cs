@@ -4,7 +4,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class PathContext
+    internal class OtfFeatureOptions
     {
         bool hasCpal;
         bool hasKern;

@@ -7,22 +7,22 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Represents the PDF embedded file stream object.
 	/// </summary>
-	internal class NodeLoader
+	internal class PdfEmbeddedFileStream
 	{
 		private PdfCosStream fileStream;
 
 		/// <summary>
-		/// Initializes a new instance of the NodeLoader class.
+		/// Initializes a new instance of the PdfEmbeddedFileStream class.
 		/// </summary>
-		internal NodeLoader()
+		internal PdfEmbeddedFileStream()
 		{
 			this.fileStream = new PdfCosStream();
 		}
 
 		/// <summary>
-		/// Initializes a new instance of the NodeLoader class.
+		/// Initializes a new instance of the PdfEmbeddedFileStream class.
 		/// </summary>
-		internal NodeLoader(PdfCosStream fileStream)
+		internal PdfEmbeddedFileStream(PdfCosStream fileStream)
 		{
 			this.fileStream = fileStream;
 		}

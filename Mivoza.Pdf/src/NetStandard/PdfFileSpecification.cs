@@ -7,15 +7,15 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Represents the PDF file specification dictionary.
 	/// </summary>
-	internal class ProcessTree
+	internal class PdfFileSpecification
 	{
 		private PdfCosDictionary fileSpecDictionary;
-		private StubType embeddedFile;
+		private PdfEmbeddedFileDictionary embeddedFile;
 
 		/// <summary>
-		/// Initializes a new instance of the ProcessTree class.
+		/// Initializes a new instance of the PdfFileSpecification class.
 		/// </summary>
-		internal ProcessTree()
+		internal PdfFileSpecification()
 			: this(new PdfCosDictionaryContainer())
 		{
 			// Only a newly created specification gets Type set to Filespec; a loaded dictionary is
@@ -24,16 +24,16 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Initializes a new instance of the ProcessTree class.
+		/// Initializes a new instance of the PdfFileSpecification class.
 		/// </summary>
-		internal ProcessTree(PdfCosDictionary dictionary)
+		internal PdfFileSpecification(PdfCosDictionary dictionary)
 		{
 			this.fileSpecDictionary = dictionary;
 			PdfCosDictionary efDictionary = dictionary[PdfNames.EF] as PdfCosDictionary;
 			// Without an EF entry the embedded file stays null until one is assigned.
 			if (efDictionary != null)
 			{
-				embeddedFile = new StubType(efDictionary);
+				embeddedFile = new PdfEmbeddedFileDictionary(efDictionary);
 			}
 		}
 
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Gets or sets embedded file.
 		/// </summary>
-		internal StubType DisposeSymbol
+		internal PdfEmbeddedFileDictionary DisposeSymbol
 		{
 			get
 			{
