@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard;
 /// Parses a chaining context positioning subtable in format 2, which uses three class definitions
 /// for backtrack, input and lookahead glyphs.
 /// </summary>
-internal class BookmarkManager : XmlFileInfo
+internal class BookmarkManager : OtfChainContextPosTable
 {
     private BookmarkSerializer containerHeader;
     private ConditionCollection nextLock;

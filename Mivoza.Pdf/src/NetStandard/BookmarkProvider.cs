@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static BookmarkProvider CheckTreeNode(Stream variableToken, int rootSession, ReferenceCollection userDataLength)
+        internal static BookmarkProvider CheckTreeNode(Stream variableToken, int rootSession, OtfGsubTable userDataLength)
         {
             long offset = variableToken.Position;
             BookmarkProvider retval = new BookmarkProvider();
@@ -46,19 +46,19 @@ namespace Mivoza.Pdf.NetStandard
                         retval.captionInitialized[i] = FunctionStream.CheckTreeNode(variableToken);
                         continue;
                     case QueueProvider.rootSession: // Multiple
-                        retval.captionInitialized[i] = VectorType.CheckTreeNode(variableToken);
+                        retval.captionInitialized[i] = OtfMultipleSubstTable.CheckTreeNode(variableToken);
                         continue;
                     case QueueProvider.userDataLength: // Alternate
-                        retval.captionInitialized[i] = CommandSerializer.CheckTreeNode(variableToken);
+                        retval.captionInitialized[i] = OtfAlternateSubstTable.CheckTreeNode(variableToken);
                         continue;
                     case QueueProvider.propStoreMap: // Ligature
-                        retval.captionInitialized[i] = PcitureService.CheckTreeNode(variableToken);
+                        retval.captionInitialized[i] = OtfLigatureSubstTable.CheckTreeNode(variableToken);
                         continue;
                     case QueueProvider.generatorAvailable: // Context
                         retval.captionInitialized[i] = DeploymentDictionary.CheckTreeNode(variableToken, userDataLength);
                         continue;
                     case QueueProvider.captionHandle: // ChainingContext
-                        retval.captionInitialized[i] = PcitureToken.CheckTreeNode(variableToken, userDataLength);
+                        retval.captionInitialized[i] = OtfChainContextSubstTable.CheckTreeNode(variableToken, userDataLength);
                         continue;
                     case QueueProvider.urlHandle: // ExtensionSubstitution
                         ushort eventStream;

@@ -19,7 +19,7 @@ internal class ComponentEventArgs : DeviceSet
         get { return captionInitialized; }
     }
 
-    internal new static ComponentEventArgs CheckTreeNode(Stream variableToken, int rootSession, NetworkToken userDataLength)
+    internal new static ComponentEventArgs CheckTreeNode(Stream variableToken, int rootSession, OtfGposTable userDataLength)
     {
         long position = variableToken.Position;
         var componentEventArgs = new ComponentEventArgs();
@@ -41,35 +41,35 @@ internal class ComponentEventArgs : DeviceSet
             switch (queryID)
             {
                 case 1:
-                    componentEventArgs.captionInitialized[i] = ClientDesigner.CheckTreeNode(variableToken);
+                    componentEventArgs.captionInitialized[i] = OtfSinglePosTable.CheckTreeNode(variableToken);
                     break;
                 case 2:
-                    componentEventArgs.captionInitialized[i] = SymbolOptions.CheckTreeNode(variableToken);
+                    componentEventArgs.captionInitialized[i] = OtfPairPosTable.CheckTreeNode(variableToken);
                     break;
                 case 3:
                     componentEventArgs.captionInitialized[i] = DockingPaneList.CheckTreeNode(variableToken);
                     break;
                 case 4:
-                    componentEventArgs.captionInitialized[i] = ViewEditor.CheckTreeNode(variableToken);
+                    componentEventArgs.captionInitialized[i] = OtfMarkBasePosTable.CheckTreeNode(variableToken);
                     break;
                 case 5:
-                    componentEventArgs.captionInitialized[i] = StreamSerializer.CheckTreeNode(variableToken);
+                    componentEventArgs.captionInitialized[i] = OtfMarkLigPosTable.CheckTreeNode(variableToken);
                     break;
                 case 6:
-                    componentEventArgs.captionInitialized[i] = StreamTree.CheckTreeNode(variableToken);
+                    componentEventArgs.captionInitialized[i] = OtfMarkMarkPosTable.CheckTreeNode(variableToken);
                     break;
                 case 7:
-                    componentEventArgs.captionInitialized[i] = ProjectScope.CheckTreeNode(variableToken, userDataLength);
+                    componentEventArgs.captionInitialized[i] = OtfContextPosTable.CheckTreeNode(variableToken, userDataLength);
                     break;
                 case 8:
-                    componentEventArgs.captionInitialized[i] = XmlFileInfo.CheckTreeNode(variableToken, userDataLength);
+                    componentEventArgs.captionInitialized[i] = OtfChainContextPosTable.CheckTreeNode(variableToken, userDataLength);
                     break;
                 // Type 9 unwraps an extension subtable; the wrapped type returned through the out
                 // value is not used.
                 case 9:
                     {
                         ushort extensionType;
-                        componentEventArgs.captionInitialized[i] = PaneAttribute.CheckTreeNode(variableToken, userDataLength, out extensionType);
+                        componentEventArgs.captionInitialized[i] = OtfExtensionPosTable.CheckTreeNode(variableToken, userDataLength, out extensionType);
                         break;
                     }
             }

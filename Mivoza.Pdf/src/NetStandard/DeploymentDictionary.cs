@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
         protected ushort generatorLength;
 
         /// <remarks/>
-        private ReferenceCollection timerInstance;
+        private OtfGsubTable timerInstance;
 
         /// <remarks/>
         public DeploymentDictionary()
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal ReferenceCollection OrderToolbar
+        internal OtfGsubTable OrderToolbar
         {
             get
             {
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static DeploymentDictionary CheckTreeNode(Stream variableToken, ReferenceCollection rootSession)
+        internal static DeploymentDictionary CheckTreeNode(Stream variableToken, OtfGsubTable rootSession)
         {
             long cacheSize = variableToken.Position;
             DeploymentDictionary bannerFrame = null;
@@ -55,13 +55,13 @@ namespace Mivoza.Pdf.NetStandard
                 switch (symbolGenerator)
                 {
                     case 1:
-                        bannerFrame = OptionsManager.ReduceForm(variableToken);
+                        bannerFrame = OtfContextSubstFormat1.ReduceForm(variableToken);
                         break;
                     case 2:
                         bannerFrame = ComponentStream.AllocateSelection(variableToken);
                         break;
                     case 3:
-                        bannerFrame = PageStack.UpdateStub(variableToken);
+                        bannerFrame = OtfContextSubstFormat3.UpdateStub(variableToken);
                         break;
                 }
             }

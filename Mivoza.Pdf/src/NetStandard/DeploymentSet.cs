@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard;
 /// Parses a chaining context positioning subtable in format 3, with one coverage per glyph position
 /// in the backtrack, input and lookahead sequences.
 /// </summary>
-internal class DeploymentSet : XmlFileInfo
+internal class DeploymentSet : OtfChainContextPosTable
 {
     private BookmarkSerializer[] lastKeywords;
     private BookmarkSerializer[] parentLine;

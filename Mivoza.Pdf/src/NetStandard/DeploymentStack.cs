@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// Offsets are relative to the entry position. A positive rootSession is treated as the
 		/// table length and is checked against the stream length.
 		/// </summary>
-		internal static DeploymentStack CheckTreeNode(Stream variableToken, int rootSession, ReferenceCollection userDataLength, NetworkToken propStoreMap)
+		internal static DeploymentStack CheckTreeNode(Stream variableToken, int rootSession, OtfGsubTable userDataLength, OtfGposTable propStoreMap)
 		{
 			long originalPos = variableToken.Position;
 			DeploymentStack table = new DeploymentStack();

@@ -10,7 +10,7 @@ internal class DockingPaneList : FileScope
 {
     protected ushort generatorLength;
     protected BookmarkSerializer containerHeader;
-    protected OptionsAttribute[] containerInitialized;
+    protected OtfAnchorTable[] containerInitialized;
 
     public DockingPaneList()
     {
@@ -31,7 +31,7 @@ internal class DockingPaneList : FileScope
         ushort entryCount = OtfTable.ClearStream(variableToken, ref dockingPaneList.isValid);
         // The entry and exit offsets of every record are kept flat: index 2n is entry and 2n+1 is
         // exit, so 4 records give 8 slots.
-        dockingPaneList.containerInitialized = new OptionsAttribute[(int)entryCount * 2];
+        dockingPaneList.containerInitialized = new OtfAnchorTable[(int)entryCount * 2];
         ushort[] array = new ushort[(int)entryCount * 2];
         OtfTable.BuildAssembly(variableToken, array, ref dockingPaneList.isValid);
         if (offset > 0)
@@ -46,7 +46,7 @@ internal class DockingPaneList : FileScope
             if (array[i] != 0)
             {
                 variableToken.Seek(position + array[i], SeekOrigin.Begin);
-                dockingPaneList.containerInitialized[i] = OptionsAttribute.CheckTreeNode(variableToken);
+                dockingPaneList.containerInitialized[i] = OtfAnchorTable.CheckTreeNode(variableToken);
             }
         }
 

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static AspectSerializer CheckTreeNode(Stream variableToken, ReferenceCollection rootSession, out ushort userDataLength)
+        internal static AspectSerializer CheckTreeNode(Stream variableToken, OtfGsubTable rootSession, out ushort userDataLength)
         {
             long offset = variableToken.Position;
             bool eventBinder = true;
@@ -25,15 +25,15 @@ namespace Mivoza.Pdf.NetStandard
                 case 1:
                     return FunctionStream.CheckTreeNode(variableToken);
                 case 2:
-                    return VectorType.CheckTreeNode(variableToken);
+                    return OtfMultipleSubstTable.CheckTreeNode(variableToken);
                 case 3:
-                    return CommandSerializer.CheckTreeNode(variableToken);
+                    return OtfAlternateSubstTable.CheckTreeNode(variableToken);
                 case 4:
-                    return PcitureService.CheckTreeNode(variableToken);
+                    return OtfLigatureSubstTable.CheckTreeNode(variableToken);
                 case 5:
                     return DeploymentDictionary.CheckTreeNode(variableToken, rootSession);
                 case 6:
-                    return PcitureToken.CheckTreeNode(variableToken, rootSession);
+                    return OtfChainContextSubstTable.CheckTreeNode(variableToken, rootSession);
                 case 7:
                     return null;
                 case 8:

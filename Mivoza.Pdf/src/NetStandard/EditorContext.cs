@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard;
 internal class EditorContext : OtfTable
 {
     private ushort pathInitialized;
-    private OptionsAttribute childFont;
+    private OtfAnchorTable childFont;
 
     public EditorContext()
     {
@@ -25,7 +25,7 @@ internal class EditorContext : OtfTable
         {
             long position = variableToken.Position;
             variableToken.Seek(rootSession + offset, SeekOrigin.Begin);
-            editorContext.childFont = OptionsAttribute.CheckTreeNode(variableToken);
+            editorContext.childFont = OtfAnchorTable.CheckTreeNode(variableToken);
             // The position is restored after reading the anchor so that the next record is read in
             // sequence.
             variableToken.Position = position;

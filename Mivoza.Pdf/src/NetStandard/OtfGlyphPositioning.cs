@@ -4,26 +4,26 @@ namespace Mivoza.Pdf.NetStandard
     /// Reads a mark-to-mark attachment subtable. Every offset in the header is relative to the
     /// subtable start, and an offset of zero means that part is absent and its field stays null.
     /// </summary>
-    internal class StreamTree : FileScope
+    internal class OtfMarkMarkPosTable : FileScope
     {
         protected ushort generatorLength;
 
         private BookmarkSerializer filterSet;
         private BookmarkSerializer lockHeader;
         private EditorContext[] nodeHandle;
-        private OptionsAttribute[][] versionLength;
+        private OtfAnchorTable[][] versionLength;
 
-        public StreamTree()
+        public OtfMarkMarkPosTable()
         {
         }
 
         internal ushort AllocateFile { get => generatorLength; set => generatorLength = value; }
 
-        internal static StreamTree CheckTreeNode(System.IO.Stream variableToken)
+        internal static OtfMarkMarkPosTable CheckTreeNode(System.IO.Stream variableToken)
         {
             // Saved before any read, because every later Seek adds an offset to this position.
             long start = variableToken.Position;
-            StreamTree table = new StreamTree();
+            OtfMarkMarkPosTable table = new OtfMarkMarkPosTable();
             // All six header fields are read in order before any Seek. Moving a Seek earlier would
             // lose the stream position the next field depends on.
             table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard
             if (firstArrayOffset > 0)
             {
                 variableToken.Seek(start + firstArrayOffset, System.IO.SeekOrigin.Begin);
-                table.nodeHandle = SymbolCollection.CheckTreeNode(variableToken);
+                table.nodeHandle = OtfMarkArray.CheckTreeNode(variableToken);
             }
 
             if (secondArrayOffset > 0)
@@ -63,11 +63,11 @@ namespace Mivoza.Pdf.NetStandard
                 ushort recordCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
                 ushort[] anchorOffsets = new ushort[recordCount * classCount];
                 Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, anchorOffsets, ref table.isValid);
-                table.versionLength = new OptionsAttribute[(int)recordCount][];
+                table.versionLength = new OtfAnchorTable[(int)recordCount][];
 
                 for (int row = 0; row < recordCount; row++)
                 {
-                    table.versionLength[row] = new OptionsAttribute[(int)classCount];
+                    table.versionLength[row] = new OtfAnchorTable[(int)classCount];
                     for (int column = 0; column < classCount; column++)
                     {
                         // A zero offset leaves that anchor slot null, so callers must allow null
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.NetStandard
                             // Anchor offsets are relative to the start of this array, not to the
                             // subtable, so both offsets are added to start.
                             variableToken.Seek(start + secondArrayOffset + anchorOffsets[row * classCount + column], System.IO.SeekOrigin.Begin);
-                            table.versionLength[row][column] = OptionsAttribute.CheckTreeNode(variableToken);
+                            table.versionLength[row][column] = OtfAnchorTable.CheckTreeNode(variableToken);
                         }
                     }
                 }
@@ -92,14 +92,14 @@ namespace Mivoza.Pdf.NetStandard
         }
     }
 
-    internal class SymbolOptions : FileScope
+    internal class OtfPairPosTable : FileScope
     {
         protected ushort generatorLength;
         protected ushort nameDisposed;
         protected ushort activeGenerator;
         protected BookmarkSerializer containerHeader;
 
-        public SymbolOptions()
+        public OtfPairPosTable()
         {
         }
 
@@ -109,9 +109,9 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads a pair adjustment subtable of either format. It returns null when the format field
         /// cannot be read or is neither 1 nor 2.
         /// </summary>
-        internal static SymbolOptions CheckTreeNode(System.IO.Stream variableToken)
+        internal static OtfPairPosTable CheckTreeNode(System.IO.Stream variableToken)
         {
-            SymbolOptions table = null;
+            OtfPairPosTable table = null;
             bool isValid = true;
             ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref isValid);
             if (isValid)
@@ -122,21 +122,21 @@ namespace Mivoza.Pdf.NetStandard
                 switch (format)
                 {
                     case 1:
-                        table = ProjectSet.ReduceForm(variableToken);
+                        table = OtfPairPosFormat1.ReduceForm(variableToken);
                         break;
                     case 2:
-                        table = DialogManager.AllocateSelection(variableToken);
+                        table = OtfPairPosFormat2.AllocateSelection(variableToken);
                         break;
                 }
             }
             return table;
         }
     }
-    internal class ProjectSet : SymbolOptions
+    internal class OtfPairPosFormat1 : OtfPairPosTable
     {
-        private NetworkEventArgs[][] valuesSet;
+        private OtfPairValueRecord[][] valuesSet;
 
-        internal ProjectSet()
+        internal OtfPairPosFormat1()
         {
         }
 
@@ -144,10 +144,10 @@ namespace Mivoza.Pdf.NetStandard
         /// Format 1 has pair sets keyed by the first glyph's coverage index. Each pair holds a
         /// second glyph and up to two value records.
         /// </summary>
-        internal static ProjectSet ReduceForm(System.IO.Stream variableToken)
+        internal static OtfPairPosFormat1 ReduceForm(System.IO.Stream variableToken)
         {
             long start = variableToken.Position;
-            ProjectSet table = new ProjectSet();
+            OtfPairPosFormat1 table = new OtfPairPosFormat1();
             table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             // The two value format words decide whether each pair carries a first and a second
@@ -157,16 +157,16 @@ namespace Mivoza.Pdf.NetStandard
             ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             ushort[] setOffsets = new ushort[(int)setCount];
             Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, setOffsets, ref table.isValid);
-            table.valuesSet = new NetworkEventArgs[(int)setCount][];
+            table.valuesSet = new OtfPairValueRecord[(int)setCount][];
             // Each pair set is read at its offset from the subtable start. Each one is a count
             // followed by that many pair records.
             for (int set = 0; set < setCount; set++)
             {
                 variableToken.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
                 ushort pairCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-                table.valuesSet[set] = new NetworkEventArgs[(int)pairCount];
+                table.valuesSet[set] = new OtfPairValueRecord[(int)pairCount];
                 for (int pair = 0; pair < pairCount; pair++)
-                    table.valuesSet[set][pair] = NetworkEventArgs.CheckTreeNode(variableToken, true, table.nameDisposed, table.activeGenerator);
+                    table.valuesSet[set][pair] = OtfPairValueRecord.CheckTreeNode(variableToken, true, table.nameDisposed, table.activeGenerator);
             }
             // Coverage is read last because it needs a Seek away from the sequential pair data.
             if (coverageOffset > 0)
@@ -182,13 +182,13 @@ namespace Mivoza.Pdf.NetStandard
             return "Pair adjustment lookup - format 1";
         }
     }
-    internal class DialogManager : SymbolOptions
+    internal class OtfPairPosFormat2 : OtfPairPosTable
     {
         private ConditionCollection childId;
         private ConditionCollection nameHandle;
-        private NetworkEventArgs[][] pathCache;
+        private OtfPairValueRecord[][] pathCache;
 
-        internal DialogManager()
+        internal OtfPairPosFormat2()
         {
         }
 
@@ -196,10 +196,10 @@ namespace Mivoza.Pdf.NetStandard
         /// Format 2 has a class matrix with firstClassCount rows and secondClassCount columns. Each
         /// cell holds the value records for one pair of classes.
         /// </summary>
-        internal static DialogManager AllocateSelection(System.IO.Stream variableToken)
+        internal static OtfPairPosFormat2 AllocateSelection(System.IO.Stream variableToken)
         {
             long start = variableToken.Position;
-            DialogManager table = new DialogManager();
+            OtfPairPosFormat2 table = new OtfPairPosFormat2();
             table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             table.nameDisposed = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
@@ -209,13 +209,13 @@ namespace Mivoza.Pdf.NetStandard
             ushort firstClassCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             ushort secondClassCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             // With 3 first classes and 4 second classes, 12 cells are read row by row.
-            table.pathCache = new NetworkEventArgs[(int)firstClassCount][];
+            table.pathCache = new OtfPairValueRecord[(int)firstClassCount][];
 
             for (int row = 0; row < firstClassCount; row++)
             {
-                table.pathCache[row] = new NetworkEventArgs[(int)secondClassCount];
+                table.pathCache[row] = new OtfPairValueRecord[(int)secondClassCount];
                 for (int column = 0; column < secondClassCount; column++)
-                    table.pathCache[row][column] = NetworkEventArgs.CheckTreeNode(variableToken, false, table.nameDisposed, table.activeGenerator);
+                    table.pathCache[row][column] = OtfPairValueRecord.CheckTreeNode(variableToken, false, table.nameDisposed, table.activeGenerator);
             }
 
             // The coverage table and both class definitions are read after the matrix because each
@@ -246,13 +246,13 @@ namespace Mivoza.Pdf.NetStandard
         }
     }
 
-    internal class NetworkEventArgs : Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable
+    internal class OtfPairValueRecord : Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable
     {
         private ushort lastId;
-        private LineList variableEnabled;
-        private LineList generatorEnabled;
+        private OtfValueRecord variableEnabled;
+        private OtfValueRecord generatorEnabled;
 
-        public NetworkEventArgs()
+        public OtfPairValueRecord()
         {
         }
 
@@ -260,9 +260,9 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads one pair value entry. The stream must sit at the entry start, and how many bytes
         /// it consumes depends on the three arguments.
         /// </summary>
-        internal static NetworkEventArgs CheckTreeNode(System.IO.Stream variableToken, bool rootSession, ushort userDataLength, ushort propStoreMap)
+        internal static OtfPairValueRecord CheckTreeNode(System.IO.Stream variableToken, bool rootSession, ushort userDataLength, ushort propStoreMap)
         {
-            NetworkEventArgs record = new NetworkEventArgs();
+            OtfPairValueRecord record = new OtfPairValueRecord();
             // Only format 1 pair records begin with the second glyph id.
             if (rootSession)
             {
@@ -273,23 +273,23 @@ namespace Mivoza.Pdf.NetStandard
             // the field stays null.
             if (userDataLength != 0)
             {
-                record.variableEnabled = LineList.CheckTreeNode(variableToken);
+                record.variableEnabled = OtfValueRecord.CheckTreeNode(variableToken);
             }
 
             if (propStoreMap != 0)
             {
-                record.generatorEnabled = LineList.CheckTreeNode(variableToken);
+                record.generatorEnabled = OtfValueRecord.CheckTreeNode(variableToken);
             }
             return record;
         }
     }
-    internal class ClientDesigner : FileScope
+    internal class OtfSinglePosTable : FileScope
     {
         protected ushort generatorLength;
         protected ushort nodePosition;
         protected BookmarkSerializer containerHeader;
 
-        public ClientDesigner()
+        public OtfSinglePosTable()
         {
         }
 
@@ -299,9 +299,9 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads a single adjustment subtable of either format. It returns null when the format
         /// cannot be read or is not recognised.
         /// </summary>
-        internal static ClientDesigner CheckTreeNode(System.IO.Stream variableToken)
+        internal static OtfSinglePosTable CheckTreeNode(System.IO.Stream variableToken)
         {
-            ClientDesigner table = null;
+            OtfSinglePosTable table = null;
             bool isValid = true;
             ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref isValid);
             if (isValid)
@@ -312,37 +312,37 @@ namespace Mivoza.Pdf.NetStandard
                 switch (format)
                 {
                     case 1:
-                        table = DiskProvider.ReduceForm(variableToken);
+                        table = OtfSinglePosFormat1.ReduceForm(variableToken);
                         break;
                     case 2:
-                        table = BitmapSerializer.AllocateSelection(variableToken);
+                        table = OtfSinglePosFormat2.AllocateSelection(variableToken);
                         break;
                 }
             }
             return table;
         }
     }
-    internal class DiskProvider : ClientDesigner
+    internal class OtfSinglePosFormat1 : OtfSinglePosTable
     {
-        private LineList parentFilter;
+        private OtfValueRecord parentFilter;
 
-        internal DiskProvider()
+        internal OtfSinglePosFormat1()
         {
         }
 
         /// <summary>
         /// Format 1 applies one value record to every covered glyph.
         /// </summary>
-        internal static DiskProvider ReduceForm(System.IO.Stream variableToken)
+        internal static OtfSinglePosFormat1 ReduceForm(System.IO.Stream variableToken)
         {
             long start = variableToken.Position;
-            DiskProvider table = new DiskProvider();
+            OtfSinglePosFormat1 table = new OtfSinglePosFormat1();
             table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             table.nodePosition = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             // The value record directly follows the header. Coverage is read only afterwards,
             // because the Seek would move past it.
-            table.parentFilter = LineList.CheckTreeNode(variableToken);
+            table.parentFilter = OtfValueRecord.CheckTreeNode(variableToken);
             if (coverageOffset > 0)
             {
                 variableToken.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
@@ -356,29 +356,29 @@ namespace Mivoza.Pdf.NetStandard
             return "Single adjustment lookup - format 1";
         }
     }
-    internal class BitmapSerializer : ClientDesigner
+    internal class OtfSinglePosFormat2 : OtfSinglePosTable
     {
-        private LineList[] rootOutput;
+        private OtfValueRecord[] rootOutput;
 
-        internal BitmapSerializer()
+        internal OtfSinglePosFormat2()
         {
         }
 
         /// <summary>
         /// Format 2 has one value record for each coverage index, in coverage order.
         /// </summary>
-        internal static BitmapSerializer AllocateSelection(System.IO.Stream variableToken)
+        internal static OtfSinglePosFormat2 AllocateSelection(System.IO.Stream variableToken)
         {
             long start = variableToken.Position;
-            BitmapSerializer table = new BitmapSerializer();
+            OtfSinglePosFormat2 table = new OtfSinglePosFormat2();
             table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             table.nodePosition = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             ushort valueCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.rootOutput = new LineList[(int)valueCount];
+            table.rootOutput = new OtfValueRecord[(int)valueCount];
 
             for (int index = 0; index < valueCount; index++)
-                table.rootOutput[index] = LineList.CheckTreeNode(variableToken);
+                table.rootOutput[index] = OtfValueRecord.CheckTreeNode(variableToken);
 
             if (coverageOffset > 0)
             {
@@ -394,23 +394,23 @@ namespace Mivoza.Pdf.NetStandard
         }
     }
 
-    internal class LineList : Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable
+    internal class OtfValueRecord : Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable
     {
         private short nodeInitialized;
         private short idHandle;
         private short optionsSet;
         private short colorList;
 
-        public LineList()
+        public OtfValueRecord()
         {
         }
 
         /// <summary>
         /// Reads a fixed-size value record of four signed values followed by four unsigned values.
         /// </summary>
-        internal static LineList CheckTreeNode(System.IO.Stream variableToken)
+        internal static OtfValueRecord CheckTreeNode(System.IO.Stream variableToken)
         {
-            LineList value = new LineList();
+            OtfValueRecord value = new OtfValueRecord();
             value.nodeInitialized = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(variableToken, ref value.isValid);
             value.idHandle = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(variableToken, ref value.isValid);
             value.optionsSet = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(variableToken, ref value.isValid);
@@ -425,14 +425,14 @@ namespace Mivoza.Pdf.NetStandard
             return value;
         }
     }
-    internal class CommandSerializer : AspectSerializer
+    internal class OtfAlternateSubstTable : AspectSerializer
     {
         private ushort generatorLength;
         private ushort logHeader;
         private BookmarkSerializer containerHeader;
         private ushort[][] handlerInitialized;
 
-        public CommandSerializer()
+        public OtfAlternateSubstTable()
         {
         }
 
@@ -445,10 +445,10 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads an alternate substitution subtable, which has one alternate set for each coverage
         /// index.
         /// </summary>
-        internal static CommandSerializer CheckTreeNode(System.IO.Stream variableToken)
+        internal static OtfAlternateSubstTable CheckTreeNode(System.IO.Stream variableToken)
         {
             long start = variableToken.Position;
-            CommandSerializer table = new CommandSerializer();
+            OtfAlternateSubstTable table = new OtfAlternateSubstTable();
             table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             table.logHeader = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
@@ -510,27 +510,27 @@ namespace Mivoza.Pdf.NetStandard
             return "Alternate lookup";
         }
     }
-    internal class PcitureToken : AspectSerializer
+    internal class OtfChainContextSubstTable : AspectSerializer
     {
         protected ushort generatorLength;
 
-        private ReferenceCollection timerInstance;
+        private OtfGsubTable timerInstance;
 
-        public PcitureToken()
+        public OtfChainContextSubstTable()
         {
         }
 
         internal ushort AllocateFile { get => generatorLength; set => generatorLength = value; }
 
-        internal ReferenceCollection OrderToolbar { get => timerInstance; set => timerInstance = value; }
+        internal OtfGsubTable OrderToolbar { get => timerInstance; set => timerInstance = value; }
 
         /// <summary>
         /// Reads a chaining context subtable of format 1, 2 or 3. Any other format, or an
         /// unreadable format word, gives null.
         /// </summary>
-        internal static PcitureToken CheckTreeNode(System.IO.Stream variableToken, ReferenceCollection rootSession)
+        internal static OtfChainContextSubstTable CheckTreeNode(System.IO.Stream variableToken, OtfGsubTable rootSession)
         {
-            PcitureToken table = null;
+            OtfChainContextSubstTable table = null;
             bool isValid = true;
             ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref isValid);
             if (isValid)
@@ -541,13 +541,13 @@ namespace Mivoza.Pdf.NetStandard
                 switch (format)
                 {
                     case 1:
-                        table = DockingPaneType.ReduceForm(variableToken);
+                        table = OtfChainContextSubstFormat1.ReduceForm(variableToken);
                         break;
                     case 2:
-                        table = PcitureSet.AllocateSelection(variableToken);
+                        table = OtfChainContextSubstFormat2.AllocateSelection(variableToken);
                         break;
                     case 3:
-                        table = PcitureScope.UpdateStub(variableToken);
+                        table = OtfChainContextSubstFormat3.UpdateStub(variableToken);
                         break;
                 }
             }
@@ -575,22 +575,22 @@ namespace Mivoza.Pdf.NetStandard
         }
     }
 
-    internal class DockingPaneType : PcitureToken
+    internal class OtfChainContextSubstFormat1 : OtfChainContextSubstTable
     {
         private BookmarkSerializer containerHeader;
         private MethodSerializer[][] logCache;
 
-        internal DockingPaneType()
+        internal OtfChainContextSubstFormat1()
         {
         }
 
         /// <summary>
         /// Format 1 has rule sets keyed by coverage index. Each rule matches literal glyph ids.
         /// </summary>
-        internal static DockingPaneType ReduceForm(System.IO.Stream variableToken)
+        internal static OtfChainContextSubstFormat1 ReduceForm(System.IO.Stream variableToken)
         {
             long start = variableToken.Position;
-            DockingPaneType table = new DockingPaneType();
+            OtfChainContextSubstFormat1 table = new OtfChainContextSubstFormat1();
             table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
@@ -738,7 +738,7 @@ namespace Mivoza.Pdf.NetStandard
             return "Chaining context lookup - format 1";
         }
     }
-    internal class PcitureSet : PcitureToken
+    internal class OtfChainContextSubstFormat2 : OtfChainContextSubstTable
     {
         private BookmarkSerializer containerHeader;
         private ConditionCollection nextLock;
@@ -746,7 +746,7 @@ namespace Mivoza.Pdf.NetStandard
         private ConditionCollection queryCount;
         private GroupSite[][] fontHeader;
 
-        internal PcitureSet()
+        internal OtfChainContextSubstFormat2()
         {
         }
 
@@ -754,10 +754,10 @@ namespace Mivoza.Pdf.NetStandard
         /// Format 2 matches glyph classes instead of glyph ids, using separate class definitions
         /// for backtrack, input and lookahead.
         /// </summary>
-        internal static PcitureSet AllocateSelection(System.IO.Stream variableToken)
+        internal static OtfChainContextSubstFormat2 AllocateSelection(System.IO.Stream variableToken)
         {
             long start = variableToken.Position;
-            PcitureSet table = new PcitureSet();
+            OtfChainContextSubstFormat2 table = new OtfChainContextSubstFormat2();
             table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
             ushort backtrackClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);

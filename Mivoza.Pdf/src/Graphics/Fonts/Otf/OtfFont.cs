@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         bool isSubset;
         byte[] rawData;
         OtfFeatureOptions context;
-        ReferenceCollection ownerDocument;
+        OtfGsubTable ownerDocument;
         bool isDocumentSpecificData = true;
         Dictionary<int, char> keys;
         double[] widthCache;
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             internal set { postTable = value; }
         }
 
-        internal ReferenceCollection OwnerDocument
+        internal OtfGsubTable OwnerDocument
         {
             get { return ownerDocument; }
             set { ownerDocument = value; }
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         {
             get
             {
-                PartitionQueue nameTable = GetFontTable(OtfTableTag.Name) as PartitionQueue;
+                OtfNameTable nameTable = GetFontTable(OtfTableTag.Name) as OtfNameTable;
 
                 if (nameTable != null)
                     return nameTable.UncheckSymbol;
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             // low 16 bits, e.g. left 3 and right 5 give 0x00030005; indices above 65535 would
             // overlap.
             uint tag = (uint)((leftGlyph << 16) + rightGlyph);
-            PaneEditor kerningTable = GetFontTable(OtfTableTag.Kern) as PaneEditor;
+            OtfKernTable kerningTable = GetFontTable(OtfTableTag.Kern) as OtfKernTable;
             if (kerningTable == null)
                 return 0;
             // Subtables are searched in order and the first one that holds the pair wins; a pair
@@ -1019,7 +1019,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             string afamily = "Unknown";
 
-            PartitionQueue nametable = GetFontTable(OtfTableTag.Name) as PartitionQueue;
+            OtfNameTable nametable = GetFontTable(OtfTableTag.Name) as OtfNameTable;
             if (nametable != null)
                 afamily = nametable.DetachVector;
 

@@ -127,8 +127,8 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                             break;
                             
                         case OtfTableTag.Gsub:
-                            table = Mivoza.Pdf.NetStandard.ReferenceCollection.CheckTreeNode(otfStream, tableLength, context);
-                            otfFont.OwnerDocument = table as Mivoza.Pdf.NetStandard.ReferenceCollection;
+                            table = Mivoza.Pdf.NetStandard.OtfGsubTable.CheckTreeNode(otfStream, tableLength, context);
+                            otfFont.OwnerDocument = table as Mivoza.Pdf.NetStandard.OtfGsubTable;
                             break;
 
                         case OtfTableTag.Head:
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                             break;
 
                         case OtfTableTag.Kern:
-                            table = Mivoza.Pdf.NetStandard.PaneEditor.CheckTreeNode(otfStream, tableLength, otfFont.HeadTable.UnitsPerEm);
+                            table = Mivoza.Pdf.NetStandard.OtfKernTable.CheckTreeNode(otfStream, tableLength, otfFont.HeadTable.UnitsPerEm);
                             break;
 
                         case OtfTableTag.Loca:
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                             break;
 
                         case OtfTableTag.Name:
-                            table = Mivoza.Pdf.NetStandard.PartitionQueue.CheckTreeNode(otfStream, tableLength);
+                            table = Mivoza.Pdf.NetStandard.OtfNameTable.CheckTreeNode(otfStream, tableLength);
                             break;
 
                         case OtfTableTag.Os2:

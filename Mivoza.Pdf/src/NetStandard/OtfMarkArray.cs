@@ -6,9 +6,9 @@ namespace Mivoza.Pdf.NetStandard;
 /// <summary>
 /// Reads a mark array: a count followed by one record per mark.
 /// </summary>
-internal class SymbolCollection : OtfTable
+internal class OtfMarkArray : OtfTable
 {
-    public SymbolCollection()
+    public OtfMarkArray()
     {
     }
 

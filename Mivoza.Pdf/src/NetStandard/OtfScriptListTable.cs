@@ -8,12 +8,12 @@ namespace Mivoza.Pdf.NetStandard
     /// Represents the ScriptList of a GSUB/GPOS table: the script tags and, per script, the
     /// feature indices of its default language system.
     /// </summary>
-    internal class NetworkCollection : OtfTable
+    internal class OtfScriptListTable : OtfTable
     {
         private ushort scriptCount;
         private Dictionary<uint, ushort[]> scripts;
 
-        internal NetworkCollection()
+        internal OtfScriptListTable()
         {
             scripts = new Dictionary<uint, ushort[]>();
         }
@@ -31,10 +31,10 @@ namespace Mivoza.Pdf.NetStandard
             get { return scripts; }
         }
 
-        internal static NetworkCollection CheckTreeNode(Stream variableToken, int rootSession)
+        internal static OtfScriptListTable CheckTreeNode(Stream variableToken, int rootSession)
         {
             long originalPos = variableToken.Position;
-            NetworkCollection table = new NetworkCollection();
+            OtfScriptListTable table = new OtfScriptListTable();
 
             if (rootSession > 0)
                 table.IsValid = (originalPos + rootSession <= variableToken.Length);

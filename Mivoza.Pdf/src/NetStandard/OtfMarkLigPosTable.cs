@@ -6,15 +6,15 @@ namespace Mivoza.Pdf.NetStandard;
 /// <summary>
 /// Mark-to-ligature attachment subtable in format 1.
 /// </summary>
-internal class StreamSerializer : FileScope
+internal class OtfMarkLigPosTable : FileScope
 {
     protected ushort generatorLength;
     private BookmarkSerializer cancelHandle;
     private BookmarkSerializer queryCollection;
     private EditorContext[] valuesCache;
-    private OptionsAttribute[][][] firstData;
+    private OtfAnchorTable[][][] firstData;
 
-    public StreamSerializer()
+    public OtfMarkLigPosTable()
     {
     }
 
@@ -24,11 +24,11 @@ internal class StreamSerializer : FileScope
         set { generatorLength = value; }
     }
 
-    internal new static StreamSerializer CheckTreeNode(Stream variableToken)
+    internal new static OtfMarkLigPosTable CheckTreeNode(Stream variableToken)
     {
         // Every top-level offset is relative to this starting position.
         long position = variableToken.Position;
-        var streamSerializer = new StreamSerializer();
+        var streamSerializer = new OtfMarkLigPosTable();
         streamSerializer.generatorLength = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
         ushort markCoverageOffset = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
         ushort ligatureCoverageOffset = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
@@ -50,7 +50,7 @@ internal class StreamSerializer : FileScope
         if (offset > 0)
         {
             variableToken.Seek(position + offset, SeekOrigin.Begin);
-            streamSerializer.valuesCache = SymbolCollection.CheckTreeNode(variableToken);
+            streamSerializer.valuesCache = OtfMarkArray.CheckTreeNode(variableToken);
         }
 
         if (ligatureArrayOffset > 0)
@@ -60,21 +60,21 @@ internal class StreamSerializer : FileScope
             ushort[] array = new ushort[(int)ligatureCount];
             OtfTable.BuildAssembly(variableToken, array, ref streamSerializer.isValid);
             // Indexed by ligature, then component, then mark class.
-            streamSerializer.firstData = new OptionsAttribute[(int)ligatureCount][][];
+            streamSerializer.firstData = new OtfAnchorTable[(int)ligatureCount][][];
             for (int i = 0; i < ligatureCount; i++)
             {
                 // A ligature attach table offset is relative to the ligature array; a zero offset
                 // is not skipped here.
                 variableToken.Seek(position + ligatureArrayOffset + array[i], SeekOrigin.Begin);
                 ushort componentCount = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
-                streamSerializer.firstData[i] = new OptionsAttribute[(int)componentCount][];
+                streamSerializer.firstData[i] = new OtfAnchorTable[(int)componentCount][];
                 // Anchors are row-major by component, so component j and class k are at index j
                 // times classCount plus k.
                 ushort[] array2 = new ushort[(int)componentCount * (int)classCount];
                 OtfTable.BuildAssembly(variableToken, array2, ref streamSerializer.isValid);
                 for (int j = 0; j < componentCount; j++)
                 {
-                    streamSerializer.firstData[i][j] = new OptionsAttribute[(int)classCount];
+                    streamSerializer.firstData[i][j] = new OtfAnchorTable[(int)classCount];
                     for (int k = 0; k < classCount; k++)
                     {
                         // A zero anchor offset means that component has no anchor for the class.
@@ -83,7 +83,7 @@ internal class StreamSerializer : FileScope
                             // Anchor offsets are relative to their ligature attach table, so three
                             // offsets are added to the subtable start.
                             variableToken.Seek(position + ligatureArrayOffset + array[i] + array2[j * (int)classCount + k], SeekOrigin.Begin);
-                            streamSerializer.firstData[i][j][k] = OptionsAttribute.CheckTreeNode(variableToken);
+                            streamSerializer.firstData[i][j][k] = OtfAnchorTable.CheckTreeNode(variableToken);
                         }
                     }
                 }

@@ -6,15 +6,15 @@ namespace Mivoza.Pdf.NetStandard;
 /// <summary>
 /// Mark-to-base attachment subtable in format 1.
 /// </summary>
-internal class ViewEditor : FileScope
+internal class OtfMarkBasePosTable : FileScope
 {
     protected ushort generatorLength;
     private BookmarkSerializer cancelHandle;
     private BookmarkSerializer generatorInstance;
     private EditorContext[] valuesCache;
-    private OptionsAttribute[][] previousColor;
+    private OtfAnchorTable[][] previousColor;
 
-    public ViewEditor()
+    public OtfMarkBasePosTable()
     {
     }
 
@@ -24,11 +24,11 @@ internal class ViewEditor : FileScope
         set { generatorLength = value; }
     }
 
-    internal new static ViewEditor CheckTreeNode(Stream variableToken)
+    internal new static OtfMarkBasePosTable CheckTreeNode(Stream variableToken)
     {
         // Every top-level offset is relative to this starting position.
         long position = variableToken.Position;
-        var viewEditor = new ViewEditor();
+        var viewEditor = new OtfMarkBasePosTable();
         viewEditor.generatorLength = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
         ushort markCoverageOffset = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
         ushort baseCoverageOffset = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
@@ -50,7 +50,7 @@ internal class ViewEditor : FileScope
         if (offset > 0)
         {
             variableToken.Seek(position + offset, SeekOrigin.Begin);
-            viewEditor.valuesCache = SymbolCollection.CheckTreeNode(variableToken);
+            viewEditor.valuesCache = OtfMarkArray.CheckTreeNode(variableToken);
         }
 
         // The base array holds a base count and then baseCount by classCount anchor offsets,
@@ -63,10 +63,10 @@ internal class ViewEditor : FileScope
             // 2.
             ushort[] array = new ushort[(int)baseCount * (int)classCount];
             OtfTable.BuildAssembly(variableToken, array, ref viewEditor.isValid);
-            viewEditor.previousColor = new OptionsAttribute[(int)baseCount][];
+            viewEditor.previousColor = new OtfAnchorTable[(int)baseCount][];
             for (int i = 0; i < baseCount; i++)
             {
-                viewEditor.previousColor[i] = new OptionsAttribute[(int)classCount];
+                viewEditor.previousColor[i] = new OtfAnchorTable[(int)classCount];
                 for (int j = 0; j < classCount; j++)
                 {
                     if (array[i * (int)classCount + j] != 0)
@@ -74,7 +74,7 @@ internal class ViewEditor : FileScope
                         // Anchor offsets are relative to the base array, not to the subtable
                         // start.
                         variableToken.Seek(position + baseArrayOffset + array[i * (int)classCount + j], SeekOrigin.Begin);
-                        viewEditor.previousColor[i][j] = OptionsAttribute.CheckTreeNode(variableToken);
+                        viewEditor.previousColor[i][j] = OtfAnchorTable.CheckTreeNode(variableToken);
                     }
                 }
             }

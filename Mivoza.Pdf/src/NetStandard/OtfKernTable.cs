@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Represents PDF 'KERN' OTF table class.
     /// </summary>
-    internal class PaneEditor : OtfTable
+    internal class OtfKernTable : OtfTable
     {
         #region Fields
 
@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
 
         #region Constructors
 
-        internal PaneEditor()
+        internal OtfKernTable()
         {
             tag = OtfTableTag.Kern;
         }
@@ -39,10 +39,10 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads the kern header version and subtable count, then each subtable in sequence; each
         /// subtable leaves the stream at the end of its own pairs.
         /// </summary>
-        internal static PaneEditor CheckTreeNode(Stream stream, uint tableLength, ushort unitsPerEm)
+        internal static OtfKernTable CheckTreeNode(Stream stream, uint tableLength, ushort unitsPerEm)
         {
             long start = stream.Position;
-            PaneEditor table = new PaneEditor();
+            OtfKernTable table = new OtfKernTable();
             if (tableLength > 0)
                 table.IsValid = (start + tableLength) <= stream.Length;
 

@@ -7,13 +7,13 @@ namespace Mivoza.Pdf.NetStandard;
 /// Extension positioning subtable, which points on to a subtable of another lookup type through a
 /// 32-bit offset.
 /// </summary>
-internal class PaneAttribute : AspectSerializer
+internal class OtfExtensionPosTable : AspectSerializer
 {
-    public PaneAttribute()
+    public OtfExtensionPosTable()
     {
     }
 
-    internal static FileScope CheckTreeNode(Stream variableToken, NetworkToken rootSession, out ushort userDataLength)
+    internal static FileScope CheckTreeNode(Stream variableToken, OtfGposTable rootSession, out ushort userDataLength)
     {
         long position = variableToken.Position;
         bool generatorAvailable = true;
@@ -27,21 +27,21 @@ internal class PaneAttribute : AspectSerializer
         switch (userDataLength)
         {
             case 1:
-                return ClientDesigner.CheckTreeNode(variableToken);
+                return OtfSinglePosTable.CheckTreeNode(variableToken);
             case 2:
-                return SymbolOptions.CheckTreeNode(variableToken);
+                return OtfPairPosTable.CheckTreeNode(variableToken);
             case 3:
                 return DockingPaneList.CheckTreeNode(variableToken);
             case 4:
-                return ViewEditor.CheckTreeNode(variableToken);
+                return OtfMarkBasePosTable.CheckTreeNode(variableToken);
             case 5:
-                return StreamSerializer.CheckTreeNode(variableToken);
+                return OtfMarkLigPosTable.CheckTreeNode(variableToken);
             case 6:
-                return StreamTree.CheckTreeNode(variableToken);
+                return OtfMarkMarkPosTable.CheckTreeNode(variableToken);
             case 7:
-                return ProjectScope.CheckTreeNode(variableToken, rootSession);
+                return OtfContextPosTable.CheckTreeNode(variableToken, rootSession);
             case 8:
-                return XmlFileInfo.CheckTreeNode(variableToken, rootSession);
+                return OtfChainContextPosTable.CheckTreeNode(variableToken, rootSession);
             // An unknown wrapped type returns null, while the type is still passed out.
             default:
                 return null;

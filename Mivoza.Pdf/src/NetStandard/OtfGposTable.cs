@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Represents PDF 'GSUB' OTF table class.
     /// </summary>
-    internal class NetworkToken : OtfTable
+    internal class OtfGposTable : OtfTable
     {
         #region Fields
 
@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
         private ushort scriptListOffset;
         private ushort featureListOffset;
         private ushort lookupListOffset;
-        private NetworkCollection scriptList;
+        private OtfScriptListTable scriptList;
         private ActivatorDictionary featureList;
         private DeploymentStack lookupList;
 
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
 
         #region Constructors
 
-        internal NetworkToken()
+        internal OtfGposTable()
         {
             tag = OtfTableTag.Gsub;
         }
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
             set { lookupListOffset = value; }
         }
 
-        internal NetworkCollection BatchBuildPciture
+        internal OtfScriptListTable BatchBuildPciture
         {
             get { return scriptList; }
             set { scriptList = value; }
@@ -89,10 +89,10 @@ namespace Mivoza.Pdf.NetStandard
         /// the table start, so the stream must be positioned at the table start on entry. The
         /// stream is left wherever the lookup list parse ends, not after the header.
         /// </summary>
-        internal static NetworkToken CheckTreeNode(Stream stream, uint tableLength, OtfFeatureOptions context)
+        internal static OtfGposTable CheckTreeNode(Stream stream, uint tableLength, OtfFeatureOptions context)
         {
             long start = stream.Position;
-            NetworkToken table = new NetworkToken();
+            OtfGposTable table = new OtfGposTable();
             // A length of zero skips the bounds check, leaving validity at its default; nested
             // lists are parsed with zero for that reason.
             if (tableLength > 0)
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.NetStandard
             // Offsets are 16-bit, so every list must lie within 65535 bytes of the table start.
             // The seeks happen even when the header read already marked the table invalid.
             stream.Seek(start + table.scriptListOffset, SeekOrigin.Begin);
-            table.scriptList = NetworkCollection.CheckTreeNode(stream, 0);
+            table.scriptList = OtfScriptListTable.CheckTreeNode(stream, 0);
 
             stream.Seek(start + table.featureListOffset, SeekOrigin.Begin);
             table.featureList = ActivatorDictionary.CheckTreeNode(stream, 0, context);

@@ -7,19 +7,19 @@ namespace Mivoza.Pdf.NetStandard;
 /// Context positioning subtable in format 3, with one coverage per input position and a list of
 /// lookup records.
 /// </summary>
-internal class VectorInfo : ProjectScope
+internal class OtfContextPosFormat3 : OtfContextPosTable
 {
     private BookmarkSerializer[] syncObjectEnabled;
     private ushort[] lastCancel;
 
-    internal VectorInfo()
+    internal OtfContextPosFormat3()
     {
     }
 
-    internal static VectorInfo UpdateStub(Stream variableToken)
+    internal static OtfContextPosFormat3 UpdateStub(Stream variableToken)
     {
         long position = variableToken.Position;
-        var vectorInfo = new VectorInfo();
+        var vectorInfo = new OtfContextPosFormat3();
         vectorInfo.generatorLength = OtfTable.ClearStream(variableToken, ref vectorInfo.isValid);
         // The two counts come before both arrays, so the lookup count is read before the coverage
         // offsets.

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Represents PDF 'NAME' OTF table 'nameRecord' structure class.
     /// </summary>
-    internal class PartitionSettings : OtfTable
+    internal class OtfNameRecord : OtfTable
     {
         #region Fields
 
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 
         #region Constructors
 
-        internal PartitionSettings()
+        internal OtfNameRecord()
         {
         }
 
@@ -69,10 +69,10 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads one fixed 12-byte name record of six ushorts; string bytes are read later by the
         /// name table.
         /// </summary>
-        internal static PartitionSettings CheckTreeNode(Stream stream, int tableLength)
+        internal static OtfNameRecord CheckTreeNode(Stream stream, int tableLength)
         {
             long start = stream.Position;
-            PartitionSettings record = new PartitionSettings();
+            OtfNameRecord record = new OtfNameRecord();
             if (tableLength > 0)
                 record.IsValid = (start + tableLength) <= stream.Length;
 

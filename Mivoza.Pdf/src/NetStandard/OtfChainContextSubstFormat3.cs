@@ -4,7 +4,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <remarks/>
-    internal class PcitureScope : PcitureToken
+    internal class OtfChainContextSubstFormat3 : OtfChainContextSubstTable
     {
         /// <remarks/>
         private BookmarkSerializer[] lastKeywords;
@@ -19,15 +19,15 @@ namespace Mivoza.Pdf.NetStandard
         private ushort[] lastCancel;
 
         /// <remarks/>
-        internal PcitureScope()
+        internal OtfChainContextSubstFormat3()
         {
         }
 
         /// <remarks/>
-        internal static PcitureScope UpdateStub(Stream variableToken)
+        internal static OtfChainContextSubstFormat3 UpdateStub(Stream variableToken)
         {
             long offset = variableToken.Position;
-            PcitureScope retval = new PcitureScope();
+            OtfChainContextSubstFormat3 retval = new OtfChainContextSubstFormat3();
             retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
             ushort backdrop = OtfTable.ClearStream(variableToken, ref retval.isValid);
             ushort[] lastRequest = new ushort[backdrop];

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
     /// by advanced typographic connections in writing systems such as Latin, Arabic, Hebrew,
     /// Devanagari, Gurmukhi, etc.
     /// </summary>
-    internal class PcitureService : AspectSerializer
+    internal class OtfLigatureSubstTable : AspectSerializer
     {
         /// <remarks/>
         private ushort generatorLength;
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
         private PcitureList[][] lastOutput;// For first glyph in the sequence, the array of ligatures
 
         /// <remarks/>
-        public PcitureService()
+        public OtfLigatureSubstTable()
         {
         }
 
@@ -78,10 +78,10 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static PcitureService CheckTreeNode(Stream variableToken)
+        internal static OtfLigatureSubstTable CheckTreeNode(Stream variableToken)
         {
             long offset = variableToken.Position;
-            PcitureService retval = new PcitureService();
+            OtfLigatureSubstTable retval = new OtfLigatureSubstTable();
             retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
             retval.logHeader = OtfTable.ClearStream(variableToken, ref retval.isValid);
             ushort cacheKey = OtfTable.ClearStream(variableToken, ref retval.isValid);

@@ -6,12 +6,12 @@ namespace Mivoza.Pdf.NetStandard;
 /// <summary>
 /// Context positioning subtable in format 1, with rule sets indexed by coverage.
 /// </summary>
-internal class ProjectToken : ProjectScope
+internal class OtfContextPosFormat1 : OtfContextPosTable
 {
     private BookmarkSerializer containerHeader;
     private DialogInvoker[][] timerCount;
 
-    internal ProjectToken()
+    internal OtfContextPosFormat1()
     {
     }
 
@@ -19,10 +19,10 @@ internal class ProjectToken : ProjectScope
     /// Offsets are taken relative to the stream position on entry, which must be the subtable
     /// start.
     /// </summary>
-    internal static ProjectToken ReduceForm(Stream variableToken)
+    internal static OtfContextPosFormat1 ReduceForm(Stream variableToken)
     {
         long position = variableToken.Position;
-        var projectToken = new ProjectToken();
+        var projectToken = new OtfContextPosFormat1();
         projectToken.generatorLength = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
         ushort offset = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
         ushort setCount = OtfTable.ClearStream(variableToken, ref projectToken.isValid);

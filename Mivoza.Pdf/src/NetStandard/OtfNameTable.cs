@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Represents PDF 'NAME' OTF table class.
     /// </summary>
-    internal class PartitionQueue : OtfTable
+    internal class OtfNameTable : OtfTable
     {
         #region Fields
 
@@ -17,13 +17,13 @@ namespace Mivoza.Pdf.NetStandard
         private ushort format;
         private ushort count;
         private ushort stringOffset;
-        private PartitionSettings[] nameRecords;
+        private OtfNameRecord[] nameRecords;
 
         #endregion Fields
 
         #region Constructors
 
-        internal PartitionQueue()
+        internal OtfNameTable()
         {
             tag = OtfTableTag.Name;
             postScriptName = "Unknown";
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.NetStandard
             set { stringOffset = value; }
         }
 
-        internal PartitionSettings[] CheckFunction
+        internal OtfNameRecord[] CheckFunction
         {
             get { return nameRecords; }
             set { nameRecords = value; }
@@ -78,21 +78,21 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads all name records first, then seeks to each string at table start plus stringOffset
         /// plus record offset, so records must be read before any string.
         /// </summary>
-        internal static PartitionQueue CheckTreeNode(Stream stream, uint tableLength)
+        internal static OtfNameTable CheckTreeNode(Stream stream, uint tableLength)
         {
             long start = stream.Position;
-            PartitionQueue table = new PartitionQueue();
+            OtfNameTable table = new OtfNameTable();
             if (tableLength > 0)
                 table.IsValid = (start + tableLength) <= stream.Length;
 
             table.format = ClearStream(stream, ref table.isValid);
             table.count = ClearStream(stream, ref table.isValid);
             table.stringOffset = ClearStream(stream, ref table.isValid);
-            table.nameRecords = new PartitionSettings[table.count];
+            table.nameRecords = new OtfNameRecord[table.count];
 
             for (int index = 0; index < table.count; index++)
             {
-                table.nameRecords[index] = PartitionSettings.CheckTreeNode(stream, 0);
+                table.nameRecords[index] = OtfNameRecord.CheckTreeNode(stream, 0);
             }
 
             for (int index = 0; index < table.count; index++)

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard {
 	/// <summary>
 	/// Multiple substitution subtable
 	/// </summary>
-	internal class VectorType : AspectSerializer
+	internal class OtfMultipleSubstTable : AspectSerializer
 	{
 		/// <summary>
 		/// Format identifier
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard {
 
 		private ushort[][] rootUri;
 
-		public VectorType()
+		public OtfMultipleSubstTable()
 		{
 		}
 
@@ -82,10 +82,10 @@ namespace Mivoza.Pdf.NetStandard {
 	   /// Reads the subtable starting at the stream's current position; every offset in it is
 	   /// relative to that start, so the position is captured before any read.
 	   /// </summary>
-	   internal static VectorType CheckTreeNode(Stream variableToken)
+	   internal static OtfMultipleSubstTable CheckTreeNode(Stream variableToken)
 	   {
 		   long originalPos = variableToken.Position;
-		   VectorType table = new VectorType();
+		   OtfMultipleSubstTable table = new OtfMultipleSubstTable();
 
 		   table.generatorLength = ClearStream(variableToken, ref  table.isValid);
 

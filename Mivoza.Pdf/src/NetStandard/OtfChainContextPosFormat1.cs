@@ -7,12 +7,12 @@ namespace Mivoza.Pdf.NetStandard;
 /// Parses a chaining context positioning subtable in format 1, where rules are grouped into sets
 /// indexed by coverage.
 /// </summary>
-internal class NodeInfo : XmlFileInfo
+internal class OtfChainContextPosFormat1 : OtfChainContextPosTable
 {
     private BookmarkSerializer containerHeader;
     private MethodSerializer[][] logCache;
 
-    internal NodeInfo()
+    internal OtfChainContextPosFormat1()
     {
     }
 
@@ -20,10 +20,10 @@ internal class NodeInfo : XmlFileInfo
     /// The stream must sit at the subtable start, because every offset read here is added to that
     /// saved position.
     /// </summary>
-    internal static NodeInfo ReduceForm(Stream variableToken)
+    internal static OtfChainContextPosFormat1 ReduceForm(Stream variableToken)
     {
         long position = variableToken.Position;
-        var nodeInfo = new NodeInfo();
+        var nodeInfo = new OtfChainContextPosFormat1();
         nodeInfo.generatorLength = OtfTable.ClearStream(variableToken, ref nodeInfo.isValid);
         ushort offset = OtfTable.ClearStream(variableToken, ref nodeInfo.isValid);
         ushort setCount = OtfTable.ClearStream(variableToken, ref nodeInfo.isValid);

@@ -6,12 +6,12 @@ namespace Mivoza.Pdf.NetStandard;
 /// <summary>
 /// Base type for context positioning subtables; the format word selects the concrete subclass.
 /// </summary>
-internal class ProjectScope : FileScope
+internal class OtfContextPosTable : FileScope
 {
     protected ushort generatorLength;
-    private NetworkToken timerInstance;
+    private OtfGposTable timerInstance;
 
-    public ProjectScope()
+    public OtfContextPosTable()
     {
     }
 
@@ -21,15 +21,15 @@ internal class ProjectScope : FileScope
         set { generatorLength = value; }
     }
 
-    internal NetworkToken OrderToolbar
+    internal OtfGposTable OrderToolbar
     {
         get { return timerInstance; }
         set { timerInstance = value; }
     }
 
-    internal new static ProjectScope CheckTreeNode(Stream variableToken, NetworkToken rootSession)
+    internal new static OtfContextPosTable CheckTreeNode(Stream variableToken, OtfGposTable rootSession)
     {
-        ProjectScope projectScope = null;
+        OtfContextPosTable projectScope = null;
         bool formatValid = true;
         // The format is only peeked at; the stream is stepped back 2 bytes so the chosen parser
         // reads it again as its own first field.
@@ -40,13 +40,13 @@ internal class ProjectScope : FileScope
             switch (format)
             {
                 case 1:
-                    projectScope = ProjectToken.ReduceForm(variableToken);
+                    projectScope = OtfContextPosFormat1.ReduceForm(variableToken);
                     break;
                 case 2:
-                    projectScope = ProjectQueue.AllocateSelection(variableToken);
+                    projectScope = OtfContextPosFormat2.AllocateSelection(variableToken);
                     break;
                 case 3:
-                    projectScope = VectorInfo.UpdateStub(variableToken);
+                    projectScope = OtfContextPosFormat3.UpdateStub(variableToken);
                     break;
             }
         }

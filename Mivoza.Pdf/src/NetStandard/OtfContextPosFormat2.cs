@@ -7,13 +7,13 @@ namespace Mivoza.Pdf.NetStandard;
 /// Context positioning subtable in format 2, with a coverage and a class definition, and rule sets
 /// indexed by class.
 /// </summary>
-internal class ProjectQueue : ProjectScope
+internal class OtfContextPosFormat2 : OtfContextPosTable
 {
     private BookmarkSerializer containerHeader;
     private ConditionCollection logLength;
     private DialogInvoker[][] timerCount;
 
-    internal ProjectQueue()
+    internal OtfContextPosFormat2()
     {
     }
 
@@ -21,10 +21,10 @@ internal class ProjectQueue : ProjectScope
     /// All offsets are measured from the stream position on entry, which must be the subtable
     /// start.
     /// </summary>
-    internal static ProjectQueue AllocateSelection(Stream variableToken)
+    internal static OtfContextPosFormat2 AllocateSelection(Stream variableToken)
     {
         long position = variableToken.Position;
-        var projectQueue = new ProjectQueue();
+        var projectQueue = new OtfContextPosFormat2();
         projectQueue.generatorLength = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
         ushort offset = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
         ushort offset2 = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);

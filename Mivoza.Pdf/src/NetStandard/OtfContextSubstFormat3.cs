@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Each glyph in the input sequence is matched against its own coverage table.
     /// </summary> 
-    internal class PageStack : DeploymentDictionary
+    internal class OtfContextSubstFormat3 : DeploymentDictionary
     {
         /// <summary>
         /// Array of lookup records
@@ -19,15 +19,15 @@ namespace Mivoza.Pdf.NetStandard
         private BookmarkSerializer[] syncObjectEnabled;
 
         /// <remarks/>
-        internal PageStack()
+        internal OtfContextSubstFormat3()
         {
         }
 
         /// <remarks/>
-        internal static PageStack UpdateStub(Stream variableToken)
+        internal static OtfContextSubstFormat3 UpdateStub(Stream variableToken)
         {
             long offset = variableToken.Position;
-            PageStack retval = new PageStack();
+            OtfContextSubstFormat3 retval = new OtfContextSubstFormat3();
             retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
             ushort backdrop = OtfTable.ClearStream(variableToken, ref retval.isValid);
             ushort dataView = OtfTable.ClearStream(variableToken, ref retval.isValid);

@@ -5,14 +5,14 @@ using System;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class ReferenceCollection : OtfTable
+    internal class OtfGsubTable : OtfTable
     {
         private ushort variableToken;
         private ushort rootSession;
         private ushort lastCategory;
         private ushort currentWrapper;
         private ushort lineMap;
-        private NetworkCollection idCollection;
+        private OtfScriptListTable idCollection;
         private ActivatorDictionary lastData;
         private DeploymentStack previousUri;
         private List<int> nextTimer;
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal NetworkCollection BatchBuildPciture
+        internal OtfScriptListTable BatchBuildPciture
         {
             get
             {
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal ReferenceCollection()
+        internal OtfGsubTable()
         {
             tag = OtfTableTag.Gsub;
 
@@ -142,10 +142,10 @@ namespace Mivoza.Pdf.NetStandard
             childFilter = new List<int>();
         }
 
-        internal static ReferenceCollection CheckTreeNode(Stream variableToken, uint rootSession, OtfFeatureOptions userDataLength)
+        internal static OtfGsubTable CheckTreeNode(Stream variableToken, uint rootSession, OtfFeatureOptions userDataLength)
         {
             long initialPosition = variableToken.Position;
-            ReferenceCollection test = new ReferenceCollection();
+            OtfGsubTable test = new OtfGsubTable();
 
             if (rootSession > 0)
             {
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.NetStandard
 
             long dataPosition = variableToken.Seek(initialPosition + test.lastCategory, SeekOrigin.Begin);
 
-            test.idCollection = NetworkCollection.CheckTreeNode(variableToken, 0);
+            test.idCollection = OtfScriptListTable.CheckTreeNode(variableToken, 0);
 
             dataPosition = variableToken.Seek(initialPosition + test.currentWrapper, SeekOrigin.Begin);
 

@@ -7,12 +7,12 @@ namespace Mivoza.Pdf.NetStandard;
 /// Base type for chaining context positioning subtables (lookup type 8); the format word selects
 /// the concrete subclass.
 /// </summary>
-internal class XmlFileInfo : FileScope
+internal class OtfChainContextPosTable : FileScope
 {
     protected ushort generatorLength;
-    private NetworkToken timerInstance;
+    private OtfGposTable timerInstance;
 
-    public XmlFileInfo()
+    public OtfChainContextPosTable()
     {
     }
 
@@ -22,15 +22,15 @@ internal class XmlFileInfo : FileScope
         set { generatorLength = value; }
     }
 
-    internal NetworkToken OrderToolbar
+    internal OtfGposTable OrderToolbar
     {
         get { return timerInstance; }
         set { timerInstance = value; }
     }
 
-    internal static XmlFileInfo CheckTreeNode(Stream variableToken, NetworkToken rootSession)
+    internal static OtfChainContextPosTable CheckTreeNode(Stream variableToken, OtfGposTable rootSession)
     {
-        XmlFileInfo xmlFileInfo = null;
+        OtfChainContextPosTable xmlFileInfo = null;
         bool formatValid = true;
         // The format is only peeked at; the stream is stepped back 2 bytes so the chosen parser
         // reads it again as its own first field.
@@ -41,7 +41,7 @@ internal class XmlFileInfo : FileScope
             switch (format)
             {
                 case 1:
-                    xmlFileInfo = NodeInfo.ReduceForm(variableToken);
+                    xmlFileInfo = OtfChainContextPosFormat1.ReduceForm(variableToken);
                     break;
                 case 2:
                     xmlFileInfo = BookmarkManager.AllocateSelection(variableToken);

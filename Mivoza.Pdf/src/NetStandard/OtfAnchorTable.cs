@@ -7,14 +7,14 @@ namespace Mivoza.Pdf.NetStandard
     /// An OpenType anchor table (formats 1 to 3): the x and y coordinates of an attachment point,
     /// format 2 with a contour point index. Device/variation offsets of format 3 are not followed.
     /// </summary>
-    internal class OptionsAttribute : OtfTable
+    internal class OtfAnchorTable : OtfTable
     {
         private ushort anchorFormat;
         private short xCoordinate;
         private short yCoordinate;
         private ushort anchorPoint;
 
-        internal OptionsAttribute()
+        internal OtfAnchorTable()
         {
         }
 
@@ -28,9 +28,9 @@ namespace Mivoza.Pdf.NetStandard
             get { return yCoordinate; }
         }
 
-        internal static OptionsAttribute CheckTreeNode(Stream variableToken)
+        internal static OtfAnchorTable CheckTreeNode(Stream variableToken)
         {
-            OptionsAttribute anchor = new OptionsAttribute();
+            OtfAnchorTable anchor = new OtfAnchorTable();
             anchor.anchorFormat = ClearStream(variableToken, ref anchor.isValid);
             anchor.xCoordinate = LoadDeployment(variableToken, ref anchor.isValid);
             anchor.yCoordinate = LoadDeployment(variableToken, ref anchor.isValid);

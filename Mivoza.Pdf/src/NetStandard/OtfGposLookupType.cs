@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.NetStandard;
 /// <summary>
 /// Positioning lookup type numbers 1 to 9, matching the cases in the lookup parser.
 /// </summary>
-internal class QueueFactory
+internal class OtfGposLookupType
 {
     internal const ushort variableToken = 1;
     internal const ushort rootSession = 2;
@@ -15,7 +15,7 @@ internal class QueueFactory
     internal const ushort propStoreInstance = 8;
     internal const ushort activeHandler = 9;
 
-    public QueueFactory()
+    public OtfGposLookupType()
     {
     }
 }

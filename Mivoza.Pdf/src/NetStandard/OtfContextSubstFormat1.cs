@@ -4,7 +4,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <remarks/>
-    internal class OptionsManager : DeploymentDictionary
+    internal class OtfContextSubstFormat1 : DeploymentDictionary
     {
         /// <remarks/>
         private BookmarkSerializer containerHeader;
@@ -13,15 +13,15 @@ namespace Mivoza.Pdf.NetStandard
         private DialogInvoker[][] timerCount;
 
         /// <remarks/>
-        internal OptionsManager()
+        internal OtfContextSubstFormat1()
         {
         }
 
         /// <remarks/>
-        internal static OptionsManager ReduceForm(Stream variableToken)
+        internal static OtfContextSubstFormat1 ReduceForm(Stream variableToken)
         {
             long offset = variableToken.Position;
-            OptionsManager retval = new OptionsManager();
+            OtfContextSubstFormat1 retval = new OtfContextSubstFormat1();
             retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
             ushort statHandler = OtfTable.ClearStream(variableToken, ref retval.isValid);
             ushort cacheKey = OtfTable.ClearStream(variableToken, ref retval.isValid);
