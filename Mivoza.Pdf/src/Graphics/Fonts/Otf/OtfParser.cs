@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                             break;
 
                         case OtfTableTag.Dsig:
-                            table = Mivoza.Pdf.NetStandard.VectorDictionary.CheckTreeNode(otfStream, tableLength);
+                            table = Mivoza.Pdf.NetStandard.OtfDsigTable.CheckTreeNode(otfStream, tableLength);
                             break;
 
                         case OtfTableTag.Fpgm:

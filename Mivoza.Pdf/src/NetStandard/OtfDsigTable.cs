@@ -4,15 +4,15 @@ using System.IO;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class VectorDictionary : OtfTable
+    internal class OtfDsigTable : OtfTable
     {
         private uint parentQuery;
         private ushort windowID;
         private ushort namesMap;
-        private OutlineContext[] fontCollection;
+        private OtfSignatureRecord[] fontCollection;
 
 
-        internal VectorDictionary()
+        internal OtfDsigTable()
         {
             tag = OtfTableTag.Dsig;
         }
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal OutlineContext[] EnableMemory
+        internal OtfSignatureRecord[] EnableMemory
         {
             get
             {
@@ -69,9 +69,9 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static VectorDictionary CheckTreeNode(Stream variableToken, uint rootSession)
+        internal static OtfDsigTable CheckTreeNode(Stream variableToken, uint rootSession)
         {
-            VectorDictionary test = new VectorDictionary();
+            OtfDsigTable test = new OtfDsigTable();
 
             if (rootSession > 0)
             {
@@ -83,25 +83,25 @@ namespace Mivoza.Pdf.NetStandard
             test.windowID = ClearStream(variableToken, ref test.isValid);
             test.namesMap = ClearStream(variableToken, ref test.isValid);
 
-            test.fontCollection = new OutlineContext[test.windowID];
+            test.fontCollection = new OtfSignatureRecord[test.windowID];
 
             for (int i = 0; i < test.windowID; i++)
             {
-                test.fontCollection[i] = OutlineContext.CheckTreeNode(variableToken, 0, dataPosition);
+                test.fontCollection[i] = OtfSignatureRecord.CheckTreeNode(variableToken, 0, dataPosition);
             }
 
             return test;
         }
     }
 
-    internal class OutlineContext : OtfTable
+    internal class OtfSignatureRecord : OtfTable
     {
         private uint generatorLength;
         private uint childPropStore;
         private uint managerAvailable;
-        private VectorQueue firstCancel;
+        private OtfSignatureBlock firstCancel;
 
-        internal OutlineContext()
+        internal OtfSignatureRecord()
         {
 
         }
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal VectorQueue ChangeDevice
+        internal OtfSignatureBlock ChangeDevice
         {
             get
             {
@@ -158,9 +158,9 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static OutlineContext CheckTreeNode(Stream variableToken, int rootSession, long userDataLength)
+        internal static OtfSignatureRecord CheckTreeNode(Stream variableToken, int rootSession, long userDataLength)
         {
-            OutlineContext test = new OutlineContext();
+            OtfSignatureRecord test = new OtfSignatureRecord();
 
             if (rootSession > 0)
             {
@@ -174,14 +174,14 @@ namespace Mivoza.Pdf.NetStandard
             long recordEnd = variableToken.Position;
             long dummy = variableToken.Seek(userDataLength + test.managerAvailable, SeekOrigin.Begin);
 
-            test.firstCancel = VectorQueue.CheckTreeNode(variableToken, 0);
+            test.firstCancel = OtfSignatureBlock.CheckTreeNode(variableToken, 0);
             variableToken.Seek(recordEnd, SeekOrigin.Begin);
 
             return test;
         }
     }
 
-    internal class VectorQueue : OtfTable
+    internal class OtfSignatureBlock : OtfTable
     {
         private ushort syncObjectList;
         private ushort dataDisposed;
@@ -240,14 +240,14 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal VectorQueue()
+        internal OtfSignatureBlock()
         {
 
         }
 
-        internal static VectorQueue CheckTreeNode(Stream variableToken, int rootSession)
+        internal static OtfSignatureBlock CheckTreeNode(Stream variableToken, int rootSession)
         {
-            VectorQueue test = new VectorQueue();
+            OtfSignatureBlock test = new OtfSignatureBlock();
 
             if (rootSession > 0)
             {
