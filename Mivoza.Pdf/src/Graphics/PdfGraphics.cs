@@ -1605,7 +1605,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Lays out the content at the given width; a layout with no lines writes nothing, not
             // even the graphics state bracket below.
-            EditorLoader lines = formattedContent.Format(width);
+            PdfFormattedLineCollection lines = formattedContent.Format(width);
             if(lines.ToggleToolbox<= 0)
             {
                 return;
@@ -1684,7 +1684,7 @@ namespace Mivoza.Pdf.Graphics
 			this.CreateLinkAnnotations(lines, (x), (y + lineAdvance), lineCount, formattedContent.LastBoxWidth, formattedContent.StructureElement);
 		}
 
-        private void DrawParagraphBackgrounds(EditorLoader lines, int lineCount, double contentWidth)
+        private void DrawParagraphBackgrounds(PdfFormattedLineCollection lines, int lineCount, double contentWidth)
         {
             double beginY = 0;
             double yPos = 0;
@@ -1744,7 +1744,7 @@ namespace Mivoza.Pdf.Graphics
 			}
         }
 
-        private void DrawBlockBackgrounds(EditorLoader lines, int lineCount)
+        private void DrawBlockBackgrounds(PdfFormattedLineCollection lines, int lineCount)
         {
 			PdfFormattedTextBlock block = null;
 			PdfFormattedBlockCollection blockInLine = null;
@@ -1856,7 +1856,7 @@ namespace Mivoza.Pdf.Graphics
 			}
         }
 
-        private void DrawFormattedLines(EditorLoader lines, int lineCount, double contentWidth)
+        private void DrawFormattedLines(PdfFormattedLineCollection lines, int lineCount, double contentWidth)
         {
             PdfFormattedTextBlock block = null;
             string blockText = "";
@@ -2188,7 +2188,7 @@ namespace Mivoza.Pdf.Graphics
         /// underline or strikethrough as a separate path at the block's colour. Blocks without a
         /// text colour get no decoration.
         /// </summary>
-        private void DrawTextDecorations(EditorLoader lines, int lineCount)
+        private void DrawTextDecorations(PdfFormattedLineCollection lines, int lineCount)
         {
             PdfFormattedTextBlock block = null;
             PdfFormattedBlockCollection blockInLine = null;
@@ -2363,7 +2363,7 @@ namespace Mivoza.Pdf.Graphics
         /// page; other containers get none. The geometry must match DrawFormattedLines, because the
         /// rectangles are computed here independently.
         /// </summary>
-        private void CreateLinkAnnotations(EditorLoader lines, double x, double y, int lineCount, double contentWidth, PdfStructureElement structureElement)
+        private void CreateLinkAnnotations(PdfFormattedLineCollection lines, double x, double y, int lineCount, double contentWidth, PdfStructureElement structureElement)
         {
             PdfFormattedTextBlock block = null;
 			PdfFormattedBlockCollection blockInLine = null;

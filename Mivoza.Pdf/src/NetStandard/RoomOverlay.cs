@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard {
     /// <summary>
     /// Represents a line of formatted blocks in a paragraph.
     /// </summary>
-    internal class DialogToken {
+    internal class PdfFormattedLine {
         #region Private Fields
 
         Graphics.FormattedContent.PdfFormattedBlockCollection blocks;
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard {
 
         #region Public Constructors
 
-        internal DialogToken() {
+        internal PdfFormattedLine() {
             blocks = new Graphics.FormattedContent.PdfFormattedBlockCollection();
         }
 
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// line width 100. Center gives 10+8+5+(172-100)/2 = 59, Right gives 23+172-100 = 95, and
         /// other alignments keep 23.
         /// </summary>
-        internal static double PublishDevice(DialogToken line, double availableWidth) {
+        internal static double PublishDevice(PdfFormattedLine line, double availableWidth) {
             double leftIndent;
 
             // Reads as (no bullet or first line) ? 0 : bullet width. Only lines after the first
@@ -192,10 +192,10 @@ namespace Mivoza.Pdf.NetStandard {
     /// <summary>
     /// Represent list of paragraph's line token
     /// </summary>
-    internal class EditorLoader : Collection<DialogToken> {
+    internal class PdfFormattedLineCollection : Collection<PdfFormattedLine> {
         #region Internal Constructors
 
-        internal EditorLoader() { }
+        internal PdfFormattedLineCollection() { }
 
         #endregion Internal Constructors
 
@@ -369,9 +369,9 @@ namespace Mivoza.Pdf.Graphics.FormattedContent {
         /// "bo" in one style followed by "ld" in another forms one word. Every other piece starts a
         /// new word.
         /// </summary>
-        internal List<Pdf.NetStandard.BitmapConverter> RemoveConfig {
+        internal List<Pdf.NetStandard.PdfFormattedWord> RemoveConfig {
             get {
-                var result = new List<Pdf.NetStandard.BitmapConverter>();
+                var result = new List<Pdf.NetStandard.PdfFormattedWord>();
 
                 if (blocks.Count > 0) {
                     for (var i = 0; i < blocks.Count; i++) {
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent {
                             }
 
                             while (index < textBlocks.Count) {
-                                var word = new Pdf.NetStandard.BitmapConverter();
+                                var word = new Pdf.NetStandard.PdfFormattedWord();
                                 result.Add(word);
 
                                 word.ClearGroup.Add(textBlocks[index]);
@@ -847,10 +847,10 @@ namespace Mivoza.Pdf.NetStandard {
     /// <summary>
     /// A word made of text parts that may come from several differently styled blocks.
     /// </summary>
-    internal class BitmapConverter : Graphics.FormattedContent.PdfFormattedBlock {
+    internal class PdfFormattedWord : Graphics.FormattedContent.PdfFormattedBlock {
         private List<Graphics.FormattedContent.PdfFormattedTextBlock> textBlocks;
 
-        internal BitmapConverter() {
+        internal PdfFormattedWord() {
             textBlocks = new List<Graphics.FormattedContent.PdfFormattedTextBlock>();
         }
 
@@ -889,15 +889,15 @@ namespace Mivoza.Pdf.NetStandard {
 }
 
 namespace Mivoza.Pdf.NetStandard {
-    internal class ClientLayout : Graphics.Fonts.Otf.OtfTable {
+    internal class OtfAvarTable : Graphics.Fonts.Otf.OtfTable {
         private ushort majorVersion;
         private ushort minorVersion;
         private ushort reserved;
         private ushort axisCount;
 
-        private MethodEventArgs[] segmentMaps;
+        private OtfAvarSegmentMap[] segmentMaps;
 
-        internal ClientLayout() {
+        internal OtfAvarTable() {
             tag = Graphics.Fonts.Otf.OtfTableTag.Avar;
         }
 
@@ -909,7 +909,7 @@ namespace Mivoza.Pdf.NetStandard {
 
         internal ushort ClearPartition { get => axisCount; set => axisCount = value; }
 
-        internal MethodEventArgs[] BuildRegistry { get => segmentMaps; set => segmentMaps = value; }
+        internal OtfAvarSegmentMap[] BuildRegistry { get => segmentMaps; set => segmentMaps = value; }
 
 
         /// <summary>
@@ -917,8 +917,8 @@ namespace Mivoza.Pdf.NetStandard {
         /// map per axis. A nonzero length only sets IsValid from whether the table fits in the
         /// stream, and reading goes ahead either way.
         /// </summary>
-        internal static ClientLayout CheckTreeNode(System.IO.Stream stream, uint length) {
-            var table = new ClientLayout ();
+        internal static OtfAvarTable CheckTreeNode(System.IO.Stream stream, uint length) {
+            var table = new OtfAvarTable ();
 
             // Position is a long, so adding a uint length cannot overflow.
             if (length > 0)
@@ -931,11 +931,11 @@ namespace Mivoza.Pdf.NetStandard {
             table.axisCount = Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid); // (Number of axes)
 
             // An axis count of 0 gives an empty array, and no segment maps are read.
-            table.segmentMaps = new MethodEventArgs[table.axisCount];
+            table.segmentMaps = new OtfAvarSegmentMap[table.axisCount];
 
             for (var i = 0; i < table.axisCount; i++) {
                 // Nested maps are read with length 0, which skips their up-front size check.
-                table.segmentMaps[i] = MethodEventArgs.CheckTreeNode(stream, 0);
+                table.segmentMaps[i] = OtfAvarSegmentMap.CheckTreeNode(stream, 0);
             }
 
             return table;
@@ -944,34 +944,34 @@ namespace Mivoza.Pdf.NetStandard {
 }
 
 namespace Mivoza.Pdf.NetStandard {
-    internal class MethodEventArgs : Graphics.Fonts.Otf.OtfTable
+    internal class OtfAvarSegmentMap : Graphics.Fonts.Otf.OtfTable
     {
         private ushort positionMapCount;
 
-        private ConfigHelper[] axisValueMaps;
+        private OtfAvarAxisValueMap[] axisValueMaps;
 
-        internal MethodEventArgs() {
+        internal OtfAvarSegmentMap() {
         }
 
         internal ushort InsertControl { get => positionMapCount; set => positionMapCount = value; }
 
-        internal ConfigHelper[] EnableDomain { get => axisValueMaps; set => axisValueMaps = value; }
+        internal OtfAvarAxisValueMap[] EnableDomain { get => axisValueMaps; set => axisValueMaps = value; }
 
         /// <summary>
         /// Reads a 16-bit count followed by that many coordinate pairs.
         /// </summary>
-        internal static MethodEventArgs CheckTreeNode(System.IO.Stream stream, int length) {
-            var table = new MethodEventArgs();
+        internal static OtfAvarSegmentMap CheckTreeNode(System.IO.Stream stream, int length) {
+            var table = new OtfAvarSegmentMap();
 
             if (length > 0)
                 table.IsValid = stream.Position + length <= stream.Length;
 
             table.positionMapCount = Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
 
-            table.axisValueMaps = new ConfigHelper[table.positionMapCount];
+            table.axisValueMaps = new OtfAvarAxisValueMap[table.positionMapCount];
 
             for (var i = 0; i < table.positionMapCount; i++) {
-                table.axisValueMaps[i] = ConfigHelper.CheckTreeNode(stream, 0);
+                table.axisValueMaps[i] = OtfAvarAxisValueMap.CheckTreeNode(stream, 0);
             }
 
             return table;
@@ -980,20 +980,20 @@ namespace Mivoza.Pdf.NetStandard {
 }
 
 namespace Mivoza.Pdf.NetStandard {
-    internal class ConfigHelper : Graphics.Fonts.Otf.OtfTable {
+    internal class OtfAvarAxisValueMap : Graphics.Fonts.Otf.OtfTable {
         private double fromCoordinate;
 
         private double toCoordinate;
 
-        internal ConfigHelper() {
+        internal OtfAvarAxisValueMap() {
         }
 
         internal double ExitPartition { get => fromCoordinate; set => fromCoordinate = value; }
 
         internal double SplitDevice { get => toCoordinate; set => toCoordinate = value; }
 
-        internal static ConfigHelper CheckTreeNode(System.IO.Stream stream, int length) {
-            var table = new ConfigHelper();
+        internal static OtfAvarAxisValueMap CheckTreeNode(System.IO.Stream stream, int length) {
+            var table = new OtfAvarAxisValueMap();
 
             if (length > 0)
                 table.IsValid = stream.Position + length <= stream.Length;

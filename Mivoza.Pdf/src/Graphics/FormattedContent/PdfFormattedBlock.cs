@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 	{
 		PdfFormattedParagraphCollection m_paragraphs;
 		PdfStructureElement m_structureElement;
-		EditorLoader m_lines;
+		PdfFormattedLineCollection m_lines;
 		/// <summary>
 		/// A value of -1 means no wrap has been done yet. Height and ParagraphHeights throw while
 		/// the value is negative.
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			}
 		} // End of ParagraphHeights
 
-		internal EditorLoader FormattedLines
+		internal PdfFormattedLineCollection FormattedLines
 		{
 			get { return m_lines; }
 		}
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				return null;
 			} // End of if
 
-			EditorLoader mf = new EditorLoader();
+			PdfFormattedLineCollection mf = new PdfFormattedLineCollection();
 			// The line count is computed once, before removal starts. Lines are then moved from
 			// the front of m_lines into the new content.
 			for (int i = NumOfLines(height), cnt = 0; cnt < i; ++cnt)
@@ -414,7 +414,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			}
 		} // End of ClearWordWrapState
 
-		internal void InitLines(EditorLoader lines, double lastBoxWidth)
+		internal void InitLines(PdfFormattedLineCollection lines, double lastBoxWidth)
 		{
 			m_lines = lines;
 			m_lastBoxWidth = lastBoxWidth;
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			m_paragraphs.Insert(0, para);
 		} // End of UpdateParagraphs
 
-		internal EditorLoader Format(double boxWidth)
+		internal PdfFormattedLineCollection Format(double boxWidth)
 		{
 			// A width of zero means the last width is reused, or a very large width is used when
 			// none has been set.
@@ -525,16 +525,16 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			int numOfLines = 0;
 			double maxLineWidth = boxWidth;
 			double currentWidth = boxWidth;
-			m_lines = new EditorLoader();
+			m_lines = new PdfFormattedLineCollection();
 			bool startsNewLine = true;
-			List<BitmapConverter> group = null;
-			BitmapConverter crntBlocks = null;
+			List<PdfFormattedWord> group = null;
+			PdfFormattedWord crntBlocks = null;
 			PdfStringLayoutOptions layoutOptions = new PdfStringLayoutOptions();
 
 			for (int i = 0; i < this.m_paragraphs.Count; ++i)
 			{
 				// Every paragraph gets at least one line, which is marked as its first.
-				m_lines.Add(new DialogToken());
+				m_lines.Add(new PdfFormattedLine());
 				m_lines[m_lines.Count - 1].ResolveMemory = this.m_paragraphs[i];
 				m_lines[m_lines.Count - 1].HideOptions = true;
 				maxLineWidth = boxWidth - this.m_paragraphs[i].LeftIndentation - this.m_paragraphs[i].RightIndentation;
@@ -572,7 +572,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 						// always stays on the first line.
 						if ((crntBlocks.RemoveConfig > currentWidth && numOfLines > 0) || newLine)
 						{
-							m_lines.Add(new DialogToken());
+							m_lines.Add(new PdfFormattedLine());
 							m_lines[m_lines.Count - 1].ResolveMemory = this.m_paragraphs[i];
 							currentWidth = maxLineWidth;
 							if (this.m_paragraphs[i].FirstLineIndent < 0)
@@ -599,7 +599,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
 						currentWidth -= crntBlocks.RemoveConfig;
 						startsNewLine = false;
-						DialogToken line = m_lines[m_lines.Count - 1];
+						PdfFormattedLine line = m_lines[m_lines.Count - 1];
 						line.ResolveMemory = this.m_paragraphs[i];
 						for (int j = 0; j < crntBlocks.ClearGroup.Count; ++j)
 						{
@@ -619,7 +619,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			{
 				m_lines[i].Uncheck();
 				m_lines[i].ListDevice();
-				m_lines[i].SortTextFile = DialogToken.PublishDevice(m_lines[i], boxWidth);
+				m_lines[i].SortTextFile = PdfFormattedLine.PublishDevice(m_lines[i], boxWidth);
 				currentWidth = m_lines[i].AvailableWidth;
 				blocks = m_lines[i].JoinProcess;
 				((PdfFormattedTextBlock)blocks[blocks.Count - 1]).Text = ((PdfFormattedTextBlock)blocks[blocks.Count - 1]).Text.TrimEnd(new char[] { '\r', '\n', ' ', '\t' });

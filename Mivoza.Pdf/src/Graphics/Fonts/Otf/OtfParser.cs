@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                     switch (tableTags[i])
                     {
                         case OtfTableTag.Avar:
-                            table = Mivoza.Pdf.NetStandard.ClientLayout.CheckTreeNode(otfStream, tableLength);
+                            table = Mivoza.Pdf.NetStandard.OtfAvarTable.CheckTreeNode(otfStream, tableLength);
                             break;
 
                         case OtfTableTag.Cff:
