@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Content
 			}
 
 			Mivoza.Pdf.Core.Cos.PdfCosObject pdfCosObject = null;
-			this.windowLength = new Mivoza.Pdf.NetStandard.OutlineService(stream);
+			this.windowLength = new Mivoza.Pdf.NetStandard.PdfObjectParser(stream);
 			while(!endOfContent)
 			{
 				if(this.stopRequested)
@@ -1296,7 +1296,7 @@ namespace Mivoza.Pdf.Content
 
 		protected System.Collections.Generic.Stack<PdfGraphicsState> graphicsState;
 
-		internal Mivoza.Pdf.NetStandard.OutlineService windowLength;
+		internal Mivoza.Pdf.NetStandard.PdfObjectParser windowLength;
 
 		private volatile bool stopRequested;
 

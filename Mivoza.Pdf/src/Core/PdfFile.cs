@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Core
         private PdfCosDictionaryContainer documentInfo;
         private PdfCosDictionaryContainer encryptDictionary;
         private PdfSecurityHandler securityHandler;
-        private PluginInfo fileParser;
+        private PdfFileParser fileParser;
 
         /// <summary>
         /// Initializes a new PdfFile object from a stream.
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Core
             long originalPosition = stream.Position;
             // A separate parser is used so this static check does not disturb any open PdfFile.
             // The caller's stream position is restored afterwards.
-            PluginInfo pdfDocument = new PluginInfo(stream);
+            PdfFileParser pdfDocument = new PdfFileParser(stream);
             bool success = pdfDocument.CheckAssembly();
 
             // If the first read fails, SelectPane tries again from the original position.
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Core
             bool validPassword = false;
 
             long originalPosition = stream.Position;
-            PluginInfo pdfDocument = new PluginInfo(stream);
+            PdfFileParser pdfDocument = new PdfFileParser(stream);
             bool success = pdfDocument.CheckAssembly();
 
             if (!success)
@@ -936,7 +936,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal PluginInfo SortTextFile
+        internal PdfFileParser SortTextFile
         {
             get
             {
@@ -995,7 +995,7 @@ namespace Mivoza.Pdf.Core
         private void OpenFile(Stream stream, string password)
         {
             long originalPosition = stream.Position;
-            this.fileParser = new PluginInfo(stream);
+            this.fileParser = new PdfFileParser(stream);
             bool success = this.fileParser.CheckAssembly();
 
             if (!success)
@@ -1018,7 +1018,7 @@ namespace Mivoza.Pdf.Core
         private long LoadFileWithFeatures(Stream stream, string password, PdfDocumentFeatures features)
         {
             long originalPosition = stream.Position;
-            this.fileParser = new PluginInfo(stream);
+            this.fileParser = new PdfFileParser(stream);
             long xrefOffset = 0;
             bool success = this.fileParser.CheckAssembly();
 

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Graphics
 	{
 		private PdfCosDictionary separationDictionary;
 
-		internal PdfSeparationInfo(PdfCosDictionary separationDictionary, PluginInfo fileParser)
+		internal PdfSeparationInfo(PdfCosDictionary separationDictionary, PdfFileParser fileParser)
 		{
 			this.separationDictionary = separationDictionary;
 		}

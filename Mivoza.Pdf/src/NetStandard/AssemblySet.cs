@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Converts joined font dictionaries to fewer dictionaries as font instances.
 		/// </summary>
-		internal static void ToggleToolbox(PluginInfo document)
+		internal static void ToggleToolbox(PdfFileParser document)
 		{
 			// Shared for the whole document, so a font first seen on one page is reused by all
 			// later pages and forms. Keyed by base font name: only the first font seen under a

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Converts joined color spaces to fewer color spaces.
 		/// </summary>
-		internal static void ToggleToolbox(PluginInfo document)
+		internal static void ToggleToolbox(PdfFileParser document)
 		{
 			// The collection is shared across all pages and forms. Each new colour space entry is
 			// matched against every collected entry with IsLogicalMatch, so the work grows with

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Converts joined images to fewer images.
 		/// </summary>
-		internal static void ToggleToolbox(PluginInfo document)
+		internal static void ToggleToolbox(PdfFileParser document)
 		{
 			// Images are kept under synthetic keys Im0, Im1, and so on, because matching is done
 			// by properties and not by name. Each new image is checked against every collected

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Converts joined graphic states to fewer graphic states.
 		/// </summary>
-		internal static void ToggleToolbox(PluginInfo document)
+		internal static void ToggleToolbox(PdfFileParser document)
 		{
 			// This works like the colour space pass, but over ExtGState. All pages and forms share
 			// one collection, and entries are matched by IsLogicalMatch in a linear scan.

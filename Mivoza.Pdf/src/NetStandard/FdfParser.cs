@@ -9,11 +9,11 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class FdfParser
     {
-        private PluginInfo fileParser;
+        private PdfFileParser fileParser;
 
         internal FdfParser(Stream inputStream)
         {
-            fileParser = new PluginInfo(inputStream);
+            fileParser = new PdfFileParser(inputStream);
         }
 
         /// <summary>

@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.NetStandard
             int CurrentDataLength = 0;
             int fieldsCounter = 0;
 
-            var reader = new OutlineService(dataStream);
+            var reader = new PdfObjectParser(dataStream);
 
             while (!finished)
             {
@@ -524,7 +524,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (dataSet)
                     {
-                        value = (value << 4) + ProcessLoader.BatchBuildMenu(buffer[i]);
+                        value = (value << 4) + PdfLexer.BatchBuildMenu(buffer[i]);
                         valueBytes++;
 
                         if (valueBytes == 4 && listMode)
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (dataSet)
                     {
-                        value = (value << 4) + ProcessLoader.BatchBuildMenu(buffer[i]);
+                        value = (value << 4) + PdfLexer.BatchBuildMenu(buffer[i]);
                         valueBytes++;
 
                         if (valueBytes == 4 && listMode)

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.PdfFunctions {
             }
             program = new List<Operation>();
             byte[] buffer = new byte[64];
-            ProcessLoader lexer = new ProcessLoader(((PdfCosStream)SaveToolbar).DecodedStream);
+            PdfLexer lexer = new PdfLexer(((PdfCosStream)SaveToolbar).DecodedStream);
             bool success = ParseBlock(program, lexer, buffer);
             if (program.Count == 1) {
                if (program[0].Type == OperationType.Block) {
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.PdfFunctions {
 
             return output;
          }
-         bool ParseBlock(List<Operation> block, ProcessLoader lexer, byte[] buffer) {
+         bool ParseBlock(List<Operation> block, PdfLexer lexer, byte[] buffer) {
             bool success = true;
             int length = 0;
             ConnectionStack tokenType = ConnectionStack.activeHandler;
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.PdfFunctions {
             }
             return success;
          }
-         bool ParseFlatProgram(ProcessLoader lexer, byte[] buffer) {
+         bool ParseFlatProgram(PdfLexer lexer, byte[] buffer) {
             bool success = true;
             int length = 0;
             ConnectionStack tokenType = ConnectionStack.activeHandler;

@@ -8,10 +8,10 @@ using System.IO;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class PluginInfo
+    internal class PdfFileParser
     {
         AssistantStack input;
-        OutlineService parser;
+        PdfObjectParser parser;
         PdfSecurityHandler securityHandler;
         string version;
         long startXrefOffset;
@@ -28,10 +28,10 @@ namespace Mivoza.Pdf.NetStandard
         List<Int64> pageObjectNumbers;
         int pageCount;
 
-        internal PluginInfo(Stream stream)
+        internal PdfFileParser(Stream stream)
         {
             this.input = new AssistantStack(stream);
-            this.parser = new OutlineService(this.input);
+            this.parser = new PdfObjectParser(this.input);
             trailers = new List<PdfCosStream>();
             pages = new List<PdfCosObject>();
             pageObjectNumbers = new List<Int64>();
@@ -1311,7 +1311,7 @@ namespace Mivoza.Pdf.NetStandard
             return pageCopy;
         }
 
-        internal OutlineService ProcessDrive
+        internal PdfObjectParser ProcessDrive
         {
             get { return this.parser; }
         }
@@ -1815,7 +1815,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             int[] objectNumbers = new int[objectCount];
             int[] objectOffsets = new int[objectCount];
-            OutlineService streamParser = new OutlineService(data);
+            PdfObjectParser streamParser = new PdfObjectParser(data);
             ConnectionStack tokenType;
             for (int headerIndex = 0; headerIndex < objectCount; headerIndex++)
             {

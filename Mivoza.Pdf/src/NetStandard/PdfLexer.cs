@@ -4,11 +4,11 @@ using Mivoza.Pdf.Core;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class ProcessLoader
+	internal class PdfLexer
 	{
 		private PdfStream stream;
 
-		internal ProcessLoader(PdfStream stream)
+		internal PdfLexer(PdfStream stream)
 		{
 			this.stream = stream;
 		}
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.NetStandard
 						buffer[num++] = (byte)high;
 						flag = true;
 					}
-					else if (!ProcessLoader.DisconnectSelection(high))
+					else if (!PdfLexer.DisconnectSelection(high))
 					{
 						// A '#' not followed by a hex digit is kept literally. Two or three bytes
 						// are written per escape; if they do not fit, the escape is returned to
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.NetStandard
 							buffer[num++] = (byte)high;
 							flag = true;
 						}
-						else if (!ProcessLoader.DisconnectSelection(low))
+						else if (!PdfLexer.DisconnectSelection(low))
 						{
 							if (num + 3 > buffer.Length)
 							{
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 						else
 						{
-							buffer[num++] = (byte)((ProcessLoader.BatchBuildMenu(high) << 4) + ProcessLoader.BatchBuildMenu(low));
+							buffer[num++] = (byte)((PdfLexer.BatchBuildMenu(high) << 4) + PdfLexer.BatchBuildMenu(low));
 						}
 					}
 					break;
@@ -425,16 +425,16 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					return num;
 				}
-				if (ProcessLoader.DisconnectSelection(num3))
+				if (PdfLexer.DisconnectSelection(num3))
 				{
 					if (flag)
 					{
-						buffer[num] = (byte)(num2 * 16 + ProcessLoader.BatchBuildMenu(num3));
+						buffer[num] = (byte)(num2 * 16 + PdfLexer.BatchBuildMenu(num3));
 						num++;
 					}
 					else
 					{
-						num2 = ProcessLoader.BatchBuildMenu(num3);
+						num2 = PdfLexer.BatchBuildMenu(num3);
 					}
 					flag = !flag;
 				}
@@ -536,7 +536,7 @@ namespace Mivoza.Pdf.NetStandard
 				default:
 					this.stream.Seek(-1L, SeekOrigin.Current);
 					num = this.JoinProcess(buffer);
-					tokenType = ProcessLoader.ConnectRegistry(buffer, num);
+					tokenType = PdfLexer.ConnectRegistry(buffer, num);
 					return num;
 				}
 			}

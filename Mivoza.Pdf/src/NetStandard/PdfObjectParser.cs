@@ -6,11 +6,11 @@ using Mivoza.Pdf.Core.Security;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class OutlineService
+	internal class PdfObjectParser
 	{
 		private PdfStream stream;
 
-		private ProcessLoader lexer;
+		private PdfLexer lexer;
 
 		private PdfSecurityHandler securityHandler;
 
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal ProcessLoader UpdateActivator
+		internal PdfLexer UpdateActivator
 		{
 			get
 			{
@@ -42,10 +42,10 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal OutlineService(PdfStream stream)
+		internal PdfObjectParser(PdfStream stream)
 		{
 			this.stream = stream;
-			lexer = new ProcessLoader(stream);
+			lexer = new PdfLexer(stream);
 			securityHandler = new ConnectionDesigner();
 		}
 
