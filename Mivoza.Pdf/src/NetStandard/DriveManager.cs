@@ -661,7 +661,7 @@ namespace Mivoza.Pdf.NetStandard
                             parms2[PdfNames.Columns] = imgobj[PdfNames.Width];
                             parms2[PdfNames.Predictor] = new PdfCosNumber(2);
 
-                            ControlContext p0_decoder = new ControlContext((PdfCosDictionary)null);
+                            LzwCodec p0_decoder = new LzwCodec((PdfCosDictionary)null);
                             int i = 0;
                             while (i < stripsData.Count)
                             {
@@ -999,8 +999,8 @@ namespace Mivoza.Pdf.NetStandard
                         long outcount = 0;
                         System.IO.MemoryStream unencoded_stream = new System.IO.MemoryStream(unencodedBuffer);
                         Mivoza.Pdf.Core.PdfMemoryStream encoded_stream = new Mivoza.Pdf.Core.PdfMemoryStream(8388608);
-                        ControlContext p0_decoder =
-                        new ControlContext((PdfCosDictionary)null, true);
+                        LzwCodec p0_decoder =
+                        new LzwCodec((PdfCosDictionary)null, true);
                         int[] predictorState = new int[4];
                         int row = 0;
                         int col = 0;
@@ -1242,8 +1242,8 @@ namespace Mivoza.Pdf.NetStandard
                         long outcount = 0;
                         System.IO.MemoryStream unencoded_stream = new System.IO.MemoryStream(unencodedBuffer);
                         Mivoza.Pdf.Core.PdfMemoryStream encoded_stream = new Mivoza.Pdf.Core.PdfMemoryStream(8388608);
-                        ControlContext p0_decoder =
-                               new ControlContext((PdfCosDictionary)null, true);
+                        LzwCodec p0_decoder =
+                               new LzwCodec((PdfCosDictionary)null, true);
                         int[] predictorState = new int[4];
                         int row = 0;
                         int col = 0;

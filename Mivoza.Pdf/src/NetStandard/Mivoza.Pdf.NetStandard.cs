@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class PluginScope
+	internal class LzwState
 	{
 		private bool variableToken;
 
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private int parentQuery;
 
-		internal PluginScope()
+		internal LzwState()
 		{
 			// Every slot is filled up front, so FreePlugin never returns a null element.
 			this.urlHandle = new AssemblyEventArgs[8192];

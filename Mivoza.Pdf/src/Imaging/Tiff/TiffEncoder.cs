@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Imaging.Tiff
                 }
                 else
                 {
-                    Mivoza.Pdf.NetStandard.ControlContext encoder = new Mivoza.Pdf.NetStandard.ControlContext(new Mivoza.Pdf.Core.Cos.PdfCosDictionary());
+                    Mivoza.Pdf.NetStandard.LzwCodec encoder = new Mivoza.Pdf.NetStandard.LzwCodec(new Mivoza.Pdf.Core.Cos.PdfCosDictionary());
                     encoder.RemoveConfig(input, outputStream);
                     dataSize = outputStream.Position - newPosition;
                 }

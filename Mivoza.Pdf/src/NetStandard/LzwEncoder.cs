@@ -6,13 +6,13 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Writes codes of 9 to 12 bits to a stream, most significant bit first.
     /// </summary>
-    internal class SolutionSite
+    internal class LzwCodeWriter
     {
         private Stream output;
         private int bitBuffer;
         private int bitCount;
 
-        internal SolutionSite(Stream output)
+        internal LzwCodeWriter(Stream output)
         {
             this.output = output;
         }
@@ -48,19 +48,19 @@ namespace Mivoza.Pdf.NetStandard
     /// LZW encoder as TIFF and PDF use it: clear code 256, end code 257, codes of 9 to 12 bits
     /// that grow one code early (EarlyChange 1).
     /// </summary>
-    internal class ToolbarResolver
+    internal class LzwEncoder
     {
         private const int ClearCode = 256;
         private const int EndCode = 257;
 
-        private SolutionSite writer;
+        private LzwCodeWriter writer;
         private Dictionary<int, int> table = new Dictionary<int, int>();
         private int nextCode;
         private int codeSize;
         private int prefix = -1;
 
         /// <param name="name">Name of the data, not used in the coding.</param>
-        internal ToolbarResolver(SolutionSite writer, string name)
+        internal LzwEncoder(LzwCodeWriter writer, string name)
         {
             this.writer = writer;
         }

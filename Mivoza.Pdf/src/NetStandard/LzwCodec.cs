@@ -4,9 +4,9 @@ using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    class ControlContext
+    class LzwCodec
     {
-        PluginScope state;
+        LzwState state;
 
         BitStreamReader bitReader;
 
@@ -18,11 +18,11 @@ namespace Mivoza.Pdf.NetStandard
         int nextCode;
         int sequenceLength;
 
-        internal ControlContext(PdfCosDictionary decodeParms) : this(decodeParms, false)
+        internal LzwCodec(PdfCosDictionary decodeParms) : this(decodeParms, false)
         {
         }
 
-        internal ControlContext(PdfCosDictionary decodeParms, bool alternateReader)
+        internal LzwCodec(PdfCosDictionary decodeParms, bool alternateReader)
         {
             InsertGroup(decodeParms, alternateReader);
         }
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             if (this.state == null)
             {
-                this.state = new PluginScope();
+                this.state = new LzwState();
             }
 
             this.state.AllocateCommand = false;
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.NetStandard
             // The input is compressed in 1 MiB blocks.
             byte[] encodedData = new byte[1048576];
 
-            ToolbarResolver writer = new ToolbarResolver(new SolutionSite(output), "");
+            LzwEncoder writer = new LzwEncoder(new LzwCodeWriter(output), "");
 
             bool enqueued = writer.RegisterPane();
             bool loaded = writer.SearchForm();
