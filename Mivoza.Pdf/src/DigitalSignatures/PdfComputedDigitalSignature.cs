@@ -141,9 +141,9 @@ namespace Mivoza.Pdf.DigitalSignatures
             byte[] signatureData = GetSignatureData();
             if (signatureData != null)
             {
-                List<WindowDictionary> bytesRead = TextFileTree.ToggleToolbox(signatureData, 999);
+                List<DerElement> bytesRead = DerParser.ToggleToolbox(signatureData, 999);
                 List<Asn1Object> objectsRead = new List<Asn1Object>();
-                TextFileTree.ConnectRegistry(bytesRead, objectsRead);
+                DerParser.ConnectRegistry(bytesRead, objectsRead);
                 asn1Objects = objectsRead.ToArray();
             }
             return (asn1Objects);

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics
 
     internal void HideOptions(Stream stream)
     {
-      ToolboxSite bmpDecoder = new ToolboxSite();
+      BmpDecoder bmpDecoder = new BmpDecoder();
       bmpDecoder.SaveToolbar(stream);
       // The decoder supplies the whole image dictionary, so Width, Height and ColorSpace below all
       // read from it.

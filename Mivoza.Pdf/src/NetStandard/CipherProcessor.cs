@@ -4,15 +4,15 @@ using System.IO;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// Wraps one ResourceProvider, set for encryption or decryption at construction.
+    /// Wraps one AesCbcPkcs7Cipher, set for encryption or decryption at construction.
     /// </summary>
     internal class CipherProcessor
     {
-        private ResourceProvider cipher;
+        private AesCbcPkcs7Cipher cipher;
 
         public CipherProcessor(bool forEncryption, byte[] key, byte[] iv)
         {
-            cipher = new ResourceProvider();
+            cipher = new AesCbcPkcs7Cipher();
             // Argument order here is iv before key.
             cipher.DisposeSymbol(forEncryption, iv, key);
         }

@@ -18,31 +18,31 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			StringBuilder stringBuilder = new StringBuilder(input);
 			// Unassigned code points are checked on the raw input, before any removal or mapping.
-			if (DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.variableToken))
+			if (DatabaseList.ContainsAny(stringBuilder, SaslPrepTables.variableToken))
 			{
 				throw new ArgumentException("Password contains unassigned codepoints.");
 			}
 			// Characters in this set are dropped entirely, so the string can shrink, possibly to
 			// empty.
-			DatabaseList.RemoveAll(stringBuilder, ProcessInvoker.rootSession);
+			DatabaseList.RemoveAll(stringBuilder, SaslPrepTables.rootSession);
 			for (int i = 0; i < stringBuilder.Length; i++)
 			{
 				// Characters found in propStoreInstance become a plain space here. The same set is
 				// checked again after normalisation, so only characters that normalisation itself
 				// produces can fail that check.
-				if (Array.IndexOf<char>(ProcessInvoker.propStoreInstance, stringBuilder[i]) != -1)
+				if (Array.IndexOf<char>(SaslPrepTables.propStoreInstance, stringBuilder[i]) != -1)
 				{
 					stringBuilder[i] = ' ';
 				}
 			}
 			// The prohibited and direction checks below run on the normalised text, not the input.
 			stringBuilder = new StringBuilder(DeviceResolver.InsertGroup(stringBuilder.ToString()));
-			if (DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.propStoreInstance) || DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.activeHandler) || DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.parentQuery) || DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.dataAvailable) || DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.nextContainer) || DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.categoryHandle) || DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.idCount) || DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.parentGenerator) || DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.generatorLength))
+			if (DatabaseList.ContainsAny(stringBuilder, SaslPrepTables.propStoreInstance) || DatabaseList.ContainsAny(stringBuilder, SaslPrepTables.activeHandler) || DatabaseList.ContainsAny(stringBuilder, SaslPrepTables.parentQuery) || DatabaseList.ContainsAny(stringBuilder, SaslPrepTables.dataAvailable) || DatabaseList.ContainsAny(stringBuilder, SaslPrepTables.nextContainer) || DatabaseList.ContainsAny(stringBuilder, SaslPrepTables.categoryHandle) || DatabaseList.ContainsAny(stringBuilder, SaslPrepTables.idCount) || DatabaseList.ContainsAny(stringBuilder, SaslPrepTables.parentGenerator) || DatabaseList.ContainsAny(stringBuilder, SaslPrepTables.generatorLength))
 			{
 				throw new ArgumentException("Password contains prohibited characters.");
 			}
-			bool flag = DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.filterList);
-			bool flag2 = DatabaseList.ContainsAny(stringBuilder, ProcessInvoker.firstUri);
+			bool flag = DatabaseList.ContainsAny(stringBuilder, SaslPrepTables.filterList);
+			bool flag2 = DatabaseList.ContainsAny(stringBuilder, SaslPrepTables.firstUri);
 			if (flag && flag2)
 			{
 				throw new ArgumentException("Password contains an invalid combination or LTR and RTL characters.");
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
 			// range.
 			if (flag)
 			{
-				if (!DatabaseList.ContainsAny(stringBuilder[0], ProcessInvoker.filterList) || !DatabaseList.ContainsAny(stringBuilder[stringBuilder.Length - 1], ProcessInvoker.filterList))
+				if (!DatabaseList.ContainsAny(stringBuilder[0], SaslPrepTables.filterList) || !DatabaseList.ContainsAny(stringBuilder[stringBuilder.Length - 1], SaslPrepTables.filterList))
 				{
 					throw new ArgumentException("Password contains an invalid combination or LTR and RTL characters.");
 				}

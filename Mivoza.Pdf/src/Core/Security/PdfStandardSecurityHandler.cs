@@ -594,7 +594,7 @@ namespace Mivoza.Pdf.Core.Security
 				byte[] key = new byte[count + 8];
 				Array.Copy(bytes, 0, key, 0, count);
 				Array.Copy(vs, 0, key, count, 8);
-				Mivoza.Pdf.NetStandard.MenuDictionary sha256 = new Mivoza.Pdf.NetStandard.MenuDictionary();
+				Mivoza.Pdf.NetStandard.Sha256Digest sha256 = new Mivoza.Pdf.NetStandard.Sha256Digest();
 				byte[] uk = sha256.ViewAssistant(key);
 
 				if (revision == 6)
@@ -657,7 +657,7 @@ namespace Mivoza.Pdf.Core.Security
 				Array.Copy(vs, 0, key, count, 8);
 				Array.Copy(userKeyValue, 0, key, count + 8, 48);
 
-				Mivoza.Pdf.NetStandard.MenuDictionary sha256 = new Mivoza.Pdf.NetStandard.MenuDictionary();
+				Mivoza.Pdf.NetStandard.Sha256Digest sha256 = new Mivoza.Pdf.NetStandard.Sha256Digest();
 				byte[] uk = sha256.ViewAssistant(key);
 
 				if (revision == 6)
@@ -739,10 +739,10 @@ namespace Mivoza.Pdf.Core.Security
 
 		protected byte[] ComputeStrongHash(byte[] password, byte[] k, byte[] u)
 		{
-			Mivoza.Pdf.NetStandard.ToolbarFactory[] algorithms = new Mivoza.Pdf.NetStandard.ToolbarFactory[3];
-			algorithms[0] = new Mivoza.Pdf.NetStandard.MenuDictionary();
-			algorithms[1] = new Mivoza.Pdf.NetStandard.StreamManager(384);
-			algorithms[2] = new Mivoza.Pdf.NetStandard.StreamManager(512);
+			Mivoza.Pdf.NetStandard.Sha2Digest[] algorithms = new Mivoza.Pdf.NetStandard.Sha2Digest[3];
+			algorithms[0] = new Mivoza.Pdf.NetStandard.Sha256Digest();
+			algorithms[1] = new Mivoza.Pdf.NetStandard.Sha384Or512Digest(384);
+			algorithms[2] = new Mivoza.Pdf.NetStandard.Sha384Or512Digest(512);
 			byte[] round = new byte[65536];
 
 			byte[] k1 = new byte[16];
@@ -776,7 +776,7 @@ namespace Mivoza.Pdf.Core.Security
 				System.Buffer.BlockCopy(k, 0, k1, 0, 16);
 				System.Buffer.BlockCopy(k, 16, e, 0, 16);
 
-				Mivoza.Pdf.NetStandard.SymbolManager aes = new Mivoza.Pdf.NetStandard.SymbolManager();
+				Mivoza.Pdf.NetStandard.AesCbcCipher aes = new Mivoza.Pdf.NetStandard.AesCbcCipher();
 				aes.JoinProcess(true, e, k1);
 
 				bound = 0;

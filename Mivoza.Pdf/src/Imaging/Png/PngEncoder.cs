@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Imaging.Png
             }
 
             // the checksum uses a cyclic redundancy check (CRC) calculated over the chunk type and data.
-			ServerFactory crc = new ServerFactory();
+			Crc32 crc = new Crc32();
 			crc.AllocateCommand(tagData, 0, tagData.Length);
             if (data != null)
             {
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Imaging.Png
             imgData.WriteTo(outputStream);
 
             // crc from IDAT + data
-            var crc = new ServerFactory();
+            var crc = new Crc32();
             crc.AllocateCommand(idat, 0, idat.Length);
 
             // image data

@@ -3,14 +3,14 @@ using System;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// Buffered AES-CBC cipher with PKCS#7 padding over the block cipher SymbolManager: whole
+	/// Buffered AES-CBC cipher with PKCS#7 padding over the block cipher AesCbcCipher: whole
 	/// blocks are passed on as they fill, the padding is added (or checked and removed) at the end.
 	/// When decrypting, the last whole block is held back until the end, since it carries the
 	/// padding.
 	/// </summary>
-	internal class ResourceProvider
+	internal class AesCbcPkcs7Cipher
 	{
-		private SymbolManager variableToken;
+		private AesCbcCipher variableToken;
 		private bool rootSession;
 		private byte[] userDataLength = new byte[16];
 		private int propStoreMap;
@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal void DisposeSymbol(bool forEncryption, byte[] iv, byte[] key)
 		{
-			this.variableToken = new SymbolManager();
+			this.variableToken = new AesCbcCipher();
 			this.variableToken.JoinProcess(forEncryption, key, iv);
 			this.rootSession = forEncryption;
 			this.propStoreMap = 0;

@@ -4,21 +4,21 @@ using System.Collections.Generic;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// One DER element split by TextFileTree: its tag, its contents and, for a constructed
+	/// One DER element split by DerParser: its tag, its contents and, for a constructed
 	/// element, the elements inside.
 	/// </summary>
-	internal class WindowDictionary
+	internal class DerElement
 	{
 		private int tag;
 		private byte[] rawData;
 		private byte[] content;
-		private List<WindowDictionary> items = new List<WindowDictionary>();
+		private List<DerElement> items = new List<DerElement>();
 
 		/// <summary>
 		/// Creates an element from its complete encoding; the contents are the length bytes
 		/// after the headerSize bytes of identifier and length.
 		/// </summary>
-		internal WindowDictionary(int tag, int length, int headerSize, byte[] rawData)
+		internal DerElement(int tag, int length, int headerSize, byte[] rawData)
 		{
 			this.tag = tag;
 			this.rawData = rawData;
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The elements inside a constructed element.
 		/// </summary>
-		internal List<WindowDictionary> NavigateMemory
+		internal List<DerElement> NavigateMemory
 		{
 			get { return items; }
 		}

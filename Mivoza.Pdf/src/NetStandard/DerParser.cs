@@ -5,16 +5,16 @@ using Mivoza.Pdf.DigitalSignatures.Asn1;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class TextFileTree
+	internal class DerParser
 	{
-		internal static List<WindowDictionary> ToggleToolbox(byte[] variableToken, int rootSession)
+		internal static List<DerElement> ToggleToolbox(byte[] variableToken, int rootSession)
 		{
-			List<WindowDictionary> list = new List<WindowDictionary>();
+			List<DerElement> list = new List<DerElement>();
 			ToggleToolbox(variableToken, list, 0, rootSession);
 			return list;
 		}
 
-		private static void ToggleToolbox(byte[] variableToken, List<WindowDictionary> rootSession, int userDataLength, int propStoreMap)
+		private static void ToggleToolbox(byte[] variableToken, List<DerElement> rootSession, int userDataLength, int propStoreMap)
 		{
 			// Depth at or past the limit returns with no elements, so a limit of 0 yields an empty
 			// list and deeper content stays unsplit.
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
 				num += num5;
 				byte[] array2 = new byte[num - num2];
 				Array.Copy(variableToken, num2, array2, 0, num - num2);
-				WindowDictionary windowDictionary = new WindowDictionary(num4, num5, num - num5 - num2, array2);
+				DerElement windowDictionary = new DerElement(num4, num5, num - num5 - num2, array2);
 				rootSession.Add(windowDictionary);
 				if (flag)
 				{
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Maps an already split tree to typed objects; only the low five bits choose the type, so
 		/// class bits are ignored here.
 		/// </summary>
-		internal static void ConnectRegistry(List<WindowDictionary> variableToken, IList<Asn1Object> rootSession)
+		internal static void ConnectRegistry(List<DerElement> variableToken, IList<Asn1Object> rootSession)
 		{
 			int i = 0;
 			while (i < variableToken.Count)

@@ -3,13 +3,13 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// CRC-32 (ISO 3309, polynomial 0xEDB88320) as PNG chunks carry it.
     /// </summary>
-    internal class ServerFactory
+    internal class Crc32
     {
         private static readonly uint[] table = CreateTable();
 
         private uint crc = 0xFFFFFFFF;
 
-        internal ServerFactory()
+        internal Crc32()
         {
         }
 

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// A SHA-2 digest used by the AES-256 key computations.
 	/// </summary>
-	internal abstract class ToolbarFactory
+	internal abstract class Sha2Digest
 	{
 		/// <summary>
 		/// Creates the underlying algorithm.
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// SHA-256.
 	/// </summary>
-	internal class MenuDictionary : ToolbarFactory
+	internal class Sha256Digest : Sha2Digest
 	{
 		protected override HashAlgorithm CreateAlgorithm()
 		{
@@ -47,11 +47,11 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// SHA-384 or SHA-512, by the number of bits given.
 	/// </summary>
-	internal class StreamManager : ToolbarFactory
+	internal class Sha384Or512Digest : Sha2Digest
 	{
 		private int bits;
 
-		internal StreamManager(int bits)
+		internal Sha384Or512Digest(int bits)
 		{
 			this.bits = bits;
 		}

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// The SASLprep (RFC 4013) tables used by DatabaseList.ToggleToolbox to prepare AES-256
 	/// passwords.
 	/// </summary>
-	internal static class ProcessInvoker
+	internal static class SaslPrepTables
 	{
 		/// <summary>Table A.1: unassigned code points.</summary>
 		internal static readonly char[][] variableToken = new char[][]

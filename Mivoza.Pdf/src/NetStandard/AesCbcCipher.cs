@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// AES in CBC mode without padding, processed block by block; the chaining carries over
 	/// from one block to the next.
 	/// </summary>
-	internal class SymbolManager
+	internal class AesCbcCipher
 	{
 		private ICryptoTransform transform;
 
