@@ -1482,7 +1482,7 @@ namespace Mivoza.Pdf
 					// The range stream exposes only the two signed spans, so the digest covers
 					// exactly what the ByteRange declares; the ByteRange must already be patched
 					// above because it lies inside the signed bytes.
-					ProjectResolver rangeStream = new ProjectResolver(stream, new long[4]
+					ByteRangeStream rangeStream = new ByteRangeStream(stream, new long[4]
 					{
 						0L,
 						contentsStart,

@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
 		internal override 
 		byte[] 
-		BatchBuildMenu(ProjectResolver resolver) {
+		BatchBuildMenu(ByteRangeStream resolver) {
 			CmsSignatureBuilder cmsSignedData = new CmsSignatureBuilder(resolver);
 			cmsSignedData.ComputeCmsSignature(this);
 			return cmsSignedData.GetSignedCmsBlobData();
@@ -762,7 +762,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
 		internal override
 			byte[]
-			BatchBuildMenu(ProjectResolver resolver) {
+			BatchBuildMenu(ByteRangeStream resolver) {
 			CmsSignatureBuilder timestamp = new CmsSignatureBuilder(resolver);
 			// The timestamp callback supplies the token, and it is hashed with
 			// timeStampDigestAlgorithm.

@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 		}
 
 
-		internal virtual byte[] BatchBuildMenu(ProjectResolver fileStream)
+		internal virtual byte[] BatchBuildMenu(ByteRangeStream fileStream)
 		{
 			// Returns null here; derived signatures produce the signature bytes.
 			return null;

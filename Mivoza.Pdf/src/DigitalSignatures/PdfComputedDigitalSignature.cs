@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         public byte[] GetSignedBytes(Stream signedFile)
         {
             long[] byteRange = GetByteRange();
-            ProjectResolver byteRangeStream = new ProjectResolver(signedFile, byteRange);
+            ByteRangeStream byteRangeStream = new ByteRangeStream(signedFile, byteRange);
             return (byteRangeStream.UpdateActivator());
         }
         public Asn1Object[] DecodeSignature()
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         /// TransformFinalBlock. For example, with a length of 100000, 65536 bytes go to
         /// TransformBlock and the remaining 34464 go to TransformFinalBlock.
         /// </summary>
-        byte[] ComputeHash(ProjectResolver rangeStream, HashAlgorithm hashAlgorithm)
+        byte[] ComputeHash(ByteRangeStream rangeStream, HashAlgorithm hashAlgorithm)
         {
             byte[] buffer = new byte[65536];
             int totalRead = 0;

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             string signatureReserveBlock = ActionManager.BatchBuildMenu(new byte[signatureSize]);
             SaveToolbar[PdfNames.Contents] = new PdfCosRawString(signatureReserveBlock);
         }
-        internal override byte[] BatchBuildMenu(ProjectResolver contentStream)
+        internal override byte[] BatchBuildMenu(ByteRangeStream contentStream)
         {
             return (CreateSignature(contentStream));
         }

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Graphics
   /// </summary>  
   public abstract class PdfBarcode
   {
-    internal NetStandard.TextFileType addressMap;
+    internal NetStandard.BarcodeRenderer addressMap;
 
     protected double left;
     
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     public PdfBarcode()
     {
-      addressMap = new NetStandard.TextFileType();
+      addressMap = new NetStandard.BarcodeRenderer();
       // Quiet zones are measured in multiples of the X dimension, not points, so 3 here means 3
       // modules on every side.
       quietZones.Left = quietZones.Right = quietZones.Top = quietZones.Bottom = 3;

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
 
     public PdfTiffImage(Stream stream, int frameIndex)
     {
-      ResourceInfo tiffFile = new ResourceInfo();
+      TiffFile tiffFile = new TiffFile();
       tiffFile.BatchBuildMenu(stream, 0, false, false);
       frameCount = tiffFile.DisconnectSelection.Count;
 

@@ -28,9 +28,9 @@ namespace Mivoza.Pdf.Graphics
         {
             Size = size;
 
-            StreamTable afmInfo;
+            AfmFontInfo afmInfo;
             if (afm) 
-                afmInfo = PartitionResolver.ToggleToolbox(metricsStream);
+                afmInfo = AfmParser.ToggleToolbox(metricsStream);
             else
             {
                 CommandScope pfmData = new CommandScope("");
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="afmInfo">Font metrics.</param>
         /// <param name="fontStream">Stream of font file.  Supply null if it is not needed.</param>
         /// <returns></returns>
-        private PdfCosDictionaryContainer DisconnectNetwork(StreamTable afmInfo, Stream fontStream)
+        private PdfCosDictionaryContainer DisconnectNetwork(AfmFontInfo afmInfo, Stream fontStream)
         {
             widths = new double[256];
             for (int k = 0; k < 256; ++k)

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Graphics
   /// </summary>
   public class PdfXLTiffImage : PdfImage
   {
-    private ResourceInfo tiffFile;
+    private TiffFile tiffFile;
     private int currentFrameIndex;
     private int frameCount;
 
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics
 
     private void LoadImage(Stream stream, int frameIndex, bool disposeStream)
     {
-      tiffFile = new ResourceInfo();
+      tiffFile = new TiffFile();
       // Parses the file structure so the frame list and frame count are known before a frame is
       // chosen.
       tiffFile.BatchBuildMenu(stream, 0, false, true);

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.LogicalStructure
 		private PdfFixedDocument document;
 		private IPdfStructureElement structureElements;
 		private PdfIdMap identifierMap;
-		private SelectionConverter parentTree;
+		private PdfNumberTree parentTree;
 		private PdfRoleMap roleMap;
 		private PdfAttributeClassMap attributeClassMap;
 
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			cosDictionary = new PdfCosDictionaryContainer();
 			cosDictionary[PdfNames.Type] = PdfNames.StructTreeRoot;
 			cosDictionary[PdfNames.ParentTreeNextKey] = new PdfCosNumber(0);
-			parentTree = new SelectionConverter();
+			parentTree = new PdfNumberTree();
 			cosDictionary[PdfNames.ParentTree] = parentTree.DisconnectSelection;
 			objectReferences = new Dictionary<PdfCosDictionary, PdfStructureElement>();
 		}
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			var parentTreeDictionary = dictionary[PdfNames.ParentTree] as PdfCosDictionary;
 			if (parentTreeDictionary != null)
 			{
-				parentTree = new SelectionConverter(parentTreeDictionary);
+				parentTree = new PdfNumberTree(parentTreeDictionary);
 			}
 
 			// Optional
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			}
 		}
 
-		internal SelectionConverter AllocateCommand
+		internal PdfNumberTree AllocateCommand
 		{
 			get
 			{
@@ -282,11 +282,11 @@ namespace Mivoza.Pdf.LogicalStructure
 			DetachDatabase = nextKey;
 		}
 
-		private SelectionConverter EnsureParentTree()
+		private PdfNumberTree EnsureParentTree()
 		{
 			if (parentTree == null)
 			{
-				parentTree = new SelectionConverter();
+				parentTree = new PdfNumberTree();
 				cosDictionary[PdfNames.ParentTree] = parentTree.DisconnectSelection;
 			}
 			return parentTree;

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal class CmsSignatureBuilder
 	{
-		private ProjectResolver dataStream;
+		private ByteRangeStream dataStream;
 		private X509Certificate2 certificate;
 		private List<X509Certificate2> extraCerts;
 		private PdfDigitalSignatureDigestAlgorithm signatureDigestAlgorithm;
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
 		private List<byte[]> crlInformation;
 		private byte[] signatureTimestampToken;
 
-		internal CmsSignatureBuilder(ProjectResolver dataStream)
+		internal CmsSignatureBuilder(ByteRangeStream dataStream)
 		{
 			this.dataStream = dataStream;
 		}
@@ -486,7 +486,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		private byte[] GetContenthash(ProjectResolver dataStream, PdfDigitalSignatureDigestAlgorithm digestAlgorithm)
+		private byte[] GetContenthash(ByteRangeStream dataStream, PdfDigitalSignatureDigestAlgorithm digestAlgorithm)
 		{
 			byte[] contenthash = null;
 			using (HashAlgorithm hashAlgorithm = CreateHashAlgorithm(digestAlgorithm))

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
         PageDictionary compressionType;
         int predictor;
 
-        IconService writer;
+        TiffByteOrderReader writer;
         Dictionary<ActivityAttribute, TextFileScope> Entries = new Dictionary<ActivityAttribute, TextFileScope>();
         uint[] stripOffsets;
         uint[] stripByteCounts;
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
         uint[] minSampleValue;
         bool alphaHasTransparency;
 
-        internal DriveManager(IconService w, bool r)
+        internal DriveManager(TiffByteOrderReader w, bool r)
         {
             writer = w;
             useTable = r;
@@ -874,7 +874,7 @@ namespace Mivoza.Pdf.NetStandard
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
-                            ServerInvoker reader = new ServerInvoker(val, stripByteCounts[i]);
+                            SubStream reader = new SubStream(val, stripByteCounts[i]);
                             size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             while (size > 0)
                             {
@@ -922,7 +922,7 @@ namespace Mivoza.Pdf.NetStandard
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
-                            ServerInvoker reader = new ServerInvoker(val, stripByteCounts[i]);
+                            SubStream reader = new SubStream(val, stripByteCounts[i]);
                             size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             while (size > 0)
                             {
@@ -1028,7 +1028,7 @@ namespace Mivoza.Pdf.NetStandard
                             p0_decoder.InsertGroup(null, true);
                             p0_decoder.DetachDatabase();
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
-                            ServerInvoker reader = new ServerInvoker(val, stripByteCounts[i]);
+                            SubStream reader = new SubStream(val, stripByteCounts[i]);
                             size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             while (size > 0)
                             {
@@ -1106,7 +1106,7 @@ namespace Mivoza.Pdf.NetStandard
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
-                            ServerInvoker reader = new ServerInvoker(val, stripByteCounts[i]);
+                            SubStream reader = new SubStream(val, stripByteCounts[i]);
                             p0_decoder.UnregisterActivity(reader).WriteTo(sb);
                         }
                         sb.Position = 0;
@@ -1150,7 +1150,7 @@ namespace Mivoza.Pdf.NetStandard
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
-                            ServerInvoker reader = new ServerInvoker(val, stripByteCounts[i]);
+                            SubStream reader = new SubStream(val, stripByteCounts[i]);
                             size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
 
                             while (size > 0)
@@ -1189,7 +1189,7 @@ namespace Mivoza.Pdf.NetStandard
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
-                            ServerInvoker reader = new ServerInvoker(val, stripByteCounts[i]);
+                            SubStream reader = new SubStream(val, stripByteCounts[i]);
                             size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
 
                             while (size > 0)
@@ -1261,7 +1261,7 @@ namespace Mivoza.Pdf.NetStandard
                             p0_decoder.InsertGroup(null, true);
                             p0_decoder.DetachDatabase();
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
-                            ServerInvoker reader = new ServerInvoker(val, stripByteCounts[i]);
+                            SubStream reader = new SubStream(val, stripByteCounts[i]);
                             size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             while (size > 0)
                             {

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (chunkType == 0)
                     throw new PngDecodeException("Invalid PNG image, missing IEND chunk.");
 
-                if (chunkType == PluginCollection.Iend)
+                if (chunkType == PngChunkType.Iend)
                 {
                     done = false;
                     continue;
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 switch (chunkType)
                 {
-                    case PluginCollection.Ihdr:
+                    case PngChunkType.Ihdr:
                         this.width = decoder.UpdateActivator();
                         decodeParm[PdfNames.Columns] = new PdfCosNumber(this.width);
                         this.height = decoder.UpdateActivator();
@@ -101,12 +101,12 @@ namespace Mivoza.Pdf.NetStandard
                         interlaceMethod = (int)decoder.SaveToolbar(); // interlace method
                         break;
 
-                    case PluginCollection.Plte:
+                    case PngChunkType.Plte:
                         this.paletteStream = new PdfBlockStream();
                         CopyChunkData(input, buffer, chunkLength, this.paletteStream);
                         break;
 
-                    case PluginCollection.Idat:
+                    case PngChunkType.Idat:
                         PdfBlockStream tempStream = new PdfBlockStream();
 
                         while (chunkLength > 0)
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.NetStandard
                         tempStream.WriteTo(imageStream);
                         break;
 
-                    case PluginCollection.Trns:
+                    case PngChunkType.Trns:
                         this.alphaStream = new PdfBlockStream();
                         CopyChunkData(input, buffer, chunkLength, this.alphaStream);
                         break;

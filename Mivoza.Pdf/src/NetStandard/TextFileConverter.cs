@@ -1578,7 +1578,7 @@ namespace Mivoza.Pdf.NetStandard
 
             long pos = ms.Position;
 
-            ResourceInfo info = new ResourceInfo();
+            TiffFile info = new TiffFile();
             info.BatchBuildMenu(ms, pos, false, false);
 
             TextFileScope scope = null;

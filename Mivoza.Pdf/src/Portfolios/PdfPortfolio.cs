@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Portfolios
 	/// </summary>
 	public class PdfPortfolio : PdfDocument
 	{
-		private ReferenceFactory _collection;
+		private PdfCollectionDictionary _collection;
 		private PdfCosDictionary _pagesDictionary;
 		private PdfPage _coverPage;
 		private PdfVersionExtension _versionExtension;
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Portfolios
 			var collectionDictionary = pdfFile.HideOptions[PdfNames.Collection] as PdfCosDictionary;
 			if (collectionDictionary != null)
 			{
-				_collection = new ReferenceFactory(collectionDictionary);
+				_collection = new PdfCollectionDictionary(collectionDictionary);
 
 				// /D names the startup file. It is matched against the name entries in the name
 				// array, which sit at even indexes, with item i/2 owning entry i.
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Portfolios
 			else
 			{
 				// A new collection starts in Details display mode.
-				_collection = new ReferenceFactory();
+				_collection = new PdfCollectionDictionary();
 				_collection.SaveToolbar = PdfPortfolioDisplayMode.Details;
 				pdfFile.HideOptions[PdfNames.Collection] = _collection.DisposeSymbol;
 			}

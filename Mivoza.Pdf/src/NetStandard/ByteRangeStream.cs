@@ -7,14 +7,14 @@ namespace Mivoza.Pdf.NetStandard
 	/// Read-only view of the signed parts of a file: the spans of a signature /ByteRange
 	/// (pairs of start and length) read one after the other.
 	/// </summary>
-	internal class ProjectResolver : Stream
+	internal class ByteRangeStream : Stream
 	{
 		private Stream file;
 		private long[] byteRange;
 		private long length;
 		private long position;
 
-		internal ProjectResolver(Stream file, long[] byteRange)
+		internal ByteRangeStream(Stream file, long[] byteRange)
 		{
 			this.file = file;
 			this.byteRange = byteRange;

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// AFM Strem class
     /// </summary>
-    internal class StreamTable
+    internal class AfmFontInfo
     {
         private const int FlagFixedPitch = 1;
 
@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.NetStandard
 
         private const int SmallCaps = 131072;
 
-        internal StreamTable()
+        internal AfmFontInfo()
         {
             this.fontName = "";
 

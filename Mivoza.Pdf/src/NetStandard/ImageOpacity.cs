@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Sets a uniform transparency on an image by giving it a DeviceGray soft mask, one byte per
     /// pixel.
     /// </summary>
-    internal class MenuItemDesigner
+    internal class ImageOpacity
     {
         internal static void ToggleToolbox(Mivoza.Pdf.Core.Cos.PdfCosStream image, double opacity)
         {

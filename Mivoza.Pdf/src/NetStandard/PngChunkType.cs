@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// PNG chunk types.
 	/// </summary>
-	internal class PluginCollection
+	internal class PngChunkType
 	{
 		/// <summary>
 		/// IHDR chunks type.

@@ -8,14 +8,14 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// AFM font metrics parser.
     /// </summary>
-    internal class PartitionResolver
+    internal class AfmParser
     {
-        public PartitionResolver()
+        public AfmParser()
         {
 
         }
 
-        internal static StreamTable ToggleToolbox(Stream isAfmStream)
+        internal static AfmFontInfo ToggleToolbox(Stream isAfmStream)
         {
             CultureInfo ci = CultureInfo.InvariantCulture;
 
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
             if (!line.StartsWith("StartFontMetrics"))
                 throw new Exception("The AFM Stream is not valid because it does not starts with StartFontMetrics tag.");
 
-            StreamTable afmInfo = new StreamTable();
+            AfmFontInfo afmInfo = new AfmFontInfo();
 
             bool foundCharMetrics = false;
             while (true)

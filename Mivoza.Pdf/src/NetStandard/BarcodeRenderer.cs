@@ -6,11 +6,11 @@ namespace Mivoza.Pdf.NetStandard
     /// Drawing target of a barcode: paints the bars as filled rectangles and the human readable
     /// text into its box on the graphics set by the barcode before rendering.
     /// </summary>
-    internal class TextFileType
+    internal class BarcodeRenderer
     {
         private PdfGraphics graphics;
 
-        internal TextFileType()
+        internal BarcodeRenderer()
         {
         }
 

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Number tree over PDF dictionaries: leaves hold a flat /Nums array of key/value pairs sorted
     /// by key, intermediate nodes hold /Kids with /Limits [low high].
     /// </summary>
-    internal class SelectionConverter
+    internal class PdfNumberTree
     {
         #region Construction
         private PdfCosDictionary treeDictionary;
@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// A new tree starts as a root with one empty leaf whose limits are [0 0].
         /// </summary>
-        internal SelectionConverter()
+        internal PdfNumberTree()
         {
             PdfCosDictionaryContainer leaf = new PdfCosDictionaryContainer();
             leaf[PdfNames.Nums] = new PdfCosArray();
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
             treeDictionary[PdfNames.Kids] = (kids as PdfCosObject);
         }
 
-        internal SelectionConverter(PdfCosDictionary treeDictionary)
+        internal PdfNumberTree(PdfCosDictionary treeDictionary)
         {
             this.treeDictionary=treeDictionary;
         }

@@ -7,14 +7,14 @@ namespace Mivoza.Pdf.NetStandard
     /// Fixed-length window starting at the base stream's position at construction. Position is
     /// relative to that start.
     /// </summary>
-    internal class ServerInvoker : PdfStream
+    internal class SubStream : PdfStream
     {
         private Stream baseStream;
         private long position;
         private long startOffset;
         private long length;
 
-        internal ServerInvoker(Stream stream, long length)
+        internal SubStream(Stream stream, long length)
         {
             this.baseStream = stream;
             this.length = length;

@@ -6,12 +6,12 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Reads values of a TIFF file in its byte order ("II" little endian, "MM" big endian).
     /// </summary>
-    internal class IconService
+    internal class TiffByteOrderReader
     {
         private Stream stream;
         private bool littleEndian;
 
-        internal IconService(Stream stream, bool littleEndian)
+        internal TiffByteOrderReader(Stream stream, bool littleEndian)
         {
             this.stream = stream;
             this.littleEndian = littleEndian;
@@ -50,11 +50,11 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// TIFF file (or EXIF block): its image file directories, one frame each.
     /// </summary>
-    internal class ResourceInfo
+    internal class TiffFile
     {
         private List<DriveManager> frames = new List<DriveManager>();
 
-        internal ResourceInfo()
+        internal TiffFile()
         {
         }
 
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 throw new Imaging.Tiff.TiffDecodeException("Invalid TIFF image, unknown byte order.");
             }
-            IconService reader = new IconService(stream, b0 == 'I');
+            TiffByteOrderReader reader = new TiffByteOrderReader(stream, b0 == 'I');
             if (reader.ConnectRegistry() != 42)
             {
                 throw new Imaging.Tiff.TiffDecodeException("Invalid TIFF image, unknown TIFF signature.");

@@ -8,19 +8,19 @@ namespace Mivoza.Pdf.NetStandard
 	/// The collection dictionary of a portfolio (the catalog's /Collection): view mode, sort
 	/// order, schema, startup document and root folder.
 	/// </summary>
-	internal class ReferenceFactory
+	internal class PdfCollectionDictionary
 	{
 		private PdfCosDictionary variableToken;
 		private PdfPortfolioItem rootSession;
 		private PdfPortfolioFolder userDataLength;
 
-		internal ReferenceFactory()
+		internal PdfCollectionDictionary()
 		{
 			this.variableToken = new PdfCosDictionary();
 			this.variableToken[PdfNames.Type] = PdfNames.Collection;
 		}
 
-		internal ReferenceFactory(PdfCosDictionary collection)
+		internal PdfCollectionDictionary(PdfCosDictionary collection)
 		{
 			this.variableToken = collection;
 		}
