@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
         int predictor;
 
         TiffByteOrderReader writer;
-        Dictionary<ActivityAttribute, TextFileScope> Entries = new Dictionary<ActivityAttribute, TextFileScope>();
+        Dictionary<ActivityAttribute, TiffDirectoryEntry> Entries = new Dictionary<ActivityAttribute, TiffDirectoryEntry>();
         uint[] stripOffsets;
         uint[] stripByteCounts;
 
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
             useTable = r;
         }
 
-        internal Dictionary<ActivityAttribute, TextFileScope> RemoveConfig
+        internal Dictionary<ActivityAttribute, TiffDirectoryEntry> RemoveConfig
         {
             get
             {
@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (Entries.ContainsKey(ActivityAttribute.nodeCollection))
                 {
-                    TextFileScope specMax = Entries[ActivityAttribute.lockEnabled];
+                    TiffDirectoryEntry specMax = Entries[ActivityAttribute.lockEnabled];
                     if (specMax.InsertGroup != 1 && !IsWithinStream(specMax.JoinProcess, 2L * specMax.InsertGroup))
                     {
                         return;
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
 
-                    TextFileScope specMin = Entries[ActivityAttribute.nodeCollection];
+                    TiffDirectoryEntry specMin = Entries[ActivityAttribute.nodeCollection];
                     if (specMin.InsertGroup != 1 && !IsWithinStream(specMin.JoinProcess, 2L * specMin.InsertGroup))
                     {
                         return;
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (Entries.ContainsKey(ActivityAttribute.nextVersion))
                 {
-                    TextFileScope specOffsets = Entries[ActivityAttribute.generatorLength];
+                    TiffDirectoryEntry specOffsets = Entries[ActivityAttribute.generatorLength];
                     if (specOffsets.InsertGroup != 1 && !IsWithinStream(specOffsets.JoinProcess, 2L * specOffsets.InsertGroup))
                     {
                         stripOffsets = null;
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
 
-                    TextFileScope specCounts = Entries[ActivityAttribute.nextVersion];
+                    TiffDirectoryEntry specCounts = Entries[ActivityAttribute.nextVersion];
                     if (specCounts.InsertGroup != 1 && !IsWithinStream(specCounts.JoinProcess, 2L * specCounts.InsertGroup))
                     {
                         stripOffsets = null;
@@ -389,7 +389,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             if (Entries.ContainsKey(ActivityAttribute.childUri))
             {
-                TextFileScope map = Entries[ActivityAttribute.childUri];
+                TiffDirectoryEntry map = Entries[ActivityAttribute.childUri];
                 colorChannels = new byte[map.InsertGroup];
 
                 int colors = (int)map.InsertGroup / 3;
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             if (Entries.ContainsKey(ActivityAttribute.generatorAvailable))
             {
-                TextFileScope specBps = Entries[ActivityAttribute.generatorAvailable];
+                TiffDirectoryEntry specBps = Entries[ActivityAttribute.generatorAvailable];
                 if (specBps.InsertGroup == 1)
                 {
                     bitsPerSample = new uint[1];
@@ -451,7 +451,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             if (Entries.ContainsKey(ActivityAttribute.timerHandle))
             {
-                TextFileScope specBps = Entries[ActivityAttribute.timerHandle];
+                TiffDirectoryEntry specBps = Entries[ActivityAttribute.timerHandle];
                 if (specBps.InsertGroup == 1)
                 {
                     minSampleValue = new uint[1];
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal PdfCosStream ReadImageObject(bool IsSMaskStream)
         {
-            TextFileScope hd = null;
+            TiffDirectoryEntry hd = null;
             photometricType = ConfigSerializer.variableToken;
             if (!Entries.ContainsKey(ActivityAttribute.urlHandle))
             {
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.NetStandard
             photometricType = (ConfigSerializer)hd.JoinProcess;
 
             compressionType = PageDictionary.variableToken;
-            TextFileScope compEntry;
+            TiffDirectoryEntry compEntry;
             if (Entries.ContainsKey(ActivityAttribute.captionHandle))
             {
                 compEntry = Entries[ActivityAttribute.captionHandle];
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             predictor = 1;
-            TextFileScope predEntry;
+            TiffDirectoryEntry predEntry;
             if (Entries.ContainsKey(ActivityAttribute.timerSet))
             {
                 predEntry = Entries[ActivityAttribute.timerSet];

@@ -1,5 +1,5 @@
 namespace Mivoza.Pdf.NetStandard {
-    internal class ImageTree : OutlineType {
+    internal class ImageTree : IccTagType {
         internal int[] variableToken;
         internal int rootSession;
         internal int userDataLength;
@@ -9,9 +9,9 @@ namespace Mivoza.Pdf.NetStandard {
         /// entries that start at offset+12.
         /// </summary>
         protected internal ImageTree(int tag, byte[] data, int offset) : base(tag, data, offset, offset + 8) {
-            propStoreMap = MemoryScope.CopyPath(data, offset);
-            this.userDataLength = MemoryScope.CopyPath(data, offset + 4);
-            this.rootSession = MemoryScope.CopyPath(data, offset + 8);
+            propStoreMap = IccBigEndianReader.CopyPath(data, offset);
+            this.userDataLength = IccBigEndianReader.CopyPath(data, offset + 4);
+            this.rootSession = IccBigEndianReader.CopyPath(data, offset + 8);
             // Long arithmetic stops a large count from overflowing int before the length check,
             // and a negative count is rejected.
             if (this.rootSession < 0 || (long)offset + 12 + (long)this.rootSession * 2 > data.Length) {
@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.NetStandard {
             this.variableToken = new int[this.rootSession];
             for (int i = 0; i < this.rootSession; i++) {
                 // The mask stores each entry as 0..65535, so a read of -1 becomes 65535.
-                this.variableToken[i] = MemoryScope.CheckAssembly(data, offset + 12 + i * 2) & 65535;
+                this.variableToken[i] = IccBigEndianReader.CheckAssembly(data, offset + 12 + i * 2) & 65535;
             }
         }
         internal static double RemoveStub(int value) {

@@ -1,5 +1,5 @@
 namespace Mivoza.Pdf.NetStandard {
-    internal class OptionsProvider : OutlineType {
+    internal class OptionsProvider : IccTagType {
         internal int[] variableToken;
         internal int rootSession;
         internal int userDataLength;
@@ -8,9 +8,9 @@ namespace Mivoza.Pdf.NetStandard {
         /// Same layout and checks as ImageTree, but the entries are stored in reverse order.
         /// </summary>
         protected internal OptionsProvider(int tag, byte[] data, int offset) : base(tag, data, offset, offset + 8) {
-            propStoreMap = MemoryScope.CopyPath(data, offset);
-            this.userDataLength = MemoryScope.CopyPath(data, offset + 4);
-            this.rootSession = MemoryScope.CopyPath(data, offset + 8);
+            propStoreMap = IccBigEndianReader.CopyPath(data, offset);
+            this.userDataLength = IccBigEndianReader.CopyPath(data, offset + 4);
+            this.rootSession = IccBigEndianReader.CopyPath(data, offset + 8);
             if (this.rootSession < 0 || (long)offset + 12 + (long)this.rootSession * 2 > data.Length) {
                 throw new System.IO.InvalidDataException("Array length exceeds the available data.");
             }
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard {
             for (int i = 0; i < this.rootSession; i++) {
                 // The first entry in the data lands at the last index, so entries a, b, c become
                 // c, b, a.
-                this.variableToken[this.rootSession - 1 - i] = MemoryScope.CheckAssembly(data, offset + 12 + i * 2) & 65535;
+                this.variableToken[this.rootSession - 1 - i] = IccBigEndianReader.CheckAssembly(data, offset + 12 + i * 2) & 65535;
             }
         }
         internal static double RemoveStub(int value) {

@@ -1581,7 +1581,7 @@ namespace Mivoza.Pdf.NetStandard
             TiffFile info = new TiffFile();
             info.BatchBuildMenu(ms, pos, false, false);
 
-            TextFileScope scope = null;
+            TiffDirectoryEntry scope = null;
 
             if (info.DisconnectSelection[0].RemoveConfig.TryGetValue(ActivityAttribute.filterList, out scope))
             {

@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.NetStandard
                 uint count = reader.ConnectRegistry();
                 for (int i = 0; i < count; i++)
                 {
-                    TextFileScope entry = new TextFileScope();
+                    TiffDirectoryEntry entry = new TiffDirectoryEntry();
                     entry.Attribute = (ActivityAttribute)reader.ConnectRegistry();
                     int type = (int)reader.ConnectRegistry();
                     entry.SaveToolbar = (Control)type;

@@ -2,9 +2,9 @@ namespace Mivoza.Pdf.NetStandard
 {
     using System;
 
-    internal class TextFileScope
+    internal class TiffDirectoryEntry
     {
-        internal TextFileScope() { }
+        internal TiffDirectoryEntry() { }
 
         internal ActivityAttribute Attribute { get; set; }
 

@@ -1,8 +1,8 @@
 namespace Mivoza.Pdf.NetStandard {
     /// <summary>
-    /// Big-endian readers for the numbers of an ICC profile (the tag types built on OutlineType).
+    /// Big-endian readers for the numbers of an ICC profile (the tag types built on IccTagType).
     /// </summary>
-    internal static class MemoryScope {
+    internal static class IccBigEndianReader {
         /// <summary>
         /// Reads a signed 32-bit big-endian int at offset.
         /// </summary>

@@ -4,12 +4,12 @@ namespace Mivoza.Pdf.NetStandard {
     /// signature, the profile data, where the tag element starts and where its body begins after
     /// the 4-byte type signature and the 4 reserved bytes.
     /// </summary>
-    internal class OutlineType {
+    internal class IccTagType {
         internal int windowLength;
         internal byte[] versionHandle;
         internal int namesMap;
         internal int timerSet;
-        protected internal OutlineType(int tag, byte[] data, int offset, int bodyOffset) {
+        protected internal IccTagType(int tag, byte[] data, int offset, int bodyOffset) {
             this.windowLength = tag;
             this.versionHandle = data;
             this.namesMap = offset;
