@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
 
       DetachDatabase[PdfNames.Filter] = PdfNames.DCTDecode;
 
-      TextFileConverter jpegInfo = new TextFileConverter(DetachDatabase.InternalStream);
+      JpegDecoder jpegInfo = new JpegDecoder(DetachDatabase.InternalStream);
       if (!jpegInfo.SelectPane())
       {
         throw new JpegDecodeException("Invalid JPEG image");
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Graphics
     {
       // Restores the stream position whatever the parser read, so detection does not consume data.
       long position = stream.Position;
-      TextFileConverter jpegInfo = new TextFileConverter(stream);
+      JpegDecoder jpegInfo = new JpegDecoder(stream);
       bool isJpeg = jpegInfo.SelectPane();
       stream.Position = position;
       return isJpeg;

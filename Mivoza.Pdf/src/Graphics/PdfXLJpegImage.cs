@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Graphics
       DetachDatabase[PdfNames.Subtype] = PdfNames.Image;
       DetachDatabase[PdfNames.Filter] = PdfNames.DCTDecode;
 
-      TextFileConverter jpegInfo = new TextFileConverter(stream);
+      JpegDecoder jpegInfo = new JpegDecoder(stream);
       // The parse result is ignored, so invalid data is not rejected here; the Width and Height
       // setters throw if no size was read.
       jpegInfo.SelectPane();

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
         internal void SaveToolbar(Stream variableToken, PdfStream rootSession,
             bool userDataLength, bool propStoreMap)
         {
-            TextFileConverter converter = new TextFileConverter(variableToken);
+            JpegDecoder converter = new JpegDecoder(variableToken);
 
             // Uses the CMYK flag and height captured at construction, not the method parameters of
             // the same names.

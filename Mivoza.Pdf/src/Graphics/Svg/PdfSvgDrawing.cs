@@ -196,8 +196,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 			// first try to get width and height attributes
 			bool unevaluatedWidth;
 			bool unevaluatedHeight;
-			double width = ReferenceList.ResolveMemory(node, cache.GetName("width"), 0, out unevaluatedWidth);
-			double height = ReferenceList.ResolveMemory(node, cache.GetName("height"), 0, out unevaluatedHeight);
+			double width = SvgUtility.ResolveMemory(node, cache.GetName("width"), 0, out unevaluatedWidth);
+			double height = SvgUtility.ResolveMemory(node, cache.GetName("height"), 0, out unevaluatedHeight);
 
 			string viewBoxString = "";
 			node.Attributes.TryGetValue(cache.GetName("viewBox"), out viewBoxString);
@@ -1326,7 +1326,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 									newPoint.Y += path.InsertGroup.Y;
 								}
 
-								point1 = ReferenceList.AttachStub(path.InsertGroup, newPoint, radius_x, radius_y, rotation, isLargeArc, sweepFlag);
+								point1 = SvgUtility.AttachStub(path.InsertGroup, newPoint, radius_x, radius_y, rotation, isLargeArc, sweepFlag);
 
 								double cx = point1[0];
 								double cy = point1[1];

@@ -6,7 +6,7 @@ using Mivoza.Pdf.Services;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class TextFileConverter
+    internal class JpegDecoder
     {
         private bool progressive;
         private bool singleScan;
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.NetStandard
 
         bool convertCmyk;
 
-        internal TextFileConverter(Stream stream)
+        internal JpegDecoder(Stream stream)
         {
             input = stream;
             colorTransform = -1;

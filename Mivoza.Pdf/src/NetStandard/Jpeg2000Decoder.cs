@@ -4,13 +4,13 @@ namespace Mivoza.Pdf.NetStandard
 	using System.IO;
 	using Mivoza.Pdf.Core;
 
-	internal class StubList
+	internal class Jpeg2000Decoder
 	{
 		private DateTime variableToken = new DateTime(100L);
 
 		private DateTime rootSession = new DateTime(100L);
 
-		public StubList()
+		public Jpeg2000Decoder()
 		{
 		}
 

@@ -4,7 +4,7 @@ using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class MethodSet
+    internal class TextLayoutHelper
     {
         /// <summary>
         /// Guesses the script of the text: 0 when every char is at most 255, 1 for other non-Latin,
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal static void BatchBuildMenu(string text, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
         {
-            MethodSet.BatchBuildMenu(font.FormatBookmark(text), font, horizontalAlign, verticalAlign, ref x, ref y, angle);
+            TextLayoutHelper.BatchBuildMenu(font.FormatBookmark(text), font, horizontalAlign, verticalAlign, ref x, ref y, angle);
         }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.NetStandard
                 offsetX = textWidth;
             }
 
-            MethodSet.ConnectRegistry(ref x, ref y, offsetX, offsetY, angle);
+            TextLayoutHelper.ConnectRegistry(ref x, ref y, offsetX, offsetY, angle);
         }
 
         internal static void ConnectRegistry(ref double x, ref double y, double offsetX, double offsetY, double angle)

@@ -9,7 +9,7 @@ using System.IO;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal static class ReferenceList
+	internal static class SvgUtility
 	{
 		/// <summary>
 		/// Looks up a defs child whose id matches the url(#id) or #id reference, searching from the
@@ -293,14 +293,14 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (image != null)
 			{
-				XmlNode groupNode = ReferenceList.DisconnectSelection(variableToken, new XmlName("mask"), "mask");
+				XmlNode groupNode = SvgUtility.DisconnectSelection(variableToken, new XmlName("mask"), "mask");
 				if (groupNode != null)
 				{
 					if (groupNode.ChildNodes.Count > 0)
 					{
 						if (groupNode.ChildNodes[0].Name.Value == "image")
 						{
-							PdfImage stencilImage = ReferenceList.ConnectRegistry(groupNode.ChildNodes[0], rootSession, userDataLength);
+							PdfImage stencilImage = SvgUtility.ConnectRegistry(groupNode.ChildNodes[0], rootSession, userDataLength);
 							if (stencilImage != null)
 							{
 								// A soft mask is used only when the mask image is 8-bit with a
