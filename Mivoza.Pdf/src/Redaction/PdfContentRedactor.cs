@@ -210,8 +210,8 @@ namespace Mivoza.Pdf.Redaction
 			var singleContentStream = contentsObject as PdfCosStream;
 			if (contentsArray != null || singleContentStream != null)
 			{
-				var contentStreamParser = new DomainInfo();
-				var redactionContext = new ConditionStack(redactedPage.ContentStreamContainer);
+				var contentStreamParser = new RedactionContentParser();
+				var redactionContext = new RedactionContext(redactedPage.ContentStreamContainer);
 				redactionContext.AllocateCommand.AddRange(areas);
 				redactionContext.DetachDatabase.AddRange(redactTypes);
 				redactionContext.HideOptions.AddRange(partialCharacters);

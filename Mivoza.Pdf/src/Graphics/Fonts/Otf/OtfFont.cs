@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// </summary>
         internal PdfBlockStream CreateSubset(PdfBlockStream output)
         {
-            PluginSite loader = new PluginSite(this, keys);
+            TrueTypeSubsetBuilder loader = new TrueTypeSubsetBuilder(this, keys);
             loader.FreePlugin = isDocumentSpecificData;
             PdfBlockStream archive = loader.FormatEditor();
 

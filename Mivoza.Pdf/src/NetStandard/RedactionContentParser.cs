@@ -11,15 +11,15 @@ namespace Mivoza.Pdf.NetStandard {
     using Mivoza.Pdf.Core.Encodings;
     using Mivoza.Pdf.Redaction;
 
-    internal class DomainInfo : TextContentParser
+    internal class RedactionContentParser : TextContentParser
     {
-        internal DomainInfo()
+        internal RedactionContentParser()
         {            
             SplitOptions = new PdfBlockStream();
             buffer = new byte[16384];
         }
 
-        internal DomainInfo(PdfGraphicsState state) : base(state)
+        internal RedactionContentParser(PdfGraphicsState state) : base(state)
         {            
             SplitOptions = new PdfBlockStream();
             buffer = new byte[16384];
@@ -55,14 +55,14 @@ namespace Mivoza.Pdf.NetStandard {
                     var typeName = xobject.AllocateControl("/Subtype", "");
                     if (typeName == "/Image")
                     {
-                        RedactImage(graphicsState.Peek(), context as ConditionStack, xobject);
+                        RedactImage(graphicsState.Peek(), context as RedactionContext, xobject);
                         // The Do operator is written again after redaction, so the object stays
                         // drawn but its content has been changed in place.
                         PdfTokenWriter.DisconnectSelection(SplitOptions, objectName.Value + " Do\n");
                     }
                     else if (typeName == "/Form")
                     {
-                        RedactForm(graphicsState.Peek(), context as ConditionStack, xobject);
+                        RedactForm(graphicsState.Peek(), context as RedactionContext, xobject);
                         PdfTokenWriter.DisconnectSelection(SplitOptions, objectName.Value + " Do\n");
                     }
                 }
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.NetStandard {
             PdfCosArray newArray = null;
             var dat = text.BinaryValue;
 
-            var rss = contentStream as ConditionStack;
+            var rss = contentStream as RedactionContext;
             if (state.FontDictionary != null)
             {
                 if (contentStream.FontDecoders.ContainsKey(state.FontDictionary))
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.NetStandard {
             return newArray;
         }
 
-        private void RedactImage(PdfGraphicsState state, ConditionStack contentStream, PdfCosStream imageStream)
+        private void RedactImage(PdfGraphicsState state, RedactionContext contentStream, PdfCosStream imageStream)
         {
             // The unit square is the image's own space. It is mapped through the CTM so it can be
             // clipped against page-space redaction areas.
@@ -641,7 +641,7 @@ namespace Mivoza.Pdf.NetStandard {
             }
         }
 
-        private void RedactForm(PdfGraphicsState state, ConditionStack contentStream, PdfCosStream form)
+        private void RedactForm(PdfGraphicsState state, RedactionContext contentStream, PdfCosStream form)
         {
             // The form's /Matrix is combined into a copy of the state, so the caller's CTM is left
             // unchanged.
@@ -653,9 +653,9 @@ namespace Mivoza.Pdf.NetStandard {
                 state.CTM.Multiply(m);
             }
 
-            DomainInfo t = new DomainInfo(state);
+            RedactionContentParser t = new RedactionContentParser(state);
 
-            ConditionStack ctx = new ConditionStack(form);
+            RedactionContext ctx = new RedactionContext(form);
             // The nested form is checked against the same areas, types and partial flags as its
             // parent, and gets its own output buffer.
             ctx.AllocateCommand.AddRange(contentStream.AllocateCommand);
@@ -677,9 +677,9 @@ namespace Mivoza.Pdf.NetStandard {
     /// The three lists run in parallel: index k gives an area, its content types, and its
     /// partial-match flag. They must stay the same length.
     /// </summary>
-    internal class ConditionStack : TextExtractionContext
+    internal class RedactionContext : TextExtractionContext
     {
-        internal ConditionStack(PdfCosDictionary dictionary) : base(dictionary)
+        internal RedactionContext(PdfCosDictionary dictionary) : base(dictionary)
         {
             redactionAreas = new List<PdfStandardRectangle>();
             Encodings = new PdfEncodingCollection();

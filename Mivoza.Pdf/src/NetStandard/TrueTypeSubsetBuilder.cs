@@ -10,14 +10,14 @@ namespace Mivoza.Pdf.NetStandard
     /// mapping to the same glyphs), but the outlines of glyphs the document does not use are
     /// dropped from 'glyf' and 'loca'. Also builds the CIDSet bitmap of the glyphs kept.
     /// </summary>
-    internal class PluginSite
+    internal class TrueTypeSubsetBuilder
     {
         private OtfFont font;
         private Dictionary<int, char> usedGlyphs;
         private bool keepSubsetName;
         private PdfBlockStream cidSet;
 
-        internal PluginSite(OtfFont font, Dictionary<int, char> usedGlyphs)
+        internal TrueTypeSubsetBuilder(OtfFont font, Dictionary<int, char> usedGlyphs)
         {
             this.font = font;
             this.usedGlyphs = usedGlyphs;
