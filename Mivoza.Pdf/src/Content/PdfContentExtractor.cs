@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Content
 
             if (contentArray != null)
             {
-                OptionsHelper parser = new OptionsHelper((PdfContentStreamContainer)this.page, -1);
+                VisualObjectContentParser parser = new VisualObjectContentParser((PdfContentStreamContainer)this.page, -1);
 
                 // The context is pointed at this page's resources and encodings before parsing, so
                 // whatever it held before is overwritten.
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.Content
 
             if (contentArray != null)
             {
-                ToolbarLoader visualSniffer = new ToolbarLoader();
+                ImageContentParser visualSniffer = new ImageContentParser();
 
                 visualSniffer.ProcessCondition = includeImageData;
                 visualSniffer.Context = page.ContentStreamContainer;
@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Content
 
             if (contentArray != null)
             {
-                PartitionType ocgParser = new PartitionType();
+                OcgContentParser ocgParser = new OcgContentParser();
 
                 ocgParser.FormatToolbar = ocgName;
                 ocgParser.Context = this.page.ContentStreamContainer;

@@ -569,7 +569,7 @@ namespace Mivoza.Pdf.Core
 
             if (contentArray != null)
             {
-                PartitionType contentParser = new PartitionType();
+                OcgContentParser contentParser = new OcgContentParser();
                 contentParser.FormatToolbar = ocgName;
                 contentParser.Context = cosPageDictionary;
 

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
     /// its /Name) into its own stream, and collects every resource those operators reference into a
     /// matching resource dictionary.
     /// </summary>
-    internal class PartitionType : PdfContentParser
+    internal class OcgContentParser : PdfContentParser
     {
         private string generatorLength;
         /// <summary>
@@ -43,12 +43,12 @@ namespace Mivoza.Pdf.NetStandard
         private PdfCosDictionary colorDisposed;
         private PdfCosDictionary colorSet;
 
-        internal PartitionType()
+        internal OcgContentParser()
             : this(new PdfGraphicsState())
         {
         }
 
-        internal PartitionType(PdfGraphicsState variableToken)
+        internal OcgContentParser(PdfGraphicsState variableToken)
             : base(variableToken)
         {
             this.nextVersion = new PdfBlockStream();

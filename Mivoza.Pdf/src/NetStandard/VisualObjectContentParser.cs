@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// It records the current clip, alpha values, graphics-state name, marked-content id and layer
 	/// on each object. Forms are parsed by nested instances that share the list of active forms.
 	/// </summary>
-	internal class OptionsHelper : PdfContentParser
+	internal class VisualObjectContentParser : PdfContentParser
 	{
 		private Stack<PdfOptionalContentGroup> optionalContentStack;
 
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private List<PdfCosStream> activeForms;
 
-		internal OptionsHelper(PdfContentStreamContainer container, int markedContentId)
+		internal VisualObjectContentParser(PdfContentStreamContainer container, int markedContentId)
 			: this(new PdfGraphicsState(), container, markedContentId, null)
 		{
 		}
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// The starting state is kept as passed in. The form case passes a copy, so graphics-state
 		/// changes made inside a form do not leak back to the caller's stack.
 		/// </summary>
-		internal OptionsHelper(PdfGraphicsState initialState, PdfContentStreamContainer container, int markedContentId, PdfOptionalContentGroup optionalContentGroup)
+		internal VisualObjectContentParser(PdfGraphicsState initialState, PdfContentStreamContainer container, int markedContentId, PdfOptionalContentGroup optionalContentGroup)
 			: base(initialState)
 		{
 			visualObjects = new List<PdfVisualObject>();
@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.NetStandard
 								pdfGraphicsState = new PdfGraphicsState(pdfGraphicsState);
 								pdfGraphicsState.CTM.Multiply(matrix);
 							}
-							OptionsHelper optionsHelper = new OptionsHelper(pdfGraphicsState, new PdfFormXObject(pdfCosStream), markedContentId, NavigateMenu);
+							VisualObjectContentParser optionsHelper = new VisualObjectContentParser(pdfGraphicsState, new PdfFormXObject(pdfCosStream), markedContentId, NavigateMenu);
 							// The form stream is linked to the current resources through Parent
 							// while it is parsed, and RemoveConfig is switched to the form. Both
 							// are undone after parsing, in reverse order. Without this, names used

@@ -11,14 +11,14 @@ namespace Mivoza.Pdf.NetStandard
   /// <summary>
   /// Content parser that collects the images drawn by a content stream.
   /// </summary>
-  internal class ToolbarLoader : PdfContentParser
+  internal class ImageContentParser : PdfContentParser
   {
-    internal ToolbarLoader()
+    internal ImageContentParser()
     {
       _pdfVisualImages = new List<PdfVisualImage>();
     }
 
-    internal ToolbarLoader(PdfGraphicsState gs)
+    internal ImageContentParser(PdfGraphicsState gs)
       : base(gs)
     {
       _pdfVisualImages = new List<PdfVisualImage>();
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.NetStandard
               newGraphicsState.CTM.Multiply(m);
             }
 
-            ToolbarLoader c = new ToolbarLoader(newGraphicsState);
+            ImageContentParser c = new ImageContentParser(newGraphicsState);
             c._owner = this;
             c._form = s;
             s[PdfNames.Parent] = context as PdfCosDictionary;
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     private bool IsFormInProgress(PdfCosStream form)
     {
-      for (ToolbarLoader p = this; p != null; p = p._owner)
+      for (ImageContentParser p = this; p != null; p = p._owner)
       {
         if (p._form == form)
         {
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.NetStandard
 
     private bool _processImages;
     private List<PdfVisualImage> _pdfVisualImages;
-    private ToolbarLoader _owner;
+    private ImageContentParser _owner;
     private PdfCosStream _form;
   }
 }
