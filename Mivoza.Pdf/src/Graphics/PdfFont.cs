@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.Graphics
 				case "/TrueType":
 					return new PdfAnsiTrueTypeFont(fontDictionary, true);
 				case "/Type0":
-					return new PackageSettings(fontDictionary);
+					return new PdfLoadedType0Font(fontDictionary);
 				case "/Type1":
 					if (fontDictionary[PdfNames.FontDescriptor] == null)
 					{

@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (fontDictionary != null)
                     {
-                        var layout = fontDictionary[DeploymentToken.userDataLength] as PartitionLayout;
+                        var layout = fontDictionary[DeploymentToken.userDataLength] as PdfCosNullHolder;
 
                         if (layout != null)
                         {

@@ -1032,7 +1032,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             isSubset = subset;
 
-            result[DeploymentToken.userDataLength] = new PartitionLayout(this);
+            result[DeploymentToken.userDataLength] = new PdfCosNullHolder(this);
             return result;
         }
 

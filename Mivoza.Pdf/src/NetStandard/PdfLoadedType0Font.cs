@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// Composite font built from existing Type0/TrueType descendant for CID system font substitution.
 	/// </summary>
-	class PackageSettings : PdfFont
+	class PdfLoadedType0Font : PdfFont
 	{
 		/// <summary>
 		/// Widths from the descendant W array keyed by character code; codes not present fall back
@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
 		Dictionary<int, int> widths;
 		int defaultWidth;
 
-		internal PackageSettings(PdfCosDictionary fontDictionary)
+		internal PdfLoadedType0Font(PdfCosDictionary fontDictionary)
 		{
 			DetachWindow = fontDictionary;
 			widths = new Dictionary<int, int>();

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Cos Null Object.
     /// </summary>
-    internal class PartitionLayout : Core.Cos.PdfCosObject
+    internal class PdfCosNullHolder : Core.Cos.PdfCosObject
     {
         /// <summary>
         /// An extra value carried with the null object; it is never written, since Save always
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Creates a new null object.
         /// </summary>
-        internal PartitionLayout()
+        internal PdfCosNullHolder()
         {
 
         }
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Creates a new null object carrying the given value.
         /// </summary>
-        internal PartitionLayout(object value)
+        internal PdfCosNullHolder(object value)
         {
             tag = value;
         }
