@@ -694,7 +694,7 @@ namespace Mivoza.Pdf.FlowDocument
 								if (tocSettings.ContentsPageNumbers.ContainsKey(m_uheadings[i].Page))
 									pagenum = tocSettings.ContentsPageNumbers[m_uheadings[i].Page];
 							}
-							SolutionSerializer fc = new SolutionSerializer(pagenum, tocSettings.ContentsTextFont);
+							PdfFormattedFieldBlock fc = new PdfFormattedFieldBlock(pagenum, tocSettings.ContentsTextFont);
 							fc.TextColor = tocSettings.ContentsTextColor;
 							fc.AttachStub = tocSettings.ContentsEntryFiller;
 
@@ -820,7 +820,7 @@ namespace Mivoza.Pdf.FlowDocument
 									pagenum = tocSettings.ContentsPageNumbers[m_uheadings[i].Page];
 							}
 
-							SolutionSerializer fc = new SolutionSerializer(pagenum, tocSettings.ContentsTextFont);
+							PdfFormattedFieldBlock fc = new PdfFormattedFieldBlock(pagenum, tocSettings.ContentsTextFont);
 							fc.TextColor = tocSettings.ContentsTextColor;
 							fc.AttachStub = tocSettings.ContentsEntryFiller;
 							fc.Action = ga;

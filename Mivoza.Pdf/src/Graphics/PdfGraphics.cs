@@ -1960,7 +1960,7 @@ namespace Mivoza.Pdf.Graphics
 
 					// A field block is pushed to the right edge. The space between the cursor and
 					// the field is either skipped or filled with repeated fill characters.
-					SolutionSerializer field_block = block as SolutionSerializer;
+					PdfFormattedFieldBlock field_block = block as PdfFormattedFieldBlock;
 					if (field_block != null) {
 						double fieldWidth = contentWidth - startX - block_width;
 						if (field_block.AttachStub != 0) {
@@ -2390,7 +2390,7 @@ namespace Mivoza.Pdf.Graphics
 					width -= max_asc_desc;
 
 					if (block.Action != null) {
-						if (block is SolutionSerializer) {
+						if (block is PdfFormattedFieldBlock) {
 							// A field block's link stretches to the right edge of the content,
 							// matching where the field text was pushed.
 							width = contentWidth - startX;

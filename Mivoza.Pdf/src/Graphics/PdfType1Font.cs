@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics
             if (fontStream != null)
             {
                 int[] mySizes = new int[3];
-                PdfBlockStream pdf = XmlFileTable.ToggleToolbox(fontStream, out mySizes);
+                PdfBlockStream pdf = PfbParser.ToggleToolbox(fontStream, out mySizes);
                 PdfCosStream fontData = new PdfCosStream();
                 fontData.InternalStream = PdfStreamFilters.InsertGroup(pdf);
                 pdf.Dispose();

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard;
 internal class OtfChainContextPosFormat1 : OtfChainContextPosTable
 {
     private BookmarkSerializer containerHeader;
-    private MethodSerializer[][] logCache;
+    private OtfChainRule[][] logCache;
 
     internal OtfChainContextPosFormat1()
     {
@@ -37,7 +37,7 @@ internal class OtfChainContextPosFormat1 : OtfChainContextPosTable
             nodeInfo.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
         }
 
-        nodeInfo.logCache = new MethodSerializer[(int)setCount][];
+        nodeInfo.logCache = new OtfChainRule[(int)setCount][];
         for (int i = 0; i < setCount; i++)
         {
             // A zero set offset leaves that entry null rather than seeking back to the subtable
@@ -48,13 +48,13 @@ internal class OtfChainContextPosFormat1 : OtfChainContextPosTable
                 ushort ruleCount = OtfTable.ClearStream(variableToken, ref nodeInfo.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
                 OtfTable.BuildAssembly(variableToken, array2, ref nodeInfo.isValid);
-                nodeInfo.logCache[i] = new MethodSerializer[(int)ruleCount];
+                nodeInfo.logCache[i] = new OtfChainRule[(int)ruleCount];
                 for (int j = 0; j < ruleCount; j++)
                 {
                     // Rule offsets are relative to their rule set, so both offsets are added to
                     // the subtable start, e.g. 100 + 20 + 6 = 126.
                     variableToken.Seek(position + array[i] + array2[j], SeekOrigin.Begin);
-                    nodeInfo.logCache[i][j] = MethodSerializer.CheckTreeNode(variableToken);
+                    nodeInfo.logCache[i][j] = OtfChainRule.CheckTreeNode(variableToken);
                 }
             }
         }

@@ -578,7 +578,7 @@ namespace Mivoza.Pdf.NetStandard
     internal class OtfChainContextSubstFormat1 : OtfChainContextSubstTable
     {
         private BookmarkSerializer containerHeader;
-        private MethodSerializer[][] logCache;
+        private OtfChainRule[][] logCache;
 
         internal OtfChainContextSubstFormat1()
         {
@@ -601,7 +601,7 @@ namespace Mivoza.Pdf.NetStandard
                 variableToken.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
                 table.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
             }
-            table.logCache = new MethodSerializer[(int)setCount][];
+            table.logCache = new OtfChainRule[(int)setCount][];
             for (int set = 0; set < setCount; set++)
             {
                 // A zero set offset leaves that set null.
@@ -611,13 +611,13 @@ namespace Mivoza.Pdf.NetStandard
                     ushort ruleCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
                     ushort[] ruleOffsets = new ushort[(int)ruleCount];
                     Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, ruleOffsets, ref table.isValid);
-                    table.logCache[set] = new MethodSerializer[(int)ruleCount];
+                    table.logCache[set] = new OtfChainRule[(int)ruleCount];
                     for (int rule = 0; rule < ruleCount; rule++)
                     {
                         // Rule offsets are relative to their rule set, so both offsets are added
                         // to start.
                         variableToken.Seek(start + setOffsets[set] + ruleOffsets[rule], System.IO.SeekOrigin.Begin);
-                        table.logCache[set][rule] = MethodSerializer.CheckTreeNode(variableToken);
+                        table.logCache[set][rule] = OtfChainRule.CheckTreeNode(variableToken);
                     }
                 }
             }
@@ -637,7 +637,7 @@ namespace Mivoza.Pdf.NetStandard
                 int coverageIndex = containerHeader.ResolveDirectory(variableToken[index]);
                 if (coverageIndex != -1 && coverageIndex < logCache.Length)
                 {
-                    foreach (MethodSerializer rule in logCache[coverageIndex])
+                    foreach (OtfChainRule rule in logCache[coverageIndex])
                     {
                         int count = 0;
                         int position = index + 1;

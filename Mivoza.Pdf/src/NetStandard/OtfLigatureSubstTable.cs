@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <remarks/>
         private BookmarkSerializer containerHeader;// Coverage table for the first glyph in the sequence.
         /// <remarks/>
-        private PcitureList[][] lastOutput;// For first glyph in the sequence, the array of ligatures
+        private OtfLigature[][] lastOutput;// For first glyph in the sequence, the array of ligatures
 
         /// <remarks/>
         public OtfLigatureSubstTable()
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal PcitureList[][] ShowSymbol
+        internal OtfLigature[][] ShowSymbol
         {
             get
             {
@@ -92,18 +92,18 @@ namespace Mivoza.Pdf.NetStandard
                 variableToken.Seek(offset + retval.logHeader, SeekOrigin.Begin);
                 retval.containerHeader = BookmarkSerializer.CheckTreeNode(variableToken);
             }
-            retval.lastOutput = new PcitureList[cacheKey][];
+            retval.lastOutput = new OtfLigature[cacheKey][];
             for (int i = 0; i < cacheKey; ++i)
             {
                 variableToken.Seek(offset + pathLength[i], SeekOrigin.Begin);
                 ushort securityContext = OtfTable.ClearStream(variableToken, ref retval.isValid);
                 ushort[] directoryPath = new ushort[securityContext];
                 OtfTable.BuildAssembly(variableToken, directoryPath, ref retval.isValid);
-                retval.lastOutput[i] = new PcitureList[securityContext];
+                retval.lastOutput[i] = new OtfLigature[securityContext];
                 for (int j = 0; j < securityContext; ++j)
                 {
                     variableToken.Seek(offset + pathLength[i] + directoryPath[j], SeekOrigin.Begin);
-                    retval.lastOutput[i][j] = PcitureList.CheckTreeNode(variableToken);
+                    retval.lastOutput[i][j] = OtfLigature.CheckTreeNode(variableToken);
                 }
             }
             return retval;
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.NetStandard
                     int statHandler = this.containerHeader.ResolveDirectory(variableToken[delegateParameter]);
                     if (statHandler >= 0 && statHandler < this.lastOutput.Length)
                     {
-                        PcitureList[] transformParams = this.lastOutput[statHandler];
+                        OtfLigature[] transformParams = this.lastOutput[statHandler];
                         bool eventBinder = false;
                         for (int queueProvider = 0; queueProvider < transformParams.Length; ++queueProvider)
                         {

@@ -821,8 +821,8 @@ namespace Mivoza.Pdf.Graphics.FormattedContent {
                     result = false;
             }
 
-            // A SolutionSerializer argument always yields false, whatever its style.
-            if (block is Pdf.NetStandard.SolutionSerializer)
+            // A PdfFormattedFieldBlock argument always yields false, whatever its style.
+            if (block is Pdf.NetStandard.PdfFormattedFieldBlock)
                 result = false;
 
             return result;

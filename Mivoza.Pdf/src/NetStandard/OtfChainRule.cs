@@ -4,7 +4,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <remarks/>
-    internal class MethodSerializer : OtfTable
+    internal class OtfChainRule : OtfTable
     {
         /// <remarks/>
         private ushort[] containerList;
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
         private ushort[] lastCancel;// Array of lookup records
 
         /// <remarks/>
-        public MethodSerializer()
+        public OtfChainRule()
         {
         }
 
@@ -59,9 +59,9 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static MethodSerializer CheckTreeNode(Stream variableToken)
+        internal static OtfChainRule CheckTreeNode(Stream variableToken)
         {
-            MethodSerializer retval = new MethodSerializer();
+            OtfChainRule retval = new OtfChainRule();
             ushort backdrop = OtfTable.ClearStream(variableToken, ref retval.isValid);
             retval.containerList = new ushort[backdrop];
             OtfTable.BuildAssembly(variableToken, retval.containerList, ref retval.isValid);

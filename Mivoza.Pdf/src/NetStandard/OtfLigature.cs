@@ -4,7 +4,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <remarks/>
-    internal class PcitureList : OtfTable
+    internal class OtfLigature : OtfTable
     {
         /// <remarks/>
         private ushort queryCache;// glyph ID of ligature to substitute
@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <remarks/>
         private ushort[] pathLength;// Array of component glyph IDs — start with the second component, ordered in writing direction
         /// <remarks/>
-        public PcitureList()
+        public OtfLigature()
         {
         }
 
@@ -43,9 +43,9 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static PcitureList CheckTreeNode(Stream variableToken)
+        internal static OtfLigature CheckTreeNode(Stream variableToken)
         {
-            PcitureList retval = new PcitureList();
+            OtfLigature retval = new OtfLigature();
             retval.queryCache = OtfTable.ClearStream(variableToken, ref retval.isValid);
             ushort statHandler = OtfTable.ClearStream(variableToken, ref retval.isValid);
             retval.pathLength = new ushort[statHandler - 1];

@@ -4,9 +4,9 @@ using Mivoza.Pdf.Core;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class XmlFileTable
+    internal class PfbParser
     {
-        public XmlFileTable()
+        public PfbParser()
         {
         }
 

@@ -3,23 +3,23 @@ using Mivoza.Pdf.Graphics.FormattedContent;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class SolutionSerializer : PdfFormattedTextBlock
+    internal class PdfFormattedFieldBlock : PdfFormattedTextBlock
     {
         char character;
 
-        internal SolutionSerializer() : base("")
+        internal PdfFormattedFieldBlock() : base("")
         {
         }
 
-        internal SolutionSerializer(string text) : base(text)
+        internal PdfFormattedFieldBlock(string text) : base(text)
         {
         }
 
-        internal SolutionSerializer(string text, PdfFont font) : base(text, font)
+        internal PdfFormattedFieldBlock(string text, PdfFont font) : base(text, font)
         {
         }
 
-        internal SolutionSerializer(SolutionSerializer other) : base(other)
+        internal PdfFormattedFieldBlock(PdfFormattedFieldBlock other) : base(other)
         {
             // The base copy cannot see this field.
             character = other.character;
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             // Copying keeps the extra character, then only the text is cut; Substring throws when
             // startIndex plus length exceeds Text.
-            return new SolutionSerializer(this) { Text = Text.Substring(startIndex, length) };
+            return new PdfFormattedFieldBlock(this) { Text = Text.Substring(startIndex, length) };
         }
     }
 }
