@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
         internal DirectoryTable(System.IO.Stream variableToken)
         {
             this.variableToken = variableToken;
-            rootSession = new DiskFactory(variableToken, ProjectLayout.variableToken, DialogSerializer.activeHandler);
+            rootSession = new DiskFactory(variableToken, DeflateMode.Compress, DialogSerializer.activeHandler);
         }
 
         /// <summary>

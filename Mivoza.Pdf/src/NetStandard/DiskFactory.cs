@@ -5,19 +5,19 @@ namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
     /// zlib (Flate) coder that writes into the output stream as data is handed to it.
-    /// ProjectLayout.variableToken compresses, ProjectLayout.rootSession decompresses.
+    /// DeflateMode.Compress compresses, DeflateMode.Decompress decompresses.
     /// </summary>
     internal class DiskFactory
     {
         private Stream output;
-        private ProjectLayout mode;
+        private DeflateMode mode;
         private DeflateStream deflate;
         private uint adlerA = 1;
         private uint adlerB = 0;
         private MemoryStream compressedInput;
         private long decodedCount;
 
-        internal DiskFactory(Stream output, ProjectLayout mode, DialogSerializer strategy)
+        internal DiskFactory(Stream output, DeflateMode mode, DialogSerializer strategy)
         {
             this.output = output;
             this.mode = mode;
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal int HideOptions(byte[] buffer, int offset, int count)
         {
-            if (mode == ProjectLayout.variableToken)
+            if (mode == DeflateMode.Compress)
             {
                 if (deflate == null)
                 {
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal void RemoveConfig()
         {
-            if (mode == ProjectLayout.variableToken)
+            if (mode == DeflateMode.Compress)
             {
                 if (deflate == null)
                 {

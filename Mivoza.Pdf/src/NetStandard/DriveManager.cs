@@ -862,7 +862,7 @@ namespace Mivoza.Pdf.NetStandard
             byte[] externalData = new byte[5242880];
 
             System.IO.MemoryStream memoryStream = new System.IO.MemoryStream(externalData);
-            DiskFactory compressor = new DiskFactory(memoryStream, ProjectLayout.variableToken, DialogSerializer.activeHandler);
+            DiskFactory compressor = new DiskFactory(memoryStream, DeflateMode.Compress, DialogSerializer.activeHandler);
 
             int size = 0; int cnt = 0;
 
@@ -916,7 +916,7 @@ namespace Mivoza.Pdf.NetStandard
                         Mivoza.Pdf.Core.PdfMemoryStream stripsStream = new Mivoza.Pdf.Core.PdfMemoryStream(8388608);
 
                         DiskFactory stripDecoder =
-                            new DiskFactory(stripsStream, ProjectLayout.rootSession, DialogSerializer.activeHandler);
+                            new DiskFactory(stripsStream, DeflateMode.Decompress, DialogSerializer.activeHandler);
 
                         output.AllocateCommand.SearchSymbol((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
@@ -1138,7 +1138,7 @@ namespace Mivoza.Pdf.NetStandard
             byte[] externalData = new byte[90000];
 
             System.IO.MemoryStream memoryStream = new System.IO.MemoryStream(externalData);
-            DiskFactory compressor = new DiskFactory(memoryStream, ProjectLayout.variableToken, DialogSerializer.activeHandler);
+            DiskFactory compressor = new DiskFactory(memoryStream, DeflateMode.Compress, DialogSerializer.activeHandler);
 
             int size = 0;
 
@@ -1183,7 +1183,7 @@ namespace Mivoza.Pdf.NetStandard
                         Mivoza.Pdf.Core.PdfMemoryStream stripsStream = new Mivoza.Pdf.Core.PdfMemoryStream(8388608);
 
                         DiskFactory stripDecoder =
-                            new DiskFactory(stripsStream, ProjectLayout.rootSession, DialogSerializer.activeHandler);
+                            new DiskFactory(stripsStream, DeflateMode.Decompress, DialogSerializer.activeHandler);
 
                         output.AllocateCommand.SearchSymbol((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)

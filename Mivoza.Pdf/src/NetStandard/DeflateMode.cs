@@ -2,11 +2,11 @@ namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
     /// This is a two-state option set numbered 0 and 1. The default value of an unset field is
-    /// variableToken.
+    /// Compress.
     /// </summary>
-    internal enum ProjectLayout
+    internal enum DeflateMode
     {
-        variableToken = 0,
-        rootSession = 1,
+        Compress = 0,
+        Decompress = 1,
     }
 }
