@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
 			set
 			{
 				_encoding = value;
-				_suportsVerticalWriting = _encoding is StubSite;
+				_suportsVerticalWriting = _encoding is ShiftJisEncoding;
 			}
 		}
 

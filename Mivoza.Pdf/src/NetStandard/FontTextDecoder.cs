@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 case "/90ms-RKSJ-H":
                 case "/90ms-RKSJ-V":
-                    activator = new StubSite();
+                    activator = new ShiftJisEncoding();
                     break;
             }
         }

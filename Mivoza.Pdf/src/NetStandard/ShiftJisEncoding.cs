@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.NetStandard
 {
 	using System.Collections.Generic;
 	using Mivoza.Pdf.Content;
-	internal class StubSite : Memory
+	internal class ShiftJisEncoding : Memory
 	{
 		private int[] userDataLength;
 		private static Dictionary<int, int> propStoreMap;
