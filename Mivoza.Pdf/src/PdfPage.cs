@@ -364,14 +364,14 @@ namespace Mivoza.Pdf
 			PdfCosStream envelopeStart = new PdfCosStream();
 			envelopeStart["/MIVOZA.Pdf:Type"] = new PdfCosName("/PageEnvelope");
 			envelopeStart.InternalStream = new PdfBlockStream();
-			PdfTokenWriter.DisconnectSelection(envelopeStart.InternalStream, " q\n");
+			PdfTokenWriter.Write(envelopeStart.InternalStream, " q\n");
 			// Inserted at index 0 before any layer streams are added. The overlay streams inserted
 			// next go in front of it and stay outside the envelope.
 			contents.Insert(0, envelopeStart);
 
 			PdfCosStream envelopeEnd = new PdfCosStream();
 			envelopeEnd.InternalStream = new PdfBlockStream();
-			PdfTokenWriter.DisconnectSelection(envelopeEnd.InternalStream, " Q\n");
+			PdfTokenWriter.Write(envelopeEnd.InternalStream, " Q\n");
 			contents.Add(envelopeEnd);
 
 			if ((graphicsPosition & 2) == 2)

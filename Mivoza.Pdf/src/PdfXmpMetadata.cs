@@ -363,7 +363,7 @@ namespace Mivoza.Pdf
                 // order is xpacket header, then the XML, then the xpacket trailer.
                 this.stream[PdfNames.Filter] = null;
                 this.stream.InternalStream.SetLength(0L);
-                PdfTokenWriter.DisconnectSelection(this.stream.InternalStream,
+                PdfTokenWriter.Write(this.stream.InternalStream,
                     "<?xpacket begin=\"\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>\r\n");
 
                 var xmlWriterSettings = new System.Xml.XmlWriterSettings();
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf
                 document.Root.Save(writer);
                 writer.Flush();
 
-                PdfTokenWriter.DisconnectSelection(this.stream.InternalStream, "\r\n<?xpacket end=\"w\"?>");
+                PdfTokenWriter.Write(this.stream.InternalStream, "\r\n<?xpacket end=\"w\"?>");
             }
             catch
             {

@@ -276,7 +276,7 @@ namespace Mivoza.Pdf.Annotations
       stream.InternalStream = new PdfBlockStream();
       // The opacity operator is written before any colour or path, so it applies to both the
       // stroke and the fill.
-      Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(stream.InternalStream, opacityOperator);
+      Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(stream.InternalStream, opacityOperator);
       double borderWidth = this.BorderWidth;
       // The index encodes what gets painted: 0 paints nothing, 1 fills ("f"), 2 strokes ("S") and
       // 3 does both ("B"). The stroke branch sets the index to 2 and the fill branch adds 1, so
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Annotations
         if (borderWidth > 0)
         {
           strokeLength = this.BorderColor.PublishDevice(this.doubleBuffer, 0);
-          Mivoza.Pdf.NetStandard.PdfTokenWriter.ToggleToolbox(stream.InternalStream, this.doubleBuffer, 0, strokeLength, true); // stroke
+          Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteColor(stream.InternalStream, this.doubleBuffer, 0, strokeLength, true); // stroke
           paintOperatorIndex = 2;
         }
       }
@@ -300,15 +300,15 @@ namespace Mivoza.Pdf.Annotations
       if (this.InteriorColor != null)
       {
         fillLength = this.InteriorColor.PublishDevice(this.doubleBuffer, 0);
-        Mivoza.Pdf.NetStandard.PdfTokenWriter.ToggleToolbox(stream.InternalStream, this.doubleBuffer, 0, fillLength, false); // fill
+        Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteColor(stream.InternalStream, this.doubleBuffer, 0, fillLength, false); // fill
         paintOperatorIndex++;
       }
 
       // The line width is written only when it will be used by a stroke.
       if (borderWidth > 0)
       {
-        Mivoza.Pdf.NetStandard.PdfTokenWriter.ConnectRegistry(stream.InternalStream, new double[1] { borderWidth });
-        Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(stream.InternalStream, "w\n");
+        Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteNumbers(stream.InternalStream, new double[1] { borderWidth });
+        Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(stream.InternalStream, "w\n");
       }
 
       // This is the usual Bezier constant for approximating a quarter ellipse with one cubic
@@ -323,21 +323,21 @@ namespace Mivoza.Pdf.Annotations
       double radiusX = ((width - borderWidth) / 2) - 1;
       double radiusY = ((height - borderWidth) / 2) - 1;
 
-      Mivoza.Pdf.NetStandard.PdfTokenWriter.ConnectRegistry(stream.InternalStream, new double[2] { centerX + radiusX, centerY });
-      Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(stream.InternalStream, "m\n");
+      Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteNumbers(stream.InternalStream, new double[2] { centerX + radiusX, centerY });
+      Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(stream.InternalStream, "m\n");
 
-      Mivoza.Pdf.NetStandard.PdfTokenWriter.ConnectRegistry(stream.InternalStream, new double[6] { centerX + radiusX, centerY + (radiusY * coefficientC), centerX + (radiusX * coefficientC), centerY + radiusY, centerX, centerY + radiusY });
-      Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(stream.InternalStream, "c\n");
+      Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteNumbers(stream.InternalStream, new double[6] { centerX + radiusX, centerY + (radiusY * coefficientC), centerX + (radiusX * coefficientC), centerY + radiusY, centerX, centerY + radiusY });
+      Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(stream.InternalStream, "c\n");
 
-      Mivoza.Pdf.NetStandard.PdfTokenWriter.ConnectRegistry(stream.InternalStream, new double[6] { centerX - (radiusX * coefficientC), centerY + radiusY, centerX - radiusX, centerY + (radiusY * coefficientC), centerX - radiusX, centerY });
-      Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(stream.InternalStream, "c\n");
+      Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteNumbers(stream.InternalStream, new double[6] { centerX - (radiusX * coefficientC), centerY + radiusY, centerX - radiusX, centerY + (radiusY * coefficientC), centerX - radiusX, centerY });
+      Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(stream.InternalStream, "c\n");
 
-      Mivoza.Pdf.NetStandard.PdfTokenWriter.ConnectRegistry(stream.InternalStream, new double[6] { centerX - radiusX, centerY - (radiusY * coefficientC), centerX - (radiusX * coefficientC), centerY - radiusY, centerX, centerY - radiusY });
-      Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(stream.InternalStream, "c\n");
+      Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteNumbers(stream.InternalStream, new double[6] { centerX - radiusX, centerY - (radiusY * coefficientC), centerX - (radiusX * coefficientC), centerY - radiusY, centerX, centerY - radiusY });
+      Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(stream.InternalStream, "c\n");
 
-      Mivoza.Pdf.NetStandard.PdfTokenWriter.ConnectRegistry(stream.InternalStream, new double[6] { centerX + (radiusX * coefficientC), centerY - radiusY, centerX + radiusX, centerY - (radiusY * coefficientC), centerX + radiusX, centerY });
-      Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(stream.InternalStream, "c\n");
-      Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(stream.InternalStream, paintOperators[paintOperatorIndex] + "\n");
+      Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteNumbers(stream.InternalStream, new double[6] { centerX + (radiusX * coefficientC), centerY - radiusY, centerX + radiusX, centerY - (radiusY * coefficientC), centerX + radiusX, centerY });
+      Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(stream.InternalStream, "c\n");
+      Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(stream.InternalStream, paintOperators[paintOperatorIndex] + "\n");
       stream.InternalStream = Mivoza.Pdf.NetStandard.PdfStreamFilters.InsertGroup(stream.InternalStream);
       stream[PdfNames.Filter] = PdfNames.FlateDecode;
       PdfCosDictionary appearanceDictionary = new PdfCosDictionary();

@@ -619,7 +619,7 @@ namespace Mivoza.Pdf.Annotations
 
 				// The gs operator is written first, so the opacity also covers the border, the
 				// fill and the text that follow.
-				PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "/Opacity gs\r\n");
+				PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "/Opacity gs\r\n");
 			}
 
 			double[] team = this.DrawBorder(this.appearance, false);
@@ -717,12 +717,12 @@ namespace Mivoza.Pdf.Annotations
 			// name. That name must match the Tf that follows.
 			dictionary[eventData.SplitPage] = eventData.DetachWindow;
 			
-			PdfTokenWriter.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "/Tx BMC\nBT\n");
+			PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "/Tx BMC\nBT\n");
 
 			// TF
 			string fontString = this.FormatDefaultAppearance(eventData, this.TextColor);
-			PdfTokenWriter.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, fontString);
-			PdfTokenWriter.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "\n");
+			PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, fontString);
+			PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "\n");
 
 			// TL
 			List<string> lines = null;
@@ -752,19 +752,19 @@ namespace Mivoza.Pdf.Annotations
 				// first line move by the full inset and every later line move 0 horizontally. The
 				// inset is twice the border width, with a minimum of 2.
 				offsetX = Math.Max(team[0] * 2, 2d);
-				PdfTokenWriter.ConnectRegistry((Stream)this.appearance.Graphics.SaveToolbar.InternalStream, new double[] { offsetX - xPrev, offsetYFirst });
+				PdfTokenWriter.WriteNumbers((Stream)this.appearance.Graphics.SaveToolbar.InternalStream, new double[] { offsetX - xPrev, offsetYFirst });
 
-				PdfTokenWriter.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
+				PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
 				byte[] text = eventData.BuildControl(lines[i].TrimEnd(new char[] { '\r', '\n' }), false);
 				this.appearance.Graphics.SaveToolbar.InternalStream.Write(text, 0, text.Length);
-				PdfTokenWriter.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
+				PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
 				xPrev = offsetX;
 				// After the first line, every move is only downward, by Size * 1.2. With size 12
 				// that is -14.4.
 				offsetYFirst = -eventData.Size * offsetY;
 			}
 
-			PdfTokenWriter.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
+			PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
 			this.appearance.Graphics.CompressAndClose();
 		}
 

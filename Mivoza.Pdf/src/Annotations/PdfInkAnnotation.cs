@@ -368,7 +368,7 @@ namespace Mivoza.Pdf.Annotations
 			streamCos[PdfNames.Resources] = resourceDict;
 
 			streamCos.InternalStream = new PdfBlockStream();
-			PdfTokenWriter.DisconnectSelection(streamCos.InternalStream, gsLine);
+			PdfTokenWriter.Write(streamCos.InternalStream, gsLine);
 
 			PdfStandardRectangle rect = ToggleServer;
 			double width = rect.Width;
@@ -385,9 +385,9 @@ namespace Mivoza.Pdf.Annotations
 				double transXScale = rect.Width / width;
 				double transYScale = rect.Height / height;
 
-				PdfTokenWriter.ConnectRegistry(streamCos.InternalStream, new double[] { transYScale, 0, 0, transXScale });
+				PdfTokenWriter.WriteNumbers(streamCos.InternalStream, new double[] { transYScale, 0, 0, transXScale });
 
-				PdfTokenWriter.DisconnectSelection(streamCos.InternalStream, "0 0 cm\n");
+				PdfTokenWriter.Write(streamCos.InternalStream, "0 0 cm\n");
 			}
 
 			double[] bbox = new double[] { 0, 0, width, height };
@@ -404,13 +404,13 @@ namespace Mivoza.Pdf.Annotations
 			{
 				int len = InkColor.PublishDevice(doubleBuffer, 0);
 
-				PdfTokenWriter.ToggleToolbox(streamCos.InternalStream, doubleBuffer, 0, len, true);
+				PdfTokenWriter.WriteColor(streamCos.InternalStream, doubleBuffer, 0, len, true);
 
-				PdfTokenWriter.ConnectRegistry(streamCos.InternalStream, new double[] { inkWidth });
-				PdfTokenWriter.DisconnectSelection(streamCos.InternalStream, "w\n");
+				PdfTokenWriter.WriteNumbers(streamCos.InternalStream, new double[] { inkWidth });
+				PdfTokenWriter.Write(streamCos.InternalStream, "w\n");
 
 				// Round joins and caps give the freehand lines smooth corners and ends.
-				PdfTokenWriter.DisconnectSelection(streamCos.InternalStream, "1 j 1 J\n");
+				PdfTokenWriter.Write(streamCos.InternalStream, "1 j 1 J\n");
 
 				PdfCosArray masterCos = DisposeClient[PdfNames.InkList] as PdfCosArray;
 				if (masterCos != null)
@@ -431,8 +431,8 @@ namespace Mivoza.Pdf.Annotations
 									// coordinates, whose BBox starts at 0,0.
 									double x = points[0] - rect.LLX;
 									double y = points[1] - rect.LLY;
-									PdfTokenWriter.ConnectRegistry(streamCos.InternalStream, new double[] { x, y });
-									PdfTokenWriter.DisconnectSelection(streamCos.InternalStream, "m\n");
+									PdfTokenWriter.WriteNumbers(streamCos.InternalStream, new double[] { x, y });
+									PdfTokenWriter.Write(streamCos.InternalStream, "m\n");
 								}
 
 								// Coordinates are read in x,y pairs starting after the first
@@ -441,15 +441,15 @@ namespace Mivoza.Pdf.Annotations
 								{
 									double x = points[j] - rect.LLX;
 									double y = points[j + 1] - rect.LLY;
-									PdfTokenWriter.ConnectRegistry(streamCos.InternalStream, new double[] { x, y });
-									PdfTokenWriter.DisconnectSelection(streamCos.InternalStream, "l\n");
+									PdfTokenWriter.WriteNumbers(streamCos.InternalStream, new double[] { x, y });
+									PdfTokenWriter.Write(streamCos.InternalStream, "l\n");
 								}
 
 								// Only strokes with at least two points (four numbers) are
 								// stroked; a single point emits a moveto with no paint.
 								if (points.Length > 3)
 								{
-									PdfTokenWriter.DisconnectSelection(streamCos.InternalStream, "S\n");
+									PdfTokenWriter.Write(streamCos.InternalStream, "S\n");
 								}
 							}
 						}

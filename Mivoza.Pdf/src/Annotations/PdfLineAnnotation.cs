@@ -551,7 +551,7 @@ namespace Mivoza.Pdf.Annotations
             lineAppearanceStream.InternalStream = new PdfBlockStream();
             // The gs operator is written first, so the opacity applies to everything drawn after
             // it.
-            PdfTokenWriter.DisconnectSelection(lineAppearanceStream.InternalStream, graphicsState);
+            PdfTokenWriter.Write(lineAppearanceStream.InternalStream, graphicsState);
 
             PdfStandardRectangle clipRectangle = this.ToggleServer;
             double width = clipRectangle.Width;
@@ -567,8 +567,8 @@ namespace Mivoza.Pdf.Annotations
                 height = clipRectangle.Width;
                 double scaleX = clipRectangle.Width / width;
                 double scaleY = clipRectangle.Height / height;
-                PdfTokenWriter.ConnectRegistry(lineAppearanceStream.InternalStream, new double[] { scaleY, 0, 0, scaleX });
-                PdfTokenWriter.DisconnectSelection(lineAppearanceStream.InternalStream, "0 0 cm\n");
+                PdfTokenWriter.WriteNumbers(lineAppearanceStream.InternalStream, new double[] { scaleY, 0, 0, scaleX });
+                PdfTokenWriter.Write(lineAppearanceStream.InternalStream, "0 0 cm\n");
             }
 
             // Set clip rectangle.
@@ -594,7 +594,7 @@ namespace Mivoza.Pdf.Annotations
             if ((this.LineColor != null) && (lineWidth > 0))
             {
                 int lineColorArraySize = this.LineColor.PublishDevice(doubleBuffer, 0);
-                PdfTokenWriter.ToggleToolbox(lineAppearanceStream.InternalStream, doubleBuffer, 0, lineColorArraySize, true);
+                PdfTokenWriter.WriteColor(lineAppearanceStream.InternalStream, doubleBuffer, 0, lineColorArraySize, true);
                 pathPaintIndex = pathPaintIndex | 2;
             }
 
@@ -602,15 +602,15 @@ namespace Mivoza.Pdf.Annotations
             if (this.InteriorColor != null)
             {
                 int interiorColorArraySize = this.InteriorColor.PublishDevice(doubleBuffer, 0);
-                PdfTokenWriter.ToggleToolbox(lineAppearanceStream.InternalStream, doubleBuffer, 0, interiorColorArraySize, false);
+                PdfTokenWriter.WriteColor(lineAppearanceStream.InternalStream, doubleBuffer, 0, interiorColorArraySize, false);
                 pathPaintIndex = pathPaintIndex | 1;
             }
 
             // Set line width.
             if (lineWidth > 0)
             {
-                PdfTokenWriter.ConnectRegistry(lineAppearanceStream.InternalStream, new double[] { lineWidth });
-                PdfTokenWriter.DisconnectSelection(lineAppearanceStream.InternalStream, "w\n");
+                PdfTokenWriter.WriteNumbers(lineAppearanceStream.InternalStream, new double[] { lineWidth });
+                PdfTokenWriter.Write(lineAppearanceStream.InternalStream, "w\n");
             }
 
             // Draw line path.
@@ -630,11 +630,11 @@ namespace Mivoza.Pdf.Annotations
                     // Draw end line ending.
                     PdfPoint lineEndPoint = DrawEndLineSymbol(lineAppearanceStream.InternalStream, startPoint, endPoint);
 
-                    PdfTokenWriter.ConnectRegistry(lineAppearanceStream.InternalStream, new double[] { lineStartPoint.X, lineStartPoint.Y });
-                    PdfTokenWriter.DisconnectSelection(lineAppearanceStream.InternalStream, "m\n");
+                    PdfTokenWriter.WriteNumbers(lineAppearanceStream.InternalStream, new double[] { lineStartPoint.X, lineStartPoint.Y });
+                    PdfTokenWriter.Write(lineAppearanceStream.InternalStream, "m\n");
 
-                    PdfTokenWriter.ConnectRegistry(lineAppearanceStream.InternalStream, new double[] { lineEndPoint.X, lineEndPoint.Y });
-                    PdfTokenWriter.DisconnectSelection(lineAppearanceStream.InternalStream, "l " + pathPaintOperators[pathPaintIndex] + "\n");
+                    PdfTokenWriter.WriteNumbers(lineAppearanceStream.InternalStream, new double[] { lineEndPoint.X, lineEndPoint.Y });
+                    PdfTokenWriter.Write(lineAppearanceStream.InternalStream, "l " + pathPaintOperators[pathPaintIndex] + "\n");
                 }
             }
 
@@ -755,18 +755,18 @@ namespace Mivoza.Pdf.Annotations
             double x3 = x1 + height / 2 * Math.Sin(alpha);
             double y3 = y1 + height / 2 * Math.Cos(alpha);
 
-            PdfTokenWriter.ConnectRegistry(stream, new double[] { x2, y2 });
-            PdfTokenWriter.DisconnectSelection(stream, "m ");
+            PdfTokenWriter.WriteNumbers(stream, new double[] { x2, y2 });
+            PdfTokenWriter.Write(stream, "m ");
 
-            PdfTokenWriter.ConnectRegistry(stream, new double[] { startPoint.X, startPoint.Y });
-            PdfTokenWriter.DisconnectSelection(stream, "l ");
+            PdfTokenWriter.WriteNumbers(stream, new double[] { startPoint.X, startPoint.Y });
+            PdfTokenWriter.Write(stream, "l ");
 
-            PdfTokenWriter.ConnectRegistry(stream, new double[] { x3, y3 });
-            PdfTokenWriter.DisconnectSelection(stream, "l "); // Draw arrow.
+            PdfTokenWriter.WriteNumbers(stream, new double[] { x3, y3 });
+            PdfTokenWriter.Write(stream, "l "); // Draw arrow.
 
             if (!open)
             {
-                PdfTokenWriter.DisconnectSelection(stream, "h "); // Closepath.
+                PdfTokenWriter.Write(stream, "h "); // Closepath.
             }
 
             // Returning the tip for open arrows makes the main stroke reach the tip between the
@@ -792,16 +792,16 @@ namespace Mivoza.Pdf.Annotations
 
             // The below calculations are on the centreline of circle (Origin lineStartPoint).
             double c = 0.5522999763488770f;
-            PdfTokenWriter.ConnectRegistry(stream, new double[] { startPoint.X + height, startPoint.Y });// right most point.
-            PdfTokenWriter.DisconnectSelection(stream, "m\n");
-            PdfTokenWriter.ConnectRegistry(stream, new double[] { startPoint.X + height, startPoint.Y + height * c, startPoint.X + height * c, startPoint.Y + height, startPoint.X, startPoint.Y + height }); // Top-Right Corner of circle.
-            PdfTokenWriter.DisconnectSelection(stream, "c\n");
-            PdfTokenWriter.ConnectRegistry(stream, new double[] { startPoint.X - height * c, startPoint.Y + height, startPoint.X - height, startPoint.Y + height * c, startPoint.X - height, startPoint.Y }); // Top-Left Corner of circle.
-            PdfTokenWriter.DisconnectSelection(stream, "c\n");
-            PdfTokenWriter.ConnectRegistry(stream, new double[] { startPoint.X - height, startPoint.Y - height * c, startPoint.X - height * c, startPoint.Y - height, startPoint.X, startPoint.Y - height }); // Bottom-Left Corner of circle.
-            PdfTokenWriter.DisconnectSelection(stream, "c\n");
-            PdfTokenWriter.ConnectRegistry(stream, new double[] { startPoint.X + height * c, startPoint.Y - height, startPoint.X + height, startPoint.Y - height * c, startPoint.X + height, startPoint.Y }); // Bottom-Right Corner of circle.
-            PdfTokenWriter.DisconnectSelection(stream, "c\n");
+            PdfTokenWriter.WriteNumbers(stream, new double[] { startPoint.X + height, startPoint.Y });// right most point.
+            PdfTokenWriter.Write(stream, "m\n");
+            PdfTokenWriter.WriteNumbers(stream, new double[] { startPoint.X + height, startPoint.Y + height * c, startPoint.X + height * c, startPoint.Y + height, startPoint.X, startPoint.Y + height }); // Top-Right Corner of circle.
+            PdfTokenWriter.Write(stream, "c\n");
+            PdfTokenWriter.WriteNumbers(stream, new double[] { startPoint.X - height * c, startPoint.Y + height, startPoint.X - height, startPoint.Y + height * c, startPoint.X - height, startPoint.Y }); // Top-Left Corner of circle.
+            PdfTokenWriter.Write(stream, "c\n");
+            PdfTokenWriter.WriteNumbers(stream, new double[] { startPoint.X - height, startPoint.Y - height * c, startPoint.X - height * c, startPoint.Y - height, startPoint.X, startPoint.Y - height }); // Bottom-Left Corner of circle.
+            PdfTokenWriter.Write(stream, "c\n");
+            PdfTokenWriter.WriteNumbers(stream, new double[] { startPoint.X + height * c, startPoint.Y - height, startPoint.X + height, startPoint.Y - height * c, startPoint.X + height, startPoint.Y }); // Bottom-Right Corner of circle.
+            PdfTokenWriter.Write(stream, "c\n");
 
             return new PdfPoint(x1, y1);
         }

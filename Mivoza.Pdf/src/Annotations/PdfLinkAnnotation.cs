@@ -343,15 +343,15 @@ namespace Mivoza.Pdf.Annotations
 			if (BorderColor != null && border > 0)
 			{
 				int colorSpaceIndex = BorderColor.PublishDevice(doubleBuffer, 0);
-				PdfTokenWriter.ToggleToolbox(CosAppearanceStream.InternalStream, doubleBuffer, 0, colorSpaceIndex,
+				PdfTokenWriter.WriteColor(CosAppearanceStream.InternalStream, doubleBuffer, 0, colorSpaceIndex,
 							    true);
-				PdfTokenWriter.ConnectRegistry(CosAppearanceStream.InternalStream, new double[] { border });
-				PdfTokenWriter.DisconnectSelection(CosAppearanceStream.InternalStream, "w\n");
+				PdfTokenWriter.WriteNumbers(CosAppearanceStream.InternalStream, new double[] { border });
+				PdfTokenWriter.Write(CosAppearanceStream.InternalStream, "w\n");
 				// The rectangle is inset by half the line width so the whole stroke stays inside
 				// the BBox. For example, a border of 2 in a 100 by 20 box gives re 1 1 98 18.
-				PdfTokenWriter.ConnectRegistry(CosAppearanceStream.InternalStream,
+				PdfTokenWriter.WriteNumbers(CosAppearanceStream.InternalStream,
 							  new double[] { border / 2, border / 2, width - border, height - border });
-				PdfTokenWriter.DisconnectSelection(CosAppearanceStream.InternalStream, "re S\n");
+				PdfTokenWriter.Write(CosAppearanceStream.InternalStream, "re S\n");
 			}
 			CosAppearanceStream.InternalStream = PdfStreamFilters.InsertGroup(CosAppearanceStream.InternalStream);
 			// The compressed stream is marked FlateDecode. This is set after InsertGroup replaces

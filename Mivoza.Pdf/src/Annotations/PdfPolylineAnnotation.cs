@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Annotations
 
             cosStream[PdfNames.Resources] = procSet;
             cosStream.InternalStream = new PdfBlockStream();
-            PdfTokenWriter.DisconnectSelection(cosStream.InternalStream, opacity);
+            PdfTokenWriter.Write(cosStream.InternalStream, opacity);
 
             PdfStandardRectangle rectangle = ToggleServer;
             double width = rectangle.Width;
@@ -361,8 +361,8 @@ namespace Mivoza.Pdf.Annotations
                 height = rectangle.Width;
                 double ratioWidth = rectangle.Width / width;
                 double ratioHeight = rectangle.Height / height;
-                PdfTokenWriter.ConnectRegistry((Stream)cosStream.InternalStream, new double[] { ratioHeight, 0, 0, ratioWidth });
-                PdfTokenWriter.DisconnectSelection(cosStream.InternalStream, "0 0 cm\n");
+                PdfTokenWriter.WriteNumbers((Stream)cosStream.InternalStream, new double[] { ratioHeight, 0, 0, ratioWidth });
+                PdfTokenWriter.Write(cosStream.InternalStream, "0 0 cm\n");
             }
 
             double[] arrBox = new double[] { 0, 0, width, height };
@@ -382,21 +382,21 @@ namespace Mivoza.Pdf.Annotations
             if (LineColor != null && lineWidth > 0)
             {
                 int count = LineColor.PublishDevice(doubleBuffer, 0);
-                PdfTokenWriter.ToggleToolbox(cosStream.InternalStream, doubleBuffer, 0, count, true);
+                PdfTokenWriter.WriteColor(cosStream.InternalStream, doubleBuffer, 0, count, true);
                 paintType = 2;
             }
 
             if (InteriorColor != null)
             {
                 int count = InteriorColor.PublishDevice(doubleBuffer, 0);
-                PdfTokenWriter.ToggleToolbox(cosStream.InternalStream, doubleBuffer, 0, count, false);
+                PdfTokenWriter.WriteColor(cosStream.InternalStream, doubleBuffer, 0, count, false);
                 paintType++;
             }
 
             if (lineWidth > 0)
             {
-                PdfTokenWriter.ConnectRegistry((Stream)cosStream.InternalStream, new double[] { lineWidth });
-                PdfTokenWriter.DisconnectSelection(cosStream.InternalStream, "w\n");
+                PdfTokenWriter.WriteNumbers((Stream)cosStream.InternalStream, new double[] { lineWidth });
+                PdfTokenWriter.Write(cosStream.InternalStream, "w\n");
             }
 
             PdfCosArray cosPoints = DisposeClient[PdfNames.Vertices] as PdfCosArray;
@@ -412,8 +412,8 @@ namespace Mivoza.Pdf.Annotations
                         double offsetX = points[0] - rectangle.LLX;
                         double offsetY = points[1] - rectangle.LLY;
 
-                        PdfTokenWriter.ConnectRegistry((Stream)cosStream.InternalStream, new double[] { offsetX, offsetY });
-                        PdfTokenWriter.DisconnectSelection(cosStream.InternalStream, "m\n");
+                        PdfTokenWriter.WriteNumbers((Stream)cosStream.InternalStream, new double[] { offsetX, offsetY });
+                        PdfTokenWriter.Write(cosStream.InternalStream, "m\n");
                     }
 
                     // This loop assumes an even count; with an odd count, points[i + 1] goes past
@@ -422,8 +422,8 @@ namespace Mivoza.Pdf.Annotations
                     {
                         double x = points[i] - rectangle.LLX;
                         double y = points[i + 1] - rectangle.LLY;
-                        PdfTokenWriter.ConnectRegistry((Stream)cosStream.InternalStream, new double[] { x, y });
-                        PdfTokenWriter.DisconnectSelection(cosStream.InternalStream, "l\n");
+                        PdfTokenWriter.WriteNumbers((Stream)cosStream.InternalStream, new double[] { x, y });
+                        PdfTokenWriter.Write(cosStream.InternalStream, "l\n");
                     }
 
                     // Painting is emitted only with at least two points, so a single vertex leaves
@@ -434,10 +434,10 @@ namespace Mivoza.Pdf.Annotations
                         // painting.
                         if (annotationType == PdfAnnotationType.Polygon)
                         {
-                            PdfTokenWriter.DisconnectSelection(cosStream.InternalStream, "h ");
+                            PdfTokenWriter.Write(cosStream.InternalStream, "h ");
                         }
 
-                        PdfTokenWriter.DisconnectSelection(cosStream.InternalStream, paintOperators[paintType] + "\n");
+                        PdfTokenWriter.Write(cosStream.InternalStream, paintOperators[paintType] + "\n");
                     }
                 }
             }

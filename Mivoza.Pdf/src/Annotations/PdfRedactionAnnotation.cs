@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Annotations
             apNStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
             apNStream.InternalStream = new PdfBlockStream();
-            PdfTokenWriter.DisconnectSelection(apNStream.InternalStream, gs);
+            PdfTokenWriter.Write(apNStream.InternalStream, gs);
 
             double borderWidth = this.BorderWidth;
             // The indices map to paint operators: 0 paints nothing, 1 fills, 2 strokes and 3 fills
@@ -311,22 +311,22 @@ namespace Mivoza.Pdf.Annotations
                 // The stroke color has to be set before the path; without a color only the width
                 // and rectangle are written and nothing is painted.
                 int descriptor = this.BorderColor.PublishDevice(doubleBuffer, 0);
-                PdfTokenWriter.ToggleToolbox(apNStream.InternalStream, doubleBuffer, 0, descriptor, true);
+                PdfTokenWriter.WriteColor(apNStream.InternalStream, doubleBuffer, 0, descriptor, true);
 
                 apStateIndex = 2;
             }
 
             if (borderWidth > 0)
             {
-                PdfTokenWriter.ConnectRegistry(apNStream.InternalStream, new double[] { borderWidth });
-                PdfTokenWriter.DisconnectSelection(apNStream.InternalStream, "w\n");
+                PdfTokenWriter.WriteNumbers(apNStream.InternalStream, new double[] { borderWidth });
+                PdfTokenWriter.Write(apNStream.InternalStream, "w\n");
             }
 
             // The rectangle is inset by half the line width so the stroke stays inside the BBox;
             // with width 2 on 100x50 this gives 1 1 98 48.
-            PdfTokenWriter.ConnectRegistry(apNStream.InternalStream, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
-            PdfTokenWriter.DisconnectSelection(apNStream.InternalStream, "re\n");
-            PdfTokenWriter.DisconnectSelection(apNStream.InternalStream, apStates[apStateIndex] + "\n");
+            PdfTokenWriter.WriteNumbers(apNStream.InternalStream, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
+            PdfTokenWriter.Write(apNStream.InternalStream, "re\n");
+            PdfTokenWriter.Write(apNStream.InternalStream, apStates[apStateIndex] + "\n");
             apNStream.InternalStream = PdfStreamFilters.InsertGroup(apNStream.InternalStream);
 
             apNStream[PdfNames.Filter] = PdfNames.FlateDecode;
@@ -388,8 +388,8 @@ namespace Mivoza.Pdf.Annotations
 
                 // Stretches the overlay form to fill the box; a 200x100 form on a 100x50 box gives
                 // cm 0.5 0 0 0.5 0 0. A zero form width or height would divide by zero.
-                PdfTokenWriter.ConnectRegistry(apNStream.InternalStream, new double[6] { width / this.previousPropStore.Width, 0, 0, height / this.previousPropStore.Height, 0, 0 });
-                PdfTokenWriter.DisconnectSelection(apNStream.InternalStream, " cm\n/OverlayAppearance Do");
+                PdfTokenWriter.WriteNumbers(apNStream.InternalStream, new double[6] { width / this.previousPropStore.Width, 0, 0, height / this.previousPropStore.Height, 0, 0 });
+                PdfTokenWriter.Write(apNStream.InternalStream, " cm\n/OverlayAppearance Do");
             }
             else
             {
@@ -402,13 +402,13 @@ namespace Mivoza.Pdf.Annotations
                 if (this.OverlayInteriorColor != null)
                 {
                     int descriptor = this.OverlayInteriorColor.PublishDevice(doubleBuffer, 0);
-                    PdfTokenWriter.ToggleToolbox(apNStream.InternalStream, doubleBuffer, 0, descriptor, false);
+                    PdfTokenWriter.WriteColor(apNStream.InternalStream, doubleBuffer, 0, descriptor, false);
                     apStateIndex++;
                 }
 
-                PdfTokenWriter.ConnectRegistry(apNStream.InternalStream, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
-                PdfTokenWriter.DisconnectSelection(apNStream.InternalStream, "re\n");
-                PdfTokenWriter.DisconnectSelection(apNStream.InternalStream, apStates[apStateIndex] + "\n");
+                PdfTokenWriter.WriteNumbers(apNStream.InternalStream, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
+                PdfTokenWriter.Write(apNStream.InternalStream, "re\n");
+                PdfTokenWriter.Write(apNStream.InternalStream, apStates[apStateIndex] + "\n");
             }
 
             apNStream.InternalStream = PdfStreamFilters.InsertGroup(apNStream.InternalStream);

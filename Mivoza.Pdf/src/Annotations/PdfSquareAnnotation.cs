@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Annotations
             double[] matrix = Baz.BatchBuildMenu(boxo, rotate);
             stream[PdfNames.Matrix] = new PdfCosArray(matrix);
             stream.InternalStream = new PdfBlockStream();
-            Foo.DisconnectSelection(stream.InternalStream, extGState);
+            Foo.Write(stream.InternalStream, extGState);
             double borderWidth = BorderWidth;
             // opid picks the paint operator: 0 none, 1 fill, 2 stroke, 3 fill and stroke. Border
             // adds 2 and interior adds 1.
@@ -218,29 +218,29 @@ namespace Mivoza.Pdf.Annotations
             // A zero width suppresses the stroke even when a border colour is set.
             if (BorderColor != null && borderWidth > 0) {
                 spid = BorderColor.PublishDevice(doubleBuffer, 0);
-                Foo.ToggleToolbox(stream.InternalStream, doubleBuffer, 0, spid, true);
+                Foo.WriteColor(stream.InternalStream, doubleBuffer, 0, spid, true);
                 opid = 2;
             }
 
             int spid1;
             if (InteriorColor != null) {
                 spid1 = InteriorColor.PublishDevice(doubleBuffer, 0);
-                Foo.ToggleToolbox(stream.InternalStream, doubleBuffer, 0, spid1, false);
+                Foo.WriteColor(stream.InternalStream, doubleBuffer, 0, spid1, false);
                 opid++;
             }
 
             if (borderWidth > 0) {
-                Foo.ConnectRegistry(stream.InternalStream, new double[] { borderWidth });
-                Foo.DisconnectSelection(stream.InternalStream, "w\n");
+                Foo.WriteNumbers(stream.InternalStream, new double[] { borderWidth });
+                Foo.Write(stream.InternalStream, "w\n");
             }
 
             // The rectangle is inset by half the border width so the stroke stays inside the box;
             // e.g. width 2 on 100x40 gives 1 1 98 38.
-            Foo.ConnectRegistry(stream.InternalStream, new double[] { borderWidth / 2.0, borderWidth / 2.0, width - borderWidth, height - borderWidth });
-            Foo.DisconnectSelection(stream.InternalStream, "re\n");
+            Foo.WriteNumbers(stream.InternalStream, new double[] { borderWidth / 2.0, borderWidth / 2.0, width - borderWidth, height - borderWidth });
+            Foo.Write(stream.InternalStream, "re\n");
 
             // With neither colour present the path is left unpainted.
-            Foo.DisconnectSelection(stream.InternalStream, ops[opid] + "\n");
+            Foo.Write(stream.InternalStream, ops[opid] + "\n");
             // The content is compressed last, after all operators have been written, and the
             // Filter entry is set to match.
             stream.InternalStream = Bar.InsertGroup(stream.InternalStream);

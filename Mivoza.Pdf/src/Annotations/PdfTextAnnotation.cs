@@ -459,16 +459,16 @@ namespace Mivoza.Pdf.Annotations
             appearanceStream.InternalStream = new PdfBlockStream();
             // The opacity operator is written first so that it applies to every color and path
             // that follows; an empty string writes nothing.
-            PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, opacityContent);
+            PdfTokenWriter.Write(appearanceStream.InternalStream, opacityContent);
             // Colors.
             int res = OutlineColor.PublishDevice(doubleBuffer, 0);
-            PdfTokenWriter.ToggleToolbox(appearanceStream.InternalStream, doubleBuffer, 0, res, true);
+            PdfTokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, res, true);
             // InteriorColor can be null after its setter receives null, and then no fill color is
             // emitted at all.
             if (InteriorColor != null)
             {
                 res = InteriorColor.PublishDevice(doubleBuffer, 0);
-                PdfTokenWriter.ToggleToolbox(appearanceStream.InternalStream, doubleBuffer, 0, res, false);
+                PdfTokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, res, false);
             }
             // IconName is read back from the dictionary rather than passed in, so whatever the
             // setter stored decides the graphic. A name matching none of the branches below leaves
@@ -476,63 +476,63 @@ namespace Mivoza.Pdf.Annotations
             string iconName = IconName;
             if (iconName == "Check")
             {
-                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, checkIconContent);
+                PdfTokenWriter.Write(appearanceStream.InternalStream, checkIconContent);
             }
             else if (iconName == "Circle")
             {
-                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, circleIconContent);
+                PdfTokenWriter.Write(appearanceStream.InternalStream, circleIconContent);
             }
             else if (iconName == "Comment" || iconName == "Comments")
             {
-                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, commentIconContent);
+                PdfTokenWriter.Write(appearanceStream.InternalStream, commentIconContent);
             }
             else if (iconName == "Cross")
             {
-                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, crossIconContent);
+                PdfTokenWriter.Write(appearanceStream.InternalStream, crossIconContent);
             }
             else if (iconName == "Help")
             {
-                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, helpIconContent);
+                PdfTokenWriter.Write(appearanceStream.InternalStream, helpIconContent);
             }
             else if (iconName == "Insert")
             {
-                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, insertIconContent);
+                PdfTokenWriter.Write(appearanceStream.InternalStream, insertIconContent);
             }
             else if (iconName == "Key")
             {
-                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, keyIconContent);
+                PdfTokenWriter.Write(appearanceStream.InternalStream, keyIconContent);
             }
             else if (iconName == "NewParagraph")
             {
-                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, newParagraphIconContent);
+                PdfTokenWriter.Write(appearanceStream.InternalStream, newParagraphIconContent);
             }
             else if (iconName == "Note")
             {
-                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, noteIconContent);
+                PdfTokenWriter.Write(appearanceStream.InternalStream, noteIconContent);
             }
             else if (iconName == "Paragraph")
             {
-                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, paragraphIconContent);
+                PdfTokenWriter.Write(appearanceStream.InternalStream, paragraphIconContent);
             }
             else if (iconName == "RightArrow")
             {
-                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, rightArrowIconContent);
+                PdfTokenWriter.Write(appearanceStream.InternalStream, rightArrowIconContent);
             }
             else if (iconName == "RightPointer")
             {
-                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, rightPointerIconContent);
+                PdfTokenWriter.Write(appearanceStream.InternalStream, rightPointerIconContent);
             }
             else if (iconName == "Star")
             {
-                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, starIconContent);
+                PdfTokenWriter.Write(appearanceStream.InternalStream, starIconContent);
             }
             else if (iconName == "UpArrow")
             {
-                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, upArrowIconContent);
+                PdfTokenWriter.Write(appearanceStream.InternalStream, upArrowIconContent);
             }
             else if (iconName == "UpLeftArrow")
             {
-                PdfTokenWriter.DisconnectSelection(appearanceStream.InternalStream, upLeftArrowIconContent);
+                PdfTokenWriter.Write(appearanceStream.InternalStream, upLeftArrowIconContent);
             }
             // The stream is reassigned to whatever InsertGroup returns. The Filter entry is set
             // right after it so that the declared filter sits next to the replaced stream; keep

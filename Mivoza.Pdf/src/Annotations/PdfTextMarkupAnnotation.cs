@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Annotations
 			apStream.InternalStream = new PdfBlockStream();
 			// The gs operator must come first so the blend mode or opacity applies to everything
 			// drawn after it. It is empty when no state is defined.
-			PdfTokenWriter.DisconnectSelection(apStream.InternalStream, opacityName);
+			PdfTokenWriter.Write(apStream.InternalStream, opacityName);
 
 			PdfColor color = this.TextMarkupColor;
 
@@ -247,38 +247,38 @@ namespace Mivoza.Pdf.Annotations
 				switch (this.TextMarkupType)
 				{
 					case PdfTextMarkupAnnotationType.Highlight:
-						PdfTokenWriter.ToggleToolbox(apStream.InternalStream, doubleBuffer, 0, colorLength, false);
-						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "0 0 ");
-						PdfTokenWriter.ConnectRegistry(apStream.InternalStream, new double[] { width, height });
-						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "re f");
+						PdfTokenWriter.WriteColor(apStream.InternalStream, doubleBuffer, 0, colorLength, false);
+						PdfTokenWriter.Write(apStream.InternalStream, "0 0 ");
+						PdfTokenWriter.WriteNumbers(apStream.InternalStream, new double[] { width, height });
+						PdfTokenWriter.Write(apStream.InternalStream, "re f");
 						break;
 					case PdfTextMarkupAnnotationType.Underline:
-						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "1 w "); //line width 1
+						PdfTokenWriter.Write(apStream.InternalStream, "1 w "); //line width 1
 
-						PdfTokenWriter.ToggleToolbox(apStream.InternalStream, doubleBuffer, 0, colorLength, true);
+						PdfTokenWriter.WriteColor(apStream.InternalStream, doubleBuffer, 0, colorLength, true);
 
 						// The underline is drawn at y 0.5, half the 1-unit line width, so the
 						// stroke stays inside the BBox and is not clipped.
-						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "0 0.5 m ");
+						PdfTokenWriter.Write(apStream.InternalStream, "0 0.5 m ");
 
-						PdfTokenWriter.ConnectRegistry(apStream.InternalStream, new double[] { width });
+						PdfTokenWriter.WriteNumbers(apStream.InternalStream, new double[] { width });
 
-						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "0.5 l S");
+						PdfTokenWriter.Write(apStream.InternalStream, "0.5 l S");
 						break;
 					case PdfTextMarkupAnnotationType.StrikeOut:
-						PdfTokenWriter.ToggleToolbox(apStream.InternalStream, doubleBuffer, 0, colorLength, true);
-						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "0 ");
+						PdfTokenWriter.WriteColor(apStream.InternalStream, doubleBuffer, 0, colorLength, true);
+						PdfTokenWriter.Write(apStream.InternalStream, "0 ");
 
-						PdfTokenWriter.ConnectRegistry(apStream.InternalStream, new double[] { height / 2 });
-						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "m ");
+						PdfTokenWriter.WriteNumbers(apStream.InternalStream, new double[] { height / 2 });
+						PdfTokenWriter.Write(apStream.InternalStream, "m ");
 
-						PdfTokenWriter.ConnectRegistry(apStream.InternalStream, new double[] { width, height / 2 });
-						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, " l S");
+						PdfTokenWriter.WriteNumbers(apStream.InternalStream, new double[] { width, height / 2 });
+						PdfTokenWriter.Write(apStream.InternalStream, " l S");
 						break;
 					case PdfTextMarkupAnnotationType.Squiggly:
-						PdfTokenWriter.ToggleToolbox(apStream.InternalStream, doubleBuffer, 0, colorLength, true);
+						PdfTokenWriter.WriteColor(apStream.InternalStream, doubleBuffer, 0, colorLength, true);
 
-						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "0 0 m ");
+						PdfTokenWriter.Write(apStream.InternalStream, "0 0 m ");
 
 						bool draw = true;
 
@@ -288,13 +288,13 @@ namespace Mivoza.Pdf.Annotations
 						// less it draws only the moveto.
 						for (double i = amplitude; i < width; i += amplitude)
 						{
-							PdfTokenWriter.ConnectRegistry(apStream.InternalStream, new double[] { i, draw ? amplitude : 0.0 });
-							PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "l ");
+							PdfTokenWriter.WriteNumbers(apStream.InternalStream, new double[] { i, draw ? amplitude : 0.0 });
+							PdfTokenWriter.Write(apStream.InternalStream, "l ");
 
 							draw = !draw;
 						}
 
-						PdfTokenWriter.DisconnectSelection(apStream.InternalStream, "S");
+						PdfTokenWriter.Write(apStream.InternalStream, "S");
 						
 						break;
 				}

@@ -446,13 +446,13 @@ namespace Mivoza.Pdf.Core
                     // Prepend content stream with 'q'.
                     PdfCosStream qStream = new PdfCosStream();
                     qStream.InternalStream = new PdfBlockStream();
-                    PdfTokenWriter.DisconnectSelection(qStream.InternalStream, "q\r\n");
+                    PdfTokenWriter.Write(qStream.InternalStream, "q\r\n");
                     contentArray.Insert(0, qStream);
 
                     // Append content stream with 'Q'.
                     PdfCosStream QStream = new PdfCosStream();
                     QStream.InternalStream = new PdfBlockStream();
-                    PdfTokenWriter.DisconnectSelection(QStream.InternalStream, " Q\r\n");
+                    PdfTokenWriter.Write(QStream.InternalStream, " Q\r\n");
                     contentArray.Add(QStream);
 
                     contentArray.Add(contentStream);
@@ -1136,7 +1136,7 @@ namespace Mivoza.Pdf.Core
             // The version is stored as a name such as "/1.4", so the leading slash is dropped
             // before the header is written.
             version = version.Substring(1);
-            PdfTokenWriter.DisposeSymbol(stream, version);
+            PdfTokenWriter.WriteHeader(stream, version);
         }
 
         private PdfSaveContext WriteObjects(Stream stream, PdfSecurityHandler handler, bool useXrefStream)
@@ -1233,14 +1233,14 @@ namespace Mivoza.Pdf.Core
         {
             long xrefOffset = serializer.InsertGroup.Position;
             string header = string.Format(CultureInfo.InvariantCulture, "xref\r\n0 {0}\r\n", serializer.DetachDatabase.Length);
-            PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, header);
-            PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, "0000000000 65535 f\r\n");
+            PdfTokenWriter.Write(serializer.InsertGroup, header);
+            PdfTokenWriter.Write(serializer.InsertGroup, "0000000000 65535 f\r\n");
             // Entry 0 was written above as the free-list head, so entries start at object 1.
             // Offsets are zero-padded to ten digits as the fixed 20-byte entry format requires.
             for (int i = 1; i < serializer.DetachDatabase.Length; i++)
             {
                 string entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", serializer.DetachDatabase[i]);
-                PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, entry);
+                PdfTokenWriter.Write(serializer.InsertGroup, entry);
             }
 
             return xrefOffset;
@@ -1260,7 +1260,7 @@ namespace Mivoza.Pdf.Core
             // output, or a negative previous offset, takes the stream path instead.
             if ((previousOffset >= 0) && !useXrefStream)
             {
-                PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, "trailer\r\n");
+                PdfTokenWriter.Write(serializer.InsertGroup, "trailer\r\n");
                 PdfCosDictionary trailer = new PdfCosDictionary();
                 trailer[PdfNames.Size] = new PdfCosNumber((double)serializer.DetachDatabase.Length);
                 trailer[PdfNames.Root] = this.catalog;
@@ -1311,9 +1311,9 @@ namespace Mivoza.Pdf.Core
                 xrefStream.Save(serializer, 0);
             }
 
-            PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, "\r\nstartxref\r\n");
-            PdfTokenWriter.UpdateActivator(serializer.InsertGroup, new long[] { xrefOffset });
-            PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, "\r\n%%EOF\r\n");
+            PdfTokenWriter.Write(serializer.InsertGroup, "\r\nstartxref\r\n");
+            PdfTokenWriter.WriteIntegers(serializer.InsertGroup, new long[] { xrefOffset });
+            PdfTokenWriter.Write(serializer.InsertGroup, "\r\n%%EOF\r\n");
         }
 
         internal PdfSaveContext SearchView(Stream stream, PdfSecurityHandler handler, long objectNumber)
@@ -1483,7 +1483,7 @@ namespace Mivoza.Pdf.Core
             // no classic table is written here.
             if (!skipTable)
             {
-                PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, "xref\n");
+                PdfTokenWriter.Write(serializer.InsertGroup, "xref\n");
                 int i = 1;
                 // Zero slots separate subsections. Each run of non-zero offsets becomes one "start
                 // count" header followed by its entries.
@@ -1500,11 +1500,11 @@ namespace Mivoza.Pdf.Core
                         }
 
                         string section = string.Format(CultureInfo.InvariantCulture, "{0} {1}\n", i, count);
-                        PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, section);
+                        PdfTokenWriter.Write(serializer.InsertGroup, section);
                         for (j = i; j < i + count; j++)
                         {
                             string entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", serializer.DetachDatabase[j]);
-                            PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, entry);
+                            PdfTokenWriter.Write(serializer.InsertGroup, entry);
                         }
 
                         i += count;
@@ -1516,7 +1516,7 @@ namespace Mivoza.Pdf.Core
                 // added so the section is never left bare.
                 if (serializer.InsertGroup.Position - xrefOffset <= 5)
                 {
-                    PdfTokenWriter.DisconnectSelection(serializer.InsertGroup, "0 0\n");
+                    PdfTokenWriter.Write(serializer.InsertGroup, "0 0\n");
                 }
             }
 

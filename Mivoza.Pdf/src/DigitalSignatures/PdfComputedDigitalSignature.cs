@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             long[] byteRange = GetByteRange();
             byte[] tempBuffer = new byte[65536];
             // Four elements mean two ranges. Between copying them, the raw signature text is
-            // passed to PdfTokenWriter.DisconnectSelection for the output stream, so the output keeps
+            // passed to PdfTokenWriter.Write for the output stream, so the output keeps
             // the order range, signature, range.
             if (byteRange.Length == 4)
             {
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.DigitalSignatures
                 string rawSignatureData = GetRawSignatureData();
                 if (rawSignatureData != null)
                 {
-                    PdfTokenWriter.DisconnectSelection(output, rawSignatureData);
+                    PdfTokenWriter.Write(output, rawSignatureData);
                 }
                 CopyRange(signedFile, byteRange[2], byteRange[3], output, tempBuffer);
             }

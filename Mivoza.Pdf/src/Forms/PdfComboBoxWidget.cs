@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Forms
 
             // The text is wrapped in a /Tx marked-content block so viewers can tell which part of
             // the appearance is the field text.
-            PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "/Tx BMC\nBT\n");
+            PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "/Tx BMC\nBT\n");
 
             string text2 = CopyBitmap(font, TextColor);
 
@@ -188,8 +188,8 @@ namespace Mivoza.Pdf.Forms
                 font.Size = 0.0;
             }
 
-            PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, text2);
-            PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "\n");
+            PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, text2);
+            PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "\n");
 
             // The text is centred vertically: a height of 20 and a font value of 8 gives 6. If the
             // text is taller than the box, it is placed 1 unit up.
@@ -203,13 +203,13 @@ namespace Mivoza.Pdf.Forms
             // The left indent is twice the left inset, and never less than 2.
             double offsetX = Math.Max(factor[0] * 2.0, 2.0);
 
-            PdfTokenWriter.ConnectRegistry(appearance.Graphics.SaveToolbar.InternalStream, new double[2]
+            PdfTokenWriter.WriteNumbers(appearance.Graphics.SaveToolbar.InternalStream, new double[2]
             {
                 offsetX,
                 offsetY
             });
 
-            PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
+            PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
 
             // The text is encoded by the chosen font, so it has to be the same font that was
             // registered in the resources above.
@@ -217,8 +217,8 @@ namespace Mivoza.Pdf.Forms
 
             appearance.Graphics.SaveToolbar.InternalStream.Write(array, 0, array.Length);
 
-            PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
-            PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
+            PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
+            PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
 
             // The marked block and BT/ET are closed before the stream is compressed and closed.
             appearance.Graphics.CompressAndClose();

@@ -603,7 +603,7 @@ namespace Mivoza.Pdf.Forms
 			// The FDF body has a single object, number 1, which the trailer's Root 1 0 R refers
 			// to.
 			pdfWriter.DetachDatabase = new long[2];
-			PdfTokenWriter.DisconnectSelection(stream, "%FDF-1.2\n");
+			PdfTokenWriter.Write(stream, "%FDF-1.2\n");
 			PdfCosDictionaryContainer pdfCosDictionaryContainer = new PdfCosDictionaryContainer();
 			long num = pdfCosDictionaryContainer.ProcessDrive(pdfWriter, 1L);
 			PdfCosDictionary pdfCosDictionary = new PdfCosDictionary();
@@ -627,7 +627,7 @@ namespace Mivoza.Pdf.Forms
 			}
 			pdfCosDictionaryContainer[PdfNames.FDF] = pdfCosDictionary;
 			pdfCosDictionaryContainer.Save(pdfWriter, 1L);
-			PdfTokenWriter.DisconnectSelection(stream, "trailer\n<</Root 1 0 R>>\n");
+			PdfTokenWriter.Write(stream, "trailer\n<</Root 1 0 R>>\n");
 			stream.Flush();
 		}
 

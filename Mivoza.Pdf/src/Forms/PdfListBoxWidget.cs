@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Forms
 					}
 				}
 
-				PdfTokenWriter.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "/Tx BMC\n");
+				PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "/Tx BMC\n");
 
 				int[] selectedOptions = this.ListBoxField.SelectedIndexes;
 				if (selectedOptions == null)
@@ -195,11 +195,11 @@ namespace Mivoza.Pdf.Forms
 					}
 				}
 
-				PdfTokenWriter.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "BT\n");
+				PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "BT\n");
 
 				string opiColor = this.CopyBitmap(this.Font, this.TextColor);
-				PdfTokenWriter.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, opiColor);
-				PdfTokenWriter.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "\n");
+				PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, opiColor);
+				PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "\n");
 
 				double nextYPos = yPos;
 				// The first Td is absolute from the text origin, with at least 2 pt of inset. Each
@@ -208,18 +208,18 @@ namespace Mivoza.Pdf.Forms
 
 				for (int i = startIndex; i <= lastIndex; i++)
 				{
-					PdfTokenWriter.ConnectRegistry(this.appearance.Graphics.SaveToolbar.InternalStream, new[] { nextXPos, nextYPos });
-					PdfTokenWriter.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
+					PdfTokenWriter.WriteNumbers(this.appearance.Graphics.SaveToolbar.InternalStream, new[] { nextXPos, nextYPos });
+					PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
 					byte[] itemTokenData = this.Font.BuildControl(this.ListBoxField.Items[i].Name, false);
 					this.appearance.Graphics.SaveToolbar.InternalStream.Write(itemTokenData, 0, itemTokenData.Length);
-					PdfTokenWriter.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
+					PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
 					nextXPos = 0;
 					// Td offsets are relative, so every later line moves down by exactly one row
 					// pitch.
 					nextYPos = -this.Font.Size * lineHeight;
 				}
 
-				PdfTokenWriter.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
+				PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
 				this.appearance.Graphics.CompressAndClose();
 			}
 		}

@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.Forms
 			procSet.Add(PdfNames.ImageI);
 			resources[PdfNames.ProcSet] = procSet;
 
-			PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "BT\n");
+			PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "BT\n");
 
 			string tc = CopyBitmap(captionFont, TextColor);
 
@@ -503,7 +503,7 @@ namespace Mivoza.Pdf.Forms
 				tc = CopyBitmap(captionFont, TextColor);
 			}
 
-			PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, tc + "\n");
+			PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, tc + "\n");
 
 			// Calculate start point
 			double y = 0;
@@ -643,16 +643,16 @@ namespace Mivoza.Pdf.Forms
 
 			if (IconLayout != PdfPushButtonIconLayout.IconOnly)
 			{
-				PdfTokenWriter.ConnectRegistry(appearance.Graphics.SaveToolbar.InternalStream, new double[] { x, y });
-				PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
+				PdfTokenWriter.WriteNumbers(appearance.Graphics.SaveToolbar.InternalStream, new double[] { x, y });
+				PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
 
 				// The caption bytes come from the font's encoding and are written raw, placed
 				// between Td and Tj.
 				byte[] shBmp = captionFont.BuildControl(caption, false);
 				appearance.Graphics.SaveToolbar.InternalStream.Write(shBmp, 0, shBmp.Length);
 
-				PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
-				PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "ET\n");
+				PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
+				PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "ET\n");
 			}
 
 			appearance.Graphics.CompressAndClose();

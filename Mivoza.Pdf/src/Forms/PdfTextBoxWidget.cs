@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Forms
 
             annotResources[PdfNames.ProcSet] = procSet;
 
-            Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream,
+            Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream,
                 "/Tx BMC\nBT\n0 Tr\n0 Tc\n");
 
             string fontOperator = CopyBitmap(font, TextColor);
@@ -273,8 +273,8 @@ namespace Mivoza.Pdf.Forms
                 fontOperator = CopyBitmap(font, TextColor);
             }
 
-            Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, fontOperator);
-            Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "\n");
+            Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, fontOperator);
+            Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "\n");
 
             bool hasXfa = Field.Form == null ? false : Field.Form.CosDictionary[PdfNames.XFA] != null;
 
@@ -376,13 +376,13 @@ namespace Mivoza.Pdf.Forms
 
                     // Td moves are relative, so x is given as the difference from the previous
                     // line and y after the first line is minus one line height.
-                    Mivoza.Pdf.NetStandard.PdfTokenWriter.ConnectRegistry(appearance.Graphics.SaveToolbar.InternalStream, lineX - previousX, lineY);
-                    Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
+                    Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteNumbers(appearance.Graphics.SaveToolbar.InternalStream, lineX - previousX, lineY);
+                    Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
 
                     byte[] chars = font.BuildControl(lines[i].TrimEnd(new char[] { '\r', '\n' }), false);
 
                     appearance.Graphics.SaveToolbar.InternalStream.Write(chars, 0, chars.Length);
-                    Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
+                    Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
 
                     previousX = lineX;
                     lineY = -font.Size * lineHeight;
@@ -418,13 +418,13 @@ namespace Mivoza.Pdf.Forms
 
                     double dif = charDistance - previousPosition;
 
-                    Mivoza.Pdf.NetStandard.PdfTokenWriter.ConnectRegistry(appearance.Graphics.SaveToolbar.InternalStream, dif, lineY);
-                    Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
+                    Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteNumbers(appearance.Graphics.SaveToolbar.InternalStream, dif, lineY);
+                    Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
 
                     byte[] chars = font.BuildControl(text.Substring(n, 1), false);
 
                     appearance.Graphics.SaveToolbar.InternalStream.Write(chars, 0, chars.Length);
-                    Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
+                    Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
 
                     previousPosition = charDistance;
                     // After the first Td all comb characters stay on the same baseline.
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.Forms
                 }
             }
 
-            Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
+            Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
 
             appearance.Graphics.CompressAndClose();
         }

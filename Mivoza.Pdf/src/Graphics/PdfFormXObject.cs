@@ -58,9 +58,9 @@ namespace Mivoza.Pdf.Graphics
 			}
 			string imageName = SortFunction(image.DetachDatabase);
 			System.IO.Stream content = UnderlyingObject.InternalStream;
-			Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(content, "q\n");
-			Mivoza.Pdf.NetStandard.PdfTokenWriter.ConnectRegistry(content, matrix);
-			Mivoza.Pdf.NetStandard.PdfTokenWriter.DisconnectSelection(content, "cm\n" + imageName + " Do\nQ\n");
+			Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(content, "q\n");
+			Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteNumbers(content, matrix);
+			Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(content, "cm\n" + imageName + " Do\nQ\n");
 		}
 
 		/// <summary>

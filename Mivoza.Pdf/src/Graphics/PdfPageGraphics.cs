@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Graphics
             m_CloseStream.CheckPartition = true;
             // Must pair with the q written in StartContent; without it the saved graphics state
             // stays open.
-            PdfTokenWriter.DisconnectSelection(m_CloseStream.InternalStream, " Q\n");
+            PdfTokenWriter.Write(m_CloseStream.InternalStream, " Q\n");
         }
 
         internal PdfCosStream HeaderStream
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics
             // than appending to it.
             m_SetupStream.InternalStream.Position = 0;
             m_SetupStream.InternalStream.SetLength(0);
-            PdfTokenWriter.DisconnectSelection(m_SetupStream.InternalStream, " q\n");
+            PdfTokenWriter.Write(m_SetupStream.InternalStream, " q\n");
 
             // The cast assumes the container is a page; any other container gives null and throws
             // here.
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Graphics
             m_CloseStream = new PdfCosStream();
             m_CloseStream.InternalStream = new PdfBlockStream();
             m_CloseStream.CheckPartition = true;
-            PdfTokenWriter.DisconnectSelection(m_CloseStream.InternalStream, " Q\n");
+            PdfTokenWriter.Write(m_CloseStream.InternalStream, " Q\n");
 
             // Order is setup, body, close, so the body draws inside the q ... Q pair.
             arr.Add(m_SetupStream);

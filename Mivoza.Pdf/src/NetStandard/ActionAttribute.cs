@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
 			PdfSaveContext queueSerializer = saveContextObj as PdfSaveContext;
 			this.saveContextID = queueSerializer.NavigateMemory;
 			queueSerializer.DetachDatabase[this.RegisterPane] = queueSerializer.InsertGroup.Position;
-			PdfTokenWriter.UpdateActivator(queueSerializer.InsertGroup, new long[]
+			PdfTokenWriter.WriteIntegers(queueSerializer.InsertGroup, new long[]
 			{
 				this.RegisterPane
 			});

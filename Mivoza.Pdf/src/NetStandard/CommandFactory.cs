@@ -66,20 +66,20 @@ namespace Mivoza.Pdf.NetStandard
 
 			saveContextID = saveContext.NavigateMemory;
 			saveContext.DetachDatabase[RegisterPane] = saveContext.InsertGroup.Position;
-			PdfTokenWriter.UpdateActivator(saveContext.InsertGroup, new long[] { RegisterPane });
+			PdfTokenWriter.WriteIntegers(saveContext.InsertGroup, new long[] { RegisterPane });
 			saveContext.InsertGroup.Write(parentValues, 0, lastWrapper);
 
-			PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, "<<");
+			PdfTokenWriter.Write(saveContext.InsertGroup, "<<");
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in CheckAssembly)
 			{
-				PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, DirectorySet.DisposeSymbol(pair.Key.Value, true));
+				PdfTokenWriter.Write(saveContext.InsertGroup, DirectorySet.DisposeSymbol(pair.Key.Value, true));
 				saveContext.InsertGroup.WriteByte((byte)' ');
 
 				AddinEditor reference = pair.Value as AddinEditor;
 				if (reference != null)
 				{
-					PdfTokenWriter.UpdateActivator(saveContext.InsertGroup, new long[] { reference.Number });
-					PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, "0 R");
+					PdfTokenWriter.WriteIntegers(saveContext.InsertGroup, new long[] { reference.Number });
+					PdfTokenWriter.Write(saveContext.InsertGroup, "0 R");
 					continue;
 				}
 
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.NetStandard
 					pair.Value.Save(saveContext, RegisterPane);
 				}
 			}
-			PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, ">>");
+			PdfTokenWriter.Write(saveContext.InsertGroup, ">>");
 
 			saveContext.InsertGroup.Write(colorDisposed, 0, colorSet);
 		}

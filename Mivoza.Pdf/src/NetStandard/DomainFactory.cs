@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				this.generatorAvailable = saveContext.NavigateMemory;
 				saveContext.DetachDatabase[this.rootSession] = saveContext.InsertGroup.Position;
-				PdfTokenWriter.UpdateActivator(saveContext.InsertGroup, new long[]
+				PdfTokenWriter.WriteIntegers(saveContext.InsertGroup, new long[]
 				{
 					this.rootSession
 				});

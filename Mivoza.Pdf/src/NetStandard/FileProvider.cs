@@ -426,55 +426,55 @@ namespace Mivoza.Pdf.NetStandard
 			//Coordinate system coincides with PDF (top-left)
 			if (captionHandle == 0)
 			{
-				PdfTokenWriter.DisconnectSelection(variableToken, "1 0 0 1 ");
+				PdfTokenWriter.Write(variableToken, "1 0 0 1 ");
 
-				PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession, generatorAvailable });
+				PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, generatorAvailable });
 
-				PdfTokenWriter.DisconnectSelection(variableToken, "cm\n");
+				PdfTokenWriter.Write(variableToken, "cm\n");
 
-				PdfTokenWriter.DisconnectSelection(variableToken, "1 0 0 -1 0 0 cm\n");
+				PdfTokenWriter.Write(variableToken, "1 0 0 -1 0 0 cm\n");
 			}
 
 			//Coordinate system rotated clockwise by 90 degree
 			if (captionHandle == 90)
 			{
-				PdfTokenWriter.DisconnectSelection(variableToken, "1 0 0 1 ");
+				PdfTokenWriter.Write(variableToken, "1 0 0 1 ");
 
-				PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
+				PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength });
 
-				PdfTokenWriter.DisconnectSelection(variableToken, "cm\n");
+				PdfTokenWriter.Write(variableToken, "cm\n");
 
-				PdfTokenWriter.DisconnectSelection(variableToken, "0 1 -1 0 0 0 cm\n");
+				PdfTokenWriter.Write(variableToken, "0 1 -1 0 0 0 cm\n");
 
-				PdfTokenWriter.DisconnectSelection(variableToken, "1 0 0 -1 0 0 cm\n");
+				PdfTokenWriter.Write(variableToken, "1 0 0 -1 0 0 cm\n");
 			}
 
 			//Coordinate system rotated clockwise by 180 degree
 			if (captionHandle == 180)
 			{
-				PdfTokenWriter.DisconnectSelection(variableToken, "1 0 0 1 ");
+				PdfTokenWriter.Write(variableToken, "1 0 0 1 ");
 
-				PdfTokenWriter.ConnectRegistry(variableToken, new double[] { propStoreMap, userDataLength });
+				PdfTokenWriter.WriteNumbers(variableToken, new double[] { propStoreMap, userDataLength });
 
-				PdfTokenWriter.DisconnectSelection(variableToken, "cm\n");
+				PdfTokenWriter.Write(variableToken, "cm\n");
 
 				// -1 0 0 1 equals a 180-degree turn followed by the y flip, so this case needs no
 				// separate flip line.
-				PdfTokenWriter.DisconnectSelection(variableToken, "-1 0 0 1 0 0 cm\n");
+				PdfTokenWriter.Write(variableToken, "-1 0 0 1 0 0 cm\n");
 			}
 
 			//Coordinate system rotated clockwise by 270 degree
 			if (captionHandle == 270 || captionHandle == -90)
 			{
-				PdfTokenWriter.DisconnectSelection(variableToken, "1 0 0 1 ");
+				PdfTokenWriter.Write(variableToken, "1 0 0 1 ");
 
-				PdfTokenWriter.ConnectRegistry(variableToken, new double[] { propStoreMap, generatorAvailable });
+				PdfTokenWriter.WriteNumbers(variableToken, new double[] { propStoreMap, generatorAvailable });
 
-				PdfTokenWriter.DisconnectSelection(variableToken, "cm\n");
+				PdfTokenWriter.Write(variableToken, "cm\n");
 
-				PdfTokenWriter.DisconnectSelection(variableToken, "0 -1 1 0 0 0 cm\n");
+				PdfTokenWriter.Write(variableToken, "0 -1 1 0 0 0 cm\n");
 
-				PdfTokenWriter.DisconnectSelection(variableToken, "1 0 0 -1 0 0 cm\n");
+				PdfTokenWriter.Write(variableToken, "1 0 0 -1 0 0 cm\n");
 			}
 		}
 
@@ -483,9 +483,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void SortTextFile(System.IO.Stream variableToken, double rootSession)
 		{
-			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "w\n");
+			PdfTokenWriter.Write(variableToken, "w\n");
 		}
 
 		/// <summary>
@@ -493,9 +493,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void FreePlugin(System.IO.Stream variableToken, double rootSession)
 		{
-			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "M\n");
+			PdfTokenWriter.Write(variableToken, "M\n");
 		}
 
 		/// <summary>
@@ -503,9 +503,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void PublishDevice(System.IO.Stream variableToken, int rootSession)
 		{
-			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "J\n");
+			PdfTokenWriter.Write(variableToken, "J\n");
 		}
 
 		/// <summary>
@@ -513,9 +513,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void Uncheck(System.IO.Stream variableToken, int rootSession)
 		{
-			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "j\n");
+			PdfTokenWriter.Write(variableToken, "j\n");
 		}
 
 		/// <summary>
@@ -525,19 +525,19 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (rootSession == null)
 			{
-				PdfTokenWriter.DisconnectSelection(variableToken, "[] 0 d\n");
+				PdfTokenWriter.Write(variableToken, "[] 0 d\n");
 			}
 			else
 			{
-				PdfTokenWriter.DisconnectSelection(variableToken, "[");
+				PdfTokenWriter.Write(variableToken, "[");
 
-				PdfTokenWriter.ConnectRegistry(variableToken, rootSession);
+				PdfTokenWriter.WriteNumbers(variableToken, rootSession);
 
-				PdfTokenWriter.DisconnectSelection(variableToken, "] ");
+				PdfTokenWriter.Write(variableToken, "] ");
 
-				PdfTokenWriter.ConnectRegistry(variableToken, new double[] { userDataLength });
+				PdfTokenWriter.WriteNumbers(variableToken, new double[] { userDataLength });
 
-				PdfTokenWriter.DisconnectSelection(variableToken, "d\n");
+				PdfTokenWriter.Write(variableToken, "d\n");
 			}
 		}
 
@@ -546,9 +546,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void AttachStub(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle)
 		{
-			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "cm\n");
+			PdfTokenWriter.Write(variableToken, "cm\n");
 		}
 
 		/// <summary>
@@ -557,9 +557,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void HideServer(System.IO.Stream variableToken, string rootSession)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, rootSession);
+			PdfTokenWriter.Write(variableToken, rootSession);
 
-			PdfTokenWriter.DisconnectSelection(variableToken, " gs\n");
+			PdfTokenWriter.Write(variableToken, " gs\n");
 		}
 
 		/// <summary>
@@ -567,12 +567,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void ViewAssistant(System.IO.Stream variableToken)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, "q\n");
+			PdfTokenWriter.Write(variableToken, "q\n");
 		}
 
 		internal static void BuildControl(System.IO.Stream variableToken)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, "Q\n");
+			PdfTokenWriter.Write(variableToken, "Q\n");
 		}
 
 		/// <summary>
@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void RebuildTreeNode(System.IO.Stream variableToken)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, "W\nn\n");
+			PdfTokenWriter.Write(variableToken, "W\nn\n");
 		}
 
 		/// <summary>
@@ -589,28 +589,28 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void SearchView(System.IO.Stream variableToken)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, "W*\nn\n");
+			PdfTokenWriter.Write(variableToken, "W*\nn\n");
 		}
 
 		internal static void ClearGroup(System.IO.Stream variableToken, string rootSession)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, rootSession);
+			PdfTokenWriter.Write(variableToken, rootSession);
 
-			PdfTokenWriter.DisconnectSelection(variableToken, " CS\n");
+			PdfTokenWriter.Write(variableToken, " CS\n");
 		}
 
 		internal static void SearchSymbol(System.IO.Stream variableToken, string rootSession)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, rootSession);
+			PdfTokenWriter.Write(variableToken, rootSession);
 
-			PdfTokenWriter.DisconnectSelection(variableToken, " cs\n");
+			PdfTokenWriter.Write(variableToken, " cs\n");
 		}
 
 		internal static void FormatBookmark(System.IO.Stream variableToken, PdfColorSpace rootSession, double[] userDataLength, int propStoreMap, int generatorAvailable)
 		{
-			PdfTokenWriter.ConnectRegistry(variableToken, userDataLength, propStoreMap, generatorAvailable);
+			PdfTokenWriter.WriteNumbers(variableToken, userDataLength, propStoreMap, generatorAvailable);
 
-			PdfTokenWriter.DisconnectSelection(variableToken, rootSession.AttachStub + "\n");
+			PdfTokenWriter.Write(variableToken, rootSession.AttachStub + "\n");
 		}
 
 		/// <summary>
@@ -621,22 +621,22 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (propStoreMap != null)
 			{
-				PdfTokenWriter.ConnectRegistry(variableToken, propStoreMap, generatorAvailable, captionHandle);
+				PdfTokenWriter.WriteNumbers(variableToken, propStoreMap, generatorAvailable, captionHandle);
 			}
 
 			if (userDataLength != null)
 			{
-				PdfTokenWriter.DisconnectSelection(variableToken, userDataLength + " ");
+				PdfTokenWriter.Write(variableToken, userDataLength + " ");
 			}
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "SCN\n");
+			PdfTokenWriter.Write(variableToken, "SCN\n");
 		}
 
 		internal static void OpenDialog(System.IO.Stream variableToken, PdfColorSpace rootSession, double[] userDataLength, int propStoreMap, int generatorAvailable)
 		{
-			PdfTokenWriter.ConnectRegistry(variableToken, userDataLength, propStoreMap, generatorAvailable);
+			PdfTokenWriter.WriteNumbers(variableToken, userDataLength, propStoreMap, generatorAvailable);
 
-			PdfTokenWriter.DisconnectSelection(variableToken, rootSession.HideServer + "\n");
+			PdfTokenWriter.Write(variableToken, rootSession.HideServer + "\n");
 		}
 
 		/// <summary>
@@ -646,15 +646,15 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (propStoreMap != null)
 			{
-				PdfTokenWriter.ConnectRegistry(variableToken, propStoreMap, generatorAvailable, captionHandle);
+				PdfTokenWriter.WriteNumbers(variableToken, propStoreMap, generatorAvailable, captionHandle);
 			}
 
 			if (userDataLength != null)
 			{
-				PdfTokenWriter.DisconnectSelection(variableToken, userDataLength + " ");
+				PdfTokenWriter.Write(variableToken, userDataLength + " ");
 			}
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "scn\n");
+			PdfTokenWriter.Write(variableToken, "scn\n");
 		}
 
 		/// <summary>
@@ -662,44 +662,44 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void EnableFunction(System.IO.Stream variableToken)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, "S\n");
+			PdfTokenWriter.Write(variableToken, "S\n");
 		}
 
 		internal static void ClearBookmark(System.IO.Stream variableToken)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, "f\n");
+			PdfTokenWriter.Write(variableToken, "f\n");
 		}
 
 		internal static void DetachWindow(System.IO.Stream variableToken)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, "f*\n");
+			PdfTokenWriter.Write(variableToken, "f*\n");
 		}
 
 		internal static void SplitPage(System.IO.Stream variableToken)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, "B\n");
+			PdfTokenWriter.Write(variableToken, "B\n");
 		}
 
 		internal static void SearchForm(System.IO.Stream variableToken)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, "B*\n");
+			PdfTokenWriter.Write(variableToken, "B*\n");
 		}
 
 		internal static void FreeDevice(System.IO.Stream variableToken)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, "n\n");
+			PdfTokenWriter.Write(variableToken, "n\n");
 		}
 
 		internal static void OpenProject(System.IO.Stream variableToken, string rootSession)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, rootSession);
+			PdfTokenWriter.Write(variableToken, rootSession);
 
-			PdfTokenWriter.DisconnectSelection(variableToken, " sh\n");
+			PdfTokenWriter.Write(variableToken, " sh\n");
 		}
 
 		internal static void JoinPackage(System.IO.Stream variableToken)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, "h\n");
+			PdfTokenWriter.Write(variableToken, "h\n");
 		}
 
 		/// <summary>
@@ -707,23 +707,23 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void SaveDialog(System.IO.Stream variableToken, double rootSession, double userDataLength)
 		{
-			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "m\n");
+			PdfTokenWriter.Write(variableToken, "m\n");
 		}
 
 		internal static void SortFunction(System.IO.Stream variableToken, double rootSession, double userDataLength)
 		{
-			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "l\n");
+			PdfTokenWriter.Write(variableToken, "l\n");
 		}
 
 		internal static void ProcessDrive(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle)
 		{
-			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "c\n");
+			PdfTokenWriter.Write(variableToken, "c\n");
 		}
 
 		/// <summary>
@@ -732,9 +732,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void CloneDrive(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
 		{
-			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "v\n");
+			PdfTokenWriter.Write(variableToken, "v\n");
 		}
 
 		/// <summary>
@@ -742,9 +742,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void RegisterPane(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
 		{
-			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "y\n");
+			PdfTokenWriter.Write(variableToken, "y\n");
 		}
 
 		/// <summary>
@@ -1340,19 +1340,19 @@ namespace Mivoza.Pdf.NetStandard
 				ToggleToolbox(userDataLength, propStoreMap, userDataLength + generatorAvailable, propStoreMap + captionHandle, -urlHandle, out builderOf, out sessionFormat);
 			}
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "q\n");
+			PdfTokenWriter.Write(variableToken, "q\n");
 
-			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { browserElement, yahooValidator, -yahooValidator, browserElement, builderOf, sessionFormat });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { browserElement, yahooValidator, -yahooValidator, browserElement, builderOf, sessionFormat });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "cm\n");
+			PdfTokenWriter.Write(variableToken, "cm\n");
 
 			// Scales the unit square to width and height, applying the mirror signs. The height is
 			// negated so the image is not upside down in the y-down system.
-			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { propStoreInstance * dataAvailable, 0, 0, -activeHandler * parentQuery, 0, 0 });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { propStoreInstance * dataAvailable, 0, 0, -activeHandler * parentQuery, 0, 0 });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "cm\n");
+			PdfTokenWriter.Write(variableToken, "cm\n");
 
-			PdfTokenWriter.DisconnectSelection(variableToken, rootSession + " Do\nQ\n");
+			PdfTokenWriter.Write(variableToken, rootSession + " Do\nQ\n");
 		}
 
 		/// <summary>
@@ -1383,13 +1383,13 @@ namespace Mivoza.Pdf.NetStandard
 
 			double browserElement = System.Math.Cos(System.Math.PI * captionHandle / 180);
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "BT\n");
+			PdfTokenWriter.Write(variableToken, "BT\n");
 
-			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { browserElement, yahooValidator, yahooValidator, -browserElement, propStoreMap, generatorAvailable });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { browserElement, yahooValidator, yahooValidator, -browserElement, propStoreMap, generatorAvailable });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "Tm\n");
+			PdfTokenWriter.Write(variableToken, "Tm\n");
 
-			PdfTokenWriter.DisconnectSelection(variableToken, rootSession.ToString() + " Tr\n");
+			PdfTokenWriter.Write(variableToken, rootSession.ToString() + " Tr\n");
 
 			AllocateControl(variableToken, userDataLength);
 		}
@@ -1399,9 +1399,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void CopyPath(System.IO.Stream variableToken, int rootSession)
 		{
-			PdfTokenWriter.UpdateActivator(variableToken, new long[] { rootSession });
+			PdfTokenWriter.WriteIntegers(variableToken, new long[] { rootSession });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "Tr\n");
+			PdfTokenWriter.Write(variableToken, "Tr\n");
 		}
 
 		/// <summary>
@@ -1414,35 +1414,35 @@ namespace Mivoza.Pdf.NetStandard
 
 			variableToken.Write(rootSession, 0, rootSession.Length);
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "] TJ\n");
+			PdfTokenWriter.Write(variableToken, "] TJ\n");
 		}
 
 		internal static void ReduceConfig(System.IO.Stream variableToken, double rootSession)
 		{
-			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "Tw\n");
+			PdfTokenWriter.Write(variableToken, "Tw\n");
 		}
 
 		internal static void DeleteLine(System.IO.Stream variableToken, double rootSession, double userDataLength)
 		{
-			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "Td\n");
+			PdfTokenWriter.Write(variableToken, "Td\n");
 		}
 
 		internal static void CopyBitmap(System.IO.Stream variableToken, string rootSession, double userDataLength)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, rootSession + " ");
+			PdfTokenWriter.Write(variableToken, rootSession + " ");
 
-			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { userDataLength });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { userDataLength });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "Tf\n");
+			PdfTokenWriter.Write(variableToken, "Tf\n");
 		}
 
 		internal static void ConnectSymbol(System.IO.Stream variableToken)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, "ET\n");
+			PdfTokenWriter.Write(variableToken, "ET\n");
 		}
 
 		/// <summary>
@@ -1450,9 +1450,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void AllocateControl(System.IO.Stream variableToken, double rootSession)
 		{
-			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "Tc\n");
+			PdfTokenWriter.Write(variableToken, "Tc\n");
 		}
 
 		/// <summary>
@@ -1460,9 +1460,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void ListPage(System.IO.Stream variableToken, double rootSession)
 		{
-			PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
 
-			PdfTokenWriter.DisconnectSelection(variableToken, "Tz\n");
+			PdfTokenWriter.Write(variableToken, "Tz\n");
 		}
 
 		/// <summary>
@@ -1472,7 +1472,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			string gridRow = DirectorySet.DisposeSymbol(rootSession, rootSession.StartsWith("/"));
 
-			PdfTokenWriter.DisconnectSelection(variableToken, gridRow + " BMC\n");
+			PdfTokenWriter.Write(variableToken, gridRow + " BMC\n");
 		}
 
 		/// <summary>
@@ -1483,13 +1483,13 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			string inTransit = DirectorySet.DisposeSymbol(rootSession, rootSession.StartsWith("/"));
 
-			PdfTokenWriter.DisconnectSelection(variableToken, inTransit + " ");
+			PdfTokenWriter.Write(variableToken, inTransit + " ");
 
 			PdfSaveContext mockIndex = new PdfSaveContext(0, variableToken, new ConnectionDesigner(), false);
 
 			userDataLength.Save(mockIndex, 0);
 
-			PdfTokenWriter.DisconnectSelection(variableToken, " BDC\n");
+			PdfTokenWriter.Write(variableToken, " BDC\n");
 		}
 
 		/// <summary>
@@ -1497,12 +1497,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void HideQueue(System.IO.Stream variableToken, string rootSession)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, "/OC " + rootSession + " BDC\n");
+			PdfTokenWriter.Write(variableToken, "/OC " + rootSession + " BDC\n");
 		}
 
 		internal static void DetachRegistry(System.IO.Stream variableToken)
 		{
-			PdfTokenWriter.DisconnectSelection(variableToken, "EMC\n");
+			PdfTokenWriter.Write(variableToken, "EMC\n");
 		}
 	}
 }

@@ -259,9 +259,9 @@ namespace Mivoza.Pdf.NetStandard
                 if (filterList > 0)
                 {
                     // write inline image
-                    PdfTokenWriter.DisconnectSelection(this.nextVersion, "\nBI\n");
+                    PdfTokenWriter.Write(this.nextVersion, "\nBI\n");
                     dict.AllocateGroup(this.sessionCollection, 0L);
-                    PdfTokenWriter.DisconnectSelection(this.nextVersion, "\nID");
+                    PdfTokenWriter.Write(this.nextVersion, "\nID");
                 }
 
                 // next byte must be whitespace
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             // first level OCG start,
                             // need to reset graphics state to beginning
-                            PdfTokenWriter.DisconnectSelection(this.nextVersion, "\n");
+                            PdfTokenWriter.Write(this.nextVersion, "\n");
                             int graphicsStateStepCounter = this.graphicsState.Count;
                             List<PdfGraphicsState> tempGState = new List<PdfGraphicsState>();
 
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.NetStandard
                             for (int i = 0; i < graphicsStateStepCounter - 1; i++)
                             {
                                 this.CloseWindow(this.nextVersion, tempGState[i]);
-                                PdfTokenWriter.DisconnectSelection(this.nextVersion, "q\n");
+                                PdfTokenWriter.Write(this.nextVersion, "q\n");
                             }
 
                             for (int i = 0; i < tempGState.Count; i++)
@@ -530,19 +530,19 @@ namespace Mivoza.Pdf.NetStandard
                             // font, render mode and text matrix are set again.
                             if (this.firstUri)
                             {
-                                PdfTokenWriter.DisconnectSelection(this.nextVersion, "BT\n");
+                                PdfTokenWriter.Write(this.nextVersion, "BT\n");
 
                                 if (!string.IsNullOrEmpty(currentGraphicsState.FontDictionaryID))
                                 {
-                                    PdfTokenWriter.DisconnectSelection(this.nextVersion, currentGraphicsState.FontDictionaryID + " ");
-                                    PdfTokenWriter.ConnectRegistry((Stream)this.nextVersion, new double[] { currentGraphicsState.FontSize });
-                                    PdfTokenWriter.DisconnectSelection(this.nextVersion, "Tf\n");
+                                    PdfTokenWriter.Write(this.nextVersion, currentGraphicsState.FontDictionaryID + " ");
+                                    PdfTokenWriter.WriteNumbers((Stream)this.nextVersion, new double[] { currentGraphicsState.FontSize });
+                                    PdfTokenWriter.Write(this.nextVersion, "Tf\n");
                                 }
 
-                                PdfTokenWriter.UpdateActivator(this.nextVersion, new long[] { (int)currentGraphicsState.TextRenderingMode });
-                                PdfTokenWriter.DisconnectSelection(this.nextVersion, "Tr\n");
+                                PdfTokenWriter.WriteIntegers(this.nextVersion, new long[] { (int)currentGraphicsState.TextRenderingMode });
+                                PdfTokenWriter.Write(this.nextVersion, "Tr\n");
 
-                                PdfTokenWriter.ConnectRegistry((Stream)this.nextVersion, new double[] {
+                                PdfTokenWriter.WriteNumbers((Stream)this.nextVersion, new double[] {
                                     currentGraphicsState.Tm.M11,
                                     currentGraphicsState.Tm.M12,
                                     currentGraphicsState.Tm.M21,
@@ -550,7 +550,7 @@ namespace Mivoza.Pdf.NetStandard
                                     currentGraphicsState.Tm.TX,
                                     currentGraphicsState.Tm.TY });
 
-                                PdfTokenWriter.DisconnectSelection(this.nextVersion, "Tm\n");
+                                PdfTokenWriter.Write(this.nextVersion, "Tm\n");
                             }
                         }
                     }
@@ -584,14 +584,14 @@ namespace Mivoza.Pdf.NetStandard
                     if (this.firstUri)
                     {
                         // end potentially opened text
-                        PdfTokenWriter.DisconnectSelection(this.nextVersion, "ET\n");
+                        PdfTokenWriter.Write(this.nextVersion, "ET\n");
                     }
 
-                    PdfTokenWriter.DisconnectSelection(this.nextVersion, "\nEMC\n");
+                    PdfTokenWriter.Write(this.nextVersion, "\nEMC\n");
 
                     for (int i = 0; i < this.graphicsState.Count - 1; i++)
                     {
-                        PdfTokenWriter.DisconnectSelection(this.nextVersion, "Q\n");
+                        PdfTokenWriter.Write(this.nextVersion, "Q\n");
                     }
                 }
 
@@ -611,7 +611,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (doubleOperands[0] > 0)
                     {
-                        PdfTokenWriter.ConnectRegistry((Stream)this.nextVersion, doubleOperands, 1, (int)doubleOperands[0]);
+                        PdfTokenWriter.WriteNumbers((Stream)this.nextVersion, doubleOperands, 1, (int)doubleOperands[0]);
                     }
 
                     for (int i = 0; i < objectOperands.Count; i++)
@@ -630,12 +630,12 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (doubleOperands[0] > 0)
                     {
-                        PdfTokenWriter.ConnectRegistry((Stream)this.nextVersion, doubleOperands, 1, (int)doubleOperands[0]);
+                        PdfTokenWriter.WriteNumbers((Stream)this.nextVersion, doubleOperands, 1, (int)doubleOperands[0]);
                     }
                 }
 
                 string operatorKeyword = PdfContentStreamOperator.GenerateBitmap(op);
-                PdfTokenWriter.DisconnectSelection(this.nextVersion, operatorKeyword + "\n");
+                PdfTokenWriter.Write(this.nextVersion, operatorKeyword + "\n");
             }
         }
 
@@ -688,19 +688,19 @@ namespace Mivoza.Pdf.NetStandard
 
             // restore text settings
 
-            PdfTokenWriter.DisconnectSelection(variableToken, "BT\n");
+            PdfTokenWriter.Write(variableToken, "BT\n");
 
             if (!string.IsNullOrEmpty(rootSession.FontDictionaryID))
             {
-                PdfTokenWriter.DisconnectSelection(variableToken, rootSession.FontDictionaryID + " ");
-                PdfTokenWriter.ConnectRegistry(variableToken, new double[] { rootSession.FontSize });
-                PdfTokenWriter.DisconnectSelection(variableToken, "Tf\n");
+                PdfTokenWriter.Write(variableToken, rootSession.FontDictionaryID + " ");
+                PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession.FontSize });
+                PdfTokenWriter.Write(variableToken, "Tf\n");
             }
 
-            PdfTokenWriter.UpdateActivator(variableToken, new long[] { (int)rootSession.TextRenderingMode });
-            PdfTokenWriter.DisconnectSelection(variableToken, "Tr\n");
+            PdfTokenWriter.WriteIntegers(variableToken, new long[] { (int)rootSession.TextRenderingMode });
+            PdfTokenWriter.Write(variableToken, "Tr\n");
 
-            PdfTokenWriter.ConnectRegistry(variableToken, new double[] {
+            PdfTokenWriter.WriteNumbers(variableToken, new double[] {
                 rootSession.Tm.M11,
                 rootSession.Tm.M12,
                 rootSession.Tm.M21,
@@ -708,9 +708,9 @@ namespace Mivoza.Pdf.NetStandard
                 rootSession.Tm.TX,
                 rootSession.Tm.TY });
 
-            PdfTokenWriter.DisconnectSelection(variableToken, "Tm\n");
+            PdfTokenWriter.Write(variableToken, "Tm\n");
 
-            PdfTokenWriter.DisconnectSelection(variableToken, "ET\n");
+            PdfTokenWriter.Write(variableToken, "ET\n");
         }
     }
 }

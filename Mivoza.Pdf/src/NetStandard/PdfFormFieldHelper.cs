@@ -719,8 +719,8 @@ namespace Mivoza.Pdf.NetStandard
 				// Appends to the end of the page content stream. The widget is drawn inside q/Q so
 				// that the cm transform does not leak into later content.
 				userDataLength.Seek(0L, SeekOrigin.End);
-				PdfTokenWriter.DisconnectSelection(userDataLength, "q ");
-				PdfTokenWriter.ConnectRegistry(userDataLength, new double[]
+				PdfTokenWriter.Write(userDataLength, "q ");
+				PdfTokenWriter.WriteNumbers(userDataLength, new double[]
 				{
 					num5,
 					0.0,
@@ -729,7 +729,7 @@ namespace Mivoza.Pdf.NetStandard
 					num7,
 					num8
 				});
-				PdfTokenWriter.DisconnectSelection(userDataLength, " cm ");
+				PdfTokenWriter.Write(userDataLength, " cm ");
 				// The XObject name is the first free /An1, /An2, ... in the resource dictionary,
 				// so an existing form XObject is never overwritten. If /An1 and /An2 are taken,
 				// /An3 is used.
@@ -740,7 +740,7 @@ namespace Mivoza.Pdf.NetStandard
 					num9++;
 					text3 = "/An" + num9.ToString();
 				}
-				PdfTokenWriter.DisconnectSelection(userDataLength, text3 + " Do Q\n");
+				PdfTokenWriter.Write(userDataLength, text3 + " Do Q\n");
 				pdfCosDictionary7[text3] = pdfCosStream;
 			}
 		}

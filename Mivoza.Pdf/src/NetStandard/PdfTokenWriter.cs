@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Writes the text one byte per character (Latin-1).
 		/// </summary>
-		internal static void DisconnectSelection(Stream stream, string text)
+		internal static void Write(Stream stream, string text)
 		{
 			if (string.IsNullOrEmpty(text))
 			{
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Writes the bytes as they are.
 		/// </summary>
-		internal static void DisconnectSelection(Stream stream, byte[] data)
+		internal static void Write(Stream stream, byte[] data)
 		{
 			if (data != null)
 			{
@@ -44,11 +44,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Writes the numbers, each followed by one space.
 		/// </summary>
-		internal static void ConnectRegistry(Stream stream, params double[] values)
+		internal static void WriteNumbers(Stream stream, params double[] values)
 		{
 			for (int i = 0; i < values.Length; i++)
 			{
-				DisconnectSelection(stream, DisposeSymbol(values[i]));
+				Write(stream, FormatNumber(values[i]));
 				stream.WriteByte((byte)' ');
 			}
 		}
@@ -56,11 +56,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Writes count numbers of the array from offset, each followed by one space.
 		/// </summary>
-		internal static void ConnectRegistry(Stream stream, double[] values, int offset, int count)
+		internal static void WriteNumbers(Stream stream, double[] values, int offset, int count)
 		{
 			for (int i = offset; i < offset + count; i++)
 			{
-				DisconnectSelection(stream, DisposeSymbol(values[i]));
+				Write(stream, FormatNumber(values[i]));
 				stream.WriteByte((byte)' ');
 			}
 		}
@@ -68,11 +68,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Writes the integers, each followed by one space.
 		/// </summary>
-		internal static void UpdateActivator(Stream stream, long[] values)
+		internal static void WriteIntegers(Stream stream, long[] values)
 		{
 			for (int i = 0; i < values.Length; i++)
 			{
-				DisconnectSelection(stream, values[i].ToString(CultureInfo.InvariantCulture));
+				Write(stream, values[i].ToString(CultureInfo.InvariantCulture));
 				stream.WriteByte((byte)' ');
 			}
 		}
@@ -81,11 +81,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// Writes colour components followed by the colour operator: count 1 gives G/g, 3 gives
 		/// RG/rg, 4 gives K/k, any other count SCN/scn. Upper case is the stroking operator.
 		/// </summary>
-		internal static void ToggleToolbox(Stream stream, double[] values, int offset, int count, bool stroke)
+		internal static void WriteColor(Stream stream, double[] values, int offset, int count, bool stroke)
 		{
 			for (int i = offset; i < offset + count; i++)
 			{
-				DisconnectSelection(stream, DisposeSymbol(values[i]));
+				Write(stream, FormatNumber(values[i]));
 				stream.WriteByte((byte)' ');
 			}
 
@@ -106,16 +106,16 @@ namespace Mivoza.Pdf.NetStandard
 					break;
 			}
 
-			DisconnectSelection(stream, (stroke ? op : op.ToLowerInvariant()) + "\n");
+			Write(stream, (stroke ? op : op.ToLowerInvariant()) + "\n");
 		}
 
 		/// <summary>
 		/// Writes a ready-made piece of content (for example a path in content stream syntax)
 		/// followed by a line end.
 		/// </summary>
-		internal static void DecompressData(Stream stream, string content)
+		internal static void WriteContent(Stream stream, string content)
 		{
-			DisconnectSelection(stream, content);
+			Write(stream, content);
 			stream.WriteByte((byte)'\n');
 		}
 
@@ -123,9 +123,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// Writes the file header for the given version, for example "1.4", followed by the
 		/// binary marker line.
 		/// </summary>
-		internal static void DisposeSymbol(Stream stream, string version)
+		internal static void WriteHeader(Stream stream, string version)
 		{
-			DisconnectSelection(stream, "%PDF-" + version + "\n");
+			Write(stream, "%PDF-" + version + "\n");
 			stream.Write(headerMarker, 0, headerMarker.Length);
 		}
 
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Formats a number in PDF syntax: integers without a decimal point, reals with up to six
 		/// decimals and never in exponent form.
 		/// </summary>
-		internal static string DisposeSymbol(double value)
+		internal static string FormatNumber(double value)
 		{
 			if (double.IsNaN(value) || double.IsInfinity(value))
 			{

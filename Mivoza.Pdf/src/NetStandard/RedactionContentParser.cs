@@ -58,12 +58,12 @@ namespace Mivoza.Pdf.NetStandard {
                         RedactImage(graphicsState.Peek(), context as RedactionContext, xobject);
                         // The Do operator is written again after redaction, so the object stays
                         // drawn but its content has been changed in place.
-                        PdfTokenWriter.DisconnectSelection(SplitOptions, objectName.Value + " Do\n");
+                        PdfTokenWriter.Write(SplitOptions, objectName.Value + " Do\n");
                     }
                     else if (typeName == "/Form")
                     {
                         RedactForm(graphicsState.Peek(), context as RedactionContext, xobject);
-                        PdfTokenWriter.DisconnectSelection(SplitOptions, objectName.Value + " Do\n");
+                        PdfTokenWriter.Write(SplitOptions, objectName.Value + " Do\n");
                     }
                 }
             }
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.NetStandard {
             {
                 var writer = new PdfSaveContext(0, SplitOptions, new ConnectionDesigner(), false);
                 redacted.Save(writer, 0);
-                PdfTokenWriter.DisconnectSelection(SplitOptions, "TJ\n");
+                PdfTokenWriter.Write(SplitOptions, "TJ\n");
             }
             else
             {
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.NetStandard {
         private void RedactTextArray(PdfGraphicsState state, TextExtractionContext contentStream, PdfCosArray textArray)
         {
             // The newline separates the rewritten array from whatever was written before it.
-            PdfTokenWriter.DisconnectSelection(SplitOptions, "\n");
+            PdfTokenWriter.Write(SplitOptions, "\n");
 
             var newArray = new PdfCosArray();
             double offset = 0;
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.NetStandard {
 
             var writer1 = new PdfSaveContext(0, SplitOptions, new ConnectionDesigner(), false);
             newArray.Save(writer1, 0);
-            PdfTokenWriter.DisconnectSelection(SplitOptions, "TJ\n");
+            PdfTokenWriter.Write(SplitOptions, "TJ\n");
         }
 
         /// <summary>

@@ -225,11 +225,11 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal void UnregisterFunction(PdfSaveContext saveContext, long objectNumber)
         {
-            PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, "<<");
+            PdfTokenWriter.Write(saveContext.InsertGroup, "<<");
 
             AllocateGroup(saveContext, objectNumber);
             
-            PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, ">>");
+            PdfTokenWriter.Write(saveContext.InsertGroup, ">>");
         }
 
         /// <summary>
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Core.Cos
             foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in items)
             {
                 // Writes the key in PDF name syntax followed by one space before its value.
-                PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, DirectorySet.DisposeSymbol(pair.Key.Value, true));
+                PdfTokenWriter.Write(saveContext.InsertGroup, DirectorySet.DisposeSymbol(pair.Key.Value, true));
                 saveContext.InsertGroup.WriteByte((byte)' ');
 
                 // Objects that can be referenced indirectly are written as "n 0 R" rather than
@@ -249,8 +249,8 @@ namespace Mivoza.Pdf.Core.Cos
                 AddinEditor obj = pair.Value as AddinEditor;
                 if (obj != null)
                 { 
-                    PdfTokenWriter.UpdateActivator(saveContext.InsertGroup, new long[] { obj.Number });
-                    PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, "0 R");
+                    PdfTokenWriter.WriteIntegers(saveContext.InsertGroup, new long[] { obj.Number });
+                    PdfTokenWriter.Write(saveContext.InsertGroup, "0 R");
                 }
                 else
                     pair.Value.Save(saveContext, objectNumber);

@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Core.Cos
             saveContext.DetachDatabase[RegisterPane] = saveContext.InsertGroup.Position;
 
 			// Write the indirect object header.
-            PdfTokenWriter.UpdateActivator(saveContext.InsertGroup, new long[] { RegisterPane });
+            PdfTokenWriter.WriteIntegers(saveContext.InsertGroup, new long[] { RegisterPane });
 
 			// Writes the "obj" string.
 			saveContext.InsertGroup.Write(parentValues, 0, lastWrapper);

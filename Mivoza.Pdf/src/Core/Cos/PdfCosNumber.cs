@@ -38,12 +38,12 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public override string ToString()
 		{
-			return PdfTokenWriter.DisposeSymbol(numberValue);
+			return PdfTokenWriter.FormatNumber(numberValue);
 		}
 
 		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			PdfTokenWriter.DisconnectSelection(saveContext.InsertGroup, PdfTokenWriter.DisposeSymbol(numberValue));
+			PdfTokenWriter.Write(saveContext.InsertGroup, PdfTokenWriter.FormatNumber(numberValue));
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Core.Cos
 			data = saveContext.AllocateCommand.SearchView(data, (int)RegisterPane, 0);
 			this[PdfNames.Length] = new PdfCosNumber(data.Length);
 
-			PdfTokenWriter.UpdateActivator(saveContext.InsertGroup, new long[] { RegisterPane });
+			PdfTokenWriter.WriteIntegers(saveContext.InsertGroup, new long[] { RegisterPane });
 			saveContext.InsertGroup.Write(parentValues, 0, lastWrapper);
 			UnregisterFunction(saveContext, RegisterPane);
 			saveContext.InsertGroup.Write(windowLength, 0, versionHandle);

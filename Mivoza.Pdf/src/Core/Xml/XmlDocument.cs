@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Core.Xml
         {
             // Called before the XmlWriter is created on the same stream; keep it ahead of
             // XmlWriter.Create.
-            PdfTokenWriter.DisconnectSelection(stream, "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\r\n");
+            PdfTokenWriter.Write(stream, "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\r\n");
 
             XmlWriterSettings xws = new XmlWriterSettings();
             xws.Encoding = System.Text.Encoding.UTF8;

@@ -49,21 +49,21 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         internal override void SelectPane(Stream stream)
         {
-            PdfTokenWriter.DisconnectSelection(stream, "BI\n");
+            PdfTokenWriter.Write(stream, "BI\n");
             if (_imageDictionary != null)
             {
                 ConnectionDesigner session = new ConnectionDesigner();
                 PdfSaveContext serializer = new PdfSaveContext(0, stream, session, false);
                 _imageDictionary.AllocateGroup(serializer, 0);
             }
-            PdfTokenWriter.DisconnectSelection(stream, "\n");
+            PdfTokenWriter.Write(stream, "\n");
             base.SelectPane(stream);
             stream.WriteByte(10);
             if (_imageData != null)
             {
                 stream.Write(_imageData, 0, _imageData.Length);
             }
-            PdfTokenWriter.DisconnectSelection(stream, "\nEI");
+            PdfTokenWriter.Write(stream, "\nEI");
         }
     }
 }

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             if (_tag != null)
             {
                 // The value holds the leading slash; the rest is escaped as the name syntax needs.
-                PdfTokenWriter.DisconnectSelection(stream, DirectorySet.DisposeSymbol(_tag.Value, true));
+                PdfTokenWriter.Write(stream, DirectorySet.DisposeSymbol(_tag.Value, true));
                 // Byte 32 is an ASCII space and separates the tag operand from the operator text.
                 stream.WriteByte(32);
             }

@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The order is fixed by the operator: first control point, second control point, then
             // end point. Reordering the array changes the curve's shape.
-            PdfTokenWriter.ConnectRegistry(stream, new double[] { _x1, _y1, _x2, _y2, _x3, _y3 });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { _x1, _y1, _x2, _y2, _x3, _y3 });
             base.SelectPane(stream);
         }        
     }

@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The six values must stay in row order a b c d e f. For example, a pure translation
             // by (10, 20) is 1 0 0 1 10 20.
-            PdfTokenWriter.ConnectRegistry(stream, new double[] { _m11, _m12, _m21, _m22, _dx, _dy });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { _m11, _m12, _m21, _m22, _dx, _dy });
             base.SelectPane(stream);
         }        
     }

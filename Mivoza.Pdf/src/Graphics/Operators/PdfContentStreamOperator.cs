@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal virtual void SelectPane(Stream stream)
         {
-            PdfTokenWriter.DisconnectSelection(stream, _opCodes[_type]);
+            PdfTokenWriter.Write(stream, _opCodes[_type]);
         }
 
         /// <summary>

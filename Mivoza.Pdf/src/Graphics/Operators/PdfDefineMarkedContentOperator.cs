@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (_tag != null)
             {
-                PdfTokenWriter.DisconnectSelection(stream, DirectorySet.DisposeSymbol(_tag.Value, true));
+                PdfTokenWriter.Write(stream, DirectorySet.DisposeSymbol(_tag.Value, true));
                 // Space separating the tag operand from the operator.
                 stream.WriteByte(32);
             }

@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (_tag != null)
             {
-                PdfTokenWriter.DisconnectSelection(stream, DirectorySet.DisposeSymbol(_tag.Value, true));
+                PdfTokenWriter.Write(stream, DirectorySet.DisposeSymbol(_tag.Value, true));
                 stream.WriteByte(32);
             }
 

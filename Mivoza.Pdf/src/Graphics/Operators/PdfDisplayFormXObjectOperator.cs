@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (_xObjectID != null)
             {
-                PdfTokenWriter.DisconnectSelection(stream, _xObjectID.Value);
+                PdfTokenWriter.Write(stream, _xObjectID.Value);
                 stream.WriteByte(32);
 
                 base.SelectPane(stream);

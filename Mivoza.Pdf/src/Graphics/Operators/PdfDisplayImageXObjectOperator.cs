@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             if (_imageXObjectID != null)
             {
-                PdfTokenWriter.DisconnectSelection(stream, _imageXObjectID.Value);
+                PdfTokenWriter.Write(stream, _imageXObjectID.Value);
                 stream.WriteByte(32);
 
                 base.SelectPane(stream);

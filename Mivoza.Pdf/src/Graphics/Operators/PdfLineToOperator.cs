@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void SelectPane(Stream stream)
         {
             // x is written before y, as the operator expects. The opcode follows the operands.
-            PdfTokenWriter.ConnectRegistry(stream, new double[] { _x, _y });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { _x, _y });
             base.SelectPane(stream);
         }        
     }

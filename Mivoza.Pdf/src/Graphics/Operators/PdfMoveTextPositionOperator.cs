@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The offset is relative, so writing the same values twice moves the text position
             // twice.
-            PdfTokenWriter.ConnectRegistry(stream, new double[] { _tx, _ty });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { _tx, _ty });
             base.SelectPane(stream);
         }        
     }

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal override void SelectPane(Stream stream)
         {
-            PdfTokenWriter.ConnectRegistry(stream, new double[] { _tx, _ty });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { _tx, _ty });
             base.SelectPane(stream);
         }        
     }

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // x is written before y. This must come before any segment operators of the same
             // subpath.
-            PdfTokenWriter.ConnectRegistry(stream, new double[] { _x, _y });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { _x, _y });
             base.SelectPane(stream);
         }        
     }

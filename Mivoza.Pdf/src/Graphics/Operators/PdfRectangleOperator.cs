@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal override void SelectPane(Stream stream)
         {
-            PdfTokenWriter.ConnectRegistry(stream, new double[] { _x, _y, _width, _height });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { _x, _y, _width, _height });
             base.SelectPane(stream);
         }        
     }

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The single value is written unchanged. Zero means no extra spacing, and negative
             // values bring glyphs closer together.
-            PdfTokenWriter.ConnectRegistry(stream, new double[] { _characterSpacing });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { _characterSpacing });
             base.SelectPane(stream);
         }        
     }

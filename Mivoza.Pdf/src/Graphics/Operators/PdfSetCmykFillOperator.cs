@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void SelectPane(Stream stream)
         {
             // The operand order must be C, M, Y, K.
-            PdfTokenWriter.ConnectRegistry(stream, new double[] { _c, _m, _y, _k });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { _c, _m, _y, _k });
             base.SelectPane(stream);
         }        
     }

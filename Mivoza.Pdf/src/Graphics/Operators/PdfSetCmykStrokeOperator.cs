@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			// A new array is built on each write. The parameterless constructor leaves all four
 			// components at 0.
-			NetStandard.PdfTokenWriter.ConnectRegistry(stream, new double[] { m_c, m_m, m_y, m_k });
+			NetStandard.PdfTokenWriter.WriteNumbers(stream, new double[] { m_c, m_m, m_y, m_k });
 			base.SelectPane(stream);
 		}
 	}

@@ -56,14 +56,14 @@ namespace Mivoza.Pdf.Graphics.Operators
 			// colour therefore writes the name without numbers.
 			if (m_colorComponents != null)
 			{
-				NetStandard.PdfTokenWriter.ConnectRegistry(stream, m_colorComponents);
+				NetStandard.PdfTokenWriter.WriteNumbers(stream, m_colorComponents);
 			}
 
 			// The pattern name comes after any numeric components. The trailing space separates it
 			// from the operator that the base class writes next.
 			if (m_patternID != null)
 			{
-				NetStandard.PdfTokenWriter.DisconnectSelection(stream, m_patternID.Value);
+				NetStandard.PdfTokenWriter.Write(stream, m_patternID.Value);
 				stream.WriteByte(Convert.ToByte(' '));
 			}
 

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			// The components are written as given, with no clamping and no check against the
 			// colour space's component count.
-			NetStandard.PdfTokenWriter.ConnectRegistry(stream, m_colorComponents);
+			NetStandard.PdfTokenWriter.WriteNumbers(stream, m_colorComponents);
 			base.SelectPane(stream);
 		}
 	}

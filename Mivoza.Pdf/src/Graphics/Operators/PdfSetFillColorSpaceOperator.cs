@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			// When no ID is set, nothing at all is written, not even the operator.
 			if (m_colorSpaceID != null)
 			{
-				NetStandard.PdfTokenWriter.DisconnectSelection(stream, m_colorSpaceID.Value);
+				NetStandard.PdfTokenWriter.Write(stream, m_colorSpaceID.Value);
 				stream.WriteByte(Convert.ToByte(' '));
 				base.SelectPane(stream);
 

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		internal override void SelectPane(Stream stream)
 		{
 			// The single tolerance value is written as the operand, followed by the operator.
-			NetStandard.PdfTokenWriter.ConnectRegistry(stream, new double[] { m_i });
+			NetStandard.PdfTokenWriter.WriteNumbers(stream, new double[] { m_i });
 			base.SelectPane(stream);
 		}
 	}

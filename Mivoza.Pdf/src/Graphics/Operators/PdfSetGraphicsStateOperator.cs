@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			{
 				// Only the name is written. This operator never adds the graphics-state dictionary
 				// to the resources.
-				NetStandard.PdfTokenWriter.DisconnectSelection(stream, m_graphicsStateID.Value);
+				NetStandard.PdfTokenWriter.Write(stream, m_graphicsStateID.Value);
 				stream.WriteByte(Convert.ToByte(' '));
 				base.SelectPane(stream);
 			}

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		internal override void SelectPane(Stream stream)
 		{
 			// Writes the gray level as a single operand before the operator.
-			NetStandard.PdfTokenWriter.ConnectRegistry(stream, new double[] { m_g });
+			NetStandard.PdfTokenWriter.WriteNumbers(stream, new double[] { m_g });
 			base.SelectPane(stream);
 		}
 	}

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			// The enum's numeric value is written as an integer operand. This relies on the enum's
 			// values matching the cap-style codes in the stream.
-			NetStandard.PdfTokenWriter.UpdateActivator(stream, new long[] { (long)m_lineCap });
+			NetStandard.PdfTokenWriter.WriteIntegers(stream, new long[] { (long)m_lineCap });
 			base.SelectPane(stream);
 		}
 	}

@@ -54,13 +54,13 @@ namespace Mivoza.Pdf.Graphics.Operators
 			stream.WriteByte(Convert.ToByte('['));
 			if (m_dashArray != null)
 			{
-				NetStandard.PdfTokenWriter.ConnectRegistry(stream, m_dashArray);
+				NetStandard.PdfTokenWriter.WriteNumbers(stream, m_dashArray);
 			}
 			stream.WriteByte(Convert.ToByte(']'));
 			stream.WriteByte(Convert.ToByte(' '));
 			// The phase follows the array after a space. Neither value is checked for being
 			// negative.
-			NetStandard.PdfTokenWriter.ConnectRegistry(stream, new double[] { m_dashPhase });
+			NetStandard.PdfTokenWriter.WriteNumbers(stream, new double[] { m_dashPhase });
 			base.SelectPane(stream);
 		}
 	}

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			// The enum's numeric value is written as an integer operand. This relies on the enum's
 			// values matching the join-style codes in the stream.
-			NetStandard.PdfTokenWriter.UpdateActivator(stream, new long[] { (long)m_lineJoin });
+			NetStandard.PdfTokenWriter.WriteIntegers(stream, new long[] { (long)m_lineJoin });
 			base.SelectPane(stream);
 		}
 	}

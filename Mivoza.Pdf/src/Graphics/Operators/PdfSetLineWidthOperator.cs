@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
 		internal override void SelectPane(Stream stream)
 		{
-			NetStandard.PdfTokenWriter.ConnectRegistry(stream, new double[] { m_w });
+			NetStandard.PdfTokenWriter.WriteNumbers(stream, new double[] { m_w });
 			base.SelectPane(stream);
 		}
 	}

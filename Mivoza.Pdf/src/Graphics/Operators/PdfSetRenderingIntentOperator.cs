@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			{
 				// The intent name is written as given, with no check that it names a known
 				// rendering intent.
-				NetStandard.PdfTokenWriter.DisconnectSelection(stream, m_renderingIntent.Value);
+				NetStandard.PdfTokenWriter.Write(stream, m_renderingIntent.Value);
 				stream.WriteByte(Convert.ToByte(' '));
 				base.SelectPane(stream);
 			}

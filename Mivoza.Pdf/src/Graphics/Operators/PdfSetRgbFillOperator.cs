@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// </summary>
 		internal override void SelectPane(Stream stream)
 		{
-			NetStandard.PdfTokenWriter.ConnectRegistry(stream, new double[] { m_r, m_g, m_b });
+			NetStandard.PdfTokenWriter.WriteNumbers(stream, new double[] { m_r, m_g, m_b });
 			base.SelectPane(stream);
 		}
 	}

@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			// shading in the resources.
 			if (m_shadingID != null)
 			{
-				NetStandard.PdfTokenWriter.DisconnectSelection(stream, m_shadingID.Value);
+				NetStandard.PdfTokenWriter.Write(stream, m_shadingID.Value);
 				stream.WriteByte(Convert.ToByte(' '));
 				base.SelectPane(stream);
 			}

@@ -54,14 +54,14 @@ namespace Mivoza.Pdf.Graphics.Operators
 			// without a range check.
 			if (m_colorComponents != null)
 			{
-				NetStandard.PdfTokenWriter.ConnectRegistry(stream, m_colorComponents);
+				NetStandard.PdfTokenWriter.WriteNumbers(stream, m_colorComponents);
 			}
 
 			// The pattern name is written after the components, and then a space so it does not
 			// run into the operator.
 			if (m_patternID != null)
 			{
-				NetStandard.PdfTokenWriter.DisconnectSelection(stream, m_patternID.Value);
+				NetStandard.PdfTokenWriter.Write(stream, m_patternID.Value);
 				stream.WriteByte(Convert.ToByte(' '));
 			}
 

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		internal override void SelectPane(Stream stream)
 		{
 			// The components are written as given, with no clamping and no count check.
-			NetStandard.PdfTokenWriter.ConnectRegistry(stream, m_colorComponents);
+			NetStandard.PdfTokenWriter.WriteNumbers(stream, m_colorComponents);
 			base.SelectPane(stream);
 		}
 	}

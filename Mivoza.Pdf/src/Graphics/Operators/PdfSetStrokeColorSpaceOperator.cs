@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			// When the ID is null, nothing is written.
 			if (m_colorSpaceID != null)
 			{
-				NetStandard.PdfTokenWriter.DisconnectSelection(stream, m_colorSpaceID.Value);
+				NetStandard.PdfTokenWriter.Write(stream, m_colorSpaceID.Value);
 				stream.WriteByte(Convert.ToByte(' '));
 				base.SelectPane(stream);
 

@@ -84,11 +84,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 			// Without a font ID, neither the operands nor the operator are written.
 			if (m_fontID != null)
 			{
-				NetStandard.PdfTokenWriter.DisconnectSelection(stream, m_fontID.Value);
+				NetStandard.PdfTokenWriter.Write(stream, m_fontID.Value);
 				stream.WriteByte(Convert.ToByte(' '));
 				// The size follows the name, giving the order name, size, operator. The size is
 				// not range-checked.
-				NetStandard.PdfTokenWriter.ConnectRegistry(stream, new double[] { m_fontSize });
+				NetStandard.PdfTokenWriter.WriteNumbers(stream, new double[] { m_fontSize });
 				base.SelectPane(stream);
 
 				// The font is added to the resources only when it was newly assigned through the

@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			// Operands are written first, in the order m11 m12 m21 m22 dx dy, and the base class
 			// then appends the operator keyword; swapping these two steps would put the keyword
 			// before its operands.
-			NetStandard.PdfTokenWriter.ConnectRegistry(stream, new double[] { m_m11, m_m12, m_m21, m_m22, m_dx, m_dy });
+			NetStandard.PdfTokenWriter.WriteNumbers(stream, new double[] { m_m11, m_m12, m_m21, m_m22, m_dx, m_dy });
 			base.SelectPane(stream);
 		}
 	} // End of PdfSetTextMatrixOperator

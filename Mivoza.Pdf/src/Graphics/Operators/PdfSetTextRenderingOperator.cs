@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		internal override void SelectPane(Stream stream)
 		{
 			// The mode is written as an integer operand, so no decimal point is emitted.
-			NetStandard.PdfTokenWriter.UpdateActivator(stream, new long[] { m_textRendering });
+			NetStandard.PdfTokenWriter.WriteIntegers(stream, new long[] { m_textRendering });
 			base.SelectPane(stream);
 		}
 

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			// One numeric operand is written first, followed by the operator keyword from the base
 			// class.
-			NetStandard.PdfTokenWriter.ConnectRegistry(stream, new double[] { m_textRise});
+			NetStandard.PdfTokenWriter.WriteNumbers(stream, new double[] { m_textRise});
 			base.SelectPane(stream);
 		}
 

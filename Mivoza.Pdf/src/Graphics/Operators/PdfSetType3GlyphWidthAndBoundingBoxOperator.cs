@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			// The order wx wy llx lly urx ury is the operand order of the operator, so the fields
 			// must not be reordered here. No check is made that llx is at most urx or that lly is
 			// at most ury.
-			NetStandard.PdfTokenWriter.ConnectRegistry(stream, new double[] { m_wx, m_wy, m_llx, m_lly, m_urx, m_ury });
+			NetStandard.PdfTokenWriter.WriteNumbers(stream, new double[] { m_wx, m_wy, m_llx, m_lly, m_urx, m_ury });
 			base.SelectPane(stream);
 		}
 	} // End of PdfSetType3GlyphWidthAndBoundingBoxOperator

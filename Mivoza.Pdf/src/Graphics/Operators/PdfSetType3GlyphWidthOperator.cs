@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			// The two operands are written in the order wx then wy, followed by the operator
 			// keyword.
-			NetStandard.PdfTokenWriter.ConnectRegistry(stream, new double[] { m_wx, m_wy });
+			NetStandard.PdfTokenWriter.WriteNumbers(stream, new double[] { m_wx, m_wy });
 			base.SelectPane(stream);
 		}
 	} // End of PdfSetType3GlyphWidthOperator

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			// One numeric operand is written before the operator keyword. Its value applies to
 			// text shown after this operator.
-			NetStandard.PdfTokenWriter.ConnectRegistry(stream, new double[] { m_wordSpace });
+			NetStandard.PdfTokenWriter.WriteNumbers(stream, new double[] { m_wordSpace });
 			base.SelectPane(stream);
 		}
 

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 					// skipped without an error.
 					if (m_text[i].Type == PdfCosObjectType.Number)
 					{
-						NetStandard.PdfTokenWriter.ConnectRegistry(stream, new double[] { (m_text[i] as PdfCosNumber).Value });
+						NetStandard.PdfTokenWriter.WriteNumbers(stream, new double[] { (m_text[i] as PdfCosNumber).Value });
 					}
 					else if (m_text[i].Type == PdfCosObjectType.String)
 					{

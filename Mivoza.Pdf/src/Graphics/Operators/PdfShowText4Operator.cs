@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			{
 				// The operand order is word spacing, character spacing, then the string. The whole
 				// operator is skipped when the text is null.
-				NetStandard.PdfTokenWriter.ConnectRegistry(stream, new double[] { m_wordSpacing, m_characterSpacing });
+				NetStandard.PdfTokenWriter.WriteNumbers(stream, new double[] { m_wordSpacing, m_characterSpacing });
 				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : NetStandard.ActionManager.ToggleToolbox(m_text.Value);
 				m_text.InsertDockingPane(stream, data);
 				base.SelectPane(stream);

@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			// Only the second control point and the end point are written, because the first
 			// control point is the current point.
-			NetStandard.PdfTokenWriter.ConnectRegistry(stream, new double[] { m_x2, m_y2, m_x3, m_y3 });
+			NetStandard.PdfTokenWriter.WriteNumbers(stream, new double[] { m_x2, m_y2, m_x3, m_y3 });
 			base.SelectPane(stream);
 		}
 	} // End of PdfVCurveToOperator

@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 		{
 			// Only the first control point and the end point are written, because the second
 			// control point equals the end point.
-			NetStandard.PdfTokenWriter.ConnectRegistry(stream, new double[] { m_x1, m_y1, m_x3, m_y3 });
+			NetStandard.PdfTokenWriter.WriteNumbers(stream, new double[] { m_x1, m_y1, m_x3, m_y3 });
 			base.SelectPane(stream);
 		}
 	} // End of PdfYCurveToOperator
