@@ -1332,7 +1332,7 @@ namespace Mivoza.Pdf
 		public void BeginSave(Stream stream, PdfStandardFormatter standardFormatter)
 		{
 			saveSerializer = pdfFile.SearchView(stream, null, incrementalUpdateStart);
-			saveSerializer.JoinProcess = standardFormatter;
+			saveSerializer.StandardFormatter = standardFormatter;
 		}
 
 		/// <summary>
@@ -1354,23 +1354,23 @@ namespace Mivoza.Pdf
 			UpdateOptionalContent();
 			// A standard formatter may adjust the document both before and after metadata and
 			// signature preparation, so it is invoked twice around those steps.
-			if (saveSerializer.JoinProcess != null)
+			if (saveSerializer.StandardFormatter != null)
 			{
-				saveSerializer.JoinProcess.NavigateMemory(this);
+				saveSerializer.StandardFormatter.NavigateMemory(this);
 			}
 			UpdateXmpMetadata();
 			TestNetwork();
 			PrepareSignatures();
-			if (saveSerializer.JoinProcess != null)
+			if (saveSerializer.StandardFormatter != null)
 			{
-				saveSerializer.JoinProcess.JoinProcess(this, true);
-				saveSerializer.JoinProcess.NavigateMemory(this);
+				saveSerializer.StandardFormatter.JoinProcess(this, true);
+				saveSerializer.StandardFormatter.NavigateMemory(this);
 			}
 			pdfFile.SearchSymbol(saveSerializer, id);
 			// The serializer's stream is flushed before signatures are patched, so the seeks in
 			// WriteSignatures see the final bytes.
-			saveSerializer.InsertGroup.Flush();
-			WriteSignatures(saveSerializer.InsertGroup);
+			saveSerializer.Output.Flush();
+			WriteSignatures(saveSerializer.Output);
 		}
 
 		public int GetCosObjectCount()

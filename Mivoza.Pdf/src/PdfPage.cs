@@ -1069,7 +1069,7 @@ namespace Mivoza.Pdf
 			// Write the resource strams and register the stream offsets in crossReferenceTable.
 
 			Dictionary<AddinEditor, bool> dynamicObjects = BuilderQueue.GenerateBitmap(this.contentStreamContainer);
-			long saveOffset = m_document.SearchDeployment.HideOptions;
+			long saveOffset = m_document.SearchDeployment.NextObjectNumber;
 
 			// All object numbers are assigned first so that cross-references between the written
 			// objects resolve. AllocateForwardOffset then reserves their table slots before
@@ -1080,7 +1080,7 @@ namespace Mivoza.Pdf
 			}
 
 			// Generate empty data for cross reference table.
-			m_document.SearchDeployment.ResolveMemory(saveOffset - 1);
+			m_document.SearchDeployment.ResizeOffsets(saveOffset - 1);
 
 			PdfCosDictionaryContainer dynamicCosObject = null;
 
@@ -1096,7 +1096,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			m_document.SearchDeployment.HideOptions = saveOffset;
+			m_document.SearchDeployment.NextObjectNumber = saveOffset;
 
 			m_annotations = null;
 			m_fields = null;
@@ -1197,7 +1197,7 @@ namespace Mivoza.Pdf
 			}
 
 			// Registers resource offset in cross reference table. (no actual writing happens here);
-			long saveOffset = m_document.SearchDeployment.HideOptions;
+			long saveOffset = m_document.SearchDeployment.NextObjectNumber;
 
 			// As in Save, numbers are reserved for every object before any is written.
 			foreach (AddinEditor dynamicObject in dynamicObjects)
@@ -1206,7 +1206,7 @@ namespace Mivoza.Pdf
 			}
 
 			// Generate empty data for cross reference table.
-			m_document.SearchDeployment.ResolveMemory(saveOffset - 1);
+			m_document.SearchDeployment.ResizeOffsets(saveOffset - 1);
 
 			// Write resources
 			foreach (AddinEditor dynamicObject in dynamicObjects)
@@ -1214,7 +1214,7 @@ namespace Mivoza.Pdf
 				dynamicObject.Write(m_document.SearchDeployment, dynamicObject.Number);
 			}
 
-			m_document.SearchDeployment.HideOptions = saveOffset;
+			m_document.SearchDeployment.NextObjectNumber = saveOffset;
 
 			// cleanup memory
 			foreach (AddinEditor dynamicObject in dynamicObjects)
@@ -1245,7 +1245,7 @@ namespace Mivoza.Pdf
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
 			}
 
-			long saveOffset = m_document.SearchDeployment.HideOptions;
+			long saveOffset = m_document.SearchDeployment.NextObjectNumber;
 
 			PdfCosArray contents = contentStreamContainer[PdfNames.Contents] as PdfCosArray;
 			// Only content streams that have a /Filter are numbered and written here. Unfiltered
@@ -1263,7 +1263,7 @@ namespace Mivoza.Pdf
 			}
 
 			// Generate empty data for cross reference table.
-			m_document.SearchDeployment.ResolveMemory(saveOffset - 1);
+			m_document.SearchDeployment.ResizeOffsets(saveOffset - 1);
 
 			for (int i = 0; i < contents.Length; i++)
 			{
@@ -1280,7 +1280,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			m_document.SearchDeployment.HideOptions = saveOffset;
+			m_document.SearchDeployment.NextObjectNumber = saveOffset;
 		}
 
 		public PdfPoint ConvertVisualPointToStandardPoint(PdfPoint point)

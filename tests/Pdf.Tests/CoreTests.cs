@@ -67,7 +67,7 @@ namespace Pdf.Tests
 
             MemoryStream output = new MemoryStream();
             PdfSaveContext context = new PdfSaveContext(1, output, new ConnectionDesigner(), false);
-            context.ResolveMemory(5);
+            context.ResizeOffsets(5);
             page.ProcessDrive(context, 5);
             dictionary.Save(context, 0);
 
@@ -92,7 +92,7 @@ namespace Pdf.Tests
 
             MemoryStream output = new MemoryStream();
             PdfSaveContext context = new PdfSaveContext(1, output, new ConnectionDesigner(), false);
-            context.ResolveMemory(1);
+            context.ResizeOffsets(1);
             stream.ProcessDrive(context, 1);
             stream.WriteNoCheck(context, 1);
 

@@ -1144,7 +1144,7 @@ namespace Mivoza.Pdf.Core
             PdfSecurityHandler writeHandler = handler ?? new ConnectionDesigner();
             PdfSaveContext serializer = new PdfSaveContext(this.randomGenerator.Next(), stream, writeHandler, false);
             long objectNumber = 1;
-            serializer.HideOptions = objectNumber;
+            serializer.NextObjectNumber = objectNumber;
 
             if (this.documentInfo != null)
             {
@@ -1164,7 +1164,7 @@ namespace Mivoza.Pdf.Core
 
             // There is one offset slot per assigned object number, plus slot 0. HideOptions holds
             // the first number, which is 1 here.
-            serializer.DetachDatabase = new long[objectNumber - serializer.HideOptions + 1];
+            serializer.Offsets = new long[objectNumber - serializer.NextObjectNumber + 1];
 
             if (this.documentInfo != null)
             {
@@ -1174,10 +1174,10 @@ namespace Mivoza.Pdf.Core
             // is swapped out temporarily and then restored.
             if (this.encryptDictionary != null)
             {
-                writeHandler = serializer.AllocateCommand;
-                serializer.AllocateCommand = new ConnectionDesigner();
+                writeHandler = serializer.SecurityHandler;
+                serializer.SecurityHandler = new ConnectionDesigner();
                 this.encryptDictionary.Save(serializer, this.encryptDictionary.RegisterPane);
-                serializer.AllocateCommand = writeHandler;
+                serializer.SecurityHandler = writeHandler;
             }
 
             // Streams and the catalog are written as top-level objects. Every other object is
@@ -1206,8 +1206,8 @@ namespace Mivoza.Pdf.Core
                 List<PdfCosStream> objectStreams = this.CreateObjectStreams(serializer, compressibleObjects, ref objectNumber);
                 // ResolveMemory is called with the number after the last object stream, so the
                 // offset table covers the object streams and the slot for the xref stream.
-                serializer.ResolveMemory(objectNumber);
-                serializer.HideOptions = objectNumber;
+                serializer.ResizeOffsets(objectNumber);
+                serializer.NextObjectNumber = objectNumber;
 
                 for (int i = 0; i < directObjects.Count; i++)
                 {
@@ -1231,16 +1231,16 @@ namespace Mivoza.Pdf.Core
 
         private long WriteXrefTable(PdfSaveContext serializer)
         {
-            long xrefOffset = serializer.InsertGroup.Position;
-            string header = string.Format(CultureInfo.InvariantCulture, "xref\r\n0 {0}\r\n", serializer.DetachDatabase.Length);
-            PdfTokenWriter.Write(serializer.InsertGroup, header);
-            PdfTokenWriter.Write(serializer.InsertGroup, "0000000000 65535 f\r\n");
+            long xrefOffset = serializer.Output.Position;
+            string header = string.Format(CultureInfo.InvariantCulture, "xref\r\n0 {0}\r\n", serializer.Offsets.Length);
+            PdfTokenWriter.Write(serializer.Output, header);
+            PdfTokenWriter.Write(serializer.Output, "0000000000 65535 f\r\n");
             // Entry 0 was written above as the free-list head, so entries start at object 1.
             // Offsets are zero-padded to ten digits as the fixed 20-byte entry format requires.
-            for (int i = 1; i < serializer.DetachDatabase.Length; i++)
+            for (int i = 1; i < serializer.Offsets.Length; i++)
             {
-                string entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", serializer.DetachDatabase[i]);
-                PdfTokenWriter.Write(serializer.InsertGroup, entry);
+                string entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", serializer.Offsets[i]);
+                PdfTokenWriter.Write(serializer.Output, entry);
             }
 
             return xrefOffset;
@@ -1260,9 +1260,9 @@ namespace Mivoza.Pdf.Core
             // output, or a negative previous offset, takes the stream path instead.
             if ((previousOffset >= 0) && !useXrefStream)
             {
-                PdfTokenWriter.Write(serializer.InsertGroup, "trailer\r\n");
+                PdfTokenWriter.Write(serializer.Output, "trailer\r\n");
                 PdfCosDictionary trailer = new PdfCosDictionary();
-                trailer[PdfNames.Size] = new PdfCosNumber((double)serializer.DetachDatabase.Length);
+                trailer[PdfNames.Size] = new PdfCosNumber((double)serializer.Offsets.Length);
                 trailer[PdfNames.Root] = this.catalog;
                 if (this.documentInfo != null)
                 {
@@ -1286,7 +1286,7 @@ namespace Mivoza.Pdf.Core
                 PdfCosStream xrefStream = null;
                 if (useXrefStream)
                 {
-                    xrefOffset = serializer.InsertGroup.Position;
+                    xrefOffset = serializer.Output.Position;
                     xrefStream = this.CreateXrefStream(serializer, xrefOffset);
                     if (this.encryptDictionary != null)
                     {
@@ -1299,7 +1299,7 @@ namespace Mivoza.Pdf.Core
                 }
 
                 xrefStream[PdfNames.Root] = this.catalog;
-                xrefStream[PdfNames.Size] = new PdfCosNumber((double)serializer.DetachDatabase.Length);
+                xrefStream[PdfNames.Size] = new PdfCosNumber((double)serializer.Offsets.Length);
                 if (previousOffset != 0)
                 {
                     xrefStream[PdfNames.Prev] = new PdfCosNumber((double)Math.Abs(previousOffset));
@@ -1307,13 +1307,13 @@ namespace Mivoza.Pdf.Core
                 xrefStream[PdfNames.ID] = idArray;
                 // The cross-reference stream is never encrypted, so it is written with the
                 // pass-through handler.
-                serializer.AllocateCommand = new ConnectionDesigner();
+                serializer.SecurityHandler = new ConnectionDesigner();
                 xrefStream.Save(serializer, 0);
             }
 
-            PdfTokenWriter.Write(serializer.InsertGroup, "\r\nstartxref\r\n");
-            PdfTokenWriter.WriteIntegers(serializer.InsertGroup, new long[] { xrefOffset });
-            PdfTokenWriter.Write(serializer.InsertGroup, "\r\n%%EOF\r\n");
+            PdfTokenWriter.Write(serializer.Output, "\r\nstartxref\r\n");
+            PdfTokenWriter.WriteIntegers(serializer.Output, new long[] { xrefOffset });
+            PdfTokenWriter.Write(serializer.Output, "\r\n%%EOF\r\n");
         }
 
         internal PdfSaveContext SearchView(Stream stream, PdfSecurityHandler handler, long objectNumber)
@@ -1337,7 +1337,7 @@ namespace Mivoza.Pdf.Core
             PdfSaveContext serializer = new PdfSaveContext(serializerRandom.Next(), stream, handler, incremental);
             PdfCosDictionaryContainer pages = this.catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
             objectNumber = this.AssignPageTreeNumbers(pages, serializer, objectNumber);
-            serializer.HideOptions = objectNumber;
+            serializer.NextObjectNumber = objectNumber;
 
             return serializer;
         }
@@ -1367,7 +1367,7 @@ namespace Mivoza.Pdf.Core
 
         internal void SearchSymbol(PdfSaveContext serializer, byte[] fileId)
         {
-            long objectNumber = serializer.HideOptions;
+            long objectNumber = serializer.NextObjectNumber;
             if (this.documentInfo != null)
             {
                 objectNumber = this.documentInfo.ProcessDrive(serializer, objectNumber);
@@ -1383,7 +1383,7 @@ namespace Mivoza.Pdf.Core
                 objectNumber = entry.Key.AssignObjectNumber(serializer, objectNumber);
             }
 
-            serializer.HideOptions = objectNumber;
+            serializer.NextObjectNumber = objectNumber;
             // When the previous file used an xref stream, one more slot is reserved beyond the new
             // objects, for the xref stream itself.
             if (this.previousXrefOffset < 0)
@@ -1393,7 +1393,7 @@ namespace Mivoza.Pdf.Core
 
             // The table is sized to the last assigned number, because objectNumber already points
             // one past it.
-            serializer.ResolveMemory(objectNumber - 1);
+            serializer.ResizeOffsets(objectNumber - 1);
 
             if (this.documentInfo != null)
             {
@@ -1401,10 +1401,10 @@ namespace Mivoza.Pdf.Core
             }
             if (this.encryptDictionary != null)
             {
-                PdfSecurityHandler writeHandler = serializer.AllocateCommand;
-                serializer.AllocateCommand = new ConnectionDesigner();
+                PdfSecurityHandler writeHandler = serializer.SecurityHandler;
+                serializer.SecurityHandler = new ConnectionDesigner();
                 this.encryptDictionary.Save(serializer, this.encryptDictionary.RegisterPane);
-                serializer.AllocateCommand = writeHandler;
+                serializer.SecurityHandler = writeHandler;
             }
 
             foreach (KeyValuePair<AddinEditor, bool> entry in objects)
@@ -1413,7 +1413,7 @@ namespace Mivoza.Pdf.Core
             }
 
             long xrefOffset = 0;
-            if (serializer.RemoveConfig)
+            if (serializer.Incremental)
             {
                 xrefOffset = this.WriteIncrementalXrefTable(serializer, this.previousXrefOffset < 0);
             }
@@ -1441,7 +1441,7 @@ namespace Mivoza.Pdf.Core
             Random serializerRandom = new Random();
             handler = handler ?? new ConnectionDesigner();
             PdfSaveContext serializer = new PdfSaveContext(serializerRandom.Next(), stream, handler, true);
-            serializer.HideOptions = objectNumber;
+            serializer.NextObjectNumber = objectNumber;
 
             if (this.documentInfo != null)
             {
@@ -1454,14 +1454,14 @@ namespace Mivoza.Pdf.Core
                 objectNumber = entry.Key.AssignObjectNumber(serializer, objectNumber);
             }
 
-            serializer.HideOptions = objectNumber;
+            serializer.NextObjectNumber = objectNumber;
             // When the previous file used an xref stream, one more slot is reserved beyond the new
             // objects.
             if (this.previousXrefOffset < 0)
             {
                 objectNumber++;
             }
-            serializer.DetachDatabase = new long[objectNumber];
+            serializer.Offsets = new long[objectNumber];
 
             if (this.documentInfo != null)
             {
@@ -1478,33 +1478,33 @@ namespace Mivoza.Pdf.Core
 
         private long WriteIncrementalXrefTable(PdfSaveContext serializer, bool skipTable)
         {
-            long xrefOffset = serializer.InsertGroup.Position;
+            long xrefOffset = serializer.Output.Position;
             // A negative previous offset means the loaded file used an xref stream. In that case
             // no classic table is written here.
             if (!skipTable)
             {
-                PdfTokenWriter.Write(serializer.InsertGroup, "xref\n");
+                PdfTokenWriter.Write(serializer.Output, "xref\n");
                 int i = 1;
                 // Zero slots separate subsections. Each run of non-zero offsets becomes one "start
                 // count" header followed by its entries.
-                while (i < serializer.DetachDatabase.Length)
+                while (i < serializer.Offsets.Length)
                 {
-                    if (serializer.DetachDatabase[i] != 0)
+                    if (serializer.Offsets[i] != 0)
                     {
                         int count = 0;
                         int j = i;
-                        while ((j < serializer.DetachDatabase.Length) && (serializer.DetachDatabase[j] != 0))
+                        while ((j < serializer.Offsets.Length) && (serializer.Offsets[j] != 0))
                         {
                             count++;
                             j++;
                         }
 
                         string section = string.Format(CultureInfo.InvariantCulture, "{0} {1}\n", i, count);
-                        PdfTokenWriter.Write(serializer.InsertGroup, section);
+                        PdfTokenWriter.Write(serializer.Output, section);
                         for (j = i; j < i + count; j++)
                         {
-                            string entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", serializer.DetachDatabase[j]);
-                            PdfTokenWriter.Write(serializer.InsertGroup, entry);
+                            string entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", serializer.Offsets[j]);
+                            PdfTokenWriter.Write(serializer.Output, entry);
                         }
 
                         i += count;
@@ -1514,9 +1514,9 @@ namespace Mivoza.Pdf.Core
 
                 // If nothing was written after "xref\n" (5 bytes), an empty "0 0" subsection is
                 // added so the section is never left bare.
-                if (serializer.InsertGroup.Position - xrefOffset <= 5)
+                if (serializer.Output.Position - xrefOffset <= 5)
                 {
-                    PdfTokenWriter.Write(serializer.InsertGroup, "0 0\n");
+                    PdfTokenWriter.Write(serializer.Output, "0 0\n");
                 }
             }
 
@@ -1540,11 +1540,11 @@ namespace Mivoza.Pdf.Core
         {
             // The last slot is reserved for the cross-reference stream itself, so it is given the
             // stream's own offset before field widths are computed.
-            serializer.DetachDatabase[serializer.DetachDatabase.Length - 1] = xrefOffset;
+            serializer.Offsets[serializer.Offsets.Length - 1] = xrefOffset;
             // The field width is the number of bytes needed for this offset. For example, 70000
             // (0x11170) needs 3 bytes. The width comes from the largest offset only because the
             // xref stream is written last, after every other object.
-            long maxOffset = serializer.DetachDatabase[serializer.DetachDatabase.Length - 1];
+            long maxOffset = serializer.Offsets[serializer.Offsets.Length - 1];
             int width = 0;
             for (; maxOffset > 0; maxOffset >>= 8)
             {
@@ -1560,11 +1560,11 @@ namespace Mivoza.Pdf.Core
             data.Write(buffer, 0, width);
             data.WriteByte(0);
 
-            for (int i = 1; i < serializer.DetachDatabase.Length; i++)
+            for (int i = 1; i < serializer.Offsets.Length; i++)
             {
                 byte entryType = 1;
                 byte lastField = 0;
-                long offset = serializer.DetachDatabase[i];
+                long offset = serializer.Offsets[i];
                 // A negative offset marks an object stored inside an object stream (see
                 // CreateObjectStreams). The low byte is the index in that stream, the rest is the
                 // stream number, and the entry is written as type 2.
@@ -1583,14 +1583,14 @@ namespace Mivoza.Pdf.Core
             }
 
             PdfCosStream xrefStream = new PdfCosStream();
-            serializer.HideOptions = xrefStream.ProcessDrive(serializer, serializer.HideOptions);
+            serializer.NextObjectNumber = xrefStream.ProcessDrive(serializer, serializer.NextObjectNumber);
             xrefStream.InternalStream = PdfStreamFilters.InsertGroup(data);
             xrefStream[PdfNames.Filter] = PdfNames.FlateDecode;
             xrefStream[PdfNames.Type] = PdfNames.XRef;
             xrefStream[PdfNames.W] = new PdfCosArray(new double[] { 1d, width, 1d });
             PdfCosArray index = new PdfCosArray();
             index.Add(new PdfCosNumber(0d));
-            index.Add(new PdfCosNumber((double)serializer.DetachDatabase.Length));
+            index.Add(new PdfCosNumber((double)serializer.Offsets.Length));
             xrefStream[PdfNames.Index] = index;
             if (this.documentInfo != null)
             {
@@ -1604,7 +1604,7 @@ namespace Mivoza.Pdf.Core
         {
             // The widest offset is taken from the second-to-last slot. This relies on the last
             // slot being unused here and on objects being written in increasing offset order.
-            long maxOffset = serializer.DetachDatabase[serializer.DetachDatabase.Length - 2];
+            long maxOffset = serializer.Offsets[serializer.Offsets.Length - 2];
             int width = 0;
             for (; maxOffset > 0; maxOffset >>= 8)
             {
@@ -1616,13 +1616,13 @@ namespace Mivoza.Pdf.Core
             PdfBlockStream data = new PdfBlockStream();
             // Runs of consecutive non-zero entries become subsections. Each run adds a (first,
             // count) pair to /Index, and zero slots are objects not rewritten in this update.
-            for (int i = 1; i < serializer.DetachDatabase.Length; i++)
+            for (int i = 1; i < serializer.Offsets.Length; i++)
             {
-                if (serializer.DetachDatabase[i] != 0)
+                if (serializer.Offsets[i] != 0)
                 {
                     int count = 0;
                     int j = i;
-                    while ((j < serializer.DetachDatabase.Length) && (serializer.DetachDatabase[j] != 0))
+                    while ((j < serializer.Offsets.Length) && (serializer.Offsets[j] != 0))
                     {
                         count++;
                         j++;
@@ -1633,7 +1633,7 @@ namespace Mivoza.Pdf.Core
                     for (j = i; j < i + count; j++)
                     {
                         data.WriteByte(1);
-                        this.WriteBigEndian(serializer.DetachDatabase[j], buffer);
+                        this.WriteBigEndian(serializer.Offsets[j], buffer);
                         data.Write(buffer, 0, width);
                         data.WriteByte(0);
                     }
@@ -1643,7 +1643,7 @@ namespace Mivoza.Pdf.Core
             }
 
             PdfCosStream xrefStream = new PdfCosStream();
-            serializer.HideOptions = xrefStream.ProcessDrive(serializer, serializer.HideOptions);
+            serializer.NextObjectNumber = xrefStream.ProcessDrive(serializer, serializer.NextObjectNumber);
             xrefStream.InternalStream = PdfStreamFilters.InsertGroup(data);
             xrefStream[PdfNames.Filter] = PdfNames.FlateDecode;
             xrefStream[PdfNames.Type] = PdfNames.XRef;
@@ -1677,7 +1677,7 @@ namespace Mivoza.Pdf.Core
                 // -((40 << 8) + 3) = -10243. CreateXrefStream later splits it back into a type 2
                 // entry. The index must stay below 256 so it fits in the low byte, which is why a
                 // stream is closed once count passes 255.
-                serializer.DetachDatabase[objects[i].Number] = -((objectNumber << 8) + count);
+                serializer.Offsets[objects[i].Number] = -((objectNumber << 8) + count);
                 count++;
 
                 // A stream is closed after 256 objects (count 0..255 then incremented to 256) or

@@ -602,7 +602,7 @@ namespace Mivoza.Pdf.Forms
 			PdfSaveContext pdfWriter = new PdfSaveContext(1, stream, new ConnectionDesigner(), false);
 			// The FDF body has a single object, number 1, which the trailer's Root 1 0 R refers
 			// to.
-			pdfWriter.DetachDatabase = new long[2];
+			pdfWriter.Offsets = new long[2];
 			PdfTokenWriter.Write(stream, "%FDF-1.2\n");
 			PdfCosDictionaryContainer pdfCosDictionaryContainer = new PdfCosDictionaryContainer();
 			long num = pdfCosDictionaryContainer.ProcessDrive(pdfWriter, 1L);

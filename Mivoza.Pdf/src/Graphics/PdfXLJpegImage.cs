@@ -144,14 +144,14 @@ namespace Mivoza.Pdf.Graphics
     {
       // The last argument is the number of the image object; the JPEG bytes are copied from the
       // source stream through the security handler, which encrypts them for that object.
-      context.AllocateCommand.SearchSymbol((int) length, 0);
+      context.SecurityHandler.SearchSymbol((int) length, 0);
       byte[] buffer = new byte[16384];
       int count;
       while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
       {
-        context.AllocateCommand.FormatBookmark(buffer, 0, count, context.InsertGroup);
+        context.SecurityHandler.FormatBookmark(buffer, 0, count, context.Output);
       }
-      context.AllocateCommand.FormatEditor(context.InsertGroup);
+      context.SecurityHandler.FormatEditor(context.Output);
     }
   }
 }

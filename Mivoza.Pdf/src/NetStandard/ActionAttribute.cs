@@ -40,9 +40,9 @@ namespace Mivoza.Pdf.NetStandard
 		}
 		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			if (SearchDeployment || !saveContext.RemoveConfig)
+			if (SearchDeployment || !saveContext.Incremental)
 			{
-				if (saveContext.NavigateMemory != this.saveContextID)
+				if (saveContext.ContextId != this.saveContextID)
 				{
 					this.WriteNoCheck(saveContext, objectNumber);
 				}
@@ -52,23 +52,23 @@ namespace Mivoza.Pdf.NetStandard
 		public override void WriteNoCheck(object saveContextObj, long objectNumber)
 		{
 			PdfSaveContext queueSerializer = saveContextObj as PdfSaveContext;
-			this.saveContextID = queueSerializer.NavigateMemory;
-			queueSerializer.DetachDatabase[this.RegisterPane] = queueSerializer.InsertGroup.Position;
-			PdfTokenWriter.WriteIntegers(queueSerializer.InsertGroup, new long[]
+			this.saveContextID = queueSerializer.ContextId;
+			queueSerializer.Offsets[this.RegisterPane] = queueSerializer.Output.Position;
+			PdfTokenWriter.WriteIntegers(queueSerializer.Output, new long[]
 			{
 				this.RegisterPane
 			});
-			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.parentValues, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.lastWrapper);
+			queueSerializer.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.parentValues, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.lastWrapper);
 			this.UnregisterFunction(queueSerializer, this.RegisterPane);
-			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.windowLength, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.versionHandle);
-			long position = queueSerializer.InsertGroup.Position;
+			queueSerializer.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.windowLength, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.versionHandle);
+			long position = queueSerializer.Output.Position;
 			if (this.activeHandler != null)
 			{
 				this.activeHandler(this.urlHandle, queueSerializer, this.RegisterPane);
 			}
-			long endPosition = queueSerializer.InsertGroup.Position;
-			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.activeId, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.variableInitialized);
-			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.colorDisposed, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.colorSet);
+			long endPosition = queueSerializer.Output.Position;
+			queueSerializer.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.activeId, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.variableInitialized);
+			queueSerializer.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.colorDisposed, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.colorSet);
 			((this[PdfNames.Length] as DomainFactory).CloneDrive as PdfCosNumber).Value = (double)(endPosition - position);
 			if (this.propStoreInstance)
 			{

@@ -64,22 +64,22 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			PdfSaveContext saveContext = saveContextObj as PdfSaveContext;
 
-			saveContextID = saveContext.NavigateMemory;
-			saveContext.DetachDatabase[RegisterPane] = saveContext.InsertGroup.Position;
-			PdfTokenWriter.WriteIntegers(saveContext.InsertGroup, new long[] { RegisterPane });
-			saveContext.InsertGroup.Write(parentValues, 0, lastWrapper);
+			saveContextID = saveContext.ContextId;
+			saveContext.Offsets[RegisterPane] = saveContext.Output.Position;
+			PdfTokenWriter.WriteIntegers(saveContext.Output, new long[] { RegisterPane });
+			saveContext.Output.Write(parentValues, 0, lastWrapper);
 
-			PdfTokenWriter.Write(saveContext.InsertGroup, "<<");
+			PdfTokenWriter.Write(saveContext.Output, "<<");
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in CheckAssembly)
 			{
-				PdfTokenWriter.Write(saveContext.InsertGroup, DirectorySet.DisposeSymbol(pair.Key.Value, true));
-				saveContext.InsertGroup.WriteByte((byte)' ');
+				PdfTokenWriter.Write(saveContext.Output, DirectorySet.DisposeSymbol(pair.Key.Value, true));
+				saveContext.Output.WriteByte((byte)' ');
 
 				AddinEditor reference = pair.Value as AddinEditor;
 				if (reference != null)
 				{
-					PdfTokenWriter.WriteIntegers(saveContext.InsertGroup, new long[] { reference.Number });
-					PdfTokenWriter.Write(saveContext.InsertGroup, "0 R");
+					PdfTokenWriter.WriteIntegers(saveContext.Output, new long[] { reference.Number });
+					PdfTokenWriter.Write(saveContext.Output, "0 R");
 					continue;
 				}
 
@@ -87,13 +87,13 @@ namespace Mivoza.Pdf.NetStandard
 				// must therefore not be encrypted.
 				if (pair.Key.Equals(PdfNames.Contents))
 				{
-					contentsStart = saveContext.InsertGroup.Position;
+					contentsStart = saveContext.Output.Position;
 					pair.Value.Save(saveContext, RegisterPane);
-					contentsEnd = saveContext.InsertGroup.Position;
+					contentsEnd = saveContext.Output.Position;
 				}
 				else if (pair.Key.Equals(PdfNames.ByteRange))
 				{
-					byteRangeOffset = saveContext.InsertGroup.Position;
+					byteRangeOffset = saveContext.Output.Position;
 					pair.Value.Save(saveContext, RegisterPane);
 				}
 				else
@@ -101,9 +101,9 @@ namespace Mivoza.Pdf.NetStandard
 					pair.Value.Save(saveContext, RegisterPane);
 				}
 			}
-			PdfTokenWriter.Write(saveContext.InsertGroup, ">>");
+			PdfTokenWriter.Write(saveContext.Output, ">>");
 
-			saveContext.InsertGroup.Write(colorDisposed, 0, colorSet);
+			saveContext.Output.Write(colorDisposed, 0, colorSet);
 		}
 	}
 }

@@ -59,9 +59,9 @@ namespace Mivoza.Pdf.NetStandard
 		}
 		internal long ProcessDrive(PdfSaveContext variableToken, long rootSession)
 		{
-			if (variableToken.NavigateMemory != this.propStoreMap)
+			if (variableToken.ContextId != this.propStoreMap)
 			{
-				this.propStoreMap = variableToken.NavigateMemory;
+				this.propStoreMap = variableToken.ContextId;
 				this.rootSession = rootSession;
 				rootSession += 1L;
 			}
@@ -70,8 +70,8 @@ namespace Mivoza.Pdf.NetStandard
 		public bool ProcessObject(object saveContext)
 		{
 			PdfSaveContext queueSerializer = saveContext as PdfSaveContext;
-			bool result = this.captionHandle != queueSerializer.NavigateMemory;
-			this.captionHandle = queueSerializer.NavigateMemory;
+			bool result = this.captionHandle != queueSerializer.ContextId;
+			this.captionHandle = queueSerializer.ContextId;
 			return result;
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -82,23 +82,23 @@ namespace Mivoza.Pdf.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
 		{
-			this.propStoreMap = (saveContext as PdfSaveContext).NavigateMemory;
+			this.propStoreMap = (saveContext as PdfSaveContext).ContextId;
 			this.rootSession = objectNumber;
 			return objectNumber += 1L;
 		}
 		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			if (saveContext.NavigateMemory != this.generatorAvailable)
+			if (saveContext.ContextId != this.generatorAvailable)
 			{
-				this.generatorAvailable = saveContext.NavigateMemory;
-				saveContext.DetachDatabase[this.rootSession] = saveContext.InsertGroup.Position;
-				PdfTokenWriter.WriteIntegers(saveContext.InsertGroup, new long[]
+				this.generatorAvailable = saveContext.ContextId;
+				saveContext.Offsets[this.rootSession] = saveContext.Output.Position;
+				PdfTokenWriter.WriteIntegers(saveContext.Output, new long[]
 				{
 					this.rootSession
 				});
-				saveContext.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.parentValues, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.lastWrapper);
+				saveContext.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.parentValues, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.lastWrapper);
 				this.CloneDrive.Save(saveContext, this.rootSession);
-				saveContext.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.colorDisposed, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.colorSet);
+				saveContext.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.colorDisposed, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.colorSet);
 			}
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]

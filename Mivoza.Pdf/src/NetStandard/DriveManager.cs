@@ -870,7 +870,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 case PageDictionary.variableToken:
                     {
-                        output.AllocateCommand.SearchSymbol((int)user_obj, 0);
+                        output.SecurityHandler.SearchSymbol((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
@@ -889,13 +889,13 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                                     memoryStream.Position = 0;
                                     compressor.HideOptions(encodedBuffer, 0, cnt);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 }
                                 else
                                 {
                                     memoryStream.Position = 0;
                                     int decodedCount = compressor.HideOptions(unencodedBuffer, 0, size);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 }
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
@@ -904,8 +904,8 @@ namespace Mivoza.Pdf.NetStandard
                         compressor.RemoveConfig();
                         compressor.ResolveMemory();
 
-                        output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
-                        output.AllocateCommand.FormatEditor(output.InsertGroup);
+                        output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
+                        output.SecurityHandler.FormatEditor(output.Output);
                     }
                     break;
                 case PageDictionary.propStoreInstance:
@@ -918,7 +918,7 @@ namespace Mivoza.Pdf.NetStandard
                         DiskFactory stripDecoder =
                             new DiskFactory(stripsStream, DeflateMode.Decompress, DialogSerializer.activeHandler);
 
-                        output.AllocateCommand.SearchSymbol((int)user_obj, 0);
+                        output.SecurityHandler.SearchSymbol((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
@@ -944,13 +944,13 @@ namespace Mivoza.Pdf.NetStandard
 
                                     memoryStream.Position = 0;
                                     compressor.HideOptions(encodedBuffer, 0, cnt);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 }
                                 else
                                 {
                                     memoryStream.Position = 0;
                                     compressor.HideOptions(outbuff, 0, (int)outcount);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 }
 
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
@@ -976,21 +976,21 @@ namespace Mivoza.Pdf.NetStandard
                                     memoryStream.Position = 0;
 
                                     int decodedCount = compressor.HideOptions(encodedBuffer, 0, cnt);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 }
                                 else
                                 {
                                     memoryStream.Position = 0;
                                     int decodedCount = compressor.HideOptions(outbuff, 0, (int)outcount);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 }
                             }
                         }
                         memoryStream.Position = 0;
                         compressor.RemoveConfig();
                         compressor.ResolveMemory();
-                        output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
-                        output.AllocateCommand.FormatEditor(output.InsertGroup);
+                        output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
+                        output.SecurityHandler.FormatEditor(output.Output);
                     }
                     break;
                 case PageDictionary.generatorAvailable:
@@ -1019,7 +1019,7 @@ namespace Mivoza.Pdf.NetStandard
                             bps++;
                         int width = ImageWidth;
 
-                        output.AllocateCommand.SearchSymbol((int)user_obj, 0);
+                        output.SecurityHandler.SearchSymbol((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             predictorState[0] = predictorState[1] = predictorState[2] = predictorState[3] = 0;
@@ -1070,13 +1070,13 @@ namespace Mivoza.Pdf.NetStandard
                                     memoryStream.Position = 0;
 
                                     int decodedCount = compressor.HideOptions(encodedBuffer, 0, cnt);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 }
                                 else
                                 {
                                     memoryStream.Position = 0;
                                     compressor.HideOptions(outbuff, 0, (int)outcount);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 }
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
@@ -1084,8 +1084,8 @@ namespace Mivoza.Pdf.NetStandard
                         memoryStream.Position = 0;
                         compressor.RemoveConfig();
                         compressor.ResolveMemory();
-                        output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
-                        output.AllocateCommand.FormatEditor(output.InsertGroup);
+                        output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
+                        output.SecurityHandler.FormatEditor(output.Output);
                     }
                     break;
                 case PageDictionary.rootSession:
@@ -1113,9 +1113,9 @@ namespace Mivoza.Pdf.NetStandard
 
                         CcittEncoder ccittEncoder = new Mivoza.Pdf.Core.Filters.CcittEncoder(ImageWidth, ImageLength, sb, (this.photometricType == ConfigSerializer.variableToken));
                         sb = (PdfBlockStream)ccittEncoder.Encode();
-                        sb = (PdfBlockStream)output.AllocateCommand.SearchView(sb, (int)user_obj, 0);
+                        sb = (PdfBlockStream)output.SecurityHandler.SearchView(sb, (int)user_obj, 0);
 
-                        sb.WriteTo(output.InsertGroup);
+                        sb.WriteTo(output.Output);
                     }
                     break;
             }
@@ -1146,7 +1146,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 case PageDictionary.variableToken:
                     {
-                        output.AllocateCommand.SearchSymbol((int)user_obj, 0);
+                        output.SecurityHandler.SearchSymbol((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
@@ -1163,7 +1163,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 memoryStream.Position = 0;
                                 int decodedCount = compressor.HideOptions(encodedBuffer, 0, localPosition);
-                                output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
                         }
@@ -1171,8 +1171,8 @@ namespace Mivoza.Pdf.NetStandard
                         memoryStream.Position = 0;
                         compressor.RemoveConfig();
                         compressor.ResolveMemory();
-                        output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
-                        output.AllocateCommand.FormatEditor(output.InsertGroup);
+                        output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
+                        output.SecurityHandler.FormatEditor(output.Output);
                     }
                     break;
                 case PageDictionary.propStoreInstance:
@@ -1185,7 +1185,7 @@ namespace Mivoza.Pdf.NetStandard
                         DiskFactory stripDecoder =
                             new DiskFactory(stripsStream, DeflateMode.Decompress, DialogSerializer.activeHandler);
 
-                        output.AllocateCommand.SearchSymbol((int)user_obj, 0);
+                        output.SecurityHandler.SearchSymbol((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
@@ -1206,7 +1206,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                                 memoryStream.Position = 0;
                                 decodedCount = compressor.HideOptions(encodedBuffer, 0, localPosition);
-                                output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
                             stripsStream.Position = 0;
@@ -1226,14 +1226,14 @@ namespace Mivoza.Pdf.NetStandard
 
                                 memoryStream.Position = 0;
                                 int decodedCount = compressor.HideOptions(encodedBuffer, 0, localPosition);
-                                output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                             }
                         }
                         memoryStream.Position = 0;
                         compressor.RemoveConfig();
                         compressor.ResolveMemory();
-                        output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
-                        output.AllocateCommand.FormatEditor(output.InsertGroup);
+                        output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
+                        output.SecurityHandler.FormatEditor(output.Output);
                     }
                     break;
                 case PageDictionary.generatorAvailable:
@@ -1252,7 +1252,7 @@ namespace Mivoza.Pdf.NetStandard
                             bps++;
                         int width = ImageWidth;
 
-                        output.AllocateCommand.SearchSymbol((int)user_obj, 0);
+                        output.SecurityHandler.SearchSymbol((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             predictorState[0] = predictorState[1] = predictorState[2] = predictorState[3] = 0;
@@ -1295,15 +1295,15 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                                 memoryStream.Position = 0;
                                 int decodedCount = compressor.HideOptions(encodedBuffer, 0, localPosition);
-                                output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
                         }
                         memoryStream.Position = 0;
                         compressor.RemoveConfig();
                         compressor.ResolveMemory();
-                        output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
-                        output.AllocateCommand.FormatEditor(output.InsertGroup);
+                        output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
+                        output.SecurityHandler.FormatEditor(output.Output);
                     }
                     break;
             }

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal override void Save(PdfSaveContext saveContext, long objectNumber)
         {
-            PdfTokenWriter.Write(saveContext.InsertGroup, "null");
+            PdfTokenWriter.Write(saveContext.Output, "null");
         }
 
         #endregion

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The standard (for example PDF/A) the streamed save prepares the document for.
 		/// </summary>
-		internal PdfStandardFormatter JoinProcess
+		internal PdfStandardFormatter StandardFormatter
 		{
 			get { return standardFormatter; }
 			set { standardFormatter = value; }

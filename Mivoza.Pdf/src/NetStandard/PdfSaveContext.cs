@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The id of this save; objects compare it with the id they stored to be written once.
 		/// </summary>
-		internal int NavigateMemory
+		internal int ContextId
 		{
 			get { return contextId; }
 		}
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The output stream.
 		/// </summary>
-		internal Stream InsertGroup
+		internal Stream Output
 		{
 			get { return output; }
 		}
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The security handler that encrypts strings and streams while writing.
 		/// </summary>
-		internal PdfSecurityHandler AllocateCommand
+		internal PdfSecurityHandler SecurityHandler
 		{
 			get { return securityHandler; }
 			set { securityHandler = value; }
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// File offset of each indirect object, indexed by object number.
 		/// </summary>
-		internal long[] DetachDatabase
+		internal long[] Offsets
 		{
 			get { return offsets; }
 			set { offsets = value; }
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The next object number to assign.
 		/// </summary>
-		internal long HideOptions
+		internal long NextObjectNumber
 		{
 			get { return firstObjectNumber; }
 			set { firstObjectNumber = value; }
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// True for an incremental save.
 		/// </summary>
-		internal bool RemoveConfig
+		internal bool Incremental
 		{
 			get { return incremental; }
 		}
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Sizes the offset table so that lastObjectNumber has a slot, keeping the offsets
 		/// already recorded.
 		/// </summary>
-		internal void ResolveMemory(long lastObjectNumber)
+		internal void ResizeOffsets(long lastObjectNumber)
 		{
 			long[] resized = new long[lastObjectNumber + 1];
 			Array.Copy(offsets, resized, Math.Min(offsets.Length, resized.Length));

@@ -426,7 +426,7 @@ namespace Mivoza.Pdf.Core.Cos
 		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
 			// Write beginning of array.
-            PdfTokenWriter.Write(saveContext.InsertGroup, "[");
+            PdfTokenWriter.Write(saveContext.Output, "[");
 
 			for(int i = 0; i < elements.Count; i++)
 			{
@@ -436,8 +436,8 @@ namespace Mivoza.Pdf.Core.Cos
                 // Indirect objects are written as references.
                 if (dic != null)
                 {
-                    PdfTokenWriter.WriteIntegers(saveContext.InsertGroup, new long[] { dic.RegisterPane });
-                    PdfTokenWriter.Write(saveContext.InsertGroup, "0 R ");
+                    PdfTokenWriter.WriteIntegers(saveContext.Output, new long[] { dic.RegisterPane });
+                    PdfTokenWriter.Write(saveContext.Output, "0 R ");
                     continue;
                 }
 
@@ -445,11 +445,11 @@ namespace Mivoza.Pdf.Core.Cos
 				elements[i].Save(saveContext, objectNumber);
 				// Each direct element is followed by a space, which keeps tokens such as two
 				// numbers apart.
-				PdfTokenWriter.Write(saveContext.InsertGroup, " ");
+				PdfTokenWriter.Write(saveContext.Output, " ");
 			}
 
 			// Writes end of array.
-			PdfTokenWriter.Write(saveContext.InsertGroup, "]");
+			PdfTokenWriter.Write(saveContext.Output, "]");
 		}
 
 		/// <summary>

@@ -65,10 +65,10 @@ namespace Mivoza.Pdf.Core.Cos
 			int index = 0;
 
             // Encrypt given string.
-            byte[] encodedData = saveContext.AllocateCommand.SearchView(data, (int)objectNumber, 0);
+            byte[] encodedData = saveContext.SecurityHandler.SearchView(data, (int)objectNumber, 0);
 
 			// Write open hexadecimal brachet
-			saveContext.InsertGroup.WriteByte((byte)'<');
+			saveContext.Output.WriteByte((byte)'<');
 
 			if (encodedData != null)
 			{
@@ -77,18 +77,18 @@ namespace Mivoza.Pdf.Core.Cos
 					// Get higher nibble.
 					index = ((encodedData[i] >> 4) & 0x0F);
 					// Convert nibble to a visible character.
-					saveContext.InsertGroup.WriteByte((byte)charMap[index]);
+					saveContext.Output.WriteByte((byte)charMap[index]);
 
 					// Get lower nibble.
 					index = ((encodedData[i]) & 0x0F);
 					// Convert nibble to a visible character.
-					saveContext.InsertGroup.WriteByte((byte)charMap[index]);
+					saveContext.Output.WriteByte((byte)charMap[index]);
 
 				}
 			}
 
 			// Write closing hexadecimal brachet
-			saveContext.InsertGroup.WriteByte((byte)'>');
+			saveContext.Output.WriteByte((byte)'>');
 		}
 
         /// <summary>

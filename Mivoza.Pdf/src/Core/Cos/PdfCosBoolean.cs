@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Core.Cos
 		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
 			// Writes the PDF keywords true or false in lowercase.
-			PdfTokenWriter.Write(saveContext.InsertGroup, (boolValue) ? "true" : "false");
+			PdfTokenWriter.Write(saveContext.Output, (boolValue) ? "true" : "false");
 		}
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -225,11 +225,11 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal void UnregisterFunction(PdfSaveContext saveContext, long objectNumber)
         {
-            PdfTokenWriter.Write(saveContext.InsertGroup, "<<");
+            PdfTokenWriter.Write(saveContext.Output, "<<");
 
             AllocateGroup(saveContext, objectNumber);
             
-            PdfTokenWriter.Write(saveContext.InsertGroup, ">>");
+            PdfTokenWriter.Write(saveContext.Output, ">>");
         }
 
         /// <summary>
@@ -241,16 +241,16 @@ namespace Mivoza.Pdf.Core.Cos
             foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in items)
             {
                 // Writes the key in PDF name syntax followed by one space before its value.
-                PdfTokenWriter.Write(saveContext.InsertGroup, DirectorySet.DisposeSymbol(pair.Key.Value, true));
-                saveContext.InsertGroup.WriteByte((byte)' ');
+                PdfTokenWriter.Write(saveContext.Output, DirectorySet.DisposeSymbol(pair.Key.Value, true));
+                saveContext.Output.WriteByte((byte)' ');
 
                 // Objects that can be referenced indirectly are written as "n 0 R" rather than
                 // inline.
                 AddinEditor obj = pair.Value as AddinEditor;
                 if (obj != null)
                 { 
-                    PdfTokenWriter.WriteIntegers(saveContext.InsertGroup, new long[] { obj.Number });
-                    PdfTokenWriter.Write(saveContext.InsertGroup, "0 R");
+                    PdfTokenWriter.WriteIntegers(saveContext.Output, new long[] { obj.Number });
+                    PdfTokenWriter.Write(saveContext.Output, "0 R");
                 }
                 else
                     pair.Value.Save(saveContext, objectNumber);

@@ -121,12 +121,12 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			// Check if object is in the stream. If not assign it a number.
 			// if its in the stream use its registered number.
-			if (saveContext.NavigateMemory != setObjectNumberContextID)
+			if (saveContext.ContextId != setObjectNumberContextID)
 			{
-				setObjectNumberContextID = saveContext.NavigateMemory;
+				setObjectNumberContextID = saveContext.ContextId;
 
 				// Gets set when indirect references values that are called first get a number.
-				if (!saveContext.RemoveConfig)
+				if (!saveContext.Incremental)
 				{
                     RegisterPane = objectNumber;
 					objectNumber++;
@@ -150,8 +150,8 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			PdfSaveContext context = saveContext as PdfSaveContext;
 			// True only on the first call in a context, so each object is processed once per save.
-			bool retVal = !(processContextID == context.NavigateMemory);
-			processContextID = context.NavigateMemory;
+			bool retVal = !(processContextID == context.ContextId);
+			processContextID = context.ContextId;
 			return retVal;
 		}
 
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			// Numbers the object even if it already has a number in this context, and marks it so
 			// ProcessDrive will not renumber it.
-			setObjectNumberContextID = (saveContext as PdfSaveContext).NavigateMemory;
+			setObjectNumberContextID = (saveContext as PdfSaveContext).ContextId;
 			RegisterPane = objectNumber;
 			return objectNumber = objectNumber + 1;
 		}
@@ -184,9 +184,9 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			// Skipped only when stub reuse is on, the object is unchanged and it kept its stub
 			// number; otherwise it is written at most once per save context.
-			if (SearchDeployment == true || (saveContext.RemoveConfig == false || RemoveStub != RegisterPane))
+			if (SearchDeployment == true || (saveContext.Incremental == false || RemoveStub != RegisterPane))
 			{
-				if (saveContext.NavigateMemory != saveContextID)
+				if (saveContext.ContextId != saveContextID)
 				{
 					// Write indirect object.
 					WriteNoCheck(saveContext, objectNumber);
@@ -209,22 +209,22 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			PdfSaveContext saveContext = saveContextObj as PdfSaveContext;
 
-			saveContextID = saveContext.NavigateMemory;
+			saveContextID = saveContext.ContextId;
 
 			// Register indirect object offset.
-            saveContext.DetachDatabase[RegisterPane] = saveContext.InsertGroup.Position;
+            saveContext.Offsets[RegisterPane] = saveContext.Output.Position;
 
 			// Write the indirect object header.
-            PdfTokenWriter.WriteIntegers(saveContext.InsertGroup, new long[] { RegisterPane });
+            PdfTokenWriter.WriteIntegers(saveContext.Output, new long[] { RegisterPane });
 
 			// Writes the "obj" string.
-			saveContext.InsertGroup.Write(parentValues, 0, lastWrapper);
+			saveContext.Output.Write(parentValues, 0, lastWrapper);
 
 			// Saves the indirect objects container.
             base.Save(saveContext, RegisterPane);
 
 			// Write the indirect object footer.
-			saveContext.InsertGroup.Write(colorDisposed, 0, colorSet);
+			saveContext.Output.Write(colorDisposed, 0, colorSet);
 		}
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

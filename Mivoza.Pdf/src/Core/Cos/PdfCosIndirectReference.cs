@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			PdfTokenWriter.Write(saveContext.InsertGroup, this.ToString());
+			PdfTokenWriter.Write(saveContext.Output, this.ToString());
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

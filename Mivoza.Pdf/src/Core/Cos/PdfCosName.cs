@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			PdfTokenWriter.Write(saveContext.InsertGroup, DirectorySet.DisposeSymbol(nameValue, true));
+			PdfTokenWriter.Write(saveContext.Output, DirectorySet.DisposeSymbol(nameValue, true));
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

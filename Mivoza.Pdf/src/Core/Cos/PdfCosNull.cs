@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			PdfTokenWriter.Write(saveContext.InsertGroup, "null");
+			PdfTokenWriter.Write(saveContext.Output, "null");
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			PdfTokenWriter.Write(saveContext.InsertGroup, PdfTokenWriter.FormatNumber(numberValue));
+			PdfTokenWriter.Write(saveContext.Output, PdfTokenWriter.FormatNumber(numberValue));
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			PdfTokenWriter.Write(saveContext.InsertGroup, rawValue);
+			PdfTokenWriter.Write(saveContext.Output, rawValue);
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -122,20 +122,20 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			PdfSaveContext saveContext = saveContextObj as PdfSaveContext;
 
-			saveContextID = saveContext.NavigateMemory;
-			saveContext.DetachDatabase[RegisterPane] = saveContext.InsertGroup.Position;
+			saveContextID = saveContext.ContextId;
+			saveContext.Offsets[RegisterPane] = saveContext.Output.Position;
 
 			byte[] data = internalStream != null ? internalStream.ToArray() : new byte[0];
-			data = saveContext.AllocateCommand.SearchView(data, (int)RegisterPane, 0);
+			data = saveContext.SecurityHandler.SearchView(data, (int)RegisterPane, 0);
 			this[PdfNames.Length] = new PdfCosNumber(data.Length);
 
-			PdfTokenWriter.WriteIntegers(saveContext.InsertGroup, new long[] { RegisterPane });
-			saveContext.InsertGroup.Write(parentValues, 0, lastWrapper);
+			PdfTokenWriter.WriteIntegers(saveContext.Output, new long[] { RegisterPane });
+			saveContext.Output.Write(parentValues, 0, lastWrapper);
 			UnregisterFunction(saveContext, RegisterPane);
-			saveContext.InsertGroup.Write(windowLength, 0, versionHandle);
-			saveContext.InsertGroup.Write(data, 0, data.Length);
-			saveContext.InsertGroup.Write(activeId, 0, variableInitialized);
-			saveContext.InsertGroup.Write(colorDisposed, 0, colorSet);
+			saveContext.Output.Write(windowLength, 0, versionHandle);
+			saveContext.Output.Write(data, 0, data.Length);
+			saveContext.Output.Write(activeId, 0, variableInitialized);
+			saveContext.Output.Write(colorDisposed, 0, colorSet);
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

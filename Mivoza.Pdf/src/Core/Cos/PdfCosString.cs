@@ -87,8 +87,8 @@ namespace Mivoza.Pdf.Core.Cos
                 veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries = binaryValue;
             // A null byte array skips the encryption step and is written as an empty literal "()".
             if (veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries != null)
-                veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries = saveContext.AllocateCommand.SearchView(veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries, (int)objectNumber, 0);
-            InsertDockingPane(saveContext.InsertGroup, veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries);
+                veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries = saveContext.SecurityHandler.SearchView(veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries, (int)objectNumber, 0);
+            InsertDockingPane(saveContext.Output, veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries);
         }
 
 		/// <summary>
