@@ -131,7 +131,7 @@ namespace Mivoza.Pdf
 				// pay off at that size, unless the stream already declares a filter.
 				if (decodedStream.Length > 32 || jsStream[PdfNames.Filter] != null)
 				{
-					decodedStream = PdfStreamFilters.InsertGroup(decodedStream);
+					decodedStream = PdfStreamFilters.Compress(decodedStream);
 					// Filter is set only when compressing; a stream that already has a filter is
 					// always compressed, so the entry matches the data.
 					jsStream[PdfNames.Filter] = PdfNames.FlateDecode;

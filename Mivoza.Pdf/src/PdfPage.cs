@@ -1033,7 +1033,7 @@ namespace Mivoza.Pdf
 				}
 
 				contentStream = new PdfCosStream();
-				contentStream.InternalStream = PdfStreamFilters.InsertGroup(blockStream);
+				contentStream.InternalStream = PdfStreamFilters.Compress(blockStream);
 				contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
 				CosDictionary[PdfNames.Contents] = contentStream;

@@ -87,7 +87,7 @@ namespace Pdf.Tests
         {
             byte[] content = Encoding.ASCII.GetBytes(string.Join("\n", new string[200]).Replace("\n", "0 0 m 100 100 l S\n"));
             PdfCosStream stream = new PdfCosStream();
-            stream.InternalStream = PdfStreamFilters.InsertGroup(new MemoryStream(content));
+            stream.InternalStream = PdfStreamFilters.Compress(new MemoryStream(content));
             stream[PdfNames.Filter] = PdfNames.FlateDecode;
 
             MemoryStream output = new MemoryStream();
@@ -128,7 +128,7 @@ namespace Pdf.Tests
         [Fact]
         public void EmptyStreamCompressesToValidZlibData()
         {
-            PdfBlockStream compressed = PdfStreamFilters.InsertGroup(new MemoryStream());
+            PdfBlockStream compressed = PdfStreamFilters.Compress(new MemoryStream());
             Assert.Equal(new byte[] { 0x78, 0x9C, 0x03, 0x00, 0x00, 0x00, 0x00, 0x01 }, compressed.ToArray());
         }
 

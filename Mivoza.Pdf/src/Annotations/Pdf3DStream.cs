@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Annotations
 					throw new ArgumentNullException("Content", "Content canot be null.");
 				}
 
-				(variableToken as PdfCosStream).InternalStream = PdfStreamFilters.InsertGroup(new MemoryStream(value));
+				(variableToken as PdfCosStream).InternalStream = PdfStreamFilters.Compress(new MemoryStream(value));
 
 				// The data is stored compressed, so /Filter must name FlateDecode for readers to
 				// decode it.

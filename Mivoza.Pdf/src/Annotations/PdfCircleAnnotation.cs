@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Annotations
       Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteNumbers(stream.InternalStream, new double[6] { centerX + (radiusX * coefficientC), centerY - radiusY, centerX + radiusX, centerY - (radiusY * coefficientC), centerX + radiusX, centerY });
       Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(stream.InternalStream, "c\n");
       Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(stream.InternalStream, paintOperators[paintOperatorIndex] + "\n");
-      stream.InternalStream = Mivoza.Pdf.NetStandard.PdfStreamFilters.InsertGroup(stream.InternalStream);
+      stream.InternalStream = Mivoza.Pdf.NetStandard.PdfStreamFilters.Compress(stream.InternalStream);
       stream[PdfNames.Filter] = PdfNames.FlateDecode;
       PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
       appearanceDictionary[PdfNames.N] = stream;

@@ -460,7 +460,7 @@ namespace Mivoza.Pdf.Annotations
 
 			// The content is compressed before being declared FlateDecode, so the filter entry
 			// matches the stored bytes.
-			streamCos.InternalStream = PdfStreamFilters.InsertGroup(streamCos.InternalStream);
+			streamCos.InternalStream = PdfStreamFilters.Compress(streamCos.InternalStream);
 			streamCos[PdfNames.Filter] = PdfNames.FlateDecode;
 
 			PdfCosDictionary appearanceDictionary = new PdfCosDictionary();

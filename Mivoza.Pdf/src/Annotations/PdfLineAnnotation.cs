@@ -640,7 +640,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The content is replaced by its processed form, and the Filter is declared
             // FlateDecode to match. These two lines must stay together.
-            lineAppearanceStream.InternalStream = PdfStreamFilters.InsertGroup(lineAppearanceStream.InternalStream);
+            lineAppearanceStream.InternalStream = PdfStreamFilters.Compress(lineAppearanceStream.InternalStream);
             lineAppearanceStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
             PdfCosDictionary appearances = new PdfCosDictionary();

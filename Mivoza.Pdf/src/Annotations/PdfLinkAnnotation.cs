@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Annotations
 							  new double[] { border / 2, border / 2, width - border, height - border });
 				PdfTokenWriter.Write(CosAppearanceStream.InternalStream, "re S\n");
 			}
-			CosAppearanceStream.InternalStream = PdfStreamFilters.InsertGroup(CosAppearanceStream.InternalStream);
+			CosAppearanceStream.InternalStream = PdfStreamFilters.Compress(CosAppearanceStream.InternalStream);
 			// The compressed stream is marked FlateDecode. This is set after InsertGroup replaces
 			// the content.
 			CosAppearanceStream[PdfNames.Filter] = PdfNames.FlateDecode;

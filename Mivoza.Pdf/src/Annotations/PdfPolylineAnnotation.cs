@@ -444,7 +444,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The content is passed through InsertGroup before it is marked FlateDecode, so the
             // filter must match what that call produces.
-            cosStream.InternalStream = PdfStreamFilters.InsertGroup((Stream)cosStream.InternalStream);
+            cosStream.InternalStream = PdfStreamFilters.Compress((Stream)cosStream.InternalStream);
 
             cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary ap = new PdfCosDictionary();

@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Annotations
             PdfTokenWriter.WriteNumbers(apNStream.InternalStream, new double[] { borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth });
             PdfTokenWriter.Write(apNStream.InternalStream, "re\n");
             PdfTokenWriter.Write(apNStream.InternalStream, apStates[apStateIndex] + "\n");
-            apNStream.InternalStream = PdfStreamFilters.InsertGroup(apNStream.InternalStream);
+            apNStream.InternalStream = PdfStreamFilters.Compress(apNStream.InternalStream);
 
             apNStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfTokenWriter.Write(apNStream.InternalStream, apStates[apStateIndex] + "\n");
             }
 
-            apNStream.InternalStream = PdfStreamFilters.InsertGroup(apNStream.InternalStream);
+            apNStream.InternalStream = PdfStreamFilters.Compress(apNStream.InternalStream);
             apNStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
             return apNStream;

@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Annotations
                 // The label is offset 4 units and scaled to the box width minus 8, leaving 4 units
                 // of margin on each side.
                 FileProvider.CheckAssembly(cosStreamForm.InternalStream, "/StampText", 4, 0, headerGraphics.Width, headerGraphics.Height, 0, (bboxArr[2] - 8) / headerGraphics.Width, bboxArr[3] / headerGraphics.Height, 1, 1);
-                cosStreamForm.InternalStream = PdfStreamFilters.InsertGroup(cosStreamForm.InternalStream);
+                cosStreamForm.InternalStream = PdfStreamFilters.Compress(cosStreamForm.InternalStream);
                 cosStreamForm[PdfNames.Filter] = PdfNames.FlateDecode;
             }
             PdfCosDictionary ap = new PdfCosDictionary();

@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.Annotations {
                 System.IO.MemoryStream destination = new System.IO.MemoryStream(value);
                 // The payload is compressed before storage, and the Filter entry is set to match
                 // it; changing either without the other leaves the data unreadable.
-                childUri.InternalStream = Baz.InsertGroup(destination);
+                childUri.InternalStream = Baz.Compress(destination);
                 childUri[PdfNames.Filter] = PdfNames.FlateDecode;
                 destination.Dispose();
                 destination = null;

@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Annotations
             Foo.Write(stream.InternalStream, ops[opid] + "\n");
             // The content is compressed last, after all operators have been written, and the
             // Filter entry is set to match.
-            stream.InternalStream = Bar.InsertGroup(stream.InternalStream);
+            stream.InternalStream = Bar.Compress(stream.InternalStream);
             stream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary dict = new PdfCosDictionary();
             dict[PdfNames.N] = stream;

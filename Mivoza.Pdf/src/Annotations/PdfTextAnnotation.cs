@@ -537,7 +537,7 @@ namespace Mivoza.Pdf.Annotations
             // The stream is reassigned to whatever InsertGroup returns. The Filter entry is set
             // right after it so that the declared filter sits next to the replaced stream; keep
             // the two steps together and in this order.
-            appearanceStream.InternalStream = PdfStreamFilters.InsertGroup(appearanceStream.InternalStream);
+            appearanceStream.InternalStream = PdfStreamFilters.Compress(appearanceStream.InternalStream);
             appearanceStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
             PdfCosDictionary appD = new PdfCosDictionary

@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 
 			// The content is compressed after all writes, and Filter is set to match.
-			apStream.InternalStream = PdfStreamFilters.InsertGroup(apStream.InternalStream);
+			apStream.InternalStream = PdfStreamFilters.Compress(apStream.InternalStream);
 
 			apStream[PdfNames.Filter] = PdfNames.FlateDecode;
 

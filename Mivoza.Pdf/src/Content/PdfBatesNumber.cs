@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Content
                                 // unfiltered streams stay unfiltered.
                                 if (contentStream[PdfNames.Filter] != null)
                                 {
-                                    contentStream.InternalStream = PdfStreamFilters.InsertGroup(parser.OutputStream);
+                                    contentStream.InternalStream = PdfStreamFilters.Compress(parser.OutputStream);
                                 }
                                 else
                                 {
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Content
                     parser.OutputStream.Position = 0L;
                     PdfCosStream mergedStream = new PdfCosStream();
                     mergedStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                    mergedStream.InternalStream = PdfStreamFilters.InsertGroup(parser.OutputStream);
+                    mergedStream.InternalStream = PdfStreamFilters.Compress(parser.OutputStream);
                     for (; pendingCount > 0; pendingCount--)
                     {
                         contents.RemoveAt(firstPendingIndex);

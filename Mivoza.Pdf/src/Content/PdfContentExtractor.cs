@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Content
                 {
                     ocgParser.SaveActivity.Position = 0;
                     PdfCosStream cs = new PdfCosStream();
-                    cs.InternalStream = PdfStreamFilters.InsertGroup(ocgParser.SaveActivity);
+                    cs.InternalStream = PdfStreamFilters.Compress(ocgParser.SaveActivity);
                     cs[PdfNames.Filter] = PdfNames.FlateDecode;
 
                     // The new content gets the page's boxes and rotation so it sits at the same

@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Core
                     contentParser.SaveActivity.Position = 0;
 
                     PdfCosStream contentStream = new PdfCosStream();
-                    contentStream.InternalStream = PdfStreamFilters.InsertGroup(contentParser.SaveActivity);
+                    contentStream.InternalStream = PdfStreamFilters.Compress(contentParser.SaveActivity);
                     contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
                     PdfCosDictionary cosResourceDictionary = contentParser.FreeEmulator;
@@ -1584,7 +1584,7 @@ namespace Mivoza.Pdf.Core
 
             PdfCosStream xrefStream = new PdfCosStream();
             serializer.NextObjectNumber = xrefStream.ProcessDrive(serializer, serializer.NextObjectNumber);
-            xrefStream.InternalStream = PdfStreamFilters.InsertGroup(data);
+            xrefStream.InternalStream = PdfStreamFilters.Compress(data);
             xrefStream[PdfNames.Filter] = PdfNames.FlateDecode;
             xrefStream[PdfNames.Type] = PdfNames.XRef;
             xrefStream[PdfNames.W] = new PdfCosArray(new double[] { 1d, width, 1d });
@@ -1644,7 +1644,7 @@ namespace Mivoza.Pdf.Core
 
             PdfCosStream xrefStream = new PdfCosStream();
             serializer.NextObjectNumber = xrefStream.ProcessDrive(serializer, serializer.NextObjectNumber);
-            xrefStream.InternalStream = PdfStreamFilters.InsertGroup(data);
+            xrefStream.InternalStream = PdfStreamFilters.Compress(data);
             xrefStream[PdfNames.Filter] = PdfNames.FlateDecode;
             xrefStream[PdfNames.Type] = PdfNames.XRef;
             xrefStream[PdfNames.W] = new PdfCosArray(new double[] { 1d, width, 1d });

@@ -641,7 +641,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 			cosStream = new PdfCosStream();
 			cosStream.InternalStream = new PdfBlockStream();
 			cosStream.InternalStream.Write(data, 0, data.Length);
-			cosStream.InternalStream = PdfStreamFilters.InsertGroup(cosStream.InternalStream);
+			cosStream.InternalStream = PdfStreamFilters.Compress(cosStream.InternalStream);
 			cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
 		}
 

@@ -2628,7 +2628,7 @@ namespace Mivoza.Pdf.Graphics
 			// The stream is replaced by a compressed one and marked FlateDecode. ConnectRegistry
 			// clears both the filter and the content again.
 			this.contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
-			this.contentStream.InternalStream = PdfStreamFilters.InsertGroup (this.contentStream.InternalStream);
+			this.contentStream.InternalStream = PdfStreamFilters.Compress (this.contentStream.InternalStream);
 		}
 
 		/// <summary>

@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Graphics
 					formStream.InternalStream.WriteByte(0x20);
 				}
 
-				formStream.InternalStream = PdfStreamFilters.InsertGroup(formStream.InternalStream);
+				formStream.InternalStream = PdfStreamFilters.Compress(formStream.InternalStream);
 				formStream[PdfNames.Filter] = (PdfCosObject)PdfNames.FlateDecode;
 			}
 			else

@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics
             // compressed data now uses.
             this.SaveToolbar[PdfNames.Filter] = PdfNames.FlateDecode;
 
-            this.SaveToolbar.InternalStream = PdfStreamFilters.InsertGroup(this.SaveToolbar.InternalStream);
+            this.SaveToolbar.InternalStream = PdfStreamFilters.Compress(this.SaveToolbar.InternalStream);
 
             var contents = this.graphicsContainer.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
 

@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Graphics
                 int[] mySizes = new int[3];
                 PdfBlockStream pdf = PfbParser.ToggleToolbox(fontStream, out mySizes);
                 PdfCosStream fontData = new PdfCosStream();
-                fontData.InternalStream = PdfStreamFilters.InsertGroup(pdf);
+                fontData.InternalStream = PdfStreamFilters.Compress(pdf);
                 pdf.Dispose();
                 pdf = null;
 

@@ -444,14 +444,14 @@ namespace Mivoza.Pdf.Imaging
 
             PdfCosArray filterParams = new PdfCosArray();
 
-            PdfStreamFilters.ToggleToolbox(imageObject, filters, filterParams);
+            PdfStreamFilters.GetImageFilters(imageObject, filters, filterParams);
 
             if (imageObject.DisposeClient)
             {
                 dataStream.Position = imageObject.InternalStream.Position;
             }
 
-            PdfImageStream imageStream = PdfStreamFilters.BatchBuildMenu(dataStream, filters, filterParams, decodeJpeg, imageObject.DisposeClient, noSMaskInData, scanLineLength, ref width, ref height);
+            PdfImageStream imageStream = PdfStreamFilters.DecodeImageData(dataStream, filters, filterParams, decodeJpeg, imageObject.DisposeClient, noSMaskInData, scanLineLength, ref width, ref height);
 
             if (imageObject.DisposeClient)
             {

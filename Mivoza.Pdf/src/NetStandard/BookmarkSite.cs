@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.NetStandard {
             image[PdfNames.Width] = new PdfCosNumber(width);
             image[PdfNames.Height] = new PdfCosNumber(height);
             image[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
-            image.InternalStream = PdfStreamFilters.InsertGroup(GetDecodedData());
+            image.InternalStream = PdfStreamFilters.Compress(GetDecodedData());
 
             if (transparentColorIndex != -1)
             {
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.NetStandard {
             PdfCosStream colorSpace = new PdfCosStream();
 
             colorSpace[PdfNames.Filter] = PdfNames.FlateDecode;
-            colorSpace.InternalStream = PdfStreamFilters.InsertGroup(new MemoryStream(localColorTable ?? globalColorTable));
+            colorSpace.InternalStream = PdfStreamFilters.Compress(new MemoryStream(localColorTable ?? globalColorTable));
             
             var colors = new PdfCosArray();
             colors.Add(PdfNames.Indexed);

@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             PdfCosStream baseStream = new PdfCosStream();
                             baseStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                            baseStream.InternalStream = PdfStreamFilters.InsertGroup(new MemoryStream(colorChannels));
+                            baseStream.InternalStream = PdfStreamFilters.Compress(new MemoryStream(colorChannels));
                             PdfCosArray indexedColorSpaceArr = new PdfCosArray();
                             indexedColorSpaceArr.Add(PdfNames.Indexed);
                             indexedColorSpaceArr.Add(PdfNames.DeviceRGB);
@@ -619,7 +619,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                             }
                             decoder.Position = 0;
-                            imgobj.InternalStream = PdfStreamFilters.InsertGroup(decoder);
+                            imgobj.InternalStream = PdfStreamFilters.Compress(decoder);
                         }
                         imgobj[PdfNames.Filter] = PdfNames.FlateDecode;
                     }
@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.NetStandard
                             int i = 0;
                             while (i < stripsData.Count)
                             {
-                                PdfBlockStream sb = PdfStreamFilters.NavigateMemory(new MemoryStream(stripsData[i]));
+                                PdfBlockStream sb = PdfStreamFilters.Decompress(new MemoryStream(stripsData[i]));
                                 if (minSampleValue != null)
                                 {
                                     sb = this.DecodeImageStrips(sb, photometric, alphaStream);
@@ -643,7 +643,7 @@ namespace Mivoza.Pdf.NetStandard
                                 i++;
                             }
                             decoder.Position = 0;
-                            imgobj.InternalStream = PdfStreamFilters.InsertGroup(decoder);
+                            imgobj.InternalStream = PdfStreamFilters.Compress(decoder);
                         }
                         imgobj[PdfNames.Filter] = PdfNames.FlateDecode;
                     }
@@ -672,7 +672,7 @@ namespace Mivoza.Pdf.NetStandard
                                     PdfBlockStream temp
                                         = new PdfBlockStream();
                                     PdfStreamFilters
-                                        .AllocateCommand(sb, parms2, temp);
+                                        .DecodePredictor(sb, parms2, temp);
                                     sb = temp;
                                 }
                                 if (minSampleValue != null)
@@ -703,7 +703,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             else
                             {
-                                imgobj.InternalStream = PdfStreamFilters.InsertGroup(decoder);
+                                imgobj.InternalStream = PdfStreamFilters.Compress(decoder);
                             }
                         }
                         break;
@@ -794,7 +794,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (!useTable)
                 {
-                    smask.InternalStream = PdfStreamFilters.InsertGroup(alphaStream);
+                    smask.InternalStream = PdfStreamFilters.Compress(alphaStream);
                 }
 
                 imgobj[PdfNames.SMask] = smask;

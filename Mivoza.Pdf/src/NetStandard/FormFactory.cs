@@ -141,20 +141,20 @@ namespace Mivoza.Pdf.NetStandard
             imageStream.Position = 0;
 
             // decompress png image
-            PdfBlockStream streamIn = PdfStreamFilters.NavigateMemory(imageStream);
+            PdfBlockStream streamIn = PdfStreamFilters.Decompress(imageStream);
 
             imageStream.SetLength(0, false);
 
             if (interlaceMethod == 0)
             {
-                PdfStreamFilters.AllocateCommand(streamIn, decodeParm, imageStream);
+                PdfStreamFilters.DecodePredictor(streamIn, decodeParm, imageStream);
             }
             else
             {
                 int bytesPerPixel = (this.bitsPerComponent * (int)colors.Value + 7) / 8;
 
 				// unfilter content
-				PdfBlockStream decoded = PdfStreamFilters.RemoveConfig(streamIn, this.width, this.height, bytesPerPixel, imageStream);
+				PdfBlockStream decoded = PdfStreamFilters.DecodeAdam7(streamIn, this.width, this.height, bytesPerPixel, imageStream);
 			}
         }
 
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.NetStandard
                     // index color type
 
                     PdfCosStream lookupTable = new PdfCosStream();
-                    lookupTable.InternalStream = PdfStreamFilters.InsertGroup(this.paletteStream);
+                    lookupTable.InternalStream = PdfStreamFilters.Compress(this.paletteStream);
                     lookupTable[PdfNames.Filter] = PdfNames.FlateDecode;
 
                     PdfCosArray indexedColorSpace = new PdfCosArray();
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.NetStandard
 
             image[PdfNames.Filter] = PdfNames.FlateDecode;
 
-            image.InternalStream = PdfStreamFilters.InsertGroup(imageStream);
+            image.InternalStream = PdfStreamFilters.Compress(imageStream);
 
             if (alphaImageStream != null)
             {
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.NetStandard
                     smask[PdfNames.Filter] = PdfNames.FlateDecode;
                     smask[PdfNames.Subtype] = PdfNames.Image;
                     smask[PdfNames.ColorSpace] = PdfNames.DeviceGray;
-                    smask.InternalStream = PdfStreamFilters.InsertGroup(alphaImageStream);
+                    smask.InternalStream = PdfStreamFilters.Compress(alphaImageStream);
 
                     image[PdfNames.SMask] = smask;
                 }

@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                     PdfCosStream fontFile = new PdfCosStream();
 
-                                    fontFile.InternalStream = PdfStreamFilters.InsertGroup(fontData);
+                                    fontFile.InternalStream = PdfStreamFilters.Compress(fontData);
                                     fontFile[Mivoza.Pdf.Core.PdfNames.Filter] = Mivoza.Pdf.Core.PdfNames.FlateDecode;
                                     // Length1 records the uncompressed font size, which the
                                     // compressed stream alone does not give.
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.NetStandard
                                     {
                                         PdfCosStream cidSetStream = new PdfCosStream();
 
-                                        cidSetStream.InternalStream = PdfStreamFilters.InsertGroup(cidSet);
+                                        cidSetStream.InternalStream = PdfStreamFilters.Compress(cidSet);
                                         cidSetStream[Mivoza.Pdf.Core.PdfNames.Filter] = Mivoza.Pdf.Core.PdfNames.FlateDecode;
 
                                         descriptor[Mivoza.Pdf.Core.PdfNames.CIDSet] = cidSetStream;

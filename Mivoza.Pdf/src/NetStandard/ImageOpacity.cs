@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
                 softMask[Mivoza.Pdf.Core.PdfNames.Subtype] = Mivoza.Pdf.Core.PdfNames.Image;
                 softMask[Mivoza.Pdf.Core.PdfNames.ColorSpace] = Mivoza.Pdf.Core.PdfNames.DeviceGray;
                 // Data is deflated here, which is why the Filter entry above says FlateDecode.
-                softMask.InternalStream = PdfStreamFilters.InsertGroup(maskData);
+                softMask.InternalStream = PdfStreamFilters.Compress(maskData);
                 // Length must be taken after compression so it matches the stored bytes.
                 softMask[Mivoza.Pdf.Core.PdfNames.Length] = new Mivoza.Pdf.Core.Cos.PdfCosNumber(softMask.Stream.Length);
                 image[Mivoza.Pdf.Core.PdfNames.SMask] = softMask;
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            softMask.InternalStream = PdfStreamFilters.InsertGroup(decoded);
+            softMask.InternalStream = PdfStreamFilters.Compress(decoded);
             softMask[Mivoza.Pdf.Core.PdfNames.Length] = new Mivoza.Pdf.Core.Cos.PdfCosNumber(softMask.Stream.Length);
         }
     }

@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
 				// The content is stored compressed, so Filter is set to FlateDecode to match; DL
 				// and Params/Size both record the uncompressed length, e.g. a 1,000-byte array
 				// gives DL 1000 and Size 1000.
-				this.fileStream.InternalStream = PdfStreamFilters.InsertGroup(new System.IO.MemoryStream(value));
+				this.fileStream.InternalStream = PdfStreamFilters.Compress(new System.IO.MemoryStream(value));
 				this.fileStream[PdfNames.Filter] = PdfNames.FlateDecode;
 				this.fileStream[PdfNames.DL] = new PdfCosNumber(value.Length);
 				// Params may be absent in a loaded stream; it is created on demand and shared with

@@ -16,10 +16,10 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Compresses the whole input (from position 0 when it can seek) into a new stream.
 		/// </summary>
-		internal static PdfBlockStream InsertGroup(Stream input)
+		internal static PdfBlockStream Compress(Stream input)
 		{
 			PdfBlockStream output = new PdfBlockStream();
-			InsertGroup(input, output);
+			Compress(input, output);
 			output.Position = 0;
 			return output;
 		}
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Compresses the input into the output in zlib format and returns the compressed size.
 		/// </summary>
-		internal static int InsertGroup(Stream input, Stream output)
+		internal static int Compress(Stream input, Stream output)
 		{
 			if (input.CanSeek)
 			{
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Decompresses zlib (or raw deflate) data read from the input's current position. Data
 		/// cut short yields what could be decoded.
 		/// </summary>
-		internal static PdfBlockStream NavigateMemory(Stream input)
+		internal static PdfBlockStream Decompress(Stream input)
 		{
 			PdfBlockStream output = new PdfBlockStream();
 			int first = input.ReadByte();
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					case "/FlateDecode":
 					case "/Fl":
-						current = Predict(NavigateMemory(current), decodeParms);
+						current = Predict(Decompress(current), decodeParms);
 						break;
 					case "/ASCIIHexDecode":
 					case "/AHx":
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Collects the filters of an image stream and their decode parameters (a null entry where a
 		/// filter has none). Inline images may use the abbreviated keys /F and /DP.
 		/// </summary>
-		internal static void ToggleToolbox(PdfCosStream imageObject, PdfCosArray filters, PdfCosArray filterParams)
+		internal static void GetImageFilters(PdfCosStream imageObject, PdfCosArray filters, PdfCosArray filterParams)
 		{
 			PdfCosObject filterObject = imageObject[PdfNames.Filter] ?? imageObject[PdfNames.F];
 			PdfCosObject parmsObject = imageObject[PdfNames.DecodeParms] ?? imageObject[PdfNames.DP];
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// only when decodeJpeg is set; otherwise it, and the other image codecs' data (JPX, CCITT,
 		/// JBIG2), is returned still encoded. width and height are updated from a decoded JPEG.
 		/// </summary>
-		internal static PdfImageStream BatchBuildMenu(PdfStream data, PdfCosArray filters, PdfCosArray filterParams, bool decodeJpeg, bool inlineImage, bool noSMaskInData, int scanLineLength, ref int width, ref int height)
+		internal static PdfImageStream DecodeImageData(PdfStream data, PdfCosArray filters, PdfCosArray filterParams, bool decodeJpeg, bool inlineImage, bool noSMaskInData, int scanLineLength, ref int width, ref int height)
 		{
 			PdfStream current = data;
 			if (!inlineImage)
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					case "/FlateDecode":
 					case "/Fl":
-						current = Predict(NavigateMemory(current), decodeParms);
+						current = Predict(Decompress(current), decodeParms);
 						break;
 					case "/ASCIIHexDecode":
 					case "/AHx":
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Reverses the predictor named by the decode parameters and writes the rows to the output.
 		/// </summary>
-		internal static void AllocateCommand(PdfStream input, PdfCosDictionary decodeParms, PdfStream output)
+		internal static void DecodePredictor(PdfStream input, PdfCosDictionary decodeParms, PdfStream output)
 		{
 			PdfBlockStream data = input as PdfBlockStream;
 			if (data == null)
@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Undoes the PNG row filters of an Adam7 interlaced image and writes the full image rows,
 		/// left to right and top to bottom, to the output. Pixels are whole bytes (bytesPerPixel).
 		/// </summary>
-		internal static PdfBlockStream RemoveConfig(PdfStream input, int width, int height, int bytesPerPixel, PdfStream output)
+		internal static PdfBlockStream DecodeAdam7(PdfStream input, int width, int height, int bytesPerPixel, PdfStream output)
 		{
 			int[] startX = { 0, 4, 0, 2, 0, 1, 0 };
 			int[] startY = { 0, 0, 4, 0, 2, 0, 1 };

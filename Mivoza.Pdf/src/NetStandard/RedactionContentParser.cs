@@ -474,14 +474,14 @@ namespace Mivoza.Pdf.NetStandard {
                             }
                         }
 
-                        imageStream.InternalStream = PdfStreamFilters.InsertGroup(img.ImageStream);
+                        imageStream.InternalStream = PdfStreamFilters.Compress(img.ImageStream);
                         imageStream[PdfNames.Filter] = PdfNames.FlateDecode;
                         imageStream[PdfNames.DecodeParms] = null;
                     }
                 }
                 else
                 {
-                    imageStream.InternalStream = PdfStreamFilters.InsertGroup(img.ImageStream);
+                    imageStream.InternalStream = PdfStreamFilters.Compress(img.ImageStream);
                     imageStream[PdfNames.Filter] = PdfNames.FlateDecode;
                     imageStream[PdfNames.DecodeParms] = null;
                 }
@@ -669,7 +669,7 @@ namespace Mivoza.Pdf.NetStandard {
             t.SplitOptions.Position = 0;
 
             form[PdfNames.Filter] = PdfNames.FlateDecode;
-            form.InternalStream = PdfStreamFilters.InsertGroup(t.SplitOptions);
+            form.InternalStream = PdfStreamFilters.Compress(t.SplitOptions);
         }
     }
 

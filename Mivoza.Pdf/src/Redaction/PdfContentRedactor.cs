@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Redaction
 							contentStreamParser.SplitOptions.Position = 0;
 							contentStream = new PdfCosStream();
 							contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
-							contentStream.InternalStream = PdfStreamFilters.InsertGroup(contentStreamParser.SplitOptions);
+							contentStream.InternalStream = PdfStreamFilters.Compress(contentStreamParser.SplitOptions);
 
 							// The run of joined streams is replaced by one Flate-compressed stream
 							// at the index of its first element. For example, joined streams at 2,
@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.Redaction
 							// An unfiltered stream is stored raw so it stays consistent with its
 							// dictionary, which names no filter.
 							if (contentStream[PdfNames.Filter] != null)
-								contentStream.InternalStream = PdfStreamFilters.InsertGroup(contentStreamParser.SplitOptions);
+								contentStream.InternalStream = PdfStreamFilters.Compress(contentStreamParser.SplitOptions);
 							else
 								contentStream.InternalStream = contentStreamParser.SplitOptions;
 						}

@@ -513,7 +513,7 @@ namespace Mivoza.Pdf.Transforms
                 // The Filter entry is set only together with the compressed data, so the
                 // dictionary matches the stored bytes.
                 imageStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                imageStream.InternalStream = PdfStreamFilters.InsertGroup(stream);
+                imageStream.InternalStream = PdfStreamFilters.Compress(stream);
             }
             else
             {

@@ -575,7 +575,7 @@ namespace Mivoza.Pdf.Transforms
                 // Only XObject images are compressed and marked FlateDecode. Inline images get the
                 // raw bytes, which the inline path copies into ImageData.
                 cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                cosStream.InternalStream = PdfStreamFilters.InsertGroup(compressedStream);
+                cosStream.InternalStream = PdfStreamFilters.Compress(compressedStream);
             }
             else
             {

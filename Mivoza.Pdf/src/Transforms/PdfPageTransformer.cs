@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Transforms
             }
             PdfCosStream newStream = new PdfCosStream();
             newStream[PdfNames.Filter] = PdfNames.FlateDecode;
-            newStream.InternalStream = PdfStreamFilters.InsertGroup(newContent);
+            newStream.InternalStream = PdfStreamFilters.Compress(newContent);
             PdfCosArray newContents = new PdfCosArray();
             newContents.Add(newStream);
             page.ContentStreamContainer[PdfNames.Contents] = newContents;

@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Transforms
 				gray[PdfNames.ColorSpace] = PdfNames.DeviceGray;
 				// CalGray samples are already one gray component, so the data is reused and only
 				// the colour space is relabelled as DeviceGray.
-				gray.InternalStream = PdfStreamFilters.InsertGroup((Stream)visualImage.ImageStream);
+				gray.InternalStream = PdfStreamFilters.Compress((Stream)visualImage.ImageStream);
 			}
 			else if (visualImage.ColorSpace.Type == PdfColorSpaceType.Indexed)
 			{
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Transforms
 				[PdfNames.Filter] = PdfNames.FlateDecode,
 				[PdfNames.ColorSpace] = PdfNames.DeviceGray,
 				[PdfNames.BitsPerComponent] = new PdfCosNumber(8),
-				InternalStream = PdfStreamFilters.InsertGroup((Stream)grayStream)
+				InternalStream = PdfStreamFilters.Compress((Stream)grayStream)
 			};
 			return cosStreamGray;
 		}
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Transforms
 			{
 				[PdfNames.Filter] = PdfNames.FlateDecode,
 				[PdfNames.ColorSpace] = grayIndexedColorSpace.ViewAssistant,
-				InternalStream = PdfStreamFilters.InsertGroup((Stream)visualImage.ImageStream)
+				InternalStream = PdfStreamFilters.Compress((Stream)visualImage.ImageStream)
 			};
 			return grayStream;
 		}
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.Transforms
 				[PdfNames.Filter] = PdfNames.FlateDecode,
 				[PdfNames.ColorSpace] = PdfNames.DeviceGray,
 				[PdfNames.BitsPerComponent] = new PdfCosNumber(8),
-				InternalStream = PdfStreamFilters.InsertGroup((Stream)grayImageStream)
+				InternalStream = PdfStreamFilters.Compress((Stream)grayImageStream)
 			};
 			return cosStreamGray;
 		}

@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Imaging.Png
                 imgData.Write(scanline, 0, scanline.Length);
             }
 
-			imgData = PdfStreamFilters.InsertGroup(imgData);
+			imgData = PdfStreamFilters.Compress(imgData);
 
 			// write IDAT
 			long dataLength = imgData.Length;

@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Imaging.Tiff
 
                 if (pageType == TiffCompression.Deflate)
                 {
-                    dataSize = Mivoza.Pdf.NetStandard.PdfStreamFilters.InsertGroup(input, outputStream);
+                    dataSize = Mivoza.Pdf.NetStandard.PdfStreamFilters.Compress(input, outputStream);
                 }
                 else
                 {

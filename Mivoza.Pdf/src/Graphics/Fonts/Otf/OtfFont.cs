@@ -979,7 +979,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             PdfCosStream stream = new PdfCosStream();
 
             stream[PdfNames.Filter] = PdfNames.FlateDecode;
-            stream.InternalStream = PdfStreamFilters.InsertGroup(result);
+            stream.InternalStream = PdfStreamFilters.Compress(result);
 
             return stream;
         }
