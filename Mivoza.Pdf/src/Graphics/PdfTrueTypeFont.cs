@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// True if this font has kerning information and requested to apply this information.
 		/// </summary>
-		internal override bool SearchView => parentGenerator != null && parentGenerator.DetachDatabase && otfFont != null && otfFont.Tables.ContainsKey(OtfTableTag.Kern);
+		internal override bool SearchView => parentGenerator != null && parentGenerator.HasKern && otfFont != null && otfFont.Tables.ContainsKey(OtfTableTag.Kern);
 
 		internal bool JoinPackage
 		{
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// Custom tags are appended after the default set so that the parser also loads
 				// those tables.
-				OtfTableTag[] customTags = parentGenerator.AttachStub();
+				OtfTableTag[] customTags = parentGenerator.GetTableTags();
 				if (customTags.Length > 0)
 				{
 					OtfTableTag[] allTags = new OtfTableTag[tableTags.Length + customTags.Length];

@@ -79,14 +79,14 @@ namespace Mivoza.Pdf.NetStandard {
 			table.rootUserData = ClearStream( variableToken, ref table.isValid);
 
 			if (
-				(table.currentOptions == OptionsLoader.containerInitialized && propStoreMap.HideOptions)
-				|| (table.currentOptions == OptionsLoader.handlerDisposed && propStoreMap.RemoveConfig)
-				|| (table.currentOptions == OptionsLoader.fontMap && propStoreMap.ResolveMemory)
-				|| (table.currentOptions == OptionsLoader.activeTimer && propStoreMap.SortTextFile)
-				|| (table.currentOptions == OptionsLoader.parentLine && propStoreMap.FreePlugin)
-				|| (table.currentOptions == OptionsLoader.firstKeywords && propStoreMap.PublishDevice)
-				|| (table.currentOptions == OptionsLoader.dataCount && propStoreMap.Uncheck)
-				|| table.currentOptions == OptionsLoader.pathAvailable && propStoreMap.ListDevice)
+				(table.currentOptions == OptionsLoader.containerInitialized && propStoreMap.HasLang)
+				|| (table.currentOptions == OptionsLoader.handlerDisposed && propStoreMap.HasSalt)
+				|| (table.currentOptions == OptionsLoader.fontMap && propStoreMap.HasDlig)
+				|| (table.currentOptions == OptionsLoader.activeTimer && propStoreMap.HasRclt)
+				|| (table.currentOptions == OptionsLoader.parentLine && propStoreMap.HasRlig)
+				|| (table.currentOptions == OptionsLoader.firstKeywords && propStoreMap.HasCalt)
+				|| (table.currentOptions == OptionsLoader.dataCount && propStoreMap.HasLiga)
+				|| table.currentOptions == OptionsLoader.pathAvailable && propStoreMap.HasCswh)
 			{
 								// The position is saved so the caller can continue with the next
 								// sequential record after the seek below.

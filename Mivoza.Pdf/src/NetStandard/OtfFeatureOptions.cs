@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
         bool hasLiga;
         bool hasCswh;
 
-        public bool AllocateCommand
+        public bool HasCpal
         {
             get
             {
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        public bool DetachDatabase
+        public bool HasKern
         {
             get
             {
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        public bool HideOptions
+        public bool HasLang
         {
             get
             {
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        public bool RemoveConfig
+        public bool HasSalt
         {
             get
             {
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        public bool ResolveMemory
+        public bool HasDlig
         {
             get
             {
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        public bool SortTextFile
+        public bool HasRclt
         {
             get
             {
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        public bool FreePlugin
+        public bool HasRlig
         {
             get
             {
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        public bool PublishDevice
+        public bool HasCalt
         {
             get
             {
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        public bool Uncheck
+        public bool HasLiga
         {
             get
             {
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal bool ListDevice
+        internal bool HasCswh
         {
             get
             {
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal OtfTableTag[] AttachStub()
+        internal OtfTableTag[] GetTableTags()
         {
             HashSet<OtfTableTag> tableList = new HashSet<OtfTableTag>();
 

@@ -166,42 +166,42 @@ namespace Mivoza.Pdf.NetStandard
 
             test.lastData = ActivatorDictionary.CheckTreeNode(variableToken, 0, userDataLength);
 
-            if (userDataLength.HideOptions)
+            if (userDataLength.HasLang)
             {
                 test.ReduceStream(test.nextTimer, OptionsLoader.containerInitialized);
             }
 
-            if (userDataLength.RemoveConfig)
+            if (userDataLength.HasSalt)
             {
                 test.ReduceStream(test.nextReason, OptionsLoader.handlerDisposed);
             }
 
-            if (userDataLength.ResolveMemory)
+            if (userDataLength.HasDlig)
             {
                 test.ReduceStream(test.outputInstance, OptionsLoader.fontMap);
             }
 
-            if (userDataLength.SortTextFile)
+            if (userDataLength.HasRclt)
             {
                 test.ReduceStream(test.optionsHandle, OptionsLoader.activeTimer);
             }
 
-            if (userDataLength.FreePlugin)
+            if (userDataLength.HasRlig)
             {
                 test.ReduceStream(test.colorInstance, OptionsLoader.parentLine);
             }
 
-            if (userDataLength.PublishDevice)
+            if (userDataLength.HasCalt)
             {
                 test.ReduceStream(test.versionCache, OptionsLoader.firstKeywords);
             }
 
-            if (userDataLength.Uncheck)
+            if (userDataLength.HasLiga)
             {
                 test.ReduceStream(test.timerDisposed, OptionsLoader.dataCount);
             }
 
-            if (userDataLength.ListDevice)
+            if (userDataLength.HasCswh)
             {
                 test.ReduceStream(test.childFilter, OptionsLoader.pathAvailable);
             }

@@ -322,27 +322,27 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             // in the state, in the order listed; a miss stays -1 and is never substituted.
             if (glyphIndex != -1)
             {
-                if (state.HideOptions)
+                if (state.HasLang)
                 {
                     glyphIndex = ownerDocument.ProcessStream(glyphIndex);
                 }
-                else if (state.RemoveConfig)
+                else if (state.HasSalt)
                 {
                     glyphIndex = ownerDocument.UnregisterStream(glyphIndex);
                 }
-                else if (state.ResolveMemory)
+                else if (state.HasDlig)
                 {
                     glyphIndex = ownerDocument.GenerateQueue(glyphIndex);
                 }
-                else if (state.SortTextFile)
+                else if (state.HasRclt)
                 {
                     glyphIndex = ownerDocument.ExtractDisk(glyphIndex);
                 }
-                else if (state.FreePlugin)
+                else if (state.HasRlig)
                 {
                     glyphIndex = ownerDocument.DisposeConfig(glyphIndex);
                 }
-                else if (state.PublishDevice)
+                else if (state.HasCalt)
                 {
                     glyphIndex = ownerDocument.ShowCommand(glyphIndex);
                 }
@@ -362,7 +362,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             for (int i = 0; i < codes.Length; i++)
                 result[i] = LookupGlyphIndex(codes[i], state);
 
-            if (state.Uncheck)
+            if (state.HasLiga)
             {
                 ushort[] tmp = new ushort[result.Length];
 
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                 }
             }
 
-            if (state.ListDevice)
+            if (state.HasCswh)
             {
                 ushort[] tmp = new ushort[result.Length];
 
