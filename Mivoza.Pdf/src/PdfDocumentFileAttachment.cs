@@ -18,8 +18,8 @@ namespace Mivoza.Pdf
 		public PdfDocumentFileAttachment()
 		{
 			fileSpecification = new PdfFileSpecification();
-			fileSpecification.DisposeSymbol = new PdfEmbeddedFileDictionary();
-			fileSpecification.DisposeSymbol.ConnectRegistry = new PdfEmbeddedFileStream();
+			fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
+			fileSpecification.EmbeddedFiles.ConnectRegistry = new PdfEmbeddedFileStream();
 			nameKey = new PdfCosString();
 		}
 
@@ -55,10 +55,10 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public string FileName
 		{
-			get { return fileSpecification.ConnectRegistry; }
+			get { return fileSpecification.FileName; }
 			set
 			{
-				fileSpecification.ConnectRegistry = value;
+				fileSpecification.FileName = value;
 				nameKey.Value = value;
 			}
 		}
@@ -68,8 +68,8 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public string Description
 		{
-			get { return fileSpecification.UpdateActivator; }
-			set { fileSpecification.UpdateActivator = value; }
+			get { return fileSpecification.Description; }
+			set { fileSpecification.Description = value; }
 		}
 
 		/// <summary>
@@ -138,19 +138,19 @@ namespace Mivoza.Pdf
 		/// </summary>
 		private PdfEmbeddedFileStream EmbeddedFile(bool create)
 		{
-			if (fileSpecification.DisposeSymbol == null)
+			if (fileSpecification.EmbeddedFiles == null)
 			{
 				if (!create)
 				{
 					return null;
 				}
-				fileSpecification.DisposeSymbol = new PdfEmbeddedFileDictionary();
+				fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
 			}
-			if ((fileSpecification.DisposeSymbol.ConnectRegistry == null) && create)
+			if ((fileSpecification.EmbeddedFiles.ConnectRegistry == null) && create)
 			{
-				fileSpecification.DisposeSymbol.ConnectRegistry = new PdfEmbeddedFileStream();
+				fileSpecification.EmbeddedFiles.ConnectRegistry = new PdfEmbeddedFileStream();
 			}
-			return fileSpecification.DisposeSymbol.ConnectRegistry;
+			return fileSpecification.EmbeddedFiles.ConnectRegistry;
 		}
 	}
 }

@@ -111,7 +111,7 @@ namespace Mivoza.Pdf
 				for (int i = 0; i < Count; i++)
 				{
 					result.Add(this[i].ConnectRegistry);
-					result.Add(this[i].FileSpecification.BatchBuildMenu);
+					result.Add(this[i].FileSpecification.Dictionary);
 				}
 				return result;
 			}
@@ -143,9 +143,9 @@ namespace Mivoza.Pdf
 		protected override void InsertItem(int index, PdfDocumentFileAttachment item)
 		{
 			base.InsertItem(index, item);
-			if ((associatedFiles != null) && (associatedFiles.IndexOf(item.FileSpecification.BatchBuildMenu) == -1))
+			if ((associatedFiles != null) && (associatedFiles.IndexOf(item.FileSpecification.Dictionary) == -1))
 			{
-				associatedFiles.Add(item.FileSpecification.BatchBuildMenu);
+				associatedFiles.Add(item.FileSpecification.Dictionary);
 			}
 		}
 
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf
 		{
 			if (associatedFiles != null)
 			{
-				int position = associatedFiles.IndexOf(this[index].FileSpecification.BatchBuildMenu);
+				int position = associatedFiles.IndexOf(this[index].FileSpecification.Dictionary);
 				if (position != -1)
 				{
 					associatedFiles.RemoveAt(position);

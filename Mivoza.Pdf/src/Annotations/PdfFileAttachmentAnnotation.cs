@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
 			set
 			{
 				fileAttachment = value;
-				DisposeClient[PdfNames.FS] = value != null ? value.FileSpecification.BatchBuildMenu : null;
+				DisposeClient[PdfNames.FS] = value != null ? value.FileSpecification.Dictionary : null;
 			}
 		}
 

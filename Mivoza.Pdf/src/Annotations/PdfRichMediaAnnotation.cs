@@ -112,9 +112,9 @@ namespace Mivoza.Pdf.Annotations
                         {
                             if (this.content.Assets[0].DisconnectSelection != null)
                             {
-                                if (this.content.Assets[0].DisconnectSelection.DisposeSymbol != null)
+                                if (this.content.Assets[0].DisconnectSelection.EmbeddedFiles != null)
                                 {
-                                    payload = this.content.Assets[0].DisconnectSelection.DisposeSymbol.ConnectRegistry.BatchBuildMenu;
+                                    payload = this.content.Assets[0].DisconnectSelection.EmbeddedFiles.ConnectRegistry.BatchBuildMenu;
                                 }
                             }
                         }
@@ -167,9 +167,9 @@ namespace Mivoza.Pdf.Annotations
                         {
                             if (this.content.Assets[0].DisconnectSelection != null)
                             {
-                                if (this.content.Assets[0].DisconnectSelection.DisposeSymbol != null)
+                                if (this.content.Assets[0].DisconnectSelection.EmbeddedFiles != null)
                                 {
-                                    file = this.content.Assets[0].DisconnectSelection.ConnectRegistry;
+                                    file = this.content.Assets[0].DisconnectSelection.FileName;
                                 }
                             }
                         }
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // Only the file name part is kept, so a directory path is removed. This needs an
                 // asset to exist, which means FlashPayload must be set first.
-                this.content.Assets[0].DisconnectSelection.ConnectRegistry = System.IO.Path.GetFileName(value);
+                this.content.Assets[0].DisconnectSelection.FileName = System.IO.Path.GetFileName(value);
                 this.content.Assets[0].AssetName = System.IO.Path.GetFileName(value);
             }
         }

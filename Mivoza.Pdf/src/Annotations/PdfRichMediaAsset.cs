@@ -20,8 +20,8 @@ namespace Mivoza.Pdf.Annotations
 			// A new asset starts with an empty embedded file stream so the Content and Subtype
 			// setters have an object to write into.
 			_fileSpecification = new PdfFileSpecification();
-			_fileSpecification.DisposeSymbol = new PdfEmbeddedFileDictionary();
-			_fileSpecification.DisposeSymbol.ConnectRegistry = new PdfEmbeddedFileStream();
+			_fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
+			_fileSpecification.EmbeddedFiles.ConnectRegistry = new PdfEmbeddedFileStream();
 		}
 
 		/// <summary>
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return _fileSpecification.ConnectRegistry;
+				return _fileSpecification.FileName;
 			}
 			set
 			{
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					_fileSpecification.ConnectRegistry = value;
+					_fileSpecification.FileName = value;
 				}
 			}
 		}
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-					return _fileSpecification.DisposeSymbol.ConnectRegistry.BatchBuildMenu;
+					return _fileSpecification.EmbeddedFiles.ConnectRegistry.BatchBuildMenu;
 			}
 			set
 			{
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					_fileSpecification.DisposeSymbol.ConnectRegistry.BatchBuildMenu = value;
+					_fileSpecification.EmbeddedFiles.ConnectRegistry.BatchBuildMenu = value;
 				}
 			}
 		}
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return _fileSpecification.DisposeSymbol.ConnectRegistry.ConnectRegistry;
+				return _fileSpecification.EmbeddedFiles.ConnectRegistry.ConnectRegistry;
 			}
 			set
 			{
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					_fileSpecification.DisposeSymbol.ConnectRegistry.ConnectRegistry = value;
+					_fileSpecification.EmbeddedFiles.ConnectRegistry.ConnectRegistry = value;
 				}
 			}
 		}

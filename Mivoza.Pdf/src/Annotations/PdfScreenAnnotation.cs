@@ -30,8 +30,8 @@ namespace Mivoza.Pdf.Annotations
             renditionAction.Rendition = new MediaRendition();
             renditionAction.Rendition.MediaClip = new MediaClipData();
             renditionAction.Rendition.MediaClip.FileSpecification = new PdfFileSpecification();
-            renditionAction.Rendition.MediaClip.FileSpecification.DisposeSymbol = new PdfEmbeddedFileDictionary();
-            renditionAction.Rendition.MediaClip.FileSpecification.DisposeSymbol.ConnectRegistry = new PdfEmbeddedFileStream();
+            renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
+            renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.ConnectRegistry = new PdfEmbeddedFileStream();
             // The action is stored as the annotation's /A entry so that activating the annotation
             // plays the rendition.
             CosDictionary[PdfNames.A] = renditionAction.CosAction;
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // This assumes the loaded action has the full rendition chain down to the
                     // embedded file.
-                    retVal = renditionAction.Rendition.MediaClip.FileSpecification.DisposeSymbol.ConnectRegistry.BatchBuildMenu;
+                    retVal = renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.ConnectRegistry.BatchBuildMenu;
                 }
                 return retVal;
             }
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 if (renditionAction != null)
                 {
-                    renditionAction.Rendition.MediaClip.FileSpecification.DisposeSymbol.ConnectRegistry.BatchBuildMenu = value;
+                    renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.ConnectRegistry.BatchBuildMenu = value;
                 }
             }
         }
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Annotations
                 string retVal = "";
                 if (renditionAction != null)
                 {
-                    retVal = renditionAction.Rendition.MediaClip.FileSpecification.ConnectRegistry;
+                    retVal = renditionAction.Rendition.MediaClip.FileSpecification.FileName;
                 }
                 return retVal;
             }
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Annotations
                     // Only the file name part is stored, so a path such as "c:\v\a.mp4" becomes
                     // "a.mp4". The same name is used for the rendition and the media clip.
                     string tmp = System.IO.Path.GetFileName(value);
-                    renditionAction.Rendition.MediaClip.FileSpecification.ConnectRegistry = tmp;
+                    renditionAction.Rendition.MediaClip.FileSpecification.FileName = tmp;
                     renditionAction.Rendition.Name = tmp;
                     renditionAction.Rendition.MediaClip.Name = tmp;
                 }
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Annotations
                 string retVal = null;
                 if (renditionAction != null)
                 {
-                    retVal = renditionAction.Rendition.MediaClip.FileSpecification.DisposeSymbol.ConnectRegistry.ConnectRegistry;
+                    retVal = renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.ConnectRegistry.ConnectRegistry;
                 }
                 return retVal;
             }
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Annotations
                     // The MIME type is written to both the clip's content type and the embedded
                     // file subtype, so the two stay in step.
                     renditionAction.Rendition.MediaClip.ContentType = value;
-                    renditionAction.Rendition.MediaClip.FileSpecification.DisposeSymbol.ConnectRegistry.ConnectRegistry = value;
+                    renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.ConnectRegistry.ConnectRegistry = value;
                 }
             }
         }

@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard
         fileSpecification = value;
         // The clip keeps a reference to the specification's dictionary, not a copy.
         if (fileSpecification != null)
-          dictionary[Core.PdfNames.D] = fileSpecification.BatchBuildMenu;
+          dictionary[Core.PdfNames.D] = fileSpecification.Dictionary;
         else
           dictionary[Core.PdfNames.D] = null;
       }

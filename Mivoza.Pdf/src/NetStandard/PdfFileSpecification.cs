@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal PdfCosDictionary BatchBuildMenu
+		internal PdfCosDictionary Dictionary
 		{
 			get
 			{
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Gets or sets a file name associated with embedded file.
 		/// </summary>
-		internal string ConnectRegistry
+		internal string FileName
 		{
 			get
 			{
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Gets or sets a description for the embedded file.
 		/// </summary>
-		internal string UpdateActivator
+		internal string Description
 		{
 			get
 			{
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Gets or sets embedded file.
 		/// </summary>
-		internal PdfEmbeddedFileDictionary DisposeSymbol
+		internal PdfEmbeddedFileDictionary EmbeddedFiles
 		{
 			get
 			{

@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.Portfolios
 							{
 								// Reference equality picks the startup item by its file
 								// specification object, not by name.
-								if (_items.NamesArray[i + 1] == _collection.JoinProcess.FileSpecification.BatchBuildMenu)
+								if (_items.NamesArray[i + 1] == _collection.JoinProcess.FileSpecification.Dictionary)
 									_collection.DisposeSymbol[PdfNames.D] = nameString;
 							}
 						}

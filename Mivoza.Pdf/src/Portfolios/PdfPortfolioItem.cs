@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Portfolios
       var embeddedFiles = new PdfEmbeddedFileDictionary();
       embeddedFiles.ConnectRegistry = embeddedFile;
       fileSpecification = new PdfFileSpecification();
-      fileSpecification.DisposeSymbol = embeddedFiles;
+      fileSpecification.EmbeddedFiles = embeddedFiles;
       nameKey = new PdfCosString();
       var now = DateTime.Now;
       CreationDate = now;
@@ -89,8 +89,8 @@ namespace Mivoza.Pdf.Portfolios
       {
         // Returns null when any link of the chain is missing, and never creates it.
         byte[] numArray = null;
-        if (fileSpecification != null && fileSpecification.DisposeSymbol != null && fileSpecification.DisposeSymbol.ConnectRegistry != null)
-          numArray = fileSpecification.DisposeSymbol.ConnectRegistry.BatchBuildMenu;
+        if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.ConnectRegistry != null)
+          numArray = fileSpecification.EmbeddedFiles.ConnectRegistry.BatchBuildMenu;
         return numArray;
       }
       set
@@ -102,15 +102,15 @@ namespace Mivoza.Pdf.Portfolios
         // specification.
         if (fileSpecification == null)
           fileSpecification = new PdfFileSpecification();
-        if (fileSpecification.DisposeSymbol == null)
-          fileSpecification.DisposeSymbol = new PdfEmbeddedFileDictionary();
-        if (fileSpecification.DisposeSymbol.ConnectRegistry == null)
-          fileSpecification.DisposeSymbol.ConnectRegistry = new PdfEmbeddedFileStream();
-        fileSpecification.DisposeSymbol.ConnectRegistry.BatchBuildMenu = value;
+        if (fileSpecification.EmbeddedFiles == null)
+          fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
+        if (fileSpecification.EmbeddedFiles.ConnectRegistry == null)
+          fileSpecification.EmbeddedFiles.ConnectRegistry = new PdfEmbeddedFileStream();
+        fileSpecification.EmbeddedFiles.ConnectRegistry.BatchBuildMenu = value;
         // Replacing the bytes resets both the creation date and the modification date to the
         // current time.
-        fileSpecification.DisposeSymbol.ConnectRegistry.UpdateActivator = DateTime.Now;
-        fileSpecification.DisposeSymbol.ConnectRegistry.DisposeSymbol = DateTime.Now;
+        fileSpecification.EmbeddedFiles.ConnectRegistry.UpdateActivator = DateTime.Now;
+        fileSpecification.EmbeddedFiles.ConnectRegistry.DisposeSymbol = DateTime.Now;
       }
     }
 
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Portfolios
     {
       get
       {
-        return fileSpecification.ConnectRegistry;
+        return fileSpecification.FileName;
       }
       set
       {
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Portfolios
         // item's key only changes when the name really changes.
         if (!(value != FileName))
           return;
-        fileSpecification.ConnectRegistry = value;
+        fileSpecification.FileName = value;
         // The name key follows the file name, so lookups by name and the sort order both use it.
         nameKey.Value = value;
       }
@@ -137,21 +137,21 @@ namespace Mivoza.Pdf.Portfolios
       get
       {
         string str = null;
-        if (fileSpecification != null && fileSpecification.DisposeSymbol != null && fileSpecification.DisposeSymbol.ConnectRegistry != null)
-          str = fileSpecification.DisposeSymbol.ConnectRegistry.ConnectRegistry;
+        if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.ConnectRegistry != null)
+          str = fileSpecification.EmbeddedFiles.ConnectRegistry.ConnectRegistry;
         return str;
       }
       set
       {
         if (fileSpecification == null)
           fileSpecification = new PdfFileSpecification();
-        if (fileSpecification.DisposeSymbol == null)
-          fileSpecification.DisposeSymbol = new PdfEmbeddedFileDictionary();
-        if (fileSpecification.DisposeSymbol.ConnectRegistry == null)
-          fileSpecification.DisposeSymbol.ConnectRegistry = new PdfEmbeddedFileStream();
+        if (fileSpecification.EmbeddedFiles == null)
+          fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
+        if (fileSpecification.EmbeddedFiles.ConnectRegistry == null)
+          fileSpecification.EmbeddedFiles.ConnectRegistry = new PdfEmbeddedFileStream();
         // Setting the type counts as a change, so the modification date is bumped.
-        fileSpecification.DisposeSymbol.ConnectRegistry.ConnectRegistry = value;
-        fileSpecification.DisposeSymbol.ConnectRegistry.DisposeSymbol = DateTime.Now;
+        fileSpecification.EmbeddedFiles.ConnectRegistry.ConnectRegistry = value;
+        fileSpecification.EmbeddedFiles.ConnectRegistry.DisposeSymbol = DateTime.Now;
       }
     }
 
@@ -161,11 +161,11 @@ namespace Mivoza.Pdf.Portfolios
       {
         // Unlike the getters above, this one does not check for null and relies on the
         // specification existing.
-        return fileSpecification.UpdateActivator;
+        return fileSpecification.Description;
       }
       set
       {
-        fileSpecification.UpdateActivator = value;
+        fileSpecification.Description = value;
         ModifyDate = DateTime.Now;
       }
     }
@@ -176,19 +176,19 @@ namespace Mivoza.Pdf.Portfolios
       {
         // Reports MinValue when no embedded file exists yet, and never null.
         DateTime dateTime = DateTime.MinValue;
-        if (fileSpecification != null && fileSpecification.DisposeSymbol != null && fileSpecification.DisposeSymbol.ConnectRegistry != null)
-          dateTime = fileSpecification.DisposeSymbol.ConnectRegistry.UpdateActivator;
+        if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.ConnectRegistry != null)
+          dateTime = fileSpecification.EmbeddedFiles.ConnectRegistry.UpdateActivator;
         return dateTime;
       }
       set
       {
         if (fileSpecification == null)
           fileSpecification = new PdfFileSpecification();
-        if (fileSpecification.DisposeSymbol == null)
-          fileSpecification.DisposeSymbol = new PdfEmbeddedFileDictionary();
-        if (fileSpecification.DisposeSymbol.ConnectRegistry == null)
-          fileSpecification.DisposeSymbol.ConnectRegistry = new PdfEmbeddedFileStream();
-        fileSpecification.DisposeSymbol.ConnectRegistry.UpdateActivator = value;
+        if (fileSpecification.EmbeddedFiles == null)
+          fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
+        if (fileSpecification.EmbeddedFiles.ConnectRegistry == null)
+          fileSpecification.EmbeddedFiles.ConnectRegistry = new PdfEmbeddedFileStream();
+        fileSpecification.EmbeddedFiles.ConnectRegistry.UpdateActivator = value;
       }
     }
 
@@ -197,19 +197,19 @@ namespace Mivoza.Pdf.Portfolios
       get
       {
         DateTime dateTime = DateTime.MinValue;
-        if (fileSpecification != null && fileSpecification.DisposeSymbol != null && fileSpecification.DisposeSymbol.ConnectRegistry != null)
-          dateTime = fileSpecification.DisposeSymbol.ConnectRegistry.DisposeSymbol;
+        if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.ConnectRegistry != null)
+          dateTime = fileSpecification.EmbeddedFiles.ConnectRegistry.DisposeSymbol;
         return dateTime;
       }
       set
       {
         if (fileSpecification == null)
           fileSpecification = new PdfFileSpecification();
-        if (fileSpecification.DisposeSymbol == null)
-          fileSpecification.DisposeSymbol = new PdfEmbeddedFileDictionary();
-        if (fileSpecification.DisposeSymbol.ConnectRegistry == null)
-          fileSpecification.DisposeSymbol.ConnectRegistry = new PdfEmbeddedFileStream();
-        fileSpecification.DisposeSymbol.ConnectRegistry.DisposeSymbol = value;
+        if (fileSpecification.EmbeddedFiles == null)
+          fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
+        if (fileSpecification.EmbeddedFiles.ConnectRegistry == null)
+          fileSpecification.EmbeddedFiles.ConnectRegistry = new PdfEmbeddedFileStream();
+        fileSpecification.EmbeddedFiles.ConnectRegistry.DisposeSymbol = value;
       }
     }
 
@@ -228,9 +228,9 @@ namespace Mivoza.Pdf.Portfolios
         // The attributes dictionary is shared, not copied, so later edits to the attributes reach
         // the specification directly.
         if (attributes != null)
-          fileSpecification.BatchBuildMenu[Mivoza.Pdf.Core.PdfNames.CI] = attributes.Dictionary;
+          fileSpecification.Dictionary[Mivoza.Pdf.Core.PdfNames.CI] = attributes.Dictionary;
         else
-          fileSpecification.BatchBuildMenu[Mivoza.Pdf.Core.PdfNames.CI] = null;
+          fileSpecification.Dictionary[Mivoza.Pdf.Core.PdfNames.CI] = null;
       }
     }
 

@@ -102,14 +102,14 @@ namespace Mivoza.Pdf.Portfolios
       if (string.IsNullOrEmpty(newItem.NameKey.Value))
         newItem.NameKey.Value = DateTime.Now.Ticks.ToString() + Count.ToString();
       namesArray.Insert(index * 2, newItem.NameKey);
-      namesArray.Insert(index * 2 + 1, newItem.FileSpecification.BatchBuildMenu);
+      namesArray.Insert(index * 2 + 1, newItem.FileSpecification.Dictionary);
     }
 
     protected override void SetItem(int index, PdfPortfolioItem newItem)
     {
       base.SetItem(index, newItem);
       namesArray[index * 2] = newItem.NameKey;
-      namesArray[index * 2 + 1] = newItem.FileSpecification.BatchBuildMenu;
+      namesArray[index * 2 + 1] = newItem.FileSpecification.Dictionary;
     }
 
     protected override void RemoveItem(int index)
