@@ -19,7 +19,7 @@ namespace Mivoza.Pdf
 		{
 			fileSpecification = new PdfFileSpecification();
 			fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
-			fileSpecification.EmbeddedFiles.ConnectRegistry = new PdfEmbeddedFileStream();
+			fileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
 			nameKey = new PdfCosString();
 		}
 
@@ -146,11 +146,11 @@ namespace Mivoza.Pdf
 				}
 				fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
 			}
-			if ((fileSpecification.EmbeddedFiles.ConnectRegistry == null) && create)
+			if ((fileSpecification.EmbeddedFiles.EmbeddedFile == null) && create)
 			{
-				fileSpecification.EmbeddedFiles.ConnectRegistry = new PdfEmbeddedFileStream();
+				fileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
 			}
-			return fileSpecification.EmbeddedFiles.ConnectRegistry;
+			return fileSpecification.EmbeddedFiles.EmbeddedFile;
 		}
 	}
 }

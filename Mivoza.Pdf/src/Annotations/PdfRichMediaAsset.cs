@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Annotations
 			// setters have an object to write into.
 			_fileSpecification = new PdfFileSpecification();
 			_fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
-			_fileSpecification.EmbeddedFiles.ConnectRegistry = new PdfEmbeddedFileStream();
+			_fileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
 		}
 
 		/// <summary>
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-					return _fileSpecification.EmbeddedFiles.ConnectRegistry.BatchBuildMenu;
+					return _fileSpecification.EmbeddedFiles.EmbeddedFile.BatchBuildMenu;
 			}
 			set
 			{
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					_fileSpecification.EmbeddedFiles.ConnectRegistry.BatchBuildMenu = value;
+					_fileSpecification.EmbeddedFiles.EmbeddedFile.BatchBuildMenu = value;
 				}
 			}
 		}
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return _fileSpecification.EmbeddedFiles.ConnectRegistry.ConnectRegistry;
+				return _fileSpecification.EmbeddedFiles.EmbeddedFile.ConnectRegistry;
 			}
 			set
 			{
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					_fileSpecification.EmbeddedFiles.ConnectRegistry.ConnectRegistry = value;
+					_fileSpecification.EmbeddedFiles.EmbeddedFile.ConnectRegistry = value;
 				}
 			}
 		}

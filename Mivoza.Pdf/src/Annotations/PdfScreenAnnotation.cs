@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Annotations
             renditionAction.Rendition.MediaClip = new MediaClipData();
             renditionAction.Rendition.MediaClip.FileSpecification = new PdfFileSpecification();
             renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
-            renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.ConnectRegistry = new PdfEmbeddedFileStream();
+            renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
             // The action is stored as the annotation's /A entry so that activating the annotation
             // plays the rendition.
             CosDictionary[PdfNames.A] = renditionAction.CosAction;
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // This assumes the loaded action has the full rendition chain down to the
                     // embedded file.
-                    retVal = renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.ConnectRegistry.BatchBuildMenu;
+                    retVal = renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.EmbeddedFile.BatchBuildMenu;
                 }
                 return retVal;
             }
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 if (renditionAction != null)
                 {
-                    renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.ConnectRegistry.BatchBuildMenu = value;
+                    renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.EmbeddedFile.BatchBuildMenu = value;
                 }
             }
         }
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Annotations
                 string retVal = null;
                 if (renditionAction != null)
                 {
-                    retVal = renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.ConnectRegistry.ConnectRegistry;
+                    retVal = renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.EmbeddedFile.ConnectRegistry;
                 }
                 return retVal;
             }
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Annotations
                     // The MIME type is written to both the clip's content type and the embedded
                     // file subtype, so the two stay in step.
                     renditionAction.Rendition.MediaClip.ContentType = value;
-                    renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.ConnectRegistry.ConnectRegistry = value;
+                    renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.EmbeddedFile.ConnectRegistry = value;
                 }
             }
         }

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The /EF dictionary.
 		/// </summary>
-		internal PdfCosDictionary BatchBuildMenu
+		internal PdfCosDictionary Dictionary
 		{
 			get { return efDictionary; }
 		}
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The embedded file; setting it writes /F (null removes it).
 		/// </summary>
-		internal PdfEmbeddedFileStream ConnectRegistry
+		internal PdfEmbeddedFileStream EmbeddedFile
 		{
 			get { return embeddedFile; }
 			set

@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.NetStandard
 				// the dictionary.
 				if (embeddedFile != null)
 				{
-					fileSpecDictionary[PdfNames.EF] = embeddedFile.BatchBuildMenu;
+					fileSpecDictionary[PdfNames.EF] = embeddedFile.Dictionary;
 				}
 				else
 				{

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Portfolios
     {
       var embeddedFile = new PdfEmbeddedFileStream();
       var embeddedFiles = new PdfEmbeddedFileDictionary();
-      embeddedFiles.ConnectRegistry = embeddedFile;
+      embeddedFiles.EmbeddedFile = embeddedFile;
       fileSpecification = new PdfFileSpecification();
       fileSpecification.EmbeddedFiles = embeddedFiles;
       nameKey = new PdfCosString();
@@ -89,8 +89,8 @@ namespace Mivoza.Pdf.Portfolios
       {
         // Returns null when any link of the chain is missing, and never creates it.
         byte[] numArray = null;
-        if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.ConnectRegistry != null)
-          numArray = fileSpecification.EmbeddedFiles.ConnectRegistry.BatchBuildMenu;
+        if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.EmbeddedFile != null)
+          numArray = fileSpecification.EmbeddedFiles.EmbeddedFile.BatchBuildMenu;
         return numArray;
       }
       set
@@ -104,13 +104,13 @@ namespace Mivoza.Pdf.Portfolios
           fileSpecification = new PdfFileSpecification();
         if (fileSpecification.EmbeddedFiles == null)
           fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
-        if (fileSpecification.EmbeddedFiles.ConnectRegistry == null)
-          fileSpecification.EmbeddedFiles.ConnectRegistry = new PdfEmbeddedFileStream();
-        fileSpecification.EmbeddedFiles.ConnectRegistry.BatchBuildMenu = value;
+        if (fileSpecification.EmbeddedFiles.EmbeddedFile == null)
+          fileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
+        fileSpecification.EmbeddedFiles.EmbeddedFile.BatchBuildMenu = value;
         // Replacing the bytes resets both the creation date and the modification date to the
         // current time.
-        fileSpecification.EmbeddedFiles.ConnectRegistry.UpdateActivator = DateTime.Now;
-        fileSpecification.EmbeddedFiles.ConnectRegistry.DisposeSymbol = DateTime.Now;
+        fileSpecification.EmbeddedFiles.EmbeddedFile.UpdateActivator = DateTime.Now;
+        fileSpecification.EmbeddedFiles.EmbeddedFile.DisposeSymbol = DateTime.Now;
       }
     }
 
@@ -137,8 +137,8 @@ namespace Mivoza.Pdf.Portfolios
       get
       {
         string str = null;
-        if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.ConnectRegistry != null)
-          str = fileSpecification.EmbeddedFiles.ConnectRegistry.ConnectRegistry;
+        if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.EmbeddedFile != null)
+          str = fileSpecification.EmbeddedFiles.EmbeddedFile.ConnectRegistry;
         return str;
       }
       set
@@ -147,11 +147,11 @@ namespace Mivoza.Pdf.Portfolios
           fileSpecification = new PdfFileSpecification();
         if (fileSpecification.EmbeddedFiles == null)
           fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
-        if (fileSpecification.EmbeddedFiles.ConnectRegistry == null)
-          fileSpecification.EmbeddedFiles.ConnectRegistry = new PdfEmbeddedFileStream();
+        if (fileSpecification.EmbeddedFiles.EmbeddedFile == null)
+          fileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
         // Setting the type counts as a change, so the modification date is bumped.
-        fileSpecification.EmbeddedFiles.ConnectRegistry.ConnectRegistry = value;
-        fileSpecification.EmbeddedFiles.ConnectRegistry.DisposeSymbol = DateTime.Now;
+        fileSpecification.EmbeddedFiles.EmbeddedFile.ConnectRegistry = value;
+        fileSpecification.EmbeddedFiles.EmbeddedFile.DisposeSymbol = DateTime.Now;
       }
     }
 
@@ -176,8 +176,8 @@ namespace Mivoza.Pdf.Portfolios
       {
         // Reports MinValue when no embedded file exists yet, and never null.
         DateTime dateTime = DateTime.MinValue;
-        if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.ConnectRegistry != null)
-          dateTime = fileSpecification.EmbeddedFiles.ConnectRegistry.UpdateActivator;
+        if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.EmbeddedFile != null)
+          dateTime = fileSpecification.EmbeddedFiles.EmbeddedFile.UpdateActivator;
         return dateTime;
       }
       set
@@ -186,9 +186,9 @@ namespace Mivoza.Pdf.Portfolios
           fileSpecification = new PdfFileSpecification();
         if (fileSpecification.EmbeddedFiles == null)
           fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
-        if (fileSpecification.EmbeddedFiles.ConnectRegistry == null)
-          fileSpecification.EmbeddedFiles.ConnectRegistry = new PdfEmbeddedFileStream();
-        fileSpecification.EmbeddedFiles.ConnectRegistry.UpdateActivator = value;
+        if (fileSpecification.EmbeddedFiles.EmbeddedFile == null)
+          fileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
+        fileSpecification.EmbeddedFiles.EmbeddedFile.UpdateActivator = value;
       }
     }
 
@@ -197,8 +197,8 @@ namespace Mivoza.Pdf.Portfolios
       get
       {
         DateTime dateTime = DateTime.MinValue;
-        if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.ConnectRegistry != null)
-          dateTime = fileSpecification.EmbeddedFiles.ConnectRegistry.DisposeSymbol;
+        if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.EmbeddedFile != null)
+          dateTime = fileSpecification.EmbeddedFiles.EmbeddedFile.DisposeSymbol;
         return dateTime;
       }
       set
@@ -207,9 +207,9 @@ namespace Mivoza.Pdf.Portfolios
           fileSpecification = new PdfFileSpecification();
         if (fileSpecification.EmbeddedFiles == null)
           fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
-        if (fileSpecification.EmbeddedFiles.ConnectRegistry == null)
-          fileSpecification.EmbeddedFiles.ConnectRegistry = new PdfEmbeddedFileStream();
-        fileSpecification.EmbeddedFiles.ConnectRegistry.DisposeSymbol = value;
+        if (fileSpecification.EmbeddedFiles.EmbeddedFile == null)
+          fileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
+        fileSpecification.EmbeddedFiles.EmbeddedFile.DisposeSymbol = value;
       }
     }
 
