@@ -80,7 +80,7 @@ namespace Mivoza.Pdf
 			get
 			{
 				PdfEmbeddedFileStream file = EmbeddedFile(false);
-				return file != null ? file.BatchBuildMenu : null;
+				return file != null ? file.Data : null;
 			}
 			set
 			{
@@ -89,8 +89,8 @@ namespace Mivoza.Pdf
 					throw new ArgumentNullException("Payload");
 				}
 				PdfEmbeddedFileStream file = EmbeddedFile(true);
-				file.BatchBuildMenu = value;
-				file.UpdateActivator = DateTime.Now;
+				file.Data = value;
+				file.CreationDate = DateTime.Now;
 			}
 		}
 
@@ -102,9 +102,9 @@ namespace Mivoza.Pdf
 			get
 			{
 				PdfEmbeddedFileStream file = EmbeddedFile(false);
-				return file != null ? file.ConnectRegistry : null;
+				return file != null ? file.Subtype : null;
 			}
-			set { EmbeddedFile(true).ConnectRegistry = value; }
+			set { EmbeddedFile(true).Subtype = value; }
 		}
 
 		/// <summary>
@@ -115,9 +115,9 @@ namespace Mivoza.Pdf
 			get
 			{
 				PdfEmbeddedFileStream file = EmbeddedFile(false);
-				return file != null ? file.UpdateActivator : DateTime.MinValue;
+				return file != null ? file.CreationDate : DateTime.MinValue;
 			}
-			set { EmbeddedFile(true).UpdateActivator = value; }
+			set { EmbeddedFile(true).CreationDate = value; }
 		}
 
 		/// <summary>
@@ -128,9 +128,9 @@ namespace Mivoza.Pdf
 			get
 			{
 				PdfEmbeddedFileStream file = EmbeddedFile(false);
-				return file != null ? file.DisposeSymbol : DateTime.MinValue;
+				return file != null ? file.ModificationDate : DateTime.MinValue;
 			}
-			set { EmbeddedFile(true).DisposeSymbol = value; }
+			set { EmbeddedFile(true).ModificationDate = value; }
 		}
 
 		/// <summary>

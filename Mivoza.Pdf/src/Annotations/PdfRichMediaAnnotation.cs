@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Annotations
                             {
                                 if (this.content.Assets[0].DisconnectSelection.EmbeddedFiles != null)
                                 {
-                                    payload = this.content.Assets[0].DisconnectSelection.EmbeddedFiles.EmbeddedFile.BatchBuildMenu;
+                                    payload = this.content.Assets[0].DisconnectSelection.EmbeddedFiles.EmbeddedFile.Data;
                                 }
                             }
                         }

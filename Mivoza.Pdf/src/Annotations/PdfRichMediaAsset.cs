@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-					return _fileSpecification.EmbeddedFiles.EmbeddedFile.BatchBuildMenu;
+					return _fileSpecification.EmbeddedFiles.EmbeddedFile.Data;
 			}
 			set
 			{
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					_fileSpecification.EmbeddedFiles.EmbeddedFile.BatchBuildMenu = value;
+					_fileSpecification.EmbeddedFiles.EmbeddedFile.Data = value;
 				}
 			}
 		}
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return _fileSpecification.EmbeddedFiles.EmbeddedFile.ConnectRegistry;
+				return _fileSpecification.EmbeddedFiles.EmbeddedFile.Subtype;
 			}
 			set
 			{
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					_fileSpecification.EmbeddedFiles.EmbeddedFile.ConnectRegistry = value;
+					_fileSpecification.EmbeddedFiles.EmbeddedFile.Subtype = value;
 				}
 			}
 		}

@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // This assumes the loaded action has the full rendition chain down to the
                     // embedded file.
-                    retVal = renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.EmbeddedFile.BatchBuildMenu;
+                    retVal = renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.EmbeddedFile.Data;
                 }
                 return retVal;
             }
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 if (renditionAction != null)
                 {
-                    renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.EmbeddedFile.BatchBuildMenu = value;
+                    renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.EmbeddedFile.Data = value;
                 }
             }
         }
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Annotations
                 string retVal = null;
                 if (renditionAction != null)
                 {
-                    retVal = renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.EmbeddedFile.ConnectRegistry;
+                    retVal = renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.EmbeddedFile.Subtype;
                 }
                 return retVal;
             }
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Annotations
                     // The MIME type is written to both the clip's content type and the embedded
                     // file subtype, so the two stay in step.
                     renditionAction.Rendition.MediaClip.ContentType = value;
-                    renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.EmbeddedFile.ConnectRegistry = value;
+                    renditionAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.EmbeddedFile.Subtype = value;
                 }
             }
         }

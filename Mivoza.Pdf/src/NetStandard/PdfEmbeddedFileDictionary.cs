@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.NetStandard
 			set
 			{
 				embeddedFile = value;
-				efDictionary[PdfNames.F] = embeddedFile != null ? embeddedFile.DisconnectSelection : null;
+				efDictionary[PdfNames.F] = embeddedFile != null ? embeddedFile.CosStream : null;
 			}
 		}
 	}

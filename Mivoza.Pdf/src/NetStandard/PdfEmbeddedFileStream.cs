@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
 			this.fileStream = fileStream;
 		}
 
-		internal PdfCosStream DisconnectSelection
+		internal PdfCosStream CosStream
 		{
 			get
 			{
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Gets or sets byte array representation of embedded file content.
 		/// </summary>
-		internal byte[] BatchBuildMenu
+		internal byte[] Data
 		{
 			get
 			{
@@ -68,14 +68,14 @@ namespace Mivoza.Pdf.NetStandard
 				dict[PdfNames.Size] = new PdfCosNumber(value.Length);
 				// Replacing the content counts as a modification, so ModDate is updated to the
 				// current local time on every assignment.
-				this.DisposeSymbol = System.DateTime.Now;
+				this.ModificationDate = System.DateTime.Now;
 			}
 		}
 
 		/// <summary>
 		/// Gets or sets embedded file subtype.
 		/// </summary>
-		internal string ConnectRegistry
+		internal string Subtype
 		{
 			get
 			{
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Gets or sets a date and time the embedded file was created.
 		/// </summary>
-		internal DateTime UpdateActivator
+		internal DateTime CreationDate
 		{
 			get
 			{
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Gets or sets a date and time the embedded file was last modified.
 		/// </summary>
-		public DateTime DisposeSymbol
+		public DateTime ModificationDate
 		{
 			get
 			{

@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Portfolios
         // Returns null when any link of the chain is missing, and never creates it.
         byte[] numArray = null;
         if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.EmbeddedFile != null)
-          numArray = fileSpecification.EmbeddedFiles.EmbeddedFile.BatchBuildMenu;
+          numArray = fileSpecification.EmbeddedFiles.EmbeddedFile.Data;
         return numArray;
       }
       set
@@ -106,11 +106,11 @@ namespace Mivoza.Pdf.Portfolios
           fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
         if (fileSpecification.EmbeddedFiles.EmbeddedFile == null)
           fileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
-        fileSpecification.EmbeddedFiles.EmbeddedFile.BatchBuildMenu = value;
+        fileSpecification.EmbeddedFiles.EmbeddedFile.Data = value;
         // Replacing the bytes resets both the creation date and the modification date to the
         // current time.
-        fileSpecification.EmbeddedFiles.EmbeddedFile.UpdateActivator = DateTime.Now;
-        fileSpecification.EmbeddedFiles.EmbeddedFile.DisposeSymbol = DateTime.Now;
+        fileSpecification.EmbeddedFiles.EmbeddedFile.CreationDate = DateTime.Now;
+        fileSpecification.EmbeddedFiles.EmbeddedFile.ModificationDate = DateTime.Now;
       }
     }
 
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Portfolios
       {
         string str = null;
         if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.EmbeddedFile != null)
-          str = fileSpecification.EmbeddedFiles.EmbeddedFile.ConnectRegistry;
+          str = fileSpecification.EmbeddedFiles.EmbeddedFile.Subtype;
         return str;
       }
       set
@@ -150,8 +150,8 @@ namespace Mivoza.Pdf.Portfolios
         if (fileSpecification.EmbeddedFiles.EmbeddedFile == null)
           fileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
         // Setting the type counts as a change, so the modification date is bumped.
-        fileSpecification.EmbeddedFiles.EmbeddedFile.ConnectRegistry = value;
-        fileSpecification.EmbeddedFiles.EmbeddedFile.DisposeSymbol = DateTime.Now;
+        fileSpecification.EmbeddedFiles.EmbeddedFile.Subtype = value;
+        fileSpecification.EmbeddedFiles.EmbeddedFile.ModificationDate = DateTime.Now;
       }
     }
 
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Portfolios
         // Reports MinValue when no embedded file exists yet, and never null.
         DateTime dateTime = DateTime.MinValue;
         if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.EmbeddedFile != null)
-          dateTime = fileSpecification.EmbeddedFiles.EmbeddedFile.UpdateActivator;
+          dateTime = fileSpecification.EmbeddedFiles.EmbeddedFile.CreationDate;
         return dateTime;
       }
       set
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Portfolios
           fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
         if (fileSpecification.EmbeddedFiles.EmbeddedFile == null)
           fileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
-        fileSpecification.EmbeddedFiles.EmbeddedFile.UpdateActivator = value;
+        fileSpecification.EmbeddedFiles.EmbeddedFile.CreationDate = value;
       }
     }
 
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Portfolios
       {
         DateTime dateTime = DateTime.MinValue;
         if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.EmbeddedFile != null)
-          dateTime = fileSpecification.EmbeddedFiles.EmbeddedFile.DisposeSymbol;
+          dateTime = fileSpecification.EmbeddedFiles.EmbeddedFile.ModificationDate;
         return dateTime;
       }
       set
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Portfolios
           fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
         if (fileSpecification.EmbeddedFiles.EmbeddedFile == null)
           fileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
-        fileSpecification.EmbeddedFiles.EmbeddedFile.DisposeSymbol = value;
+        fileSpecification.EmbeddedFiles.EmbeddedFile.ModificationDate = value;
       }
     }
 
