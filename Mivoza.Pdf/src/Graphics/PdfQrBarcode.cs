@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics
             
             // The height in modules times the module size. For example, 29 rows at an xDimension
             // of 2 gives 58.
-            return xDimension * qrSymbol.UpdateActivator();
+            return xDimension * qrSymbol.GetHeight();
         }
 
         protected override double GetActualWidth()
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Graphics
                 qrSymbol = qrEncoder.DisconnectSelection(Data, errorCorrectionLevel, characterSet, (int)this.QuietZones.Left, (int)this.QuietZones.Right, (int)this.QuietZones.Top, (int)this.QuietZones.Bottom);
             }
 
-            return xDimension * qrSymbol.DisposeSymbol();
+            return xDimension * qrSymbol.GetWidth();
         }
 
         /// <summary>
@@ -136,13 +136,13 @@ namespace Mivoza.Pdf.Graphics
                 qrSymbol = qrEncoder.DisconnectSelection(Data, errorCorrectionLevel, characterSet, (int)this.QuietZones.Left, (int)this.QuietZones.Right, (int)this.QuietZones.Top, (int)this.QuietZones.Bottom);
             }
 
-            var matrix = qrSymbol.JoinProcess();
+            var matrix = qrSymbol.GetModules();
 
             // The background covers the whole symbol and is painted first, so the modules land on
             // top of it.
             if (backgroundColor != null)
             {
-                addressMap.ConnectRegistry(left, activeUrl, qrSymbol.DisposeSymbol() * xDimension, qrSymbol.UpdateActivator() * xDimension, backgroundColor);
+                addressMap.ConnectRegistry(left, activeUrl, qrSymbol.GetWidth() * xDimension, qrSymbol.GetHeight() * xDimension, backgroundColor);
             }
 
             if (barColor != null)

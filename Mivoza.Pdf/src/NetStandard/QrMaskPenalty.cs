@@ -29,9 +29,9 @@ namespace Mivoza.Pdf.NetStandard
         {
             int num = 0;
 
-            sbyte[][] matrix = symbol.JoinProcess();
-            int columns = symbol.DisposeSymbol();
-            int rows = symbol.UpdateActivator();
+            sbyte[][] matrix = symbol.GetModules();
+            int columns = symbol.GetWidth();
+            int rows = symbol.GetHeight();
 
             // Both loops stop one short of the edge because each block reaches one row and one
             // column further.
@@ -57,9 +57,9 @@ namespace Mivoza.Pdf.NetStandard
         internal static int BatchBuildMenu(QrModuleMatrix symbol)
         {
             int num = 0;
-            sbyte[][] matrix = symbol.JoinProcess();
-            int columns = symbol.DisposeSymbol();
-            int rows = symbol.UpdateActivator();
+            sbyte[][] matrix = symbol.GetModules();
+            int columns = symbol.GetWidth();
+            int rows = symbol.GetHeight();
 
             for (int row = 0; row < rows; row++)
             {
@@ -88,9 +88,9 @@ namespace Mivoza.Pdf.NetStandard
         internal static int ConnectRegistry(QrModuleMatrix symbol)
         {
             int num = 0;
-            sbyte[][] matrix = symbol.JoinProcess();
-            int columns = symbol.DisposeSymbol();
-            int rows = symbol.UpdateActivator();
+            sbyte[][] matrix = symbol.GetModules();
+            int columns = symbol.GetWidth();
+            int rows = symbol.GetHeight();
 
             for (int row = 0; row < rows; row++)
             {
@@ -170,9 +170,9 @@ namespace Mivoza.Pdf.NetStandard
             int num = 0;
             int num2 = 0;
             int num3 = -1;
-            int num4 = horizontal ? symbol.UpdateActivator() : symbol.DisposeSymbol();
-            int num5 = horizontal ? symbol.DisposeSymbol() : symbol.UpdateActivator();
-            sbyte[][] array = symbol.JoinProcess();
+            int num4 = horizontal ? symbol.GetHeight() : symbol.GetWidth();
+            int num5 = horizontal ? symbol.GetWidth() : symbol.GetHeight();
+            sbyte[][] array = symbol.GetModules();
 
             for (int i = 0; i < num4; ++i)
             {

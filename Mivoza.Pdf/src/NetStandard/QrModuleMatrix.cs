@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
             this.variableToken = modules;
         }
 
-        internal sbyte[][] JoinProcess()
+        internal sbyte[][] GetModules()
         {
             return this.variableToken;
         }
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Width in modules.
         /// </summary>
-        internal int DisposeSymbol()
+        internal int GetWidth()
         {
             return this.variableToken.Length > 0 ? this.variableToken[0].Length : 0;
         }
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Height in modules.
         /// </summary>
-        internal int UpdateActivator()
+        internal int GetHeight()
         {
             return this.variableToken.Length;
         }
