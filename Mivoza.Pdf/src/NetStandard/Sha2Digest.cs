@@ -16,15 +16,15 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Digest of the data.
 		/// </summary>
-		internal byte[] ViewAssistant(byte[] data)
+		internal byte[] ComputeHash(byte[] data)
 		{
-			return ViewAssistant(data, 0, data.Length);
+			return ComputeHash(data, 0, data.Length);
 		}
 
 		/// <summary>
 		/// Digest of count bytes of the data from offset.
 		/// </summary>
-		internal byte[] ViewAssistant(byte[] data, int offset, int count)
+		internal byte[] ComputeHash(byte[] data, int offset, int count)
 		{
 			using (HashAlgorithm algorithm = CreateAlgorithm())
 			{

@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Core.Security
 		private byte[] Hash(byte[] password, byte[] keySalt, byte[] userKey)
 		{
 			byte[] input = Concat(Concat(password, keySalt), userKey ?? new byte[0]);
-			byte[] hash = new Sha256Digest().ViewAssistant(input);
+			byte[] hash = new Sha256Digest().ComputeHash(input);
 			if (SaveDialog == 6)
 			{
 				hash = ComputeStrongHash(password, hash, userKey);

@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Core.Security
 				Array.Copy(bytes, 0, key, 0, count);
 				Array.Copy(vs, 0, key, count, 8);
 				Mivoza.Pdf.NetStandard.Sha256Digest sha256 = new Mivoza.Pdf.NetStandard.Sha256Digest();
-				byte[] uk = sha256.ViewAssistant(key);
+				byte[] uk = sha256.ComputeHash(key);
 
 				if (revision == 6)
 				{
@@ -658,7 +658,7 @@ namespace Mivoza.Pdf.Core.Security
 				Array.Copy(userKeyValue, 0, key, count + 8, 48);
 
 				Mivoza.Pdf.NetStandard.Sha256Digest sha256 = new Mivoza.Pdf.NetStandard.Sha256Digest();
-				byte[] uk = sha256.ViewAssistant(key);
+				byte[] uk = sha256.ComputeHash(key);
 
 				if (revision == 6)
 				{
@@ -799,7 +799,7 @@ namespace Mivoza.Pdf.Core.Security
 				}
 				#endregion
 
-				k = algorithms[mod3].ViewAssistant(tail, 0, reset);
+				k = algorithms[mod3].ComputeHash(tail, 0, reset);
 			}
 
 			if (k.Length > 32)
