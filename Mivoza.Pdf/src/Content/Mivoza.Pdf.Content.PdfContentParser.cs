@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Content
 					break;
 				}
 				Mivoza.Pdf.NetStandard.ConnectionStack connectionStack;
-				tokenLength = this.windowLength.UpdateActivator.AllocateCommand(this.workBuffer, out connectionStack);
+				tokenLength = this.windowLength.Lexer.AllocateCommand(this.workBuffer, out connectionStack);
 				if(tokenLength<0)
 				{
 					throw new Mivoza.Pdf.Core.Exceptions.PdfInvalidPageContentException("Invalid token in page content stream.");
@@ -206,11 +206,11 @@ namespace Mivoza.Pdf.Content
 						endOfContent = true;
 						break;
 					case Mivoza.Pdf.NetStandard.ConnectionStack.sessionCollection:
-						pdfCosObject = this.windowLength.SaveToolbar(this.workBuffer, 0L, 0);
+						pdfCosObject = this.windowLength.ParseArray(this.workBuffer, 0L, 0);
 						this.objectOperandList.Add(pdfCosObject);
 						break;
 					case Mivoza.Pdf.NetStandard.ConnectionStack.filterList:
-						pdfCosObject = this.windowLength.JoinProcess(this.workBuffer, 0L, 0);
+						pdfCosObject = this.windowLength.ParseDictionary(this.workBuffer, 0L, 0);
 						this.objectOperandList.Add(pdfCosObject);
 						break;
 					case Mivoza.Pdf.NetStandard.ConnectionStack.reasonHeader:
@@ -1162,16 +1162,16 @@ namespace Mivoza.Pdf.Content
 		{
 			if(imageDictionary == null)
 			{
-				imageDictionary = this.windowLength.JoinProcess(this.workBuffer, 0L, 0);
+				imageDictionary = this.windowLength.ParseDictionary(this.workBuffer, 0L, 0);
 			}
 
-			int currentByte = this.windowLength.ConnectRegistry.Peek();
+			int currentByte = this.windowLength.InputStream.Peek();
 			if(currentByte == 13 || currentByte == 10 || currentByte == 32)
 			{
-				this.windowLength.ConnectRegistry.ReadByte();
-				if(this.windowLength.ConnectRegistry.Peek() == 10)
+				this.windowLength.InputStream.ReadByte();
+				if(this.windowLength.InputStream.Peek() == 10)
 				{
-					currentByte = this.windowLength.ConnectRegistry.ReadByte();
+					currentByte = this.windowLength.InputStream.ReadByte();
 				}
 			}
 
@@ -1230,16 +1230,16 @@ namespace Mivoza.Pdf.Content
 			PdfVisualImage result = null;
 			if(decodeImageData)
 			{
-				pdfCosStream.InternalStream = this.windowLength.ConnectRegistry;
+				pdfCosStream.InternalStream = this.windowLength.InputStream;
 				pdfCosStream.DisposeClient = true;
-				long position = this.windowLength.ConnectRegistry.Position;
+				long position = this.windowLength.InputStream.Position;
 				result = Mivoza.Pdf.Imaging.PdfImageDecoder.Decode(pdfCosStream, true, true, false, imageDecoderContext);
-				long position2 = this.windowLength.ConnectRegistry.Position;
+				long position2 = this.windowLength.InputStream.Position;
 				if(position == position2)
 				{
-					this.windowLength.ConnectRegistry.Position = this.windowLength.ConnectRegistry.Position + result.ImageStream.Length;
+					this.windowLength.InputStream.Position = this.windowLength.InputStream.Position + result.ImageStream.Length;
 				}
-				currentByte = this.windowLength.ConnectRegistry.Peek();
+				currentByte = this.windowLength.InputStream.Peek();
 				if(currentByte == 73)
 				{
 					currentByte = 69;
@@ -1248,7 +1248,7 @@ namespace Mivoza.Pdf.Content
 				else if(currentByte == 69)
 				{
 					previousByte = 32;
-					this.windowLength.ConnectRegistry.ReadByte();
+					this.windowLength.InputStream.ReadByte();
 				}
 			}
 			else if(pdfCosStream[Mivoza.Pdf.Core.PdfNames.Filter] == null)
@@ -1275,21 +1275,21 @@ namespace Mivoza.Pdf.Content
 						rowLength = width* componentCount;
 						break;
 				}
-				this.windowLength.ConnectRegistry.Position += (long)(height * rowLength);
+				this.windowLength.InputStream.Position += (long)(height * rowLength);
 				currentByte = 32;
 			}
 			while(currentByte != -1)
 			{
 				if(currentByte == 69)
 				{
-					currentByte = this.windowLength.ConnectRegistry.ReadByte();
-					if(currentByte == 73 && Mivoza.Pdf.NetStandard.DirectorySet.ConnectRegistry(this.windowLength.ConnectRegistry.Peek()) && (Mivoza.Pdf.NetStandard.DirectorySet.ConnectRegistry(previousByte) || previousByte == 62 || previousByte == 126))
+					currentByte = this.windowLength.InputStream.ReadByte();
+					if(currentByte == 73 && Mivoza.Pdf.NetStandard.DirectorySet.ConnectRegistry(this.windowLength.InputStream.Peek()) && (Mivoza.Pdf.NetStandard.DirectorySet.ConnectRegistry(previousByte) || previousByte == 62 || previousByte == 126))
 					{
 						break;
 					}
 				}
 				previousByte = currentByte;
-				currentByte = this.windowLength.ConnectRegistry.ReadByte();
+				currentByte = this.windowLength.InputStream.ReadByte();
 			}
 			return result;
 		}

@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 ConnectionStack type;
 
-                CurrentDataLength = reader.UpdateActivator.AllocateCommand(currentData, out type);
+                CurrentDataLength = reader.Lexer.AllocateCommand(currentData, out type);
 
                 if (CurrentDataLength < 0)
                 {
@@ -368,7 +368,7 @@ namespace Mivoza.Pdf.NetStandard
                                 outputData[outputDataIndex++] = 0x3E;
                             }
 
-                            CurrentDataLength = reader.UpdateActivator.AllocateCommand(currentData, out type); // get next data type
+                            CurrentDataLength = reader.Lexer.AllocateCommand(currentData, out type); // get next data type
                         }
 
                         if (type == ConnectionStack.nextVersion)

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.NetStandard
                     documentId = (idArray[0] as PdfCosString).BinaryValue;
                 }
                 this.securityHandler = PdfStandardSecurityHandler.CloseSolution(encryptDictionary, documentId, password);
-                parser.DisposeSymbol = this.securityHandler;
+                parser.SecurityHandler = this.securityHandler;
             }
         }
 
@@ -488,7 +488,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         case 'n':
                             long position = input.Seek(xrefEntries[objectNumber].Offset, SeekOrigin.Begin);
-                            xrefEntries[objectNumber].ReferencedObject = parser.AllocateCommand(buffer, true, "");
+                            xrefEntries[objectNumber].ReferencedObject = parser.ParseIndirectObject(buffer, true, "");
                             PdfCosStream stream = xrefEntries[objectNumber].ReferencedObject as PdfCosStream;
                             if (stream == null)
                             {
@@ -520,7 +520,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             input.Seek(stream.AllocatePackage, SeekOrigin.Begin);
                             int streamLength = (int)length.Value;
-                            stream.InternalStream = parser.DetachDatabase(streamLength, (int)stream.RemoveStub,
+                            stream.InternalStream = parser.ReadStreamData(streamLength, (int)stream.RemoveStub,
                             (int)stream.ToggleNode, this.securityHandler, buffer);
                             continue;
 
@@ -560,7 +560,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         case 'n':
                             long position = input.Seek(xrefEntries[objectNumber].Offset, SeekOrigin.Begin);
-                            xrefEntries[objectNumber].ReferencedObject = parser.AllocateCommand(buffer, true, "");
+                            xrefEntries[objectNumber].ReferencedObject = parser.ParseIndirectObject(buffer, true, "");
                             PdfCosStream stream = xrefEntries[objectNumber].ReferencedObject as PdfCosStream;
                             if (stream == null)
                             {
@@ -597,7 +597,7 @@ namespace Mivoza.Pdf.NetStandard
                                     {
                                         long streamPosition = input.Seek(objectStream.AllocatePackage, SeekOrigin.Begin);
                                         int streamLength = (int)length.Value;
-                                        objectStream.InternalStream = parser.DetachDatabase(streamLength,
+                                        objectStream.InternalStream = parser.ReadStreamData(streamLength,
                                         (int)objectStream.RemoveStub, (int)objectStream.ToggleNode, this.securityHandler, buffer);
                                         bool removed = pendingStreams.Remove((int)objectStream.OriginalObjectNumber);
                                     }
@@ -656,7 +656,7 @@ namespace Mivoza.Pdf.NetStandard
                                     ;
                                 if (offsetIndex == sortedOffsets.Length)
                                 {
-                                    dataLength = (int)(parser.ConnectRegistry.Length - pendingStream.AllocatePackage);
+                                    dataLength = (int)(parser.InputStream.Length - pendingStream.AllocatePackage);
                                 }
                                 else
                                 {
@@ -668,7 +668,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         if (dataLength > 0)
                         {
-                            pendingStream.InternalStream = parser.DetachDatabase(dataLength, (int)pendingStream.RemoveStub,
+                            pendingStream.InternalStream = parser.ReadStreamData(dataLength, (int)pendingStream.RemoveStub,
                             (int)pendingStream.ToggleNode, securityHandler, buffer);
                             if (subtype != "/Image" & lengthGuessed)
                             {
@@ -1552,7 +1552,7 @@ namespace Mivoza.Pdf.NetStandard
         bool ReadXrefTable(byte[] tokenBuffer, int offsetShift)
         {
             ConnectionStack tokenType;
-            int tokenLength = this.parser.UpdateActivator.AllocateCommand(tokenBuffer, out tokenType);
+            int tokenLength = this.parser.Lexer.AllocateCommand(tokenBuffer, out tokenType);
             if (tokenType != ConnectionStack.categoryHandle)
             {
                 return false;
@@ -1563,19 +1563,19 @@ namespace Mivoza.Pdf.NetStandard
             char entryType;
             while (true)
             {
-                this.parser.UpdateActivator.UpdateActivator();
+                this.parser.Lexer.UpdateActivator();
                 nextByte = this.input.Peek();
                 if (nextByte < '0' || nextByte > '9')
                 {
                     break;
                 }
-                tokenLength = this.parser.UpdateActivator.AllocateCommand(tokenBuffer, out tokenType);
+                tokenLength = this.parser.Lexer.AllocateCommand(tokenBuffer, out tokenType);
                 if (tokenType != ConnectionStack.variableToken)
                 {
                     return false;
                 }
                 firstObject = (int)ActionManager.ConnectRegistry(tokenBuffer, 0, tokenLength);
-                tokenLength = this.parser.UpdateActivator.AllocateCommand(tokenBuffer, out tokenType);
+                tokenLength = this.parser.Lexer.AllocateCommand(tokenBuffer, out tokenType);
                 if (tokenType != ConnectionStack.variableToken)
                 {
                     return false;
@@ -1588,19 +1588,19 @@ namespace Mivoza.Pdf.NetStandard
                 EnsureXrefCapacity(firstObject + objectCount);
                 for (objectNumber = firstObject; objectNumber < firstObject + objectCount; objectNumber++)
                 {
-                    tokenLength = this.parser.UpdateActivator.AllocateCommand(tokenBuffer, out tokenType);
+                    tokenLength = this.parser.Lexer.AllocateCommand(tokenBuffer, out tokenType);
                     if (tokenType != ConnectionStack.variableToken)
                     {
                         return false;
                     }
                     offset = (long)ActionManager.ConnectRegistry(tokenBuffer, 0, tokenLength);
-                    tokenLength = this.parser.UpdateActivator.AllocateCommand(tokenBuffer, out tokenType);
+                    tokenLength = this.parser.Lexer.AllocateCommand(tokenBuffer, out tokenType);
                     if (tokenType != ConnectionStack.variableToken)
                     {
                         return false;
                     }
                     generation = (int)ActionManager.ConnectRegistry(tokenBuffer, 0, tokenLength);
-                    tokenLength = this.parser.UpdateActivator.AllocateCommand(tokenBuffer, out tokenType);
+                    tokenLength = this.parser.Lexer.AllocateCommand(tokenBuffer, out tokenType);
                     entryType = (char)tokenBuffer[0];
 
                     if (offset == 0 && generation == 65535 && entryType == 'f' && objectNumber == 1)
@@ -1613,17 +1613,17 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
             }
-            tokenLength = this.parser.UpdateActivator.AllocateCommand(tokenBuffer, out tokenType);
+            tokenLength = this.parser.Lexer.AllocateCommand(tokenBuffer, out tokenType);
             if (tokenType != ConnectionStack.captionHandle)
             {
                 return false;
             }
-            tokenLength = this.parser.UpdateActivator.AllocateCommand(tokenBuffer, out tokenType);
+            tokenLength = this.parser.Lexer.AllocateCommand(tokenBuffer, out tokenType);
             if (tokenType != ConnectionStack.filterList)
             {
                 return false;
             }
-            PdfCosDictionary trailerDictionary = this.parser.JoinProcess(tokenBuffer, 0, 0);
+            PdfCosDictionary trailerDictionary = this.parser.ParseDictionary(tokenBuffer, 0, 0);
             if (trailerDictionary == null)
             {
                 return false;
@@ -1636,7 +1636,7 @@ namespace Mivoza.Pdf.NetStandard
         internal bool CopyBitmap(byte[] tokenBuffer, int offsetShift)
         {
             bool loaded = false;
-            PdfCosStream xrefStream = this.parser.AllocateCommand(tokenBuffer, true, "") as PdfCosStream;
+            PdfCosStream xrefStream = this.parser.ParseIndirectObject(tokenBuffer, true, "") as PdfCosStream;
             if (xrefStream != null)
             {
                 trailers.Add(xrefStream);
@@ -1755,7 +1755,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             case 'n':
                                 this.input.Seek(entry.Offset, SeekOrigin.Begin);
-                                result = this.parser.AllocateCommand(buffer, loadStream, expectedType);
+                                result = this.parser.ParseIndirectObject(buffer, loadStream, expectedType);
                                 PdfCosStream stream = result as PdfCosStream;
                                 if ((stream != null && stream.AllocatePackage > 0) && loadStream && stream.InternalStream == null)
                                 {
@@ -1766,7 +1766,7 @@ namespace Mivoza.Pdf.NetStandard
                                         if (length != null)
                                         {
                                             long position = this.input.Seek(stream.AllocatePackage, SeekOrigin.Begin);
-                                            stream.InternalStream = this.parser.DetachDatabase((int)length.Value,
+                                            stream.InternalStream = this.parser.ReadStreamData((int)length.Value,
                                             (int)stream.RemoveStub, (int)stream.ToggleNode, handler, buffer);
                                         }
                                     }
@@ -1819,12 +1819,12 @@ namespace Mivoza.Pdf.NetStandard
             ConnectionStack tokenType;
             for (int headerIndex = 0; headerIndex < objectCount; headerIndex++)
             {
-                int tokenLength = streamParser.UpdateActivator.AllocateCommand(buffer, out tokenType);
+                int tokenLength = streamParser.Lexer.AllocateCommand(buffer, out tokenType);
                 if (tokenType == ConnectionStack.variableToken)
                 {
                     objectNumbers[headerIndex] = (int)ActionManager.ConnectRegistry(buffer, 0, tokenLength);
                 }
-                tokenLength = streamParser.UpdateActivator.AllocateCommand(buffer, out tokenType);
+                tokenLength = streamParser.Lexer.AllocateCommand(buffer, out tokenType);
                 if (tokenType == ConnectionStack.variableToken)
                 {
                     objectOffsets[headerIndex] = (int)ActionManager.ConnectRegistry(buffer, 0, tokenLength);
@@ -1838,7 +1838,7 @@ namespace Mivoza.Pdf.NetStandard
                     objectNumbers[objectIndex], xrefEntries.Length - 1));
                 }
                 long position = data.Seek(firstOffset + objectOffsets[objectIndex], SeekOrigin.Begin);
-                PdfCosObject loadedObject = streamParser.InsertGroup(buffer, objectNumbers[objectIndex]);
+                PdfCosObject loadedObject = streamParser.ParseValue(buffer, objectNumbers[objectIndex]);
                 if (xrefEntries[objectNumbers[objectIndex]].Type == 'o')
                 {
                     if (xrefEntries[objectNumbers[objectIndex]].Offset == objectStream.RemoveStub)
@@ -2119,7 +2119,7 @@ namespace Mivoza.Pdf.NetStandard
             do
             {
                 tokenPosition = this.input.Position;
-                tokenLength = parser.UpdateActivator.AllocateCommand(buffer, out tokenType);
+                tokenLength = parser.Lexer.AllocateCommand(buffer, out tokenType);
                 if (tokenType == ConnectionStack.variableToken)
                 {
                     previousNumberPosition = lastNumberPosition;
@@ -2176,7 +2176,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 if (tokenType == ConnectionStack.filterList)
                 {
-                    PdfCosDictionary trailerDictionary = parser.JoinProcess(buffer, 0, 0);
+                    PdfCosDictionary trailerDictionary = parser.ParseDictionary(buffer, 0, 0);
                     if (trailerDictionary[PdfNames.Encrypt] != null)
                     {
                         encrypt = trailerDictionary[PdfNames.Encrypt];
@@ -2233,10 +2233,10 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosDictionary dictionary = null;
             ConnectionStack tokenType;
 
-            int tokenLength = this.parser.UpdateActivator.AllocateCommand(buffer, out tokenType);
+            int tokenLength = this.parser.Lexer.AllocateCommand(buffer, out tokenType);
             if (tokenType == ConnectionStack.filterList)
             {
-                dictionary = this.parser.JoinProcess(buffer, 0, 0);
+                dictionary = this.parser.ParseDictionary(buffer, 0, 0);
                 if (dictionary == null)
                 {
                     throw new PdfInvalidDataException("Cannot parse dictionary.");
@@ -2264,7 +2264,7 @@ namespace Mivoza.Pdf.NetStandard
             while (tokenType != ConnectionStack.parentQuery && tokenType != ConnectionStack.propStoreInstance && tokenType !=
             ConnectionStack.generatorLength && tokenType != ConnectionStack.parentGenerator)
             {
-                tokenLength = this.parser.UpdateActivator.AllocateCommand(buffer, out tokenType);
+                tokenLength = this.parser.Lexer.AllocateCommand(buffer, out tokenType);
             }
 
             if (tokenType == ConnectionStack.parentQuery)
@@ -2282,7 +2282,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (streamLength > 0)
                 {
                     this.input.Position = streamStart + streamLength;
-                    int endTokenLength = this.parser.UpdateActivator.AllocateCommand(buffer, out tokenType);
+                    int endTokenLength = this.parser.Lexer.AllocateCommand(buffer, out tokenType);
                     if (tokenType != ConnectionStack.dataAvailable)
                     {
                         this.input.Position = streamStart;

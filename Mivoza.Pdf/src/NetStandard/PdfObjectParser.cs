@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private PdfSecurityHandler securityHandler;
 
-		internal PdfStream ConnectRegistry
+		internal PdfStream InputStream
 		{
 			get
 			{
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal PdfLexer UpdateActivator
+		internal PdfLexer Lexer
 		{
 			get
 			{
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal PdfSecurityHandler DisposeSymbol
+		internal PdfSecurityHandler SecurityHandler
 		{
 			get
 			{
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Returns null on any read failure or unexpected token, so a nested failure discards the
 		/// whole array.
 		/// </summary>
-		internal PdfCosArray SaveToolbar(byte[] buffer, long objectNumber, int generation)
+		internal PdfCosArray ParseArray(byte[] buffer, long objectNumber, int generation)
 		{
 			// Up to two integers are held back because they may turn out to be the object and
 			// generation numbers of an indirect reference, not plain numbers.
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.NetStandard
 					break;
 				case ConnectionStack.sessionCollection:
 				{
-					PdfCosArray childArray = SaveToolbar(buffer, objectNumber, generation);
+					PdfCosArray childArray = ParseArray(buffer, objectNumber, generation);
 					if (childArray == null)
 					{
 						return null;
@@ -181,9 +181,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Wraps the parsed entries; a null entry map is passed on unchanged to the constructor.
 		/// </summary>
-		internal PdfCosDictionary JoinProcess(byte[] buffer, long objectNumber, int generation)
+		internal PdfCosDictionary ParseDictionary(byte[] buffer, long objectNumber, int generation)
 		{
-			Dictionary<PdfCosName, PdfCosObject> value = NavigateMemory(buffer, objectNumber, generation);
+			Dictionary<PdfCosName, PdfCosObject> value = ParseDictionaryEntries(buffer, objectNumber, generation);
 			return new PdfCosDictionary(value);
 		}
 
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		private PdfCosDictionary ParseNestedDictionary(byte[] buffer, long objectNumber, int generation)
 		{
-			Dictionary<PdfCosName, PdfCosObject> value = NavigateMemory(buffer, objectNumber, generation);
+			Dictionary<PdfCosName, PdfCosObject> value = ParseDictionaryEntries(buffer, objectNumber, generation);
 			if (value == null)
 			{
 				return null;
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Reads key/value pairs after the opening token until the closing token. Returns null on
 		/// malformed input, and a repeated key keeps its last value.
 		/// </summary>
-		internal Dictionary<PdfCosName, PdfCosObject> NavigateMemory(byte[] buffer, long objectNumber, int generation)
+		internal Dictionary<PdfCosName, PdfCosObject> ParseDictionaryEntries(byte[] buffer, long objectNumber, int generation)
 		{
 			string keyName = null;
 			// A value that starts with an integer needs one token of lookahead; when that token is
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.NetStandard
 					switch (tokenType)
 					{
 					case ConnectionStack.sessionCollection:
-						node = SaveToolbar(buffer, objectNumber, generation);
+						node = ParseArray(buffer, objectNumber, generation);
 						if (node == null)
 						{
 							return null;
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Reads one value with no object header and no decryption, for data already outside the
 		/// encrypted object stream context. A dictionary is marked with the given object number.
 		/// </summary>
-		internal PdfCosObject InsertGroup(byte[] buffer, int objectNumber)
+		internal PdfCosObject ParseValue(byte[] buffer, int objectNumber)
 		{
 			PdfCosObject pdfCosObject = null;
 			ConnectionStack tokenType;
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 			case ConnectionStack.sessionCollection:
 				// Object and generation 0 are passed because these values are not decrypted.
-				pdfCosObject = SaveToolbar(buffer, 0L, 0);
+				pdfCosObject = ParseArray(buffer, 0L, 0);
 				if (pdfCosObject == null)
 				{
 					return null;
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.NetStandard
 				break;
 			case ConnectionStack.filterList:
 			{
-				Dictionary<PdfCosName, PdfCosObject> dictionary = NavigateMemory(buffer, 0L, 0);
+				Dictionary<PdfCosName, PdfCosObject> dictionary = ParseDictionaryEntries(buffer, 0L, 0);
 				if (dictionary == null)
 				{
 					return null;
@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Reads "objectNumber generation" plus the object keyword, then the value and an optional
 		/// following stream. Returns null if any part is missing or of the wrong kind.
 		/// </summary>
-		internal PdfCosObject AllocateCommand(byte[] buffer, bool loadStreamData = true, string expectedType = "")
+		internal PdfCosObject ParseIndirectObject(byte[] buffer, bool loadStreamData = true, string expectedType = "")
 		{
 			PdfCosObject pdfCosObject = null;
 			long objectNumber = 0L;
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.NetStandard
 			switch (tokenType)
 			{
 			case ConnectionStack.sessionCollection:
-				pdfCosObject = SaveToolbar(buffer, objectNumber, generation);
+				pdfCosObject = ParseArray(buffer, objectNumber, generation);
 				if (pdfCosObject == null)
 				{
 					return null;
@@ -568,7 +568,7 @@ namespace Mivoza.Pdf.NetStandard
 				int streamLength = ((PdfCosDictionary)pdfCosObject).ConnectSymbol("/Length", -1);
 				if (streamLength >= 0 && loadStreamData)
 				{
-					pdfBlockStream = DetachDatabase(streamLength, (int)objectNumber, generation, securityHandler, buffer);
+					pdfBlockStream = ReadStreamData(streamLength, (int)objectNumber, generation, securityHandler, buffer);
 				}
 			}
 			else
@@ -605,7 +605,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Copies length bytes from the current position into a new block stream, using the
 		/// caller's buffer as scratch, so its contents are overwritten.
 		/// </summary>
-		internal PdfBlockStream DetachDatabase(int length, int objectNumber, int generation, PdfSecurityHandler handler, byte[] buffer)
+		internal PdfBlockStream ReadStreamData(int length, int objectNumber, int generation, PdfSecurityHandler handler, byte[] buffer)
 		{
 			int requested = 0;
 			int read = 0;
