@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Content
 					break;
 				}
 				Mivoza.Pdf.NetStandard.ConnectionStack connectionStack;
-				tokenLength = this.windowLength.Lexer.AllocateCommand(this.workBuffer, out connectionStack);
+				tokenLength = this.windowLength.Lexer.ReadToken(this.workBuffer, out connectionStack);
 				if(tokenLength<0)
 				{
 					throw new Mivoza.Pdf.Core.Exceptions.PdfInvalidPageContentException("Invalid token in page content stream.");

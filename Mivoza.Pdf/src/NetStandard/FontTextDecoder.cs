@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 ConnectionStack type;
 
-                CurrentDataLength = reader.Lexer.AllocateCommand(currentData, out type);
+                CurrentDataLength = reader.Lexer.ReadToken(currentData, out type);
 
                 if (CurrentDataLength < 0)
                 {
@@ -368,7 +368,7 @@ namespace Mivoza.Pdf.NetStandard
                                 outputData[outputDataIndex++] = 0x3E;
                             }
 
-                            CurrentDataLength = reader.Lexer.AllocateCommand(currentData, out type); // get next data type
+                            CurrentDataLength = reader.Lexer.ReadToken(currentData, out type); // get next data type
                         }
 
                         if (type == ConnectionStack.nextVersion)
@@ -524,7 +524,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (dataSet)
                     {
-                        value = (value << 4) + PdfLexer.BatchBuildMenu(buffer[i]);
+                        value = (value << 4) + PdfLexer.HexDigitValue(buffer[i]);
                         valueBytes++;
 
                         if (valueBytes == 4 && listMode)
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (dataSet)
                     {
-                        value = (value << 4) + PdfLexer.BatchBuildMenu(buffer[i]);
+                        value = (value << 4) + PdfLexer.HexDigitValue(buffer[i]);
                         valueBytes++;
 
                         if (valueBytes == 4 && listMode)

@@ -1552,7 +1552,7 @@ namespace Mivoza.Pdf.NetStandard
         bool ReadXrefTable(byte[] tokenBuffer, int offsetShift)
         {
             ConnectionStack tokenType;
-            int tokenLength = this.parser.Lexer.AllocateCommand(tokenBuffer, out tokenType);
+            int tokenLength = this.parser.Lexer.ReadToken(tokenBuffer, out tokenType);
             if (tokenType != ConnectionStack.categoryHandle)
             {
                 return false;
@@ -1563,19 +1563,19 @@ namespace Mivoza.Pdf.NetStandard
             char entryType;
             while (true)
             {
-                this.parser.Lexer.UpdateActivator();
+                this.parser.Lexer.SkipWhitespace();
                 nextByte = this.input.Peek();
                 if (nextByte < '0' || nextByte > '9')
                 {
                     break;
                 }
-                tokenLength = this.parser.Lexer.AllocateCommand(tokenBuffer, out tokenType);
+                tokenLength = this.parser.Lexer.ReadToken(tokenBuffer, out tokenType);
                 if (tokenType != ConnectionStack.variableToken)
                 {
                     return false;
                 }
                 firstObject = (int)ActionManager.ConnectRegistry(tokenBuffer, 0, tokenLength);
-                tokenLength = this.parser.Lexer.AllocateCommand(tokenBuffer, out tokenType);
+                tokenLength = this.parser.Lexer.ReadToken(tokenBuffer, out tokenType);
                 if (tokenType != ConnectionStack.variableToken)
                 {
                     return false;
@@ -1588,19 +1588,19 @@ namespace Mivoza.Pdf.NetStandard
                 EnsureXrefCapacity(firstObject + objectCount);
                 for (objectNumber = firstObject; objectNumber < firstObject + objectCount; objectNumber++)
                 {
-                    tokenLength = this.parser.Lexer.AllocateCommand(tokenBuffer, out tokenType);
+                    tokenLength = this.parser.Lexer.ReadToken(tokenBuffer, out tokenType);
                     if (tokenType != ConnectionStack.variableToken)
                     {
                         return false;
                     }
                     offset = (long)ActionManager.ConnectRegistry(tokenBuffer, 0, tokenLength);
-                    tokenLength = this.parser.Lexer.AllocateCommand(tokenBuffer, out tokenType);
+                    tokenLength = this.parser.Lexer.ReadToken(tokenBuffer, out tokenType);
                     if (tokenType != ConnectionStack.variableToken)
                     {
                         return false;
                     }
                     generation = (int)ActionManager.ConnectRegistry(tokenBuffer, 0, tokenLength);
-                    tokenLength = this.parser.Lexer.AllocateCommand(tokenBuffer, out tokenType);
+                    tokenLength = this.parser.Lexer.ReadToken(tokenBuffer, out tokenType);
                     entryType = (char)tokenBuffer[0];
 
                     if (offset == 0 && generation == 65535 && entryType == 'f' && objectNumber == 1)
@@ -1613,12 +1613,12 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
             }
-            tokenLength = this.parser.Lexer.AllocateCommand(tokenBuffer, out tokenType);
+            tokenLength = this.parser.Lexer.ReadToken(tokenBuffer, out tokenType);
             if (tokenType != ConnectionStack.captionHandle)
             {
                 return false;
             }
-            tokenLength = this.parser.Lexer.AllocateCommand(tokenBuffer, out tokenType);
+            tokenLength = this.parser.Lexer.ReadToken(tokenBuffer, out tokenType);
             if (tokenType != ConnectionStack.filterList)
             {
                 return false;
@@ -1819,12 +1819,12 @@ namespace Mivoza.Pdf.NetStandard
             ConnectionStack tokenType;
             for (int headerIndex = 0; headerIndex < objectCount; headerIndex++)
             {
-                int tokenLength = streamParser.Lexer.AllocateCommand(buffer, out tokenType);
+                int tokenLength = streamParser.Lexer.ReadToken(buffer, out tokenType);
                 if (tokenType == ConnectionStack.variableToken)
                 {
                     objectNumbers[headerIndex] = (int)ActionManager.ConnectRegistry(buffer, 0, tokenLength);
                 }
-                tokenLength = streamParser.Lexer.AllocateCommand(buffer, out tokenType);
+                tokenLength = streamParser.Lexer.ReadToken(buffer, out tokenType);
                 if (tokenType == ConnectionStack.variableToken)
                 {
                     objectOffsets[headerIndex] = (int)ActionManager.ConnectRegistry(buffer, 0, tokenLength);
@@ -2119,7 +2119,7 @@ namespace Mivoza.Pdf.NetStandard
             do
             {
                 tokenPosition = this.input.Position;
-                tokenLength = parser.Lexer.AllocateCommand(buffer, out tokenType);
+                tokenLength = parser.Lexer.ReadToken(buffer, out tokenType);
                 if (tokenType == ConnectionStack.variableToken)
                 {
                     previousNumberPosition = lastNumberPosition;
@@ -2233,7 +2233,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosDictionary dictionary = null;
             ConnectionStack tokenType;
 
-            int tokenLength = this.parser.Lexer.AllocateCommand(buffer, out tokenType);
+            int tokenLength = this.parser.Lexer.ReadToken(buffer, out tokenType);
             if (tokenType == ConnectionStack.filterList)
             {
                 dictionary = this.parser.ParseDictionary(buffer, 0, 0);
@@ -2264,7 +2264,7 @@ namespace Mivoza.Pdf.NetStandard
             while (tokenType != ConnectionStack.parentQuery && tokenType != ConnectionStack.propStoreInstance && tokenType !=
             ConnectionStack.generatorLength && tokenType != ConnectionStack.parentGenerator)
             {
-                tokenLength = this.parser.Lexer.AllocateCommand(buffer, out tokenType);
+                tokenLength = this.parser.Lexer.ReadToken(buffer, out tokenType);
             }
 
             if (tokenType == ConnectionStack.parentQuery)
@@ -2282,7 +2282,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (streamLength > 0)
                 {
                     this.input.Position = streamStart + streamLength;
-                    int endTokenLength = this.parser.Lexer.AllocateCommand(buffer, out tokenType);
+                    int endTokenLength = this.parser.Lexer.ReadToken(buffer, out tokenType);
                     if (tokenType != ConnectionStack.dataAvailable)
                     {
                         this.input.Position = streamStart;

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// True for the ASCII hex digits 0-9, A-F and a-f.
 		/// </summary>
-		internal static bool DisconnectSelection(int value)
+		internal static bool IsHexDigit(int value)
 		{
 			return ((value >= 48 && value <= 57) || (value >= 65 && value <= 70)) || (value >= 97 && value <= 102);
 		}
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Returns the hex digit's value, for example 'c' (99) gives 12. Any non-hex byte gives 0.
 		/// </summary>
-		internal static int BatchBuildMenu(int value)
+		internal static int HexDigitValue(int value)
 		{
 			if (value >= 48 && value <= 57)
 			{
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Maps a keyword to its token type. Matching is case-sensitive, and unknown or empty text
 		/// gives idCount.
 		/// </summary>
-		internal static ConnectionStack ConnectRegistry(byte[] buffer, int length)
+		internal static ConnectionStack GetKeywordType(byte[] buffer, int length)
 		{
 			if (length > 0)
 			{
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.NetStandard
 			return ConnectionStack.idCount;
 		}
 
-		internal void UpdateActivator()
+		internal void SkipWhitespace()
 		{
 			int num;
 			bool flag;
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Skips to the end of a comment line. CR, LF or end of stream ends it, and a CRLF pair
 		/// leaves its LF unread.
 		/// </summary>
-		internal void DisposeSymbol()
+		internal void SkipComment()
 		{
 			int num;
 			do
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// '.' is seen. Signs are accepted anywhere in the integer part, and only digits are taken
 		/// after the point.
 		/// </summary>
-		internal int SaveToolbar(byte[] buffer, out ConnectionStack tokenType)
+		internal int ReadNumber(byte[] buffer, out ConnectionStack tokenType)
 		{
 			int num = 0;
 			tokenType = ConnectionStack.variableToken;
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Reads a name token up to whitespace or a delimiter, which is pushed back. "#xx" with two
 		/// hex digits becomes one byte, for example "#20" gives 0x20.
 		/// </summary>
-		internal int JoinProcess(byte[] buffer)
+		internal int ReadName(byte[] buffer)
 		{
 			int num = 0;
 			bool flag = false;
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.NetStandard
 						buffer[num++] = (byte)high;
 						flag = true;
 					}
-					else if (!PdfLexer.DisconnectSelection(high))
+					else if (!PdfLexer.IsHexDigit(high))
 					{
 						// A '#' not followed by a hex digit is kept literally. Two or three bytes
 						// are written per escape; if they do not fit, the escape is returned to
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.NetStandard
 							buffer[num++] = (byte)high;
 							flag = true;
 						}
-						else if (!PdfLexer.DisconnectSelection(low))
+						else if (!PdfLexer.IsHexDigit(low))
 						{
 							if (num + 3 > buffer.Length)
 							{
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 						else
 						{
-							buffer[num++] = (byte)((PdfLexer.BatchBuildMenu(high) << 4) + PdfLexer.BatchBuildMenu(low));
+							buffer[num++] = (byte)((PdfLexer.HexDigitValue(high) << 4) + PdfLexer.HexDigitValue(low));
 						}
 					}
 					break;
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// are kept, and the closing one is not stored. Returns the length, or 0 if the buffer
 		/// fills first.
 		/// </summary>
-		internal int NavigateMemory(byte[] buffer)
+		internal int ReadLiteralString(byte[] buffer)
 		{
 			int num = 0;
 			int depth = 1;
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Reads a hex string up to '&gt;'. Non-hex bytes are skipped. A final odd digit is
 		/// dropped, not padded. Returns 0 if the buffer fills before '&gt;'.
 		/// </summary>
-		internal int InsertGroup(byte[] buffer)
+		internal int ReadHexString(byte[] buffer)
 		{
 			int num = 0;
 			bool flag = false;
@@ -425,16 +425,16 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					return num;
 				}
-				if (PdfLexer.DisconnectSelection(num3))
+				if (PdfLexer.IsHexDigit(num3))
 				{
 					if (flag)
 					{
-						buffer[num] = (byte)(num2 * 16 + PdfLexer.BatchBuildMenu(num3));
+						buffer[num] = (byte)(num2 * 16 + PdfLexer.HexDigitValue(num3));
 						num++;
 					}
 					else
 					{
-						num2 = PdfLexer.BatchBuildMenu(num3);
+						num2 = PdfLexer.HexDigitValue(num3);
 					}
 					flag = !flag;
 				}
@@ -446,7 +446,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Returns the next token's length and type. Whitespace and comments loop back, and a stray
 		/// ')' or single '&gt;' returns -1.
 		/// </summary>
-		internal int AllocateCommand(byte[] buffer, out ConnectionStack tokenType)
+		internal int ReadToken(byte[] buffer, out ConnectionStack tokenType)
 		{
 			int num = 0;
 			while (true)
@@ -463,13 +463,13 @@ namespace Mivoza.Pdf.NetStandard
 				case 12:
 				case 13:
 				case 32:
-					this.UpdateActivator();
+					this.SkipWhitespace();
 					break;
 				case 37:
-					this.DisposeSymbol();
+					this.SkipComment();
 					break;
 				case 40:
-					num = this.NavigateMemory(buffer);
+					num = this.ReadLiteralString(buffer);
 					tokenType = ConnectionStack.generator;
 					return num;
 				case 41:
@@ -491,10 +491,10 @@ namespace Mivoza.Pdf.NetStandard
 					// The first byte is pushed back so SaveToolbar reads the sign, point or digit
 					// itself.
 					this.stream.Seek(-1L, SeekOrigin.Current);
-					num = this.SaveToolbar(buffer, out tokenType);
+					num = this.ReadNumber(buffer, out tokenType);
 					return num;
 				case 47:
-					num = this.JoinProcess(buffer);
+					num = this.ReadName(buffer);
 					tokenType = ConnectionStack.reasonHeader;
 					return num;
 				case 60:
@@ -508,7 +508,7 @@ namespace Mivoza.Pdf.NetStandard
 						// A single '<' starts a hex string, so the second byte is returned to the
 						// stream.
 						this.stream.Seek(-1L, SeekOrigin.Current);
-						num = this.InsertGroup(buffer);
+						num = this.ReadHexString(buffer);
 						tokenType = ConnectionStack.generator;
 					}
 					return num;
@@ -535,8 +535,8 @@ namespace Mivoza.Pdf.NetStandard
 					return num;
 				default:
 					this.stream.Seek(-1L, SeekOrigin.Current);
-					num = this.JoinProcess(buffer);
-					tokenType = PdfLexer.ConnectRegistry(buffer, num);
+					num = this.ReadName(buffer);
+					tokenType = PdfLexer.GetKeywordType(buffer, num);
 					return num;
 				}
 			}

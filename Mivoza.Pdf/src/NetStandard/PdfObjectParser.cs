@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard
 			while (true)
 			{
 				ConnectionStack tokenType;
-				int tokenLength = lexer.AllocateCommand(buffer, out tokenType);
+				int tokenLength = lexer.ReadToken(buffer, out tokenType);
 				if (tokenLength < 0)
 				{
 					return null;
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.NetStandard
 			while (true)
 			{
 				ConnectionStack tokenType;
-				int tokenLength = lexer.AllocateCommand(buffer, out tokenType);
+				int tokenLength = lexer.ReadToken(buffer, out tokenType);
 				if (tokenLength < 0)
 				{
 					return null;
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.NetStandard
 						return null;
 					}
 					keyName = PdfWinAnsiEncoding.FreePlugin.HideOptions(buffer, 0, tokenLength);
-					tokenLength = lexer.AllocateCommand(buffer, out tokenType);
+					tokenLength = lexer.ReadToken(buffer, out tokenType);
 					if (tokenLength < 0)
 					{
 						return null;
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.NetStandard
 					case ConnectionStack.variableToken:
 					{
 						long firstNumber = (long)ActionManager.ConnectRegistry(buffer, 0, tokenLength);
-						tokenLength = lexer.AllocateCommand(buffer, out tokenType);
+						tokenLength = lexer.ReadToken(buffer, out tokenType);
 						if (tokenLength < 0)
 						{
 							return null;
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.NetStandard
 						if (tokenType == ConnectionStack.variableToken)
 						{
 							long secondNumber = (long)ActionManager.ConnectRegistry(buffer, 0, tokenLength);
-							tokenLength = lexer.AllocateCommand(buffer, out tokenType);
+							tokenLength = lexer.ReadToken(buffer, out tokenType);
 							if (tokenLength < 0)
 							{
 								return null;
@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			PdfCosObject pdfCosObject = null;
 			ConnectionStack tokenType;
-			int tokenLength = lexer.AllocateCommand(buffer, out tokenType);
+			int tokenLength = lexer.ReadToken(buffer, out tokenType);
 			if (tokenLength < 0)
 			{
 				return null;
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.NetStandard
 			long streamOffset = 0L;
 			PdfBlockStream pdfBlockStream = null;
 			ConnectionStack tokenType;
-			int tokenLength = lexer.AllocateCommand(buffer, out tokenType);
+			int tokenLength = lexer.ReadToken(buffer, out tokenType);
 			if (tokenLength < 0)
 			{
 				return null;
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			// Numbers are truncated to int when cast, so fractional input is not rejected.
 			objectNumber = (int)ActionManager.ConnectRegistry(buffer, 0, tokenLength);
-			tokenLength = lexer.AllocateCommand(buffer, out tokenType);
+			tokenLength = lexer.ReadToken(buffer, out tokenType);
 			if (tokenLength < 0)
 			{
 				return null;
@@ -428,7 +428,7 @@ namespace Mivoza.Pdf.NetStandard
 				return null;
 			}
 			generation = (int)ActionManager.ConnectRegistry(buffer, 0, tokenLength);
-			tokenLength = lexer.AllocateCommand(buffer, out tokenType);
+			tokenLength = lexer.ReadToken(buffer, out tokenType);
 			if (tokenLength < 0)
 			{
 				return null;
@@ -437,7 +437,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				return null;
 			}
-			tokenLength = lexer.AllocateCommand(buffer, out tokenType);
+			tokenLength = lexer.ReadToken(buffer, out tokenType);
 			if (tokenLength < 0)
 			{
 				return null;
@@ -502,7 +502,7 @@ namespace Mivoza.Pdf.NetStandard
 			case ConnectionStack.variableToken:
 			{
 				int firstNumber = (int)ActionManager.ConnectRegistry(buffer, 0, tokenLength);
-				tokenLength = lexer.AllocateCommand(buffer, out tokenType);
+				tokenLength = lexer.ReadToken(buffer, out tokenType);
 				if (tokenLength < 0)
 				{
 					return null;
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.NetStandard
 				if (tokenType == ConnectionStack.variableToken)
 				{
 					int secondNumber = (int)ActionManager.ConnectRegistry(buffer, 0, tokenLength);
-					tokenLength = lexer.AllocateCommand(buffer, out tokenType);
+					tokenLength = lexer.ReadToken(buffer, out tokenType);
 					if (tokenLength < 0)
 					{
 						return null;
@@ -540,7 +540,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			if (!nextTokenRead)
 			{
-				tokenLength = lexer.AllocateCommand(buffer, out tokenType);
+				tokenLength = lexer.ReadToken(buffer, out tokenType);
 				if (tokenLength < 0)
 				{
 					return null;

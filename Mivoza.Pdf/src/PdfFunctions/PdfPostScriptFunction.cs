@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.PdfFunctions {
             Operation operation = null;
 
             while (success) {
-               length = lexer.AllocateCommand(buffer, out tokenType);
+               length = lexer.ReadToken(buffer, out tokenType);
                if (length < 0) {
                   success = false;
                   break;
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.PdfFunctions {
             int firstBlockIndex = -1;
             int secondBlockIndex = -1;
             while (success) {
-               length = lexer.AllocateCommand(buffer, out tokenType);
+               length = lexer.ReadToken(buffer, out tokenType);
                if (length < 0) {
                   success = false;
                   break;
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.PdfFunctions {
                      firstBlockIndex = program.Count;
                      success = ParseFlatProgram(lexer, buffer);
                      if (success) {
-                        length = lexer.AllocateCommand(buffer, out tokenType);
+                        length = lexer.ReadToken(buffer, out tokenType);
                         if (length < 0) {
                            success = false;
                         } else {
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.PdfFunctions {
                               secondBlockIndex = program.Count;
                               success = ParseFlatProgram(lexer, buffer);
                               if (!success) break;
-                              length = lexer.AllocateCommand(buffer, out tokenType);
+                              length = lexer.ReadToken(buffer, out tokenType);
                               if (length < 0) {
                                  success = false;
                                  break;
