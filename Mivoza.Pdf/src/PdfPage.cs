@@ -466,7 +466,7 @@ namespace Mivoza.Pdf
 						annotation = m_fields.InsertGroup(annotDictionary);
 						if (annotation == null)
 						{
-							PdfField field = PdfFormFieldHelper.JoinProcess(annotDictionary, false);
+							PdfField field = PdfFormFieldHelper.CreateField(annotDictionary, false);
 							if (field.Widgets.Count > 0)
 							{
 								annotation = field.Widgets[0];
@@ -518,13 +518,13 @@ namespace Mivoza.Pdf
 			{
 				if (m_annotations[i].DisposeClient.AllocateControl("/Subtype", "") == "/Widget")
 				{
-					PdfCosDictionary fieldDictionary = PdfFormFieldHelper.UpdateActivator(m_annotations[i].DisposeClient);
+					PdfCosDictionary fieldDictionary = PdfFormFieldHelper.GetQualifiedCopy(m_annotations[i].DisposeClient);
 					if (fieldDictionary != null)
 					{
 						// The field dictionary is given a link to the AcroForm before the field is
 						// created.
 						fieldDictionary[PdfNames.AcroForm] = acroForm;
-						PdfField field = PdfFormFieldHelper.JoinProcess(fieldDictionary, true);
+						PdfField field = PdfFormFieldHelper.CreateField(fieldDictionary, true);
 						m_annotations[i] = field.Widgets[0];
 						m_fields.Add(field);
 					}

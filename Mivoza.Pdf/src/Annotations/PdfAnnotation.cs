@@ -758,7 +758,7 @@ namespace Mivoza.Pdf.Annotations
 
     internal virtual PdfCosStream HideQueue()
     {
-      return PdfFormFieldHelper.AllocateCommand(this, annotationDictionary);
+      return PdfFormFieldHelper.GetAppearanceStream(this, annotationDictionary);
     }
 
     internal virtual void DeleteLine()

@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				string operations = PdfFormFieldHelper.BatchBuildMenu(this.DisposeClient);
+				string operations = PdfFormFieldHelper.GetDefaultAppearance(this.DisposeClient);
 				if (operations != string.Empty)
 				{
 					string[] items = operations.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -448,7 +448,7 @@ namespace Mivoza.Pdf.Annotations
 
 			string fontResourceName = string.Empty;
 			double fontSize = 0;
-			string operations = PdfFormFieldHelper.BatchBuildMenu(this.DisposeClient);
+			string operations = PdfFormFieldHelper.GetDefaultAppearance(this.DisposeClient);
 			if (operations != string.Empty)
 			{
 				// The tokens are split on '/' as well, so the resource name is stored without its
@@ -473,7 +473,7 @@ namespace Mivoza.Pdf.Annotations
 			// dictionary, that value is null.
 			if (fontResourceName != string.Empty)
 			{
-				PdfCosDictionary dictionary = PdfFormFieldHelper.ConnectRegistry(this.DisposeClient, fontResourceName);
+				PdfCosDictionary dictionary = PdfFormFieldHelper.FindFontDictionary(this.DisposeClient, fontResourceName);
 				if (dictionary != null)
 				{
 					this.textFont = PdfFont.FreeDevice(dictionary);

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Forms
 			CosDictionary[PdfNames.V] = PdfNames.Off;
 			CosDictionary[PdfNames.Kids] = new PdfCosArray();
 
-			FreePlugin = PdfFormFieldHelper.SaveToolbar(CosDictionary);
+			FreePlugin = PdfFormFieldHelper.ExpandDottedName(CosDictionary);
 		}
 
 		internal PdfCheckBoxField(string name, PdfCosDictionary dictionary, bool isHierarchical) : base(name)
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Forms
 			if (isHierarchical)
 			{
 				this.name = name;
-				FreePlugin = PdfFormFieldHelper.SaveToolbar(CosDictionary);
+				FreePlugin = PdfFormFieldHelper.ExpandDottedName(CosDictionary);
 			}
 
 			ViewAssistant();

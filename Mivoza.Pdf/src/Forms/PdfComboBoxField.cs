@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Forms
             SortTextFile[PdfNames.BS] = borderStyle;
             // The root dictionary is worked out only after /T is set, because the lookup walks the
             // dictionary that now carries the name.
-            FreePlugin = PdfFormFieldHelper.SaveToolbar(SortTextFile);
+            FreePlugin = PdfFormFieldHelper.ExpandDottedName(SortTextFile);
 
             // Widgets are built from the dictionary just filled in; since /Subtype is /Widget,
             // exactly one widget is made.
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Forms
             if (isRootField)
             {
                 name = fieldName;
-                FreePlugin = PdfFormFieldHelper.SaveToolbar(SortTextFile);
+                FreePlugin = PdfFormFieldHelper.ExpandDottedName(SortTextFile);
             }
 
             ViewAssistant();

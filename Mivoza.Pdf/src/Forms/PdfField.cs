@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Forms
                 SortTextFile[PdfNames.T] = new PdfCosString(value);
                 // The root dictionary is worked out again because the new /T can change which
                 // dictionary is the root.
-                rootDictionary = PdfFormFieldHelper.SaveToolbar(cosDictionary);
+                rootDictionary = PdfFormFieldHelper.ExpandDottedName(cosDictionary);
 
                 if (Form != null)
                 {
@@ -579,7 +579,7 @@ namespace Mivoza.Pdf.Forms
                     }
                 }
 
-                PdfCosDictionary ancestor = PdfFormFieldHelper.ToggleToolbox(cosDictionary);
+                PdfCosDictionary ancestor = PdfFormFieldHelper.SplitWidget(cosDictionary);
                 if (ancestor != null)
                 {
                     widgets[0].DisposeClient = ancestor;

@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Forms
 
                 // The text colour is read back from the default appearance string, scanning tokens
                 // from the end so the last colour operator wins.
-                string regionList = PdfFormFieldHelper.BatchBuildMenu(DisposeClient);
+                string regionList = PdfFormFieldHelper.GetDefaultAppearance(DisposeClient);
                 if (regionList != "")
                 {
                     string[] tokens = regionList.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -670,7 +670,7 @@ namespace Mivoza.Pdf.Forms
             // string.
             base.ReduceConfig();
 
-            string regionList = PdfFormFieldHelper.BatchBuildMenu(DisposeClient);
+            string regionList = PdfFormFieldHelper.GetDefaultAppearance(DisposeClient);
             if (regionList != "")
             {
                 string[] tokens = regionList.Split(new char[] { ' ', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
@@ -693,7 +693,7 @@ namespace Mivoza.Pdf.Forms
 
             if (fontResourceName != "")
             {
-                PdfCosDictionary fontDictionary = PdfFormFieldHelper.ConnectRegistry(DisposeClient, fontResourceName);
+                PdfCosDictionary fontDictionary = PdfFormFieldHelper.FindFontDictionary(DisposeClient, fontResourceName);
                 if (fontDictionary != null)
                 {
                     this.font = PdfFont.FreeDevice(fontDictionary);

@@ -171,8 +171,8 @@ namespace Mivoza.Pdf.Forms
 						// onto that node rather than adding a second node with the same /T.
 						if (i + 1 == fieldHierarchy.Count)
 						{
-							PdfFormFieldHelper.ToggleToolbox(pdfCosDictionary);
-							PdfCosDictionary pdfCosDictionary3 = PdfFormFieldHelper.ToggleToolbox(fieldHierarchy[i]);
+							PdfFormFieldHelper.SplitWidget(pdfCosDictionary);
+							PdfCosDictionary pdfCosDictionary3 = PdfFormFieldHelper.SplitWidget(fieldHierarchy[i]);
 							PdfCosArray pdfCosArray2 = pdfCosDictionary[PdfNames.Kids] as PdfCosArray;
 							PdfCosArray pdfCosArray3 = fieldHierarchy[i][PdfNames.Kids] as PdfCosArray;
 							for (int k = 0; k < pdfCosArray3.Length; k++)
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Forms
 				}
 				if (pdfCosArray != null)
 				{
-					PdfFormFieldHelper.DisposeSymbol(pdfCosArray, fields);
+					PdfFormFieldHelper.CollectFields(pdfCosArray, fields);
 				}
 				int j = 0;
 				while (j < fields.Count)

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Forms
 
             // The widget is created from the field dictionary after all its entries are set, so it
             // sees the full set of values.
-            FreePlugin = PdfFormFieldHelper.SaveToolbar(SortTextFile);
+            FreePlugin = PdfFormFieldHelper.ExpandDottedName(SortTextFile);
 
             ViewAssistant();
         }
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Forms
             // When createWidget is false, no widget is built from this dictionary here.
             if (createWidget)
             {
-                FreePlugin = PdfFormFieldHelper.SaveToolbar(SortTextFile);
+                FreePlugin = PdfFormFieldHelper.ExpandDottedName(SortTextFile);
             }
 
             PdfCosDictionary signatureDictionary = SortTextFile[PdfNames.V] as PdfCosDictionary;

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Forms
             Scroll = true;
             ReadOnly = false;
 
-            FreePlugin = PdfFormFieldHelper.SaveToolbar(SortTextFile);
+            FreePlugin = PdfFormFieldHelper.ExpandDottedName(SortTextFile);
 
             ViewAssistant();
 
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Forms
             {
                 this.name = name;
 
-                FreePlugin = PdfFormFieldHelper.SaveToolbar(SortTextFile);
+                FreePlugin = PdfFormFieldHelper.ExpandDottedName(SortTextFile);
 
                 // The widget's Parent is taken from the model's AcroForm entry.
                 FreePlugin[PdfNames.Parent] = fieldModel[PdfNames.AcroForm];

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// keys are moved onto it and removed from the field. Note that any existing /Kids array is
 		/// replaced by the new one.
 		/// </summary>
-		internal static PdfCosDictionary ToggleToolbox(PdfCosDictionary variableToken)
+		internal static PdfCosDictionary SplitWidget(PdfCosDictionary variableToken)
 		{
 			string keyValueAsString = variableToken.AllocateControl("/Subtype", "");
 			string keyValueAsString2 = variableToken.AllocateControl("/FT", "");
@@ -43,16 +43,16 @@ namespace Mivoza.Pdf.NetStandard
 				pdfCosDictionaryContainer[PdfNames.Subtype] = PdfNames.Widget;
 				pdfCosDictionaryContainer[PdfNames.Parent] = variableToken;
 				pdfCosArray.Add(pdfCosDictionaryContainer);
-				PdfFormFieldHelper.DisconnectSelection("/Type", variableToken, pdfCosDictionaryContainer);
-				PdfFormFieldHelper.DisconnectSelection("/Subtype", variableToken, pdfCosDictionaryContainer);
-				PdfFormFieldHelper.DisconnectSelection("/Rect", variableToken, pdfCosDictionaryContainer);
-				PdfFormFieldHelper.DisconnectSelection("/AP", variableToken, pdfCosDictionaryContainer);
-				PdfFormFieldHelper.DisconnectSelection("/AA", variableToken, pdfCosDictionaryContainer);
-				PdfFormFieldHelper.DisconnectSelection("/AS", variableToken, pdfCosDictionaryContainer);
-				PdfFormFieldHelper.DisconnectSelection("/F", variableToken, pdfCosDictionaryContainer);
-				PdfFormFieldHelper.DisconnectSelection("/MK", variableToken, pdfCosDictionaryContainer);
-				PdfFormFieldHelper.DisconnectSelection("/BS", variableToken, pdfCosDictionaryContainer);
-				PdfFormFieldHelper.DisconnectSelection("/P", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/Type", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/Subtype", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/Rect", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/AP", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/AA", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/AS", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/F", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/MK", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/BS", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/P", variableToken, pdfCosDictionaryContainer);
 			}
 			return pdfCosDictionaryContainer;
 		}
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Moves a key from the first dictionary to the second, but only when it is present, so
 		/// absent keys are never written as nulls.
 		/// </summary>
-		private static void DisconnectSelection(string variableToken, PdfCosDictionary rootSession, PdfCosDictionary userDataLength)
+		private static void MoveKey(string variableToken, PdfCosDictionary rootSession, PdfCosDictionary userDataLength)
 		{
 			PdfCosObject pdfCosObject = rootSession[variableToken];
 			if (pdfCosObject != null)
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// /DA is inheritable, so this walks up /Parent until a non-empty value is found. It
 		/// returns "" when no ancestor has one.
 		/// </summary>
-		internal static string BatchBuildMenu(PdfCosDictionary variableToken)
+		internal static string GetDefaultAppearance(PdfCosDictionary variableToken)
 		{
 			PdfCosDictionary pdfCosDictionary = variableToken[PdfNames.Parent] as PdfCosDictionary;
 			string text = variableToken.AllocateControl("/DA", "");
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// /Helvetica. Failing all of these, a Type1 WinAnsi Helvetica or Courier dictionary is
 		/// synthesised for a few known names. Any other name returns null.
 		/// </summary>
-		internal static PdfCosDictionary ConnectRegistry(PdfCosDictionary variableToken, string rootSession)
+		internal static PdfCosDictionary FindFontDictionary(PdfCosDictionary variableToken, string rootSession)
 		{
 			PdfCosDictionary pdfCosDictionary = null;
 			PdfCosDictionary pdfCosDictionary2 = variableToken[PdfNames.AP] as PdfCosDictionary;
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// already on the child win, except /AA entries, which are merged from ancestors. Returns
 		/// null when no /FT is found on the node or on any ancestor it visited.
 		/// </summary>
-		internal static PdfCosDictionary UpdateActivator(PdfCosDictionary variableToken)
+		internal static PdfCosDictionary GetQualifiedCopy(PdfCosDictionary variableToken)
 		{
 			if (variableToken == null)
 			{
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Recurses into /Kids unless the first kid is an untitled widget. In that case the node is
 		/// a terminal field whose kids are its widgets, and it is added as one field.
 		/// </summary>
-		internal static void DisposeSymbol(PdfCosArray variableToken, PdfFieldCollection rootSession)
+		internal static void CollectFields(PdfCosArray variableToken, PdfFieldCollection rootSession)
 		{
 			for (int i = 0; i < variableToken.Length; i++)
 			{
@@ -281,11 +281,11 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					if (flag)
 					{
-						PdfFormFieldHelper.DisposeSymbol(pdfCosArray, rootSession);
+						PdfFormFieldHelper.CollectFields(pdfCosArray, rootSession);
 					}
 					else
 					{
-						PdfField value = PdfFormFieldHelper.JoinProcess(pdfCosDictionary, false);
+						PdfField value = PdfFormFieldHelper.CreateField(pdfCosDictionary, false);
 						rootSession.JoinProcess(value);
 					}
 				}
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// kid "c". The returned value is the top node. A name without dots returns the input
 		/// dictionary unchanged.
 		/// </summary>
-		internal static PdfCosDictionary SaveToolbar(PdfCosDictionary variableToken)
+		internal static PdfCosDictionary ExpandDottedName(PdfCosDictionary variableToken)
 		{
 			string[] array = variableToken.AllocateControl("/T", "").Split(new char[]
 			{
@@ -322,12 +322,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// When the widget has no resolvable type, the type, flags and name come from its immediate
 		/// parent only. An empty name is replaced with a random GUID so the field still has a key.
 		/// </summary>
-		internal static PdfField JoinProcess(PdfCosDictionary variableToken, bool rootSession)
+		internal static PdfField CreateField(PdfCosDictionary variableToken, bool rootSession)
 		{
 			string keyValueAsString = variableToken.AllocateControl("/T", "");
 			string keyValueAsString2 = variableToken.AllocateControl("/FT", "");
 			int num = variableToken.ConnectSymbol("/Ff", 0);
-			PdfFieldType pdfFieldType = PdfFormFieldHelper.NavigateMemory(keyValueAsString2, num);
+			PdfFieldType pdfFieldType = PdfFormFieldHelper.GetFieldType(keyValueAsString2, num);
 			if (pdfFieldType == PdfFieldType.Unknown && variableToken[PdfNames.Parent] != null)
 			{
 				PdfCosDictionary pdfCosDictionary = variableToken[PdfNames.Parent] as PdfCosDictionary;
@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.NetStandard
 					keyValueAsString = pdfCosDictionary.AllocateControl("/T", "");
 					string keyValueAsString3 = pdfCosDictionary.AllocateControl("/FT", "");
 					num = pdfCosDictionary.ConnectSymbol("/Ff", 0);
-					pdfFieldType = PdfFormFieldHelper.NavigateMemory(keyValueAsString3, num);
+					pdfFieldType = PdfFormFieldHelper.GetFieldType(keyValueAsString3, num);
 				}
 			}
 			if (keyValueAsString == "")
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// the button is a checkbox. Choice flag bit 18 (131072) means combo; otherwise it is a
 		/// list. The flag values are the bit positions defined by the PDF form field specification.
 		/// </summary>
-		private static PdfFieldType NavigateMemory(string variableToken, int rootSession)
+		private static PdfFieldType GetFieldType(string variableToken, int rootSession)
 		{
 			PdfFieldType result = PdfFieldType.Unknown;
 			if (variableToken == "/Tx")
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// The dictionary caches replacement fonts under "Font:" plus a name, so every field
 		/// sharing a script reuses one instance. When no case matches, the input font is returned.
 		/// </summary>
-		internal static PdfFont InsertGroup(PdfFont variableToken, string rootSession, Dictionary<string, object> userDataLength)
+		internal static PdfFont GetSubstituteFont(PdfFont variableToken, string rootSession, Dictionary<string, object> userDataLength)
 		{
 			PdfFont pdfFont = variableToken;
 			if (!string.IsNullOrEmpty(rootSession))
@@ -533,7 +533,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// again. With an /AS state, the appearance is taken from the state sub-dictionary of /N.
 		/// The stream is marked as a Form XObject so that it can be drawn with Do.
 		/// </summary>
-		internal static PdfCosStream AllocateCommand(PdfAnnotation variableToken, PdfCosDictionary rootSession)
+		internal static PdfCosStream GetAppearanceStream(PdfAnnotation variableToken, PdfCosDictionary rootSession)
 		{
 			PdfCosStream pdfCosStream = null;
 			PdfCosDictionary pdfCosDictionary = rootSession[PdfNames.AP] as PdfCosDictionary;
@@ -629,7 +629,7 @@ namespace Mivoza.Pdf.NetStandard
 			double num2 = Math.Min(elementAsNumber2, elementAsNumber4);
 			double num3 = Math.Abs(elementAsNumber3 - elementAsNumber);
 			double num4 = Math.Abs(elementAsNumber4 - elementAsNumber2);
-			PdfCosStream pdfCosStream = PdfFormFieldHelper.AllocateCommand(variableToken, rootSession);
+			PdfCosStream pdfCosStream = PdfFormFieldHelper.GetAppearanceStream(variableToken, rootSession);
 			if (pdfCosStream != null && num3 > 0.0 && num4 > 0.0)
 			{
 				PdfCosDictionary pdfCosDictionary3 = rootSession[PdfNames.P] as PdfCosDictionary;
