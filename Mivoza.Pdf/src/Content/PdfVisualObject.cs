@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Content
 						// -1 in StructParents means the owner has no parent tree entry.
 						if (parentTree != null && structParents != -1)
 						{
-							PdfCosObject parentTreeEntry = parentTree.UpdateActivator(structParents);
+							PdfCosObject parentTreeEntry = parentTree.Get(structParents);
 							PdfCosDictionary markedContentDictionary = parentTreeEntry as PdfCosDictionary;
 							PdfCosArray markedContentArray = parentTreeEntry as PdfCosArray;
 							// An array entry is indexed by this object's key, and an out-of-range

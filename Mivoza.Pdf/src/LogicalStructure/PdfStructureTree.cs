@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			cosDictionary[PdfNames.Type] = PdfNames.StructTreeRoot;
 			cosDictionary[PdfNames.ParentTreeNextKey] = new PdfCosNumber(0);
 			parentTree = new PdfNumberTree();
-			cosDictionary[PdfNames.ParentTree] = parentTree.DisconnectSelection;
+			cosDictionary[PdfNames.ParentTree] = parentTree.Dictionary;
 			objectReferences = new Dictionary<PdfCosDictionary, PdfStructureElement>();
 		}
 
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				keyValuePair.Key[PdfNames.StructParent] = new PdfCosNumber(nextKey);
 
 				// Add content stream to page resource ParentTree no matter where is the element placed in structure tree.
-				EnsureParentTree().BatchBuildMenu(nextKey, keyValuePair.Value.CosDictionary);
+				EnsureParentTree().Add(nextKey, keyValuePair.Value.CosDictionary);
 				nextKey++;
 			}
 
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			if (parentTree == null)
 			{
 				parentTree = new PdfNumberTree();
-				cosDictionary[PdfNames.ParentTree] = parentTree.DisconnectSelection;
+				cosDictionary[PdfNames.ParentTree] = parentTree.Dictionary;
 			}
 			return parentTree;
 		}
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.LogicalStructure
 					parentTreeKey = dictionary.ConnectSymbol(PdfNames.StructParents, 0);
 				}
 
-				var parentTreeArray = EnsureParentTree().UpdateActivator(parentTreeKey) as PdfCosArray;
+				var parentTreeArray = EnsureParentTree().Get(parentTreeKey) as PdfCosArray;
 				if (parentTreeArray == null)
 					parentTreeArray = new PdfCosArray();
 
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.LogicalStructure
 					parentTreeArray.ReduceTextFile((int)index.Value, structParents[i + 1], true);
 				}
 
-				parentTree.BatchBuildMenu(parentTreeKey, parentTreeArray);
+				parentTree.Add(parentTreeKey, parentTreeArray);
 			}
 
 			var resources = dictionary[PdfNames.Resources] as PdfCosDictionary;

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
             this.treeDictionary=treeDictionary;
         }
 
-        internal PdfCosDictionary DisconnectSelection => treeDictionary;
+        internal PdfCosDictionary Dictionary => treeDictionary;
         #endregion
 
         #region Add
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Adds a key/value pair; a root with its own /Nums is treated as a single leaf, otherwise
         /// the leaf is found through /Kids and the limits along the path are widened first.
         /// </summary>
-        internal void BatchBuildMenu(int key, PdfCosObject value)
+        internal void Add(int key, PdfCosObject value)
         {
             if (treeDictionary [PdfNames.Nums] != null)
             {
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Removes the entry with the given key; does nothing when no leaf's limits cover it.
         /// Limits are not narrowed afterwards.
         /// </summary>
-        internal void ConnectRegistry(int key)
+        internal void Remove(int key)
         {
             if(treeDictionary[PdfNames.Nums]!=null)
             {
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Returns the value stored for key, or null when it is absent.
         /// </summary>
-        internal PdfCosObject UpdateActivator(int key)
+        internal PdfCosObject Get(int key)
         {
             PdfCosObject value=null;
             if(treeDictionary[PdfNames.Nums]!=null)
