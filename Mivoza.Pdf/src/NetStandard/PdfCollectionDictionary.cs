@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The collection dictionary.
 		/// </summary>
-		internal PdfCosDictionary DisposeSymbol
+		internal PdfCosDictionary Dictionary
 		{
 			get { return this.variableToken; }
 		}
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// The startup document; /D is written with its name when the portfolio is saved, and
 		/// removed when none is set.
 		/// </summary>
-		internal PdfPortfolioItem JoinProcess
+		internal PdfPortfolioItem InitialDocument
 		{
 			get { return this.rootSession; }
 			set
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The /View entry: /D details, /T tile, /H hidden.
 		/// </summary>
-		internal PdfPortfolioDisplayMode SaveToolbar
+		internal PdfPortfolioDisplayMode View
 		{
 			get
 			{
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The /Sort entry.
 		/// </summary>
-		internal PdfPortfolioSortInformation NavigateMemory
+		internal PdfPortfolioSortInformation Sort
 		{
 			get
 			{
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The /Schema entry.
 		/// </summary>
-		internal PdfPortfolioAttributeDefinitions InsertGroup
+		internal PdfPortfolioAttributeDefinitions Schema
 		{
 			get
 			{
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The root folder (/Folders), or null when the portfolio has no folders.
 		/// </summary>
-		internal PdfPortfolioFolder AllocateCommand
+		internal PdfPortfolioFolder RootFolder
 		{
 			get
 			{

@@ -161,18 +161,18 @@ namespace Mivoza.Pdf.Portfolios
 
 				// /D names the startup file. It is matched against the name entries in the name
 				// array, which sit at even indexes, with item i/2 owning entry i.
-				var initialDocument = _collection.DisposeSymbol.AllocateControl("/D", "");
+				var initialDocument = _collection.Dictionary.AllocateControl("/D", "");
 				if (initialDocument != "")
 				{
 					for (int i = 0; i < _items.NamesArray.Length; i += 2)
 					{
 						var documentName = _items.NamesArray[i] as PdfCosString;
 						if (documentName != null && documentName.Value == initialDocument)
-							_collection.JoinProcess = _items[i / 2];
+							_collection.InitialDocument = _items[i / 2];
 					}
 				}
 
-				if (_collection.AllocateCommand != null)
+				if (_collection.RootFolder != null)
 				{
 					// setup folders
 					for (int i = 0; i < _items.NamesArray.Length; i += 2)
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Portfolios
 								var str = name.Substring(startIndex + 1, endIndex - startIndex - 1);
 								int index = -1;
 								if (int.TryParse(str, NumberStyles.Integer, CultureInfo.InvariantCulture, out index))
-									_items[i / 2].Folder = _collection.AllocateCommand.InsertGroup(index);
+									_items[i / 2].Folder = _collection.RootFolder.InsertGroup(index);
 							}
 						}
 					}
@@ -201,8 +201,8 @@ namespace Mivoza.Pdf.Portfolios
 			{
 				// A new collection starts in Details display mode.
 				_collection = new PdfCollectionDictionary();
-				_collection.SaveToolbar = PdfPortfolioDisplayMode.Details;
-				pdfFile.HideOptions[PdfNames.Collection] = _collection.DisposeSymbol;
+				_collection.View = PdfPortfolioDisplayMode.Details;
+				pdfFile.HideOptions[PdfNames.Collection] = _collection.Dictionary;
 			}
 		}
 
@@ -385,11 +385,11 @@ namespace Mivoza.Pdf.Portfolios
 		{
 			get
 			{
-				return _collection.SaveToolbar;
+				return _collection.View;
 			}
 			set
 			{
-				_collection.SaveToolbar = value;
+				_collection.View = value;
 			}
 		}
 
@@ -400,11 +400,11 @@ namespace Mivoza.Pdf.Portfolios
 		{
 			get
 			{
-				return _collection.JoinProcess;
+				return _collection.InitialDocument;
 			}
 			set
 			{
-				_collection.JoinProcess = value;
+				_collection.InitialDocument = value;
 			}
 		}
 
@@ -415,11 +415,11 @@ namespace Mivoza.Pdf.Portfolios
 		{
 			get
 			{
-				return _collection.NavigateMemory;
+				return _collection.Sort;
 			}
 			set
 			{
-				_collection.NavigateMemory = value;
+				_collection.Sort = value;
 			}
 		}
 
@@ -430,11 +430,11 @@ namespace Mivoza.Pdf.Portfolios
 		{
 			get
 			{
-				return _collection.InsertGroup;
+				return _collection.Schema;
 			}
 			set
 			{
-				_collection.InsertGroup = value;
+				_collection.Schema = value;
 			}
 		}
 
@@ -446,7 +446,7 @@ namespace Mivoza.Pdf.Portfolios
 			get
 			{
 				// Folders throws when the collection has no folders object.
-				return _collection.AllocateCommand.Folders;
+				return _collection.RootFolder.Folders;
 			}
 		}
 		#endregion
@@ -459,10 +459,10 @@ namespace Mivoza.Pdf.Portfolios
 		{
 			// NavigateMemory takes a running index by reference, starting at 0, presumably
 			// numbering folders so the "<id>" prefixes below match.
-			if (_collection.AllocateCommand != null)
+			if (_collection.RootFolder != null)
 			{
 				var index = 0;
-				_collection.AllocateCommand.NavigateMemory(ref index);
+				_collection.RootFolder.NavigateMemory(ref index);
 			}
 
 			if (_items != null)
@@ -497,12 +497,12 @@ namespace Mivoza.Pdf.Portfolios
 
 						if (_collection != null)
 						{
-							if (_collection.JoinProcess != null)
+							if (_collection.InitialDocument != null)
 							{
 								// Reference equality picks the startup item by its file
 								// specification object, not by name.
-								if (_items.NamesArray[i + 1] == _collection.JoinProcess.FileSpecification.Dictionary)
-									_collection.DisposeSymbol[PdfNames.D] = nameString;
+								if (_items.NamesArray[i + 1] == _collection.InitialDocument.FileSpecification.Dictionary)
+									_collection.Dictionary[PdfNames.D] = nameString;
 							}
 						}
 					}
