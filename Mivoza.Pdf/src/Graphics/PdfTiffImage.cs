@@ -24,8 +24,8 @@ namespace Mivoza.Pdf.Graphics
     public PdfTiffImage(Stream stream, int frameIndex)
     {
       TiffFile tiffFile = new TiffFile();
-      tiffFile.BatchBuildMenu(stream, 0, false, false);
-      frameCount = tiffFile.DisconnectSelection.Count;
+      tiffFile.Read(stream, 0, false, false);
+      frameCount = tiffFile.Frames.Count;
 
       // An out-of-range index is clamped to the first or last frame, as in PdfXLTiffImage.
       if (frameIndex > frameCount - 1)
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics
         frameIndex = 0;
       }
 
-      DriveManager frame = tiffFile.DisconnectSelection[frameIndex];
+      DriveManager frame = tiffFile.Frames[frameIndex];
       if (frame.ImageWidth * frame.ImageLength == 0)
       {
         throw new TiffDecodeException("Invalid TIFF image, width or height is zero.");

@@ -47,9 +47,9 @@ namespace Mivoza.Pdf.Graphics
       tiffFile = new TiffFile();
       // Parses the file structure so the frame list and frame count are known before a frame is
       // chosen.
-      tiffFile.BatchBuildMenu(stream, 0, false, true);
+      tiffFile.Read(stream, 0, false, true);
 
-      frameCount = tiffFile.DisconnectSelection.Count;
+      frameCount = tiffFile.Frames.Count;
 
       SelectFrame(frameIndex, disposeStream);
     }
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return tiffFile.DisconnectSelection[currentFrameIndex].XResolution;
+        return tiffFile.Frames[currentFrameIndex].XResolution;
       }
     }
 
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return tiffFile.DisconnectSelection[currentFrameIndex].YResolution;
+        return tiffFile.Frames[currentFrameIndex].YResolution;
       }
     }
 
@@ -122,9 +122,9 @@ namespace Mivoza.Pdf.Graphics
     {
       // An out-of-range index is clamped: too large picks the last frame, negative picks the
       // first. With five frames, index 9 becomes 4.
-      if (frameIndex > tiffFile.DisconnectSelection.Count - 1)
+      if (frameIndex > tiffFile.Frames.Count - 1)
       {
-        frameIndex = tiffFile.DisconnectSelection.Count - 1;
+        frameIndex = tiffFile.Frames.Count - 1;
       }
 
       // This check comes after the upper clamp so an empty frame list ends at index 0, which the
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Graphics
 
       currentFrameIndex = frameIndex;
 
-      DriveManager frame = tiffFile.DisconnectSelection[frameIndex];
+      DriveManager frame = tiffFile.Frames[frameIndex];
 
       if (frame.RemoveConfig.ContainsKey(ActivityAttribute.captionHandle))
       {

@@ -219,16 +219,16 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        long r = writer.JoinProcess.Seek(specMax.JoinProcess, SeekOrigin.Begin);
+                        long r = writer.BaseStream.Seek(specMax.JoinProcess, SeekOrigin.Begin);
                         for (int i = 0; i < positionsMax.Length; i++)
                         {
                             if (specMax.SaveToolbar == Control.userDataLength)
                             {
-                                positionsMax[i] = writer.DisposeSymbol();
+                                positionsMax[i] = writer.ReadLong();
                             }
                             else
                             {
-                                positionsMax[i] = writer.ConnectRegistry();
+                                positionsMax[i] = writer.ReadShort();
                             }
                         }
                     }
@@ -246,16 +246,16 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        long r = writer.JoinProcess.Seek(specMin.JoinProcess, SeekOrigin.Begin);
+                        long r = writer.BaseStream.Seek(specMin.JoinProcess, SeekOrigin.Begin);
                         for (int i = 0; i < positionsMin.Length; i++)
                         {
                             if (specMin.SaveToolbar == Control.userDataLength)
                             {
-                                positionsMin[i] = writer.DisposeSymbol();
+                                positionsMin[i] = writer.ReadLong();
                             }
                             else
                             {
-                                positionsMin[i] = writer.ConnectRegistry();
+                                positionsMin[i] = writer.ReadShort();
                             }
                         }
                     }
@@ -273,8 +273,8 @@ namespace Mivoza.Pdf.NetStandard
                             return;
                         }
                         byte[] temp = new byte[positionsMin[i]];
-                        writer.JoinProcess.Seek(positionsMax[i], SeekOrigin.Begin);
-                        if (writer.JoinProcess.Read(temp, 0, temp.Length) != temp.Length)
+                        writer.BaseStream.Seek(positionsMax[i], SeekOrigin.Begin);
+                        if (writer.BaseStream.Read(temp, 0, temp.Length) != temp.Length)
                         {
                             return;
                         }
@@ -305,16 +305,16 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        long re = writer.JoinProcess.Seek(specOffsets.JoinProcess, SeekOrigin.Begin);
+                        long re = writer.BaseStream.Seek(specOffsets.JoinProcess, SeekOrigin.Begin);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             if (specOffsets.SaveToolbar == Control.userDataLength)
                             {
-                                stripOffsets[i] = writer.DisposeSymbol();
+                                stripOffsets[i] = writer.ReadLong();
                             }
                             else
                             {
-                                stripOffsets[i] = writer.ConnectRegistry();
+                                stripOffsets[i] = writer.ReadShort();
                             }
                         }
                     }
@@ -333,16 +333,16 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        long reb = writer.JoinProcess.Seek(specCounts.JoinProcess, SeekOrigin.Begin);
+                        long reb = writer.BaseStream.Seek(specCounts.JoinProcess, SeekOrigin.Begin);
                         for (int i = 0; i < stripByteCounts.Length; i++)
                         {
                             if (specCounts.SaveToolbar == Control.userDataLength)
                             {
-                                stripByteCounts[i] = writer.DisposeSymbol();
+                                stripByteCounts[i] = writer.ReadLong();
                             }
                             else
                             {
-                                stripByteCounts[i] = writer.ConnectRegistry();
+                                stripByteCounts[i] = writer.ReadShort();
                             }
                         }
                     }
@@ -369,8 +369,8 @@ namespace Mivoza.Pdf.NetStandard
                         return;
                     }
                     byte[] stripBytes = new byte[stripByteCounts[i]];
-                    long re = writer.JoinProcess.Seek(stripOffsets[i], SeekOrigin.Begin);
-                    if (writer.JoinProcess.Read(stripBytes, 0, stripBytes.Length) != stripBytes.Length)
+                    long re = writer.BaseStream.Seek(stripOffsets[i], SeekOrigin.Begin);
+                    if (writer.BaseStream.Read(stripBytes, 0, stripBytes.Length) != stripBytes.Length)
                     {
                         return;
                     }
@@ -382,7 +382,7 @@ namespace Mivoza.Pdf.NetStandard
 
         private bool IsWithinStream(long offset, long length)
         {
-            return offset >= 0 && length >= 0 && length <= writer.JoinProcess.Length - offset;
+            return offset >= 0 && length >= 0 && length <= writer.BaseStream.Length - offset;
         }
 
         internal void ReadColorMap()
@@ -393,25 +393,25 @@ namespace Mivoza.Pdf.NetStandard
                 colorChannels = new byte[map.InsertGroup];
 
                 int colors = (int)map.InsertGroup / 3;
-                long re = writer.JoinProcess.Seek(map.JoinProcess, SeekOrigin.Begin);
+                long re = writer.BaseStream.Seek(map.JoinProcess, SeekOrigin.Begin);
                 byte[] temp = new byte[2];
                 for (int i = 0; i < colors; i++)
                 {
-                    writer.JoinProcess.Read(temp, 0, temp.Length);
+                    writer.BaseStream.Read(temp, 0, temp.Length);
                     int hx = 256 * temp[0] + temp[1];
                     colorChannels[3 * i] = hx > 255 ? (byte)((255 * hx) / 65535.0 + 0.5) : (byte)hx;
                 }
 
                 for (int i = 0; i < colors; i++)
                 {
-                    int red = writer.JoinProcess.Read(temp, 0, temp.Length);
+                    int red = writer.BaseStream.Read(temp, 0, temp.Length);
                     int hx = 256 * temp[0] + temp[1];
                     colorChannels[3 * i + 1] = hx > 255 ? (byte)((255 * hx) / 65535.0 + 0.5) : (byte)hx;
                 }
 
                 for (int i = 0; i < colors; i++)
                 {
-                    writer.JoinProcess.Read(temp, 0, temp.Length);
+                    writer.BaseStream.Read(temp, 0, temp.Length);
                     int hx = 256 * temp[0] + temp[1];
                     colorChannels[3 * i + 2] = hx > 255 ? (byte)((255 * hx) / 65535.0 + 0.5) : (byte)hx;
                 }
@@ -430,17 +430,17 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    long re = writer.JoinProcess.Seek(specBps.JoinProcess, SeekOrigin.Begin);
+                    long re = writer.BaseStream.Seek(specBps.JoinProcess, SeekOrigin.Begin);
                     bitsPerSample = new uint[specBps.InsertGroup];
                     for (int i = 0; i < specBps.InsertGroup; i++)
                     {
                         if (specBps.SaveToolbar == Control.rootSession)
                         {
-                            bitsPerSample[i] = writer.ConnectRegistry();
+                            bitsPerSample[i] = writer.ReadShort();
                         }
                         else
                         {
-                            bitsPerSample[i] = writer.DisposeSymbol();
+                            bitsPerSample[i] = writer.ReadLong();
                         }
                     }
                 }
@@ -459,17 +459,17 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    long re = writer.JoinProcess.Seek(specBps.JoinProcess, SeekOrigin.Begin);
+                    long re = writer.BaseStream.Seek(specBps.JoinProcess, SeekOrigin.Begin);
                     minSampleValue = new uint[specBps.InsertGroup];
                     for (int i = 0; i < specBps.InsertGroup; i++)
                     {
                         if (specBps.SaveToolbar == Control.rootSession)
                         {
-                            minSampleValue[i] = writer.ConnectRegistry();
+                            minSampleValue[i] = writer.ReadShort();
                         }
                         else
                         {
-                            minSampleValue[i] = writer.DisposeSymbol();
+                            minSampleValue[i] = writer.ReadLong();
                         }
                     }
                 }
@@ -567,7 +567,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             else
             {
-                ActionAttribute lazyStream = new ActionAttribute(writer.JoinProcess, minSampleValue != null ? false : isSMask);
+                ActionAttribute lazyStream = new ActionAttribute(writer.BaseStream, minSampleValue != null ? false : isSMask);
                 lazyStream.activeHandler += new ConfigStack(DecodeImageStrips);
                 imgobj = lazyStream;
             }
@@ -776,7 +776,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosStream smask = null;
                 if (useTable)
                 {
-                    ActionAttribute lazyMask = new ActionAttribute(writer.JoinProcess, isSMask);
+                    ActionAttribute lazyMask = new ActionAttribute(writer.BaseStream, isSMask);
                     lazyMask.activeHandler += new ConfigStack(DecodeImageSMaskStrips);
                     smask = lazyMask;
                 }

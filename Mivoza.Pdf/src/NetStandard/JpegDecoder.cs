@@ -1579,11 +1579,11 @@ namespace Mivoza.Pdf.NetStandard
             long pos = ms.Position;
 
             TiffFile info = new TiffFile();
-            info.BatchBuildMenu(ms, pos, false, false);
+            info.Read(ms, pos, false, false);
 
             TiffDirectoryEntry scope = null;
 
-            if (info.DisconnectSelection[0].RemoveConfig.TryGetValue(ActivityAttribute.filterList, out scope))
+            if (info.Frames[0].RemoveConfig.TryGetValue(ActivityAttribute.filterList, out scope))
             {
                 orientation = (int)scope.JoinProcess;
             }

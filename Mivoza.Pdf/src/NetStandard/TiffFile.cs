@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
             this.littleEndian = littleEndian;
         }
 
-        internal Stream JoinProcess
+        internal Stream BaseStream
         {
             get { return stream; }
         }
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Reads an unsigned 16-bit value (SHORT).
         /// </summary>
-        internal uint ConnectRegistry()
+        internal uint ReadShort()
         {
             int first = stream.ReadByte();
             int second = stream.ReadByte();
@@ -39,10 +39,10 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Reads an unsigned 32-bit value (LONG).
         /// </summary>
-        internal uint DisposeSymbol()
+        internal uint ReadLong()
         {
-            uint first = ConnectRegistry();
-            uint second = ConnectRegistry();
+            uint first = ReadShort();
+            uint second = ReadShort();
             return littleEndian ? first | (second << 16) : (first << 16) | second;
         }
     }
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Gets the frames (image file directories) in file order.
         /// </summary>
-        internal List<DriveManager> DisconnectSelection
+        internal List<DriveManager> Frames
         {
             get { return frames; }
         }
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
         /// their value, or the offset of their values, as stored; a RATIONAL entry also gets its
         /// value. loadFrames is handed to each frame.
         /// </summary>
-        internal void BatchBuildMenu(Stream stream, long position, bool firstOnly, bool loadFrames)
+        internal void Read(Stream stream, long position, bool firstOnly, bool loadFrames)
         {
             stream.Position = position;
             int b0 = stream.ReadByte();
@@ -81,42 +81,42 @@ namespace Mivoza.Pdf.NetStandard
                 throw new Imaging.Tiff.TiffDecodeException("Invalid TIFF image, unknown byte order.");
             }
             TiffByteOrderReader reader = new TiffByteOrderReader(stream, b0 == 'I');
-            if (reader.ConnectRegistry() != 42)
+            if (reader.ReadShort() != 42)
             {
                 throw new Imaging.Tiff.TiffDecodeException("Invalid TIFF image, unknown TIFF signature.");
             }
 
-            uint offset = reader.DisposeSymbol();
+            uint offset = reader.ReadLong();
             HashSet<uint> visited = new HashSet<uint>();
             while (offset != 0 && position + offset < stream.Length && visited.Add(offset))
             {
                 stream.Position = position + offset;
                 DriveManager frame = new DriveManager(reader, loadFrames);
-                uint count = reader.ConnectRegistry();
+                uint count = reader.ReadShort();
                 for (int i = 0; i < count; i++)
                 {
                     TiffDirectoryEntry entry = new TiffDirectoryEntry();
-                    entry.Attribute = (ActivityAttribute)reader.ConnectRegistry();
-                    int type = (int)reader.ConnectRegistry();
+                    entry.Attribute = (ActivityAttribute)reader.ReadShort();
+                    int type = (int)reader.ReadShort();
                     entry.SaveToolbar = (Control)type;
-                    entry.InsertGroup = reader.DisposeSymbol();
+                    entry.InsertGroup = reader.ReadLong();
                     entry.Index = i;
                     long valuePosition = stream.Position;
                     // A single SHORT (type 3) sits in the first half of the value field.
-                    entry.JoinProcess = (type == 3 && entry.InsertGroup == 1) ? reader.ConnectRegistry() : reader.DisposeSymbol();
+                    entry.JoinProcess = (type == 3 && entry.InsertGroup == 1) ? reader.ReadShort() : reader.ReadLong();
                     entry.NavigateMemory = entry.JoinProcess;
                     if (type == 5 && position + entry.JoinProcess + 8 <= stream.Length)
                     {
                         stream.Position = position + entry.JoinProcess;
-                        uint numerator = reader.DisposeSymbol();
-                        uint denominator = reader.DisposeSymbol();
+                        uint numerator = reader.ReadLong();
+                        uint denominator = reader.ReadLong();
                         entry.NavigateMemory = denominator != 0 ? (double)numerator / denominator : 0;
                     }
                     stream.Position = valuePosition + 4;
                     frame.RemoveConfig[entry.Attribute] = entry;
                 }
                 frames.Add(frame);
-                offset = reader.DisposeSymbol();
+                offset = reader.ReadLong();
                 if (firstOnly)
                 {
                     break;
