@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Graphics
 
             AfmFontInfo afmInfo;
             if (afm) 
-                afmInfo = AfmParser.ToggleToolbox(metricsStream);
+                afmInfo = AfmParser.Parse(metricsStream);
             else
             {
                 CommandScope pfmData = new CommandScope("");

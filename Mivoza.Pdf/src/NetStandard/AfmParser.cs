@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        internal static AfmFontInfo ToggleToolbox(Stream isAfmStream)
+        internal static AfmFontInfo Parse(Stream isAfmStream)
         {
             CultureInfo ci = CultureInfo.InvariantCulture;
 
