@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class ImageOpacity
     {
-        internal static void ToggleToolbox(Mivoza.Pdf.Core.Cos.PdfCosStream image, double opacity)
+        internal static void Apply(Mivoza.Pdf.Core.Cos.PdfCosStream image, double opacity)
         {
             int width = image.ConnectSymbol("/Width", 0);
             int height = image.ConnectSymbol("/Height", 0);
