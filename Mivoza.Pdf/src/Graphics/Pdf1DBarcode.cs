@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Graphics
       if (backgroundColor != null)
       {
         // The background covers the whole box, including the quiet zones and the caption.
-        addressMap.ConnectRegistry(left, activeUrl, barcodeWidth1, barcodeHeight, backgroundColor);
+        addressMap.FillRectangle(left, activeUrl, barcodeWidth1, barcodeHeight, backgroundColor);
       }
       // From here on, barcodeHeight means the height inside the top and bottom quiet zones.
       barcodeHeight -= (DisposeAddin + NavigateMenu) * xDimension;
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Graphics
         var valign = barcodeTextPosition == PdfBarcodeTextPosition.Top ||
                      barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ?
                    PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
-        addressMap.UpdateActivator(barcodeText, font, left, activeUrl + DisposeAddin * xDimension, barcodeWidth,
+        addressMap.DrawText(barcodeText, font, left, activeUrl + DisposeAddin * xDimension, barcodeWidth,
           barcodeHeight, textWidth, valign, textColor, backgroundColor);
       }
     }
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Graphics
             // less is skipped.
             if (deviceContext.SaveToolbar[i] * unitWidth - barWidthReduction > 0)
             {
-              addressMap.ConnectRegistry(x + barWidthReduction / 2, top,
+              addressMap.FillRectangle(x + barWidthReduction / 2, top,
                       deviceContext.SaveToolbar[i] * unitWidth - barWidthReduction, barHeight, barColor);
             }
           }

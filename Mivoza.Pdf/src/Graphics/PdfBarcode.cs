@@ -42,8 +42,8 @@ namespace Mivoza.Pdf.Graphics
     {
       // The drawing surface lives in the address map; every draw call goes through it, so it must
       // be set before Render runs.
-      get { return addressMap.DisconnectSelection; }
-      set { addressMap.DisconnectSelection = value; }
+      get { return addressMap.Graphics; }
+      set { addressMap.Graphics = value; }
     }
 
     internal double SortMemory
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Graphics
         if(isBar)
         {
           // Only bars are painted; spaces just move the cursor and show the background beneath.
-          addressMap.ConnectRegistry(left, top, bars[i] * barWidth, barHeight, barColor);
+          addressMap.FillRectangle(left, top, bars[i] * barWidth, barHeight, barColor);
         }
         left+= bars[i] * barWidth;
         isBar = !isBar;

@@ -150,13 +150,13 @@ namespace Mivoza.Pdf.Graphics
                     {
                         if (componentRef.SaveToolbar[i] > 1)
                         {
-                            addressMap.ConnectRegistry(startX + barWidthReduction/2d, top,
+                            addressMap.FillRectangle(startX + barWidthReduction/2d, top,
                                 moduleWidth*wideToNarrowRatio - barWidthReduction, height, barColor);
                             startX += moduleWidth*wideToNarrowRatio;
                         }
                         else
                         {
-                            addressMap.ConnectRegistry(startX + barWidthReduction/2d, top,
+                            addressMap.FillRectangle(startX + barWidthReduction/2d, top,
                                 moduleWidth - barWidthReduction, height, barColor);
                             startX += moduleWidth;
                         }

@@ -665,7 +665,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (this.backgroundColor != null)
                 {
-                    this.addressMap.ConnectRegistry(this.left, this.activeUrl, actualWidth, actualHeight, this.backgroundColor);
+                    this.addressMap.FillRectangle(this.left, this.activeUrl, actualWidth, actualHeight, this.backgroundColor);
                 }
 
                 // From here on actualHeight leaves out the margins above and below, so the text
@@ -724,7 +724,7 @@ namespace Mivoza.Pdf.Graphics
                     // bars and not under them.
                     double top = this.firstDigitOnSameBaseline ? actualTop : (actualTop + fontHeight / 2);
                     double height = this.firstDigitOnSameBaseline ? actualHeight : (actualHeight - (fontHeight));
-                    this.addressMap.UpdateActivator(this.GetFirstDigit(), this.font, this.left + (this.SortMemory * actualXDimension), top, firstDigitSpace, height, firstDigitSpace, PdfStringHorizontalAlign.Left, verticalAlign, this.textColor, null);
+                    this.addressMap.DrawText(this.GetFirstDigit(), this.font, this.left + (this.SortMemory * actualXDimension), top, firstDigitSpace, height, firstDigitSpace, PdfStringHorizontalAlign.Left, verticalAlign, this.textColor, null);
                 }
 
                 // The left guard is 3 modules wide, so the text starts after it.
@@ -741,7 +741,7 @@ namespace Mivoza.Pdf.Graphics
                     string firstGroup = barcodeText.Substring(groupOffset, this.groupDisplayCount);
                     textWidth = this.font.FormatBookmark(firstGroup);
 
-                    this.addressMap.UpdateActivator(firstGroup, this.font, this.left + (this.SortMemory * actualXDimension) + firstDigitSpace + sideGuardAdjustment, actualTop, sideGuardWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
+                    this.addressMap.DrawText(firstGroup, this.font, this.left + (this.SortMemory * actualXDimension) + firstDigitSpace + sideGuardAdjustment, actualTop, sideGuardWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
 
                     string secondGroup = barcodeText.Substring(this.groupDisplayCount + groupOffset);
                     if (this.separateCheckDigit)
@@ -753,7 +753,7 @@ namespace Mivoza.Pdf.Graphics
 
                     // The second group starts after the left guard, the first group and a 4-module
                     // middle offset made up of two side adjustments and one extra module.
-                    this.addressMap.UpdateActivator(secondGroup, this.font, this.left + (this.SortMemory * actualXDimension) + firstDigitSpace + sideGuardAdjustment + sideGuardWidth + sideGuardAdjustment + actualXDimension, actualTop, sideGuardWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
+                    this.addressMap.DrawText(secondGroup, this.font, this.left + (this.SortMemory * actualXDimension) + firstDigitSpace + sideGuardAdjustment + sideGuardWidth + sideGuardAdjustment + actualXDimension, actualTop, sideGuardWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
                 }
                 else
                 {
@@ -772,7 +772,7 @@ namespace Mivoza.Pdf.Graphics
                         humanReadableText = humanReadableText.Substring(0, humanReadableText.Length - 1);
                     }
 
-                    this.addressMap.UpdateActivator(humanReadableText, this.font, this.left + (this.SortMemory * actualXDimension) + firstDigitSpace + 1 + sideGuardAdjustment, actualTop, textWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
+                    this.addressMap.DrawText(humanReadableText, this.font, this.left + (this.SortMemory * actualXDimension) + firstDigitSpace + 1 + sideGuardAdjustment, actualTop, textWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
                 }
 
                 // Add check digit
@@ -783,7 +783,7 @@ namespace Mivoza.Pdf.Graphics
                     // the quiet zones removed.
                     double checkDigitAdjustment = base.GetActualWidth() - ((this.SortMemory + this.FreeStore) * actualXDimension);
                     string checkDigit = barcodeText.Substring(barcodeText.Length - 1);
-                    this.addressMap.UpdateActivator(checkDigit, this.font, this.left + (this.SortMemory * actualXDimension) + firstDigitSpace + checkDigitAdjustment, actualTop + fontHeight / 2, lastDigitSpace, actualHeight - fontHeight, lastDigitSpace, PdfStringHorizontalAlign.Right, verticalAlignSupplement, this.textColor, null);
+                    this.addressMap.DrawText(checkDigit, this.font, this.left + (this.SortMemory * actualXDimension) + firstDigitSpace + checkDigitAdjustment, actualTop + fontHeight / 2, lastDigitSpace, actualHeight - fontHeight, lastDigitSpace, PdfStringHorizontalAlign.Right, verticalAlignSupplement, this.textColor, null);
                 }
             }
             else
@@ -877,7 +877,7 @@ namespace Mivoza.Pdf.Graphics
                         // wider than the reduction.
                         if (((deviceContext.SaveToolbar[i] * moduleWidth) - this.barWidthReduction) > 0)
                         {
-                            this.addressMap.ConnectRegistry(symbolLeft + this.barWidthReduction / 2.0, symbolTop, (deviceContext.SaveToolbar[i] * moduleWidth) - this.barWidthReduction - barHeightReduction, barHeight, this.barColor);
+                            this.addressMap.FillRectangle(symbolLeft + this.barWidthReduction / 2.0, symbolTop, (deviceContext.SaveToolbar[i] * moduleWidth) - this.barWidthReduction - barHeightReduction, barHeight, this.barColor);
                         }
                     }
 
@@ -937,7 +937,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         PdfStringVerticalAlign verticalAlign = (this.supplementTextPosition == PdfBarcodeTextPosition.TopEmbedded || this.supplementTextPosition == PdfBarcodeTextPosition.Top ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
                         double supplementTextWidth = this.font.FormatBookmark(this.supplement);
-                        this.addressMap.UpdateActivator(this.supplement, this.font, this.left + this.Width - supplementWidth, actualTop, supplementWidth, supplementTextSpace, supplementTextWidth, verticalAlign, this.textColor, null);
+                        this.addressMap.DrawText(this.supplement, this.font, this.left + this.Width - supplementWidth, actualTop, supplementWidth, supplementTextSpace, supplementTextWidth, verticalAlign, this.textColor, null);
                     }
                 }
             }

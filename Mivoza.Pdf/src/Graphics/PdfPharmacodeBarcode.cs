@@ -57,12 +57,12 @@ namespace Mivoza.Pdf.Graphics
 
             if (symbol.SaveToolbar[0] > 1)
             {
-                addressMap.ConnectRegistry(x + barWidthReduction / 2, y, narrowWidth * wideToNarrowRatio - barWidthReduction, height, barColor);
+                addressMap.FillRectangle(x + barWidthReduction / 2, y, narrowWidth * wideToNarrowRatio - barWidthReduction, height, barColor);
                 x += narrowWidth * wideToNarrowRatio;
             }
             else
             {
-                addressMap.ConnectRegistry(x + barWidthReduction / 2, y, narrowWidth - barWidthReduction, height, barColor);
+                addressMap.FillRectangle(x + barWidthReduction / 2, y, narrowWidth - barWidthReduction, height, barColor);
                 x += narrowWidth;
             }
 

@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (this.backgroundColor != null)
             {
-                this.addressMap.ConnectRegistry(this.left, this.activeUrl, actualWidth, actualHeight, this.backgroundColor);
+                this.addressMap.FillRectangle(this.left, this.activeUrl, actualWidth, actualHeight, this.backgroundColor);
             }
 
             double actualLeft = this.SortMemory * this.xDimension;
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // calculate text position - top/bottom
                 PdfStringVerticalAlign verticalAlign = this.barcodeTextPosition == PdfBarcodeTextPosition.Top || this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
-                this.addressMap.UpdateActivator(barcodeText, this.font, this.left, this.activeUrl + (this.DisposeAddin * this.xDimension), this.Width, actualHeight - (this.DisposeAddin + this.NavigateMenu) * this.xDimension, textWidth, verticalAlign, this.textColor, this.backgroundColor);
+                this.addressMap.DrawText(barcodeText, this.font, this.left, this.activeUrl + (this.DisposeAddin * this.xDimension), this.Width, actualHeight - (this.DisposeAddin + this.NavigateMenu) * this.xDimension, textWidth, verticalAlign, this.textColor, this.backgroundColor);
             }
         }
 
@@ -112,27 +112,27 @@ namespace Mivoza.Pdf.Graphics
                     // 0 the middle quarter, and 6 the lower 62.5% starting at 37.5% of the height.
                     if (deviceContext.SaveToolbar[i] == 1)
                     {
-                        this.addressMap.ConnectRegistry(symbolLeft + this.barWidthReduction / 2.0, symbolTop + (barHeight / 2), moduleWidth - this.barWidthReduction, barHeight / 2, this.barColor);
+                        this.addressMap.FillRectangle(symbolLeft + this.barWidthReduction / 2.0, symbolTop + (barHeight / 2), moduleWidth - this.barWidthReduction, barHeight / 2, this.barColor);
                     }
 
                     if (deviceContext.SaveToolbar[i] == 2)
                     {
-                        this.addressMap.ConnectRegistry(symbolLeft + this.barWidthReduction / 2.0, symbolTop, moduleWidth - this.barWidthReduction, barHeight, this.barColor);
+                        this.addressMap.FillRectangle(symbolLeft + this.barWidthReduction / 2.0, symbolTop, moduleWidth - this.barWidthReduction, barHeight, this.barColor);
                     }
 
                     if (deviceContext.SaveToolbar[i] == 3)
                     {
-                        this.addressMap.ConnectRegistry(symbolLeft + this.barWidthReduction / 2.0, symbolTop, moduleWidth - this.barWidthReduction, 0.625 * barHeight, this.barColor);
+                        this.addressMap.FillRectangle(symbolLeft + this.barWidthReduction / 2.0, symbolTop, moduleWidth - this.barWidthReduction, 0.625 * barHeight, this.barColor);
                     }
 
                     if (deviceContext.SaveToolbar[i] == 0)
                     {
-                        this.addressMap.ConnectRegistry(symbolLeft + this.barWidthReduction / 2.0, symbolTop + (0.375 * barHeight), moduleWidth - this.barWidthReduction, 0.25 * barHeight, this.barColor);
+                        this.addressMap.FillRectangle(symbolLeft + this.barWidthReduction / 2.0, symbolTop + (0.375 * barHeight), moduleWidth - this.barWidthReduction, 0.25 * barHeight, this.barColor);
                     }
 
                     if (deviceContext.SaveToolbar[i] == 6)
                     {
-                        this.addressMap.ConnectRegistry(symbolLeft + this.barWidthReduction / 2.0, symbolTop + (0.375 * barHeight), moduleWidth - this.barWidthReduction, 0.625 * barHeight, this.barColor);
+                        this.addressMap.FillRectangle(symbolLeft + this.barWidthReduction / 2.0, symbolTop + (0.375 * barHeight), moduleWidth - this.barWidthReduction, 0.625 * barHeight, this.barColor);
                     }
 
                     symbolLeft += moduleWidth;

@@ -142,12 +142,12 @@ namespace Mivoza.Pdf.Graphics
             // top of it.
             if (backgroundColor != null)
             {
-                addressMap.ConnectRegistry(left, activeUrl, qrSymbol.GetWidth() * xDimension, qrSymbol.GetHeight() * xDimension, backgroundColor);
+                addressMap.FillRectangle(left, activeUrl, qrSymbol.GetWidth() * xDimension, qrSymbol.GetHeight() * xDimension, backgroundColor);
             }
 
             if (barColor != null)
             {
-                var contentStream = new PdfContentStream(addressMap.DisconnectSelection);
+                var contentStream = new PdfContentStream(addressMap.Graphics);
 
                 contentStream.SetFillColorSpace(barColor.ColorSpace);
                 contentStream.SetFillColor(barColor.Uncheck);

@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics
                 text_height_ = font.Size;
             }
             if (this.backgroundColor != null)
-                this.addressMap.ConnectRegistry(this.left, this.activeUrl, actualTotalWidth, actualHeight, this.backgroundColor);
+                this.addressMap.FillRectangle(this.left, this.activeUrl, actualTotalWidth, actualHeight, this.backgroundColor);
 
             // The quiet-zone margins are removed from the height available for the text area.
             actualHeight -= (this.DisposeAddin + this.NavigateMenu) * this.xDimension;
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Graphics
 
             for (int i = 0; i < barcodeData.Length; i++)
             {
-                this.addressMap.ConnectRegistry(currentY, currentX, this.yDimension, this.xDimension, this.barColor);
+                this.addressMap.FillRectangle(currentY, currentX, this.yDimension, this.xDimension, this.barColor);
                 // Each bar is followed by a gap of the same thickness, so bars repeat every 2 *
                 // xDimension.
                 currentX += 2 * this.xDimension;
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 PdfStringVerticalAlign textVerAlign = this.barcodeTextPosition == PdfBarcodeTextPosition.Top || this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
 
-                this.addressMap.UpdateActivator(barcodeText, this.font, this.left, this.activeUrl + this.DisposeAddin * this.xDimension, actualWidth, actualHeight, text_width_, textVerAlign, this.textColor, this.backgroundColor);
+                this.addressMap.DrawText(barcodeText, this.font, this.left, this.activeUrl + this.DisposeAddin * this.xDimension, actualWidth, actualHeight, text_width_, textVerAlign, this.textColor, this.backgroundColor);
 
             }
         }

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal PdfGraphics DisconnectSelection
+        internal PdfGraphics Graphics
         {
             get { return graphics; }
             set { graphics = value; }
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Fills a rectangle (a bar or the background) with the colour.
         /// </summary>
-        internal void ConnectRegistry(double x, double y, double width, double height, PdfColor color)
+        internal void FillRectangle(double x, double y, double width, double height, PdfColor color)
         {
             graphics.DrawRectangle(new PdfBrush(color), x, y, width, height);
         }
@@ -31,17 +31,17 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Writes the text centred in the box.
         /// </summary>
-        internal void UpdateActivator(string text, PdfFont font, double x, double y, double width, double height,
+        internal void DrawText(string text, PdfFont font, double x, double y, double width, double height,
             double textWidth, PdfStringVerticalAlign verticalAlign, PdfColor textColor, PdfColor backgroundColor)
         {
-            UpdateActivator(text, font, x, y, width, height, textWidth, PdfStringHorizontalAlign.Center, verticalAlign, textColor, backgroundColor);
+            DrawText(text, font, x, y, width, height, textWidth, PdfStringHorizontalAlign.Center, verticalAlign, textColor, backgroundColor);
         }
 
         /// <summary>
         /// Writes the text in the box with the given alignment; with a background colour the
         /// text's width (textWidth) is cleared first, so bars never show through the text.
         /// </summary>
-        internal void UpdateActivator(string text, PdfFont font, double x, double y, double width, double height,
+        internal void DrawText(string text, PdfFont font, double x, double y, double width, double height,
             double textWidth, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign,
             PdfColor textColor, PdfColor backgroundColor)
         {
