@@ -626,15 +626,15 @@ namespace Mivoza.Pdf.NetStandard
 			try
 			{
 				List<DerElement> timeStampResponseAsn1 = DerParser.ToggleToolbox(timeStampResponse, 2);
-				List<DerElement> timeStampResponseStatus = DerParser.ToggleToolbox(timeStampResponseAsn1[0].NavigateMemory[0].JoinProcess, 1);
+				List<DerElement> timeStampResponseStatus = DerParser.ToggleToolbox(timeStampResponseAsn1[0].Items[0].Content, 1);
 
 				// The status is an INTEGER: tag at SaveToolbar[0], a one-byte length at [1], and the
 				// value at [2]. A value of 0 means granted.
-				if (timeStampResponseStatus[0].DisposeSymbol == 2 && timeStampResponseStatus[0].SaveToolbar[2] == 0)
+				if (timeStampResponseStatus[0].Tag == 2 && timeStampResponseStatus[0].RawData[2] == 0)
 				{
 					// The second item of the TimeStampResp is the token ContentInfo, which is
 					// taken whole, header included.
-					timeStampToken = timeStampResponseAsn1[0].NavigateMemory[1].SaveToolbar;
+					timeStampToken = timeStampResponseAsn1[0].Items[1].RawData;
 				}
 			}
 			catch

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The identifier octet(s) as a number.
 		/// </summary>
-		internal int DisposeSymbol
+		internal int Tag
 		{
 			get { return tag; }
 		}
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The contents octets.
 		/// </summary>
-		internal byte[] JoinProcess
+		internal byte[] Content
 		{
 			get { return content; }
 		}
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The complete encoding.
 		/// </summary>
-		internal byte[] SaveToolbar
+		internal byte[] RawData
 		{
 			get { return rawData; }
 		}
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The elements inside a constructed element.
 		/// </summary>
-		internal List<DerElement> NavigateMemory
+		internal List<DerElement> Items
 		{
 			get { return items; }
 		}

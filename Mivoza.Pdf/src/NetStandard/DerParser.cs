@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard
 				if (flag)
 				{
 					// Only constructed elements are split further, one level deeper each time.
-					ToggleToolbox(windowDictionary.JoinProcess, windowDictionary.NavigateMemory, userDataLength + 1, propStoreMap);
+					ToggleToolbox(windowDictionary.Content, windowDictionary.Items, userDataLength + 1, propStoreMap);
 				}
 				num2 = num;
 			}
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.NetStandard
 			int i = 0;
 			while (i < variableToken.Count)
 			{
-				int disposeSymbol = variableToken[i].DisposeSymbol;
+				int disposeSymbol = variableToken[i].Tag;
 				bool flag = (disposeSymbol & 0x20) != 0;
 				Asn1Tag asn1Tag = (Asn1Tag)(disposeSymbol & 0x1F);
 				if (flag)
@@ -224,14 +224,14 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						Asn1Sequence asn1Sequence = new Asn1Sequence();
 						rootSession.Add(asn1Sequence);
-						ConnectRegistry(variableToken[i].NavigateMemory, asn1Sequence);
+						ConnectRegistry(variableToken[i].Items, asn1Sequence);
 						break;
 					}
 					case Asn1Tag.Set:
 					{
 						Asn1Set asn1Set = new Asn1Set();
 						rootSession.Add(asn1Set);
-						ConnectRegistry(variableToken[i].NavigateMemory, asn1Set);
+						ConnectRegistry(variableToken[i].Items, asn1Set);
 						break;
 					}
 					default:
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.NetStandard
 						// context-specific, carrying the full tag.
 						Asn1ContextSpecificSequence asn1ContextSpecificSequence = new Asn1ContextSpecificSequence(disposeSymbol, false);
 						rootSession.Add(asn1ContextSpecificSequence);
-						ConnectRegistry(variableToken[i].NavigateMemory, asn1ContextSpecificSequence);
+						ConnectRegistry(variableToken[i].Items, asn1ContextSpecificSequence);
 						break;
 					}
 					}
@@ -257,62 +257,62 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					case Asn1Tag.ObjectIdentifier:
 					{
-						Asn1ObjectIdentifier item6 = new Asn1ObjectIdentifier(variableToken[i].JoinProcess);
+						Asn1ObjectIdentifier item6 = new Asn1ObjectIdentifier(variableToken[i].Content);
 						rootSession.Add(item6);
 						break;
 					}
 					case Asn1Tag.Integer:
 					{
-						Asn1Integer item4 = new Asn1Integer(variableToken[i].JoinProcess);
+						Asn1Integer item4 = new Asn1Integer(variableToken[i].Content);
 						rootSession.Add(item4);
 						break;
 					}
 					case Asn1Tag.Utf8String:
 					{
-						Asn1Utf8String item17 = new Asn1Utf8String(variableToken[i].JoinProcess);
+						Asn1Utf8String item17 = new Asn1Utf8String(variableToken[i].Content);
 						rootSession.Add(item17);
 						break;
 					}
 					case Asn1Tag.IA5String:
 					{
-						ConfigTable item13 = new ConfigTable(variableToken[i].JoinProcess);
+						ConfigTable item13 = new ConfigTable(variableToken[i].Content);
 						rootSession.Add(item13);
 						break;
 					}
 					case Asn1Tag.PrintableString:
 					{
-						Asn1PrintableString item16 = new Asn1PrintableString(variableToken[i].JoinProcess);
+						Asn1PrintableString item16 = new Asn1PrintableString(variableToken[i].Content);
 						rootSession.Add(item16);
 						break;
 					}
 					case Asn1Tag.Boolean:
 					{
-						Asn1Boolean item11 = new Asn1Boolean(variableToken[i].JoinProcess);
+						Asn1Boolean item11 = new Asn1Boolean(variableToken[i].Content);
 						rootSession.Add(item11);
 						break;
 					}
 					case Asn1Tag.UtcTime:
 					{
-						Asn1UtcTime item14 = new Asn1UtcTime(variableToken[i].JoinProcess);
+						Asn1UtcTime item14 = new Asn1UtcTime(variableToken[i].Content);
 						rootSession.Add(item14);
 						break;
 					}
 					case Asn1Tag.OctetString:
 					{
-						Asn1OctetString item15 = new Asn1OctetString(variableToken[i].JoinProcess);
+						Asn1OctetString item15 = new Asn1OctetString(variableToken[i].Content);
 						rootSession.Add(item15);
 						break;
 					}
 					case Asn1Tag.BitString:
 					{
-						Asn1BitString item12 = new Asn1BitString(variableToken[i].JoinProcess);
+						Asn1BitString item12 = new Asn1BitString(variableToken[i].Content);
 						rootSession.Add(item12);
 						break;
 					}
 					default:
 					{
 						// Primitive types without a case here fall back to raw data.
-						Asn1EncodedData item10 = new Asn1EncodedData(variableToken[i].SaveToolbar);
+						Asn1EncodedData item10 = new Asn1EncodedData(variableToken[i].RawData);
 						rootSession.Add(item10);
 						break;
 					}
