@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         {
             long[] byteRange = GetByteRange();
             ByteRangeStream byteRangeStream = new ByteRangeStream(signedFile, byteRange);
-            return (byteRangeStream.UpdateActivator());
+            return (byteRangeStream.ReadAll());
         }
         public Asn1Object[] DecodeSignature()
         {

@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Returns all signed bytes.
 		/// </summary>
-		internal byte[] UpdateActivator()
+		internal byte[] ReadAll()
 		{
 			byte[] data = new byte[length];
 			position = 0;
