@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Sets the cipher up for encryption or decryption; the IV comes before the key.
 		/// </summary>
-		internal void DisposeSymbol(bool forEncryption, byte[] iv, byte[] key)
+		internal void Init(bool forEncryption, byte[] iv, byte[] key)
 		{
 			this.variableToken = new AesCbcCipher();
 			this.variableToken.JoinProcess(forEncryption, key, iv);
@@ -27,9 +27,9 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// The number of bytes InsertGroup writes for count more input bytes.
+		/// The number of bytes ProcessBytes writes for count more input bytes.
 		/// </summary>
-		internal int JoinProcess(int count)
+		internal int GetUpdateOutputSize(int count)
 		{
 			int total = this.propStoreMap + count;
 			int rest = total % 16;
@@ -41,10 +41,10 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// The number of bytes InsertGroup and AllocateCommand write together for count more
+		/// The number of bytes ProcessBytes and DoFinal write together for count more
 		/// input bytes.
 		/// </summary>
-		internal int SaveToolbar(int count)
+		internal int GetOutputSize(int count)
 		{
 			int total = this.propStoreMap + count;
 			return this.rootSession ? total - total % 16 + 16 : total;
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Processes input and writes the whole blocks done so far; returns the bytes written.
 		/// </summary>
-		internal int InsertGroup(byte[] input, int offset, int count, byte[] output, int outputOffset)
+		internal int ProcessBytes(byte[] input, int offset, int count, byte[] output, int outputOffset)
 		{
 			int written = 0;
 			for (int i = 0; i < count; i++)
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Finishes: pads and encrypts the last block, or decrypts it and strips the padding.
 		/// Returns the bytes written.
 		/// </summary>
-		internal int AllocateCommand(byte[] output, int outputOffset)
+		internal int DoFinal(byte[] output, int outputOffset)
 		{
 			if (this.rootSession)
 			{

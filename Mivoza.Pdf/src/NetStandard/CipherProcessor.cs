@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             cipher = new AesCbcPkcs7Cipher();
             // Argument order here is iv before key.
-            cipher.DisposeSymbol(forEncryption, iv, key);
+            cipher.Init(forEncryption, iv, key);
         }
         
         internal byte[] ProcessBytes(byte[] data)
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             // The output size comes from JoinProcess(count). When it is not positive, null is
             // passed as the output and returned, so callers check for null.
-            int num = cipher.JoinProcess(count);
+            int num = cipher.GetUpdateOutputSize(count);
             byte[] array = null;
             if (num > 0)
             {
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 num = 0;
             }
-            int num2 = cipher.InsertGroup(data, offset, count, array, 0);
+            int num2 = cipher.ProcessBytes(data, offset, count, array, 0);
             return array;
         }
 
@@ -46,9 +46,9 @@ namespace Mivoza.Pdf.NetStandard
         {
             // The buffer is sized by SaveToolbar(0), then trimmed to the count AllocateCommand
             // reports.
-            byte[] array = new byte[cipher.SaveToolbar(0)];
+            byte[] array = new byte[cipher.GetOutputSize(0)];
             int num = 0;
-            num = cipher.AllocateCommand(array, 0);
+            num = cipher.DoFinal(array, 0);
             if (num != array.Length)
             {
                 byte[] array2 = new byte[num];
