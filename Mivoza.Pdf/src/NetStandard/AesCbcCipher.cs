@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Sets up encryption (or decryption) with the key and initialization vector.
 		/// </summary>
-		internal void JoinProcess(bool encrypt, byte[] key, byte[] iv)
+		internal void Init(bool encrypt, byte[] key, byte[] iv)
 		{
 			using (Aes aes = Aes.Create())
 			{
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Processes one 16-byte block and returns the number of bytes written.
 		/// </summary>
-		internal int AllocateCommand(byte[] input, int inputOffset, byte[] output, int outputOffset)
+		internal int ProcessBlock(byte[] input, int inputOffset, byte[] output, int outputOffset)
 		{
 			return transform.TransformBlock(input, inputOffset, 16, output, outputOffset);
 		}

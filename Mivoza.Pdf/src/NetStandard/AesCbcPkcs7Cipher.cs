@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal void Init(bool forEncryption, byte[] iv, byte[] key)
 		{
 			this.variableToken = new AesCbcCipher();
-			this.variableToken.JoinProcess(forEncryption, key, iv);
+			this.variableToken.Init(forEncryption, key, iv);
 			this.rootSession = forEncryption;
 			this.propStoreMap = 0;
 		}
@@ -60,14 +60,14 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				if (this.propStoreMap == 16)
 				{
-					written += this.variableToken.AllocateCommand(this.userDataLength, 0, output, outputOffset + written);
+					written += this.variableToken.ProcessBlock(this.userDataLength, 0, output, outputOffset + written);
 					this.propStoreMap = 0;
 				}
 				this.userDataLength[this.propStoreMap++] = input[offset + i];
 			}
 			if (this.propStoreMap == 16 && this.rootSession)
 			{
-				written += this.variableToken.AllocateCommand(this.userDataLength, 0, output, outputOffset + written);
+				written += this.variableToken.ProcessBlock(this.userDataLength, 0, output, outputOffset + written);
 				this.propStoreMap = 0;
 			}
 			return written;
@@ -87,14 +87,14 @@ namespace Mivoza.Pdf.NetStandard
 					this.userDataLength[i] = pad;
 				}
 				this.propStoreMap = 0;
-				return this.variableToken.AllocateCommand(this.userDataLength, 0, output, outputOffset);
+				return this.variableToken.ProcessBlock(this.userDataLength, 0, output, outputOffset);
 			}
 			if (this.propStoreMap != 16)
 			{
 				throw new InvalidOperationException("The encrypted data is not a whole number of blocks.");
 			}
 			byte[] block = new byte[16];
-			this.variableToken.AllocateCommand(this.userDataLength, 0, block, 0);
+			this.variableToken.ProcessBlock(this.userDataLength, 0, block, 0);
 			this.propStoreMap = 0;
 			int padding = block[15];
 			if (padding < 1 || padding > 16)

@@ -777,13 +777,13 @@ namespace Mivoza.Pdf.Core.Security
 				System.Buffer.BlockCopy(k, 16, e, 0, 16);
 
 				Mivoza.Pdf.NetStandard.AesCbcCipher aes = new Mivoza.Pdf.NetStandard.AesCbcCipher();
-				aes.JoinProcess(true, e, k1);
+				aes.Init(true, e, k1);
 
 				bound = 0;
 
 				for (; bound < reset; bound += 16)
 				{
-					int i1 = aes.AllocateCommand(round, bound, tail, bound);
+					int i1 = aes.ProcessBlock(round, bound, tail, bound);
 				}
 
 				#region compute mod 3
