@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Adds count bytes of the buffer from offset to the checksum.
         /// </summary>
-        internal void AllocateCommand(byte[] buffer, int offset, int count)
+        internal void Update(byte[] buffer, int offset, int count)
         {
             for (int i = offset; i < offset + count; i++)
             {
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Gets the checksum of the bytes added so far.
         /// </summary>
-        internal int JoinProcess
+        internal int Value
         {
             get { return (int)(crc ^ 0xFFFFFFFF); }
         }

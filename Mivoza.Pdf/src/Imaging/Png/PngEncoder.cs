@@ -111,13 +111,13 @@ namespace Mivoza.Pdf.Imaging.Png
 
             // the checksum uses a cyclic redundancy check (CRC) calculated over the chunk type and data.
 			Crc32 crc = new Crc32();
-			crc.AllocateCommand(tagData, 0, tagData.Length);
+			crc.Update(tagData, 0, tagData.Length);
             if (data != null)
             {
-                crc.AllocateCommand(data, 0, data.Length);
+                crc.Update(data, 0, data.Length);
             }
 
-			int crcValue = crc.JoinProcess;
+			int crcValue = crc.Value;
             outputStream.WriteByte((byte)((crcValue >> 24) & 0xff));
             outputStream.WriteByte((byte)((crcValue >> 16) & 0xff));
             outputStream.WriteByte((byte)((crcValue >> 8) & 0xff));
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Imaging.Png
 
             // crc from IDAT + data
             var crc = new Crc32();
-            crc.AllocateCommand(idat, 0, idat.Length);
+            crc.Update(idat, 0, idat.Length);
 
             // image data
             imgData.Position = 0;
@@ -172,12 +172,12 @@ namespace Mivoza.Pdf.Imaging.Png
                 bytesRead = imgData.Read(data, 0, data.Length);
                 if (bytesRead > 0)
                 {
-                    crc.AllocateCommand(data, 0, bytesRead);
+                    crc.Update(data, 0, bytesRead);
                 }
             }
             while (bytesRead > 0);
 
-            int crcValue = crc.JoinProcess;
+            int crcValue = crc.Value;
             outputStream.WriteByte((byte)((crcValue >> 24) & 0xff));
             outputStream.WriteByte((byte)((crcValue >> 16) & 0xff));
             outputStream.WriteByte((byte)((crcValue >> 8) & 0xff));
