@@ -265,15 +265,15 @@ namespace Mivoza.Pdf.NetStandard
 
             LzwEncoder writer = new LzwEncoder(new LzwCodeWriter(output), "");
 
-            bool enqueued = writer.RegisterPane();
-            bool loaded = writer.SearchForm();
+            bool enqueued = writer.Start();
+            bool loaded = writer.IsReady();
 
             while ((read = input.Read(encodedData, 0, encodedData.Length)) > 0)
             {
-                writer.SearchDeployment(encodedData, 0, read);
+                writer.Encode(encodedData, 0, read);
             }
 
-            writer.FreeDevice();
+            writer.Finish();
         }
     }
 }

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Starts the code stream with a clear code; returns true.
         /// </summary>
-        internal bool RegisterPane()
+        internal bool Start()
         {
             ResetTable();
             writer.WriteBits(ClearCode, codeSize);
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Returns true once the encoder is ready for data.
         /// </summary>
-        internal bool SearchForm()
+        internal bool IsReady()
         {
             return codeSize != 0;
         }
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Codes count bytes of the buffer from offset.
         /// </summary>
-        internal void SearchDeployment(byte[] buffer, int offset, int count)
+        internal void Encode(byte[] buffer, int offset, int count)
         {
             for (int i = offset; i < offset + count; i++)
             {
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Writes the last code and the end code.
         /// </summary>
-        internal void FreeDevice()
+        internal void Finish()
         {
             if (prefix >= 0)
             {
