@@ -230,9 +230,9 @@ namespace Mivoza.Pdf
 			{
 				return;
 			}
-			if (sourceFile.SortTextFile.UnregisterActivity != null)
+			if (sourceFile.SortTextFile.OCProperties != null)
 			{
-				PdfCosDictionary pdfCosDictionary = sourceFile.SortTextFile.UnregisterActivity[PdfNames.D] as PdfCosDictionary;
+				PdfCosDictionary pdfCosDictionary = sourceFile.SortTextFile.OCProperties[PdfNames.D] as PdfCosDictionary;
 				if (pdfCosDictionary != null)
 				{
 					PdfCosArray pdfCosArray = pdfCosDictionary[PdfNames.Order] as PdfCosArray;
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf
 				string version = base.CloneDrive.HideOptions.GetKeyValueAsString(PdfNames.Version, "");
 				if (version == "")
 				{
-					version = "/" + pdfFile.SortTextFile.RegisterPane;
+					version = "/" + pdfFile.SortTextFile.Version;
 				}
 				switch (version)
 				{
@@ -1588,18 +1588,18 @@ namespace Mivoza.Pdf
 			incrementalUpdateStart = 1L;
 			if (features != null)
 			{
-				incrementalUpdateStart = pdfFile.SortTextFile.FormatTemplate;
+				incrementalUpdateStart = pdfFile.SortTextFile.XrefEntryCount;
 			}
 			if (pdfFile.SortTextFile != null)
 			{
 				// Snapshot of the objects referenced by the cross-reference table, indexed by
 				// object number.
-				cosObjects = new PdfCosObject[pdfFile.SortTextFile.ReduceTextFile.Length];
+				cosObjects = new PdfCosObject[pdfFile.SortTextFile.XrefEntries.Length];
 				for (int i = 0; i < cosObjects.Length; i++)
 				{
-					if (pdfFile.SortTextFile.ReduceTextFile[i] != null)
+					if (pdfFile.SortTextFile.XrefEntries[i] != null)
 					{
-						cosObjects[i] = pdfFile.SortTextFile.ReduceTextFile[i].ReferencedObject;
+						cosObjects[i] = pdfFile.SortTextFile.XrefEntries[i].ReferencedObject;
 					}
 				}
 			}

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf
 
 			if (document.CloneDrive.SortTextFile != null)
 			{
-				count = document.CloneDrive.SortTextFile.UpdateWindow.Count;
+				count = document.CloneDrive.SortTextFile.Pages.Count;
 			}
 			else
 			{
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf
 			for (int i = 0; i < count; i++)
 			{
 				// The loop only runs when the list used for the count is present.
-				PdfCosDictionaryContainer pageDictionary = document.CloneDrive.SortTextFile.UpdateWindow[i] as PdfCosDictionaryContainer;
+				PdfCosDictionaryContainer pageDictionary = document.CloneDrive.SortTextFile.Pages[i] as PdfCosDictionaryContainer;
 				int depth = root ? 3 : 0;
 				PdfPage pdfPage = new PdfPage(pageDictionary, depth, progress, enableRegistry);
 				pdfPage.Document = document;

@@ -45,9 +45,9 @@ namespace Mivoza.Pdf.Core
         public PdfFile(Stream stream, string password)
         {
             this.OpenFile(stream, password);
-            this.catalog = this.fileParser.SearchDeployment;
-            this.documentInfo = this.fileParser.TestNetwork;
-            this.securityHandler = this.fileParser.CloneDrive;
+            this.catalog = this.fileParser.Catalog;
+            this.documentInfo = this.fileParser.DocumentInfo;
+            this.securityHandler = this.fileParser.SecurityHandler;
             this.randomGenerator = this.CreateRandom();
         }
 
@@ -102,9 +102,9 @@ namespace Mivoza.Pdf.Core
                 throw new PdfException("Cannot load PDF file.", ex);
             }
 
-            this.catalog = this.fileParser.SearchDeployment;
-            this.documentInfo = this.fileParser.TestNetwork;
-            this.securityHandler = this.fileParser.CloneDrive;
+            this.catalog = this.fileParser.Catalog;
+            this.documentInfo = this.fileParser.DocumentInfo;
+            this.securityHandler = this.fileParser.SecurityHandler;
             this.randomGenerator = this.CreateRandom();
         }
 
@@ -140,22 +140,22 @@ namespace Mivoza.Pdf.Core
 
             stream.Position = originalPosition;
 
-            if (pdfDocument.CloneDrive != null)
+            if (pdfDocument.SecurityHandler != null)
             {
                 // ConnectionDesigner is the pass-through handler, so it counts as unencrypted.
-                if (pdfDocument.CloneDrive is ConnectionDesigner)
+                if (pdfDocument.SecurityHandler is ConnectionDesigner)
                 {
                     algorithm = PdfEncryptionAlgorithm.None;
                 }
-                else if (pdfDocument.CloneDrive is PdfRc4SecurityHandler)
+                else if (pdfDocument.SecurityHandler is PdfRc4SecurityHandler)
                 {
                     algorithm = PdfEncryptionAlgorithm.RC4;
-                    keySize = (pdfDocument.CloneDrive as PdfRc4SecurityHandler).KeySize;
+                    keySize = (pdfDocument.SecurityHandler as PdfRc4SecurityHandler).KeySize;
                 }
-                else if (pdfDocument.CloneDrive is PdfAesSecurityHandler)
+                else if (pdfDocument.SecurityHandler is PdfAesSecurityHandler)
                 {
                     algorithm = PdfEncryptionAlgorithm.AES;
-                    keySize = (pdfDocument.CloneDrive as PdfAesSecurityHandler).KeySize;
+                    keySize = (pdfDocument.SecurityHandler as PdfAesSecurityHandler).KeySize;
                 }
                 else
                 {
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         public int GetCosObjectCount()
         {
-            return this.SortTextFile.ReduceTextFile.Length;
+            return this.SortTextFile.XrefEntries.Length;
         }
 
         /// <summary>
@@ -242,9 +242,9 @@ namespace Mivoza.Pdf.Core
 
             // Numbers past the end of the table and free slots (null entries) return null instead
             // of throwing.
-            if (objectNumber < this.SortTextFile.ReduceTextFile.Length)
+            if (objectNumber < this.SortTextFile.XrefEntries.Length)
             {
-                PdfXrefEntry xrefEntry = this.SortTextFile.ReduceTextFile[objectNumber];
+                PdfXrefEntry xrefEntry = this.SortTextFile.XrefEntries[objectNumber];
                 if (xrefEntry != null)
                 {
                     cosObject = xrefEntry.ReferencedObject;
@@ -287,10 +287,10 @@ namespace Mivoza.Pdf.Core
         {
             string xmpMetadata = null;
 
-            PdfCosStream metadataStream = this.SortTextFile.SearchDeployment[PdfNames.Metadata] as PdfCosStream;
+            PdfCosStream metadataStream = this.SortTextFile.Catalog[PdfNames.Metadata] as PdfCosStream;
             if (metadataStream == null)
             {
-                PdfCosIndirectReference metadataReference = this.SortTextFile.SearchDeployment[PdfNames.Metadata] as PdfCosIndirectReference;
+                PdfCosIndirectReference metadataReference = this.SortTextFile.Catalog[PdfNames.Metadata] as PdfCosIndirectReference;
                 if (metadataReference != null)
                 {
                     metadataStream = this.GetCosObjectByNumber((uint)metadataReference.ObjectNumber) as PdfCosStream;
@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.Core
         /// <param name="pageNumber">Page number.</param>
         public string[] ExtractPageOptionalContentGroupNames(int pageNumber)
         {
-            if ((pageNumber < 0) || (pageNumber >= this.SortTextFile.UnregisterDockingPane))
+            if ((pageNumber < 0) || (pageNumber >= this.SortTextFile.PageCount))
             {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.Core
         /// <param name="pageNumber">Page number.</param>
         public PdfPage ExtractPage(int pageNumber)
         {
-            if ((pageNumber < 0) || (pageNumber >= this.SortTextFile.UnregisterDockingPane))
+            if ((pageNumber < 0) || (pageNumber >= this.SortTextFile.PageCount))
             {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
@@ -630,12 +630,12 @@ namespace Mivoza.Pdf.Core
         /// <param name="toPage">To page.</param>
         public PdfPage[] ExtractPages(int fromPage, int toPage)
         {
-            if ((fromPage < 0) || (fromPage >= this.SortTextFile.UnregisterDockingPane))
+            if ((fromPage < 0) || (fromPage >= this.SortTextFile.PageCount))
             {
                 throw new ArgumentOutOfRangeException("fromPage");
             }
 
-            if ((toPage < 0) || (toPage >= this.SortTextFile.UnregisterDockingPane))
+            if ((toPage < 0) || (toPage >= this.SortTextFile.PageCount))
             {
                 throw new ArgumentOutOfRangeException("toPage");
             }
@@ -663,7 +663,7 @@ namespace Mivoza.Pdf.Core
         /// <param name="pageNumber">Page number.</param>
         public PdfPageInfo ExtractPageInfo(int pageNumber)
         {
-            if ((pageNumber < 0) || (pageNumber >= this.SortTextFile.UnregisterDockingPane))
+            if ((pageNumber < 0) || (pageNumber >= this.SortTextFile.PageCount))
             {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
@@ -702,8 +702,8 @@ namespace Mivoza.Pdf.Core
                 PdfPage page = new PdfPage(cosPageDictionary as PdfCosDictionaryContainer, 3, true, true);
                 page.ResolveAnnotationStructure();
                 this.ConvertLinkDestinations(page);
-                page.LoadFields(this.fileParser.CloseSolution);
-                page.LoadOptionalContentGroups(this.fileParser.UnregisterActivity);
+                page.LoadFields(this.fileParser.AcroForm);
+                page.LoadOptionalContentGroups(this.fileParser.OCProperties);
                 pages[i] = page;
             }
 
@@ -955,7 +955,7 @@ namespace Mivoza.Pdf.Core
         {
             get
             {
-                return this.fileParser.UnregisterDockingPane;
+                return this.fileParser.PageCount;
             }
         }
 
@@ -1032,8 +1032,8 @@ namespace Mivoza.Pdf.Core
                 // The start offset of the cross-reference data is returned. It is negated when
                 // ToggleDisk is set, and later writers read a negative value as "previous section
                 // was an xref stream".
-                xrefOffset = this.fileParser.ToggleNode;
-                if (this.fileParser.ToggleDisk)
+                xrefOffset = this.fileParser.StartXrefOffset;
+                if (this.fileParser.XrefIsStream)
                 {
                     xrefOffset = -xrefOffset;
                 }
@@ -1049,7 +1049,7 @@ namespace Mivoza.Pdf.Core
 
                 // Catalog keys without a feature switch are always processed. /Names is split into
                 // its subtrees so each can be switched on separately.
-                foreach (string key in this.fileParser.SearchDeployment.Keys)
+                foreach (string key in this.fileParser.Catalog.Keys)
                 {
                     switch (key)
                     {
@@ -1103,7 +1103,7 @@ namespace Mivoza.Pdf.Core
 
                 if (features.EnablePages)
                 {
-                    for (int i = 0; i < this.fileParser.UnregisterDockingPane; i++)
+                    for (int i = 0; i < this.fileParser.PageCount; i++)
                     {
                         this.fileParser.SearchForm(i, features.EnablePageAnnotations, features.EnablePageGraphics);
                     }
@@ -1111,7 +1111,7 @@ namespace Mivoza.Pdf.Core
 
                 // Clearing this flag after all catalog entries are handled changes how the loaded
                 // catalog is written later.
-                this.fileParser.SearchDeployment.SearchDeployment = false;
+                this.fileParser.Catalog.SearchDeployment = false;
             }
 
             return xrefOffset;

@@ -27,18 +27,18 @@ namespace Mivoza.Pdf.NetStandard
 			// later pages and forms. Keyed by base font name: only the first font seen under a
 			// name is kept and compared against.
 			var fonts       = new Dictionary<string, PdfCosDictionary>();
-			var pagesRoot   = (document.SearchDeployment[PdfNames.Pages] as PdfCosDictionary);
+			var pagesRoot   = (document.Catalog[PdfNames.Pages] as PdfCosDictionary);
 
 			// The page list is cleared before ClearGroup walks the page tree from the root, so
 			// pages from an earlier run are not counted twice.
-			document.UpdateWindow.Clear();
+			document.Pages.Clear();
 			document.ClearGroup(pagesRoot);
 
 			int i = 0;
 			// The count is read on each pass, so the loop covers every page that ClearGroup added.
-			while (i < document.UpdateWindow.Count)
+			while (i < document.Pages.Count)
 			{
-				var pageResources = (document.UpdateWindow[i] as PdfCosDictionary)[PdfNames.Resources] as PdfCosDictionary;
+				var pageResources = (document.Pages[i] as PdfCosDictionary)[PdfNames.Resources] as PdfCosDictionary;
 				if (pageResources != null)
 				{
 					ProcessResources(pageResources, fonts);

@@ -27,15 +27,15 @@ namespace Mivoza.Pdf.NetStandard
 			// matched against every collected entry with IsLogicalMatch, so the work grows with
 			// the number of distinct colour spaces times the number of entries.
 			var colorSpaces               = new Dictionary<string, PdfCosObject>();
-			var pagesRoot = (document.SearchDeployment[PdfNames.Pages] as PdfCosDictionary);
+			var pagesRoot = (document.Catalog[PdfNames.Pages] as PdfCosDictionary);
 
-			document.UpdateWindow.Clear();
+			document.Pages.Clear();
 			document.ClearGroup(pagesRoot);
 
 			int pageIndex = 0;
-			while (pageIndex < document.UpdateWindow.Count)
+			while (pageIndex < document.Pages.Count)
 			{
-				var pageResources = (document.UpdateWindow[pageIndex] as PdfCosDictionary)[PdfNames.Resources] as PdfCosDictionary;
+				var pageResources = (document.Pages[pageIndex] as PdfCosDictionary)[PdfNames.Resources] as PdfCosDictionary;
 				if (pageResources != null)
 				{
 					ProcessResources(pageResources, colorSpaces);

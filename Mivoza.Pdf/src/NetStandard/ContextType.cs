@@ -27,15 +27,15 @@ namespace Mivoza.Pdf.NetStandard
 			// by properties and not by name. Each new image is checked against every collected
 			// image in a linear scan.
 			var images       = new Dictionary<string, PdfCosStream>();
-			var pagesRoot = (document.SearchDeployment[PdfNames.Pages] as PdfCosDictionary);
+			var pagesRoot = (document.Catalog[PdfNames.Pages] as PdfCosDictionary);
 
-			document.UpdateWindow.Clear();
+			document.Pages.Clear();
 			document.ClearGroup(pagesRoot);
 
 			int i = 0;
-			while (i < document.UpdateWindow.Count)
+			while (i < document.Pages.Count)
 			{
-				var pageResources = (document.UpdateWindow[i] as PdfCosDictionary)[PdfNames.Resources] as PdfCosDictionary;
+				var pageResources = (document.Pages[i] as PdfCosDictionary)[PdfNames.Resources] as PdfCosDictionary;
 				if (pageResources != null)
 				{
 					ProcessResources(pageResources, images);

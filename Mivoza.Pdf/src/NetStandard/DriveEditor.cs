@@ -26,15 +26,15 @@ namespace Mivoza.Pdf.NetStandard
 			// This works like the colour space pass, but over ExtGState. All pages and forms share
 			// one collection, and entries are matched by IsLogicalMatch in a linear scan.
 			var graphicStates = new Dictionary<string, PdfCosObject>();
-			var pagesRoot      = (document.SearchDeployment[PdfNames.Pages] as PdfCosDictionary);
+			var pagesRoot      = (document.Catalog[PdfNames.Pages] as PdfCosDictionary);
 
-			document.UpdateWindow.Clear();
+			document.Pages.Clear();
 			document.ClearGroup(pagesRoot);
 
 			int pageIndex = 0;
-			while (pageIndex < document.UpdateWindow.Count)
+			while (pageIndex < document.Pages.Count)
 			{
-				var pageResources = (document.UpdateWindow[pageIndex] as PdfCosDictionary)[PdfNames.Resources] as PdfCosDictionary;
+				var pageResources = (document.Pages[pageIndex] as PdfCosDictionary)[PdfNames.Resources] as PdfCosDictionary;
 				if (pageResources != null)
 				{
 					ProcessResources(pageResources, graphicStates);

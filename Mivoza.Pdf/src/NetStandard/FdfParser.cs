@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal PdfCosDictionary Catalog
         {
-            get { return fileParser.SearchDeployment; }
+            get { return fileParser.Catalog; }
         }
     }
 }

@@ -1311,56 +1311,56 @@ namespace Mivoza.Pdf.NetStandard
             return pageCopy;
         }
 
-        internal PdfObjectParser ProcessDrive
+        internal PdfObjectParser Parser
         {
             get { return this.parser; }
         }
 
-        internal PdfSecurityHandler CloneDrive
+        internal PdfSecurityHandler SecurityHandler
         {
             get { return this.securityHandler; }
         }
 
-        internal String RegisterPane { get { return version; } }
+        internal String Version { get { return version; } }
 
-        internal Int64 ToggleNode { get { return startXrefOffset; } }
+        internal Int64 StartXrefOffset { get { return startXrefOffset; } }
 
-        internal bool ToggleDisk { get { return xrefIsStream; } }
+        internal bool XrefIsStream { get { return xrefIsStream; } }
 
-        internal BuilderQueue SearchDeployment { get { return catalog; } }
+        internal BuilderQueue Catalog { get { return catalog; } }
 
-        internal PdfCosDictionary UnregisterActivity
+        internal PdfCosDictionary OCProperties
         {
             get { return ocProperties; }
         }
 
-        internal PdfCosDictionary CloseSolution
+        internal PdfCosDictionary AcroForm
         {
             get { return acroForm; }
         }
 
-        internal PdfCosDictionaryContainer TestNetwork
+        internal PdfCosDictionaryContainer DocumentInfo
         {
             get { return documentInfo; }
         }
 
-        internal PdfXrefEntry[] ReduceTextFile
+        internal PdfXrefEntry[] XrefEntries
         {
             get { return xrefEntries; }
         }
 
-        internal List<PdfCosObject> UpdateWindow
+        internal List<PdfCosObject> Pages
         {
             get { return pages; }
         }
 
-        internal int UnregisterDockingPane
+        internal int PageCount
         {
             get { return pageCount; }
             set { pageCount = value; }
         }
 
-        internal Int64 FormatTemplate
+        internal Int64 XrefEntryCount
         {
             get { return this.xrefEntries.Length; }
         }
