@@ -1694,23 +1694,23 @@ namespace Mivoza.Pdf.Graphics
             // line that ends a paragraph. It covers the span from beginY to that line.
             for (int i = 0; i < lineCount; i++)
             {
-				if (lines[i].HideOptions) {
-					yPos += lines [i].ResolveMemory.SpacingBefore;
+				if (lines[i].IsFirstLine) {
+					yPos += lines [i].Paragraph.SpacingBefore;
 					// The first line's own height is added to the top only when the first visible
 					// line opens a paragraph. This is because the origin already sits on that
 					// line's baseline.
 					topSpacing = i == 0 ? lines [i].NavigateMemory : 0;
 				}
-				if (lines[i].RemoveConfig) {
-					yPos += lines [i].ResolveMemory.SpacingAfter;
+				if (lines[i].IsLastInLine) {
+					yPos += lines [i].Paragraph.SpacingAfter;
 
-					if (lines[i].ResolveMemory.BackgroundColor != null) {
-						if (lines[i].ResolveMemory.BackgroundColor.Color != null) {
-							this.JoinProcess.ToggleNode (this.contentStream.InternalStream, lines [i].ResolveMemory.BackgroundColor, this.graphicsContainer);
+					if (lines[i].Paragraph.BackgroundColor != null) {
+						if (lines[i].Paragraph.BackgroundColor.Color != null) {
+							this.JoinProcess.ToggleNode (this.contentStream.InternalStream, lines [i].Paragraph.BackgroundColor, this.graphicsContainer);
 
 							// The height is negative so the rectangle extends upward from the
 							// paragraph bottom to beginY.
-							FileProvider.ToggleDisk (this.contentStream.InternalStream, 0, yPos - lines [i].ResolveMemory.BackgroundBaselineOffset,
+							FileProvider.ToggleDisk (this.contentStream.InternalStream, 0, yPos - lines [i].Paragraph.BackgroundBaselineOffset,
 								contentWidth, -(yPos - beginY + topSpacing), 0);
 							FileProvider.ClearBookmark (this.contentStream.InternalStream);
 						}
@@ -1723,20 +1723,20 @@ namespace Mivoza.Pdf.Graphics
 
 				// Lines that end a paragraph always advance by their own height. Other lines
 				// follow the paragraph's spacing mode.
-				if (lines[i].RemoveConfig) {
+				if (lines[i].IsLastInLine) {
 					yPos += lines [i].NavigateMemory;
 				} else {
-					switch (lines[i].ResolveMemory.LineSpacingMode) {
+					switch (lines[i].Paragraph.LineSpacingMode) {
 						case PdfFormattedParagraphLineSpacing.Single: {
 								yPos += lines [i].NavigateMemory;
 								break;
 							}
 						case PdfFormattedParagraphLineSpacing.Exact: {
-								yPos += lines [i].ResolveMemory.LineSpacing;
+								yPos += lines [i].Paragraph.LineSpacing;
 								break;
 							}
 						case PdfFormattedParagraphLineSpacing.Multiple: {
-								yPos += lines [i].NavigateMemory * lines [i].ResolveMemory.LineSpacing;
+								yPos += lines [i].NavigateMemory * lines [i].Paragraph.LineSpacing;
 								break;
 							}
 					}
@@ -1753,11 +1753,11 @@ namespace Mivoza.Pdf.Graphics
 
 			for (int i = 0; i < lineCount; i++)
             {
-				blockInLine = lines[i].JoinProcess;
-				startX = lines[i].SortTextFile;
+				blockInLine = lines[i].Blocks;
+				startX = lines[i].Left;
 
-				if (lines[i].HideOptions) {
-					startY += lines [i].ResolveMemory.SpacingBefore;
+				if (lines[i].IsFirstLine) {
+					startY += lines [i].Paragraph.SpacingBefore;
 				}
 
 				for (int j = 0; j < blockInLine.Count; j++) {
@@ -1768,8 +1768,8 @@ namespace Mivoza.Pdf.Graphics
 					// width. This rule must match the one in DrawFormattedLines,
 					// DrawTextDecorations and CreateLinkAnnotations, or backgrounds, underlines
 					// and links drift away from the glyphs.
-					double width = lines [i].ResolveMemory.HorizontalAlign != PdfStringHorizontalAlign.Justified ||
-                                    lines[i].RemoveConfig || lines[i].DetachDatabase ?
+					double width = lines [i].Paragraph.HorizontalAlign != PdfStringHorizontalAlign.Justified ||
+                                    lines[i].IsLastInLine || lines[i].IsLastLine ?
 										block.HideOptions : block.RemoveConfig;
 					
                     // The wider of the two script extents is cut from the block width here and
@@ -1831,23 +1831,23 @@ namespace Mivoza.Pdf.Graphics
 					// After the last line of a paragraph the step is the paragraph's SpacingAfter
 					// plus the next line's own height, whatever spacing mode the next paragraph
 					// uses.
-					if (lines[i].RemoveConfig) {
-						startY += lines [i].ResolveMemory.SpacingAfter;
+					if (lines[i].IsLastInLine) {
+						startY += lines [i].Paragraph.SpacingAfter;
 						startY += lines [i + 1].NavigateMemory;
 					} else {
-						switch (lines[i + 1].ResolveMemory.LineSpacingMode) {
+						switch (lines[i + 1].Paragraph.LineSpacingMode) {
 							case PdfFormattedParagraphLineSpacing.Single: {
 									startY += lines [i + 1].NavigateMemory;
 									break;
 								}
 							case PdfFormattedParagraphLineSpacing.Exact: {
-									startY += lines [i + 1].ResolveMemory.LineSpacing;
+									startY += lines [i + 1].Paragraph.LineSpacing;
 									break;
 								}
 							case PdfFormattedParagraphLineSpacing.Multiple: {
 									// Multiple mode scales the line height. For example, a height
 									// of 12 with LineSpacing 1.5 moves down 18.
-									startY += lines [i + 1].NavigateMemory * lines [i + 1].ResolveMemory.LineSpacing;
+									startY += lines [i + 1].NavigateMemory * lines [i + 1].Paragraph.LineSpacing;
 									break;
 								}
 						}
@@ -1870,26 +1870,26 @@ namespace Mivoza.Pdf.Graphics
 
 			for (int i = 0; i < lineCount; i++)
             {
-				if (lines[i].HideOptions) {
+				if (lines[i].IsFirstLine) {
 					// A line whose first block is flagged ListDevice starts its structure element
 					// later, after that block (1866), so the list marker stays outside the
 					// element.
-					if (lines [i].JoinProcess.Count <= 0 || !lines [i].JoinProcess [0].ListDevice) {
-						if (lines [i].ResolveMemory.StructureElement != null)
+					if (lines [i].Blocks.Count <= 0 || !lines [i].Blocks [0].ListDevice) {
+						if (lines [i].Paragraph.StructureElement != null)
                         {
-							if(lines[i].ResolveMemory.StructureElement.GenerateMarkedContentSequence)
+							if(lines[i].Paragraph.StructureElement.GenerateMarkedContentSequence)
                             {
-                                this.BeginStructureElement(lines[i].ResolveMemory.StructureElement);
+                                this.BeginStructureElement(lines[i].Paragraph.StructureElement);
                             }
                         }
 					}
 
 					// SpacingBefore is applied as a relative move down before the line's text.
-					FileProvider.DeleteLine (this.contentStream.InternalStream, 0, -lines [i].ResolveMemory.SpacingBefore);
+					FileProvider.DeleteLine (this.contentStream.InternalStream, 0, -lines [i].Paragraph.SpacingBefore);
 				}
 
-				blockInLine = lines[i].JoinProcess;
-				startX = lines[i].SortTextFile;
+				blockInLine = lines[i].Blocks;
+				startX = lines[i].Left;
 
 				// Text moves are relative, so a line indent is emitted as a move. Line 1878 undoes
 				// it with -startX.
@@ -1944,8 +1944,8 @@ namespace Mivoza.Pdf.Graphics
 					double block_width = 0;
                     double max_asc_desc = System.Math.Max(block.BuildControl, block.HideServer);
 
-					if (lines [i].ResolveMemory.HorizontalAlign == PdfStringHorizontalAlign.Justified &&
-                        (!lines[i].RemoveConfig && !lines[i].DetachDatabase)) {
+					if (lines [i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified &&
+                        (!lines[i].IsLastInLine && !lines[i].IsLastLine)) {
                             block_width = block.RemoveConfig;
 							encodedBlockText = block.Font.RebuildTreeNode (blockText, block_width, block.Font.SearchView);
 					} else {
@@ -2018,9 +2018,9 @@ namespace Mivoza.Pdf.Graphics
 					startX += block_width + max_asc_desc;
 
 					if (block.ListDevice) {
-						if (lines [i].ResolveMemory.StructureElement != null) {
-							if (lines [i].ResolveMemory.StructureElement.GenerateMarkedContentSequence) {
-								this.BeginStructureElement (lines [i].ResolveMemory.StructureElement);
+						if (lines [i].Paragraph.StructureElement != null) {
+							if (lines [i].Paragraph.StructureElement.GenerateMarkedContentSequence) {
+								this.BeginStructureElement (lines [i].Paragraph.StructureElement);
 							}
 						}
 					}
@@ -2030,21 +2030,21 @@ namespace Mivoza.Pdf.Graphics
 				// left edge and the y part steps down by the next line's spacing. The final line
 				// gets no move.
 				if (i < lines.Count - 1) {
-					if (lines[i].RemoveConfig) {
-						FileProvider.DeleteLine (this.contentStream.InternalStream, 0, -lines [i].ResolveMemory.SpacingAfter);
+					if (lines[i].IsLastInLine) {
+						FileProvider.DeleteLine (this.contentStream.InternalStream, 0, -lines [i].Paragraph.SpacingAfter);
 						FileProvider.DeleteLine (this.contentStream.InternalStream, -startX, -lines [i + 1].NavigateMemory);
 					} else {
-						switch (lines[i + 1].ResolveMemory.LineSpacingMode) {
+						switch (lines[i + 1].Paragraph.LineSpacingMode) {
 							case PdfFormattedParagraphLineSpacing.Single: {
                                 FileProvider.DeleteLine(this.contentStream.InternalStream, -startX, -lines[i + 1].NavigateMemory);
 									break;
 								}
 							case PdfFormattedParagraphLineSpacing.Exact: {
-                                FileProvider.DeleteLine(this.contentStream.InternalStream, -startX, -lines[i + 1].ResolveMemory.LineSpacing);
+                                FileProvider.DeleteLine(this.contentStream.InternalStream, -startX, -lines[i + 1].Paragraph.LineSpacing);
 									break;
 								}
 							case PdfFormattedParagraphLineSpacing.Multiple: {
-                                FileProvider.DeleteLine(this.contentStream.InternalStream, -startX, -lines[i + 1].NavigateMemory * lines[i + 1].ResolveMemory.LineSpacing);
+                                FileProvider.DeleteLine(this.contentStream.InternalStream, -startX, -lines[i + 1].NavigateMemory * lines[i + 1].Paragraph.LineSpacing);
 									break;
 								}
 						}
@@ -2054,9 +2054,9 @@ namespace Mivoza.Pdf.Graphics
 				// The paragraph's structure element opened at its first line is closed after its
 				// last line. Paragraphs therefore may span many lines, and the open and close must
 				// stay paired.
-				if (lines[i].RemoveConfig) {
-					if (lines [i].ResolveMemory.StructureElement != null) {
-						if (lines [i].ResolveMemory.StructureElement.GenerateMarkedContentSequence) {
+				if (lines[i].IsLastInLine) {
+					if (lines [i].Paragraph.StructureElement != null) {
+						if (lines [i].Paragraph.StructureElement.GenerateMarkedContentSequence) {
 							this.EndStructureElement ();
 						}
 					}
@@ -2197,20 +2197,20 @@ namespace Mivoza.Pdf.Graphics
 
             for (int i = 0; i < lineCount; i++)
             {
-                blockInLine = lines[i].JoinProcess;
-                startX = lines[i].SortTextFile;
+                blockInLine = lines[i].Blocks;
+                startX = lines[i].Left;
 
-                if (lines[i].HideOptions)
+                if (lines[i].IsFirstLine)
                 {
-                    startY += lines[i].ResolveMemory.SpacingBefore;
+                    startY += lines[i].Paragraph.SpacingBefore;
                 }
 
                 for (int j = 0; j < blockInLine.Count; j++)
                 {
                     block = (PdfFormattedTextBlock)blockInLine[j];
 
-                    double width = lines[i].ResolveMemory.HorizontalAlign != PdfStringHorizontalAlign.Justified ||
-                                    lines[i].RemoveConfig || lines[i].DetachDatabase ?
+                    double width = lines[i].Paragraph.HorizontalAlign != PdfStringHorizontalAlign.Justified ||
+                                    lines[i].IsLastInLine || lines[i].IsLastLine ?
                                         block.HideOptions : block.RemoveConfig;
 
                     double max_asc_desc = System.Math.Max(block.HideServer, block.BuildControl);
@@ -2328,14 +2328,14 @@ namespace Mivoza.Pdf.Graphics
 
                 if (i < lines.Count - 1)
                 {
-                    if (lines[i].RemoveConfig)
+                    if (lines[i].IsLastInLine)
                     {
-                        startY += lines[i].ResolveMemory.SpacingAfter;
+                        startY += lines[i].Paragraph.SpacingAfter;
                         startY += lines[i + 1].NavigateMemory;
                     }
                     else
                     {
-                        switch (lines[i + 1].ResolveMemory.LineSpacingMode)
+                        switch (lines[i + 1].Paragraph.LineSpacingMode)
                         {
                             case PdfFormattedParagraphLineSpacing.Single:
                                 {
@@ -2344,12 +2344,12 @@ namespace Mivoza.Pdf.Graphics
                                 }
                             case PdfFormattedParagraphLineSpacing.Exact:
                                 {
-                                    startY += lines[i + 1].ResolveMemory.LineSpacing;
+                                    startY += lines[i + 1].Paragraph.LineSpacing;
                                     break;
                                 }
                             case PdfFormattedParagraphLineSpacing.Multiple:
                                 {
-                                    startY += lines[i + 1].NavigateMemory * lines[i + 1].ResolveMemory.LineSpacing;
+                                    startY += lines[i + 1].NavigateMemory * lines[i + 1].Paragraph.LineSpacing;
                                     break;
                                 }
                         }
@@ -2372,18 +2372,18 @@ namespace Mivoza.Pdf.Graphics
 
 			for (int i = 0; i < lineCount; i++)
             {
-				blockInLine = lines[i].JoinProcess;
-				startX = lines[i].SortTextFile;
+				blockInLine = lines[i].Blocks;
+				startX = lines[i].Left;
 
-				if (lines[i].HideOptions) {
-					startY += lines [i].ResolveMemory.SpacingBefore;
+				if (lines[i].IsFirstLine) {
+					startY += lines [i].Paragraph.SpacingBefore;
 				}
 
 				for (int j = 0; j < blockInLine.Count; j++) {
 					block = (PdfFormattedTextBlock)blockInLine [j];
 
-					double width = lines [i].ResolveMemory.HorizontalAlign != PdfStringHorizontalAlign.Justified ||
-                                    lines[i].RemoveConfig || lines[i].DetachDatabase ?
+					double width = lines [i].Paragraph.HorizontalAlign != PdfStringHorizontalAlign.Justified ||
+                                    lines[i].IsLastInLine || lines[i].IsLastLine ?
                                         block.HideOptions : block.RemoveConfig;
 
                     double max_asc_desc = System.Math.Max(block.HideServer, block.BuildControl);
@@ -2417,7 +2417,7 @@ namespace Mivoza.Pdf.Graphics
 
                             if (linkStructureElement == null)
                             {
-                                linkStructureElement = lines[i].ResolveMemory.StructureElement;
+                                linkStructureElement = lines[i].Paragraph.StructureElement;
 
                                 if (linkStructureElement == null)
                                 {
@@ -2489,7 +2489,7 @@ namespace Mivoza.Pdf.Graphics
 
                                         if (linkStructureElement == null)
                                         {
-                                            linkStructureElement = lines[i].ResolveMemory.StructureElement;
+                                            linkStructureElement = lines[i].Paragraph.StructureElement;
 
                                             if (linkStructureElement == null)
                                             {
@@ -2524,21 +2524,21 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				if (i < lines.Count - 1) {
-					if (lines[i].RemoveConfig) {
-						startY += lines [i].ResolveMemory.SpacingAfter;
+					if (lines[i].IsLastInLine) {
+						startY += lines [i].Paragraph.SpacingAfter;
 						startY += lines [i + 1].NavigateMemory;
 					} else {
-						switch (lines[i + 1].ResolveMemory.LineSpacingMode) {
+						switch (lines[i + 1].Paragraph.LineSpacingMode) {
 							case PdfFormattedParagraphLineSpacing.Single: {
 									startY += lines [i + 1].NavigateMemory;
 									break;
 								}
 							case PdfFormattedParagraphLineSpacing.Exact: {
-									startY += lines [i + 1].ResolveMemory.LineSpacing;
+									startY += lines [i + 1].Paragraph.LineSpacing;
 									break;
 								}
 							case PdfFormattedParagraphLineSpacing.Multiple: {
-									startY += lines [i + 1].NavigateMemory * lines [i + 1].ResolveMemory.LineSpacing;
+									startY += lines [i + 1].NavigateMemory * lines [i + 1].Paragraph.LineSpacing;
 									break;
 								}
 						}

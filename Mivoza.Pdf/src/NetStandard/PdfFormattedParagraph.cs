@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// <summary>
         /// Gets formatted blocks in the holder
         /// </summary>
-        internal Graphics.FormattedContent.PdfFormattedBlockCollection JoinProcess => blocks;
+        internal Graphics.FormattedContent.PdfFormattedBlockCollection Blocks => blocks;
 
         /// <summary>
         /// Gets max height of the blocks in the holder
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// <summary>
         /// Gets total width of all blocks in the holder
         /// </summary>
-        internal double AllocateCommand {
+        internal double Width {
             get {
                 double result = 0;
 
@@ -72,27 +72,27 @@ namespace Mivoza.Pdf.NetStandard {
             }
         }
 
-        internal bool DetachDatabase { get => isLastLine; set => isLastLine = value; }
+        internal bool IsLastLine { get => isLastLine; set => isLastLine = value; }
 
         /// <summary>
         /// True for the paragraph's first line. PublishDevice then applies a positive
         /// FirstLineIndent and leaves out the bullet shift.
         /// </summary>
-        internal bool HideOptions { get => isFirstLine; set => isFirstLine = value; }
+        internal bool IsFirstLine { get => isFirstLine; set => isFirstLine = value; }
 
         /// <summary>
         /// Gets or sets whether this partition should be the last in the line
         /// </summary>
-        internal bool RemoveConfig { get => isLastInLine; set => isLastInLine = value; }
+        internal bool IsLastInLine { get => isLastInLine; set => isLastInLine = value; }
 
-        internal Graphics.FormattedContent.PdfFormattedParagraph ResolveMemory { get => paragraph; set => paragraph = value; }
+        internal Graphics.FormattedContent.PdfFormattedParagraph Paragraph { get => paragraph; set => paragraph = value; }
 
-        internal double SortTextFile { get => left; set => left = value; }
+        internal double Left { get => left; set => left = value; }
 
         /// <summary>
         /// Gets or sets top position in the paragraph
         /// </summary>
-        internal double FreePlugin { get => top; set => top = value; }
+        internal double Top { get => top; set => top = value; }
 
         /// <summary>
         /// Gets or sets the width the line's blocks may take up
@@ -115,25 +115,25 @@ namespace Mivoza.Pdf.NetStandard {
 
             // Reads as (no bullet or first line) ? 0 : bullet width. Only lines after the first
             // are shifted by the bullet.
-            leftIndent = line.ResolveMemory.Bullet == null || line.HideOptions ? 0 : line.ResolveMemory.Bullet.HideOptions;
+            leftIndent = line.Paragraph.Bullet == null || line.IsFirstLine ? 0 : line.Paragraph.Bullet.HideOptions;
 
-            var activeWidth = availableWidth - line.ResolveMemory.LeftIndentation - line.ResolveMemory.RightIndentation - leftIndent;
-            var result = line.ResolveMemory.LeftIndentation + leftIndent;
+            var activeWidth = availableWidth - line.Paragraph.LeftIndentation - line.Paragraph.RightIndentation - leftIndent;
+            var result = line.Paragraph.LeftIndentation + leftIndent;
 
             // A positive FirstLineIndent moves only the first line, and a negative one moves every
             // later line by its magnitude, giving a hanging indent.
-            if (line.HideOptions && line.ResolveMemory.FirstLineIndent >= 0) {
-                result += line.ResolveMemory.FirstLineIndent;
+            if (line.IsFirstLine && line.Paragraph.FirstLineIndent >= 0) {
+                result += line.Paragraph.FirstLineIndent;
             }
 
-            if (!line.HideOptions && line.ResolveMemory.FirstLineIndent < 0) {
-                result -= line.ResolveMemory.FirstLineIndent;
+            if (!line.IsFirstLine && line.Paragraph.FirstLineIndent < 0) {
+                result -= line.Paragraph.FirstLineIndent;
             }
 
-            if (line.ResolveMemory.HorizontalAlign == Graphics.PdfStringHorizontalAlign.Center)
-                result += (activeWidth - line.AllocateCommand) / 2;
-            else if (line.ResolveMemory.HorizontalAlign == Graphics.PdfStringHorizontalAlign.Right)
-                result = result + activeWidth - line.AllocateCommand;
+            if (line.Paragraph.HorizontalAlign == Graphics.PdfStringHorizontalAlign.Center)
+                result += (activeWidth - line.Width) / 2;
+            else if (line.Paragraph.HorizontalAlign == Graphics.PdfStringHorizontalAlign.Right)
+                result = result + activeWidth - line.Width;
 
             return result;
         }
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// <summary>
         /// Combines formatted blocks of the same style.
         /// </summary>
-        internal void Uncheck() {
+        internal void MergeBlocks() {
             // After a merge j is not advanced, because RemoveAt moved the next block into position
             // j. A run of alike blocks therefore collapses into blocks[i] before i moves on.
             // Example: A, A, B, A gives A, B, A.
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// <summary>
         /// Removes empty formating blocks from end of the paragraph.
         /// </summary>
-        internal void ListDevice() {
+        internal void TrimEmptyBlocks() {
             // Scans from the end. Whitespace-only text blocks are removed, and the last text block
             // with content is trimmed and stops the scan. Non-text blocks are passed over and
             // kept. The first block is never removed, so the line keeps at least one block. If

@@ -204,21 +204,21 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
 				for (int i = 0; i < m_lines.Count; ++i)
 				{
-					if (m_lines[i].HideOptions)
+					if (m_lines[i].IsFirstLine)
 					{
-						height += m_lines[i].ResolveMemory.SpacingBefore;
+						height += m_lines[i].Paragraph.SpacingBefore;
 					} // End of if
 
 					// The first line of the content and the first line of each paragraph always
 					// use their own height. Line spacing applies only to the later lines. For
 					// example, in Multiple mode with spacing 1.5, a 10-unit line adds 15.
-					if (i == 0 || m_lines[i].HideOptions)
+					if (i == 0 || m_lines[i].IsFirstLine)
 					{
 						height += m_lines[i].NavigateMemory;
 					}
 					else
 					{
-						switch (m_lines[i].ResolveMemory.LineSpacingMode)
+						switch (m_lines[i].Paragraph.LineSpacingMode)
 						{
 							case PdfFormattedParagraphLineSpacing.Single:
 								{
@@ -228,22 +228,22 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
 							case PdfFormattedParagraphLineSpacing.Exact:
 								{
-									height += m_lines[i].ResolveMemory.LineSpacing;
+									height += m_lines[i].Paragraph.LineSpacing;
 									break;
 								} // End of case PdfFormattedParagraphLineSpacing.Exact
 
 							case PdfFormattedParagraphLineSpacing.Multiple:
 								{
-									height += m_lines[i].NavigateMemory * m_lines[i].ResolveMemory.LineSpacing;
+									height += m_lines[i].NavigateMemory * m_lines[i].Paragraph.LineSpacing;
 									break;
 								} // End of case PdfFormattedParagraphLineSpacing.Multiple
 
 						} // switch
 					} // End of if else
 
-					if (m_lines[i].DetachDatabase)
+					if (m_lines[i].IsLastLine)
 					{
-						height += m_lines[i].ResolveMemory.SpacingAfter;
+						height += m_lines[i].Paragraph.SpacingAfter;
 					} // End of if
 				} // End of for
 
@@ -271,19 +271,19 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 					// The i == 0 test starts a slot for content whose first line is not marked as
 					// a paragraph start, such as the remainder left after a split. Each first line
 					// then moves to the next slot.
-					if (m_lines[i].HideOptions || i == 0)
+					if (m_lines[i].IsFirstLine || i == 0)
 					{
 						++idx;
-						heights[idx] += m_lines[i].ResolveMemory.SpacingBefore;
+						heights[idx] += m_lines[i].Paragraph.SpacingBefore;
 					} // End of if
 
-					if (m_lines[i].HideOptions || i == 0)
+					if (m_lines[i].IsFirstLine || i == 0)
 					{
 						heights[idx] += m_lines[i].NavigateMemory;
 					}
 					else
 					{
-						switch (m_lines[i].ResolveMemory.LineSpacingMode)
+						switch (m_lines[i].Paragraph.LineSpacingMode)
 						{
 							case PdfFormattedParagraphLineSpacing.Single:
 								{
@@ -293,22 +293,22 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
 							case PdfFormattedParagraphLineSpacing.Exact:
 								{
-									heights[idx] += m_lines[i].ResolveMemory.LineSpacing;
+									heights[idx] += m_lines[i].Paragraph.LineSpacing;
 									break;
 								} // End of case PdfFormattedParagraphLineSpacing.Exact
 
 							case PdfFormattedParagraphLineSpacing.Multiple:
 								{
-									heights[idx] += m_lines[i].NavigateMemory * m_lines[i].ResolveMemory.LineSpacing;
+									heights[idx] += m_lines[i].NavigateMemory * m_lines[i].Paragraph.LineSpacing;
 									break;
 								} // End of case PdfFormattedParagraphLineSpacing.Multiple
 
 						} // switch
 					} // End of if else
 
-					if (m_lines[i].DetachDatabase)
+					if (m_lines[i].IsLastLine)
 					{
-						heights[idx] += m_lines[i].ResolveMemory.SpacingAfter;
+						heights[idx] += m_lines[i].Paragraph.SpacingAfter;
 					} // End of if
 				} // End of for
 
@@ -429,13 +429,13 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			} // End of if
 
 			// Paragraphs that were fully consumed by earlier splits are dropped from the front.
-			while (m_paragraphs.Count != 0 && m_paragraphs[0] != m_lines[0].ResolveMemory)
+			while (m_paragraphs.Count != 0 && m_paragraphs[0] != m_lines[0].Paragraph)
 			{
 				m_paragraphs.RemoveAt(0);
 			} // End of while
 
 			// When the remainder starts on a paragraph boundary, no merging is needed.
-			if (m_lines[0].HideOptions)
+			if (m_lines[0].IsFirstLine)
 			{
 				return;
 			} // End of if
@@ -445,20 +445,20 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			// placed. The bullet's indentation is added to the left indentation so the text stays
 			// aligned.
 			PdfFormattedParagraph para = new PdfFormattedParagraph();
-			PdfFormattedParagraph p1 = m_lines[0].ResolveMemory;
+			PdfFormattedParagraph p1 = m_lines[0].Paragraph;
 
 			for (int i = 0; i < m_lines.Count; ++i)
 			{
-				if (m_lines[i].ResolveMemory != p1)
+				if (m_lines[i].Paragraph != p1)
 				{
 					break;
 				} // End of if
 
-				m_lines[i].ResolveMemory = para;
-				for (int j = 0; j < m_lines[i].JoinProcess.Count; ++j)
+				m_lines[i].Paragraph = para;
+				for (int j = 0; j < m_lines[i].Blocks.Count; ++j)
 				{
-					para.Blocks.Add(m_lines[i].JoinProcess[j]);
-					PdfFormattedTextBlock tb = m_lines[i].JoinProcess[j] as PdfFormattedTextBlock;
+					para.Blocks.Add(m_lines[i].Blocks[j]);
+					PdfFormattedTextBlock tb = m_lines[i].Blocks[j] as PdfFormattedTextBlock;
 					if (tb != null)
 					{
 						// A trailing space is added so that words from adjacent lines do not run
@@ -467,9 +467,9 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 						{
 							tb.Text = tb.Text + " ";
 						} // End of if
-						if (j == m_lines[i].JoinProcess.Count - 1)
+						if (j == m_lines[i].Blocks.Count - 1)
 						{
-							if (m_lines[i].RemoveConfig)
+							if (m_lines[i].IsLastInLine)
 							{
 								tb.Text = tb.Text + "\r\n";
 							} // End of if
@@ -535,13 +535,13 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			{
 				// Every paragraph gets at least one line, which is marked as its first.
 				m_lines.Add(new PdfFormattedLine());
-				m_lines[m_lines.Count - 1].ResolveMemory = this.m_paragraphs[i];
-				m_lines[m_lines.Count - 1].HideOptions = true;
+				m_lines[m_lines.Count - 1].Paragraph = this.m_paragraphs[i];
+				m_lines[m_lines.Count - 1].IsFirstLine = true;
 				maxLineWidth = boxWidth - this.m_paragraphs[i].LeftIndentation - this.m_paragraphs[i].RightIndentation;
 				if (this.m_paragraphs[i].Bullet != null)
 				{
 					maxLineWidth -= this.m_paragraphs[i].Bullet.HideOptions;
-					m_lines[m_lines.Count - 1].JoinProcess.Add(this.m_paragraphs[i].Bullet);
+					m_lines[m_lines.Count - 1].Blocks.Add(this.m_paragraphs[i].Bullet);
 				} // End of if
 				currentWidth = maxLineWidth;
 				// A non-negative first-line indent narrows only the first line. A negative indent
@@ -558,8 +558,8 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				// We must have a line in first cycle, because a paragraph may contain only end of line.
 				if (group.Count == 0)
 				{
-					m_lines[m_lines.Count - 1].JoinProcess.Add(new PdfFormattedTextBlock(" "));
-					m_lines[m_lines.Count - 1].DetachDatabase = true;
+					m_lines[m_lines.Count - 1].Blocks.Add(new PdfFormattedTextBlock(" "));
+					m_lines[m_lines.Count - 1].IsLastLine = true;
 				} // End of if
 				else
 				{
@@ -573,7 +573,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 						if ((crntBlocks.RemoveConfig > currentWidth && numOfLines > 0) || newLine)
 						{
 							m_lines.Add(new PdfFormattedLine());
-							m_lines[m_lines.Count - 1].ResolveMemory = this.m_paragraphs[i];
+							m_lines[m_lines.Count - 1].Paragraph = this.m_paragraphs[i];
 							currentWidth = maxLineWidth;
 							if (this.m_paragraphs[i].FirstLineIndent < 0)
 							{
@@ -600,15 +600,15 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 						currentWidth -= crntBlocks.RemoveConfig;
 						startsNewLine = false;
 						PdfFormattedLine line = m_lines[m_lines.Count - 1];
-						line.ResolveMemory = this.m_paragraphs[i];
+						line.Paragraph = this.m_paragraphs[i];
 						for (int j = 0; j < crntBlocks.ClearGroup.Count; ++j)
 						{
-							line.JoinProcess.Add(crntBlocks.ClearGroup[j]);
+							line.Blocks.Add(crntBlocks.ClearGroup[j]);
 						} // End of for
 
-						line.RemoveConfig = newLine;
+						line.IsLastInLine = newLine;
 					} // End of for
-					m_lines[m_lines.Count - 1].DetachDatabase = true;
+					m_lines[m_lines.Count - 1].IsLastLine = true;
 				} // End of if else
 			} // End of for
 
@@ -617,11 +617,11 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
 			for (int i = 0; i < m_lines.Count; ++i)
 			{
-				m_lines[i].Uncheck();
-				m_lines[i].ListDevice();
-				m_lines[i].SortTextFile = PdfFormattedLine.PublishDevice(m_lines[i], boxWidth);
+				m_lines[i].MergeBlocks();
+				m_lines[i].TrimEmptyBlocks();
+				m_lines[i].Left = PdfFormattedLine.PublishDevice(m_lines[i], boxWidth);
 				currentWidth = m_lines[i].AvailableWidth;
-				blocks = m_lines[i].JoinProcess;
+				blocks = m_lines[i].Blocks;
 				((PdfFormattedTextBlock)blocks[blocks.Count - 1]).Text = ((PdfFormattedTextBlock)blocks[blocks.Count - 1]).Text.TrimEnd(new char[] { '\r', '\n', ' ', '\t' });
 
 				bool[] isFormat = new bool[blocks.Count];
@@ -629,10 +629,10 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				int frmtStart = 0;
 
 				// A bullet keeps its own width and is left out of the distribution below.
-				if (m_lines[i].HideOptions && m_lines[i].ResolveMemory.Bullet != null)
+				if (m_lines[i].IsFirstLine && m_lines[i].Paragraph.Bullet != null)
 				{
 					frmtStart = 1;
-					m_lines[i].JoinProcess[0].RemoveConfig = m_lines[i].JoinProcess[0].HideOptions;
+					m_lines[i].Blocks[0].RemoveConfig = m_lines[i].Blocks[0].HideOptions;
 
 				}
 
@@ -685,18 +685,18 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			{
 				lineHeight = 0.0;
 
-				if (m_lines[i].HideOptions)
+				if (m_lines[i].IsFirstLine)
 				{
-					lineHeight += m_lines[i].ResolveMemory.SpacingBefore;
+					lineHeight += m_lines[i].Paragraph.SpacingBefore;
 				} // End of if
 
-				if (i == 0 || m_lines[i].HideOptions)
+				if (i == 0 || m_lines[i].IsFirstLine)
 				{
 					lineHeight += m_lines[i].NavigateMemory;
 				}
 				else
 				{
-					switch (m_lines[i].ResolveMemory.LineSpacingMode)
+					switch (m_lines[i].Paragraph.LineSpacingMode)
 					{
 						case PdfFormattedParagraphLineSpacing.Single:
 							{
@@ -706,13 +706,13 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
 						case PdfFormattedParagraphLineSpacing.Exact:
 							{
-								lineHeight += m_lines[i].ResolveMemory.LineSpacing;
+								lineHeight += m_lines[i].Paragraph.LineSpacing;
 								break;
 							} // End of case PdfFormattedParagraphLineSpacing.Exact
 
 						case PdfFormattedParagraphLineSpacing.Multiple:
 							{
-								lineHeight += m_lines[i].NavigateMemory * m_lines[i].ResolveMemory.LineSpacing;
+								lineHeight += m_lines[i].NavigateMemory * m_lines[i].Paragraph.LineSpacing;
 								break;
 							} // End of case PdfFormattedParagraphLineSpacing.Multiple
 
@@ -731,9 +731,9 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				height = sumHeights + lineHeight;
 
 				++ret;
-				if (m_lines[i].DetachDatabase)
+				if (m_lines[i].IsLastLine)
 				{
-					lineHeight += m_lines[i].ResolveMemory.SpacingAfter;
+					lineHeight += m_lines[i].Paragraph.SpacingAfter;
 				} // End of if
 
 				sumHeights += lineHeight;
