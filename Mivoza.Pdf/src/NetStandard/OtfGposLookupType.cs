@@ -5,15 +5,15 @@ namespace Mivoza.Pdf.NetStandard;
 /// </summary>
 internal class OtfGposLookupType
 {
-    internal const ushort variableToken = 1;
-    internal const ushort rootSession = 2;
-    internal const ushort userDataLength = 3;
-    internal const ushort propStoreMap = 4;
-    internal const ushort generatorAvailable = 5;
-    internal const ushort captionHandle = 6;
-    internal const ushort urlHandle = 7;
-    internal const ushort propStoreInstance = 8;
-    internal const ushort activeHandler = 9;
+    internal const ushort SingleAdjustment = 1;
+    internal const ushort PairAdjustment = 2;
+    internal const ushort CursiveAttachment = 3;
+    internal const ushort MarkToBaseAttachment = 4;
+    internal const ushort MarkToLigatureAttachment = 5;
+    internal const ushort MarkToMarkAttachment = 6;
+    internal const ushort ContextPositioning = 7;
+    internal const ushort ChainedContextPositioning = 8;
+    internal const ushort ExtensionPositioning = 9;
 
     public OtfGposLookupType()
     {
