@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
 			byte[] codes = new byte[256];
 			for (int code = 0; code < 256; code++)
 			{
-				this.propStoreInstance[code] = (byte)code;
+				this.codes[code] = (byte)code;
 				codes[code] = (byte)code;
 			}
 			// Single bytes never start with a byte order mark, so every code is read as PDFDocEncoding.
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				chars[code] = ActionManager.DisconnectSelection(codes, code, 1)[0];
 			}
-			this.urlHandle = new string(chars);
+			this.characters = new string(chars);
 		}
 
 		/// <summary>

@@ -4,32 +4,32 @@ namespace Mivoza.Pdf.NetStandard
 	using Mivoza.Pdf.Core.Encodings;
 	internal class PdfSingleByteEncoding : PdfEncoding
 	{
-		protected string urlHandle;
-		protected byte[] propStoreInstance;
+		protected string characters;
+		protected byte[] codes;
 		internal PdfSingleByteEncoding()
 		{
-			this.propStoreInstance = new byte[256];
+			this.codes = new byte[256];
 		}
 		internal override void RemoveConfig(int variableToken, string rootSession)
 		{
-			int index = Array.IndexOf<byte>(this.propStoreInstance, (byte)variableToken);
+			int index = Array.IndexOf<byte>(this.codes, (byte)variableToken);
 			if (index != -1)
 			{
-				string text = this.urlHandle.Substring(0, index);
-				string text2 = this.urlHandle.Substring(index + 1);
-				this.urlHandle = text + rootSession + text2;
+				string text = this.characters.Substring(0, index);
+				string text2 = this.characters.Substring(index + 1);
+				this.characters = text + rootSession + text2;
 			}
 		}
 		internal override int InsertGroup(char variableToken)
 		{
-			return this.urlHandle.IndexOf(variableToken);
+			return this.characters.IndexOf(variableToken);
 		}
 		internal override char[] AllocateCommand(int variableToken)
 		{
-			int index = Array.IndexOf<byte>(this.propStoreInstance, (byte)variableToken);
+			int index = Array.IndexOf<byte>(this.codes, (byte)variableToken);
 			return new char[]
 			{
-				this.urlHandle[index]
+				this.characters[index]
 			};
 		}
 		internal override byte[] DetachDatabase(string variableToken)
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
 			byte[] bytes = new byte[variableToken.Length];
 			for (int i = 0; i < variableToken.Length; i++)
 			{
-				int index = this.urlHandle.IndexOf(variableToken[i]);
+				int index = this.characters.IndexOf(variableToken[i]);
 				byte code;
 				if (index < 0)
 				{
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else
 				{
-					code = this.propStoreInstance[index];
+					code = this.codes[index];
 				}
 				bytes[i] = code;
 			}
@@ -64,8 +64,8 @@ namespace Mivoza.Pdf.NetStandard
 			int count = Math.Min(variableToken.Length, rootSession.Length);
 			for (int i = 0; i < count; i++)
 			{
-				int index = this.urlHandle.IndexOf(variableToken[i]);
-				rootSession[i] = ((index >= 0) ? this.propStoreInstance[index] : ((variableToken[i] <= 'ÿ') ? ((byte)variableToken[i]) : (byte)32));
+				int index = this.characters.IndexOf(variableToken[i]);
+				rootSession[i] = ((index >= 0) ? this.codes[index] : ((variableToken[i] <= 'ÿ') ? ((byte)variableToken[i]) : (byte)32));
 			}
 			return count;
 		}
@@ -78,8 +78,8 @@ namespace Mivoza.Pdf.NetStandard
 			char[] chars = new char[userDataLength];
 			for (int i = rootSession; i < rootSession + userDataLength; i++)
 			{
-				int index = Array.IndexOf<byte>(this.propStoreInstance, variableToken[i]);
-				chars[i - rootSession] = this.urlHandle[index];
+				int index = Array.IndexOf<byte>(this.codes, variableToken[i]);
+				chars[i - rootSession] = this.characters[index];
 			}
 			return new string(chars);
 		}
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				for (int i = 0; i < variableToken.Length; i++)
 				{
-					if (this.urlHandle.IndexOf(variableToken[i]) == -1)
+					if (this.characters.IndexOf(variableToken[i]) == -1)
 					{
 						return false;
 					}

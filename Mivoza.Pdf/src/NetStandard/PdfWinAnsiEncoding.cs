@@ -20,10 +20,10 @@ namespace Mivoza.Pdf.NetStandard
 			char[] chars = new char[256];
 			for (int code = 0; code < 256; code++)
 			{
-				this.propStoreInstance[code] = (byte)code;
+				this.codes[code] = (byte)code;
 				chars[code] = (code >= 0x80 && code <= 0x9F) ? upperControlRange[code - 0x80] : (char)code;
 			}
-			this.urlHandle = new string(chars);
+			this.characters = new string(chars);
 		}
 
 		/// <summary>
