@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.Content
             {
                 OcgContentParser ocgParser = new OcgContentParser();
 
-                ocgParser.FormatToolbar = ocgName;
+                ocgParser.GroupName = ocgName;
                 ocgParser.Context = this.page.ContentStreamContainer;
 
                 for (int i = 0; i < contentArray.Length; ++i)
@@ -347,16 +347,16 @@ namespace Mivoza.Pdf.Content
 
                 // A content page is built only when the parser wrote output for the group.
                 // Otherwise the result stays null.
-                if (ocgParser.SaveActivity.Length > 0)
+                if (ocgParser.Content.Length > 0)
                 {
-                    ocgParser.SaveActivity.Position = 0;
+                    ocgParser.Content.Position = 0;
                     PdfCosStream cs = new PdfCosStream();
-                    cs.InternalStream = PdfStreamFilters.Compress(ocgParser.SaveActivity);
+                    cs.InternalStream = PdfStreamFilters.Compress(ocgParser.Content);
                     cs[PdfNames.Filter] = PdfNames.FlateDecode;
 
                     // The new content gets the page's boxes and rotation so it sits at the same
                     // page position and size.
-                    pageContent = new PdfPageOptionalContent(new PdfCosDictionary { [PdfNames.Contents] = cs, [PdfNames.Resources] = ocgParser.FreeEmulator, [PdfNames.MediaBox] = this.page.ContentStreamContainer[PdfNames.MediaBox], [PdfNames.CropBox] = this.page.ContentStreamContainer[PdfNames.CropBox], [PdfNames.Rotate] = this.page.ContentStreamContainer[PdfNames.Rotate] });
+                    pageContent = new PdfPageOptionalContent(new PdfCosDictionary { [PdfNames.Contents] = cs, [PdfNames.Resources] = ocgParser.Resources, [PdfNames.MediaBox] = this.page.ContentStreamContainer[PdfNames.MediaBox], [PdfNames.CropBox] = this.page.ContentStreamContainer[PdfNames.CropBox], [PdfNames.Rotate] = this.page.ContentStreamContainer[PdfNames.Rotate] });
                 }
             }
 

@@ -570,7 +570,7 @@ namespace Mivoza.Pdf.Core
             if (contentArray != null)
             {
                 OcgContentParser contentParser = new OcgContentParser();
-                contentParser.FormatToolbar = ocgName;
+                contentParser.GroupName = ocgName;
                 contentParser.Context = cosPageDictionary;
 
                 for (int i = 0; i < contentArray.Length; i++)
@@ -590,15 +590,15 @@ namespace Mivoza.Pdf.Core
 
                 // Only a page with content in the named group gets a result. Otherwise null is
                 // returned.
-                if (contentParser.SaveActivity.Length > 0)
+                if (contentParser.Content.Length > 0)
                 {
-                    contentParser.SaveActivity.Position = 0;
+                    contentParser.Content.Position = 0;
 
                     PdfCosStream contentStream = new PdfCosStream();
-                    contentStream.InternalStream = PdfStreamFilters.Compress(contentParser.SaveActivity);
+                    contentStream.InternalStream = PdfStreamFilters.Compress(contentParser.Content);
                     contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
-                    PdfCosDictionary cosResourceDictionary = contentParser.FreeEmulator;
+                    PdfCosDictionary cosResourceDictionary = contentParser.Resources;
                     // Box and rotation entries are copied so the extracted content keeps the
                     // original page geometry.
                     cosPageDictionary = new PdfCosDictionary() { [PdfNames.Contents] = contentStream, [PdfNames.Resources] = cosResourceDictionary, [PdfNames.MediaBox] = cosPageDictionary[PdfNames.MediaBox], [PdfNames.CropBox] = cosPageDictionary[PdfNames.CropBox], [PdfNames.Rotate] = cosPageDictionary[PdfNames.Rotate] };

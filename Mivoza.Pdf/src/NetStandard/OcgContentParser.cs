@@ -81,19 +81,19 @@ namespace Mivoza.Pdf.NetStandard
         /// Name of the optional content group to copy; it is compared against the group's /Name
         /// value exactly.
         /// </summary>
-        internal string FormatToolbar
+        internal string GroupName
         {
             get { return generatorLength; }
             set { generatorLength = value; }
         }
 
-        internal PdfBlockStream SaveActivity
+        internal PdfBlockStream Content
         {
             get { return this.nextVersion; }
             set { this.nextVersion = value; }
         }
 
-        internal PdfCosDictionary FreeEmulator
+        internal PdfCosDictionary Resources
         {
             get { return this.captionInstance; }
             set { this.captionInstance = value; }
