@@ -281,7 +281,7 @@ namespace Mivoza.Pdf.Content
             {
                 ImageContentParser visualSniffer = new ImageContentParser();
 
-                visualSniffer.ProcessCondition = includeImageData;
+                visualSniffer.ProcessImages = includeImageData;
                 visualSniffer.Context = page.ContentStreamContainer;
 
                 for (int i = 0; i < contentArray.Length; ++i)
@@ -299,15 +299,15 @@ namespace Mivoza.Pdf.Content
                 visualSniffer.HandleEndParsing();
 
                 // Image corners are mapped to page coordinates after parsing finishes.
-                for (int i = 0; i < visualSniffer.RegisterNode.Count; ++i)
+                for (int i = 0; i < visualSniffer.Images.Count; ++i)
                 {
-                    for (int n = 0; n < visualSniffer.RegisterNode[i].ImageCorners.Length; ++n)
+                    for (int n = 0; n < visualSniffer.Images[i].ImageCorners.Length; ++n)
                     {
-                        visualSniffer.RegisterNode[i].ImageCorners[n] = GroupFactory.ToggleToolbox(visualSniffer.RegisterNode[i].ImageCorners[n], page);
+                        visualSniffer.Images[i].ImageCorners[n] = GroupFactory.ToggleToolbox(visualSniffer.Images[i].ImageCorners[n], page);
                     }
                 }
 
-                visualImages = new PdfVisualImageCollection(visualSniffer.RegisterNode);
+                visualImages = new PdfVisualImageCollection(visualSniffer.Images);
             }
 
             return visualImages;

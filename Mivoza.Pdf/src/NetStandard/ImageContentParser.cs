@@ -24,13 +24,13 @@ namespace Mivoza.Pdf.NetStandard
       _pdfVisualImages = new List<PdfVisualImage>();
     }
 
-    internal bool ProcessCondition
+    internal bool ProcessImages
     {
       get { return _processImages; }
       set { _processImages = value; }
     }
 
-    internal List<PdfVisualImage> RegisterNode
+    internal List<PdfVisualImage> Images
     {
       get { return _pdfVisualImages; }
     }
@@ -145,12 +145,12 @@ namespace Mivoza.Pdf.NetStandard
             c._form = s;
             s[PdfNames.Parent] = context as PdfCosDictionary;
             c.Context = s;
-            c.ProcessCondition = _processImages;
+            c.ProcessImages = _processImages;
             c.ParseContent(s.DecodedStream, false, true);
             s[PdfNames.Parent] = null;
-            for (int i = 0; i < c.RegisterNode.Count; i++)
+            for (int i = 0; i < c.Images.Count; i++)
             {
-              this._pdfVisualImages.Add(c.RegisterNode[i]);
+              this._pdfVisualImages.Add(c.Images[i]);
             }
           }
         }
