@@ -177,8 +177,8 @@ namespace Mivoza.Pdf.Content
 
                 compoundStream.Position = 0;
                 parser.ParseContent(compoundStream, true, true);
-                FixBounds(parser.DisposePane);
-                visualObjects = new PdfVisualObjectCollection(parser.DisposePane);
+                FixBounds(parser.VisualObjects);
+                visualObjects = new PdfVisualObjectCollection(parser.VisualObjects);
             }
 
             return visualObjects;

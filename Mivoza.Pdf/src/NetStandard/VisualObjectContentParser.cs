@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// This is the optional content group of the innermost marked section, or null when the
 		/// stack is empty.
 		/// </summary>
-		internal PdfOptionalContentGroup NavigateMenu
+		internal PdfOptionalContentGroup CurrentOptionalContentGroup
 		{
 			get
 			{
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// These are the items collected so far, in content-stream order. The caller's form code
 		/// reads them from child parsers.
 		/// </summary>
-		internal List<PdfVisualObject> DisposePane => visualObjects;
+		internal List<PdfVisualObject> VisualObjects => visualObjects;
 
 		public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
 		{
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.NetStandard
 				case PdfContentStreamOperatorType.BeginMarkedContentPropertyList:
 					{
 						bool flag = false;
-						PdfOptionalContentGroup pdfOptionalContentGroup = NavigateMenu;
+						PdfOptionalContentGroup pdfOptionalContentGroup = CurrentOptionalContentGroup;
 						if (objectOperands.Count > 0)
 						{
 							PdfCosName pdfCosName = objectOperands[0] as PdfCosName;
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					// The current group is pushed again so that the matching end pop leaves the
 					// layer unchanged.
-					optionalContentStack.Push(NavigateMenu);
+					optionalContentStack.Push(CurrentOptionalContentGroup);
 					break;
 				case PdfContentStreamOperatorType.EndMarkedContent:
 					if (markedContentDepth > 0)
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.NetStandard
 							pdfVisualObject.GraphicsState.StrokeAlpha = pdfGraphicsState.StrokeAlpha;
 							pdfVisualObject.GraphicsState.UpdateActivator = pdfGraphicsState.RegisterPane;
 							pdfVisualObject.ResourceKey = markedContentId;
-							pdfVisualObject.OptionalContentGroup = NavigateMenu;
+							pdfVisualObject.OptionalContentGroup = CurrentOptionalContentGroup;
 							visualObjects.Add(pdfVisualObject);
 							break;
 						}
@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.NetStandard
 								pdfGraphicsState = new PdfGraphicsState(pdfGraphicsState);
 								pdfGraphicsState.CTM.Multiply(matrix);
 							}
-							VisualObjectContentParser optionsHelper = new VisualObjectContentParser(pdfGraphicsState, new PdfFormXObject(pdfCosStream), markedContentId, NavigateMenu);
+							VisualObjectContentParser optionsHelper = new VisualObjectContentParser(pdfGraphicsState, new PdfFormXObject(pdfCosStream), markedContentId, CurrentOptionalContentGroup);
 							// The form stream is linked to the current resources through Parent
 							// while it is parsed, and RemoveConfig is switched to the form. Both
 							// are undone after parsing, in reverse order. Without this, names used
@@ -465,9 +465,9 @@ namespace Mivoza.Pdf.NetStandard
 									pdfGraphicsState.CTM.TransformPoints(points2);
 								}
 								List<PdfVisualObject> list = new List<PdfVisualObject>();
-								for (int i = 0; i < optionsHelper.DisposePane.Count; i++)
+								for (int i = 0; i < optionsHelper.VisualObjects.Count; i++)
 								{
-									list.Add(optionsHelper.DisposePane[i]);
+									list.Add(optionsHelper.VisualObjects[i]);
 								}
 								PdfFormXObjectVisualObject pdfFormXObjectVisualObject = new PdfFormXObjectVisualObject(contentContainer);
 								pdfFormXObjectVisualObject.FormXObjectID = pdfCosName3.Value;
@@ -487,14 +487,14 @@ namespace Mivoza.Pdf.NetStandard
 									pdfFormXObjectVisualObject.TransparencyGroup = PdfGroupXObject.BatchBuildMenu(pdfCosDictionary6);
 								}
 								pdfFormXObjectVisualObject.ResourceKey = markedContentId;
-								pdfFormXObjectVisualObject.OptionalContentGroup = NavigateMenu;
+								pdfFormXObjectVisualObject.OptionalContentGroup = CurrentOptionalContentGroup;
 								visualObjects.Add(pdfFormXObjectVisualObject);
 							}
 							else
 							{
-								for (int i = 0; i < optionsHelper.DisposePane.Count; i++)
+								for (int i = 0; i < optionsHelper.VisualObjects.Count; i++)
 								{
-									visualObjects.Add(optionsHelper.DisposePane[i]);
+									visualObjects.Add(optionsHelper.VisualObjects[i]);
 								}
 							}
 						}
@@ -555,7 +555,7 @@ namespace Mivoza.Pdf.NetStandard
 						pdfVisualObject2.GraphicsState.StrokeAlpha = pdfGraphicsState.StrokeAlpha;
 						pdfVisualObject2.GraphicsState.UpdateActivator = pdfGraphicsState.RegisterPane;
 						pdfVisualObject2.ResourceKey = markedContentId;
-						pdfVisualObject2.OptionalContentGroup = NavigateMenu;
+						pdfVisualObject2.OptionalContentGroup = CurrentOptionalContentGroup;
 						visualObjects.Add(pdfVisualObject2);
 					}
 					else if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)
@@ -646,7 +646,7 @@ namespace Mivoza.Pdf.NetStandard
 										UpdateActivator = pdfGraphicsState.RegisterPane
 									},
 									ResourceKey = markedContentId,
-									OptionalContentGroup = NavigateMenu
+									OptionalContentGroup = CurrentOptionalContentGroup
 								};
 								visualObjects.Add(pdfVisualObject4);
 							}
@@ -731,7 +731,7 @@ namespace Mivoza.Pdf.NetStandard
 								Font = pdfGraphicsState.FontDictionary,
 								StringToEncode = pdfGraphicsState.FontDictionaryID,
 								ResourceKey = markedContentId,
-								OptionalContentGroup = NavigateMenu
+								OptionalContentGroup = CurrentOptionalContentGroup
 							};
 							visualObjects.Add(pdfTextVisualObject2);
 						}
@@ -796,7 +796,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
 			pdfPathVisualObject.ResourceKey = markedContentId;
-			pdfPathVisualObject.OptionalContentGroup = NavigateMenu;
+			pdfPathVisualObject.OptionalContentGroup = CurrentOptionalContentGroup;
 			visualObjects.Add(pdfPathVisualObject);
 			// A new list is started rather than cleared, because the previous items are held by
 			// the copied path collection.
@@ -825,7 +825,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
 			pdfPathVisualObject.ResourceKey = markedContentId;
-			pdfPathVisualObject.OptionalContentGroup = NavigateMenu;
+			pdfPathVisualObject.OptionalContentGroup = CurrentOptionalContentGroup;
 			visualObjects.Add(pdfPathVisualObject);
 			currentPath = new List<PdfPathItem>();
 		}
@@ -854,7 +854,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
 			pdfPathVisualObject.ResourceKey = markedContentId;
-			pdfPathVisualObject.OptionalContentGroup = NavigateMenu;
+			pdfPathVisualObject.OptionalContentGroup = CurrentOptionalContentGroup;
 			visualObjects.Add(pdfPathVisualObject);
 			currentPath = new List<PdfPathItem>();
 		}
@@ -873,7 +873,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
 			pdfPathVisualObject.ResourceKey = markedContentId;
-			pdfPathVisualObject.OptionalContentGroup = NavigateMenu;
+			pdfPathVisualObject.OptionalContentGroup = CurrentOptionalContentGroup;
 			visualObjects.Add(pdfPathVisualObject);
 			// The clip is stored in the current state, so later items reference it and a Q
 			// restores the earlier clip. The current path is deliberately kept so that a following
@@ -911,7 +911,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
 			pdfPathVisualObject.ResourceKey = markedContentId;
-			pdfPathVisualObject.OptionalContentGroup = NavigateMenu;
+			pdfPathVisualObject.OptionalContentGroup = CurrentOptionalContentGroup;
 			visualObjects.Add(pdfPathVisualObject);
 			currentPath = new List<PdfPathItem>();
 		}
