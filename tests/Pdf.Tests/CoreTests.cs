@@ -238,7 +238,7 @@ namespace Pdf.Tests
             // 9-bit codes: clear, then 'A' to 'G'; 72 bits fill exactly 9 bytes.
             byte[] lzw = new byte[] { 0x80, 0x10, 0x48, 0x44, 0x32, 0x21, 0x14, 0x8C, 0x47 };
 
-            PdfBlockStream decoded = new LzwCodec((PdfCosDictionary)null).HideOptions(new MemoryStream(lzw));
+            PdfBlockStream decoded = new LzwCodec((PdfCosDictionary)null).Decode(new MemoryStream(lzw));
 
             Assert.Equal("ABCDEFG", Latin1(decoded.ToArray()));
         }

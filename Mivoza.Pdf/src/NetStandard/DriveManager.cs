@@ -665,8 +665,8 @@ namespace Mivoza.Pdf.NetStandard
                             int i = 0;
                             while (i < stripsData.Count)
                             {
-                                p0_decoder.InsertGroup(null, false);
-                                PdfBlockStream sb = p0_decoder.HideOptions(new MemoryStream(stripsData[i]));
+                                p0_decoder.Initialize(null, false);
+                                PdfBlockStream sb = p0_decoder.Decode(new MemoryStream(stripsData[i]));
                                 if (predictorValue == 2)
                                 {
                                     PdfBlockStream temp
@@ -1025,8 +1025,8 @@ namespace Mivoza.Pdf.NetStandard
                             predictorState[0] = predictorState[1] = predictorState[2] = predictorState[3] = 0;
                             row = 0;
                             col = 0;
-                            p0_decoder.InsertGroup(null, true);
-                            p0_decoder.DetachDatabase();
+                            p0_decoder.Initialize(null, true);
+                            p0_decoder.LoadState();
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
                             SubStream reader = new SubStream(val, stripByteCounts[i]);
                             size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
@@ -1035,7 +1035,7 @@ namespace Mivoza.Pdf.NetStandard
                                 unencoded_stream.Position = 0;
                                 encoded_stream.Position = 0;
                                 p0_decoder.AllocateCommand();
-                                p0_decoder.HideOptions(unencoded_stream, encoded_stream);
+                                p0_decoder.Decode(unencoded_stream, encoded_stream);
                                 outbuff = encoded_stream.Buffer;
                                 outcount = encoded_stream.Position;
 
@@ -1258,8 +1258,8 @@ namespace Mivoza.Pdf.NetStandard
                             predictorState[0] = predictorState[1] = predictorState[2] = predictorState[3] = 0;
                             row = 0;
                             col = 0;
-                            p0_decoder.InsertGroup(null, true);
-                            p0_decoder.DetachDatabase();
+                            p0_decoder.Initialize(null, true);
+                            p0_decoder.LoadState();
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
                             SubStream reader = new SubStream(val, stripByteCounts[i]);
                             size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
@@ -1267,7 +1267,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 unencoded_stream.Position = 0;
                                 encoded_stream.Position = 0;
-                                p0_decoder.HideOptions(unencoded_stream, encoded_stream);
+                                p0_decoder.Decode(unencoded_stream, encoded_stream);
                                 outbuff = encoded_stream.Buffer;
                                 outcount = encoded_stream.Position;
                                 if (predictor == 2)

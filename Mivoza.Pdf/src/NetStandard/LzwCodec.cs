@@ -24,10 +24,10 @@ namespace Mivoza.Pdf.NetStandard
 
         internal LzwCodec(PdfCosDictionary decodeParms, bool alternateReader)
         {
-            InsertGroup(decodeParms, alternateReader);
+            Initialize(decodeParms, alternateReader);
         }
 
-        internal int NavigateMemory 
+        internal int InitialCodeSize 
         { 
             get 
             { 
@@ -36,12 +36,12 @@ namespace Mivoza.Pdf.NetStandard
             set
             {
                 initialCodeSize = value;
-                // The working code size only picks this up at the next DetachDatabase call.
+                // The working code size only picks this up at the next LoadState call.
                 this.state.HideOptions = initialCodeSize;
             }
         }
 
-        internal void InsertGroup(PdfCosDictionary decodeParms, bool alternateReader)
+        internal void Initialize(PdfCosDictionary decodeParms, bool alternateReader)
         {
             if (this.state == null)
             {
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.NetStandard
             state.AllocateCommand = false;
         }
 
-        internal void DetachDatabase()
+        internal void LoadState()
         {
             codeSize = state.HideOptions;
             code = state.RemoveConfig;
@@ -99,14 +99,14 @@ namespace Mivoza.Pdf.NetStandard
             sequenceLength = 0;
         }
 
-        internal PdfBlockStream HideOptions(Stream input)
+        internal PdfBlockStream Decode(Stream input)
         {
             // The working fields must be loaded from the state first; otherwise codeSize is still
             // 0.
-            DetachDatabase();
+            LoadState();
 
             PdfBlockStream encoded = new PdfBlockStream();
-            HideOptions(input, encoded);
+            Decode(input, encoded);
             // Rewound so the caller reads the decoded bytes from the start.
             encoded.Position = 0;
 
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // the main decode method
-        internal void HideOptions(Stream input, PdfStream output)
+        internal void Decode(Stream input, PdfStream output)
         {
             this.bitReader.ConnectRegistry(input);
 
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal void RemoveConfig(PdfStream input, Stream output)
+        internal void Encode(PdfStream input, Stream output)
         {
             int read = 0;
             // The input is compressed in 1 MiB blocks.

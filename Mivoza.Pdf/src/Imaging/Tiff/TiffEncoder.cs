@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Imaging.Tiff
                 else
                 {
                     Mivoza.Pdf.NetStandard.LzwCodec encoder = new Mivoza.Pdf.NetStandard.LzwCodec(new Mivoza.Pdf.Core.Cos.PdfCosDictionary());
-                    encoder.RemoveConfig(input, outputStream);
+                    encoder.Encode(input, outputStream);
                     dataSize = outputStream.Position - newPosition;
                 }
 
