@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Whether the subset prefix of the font name is kept; handed back unchanged.
         /// </summary>
-        internal bool FreePlugin
+        internal bool KeepSubsetName
         {
             get { return keepSubsetName; }
             set { keepSubsetName = value; }
@@ -34,9 +34,9 @@ namespace Mivoza.Pdf.NetStandard
 
         /// <summary>
         /// Gets the CIDSet stream (one bit per glyph id, set for the glyphs kept), once
-        /// FormatEditor has run; null for fonts without 'glyf' outlines.
+        /// Build has run; null for fonts without 'glyf' outlines.
         /// </summary>
-        internal PdfBlockStream PublishDevice
+        internal PdfBlockStream CidSet
         {
             get { return cidSet; }
         }
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Returns the font program to embed.
         /// </summary>
-        internal PdfBlockStream FormatEditor()
+        internal PdfBlockStream Build()
         {
             SortedDictionary<uint, byte[]> tables = new SortedDictionary<uint, byte[]>();
             foreach (KeyValuePair<OtfTableTag, OtfTable> entry in font.Tables)

@@ -442,15 +442,15 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         internal PdfBlockStream CreateSubset(PdfBlockStream output)
         {
             TrueTypeSubsetBuilder loader = new TrueTypeSubsetBuilder(this, keys);
-            loader.FreePlugin = isDocumentSpecificData;
-            PdfBlockStream archive = loader.FormatEditor();
+            loader.KeepSubsetName = isDocumentSpecificData;
+            PdfBlockStream archive = loader.Build();
 
-            if (loader.PublishDevice != null)
+            if (loader.CidSet != null)
             {
-                loader.PublishDevice.WriteTo(output);
+                loader.CidSet.WriteTo(output);
             }
 
-            isDocumentSpecificData = loader.FreePlugin;
+            isDocumentSpecificData = loader.KeepSubsetName;
 
             return archive;
         }
