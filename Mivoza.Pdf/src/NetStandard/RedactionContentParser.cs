@@ -211,15 +211,15 @@ namespace Mivoza.Pdf.NetStandard {
                         var indices = new List<int>();
                         for (int s = 0; s < newGlyphs.Count; s++)
                         {
-                            for (int k = 0; k < rss.AllocateCommand.Count; k++)
+                            for (int k = 0; k < rss.RedactionAreas.Count; k++)
                             {
-                                if ((rss.DetachDatabase[k] & PdfContentRedactType.Text) != 0)
+                                if ((rss.RedactTypes[k] & PdfContentRedactType.Text) != 0)
                                 {
                                     // When HideOptions is set for an area, the glyph is tested
                                     // with UpdateActivator; otherwise it is tested with
                                     // ConnectRegistry.
-                                    if ((rss.HideOptions[k] && FileProvider.UpdateActivator(rss.AllocateCommand[k], newGlyphs[s].GlyphCorners)) ||
-                                        (!rss.HideOptions[k] && FileProvider.ConnectRegistry(rss.AllocateCommand[k], newGlyphs[s].GlyphCorners)))
+                                    if ((rss.PartialFlags[k] && FileProvider.UpdateActivator(rss.RedactionAreas[k], newGlyphs[s].GlyphCorners)) ||
+                                        (!rss.PartialFlags[k] && FileProvider.ConnectRegistry(rss.RedactionAreas[k], newGlyphs[s].GlyphCorners)))
                                     {
                                         // indices holds (start, count) pairs of consecutive glyphs
                                         // to remove. A glyph that directly follows the last run
@@ -347,11 +347,11 @@ namespace Mivoza.Pdf.NetStandard {
             state.CTM.TransformPoints(imgBounds);
             PdfVisualImage img = null;
 
-            for (int k = 0; k < contentStream.AllocateCommand.Count; k++)
+            for (int k = 0; k < contentStream.RedactionAreas.Count; k++)
             {
-                if ((contentStream.DetachDatabase[k] & PdfContentRedactType.Image) != 0)
+                if ((contentStream.RedactTypes[k] & PdfContentRedactType.Image) != 0)
                 {
-                    var vertices = contentStream.AllocateCommand[k].Imprint(imgBounds);
+                    var vertices = contentStream.RedactionAreas[k].Imprint(imgBounds);
                     if (vertices != null && vertices.Length > 0)
                     {
                         // Mapping back through the inverse CTM returns the clipped polygon to
@@ -658,9 +658,9 @@ namespace Mivoza.Pdf.NetStandard {
             RedactionContext ctx = new RedactionContext(form);
             // The nested form is checked against the same areas, types and partial flags as its
             // parent, and gets its own output buffer.
-            ctx.AllocateCommand.AddRange(contentStream.AllocateCommand);
-            ctx.DetachDatabase.AddRange(contentStream.DetachDatabase);
-            ctx.HideOptions.AddRange(contentStream.HideOptions);
+            ctx.RedactionAreas.AddRange(contentStream.RedactionAreas);
+            ctx.RedactTypes.AddRange(contentStream.RedactTypes);
+            ctx.PartialFlags.AddRange(contentStream.PartialFlags);
 
             t.Context = ctx;
             t.SplitOptions = new PdfBlockStream();
@@ -687,11 +687,11 @@ namespace Mivoza.Pdf.NetStandard {
             partialFlags = new List<bool>();
         }
         
-        internal List<PdfStandardRectangle> AllocateCommand => redactionAreas;
+        internal List<PdfStandardRectangle> RedactionAreas => redactionAreas;
 
-        internal List<PdfContentRedactType> DetachDatabase => redactTypes;
+        internal List<PdfContentRedactType> RedactTypes => redactTypes;
 
-        internal List<bool> HideOptions => partialFlags;
+        internal List<bool> PartialFlags => partialFlags;
 
         private List<PdfStandardRectangle> redactionAreas;
         private List<PdfContentRedactType> redactTypes;

@@ -212,9 +212,9 @@ namespace Mivoza.Pdf.Redaction
 			{
 				var contentStreamParser = new RedactionContentParser();
 				var redactionContext = new RedactionContext(redactedPage.ContentStreamContainer);
-				redactionContext.AllocateCommand.AddRange(areas);
-				redactionContext.DetachDatabase.AddRange(redactTypes);
-				redactionContext.HideOptions.AddRange(partialCharacters);
+				redactionContext.RedactionAreas.AddRange(areas);
+				redactionContext.RedactTypes.AddRange(redactTypes);
+				redactionContext.PartialFlags.AddRange(partialCharacters);
 
 				contentStreamParser.Context = redactionContext;
 
