@@ -76,9 +76,9 @@ namespace Mivoza.Pdf.Graphics
       // flag set the range flips to 1..0, so CMYK samples are inverted.
       int min = 0;
       int max = 1;
-      if (jpegInfo.CheckAssembly)
+      if (jpegInfo.HasAdobeSegment)
       {
-        if (jpegInfo.UnregisterDockingPane == 4)
+        if (jpegInfo.ComponentCount == 4)
         {
           min = 1;
           max = 0;
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Graphics
 
       PdfCosArray decode = new PdfCosArray();
       // Two numbers per component: a CMYK image gets eight entries, an RGB image six.
-      for (int i = 0; i < jpegInfo.UnregisterDockingPane; i++)
+      for (int i = 0; i < jpegInfo.ComponentCount; i++)
       {
         decode.Add(new PdfCosNumber(min));
         decode.Add(new PdfCosNumber(max));
@@ -97,12 +97,12 @@ namespace Mivoza.Pdf.Graphics
       Orientation = (PdfImageOrientation) jpegInfo.FormatTemplate;
 
       // Setting a zero width or height throws, so a header with no size fails here.
-      Width = jpegInfo.ReduceTextFile;
-      Height = jpegInfo.UpdateWindow;
+      Width = jpegInfo.Width;
+      Height = jpegInfo.Height;
       DetachDatabase[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
 
       // Components other than 1, 3 or 4 leave the colour space unset.
-      switch (jpegInfo.UnregisterDockingPane)
+      switch (jpegInfo.ComponentCount)
       {
         case 1:
           ColorSpace = new PdfGrayColorSpace();

@@ -69,9 +69,9 @@ namespace Mivoza.Pdf.Graphics
       int max = 1;
       // For a four-component JPEG with the CheckAssembly flag set the decode range becomes 1..0
       // for every component, inverting CMYK.
-      if (jpegInfo.CheckAssembly)
+      if (jpegInfo.HasAdobeSegment)
       {
-        if (jpegInfo.UnregisterDockingPane == 4)
+        if (jpegInfo.ComponentCount == 4)
         {
           min = 1;
           max = 0;
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics
       }
 
       PdfCosArray decode = new PdfCosArray();
-      for (int i = 0; i < jpegInfo.UnregisterDockingPane; i++)
+      for (int i = 0; i < jpegInfo.ComponentCount; i++)
       {
         decode.Add(new PdfCosNumber(min));
         decode.Add(new PdfCosNumber(max));
@@ -88,11 +88,11 @@ namespace Mivoza.Pdf.Graphics
 
       Orientation = (PdfImageOrientation) jpegInfo.FormatTemplate;
 
-      Width = jpegInfo.ReduceTextFile;
-      Height = jpegInfo.UpdateWindow;
+      Width = jpegInfo.Width;
+      Height = jpegInfo.Height;
       DetachDatabase[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
 
-      switch (jpegInfo.UnregisterDockingPane)
+      switch (jpegInfo.ComponentCount)
       {
         case 1:
           ColorSpace = new PdfGrayColorSpace();

@@ -148,21 +148,21 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Width
         /// </summary>
-        internal int ReduceTextFile
+        internal int Width
         {
             get { return width; }
         }
         /// <summary>
         /// Height
         /// </summary>
-        internal int UpdateWindow
+        internal int Height
         {
             get { return height; }
         }
         /// <summary>
         /// Number of image components
         /// </summary>
-        internal int UnregisterDockingPane
+        internal int ComponentCount
         {
             get { return componentCount; }
         }
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// True, if the image contains an Adobe APP14 segment.
         /// </summary>
-        internal bool CheckAssembly
+        internal bool HasAdobeSegment
         {
             get { return hasAdobe; }
         }
