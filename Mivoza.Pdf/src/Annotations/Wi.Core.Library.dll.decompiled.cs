@@ -1065,9 +1065,9 @@ namespace Mivoza.Pdf.NetStandard
 
 		int DisposeNetwork(int variableToken);
 
-		StreamDesigner DeleteSolution(StreamDesigner variableToken, int rootSession);
+		ImageDataBlock DeleteSolution(ImageDataBlock variableToken, int rootSession);
 
-		StreamDesigner DetachSymbol(StreamDesigner variableToken, int rootSession);
+		ImageDataBlock DetachSymbol(ImageDataBlock variableToken, int rootSession);
 	}
 	/// <summary>
 	/// The implicit members count up from the last explicit value. For example, rootSession is 255

@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
     /// Extends EditorHelper with two more lookups and two builders that take and return a
-    /// StreamDesigner.
+    /// ImageDataBlock.
     /// </summary>
     interface PathDictionary : EditorHelper
     {
@@ -13,18 +13,18 @@ namespace Mivoza.Pdf.NetStandard
         /// both interfaces.
         /// </summary>
         ConnectionManager ConnectPane(int variableToken, int rootSession);
-        StreamDesigner DeployContext(
+        ImageDataBlock DeployContext(
           int variableToken,
           int rootSession,
           int userDataLength,
           ConnectionManager propStoreMap,
-          StreamDesigner generatorAvailable);
-        StreamDesigner LoadStream(
+          ImageDataBlock generatorAvailable);
+        ImageDataBlock LoadStream(
           int variableToken,
           int rootSession,
           int userDataLength,
           ConnectionManager propStoreMap,
-          StreamDesigner generatorAvailable);
+          ImageDataBlock generatorAvailable);
     }
     /// <summary>
     /// Holds only constants, so it is never instantiated for data and copying it costs nothing.

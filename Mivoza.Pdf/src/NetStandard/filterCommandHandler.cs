@@ -18,14 +18,14 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// The StreamDesigner argument is forwarded as is; only the int goes through Uncheck.
+        /// The ImageDataBlock argument is forwarded as is; only the int goes through Uncheck.
         /// </summary>
-        internal override StreamDesigner DetachSymbol(StreamDesigner variableToken, int rootSession)
+        internal override ImageDataBlock DetachSymbol(ImageDataBlock variableToken, int rootSession)
         {
             return this.nextContainer.DetachSymbol(variableToken, this.childHandler.Uncheck(rootSession));
         }
 
-        internal override StreamDesigner DeleteSolution(StreamDesigner variableToken, int rootSession)
+        internal override ImageDataBlock DeleteSolution(ImageDataBlock variableToken, int rootSession)
         {
             return this.nextContainer.DeleteSolution(variableToken, this.childHandler.Uncheck(rootSession));
         }
@@ -103,12 +103,12 @@ namespace Mivoza.Pdf.NetStandard
             return new ClientSettings(variableToken, rootSession);
         }
 
-        internal override StreamDesigner DetachSymbol(StreamDesigner variableToken, int rootSession)
+        internal override ImageDataBlock DetachSymbol(ImageDataBlock variableToken, int rootSession)
         {
             return this.nextContainer.DetachSymbol(variableToken, rootSession);
         }
 
-        internal override StreamDesigner DeleteSolution(StreamDesigner variableToken, int rootSession)
+        internal override ImageDataBlock DeleteSolution(ImageDataBlock variableToken, int rootSession)
         {
             return this.nextContainer.DeleteSolution(variableToken, rootSession);
         }

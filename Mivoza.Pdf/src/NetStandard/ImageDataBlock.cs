@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// A block of image component data handed between the stages of the image decoder (see
 	/// ActivatorType and PathDictionary); the stages pass it on and return it.
 	/// </summary>
-	internal class StreamDesigner
+	internal class ImageDataBlock
 	{
 	}
 }
