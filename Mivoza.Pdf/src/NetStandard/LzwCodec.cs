@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 initialCodeSize = value;
                 // The working code size only picks this up at the next LoadState call.
-                this.state.HideOptions = initialCodeSize;
+                this.state.CodeSize = initialCodeSize;
             }
         }
 
@@ -48,32 +48,32 @@ namespace Mivoza.Pdf.NetStandard
                 this.state = new LzwState();
             }
 
-            this.state.AllocateCommand = false;
+            this.state.Finished = false;
 
             // EarlyChange defaults to 1 when there are no parameters or the key is absent.
-            this.state.DetachDatabase = decodeParms == null ? 1 : decodeParms.ConnectSymbol("/EarlyChange", 1);
+            this.state.EarlyChange = decodeParms == null ? 1 : decodeParms.ConnectSymbol("/EarlyChange", 1);
             
             for ( int d = 0 ; d < 256 ; d ++)
             {
-                this.state.FreePlugin[d].SaveToolbar = (byte)d;
-                this.state.FreePlugin[d].JoinProcess = (byte)d;
-                this.state.FreePlugin[d].DisposeSymbol = 1;
-                this.state.FreePlugin[d].UpdateActivator = -1;
+                this.state.Table[d].SaveToolbar = (byte)d;
+                this.state.Table[d].JoinProcess = (byte)d;
+                this.state.Table[d].DisposeSymbol = 1;
+                this.state.Table[d].UpdateActivator = -1;
             }
 
-            for ( int d = 256 ; d < this.state.FreePlugin.Length ; d ++)
+            for ( int d = 256 ; d < this.state.Table.Length ; d ++)
             {
-                this.state.FreePlugin[d].SaveToolbar = 0;
-                this.state.FreePlugin[d].JoinProcess = 0;
-                this.state.FreePlugin[d].DisposeSymbol = 0;
-                this.state.FreePlugin[d].UpdateActivator = -1;
+                this.state.Table[d].SaveToolbar = 0;
+                this.state.Table[d].JoinProcess = 0;
+                this.state.Table[d].DisposeSymbol = 0;
+                this.state.Table[d].UpdateActivator = -1;
             }
 
-            this.state.HideOptions = initialCodeSize;
-            this.state.RemoveConfig = -1;
+            this.state.CodeSize = initialCodeSize;
+            this.state.Code = -1;
             // Codes 256 and 257 are the reset and end markers, so new entries start at 258.
-            this.state.SortTextFile = 258;
-            this.state.ResolveMemory = -1;
+            this.state.NextCode = 258;
+            this.state.PreviousCode = -1;
 
             if (alternateReader)
             {
@@ -87,15 +87,15 @@ namespace Mivoza.Pdf.NetStandard
 
         internal void AllocateCommand()
         {
-            state.AllocateCommand = false;
+            state.Finished = false;
         }
 
         internal void LoadState()
         {
-            codeSize = state.HideOptions;
-            code = state.RemoveConfig;
-            previousCode = state.ResolveMemory;
-            nextCode = state.SortTextFile;
+            codeSize = state.CodeSize;
+            code = state.Code;
+            previousCode = state.PreviousCode;
+            nextCode = state.NextCode;
             sequenceLength = 0;
         }
 
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Once finished, later calls read nothing until the flag is cleared or the context
                 // is reset.
-                if (this.state.AllocateCommand)
+                if (this.state.Finished)
                 {
                     break;
                 }
@@ -141,13 +141,13 @@ namespace Mivoza.Pdf.NetStandard
                     //EOF
                     if (this.bitReader.NoMoreData)
                     {
-                        this.state.AllocateCommand = true;
+                        this.state.Finished = true;
                     }
                 }
 
                 if (code == 257)
                 {
-                    this.state.AllocateCommand = true;
+                    this.state.Finished = true;
                     return;
                 }
                 else if (code == 256)
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     // The first code after a reset must already be in the table, because no
                     // previous sequence exists to extend.
-                    if (code >= nextCode || code >= this.state.FreePlugin.Length)
+                    if (code >= nextCode || code >= this.state.Table.Length)
                     {
                         break;
                     }
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    if (nextCode >= this.state.FreePlugin.Length)
+                    if (nextCode >= this.state.Table.Length)
                     {
                         break;
                     }
@@ -185,31 +185,31 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     //create new
-                    this.state.FreePlugin[nextCode].UpdateActivator = previousCode;
+                    this.state.Table[nextCode].UpdateActivator = previousCode;
 
                     // A new entry is the previous sequence plus one byte, so it keeps that
                     // sequence's first byte and is one byte longer.
-                    this.state.FreePlugin[nextCode].JoinProcess = this.state.FreePlugin[previousCode].JoinProcess;
-                    this.state.FreePlugin[nextCode].DisposeSymbol = (ushort)(this.state.FreePlugin[previousCode].DisposeSymbol + 1);
+                    this.state.Table[nextCode].JoinProcess = this.state.Table[previousCode].JoinProcess;
+                    this.state.Table[nextCode].DisposeSymbol = (ushort)(this.state.Table[previousCode].DisposeSymbol + 1);
 
                     if (code < nextCode)
                     {
                         // The appended byte is the first byte of the sequence the current code
                         // stands for.
-                        this.state.FreePlugin[nextCode].SaveToolbar = this.state.FreePlugin[code].JoinProcess;
+                        this.state.Table[nextCode].SaveToolbar = this.state.Table[code].JoinProcess;
                     }
                     else if (code == nextCode)
                     {
                         // The code names the entry being built, so its last byte is its own first
                         // byte, which was copied from the previous sequence just above.
-                        this.state.FreePlugin[nextCode].SaveToolbar = this.state.FreePlugin[nextCode].JoinProcess;
+                        this.state.Table[nextCode].SaveToolbar = this.state.Table[nextCode].JoinProcess;
                     }
 
                     nextCode++;
 
                     //has the next code exceeded the current code size?
                     //the early change value shifts the point at which the code size grows
-                    if (nextCode > ((1 << codeSize) - this.state.DetachDatabase - 1))
+                    if (nextCode > ((1 << codeSize) - this.state.EarlyChange - 1))
                     {
                         codeSize++;
 
@@ -225,34 +225,34 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (code > 255)
                 {
-                    sequenceLength = this.state.FreePlugin[code].DisposeSymbol;
+                    sequenceLength = this.state.Table[code].DisposeSymbol;
                     // A length that is zero or larger than the output buffer means a corrupt
                     // table, so decoding stops.
-                    if (sequenceLength <= 0 || sequenceLength > this.state.PublishDevice.Length)
+                    if (sequenceLength <= 0 || sequenceLength > this.state.Sequence.Length)
                     {
                         break;
                     }
-                    this.state.Uncheck = 0;
-                    this.state.ListDevice = sequenceLength;
-                    int position = this.state.ListDevice;
+                    this.state.SequencePosition = 0;
+                    this.state.SequenceLength = sequenceLength;
+                    int position = this.state.SequenceLength;
                     // Sequences are stored as prefix chains, so bytes are filled in from the end
                     // by following each entry's prefix link.
                     do
                     {
-                        this.state.PublishDevice[--position] = this.state.FreePlugin[code].SaveToolbar;
-                        code = this.state.FreePlugin[code].UpdateActivator;
+                        this.state.Sequence[--position] = this.state.Table[code].SaveToolbar;
+                        code = this.state.Table[code].UpdateActivator;
                     } while (code >= 0 && position > 0);
                 }
                 else
                 {
-                    this.state.PublishDevice[0] = (byte)code;
-                    this.state.Uncheck = 0;
-                    this.state.ListDevice = 1;
+                    this.state.Sequence[0] = (byte)code;
+                    this.state.SequencePosition = 0;
+                    this.state.SequenceLength = 1;
                 }
 
-                while (this.state.Uncheck < this.state.ListDevice)
+                while (this.state.SequencePosition < this.state.SequenceLength)
                 {
-                    output.WriteByte(this.state.PublishDevice[this.state.Uncheck++]);
+                    output.WriteByte(this.state.Sequence[this.state.SequencePosition++]);
                 }
             }
         }

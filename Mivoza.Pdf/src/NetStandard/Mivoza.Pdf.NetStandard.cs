@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
 			this.propStoreInstance = new byte[4097];
 		}
 
-		internal bool AllocateCommand
+		internal bool Finished
 		{
 			get
 			{
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal int DetachDatabase
+		internal int EarlyChange
 		{
 			get
 			{
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal int HideOptions
+		internal int CodeSize
 		{
 			get
 			{
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal int RemoveConfig
+		internal int Code
 		{
 			get
 			{
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal int ResolveMemory
+		internal int PreviousCode
 		{
 			get
 			{
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal int SortTextFile
+		internal int NextCode
 		{
 			get
 			{
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal AssemblyEventArgs[] FreePlugin
+		internal AssemblyEventArgs[] Table
 		{
 			get
 			{
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal byte[] PublishDevice
+		internal byte[] Sequence
 		{
 			get
 			{
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal int Uncheck
+		internal int SequencePosition
 		{
 			get
 			{
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal int ListDevice
+		internal int SequenceLength
 		{
 			get
 			{
