@@ -1266,7 +1266,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosNullHolder fontData = font.DetachWindow[DeploymentToken.userDataLength] as PdfCosNullHolder;
 				if(fontData != null)
 				{
-					trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
+					trueTypeFont.OpenProject = fontData.Value as OtfFont;
 				}
 
 				trueTypeFont.SearchSymbol (text);
@@ -1382,7 +1382,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosNullHolder fontData = appearanceOptions.Font.DetachWindow[DeploymentToken.userDataLength] as PdfCosNullHolder;
 				if(fontData != null)
                 {
-					trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
+					trueTypeFont.OpenProject = fontData.Value as OtfFont;
 				}
 				trueTypeFont.SearchSymbol (text);
 			}
@@ -1932,7 +1932,7 @@ namespace Mivoza.Pdf.Graphics
 					if (trueTypeFont != null) {
 						PdfCosNullHolder fontData = block.Font.DetachWindow [DeploymentToken.userDataLength] as PdfCosNullHolder;
 						if (fontData != null) {
-							trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
+							trueTypeFont.OpenProject = fontData.Value as OtfFont;
 						}
 
 						trueTypeFont.SearchSymbol (blockText);
@@ -2124,7 +2124,7 @@ namespace Mivoza.Pdf.Graphics
                         PdfCosNullHolder fontData = block.Font.DetachWindow[DeploymentToken.userDataLength] as PdfCosNullHolder;
                         if (fontData != null)
                         {
-                            trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
+                            trueTypeFont.OpenProject = fontData.Value as OtfFont;
                         }
 
                         trueTypeFont.SearchSymbol(block.Text);

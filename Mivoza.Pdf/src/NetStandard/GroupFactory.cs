@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (layout != null)
                         {
-                            var otfFont = layout.FormatTemplate as OtfFont;
+                            var otfFont = layout.Value as OtfFont;
 
                             // Identity-H fonts get a ToUnicode map so text can be extracted.
                             if (fontDictionary.AllocateControl("/Encoding", "") == "/Identity-H")

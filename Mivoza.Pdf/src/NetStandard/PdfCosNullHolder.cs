@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
 
         #region Internal code
 
-        internal object FormatTemplate
+        internal object Value
         {
             get { return tag; }
             set { tag = value; }
