@@ -4,7 +4,8 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// Represents PDF 'GSUB' OTF table class.
+    /// Represents the 'GPOS' OTF table: script list, feature list and a lookup list of positioning
+    /// lookups. Its tag is set to Gsub.
     /// </summary>
     internal class OtfGposTable : OtfTable
     {
@@ -85,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
         #region Methods
 
         /// <summary>
-        /// Reads the GSUB header, then seeks to each of the three lists by its offset relative to
+        /// Reads the table header, then seeks to each of the three lists by its offset relative to
         /// the table start, so the stream must be positioned at the table start on entry. The
         /// stream is left wherever the lookup list parse ends, not after the header.
         /// </summary>
