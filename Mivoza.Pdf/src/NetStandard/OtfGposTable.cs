@@ -33,49 +33,49 @@ namespace Mivoza.Pdf.NetStandard
 
         #region Properties
 
-        internal ushort CheckStore
+        internal ushort MajorVersion
         {
             get { return majorVersion; }
             set { majorVersion = value; }
         }
 
-        internal ushort FreeMemory
+        internal ushort MinorVersion
         {
             get { return minorVersion; }
             set { minorVersion = value; }
         }
 
-        internal ushort OpenBitmap
+        internal ushort ScriptListOffset
         {
             get { return scriptListOffset; }
             set { scriptListOffset = value; }
         }
 
-        internal ushort CopySelection
+        internal ushort FeatureListOffset
         {
             get { return featureListOffset; }
             set { featureListOffset = value; }
         }
 
-        internal ushort DisposeNode
+        internal ushort LookupListOffset
         {
             get { return lookupListOffset; }
             set { lookupListOffset = value; }
         }
 
-        internal OtfScriptListTable BatchBuildPciture
+        internal OtfScriptListTable ScriptList
         {
             get { return scriptList; }
             set { scriptList = value; }
         }
 
-        internal ActivatorDictionary UnregisterServer
+        internal ActivatorDictionary FeatureList
         {
             get { return featureList; }
             set { featureList = value; }
         }
 
-        internal DeploymentStack CopyDatabase
+        internal DeploymentStack LookupList
         {
             get { return lookupList; }
             set { lookupList = value; }
