@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.NetStandard
                                         continue;
                                     }
                                     ushort imageFile = matchedGlyphs[buttonMenu];
-                                    BookmarkProvider lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as BookmarkProvider;
+                                    BookmarkProvider lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.LookupList.ViewDeployment, requestTimeout) as BookmarkProvider;
                                     if (lookupTable != null)
                                     {
                                         imageFile = (ushort)lookupTable.CheckNode((int)imageFile);

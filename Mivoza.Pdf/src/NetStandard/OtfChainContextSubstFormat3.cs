@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.NetStandard
                                     continue;
                                 }
                                 ushort eventTimestamp = matchedInput[buttonMenu];
-                                BookmarkProvider lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as BookmarkProvider;
+                                BookmarkProvider lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.LookupList.ViewDeployment, requestTimeout) as BookmarkProvider;
                                 if (lookupTable != null)
                                 {
                                     eventTimestamp = (ushort)lookupTable.CheckNode((int)eventTimestamp);

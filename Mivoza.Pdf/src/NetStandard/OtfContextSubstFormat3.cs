@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard
                             continue;
                         }
                         ushort eventTimestamp = matchedGlyphs[buttonMenu];
-                        BookmarkProvider lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as BookmarkProvider;
+                        BookmarkProvider lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.LookupList.ViewDeployment, requestTimeout) as BookmarkProvider;
                         if (lookupTable != null)
                         {
                             eventTimestamp = (ushort)lookupTable.CheckNode((int)eventTimestamp);

@@ -700,7 +700,7 @@ namespace Mivoza.Pdf.NetStandard
                                             continue;
                                         }
                                         ushort glyph = matchedInput[sequenceIndex];
-                                        System.Collections.IList lookups = OrderToolbar.CopyDatabase.ViewDeployment as System.Collections.IList;
+                                        System.Collections.IList lookups = OrderToolbar.LookupList.ViewDeployment as System.Collections.IList;
                                         // A lookup index out of range, or an entry that is not
                                         // that lookup type, leaves the glyph unchanged.
                                         BookmarkProvider lookup = lookups != null && lookupIndex < lookups.Count ? lookups[(int)lookupIndex] as BookmarkProvider : null;
@@ -889,7 +889,7 @@ namespace Mivoza.Pdf.NetStandard
                                             // glyph. Other indexes take the matched input glyph
                                             // at that position.
                                             ushort glyph = matchedInput[sequenceIndex];
-                                            System.Collections.IList lookups = OrderToolbar.CopyDatabase.ViewDeployment as System.Collections.IList;
+                                            System.Collections.IList lookups = OrderToolbar.LookupList.ViewDeployment as System.Collections.IList;
                                             BookmarkProvider lookup = lookups != null && lookupIndex < lookups.Count ? lookups[(int)lookupIndex] as BookmarkProvider : null;
                                             if (lookup != null)
                                             {

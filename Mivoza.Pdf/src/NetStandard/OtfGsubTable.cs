@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
         private List<int> timerDisposed;
         private List<int> childFilter;
 
-        internal ushort CheckStore
+        internal ushort MajorVersion
         {
             get
             {
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal ushort FreeMemory
+        internal ushort MinorVersion
         {
             get
             {
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal ushort OpenBitmap
+        internal ushort ScriptListOffset
         {
             get
             {
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal ushort CopySelection
+        internal ushort FeatureListOffset
         {
             get
             {
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal ushort DisposeNode
+        internal ushort LookupListOffset
         {
             get
             {
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal OtfScriptListTable BatchBuildPciture
+        internal OtfScriptListTable ScriptList
         {
             get
             {
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal ActivatorDictionary UnregisterServer
+        internal ActivatorDictionary FeatureList
         {
             get
             {
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal DeploymentStack CopyDatabase
+        internal DeploymentStack LookupList
         {
             get
             {
