@@ -9,7 +9,7 @@ namespace Mivoza.Pdf
 	/// </summary>
 	public class PdfDocumentFileAttachment
 	{
-		private ProcessTree fileSpecification;
+		private PdfFileSpecification fileSpecification;
 		private PdfCosString nameKey;
 
 		/// <summary>
@@ -17,9 +17,9 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public PdfDocumentFileAttachment()
 		{
-			fileSpecification = new ProcessTree();
-			fileSpecification.DisposeSymbol = new StubType();
-			fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
+			fileSpecification = new PdfFileSpecification();
+			fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
+			fileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
 			nameKey = new PdfCosString();
 		}
 
@@ -35,11 +35,11 @@ namespace Mivoza.Pdf
 
 		internal PdfDocumentFileAttachment(PdfCosDictionary fileSpecificationDictionary)
 		{
-			fileSpecification = new ProcessTree(fileSpecificationDictionary);
+			fileSpecification = new PdfFileSpecification(fileSpecificationDictionary);
 			nameKey = new PdfCosString();
 		}
 
-		internal ProcessTree FileSpecification
+		internal PdfFileSpecification FileSpecification
 		{
 			get { return fileSpecification; }
 		}
@@ -55,10 +55,10 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public string FileName
 		{
-			get { return fileSpecification.ConnectRegistry; }
+			get { return fileSpecification.FileName; }
 			set
 			{
-				fileSpecification.ConnectRegistry = value;
+				fileSpecification.FileName = value;
 				nameKey.Value = value;
 			}
 		}
@@ -68,8 +68,8 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public string Description
 		{
-			get { return fileSpecification.UpdateActivator; }
-			set { fileSpecification.UpdateActivator = value; }
+			get { return fileSpecification.Description; }
+			set { fileSpecification.Description = value; }
 		}
 
 		/// <summary>
@@ -79,8 +79,8 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				NodeLoader file = EmbeddedFile(false);
-				return file != null ? file.BatchBuildMenu : null;
+				PdfEmbeddedFileStream file = EmbeddedFile(false);
+				return file != null ? file.Data : null;
 			}
 			set
 			{
@@ -88,9 +88,9 @@ namespace Mivoza.Pdf
 				{
 					throw new ArgumentNullException("Payload");
 				}
-				NodeLoader file = EmbeddedFile(true);
-				file.BatchBuildMenu = value;
-				file.UpdateActivator = DateTime.Now;
+				PdfEmbeddedFileStream file = EmbeddedFile(true);
+				file.Data = value;
+				file.CreationDate = DateTime.Now;
 			}
 		}
 
@@ -101,10 +101,10 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				NodeLoader file = EmbeddedFile(false);
-				return file != null ? file.ConnectRegistry : null;
+				PdfEmbeddedFileStream file = EmbeddedFile(false);
+				return file != null ? file.Subtype : null;
 			}
-			set { EmbeddedFile(true).ConnectRegistry = value; }
+			set { EmbeddedFile(true).Subtype = value; }
 		}
 
 		/// <summary>
@@ -114,10 +114,10 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				NodeLoader file = EmbeddedFile(false);
-				return file != null ? file.UpdateActivator : DateTime.MinValue;
+				PdfEmbeddedFileStream file = EmbeddedFile(false);
+				return file != null ? file.CreationDate : DateTime.MinValue;
 			}
-			set { EmbeddedFile(true).UpdateActivator = value; }
+			set { EmbeddedFile(true).CreationDate = value; }
 		}
 
 		/// <summary>
@@ -127,30 +127,30 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				NodeLoader file = EmbeddedFile(false);
-				return file != null ? file.DisposeSymbol : DateTime.MinValue;
+				PdfEmbeddedFileStream file = EmbeddedFile(false);
+				return file != null ? file.ModificationDate : DateTime.MinValue;
 			}
-			set { EmbeddedFile(true).DisposeSymbol = value; }
+			set { EmbeddedFile(true).ModificationDate = value; }
 		}
 
 		/// <summary>
 		/// Returns the embedded file, creating the missing links when asked to.
 		/// </summary>
-		private NodeLoader EmbeddedFile(bool create)
+		private PdfEmbeddedFileStream EmbeddedFile(bool create)
 		{
-			if (fileSpecification.DisposeSymbol == null)
+			if (fileSpecification.EmbeddedFiles == null)
 			{
 				if (!create)
 				{
 					return null;
 				}
-				fileSpecification.DisposeSymbol = new StubType();
+				fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
 			}
-			if ((fileSpecification.DisposeSymbol.ConnectRegistry == null) && create)
+			if ((fileSpecification.EmbeddedFiles.EmbeddedFile == null) && create)
 			{
-				fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
+				fileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
 			}
-			return fileSpecification.DisposeSymbol.ConnectRegistry;
+			return fileSpecification.EmbeddedFiles.EmbeddedFile;
 		}
 	}
 }

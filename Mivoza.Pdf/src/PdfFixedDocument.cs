@@ -19,7 +19,7 @@ namespace Mivoza.Pdf
 {
 	public class PdfFixedDocument : PdfDocument
 	{
-		private QueueSerializer saveSerializer;
+		private PdfSaveContext saveSerializer;
 
 		private PdfDocumentFeatures features;
 
@@ -230,9 +230,9 @@ namespace Mivoza.Pdf
 			{
 				return;
 			}
-			if (sourceFile.SortTextFile.UnregisterActivity != null)
+			if (sourceFile.SortTextFile.OCProperties != null)
 			{
-				PdfCosDictionary pdfCosDictionary = sourceFile.SortTextFile.UnregisterActivity[PdfNames.D] as PdfCosDictionary;
+				PdfCosDictionary pdfCosDictionary = sourceFile.SortTextFile.OCProperties[PdfNames.D] as PdfCosDictionary;
 				if (pdfCosDictionary != null)
 				{
 					PdfCosArray pdfCosArray = pdfCosDictionary[PdfNames.Order] as PdfCosArray;
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf
 			}
 		}
 
-		internal QueueSerializer SearchDeployment
+		internal PdfSaveContext SearchDeployment
 		{
 			get
 			{
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf
 				string version = base.CloneDrive.HideOptions.GetKeyValueAsString(PdfNames.Version, "");
 				if (version == "")
 				{
-					version = "/" + pdfFile.SortTextFile.RegisterPane;
+					version = "/" + pdfFile.SortTextFile.Version;
 				}
 				switch (version)
 				{
@@ -1332,7 +1332,7 @@ namespace Mivoza.Pdf
 		public void BeginSave(Stream stream, PdfStandardFormatter standardFormatter)
 		{
 			saveSerializer = pdfFile.SearchView(stream, null, incrementalUpdateStart);
-			saveSerializer.JoinProcess = standardFormatter;
+			saveSerializer.StandardFormatter = standardFormatter;
 		}
 
 		/// <summary>
@@ -1354,23 +1354,23 @@ namespace Mivoza.Pdf
 			UpdateOptionalContent();
 			// A standard formatter may adjust the document both before and after metadata and
 			// signature preparation, so it is invoked twice around those steps.
-			if (saveSerializer.JoinProcess != null)
+			if (saveSerializer.StandardFormatter != null)
 			{
-				saveSerializer.JoinProcess.NavigateMemory(this);
+				saveSerializer.StandardFormatter.NavigateMemory(this);
 			}
 			UpdateXmpMetadata();
 			TestNetwork();
 			PrepareSignatures();
-			if (saveSerializer.JoinProcess != null)
+			if (saveSerializer.StandardFormatter != null)
 			{
-				saveSerializer.JoinProcess.JoinProcess(this, true);
-				saveSerializer.JoinProcess.NavigateMemory(this);
+				saveSerializer.StandardFormatter.JoinProcess(this, true);
+				saveSerializer.StandardFormatter.NavigateMemory(this);
 			}
 			pdfFile.SearchSymbol(saveSerializer, id);
 			// The serializer's stream is flushed before signatures are patched, so the seeks in
 			// WriteSignatures see the final bytes.
-			saveSerializer.InsertGroup.Flush();
-			WriteSignatures(saveSerializer.InsertGroup);
+			saveSerializer.Output.Flush();
+			WriteSignatures(saveSerializer.Output);
 		}
 
 		public int GetCosObjectCount()
@@ -1470,7 +1470,7 @@ namespace Mivoza.Pdf
 						byteRange = byteRange.PadRight(34, ' ');
 					}
 					long seekPosition = stream.Seek(byteRangeOffset, SeekOrigin.Begin);
-					byte[] bytes = SymbolLoader.FreePlugin.DetachDatabase(byteRange);
+					byte[] bytes = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(byteRange);
 					stream.Write(bytes, 0, bytes.Length);
 				}
 				bool hasComputeHandler = pdfSignatureField.Signature is PdfCmsDigitalSignature && ((PdfCmsDigitalSignature)pdfSignatureField.Signature).OnComputeSignature != null;
@@ -1482,7 +1482,7 @@ namespace Mivoza.Pdf
 					// The range stream exposes only the two signed spans, so the digest covers
 					// exactly what the ByteRange declares; the ByteRange must already be patched
 					// above because it lies inside the signed bytes.
-					ProjectResolver rangeStream = new ProjectResolver(stream, new long[4]
+					ByteRangeStream rangeStream = new ByteRangeStream(stream, new long[4]
 					{
 						0L,
 						contentsStart,
@@ -1506,7 +1506,7 @@ namespace Mivoza.Pdf
 						// seekable and writable; WriteSignatures therefore runs only after the
 						// whole file has been serialized.
 						long contentsPosition = stream.Seek(contentsStart, SeekOrigin.Begin);
-						byte[] bytes2 = SymbolLoader.FreePlugin.DetachDatabase(signatureText);
+						byte[] bytes2 = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(signatureText);
 						stream.Write(bytes2, 0, bytes2.Length);
 					}
 				}
@@ -1588,18 +1588,18 @@ namespace Mivoza.Pdf
 			incrementalUpdateStart = 1L;
 			if (features != null)
 			{
-				incrementalUpdateStart = pdfFile.SortTextFile.FormatTemplate;
+				incrementalUpdateStart = pdfFile.SortTextFile.XrefEntryCount;
 			}
 			if (pdfFile.SortTextFile != null)
 			{
 				// Snapshot of the objects referenced by the cross-reference table, indexed by
 				// object number.
-				cosObjects = new PdfCosObject[pdfFile.SortTextFile.ReduceTextFile.Length];
+				cosObjects = new PdfCosObject[pdfFile.SortTextFile.XrefEntries.Length];
 				for (int i = 0; i < cosObjects.Length; i++)
 				{
-					if (pdfFile.SortTextFile.ReduceTextFile[i] != null)
+					if (pdfFile.SortTextFile.XrefEntries[i] != null)
 					{
-						cosObjects[i] = pdfFile.SortTextFile.ReduceTextFile[i].ReferencedObject;
+						cosObjects[i] = pdfFile.SortTextFile.XrefEntries[i].ReferencedObject;
 					}
 				}
 			}

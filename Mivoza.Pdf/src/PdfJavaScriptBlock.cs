@@ -121,7 +121,7 @@ namespace Mivoza.Pdf
 					throw new ArgumentNullException("Script", "script cannot be null.");
 				}
 
-				byte[] scriptData = SymbolLoader.FreePlugin.DetachDatabase(value);
+				byte[] scriptData = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(value);
 				PdfBlockStream decodedStream = new PdfBlockStream();
 				decodedStream.Write(scriptData, 0, scriptData.Length);
 				scriptData = null;
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf
 				// pay off at that size, unless the stream already declares a filter.
 				if (decodedStream.Length > 32 || jsStream[PdfNames.Filter] != null)
 				{
-					decodedStream = ViewSettings.InsertGroup(decodedStream);
+					decodedStream = PdfStreamFilters.Compress(decodedStream);
 					// Filter is set only when compressing; a stream that already has a filter is
 					// always compressed, so the entry matches the data.
 					jsStream[PdfNames.Filter] = PdfNames.FlateDecode;

@@ -364,14 +364,14 @@ namespace Mivoza.Pdf
 			PdfCosStream envelopeStart = new PdfCosStream();
 			envelopeStart["/MIVOZA.Pdf:Type"] = new PdfCosName("/PageEnvelope");
 			envelopeStart.InternalStream = new PdfBlockStream();
-			PathQueue.DisconnectSelection(envelopeStart.InternalStream, " q\n");
+			PdfTokenWriter.Write(envelopeStart.InternalStream, " q\n");
 			// Inserted at index 0 before any layer streams are added. The overlay streams inserted
 			// next go in front of it and stay outside the envelope.
 			contents.Insert(0, envelopeStart);
 
 			PdfCosStream envelopeEnd = new PdfCosStream();
 			envelopeEnd.InternalStream = new PdfBlockStream();
-			PathQueue.DisconnectSelection(envelopeEnd.InternalStream, " Q\n");
+			PdfTokenWriter.Write(envelopeEnd.InternalStream, " Q\n");
 			contents.Add(envelopeEnd);
 
 			if ((graphicsPosition & 2) == 2)
@@ -466,7 +466,7 @@ namespace Mivoza.Pdf
 						annotation = m_fields.InsertGroup(annotDictionary);
 						if (annotation == null)
 						{
-							PdfField field = SolutionScope.JoinProcess(annotDictionary, false);
+							PdfField field = PdfFormFieldHelper.CreateField(annotDictionary, false);
 							if (field.Widgets.Count > 0)
 							{
 								annotation = field.Widgets[0];
@@ -518,13 +518,13 @@ namespace Mivoza.Pdf
 			{
 				if (m_annotations[i].DisposeClient.AllocateControl("/Subtype", "") == "/Widget")
 				{
-					PdfCosDictionary fieldDictionary = SolutionScope.UpdateActivator(m_annotations[i].DisposeClient);
+					PdfCosDictionary fieldDictionary = PdfFormFieldHelper.GetQualifiedCopy(m_annotations[i].DisposeClient);
 					if (fieldDictionary != null)
 					{
 						// The field dictionary is given a link to the AcroForm before the field is
 						// created.
 						fieldDictionary[PdfNames.AcroForm] = acroForm;
-						PdfField field = SolutionScope.JoinProcess(fieldDictionary, true);
+						PdfField field = PdfFormFieldHelper.CreateField(fieldDictionary, true);
 						m_annotations[i] = field.Widgets[0];
 						m_fields.Add(field);
 					}
@@ -1033,7 +1033,7 @@ namespace Mivoza.Pdf
 				}
 
 				contentStream = new PdfCosStream();
-				contentStream.InternalStream = ViewSettings.InsertGroup(blockStream);
+				contentStream.InternalStream = PdfStreamFilters.Compress(blockStream);
 				contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
 				CosDictionary[PdfNames.Contents] = contentStream;
@@ -1069,7 +1069,7 @@ namespace Mivoza.Pdf
 			// Write the resource strams and register the stream offsets in crossReferenceTable.
 
 			Dictionary<AddinEditor, bool> dynamicObjects = PdfCatalog.GenerateBitmap(this.contentStreamContainer);
-			long saveOffset = m_document.SearchDeployment.HideOptions;
+			long saveOffset = m_document.SearchDeployment.NextObjectNumber;
 
 			// All object numbers are assigned first so that cross-references between the written
 			// objects resolve. AllocateForwardOffset then reserves their table slots before
@@ -1080,7 +1080,7 @@ namespace Mivoza.Pdf
 			}
 
 			// Generate empty data for cross reference table.
-			m_document.SearchDeployment.ResolveMemory(saveOffset - 1);
+			m_document.SearchDeployment.ResizeOffsets(saveOffset - 1);
 
 			PdfCosDictionaryContainer dynamicCosObject = null;
 
@@ -1096,7 +1096,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			m_document.SearchDeployment.HideOptions = saveOffset;
+			m_document.SearchDeployment.NextObjectNumber = saveOffset;
 
 			m_annotations = null;
 			m_fields = null;
@@ -1197,7 +1197,7 @@ namespace Mivoza.Pdf
 			}
 
 			// Registers resource offset in cross reference table. (no actual writing happens here);
-			long saveOffset = m_document.SearchDeployment.HideOptions;
+			long saveOffset = m_document.SearchDeployment.NextObjectNumber;
 
 			// As in Save, numbers are reserved for every object before any is written.
 			foreach (AddinEditor dynamicObject in dynamicObjects)
@@ -1206,7 +1206,7 @@ namespace Mivoza.Pdf
 			}
 
 			// Generate empty data for cross reference table.
-			m_document.SearchDeployment.ResolveMemory(saveOffset - 1);
+			m_document.SearchDeployment.ResizeOffsets(saveOffset - 1);
 
 			// Write resources
 			foreach (AddinEditor dynamicObject in dynamicObjects)
@@ -1214,7 +1214,7 @@ namespace Mivoza.Pdf
 				dynamicObject.Write(m_document.SearchDeployment, dynamicObject.Number);
 			}
 
-			m_document.SearchDeployment.HideOptions = saveOffset;
+			m_document.SearchDeployment.NextObjectNumber = saveOffset;
 
 			// cleanup memory
 			foreach (AddinEditor dynamicObject in dynamicObjects)
@@ -1245,7 +1245,7 @@ namespace Mivoza.Pdf
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
 			}
 
-			long saveOffset = m_document.SearchDeployment.HideOptions;
+			long saveOffset = m_document.SearchDeployment.NextObjectNumber;
 
 			PdfCosArray contents = contentStreamContainer[PdfNames.Contents] as PdfCosArray;
 			// Only content streams that have a /Filter are numbered and written here. Unfiltered
@@ -1263,7 +1263,7 @@ namespace Mivoza.Pdf
 			}
 
 			// Generate empty data for cross reference table.
-			m_document.SearchDeployment.ResolveMemory(saveOffset - 1);
+			m_document.SearchDeployment.ResizeOffsets(saveOffset - 1);
 
 			for (int i = 0; i < contents.Length; i++)
 			{
@@ -1280,7 +1280,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			m_document.SearchDeployment.HideOptions = saveOffset;
+			m_document.SearchDeployment.NextObjectNumber = saveOffset;
 		}
 
 		public PdfPoint ConvertVisualPointToStandardPoint(PdfPoint point)

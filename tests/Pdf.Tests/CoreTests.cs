@@ -66,8 +66,8 @@ namespace Pdf.Tests
             dictionary[PdfNames.Pages] = page;
 
             MemoryStream output = new MemoryStream();
-            QueueSerializer context = new QueueSerializer(1, output, new PdfNullSecurityHandler(), false);
-            context.ResolveMemory(5);
+            PdfSaveContext context = new PdfSaveContext(1, output, new PdfNullSecurityHandler(), false);
+            context.ResizeOffsets(5);
             page.ProcessDrive(context, 5);
             dictionary.Save(context, 0);
 
@@ -87,12 +87,12 @@ namespace Pdf.Tests
         {
             byte[] content = Encoding.ASCII.GetBytes(string.Join("\n", new string[200]).Replace("\n", "0 0 m 100 100 l S\n"));
             PdfCosStream stream = new PdfCosStream();
-            stream.InternalStream = ViewSettings.InsertGroup(new MemoryStream(content));
+            stream.InternalStream = PdfStreamFilters.Compress(new MemoryStream(content));
             stream[PdfNames.Filter] = PdfNames.FlateDecode;
 
             MemoryStream output = new MemoryStream();
-            QueueSerializer context = new QueueSerializer(1, output, new PdfNullSecurityHandler(), false);
-            context.ResolveMemory(1);
+            PdfSaveContext context = new PdfSaveContext(1, output, new PdfNullSecurityHandler(), false);
+            context.ResizeOffsets(1);
             stream.ProcessDrive(context, 1);
             stream.WriteNoCheck(context, 1);
 
@@ -128,7 +128,7 @@ namespace Pdf.Tests
         [Fact]
         public void EmptyStreamCompressesToValidZlibData()
         {
-            PdfBlockStream compressed = ViewSettings.InsertGroup(new MemoryStream());
+            PdfBlockStream compressed = PdfStreamFilters.Compress(new MemoryStream());
             Assert.Equal(new byte[] { 0x78, 0x9C, 0x03, 0x00, 0x00, 0x00, 0x00, 0x01 }, compressed.ToArray());
         }
 
@@ -238,7 +238,7 @@ namespace Pdf.Tests
             // 9-bit codes: clear, then 'A' to 'G'; 72 bits fill exactly 9 bytes.
             byte[] lzw = new byte[] { 0x80, 0x10, 0x48, 0x44, 0x32, 0x21, 0x14, 0x8C, 0x47 };
 
-            PdfBlockStream decoded = new LzwCoder((PdfCosDictionary)null).Decode(new MemoryStream(lzw));
+            PdfBlockStream decoded = new LzwCodec((PdfCosDictionary)null).Decode(new MemoryStream(lzw));
 
             Assert.Equal("ABCDEFG", Latin1(decoded.ToArray()));
         }

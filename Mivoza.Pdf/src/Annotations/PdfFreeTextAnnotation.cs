@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				string operations = SolutionScope.BatchBuildMenu(this.DisposeClient);
+				string operations = PdfFormFieldHelper.GetDefaultAppearance(this.DisposeClient);
 				if (operations != string.Empty)
 				{
 					string[] items = operations.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -448,7 +448,7 @@ namespace Mivoza.Pdf.Annotations
 
 			string fontResourceName = string.Empty;
 			double fontSize = 0;
-			string operations = SolutionScope.BatchBuildMenu(this.DisposeClient);
+			string operations = PdfFormFieldHelper.GetDefaultAppearance(this.DisposeClient);
 			if (operations != string.Empty)
 			{
 				// The tokens are split on '/' as well, so the resource name is stored without its
@@ -473,7 +473,7 @@ namespace Mivoza.Pdf.Annotations
 			// dictionary, that value is null.
 			if (fontResourceName != string.Empty)
 			{
-				PdfCosDictionary dictionary = SolutionScope.ConnectRegistry(this.DisposeClient, fontResourceName);
+				PdfCosDictionary dictionary = PdfFormFieldHelper.FindFontDictionary(this.DisposeClient, fontResourceName);
 				if (dictionary != null)
 				{
 					this.textFont = PdfFont.FreeDevice(dictionary);
@@ -619,7 +619,7 @@ namespace Mivoza.Pdf.Annotations
 
 				// The gs operator is written first, so the opacity also covers the border, the
 				// fill and the text that follow.
-				PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "/Opacity gs\r\n");
+				PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "/Opacity gs\r\n");
 			}
 
 			double[] team = this.DrawBorder(this.appearance, false);
@@ -717,12 +717,12 @@ namespace Mivoza.Pdf.Annotations
 			// name. That name must match the Tf that follows.
 			dictionary[eventData.SplitPage] = eventData.DetachWindow;
 			
-			PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "/Tx BMC\nBT\n");
+			PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "/Tx BMC\nBT\n");
 
 			// TF
 			string fontString = this.FormatDefaultAppearance(eventData, this.TextColor);
-			PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, fontString);
-			PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "\n");
+			PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, fontString);
+			PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "\n");
 
 			// TL
 			List<string> lines = null;
@@ -733,7 +733,7 @@ namespace Mivoza.Pdf.Annotations
 			// TD TJ (for each line)
 			PdfStringLayoutOptions options = new PdfStringLayoutOptions();
 			options.Width = width;
-			lines = MethodSet.UpdateActivator(contents, eventData, options);
+			lines = TextLayoutHelper.UpdateActivator(contents, eventData, options);
 			// The first baseline sits one font size below the top of the box. For height 50 and
 			// size 12 that is 38. If the font is taller than the box, the baseline falls back to
 			// 1.
@@ -752,19 +752,19 @@ namespace Mivoza.Pdf.Annotations
 				// first line move by the full inset and every later line move 0 horizontally. The
 				// inset is twice the border width, with a minimum of 2.
 				offsetX = Math.Max(team[0] * 2, 2d);
-				PathQueue.ConnectRegistry((Stream)this.appearance.Graphics.SaveToolbar.InternalStream, new double[] { offsetX - xPrev, offsetYFirst });
+				PdfTokenWriter.WriteNumbers((Stream)this.appearance.Graphics.SaveToolbar.InternalStream, new double[] { offsetX - xPrev, offsetYFirst });
 
-				PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
+				PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
 				byte[] text = eventData.BuildControl(lines[i].TrimEnd(new char[] { '\r', '\n' }), false);
 				this.appearance.Graphics.SaveToolbar.InternalStream.Write(text, 0, text.Length);
-				PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
+				PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
 				xPrev = offsetX;
 				// After the first line, every move is only downward, by Size * 1.2. With size 12
 				// that is -14.4.
 				offsetYFirst = -eventData.Size * offsetY;
 			}
 
-			PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
+			PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
 			this.appearance.Graphics.CompressAndClose();
 		}
 

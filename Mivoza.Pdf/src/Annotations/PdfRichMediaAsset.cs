@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Annotations
 	/// </summary>
 	public class PdfRichMediaAsset
 	{
-		private ProcessTree _fileSpecification;
+		private PdfFileSpecification _fileSpecification;
 
 		/// <summary>
 		/// Creates new instance of the PdfRichMediaAsset class.
@@ -19,9 +19,9 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// A new asset starts with an empty embedded file stream so the Content and Subtype
 			// setters have an object to write into.
-			_fileSpecification = new ProcessTree();
-			_fileSpecification.DisposeSymbol = new StubType();
-			_fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
+			_fileSpecification = new PdfFileSpecification();
+			_fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
+			_fileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
 		}
 
 		/// <summary>
@@ -44,11 +44,11 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		internal PdfRichMediaAsset(string assetName, PdfCosDictionary fileSpecificationDictionary)
 		{
-			_fileSpecification = new ProcessTree(fileSpecificationDictionary);
+			_fileSpecification = new PdfFileSpecification(fileSpecificationDictionary);
 			AssetName = assetName;
 		}
 
-		internal ProcessTree DisconnectSelection
+		internal PdfFileSpecification DisconnectSelection
 		{
 			get
 			{
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return _fileSpecification.ConnectRegistry;
+				return _fileSpecification.FileName;
 			}
 			set
 			{
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					_fileSpecification.ConnectRegistry = value;
+					_fileSpecification.FileName = value;
 				}
 			}
 		}
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-					return _fileSpecification.DisposeSymbol.ConnectRegistry.BatchBuildMenu;
+					return _fileSpecification.EmbeddedFiles.EmbeddedFile.Data;
 			}
 			set
 			{
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					_fileSpecification.DisposeSymbol.ConnectRegistry.BatchBuildMenu = value;
+					_fileSpecification.EmbeddedFiles.EmbeddedFile.Data = value;
 				}
 			}
 		}
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return _fileSpecification.DisposeSymbol.ConnectRegistry.ConnectRegistry;
+				return _fileSpecification.EmbeddedFiles.EmbeddedFile.Subtype;
 			}
 			set
 			{
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					_fileSpecification.DisposeSymbol.ConnectRegistry.ConnectRegistry = value;
+					_fileSpecification.EmbeddedFiles.EmbeddedFile.Subtype = value;
 				}
 			}
 		}

@@ -3,7 +3,7 @@ using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
 using Foo = Mivoza.Pdf.NetStandard.PdfSyntaxHelper;
 using Bar = Mivoza.Pdf.NetStandard.PdfPageHelper;
-using Baz = Mivoza.Pdf.NetStandard.ViewSettings;
+using Baz = Mivoza.Pdf.NetStandard.PdfStreamFilters;
 
 namespace Mivoza.Pdf.Annotations {
     /// <summary>
@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.Annotations {
                 System.IO.MemoryStream destination = new System.IO.MemoryStream(value);
                 // The payload is compressed before storage, and the Filter entry is set to match
                 // it; changing either without the other leaves the data unreadable.
-                childUri.InternalStream = Baz.InsertGroup(destination);
+                childUri.InternalStream = Baz.Compress(destination);
                 childUri[PdfNames.Filter] = PdfNames.FlateDecode;
                 destination.Dispose();
                 destination = null;

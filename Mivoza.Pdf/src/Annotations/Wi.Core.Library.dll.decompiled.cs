@@ -1065,9 +1065,9 @@ namespace Mivoza.Pdf.NetStandard
 
 		int DisposeNetwork(int variableToken);
 
-		StreamDesigner DeleteSolution(StreamDesigner variableToken, int rootSession);
+		ImageDataBlock DeleteSolution(ImageDataBlock variableToken, int rootSession);
 
-		StreamDesigner DetachSymbol(StreamDesigner variableToken, int rootSession);
+		ImageDataBlock DetachSymbol(ImageDataBlock variableToken, int rootSession);
 	}
 	/// <summary>
 	/// The implicit members count up from the last explicit value. For example, rootSession is 255
@@ -1246,7 +1246,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// The callback receives the source stream, the save context and the object number being
 	/// written.
 	/// </summary>
-	internal delegate void ConfigStack(Stream sourceStream, QueueSerializer saveContext, long objectNumber);
+	internal delegate void ConfigStack(Stream sourceStream, PdfSaveContext saveContext, long objectNumber);
 	/// <summary>
 	/// All members are implicit, from variableToken at 0 to generator at 23. Reordering renumbers
 	/// them.

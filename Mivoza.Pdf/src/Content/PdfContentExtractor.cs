@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Content
 
             if (contentArray != null)
             {
-                OptionsHelper parser = new OptionsHelper((PdfContentStreamContainer)this.page, -1);
+                VisualObjectContentParser parser = new VisualObjectContentParser((PdfContentStreamContainer)this.page, -1);
 
                 // The context is pointed at this page's resources and encodings before parsing, so
                 // whatever it held before is overwritten.
@@ -177,8 +177,8 @@ namespace Mivoza.Pdf.Content
 
                 compoundStream.Position = 0;
                 parser.ParseContent(compoundStream, true, true);
-                FixBounds(parser.DisposePane);
-                visualObjects = new PdfVisualObjectCollection(parser.DisposePane);
+                FixBounds(parser.VisualObjects);
+                visualObjects = new PdfVisualObjectCollection(parser.VisualObjects);
             }
 
             return visualObjects;
@@ -279,9 +279,9 @@ namespace Mivoza.Pdf.Content
 
             if (contentArray != null)
             {
-                ToolbarLoader visualSniffer = new ToolbarLoader();
+                ImageContentParser visualSniffer = new ImageContentParser();
 
-                visualSniffer.ProcessCondition = includeImageData;
+                visualSniffer.ProcessImages = includeImageData;
                 visualSniffer.Context = page.ContentStreamContainer;
 
                 for (int i = 0; i < contentArray.Length; ++i)
@@ -299,15 +299,15 @@ namespace Mivoza.Pdf.Content
                 visualSniffer.HandleEndParsing();
 
                 // Image corners are mapped to page coordinates after parsing finishes.
-                for (int i = 0; i < visualSniffer.RegisterNode.Count; ++i)
+                for (int i = 0; i < visualSniffer.Images.Count; ++i)
                 {
-                    for (int n = 0; n < visualSniffer.RegisterNode[i].ImageCorners.Length; ++n)
+                    for (int n = 0; n < visualSniffer.Images[i].ImageCorners.Length; ++n)
                     {
-                        visualSniffer.RegisterNode[i].ImageCorners[n] = PdfPageHelper.PageToVisual(visualSniffer.RegisterNode[i].ImageCorners[n], page);
+                        visualSniffer.Images[i].ImageCorners[n] = PdfPageHelper.PageToVisual(visualSniffer.Images[i].ImageCorners[n], page);
                     }
                 }
 
-                visualImages = new PdfVisualImageCollection(visualSniffer.RegisterNode);
+                visualImages = new PdfVisualImageCollection(visualSniffer.Images);
             }
 
             return visualImages;
@@ -326,9 +326,9 @@ namespace Mivoza.Pdf.Content
 
             if (contentArray != null)
             {
-                PartitionType ocgParser = new PartitionType();
+                OcgContentParser ocgParser = new OcgContentParser();
 
-                ocgParser.FormatToolbar = ocgName;
+                ocgParser.GroupName = ocgName;
                 ocgParser.Context = this.page.ContentStreamContainer;
 
                 for (int i = 0; i < contentArray.Length; ++i)
@@ -347,16 +347,16 @@ namespace Mivoza.Pdf.Content
 
                 // A content page is built only when the parser wrote output for the group.
                 // Otherwise the result stays null.
-                if (ocgParser.SaveActivity.Length > 0)
+                if (ocgParser.Content.Length > 0)
                 {
-                    ocgParser.SaveActivity.Position = 0;
+                    ocgParser.Content.Position = 0;
                     PdfCosStream cs = new PdfCosStream();
-                    cs.InternalStream = ViewSettings.InsertGroup(ocgParser.SaveActivity);
+                    cs.InternalStream = PdfStreamFilters.Compress(ocgParser.Content);
                     cs[PdfNames.Filter] = PdfNames.FlateDecode;
 
                     // The new content gets the page's boxes and rotation so it sits at the same
                     // page position and size.
-                    pageContent = new PdfPageOptionalContent(new PdfCosDictionary { [PdfNames.Contents] = cs, [PdfNames.Resources] = ocgParser.FreeEmulator, [PdfNames.MediaBox] = this.page.ContentStreamContainer[PdfNames.MediaBox], [PdfNames.CropBox] = this.page.ContentStreamContainer[PdfNames.CropBox], [PdfNames.Rotate] = this.page.ContentStreamContainer[PdfNames.Rotate] });
+                    pageContent = new PdfPageOptionalContent(new PdfCosDictionary { [PdfNames.Contents] = cs, [PdfNames.Resources] = ocgParser.Resources, [PdfNames.MediaBox] = this.page.ContentStreamContainer[PdfNames.MediaBox], [PdfNames.CropBox] = this.page.ContentStreamContainer[PdfNames.CropBox], [PdfNames.Rotate] = this.page.ContentStreamContainer[PdfNames.Rotate] });
                 }
             }
 

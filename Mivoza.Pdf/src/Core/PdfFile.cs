@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Core
         private PdfCosDictionaryContainer documentInfo;
         private PdfCosDictionaryContainer encryptDictionary;
         private PdfSecurityHandler securityHandler;
-        private PluginInfo fileParser;
+        private PdfFileParser fileParser;
 
         /// <summary>
         /// Initializes a new PdfFile object from a stream.
@@ -45,9 +45,9 @@ namespace Mivoza.Pdf.Core
         public PdfFile(Stream stream, string password)
         {
             this.OpenFile(stream, password);
-            this.catalog = this.fileParser.SearchDeployment;
-            this.documentInfo = this.fileParser.TestNetwork;
-            this.securityHandler = this.fileParser.CloneDrive;
+            this.catalog = this.fileParser.Catalog;
+            this.documentInfo = this.fileParser.DocumentInfo;
+            this.securityHandler = this.fileParser.SecurityHandler;
             this.randomGenerator = this.CreateRandom();
         }
 
@@ -102,9 +102,9 @@ namespace Mivoza.Pdf.Core
                 throw new PdfException("Cannot load PDF file.", ex);
             }
 
-            this.catalog = this.fileParser.SearchDeployment;
-            this.documentInfo = this.fileParser.TestNetwork;
-            this.securityHandler = this.fileParser.CloneDrive;
+            this.catalog = this.fileParser.Catalog;
+            this.documentInfo = this.fileParser.DocumentInfo;
+            this.securityHandler = this.fileParser.SecurityHandler;
             this.randomGenerator = this.CreateRandom();
         }
 
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Core
             long originalPosition = stream.Position;
             // A separate parser is used so this static check does not disturb any open PdfFile.
             // The caller's stream position is restored afterwards.
-            PluginInfo pdfDocument = new PluginInfo(stream);
+            PdfFileParser pdfDocument = new PdfFileParser(stream);
             bool success = pdfDocument.CheckAssembly();
 
             // If the first read fails, SelectPane tries again from the original position.
@@ -140,22 +140,22 @@ namespace Mivoza.Pdf.Core
 
             stream.Position = originalPosition;
 
-            if (pdfDocument.CloneDrive != null)
+            if (pdfDocument.SecurityHandler != null)
             {
                 // PdfNullSecurityHandler is the pass-through handler, so it counts as unencrypted.
-                if (pdfDocument.CloneDrive is PdfNullSecurityHandler)
+                if (pdfDocument.SecurityHandler is PdfNullSecurityHandler)
                 {
                     algorithm = PdfEncryptionAlgorithm.None;
                 }
-                else if (pdfDocument.CloneDrive is PdfRc4SecurityHandler)
+                else if (pdfDocument.SecurityHandler is PdfRc4SecurityHandler)
                 {
                     algorithm = PdfEncryptionAlgorithm.RC4;
-                    keySize = (pdfDocument.CloneDrive as PdfRc4SecurityHandler).KeySize;
+                    keySize = (pdfDocument.SecurityHandler as PdfRc4SecurityHandler).KeySize;
                 }
-                else if (pdfDocument.CloneDrive is PdfAesSecurityHandler)
+                else if (pdfDocument.SecurityHandler is PdfAesSecurityHandler)
                 {
                     algorithm = PdfEncryptionAlgorithm.AES;
-                    keySize = (pdfDocument.CloneDrive as PdfAesSecurityHandler).KeySize;
+                    keySize = (pdfDocument.SecurityHandler as PdfAesSecurityHandler).KeySize;
                 }
                 else
                 {
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Core
             bool validPassword = false;
 
             long originalPosition = stream.Position;
-            PluginInfo pdfDocument = new PluginInfo(stream);
+            PdfFileParser pdfDocument = new PdfFileParser(stream);
             bool success = pdfDocument.CheckAssembly();
 
             if (!success)
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         public int GetCosObjectCount()
         {
-            return this.SortTextFile.ReduceTextFile.Length;
+            return this.SortTextFile.XrefEntries.Length;
         }
 
         /// <summary>
@@ -242,9 +242,9 @@ namespace Mivoza.Pdf.Core
 
             // Numbers past the end of the table and free slots (null entries) return null instead
             // of throwing.
-            if (objectNumber < this.SortTextFile.ReduceTextFile.Length)
+            if (objectNumber < this.SortTextFile.XrefEntries.Length)
             {
-                PdfXrefEntry xrefEntry = this.SortTextFile.ReduceTextFile[objectNumber];
+                PdfXrefEntry xrefEntry = this.SortTextFile.XrefEntries[objectNumber];
                 if (xrefEntry != null)
                 {
                     cosObject = xrefEntry.ReferencedObject;
@@ -287,10 +287,10 @@ namespace Mivoza.Pdf.Core
         {
             string xmpMetadata = null;
 
-            PdfCosStream metadataStream = this.SortTextFile.SearchDeployment[PdfNames.Metadata] as PdfCosStream;
+            PdfCosStream metadataStream = this.SortTextFile.Catalog[PdfNames.Metadata] as PdfCosStream;
             if (metadataStream == null)
             {
-                PdfCosIndirectReference metadataReference = this.SortTextFile.SearchDeployment[PdfNames.Metadata] as PdfCosIndirectReference;
+                PdfCosIndirectReference metadataReference = this.SortTextFile.Catalog[PdfNames.Metadata] as PdfCosIndirectReference;
                 if (metadataReference != null)
                 {
                     metadataStream = this.GetCosObjectByNumber((uint)metadataReference.ObjectNumber) as PdfCosStream;
@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Core
                                 {
                                     // /P is set so drawing the appearance can use the owning page.
                                     annotDict[PdfNames.P] = cosPageDictionary;
-                                    SolutionScope.DetachDatabase(null, annotDict, contentStream.InternalStream, false);
+                                    PdfFormFieldHelper.DetachDatabase(null, annotDict, contentStream.InternalStream, false);
                                     hasContent = true;
                                     annots.Remove(annotDict);
                                 }
@@ -424,7 +424,7 @@ namespace Mivoza.Pdf.Core
                                 if (annotDict.GetKeyValueAsString(PdfNames.Subtype, "") == "/Widget")
                                 {
                                     annotDict[PdfNames.P] = cosPageDictionary;
-                                    SolutionScope.DetachDatabase(null, annotDict, contentStream.InternalStream, false);
+                                    PdfFormFieldHelper.DetachDatabase(null, annotDict, contentStream.InternalStream, false);
                                     hasContent = true;
                                     annots.Remove(annotDict);
                                 }
@@ -446,13 +446,13 @@ namespace Mivoza.Pdf.Core
                     // Prepend content stream with 'q'.
                     PdfCosStream qStream = new PdfCosStream();
                     qStream.InternalStream = new PdfBlockStream();
-                    PathQueue.DisconnectSelection(qStream.InternalStream, "q\r\n");
+                    PdfTokenWriter.Write(qStream.InternalStream, "q\r\n");
                     contentArray.Insert(0, qStream);
 
                     // Append content stream with 'Q'.
                     PdfCosStream QStream = new PdfCosStream();
                     QStream.InternalStream = new PdfBlockStream();
-                    PathQueue.DisconnectSelection(QStream.InternalStream, " Q\r\n");
+                    PdfTokenWriter.Write(QStream.InternalStream, " Q\r\n");
                     contentArray.Add(QStream);
 
                     contentArray.Add(contentStream);
@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.Core
         /// <param name="pageNumber">Page number.</param>
         public string[] ExtractPageOptionalContentGroupNames(int pageNumber)
         {
-            if ((pageNumber < 0) || (pageNumber >= this.SortTextFile.UnregisterDockingPane))
+            if ((pageNumber < 0) || (pageNumber >= this.SortTextFile.PageCount))
             {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
@@ -569,8 +569,8 @@ namespace Mivoza.Pdf.Core
 
             if (contentArray != null)
             {
-                PartitionType contentParser = new PartitionType();
-                contentParser.FormatToolbar = ocgName;
+                OcgContentParser contentParser = new OcgContentParser();
+                contentParser.GroupName = ocgName;
                 contentParser.Context = cosPageDictionary;
 
                 for (int i = 0; i < contentArray.Length; i++)
@@ -590,15 +590,15 @@ namespace Mivoza.Pdf.Core
 
                 // Only a page with content in the named group gets a result. Otherwise null is
                 // returned.
-                if (contentParser.SaveActivity.Length > 0)
+                if (contentParser.Content.Length > 0)
                 {
-                    contentParser.SaveActivity.Position = 0;
+                    contentParser.Content.Position = 0;
 
                     PdfCosStream contentStream = new PdfCosStream();
-                    contentStream.InternalStream = ViewSettings.InsertGroup(contentParser.SaveActivity);
+                    contentStream.InternalStream = PdfStreamFilters.Compress(contentParser.Content);
                     contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
-                    PdfCosDictionary cosResourceDictionary = contentParser.FreeEmulator;
+                    PdfCosDictionary cosResourceDictionary = contentParser.Resources;
                     // Box and rotation entries are copied so the extracted content keeps the
                     // original page geometry.
                     cosPageDictionary = new PdfCosDictionary() { [PdfNames.Contents] = contentStream, [PdfNames.Resources] = cosResourceDictionary, [PdfNames.MediaBox] = cosPageDictionary[PdfNames.MediaBox], [PdfNames.CropBox] = cosPageDictionary[PdfNames.CropBox], [PdfNames.Rotate] = cosPageDictionary[PdfNames.Rotate] };
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.Core
         /// <param name="pageNumber">Page number.</param>
         public PdfPage ExtractPage(int pageNumber)
         {
-            if ((pageNumber < 0) || (pageNumber >= this.SortTextFile.UnregisterDockingPane))
+            if ((pageNumber < 0) || (pageNumber >= this.SortTextFile.PageCount))
             {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
@@ -630,12 +630,12 @@ namespace Mivoza.Pdf.Core
         /// <param name="toPage">To page.</param>
         public PdfPage[] ExtractPages(int fromPage, int toPage)
         {
-            if ((fromPage < 0) || (fromPage >= this.SortTextFile.UnregisterDockingPane))
+            if ((fromPage < 0) || (fromPage >= this.SortTextFile.PageCount))
             {
                 throw new ArgumentOutOfRangeException("fromPage");
             }
 
-            if ((toPage < 0) || (toPage >= this.SortTextFile.UnregisterDockingPane))
+            if ((toPage < 0) || (toPage >= this.SortTextFile.PageCount))
             {
                 throw new ArgumentOutOfRangeException("toPage");
             }
@@ -663,7 +663,7 @@ namespace Mivoza.Pdf.Core
         /// <param name="pageNumber">Page number.</param>
         public PdfPageInfo ExtractPageInfo(int pageNumber)
         {
-            if ((pageNumber < 0) || (pageNumber >= this.SortTextFile.UnregisterDockingPane))
+            if ((pageNumber < 0) || (pageNumber >= this.SortTextFile.PageCount))
             {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
@@ -702,8 +702,8 @@ namespace Mivoza.Pdf.Core
                 PdfPage page = new PdfPage(cosPageDictionary as PdfCosDictionaryContainer, 3, true, true);
                 page.ResolveAnnotationStructure();
                 this.ConvertLinkDestinations(page);
-                page.LoadFields(this.fileParser.CloseSolution);
-                page.LoadOptionalContentGroups(this.fileParser.UnregisterActivity);
+                page.LoadFields(this.fileParser.AcroForm);
+                page.LoadOptionalContentGroups(this.fileParser.OCProperties);
                 pages[i] = page;
             }
 
@@ -936,7 +936,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal PluginInfo SortTextFile
+        internal PdfFileParser SortTextFile
         {
             get
             {
@@ -955,7 +955,7 @@ namespace Mivoza.Pdf.Core
         {
             get
             {
-                return this.fileParser.UnregisterDockingPane;
+                return this.fileParser.PageCount;
             }
         }
 
@@ -995,7 +995,7 @@ namespace Mivoza.Pdf.Core
         private void OpenFile(Stream stream, string password)
         {
             long originalPosition = stream.Position;
-            this.fileParser = new PluginInfo(stream);
+            this.fileParser = new PdfFileParser(stream);
             bool success = this.fileParser.CheckAssembly();
 
             if (!success)
@@ -1018,7 +1018,7 @@ namespace Mivoza.Pdf.Core
         private long LoadFileWithFeatures(Stream stream, string password, PdfDocumentFeatures features)
         {
             long originalPosition = stream.Position;
-            this.fileParser = new PluginInfo(stream);
+            this.fileParser = new PdfFileParser(stream);
             long xrefOffset = 0;
             bool success = this.fileParser.CheckAssembly();
 
@@ -1032,8 +1032,8 @@ namespace Mivoza.Pdf.Core
                 // The start offset of the cross-reference data is returned. It is negated when
                 // ToggleDisk is set, and later writers read a negative value as "previous section
                 // was an xref stream".
-                xrefOffset = this.fileParser.ToggleNode;
-                if (this.fileParser.ToggleDisk)
+                xrefOffset = this.fileParser.StartXrefOffset;
+                if (this.fileParser.XrefIsStream)
                 {
                     xrefOffset = -xrefOffset;
                 }
@@ -1049,7 +1049,7 @@ namespace Mivoza.Pdf.Core
 
                 // Catalog keys without a feature switch are always processed. /Names is split into
                 // its subtrees so each can be switched on separately.
-                foreach (string key in this.fileParser.SearchDeployment.Keys)
+                foreach (string key in this.fileParser.Catalog.Keys)
                 {
                     switch (key)
                     {
@@ -1103,7 +1103,7 @@ namespace Mivoza.Pdf.Core
 
                 if (features.EnablePages)
                 {
-                    for (int i = 0; i < this.fileParser.UnregisterDockingPane; i++)
+                    for (int i = 0; i < this.fileParser.PageCount; i++)
                     {
                         this.fileParser.SearchForm(i, features.EnablePageAnnotations, features.EnablePageGraphics);
                     }
@@ -1111,7 +1111,7 @@ namespace Mivoza.Pdf.Core
 
                 // Clearing this flag after all catalog entries are handled changes how the loaded
                 // catalog is written later.
-                this.fileParser.SearchDeployment.SearchDeployment = false;
+                this.fileParser.Catalog.SearchDeployment = false;
             }
 
             return xrefOffset;
@@ -1120,7 +1120,7 @@ namespace Mivoza.Pdf.Core
         internal void AttachStub(Stream stream, byte[] fileId, PdfSecurityHandler handler, bool useXrefStream)
         {
             this.WriteHeader(stream);
-            QueueSerializer serializer = this.WriteObjects(stream, handler, useXrefStream);
+            PdfSaveContext serializer = this.WriteObjects(stream, handler, useXrefStream);
             long xrefOffset = 0;
             if (!useXrefStream)
             {
@@ -1136,15 +1136,15 @@ namespace Mivoza.Pdf.Core
             // The version is stored as a name such as "/1.4", so the leading slash is dropped
             // before the header is written.
             version = version.Substring(1);
-            PathQueue.DisposeSymbol(stream, version);
+            PdfTokenWriter.WriteHeader(stream, version);
         }
 
-        private QueueSerializer WriteObjects(Stream stream, PdfSecurityHandler handler, bool useXrefStream)
+        private PdfSaveContext WriteObjects(Stream stream, PdfSecurityHandler handler, bool useXrefStream)
         {
             PdfSecurityHandler writeHandler = handler ?? new PdfNullSecurityHandler();
-            QueueSerializer serializer = new QueueSerializer(this.randomGenerator.Next(), stream, writeHandler, false);
+            PdfSaveContext serializer = new PdfSaveContext(this.randomGenerator.Next(), stream, writeHandler, false);
             long objectNumber = 1;
-            serializer.HideOptions = objectNumber;
+            serializer.NextObjectNumber = objectNumber;
 
             if (this.documentInfo != null)
             {
@@ -1164,7 +1164,7 @@ namespace Mivoza.Pdf.Core
 
             // There is one offset slot per assigned object number, plus slot 0. HideOptions holds
             // the first number, which is 1 here.
-            serializer.DetachDatabase = new long[objectNumber - serializer.HideOptions + 1];
+            serializer.Offsets = new long[objectNumber - serializer.NextObjectNumber + 1];
 
             if (this.documentInfo != null)
             {
@@ -1174,10 +1174,10 @@ namespace Mivoza.Pdf.Core
             // is swapped out temporarily and then restored.
             if (this.encryptDictionary != null)
             {
-                writeHandler = serializer.AllocateCommand;
-                serializer.AllocateCommand = new PdfNullSecurityHandler();
+                writeHandler = serializer.SecurityHandler;
+                serializer.SecurityHandler = new PdfNullSecurityHandler();
                 this.encryptDictionary.Save(serializer, this.encryptDictionary.RegisterPane);
-                serializer.AllocateCommand = writeHandler;
+                serializer.SecurityHandler = writeHandler;
             }
 
             // Streams and the catalog are written as top-level objects. Every other object is
@@ -1206,8 +1206,8 @@ namespace Mivoza.Pdf.Core
                 List<PdfCosStream> objectStreams = this.CreateObjectStreams(serializer, compressibleObjects, ref objectNumber);
                 // ResolveMemory is called with the number after the last object stream, so the
                 // offset table covers the object streams and the slot for the xref stream.
-                serializer.ResolveMemory(objectNumber);
-                serializer.HideOptions = objectNumber;
+                serializer.ResizeOffsets(objectNumber);
+                serializer.NextObjectNumber = objectNumber;
 
                 for (int i = 0; i < directObjects.Count; i++)
                 {
@@ -1229,24 +1229,24 @@ namespace Mivoza.Pdf.Core
             return serializer;
         }
 
-        private long WriteXrefTable(QueueSerializer serializer)
+        private long WriteXrefTable(PdfSaveContext serializer)
         {
-            long xrefOffset = serializer.InsertGroup.Position;
-            string header = string.Format(CultureInfo.InvariantCulture, "xref\r\n0 {0}\r\n", serializer.DetachDatabase.Length);
-            PathQueue.DisconnectSelection(serializer.InsertGroup, header);
-            PathQueue.DisconnectSelection(serializer.InsertGroup, "0000000000 65535 f\r\n");
+            long xrefOffset = serializer.Output.Position;
+            string header = string.Format(CultureInfo.InvariantCulture, "xref\r\n0 {0}\r\n", serializer.Offsets.Length);
+            PdfTokenWriter.Write(serializer.Output, header);
+            PdfTokenWriter.Write(serializer.Output, "0000000000 65535 f\r\n");
             // Entry 0 was written above as the free-list head, so entries start at object 1.
             // Offsets are zero-padded to ten digits as the fixed 20-byte entry format requires.
-            for (int i = 1; i < serializer.DetachDatabase.Length; i++)
+            for (int i = 1; i < serializer.Offsets.Length; i++)
             {
-                string entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", serializer.DetachDatabase[i]);
-                PathQueue.DisconnectSelection(serializer.InsertGroup, entry);
+                string entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", serializer.Offsets[i]);
+                PdfTokenWriter.Write(serializer.Output, entry);
             }
 
             return xrefOffset;
         }
 
-        private void WriteTrailer(QueueSerializer serializer, long xrefOffset, long previousOffset, byte[] fileId, bool useXrefStream)
+        private void WriteTrailer(PdfSaveContext serializer, long xrefOffset, long previousOffset, byte[] fileId, bool useXrefStream)
         {
             // The ID is the first 16 bytes of fileId as uppercase hex, and the same value is used
             // for both array elements. fileId must hold at least 16 bytes.
@@ -1260,9 +1260,9 @@ namespace Mivoza.Pdf.Core
             // output, or a negative previous offset, takes the stream path instead.
             if ((previousOffset >= 0) && !useXrefStream)
             {
-                PathQueue.DisconnectSelection(serializer.InsertGroup, "trailer\r\n");
+                PdfTokenWriter.Write(serializer.Output, "trailer\r\n");
                 PdfCosDictionary trailer = new PdfCosDictionary();
-                trailer[PdfNames.Size] = new PdfCosNumber((double)serializer.DetachDatabase.Length);
+                trailer[PdfNames.Size] = new PdfCosNumber((double)serializer.Offsets.Length);
                 trailer[PdfNames.Root] = this.catalog;
                 if (this.documentInfo != null)
                 {
@@ -1286,7 +1286,7 @@ namespace Mivoza.Pdf.Core
                 PdfCosStream xrefStream = null;
                 if (useXrefStream)
                 {
-                    xrefOffset = serializer.InsertGroup.Position;
+                    xrefOffset = serializer.Output.Position;
                     xrefStream = this.CreateXrefStream(serializer, xrefOffset);
                     if (this.encryptDictionary != null)
                     {
@@ -1299,7 +1299,7 @@ namespace Mivoza.Pdf.Core
                 }
 
                 xrefStream[PdfNames.Root] = this.catalog;
-                xrefStream[PdfNames.Size] = new PdfCosNumber((double)serializer.DetachDatabase.Length);
+                xrefStream[PdfNames.Size] = new PdfCosNumber((double)serializer.Offsets.Length);
                 if (previousOffset != 0)
                 {
                     xrefStream[PdfNames.Prev] = new PdfCosNumber((double)Math.Abs(previousOffset));
@@ -1307,16 +1307,16 @@ namespace Mivoza.Pdf.Core
                 xrefStream[PdfNames.ID] = idArray;
                 // The cross-reference stream is never encrypted, so it is written with the
                 // pass-through handler.
-                serializer.AllocateCommand = new PdfNullSecurityHandler();
+                serializer.SecurityHandler = new PdfNullSecurityHandler();
                 xrefStream.Save(serializer, 0);
             }
 
-            PathQueue.DisconnectSelection(serializer.InsertGroup, "\r\nstartxref\r\n");
-            PathQueue.UpdateActivator(serializer.InsertGroup, new long[] { xrefOffset });
-            PathQueue.DisconnectSelection(serializer.InsertGroup, "\r\n%%EOF\r\n");
+            PdfTokenWriter.Write(serializer.Output, "\r\nstartxref\r\n");
+            PdfTokenWriter.WriteIntegers(serializer.Output, new long[] { xrefOffset });
+            PdfTokenWriter.Write(serializer.Output, "\r\n%%EOF\r\n");
         }
 
-        internal QueueSerializer SearchView(Stream stream, PdfSecurityHandler handler, long objectNumber)
+        internal PdfSaveContext SearchView(Stream stream, PdfSecurityHandler handler, long objectNumber)
         {
             bool incremental = true;
             // Object number 1 means writing starts from a fresh file, so the header is written and
@@ -1334,10 +1334,10 @@ namespace Mivoza.Pdf.Core
 
             Random serializerRandom = new Random();
             handler = handler ?? new PdfNullSecurityHandler();
-            QueueSerializer serializer = new QueueSerializer(serializerRandom.Next(), stream, handler, incremental);
+            PdfSaveContext serializer = new PdfSaveContext(serializerRandom.Next(), stream, handler, incremental);
             PdfCosDictionaryContainer pages = this.catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
             objectNumber = this.AssignPageTreeNumbers(pages, serializer, objectNumber);
-            serializer.HideOptions = objectNumber;
+            serializer.NextObjectNumber = objectNumber;
 
             return serializer;
         }
@@ -1346,7 +1346,7 @@ namespace Mivoza.Pdf.Core
         /// The page tree is numbered depth-first, with each node before its kids, so page objects
         /// get numbers before the rest of the catalog.
         /// </summary>
-        private long AssignPageTreeNumbers(PdfCosDictionaryContainer node, QueueSerializer serializer, long objectNumber)
+        private long AssignPageTreeNumbers(PdfCosDictionaryContainer node, PdfSaveContext serializer, long objectNumber)
         {
             objectNumber = node.ProcessDrive(serializer, objectNumber);
             PdfCosArray kids = node[PdfNames.Kids] as PdfCosArray;
@@ -1365,9 +1365,9 @@ namespace Mivoza.Pdf.Core
             return objectNumber;
         }
 
-        internal void SearchSymbol(QueueSerializer serializer, byte[] fileId)
+        internal void SearchSymbol(PdfSaveContext serializer, byte[] fileId)
         {
-            long objectNumber = serializer.HideOptions;
+            long objectNumber = serializer.NextObjectNumber;
             if (this.documentInfo != null)
             {
                 objectNumber = this.documentInfo.ProcessDrive(serializer, objectNumber);
@@ -1383,7 +1383,7 @@ namespace Mivoza.Pdf.Core
                 objectNumber = entry.Key.AssignObjectNumber(serializer, objectNumber);
             }
 
-            serializer.HideOptions = objectNumber;
+            serializer.NextObjectNumber = objectNumber;
             // When the previous file used an xref stream, one more slot is reserved beyond the new
             // objects, for the xref stream itself.
             if (this.previousXrefOffset < 0)
@@ -1393,7 +1393,7 @@ namespace Mivoza.Pdf.Core
 
             // The table is sized to the last assigned number, because objectNumber already points
             // one past it.
-            serializer.ResolveMemory(objectNumber - 1);
+            serializer.ResizeOffsets(objectNumber - 1);
 
             if (this.documentInfo != null)
             {
@@ -1401,10 +1401,10 @@ namespace Mivoza.Pdf.Core
             }
             if (this.encryptDictionary != null)
             {
-                PdfSecurityHandler writeHandler = serializer.AllocateCommand;
-                serializer.AllocateCommand = new PdfNullSecurityHandler();
+                PdfSecurityHandler writeHandler = serializer.SecurityHandler;
+                serializer.SecurityHandler = new PdfNullSecurityHandler();
                 this.encryptDictionary.Save(serializer, this.encryptDictionary.RegisterPane);
-                serializer.AllocateCommand = writeHandler;
+                serializer.SecurityHandler = writeHandler;
             }
 
             foreach (KeyValuePair<AddinEditor, bool> entry in objects)
@@ -1413,7 +1413,7 @@ namespace Mivoza.Pdf.Core
             }
 
             long xrefOffset = 0;
-            if (serializer.RemoveConfig)
+            if (serializer.Incremental)
             {
                 xrefOffset = this.WriteIncrementalXrefTable(serializer, this.previousXrefOffset < 0);
             }
@@ -1431,17 +1431,17 @@ namespace Mivoza.Pdf.Core
             // new objects apart from a trailing %%EOF.
             stream.Seek(0, SeekOrigin.End);
             stream.WriteByte(10);
-            QueueSerializer serializer = this.WriteIncrementalObjects(stream, handler, objectNumber);
+            PdfSaveContext serializer = this.WriteIncrementalObjects(stream, handler, objectNumber);
             long xrefOffset = this.WriteIncrementalXrefTable(serializer, this.previousXrefOffset < 0);
             this.WriteTrailer(serializer, xrefOffset, this.previousXrefOffset, fileId, false);
         }
 
-        private QueueSerializer WriteIncrementalObjects(Stream stream, PdfSecurityHandler handler, long objectNumber)
+        private PdfSaveContext WriteIncrementalObjects(Stream stream, PdfSecurityHandler handler, long objectNumber)
         {
             Random serializerRandom = new Random();
             handler = handler ?? new PdfNullSecurityHandler();
-            QueueSerializer serializer = new QueueSerializer(serializerRandom.Next(), stream, handler, true);
-            serializer.HideOptions = objectNumber;
+            PdfSaveContext serializer = new PdfSaveContext(serializerRandom.Next(), stream, handler, true);
+            serializer.NextObjectNumber = objectNumber;
 
             if (this.documentInfo != null)
             {
@@ -1454,14 +1454,14 @@ namespace Mivoza.Pdf.Core
                 objectNumber = entry.Key.AssignObjectNumber(serializer, objectNumber);
             }
 
-            serializer.HideOptions = objectNumber;
+            serializer.NextObjectNumber = objectNumber;
             // When the previous file used an xref stream, one more slot is reserved beyond the new
             // objects.
             if (this.previousXrefOffset < 0)
             {
                 objectNumber++;
             }
-            serializer.DetachDatabase = new long[objectNumber];
+            serializer.Offsets = new long[objectNumber];
 
             if (this.documentInfo != null)
             {
@@ -1476,35 +1476,35 @@ namespace Mivoza.Pdf.Core
             return serializer;
         }
 
-        private long WriteIncrementalXrefTable(QueueSerializer serializer, bool skipTable)
+        private long WriteIncrementalXrefTable(PdfSaveContext serializer, bool skipTable)
         {
-            long xrefOffset = serializer.InsertGroup.Position;
+            long xrefOffset = serializer.Output.Position;
             // A negative previous offset means the loaded file used an xref stream. In that case
             // no classic table is written here.
             if (!skipTable)
             {
-                PathQueue.DisconnectSelection(serializer.InsertGroup, "xref\n");
+                PdfTokenWriter.Write(serializer.Output, "xref\n");
                 int i = 1;
                 // Zero slots separate subsections. Each run of non-zero offsets becomes one "start
                 // count" header followed by its entries.
-                while (i < serializer.DetachDatabase.Length)
+                while (i < serializer.Offsets.Length)
                 {
-                    if (serializer.DetachDatabase[i] != 0)
+                    if (serializer.Offsets[i] != 0)
                     {
                         int count = 0;
                         int j = i;
-                        while ((j < serializer.DetachDatabase.Length) && (serializer.DetachDatabase[j] != 0))
+                        while ((j < serializer.Offsets.Length) && (serializer.Offsets[j] != 0))
                         {
                             count++;
                             j++;
                         }
 
                         string section = string.Format(CultureInfo.InvariantCulture, "{0} {1}\n", i, count);
-                        PathQueue.DisconnectSelection(serializer.InsertGroup, section);
+                        PdfTokenWriter.Write(serializer.Output, section);
                         for (j = i; j < i + count; j++)
                         {
-                            string entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", serializer.DetachDatabase[j]);
-                            PathQueue.DisconnectSelection(serializer.InsertGroup, entry);
+                            string entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", serializer.Offsets[j]);
+                            PdfTokenWriter.Write(serializer.Output, entry);
                         }
 
                         i += count;
@@ -1514,9 +1514,9 @@ namespace Mivoza.Pdf.Core
 
                 // If nothing was written after "xref\n" (5 bytes), an empty "0 0" subsection is
                 // added so the section is never left bare.
-                if (serializer.InsertGroup.Position - xrefOffset <= 5)
+                if (serializer.Output.Position - xrefOffset <= 5)
                 {
-                    PathQueue.DisconnectSelection(serializer.InsertGroup, "0 0\n");
+                    PdfTokenWriter.Write(serializer.Output, "0 0\n");
                 }
             }
 
@@ -1536,15 +1536,15 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        private PdfCosStream CreateXrefStream(QueueSerializer serializer, long xrefOffset)
+        private PdfCosStream CreateXrefStream(PdfSaveContext serializer, long xrefOffset)
         {
             // The last slot is reserved for the cross-reference stream itself, so it is given the
             // stream's own offset before field widths are computed.
-            serializer.DetachDatabase[serializer.DetachDatabase.Length - 1] = xrefOffset;
+            serializer.Offsets[serializer.Offsets.Length - 1] = xrefOffset;
             // The field width is the number of bytes needed for this offset. For example, 70000
             // (0x11170) needs 3 bytes. The width comes from the largest offset only because the
             // xref stream is written last, after every other object.
-            long maxOffset = serializer.DetachDatabase[serializer.DetachDatabase.Length - 1];
+            long maxOffset = serializer.Offsets[serializer.Offsets.Length - 1];
             int width = 0;
             for (; maxOffset > 0; maxOffset >>= 8)
             {
@@ -1560,11 +1560,11 @@ namespace Mivoza.Pdf.Core
             data.Write(buffer, 0, width);
             data.WriteByte(0);
 
-            for (int i = 1; i < serializer.DetachDatabase.Length; i++)
+            for (int i = 1; i < serializer.Offsets.Length; i++)
             {
                 byte entryType = 1;
                 byte lastField = 0;
-                long offset = serializer.DetachDatabase[i];
+                long offset = serializer.Offsets[i];
                 // A negative offset marks an object stored inside an object stream (see
                 // CreateObjectStreams). The low byte is the index in that stream, the rest is the
                 // stream number, and the entry is written as type 2.
@@ -1583,14 +1583,14 @@ namespace Mivoza.Pdf.Core
             }
 
             PdfCosStream xrefStream = new PdfCosStream();
-            serializer.HideOptions = xrefStream.ProcessDrive(serializer, serializer.HideOptions);
-            xrefStream.InternalStream = ViewSettings.InsertGroup(data);
+            serializer.NextObjectNumber = xrefStream.ProcessDrive(serializer, serializer.NextObjectNumber);
+            xrefStream.InternalStream = PdfStreamFilters.Compress(data);
             xrefStream[PdfNames.Filter] = PdfNames.FlateDecode;
             xrefStream[PdfNames.Type] = PdfNames.XRef;
             xrefStream[PdfNames.W] = new PdfCosArray(new double[] { 1d, width, 1d });
             PdfCosArray index = new PdfCosArray();
             index.Add(new PdfCosNumber(0d));
-            index.Add(new PdfCosNumber((double)serializer.DetachDatabase.Length));
+            index.Add(new PdfCosNumber((double)serializer.Offsets.Length));
             xrefStream[PdfNames.Index] = index;
             if (this.documentInfo != null)
             {
@@ -1600,11 +1600,11 @@ namespace Mivoza.Pdf.Core
             return xrefStream;
         }
 
-        private PdfCosStream CreateIncrementalXrefStream(QueueSerializer serializer)
+        private PdfCosStream CreateIncrementalXrefStream(PdfSaveContext serializer)
         {
             // The widest offset is taken from the second-to-last slot. This relies on the last
             // slot being unused here and on objects being written in increasing offset order.
-            long maxOffset = serializer.DetachDatabase[serializer.DetachDatabase.Length - 2];
+            long maxOffset = serializer.Offsets[serializer.Offsets.Length - 2];
             int width = 0;
             for (; maxOffset > 0; maxOffset >>= 8)
             {
@@ -1616,13 +1616,13 @@ namespace Mivoza.Pdf.Core
             PdfBlockStream data = new PdfBlockStream();
             // Runs of consecutive non-zero entries become subsections. Each run adds a (first,
             // count) pair to /Index, and zero slots are objects not rewritten in this update.
-            for (int i = 1; i < serializer.DetachDatabase.Length; i++)
+            for (int i = 1; i < serializer.Offsets.Length; i++)
             {
-                if (serializer.DetachDatabase[i] != 0)
+                if (serializer.Offsets[i] != 0)
                 {
                     int count = 0;
                     int j = i;
-                    while ((j < serializer.DetachDatabase.Length) && (serializer.DetachDatabase[j] != 0))
+                    while ((j < serializer.Offsets.Length) && (serializer.Offsets[j] != 0))
                     {
                         count++;
                         j++;
@@ -1633,7 +1633,7 @@ namespace Mivoza.Pdf.Core
                     for (j = i; j < i + count; j++)
                     {
                         data.WriteByte(1);
-                        this.WriteBigEndian(serializer.DetachDatabase[j], buffer);
+                        this.WriteBigEndian(serializer.Offsets[j], buffer);
                         data.Write(buffer, 0, width);
                         data.WriteByte(0);
                     }
@@ -1643,8 +1643,8 @@ namespace Mivoza.Pdf.Core
             }
 
             PdfCosStream xrefStream = new PdfCosStream();
-            serializer.HideOptions = xrefStream.ProcessDrive(serializer, serializer.HideOptions);
-            xrefStream.InternalStream = ViewSettings.InsertGroup(data);
+            serializer.NextObjectNumber = xrefStream.ProcessDrive(serializer, serializer.NextObjectNumber);
+            xrefStream.InternalStream = PdfStreamFilters.Compress(data);
             xrefStream[PdfNames.Filter] = PdfNames.FlateDecode;
             xrefStream[PdfNames.Type] = PdfNames.XRef;
             xrefStream[PdfNames.W] = new PdfCosArray(new double[] { 1d, width, 1d });
@@ -1657,12 +1657,12 @@ namespace Mivoza.Pdf.Core
             return xrefStream;
         }
 
-        private List<PdfCosStream> CreateObjectStreams(QueueSerializer serializer, List<AddinEditor> objects, ref long objectNumber)
+        private List<PdfCosStream> CreateObjectStreams(PdfSaveContext serializer, List<AddinEditor> objects, ref long objectNumber)
         {
             List<PdfCosStream> objectStreams = new List<PdfCosStream>();
             int count = 0;
             PdfBlockStream objectData = new PdfBlockStream();
-            QueueSerializer objectSerializer = new QueueSerializer(this.randomGenerator.Next(), objectData, new PdfNullSecurityHandler(), false);
+            PdfSaveContext objectSerializer = new PdfSaveContext(this.randomGenerator.Next(), objectData, new PdfNullSecurityHandler(), false);
             StringBuilder offsets = new StringBuilder();
 
             for (int i = 0; i < objects.Count; i++)
@@ -1677,7 +1677,7 @@ namespace Mivoza.Pdf.Core
                 // -((40 << 8) + 3) = -10243. CreateXrefStream later splits it back into a type 2
                 // entry. The index must stay below 256 so it fits in the low byte, which is why a
                 // stream is closed once count passes 255.
-                serializer.DetachDatabase[objects[i].Number] = -((objectNumber << 8) + count);
+                serializer.Offsets[objects[i].Number] = -((objectNumber << 8) + count);
                 count++;
 
                 // A stream is closed after 256 objects (count 0..255 then incremented to 256) or
@@ -1685,7 +1685,7 @@ namespace Mivoza.Pdf.Core
                 if ((count > 255) || (i == objects.Count - 1))
                 {
                     PdfCosStream objectStream = new PdfCosStream();
-                    byte[] header = SymbolLoader.FreePlugin.DetachDatabase(offsets.ToString());
+                    byte[] header = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(offsets.ToString());
                     PdfBlockStream compressedData = new PdfBlockStream();
                     FlateCompressor compressor = new FlateCompressor(compressedData);
                     compressor.Compress(new MemoryStream(header));

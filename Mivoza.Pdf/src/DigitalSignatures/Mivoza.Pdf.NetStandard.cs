@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
 			string stringOcspUrl = "";
 			if (ocspUrl != null) {
-				List<Asn1Object> list = TextFileTree.BatchBuildMenu(ocspUrl);
+				List<Asn1Object> list = DerParser.BatchBuildMenu(ocspUrl);
 				if (list.Count > 0) {
 					Asn1Sequence sequence = list[0] as Asn1Sequence;
 					if (sequence != null) {
@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
 				List<string> crlUrl = new List<string>();
 				if (crlUrlRaw != null) {
-					List<Asn1Object> list = TextFileTree.BatchBuildMenu(crlUrlRaw);
+					List<Asn1Object> list = DerParser.BatchBuildMenu(crlUrlRaw);
 					if (list.Count > 0) {
 						Asn1Sequence sequence = list[0] as Asn1Sequence;
 						if (sequence != null) {
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
 		internal override 
 		byte[] 
-		BatchBuildMenu(ProjectResolver resolver) {
+		BatchBuildMenu(ByteRangeStream resolver) {
 			CmsSignatureBuilder cmsSignedData = new CmsSignatureBuilder(resolver);
 			cmsSignedData.ComputeCmsSignature(this);
 			return cmsSignedData.GetSignedCmsBlobData();
@@ -641,7 +641,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 			cosStream = new PdfCosStream();
 			cosStream.InternalStream = new PdfBlockStream();
 			cosStream.InternalStream.Write(data, 0, data.Length);
-			cosStream.InternalStream = ViewSettings.InsertGroup(cosStream.InternalStream);
+			cosStream.InternalStream = PdfStreamFilters.Compress(cosStream.InternalStream);
 			cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
 		}
 
@@ -762,7 +762,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
 		internal override
 			byte[]
-			BatchBuildMenu(ProjectResolver resolver) {
+			BatchBuildMenu(ByteRangeStream resolver) {
 			CmsSignatureBuilder timestamp = new CmsSignatureBuilder(resolver);
 			// The timestamp callback supplies the token, and it is hashed with
 			// timeStampDigestAlgorithm.

@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             long[] byteRange = GetByteRange();
             byte[] tempBuffer = new byte[65536];
             // Four elements mean two ranges. Between copying them, the raw signature text is
-            // passed to PathQueue.DisconnectSelection for the output stream, so the output keeps
+            // passed to PdfTokenWriter.Write for the output stream, so the output keeps
             // the order range, signature, range.
             if (byteRange.Length == 4)
             {
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.DigitalSignatures
                 string rawSignatureData = GetRawSignatureData();
                 if (rawSignatureData != null)
                 {
-                    PathQueue.DisconnectSelection(output, rawSignatureData);
+                    PdfTokenWriter.Write(output, rawSignatureData);
                 }
                 CopyRange(signedFile, byteRange[2], byteRange[3], output, tempBuffer);
             }
@@ -132,8 +132,8 @@ namespace Mivoza.Pdf.DigitalSignatures
         public byte[] GetSignedBytes(Stream signedFile)
         {
             long[] byteRange = GetByteRange();
-            ProjectResolver byteRangeStream = new ProjectResolver(signedFile, byteRange);
-            return (byteRangeStream.UpdateActivator());
+            ByteRangeStream byteRangeStream = new ByteRangeStream(signedFile, byteRange);
+            return (byteRangeStream.ReadAll());
         }
         public Asn1Object[] DecodeSignature()
         {
@@ -141,9 +141,9 @@ namespace Mivoza.Pdf.DigitalSignatures
             byte[] signatureData = GetSignatureData();
             if (signatureData != null)
             {
-                List<WindowDictionary> bytesRead = TextFileTree.ToggleToolbox(signatureData, 999);
+                List<DerElement> bytesRead = DerParser.ToggleToolbox(signatureData, 999);
                 List<Asn1Object> objectsRead = new List<Asn1Object>();
-                TextFileTree.ConnectRegistry(bytesRead, objectsRead);
+                DerParser.ConnectRegistry(bytesRead, objectsRead);
                 asn1Objects = objectsRead.ToArray();
             }
             return (asn1Objects);
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         /// TransformFinalBlock. For example, with a length of 100000, 65536 bytes go to
         /// TransformBlock and the remaining 34464 go to TransformFinalBlock.
         /// </summary>
-        byte[] ComputeHash(ProjectResolver rangeStream, HashAlgorithm hashAlgorithm)
+        byte[] ComputeHash(ByteRangeStream rangeStream, HashAlgorithm hashAlgorithm)
         {
             byte[] buffer = new byte[65536];
             int totalRead = 0;

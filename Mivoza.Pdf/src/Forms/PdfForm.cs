@@ -171,8 +171,8 @@ namespace Mivoza.Pdf.Forms
 						// onto that node rather than adding a second node with the same /T.
 						if (i + 1 == fieldHierarchy.Count)
 						{
-							SolutionScope.ToggleToolbox(pdfCosDictionary);
-							PdfCosDictionary pdfCosDictionary3 = SolutionScope.ToggleToolbox(fieldHierarchy[i]);
+							PdfFormFieldHelper.SplitWidget(pdfCosDictionary);
+							PdfCosDictionary pdfCosDictionary3 = PdfFormFieldHelper.SplitWidget(fieldHierarchy[i]);
 							PdfCosArray pdfCosArray2 = pdfCosDictionary[PdfNames.Kids] as PdfCosArray;
 							PdfCosArray pdfCosArray3 = fieldHierarchy[i][PdfNames.Kids] as PdfCosArray;
 							for (int k = 0; k < pdfCosArray3.Length; k++)
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Forms
 				}
 				if (pdfCosArray != null)
 				{
-					SolutionScope.DisposeSymbol(pdfCosArray, fields);
+					PdfFormFieldHelper.CollectFields(pdfCosArray, fields);
 				}
 				int j = 0;
 				while (j < fields.Count)
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.Forms
 								PdfCosIndirectReference pdfCosIndirectReference = contentStreamContainer[PdfNames.Annots] as PdfCosIndirectReference;
 								if (pdfCosIndirectReference != null)
 								{
-									pdfCosArray2 = (document.CloneDrive.SortTextFile.AllocateControl(pdfCosIndirectReference, document.CloneDrive.SortTextFile.CloneDrive, true, "") as PdfCosArray);
+									pdfCosArray2 = (document.CloneDrive.SortTextFile.AllocateControl(pdfCosIndirectReference, document.CloneDrive.SortTextFile.SecurityHandler, true, "") as PdfCosArray);
 								}
 							}
 							if (pdfCosArray2 != null)
@@ -599,11 +599,11 @@ namespace Mivoza.Pdf.Forms
 
 		private void Uncheck(Stream stream, string pdfFileName)
 		{
-			QueueSerializer pdfWriter = new QueueSerializer(1, stream, new PdfNullSecurityHandler(), false);
+			PdfSaveContext pdfWriter = new PdfSaveContext(1, stream, new PdfNullSecurityHandler(), false);
 			// The FDF body has a single object, number 1, which the trailer's Root 1 0 R refers
 			// to.
-			pdfWriter.DetachDatabase = new long[2];
-			PathQueue.DisconnectSelection(stream, "%FDF-1.2\n");
+			pdfWriter.Offsets = new long[2];
+			PdfTokenWriter.Write(stream, "%FDF-1.2\n");
 			PdfCosDictionaryContainer pdfCosDictionaryContainer = new PdfCosDictionaryContainer();
 			long num = pdfCosDictionaryContainer.ProcessDrive(pdfWriter, 1L);
 			PdfCosDictionary pdfCosDictionary = new PdfCosDictionary();
@@ -627,7 +627,7 @@ namespace Mivoza.Pdf.Forms
 			}
 			pdfCosDictionaryContainer[PdfNames.FDF] = pdfCosDictionary;
 			pdfCosDictionaryContainer.Save(pdfWriter, 1L);
-			PathQueue.DisconnectSelection(stream, "trailer\n<</Root 1 0 R>>\n");
+			PdfTokenWriter.Write(stream, "trailer\n<</Root 1 0 R>>\n");
 			stream.Flush();
 		}
 

@@ -1263,10 +1263,10 @@ namespace Mivoza.Pdf.Graphics
 			PdfTrueTypeFont trueTypeFont = font as PdfTrueTypeFont;
 			if(trueTypeFont != null)
 			{
-				PartitionLayout fontData = font.DetachWindow[PdfLibraryNames.TrueTypeParser] as PartitionLayout;
+				PdfCosNullHolder fontData = font.DetachWindow[PdfLibraryNames.TrueTypeParser] as PdfCosNullHolder;
 				if(fontData != null)
 				{
-					trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
+					trueTypeFont.OpenProject = fontData.Value as OtfFont;
 				}
 
 				trueTypeFont.SearchSymbol (text);
@@ -1275,7 +1275,7 @@ namespace Mivoza.Pdf.Graphics
 			int textRenderingOp = (int)font.TextRenderingMode;
 			if(textRenderingOp == -1)
 			{
-				textRenderingOp = MethodSet.DisconnectSelection (pen ,brush);
+				textRenderingOp = TextLayoutHelper.DisconnectSelection (pen ,brush);
 			}
 
 			byte[] encodedText = font.BuildControl (text, font.SearchView);
@@ -1283,7 +1283,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// Adjusts x and y in place for the alignments, so the decorations below start from the
 			// adjusted origin.
-			MethodSet.BatchBuildMenu (text, font, horizontalAlign, verticalAlign, ref x, ref y, rotation);
+			TextLayoutHelper.BatchBuildMenu (text, font, horizontalAlign, verticalAlign, ref x, ref y, rotation);
 
 			if (structureElement != null) {
 				this.BeginStructureElement (structureElement);
@@ -1379,10 +1379,10 @@ namespace Mivoza.Pdf.Graphics
             PdfTrueTypeFont trueTypeFont = appearanceOptions.Font as PdfTrueTypeFont;
 			if(trueTypeFont != null)
             {
-				PartitionLayout fontData = appearanceOptions.Font.DetachWindow[PdfLibraryNames.TrueTypeParser] as PartitionLayout;
+				PdfCosNullHolder fontData = appearanceOptions.Font.DetachWindow[PdfLibraryNames.TrueTypeParser] as PdfCosNullHolder;
 				if(fontData != null)
                 {
-					trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
+					trueTypeFont.OpenProject = fontData.Value as OtfFont;
 				}
 				trueTypeFont.SearchSymbol (text);
 			}
@@ -1390,14 +1390,14 @@ namespace Mivoza.Pdf.Graphics
             int textRenderingOp = (int)appearanceOptions.Font.TextRenderingMode;
             if(textRenderingOp == -1)
 			{
-				textRenderingOp = MethodSet.DisconnectSelection(appearanceOptions.Pen, appearanceOptions.Brush);
+				textRenderingOp = TextLayoutHelper.DisconnectSelection(appearanceOptions.Pen, appearanceOptions.Brush);
 			}
 
             // DisposeSymbol may drop lines that do not fit and reports the offset of the first
             // baseline. An empty result writes nothing at all, not even a structure element.
-            List<string> lines = MethodSet.UpdateActivator (text, appearanceOptions.Font, layoutOptions);
+            List<string> lines = TextLayoutHelper.UpdateActivator (text, appearanceOptions.Font, layoutOptions);
 			double topOffsetFirstLine = 0.0;
-			lines = MethodSet.DisposeSymbol (lines, appearanceOptions, layoutOptions, out topOffsetFirstLine);
+			lines = TextLayoutHelper.DisposeSymbol (lines, appearanceOptions, layoutOptions, out topOffsetFirstLine);
 
 			if (lines.Count > 0) {
 				double xStart = layoutOptions.X;
@@ -1408,7 +1408,7 @@ namespace Mivoza.Pdf.Graphics
 				double x = layoutOptions.X;
 				double y = layoutOptions.Y;
 
-				MethodSet.ConnectRegistry (ref x, ref y, 0, topOffsetFirstLine, layoutOptions.Rotation);
+				TextLayoutHelper.ConnectRegistry (ref x, ref y, 0, topOffsetFirstLine, layoutOptions.Rotation);
                 if(structureElement != null)
                 {
                     this.BeginStructureElement(structureElement);
@@ -1605,7 +1605,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Lays out the content at the given width; a layout with no lines writes nothing, not
             // even the graphics state bracket below.
-            EditorLoader lines = formattedContent.Format(width);
+            PdfFormattedLineCollection lines = formattedContent.Format(width);
             if(lines.ToggleToolbox<= 0)
             {
                 return;
@@ -1684,7 +1684,7 @@ namespace Mivoza.Pdf.Graphics
 			this.CreateLinkAnnotations(lines, (x), (y + lineAdvance), lineCount, formattedContent.LastBoxWidth, formattedContent.StructureElement);
 		}
 
-        private void DrawParagraphBackgrounds(EditorLoader lines, int lineCount, double contentWidth)
+        private void DrawParagraphBackgrounds(PdfFormattedLineCollection lines, int lineCount, double contentWidth)
         {
             double beginY = 0;
             double yPos = 0;
@@ -1694,23 +1694,23 @@ namespace Mivoza.Pdf.Graphics
             // line that ends a paragraph. It covers the span from beginY to that line.
             for (int i = 0; i < lineCount; i++)
             {
-				if (lines[i].HideOptions) {
-					yPos += lines [i].ResolveMemory.SpacingBefore;
+				if (lines[i].IsFirstLine) {
+					yPos += lines [i].Paragraph.SpacingBefore;
 					// The first line's own height is added to the top only when the first visible
 					// line opens a paragraph. This is because the origin already sits on that
 					// line's baseline.
 					topSpacing = i == 0 ? lines [i].NavigateMemory : 0;
 				}
-				if (lines[i].RemoveConfig) {
-					yPos += lines [i].ResolveMemory.SpacingAfter;
+				if (lines[i].IsLastInLine) {
+					yPos += lines [i].Paragraph.SpacingAfter;
 
-					if (lines[i].ResolveMemory.BackgroundColor != null) {
-						if (lines[i].ResolveMemory.BackgroundColor.Color != null) {
-							this.JoinProcess.ToggleNode (this.contentStream.InternalStream, lines [i].ResolveMemory.BackgroundColor, this.graphicsContainer);
+					if (lines[i].Paragraph.BackgroundColor != null) {
+						if (lines[i].Paragraph.BackgroundColor.Color != null) {
+							this.JoinProcess.ToggleNode (this.contentStream.InternalStream, lines [i].Paragraph.BackgroundColor, this.graphicsContainer);
 
 							// The height is negative so the rectangle extends upward from the
 							// paragraph bottom to beginY.
-							ContentStreamWriter.ToggleDisk (this.contentStream.InternalStream, 0, yPos - lines [i].ResolveMemory.BackgroundBaselineOffset,
+							ContentStreamWriter.ToggleDisk (this.contentStream.InternalStream, 0, yPos - lines [i].Paragraph.BackgroundBaselineOffset,
 								contentWidth, -(yPos - beginY + topSpacing), 0);
 							ContentStreamWriter.Fill (this.contentStream.InternalStream);
 						}
@@ -1723,20 +1723,20 @@ namespace Mivoza.Pdf.Graphics
 
 				// Lines that end a paragraph always advance by their own height. Other lines
 				// follow the paragraph's spacing mode.
-				if (lines[i].RemoveConfig) {
+				if (lines[i].IsLastInLine) {
 					yPos += lines [i].NavigateMemory;
 				} else {
-					switch (lines[i].ResolveMemory.LineSpacingMode) {
+					switch (lines[i].Paragraph.LineSpacingMode) {
 						case PdfFormattedParagraphLineSpacing.Single: {
 								yPos += lines [i].NavigateMemory;
 								break;
 							}
 						case PdfFormattedParagraphLineSpacing.Exact: {
-								yPos += lines [i].ResolveMemory.LineSpacing;
+								yPos += lines [i].Paragraph.LineSpacing;
 								break;
 							}
 						case PdfFormattedParagraphLineSpacing.Multiple: {
-								yPos += lines [i].NavigateMemory * lines [i].ResolveMemory.LineSpacing;
+								yPos += lines [i].NavigateMemory * lines [i].Paragraph.LineSpacing;
 								break;
 							}
 					}
@@ -1744,7 +1744,7 @@ namespace Mivoza.Pdf.Graphics
 			}
         }
 
-        private void DrawBlockBackgrounds(EditorLoader lines, int lineCount)
+        private void DrawBlockBackgrounds(PdfFormattedLineCollection lines, int lineCount)
         {
 			PdfFormattedTextBlock block = null;
 			PdfFormattedBlockCollection blockInLine = null;
@@ -1753,11 +1753,11 @@ namespace Mivoza.Pdf.Graphics
 
 			for (int i = 0; i < lineCount; i++)
             {
-				blockInLine = lines[i].JoinProcess;
-				startX = lines[i].SortTextFile;
+				blockInLine = lines[i].Blocks;
+				startX = lines[i].Left;
 
-				if (lines[i].HideOptions) {
-					startY += lines [i].ResolveMemory.SpacingBefore;
+				if (lines[i].IsFirstLine) {
+					startY += lines [i].Paragraph.SpacingBefore;
 				}
 
 				for (int j = 0; j < blockInLine.Count; j++) {
@@ -1768,8 +1768,8 @@ namespace Mivoza.Pdf.Graphics
 					// width. This rule must match the one in DrawFormattedLines,
 					// DrawTextDecorations and CreateLinkAnnotations, or backgrounds, underlines
 					// and links drift away from the glyphs.
-					double width = lines [i].ResolveMemory.HorizontalAlign != PdfStringHorizontalAlign.Justified ||
-                                    lines[i].RemoveConfig || lines[i].DetachDatabase ?
+					double width = lines [i].Paragraph.HorizontalAlign != PdfStringHorizontalAlign.Justified ||
+                                    lines[i].IsLastInLine || lines[i].IsLastLine ?
 										block.HideOptions : block.RemoveConfig;
 					
                     // The wider of the two script extents is cut from the block width here and
@@ -1831,23 +1831,23 @@ namespace Mivoza.Pdf.Graphics
 					// After the last line of a paragraph the step is the paragraph's SpacingAfter
 					// plus the next line's own height, whatever spacing mode the next paragraph
 					// uses.
-					if (lines[i].RemoveConfig) {
-						startY += lines [i].ResolveMemory.SpacingAfter;
+					if (lines[i].IsLastInLine) {
+						startY += lines [i].Paragraph.SpacingAfter;
 						startY += lines [i + 1].NavigateMemory;
 					} else {
-						switch (lines[i + 1].ResolveMemory.LineSpacingMode) {
+						switch (lines[i + 1].Paragraph.LineSpacingMode) {
 							case PdfFormattedParagraphLineSpacing.Single: {
 									startY += lines [i + 1].NavigateMemory;
 									break;
 								}
 							case PdfFormattedParagraphLineSpacing.Exact: {
-									startY += lines [i + 1].ResolveMemory.LineSpacing;
+									startY += lines [i + 1].Paragraph.LineSpacing;
 									break;
 								}
 							case PdfFormattedParagraphLineSpacing.Multiple: {
 									// Multiple mode scales the line height. For example, a height
 									// of 12 with LineSpacing 1.5 moves down 18.
-									startY += lines [i + 1].NavigateMemory * lines [i + 1].ResolveMemory.LineSpacing;
+									startY += lines [i + 1].NavigateMemory * lines [i + 1].Paragraph.LineSpacing;
 									break;
 								}
 						}
@@ -1856,7 +1856,7 @@ namespace Mivoza.Pdf.Graphics
 			}
         }
 
-        private void DrawFormattedLines(EditorLoader lines, int lineCount, double contentWidth)
+        private void DrawFormattedLines(PdfFormattedLineCollection lines, int lineCount, double contentWidth)
         {
             PdfFormattedTextBlock block = null;
             string blockText = "";
@@ -1870,26 +1870,26 @@ namespace Mivoza.Pdf.Graphics
 
 			for (int i = 0; i < lineCount; i++)
             {
-				if (lines[i].HideOptions) {
+				if (lines[i].IsFirstLine) {
 					// A line whose first block is flagged ListDevice starts its structure element
 					// later, after that block (1866), so the list marker stays outside the
 					// element.
-					if (lines [i].JoinProcess.Count <= 0 || !lines [i].JoinProcess [0].ListDevice) {
-						if (lines [i].ResolveMemory.StructureElement != null)
+					if (lines [i].Blocks.Count <= 0 || !lines [i].Blocks [0].ListDevice) {
+						if (lines [i].Paragraph.StructureElement != null)
                         {
-							if(lines[i].ResolveMemory.StructureElement.GenerateMarkedContentSequence)
+							if(lines[i].Paragraph.StructureElement.GenerateMarkedContentSequence)
                             {
-                                this.BeginStructureElement(lines[i].ResolveMemory.StructureElement);
+                                this.BeginStructureElement(lines[i].Paragraph.StructureElement);
                             }
                         }
 					}
 
 					// SpacingBefore is applied as a relative move down before the line's text.
-					ContentStreamWriter.MoveTextPosition (this.contentStream.InternalStream, 0, -lines [i].ResolveMemory.SpacingBefore);
+					ContentStreamWriter.MoveTextPosition (this.contentStream.InternalStream, 0, -lines [i].Paragraph.SpacingBefore);
 				}
 
-				blockInLine = lines[i].JoinProcess;
-				startX = lines[i].SortTextFile;
+				blockInLine = lines[i].Blocks;
+				startX = lines[i].Left;
 
 				// Text moves are relative, so a line indent is emitted as a move. Line 1878 undoes
 				// it with -startX.
@@ -1918,7 +1918,7 @@ namespace Mivoza.Pdf.Graphics
 					// from the text colour alone.
 					ttp = (int)block.Font.TextRenderingMode;
 					if (ttp == -1) {
-						ttp = MethodSet.DisconnectSelection (null, block.TextColor);
+						ttp = TextLayoutHelper.DisconnectSelection (null, block.TextColor);
 					} 
 
 					ContentStreamWriter.SetTextRenderMode (this.contentStream.InternalStream, ttp);
@@ -1930,9 +1930,9 @@ namespace Mivoza.Pdf.Graphics
 
 					PdfTrueTypeFont trueTypeFont = block.Font as PdfTrueTypeFont;
 					if (trueTypeFont != null) {
-						PartitionLayout fontData = block.Font.DetachWindow [PdfLibraryNames.TrueTypeParser] as PartitionLayout;
+						PdfCosNullHolder fontData = block.Font.DetachWindow [PdfLibraryNames.TrueTypeParser] as PdfCosNullHolder;
 						if (fontData != null) {
-							trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
+							trueTypeFont.OpenProject = fontData.Value as OtfFont;
 						}
 
 						trueTypeFont.SearchSymbol (blockText);
@@ -1944,8 +1944,8 @@ namespace Mivoza.Pdf.Graphics
 					double block_width = 0;
                     double max_asc_desc = System.Math.Max(block.BuildControl, block.HideServer);
 
-					if (lines [i].ResolveMemory.HorizontalAlign == PdfStringHorizontalAlign.Justified &&
-                        (!lines[i].RemoveConfig && !lines[i].DetachDatabase)) {
+					if (lines [i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified &&
+                        (!lines[i].IsLastInLine && !lines[i].IsLastLine)) {
                             block_width = block.RemoveConfig;
 							encodedBlockText = block.Font.RebuildTreeNode (blockText, block_width, block.Font.SearchView);
 					} else {
@@ -1960,7 +1960,7 @@ namespace Mivoza.Pdf.Graphics
 
 					// A field block is pushed to the right edge. The space between the cursor and
 					// the field is either skipped or filled with repeated fill characters.
-					SolutionSerializer field_block = block as SolutionSerializer;
+					PdfFormattedFieldBlock field_block = block as PdfFormattedFieldBlock;
 					if (field_block != null) {
 						double fieldWidth = contentWidth - startX - block_width;
 						if (field_block.AttachStub != 0) {
@@ -2018,9 +2018,9 @@ namespace Mivoza.Pdf.Graphics
 					startX += block_width + max_asc_desc;
 
 					if (block.ListDevice) {
-						if (lines [i].ResolveMemory.StructureElement != null) {
-							if (lines [i].ResolveMemory.StructureElement.GenerateMarkedContentSequence) {
-								this.BeginStructureElement (lines [i].ResolveMemory.StructureElement);
+						if (lines [i].Paragraph.StructureElement != null) {
+							if (lines [i].Paragraph.StructureElement.GenerateMarkedContentSequence) {
+								this.BeginStructureElement (lines [i].Paragraph.StructureElement);
 							}
 						}
 					}
@@ -2030,21 +2030,21 @@ namespace Mivoza.Pdf.Graphics
 				// left edge and the y part steps down by the next line's spacing. The final line
 				// gets no move.
 				if (i < lines.Count - 1) {
-					if (lines[i].RemoveConfig) {
-						ContentStreamWriter.MoveTextPosition (this.contentStream.InternalStream, 0, -lines [i].ResolveMemory.SpacingAfter);
+					if (lines[i].IsLastInLine) {
+						ContentStreamWriter.MoveTextPosition (this.contentStream.InternalStream, 0, -lines [i].Paragraph.SpacingAfter);
 						ContentStreamWriter.MoveTextPosition (this.contentStream.InternalStream, -startX, -lines [i + 1].NavigateMemory);
 					} else {
-						switch (lines[i + 1].ResolveMemory.LineSpacingMode) {
+						switch (lines[i + 1].Paragraph.LineSpacingMode) {
 							case PdfFormattedParagraphLineSpacing.Single: {
                                 ContentStreamWriter.MoveTextPosition(this.contentStream.InternalStream, -startX, -lines[i + 1].NavigateMemory);
 									break;
 								}
 							case PdfFormattedParagraphLineSpacing.Exact: {
-                                ContentStreamWriter.MoveTextPosition(this.contentStream.InternalStream, -startX, -lines[i + 1].ResolveMemory.LineSpacing);
+                                ContentStreamWriter.MoveTextPosition(this.contentStream.InternalStream, -startX, -lines[i + 1].Paragraph.LineSpacing);
 									break;
 								}
 							case PdfFormattedParagraphLineSpacing.Multiple: {
-                                ContentStreamWriter.MoveTextPosition(this.contentStream.InternalStream, -startX, -lines[i + 1].NavigateMemory * lines[i + 1].ResolveMemory.LineSpacing);
+                                ContentStreamWriter.MoveTextPosition(this.contentStream.InternalStream, -startX, -lines[i + 1].NavigateMemory * lines[i + 1].Paragraph.LineSpacing);
 									break;
 								}
 						}
@@ -2054,9 +2054,9 @@ namespace Mivoza.Pdf.Graphics
 				// The paragraph's structure element opened at its first line is closed after its
 				// last line. Paragraphs therefore may span many lines, and the open and close must
 				// stay paired.
-				if (lines[i].RemoveConfig) {
-					if (lines [i].ResolveMemory.StructureElement != null) {
-						if (lines [i].ResolveMemory.StructureElement.GenerateMarkedContentSequence) {
+				if (lines[i].IsLastInLine) {
+					if (lines [i].Paragraph.StructureElement != null) {
+						if (lines [i].Paragraph.StructureElement.GenerateMarkedContentSequence) {
 							this.EndStructureElement ();
 						}
 					}
@@ -2110,7 +2110,7 @@ namespace Mivoza.Pdf.Graphics
                     ttp = (int)block.Font.TextRenderingMode;
                     if (ttp == -1)
                     {
-                        ttp = MethodSet.DisconnectSelection(null, block.TextColor);
+                        ttp = TextLayoutHelper.DisconnectSelection(null, block.TextColor);
                     }
 
                     ContentStreamWriter.SetTextRenderMode(this.contentStream.InternalStream, ttp);
@@ -2121,10 +2121,10 @@ namespace Mivoza.Pdf.Graphics
                     PdfTrueTypeFont trueTypeFont = block.Font as PdfTrueTypeFont;
                     if (trueTypeFont != null)
                     {
-                        PartitionLayout fontData = block.Font.DetachWindow[PdfLibraryNames.TrueTypeParser] as PartitionLayout;
+                        PdfCosNullHolder fontData = block.Font.DetachWindow[PdfLibraryNames.TrueTypeParser] as PdfCosNullHolder;
                         if (fontData != null)
                         {
-                            trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
+                            trueTypeFont.OpenProject = fontData.Value as OtfFont;
                         }
 
                         trueTypeFont.SearchSymbol(block.Text);
@@ -2188,7 +2188,7 @@ namespace Mivoza.Pdf.Graphics
         /// underline or strikethrough as a separate path at the block's colour. Blocks without a
         /// text colour get no decoration.
         /// </summary>
-        private void DrawTextDecorations(EditorLoader lines, int lineCount)
+        private void DrawTextDecorations(PdfFormattedLineCollection lines, int lineCount)
         {
             PdfFormattedTextBlock block = null;
             PdfFormattedBlockCollection blockInLine = null;
@@ -2197,20 +2197,20 @@ namespace Mivoza.Pdf.Graphics
 
             for (int i = 0; i < lineCount; i++)
             {
-                blockInLine = lines[i].JoinProcess;
-                startX = lines[i].SortTextFile;
+                blockInLine = lines[i].Blocks;
+                startX = lines[i].Left;
 
-                if (lines[i].HideOptions)
+                if (lines[i].IsFirstLine)
                 {
-                    startY += lines[i].ResolveMemory.SpacingBefore;
+                    startY += lines[i].Paragraph.SpacingBefore;
                 }
 
                 for (int j = 0; j < blockInLine.Count; j++)
                 {
                     block = (PdfFormattedTextBlock)blockInLine[j];
 
-                    double width = lines[i].ResolveMemory.HorizontalAlign != PdfStringHorizontalAlign.Justified ||
-                                    lines[i].RemoveConfig || lines[i].DetachDatabase ?
+                    double width = lines[i].Paragraph.HorizontalAlign != PdfStringHorizontalAlign.Justified ||
+                                    lines[i].IsLastInLine || lines[i].IsLastLine ?
                                         block.HideOptions : block.RemoveConfig;
 
                     double max_asc_desc = System.Math.Max(block.HideServer, block.BuildControl);
@@ -2328,14 +2328,14 @@ namespace Mivoza.Pdf.Graphics
 
                 if (i < lines.Count - 1)
                 {
-                    if (lines[i].RemoveConfig)
+                    if (lines[i].IsLastInLine)
                     {
-                        startY += lines[i].ResolveMemory.SpacingAfter;
+                        startY += lines[i].Paragraph.SpacingAfter;
                         startY += lines[i + 1].NavigateMemory;
                     }
                     else
                     {
-                        switch (lines[i + 1].ResolveMemory.LineSpacingMode)
+                        switch (lines[i + 1].Paragraph.LineSpacingMode)
                         {
                             case PdfFormattedParagraphLineSpacing.Single:
                                 {
@@ -2344,12 +2344,12 @@ namespace Mivoza.Pdf.Graphics
                                 }
                             case PdfFormattedParagraphLineSpacing.Exact:
                                 {
-                                    startY += lines[i + 1].ResolveMemory.LineSpacing;
+                                    startY += lines[i + 1].Paragraph.LineSpacing;
                                     break;
                                 }
                             case PdfFormattedParagraphLineSpacing.Multiple:
                                 {
-                                    startY += lines[i + 1].NavigateMemory * lines[i + 1].ResolveMemory.LineSpacing;
+                                    startY += lines[i + 1].NavigateMemory * lines[i + 1].Paragraph.LineSpacing;
                                     break;
                                 }
                         }
@@ -2363,7 +2363,7 @@ namespace Mivoza.Pdf.Graphics
         /// page; other containers get none. The geometry must match DrawFormattedLines, because the
         /// rectangles are computed here independently.
         /// </summary>
-        private void CreateLinkAnnotations(EditorLoader lines, double x, double y, int lineCount, double contentWidth, PdfStructureElement structureElement)
+        private void CreateLinkAnnotations(PdfFormattedLineCollection lines, double x, double y, int lineCount, double contentWidth, PdfStructureElement structureElement)
         {
             PdfFormattedTextBlock block = null;
 			PdfFormattedBlockCollection blockInLine = null;
@@ -2372,25 +2372,25 @@ namespace Mivoza.Pdf.Graphics
 
 			for (int i = 0; i < lineCount; i++)
             {
-				blockInLine = lines[i].JoinProcess;
-				startX = lines[i].SortTextFile;
+				blockInLine = lines[i].Blocks;
+				startX = lines[i].Left;
 
-				if (lines[i].HideOptions) {
-					startY += lines [i].ResolveMemory.SpacingBefore;
+				if (lines[i].IsFirstLine) {
+					startY += lines [i].Paragraph.SpacingBefore;
 				}
 
 				for (int j = 0; j < blockInLine.Count; j++) {
 					block = (PdfFormattedTextBlock)blockInLine [j];
 
-					double width = lines [i].ResolveMemory.HorizontalAlign != PdfStringHorizontalAlign.Justified ||
-                                    lines[i].RemoveConfig || lines[i].DetachDatabase ?
+					double width = lines [i].Paragraph.HorizontalAlign != PdfStringHorizontalAlign.Justified ||
+                                    lines[i].IsLastInLine || lines[i].IsLastLine ?
                                         block.HideOptions : block.RemoveConfig;
 
                     double max_asc_desc = System.Math.Max(block.HideServer, block.BuildControl);
 					width -= max_asc_desc;
 
 					if (block.Action != null) {
-						if (block is SolutionSerializer) {
+						if (block is PdfFormattedFieldBlock) {
 							// A field block's link stretches to the right edge of the content,
 							// matching where the field text was pushed.
 							width = contentWidth - startX;
@@ -2417,7 +2417,7 @@ namespace Mivoza.Pdf.Graphics
 
                             if (linkStructureElement == null)
                             {
-                                linkStructureElement = lines[i].ResolveMemory.StructureElement;
+                                linkStructureElement = lines[i].Paragraph.StructureElement;
 
                                 if (linkStructureElement == null)
                                 {
@@ -2489,7 +2489,7 @@ namespace Mivoza.Pdf.Graphics
 
                                         if (linkStructureElement == null)
                                         {
-                                            linkStructureElement = lines[i].ResolveMemory.StructureElement;
+                                            linkStructureElement = lines[i].Paragraph.StructureElement;
 
                                             if (linkStructureElement == null)
                                             {
@@ -2524,21 +2524,21 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				if (i < lines.Count - 1) {
-					if (lines[i].RemoveConfig) {
-						startY += lines [i].ResolveMemory.SpacingAfter;
+					if (lines[i].IsLastInLine) {
+						startY += lines [i].Paragraph.SpacingAfter;
 						startY += lines [i + 1].NavigateMemory;
 					} else {
-						switch (lines[i + 1].ResolveMemory.LineSpacingMode) {
+						switch (lines[i + 1].Paragraph.LineSpacingMode) {
 							case PdfFormattedParagraphLineSpacing.Single: {
 									startY += lines [i + 1].NavigateMemory;
 									break;
 								}
 							case PdfFormattedParagraphLineSpacing.Exact: {
-									startY += lines [i + 1].ResolveMemory.LineSpacing;
+									startY += lines [i + 1].Paragraph.LineSpacing;
 									break;
 								}
 							case PdfFormattedParagraphLineSpacing.Multiple: {
-									startY += lines [i + 1].NavigateMemory * lines [i + 1].ResolveMemory.LineSpacing;
+									startY += lines [i + 1].NavigateMemory * lines [i + 1].Paragraph.LineSpacing;
 									break;
 								}
 						}
@@ -2628,7 +2628,7 @@ namespace Mivoza.Pdf.Graphics
 			// The stream is replaced by a compressed one and marked FlateDecode. ConnectRegistry
 			// clears both the filter and the content again.
 			this.contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
-			this.contentStream.InternalStream = ViewSettings.InsertGroup (this.contentStream.InternalStream);
+			this.contentStream.InternalStream = PdfStreamFilters.Compress (this.contentStream.InternalStream);
 		}
 
 		/// <summary>

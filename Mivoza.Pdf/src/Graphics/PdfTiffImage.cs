@@ -23,9 +23,9 @@ namespace Mivoza.Pdf.Graphics
 
     public PdfTiffImage(Stream stream, int frameIndex)
     {
-      ResourceInfo tiffFile = new ResourceInfo();
-      tiffFile.BatchBuildMenu(stream, 0, false, false);
-      frameCount = tiffFile.DisconnectSelection.Count;
+      TiffFile tiffFile = new TiffFile();
+      tiffFile.Read(stream, 0, false, false);
+      frameCount = tiffFile.Frames.Count;
 
       // An out-of-range index is clamped to the first or last frame, as in PdfXLTiffImage.
       if (frameIndex > frameCount - 1)
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics
         frameIndex = 0;
       }
 
-      TiffFrame frame = tiffFile.DisconnectSelection[frameIndex];
+      TiffFrame frame = tiffFile.Frames[frameIndex];
       if (frame.ImageWidth * frame.ImageLength == 0)
       {
         throw new TiffDecodeException("Invalid TIFF image, width or height is zero.");

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Graphics
 		/// fall back to widthRanges or to encoding.
 		/// </summary>
 		OtfFont otfFont;
-		internal PathContext parentGenerator;
+		internal OtfFeatureOptions parentGenerator;
 		/// <summary>
 		/// Flat triples (first code, last code, width); ListDevice steps through them three at a
 		/// time.
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfTrueTypeFont(PdfCosDictionary fontDictionary, bool loadFontFile)
 		{
 			// A default context that carries no custom table tags.
-			parentGenerator = new PathContext();
+			parentGenerator = new OtfFeatureOptions();
 			DetachWindow = fontDictionary;
 
 			/// load descriptor
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics
 			InitializeMetrics();
 		}
 
-		internal PdfTrueTypeFont(string path, int index, double size, bool embed, bool isUnicode, PathContext context)
+		internal PdfTrueTypeFont(string path, int index, double size, bool embed, bool isUnicode, OtfFeatureOptions context)
 		{
 			// The file is closed once parsing ends, so the parser must have read everything it
 			// needs by then.
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal PdfTrueTypeFont(Stream stream, int index, double size, bool embed, bool isUnicode, PathContext context)
+		internal PdfTrueTypeFont(Stream stream, int index, double size, bool embed, bool isUnicode, OtfFeatureOptions context)
 		{
 			InitializeFromStream(stream, index, size, embed, isUnicode, context);
 		}
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics
 			enableTextCopy = font.enableTextCopy;
 			// The clone gets a new default context instead of sharing the source's; kerning
 			// therefore depends on that default context.
-			parentGenerator = new PathContext();
+			parentGenerator = new OtfFeatureOptions();
 		}
 
 		/// <summary>
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// True if this font has kerning information and requested to apply this information.
 		/// </summary>
-		internal override bool SearchView => parentGenerator != null && parentGenerator.DetachDatabase && otfFont != null && otfFont.Tables.ContainsKey(OtfTableTag.Kern);
+		internal override bool SearchView => parentGenerator != null && parentGenerator.HasKern && otfFont != null && otfFont.Tables.ContainsKey(OtfTableTag.Kern);
 
 		internal bool JoinPackage
 		{
@@ -229,14 +229,14 @@ namespace Mivoza.Pdf.Graphics
 
 		public string Name => fontName;
 
-		private void InitializeFromStream(Stream stream, int index, double size, bool embed, bool isUnicode, PathContext context)
+		private void InitializeFromStream(Stream stream, int index, double size, bool embed, bool isUnicode, OtfFeatureOptions context)
 		{
 			Size = size;
 
 			if (context == null)
 			{
 				// empty context if required
-				context = new PathContext();
+				context = new OtfFeatureOptions();
 			}
 
 			parentGenerator = context;
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// Custom tags are appended after the default set so that the parser also loads
 				// those tables.
-				OtfTableTag[] customTags = parentGenerator.AttachStub();
+				OtfTableTag[] customTags = parentGenerator.GetTableTags();
 				if (customTags.Length > 0)
 				{
 					OtfTableTag[] allTags = new OtfTableTag[tableTags.Length + customTags.Length];
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Graphics
 			// get embedded.
 			subsetEnabled = true;
 			enableTextCopy = true;
-			encoding = SymbolLoader.FreePlugin;
+			encoding = PdfWinAnsiEncoding.FreePlugin;
 			fontName = otfFont.Family;
 
 			DetachWindow = otfFont.CreateFontDictionary(embed, isUnicode);
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.Graphics
 			if (ViewAssistant)
 			{
 				text = ClearGroup(text);
-				bytes = SymbolLoader.FreePlugin.DetachDatabase(text);
+				bytes = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(text);
 			}
 			else if (otfFont != null)
 			{
@@ -606,7 +606,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				textBuilder.Append(">");
-				bytes = SymbolLoader.FreePlugin.DetachDatabase(textBuilder.ToString());
+				bytes = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(textBuilder.ToString());
 			}
 
 			return bytes;
@@ -687,7 +687,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				textBuilder.Append(">");
-				bytes = SymbolLoader.FreePlugin.DetachDatabase(textBuilder.ToString());
+				bytes = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(textBuilder.ToString());
 			}
 
 			return bytes;

@@ -28,9 +28,9 @@ namespace Mivoza.Pdf.Graphics
         {
             Size = size;
 
-            StreamTable afmInfo;
+            AfmFontInfo afmInfo;
             if (afm) 
-                afmInfo = PartitionResolver.ToggleToolbox(metricsStream);
+                afmInfo = AfmParser.Parse(metricsStream);
             else
             {
                 PfmReader pfmData = new PfmReader("");
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics
 
             DetachWindow = DisconnectNetwork(afmInfo, embed ? fontStream : null);
 
-            encoding = SymbolLoader.FreePlugin;
+            encoding = PdfWinAnsiEncoding.FreePlugin;
 
             FontClosed();
         }
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="afmInfo">Font metrics.</param>
         /// <param name="fontStream">Stream of font file.  Supply null if it is not needed.</param>
         /// <returns></returns>
-        private PdfCosDictionaryContainer DisconnectNetwork(StreamTable afmInfo, Stream fontStream)
+        private PdfCosDictionaryContainer DisconnectNetwork(AfmFontInfo afmInfo, Stream fontStream)
         {
             widths = new double[256];
             for (int k = 0; k < 256; ++k)
@@ -159,9 +159,9 @@ namespace Mivoza.Pdf.Graphics
             if (fontStream != null)
             {
                 int[] mySizes = new int[3];
-                PdfBlockStream pdf = XmlFileTable.ToggleToolbox(fontStream, out mySizes);
+                PdfBlockStream pdf = PfbParser.ToggleToolbox(fontStream, out mySizes);
                 PdfCosStream fontData = new PdfCosStream();
-                fontData.InternalStream = ViewSettings.InsertGroup(pdf);
+                fontData.InternalStream = PdfStreamFilters.Compress(pdf);
                 pdf.Dispose();
                 pdf = null;
 
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal override double ListDevice(char charCode)
         {
-            byte[] bytes = SymbolLoader.FreePlugin.DetachDatabase(charCode.ToString());
+            byte[] bytes = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(charCode.ToString());
             double v = 0;
             if (bytes[0] < widths.Length)
                 v = widths[bytes[0]];

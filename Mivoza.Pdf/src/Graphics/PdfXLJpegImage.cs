@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Graphics
       DetachDatabase[PdfNames.Subtype] = PdfNames.Image;
       DetachDatabase[PdfNames.Filter] = PdfNames.DCTDecode;
 
-      TextFileConverter jpegInfo = new TextFileConverter(stream);
+      JpegDecoder jpegInfo = new JpegDecoder(stream);
       // The parse result is ignored, so invalid data is not rejected here; the Width and Height
       // setters throw if no size was read.
       jpegInfo.SelectPane();
@@ -69,9 +69,9 @@ namespace Mivoza.Pdf.Graphics
       int max = 1;
       // For a four-component JPEG with the CheckAssembly flag set the decode range becomes 1..0
       // for every component, inverting CMYK.
-      if (jpegInfo.CheckAssembly)
+      if (jpegInfo.HasAdobeSegment)
       {
-        if (jpegInfo.UnregisterDockingPane == 4)
+        if (jpegInfo.ComponentCount == 4)
         {
           min = 1;
           max = 0;
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics
       }
 
       PdfCosArray decode = new PdfCosArray();
-      for (int i = 0; i < jpegInfo.UnregisterDockingPane; i++)
+      for (int i = 0; i < jpegInfo.ComponentCount; i++)
       {
         decode.Add(new PdfCosNumber(min));
         decode.Add(new PdfCosNumber(max));
@@ -88,11 +88,11 @@ namespace Mivoza.Pdf.Graphics
 
       Orientation = (PdfImageOrientation) jpegInfo.FormatTemplate;
 
-      Width = jpegInfo.ReduceTextFile;
-      Height = jpegInfo.UpdateWindow;
+      Width = jpegInfo.Width;
+      Height = jpegInfo.Height;
       DetachDatabase[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
 
-      switch (jpegInfo.UnregisterDockingPane)
+      switch (jpegInfo.ComponentCount)
       {
         case 1:
           ColorSpace = new PdfGrayColorSpace();
@@ -140,18 +140,18 @@ namespace Mivoza.Pdf.Graphics
       }
     }
 
-    private void WriteImageData(Stream stream, QueueSerializer context, long length)
+    private void WriteImageData(Stream stream, PdfSaveContext context, long length)
     {
       // The last argument is the number of the image object; the JPEG bytes are copied from the
       // source stream through the security handler, which encrypts them for that object.
-      context.AllocateCommand.SearchSymbol((int) length, 0);
+      context.SecurityHandler.SearchSymbol((int) length, 0);
       byte[] buffer = new byte[16384];
       int count;
       while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
       {
-        context.AllocateCommand.FormatBookmark(buffer, 0, count, context.InsertGroup);
+        context.SecurityHandler.FormatBookmark(buffer, 0, count, context.Output);
       }
-      context.AllocateCommand.FormatEditor(context.InsertGroup);
+      context.SecurityHandler.FormatEditor(context.Output);
     }
   }
 }

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.LogicalStructure
 		private PdfFixedDocument document;
 		private IPdfStructureElement structureElements;
 		private PdfIdMap identifierMap;
-		private SelectionConverter parentTree;
+		private PdfNumberTree parentTree;
 		private PdfRoleMap roleMap;
 		private PdfAttributeClassMap attributeClassMap;
 
@@ -31,8 +31,8 @@ namespace Mivoza.Pdf.LogicalStructure
 			cosDictionary = new PdfCosDictionaryContainer();
 			cosDictionary[PdfNames.Type] = PdfNames.StructTreeRoot;
 			cosDictionary[PdfNames.ParentTreeNextKey] = new PdfCosNumber(0);
-			parentTree = new SelectionConverter();
-			cosDictionary[PdfNames.ParentTree] = parentTree.DisconnectSelection;
+			parentTree = new PdfNumberTree();
+			cosDictionary[PdfNames.ParentTree] = parentTree.Dictionary;
 			objectReferences = new Dictionary<PdfCosDictionary, PdfStructureElement>();
 		}
 
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			var parentTreeDictionary = dictionary[PdfNames.ParentTree] as PdfCosDictionary;
 			if (parentTreeDictionary != null)
 			{
-				parentTree = new SelectionConverter(parentTreeDictionary);
+				parentTree = new PdfNumberTree(parentTreeDictionary);
 			}
 
 			// Optional
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			}
 		}
 
-		internal SelectionConverter AllocateCommand
+		internal PdfNumberTree AllocateCommand
 		{
 			get
 			{
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				keyValuePair.Key[PdfNames.StructParent] = new PdfCosNumber(nextKey);
 
 				// Add content stream to page resource ParentTree no matter where is the element placed in structure tree.
-				EnsureParentTree().BatchBuildMenu(nextKey, keyValuePair.Value.CosDictionary);
+				EnsureParentTree().Add(nextKey, keyValuePair.Value.CosDictionary);
 				nextKey++;
 			}
 
@@ -282,12 +282,12 @@ namespace Mivoza.Pdf.LogicalStructure
 			DetachDatabase = nextKey;
 		}
 
-		private SelectionConverter EnsureParentTree()
+		private PdfNumberTree EnsureParentTree()
 		{
 			if (parentTree == null)
 			{
-				parentTree = new SelectionConverter();
-				cosDictionary[PdfNames.ParentTree] = parentTree.DisconnectSelection;
+				parentTree = new PdfNumberTree();
+				cosDictionary[PdfNames.ParentTree] = parentTree.Dictionary;
 			}
 			return parentTree;
 		}
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.LogicalStructure
 					parentTreeKey = dictionary.ConnectSymbol(PdfNames.StructParents, 0);
 				}
 
-				var parentTreeArray = EnsureParentTree().UpdateActivator(parentTreeKey) as PdfCosArray;
+				var parentTreeArray = EnsureParentTree().Get(parentTreeKey) as PdfCosArray;
 				if (parentTreeArray == null)
 					parentTreeArray = new PdfCosArray();
 
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.LogicalStructure
 					parentTreeArray.ReduceTextFile((int)index.Value, structParents[i + 1], true);
 				}
 
-				parentTree.BatchBuildMenu(parentTreeKey, parentTreeArray);
+				parentTree.Add(parentTreeKey, parentTreeArray);
 			}
 
 			var resources = dictionary[PdfNames.Resources] as PdfCosDictionary;

@@ -1,82 +1,37 @@
 using System;
-using System.IO;
+using System.Security.Cryptography;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    /// <summary>
-    /// Wraps one ResourceProvider, set for encryption or decryption at construction.
-    /// </summary>
-    internal class AesCbcCipher
-    {
-        private ResourceProvider cipher;
+	/// <summary>
+	/// AES in CBC mode without padding, processed block by block; the chaining carries over
+	/// from one block to the next.
+	/// </summary>
+	internal class AesCbcCipher
+	{
+		private ICryptoTransform transform;
 
-        public AesCbcCipher(bool forEncryption, byte[] key, byte[] iv)
-        {
-            cipher = new ResourceProvider();
-            // Argument order here is iv before key.
-            cipher.DisposeSymbol(forEncryption, iv, key);
-        }
-        
-        internal byte[] ProcessBytes(byte[] data)
-        {
-            return ProcessBytes(data, 0, data.Length);
-        }
+		/// <summary>
+		/// Sets up encryption (or decryption) with the key and initialization vector.
+		/// </summary>
+		internal void Init(bool encrypt, byte[] key, byte[] iv)
+		{
+			using (Aes aes = Aes.Create())
+			{
+				aes.Mode = CipherMode.CBC;
+				aes.Padding = PaddingMode.None;
+				aes.Key = key;
+				aes.IV = iv;
+				transform = encrypt ? aes.CreateEncryptor() : aes.CreateDecryptor();
+			}
+		}
 
-
-        internal byte[] ProcessBytes(byte[] data, int offset, int count)
-        {
-            // The output size comes from JoinProcess(count). When it is not positive, null is
-            // passed as the output and returned, so callers check for null.
-            int num = cipher.JoinProcess(count);
-            byte[] array = null;
-            if (num > 0)
-            {
-                array = new byte[num];
-            }
-            else
-            {
-                num = 0;
-            }
-            int num2 = cipher.InsertGroup(data, offset, count, array, 0);
-            return array;
-        }
-
-
-        internal byte[] Finish()
-        {
-            // The buffer is sized by SaveToolbar(0), then trimmed to the count AllocateCommand
-            // reports.
-            byte[] array = new byte[cipher.SaveToolbar(0)];
-            int num = 0;
-            num = cipher.AllocateCommand(array, 0);
-            if (num != array.Length)
-            {
-                byte[] array2 = new byte[num];
-                System.Array.Copy(array, 0, array2, 0, num);
-                return array2;
-            }
-            return array;
-        }
-
-        internal byte[] ProcessFinal(byte[] value)
-        {
-            using (System.IO.MemoryStream memoryStream = new System.IO.MemoryStream())
-            {
-                byte[] array = ProcessBytes(value, 0, value.Length);
-                if (array != null && array.Length > 0)
-                {
-                    memoryStream.Write(array, 0, array.Length);
-                }
-                // Any exception from Finish is caught; the result then holds only the ProcessBytes
-                // output.
-                try
-                {
-                    byte[] buffer = Finish();
-                    memoryStream.Write(buffer, 0, buffer.Length);
-                }
-                catch { }
-                return memoryStream.ToArray();
-            }
-        }
-    }
+		/// <summary>
+		/// Processes one 16-byte block and returns the number of bytes written.
+		/// </summary>
+		internal int ProcessBlock(byte[] input, int inputOffset, byte[] output, int outputOffset)
+		{
+			return transform.TransformBlock(input, inputOffset, 16, output, outputOffset);
+		}
+	}
 }

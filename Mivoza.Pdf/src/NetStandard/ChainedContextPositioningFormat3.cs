@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard;
 /// Parses a chaining context positioning subtable in format 3, with one coverage per glyph position
 /// in the backtrack, input and lookahead sequences.
 /// </summary>
-internal class ChainedContextPositioningFormat3 : XmlFileInfo
+internal class ChainedContextPositioningFormat3 : OtfChainContextPosTable
 {
     private CoverageTable[] lastKeywords;
     private CoverageTable[] parentLine;

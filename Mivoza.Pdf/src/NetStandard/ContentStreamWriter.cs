@@ -426,55 +426,55 @@ namespace Mivoza.Pdf.NetStandard
 			//Coordinate system coincides with PDF (top-left)
 			if (captionHandle == 0)
 			{
-				PathQueue.DisconnectSelection(variableToken, "1 0 0 1 ");
+				PdfTokenWriter.Write(variableToken, "1 0 0 1 ");
 
-				PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, generatorAvailable });
+				PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, generatorAvailable });
 
-				PathQueue.DisconnectSelection(variableToken, "cm\n");
+				PdfTokenWriter.Write(variableToken, "cm\n");
 
-				PathQueue.DisconnectSelection(variableToken, "1 0 0 -1 0 0 cm\n");
+				PdfTokenWriter.Write(variableToken, "1 0 0 -1 0 0 cm\n");
 			}
 
 			//Coordinate system rotated clockwise by 90 degree
 			if (captionHandle == 90)
 			{
-				PathQueue.DisconnectSelection(variableToken, "1 0 0 1 ");
+				PdfTokenWriter.Write(variableToken, "1 0 0 1 ");
 
-				PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
+				PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength });
 
-				PathQueue.DisconnectSelection(variableToken, "cm\n");
+				PdfTokenWriter.Write(variableToken, "cm\n");
 
-				PathQueue.DisconnectSelection(variableToken, "0 1 -1 0 0 0 cm\n");
+				PdfTokenWriter.Write(variableToken, "0 1 -1 0 0 0 cm\n");
 
-				PathQueue.DisconnectSelection(variableToken, "1 0 0 -1 0 0 cm\n");
+				PdfTokenWriter.Write(variableToken, "1 0 0 -1 0 0 cm\n");
 			}
 
 			//Coordinate system rotated clockwise by 180 degree
 			if (captionHandle == 180)
 			{
-				PathQueue.DisconnectSelection(variableToken, "1 0 0 1 ");
+				PdfTokenWriter.Write(variableToken, "1 0 0 1 ");
 
-				PathQueue.ConnectRegistry(variableToken, new double[] { propStoreMap, userDataLength });
+				PdfTokenWriter.WriteNumbers(variableToken, new double[] { propStoreMap, userDataLength });
 
-				PathQueue.DisconnectSelection(variableToken, "cm\n");
+				PdfTokenWriter.Write(variableToken, "cm\n");
 
 				// -1 0 0 1 equals a 180-degree turn followed by the y flip, so this case needs no
 				// separate flip line.
-				PathQueue.DisconnectSelection(variableToken, "-1 0 0 1 0 0 cm\n");
+				PdfTokenWriter.Write(variableToken, "-1 0 0 1 0 0 cm\n");
 			}
 
 			//Coordinate system rotated clockwise by 270 degree
 			if (captionHandle == 270 || captionHandle == -90)
 			{
-				PathQueue.DisconnectSelection(variableToken, "1 0 0 1 ");
+				PdfTokenWriter.Write(variableToken, "1 0 0 1 ");
 
-				PathQueue.ConnectRegistry(variableToken, new double[] { propStoreMap, generatorAvailable });
+				PdfTokenWriter.WriteNumbers(variableToken, new double[] { propStoreMap, generatorAvailable });
 
-				PathQueue.DisconnectSelection(variableToken, "cm\n");
+				PdfTokenWriter.Write(variableToken, "cm\n");
 
-				PathQueue.DisconnectSelection(variableToken, "0 -1 1 0 0 0 cm\n");
+				PdfTokenWriter.Write(variableToken, "0 -1 1 0 0 0 cm\n");
 
-				PathQueue.DisconnectSelection(variableToken, "1 0 0 -1 0 0 cm\n");
+				PdfTokenWriter.Write(variableToken, "1 0 0 -1 0 0 cm\n");
 			}
 		}
 
@@ -483,9 +483,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void SetLineWidth(System.IO.Stream variableToken, double rootSession)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
 
-			PathQueue.DisconnectSelection(variableToken, "w\n");
+			PdfTokenWriter.Write(variableToken, "w\n");
 		}
 
 		/// <summary>
@@ -493,9 +493,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void SetMiterLimit(System.IO.Stream variableToken, double rootSession)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
 
-			PathQueue.DisconnectSelection(variableToken, "M\n");
+			PdfTokenWriter.Write(variableToken, "M\n");
 		}
 
 		/// <summary>
@@ -503,9 +503,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void SetLineCap(System.IO.Stream variableToken, int rootSession)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
 
-			PathQueue.DisconnectSelection(variableToken, "J\n");
+			PdfTokenWriter.Write(variableToken, "J\n");
 		}
 
 		/// <summary>
@@ -513,9 +513,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void SetLineJoin(System.IO.Stream variableToken, int rootSession)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
 
-			PathQueue.DisconnectSelection(variableToken, "j\n");
+			PdfTokenWriter.Write(variableToken, "j\n");
 		}
 
 		/// <summary>
@@ -525,19 +525,19 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (rootSession == null)
 			{
-				PathQueue.DisconnectSelection(variableToken, "[] 0 d\n");
+				PdfTokenWriter.Write(variableToken, "[] 0 d\n");
 			}
 			else
 			{
-				PathQueue.DisconnectSelection(variableToken, "[");
+				PdfTokenWriter.Write(variableToken, "[");
 
-				PathQueue.ConnectRegistry(variableToken, rootSession);
+				PdfTokenWriter.WriteNumbers(variableToken, rootSession);
 
-				PathQueue.DisconnectSelection(variableToken, "] ");
+				PdfTokenWriter.Write(variableToken, "] ");
 
-				PathQueue.ConnectRegistry(variableToken, new double[] { userDataLength });
+				PdfTokenWriter.WriteNumbers(variableToken, new double[] { userDataLength });
 
-				PathQueue.DisconnectSelection(variableToken, "d\n");
+				PdfTokenWriter.Write(variableToken, "d\n");
 			}
 		}
 
@@ -546,9 +546,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void ConcatenateMatrix(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
 
-			PathQueue.DisconnectSelection(variableToken, "cm\n");
+			PdfTokenWriter.Write(variableToken, "cm\n");
 		}
 
 		/// <summary>
@@ -557,9 +557,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void SetGraphicsState(System.IO.Stream variableToken, string rootSession)
 		{
-			PathQueue.DisconnectSelection(variableToken, rootSession);
+			PdfTokenWriter.Write(variableToken, rootSession);
 
-			PathQueue.DisconnectSelection(variableToken, " gs\n");
+			PdfTokenWriter.Write(variableToken, " gs\n");
 		}
 
 		/// <summary>
@@ -567,12 +567,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void SaveGraphicsState(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "q\n");
+			PdfTokenWriter.Write(variableToken, "q\n");
 		}
 
 		internal static void RestoreGraphicsState(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "Q\n");
+			PdfTokenWriter.Write(variableToken, "Q\n");
 		}
 
 		/// <summary>
@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void ClipNonZero(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "W\nn\n");
+			PdfTokenWriter.Write(variableToken, "W\nn\n");
 		}
 
 		/// <summary>
@@ -589,28 +589,28 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void ClipEvenOdd(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "W*\nn\n");
+			PdfTokenWriter.Write(variableToken, "W*\nn\n");
 		}
 
 		internal static void SetStrokeColorSpace(System.IO.Stream variableToken, string rootSession)
 		{
-			PathQueue.DisconnectSelection(variableToken, rootSession);
+			PdfTokenWriter.Write(variableToken, rootSession);
 
-			PathQueue.DisconnectSelection(variableToken, " CS\n");
+			PdfTokenWriter.Write(variableToken, " CS\n");
 		}
 
 		internal static void SetFillColorSpace(System.IO.Stream variableToken, string rootSession)
 		{
-			PathQueue.DisconnectSelection(variableToken, rootSession);
+			PdfTokenWriter.Write(variableToken, rootSession);
 
-			PathQueue.DisconnectSelection(variableToken, " cs\n");
+			PdfTokenWriter.Write(variableToken, " cs\n");
 		}
 
 		internal static void SetStrokeColor(System.IO.Stream variableToken, PdfColorSpace rootSession, double[] userDataLength, int propStoreMap, int generatorAvailable)
 		{
-			PathQueue.ConnectRegistry(variableToken, userDataLength, propStoreMap, generatorAvailable);
+			PdfTokenWriter.WriteNumbers(variableToken, userDataLength, propStoreMap, generatorAvailable);
 
-			PathQueue.DisconnectSelection(variableToken, rootSession.AttachStub + "\n");
+			PdfTokenWriter.Write(variableToken, rootSession.AttachStub + "\n");
 		}
 
 		/// <summary>
@@ -621,22 +621,22 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (propStoreMap != null)
 			{
-				PathQueue.ConnectRegistry(variableToken, propStoreMap, generatorAvailable, captionHandle);
+				PdfTokenWriter.WriteNumbers(variableToken, propStoreMap, generatorAvailable, captionHandle);
 			}
 
 			if (userDataLength != null)
 			{
-				PathQueue.DisconnectSelection(variableToken, userDataLength + " ");
+				PdfTokenWriter.Write(variableToken, userDataLength + " ");
 			}
 
-			PathQueue.DisconnectSelection(variableToken, "SCN\n");
+			PdfTokenWriter.Write(variableToken, "SCN\n");
 		}
 
 		internal static void SetFillColor(System.IO.Stream variableToken, PdfColorSpace rootSession, double[] userDataLength, int propStoreMap, int generatorAvailable)
 		{
-			PathQueue.ConnectRegistry(variableToken, userDataLength, propStoreMap, generatorAvailable);
+			PdfTokenWriter.WriteNumbers(variableToken, userDataLength, propStoreMap, generatorAvailable);
 
-			PathQueue.DisconnectSelection(variableToken, rootSession.HideServer + "\n");
+			PdfTokenWriter.Write(variableToken, rootSession.HideServer + "\n");
 		}
 
 		/// <summary>
@@ -646,15 +646,15 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (propStoreMap != null)
 			{
-				PathQueue.ConnectRegistry(variableToken, propStoreMap, generatorAvailable, captionHandle);
+				PdfTokenWriter.WriteNumbers(variableToken, propStoreMap, generatorAvailable, captionHandle);
 			}
 
 			if (userDataLength != null)
 			{
-				PathQueue.DisconnectSelection(variableToken, userDataLength + " ");
+				PdfTokenWriter.Write(variableToken, userDataLength + " ");
 			}
 
-			PathQueue.DisconnectSelection(variableToken, "scn\n");
+			PdfTokenWriter.Write(variableToken, "scn\n");
 		}
 
 		/// <summary>
@@ -662,44 +662,44 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void Stroke(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "S\n");
+			PdfTokenWriter.Write(variableToken, "S\n");
 		}
 
 		internal static void Fill(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "f\n");
+			PdfTokenWriter.Write(variableToken, "f\n");
 		}
 
 		internal static void FillEvenOdd(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "f*\n");
+			PdfTokenWriter.Write(variableToken, "f*\n");
 		}
 
 		internal static void FillAndStroke(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "B\n");
+			PdfTokenWriter.Write(variableToken, "B\n");
 		}
 
 		internal static void FillAndStrokeEvenOdd(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "B*\n");
+			PdfTokenWriter.Write(variableToken, "B*\n");
 		}
 
 		internal static void EndPath(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "n\n");
+			PdfTokenWriter.Write(variableToken, "n\n");
 		}
 
 		internal static void PaintShading(System.IO.Stream variableToken, string rootSession)
 		{
-			PathQueue.DisconnectSelection(variableToken, rootSession);
+			PdfTokenWriter.Write(variableToken, rootSession);
 
-			PathQueue.DisconnectSelection(variableToken, " sh\n");
+			PdfTokenWriter.Write(variableToken, " sh\n");
 		}
 
 		internal static void ClosePath(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "h\n");
+			PdfTokenWriter.Write(variableToken, "h\n");
 		}
 
 		/// <summary>
@@ -707,23 +707,23 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void MoveTo(System.IO.Stream variableToken, double rootSession, double userDataLength)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength });
 
-			PathQueue.DisconnectSelection(variableToken, "m\n");
+			PdfTokenWriter.Write(variableToken, "m\n");
 		}
 
 		internal static void LineTo(System.IO.Stream variableToken, double rootSession, double userDataLength)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength });
 
-			PathQueue.DisconnectSelection(variableToken, "l\n");
+			PdfTokenWriter.Write(variableToken, "l\n");
 		}
 
 		internal static void CurveTo(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
 
-			PathQueue.DisconnectSelection(variableToken, "c\n");
+			PdfTokenWriter.Write(variableToken, "c\n");
 		}
 
 		/// <summary>
@@ -732,9 +732,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void CurveToV(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
 
-			PathQueue.DisconnectSelection(variableToken, "v\n");
+			PdfTokenWriter.Write(variableToken, "v\n");
 		}
 
 		/// <summary>
@@ -742,9 +742,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void CurveToY(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
 
-			PathQueue.DisconnectSelection(variableToken, "y\n");
+			PdfTokenWriter.Write(variableToken, "y\n");
 		}
 
 		/// <summary>
@@ -1340,19 +1340,19 @@ namespace Mivoza.Pdf.NetStandard
 				RotatePoint(userDataLength, propStoreMap, userDataLength + generatorAvailable, propStoreMap + captionHandle, -urlHandle, out builderOf, out sessionFormat);
 			}
 
-			PathQueue.DisconnectSelection(variableToken, "q\n");
+			PdfTokenWriter.Write(variableToken, "q\n");
 
-			PathQueue.ConnectRegistry(variableToken, new double[] { browserElement, yahooValidator, -yahooValidator, browserElement, builderOf, sessionFormat });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { browserElement, yahooValidator, -yahooValidator, browserElement, builderOf, sessionFormat });
 
-			PathQueue.DisconnectSelection(variableToken, "cm\n");
+			PdfTokenWriter.Write(variableToken, "cm\n");
 
 			// Scales the unit square to width and height, applying the mirror signs. The height is
 			// negated so the image is not upside down in the y-down system.
-			PathQueue.ConnectRegistry(variableToken, new double[] { propStoreInstance * dataAvailable, 0, 0, -activeHandler * parentQuery, 0, 0 });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { propStoreInstance * dataAvailable, 0, 0, -activeHandler * parentQuery, 0, 0 });
 
-			PathQueue.DisconnectSelection(variableToken, "cm\n");
+			PdfTokenWriter.Write(variableToken, "cm\n");
 
-			PathQueue.DisconnectSelection(variableToken, rootSession + " Do\nQ\n");
+			PdfTokenWriter.Write(variableToken, rootSession + " Do\nQ\n");
 		}
 
 		/// <summary>
@@ -1383,13 +1383,13 @@ namespace Mivoza.Pdf.NetStandard
 
 			double browserElement = System.Math.Cos(System.Math.PI * captionHandle / 180);
 
-			PathQueue.DisconnectSelection(variableToken, "BT\n");
+			PdfTokenWriter.Write(variableToken, "BT\n");
 
-			PathQueue.ConnectRegistry(variableToken, new double[] { browserElement, yahooValidator, yahooValidator, -browserElement, propStoreMap, generatorAvailable });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { browserElement, yahooValidator, yahooValidator, -browserElement, propStoreMap, generatorAvailable });
 
-			PathQueue.DisconnectSelection(variableToken, "Tm\n");
+			PdfTokenWriter.Write(variableToken, "Tm\n");
 
-			PathQueue.DisconnectSelection(variableToken, rootSession.ToString() + " Tr\n");
+			PdfTokenWriter.Write(variableToken, rootSession.ToString() + " Tr\n");
 
 			SetCharacterSpacing(variableToken, userDataLength);
 		}
@@ -1399,9 +1399,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void SetTextRenderMode(System.IO.Stream variableToken, int rootSession)
 		{
-			PathQueue.UpdateActivator(variableToken, new long[] { rootSession });
+			PdfTokenWriter.WriteIntegers(variableToken, new long[] { rootSession });
 
-			PathQueue.DisconnectSelection(variableToken, "Tr\n");
+			PdfTokenWriter.Write(variableToken, "Tr\n");
 		}
 
 		/// <summary>
@@ -1414,35 +1414,35 @@ namespace Mivoza.Pdf.NetStandard
 
 			variableToken.Write(rootSession, 0, rootSession.Length);
 
-			PathQueue.DisconnectSelection(variableToken, "] TJ\n");
+			PdfTokenWriter.Write(variableToken, "] TJ\n");
 		}
 
 		internal static void SetWordSpacing(System.IO.Stream variableToken, double rootSession)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
 
-			PathQueue.DisconnectSelection(variableToken, "Tw\n");
+			PdfTokenWriter.Write(variableToken, "Tw\n");
 		}
 
 		internal static void MoveTextPosition(System.IO.Stream variableToken, double rootSession, double userDataLength)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession, userDataLength });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength });
 
-			PathQueue.DisconnectSelection(variableToken, "Td\n");
+			PdfTokenWriter.Write(variableToken, "Td\n");
 		}
 
 		internal static void SetFont(System.IO.Stream variableToken, string rootSession, double userDataLength)
 		{
-			PathQueue.DisconnectSelection(variableToken, rootSession + " ");
+			PdfTokenWriter.Write(variableToken, rootSession + " ");
 
-			PathQueue.ConnectRegistry(variableToken, new double[] { userDataLength });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { userDataLength });
 
-			PathQueue.DisconnectSelection(variableToken, "Tf\n");
+			PdfTokenWriter.Write(variableToken, "Tf\n");
 		}
 
 		internal static void EndText(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "ET\n");
+			PdfTokenWriter.Write(variableToken, "ET\n");
 		}
 
 		/// <summary>
@@ -1450,9 +1450,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void SetCharacterSpacing(System.IO.Stream variableToken, double rootSession)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
 
-			PathQueue.DisconnectSelection(variableToken, "Tc\n");
+			PdfTokenWriter.Write(variableToken, "Tc\n");
 		}
 
 		/// <summary>
@@ -1460,9 +1460,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void SetHorizontalScaling(System.IO.Stream variableToken, double rootSession)
 		{
-			PathQueue.ConnectRegistry(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
 
-			PathQueue.DisconnectSelection(variableToken, "Tz\n");
+			PdfTokenWriter.Write(variableToken, "Tz\n");
 		}
 
 		/// <summary>
@@ -1472,7 +1472,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			string gridRow = PdfSyntaxHelper.EscapeName(rootSession, rootSession.StartsWith("/"));
 
-			PathQueue.DisconnectSelection(variableToken, gridRow + " BMC\n");
+			PdfTokenWriter.Write(variableToken, gridRow + " BMC\n");
 		}
 
 		/// <summary>
@@ -1483,13 +1483,13 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			string inTransit = PdfSyntaxHelper.EscapeName(rootSession, rootSession.StartsWith("/"));
 
-			PathQueue.DisconnectSelection(variableToken, inTransit + " ");
+			PdfTokenWriter.Write(variableToken, inTransit + " ");
 
-			QueueSerializer mockIndex = new QueueSerializer(0, variableToken, new PdfNullSecurityHandler(), false);
+			PdfSaveContext mockIndex = new PdfSaveContext(0, variableToken, new PdfNullSecurityHandler(), false);
 
 			userDataLength.Save(mockIndex, 0);
 
-			PathQueue.DisconnectSelection(variableToken, " BDC\n");
+			PdfTokenWriter.Write(variableToken, " BDC\n");
 		}
 
 		/// <summary>
@@ -1497,12 +1497,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static void BeginOptionalContent(System.IO.Stream variableToken, string rootSession)
 		{
-			PathQueue.DisconnectSelection(variableToken, "/OC " + rootSession + " BDC\n");
+			PdfTokenWriter.Write(variableToken, "/OC " + rootSession + " BDC\n");
 		}
 
 		internal static void EndMarkedContent(System.IO.Stream variableToken)
 		{
-			PathQueue.DisconnectSelection(variableToken, "EMC\n");
+			PdfTokenWriter.Write(variableToken, "EMC\n");
 		}
 	}
 }

@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.NetStandard
                                         continue;
                                     }
                                     ushort imageFile = matchedGlyphs[buttonMenu];
-                                    SubstitutionLookup lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.CopyDatabase.ViewDeployment, requestTimeout) as SubstitutionLookup;
+                                    SubstitutionLookup lookupTable = System.Linq.Enumerable.ElementAtOrDefault(OrderToolbar.LookupList.ViewDeployment, requestTimeout) as SubstitutionLookup;
                                     if (lookupTable != null)
                                     {
                                         imageFile = (ushort)lookupTable.CheckNode((int)imageFile);

@@ -9,11 +9,11 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class FdfParser
     {
-        private PluginInfo fileParser;
+        private PdfFileParser fileParser;
 
         internal FdfParser(Stream inputStream)
         {
-            fileParser = new PluginInfo(inputStream);
+            fileParser = new PdfFileParser(inputStream);
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal PdfCosDictionary Catalog
         {
-            get { return fileParser.SearchDeployment; }
+            get { return fileParser.Catalog; }
         }
     }
 }

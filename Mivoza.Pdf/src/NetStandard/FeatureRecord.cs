@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// userDataLength is the absolute base that the record's offset is added to, not a length.
 		/// The record returns null when its type is not enabled in propStoreMap.
 		/// </summary>
-		internal static FeatureRecord CheckTreeNode(Stream variableToken, int rootSession, long userDataLength, PathContext propStoreMap)
+		internal static FeatureRecord CheckTreeNode(Stream variableToken, int rootSession, long userDataLength, OtfFeatureOptions propStoreMap)
 		{
 			long originalPos = variableToken.Position;
 			FeatureRecord table = new FeatureRecord();
@@ -79,14 +79,14 @@ namespace Mivoza.Pdf.NetStandard {
 			table.rootUserData = ClearStream( variableToken, ref table.isValid);
 
 			if (
-				(table.currentOptions == FeatureTag.containerInitialized && propStoreMap.HideOptions)
-				|| (table.currentOptions == FeatureTag.handlerDisposed && propStoreMap.RemoveConfig)
-				|| (table.currentOptions == FeatureTag.fontMap && propStoreMap.ResolveMemory)
-				|| (table.currentOptions == FeatureTag.activeTimer && propStoreMap.SortTextFile)
-				|| (table.currentOptions == FeatureTag.parentLine && propStoreMap.FreePlugin)
-				|| (table.currentOptions == FeatureTag.firstKeywords && propStoreMap.PublishDevice)
-				|| (table.currentOptions == FeatureTag.dataCount && propStoreMap.Uncheck)
-				|| table.currentOptions == FeatureTag.pathAvailable && propStoreMap.ListDevice)
+				(table.currentOptions == FeatureTag.containerInitialized && propStoreMap.HasLang)
+				|| (table.currentOptions == FeatureTag.handlerDisposed && propStoreMap.HasSalt)
+				|| (table.currentOptions == FeatureTag.fontMap && propStoreMap.HasDlig)
+				|| (table.currentOptions == FeatureTag.activeTimer && propStoreMap.HasRclt)
+				|| (table.currentOptions == FeatureTag.parentLine && propStoreMap.HasRlig)
+				|| (table.currentOptions == FeatureTag.firstKeywords && propStoreMap.HasCalt)
+				|| (table.currentOptions == FeatureTag.dataCount && propStoreMap.HasLiga)
+				|| table.currentOptions == FeatureTag.pathAvailable && propStoreMap.HasCswh)
 			{
 								// The position is saved so the caller can continue with the next
 								// sequential record after the seek below.

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
         internal FlateCompressor(System.IO.Stream variableToken)
         {
             this.variableToken = variableToken;
-            rootSession = new FlateCoder(variableToken, ProjectLayout.variableToken, ZlibCompressionLevel.activeHandler);
+            rootSession = new FlateCoder(variableToken, DeflateMode.Compress, ZlibCompressionLevel.activeHandler);
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             List<PdfTextGlyph> glyphs = new List<PdfTextGlyph>();
 
-            if (activator is TextFileOptions)
+            if (activator is PdfSingleByteEncoding)
             {
                 for (int i = 0; i < data.Length; i++)
                 {
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (!simpleType && pdfCosToUnicode != null)
             {
-                activator = new ToUnicodeEncoding(activator as TextFileOptions); // alter encoding
+                activator = new ToUnicodeEncoding(activator as PdfSingleByteEncoding); // alter encoding
                 ParseToUnicodeMap(pdfCosToUnicode);
             }
 
@@ -180,9 +180,9 @@ namespace Mivoza.Pdf.NetStandard
                 case "/AdobeStandardEncoding":
                 case "/WinAnsiEncoding":
                     if (differences)
-                        activator = new PluginFactory();
+                        activator = new PdfWinAnsiDifferencesEncoding();
                     else
-                        activator = SymbolLoader.FreePlugin;
+                        activator = PdfWinAnsiEncoding.FreePlugin;
                     break;
                 case "/PDFDocEncoding":
                     if (differences)
@@ -192,9 +192,9 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 case "/MacRomanEncoding":
                     if (differences)
-                        activator = new PcitureProvider();
+                        activator = new PdfMacRomanEncoding();
                     else
-                        activator = PcitureProvider.FreePlugin;
+                        activator = PdfMacRomanEncoding.FreePlugin;
                     break;
                 case "/UniGB-UCS2-H":
                 case "/UniGB-UCS2-V":
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 case "/90ms-RKSJ-H":
                 case "/90ms-RKSJ-V":
-                    activator = new StubSite();
+                    activator = new ShiftJisEncoding();
                     break;
             }
         }
@@ -326,13 +326,13 @@ namespace Mivoza.Pdf.NetStandard
             int CurrentDataLength = 0;
             int fieldsCounter = 0;
 
-            var reader = new OutlineService(dataStream);
+            var reader = new PdfObjectParser(dataStream);
 
             while (!finished)
             {
                 ConnectionStack type;
 
-                CurrentDataLength = reader.UpdateActivator.AllocateCommand(currentData, out type);
+                CurrentDataLength = reader.Lexer.ReadToken(currentData, out type);
 
                 if (CurrentDataLength < 0)
                 {
@@ -368,7 +368,7 @@ namespace Mivoza.Pdf.NetStandard
                                 outputData[outputDataIndex++] = 0x3E;
                             }
 
-                            CurrentDataLength = reader.UpdateActivator.AllocateCommand(currentData, out type); // get next data type
+                            CurrentDataLength = reader.Lexer.ReadToken(currentData, out type); // get next data type
                         }
 
                         if (type == ConnectionStack.nextVersion)
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         break;
                     case ConnectionStack.idCount:
-                        string tokenName = SymbolLoader.FreePlugin.HideOptions(currentData, 0, CurrentDataLength);
+                        string tokenName = PdfWinAnsiEncoding.FreePlugin.HideOptions(currentData, 0, CurrentDataLength);
                         if (tokenName == "beginbfchar")
                         {
                             bchar = true;
@@ -524,7 +524,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (dataSet)
                     {
-                        value = (value << 4) + ProcessLoader.BatchBuildMenu(buffer[i]);
+                        value = (value << 4) + PdfLexer.HexDigitValue(buffer[i]);
                         valueBytes++;
 
                         if (valueBytes == 4 && listMode)
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (dataSet)
                     {
-                        value = (value << 4) + ProcessLoader.BatchBuildMenu(buffer[i]);
+                        value = (value << 4) + PdfLexer.HexDigitValue(buffer[i]);
                         valueBytes++;
 
                         if (valueBytes == 4 && listMode)

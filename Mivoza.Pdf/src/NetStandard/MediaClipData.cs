@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
   internal class MediaClipData
   {
     private PdfCosDictionaryContainer dictionary;
-    private ProcessTree fileSpecification;
+    private PdfFileSpecification fileSpecification;
 
     internal MediaClipData()
     {
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
       }
     }
 
-    internal ProcessTree FileSpecification
+    internal PdfFileSpecification FileSpecification
     {
       get
       {
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard
         fileSpecification = value;
         // The clip keeps a reference to the specification's dictionary, not a copy.
         if (fileSpecification != null)
-          dictionary[Core.PdfNames.D] = fileSpecification.BatchBuildMenu;
+          dictionary[Core.PdfNames.D] = fileSpecification.Dictionary;
         else
           dictionary[Core.PdfNames.D] = null;
       }

@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// PDFDocEncoding (PDF 32000-1, Annex D) as a font encoding: Latin-1 with the codes 0x18-0x1F
 	/// and 0x80-0xA0 taken from the PDFDocEncoding table that PdfTokenConverter uses for text strings.
 	/// </summary>
-	internal class PdfDocEncoding : TextFileOptions
+	internal class PdfDocEncoding : PdfSingleByteEncoding
 	{
 		private static readonly PdfDocEncoding instance = new PdfDocEncoding();
 
@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.NetStandard
 			byte[] codes = new byte[256];
 			for (int code = 0; code < 256; code++)
 			{
-				this.propStoreInstance[code] = (byte)code;
+				this.codes[code] = (byte)code;
 				codes[code] = (byte)code;
 			}
 			// Single bytes never start with a byte order mark, so every code is read as PDFDocEncoding.
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				chars[code] = PdfTokenConverter.DecodeTextString(codes, code, 1)[0];
 			}
-			this.urlHandle = new string(chars);
+			this.characters = new string(chars);
 		}
 
 		/// <summary>

@@ -57,11 +57,11 @@ namespace Mivoza.Pdf.NetStandard
 				this.userDataLength = value;
 			}
 		}
-		internal long ProcessDrive(QueueSerializer variableToken, long rootSession)
+		internal long ProcessDrive(PdfSaveContext variableToken, long rootSession)
 		{
-			if (variableToken.NavigateMemory != this.propStoreMap)
+			if (variableToken.ContextId != this.propStoreMap)
 			{
-				this.propStoreMap = variableToken.NavigateMemory;
+				this.propStoreMap = variableToken.ContextId;
 				this.rootSession = rootSession;
 				rootSession += 1L;
 			}
@@ -69,47 +69,47 @@ namespace Mivoza.Pdf.NetStandard
 		}
 		public bool ProcessObject(object saveContext)
 		{
-			QueueSerializer queueSerializer = saveContext as QueueSerializer;
-			bool result = this.captionHandle != queueSerializer.NavigateMemory;
-			this.captionHandle = queueSerializer.NavigateMemory;
+			PdfSaveContext queueSerializer = saveContext as PdfSaveContext;
+			bool result = this.captionHandle != queueSerializer.ContextId;
+			this.captionHandle = queueSerializer.ContextId;
 			return result;
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumber(object saveContext, long objectNumber)
 		{
-			return this.ProcessDrive(saveContext as QueueSerializer, objectNumber);
+			return this.ProcessDrive(saveContext as PdfSaveContext, objectNumber);
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
 		{
-			this.propStoreMap = (saveContext as QueueSerializer).NavigateMemory;
+			this.propStoreMap = (saveContext as PdfSaveContext).ContextId;
 			this.rootSession = objectNumber;
 			return objectNumber += 1L;
 		}
-		internal override void Save(QueueSerializer saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			if (saveContext.NavigateMemory != this.generatorAvailable)
+			if (saveContext.ContextId != this.generatorAvailable)
 			{
-				this.generatorAvailable = saveContext.NavigateMemory;
-				saveContext.DetachDatabase[this.rootSession] = saveContext.InsertGroup.Position;
-				PathQueue.UpdateActivator(saveContext.InsertGroup, new long[]
+				this.generatorAvailable = saveContext.ContextId;
+				saveContext.Offsets[this.rootSession] = saveContext.Output.Position;
+				PdfTokenWriter.WriteIntegers(saveContext.Output, new long[]
 				{
 					this.rootSession
 				});
-				saveContext.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.parentValues, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.lastWrapper);
+				saveContext.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.parentValues, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.lastWrapper);
 				this.CloneDrive.Save(saveContext, this.rootSession);
-				saveContext.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.colorDisposed, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.colorSet);
+				saveContext.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.colorDisposed, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.colorSet);
 			}
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void Write(object saveContext, long objectNumber)
 		{
-			this.Save(saveContext as QueueSerializer, objectNumber);
+			this.Save(saveContext as PdfSaveContext, objectNumber);
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void WriteNoCheck(object saveContext, long objectNumber)
 		{
-			this.Save(saveContext as QueueSerializer, objectNumber);
+			this.Save(saveContext as PdfSaveContext, objectNumber);
 		}
 	}
 }

@@ -195,11 +195,11 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (fontDictionary != null)
                     {
-                        var layout = fontDictionary[PdfLibraryNames.TrueTypeParser] as PartitionLayout;
+                        var layout = fontDictionary[PdfLibraryNames.TrueTypeParser] as PdfCosNullHolder;
 
                         if (layout != null)
                         {
-                            var otfFont = layout.FormatTemplate as OtfFont;
+                            var otfFont = layout.Value as OtfFont;
 
                             // Identity-H fonts get a ToUnicode map so text can be extracted.
                             if (fontDictionary.AllocateControl("/Encoding", "") == "/Identity-H")
@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                     PdfCosStream fontFile = new PdfCosStream();
 
-                                    fontFile.InternalStream = ViewSettings.InsertGroup(fontData);
+                                    fontFile.InternalStream = PdfStreamFilters.Compress(fontData);
                                     fontFile[Mivoza.Pdf.Core.PdfNames.Filter] = Mivoza.Pdf.Core.PdfNames.FlateDecode;
                                     // Length1 records the uncompressed font size, which the
                                     // compressed stream alone does not give.
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.NetStandard
                                     {
                                         PdfCosStream cidSetStream = new PdfCosStream();
 
-                                        cidSetStream.InternalStream = ViewSettings.InsertGroup(cidSet);
+                                        cidSetStream.InternalStream = PdfStreamFilters.Compress(cidSet);
                                         cidSetStream[Mivoza.Pdf.Core.PdfNames.Filter] = Mivoza.Pdf.Core.PdfNames.FlateDecode;
 
                                         descriptor[Mivoza.Pdf.Core.PdfNames.CIDSet] = cidSetStream;

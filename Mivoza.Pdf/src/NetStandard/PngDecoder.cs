@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (chunkType == 0)
                     throw new PngDecodeException("Invalid PNG image, missing IEND chunk.");
 
-                if (chunkType == PluginCollection.Iend)
+                if (chunkType == PngChunkType.Iend)
                 {
                     done = false;
                     continue;
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 switch (chunkType)
                 {
-                    case PluginCollection.Ihdr:
+                    case PngChunkType.Ihdr:
                         this.width = decoder.UpdateActivator();
                         decodeParm[PdfNames.Columns] = new PdfCosNumber(this.width);
                         this.height = decoder.UpdateActivator();
@@ -101,12 +101,12 @@ namespace Mivoza.Pdf.NetStandard
                         interlaceMethod = (int)decoder.SaveToolbar(); // interlace method
                         break;
 
-                    case PluginCollection.Plte:
+                    case PngChunkType.Plte:
                         this.paletteStream = new PdfBlockStream();
                         CopyChunkData(input, buffer, chunkLength, this.paletteStream);
                         break;
 
-                    case PluginCollection.Idat:
+                    case PngChunkType.Idat:
                         PdfBlockStream tempStream = new PdfBlockStream();
 
                         while (chunkLength > 0)
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.NetStandard
                         tempStream.WriteTo(imageStream);
                         break;
 
-                    case PluginCollection.Trns:
+                    case PngChunkType.Trns:
                         this.alphaStream = new PdfBlockStream();
                         CopyChunkData(input, buffer, chunkLength, this.alphaStream);
                         break;
@@ -141,20 +141,20 @@ namespace Mivoza.Pdf.NetStandard
             imageStream.Position = 0;
 
             // decompress png image
-            PdfBlockStream streamIn = ViewSettings.NavigateMemory(imageStream);
+            PdfBlockStream streamIn = PdfStreamFilters.Decompress(imageStream);
 
             imageStream.SetLength(0, false);
 
             if (interlaceMethod == 0)
             {
-                ViewSettings.AllocateCommand(streamIn, decodeParm, imageStream);
+                PdfStreamFilters.DecodePredictor(streamIn, decodeParm, imageStream);
             }
             else
             {
                 int bytesPerPixel = (this.bitsPerComponent * (int)colors.Value + 7) / 8;
 
 				// unfilter content
-				PdfBlockStream decoded = ViewSettings.RemoveConfig(streamIn, this.width, this.height, bytesPerPixel, imageStream);
+				PdfBlockStream decoded = PdfStreamFilters.DecodeAdam7(streamIn, this.width, this.height, bytesPerPixel, imageStream);
 			}
         }
 
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.NetStandard
                     // index color type
 
                     PdfCosStream lookupTable = new PdfCosStream();
-                    lookupTable.InternalStream = ViewSettings.InsertGroup(this.paletteStream);
+                    lookupTable.InternalStream = PdfStreamFilters.Compress(this.paletteStream);
                     lookupTable[PdfNames.Filter] = PdfNames.FlateDecode;
 
                     PdfCosArray indexedColorSpace = new PdfCosArray();
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.NetStandard
 
             image[PdfNames.Filter] = PdfNames.FlateDecode;
 
-            image.InternalStream = ViewSettings.InsertGroup(imageStream);
+            image.InternalStream = PdfStreamFilters.Compress(imageStream);
 
             if (alphaImageStream != null)
             {
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.NetStandard
                     smask[PdfNames.Filter] = PdfNames.FlateDecode;
                     smask[PdfNames.Subtype] = PdfNames.Image;
                     smask[PdfNames.ColorSpace] = PdfNames.DeviceGray;
-                    smask.InternalStream = ViewSettings.InsertGroup(alphaImageStream);
+                    smask.InternalStream = PdfStreamFilters.Compress(alphaImageStream);
 
                     image[PdfNames.SMask] = smask;
                 }

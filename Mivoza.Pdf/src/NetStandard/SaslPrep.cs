@@ -18,31 +18,31 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			StringBuilder stringBuilder = new StringBuilder(input);
 			// Unassigned code points are checked on the raw input, before any removal or mapping.
-			if (SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.variableToken))
+			if (SaslPrep.ContainsAny(stringBuilder, SaslPrepTables.variableToken))
 			{
 				throw new ArgumentException("Password contains unassigned codepoints.");
 			}
 			// Characters in this set are dropped entirely, so the string can shrink, possibly to
 			// empty.
-			SaslPrep.RemoveAll(stringBuilder, ProcessInvoker.rootSession);
+			SaslPrep.RemoveAll(stringBuilder, SaslPrepTables.rootSession);
 			for (int i = 0; i < stringBuilder.Length; i++)
 			{
 				// Characters found in propStoreInstance become a plain space here. The same set is
 				// checked again after normalisation, so only characters that normalisation itself
 				// produces can fail that check.
-				if (Array.IndexOf<char>(ProcessInvoker.propStoreInstance, stringBuilder[i]) != -1)
+				if (Array.IndexOf<char>(SaslPrepTables.propStoreInstance, stringBuilder[i]) != -1)
 				{
 					stringBuilder[i] = ' ';
 				}
 			}
 			// The prohibited and direction checks below run on the normalised text, not the input.
 			stringBuilder = new StringBuilder(UnicodeNormalizer.NormalizeNfkc(stringBuilder.ToString()));
-			if (SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.propStoreInstance) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.activeHandler) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.parentQuery) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.dataAvailable) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.nextContainer) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.categoryHandle) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.idCount) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.parentGenerator) || SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.generatorLength))
+			if (SaslPrep.ContainsAny(stringBuilder, SaslPrepTables.propStoreInstance) || SaslPrep.ContainsAny(stringBuilder, SaslPrepTables.activeHandler) || SaslPrep.ContainsAny(stringBuilder, SaslPrepTables.parentQuery) || SaslPrep.ContainsAny(stringBuilder, SaslPrepTables.dataAvailable) || SaslPrep.ContainsAny(stringBuilder, SaslPrepTables.nextContainer) || SaslPrep.ContainsAny(stringBuilder, SaslPrepTables.categoryHandle) || SaslPrep.ContainsAny(stringBuilder, SaslPrepTables.idCount) || SaslPrep.ContainsAny(stringBuilder, SaslPrepTables.parentGenerator) || SaslPrep.ContainsAny(stringBuilder, SaslPrepTables.generatorLength))
 			{
 				throw new ArgumentException("Password contains prohibited characters.");
 			}
-			bool flag = SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.filterList);
-			bool flag2 = SaslPrep.ContainsAny(stringBuilder, ProcessInvoker.firstUri);
+			bool flag = SaslPrep.ContainsAny(stringBuilder, SaslPrepTables.filterList);
+			bool flag2 = SaslPrep.ContainsAny(stringBuilder, SaslPrepTables.firstUri);
 			if (flag && flag2)
 			{
 				throw new ArgumentException("Password contains an invalid combination or LTR and RTL characters.");
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
 			// range.
 			if (flag)
 			{
-				if (!SaslPrep.ContainsAny(stringBuilder[0], ProcessInvoker.filterList) || !SaslPrep.ContainsAny(stringBuilder[stringBuilder.Length - 1], ProcessInvoker.filterList))
+				if (!SaslPrep.ContainsAny(stringBuilder[0], SaslPrepTables.filterList) || !SaslPrep.ContainsAny(stringBuilder[stringBuilder.Length - 1], SaslPrepTables.filterList))
 				{
 					throw new ArgumentException("Password contains an invalid combination or LTR and RTL characters.");
 				}

@@ -17,8 +17,8 @@ namespace Mivoza.Pdf.NetStandard
         TiffCompression compressionType;
         int predictor;
 
-        IconService writer;
-        Dictionary<ActivityAttribute, TextFileScope> Entries = new Dictionary<ActivityAttribute, TextFileScope>();
+        TiffByteOrderReader writer;
+        Dictionary<ActivityAttribute, TiffDirectoryEntry> Entries = new Dictionary<ActivityAttribute, TiffDirectoryEntry>();
         uint[] stripOffsets;
         uint[] stripByteCounts;
 
@@ -29,13 +29,13 @@ namespace Mivoza.Pdf.NetStandard
         uint[] minSampleValue;
         bool alphaHasTransparency;
 
-        internal TiffFrame(IconService w, bool r)
+        internal TiffFrame(TiffByteOrderReader w, bool r)
         {
             writer = w;
             useTable = r;
         }
 
-        internal Dictionary<ActivityAttribute, TextFileScope> Tags
+        internal Dictionary<ActivityAttribute, TiffDirectoryEntry> Tags
         {
             get
             {
@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (Entries.ContainsKey(ActivityAttribute.nodeCollection))
                 {
-                    TextFileScope specMax = Entries[ActivityAttribute.lockEnabled];
+                    TiffDirectoryEntry specMax = Entries[ActivityAttribute.lockEnabled];
                     if (specMax.InsertGroup != 1 && !IsWithinStream(specMax.JoinProcess, 2L * specMax.InsertGroup))
                     {
                         return;
@@ -219,21 +219,21 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        long r = writer.JoinProcess.Seek(specMax.JoinProcess, SeekOrigin.Begin);
+                        long r = writer.BaseStream.Seek(specMax.JoinProcess, SeekOrigin.Begin);
                         for (int i = 0; i < positionsMax.Length; i++)
                         {
                             if (specMax.SaveToolbar == Control.userDataLength)
                             {
-                                positionsMax[i] = writer.DisposeSymbol();
+                                positionsMax[i] = writer.ReadLong();
                             }
                             else
                             {
-                                positionsMax[i] = writer.ConnectRegistry();
+                                positionsMax[i] = writer.ReadShort();
                             }
                         }
                     }
 
-                    TextFileScope specMin = Entries[ActivityAttribute.nodeCollection];
+                    TiffDirectoryEntry specMin = Entries[ActivityAttribute.nodeCollection];
                     if (specMin.InsertGroup != 1 && !IsWithinStream(specMin.JoinProcess, 2L * specMin.InsertGroup))
                     {
                         return;
@@ -246,16 +246,16 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        long r = writer.JoinProcess.Seek(specMin.JoinProcess, SeekOrigin.Begin);
+                        long r = writer.BaseStream.Seek(specMin.JoinProcess, SeekOrigin.Begin);
                         for (int i = 0; i < positionsMin.Length; i++)
                         {
                             if (specMin.SaveToolbar == Control.userDataLength)
                             {
-                                positionsMin[i] = writer.DisposeSymbol();
+                                positionsMin[i] = writer.ReadLong();
                             }
                             else
                             {
-                                positionsMin[i] = writer.ConnectRegistry();
+                                positionsMin[i] = writer.ReadShort();
                             }
                         }
                     }
@@ -273,8 +273,8 @@ namespace Mivoza.Pdf.NetStandard
                             return;
                         }
                         byte[] temp = new byte[positionsMin[i]];
-                        writer.JoinProcess.Seek(positionsMax[i], SeekOrigin.Begin);
-                        if (writer.JoinProcess.Read(temp, 0, temp.Length) != temp.Length)
+                        writer.BaseStream.Seek(positionsMax[i], SeekOrigin.Begin);
+                        if (writer.BaseStream.Read(temp, 0, temp.Length) != temp.Length)
                         {
                             return;
                         }
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (Entries.ContainsKey(ActivityAttribute.nextVersion))
                 {
-                    TextFileScope specOffsets = Entries[ActivityAttribute.generatorLength];
+                    TiffDirectoryEntry specOffsets = Entries[ActivityAttribute.generatorLength];
                     if (specOffsets.InsertGroup != 1 && !IsWithinStream(specOffsets.JoinProcess, 2L * specOffsets.InsertGroup))
                     {
                         stripOffsets = null;
@@ -305,21 +305,21 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        long re = writer.JoinProcess.Seek(specOffsets.JoinProcess, SeekOrigin.Begin);
+                        long re = writer.BaseStream.Seek(specOffsets.JoinProcess, SeekOrigin.Begin);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             if (specOffsets.SaveToolbar == Control.userDataLength)
                             {
-                                stripOffsets[i] = writer.DisposeSymbol();
+                                stripOffsets[i] = writer.ReadLong();
                             }
                             else
                             {
-                                stripOffsets[i] = writer.ConnectRegistry();
+                                stripOffsets[i] = writer.ReadShort();
                             }
                         }
                     }
 
-                    TextFileScope specCounts = Entries[ActivityAttribute.nextVersion];
+                    TiffDirectoryEntry specCounts = Entries[ActivityAttribute.nextVersion];
                     if (specCounts.InsertGroup != 1 && !IsWithinStream(specCounts.JoinProcess, 2L * specCounts.InsertGroup))
                     {
                         stripOffsets = null;
@@ -333,16 +333,16 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        long reb = writer.JoinProcess.Seek(specCounts.JoinProcess, SeekOrigin.Begin);
+                        long reb = writer.BaseStream.Seek(specCounts.JoinProcess, SeekOrigin.Begin);
                         for (int i = 0; i < stripByteCounts.Length; i++)
                         {
                             if (specCounts.SaveToolbar == Control.userDataLength)
                             {
-                                stripByteCounts[i] = writer.DisposeSymbol();
+                                stripByteCounts[i] = writer.ReadLong();
                             }
                             else
                             {
-                                stripByteCounts[i] = writer.ConnectRegistry();
+                                stripByteCounts[i] = writer.ReadShort();
                             }
                         }
                     }
@@ -369,8 +369,8 @@ namespace Mivoza.Pdf.NetStandard
                         return;
                     }
                     byte[] stripBytes = new byte[stripByteCounts[i]];
-                    long re = writer.JoinProcess.Seek(stripOffsets[i], SeekOrigin.Begin);
-                    if (writer.JoinProcess.Read(stripBytes, 0, stripBytes.Length) != stripBytes.Length)
+                    long re = writer.BaseStream.Seek(stripOffsets[i], SeekOrigin.Begin);
+                    if (writer.BaseStream.Read(stripBytes, 0, stripBytes.Length) != stripBytes.Length)
                     {
                         return;
                     }
@@ -382,36 +382,36 @@ namespace Mivoza.Pdf.NetStandard
 
         private bool IsWithinStream(long offset, long length)
         {
-            return offset >= 0 && length >= 0 && length <= writer.JoinProcess.Length - offset;
+            return offset >= 0 && length >= 0 && length <= writer.BaseStream.Length - offset;
         }
 
         internal void ReadColorMap()
         {
             if (Entries.ContainsKey(ActivityAttribute.childUri))
             {
-                TextFileScope map = Entries[ActivityAttribute.childUri];
+                TiffDirectoryEntry map = Entries[ActivityAttribute.childUri];
                 colorChannels = new byte[map.InsertGroup];
 
                 int colors = (int)map.InsertGroup / 3;
-                long re = writer.JoinProcess.Seek(map.JoinProcess, SeekOrigin.Begin);
+                long re = writer.BaseStream.Seek(map.JoinProcess, SeekOrigin.Begin);
                 byte[] temp = new byte[2];
                 for (int i = 0; i < colors; i++)
                 {
-                    writer.JoinProcess.Read(temp, 0, temp.Length);
+                    writer.BaseStream.Read(temp, 0, temp.Length);
                     int hx = 256 * temp[0] + temp[1];
                     colorChannels[3 * i] = hx > 255 ? (byte)((255 * hx) / 65535.0 + 0.5) : (byte)hx;
                 }
 
                 for (int i = 0; i < colors; i++)
                 {
-                    int red = writer.JoinProcess.Read(temp, 0, temp.Length);
+                    int red = writer.BaseStream.Read(temp, 0, temp.Length);
                     int hx = 256 * temp[0] + temp[1];
                     colorChannels[3 * i + 1] = hx > 255 ? (byte)((255 * hx) / 65535.0 + 0.5) : (byte)hx;
                 }
 
                 for (int i = 0; i < colors; i++)
                 {
-                    writer.JoinProcess.Read(temp, 0, temp.Length);
+                    writer.BaseStream.Read(temp, 0, temp.Length);
                     int hx = 256 * temp[0] + temp[1];
                     colorChannels[3 * i + 2] = hx > 255 ? (byte)((255 * hx) / 65535.0 + 0.5) : (byte)hx;
                 }
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             if (Entries.ContainsKey(ActivityAttribute.generatorAvailable))
             {
-                TextFileScope specBps = Entries[ActivityAttribute.generatorAvailable];
+                TiffDirectoryEntry specBps = Entries[ActivityAttribute.generatorAvailable];
                 if (specBps.InsertGroup == 1)
                 {
                     bitsPerSample = new uint[1];
@@ -430,17 +430,17 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    long re = writer.JoinProcess.Seek(specBps.JoinProcess, SeekOrigin.Begin);
+                    long re = writer.BaseStream.Seek(specBps.JoinProcess, SeekOrigin.Begin);
                     bitsPerSample = new uint[specBps.InsertGroup];
                     for (int i = 0; i < specBps.InsertGroup; i++)
                     {
                         if (specBps.SaveToolbar == Control.rootSession)
                         {
-                            bitsPerSample[i] = writer.ConnectRegistry();
+                            bitsPerSample[i] = writer.ReadShort();
                         }
                         else
                         {
-                            bitsPerSample[i] = writer.DisposeSymbol();
+                            bitsPerSample[i] = writer.ReadLong();
                         }
                     }
                 }
@@ -451,7 +451,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             if (Entries.ContainsKey(ActivityAttribute.timerHandle))
             {
-                TextFileScope specBps = Entries[ActivityAttribute.timerHandle];
+                TiffDirectoryEntry specBps = Entries[ActivityAttribute.timerHandle];
                 if (specBps.InsertGroup == 1)
                 {
                     minSampleValue = new uint[1];
@@ -459,17 +459,17 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    long re = writer.JoinProcess.Seek(specBps.JoinProcess, SeekOrigin.Begin);
+                    long re = writer.BaseStream.Seek(specBps.JoinProcess, SeekOrigin.Begin);
                     minSampleValue = new uint[specBps.InsertGroup];
                     for (int i = 0; i < specBps.InsertGroup; i++)
                     {
                         if (specBps.SaveToolbar == Control.rootSession)
                         {
-                            minSampleValue[i] = writer.ConnectRegistry();
+                            minSampleValue[i] = writer.ReadShort();
                         }
                         else
                         {
-                            minSampleValue[i] = writer.DisposeSymbol();
+                            minSampleValue[i] = writer.ReadLong();
                         }
                     }
                 }
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal PdfCosStream ReadImageObject(bool IsSMaskStream)
         {
-            TextFileScope hd = null;
+            TiffDirectoryEntry hd = null;
             photometricType = ConfigSerializer.variableToken;
             if (!Entries.ContainsKey(ActivityAttribute.urlHandle))
             {
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.NetStandard
             photometricType = (ConfigSerializer)hd.JoinProcess;
 
             compressionType = TiffCompression.variableToken;
-            TextFileScope compEntry;
+            TiffDirectoryEntry compEntry;
             if (Entries.ContainsKey(ActivityAttribute.captionHandle))
             {
                 compEntry = Entries[ActivityAttribute.captionHandle];
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             predictor = 1;
-            TextFileScope predEntry;
+            TiffDirectoryEntry predEntry;
             if (Entries.ContainsKey(ActivityAttribute.timerSet))
             {
                 predEntry = Entries[ActivityAttribute.timerSet];
@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             PdfCosStream baseStream = new PdfCosStream();
                             baseStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                            baseStream.InternalStream = ViewSettings.InsertGroup(new MemoryStream(colorChannels));
+                            baseStream.InternalStream = PdfStreamFilters.Compress(new MemoryStream(colorChannels));
                             PdfCosArray indexedColorSpaceArr = new PdfCosArray();
                             indexedColorSpaceArr.Add(PdfNames.Indexed);
                             indexedColorSpaceArr.Add(PdfNames.DeviceRGB);
@@ -567,7 +567,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             else
             {
-                PdfDeferredStream lazyStream = new PdfDeferredStream(writer.JoinProcess, minSampleValue != null ? false : isSMask);
+                PdfDeferredStream lazyStream = new PdfDeferredStream(writer.BaseStream, minSampleValue != null ? false : isSMask);
                 lazyStream.activeHandler += new ConfigStack(DecodeImageStrips);
                 imgobj = lazyStream;
             }
@@ -619,7 +619,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                             }
                             decoder.Position = 0;
-                            imgobj.InternalStream = ViewSettings.InsertGroup(decoder);
+                            imgobj.InternalStream = PdfStreamFilters.Compress(decoder);
                         }
                         imgobj[PdfNames.Filter] = PdfNames.FlateDecode;
                     }
@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.NetStandard
                             int i = 0;
                             while (i < stripsData.Count)
                             {
-                                PdfBlockStream sb = ViewSettings.NavigateMemory(new MemoryStream(stripsData[i]));
+                                PdfBlockStream sb = PdfStreamFilters.Decompress(new MemoryStream(stripsData[i]));
                                 if (minSampleValue != null)
                                 {
                                     sb = this.DecodeImageStrips(sb, photometric, alphaStream);
@@ -643,7 +643,7 @@ namespace Mivoza.Pdf.NetStandard
                                 i++;
                             }
                             decoder.Position = 0;
-                            imgobj.InternalStream = ViewSettings.InsertGroup(decoder);
+                            imgobj.InternalStream = PdfStreamFilters.Compress(decoder);
                         }
                         imgobj[PdfNames.Filter] = PdfNames.FlateDecode;
                     }
@@ -661,18 +661,18 @@ namespace Mivoza.Pdf.NetStandard
                             parms2[PdfNames.Columns] = imgobj[PdfNames.Width];
                             parms2[PdfNames.Predictor] = new PdfCosNumber(2);
 
-                            LzwCoder p0_decoder = new LzwCoder((PdfCosDictionary)null);
+                            LzwCodec p0_decoder = new LzwCodec((PdfCosDictionary)null);
                             int i = 0;
                             while (i < stripsData.Count)
                             {
-                                p0_decoder.InsertGroup(null, false);
+                                p0_decoder.Initialize(null, false);
                                 PdfBlockStream sb = p0_decoder.Decode(new MemoryStream(stripsData[i]));
                                 if (predictorValue == 2)
                                 {
                                     PdfBlockStream temp
                                         = new PdfBlockStream();
-                                    ViewSettings
-                                        .AllocateCommand(sb, parms2, temp);
+                                    PdfStreamFilters
+                                        .DecodePredictor(sb, parms2, temp);
                                     sb = temp;
                                 }
                                 if (minSampleValue != null)
@@ -703,7 +703,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             else
                             {
-                                imgobj.InternalStream = ViewSettings.InsertGroup(decoder);
+                                imgobj.InternalStream = PdfStreamFilters.Compress(decoder);
                             }
                         }
                         break;
@@ -776,7 +776,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosStream smask = null;
                 if (useTable)
                 {
-                    PdfDeferredStream lazyMask = new PdfDeferredStream(writer.JoinProcess, isSMask);
+                    PdfDeferredStream lazyMask = new PdfDeferredStream(writer.BaseStream, isSMask);
                     lazyMask.activeHandler += new ConfigStack(DecodeImageSMaskStrips);
                     smask = lazyMask;
                 }
@@ -794,7 +794,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (!useTable)
                 {
-                    smask.InternalStream = ViewSettings.InsertGroup(alphaStream);
+                    smask.InternalStream = PdfStreamFilters.Compress(alphaStream);
                 }
 
                 imgobj[PdfNames.SMask] = smask;
@@ -849,7 +849,7 @@ namespace Mivoza.Pdf.NetStandard
             return sb;
         }
 
-        void DecodeImageStrips(System.IO.Stream val, QueueSerializer output, long user_obj)
+        void DecodeImageStrips(System.IO.Stream val, PdfSaveContext output, long user_obj)
         {
             ReadStripInformation();
 
@@ -862,7 +862,7 @@ namespace Mivoza.Pdf.NetStandard
             byte[] externalData = new byte[5242880];
 
             System.IO.MemoryStream memoryStream = new System.IO.MemoryStream(externalData);
-            FlateCoder compressor = new FlateCoder(memoryStream, ProjectLayout.variableToken, ZlibCompressionLevel.activeHandler);
+            FlateCoder compressor = new FlateCoder(memoryStream, DeflateMode.Compress, ZlibCompressionLevel.activeHandler);
 
             int size = 0; int cnt = 0;
 
@@ -870,11 +870,11 @@ namespace Mivoza.Pdf.NetStandard
             {
                 case TiffCompression.variableToken:
                     {
-                        output.AllocateCommand.SearchSymbol((int)user_obj, 0);
+                        output.SecurityHandler.SearchSymbol((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
-                            ServerInvoker reader = new ServerInvoker(val, stripByteCounts[i]);
+                            SubStream reader = new SubStream(val, stripByteCounts[i]);
                             size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             while (size > 0)
                             {
@@ -889,13 +889,13 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                                     memoryStream.Position = 0;
                                     compressor.Write(encodedBuffer, 0, cnt);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 }
                                 else
                                 {
                                     memoryStream.Position = 0;
                                     int decodedCount = compressor.Write(unencodedBuffer, 0, size);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 }
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
@@ -904,8 +904,8 @@ namespace Mivoza.Pdf.NetStandard
                         compressor.Finish();
                         compressor.Close();
 
-                        output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
-                        output.AllocateCommand.FormatEditor(output.InsertGroup);
+                        output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
+                        output.SecurityHandler.FormatEditor(output.Output);
                     }
                     break;
                 case TiffCompression.propStoreInstance:
@@ -916,13 +916,13 @@ namespace Mivoza.Pdf.NetStandard
                         Mivoza.Pdf.Core.PdfMemoryStream stripsStream = new Mivoza.Pdf.Core.PdfMemoryStream(8388608);
 
                         FlateCoder stripDecoder =
-                            new FlateCoder(stripsStream, ProjectLayout.rootSession, ZlibCompressionLevel.activeHandler);
+                            new FlateCoder(stripsStream, DeflateMode.Decompress, ZlibCompressionLevel.activeHandler);
 
-                        output.AllocateCommand.SearchSymbol((int)user_obj, 0);
+                        output.SecurityHandler.SearchSymbol((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
-                            ServerInvoker reader = new ServerInvoker(val, stripByteCounts[i]);
+                            SubStream reader = new SubStream(val, stripByteCounts[i]);
                             size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             while (size > 0)
                             {
@@ -944,13 +944,13 @@ namespace Mivoza.Pdf.NetStandard
 
                                     memoryStream.Position = 0;
                                     compressor.Write(encodedBuffer, 0, cnt);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 }
                                 else
                                 {
                                     memoryStream.Position = 0;
                                     compressor.Write(outbuff, 0, (int)outcount);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 }
 
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
@@ -976,21 +976,21 @@ namespace Mivoza.Pdf.NetStandard
                                     memoryStream.Position = 0;
 
                                     int decodedCount = compressor.Write(encodedBuffer, 0, cnt);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 }
                                 else
                                 {
                                     memoryStream.Position = 0;
                                     int decodedCount = compressor.Write(outbuff, 0, (int)outcount);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 }
                             }
                         }
                         memoryStream.Position = 0;
                         compressor.Finish();
                         compressor.Close();
-                        output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
-                        output.AllocateCommand.FormatEditor(output.InsertGroup);
+                        output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
+                        output.SecurityHandler.FormatEditor(output.Output);
                     }
                     break;
                 case TiffCompression.generatorAvailable:
@@ -999,8 +999,8 @@ namespace Mivoza.Pdf.NetStandard
                         long outcount = 0;
                         System.IO.MemoryStream unencoded_stream = new System.IO.MemoryStream(unencodedBuffer);
                         Mivoza.Pdf.Core.PdfMemoryStream encoded_stream = new Mivoza.Pdf.Core.PdfMemoryStream(8388608);
-                        LzwCoder p0_decoder =
-                        new LzwCoder((PdfCosDictionary)null, true);
+                        LzwCodec p0_decoder =
+                        new LzwCodec((PdfCosDictionary)null, true);
                         int[] predictorState = new int[4];
                         int row = 0;
                         int col = 0;
@@ -1019,16 +1019,16 @@ namespace Mivoza.Pdf.NetStandard
                             bps++;
                         int width = ImageWidth;
 
-                        output.AllocateCommand.SearchSymbol((int)user_obj, 0);
+                        output.SecurityHandler.SearchSymbol((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             predictorState[0] = predictorState[1] = predictorState[2] = predictorState[3] = 0;
                             row = 0;
                             col = 0;
-                            p0_decoder.InsertGroup(null, true);
-                            p0_decoder.DetachDatabase();
+                            p0_decoder.Initialize(null, true);
+                            p0_decoder.LoadState();
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
-                            ServerInvoker reader = new ServerInvoker(val, stripByteCounts[i]);
+                            SubStream reader = new SubStream(val, stripByteCounts[i]);
                             size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             while (size > 0)
                             {
@@ -1070,13 +1070,13 @@ namespace Mivoza.Pdf.NetStandard
                                     memoryStream.Position = 0;
 
                                     int decodedCount = compressor.Write(encodedBuffer, 0, cnt);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 }
                                 else
                                 {
                                     memoryStream.Position = 0;
                                     compressor.Write(outbuff, 0, (int)outcount);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 }
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
@@ -1084,8 +1084,8 @@ namespace Mivoza.Pdf.NetStandard
                         memoryStream.Position = 0;
                         compressor.Finish();
                         compressor.Close();
-                        output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
-                        output.AllocateCommand.FormatEditor(output.InsertGroup);
+                        output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
+                        output.SecurityHandler.FormatEditor(output.Output);
                     }
                     break;
                 case TiffCompression.rootSession:
@@ -1106,22 +1106,22 @@ namespace Mivoza.Pdf.NetStandard
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
-                            ServerInvoker reader = new ServerInvoker(val, stripByteCounts[i]);
+                            SubStream reader = new SubStream(val, stripByteCounts[i]);
                             p0_decoder.Decode(reader).WriteTo(sb);
                         }
                         sb.Position = 0;
 
                         CcittEncoder ccittEncoder = new Mivoza.Pdf.Core.Filters.CcittEncoder(ImageWidth, ImageLength, sb, (this.photometricType == ConfigSerializer.variableToken));
                         sb = (PdfBlockStream)ccittEncoder.Encode();
-                        sb = (PdfBlockStream)output.AllocateCommand.SearchView(sb, (int)user_obj, 0);
+                        sb = (PdfBlockStream)output.SecurityHandler.SearchView(sb, (int)user_obj, 0);
 
-                        sb.WriteTo(output.InsertGroup);
+                        sb.WriteTo(output.Output);
                     }
                     break;
             }
         }
 
-        void DecodeImageSMaskStrips(System.IO.Stream val, QueueSerializer output, long user_obj)
+        void DecodeImageSMaskStrips(System.IO.Stream val, PdfSaveContext output, long user_obj)
         {
             if (stripOffsets == null)
             {
@@ -1138,7 +1138,7 @@ namespace Mivoza.Pdf.NetStandard
             byte[] externalData = new byte[90000];
 
             System.IO.MemoryStream memoryStream = new System.IO.MemoryStream(externalData);
-            FlateCoder compressor = new FlateCoder(memoryStream, ProjectLayout.variableToken, ZlibCompressionLevel.activeHandler);
+            FlateCoder compressor = new FlateCoder(memoryStream, DeflateMode.Compress, ZlibCompressionLevel.activeHandler);
 
             int size = 0;
 
@@ -1146,11 +1146,11 @@ namespace Mivoza.Pdf.NetStandard
             {
                 case TiffCompression.variableToken:
                     {
-                        output.AllocateCommand.SearchSymbol((int)user_obj, 0);
+                        output.SecurityHandler.SearchSymbol((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
-                            ServerInvoker reader = new ServerInvoker(val, stripByteCounts[i]);
+                            SubStream reader = new SubStream(val, stripByteCounts[i]);
                             size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
 
                             while (size > 0)
@@ -1163,7 +1163,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 memoryStream.Position = 0;
                                 int decodedCount = compressor.Write(encodedBuffer, 0, localPosition);
-                                output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
                         }
@@ -1171,8 +1171,8 @@ namespace Mivoza.Pdf.NetStandard
                         memoryStream.Position = 0;
                         compressor.Finish();
                         compressor.Close();
-                        output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
-                        output.AllocateCommand.FormatEditor(output.InsertGroup);
+                        output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
+                        output.SecurityHandler.FormatEditor(output.Output);
                     }
                     break;
                 case TiffCompression.propStoreInstance:
@@ -1183,13 +1183,13 @@ namespace Mivoza.Pdf.NetStandard
                         Mivoza.Pdf.Core.PdfMemoryStream stripsStream = new Mivoza.Pdf.Core.PdfMemoryStream(8388608);
 
                         FlateCoder stripDecoder =
-                            new FlateCoder(stripsStream, ProjectLayout.rootSession, ZlibCompressionLevel.activeHandler);
+                            new FlateCoder(stripsStream, DeflateMode.Decompress, ZlibCompressionLevel.activeHandler);
 
-                        output.AllocateCommand.SearchSymbol((int)user_obj, 0);
+                        output.SecurityHandler.SearchSymbol((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
-                            ServerInvoker reader = new ServerInvoker(val, stripByteCounts[i]);
+                            SubStream reader = new SubStream(val, stripByteCounts[i]);
                             size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
 
                             while (size > 0)
@@ -1206,7 +1206,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                                 memoryStream.Position = 0;
                                 decodedCount = compressor.Write(encodedBuffer, 0, localPosition);
-                                output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
                             stripsStream.Position = 0;
@@ -1226,14 +1226,14 @@ namespace Mivoza.Pdf.NetStandard
 
                                 memoryStream.Position = 0;
                                 int decodedCount = compressor.Write(encodedBuffer, 0, localPosition);
-                                output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                             }
                         }
                         memoryStream.Position = 0;
                         compressor.Finish();
                         compressor.Close();
-                        output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
-                        output.AllocateCommand.FormatEditor(output.InsertGroup);
+                        output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
+                        output.SecurityHandler.FormatEditor(output.Output);
                     }
                     break;
                 case TiffCompression.generatorAvailable:
@@ -1242,8 +1242,8 @@ namespace Mivoza.Pdf.NetStandard
                         long outcount = 0;
                         System.IO.MemoryStream unencoded_stream = new System.IO.MemoryStream(unencodedBuffer);
                         Mivoza.Pdf.Core.PdfMemoryStream encoded_stream = new Mivoza.Pdf.Core.PdfMemoryStream(8388608);
-                        LzwCoder p0_decoder =
-                               new LzwCoder((PdfCosDictionary)null, true);
+                        LzwCodec p0_decoder =
+                               new LzwCodec((PdfCosDictionary)null, true);
                         int[] predictorState = new int[4];
                         int row = 0;
                         int col = 0;
@@ -1252,16 +1252,16 @@ namespace Mivoza.Pdf.NetStandard
                             bps++;
                         int width = ImageWidth;
 
-                        output.AllocateCommand.SearchSymbol((int)user_obj, 0);
+                        output.SecurityHandler.SearchSymbol((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             predictorState[0] = predictorState[1] = predictorState[2] = predictorState[3] = 0;
                             row = 0;
                             col = 0;
-                            p0_decoder.InsertGroup(null, true);
-                            p0_decoder.DetachDatabase();
+                            p0_decoder.Initialize(null, true);
+                            p0_decoder.LoadState();
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
-                            ServerInvoker reader = new ServerInvoker(val, stripByteCounts[i]);
+                            SubStream reader = new SubStream(val, stripByteCounts[i]);
                             size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             while (size > 0)
                             {
@@ -1295,15 +1295,15 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                                 memoryStream.Position = 0;
                                 int decodedCount = compressor.Write(encodedBuffer, 0, localPosition);
-                                output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
                         }
                         memoryStream.Position = 0;
                         compressor.Finish();
                         compressor.Close();
-                        output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
-                        output.AllocateCommand.FormatEditor(output.InsertGroup);
+                        output.SecurityHandler.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.Output);
+                        output.SecurityHandler.FormatEditor(output.Output);
                     }
                     break;
             }

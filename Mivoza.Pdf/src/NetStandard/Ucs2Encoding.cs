@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Seeds codes 0 to 255 from the base encoding, each marked one byte long. Later
         /// RemoveConfig calls overwrite these entries.
         /// </summary>
-        internal ToUnicodeEncoding(TextFileOptions baseEncoding)
+        internal ToUnicodeEncoding(PdfSingleByteEncoding baseEncoding)
             : this()
         {
             if (baseEncoding != null)

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.PdfFunctions {
             }
             program = new List<Operation>();
             byte[] buffer = new byte[64];
-            ProcessLoader lexer = new ProcessLoader(((PdfCosStream)SaveToolbar).DecodedStream);
+            PdfLexer lexer = new PdfLexer(((PdfCosStream)SaveToolbar).DecodedStream);
             bool success = ParseBlock(program, lexer, buffer);
             if (program.Count == 1) {
                if (program[0].Type == OperationType.Block) {
@@ -124,14 +124,14 @@ namespace Mivoza.Pdf.PdfFunctions {
 
             return output;
          }
-         bool ParseBlock(List<Operation> block, ProcessLoader lexer, byte[] buffer) {
+         bool ParseBlock(List<Operation> block, PdfLexer lexer, byte[] buffer) {
             bool success = true;
             int length = 0;
             ConnectionStack tokenType = ConnectionStack.activeHandler;
             Operation operation = null;
 
             while (success) {
-               length = lexer.AllocateCommand(buffer, out tokenType);
+               length = lexer.ReadToken(buffer, out tokenType);
                if (length < 0) {
                   success = false;
                   break;
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.PdfFunctions {
                      block.Add(operation);
                      return true;
                   case ConnectionStack.idCount:
-                     string name = SymbolLoader.FreePlugin.HideOptions(buffer, 0, length);
+                     string name = PdfWinAnsiEncoding.FreePlugin.HideOptions(buffer, 0, length);
                      int operatorIndex = Array.IndexOf(operatorNames, name);
                      if (operatorIndex < 0) {
                         success = false;
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.PdfFunctions {
             }
             return success;
          }
-         bool ParseFlatProgram(ProcessLoader lexer, byte[] buffer) {
+         bool ParseFlatProgram(PdfLexer lexer, byte[] buffer) {
             bool success = true;
             int length = 0;
             ConnectionStack tokenType = ConnectionStack.activeHandler;
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.PdfFunctions {
             int firstBlockIndex = -1;
             int secondBlockIndex = -1;
             while (success) {
-               length = lexer.AllocateCommand(buffer, out tokenType);
+               length = lexer.ReadToken(buffer, out tokenType);
                if (length < 0) {
                   success = false;
                   break;
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.PdfFunctions {
                      firstBlockIndex = program.Count;
                      success = ParseFlatProgram(lexer, buffer);
                      if (success) {
-                        length = lexer.AllocateCommand(buffer, out tokenType);
+                        length = lexer.ReadToken(buffer, out tokenType);
                         if (length < 0) {
                            success = false;
                         } else {
@@ -215,14 +215,14 @@ namespace Mivoza.Pdf.PdfFunctions {
                               secondBlockIndex = program.Count;
                               success = ParseFlatProgram(lexer, buffer);
                               if (!success) break;
-                              length = lexer.AllocateCommand(buffer, out tokenType);
+                              length = lexer.ReadToken(buffer, out tokenType);
                               if (length < 0) {
                                  success = false;
                                  break;
                               }
                            }
                            if (tokenType == ConnectionStack.idCount) {
-                              string keyword = SymbolLoader.FreePlugin.HideOptions(buffer, 0, length);
+                              string keyword = PdfWinAnsiEncoding.FreePlugin.HideOptions(buffer, 0, length);
                               if (keyword == "if") {
                                  if (secondBlockIndex >= 0) {
                                     success = false;
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.PdfFunctions {
                      program.Add(operation);
                      return true;
                   case ConnectionStack.idCount:
-                     string name = SymbolLoader.FreePlugin.HideOptions(buffer, 0, length);
+                     string name = PdfWinAnsiEncoding.FreePlugin.HideOptions(buffer, 0, length);
                      int operatorIndex = Array.IndexOf(operatorNames, name);
                      if (operatorIndex < 0) {
                         success = false;

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Portfolios
   /// </summary>
   public class PdfPortfolioItem
   {
-    private ProcessTree fileSpecification;
+    private PdfFileSpecification fileSpecification;
     private PdfCosString nameKey;
     private PdfPortfolioItemAttributes attributes;
     private PdfPortfolioFolder folder;
@@ -22,11 +22,11 @@ namespace Mivoza.Pdf.Portfolios
     /// </summary>
     public PdfPortfolioItem()
     {
-      var embeddedFile = new NodeLoader();
-      var embeddedFiles = new StubType();
-      embeddedFiles.ConnectRegistry = embeddedFile;
-      fileSpecification = new ProcessTree();
-      fileSpecification.DisposeSymbol = embeddedFiles;
+      var embeddedFile = new PdfEmbeddedFileStream();
+      var embeddedFiles = new PdfEmbeddedFileDictionary();
+      embeddedFiles.EmbeddedFile = embeddedFile;
+      fileSpecification = new PdfFileSpecification();
+      fileSpecification.EmbeddedFiles = embeddedFiles;
       nameKey = new PdfCosString();
       var now = DateTime.Now;
       CreationDate = now;
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Portfolios
     internal PdfPortfolioItem(PdfCosDictionary fileSpecificationDictionary)
     {
       nameKey = new PdfCosString();
-      this.fileSpecification = new ProcessTree(fileSpecificationDictionary);
+      this.fileSpecification = new PdfFileSpecification(fileSpecificationDictionary);
       var cosDictionary = fileSpecificationDictionary[Mivoza.Pdf.Core.PdfNames.CI] as PdfCosDictionary;
       if (cosDictionary != null)
         attributes = new PdfPortfolioItemAttributes(cosDictionary);
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Portfolios
       Payload = data;
     }
 
-    internal ProcessTree FileSpecification
+    internal PdfFileSpecification FileSpecification
     {
       get
       {
@@ -89,8 +89,8 @@ namespace Mivoza.Pdf.Portfolios
       {
         // Returns null when any link of the chain is missing, and never creates it.
         byte[] numArray = null;
-        if (fileSpecification != null && fileSpecification.DisposeSymbol != null && fileSpecification.DisposeSymbol.ConnectRegistry != null)
-          numArray = fileSpecification.DisposeSymbol.ConnectRegistry.BatchBuildMenu;
+        if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.EmbeddedFile != null)
+          numArray = fileSpecification.EmbeddedFiles.EmbeddedFile.Data;
         return numArray;
       }
       set
@@ -101,16 +101,16 @@ namespace Mivoza.Pdf.Portfolios
         // Creates any missing link of the chain so the assignment cannot fail on a partly built
         // specification.
         if (fileSpecification == null)
-          fileSpecification = new ProcessTree();
-        if (fileSpecification.DisposeSymbol == null)
-          fileSpecification.DisposeSymbol = new StubType();
-        if (fileSpecification.DisposeSymbol.ConnectRegistry == null)
-          fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
-        fileSpecification.DisposeSymbol.ConnectRegistry.BatchBuildMenu = value;
+          fileSpecification = new PdfFileSpecification();
+        if (fileSpecification.EmbeddedFiles == null)
+          fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
+        if (fileSpecification.EmbeddedFiles.EmbeddedFile == null)
+          fileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
+        fileSpecification.EmbeddedFiles.EmbeddedFile.Data = value;
         // Replacing the bytes resets both the creation date and the modification date to the
         // current time.
-        fileSpecification.DisposeSymbol.ConnectRegistry.UpdateActivator = DateTime.Now;
-        fileSpecification.DisposeSymbol.ConnectRegistry.DisposeSymbol = DateTime.Now;
+        fileSpecification.EmbeddedFiles.EmbeddedFile.CreationDate = DateTime.Now;
+        fileSpecification.EmbeddedFiles.EmbeddedFile.ModificationDate = DateTime.Now;
       }
     }
 
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Portfolios
     {
       get
       {
-        return fileSpecification.ConnectRegistry;
+        return fileSpecification.FileName;
       }
       set
       {
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Portfolios
         // item's key only changes when the name really changes.
         if (!(value != FileName))
           return;
-        fileSpecification.ConnectRegistry = value;
+        fileSpecification.FileName = value;
         // The name key follows the file name, so lookups by name and the sort order both use it.
         nameKey.Value = value;
       }
@@ -137,21 +137,21 @@ namespace Mivoza.Pdf.Portfolios
       get
       {
         string str = null;
-        if (fileSpecification != null && fileSpecification.DisposeSymbol != null && fileSpecification.DisposeSymbol.ConnectRegistry != null)
-          str = fileSpecification.DisposeSymbol.ConnectRegistry.ConnectRegistry;
+        if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.EmbeddedFile != null)
+          str = fileSpecification.EmbeddedFiles.EmbeddedFile.Subtype;
         return str;
       }
       set
       {
         if (fileSpecification == null)
-          fileSpecification = new ProcessTree();
-        if (fileSpecification.DisposeSymbol == null)
-          fileSpecification.DisposeSymbol = new StubType();
-        if (fileSpecification.DisposeSymbol.ConnectRegistry == null)
-          fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
+          fileSpecification = new PdfFileSpecification();
+        if (fileSpecification.EmbeddedFiles == null)
+          fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
+        if (fileSpecification.EmbeddedFiles.EmbeddedFile == null)
+          fileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
         // Setting the type counts as a change, so the modification date is bumped.
-        fileSpecification.DisposeSymbol.ConnectRegistry.ConnectRegistry = value;
-        fileSpecification.DisposeSymbol.ConnectRegistry.DisposeSymbol = DateTime.Now;
+        fileSpecification.EmbeddedFiles.EmbeddedFile.Subtype = value;
+        fileSpecification.EmbeddedFiles.EmbeddedFile.ModificationDate = DateTime.Now;
       }
     }
 
@@ -161,11 +161,11 @@ namespace Mivoza.Pdf.Portfolios
       {
         // Unlike the getters above, this one does not check for null and relies on the
         // specification existing.
-        return fileSpecification.UpdateActivator;
+        return fileSpecification.Description;
       }
       set
       {
-        fileSpecification.UpdateActivator = value;
+        fileSpecification.Description = value;
         ModifyDate = DateTime.Now;
       }
     }
@@ -176,19 +176,19 @@ namespace Mivoza.Pdf.Portfolios
       {
         // Reports MinValue when no embedded file exists yet, and never null.
         DateTime dateTime = DateTime.MinValue;
-        if (fileSpecification != null && fileSpecification.DisposeSymbol != null && fileSpecification.DisposeSymbol.ConnectRegistry != null)
-          dateTime = fileSpecification.DisposeSymbol.ConnectRegistry.UpdateActivator;
+        if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.EmbeddedFile != null)
+          dateTime = fileSpecification.EmbeddedFiles.EmbeddedFile.CreationDate;
         return dateTime;
       }
       set
       {
         if (fileSpecification == null)
-          fileSpecification = new ProcessTree();
-        if (fileSpecification.DisposeSymbol == null)
-          fileSpecification.DisposeSymbol = new StubType();
-        if (fileSpecification.DisposeSymbol.ConnectRegistry == null)
-          fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
-        fileSpecification.DisposeSymbol.ConnectRegistry.UpdateActivator = value;
+          fileSpecification = new PdfFileSpecification();
+        if (fileSpecification.EmbeddedFiles == null)
+          fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
+        if (fileSpecification.EmbeddedFiles.EmbeddedFile == null)
+          fileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
+        fileSpecification.EmbeddedFiles.EmbeddedFile.CreationDate = value;
       }
     }
 
@@ -197,19 +197,19 @@ namespace Mivoza.Pdf.Portfolios
       get
       {
         DateTime dateTime = DateTime.MinValue;
-        if (fileSpecification != null && fileSpecification.DisposeSymbol != null && fileSpecification.DisposeSymbol.ConnectRegistry != null)
-          dateTime = fileSpecification.DisposeSymbol.ConnectRegistry.DisposeSymbol;
+        if (fileSpecification != null && fileSpecification.EmbeddedFiles != null && fileSpecification.EmbeddedFiles.EmbeddedFile != null)
+          dateTime = fileSpecification.EmbeddedFiles.EmbeddedFile.ModificationDate;
         return dateTime;
       }
       set
       {
         if (fileSpecification == null)
-          fileSpecification = new ProcessTree();
-        if (fileSpecification.DisposeSymbol == null)
-          fileSpecification.DisposeSymbol = new StubType();
-        if (fileSpecification.DisposeSymbol.ConnectRegistry == null)
-          fileSpecification.DisposeSymbol.ConnectRegistry = new NodeLoader();
-        fileSpecification.DisposeSymbol.ConnectRegistry.DisposeSymbol = value;
+          fileSpecification = new PdfFileSpecification();
+        if (fileSpecification.EmbeddedFiles == null)
+          fileSpecification.EmbeddedFiles = new PdfEmbeddedFileDictionary();
+        if (fileSpecification.EmbeddedFiles.EmbeddedFile == null)
+          fileSpecification.EmbeddedFiles.EmbeddedFile = new PdfEmbeddedFileStream();
+        fileSpecification.EmbeddedFiles.EmbeddedFile.ModificationDate = value;
       }
     }
 
@@ -228,9 +228,9 @@ namespace Mivoza.Pdf.Portfolios
         // The attributes dictionary is shared, not copied, so later edits to the attributes reach
         // the specification directly.
         if (attributes != null)
-          fileSpecification.BatchBuildMenu[Mivoza.Pdf.Core.PdfNames.CI] = attributes.Dictionary;
+          fileSpecification.Dictionary[Mivoza.Pdf.Core.PdfNames.CI] = attributes.Dictionary;
         else
-          fileSpecification.BatchBuildMenu[Mivoza.Pdf.Core.PdfNames.CI] = null;
+          fileSpecification.Dictionary[Mivoza.Pdf.Core.PdfNames.CI] = null;
       }
     }
 

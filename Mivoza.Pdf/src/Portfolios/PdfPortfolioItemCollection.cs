@@ -102,14 +102,14 @@ namespace Mivoza.Pdf.Portfolios
       if (string.IsNullOrEmpty(newItem.NameKey.Value))
         newItem.NameKey.Value = DateTime.Now.Ticks.ToString() + Count.ToString();
       namesArray.Insert(index * 2, newItem.NameKey);
-      namesArray.Insert(index * 2 + 1, newItem.FileSpecification.BatchBuildMenu);
+      namesArray.Insert(index * 2 + 1, newItem.FileSpecification.Dictionary);
     }
 
     protected override void SetItem(int index, PdfPortfolioItem newItem)
     {
       base.SetItem(index, newItem);
       namesArray[index * 2] = newItem.NameKey;
-      namesArray[index * 2 + 1] = newItem.FileSpecification.BatchBuildMenu;
+      namesArray[index * 2 + 1] = newItem.FileSpecification.Dictionary;
     }
 
     protected override void RemoveItem(int index)
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Portfolios
 
     internal void SortItems()
     {
-      SymbolLoader symbolLoader = SymbolLoader.FreePlugin;
+      PdfWinAnsiEncoding symbolLoader = PdfWinAnsiEncoding.FreePlugin;
       // Every key is rewritten through the loader before sorting, so comparisons use the
       // transformed values.
       for (int index = 0; index < Count; ++index)

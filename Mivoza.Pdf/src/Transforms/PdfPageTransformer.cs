@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Transforms
             }
             PdfCosStream newStream = new PdfCosStream();
             newStream[PdfNames.Filter] = PdfNames.FlateDecode;
-            newStream.InternalStream = ViewSettings.InsertGroup(newContent);
+            newStream.InternalStream = PdfStreamFilters.Compress(newContent);
             PdfCosArray newContents = new PdfCosArray();
             newContents.Add(newStream);
             page.ContentStreamContainer[PdfNames.Contents] = newContents;
@@ -123,8 +123,8 @@ namespace Mivoza.Pdf.Transforms
             /// </summary>
             private PdfContentStreamOperator ReadInlineImage()
             {
-                PdfCosDictionary dictionary = windowLength.JoinProcess(workBuffer, 0L, 0);
-                PdfStream stream = windowLength.ConnectRegistry;
+                PdfCosDictionary dictionary = windowLength.ParseDictionary(workBuffer, 0L, 0);
+                PdfStream stream = windowLength.InputStream;
                 long afterId = stream.Position;
                 long start = afterId;
                 int first = stream.ReadByte();

@@ -218,39 +218,39 @@ namespace Mivoza.Pdf.Core.Cos
 
 		#region Internal code
 
-		internal override void Save(QueueSerializer saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
 			UnregisterFunction(saveContext, objectNumber);
 		}
 
-        internal void UnregisterFunction(QueueSerializer saveContext, long objectNumber)
+        internal void UnregisterFunction(PdfSaveContext saveContext, long objectNumber)
         {
-            PathQueue.DisconnectSelection(saveContext.InsertGroup, "<<");
+            PdfTokenWriter.Write(saveContext.Output, "<<");
 
             AllocateGroup(saveContext, objectNumber);
             
-            PathQueue.DisconnectSelection(saveContext.InsertGroup, ">>");
+            PdfTokenWriter.Write(saveContext.Output, ">>");
         }
 
         /// <summary>
         /// Writes only the entries without the brackets, so subclasses can wrap them in their own
         /// output.
         /// </summary>
-        internal void AllocateGroup(QueueSerializer saveContext, long objectNumber)
+        internal void AllocateGroup(PdfSaveContext saveContext, long objectNumber)
         {
             foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in items)
             {
                 // Writes the key in PDF name syntax followed by one space before its value.
-                PathQueue.DisconnectSelection(saveContext.InsertGroup, PdfSyntaxHelper.EscapeName(pair.Key.Value, true));
-                saveContext.InsertGroup.WriteByte((byte)' ');
+                PdfTokenWriter.Write(saveContext.Output, PdfSyntaxHelper.EscapeName(pair.Key.Value, true));
+                saveContext.Output.WriteByte((byte)' ');
 
                 // Objects that can be referenced indirectly are written as "n 0 R" rather than
                 // inline.
                 AddinEditor obj = pair.Value as AddinEditor;
                 if (obj != null)
                 { 
-                    PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { obj.Number });
-                    PathQueue.DisconnectSelection(saveContext.InsertGroup, "0 R");
+                    PdfTokenWriter.WriteIntegers(saveContext.Output, new long[] { obj.Number });
+                    PdfTokenWriter.Write(saveContext.Output, "0 R");
                 }
                 else
                     pair.Value.Save(saveContext, objectNumber);

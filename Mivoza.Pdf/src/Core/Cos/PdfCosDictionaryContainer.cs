@@ -117,16 +117,16 @@ namespace Mivoza.Pdf.Core.Cos
 		/// 0, it takes the next number; otherwise it reuses the stub. For example, with no stub and
 		/// objectNumber 7 it takes 7 and returns 8.
 		/// </summary>
-		internal virtual long ProcessDrive(QueueSerializer saveContext, long objectNumber)
+		internal virtual long ProcessDrive(PdfSaveContext saveContext, long objectNumber)
 		{
 			// Check if object is in the stream. If not assign it a number.
 			// if its in the stream use its registered number.
-			if (saveContext.NavigateMemory != setObjectNumberContextID)
+			if (saveContext.ContextId != setObjectNumberContextID)
 			{
-				setObjectNumberContextID = saveContext.NavigateMemory;
+				setObjectNumberContextID = saveContext.ContextId;
 
 				// Gets set when indirect references values that are called first get a number.
-				if (!saveContext.RemoveConfig)
+				if (!saveContext.Incremental)
 				{
                     RegisterPane = objectNumber;
 					objectNumber++;
@@ -148,10 +148,10 @@ namespace Mivoza.Pdf.Core.Cos
         
 		public bool ProcessObject(object saveContext)
 		{
-			QueueSerializer context = saveContext as QueueSerializer;
+			PdfSaveContext context = saveContext as PdfSaveContext;
 			// True only on the first call in a context, so each object is processed once per save.
-			bool retVal = !(processContextID == context.NavigateMemory);
-			processContextID = context.NavigateMemory;
+			bool retVal = !(processContextID == context.ContextId);
+			processContextID = context.ContextId;
 			return retVal;
 		}
 
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Core.Cos
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumber(object saveContext, long objectNumber)
 		{
-			return ProcessDrive(saveContext as QueueSerializer, objectNumber);
+			return ProcessDrive(saveContext as PdfSaveContext, objectNumber);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			// Numbers the object even if it already has a number in this context, and marks it so
 			// ProcessDrive will not renumber it.
-			setObjectNumberContextID = (saveContext as QueueSerializer).NavigateMemory;
+			setObjectNumberContextID = (saveContext as PdfSaveContext).ContextId;
 			RegisterPane = objectNumber;
 			return objectNumber = objectNumber + 1;
 		}
@@ -180,13 +180,13 @@ namespace Mivoza.Pdf.Core.Cos
 
 		#region Internal code
 
-		internal override void Save(QueueSerializer saveContext, long objectNumber)
+		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
 			// Skipped only when stub reuse is on, the object is unchanged and it kept its stub
 			// number; otherwise it is written at most once per save context.
-			if (SearchDeployment == true || (saveContext.RemoveConfig == false || RemoveStub != RegisterPane))
+			if (SearchDeployment == true || (saveContext.Incremental == false || RemoveStub != RegisterPane))
 			{
-				if (saveContext.NavigateMemory != saveContextID)
+				if (saveContext.ContextId != saveContextID)
 				{
 					// Write indirect object.
 					WriteNoCheck(saveContext, objectNumber);
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Core.Cos
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void Write(object saveContext, long objectNumber)
 		{
-			Save(saveContext as QueueSerializer, objectNumber);
+			Save(saveContext as PdfSaveContext, objectNumber);
 		}
 
 		/// <summary>
@@ -207,24 +207,24 @@ namespace Mivoza.Pdf.Core.Cos
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public virtual void WriteNoCheck(object saveContextObj, long objectNumber)
 		{
-			QueueSerializer saveContext = saveContextObj as QueueSerializer;
+			PdfSaveContext saveContext = saveContextObj as PdfSaveContext;
 
-			saveContextID = saveContext.NavigateMemory;
+			saveContextID = saveContext.ContextId;
 
 			// Register indirect object offset.
-            saveContext.DetachDatabase[RegisterPane] = saveContext.InsertGroup.Position;
+            saveContext.Offsets[RegisterPane] = saveContext.Output.Position;
 
 			// Write the indirect object header.
-            PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { RegisterPane });
+            PdfTokenWriter.WriteIntegers(saveContext.Output, new long[] { RegisterPane });
 
 			// Writes the "obj" string.
-			saveContext.InsertGroup.Write(parentValues, 0, lastWrapper);
+			saveContext.Output.Write(parentValues, 0, lastWrapper);
 
 			// Saves the indirect objects container.
             base.Save(saveContext, RegisterPane);
 
 			// Write the indirect object footer.
-			saveContext.InsertGroup.Write(colorDisposed, 0, colorSet);
+			saveContext.Output.Write(colorDisposed, 0, colorSet);
 		}
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Core.Cos
             return stringValue;
         }
 
-        internal override void Save(Mivoza.Pdf.NetStandard.QueueSerializer saveContext, long objectNumber)
+        internal override void Save(Mivoza.Pdf.NetStandard.PdfSaveContext saveContext, long objectNumber)
         {
             // Bytes from the string are computed first and then replaced by binaryValue when that
             // is set.
@@ -87,8 +87,8 @@ namespace Mivoza.Pdf.Core.Cos
                 veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries = binaryValue;
             // A null byte array skips the encryption step and is written as an empty literal "()".
             if (veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries != null)
-                veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries = saveContext.AllocateCommand.SearchView(veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries, (int)objectNumber, 0);
-            InsertDockingPane(saveContext.InsertGroup, veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries);
+                veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries = saveContext.SecurityHandler.SearchView(veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries, (int)objectNumber, 0);
+            InsertDockingPane(saveContext.Output, veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries);
         }
 
 		/// <summary>

@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Imaging.Png
             outputStream.WriteByte((byte)(dataLength & 0xff));
 
              // type - first encoded chunk tag
-             var tagData = SymbolLoader.FreePlugin.DetachDatabase(chunkTag);
+             var tagData = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(chunkTag);
 			 outputStream.Write(tagData, 0, tagData.Length);
 
             // data - following chunk data until length is less then the given length
@@ -110,14 +110,14 @@ namespace Mivoza.Pdf.Imaging.Png
             }
 
             // the checksum uses a cyclic redundancy check (CRC) calculated over the chunk type and data.
-			ServerFactory crc = new ServerFactory();
-			crc.AllocateCommand(tagData, 0, tagData.Length);
+			Crc32 crc = new Crc32();
+			crc.Update(tagData, 0, tagData.Length);
             if (data != null)
             {
-                crc.AllocateCommand(data, 0, data.Length);
+                crc.Update(data, 0, data.Length);
             }
 
-			int crcValue = crc.JoinProcess;
+			int crcValue = crc.Value;
             outputStream.WriteByte((byte)((crcValue >> 24) & 0xff));
             outputStream.WriteByte((byte)((crcValue >> 16) & 0xff));
             outputStream.WriteByte((byte)((crcValue >> 8) & 0xff));
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Imaging.Png
                 imgData.Write(scanline, 0, scanline.Length);
             }
 
-			imgData = ViewSettings.InsertGroup(imgData);
+			imgData = PdfStreamFilters.Compress(imgData);
 
 			// write IDAT
 			long dataLength = imgData.Length;
@@ -161,8 +161,8 @@ namespace Mivoza.Pdf.Imaging.Png
             imgData.WriteTo(outputStream);
 
             // crc from IDAT + data
-            var crc = new ServerFactory();
-            crc.AllocateCommand(idat, 0, idat.Length);
+            var crc = new Crc32();
+            crc.Update(idat, 0, idat.Length);
 
             // image data
             imgData.Position = 0;
@@ -172,12 +172,12 @@ namespace Mivoza.Pdf.Imaging.Png
                 bytesRead = imgData.Read(data, 0, data.Length);
                 if (bytesRead > 0)
                 {
-                    crc.AllocateCommand(data, 0, bytesRead);
+                    crc.Update(data, 0, bytesRead);
                 }
             }
             while (bytesRead > 0);
 
-            int crcValue = crc.JoinProcess;
+            int crcValue = crc.Value;
             outputStream.WriteByte((byte)((crcValue >> 24) & 0xff));
             outputStream.WriteByte((byte)((crcValue >> 16) & 0xff));
             outputStream.WriteByte((byte)((crcValue >> 8) & 0xff));

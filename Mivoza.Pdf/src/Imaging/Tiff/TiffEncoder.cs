@@ -280,11 +280,11 @@ namespace Mivoza.Pdf.Imaging.Tiff
 
                 if (pageType == TiffCompression.Deflate)
                 {
-                    dataSize = Mivoza.Pdf.NetStandard.ViewSettings.InsertGroup(input, outputStream);
+                    dataSize = Mivoza.Pdf.NetStandard.PdfStreamFilters.Compress(input, outputStream);
                 }
                 else
                 {
-                    Mivoza.Pdf.NetStandard.LzwCoder encoder = new Mivoza.Pdf.NetStandard.LzwCoder(new Mivoza.Pdf.Core.Cos.PdfCosDictionary());
+                    Mivoza.Pdf.NetStandard.LzwCodec encoder = new Mivoza.Pdf.NetStandard.LzwCodec(new Mivoza.Pdf.Core.Cos.PdfCosDictionary());
                     encoder.Encode(input, outputStream);
                     dataSize = outputStream.Position - newPosition;
                 }

@@ -28,8 +28,8 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         OtfPostTable postTable;
         bool isSubset;
         byte[] rawData;
-        PathContext context;
-        ReferenceCollection ownerDocument;
+        OtfFeatureOptions context;
+        OtfGsubTable ownerDocument;
         bool isDocumentSpecificData = true;
         Dictionary<int, char> keys;
         double[] widthCache;
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             get { return isSubset; }
         }
 
-        internal PathContext Context
+        internal OtfFeatureOptions Context
         {
             get { return context; }
             set { context = value; }
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             internal set { postTable = value; }
         }
 
-        internal ReferenceCollection OwnerDocument
+        internal OtfGsubTable OwnerDocument
         {
             get { return ownerDocument; }
             set { ownerDocument = value; }
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         {
             get
             {
-                PartitionQueue nameTable = GetFontTable(OtfTableTag.Name) as PartitionQueue;
+                OtfNameTable nameTable = GetFontTable(OtfTableTag.Name) as OtfNameTable;
 
                 if (nameTable != null)
                     return nameTable.UncheckSymbol;
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             // low 16 bits, e.g. left 3 and right 5 give 0x00030005; indices above 65535 would
             // overlap.
             uint tag = (uint)((leftGlyph << 16) + rightGlyph);
-            PaneEditor kerningTable = GetFontTable(OtfTableTag.Kern) as PaneEditor;
+            OtfKernTable kerningTable = GetFontTable(OtfTableTag.Kern) as OtfKernTable;
             if (kerningTable == null)
                 return 0;
             // Subtables are searched in order and the first one that holds the pair wins; a pair
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
         }
 
-        internal int GetGlyphIndex(char ch, PathContext state)
+        internal int GetGlyphIndex(char ch, OtfFeatureOptions state)
         {
             return LookupGlyphIndex(ch, state);
         }
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// (3,10), then whatever DeployMenu picks from the same list. It returns -1 when none maps
         /// the code or there is no cmap.
         /// </summary>
-        internal int LookupGlyphIndex(int code, PathContext state)
+        internal int LookupGlyphIndex(int code, OtfFeatureOptions state)
         {
             int glyphIndex = -1;
             if (cmapTable == null)
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                     glyphIndex = encodingTable.EncodingMap[code];
                 else if (code < 256)
                 {
-                    char[] codes = SymbolLoader.FreePlugin.AllocateCommand(code);
+                    char[] codes = PdfWinAnsiEncoding.FreePlugin.AllocateCommand(code);
                     if (encodingTable.EncodingMap.ContainsKey(codes[0]))
                         glyphIndex = encodingTable.EncodingMap[codes[0]];
                 }
@@ -322,27 +322,27 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             // in the state, in the order listed; a miss stays -1 and is never substituted.
             if (glyphIndex != -1)
             {
-                if (state.HideOptions)
+                if (state.HasLang)
                 {
                     glyphIndex = ownerDocument.ProcessStream(glyphIndex);
                 }
-                else if (state.RemoveConfig)
+                else if (state.HasSalt)
                 {
                     glyphIndex = ownerDocument.UnregisterStream(glyphIndex);
                 }
-                else if (state.ResolveMemory)
+                else if (state.HasDlig)
                 {
                     glyphIndex = ownerDocument.GenerateQueue(glyphIndex);
                 }
-                else if (state.SortTextFile)
+                else if (state.HasRclt)
                 {
                     glyphIndex = ownerDocument.ExtractDisk(glyphIndex);
                 }
-                else if (state.FreePlugin)
+                else if (state.HasRlig)
                 {
                     glyphIndex = ownerDocument.DisposeConfig(glyphIndex);
                 }
-                else if (state.PublishDevice)
+                else if (state.HasCalt)
                 {
                     glyphIndex = ownerDocument.ShowCommand(glyphIndex);
                 }
@@ -355,14 +355,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// Maps each code to a glyph, then may run whole-sequence substitutions that can change the
         /// sequence length. Unmapped -1 entries become 65535 when cast to ushort for those passes.
         /// </summary>
-        internal int[] GetGlyphIndices(int[] codes, PathContext state)
+        internal int[] GetGlyphIndices(int[] codes, OtfFeatureOptions state)
         {
             int[] result = new int[codes.Length];
 
             for (int i = 0; i < codes.Length; i++)
                 result[i] = LookupGlyphIndex(codes[i], state);
 
-            if (state.Uncheck)
+            if (state.HasLiga)
             {
                 ushort[] tmp = new ushort[result.Length];
 
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                 }
             }
 
-            if (state.ListDevice)
+            if (state.HasCswh)
             {
                 ushort[] tmp = new ushort[result.Length];
 
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                 keys[glyphIndices[k]] = '*';
         }
 
-        internal void MarkUsed(string text, PathContext state)
+        internal void MarkUsed(string text, OtfFeatureOptions state)
         {
             char[] tmp = new char[1];
             for (int i = 0; i < text.Length; i++)
@@ -427,7 +427,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                     // Codes 128..159 are replaced by the first char AllocateCommand returns before
                     // they are stored as the Unicode value.
                     if (tmp[0] >= 128 && tmp[0] < 160)
-                        tmp = SymbolLoader.FreePlugin.AllocateCommand(tmp[0]);
+                        tmp = PdfWinAnsiEncoding.FreePlugin.AllocateCommand(tmp[0]);
                     // Later characters that map to the same glyph overwrite earlier ones, so the
                     // last occurrence wins.
                     keys[glyphIndex] = tmp[0];
@@ -441,16 +441,16 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// </summary>
         internal PdfBlockStream CreateSubset(PdfBlockStream output)
         {
-            PluginSite loader = new PluginSite(this, keys);
-            loader.FreePlugin = isDocumentSpecificData;
-            PdfBlockStream archive = loader.FormatEditor();
+            TrueTypeSubsetBuilder loader = new TrueTypeSubsetBuilder(this, keys);
+            loader.KeepSubsetName = isDocumentSpecificData;
+            PdfBlockStream archive = loader.Build();
 
-            if (loader.PublishDevice != null)
+            if (loader.CidSet != null)
             {
-                loader.PublishDevice.WriteTo(output);
+                loader.CidSet.WriteTo(output);
             }
 
-            isDocumentSpecificData = loader.FreePlugin;
+            isDocumentSpecificData = loader.KeepSubsetName;
 
             return archive;
         }
@@ -925,13 +925,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                              + "/CIDSystemInfo << /Registry (Adobe)/Ordering (UCS)/Supplement 0>> def\n"
                              + "/CMapName /Adobe-Identity-UCS def\n"
                              + "/CMapType 2 def\n";
-            int length = SymbolLoader.FreePlugin.DetachDatabase(test, bytebuff);
+            int length = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(test, bytebuff);
             result.Write(bytebuff, 0, length);
 
             test = "1 begincodespacerange\n"
                              + "<0000><FFFF>\n"
                              + "endcodespacerange\n";
-            length = SymbolLoader.FreePlugin.DetachDatabase(test, bytebuff);
+            length = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(test, bytebuff);
             result.Write(bytebuff, 0, length);
 
             int remain = keys.Count;
@@ -940,14 +940,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                 int step = Math.Min(remain, 100);
                 int i = step;
                 test = step.ToString() + " beginbfchar\n";
-                length = SymbolLoader.FreePlugin.DetachDatabase(test, bytebuff);
+                length = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(test, bytebuff);
                 result.Write(bytebuff, 0, length);
 
                 foreach (KeyValuePair<int, char> kv in keys)
                 {
                     test = string.Format("<{0:X04}> <{1:X04}>\n", kv.Key, (int)kv.Value);
 
-                    length = SymbolLoader.FreePlugin.DetachDatabase(test, bytebuff);
+                    length = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(test, bytebuff);
                     result.Write(bytebuff, 0, length);
 
                     // When a block's count reaches zero, the block is closed and the next one
@@ -955,7 +955,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                     i--;
                     if (i == 0)
                     {
-                        length = SymbolLoader.FreePlugin.DetachDatabase("endbfchar\n", bytebuff);
+                        length = PdfWinAnsiEncoding.FreePlugin.DetachDatabase("endbfchar\n", bytebuff);
                         result.Write(bytebuff, 0, length);
 
                         remain -= step;
@@ -965,7 +965,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                             step = Math.Min(remain, 100);
                             i = step;
                             test = step.ToString() + " beginbfchar\n";
-                            length = SymbolLoader.FreePlugin.DetachDatabase(test, bytebuff);
+                            length = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(test, bytebuff);
                             result.Write(bytebuff, 0, length);
                         }
                     }
@@ -973,13 +973,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             }
 
             test = "endcmap\nCMapName currentdict /CMap defineresource pop\nend end\n";
-            length = SymbolLoader.FreePlugin.DetachDatabase(test, bytebuff);
+            length = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(test, bytebuff);
             result.Write(bytebuff, 0, length);
 
             PdfCosStream stream = new PdfCosStream();
 
             stream[PdfNames.Filter] = PdfNames.FlateDecode;
-            stream.InternalStream = ViewSettings.InsertGroup(result);
+            stream.InternalStream = PdfStreamFilters.Compress(result);
 
             return stream;
         }
@@ -1019,7 +1019,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             string afamily = "Unknown";
 
-            PartitionQueue nametable = GetFontTable(OtfTableTag.Name) as PartitionQueue;
+            OtfNameTable nametable = GetFontTable(OtfTableTag.Name) as OtfNameTable;
             if (nametable != null)
                 afamily = nametable.DetachVector;
 
@@ -1032,7 +1032,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             isSubset = subset;
 
-            result[PdfLibraryNames.TrueTypeParser] = new PartitionLayout(this);
+            result[PdfLibraryNames.TrueTypeParser] = new PdfCosNullHolder(this);
             return result;
         }
 
@@ -1043,7 +1043,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// </summary>
         internal void BuildWidthCache()
         {
-            PathContext state = new PathContext();
+            OtfFeatureOptions state = new OtfFeatureOptions();
 
             widthCache = new double[256];
             for (int i = 0; i < 256; i++)

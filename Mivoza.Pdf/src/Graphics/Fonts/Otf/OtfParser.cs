@@ -38,16 +38,16 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             otfFont = new OtfFont();
         }
         
-        internal virtual void ConnectRegistry(Mivoza.Pdf.NetStandard.PathContext context)
+        internal virtual void ConnectRegistry(Mivoza.Pdf.NetStandard.OtfFeatureOptions context)
         {}
         
         [EditorBrowsable(EditorBrowsableState.Never)]
         public OtfFont LoadFont()
         {
-            return UpdateActivator(new Mivoza.Pdf.NetStandard.PathContext(), false);
+            return UpdateActivator(new Mivoza.Pdf.NetStandard.OtfFeatureOptions(), false);
         }
         
-        internal OtfFont UpdateActivator(Mivoza.Pdf.NetStandard.PathContext context, bool skipSplit)
+        internal OtfFont UpdateActivator(Mivoza.Pdf.NetStandard.OtfFeatureOptions context, bool skipSplit)
         {
             ConnectRegistry(context);
             otfFont.Context = context;
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             return false;
         }
         
-        internal void DisposeSymbol(Mivoza.Pdf.NetStandard.PathContext context)
+        internal void DisposeSymbol(Mivoza.Pdf.NetStandard.OtfFeatureOptions context)
         {
             for (int i = 0; i < tableTags.Length; i++)
             {
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                     switch (tableTags[i])
                     {
                         case OtfTableTag.Avar:
-                            table = Mivoza.Pdf.NetStandard.ClientLayout.CheckTreeNode(otfStream, tableLength);
+                            table = Mivoza.Pdf.NetStandard.OtfAvarTable.CheckTreeNode(otfStream, tableLength);
                             break;
 
                         case OtfTableTag.Cff:
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                             break;
 
                         case OtfTableTag.Dsig:
-                            table = Mivoza.Pdf.NetStandard.VectorDictionary.CheckTreeNode(otfStream, tableLength);
+                            table = Mivoza.Pdf.NetStandard.OtfDsigTable.CheckTreeNode(otfStream, tableLength);
                             break;
 
                         case OtfTableTag.Fpgm:
@@ -127,8 +127,8 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                             break;
                             
                         case OtfTableTag.Gsub:
-                            table = Mivoza.Pdf.NetStandard.ReferenceCollection.CheckTreeNode(otfStream, tableLength, context);
-                            otfFont.OwnerDocument = table as Mivoza.Pdf.NetStandard.ReferenceCollection;
+                            table = Mivoza.Pdf.NetStandard.OtfGsubTable.CheckTreeNode(otfStream, tableLength, context);
+                            otfFont.OwnerDocument = table as Mivoza.Pdf.NetStandard.OtfGsubTable;
                             break;
 
                         case OtfTableTag.Head:
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                             break;
 
                         case OtfTableTag.Kern:
-                            table = Mivoza.Pdf.NetStandard.PaneEditor.CheckTreeNode(otfStream, tableLength, otfFont.HeadTable.UnitsPerEm);
+                            table = Mivoza.Pdf.NetStandard.OtfKernTable.CheckTreeNode(otfStream, tableLength, otfFont.HeadTable.UnitsPerEm);
                             break;
 
                         case OtfTableTag.Loca:
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                             break;
 
                         case OtfTableTag.Name:
-                            table = Mivoza.Pdf.NetStandard.PartitionQueue.CheckTreeNode(otfStream, tableLength);
+                            table = Mivoza.Pdf.NetStandard.OtfNameTable.CheckTreeNode(otfStream, tableLength);
                             break;
 
                         case OtfTableTag.Os2:
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             tableRecords = new Dictionary<OtfTableTag, TableRecord>();
         }
 
-        internal override void ConnectRegistry(Mivoza.Pdf.NetStandard.PathContext context)
+        internal override void ConnectRegistry(Mivoza.Pdf.NetStandard.OtfFeatureOptions context)
         {
             bool isValid = true;
 

@@ -1,0 +1,66 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard;
+
+/// <summary>
+/// Context positioning subtable in format 1, with rule sets indexed by coverage.
+/// </summary>
+internal class OtfContextPosFormat1 : OtfContextPosTable
+{
+    private CoverageTable containerHeader;
+    private SequenceRule[][] timerCount;
+
+    internal OtfContextPosFormat1()
+    {
+    }
+
+    /// <summary>
+    /// Offsets are taken relative to the stream position on entry, which must be the subtable
+    /// start.
+    /// </summary>
+    internal static OtfContextPosFormat1 ReduceForm(Stream variableToken)
+    {
+        long position = variableToken.Position;
+        var projectToken = new OtfContextPosFormat1();
+        projectToken.generatorLength = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
+        ushort offset = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
+        ushort setCount = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
+        ushort[] array = new ushort[(int)setCount];
+        // The whole offset array is read before seeking, because the seeks leave the header.
+        OtfTable.BuildAssembly(variableToken, array, ref projectToken.isValid);
+        if (offset > 0)
+        {
+            variableToken.Seek(position + offset, SeekOrigin.Begin);
+            projectToken.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+        }
+
+        projectToken.timerCount = new SequenceRule[(int)setCount][];
+        for (int i = 0; i < setCount; i++)
+        {
+            // A zero rule set offset leaves that slot null.
+            if (array[i] != 0)
+            {
+                variableToken.Seek(position + array[i], SeekOrigin.Begin);
+                ushort ruleCount = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
+                ushort[] array2 = new ushort[(int)ruleCount];
+                OtfTable.BuildAssembly(variableToken, array2, ref projectToken.isValid);
+                projectToken.timerCount[i] = new SequenceRule[(int)ruleCount];
+                for (int j = 0; j < ruleCount; j++)
+                {
+                    // Rule offsets are relative to their rule set, e.g. subtable 200 + set 30 +
+                    // rule 4 = 234.
+                    variableToken.Seek(position + array[i] + array2[j], SeekOrigin.Begin);
+                    projectToken.timerCount[i][j] = SequenceRule.CheckTreeNode(variableToken);
+                }
+            }
+        }
+
+        return projectToken;
+    }
+
+    public override string AddAspect()
+    {
+        return "Context lookup - format 1";
+    }
+}

@@ -1,0 +1,68 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard;
+
+/// <summary>
+/// Base type for context positioning subtables; the format word selects the concrete subclass.
+/// </summary>
+internal class OtfContextPosTable : PositioningSubtable
+{
+    protected ushort generatorLength;
+    private OtfGposTable timerInstance;
+
+    public OtfContextPosTable()
+    {
+    }
+
+    internal ushort AllocateFile
+    {
+        get { return generatorLength; }
+        set { generatorLength = value; }
+    }
+
+    internal OtfGposTable OrderToolbar
+    {
+        get { return timerInstance; }
+        set { timerInstance = value; }
+    }
+
+    internal new static OtfContextPosTable CheckTreeNode(Stream variableToken, OtfGposTable rootSession)
+    {
+        OtfContextPosTable projectScope = null;
+        bool formatValid = true;
+        // The format is only peeked at; the stream is stepped back 2 bytes so the chosen parser
+        // reads it again as its own first field.
+        ushort format = OtfTable.ClearStream(variableToken, ref formatValid);
+        if (formatValid)
+        {
+            variableToken.Seek(-2L, SeekOrigin.Current);
+            switch (format)
+            {
+                case 1:
+                    projectScope = OtfContextPosFormat1.ReduceForm(variableToken);
+                    break;
+                case 2:
+                    projectScope = OtfContextPosFormat2.AllocateSelection(variableToken);
+                    break;
+                case 3:
+                    projectScope = OtfContextPosFormat3.UpdateStub(variableToken);
+                    break;
+            }
+        }
+
+        // An unknown format or a failed read returns null, and the root session is then left
+        // unset.
+        if (projectScope != null)
+        {
+            projectScope.timerInstance = rootSession;
+        }
+
+        return projectScope;
+    }
+
+    public virtual string AddAspect()
+    {
+        return "Context lookup";
+    }
+}

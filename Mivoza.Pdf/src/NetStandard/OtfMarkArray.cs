@@ -1,0 +1,31 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard;
+
+/// <summary>
+/// Reads a mark array: a count followed by one record per mark.
+/// </summary>
+internal class OtfMarkArray : OtfTable
+{
+    public OtfMarkArray()
+    {
+    }
+
+    internal static MarkRecord[] CheckTreeNode(Stream variableToken)
+    {
+        MarkRecord[] array = null;
+        var generatorAvailable = true;
+        // Anchor offsets in the records are relative to the array start, so it is passed to each
+        // record.
+        uint start = (uint)variableToken.Position;
+        ushort count = OtfTable.ClearStream(variableToken, ref generatorAvailable);
+        array = new MarkRecord[(int)count];
+        for (ushort i = 0; i < count; i++)
+        {
+            array[(int)i] = MarkRecord.CheckTreeNode(variableToken, start);
+        }
+
+        return array;
+    }
+}

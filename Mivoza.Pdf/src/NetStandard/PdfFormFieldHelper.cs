@@ -1,0 +1,748 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Text;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Forms;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class PdfFormFieldHelper
+	{
+		public PdfFormFieldHelper()
+		{
+		}
+
+		/// <summary>
+		/// Splits a merged field/widget dictionary. A pure widget (/Subtype /Widget, no /FT, no
+		/// /Kids) is returned as is. Otherwise a new widget kid is created, and the widget-only
+		/// keys are moved onto it and removed from the field. Note that any existing /Kids array is
+		/// replaced by the new one.
+		/// </summary>
+		internal static PdfCosDictionary SplitWidget(PdfCosDictionary variableToken)
+		{
+			string keyValueAsString = variableToken.AllocateControl("/Subtype", "");
+			string keyValueAsString2 = variableToken.AllocateControl("/FT", "");
+			PdfCosDictionaryContainer pdfCosDictionaryContainer = null;
+			PdfCosArray pdfCosArray = variableToken[PdfNames.Kids] as PdfCosArray;
+			if (pdfCosArray == null && keyValueAsString == "/Widget" && keyValueAsString2 == "")
+			{
+				pdfCosDictionaryContainer = (variableToken as PdfCosDictionaryContainer);
+			}
+			else
+			{
+				pdfCosArray = new PdfCosArray();
+				variableToken[PdfNames.Kids] = pdfCosArray;
+				pdfCosDictionaryContainer = new PdfCosDictionaryContainer();
+				pdfCosDictionaryContainer[PdfNames.Type] = PdfNames.Annot;
+				pdfCosDictionaryContainer[PdfNames.Subtype] = PdfNames.Widget;
+				pdfCosDictionaryContainer[PdfNames.Parent] = variableToken;
+				pdfCosArray.Add(pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/Type", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/Subtype", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/Rect", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/AP", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/AA", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/AS", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/F", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/MK", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/BS", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/P", variableToken, pdfCosDictionaryContainer);
+			}
+			return pdfCosDictionaryContainer;
+		}
+
+		/// <summary>
+		/// Moves a key from the first dictionary to the second, but only when it is present, so
+		/// absent keys are never written as nulls.
+		/// </summary>
+		private static void MoveKey(string variableToken, PdfCosDictionary rootSession, PdfCosDictionary userDataLength)
+		{
+			PdfCosObject pdfCosObject = rootSession[variableToken];
+			if (pdfCosObject != null)
+			{
+				rootSession[variableToken] = null;
+				userDataLength[variableToken] = pdfCosObject;
+			}
+		}
+
+		/// <summary>
+		/// /DA is inheritable, so this walks up /Parent until a non-empty value is found. It
+		/// returns "" when no ancestor has one.
+		/// </summary>
+		internal static string GetDefaultAppearance(PdfCosDictionary variableToken)
+		{
+			PdfCosDictionary pdfCosDictionary = variableToken[PdfNames.Parent] as PdfCosDictionary;
+			string text = variableToken.AllocateControl("/DA", "");
+			while (text == "" && pdfCosDictionary != null)
+			{
+				text = pdfCosDictionary.AllocateControl("/DA", "");
+				pdfCosDictionary = (pdfCosDictionary[PdfNames.Parent] as PdfCosDictionary);
+			}
+			return text;
+		}
+
+		/// <summary>
+		/// Font lookup order: the normal appearance's own /Resources /Font, then the /DR
+		/// dictionaries up the parent chain, trying the requested name, then /Helv, then
+		/// /Helvetica. Failing all of these, a Type1 WinAnsi Helvetica or Courier dictionary is
+		/// synthesised for a few known names. Any other name returns null.
+		/// </summary>
+		internal static PdfCosDictionary FindFontDictionary(PdfCosDictionary variableToken, string rootSession)
+		{
+			PdfCosDictionary pdfCosDictionary = null;
+			PdfCosDictionary pdfCosDictionary2 = variableToken[PdfNames.AP] as PdfCosDictionary;
+			if (pdfCosDictionary2 != null)
+			{
+				PdfCosDictionary pdfCosDictionary3 = pdfCosDictionary2[PdfNames.N] as PdfCosDictionary;
+				if (pdfCosDictionary3 != null)
+				{
+					PdfCosDictionary pdfCosDictionary4 = pdfCosDictionary3[PdfNames.Resources] as PdfCosDictionary;
+					if (pdfCosDictionary4 != null)
+					{
+						PdfCosDictionary pdfCosDictionary5 = pdfCosDictionary4[PdfNames.Font] as PdfCosDictionary;
+						if (pdfCosDictionary5 != null)
+						{
+							pdfCosDictionary = (pdfCosDictionary5[rootSession] as PdfCosDictionary);
+						}
+					}
+				}
+			}
+			string[] array = new string[]
+			{
+				rootSession,
+				"/Helv",
+				"/Helvetica"
+			};
+			int num = 0;
+			do
+			{
+				PdfCosDictionary pdfCosDictionary6 = variableToken;
+				while (pdfCosDictionary == null && pdfCosDictionary6 != null)
+				{
+					PdfCosDictionary pdfCosDictionary7 = pdfCosDictionary6[PdfNames.DR] as PdfCosDictionary;
+					if (pdfCosDictionary7 != null)
+					{
+						PdfCosDictionary pdfCosDictionary8 = pdfCosDictionary7[PdfNames.Font] as PdfCosDictionary;
+						if (pdfCosDictionary8 != null)
+						{
+							pdfCosDictionary = (pdfCosDictionary8.DeleteLine(array[num], null) as PdfCosDictionary);
+						}
+					}
+					if (pdfCosDictionary != null)
+					{
+						break;
+					}
+					pdfCosDictionary6 = (pdfCosDictionary6[PdfNames.Parent] as PdfCosDictionary);
+				}
+				if (pdfCosDictionary != null)
+				{
+					break;
+				}
+				num++;
+			}
+			while (num != array.Length);
+			if (pdfCosDictionary == null)
+			{
+				if (rootSession == "/Arial" || rootSession == "/ArialMT" || rootSession == "/Helv" || rootSession == "/Helvetica")
+				{
+					pdfCosDictionary = new PdfCosDictionaryContainer();
+					pdfCosDictionary[PdfNames.Type] = PdfNames.Font;
+					pdfCosDictionary[PdfNames.Subtype] = PdfNames.Type1;
+					pdfCosDictionary[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
+					pdfCosDictionary[PdfNames.BaseFont] = PdfNames.Helvetica;
+				}
+				else if (rootSession == "/Cour" || rootSession == "/Courier")
+				{
+					pdfCosDictionary = new PdfCosDictionaryContainer();
+					pdfCosDictionary[PdfNames.Type] = PdfNames.Font;
+					pdfCosDictionary[PdfNames.Subtype] = PdfNames.Type1;
+					pdfCosDictionary[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
+					pdfCosDictionary[PdfNames.BaseFont] = PdfNames.Courier;
+				}
+			}
+			return pdfCosDictionary;
+		}
+
+		/// <summary>
+		/// Builds a detached copy with a fully qualified name (for example, "a.b.c") and the
+		/// inherited keys copied down. The walk stops at the first ancestor without /T. Keys
+		/// already on the child win, except /AA entries, which are merged from ancestors. Returns
+		/// null when no /FT is found on the node or on any ancestor it visited.
+		/// </summary>
+		internal static PdfCosDictionary GetQualifiedCopy(PdfCosDictionary variableToken)
+		{
+			if (variableToken == null)
+			{
+				return null;
+			}
+			PdfCosDictionaryContainer pdfCosDictionaryContainer = new PdfCosDictionaryContainer(variableToken);
+			pdfCosDictionaryContainer[PdfNames.Parent] = null;
+			string text = variableToken.AllocateControl("/T", "");
+			string text2 = variableToken.AllocateControl("/FT", "");
+			// /FT is checked both before and after the /T test, so an untitled ancestor can still
+			// supply the type before the walk stops.
+			for (PdfCosDictionary pdfCosDictionary = variableToken[PdfNames.Parent] as PdfCosDictionary; pdfCosDictionary != null; pdfCosDictionary = (pdfCosDictionary[PdfNames.Parent] as PdfCosDictionary))
+			{
+				if (text2 == "")
+				{
+					text2 = pdfCosDictionary.AllocateControl("/FT", "");
+				}
+				string text3 = pdfCosDictionary.AllocateControl("/T", "");
+				if (text3 == "")
+				{
+					break;
+				}
+				if (text2 == "")
+				{
+					text2 = pdfCosDictionary.AllocateControl("/FT", "");
+				}
+				text = ((text != "") ? (text3 + "." + text) : text3);
+				using (IEnumerator<string> enumerator = ((IEnumerable<string>)pdfCosDictionary.Keys).GetEnumerator())
+				{
+					while (enumerator.MoveNext())
+					{
+						string text4 = enumerator.Current;
+						if (!(text4 == "/Kids"))
+						{
+							if (!(text4 == "/Parent"))
+							{
+								if (pdfCosDictionaryContainer[text4] == null)
+								{
+									pdfCosDictionaryContainer[text4] = pdfCosDictionary[text4].SaveDialog();
+								}
+								else if (text4 == "/AA" || pdfCosDictionary[PdfNames.AA] != null)
+								{
+									PdfCosDictionary pdfCosDictionary2 = pdfCosDictionaryContainer[PdfNames.AA] as PdfCosDictionary;
+									if (pdfCosDictionary2 == null)
+									{
+										pdfCosDictionary2 = new PdfCosDictionary();
+									}
+									PdfCosDictionary pdfCosDictionary3 = pdfCosDictionary[PdfNames.AA] as PdfCosDictionary;
+									foreach (string text5 in pdfCosDictionary3.Keys)
+									{
+										pdfCosDictionary2[text5] = pdfCosDictionary3[text5].SaveDialog();
+									}
+									if (pdfCosDictionary2.Count > 0)
+									{
+										pdfCosDictionaryContainer[PdfNames.AA] = pdfCosDictionary2;
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+			if (text2 != "")
+			{
+				pdfCosDictionaryContainer[PdfNames.T] = new PdfCosString(text);
+			}
+			else
+			{
+				pdfCosDictionaryContainer = null;
+			}
+			return pdfCosDictionaryContainer;
+		}
+
+		/// <summary>
+		/// Recurses into /Kids unless the first kid is an untitled widget. In that case the node is
+		/// a terminal field whose kids are its widgets, and it is added as one field.
+		/// </summary>
+		internal static void CollectFields(PdfCosArray variableToken, PdfFieldCollection rootSession)
+		{
+			for (int i = 0; i < variableToken.Length; i++)
+			{
+				PdfCosDictionary pdfCosDictionary = variableToken[i] as PdfCosDictionary;
+				if (pdfCosDictionary != null)
+				{
+					PdfCosArray pdfCosArray = pdfCosDictionary[PdfNames.Kids] as PdfCosArray;
+					bool flag = pdfCosArray != null && pdfCosArray.Length != 0;
+					if (flag)
+					{
+						PdfCosDictionary pdfCosDictionary2 = pdfCosArray[0] as PdfCosDictionary;
+						if (pdfCosDictionary2 != null)
+						{
+							string keyValueAsString = pdfCosDictionary2.AllocateControl("/Subtype", "");
+							string keyValueAsString2 = pdfCosDictionary2.AllocateControl("/T", "");
+							if (keyValueAsString == "/Widget" && keyValueAsString2.Length == 0)
+							{
+								flag = false;
+							}
+						}
+						else
+						{
+							flag = false;
+						}
+					}
+					if (flag)
+					{
+						PdfFormFieldHelper.CollectFields(pdfCosArray, rootSession);
+					}
+					else
+					{
+						PdfField value = PdfFormFieldHelper.CreateField(pdfCosDictionary, false);
+						rootSession.JoinProcess(value);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Expands a dotted /T into a parent chain, so "a.b.c" becomes a node "a" with kid "b" with
+		/// kid "c". The returned value is the top node. A name without dots returns the input
+		/// dictionary unchanged.
+		/// </summary>
+		internal static PdfCosDictionary ExpandDottedName(PdfCosDictionary variableToken)
+		{
+			string[] array = variableToken.AllocateControl("/T", "").Split(new char[]
+			{
+				'.'
+			});
+			PdfCosDictionary pdfCosDictionary = variableToken;
+			variableToken[PdfNames.T] = new PdfCosString(array[array.Length - 1]);
+			for (int i = array.Length - 2; i >= 0; i--)
+			{
+				PdfCosDictionaryContainer pdfCosDictionaryContainer = new PdfCosDictionaryContainer();
+				pdfCosDictionaryContainer[PdfNames.T] = new PdfCosString(array[i]);
+				pdfCosDictionary[PdfNames.Parent] = pdfCosDictionaryContainer;
+				PdfCosArray pdfCosArray = new PdfCosArray();
+				pdfCosArray.Add(pdfCosDictionary);
+				pdfCosDictionaryContainer[PdfNames.Kids] = pdfCosArray;
+				pdfCosDictionary = pdfCosDictionaryContainer;
+			}
+			return pdfCosDictionary;
+		}
+
+		/// <summary>
+		/// When the widget has no resolvable type, the type, flags and name come from its immediate
+		/// parent only. An empty name is replaced with a random GUID so the field still has a key.
+		/// </summary>
+		internal static PdfField CreateField(PdfCosDictionary variableToken, bool rootSession)
+		{
+			string keyValueAsString = variableToken.AllocateControl("/T", "");
+			string keyValueAsString2 = variableToken.AllocateControl("/FT", "");
+			int num = variableToken.ConnectSymbol("/Ff", 0);
+			PdfFieldType pdfFieldType = PdfFormFieldHelper.GetFieldType(keyValueAsString2, num);
+			if (pdfFieldType == PdfFieldType.Unknown && variableToken[PdfNames.Parent] != null)
+			{
+				PdfCosDictionary pdfCosDictionary = variableToken[PdfNames.Parent] as PdfCosDictionary;
+				if (pdfCosDictionary != null)
+				{
+					keyValueAsString = pdfCosDictionary.AllocateControl("/T", "");
+					string keyValueAsString3 = pdfCosDictionary.AllocateControl("/FT", "");
+					num = pdfCosDictionary.ConnectSymbol("/Ff", 0);
+					pdfFieldType = PdfFormFieldHelper.GetFieldType(keyValueAsString3, num);
+				}
+			}
+			if (keyValueAsString == "")
+			{
+				Guid guid = Guid.NewGuid();
+				keyValueAsString = guid.ToString();
+			}
+			PdfField result = null;
+			switch (pdfFieldType)
+			{
+			case PdfFieldType.TextBox:
+				result = new PdfTextBoxField(keyValueAsString, variableToken, rootSession);
+				break;
+			case PdfFieldType.PushButton:
+				result = new PdfPushButtonField(keyValueAsString, variableToken, rootSession);
+				break;
+			case PdfFieldType.CheckBox:
+				result = new PdfCheckBoxField(keyValueAsString, variableToken, rootSession);
+				break;
+			case PdfFieldType.RadioButton:
+				result = new PdfRadioButtonField(keyValueAsString, variableToken, rootSession);
+				break;
+			case PdfFieldType.ComboBox:
+				result = new PdfComboBoxField(keyValueAsString, variableToken, rootSession);
+				break;
+			case PdfFieldType.ListBox:
+				result = new PdfListBoxField(keyValueAsString, variableToken, rootSession);
+				break;
+			case PdfFieldType.Signature:
+				result = new PdfSignatureField(keyValueAsString, variableToken, rootSession);
+				break;
+			case PdfFieldType.Unknown:
+				result = new PdfField(keyValueAsString);
+				break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Button flag bit 17 (65536) means pushbutton and bit 16 (32768) means radio; otherwise
+		/// the button is a checkbox. Choice flag bit 18 (131072) means combo; otherwise it is a
+		/// list. The flag values are the bit positions defined by the PDF form field specification.
+		/// </summary>
+		private static PdfFieldType GetFieldType(string variableToken, int rootSession)
+		{
+			PdfFieldType result = PdfFieldType.Unknown;
+			if (variableToken == "/Tx")
+			{
+				result = PdfFieldType.TextBox;
+			}
+			if (variableToken == "/Btn" && (rootSession & 65536) == 65536)
+			{
+				result = PdfFieldType.PushButton;
+			}
+			if (variableToken == "/Btn" && (rootSession & 65536) != 65536 && (rootSession & 32768) != 32768)
+			{
+				result = PdfFieldType.CheckBox;
+			}
+			if (variableToken == "/Btn" && (rootSession & 65536) != 65536 && (rootSession & 32768) == 32768)
+			{
+				result = PdfFieldType.RadioButton;
+			}
+			if (variableToken == "/Ch" && (rootSession & 131072) == 131072)
+			{
+				result = PdfFieldType.ComboBox;
+			}
+			if (variableToken == "/Ch" && (rootSession & 131072) != 131072)
+			{
+				result = PdfFieldType.ListBox;
+			}
+			if (variableToken == "/Sig")
+			{
+				result = PdfFieldType.Signature;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// The dictionary caches replacement fonts under "Font:" plus a name, so every field
+		/// sharing a script reuses one instance. When no case matches, the input font is returned.
+		/// </summary>
+		internal static PdfFont GetSubstituteFont(PdfFont variableToken, string rootSession, Dictionary<string, object> userDataLength)
+		{
+			PdfFont pdfFont = variableToken;
+			if (!string.IsNullOrEmpty(rootSession))
+			{
+				int num = TextLayoutHelper.ToggleToolbox(rootSession);
+				if (num == 1)
+				{
+					PdfStandardFont pdfStandardFont = variableToken as PdfStandardFont;
+					if (pdfStandardFont != null)
+					{
+						string text = "Arial";
+						switch (pdfStandardFont.FontFace)
+						{
+						case PdfStandardFontFace.Helvetica:
+							text = "Arial";
+							break;
+						case PdfStandardFontFace.Courier:
+							text = "Courier New";
+							break;
+						case PdfStandardFontFace.TimesRoman:
+							text = "Times New Roman";
+							break;
+						}
+						if (userDataLength.ContainsKey("Font:" + text))
+						{
+							pdfFont = (userDataLength["Font:" + text] as PdfTrueTypeFont);
+						}
+						else
+						{
+							Stream stream = OtfParser.SaveToolbar(text, 0);
+							if (stream != null)
+							{
+								// A loaded TrueType replacement takes on the original size before
+								// it is cached.
+								pdfFont = new PdfTrueTypeFont(stream, 0, 10.0, true, true, null);
+								pdfFont.Size = variableToken.Size;
+								userDataLength["Font:" + text] = pdfFont;
+							}
+						}
+					}
+					else
+					{
+						PdfTrueTypeFont pdfTrueTypeFont = variableToken as PdfTrueTypeFont;
+						if (pdfTrueTypeFont != null && pdfTrueTypeFont.ViewAssistant)
+						{
+							if (userDataLength.ContainsKey("Font:" + pdfTrueTypeFont.SplitPage))
+							{
+								pdfFont = (userDataLength["Font:" + pdfTrueTypeFont.SplitPage] as PdfTrueTypeFont);
+							}
+							else
+							{
+								pdfFont = pdfTrueTypeFont.CloneDrive();
+								userDataLength["Font:" + pdfTrueTypeFont.SplitPage] = pdfFont;
+							}
+						}
+					}
+				}
+				else if (num == 3)
+				{
+					if (variableToken.ClearBookmark != null && variableToken.ClearBookmark is Ucs2Encoding)
+					{
+						pdfFont = variableToken;
+					}
+					else if (userDataLength.ContainsKey("Font:SinoTypeSongLight"))
+					{
+						pdfFont = (userDataLength["Font:SinoTypeSongLight"] as PdfStandardCjkFont);
+					}
+					else
+					{
+						pdfFont = new PdfStandardCjkFont(PdfStandardFontFace.SinoTypeSongLight, variableToken.Size);
+						userDataLength["Font:SinoTypeSongLight"] = pdfFont;
+					}
+				}
+				else if (num == 4)
+				{
+					if (variableToken.ClearBookmark != null && variableToken.ClearBookmark is Ucs2Encoding)
+					{
+						pdfFont = variableToken;
+					}
+					else if (userDataLength.ContainsKey("Font:KozMinProVIRegular"))
+					{
+						pdfFont = (userDataLength["Font:KozMinProVIRegular"] as PdfStandardCjkFont);
+					}
+					else
+					{
+						pdfFont = new PdfStandardCjkFont(PdfStandardFontFace.KozMinProVIRegular, variableToken.Size);
+						userDataLength["Font:KozMinProVIRegular"] = pdfFont;
+					}
+				}
+				else if (num == 2)
+				{
+					if (variableToken.ClearBookmark != null && variableToken.ClearBookmark is Ucs2Encoding)
+					{
+						pdfFont = variableToken;
+					}
+					else if (userDataLength.ContainsKey("Font:HanyangSystemsGothicMedium"))
+					{
+						pdfFont = (userDataLength["Font:HanyangSystemsGothicMedium"] as PdfStandardCjkFont);
+					}
+					else
+					{
+						pdfFont = new PdfStandardCjkFont(PdfStandardFontFace.HanyangSystemsGothicMedium, variableToken.Size);
+						userDataLength["Font:HanyangSystemsGothicMedium"] = pdfFont;
+					}
+				}
+			}
+			return pdfFont;
+		}
+
+		/// <summary>
+		/// When /AP is missing, the annotation is asked to regenerate it and /AP is then read
+		/// again. With an /AS state, the appearance is taken from the state sub-dictionary of /N.
+		/// The stream is marked as a Form XObject so that it can be drawn with Do.
+		/// </summary>
+		internal static PdfCosStream GetAppearanceStream(PdfAnnotation variableToken, PdfCosDictionary rootSession)
+		{
+			PdfCosStream pdfCosStream = null;
+			PdfCosDictionary pdfCosDictionary = rootSession[PdfNames.AP] as PdfCosDictionary;
+			if (pdfCosDictionary == null && variableToken != null)
+			{
+				variableToken.DeleteLine();
+				pdfCosDictionary = (rootSession[PdfNames.AP] as PdfCosDictionary);
+			}
+			if (pdfCosDictionary != null)
+			{
+				PdfCosDictionary pdfCosDictionary2 = pdfCosDictionary[PdfNames.N] as PdfCosDictionary;
+				string keyValueAsString = rootSession.GetKeyValueAsString(PdfNames.AS, "");
+				if (keyValueAsString != "" && pdfCosDictionary2 != null)
+				{
+					pdfCosDictionary2 = (pdfCosDictionary2[keyValueAsString] as PdfCosDictionary);
+				}
+				pdfCosStream = (pdfCosDictionary2 as PdfCosStream);
+			}
+			if (pdfCosStream != null)
+			{
+				pdfCosStream[PdfNames.Subtype] = PdfNames.Form;
+			}
+			return pdfCosStream;
+		}
+
+		internal static void DetachDatabase(PdfAnnotation variableToken, PdfCosDictionary rootSession, Stream userDataLength, bool propStoreMap)
+		{
+			// When this filter is on, a text field with no value and no /MK background or border
+			// colour has nothing visible to draw and is skipped.
+			if (propStoreMap)
+			{
+				string text = "";
+				bool flag = false;
+				if (rootSession[PdfNames.FT] != null)
+				{
+					text = rootSession.GetKeyValueAsString(PdfNames.FT, "");
+				}
+				else
+				{
+					PdfCosDictionary pdfCosDictionary = rootSession[PdfNames.Parent] as PdfCosDictionary;
+					if (pdfCosDictionary != null)
+					{
+						text = pdfCosDictionary.GetKeyValueAsString(PdfNames.FT, "");
+						flag = true;
+					}
+				}
+				if (text == "/Tx")
+				{
+					string text2 = "";
+					if (rootSession[PdfNames.V] != null)
+					{
+						text2 = rootSession.GetKeyValueAsString(PdfNames.V, "");
+						// An empty /V on a widget whose field type comes from its parent falls
+						// back to the parent's /V.
+						if (text2 == "" & flag)
+						{
+							text2 = (rootSession[PdfNames.Parent] as PdfCosDictionary).GetKeyValueAsString(PdfNames.V, "");
+						}
+					}
+					else if (flag)
+					{
+						text2 = (rootSession[PdfNames.Parent] as PdfCosDictionary).GetKeyValueAsString(PdfNames.V, "");
+					}
+					if (text2 == "")
+					{
+						PdfCosDictionary pdfCosDictionary2 = rootSession[PdfNames.MK] as PdfCosDictionary;
+						if (pdfCosDictionary2 == null)
+						{
+							return;
+						}
+						PdfCosArray pdfCosArray = pdfCosDictionary2[PdfNames.BG] as PdfCosArray;
+						PdfCosArray pdfCosArray2 = pdfCosDictionary2[PdfNames.BC] as PdfCosArray;
+						if (pdfCosArray == null && pdfCosArray2 == null)
+						{
+							return;
+						}
+					}
+				}
+			}
+			PdfCosArray pdfCosArray3 = rootSession[PdfNames.Rect] as PdfCosArray;
+			if (pdfCosArray3 == null || pdfCosArray3.Length != 4)
+			{
+				return;
+			}
+			double elementAsNumber = pdfCosArray3.GetElementAsNumber(0);
+			double elementAsNumber2 = pdfCosArray3.GetElementAsNumber(1);
+			double elementAsNumber3 = pdfCosArray3.GetElementAsNumber(2);
+			double elementAsNumber4 = pdfCosArray3.GetElementAsNumber(3);
+			// The rect corners may come in any order, so the lower-left corner is taken from the
+			// minimums and the size from the absolute differences. A zero width or height skips
+			// drawing.
+			double num = Math.Min(elementAsNumber, elementAsNumber3);
+			double num2 = Math.Min(elementAsNumber2, elementAsNumber4);
+			double num3 = Math.Abs(elementAsNumber3 - elementAsNumber);
+			double num4 = Math.Abs(elementAsNumber4 - elementAsNumber2);
+			PdfCosStream pdfCosStream = PdfFormFieldHelper.GetAppearanceStream(variableToken, rootSession);
+			if (pdfCosStream != null && num3 > 0.0 && num4 > 0.0)
+			{
+				PdfCosDictionary pdfCosDictionary3 = rootSession[PdfNames.P] as PdfCosDictionary;
+				// A widget without a /P page reference has no page resources to write into, so
+				// it is not drawn.
+				if (pdfCosDictionary3 == null)
+				{
+					return;
+				}
+				PdfCosDictionary pdfCosDictionary4 = pdfCosDictionary3[PdfNames.Resources] as PdfCosDictionary;
+				if (pdfCosDictionary4 == null)
+				{
+					PdfCosDictionary pdfCosDictionary5 = pdfCosDictionary3;
+					PdfCosDictionary pdfCosDictionary6 = pdfCosDictionary5[PdfNames.Resources] as PdfCosDictionary;
+					// When the page has no own /Resources, it walks up the /Parent chain
+					// (inherited page resources) and writes into the first one found. Only when
+					// none is found anywhere is a new dictionary attached to the page itself.
+					while (pdfCosDictionary6 == null)
+					{
+						pdfCosDictionary5 = (pdfCosDictionary5[PdfNames.Parent] as PdfCosDictionary);
+						if (pdfCosDictionary5 == null)
+						{
+							break;
+						}
+						pdfCosDictionary6 = (pdfCosDictionary5[PdfNames.Resources] as PdfCosDictionary);
+					}
+					if (pdfCosDictionary6 == null)
+					{
+						pdfCosDictionary4 = new PdfCosDictionary();
+						pdfCosDictionary3[PdfNames.Resources] = pdfCosDictionary4;
+					}
+					else
+					{
+						pdfCosDictionary4 = pdfCosDictionary6;
+					}
+				}
+				PdfCosDictionary pdfCosDictionary7 = pdfCosDictionary4[PdfNames.XObject] as PdfCosDictionary;
+				if (pdfCosDictionary7 == null)
+				{
+					pdfCosDictionary7 = new PdfCosDictionary();
+					pdfCosDictionary4[PdfNames.XObject] = pdfCosDictionary7;
+				}
+				double[] array = null;
+				PdfMatrix pdfMatrix = new PdfMatrix();
+				PdfCosArray pdfCosArray4 = pdfCosStream[PdfNames.Matrix] as PdfCosArray;
+				if (pdfCosArray4 != null)
+				{
+					array = pdfCosArray4.UnregisterDockingPane();
+					// A short /Matrix is zero-padded to six entries and written back, so the
+					// PdfMatrix constructor below never indexes past the end. The padded entries
+					// are 0, not identity values.
+					if (array.Length < 6)
+					{
+						double[] destinationArray = new double[6];
+						Array.Copy(array, destinationArray, array.Length);
+						array = destinationArray;
+						pdfCosStream[PdfNames.Matrix] = new PdfCosArray(array);
+					}
+					pdfMatrix = new PdfMatrix(array[0], array[1], array[2], array[3], array[4], array[5]);
+				}
+				PdfCosArray pdfCosArray5 = pdfCosStream[PdfNames.BBox] as PdfCosArray;
+				// A missing /BBox defaults to a unit square and is stored on the stream, so later
+				// readers see the same value.
+				if (pdfCosArray5 == null)
+				{
+					pdfCosArray5 = new PdfCosArray(new double[]
+					{
+						0.0,
+						0.0,
+						1.0,
+						1.0
+					});
+					pdfCosStream[PdfNames.BBox] = pdfCosArray5;
+				}
+				double[] array2 = pdfCosArray5.UnregisterDockingPane();
+				double[] array3 = pdfMatrix.TransformRectangle(array2[0], array2[1], array2[2], array2[3]);
+				// Scale maps the transformed BBox width onto the widget rect width; for example, a
+				// rect 100 wide with a BBox of 0..50 gives a scale of 2. A degenerate BBox gives a
+				// scale of 0 rather than a division by zero.
+				double num5 = (array3[2] == array3[0]) ? 0.0 : (num3 / (array3[2] - array3[0]));
+				double num6 = (array3[3] == array3[1]) ? 0.0 : (num4 / (array3[3] - array3[1]));
+				// The translation is chosen so that the transformed BBox origin lands on the
+				// rect's lower-left corner after scaling; for example, rect x 200, BBox x 10 and
+				// scale 2 give 200 - 20 = 180.
+				double num7 = num - array3[0] * num5;
+				double num8 = num2 - array3[1] * num6;
+				// Appends to the end of the page content stream. The widget is drawn inside q/Q so
+				// that the cm transform does not leak into later content.
+				userDataLength.Seek(0L, SeekOrigin.End);
+				PdfTokenWriter.Write(userDataLength, "q ");
+				PdfTokenWriter.WriteNumbers(userDataLength, new double[]
+				{
+					num5,
+					0.0,
+					0.0,
+					num6,
+					num7,
+					num8
+				});
+				PdfTokenWriter.Write(userDataLength, " cm ");
+				// The XObject name is the first free /An1, /An2, ... in the resource dictionary,
+				// so an existing form XObject is never overwritten. If /An1 and /An2 are taken,
+				// /An3 is used.
+				int num9 = 1;
+				string text3 = "/An" + num9.ToString();
+				while (pdfCosDictionary7[text3] != null)
+				{
+					num9++;
+					text3 = "/An" + num9.ToString();
+				}
+				PdfTokenWriter.Write(userDataLength, text3 + " Do Q\n");
+				pdfCosDictionary7[text3] = pdfCosStream;
+			}
+		}
+	}
+}
