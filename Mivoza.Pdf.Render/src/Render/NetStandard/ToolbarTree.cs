@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private Mivoza.Pdf.Graphics.PdfMatrix baseMatrix;
         private Mivoza.Pdf.Graphics.PdfMatrix patternMatrix;
         private System.Collections.Generic.Stack<NodeProvider> stateStack;
-        private DockingPaneService[] blendModes;
+        private Blender[] blendModes;
         private FormList fillSettings;
         private ConnectionTable maskBuffer;
         private ControlScope pathBuffer;
@@ -41,23 +41,23 @@ namespace Mivoza.Pdf.Render.NetStandard
             NodeProvider state = new NodeProvider();
             state.rootSession = clip;
             this.stateStack.Push(state);
-            this.blendModes = new DockingPaneService[16];
-            this.blendModes[0] = new PcitureDictionary();
-            this.blendModes[1] = new StoreOptions();
-            this.blendModes[2] = new QueueEventArgs();
-            this.blendModes[3] = new ProjectTree();
-            this.blendModes[4] = new PackageSite();
-            this.blendModes[5] = new ToolboxStream();
-            this.blendModes[6] = new PackageInfo();
-            this.blendModes[7] = new ConnectionLoader();
-            this.blendModes[8] = new TemplateEventArgs();
-            this.blendModes[9] = new MenuItemProvider();
-            this.blendModes[10] = new ConfigLayout();
-            this.blendModes[11] = new DatabaseType();
-            this.blendModes[12] = new PcitureDictionary();
-            this.blendModes[13] = new PcitureDictionary();
-            this.blendModes[14] = new PcitureDictionary();
-            this.blendModes[15] = new PcitureDictionary();
+            this.blendModes = new Blender[16];
+            this.blendModes[0] = new NormalBlender();
+            this.blendModes[1] = new MultiplyBlender();
+            this.blendModes[2] = new ScreenBlender();
+            this.blendModes[3] = new OverlayBlender();
+            this.blendModes[4] = new DarkenBlender();
+            this.blendModes[5] = new LightenBlender();
+            this.blendModes[6] = new ColorDodgeBlender();
+            this.blendModes[7] = new ColorBurnBlender();
+            this.blendModes[8] = new HardLightBlender();
+            this.blendModes[9] = new SoftLightBlender();
+            this.blendModes[10] = new DifferenceBlender();
+            this.blendModes[11] = new ExclusionBlender();
+            this.blendModes[12] = new NormalBlender();
+            this.blendModes[13] = new NormalBlender();
+            this.blendModes[14] = new NormalBlender();
+            this.blendModes[15] = new NormalBlender();
         }
 
         internal object AllocateCommand
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // blendModes[0] is a shared object whose flag is set only while a fully opaque colour
             // (alpha byte 255) is painted, and it is reset after the scan. Callers must pass a
             // colour array with at least four bytes.
-            PcitureDictionary normalBlend = this.blendModes[0] as PcitureDictionary;
+            NormalBlender normalBlend = this.blendModes[0] as NormalBlender;
             normalBlend.variableToken = (color[3] == 255);
             ToolboxSerializer painter = this.surface.AllocateCommand(color);
             // The blend mode value of the state is used as an index into the 16-entry blendModes
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             rasterizer.Uncheck(state.rootSession.variableToken.X1, state.rootSession.variableToken.Y1, state.rootSession.variableToken.X2, state.rootSession.variableToken.Y2);
             rasterizer.FormatBookmark(flattener, 0);
             rasterizer.FreePlugin(fillMode);
-            PcitureDictionary normalBlend = this.blendModes[0] as PcitureDictionary;
+            NormalBlender normalBlend = this.blendModes[0] as NormalBlender;
             normalBlend.variableToken = (color[3] == 255);
             ToolboxSerializer painter = this.surface.AllocateCommand(color);
             this.fillSettings.captionHandle = renderFlag;

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal abstract class ToolboxSerializer
     {
-        internal DockingPaneService generatorAvailable;
+        internal Blender generatorAvailable;
 
         /// <summary>
         /// Paints every span of the scanline with the fill colour the painter was created with.

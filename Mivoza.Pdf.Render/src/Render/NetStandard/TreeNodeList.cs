@@ -35,23 +35,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.states.Push(nodeProvider);
 			// Indexed by casting PdfBlendMode to int, so the table must hold an entry for every
 			// blend mode value; slots 12 to 15 reuse the same type as slot 0.
-			this.blenders = new DockingPaneService[16];
-			this.blenders[0] = new PcitureDictionary();
-			this.blenders[1] = new StoreOptions();
-			this.blenders[2] = new QueueEventArgs();
-			this.blenders[3] = new ProjectTree();
-			this.blenders[4] = new PackageSite();
-			this.blenders[5] = new ToolboxStream();
-			this.blenders[6] = new PackageInfo();
-			this.blenders[7] = new ConnectionLoader();
-			this.blenders[8] = new TemplateEventArgs();
-			this.blenders[9] = new MenuItemProvider();
-			this.blenders[10] = new ConfigLayout();
-			this.blenders[11] = new DatabaseType();
-			this.blenders[12] = new PcitureDictionary();
-			this.blenders[13] = new PcitureDictionary();
-			this.blenders[14] = new PcitureDictionary();
-			this.blenders[15] = new PcitureDictionary();
+			this.blenders = new Blender[16];
+			this.blenders[0] = new NormalBlender();
+			this.blenders[1] = new MultiplyBlender();
+			this.blenders[2] = new ScreenBlender();
+			this.blenders[3] = new OverlayBlender();
+			this.blenders[4] = new DarkenBlender();
+			this.blenders[5] = new LightenBlender();
+			this.blenders[6] = new ColorDodgeBlender();
+			this.blenders[7] = new ColorBurnBlender();
+			this.blenders[8] = new HardLightBlender();
+			this.blenders[9] = new SoftLightBlender();
+			this.blenders[10] = new DifferenceBlender();
+			this.blenders[11] = new ExclusionBlender();
+			this.blenders[12] = new NormalBlender();
+			this.blenders[13] = new NormalBlender();
+			this.blenders[14] = new NormalBlender();
+			this.blenders[15] = new NormalBlender();
 		}
 
 		internal object AllocateCommand
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			NetworkEditor networkEditor = new NetworkEditor(this.scanlines);
 			networkEditor.Uncheck(nodeProvider.rootSession.variableToken.X1, nodeProvider.rootSession.variableToken.Y1, nodeProvider.rootSession.variableToken.X2, nodeProvider.rootSession.variableToken.Y2);
 			networkEditor.SearchForm(configLoader, stroke, this.transform, 1.0, false, false);
-			PcitureDictionary pcitureDictionary = this.blenders[0] as PcitureDictionary;
+			NormalBlender pcitureDictionary = this.blenders[0] as NormalBlender;
 			// The flag is set only while an opaque colour (alpha 255) is drawn and is reset
 			// afterwards, because this blender is shared by every call.
 			pcitureDictionary.variableToken = (color[3] == 255);
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			networkEditor.Uncheck(nodeProvider.rootSession.variableToken.X1, nodeProvider.rootSession.variableToken.Y1, nodeProvider.rootSession.variableToken.X2, nodeProvider.rootSession.variableToken.Y2);
 			networkEditor.FormatBookmark(configLoader, 0);
 			networkEditor.FreePlugin(fillMode);
-			PcitureDictionary pcitureDictionary = this.blenders[0] as PcitureDictionary;
+			NormalBlender pcitureDictionary = this.blenders[0] as NormalBlender;
 			pcitureDictionary.variableToken = (color[3] == 255);
 			ToolboxSerializer toolboxSerializer = this.surface.AllocateCommand(color);
 			// Anti-aliasing is a setting of the shared fill context, so it is turned off again
@@ -812,7 +812,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private Stack<NodeProvider> states;
 
-		private DockingPaneService[] blenders;
+		private Blender[] blenders;
 
 		private FormList fillContext;
 

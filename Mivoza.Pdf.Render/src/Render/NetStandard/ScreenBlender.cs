@@ -1,22 +1,23 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// Overlay blend: the branch is chosen by the backdrop channel against backdrop alpha, the
-    /// mirror of the hard-light routine.
+    /// Screen blend on premultiplied colours: s + c - s*c per channel, which never goes darker than
+    /// either input.
     /// </summary>
-    internal class ProjectTree : DockingPaneService
+    internal class ScreenBlender : Blender
     {
-        public ProjectTree()
+        public ScreenBlender()
         {
         }
 
         /// <summary>
-        /// Packed ARGB overload working on premultiplied values.
+        /// Packed ARGB overload; zero mask or zero masked alpha leaves the pixel unchanged.
         /// </summary>
         internal override void DisconnectSelection(int[] variableToken, int rootSession, int userDataLength, int[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
         {
             byte alpha, red, green, blue;
             byte sa, sr, sg, sb;
+            byte sr_, sg_, sb_;
             for (int index = 0; index < userDataLength; index++)
             {
                 if (captionHandle[urlHandle + index] != 0)
@@ -26,8 +27,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                     sg = (byte)((propStoreMap[generatorAvailable + index] >> 8) & 0xff); // c_green
                     sb = (byte)((propStoreMap[generatorAvailable + index]) & 0xff); // c_blue
 
-                    // Here colour and alpha are both scaled by the mask before premultiplying the
-                    // colour by the unmasked source alpha.
+                    // Mask scales colour and alpha; colour is then premultiplied by the masked
+                    // alpha.
                     if (captionHandle[urlHandle + index] < 255)
                     {
                         sr = (byte)(((sr * captionHandle[urlHandle + index]) + 255) >> 8);
@@ -38,34 +39,27 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (sa != 0)
                     {
-                        byte sr_ = (byte)(((sr * ((propStoreMap[generatorAvailable + index] >> 24) & 0xff)) + 255) >> 8);
-                        byte sg_ = (byte)(((sg * ((propStoreMap[generatorAvailable + index] >> 24) & 0xff)) + 255) >> 8);
-                        byte sb_ = (byte)(((sb * ((propStoreMap[generatorAvailable + index] >> 24) & 0xff)) + 255) >> 8);
+                        sr_ = (byte)(((sr * sa) + 255) >> 8);
+                        sg_ = (byte)(((sg * sa) + 255) >> 8);
+                        sb_ = (byte)(((sb * sa) + 255) >> 8);
                         alpha = (byte)((variableToken[rootSession + index] >> 24) & 0xff);
                         red = (byte)((variableToken[rootSession + index] >> 16) & 0xff);
                         green = (byte)((variableToken[rootSession + index] >> 8) & 0xff);
                         blue = (byte)((variableToken[rootSession + index]) & 0xff);
-                        // Backdrop colour premultiplied by backdrop alpha.
                         byte cr = (byte)(((red * alpha) + 255) >> 8);
                         byte cg = (byte)(((green * alpha) + 255) >> 8);
                         byte cb = (byte)(((blue * alpha) + 255) >> 8);
 
-                        byte ca_ = (byte)(255 - alpha);
-                        byte sa_ = (byte)(255 - sa);
-
-                        // Dark backdrop (2*cr < alpha) uses the doubled product; otherwise the
-                        // screen-like form subtracts alpha * sa, with +255 rounding only in that
-                        // branch.
-                        red = (byte)(((2 * cr < alpha ? (2 * sr_ * cr + sr_ * ca_ + cr * sa_) : sr_ * (255 + alpha) + cr * (255 + sa) - 2 * cr * sr_ - alpha * sa + 255)) >> 8);
-                        green = (byte)((2 * cg < alpha ? (2 * sg_ * cg + sg_ * ca_ + cg * sa_) : sg_ * (255 + alpha) + cg * (255 + sa) - 2 * cg * sg_ - alpha * sa + 255) >> 8);
-                        blue = (byte)((2 * cb < alpha ? (2 * sb_ * cb + sb_ * ca_ + cb * sa_) : (sb_ * (255 + alpha) + cb * (255 + sa) - 2 * cb * sb_ - alpha * sa + 0xff)) >> 8);
-
-                        // Alpha union of source and backdrop.
+                        // Screen of 128 and 128 gives 128 + 128 - 64 = 192; the +255 rounds the
+                        // product up.
+                        blue = (byte)(sb_ + cb - ((sb_ * cb + 255) >> 8));
+                        red = (byte)(sr_ + cr - ((sr_ * cr + 255) >> 8));
+                        green = (byte)(sg_ + cg - ((sg_ * cg + 255) >> 8));
+                        // Alpha uses the same screen formula, which is the alpha union.
                         alpha = (byte)(sa + alpha - ((sa * alpha + 255) >> 8));
                         red = (byte)System.Math.Min(255, (red * 255 + alpha / 2) / alpha);
                         green = (byte)System.Math.Min(255, (green * 255 + alpha / 2) / alpha);
                         blue = (byte)System.Math.Min(255, (blue * 255 + alpha / 2) / alpha);
-
                         variableToken[rootSession + index] = ((alpha << 24) + (red << 16) + (green << 8) + blue);
                     }
                 }
@@ -73,13 +67,13 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         /// <summary>
-        /// Byte overload: it reads unpremultiplied channels and uses the same hard-light algebra
-        /// with the test on the backdrop channel instead of the source.
+        /// Byte overload with R, G, B, A per pixel and one mask byte per pixel.
         /// </summary>
         internal override void DisconnectSelection(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
         {
             byte alpha, red, green, blue;
             byte sa, sr, sg, sb;
+            byte sr_, sg_, sb_;
             for (int index = 0; index < userDataLength; index++)
             {
                 if (captionHandle[urlHandle + index] != 0)
@@ -99,22 +93,27 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (sa != 0)
                     {
+                        sr_ = (byte)(((sr * sa) + 255) >> 8);
+                        sg_ = (byte)(((sg * sa) + 255) >> 8);
+                        sb_ = (byte)(((sb * sa) + 255) >> 8);
+
                         red = variableToken[rootSession + 4 * index];
                         green = variableToken[rootSession + 4 * index + 1];
                         blue = variableToken[rootSession + 4 * index + 2];
                         alpha = variableToken[rootSession + 4 * index + 3];
 
-                        // sa_ here is one minus backdrop alpha and da_ is one minus source alpha.
-                        var sa_ = (byte)(255 - alpha);
-                        var da_ = (byte)(255 - sa);
-                        var alpha_precomp = alpha * sa;
+                        byte cr = (byte)(((red * alpha) + 255) >> 8);
+                        byte cg = (byte)(((green * alpha) + 255) >> 8);
+                        byte cb = (byte)(((blue * alpha) + 255) >> 8);
 
-                        red = (byte)((2 * red < alpha ? (2 * sr * red + sr * sa_ + red * da_) : (alpha_precomp - 2 * (alpha - red) * (sa - sr) + sr * sa_ + red * da_ + 255)) >> 8);
-                        green = (byte)((2 * green < alpha ? (2 * sg * green + sg * sa_ + green * da_) : (alpha_precomp - 2 * (alpha - green) * (sa - sg) + sg * sa_ + green * da_ + 255)) >> 8);
-                        blue = (byte)((2 * blue < alpha ? (2 * sb * blue + sb * sa_ + blue * da_) : (alpha_precomp - 2 * (alpha - blue) * (sa - sb) + sb * sa_ + blue * da_ + 255)) >> 8);
-                        // Alpha union, computed after the colour channels since they read the old
-                        // backdrop alpha.
+                        blue = (byte)(sb_ + cb - ((sb_ * cb + 255) >> 8));
+                        red = (byte)(sr_ + cr - ((sr_ * cr + 255) >> 8));
+                        green = (byte)(sg_ + cg - ((sg_ * cg + 255) >> 8));
                         alpha = (byte)(sa + alpha - ((sa * alpha + 255) >> 8));
+                        red = (byte)System.Math.Min(255, (red * 255 + alpha / 2) / alpha);
+                        green = (byte)System.Math.Min(255, (green * 255 + alpha / 2) / alpha);
+                        blue = (byte)System.Math.Min(255, (blue * 255 + alpha / 2) / alpha);
+
                         variableToken[rootSession + 4 * index] = red;
                         variableToken[rootSession + 4 * index + 1] = green;
                         variableToken[rootSession + 4 * index + 2] = blue;

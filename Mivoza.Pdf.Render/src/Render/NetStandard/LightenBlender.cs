@@ -1,16 +1,19 @@
+using System;
+
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// Multiply blend on premultiplied colours plus the uncovered parts of each layer.
+    /// Lighten blend: per channel takes the larger of the two premultiplied colours, each weighted
+    /// by the other layer's alpha.
     /// </summary>
-    internal class StoreOptions : DockingPaneService
+    internal class LightenBlender : Blender
     {
-        public StoreOptions()
+        public LightenBlender()
         {
         }
 
         /// <summary>
-        /// Packed ARGB overload; pixels with a zero mask or zero masked alpha are left as they are.
+        /// Packed ARGB overload, updating the backdrop in place.
         /// </summary>
         internal override void DisconnectSelection(int[] variableToken, int rootSession, int userDataLength, int[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
         {
@@ -27,7 +30,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                     sg = (byte)((propStoreMap[generatorAvailable + index] >> 8) & 0xff); // c_green
                     sb = (byte)((propStoreMap[generatorAvailable + index]) & 0xff); // c_blue
 
-                    // Only alpha takes the mask, since the colour is premultiplied by it next.
+                    // Only alpha is scaled by the mask here, because the colour is premultiplied
+                    // by the already-masked alpha below.
                     if (captionHandle[urlHandle + index] < 255)
                     {
                         sa = (byte)(((sa * captionHandle[urlHandle + index]) + 255) >> 8);
@@ -35,6 +39,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (sa != 0)
                     {
+                        // Premultiplies the source: 200 at alpha 128 gives (25600 + 255) >> 8 =
+                        // 100.
                         sr_ = (byte)(((sr * sa) + 255) >> 8);
                         sg_ = (byte)(((sg * sa) + 255) >> 8);
                         sb_ = (byte)(((sb * sa) + 255) >> 8);
@@ -44,24 +50,28 @@ namespace Mivoza.Pdf.Render.NetStandard
                         green = (byte)((variableToken[rootSession + index] >> 8) & 0xff);
                         blue = (byte)((variableToken[rootSession + index]) & 0xff);
 
-                        // Backdrop colour premultiplied by its own alpha, rounded up by the +255.
+                        // Backdrop is premultiplied the same way before blending.
                         cr = (byte)(((red * alpha) + 255) >> 8);
                         cg = (byte)(((green * alpha) + 255) >> 8);
                         cb = (byte)(((blue * alpha) + 255) >> 8);
 
-                        // Product term is the multiply mode; sr_*(255 - alpha) keeps the source
-                        // where the backdrop is transparent, cr*(255 - sa) keeps the backdrop
-                        // where the source is transparent. Opaque white over opaque 100 gives
-                        // about 100.
-                        red = (byte)((sr_ * cr + sr_ * (255 - alpha) + cr * (255 - sa)  + 255) >> 8);
-                        green = (byte)((sg_ * cg + sg_ * (255 - alpha) + cg * (255 - sa) + 255) >> 8);
-                        blue = (byte)((sb_ * cb + sb_ * (255 - alpha) + cb * (255 - sa) + 255) >> 8);
+                        byte ca_ = (byte)(255 - alpha);
+                        byte sa_ = (byte)(255 - sa);
 
-                        // Alpha union, e.g. 255 and any backdrop gives 255.
+                        // Max picks the lighter of source-over-backdrop-alpha and
+                        // backdrop-over-source-alpha; the other two terms add each layer where the
+                        // other is absent.
+                        red = (byte)((Math.Max(sr_ * alpha, cr * sa) + sr_ * ca_ + cr * sa_ + 255) >> 8);
+                        green = (byte)((Math.Max(sg_ * alpha, cg * sa) + sg_ * ca_ + cg * sa_ + 255) >> 8);
+                        blue = (byte)((Math.Max(sb_ * alpha, cb * sa) + sb_ * ca_ + cb * sa_ + 255) >> 8);
+
+                        // Result alpha is the union a + b - a*b, with +255 rounding the product
+                        // up.
                         alpha = (byte)(sa + alpha - ((sa * alpha + 255) >> 8));
-                        red = (byte)System.Math.Min(255, (red * 255 + alpha / 2) / alpha);
-                        green = (byte)System.Math.Min(255, (green * 255 + alpha / 2) / alpha);
-                        blue = (byte)System.Math.Min(255, (blue * 255 + alpha / 2) / alpha);
+
+                        red = (byte)Math.Min(255, (red * 255 + alpha / 2) / alpha);
+                        green = (byte)Math.Min(255, (green * 255 + alpha / 2) / alpha);
+                        blue = (byte)Math.Min(255, (blue * 255 + alpha / 2) / alpha);
 
                         variableToken[rootSession + index] = ((alpha << 24) + (red << 16) + (green << 8) + blue);
                     }
@@ -70,7 +80,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         /// <summary>
-        /// Byte overload in R, G, B, A order, four bytes per pixel.
+        /// Byte overload with R, G, B, A per pixel; the mask is indexed one byte per pixel.
         /// </summary>
         internal override void DisconnectSelection(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
         {
@@ -107,14 +117,18 @@ namespace Mivoza.Pdf.Render.NetStandard
                         cg = (byte)(((green * alpha) + 255) >> 8);
                         cb = (byte)(((blue * alpha) + 255) >> 8);
 
-                        red = (byte)((sr_ * cr + sr_ * (255 - alpha) + cr * (255 - sa) + 255) >> 8);
-                        green = (byte)((sg_ * cg + sg_ * (255 - alpha) + cg * (255 - sa) + 255) >> 8);
-                        blue = (byte)((sb_ * cb + sb_ * (255 - alpha) + cb * (255 - sa) + 255) >> 8);
+                        byte ca_ = (byte)(255 - alpha);
+                        byte sa_ = (byte)(255 - sa);
+
+                        red = (byte)((Math.Max(sr_ * alpha, cr * sa) + sr_ * ca_ + cr * sa_ + 255) >> 8);
+                        green = (byte)((Math.Max(sg_ * alpha, cg * sa) + sg_ * ca_ + cg * sa_ + 255) >> 8);
+                        blue = (byte)((Math.Max(sb_ * alpha, cb * sa) + sb_ * ca_ + cb * sa_ + 255) >> 8);
 
                         alpha = (byte)(sa + alpha - ((sa * alpha + 255) >> 8));
-                        red = (byte)System.Math.Min(255, (red * 255 + alpha / 2) / alpha);
-                        green = (byte)System.Math.Min(255, (green * 255 + alpha / 2) / alpha);
-                        blue = (byte)System.Math.Min(255, (blue * 255 + alpha / 2) / alpha);
+
+                        red = (byte)Math.Min(255, (red * 255 + alpha / 2) / alpha);
+                        green = (byte)Math.Min(255, (green * 255 + alpha / 2) / alpha);
+                        blue = (byte)Math.Min(255, (blue * 255 + alpha / 2) / alpha);
 
                         variableToken[rootSession + 4 * index] = red;
                         variableToken[rootSession + 4 * index + 1] = green;

@@ -5,14 +5,14 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// buffers. Source colour is not premultiplied here: each channel is lerped by an effective
     /// weight rather than added.
     /// </summary>
-    internal class PcitureDictionary : DockingPaneService
+    internal class NormalBlender : Blender
     {
         /// <summary>
         /// Not read by any method in this class.
         /// </summary>
         internal bool variableToken;
 
-        public PcitureDictionary()
+        public NormalBlender()
         {
         }
 

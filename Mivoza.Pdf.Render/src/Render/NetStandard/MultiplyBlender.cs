@@ -1,23 +1,23 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// Screen blend on premultiplied colours: s + c - s*c per channel, which never goes darker than
-    /// either input.
+    /// Multiply blend on premultiplied colours plus the uncovered parts of each layer.
     /// </summary>
-    internal class QueueEventArgs : DockingPaneService
+    internal class MultiplyBlender : Blender
     {
-        public QueueEventArgs()
+        public MultiplyBlender()
         {
         }
 
         /// <summary>
-        /// Packed ARGB overload; zero mask or zero masked alpha leaves the pixel unchanged.
+        /// Packed ARGB overload; pixels with a zero mask or zero masked alpha are left as they are.
         /// </summary>
         internal override void DisconnectSelection(int[] variableToken, int rootSession, int userDataLength, int[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
         {
             byte alpha, red, green, blue;
             byte sa, sr, sg, sb;
             byte sr_, sg_, sb_;
+            byte cr, cg, cb;
             for (int index = 0; index < userDataLength; index++)
             {
                 if (captionHandle[urlHandle + index] != 0)
@@ -27,13 +27,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                     sg = (byte)((propStoreMap[generatorAvailable + index] >> 8) & 0xff); // c_green
                     sb = (byte)((propStoreMap[generatorAvailable + index]) & 0xff); // c_blue
 
-                    // Mask scales colour and alpha; colour is then premultiplied by the masked
-                    // alpha.
+                    // Only alpha takes the mask, since the colour is premultiplied by it next.
                     if (captionHandle[urlHandle + index] < 255)
                     {
-                        sr = (byte)(((sr * captionHandle[urlHandle + index]) + 255) >> 8);
-                        sg = (byte)(((sg * captionHandle[urlHandle + index]) + 255) >> 8);
-                        sb = (byte)(((sb * captionHandle[urlHandle + index]) + 255) >> 8);
                         sa = (byte)(((sa * captionHandle[urlHandle + index]) + 255) >> 8);
                     }
 
@@ -42,24 +38,31 @@ namespace Mivoza.Pdf.Render.NetStandard
                         sr_ = (byte)(((sr * sa) + 255) >> 8);
                         sg_ = (byte)(((sg * sa) + 255) >> 8);
                         sb_ = (byte)(((sb * sa) + 255) >> 8);
+
                         alpha = (byte)((variableToken[rootSession + index] >> 24) & 0xff);
                         red = (byte)((variableToken[rootSession + index] >> 16) & 0xff);
                         green = (byte)((variableToken[rootSession + index] >> 8) & 0xff);
                         blue = (byte)((variableToken[rootSession + index]) & 0xff);
-                        byte cr = (byte)(((red * alpha) + 255) >> 8);
-                        byte cg = (byte)(((green * alpha) + 255) >> 8);
-                        byte cb = (byte)(((blue * alpha) + 255) >> 8);
 
-                        // Screen of 128 and 128 gives 128 + 128 - 64 = 192; the +255 rounds the
-                        // product up.
-                        blue = (byte)(sb_ + cb - ((sb_ * cb + 255) >> 8));
-                        red = (byte)(sr_ + cr - ((sr_ * cr + 255) >> 8));
-                        green = (byte)(sg_ + cg - ((sg_ * cg + 255) >> 8));
-                        // Alpha uses the same screen formula, which is the alpha union.
+                        // Backdrop colour premultiplied by its own alpha, rounded up by the +255.
+                        cr = (byte)(((red * alpha) + 255) >> 8);
+                        cg = (byte)(((green * alpha) + 255) >> 8);
+                        cb = (byte)(((blue * alpha) + 255) >> 8);
+
+                        // Product term is the multiply mode; sr_*(255 - alpha) keeps the source
+                        // where the backdrop is transparent, cr*(255 - sa) keeps the backdrop
+                        // where the source is transparent. Opaque white over opaque 100 gives
+                        // about 100.
+                        red = (byte)((sr_ * cr + sr_ * (255 - alpha) + cr * (255 - sa)  + 255) >> 8);
+                        green = (byte)((sg_ * cg + sg_ * (255 - alpha) + cg * (255 - sa) + 255) >> 8);
+                        blue = (byte)((sb_ * cb + sb_ * (255 - alpha) + cb * (255 - sa) + 255) >> 8);
+
+                        // Alpha union, e.g. 255 and any backdrop gives 255.
                         alpha = (byte)(sa + alpha - ((sa * alpha + 255) >> 8));
                         red = (byte)System.Math.Min(255, (red * 255 + alpha / 2) / alpha);
                         green = (byte)System.Math.Min(255, (green * 255 + alpha / 2) / alpha);
                         blue = (byte)System.Math.Min(255, (blue * 255 + alpha / 2) / alpha);
+
                         variableToken[rootSession + index] = ((alpha << 24) + (red << 16) + (green << 8) + blue);
                     }
                 }
@@ -67,13 +70,14 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         /// <summary>
-        /// Byte overload with R, G, B, A per pixel and one mask byte per pixel.
+        /// Byte overload in R, G, B, A order, four bytes per pixel.
         /// </summary>
         internal override void DisconnectSelection(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
         {
             byte alpha, red, green, blue;
             byte sa, sr, sg, sb;
             byte sr_, sg_, sb_;
+            byte cr, cg, cb;
             for (int index = 0; index < userDataLength; index++)
             {
                 if (captionHandle[urlHandle + index] != 0)
@@ -85,9 +89,6 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (captionHandle[urlHandle + index] < 255)
                     {
-                        sr = (byte)(((sr * captionHandle[urlHandle + index]) + 255) >> 8);
-                        sg = (byte)(((sg * captionHandle[urlHandle + index]) + 255) >> 8);
-                        sb = (byte)(((sb * captionHandle[urlHandle + index]) + 255) >> 8);
                         sa = (byte)(((sa * captionHandle[urlHandle + index]) + 255) >> 8);
                     }
 
@@ -102,13 +103,14 @@ namespace Mivoza.Pdf.Render.NetStandard
                         blue = variableToken[rootSession + 4 * index + 2];
                         alpha = variableToken[rootSession + 4 * index + 3];
 
-                        byte cr = (byte)(((red * alpha) + 255) >> 8);
-                        byte cg = (byte)(((green * alpha) + 255) >> 8);
-                        byte cb = (byte)(((blue * alpha) + 255) >> 8);
+                        cr = (byte)(((red * alpha) + 255) >> 8);
+                        cg = (byte)(((green * alpha) + 255) >> 8);
+                        cb = (byte)(((blue * alpha) + 255) >> 8);
 
-                        blue = (byte)(sb_ + cb - ((sb_ * cb + 255) >> 8));
-                        red = (byte)(sr_ + cr - ((sr_ * cr + 255) >> 8));
-                        green = (byte)(sg_ + cg - ((sg_ * cg + 255) >> 8));
+                        red = (byte)((sr_ * cr + sr_ * (255 - alpha) + cr * (255 - sa) + 255) >> 8);
+                        green = (byte)((sg_ * cg + sg_ * (255 - alpha) + cg * (255 - sa) + 255) >> 8);
+                        blue = (byte)((sb_ * cb + sb_ * (255 - alpha) + cb * (255 - sa) + 255) >> 8);
+
                         alpha = (byte)(sa + alpha - ((sa * alpha + 255) >> 8));
                         red = (byte)System.Math.Min(255, (red * 255 + alpha / 2) / alpha);
                         green = (byte)System.Math.Min(255, (green * 255 + alpha / 2) / alpha);

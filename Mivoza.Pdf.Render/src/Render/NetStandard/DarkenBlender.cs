@@ -1,12 +1,14 @@
+using System;
+
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// Blend mode computing s*da + d*sa - 2*s*d plus the non-overlap terms, for packed and
-    /// four-channel buffers.
+    /// Blend mode taking the per-channel minimum of the cross-weighted products, plus the
+    /// non-overlap terms, for packed and four-channel buffers.
     /// </summary>
-    internal class DatabaseType : DockingPaneService
+    internal class DarkenBlender : Blender
     {
-        public DatabaseType()
+        public DarkenBlender()
         {
         }
 
@@ -42,14 +44,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                             dst2 = (byte) (destination[destinationOffset + index] & 0xff);
                             var nbr = (byte) (0xff - dstA);
                             var nbg = (byte) (0xff - srcA);
-                            // With both sides opaque, 200 and 100 give 51000 + 25500 - 40000 + 255
-                            // = 36755, shifted to 143.
-                            dst0 = (byte) ((src0 * dstA + dst0 * srcA -
-                                            2 * src0 * dst0 + src0 * nbr + dst0 * nbg + 0xff) >> 0x8);
-                            dst1 = (byte) ((src1 * dstA + dst1 * srcA -
-                                            2 * src1 * dst1 + src1 * nbr + dst1 * nbg + 0xff) >> 0x8);
-                            dst2 = (byte) ((src2 * dstA + dst2 * srcA -
-                                            2 * src2 * dst2 + src2 * nbr + dst2 * nbg + 0xff) >> 0x8);
+                            // Each product is at most 255 * 255, and the sum of the min with both
+                            // non-overlap terms stays under 65536, so the shift yields a byte. For
+                            // example fully opaque 100 over 200 gives min(25500, 51000) + 255 =
+                            // 25755, shifted to 100.
+                            dst0 = (byte) ((Math.Min(src0 * dstA, dst0 * srcA) + src0 * nbr + dst0 * nbg + 0xff) >> 0x8);
+                            dst1 = (byte) ((Math.Min(src1 * dstA, dst1 * srcA) + src1 * nbr + dst1 * nbg + 0xff) >> 0x8);
+                            dst2 = (byte) ((Math.Min(src2 * dstA, dst2 * srcA) + src2 * nbr + dst2 * nbg + 0xff) >> 0x8);
                             // Union of coverages, a + b - ab, rounded up.
                             dstA = (byte) (srcA + dstA - ((srcA * dstA + 0xff) >> 0x8));
                             destination[destinationOffset + index] = (dstA << 24) + (dst0 << 16) + (dst1 << 8) + dst2;
@@ -92,12 +93,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                             dstA = destination[destinationOffset + 4 * index + 3];
                             var nbr = (byte) (0xff - dstA);
                             var nbg = (byte) (0xff - srcA);
-                            dst0 = (byte) ((src0 * dstA + dst0 * srcA -
-                                            2 * src0 * dst0 + src0 * nbr + dst0 * nbg + 0xff) >> 0x8);
-                            dst1 = (byte) ((src1 * dstA + dst1 * srcA -
-                                            2 * src1 * dst1 + src1 * nbr + dst1 * nbg + 0xff) >> 0x8);
-                            dst2 = (byte) ((src2 * dstA + dst2 * srcA -
-                                            2 * src2 * dst2 + src2 * nbr + dst2 * nbg + 0xff) >> 0x8);
+                            dst0 = (byte) ((Math.Min(src0 * dstA, dst0 * srcA) + src0 * nbr + dst0 * nbg + 0xff) >> 0x8);
+                            dst1 = (byte) ((Math.Min(src1 * dstA, dst1 * srcA) + src1 * nbr + dst1 * nbg + 0xff) >> 0x8);
+                            dst2 = (byte) ((Math.Min(src2 * dstA, dst2 * srcA) + src2 * nbr + dst2 * nbg + 0xff) >> 0x8);
                             dstA = (byte) (srcA + dstA - ((srcA * dstA + 0xff) >> 0x8));
                             destination[destinationOffset + 4 * index] = dst0;
                             destination[destinationOffset + 4 * index + 1] = dst1;

@@ -6,9 +6,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Soft-light blend done in doubles on a 0..1 scale, with three cases chosen by source and
     /// backdrop values.
     /// </summary>
-    internal class MenuItemProvider : DockingPaneService
+    internal class SoftLightBlender : Blender
     {
-        public MenuItemProvider()
+        public SoftLightBlender()
         {
         }
 

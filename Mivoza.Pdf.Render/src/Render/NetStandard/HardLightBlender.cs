@@ -5,9 +5,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// with the source alpha, so the source decides between the multiply-like and screen-like
     /// branch.
     /// </summary>
-    internal class TemplateEventArgs : DockingPaneService
+    internal class HardLightBlender : Blender
     {
-        public TemplateEventArgs()
+        public HardLightBlender()
         {
         }
 

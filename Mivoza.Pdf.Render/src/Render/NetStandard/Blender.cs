@@ -4,9 +4,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Base for the blend modes. Every overload is a no-op unless overridden, so a mode that lacks
     /// an override for a layout silently leaves the destination unchanged.
     /// </summary>
-    internal class DockingPaneService
+    internal class Blender
     {
-        public DockingPaneService()
+        public Blender()
         {
         }
 

@@ -1,12 +1,12 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// Blend mode computing s + d minus twice the smaller cross-weighted product, for packed and
-    /// four-channel buffers.
+    /// Blend mode for packed and four-channel buffers using integer arithmetic on coverage-scaled
+    /// source channels.
     /// </summary>
-    internal class ConfigLayout : DockingPaneService
+    internal class ColorDodgeBlender : Blender
     {
-        public ConfigLayout()
+        public ColorDodgeBlender()
         {
         }
 
@@ -24,8 +24,6 @@ namespace Mivoza.Pdf.Render.NetStandard
                         src0 = (byte) ((source[sourceOffset + index] >> 16) & 0xff);
                         src1 = (byte) ((source[sourceOffset + index] >> 8) & 0xff);
                         src2 = (byte) (source[sourceOffset + index] & 0xff);
-                        // Coverage scales colour and alpha together; a mask of 255 leaves the
-                        // source as read.
                         if (mask[maskOffset + index] < 255)
                         {
                             src0 = (byte) ((src0 * mask[maskOffset + index] + 0xff) >> 0x8);
@@ -40,14 +38,28 @@ namespace Mivoza.Pdf.Render.NetStandard
                             dst0 = (byte) ((destination[destinationOffset + index] >> 16) & 0xff);
                             dst1 = (byte) ((destination[destinationOffset + index] >> 8) & 0xff);
                             dst2 = (byte) (destination[destinationOffset + index] & 0xff);
-                            // With both sides opaque, 200 and 100 give 300 - ((2 * 25500 + 255) >>
-                            // 8) = 300 - 200 = 100.
-                            dst0 = (byte) (src0 + dst0 -
-                                        (((2 * System.Math.Min(src0 * dstA, dst0 * srcA)) + 0xff) >> 0x8));
-                            dst1 = (byte) (src1 + dst1 -
-                                        (((2 * System.Math.Min(src1 * dstA, dst1 * srcA)) + 0xff) >> 0x8));
-                            dst2 = (byte) (src2 + dst2 -
-                                        (((2 * System.Math.Min(src2 * dstA, dst2 * srcA)) + 0xff) >> 0x8));
+                            var nbr = (byte) (0xff - dstA);
+                            var nbg = (byte) (0xff - srcA);
+                            var cbr = dst0 * srcA;
+                            var cvg = dst1 * srcA;
+                            var cbb = dst2 * srcA;
+                            var csr = src0 * dstA;
+                            var csg = src1 * dstA;
+                            var csb = src2 * dstA;
+                            var r2i = srcA * dstA;
+                            // The shift binds looser than the additions, so the whole sum r2i +
+                            // ... + 0xff is shifted. On the other branch the divisor is 255 minus
+                            // src0 scaled by 256 over srcA; it is evaluated only when csr + cbr is
+                            // below r2i.
+                            dst0 = (byte) (csr + cbr >= r2i
+                                ? r2i + src0 * nbr + dst0 * nbg + 0xff >> 0x8
+                                : cbr / (0xff - ((src0 << 8) / srcA)) + ((src0 * nbr + dst0 * nbg + 0xff) >> 0x8));
+                            dst1 = (byte) (csg + cvg >= r2i
+                                ? r2i + src1 * nbr + dst1 * nbg + 0xff >> 0x8
+                                : cvg / (0xff - ((src1 << 8) / srcA)) + ((src1 * nbr + dst1 * nbg + 0xff) >> 0x8));
+                            dst2 = (byte) (csb + cbb >= r2i
+                                ? r2i + src2 * nbr + dst2 * nbg + 0xff >> 0x8
+                                : cbb / (0xff - ((src2 << 8) / srcA)) + ((src2 * nbr + dst2 * nbg + 0xff) >> 0x8));
                             // Union of coverages, a + b - ab, rounded up.
                             dstA = (byte) (srcA + dstA - ((srcA * dstA + 0xff) >> 0x8));
                             destination[destinationOffset + index] = (dstA << 24) + (dst0 << 16) + (dst1 << 8) + dst2;
@@ -88,12 +100,24 @@ namespace Mivoza.Pdf.Render.NetStandard
                             dst1 = destination[destinationOffset + 4 * index + 1];
                             dst2 = destination[destinationOffset + 4 * index + 2];
                             dstA = destination[destinationOffset + 4 * index + 3];
-                            dst0 = (byte) (src0 + dst0 -
-                                        (((2 * System.Math.Min(src0 * dstA, dst0 * srcA)) + 0xff) >> 0x8));
-                            dst1 = (byte) (src1 + dst1 -
-                                        (((2 * System.Math.Min(src1 * dstA, dst1 * srcA)) + 0xff) >> 0x8));
-                            dst2 = (byte) (src2 + dst2 -
-                                        (((2 * System.Math.Min(src2 * dstA, dst2 * srcA)) + 0xff) >> 0x8));
+                            var nbr = (byte) (0xff - dstA);
+                            var nbg = (byte) (0xff - srcA);
+                            var cbr = dst0 * srcA;
+                            var cvg = dst1 * srcA;
+                            var cbb = dst2 * srcA;
+                            var csr = src0 * dstA;
+                            var csg = src1 * dstA;
+                            var csb = src2 * dstA;
+                            var r2i = srcA * dstA;
+                            dst0 = (byte) (csr + cbr >= r2i
+                                ? r2i + src0 * nbr + dst0 * nbg + 0xff >> 0x8
+                                : cbr / (0xff - ((src0 << 8) / srcA)) + ((src0 * nbr + dst0 * nbg + 0xff) >> 0x8));
+                            dst1 = (byte) (csg + cvg >= r2i
+                                ? r2i + src1 * nbr + dst1 * nbg + 0xff >> 0x8
+                                : cvg / (0xff - ((src1 << 8) / srcA)) + ((src1 * nbr + dst1 * nbg + 0xff) >> 0x8));
+                            dst2 = (byte) (csb + cbb >= r2i
+                                ? r2i + src2 * nbr + dst2 * nbg + 0xff >> 0x8
+                                : cbb / (0xff - ((src2 << 8) / srcA)) + ((src2 * nbr + dst2 * nbg + 0xff) >> 0x8));
                             dstA = (byte) (srcA + dstA - ((srcA * dstA + 0xff) >> 0x8));
                             destination[destinationOffset + 4 * index] = dst0;
                             destination[destinationOffset + 4 * index + 1] = dst1;
