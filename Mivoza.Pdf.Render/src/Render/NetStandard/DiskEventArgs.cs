@@ -183,14 +183,14 @@ namespace Mivoza.Pdf.Render.NetStandard
       }
     }
 
-    internal override MemoryOptions ListDevice()
+    internal override RgbaSurfaceStream ListDevice()
     {
-      return new IconEventArgs(this);
+      return new ArgbByteToRgbaStream(this);
     }
 
-    internal override DatabaseAttribute AttachStub()
+    internal override SurfaceStream AttachStub()
     {
-      return new IconEventArgs(this);
+      return new ArgbByteToRgbaStream(this);
     }
 
     internal override bool HideServer(int width, int height)

@@ -178,14 +178,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal override MemoryOptions ListDevice()
+        internal override RgbaSurfaceStream ListDevice()
         {
-            return new StubOptions(this);
+            return new BgraIntToRgbaStream(this);
         }
 
-        internal override DatabaseAttribute AttachStub()
+        internal override SurfaceStream AttachStub()
         {
-            return new StubOptions(this);
+            return new BgraIntToRgbaStream(this);
         }
 
         internal override bool HideServer(int width, int height)

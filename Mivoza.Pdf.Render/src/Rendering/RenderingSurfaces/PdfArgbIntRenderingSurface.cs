@@ -272,14 +272,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-        internal override MemoryOptions ListDevice()
+        internal override RgbaSurfaceStream ListDevice()
         {
-            return new ActionConverter(this);
+            return new ArgbIntToRgbaStream(this);
         }
 
-		internal override DatabaseAttribute AttachStub()
+		internal override SurfaceStream AttachStub()
 		{
-			return new ActionConverter(this);
+			return new ArgbIntToRgbaStream(this);
 		}
 
 		internal override bool HideServer(int width, int height)

@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override DatabaseAttribute AttachStub()
+		internal override SurfaceStream AttachStub()
 		{
 			return baseSurface.AttachStub();
 		}

@@ -235,14 +235,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             stream.Write(bitmap, 0, captionHandle * urlHandle * 3);
         }
 
-        internal override MemoryOptions ListDevice()
+        internal override RgbaSurfaceStream ListDevice()
         {
-            return new TreeNodeStack(this);
+            return new BgrToRgbaStream(this);
         }
 
-        internal override DatabaseAttribute AttachStub()
+        internal override SurfaceStream AttachStub()
         {
-            return new OutlineResolver(this);
+            return new BgrToRgbStream(this);
         }
 
         internal override bool HideServer(int width, int height)

@@ -222,14 +222,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-	    internal override MemoryOptions ListDevice()
+	    internal override RgbaSurfaceStream ListDevice()
 	    {
-	        return new DatabaseLayout(this);
+	        return new BgraByteToRgbaStream(this);
 	    }
 
-		internal override DatabaseAttribute AttachStub()
+		internal override SurfaceStream AttachStub()
 		{
-			return new DatabaseLayout(this);
+			return new BgraByteToRgbaStream(this);
 		}
 
 		internal override bool HideServer(int width, int height)

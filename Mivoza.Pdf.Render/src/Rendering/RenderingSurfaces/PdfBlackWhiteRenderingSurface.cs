@@ -178,15 +178,15 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             stream.Write(bitmap, 0, bitmap.Length);
         }
 
-        internal override MemoryOptions ListDevice()
+        internal override RgbaSurfaceStream ListDevice()
         {
             // This surface supplies no such object; callers get null.
             return null;
         }
 
-        internal override DatabaseAttribute AttachStub()
+        internal override SurfaceStream AttachStub()
         {
-            return new TextFileResolver(this);
+            return new BlackWhiteRawStream(this);
         }
 
         internal override bool HideServer(int width, int height)

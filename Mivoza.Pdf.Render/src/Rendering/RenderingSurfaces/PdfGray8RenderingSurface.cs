@@ -133,14 +133,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             stream.Write(bitmap, 0, captionHandle * urlHandle);
         }
 
-        internal override MemoryOptions ListDevice()
+        internal override RgbaSurfaceStream ListDevice()
         {
-            return new GroupResolver(this);
+            return new Gray8ToRgbaStream(this);
         }
 
-        internal override DatabaseAttribute AttachStub()
+        internal override SurfaceStream AttachStub()
         {
-            return new PageStream(this);
+            return new Gray8RawStream(this);
         }
 
         internal PdfGray8RenderingSurface Crop(BoundingBox area)

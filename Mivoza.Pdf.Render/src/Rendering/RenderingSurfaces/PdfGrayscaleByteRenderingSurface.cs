@@ -132,14 +132,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			stream.Write(Bitmap, 0, base.captionHandle * base.urlHandle);
 		}
 
-		internal override MemoryOptions ListDevice()
+		internal override RgbaSurfaceStream ListDevice()
 		{
-			return new StoreStream(this);
+			return new GrayscaleByteToRgbaStream(this);
 		}
 
-		internal override DatabaseAttribute AttachStub()
+		internal override SurfaceStream AttachStub()
 		{
-			return new VectorService(this);
+			return new GrayscaleByteRawStream(this);
 		}
 
 		internal override bool HideServer(int width, int height)

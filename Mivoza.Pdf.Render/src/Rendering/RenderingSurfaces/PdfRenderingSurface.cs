@@ -421,12 +421,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
         }
 
-        internal virtual MemoryOptions ListDevice()
+        internal virtual RgbaSurfaceStream ListDevice()
         {
             return null;
         }
 
-        internal virtual DatabaseAttribute AttachStub()
+        internal virtual SurfaceStream AttachStub()
         {
             return null;
         }

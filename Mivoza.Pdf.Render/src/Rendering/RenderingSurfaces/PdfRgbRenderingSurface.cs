@@ -158,14 +158,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             stream.Write(this.bitmap, 0, captionHandle * urlHandle * 3);
         }
 
-        internal override MemoryOptions ListDevice()
+        internal override RgbaSurfaceStream ListDevice()
         {
-            return new PaneSite(this);
+            return new RgbToRgbaStream(this);
         }
 
-        internal override DatabaseAttribute AttachStub()
+        internal override SurfaceStream AttachStub()
         {
-            return new TemplateSite(this);
+            return new RgbRawStream(this);
         }
 
         internal override bool HideServer(int width, int height)

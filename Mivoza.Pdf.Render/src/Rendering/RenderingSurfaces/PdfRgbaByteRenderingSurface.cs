@@ -136,14 +136,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override MemoryOptions ListDevice()
+		internal override RgbaSurfaceStream ListDevice()
 		{
-			return new SelectionList(this);
+			return new RgbaByteToRgbaStream(this);
 		}
 
-		internal override DatabaseAttribute AttachStub()
+		internal override SurfaceStream AttachStub()
 		{
-			return new SelectionList(this);
+			return new RgbaByteToRgbaStream(this);
 		}
 
 		internal override bool HideServer(int width, int height)

@@ -183,14 +183,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override MemoryOptions ListDevice()
+		internal override RgbaSurfaceStream ListDevice()
 		{
-			return new ConfigStream(this);
+			return new RgbaIntToRgbaStream(this);
 		}
 
-		internal override DatabaseAttribute AttachStub()
+		internal override SurfaceStream AttachStub()
 		{
-			return new ConfigStream(this);
+			return new RgbaIntToRgbaStream(this);
 		}
 
 		internal override bool HideServer(int width, int height)

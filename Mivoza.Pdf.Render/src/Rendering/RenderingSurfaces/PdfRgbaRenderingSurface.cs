@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                 bitmap = (baseSurface as PdfRgbaIntRenderingSurface).Bitmap;
             }
         }
-        internal override DatabaseAttribute AttachStub()
+        internal override SurfaceStream AttachStub()
         {
             return baseSurface.AttachStub();
         }

@@ -6,13 +6,14 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// RenderingSurface <-> Memory Stream. Supports converting rendering surface to rgba. buffer
     /// </summary>
-    internal class PageStream : DomainDesigner
+    internal class BlackWhiteRawStream : RawSurfaceStream
     {
-        internal PageStream(PdfGray8RenderingSurface surface)
+        internal BlackWhiteRawStream(PdfBlackWhiteRenderingSurface surface)
             : base(surface)
         {
-            // The length is one byte per pixel, so the stream yields raw gray values.
-            this.captionHandle = surface.captionHandle * surface.urlHandle;
+            // Rows are padded to whole bytes: a width of 10 needs 2 bytes per row, so height 5
+            // gives 10 bytes.
+            this.captionHandle = ((surface.captionHandle + 7) / 8) * surface.urlHandle;
         }
 
         public override int Read(byte[] buffer, int offset, int count)
@@ -22,7 +23,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                 return 0;
             }
             int readCount = (int)Math.Min(captionHandle - userDataLength, count);
-            Array.Copy((nextVersion as PdfGray8RenderingSurface).Bitmap, (int)userDataLength, buffer, offset, readCount);
+            // The packed bits are passed through unchanged, with no expansion to RGBA.
+            Array.Copy((nextVersion as PdfBlackWhiteRenderingSurface).Bitmap, (int)userDataLength, buffer, offset, readCount);
 
             userDataLength += readCount;
             return readCount;

@@ -8,9 +8,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Base for streams that expose a rendered surface as 4 bytes per pixel; captionHandle holds
 	/// the total byte length, e.g. a 100 x 50 surface gives 20000.
 	/// </summary>
-	internal abstract class MemoryOptions : DatabaseAttribute
+	internal abstract class RgbaSurfaceStream : SurfaceStream
 	{
-		internal MemoryOptions(PdfRenderingSurface surface)
+		internal RgbaSurfaceStream(PdfRenderingSurface surface)
 			: base(surface)
 		{
 			captionHandle = surface.captionHandle * surface.urlHandle * 4;
@@ -39,9 +39,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Exposes an RGBA byte surface whose bitmap is already in the output layout, so reads are
 	/// plain array copies.
 	/// </summary>
-	internal class SelectionList : MemoryOptions
+	internal class RgbaByteToRgbaStream : RgbaSurfaceStream
 	{
-		internal SelectionList(PdfRgbaByteRenderingSurface surface) : base(surface)
+		internal RgbaByteToRgbaStream(PdfRgbaByteRenderingSurface surface) : base(surface)
 		{
 		}
 
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Splits each packed int pixel into 4 bytes, most significant byte first.
 	/// </summary>
-	internal class ConfigStream : MemoryOptions
+	internal class RgbaIntToRgbaStream : RgbaSurfaceStream
 	{
 		/// <summary>
 		/// byteIndex and pixelIndex follow the read position, so a read may stop in the middle of a
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private int byteIndex;
 		private int pixelIndex;
 
-		internal ConfigStream(PdfRgbaIntRenderingSurface surface) : base(surface)
+		internal RgbaIntToRgbaStream(PdfRgbaIntRenderingSurface surface) : base(surface)
 		{
 			byteIndex = pixelIndex = 0;
 			shifts = new byte[] { 24, 16, 8, 0 };
@@ -129,9 +129,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Exposes an RGB surface as 3 bytes per pixel, with no conversion.
 	/// </summary>
-	internal class TemplateSite : DomainDesigner
+	internal class RgbRawStream : RawSurfaceStream
 	{
-		internal TemplateSite(PdfRgbRenderingSurface surface) : base(surface)
+		internal RgbRawStream(PdfRgbRenderingSurface surface) : base(surface)
 		{
 			captionHandle = surface.captionHandle * surface.urlHandle * 3;
 		}
@@ -156,9 +156,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Widens an RGB surface to 4 bytes per pixel and sets the fourth byte to 255.
 	/// </summary>
-	internal class PaneSite : MemoryOptions
+	internal class RgbToRgbaStream : RgbaSurfaceStream
 	{
-		internal PaneSite(PdfRgbRenderingSurface surface) : base(surface)
+		internal RgbToRgbaStream(PdfRgbRenderingSurface surface) : base(surface)
 		{ }
 
 		public override int Read(byte[] buffer, int offset, int count)

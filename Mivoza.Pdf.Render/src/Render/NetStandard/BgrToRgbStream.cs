@@ -6,9 +6,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// RenderingSurface <-> Memory Stream. Supports converting rendering surface to rgba. buffer
     /// </summary>
-    internal class OutlineResolver : DomainDesigner
+    internal class BgrToRgbStream : RawSurfaceStream
     {
-        internal OutlineResolver(PdfBgrRenderingSurface surface)
+        internal BgrToRgbStream(PdfBgrRenderingSurface surface)
             : base(surface)
         {
             // The length is the raw 3-byte BGR size, so this stream yields RGB with no alpha.

@@ -6,14 +6,13 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// RenderingSurface <-> Memory Stream. Supports converting rendering surface to rgba. buffer
     /// </summary>
-    internal class TextFileResolver : DomainDesigner
+    internal class GrayscaleByteRawStream : RawSurfaceStream
     {
-        internal TextFileResolver(PdfBlackWhiteRenderingSurface surface)
+        internal GrayscaleByteRawStream(PdfGrayscaleByteRenderingSurface surface)
             : base(surface)
         {
-            // Rows are padded to whole bytes: a width of 10 needs 2 bytes per row, so height 5
-            // gives 10 bytes.
-            this.captionHandle = ((surface.captionHandle + 7) / 8) * surface.urlHandle;
+            // The length is one byte per pixel, and the bytes are passed through unchanged.
+            this.captionHandle = surface.captionHandle * surface.urlHandle;
         }
 
         public override int Read(byte[] buffer, int offset, int count)
@@ -23,8 +22,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 return 0;
             }
             int readCount = (int)Math.Min(captionHandle - userDataLength, count);
-            // The packed bits are passed through unchanged, with no expansion to RGBA.
-            Array.Copy((nextVersion as PdfBlackWhiteRenderingSurface).Bitmap, (int)userDataLength, buffer, offset, readCount);
+            Array.Copy((nextVersion as PdfGrayscaleByteRenderingSurface).Bitmap, (int)userDataLength, buffer, offset, readCount);
 
             userDataLength += readCount;
             return readCount;

@@ -6,12 +6,14 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// RenderingSurface <-> Memory Stream. Supports converting rendering surface to rgba. buffer
     /// </summary>
-    internal class GroupResolver : MemoryOptions
+    internal class ArgbByteToRgbaStream : RgbaSurfaceStream
     {
-        internal GroupResolver(PdfGray8RenderingSurface surface) : base(surface) { }
+        internal ArgbByteToRgbaStream(DiskEventArgs surface) : base(surface) { }
 
         public override int Read(byte[] buffer, int offset, int count)
         {
+            // The stream holds a surface with 4 bytes per pixel stored as alpha first; each pixel
+            // is rotated to RGBA, one byte at a time, so reads may start and end mid-pixel.
             if ((captionHandle == 0L) || (userDataLength == captionHandle))
             {
                 return 0;
@@ -19,19 +21,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             int readCount = (int)Math.Min(captionHandle - userDataLength, count);
             count = readCount;
-            var surface = nextVersion as PdfGray8RenderingSurface;
+            var surface = nextVersion as DiskEventArgs;
 
             while (count > 0)
             {
-                // Each gray byte is copied into R, G and B; the output position divided by 4 gives
-                // the source pixel.
-                buffer[offset] = (userDataLength % 4 == 3) ? (byte)255 : surface.Bitmap[userDataLength / 4];
+                int c = (int)(userDataLength % 4);
+                buffer[offset] = surface.Bitmap[userDataLength - c + (c + 1) % 4];
 
-                userDataLength++;
                 count--;
                 offset++;
+                userDataLength++;
             }
-
             return readCount;
         }
     }

@@ -6,10 +6,10 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// RenderingSurface <-> Memory Stream. Supports converting rendering surface to rgba. buffer
     /// </summary>
-    internal class DatabaseLayout : MemoryOptions
+    internal class BgraByteToRgbaStream : RgbaSurfaceStream
     {
         private PdfBgraByteRenderingSurface surface;
-        internal DatabaseLayout(PdfBgraByteRenderingSurface surface) : base(surface) 
+        internal BgraByteToRgbaStream(PdfBgraByteRenderingSurface surface) : base(surface) 
         {
             this.surface = surface;
 

@@ -6,12 +6,12 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// RenderingSurface <-> Memory Stream. Supports converting rendering surface to rgba. buffer
     /// </summary>
-    internal class VectorService : DomainDesigner
+    internal class Gray8RawStream : RawSurfaceStream
     {
-        internal VectorService(PdfGrayscaleByteRenderingSurface surface)
+        internal Gray8RawStream(PdfGray8RenderingSurface surface)
             : base(surface)
         {
-            // The length is one byte per pixel, and the bytes are passed through unchanged.
+            // The length is one byte per pixel, so the stream yields raw gray values.
             this.captionHandle = surface.captionHandle * surface.urlHandle;
         }
 
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 return 0;
             }
             int readCount = (int)Math.Min(captionHandle - userDataLength, count);
-            Array.Copy((nextVersion as PdfGrayscaleByteRenderingSurface).Bitmap, (int)userDataLength, buffer, offset, readCount);
+            Array.Copy((nextVersion as PdfGray8RenderingSurface).Bitmap, (int)userDataLength, buffer, offset, readCount);
 
             userDataLength += readCount;
             return readCount;

@@ -6,18 +6,20 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// RenderingSurface <-> Memory Stream. Supports converting rendering surface to rgba. buffer
     /// </summary>
-    internal class StubOptions : MemoryOptions
+    internal class ArgbIntToRgbaStream : RgbaSurfaceStream
     {
         private byte[] shifts; // shifting bits to get rgba
         private int channelIndex;   // byte index within the pixel
         private int pixelIndex;   // pixel index
 
-        internal StubOptions(PdfBgraIntRenderingSurface surface) : base(surface) 
+        internal ArgbIntToRgbaStream(PdfArgbIntRenderingSurface surface) : base(surface) 
         {
+            // channelIndex and pixelIndex carry over between calls, so a read may stop in the
+            // middle of a pixel and the next read continues from there.
             channelIndex = pixelIndex = 0;
-            // Shifts follow an RGBA-packed int, with red in the top byte: red at 24, green at 16,
-            // blue at 8 and alpha at 0; the order here lists alpha first.
-            shifts = new byte[] { 8, 16, 24, 0 };
+            // Shifts follow an ARGB int: red at 16, green at 8, blue at 0 and alpha at 24, emitted
+            // in RGBA order.
+            shifts = new byte[] { 16, 8, 0, 24 };
         }
 
         public override int Read(byte[] buffer, int offset, int count)
@@ -29,7 +31,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             int readCount = (int)Math.Min(captionHandle - userDataLength, count);
             count = readCount;
-            var surface = nextVersion as PdfBgraIntRenderingSurface;
+            var surface = nextVersion as PdfArgbIntRenderingSurface;
 
             while (count > 0)
             {

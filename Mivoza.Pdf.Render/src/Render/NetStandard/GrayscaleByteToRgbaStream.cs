@@ -6,9 +6,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// RenderingSurface <-> Memory Stream. Supports converting rendering surface to rgba. buffer
     /// </summary>
-    internal class StoreStream : MemoryOptions
+    internal class GrayscaleByteToRgbaStream : RgbaSurfaceStream
     {
-        internal StoreStream(PdfGrayscaleByteRenderingSurface surface) : base(surface) { }
+        internal GrayscaleByteToRgbaStream(PdfGrayscaleByteRenderingSurface surface) : base(surface) { }
 
         public override int Read(byte[] buffer, int offset, int count)
         {

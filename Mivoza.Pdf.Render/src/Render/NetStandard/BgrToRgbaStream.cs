@@ -6,9 +6,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// RenderingSurface <-> Memory Stream. Supports converting rendering surface to rgba. buffer
     /// </summary>
-    internal class TreeNodeStack : MemoryOptions
+    internal class BgrToRgbaStream : RgbaSurfaceStream
     {
-        internal TreeNodeStack(PdfBgrRenderingSurface surface) : base(surface) { }
+        internal BgrToRgbaStream(PdfBgrRenderingSurface surface) : base(surface) { }
 
         public override int Read(byte[] buffer, int offset, int count)
         {

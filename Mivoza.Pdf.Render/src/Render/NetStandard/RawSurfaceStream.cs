@@ -7,9 +7,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// RenderingSurface <-> Memory Stream. Supports converting rendering surface to rgba. buffer
     /// </summary>
-    internal abstract class DomainDesigner : DatabaseAttribute
+    internal abstract class RawSurfaceStream : SurfaceStream
     {
-        internal DomainDesigner(PdfRenderingSurface surface) : base(surface) 
+        internal RawSurfaceStream(PdfRenderingSurface surface) : base(surface) 
         {
         }
 
