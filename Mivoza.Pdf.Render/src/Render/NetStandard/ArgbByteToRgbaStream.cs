@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class ArgbByteToRgbaStream : RgbaSurfaceStream
     {
-        internal ArgbByteToRgbaStream(DiskEventArgs surface) : base(surface) { }
+        internal ArgbByteToRgbaStream(ArgbByteRenderingSurface surface) : base(surface) { }
 
         public override int Read(byte[] buffer, int offset, int count)
         {
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             int readCount = (int)Math.Min(captionHandle - userDataLength, count);
             count = readCount;
-            var surface = nextVersion as DiskEventArgs;
+            var surface = nextVersion as ArgbByteRenderingSurface;
 
             while (count > 0)
             {

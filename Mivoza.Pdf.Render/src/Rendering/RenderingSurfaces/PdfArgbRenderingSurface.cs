@@ -37,10 +37,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			// T is checked at run time; any element type other than byte or int throws here.
 			if (typeof(T) == typeof(byte))
 			{
-				baseSurface = new DiskEventArgs(x, y, width, height);
+				baseSurface = new ArgbByteRenderingSurface(x, y, width, height);
 				// Bitmap returns the backing surface's own array, so changes through either are
 				// shared.
-				bitmapData = (baseSurface as DiskEventArgs).Bitmap;
+				bitmapData = (baseSurface as ArgbByteRenderingSurface).Bitmap;
 			}
 			else if (typeof(T) == typeof(int))
 			{
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			baseSurface.FreePlugin(x, y, width, height);
 			if (typeof(T) == typeof(byte))
 			{
-				bitmapData = (baseSurface as DiskEventArgs).Bitmap;
+				bitmapData = (baseSurface as ArgbByteRenderingSurface).Bitmap;
 			}
 			else if (typeof(T) == typeof(int))
 			{

@@ -11,19 +11,19 @@ namespace Mivoza.Pdf.Render.NetStandard
   /// Byte surface with 4 bytes per pixel, stored in A, R, G, B order. Pixel accessors convert to
   /// and from R, G, B, A order.
   /// </summary>
-  internal class DiskEventArgs : PdfByteRenderingSurface
+  internal class ArgbByteRenderingSurface : PdfByteRenderingSurface
   {
     /// <summary>
     /// Origin 0,0 with the given size.
     /// </summary>
-    internal DiskEventArgs(int width, int height) : this(0, 0, width, height) { }
+    internal ArgbByteRenderingSurface(int width, int height) : this(0, 0, width, height) { }
 
-    internal DiskEventArgs()
+    internal ArgbByteRenderingSurface()
     {
       FreePlugin(0, 0, 0, 0);
     }
 
-    internal DiskEventArgs(int x, int y, int width, int height)
+    internal ArgbByteRenderingSurface(int x, int y, int width, int height)
     {
       FreePlugin(x, y, width, height);
     }
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     {
       // The new surface shares this bitmap array instead of copying it, so writes to either one
       // affect both.
-      DiskEventArgs rs = new DiskEventArgs(0, 0);
+      ArgbByteRenderingSurface rs = new ArgbByteRenderingSurface(0, 0);
 
       rs.bitmap = this.bitmap;
 
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     [EditorBrowsable(EditorBrowsableState.Never)]
     public override PdfRenderingSurface CreateCompatibleSurface(int x, int y, int width, int height, bool copyData)
     {
-      DiskEventArgs newSurface = new DiskEventArgs(x, y, width, height);
+      ArgbByteRenderingSurface newSurface = new ArgbByteRenderingSurface(x, y, width, height);
 
       if (copyData)
       {
