@@ -43,9 +43,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             Bounds = new BoundingBox(x, y, x + this.captionHandle, y + this.urlHandle);
         }
 
-        internal override ToolboxSerializer AllocateCommand(byte[] data)
+        internal override SurfacePainter AllocateCommand(byte[] data)
 		{
-			return new ToolboxEditor(this, data);
+			return new GrayAlphaSurfacePainter(this, data);
 		}
 
 		internal override void DetachDatabase(int color)

@@ -6,13 +6,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Blends onto a surface of packed ARGB ints, one int per pixel; the fill colour (R, G, B, A
 	/// bytes) is packed once into every entry of lineBuffer.
 	/// </summary>
-	internal class DialogTable : ToolboxSerializer
+	internal class IntSurfacePainter : SurfacePainter
 	{
 		private PdfIntRenderingSurface surface;
 		private int[] lineBuffer;
 		private const int LineBufferPixels = 32768;
 
-		internal DialogTable(PdfIntRenderingSurface surface, byte[] fillColor)
+		internal IntSurfacePainter(PdfIntRenderingSurface surface, byte[] fillColor)
 		{
 			this.surface = surface;
 			this.lineBuffer = new int[LineBufferPixels];

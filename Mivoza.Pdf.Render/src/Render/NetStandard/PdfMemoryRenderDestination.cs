@@ -7,13 +7,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Blends spans onto a 4-byte-per-pixel surface, using lineBuffer as a staging row of RGBA
 	/// bytes.
 	/// </summary>
-	internal class ViewToken : ToolboxSerializer
+	internal class ByteSurfacePainter : SurfacePainter
 	{
 		private PdfByteRenderingSurface surface;
 		private byte[] lineBuffer;
 		private const int LineBufferPixels = 32768;
 
-		internal ViewToken(PdfByteRenderingSurface surface, byte[] fillColor)
+		internal ByteSurfacePainter(PdfByteRenderingSurface surface, byte[] fillColor)
 		{
 			this.surface = surface;
 			// 131072 bytes hold LineBufferPixels pixels at 4 bytes each, which caps the length of
@@ -90,13 +90,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Blends onto a 2-byte-per-pixel surface of gray and alpha.
 	/// </summary>
-	internal class ToolboxEditor : ToolboxSerializer
+	internal class GrayAlphaSurfacePainter : SurfacePainter
 	{
 		private PdfByteRenderingSurface surface;
 		private byte[] lineBuffer;
 		private const int LineBufferPixels = 16384;
 
-		internal ToolboxEditor(PdfByteRenderingSurface surface, byte[] fillColor)
+		internal GrayAlphaSurfacePainter(PdfByteRenderingSurface surface, byte[] fillColor)
 		{
 			this.surface = surface;
 			this.lineBuffer = new byte[32768];
@@ -176,16 +176,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 	}
 
 	/// <summary>
-	/// Same gray and alpha staging as ToolboxEditor, but surface offsets are passed as pixel
+	/// Same gray and alpha staging as GrayAlphaSurfacePainter, but surface offsets are passed as pixel
 	/// indices rather than byte offsets.
 	/// </summary>
-	internal class LineSet : ToolboxSerializer
+	internal class Gray8SurfacePainter : SurfacePainter
 	{
 		private PdfByteRenderingSurface surface;
 		private byte[] lineBuffer;
 		private const int LineBufferPixels = 16384;
 
-		internal LineSet(PdfByteRenderingSurface surface, byte[] fillColor)
+		internal Gray8SurfacePainter(PdfByteRenderingSurface surface, byte[] fillColor)
 		{
 			this.surface = surface;
 			this.lineBuffer = new byte[32768];
@@ -266,13 +266,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Blends 4-byte RGBA staging data onto a 3-byte-per-pixel surface, so destination offsets use
 	/// 3 and source offsets use 4.
 	/// </summary>
-	internal class PluginStream : ToolboxSerializer
+	internal class ThreeByteSurfacePainter : SurfacePainter
 	{
 		private PdfByteRenderingSurface surface;
 		private byte[] lineBuffer;
 		private const int LineBufferPixels = 16384;
 
-		internal PluginStream(PdfByteRenderingSurface surface, byte[] fillColor)
+		internal ThreeByteSurfacePainter(PdfByteRenderingSurface surface, byte[] fillColor)
 		{
 			this.surface = surface;
 			// 65536 bytes hold 16384 RGBA pixels.

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// copied from another surface. The blend mode in generatorAvailable combines source and
     /// destination.
     /// </summary>
-    internal abstract class ToolboxSerializer
+    internal abstract class SurfacePainter
     {
         internal Blender generatorAvailable;
 

@@ -62,9 +62,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             return new PdfBgrRenderingSurface(0, 0) { bitmap = this.bitmap };
         }
 
-        internal override ToolboxSerializer AllocateCommand(byte[] data)
+        internal override SurfacePainter AllocateCommand(byte[] data)
         {
-            return new PluginStream(this, data);
+            return new ThreeByteSurfacePainter(this, data);
         }
 
         internal override void ResolveMemory()

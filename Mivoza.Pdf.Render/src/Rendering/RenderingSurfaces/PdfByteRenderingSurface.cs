@@ -31,9 +31,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
       }
     }
 
-    internal override ToolboxSerializer AllocateCommand(byte[] data)
+    internal override SurfacePainter AllocateCommand(byte[] data)
     {
-      return new ViewToken(this, data);
+      return new ByteSurfacePainter(this, data);
     }
 
     /// <summary>

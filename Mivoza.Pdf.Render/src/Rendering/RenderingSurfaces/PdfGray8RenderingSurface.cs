@@ -52,9 +52,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Bounds = new BoundingBox(x, y, x + this.captionHandle, y + this.urlHandle);
         }
 
-        internal override ToolboxSerializer AllocateCommand(byte[] mask)
+        internal override SurfacePainter AllocateCommand(byte[] mask)
         {
-            return new LineSet(this, mask);
+            return new Gray8SurfacePainter(this, mask);
         }
 
         internal override void DetachDatabase(int color)

@@ -27,9 +27,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
       }
     }
 
-    internal override ToolboxSerializer AllocateCommand(byte[] data)
+    internal override SurfacePainter AllocateCommand(byte[] data)
     {
-      return new DialogTable(this, data);
+      return new IntSurfacePainter(this, data);
     }
 
     /// <summary>

@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             // Do Nothing!
         }
 
-        internal virtual ToolboxSerializer AllocateCommand(byte[] data)
+        internal virtual SurfacePainter AllocateCommand(byte[] data)
         {
             return null;
         }

@@ -63,9 +63,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             return new PdfRgbRenderingSurface(0, 0) { bitmap = this.bitmap };
         }
 
-        internal override ToolboxSerializer AllocateCommand(byte[] data)
+        internal override SurfacePainter AllocateCommand(byte[] data)
         {
-            return new PluginStream(this, data);
+            return new ThreeByteSurfacePainter(this, data);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
