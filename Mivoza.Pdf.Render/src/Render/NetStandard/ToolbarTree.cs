@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.stateStack.Peek().rootSession.JoinProcess(mask);
         }
 
-        internal void FormatBookmark(DockingPaneSet imageSource, bool renderFlag)
+        internal void FormatBookmark(ImageSampler imageSource, bool renderFlag)
         {
             // Maps destination pixels back to image pixels. The current matrix is composed with a
             // scale of 1/width and 1/height, so the unit square maps onto the full image, and the
@@ -433,18 +433,18 @@ namespace Mivoza.Pdf.Render.NetStandard
             int pixelWidth;
             int pixelHeight;
             this.FormatEditor(out pixelWidth, out pixelHeight);
-            DockingPaneSet imageSource;
+            ImageSampler imageSource;
             // One image source is used when the image has at least as many pixels as the area it
             // covers, or when interpolation is asked for. The other source is used when the image
             // is being enlarged.
             if ((pixelWidth <= image.Width && pixelHeight <= image.Height) || image.Interpolate)
             {
                 // Opacity in 0..1 is turned into a rounded byte. For example, 0.5 gives 128.
-                imageSource = new ToolboxType(image, null, (byte)((opacity * 255.0d) + 0.5d));
+                imageSource = new BilinearRgbSampler(image, null, (byte)((opacity * 255.0d) + 0.5d));
             }
             else
             {
-                imageSource = new DomainSet(image, null, (byte)((opacity * 255.0d) + 0.5d));
+                imageSource = new NearestRgbSampler(image, null, (byte)((opacity * 255.0d) + 0.5d));
             }
 
             this.FormatBookmark(imageSource, renderFlag);
@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             int pixelWidth;
             int pixelHeight;
             this.FormatEditor(out pixelWidth, out pixelHeight);
-            DockingPaneSet imageSource = new GroupInfo(image, null, (byte)((opacity * 255.0d) + 0.5d), null);
+            ImageSampler imageSource = new BilinearRgbaSampler(image, null, (byte)((opacity * 255.0d) + 0.5d), null);
             this.FormatBookmark(imageSource, renderFlag);
         }
 
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             int pixelWidth;
             int pixelHeight;
             this.FormatEditor(out pixelWidth, out pixelHeight);
-            DockingPaneSet imageSource;
+            ImageSampler imageSource;
             if ((pixelWidth <= image.Width && pixelHeight <= image.Height) || image.Interpolate)
             {
                 ImageTable filter = new ImageTable();
@@ -473,7 +473,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else
             {
-                imageSource = new CommandAttribute(image, null, (byte)((opacity * 255.0d) + 0.5d));
+                imageSource = new NearestIndexedByteSampler(image, null, (byte)((opacity * 255.0d) + 0.5d));
             }
 
             this.FormatBookmark(imageSource, renderFlag);
@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             int pixelWidth;
             int pixelHeight;
             this.FormatEditor(out pixelWidth, out pixelHeight);
-            DockingPaneSet imageSource;
+            ImageSampler imageSource;
             if ((pixelWidth <= image.Width && pixelHeight <= image.Height) || image.Interpolate)
             {
                 ImageTable filter = new ImageTable();
@@ -493,7 +493,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else
             {
-                imageSource = new ContextSet(image, null, color, (byte)((opacity * 255.0d) + 0.5d));
+                imageSource = new NearestPackedIndexSampler(image, null, color, (byte)((opacity * 255.0d) + 0.5d));
             }
 
             this.FormatBookmark(imageSource, renderFlag);

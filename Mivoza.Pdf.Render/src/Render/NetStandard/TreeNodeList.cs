@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Each matrix maps device pixels back to image pixels: the unit square is scaled to the
 		/// image size and then inverted.
 		/// </summary>
-		internal void FormatBookmark(DockingPaneSet image, DockingPaneSet mask, bool antiAlias)
+		internal void FormatBookmark(ImageSampler image, ImageSampler mask, bool antiAlias)
 		{
 			PdfMatrix imageMatrix = new PdfMatrix(this.transform);
 			imageMatrix.Multiply(PdfMatrix.ScaledMatrix(1.0 / image.EnableFunction.Width, 1.0 / image.EnableFunction.Height));
@@ -411,23 +411,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int width;
 			int height;
 			this.GetDeviceSize(out width, out height);
-			DockingPaneSet dockingPaneSet;
+			ImageSampler imageSampler;
 			// Images shown at or below their own size, or marked Interpolate, use the filtering
 			// path; only enlarged non-interpolated images use the other sampler.
 			if (width <= image.Width && height <= image.Height)
 			{
 				// Opacity 0 to 1 maps to 0 to 255 with rounding, for example 0.5 gives 128.
-				dockingPaneSet = new ToolboxType(image, null, (byte)(opacity * 255.0 + 0.5));
+				imageSampler = new BilinearRgbSampler(image, null, (byte)(opacity * 255.0 + 0.5));
 			}
 			else if (image.Interpolate)
 			{
-				dockingPaneSet = new ToolboxType(image, null, (byte)(opacity * 255.0 + 0.5));
+				imageSampler = new BilinearRgbSampler(image, null, (byte)(opacity * 255.0 + 0.5));
 			}
 			else
 			{
-				dockingPaneSet = new DomainSet(image, null, (byte)(opacity * 255.0 + 0.5));
+				imageSampler = new NearestRgbSampler(image, null, (byte)(opacity * 255.0 + 0.5));
 			}
-			this.FormatBookmark(dockingPaneSet, null, antiAlias);
+			this.FormatBookmark(imageSampler, null, antiAlias);
 		}
 
 		internal void DisconnectNetwork(PdfVisualImage image, double opacity, bool antiAlias)
@@ -435,8 +435,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int width;
 			int height;
 			this.GetDeviceSize(out width, out height);
-			DockingPaneSet dockingPaneSet;
-			DockingPaneSet maskSet = null;
+			ImageSampler imageSampler;
+			ImageSampler maskSet = null;
 			if (image.Mask != null)
 			{
 				switch (image.Mask.BitsPerComponent)
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 					else
 					{
-						maskSet = new ContextSet(image.Mask, null, palette, (byte)(opacity * 255.0 + 0.5));
+						maskSet = new NearestPackedIndexSampler(image.Mask, null, palette, (byte)(opacity * 255.0 + 0.5));
 					}
 					break;
 				}
@@ -478,14 +478,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 					else
 					{
-						maskSet = new CommandAttribute(image.Mask, null, (byte)(opacity * 255.0 + 0.5));
+						maskSet = new NearestIndexedByteSampler(image.Mask, null, (byte)(opacity * 255.0 + 0.5));
 					}
 					break;
 				}
 			}
 			// A mask of another bit depth, or none, leaves maskSet null.
-			dockingPaneSet = new GroupInfo(image, null, (byte)(opacity * 255.0 + 0.5), maskSet);
-			this.FormatBookmark(dockingPaneSet, maskSet, antiAlias);
+			imageSampler = new BilinearRgbaSampler(image, null, (byte)(opacity * 255.0 + 0.5), maskSet);
+			this.FormatBookmark(imageSampler, maskSet, antiAlias);
 		}
 
 		internal void EnableFunction(PdfVisualImage image, double opacity, bool antiAlias)
@@ -493,24 +493,24 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int width;
 			int height;
 			this.GetDeviceSize(out width, out height);
-			DockingPaneSet dockingPaneSet;
+			ImageSampler imageSampler;
 			if (width <= image.Width && height <= image.Height)
 			{
 				ImageTable imageTable = new ImageTable();
 				imageTable.ResolveMemory(new ServerToken(), true);
-				dockingPaneSet = new ServerResolver(image, null, imageTable, (byte)(opacity * 255.0 + 0.5));
+				imageSampler = new ServerResolver(image, null, imageTable, (byte)(opacity * 255.0 + 0.5));
 			}
 			else if (image.Interpolate)
 			{
 				ImageTable imageTable2 = new ImageTable();
 				imageTable2.ResolveMemory(new ServerToken(), true);
-				dockingPaneSet = new ServerResolver(image, null, imageTable2, (byte)(opacity * 255.0 + 0.5));
+				imageSampler = new ServerResolver(image, null, imageTable2, (byte)(opacity * 255.0 + 0.5));
 			}
 			else
 			{
-				dockingPaneSet = new CommandAttribute(image, null, (byte)(opacity * 255.0 + 0.5));
+				imageSampler = new NearestIndexedByteSampler(image, null, (byte)(opacity * 255.0 + 0.5));
 			}
-			this.FormatBookmark(dockingPaneSet, null, antiAlias);
+			this.FormatBookmark(imageSampler, null, antiAlias);
 		}
 
 		internal void ClearBookmark(PdfVisualImage image, byte[] palette, double opacity, bool antiAlias)
@@ -518,24 +518,24 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int width;
 			int height;
 			this.GetDeviceSize(out width, out height);
-			DockingPaneSet dockingPaneSet;
+			ImageSampler imageSampler;
 			if (width <= image.Width && height <= image.Height)
 			{
 				ImageTable imageTable = new ImageTable();
 				imageTable.ResolveMemory(new ServerToken(), true);
-				dockingPaneSet = new EditorSet(image, null, imageTable, palette, (byte)(opacity * 255.0 + 0.5));
+				imageSampler = new EditorSet(image, null, imageTable, palette, (byte)(opacity * 255.0 + 0.5));
 			}
 			else if (image.Interpolate)
 			{
 				ImageTable imageTable2 = new ImageTable();
 				imageTable2.ResolveMemory(new ServerToken(), true);
-				dockingPaneSet = new EditorSet(image, null, imageTable2, palette, (byte)(opacity * 255.0 + 0.5));
+				imageSampler = new EditorSet(image, null, imageTable2, palette, (byte)(opacity * 255.0 + 0.5));
 			}
 			else
 			{
-				dockingPaneSet = new ContextSet(image, null, palette, (byte)(opacity * 255.0 + 0.5));
+				imageSampler = new NearestPackedIndexSampler(image, null, palette, (byte)(opacity * 255.0 + 0.5));
 			}
-			this.FormatBookmark(dockingPaneSet, null, antiAlias);
+			this.FormatBookmark(imageSampler, null, antiAlias);
 		}
 
 		internal void DetachWindow(PdfRenderingSurface source, int destX, int destY)

@@ -5,16 +5,16 @@ using Mivoza.Pdf.Graphics;
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	///  LineProvider.cs
+	/// NearestRgbSampler.cs
 	/// </summary>
 	/// <exclude />
-	internal class LineProvider : DockingPaneSet
+	internal class NearestRgbSampler : ImageSampler
 	{
 		#region Constructors
 
-		internal LineProvider(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity) : base(image, emulatorTable, opacity)
+		internal NearestRgbSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity) : base(image, emulatorTable, opacity)
 		{
-			row = 4;
+			row = 3;
 		}
 
 		#endregion
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		#region Instance Methods
 
 		/// <summary>
-		/// Nearest sampler over four bytes per pixel, with the fourth byte used as alpha.
+		/// Nearest sampler over three bytes per pixel. Alpha is always opacity.
 		/// </summary>
 		internal override void Draw(int[] buffer, int offset, int dstx, int dsty, int count)
 		{
@@ -34,7 +34,6 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			do
 			{
-				int idx;
 				int fx = 0;
 				int fy = 0;
 				emulatorTable.InsertGroup(ref fx, ref fy);
@@ -42,17 +41,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 				var x = fx >> I;
 				var y = fy >> I;
 
-				// Clamping repeats edge pixels, so positions off the image never index outside the
-				// strip.
+				// Out-of-range positions take the nearest edge pixel.
 				if (x < 0) x = 0;
 				if (x >= w) x = w - 1;
 				if (y < 0) y = 0;
 				if (y >= h) y = h - 1;
 
-				// The stored row is flipped from bottom-up y and multiplied by four bytes per
-				// pixel.
-				idx = ((image.Height - y - 1) * w + x) * row;
-				buffer[offset++] = (palette[idx + 3] << 24) + (palette[idx] << 16) + (palette[idx + 1] << 8) + palette[idx + 2];
+				var idx = ((image.Height - y - 1) * w + x) * row;
+
+				// Component bytes 0, 1 and 2 go to bits 16, 8 and 0 beneath a constant alpha.
+				buffer[offset++] = (opacity << 24) + (palette[idx] << 16) + (palette[idx + 1] << 8) + (palette[idx + 2]);
 
 				emulatorTable = EmulatorTable.NavigateMemory(emulatorTable);
 				--count;

@@ -6,17 +6,17 @@ using Mivoza.Pdf.Graphics;
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	///  MenuItemQueue.cs
+	///  BilinearPaletteSampler.cs
 	/// </summary>
 	/// <exclude />
-	internal class MenuItemQueue : DockingPaneSet
+	internal class BilinearPaletteSampler : ImageSampler
 	{
 		#region Constructors
 
 		/// <summary>
 		/// Bilinear sampler for indexed images. Each index selects a four-byte entry in palette.
 		/// </summary>
-		internal MenuItemQueue(PdfVisualImage image, EmulatorTable emulatorTable, byte[] palette, byte opacity) : base(image, emulatorTable, opacity)
+		internal BilinearPaletteSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte[] palette, byte opacity) : base(image, emulatorTable, opacity)
 		{
 			row = 1;
 			this.palette = palette;

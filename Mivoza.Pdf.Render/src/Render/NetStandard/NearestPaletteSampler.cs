@@ -5,14 +5,14 @@ using Mivoza.Pdf.Graphics;
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	///  QueueDesigner.cs
+	///  NearestPaletteSampler.cs
 	/// </summary>
 	/// <exclude />
-	internal class QueueDesigner : DockingPaneSet
+	internal class NearestPaletteSampler : ImageSampler
 	{
 		#region Constructors
 
-		internal QueueDesigner(PdfVisualImage image, EmulatorTable emulatorTable, byte[] palette, byte opacity) : base(image, emulatorTable, opacity)
+		internal NearestPaletteSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte[] palette, byte opacity) : base(image, emulatorTable, opacity)
 		{
 			row = 1;
 			this.palette = palette;

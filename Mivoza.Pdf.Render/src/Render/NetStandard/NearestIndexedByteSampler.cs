@@ -5,17 +5,17 @@ using Mivoza.Pdf.Graphics;
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	///  CommandAttribute.cs
+	///  NearestIndexedByteSampler.cs
 	/// </summary>
 	/// <exclude />
-	internal class CommandAttribute : QueueDesigner
+	internal class NearestIndexedByteSampler : NearestPaletteSampler
 	{
 		#region Constructors
 
 		/// <summary>
 		/// Nearest palette sampler with one index byte per pixel.
 		/// </summary>
-		internal CommandAttribute(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity) : base(image, emulatorTable, image.Palette, opacity)
+		internal NearestIndexedByteSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity) : base(image, emulatorTable, image.Palette, opacity)
 		{
 			row = 1;
 		}

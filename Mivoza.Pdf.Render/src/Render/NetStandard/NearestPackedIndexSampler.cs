@@ -5,17 +5,17 @@ using Mivoza.Pdf.Graphics;
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	///  ContextSet.cs
+	///  NearestPackedIndexSampler.cs
 	/// </summary>
 	/// <exclude />
-	internal class ContextSet : QueueDesigner
+	internal class NearestPackedIndexSampler : NearestPaletteSampler
 	{
 		#region Constructors
 
 		/// <summary>
 		/// Palette sampler for packed 1-, 2- or 4-bit indices.
 		/// </summary>
-		internal ContextSet(PdfVisualImage image, EmulatorTable emulatorTable, byte[] palette, byte opacity) : base(image, emulatorTable, palette, opacity)
+		internal NearestPackedIndexSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte[] palette, byte opacity) : base(image, emulatorTable, palette, opacity)
 		{
 			row = 1;
 

@@ -5,10 +5,10 @@ using Mivoza.Pdf.Graphics;
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	///  ToolboxType.cs
+	///  BilinearRgbSampler.cs
 	/// </summary>
 	/// <exclude />
-	internal class ToolboxType : DockingPaneSet
+	internal class BilinearRgbSampler : ImageSampler
 	{
 		#region Constructors
 
@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Bilinear sampler over three bytes per pixel. The image carries no alpha, so opacity
 		/// alone sets it.
 		/// </summary>
-		internal ToolboxType(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity) : base(image, emulatorTable, opacity)
+		internal BilinearRgbSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity) : base(image, emulatorTable, opacity)
 		{
 			row = 3;
 		}

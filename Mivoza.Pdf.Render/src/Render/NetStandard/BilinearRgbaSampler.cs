@@ -6,10 +6,10 @@ using Mivoza.Pdf.Graphics;
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	///  GroupInfo
+	///  BilinearRgbaSampler
 	/// </summary>
 	/// <exclude />
-	internal class GroupInfo : DockingPaneSet
+	internal class BilinearRgbaSampler : ImageSampler
 	{
 		#region Constructors
 
@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Bilinear sampler over four bytes per pixel read straight from the strip. It can take an
 		/// optional subset whose output replaces alpha.
 		/// </summary>
-		internal GroupInfo(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity, DockingPaneSet subset) : base(image, emulatorTable, opacity)
+		internal BilinearRgbaSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity, ImageSampler subset) : base(image, emulatorTable, opacity)
 		{
 			row = 4;
 			this.sub = subset;
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		#region Instance Data
 
-		private DockingPaneSet sub;
+		private ImageSampler sub;
 
 		#endregion
 	}

@@ -5,10 +5,10 @@ using Mivoza.Pdf.Graphics;
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	///  DockingPaneSet.cs
+	///  ImageSampler.cs
 	/// </summary>
 	/// <exclude />
-	internal class DockingPaneSet
+	internal class ImageSampler
 	{
 		#region Constructors
 
@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Base for the image samplers. Each subclass sets row to the number of bytes it reads per
 		/// pixel.
 		/// </summary>
-		internal DockingPaneSet(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity)
+		internal ImageSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity)
 		{
 			this.image = image;
 			this.emulatorTable = emulatorTable;
@@ -80,9 +80,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 	}
 
-	internal class ToolbarCollection : MenuItemQueue
+	internal class BilinearIndexedByteSampler : BilinearPaletteSampler
 	{
-		internal ToolbarCollection(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity) : base(image, emulatorTable, image.Palette, opacity)
+		internal BilinearIndexedByteSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity) : base(image, emulatorTable, image.Palette, opacity)
 		{
 			row = 1;
 		}
