@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Bilinear sampler for indexed images. Each index selects a four-byte entry in palette.
 		/// </summary>
-		internal BilinearPaletteSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte[] palette, byte opacity) : base(image, emulatorTable, opacity)
+		internal BilinearPaletteSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte[] palette, byte opacity) : base(image, emulatorTable, opacity)
 		{
 			row = 1;
 			this.palette = palette;
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// Entry bytes 0, 1 and 2 go to bits 16, 8 and 0.
 				buffer[offset++] = ((255 + (m[3] >> 16) * opacity >> 8) << 24) + (m[0] >> 16 << 16) + (m[1] >> 16 << 8) + (m[2] >> 16);
 
-				emulatorTable = EmulatorTable.NavigateMemory(emulatorTable);
+				emulatorTable = SpanInterpolator.NavigateMemory(emulatorTable);
 				// The do-while writes one pixel before testing, so count must be at least 1.
 				--count;
 			}

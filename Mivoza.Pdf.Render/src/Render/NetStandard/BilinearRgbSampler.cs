@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Bilinear sampler over three bytes per pixel. The image carries no alpha, so opacity
 		/// alone sets it.
 		/// </summary>
-		internal BilinearRgbSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity) : base(image, emulatorTable, opacity)
+		internal BilinearRgbSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte opacity) : base(image, emulatorTable, opacity)
 		{
 			row = 3;
 		}
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// bits 16, 8 and 0.
 				buffer[offset++] = (opacity << 24) + (m[0] >> 16 << 16) + (m[1] >> 16 << 8) + (m[2] >> 16);
 
-				emulatorTable = EmulatorTable.NavigateMemory(emulatorTable);
+				emulatorTable = SpanInterpolator.NavigateMemory(emulatorTable);
 				--count;
 			}
 			while (count > 0);

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Bilinear sampler over four bytes per pixel read straight from the strip. It can take an
 		/// optional subset whose output replaces alpha.
 		/// </summary>
-		internal BilinearRgbaSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity, ImageSampler subset) : base(image, emulatorTable, opacity)
+		internal BilinearRgbaSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte opacity, ImageSampler subset) : base(image, emulatorTable, opacity)
 		{
 			row = 4;
 			this.sub = subset;
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// offset advances in the loop, so the span start is kept here for the mask pass.
 			int buf = offset;
 
-			// The subset samples the same destination span through its own EmulatorTable.
+			// The subset samples the same destination span through its own SpanInterpolator.
 			if (sub != null)
 				sub.Draw(subbuf, 0, dstx, dsty, count);
 
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// Alpha is a * opacity / 255. For example a = 255, opacity = 128 gives 128.
 				buffer[offset++] = ((m[3] >> 16) * opacity / maxcomp << 24) + (m[0] >> 16 << 16) + (m[1] >> 16 << 8) + (m[2] >> 16);
 
-				emulatorTable = EmulatorTable.NavigateMemory(emulatorTable);
+				emulatorTable = SpanInterpolator.NavigateMemory(emulatorTable);
 				--count;
 			}
 			while (count > 0);

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Base for the image samplers. Each subclass sets row to the number of bytes it reads per
 		/// pixel.
 		/// </summary>
-		internal ImageSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity)
+		internal ImageSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte opacity)
 		{
 			this.image = image;
 			this.emulatorTable = emulatorTable;
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// Draw adds 0.5 to the span start, so each sample lands on the centre of its
 			// destination pixel.
 			height = average = 0.5;
-			// 128 is half a pixel in EmulatorTable's fixed point, which has 8 fraction bits. Only
+			// 128 is half a pixel in SpanInterpolator's fixed point, which has 8 fraction bits. Only
 			// the bilinear samplers subtract it.
 			xdiv = ydiv = maxval / 2;
 		}
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		#region Instance Properties
 
-		internal EmulatorTable EmulatorTable
+		internal SpanInterpolator SpanInterpolator
 		{
 			get { return emulatorTable; }
 			set { emulatorTable = value; }
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		#region Instance Data
 
-		protected EmulatorTable emulatorTable;
+		protected SpanInterpolator emulatorTable;
 		protected PdfVisualImage image;
 		protected int xdiv;
 		protected int ydiv;
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 	internal class BilinearIndexedByteSampler : BilinearPaletteSampler
 	{
-		internal BilinearIndexedByteSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity) : base(image, emulatorTable, image.Palette, opacity)
+		internal BilinearIndexedByteSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte opacity) : base(image, emulatorTable, image.Palette, opacity)
 		{
 			row = 1;
 		}

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Nearest palette sampler with one index byte per pixel.
 		/// </summary>
-		internal NearestIndexedByteSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity) : base(image, emulatorTable, image.Palette, opacity)
+		internal NearestIndexedByteSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte opacity) : base(image, emulatorTable, image.Palette, opacity)
 		{
 			row = 1;
 		}

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Palette sampler for packed 1-, 2- or 4-bit indices.
 		/// </summary>
-		internal NearestPackedIndexSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte[] palette, byte opacity) : base(image, emulatorTable, palette, opacity)
+		internal NearestPackedIndexSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte[] palette, byte opacity) : base(image, emulatorTable, palette, opacity)
 		{
 			row = 1;
 

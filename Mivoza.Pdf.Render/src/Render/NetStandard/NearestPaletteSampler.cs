@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	{
 		#region Constructors
 
-		internal NearestPaletteSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte[] palette, byte opacity) : base(image, emulatorTable, opacity)
+		internal NearestPaletteSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte[] palette, byte opacity) : base(image, emulatorTable, opacity)
 		{
 			row = 1;
 			this.palette = palette;
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// 0.
 				buffer[offset++] = (palette[idx * 4 + 3] << 24) + (palette[idx * 4 + 0] << 16) + (palette[idx * 4 + 1] << 8) + palette[idx * 4 + 2];
 
-				emulatorTable = EmulatorTable.NavigateMemory(emulatorTable);
+				emulatorTable = SpanInterpolator.NavigateMemory(emulatorTable);
 				--count;
 			}
 			while (count > 0);

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	{
 		#region Constructors
 
-		internal NearestRgbSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity) : base(image, emulatorTable, opacity)
+		internal NearestRgbSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte opacity) : base(image, emulatorTable, opacity)
 		{
 			row = 3;
 		}
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// Component bytes 0, 1 and 2 go to bits 16, 8 and 0 beneath a constant alpha.
 				buffer[offset++] = (opacity << 24) + (palette[idx] << 16) + (palette[idx + 1] << 8) + (palette[idx + 2]);
 
-				emulatorTable = EmulatorTable.NavigateMemory(emulatorTable);
+				emulatorTable = SpanInterpolator.NavigateMemory(emulatorTable);
 				--count;
 			}
 			while (count > 0);

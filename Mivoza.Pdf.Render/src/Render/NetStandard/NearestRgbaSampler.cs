@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	{
 		#region Constructors
 
-		internal NearestRgbaSampler(PdfVisualImage image, EmulatorTable emulatorTable, byte opacity) : base(image, emulatorTable, opacity)
+		internal NearestRgbaSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte opacity) : base(image, emulatorTable, opacity)
 		{
 			row = 4;
 		}
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				idx = ((image.Height - y - 1) * w + x) * row;
 				buffer[offset++] = (palette[idx + 3] << 24) + (palette[idx] << 16) + (palette[idx + 1] << 8) + palette[idx + 2];
 
-				emulatorTable = EmulatorTable.NavigateMemory(emulatorTable);
+				emulatorTable = SpanInterpolator.NavigateMemory(emulatorTable);
 				--count;
 			}
 			while (count > 0);

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	{
 		#region Constructors
 
-		internal ServerResolver(PdfVisualImage image, EmulatorTable emulatorTable, ImageTable surface, byte opacity) : base(image, emulatorTable, surface, image.Palette, opacity)
+		internal ServerResolver(PdfVisualImage image, SpanInterpolator emulatorTable, ImageTable surface, byte opacity) : base(image, emulatorTable, surface, image.Palette, opacity)
 		{
 			row = 1;
 		}

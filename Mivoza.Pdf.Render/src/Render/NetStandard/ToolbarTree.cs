@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             Mivoza.Pdf.Graphics.PdfMatrix imageMatrix = new Mivoza.Pdf.Graphics.PdfMatrix(this.currentMatrix);
             imageMatrix.Multiply(Mivoza.Pdf.Graphics.PdfMatrix.ScaledMatrix(1.0d / imageSource.EnableFunction.Width, 1.0d / imageSource.EnableFunction.Height));
             imageMatrix.Invert();
-            imageSource.DisconnectNetwork = new EmulatorTable(imageMatrix);
+            imageSource.DisconnectNetwork = new SpanInterpolator(imageMatrix);
             this.pathBuffer.ConnectRegistry();
             // The unit square under the current matrix is the area the image covers on the page.
             // Only the pixels inside it are scanned.

@@ -352,13 +352,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfMatrix imageMatrix = new PdfMatrix(this.transform);
 			imageMatrix.Multiply(PdfMatrix.ScaledMatrix(1.0 / image.EnableFunction.Width, 1.0 / image.EnableFunction.Height));
 			imageMatrix.Invert();
-			image.DisconnectNetwork = new EmulatorTable(imageMatrix);
+			image.DisconnectNetwork = new SpanInterpolator(imageMatrix);
 			if (mask != null)
 			{
 				PdfMatrix maskMatrix = new PdfMatrix(this.transform);
 				maskMatrix.Multiply(PdfMatrix.ScaledMatrix(1.0 / mask.EnableFunction.Width, 1.0 / mask.EnableFunction.Height));
 				maskMatrix.Invert();
-				mask.DisconnectNetwork = new EmulatorTable(maskMatrix);
+				mask.DisconnectNetwork = new SpanInterpolator(maskMatrix);
 				mask.FormatEditor();
 			}
 			this.scanlines.ConnectRegistry();

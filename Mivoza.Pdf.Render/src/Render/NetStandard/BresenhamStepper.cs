@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// part of (y2 - y1) / count is added every step and the remainder is carried as an error term
 	/// (Bresenham). NavigateMemory is the current value.
 	/// </summary>
-	internal class TextFileService
+	internal class BresenhamStepper
 	{
 		private int count;
 		private int left;
@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private int error;
 		private int value;
 
-		internal TextFileService(int y1, int y2, int count)
+		internal BresenhamStepper(int y1, int y2, int count)
 		{
 			this.count = count <= 0 ? 1 : count;
 			this.left = (y2 - y1) / this.count;
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Advances the stepper one step in place and returns it.
 		/// </summary>
-		internal static TextFileService InsertGroup(TextFileService stepper)
+		internal static BresenhamStepper InsertGroup(BresenhamStepper stepper)
 		{
 			stepper.error += stepper.remainder;
 			stepper.value += stepper.left;

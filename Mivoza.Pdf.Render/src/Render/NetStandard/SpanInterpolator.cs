@@ -4,10 +4,10 @@ using Mivoza.Pdf.Graphics;
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	/// EmulatorTable
+	/// SpanInterpolator
 	/// </summary>
 	/// <exclude />
-	internal class EmulatorTable
+	internal class SpanInterpolator
 	{
 		#region Constructors
 
@@ -15,12 +15,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Maps destination pixels to image space in fixed point with 8 fraction bits, stepping
 		/// linearly along one span.
 		/// </summary>
-		internal EmulatorTable(PdfMatrix xform)
+		internal SpanInterpolator(PdfMatrix xform)
 		{
 			this.xform = xform;
 		}
 
-		private EmulatorTable(PdfMatrix xform, double dstx, double dsty, int ih) : this(xform)
+		private SpanInterpolator(PdfMatrix xform, double dstx, double dsty, int ih) : this(xform)
 		{
 			SaveToolbar(dstx, dsty, ih);
 		}
@@ -49,8 +49,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			var x1 = (int) (ex * maxval + (double) 0.5);
 			var y1 = (int) (ey * maxval + (double) 0.5);
 
-			xmap = new TextFileService(x0, x1, ih);
-			ymap = new TextFileService(y0, y1, ih);
+			xmap = new BresenhamStepper(x0, x1, ih);
+			ymap = new BresenhamStepper(y0, y1, ih);
 		}
 
 		/// <summary>
@@ -62,8 +62,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			var x = dstx;
 			var y = dsty;
 			xform.TransformPoint(ref x, ref y);
-			xmap = new TextFileService(xmap.NavigateMemory, (int) (x * maxval + (double) 0.5), ih);
-			ymap = new TextFileService(ymap.NavigateMemory, (int) (y * maxval + (double) 0.5), ih);
+			xmap = new BresenhamStepper(xmap.NavigateMemory, (int) (x * maxval + (double) 0.5), ih);
+			ymap = new BresenhamStepper(ymap.NavigateMemory, (int) (y * maxval + (double) 0.5), ih);
 		}
 
 		/// <summary>
@@ -89,12 +89,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 		#region Static Method
 
 		// reference will be modified in this method
-		public static EmulatorTable NavigateMemory(EmulatorTable e)
+		public static SpanInterpolator NavigateMemory(SpanInterpolator e)
 		{
 			// Both steppers advance in place, so the returned table is the same instance the
 			// caller passed in.
-			e.xmap = TextFileService.InsertGroup(e.xmap);
-			e.ymap = TextFileService.InsertGroup(e.ymap);
+			e.xmap = BresenhamStepper.InsertGroup(e.xmap);
+			e.ymap = BresenhamStepper.InsertGroup(e.ymap);
 			return e;
 		}
 
@@ -109,8 +109,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		private const int maxval = 1 << I;
 		private PdfMatrix xform;
-		private TextFileService xmap;
-		private TextFileService ymap;
+		private BresenhamStepper xmap;
+		private BresenhamStepper ymap;
 
 		#endregion
 	}
