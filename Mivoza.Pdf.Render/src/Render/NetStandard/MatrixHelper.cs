@@ -3,7 +3,7 @@ using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    class PaneEventArgs
+    class MatrixHelper
     {
         internal static double ToggleToolbox(PdfMatrix item)
         {
