@@ -333,15 +333,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             int tokenSize;
             var tokenNum = 0;
             var item = new ushort[128];
-            var tokenizer = new ControlResolver(blockStream);
+            var tokenizer = new Tokenizer(blockStream);
 
-            AddinToken tokenType = AddinToken.parentGenerator;
+            TokenType tokenType = TokenType.parentGenerator;
 
             while (!endOfFile)
             {
                 tokenSize = tokenizer.AllocateCommand(token, out tokenType);
 
-                if ((tokenSize < 0) || (tokenType == AddinToken.parentGenerator))
+                if ((tokenSize < 0) || (tokenType == TokenType.parentGenerator))
                 {
                     endOfFile = true;
                     break;
@@ -389,7 +389,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
                 else if ((inCidCharSection) || (inCidRangeSection))
                 {
-                    if (tokenType == AddinToken.generator)
+                    if (tokenType == TokenType.generator)
                     {
                         item[tokenNum++] = GetParsedNumber(token, tokenSize);
                     }

@@ -3,11 +3,11 @@ using Mivoza.Pdf.Core;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    class ControlResolver
+    class Tokenizer
     {
         PdfStream m_stream;
 
-        internal ControlResolver(PdfStream stream)
+        internal Tokenizer(PdfStream stream)
         {
             m_stream = stream;
         }
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// This maps a bare keyword in the first count bytes to its token, and returns idCount for
         /// anything it does not recognise.
         /// </summary>
-        internal static AddinToken ConnectRegistry(byte[] sourceCode, int count)
+        internal static TokenType ConnectRegistry(byte[] sourceCode, int count)
         {
             if (count > 0)
             {
@@ -45,46 +45,46 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     case (byte)'R':
                         if (count == 1 && sourceCode[0] == 'R')
-                            return AddinToken.userDataLength;
+                            return TokenType.userDataLength;
                         break;
                     case (byte)'t':
                         if (count == 4 && sourceCode[0] == 't' && sourceCode[1] == 'r' && sourceCode[2] == 'u' && sourceCode[3] == 'e')
-                            return AddinToken.propStoreMap;
+                            return TokenType.propStoreMap;
                         if (count == 7 && sourceCode[0] == 't' && sourceCode[1] == 'r' && sourceCode[2] == 'a' && sourceCode[3] == 'i' && sourceCode[4] == 'l' && sourceCode[5] == 'e' && sourceCode[6] == 'r')
-                            return AddinToken.captionHandle;
+                            return TokenType.captionHandle;
                         break;
                     case (byte)'f':
                         if (count == 5 && sourceCode[0] == 'f' && sourceCode[1] == 'a' && sourceCode[2] == 'l' && sourceCode[3] == 's' && sourceCode[4] == 'e')
-                            return AddinToken.generatorAvailable;
+                            return TokenType.generatorAvailable;
                         break;
                     case (byte)'n':
                         if (count == 4 && sourceCode[0] == 'n' && sourceCode[1] == 'u' && sourceCode[2] == 'l' && sourceCode[3] == 'l')
-                            return AddinToken.activeHandler;
+                            return TokenType.activeHandler;
                         break;
                     case (byte)'o':
                         if (count == 3 && sourceCode[0] == 'o' && sourceCode[1] == 'b' && sourceCode[2] == 'j')
-                            return AddinToken.urlHandle;
+                            return TokenType.urlHandle;
                         break;
                     case (byte)'e':
                         if (count == 6 && sourceCode[0] == 'e' && sourceCode[1] == 'n' && sourceCode[2] == 'd' && sourceCode[3] == 'o' && sourceCode[4] == 'b' && sourceCode[5] == 'j')
-                            return AddinToken.propStoreInstance;
+                            return TokenType.propStoreInstance;
                         if (count == 9 && sourceCode[0] == 'e' && sourceCode[1] == 'n' && sourceCode[2] == 'd' && sourceCode[3] == 's' && sourceCode[4] == 't' && sourceCode[5] == 'r' && sourceCode[6] == 'e' && sourceCode[7] == 'a' && sourceCode[8] == 'm')
-                            return AddinToken.dataAvailable;
+                            return TokenType.dataAvailable;
                         break;
                     case (byte)'s':
                         if (count == 6 && sourceCode[0] == 's' && sourceCode[1] == 't' && sourceCode[2] == 'r' && sourceCode[3] == 'e' && sourceCode[4] == 'a' && sourceCode[5] == 'm')
-                            return AddinToken.parentQuery;
+                            return TokenType.parentQuery;
                         if (count == 9 && sourceCode[0] == 's' && sourceCode[1] == 't' && sourceCode[2] == 'a' && sourceCode[3] == 'r' && sourceCode[4] == 't' && sourceCode[5] == 'x' && sourceCode[6] == 'r' && sourceCode[7] == 'e' && sourceCode[8] == 'f')
-                            return AddinToken.nextContainer;
+                            return TokenType.nextContainer;
                         break;
                     case (byte)'x':
                         if (count == 4 && sourceCode[0] == 'x' && sourceCode[1] == 'r' && sourceCode[2] == 'e' && sourceCode[3] == 'f')
-                            return AddinToken.categoryHandle;
+                            return TokenType.categoryHandle;
                         break;
                 }
             }
 
-            return AddinToken.idCount;
+            return TokenType.idCount;
         }
 
         internal void UpdateActivator()
@@ -123,10 +123,10 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// after the first part, marks the number as real (rootSession). When no number starts
         /// here, the length is 0 and the byte is pushed back.
         /// </summary>
-        internal int SaveToolbar(byte[] buffer, out AddinToken num_type)
+        internal int SaveToolbar(byte[] buffer, out TokenType num_type)
         {
             int len = 0;
-            num_type = AddinToken.variableToken;
+            num_type = TokenType.variableToken;
 
             bool done = false;
             bool firstPart = false;
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     case '.':
                         buffer[len++] = (byte)c;
-                        num_type = AddinToken.rootSession;
+                        num_type = TokenType.rootSession;
                         done = true;
                         break;
                     case '+':
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         {
                             case '.':
                                 buffer[len++] = (byte)c;
-                                num_type = AddinToken.rootSession;
+                                num_type = TokenType.rootSession;
                                 done = true;
                                 hitdot = true;
                                 break;
@@ -594,11 +594,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                         if (first)
                         {
                             // The high nibble comes first. For example, "4A" gives 4*16 + 10 = 74.
-                            buffer[stringOfs] = (byte)(hex * 16 + ControlResolver.BatchBuildMenu(c));
+                            buffer[stringOfs] = (byte)(hex * 16 + Tokenizer.BatchBuildMenu(c));
                             stringOfs++;
                         }
                         else
-                            hex = ControlResolver.BatchBuildMenu(c);
+                            hex = Tokenizer.BatchBuildMenu(c);
                         first = !first;
                         break;
 
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// This skips whitespace and comments, then tokenizes one item into the buffer. It returns
         /// the byte count, or -1 with generatorLength for a stray ')' or a single '&gt;'.
         /// </summary>
-        internal int AllocateCommand(byte[] buffer, out AddinToken num_type)
+        internal int AllocateCommand(byte[] buffer, out TokenType num_type)
         {
             int pos = 0;
             int c = 0;
@@ -627,7 +627,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 switch (c)
                 {
                     case -1:
-                        num_type = AddinToken.parentGenerator;
+                        num_type = TokenType.parentGenerator;
                         return pos;
                     case 0:
                     case '\n':
@@ -648,16 +648,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     case '/':
                         pos = JoinProcess(buffer);
-                        num_type = AddinToken.reasonHeader;
+                        num_type = TokenType.reasonHeader;
                         return pos;
 
                     case '(':
                         pos = NavigateMemory(buffer);
-                        num_type = AddinToken.generator;
+                        num_type = TokenType.generator;
                         return pos;
 
                     case ')':
-                        num_type = AddinToken.generatorLength;
+                        num_type = TokenType.generatorLength;
                         next = false;
                         break;
 
@@ -668,13 +668,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                             // hex string is read.
                             if (c == '<')
                             {
-                                num_type = AddinToken.filterList;
+                                num_type = TokenType.filterList;
                                 return pos;
                             }
 
                             m_stream.Seek(-1, SeekOrigin.Current);
                             pos = InsertGroup(buffer);
-                            num_type = AddinToken.generator;
+                            num_type = TokenType.generator;
                             return pos;
                         }
 
@@ -683,29 +683,29 @@ namespace Mivoza.Pdf.Render.NetStandard
                             c = m_stream.ReadByte();
                             if (c == '>')
                             {
-                                num_type = AddinToken.firstUri;
+                                num_type = TokenType.firstUri;
                                 return pos;
                             }
 
-                            num_type = AddinToken.generatorLength;
+                            num_type = TokenType.generatorLength;
                             next = false;
                         }
                         break;
 
                     case '[':
-                        num_type = AddinToken.sessionCollection;
+                        num_type = TokenType.sessionCollection;
                         return pos;
 
                     case ']':
-                        num_type = AddinToken.nextVersion;
+                        num_type = TokenType.nextVersion;
                         return pos;
 
                     case '{':
-                        num_type = AddinToken.captionInstance;
+                        num_type = TokenType.captionInstance;
                         return pos;
 
                     case '}':
-                        num_type = AddinToken.activeAddress;
+                        num_type = TokenType.activeAddress;
                         return pos;
 
                     case '+':
@@ -731,12 +731,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                         m_stream.Seek(-1, SeekOrigin.Current);
                         pos = JoinProcess(buffer);
                         // Bare words are read as names and then classified as keywords.
-                        num_type = ControlResolver.ConnectRegistry(buffer, pos);
+                        num_type = Tokenizer.ConnectRegistry(buffer, pos);
                         return pos;
                 }
             }
 
-            num_type = AddinToken.generatorLength;
+            num_type = TokenType.generatorLength;
             return -1;
         }
     }

@@ -1,9 +1,9 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	/// Names the token kinds ControlResolver reads (keywords, strings, names, delimiters, end of data).
+	/// Names the token kinds Tokenizer reads (keywords, strings, names, delimiters, end of data).
 	/// </summary>
-	internal enum AddinToken
+	internal enum TokenType
 	{
 		variableToken,
 		rootSession,
