@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // Bytes are consumed until the first non-whitespace byte or EOF.
                 ws = m_stream.ReadByte();
-                isWhitespace = WindowLoader.ConnectRegistry(ws);
+                isWhitespace = SyntaxHelper.ConnectRegistry(ws);
             } while (isWhitespace);
 
             // unread the terminating character

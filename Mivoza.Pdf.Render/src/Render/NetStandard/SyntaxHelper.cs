@@ -6,9 +6,9 @@ using System.Text;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    class WindowLoader
+    class SyntaxHelper
     {
-        WindowLoader()
+        SyntaxHelper()
         { }
 
         static string alphanumericChars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
