@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    class ReferenceHelper
+    class VersionInfo
     {
         const string versionPrefix = "10.2.2";
 
