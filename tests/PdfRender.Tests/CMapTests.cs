@@ -8,7 +8,7 @@ namespace PdfRender.Tests
         [Fact]
         public void PredefinedCMapByNameMapsUnicodeToCid()
         {
-            File cmap = File.GetObject("/UniJIS-UCS2-H");
+            CMap cmap = CMap.GetObject("/UniJIS-UCS2-H");
 
             int numBytes;
             int code = cmap.CodespaceMap(new byte[] { 0x30, 0x42 }, 0, out numBytes);
@@ -23,7 +23,7 @@ namespace PdfRender.Tests
         {
             // A cidchar section as a large embedded CMap has it: 40000 consecutive codes, each
             // onto a CID that does not follow its neighbour's.
-            File cmap = new File();
+            CMap cmap = new CMap();
             for (int code = 0; code < 40000; code++)
                 cmap.AddPartialMapping((ushort)code, (ushort)code, MethodContext.x, (ushort)(code * 3));
             cmap.SortMapping();
@@ -35,7 +35,7 @@ namespace PdfRender.Tests
         [Fact]
         public void IdentityCMapMapsCodeToSameCid()
         {
-            File cmap = File.GetPredefined(true, 2);
+            CMap cmap = CMap.GetPredefined(true, 2);
 
             int numBytes;
             int code = cmap.CodespaceMap(new byte[] { 0x12, 0x34 }, 0, out numBytes);

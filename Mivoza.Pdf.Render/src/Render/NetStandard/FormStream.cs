@@ -72,13 +72,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// CMap turning the bytes of a string into codes and CIDs.
 		/// </summary>
-		internal File SearchSymbol { get; set; }
+		internal CMap SearchSymbol { get; set; }
 
 		/// <summary>
 		/// CID-to-Unicode CMap of the character collection, used when a substitute program is
 		/// looked up by Unicode.
 		/// </summary>
-		internal File FormatEditor { get; set; }
+		internal CMap FormatEditor { get; set; }
 
 		/// <summary>
 		/// True for horizontal writing.

@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             font.OpenDialog = glyphIds;
 
-            font.SearchSymbol = File.GetPredefined(true, 1);
+            font.SearchSymbol = CMap.GetPredefined(true, 1);
 
             if (encodingName != null)
             {
@@ -692,15 +692,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 if (encodingName.Value == "/Identity-H")
                 {
-                    font.SearchSymbol = File.GetPredefined(true, 2);
+                    font.SearchSymbol = CMap.GetPredefined(true, 2);
                 }
                 else if (encodingName.Value == "/Identity-V")
                 {
-                    font.SearchSymbol = File.GetPredefined(false, 2);
+                    font.SearchSymbol = CMap.GetPredefined(false, 2);
                 }
                 else
                 {
-                    font.SearchSymbol = File.GetObject(encodingName.Value);
+                    font.SearchSymbol = CMap.GetObject(encodingName.Value);
                 }
             }
             else if (encoding is PdfCosStream)
@@ -712,17 +712,17 @@ namespace Mivoza.Pdf.Render.NetStandard
                     if (cmapName.Value == "/GB-EUC-H")
                     {
                         // GB-EUC-H is replaced with the GBK-EUC-H CMap.
-                        font.SearchSymbol = File.GetObject("/GBK-EUC-H");
+                        font.SearchSymbol = CMap.GetObject("/GBK-EUC-H");
                     }
                     else if (cmapName.Value == "/DLIdent-H")
                     {
-                        font.SearchSymbol = File.GetPredefined(true, 2);
+                        font.SearchSymbol = CMap.GetPredefined(true, 2);
                     }
                 }
 
                 if (font.SearchSymbol == null)
                 {
-                    font.SearchSymbol = File.LoadFromPdfStream(encoding as PdfCosStream);
+                    font.SearchSymbol = CMap.LoadFromPdfStream(encoding as PdfCosStream);
                 }
             }
 
@@ -766,27 +766,27 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     case "Adobe-CNS1":
 
-                        font.FormatEditor = File.GetObject("/Adobe-CNS1-UCS2");
+                        font.FormatEditor = CMap.GetObject("/Adobe-CNS1-UCS2");
 
                         break;
                     case "Adobe-GB1":
 
-                        font.FormatEditor = File.GetObject("/Adobe-GB1-UCS2");
+                        font.FormatEditor = CMap.GetObject("/Adobe-GB1-UCS2");
 
                         break;
                     case "Adobe-Japan1":
 
-                        font.FormatEditor = File.GetObject("/Adobe-Japan1-UCS2");
+                        font.FormatEditor = CMap.GetObject("/Adobe-Japan1-UCS2");
 
                         break;
                     case "Adobe-Japan2":
 
-                        font.FormatEditor = File.GetObject("/Adobe-Japan2-UCS2");
+                        font.FormatEditor = CMap.GetObject("/Adobe-Japan2-UCS2");
 
                         break;
                     case "Adobe-Korea1":
 
-                        font.FormatEditor = File.GetObject("/Adobe-Korea1-UCS2");
+                        font.FormatEditor = CMap.GetObject("/Adobe-Korea1-UCS2");
 
                         break;
                 }

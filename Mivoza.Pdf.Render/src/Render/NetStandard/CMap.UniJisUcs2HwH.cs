@@ -1,10 +1,10 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    partial class File
+    partial class CMap
     {
-        private static File GetPredefinedCMAP_UniJis_ucs2_Hw_H()
+        private static CMap GetPredefinedCMAP_UniJis_ucs2_Hw_H()
         {
-            File file = new File();
+            CMap file = new CMap();
             file.Name = "UniJIS-UCS2-HW-H";
             file.Predefined = true;
             file.Codespaceranges.Add(new ConditionService(0, 0, 0));

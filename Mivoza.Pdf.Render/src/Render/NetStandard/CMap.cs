@@ -7,16 +7,16 @@ using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal partial class File
+    internal partial class CMap
     {
         private List<ConditionService> _codespaceranges;
         private List<ToolbarSettings> _mappings;
         private List<ushort> _dstringtable;
         private string _name;
         private Boolean _predefined;
-        private File _parent;
+        private CMap _parent;
 
-        internal File()
+        internal CMap()
         {
             _codespaceranges = new List<ConditionService>();
             _mappings = new List<ToolbarSettings>();
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             set { _name = value; }
         }
 
-        internal File Parent
+        internal CMap Parent
         {
             get { return _parent; }
             set { _parent = value; }
@@ -305,9 +305,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             return 0;
         }
 
-        internal static File GetPredefined(Boolean horizontal, int wMode)
+        internal static CMap GetPredefined(Boolean horizontal, int wMode)
         {
-            var systemFile = new File();
+            var systemFile = new CMap();
             systemFile.Name = "Identity-" + (horizontal ? "H" : "V");
             systemFile.Predefined = horizontal;
             systemFile.Codespaceranges.Add(new ConditionService((ushort)wMode, 0, UInt16.MaxValue));
@@ -318,9 +318,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             return systemFile;
         }
 
-        internal static File LoadFromPdfStream(PdfCosStream stream)
+        internal static CMap LoadFromPdfStream(PdfCosStream stream)
         {
-            var file = new File();
+            var file = new CMap();
             file.Predefined = true;
             const int maxTokenSize = 16384;
             var token = new byte[maxTokenSize];
@@ -486,9 +486,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             return num;
         }
 
-        internal static File GetObject(string name)
+        internal static CMap GetObject(string name)
         {
-            File predefined = null;
+            CMap predefined = null;
 
             switch (name)
             {

@@ -7,38 +7,38 @@ using System.Text;
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// The predefined CMaps that File.GetObject names. They are Adobe's published CMap files, read from
+    /// The predefined CMaps that CMap.GetObject names. They are Adobe's published CMap files, read from
     /// the CMap folder beside this assembly (the build copies them there from Debian's poppler-data).
     /// </summary>
-    partial class File
+    partial class CMap
     {
-        private static File GetPredefinedCMAP_Adobe_Cns1_Ucs2() { return LoadPredefined("Adobe-CNS1-UCS2"); }
-        private static File GetPredefinedCMAP_Adobe_Gb1_Ucs2() { return LoadPredefined("Adobe-GB1-UCS2"); }
-        private static File GetPredefinedCMAP_Adobe_Japan1_Ucs2() { return LoadPredefined("Adobe-Japan1-UCS2"); }
-        private static File GetPredefinedCMAP_Adobe_Korea1_Ucs2() { return LoadPredefined("Adobe-Korea1-UCS2"); }
-        private static File GetPredefinedCMAP__83Pv_Rksj_H() { return LoadPredefined("83pv-RKSJ-H"); }
-        private static File GetPredefinedCMAP__90Ms_Rksj_H() { return LoadPredefined("90ms-RKSJ-H"); }
-        private static File GetPredefinedCMAP__90Msp_Rksj_H() { return LoadPredefined("90msp-RKSJ-H"); }
-        private static File GetPredefinedCMAP_UniCns_Ucs2_H() { return LoadPredefined("UniCNS-UCS2-H"); }
-        private static File GetPredefinedCMAP_UniCns_Utf16_H() { return LoadPredefined("UniCNS-UTF16-H"); }
-        private static File GetPredefinedCMAP_UniGb_Ucs2_H() { return LoadPredefined("UniGB-UCS2-H"); }
-        private static File GetPredefinedCMAP_UniGb_Utf16_H() { return LoadPredefined("UniGB-UTF16-H"); }
-        private static File GetPredefinedCMAP_Gbk_Euc_H() { return LoadPredefined("GBK-EUC-H"); }
-        private static File GetPredefinedCMAP_Gbk2K_H() { return LoadPredefined("GBK2K-H"); }
-        private static File GetPredefinedCMAP_UniJis_ucs2_H() { return LoadPredefined("UniJIS-UCS2-H"); }
-        private static File GetPredefinedCMAP_Kscpc_Euc_H() { return LoadPredefined("KSCpc-EUC-H"); }
-        private static File GetPredefinedCMAP_Ksc_Euc_H() { return LoadPredefined("KSC-EUC-H"); }
-        private static File GetPredefinedCMAP_Kscms_Uhc_H() { return LoadPredefined("KSCms-UHC-H"); }
-        private static File GetPredefinedCMAP_UniKS_Ucs2_H() { return LoadPredefined("UniKS-UCS2-H"); }
-        private static File GetPredefinedCMAP_UniKS_Utf16_H() { return LoadPredefined("UniKS-UTF16-H"); }
+        private static CMap GetPredefinedCMAP_Adobe_Cns1_Ucs2() { return LoadPredefined("Adobe-CNS1-UCS2"); }
+        private static CMap GetPredefinedCMAP_Adobe_Gb1_Ucs2() { return LoadPredefined("Adobe-GB1-UCS2"); }
+        private static CMap GetPredefinedCMAP_Adobe_Japan1_Ucs2() { return LoadPredefined("Adobe-Japan1-UCS2"); }
+        private static CMap GetPredefinedCMAP_Adobe_Korea1_Ucs2() { return LoadPredefined("Adobe-Korea1-UCS2"); }
+        private static CMap GetPredefinedCMAP__83Pv_Rksj_H() { return LoadPredefined("83pv-RKSJ-H"); }
+        private static CMap GetPredefinedCMAP__90Ms_Rksj_H() { return LoadPredefined("90ms-RKSJ-H"); }
+        private static CMap GetPredefinedCMAP__90Msp_Rksj_H() { return LoadPredefined("90msp-RKSJ-H"); }
+        private static CMap GetPredefinedCMAP_UniCns_Ucs2_H() { return LoadPredefined("UniCNS-UCS2-H"); }
+        private static CMap GetPredefinedCMAP_UniCns_Utf16_H() { return LoadPredefined("UniCNS-UTF16-H"); }
+        private static CMap GetPredefinedCMAP_UniGb_Ucs2_H() { return LoadPredefined("UniGB-UCS2-H"); }
+        private static CMap GetPredefinedCMAP_UniGb_Utf16_H() { return LoadPredefined("UniGB-UTF16-H"); }
+        private static CMap GetPredefinedCMAP_Gbk_Euc_H() { return LoadPredefined("GBK-EUC-H"); }
+        private static CMap GetPredefinedCMAP_Gbk2K_H() { return LoadPredefined("GBK2K-H"); }
+        private static CMap GetPredefinedCMAP_UniJis_ucs2_H() { return LoadPredefined("UniJIS-UCS2-H"); }
+        private static CMap GetPredefinedCMAP_Kscpc_Euc_H() { return LoadPredefined("KSCpc-EUC-H"); }
+        private static CMap GetPredefinedCMAP_Ksc_Euc_H() { return LoadPredefined("KSC-EUC-H"); }
+        private static CMap GetPredefinedCMAP_Kscms_Uhc_H() { return LoadPredefined("KSCms-UHC-H"); }
+        private static CMap GetPredefinedCMAP_UniKS_Ucs2_H() { return LoadPredefined("UniKS-UCS2-H"); }
+        private static CMap GetPredefinedCMAP_UniKS_Utf16_H() { return LoadPredefined("UniKS-UTF16-H"); }
 
-        private static File LoadPredefined(string name)
+        private static CMap LoadPredefined(string name)
         {
             // CodeBase, not Location: a shadow-copied assembly still finds the folder it was installed in.
-            string folder = Path.Combine(Path.GetDirectoryName(new Uri(typeof(File).Assembly.CodeBase).LocalPath), "CMap");
+            string folder = Path.Combine(Path.GetDirectoryName(new Uri(typeof(CMap).Assembly.CodeBase).LocalPath), "CMap");
             string text = System.IO.File.ReadAllText(Path.Combine(folder, name), Encoding.ASCII);
 
-            File file = new File();
+            CMap file = new CMap();
             file.Name = name;
             file.Predefined = true;
 
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return file;
         }
 
-        private static void AddPredefinedEntry(File file, string section, List<string> operands)
+        private static void AddPredefinedEntry(CMap file, string section, List<string> operands)
         {
             int lo = ParseCMapCode(operands[0]);
             int hi = operands.Count == 3 ? ParseCMapCode(operands[1]) : lo;
