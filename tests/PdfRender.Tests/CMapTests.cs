@@ -25,7 +25,7 @@ namespace PdfRender.Tests
             // onto a CID that does not follow its neighbour's.
             CMap cmap = new CMap();
             for (int code = 0; code < 40000; code++)
-                cmap.AddPartialMapping((ushort)code, (ushort)code, MethodContext.x, (ushort)(code * 3));
+                cmap.AddPartialMapping((ushort)code, (ushort)code, CMapMappingKind.x, (ushort)(code * 3));
             cmap.SortMapping();
 
             for (int code = 0; code < 40000; code++)

@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             switch (section)
             {
                 case "codespacerange":
-                    file.Codespaceranges.Add(new ConditionService((ushort)((operands[0].Length - 2) / 2), (ushort)lo, (ushort)dst));
+                    file.Codespaceranges.Add(new CodespaceRange((ushort)((operands[0].Length - 2) / 2), (ushort)lo, (ushort)dst));
                     break;
                 case "cidrange":
                 case "bfrange":
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     break;
                 case "cidchar":
                 case "bfchar":
-                    file.AddPartialMapping((ushort)lo, (ushort)lo, MethodContext.x, (ushort)dst);
+                    file.AddPartialMapping((ushort)lo, (ushort)lo, CMapMappingKind.x, (ushort)dst);
                     break;
             }
         }

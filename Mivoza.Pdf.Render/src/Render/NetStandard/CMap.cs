@@ -9,8 +9,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     internal partial class CMap
     {
-        private List<ConditionService> _codespaceranges;
-        private List<ToolbarSettings> _mappings;
+        private List<CodespaceRange> _codespaceranges;
+        private List<CMapRangeMapping> _mappings;
         private List<ushort> _dstringtable;
         private string _name;
         private Boolean _predefined;
@@ -18,8 +18,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal CMap()
         {
-            _codespaceranges = new List<ConditionService>();
-            _mappings = new List<ToolbarSettings>();
+            _codespaceranges = new List<CodespaceRange>();
+            _mappings = new List<CMapRangeMapping>();
             _dstringtable = new List<ushort>();
         }
 
@@ -41,12 +41,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             set { _predefined = value; }
         }
 
-        internal List<ConditionService> Codespaceranges
+        internal List<CodespaceRange> Codespaceranges
         {
             get { return _codespaceranges; }
         }
 
-        internal List<ToolbarSettings> Mappings
+        internal List<CMapRangeMapping> Mappings
         {
             get { return _mappings; }
         }
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return true;
         }
 
-        internal void AddPartialMapping(ushort srccodelo, ushort srccodehi, MethodContext dstMapping, ushort dstloCid)
+        internal void AddPartialMapping(ushort srccodelo, ushort srccodehi, CMapMappingKind dstMapping, ushort dstloCid)
         {
             if (srccodelo > srccodehi)
             {
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 return;
             }
 
-            ToolbarSettings rangeMapping = new ToolbarSettings();
+            CMapRangeMapping rangeMapping = new CMapRangeMapping();
             rangeMapping.SrcCodeLo = srccodelo;
             rangeMapping.NumBytes = (ushort)(srccodehi - srccodelo);
             rangeMapping.DstMapping = dstMapping;
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             var srcloMapped = srccodelo;
             var srchiMapped = srccodehi;
-            var dstMapping = srccodehi - srccodelo != 0 ? MethodContext.y : MethodContext.x;
+            var dstMapping = srccodehi - srccodelo != 0 ? CMapMappingKind.y : CMapMappingKind.x;
 
             AddPartialMapping(srcloMapped, srchiMapped, dstMapping, dstloCid);
         }
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             if (_mappings.Count <= 1)
                 return;
 
-            _mappings.Sort(ToolbarSettings.Compare);
+            _mappings.Sort(CMapRangeMapping.Compare);
             var j = 0;
             var i = 1;
             var secondMapping = _mappings[i];
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 var rangeMapping1 = _mappings[j];
                 var rangeMapping2 = _mappings[i];
-                if (secondMapping.DstMapping == MethodContext.g)
+                if (secondMapping.DstMapping == CMapMappingKind.g)
                 {
                     _mappings[++j] = _mappings[i];
                 }
@@ -117,16 +117,16 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     if (rangeMapping1.SrcCodeHi - rangeMapping1.SrcCodeLo + rangeMapping1.DstLoCid + 1 == rangeMapping2.DstLoCid)
                     {
-                        if (rangeMapping1.DstMapping == MethodContext.x || rangeMapping1.DstMapping == MethodContext.y)
+                        if (rangeMapping1.DstMapping == CMapMappingKind.x || rangeMapping1.DstMapping == CMapMappingKind.y)
                         {
                             if (rangeMapping2.SrcCodeHi - rangeMapping1.SrcCodeLo <= 16383)
                             {
-                                rangeMapping1.DstMapping = MethodContext.y;
+                                rangeMapping1.DstMapping = CMapMappingKind.y;
                                 rangeMapping1.NumBytes = (ushort)(rangeMapping2.SrcCodeHi - rangeMapping1.SrcCodeLo);
                                 continue;
                             }
                         }
-                        if (rangeMapping1.DstMapping == MethodContext.r && rangeMapping2.DstMapping == MethodContext.x)
+                        if (rangeMapping1.DstMapping == CMapMappingKind.r && rangeMapping2.DstMapping == CMapMappingKind.x)
                         {
                             if (rangeMapping2.SrcCodeHi - rangeMapping1.SrcCodeLo <= 16383)
                             {
@@ -141,18 +141,18 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                     else
                     {
-                        if (rangeMapping1.DstMapping == MethodContext.x && rangeMapping2.DstMapping == MethodContext.x)
+                        if (rangeMapping1.DstMapping == CMapMappingKind.x && rangeMapping2.DstMapping == CMapMappingKind.x)
                         {
                             var result = AddCidToDstringtable(rangeMapping1.DstLoCid) & AddCidToDstringtable(rangeMapping2.DstLoCid);
                             if (result)
                             {
-                                rangeMapping1.DstMapping = MethodContext.r;
+                                rangeMapping1.DstMapping = CMapMappingKind.r;
                                 rangeMapping1.NumBytes = (ushort)(rangeMapping2.SrcCodeHi - rangeMapping1.SrcCodeLo);
                                 rangeMapping1.DstLoCid = (ushort)(_dstringtable.Count - 2);
                                 continue;
                             }
                         }
-                        else if (rangeMapping1.DstMapping == MethodContext.r && rangeMapping2.DstMapping == MethodContext.x)
+                        else if (rangeMapping1.DstMapping == CMapMappingKind.r && rangeMapping2.DstMapping == CMapMappingKind.x)
                         {
                             if (rangeMapping2.SrcCodeHi - rangeMapping1.SrcCodeLo <= 16383)
                             {
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 else
                 {
                     var dscCid = srccodelo - _mappings[mid].SrcCodeLo + _mappings[mid].DstLoCid;
-                    if (_mappings[mid].DstMapping == MethodContext.r)
+                    if (_mappings[mid].DstMapping == CMapMappingKind.r)
                     {
                         if (dscCid < 0 || dscCid >= _dstringtable.Count)
                         {
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                         return _dstringtable[dscCid];
                     }
-                    if (_mappings[mid].DstMapping == MethodContext.g)
+                    if (_mappings[mid].DstMapping == CMapMappingKind.g)
                     {
                         return -1;
                     }
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     index = srccodelo - _mappings[mid].SrcCodeLo + _mappings[mid].DstLoCid;
 
-                    if (_mappings[mid].DstMapping == MethodContext.r)
+                    if (_mappings[mid].DstMapping == CMapMappingKind.r)
                     {
                         if (index < 0 || index >= _dstringtable.Count || dst.Length < 1)
                         {
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         dst[0] = _dstringtable[index];
                         return 1;
                     }
-                    if (_mappings[mid].DstMapping == MethodContext.g)
+                    if (_mappings[mid].DstMapping == CMapMappingKind.g)
                     {
                         cidIndex = _mappings[mid].DstLoCid;
                         if (cidIndex >= _dstringtable.Count)
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             var systemFile = new CMap();
             systemFile.Name = "Identity-" + (horizontal ? "H" : "V");
             systemFile.Predefined = horizontal;
-            systemFile.Codespaceranges.Add(new ConditionService((ushort)wMode, 0, UInt16.MaxValue));
+            systemFile.Codespaceranges.Add(new CodespaceRange((ushort)wMode, 0, UInt16.MaxValue));
 
             systemFile.AddMapping(0, UInt16.MaxValue, 0);
             systemFile.SortMapping();
@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (tokenNum == 4)
                     {
-                        file.Codespaceranges.Add(new ConditionService(item[1], item[0], item[2]));
+                        file.Codespaceranges.Add(new CodespaceRange(item[1], item[0], item[2]));
                         tokenNum = 0;
                     }
                 }
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         if (inCidCharSection)
                         {
-                            file.AddPartialMapping(item[0], item[0], MethodContext.x, item[2]);
+                            file.AddPartialMapping(item[0], item[0], CMapMappingKind.x, item[2]);
                             tokenNum = 0;
                         }
                         else if (!inCidRangeSection)
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         if (inCidRangeSection)
                         {
-                            file.AddPartialMapping(item[0], item[2], MethodContext.y, item[4]);
+                            file.AddPartialMapping(item[0], item[2], CMapMappingKind.y, item[4]);
                         }
                         tokenNum = 0;
                     }

@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Names the fields x, y, r and g.
 	/// </summary>
-	internal enum MethodContext
+	internal enum CMapMappingKind
 	{
 		x,
 		y,

@@ -4,13 +4,13 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// One range mapping of a CMap: the codes SrcCodeLo to SrcCodeLo + NumBytes map, by DstMapping,
     /// from DstLoCid on.
     /// </summary>
-    internal class ToolbarSettings
+    internal class CMapRangeMapping
     {
-        internal ToolbarSettings()
+        internal CMapRangeMapping()
         {
         }
 
-        internal ToolbarSettings(ushort srcCodeLo, ushort numBytes, MethodContext dstMapping, ushort dstLoCid)
+        internal CMapRangeMapping(ushort srcCodeLo, ushort numBytes, CMapMappingKind dstMapping, ushort dstLoCid)
         {
             SrcCodeLo = srcCodeLo;
             NumBytes = numBytes;
@@ -27,11 +27,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             get { return SrcCodeLo + NumBytes; }
         }
 
-        internal MethodContext DstMapping { get; set; }
+        internal CMapMappingKind DstMapping { get; set; }
 
         internal ushort DstLoCid { get; set; }
 
-        internal static int Compare(ToolbarSettings x, ToolbarSettings y)
+        internal static int Compare(CMapRangeMapping x, CMapRangeMapping y)
         {
             return x.SrcCodeLo.CompareTo(y.SrcCodeLo);
         }

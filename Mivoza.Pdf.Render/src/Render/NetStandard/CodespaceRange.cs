@@ -3,9 +3,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// One codespace range of a CMap: codes of NumBytes bytes between CodeLo and CodeHi.
     /// </summary>
-    internal class ConditionService
+    internal class CodespaceRange
     {
-        internal ConditionService(ushort numBytes, ushort codeLo, ushort codeHi)
+        internal CodespaceRange(ushort numBytes, ushort codeLo, ushort codeHi)
         {
             NumBytes = numBytes;
             CodeLo = codeLo;
