@@ -1072,7 +1072,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             PdfMatrix initialCtm = new PdfMatrix(graphicsState.CTM);
             PdfMatrix textMatrix = null;
 
-            PathConverter vectorFontGlyph = graphicsState.ReduceTextFile.RebuildTreeNode.NavigateMemory as PathConverter;
+            Type3FontProgram vectorFontGlyph = graphicsState.ReduceTextFile.RebuildTreeNode.NavigateMemory as Type3FontProgram;
 
             // A Type 3 font without its own Resources borrows the page resources so that its glyph
             // procedures can still resolve named objects.

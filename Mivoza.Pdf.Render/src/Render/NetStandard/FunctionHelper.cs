@@ -58,12 +58,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 						break;
 					case "/Symbol":
 					case "/ZapfDingbats":
-						ViewResolver program = new ViewResolver();
+						StandardFontProgram program = new StandardFontProgram();
 						program.AttachCommand(encodingName);
 						names = (string[])program.SelectDisk.Clone();
 						break;
 					case "/StandardEncoding":
-						names = (string[])new TemplateSet().SelectDisk.Clone();
+						names = (string[])new Type1FontProgram().SelectDisk.Clone();
 						break;
 					default:
 						names = Table("/StandardEncoding");

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class PackageSerializer
     {
-        internal PackageSerializer(TemplateSet font)
+        internal PackageSerializer(Type1FontProgram font)
         {
             this.font = font;
 
@@ -1197,7 +1197,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         byte[] scratchBuffer;
 
-        TemplateSet font;
+        Type1FontProgram font;
 
         double[] transientArray;
 

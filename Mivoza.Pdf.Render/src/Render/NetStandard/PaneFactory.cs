@@ -4,8 +4,8 @@ namespace Mivoza.Pdf.Render.NetStandard
   class PaneFactory
   {
     byte[] buffer = null;
-    RegistryList registryList = null;
-    internal PaneFactory(RegistryList list)
+    TrueTypeFontProgram registryList = null;
+    internal PaneFactory(TrueTypeFontProgram list)
     {
       registryList = list;
       buffer = new byte[32];

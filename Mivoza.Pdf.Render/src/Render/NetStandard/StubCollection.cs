@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// The font program, or null when none could be loaded.
 		/// </summary>
-		internal FormHelper NavigateMemory { get; set; }
+		internal FontProgram NavigateMemory { get; set; }
 
 		/// <summary>
 		/// Loads a font program from the embedded stream, or by name from the substitute fonts
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			StubCollection program = new StubCollection();
 			try
 			{
-				program.NavigateMemory = FormHelper.OpenMenuItem(fontStream, subType, fontName, fontIndex, isCidFont, useSystemFonts);
+				program.NavigateMemory = FontProgram.OpenMenuItem(fontStream, subType, fontName, fontIndex, isCidFont, useSystemFonts);
 			}
 			catch (Exception)
 			{

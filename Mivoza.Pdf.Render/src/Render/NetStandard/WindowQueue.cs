@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // Standard fonts are tried only for simple fonts that are not TrueType and
                     // whose name the standard-font check accepts. Everything else goes to a system
                     // font.
-                    if (!isCidFont && ViewResolver.CheckPath(fontName) && subtype != "/TrueType")
+                    if (!isCidFont && StandardFontProgram.CheckPath(fontName) && subtype != "/TrueType")
                     {
                         LoadStandardFont(font, baseFont, true, false);
                     }
@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     if (font.SearchView && font.RebuildTreeNode.NavigateMemory.ConnectTreeNode == MenuItemStack.rootSession)
                     {
-                        glyphNames = (font.RebuildTreeNode.NavigateMemory as TemplateSet).SelectDisk;
+                        glyphNames = (font.RebuildTreeNode.NavigateMemory as Type1FontProgram).SelectDisk;
                     }
                     else if (!font.SearchView && !isSymbolic)
                     {
@@ -444,12 +444,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     fontKind = MenuItemStack.rootSession;
 
-                    if (fontProgram is ReferenceTree)
+                    if (fontProgram is SubstituteFontProgram)
                     {
-                        fontKind = (fontProgram as ReferenceTree).DetachDevice;
+                        fontKind = (fontProgram as SubstituteFontProgram).DetachDevice;
                     }
 
-                    if (fontProgram is RegistryList)
+                    if (fontProgram is TrueTypeFontProgram)
                     {
                         fontKind = MenuItemStack.variableToken;
                     }
@@ -458,7 +458,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 case "/TrueType":
 
-                    if (fontProgram is ViewResolver || fontProgram is ContextScope)
+                    if (fontProgram is StandardFontProgram || fontProgram is CffFontProgram)
                     {
                         fontKind = MenuItemStack.rootSession;
                         break;
@@ -653,7 +653,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     baseFont = "/Helvetica";
                 }
 
-                font.ClearBookmark = ViewResolver.SelectSelection(baseFont, font.RebuildTreeNode.NavigateMemory.SelectDisk);
+                font.ClearBookmark = StandardFontProgram.SelectSelection(baseFont, font.RebuildTreeNode.NavigateMemory.SelectDisk);
             }
         }
 
@@ -922,7 +922,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             var font = new FormStream { RebuildTreeNode = StubCollection.PublishDevice(null, "/Type3", "", 0, false, false, false) };
 
-            var type3Font = font.RebuildTreeNode.NavigateMemory as PathConverter;
+            var type3Font = font.RebuildTreeNode.NavigateMemory as Type3FontProgram;
 
             var fontMatrix = fontDictionary[PdfNames.FontMatrix] as PdfCosArray;
           

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// charstring interpreter. Name-keyed fonts find glyphs by name (charset) or by code (built-in
 	/// encoding); CID-keyed fonts by CID.
 	/// </summary>
-	internal class ContextScope : FormHelper
+	internal class CffFontProgram : FontProgram
 	{
 		private byte[] data;
 
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private PdfMatrix fontMatrix;
 
-		internal ContextScope()
+		internal CffFontProgram()
 		{
 			this.sessionCollection = MenuItemStack.userDataLength;
 		}
@@ -451,7 +451,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		private class Type2Interpreter
 		{
-			private ContextScope font;
+			private CffFontProgram font;
 
 			private List<byte[]> localSubrs;
 
@@ -469,7 +469,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			internal bool Open;
 
-			internal Type2Interpreter(ContextScope font, List<byte[]> localSubrs, GraphicPath path)
+			internal Type2Interpreter(CffFontProgram font, List<byte[]> localSubrs, GraphicPath path)
 			{
 				this.font = font;
 				this.localSubrs = localSubrs ?? new List<byte[]>();

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	using Mivoza.Pdf.Rendering.Core;
 	using Mivoza.Pdf.Rendering.Core.Fonts;
 
-	internal partial class FormHelper
+	internal partial class FontProgram
 	{
 		private FormStream firstUri;
 
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Конструктор по умолчанию.
 		/// </summary>
-		internal FormHelper()
+		internal FontProgram()
 		{
 			this.childHandler = new System.Collections.Generic.Dictionary<int, GlyphDefinition>();
 		}
@@ -314,9 +314,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <param name="excludeSystemFont">Не использовать системный шрифт.</param>
 		/// <param name="useSystemFonts">Разрешить использование системного шрифта.</param>
 		/// <returns>Обработчик шрифта.</returns>
-		internal static FormHelper OpenMenuItem(System.IO.Stream fontStream, string subType, string fontName, int fontIndex, bool excludeSystemFont, bool useSystemFonts)
+		internal static FontProgram OpenMenuItem(System.IO.Stream fontStream, string subType, string fontName, int fontIndex, bool excludeSystemFont, bool useSystemFonts)
 		{
-			FormHelper helper = null;
+			FontProgram helper = null;
 
 			if (fontStream != null)
 			{
@@ -324,10 +324,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// restored before every later read.
 				long position = fontStream.Position;
 
-				if (RegistryList.IncreasePlugin(fontStream))
+				if (TrueTypeFontProgram.IncreasePlugin(fontStream))
 				{
 					fontStream.Position = position;
-					RegistryList ttTable = new RegistryList();
+					TrueTypeFontProgram ttTable = new TrueTypeFontProgram();
 					byte[] cffData = ttTable.AttachCommand(fontStream, fontIndex);
 					// A null result means the font has no CFF data to unwrap. The font is then
 					// used as glyph-table based only when its loca table is valid; otherwise the
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						// The unwrapped CFF bytes are parsed as a separate stream with the CFF
 						// reader, not through the outer font file.
 						MemoryStream cffStream = new MemoryStream(cffData);
-						ContextScope cffTable = new ContextScope();
+						CffFontProgram cffTable = new CffFontProgram();
 						cffTable.AttachCommand(cffStream, true);
 						helper = cffTable;
 					}
@@ -353,10 +353,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					fontStream.Position = position;
 
-					if (TemplateSet.PublishImage(fontStream))
+					if (Type1FontProgram.PublishImage(fontStream))
 					{
 						fontStream.Position = position;
-						TemplateSet cffTable = new TemplateSet();
+						Type1FontProgram cffTable = new Type1FontProgram();
 						cffTable.AttachCommand(fontStream);
 						helper = cffTable;
 					}
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 						fontStream.Position = position;
 
-						ContextScope cffTable = new ContextScope();
+						CffFontProgram cffTable = new CffFontProgram();
 						cffTable.AttachCommand(fontStream, true);
 						helper = cffTable;
 					}
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 						fontStream.Position = position;
 
-						TemplateSet cffTable = new TemplateSet();
+						Type1FontProgram cffTable = new Type1FontProgram();
 						cffTable.AttachCommand(fontStream);
 						helper = cffTable;
 					}
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 						// Stream data that no reader recognises falls back to loading by name, the
 						// same as a missing stream that cannot use a system font.
-						ReferenceTree type3FontTable = new ReferenceTree();
+						SubstituteFontProgram type3FontTable = new SubstituteFontProgram();
 						type3FontTable.AttachCommand(fontName);
 						helper = type3FontTable;
 					}
@@ -392,18 +392,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// itself.
 				if (subType == "/Type3")
 				{
-					helper = new PathConverter();
+					helper = new Type3FontProgram();
 				}
-				else if ((ViewResolver.CheckPath(fontName) && !excludeSystemFont && subType != "/TrueType")
+				else if ((StandardFontProgram.CheckPath(fontName) && !excludeSystemFont && subType != "/TrueType")
 						 && useSystemFonts)
 				{
-					ViewResolver area = new ViewResolver();
+					StandardFontProgram area = new StandardFontProgram();
 					area.AttachCommand(fontName);
 					helper = area;
 				}
 				else
 				{
-					ReferenceTree type3FontTable = new ReferenceTree();
+					SubstituteFontProgram type3FontTable = new SubstituteFontProgram();
 					type3FontTable.AttachCommand(fontName);
 					helper = type3FontTable;
 				}

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// PaneFactory), characters through the cmap tables, names through the post table. An
 	/// OpenType file with CFF outlines hands its CFF table back to the caller.
 	/// </summary>
-	internal class RegistryList : FormHelper
+	internal class TrueTypeFontProgram : FontProgram
 	{
 		private OtfFont font;
 
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private string[] glyphNames;
 
-		internal RegistryList()
+		internal TrueTypeFontProgram()
 		{
 			this.sessionCollection = MenuItemStack.variableToken;
 		}

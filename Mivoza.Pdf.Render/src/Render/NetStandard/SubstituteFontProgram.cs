@@ -5,9 +5,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// closest standard substitute by the font's name (serif, monospaced or sans serif, in the
 	/// weight and slant the name gives).
 	/// </summary>
-	internal class ReferenceTree : ViewResolver
+	internal class SubstituteFontProgram : StandardFontProgram
 	{
-		internal ReferenceTree()
+		internal SubstituteFontProgram()
 		{
 		}
 

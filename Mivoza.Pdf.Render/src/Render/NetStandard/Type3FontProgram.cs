@@ -12,9 +12,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// CharProcs dictionary. It uses no glyph programs or names: DisposeAddin returns null and
     /// DisposePane returns -1.
     /// </summary>
-    internal class PathConverter : FormHelper
+    internal class Type3FontProgram : FontProgram
     {
-        internal PathConverter()
+        internal Type3FontProgram()
         {
             sessionCollection = MenuItemStack.generatorAvailable;
 

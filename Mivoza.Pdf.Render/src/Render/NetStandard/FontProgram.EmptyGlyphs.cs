@@ -3,7 +3,7 @@ using Mivoza.Pdf.Rendering.Core.Fonts;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-	internal partial class FormHelper
+	internal partial class FontProgram
 	{
 		/// <summary>
 		/// Builds the outline of one glyph; each font program kind overrides it. The base program

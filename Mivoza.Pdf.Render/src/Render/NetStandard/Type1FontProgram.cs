@@ -11,7 +11,7 @@ using System.Text;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal class TemplateSet : FormHelper
+    internal class Type1FontProgram : FontProgram
     {
         private bool currentWrapper;
         private PdfMatrix lineMap;
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private Dictionary<string, byte[]> nextReason;
         private OtfEncodingRecordTable[] filterList;
 
-        internal TemplateSet()
+        internal Type1FontProgram()
         {
             this.lineMap = new PdfMatrix();
             this.variableToken = new byte[1024];

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// this machine: the URW base 35 fonts (Debian package fonts-urw-base35), looked up by file
 	/// name under the system font folders.
 	/// </summary>
-	internal class ViewResolver : TemplateSet
+	internal class StandardFontProgram : Type1FontProgram
 	{
 		/// <summary>
 		/// Folders searched for the substitute font files, with their subfolders.
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private static readonly Dictionary<string, string> foundFiles = new Dictionary<string, string>();
 
-		internal ViewResolver()
+		internal StandardFontProgram()
 		{
 		}
 
