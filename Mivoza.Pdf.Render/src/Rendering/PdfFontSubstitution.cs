@@ -15,13 +15,13 @@ namespace Mivoza.Pdf.Rendering
 	{
 		private Dictionary<string, Stream> mappings;
 
-		private Dictionary<string, FormStream> loadedFonts;
+		private Dictionary<string, RenderFont> loadedFonts;
 
 		/// <summary>Initializes a new, empty instance of the PdfFontSubstitution class.</summary>
 		public PdfFontSubstitution()
 		{
 			this.mappings = new Dictionary<string, Stream>();
-			this.loadedFonts = new Dictionary<string, FormStream>();
+			this.loadedFonts = new Dictionary<string, RenderFont>();
 		}
 
 		/// <summary>Gets the font name to font stream mappings.</summary>
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Rendering
 		/// <summary>
 		/// Fonts already loaded from the mappings, by key.
 		/// </summary>
-		internal Dictionary<string, FormStream> BatchBuildMenu
+		internal Dictionary<string, RenderFont> BatchBuildMenu
 		{
 			get { return this.loadedFonts; }
 		}

@@ -985,7 +985,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             PdfMatrix ctm = new PdfMatrix(graphicsState.CTM);
             ctm.Multiply(resultingMatrix, true);
 
-            if (graphicsState.ReduceTextFile.RebuildTreeNode.NavigateMemory.ConnectTreeNode == MenuItemStack.generatorAvailable)
+            if (graphicsState.ReduceTextFile.RebuildTreeNode.NavigateMemory.ConnectTreeNode == FontProgramKind.generatorAvailable)
             {
                 RenderGlyphProcedures(graphicsState);
             }

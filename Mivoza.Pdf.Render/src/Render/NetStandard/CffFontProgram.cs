@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal CffFontProgram()
 		{
-			this.sessionCollection = MenuItemStack.userDataLength;
+			this.sessionCollection = FontProgramKind.userDataLength;
 		}
 
 		/// <summary>
@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.codeToGid = new int[256];
 			if (offset <= 1)
 			{
-				string[] standardNames = FunctionHelper.generatorAvailable;
+				string[] standardNames = EncodingGlyphNames.generatorAvailable;
 				for (int code = 0; code < 256; code++)
 				{
 					this.codeToGid[code] = this.DisposePane(standardNames[code]);
@@ -734,7 +734,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					return;
 				}
-				int gid = this.font.DisposePane(FunctionHelper.generatorAvailable[standardCode]);
+				int gid = this.font.DisposePane(EncodingGlyphNames.generatorAvailable[standardCode]);
 				if (gid <= 0 || gid >= this.font.charStrings.Count)
 				{
 					return;

@@ -10,9 +10,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 	internal partial class FontProgram
 	{
-		private FormStream firstUri;
+		private RenderFont firstUri;
 
-		protected MenuItemStack sessionCollection;
+		protected FontProgramKind sessionCollection;
 
 		private int nextVersion;
 
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.childHandler = new System.Collections.Generic.Dictionary<int, GlyphDefinition>();
 		}
 
-		internal FormStream CloneDockingPane
+		internal RenderFont CloneDockingPane
 		{
 			get
 			{
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal MenuItemStack ConnectTreeNode
+		internal FontProgramKind ConnectTreeNode
 		{
 			get
 			{
@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <param name="glyphCode">Код глифа.</param>
 		/// <param name="formStream">Поток, сохраняемый для дальнейшего доступа.</param>
 		/// <returns>Информация о глифе.</returns>
-		internal GlyphDefinition ResolveDisk(int glyphCode, FormStream formStream)
+		internal GlyphDefinition ResolveDisk(int glyphCode, RenderFont formStream)
 		{
 			firstUri = formStream;
 			// Glyphs are cached by glyph code for the life of this object, so each outline is

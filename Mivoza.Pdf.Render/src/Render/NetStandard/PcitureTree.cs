@@ -1161,9 +1161,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return shading;
 		}
 
-		private FormStream InsertConnection(PdfGraphicsState graphicsState, PdfCosName fontName)
+		private RenderFont InsertConnection(PdfGraphicsState graphicsState, PdfCosName fontName)
 		{
-			FormStream font = null;
+			RenderFont font = null;
 			string fontKey = "F:" + fontName.Value;
 			long dictionaryNumber = 0;
 
@@ -1223,7 +1223,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// the font again.
 			if (reasonInstance.ContainsKey(fontKey))
 			{
-				return (FormStream)reasonInstance[fontKey];
+				return (RenderFont)reasonInstance[fontKey];
 			}
 
 			// Object number 0 marks a dictionary that has no object number, such as the substitute
@@ -1232,7 +1232,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (userDataCount.ContainsKey(dictionaryNumber))
 				{
-					return (FormStream)userDataCount[dictionaryNumber];
+					return (RenderFont)userDataCount[dictionaryNumber];
 				}
 			}
 
@@ -1247,35 +1247,35 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (subtypeName.Value == "/Type0")
 				{
-					font = WindowQueue.DisconnectSelection(fontDictionary, currentReason);
+					font = FontFactory.DisconnectSelection(fontDictionary, currentReason);
 				}
 				else
 				{
 					if (subtypeName.Value == "/Type1")
 					{
-						font = WindowQueue.ToggleToolbox(fontDictionary, currentReason);
+						font = FontFactory.ToggleToolbox(fontDictionary, currentReason);
 					}
 					else
 					{
 						if (subtypeName.Value == "/MMType1")
 						{
-							font = WindowQueue.ToggleToolbox(fontDictionary, currentReason);
+							font = FontFactory.ToggleToolbox(fontDictionary, currentReason);
 						}
 						else
 						{
 							if (subtypeName.Value == "/TrueType")
 							{
-								font = WindowQueue.ToggleToolbox(fontDictionary, currentReason);
+								font = FontFactory.ToggleToolbox(fontDictionary, currentReason);
 							}
 							else
 							{
 								if (subtypeName.Value == "/Type3")
 								{
-									font = WindowQueue.InsertGroup(fontDictionary);
+									font = FontFactory.InsertGroup(fontDictionary);
 								}
 								else
 								{
-									font = WindowQueue.ToggleToolbox(fontDictionary, currentReason);
+									font = FontFactory.ToggleToolbox(fontDictionary, currentReason);
 								}
 							}
 						}
@@ -1286,17 +1286,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (charProcsObject != null)
 				{
-					font = WindowQueue.InsertGroup(fontDictionary);
+					font = FontFactory.InsertGroup(fontDictionary);
 				}
 				else
 				{
 					if (descendantFontsObject != null)
 					{
-						font = WindowQueue.DisconnectSelection(fontDictionary, currentReason);
+						font = FontFactory.DisconnectSelection(fontDictionary, currentReason);
 					}
 					else
 					{
-						font = WindowQueue.ToggleToolbox(fontDictionary, currentReason);
+						font = FontFactory.ToggleToolbox(fontDictionary, currentReason);
 					}
 				}
 			}
@@ -1456,7 +1456,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			double glyphAdvance = categoryEnabled[2]*0.001;
 
-			if (graphicsState.ReduceTextFile.RebuildTreeNode.NavigateMemory.ConnectTreeNode != MenuItemStack.generatorAvailable)
+			if (graphicsState.ReduceTextFile.RebuildTreeNode.NavigateMemory.ConnectTreeNode != FontProgramKind.generatorAvailable)
 			{
 				// A space (code 32) that maps to glyph 0 under WinAnsiEncoding gets no outline, so
 				// it only advances the pen.

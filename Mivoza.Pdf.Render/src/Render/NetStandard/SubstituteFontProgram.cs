@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// How glyphs of this program are looked up (by name, as in a Type 1 program).
 		/// </summary>
-		internal MenuItemStack DetachDevice
+		internal FontProgramKind DetachDevice
 		{
 			get { return this.ConnectTreeNode; }
 		}

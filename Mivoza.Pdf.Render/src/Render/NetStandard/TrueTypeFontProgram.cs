@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal TrueTypeFontProgram()
 		{
-			this.sessionCollection = MenuItemStack.variableToken;
+			this.sessionCollection = FontProgramKind.variableToken;
 		}
 
 		/// <summary>

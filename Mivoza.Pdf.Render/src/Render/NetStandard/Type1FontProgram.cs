@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.nextTimer = new Dictionary<int, byte[]>();
             this.nextReason = new Dictionary<string, byte[]>();
 
-            this.sessionCollection = MenuItemStack.rootSession;
+            this.sessionCollection = FontProgramKind.rootSession;
 
             SelectActivator();
             CleanResource();

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     {
         internal Type3FontProgram()
         {
-            sessionCollection = MenuItemStack.generatorAvailable;
+            sessionCollection = FontProgramKind.generatorAvailable;
 
             fontMatrix = new PdfMatrix();
 

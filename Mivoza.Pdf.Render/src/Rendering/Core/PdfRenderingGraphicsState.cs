@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Rendering.Core
         private GraphicSoftMask softMask;
         private bool flag;
         private int level;
-        private FormStream currentForm;
+        private RenderFont currentForm;
         private List<GlyphDisplayContext> activeGlyphs;
         private GraphicPath clippingPath;
         private PdfMatrix transformationMatrix;
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Rendering.Core
             set { this.level = value; }
         }
 
-        internal FormStream ReduceTextFile
+        internal RenderFont ReduceTextFile
         {
             get { return this.currentForm; }
             set { this.currentForm = value; }

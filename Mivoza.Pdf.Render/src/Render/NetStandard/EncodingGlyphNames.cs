@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// the Adobe glyph list; Symbol and ZapfDingbats are the built-in encodings of their
 	/// substitute fonts.
 	/// </summary>
-	internal static class FunctionHelper
+	internal static class EncodingGlyphNames
 	{
 		private static readonly Dictionary<string, string[]> tables = new Dictionary<string, string[]>();
 

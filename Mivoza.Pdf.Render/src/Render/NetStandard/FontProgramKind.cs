@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Kind of font program behind a renderer font: Type 1 (rootSession), TrueType
 	/// (variableToken), CFF (userDataLength), Type 3 (generatorAvailable).
 	/// </summary>
-	internal enum MenuItemStack
+	internal enum FontProgramKind
 	{
 		variableToken,
 		rootSession,

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Builds renderer font objects from PDF font dictionaries: simple fonts, composite (Type 0)
     /// fonts through their descendant CID font, and Type 3 fonts.
     /// </summary>
-    internal class WindowQueue
+    internal class FontFactory
     {
         
         
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Loads a simple font. Returns null when no font program could be loaded, so callers must
         /// handle a missing font.
         /// </summary>
-        internal static FormStream ToggleToolbox(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
+        internal static RenderFont ToggleToolbox(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
         {
             var baseFont = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // dictionary turns it off.
             var useBuiltInEncoding = !(fontDictionary[PdfNames.Encoding] is PdfCosDictionary);
 
-            var font = new FormStream();
+            var font = new RenderFont();
 
             var descriptor = fontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Loads a composite (Type 0) font through its first descendant CID font. Returns null when
         /// the descendant is missing or is not CIDFontType0 or CIDFontType2.
         /// </summary>
-        internal static FormStream DisconnectSelection(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
+        internal static RenderFont DisconnectSelection(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
         {
             
             //Type 0(composite) fonts must have DescendantFonts.
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// substitution, then the embedded file, then a normal substitution, then a standard or
         /// system font. Simple fonts fall back to Courier New as a last resort.
         /// </summary>
-        private static void LoadFontDescriptor(FormStream font, PdfCosDictionary descriptor, string baseFont, string subtype, bool isCidFont, PdfFontSubstitution substitution)
+        private static void LoadFontDescriptor(RenderFont font, PdfCosDictionary descriptor, string baseFont, string subtype, bool isCidFont, PdfFontSubstitution substitution)
         {
             var fontName = baseFont;
 
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// the same key, so each mapping stream is parsed only once. Later fonts share its font
         /// program object.
         /// </summary>
-        private static bool ApplySubstitution(FormStream font, PdfFontSubstitution substitution, string key, string fontName, string subtype, bool isCidFont)
+        private static bool ApplySubstitution(RenderFont font, PdfFontSubstitution substitution, string key, string fontName, string subtype, bool isCidFont)
         {
             if (substitution == null || !substitution.Mappings.ContainsKey(key))
             {
@@ -211,11 +211,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             return true;
         }
 
-        private static void LoadStandardFont(FormStream font, string fontName, bool isSubstitute, bool useBuiltInEncoding)
+        private static void LoadStandardFont(RenderFont font, string fontName, bool isSubstitute, bool useBuiltInEncoding)
         {
             font.SearchView = false;
 
-            font.RebuildTreeNode = StubCollection.PublishDevice(null, "", fontName, 0, true, false, useBuiltInEncoding);
+            font.RebuildTreeNode = SharedFontProgram.PublishDevice(null, "", fontName, 0, true, false, useBuiltInEncoding);
 
             if (font.RebuildTreeNode.NavigateMemory != null)
             {
@@ -223,18 +223,18 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private static void LoadSystemFont(FormStream font, string fontName, string subtype, bool isSubstitute, bool isCidFont)
+        private static void LoadSystemFont(RenderFont font, string fontName, string subtype, bool isSubstitute, bool isCidFont)
         {
             font.SearchView = false;
 
-            font.RebuildTreeNode = StubCollection.PublishDevice(null, subtype, fontName, 0, true, isCidFont, false);
+            font.RebuildTreeNode = SharedFontProgram.PublishDevice(null, subtype, fontName, 0, true, isCidFont, false);
         }
 
         /// <summary>
         /// The stream's own Subtype, such as FontFile3's /Type1C, overrides the font dictionary
         /// subtype.
         /// </summary>
-        private static bool LoadEmbeddedFont(FormStream font, string fontName, string subtype, PdfCosStream fontFile, bool isCidFont)
+        private static bool LoadEmbeddedFont(RenderFont font, string fontName, string subtype, PdfCosStream fontFile, bool isCidFont)
         {
             subtype = fontFile.GetKeyValueAsString(PdfNames.Subtype, subtype);
 
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return LoadEmbeddedFont(font, fontName, subtype, fontStream, true, isCidFont);
         }
 
-        private static bool LoadEmbeddedFont(FormStream font, string fontName, string subtype, Stream fontStream, bool isEmbedded, bool isCidFont)
+        private static bool LoadEmbeddedFont(RenderFont font, string fontName, string subtype, Stream fontStream, bool isEmbedded, bool isCidFont)
         {
             // The position is restored afterwards, because a substitution stream is shared and may
             // be read again for another key.
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         
             font.SearchView = isEmbedded;
 
-            font.RebuildTreeNode = StubCollection.PublishDevice(fontStream, subtype, fontName, 0, true, isCidFont, false);
+            font.RebuildTreeNode = SharedFontProgram.PublishDevice(fontStream, subtype, fontName, 0, true, isCidFont, false);
 
             fontStream.Position = position;
             
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// record, resolves each code's name from the Encoding, and then maps names or codes to
         /// glyph IDs according to the font program kind.
         /// </summary>
-        private static void BuildEncoding(FormStream font, PdfCosDictionary fontDictionary)
+        private static void BuildEncoding(RenderFont font, PdfCosDictionary fontDictionary)
         {
             var fontProgram = font.RebuildTreeNode.NavigateMemory;
 
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // Platform IDs 3/1, 1/0 and 3/0 are the standard TrueType cmap pairs (Windows
                     // Unicode, Macintosh Roman, Windows Symbol). Platform 7 is accepted only for
                     // this kind of program.
-                    if (fontKind == MenuItemStack.rootSession)
+                    if (fontKind == FontProgramKind.rootSession)
                     {
                         if (record.PlatformID == 7)
                         {
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             }
                         }
                     }
-                    else if (fontKind == MenuItemStack.variableToken)
+                    else if (fontKind == FontProgramKind.variableToken)
                     {
                         if (record.PlatformID == 1 && record.EncodingID == 0)
                         {
@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // A named encoding replaces the whole table. In an encoding dictionary,
                 // Differences are applied on top of BaseEncoding.
-                glyphNames = FunctionHelper.JoinProcess(encodingName.Value);
+                glyphNames = EncodingGlyphNames.JoinProcess(encodingName.Value);
             }
             else
             {
@@ -359,11 +359,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (baseEncoding != null)
                     {
-                        glyphNames = FunctionHelper.JoinProcess(baseEncoding.Value);
+                        glyphNames = EncodingGlyphNames.JoinProcess(baseEncoding.Value);
                     }
                     else if (!font.SearchView && !isSymbolic)
                     {
-                        glyphNames = FunctionHelper.JoinProcess("/StandardEncoding");
+                        glyphNames = EncodingGlyphNames.JoinProcess("/StandardEncoding");
                     }
 
                     var differences = encodingDictionary[PdfNames.Differences] as PdfCosArray;
@@ -402,21 +402,21 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
                 else
                 {
-                    if (font.SearchView && font.RebuildTreeNode.NavigateMemory.ConnectTreeNode == MenuItemStack.rootSession)
+                    if (font.SearchView && font.RebuildTreeNode.NavigateMemory.ConnectTreeNode == FontProgramKind.rootSession)
                     {
                         glyphNames = (font.RebuildTreeNode.NavigateMemory as Type1FontProgram).SelectDisk;
                     }
                     else if (!font.SearchView && !isSymbolic)
                     {
-                        glyphNames = FunctionHelper.JoinProcess("/StandardEncoding");
+                        glyphNames = EncodingGlyphNames.JoinProcess("/StandardEncoding");
                     }
                     else if (font.RebuildTreeNode.NavigateMemory.SortFile == "Symbol")
                     {
-                        glyphNames = FunctionHelper.JoinProcess("/Symbol");
+                        glyphNames = EncodingGlyphNames.JoinProcess("/Symbol");
                     }
                     else if (font.RebuildTreeNode.NavigateMemory.SortFile == "ZapfDingbats")
                     {
-                        glyphNames = FunctionHelper.JoinProcess("/ZapfDingbats");
+                        glyphNames = EncodingGlyphNames.JoinProcess("/ZapfDingbats");
                     }
                 }
             }
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 case "/Type1":
                 case "/MMType1":
 
-                    fontKind = MenuItemStack.rootSession;
+                    fontKind = FontProgramKind.rootSession;
 
                     if (fontProgram is SubstituteFontProgram)
                     {
@@ -451,7 +451,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (fontProgram is TrueTypeFontProgram)
                     {
-                        fontKind = MenuItemStack.variableToken;
+                        fontKind = FontProgramKind.variableToken;
                     }
 
                     break;
@@ -460,26 +460,26 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (fontProgram is StandardFontProgram || fontProgram is CffFontProgram)
                     {
-                        fontKind = MenuItemStack.rootSession;
+                        fontKind = FontProgramKind.rootSession;
                         break;
                     }
 
-                    fontKind = MenuItemStack.variableToken;
+                    fontKind = FontProgramKind.variableToken;
 
                     break;
 
                 case "/CIDFontType0":
 
-                    fontKind = MenuItemStack.rootSession;
+                    fontKind = FontProgramKind.rootSession;
                 
                     break;
 
                 case "/CIDFontType2":
-                    fontKind = MenuItemStack.variableToken;
+                    fontKind = FontProgramKind.variableToken;
                     break;
             }
 
-            if (fontKind == MenuItemStack.rootSession)
+            if (fontKind == FontProgramKind.rootSession)
             {
                 index = 0;
 
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                 }
             }
-            else if (fontKind == MenuItemStack.variableToken)
+            else if (fontKind == FontProgramKind.variableToken)
             {
                 // A non-symbolic font with a Unicode (3,x) cmap maps each name to Unicode through
                 // the Adobe glyph list. An unknown name gives glyph 0 (.notdef).
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             // For a Mac cmap, the name's index in that 256-name table is used as
                             // the code. Index 0 or a missing name falls back to a lookup by glyph
                             // name.
-                            code = Array.IndexOf(FunctionHelper.userDataLength, glyphNames[index]);
+                            code = Array.IndexOf(EncodingGlyphNames.userDataLength, glyphNames[index]);
 
                             if (code <= 0)
                             {
@@ -576,7 +576,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                     }
 
-                    glyphNames[index] = FunctionHelper.generatorAvailable[index];
+                    glyphNames[index] = EncodingGlyphNames.generatorAvailable[index];
                 }
             }
 
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Builds the width ranges as (first, last, width) triples. scale converts glyph space to
         /// 1/1000 text units for Type 3 fonts.
         /// </summary>
-        private static void LoadWidths(FormStream font, PdfCosDictionary fontDictionary, double scale = 1)
+        private static void LoadWidths(RenderFont font, PdfCosDictionary fontDictionary, double scale = 1)
         {
             font.EnableFunction[2] = (ushort)font.BuildControl;
 
@@ -662,9 +662,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// descriptor, the CID-to-GID map, and the widths from DW/W. Returns null when the
         /// descriptor or the program is missing.
         /// </summary>
-        private static FormStream LoadCidFont(PdfCosDictionary cidFont, PdfCosObject encoding, PdfCosStream toUnicode, PdfFontSubstitution substitution)
+        private static RenderFont LoadCidFont(PdfCosDictionary cidFont, PdfCosObject encoding, PdfCosStream toUnicode, PdfFontSubstitution substitution)
         {
-            var font = new FormStream();
+            var font = new RenderFont();
 
             var descriptor = cidFont[PdfNames.FontDescriptor] as PdfCosDictionary;
             
@@ -794,7 +794,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             font.ClearGroup = font.SearchSymbol.Predefined;
 
-            if (fontKind == MenuItemStack.variableToken || fontKind == MenuItemStack.userDataLength)
+            if (fontKind == FontProgramKind.variableToken || fontKind == FontProgramKind.userDataLength)
             {
                 var gidMap = cidFont[PdfNames.CIDToGIDMap] as PdfCosStream;
 
@@ -918,9 +918,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         /// <param name="fontDictionary">Font dictionary</param>
         /// <returns></returns>
-        internal static FormStream InsertGroup(PdfCosDictionary fontDictionary)
+        internal static RenderFont InsertGroup(PdfCosDictionary fontDictionary)
         {
-            var font = new FormStream { RebuildTreeNode = StubCollection.PublishDevice(null, "/Type3", "", 0, false, false, false) };
+            var font = new RenderFont { RebuildTreeNode = SharedFontProgram.PublishDevice(null, "/Type3", "", 0, false, false, false) };
 
             var type3Font = font.RebuildTreeNode.NavigateMemory as Type3FontProgram;
 

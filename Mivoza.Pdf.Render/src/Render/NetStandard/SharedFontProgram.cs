@@ -7,9 +7,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Holder of a loaded font program (NavigateMemory), shared between the fonts that use the
 	/// same program.
 	/// </summary>
-	internal class StubCollection
+	internal class SharedFontProgram
 	{
-		internal StubCollection()
+		internal SharedFontProgram()
 		{
 		}
 
@@ -24,9 +24,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// standard font keeps the built-in encoding of its substitute program either way, so
 		/// useBuiltInEncoding needs no handling here.
 		/// </summary>
-		internal static StubCollection PublishDevice(Stream fontStream, string subType, string fontName, int fontIndex, bool useSystemFonts, bool isCidFont, bool useBuiltInEncoding)
+		internal static SharedFontProgram PublishDevice(Stream fontStream, string subType, string fontName, int fontIndex, bool useSystemFonts, bool isCidFont, bool useBuiltInEncoding)
 		{
-			StubCollection program = new StubCollection();
+			SharedFontProgram program = new SharedFontProgram();
 			try
 			{
 				program.NavigateMemory = FontProgram.OpenMenuItem(fontStream, subType, fontName, fontIndex, isCidFont, useSystemFonts);

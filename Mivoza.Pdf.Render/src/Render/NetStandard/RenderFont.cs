@@ -6,11 +6,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// A font as the renderer uses it: the font program (RebuildTreeNode), the descriptor
 	/// metrics, the code-to-CID CMap (SearchSymbol), the code-to-glyph table (OpenDialog) and the
 	/// widths (ClearBookmark as first, last, width triples; EnableFunction the default triple).
-	/// WindowQueue fills it from the PDF font dictionary.
+	/// FontFactory fills it from the PDF font dictionary.
 	/// </summary>
-	internal class FormStream
+	internal class RenderFont
 	{
-		internal FormStream()
+		internal RenderFont()
 		{
 			this.EnableFunction = new ushort[] { 0, 0xFFFF, 0 };
 			// Simple fonts are written horizontally; composite fonts take the direction of their
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// The loaded font program.
 		/// </summary>
-		internal StubCollection RebuildTreeNode { get; set; }
+		internal SharedFontProgram RebuildTreeNode { get; set; }
 
 		/// <summary>
 		/// Descriptor /Flags (bit value 4: symbolic).
