@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
 	/// TrueType / OpenType font program: glyphs by glyph ID from the glyf table (outlines built by
-	/// PaneFactory), characters through the cmap tables, names through the post table. An
+	/// GlyfOutlineReader), characters through the cmap tables, names through the post table. An
 	/// OpenType file with CFF outlines hands its CFF table back to the caller.
 	/// </summary>
 	internal class TrueTypeFontProgram : FontProgram
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			stream.Seek(this.glyphOffsets[glyphIndex], SeekOrigin.Begin);
 			short contourCount = PdfNumberReader.ReadShort(stream, new byte[8]);
 
-			PaneFactory reader = new PaneFactory(this);
+			GlyfOutlineReader reader = new GlyfOutlineReader(this);
 			if (contourCount < 0)
 			{
 				reader.GetCompositeGlyphPath(stream, this.glyphOffsets, glyph);

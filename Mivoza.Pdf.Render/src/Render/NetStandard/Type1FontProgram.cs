@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         protected override GlyphDefinition DisposeAddin(int variableToken)
         {
-            var browseCommand = new PackageSerializer(this);
+            var browseCommand = new Type1Interpreter(this);
             return browseCommand.NavigateMemory(variableToken);
         }
 

@@ -12,9 +12,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// flex, seac and subroutine state between calls, so it is reset at the start of every glyph
     /// and an instance must not run two glyphs at once.
     /// </summary>
-    internal class PackageSerializer
+    internal class Type1Interpreter
     {
-        internal PackageSerializer(Type1FontProgram font)
+        internal Type1Interpreter(Type1FontProgram font)
         {
             this.font = font;
 

@@ -1,15 +1,15 @@
 using System;
 namespace Mivoza.Pdf.Render.NetStandard
 {
-  class PaneFactory
+  class GlyfOutlineReader
   {
     byte[] buffer = null;
     TrueTypeFontProgram registryList = null;
-    internal PaneFactory(TrueTypeFontProgram list)
+    internal GlyfOutlineReader(TrueTypeFontProgram list)
     {
       registryList = list;
       buffer = new byte[32];
-    } //PaneFactory
+    } //GlyfOutlineReader
     
     internal void GetGlyphPath(System.IO.Stream stream, uint[] glyphOffsets, int glyphIndex, Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition glyph, Mivoza.Pdf.Graphics.PdfMatrix matrix)
     {
@@ -394,5 +394,5 @@ namespace Mivoza.Pdf.Render.NetStandard
       return path;
     } //CreateGlyphPath
 
-  } //PaneFactory
+  } //GlyfOutlineReader
 } //Mivoza.Pdf.Render.NetStandard
