@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	class CommandQueue : Mivoza.Pdf.Rendering.Core.IGraphicRenderer
 	{
 		private BoundingBox clipBounds;
-		private ProcessEditor rasterizer;
+		private Rasterizer rasterizer;
 		private PdfRenderingSurface currentSurface;
 		private Stack<OutlineToken> stateStack;
 		private byte[] colorBuffer;
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal CommandQueue(PdfRenderingSurface renderingSurface, BoundingBox bounds)
 		{
-			this.rasterizer = new ProcessEditor();
+			this.rasterizer = new Rasterizer();
 			this.currentSurface = renderingSurface;
 			this.clipBounds = new BoundingBox(bounds.X1, bounds.Y1, bounds.X2, bounds.Y2);
 			this.stateStack = new Stack<OutlineToken>();
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					colorBuffer[1] = (byte)(node.Alpha * 255);
 				}
 
-				NetworkDesigner.ToggleToolbox(this.rasterizer, PdfFillMode.NonZeroWinding, bbox, this.currentSurface, colorBuffer, false);
+				ScanlineFiller.ToggleToolbox(this.rasterizer, PdfFillMode.NonZeroWinding, bbox, this.currentSurface, colorBuffer, false);
 			}
 			EndGroup(node.SoftMask, node.BlendMode);
 		}
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// a compatible offscreen surface until ApplyClipPath merges it back.
 			toggle.RemoveConfig = new SingleChannelRenderingSurface(strokeBBox.X1, strokeBBox.Y1, strokeBBox.X2 - strokeBBox.X1, strokeBBox.Y2 - strokeBBox.Y1);
 			PdfRenderingSurface devCtx = this.currentSurface.CreateCompatibleSurface(strokeBBox.X1, strokeBBox.Y1, strokeBBox.X2 - strokeBBox.X1, strokeBBox.Y2 - strokeBBox.Y1);
-			NetworkDesigner.ToggleToolbox(this.rasterizer, PdfFillMode.NonZeroWinding, strokeBBox, toggle.RemoveConfig, null, false);
+			ScanlineFiller.ToggleToolbox(this.rasterizer, PdfFillMode.NonZeroWinding, strokeBBox, toggle.RemoveConfig, null, false);
 			toggle.DetachDatabase = this.clipBounds;
 			toggle.HideOptions = this.currentSurface;
 			this.clipBounds = strokeBBox;
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				// Bit 0x02 selects the even-odd rule (PaneService sets it); otherwise nonzero winding is used.
 				PdfFillMode fillMode = ((node.Flags & 0x02) == 0x02) ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding;
-				NetworkDesigner.ToggleToolbox(this.rasterizer, fillMode, bbox, this.currentSurface, colorBuffer, invalidateEdges);
+				ScanlineFiller.ToggleToolbox(this.rasterizer, fillMode, bbox, this.currentSurface, colorBuffer, invalidateEdges);
 			}
 
 			EndGroup(node.SoftMask, node.BlendMode);
@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 
 			PdfFillMode fillMode = ((node.Flags & 0x02) == 0x02) ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding;
-			NetworkDesigner.ToggleToolbox(this.rasterizer, fillMode, clipBbox, toggle.RemoveConfig, null, false);
+			ScanlineFiller.ToggleToolbox(this.rasterizer, fillMode, clipBbox, toggle.RemoveConfig, null, false);
 		}
 
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]

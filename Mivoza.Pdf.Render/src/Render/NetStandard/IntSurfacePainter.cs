@@ -26,12 +26,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal override void NavigateMemory(FormList spans)
+		internal override void NavigateMemory(Scanline spans)
 		{
 			int y = spans.SortTextFile();
 			for (int i = spans.FreePlugin(), count = 1; count <= i; count++)
 			{
-				IconContext span = spans.activeHandler[count];
+				ScanlineSpan span = spans.activeHandler[count];
 				generatorAvailable.DisconnectSelection(surface.Bitmap, (y - surface.Bounds.Y1) * surface.captionHandle + (span.variableToken - surface.Bounds.X1), span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
 			}
 		}

@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// The flattening tolerance is scaled so that tolerance times num stays 0.3. For
 			// example, num 2 gives 0.15.
 			double iyoFlattenLength = 0.3 / num;
-			ProcessEditor processEditor = new ProcessEditor();
+			Rasterizer processEditor = new Rasterizer();
 			// The editor gets a ±999999 bounding box before any path segments are passed to it.
 			processEditor.NavigateMemory(new BoundingBox(-999999.0, -999999.0, 999999.0, 999999.0));
 			if (propStoreMap)

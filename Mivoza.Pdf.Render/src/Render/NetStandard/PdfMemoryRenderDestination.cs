@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal override void NavigateMemory(FormList spans)
+		internal override void NavigateMemory(Scanline spans)
 		{
 			// Surface offsets subtract Bounds.X1 and Bounds.Y1 because the bitmap only covers its
 			// bounds, not the whole page.
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// Span entries start at index 1 and run up to the count inclusive.
 			for (int i = spans.FreePlugin(), count = 1; count <= i; count++)
 			{
-				IconContext span = spans.activeHandler[count];
+				ScanlineSpan span = spans.activeHandler[count];
 				generatorAvailable.DisconnectSelection(surface.Bitmap, ((y - surface.Bounds.Y1) * surface.captionHandle + (span.variableToken - surface.Bounds.X1)) * 4, span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
 			}
 		}
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal override void NavigateMemory(FormList spans)
+		internal override void NavigateMemory(Scanline spans)
 		{
 			int y = spans.SortTextFile();
 
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int i = 1;
 			// Reads one entry past the last span before the loop ends, so activeHandler must have
 			// room for num_elements + 2 entries.
-			IconContext span = spans.activeHandler[i];
+			ScanlineSpan span = spans.activeHandler[i];
 			while (i <= num_elements)
 			{
 				generatorAvailable.ConnectRegistry(surface.Bitmap, ((y - surface.Bounds.Y1) * surface.captionHandle + (span.variableToken - surface.Bounds.X1)) * 2, span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
@@ -200,14 +200,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal override void NavigateMemory(FormList spans)
+		internal override void NavigateMemory(Scanline spans)
 		{
 			int y = spans.SortTextFile();
 
 			int num_elements = spans.FreePlugin();
 
 			int i = 1;
-			IconContext span = spans.activeHandler[i];
+			ScanlineSpan span = spans.activeHandler[i];
 			while (i <= num_elements)
 			{
 				generatorAvailable.BatchBuildMenu(surface.Bitmap, (y - surface.Bounds.Y1) * surface.captionHandle + (span.variableToken - surface.Bounds.X1), span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
@@ -286,14 +286,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal override void NavigateMemory(FormList spans)
+		internal override void NavigateMemory(Scanline spans)
 		{
 			int y = spans.SortTextFile();
 
 			int num_elements = spans.FreePlugin();
 
 			int i = 1;
-			IconContext span = spans.activeHandler[i];
+			ScanlineSpan span = spans.activeHandler[i];
 			while (i <= num_elements)
 			{
 				generatorAvailable.UpdateActivator(surface.Bitmap, ((y - surface.Bounds.Y1)*surface.captionHandle + (span.variableToken - surface.Bounds.X1))*3, span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
@@ -342,15 +342,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 	}
 
 	/// <summary>
-	/// Keeps a linked list of PageDesigner nodes that is reused: resetting rewinds to the head
+	/// Keeps a linked list of LineSegment nodes that is reused: resetting rewinds to the head
 	/// without freeing anything, and later nodes are overwritten in place.
 	/// </summary>
-	internal class ControlScope
+	internal class LineSegmentPool
 	{
-		private PageDesigner first;
-		private PageDesigner current;
+		private LineSegment first;
+		private LineSegment current;
 
-		internal ControlScope()
+		internal LineSegmentPool()
 		{
 			UpdateActivator();
 		}
@@ -359,12 +359,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Hands out the next node, creating it only when the list is exhausted, and clears its two
 		/// links when reusing it.
 		/// </summary>
-		internal PageDesigner BatchBuildMenu(int x1, int y1, int x2, int y2)
+		internal LineSegment BatchBuildMenu(int x1, int y1, int x2, int y2)
 		{
-			PageDesigner result = this.current.captionHandle;
+			LineSegment result = this.current.captionHandle;
 			if (result == null)
 			{
-				result = new PageDesigner(x1, y1, x2, y2);
+				result = new LineSegment(x1, y1, x2, y2);
 				this.current.captionHandle = result;
 			}
 			else
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal void UpdateActivator()
 		{
 			// The head is a sentinel with an empty box (32767, 32767, 0, 0); it is never returned.
-			first = (current = new PageDesigner(32767, 32767, 0, 0));
+			first = (current = new LineSegment(32767, 32767, 0, 0));
 		}
 	}
 }

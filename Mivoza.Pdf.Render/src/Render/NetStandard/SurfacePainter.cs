@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Paints every span of the scanline with the fill colour the painter was created with.
         /// </summary>
-        internal abstract void NavigateMemory(FormList spans);
+        internal abstract void NavigateMemory(Scanline spans);
 
         /// <summary>
         /// Paints length packed ARGB colours starting at (x, y), weighted by the coverage bytes.

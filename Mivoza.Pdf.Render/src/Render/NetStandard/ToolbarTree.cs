@@ -20,9 +20,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         private Mivoza.Pdf.Graphics.PdfMatrix patternMatrix;
         private System.Collections.Generic.Stack<NodeProvider> stateStack;
         private Blender[] blendModes;
-        private FormList fillSettings;
+        private Scanline fillSettings;
         private ConnectionTable maskBuffer;
-        private ControlScope pathBuffer;
+        private LineSegmentPool pathBuffer;
         private Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface;
 
         internal ToolbarTree(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface)
@@ -31,8 +31,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.currentMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
             this.baseMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
             this.patternMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
-            this.fillSettings = new FormList();
-            this.pathBuffer = new ControlScope();
+            this.fillSettings = new Scanline();
+            this.pathBuffer = new LineSegmentPool();
             this.maskBuffer = new ConnectionTable();
             this.stateStack = new System.Collections.Generic.Stack<NodeProvider>();
             ActivityDictionary clip = new ActivityDictionary();

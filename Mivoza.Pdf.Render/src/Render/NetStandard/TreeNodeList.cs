@@ -19,8 +19,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.transform = new PdfMatrix();
 			this.baseTransform = new PdfMatrix();
 			this.patternTransform = new PdfMatrix();
-			this.fillContext = new FormList();
-			this.scanlines = new ControlScope();
+			this.fillContext = new Scanline();
+			this.scanlines = new LineSegmentPool();
 			this.clipMask = new ConnectionTable();
 			// The stack always keeps its bottom entry; ViewAssistant never pops below a count of
 			// one, so Peek is always valid.
@@ -814,11 +814,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private Blender[] blenders;
 
-		private FormList fillContext;
+		private Scanline fillContext;
 
 		private ConnectionTable clipMask;
 
-		private ControlScope scanlines;
+		private LineSegmentPool scanlines;
 
 		private PdfRenderingSurface surface;
 	}

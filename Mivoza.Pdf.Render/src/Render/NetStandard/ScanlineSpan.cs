@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// One span of a scanline: first pixel (variableToken), length in pixels (rootSession) and
     /// offset of its first coverage byte (userDataLength).
     /// </summary>
-    internal class IconContext
+    internal class ScanlineSpan
     {
         internal int variableToken;
         internal int rootSession;

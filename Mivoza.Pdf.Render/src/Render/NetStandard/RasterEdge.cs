@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Holds a set of integer layout settings.
 	/// </summary>
-	internal class XmlFileLayout
+	internal class RasterEdge
 	{
 		internal int variableToken;
 		internal int rootSession;

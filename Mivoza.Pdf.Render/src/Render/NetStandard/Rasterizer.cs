@@ -8,11 +8,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Path rasterizer front end: flattens a path (or the outline of its stroke) into device-space
 	/// edges on a sub-pixel grid of 17 columns by 15 rows per pixel (17 x 15 = 255 samples, one
-	/// coverage byte) and steps them row by row for NetworkDesigner's scanline filler.
+	/// coverage byte) and steps them row by row for ScanlineFiller's scanline filler.
 	/// Usage: NavigateMemory (clip), then RemoveConfig / ResolveMemory / SortTextFile /
 	/// FreePlugin / PublishDevice, then InsertGroup, then the filler.
 	/// </summary>
-	internal class ProcessEditor
+	internal class Rasterizer
 	{
 		private const int SubX = 17;
 
@@ -28,12 +28,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// All edges, sorted by their first sub-pixel row after InsertGroup.
 		/// </summary>
-		internal List<XmlFileLayout> userDataLength;
+		internal List<RasterEdge> userDataLength;
 
 		/// <summary>
 		/// Edges crossing the current row, sorted by x.
 		/// </summary>
-		internal List<XmlFileLayout> propStoreMap;
+		internal List<RasterEdge> propStoreMap;
 
 		private BoundingBox clipBounds;
 
@@ -45,10 +45,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private int slopedEdges;
 
-		internal ProcessEditor()
+		internal Rasterizer()
 		{
-			this.userDataLength = new List<XmlFileLayout>();
-			this.propStoreMap = new List<XmlFileLayout>();
+			this.userDataLength = new List<RasterEdge>();
+			this.propStoreMap = new List<RasterEdge>();
 			this.rootSession = new BoundingBox(0, 0, 0, 0);
 			this.pixelBounds = new BoundingBox(0, 0, 0, 0);
 			this.clipBounds = new BoundingBox(0, 0, 0, 0);
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 
 			int x1 = int.MaxValue, y1 = int.MaxValue, x2 = int.MinValue, y2 = int.MinValue;
-			foreach (XmlFileLayout edge in this.userDataLength)
+			foreach (RasterEdge edge in this.userDataLength)
 			{
 				x1 = Math.Min(x1, Math.Min(edge.propStoreMap, edge.captionHandle));
 				x2 = Math.Max(x2, Math.Max(edge.propStoreMap, edge.captionHandle));
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			while (edgeIndex < this.userDataLength.Count && this.userDataLength[edgeIndex].rootSession <= y)
 			{
-				XmlFileLayout edge = this.userDataLength[edgeIndex++];
+				RasterEdge edge = this.userDataLength[edgeIndex++];
 				if (edge.userDataLength > y)
 				{
 					this.propStoreMap.Add(edge);
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// Insertion sort: the order changes little from one row to the next.
 			for (int i = 1; i < this.propStoreMap.Count; i++)
 			{
-				XmlFileLayout edge = this.propStoreMap[i];
+				RasterEdge edge = this.propStoreMap[i];
 				int j = i - 1;
 				while (j >= 0 && this.propStoreMap[j].variableToken > edge.variableToken)
 				{
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			for (int i = 0; i < this.propStoreMap.Count; i++)
 			{
-				XmlFileLayout edge = this.propStoreMap[i];
+				RasterEdge edge = this.propStoreMap[i];
 				edge.variableToken += edge.propStoreInstance;
 				edge.urlHandle += edge.generatorAvailable;
 				if (edge.urlHandle >= Denominator)
@@ -432,7 +432,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// far below one sub-pixel.
 			long stepFixed = (long)Math.Round(slope * Denominator);
 
-			XmlFileLayout edge = new XmlFileLayout();
+			RasterEdge edge = new RasterEdge();
 			edge.rootSession = firstRow;
 			edge.userDataLength = lastRow;
 			edge.activeHandler = direction;

@@ -9,20 +9,20 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Scanline filler that turns an outline's sorted edge crossings into per-pixel coverage rows
     /// and hands each finished row to the surface.
     /// </summary>
-    class NetworkDesigner
+    class ScanlineFiller
     {
-        NetworkDesigner() { }
+        ScanlineFiller() { }
 
         /// <summary>
         /// Entry point that forwards unchanged to DisconnectSelection.
         /// </summary>
-        internal static void ToggleToolbox(ProcessEditor editor, PdfFillMode fillMode,
+        internal static void ToggleToolbox(Rasterizer editor, PdfFillMode fillMode,
             BoundingBox bounds, PdfRenderingSurface surface, byte[] color, bool fillFull)
         {
             DisconnectSelection(editor, fillMode, bounds, surface, color, fillFull);
         }
 
-        internal static void DisconnectSelection(ProcessEditor editor,
+        internal static void DisconnectSelection(Rasterizer editor,
           PdfFillMode fillMode,
             BoundingBox bounds,
               PdfRenderingSurface surface,
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Nonzero winding: a span opens when the winding leaves zero and closes when it returns to
         /// zero.
         /// </summary>
-        internal static void BatchBuildMenu(ProcessEditor editor, int[] delta, int x_start)
+        internal static void BatchBuildMenu(Rasterizer editor, int[] delta, int x_start)
         {
             int winding = 0;
             int spanStart = 0;
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Even-odd rule: crossings pair up in order, each odd crossing closing the span opened by
         /// the one before.
         /// </summary>
-        internal static void ConnectRegistry(ProcessEditor editor, int[] delta, int x_start)
+        internal static void ConnectRegistry(Rasterizer editor, int[] delta, int x_start)
         {
             bool inside = false;
             int spanStart = 0;

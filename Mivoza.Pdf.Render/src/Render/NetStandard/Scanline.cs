@@ -4,16 +4,16 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// One scanline of coverage: the row, its spans (activeHandler, used from index 1) and the
     /// coverage bytes (propStoreInstance) the spans point into.
     /// </summary>
-    internal class FormList
+    internal class Scanline
     {
-        internal IconContext[] activeHandler;
+        internal ScanlineSpan[] activeHandler;
         internal byte[] propStoreInstance;
         private int row;
         private int spanCount;
 
-        internal FormList()
+        internal Scanline()
         {
-            activeHandler = new IconContext[2];
+            activeHandler = new ScanlineSpan[2];
             propStoreInstance = new byte[0];
         }
 
