@@ -75,8 +75,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal static PdfRenderingSurface DisconnectSelection(PdfRenderingSurface source, double x,
 			double y, double width, double height, bool flag)
 		{
-			OptionsSettings filter = OptionsSettings.HideOptions;
-			ClientQueue horizontal = null, vertical = null;
+			ResampleFilter filter = ResampleFilter.HideOptions;
+			ResampleWeights horizontal = null, vertical = null;
 			PdfRenderingSurface result = null;
 			int[] buffer = null;
 			int sourceRow, rowLength, windowRows, destWidth, destHeight, destX, destY;
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else
 			{
-				horizontal = ClientQueue.PublishDevice(source.Width, x, width, filter, 0, destWidth,
+				horizontal = ResampleWeights.PublishDevice(source.Width, x, width, filter, 0, destWidth,
 					source.BuildControl, flipX);
 				if (horizontal == null) return null;
 			}
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else
 			{
-				vertical = ClientQueue.PublishDevice(source.Height, y, height, filter, 1,
+				vertical = ResampleWeights.PublishDevice(source.Height, y, height, filter, 1,
 					destHeight, source.BuildControl, flipY);
 				if (vertical == null) return null;
 			}
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Filters the single source row into the first output row, then copies that row down to
 		/// every other row.
 		/// </summary>
-		private static void ScaleHorizontal(PdfRenderingSurface target, PdfRenderingSurface source, ClientQueue contributors,
+		private static void ScaleHorizontal(PdfRenderingSurface target, PdfRenderingSurface source, ResampleWeights contributors,
 			int sourceWidth, int destHeight)
 		{
 			var weights = contributors.DetachDatabase;
@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Filters the single source column, then repeats each output value across the whole row.
 		/// </summary>
-		private static void ScaleVertical(PdfRenderingSurface target, PdfRenderingSurface source, ClientQueue contributors,
+		private static void ScaleVertical(PdfRenderingSurface target, PdfRenderingSurface source, ResampleWeights contributors,
 			int sourceHeight, int destWidth, bool flip)
 		{
 			var weights = contributors.DetachDatabase;
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// channel into the ring buffer row at offset.
 		/// </summary>
 		private static void AccumulateChannels(int[] buffer, int offset, PdfRenderingSurface source, int pixelOffset,
-			ClientQueue contributors)
+			ResampleWeights contributors)
 		{
 			var weights = contributors.DetachDatabase;
 			var position = contributors.DetachDatabase[0];
@@ -540,7 +540,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		private static void AccumulateOneChannel(int[] buffer, int offset, PdfRenderingSurface source, int pixelOffset,
-			ClientQueue contributors)
+			ResampleWeights contributors)
 		{
 			var weights = contributors.DetachDatabase;
 			var position = contributors.DetachDatabase[0];
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		private static void AccumulateTwoChannels(int[] buffer, int offset, PdfRenderingSurface source, int pixelOffset,
-			ClientQueue contributors)
+			ResampleWeights contributors)
 		{
 			var weights = contributors.DetachDatabase;
 			var position = contributors.DetachDatabase[0];
@@ -657,7 +657,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		private static void AccumulateFourChannels(int[] buffer, int offset, PdfRenderingSurface source, int pixelOffset,
-			ClientQueue contributors)
+			ResampleWeights contributors)
 		{
 			var weights = contributors.DetachDatabase;
 			var position = contributors.DetachDatabase[0];
@@ -737,7 +737,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// bytes.
 		/// </summary>
 		private static void WriteRow(PdfRenderingSurface target, int pixelIndex, int[] buffer,
-			ClientQueue contributors, int rowLength, int row, bool flag)
+			ResampleWeights contributors, int rowLength, int row, bool flag)
 		{
 			var weights = contributors.DetachDatabase;
 			var position = contributors.DetachDatabase[row];

@@ -7,18 +7,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// from which it is zero. Each curve checks only the upper end, so callers pass absolute
 	/// distances.
 	/// </summary>
-	internal class OptionsSettings
+	internal class ResampleFilter
 	{
 		
 		// Fields
 		private int support;
 		private SelectionSet filter;
-		private static OptionsSettings triangle;
-		private static OptionsSettings box;
-		private static OptionsSettings hermite;
-		private static OptionsSettings lanczos2;
-		private static OptionsSettings lanczos3;
-		private static OptionsSettings mitchell;
+		private static ResampleFilter triangle;
+		private static ResampleFilter box;
+		private static ResampleFilter hermite;
+		private static ResampleFilter lanczos2;
+		private static ResampleFilter lanczos3;
+		private static ResampleFilter mitchell;
 
 		// Properties
 		internal int NavigateMemory
@@ -45,74 +45,74 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal static OptionsSettings AllocateCommand
+		internal static ResampleFilter AllocateCommand
 		{
 			get
 			{
 				// Created on first access and reused afterwards.
 				if (triangle == null)
 				{
-					triangle = new OptionsSettings(1, new SelectionSet(Triangle));
+					triangle = new ResampleFilter(1, new SelectionSet(Triangle));
 				}
 				return triangle;
 			}
 		}
 
-		internal static OptionsSettings DetachDatabase
+		internal static ResampleFilter DetachDatabase
 		{
 			get
 			{
 				if (box == null)
 				{
-					box = new OptionsSettings(1, new SelectionSet(Box));
+					box = new ResampleFilter(1, new SelectionSet(Box));
 				}
 				return box;
 			}
 		}
 
-		internal static OptionsSettings HideOptions
+		internal static ResampleFilter HideOptions
 		{
 			get
 			{
 				if (hermite == null)
 				{
-					hermite = new OptionsSettings(1, new SelectionSet(Hermite));
+					hermite = new ResampleFilter(1, new SelectionSet(Hermite));
 				}
 				return hermite;
 			}
 		}
 
-		internal static OptionsSettings RemoveConfig
+		internal static ResampleFilter RemoveConfig
 		{
 			get
 			{
 				if (lanczos2 == null)
 				{
-					lanczos2 = new OptionsSettings(2, new SelectionSet(Lanczos2));
+					lanczos2 = new ResampleFilter(2, new SelectionSet(Lanczos2));
 				}
 				return lanczos2;
 			}
 		}
 
-		internal static OptionsSettings ResolveMemory
+		internal static ResampleFilter ResolveMemory
 		{
 			get
 			{
 				if (lanczos3 == null)
 				{
-					lanczos3 = new OptionsSettings(3, new SelectionSet(Lanczos3));
+					lanczos3 = new ResampleFilter(3, new SelectionSet(Lanczos3));
 				}
 				return lanczos3;
 			}
 		}
 
-		internal static OptionsSettings SortTextFile
+		internal static ResampleFilter SortTextFile
 		{
 			get
 			{
 				if (mitchell == null)
 				{
-					mitchell = new OptionsSettings(2, new SelectionSet(Mitchell));
+					mitchell = new ResampleFilter(2, new SelectionSet(Mitchell));
 				}
 				return mitchell;
 			}
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		
 		// Methods
-		internal  OptionsSettings(int support, SelectionSet filter)
+		internal  ResampleFilter(int support, SelectionSet filter)
 		{
 			this.support = support;
 			this.filter = filter;

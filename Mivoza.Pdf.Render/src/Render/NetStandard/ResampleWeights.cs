@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// per output pixel, then the records as [first source index, length, weights...]. Weights are
 	/// fixed point, with 256 standing for 1.
 	/// </summary>
-	internal class ClientQueue
+	internal class ResampleWeights
 	{
 		
 		// Fields
@@ -99,11 +99,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		
 		// Methods
-		public  ClientQueue()
+		public  ResampleWeights()
 		{
 		}
 
-		internal static ClientQueue HideOptions(OptionsSettings filter, int sourceSize, double scaledSize, int count, int userValue, bool userFlag)
+		internal static ResampleWeights HideOptions(ResampleFilter filter, int sourceSize, double scaledSize, int count, int userValue, bool userFlag)
 		{
 			int size;
 			if (sourceSize > scaledSize)
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			// Room for the count offset slots, count records of at most 2 + size, and size scratch
 			// slots that SortTextFile writes past the last record.
-			ClientQueue clientQueue = new ClientQueue
+			ResampleWeights clientQueue = new ResampleWeights
 			{
 				SaveToolbar = -1,
 				JoinProcess = size,
@@ -136,9 +136,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return clientQueue;
 		}
 
-		internal static void RemoveConfig(ClientQueue queue, int index)
+		internal static void RemoveConfig(ResampleWeights queue, int index)
 		{
-			ClientQueue clientQueue = queue;
+			ResampleWeights clientQueue = queue;
 			int saveToolbar = queue.SaveToolbar;
 			clientQueue.SaveToolbar = saveToolbar + 1;
 			// Marks the record empty, so the first nonzero weight in ResolveMemory sets its first
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			queue.DetachDatabase[offset + 1] = 0;
 		}
 
-		internal static void ResolveMemory(ClientQueue queue, int index, int sourceIndex, OptionsSettings filter, double offset, double filterScale, double scale, int sourceSize, double scaledSize)
+		internal static void ResolveMemory(ResampleWeights queue, int index, int sourceIndex, ResampleFilter filter, double offset, double filterScale, double scale, int sourceSize, double scaledSize)
 		{
 			// Distance between the output and source pixel centres in output pixels, multiplied by
 			// scale. When upscaling, this converts it to source pixels.
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// 0, 1. If the span runs past sourceSize, first moves back, and shift keeps each weight on
 		/// its own source index.
 		/// </summary>
-		internal static void SortTextFile(ClientQueue queue, int index, int sourceSize)
+		internal static void SortTextFile(ResampleWeights queue, int index, int sourceSize)
 		{
 			int position = queue.DetachDatabase[index];
 			int first = queue.DetachDatabase[position++];
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal static void FreePlugin(ClientQueue queue, int index, int count)
+		internal static void FreePlugin(ResampleWeights queue, int index, int count)
 		{
 			int sum = 0;
 			int max = -256;
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal static ClientQueue PublishDevice(int sourceSize, double offset, double scaledSize, OptionsSettings filter, int wrap, int count, int userValue, bool userFlag)
+		internal static ResampleWeights PublishDevice(int sourceSize, double offset, double scaledSize, ResampleFilter filter, int wrap, int count, int userValue, bool userFlag)
 		{
 			double filterScale;
 			double scale;
@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				scale = (double)sourceSize / scaledSize;
 			}
 			double support = (double)filter.NavigateMemory / filterScale;
-			ClientQueue clientQueue = HideOptions(filter, sourceSize, scaledSize, count, userValue, userFlag);
+			ResampleWeights clientQueue = HideOptions(filter, sourceSize, scaledSize, count, userValue, userFlag);
 			if (clientQueue == null)
 			{
 				return null;
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					SortTextFile(clientQueue, i, sourceSize);
 				}
 			}
-			ClientQueue clientQueue2 = clientQueue;
+			ResampleWeights clientQueue2 = clientQueue;
 			int saveToolbar = clientQueue.SaveToolbar;
 			// sequence starts at -1 and rises once per entry and once here, so it ends at count.
 			clientQueue2.SaveToolbar = saveToolbar + 1;
