@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private BoundingBox clipBounds;
 		private Rasterizer rasterizer;
 		private PdfRenderingSurface currentSurface;
-		private Stack<OutlineToken> stateStack;
+		private Stack<DrawingState> stateStack;
 		private byte[] colorBuffer;
 		private bool snapRectanglesToGrid;
 		private Dictionary<string, string> capabilities;
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.rasterizer = new Rasterizer();
 			this.currentSurface = renderingSurface;
 			this.clipBounds = new BoundingBox(bounds.X1, bounds.Y1, bounds.X2, bounds.Y2);
-			this.stateStack = new Stack<OutlineToken>();
+			this.stateStack = new Stack<DrawingState>();
 			// Scratch buffer for converted colours and alpha, shared by every draw call. Each call
 			// writes the colour before using it, so its contents never carry over between calls.
 			this.colorBuffer = new byte[65536];
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			else
 				this.rasterizer.FreePlugin((node.DisplayItem as GraphicPath).Start, strokeCtx, renderingMatrix, flatness, lineWidth);
 			this.rasterizer.InsertGroup();
-			OutlineToken toggle = new OutlineToken();
+			DrawingState toggle = new DrawingState();
 			this.stateStack.Push(toggle);
 			BoundingBox strokeBBox = this.rasterizer.SaveToolbar;
 			strokeBBox = BoundingBox.Intersect(strokeBBox, this.clipBounds);
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.rasterizer.RemoveConfig((node.DisplayItem as GraphicPath).Start, renderingMatrix, flatness);
 			this.rasterizer.InsertGroup();
 			BoundingBox clipBbox = this.rasterizer.SaveToolbar;
-			OutlineToken toggle = null;
+			DrawingState toggle = null;
 			if (isInitClip)
 			{
 				if (this.stateStack.Count > 0)
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int nestLevel = (int)((node.Flags >> 24) & 0xFF);
 			if (!isInitClip || toggle == null)
 			{
-				toggle = new OutlineToken();
+				toggle = new DrawingState();
 				this.stateStack.Push(toggle);
 				toggle.AttachStub = isInitClip ? (nestLevel + 1) : 0;
 				toggle.DetachDatabase = this.clipBounds;
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// entry is opened only when the level changes.
 				if (toggle == null || toggle.AttachStub != (nestLevel + 1))
 				{
-					toggle = new OutlineToken();
+					toggle = new DrawingState();
 					this.stateStack.Push(toggle);
 					toggle.AttachStub = nestLevel + 1;
 					toggle.HideOptions = this.currentSurface;
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// surface and bounds are restored.
 			if (this.stateStack.Count > 0)
 			{
-				OutlineToken toggle = this.stateStack.Pop();
+				DrawingState toggle = this.stateStack.Pop();
 				if (toggle.DetachDatabase != null)
 				{
 					this.clipBounds = toggle.DetachDatabase;
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public void RenderClipImageMask(PdfRenderNode node, GraphicImage imgMask, PdfMatrix renderingMatrix, PdfMatrix imageMatrix)
 		{
-			OutlineToken toggle = new OutlineToken();
+			DrawingState toggle = new DrawingState();
 			this.stateStack.Push(toggle);
 			// A null mask still pushes an entry, with empty bounds, so that the matching
 			// ApplyClipPath stays balanced and everything drawn meanwhile is clipped away.
@@ -602,7 +602,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double[] bbox = (node.DisplayItem as GraphicPattern).Bbox;
 			bbox = renderingMatrix.TransformRectangle(bbox[0], bbox[1], bbox[2], bbox[3]);
 
-			OutlineToken toggle = new OutlineToken();
+			DrawingState toggle = new DrawingState();
 			this.stateStack.Push(toggle);
 
 			BoundingBox renderingBBox = new BoundingBox(bbox[0], bbox[1], bbox[2], bbox[3]);
@@ -622,7 +622,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfRenderingSurface tile = null;
 			if (this.stateStack.Count > 0)
 			{
-				OutlineToken toggle = this.stateStack.Pop();
+				DrawingState toggle = this.stateStack.Pop();
 				this.clipBounds = toggle.DetachDatabase;
 				tile = this.currentSurface;
 				if (toggle.HideOptions != null)
@@ -773,7 +773,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				maskSurface.Clear((int)(backdropColor[0] * 255.0 + 0.5));
 			}
 
-			OutlineToken toggle = new OutlineToken();
+			DrawingState toggle = new DrawingState();
 			this.stateStack.Push(toggle);
 
 			toggle.DetachDatabase = this.clipBounds;
@@ -789,7 +789,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			NChannelRenderingSurface maskSurface = null;
 			if (this.stateStack.Count > 0)
 			{
-				OutlineToken toggle = this.stateStack.Pop();
+				DrawingState toggle = this.stateStack.Pop();
 				maskSurface = this.currentSurface as NChannelRenderingSurface;
 
 				SingleChannelRenderingSurface tempSurface = new SingleChannelRenderingSurface(maskSurface.X, maskSurface.Y, maskSurface.Width, maskSurface.Height);
@@ -855,7 +855,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// pops them in reverse: blend first, then mask.
 			if (softMask != null)
 			{
-				OutlineToken toggle = new OutlineToken();
+				DrawingState toggle = new DrawingState();
 				this.stateStack.Push(toggle);
 				toggle.DetachDatabase = this.clipBounds;
 				toggle.RemoveConfig = softMask.SoftMaskSurface;
@@ -872,7 +872,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				BoundingBox blendGroupBBox = new BoundingBox(bbox[0], bbox[1], bbox[2], bbox[3]);
 
-				OutlineToken toggle = new OutlineToken();
+				DrawingState toggle = new DrawingState();
 				this.stateStack.Push(toggle);
 
 				blendGroupBBox = BoundingBox.Intersect(blendGroupBBox, this.clipBounds);
@@ -898,7 +898,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					PdfRenderingSurface targetSurface = null;
 					if (this.stateStack.Count > 0)
 					{
-						OutlineToken toggle = this.stateStack.Pop();
+						DrawingState toggle = this.stateStack.Pop();
 						targetSurface = this.currentSurface;
 						if (toggle.HideOptions != null)
 						{
@@ -922,7 +922,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double[] bbox = data[1] as double[];
 			bbox = new double[] { bbox[0] * sx, bbox[1] * sy, bbox[2] * sx, bbox[3] * sy };
 
-			OutlineToken toggle = new OutlineToken();
+			DrawingState toggle = new DrawingState();
 			this.stateStack.Push(toggle);
 
 			BoundingBox groupBBox = new BoundingBox(bbox[0], bbox[1], bbox[2], bbox[3]);
@@ -952,7 +952,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfRenderingSurface targetSurface = null;
 			if (this.stateStack.Count > 0)
 			{
-				OutlineToken toggle = this.stateStack.Pop();
+				DrawingState toggle = this.stateStack.Pop();
 				targetSurface = this.currentSurface;
 				if (toggle.HideOptions != null)
 				{
@@ -1048,7 +1048,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			glyphBBox.X2++;
 			glyphBBox.Y2++;
 
-			OutlineToken toggle = new OutlineToken();
+			DrawingState toggle = new DrawingState();
 			stateStack.Push(toggle);
 			PdfRenderingSurface glyphSurface = new NChannelRenderingSurface(glyphBBox.X1, glyphBBox.Y1, glyphBBox.X2 - glyphBBox.X1, glyphBBox.Y2 - glyphBBox.Y1, 2);
 
@@ -1068,7 +1068,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			if (this.stateStack.Count > 0)
 			{
-				OutlineToken toggle = this.stateStack.Pop();
+				DrawingState toggle = this.stateStack.Pop();
 				clipBounds = toggle.DetachDatabase;
 				glyphSurface = currentSurface as NChannelRenderingSurface;
 				if (toggle.HideOptions != null)

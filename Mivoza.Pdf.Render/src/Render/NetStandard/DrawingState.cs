@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Plain holder of one saved drawing state; every property reads and writes its own field with
 	/// no checks, so any value, including null surfaces, is stored as given.
 	/// </summary>
-	internal class OutlineToken
+	internal class DrawingState
 	{
 		private BoundingBox bounds;
 		private PdfRenderingSurface surface;
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// All fields start at their defaults, so a new token has null surfaces and zero numbers
 		/// until the caller sets them.
 		/// </summary>
-		internal OutlineToken()
+		internal DrawingState()
 		{
 		}
 

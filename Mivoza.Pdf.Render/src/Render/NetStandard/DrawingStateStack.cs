@@ -8,13 +8,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Last-in, first-out store of saved drawing states; the most recently pushed token is the one
 	/// peeked or popped.
 	/// </summary>
-	internal class MemoryStack
+	internal class DrawingStateStack
 	{
-		private Stack<OutlineToken> items;
+		private Stack<DrawingState> items;
 
-		internal MemoryStack()
+		internal DrawingStateStack()
 		{
-			items = new Stack<OutlineToken>();
+			items = new Stack<DrawingState>();
 		}
 
 		internal int DisconnectSelection
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			get { return items.Count; }
 		}
 
-		internal void BatchBuildMenu(OutlineToken item)
+		internal void BatchBuildMenu(DrawingState item)
 		{
 			this.items.Push(item);
 		}
@@ -30,12 +30,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Throws InvalidOperationException when the stack is empty.
 		/// </summary>
-		internal OutlineToken ConnectRegistry()
+		internal DrawingState ConnectRegistry()
 		{
 			return items.Pop();
 		}
 
-		internal OutlineToken UpdateActivator()
+		internal DrawingState UpdateActivator()
 		{
 			return items.Peek();
 		}
