@@ -4,9 +4,9 @@ using Mivoza.Pdf.Rendering.RenderingSurfaces;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-	internal class RegistryAttribute
+	internal class ImageResampler
 	{
-		public RegistryAttribute()
+		public ImageResampler()
 		{
 		}
 
