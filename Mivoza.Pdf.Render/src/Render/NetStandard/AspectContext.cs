@@ -404,42 +404,42 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             // Every handler added here must be removed in DetachParserEvents with the same
             // delegate types, or the parser keeps calling this object.
-            contentParser.propStoreCache += new DomainOptions(RenderClippingEvent);
-            contentParser.nextAddress += new DockingPaneDictionary(RenderFillAndStrokeEvent);
-            contentParser.keywordsAvailable += new ClientSet(RenderFillEvent);
-            contentParser.colorCollection += new GroupHelper(RenderStrokeEvent);
-            contentParser.keywordsCollection += new DiskCollection(PaintPathEvent);
-            contentParser.captionDisposed += new ConditionInvoker(FillAndStrokePathEvent);
-            contentParser.timerHandle += new DeviceStream(ClipPathEvent);
-            contentParser.activeSession += new StreamLoader(EndPathEvent);
-            contentParser.rootFont += new MenuItemSerializer(PaintShadingEvent);
-            contentParser.rootPath += new ToolboxStack(ApplySoftMaskEvent);
-            contentParser.parentUrl += new ConnectionOptions(RenderImageEvent);
-            contentParser.categoryMap += new ConnectionOptions(RenderImageMaskEvent);
-            contentParser.previousFilter += new ConnectionOptions(RenderInlineImageEvent);
-            contentParser.nodeInstance += new AddinContext(ExecuteXObjectOperator);
-            contentParser.rootUrl += new StreamSettings(SetPatternEvent);
-            contentParser.versionMap += new BuilderDictionary(ProcessTextEvent);
+            contentParser.propStoreCache += new RenderClippingHandler(RenderClippingEvent);
+            contentParser.nextAddress += new RenderFillAndStrokeHandler(RenderFillAndStrokeEvent);
+            contentParser.keywordsAvailable += new RenderFillHandler(RenderFillEvent);
+            contentParser.colorCollection += new RenderStrokeHandler(RenderStrokeEvent);
+            contentParser.keywordsCollection += new PaintPathHandler(PaintPathEvent);
+            contentParser.captionDisposed += new FillAndStrokePathHandler(FillAndStrokePathEvent);
+            contentParser.timerHandle += new ClipPathHandler(ClipPathEvent);
+            contentParser.activeSession += new EndPathHandler(EndPathEvent);
+            contentParser.rootFont += new PaintShadingHandler(PaintShadingEvent);
+            contentParser.rootPath += new ApplySoftMaskHandler(ApplySoftMaskEvent);
+            contentParser.parentUrl += new RenderImageHandler(RenderImageEvent);
+            contentParser.categoryMap += new RenderImageHandler(RenderImageMaskEvent);
+            contentParser.previousFilter += new RenderImageHandler(RenderInlineImageEvent);
+            contentParser.nodeInstance += new XObjectHandler(ExecuteXObjectOperator);
+            contentParser.rootUrl += new SetPatternHandler(SetPatternEvent);
+            contentParser.versionMap += new ProcessTextHandler(ProcessTextEvent);
         }
 
         private void DetachParserEvents(PcitureTree contentParser)
         {
-            contentParser.propStoreCache -= new DomainOptions(RenderClippingEvent);
-            contentParser.nextAddress -= new DockingPaneDictionary(RenderFillAndStrokeEvent);
-            contentParser.keywordsAvailable -= new ClientSet(RenderFillEvent);
-            contentParser.colorCollection -= new GroupHelper(RenderStrokeEvent);
-            contentParser.keywordsCollection -= new DiskCollection(PaintPathEvent);
-            contentParser.captionDisposed -= new ConditionInvoker(FillAndStrokePathEvent);
-            contentParser.timerHandle -= new DeviceStream(ClipPathEvent);
-            contentParser.activeSession -= new StreamLoader(EndPathEvent);
-            contentParser.rootFont -= new MenuItemSerializer(PaintShadingEvent);
-            contentParser.rootPath -= new ToolboxStack(ApplySoftMaskEvent);
-            contentParser.parentUrl -= new ConnectionOptions(RenderImageEvent);
-            contentParser.categoryMap -= new ConnectionOptions(RenderImageMaskEvent);
-            contentParser.previousFilter -= new ConnectionOptions(RenderInlineImageEvent);
-            contentParser.nodeInstance -= new AddinContext(ExecuteXObjectOperator);
-            contentParser.rootUrl -= new StreamSettings(SetPatternEvent);
-            contentParser.versionMap -= new BuilderDictionary(ProcessTextEvent);
+            contentParser.propStoreCache -= new RenderClippingHandler(RenderClippingEvent);
+            contentParser.nextAddress -= new RenderFillAndStrokeHandler(RenderFillAndStrokeEvent);
+            contentParser.keywordsAvailable -= new RenderFillHandler(RenderFillEvent);
+            contentParser.colorCollection -= new RenderStrokeHandler(RenderStrokeEvent);
+            contentParser.keywordsCollection -= new PaintPathHandler(PaintPathEvent);
+            contentParser.captionDisposed -= new FillAndStrokePathHandler(FillAndStrokePathEvent);
+            contentParser.timerHandle -= new ClipPathHandler(ClipPathEvent);
+            contentParser.activeSession -= new EndPathHandler(EndPathEvent);
+            contentParser.rootFont -= new PaintShadingHandler(PaintShadingEvent);
+            contentParser.rootPath -= new ApplySoftMaskHandler(ApplySoftMaskEvent);
+            contentParser.parentUrl -= new RenderImageHandler(RenderImageEvent);
+            contentParser.categoryMap -= new RenderImageHandler(RenderImageMaskEvent);
+            contentParser.previousFilter -= new RenderImageHandler(RenderInlineImageEvent);
+            contentParser.nodeInstance -= new XObjectHandler(ExecuteXObjectOperator);
+            contentParser.rootUrl -= new SetPatternHandler(SetPatternEvent);
+            contentParser.versionMap -= new ProcessTextHandler(ProcessTextEvent);
         }
 
         private void RenderClippingEvent(PdfRenderingGraphicsState graphicsState)

@@ -7,5 +7,5 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Callback for drawing a form XObject, also used for Type 3 glyphs.
 	/// </summary>
-	internal delegate void AddinContext(PdfCosStream formXObject, PdfRenderingGraphicsState gs, bool isType3Glyph);
+	internal delegate void XObjectHandler(PdfCosStream formXObject, PdfRenderingGraphicsState gs, bool isType3Glyph);
 }

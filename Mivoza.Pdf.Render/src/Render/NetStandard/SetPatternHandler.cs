@@ -7,5 +7,5 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Callback applying a pattern for either stroking or filling.
 	/// </summary>
-	internal delegate void StreamSettings(PdfCosDictionary cosPattern, PdfRenderingGraphicsState gs, bool isStroke);
+	internal delegate void SetPatternHandler(PdfCosDictionary cosPattern, PdfRenderingGraphicsState gs, bool isStroke);
 }

@@ -3,5 +3,5 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Parameterless callback with no result.
 	/// </summary>
-	internal delegate void StreamLoader();
+	internal delegate void EndPathHandler();
 }

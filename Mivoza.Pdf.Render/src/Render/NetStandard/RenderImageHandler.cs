@@ -6,5 +6,5 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Callback for drawing an image with the graphics state.
 	/// </summary>
-	internal delegate void ConnectionOptions(GraphicImage img, PdfRenderingGraphicsState gs);
+	internal delegate void RenderImageHandler(GraphicImage img, PdfRenderingGraphicsState gs);
 }

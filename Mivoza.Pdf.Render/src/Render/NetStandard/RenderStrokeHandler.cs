@@ -6,5 +6,5 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Callback for painting a path without a fill mode.
 	/// </summary>
-	internal delegate void GroupHelper(GraphicPath path, PdfRenderingGraphicsState gs, bool isTextPath);
+	internal delegate void RenderStrokeHandler(GraphicPath path, PdfRenderingGraphicsState gs, bool isTextPath);
 }

@@ -6,5 +6,5 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Callback for painting a shading under a graphics state.
 	/// </summary>
-	internal delegate void MenuItemSerializer(GraphicShading sh, PdfRenderingGraphicsState gs);
+	internal delegate void PaintShadingHandler(GraphicShading sh, PdfRenderingGraphicsState gs);
 }

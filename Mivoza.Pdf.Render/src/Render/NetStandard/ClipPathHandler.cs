@@ -7,5 +7,5 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Callback for painting a path with a given fill mode.
 	/// </summary>
-	internal delegate void DiskCollection(GraphicPath path, PdfRenderingGraphicsState gs, PdfFillMode fillMode, bool isTextPath);
+	internal delegate void ClipPathHandler(GraphicPath path, PdfRenderingGraphicsState gs, PdfFillMode fillMode, bool isTextPath);
 }

@@ -6,5 +6,5 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Callback receiving the current graphics state.
 	/// </summary>
-	internal delegate void DockingPaneDictionary(PdfRenderingGraphicsState gs);
+	internal delegate void RenderFillAndStrokeHandler(PdfRenderingGraphicsState gs);
 }

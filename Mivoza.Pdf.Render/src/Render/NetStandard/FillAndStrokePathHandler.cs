@@ -7,5 +7,5 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Callback for filling a path with a given fill mode.
 	/// </summary>
-	internal delegate void ConditionInvoker(GraphicPath path, PdfRenderingGraphicsState gs, PdfFillMode fillMode, bool isTextPath);
+	internal delegate void FillAndStrokePathHandler(GraphicPath path, PdfRenderingGraphicsState gs, PdfFillMode fillMode, bool isTextPath);
 }
