@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Rendering
         private PdfPage _page;
         private PdfRenderingError[] _renderingErrors;
         private PdfMatrix _rootTransform;
-        private AspectContext renderingContext;
+        private PageRenderingContext renderingContext;
         private volatile bool stopRendering;
         private IGraphicRenderer graphicRenderer;
 
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Rendering
             List<PdfRenderingError> renderingErrors = new List<PdfRenderingError>();
 
             // Stays -1 when the page belongs to no document, and this value is handed with the
-            // error list to AspectContext.
+            // error list to PageRenderingContext.
             int pageIndex = -1;
 
             if (this._page.Document != null)
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Rendering
                 pageIndex = this._page.Document.Pages.IndexOf(this._page);
             }
 
-            this.renderingContext = new AspectContext(this._page, pageIndex, renderingErrors);
+            this.renderingContext = new PageRenderingContext(this._page, pageIndex, renderingErrors);
 
             // With no custom renderer the shared default gets the single "Quadrifoglio" flag set
             // to true; a custom renderer supplies its own map.
@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.Rendering
 
             // Kept in a field so StopPageToRenderListConversion, called from another thread, can
             // reach the context in use.
-            this.renderingContext = new AspectContext(this._page, pageIndex, renderingErrors);
+            this.renderingContext = new PageRenderingContext(this._page, pageIndex, renderingErrors);
 
             // A stop requested before this point returns null without building anything;
             // stopRendering is never reset, so this renderer yields null from then on.

@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Rendering
       if (this.graphicRenderer == null)
       {
         surface = new PdfArgbIntRenderingSurface(tileSurface, x, y, width, height);
-        this.graphicRenderer = new SymbolInvoker(new Dictionary<object, object>());
+        this.graphicRenderer = new DefaultGraphicRenderer(new Dictionary<object, object>());
       }
       else
       {
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Rendering
       // keeping their size, and become the surface bounds.
       if (this.graphicRenderer == null)
       {
-        this.graphicRenderer = new SymbolInvoker(new Dictionary<object, object>());
+        this.graphicRenderer = new DefaultGraphicRenderer(new Dictionary<object, object>());
 
         // Width and height must be computed before X1 and Y1 are reset. For example, 100..300
         // becomes 0..200.

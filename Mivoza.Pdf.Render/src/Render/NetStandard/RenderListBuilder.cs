@@ -15,9 +15,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Builds page drawing as a singly linked chain of render nodes. The head is a fixed starting
 	/// node, and every append sets the tail's Next and then moves the tail to the new node.
 	/// </summary>
-	internal class PaneService
+	internal class RenderListBuilder
 	{ 
-		internal PaneService()
+		internal RenderListBuilder()
 		{
 			// The head is a None command with a fresh identity rendering matrix. The tail starts
 			// on it, so the first appended node becomes head.Next.

@@ -9,20 +9,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// The built-in graphic renderer the tile renderer uses when the caller sets none. It supplies
 	/// the page transform (top-left origin, Y down, page rotation) and draws through a
-	/// CommandQueue created for the surface handed to Init.
+	/// MemoryGraphicRenderer created for the surface handed to Init.
 	/// </summary>
-	internal class SymbolInvoker : IGraphicRenderer
+	internal class DefaultGraphicRenderer : IGraphicRenderer
 	{
 		private Dictionary<object, object> resources;
 
 		private Dictionary<string, string> capabilities;
 
-		private CommandQueue queue;
+		private MemoryGraphicRenderer queue;
 
 		/// <summary>
 		/// resources: objects shared by the draws of this renderer (kept for its lifetime).
 		/// </summary>
-		internal SymbolInvoker(Dictionary<object, object> resources)
+		internal DefaultGraphicRenderer(Dictionary<object, object> resources)
 		{
 			this.resources = resources;
 			this.capabilities = new Dictionary<string, string>();
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		public void Init(PdfRenderingSurface renderingSurface, PdfMatrix renderingMatrix, BoundingBox pageImageBox, PdfStandardRectangle pageBox, Int32 rotation, double sx, double sy, Boolean snapRectanglesToGrid)
 		{
-			this.queue = new CommandQueue(renderingSurface, renderingSurface.Bounds);
+			this.queue = new MemoryGraphicRenderer(renderingSurface, renderingSurface.Bounds);
 			this.queue.Init(renderingSurface, renderingMatrix, pageImageBox, pageBox, rotation, sx, sy, snapRectanglesToGrid);
 		}
 

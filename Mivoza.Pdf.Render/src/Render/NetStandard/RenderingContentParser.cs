@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// This parser turns content-stream operators into graphics-state changes and calls to the
 	/// rendering delegates. Paths and clips are accumulated until a painting operator arrives.
 	/// </summary>
-	internal class PcitureTree : PdfContentParser
+	internal class RenderingContentParser : PdfContentParser
 	{
 	    private int namesMap;
 	    private List<PdfRenderingError> timerSet;
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private readonly Dictionary<string, object> reasonInstance;
         private readonly Dictionary<long, object> userDataCount;
 
-        internal PcitureTree(Dictionary<long, object> variableToken, int rootSession, List<PdfRenderingError> userDataLength)
+        internal RenderingContentParser(Dictionary<long, object> variableToken, int rootSession, List<PdfRenderingError> userDataLength)
         {
             // The base class's initial state is replaced with a rendering state, so the casts to
             // PdfRenderingGraphicsState in this class hold.
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             timerSet = userDataLength;
         }
 
-        internal PcitureTree(PdfRenderingGraphicsState variableToken, Dictionary<long, object> rootSession, int userDataLength, List<PdfRenderingError> propStoreMap)
+        internal RenderingContentParser(PdfRenderingGraphicsState variableToken, Dictionary<long, object> rootSession, int userDataLength, List<PdfRenderingError> propStoreMap)
             : base(variableToken)
         {
             graphicsState.Pop();

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Draws one page for one render call. It owns the page transform and the list of parsers still
     /// running, so a stop request can end the drawing.
     /// </summary>
-    internal class AspectContext
+    internal class PageRenderingContext
     {
         private bool tiledRendering;
 
@@ -28,9 +28,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         private PdfRenderingErrorHandling errorHandling;
 
         private PdfMatrix resultingMatrix;
-        private PaneService renderStateService;
+        private RenderListBuilder renderStateService;
 
-        private List<PcitureTree> internalContentParsers;
+        private List<RenderingContentParser> internalContentParsers;
 
         private PdfImageDecoderContext imageDecoderContext;
         private PdfFontSubstitution fontSubstitution;
@@ -38,10 +38,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         private bool isDisposed;
 
-        internal AspectContext(PdfPage rootSession, int pageIndex, List<PdfRenderingError> renderingErrors)
+        internal PageRenderingContext(PdfPage rootSession, int pageIndex, List<PdfRenderingError> renderingErrors)
         {
             this.rootSession = rootSession;
-            this.internalContentParsers = new List<PcitureTree>();
+            this.internalContentParsers = new List<RenderingContentParser>();
             isDisposed = false;
 
             this.tiledRendering = false;
@@ -117,15 +117,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // A tile renderer always forces buffered image decoding.
                 renderOptions["UseBuffer"] = "true";
-                renderStateService = new ReferenceScope(tileRenderer, renderingSettings);
+                renderStateService = new TileRenderListBuilder(tileRenderer, renderingSettings);
             }
             else
-                renderStateService = new PaneService();
+                renderStateService = new RenderListBuilder();
 
             return RenderContent(renderStateService, width, height, renderingSettings, renderOptions);
         }
 
-        private PdfRenderNode RenderContent(PaneService contentServices, double width, double height, PdfRendererSettings renderingSettings, Dictionary<string, string> renderOptions)
+        private PdfRenderNode RenderContent(RenderListBuilder contentServices, double width, double height, PdfRendererSettings renderingSettings, Dictionary<string, string> renderOptions)
         {
             fontSubstitution = renderingSettings.FontSubstitution;
             freeVectorGlyphsMap = renderingSettings.CustomStore;
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 if (contentStream != null)
                 {
                     contentStream.Position = 0;
-                    PcitureTree contentParser = new PcitureTree(freeVectorGlyphsMap, pageIndex, renderingErrors);
+                    RenderingContentParser contentParser = new RenderingContentParser(freeVectorGlyphsMap, pageIndex, renderingErrors);
                     contentParser.currentReason = fontSubstitution;
                     contentParser.RebuildView = imageDecoderContext;
                     contentParser.Context = rootSession;
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void AttachParserEvents(PcitureTree contentParser)
+        private void AttachParserEvents(RenderingContentParser contentParser)
         {
             // Every handler added here must be removed in DetachParserEvents with the same
             // delegate types, or the parser keeps calling this object.
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             contentParser.versionMap += new ProcessTextHandler(ProcessTextEvent);
         }
 
-        private void DetachParserEvents(PcitureTree contentParser)
+        private void DetachParserEvents(RenderingContentParser contentParser)
         {
             contentParser.propStoreCache -= new RenderClippingHandler(RenderClippingEvent);
             contentParser.nextAddress -= new RenderFillAndStrokeHandler(RenderFillAndStrokeEvent);
@@ -701,7 +701,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     ClipPathEvent(group, appearanceGraphicsState, PdfFillMode.NonZeroWinding, false);
 
-                    PcitureTree contentParser = new PcitureTree(appearanceGraphicsState, freeVectorGlyphsMap, this.pageIndex, renderingErrors);
+                    RenderingContentParser contentParser = new RenderingContentParser(appearanceGraphicsState, freeVectorGlyphsMap, this.pageIndex, renderingErrors);
                     contentParser.EnableNode = errorHandling;
                     contentParser.currentReason = fontSubstitution;
                     contentParser.Context = new PdfFormXObject(xobject);
@@ -905,7 +905,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         tilingPattern.Bbox = bBox;
                         BeginTilingPattern(tilingPattern, tilingGraphicsState);
 
-                        PcitureTree contentParser = new PcitureTree(tilingGraphicsState, freeVectorGlyphsMap, this.pageIndex, renderingErrors);
+                        RenderingContentParser contentParser = new RenderingContentParser(tilingGraphicsState, freeVectorGlyphsMap, this.pageIndex, renderingErrors);
                         contentParser.Context = tlnPattern.PatternContainer;
                         contentParser.RebuildView = imageDecoderContext;
 

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Collects the bounding box of the content painted on a page.
 	/// </summary>
-	internal class NetworkConverter
+	internal class PaintedBoundsCollector
 	{
 		private BoundingBox boundaryBox;
 		private PdfMatrix currentTransformMatrix;
@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Initializes a new instance with the given transformation matrix.
 		/// </summary>
-		internal NetworkConverter(PdfMatrix transformationMatrix)
+		internal PaintedBoundsCollector(PdfMatrix transformationMatrix)
 		{
 			currentTransformMatrix = transformationMatrix;
 			// Starts all zero and zero-width, so the first union takes the first painted box as
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// Computes the bounds of the path under the combined matrix, taking line width and
 			// miter limit into account.
-			double[] values = DatabaseService.ToggleToolbox(graphicPath.Start, transformedStartMatrix, graphicsState.LineWidth, graphicsState.MiterLimit, true, false);
+			double[] values = PathBounds.ToggleToolbox(graphicPath.Start, transformedStartMatrix, graphicsState.LineWidth, graphicsState.MiterLimit, true, false);
 
 			BoundingBox strokeBox = new BoundingBox(values[0], values[1], values[2], values[3]);
 			this.boundaryBox = BoundingBox.Union(this.boundaryBox, strokeBox);
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfMatrix transformedStartMatrix = new PdfMatrix(graphicsState.CTM);
 			transformedStartMatrix.Multiply(this.currentTransformMatrix, true);
 
-			double[] values = DatabaseService.ToggleToolbox(graphicPath.Start, transformedStartMatrix, graphicsState.LineWidth, graphicsState.MiterLimit, false, false);
+			double[] values = PathBounds.ToggleToolbox(graphicPath.Start, transformedStartMatrix, graphicsState.LineWidth, graphicsState.MiterLimit, false, false);
 
 			BoundingBox strokeBox = new BoundingBox(values[0], values[1], values[2], values[3]);
 			this.boundaryBox = BoundingBox.Union(this.boundaryBox, strokeBox);

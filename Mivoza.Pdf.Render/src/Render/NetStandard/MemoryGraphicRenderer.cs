@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// an offscreen surface. The previous surface and clip bounds are kept on stateStack and
 	/// restored in strict LIFO order.
 	/// </summary>
-	class CommandQueue : Mivoza.Pdf.Rendering.Core.IGraphicRenderer
+	class MemoryGraphicRenderer : Mivoza.Pdf.Rendering.Core.IGraphicRenderer
 	{
 		private BoundingBox clipBounds;
 		private Rasterizer rasterizer;
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private bool snapRectanglesToGrid;
 		private Dictionary<string, string> capabilities;
 
-		internal CommandQueue(PdfRenderingSurface renderingSurface, BoundingBox bounds)
+		internal MemoryGraphicRenderer(PdfRenderingSurface renderingSurface, BoundingBox bounds)
 		{
 			this.rasterizer = new Rasterizer();
 			this.currentSurface = renderingSurface;
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					colorBuffer[1] = (byte)(node.Alpha * 255);
 				}
 
-				// Bit 0x02 selects the even-odd rule (PaneService sets it); otherwise nonzero winding is used.
+				// Bit 0x02 selects the even-odd rule (RenderListBuilder sets it); otherwise nonzero winding is used.
 				PdfFillMode fillMode = ((node.Flags & 0x02) == 0x02) ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding;
 				ScanlineFiller.ToggleToolbox(this.rasterizer, fillMode, bbox, this.currentSurface, colorBuffer, invalidateEdges);
 			}
@@ -649,7 +649,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfRenderingSurface tile = pattern.Tile;
 
 			bool strokeAdjust = (node.Flags & 0x08) == 0x08;
-			double[] bbox = DatabaseService.ToggleToolbox(path.Start, node.CTM, node.StrokeCtx.LineWidth, node.StrokeCtx.MiterLimit, strokeAdjust, true);
+			double[] bbox = PathBounds.ToggleToolbox(path.Start, node.CTM, node.StrokeCtx.LineWidth, node.StrokeCtx.MiterLimit, strokeAdjust, true);
 			PdfMatrix mInv = new PdfMatrix(pattern.Matrix);
 			mInv.Invert();
 			bbox = mInv.TransformRectangle(bbox[0], bbox[1], bbox[2], bbox[3]);
@@ -1088,8 +1088,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private BoundingBox ComputeGlyphBounds(PdfContentStreamContainer container, PdfStream contentStream, PdfMatrix matrix)
 		{
 
-			NetworkConverter streamParser = new NetworkConverter(matrix);
-			PcitureTree renderData = new PcitureTree(new Dictionary<long, object>(), -1, (List<PdfRenderingError>)null)
+			PaintedBoundsCollector streamParser = new PaintedBoundsCollector(matrix);
+			RenderingContentParser renderData = new RenderingContentParser(new Dictionary<long, object>(), -1, (List<PdfRenderingError>)null)
 			{
 				Context = container
 			};

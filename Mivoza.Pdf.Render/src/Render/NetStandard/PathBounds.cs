@@ -8,9 +8,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Device-space bounds of a path for fill or stroke, used to size groups, pattern areas and
 	/// the painted region of a page.
 	/// </summary>
-	internal class DatabaseService
+	internal class PathBounds
 	{
-		DatabaseService() { }
+		PathBounds() { }
 
 		/// <summary>
 		/// Returns x1, y1, x2, y2 of the path under matrix. For a stroke the box grows by half the

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// keeps the same order: run the base step, hand rootSession and the stored settings to
 	/// tileRenderer.NavigateMemory, then reset rootSession to variableToken.
 	/// </summary>
-	internal class ReferenceScope : PaneService
+	internal class TileRenderListBuilder : RenderListBuilder
 	{
 		// Fields
 		private PdfRendererSettings settings;
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private PdfTileRenderer tileRenderer;
 
 		// Methods
-		internal ReferenceScope(PdfTileRenderer tileRenderer, PdfRendererSettings settings)
+		internal TileRenderListBuilder(PdfTileRenderer tileRenderer, PdfRendererSettings settings)
 		{
 			this.tileRenderer = tileRenderer;
 			this.settings = settings;
