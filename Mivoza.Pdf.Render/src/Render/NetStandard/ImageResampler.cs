@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else
 			{
-				PaneQueue accumulate = null;
+				SampleAccumulator accumulate = null;
 				// Ring buffer holds windowRows horizontally filtered rows of rowLength ints; the
 				// size check keeps rowLength * windowRows from overflowing int.
 				rowLength = horizontal.SaveToolbar * source.BuildControl;
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 							accumulate = AccumulateFourChannels;
 							break;
 						default:
-							accumulate = new PaneQueue(AccumulateChannels);
+							accumulate = new SampleAccumulator(AccumulateChannels);
 
 							break;
 					}

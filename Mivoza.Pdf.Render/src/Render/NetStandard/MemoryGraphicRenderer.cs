@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				colorBuffer[3] = (byte)(node.Alpha * 255);
 				if (this.currentSurface.Type == PdfRenderingSurfaceType.Gray8 || this.currentSurface.BuildControl == 2)
 				{
-					colorBuffer[0] = DeploymentInfo.AllocateCommand(colorBuffer, 0);
+					colorBuffer[0] = ColorSpaceConverter.AllocateCommand(colorBuffer, 0);
 					colorBuffer[1] = (byte)(node.Alpha * 255);
 				}
 
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				colorBuffer[3] = (byte)(node.Alpha * 255);
 				if (currentSurface.Type == PdfRenderingSurfaceType.Gray8 || currentSurface.BuildControl == 2)
 				{
-					colorBuffer[0] = DeploymentInfo.AllocateCommand(colorBuffer, 0);
+					colorBuffer[0] = ColorSpaceConverter.AllocateCommand(colorBuffer, 0);
 					colorBuffer[1] = (byte)(node.Alpha * 255);
 				}
 
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						// The offscreen drawing is composited back onto the saved surface through
 						// the coverage mask, and only then does the saved surface become current
 						// again.
-						FunctionSettings.ResolveMemory(devClip, targetSurface, clipMask);
+						SurfaceCompositor.ResolveMemory(devClip, targetSurface, clipMask);
 						this.currentSurface = devClip;
 					}
 				}
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				colorBuffer[3] = 255;
 				if (shadingSurface.Type == PdfRenderingSurfaceType.Gray8 || shadingSurface.BuildControl == 2)
 				{
-					colorBuffer[0] = DeploymentInfo.AllocateCommand(colorBuffer, 0);
+					colorBuffer[0] = ColorSpaceConverter.AllocateCommand(colorBuffer, 0);
 					colorBuffer[1] = 255;
 				}
 				for (int y = this.clipBounds.Y1; y < this.clipBounds.Y2; y++)
@@ -376,9 +376,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 			}
 
-			BitmapEditor.NavigateMemory(shading, renderingMatrix, shadingSurface, shadingBBox);
+			MeshShadingPainter.NavigateMemory(shading, renderingMatrix, shadingSurface, shadingBBox);
 			if (node.Alpha < 1)
-				FunctionSettings.ToggleToolbox(this.currentSurface, shadingSurface, (int)(node.Alpha * 255), colorBuffer);
+				SurfaceCompositor.ToggleToolbox(this.currentSurface, shadingSurface, (int)(node.Alpha * 255), colorBuffer);
 
 			if (isGroupFallBack)
 				EndGroup(node.SoftMask, node.BlendMode);
@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double[] imageBBox = renderingMatrix.TransformRectangle(0, 0, 1, 1);
 
 			BeginGroup(imageBBox, node.SoftMask, node.BlendMode);
-			StoreDesigner.ListDevice(img, this.currentSurface, clipBounds, imageMatrix, null, 0, (int)(node.Alpha * 255.0));
+			ImageDrawer.ListDevice(img, this.currentSurface, clipBounds, imageMatrix, null, 0, (int)(node.Alpha * 255.0));
 			EndGroup(node.SoftMask, node.BlendMode);
 		}
 
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			toggle.RemoveConfig = new SingleChannelRenderingSurface(clipBBox.X1, clipBBox.Y1, clipBBox.X2 - clipBBox.X1, clipBBox.Y2 - clipBBox.Y1);
 			PdfRenderingSurface devCtx = this.currentSurface.CreateCompatibleSurface(clipBBox.X1, clipBBox.Y1, clipBBox.X2 - clipBBox.X1, clipBBox.Y2 - clipBBox.Y1);
 			// The mask image is written at full alpha into the coverage surface.
-			StoreDesigner.ListDevice(imgMask, toggle.RemoveConfig, toggle.RemoveConfig.Bounds, imageMatrix, null, 0, 0xff);
+			ImageDrawer.ListDevice(imgMask, toggle.RemoveConfig, toggle.RemoveConfig.Bounds, imageMatrix, null, 0, 0xff);
 
 			toggle.DetachDatabase = this.clipBounds;
 			toggle.HideOptions = this.currentSurface;
@@ -554,11 +554,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.colorBuffer[3] = (byte)(node.Alpha * 255);
 			if (this.currentSurface.Type == PdfRenderingSurfaceType.Gray8 || this.currentSurface.ColorSpace.Type == PdfColorSpaceType.ImageMask)
 			{
-				this.colorBuffer[0] = DeploymentInfo.AllocateCommand(this.colorBuffer, 0);
+				this.colorBuffer[0] = ColorSpaceConverter.AllocateCommand(this.colorBuffer, 0);
 				this.colorBuffer[1] = (byte)(node.Alpha * 255);
 			}
 
-			StoreDesigner.ListDevice(img, this.currentSurface, currentSurface.Bounds, imageMatrix, this.colorBuffer, 0, (int)(node.Alpha * 255.0));
+			ImageDrawer.ListDevice(img, this.currentSurface, currentSurface.Bounds, imageMatrix, this.colorBuffer, 0, (int)(node.Alpha * 255.0));
 			EndGroup(node.SoftMask, node.BlendMode);
 		}
 
@@ -588,11 +588,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.colorBuffer[3] = (byte)(renderNode.Alpha * 255);
 			if (this.currentSurface.Type == PdfRenderingSurfaceType.Gray8 || this.currentSurface.ColorSpace.Type == PdfColorSpaceType.ImageMask)
 			{
-				this.colorBuffer[0] = DeploymentInfo.AllocateCommand(this.colorBuffer, 0);
+				this.colorBuffer[0] = ColorSpaceConverter.AllocateCommand(this.colorBuffer, 0);
 				this.colorBuffer[1] = (byte)(renderNode.Alpha * 255);
 			}
 
-			StoreDesigner.ListDevice(inlineImage, this.currentSurface, this.currentSurface.Bounds, transform, this.colorBuffer, 0, (int)(renderNode.Alpha * 255.0));
+			ImageDrawer.ListDevice(inlineImage, this.currentSurface, this.currentSurface.Bounds, transform, this.colorBuffer, 0, (int)(renderNode.Alpha * 255.0));
 			EndGroup(renderNode.SoftMask, renderNode.BlendMode);
 		}
 
@@ -741,7 +741,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// inclusive, so a tile that only touches an edge is still composited.
 					if (im.Bounds.Y2 >= surfaceBBox.Y1 && im.Bounds.Y1 <= surfaceBBox.Y2 && im.Bounds.X2 >= surfaceBBox.X1 && im.Bounds.X1 <= surfaceBBox.X2)
 					{
-						FunctionSettings.BatchBuildMenu(this.currentSurface, im, (int)(node.Alpha * 255.0 + 0.5), surfaceBBox, colorBuffer);
+						SurfaceCompositor.BatchBuildMenu(this.currentSurface, im, (int)(node.Alpha * 255.0 + 0.5), surfaceBBox, colorBuffer);
 					}
 				}
 			}
@@ -767,7 +767,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (renderingColorSpace == null)
 					renderingColorSpace = new PdfGrayColorSpace();
 				double[] backdropColor = new double[1];
-				DeploymentInfo.InsertGroup(renderingColorSpace, softMask.BackdropColor, 0, new PdfGrayColorSpace(), backdropColor, 0);
+				ColorSpaceConverter.InsertGroup(renderingColorSpace, softMask.BackdropColor, 0, new PdfGrayColorSpace(), backdropColor, 0);
 				// Luminosity masks start from the backdrop colour converted to gray, rounded to
 				// 0..255. For example, 0.5 gives 128.
 				maskSurface.Clear((int)(backdropColor[0] * 255.0 + 0.5));
@@ -905,7 +905,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 							this.clipBounds = toggle.DetachDatabase;
 							this.currentSurface = toggle.HideOptions;
 
-							FunctionSettings.ListDevice(this.currentSurface, targetSurface, (int)(targetSurface.Alpha * 255.0 + 0.5), colorBuffer, blendMode);
+							SurfaceCompositor.ListDevice(this.currentSurface, targetSurface, (int)(targetSurface.Alpha * 255.0 + 0.5), colorBuffer, blendMode);
 						}
 					}
 				}
@@ -959,7 +959,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					this.clipBounds = toggle.DetachDatabase;
 					this.currentSurface = toggle.HideOptions;
 
-					FunctionSettings.ToggleToolbox(this.currentSurface, targetSurface, (int)(targetSurface.Alpha * 255.0 + 0.5), colorBuffer);
+					SurfaceCompositor.ToggleToolbox(this.currentSurface, targetSurface, (int)(targetSurface.Alpha * 255.0 + 0.5), colorBuffer);
 				}
 			}
 		}
@@ -978,7 +978,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				this.colorBuffer[3] = (byte)(node.Alpha * 255);
 				if (this.currentSurface.Type == PdfRenderingSurfaceType.Gray8)
 				{
-					this.colorBuffer[0] = DeploymentInfo.AllocateCommand(this.colorBuffer, 0);
+					this.colorBuffer[0] = ColorSpaceConverter.AllocateCommand(this.colorBuffer, 0);
 					this.colorBuffer[1] = (byte)(node.Alpha * 255);
 				}
 
@@ -995,7 +995,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					y = (int)Math.Floor(transform.TY);
 
 					if (glyphs[i].BitmapGlyph != null)
-						FunctionSettings.DisconnectSelection(this.currentSurface, glyphs[i].BitmapGlyph, x, y, this.colorBuffer);
+						SurfaceCompositor.DisconnectSelection(this.currentSurface, glyphs[i].BitmapGlyph, x, y, this.colorBuffer);
 				}
 			}
 		}

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		
 		// Fields
 		private int support;
-		private SelectionSet filter;
+		private FilterCurve filter;
 		private static ResampleFilter triangle;
 		private static ResampleFilter box;
 		private static ResampleFilter hermite;
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal SelectionSet InsertGroup
+		internal FilterCurve InsertGroup
 		{
 			get
 			{
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// Created on first access and reused afterwards.
 				if (triangle == null)
 				{
-					triangle = new ResampleFilter(1, new SelectionSet(Triangle));
+					triangle = new ResampleFilter(1, new FilterCurve(Triangle));
 				}
 				return triangle;
 			}
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (box == null)
 				{
-					box = new ResampleFilter(1, new SelectionSet(Box));
+					box = new ResampleFilter(1, new FilterCurve(Box));
 				}
 				return box;
 			}
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (hermite == null)
 				{
-					hermite = new ResampleFilter(1, new SelectionSet(Hermite));
+					hermite = new ResampleFilter(1, new FilterCurve(Hermite));
 				}
 				return hermite;
 			}
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (lanczos2 == null)
 				{
-					lanczos2 = new ResampleFilter(2, new SelectionSet(Lanczos2));
+					lanczos2 = new ResampleFilter(2, new FilterCurve(Lanczos2));
 				}
 				return lanczos2;
 			}
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (lanczos3 == null)
 				{
-					lanczos3 = new ResampleFilter(3, new SelectionSet(Lanczos3));
+					lanczos3 = new ResampleFilter(3, new FilterCurve(Lanczos3));
 				}
 				return lanczos3;
 			}
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (mitchell == null)
 				{
-					mitchell = new ResampleFilter(2, new SelectionSet(Mitchell));
+					mitchell = new ResampleFilter(2, new FilterCurve(Mitchell));
 				}
 				return mitchell;
 			}
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		
 		// Methods
-		internal  ResampleFilter(int support, SelectionSet filter)
+		internal  ResampleFilter(int support, FilterCurve filter)
 		{
 			this.support = support;
 			this.filter = filter;

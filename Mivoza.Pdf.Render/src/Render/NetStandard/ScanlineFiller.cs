@@ -237,12 +237,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             // alpha mask.
             if (color != null)
             {
-                FunctionSettings.ConnectRegistry(surface, x, cy, bitmap, offset,
+                SurfaceCompositor.ConnectRegistry(surface, x, cy, bitmap, offset,
                     surface.BuildControl, width, color);
             }
             else
             {
-                FunctionSettings.SaveToolbar(surface, x, cy, bitmap, offset, 1, width, 255, scanLine);
+                SurfaceCompositor.SaveToolbar(surface, x, cy, bitmap, offset, 1, width, 255, scanLine);
             }
         }
     }

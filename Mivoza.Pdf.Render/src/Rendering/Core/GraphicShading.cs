@@ -704,7 +704,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		{
 			bool hasNext;
 			bool isInit = false;
-			double[][] editors = BitmapEditor.JoinProcess<double>(4, userDataLength);
+			double[][] editors = MeshShadingPainter.JoinProcess<double>(4, userDataLength);
 			int term, index, i;
 			DialogStream[] prev = new DialogStream[3 * 4];
 
@@ -733,7 +733,7 @@ namespace Mivoza.Pdf.Rendering.Core
 				args[i] = new DialogStream();
 			}
 
-			double[][] item = BitmapEditor.JoinProcess<double>(4, userDataLength);
+			double[][] item = MeshShadingPainter.JoinProcess<double>(4, userDataLength);
 
 			while (!stream.NoMoreData)
 			{
@@ -830,7 +830,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		{
 			bool hasNext;
 			bool isInit = false;
-			double[][] editors = BitmapEditor.JoinProcess<double>(4, userDataLength);
+			double[][] editors = MeshShadingPainter.JoinProcess<double>(4, userDataLength);
 			int term, index, i;
 			DialogStream[] prev = new DialogStream[4 * 4];
 
@@ -859,7 +859,7 @@ namespace Mivoza.Pdf.Rendering.Core
 				args[i] = new DialogStream();
 			}
 
-			double[][] item = BitmapEditor.JoinProcess<double>(4, userDataLength);
+			double[][] item = MeshShadingPainter.JoinProcess<double>(4, userDataLength);
 
 			while (!stream.NoMoreData)
 			{

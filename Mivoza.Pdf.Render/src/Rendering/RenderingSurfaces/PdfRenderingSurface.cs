@@ -64,33 +64,33 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// <summary>
         /// Pixel format of the surface
         /// </summary>
-        internal EmulatorSerializer OpenDialog
+        internal PixelFormatKind OpenDialog
         {
             get
             {
                 // Surface types not listed below throw NotImplementedException rather than falling
                 // back to this default.
-                EmulatorSerializer pfType = EmulatorSerializer.cy1;
+                PixelFormatKind pfType = PixelFormatKind.cy1;
 
                 switch (type)
                 {
                     case PdfRenderingSurfaceType.ArgbInt:
                     case PdfRenderingSurfaceType.RgbaInt:
                     case PdfRenderingSurfaceType.BgraInt:
-                        pfType = EmulatorSerializer.rad;
+                        pfType = PixelFormatKind.rad;
                         break;
 
                     case PdfRenderingSurfaceType.ArgbByte:
                     case PdfRenderingSurfaceType.RgbaByte:
                     case PdfRenderingSurfaceType.BgraByte:
-                        pfType = EmulatorSerializer.cx1;
+                        pfType = PixelFormatKind.cx1;
                         break;
 
                     case PdfRenderingSurfaceType.RgbByte:
                     case PdfRenderingSurfaceType.BgrByte:
                     case PdfRenderingSurfaceType.Gray8:
                     case PdfRenderingSurfaceType.BlackWhite:
-                        pfType = EmulatorSerializer.cy1;
+                        pfType = PixelFormatKind.cy1;
                         break;
 
                     default:

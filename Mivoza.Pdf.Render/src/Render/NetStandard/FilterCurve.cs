@@ -3,5 +3,5 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Maps one double to another double.
 	/// </summary>
-	internal delegate double SelectionSet(double d);
+	internal delegate double FilterCurve(double d);
 }

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal class BitmapEditor
+    internal class MeshShadingPainter
     {
 
         private const int ExtendDistance = 32000;
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 for (i = 0; i < 256; i++)
                 {
-                    DeploymentInfo.InsertGroup(shading.ColorSpace, shading.Function[i], 0, targetSurface.ColorSpace, components, 0);
+                    ColorSpaceConverter.InsertGroup(shading.ColorSpace, shading.Function[i], 0, targetSurface.ColorSpace, components, 0);
                     for (j = 0; j < targetSurface.ColorSpace.ColorComponentCount; j++)
                     {
                         functionLut[i][j] = (byte)(components[j] * 255);
@@ -96,16 +96,16 @@ namespace Mivoza.Pdf.Render.NetStandard
                         i = 0;
                         surface.GetPixel(x - surface.X, y - surface.Y, source, 0);
                         int index = source[0];
-                        int alpha = PluginStack.SaveToolbar(source[1], functionLut[index][patternSurface.BuildControl - 1]);
+                        int alpha = ColorMath.SaveToolbar(source[1], functionLut[index][patternSurface.BuildControl - 1]);
                         for (j = 0; j < patternSurface.BuildControl - 1; j++)
                         {
-                            target[i++] = (byte)PluginStack.SaveToolbar(functionLut[index][j], alpha);
+                            target[i++] = (byte)ColorMath.SaveToolbar(functionLut[index][j], alpha);
                         }
                         target[i] = (byte)alpha;
                         patternSurface.SetPixel(x - patternSurface.Bounds.X1, y - patternSurface.Bounds.Y1, target, 0);
                     }
                 }
-                FunctionSettings.ToggleToolbox(targetSurface, patternSurface, 255, receiver);
+                SurfaceCompositor.ToggleToolbox(targetSurface, patternSurface, 255, receiver);
             }
         }
 
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (shading.UseFunction == false)
                     {
-                        DeploymentInfo.InsertGroup(shading.ColorSpace, mesh, index, surface.ColorSpace, data[k], 2);
+                        ColorSpaceConverter.InsertGroup(shading.ColorSpace, mesh, index, surface.ColorSpace, data[k], 2);
                         for (j = 0; j < surface.ColorSpace.ColorComponentCount; j++)
                         {
                             data[k][j + 2] *= 255;

@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
-	internal sealed class DockingPaneProvider
+	internal sealed class Fnv1aHash
 	{
 		/// <summary>
 		/// 32-bit FNV-1a hash over UTF-16 code units; null and empty strings give 0 and the offset

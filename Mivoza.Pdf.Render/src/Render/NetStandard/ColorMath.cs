@@ -5,9 +5,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Integer color arithmetic used by the blend modes.
 	/// </summary>
-	internal class PluginStack
+	internal class ColorMath
 	{
-		public PluginStack()
+		public ColorMath()
 		{
 		}
 

@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Names three values: rad, cx1 and cy1.
 	/// </summary>
-	internal enum EmulatorSerializer
+	internal enum PixelFormatKind
 	{
 		rad,
 		cx1,
