@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// <summary>
         /// Pixel format of the surface
         /// </summary>
-        internal PixelFormatKind OpenDialog
+        internal PixelFormatKind PixelFormat
         {
             get
             {
