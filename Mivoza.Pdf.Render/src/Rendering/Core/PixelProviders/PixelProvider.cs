@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Rendering.Core.PixelProviders
                     break;
 
                 case PdfColorSpaceType.Separation:
-                    pixelReader = new OutlineList(image);
+                    pixelReader = new SeparationPixelProvider(image);
                     break;
 
                 case PdfColorSpaceType.DeviceN:

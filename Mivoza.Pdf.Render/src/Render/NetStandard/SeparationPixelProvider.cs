@@ -7,11 +7,11 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Reads a Separation image: one tint byte per pixel, like DeviceNPixelProvider with a single
     /// component.
     /// </summary>
-    internal class OutlineList : PixelProvider
+    internal class SeparationPixelProvider : PixelProvider
     {
         private double[] mTint;
 
-        internal OutlineList(PdfVisualImage image)
+        internal SeparationPixelProvider(PdfVisualImage image)
             : base(image)
         {
             mTint = new double[1];
