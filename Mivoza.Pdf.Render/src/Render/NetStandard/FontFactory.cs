@@ -932,7 +932,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // is ignored, and the program's own defaults are kept.
                 if (fontMatrix.Length == 6)
                 {
-                    var values = ImageOptions.DisconnectSelection(fontMatrix);
+                    var values = CosNumberArray.ToDoubles(fontMatrix);
                     type3Font.JoinEditor = new PdfMatrix(values[0], values[1], values[2], values[3], values[4], values[5]);
                 }
             }
@@ -943,7 +943,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 if (fontBBox.Length == 4)
                 {
-                    var box = ImageOptions.DisconnectSelection(fontBBox);
+                    var box = CosNumberArray.ToDoubles(fontBBox);
                     type3Font.HideStub = box;
                 }
             }

@@ -650,7 +650,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             PdfCosArray boundingBoxArray = xobject[PdfNames.BBox] as PdfCosArray;
             if (boundingBoxArray != null)
             {
-                double[] bBox = ImageOptions.DisconnectSelection(boundingBoxArray);
+                double[] bBox = CosNumberArray.ToDoubles(boundingBoxArray);
 
                 // This BBox value pair marks an empty box, with the lower-left greater than the
                 // upper-right, so the form draws nothing and is skipped before any group is
@@ -755,7 +755,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             if (graphicsState.UnregisterActivity != null)
             {
-                double[] maskboundingBox = ImageOptions.DisconnectSelection(graphicsState.UnregisterActivity.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
+                double[] maskboundingBox = CosNumberArray.ToDoubles(graphicsState.UnregisterActivity.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
 
                 PdfMatrix maskAppearanceCTM = new PdfMatrix(graphicsState.CTM);
 
@@ -887,7 +887,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 PdfCosArray matrixArray = cosObject[PdfNames.Matrix] as PdfCosArray;
                 if (matrixArray != null)
                 {
-                    matrix = ImageOptions.DisconnectSelection(matrixArray);
+                    matrix = CosNumberArray.ToDoubles(matrixArray);
                 }
 
                 tilingPattern.Matrix = new PdfMatrix(matrix[0], matrix[1], matrix[2], matrix[3], matrix[4], matrix[5]);
@@ -898,7 +898,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 PdfCosArray boundingBoxArray = cosObject[PdfNames.BBox] as PdfCosArray;
                 if (boundingBoxArray != null)
                 {
-                    double[] bBox = ImageOptions.DisconnectSelection(boundingBoxArray);
+                    double[] bBox = CosNumberArray.ToDoubles(boundingBoxArray);
 
                     if (bBox.Length >= 4)
                     {

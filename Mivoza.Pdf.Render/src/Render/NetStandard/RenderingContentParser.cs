@@ -521,7 +521,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				PdfGraphicsState currState = this.graphicsState.Peek();
 				currState.DashPhase = doubleOperands[1];
 				// An absent or non-array dash operand is passed on as null.
-				currState.DashPattern = ImageOptions.DisconnectSelection(objectOperands[0] as PdfCosArray);
+				currState.DashPattern = CosNumberArray.ToDoubles(objectOperands[0] as PdfCosArray);
 			}
 			else if (op == PdfContentStreamOperatorType.Stroke)
 			{
@@ -1127,7 +1127,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					if (matrixArray != null)
 					{
-						double[] matrixValues = ImageOptions.DisconnectSelection(matrixArray);
+						double[] matrixValues = CosNumberArray.ToDoubles(matrixArray);
 						// The pattern Matrix array must hold at least six numbers in the order a,
 						// b, c, d, e, f.
 						matrix = new PdfMatrix(matrixValues[0], matrixValues[1], matrixValues[2], matrixValues[3], matrixValues[4], matrixValues[5]);

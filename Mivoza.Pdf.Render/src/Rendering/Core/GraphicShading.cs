@@ -243,13 +243,13 @@ namespace Mivoza.Pdf.Rendering.Core
 			if (background != null)
 			{
 				shading.UseBackground = true;
-				shading.Background = ImageOptions.DisconnectSelection(background);
+				shading.Background = CosNumberArray.ToDoubles(background);
 			}
 
 			PdfCosArray bbox = dictionary[PdfNames.BBox] as PdfCosArray;
 			if (bbox != null)
 			{
-				shading.Bbox = ImageOptions.DisconnectSelection(bbox);
+				shading.Bbox = CosNumberArray.ToDoubles(bbox);
 			}
 
 			PdfCosDictionary function = dictionary[PdfNames.Function] as PdfCosDictionary;
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (domain.Length == 4)
 				{
-					var domainValues = ImageOptions.DisconnectSelection(domain);
+					var domainValues = CosNumberArray.ToDoubles(domain);
 					i = domainValues[0];
 					k = domainValues[1];
 					j = domainValues[2];
@@ -367,7 +367,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (matrix.Length == 6)
 				{
-					var matrixValues = ImageOptions.DisconnectSelection(matrix);
+					var matrixValues = CosNumberArray.ToDoubles(matrix);
 					transform = new PdfMatrix(matrixValues[0], matrixValues[1], matrixValues[2], matrixValues[3], matrixValues[4], matrixValues[5]);
 				}
 			}
@@ -427,7 +427,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (coords.Length == 4)
 				{
-					var coordsArray = ImageOptions.DisconnectSelection(coords);
+					var coordsArray = CosNumberArray.ToDoubles(coords);
 					x0 = coordsArray[0];
 					y0 = coordsArray[1];
 					x1 = coordsArray[2];
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (domain.Length == 2)
 				{
-					var domainValues = ImageOptions.DisconnectSelection(domain);
+					var domainValues = CosNumberArray.ToDoubles(domain);
 					t0 = domainValues[0];
 					t1 = domainValues[1];
 				}
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (coords.Length == 6)
 				{
-					var coordsArray = ImageOptions.DisconnectSelection(coords);
+					var coordsArray = CosNumberArray.ToDoubles(coords);
 					x0 = coordsArray[0];
 					y0 = coordsArray[1];
 					r0 = coordsArray[2];
@@ -519,7 +519,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (domain.Length == 2)
 				{
-					var domainValues = ImageOptions.DisconnectSelection(domain);
+					var domainValues = CosNumberArray.ToDoubles(domain);
 					t0 = domainValues[0];
 					t1 = domainValues[1];
 				}
@@ -1045,7 +1045,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 			if (decode != null && decode.Length >= 6)
 			{
-				var bitsValues = ImageOptions.DisconnectSelection(decode);
+				var bitsValues = CosNumberArray.ToDoubles(decode);
 
 				decodeLength = (bitsValues.Length - 4) / 2;
 

@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Rendering.Core
 				PdfCosArray cosBC = cosDictionary[PdfNames.BC] as PdfCosArray;
 				if (cosBC != null)
 				{
-					softMask.BackdropColor = ImageOptions.DisconnectSelection(cosBC);
+					softMask.BackdropColor = CosNumberArray.ToDoubles(cosBC);
 				}
 				else
 				{

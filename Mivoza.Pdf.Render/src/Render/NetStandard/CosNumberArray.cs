@@ -6,9 +6,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Reads a COS array of numbers (matrix, bounding box, domain, decode, dash array) as
     /// doubles; an entry that is not a number reads as 0.
     /// </summary>
-    internal static class ImageOptions
+    internal static class CosNumberArray
     {
-        internal static double[] DisconnectSelection(PdfCosArray array)
+        internal static double[] ToDoubles(PdfCosArray array)
         {
             double[] values = new double[array.Length];
             for (int i = 0; i < values.Length; i++)
