@@ -374,15 +374,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				return;
 			}
-			BuilderCollection[] array = new BuilderCollection[3]
+			RgbMeshVertex[] array = new RgbMeshVertex[3]
 			{
-				new BuilderCollection(),
-				new BuilderCollection(),
-				new BuilderCollection()
+				new RgbMeshVertex(),
+				new RgbMeshVertex(),
+				new RgbMeshVertex()
 			};
 			while (!conditionQueue.SortTextFile)
 			{
-				BuilderCollection vertex = new BuilderCollection();
+				RgbMeshVertex vertex = new RgbMeshVertex();
 				int num = conditionQueue.AttachStub(vertex, mtx);
 				if (num == 0)
 				{
@@ -424,14 +424,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				int total = num * 2;
 				// Grows on demand instead of allocating from an untrusted count up front.
-				BuilderCollection[] array = new BuilderCollection[Math.Min(total, 1024)];
+				RgbMeshVertex[] array = new RgbMeshVertex[Math.Min(total, 1024)];
 				for (int i = 0; i < total; i++)
 				{
 					if (i == array.Length)
 					{
 						Array.Resize(ref array, (int)Math.Min((long)array.Length * 2, total));
 					}
-					array[i] = new BuilderCollection();
+					array[i] = new RgbMeshVertex();
 					if (i < num && !conditionQueue.HideServer(array, i, 1, mtx))
 					{
 						return;
@@ -448,7 +448,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 						break;
 					}
-					BuilderCollection[] array2 = new BuilderCollection[3];
+					RgbMeshVertex[] array2 = new RgbMeshVertex[3];
 					for (int j = 1; j < num; j++)
 					{
 						array2[0] = array[num3 + j];
@@ -492,7 +492,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Scanline-fills a triangle, interpolating RGB linearly along its edges and then across
 		/// each span.
 		/// </summary>
-		private static void JoinProcess(PdfRenderingSurface dst, int fillAlpha, BuilderCollection[] triangle)
+		private static void JoinProcess(PdfRenderingSurface dst, int fillAlpha, RgbMeshVertex[] triangle)
 		{
 			double y = triangle[0].y;
 			double num = triangle[0].y;
@@ -555,8 +555,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 				int num8 = 0;
 				for (int k = 0; k < 3; k++)
 				{
-					BuilderCollection vertex = triangle[k];
-					BuilderCollection vertex2 = triangle[(k + 1) % 3];
+					RgbMeshVertex vertex = triangle[k];
+					RgbMeshVertex vertex2 = triangle[(k + 1) % 3];
 					if (SaveToolbar(j, vertex.x, vertex.y, vertex2.x, vertex2.y, ref array2[num8]))
 					{
 						array3[num8] = vertex.r + (vertex2.r - vertex.r) * (double)(j - vertex.y) / (vertex2.y - vertex.y);

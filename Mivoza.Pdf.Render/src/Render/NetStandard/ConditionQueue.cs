@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Reads one free-form vertex, flag first, and returns that flag.
 		/// </summary>
-		internal int AttachStub(BuilderCollection p, PdfMatrix matrix)
+		internal int AttachStub(RgbMeshVertex p, PdfMatrix matrix)
 		{
 			int result = ProcessFlag();
 			ProcessCoords(ref p.x, ref p.y);
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Fills patch[startVertex..startVertex+nVertices) with flagless vertices; returns false if
 		/// data runs out first, leaving the remaining entries untouched.
 		/// </summary>
-		internal bool HideServer(BuilderCollection[] patch, int startVertex, int nVertices, PdfMatrix matrix)
+		internal bool HideServer(RgbMeshVertex[] patch, int startVertex, int nVertices, PdfMatrix matrix)
 		{
 			for (int i = startVertex; i < startVertex + nVertices; i++)
 			{

@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		private static void BuildFunctionMesh(PdfCosDictionary dictionary, GraphicShading shading)
 		{
 			double i, j, k, l;
-			FormEditor[] args = new FormEditor[] { new FormEditor(), new FormEditor(), new FormEditor(), new FormEditor() };
+			MeshVertex[] args = new MeshVertex[] { new MeshVertex(), new MeshVertex(), new MeshVertex(), new MeshVertex() };
 			i = j = 0;
 			k = l = 1;
 
@@ -470,13 +470,13 @@ namespace Mivoza.Pdf.Rendering.Core
 			shading.Extend[0] = extend0;
 			shading.Extend[1] = extend1;
 
-			FormEditor p0 = new FormEditor();
+			MeshVertex p0 = new MeshVertex();
 			p0.variableToken = x0;
 			p0.rootSession = y0;
 			p0.userDataLength[0] = 0;
 			AddVertex(shading, p0);
 
-			FormEditor p1 = new FormEditor();
+			MeshVertex p1 = new MeshVertex();
 			p1.variableToken = x1;
 			p1.rootSession = y1;
 			p1.userDataLength[0] = 0;
@@ -544,13 +544,13 @@ namespace Mivoza.Pdf.Rendering.Core
 			shading.Extend[0] = extend0;
 			shading.Extend[1] = extend1;
 
-			FormEditor p0 = new FormEditor();
+			MeshVertex p0 = new MeshVertex();
 			p0.variableToken = x0;
 			p0.rootSession = y0;
 			p0.userDataLength[0] = r0;
 			AddVertex(shading, p0);
 
-			FormEditor p1 = new FormEditor();
+			MeshVertex p1 = new MeshVertex();
 			p1.variableToken = x1;
 			p1.rootSession = y1;
 			p1.userDataLength[0] = r1;
@@ -560,7 +560,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		internal static void Uncheck(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
 		{
 			int term, edgeFlag, index;
-			ContextTree bits = FormatBookmark(dictionary);
+			MeshShadingParameters bits = FormatBookmark(dictionary);
 
 			if (functionList.Count > 0)
 			{
@@ -572,15 +572,15 @@ namespace Mivoza.Pdf.Rendering.Core
 				term = shading.ColorSpace.ColorComponentCount;
 			}
 
-			FormEditor p0 = new FormEditor();
-			FormEditor p1 = new FormEditor();
-			FormEditor p2 = new FormEditor();
-			FormEditor p3 = new FormEditor();
+			MeshVertex p0 = new MeshVertex();
+			MeshVertex p1 = new MeshVertex();
+			MeshVertex p2 = new MeshVertex();
+			MeshVertex p3 = new MeshVertex();
 			BitStreamReader stream = new BitStreamReader(decodedStream);
 
 			while (!stream.NoMoreData)
 			{
-				p3 = new FormEditor();
+				p3 = new MeshVertex();
 				edgeFlag = stream.ReadBits(bits.rootSession);
 				p3.variableToken = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
 				p3.rootSession = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		internal static void ListDevice(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
 		{
 			int term, index, i;
-			ContextTree bits = FormatBookmark(dictionary);
+			MeshShadingParameters bits = FormatBookmark(dictionary);
 
 			if (functionList.Count > 0)
 			{
@@ -659,13 +659,13 @@ namespace Mivoza.Pdf.Rendering.Core
 				}
 			}
 
-			FormEditor[] cbuf = new FormEditor[bits.variableToken];
-			FormEditor[] lbuf = new FormEditor[bits.variableToken];
+			MeshVertex[] cbuf = new MeshVertex[bits.variableToken];
+			MeshVertex[] lbuf = new MeshVertex[bits.variableToken];
 
 			for (index = 0; index < bits.variableToken; index++)
 			{
-				cbuf[index] = new FormEditor();
-				lbuf[index] = new FormEditor();
+				cbuf[index] = new MeshVertex();
+				lbuf[index] = new MeshVertex();
 			}
 
 			bool flag = true;
@@ -693,7 +693,7 @@ namespace Mivoza.Pdf.Rendering.Core
 				}
 
 				// swap
-				FormEditor[] tmpBuf = lbuf;
+				MeshVertex[] tmpBuf = lbuf;
 				lbuf = cbuf;
 				cbuf = tmpBuf;
 				flag = false;
@@ -706,14 +706,14 @@ namespace Mivoza.Pdf.Rendering.Core
 			bool isInit = false;
 			double[][] editors = MeshShadingPainter.JoinProcess<double>(4, userDataLength);
 			int term, index, i;
-			DialogStream[] prev = new DialogStream[3 * 4];
+			PatchControlPoint[] prev = new PatchControlPoint[3 * 4];
 
 			for (i=0; i < prev.Length; i++)
 			{
-				prev[i] = new DialogStream();
+				prev[i] = new PatchControlPoint();
 			}
 
-			ContextTree bits = FormatBookmark(dictionary);
+			MeshShadingParameters bits = FormatBookmark(dictionary);
 
 			if (functionList.Count > 0)
 			{
@@ -726,11 +726,11 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 
 			BitStreamReader stream = new BitStreamReader(decodedStream);
-			DialogStream[] args = new DialogStream[3 * 4];
+			PatchControlPoint[] args = new PatchControlPoint[3 * 4];
 
 			for (i = 0; i < args.Length; i++)
 			{
-				args[i] = new DialogStream();
+				args[i] = new PatchControlPoint();
 			}
 
 			double[][] item = MeshShadingPainter.JoinProcess<double>(4, userDataLength);
@@ -804,7 +804,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				if (hasNext)
 				{
-					ReferenceQueue buf = OpenDialog(6, args);
+					TensorPatch buf = OpenDialog(6, args);
 
 					for (index = 0; index < 4; ++index)
 					{
@@ -814,7 +814,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 					for(index = 0;index < 12;index++)
 					{
-						prev[index] = new DialogStream { BatchBuildMenu = args[index].BatchBuildMenu, ConnectRegistry = args[index].ConnectRegistry };
+						prev[index] = new PatchControlPoint { BatchBuildMenu = args[index].BatchBuildMenu, ConnectRegistry = args[index].ConnectRegistry };
 					}
 
 					for (index = 0; index < 4; ++index)
@@ -832,14 +832,14 @@ namespace Mivoza.Pdf.Rendering.Core
 			bool isInit = false;
 			double[][] editors = MeshShadingPainter.JoinProcess<double>(4, userDataLength);
 			int term, index, i;
-			DialogStream[] prev = new DialogStream[4 * 4];
+			PatchControlPoint[] prev = new PatchControlPoint[4 * 4];
 
 			for (i = 0; i < prev.Length; i++)
 			{
-				prev[i] = new DialogStream();
+				prev[i] = new PatchControlPoint();
 			}
 
-			ContextTree bits = FormatBookmark(dictionary);
+			MeshShadingParameters bits = FormatBookmark(dictionary);
 
 			if (functionList.Count > 0)
 			{
@@ -852,11 +852,11 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 
 			BitStreamReader stream = new BitStreamReader(decodedStream);
-			DialogStream[] args = new DialogStream[4 * 4];
+			PatchControlPoint[] args = new PatchControlPoint[4 * 4];
 
 			for (i = 0; i < args.Length; i++)
 			{
-				args[i] = new DialogStream();
+				args[i] = new PatchControlPoint();
 			}
 
 			double[][] item = MeshShadingPainter.JoinProcess<double>(4, userDataLength);
@@ -930,7 +930,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				if (hasNext)
 				{
-					ReferenceQueue buf = OpenDialog(7, args);
+					TensorPatch buf = OpenDialog(7, args);
 
 					for (index = 0; index < 4; ++index)
 					{
@@ -940,7 +940,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 					for (index = 0; index < 16; index++)
 					{
-						prev[index] = new DialogStream { BatchBuildMenu = args[index].BatchBuildMenu, ConnectRegistry = args[index].ConnectRegistry };
+						prev[index] = new PatchControlPoint { BatchBuildMenu = args[index].BatchBuildMenu, ConnectRegistry = args[index].ConnectRegistry };
 					}
 
 					for (index = 0; index < 4; ++index)
@@ -952,20 +952,20 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		static void AddQuad(GraphicShading shading, FormEditor p0, FormEditor p1, FormEditor p2, FormEditor p3)
+		static void AddQuad(GraphicShading shading, MeshVertex p0, MeshVertex p1, MeshVertex p2, MeshVertex p3)
 		{
 			AddTriangle(shading, p0, p1, p3);
 			AddTriangle(shading, p1, p3, p2);
 		}
 
-		static void AddTriangle(GraphicShading shading, FormEditor p0, FormEditor p1, FormEditor p2)
+		static void AddTriangle(GraphicShading shading, MeshVertex p0, MeshVertex p1, MeshVertex p2)
 		{
 			AddVertex(shading, p0);
 			AddVertex(shading, p1);
 			AddVertex(shading, p2);
 		}
 
-		static void AddVertex(GraphicShading shading, FormEditor vertex)
+		static void AddVertex(GraphicShading shading, MeshVertex vertex)
 		{
 			int size = shading.UseFunction ? 1 : shading.ColorSpace.ColorComponentCount;
             shading.Mesh.Add(vertex.variableToken);
@@ -1024,11 +1024,11 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static ContextTree FormatBookmark(PdfCosDictionary dictionary)
+		internal static MeshShadingParameters FormatBookmark(PdfCosDictionary dictionary)
 		{
 			int i, decodeLength;
 
-			ContextTree bits = new ContextTree();
+			MeshShadingParameters bits = new MeshShadingParameters();
 			bits.generatorAvailable = bits.urlHandle = 0;
 			bits.captionHandle = bits.propStoreInstance = 1;
 
@@ -1089,9 +1089,9 @@ namespace Mivoza.Pdf.Rendering.Core
 			return min + reader.ReadBits(bitCount) * (max - min) * mask; 
 		}
 
-		internal static ReferenceQueue OpenDialog(int patchType, DialogStream[] points)
+		internal static TensorPatch OpenDialog(int patchType, PatchControlPoint[] points)
 		{
-			ReferenceQueue buf = new ReferenceQueue();
+			TensorPatch buf = new TensorPatch();
 
 			if (patchType == 6)
 			{
@@ -1134,9 +1134,9 @@ namespace Mivoza.Pdf.Rendering.Core
 			return buf;
 		}
 
-		internal static DialogStream DisconnectNetwork(DialogStream p0, DialogStream p1, DialogStream p2, DialogStream p3, DialogStream p4, DialogStream p5, DialogStream p6, DialogStream p7)
+		internal static PatchControlPoint DisconnectNetwork(PatchControlPoint p0, PatchControlPoint p1, PatchControlPoint p2, PatchControlPoint p3, PatchControlPoint p4, PatchControlPoint p5, PatchControlPoint p6, PatchControlPoint p7)
 		{
-			DialogStream result = new DialogStream();
+			PatchControlPoint result = new PatchControlPoint();
 			result.BatchBuildMenu = -4 * p0.BatchBuildMenu;
 			result.BatchBuildMenu += 6 *(p1.BatchBuildMenu + p2.BatchBuildMenu);
 			result.BatchBuildMenu += -2 * (p3.BatchBuildMenu + p4.BatchBuildMenu);
@@ -1155,10 +1155,10 @@ namespace Mivoza.Pdf.Rendering.Core
 			return result;
 		}
 
-		internal static void EnableFunction(GraphicShading shading, ReferenceQueue patch, int depth, int subDepth)
+		internal static void EnableFunction(GraphicShading shading, TensorPatch patch, int depth, int subDepth)
 		{
-			ReferenceQueue item0 = new ReferenceQueue();
-			ReferenceQueue item1 = new ReferenceQueue();
+			TensorPatch item0 = new TensorPatch();
+			TensorPatch item1 = new TensorPatch();
 			ClearBookmark(patch, item0, item1);
 			depth = depth - 1;
 
@@ -1174,7 +1174,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void ClearBookmark(ReferenceQueue source, ReferenceQueue first, ReferenceQueue second)
+		internal static void ClearBookmark(TensorPatch source, TensorPatch first, TensorPatch second)
 		{
 			SplitPage(source.variableToken[0], first.variableToken[0], second.variableToken[0], 1);
 			SplitPage(source.variableToken[1], first.variableToken[1], second.variableToken[1], 1);
@@ -1200,7 +1200,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void SplitPage(DialogStream[] source, DialogStream[] first, DialogStream[] second, int step)
+		internal static void SplitPage(PatchControlPoint[] source, PatchControlPoint[] first, PatchControlPoint[] second, int step)
 		{
 			double p = (source[step].BatchBuildMenu + source[2 * step].BatchBuildMenu) * 0.5;
 			double q = (source[step].ConnectRegistry + source[2 * step].ConnectRegistry) * 0.5;
@@ -1222,10 +1222,10 @@ namespace Mivoza.Pdf.Rendering.Core
 			second[3 * step].ConnectRegistry = source[3 * step].ConnectRegistry;
 		}
 
-		internal static void SearchForm(ReferenceQueue patch, GraphicShading shading, int depth)
+		internal static void SearchForm(TensorPatch patch, GraphicShading shading, int depth)
 		{
-			ReferenceQueue item0 = new ReferenceQueue();
-			ReferenceQueue item1 = new ReferenceQueue();
+			TensorPatch item0 = new TensorPatch();
+			TensorPatch item1 = new TensorPatch();
 			FreeDevice(patch, item0, item1);
 			depth = depth - 1;
 
@@ -1241,7 +1241,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void FreeDevice(ReferenceQueue source, ReferenceQueue first, ReferenceQueue second)
+		internal static void FreeDevice(TensorPatch source, TensorPatch first, TensorPatch second)
 		{
 			SplitPage(Column(source, 0), Column(first, 0), Column(second, 0), 1);
 			SplitPage(Column(source, 1), Column(first, 1), Column(second, 1), 1);
@@ -1257,17 +1257,17 @@ namespace Mivoza.Pdf.Rendering.Core
 			Array.Copy(source.rootSession[3], second.rootSession[3], source.rootSession[3].Length);
 		}
 
-		private static DialogStream[] Column(ReferenceQueue patch, int column)
+		private static PatchControlPoint[] Column(TensorPatch patch, int column)
 		{
-			return new DialogStream[] { patch.variableToken[0][column], patch.variableToken[1][column], patch.variableToken[2][column], patch.variableToken[3][column] };
+			return new PatchControlPoint[] { patch.variableToken[0][column], patch.variableToken[1][column], patch.variableToken[2][column], patch.variableToken[3][column] };
 		}
 
-		internal static void OpenProject(ReferenceQueue patch, GraphicShading shading)
+		internal static void OpenProject(TensorPatch patch, GraphicShading shading)
 		{
-			FormEditor p0 = new FormEditor();
-			FormEditor p1 = new FormEditor();
-			FormEditor p2 = new FormEditor();
-			FormEditor p3 = new FormEditor();
+			MeshVertex p0 = new MeshVertex();
+			MeshVertex p1 = new MeshVertex();
+			MeshVertex p2 = new MeshVertex();
+			MeshVertex p3 = new MeshVertex();
 			p0.variableToken = patch.variableToken[0][0].BatchBuildMenu;
 			p0.rootSession = patch.variableToken[0][0].ConnectRegistry;
 			Array.Copy(patch.rootSession[0], p0.userDataLength, p0.userDataLength.Length);

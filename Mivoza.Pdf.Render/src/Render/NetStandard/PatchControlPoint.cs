@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// A control point of a Coons or tensor-product patch: BatchBuildMenu is x, ConnectRegistry
     /// is y.
     /// </summary>
-    internal class DialogStream
+    internal class PatchControlPoint
     {
         internal double BatchBuildMenu;
         internal double ConnectRegistry;

@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// A mesh vertex: position (x, y) and colour (r, g, b).
     /// </summary>
-    internal class BuilderCollection
+    internal class RgbMeshVertex
     {
         internal double x;
 
@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal double b;
 
-        public BuilderCollection()
+        public RgbMeshVertex()
         {
         }
     }

@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    class FormEditor
+    class MeshVertex
     {
         /// <summary>
         /// Holds two coordinates plus a 32-entry buffer.
@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal double variableToken, rootSession;
         internal double[] userDataLength;
 
-        internal FormEditor()
+        internal MeshVertex()
         {
             userDataLength = new double[32];
         }

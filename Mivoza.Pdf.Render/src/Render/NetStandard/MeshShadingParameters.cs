@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    class ContextTree
+    class MeshShadingParameters
     {
         /// <summary>
         /// Four integers and two 32-entry double buffers, created once per instance.
@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal double[] activeHandler = new double[32], parentQuery = new double[32];
         internal double generatorAvailable, captionHandle, urlHandle, propStoreInstance;
 
-        internal ContextTree()
+        internal MeshShadingParameters()
         {
         }
     }
