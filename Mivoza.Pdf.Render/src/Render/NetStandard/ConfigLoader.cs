@@ -102,11 +102,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int userDataLength2 = 0;
 			variableToken.JoinProcess();
 			int num;
-			while (!ResourceStack.SortTextFile((num = variableToken.InsertGroup(ref variableToken2, ref rootSession2, ref userDataLength2))))
+			while (!PathCommands.SortTextFile((num = variableToken.InsertGroup(ref variableToken2, ref rootSession2, ref userDataLength2))))
 			{
 				// A leading move becomes a line when points already exist, so the curve continues
 				// the current figure.
-				if (ResourceStack.FreePlugin(num) && userDataLength && activeHandler.Count > 0)
+				if (PathCommands.FreePlugin(num) && userDataLength && activeHandler.Count > 0)
 				{
 					num = 2 | userDataLength2;
 				}
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				return;
 			}
 			int target = HideOptions(activeHandler.Count - 1);
-			if (ResourceStack.RemoveConfig(target))
+			if (PathCommands.RemoveConfig(target))
 			{
 				FreePlugin(0.0, 0.0, 79);
 			}

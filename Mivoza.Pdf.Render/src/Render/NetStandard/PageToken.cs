@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		/// <summary>
-		/// When no flag is given it is 0, the value ResourceStack.SortTextFile tests for.
+		/// When no flag is given it is 0, the value PathCommands.SortTextFile tests for.
 		/// </summary>
 		internal PageToken(double variableToken, double rootSession, int userDataLength = 0)
 		{

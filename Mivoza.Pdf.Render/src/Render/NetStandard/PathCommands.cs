@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Flag values for path points: the low four bits hold the command, bits 0x10, 0x20 and 0x40
 	/// add to it, and every test below first clears bit 0x80.
 	/// </summary>
-	internal class ResourceStack
+	internal class PathCommands
 	{
 		internal const int variableToken = 0;
 
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal const int categoryHandle = 240;
 
-		public ResourceStack()
+		public PathCommands()
 		{
 		}
 
