@@ -11,9 +11,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Renderer state for one target surface: the current, base and pattern transforms, a stack of
 	/// saved graphics states, and one blender per blend mode.
 	/// </summary>
-	internal class TreeNodeList
+	internal class SurfaceRendererState
 	{
-		internal TreeNodeList(PdfRenderingSurface targetSurface)
+		internal SurfaceRendererState(PdfRenderingSurface targetSurface)
 		{
 			this.surface = targetSurface;
 			this.transform = new PdfMatrix();
@@ -24,13 +24,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.clipMask = new ConnectionTable();
 			// The stack always keeps its bottom entry; ViewAssistant never pops below a count of
 			// one, so Peek is always valid.
-			this.states = new Stack<NodeProvider>();
+			this.states = new Stack<GraphicsStateEntry>();
 			ActivityDictionary clipState = new ActivityDictionary();
 			// Both clip boxes start as the full surface bounds, so drawing is unclipped until a
 			// clip is applied.
 			clipState.propStoreMap = new BoundingBox(targetSurface.Bounds);
 			clipState.variableToken = new BoundingBox(targetSurface.Bounds);
-			NodeProvider nodeProvider = new NodeProvider();
+			GraphicsStateEntry nodeProvider = new GraphicsStateEntry();
 			nodeProvider.rootSession = clipState;
 			this.states.Push(nodeProvider);
 			// Indexed by casting PdfBlendMode to int, so the table must hold an entry for every
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal void PublishDevice(ref int x, ref int y, ref int width, ref int height)
 		{
-			NodeProvider nodeProvider = this.states.Peek();
+			GraphicsStateEntry nodeProvider = this.states.Peek();
 			x = nodeProvider.rootSession.variableToken.X1;
 			y = nodeProvider.rootSession.variableToken.Y1;
 			width = nodeProvider.rootSession.variableToken.Width;
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal void ListDevice(string name)
 		{
-			NodeProvider nodeProvider = new NodeProvider(this.states.Peek());
+			GraphicsStateEntry nodeProvider = new GraphicsStateEntry(this.states.Peek());
 			nodeProvider.variableToken = name;
 			this.states.Push(nodeProvider);
 		}
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			while (this.states.Count > 1)
 			{
-				NodeProvider nodeProvider = this.states.Pop();
+				GraphicsStateEntry nodeProvider = this.states.Pop();
 				if (name == null)
 				{
 					break;
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// The path is flattened with an identity matrix here; the current transform goes to
 			// the stroker instead, so the pen shape follows the transform.
 			configLoader.HideServer(path.Start, new PdfMatrix(), false);
-			NodeProvider nodeProvider = this.states.Peek();
+			GraphicsStateEntry nodeProvider = this.states.Peek();
 			NetworkEditor networkEditor = new NetworkEditor(this.scanlines);
 			networkEditor.Uncheck(nodeProvider.rootSession.variableToken.X1, nodeProvider.rootSession.variableToken.Y1, nodeProvider.rootSession.variableToken.X2, nodeProvider.rootSession.variableToken.Y2);
 			networkEditor.SearchForm(configLoader, stroke, this.transform, 1.0, false, false);
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.scanlines.ConnectRegistry();
 			ConfigLoader configLoader = new ConfigLoader(1.0);
 			configLoader.HideServer(path.Start, this.transform, true);
-			NodeProvider nodeProvider = this.states.Peek();
+			GraphicsStateEntry nodeProvider = this.states.Peek();
 			NetworkEditor networkEditor = new NetworkEditor(this.scanlines);
 			networkEditor.Uncheck(nodeProvider.rootSession.variableToken.X1, nodeProvider.rootSession.variableToken.Y1, nodeProvider.rootSession.variableToken.X2, nodeProvider.rootSession.variableToken.Y2);
 			networkEditor.FormatBookmark(configLoader, 0);
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				configLoader.HideServer(path.Start, this.transform, true);
 			}
-			NodeProvider nodeProvider = this.states.Peek();
+			GraphicsStateEntry nodeProvider = this.states.Peek();
 			NetworkEditor networkEditor = new NetworkEditor(this.scanlines);
 			// When accumulating onto a state marked by captionHandle, rasterising is not limited
 			// to the clip box, so the parts of the path outside it are still recorded.
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			graphicPath.RemoveConfig();
 			ConfigLoader configLoader = new ConfigLoader(1.0);
 			configLoader.HideServer(graphicPath.Start, this.transform, false);
-			NodeProvider nodeProvider = this.states.Peek();
+			GraphicsStateEntry nodeProvider = this.states.Peek();
 			NetworkEditor networkEditor = new NetworkEditor(this.scanlines);
 			networkEditor.Uncheck(nodeProvider.rootSession.variableToken.X1, nodeProvider.rootSession.variableToken.Y1, nodeProvider.rootSession.variableToken.X2, nodeProvider.rootSession.variableToken.Y2);
 			networkEditor.FormatBookmark(configLoader, 0);
@@ -547,7 +547,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal void DetachWindow(PdfRenderingSurface source, int srcX, int srcY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
 		{
 			SurfacePainter toolboxSerializer = this.surface.AllocateCommand(null);
-			NodeProvider nodeProvider = this.states.Peek();
+			GraphicsStateEntry nodeProvider = this.states.Peek();
 			toolboxSerializer.generatorAvailable = this.blenders[(int)nodeProvider.userDataLength];
 			toolboxSerializer.AllocateCommand(source, srcX, srcY, width, height, destX, destY, mask, maskOffset);
 		}
@@ -558,7 +558,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal void SplitPage(GraphicPattern pattern, double opacity)
 		{
-			NodeProvider nodeProvider = this.states.Peek();
+			GraphicsStateEntry nodeProvider = this.states.Peek();
 			if (nodeProvider.rootSession.variableToken.Width == 0 || nodeProvider.rootSession.variableToken.Height == 0)
 			{
 				return;
@@ -641,7 +641,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double offsetX = tileRect[0] - matrix.TX;
 			double offsetY = tileRect[1] - matrix.TY;
 			PdfRenderingSurface patternSurface = this.surface.CreateCompatibleSurface(0, 0, bounds.Width, bounds.Height);
-			ToolbarTree toolbarTree = new ToolbarTree(patternSurface);
+			SurfaceRenderer toolbarTree = new SurfaceRenderer(patternSurface);
 			if (pattern.ArgbFill != 0)
 			{
 				tile.DetachDatabase(pattern.ArgbFill);
@@ -810,7 +810,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private PdfMatrix patternTransform;
 
-		private Stack<NodeProvider> states;
+		private Stack<GraphicsStateEntry> states;
 
 		private Blender[] blenders;
 

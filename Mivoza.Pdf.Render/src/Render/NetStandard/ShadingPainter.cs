@@ -10,11 +10,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Paints shadings straight into the surface bitmap, one method per shading kind.
 	/// </summary>
-	internal class BuilderScope
+	internal class ShadingPainter
 	{
 		internal const int nColors = 256;
 
-		public BuilderScope()
+		public ShadingPainter()
 		{
 		}
 
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal static void UpdateActivator(GraphicShading sh, PdfRenderingSurface dst, PdfMatrix mtx, int fillAlpha)
 		{
-			ConditionQueue conditionQueue = new ConditionQueue();
+			ShadingVertexReader conditionQueue = new ShadingVertexReader();
 			if (!conditionQueue.FreePlugin(sh))
 			{
 				return;
@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				return;
 			}
-			ConditionQueue conditionQueue = new ConditionQueue();
+			ShadingVertexReader conditionQueue = new ShadingVertexReader();
 			if (conditionQueue.FreePlugin(sh))
 			{
 				int total = num * 2;

@@ -12,20 +12,20 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// stack always holds at least one entry: the bottom state is pushed in the constructor, and
     /// ViewAssistant never pops it.
     /// </summary>
-    internal class ToolbarTree
+    internal class SurfaceRenderer
     {
         private object userState;
         private Mivoza.Pdf.Graphics.PdfMatrix currentMatrix;
         private Mivoza.Pdf.Graphics.PdfMatrix baseMatrix;
         private Mivoza.Pdf.Graphics.PdfMatrix patternMatrix;
-        private System.Collections.Generic.Stack<NodeProvider> stateStack;
+        private System.Collections.Generic.Stack<GraphicsStateEntry> stateStack;
         private Blender[] blendModes;
         private Scanline fillSettings;
         private ConnectionTable maskBuffer;
         private LineSegmentPool pathBuffer;
         private Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface;
 
-        internal ToolbarTree(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface)
+        internal SurfaceRenderer(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface surface)
         {
             this.surface = surface;
             this.currentMatrix = new Mivoza.Pdf.Graphics.PdfMatrix();
@@ -34,11 +34,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.fillSettings = new Scanline();
             this.pathBuffer = new LineSegmentPool();
             this.maskBuffer = new ConnectionTable();
-            this.stateStack = new System.Collections.Generic.Stack<NodeProvider>();
+            this.stateStack = new System.Collections.Generic.Stack<GraphicsStateEntry>();
             ActivityDictionary clip = new ActivityDictionary();
             clip.propStoreMap = new Mivoza.Pdf.Rendering.Core.BoundingBox(0, 0, surface.Bounds.Width, surface.Bounds.Height);
             clip.variableToken = new Mivoza.Pdf.Rendering.Core.BoundingBox(0, 0, surface.Bounds.Width, surface.Bounds.Height);
-            NodeProvider state = new NodeProvider();
+            GraphicsStateEntry state = new GraphicsStateEntry();
             state.rootSession = clip;
             this.stateStack.Push(state);
             this.blendModes = new Blender[16];
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal void PublishDevice(ref int x, ref int y, ref int width, ref int height)
         {
-            NodeProvider state = this.stateStack.Peek();
+            GraphicsStateEntry state = this.stateStack.Peek();
             x = state.rootSession.variableToken.X1;
             y = state.rootSession.variableToken.Y1;
             width = state.rootSession.variableToken.Width;
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal void ListDevice(string groupName)
         {
-            NodeProvider state = new NodeProvider(this.stateStack.Peek());
+            GraphicsStateEntry state = new GraphicsStateEntry(this.stateStack.Peek());
             state.variableToken = groupName;
             this.stateStack.Push(state);
         }
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 if (groupName != null)
                 {
-                    NodeProvider state = this.stateStack.Pop();
+                    GraphicsStateEntry state = this.stateStack.Pop();
                     while (state.variableToken != groupName && this.stateStack.Count > 1)
                     {
                         state = this.stateStack.Pop();
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 flattener.HideServer(path.Start, new Mivoza.Pdf.Graphics.PdfMatrix(), false);
             }
 
-            NodeProvider state = this.stateStack.Peek();
+            GraphicsStateEntry state = this.stateStack.Peek();
             NetworkEditor rasterizer = new NetworkEditor(this.pathBuffer);
             rasterizer.Uncheck(state.rootSession.variableToken.X1, state.rootSession.variableToken.Y1, state.rootSession.variableToken.X2, state.rootSession.variableToken.Y2);
             // The flattening and stroking matrices are chosen as a pair, so the current transform
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.pathBuffer.ConnectRegistry();
             ConfigLoader flattener = new ConfigLoader(1.0d);
             flattener.HideServer(path.Start, this.currentMatrix, true);
-            NodeProvider state = this.stateStack.Peek();
+            GraphicsStateEntry state = this.stateStack.Peek();
             NetworkEditor rasterizer = new NetworkEditor(this.pathBuffer);
             rasterizer.Uncheck(state.rootSession.variableToken.X1, state.rootSession.variableToken.Y1, state.rootSession.variableToken.X2, state.rootSession.variableToken.Y2);
             rasterizer.FormatBookmark(flattener, 0);
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 flattener.HideServer(path.Start, this.currentMatrix, true);
             }
 
-            NodeProvider state = this.stateStack.Peek();
+            GraphicsStateEntry state = this.stateStack.Peek();
             NetworkEditor rasterizer = new NetworkEditor(this.pathBuffer);
             // A combined clip on a state whose flag is set is rasterized with near-unbounded
             // limits. This keeps the new shape from being cut to the old clip bounds before the
@@ -355,7 +355,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal void ClearGroup(int x, int y, int width, int height)
         {
-            NodeProvider state = this.stateStack.Peek();
+            GraphicsStateEntry state = this.stateStack.Peek();
             Mivoza.Pdf.Rendering.Core.BoundingBox bounds = new Mivoza.Pdf.Rendering.Core.BoundingBox(x, y, x + width, y + height);
             bounds = Mivoza.Pdf.Rendering.Core.BoundingBox.Intersect(bounds, state.rootSession.variableToken);
             Mivoza.Pdf.Rendering.RenderingSurfaces.PdfGray8RenderingSurface mask = null;
@@ -392,7 +392,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             unitSquare.RemoveConfig();
             ConfigLoader flattener = new ConfigLoader(1.0d);
             flattener.HideServer(unitSquare.Start, this.currentMatrix, false);
-            NodeProvider state = this.stateStack.Peek();
+            GraphicsStateEntry state = this.stateStack.Peek();
             NetworkEditor rasterizer = new NetworkEditor(this.pathBuffer);
             rasterizer.Uncheck(state.rootSession.variableToken.X1, state.rootSession.variableToken.Y1, state.rootSession.variableToken.X2, state.rootSession.variableToken.Y2);
             rasterizer.FormatBookmark(flattener, 0);
@@ -507,14 +507,14 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal void DetachWindow(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
         {
             SurfacePainter painter = this.surface.AllocateCommand(null);
-            NodeProvider state = this.stateStack.Peek();
+            GraphicsStateEntry state = this.stateStack.Peek();
             painter.generatorAvailable = this.blendModes[(int)state.userDataLength];
             painter.AllocateCommand(source, sourceX, sourceY, width, height, destX, destY, mask, maskOffset);
         }
 
         internal void SplitPage(Mivoza.Pdf.Rendering.Core.GraphicPattern pattern, double opacity)
         {
-            NodeProvider state = this.stateStack.Peek();
+            GraphicsStateEntry state = this.stateStack.Peek();
             // An empty clip leaves nothing to tile, so the method returns before any surface is
             // allocated.
             if (state.rootSession.variableToken.Width == 0 || state.rootSession.variableToken.Height == 0)
@@ -629,7 +629,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // surface is then copied once onto the target at the clip origin, through the clip
             // mask.
             Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface patternSurface = this.surface.CreateCompatibleSurface(0, 0, bounds.Width, bounds.Height);
-            ToolbarTree patternRenderer = new ToolbarTree(patternSurface);
+            SurfaceRenderer patternRenderer = new SurfaceRenderer(patternSurface);
             // A nonzero ArgbFill is applied to the shared tile surface before any copy is made, so
             // every tile copy shows it.
             if (pattern.ArgbFill != 0)

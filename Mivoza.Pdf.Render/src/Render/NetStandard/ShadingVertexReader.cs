@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Reads vertex data from a shading stream: flag, coordinates and colour per vertex, each
 	/// vertex padded to a byte boundary.
 	/// </summary>
-	internal class ConditionQueue
+	internal class ShadingVertexReader
 	{
 		private int CoordBits;
 
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private BitStreamReader userData;
 
-		internal ConditionQueue()
+		internal ShadingVertexReader()
 		{
 		}
 

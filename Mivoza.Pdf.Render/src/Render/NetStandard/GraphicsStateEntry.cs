@@ -6,9 +6,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// One entry of the graphics-state stack: an optional name, the clip state and the blend mode.
 	/// </summary>
-	internal class NodeProvider
+	internal class GraphicsStateEntry
 	{
-		internal NodeProvider()
+		internal GraphicsStateEntry()
 		{
 			this.userDataLength = PdfBlendMode.Normal;
 		}
@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Copies the clip state but not the name, so a pushed state is named only when the caller
 		/// sets one.
 		/// </summary>
-		internal NodeProvider(NodeProvider source)
+		internal GraphicsStateEntry(GraphicsStateEntry source)
 		{
 			this.rootSession = new ActivityDictionary(source.rootSession);
 			this.userDataLength = source.userDataLength;
