@@ -1,21 +1,21 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal class QueueStream
+    internal class OperandStack
     {
         private bool flag;
         private double[] items;
         private int top;
         private int bottom;
 
-        internal QueueStream() : this(128)
+        internal OperandStack() : this(128)
         {
         }
 
-        internal QueueStream(int capacity) : this(capacity, false)
+        internal OperandStack(int capacity) : this(capacity, false)
         {
         }
 
-        internal QueueStream(int capacity, bool flag)
+        internal OperandStack(int capacity, bool flag)
         {
             this.items = new double[capacity];
             top = -1;

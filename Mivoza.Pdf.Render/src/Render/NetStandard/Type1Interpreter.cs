@@ -62,8 +62,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 GraphicPath path = new GraphicPath(startItem);
 
-                QueueStream operands = new QueueStream();
-                QueueStream otherSubrResults = new QueueStream();
+                OperandStack operands = new OperandStack();
+                OperandStack otherSubrResults = new OperandStack();
 
                 ExecuteCharString(charString, 0, operands, otherSubrResults, path, activeSubroutines);
 
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// and path. A byte from 32 to 255 starts a number, and anything lower is a command. Every
         /// drawing command clears the operand stack after it runs.
         /// </summary>
-        void ExecuteCharString(byte[] charString, int depth, QueueStream operands, QueueStream otherSubrResults, GraphicPath path, Dictionary<int, int> activeSubrs)
+        void ExecuteCharString(byte[] charString, int depth, OperandStack operands, OperandStack otherSubrResults, GraphicPath path, Dictionary<int, int> activeSubrs)
         {
             // Passed by reference to the moveto handlers, which take it but never read it.
             bool firstMove = true;
@@ -388,14 +388,14 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Hints do not affect the outline, so stem operators only pop their arguments and clear
         /// the stack.
         /// </summary>
-        void ProcessHStem(QueueStream operands)
+        void ProcessHStem(OperandStack operands)
         {
             double dy = operands.JoinProcess();
             double y = operands.JoinProcess();
             operands.InsertGroup();
         }
 
-        void ProcessHStem3(QueueStream operands)
+        void ProcessHStem3(OperandStack operands)
         {
             double dy2 = operands.JoinProcess();
             double y2 = operands.JoinProcess();
@@ -406,14 +406,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.InsertGroup();
         }
 
-        void ProcessVStem(QueueStream operands)
+        void ProcessVStem(OperandStack operands)
         {
             double dx = operands.JoinProcess();
             double x = operands.JoinProcess();
             operands.InsertGroup();
         }
 
-        void ProcessVStem3(QueueStream operands)
+        void ProcessVStem3(OperandStack operands)
         {
             double dx2 = operands.JoinProcess();
             double x2 = operands.JoinProcess();
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// example, 9 hints need 2 bytes. Any pending operands are taken as an implicit vstem
         /// first.
         /// </summary>
-        int ProcessHintMask(QueueStream operands, ref int hintCount, ref bool firstMove)
+        int ProcessHintMask(OperandStack operands, ref int hintCount, ref bool firstMove)
         {
             int maskByteCount = 0;
 
@@ -447,7 +447,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return maskByteCount;
         }
 
-        int ProcessCounterMask(QueueStream operands, ref int hintCount, ref bool firstMove)
+        int ProcessCounterMask(OperandStack operands, ref int hintCount, ref bool firstMove)
         {
             int maskByteCount = 0;
 
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// The values are popped but never applied, so setcurrentpoint does not move the pen.
         /// </summary>
-        void ProcessSetCurrentPoint(QueueStream operands, GraphicPath path)
+        void ProcessSetCurrentPoint(OperandStack operands, GraphicPath path)
         {
             double y = operands.JoinProcess();
             double x = operands.JoinProcess();
@@ -479,7 +479,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Only the side bearing moves the pen; the advance width is read and then ignored. The
         /// operands are popped in reverse, so the last value pushed comes out first.
         /// </summary>
-        void ProcessHsbw(QueueStream operands, GraphicPath path)
+        void ProcessHsbw(OperandStack operands, GraphicPath path)
         {
             double width = operands.JoinProcess();
             double sideBearingX = operands.JoinProcess();
@@ -487,7 +487,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.InsertGroup();
         }
 
-        void ProcessSbw(QueueStream operands, GraphicPath path)
+        void ProcessSbw(OperandStack operands, GraphicPath path)
         {
             double widthY = operands.JoinProcess();
             double widthX = operands.JoinProcess();
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// While flex is collecting, moves are stored as flex points instead of being drawn, up to
         /// seven of them. After the seventh, further moves draw normally.
         /// </summary>
-        void ProcessRMoveTo(QueueStream operands, GraphicPath path, ref bool firstMove)
+        void ProcessRMoveTo(OperandStack operands, GraphicPath path, ref bool firstMove)
         {
             double dy = operands.JoinProcess();
             double dx = operands.JoinProcess();
@@ -522,7 +522,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.InsertGroup();
         }
 
-        void ProcessHMoveTo(QueueStream operands, GraphicPath path, ref bool firstMove)
+        void ProcessHMoveTo(OperandStack operands, GraphicPath path, ref bool firstMove)
         {
             double dx = operands.JoinProcess();
 
@@ -544,7 +544,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.InsertGroup();
         }
 
-        void ProcessVMoveTo(QueueStream operands, GraphicPath path, ref bool firstMove)
+        void ProcessVMoveTo(OperandStack operands, GraphicPath path, ref bool firstMove)
         {
             double dy = operands.JoinProcess();
 
@@ -564,7 +564,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.InsertGroup();
         }
 
-        void ProcessRLineTo(QueueStream operands, GraphicPath path)
+        void ProcessRLineTo(OperandStack operands, GraphicPath path)
         {
             double dy = operands.JoinProcess();
             double dx = operands.JoinProcess();
@@ -572,7 +572,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.InsertGroup();
         }
 
-        void ProcessHLineTo(QueueStream operands, GraphicPath path)
+        void ProcessHLineTo(OperandStack operands, GraphicPath path)
         {
             double dx = operands.JoinProcess();
             path.ListDevice(dx, 0);
@@ -583,13 +583,13 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// This is the only drawing operator that does not clear the stack afterwards, so leftover
         /// operands remain for the next command.
         /// </summary>
-        void ProcessVLineTo(QueueStream operands, GraphicPath path)
+        void ProcessVLineTo(OperandStack operands, GraphicPath path)
         {
             double dy = operands.JoinProcess();
             path.ListDevice(0, dy);
         }
 
-        void ProcessRRCurveTo(QueueStream operands, GraphicPath path)
+        void ProcessRRCurveTo(OperandStack operands, GraphicPath path)
         {
             double dy3 = operands.JoinProcess();
             double dx3 = operands.JoinProcess();
@@ -605,7 +605,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// These Type 2 style handlers read operands from the bottom of the stack with
         /// NavigateMemory rather than popping from the top. The dispatcher never calls them.
         /// </summary>
-        void ProcessRCurveLine(QueueStream operands, GraphicPath path)
+        void ProcessRCurveLine(OperandStack operands, GraphicPath path)
         {
             double dx, dy;
 
@@ -626,7 +626,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.InsertGroup();
         }
 
-        void ProcessRLineCurve(QueueStream operands, GraphicPath path)
+        void ProcessRLineCurve(OperandStack operands, GraphicPath path)
         {
             double dx1, dy1, dx2, dy2, dx3, dy3;
 
@@ -647,7 +647,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.InsertGroup();
         }
 
-        void ProcessVVCurveTo(QueueStream operands, GraphicPath path)
+        void ProcessVVCurveTo(OperandStack operands, GraphicPath path)
         {
             double dx1 = 0;
 
@@ -671,7 +671,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.InsertGroup();
         }
 
-        void ProcessHHCurveTo(QueueStream operands, GraphicPath path)
+        void ProcessHHCurveTo(OperandStack operands, GraphicPath path)
         {
             double dy1 = 0;
 
@@ -693,7 +693,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.InsertGroup();
         }
 
-        void ProcessVHCurveTo(QueueStream operands, GraphicPath path)
+        void ProcessVHCurveTo(OperandStack operands, GraphicPath path)
         {
             double dx3 = operands.JoinProcess();
             double dy2 = operands.JoinProcess();
@@ -703,7 +703,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.InsertGroup();
         }
 
-        void ProcessHVCurveTo(QueueStream operands, GraphicPath path)
+        void ProcessHVCurveTo(OperandStack operands, GraphicPath path)
         {
             double dy3 = operands.JoinProcess();
             double dy2 = operands.JoinProcess();
@@ -713,7 +713,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.InsertGroup();
         }
 
-        void ProcessFlex(QueueStream operands, GraphicPath path)
+        void ProcessFlex(OperandStack operands, GraphicPath path)
         {
             double dx1 = operands.NavigateMemory();
             double dy1 = operands.NavigateMemory();
@@ -733,7 +733,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.InsertGroup();
         }
 
-        void ProcessHFlex(QueueStream operands, GraphicPath path)
+        void ProcessHFlex(OperandStack operands, GraphicPath path)
         {
             double dx1 = operands.NavigateMemory();
             double dx2 = operands.NavigateMemory();
@@ -747,7 +747,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.InsertGroup();
         }
 
-        void ProcessFlex1(QueueStream operands, GraphicPath path)
+        void ProcessFlex1(OperandStack operands, GraphicPath path)
         {
             double dx1 = operands.NavigateMemory();
             double dy1 = operands.NavigateMemory();
@@ -781,7 +781,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.InsertGroup();
         }
 
-        void ProcessHFlex1(QueueStream operands, GraphicPath path)
+        void ProcessHFlex1(OperandStack operands, GraphicPath path)
         {
             double dx1 = operands.NavigateMemory();
             double dy1 = operands.NavigateMemory();
@@ -797,12 +797,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.InsertGroup();
         }
 
-        void ProcessClosePath(QueueStream operands, GraphicPath path)
+        void ProcessClosePath(OperandStack operands, GraphicPath path)
         {
             path.RemoveConfig();
         }
 
-        void ProcessEndChar(QueueStream operands, GraphicPath path)
+        void ProcessEndChar(OperandStack operands, GraphicPath path)
         {
             path.RemoveConfig();
         }
@@ -812,7 +812,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// then running the accent charstring into the same path. The counter stops runaway nesting
         /// at a depth of 8. Note that the early return leaves the counter raised.
         /// </summary>
-        void ProcessSeac(QueueStream operands, QueueStream otherSubrResults, GraphicPath path, Dictionary<int, int> activeSubrs)
+        void ProcessSeac(OperandStack operands, OperandStack otherSubrResults, GraphicPath path, Dictionary<int, int> activeSubrs)
         {
             seacDepth++;
 
@@ -842,7 +842,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// achar. With more than four operands, the extra leading ones are discarded first. With
         /// fewer than four, both charstrings stay null and nothing is drawn.
         /// </summary>
-        void ReadSeacArguments(QueueStream operands, out byte[] accentCharString, out byte[] baseCharString, out double accentX, out double accentY)
+        void ReadSeacArguments(OperandStack operands, out byte[] accentCharString, out byte[] baseCharString, out double accentX, out double accentY)
         {
             int accentCode = 0;
             int baseCode = 0;
@@ -869,7 +869,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
         }
 
-        void ProcessCallSubr(int depth, QueueStream operands, QueueStream otherSubrResults, GraphicPath path, Dictionary<int, int> activeSubrs)
+        void ProcessCallSubr(int depth, OperandStack operands, OperandStack otherSubrResults, GraphicPath path, Dictionary<int, int> activeSubrs)
         {
             int index = (int)operands.JoinProcess();
 
@@ -897,7 +897,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Handles the flex and hint-replacement othersubrs 0 to 3 and ignores any other number.
         /// The argument count is popped but unused, so only the known layouts are read.
         /// </summary>
-        void ProcessCallOtherSubr(QueueStream operands, QueueStream otherSubrResults, GraphicPath path)
+        void ProcessCallOtherSubr(OperandStack operands, OperandStack otherSubrResults, GraphicPath path)
         {
             int otherSubrNumber = (int)operands.JoinProcess();
             double argumentCount = operands.JoinProcess();
@@ -966,7 +966,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        void ProcessPop(QueueStream operands, QueueStream otherSubrResults)
+        void ProcessPop(OperandStack operands, OperandStack otherSubrResults)
         {
             // Pop takes values from the othersubr results and pushes 0 when there are none, so a
             // mismatched number of pops never fails.
@@ -980,7 +980,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.DisposeSymbol(0);
         }
 
-        void ProcessAnd(QueueStream operands)
+        void ProcessAnd(OperandStack operands)
         {
             double first = operands.JoinProcess();
 
@@ -996,7 +996,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.DisposeSymbol(0);
         }
 
-        void ProcessOr(QueueStream operands)
+        void ProcessOr(OperandStack operands)
         {
             double first = operands.JoinProcess();
 
@@ -1009,7 +1009,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.DisposeSymbol(0);
         }
 
-        void ProcessNot(QueueStream operands)
+        void ProcessNot(OperandStack operands)
         {
             if (operands.JoinProcess() != 0)
             {
@@ -1020,7 +1020,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.DisposeSymbol(1);
         }
 
-        void ProcessEq(QueueStream operands)
+        void ProcessEq(OperandStack operands)
         {
             double first = operands.JoinProcess();
 
@@ -1033,7 +1033,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.DisposeSymbol(0);
         }
 
-        void ProcessIfElse(QueueStream operands)
+        void ProcessIfElse(OperandStack operands)
         {
             double value2 = operands.JoinProcess();
             double value1 = operands.JoinProcess();
@@ -1049,7 +1049,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.DisposeSymbol(result2);
         }
 
-        void ProcessPut(QueueStream operands)
+        void ProcessPut(OperandStack operands)
         {
             int index = (int)operands.JoinProcess();
             double value = operands.JoinProcess();
@@ -1063,7 +1063,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        void ProcessGet(QueueStream operands)
+        void ProcessGet(OperandStack operands)
         {
             int index = (int)operands.JoinProcess();
 
@@ -1076,27 +1076,27 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        void ProcessAbs(QueueStream operands)
+        void ProcessAbs(OperandStack operands)
         {
             double value = operands.JoinProcess();
             operands.DisposeSymbol(Math.Abs(value));
         }
 
-        void ProcessAdd(QueueStream operands)
+        void ProcessAdd(OperandStack operands)
         {
             double second = operands.JoinProcess();
             double first = operands.JoinProcess();
             operands.DisposeSymbol(first + second);
         }
 
-        void ProcessSub(QueueStream operands)
+        void ProcessSub(OperandStack operands)
         {
             double second = operands.JoinProcess();
             double first = operands.JoinProcess();
             operands.DisposeSymbol(first - second);
         }
 
-        void ProcessDiv(QueueStream operands)
+        void ProcessDiv(OperandStack operands)
         {
             double divisor = operands.JoinProcess();
             double dividend = operands.JoinProcess();
@@ -1111,13 +1111,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.DisposeSymbol(dividend / divisor);
         }
 
-        void ProcessNeg(QueueStream operands)
+        void ProcessNeg(OperandStack operands)
         {
             double value = operands.JoinProcess();
             operands.DisposeSymbol(-value);
         }
 
-        void ProcessRandom(QueueStream operands)
+        void ProcessRandom(OperandStack operands)
         {
             // Zero is swapped for 1 so the result lies in the range (0, 1].
             double value = (float)new Random().NextDouble();
@@ -1130,14 +1130,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.DisposeSymbol(value);
         }
 
-        void ProcessMul(QueueStream operands)
+        void ProcessMul(OperandStack operands)
         {
             double second = operands.JoinProcess();
             double first = operands.JoinProcess();
             operands.DisposeSymbol(first * second);
         }
 
-        void ProcessSqrt(QueueStream operands)
+        void ProcessSqrt(OperandStack operands)
         {
             double value = operands.JoinProcess();
 
@@ -1149,12 +1149,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.DisposeSymbol((float)Math.Sqrt(value));
         }
 
-        void ProcessDrop(QueueStream operands)
+        void ProcessDrop(OperandStack operands)
         {
             double value = operands.JoinProcess();
         }
 
-        void ProcessExch(QueueStream operands)
+        void ProcessExch(OperandStack operands)
         {
             double top = operands.JoinProcess();
             double below = operands.JoinProcess();
@@ -1162,7 +1162,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.DisposeSymbol(below);
         }
 
-        void ProcessIndex(QueueStream operands)
+        void ProcessIndex(OperandStack operands)
         {
             int index = (int)operands.JoinProcess();
 
@@ -1175,7 +1175,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             operands.DisposeSymbol(operands[operands.UpdateActivator - index - 1]);
         }
 
-        void ProcessRoll(QueueStream operands)
+        void ProcessRoll(OperandStack operands)
         {
             int shift = (int)operands.JoinProcess();
             int count = (int)operands.JoinProcess();
@@ -1186,7 +1186,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        void ProcessDup(QueueStream operands)
+        void ProcessDup(OperandStack operands)
         {
             operands.DisposeSymbol(operands.SaveToolbar());
         }
