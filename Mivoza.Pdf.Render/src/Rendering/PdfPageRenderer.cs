@@ -201,8 +201,8 @@ namespace Mivoza.Pdf.Rendering
             surface.Bounds = new BoundingBox(box);
             // Width and height in pixels; the PNG and CCITT encoders read them back from these
             // fields.
-            surface.captionHandle = box.X2 - box.X1;
-            surface.urlHandle = box.Y2 - box.Y1;
+            surface.width = box.X2 - box.X1;
+            surface.height = box.Y2 - box.Y1;
 
             PdfTileRenderer renderer = new PdfTileRenderer(settings.EnableRenderingCache);
             renderer.GraphicRenderer = this.graphicRenderer;
@@ -405,8 +405,8 @@ namespace Mivoza.Pdf.Rendering
             }
 
             surface.Bounds = new BoundingBox(box);
-            surface.captionHandle = box.X2 - box.X1;
-            surface.urlHandle = box.Y2 - box.Y1;
+            surface.width = box.X2 - box.X1;
+            surface.height = box.Y2 - box.Y1;
 
             PdfTileRenderer renderer = new PdfTileRenderer();
             renderer.GraphicRenderer = this.graphicRenderer;
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.Rendering
                 }
             }
 
-            PngEncoder encoder = new PngEncoder(surface.captionHandle, surface.urlHandle, surface.AttachStub());
+            PngEncoder encoder = new PngEncoder(surface.width, surface.height, surface.AttachStub());
             encoder.BitsPerComponent = bitsPerComponent;
             encoder.Encode(outputStream);
         }
@@ -486,7 +486,7 @@ namespace Mivoza.Pdf.Rendering
                     surface = bwSurface;
                     // Black-and-white data is CCITT encoded here, so compression 0 stops the TIFF
                     // encoder compressing it again.
-                    stream = new CcittEncoder(bwSurface.captionHandle, bwSurface.urlHandle, bwSurface.AttachStub(), true).Encode();
+                    stream = new CcittEncoder(bwSurface.width, bwSurface.height, bwSurface.AttachStub(), true).Encode();
                     compression = 0;
                 }
             }

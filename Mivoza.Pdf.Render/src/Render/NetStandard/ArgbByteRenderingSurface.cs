@@ -31,14 +31,14 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void FreePlugin(int x, int y, int width, int height)
     {
       this.hasAlphaChannel = true;
-      captionHandle = width;
-      urlHandle = height;
+      this.width = width;
+      this.height = height;
       // Always 4 bytes per pixel. Width times height times 4 can overflow for very large surfaces.
       this.bitmap = new byte[width * height * 4];
       channelCount = 4;
       this.colorSpace = new PdfRgbColorSpace();
       this.type = PdfRenderingSurfaceType.ArgbByte;
-      this.Bounds = new BoundingBox(x, y, x + captionHandle, y + urlHandle);
+      this.Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
     }
 
     internal override PdfRenderingSurface PublishDevice()
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
           // The source offset is taken relative to this surface's Bounds origin, one row at a
           // time. The requested region must lie inside this surface.
-          Array.Copy(this.bitmap, ((y - Bounds.Y1 + i) * captionHandle + (x - Bounds.X1)) * 4, newSurface.bitmap, i * width * 4, width * 4);
+          Array.Copy(this.bitmap, ((y - Bounds.Y1 + i) * this.width + (x - Bounds.X1)) * 4, newSurface.bitmap, i * width * 4, width * 4);
         }
       }
 
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     public override int GetPixel(int x, int y, byte[] color, int colorOffset)
     {
       // X and Y are relative to the bitmap, not to Bounds, and are not range-checked.
-      int index = 4 * (y * captionHandle + x);
+      int index = 4 * (y * this.width + x);
 
       color[colorOffset + 0] = this.bitmap[index + 1];
       color[colorOffset + 1] = this.bitmap[index + 2];
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     [EditorBrowsable(EditorBrowsableState.Never)]
     public override void SetPixel(int x, int y, byte[] color, int colorOffset)
     {
-      int index = 4 * (y * captionHandle + x);
+      int index = 4 * (y * this.width + x);
 
       this.bitmap[index] = color[colorOffset + 3];
       this.bitmap[index + 1] = color[colorOffset + 0];
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     [EditorBrowsable(EditorBrowsableState.Never)]
     public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
     {
-      int index = 4 * (y * captionHandle + x);
+      int index = 4 * (y * this.width + x);
 
       for (int i = 0; i < width; i++)
       {
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     [EditorBrowsable(EditorBrowsableState.Never)]
     public override void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
     {
-      int index = 4 * (y * captionHandle + x);
+      int index = 4 * (y * this.width + x);
 
       while (width-- > 0)
       {
@@ -162,13 +162,13 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void Uncheck(Stream stream)
     {
       int index = 0;
-      byte[] buffer = new byte[captionHandle * 4];
+      byte[] buffer = new byte[this.width * 4];
 
-      for (int y = 0; y < urlHandle; y++)
+      for (int y = 0; y < this.height; y++)
       {
-        index = y * captionHandle * 4;
+        index = y * this.width * 4;
 
-        for (int x = 0; x < captionHandle; x++)
+        for (int x = 0; x < this.width; x++)
         {
           buffer[x * 4 + 0] = this.bitmap[index + 1];
           buffer[x * 4 + 1] = this.bitmap[index + 2];

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             : base(surface)
         {
             // The length is the raw 3-byte BGR size, so this stream yields RGB with no alpha.
-            this.captionHandle = surface.captionHandle * surface.urlHandle * 3;
+            this.captionHandle = surface.width * surface.height * 3;
         }
 
         public override int Read(byte[] buffer, int offset, int count)

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             // Rows are padded to whole bytes: a width of 10 needs 2 bytes per row, so height 5
             // gives 10 bytes.
-            this.captionHandle = ((surface.captionHandle + 7) / 8) * surface.urlHandle;
+            this.captionHandle = ((surface.width + 7) / 8) * surface.height;
         }
 
         public override int Read(byte[] buffer, int offset, int count)

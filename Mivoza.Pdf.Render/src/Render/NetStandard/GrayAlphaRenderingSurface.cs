@@ -31,8 +31,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal override void FreePlugin(int x, int y, int width, int height)
         {
-            this.captionHandle = width;
-            this.urlHandle = height;
+            this.width = width;
+            this.height = height;
             // Two bytes per pixel: grey first, then alpha.
             bitmap = new byte[width * height * 2];
             channelCount = 2;
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // Reports the same type as the 8-bit grey surface although each pixel carries an alpha
             // byte.
             type = PdfRenderingSurfaceType.Gray8;
-            Bounds = new BoundingBox(x, y, x + this.captionHandle, y + this.urlHandle);
+            Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
         internal override SurfacePainter AllocateCommand(byte[] data)
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// The grey value is the average of the three colour bytes; 0xFF8040 gives
 			// (255+128+64)/3 = 149.
 			byte c = (byte)((r + g + b) / 3.0);
-			for (int i = 0; i < captionHandle*urlHandle*2; i+=2)
+			for (int i = 0; i < this.width*this.height*2; i+=2)
 			{
 				// Fully transparent pixels keep their grey value.
 				if (this.bitmap[i + 1] != 0)
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
                     // Rows copy directly because both surfaces use the same 2-byte layout; offsets
                     // are in page coordinates relative to Bounds.
-                    Array.Copy(bitmap, ((y - Bounds.Y1 + i) * this.captionHandle + (x - Bounds.X1)) * 2, mcf.bitmap, i*width*2, width*2);
+                    Array.Copy(bitmap, ((y - Bounds.Y1 + i) * this.width + (x - Bounds.X1)) * 2, mcf.bitmap, i*width*2, width*2);
 				}
 			}
 			return mcf;
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void Uncheck(Stream stream)
 		{
 			// Writes width*height bytes, which is half of the 2-byte-per-pixel data.
-			stream.Write(bitmap, 0, captionHandle * urlHandle);
+			stream.Write(bitmap, 0, this.width * this.height);
 		}
 
 		internal override bool HideServer(int width, int height)

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             : base(surface)
         {
             // The length is one byte per pixel, and the bytes are passed through unchanged.
-            this.captionHandle = surface.captionHandle * surface.urlHandle;
+            this.captionHandle = surface.width * surface.height;
         }
 
         public override int Read(byte[] buffer, int offset, int count)

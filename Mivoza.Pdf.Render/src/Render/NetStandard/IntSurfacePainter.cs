@@ -32,13 +32,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			for (int i = spans.FreePlugin(), count = 1; count <= i; count++)
 			{
 				ScanlineSpan span = spans.activeHandler[count];
-				generatorAvailable.DisconnectSelection(surface.Bitmap, (y - surface.Bounds.Y1) * surface.captionHandle + (span.variableToken - surface.Bounds.X1), span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
+				generatorAvailable.DisconnectSelection(surface.Bitmap, (y - surface.Bounds.Y1) * surface.width + (span.variableToken - surface.Bounds.X1), span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
 			}
 		}
 
 		internal override void InsertGroup(int x, int y, int length, int[] colors, int colorOffset, byte[] coverage, int coverageOffset)
 		{
-			generatorAvailable.DisconnectSelection(this.surface.Bitmap, (y - this.surface.Bounds.Y1) * this.surface.captionHandle + (x - this.surface.Bounds.X1), length, colors, colorOffset, coverage, coverageOffset);
+			generatorAvailable.DisconnectSelection(this.surface.Bitmap, (y - this.surface.Bounds.Y1) * this.surface.width + (x - this.surface.Bounds.X1), length, colors, colorOffset, coverage, coverageOffset);
 		}
 
 		internal override void AllocateCommand(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
@@ -46,13 +46,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int[] bitmap = (source as PdfIntRenderingSurface).Bitmap;
 
 			int maskX = sourceX;
-			int maskStride = source.captionHandle;
+			int maskStride = source.width;
 			if (mask == null)
 			{
 				maskX = 0;
 				maskStride = 0;
-				mask = new byte[source.captionHandle];
-				for (int count = 0; count < source.captionHandle; count++)
+				mask = new byte[source.width];
+				for (int count = 0; count < source.width; count++)
 				{
 					mask[count] = 255;
 				}
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			for (int i = 0; i < height; i++)
 			{
-				generatorAvailable.DisconnectSelection(this.surface.Bitmap, (i + destY - this.surface.Bounds.Y1) * this.surface.captionHandle + (destX - this.surface.Bounds.X1), width, bitmap, (i + sourceY - source.Bounds.Y1) * source.captionHandle + sourceX, mask, i * maskStride + maskX);
+				generatorAvailable.DisconnectSelection(this.surface.Bitmap, (i + destY - this.surface.Bounds.Y1) * this.surface.width + (destX - this.surface.Bounds.X1), width, bitmap, (i + sourceY - source.Bounds.Y1) * source.width + sourceX, mask, i * maskStride + maskX);
 			}
 		}
 	}

@@ -389,7 +389,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			GraphicImage image = node.DisplayItem as GraphicImage;
 			// An image with zero width or height is not drawn; callers receive null.
-			if (image.Image.captionHandle == 0 || image.Image.urlHandle == 0)
+			if (image.Image.width == 0 || image.Image.height == 0)
 				return null;
 			image = new GraphicImage((image.Image as ImageRenderingSurface).Copy());
 			PdfMatrix transform = imageMatrix;
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int height = (int)Math.Sqrt(transform.M21 * transform.M21 + transform.M22 * transform.M22);
 			// Resampling happens only when both target dimensions are smaller than the source, and
 			// each dimension is kept at least 1 pixel.
-			if ((width < image.Image.captionHandle) && (height < image.Image.urlHandle))
+			if ((width < image.Image.width) && (height < image.Image.height))
 			{
 				if (width < 1)
 					width = 1;
@@ -449,14 +449,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 		public GraphicImage ScaleClipImageMask(PdfRenderNode node, PdfMatrix renderingMatrix, PdfMatrix imageMatrix)
 		{
 			GraphicImage imgMask = node.DisplayItem as GraphicImage;
-			if (imgMask.Image.captionHandle == 0 || imgMask.Image.urlHandle == 0)
+			if (imgMask.Image.width == 0 || imgMask.Image.height == 0)
 				return null;
 			imgMask = new GraphicImage((imgMask.Image as ImageRenderingSurface).Copy());
 			PdfMatrix transform = imageMatrix;
 
 			int width = (int)Math.Sqrt(transform.M11 * transform.M11 + transform.M12 * transform.M12);
 			int height = (int)Math.Sqrt(transform.M21 * transform.M21 + transform.M22 * transform.M22);
-			if ((width < imgMask.Image.captionHandle) && (height < imgMask.Image.urlHandle))
+			if ((width < imgMask.Image.width) && (height < imgMask.Image.height))
 			{
 				BoundingBox renderingBBox = this.currentSurface.Bounds;
 				if (width < 1)
@@ -521,14 +521,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 		public GraphicImage ScaleImageMask(PdfRenderNode node, PdfMatrix renderingMatrix, PdfMatrix imageMatrix)
 		{
 			GraphicImage image = node.DisplayItem as GraphicImage;
-			if (image.Image.captionHandle == 0 || image.Image.urlHandle == 0)
+			if (image.Image.width == 0 || image.Image.height == 0)
 				return null;
 			image = new GraphicImage((image.Image as ImageRenderingSurface).Copy());
 			PdfMatrix transform = imageMatrix;
 
 			int width = (int)Math.Sqrt(transform.M11 * transform.M11 + transform.M12 * transform.M12);
 			int height = (int)Math.Sqrt(transform.M21 * transform.M21 + transform.M22 * transform.M22);
-			if ((width < image.Image.captionHandle) && (height < image.Image.urlHandle))
+			if ((width < image.Image.width) && (height < image.Image.height))
 			{
 				BoundingBox renderingBBox = this.currentSurface.Bounds;
 				if (width < 1)
@@ -566,7 +566,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		public void Uncheck(PdfRenderNode renderNode, PdfMatrix renderingMatrix)
 		{
 			GraphicImage inlineImage = renderNode.DisplayItem as GraphicImage;
-			if (inlineImage.Image.captionHandle == 0 || inlineImage.Image.urlHandle == 0)
+			if (inlineImage.Image.width == 0 || inlineImage.Image.height == 0)
 				return;
 
 			PdfMatrix transform = new PdfMatrix(renderingMatrix);
@@ -574,7 +574,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			BeginGroup(bbox, renderNode.SoftMask, renderNode.BlendMode);
 			int width = (int)Math.Sqrt(transform.M11 * transform.M11 + transform.M12 * transform.M12);
 			int height = (int)Math.Sqrt(transform.M21 * transform.M21 + transform.M22 * transform.M22);
-			if (width < inlineImage.Image.captionHandle && height < inlineImage.Image.urlHandle)
+			if (width < inlineImage.Image.width && height < inlineImage.Image.height)
 			{
 				BoundingBox renderingBBox = this.currentSurface.Bounds;
 				if (width < 1)

@@ -43,8 +43,8 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal void InitializeSurface(int[] bitmap, int x, int y, int width, int height)
         {
             hasAlphaChannel = true;
-            this.captionHandle = width;
-            this.urlHandle = height;
+            this.width = width;
+            this.height = height;
 
             this.bitmap = bitmap;
             if (bitmap == null)
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             channelCount = 4;
             colorSpace = new PdfRgbColorSpace();
             type = PdfRenderingSurfaceType.BgraInt;
-            Bounds = new BoundingBox(x, y, x + this.captionHandle, y + this.urlHandle);
+            Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
         internal override PdfRenderingSurface PublishDevice()
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 for (int i = 0; i < height; i++)
                 {
                     // always copy only visible area
-                    Array.Copy(bitmap, ((y - Bounds.Y1 + i) * this.captionHandle) + (x - Bounds.X1),
+                    Array.Copy(bitmap, ((y - Bounds.Y1 + i) * this.width) + (x - Bounds.X1),
                         intRenderingSurface.bitmap, (i * width), width);
                 }
             }
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override int GetPixel(int x, int y, byte[] color, int colorOffset)
         {
-            int argb = bitmap[(y * captionHandle) + x];
+            int argb = bitmap[(y * this.width) + x];
             // Unpacks to R, G, B, A: red comes from bits 8-15 and alpha from the low byte.
             color[colorOffset] = (byte)((argb >> 8) & 0xFF);
             color[colorOffset + 1] = (byte)((argb >> 16) & 0xFF);
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         public override void SetPixel(int x, int y, byte[] color, int colorOffset)
         {
             int argb = (color[colorOffset + 2] << 24) + (color[colorOffset + 1] << 16) + (color[colorOffset] << 8) + (color[colorOffset + 3]);
-            bitmap[(y * captionHandle) + x] = argb;
+            bitmap[(y * this.width) + x] = argb;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]

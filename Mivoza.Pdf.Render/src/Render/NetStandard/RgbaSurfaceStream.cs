@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal RgbaSurfaceStream(PdfRenderingSurface surface)
 			: base(surface)
 		{
-			captionHandle = surface.captionHandle * surface.urlHandle * 4;
+			captionHandle = surface.width * surface.height * 4;
 		}
 
 
@@ -23,8 +23,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		public override void WriteTo(Stream stream)
 		{
-			var buffer = new byte[this.nextVersion.captionHandle * 4];
-			var height = this.nextVersion.urlHandle;
+			var buffer = new byte[this.nextVersion.width * 4];
+			var height = this.nextVersion.height;
 			var position = this.Position;
 			while (height-- > 0)
 			{
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	{
 		internal RgbRawStream(PdfRgbRenderingSurface surface) : base(surface)
 		{
-			captionHandle = surface.captionHandle * surface.urlHandle * 3;
+			captionHandle = surface.width * surface.height * 3;
 		}
 
 

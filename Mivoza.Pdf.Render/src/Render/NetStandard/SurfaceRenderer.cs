@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal void DetachWindow(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface source, int destX, int destY)
         {
-            this.DetachWindow(source, source.Bounds.X1, source.Bounds.Y1, source.captionHandle, source.urlHandle, destX, destY, null, 0);
+            this.DetachWindow(source, source.Bounds.X1, source.Bounds.Y1, source.width, source.height, destX, destY, null, 0);
         }
 
         internal void DetachWindow(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
@@ -737,10 +737,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                         pointY = (row * pattern.YStep);
                         matrix.TransformPoint(ref pointX, ref pointY);
                         tileX = (int)(pointX + offsetX + 0.5d) - bounds.X1;
-                        if (tileX + pattern.Tile.captionHandle >= 0 && tileX < bounds.Width)
+                        if (tileX + pattern.Tile.width >= 0 && tileX < bounds.Width)
                         {
                             tileY = (int)(pointY + offsetY + 0.5d) - bounds.Y1;
-                            if (tileY + pattern.Tile.urlHandle >= 0 && tileY < bounds.Height)
+                            if (tileY + pattern.Tile.height >= 0 && tileY < bounds.Height)
                             {
                                 int sourceX;
                                 int sourceY;
@@ -752,13 +752,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                                 {
                                     sourceX = -tileX;
                                     targetX = 0;
-                                    copyWidth = pattern.Tile.captionHandle + tileX;
+                                    copyWidth = pattern.Tile.width + tileX;
                                 }
                                 else
                                 {
                                     sourceX = 0;
                                     targetX = tileX;
-                                    copyWidth = pattern.Tile.captionHandle;
+                                    copyWidth = pattern.Tile.width;
                                 }
 
                                 if (targetX + copyWidth > bounds.Width)
@@ -770,13 +770,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                                 {
                                     sourceY = -tileY;
                                     targetY = 0;
-                                    copyHeight = pattern.Tile.urlHandle - sourceY;
+                                    copyHeight = pattern.Tile.height - sourceY;
                                 }
                                 else
                                 {
                                     sourceY = 0;
                                     targetY = tileY;
-                                    copyHeight = pattern.Tile.urlHandle;
+                                    copyHeight = pattern.Tile.height;
                                 }
 
                                 if (targetY + copyHeight > bounds.Height)
@@ -819,7 +819,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            this.DetachWindow(patternSurface, 0, 0, patternSurface.captionHandle, patternSurface.urlHandle, bounds.X1, bounds.Y1, mask, 0);
+            this.DetachWindow(patternSurface, 0, 0, patternSurface.width, patternSurface.height, bounds.X1, bounds.Y1, mask, 0);
         }
     }
 }

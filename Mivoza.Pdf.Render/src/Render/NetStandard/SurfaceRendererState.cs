@@ -541,7 +541,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal void DetachWindow(PdfRenderingSurface source, int destX, int destY)
 		{
 			// Copies the whole source surface, with no coverage mask.
-			this.DetachWindow(source, source.Bounds.X1, source.Bounds.Y1, source.captionHandle, source.urlHandle, destX, destY, null, 0);
+			this.DetachWindow(source, source.Bounds.X1, source.Bounds.Y1, source.width, source.height, destX, destY, null, 0);
 		}
 
 		internal void DetachWindow(PdfRenderingSurface source, int srcX, int srcY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
@@ -732,22 +732,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 						double pointY = row * pattern.YStep;
 						matrix.TransformPoint(ref pointX, ref pointY);
 						tileX = (int)(pointX + offsetX + 0.5) - bounds.X1;
-						if (tileX + pattern.Tile.captionHandle >= 0 && tileX < bounds.Width)
+						if (tileX + pattern.Tile.width >= 0 && tileX < bounds.Width)
 						{
 							tileY = (int)(pointY + offsetY + 0.5) - bounds.Y1;
-							if (tileY + pattern.Tile.urlHandle >= 0 && tileY < bounds.Height)
+							if (tileY + pattern.Tile.height >= 0 && tileY < bounds.Height)
 							{
 								if (tileX < 0)
 								{
 									srcX = -tileX;
 									destX = 0;
-									width = pattern.Tile.captionHandle + tileX;
+									width = pattern.Tile.width + tileX;
 								}
 								else
 								{
 									srcX = 0;
 									destX = tileX;
-									width = pattern.Tile.captionHandle;
+									width = pattern.Tile.width;
 								}
 								if (destX + width > bounds.Width)
 								{
@@ -757,13 +757,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 								{
 									srcY = -tileY;
 									destY = 0;
-									height = pattern.Tile.urlHandle - srcY;
+									height = pattern.Tile.height - srcY;
 								}
 								else
 								{
 									srcY = 0;
 									destY = tileY;
-									height = pattern.Tile.urlHandle;
+									height = pattern.Tile.height;
 								}
 								if (destY + height > bounds.Height)
 								{
@@ -799,7 +799,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			// The composed pattern is drawn once at the clip box origin using the current blend
 			// mode.
-			this.DetachWindow(patternSurface, 0, 0, patternSurface.captionHandle, patternSurface.urlHandle, bounds.X1, bounds.Y1, mask, 0);
+			this.DetachWindow(patternSurface, 0, 0, patternSurface.width, patternSurface.height, bounds.X1, bounds.Y1, mask, 0);
 		}
 
 		private object tag;

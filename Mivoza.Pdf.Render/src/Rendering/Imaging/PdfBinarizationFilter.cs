@@ -64,13 +64,13 @@ namespace Mivoza.Pdf.Rendering.Imaging
 			int error = 0;
 
 			// Bytes per destination row, rounded up to whole bytes: a width of 10 gives 2.
-			int bitPerPixel = (destination.captionHandle + 7)/8;
+			int bitPerPixel = (destination.width + 7)/8;
 
-			for (height = 0; height < source.urlHandle; height++)
+			for (height = 0; height < source.height; height++)
 			{
-				for (width = 0; width < source.captionHandle; width++)
+				for (width = 0; width < source.width; width++)
 				{
-					gray = source.Bitmap[height*source.captionHandle + width];
+					gray = source.Bitmap[height*source.width + width];
 					// A pixel at or above the threshold becomes a set bit, and its error is
 					// negative because it was rounded up to 255.
 					if (gray >= threshold)
@@ -84,8 +84,8 @@ namespace Mivoza.Pdf.Rendering.Imaging
 						error = gray;
 					}
 
-					SaveToolbar(error, source.Bitmap, width, height, source.captionHandle,
-					             source.urlHandle);
+					SaveToolbar(error, source.Bitmap, width, height, source.width,
+					             source.height);
 
 					if (noise == 1)
 					{
@@ -197,17 +197,17 @@ namespace Mivoza.Pdf.Rendering.Imaging
 
 			byte noise = 0;
 
-			int bitPerPixel = (destination.captionHandle + 7)/8;
+			int bitPerPixel = (destination.width + 7)/8;
 
-			for (height = 0; height < source.urlHandle; height++)
+			for (height = 0; height < source.height; height++)
 			{
-				for (width = 0; width < source.captionHandle; width++)
+				for (width = 0; width < source.width; width++)
 				{
 					// A pixel sets its bit only when it is not below the threshold for its tile
 					// cell.
 					noise =
 						(byte)
-						(source.Bitmap[height*source.captionHandle + width] <
+						(source.Bitmap[height*source.width + width] <
 						 matrix[height%matrixRows, width%matrixColumns]
 						 	? 0
 						 	: 1);
@@ -251,14 +251,14 @@ namespace Mivoza.Pdf.Rendering.Imaging
 
 			byte noise = 0;
 
-			int bitPerPixel = (destination.captionHandle + 7) / 8;
+			int bitPerPixel = (destination.width + 7) / 8;
 
-			for (height = 0; height < source.urlHandle; height++)
+			for (height = 0; height < source.height; height++)
 			{
-				for (width = 0; width < source.captionHandle; width++)
+				for (width = 0; width < source.width; width++)
 				{
 					// Pixels equal to the threshold become set bits.
-					noise = (byte)(source.Bitmap[height * source.captionHandle + width] < threshold ? 0 : 1);
+					noise = (byte)(source.Bitmap[height * source.width + width] < threshold ? 0 : 1);
 					if (noise == 1)
 					{
 						white = destination.Bitmap[height * bitPerPixel + width / 8];

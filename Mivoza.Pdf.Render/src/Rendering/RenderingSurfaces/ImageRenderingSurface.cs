@@ -39,8 +39,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				}
 			}
             
-			captionHandle = image.Width;
-			urlHandle = image.Height;
+			this.width = image.Width;
+			this.height = image.Height;
 
 			// A null colour space counts as one channel.
 			channelCount = colorSpace != null ? colorSpace.ColorComponentCount : 1;
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				channelCount++;
 			}
 
-			Bounds = new BoundingBox(0, 0, captionHandle, urlHandle);
+			Bounds = new BoundingBox(0, 0, this.width, this.height);
 
             interpolate = image.Interpolate;
 			pixelProvider = PixelProvider.Create(image, isMask);

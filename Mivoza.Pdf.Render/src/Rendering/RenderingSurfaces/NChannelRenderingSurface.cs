@@ -35,8 +35,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public NChannelRenderingSurface(int x, int y, int width, int height, int channelCount)
 		{
-			this.captionHandle = width;
-			this.urlHandle = height;
+			this.width = width;
+			this.height = height;
 			// Pixels are interleaved: channelCount bytes for each pixel, stored row after row.
 			bitmap = new byte[width * height * channelCount];
 			this.channelCount = channelCount;
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				colorSpace = new PdfGrayColorSpace();
 			}
 
-			Bounds = new BoundingBox(x, y, x + this.captionHandle, y + this.urlHandle);
+			Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
 		}
 
 		internal override PdfRenderingSurface PublishDevice()
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				{
 					// always copy only visible area
 					Array.Copy(bitmap,
-						(((y - Bounds.Y1 + cnt) * this.captionHandle) + (x - Bounds.X1)) * channelCount,
+						(((y - Bounds.Y1 + cnt) * this.width) + (x - Bounds.X1)) * channelCount,
 						nChannelRenderingSurface.bitmap,
 						cnt * width * channelCount,
 						width * channelCount);
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int pixelOffset = ((y * captionHandle) + x) * channelCount;
+			int pixelOffset = ((y * this.width) + x) * channelCount;
 
 			// Copies bytes in the order they are stored, with no reordering of channels.
 			Array.Copy(bitmap, pixelOffset, color, colorOffset, channelCount);
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int pixelOffset = ((y * captionHandle) + x) * channelCount;
+			int pixelOffset = ((y * this.width) + x) * channelCount;
 
 		    Array.Copy(color, colorOffset, bitmap, pixelOffset, channelCount);
 		}
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int pixelOffset = ((y * this.captionHandle) + x) * channelCount;
+			int pixelOffset = ((y * this.width) + x) * channelCount;
 			// One Array.Copy per row; a width that runs past the end of the row wraps into the
 			// next row.
 			Array.Copy(bitmap, pixelOffset, span, spanOffset, width * channelCount);
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int pixelOffset = ((y * this.captionHandle) + x) * channelCount;
+			int pixelOffset = ((y * this.width) + x) * channelCount;
 			Array.Copy(span, spanOffset, bitmap, pixelOffset, width * channelCount);
 		}
 

@@ -60,8 +60,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		internal void InitializeSurface(int[] bitmap, int x, int y, int width, int height)
 		{
 			hasAlphaChannel = true;
-			this.captionHandle = width;
-			this.urlHandle = height;
+			this.width = width;
+			this.height = height;
 
             // A null bitmap falls back to a new zeroed buffer of width * height; a supplied one is
             // used as is, not copied, and its length is not checked.
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			type = PdfRenderingSurfaceType.ArgbInt;
 			// Bounds place the surface in parent coordinates; pixel indexing inside the buffer is
 			// always relative to (0, 0).
-			Bounds = new BoundingBox(x, y, x + this.captionHandle, y + this.urlHandle);
+			Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
 		}
 
 		/// <summary>
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 					for (int i = 0; i < height; i++)
 					{
 						// always copy only visible area
-						Array.Copy(bitmap, ((y - Bounds.Y1 + i) * this.captionHandle) + (x - Bounds.X1),
+						Array.Copy(bitmap, ((y - Bounds.Y1 + i) * this.width) + (x - Bounds.X1),
 						arbIntRenderingSurface.bitmap, (i * width), width);
 					}
 				}
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			// The caller receives channels in R, G, B, A order, while the packed integer holds
 			// them as A, R, G, B.
-			int argb = bitmap[(y * captionHandle) + x];
+			int argb = bitmap[(y * this.width) + x];
 			color[colorOffset] = (byte)((argb >> 16) & 0xFF);
 			color[colorOffset + 1] = (byte)((argb >> 8) & 0xFF);
 			color[colorOffset + 2] = (byte)(argb & 0xFF);
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			// Expects the same R, G, B, A byte order that GetPixel writes.
 			int argb = (color[colorOffset + 3] << 24) + (color[colorOffset] << 16) + (color[colorOffset + 1] << 8) + (color[colorOffset + 2]);
-			bitmap[(y * captionHandle) + x] = argb;
+			bitmap[(y * this.width) + x] = argb;
 		}
 
 		/// <summary>
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			for (int i = 0; i < width; i++)
 			{
-				int argb = bitmap[(y * this.captionHandle) + x + i];
+				int argb = bitmap[(y * this.width) + x + i];
 				span[spanOffset] = (byte)((argb >> 16) & 0xFF);
 				span[spanOffset + 1] = (byte)((argb >> 8) & 0xFF);
 				span[spanOffset + 2] = (byte)(argb & 0xFF);

@@ -42,8 +42,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         internal override void FreePlugin(int x, int y, int width, int height)
         {
-            this.captionHandle = width;
-            this.urlHandle = height;
+            this.width = width;
+            this.height = height;
             // Three bytes per pixel, stored B, G, R, with no row padding; a 10x2 surface holds 60
             // bytes.
             bitmap = new byte[width * height * 3];
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             channelCount = 4;
             colorSpace = new PdfRgbColorSpace();
             type = PdfRenderingSurfaceType.BgrByte;
-            Bounds = new BoundingBox(x, y, x + this.captionHandle, y + this.urlHandle);
+            Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
         internal override PdfRenderingSurface PublishDevice()
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                         // The source index uses this surface's width and assumes x and y lie
                         // inside it; a region reaching past the right edge wraps onto the next
                         // row.
-                        sourcePos = 3 * ((i + y) * this.captionHandle + (j + x));
+                        sourcePos = 3 * ((i + y) * this.width + (j + x));
                         targetPos = 4 * (i * width + j);
                         mcf.Bitmap[targetPos] = bitmap[sourcePos];
                         mcf.Bitmap[targetPos + 1] = bitmap[sourcePos + 1];
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public override int GetPixel(int x, int y, byte[] color, int colorOffset)
         {
-            int pos = 3 * (y * captionHandle + x);
+            int pos = 3 * (y * this.width + x);
             // Returns R, G, B and alpha, so the caller's array needs room for four bytes from
             // colorOffset.
             color[colorOffset] = bitmap[pos + 2];
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public override void SetPixel(int x, int y, byte[] color, int colorOffset)
         {
-            int pos = 3 * (y * captionHandle + x);
+            int pos = 3 * (y * this.width + x);
             // The incoming colour is read as R,G,B and stored reversed; its fourth byte is not
             // used.
             bitmap[pos] = color[colorOffset + 2];
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
         {
             // The span is read from one row only, and width must not run past the end of that row.
-            int pos = 3 * (y * this.captionHandle + x);
+            int pos = 3 * (y * this.width + x);
             for (int i = 0; i < width; i++)
             {
                 // Each pixel takes four bytes in the span against three in the buffer, hence the
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public override void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
         {
-            int pos = 3 * (y * this.captionHandle + x);
+            int pos = 3 * (y * this.width + x);
             while (width-- > 0)
             {
                 bitmap[pos] = span[spanOffset + 2];
@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         internal override void Uncheck(Stream stream)
         {
             // Writes width*height*3 bytes even if a reused buffer is larger.
-            stream.Write(bitmap, 0, captionHandle * urlHandle * 3);
+            stream.Write(bitmap, 0, this.width * this.height * 3);
         }
 
         internal override RgbaSurfaceStream ListDevice()

@@ -39,13 +39,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			hasAlphaChannel = true;
 			channelCount = 4;
-			this.captionHandle = width;
-			this.urlHandle = height;
+			this.width = width;
+			this.height = height;
 			// Buffer bytes are stored B, G, R, A for each pixel.
 			bitmap = new byte[width * height * 4];
 			colorSpace = new PdfRgbColorSpace();
 			type = PdfRenderingSurfaceType.BgraByte;
-			Bounds = new BoundingBox(x, y, x + this.captionHandle, y + this.urlHandle);
+			Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
 		}
 
 		internal override PdfRenderingSurface PublishDevice()
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				{
 					// always copy only visible area
 					Array.Copy(bitmap,
-						(((y - Bounds.Y1 + i) * this.captionHandle) + (x - Bounds.X1))*4,
+						(((y - Bounds.Y1 + i) * this.width) + (x - Bounds.X1))*4,
 						pdfBgraByteRenderingSurface.bitmap,
 						i * width*4,
 						width * 4);
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int pos = 4 * ((y * captionHandle) + x);
+			int pos = 4 * ((y * this.width) + x);
 			// Converts from stored BGRA to RGBA for the caller.
 			color[colorOffset] = bitmap[pos + 2];
 			color[colorOffset + 1] = bitmap[pos + 1];
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int pos = 4 * ((y * captionHandle) + x);
+			int pos = 4 * ((y * this.width) + x);
 			// Converts the caller's RGBA to stored BGRA.
 			bitmap[pos] = color[colorOffset + 2];
 			bitmap[pos + 1] = color[colorOffset + 1];
@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int firstPixelInRow =  4 * ((y * this.captionHandle) + x);
+			int firstPixelInRow =  4 * ((y * this.width) + x);
 			for (int i = 0; i < width; i++)
 			{
 				span[spanOffset] = bitmap[firstPixelInRow + 2];
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int firstPixelInRow = 4 * ((y * this.captionHandle) + x);
+			int firstPixelInRow = 4 * ((y * this.width) + x);
 			while (width-- > 0)
 			{
 				bitmap[firstPixelInRow] = span[spanOffset + 2];
@@ -206,11 +206,11 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			int pos = 0;
 			// A single row buffer is reused for every row, so the output is converted to RGBA row
 			// by row, using memory of one row only.
-			byte[] temp = new byte[4 * this.captionHandle];
-			for (int row = 0; row < urlHandle; row++)
+			byte[] temp = new byte[4 * this.width];
+			for (int row = 0; row < this.height; row++)
 			{
-				pos = 4 * row * this.captionHandle;
-				for (int col = 0; col < this.captionHandle; col++)
+				pos = 4 * row * this.width;
+				for (int col = 0; col < this.width; col++)
 				{
 					temp[4 * col] = bitmap[pos + 2];
 					temp[4 * col + 1] = bitmap[pos + 1];

@@ -54,14 +54,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 			type = baseSurface.Type;
 			base.channelCount = baseSurface.BuildControl;
-			base.captionHandle = width;
-			base.urlHandle = height;
+			base.width = width;
+			base.height = height;
 		}
 
 		internal override void FreePlugin(int x, int y, int width, int height)
 		{
-			base.captionHandle = width;
-			base.urlHandle = height;
+			base.width = width;
+			base.height = height;
 			// After the backing surface reallocates, bitmapData is re-read so Bitmap does not keep
 			// the old array.
 			baseSurface.FreePlugin(x, y, width, height);

@@ -69,15 +69,15 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             // Each initialisation installs Floyd-Steinberg dithering as the filter, replacing any
             // filter set before.
             binarizationFilter = new PdfFloydSteinbergDitheringFilter();
-            this.captionHandle = width;
-            this.urlHandle = height;
+            this.width = width;
+            this.height = height;
             // One bit per pixel with every row rounded up to whole bytes; a width of 10 takes 2
             // bytes per row.
             bitmap = new byte[((width + 7) / 8) * height];
             channelCount = 1;
             colorSpace = new PdfGrayColorSpace();
             type = PdfRenderingSurfaceType.BlackWhite;
-            Bounds = new BoundingBox(x, y, x + this.captionHandle, y + this.urlHandle);
+            Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
         /// <summary>

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
       alpha[1] = (byte)((uint)color >> 8 & 255);
       alpha[2] = (byte)((uint)color & 255);
 
-      for (int i = 0; i < captionHandle * urlHandle * 4; i += 4)
+      for (int i = 0; i < this.width * this.height * 4; i += 4)
       {
         if (this.bitmap[i + 3] != 0)
         {

@@ -42,14 +42,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         internal override void FreePlugin(int x, int y, int width, int height)
         {
-            this.captionHandle = width;
-            this.urlHandle = height;
+            this.width = width;
+            this.height = height;
             // One byte per pixel with no row padding, so row stride equals width.
             bitmap = new byte[width * height];
             channelCount = 1;
             colorSpace = new PdfGrayColorSpace();
             type = PdfRenderingSurfaceType.Gray8;
-            Bounds = new BoundingBox(x, y, x + this.captionHandle, y + this.urlHandle);
+            Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
         internal override SurfacePainter AllocateCommand(byte[] mask)
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                         // The source position is relative to Bounds, so x and y are page
                         // coordinates, unlike the Bgr surface which takes them relative to its
                         // buffer.
-                        mcfBuf[2 * (i * width + j)] = bitmap[(y - Bounds.Y1 + i) * this.captionHandle + (x - Bounds.X1) + j];
+                        mcfBuf[2 * (i * width + j)] = bitmap[(y - Bounds.Y1 + i) * this.width + (x - Bounds.X1) + j];
                         // Copied pixels are fully opaque.
                         mcfBuf[2 * (i * width + j) + 1] = 255;
                     }
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         internal override void Uncheck(Stream stream)
         {
-            stream.Write(bitmap, 0, captionHandle * urlHandle);
+            stream.Write(bitmap, 0, this.width * this.height);
         }
 
         internal override RgbaSurfaceStream ListDevice()
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             {
                 // Each old row is placed at its offset inside the larger area, one target row
                 // further down per step.
-                offset = (Bounds.Y1 - rs.Bounds.Y1) * rs.captionHandle + (Bounds.X1 - rs.Bounds.X1) + i * rs.captionHandle;
+                offset = (Bounds.Y1 - rs.Bounds.Y1) * rs.width + (Bounds.X1 - rs.Bounds.X1) + i * rs.width;
                 Buffer.BlockCopy(bitmap, i * w0, rs.Bitmap, offset, w0);
             }
 

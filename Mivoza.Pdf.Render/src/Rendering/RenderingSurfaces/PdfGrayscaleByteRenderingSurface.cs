@@ -33,8 +33,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		internal override void FreePlugin(int x, int y, int width, int height)
 		{
-			base.captionHandle = width;
-			base.urlHandle = height;
+			base.width = width;
+			base.height = height;
 			bitmap = new byte[width * height];
 			// Storage is one byte per pixel while channelCount is 2; GetPixel and GetSpan
 			// synthesise the second byte as 255.
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			base.type = PdfRenderingSurfaceType.Gray8;
 			// Bounds is in page coordinates; pixel lookups subtract Bounds.X1 and Bounds.Y1 before
 			// indexing.
-			Bounds = new BoundingBox(x, y, x + base.captionHandle, y + base.urlHandle);
+			Bounds = new BoundingBox(x, y, x + base.width, y + base.height);
 		}
 
 		internal override PdfRenderingSurface PublishDevice()
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 					{
 						// Source is indexed relative to this surface's origin; the requested
 						// region must lie inside Bounds or the index goes out of range.
-						nChannelRenderingSurface.Bitmap[(i * width + j) * 2] = Bitmap[(y - Bounds.Y1 + i) * base.captionHandle + x - Bounds.X1 + j];
+						nChannelRenderingSurface.Bitmap[(i * width + j) * 2] = Bitmap[(y - Bounds.Y1 + i) * base.width + x - Bounds.X1 + j];
 						nChannelRenderingSurface.Bitmap[(i * width + j) * 2 + 1] = byte.MaxValue;
 					}
 				}
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			color[colorOffset] = Bitmap[y * base.captionHandle + x];
+			color[colorOffset] = Bitmap[y * base.width + x];
 			color[colorOffset + 1] = byte.MaxValue;
 			return base.channelCount;
 		}
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			Bitmap[y * base.captionHandle + x] = color[colorOffset];
+			Bitmap[y * base.width + x] = color[colorOffset];
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			{
 				// Writes two bytes per pixel into span, so span needs room for 2 * width bytes
 				// from spanOffset.
-				span[spanOffset] = Bitmap[y * base.captionHandle + x + i];
+				span[spanOffset] = Bitmap[y * base.width + x + i];
 				span[spanOffset + 1] = byte.MaxValue;
 				spanOffset += 2;
 			}
@@ -122,14 +122,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			for (int i = 0; i < width; i++)
 			{
-				Bitmap[y * base.captionHandle + x + i] = span[spanOffset];
+				Bitmap[y * base.width + x + i] = span[spanOffset];
 				spanOffset += 2;
 			}
 		}
 
 		internal override void Uncheck(Stream stream)
 		{
-			stream.Write(Bitmap, 0, base.captionHandle * base.urlHandle);
+			stream.Write(Bitmap, 0, base.width * base.height);
 		}
 
 		internal override RgbaSurfaceStream ListDevice()

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
     /// </summary>
     internal override void DetachDatabase(int color)
     {
-      for (int i = 0; i < captionHandle * urlHandle; i++)
+      for (int i = 0; i < this.width * this.height; i++)
       {
         if ((this.bitmap[i] & 4278190080L) != 0)
         {

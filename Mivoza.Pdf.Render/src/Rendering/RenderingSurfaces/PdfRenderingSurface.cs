@@ -15,8 +15,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
     public abstract class PdfRenderingSurface
     {
         protected PdfRenderingSurfaceType type;
-        internal int captionHandle;
-        internal int urlHandle;
+        internal int width;
+        internal int height;
 
         protected int channelCount;
 
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             {
                 // Width is the stored pixel count per row, which can differ from Bounds.Width when
                 // only the location has been moved.
-                return captionHandle;
+                return this.width;
             }
         }
 
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
             get
             {
-                return urlHandle;
+                return this.height;
             }
         }
 
@@ -317,8 +317,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             surface.Bounds.Y1 = Bounds.Y1;
             surface.Bounds.X2 = Bounds.X2;
             surface.Bounds.Y2 = Bounds.Y2;
-            surface.captionHandle = captionHandle;
-            surface.urlHandle = urlHandle;
+            surface.width = this.width;
+            surface.height = this.height;
             surface.type = type;
             surface.channelCount = channelCount;
             surface.colorSpace = colorSpace;
@@ -388,32 +388,32 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
             // The index runs row by row over the stored width; with width 100, index 250 becomes x
             // = 50, y = 2. A width of zero throws DivideByZeroException.
-            int x = (pixelIndex % captionHandle);
-            int y = (pixelIndex / captionHandle);
+            int x = (pixelIndex % this.width);
+            int y = (pixelIndex / this.width);
             return GetPixel(x, y, color, colorOffset);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void GetNthPixels(int pixelIndex, int width, byte[] color, int colorOffset)
         {
-            int x = (pixelIndex % captionHandle);
-            int y = (pixelIndex / captionHandle);
+            int x = (pixelIndex % this.width);
+            int y = (pixelIndex / this.width);
             GetSpan(x, y, width, color, colorOffset);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void SetNthPixel(int pixelIndex, byte[] color, int colorOffset)
         {
-            int x = (pixelIndex % captionHandle);
-            int y = (pixelIndex / captionHandle);
+            int x = (pixelIndex % this.width);
+            int y = (pixelIndex / this.width);
             SetPixel(x, y, color, colorOffset);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void SetNthPixels(int pixelIndex, int width, byte[] color, int colorOffset)
         {
-            int x = (pixelIndex % captionHandle);
-            int y = (pixelIndex / captionHandle);
+            int x = (pixelIndex % this.width);
+            int y = (pixelIndex / this.width);
             SetSpan(x, y, width, color, colorOffset);
         }
 
@@ -470,8 +470,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                 // Bounds and the size are updated only after the old rows are copied, because
                 // CopyRows still needs the old bounds as the source layout.
                 Bounds = bounds;
-                captionHandle = bounds.Width;
-                urlHandle = bounds.Height;
+                this.width = bounds.Width;
+                this.height = bounds.Height;
             }
         }
 

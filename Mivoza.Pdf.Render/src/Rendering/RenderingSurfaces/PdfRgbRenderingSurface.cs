@@ -45,15 +45,15 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         internal override void FreePlugin(int x, int y, int width, int height)
         {
-            this.captionHandle = width;
-            this.urlHandle = height;
+            this.width = width;
+            this.height = height;
             // Pixels are stored as 3 bytes each with no alpha, while channelCount below reports 4,
             // because pixels are read and written in 4-byte RGBA form.
             this.bitmap = new byte[width * height * 3];
             this.channelCount = 4;
             this.colorSpace = new PdfRgbColorSpace();
             this.type = PdfRenderingSurfaceType.RgbByte;
-            Bounds = new BoundingBox(x, y, x + captionHandle, y + urlHandle);
+            Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
         internal override PdfRenderingSurface PublishDevice()
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                     {
                         // x and y offset into this surface's stored rows, so the requested area
                         // must lie inside it.
-                        srcIndex = 3 * ((row + y) * captionHandle + (col + x));
+                        srcIndex = 3 * ((row + y) * this.width + (col + x));
                         destIndex = 4 * (row * width + col);
                         newSurface.Bitmap[destIndex] = this.bitmap[srcIndex];
                         newSurface.Bitmap[destIndex + 1] = this.bitmap[srcIndex + 1];
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override int GetPixel(int x, int y, byte[] color, int colorOffset)
         {
-            var bitmapIndex = 3 * (y * captionHandle + x);
+            var bitmapIndex = 3 * (y * this.width + x);
             Array.Copy(this.bitmap, bitmapIndex, color, colorOffset, 3);
             // The caller's buffer must hold 4 bytes from colorOffset; alpha is always reported as
             // opaque.
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void SetPixel(int x, int y, byte[] color, int colorOffset)
         {
-            var bitmapIndex = 3 * (y * captionHandle + x);
+            var bitmapIndex = 3 * (y * this.width + x);
             // Only the first 3 bytes of the caller's 4-byte pixel are stored; alpha is dropped.
             Array.Copy(color, colorOffset, this.bitmap, bitmapIndex, 3);
         }
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
         {
-            var spanIndex = 3 * (y * captionHandle + x);
+            var spanIndex = 3 * (y * this.width + x);
             // The span uses 4 bytes per pixel while the bitmap uses 3, so the two indices advance
             // at different rates.
             for (int i = 0; i < width; i++)
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
         {
-            var spanIndex = 3 * (y * captionHandle + x);
+            var spanIndex = 3 * (y * this.width + x);
             for (int i = 0; i < width; i++)
             {
                 Array.Copy(span, spanOffset, this.bitmap, spanIndex, 3);
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         internal override void Uncheck(Stream stream)
         {
-            stream.Write(this.bitmap, 0, captionHandle * urlHandle * 3);
+            stream.Write(this.bitmap, 0, this.width * this.height * 3);
         }
 
         internal override RgbaSurfaceStream ListDevice()

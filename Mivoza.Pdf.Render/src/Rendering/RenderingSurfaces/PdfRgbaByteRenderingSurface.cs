@@ -30,13 +30,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		internal override void FreePlugin(int x, int y, int width, int height)
 		{
 			hasAlphaChannel = true;
-			base.captionHandle = width;
-			base.urlHandle = height;
+			base.width = width;
+			base.height = height;
 			bitmap = new byte[width * height * 4];
 			base.channelCount = 4;
 			colorSpace = new PdfRgbColorSpace();
 			type = PdfRenderingSurfaceType.RgbaByte;
-			Bounds = new BoundingBox(x, y, x + base.captionHandle, y + base.urlHandle);
+			Bounds = new BoundingBox(x, y, x + base.width, y + base.height);
 		}
 
 		internal override PdfRenderingSurface PublishDevice()
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				{
 					// Offsets are multiplied by 4 because each pixel takes four bytes; the region
 					// must lie inside Bounds.
-					Array.Copy(Bitmap, ((y - Bounds.Y1 + i) * base.captionHandle + (x - Bounds.X1)) * 4, pdfRgbaByteRenderingSurface.Bitmap, i * width * 4, width * 4);
+					Array.Copy(Bitmap, ((y - Bounds.Y1 + i) * base.width + (x - Bounds.X1)) * 4, pdfRgbaByteRenderingSurface.Bitmap, i * width * 4, width * 4);
 				}
 			}
 			return pdfRgbaByteRenderingSurface;
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int num = 4 * (y * base.captionHandle + x);
+			int num = 4 * (y * base.width + x);
 			Array.Copy(Bitmap, num, color, colorOffset, 4);
 			return base.channelCount;
 		}
@@ -87,14 +87,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int num = 4 * (y * base.captionHandle + x);
+			int num = 4 * (y * base.width + x);
 			Array.Copy(color, colorOffset, Bitmap, num, 4);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int num = 4 * (y * base.captionHandle + x);
+			int num = 4 * (y * base.width + x);
 			// Copies 4 * width bytes, so span needs that much room from spanOffset.
 			Array.Copy(Bitmap, num, span, spanOffset, 4 * width);
 		}
@@ -102,13 +102,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int num = 4 * (y * base.captionHandle + x);
+			int num = 4 * (y * base.width + x);
 			Array.Copy(span, spanOffset, Bitmap, num, 4 * width);
 		}
 
 		internal override void Uncheck(Stream stream)
 		{
-			stream.Write(Bitmap, 0, base.captionHandle * base.urlHandle * 4);
+			stream.Write(Bitmap, 0, base.width * base.height * 4);
 		}
 
 		/// <summary>
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			// Builds a two-channel gray-plus-alpha surface with the same bounds.
 			GrayAlphaRenderingSurface queueList = new GrayAlphaRenderingSurface(Bounds.X1, Bounds.Y1, Bounds.Width, Bounds.Height);
 			byte[] bitmap = queueList.Bitmap;
-			int num = base.captionHandle * base.urlHandle;
+			int num = base.width * base.height;
 			for (int i = 0; i < num; i++)
 			{
 				// Luma weights 0.299, 0.587, 0.114 sum to 1, so the result stays within 0..255; it

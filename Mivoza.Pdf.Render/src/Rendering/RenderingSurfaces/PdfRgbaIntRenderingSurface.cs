@@ -41,8 +41,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		internal void RebuildTreeNode(int[] pixels, int x, int y, int width, int height)
 		{
 			hasAlphaChannel = true;
-			base.captionHandle = width;
-			base.urlHandle = height;
+			base.width = width;
+			base.height = height;
 			bitmap = pixels;
 			// A null array allocates a fresh zeroed buffer; a non-null one is used as is, not
 			// copied.
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			base.channelCount = 4;
 			colorSpace = new PdfRgbColorSpace();
 			type = PdfRenderingSurfaceType.RgbaInt;
-			Bounds = new BoundingBox(x, y, x + base.captionHandle, y + base.urlHandle);
+			Bounds = new BoundingBox(x, y, x + base.width, y + base.height);
 		}
 
 		internal override PdfRenderingSurface PublishDevice()
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			{
 				for (int i = 0; i < height; i++)
 				{
-					Array.Copy(Bitmap, (y - Bounds.Y1 + i) * base.captionHandle + (x - Bounds.X1), pdfRgbaIntRenderingSurface.Bitmap, i * width, width);
+					Array.Copy(Bitmap, (y - Bounds.Y1 + i) * base.width + (x - Bounds.X1), pdfRgbaIntRenderingSurface.Bitmap, i * width, width);
 				}
 			}
 			return pdfRgbaIntRenderingSurface;
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int num = Bitmap[y * base.captionHandle + x];
+			int num = Bitmap[y * base.width + x];
 			// Bytes go out low byte first, so the byte order seen by callers is the reverse of the
 			// packing used by Clear.
 			color[colorOffset] = (byte)(num & 0xFF);
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			// Inverse of GetPixel: color[colorOffset + 3] becomes the top byte.
 			int num = (color[colorOffset + 3] << 24) + (color[colorOffset + 2] << 16) + (color[colorOffset + 1] << 8) + color[colorOffset];
-			Bitmap[y * base.captionHandle + x] = num;
+			Bitmap[y * base.width + x] = num;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			int num = 0;
 			for (int i = 0; i < width; i++)
 			{
-				num = Bitmap[y * base.captionHandle + x + i];
+				num = Bitmap[y * base.width + x + i];
 				span[spanOffset] = (byte)(num & 0xFF);
 				span[spanOffset + 1] = (byte)((num >> 8) & 0xFF);
 				span[spanOffset + 2] = (byte)((num >> 16) & 0xFF);
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			while (width-- > 0)
 			{
 				num2 = (span[spanOffset + 3] << 24) + (span[spanOffset + 2] << 16) + (span[spanOffset + 1] << 8) + span[spanOffset];
-				Bitmap[y * base.captionHandle + x + num] = num2;
+				Bitmap[y * base.width + x + num] = num2;
 				num++;
 				spanOffset += 4;
 			}

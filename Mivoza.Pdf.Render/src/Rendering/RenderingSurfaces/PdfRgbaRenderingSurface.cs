@@ -77,8 +77,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
             type = baseSurface.Type;
             channelCount = baseSurface.BuildControl;
-            captionHandle = width;
-            urlHandle = height;
+            this.width = width;
+            this.height = height;
         }
 
         /// <summary>
@@ -94,8 +94,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         internal override void FreePlugin(int x, int y, int width, int height)
         {
-            this.captionHandle = width;
-            this.urlHandle = height;
+            this.width = width;
+            this.height = height;
             // After the base surface is resized it may hold a new array, so the cached bitmap
             // reference is fetched again.
             baseSurface.FreePlugin(x, y, width, height);

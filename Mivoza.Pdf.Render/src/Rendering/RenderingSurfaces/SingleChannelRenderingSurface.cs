@@ -23,13 +23,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public SingleChannelRenderingSurface(int x, int y, int width, int height)
 		{
-			base.captionHandle = width;
-			base.urlHandle = height;
+			base.width = width;
+			base.height = height;
 			bitmap = new byte[width * height];
 			// Unlike the gray surface, spans and pixels here carry exactly one byte per pixel.
 			base.channelCount = 1;
 			colorSpace = new PdfGrayColorSpace();
-			Bounds = new BoundingBox(x, y, x + base.captionHandle, y + base.urlHandle);
+			Bounds = new BoundingBox(x, y, x + base.width, y + base.height);
 		}
 
 		internal override PdfRenderingSurface PublishDevice()
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				{
 					// Rows are copied one at a time because the strides differ; the region must
 					// lie inside Bounds.
-					Array.Copy(Bitmap, (y - Bounds.Y1 + i) * base.captionHandle + (x - Bounds.X1), singleChannelRenderingSurface.Bitmap, i * width, width);
+					Array.Copy(Bitmap, (y - Bounds.Y1 + i) * base.width + (x - Bounds.X1), singleChannelRenderingSurface.Bitmap, i * width, width);
 				}
 			}
 			return singleChannelRenderingSurface;
@@ -71,26 +71,26 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			color[colorOffset] = Bitmap[y * base.captionHandle + x];
+			color[colorOffset] = Bitmap[y * base.width + x];
 			return base.channelCount;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			Bitmap[y * base.captionHandle + x] = color[colorOffset];
+			Bitmap[y * base.width + x] = color[colorOffset];
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			Array.Copy(Bitmap, y * base.captionHandle + x, span, spanOffset, width);
+			Array.Copy(Bitmap, y * base.width + x, span, spanOffset, width);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			Array.Copy(span, spanOffset, Bitmap, y * base.captionHandle + x, width);
+			Array.Copy(span, spanOffset, Bitmap, y * base.width + x, width);
 		}
 
 		internal override void Uncheck(Stream stream)
