@@ -14,23 +14,23 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             // The stream holds a surface with 4 bytes per pixel stored as alpha first; each pixel
             // is rotated to RGBA, one byte at a time, so reads may start and end mid-pixel.
-            if ((captionHandle == 0L) || (userDataLength == captionHandle))
+            if ((this.length == 0L) || (this.position == this.length))
             {
                 return 0;
             }
 
-            int readCount = (int)Math.Min(captionHandle - userDataLength, count);
+            int readCount = (int)Math.Min(this.length - this.position, count);
             count = readCount;
-            var surface = nextVersion as ArgbByteRenderingSurface;
+            var surface = this.sourceSurface as ArgbByteRenderingSurface;
 
             while (count > 0)
             {
-                int c = (int)(userDataLength % 4);
-                buffer[offset] = surface.Bitmap[userDataLength - c + (c + 1) % 4];
+                int c = (int)(this.position % 4);
+                buffer[offset] = surface.Bitmap[this.position - c + (c + 1) % 4];
 
                 count--;
                 offset++;
-                userDataLength++;
+                this.position++;
             }
             return readCount;
         }

@@ -24,14 +24,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         public override int Read(byte[] buffer, int offset, int count)
         {
-            if ((captionHandle == 0L) || (userDataLength == captionHandle))
+            if ((this.length == 0L) || (this.position == this.length))
             {
                 return 0;
             }
 
-            int readCount = (int)Math.Min(captionHandle - userDataLength, count);
+            int readCount = (int)Math.Min(this.length - this.position, count);
             count = readCount;
-            var surface = nextVersion as PdfArgbIntRenderingSurface;
+            var surface = this.sourceSurface as PdfArgbIntRenderingSurface;
 
             while (count > 0)
             {
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 count--;
                 offset++;
             }
-            userDataLength += readCount;
+            this.position += readCount;
             return readCount;
         }
     }

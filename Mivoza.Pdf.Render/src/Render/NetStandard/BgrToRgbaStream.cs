@@ -12,18 +12,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         public override int Read(byte[] buffer, int offset, int count)
         {
-            if ((captionHandle == 0L) || (userDataLength == captionHandle))
+            if ((this.length == 0L) || (this.position == this.length))
             {
                 return 0;
             }
 
-            int readCount = (int)Math.Min(captionHandle - userDataLength, count);
+            int readCount = (int)Math.Min(this.length - this.position, count);
             count = readCount;
-            PdfBgrRenderingSurface surface = nextVersion as PdfBgrRenderingSurface;
+            PdfBgrRenderingSurface surface = this.sourceSurface as PdfBgrRenderingSurface;
             // The stream position counts 4 output bytes per pixel, while storage uses 3; position
             // 8 maps to source byte 6.
-            int i = ((int)userDataLength / 4) * 3;
-            int c = (int)userDataLength % 4;
+            int i = ((int)this.position / 4) * 3;
+            int c = (int)this.position % 4;
 
             while (count > 0)
             {
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 count--;
                 offset++;
             }
-            userDataLength += readCount;
+            this.position += readCount;
             return readCount;
         }
     }

@@ -17,33 +17,33 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         public override int ReadByte()
         {
-            if ((captionHandle == 0L) || (userDataLength == captionHandle))
+            if ((this.length == 0L) || (this.position == this.length))
             {
                 return -1;
             }
             // ReadByte returns the raw stored BGRA bytes without reordering, unlike Read.
-            return surface.Bitmap[userDataLength++];
+            return surface.Bitmap[this.position++];
         }
 
         public override int Read(byte[] buffer, int offset, int count)
         {
-            if ((captionHandle == 0L) || (userDataLength == captionHandle))
+            if ((this.length == 0L) || (this.position == this.length))
             {
                 return 0;
             }
-            int readCount = (int)Math.Min(captionHandle - userDataLength, count);
+            int readCount = (int)Math.Min(this.length - this.position, count);
             count = readCount;
 
             while (count > 0)
             {
                 // B and R are swapped to give RGBA; each byte's channel follows from the position,
                 // so reads may start and end mid-pixel.
-                int c = (int)(userDataLength % 4);
-                buffer[offset] = surface.Bitmap[userDataLength - c + (c == 3 ? 3 : 2 - c)];
+                int c = (int)(this.position % 4);
+                buffer[offset] = surface.Bitmap[this.position - c + (c == 3 ? 3 : 2 - c)];
 
                 count--;
                 offset++;
-                userDataLength++;
+                this.position++;
             }
             return readCount;
         }

@@ -13,20 +13,20 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             // Rows are padded to whole bytes: a width of 10 needs 2 bytes per row, so height 5
             // gives 10 bytes.
-            this.captionHandle = ((surface.width + 7) / 8) * surface.height;
+            this.length = ((surface.width + 7) / 8) * surface.height;
         }
 
         public override int Read(byte[] buffer, int offset, int count)
         {
-            if ((captionHandle == 0L) || (userDataLength == captionHandle))
+            if ((this.length == 0L) || (this.position == this.length))
             {
                 return 0;
             }
-            int readCount = (int)Math.Min(captionHandle - userDataLength, count);
+            int readCount = (int)Math.Min(this.length - this.position, count);
             // The packed bits are passed through unchanged, with no expansion to RGBA.
-            Array.Copy((nextVersion as PdfBlackWhiteRenderingSurface).Bitmap, (int)userDataLength, buffer, offset, readCount);
+            Array.Copy((this.sourceSurface as PdfBlackWhiteRenderingSurface).Bitmap, (int)this.position, buffer, offset, readCount);
 
-            userDataLength += readCount;
+            this.position += readCount;
             return readCount;
         }
     }

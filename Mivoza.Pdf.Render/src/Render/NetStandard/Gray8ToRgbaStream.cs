@@ -12,22 +12,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         public override int Read(byte[] buffer, int offset, int count)
         {
-            if ((captionHandle == 0L) || (userDataLength == captionHandle))
+            if ((this.length == 0L) || (this.position == this.length))
             {
                 return 0;
             }
 
-            int readCount = (int)Math.Min(captionHandle - userDataLength, count);
+            int readCount = (int)Math.Min(this.length - this.position, count);
             count = readCount;
-            var surface = nextVersion as PdfGray8RenderingSurface;
+            var surface = this.sourceSurface as PdfGray8RenderingSurface;
 
             while (count > 0)
             {
                 // Each gray byte is copied into R, G and B; the output position divided by 4 gives
                 // the source pixel.
-                buffer[offset] = (userDataLength % 4 == 3) ? (byte)255 : surface.Bitmap[userDataLength / 4];
+                buffer[offset] = (this.position % 4 == 3) ? (byte)255 : surface.Bitmap[this.position / 4];
 
-                userDataLength++;
+                this.position++;
                 count--;
                 offset++;
             }

@@ -12,19 +12,19 @@ namespace Mivoza.Pdf.Render.NetStandard
             : base(surface)
         {
             // The length is one byte per pixel, and the bytes are passed through unchanged.
-            this.captionHandle = surface.width * surface.height;
+            this.length = surface.width * surface.height;
         }
 
         public override int Read(byte[] buffer, int offset, int count)
         {
-            if ((captionHandle == 0L) || (userDataLength == captionHandle))
+            if ((this.length == 0L) || (this.position == this.length))
             {
                 return 0;
             }
-            int readCount = (int)Math.Min(captionHandle - userDataLength, count);
-            Array.Copy((nextVersion as PdfGrayscaleByteRenderingSurface).Bitmap, (int)userDataLength, buffer, offset, readCount);
+            int readCount = (int)Math.Min(this.length - this.position, count);
+            Array.Copy((this.sourceSurface as PdfGrayscaleByteRenderingSurface).Bitmap, (int)this.position, buffer, offset, readCount);
 
-            userDataLength += readCount;
+            this.position += readCount;
             return readCount;
         }
     }

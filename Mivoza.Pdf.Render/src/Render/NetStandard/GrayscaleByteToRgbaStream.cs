@@ -12,22 +12,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         public override int Read(byte[] buffer, int offset, int count)
         {
-            if ((captionHandle == 0L) || (userDataLength == captionHandle))
+            if ((this.length == 0L) || (this.position == this.length))
             {
                 return 0;
             }
 
-            int readCount = (int)Math.Min(captionHandle - userDataLength, count);
+            int readCount = (int)Math.Min(this.length - this.position, count);
             count = readCount;
-            PdfGrayscaleByteRenderingSurface surface = nextVersion as PdfGrayscaleByteRenderingSurface;
+            PdfGrayscaleByteRenderingSurface surface = this.sourceSurface as PdfGrayscaleByteRenderingSurface;
 
             while (count > 0)
             {
                 // Each gray byte is repeated into R, G and B with opaque alpha; output position 12
                 // reads gray pixel 3.
-                buffer[offset] = (userDataLength % 4 == 3) ? (byte)255 : surface.Bitmap[userDataLength / 4];
+                buffer[offset] = (this.position % 4 == 3) ? (byte)255 : surface.Bitmap[this.position / 4];
 
-                userDataLength++;
+                this.position++;
                 count--;
                 offset++;
             }

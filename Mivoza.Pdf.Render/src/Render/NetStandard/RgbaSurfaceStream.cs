@@ -5,7 +5,7 @@ using System.IO;
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	/// Base for streams that expose a rendered surface as 4 bytes per pixel; captionHandle holds
+	/// Base for streams that expose a rendered surface as 4 bytes per pixel; length holds
 	/// the total byte length, e.g. a 100 x 50 surface gives 20000.
 	/// </summary>
 	internal abstract class RgbaSurfaceStream : SurfaceStream
@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal RgbaSurfaceStream(PdfRenderingSurface surface)
 			: base(surface)
 		{
-			captionHandle = surface.width * surface.height * 4;
+			this.length = surface.width * surface.height * 4;
 		}
 
 
@@ -23,8 +23,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		public override void WriteTo(Stream stream)
 		{
-			var buffer = new byte[this.nextVersion.width * 4];
-			var height = this.nextVersion.height;
+			var buffer = new byte[this.sourceSurface.width * 4];
+			var height = this.sourceSurface.height;
 			var position = this.Position;
 			while (height-- > 0)
 			{
@@ -48,18 +48,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 		public override int Read(byte[] buffer, int offset, int count)
 		{
 			// An empty surface or a fully consumed stream reports end of stream by returning 0.
-			if (captionHandle == 0 || userDataLength == captionHandle)
+			if (this.length == 0 || this.position == this.length)
 			{
 				return 0;
 			}
 
-			var read = (int) Math.Min(captionHandle - userDataLength, count);
+			var read = (int) Math.Min(this.length - this.position, count);
 			count = read;
 
-			var surface = this.nextVersion as PdfRgbaByteRenderingSurface;
-			Array.Copy(surface.Bitmap, (int) userDataLength, buffer, offset, count);
+			var surface = this.sourceSurface as PdfRgbaByteRenderingSurface;
+			Array.Copy(surface.Bitmap, (int) this.position, buffer, offset, count);
 
-			userDataLength += read;
+			this.position += read;
 			return read;
 		}
 
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		public override void WriteTo(Stream stream)
 		{
-			var surface = this.nextVersion as PdfRgbaByteRenderingSurface;
+			var surface = this.sourceSurface as PdfRgbaByteRenderingSurface;
 			stream.Write(surface.Bitmap, 0, (int) this.Length);
 		}
 	}
@@ -96,17 +96,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		public override int Read(byte[] buffer, int offset, int count)
 		{
-			if (captionHandle == 0 || userDataLength == captionHandle)
+			if (this.length == 0 || this.position == this.length)
 			{
 				return 0;
 			}
 
-			var read = (int) Math.Min(captionHandle - userDataLength, count);
+			var read = (int) Math.Min(this.length - this.position, count);
 			count = read;
 
-			var surface = this.nextVersion as PdfRgbaIntRenderingSurface;
-			pixelIndex = (int) (userDataLength / 4);
-			byteIndex = (int) (userDataLength % 4);
+			var surface = this.sourceSurface as PdfRgbaIntRenderingSurface;
+			pixelIndex = (int) (this.position / 4);
+			byteIndex = (int) (this.position % 4);
 
 			while (count > 0)
 			{
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				count--;
 				offset++;
 			}
-			userDataLength += read;
+			this.position += read;
 			return read;
 		}
 	}
@@ -133,22 +133,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 	{
 		internal RgbRawStream(PdfRgbRenderingSurface surface) : base(surface)
 		{
-			captionHandle = surface.width * surface.height * 3;
+			this.length = surface.width * surface.height * 3;
 		}
 
 
 		public override int Read(byte[] buffer, int offset, int count)
 		{
-			if (captionHandle == 0 || userDataLength == captionHandle)
+			if (this.length == 0 || this.position == this.length)
 			{
 				return 0;
 			}
 
-			var read = (int) Math.Min(captionHandle - userDataLength, count);
-			var surface = this.nextVersion as PdfRgbRenderingSurface;
-			Array.Copy(surface.Bitmap, (int) userDataLength, buffer, offset, read);
+			var read = (int) Math.Min(this.length - this.position, count);
+			var surface = this.sourceSurface as PdfRgbRenderingSurface;
+			Array.Copy(surface.Bitmap, (int) this.position, buffer, offset, read);
 
-			userDataLength += read;
+			this.position += read;
 			return read;
 		}
 	}
@@ -163,20 +163,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		public override int Read(byte[] buffer, int offset, int count)
 		{
-			if (captionHandle == 0 || userDataLength == captionHandle)
+			if (this.length == 0 || this.position == this.length)
 			{
 				return 0;
 			}
 
-			var read = (int) Math.Min(captionHandle - userDataLength, count);
+			var read = (int) Math.Min(this.length - this.position, count);
 			count = read;
 
 			// Maps the output offset back to the source: output byte 8 is pixel 2, which starts at
 			// source byte 6.
-			var imagePos = (int) (userDataLength/4)*3;
-			var channel = (int) (userDataLength%4);
+			var imagePos = (int) (this.position/4)*3;
+			var channel = (int) (this.position%4);
 
-			var surface = this.nextVersion as PdfRgbRenderingSurface;
+			var surface = this.sourceSurface as PdfRgbRenderingSurface;
 
 			// Writes one byte at a time, so a read may start and end mid-pixel.
 			while (count > 0)
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				offset++;
 			}
 
-			userDataLength += read;
+			this.position += read;
 			return read;
 		}
 	}
