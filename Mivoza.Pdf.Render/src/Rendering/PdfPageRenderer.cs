@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Rendering
 
             // Throws when the surface cannot take the page's pixel width and height at this
             // resolution.
-            if (!surface.HideServer(box.X2 - box.X1, box.Y2 - box.Y1))
+            if (!surface.BitmapFits(box.X2 - box.X1, box.Y2 - box.Y1))
             {
                 throw new ArgumentException("Rendering surface is too small for the page.");
             }
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Rendering
                     default:
                         // Any other format, Raw included, writes the surface's own pixel data
                         // without an image container.
-                        surface.Uncheck(stream);
+                        surface.WriteBitmap(stream);
                         break;
                 }
                     
@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.Rendering
                 surface = new PdfRgbaByteRenderingSurface(box.X1, box.Y1, box.X2 - box.X1, box.Y2 - box.Y1);
             }
 
-            if (!surface.HideServer(box.X2 - box.X1, box.Y2 - box.Y1))
+            if (!surface.BitmapFits(box.X2 - box.X1, box.Y2 - box.Y1))
             {
                 throw new ArgumentException("Rendering surface is too small for the page.");
             }
@@ -433,7 +433,7 @@ namespace Mivoza.Pdf.Rendering
                         this.WriteTiffImage(surface, settings, stream, (int)pageImageFormat);
                         break;
                     default:
-                        surface.Uncheck(stream);
+                        surface.WriteBitmap(stream);
                         break;
                 }
 
@@ -459,14 +459,14 @@ namespace Mivoza.Pdf.Rendering
                 }
             }
 
-            PngEncoder encoder = new PngEncoder(surface.width, surface.height, surface.AttachStub());
+            PngEncoder encoder = new PngEncoder(surface.width, surface.height, surface.GetRawStream());
             encoder.BitsPerComponent = bitsPerComponent;
             encoder.Encode(outputStream);
         }
 
         private void WriteTiffImage(PdfRenderingSurface surface, PdfRendererSettings settings, Stream outputStream, int compression)
         {
-            PdfStream stream = surface.AttachStub();
+            PdfStream stream = surface.GetRawStream();
             // TIFF photometric 2 is RGB and 1 is grayscale with black at zero.
             short photometricInterpretation = 2;
             int bitsPerComponent = 8;
@@ -486,7 +486,7 @@ namespace Mivoza.Pdf.Rendering
                     surface = bwSurface;
                     // Black-and-white data is CCITT encoded here, so compression 0 stops the TIFF
                     // encoder compressing it again.
-                    stream = new CcittEncoder(bwSurface.width, bwSurface.height, bwSurface.AttachStub(), true).Encode();
+                    stream = new CcittEncoder(bwSurface.width, bwSurface.height, bwSurface.GetRawStream(), true).Encode();
                     compression = 0;
                 }
             }

@@ -20,15 +20,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 
     internal ArgbByteRenderingSurface()
     {
-      FreePlugin(0, 0, 0, 0);
+      Allocate(0, 0, 0, 0);
     }
 
     internal ArgbByteRenderingSurface(int x, int y, int width, int height)
     {
-      FreePlugin(x, y, width, height);
+      Allocate(x, y, width, height);
     }
 
-    internal override void FreePlugin(int x, int y, int width, int height)
+    internal override void Allocate(int x, int y, int width, int height)
     {
       this.hasAlphaChannel = true;
       this.width = width;
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       this.Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
     }
 
-    internal override PdfRenderingSurface PublishDevice()
+    internal override PdfRenderingSurface CreateShallowCopy()
     {
       // The new surface shares this bitmap array instead of copying it, so writes to either one
       // affect both.
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       }
     }
 
-    internal override void Uncheck(Stream stream)
+    internal override void WriteBitmap(Stream stream)
     {
       int index = 0;
       byte[] buffer = new byte[this.width * 4];
@@ -183,23 +183,23 @@ namespace Mivoza.Pdf.Render.NetStandard
       }
     }
 
-    internal override RgbaSurfaceStream ListDevice()
+    internal override RgbaSurfaceStream GetRgbaStream()
     {
       return new ArgbByteToRgbaStream(this);
     }
 
-    internal override SurfaceStream AttachStub()
+    internal override SurfaceStream GetRawStream()
     {
       return new ArgbByteToRgbaStream(this);
     }
 
-    internal override bool HideServer(int width, int height)
+    internal override bool BitmapFits(int width, int height)
     {
       // Reports whether a surface of this size fits in the current bitmap without reallocating.
       return width * height * 4 <= this.bitmap.Length;
     }
 
-    internal override void ViewAssistant(object data)
+    internal override void SetBitmap(object data)
     {
       // The data replaces the bitmap without being copied, and its size is not checked against the
       // width and height.

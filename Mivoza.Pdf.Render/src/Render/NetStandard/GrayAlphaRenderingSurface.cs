@@ -20,16 +20,16 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal GrayAlphaRenderingSurface()
         {
-            FreePlugin(0, 0, 0, 0);
+            Allocate(0, 0, 0, 0);
         }
 
         internal GrayAlphaRenderingSurface(int x, int y, int width, int height)
             : base()
         {
-            FreePlugin(x, y, width, height);
+            Allocate(x, y, width, height);
         }
 
-        internal override void FreePlugin(int x, int y, int width, int height)
+        internal override void Allocate(int x, int y, int width, int height)
         {
             this.width = width;
             this.height = height;
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
-        internal override SurfacePainter AllocateCommand(byte[] data)
+        internal override SurfacePainter CreatePainter(byte[] data)
 		{
 			return new GrayAlphaSurfacePainter(this, data);
 		}
@@ -117,19 +117,19 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
 		}
 
-		internal override PdfRenderingSurface PublishDevice()
+		internal override PdfRenderingSurface CreateShallowCopy()
 		{
 			// Shares the buffer with the published surface.
 			return new GrayAlphaRenderingSurface(0, 0) { bitmap = this.bitmap };
 		}
 
-		internal override void Uncheck(Stream stream)
+		internal override void WriteBitmap(Stream stream)
 		{
 			// Writes width*height bytes, which is half of the 2-byte-per-pixel data.
 			stream.Write(bitmap, 0, this.width * this.height);
 		}
 
-		internal override bool HideServer(int width, int height)
+		internal override bool BitmapFits(int width, int height)
 		{
 			// Any buffer of at least two bytes per pixel can be reused.
 			return bitmap.Length >= width * height * 2;

@@ -297,8 +297,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				else
 				{
-					toggle.RemoveConfig.DisconnectNetwork(clipBbox);
-					this.currentSurface.DisconnectNetwork(clipBbox);
+					toggle.RemoveConfig.GrowTo(clipBbox);
+					this.currentSurface.GrowTo(clipBbox);
 				}
 
 				// The region the path is rasterized into is limited to the clip that was in force

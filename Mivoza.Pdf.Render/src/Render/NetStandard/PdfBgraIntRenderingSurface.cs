@@ -19,12 +19,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal PdfBgraIntRenderingSurface()
         {
-            FreePlugin(0, 0, 0, 0);
+            Allocate(0, 0, 0, 0);
         }
 
         internal PdfBgraIntRenderingSurface(int x, int y, int width, int height)
         {
-            FreePlugin(x, y, width, height);
+            Allocate(x, y, width, height);
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             InitializeSurface(bitmap, x, y, width, height);
         }
 
-        internal override void FreePlugin(int x, int y, int width, int height)
+        internal override void Allocate(int x, int y, int width, int height)
         {
             InitializeSurface(null, x, y, width, height);
         }
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
-        internal override PdfRenderingSurface PublishDevice()
+        internal override PdfRenderingSurface CreateShallowCopy()
         {
             // The new surface shares this buffer by reference.
             return new PdfBgraIntRenderingSurface(0, 0) { bitmap = bitmap };
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal override void Uncheck(Stream stream)
+        internal override void WriteBitmap(Stream stream)
         {
             // Writes blocks of up to 8192 pixels, producing R, G, B, A bytes in the same order as
             // GetPixel.
@@ -178,23 +178,23 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal override RgbaSurfaceStream ListDevice()
+        internal override RgbaSurfaceStream GetRgbaStream()
         {
             return new BgraIntToRgbaStream(this);
         }
 
-        internal override SurfaceStream AttachStub()
+        internal override SurfaceStream GetRawStream()
         {
             return new BgraIntToRgbaStream(this);
         }
 
-        internal override bool HideServer(int width, int height)
+        internal override bool BitmapFits(int width, int height)
         {
             // Compares pixel counts, not row shape.
             return width * height <= bitmap.Length;
         }
 
-        internal override void ViewAssistant(object bitmap)
+        internal override void SetBitmap(object bitmap)
         {
             this.bitmap = (int[])bitmap;
         }

@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // colour array with at least four bytes.
             NormalBlender normalBlend = this.blendModes[0] as NormalBlender;
             normalBlend.variableToken = (color[3] == 255);
-            SurfacePainter painter = this.surface.AllocateCommand(color);
+            SurfacePainter painter = this.surface.CreatePainter(color);
             // The blend mode value of the state is used as an index into the 16-entry blendModes
             // table. Its numeric value must stay within 0..15.
             painter.generatorAvailable = this.blendModes[(int)state.userDataLength];
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             rasterizer.FreePlugin(fillMode);
             NormalBlender normalBlend = this.blendModes[0] as NormalBlender;
             normalBlend.variableToken = (color[3] == 255);
-            SurfacePainter painter = this.surface.AllocateCommand(color);
+            SurfacePainter painter = this.surface.CreatePainter(color);
             this.fillSettings.captionHandle = renderFlag;
             painter.generatorAvailable = this.blendModes[(int)state.userDataLength];
             if (state.rootSession.rootSession != null)
@@ -396,7 +396,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             NetworkEditor rasterizer = new NetworkEditor(this.pathBuffer);
             rasterizer.Uncheck(state.rootSession.variableToken.X1, state.rootSession.variableToken.Y1, state.rootSession.variableToken.X2, state.rootSession.variableToken.Y2);
             rasterizer.FormatBookmark(flattener, 0);
-            SurfacePainter painter = this.surface.AllocateCommand(null);
+            SurfacePainter painter = this.surface.CreatePainter(null);
             painter.generatorAvailable = this.blendModes[(int)state.userDataLength];
             if (state.rootSession.rootSession != null)
             {
@@ -506,7 +506,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal void DetachWindow(Mivoza.Pdf.Rendering.RenderingSurfaces.PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
         {
-            SurfacePainter painter = this.surface.AllocateCommand(null);
+            SurfacePainter painter = this.surface.CreatePainter(null);
             GraphicsStateEntry state = this.stateStack.Peek();
             painter.generatorAvailable = this.blendModes[(int)state.userDataLength];
             painter.AllocateCommand(source, sourceX, sourceY, width, height, destX, destY, mask, maskOffset);

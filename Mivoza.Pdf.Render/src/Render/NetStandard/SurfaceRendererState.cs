@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// The flag is set only while an opaque colour (alpha 255) is drawn and is reset
 			// afterwards, because this blender is shared by every call.
 			pcitureDictionary.variableToken = (color[3] == 255);
-			SurfacePainter toolboxSerializer = this.surface.AllocateCommand(color);
+			SurfacePainter toolboxSerializer = this.surface.CreatePainter(color);
 			toolboxSerializer.generatorAvailable = this.blenders[(int)nodeProvider.userDataLength];
 			// A clip bitmap, when present, is loaded into the shared clip mask and used as
 			// coverage; with no bitmap the fill is limited only by the clip box.
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			networkEditor.FreePlugin(fillMode);
 			NormalBlender pcitureDictionary = this.blenders[0] as NormalBlender;
 			pcitureDictionary.variableToken = (color[3] == 255);
-			SurfacePainter toolboxSerializer = this.surface.AllocateCommand(color);
+			SurfacePainter toolboxSerializer = this.surface.CreatePainter(color);
 			// Anti-aliasing is a setting of the shared fill context, so it is turned off again
 			// after the fill.
 			this.fillContext.captionHandle = antiAlias;
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			NetworkEditor networkEditor = new NetworkEditor(this.scanlines);
 			networkEditor.Uncheck(nodeProvider.rootSession.variableToken.X1, nodeProvider.rootSession.variableToken.Y1, nodeProvider.rootSession.variableToken.X2, nodeProvider.rootSession.variableToken.Y2);
 			networkEditor.FormatBookmark(configLoader, 0);
-			SurfacePainter toolboxSerializer = this.surface.AllocateCommand(null);
+			SurfacePainter toolboxSerializer = this.surface.CreatePainter(null);
 			toolboxSerializer.generatorAvailable = this.blenders[(int)nodeProvider.userDataLength];
 			if (nodeProvider.rootSession.rootSession != null)
 			{
@@ -546,7 +546,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal void DetachWindow(PdfRenderingSurface source, int srcX, int srcY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
 		{
-			SurfacePainter toolboxSerializer = this.surface.AllocateCommand(null);
+			SurfacePainter toolboxSerializer = this.surface.CreatePainter(null);
 			GraphicsStateEntry nodeProvider = this.states.Peek();
 			toolboxSerializer.generatorAvailable = this.blenders[(int)nodeProvider.userDataLength];
 			toolboxSerializer.AllocateCommand(source, srcX, srcY, width, height, destX, destY, mask, maskOffset);

@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			get { return interpolate; }
 		}
 
-		internal override PdfRenderingSurface PublishDevice()
+		internal override PdfRenderingSurface CreateShallowCopy()
 		{
 			// The new surface is built again from the same source image, not an empty buffer.
 			return new ImageRenderingSurface(pixelProvider.Image, isMask);
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			pixelProvider.ReadPixels(x, y, width, span, spanOffset);
 		}
 
-		internal override void Uncheck(Stream stream)
+		internal override void WriteBitmap(Stream stream)
 		{
 			// Writes the image's stream as stored, not decoded pixels.
 			pixelProvider.Image.ImageStream.WriteTo(stream);

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
 		}
 
-		internal override PdfRenderingSurface PublishDevice()
+		internal override PdfRenderingSurface CreateShallowCopy()
 		{
 			// A 0x0 surface that takes over this buffer by reference, with the same channelCount.
 			return new NChannelRenderingSurface(0,0,channelCount) {bitmap = bitmap};
@@ -178,19 +178,19 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			Array.Copy(span, spanOffset, bitmap, pixelOffset, width * channelCount);
 		}
 
-		internal override void Uncheck(Stream stream)
+		internal override void WriteBitmap(Stream stream)
 		{
 			// Writes the raw interleaved bytes with no header.
 			stream.Write(bitmap, 0, bitmap.Length);
 		}
 
-		internal override bool HideServer(int width, int height)
+		internal override bool BitmapFits(int width, int height)
 		{
 			// Compares sizes in bytes, using this surface's channel count.
 			return width * height * channelCount <= bitmap.Length;
 		}
 
-		internal override void ViewAssistant(object bitmap)
+		internal override void SetBitmap(object bitmap)
 		{
 			this.bitmap = (byte[])bitmap;
 		}

@@ -29,12 +29,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			// Produces a 0x0 surface with an empty buffer, so every pixel accessor is out of range
 			// until a buffer is supplied.
-			FreePlugin(0, 0, 0, 0);
+			Allocate(0, 0, 0, 0);
 		}
 
 		internal PdfArgbIntRenderingSurface(int x, int y, int width, int height)
 		{
-			FreePlugin(x, y, width, height);
+			Allocate(x, y, width, height);
 		}
 
 		/// <summary>
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			InitializeSurface(bitmap, x, y, width, height);
 		}
 
-		internal override void FreePlugin(int x, int y, int width, int height)
+		internal override void Allocate(int x, int y, int width, int height)
 		{
 			// A fresh zeroed buffer, so every pixel starts as 0 (transparent black).
 			InitializeSurface(new int[width * height], x, y, width, height);
@@ -86,13 +86,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// The new surface shares this buffer rather than copying it, so writes to either show in
 		/// both until one is given another buffer.
 		/// </summary>
-		internal override PdfRenderingSurface PublishDevice()
+		internal override PdfRenderingSurface CreateShallowCopy()
 		{
 			// must be copy
 			return new PdfArgbIntRenderingSurface(0, 0) {bitmap = bitmap};
 		}
 
-		internal override void HideOptions(byte alpha)
+		internal override void ScaleAlpha(byte alpha)
 		{
 			byte bitmapAlpha = 0;
 			for (int i = 0; i < bitmap.Length; i++)
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override void Uncheck(Stream stream)
+		internal override void WriteBitmap(Stream stream)
 		{
 			// Pixels are written in blocks of up to 8192, so the byte buffer needs 8192 * 4 bytes;
 			// the last block is shorter.
@@ -272,24 +272,24 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-        internal override RgbaSurfaceStream ListDevice()
+        internal override RgbaSurfaceStream GetRgbaStream()
         {
             return new ArgbIntToRgbaStream(this);
         }
 
-		internal override SurfaceStream AttachStub()
+		internal override SurfaceStream GetRawStream()
 		{
 			return new ArgbIntToRgbaStream(this);
 		}
 
-		internal override bool HideServer(int width, int height)
+		internal override bool BitmapFits(int width, int height)
 		{
 			// Compares pixel counts and ignores the shape, so a 2x8 request fits a buffer that was
 			// allocated as 4x4.
 			return width * height <= bitmap.Length;
 		}
 
-		internal override void ViewAssistant(object bitmap)
+		internal override void SetBitmap(object bitmap)
 		{
 			// The cast throws InvalidCastException for anything other than int[]; width and height
 			// are left unchanged.

@@ -58,13 +58,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			base.height = height;
 		}
 
-		internal override void FreePlugin(int x, int y, int width, int height)
+		internal override void Allocate(int x, int y, int width, int height)
 		{
 			base.width = width;
 			base.height = height;
 			// After the backing surface reallocates, bitmapData is re-read so Bitmap does not keep
 			// the old array.
-			baseSurface.FreePlugin(x, y, width, height);
+			baseSurface.Allocate(x, y, width, height);
 			if (typeof(T) == typeof(byte))
 			{
 				bitmapData = (baseSurface as ArgbByteRenderingSurface).Bitmap;
@@ -75,14 +75,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override SurfaceStream AttachStub()
+		internal override SurfaceStream GetRawStream()
 		{
-			return baseSurface.AttachStub();
+			return baseSurface.GetRawStream();
 		}
 
-		internal override bool HideServer(int width, int height)
+		internal override bool BitmapFits(int width, int height)
 		{
-			return baseSurface.HideServer(width, height);
+			return baseSurface.BitmapFits(width, height);
 		}
 	}
 }

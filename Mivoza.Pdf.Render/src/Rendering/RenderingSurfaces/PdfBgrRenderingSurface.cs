@@ -32,15 +32,15 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// </summary>
         public PdfBgrRenderingSurface()
         {
-            FreePlugin(0, 0, 0, 0);
+            Allocate(0, 0, 0, 0);
         }
 
         internal PdfBgrRenderingSurface(int x, int y, int width, int height)
         {
-            FreePlugin(x, y, width, height);
+            Allocate(x, y, width, height);
         }
 
-        internal override void FreePlugin(int x, int y, int width, int height)
+        internal override void Allocate(int x, int y, int width, int height)
         {
             this.width = width;
             this.height = height;
@@ -55,14 +55,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
-        internal override PdfRenderingSurface PublishDevice()
+        internal override PdfRenderingSurface CreateShallowCopy()
         {
             // The published surface shares this buffer instead of copying it, so writes through
             // either surface are seen by both.
             return new PdfBgrRenderingSurface(0, 0) { bitmap = this.bitmap };
         }
 
-        internal override SurfacePainter AllocateCommand(byte[] data)
+        internal override SurfacePainter CreatePainter(byte[] data)
         {
             return new ThreeByteSurfacePainter(this, data);
         }
@@ -229,30 +229,30 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void Uncheck(Stream stream)
+        internal override void WriteBitmap(Stream stream)
         {
             // Writes width*height*3 bytes even if a reused buffer is larger.
             stream.Write(bitmap, 0, this.width * this.height * 3);
         }
 
-        internal override RgbaSurfaceStream ListDevice()
+        internal override RgbaSurfaceStream GetRgbaStream()
         {
             return new BgrToRgbaStream(this);
         }
 
-        internal override SurfaceStream AttachStub()
+        internal override SurfaceStream GetRawStream()
         {
             return new BgrToRgbStream(this);
         }
 
-        internal override bool HideServer(int width, int height)
+        internal override bool BitmapFits(int width, int height)
         {
             // A buffer larger than needed passes this check, so a surface can reuse a buffer from
             // a bigger page.
             return width * height * 3 <= bitmap.Length;
         }
 
-        internal override void ViewAssistant(object bitmap)
+        internal override void SetBitmap(object bitmap)
         {
             this.bitmap = (byte[])bitmap;
         }

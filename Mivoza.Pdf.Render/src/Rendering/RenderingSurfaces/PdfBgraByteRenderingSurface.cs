@@ -27,15 +27,15 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// </summary>
 		public PdfBgraByteRenderingSurface()
 		{
-			FreePlugin(0, 0, 0, 0);
+			Allocate(0, 0, 0, 0);
 		}
 
 		internal PdfBgraByteRenderingSurface(int x, int y, int width, int height)
 		{
-			FreePlugin(x, y, width, height);
+			Allocate(x, y, width, height);
 		}
 
-		internal override void FreePlugin(int x, int y, int width, int height)
+		internal override void Allocate(int x, int y, int width, int height)
 		{
 			hasAlphaChannel = true;
 			channelCount = 4;
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
 		}
 
-		internal override PdfRenderingSurface PublishDevice()
+		internal override PdfRenderingSurface CreateShallowCopy()
 		{
 			// The new surface shares this buffer by reference; it is not copied.
 			return new PdfBgraByteRenderingSurface(0, 0) {bitmap = bitmap};
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override void Uncheck(Stream stream)
+		internal override void WriteBitmap(Stream stream)
 		{
 			int pos = 0;
 			// A single row buffer is reused for every row, so the output is converted to RGBA row
@@ -222,22 +222,22 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-	    internal override RgbaSurfaceStream ListDevice()
+	    internal override RgbaSurfaceStream GetRgbaStream()
 	    {
 	        return new BgraByteToRgbaStream(this);
 	    }
 
-		internal override SurfaceStream AttachStub()
+		internal override SurfaceStream GetRawStream()
 		{
 			return new BgraByteToRgbaStream(this);
 		}
 
-		internal override bool HideServer(int width, int height)
+		internal override bool BitmapFits(int width, int height)
 		{
 			return width * height * 4 <= bitmap.Length;
 		}
 
-		internal override void ViewAssistant(object bitmap)
+		internal override void SetBitmap(object bitmap)
 		{
 			this.bitmap = (byte[])bitmap;
 		}

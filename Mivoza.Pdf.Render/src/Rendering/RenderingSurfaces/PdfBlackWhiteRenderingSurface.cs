@@ -34,12 +34,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// </summary>
         public PdfBlackWhiteRenderingSurface()
         {
-            FreePlugin(0, 0, 0, 0);
+            Allocate(0, 0, 0, 0);
         }
 
         internal PdfBlackWhiteRenderingSurface(int x, int y, int width, int height)
         {
-            FreePlugin(x, y, width, height);
+            Allocate(x, y, width, height);
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void FreePlugin(int x, int y, int width, int height)
+        internal override void Allocate(int x, int y, int width, int height)
         {
             hasAlphaChannel = false;
             // Each initialisation installs Floyd-Steinberg dithering as the filter, replacing any
@@ -172,30 +172,30 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         }
 
-        internal override void Uncheck(Stream stream)
+        internal override void WriteBitmap(Stream stream)
         {
             // Writes the whole buffer, which may be larger than the current size needs.
             stream.Write(bitmap, 0, bitmap.Length);
         }
 
-        internal override RgbaSurfaceStream ListDevice()
+        internal override RgbaSurfaceStream GetRgbaStream()
         {
             // This surface supplies no such object; callers get null.
             return null;
         }
 
-        internal override SurfaceStream AttachStub()
+        internal override SurfaceStream GetRawStream()
         {
             return new BlackWhiteRawStream(this);
         }
 
-        internal override bool HideServer(int width, int height)
+        internal override bool BitmapFits(int width, int height)
         {
             // Uses the same padded row size as the allocation.
             return ((width + 7) / 8) * height <= bitmap.Length;
         }
 
-        internal override void ViewAssistant(object bitmap)
+        internal override void SetBitmap(object bitmap)
         {
             this.bitmap = (byte[])bitmap;
         }

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
       }
     }
 
-    internal override SurfacePainter AllocateCommand(byte[] data)
+    internal override SurfacePainter CreatePainter(byte[] data)
     {
       return new ByteSurfacePainter(this, data);
     }
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
       }
     }
 
-    internal override void HideOptions(byte factor)
+    internal override void ScaleAlpha(byte factor)
     {
       for (int i = 0; i < this.bitmap.Length; i += 4)
       {

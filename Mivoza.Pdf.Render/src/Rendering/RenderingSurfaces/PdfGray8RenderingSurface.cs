@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// </summary>
         public PdfGray8RenderingSurface()
         {
-            FreePlugin(0, 0, 0, 0);
+            Allocate(0, 0, 0, 0);
         }
 
 
@@ -37,10 +37,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         internal PdfGray8RenderingSurface(int x, int y, int width, int height)
             : base()
         {
-            FreePlugin(x, y, width, height);
+            Allocate(x, y, width, height);
         }
 
-        internal override void FreePlugin(int x, int y, int width, int height)
+        internal override void Allocate(int x, int y, int width, int height)
         {
             this.width = width;
             this.height = height;
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
-        internal override SurfacePainter AllocateCommand(byte[] mask)
+        internal override SurfacePainter CreatePainter(byte[] mask)
         {
             return new Gray8SurfacePainter(this, mask);
         }
@@ -117,28 +117,28 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override bool HideServer(int width, int height)
+        internal override bool BitmapFits(int width, int height)
         {
             return bitmap.Length >= width * height;
         }
 
-        internal override PdfRenderingSurface PublishDevice()
+        internal override PdfRenderingSurface CreateShallowCopy()
         {
             // The buffer is shared with the published surface, not copied.
             return new PdfGray8RenderingSurface(0, 0) { bitmap = this.bitmap };
         }
 
-        internal override void Uncheck(Stream stream)
+        internal override void WriteBitmap(Stream stream)
         {
             stream.Write(bitmap, 0, this.width * this.height);
         }
 
-        internal override RgbaSurfaceStream ListDevice()
+        internal override RgbaSurfaceStream GetRgbaStream()
         {
             return new Gray8ToRgbaStream(this);
         }
 
-        internal override SurfaceStream AttachStub()
+        internal override SurfaceStream GetRawStream()
         {
             return new Gray8RawStream(this);
         }

@@ -23,15 +23,15 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		public PdfGrayscaleByteRenderingSurface()
 		{
-			FreePlugin(0, 0, 0, 0);
+			Allocate(0, 0, 0, 0);
 		}
 
 		internal PdfGrayscaleByteRenderingSurface(int x, int y, int width, int height)
 		{
-			FreePlugin(x, y, width, height);
+			Allocate(x, y, width, height);
 		}
 
-		internal override void FreePlugin(int x, int y, int width, int height)
+		internal override void Allocate(int x, int y, int width, int height)
 		{
 			base.width = width;
 			base.height = height;
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			Bounds = new BoundingBox(x, y, x + base.width, y + base.height);
 		}
 
-		internal override PdfRenderingSurface PublishDevice()
+		internal override PdfRenderingSurface CreateShallowCopy()
 		{
 			// The new surface shares the same bitmap array, not a copy, so writes through either
 			// are visible in both.
@@ -127,29 +127,29 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override void Uncheck(Stream stream)
+		internal override void WriteBitmap(Stream stream)
 		{
 			stream.Write(Bitmap, 0, base.width * base.height);
 		}
 
-		internal override RgbaSurfaceStream ListDevice()
+		internal override RgbaSurfaceStream GetRgbaStream()
 		{
 			return new GrayscaleByteToRgbaStream(this);
 		}
 
-		internal override SurfaceStream AttachStub()
+		internal override SurfaceStream GetRawStream()
 		{
 			return new GrayscaleByteRawStream(this);
 		}
 
-		internal override bool HideServer(int width, int height)
+		internal override bool BitmapFits(int width, int height)
 		{
 			// True when a width by height image fits in the existing array, so it can be reused
 			// without reallocating.
 			return width * height <= Bitmap.Length;
 		}
 
-		internal override void ViewAssistant(object data)
+		internal override void SetBitmap(object data)
 		{
 			bitmap = (byte[])data;
 		}

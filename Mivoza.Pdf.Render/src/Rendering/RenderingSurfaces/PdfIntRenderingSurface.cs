@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
       }
     }
 
-    internal override SurfacePainter AllocateCommand(byte[] data)
+    internal override SurfacePainter CreatePainter(byte[] data)
     {
       return new IntSurfacePainter(this, data);
     }
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
       }
     }
 
-    internal override void HideOptions(byte factor)
+    internal override void ScaleAlpha(byte factor)
     {
       byte alpha = 0;
 

@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         public void SetSize(int width, int height)
         {
             // The surface is reset to origin (0, 0), so any earlier location in Bounds is lost.
-            FreePlugin(0, 0, width, height);
+            Allocate(0, 0, width, height);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -277,12 +277,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Bounds.Y1 = y;
         }
 
-        internal virtual void FreePlugin(int x, int y, int width, int height)
+        internal virtual void Allocate(int x, int y, int width, int height)
         {
             // Do Nothing!
         }
 
-        internal virtual void HideOptions(byte value)
+        internal virtual void ScaleAlpha(byte value)
         {
             // Do Nothing!
         }
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             // Do Nothing!
         }
 
-        internal virtual SurfacePainter AllocateCommand(byte[] data)
+        internal virtual SurfacePainter CreatePainter(byte[] data)
         {
             return null;
         }
@@ -310,9 +310,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public PdfRenderingSurface ShallowClone()
         {
-            // PublishDevice supplies the concrete instance and pixel buffer; the fields below copy
+            // CreateShallowCopy supplies the concrete instance and pixel buffer; the fields below copy
             // only metadata, so the pixel buffer may be shared with this surface.
-            var surface = PublishDevice();
+            var surface = CreateShallowCopy();
             surface.Bounds.X1 = Bounds.X1;
             surface.Bounds.Y1 = Bounds.Y1;
             surface.Bounds.X2 = Bounds.X2;
@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             return surface;
         }
 
-        internal virtual PdfRenderingSurface PublishDevice()
+        internal virtual PdfRenderingSurface CreateShallowCopy()
         {
             throw new NotImplementedException();
         }
@@ -417,31 +417,31 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             SetSpan(x, y, width, color, colorOffset);
         }
 
-        internal virtual void Uncheck(Stream stream)
+        internal virtual void WriteBitmap(Stream stream)
         {
         }
 
-        internal virtual RgbaSurfaceStream ListDevice()
-        {
-            return null;
-        }
-
-        internal virtual SurfaceStream AttachStub()
+        internal virtual RgbaSurfaceStream GetRgbaStream()
         {
             return null;
         }
 
-        internal virtual bool HideServer(int width, int height)
+        internal virtual SurfaceStream GetRawStream()
+        {
+            return null;
+        }
+
+        internal virtual bool BitmapFits(int width, int height)
         {
             throw new NotImplementedException();
         }
 
-        internal virtual void ViewAssistant(Object data)
+        internal virtual void SetBitmap(Object data)
         {
             // Do Nothing!
         }
 
-        internal void DisconnectNetwork(BoundingBox area)
+        internal void GrowTo(BoundingBox area)
         {
             // The surface only grows: the new bounds are the union of the current bounds and the
             // area, and an area already inside leaves everything unchanged.
@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                     // A byte surface needs channelCount bytes per pixel in the enlarged buffer.
                     byte[] newBitmap = new byte[bounds.Width * bounds.Height * channelCount];
                     CopyRows(newBitmap, bounds, clone.Bitmap, Bounds, channelCount);
-                    ViewAssistant(newBitmap);
+                    SetBitmap(newBitmap);
                 }
                 else
                 {
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                     var intClone = this as PdfIntRenderingSurface;
                     var newBitmap = new int[bounds.Width * bounds.Height];
                     CopyRows(newBitmap, bounds, intClone.Bitmap, Bounds);
-                    ViewAssistant(newBitmap);
+                    SetBitmap(newBitmap);
                 }
 
                 // Bounds and the size are updated only after the old rows are copied, because
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         public void Save(string name)
         {
             var fs = System.IO.File.OpenWrite(String.Format("{0}_W{1}_H{2}_CC{3}.raw", name, Width, Height, channelCount));
-            Uncheck(fs);
+            WriteBitmap(fs);
             fs.Flush();
             fs.Close();
         }

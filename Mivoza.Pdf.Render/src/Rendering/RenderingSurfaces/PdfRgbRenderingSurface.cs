@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// </summary>
         public PdfRgbRenderingSurface()
         {
-            this.FreePlugin(0, 0, 0, 0);
+            this.Allocate(0, 0, 0, 0);
         }
         /// <summary>
         /// Creates rendering surface.
@@ -40,10 +40,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// <param name="height">height of rendering surface</param>
         internal PdfRgbRenderingSurface(int x, int y, int width, int height)
         {
-            this.FreePlugin(x, y, width, height);
+            this.Allocate(x, y, width, height);
         }
 
-        internal override void FreePlugin(int x, int y, int width, int height)
+        internal override void Allocate(int x, int y, int width, int height)
         {
             this.width = width;
             this.height = height;
@@ -56,14 +56,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
-        internal override PdfRenderingSurface PublishDevice()
+        internal override PdfRenderingSurface CreateShallowCopy()
         {
             // The clone shares this bitmap array rather than copying it, so writes through either
             // surface show up in both.
             return new PdfRgbRenderingSurface(0, 0) { bitmap = this.bitmap };
         }
 
-        internal override SurfacePainter AllocateCommand(byte[] data)
+        internal override SurfacePainter CreatePainter(byte[] data)
         {
             return new ThreeByteSurfacePainter(this, data);
         }
@@ -153,29 +153,29 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void Uncheck(Stream stream)
+        internal override void WriteBitmap(Stream stream)
         {
             stream.Write(this.bitmap, 0, this.width * this.height * 3);
         }
 
-        internal override RgbaSurfaceStream ListDevice()
+        internal override RgbaSurfaceStream GetRgbaStream()
         {
             return new RgbToRgbaStream(this);
         }
 
-        internal override SurfaceStream AttachStub()
+        internal override SurfaceStream GetRawStream()
         {
             return new RgbRawStream(this);
         }
 
-        internal override bool HideServer(int width, int height)
+        internal override bool BitmapFits(int width, int height)
         {
             // The check compares against the buffer's capacity, so a smaller size can reuse the
             // existing array.
             return (width * height * 3) <= this.bitmap.Length;
         }
 
-        internal override void ViewAssistant(Object data)
+        internal override void SetBitmap(Object data)
         {
             bitmap = (byte[])data;
         }

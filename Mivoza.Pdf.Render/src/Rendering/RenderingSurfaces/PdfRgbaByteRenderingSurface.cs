@@ -19,15 +19,15 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		public PdfRgbaByteRenderingSurface()
 		{
-			FreePlugin(0, 0, 0, 0);
+			Allocate(0, 0, 0, 0);
 		}
 
 		internal PdfRgbaByteRenderingSurface(int x, int y, int width, int height)
 		{
-			FreePlugin(x, y, width, height);
+			Allocate(x, y, width, height);
 		}
 
-		internal override void FreePlugin(int x, int y, int width, int height)
+		internal override void Allocate(int x, int y, int width, int height)
 		{
 			hasAlphaChannel = true;
 			base.width = width;
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			Bounds = new BoundingBox(x, y, x + base.width, y + base.height);
 		}
 
-		internal override PdfRenderingSurface PublishDevice()
+		internal override PdfRenderingSurface CreateShallowCopy()
 		{
 			// Shares the bitmap array with this surface; no pixel data is copied.
 			return new PdfRgbaByteRenderingSurface(0, 0)
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			Array.Copy(span, spanOffset, Bitmap, num, 4 * width);
 		}
 
-		internal override void Uncheck(Stream stream)
+		internal override void WriteBitmap(Stream stream)
 		{
 			stream.Write(Bitmap, 0, base.width * base.height * 4);
 		}
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// <summary>
 		/// Scales every alpha byte by the given alpha, leaving colour bytes untouched.
 		/// </summary>
-		internal override void HideOptions(byte alpha)
+		internal override void ScaleAlpha(byte alpha)
 		{
 			for (int i = 0; i < Bitmap.Length; i += 4)
 			{
@@ -136,22 +136,22 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override RgbaSurfaceStream ListDevice()
+		internal override RgbaSurfaceStream GetRgbaStream()
 		{
 			return new RgbaByteToRgbaStream(this);
 		}
 
-		internal override SurfaceStream AttachStub()
+		internal override SurfaceStream GetRawStream()
 		{
 			return new RgbaByteToRgbaStream(this);
 		}
 
-		internal override bool HideServer(int width, int height)
+		internal override bool BitmapFits(int width, int height)
 		{
 			return width * height * 4 <= Bitmap.Length;
 		}
 
-		internal override void ViewAssistant(object data)
+		internal override void SetBitmap(object data)
 		{
 			bitmap = (byte[])data;
 		}

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		public PdfRgbaIntRenderingSurface()
 		{
-			FreePlugin(0, 0, 0, 0);
+			Allocate(0, 0, 0, 0);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -30,10 +30,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		internal PdfRgbaIntRenderingSurface(int x, int y, int width, int height)
 		{
-			FreePlugin(x, y, width, height);
+			Allocate(x, y, width, height);
 		}
 
-		internal override void FreePlugin(int x, int y, int width, int height)
+		internal override void Allocate(int x, int y, int width, int height)
 		{
 			RebuildTreeNode(new int[width * height], x, y, width, height);
 		}
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			Bounds = new BoundingBox(x, y, x + base.width, y + base.height);
 		}
 
-		internal override PdfRenderingSurface PublishDevice()
+		internal override PdfRenderingSurface CreateShallowCopy()
 		{
 			return new PdfRgbaIntRenderingSurface(0, 0)
 			{
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override void Uncheck(Stream stream)
+		internal override void WriteBitmap(Stream stream)
 		{
 			// Converts in chunks of at most 8192 pixels so the 32768-byte scratch buffer (8192 *
 			// 4) is enough.
@@ -183,23 +183,23 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override RgbaSurfaceStream ListDevice()
+		internal override RgbaSurfaceStream GetRgbaStream()
 		{
 			return new RgbaIntToRgbaStream(this);
 		}
 
-		internal override SurfaceStream AttachStub()
+		internal override SurfaceStream GetRawStream()
 		{
 			return new RgbaIntToRgbaStream(this);
 		}
 
-		internal override bool HideServer(int width, int height)
+		internal override bool BitmapFits(int width, int height)
 		{
 			// Compares pixel count, since each int holds a whole pixel.
 			return width * height <= Bitmap.Length;
 		}
 
-		internal override void ViewAssistant(object data)
+		internal override void SetBitmap(object data)
 		{
 			bitmap = (int[])data;
 		}

@@ -92,13 +92,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void FreePlugin(int x, int y, int width, int height)
+        internal override void Allocate(int x, int y, int width, int height)
         {
             this.width = width;
             this.height = height;
             // After the base surface is resized it may hold a new array, so the cached bitmap
             // reference is fetched again.
-            baseSurface.FreePlugin(x, y, width, height);
+            baseSurface.Allocate(x, y, width, height);
 
             if (typeof(T) == typeof(byte))
             {
@@ -109,14 +109,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                 bitmap = (baseSurface as PdfRgbaIntRenderingSurface).Bitmap;
             }
         }
-        internal override SurfaceStream AttachStub()
+        internal override SurfaceStream GetRawStream()
         {
-            return baseSurface.AttachStub();
+            return baseSurface.GetRawStream();
         }
 
-        internal override bool HideServer(int width, int height)
+        internal override bool BitmapFits(int width, int height)
         {
-            return baseSurface.HideServer(width, height);
+            return baseSurface.BitmapFits(width, height);
         }
     }
 }

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			Bounds = new BoundingBox(x, y, x + base.width, y + base.height);
 		}
 
-		internal override PdfRenderingSurface PublishDevice()
+		internal override PdfRenderingSurface CreateShallowCopy()
 		{
 			// Shares the bitmap array with this surface rather than copying it.
 			return new SingleChannelRenderingSurface(0, 0)
@@ -93,21 +93,21 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			Array.Copy(span, spanOffset, Bitmap, y * base.width + x, width);
 		}
 
-		internal override void Uncheck(Stream stream)
+		internal override void WriteBitmap(Stream stream)
 		{
-			// Writes the whole array, which may be longer than width * height after ViewAssistant
+			// Writes the whole array, which may be longer than width * height after SetBitmap
 			// installs a larger buffer.
 			stream.Write(Bitmap, 0, Bitmap.Length);
 		}
 
-		internal override bool HideServer(int width, int height)
+		internal override bool BitmapFits(int width, int height)
 		{
 			// True when the existing array is large enough to be reused for a width by height
 			// image.
 			return width * height <= Bitmap.Length;
 		}
 
-		internal override void ViewAssistant(object data)
+		internal override void SetBitmap(object data)
 		{
 			bitmap = (byte[])data;
 		}
