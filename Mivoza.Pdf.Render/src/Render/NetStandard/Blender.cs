@@ -14,38 +14,38 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Forwards to the flagged overload with false; subclasses that override this one bypass
         /// that path entirely.
         /// </summary>
-        internal virtual void DisconnectSelection(int[] destination, int destinationOffset, int count,
+        internal virtual void Blend(int[] destination, int destinationOffset, int count,
             int[] source,
             int sourceOffset, byte[] mask, int maskOffset)
         {
-            DisconnectSelection(destination, destinationOffset, count, source, sourceOffset,
+            Blend(destination, destinationOffset, count, source, sourceOffset,
                 mask, maskOffset, false);
         }
 
-        internal virtual void DisconnectSelection(int[] destination, int destinationOffset, int count,
+        internal virtual void Blend(int[] destination, int destinationOffset, int count,
             int[] source, int sourceOffset, byte[] mask, int maskOffset, bool flag)
         {
         }
 
-        internal virtual void DisconnectSelection(byte[] destination, int destinationOffset, int count,
+        internal virtual void Blend(byte[] destination, int destinationOffset, int count,
             byte[] source,
             int sourceOffset, byte[] mask, int maskOffset)
         {
         }
 
-        internal virtual void BatchBuildMenu(byte[] destination, int destinationOffset, int count,
+        internal virtual void BlendGray(byte[] destination, int destinationOffset, int count,
             byte[] source,
             int sourceOffset, byte[] mask, int maskOffset)
         {
         }
 
-        internal virtual void ConnectRegistry(byte[] destination, int destinationOffset, int count,
+        internal virtual void BlendGrayAlpha(byte[] destination, int destinationOffset, int count,
             byte[] source,
             int sourceOffset, byte[] mask, int maskOffset)
         {
         }
 
-        internal virtual void UpdateActivator(byte[] destination, int destinationOffset, int count,
+        internal virtual void BlendThreeByte(byte[] destination, int destinationOffset, int count,
             byte[] source,
             int sourceOffset, byte[] mask, int maskOffset)
         {

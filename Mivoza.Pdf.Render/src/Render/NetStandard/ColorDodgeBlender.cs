@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
         }
 
-        internal override void DisconnectSelection(int[] destination, int destinationOffset, int count,
+        internal override void Blend(int[] destination, int destinationOffset, int count,
             int[] source,
             int sourceOffset, byte[] mask, int maskOffset)
         {
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Four-byte variant of the same formula, alpha stored last.
         /// </summary>
-        internal override void DisconnectSelection(byte[] destination, int destinationOffset, int count,
+        internal override void Blend(byte[] destination, int destinationOffset, int count,
             byte[] source,
             int sourceOffset, byte[] mask, int maskOffset)
         {

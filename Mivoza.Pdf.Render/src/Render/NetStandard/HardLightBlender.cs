@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Packed overload: each int holds A in bits 24-31, then R, G, B; the backdrop array is
         /// updated in place for userDataLength pixels starting at rootSession.
         /// </summary>
-        internal override void DisconnectSelection(int[] variableToken, int rootSession, int userDataLength, int[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
+        internal override void Blend(int[] variableToken, int rootSession, int userDataLength, int[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
         {
             byte alpha, red, green, blue;
             byte sa, sr, sg, sb;
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Byte overload: four bytes per pixel in R, G, B, A order, so index is scaled by 4 for
         /// both arrays; the mask stays one byte per pixel.
         /// </summary>
-        internal override void DisconnectSelection(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
+        internal override void Blend(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
         {
             byte alpha, red, green, blue;
             byte sa, sr, sg, sb;

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Packed ARGB overload; pixels with a zero mask or zero masked alpha are left as they are.
         /// </summary>
-        internal override void DisconnectSelection(int[] variableToken, int rootSession, int userDataLength, int[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
+        internal override void Blend(int[] variableToken, int rootSession, int userDataLength, int[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
         {
             byte alpha, red, green, blue;
             byte sa, sr, sg, sb;
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Byte overload in R, G, B, A order, four bytes per pixel.
         /// </summary>
-        internal override void DisconnectSelection(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
+        internal override void Blend(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
         {
             byte alpha, red, green, blue;
             byte sa, sr, sg, sb;

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
         }
 
-        internal override void DisconnectSelection(int[] destination, int destinationOffset, int count,
+        internal override void Blend(int[] destination, int destinationOffset, int count,
             int[] source,
             int sourceOffset, byte[] mask, int maskOffset)
         {
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal override void DisconnectSelection(byte[] destination, int destinationOffset, int count,
+        internal override void Blend(byte[] destination, int destinationOffset, int count,
             byte[] source,
             int sourceOffset, byte[] mask, int maskOffset)
         {
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Gray source with alpha, two bytes per pixel, blended into a one-byte gray destination
         /// that has no alpha, so no coverage is accumulated.
         /// </summary>
-        internal override void BatchBuildMenu(byte[] destination, int destinationOffset, int count,
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count,
             byte[] source,
             int sourceOffset, byte[] mask, int maskOffset)
         {
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Gray source with alpha blended into a gray-with-alpha destination; both use two bytes
         /// per pixel, alpha second.
         /// </summary>
-        internal override void ConnectRegistry(byte[] destination, int destinationOffset, int count,
+        internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count,
             byte[] source,
             int sourceOffset, byte[] mask, int maskOffset)
         {
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Four-byte source with alpha blended into a three-byte destination without alpha; the
         /// destination stride is 3 while the source stride is 4.
         /// </summary>
-        internal override void UpdateActivator(byte[] destination, int destinationOffset, int count,
+        internal override void BlendThreeByte(byte[] destination, int destinationOffset, int count,
             byte[] source,
             int sourceOffset, byte[] mask, int maskOffset)
         {

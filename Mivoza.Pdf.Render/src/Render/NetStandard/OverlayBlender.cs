@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Packed ARGB overload working on premultiplied values.
         /// </summary>
-        internal override void DisconnectSelection(int[] variableToken, int rootSession, int userDataLength, int[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
+        internal override void Blend(int[] variableToken, int rootSession, int userDataLength, int[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
         {
             byte alpha, red, green, blue;
             byte sa, sr, sg, sb;
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Byte overload: it reads unpremultiplied channels and uses the same hard-light algebra
         /// with the test on the backdrop channel instead of the source.
         /// </summary>
-        internal override void DisconnectSelection(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
+        internal override void Blend(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
         {
             byte alpha, red, green, blue;
             byte sa, sr, sg, sb;

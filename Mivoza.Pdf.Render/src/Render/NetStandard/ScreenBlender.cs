@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Packed ARGB overload; zero mask or zero masked alpha leaves the pixel unchanged.
         /// </summary>
-        internal override void DisconnectSelection(int[] variableToken, int rootSession, int userDataLength, int[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
+        internal override void Blend(int[] variableToken, int rootSession, int userDataLength, int[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
         {
             byte alpha, red, green, blue;
             byte sa, sr, sg, sb;
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Byte overload with R, G, B, A per pixel and one mask byte per pixel.
         /// </summary>
-        internal override void DisconnectSelection(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
+        internal override void Blend(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
         {
             byte alpha, red, green, blue;
             byte sa, sr, sg, sb;
