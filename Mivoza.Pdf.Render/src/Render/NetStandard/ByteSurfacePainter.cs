@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			for (int i = spans.FreePlugin(), count = 1; count <= i; count++)
 			{
 				ScanlineSpan span = spans.activeHandler[count];
-				generatorAvailable.Blend(surface.Bitmap, ((y - surface.Bounds.Y1) * surface.width + (span.variableToken - surface.Bounds.X1)) * 4, span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
+				blender.Blend(surface.Bitmap, ((y - surface.Bounds.Y1) * surface.width + (span.variableToken - surface.Bounds.X1)) * 4, span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
 			}
 		}
 
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			// Colours are written from buffer index 0, so the buffer offset passed on is 0 as
 			// well.
-			generatorAvailable.Blend(this.surface.Bitmap, ((y - this.surface.Bounds.Y1) * this.surface.width + (x - this.surface.Bounds.X1)) * 4, length, this.lineBuffer, 0, coverage, coverageOffset);
+			blender.Blend(this.surface.Bitmap, ((y - this.surface.Bounds.Y1) * this.surface.width + (x - this.surface.Bounds.X1)) * 4, length, this.lineBuffer, 0, coverage, coverageOffset);
 		}
 
 		internal override void AllocateCommand(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			for (int i = 0; i < height; i++)
 			{
-				generatorAvailable.Blend(this.surface.Bitmap, ((i + destY - this.surface.Bounds.Y1) * this.surface.width + (destX - this.surface.Bounds.X1)) * 4, width, bitmap, ((i + sourceY - source.Bounds.Y1) * source.width + sourceX) * 4, mask, i * newUsedLineYOffset + newUsedLineXOffset);
+				blender.Blend(this.surface.Bitmap, ((i + destY - this.surface.Bounds.Y1) * this.surface.width + (destX - this.surface.Bounds.X1)) * 4, width, bitmap, ((i + sourceY - source.Bounds.Y1) * source.width + sourceX) * 4, mask, i * newUsedLineYOffset + newUsedLineXOffset);
 			}
 		}
 	}
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			ScanlineSpan span = spans.activeHandler[i];
 			while (i <= num_elements)
 			{
-				generatorAvailable.BlendGrayAlpha(surface.Bitmap, ((y - surface.Bounds.Y1) * surface.width + (span.variableToken - surface.Bounds.X1)) * 2, span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
+				blender.BlendGrayAlpha(surface.Bitmap, ((y - surface.Bounds.Y1) * surface.width + (span.variableToken - surface.Bounds.X1)) * 2, span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
 				span = spans.activeHandler[++i];
 			}
 		}
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					this.lineBuffer[2 * currentGroup + 1] = alpha;
 				}
 			}
-			generatorAvailable.BlendGrayAlpha(this.surface.Bitmap, ((y - this.surface.Bounds.Y1) * this.surface.width + (x - this.surface.Bounds.X1)) * 2, length, this.lineBuffer, 0, coverage, coverageOffset);
+			blender.BlendGrayAlpha(this.surface.Bitmap, ((y - this.surface.Bounds.Y1) * this.surface.width + (x - this.surface.Bounds.X1)) * 2, length, this.lineBuffer, 0, coverage, coverageOffset);
 		}
 
 		internal override void AllocateCommand(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			for (int i = 0; i < height; i++)
 			{
-				generatorAvailable.BlendGrayAlpha(this.surface.Bitmap, ((i + destY - this.surface.Bounds.Y1) * this.surface.width + (destX - this.surface.Bounds.X1)) * 2, width, bitmap, ((i + sourceY - source.Bounds.Y1) * source.width + sourceX) * 2, mask, i * newUsedLineYOffset + newUsedLineXOffset);
+				blender.BlendGrayAlpha(this.surface.Bitmap, ((i + destY - this.surface.Bounds.Y1) * this.surface.width + (destX - this.surface.Bounds.X1)) * 2, width, bitmap, ((i + sourceY - source.Bounds.Y1) * source.width + sourceX) * 2, mask, i * newUsedLineYOffset + newUsedLineXOffset);
 			}
 		}
 	}
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			ScanlineSpan span = spans.activeHandler[i];
 			while (i <= num_elements)
 			{
-				generatorAvailable.BlendGray(surface.Bitmap, (y - surface.Bounds.Y1) * surface.width + (span.variableToken - surface.Bounds.X1), span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
+				blender.BlendGray(surface.Bitmap, (y - surface.Bounds.Y1) * surface.width + (span.variableToken - surface.Bounds.X1), span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
 				span = spans.activeHandler[++i];
 			}
 		}
@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					this.lineBuffer[2 * currentGroup + 1] = alpha;
 				}
 			}
-			generatorAvailable.BlendGray(this.surface.Bitmap, (y - this.surface.Bounds.Y1) * this.surface.width + (x - this.surface.Bounds.X1), length, this.lineBuffer, 0, coverage, coverageOffset);
+			blender.BlendGray(this.surface.Bitmap, (y - this.surface.Bounds.Y1) * this.surface.width + (x - this.surface.Bounds.X1), length, this.lineBuffer, 0, coverage, coverageOffset);
 		}
 
 		internal override void AllocateCommand(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// The destination offset is a pixel index while the source offset is in bytes at 2
 				// per pixel.
-				generatorAvailable.BlendGray(this.surface.Bitmap, (i + destY - this.surface.Bounds.Y1) * this.surface.width + (destX - this.surface.Bounds.X1), width, bitmap, ((i + sourceY - source.Bounds.Y1) * source.width + sourceX) * 2, mask, i * newUsedLineYOffset + newUsedLineXOffset);
+				blender.BlendGray(this.surface.Bitmap, (i + destY - this.surface.Bounds.Y1) * this.surface.width + (destX - this.surface.Bounds.X1), width, bitmap, ((i + sourceY - source.Bounds.Y1) * source.width + sourceX) * 2, mask, i * newUsedLineYOffset + newUsedLineXOffset);
 			}
 		}
 	}
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			ScanlineSpan span = spans.activeHandler[i];
 			while (i <= num_elements)
 			{
-				generatorAvailable.BlendThreeByte(surface.Bitmap, ((y - surface.Bounds.Y1)*surface.width + (span.variableToken - surface.Bounds.X1))*3, span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
+				blender.BlendThreeByte(surface.Bitmap, ((y - surface.Bounds.Y1)*surface.width + (span.variableToken - surface.Bounds.X1))*3, span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
 				span = spans.activeHandler[++i];
 			}
 		}
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				this.lineBuffer[4 * count + 1] = (byte)((colors[colorOffset + count] >> 8) & 0xFF);
 				this.lineBuffer[4 * count + 2] = (byte)((colors[colorOffset + count])& 0xFF);
 			}
-			generatorAvailable.BlendThreeByte(this.surface.Bitmap, ((y-this.surface.Bounds.Y1)*this.surface.width + (x - this.surface.Bounds.X1))*3, length, this.lineBuffer, 0, coverage, coverageOffset);
+			blender.BlendThreeByte(this.surface.Bitmap, ((y-this.surface.Bounds.Y1)*this.surface.width + (x - this.surface.Bounds.X1))*3, length, this.lineBuffer, 0, coverage, coverageOffset);
 		}
 
 		internal override void AllocateCommand(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// The source surface is read as 4 bytes per pixel even though this destination
 				// uses 3.
-				generatorAvailable.BlendThreeByte(this.surface.Bitmap, ((i + destY-this.surface.Bounds.Y1)*this.surface.width + (destX - this.surface.Bounds.X1))*3, width, bitmap, ((i + sourceY - source.Bounds.Y1)*source.width + sourceX)*4, mask, i * newUsedLineYOffset + newUsedLineXOffset);
+				blender.BlendThreeByte(this.surface.Bitmap, ((i + destY-this.surface.Bounds.Y1)*this.surface.width + (destX - this.surface.Bounds.X1))*3, width, bitmap, ((i + sourceY - source.Bounds.Y1)*source.width + sourceX)*4, mask, i * newUsedLineYOffset + newUsedLineXOffset);
 			}
 		}
 	}

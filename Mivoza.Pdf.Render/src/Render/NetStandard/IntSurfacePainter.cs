@@ -32,13 +32,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			for (int i = spans.FreePlugin(), count = 1; count <= i; count++)
 			{
 				ScanlineSpan span = spans.activeHandler[count];
-				generatorAvailable.Blend(surface.Bitmap, (y - surface.Bounds.Y1) * surface.width + (span.variableToken - surface.Bounds.X1), span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
+				blender.Blend(surface.Bitmap, (y - surface.Bounds.Y1) * surface.width + (span.variableToken - surface.Bounds.X1), span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
 			}
 		}
 
 		internal override void InsertGroup(int x, int y, int length, int[] colors, int colorOffset, byte[] coverage, int coverageOffset)
 		{
-			generatorAvailable.Blend(this.surface.Bitmap, (y - this.surface.Bounds.Y1) * this.surface.width + (x - this.surface.Bounds.X1), length, colors, colorOffset, coverage, coverageOffset);
+			blender.Blend(this.surface.Bitmap, (y - this.surface.Bounds.Y1) * this.surface.width + (x - this.surface.Bounds.X1), length, colors, colorOffset, coverage, coverageOffset);
 		}
 
 		internal override void AllocateCommand(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			for (int i = 0; i < height; i++)
 			{
-				generatorAvailable.Blend(this.surface.Bitmap, (i + destY - this.surface.Bounds.Y1) * this.surface.width + (destX - this.surface.Bounds.X1), width, bitmap, (i + sourceY - source.Bounds.Y1) * source.width + sourceX, mask, i * maskStride + maskX);
+				blender.Blend(this.surface.Bitmap, (i + destY - this.surface.Bounds.Y1) * this.surface.width + (destX - this.surface.Bounds.X1), width, bitmap, (i + sourceY - source.Bounds.Y1) * source.width + sourceX, mask, i * maskStride + maskX);
 			}
 		}
 	}

@@ -4,12 +4,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
     /// Paints onto one surface layout: the spans of a scanline, a row of packed colours, or a block
-    /// copied from another surface. The blend mode in generatorAvailable combines source and
+    /// copied from another surface. The blend mode in blender combines source and
     /// destination.
     /// </summary>
     internal abstract class SurfacePainter
     {
-        internal Blender generatorAvailable;
+        internal Blender blender;
 
         /// <summary>
         /// Paints every span of the scanline with the fill colour the painter was created with.

@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             SurfacePainter painter = this.surface.CreatePainter(color);
             // The blend mode value of the state is used as an index into the 16-entry blendModes
             // table. Its numeric value must stay within 0..15.
-            painter.generatorAvailable = this.blendModes[(int)state.userDataLength];
+            painter.blender = this.blendModes[(int)state.userDataLength];
             if (state.rootSession.rootSession != null)
             {
                 this.maskBuffer.SaveToolbar(state.rootSession.rootSession.Bitmap, state.rootSession.variableToken.X1, state.rootSession.variableToken.Y1, state.rootSession.variableToken.Width, state.rootSession.variableToken.Height);
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             normalBlend.variableToken = (color[3] == 255);
             SurfacePainter painter = this.surface.CreatePainter(color);
             this.fillSettings.captionHandle = renderFlag;
-            painter.generatorAvailable = this.blendModes[(int)state.userDataLength];
+            painter.blender = this.blendModes[(int)state.userDataLength];
             if (state.rootSession.rootSession != null)
             {
                 this.maskBuffer.SaveToolbar(state.rootSession.rootSession.Bitmap, state.rootSession.variableToken.X1, state.rootSession.variableToken.Y1, state.rootSession.variableToken.Width, state.rootSession.variableToken.Height);
@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             rasterizer.Uncheck(state.rootSession.variableToken.X1, state.rootSession.variableToken.Y1, state.rootSession.variableToken.X2, state.rootSession.variableToken.Y2);
             rasterizer.FormatBookmark(flattener, 0);
             SurfacePainter painter = this.surface.CreatePainter(null);
-            painter.generatorAvailable = this.blendModes[(int)state.userDataLength];
+            painter.blender = this.blendModes[(int)state.userDataLength];
             if (state.rootSession.rootSession != null)
             {
                 this.maskBuffer.SaveToolbar(state.rootSession.rootSession.Bitmap, state.rootSession.variableToken.X1, state.rootSession.variableToken.Y1, state.rootSession.variableToken.Width, state.rootSession.variableToken.Height);
@@ -508,7 +508,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             SurfacePainter painter = this.surface.CreatePainter(null);
             GraphicsStateEntry state = this.stateStack.Peek();
-            painter.generatorAvailable = this.blendModes[(int)state.userDataLength];
+            painter.blender = this.blendModes[(int)state.userDataLength];
             painter.AllocateCommand(source, sourceX, sourceY, width, height, destX, destY, mask, maskOffset);
         }
 

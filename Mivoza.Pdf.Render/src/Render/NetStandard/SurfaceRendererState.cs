@@ -192,8 +192,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// The flag is set only while an opaque colour (alpha 255) is drawn and is reset
 			// afterwards, because this blender is shared by every call.
 			pcitureDictionary.variableToken = (color[3] == 255);
-			SurfacePainter toolboxSerializer = this.surface.CreatePainter(color);
-			toolboxSerializer.generatorAvailable = this.blenders[(int)nodeProvider.userDataLength];
+			SurfacePainter painter = this.surface.CreatePainter(color);
+			painter.blender = this.blenders[(int)nodeProvider.userDataLength];
 			// A clip bitmap, when present, is loaded into the shared clip mask and used as
 			// coverage; with no bitmap the fill is limited only by the clip box.
 			if (nodeProvider.rootSession.rootSession != null)
@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				this.fillContext.urlHandle = null;
 			}
 			this.fillContext.captionHandle = antiAlias;
-			new SelectionScope().DisconnectSelection(networkEditor, this.fillContext, toolboxSerializer, false);
+			new SelectionScope().DisconnectSelection(networkEditor, this.fillContext, painter, false);
 			this.fillContext.captionHandle = false;
 			pcitureDictionary.variableToken = false;
 		}
@@ -223,11 +223,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			networkEditor.FreePlugin(fillMode);
 			NormalBlender pcitureDictionary = this.blenders[0] as NormalBlender;
 			pcitureDictionary.variableToken = (color[3] == 255);
-			SurfacePainter toolboxSerializer = this.surface.CreatePainter(color);
+			SurfacePainter painter = this.surface.CreatePainter(color);
 			// Anti-aliasing is a setting of the shared fill context, so it is turned off again
 			// after the fill.
 			this.fillContext.captionHandle = antiAlias;
-			toolboxSerializer.generatorAvailable = this.blenders[(int)nodeProvider.userDataLength];
+			painter.blender = this.blenders[(int)nodeProvider.userDataLength];
 			if (nodeProvider.rootSession.rootSession != null)
 			{
 				this.clipMask.SaveToolbar(nodeProvider.rootSession.rootSession.Bitmap, nodeProvider.rootSession.variableToken.X1, nodeProvider.rootSession.variableToken.Y1, nodeProvider.rootSession.variableToken.Width, nodeProvider.rootSession.variableToken.Height);
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				this.fillContext.urlHandle = null;
 			}
-			new SelectionScope().DisconnectSelection(networkEditor, this.fillContext, toolboxSerializer, false);
+			new SelectionScope().DisconnectSelection(networkEditor, this.fillContext, painter, false);
 			this.fillContext.captionHandle = false;
 			pcitureDictionary.variableToken = false;
 		}
@@ -376,8 +376,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			NetworkEditor networkEditor = new NetworkEditor(this.scanlines);
 			networkEditor.Uncheck(nodeProvider.rootSession.variableToken.X1, nodeProvider.rootSession.variableToken.Y1, nodeProvider.rootSession.variableToken.X2, nodeProvider.rootSession.variableToken.Y2);
 			networkEditor.FormatBookmark(configLoader, 0);
-			SurfacePainter toolboxSerializer = this.surface.CreatePainter(null);
-			toolboxSerializer.generatorAvailable = this.blenders[(int)nodeProvider.userDataLength];
+			SurfacePainter painter = this.surface.CreatePainter(null);
+			painter.blender = this.blenders[(int)nodeProvider.userDataLength];
 			if (nodeProvider.rootSession.rootSession != null)
 			{
 				this.clipMask.SaveToolbar(nodeProvider.rootSession.rootSession.Bitmap, nodeProvider.rootSession.variableToken.X1, nodeProvider.rootSession.variableToken.Y1, nodeProvider.rootSession.variableToken.Width, nodeProvider.rootSession.variableToken.Height);
@@ -389,7 +389,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			SelectionScope selectionScope = new SelectionScope();
 			this.fillContext.captionHandle = antiAlias;
-			selectionScope.BatchBuildMenu(networkEditor, this.fillContext, toolboxSerializer, image);
+			selectionScope.BatchBuildMenu(networkEditor, this.fillContext, painter, image);
 			this.fillContext.captionHandle = false;
 		}
 
@@ -546,10 +546,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal void DetachWindow(PdfRenderingSurface source, int srcX, int srcY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
 		{
-			SurfacePainter toolboxSerializer = this.surface.CreatePainter(null);
+			SurfacePainter painter = this.surface.CreatePainter(null);
 			GraphicsStateEntry nodeProvider = this.states.Peek();
-			toolboxSerializer.generatorAvailable = this.blenders[(int)nodeProvider.userDataLength];
-			toolboxSerializer.AllocateCommand(source, srcX, srcY, width, height, destX, destY, mask, maskOffset);
+			painter.blender = this.blenders[(int)nodeProvider.userDataLength];
+			painter.AllocateCommand(source, srcX, srcY, width, height, destX, destY, mask, maskOffset);
 		}
 
 		/// <summary>
