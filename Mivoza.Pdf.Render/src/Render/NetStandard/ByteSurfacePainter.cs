@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal override void NavigateMemory(Scanline spans)
+		internal override void PaintSpans(Scanline spans)
 		{
 			// Surface offsets subtract Bounds.X1 and Bounds.Y1 because the bitmap only covers its
 			// bounds, not the whole page.
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal override void InsertGroup(int x, int y, int length, int[] colors, int colorOffset, byte[] coverage, int coverageOffset)
+		internal override void PaintColors(int x, int y, int length, int[] colors, int colorOffset, byte[] coverage, int coverageOffset)
 		{
 			for (int count = 0; count < length; count++)
 			{
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			blender.Blend(this.surface.Bitmap, ((y - this.surface.Bounds.Y1) * this.surface.width + (x - this.surface.Bounds.X1)) * 4, length, this.lineBuffer, 0, coverage, coverageOffset);
 		}
 
-		internal override void AllocateCommand(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
+		internal override void PaintSurface(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
 		{
 			byte[] bitmap = (source as PdfByteRenderingSurface).Bitmap;
 
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal override void NavigateMemory(Scanline spans)
+		internal override void PaintSpans(Scanline spans)
 		{
 			int y = spans.SortTextFile();
 
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal override void InsertGroup(int x, int y, int length, int[] colors, int colorOffset, byte[] coverage, int coverageOffset)
+		internal override void PaintColors(int x, int y, int length, int[] colors, int colorOffset, byte[] coverage, int coverageOffset)
 		{
 			{
 				byte red, green, blue, alpha;
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			blender.BlendGrayAlpha(this.surface.Bitmap, ((y - this.surface.Bounds.Y1) * this.surface.width + (x - this.surface.Bounds.X1)) * 2, length, this.lineBuffer, 0, coverage, coverageOffset);
 		}
 
-		internal override void AllocateCommand(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
+		internal override void PaintSurface(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
 		{
 			byte[] bitmap = (source as PdfByteRenderingSurface).Bitmap;
 
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal override void NavigateMemory(Scanline spans)
+		internal override void PaintSpans(Scanline spans)
 		{
 			int y = spans.SortTextFile();
 
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal override void InsertGroup(int x, int y, int length, int[] colors, int colorOffset, byte[] coverage, int coverageOffset)
+		internal override void PaintColors(int x, int y, int length, int[] colors, int colorOffset, byte[] coverage, int coverageOffset)
 		{
 			{
 				byte red, green, blue, alpha;
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			blender.BlendGray(this.surface.Bitmap, (y - this.surface.Bounds.Y1) * this.surface.width + (x - this.surface.Bounds.X1), length, this.lineBuffer, 0, coverage, coverageOffset);
 		}
 
-		internal override void AllocateCommand(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
+		internal override void PaintSurface(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
 		{
 			byte[] bitmap = (source as PdfByteRenderingSurface).Bitmap;
 
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal override void NavigateMemory(Scanline spans)
+		internal override void PaintSpans(Scanline spans)
 		{
 			int y = spans.SortTextFile();
 
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal override void InsertGroup(int x, int y, int length, int[] colors, int colorOffset, byte[] coverage, int coverageOffset)
+		internal override void PaintColors(int x, int y, int length, int[] colors, int colorOffset, byte[] coverage, int coverageOffset)
 		{
 			for (int count = 0; count < length; count++)
 			{
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			blender.BlendThreeByte(this.surface.Bitmap, ((y-this.surface.Bounds.Y1)*this.surface.width + (x - this.surface.Bounds.X1))*3, length, this.lineBuffer, 0, coverage, coverageOffset);
 		}
 
-		internal override void AllocateCommand(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
+		internal override void PaintSurface(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
 		{
 			byte[] bitmap = (source as PdfByteRenderingSurface).Bitmap;
 

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal override void NavigateMemory(Scanline spans)
+		internal override void PaintSpans(Scanline spans)
 		{
 			int y = spans.SortTextFile();
 			for (int i = spans.FreePlugin(), count = 1; count <= i; count++)
@@ -36,12 +36,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal override void InsertGroup(int x, int y, int length, int[] colors, int colorOffset, byte[] coverage, int coverageOffset)
+		internal override void PaintColors(int x, int y, int length, int[] colors, int colorOffset, byte[] coverage, int coverageOffset)
 		{
 			blender.Blend(this.surface.Bitmap, (y - this.surface.Bounds.Y1) * this.surface.width + (x - this.surface.Bounds.X1), length, colors, colorOffset, coverage, coverageOffset);
 		}
 
-		internal override void AllocateCommand(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
+		internal override void PaintSurface(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset)
 		{
 			int[] bitmap = (source as PdfIntRenderingSurface).Bitmap;
 

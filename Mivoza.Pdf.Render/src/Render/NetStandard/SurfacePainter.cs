@@ -14,17 +14,17 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Paints every span of the scanline with the fill colour the painter was created with.
         /// </summary>
-        internal abstract void NavigateMemory(Scanline spans);
+        internal abstract void PaintSpans(Scanline spans);
 
         /// <summary>
         /// Paints length packed ARGB colours starting at (x, y), weighted by the coverage bytes.
         /// </summary>
-        internal abstract void InsertGroup(int x, int y, int length, int[] colors, int colorOffset, byte[] coverage, int coverageOffset);
+        internal abstract void PaintColors(int x, int y, int length, int[] colors, int colorOffset, byte[] coverage, int coverageOffset);
 
         /// <summary>
         /// Blends a width x height block of source at (sourceX, sourceY) onto (destX, destY); a null
         /// mask means full coverage.
         /// </summary>
-        internal abstract void AllocateCommand(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset);
+        internal abstract void PaintSurface(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, byte[] mask, int maskOffset);
     }
 }

@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             SurfacePainter painter = this.surface.CreatePainter(null);
             GraphicsStateEntry state = this.stateStack.Peek();
             painter.blender = this.blendModes[(int)state.userDataLength];
-            painter.AllocateCommand(source, sourceX, sourceY, width, height, destX, destY, mask, maskOffset);
+            painter.PaintSurface(source, sourceX, sourceY, width, height, destX, destY, mask, maskOffset);
         }
 
         internal void SplitPage(Mivoza.Pdf.Rendering.Core.GraphicPattern pattern, double opacity)

@@ -549,7 +549,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			SurfacePainter painter = this.surface.CreatePainter(null);
 			GraphicsStateEntry nodeProvider = this.states.Peek();
 			painter.blender = this.blenders[(int)nodeProvider.userDataLength];
-			painter.AllocateCommand(source, srcX, srcY, width, height, destX, destY, mask, maskOffset);
+			painter.PaintSurface(source, srcX, srcY, width, height, destX, destY, mask, maskOffset);
 		}
 
 		/// <summary>
