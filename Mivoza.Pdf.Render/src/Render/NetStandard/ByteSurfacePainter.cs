@@ -34,12 +34,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// Surface offsets subtract Bounds.X1 and Bounds.Y1 because the bitmap only covers its
 			// bounds, not the whole page.
-			int y = spans.SortTextFile();
+			int y = spans.GetRow();
 			// Span entries start at index 1 and run up to the count inclusive.
-			for (int i = spans.FreePlugin(), count = 1; count <= i; count++)
+			for (int i = spans.GetSpanCount(), count = 1; count <= i; count++)
 			{
-				ScanlineSpan span = spans.activeHandler[count];
-				blender.Blend(surface.Bitmap, ((y - surface.Bounds.Y1) * surface.width + (span.variableToken - surface.Bounds.X1)) * 4, span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
+				ScanlineSpan span = spans.items[count];
+				blender.Blend(surface.Bitmap, ((y - surface.Bounds.Y1) * surface.width + (span.x - surface.Bounds.X1)) * 4, span.length, lineBuffer, 0, spans.coverage, span.coverageOffset);
 			}
 		}
 
@@ -115,18 +115,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal override void PaintSpans(Scanline spans)
 		{
-			int y = spans.SortTextFile();
+			int y = spans.GetRow();
 
-			int num_elements = spans.FreePlugin();
+			int num_elements = spans.GetSpanCount();
 
 			int i = 1;
 			// Reads one entry past the last span before the loop ends, so activeHandler must have
 			// room for num_elements + 2 entries.
-			ScanlineSpan span = spans.activeHandler[i];
+			ScanlineSpan span = spans.items[i];
 			while (i <= num_elements)
 			{
-				blender.BlendGrayAlpha(surface.Bitmap, ((y - surface.Bounds.Y1) * surface.width + (span.variableToken - surface.Bounds.X1)) * 2, span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
-				span = spans.activeHandler[++i];
+				blender.BlendGrayAlpha(surface.Bitmap, ((y - surface.Bounds.Y1) * surface.width + (span.x - surface.Bounds.X1)) * 2, span.length, lineBuffer, 0, spans.coverage, span.coverageOffset);
+				span = spans.items[++i];
 			}
 		}
 
@@ -202,16 +202,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal override void PaintSpans(Scanline spans)
 		{
-			int y = spans.SortTextFile();
+			int y = spans.GetRow();
 
-			int num_elements = spans.FreePlugin();
+			int num_elements = spans.GetSpanCount();
 
 			int i = 1;
-			ScanlineSpan span = spans.activeHandler[i];
+			ScanlineSpan span = spans.items[i];
 			while (i <= num_elements)
 			{
-				blender.BlendGray(surface.Bitmap, (y - surface.Bounds.Y1) * surface.width + (span.variableToken - surface.Bounds.X1), span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
-				span = spans.activeHandler[++i];
+				blender.BlendGray(surface.Bitmap, (y - surface.Bounds.Y1) * surface.width + (span.x - surface.Bounds.X1), span.length, lineBuffer, 0, spans.coverage, span.coverageOffset);
+				span = spans.items[++i];
 			}
 		}
 
@@ -288,16 +288,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal override void PaintSpans(Scanline spans)
 		{
-			int y = spans.SortTextFile();
+			int y = spans.GetRow();
 
-			int num_elements = spans.FreePlugin();
+			int num_elements = spans.GetSpanCount();
 
 			int i = 1;
-			ScanlineSpan span = spans.activeHandler[i];
+			ScanlineSpan span = spans.items[i];
 			while (i <= num_elements)
 			{
-				blender.BlendThreeByte(surface.Bitmap, ((y - surface.Bounds.Y1)*surface.width + (span.variableToken - surface.Bounds.X1))*3, span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
-				span = spans.activeHandler[++i];
+				blender.BlendThreeByte(surface.Bitmap, ((y - surface.Bounds.Y1)*surface.width + (span.x - surface.Bounds.X1))*3, span.length, lineBuffer, 0, spans.coverage, span.coverageOffset);
+				span = spans.items[++i];
 			}
 		}
 

@@ -28,11 +28,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal override void PaintSpans(Scanline spans)
 		{
-			int y = spans.SortTextFile();
-			for (int i = spans.FreePlugin(), count = 1; count <= i; count++)
+			int y = spans.GetRow();
+			for (int i = spans.GetSpanCount(), count = 1; count <= i; count++)
 			{
-				ScanlineSpan span = spans.activeHandler[count];
-				blender.Blend(surface.Bitmap, (y - surface.Bounds.Y1) * surface.width + (span.variableToken - surface.Bounds.X1), span.rootSession, lineBuffer, 0, spans.propStoreInstance, span.userDataLength);
+				ScanlineSpan span = spans.items[count];
+				blender.Blend(surface.Bitmap, (y - surface.Bounds.Y1) * surface.width + (span.x - surface.Bounds.X1), span.length, lineBuffer, 0, spans.coverage, span.coverageOffset);
 			}
 		}
 

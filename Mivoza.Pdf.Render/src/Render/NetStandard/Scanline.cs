@@ -1,34 +1,34 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// One scanline of coverage: the row, its spans (activeHandler, used from index 1) and the
-    /// coverage bytes (propStoreInstance) the spans point into.
+    /// One scanline of coverage: the row, its spans (items, used from index 1) and the
+    /// coverage bytes (coverage) the spans point into.
     /// </summary>
     internal class Scanline
     {
-        internal ScanlineSpan[] activeHandler;
-        internal byte[] propStoreInstance;
+        internal ScanlineSpan[] items;
+        internal byte[] coverage;
         private int row;
         private int spanCount;
 
         internal Scanline()
         {
-            activeHandler = new ScanlineSpan[2];
-            propStoreInstance = new byte[0];
+            this.items = new ScanlineSpan[2];
+            this.coverage = new byte[0];
         }
 
         /// <summary>
         /// Row the spans lie on.
         /// </summary>
-        internal int SortTextFile()
+        internal int GetRow()
         {
             return row;
         }
 
         /// <summary>
-        /// Number of spans; they are activeHandler[1] to activeHandler[count].
+        /// Number of spans; they are items[1] to items[count].
         /// </summary>
-        internal int FreePlugin()
+        internal int GetSpanCount()
         {
             return spanCount;
         }

@@ -1,13 +1,13 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// One span of a scanline: first pixel (variableToken), length in pixels (rootSession) and
-    /// offset of its first coverage byte (userDataLength).
+    /// One span of a scanline: first pixel (x), length in pixels (length) and
+    /// offset of its first coverage byte (coverageOffset).
     /// </summary>
     internal class ScanlineSpan
     {
-        internal int variableToken;
-        internal int rootSession;
-        internal int userDataLength;
+        internal int x;
+        internal int length;
+        internal int coverageOffset;
     }
 }
