@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             while (!endOfFile)
             {
-                tokenSize = tokenizer.AllocateCommand(token, out tokenType);
+                tokenSize = tokenizer.ReadToken(token, out tokenType);
 
                 if ((tokenSize < 0) || (tokenType == TokenType.parentGenerator))
                 {

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// startIndex, or -1. The shift table is byte-sized, so patterns longer than 256 bytes wrap
         /// their shift values.
         /// </summary>
-        internal static int DisconnectSelection(byte[] sourceCode, int startIndex, byte[] pattern)
+        internal static int IndexOf(byte[] sourceCode, int startIndex, byte[] pattern)
         {
             int i = 0;
             byte[] skip = new byte[256];
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// The caller must keep both ranges within bounds, because no length check is made.
         /// </summary>
-        internal static bool BatchBuildMenu(byte[] sourceCode, int sourceIndex, byte[] pattern, int patternIndex, int length)
+        internal static bool BytesEqual(byte[] sourceCode, int sourceIndex, byte[] pattern, int patternIndex, int length)
         {
             bool found = true;
 
@@ -61,34 +61,34 @@ namespace Mivoza.Pdf.Render.NetStandard
             return found;
         }
 
-        internal static bool ConnectRegistry(int code)
+        internal static bool IsWhitespace(int code)
         {
             // These are the six PDF whitespace characters, including NUL.
             return (code == 0 || code == '\t' || code == '\n' || code == '\f' || code == '\r' || code == ' ');
         }
 
-        internal static bool UpdateActivator(int code)
+        internal static bool IsDelimiter(int code)
         {
             return (code == '(' || code == ')' || code == '<' || code == '>' ||
                   code == '[' || code == ']' || code == '{' || code == '}' || code == '/');
         }
 
-        internal static string DisposeSymbol(string input)
+        internal static string EscapeName(string input)
         {
-            return DisposeSymbol(input, false);
+            return EscapeName(input, false);
         }
 
         /// <summary>
         /// When slash is true, the first character of the input is skipped and replaced by a
         /// literal slash.
         /// </summary>
-        internal static string DisposeSymbol(string input, bool slash)
+        internal static string EscapeName(string input, bool slash)
         {
             StringBuilder sb = new StringBuilder(slash ? "/" : "");
             int i = slash ? 1 : 0;
             while (i < input.Length)
             {
-                if (UpdateActivator(input[i]) || ConnectRegistry(input[i]) || input[i] > 127 || input[i] == '#' || input[i] == '%')
+                if (IsDelimiter(input[i]) || IsWhitespace(input[i]) || input[i] > 127 || input[i] == '#' || input[i] == '%')
                 {
                     // Only the low byte is written, so characters above 255 lose their high bits.
                     sb.AppendFormat(CultureInfo.InvariantCulture, "#{0:X2}", (byte)input[i]);
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return sb.ToString();
         }
 
-        internal static string SaveToolbar(string input)
+        internal static string UnescapeName(string input)
         {
             if (input == null)
                 return string.Empty;
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return sb.ToString();
         }
 
-        internal static void JoinProcess(byte[] destination, byte value)
+        internal static void Fill(byte[] destination, byte value)
         {
             // The first block is filled one byte at a time. After that, the filled prefix is
             // copied forward with block sizes that double, such as 32, 64, 128 and so on.
@@ -160,10 +160,10 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal static byte[] NavigateMemory(int size)
+        internal static byte[] RandomBytes(int size)
         {
             var result = new byte[size];
-            // This uses cryptographic random bytes, unlike InsertGroup.
+            // This uses cryptographic random bytes, unlike RandomString.
             using (var rng = RandomNumberGenerator.Create())
             {
                 rng.GetBytes(result);
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return result;
         }
 
-        internal static string InsertGroup(int size)
+        internal static string RandomString(int size)
         {
             // The seed is built from memory use, clock ticks and uptime. This is a
             // non-cryptographic generator, and the output comes only from the 62 alphanumeric
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return sb.ToString();
         }
 
-        internal static T AllocateCommand<T>(string s, T defaultValue)
+        internal static T ParseEnum<T>(string s, T defaultValue)
         {
             T commandToken = defaultValue;
 

@@ -12,13 +12,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             m_stream = stream;
         }
 
-        internal static bool DisconnectSelection(int b)
+        internal static bool IsHexDigit(int b)
         {
             // This is true for ASCII hex digits of either case.
             return (b >= '0' && b <= '9') || (b >= 'A' && b <= 'F') || (b >= 'a' && b <= 'f');
         }
 
-        internal static int BatchBuildMenu(int c)
+        internal static int HexDigitValue(int c)
         {
             if (c >= '0' && c <= '9')
                 return c - '0';
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// This maps a bare keyword in the first count bytes to its token, and returns idCount for
         /// anything it does not recognise.
         /// </summary>
-        internal static TokenType ConnectRegistry(byte[] sourceCode, int count)
+        internal static TokenType KeywordType(byte[] sourceCode, int count)
         {
             if (count > 0)
             {
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return TokenType.idCount;
         }
 
-        internal void UpdateActivator()
+        internal void SkipWhitespace()
         {
             int ws;
             bool isWhitespace;
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // Bytes are consumed until the first non-whitespace byte or EOF.
                 ws = m_stream.ReadByte();
-                isWhitespace = SyntaxHelper.ConnectRegistry(ws);
+                isWhitespace = SyntaxHelper.IsWhitespace(ws);
             } while (isWhitespace);
 
             // unread the terminating character
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// This skips a comment up to and including the first LF or CR. A CRLF pair leaves the LF
         /// in the stream.
         /// </summary>
-        internal void DisposeSymbol()
+        internal void SkipComment()
         {
             int c;
             do
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// after the first part, marks the number as real (rootSession). When no number starts
         /// here, the length is 0 and the byte is pushed back.
         /// </summary>
-        internal int SaveToolbar(byte[] buffer, out TokenType num_type)
+        internal int ReadNumber(byte[] buffer, out TokenType num_type)
         {
             int len = 0;
             num_type = TokenType.variableToken;
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// This reads a name body after the slash, decoding #XX escapes. It stops at whitespace, a
         /// delimiter or '%' and pushes that byte back.
         /// </summary>
-        internal int JoinProcess(byte[] buffer)
+        internal int ReadName(byte[] buffer)
         {
             int nameOfs = 0;
             bool done = false;
@@ -421,7 +421,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// balanced. The length is returned by setting stringOfs to the buffer length to leave the
         /// loop. A full buffer returns 0.
         /// </summary>
-        internal int NavigateMemory(byte[] buffer)
+        internal int ReadLiteralString(byte[] buffer)
         {
             int stringOfs = 0;
             int start = 0;
@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// This reads a hex string after the '&lt;', ignoring whitespace and other bytes. An odd
         /// final digit is dropped. A full buffer returns 0.
         /// </summary>
-        internal int InsertGroup(byte[] buffer)
+        internal int ReadHexString(byte[] buffer)
         {
             int stringOfs = 0;
             int start = 0;
@@ -594,11 +594,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                         if (first)
                         {
                             // The high nibble comes first. For example, "4A" gives 4*16 + 10 = 74.
-                            buffer[stringOfs] = (byte)(hex * 16 + Tokenizer.BatchBuildMenu(c));
+                            buffer[stringOfs] = (byte)(hex * 16 + Tokenizer.HexDigitValue(c));
                             stringOfs++;
                         }
                         else
-                            hex = Tokenizer.BatchBuildMenu(c);
+                            hex = Tokenizer.HexDigitValue(c);
                         first = !first;
                         break;
 
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// This skips whitespace and comments, then tokenizes one item into the buffer. It returns
         /// the byte count, or -1 with generatorLength for a stray ')' or a single '&gt;'.
         /// </summary>
-        internal int AllocateCommand(byte[] buffer, out TokenType num_type)
+        internal int ReadToken(byte[] buffer, out TokenType num_type)
         {
             int pos = 0;
             int c = 0;
@@ -636,23 +636,23 @@ namespace Mivoza.Pdf.Render.NetStandard
                     case ' ':
                     case '\t':
                         {
-                            UpdateActivator();
+                            SkipWhitespace();
                         }
                         break;
 
                     case '%':
                         {
-                            DisposeSymbol();
+                            SkipComment();
                         }
                         break;
 
                     case '/':
-                        pos = JoinProcess(buffer);
+                        pos = ReadName(buffer);
                         num_type = TokenType.reasonHeader;
                         return pos;
 
                     case '(':
-                        pos = NavigateMemory(buffer);
+                        pos = ReadLiteralString(buffer);
                         num_type = TokenType.generator;
                         return pos;
 
@@ -673,7 +673,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             }
 
                             m_stream.Seek(-1, SeekOrigin.Current);
-                            pos = InsertGroup(buffer);
+                            pos = ReadHexString(buffer);
                             num_type = TokenType.generator;
                             return pos;
                         }
@@ -721,17 +721,17 @@ namespace Mivoza.Pdf.Render.NetStandard
                     case '7':
                     case '8':
                     case '9':
-                        // The first character is pushed back so SaveToolbar can see the sign, dot
+                        // The first character is pushed back so ReadNumber can see the sign, dot
                         // or digit.
                         m_stream.Seek(-1, SeekOrigin.Current);
-                        pos = SaveToolbar(buffer, out num_type);
+                        pos = ReadNumber(buffer, out num_type);
                         return pos;
 
                     default:
                         m_stream.Seek(-1, SeekOrigin.Current);
-                        pos = JoinProcess(buffer);
+                        pos = ReadName(buffer);
                         // Bare words are read as names and then classified as keywords.
-                        num_type = Tokenizer.ConnectRegistry(buffer, pos);
+                        num_type = Tokenizer.KeywordType(buffer, pos);
                         return pos;
                 }
             }
