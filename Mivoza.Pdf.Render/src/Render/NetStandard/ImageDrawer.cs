@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
             // When the test passes, the matrix is rounded outward on its scale terms and its
             // translation is floored, so the picture lands on whole pixels without a gap or a
             // one-pixel shrink.
-            if (MatrixHelper.DisconnectSelection(propStoreMap)) {
+            if (MatrixHelper.IsRectilinear(propStoreMap)) {
                 propStoreMap.M11 = propStoreMap.M11 < 0.0 ? Math.Floor(propStoreMap.M11) : Math.Ceiling(propStoreMap.M11);
                 propStoreMap.M12 = propStoreMap.M12 < 0.0 ? Math.Floor(propStoreMap.M12) : Math.Ceiling(propStoreMap.M12);
                 propStoreMap.M21 = propStoreMap.M21 < 0.0 ? Math.Floor(propStoreMap.M21) : Math.Ceiling(propStoreMap.M21);
@@ -648,7 +648,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
             bool localState = false;
             // Smoothing is chosen when the matrix fails the test above, or when the picture is
             // drawn larger than its pixel size.
-            if (!MatrixHelper.DisconnectSelection(propStoreMap)) { localState = true; }
+            if (!MatrixHelper.IsRectilinear(propStoreMap)) { localState = true; }
             if (Math.Sqrt(propStoreMap.M11 * propStoreMap.M11 + propStoreMap.M12 * propStoreMap.M12) > variableToken.Image.Width) { localState = true; }
             if (Math.Sqrt(propStoreMap.M21 * propStoreMap.M21 + propStoreMap.M22 * propStoreMap.M22) > variableToken.Image.Height) { localState = true; }
 

@@ -5,14 +5,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     class MatrixHelper
     {
-        internal static double ToggleToolbox(PdfMatrix item)
+        internal static double GetScale(PdfMatrix item)
         {
             // Square root of the absolute determinant, the geometric mean of the axis scale
             // factors. For example, a scale of 2 by 8 gives sqrt(16) = 4.
             return Math.Sqrt(Math.Abs(item.M11 * item.M22 - item.M12 * item.M21));
         }
 
-        internal static bool DisconnectSelection(PdfMatrix item)
+        internal static bool IsRectilinear(PdfMatrix item)
         {
             // This is true when both shear terms are below double epsilon, so the matrix is
             // axis-aligned. Otherwise it is true only when both diagonal terms are near zero as
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// The array must hold at least six numeric elements, in the order a b c d e f.
         /// </summary>
-        internal static PdfMatrix BatchBuildMenu(Core.Cos.PdfCosArray array)
+        internal static PdfMatrix FromArray(Core.Cos.PdfCosArray array)
         {
             double a, b, c, d, e, f;
 
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// The box is held in place as x1, y1, x2, y2. An axis-aligned matrix maps the two corners
         /// directly. Any other matrix maps all four corners and takes their extent.
         /// </summary>
-        internal static void ConnectRegistry(PdfMatrix matrix, double[] exampleCasesData)
+        internal static void TransformBox(PdfMatrix matrix, double[] box)
         {
             if (Math.Abs(matrix.M12) < 2.220446049250313e-16 &&
                 Math.Abs(matrix.M21) < 2.220446049250313e-16)
@@ -61,25 +61,25 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // minimum and index 2 the maximum after the transform.
                 if (matrix.M11 < 0)
                 {
-                    var swapValue = exampleCasesData[0];
-                    exampleCasesData[0] = exampleCasesData[2];
-                    exampleCasesData[2] = swapValue;
+                    var swapValue = box[0];
+                    box[0] = box[2];
+                    box[2] = swapValue;
                 }
 
                 if (matrix.M22 < 0)
                 {
-                    var swapValue = exampleCasesData[1];
-                    exampleCasesData[1] = exampleCasesData[3];
-                    exampleCasesData[3] = swapValue;
+                    var swapValue = box[1];
+                    box[1] = box[3];
+                    box[3] = swapValue;
                 }
 
-                var point1 = matrix.TransformPoint(exampleCasesData[0], exampleCasesData[1]);
-                var point2 = matrix.TransformPoint(exampleCasesData[2], exampleCasesData[3]);
+                var point1 = matrix.TransformPoint(box[0], box[1]);
+                var point2 = matrix.TransformPoint(box[2], box[3]);
 
-                exampleCasesData[0] = point1.X;
-                exampleCasesData[1] = point1.Y;
-                exampleCasesData[2] = point2.X;
-                exampleCasesData[3] = point2.Y;
+                box[0] = point1.X;
+                box[1] = point1.Y;
+                box[2] = point2.X;
+                box[3] = point2.Y;
             }
             else
             {
@@ -87,18 +87,18 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // needed.
                 var transformPoints = new PdfPoint[]
                 {
-                    new PdfPoint(exampleCasesData[0], exampleCasesData[1]),
-                    new PdfPoint(exampleCasesData[0], exampleCasesData[3]),
-                    new PdfPoint(exampleCasesData[2], exampleCasesData[3]),
-                    new PdfPoint(exampleCasesData[2], exampleCasesData[1]),
+                    new PdfPoint(box[0], box[1]),
+                    new PdfPoint(box[0], box[3]),
+                    new PdfPoint(box[2], box[3]),
+                    new PdfPoint(box[2], box[1]),
                 };
 
                 matrix.TransformPoints(transformPoints);
 
-                exampleCasesData[0] = Math.Min(Math.Min(transformPoints[0].X, transformPoints[1].X), Math.Min(transformPoints[2].X, transformPoints[3].X));
-                exampleCasesData[1] = Math.Min(Math.Min(transformPoints[0].Y, transformPoints[1].Y), Math.Min(transformPoints[2].Y, transformPoints[3].Y));
-                exampleCasesData[2] = Math.Max(Math.Max(transformPoints[0].X, transformPoints[1].X), Math.Max(transformPoints[2].X, transformPoints[3].X));
-                exampleCasesData[3] = Math.Max(Math.Max(transformPoints[0].Y, transformPoints[1].Y), Math.Max(transformPoints[2].Y, transformPoints[3].Y));
+                box[0] = Math.Min(Math.Min(transformPoints[0].X, transformPoints[1].X), Math.Min(transformPoints[2].X, transformPoints[3].X));
+                box[1] = Math.Min(Math.Min(transformPoints[0].Y, transformPoints[1].Y), Math.Min(transformPoints[2].Y, transformPoints[3].Y));
+                box[2] = Math.Max(Math.Max(transformPoints[0].X, transformPoints[1].X), Math.Max(transformPoints[2].X, transformPoints[3].X));
+                box[3] = Math.Max(Math.Max(transformPoints[0].Y, transformPoints[1].Y), Math.Max(transformPoints[2].Y, transformPoints[3].Y));
             }
         }
     }

@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public double[] ComputePathBounds(GraphicPath path, PdfGraphicsState gs, PdfMatrix renderingMatrix, Boolean isStroke)
 		{
-			double ctmScale = MatrixHelper.ToggleToolbox(renderingMatrix);
+			double ctmScale = MatrixHelper.GetScale(renderingMatrix);
 			// Flattening tolerance of 0.3 device pixel, expressed in user units. For example, at a
 			// CTM scale of 2 the curve tolerance is 0.15.
 			double flatness = 0.300000 / ctmScale;
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public void StrokePath(PdfRenderNode node, PdfMatrix renderingMatrix)
 		{
-			double ctmScale = MatrixHelper.ToggleToolbox(renderingMatrix);
+			double ctmScale = MatrixHelper.GetScale(renderingMatrix);
 			double flatness = 0.300000 / ctmScale;
 			double lineWidth = node.StrokeCtx.LineWidth;
 			if (lineWidth * ctmScale < 0.300000)
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public void ClipStrokePath(PdfRenderNode node, PdfMatrix renderingMatrix)
 		{
-			double ctmScale = MatrixHelper.ToggleToolbox(renderingMatrix);
+			double ctmScale = MatrixHelper.GetScale(renderingMatrix);
 			double flatness = 0.3000000 / ctmScale;
 			double lineWidth = node.StrokeCtx.LineWidth;
 			if (lineWidth * ctmScale < 0.300000)
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public void FillPath(PdfRenderNode node, PdfMatrix renderingMatrix)
 		{
-			double ctmScale = MatrixHelper.ToggleToolbox(renderingMatrix);
+			double ctmScale = MatrixHelper.GetScale(renderingMatrix);
 			double flatness = 0.300000 / ctmScale;
 			this.rasterizer.NavigateMemory(this.clipBounds);
 			this.rasterizer.RemoveConfig((node.DisplayItem as GraphicPath).Start, renderingMatrix, flatness);
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public void ClipPath(PdfRenderNode node, PdfMatrix renderingMatrix)
 		{
-			double ctmScale = MatrixHelper.ToggleToolbox(renderingMatrix);
+			double ctmScale = MatrixHelper.GetScale(renderingMatrix);
 			double flatness = 0.300000 / ctmScale;
 			// Bit 0x01 marks a clip that is built as a union inside a nesting level (the else
 			// branch) instead of being intersected with the current clip. Its path is flattened

@@ -375,9 +375,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                         PdfCosArray matrixArray = appearanceStream[PdfNames.Matrix] as PdfCosArray;
                         // A missing appearance Matrix means identity.
-                        PdfMatrix contentStreamMatrix = matrixArray != null ? MatrixHelper.BatchBuildMenu(matrixArray) : new PdfMatrix();
+                        PdfMatrix contentStreamMatrix = matrixArray != null ? MatrixHelper.FromArray(matrixArray) : new PdfMatrix();
 
-                        MatrixHelper.ConnectRegistry(contentStreamMatrix, bBox);
+                        MatrixHelper.TransformBox(contentStreamMatrix, bBox);
 
                         // The appearance BBox is scaled to fill the annotation rectangle. For
                         // example BBox 0 0 50 20 in Rect 100 100 200 140 gives scaleX 2, scaleY 2,
@@ -672,7 +672,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         if (!tiledRendering)
                         {
-                            MatrixHelper.ConnectRegistry(previousCTM, bBox);
+                            MatrixHelper.TransformBox(previousCTM, bBox);
                         }
                         BeginBlendGroup(bBox, appearanceGraphicsState);
                     }
@@ -687,7 +687,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         {
                             if (!tiledRendering)
                             {
-                                MatrixHelper.ConnectRegistry(previousCTM, bBox);
+                                MatrixHelper.TransformBox(previousCTM, bBox);
                             }
                         }
                         BeginTransparencyGroup(bBox, appearanceGraphicsState, groupDictionary);
@@ -771,8 +771,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // restored right after.
                 if (!tiledRendering)
                 {
-                    MatrixHelper.ConnectRegistry(maskAppearanceCTM, maskboundingBox);
-                    MatrixHelper.ConnectRegistry(resultingMatrix, maskboundingBox);
+                    MatrixHelper.TransformBox(maskAppearanceCTM, maskboundingBox);
+                    MatrixHelper.TransformBox(resultingMatrix, maskboundingBox);
                 }
                 else
                 {
@@ -1152,7 +1152,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // original form BBox and the device-space box.
             double[] paintingBbox = new double[xobjectBbox.Length];
             Array.Copy(xobjectBbox, paintingBbox, xobjectBbox.Length);
-            MatrixHelper.ConnectRegistry(resultingMatrix, paintingBbox);
+            MatrixHelper.TransformBox(resultingMatrix, paintingBbox);
 
             renderStateService.SearchSymbol(xobjectBbox, paintingBbox, graphicsState, ctm, groupDictionary);
         }
@@ -1166,7 +1166,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             double[] paintingBbox = new double[xobjectBbox.Length];
             Array.Copy(xobjectBbox, paintingBbox, xobjectBbox.Length);
-            MatrixHelper.ConnectRegistry(resultingMatrix, paintingBbox);
+            MatrixHelper.TransformBox(resultingMatrix, paintingBbox);
 
             renderStateService.SearchView(paintingBbox, graphicsState);
         }

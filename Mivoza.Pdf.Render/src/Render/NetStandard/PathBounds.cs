@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			if (isStroke)
 			{
-				double grow = lineWidth / 2 * MatrixHelper.ToggleToolbox(matrix) * Math.Max(1, miterLimit);
+				double grow = lineWidth / 2 * MatrixHelper.GetScale(matrix) * Math.Max(1, miterLimit);
 				// Hairlines still cover one device pixel.
 				if (grow < 1)
 				{

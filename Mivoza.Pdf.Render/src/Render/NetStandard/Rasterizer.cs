@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private static double DeviceTolerance(PdfMatrix matrix, double flatness)
 		{
-			double tolerance = flatness * MatrixHelper.ToggleToolbox(matrix);
+			double tolerance = flatness * MatrixHelper.GetScale(matrix);
 			if (!(tolerance > 0.01))
 			{
 				tolerance = 0.3;
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		private void Stroke(GraphicPathItem start, PdfMatrix matrix, double flatness, double lineWidth, PdfLineCap cap, PdfLineJoin join, double miterLimit, double[] dashPattern, double dashPhase)
 		{
-			double scale = MatrixHelper.ToggleToolbox(matrix);
+			double scale = MatrixHelper.GetScale(matrix);
 			double halfWidth = lineWidth * scale / 2;
 			if (halfWidth < 0.5)
 			{

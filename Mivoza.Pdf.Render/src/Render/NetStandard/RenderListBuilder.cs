@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		internal double[] SplitPage(GraphicPath variableToken, PdfGraphicsState rootSession, PdfMatrix userDataLength, bool propStoreMap)
 		{
-			double num = MatrixHelper.ToggleToolbox(userDataLength);
+			double num = MatrixHelper.GetScale(userDataLength);
 			// The flattening tolerance is scaled so that tolerance times num stays 0.3. For
 			// example, num 2 gives 0.15.
 			double iyoFlattenLength = 0.3 / num;
