@@ -649,7 +649,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfRenderingSurface tile = pattern.Tile;
 
 			bool strokeAdjust = (node.Flags & 0x08) == 0x08;
-			double[] bbox = PathBounds.ToggleToolbox(path.Start, node.CTM, node.StrokeCtx.LineWidth, node.StrokeCtx.MiterLimit, strokeAdjust, true);
+			double[] bbox = PathBounds.GetBounds(path.Start, node.CTM, node.StrokeCtx.LineWidth, node.StrokeCtx.MiterLimit, strokeAdjust, true);
 			PdfMatrix mInv = new PdfMatrix(pattern.Matrix);
 			mInv.Invert();
 			bbox = mInv.TransformRectangle(bbox[0], bbox[1], bbox[2], bbox[3]);

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// Computes the bounds of the path under the combined matrix, taking line width and
 			// miter limit into account.
-			double[] values = PathBounds.ToggleToolbox(graphicPath.Start, transformedStartMatrix, graphicsState.LineWidth, graphicsState.MiterLimit, true, false);
+			double[] values = PathBounds.GetBounds(graphicPath.Start, transformedStartMatrix, graphicsState.LineWidth, graphicsState.MiterLimit, true, false);
 
 			BoundingBox strokeBox = new BoundingBox(values[0], values[1], values[2], values[3]);
 			this.boundaryBox = BoundingBox.Union(this.boundaryBox, strokeBox);
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfMatrix transformedStartMatrix = new PdfMatrix(graphicsState.CTM);
 			transformedStartMatrix.Multiply(this.currentTransformMatrix, true);
 
-			double[] values = PathBounds.ToggleToolbox(graphicPath.Start, transformedStartMatrix, graphicsState.LineWidth, graphicsState.MiterLimit, false, false);
+			double[] values = PathBounds.GetBounds(graphicPath.Start, transformedStartMatrix, graphicsState.LineWidth, graphicsState.MiterLimit, false, false);
 
 			BoundingBox strokeBox = new BoundingBox(values[0], values[1], values[2], values[3]);
 			this.boundaryBox = BoundingBox.Union(this.boundaryBox, strokeBox);

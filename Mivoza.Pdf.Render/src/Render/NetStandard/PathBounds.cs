@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// controlPointsOnly the curve control points are taken as they are (a box that may be
 		/// larger than the curve); otherwise curves are followed exactly enough for a tight box.
 		/// </summary>
-		internal static double[] ToggleToolbox(GraphicPathItem start, PdfMatrix matrix, double lineWidth, double miterLimit, bool isStroke, bool controlPointsOnly)
+		internal static double[] GetBounds(GraphicPathItem start, PdfMatrix matrix, double lineWidth, double miterLimit, bool isStroke, bool controlPointsOnly)
 		{
 			double x1 = double.MaxValue, y1 = double.MaxValue, x2 = double.MinValue, y2 = double.MinValue;
 			double cx = 0, cy = 0;
