@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // Encoding and widths both read the font program, so they are built only after it has
             // loaded.
-            if (font.RebuildTreeNode.NavigateMemory == null)
+            if (font.Program.NavigateMemory == null)
             {
                
                 return null;
@@ -130,13 +130,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
 
             // Flags is a bit field; bit value 4 (symbolic) is tested later in BuildEncoding.
-            font.PublishDevice = (int)descriptor.GetKeyValueAsNumber(PdfNames.Flags, 0d);
-            font.Uncheck = descriptor.GetKeyValueAsNumber(PdfNames.ItalicAngle, 0);
-            font.ListDevice = descriptor.GetKeyValueAsNumber(PdfNames.Ascent, 0);
-            font.AttachStub = descriptor.GetKeyValueAsNumber(PdfNames.Descent, 0);
-            font.HideServer = descriptor.GetKeyValueAsNumber(PdfNames.CapHeight, 0);
-            font.ViewAssistant = descriptor.GetKeyValueAsNumber(PdfNames.XHeight, 0);
-            font.BuildControl = descriptor.GetKeyValueAsNumber(PdfNames.MissingWidth, 0);
+            font.Flags = (int)descriptor.GetKeyValueAsNumber(PdfNames.Flags, 0d);
+            font.ItalicAngle = descriptor.GetKeyValueAsNumber(PdfNames.ItalicAngle, 0);
+            font.Ascent = descriptor.GetKeyValueAsNumber(PdfNames.Ascent, 0);
+            font.Descent = descriptor.GetKeyValueAsNumber(PdfNames.Descent, 0);
+            font.CapHeight = descriptor.GetKeyValueAsNumber(PdfNames.CapHeight, 0);
+            font.XHeight = descriptor.GetKeyValueAsNumber(PdfNames.XHeight, 0);
+            font.MissingWidth = descriptor.GetKeyValueAsNumber(PdfNames.MissingWidth, 0);
           
             var fontFile = descriptor[PdfNames.FontFile] as PdfCosStream;
             var fontFile2 = descriptor[PdfNames.FontFile2] as PdfCosStream;
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // should hold only one of them.
             var embeddedFile = fontFile != null ? fontFile : (fontFile2 != null ? fontFile2 : fontFile3);
             
-            font.SearchView = (embeddedFile != null);
+            font.IsEmbedded = (embeddedFile != null);
 
             // A forced "/Default" mapping takes precedence over a forced mapping for this
             // particular BaseFont.
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
 
             // CID fonts get no fallback here; LoadCidFont returns null when no program loaded.
-            if (font.RebuildTreeNode == null || font.RebuildTreeNode.NavigateMemory == null)
+            if (font.Program == null || font.Program.NavigateMemory == null)
             {
                 if (!isCidFont)
                 {
@@ -203,31 +203,31 @@ namespace Mivoza.Pdf.Render.NetStandard
                 substitution.BatchBuildMenu[key] = font;
             }
 
-            font.RebuildTreeNode = substitution.BatchBuildMenu[key].RebuildTreeNode;
+            font.Program = substitution.BatchBuildMenu[key].Program;
             // A substituted font never counts as embedded, even when the PDF embeds one; this
             // changes how BuildEncoding picks glyph names.
-            font.SearchView = false;
+            font.IsEmbedded = false;
 
             return true;
         }
 
         private static void LoadStandardFont(RenderFont font, string fontName, bool isSubstitute, bool useBuiltInEncoding)
         {
-            font.SearchView = false;
+            font.IsEmbedded = false;
 
-            font.RebuildTreeNode = SharedFontProgram.PublishDevice(null, "", fontName, 0, true, false, useBuiltInEncoding);
+            font.Program = SharedFontProgram.PublishDevice(null, "", fontName, 0, true, false, useBuiltInEncoding);
 
-            if (font.RebuildTreeNode.NavigateMemory != null)
+            if (font.Program.NavigateMemory != null)
             {
-                font.PublishDevice = font.RebuildTreeNode.NavigateMemory.PrintAddin;
+                font.Flags = font.Program.NavigateMemory.PrintAddin;
             }
         }
 
         private static void LoadSystemFont(RenderFont font, string fontName, string subtype, bool isSubstitute, bool isCidFont)
         {
-            font.SearchView = false;
+            font.IsEmbedded = false;
 
-            font.RebuildTreeNode = SharedFontProgram.PublishDevice(null, subtype, fontName, 0, true, isCidFont, false);
+            font.Program = SharedFontProgram.PublishDevice(null, subtype, fontName, 0, true, isCidFont, false);
         }
 
         /// <summary>
@@ -249,13 +249,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             // be read again for another key.
             var position = fontStream.Position;
         
-            font.SearchView = isEmbedded;
+            font.IsEmbedded = isEmbedded;
 
-            font.RebuildTreeNode = SharedFontProgram.PublishDevice(fontStream, subtype, fontName, 0, true, isCidFont, false);
+            font.Program = SharedFontProgram.PublishDevice(fontStream, subtype, fontName, 0, true, isCidFont, false);
 
             fontStream.Position = position;
             
-            return font.RebuildTreeNode != null;
+            return font.Program != null;
         }
 
         /// <summary>
@@ -265,11 +265,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         private static void BuildEncoding(RenderFont font, PdfCosDictionary fontDictionary)
         {
-            var fontProgram = font.RebuildTreeNode.NavigateMemory;
+            var fontProgram = font.Program.NavigateMemory;
 
             var index = 0;
 
-            var isSymbolic = (font.PublishDevice & 4) == 4;
+            var isSymbolic = (font.Flags & 4) == 4;
 
             OtfEncodingRecordTable encodingTable = null;
 
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         glyphNames = EncodingGlyphNames.JoinProcess(baseEncoding.Value);
                     }
-                    else if (!font.SearchView && !isSymbolic)
+                    else if (!font.IsEmbedded && !isSymbolic)
                     {
                         glyphNames = EncodingGlyphNames.JoinProcess("/StandardEncoding");
                     }
@@ -402,19 +402,19 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
                 else
                 {
-                    if (font.SearchView && font.RebuildTreeNode.NavigateMemory.ConnectTreeNode == FontProgramKind.rootSession)
+                    if (font.IsEmbedded && font.Program.NavigateMemory.ConnectTreeNode == FontProgramKind.rootSession)
                     {
-                        glyphNames = (font.RebuildTreeNode.NavigateMemory as Type1FontProgram).SelectDisk;
+                        glyphNames = (font.Program.NavigateMemory as Type1FontProgram).SelectDisk;
                     }
-                    else if (!font.SearchView && !isSymbolic)
+                    else if (!font.IsEmbedded && !isSymbolic)
                     {
                         glyphNames = EncodingGlyphNames.JoinProcess("/StandardEncoding");
                     }
-                    else if (font.RebuildTreeNode.NavigateMemory.SortFile == "Symbol")
+                    else if (font.Program.NavigateMemory.SortFile == "Symbol")
                     {
                         glyphNames = EncodingGlyphNames.JoinProcess("/Symbol");
                     }
-                    else if (font.RebuildTreeNode.NavigateMemory.SortFile == "ZapfDingbats")
+                    else if (font.Program.NavigateMemory.SortFile == "ZapfDingbats")
                     {
                         glyphNames = EncodingGlyphNames.JoinProcess("/ZapfDingbats");
                     }
@@ -582,13 +582,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             fontProgram.SelectDisk = glyphNames;
 
-            font.OpenDialog = glyphIds;
+            font.GlyphIds = glyphIds;
 
-            font.SearchSymbol = CMap.GetPredefined(true, 1);
+            font.EncodingCMap = CMap.GetPredefined(true, 1);
 
             if (encodingName != null)
             {
-                font.SearchSymbol.Name = encodingName.Value;
+                font.EncodingCMap.Name = encodingName.Value;
             }
         }
 
@@ -598,7 +598,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         private static void LoadWidths(RenderFont font, PdfCosDictionary fontDictionary, double scale = 1)
         {
-            font.EnableFunction[2] = (ushort)font.BuildControl;
+            font.DefaultWidth[2] = (ushort)font.MissingWidth;
 
             var widths = fontDictionary[PdfNames.Widths] as PdfCosArray;
 
@@ -619,7 +619,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     firstChar = lastChar = 0;
                 }
 
-                font.ClearBookmark = new int[(3 * (lastChar - firstChar + 1))];
+                font.Widths = new int[(3 * (lastChar - firstChar + 1))];
                 
                 count = lastChar - firstChar + 1;
 
@@ -634,9 +634,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     width = (int)(widths.GetElementAsNumber(i) * scale);
         
-                    font.ClearBookmark[3 * i] = i + firstChar;
-                    font.ClearBookmark[3 * i + 1] = i + firstChar;
-                    font.ClearBookmark[3 * i + 2] = width;
+                    font.Widths[3 * i] = i + firstChar;
+                    font.Widths[3 * i + 1] = i + firstChar;
+                    font.Widths[3 * i + 2] = width;
                 
                 }
             }
@@ -644,7 +644,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // With no Widths, the default width of 1000 covers codes 0..0xFFFF, and the
                 // metrics of the standard font come from BaseFont, with Helvetica as the default.
-                font.EnableFunction = new ushort[] { 0, 0xFFFF, 1000 };
+                font.DefaultWidth = new ushort[] { 0, 0xFFFF, 1000 };
 
                 var baseFont = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
@@ -653,7 +653,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     baseFont = "/Helvetica";
                 }
 
-                font.ClearBookmark = StandardFontProgram.SelectSelection(baseFont, font.RebuildTreeNode.NavigateMemory.SelectDisk);
+                font.Widths = StandardFontProgram.SelectSelection(baseFont, font.Program.NavigateMemory.SelectDisk);
             }
         }
 
@@ -692,15 +692,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 if (encodingName.Value == "/Identity-H")
                 {
-                    font.SearchSymbol = CMap.GetPredefined(true, 2);
+                    font.EncodingCMap = CMap.GetPredefined(true, 2);
                 }
                 else if (encodingName.Value == "/Identity-V")
                 {
-                    font.SearchSymbol = CMap.GetPredefined(false, 2);
+                    font.EncodingCMap = CMap.GetPredefined(false, 2);
                 }
                 else
                 {
-                    font.SearchSymbol = CMap.GetObject(encodingName.Value);
+                    font.EncodingCMap = CMap.GetObject(encodingName.Value);
                 }
             }
             else if (encoding is PdfCosStream)
@@ -712,17 +712,17 @@ namespace Mivoza.Pdf.Render.NetStandard
                     if (cmapName.Value == "/GB-EUC-H")
                     {
                         // GB-EUC-H is replaced with the GBK-EUC-H CMap.
-                        font.SearchSymbol = CMap.GetObject("/GBK-EUC-H");
+                        font.EncodingCMap = CMap.GetObject("/GBK-EUC-H");
                     }
                     else if (cmapName.Value == "/DLIdent-H")
                     {
-                        font.SearchSymbol = CMap.GetPredefined(true, 2);
+                        font.EncodingCMap = CMap.GetPredefined(true, 2);
                     }
                 }
 
-                if (font.SearchSymbol == null)
+                if (font.EncodingCMap == null)
                 {
-                    font.SearchSymbol = CMap.LoadFromPdfStream(encoding as PdfCosStream);
+                    font.EncodingCMap = CMap.LoadFromPdfStream(encoding as PdfCosStream);
                 }
             }
 
@@ -730,7 +730,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             
             LoadFontDescriptor(font, descriptor, cidFont.GetKeyValueAsString(PdfNames.BaseFont, ""), subtype, true, substitution);
 
-            var fontProgram = font.RebuildTreeNode.NavigateMemory;
+            var fontProgram = font.Program.NavigateMemory;
            
             if (fontProgram == null)
             {
@@ -748,14 +748,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 // The map stream is big-endian 16-bit glyph IDs indexed by CID. For example, the
                 // bytes 00 05 at offset 2 map CID 1 to glyph 5.
-                font.OpenDialog = new ushort[mapStream.Length / 2];
+                font.GlyphIds = new ushort[mapStream.Length / 2];
 
-                for (var i = 0; i < font.OpenDialog.Length; i++)
+                for (var i = 0; i < font.GlyphIds.Length; i++)
                 {
-                    font.OpenDialog[i] = (ushort)((mapStream.ReadByte() << 8) + mapStream.ReadByte());
+                    font.GlyphIds[i] = (ushort)((mapStream.ReadByte() << 8) + mapStream.ReadByte());
                 }
             }
-            else if(!font.SearchView)
+            else if(!font.IsEmbedded)
             {
                 // Without an embedded program, the collection's UCS2 CMap is loaded for the
                 // substituted font.
@@ -766,33 +766,33 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     case "Adobe-CNS1":
 
-                        font.FormatEditor = CMap.GetObject("/Adobe-CNS1-UCS2");
+                        font.UnicodeCMap = CMap.GetObject("/Adobe-CNS1-UCS2");
 
                         break;
                     case "Adobe-GB1":
 
-                        font.FormatEditor = CMap.GetObject("/Adobe-GB1-UCS2");
+                        font.UnicodeCMap = CMap.GetObject("/Adobe-GB1-UCS2");
 
                         break;
                     case "Adobe-Japan1":
 
-                        font.FormatEditor = CMap.GetObject("/Adobe-Japan1-UCS2");
+                        font.UnicodeCMap = CMap.GetObject("/Adobe-Japan1-UCS2");
 
                         break;
                     case "Adobe-Japan2":
 
-                        font.FormatEditor = CMap.GetObject("/Adobe-Japan2-UCS2");
+                        font.UnicodeCMap = CMap.GetObject("/Adobe-Japan2-UCS2");
 
                         break;
                     case "Adobe-Korea1":
 
-                        font.FormatEditor = CMap.GetObject("/Adobe-Korea1-UCS2");
+                        font.UnicodeCMap = CMap.GetObject("/Adobe-Korea1-UCS2");
 
                         break;
                 }
             }
 
-            font.ClearGroup = font.SearchSymbol.Predefined;
+            font.IsHorizontal = font.EncodingCMap.Predefined;
 
             if (fontKind == FontProgramKind.variableToken || fontKind == FontProgramKind.userDataLength)
             {
@@ -804,18 +804,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     var memory = gidMap.DecodedStream;
                     
-                    font.OpenDialog = new ushort[memory.Length / 2];
+                    font.GlyphIds = new ushort[memory.Length / 2];
 
-                    for (var i = 0; i < font.OpenDialog.Length; i++)
+                    for (var i = 0; i < font.GlyphIds.Length; i++)
                     {
-                        font.OpenDialog[i] = PdfNumberReader.ReadUShort(memory, buffer);
+                        font.GlyphIds[i] = PdfNumberReader.ReadUShort(memory, buffer);
                     }
                 }
             }
             // The DW default is 1000. It is cast to ushort, so negative or very large values wrap.
             var defaultWidth = (ushort)cidFont.GetKeyValueAsNumber(PdfNames.DW, 1000);
   
-            font.EnableFunction = new ushort[] { 0, 0xFFFF, defaultWidth };
+            font.DefaultWidth = new ushort[] { 0, 0xFFFF, defaultWidth };
 
             var widthArray = cidFont[PdfNames.W] as PdfCosArray;
 
@@ -907,7 +907,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                    
                 }
 
-                font.ClearBookmark = ranges.ToArray();
+                font.Widths = ranges.ToArray();
             }
 
             return font;
@@ -920,9 +920,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <returns></returns>
         internal static RenderFont InsertGroup(PdfCosDictionary fontDictionary)
         {
-            var font = new RenderFont { RebuildTreeNode = SharedFontProgram.PublishDevice(null, "/Type3", "", 0, false, false, false) };
+            var font = new RenderFont { Program = SharedFontProgram.PublishDevice(null, "/Type3", "", 0, false, false, false) };
 
-            var type3Font = font.RebuildTreeNode.NavigateMemory as Type3FontProgram;
+            var type3Font = font.Program.NavigateMemory as Type3FontProgram;
 
             var fontMatrix = fontDictionary[PdfNames.FontMatrix] as PdfCosArray;
           

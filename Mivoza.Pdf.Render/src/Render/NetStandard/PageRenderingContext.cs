@@ -985,7 +985,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             PdfMatrix ctm = new PdfMatrix(graphicsState.CTM);
             ctm.Multiply(resultingMatrix, true);
 
-            if (graphicsState.ReduceTextFile.RebuildTreeNode.NavigateMemory.ConnectTreeNode == FontProgramKind.generatorAvailable)
+            if (graphicsState.ReduceTextFile.Program.NavigateMemory.ConnectTreeNode == FontProgramKind.generatorAvailable)
             {
                 RenderGlyphProcedures(graphicsState);
             }
@@ -1072,7 +1072,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             PdfMatrix initialCtm = new PdfMatrix(graphicsState.CTM);
             PdfMatrix textMatrix = null;
 
-            Type3FontProgram vectorFontGlyph = graphicsState.ReduceTextFile.RebuildTreeNode.NavigateMemory as Type3FontProgram;
+            Type3FontProgram vectorFontGlyph = graphicsState.ReduceTextFile.Program.NavigateMemory as Type3FontProgram;
 
             // A Type 3 font without its own Resources borrows the page resources so that its glyph
             // procedures can still resolve named objects.
@@ -1105,7 +1105,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 PdfStream glyphCosStream = vectorFontGlyph.RebuildRegistry(graphicsState.UpdateWindow[i].GlyphIndex);
                 if (glyphCosStream != null)
                 {
-                    graphicsState.ReduceTextFile.DetachWindow(graphicsState.UpdateWindow[i].GlyphIndex, advanceWidth);
+                    graphicsState.ReduceTextFile.GetMetrics(graphicsState.UpdateWindow[i].GlyphIndex, advanceWidth);
                     if (advanceWidth[2] == 0)
                         advanceWidth[2] = 10;
 

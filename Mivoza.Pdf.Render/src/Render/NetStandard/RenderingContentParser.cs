@@ -1331,7 +1331,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// after all strings and adjustments have been processed.
 			graphicsState.UpdateWindow = new List<GlyphDisplayContext>();
 
-			if (!graphicsState.ReduceTextFile.ClearGroup)
+			if (!graphicsState.ReduceTextFile.IsHorizontal)
 			{
 				// Fonts that are not horizontal move their origin left by half the font size and
 				// down by 0.88 of it before the glyphs are laid out. At size 10 the shift is (-5,
@@ -1387,8 +1387,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// Codes can take one or more bytes, so the index advances by the length the
 				// encoding reports rather than by one.
-				code = graphicsState.ReduceTextFile.SearchSymbol.CodespaceMap(textBytes, index, out codeLength);
-				cid = graphicsState.ReduceTextFile.SearchSymbol.MappingIndex(code);
+				code = graphicsState.ReduceTextFile.EncodingCMap.CodespaceMap(textBytes, index, out codeLength);
+				cid = graphicsState.ReduceTextFile.EncodingCMap.MappingIndex(code);
 				// A negative CID means the code has no glyph. It is skipped, but word spacing is
 				// still checked for it.
 				if (cid >= 0)
@@ -1408,7 +1408,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private void JoinFunction(PdfRenderingGraphicsState graphicsState, double spaceShift)
 		{
-			if (graphicsState.ReduceTextFile.ClearGroup)
+			if (graphicsState.ReduceTextFile.IsHorizontal)
 			{
 				// In horizontal mode the shift is multiplied by horizontal scaling. In vertical
 				// mode it moves the pen down without scaling.
@@ -1427,7 +1427,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// rise).
 			PdfMatrix fontMatrix = new PdfMatrix(graphicsState.FontSize*graphicsState.HorizontalScaling, 0, 0, graphicsState.FontSize, 0, graphicsState.TextRise);
 
-			int glyphIndex = graphicsState.ReduceTextFile.SearchForm(cid);
+			int glyphIndex = graphicsState.ReduceTextFile.GetGlyphId(cid);
 			// The glyph matrix starts from a copy so that multiplying by the font matrix does not
 			// move the pen position kept in CheckAssembly.
 			PdfMatrix glyphMatrix = new PdfMatrix(graphicsState.CheckAssembly);
@@ -1452,22 +1452,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// The font writes this glyph's metrics into the shared 64-slot buffer, and slot 2
 			// holds the advance in glyph units. Scaling by 0.001 gives text-space units, so an
 			// advance of 600 becomes 0.6.
-			graphicsState.ReduceTextFile.DetachWindow(cid, categoryEnabled);
+			graphicsState.ReduceTextFile.GetMetrics(cid, categoryEnabled);
 
 			double glyphAdvance = categoryEnabled[2]*0.001;
 
-			if (graphicsState.ReduceTextFile.RebuildTreeNode.NavigateMemory.ConnectTreeNode != FontProgramKind.generatorAvailable)
+			if (graphicsState.ReduceTextFile.Program.NavigateMemory.ConnectTreeNode != FontProgramKind.generatorAvailable)
 			{
 				// A space (code 32) that maps to glyph 0 under WinAnsiEncoding gets no outline, so
 				// it only advances the pen.
-				if (cid != 32 || glyphIndex != 0 || graphicsState.ReduceTextFile.SearchSymbol.Name != "/WinAnsiEncoding")
+				if (cid != 32 || glyphIndex != 0 || graphicsState.ReduceTextFile.EncodingCMap.Name != "/WinAnsiEncoding")
 				{
-					GlyphDefinition definition = graphicsState.ReduceTextFile.RebuildTreeNode.NavigateMemory.ResolveDisk(glyphIndex, graphicsState.ReduceTextFile);
+					GlyphDefinition definition = graphicsState.ReduceTextFile.Program.NavigateMemory.ResolveDisk(glyphIndex, graphicsState.ReduceTextFile);
 					glyphSpec.VectorGlyph = definition;
 				}
 			}
 
-			if (graphicsState.ReduceTextFile.ClearGroup)
+			if (graphicsState.ReduceTextFile.IsHorizontal)
 			{
 				// For horizontal fonts the pen moves by (advance × size + character spacing) ×
 				// horizontal scaling. For example, advance 0.6, size 10, spacing 1 and scaling 1
