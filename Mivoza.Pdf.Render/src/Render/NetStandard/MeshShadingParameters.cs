@@ -5,9 +5,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Four integers and two 32-entry double buffers, created once per instance.
         /// </summary>
-        internal int variableToken, rootSession, userDataLength, propStoreMap;
-        internal double[] activeHandler = new double[32], parentQuery = new double[32];
-        internal double generatorAvailable, captionHandle, urlHandle, propStoreInstance;
+        internal int verticesPerRow, bitsPerFlag, bitsPerCoordinate, bitsPerComponent;
+        internal double[] componentMin = new double[32], componentMax = new double[32];
+        internal double xMin, xMax, yMin, yMax;
 
         internal MeshShadingParameters()
         {

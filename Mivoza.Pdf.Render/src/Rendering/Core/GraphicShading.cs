@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			if (functionList.Count > 0)
 			{
 				term = 1;
-				SearchView(shading, functionList, bits.activeHandler[0], bits.parentQuery[0]);
+				SearchView(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
 			}
 			else
 			{
@@ -581,13 +581,13 @@ namespace Mivoza.Pdf.Rendering.Core
 			while (!stream.NoMoreData)
 			{
 				p3 = new MeshVertex();
-				edgeFlag = stream.ReadBits(bits.rootSession);
-				p3.variableToken = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
-				p3.rootSession = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
+				edgeFlag = stream.ReadBits(bits.bitsPerFlag);
+				p3.variableToken = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+				p3.rootSession = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 				for (index = 0; index < term; index++)
 				{
-					p3.userDataLength[index] = FormatEditor(stream, bits.propStoreMap, bits.activeHandler[index], bits.parentQuery[index]);
+					p3.userDataLength[index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 				}
 
 				switch (edgeFlag)
@@ -595,22 +595,22 @@ namespace Mivoza.Pdf.Rendering.Core
 					case 0:
 						{
 							p0 = p3;
-							int flag = stream.ReadBits(bits.rootSession);
-							p1.variableToken = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
-							p1.rootSession = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
+							int flag = stream.ReadBits(bits.bitsPerFlag);
+							p1.variableToken = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+							p1.rootSession = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 							for (index = 0; index < term; index++)
 							{
-								p1.userDataLength[index] = FormatEditor(stream, bits.propStoreMap, bits.activeHandler[index], bits.parentQuery[index]);
+								p1.userDataLength[index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 							}
 
-							int nextFlag = stream.ReadBits(bits.rootSession);
-							p2.variableToken = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
-							p2.rootSession = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
+							int nextFlag = stream.ReadBits(bits.bitsPerFlag);
+							p2.variableToken = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+							p2.rootSession = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 							for (index = 0; index < term; index++)
 							{
-								p2.userDataLength[index] = FormatEditor(stream, bits.propStoreMap, bits.activeHandler[index], bits.parentQuery[index]);
+								p2.userDataLength[index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 							}
 
 							AddTriangle(shading, p0, p1, p2);
@@ -639,7 +639,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			if (functionList.Count > 0)
 			{
 				term = 1;
-				SearchView(shading, functionList, bits.activeHandler[0], bits.parentQuery[0]);
+				SearchView(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
 			}
 			else
 			{
@@ -650,19 +650,19 @@ namespace Mivoza.Pdf.Rendering.Core
 			// so such a lattice produces no quads.
 			if (decodedStream != null && decodedStream.CanSeek)
 			{
-				long bitsPerVertex = 2L * bits.userDataLength + (long)term * bits.propStoreMap;
+				long bitsPerVertex = 2L * bits.bitsPerCoordinate + (long)term * bits.bitsPerComponent;
 				long availableBits = (decodedStream.Length - decodedStream.Position) * 8L;
 
-				if ((long)bits.variableToken * bitsPerVertex > availableBits)
+				if ((long)bits.verticesPerRow * bitsPerVertex > availableBits)
 				{
 					return;
 				}
 			}
 
-			MeshVertex[] cbuf = new MeshVertex[bits.variableToken];
-			MeshVertex[] lbuf = new MeshVertex[bits.variableToken];
+			MeshVertex[] cbuf = new MeshVertex[bits.verticesPerRow];
+			MeshVertex[] lbuf = new MeshVertex[bits.verticesPerRow];
 
-			for (index = 0; index < bits.variableToken; index++)
+			for (index = 0; index < bits.verticesPerRow; index++)
 			{
 				cbuf[index] = new MeshVertex();
 				lbuf[index] = new MeshVertex();
@@ -673,20 +673,20 @@ namespace Mivoza.Pdf.Rendering.Core
 
 			while (!stream.NoMoreData)
 			{
-				for (index = 0; index < bits.variableToken; index++)
+				for (index = 0; index < bits.verticesPerRow; index++)
 				{
-					cbuf[index].variableToken = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
-					cbuf[index].rootSession = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
+					cbuf[index].variableToken = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+					cbuf[index].rootSession = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 					for (i = 0; i < term; ++i)
 					{
-						cbuf[index].userDataLength[i] = FormatEditor(stream, bits.propStoreMap, bits.activeHandler[i], bits.parentQuery[i]);
+						cbuf[index].userDataLength[i] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[i], bits.componentMax[i]);
 					}
 				}
 
 				if (!flag)
 				{
-					for (index = 0; index < bits.variableToken - 1; ++index)
+					for (index = 0; index < bits.verticesPerRow - 1; ++index)
 					{
 						AddQuad(shading, lbuf[index], lbuf[index + 1], cbuf[index + 1], cbuf[index]);
 					}
@@ -718,7 +718,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			if (functionList.Count > 0)
 			{
 				term = 1;
-				SearchView(shading, functionList, bits.activeHandler[0], bits.parentQuery[0]);
+				SearchView(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
 			}
 			else
 			{
@@ -738,7 +738,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			while (!stream.NoMoreData)
 			{
 				int end, start;
-				int flag = stream.ReadBits(bits.rootSession);
+				int flag = stream.ReadBits(bits.bitsPerFlag);
 
 				if (flag != 0)
 				{
@@ -753,15 +753,15 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				for (i = end; i < 12; ++i)
 				{
-					args[i].BatchBuildMenu = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
-					args[i].ConnectRegistry = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
+					args[i].BatchBuildMenu = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+					args[i].ConnectRegistry = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 				}
 
 				for (i = start; i < 4; ++i)
 				{
 					for (index = 0; index < term; ++index)
 					{
-						item[i][index] = FormatEditor(stream, bits.propStoreMap, bits.activeHandler[index], bits.parentQuery[index]);
+						item[i][index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 					}
 				}
 
@@ -844,7 +844,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			if (functionList.Count > 0)
 			{
 				term = 1;
-				SearchView(shading, functionList, bits.activeHandler[0], bits.parentQuery[0]);
+				SearchView(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
 			}
 			else
 			{
@@ -864,7 +864,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			while (!stream.NoMoreData)
 			{
 				int end, start;
-				int flag = stream.ReadBits(bits.rootSession);
+				int flag = stream.ReadBits(bits.bitsPerFlag);
 
 				if (flag != 0)
 				{
@@ -879,15 +879,15 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				for (i = end; i < 16; ++i)
 				{
-					args[i].BatchBuildMenu = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
-					args[i].ConnectRegistry = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
+					args[i].BatchBuildMenu = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+					args[i].ConnectRegistry = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 				}
 
 				for (i = start; i < 4; ++i)
 				{
 					for (index = 0; index < term; ++index)
 					{
-						item[i][index] = FormatEditor(stream, bits.propStoreMap, bits.activeHandler[index], bits.parentQuery[index]);
+						item[i][index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 					}
 				}
 
@@ -1029,18 +1029,18 @@ namespace Mivoza.Pdf.Rendering.Core
 			int i, decodeLength;
 
 			MeshShadingParameters bits = new MeshShadingParameters();
-			bits.generatorAvailable = bits.urlHandle = 0;
-			bits.captionHandle = bits.propStoreInstance = 1;
+			bits.xMin = bits.yMin = 0;
+			bits.xMax = bits.yMax = 1;
 
-            for (i = 0; i < bits.activeHandler.Length; i++)
+            for (i = 0; i < bits.componentMin.Length; i++)
             {
-                bits.activeHandler[i] = 0;
-                bits.parentQuery[i] = 1;
+                bits.componentMin[i] = 0;
+                bits.componentMax[i] = 1;
             }
-			bits.variableToken = (int)dictionary.GetKeyValueAsNumber(PdfNames.VerticesPerRow, 0);
-			bits.rootSession = (int)dictionary.GetKeyValueAsNumber(PdfNames.BitsPerFlag, 0);
-			bits.userDataLength = (int)dictionary.GetKeyValueAsNumber(PdfNames.BitsPerCoordinate, 0);
-			bits.propStoreMap = (int)dictionary.GetKeyValueAsNumber(PdfNames.BitsPerComponent, 0);
+			bits.verticesPerRow = (int)dictionary.GetKeyValueAsNumber(PdfNames.VerticesPerRow, 0);
+			bits.bitsPerFlag = (int)dictionary.GetKeyValueAsNumber(PdfNames.BitsPerFlag, 0);
+			bits.bitsPerCoordinate = (int)dictionary.GetKeyValueAsNumber(PdfNames.BitsPerCoordinate, 0);
+			bits.bitsPerComponent = (int)dictionary.GetKeyValueAsNumber(PdfNames.BitsPerComponent, 0);
 			PdfCosArray decode = dictionary[PdfNames.Decode] as PdfCosArray;
 
 			if (decode != null && decode.Length >= 6)
@@ -1049,36 +1049,36 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				decodeLength = (bitsValues.Length - 4) / 2;
 
-				bits.generatorAvailable = bitsValues[0];
-				bits.captionHandle = bitsValues[1];
-				bits.urlHandle = bitsValues[2];
-				bits.propStoreInstance = bitsValues[3];
+				bits.xMin = bitsValues[0];
+				bits.xMax = bitsValues[1];
+				bits.yMin = bitsValues[2];
+				bits.yMax = bitsValues[3];
 
 				for (i = 0; i < decodeLength; i++)
 				{
-					bits.activeHandler[i] = bitsValues[4 + i * 2];
-					bits.parentQuery[i] = bitsValues[5 + i * 2];
+					bits.componentMin[i] = bitsValues[4 + i * 2];
+					bits.componentMax[i] = bitsValues[5 + i * 2];
 				}
 			}
 
-			if (bits.variableToken < 2)
+			if (bits.verticesPerRow < 2)
 			{
-				bits.variableToken = 2;
+				bits.verticesPerRow = 2;
 			}
 
-			if (bits.rootSession != 2 && bits.rootSession != 4 && bits.rootSession != 8)
+			if (bits.bitsPerFlag != 2 && bits.bitsPerFlag != 4 && bits.bitsPerFlag != 8)
 			{
-				bits.rootSession = 8;
+				bits.bitsPerFlag = 8;
 			}
 
-			if (bits.userDataLength != 1 && bits.userDataLength != 2 && bits.userDataLength != 4 && bits.userDataLength != 8 && bits.userDataLength != 12 && bits.userDataLength != 16 && bits.userDataLength != 24 && bits.userDataLength != 32)
+			if (bits.bitsPerCoordinate != 1 && bits.bitsPerCoordinate != 2 && bits.bitsPerCoordinate != 4 && bits.bitsPerCoordinate != 8 && bits.bitsPerCoordinate != 12 && bits.bitsPerCoordinate != 16 && bits.bitsPerCoordinate != 24 && bits.bitsPerCoordinate != 32)
 			{
-				bits.userDataLength = 8;
+				bits.bitsPerCoordinate = 8;
 			}
 
-			if (bits.propStoreMap != 1 && bits.propStoreMap != 2 && bits.propStoreMap != 4 && bits.propStoreMap != 8 && bits.propStoreMap != 12 && bits.propStoreMap != 16)
+			if (bits.bitsPerComponent != 1 && bits.bitsPerComponent != 2 && bits.bitsPerComponent != 4 && bits.bitsPerComponent != 8 && bits.bitsPerComponent != 12 && bits.bitsPerComponent != 16)
 			{
-				bits.propStoreMap = 8;
+				bits.bitsPerComponent = 8;
 			}
 			return bits;
 		}
