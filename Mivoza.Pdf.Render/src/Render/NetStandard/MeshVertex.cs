@@ -5,12 +5,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Holds two coordinates plus a 32-entry buffer.
         /// </summary>
-        internal double variableToken, rootSession;
-        internal double[] userDataLength;
+        internal double x, y;
+        internal double[] components;
 
         internal MeshVertex()
         {
-            userDataLength = new double[32];
+            this.components = new double[32];
         }
     }
 }

@@ -387,26 +387,26 @@ namespace Mivoza.Pdf.Rendering.Core
 					x0 = i + (k - i) * x / userDataLength;
 					x1 = i + (k - i) * (x + 1) / userDataLength;
 
-					args[0].variableToken = x0;
-					args[0].rootSession = y0;
-					args[1].variableToken = x1;
-					args[1].rootSession = y0;
-					args[2].variableToken = x1;
-					args[2].rootSession = y1;
-					args[3].variableToken = x0;
-					args[3].rootSession = y1;
+					args[0].x = x0;
+					args[0].y = y0;
+					args[1].x = x1;
+					args[1].y = y0;
+					args[2].x = x1;
+					args[2].y = y1;
+					args[3].x = x0;
+					args[3].y = y1;
 
 					for (r = 0; r < 4; r++)
 					{
-						item[0] = args[r].variableToken;
-						item[1] = args[r].rootSession;
-						args[r].userDataLength = shading.CalculateColor(item);
+						item[0] = args[r].x;
+						item[1] = args[r].y;
+						args[r].components = shading.CalculateColor(item);
 
-						point.X = args[r].variableToken;
-						point.Y = args[r].rootSession;
+						point.X = args[r].x;
+						point.Y = args[r].y;
 						point = transform.TransformPoint(point.X, point.Y);
-						args[r].variableToken = point.X;
-						args[r].rootSession = point.Y;
+						args[r].x = point.X;
+						args[r].y = point.Y;
 					}
 					AddQuad(shading, args[0], args[1], args[2], args[3]);
 				}
@@ -471,15 +471,15 @@ namespace Mivoza.Pdf.Rendering.Core
 			shading.Extend[1] = extend1;
 
 			MeshVertex p0 = new MeshVertex();
-			p0.variableToken = x0;
-			p0.rootSession = y0;
-			p0.userDataLength[0] = 0;
+			p0.x = x0;
+			p0.y = y0;
+			p0.components[0] = 0;
 			AddVertex(shading, p0);
 
 			MeshVertex p1 = new MeshVertex();
-			p1.variableToken = x1;
-			p1.rootSession = y1;
-			p1.userDataLength[0] = 0;
+			p1.x = x1;
+			p1.y = y1;
+			p1.components[0] = 0;
 			AddVertex(shading, p1);
 		}
 
@@ -545,15 +545,15 @@ namespace Mivoza.Pdf.Rendering.Core
 			shading.Extend[1] = extend1;
 
 			MeshVertex p0 = new MeshVertex();
-			p0.variableToken = x0;
-			p0.rootSession = y0;
-			p0.userDataLength[0] = r0;
+			p0.x = x0;
+			p0.y = y0;
+			p0.components[0] = r0;
 			AddVertex(shading, p0);
 
 			MeshVertex p1 = new MeshVertex();
-			p1.variableToken = x1;
-			p1.rootSession = y1;
-			p1.userDataLength[0] = r1;
+			p1.x = x1;
+			p1.y = y1;
+			p1.components[0] = r1;
 			AddVertex(shading, p1);
 		}
 
@@ -582,12 +582,12 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				p3 = new MeshVertex();
 				edgeFlag = stream.ReadBits(bits.bitsPerFlag);
-				p3.variableToken = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
-				p3.rootSession = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
+				p3.x = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+				p3.y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 				for (index = 0; index < term; index++)
 				{
-					p3.userDataLength[index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
+					p3.components[index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 				}
 
 				switch (edgeFlag)
@@ -596,21 +596,21 @@ namespace Mivoza.Pdf.Rendering.Core
 						{
 							p0 = p3;
 							int flag = stream.ReadBits(bits.bitsPerFlag);
-							p1.variableToken = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
-							p1.rootSession = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
+							p1.x = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+							p1.y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 							for (index = 0; index < term; index++)
 							{
-								p1.userDataLength[index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
+								p1.components[index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 							}
 
 							int nextFlag = stream.ReadBits(bits.bitsPerFlag);
-							p2.variableToken = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
-							p2.rootSession = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
+							p2.x = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+							p2.y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 							for (index = 0; index < term; index++)
 							{
-								p2.userDataLength[index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
+								p2.components[index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 							}
 
 							AddTriangle(shading, p0, p1, p2);
@@ -675,12 +675,12 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				for (index = 0; index < bits.verticesPerRow; index++)
 				{
-					cbuf[index].variableToken = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
-					cbuf[index].rootSession = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
+					cbuf[index].x = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+					cbuf[index].y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 					for (i = 0; i < term; ++i)
 					{
-						cbuf[index].userDataLength[i] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[i], bits.componentMax[i]);
+						cbuf[index].components[i] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[i], bits.componentMax[i]);
 					}
 				}
 
@@ -968,12 +968,12 @@ namespace Mivoza.Pdf.Rendering.Core
 		static void AddVertex(GraphicShading shading, MeshVertex vertex)
 		{
 			int size = shading.UseFunction ? 1 : shading.ColorSpace.ColorComponentCount;
-            shading.Mesh.Add(vertex.variableToken);
-            shading.Mesh.Add(vertex.rootSession);
+            shading.Mesh.Add(vertex.x);
+            shading.Mesh.Add(vertex.y);
 
 			for (int i = 0; i < size; ++i)
 			{
-                shading.Mesh.Add(vertex.userDataLength[i]);
+                shading.Mesh.Add(vertex.components[i]);
 			}
 		}
 
@@ -1268,18 +1268,18 @@ namespace Mivoza.Pdf.Rendering.Core
 			MeshVertex p1 = new MeshVertex();
 			MeshVertex p2 = new MeshVertex();
 			MeshVertex p3 = new MeshVertex();
-			p0.variableToken = patch.variableToken[0][0].BatchBuildMenu;
-			p0.rootSession = patch.variableToken[0][0].ConnectRegistry;
-			Array.Copy(patch.rootSession[0], p0.userDataLength, p0.userDataLength.Length);
-			p1.variableToken = patch.variableToken[0][3].BatchBuildMenu;
-			p1.rootSession = patch.variableToken[0][3].ConnectRegistry;
-			Array.Copy(patch.rootSession[1], p1.userDataLength, p1.userDataLength.Length);
-			p2.variableToken = patch.variableToken[3][3].BatchBuildMenu;
-			p2.rootSession = patch.variableToken[3][3].ConnectRegistry;
-			Array.Copy(patch.rootSession[2], p2.userDataLength, p2.userDataLength.Length);
-			p3.variableToken = patch.variableToken[3][0].BatchBuildMenu;
-			p3.rootSession = patch.variableToken[3][0].ConnectRegistry;
-			Array.Copy(patch.rootSession[3], p3.userDataLength, p3.userDataLength.Length);
+			p0.x = patch.variableToken[0][0].BatchBuildMenu;
+			p0.y = patch.variableToken[0][0].ConnectRegistry;
+			Array.Copy(patch.rootSession[0], p0.components, p0.components.Length);
+			p1.x = patch.variableToken[0][3].BatchBuildMenu;
+			p1.y = patch.variableToken[0][3].ConnectRegistry;
+			Array.Copy(patch.rootSession[1], p1.components, p1.components.Length);
+			p2.x = patch.variableToken[3][3].BatchBuildMenu;
+			p2.y = patch.variableToken[3][3].ConnectRegistry;
+			Array.Copy(patch.rootSession[2], p2.components, p2.components.Length);
+			p3.x = patch.variableToken[3][0].BatchBuildMenu;
+			p3.y = patch.variableToken[3][0].ConnectRegistry;
+			Array.Copy(patch.rootSession[3], p3.components, p3.components.Length);
 			AddQuad(shading, p0, p1, p2, p3);
 		}
 	}
