@@ -1,12 +1,12 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// A control point of a Coons or tensor-product patch: BatchBuildMenu is x, ConnectRegistry
-    /// is y.
+    /// A control point of a Coons or tensor-product patch: X is its x coordinate, Y
+    /// its y coordinate.
     /// </summary>
     internal class PatchControlPoint
     {
-        internal double BatchBuildMenu;
-        internal double ConnectRegistry;
+        internal double X;
+        internal double Y;
     }
 }

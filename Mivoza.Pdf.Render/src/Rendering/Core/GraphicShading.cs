@@ -753,8 +753,8 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				for (i = end; i < 12; ++i)
 				{
-					args[i].BatchBuildMenu = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
-					args[i].ConnectRegistry = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
+					args[i].X = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+					args[i].Y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 				}
 
 				for (i = start; i < 4; ++i)
@@ -808,13 +808,13 @@ namespace Mivoza.Pdf.Rendering.Core
 
 					for (index = 0; index < 4; ++index)
 					{
-						System.Array.Copy(item[index], buf.rootSession[index], term);
+						System.Array.Copy(item[index], buf.colors[index], term);
 					}
 					EnableFunction(shading, buf, 3, 3);
 
 					for(index = 0;index < 12;index++)
 					{
-						prev[index] = new PatchControlPoint { BatchBuildMenu = args[index].BatchBuildMenu, ConnectRegistry = args[index].ConnectRegistry };
+						prev[index] = new PatchControlPoint { X = args[index].X, Y = args[index].Y };
 					}
 
 					for (index = 0; index < 4; ++index)
@@ -879,8 +879,8 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				for (i = end; i < 16; ++i)
 				{
-					args[i].BatchBuildMenu = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
-					args[i].ConnectRegistry = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
+					args[i].X = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+					args[i].Y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 				}
 
 				for (i = start; i < 4; ++i)
@@ -934,13 +934,13 @@ namespace Mivoza.Pdf.Rendering.Core
 
 					for (index = 0; index < 4; ++index)
 					{
-						System.Array.Copy(item[index], buf.rootSession[index], term);
+						System.Array.Copy(item[index], buf.colors[index], term);
 					}
 					EnableFunction(shading, buf, 3, 3);
 
 					for (index = 0; index < 16; index++)
 					{
-						prev[index] = new PatchControlPoint { BatchBuildMenu = args[index].BatchBuildMenu, ConnectRegistry = args[index].ConnectRegistry };
+						prev[index] = new PatchControlPoint { X = args[index].X, Y = args[index].Y };
 					}
 
 					for (index = 0; index < 4; ++index)
@@ -1095,41 +1095,41 @@ namespace Mivoza.Pdf.Rendering.Core
 
 			if (patchType == 6)
 			{
-				buf.variableToken[0][0] = points[0];
-				buf.variableToken[0][1] = points[1];
-				buf.variableToken[0][2] = points[2];
-				buf.variableToken[0][3] = points[3];
-				buf.variableToken[1][3] = points[4];
-				buf.variableToken[2][3] = points[5];
-				buf.variableToken[3][3] = points[6];
-				buf.variableToken[3][2] = points[7];
-				buf.variableToken[3][1] = points[8];
-				buf.variableToken[3][0] = points[9];
-				buf.variableToken[2][0] = points[10];
-				buf.variableToken[1][0] = points[11];
-				buf.variableToken[1][1] = DisconnectNetwork(buf.variableToken[0][0], buf.variableToken[0][1], buf.variableToken[1][0], buf.variableToken[0][3], buf.variableToken[3][0], buf.variableToken[3][1], buf.variableToken[1][3], buf.variableToken[3][3]);
-				buf.variableToken[1][2] = DisconnectNetwork(buf.variableToken[0][3], buf.variableToken[0][2], buf.variableToken[1][3], buf.variableToken[0][0], buf.variableToken[3][3], buf.variableToken[3][2], buf.variableToken[1][0], buf.variableToken[3][0]);
-				buf.variableToken[2][1] = DisconnectNetwork(buf.variableToken[3][0], buf.variableToken[3][1], buf.variableToken[2][0], buf.variableToken[3][3], buf.variableToken[0][0], buf.variableToken[0][1], buf.variableToken[2][3], buf.variableToken[0][3]);
-				buf.variableToken[2][2] = DisconnectNetwork(buf.variableToken[3][3], buf.variableToken[3][2], buf.variableToken[2][3], buf.variableToken[3][0], buf.variableToken[0][3], buf.variableToken[0][2], buf.variableToken[2][0], buf.variableToken[0][0]);
+				buf.points[0][0] = points[0];
+				buf.points[0][1] = points[1];
+				buf.points[0][2] = points[2];
+				buf.points[0][3] = points[3];
+				buf.points[1][3] = points[4];
+				buf.points[2][3] = points[5];
+				buf.points[3][3] = points[6];
+				buf.points[3][2] = points[7];
+				buf.points[3][1] = points[8];
+				buf.points[3][0] = points[9];
+				buf.points[2][0] = points[10];
+				buf.points[1][0] = points[11];
+				buf.points[1][1] = DisconnectNetwork(buf.points[0][0], buf.points[0][1], buf.points[1][0], buf.points[0][3], buf.points[3][0], buf.points[3][1], buf.points[1][3], buf.points[3][3]);
+				buf.points[1][2] = DisconnectNetwork(buf.points[0][3], buf.points[0][2], buf.points[1][3], buf.points[0][0], buf.points[3][3], buf.points[3][2], buf.points[1][0], buf.points[3][0]);
+				buf.points[2][1] = DisconnectNetwork(buf.points[3][0], buf.points[3][1], buf.points[2][0], buf.points[3][3], buf.points[0][0], buf.points[0][1], buf.points[2][3], buf.points[0][3]);
+				buf.points[2][2] = DisconnectNetwork(buf.points[3][3], buf.points[3][2], buf.points[2][3], buf.points[3][0], buf.points[0][3], buf.points[0][2], buf.points[2][0], buf.points[0][0]);
 			}
 			else if (patchType == 7)
 			{
-				buf.variableToken[0][0] = points[0];
-				buf.variableToken[0][1] = points[1];
-				buf.variableToken[0][2] = points[2];
-				buf.variableToken[0][3] = points[3];
-				buf.variableToken[1][3] = points[4];
-				buf.variableToken[2][3] = points[5];
-				buf.variableToken[3][3] = points[6];
-				buf.variableToken[3][2] = points[7];
-				buf.variableToken[3][1] = points[8];
-				buf.variableToken[3][0] = points[9];
-				buf.variableToken[2][0] = points[10];
-				buf.variableToken[1][0] = points[11];
-				buf.variableToken[1][1] = points[12];
-				buf.variableToken[1][2] = points[13];
-				buf.variableToken[2][2] = points[14];
-				buf.variableToken[2][1] = points[15];
+				buf.points[0][0] = points[0];
+				buf.points[0][1] = points[1];
+				buf.points[0][2] = points[2];
+				buf.points[0][3] = points[3];
+				buf.points[1][3] = points[4];
+				buf.points[2][3] = points[5];
+				buf.points[3][3] = points[6];
+				buf.points[3][2] = points[7];
+				buf.points[3][1] = points[8];
+				buf.points[3][0] = points[9];
+				buf.points[2][0] = points[10];
+				buf.points[1][0] = points[11];
+				buf.points[1][1] = points[12];
+				buf.points[1][2] = points[13];
+				buf.points[2][2] = points[14];
+				buf.points[2][1] = points[15];
 			}
 			return buf;
 		}
@@ -1137,20 +1137,20 @@ namespace Mivoza.Pdf.Rendering.Core
 		internal static PatchControlPoint DisconnectNetwork(PatchControlPoint p0, PatchControlPoint p1, PatchControlPoint p2, PatchControlPoint p3, PatchControlPoint p4, PatchControlPoint p5, PatchControlPoint p6, PatchControlPoint p7)
 		{
 			PatchControlPoint result = new PatchControlPoint();
-			result.BatchBuildMenu = -4 * p0.BatchBuildMenu;
-			result.BatchBuildMenu += 6 *(p1.BatchBuildMenu + p2.BatchBuildMenu);
-			result.BatchBuildMenu += -2 * (p3.BatchBuildMenu + p4.BatchBuildMenu);
-			result.BatchBuildMenu += 3 * (p5.BatchBuildMenu + p6.BatchBuildMenu);
-			result.BatchBuildMenu += -1 * p7.BatchBuildMenu; 
-			result.BatchBuildMenu /= 9.0;
+			result.X = -4 * p0.X;
+			result.X += 6 *(p1.X + p2.X);
+			result.X += -2 * (p3.X + p4.X);
+			result.X += 3 * (p5.X + p6.X);
+			result.X += -1 * p7.X; 
+			result.X /= 9.0;
 
 
-			result.ConnectRegistry = -4 * p0.ConnectRegistry;
-			result.ConnectRegistry += 6 * (p1.ConnectRegistry + p2.ConnectRegistry);
-			result.ConnectRegistry += -2 * (p3.ConnectRegistry + p4.ConnectRegistry);
-			result.ConnectRegistry += 3 * (p5.ConnectRegistry + p6.ConnectRegistry);
-			result.ConnectRegistry += -1 * p7.ConnectRegistry;
-			result.ConnectRegistry /= 9.0;
+			result.Y = -4 * p0.Y;
+			result.Y += 6 * (p1.Y + p2.Y);
+			result.Y += -2 * (p3.Y + p4.Y);
+			result.Y += 3 * (p5.Y + p6.Y);
+			result.Y += -1 * p7.Y;
+			result.Y /= 9.0;
 
 			return result;
 		}
@@ -1176,18 +1176,18 @@ namespace Mivoza.Pdf.Rendering.Core
 
 		internal static void ClearBookmark(TensorPatch source, TensorPatch first, TensorPatch second)
 		{
-			SplitPage(source.variableToken[0], first.variableToken[0], second.variableToken[0], 1);
-			SplitPage(source.variableToken[1], first.variableToken[1], second.variableToken[1], 1);
-			SplitPage(source.variableToken[2], first.variableToken[2], second.variableToken[2], 1); 
-			SplitPage(source.variableToken[3], first.variableToken[3], second.variableToken[3], 1);
-			Array.Copy(source.rootSession[0], first.rootSession[0], source.rootSession[0].Length);
-			DetachWindow(first.rootSession[1], source.rootSession[0], source.rootSession[1]);
-			DetachWindow(first.rootSession[2], source.rootSession[2], source.rootSession[3]);
-			Array.Copy(source.rootSession[3], first.rootSession[3], source.rootSession[3].Length);
-			Array.Copy(first.rootSession[1], second.rootSession[0], first.rootSession[1].Length);
-			Array.Copy(source.rootSession[1], second.rootSession[1], source.rootSession[1].Length);
-			Array.Copy(source.rootSession[2], second.rootSession[2], source.rootSession[2].Length);
-			Array.Copy(first.rootSession[2], second.rootSession[3], first.rootSession[2].Length);
+			SplitPage(source.points[0], first.points[0], second.points[0], 1);
+			SplitPage(source.points[1], first.points[1], second.points[1], 1);
+			SplitPage(source.points[2], first.points[2], second.points[2], 1); 
+			SplitPage(source.points[3], first.points[3], second.points[3], 1);
+			Array.Copy(source.colors[0], first.colors[0], source.colors[0].Length);
+			DetachWindow(first.colors[1], source.colors[0], source.colors[1]);
+			DetachWindow(first.colors[2], source.colors[2], source.colors[3]);
+			Array.Copy(source.colors[3], first.colors[3], source.colors[3].Length);
+			Array.Copy(first.colors[1], second.colors[0], first.colors[1].Length);
+			Array.Copy(source.colors[1], second.colors[1], source.colors[1].Length);
+			Array.Copy(source.colors[2], second.colors[2], source.colors[2].Length);
+			Array.Copy(first.colors[2], second.colors[3], first.colors[2].Length);
 		}
 
 		internal static void DetachWindow(double[] target, double[] first, double[] second)
@@ -1202,24 +1202,24 @@ namespace Mivoza.Pdf.Rendering.Core
 
 		internal static void SplitPage(PatchControlPoint[] source, PatchControlPoint[] first, PatchControlPoint[] second, int step)
 		{
-			double p = (source[step].BatchBuildMenu + source[2 * step].BatchBuildMenu) * 0.5;
-			double q = (source[step].ConnectRegistry + source[2 * step].ConnectRegistry) * 0.5;
-			first[step].BatchBuildMenu = (source[0].BatchBuildMenu + source[step].BatchBuildMenu) * 0.5;
-			first[step].ConnectRegistry = (source[0].ConnectRegistry + source[step].ConnectRegistry) * 0.5;
-			second[2 * step].BatchBuildMenu = (source[2 * step].BatchBuildMenu + source[3 * step].BatchBuildMenu) * 0.5;
-			second[2 * step].ConnectRegistry = (source[2 * step].ConnectRegistry + source[3 * step].ConnectRegistry) * 0.5;
-			first[2 * step].BatchBuildMenu = (first[step].BatchBuildMenu + p) * 0.5;
-			first[2 * step].ConnectRegistry = (first[step].ConnectRegistry + q) * 0.5;
-			second[step].BatchBuildMenu = (p + second[2 * step].BatchBuildMenu) * 0.5;
-			second[step].ConnectRegistry = (q + second[2 * step].ConnectRegistry) * 0.5;
-			first[3 * step].BatchBuildMenu = (first[2 * step].BatchBuildMenu + second[step].BatchBuildMenu) * 0.5;
-			first[3 * step].ConnectRegistry = (first[2 * step].ConnectRegistry + second[step].ConnectRegistry) * 0.5;
-			second[0].BatchBuildMenu = (first[2 * step].BatchBuildMenu + second[step].BatchBuildMenu) * 0.5;
-			second[0].ConnectRegistry = (first[2 * step].ConnectRegistry + second[step].ConnectRegistry) * 0.5;
-			first[0].BatchBuildMenu = source[0].BatchBuildMenu; 
-			first[0].ConnectRegistry = source[0].ConnectRegistry;
-			second[3 * step].BatchBuildMenu = source[3 * step].BatchBuildMenu;
-			second[3 * step].ConnectRegistry = source[3 * step].ConnectRegistry;
+			double p = (source[step].X + source[2 * step].X) * 0.5;
+			double q = (source[step].Y + source[2 * step].Y) * 0.5;
+			first[step].X = (source[0].X + source[step].X) * 0.5;
+			first[step].Y = (source[0].Y + source[step].Y) * 0.5;
+			second[2 * step].X = (source[2 * step].X + source[3 * step].X) * 0.5;
+			second[2 * step].Y = (source[2 * step].Y + source[3 * step].Y) * 0.5;
+			first[2 * step].X = (first[step].X + p) * 0.5;
+			first[2 * step].Y = (first[step].Y + q) * 0.5;
+			second[step].X = (p + second[2 * step].X) * 0.5;
+			second[step].Y = (q + second[2 * step].Y) * 0.5;
+			first[3 * step].X = (first[2 * step].X + second[step].X) * 0.5;
+			first[3 * step].Y = (first[2 * step].Y + second[step].Y) * 0.5;
+			second[0].X = (first[2 * step].X + second[step].X) * 0.5;
+			second[0].Y = (first[2 * step].Y + second[step].Y) * 0.5;
+			first[0].X = source[0].X; 
+			first[0].Y = source[0].Y;
+			second[3 * step].X = source[3 * step].X;
+			second[3 * step].Y = source[3 * step].Y;
 		}
 
 		internal static void SearchForm(TensorPatch patch, GraphicShading shading, int depth)
@@ -1247,19 +1247,19 @@ namespace Mivoza.Pdf.Rendering.Core
 			SplitPage(Column(source, 1), Column(first, 1), Column(second, 1), 1);
 			SplitPage(Column(source, 2), Column(first, 2), Column(second, 2), 1);
 			SplitPage(Column(source, 3), Column(first, 3), Column(second, 3), 1);
-			Array.Copy(source.rootSession[0], first.rootSession[0], source.rootSession[0].Length);
-			Array.Copy(source.rootSession[1], first.rootSession[1], source.rootSession[1].Length);
-			DetachWindow(first.rootSession[2], source.rootSession[1], source.rootSession[2]); 
-			DetachWindow(first.rootSession[3], source.rootSession[0], source.rootSession[3]);
-			Array.Copy(first.rootSession[3], second.rootSession[0], first.rootSession[3].Length); 
-			Array.Copy(first.rootSession[2], second.rootSession[1], first.rootSession[2].Length);
-			Array.Copy(source.rootSession[2], second.rootSession[2], source.rootSession[2].Length);
-			Array.Copy(source.rootSession[3], second.rootSession[3], source.rootSession[3].Length);
+			Array.Copy(source.colors[0], first.colors[0], source.colors[0].Length);
+			Array.Copy(source.colors[1], first.colors[1], source.colors[1].Length);
+			DetachWindow(first.colors[2], source.colors[1], source.colors[2]); 
+			DetachWindow(first.colors[3], source.colors[0], source.colors[3]);
+			Array.Copy(first.colors[3], second.colors[0], first.colors[3].Length); 
+			Array.Copy(first.colors[2], second.colors[1], first.colors[2].Length);
+			Array.Copy(source.colors[2], second.colors[2], source.colors[2].Length);
+			Array.Copy(source.colors[3], second.colors[3], source.colors[3].Length);
 		}
 
 		private static PatchControlPoint[] Column(TensorPatch patch, int column)
 		{
-			return new PatchControlPoint[] { patch.variableToken[0][column], patch.variableToken[1][column], patch.variableToken[2][column], patch.variableToken[3][column] };
+			return new PatchControlPoint[] { patch.points[0][column], patch.points[1][column], patch.points[2][column], patch.points[3][column] };
 		}
 
 		internal static void OpenProject(TensorPatch patch, GraphicShading shading)
@@ -1268,18 +1268,18 @@ namespace Mivoza.Pdf.Rendering.Core
 			MeshVertex p1 = new MeshVertex();
 			MeshVertex p2 = new MeshVertex();
 			MeshVertex p3 = new MeshVertex();
-			p0.x = patch.variableToken[0][0].BatchBuildMenu;
-			p0.y = patch.variableToken[0][0].ConnectRegistry;
-			Array.Copy(patch.rootSession[0], p0.components, p0.components.Length);
-			p1.x = patch.variableToken[0][3].BatchBuildMenu;
-			p1.y = patch.variableToken[0][3].ConnectRegistry;
-			Array.Copy(patch.rootSession[1], p1.components, p1.components.Length);
-			p2.x = patch.variableToken[3][3].BatchBuildMenu;
-			p2.y = patch.variableToken[3][3].ConnectRegistry;
-			Array.Copy(patch.rootSession[2], p2.components, p2.components.Length);
-			p3.x = patch.variableToken[3][0].BatchBuildMenu;
-			p3.y = patch.variableToken[3][0].ConnectRegistry;
-			Array.Copy(patch.rootSession[3], p3.components, p3.components.Length);
+			p0.x = patch.points[0][0].X;
+			p0.y = patch.points[0][0].Y;
+			Array.Copy(patch.colors[0], p0.components, p0.components.Length);
+			p1.x = patch.points[0][3].X;
+			p1.y = patch.points[0][3].Y;
+			Array.Copy(patch.colors[1], p1.components, p1.components.Length);
+			p2.x = patch.points[3][3].X;
+			p2.y = patch.points[3][3].Y;
+			Array.Copy(patch.colors[2], p2.components, p2.components.Length);
+			p3.x = patch.points[3][0].X;
+			p3.y = patch.points[3][0].Y;
+			Array.Copy(patch.colors[3], p3.components, p3.components.Length);
 			AddQuad(shading, p0, p1, p2, p3);
 		}
 	}
