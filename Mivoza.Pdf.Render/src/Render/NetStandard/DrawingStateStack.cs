@@ -17,12 +17,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			items = new Stack<DrawingState>();
 		}
 
-		internal int DisconnectSelection
+		internal int Count
 		{
 			get { return items.Count; }
 		}
 
-		internal void BatchBuildMenu(DrawingState item)
+		internal void Push(DrawingState item)
 		{
 			this.items.Push(item);
 		}
@@ -30,12 +30,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Throws InvalidOperationException when the stack is empty.
 		/// </summary>
-		internal DrawingState ConnectRegistry()
+		internal DrawingState Pop()
 		{
 			return items.Pop();
 		}
 
-		internal DrawingState UpdateActivator()
+		internal DrawingState Peek()
 		{
 			return items.Peek();
 		}
