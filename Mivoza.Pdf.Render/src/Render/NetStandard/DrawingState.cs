@@ -29,25 +29,25 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 		}
 
-		internal BoundingBox DetachDatabase
+		internal BoundingBox ClipBounds
 		{
 			get { return bounds; }
 			set { bounds = value; }
 		}
 
-		internal PdfRenderingSurface HideOptions
+		internal PdfRenderingSurface PreviousSurface
 		{
 			get { return surface; }
 			set { surface = value; }
 		}
 
-		internal PdfRenderingSurface RemoveConfig
+		internal PdfRenderingSurface ClipMask
 		{
 			get { return otherSurface; }
 			set { otherSurface = value; }
 		}
 
-		internal Mivoza.Pdf.Graphics.PdfBlendMode ResolveMemory
+		internal Mivoza.Pdf.Graphics.PdfBlendMode BlendMode
 		{
 			get { return blendMode; }
 			set { blendMode = value; }
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			set { thirdNumber = value; }
 		}
 
-		internal int AttachStub
+		internal int ClipNestLevel
 		{
 			get { return secondInteger; }
 			set { secondInteger = value; }

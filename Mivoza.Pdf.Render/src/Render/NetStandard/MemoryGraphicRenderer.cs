@@ -170,17 +170,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 			else
 				this.rasterizer.FreePlugin((node.DisplayItem as GraphicPath).Start, strokeCtx, renderingMatrix, flatness, lineWidth);
 			this.rasterizer.InsertGroup();
-			DrawingState toggle = new DrawingState();
-			this.stateStack.Push(toggle);
+			DrawingState savedState = new DrawingState();
+			this.stateStack.Push(savedState);
 			BoundingBox strokeBBox = this.rasterizer.SaveToolbar;
 			strokeBBox = BoundingBox.Intersect(strokeBBox, this.clipBounds);
 			// The stroke is rasterized into a single-channel coverage mask. Later drawing goes to
 			// a compatible offscreen surface until ApplyClipPath merges it back.
-			toggle.RemoveConfig = new SingleChannelRenderingSurface(strokeBBox.X1, strokeBBox.Y1, strokeBBox.X2 - strokeBBox.X1, strokeBBox.Y2 - strokeBBox.Y1);
+			savedState.ClipMask = new SingleChannelRenderingSurface(strokeBBox.X1, strokeBBox.Y1, strokeBBox.X2 - strokeBBox.X1, strokeBBox.Y2 - strokeBBox.Y1);
 			PdfRenderingSurface devCtx = this.currentSurface.CreateCompatibleSurface(strokeBBox.X1, strokeBBox.Y1, strokeBBox.X2 - strokeBBox.X1, strokeBBox.Y2 - strokeBBox.Y1);
-			ScanlineFiller.ToggleToolbox(this.rasterizer, PdfFillMode.NonZeroWinding, strokeBBox, toggle.RemoveConfig, null, false);
-			toggle.DetachDatabase = this.clipBounds;
-			toggle.HideOptions = this.currentSurface;
+			ScanlineFiller.ToggleToolbox(this.rasterizer, PdfFillMode.NonZeroWinding, strokeBBox, savedState.ClipMask, null, false);
+			savedState.ClipBounds = this.clipBounds;
+			savedState.PreviousSurface = this.currentSurface;
 			this.clipBounds = strokeBBox;
 			this.currentSurface = devCtx;
 		}
@@ -236,27 +236,27 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.rasterizer.RemoveConfig((node.DisplayItem as GraphicPath).Start, renderingMatrix, flatness);
 			this.rasterizer.InsertGroup();
 			BoundingBox clipBbox = this.rasterizer.SaveToolbar;
-			DrawingState toggle = null;
+			DrawingState savedState = null;
 			if (isInitClip)
 			{
 				if (this.stateStack.Count > 0)
 				{
-					toggle = this.stateStack.Peek();
-					// AttachStub is 0 for intersecting clips, so such an entry on top of the stack
+					savedState = this.stateStack.Peek();
+					// ClipNestLevel is 0 for intersecting clips, so such an entry on top of the stack
 					// cannot receive a union.
-					if (toggle.AttachStub == 0)
-						toggle = null;
+					if (savedState.ClipNestLevel == 0)
+						savedState = null;
 				}
 			}
 			// The top byte of Flags carries the nesting level. It is stored as level+1 so that 0
 			// stays free to mean "not a union entry".
 			int nestLevel = (int)((node.Flags >> 24) & 0xFF);
-			if (!isInitClip || toggle == null)
+			if (!isInitClip || savedState == null)
 			{
-				toggle = new DrawingState();
-				this.stateStack.Push(toggle);
-				toggle.AttachStub = isInitClip ? (nestLevel + 1) : 0;
-				toggle.DetachDatabase = this.clipBounds;
+				savedState = new DrawingState();
+				this.stateStack.Push(savedState);
+				savedState.ClipNestLevel = isInitClip ? (nestLevel + 1) : 0;
+				savedState.ClipBounds = this.clipBounds;
 				clipBbox = BoundingBox.Intersect(clipBbox, this.clipBounds);
 				this.clipBounds = clipBbox;
 				// An empty clip, or the case the rasterizer reports through JoinProcess, leaves
@@ -268,21 +268,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 						return;
 				}
 
-				toggle.HideOptions = this.currentSurface;
-				toggle.RemoveConfig = new SingleChannelRenderingSurface(clipBbox.X1, clipBbox.Y1, clipBbox.X2 - clipBbox.X1, clipBbox.Y2 - clipBbox.Y1);
+				savedState.PreviousSurface = this.currentSurface;
+				savedState.ClipMask = new SingleChannelRenderingSurface(clipBbox.X1, clipBbox.Y1, clipBbox.X2 - clipBbox.X1, clipBbox.Y2 - clipBbox.Y1);
 				this.currentSurface = this.currentSurface.CreateCompatibleSurface(clipBbox.X1, clipBbox.Y1, clipBbox.X2 - clipBbox.X1, clipBbox.Y2 - clipBbox.Y1, true);
 			}
 			else
 			{
 				// Union paths that share a nesting level accumulate into one stack entry. A new
 				// entry is opened only when the level changes.
-				if (toggle == null || toggle.AttachStub != (nestLevel + 1))
+				if (savedState == null || savedState.ClipNestLevel != (nestLevel + 1))
 				{
-					toggle = new DrawingState();
-					this.stateStack.Push(toggle);
-					toggle.AttachStub = nestLevel + 1;
-					toggle.HideOptions = this.currentSurface;
-					toggle.DetachDatabase = this.clipBounds;
+					savedState = new DrawingState();
+					this.stateStack.Push(savedState);
+					savedState.ClipNestLevel = nestLevel + 1;
+					savedState.PreviousSurface = this.currentSurface;
+					savedState.ClipBounds = this.clipBounds;
 				}
 
 				// A union grows the clip, so the existing mask and offscreen surface are resized
@@ -290,24 +290,24 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// drawn into them.
 				clipBbox = BoundingBox.Union(clipBbox, this.clipBounds);
 				this.clipBounds = clipBbox;
-				if (toggle.RemoveConfig == null)
+				if (savedState.ClipMask == null)
 				{
-					toggle.RemoveConfig = new SingleChannelRenderingSurface(clipBbox.X1, clipBbox.Y1, clipBbox.X2 - clipBbox.X1, clipBbox.Y2 - clipBbox.Y1);
+					savedState.ClipMask = new SingleChannelRenderingSurface(clipBbox.X1, clipBbox.Y1, clipBbox.X2 - clipBbox.X1, clipBbox.Y2 - clipBbox.Y1);
 					this.currentSurface = this.currentSurface.CreateCompatibleSurface(clipBbox.X1, clipBbox.Y1, clipBbox.X2 - clipBbox.X1, clipBbox.Y2 - clipBbox.Y1, true);
 				}
 				else
 				{
-					toggle.RemoveConfig.GrowTo(clipBbox);
+					savedState.ClipMask.GrowTo(clipBbox);
 					this.currentSurface.GrowTo(clipBbox);
 				}
 
 				// The region the path is rasterized into is limited to the clip that was in force
 				// before this union began, not to the enlarged union box.
-				clipBbox = BoundingBox.Intersect(this.rasterizer.SaveToolbar, toggle.DetachDatabase);
+				clipBbox = BoundingBox.Intersect(this.rasterizer.SaveToolbar, savedState.ClipBounds);
 			}
 
 			PdfFillMode fillMode = ((node.Flags & 0x02) == 0x02) ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding;
-			ScanlineFiller.ToggleToolbox(this.rasterizer, fillMode, clipBbox, toggle.RemoveConfig, null, false);
+			ScanlineFiller.ToggleToolbox(this.rasterizer, fillMode, clipBbox, savedState.ClipMask, null, false);
 		}
 
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
@@ -318,12 +318,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// surface and bounds are restored.
 			if (this.stateStack.Count > 0)
 			{
-				DrawingState toggle = this.stateStack.Pop();
-				if (toggle.DetachDatabase != null)
+				DrawingState savedState = this.stateStack.Pop();
+				if (savedState.ClipBounds != null)
 				{
-					this.clipBounds = toggle.DetachDatabase;
-					PdfRenderingSurface clipMask = toggle.RemoveConfig;
-					PdfRenderingSurface devClip = toggle.HideOptions;
+					this.clipBounds = savedState.ClipBounds;
+					PdfRenderingSurface clipMask = savedState.ClipMask;
+					PdfRenderingSurface devClip = savedState.PreviousSurface;
 					// Entries with no mask or no saved surface, such as an empty image-mask clip,
 					// only restore the bounds and leave the current surface in place.
 					if (clipMask != null && devClip != null)
@@ -472,15 +472,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public void RenderClipImageMask(PdfRenderNode node, GraphicImage imgMask, PdfMatrix renderingMatrix, PdfMatrix imageMatrix)
 		{
-			DrawingState toggle = new DrawingState();
-			this.stateStack.Push(toggle);
+			DrawingState savedState = new DrawingState();
+			this.stateStack.Push(savedState);
 			// A null mask still pushes an entry, with empty bounds, so that the matching
 			// ApplyClipPath stays balanced and everything drawn meanwhile is clipped away.
 			if (imgMask == null)
 			{
-				toggle.DetachDatabase = this.clipBounds;
-				toggle.RemoveConfig = null;
-				toggle.HideOptions = null;
+				savedState.ClipBounds = this.clipBounds;
+				savedState.ClipMask = null;
+				savedState.PreviousSurface = null;
 				this.clipBounds = new BoundingBox(0, 0, 0, 0);
 				return;
 			}
@@ -488,13 +488,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double[] bbox = imageMatrix.TransformRectangle(0, 0, 1, 1);
 			BoundingBox clipBBox = new BoundingBox(bbox[0], bbox[1], bbox[2], bbox[3]);
 			clipBBox = BoundingBox.Intersect(clipBBox, this.clipBounds);
-			toggle.RemoveConfig = new SingleChannelRenderingSurface(clipBBox.X1, clipBBox.Y1, clipBBox.X2 - clipBBox.X1, clipBBox.Y2 - clipBBox.Y1);
+			savedState.ClipMask = new SingleChannelRenderingSurface(clipBBox.X1, clipBBox.Y1, clipBBox.X2 - clipBBox.X1, clipBBox.Y2 - clipBBox.Y1);
 			PdfRenderingSurface devCtx = this.currentSurface.CreateCompatibleSurface(clipBBox.X1, clipBBox.Y1, clipBBox.X2 - clipBBox.X1, clipBBox.Y2 - clipBBox.Y1);
 			// The mask image is written at full alpha into the coverage surface.
-			ImageDrawer.ListDevice(imgMask, toggle.RemoveConfig, toggle.RemoveConfig.Bounds, imageMatrix, null, 0, 0xff);
+			ImageDrawer.ListDevice(imgMask, savedState.ClipMask, savedState.ClipMask.Bounds, imageMatrix, null, 0, 0xff);
 
-			toggle.DetachDatabase = this.clipBounds;
-			toggle.HideOptions = this.currentSurface;
+			savedState.ClipBounds = this.clipBounds;
+			savedState.PreviousSurface = this.currentSurface;
 			this.clipBounds = clipBBox;
 			this.currentSurface = devCtx;
 		}
@@ -602,15 +602,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double[] bbox = (node.DisplayItem as GraphicPattern).Bbox;
 			bbox = renderingMatrix.TransformRectangle(bbox[0], bbox[1], bbox[2], bbox[3]);
 
-			DrawingState toggle = new DrawingState();
-			this.stateStack.Push(toggle);
+			DrawingState savedState = new DrawingState();
+			this.stateStack.Push(savedState);
 
 			BoundingBox renderingBBox = new BoundingBox(bbox[0], bbox[1], bbox[2], bbox[3]);
 			// Tile content is drawn into its own surface covering the tile box. EndPatternTile
 			// keeps that surface as the pattern's tile.
 			PdfRenderingSurface devCtx = this.currentSurface.CreateCompatibleSurface(renderingBBox.X1, renderingBBox.Y1, renderingBBox.X2 - renderingBBox.X1, renderingBBox.Y2 - renderingBBox.Y1);
-			toggle.DetachDatabase = this.clipBounds;
-			toggle.HideOptions = this.currentSurface;
+			savedState.ClipBounds = this.clipBounds;
+			savedState.PreviousSurface = this.currentSurface;
 			this.clipBounds = renderingBBox;
 			this.currentSurface = devCtx;
 		}
@@ -622,11 +622,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfRenderingSurface tile = null;
 			if (this.stateStack.Count > 0)
 			{
-				DrawingState toggle = this.stateStack.Pop();
-				this.clipBounds = toggle.DetachDatabase;
+				DrawingState savedState = this.stateStack.Pop();
+				this.clipBounds = savedState.ClipBounds;
 				tile = this.currentSurface;
-				if (toggle.HideOptions != null)
-					this.currentSurface = toggle.HideOptions;
+				if (savedState.PreviousSurface != null)
+					this.currentSurface = savedState.PreviousSurface;
 			}
 			pattern.Tile = tile;
 			// The tile is stored on the pattern and in the cache. It may be null if no matching
@@ -773,11 +773,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 				maskSurface.Clear((int)(backdropColor[0] * 255.0 + 0.5));
 			}
 
-			DrawingState toggle = new DrawingState();
-			this.stateStack.Push(toggle);
+			DrawingState savedState = new DrawingState();
+			this.stateStack.Push(savedState);
 
-			toggle.DetachDatabase = this.clipBounds;
-			toggle.HideOptions = this.currentSurface;
+			savedState.ClipBounds = this.clipBounds;
+			savedState.PreviousSurface = this.currentSurface;
 			this.clipBounds = surfaceBBox;
 			this.currentSurface = maskSurface;
 		}
@@ -789,7 +789,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			NChannelRenderingSurface maskSurface = null;
 			if (this.stateStack.Count > 0)
 			{
-				DrawingState toggle = this.stateStack.Pop();
+				DrawingState savedState = this.stateStack.Pop();
 				maskSurface = this.currentSurface as NChannelRenderingSurface;
 
 				SingleChannelRenderingSurface tempSurface = new SingleChannelRenderingSurface(maskSurface.X, maskSurface.Y, maskSurface.Width, maskSurface.Height);
@@ -824,8 +824,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				graphicSoftMask.SoftMaskSurface = tempSurface;
 
-				this.clipBounds = toggle.DetachDatabase;
-				this.currentSurface = toggle.HideOptions;
+				this.clipBounds = savedState.ClipBounds;
+				this.currentSurface = savedState.PreviousSurface;
 			}
 		}
 
@@ -855,11 +855,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// pops them in reverse: blend first, then mask.
 			if (softMask != null)
 			{
-				DrawingState toggle = new DrawingState();
-				this.stateStack.Push(toggle);
-				toggle.DetachDatabase = this.clipBounds;
-				toggle.RemoveConfig = softMask.SoftMaskSurface;
-				toggle.HideOptions = this.currentSurface;
+				DrawingState savedState = new DrawingState();
+				this.stateStack.Push(savedState);
+				savedState.ClipBounds = this.clipBounds;
+				savedState.ClipMask = softMask.SoftMaskSurface;
+				savedState.PreviousSurface = this.currentSurface;
 
 				BoundingBox maskBBox = softMask.SoftMaskSurface.Bounds;
 				PdfRenderingSurface devCtx = this.currentSurface.CreateCompatibleSurface(maskBBox.X1, maskBBox.Y1, maskBBox.X2 - maskBBox.X1, maskBBox.Y2 - maskBBox.Y1);
@@ -872,16 +872,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				BoundingBox blendGroupBBox = new BoundingBox(bbox[0], bbox[1], bbox[2], bbox[3]);
 
-				DrawingState toggle = new DrawingState();
-				this.stateStack.Push(toggle);
+				DrawingState savedState = new DrawingState();
+				this.stateStack.Push(savedState);
 
 				blendGroupBBox = BoundingBox.Intersect(blendGroupBBox, this.clipBounds);
 				PdfRenderingSurface devCtx = this.currentSurface.CreateCompatibleSurface(blendGroupBBox.X1, blendGroupBBox.Y1, blendGroupBBox.X2 - blendGroupBBox.X1, blendGroupBBox.Y2 - blendGroupBBox.Y1);
 				// The blend group surface starts fully opaque. That alpha is used when EndGroup
 				// composites the group back.
 				devCtx.Alpha = 1;
-				toggle.DetachDatabase = this.clipBounds;
-				toggle.HideOptions = this.currentSurface;
+				savedState.ClipBounds = this.clipBounds;
+				savedState.PreviousSurface = this.currentSurface;
 				this.clipBounds = blendGroupBBox;
 				this.currentSurface = devCtx;
 			}
@@ -898,12 +898,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 					PdfRenderingSurface targetSurface = null;
 					if (this.stateStack.Count > 0)
 					{
-						DrawingState toggle = this.stateStack.Pop();
+						DrawingState savedState = this.stateStack.Pop();
 						targetSurface = this.currentSurface;
-						if (toggle.HideOptions != null)
+						if (savedState.PreviousSurface != null)
 						{
-							this.clipBounds = toggle.DetachDatabase;
-							this.currentSurface = toggle.HideOptions;
+							this.clipBounds = savedState.ClipBounds;
+							this.currentSurface = savedState.PreviousSurface;
 
 							SurfaceCompositor.ListDevice(this.currentSurface, targetSurface, (int)(targetSurface.Alpha * 255.0 + 0.5), colorBuffer, blendMode);
 						}
@@ -922,8 +922,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double[] bbox = data[1] as double[];
 			bbox = new double[] { bbox[0] * sx, bbox[1] * sy, bbox[2] * sx, bbox[3] * sy };
 
-			DrawingState toggle = new DrawingState();
-			this.stateStack.Push(toggle);
+			DrawingState savedState = new DrawingState();
+			this.stateStack.Push(savedState);
 
 			BoundingBox groupBBox = new BoundingBox(bbox[0], bbox[1], bbox[2], bbox[3]);
 			groupBBox = BoundingBox.Intersect(groupBBox, this.clipBounds);
@@ -940,8 +940,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			devCtx.IsKnockout = tGroup.Knockout;
 			devCtx.Alpha = node.Alpha;
 
-			toggle.DetachDatabase = this.clipBounds;
-			toggle.HideOptions = this.currentSurface;
+			savedState.ClipBounds = this.clipBounds;
+			savedState.PreviousSurface = this.currentSurface;
 			this.clipBounds = groupBBox;
 			this.currentSurface = devCtx;
 		}
@@ -952,12 +952,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfRenderingSurface targetSurface = null;
 			if (this.stateStack.Count > 0)
 			{
-				DrawingState toggle = this.stateStack.Pop();
+				DrawingState savedState = this.stateStack.Pop();
 				targetSurface = this.currentSurface;
-				if (toggle.HideOptions != null)
+				if (savedState.PreviousSurface != null)
 				{
-					this.clipBounds = toggle.DetachDatabase;
-					this.currentSurface = toggle.HideOptions;
+					this.clipBounds = savedState.ClipBounds;
+					this.currentSurface = savedState.PreviousSurface;
 
 					SurfaceCompositor.ToggleToolbox(this.currentSurface, targetSurface, (int)(targetSurface.Alpha * 255.0 + 0.5), colorBuffer);
 				}
@@ -1048,12 +1048,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			glyphBBox.X2++;
 			glyphBBox.Y2++;
 
-			DrawingState toggle = new DrawingState();
-			stateStack.Push(toggle);
+			DrawingState savedState = new DrawingState();
+			stateStack.Push(savedState);
 			PdfRenderingSurface glyphSurface = new NChannelRenderingSurface(glyphBBox.X1, glyphBBox.Y1, glyphBBox.X2 - glyphBBox.X1, glyphBBox.Y2 - glyphBBox.Y1, 2);
 
-			toggle.DetachDatabase = clipBounds;
-			toggle.HideOptions = currentSurface;
+			savedState.ClipBounds = clipBounds;
+			savedState.PreviousSurface = currentSurface;
 			clipBounds = glyphBBox;
 			currentSurface = glyphSurface;
 
@@ -1068,11 +1068,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			if (this.stateStack.Count > 0)
 			{
-				DrawingState toggle = this.stateStack.Pop();
-				clipBounds = toggle.DetachDatabase;
+				DrawingState savedState = this.stateStack.Pop();
+				clipBounds = savedState.ClipBounds;
 				glyphSurface = currentSurface as NChannelRenderingSurface;
-				if (toggle.HideOptions != null)
-					currentSurface = toggle.HideOptions;
+				if (savedState.PreviousSurface != null)
+					currentSurface = savedState.PreviousSurface;
 
 				SingleChannelRenderingSurface image = new SingleChannelRenderingSurface(glyphSurface.X, glyphSurface.Y, glyphSurface.Width, glyphSurface.Height);
 				for (int i = 0; i < image.Bitmap.Length; ++i)
