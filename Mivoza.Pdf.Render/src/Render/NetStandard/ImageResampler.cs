@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal static PdfRenderingSurface DisconnectSelection(PdfRenderingSurface source, double x,
 			double y, double width, double height, bool flag)
 		{
-			ResampleFilter filter = ResampleFilter.HideOptions;
+			ResampleFilter filter = ResampleFilter.HermiteFilter;
 			ResampleWeights horizontal = null, vertical = null;
 			PdfRenderingSurface result = null;
 			int[] buffer = null;

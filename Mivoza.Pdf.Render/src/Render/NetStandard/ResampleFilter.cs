@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private static ResampleFilter mitchell;
 
 		// Properties
-		internal int NavigateMemory
+		internal int Support
 		{
 			get
 			{
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal FilterCurve InsertGroup
+		internal FilterCurve Curve
 		{
 			get
 			{
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal static ResampleFilter AllocateCommand
+		internal static ResampleFilter TriangleFilter
 		{
 			get
 			{
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal static ResampleFilter DetachDatabase
+		internal static ResampleFilter BoxFilter
 		{
 			get
 			{
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal static ResampleFilter HideOptions
+		internal static ResampleFilter HermiteFilter
 		{
 			get
 			{
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal static ResampleFilter RemoveConfig
+		internal static ResampleFilter Lanczos2Filter
 		{
 			get
 			{
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal static ResampleFilter ResolveMemory
+		internal static ResampleFilter Lanczos3Filter
 		{
 			get
 			{
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal static ResampleFilter SortTextFile
+		internal static ResampleFilter MitchellFilter
 		{
 			get
 			{

@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// Downscaling widens the window by the size ratio, capped at sourceSize. For
 				// example, support 3 going from 1000 to 250 gives ceil(2·3·4) = 24.
-				size = (int)Math.Ceiling(2.0 * (double)filter.NavigateMemory * (double)sourceSize / scaledSize);
+				size = (int)Math.Ceiling(2.0 * (double)filter.Support * (double)sourceSize / scaledSize);
 				if (size > sourceSize)
 				{
 					size = sourceSize;
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else
 			{
-				size = 2 * filter.NavigateMemory;
+				size = 2 * filter.Support;
 			}
 			// Room for the count offset slots, count records of at most 2 + size, and size scratch
 			// slots that SortTextFile writes past the last record.
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				distance = 0.0 - distance;
 			}
-			double weight = filter.InsertGroup(distance) * filterScale;
+			double weight = filter.Curve(distance) * filterScale;
 			int value = (int)(256.0 * weight + 0.5);
 			if (value == 0)
 			{
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				filterScale = 1.0;
 				scale = (double)sourceSize / scaledSize;
 			}
-			double support = (double)filter.NavigateMemory / filterScale;
+			double support = (double)filter.Support / filterScale;
 			ResampleWeights clientQueue = HideOptions(filter, sourceSize, scaledSize, count, userValue, userFlag);
 			if (clientQueue == null)
 			{
