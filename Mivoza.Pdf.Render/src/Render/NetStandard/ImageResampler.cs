@@ -196,12 +196,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 						// Each output row's header holds the index of its entry, which starts with
 						// the first source row and the row count.
-						var index = vertical.DetachDatabase[destRow];
-						var first = vertical.DetachDatabase[index++];
+						var index = vertical.Records[destRow];
+						var first = vertical.Records[index++];
 						// Only source rows not yet filtered are added, and each lands in slot
 						// sourceRow % windowRows, so rows shared by neighbouring output rows are
 						// filtered once.
-						for (var count = vertical.DetachDatabase[index++]; sourceRow < (first + count);
+						for (var count = vertical.Records[index++]; sourceRow < (first + count);
 							sourceRow++)
 							accumulate(buffer, rowLength * (sourceRow % windowRows), source,
 								(flipY ? source.Height - 1 - sourceRow : sourceRow) * source.Width, horizontal);
@@ -236,8 +236,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private static void ScaleHorizontal(PdfRenderingSurface target, PdfRenderingSurface source, ResampleWeights contributors,
 			int sourceWidth, int destHeight)
 		{
-			var weights = contributors.DetachDatabase;
-			var position = contributors.DetachDatabase[0];
+			var weights = contributors.Records;
+			var position = contributors.Records[0];
 			var sums = new int[32];
 			var channels = contributors.NavigateMemory;
 			byte[] pixel = new byte[channels];
@@ -345,8 +345,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private static void ScaleVertical(PdfRenderingSurface target, PdfRenderingSurface source, ResampleWeights contributors,
 			int sourceHeight, int destWidth, bool flip)
 		{
-			var weights = contributors.DetachDatabase;
-			var position = contributors.DetachDatabase[0];
+			var weights = contributors.Records;
+			var position = contributors.Records[0];
 			var sums = new int[32];
 			var channels = source.BuildControl;
 			byte[] pixel = new byte[channels];
@@ -466,8 +466,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private static void AccumulateChannels(int[] buffer, int offset, PdfRenderingSurface source, int pixelOffset,
 			ResampleWeights contributors)
 		{
-			var weights = contributors.DetachDatabase;
-			var position = contributors.DetachDatabase[0];
+			var weights = contributors.Records;
+			var position = contributors.Records[0];
 			int count, channel, remaining;
 			var channels = contributors.NavigateMemory;
 			int sourceIndex;
@@ -542,8 +542,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private static void AccumulateOneChannel(int[] buffer, int offset, PdfRenderingSurface source, int pixelOffset,
 			ResampleWeights contributors)
 		{
-			var weights = contributors.DetachDatabase;
-			var position = contributors.DetachDatabase[0];
+			var weights = contributors.Records;
+			var position = contributors.Records[0];
 			int count, index, first, sum, remaining;
 			// The fixed scratch size limits how many taps one output pixel can read at once.
 			var pixels = new byte[contributors.NavigateMemory * 1024];
@@ -597,8 +597,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private static void AccumulateTwoChannels(int[] buffer, int offset, PdfRenderingSurface source, int pixelOffset,
 			ResampleWeights contributors)
 		{
-			var weights = contributors.DetachDatabase;
-			var position = contributors.DetachDatabase[0];
+			var weights = contributors.Records;
+			var position = contributors.Records[0];
 			int count, index, first, remaining;
 			var pixels = new byte[source.BuildControl * source.Width];
 			if (contributors.InsertGroup)
@@ -659,8 +659,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private static void AccumulateFourChannels(int[] buffer, int offset, PdfRenderingSurface source, int pixelOffset,
 			ResampleWeights contributors)
 		{
-			var weights = contributors.DetachDatabase;
-			var position = contributors.DetachDatabase[0];
+			var weights = contributors.Records;
+			var position = contributors.Records[0];
 			int firstSum, index, count, first, secondSum, thirdSum, fourthSum, remaining;
 			var channels = contributors.NavigateMemory;
 			var pixels = new byte[channels * 2048];
@@ -739,8 +739,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private static void WriteRow(PdfRenderingSurface target, int pixelIndex, int[] buffer,
 			ResampleWeights contributors, int rowLength, int row, bool flag)
 		{
-			var weights = contributors.DetachDatabase;
-			var position = contributors.DetachDatabase[row];
+			var weights = contributors.Records;
+			var position = contributors.Records[row];
 			var column = 0;
 			int count;
 			byte[] output = new byte[rowLength];

@@ -3,7 +3,7 @@ using System;
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	/// Weight table for resampling one dimension. DetachDatabase holds count record offsets, one
+	/// Weight table for resampling one dimension. Records holds count record offsets, one
 	/// per output pixel, then the records as [first source index, length, weights...]. Weights are
 	/// fixed point, with 256 standing for 1.
 	/// </summary>
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal int[] DetachDatabase
+		internal int[] Records
 		{
 			get
 			{
@@ -126,11 +126,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				SaveToolbar = -1,
 				JoinProcess = size,
-				DetachDatabase = new int[1 + (size + 3) * (count + 1)]
+				Records = new int[1 + (size + 3) * (count + 1)]
 			};
 			// data[0] starts as count. RemoveConfig for index 0 reads it as the first record's
 			// offset, just past the offset slots.
-			clientQueue.DetachDatabase[0] = count;
+			clientQueue.Records[0] = count;
 			clientQueue.NavigateMemory = userValue;
 			clientQueue.InsertGroup = userFlag;
 			return clientQueue;
@@ -147,18 +147,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int offset;
 			if (index == 0)
 			{
-				offset = queue.DetachDatabase[0];
+				offset = queue.Records[0];
 			}
 			else
 			{
-				offset = queue.DetachDatabase[index - 1];
+				offset = queue.Records[index - 1];
 				// Records lie end to end, so record i can only be started once record i - 1 is
 				// final.
-				offset += 2 + queue.DetachDatabase[offset + 1];
+				offset += 2 + queue.Records[offset + 1];
 			}
-			queue.DetachDatabase[index] = offset;
-			queue.DetachDatabase[offset] = 0;
-			queue.DetachDatabase[offset + 1] = 0;
+			queue.Records[index] = offset;
+			queue.Records[offset] = 0;
+			queue.Records[offset + 1] = 0;
 		}
 
 		internal static void ResolveMemory(ResampleWeights queue, int index, int sourceIndex, ResampleFilter filter, double offset, double filterScale, double scale, int sourceSize, double scaledSize)
@@ -191,13 +191,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (queue.AllocateCommand != 0)
 			{
 				queue.AllocateCommand = 0;
-				int start = queue.DetachDatabase[index];
-				queue.DetachDatabase[start] = sourceIndex;
-				queue.DetachDatabase[start + 1] = 0;
+				int start = queue.Records[index];
+				queue.Records[start] = sourceIndex;
+				queue.Records[start + 1] = 0;
 			}
-			int position = queue.DetachDatabase[index];
-			int first = queue.DetachDatabase[position++];
-			int length = queue.DetachDatabase[position++];
+			int position = queue.Records[index];
+			int first = queue.Records[position++];
+			int length = queue.Records[position++];
 			// Grows the span leftwards one slot at a time, shifting the weights right. Because
 			// this writes past the record, it must be the last record built.
 			while (sourceIndex < first)
@@ -237,19 +237,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal static void SortTextFile(ResampleWeights queue, int index, int sourceSize)
 		{
-			int position = queue.DetachDatabase[index];
-			int first = queue.DetachDatabase[position++];
-			int length = queue.DetachDatabase[position++];
+			int position = queue.Records[index];
+			int first = queue.Records[position++];
+			int length = queue.Records[position++];
 			int size = queue.JoinProcess;
 			int temp = position + size;
 			for (int i = 0; i < length; i++)
 			{
-				queue.DetachDatabase[temp + i] = queue.DetachDatabase[position + i];
+				queue.Records[temp + i] = queue.Records[position + i];
 			}
 			int shift = 0;
 			if (length < size)
 			{
-				Array.Clear(queue.DetachDatabase, temp + length, size - length);
+				Array.Clear(queue.Records, temp + length, size - length);
 				length = size;
 				if (first + length > sourceSize)
 				{
@@ -270,12 +270,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int sum = 0;
 			int max = -256;
 			int maxPosition = 0;
-			int position = queue.DetachDatabase[index];
+			int position = queue.Records[index];
 			position++;
-			int length = queue.DetachDatabase[position++];
+			int length = queue.Records[position++];
 			for (int i = 0; i < length; i++)
 			{
-				int weight = queue.DetachDatabase[position++];
+				int weight = queue.Records[position++];
 				sum += weight;
 				if (weight > max)
 				{
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			if (maxPosition - 1 >= 0)
 			{
-				queue.DetachDatabase[maxPosition - 1] += 256 - sum;
+				queue.Records[maxPosition - 1] += 256 - sum;
 			}
 		}
 
