@@ -404,42 +404,42 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             // Every handler added here must be removed in DetachParserEvents with the same
             // delegate types, or the parser keeps calling this object.
-            contentParser.propStoreCache += new RenderClippingHandler(RenderClippingEvent);
-            contentParser.nextAddress += new RenderFillAndStrokeHandler(RenderFillAndStrokeEvent);
-            contentParser.keywordsAvailable += new RenderFillHandler(RenderFillEvent);
-            contentParser.colorCollection += new RenderStrokeHandler(RenderStrokeEvent);
-            contentParser.keywordsCollection += new PaintPathHandler(PaintPathEvent);
-            contentParser.captionDisposed += new FillAndStrokePathHandler(FillAndStrokePathEvent);
-            contentParser.timerHandle += new ClipPathHandler(ClipPathEvent);
-            contentParser.activeSession += new EndPathHandler(EndPathEvent);
-            contentParser.rootFont += new PaintShadingHandler(PaintShadingEvent);
-            contentParser.rootPath += new ApplySoftMaskHandler(ApplySoftMaskEvent);
-            contentParser.parentUrl += new RenderImageHandler(RenderImageEvent);
-            contentParser.categoryMap += new RenderImageHandler(RenderImageMaskEvent);
-            contentParser.previousFilter += new RenderImageHandler(RenderInlineImageEvent);
-            contentParser.nodeInstance += new XObjectHandler(ExecuteXObjectOperator);
-            contentParser.rootUrl += new SetPatternHandler(SetPatternEvent);
-            contentParser.versionMap += new ProcessTextHandler(ProcessTextEvent);
+            contentParser.renderClipping += new RenderClippingHandler(RenderClippingEvent);
+            contentParser.renderFillAndStroke += new RenderFillAndStrokeHandler(RenderFillAndStrokeEvent);
+            contentParser.renderFill += new RenderFillHandler(RenderFillEvent);
+            contentParser.renderStroke += new RenderStrokeHandler(RenderStrokeEvent);
+            contentParser.paintPath += new PaintPathHandler(PaintPathEvent);
+            contentParser.fillAndStrokePath += new FillAndStrokePathHandler(FillAndStrokePathEvent);
+            contentParser.clipPath += new ClipPathHandler(ClipPathEvent);
+            contentParser.endPath += new EndPathHandler(EndPathEvent);
+            contentParser.paintShading += new PaintShadingHandler(PaintShadingEvent);
+            contentParser.applySoftMask += new ApplySoftMaskHandler(ApplySoftMaskEvent);
+            contentParser.renderImage += new RenderImageHandler(RenderImageEvent);
+            contentParser.renderImageMask += new RenderImageHandler(RenderImageMaskEvent);
+            contentParser.renderInlineImage += new RenderImageHandler(RenderInlineImageEvent);
+            contentParser.executeXObject += new XObjectHandler(ExecuteXObjectOperator);
+            contentParser.setPattern += new SetPatternHandler(SetPatternEvent);
+            contentParser.processText += new ProcessTextHandler(ProcessTextEvent);
         }
 
         private void DetachParserEvents(RenderingContentParser contentParser)
         {
-            contentParser.propStoreCache -= new RenderClippingHandler(RenderClippingEvent);
-            contentParser.nextAddress -= new RenderFillAndStrokeHandler(RenderFillAndStrokeEvent);
-            contentParser.keywordsAvailable -= new RenderFillHandler(RenderFillEvent);
-            contentParser.colorCollection -= new RenderStrokeHandler(RenderStrokeEvent);
-            contentParser.keywordsCollection -= new PaintPathHandler(PaintPathEvent);
-            contentParser.captionDisposed -= new FillAndStrokePathHandler(FillAndStrokePathEvent);
-            contentParser.timerHandle -= new ClipPathHandler(ClipPathEvent);
-            contentParser.activeSession -= new EndPathHandler(EndPathEvent);
-            contentParser.rootFont -= new PaintShadingHandler(PaintShadingEvent);
-            contentParser.rootPath -= new ApplySoftMaskHandler(ApplySoftMaskEvent);
-            contentParser.parentUrl -= new RenderImageHandler(RenderImageEvent);
-            contentParser.categoryMap -= new RenderImageHandler(RenderImageMaskEvent);
-            contentParser.previousFilter -= new RenderImageHandler(RenderInlineImageEvent);
-            contentParser.nodeInstance -= new XObjectHandler(ExecuteXObjectOperator);
-            contentParser.rootUrl -= new SetPatternHandler(SetPatternEvent);
-            contentParser.versionMap -= new ProcessTextHandler(ProcessTextEvent);
+            contentParser.renderClipping -= new RenderClippingHandler(RenderClippingEvent);
+            contentParser.renderFillAndStroke -= new RenderFillAndStrokeHandler(RenderFillAndStrokeEvent);
+            contentParser.renderFill -= new RenderFillHandler(RenderFillEvent);
+            contentParser.renderStroke -= new RenderStrokeHandler(RenderStrokeEvent);
+            contentParser.paintPath -= new PaintPathHandler(PaintPathEvent);
+            contentParser.fillAndStrokePath -= new FillAndStrokePathHandler(FillAndStrokePathEvent);
+            contentParser.clipPath -= new ClipPathHandler(ClipPathEvent);
+            contentParser.endPath -= new EndPathHandler(EndPathEvent);
+            contentParser.paintShading -= new PaintShadingHandler(PaintShadingEvent);
+            contentParser.applySoftMask -= new ApplySoftMaskHandler(ApplySoftMaskEvent);
+            contentParser.renderImage -= new RenderImageHandler(RenderImageEvent);
+            contentParser.renderImageMask -= new RenderImageHandler(RenderImageMaskEvent);
+            contentParser.renderInlineImage -= new RenderImageHandler(RenderInlineImageEvent);
+            contentParser.executeXObject -= new XObjectHandler(ExecuteXObjectOperator);
+            contentParser.setPattern -= new SetPatternHandler(SetPatternEvent);
+            contentParser.processText -= new ProcessTextHandler(ProcessTextEvent);
         }
 
         private void RenderClippingEvent(PdfRenderingGraphicsState graphicsState)

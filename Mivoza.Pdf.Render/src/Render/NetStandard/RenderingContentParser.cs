@@ -36,22 +36,22 @@ namespace Mivoza.Pdf.Render.NetStandard
         protected PdfImageDecoderContext nodeCollection;
         private PdfRenderingErrorHandling handlerLength;
         internal PdfFontSubstitution currentReason;
-        internal RenderStrokeHandler colorCollection;
-        internal PaintPathHandler keywordsCollection;
-        internal FillAndStrokePathHandler captionDisposed;
-        internal ClipPathHandler timerHandle;
-        internal EndPathHandler activeSession;
-        internal RenderClippingHandler propStoreCache;
-        internal RenderFillAndStrokeHandler nextAddress;
-        internal PaintShadingHandler rootFont;
-        internal ApplySoftMaskHandler rootPath;
-        internal RenderFillHandler keywordsAvailable;
-        internal RenderImageHandler parentUrl;
-        internal RenderImageHandler categoryMap;
-        internal RenderImageHandler previousFilter;
-        internal XObjectHandler nodeInstance;
-        internal SetPatternHandler rootUrl;
-        internal ProcessTextHandler versionMap;
+        internal RenderStrokeHandler renderStroke;
+        internal PaintPathHandler paintPath;
+        internal FillAndStrokePathHandler fillAndStrokePath;
+        internal ClipPathHandler clipPath;
+        internal EndPathHandler endPath;
+        internal RenderClippingHandler renderClipping;
+        internal RenderFillAndStrokeHandler renderFillAndStroke;
+        internal PaintShadingHandler paintShading;
+        internal ApplySoftMaskHandler applySoftMask;
+        internal RenderFillHandler renderFill;
+        internal RenderImageHandler renderImage;
+        internal RenderImageHandler renderImageMask;
+        internal RenderImageHandler renderInlineImage;
+        internal XObjectHandler executeXObject;
+        internal SetPatternHandler setPattern;
+        internal ProcessTextHandler processText;
         private readonly Dictionary<string, object> reasonInstance;
         private readonly Dictionary<long, object> userDataCount;
 
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				this.graphicsState.Push(new PdfRenderingGraphicsState(currState as PdfRenderingGraphicsState));
                 // propStoreCache receives the new copy, so changes after q do not reach the saved
                 // state.
-                propStoreCache(graphicsState.Peek() as PdfRenderingGraphicsState);
+                this.renderClipping(graphicsState.Peek() as PdfRenderingGraphicsState);
             }
 			else if (op == PdfContentStreamOperatorType.RestoreGraphicsState)
 			{
@@ -187,10 +187,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// call. For example, going from depth 3 back to depth 1 calls it twice.
 					while (clipDepth > currState.ClipDepth)
 					{
-						activeSession();
+						this.endPath();
 						clipDepth--;
 					}
-				    nextAddress(currState as PdfRenderingGraphicsState);
+				    this.renderFillAndStroke(currState as PdfRenderingGraphicsState);
                 }
 				else
 				{
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 									currState.StrokeColor = colorComponents;
 								}
 
-							    rootUrl(patternDictionary, currState as PdfRenderingGraphicsState, true);
+							    this.setPattern(patternDictionary, currState as PdfRenderingGraphicsState, true);
 								
 							}
 							else if (patternType == 2)
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 									currState.FillColor = colorComponents;
 								}
 
-							    rootUrl(patternDictionary, currState as PdfRenderingGraphicsState, false);
+							    this.setPattern(patternDictionary, currState as PdfRenderingGraphicsState, false);
 
                             }
 							else if (patternType == 2)
@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					// The n operator ends the path without painting, but it still applies a
 					// pending clip.
-					timerHandle.Invoke(childGenerator, (PdfRenderingGraphicsState)this.graphicsState.Peek(), propStoreInitialized, false);
+					this.clipPath.Invoke(childGenerator, (PdfRenderingGraphicsState)this.graphicsState.Peek(), propStoreInitialized, false);
 					childGenerator = null;
 				}
 				// Every path-ending operator starts a new path that holds a single moveto
@@ -527,11 +527,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// Painting comes first and the pending clip afterwards, so the current path is
 				// drawn before it narrows the clip.
-				colorCollection(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), false);
+				this.renderStroke(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), false);
 
 				if (childGenerator != null)
 				{
-					timerHandle.Invoke(childGenerator, (PdfRenderingGraphicsState)this.graphicsState.Peek(), propStoreInitialized, false);
+					this.clipPath.Invoke(childGenerator, (PdfRenderingGraphicsState)this.graphicsState.Peek(), propStoreInitialized, false);
 					childGenerator = null;
 				}
 
@@ -543,11 +543,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // the path as it is.
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 6, Points = new double[0] };
                 childUri.AllocateCommand(graphicsPathItem);
-				colorCollection(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), false);
+				this.renderStroke(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), false);
 
                 if (childGenerator != null)
                 {
-                    timerHandle.Invoke(childGenerator, (PdfRenderingGraphicsState)this.graphicsState.Peek(), propStoreInitialized, false);
+                    this.clipPath.Invoke(childGenerator, (PdfRenderingGraphicsState)this.graphicsState.Peek(), propStoreInitialized, false);
                     childGenerator = null;
                 }
 
@@ -555,11 +555,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.FillNonZero || op == PdfContentStreamOperatorType.FillNonZero2)
 			{
-				keywordsCollection(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.NonZeroWinding, false);
+				this.paintPath(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.NonZeroWinding, false);
 
                 if (childGenerator != null)
                 {
-                    timerHandle.Invoke(childGenerator, (PdfRenderingGraphicsState)this.graphicsState.Peek(), propStoreInitialized, false);
+                    this.clipPath.Invoke(childGenerator, (PdfRenderingGraphicsState)this.graphicsState.Peek(), propStoreInitialized, false);
                     childGenerator = null;
                 }
 
@@ -567,11 +567,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.FillOddEven)
 			{
-				keywordsCollection(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.EvenOdd, false);
+				this.paintPath(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.EvenOdd, false);
 
                 if (childGenerator != null)
                 {
-                    timerHandle.Invoke(childGenerator, (PdfRenderingGraphicsState)this.graphicsState.Peek(), propStoreInitialized, false);
+                    this.clipPath.Invoke(childGenerator, (PdfRenderingGraphicsState)this.graphicsState.Peek(), propStoreInitialized, false);
                     childGenerator = null;
                 }
 
@@ -581,11 +581,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 6, Points = new double[0] };
                 childUri.AllocateCommand(graphicsPathItem);
-				captionDisposed(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.NonZeroWinding, false);
+				this.fillAndStrokePath(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.NonZeroWinding, false);
 
                 if (childGenerator != null)
                 {
-                    timerHandle.Invoke(childGenerator, (PdfRenderingGraphicsState)this.graphicsState.Peek(), propStoreInitialized, false);
+                    this.clipPath.Invoke(childGenerator, (PdfRenderingGraphicsState)this.graphicsState.Peek(), propStoreInitialized, false);
                     childGenerator = null;
                 }
 
@@ -595,11 +595,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 6, Points = new double[0] };
                 childUri.AllocateCommand(graphicsPathItem);
-				captionDisposed(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.EvenOdd, false);
+				this.fillAndStrokePath(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.EvenOdd, false);
 
                 if (childGenerator != null)
                 {
-                    timerHandle.Invoke(childGenerator, (PdfRenderingGraphicsState)this.graphicsState.Peek(), propStoreInitialized, false);
+                    this.clipPath.Invoke(childGenerator, (PdfRenderingGraphicsState)this.graphicsState.Peek(), propStoreInitialized, false);
                     childGenerator = null;
                 }
 
@@ -607,11 +607,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.FillNonZeroStroke)
 			{
-				captionDisposed(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.NonZeroWinding, false);
+				this.fillAndStrokePath(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.NonZeroWinding, false);
 
                 if (childGenerator != null)
                 {
-                    timerHandle.Invoke(childGenerator, (PdfRenderingGraphicsState)this.graphicsState.Peek(), propStoreInitialized, false);
+                    this.clipPath.Invoke(childGenerator, (PdfRenderingGraphicsState)this.graphicsState.Peek(), propStoreInitialized, false);
                     childGenerator = null;
                 }
 
@@ -619,11 +619,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.FillEvenOddStroke)
 			{
-				captionDisposed(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.EvenOdd, false);
+				this.fillAndStrokePath(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.EvenOdd, false);
 
                 if (childGenerator != null)
                 {
-                    timerHandle.Invoke(childGenerator, (PdfRenderingGraphicsState)this.graphicsState.Peek(), propStoreInitialized, false);
+                    this.clipPath.Invoke(childGenerator, (PdfRenderingGraphicsState)this.graphicsState.Peek(), propStoreInitialized, false);
                     childGenerator = null;
                 }
 
@@ -661,7 +661,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				PdfCosName dictName = objectOperands[0] as PdfCosName;
 				GraphicShading activity = GenerateActivity(this.graphicsState.Peek(), dictName);
-                rootFont(activity, this.graphicsState.Peek() as PdfRenderingGraphicsState);
+                this.paintShading(activity, this.graphicsState.Peek() as PdfRenderingGraphicsState);
 			}
 			else if (op == PdfContentStreamOperatorType.DisplayXObject)
 			{
@@ -746,7 +746,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 							{
 								if (image.IsImageMask)
 								{
-									previousFilter(new GraphicImage(new ImageRenderingSurface(image, true)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
+									this.renderInlineImage(new GraphicImage(new ImageRenderingSurface(image, true)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
 								}
 								else
 								{
@@ -754,13 +754,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 									// drawn as plain images.
 									if (image.Mask == null || image.Mask != null && nodeCollection.DecodeForNextGenEngine == true)
 									{
-										parentUrl(new GraphicImage(new ImageRenderingSurface(image, false)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
+										this.renderImage(new GraphicImage(new ImageRenderingSurface(image, false)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
 									}
 									else
 									{
 										if (image.Mask.ImageStream != null)
 										{
-											categoryMap(new GraphicImage(new ImageRenderingSurface(image, false)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
+											this.renderImageMask(new GraphicImage(new ImageRenderingSurface(image, false)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
 										}
 									}
 								}
@@ -805,7 +805,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 								// cleared afterwards. An exception thrown while drawing leaves the
 								// link set.
 								stream[PdfNames.Parent] = (context as PdfContentStreamContainer).ContentStreamContainer;
-								nodeInstance(stream, this.graphicsState.Peek() as PdfRenderingGraphicsState, false);
+								this.executeXObject(stream, this.graphicsState.Peek() as PdfRenderingGraphicsState, false);
 								stream[PdfNames.Parent] = null;
 								return;
 							}
@@ -849,7 +849,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					if (image.IsImageMask)
 					{
-						previousFilter(new GraphicImage(new ImageRenderingSurface(image, true)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
+						this.renderInlineImage(new GraphicImage(new ImageRenderingSurface(image, true)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
 					}
 					else
 					{
@@ -857,11 +857,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 						// checking that the mask has data.
 						if (image.Mask == null)
 						{
-							parentUrl(new GraphicImage(new ImageRenderingSurface(image, false)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
+							this.renderImage(new GraphicImage(new ImageRenderingSurface(image, false)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
 						}
 						else
 						{
-							categoryMap(new GraphicImage(new ImageRenderingSurface(image, false)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
+							this.renderImageMask(new GraphicImage(new ImageRenderingSurface(image, false)), (PdfRenderingGraphicsState)this.graphicsState.Peek());
 						}
 					}
 
@@ -917,7 +917,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
                     // A text clip gathered during the text object is applied with the nonzero rule
                     // when the text object ends.
-                    timerHandle.Invoke(state.UnregisterDockingPane, state, PdfFillMode.NonZeroWinding, true);
+                    this.clipPath.Invoke(state.UnregisterDockingPane, state, PdfFillMode.NonZeroWinding, true);
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.SetTextMatrix)
@@ -1054,7 +1054,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// active.
 			for (int i = this.graphicsState.Peek().ClipDepth; i > dataInstance; i--)
 			{
-				activeSession();
+				this.endPath();
 			}
 		}
 
@@ -1089,7 +1089,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				// rootPath is notified after the alpha and soft-mask changes but before the
 				// blend-mode change.
-				rootPath(graphicsState as PdfRenderingGraphicsState);
+				this.applySoftMask(graphicsState as PdfRenderingGraphicsState);
 				
 				try
 				{
@@ -1098,7 +1098,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// parsing. Names that are not in PdfBlendMode end up in the empty catch and
 					// leave the blend mode as it was, and keywordsAvailable is not called.
 					graphicsState.BlendMode = (PdfBlendMode)Enum.Parse(typeof(PdfBlendMode), blendMode.Substring(1), true);
-                    keywordsAvailable(graphicsState as PdfRenderingGraphicsState);
+                    this.renderFill(graphicsState as PdfRenderingGraphicsState);
 				}
 				catch
 				{
@@ -1372,7 +1372,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 			}
 
-		    versionMap(graphicsState);
+		    this.processText(graphicsState);
 		}
 
 		private void QuotePath(PdfRenderingGraphicsState graphicsState, PdfCosString text)
