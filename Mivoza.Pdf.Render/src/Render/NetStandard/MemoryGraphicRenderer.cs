@@ -1088,41 +1088,41 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private BoundingBox ComputeGlyphBounds(PdfContentStreamContainer container, PdfStream contentStream, PdfMatrix matrix)
 		{
 
-			PaintedBoundsCollector streamParser = new PaintedBoundsCollector(matrix);
+			PaintedBoundsCollector boundsCollector = new PaintedBoundsCollector(matrix);
 			RenderingContentParser renderData = new RenderingContentParser(new Dictionary<long, object>(), -1, (List<PdfRenderingError>)null)
 			{
 				Context = container
 			};
 			// The parser callbacks are attached only for this one parse and are removed afterward.
-			renderData.renderStroke += streamParser.ConnectRegistry;
-			renderData.paintPath += streamParser.UpdateActivator;
-			renderData.fillAndStrokePath += streamParser.DisposeSymbol;
-			renderData.clipPath += streamParser.SaveToolbar;
-			renderData.endPath += streamParser.JoinProcess;
-			renderData.paintShading += streamParser.NavigateMemory;
-			renderData.renderImage += streamParser.InsertGroup;
-			renderData.renderImageMask += streamParser.AllocateCommand;
-			renderData.renderInlineImage += streamParser.DetachDatabase;
-			renderData.executeXObject += streamParser.HideOptions;
-			renderData.setPattern += streamParser.RemoveConfig;
-			renderData.processText += streamParser.ResolveMemory;
-			renderData.renderClipping += streamParser.SortTextFile;
-			renderData.renderFillAndStroke += streamParser.FreePlugin;
+			renderData.renderStroke += boundsCollector.RenderStrokeEvent;
+			renderData.paintPath += boundsCollector.PaintPathEvent;
+			renderData.fillAndStrokePath += boundsCollector.FillAndStrokePathEvent;
+			renderData.clipPath += boundsCollector.ClipPathEvent;
+			renderData.endPath += boundsCollector.EndPathEvent;
+			renderData.paintShading += boundsCollector.PaintShadingEvent;
+			renderData.renderImage += boundsCollector.RenderImageEvent;
+			renderData.renderImageMask += boundsCollector.RenderImageMaskEvent;
+			renderData.renderInlineImage += boundsCollector.RenderInlineImageEvent;
+			renderData.executeXObject += boundsCollector.ExecuteXObjectOperator;
+			renderData.setPattern += boundsCollector.SetPatternEvent;
+			renderData.processText += boundsCollector.ProcessTextEvent;
+			renderData.renderClipping += boundsCollector.RenderClippingEvent;
+			renderData.renderFillAndStroke += boundsCollector.RenderFillAndStrokeEvent;
 			renderData.ParseContent(contentStream, true, true);
-			renderData.renderStroke -= streamParser.ConnectRegistry;
-			renderData.paintPath -= streamParser.UpdateActivator;
-			renderData.fillAndStrokePath -= streamParser.DisposeSymbol;
-			renderData.clipPath -= streamParser.SaveToolbar;
-			renderData.endPath -= streamParser.JoinProcess;
-			renderData.paintShading -= streamParser.NavigateMemory;
-			renderData.renderImage -= streamParser.InsertGroup;
-			renderData.renderImageMask -= streamParser.AllocateCommand;
-			renderData.renderInlineImage -= streamParser.DetachDatabase;
-			renderData.executeXObject -= streamParser.HideOptions;
-			renderData.setPattern -= streamParser.RemoveConfig;
-			renderData.processText -= streamParser.ResolveMemory;
+			renderData.renderStroke -= boundsCollector.RenderStrokeEvent;
+			renderData.paintPath -= boundsCollector.PaintPathEvent;
+			renderData.fillAndStrokePath -= boundsCollector.FillAndStrokePathEvent;
+			renderData.clipPath -= boundsCollector.ClipPathEvent;
+			renderData.endPath -= boundsCollector.EndPathEvent;
+			renderData.paintShading -= boundsCollector.PaintShadingEvent;
+			renderData.renderImage -= boundsCollector.RenderImageEvent;
+			renderData.renderImageMask -= boundsCollector.RenderImageMaskEvent;
+			renderData.renderInlineImage -= boundsCollector.RenderInlineImageEvent;
+			renderData.executeXObject -= boundsCollector.ExecuteXObjectOperator;
+			renderData.setPattern -= boundsCollector.SetPatternEvent;
+			renderData.processText -= boundsCollector.ProcessTextEvent;
 
-			return streamParser.BatchBuildMenu;
+			return boundsCollector.BoundaryBox;
 		}
 	}
 }

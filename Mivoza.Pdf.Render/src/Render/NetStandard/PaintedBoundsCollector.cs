@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Gets or sets the boundaryBox.
 		/// </summary>
 		/// <value>The boundaryBox.</value>
-		internal BoundingBox BatchBuildMenu
+		internal BoundingBox BoundaryBox
 		{
 			get
 			{
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal void ConnectRegistry(GraphicPath graphicPath, PdfGraphicsState graphicsState, bool option)
+		internal void RenderStrokeEvent(GraphicPath graphicPath, PdfGraphicsState graphicsState, bool option)
 		{
 			PdfMatrix transformedStartMatrix = new PdfMatrix(graphicsState.CTM);
 			// The graphics state CTM is combined with the converter's own transform so that boxes
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.boundaryBox = BoundingBox.Union(this.boundaryBox, strokeBox);
 		}
 
-		internal void UpdateActivator(GraphicPath graphicPath, PdfGraphicsState graphicsState, PdfFillMode fillMode, bool option)
+		internal void PaintPathEvent(GraphicPath graphicPath, PdfGraphicsState graphicsState, PdfFillMode fillMode, bool option)
 		{
 			PdfMatrix transformedStartMatrix = new PdfMatrix(graphicsState.CTM);
 			transformedStartMatrix.Multiply(this.currentTransformMatrix, true);
@@ -66,28 +66,28 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.boundaryBox = BoundingBox.Union(this.boundaryBox, strokeBox);
 		}
 
-		internal void DisposeSymbol(GraphicPath graphicPath, PdfGraphicsState graphicsState, PdfFillMode fillMode, bool option)
+		internal void FillAndStrokePathEvent(GraphicPath graphicPath, PdfGraphicsState graphicsState, PdfFillMode fillMode, bool option)
 		{
 			// Fill bounds are merged first and stroke bounds second; because union only grows the
 			// box, either order gives the same result.
-			UpdateActivator(graphicPath, graphicsState, fillMode, option);
-			ConnectRegistry(graphicPath,  graphicsState, option);
+			PaintPathEvent(graphicPath, graphicsState, fillMode, option);
+			RenderStrokeEvent(graphicPath,  graphicsState, option);
 		}
 		
 
-		internal void SaveToolbar(GraphicPath graphicPath, PdfGraphicsState graphicsState, PdfFillMode fillMode, bool option)
+		internal void ClipPathEvent(GraphicPath graphicPath, PdfGraphicsState graphicsState, PdfFillMode fillMode, bool option)
 		{
 		}
 
-		internal void JoinProcess()
+		internal void EndPathEvent()
 		{
 		}
 
-		internal void NavigateMemory(GraphicShading shading, PdfGraphicsState graphicsState)
+		internal void PaintShadingEvent(GraphicShading shading, PdfGraphicsState graphicsState)
 		{
 		}
 
-		internal void InsertGroup(GraphicImage pdfImage, PdfGraphicsState graphicsState)
+		internal void RenderImageEvent(GraphicImage pdfImage, PdfGraphicsState graphicsState)
 		{
 			PdfMatrix pdfRectMatrix;
 
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.boundaryBox = BoundingBox.Union(this.boundaryBox, imageBox);
 		}
 
-		internal void AllocateCommand(GraphicImage imageMask, PdfGraphicsState graphicsState)
+		internal void RenderImageMaskEvent(GraphicImage imageMask, PdfGraphicsState graphicsState)
 		{
 			PdfMatrix pdfRectMatrix;
 
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.boundaryBox = BoundingBox.Union(this.boundaryBox, imageBox);
 		}
 
-		internal void DetachDatabase(GraphicImage imageMask, PdfGraphicsState graphicsState)
+		internal void RenderInlineImageEvent(GraphicImage imageMask, PdfGraphicsState graphicsState)
 		{
 			PdfMatrix pdfRectMatrix;
 
@@ -125,23 +125,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.boundaryBox = BoundingBox.Union(this.boundaryBox, imageBox);
 		}
 
-		internal void HideOptions(PdfCosStream stream, PdfGraphicsState graphicsState, bool filter)
+		internal void ExecuteXObjectOperator(PdfCosStream stream, PdfGraphicsState graphicsState, bool filter)
 		{
 		}
 
-		internal void RemoveConfig(PdfCosDictionary alternateDictionary, PdfRenderingGraphicsState previousState, bool filter)
+		internal void SetPatternEvent(PdfCosDictionary alternateDictionary, PdfRenderingGraphicsState previousState, bool filter)
 		{
 		}
 
-		internal void ResolveMemory(PdfRenderingGraphicsState parentState)
+		internal void ProcessTextEvent(PdfRenderingGraphicsState parentState)
 		{
 		}
 
-		internal void SortTextFile(PdfRenderingGraphicsState sourceState)
+		internal void RenderClippingEvent(PdfRenderingGraphicsState sourceState)
 		{
 		}
 
-		internal void FreePlugin(PdfRenderingGraphicsState objectState)
+		internal void RenderFillAndStrokeEvent(PdfRenderingGraphicsState objectState)
 		{
 		}
 	}
