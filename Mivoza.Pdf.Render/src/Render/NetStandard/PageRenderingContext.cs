@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // streams can end early; whatever was drawn so far is still returned.
                     if (isDisposed)
                     {
-                        return contentServices.EnableFunction;
+                        return contentServices.Head;
                     }
 
                     PdfCosStream currentStream = contentsArray[iContent] as PdfCosStream;
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (isDisposed)
             {
-                return contentServices.EnableFunction;
+                return contentServices.Head;
             }
 
             try
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     if (isDisposed)
                     {
-                        return contentServices.EnableFunction;
+                        return contentServices.Head;
                     }
 
                     if (rootSession.Annotations[i].Type == PdfAnnotationType.Widget)
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 this.renderingErrors.Add(error);
             }
 
-            return contentServices.EnableFunction;
+            return contentServices.Head;
         }
 
         private void RenderAnnotation(PdfAnnotation annotation)

@@ -21,31 +21,31 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// The head is a None command with a fresh identity rendering matrix. The tail starts
 			// on it, so the first appended node becomes head.Next.
-			this.variableToken = new PdfRenderNode(PdfRenderCommand.None);
-			this.variableToken.RenderingMatrix = new PdfMatrix();
-			this.rootSession = (this.variableToken);
+			this.head = new PdfRenderNode(PdfRenderCommand.None);
+			this.head.RenderingMatrix = new PdfMatrix();
+			this.tail = (this.head);
 			this.userDataLength = (false);
 		}
 		
 		/// <summary>
 		/// Returns the head node, where a walk of the chain starts.
 		/// </summary>
-		internal PdfRenderNode EnableFunction
+		internal PdfRenderNode Head
 		{
 			get
 			{
-				return this.variableToken;
+				return this.head;
 			}
 		}
 		
 		/// <summary>
 		/// Returns the last node appended, or the head if nothing has been appended.
 		/// </summary>
-		internal PdfRenderNode ClearBookmark
+		internal PdfRenderNode Tail
 		{
 			get
 			{
-				return this.rootSession;
+				return this.tail;
 			}
 		}
 		
@@ -114,8 +114,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.Pattern = variableToken.StrokePattern;
 			pdfRenderNode.BlendMode = variableToken.BlendMode;
 			pdfRenderNode.SoftMask = variableToken.UnregisterActivity;
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -132,8 +132,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.Pattern = variableToken.StrokePattern;
 			pdfRenderNode.BlendMode = variableToken.BlendMode;
 			pdfRenderNode.SoftMask = variableToken.UnregisterActivity;
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -142,8 +142,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.SetBlendMode);
 			pdfRenderNode.CTM = new PdfMatrix(variableToken.CTM);
 			pdfRenderNode.BlendMode = variableToken.BlendMode;
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -196,8 +196,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.StrokeCtx.Phase = 0.0;
 			pdfRenderNode.BlendMode = rootSession.BlendMode;
 			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -233,8 +233,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 				pdfRenderNode.Flags += 2U;
 			}
 			
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -274,8 +274,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 				pdfRenderNode.Flags += (num << 24);
 			}
 			
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -307,8 +307,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.StrokeCtx.Phase = 0.0;
 			pdfRenderNode.BlendMode = rootSession.BlendMode;
 			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -317,8 +317,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// Carries no state; only a fresh rendering matrix is set.
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndClip);
 			pdfRenderNode.RenderingMatrix = new PdfMatrix();
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -338,8 +338,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// 4 is added to whatever flags the node was created with.
 				pdfRenderNode.Flags += 4U;
 			}
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -375,8 +375,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
 			// Marks image-fill nodes with bit value 16. Other bits set at construction are kept.
 			pdfRenderNode.Flags |= 16U;
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -389,8 +389,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.Alpha = rootSession.FillAlpha;
 			pdfRenderNode.BlendMode = rootSession.BlendMode;
 			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -411,8 +411,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.Alpha = rootSession.FillAlpha;
 			pdfRenderNode.BlendMode = rootSession.BlendMode;
 			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -428,8 +428,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.Pattern = rootSession.FillPattern;
 			pdfRenderNode.BlendMode = rootSession.BlendMode;
 			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -439,8 +439,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.DisplayItem = variableToken;
 			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
 			pdfRenderNode.RenderingMatrix = userDataLength;
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -451,8 +451,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.RenderingMatrix = new PdfMatrix();
 			pdfRenderNode.DisplayItem = variableToken;
 			pdfRenderNode.CTM = new PdfMatrix();
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -484,8 +484,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.StrokeCtx.LineWidth = rootSession.LineWidth;
 			pdfRenderNode.StrokeCtx.MiterLimit = rootSession.MiterLimit;
 			pdfRenderNode.Alpha = ((!propStoreMap) ? rootSession.FillAlpha : rootSession.StrokeAlpha);
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -503,8 +503,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 					variableToken
 				};
 				pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
-				this.rootSession.Next = pdfRenderNode;
-				this.rootSession = pdfRenderNode;
+				this.tail.Next = pdfRenderNode;
+				this.tail = pdfRenderNode;
 			}
 		}
 		
@@ -517,8 +517,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 				pdfRenderNode.RenderingMatrix = new PdfMatrix();
 				pdfRenderNode.DisplayItem = variableToken.UnregisterActivity;
 				pdfRenderNode.CTM = new PdfMatrix(variableToken.CTM);
-				this.rootSession.Next = pdfRenderNode;
-				this.rootSession = pdfRenderNode;
+				this.tail.Next = pdfRenderNode;
+				this.tail = pdfRenderNode;
 			}
 		}
 		
@@ -529,8 +529,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.RenderingMatrix = new PdfMatrix();
 			pdfRenderNode.DisplayItem = variableToken.UnregisterActivity;
 			pdfRenderNode.CTM = new PdfMatrix(variableToken.CTM);
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -557,8 +557,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			
 			if (flag)
 			{
-				this.rootSession.Next = pdfRenderNode;
-				this.rootSession = pdfRenderNode;
+				this.tail.Next = pdfRenderNode;
+				this.tail = pdfRenderNode;
 			}
 		}
 		
@@ -588,8 +588,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			
 			if (flag)
 			{
-				this.rootSession.Next = pdfRenderNode;
-				this.rootSession = pdfRenderNode;
+				this.tail.Next = pdfRenderNode;
+				this.tail = pdfRenderNode;
 			}
 		}
 		
@@ -612,8 +612,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.CTM = new PdfMatrix(userDataLength.CTM);
 			pdfRenderNode.Alpha = userDataLength.FillAlpha;
 			pdfRenderNode.BlendMode = userDataLength.BlendMode;
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 			userDataLength.FillAlpha = 1.0;
 			userDataLength.StrokeAlpha = 1.0;
 			userDataLength.BlendMode = PdfBlendMode.Normal;
@@ -631,8 +631,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.CTM = new PdfMatrix();
 			pdfRenderNode.Alpha = variableToken.FillAlpha;
 			pdfRenderNode.BlendMode = variableToken.BlendMode;
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		internal virtual void FormatEditor(PdfRenderingGraphicsState variableToken, PdfMatrix rootSession)
@@ -650,8 +650,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.ColorSpace = variableToken.FillColorSpace;
 			pdfRenderNode.Color = variableToken.FillColor;
 			pdfRenderNode.Alpha = variableToken.FillAlpha;
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -669,8 +669,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.ColorSpace = rootSession.FillColorSpace;
 			pdfRenderNode.Color = rootSession.FillColor;
 			pdfRenderNode.Alpha = rootSession.FillAlpha;
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 			// Always returns 0.
 			return 0;
 		}
@@ -682,19 +682,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.RenderingMatrix = new PdfMatrix();
 			pdfRenderNode.CTM = new PdfMatrix();
 			pdfRenderNode.DisplayItem = variableToken;
-			this.rootSession.Next = pdfRenderNode;
-			this.rootSession = pdfRenderNode;
+			this.tail.Next = pdfRenderNode;
+			this.tail = pdfRenderNode;
 		}
 		
 		/// <summary>
 		/// Head of the chain. The constructor sets it.
 		/// </summary>
-		protected PdfRenderNode variableToken;
+		protected PdfRenderNode head;
 
 		/// <summary>
 		/// Tail of the chain. Every append moves it forward.
 		/// </summary>
-		protected PdfRenderNode rootSession;
+		protected PdfRenderNode tail;
 
 		protected bool userDataLength;
 	}
