@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // Encoding and widths both read the font program, so they are built only after it has
             // loaded.
-            if (font.Program.NavigateMemory == null)
+            if (font.SharedProgram.Program == null)
             {
                
                 return null;
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
 
             // CID fonts get no fallback here; LoadCidFont returns null when no program loaded.
-            if (font.Program == null || font.Program.NavigateMemory == null)
+            if (font.SharedProgram == null || font.SharedProgram.Program == null)
             {
                 if (!isCidFont)
                 {
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 substitution.BatchBuildMenu[key] = font;
             }
 
-            font.Program = substitution.BatchBuildMenu[key].Program;
+            font.SharedProgram = substitution.BatchBuildMenu[key].SharedProgram;
             // A substituted font never counts as embedded, even when the PDF embeds one; this
             // changes how BuildEncoding picks glyph names.
             font.IsEmbedded = false;
@@ -215,11 +215,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             font.IsEmbedded = false;
 
-            font.Program = SharedFontProgram.PublishDevice(null, "", fontName, 0, true, false, useBuiltInEncoding);
+            font.SharedProgram = SharedFontProgram.Load(null, "", fontName, 0, true, false, useBuiltInEncoding);
 
-            if (font.Program.NavigateMemory != null)
+            if (font.SharedProgram.Program != null)
             {
-                font.Flags = font.Program.NavigateMemory.PrintAddin;
+                font.Flags = font.SharedProgram.Program.PrintAddin;
             }
         }
 
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             font.IsEmbedded = false;
 
-            font.Program = SharedFontProgram.PublishDevice(null, subtype, fontName, 0, true, isCidFont, false);
+            font.SharedProgram = SharedFontProgram.Load(null, subtype, fontName, 0, true, isCidFont, false);
         }
 
         /// <summary>
@@ -251,11 +251,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         
             font.IsEmbedded = isEmbedded;
 
-            font.Program = SharedFontProgram.PublishDevice(fontStream, subtype, fontName, 0, true, isCidFont, false);
+            font.SharedProgram = SharedFontProgram.Load(fontStream, subtype, fontName, 0, true, isCidFont, false);
 
             fontStream.Position = position;
             
-            return font.Program != null;
+            return font.SharedProgram != null;
         }
 
         /// <summary>
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         private static void BuildEncoding(RenderFont font, PdfCosDictionary fontDictionary)
         {
-            var fontProgram = font.Program.NavigateMemory;
+            var fontProgram = font.SharedProgram.Program;
 
             var index = 0;
 
@@ -402,19 +402,19 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
                 else
                 {
-                    if (font.IsEmbedded && font.Program.NavigateMemory.ConnectTreeNode == FontProgramKind.rootSession)
+                    if (font.IsEmbedded && font.SharedProgram.Program.ConnectTreeNode == FontProgramKind.rootSession)
                     {
-                        glyphNames = (font.Program.NavigateMemory as Type1FontProgram).SelectDisk;
+                        glyphNames = (font.SharedProgram.Program as Type1FontProgram).SelectDisk;
                     }
                     else if (!font.IsEmbedded && !isSymbolic)
                     {
                         glyphNames = EncodingGlyphNames.JoinProcess("/StandardEncoding");
                     }
-                    else if (font.Program.NavigateMemory.SortFile == "Symbol")
+                    else if (font.SharedProgram.Program.SortFile == "Symbol")
                     {
                         glyphNames = EncodingGlyphNames.JoinProcess("/Symbol");
                     }
-                    else if (font.Program.NavigateMemory.SortFile == "ZapfDingbats")
+                    else if (font.SharedProgram.Program.SortFile == "ZapfDingbats")
                     {
                         glyphNames = EncodingGlyphNames.JoinProcess("/ZapfDingbats");
                     }
@@ -653,7 +653,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     baseFont = "/Helvetica";
                 }
 
-                font.Widths = StandardFontProgram.SelectSelection(baseFont, font.Program.NavigateMemory.SelectDisk);
+                font.Widths = StandardFontProgram.SelectSelection(baseFont, font.SharedProgram.Program.SelectDisk);
             }
         }
 
@@ -730,7 +730,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             
             LoadFontDescriptor(font, descriptor, cidFont.GetKeyValueAsString(PdfNames.BaseFont, ""), subtype, true, substitution);
 
-            var fontProgram = font.Program.NavigateMemory;
+            var fontProgram = font.SharedProgram.Program;
            
             if (fontProgram == null)
             {
@@ -920,9 +920,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <returns></returns>
         internal static RenderFont InsertGroup(PdfCosDictionary fontDictionary)
         {
-            var font = new RenderFont { Program = SharedFontProgram.PublishDevice(null, "/Type3", "", 0, false, false, false) };
+            var font = new RenderFont { SharedProgram = SharedFontProgram.Load(null, "/Type3", "", 0, false, false, false) };
 
-            var type3Font = font.Program.NavigateMemory as Type3FontProgram;
+            var type3Font = font.SharedProgram.Program as Type3FontProgram;
 
             var fontMatrix = fontDictionary[PdfNames.FontMatrix] as PdfCosArray;
           

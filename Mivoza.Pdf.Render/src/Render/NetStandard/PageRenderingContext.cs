@@ -985,7 +985,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             PdfMatrix ctm = new PdfMatrix(graphicsState.CTM);
             ctm.Multiply(resultingMatrix, true);
 
-            if (graphicsState.ReduceTextFile.Program.NavigateMemory.ConnectTreeNode == FontProgramKind.generatorAvailable)
+            if (graphicsState.ReduceTextFile.SharedProgram.Program.ConnectTreeNode == FontProgramKind.generatorAvailable)
             {
                 RenderGlyphProcedures(graphicsState);
             }
@@ -1072,7 +1072,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             PdfMatrix initialCtm = new PdfMatrix(graphicsState.CTM);
             PdfMatrix textMatrix = null;
 
-            Type3FontProgram vectorFontGlyph = graphicsState.ReduceTextFile.Program.NavigateMemory as Type3FontProgram;
+            Type3FontProgram vectorFontGlyph = graphicsState.ReduceTextFile.SharedProgram.Program as Type3FontProgram;
 
             // A Type 3 font without its own Resources borrows the page resources so that its glyph
             // procedures can still resolve named objects.

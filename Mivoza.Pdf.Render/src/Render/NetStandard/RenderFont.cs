@@ -3,7 +3,7 @@ using Mivoza.Pdf.Rendering.Core.Fonts;
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	/// A font as the renderer uses it: the font program (Program), the descriptor
+	/// A font as the renderer uses it: the shared font program (SharedProgram), the descriptor
 	/// metrics, the code-to-CID CMap (EncodingCMap), the code-to-glyph table (GlyphIds) and the
 	/// widths (Widths as first, last, width triples; DefaultWidth the default triple).
 	/// FontFactory fills it from the PDF font dictionary.
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// The loaded font program.
 		/// </summary>
-		internal SharedFontProgram Program { get; set; }
+		internal SharedFontProgram SharedProgram { get; set; }
 
 		/// <summary>
 		/// Descriptor /Flags (bit value 4: symbolic).
@@ -105,12 +105,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 				return (cid >= 0 && cid < this.GlyphIds.Length) ? this.GlyphIds[cid] : 0;
 			}
 
-			if (this.UnicodeCMap != null && this.Program != null && this.Program.NavigateMemory != null)
+			if (this.UnicodeCMap != null && this.SharedProgram != null && this.SharedProgram.Program != null)
 			{
 				int[] unicode = new int[8];
 				if (this.UnicodeCMap.Map(cid, unicode) > 0)
 				{
-					return this.Program.NavigateMemory.RebuildMenu(unicode[0]);
+					return this.SharedProgram.Program.RebuildMenu(unicode[0]);
 				}
 				return 0;
 			}

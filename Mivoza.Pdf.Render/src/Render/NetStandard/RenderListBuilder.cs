@@ -643,7 +643,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// Holds three values taken from the state. Their order must match what the reader of
 			// this command expects.
 			object[] displayItems = new object[3];
-			displayItems[0] = variableToken.ReduceTextFile.Program.NavigateMemory;
+			displayItems[0] = variableToken.ReduceTextFile.SharedProgram.Program;
 			displayItems[1] = variableToken.UpdateWindow;
 			displayItems[2] = variableToken.FormatTemplate;
 			pdfRenderNode.DisplayItem = displayItems;
