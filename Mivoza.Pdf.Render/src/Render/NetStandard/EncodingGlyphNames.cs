@@ -60,10 +60,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 					case "/ZapfDingbats":
 						StandardFontProgram program = new StandardFontProgram();
 						program.AttachCommand(encodingName);
-						names = (string[])program.SelectDisk.Clone();
+						names = (string[])program.GlyphNames.Clone();
 						break;
 					case "/StandardEncoding":
-						names = (string[])new Type1FontProgram().SelectDisk.Clone();
+						names = (string[])new Type1FontProgram().GlyphNames.Clone();
 						break;
 					default:
 						names = Table("/StandardEncoding");

@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 encodingTable = fontProgram.FreeStore[0];
             }
 
-            var fontKind = fontProgram.ConnectTreeNode;
+            var fontKind = fontProgram.Kind;
 
             if (fontProgram.FreeStore != null)
             {
@@ -402,9 +402,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
                 else
                 {
-                    if (font.IsEmbedded && font.SharedProgram.Program.ConnectTreeNode == FontProgramKind.rootSession)
+                    if (font.IsEmbedded && font.SharedProgram.Program.Kind == FontProgramKind.rootSession)
                     {
-                        glyphNames = (font.SharedProgram.Program as Type1FontProgram).SelectDisk;
+                        glyphNames = (font.SharedProgram.Program as Type1FontProgram).GlyphNames;
                     }
                     else if (!font.IsEmbedded && !isSymbolic)
                     {
@@ -423,13 +423,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // This is set before the lookups below so the program resolves codes against these
             // names.
-            fontProgram.SelectDisk = glyphNames;
+            fontProgram.GlyphNames = glyphNames;
 
             index = 0;
 
             for (; index < 256; index++)
             {
-                glyphIds[index] = (ushort)fontProgram.RebuildMenu(index);
+                glyphIds[index] = (ushort)fontProgram.GetGlyphId(index);
             }
 
             var subtype = fontDictionary.GetKeyValueAsString(PdfNames.Subtype, "");
@@ -511,7 +511,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             }
                             else
                             {
-                                glyphIds[index] = (ushort)fontProgram.RebuildMenu(unicode);
+                                glyphIds[index] = (ushort)fontProgram.GetGlyphId(unicode);
                             }
                         }
                     }
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             }
                             else
                             {
-                                glyphIds[index] = (ushort)fontProgram.RebuildMenu(code);
+                                glyphIds[index] = (ushort)fontProgram.GetGlyphId(code);
                             }
                         }
                     }
@@ -552,7 +552,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             // When the name lookup fails, the raw code is used against the cmap.
                             if (glyphIds[index] == 0)
                             {
-                                 glyphIds[index] = (ushort)fontProgram.RebuildMenu(index);
+                                 glyphIds[index] = (ushort)fontProgram.GetGlyphId(index);
                             }
                         }
                     }
@@ -567,11 +567,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 if (glyphIds[index] != 0 && glyphNames[index] == null)
                 {
-                    if (fontProgram.SelectDisk != null)
+                    if (fontProgram.GlyphNames != null)
                     {
-                        if (fontProgram.SelectDisk[index] != null)
+                        if (fontProgram.GlyphNames[index] != null)
                         {
-                            glyphNames[index] = fontProgram.SelectDisk[index];
+                            glyphNames[index] = fontProgram.GlyphNames[index];
                             continue;
                         }
                     }
@@ -580,7 +580,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            fontProgram.SelectDisk = glyphNames;
+            fontProgram.GlyphNames = glyphNames;
 
             font.GlyphIds = glyphIds;
 
@@ -653,7 +653,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     baseFont = "/Helvetica";
                 }
 
-                font.Widths = StandardFontProgram.SelectSelection(baseFont, font.SharedProgram.Program.SelectDisk);
+                font.Widths = StandardFontProgram.SelectSelection(baseFont, font.SharedProgram.Program.GlyphNames);
             }
         }
 
@@ -738,7 +738,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 return null;
             }
 
-            var fontKind = fontProgram.ConnectTreeNode;
+            var fontKind = fontProgram.Kind;
 
             var cidToGidMap = cidFont[PdfNames.CIDToGIDMap] as PdfCosStream;
             

@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		protected short activeUrl;
 
 		/// <summary>
-		/// Cache from glyph code to glyph definition, filled by ResolveDisk.
+		/// Cache from glyph code to glyph definition, filled by GetGlyph.
 		/// </summary>
 		private System.Collections.Generic.Dictionary<int, GlyphDefinition> childHandler;
 
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal FontProgramKind ConnectTreeNode
+		internal FontProgramKind Kind
 		{
 			get
 			{
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Доступ к именам глифов.
 		/// </summary>
-		internal virtual string[] SelectDisk
+		internal virtual string[] GlyphNames
 		{
 			get
 			{
@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <param name="excludeSystemFont">Не использовать системный шрифт.</param>
 		/// <param name="useSystemFonts">Разрешить использование системного шрифта.</param>
 		/// <returns>Обработчик шрифта.</returns>
-		internal static FontProgram OpenMenuItem(System.IO.Stream fontStream, string subType, string fontName, int fontIndex, bool excludeSystemFont, bool useSystemFonts)
+		internal static FontProgram Open(System.IO.Stream fontStream, string subType, string fontName, int fontIndex, bool excludeSystemFont, bool useSystemFonts)
 		{
 			FontProgram helper = null;
 
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		/// <param name="charCode">Код символа.</param>
 		/// <returns>Идентификатор глифа или 0.</returns>
-		internal int RebuildMenu(int charCode)
+		internal int GetGlyphId(int charCode)
 		{
 			int lastItem = NavigateMenu(charCode);
 
@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <param name="glyphCode">Код глифа.</param>
 		/// <param name="formStream">Поток, сохраняемый для дальнейшего доступа.</param>
 		/// <returns>Информация о глифе.</returns>
-		internal GlyphDefinition ResolveDisk(int glyphCode, RenderFont formStream)
+		internal GlyphDefinition GetGlyph(int glyphCode, RenderFont formStream)
 		{
 			firstUri = formStream;
 			// Glyphs are cached by glyph code for the life of this object, so each outline is

@@ -985,7 +985,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             PdfMatrix ctm = new PdfMatrix(graphicsState.CTM);
             ctm.Multiply(resultingMatrix, true);
 
-            if (graphicsState.ReduceTextFile.SharedProgram.Program.ConnectTreeNode == FontProgramKind.generatorAvailable)
+            if (graphicsState.ReduceTextFile.SharedProgram.Program.Kind == FontProgramKind.generatorAvailable)
             {
                 RenderGlyphProcedures(graphicsState);
             }

@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				int[] unicode = new int[8];
 				if (this.UnicodeCMap.Map(cid, unicode) > 0)
 				{
-					return this.SharedProgram.Program.RebuildMenu(unicode[0]);
+					return this.SharedProgram.Program.GetGlyphId(unicode[0]);
 				}
 				return 0;
 			}

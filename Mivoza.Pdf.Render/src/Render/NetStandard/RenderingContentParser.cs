@@ -1456,13 +1456,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			double glyphAdvance = categoryEnabled[2]*0.001;
 
-			if (graphicsState.ReduceTextFile.SharedProgram.Program.ConnectTreeNode != FontProgramKind.generatorAvailable)
+			if (graphicsState.ReduceTextFile.SharedProgram.Program.Kind != FontProgramKind.generatorAvailable)
 			{
 				// A space (code 32) that maps to glyph 0 under WinAnsiEncoding gets no outline, so
 				// it only advances the pen.
 				if (cid != 32 || glyphIndex != 0 || graphicsState.ReduceTextFile.EncodingCMap.Name != "/WinAnsiEncoding")
 				{
-					GlyphDefinition definition = graphicsState.ReduceTextFile.SharedProgram.Program.ResolveDisk(glyphIndex, graphicsState.ReduceTextFile);
+					GlyphDefinition definition = graphicsState.ReduceTextFile.SharedProgram.Program.GetGlyph(glyphIndex, graphicsState.ReduceTextFile);
 					glyphSpec.VectorGlyph = definition;
 				}
 			}

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			SharedFontProgram program = new SharedFontProgram();
 			try
 			{
-				program.Program = FontProgram.OpenMenuItem(fontStream, subType, fontName, fontIndex, isCidFont, useSystemFonts);
+				program.Program = FontProgram.Open(fontStream, subType, fontName, fontIndex, isCidFont, useSystemFonts);
 			}
 			catch (Exception)
 			{

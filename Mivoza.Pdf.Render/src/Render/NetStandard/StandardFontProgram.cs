@@ -70,14 +70,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 			}
 
-			this.windowLength = (string[])base.SelectDisk.Clone();
+			this.windowLength = (string[])base.GlyphNames.Clone();
 		}
 
 		/// <summary>
 		/// Glyph names by code: those of the encoding the PDF gives the font once set, before
 		/// that the substitute program's built-in encoding.
 		/// </summary>
-		internal override string[] SelectDisk
+		internal override string[] GlyphNames
 		{
 			get { return this.windowLength; }
 		}

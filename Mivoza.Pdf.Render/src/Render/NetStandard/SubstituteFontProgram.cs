@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal FontProgramKind DetachDevice
 		{
-			get { return this.ConnectTreeNode; }
+			get { return this.Kind; }
 		}
 	}
 }

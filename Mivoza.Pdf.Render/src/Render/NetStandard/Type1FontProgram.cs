@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.generatorLength[251] = "germandbls";
         }
 
-        internal override string[] SelectDisk
+        internal override string[] GlyphNames
         {
             get
             {
