@@ -1,17 +1,17 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	/// PaneHelper.cs
+	/// CommandDistanceVertex.cs
 	/// </summary>
 	/// <exclude />
-	internal class PaneHelper : DockingPaneConverter
+	internal class CommandDistanceVertex : DistanceVertex
 	{
 		#region Constructors
 
 		/// <summary>
 		/// A point that also carries an int, ah.
 		/// </summary>
-		internal PaneHelper(double x, double y, int ah) : base(x, y)
+		internal CommandDistanceVertex(double x, double y, int ah) : base(x, y)
 		{
 			this.ah = ah;
 		}

@@ -3,16 +3,16 @@ using System.Collections.Generic;
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	/// AssemblySettings.cs
+	/// VertexSequence.cs
 	/// </summary>
 	/// <exclude />
-	internal class AssemblySettings
+	internal class VertexSequence
 	{
 		#region Constructors
 
-		internal AssemblySettings()
+		internal VertexSequence()
 		{
-			rlist = new List<DockingPaneConverter>();
+			rlist = new List<DistanceVertex>();
 		}
 
 		#endregion
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Before appending v, the previous last point is dropped if it coincides with the one
 		/// before it. v itself is not compared.
 		/// </summary>
-		internal void DisconnectSelection(DockingPaneConverter v)
+		internal void DisconnectSelection(DistanceVertex v)
 		{
 			int n = rlist.Count;
 			if (n > 1)
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Overwrites the last point, or adds v if the list is empty.
 		/// </summary>
-		internal void BatchBuildMenu(DockingPaneConverter v)
+		internal void BatchBuildMenu(DistanceVertex v)
 		{
 			if (rlist.Count > 0)
 				rlist[rlist.Count - 1] = v;
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		#region Instance Data
 
-		internal List<DockingPaneConverter> rlist;
+		internal List<DistanceVertex> rlist;
 
 		#endregion
 	}

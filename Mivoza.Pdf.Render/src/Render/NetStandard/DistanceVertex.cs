@@ -3,14 +3,14 @@ using System;
 namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
-	/// DockingPaneConverter.cs
+	/// DistanceVertex.cs
 	/// </summary>
 	/// <exclude />
-	internal class DockingPaneConverter
+	internal class DistanceVertex
 	{
 		#region Constructors
 
-		internal DockingPaneConverter(double x, double y)
+		internal DistanceVertex(double x, double y)
 		{
 			px = x;
 			py = y;
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Stores the distance to e on this instance and reports whether the points differ by more
 		/// than squashed. Coincident points return false.
 		/// </summary>
-		internal bool DisposeSymbol(DockingPaneConverter e)
+		internal bool DisposeSymbol(DistanceVertex e)
 		{
 			var x = e.px - px;
 			var y = e.py - py;
