@@ -630,7 +630,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Draws the picture through the given matrix, clipped to the given box, using the mask
         /// colour (if any) and opacity.
         /// </summary>
-        internal static void ListDevice (GraphicImage variableToken, PdfRenderingSurface rootSession, BoundingBox userDataLength, PdfMatrix propStoreMap, byte[] generatorAvailable, int captionHandle, int urlHandle) {
+        internal static void Draw (GraphicImage variableToken, PdfRenderingSurface rootSession, BoundingBox userDataLength, PdfMatrix propStoreMap, byte[] generatorAvailable, int captionHandle, int urlHandle) {
             // When the test passes, the matrix is rounded outward on its scale terms and its
             // translation is floored, so the picture lands on whole pixels without a gap or a
             // one-pixel shrink.

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// resize to the given width and height; returns null when no path applies or resampling
 		/// fails.
 		/// </summary>
-		internal static PdfRenderingSurface ToggleToolbox(PdfRenderingSurface source,
+		internal static PdfRenderingSurface Resample(PdfRenderingSurface source,
 			Mivoza.Pdf.Graphics.PdfMatrix matrix, int offsetX, int offsetY, int width,
 			int height, bool flag)
 		{
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (!m22Zero)
 				{
-					result = DisconnectSelection(source, matrix.TX, matrix.TY, matrix.M11, matrix.M22,
+					result = ResampleSpan(source, matrix.TX, matrix.TY, matrix.M11, matrix.M22,
 						flag);
 					if (result == null) return null;
 					matrix.M11 = result.Width;
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// TX and M21, and the results are written back swapped the same way.
 			if (m11Zero & !m12Zero & !m21Zero & m22Zero)
 			{
-				result = DisconnectSelection(source, matrix.TY, matrix.TX, matrix.M12, matrix.M21,
+				result = ResampleSpan(source, matrix.TY, matrix.TX, matrix.M12, matrix.M21,
 					flag);
 				if (result == null) return null;
 				matrix.M12 = result.Width;
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// placed at the origin.
 			if (width > 0 && height > 0)
 			{
-				result = DisconnectSelection(source, 0, 0, width, height, flag);
+				result = ResampleSpan(source, 0, 0, width, height, flag);
 				return result;
 			}
 
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Resamples the source into a surface covering whole pixels of the span from (x, y) of
 		/// size width by height; a negative size mirrors that axis.
 		/// </summary>
-		internal static PdfRenderingSurface DisconnectSelection(PdfRenderingSurface source, double x,
+		internal static PdfRenderingSurface ResampleSpan(PdfRenderingSurface source, double x,
 			double y, double width, double height, bool flag)
 		{
 			ResampleFilter filter = ResampleFilter.HermiteFilter;

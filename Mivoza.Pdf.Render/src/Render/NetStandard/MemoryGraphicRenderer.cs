@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 			}
 
-			MeshShadingPainter.NavigateMemory(shading, renderingMatrix, shadingSurface, shadingBBox);
+			MeshShadingPainter.Paint(shading, renderingMatrix, shadingSurface, shadingBBox);
 			if (node.Alpha < 1)
 				SurfaceCompositor.ToggleToolbox(this.currentSurface, shadingSurface, (int)(node.Alpha * 255), colorBuffer);
 
@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double[] imageBBox = renderingMatrix.TransformRectangle(0, 0, 1, 1);
 
 			BeginGroup(imageBBox, node.SoftMask, node.BlendMode);
-			ImageDrawer.ListDevice(img, this.currentSurface, clipBounds, imageMatrix, null, 0, (int)(node.Alpha * 255.0));
+			ImageDrawer.Draw(img, this.currentSurface, clipBounds, imageMatrix, null, 0, (int)(node.Alpha * 255.0));
 			EndGroup(node.SoftMask, node.BlendMode);
 		}
 
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			savedState.ClipMask = new SingleChannelRenderingSurface(clipBBox.X1, clipBBox.Y1, clipBBox.X2 - clipBBox.X1, clipBBox.Y2 - clipBBox.Y1);
 			PdfRenderingSurface devCtx = this.currentSurface.CreateCompatibleSurface(clipBBox.X1, clipBBox.Y1, clipBBox.X2 - clipBBox.X1, clipBBox.Y2 - clipBBox.Y1);
 			// The mask image is written at full alpha into the coverage surface.
-			ImageDrawer.ListDevice(imgMask, savedState.ClipMask, savedState.ClipMask.Bounds, imageMatrix, null, 0, 0xff);
+			ImageDrawer.Draw(imgMask, savedState.ClipMask, savedState.ClipMask.Bounds, imageMatrix, null, 0, 0xff);
 
 			savedState.ClipBounds = this.clipBounds;
 			savedState.PreviousSurface = this.currentSurface;
@@ -558,7 +558,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				this.colorBuffer[1] = (byte)(node.Alpha * 255);
 			}
 
-			ImageDrawer.ListDevice(img, this.currentSurface, currentSurface.Bounds, imageMatrix, this.colorBuffer, 0, (int)(node.Alpha * 255.0));
+			ImageDrawer.Draw(img, this.currentSurface, currentSurface.Bounds, imageMatrix, this.colorBuffer, 0, (int)(node.Alpha * 255.0));
 			EndGroup(node.SoftMask, node.BlendMode);
 		}
 
@@ -592,7 +592,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				this.colorBuffer[1] = (byte)(renderNode.Alpha * 255);
 			}
 
-			ImageDrawer.ListDevice(inlineImage, this.currentSurface, this.currentSurface.Bounds, transform, this.colorBuffer, 0, (int)(renderNode.Alpha * 255.0));
+			ImageDrawer.Draw(inlineImage, this.currentSurface, this.currentSurface.Bounds, transform, this.colorBuffer, 0, (int)(renderNode.Alpha * 255.0));
 			EndGroup(renderNode.SoftMask, renderNode.BlendMode);
 		}
 

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private const int ClipOutToIn = 2;
 
         private const int ClipInToOut = 3;
-        internal static T[][] JoinProcess<T>(int rows, int columns)
+        internal static T[][] NewGrid<T>(int rows, int columns)
         {
             T[][] result = new T[rows][];
             for (int rowIt = 0; rowIt < rows; rowIt++)
@@ -32,14 +32,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             return result;
         }
-        internal static void NavigateMemory(GraphicShading shading, PdfMatrix transform, PdfRenderingSurface targetSurface, BoundingBox bounds)
+        internal static void Paint(GraphicShading shading, PdfMatrix transform, PdfRenderingSurface targetSurface, BoundingBox bounds)
         {
 
             int i, j;
 
             PdfRenderingSurface patternSurface = null;
             PdfRenderingSurface surface = null;
-            byte[][] functionLut = JoinProcess<byte>(256, 32);
+            byte[][] functionLut = NewGrid<byte>(256, 32);
             double[] components = new double[32];
             byte[] receiver = new byte[16384];
 
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private static void DrawTriangleMesh(GraphicShading shading, PdfMatrix matrix, PdfRenderingSurface surface, BoundingBox bounds, byte[] buffer)
         {
 
-            double[][] data = JoinProcess<double>(3, MaxComponents);
+            double[][] data = NewGrid<double>(3, MaxComponents);
             PdfPoint point = new PdfPoint();//Optimisation
             int index = 0;
             int triangleCount;
@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private static void FillQuad(PdfRenderingSurface surface, PdfPoint p0, PdfPoint p1, PdfPoint p2, PdfPoint p3, double value0, double value1, double value2, double value3, int dim, BoundingBox bounds, byte[] buffer)
         {
 
-            double[][] data = JoinProcess<double>(4, 3);//0 = p0, 1 = p1, 2 = p2, 3 = p3
+            double[][] data = NewGrid<double>(4, 3);//0 = p0, 1 = p1, 2 = p2, 3 = p3
 
             data[0][0] = p0.X;
             data[0][1] = p0.Y;
@@ -329,18 +329,18 @@ namespace Mivoza.Pdf.Render.NetStandard
         private static void FillTriangle(PdfRenderingSurface surface, double[] vertex0, double[] vertex1, double[] vertex2, int dim, BoundingBox bounds, byte[] buffer)
         {
 
-            double[][] step1 = JoinProcess<double>(7, MaxComponents);
-            double[][] step2 = JoinProcess<double>(7, MaxComponents);
+            double[][] step1 = NewGrid<double>(7, MaxComponents);
+            double[][] step2 = NewGrid<double>(7, MaxComponents);
 
             double left = bounds.X1;
             double top = bounds.Y1;
             double right = bounds.X2;
             double bottom = bounds.Y2;
 
-            int[][] coordinates = JoinProcess<int>(7, MaxComponents);
+            int[][] coordinates = NewGrid<int>(7, MaxComponents);
 
-            int[][] incoord = JoinProcess<int>(2, MaxComponents);
-            int[][] outcoord = JoinProcess<int>(2, MaxComponents);
+            int[][] incoord = NewGrid<int>(2, MaxComponents);
+            int[][] outcoord = NewGrid<int>(2, MaxComponents);
 
             int minIndex;
             int outpos = 0;

@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Rendering.Core
         [EditorBrowsable(EditorBrowsableState.Never)]
         public GraphicImage TransformImage(PdfMatrix m, int x, int y, int dx, int dy)
         {
-            GraphicImage img = new GraphicImage(ImageResampler.ToggleToolbox(mImage, m, x, y, dx, dy, true));
+            GraphicImage img = new GraphicImage(ImageResampler.Resample(mImage, m, x, y, dx, dy, true));
             img.Interpolate = mInterpolate;
             return img;
         }
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Rendering.Core
         public GraphicImage ScaleImage(double x, double y, double w, double h)
         {
             // As with TransformImage, only Interpolate is carried over from this instance.
-            GraphicImage img = new GraphicImage(ImageResampler.DisconnectSelection(mImage, x, y, w, h, true));
+            GraphicImage img = new GraphicImage(ImageResampler.ResampleSpan(mImage, x, y, w, h, true));
             img.Interpolate = mInterpolate;
             return img;
         }

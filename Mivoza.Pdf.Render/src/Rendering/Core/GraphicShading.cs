@@ -704,7 +704,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		{
 			bool hasNext;
 			bool isInit = false;
-			double[][] editors = MeshShadingPainter.JoinProcess<double>(4, userDataLength);
+			double[][] editors = MeshShadingPainter.NewGrid<double>(4, userDataLength);
 			int term, index, i;
 			PatchControlPoint[] prev = new PatchControlPoint[3 * 4];
 
@@ -733,7 +733,7 @@ namespace Mivoza.Pdf.Rendering.Core
 				args[i] = new PatchControlPoint();
 			}
 
-			double[][] item = MeshShadingPainter.JoinProcess<double>(4, userDataLength);
+			double[][] item = MeshShadingPainter.NewGrid<double>(4, userDataLength);
 
 			while (!stream.NoMoreData)
 			{
@@ -830,7 +830,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		{
 			bool hasNext;
 			bool isInit = false;
-			double[][] editors = MeshShadingPainter.JoinProcess<double>(4, userDataLength);
+			double[][] editors = MeshShadingPainter.NewGrid<double>(4, userDataLength);
 			int term, index, i;
 			PatchControlPoint[] prev = new PatchControlPoint[4 * 4];
 
@@ -859,7 +859,7 @@ namespace Mivoza.Pdf.Rendering.Core
 				args[i] = new PatchControlPoint();
 			}
 
-			double[][] item = MeshShadingPainter.JoinProcess<double>(4, userDataLength);
+			double[][] item = MeshShadingPainter.NewGrid<double>(4, userDataLength);
 
 			while (!stream.NoMoreData)
 			{
