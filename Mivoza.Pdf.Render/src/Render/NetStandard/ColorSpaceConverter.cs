@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Selects a converter by source and target colour space; pairs without a direct routine go
 		/// through the RGB path in DisconnectSelection.
 		/// </summary>
-		internal static PdfRenderingSurface ToggleToolbox(PdfRenderingSurface variableToken, Int32 rootSession, Int32 userDataLength, PdfColorSpace propStoreMap)
+		internal static PdfRenderingSurface ConvertSurface(PdfRenderingSurface variableToken, Int32 rootSession, Int32 userDataLength, PdfColorSpace propStoreMap)
 		{
 			PdfRenderingSurface result = null;
 			// Separation is treated like gray: both are read as one colour byte plus one alpha
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				variableToken.GetSpan(0, loop, rootSession, inBuffer, 0);
 				for (Int32 loop1 = 0; loop1 < rootSession; loop1++)
 				{
-					outBuffer[2 * loop1 + 0] = AllocateCommand(inBuffer, 4 * loop1);
+					outBuffer[2 * loop1 + 0] = RgbToGray(inBuffer, 4 * loop1);
 					outBuffer[2 * loop1 + 1] = inBuffer[4 * loop1 + 3];
 				}
 				surfaceVariable.SetSpan(0, loop, rootSession, outBuffer, 0);
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return surfaceVariable;
 		}
 
-		internal static void InsertGroup(PdfColorSpace variableToken, Double[] rootSession, Int32 userDataLength, PdfColorSpace propStoreMap, Double[] generatorAvailable, Int32 captionHandle)
+		internal static void ConvertColor(PdfColorSpace variableToken, Double[] rootSession, Int32 userDataLength, PdfColorSpace propStoreMap, Double[] generatorAvailable, Int32 captionHandle)
 		{
 			if (propStoreMap.Type == PdfColorSpaceType.Rgb)
 			{
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				Byte[] rgb = new Byte[3];
 				variableToken.ConvertToRgb(rootSession, userDataLength, rgb, 0);
 
-				Byte gray = AllocateCommand(rgb, 0);
+				Byte gray = RgbToGray(rgb, 0);
 				generatorAvailable[captionHandle] = gray / 255d;
 			}
 			else
@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal static Byte AllocateCommand(Byte[] variableToken, Int32 rootSession)
+		internal static Byte RgbToGray(Byte[] variableToken, Int32 rootSession)
 		{
 			// Integer luma approximation: weights 77+150+28 sum to 255, each channel is biased by
 			// one and the total shifted right by 8, so white (255,255,255) gives 65280>>8 = 255

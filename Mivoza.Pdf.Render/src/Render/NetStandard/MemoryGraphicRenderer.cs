@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				colorBuffer[3] = (byte)(node.Alpha * 255);
 				if (this.currentSurface.Type == PdfRenderingSurfaceType.Gray8 || this.currentSurface.BuildControl == 2)
 				{
-					colorBuffer[0] = ColorSpaceConverter.AllocateCommand(colorBuffer, 0);
+					colorBuffer[0] = ColorSpaceConverter.RgbToGray(colorBuffer, 0);
 					colorBuffer[1] = (byte)(node.Alpha * 255);
 				}
 
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				colorBuffer[3] = (byte)(node.Alpha * 255);
 				if (currentSurface.Type == PdfRenderingSurfaceType.Gray8 || currentSurface.BuildControl == 2)
 				{
-					colorBuffer[0] = ColorSpaceConverter.AllocateCommand(colorBuffer, 0);
+					colorBuffer[0] = ColorSpaceConverter.RgbToGray(colorBuffer, 0);
 					colorBuffer[1] = (byte)(node.Alpha * 255);
 				}
 
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				colorBuffer[3] = 255;
 				if (shadingSurface.Type == PdfRenderingSurfaceType.Gray8 || shadingSurface.BuildControl == 2)
 				{
-					colorBuffer[0] = ColorSpaceConverter.AllocateCommand(colorBuffer, 0);
+					colorBuffer[0] = ColorSpaceConverter.RgbToGray(colorBuffer, 0);
 					colorBuffer[1] = 255;
 				}
 				for (int y = this.clipBounds.Y1; y < this.clipBounds.Y2; y++)
@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.colorBuffer[3] = (byte)(node.Alpha * 255);
 			if (this.currentSurface.Type == PdfRenderingSurfaceType.Gray8 || this.currentSurface.ColorSpace.Type == PdfColorSpaceType.ImageMask)
 			{
-				this.colorBuffer[0] = ColorSpaceConverter.AllocateCommand(this.colorBuffer, 0);
+				this.colorBuffer[0] = ColorSpaceConverter.RgbToGray(this.colorBuffer, 0);
 				this.colorBuffer[1] = (byte)(node.Alpha * 255);
 			}
 
@@ -588,7 +588,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.colorBuffer[3] = (byte)(renderNode.Alpha * 255);
 			if (this.currentSurface.Type == PdfRenderingSurfaceType.Gray8 || this.currentSurface.ColorSpace.Type == PdfColorSpaceType.ImageMask)
 			{
-				this.colorBuffer[0] = ColorSpaceConverter.AllocateCommand(this.colorBuffer, 0);
+				this.colorBuffer[0] = ColorSpaceConverter.RgbToGray(this.colorBuffer, 0);
 				this.colorBuffer[1] = (byte)(renderNode.Alpha * 255);
 			}
 
@@ -767,7 +767,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (renderingColorSpace == null)
 					renderingColorSpace = new PdfGrayColorSpace();
 				double[] backdropColor = new double[1];
-				ColorSpaceConverter.InsertGroup(renderingColorSpace, softMask.BackdropColor, 0, new PdfGrayColorSpace(), backdropColor, 0);
+				ColorSpaceConverter.ConvertColor(renderingColorSpace, softMask.BackdropColor, 0, new PdfGrayColorSpace(), backdropColor, 0);
 				// Luminosity masks start from the backdrop colour converted to gray, rounded to
 				// 0..255. For example, 0.5 gives 128.
 				maskSurface.Clear((int)(backdropColor[0] * 255.0 + 0.5));
@@ -978,7 +978,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				this.colorBuffer[3] = (byte)(node.Alpha * 255);
 				if (this.currentSurface.Type == PdfRenderingSurfaceType.Gray8)
 				{
-					this.colorBuffer[0] = ColorSpaceConverter.AllocateCommand(this.colorBuffer, 0);
+					this.colorBuffer[0] = ColorSpaceConverter.RgbToGray(this.colorBuffer, 0);
 					this.colorBuffer[1] = (byte)(node.Alpha * 255);
 				}
 

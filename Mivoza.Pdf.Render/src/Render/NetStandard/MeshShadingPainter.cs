@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 for (i = 0; i < 256; i++)
                 {
-                    ColorSpaceConverter.InsertGroup(shading.ColorSpace, shading.Function[i], 0, targetSurface.ColorSpace, components, 0);
+                    ColorSpaceConverter.ConvertColor(shading.ColorSpace, shading.Function[i], 0, targetSurface.ColorSpace, components, 0);
                     for (j = 0; j < targetSurface.ColorSpace.ColorComponentCount; j++)
                     {
                         functionLut[i][j] = (byte)(components[j] * 255);
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (shading.UseFunction == false)
                     {
-                        ColorSpaceConverter.InsertGroup(shading.ColorSpace, mesh, index, surface.ColorSpace, data[k], 2);
+                        ColorSpaceConverter.ConvertColor(shading.ColorSpace, mesh, index, surface.ColorSpace, data[k], 2);
                         for (j = 0; j < surface.ColorSpace.ColorComponentCount; j++)
                         {
                             data[k][j + 2] *= 255;

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Rendering.Core
         public void ConvertToColorSpace(PdfColorSpace colorSpace)
         {
 
-            mImage = ColorSpaceConverter.ToggleToolbox(mImage, mImage.width, mImage.height, colorSpace);
+            mImage = ColorSpaceConverter.ConvertSurface(mImage, mImage.width, mImage.height, colorSpace);
         }
 
         /// <summary>
