@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					colorBuffer[1] = (byte)(node.Alpha * 255);
 				}
 
-				ScanlineFiller.ToggleToolbox(this.rasterizer, PdfFillMode.NonZeroWinding, bbox, this.currentSurface, colorBuffer, false);
+				ScanlineFiller.Fill(this.rasterizer, PdfFillMode.NonZeroWinding, bbox, this.currentSurface, colorBuffer, false);
 			}
 			EndGroup(node.SoftMask, node.BlendMode);
 		}
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// a compatible offscreen surface until ApplyClipPath merges it back.
 			savedState.ClipMask = new SingleChannelRenderingSurface(strokeBBox.X1, strokeBBox.Y1, strokeBBox.X2 - strokeBBox.X1, strokeBBox.Y2 - strokeBBox.Y1);
 			PdfRenderingSurface devCtx = this.currentSurface.CreateCompatibleSurface(strokeBBox.X1, strokeBBox.Y1, strokeBBox.X2 - strokeBBox.X1, strokeBBox.Y2 - strokeBBox.Y1);
-			ScanlineFiller.ToggleToolbox(this.rasterizer, PdfFillMode.NonZeroWinding, strokeBBox, savedState.ClipMask, null, false);
+			ScanlineFiller.Fill(this.rasterizer, PdfFillMode.NonZeroWinding, strokeBBox, savedState.ClipMask, null, false);
 			savedState.ClipBounds = this.clipBounds;
 			savedState.PreviousSurface = this.currentSurface;
 			this.clipBounds = strokeBBox;
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				// Bit 0x02 selects the even-odd rule (RenderListBuilder sets it); otherwise nonzero winding is used.
 				PdfFillMode fillMode = ((node.Flags & 0x02) == 0x02) ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding;
-				ScanlineFiller.ToggleToolbox(this.rasterizer, fillMode, bbox, this.currentSurface, colorBuffer, invalidateEdges);
+				ScanlineFiller.Fill(this.rasterizer, fillMode, bbox, this.currentSurface, colorBuffer, invalidateEdges);
 			}
 
 			EndGroup(node.SoftMask, node.BlendMode);
@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 
 			PdfFillMode fillMode = ((node.Flags & 0x02) == 0x02) ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding;
-			ScanlineFiller.ToggleToolbox(this.rasterizer, fillMode, clipBbox, savedState.ClipMask, null, false);
+			ScanlineFiller.Fill(this.rasterizer, fillMode, clipBbox, savedState.ClipMask, null, false);
 		}
 
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]

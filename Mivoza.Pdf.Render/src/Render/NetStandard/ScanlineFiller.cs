@@ -14,15 +14,15 @@ namespace Mivoza.Pdf.Render.NetStandard
         ScanlineFiller() { }
 
         /// <summary>
-        /// Entry point that forwards unchanged to DisconnectSelection.
+        /// Entry point that forwards unchanged to FillScanlines.
         /// </summary>
-        internal static void ToggleToolbox(Rasterizer editor, PdfFillMode fillMode,
+        internal static void Fill(Rasterizer editor, PdfFillMode fillMode,
             BoundingBox bounds, PdfRenderingSurface surface, byte[] color, bool fillFull)
         {
-            DisconnectSelection(editor, fillMode, bounds, surface, color, fillFull);
+            FillScanlines(editor, fillMode, bounds, surface, color, fillFull);
         }
 
-        internal static void DisconnectSelection(Rasterizer editor,
+        internal static void FillScanlines(Rasterizer editor,
           PdfFillMode fillMode,
             BoundingBox bounds,
               PdfRenderingSurface surface,
