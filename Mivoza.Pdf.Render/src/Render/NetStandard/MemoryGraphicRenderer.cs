@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						// The offscreen drawing is composited back onto the saved surface through
 						// the coverage mask, and only then does the saved surface become current
 						// again.
-						SurfaceCompositor.ResolveMemory(devClip, targetSurface, clipMask);
+						SurfaceCompositor.CompositeMasked(devClip, targetSurface, clipMask);
 						this.currentSurface = devClip;
 					}
 				}
@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			MeshShadingPainter.Paint(shading, renderingMatrix, shadingSurface, shadingBBox);
 			if (node.Alpha < 1)
-				SurfaceCompositor.ToggleToolbox(this.currentSurface, shadingSurface, (int)(node.Alpha * 255), colorBuffer);
+				SurfaceCompositor.Composite(this.currentSurface, shadingSurface, (int)(node.Alpha * 255), colorBuffer);
 
 			if (isGroupFallBack)
 				EndGroup(node.SoftMask, node.BlendMode);
@@ -905,7 +905,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 							this.clipBounds = savedState.ClipBounds;
 							this.currentSurface = savedState.PreviousSurface;
 
-							SurfaceCompositor.ListDevice(this.currentSurface, targetSurface, (int)(targetSurface.Alpha * 255.0 + 0.5), colorBuffer, blendMode);
+							SurfaceCompositor.CompositeBlended(this.currentSurface, targetSurface, (int)(targetSurface.Alpha * 255.0 + 0.5), colorBuffer, blendMode);
 						}
 					}
 				}
@@ -959,7 +959,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					this.clipBounds = savedState.ClipBounds;
 					this.currentSurface = savedState.PreviousSurface;
 
-					SurfaceCompositor.ToggleToolbox(this.currentSurface, targetSurface, (int)(targetSurface.Alpha * 255.0 + 0.5), colorBuffer);
+					SurfaceCompositor.Composite(this.currentSurface, targetSurface, (int)(targetSurface.Alpha * 255.0 + 0.5), colorBuffer);
 				}
 			}
 		}

@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         patternSurface.SetPixel(x - patternSurface.Bounds.X1, y - patternSurface.Bounds.Y1, target, 0);
                     }
                 }
-                SurfaceCompositor.ToggleToolbox(targetSurface, patternSurface, 255, receiver);
+                SurfaceCompositor.Composite(targetSurface, patternSurface, 255, receiver);
             }
         }
 

@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // alpha mask.
             if (color != null)
             {
-                SurfaceCompositor.ConnectRegistry(surface, x, cy, bitmap, offset,
+                SurfaceCompositor.FillSpan(surface, x, cy, bitmap, offset,
                     surface.BuildControl, width, color);
             }
             else

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Composites the source surface onto the destination with a constant opacity, one row at a
 		/// time, over the area where the two surfaces overlap.
 		/// </summary>
-		static public void ToggleToolbox(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, byte[] propStoreMap)
+		static public void Composite(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, byte[] propStoreMap)
 		{
 			BoundingBox b = BoundingBox.Intersect(variableToken.Bounds, rootSession.Bounds);
 
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// the bytes are used as coverage for the fill colour.
 				if (variableToken.ColorSpace != null)
 				{
-					ConnectRegistry(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, generatorAvailable);
+					FillSpan(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, generatorAvailable);
 				}
 				else
 				{
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Fills with a solid colour through a coverage span. Only 4-component and 2-component
 		/// destinations are handled; any other count throws.
 		/// </summary>
-		static public void ConnectRegistry(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
+		static public void FillSpan(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
 		{
 			if (captionHandle == 4)
 			{
@@ -433,7 +433,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Composites the source onto the destination through a third surface that holds a one-byte
 		/// mask per pixel. Only the area shared by all three surfaces is processed.
 		/// </summary>
-		static public void ResolveMemory(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength)
+		static public void CompositeMasked(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength)
 		{
 			BoundingBox b = BoundingBox.Intersect(variableToken.Bounds, rootSession.Bounds);
 
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Composites with a blend mode. Non-separable modes are handled only for 4-component
 		/// sources; every other case takes the separable path.
 		/// </summary>
-		static public void ListDevice(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, byte[] propStoreMap, PdfBlendMode generatorAvailable)
+		static public void CompositeBlended(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, byte[] propStoreMap, PdfBlendMode generatorAvailable)
 		{
 			BoundingBox b = BoundingBox.Intersect(variableToken.Bounds, rootSession.Bounds);
 
