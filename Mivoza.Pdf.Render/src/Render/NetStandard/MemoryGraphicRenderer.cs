@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// Flattening tolerance of 0.3 device pixel, expressed in user units. For example, at a
 			// CTM scale of 2 the curve tolerance is 0.15.
 			double flatness = 0.300000 / ctmScale;
-			this.rasterizer.NavigateMemory(this.clipBounds);
+			this.rasterizer.BeginPath(this.clipBounds);
 			if (isStroke)
 			{
 				double lineWidth = gs.LineWidth;
@@ -103,14 +103,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (lineWidth * ctmScale < 0.300000)
 					lineWidth = 1.000000 / ctmScale;
 				if (gs.DashPattern != null && gs.DashPattern.Length > 0)
-					this.rasterizer.SortTextFile(path.Start, gs, renderingMatrix, flatness, lineWidth);
+					this.rasterizer.AddDashedStroke(path.Start, gs, renderingMatrix, flatness, lineWidth);
 				else
-					this.rasterizer.ResolveMemory(path.Start, gs, renderingMatrix, flatness, lineWidth);
+					this.rasterizer.AddStroke(path.Start, gs, renderingMatrix, flatness, lineWidth);
 			}
 			else
-				this.rasterizer.RemoveConfig(path.Start, renderingMatrix, flatness);
-			this.rasterizer.InsertGroup();
-			return this.rasterizer.SaveToolbar.ToArray();
+				this.rasterizer.AddFill(path.Start, renderingMatrix, flatness);
+			this.rasterizer.EndPath();
+			return this.rasterizer.PixelBounds.ToArray();
 		}
 
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
@@ -122,15 +122,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (lineWidth * ctmScale < 0.300000)
 				lineWidth = 1.000000 / ctmScale;
 			node.StrokeCtx.Flatness = flatness;
-			this.rasterizer.NavigateMemory(this.clipBounds);
+			this.rasterizer.BeginPath(this.clipBounds);
 			node.StrokeCtx.Ctm = renderingMatrix;
 			StrokeContext strokeCtx = new StrokeContext(node.StrokeCtx);
 			if (node.StrokeCtx.DashPattern != null && node.StrokeCtx.DashPattern.Length > 0)
-				this.rasterizer.PublishDevice((node.DisplayItem as GraphicPath).Start, strokeCtx, renderingMatrix, flatness, lineWidth);
+				this.rasterizer.AddContextDashedStroke((node.DisplayItem as GraphicPath).Start, strokeCtx, renderingMatrix, flatness, lineWidth);
 			else
-				this.rasterizer.FreePlugin((node.DisplayItem as GraphicPath).Start, strokeCtx, renderingMatrix, flatness, lineWidth);
-			this.rasterizer.InsertGroup();
-			BoundingBox clipBbox = this.rasterizer.SaveToolbar;
+				this.rasterizer.AddContextStroke((node.DisplayItem as GraphicPath).Start, strokeCtx, renderingMatrix, flatness, lineWidth);
+			this.rasterizer.EndPath();
+			BoundingBox clipBbox = this.rasterizer.PixelBounds;
 			// The group is begun before the early-out below, so that EndGroup always has a
 			// matching entry to pop.
 			BeginGroup(clipBbox.ToArray(), node.SoftMask, node.BlendMode);
@@ -162,17 +162,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (lineWidth * ctmScale < 0.300000)
 				lineWidth = 1.000000 / ctmScale;
 			node.StrokeCtx.Flatness = flatness;
-			this.rasterizer.NavigateMemory(this.clipBounds);
+			this.rasterizer.BeginPath(this.clipBounds);
 			node.StrokeCtx.Ctm = renderingMatrix;
 			StrokeContext strokeCtx = new StrokeContext(node.StrokeCtx);
 			if (node.StrokeCtx.DashPattern != null && node.StrokeCtx.DashPattern.Length > 0)
-				this.rasterizer.PublishDevice((node.DisplayItem as GraphicPath).Start, strokeCtx, renderingMatrix, flatness, lineWidth);
+				this.rasterizer.AddContextDashedStroke((node.DisplayItem as GraphicPath).Start, strokeCtx, renderingMatrix, flatness, lineWidth);
 			else
-				this.rasterizer.FreePlugin((node.DisplayItem as GraphicPath).Start, strokeCtx, renderingMatrix, flatness, lineWidth);
-			this.rasterizer.InsertGroup();
+				this.rasterizer.AddContextStroke((node.DisplayItem as GraphicPath).Start, strokeCtx, renderingMatrix, flatness, lineWidth);
+			this.rasterizer.EndPath();
 			DrawingState savedState = new DrawingState();
 			this.stateStack.Push(savedState);
-			BoundingBox strokeBBox = this.rasterizer.SaveToolbar;
+			BoundingBox strokeBBox = this.rasterizer.PixelBounds;
 			strokeBBox = BoundingBox.Intersect(strokeBBox, this.clipBounds);
 			// The stroke is rasterized into a single-channel coverage mask. Later drawing goes to
 			// a compatible offscreen surface until ApplyClipPath merges it back.
@@ -190,10 +190,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			double ctmScale = MatrixHelper.GetScale(renderingMatrix);
 			double flatness = 0.300000 / ctmScale;
-			this.rasterizer.NavigateMemory(this.clipBounds);
-			this.rasterizer.RemoveConfig((node.DisplayItem as GraphicPath).Start, renderingMatrix, flatness);
-			this.rasterizer.InsertGroup();
-			BoundingBox clipBbox = this.rasterizer.SaveToolbar;
+			this.rasterizer.BeginPath(this.clipBounds);
+			this.rasterizer.AddFill((node.DisplayItem as GraphicPath).Start, renderingMatrix, flatness);
+			this.rasterizer.EndPath();
+			BoundingBox clipBbox = this.rasterizer.PixelBounds;
 			BeginGroup(clipBbox.ToArray(), node.SoftMask, node.BlendMode);
 			BoundingBox bbox = BoundingBox.Intersect(clipBbox, this.clipBounds);
 			if (bbox.X1 < bbox.X2)
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// Bit 0x01 marks content that came from a stroke. Grid snapping of rectangle edges
 				// applies only to fills.
 				bool isStroke = (node.Flags & 0x01) == 0x01;
-				bool invalidateEdges = this.rasterizer.JoinProcess && this.snapRectanglesToGrid && !isStroke;
+				bool invalidateEdges = this.rasterizer.IsRectangle && this.snapRectanglesToGrid && !isStroke;
 				node.ColorSpace.ConvertToRgb(node.Color, 0, this.colorBuffer, 0);
 
 				colorBuffer[3] = (byte)(node.Alpha * 255);
@@ -230,12 +230,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// toward the union.
 			bool isInitClip = (node.Flags & 0x01) == 0x01;
 			if (isInitClip)
-				this.rasterizer.NavigateMemory(new BoundingBox(-65536, -65536, 65536, 65536));
+				this.rasterizer.BeginPath(new BoundingBox(-65536, -65536, 65536, 65536));
 			else
-				this.rasterizer.NavigateMemory(this.clipBounds);
-			this.rasterizer.RemoveConfig((node.DisplayItem as GraphicPath).Start, renderingMatrix, flatness);
-			this.rasterizer.InsertGroup();
-			BoundingBox clipBbox = this.rasterizer.SaveToolbar;
+				this.rasterizer.BeginPath(this.clipBounds);
+			this.rasterizer.AddFill((node.DisplayItem as GraphicPath).Start, renderingMatrix, flatness);
+			this.rasterizer.EndPath();
+			BoundingBox clipBbox = this.rasterizer.PixelBounds;
 			DrawingState savedState = null;
 			if (isInitClip)
 			{
@@ -259,10 +259,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 				savedState.ClipBounds = this.clipBounds;
 				clipBbox = BoundingBox.Intersect(clipBbox, this.clipBounds);
 				this.clipBounds = clipBbox;
-				// An empty clip, or the case the rasterizer reports through JoinProcess, leaves
+				// An empty clip, or the case the rasterizer reports through IsRectangle, leaves
 				// the entry pushed with no mask or saved surface. ApplyClipPath then only restores
 				// the bounds, and later drawing is clipped by the narrowed clipBounds alone.
-				if (clipBbox.X1 == clipBbox.X2 || this.rasterizer.JoinProcess)
+				if (clipBbox.X1 == clipBbox.X2 || this.rasterizer.IsRectangle)
 				{
 					if (!isInitClip)
 						return;
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				// The region the path is rasterized into is limited to the clip that was in force
 				// before this union began, not to the enlarged union box.
-				clipBbox = BoundingBox.Intersect(this.rasterizer.SaveToolbar, savedState.ClipBounds);
+				clipBbox = BoundingBox.Intersect(this.rasterizer.PixelBounds, savedState.ClipBounds);
 			}
 
 			PdfFillMode fillMode = ((node.Flags & 0x02) == 0x02) ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding;

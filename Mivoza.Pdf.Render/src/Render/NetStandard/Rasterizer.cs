@@ -9,8 +9,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Path rasterizer front end: flattens a path (or the outline of its stroke) into device-space
 	/// edges on a sub-pixel grid of 17 columns by 15 rows per pixel (17 x 15 = 255 samples, one
 	/// coverage byte) and steps them row by row for ScanlineFiller's scanline filler.
-	/// Usage: NavigateMemory (clip), then RemoveConfig / ResolveMemory / SortTextFile /
-	/// FreePlugin / PublishDevice, then InsertGroup, then the filler.
+	/// Usage: BeginPath (clip), then AddFill / AddStroke / AddDashedStroke /
+	/// AddContextStroke / AddContextDashedStroke, then EndPath, then the filler.
 	/// </summary>
 	internal class Rasterizer
 	{
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal BoundingBox rootSession;
 
 		/// <summary>
-		/// All edges, sorted by their first sub-pixel row after InsertGroup.
+		/// All edges, sorted by their first sub-pixel row after EndPath.
 		/// </summary>
 		internal List<RasterEdge> userDataLength;
 
@@ -55,9 +55,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		/// <summary>
-		/// Pixel bounds of the edges, valid after InsertGroup; empty (all zero) for an empty path.
+		/// Pixel bounds of the edges, valid after EndPath; empty (all zero) for an empty path.
 		/// </summary>
-		internal BoundingBox SaveToolbar
+		internal BoundingBox PixelBounds
 		{
 			get { return this.pixelBounds; }
 		}
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// True when the path is one axis-aligned rectangle, so clipping to its pixel bounds (or
 		/// filling them fully) gives the same result as scan conversion.
 		/// </summary>
-		internal bool JoinProcess
+		internal bool IsRectangle
 		{
 			get { return this.isRectangle; }
 		}
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Starts a new path; rows outside clip are never produced.
 		/// </summary>
-		internal void NavigateMemory(BoundingBox clip)
+		internal void BeginPath(BoundingBox clip)
 		{
 			this.clipBounds = new BoundingBox(clip.X1, clip.Y1, clip.X2, clip.Y2);
 			this.userDataLength.Clear();
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Adds the path's outline for filling; open subpaths are closed.
 		/// </summary>
-		internal void RemoveConfig(GraphicPathItem start, PdfMatrix matrix, double flatness)
+		internal void AddFill(GraphicPathItem start, PdfMatrix matrix, double flatness)
 		{
 			double tolerance = DeviceTolerance(matrix, flatness);
 			foreach (List<double> polygon in Flatten(start, matrix, tolerance))
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Adds the outline of a solid stroke drawn with the graphics state's caps and joins.
 		/// </summary>
-		internal void ResolveMemory(GraphicPathItem start, PdfGraphicsState gs, PdfMatrix matrix, double flatness, double lineWidth)
+		internal void AddStroke(GraphicPathItem start, PdfGraphicsState gs, PdfMatrix matrix, double flatness, double lineWidth)
 		{
 			this.Stroke(start, matrix, flatness, lineWidth, gs.LineCap, gs.LineJoin, gs.MiterLimit, null, 0);
 		}
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Adds the outline of a dashed stroke drawn with the graphics state's dash pattern.
 		/// </summary>
-		internal void SortTextFile(GraphicPathItem start, PdfGraphicsState gs, PdfMatrix matrix, double flatness, double lineWidth)
+		internal void AddDashedStroke(GraphicPathItem start, PdfGraphicsState gs, PdfMatrix matrix, double flatness, double lineWidth)
 		{
 			this.Stroke(start, matrix, flatness, lineWidth, gs.LineCap, gs.LineJoin, gs.MiterLimit, gs.DashPattern, gs.DashPhase);
 		}
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Adds the outline of a solid stroke described by a stroke context.
 		/// </summary>
-		internal void FreePlugin(GraphicPathItem start, StrokeContext strokeCtx, PdfMatrix matrix, double flatness, double lineWidth)
+		internal void AddContextStroke(GraphicPathItem start, StrokeContext strokeCtx, PdfMatrix matrix, double flatness, double lineWidth)
 		{
 			this.Stroke(start, matrix, flatness, lineWidth, strokeCtx.LineCap, strokeCtx.LineJoin, strokeCtx.MiterLimit, null, 0);
 		}
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Adds the outline of a dashed stroke described by a stroke context.
 		/// </summary>
-		internal void PublishDevice(GraphicPathItem start, StrokeContext strokeCtx, PdfMatrix matrix, double flatness, double lineWidth)
+		internal void AddContextDashedStroke(GraphicPathItem start, StrokeContext strokeCtx, PdfMatrix matrix, double flatness, double lineWidth)
 		{
 			this.Stroke(start, matrix, flatness, lineWidth, strokeCtx.LineCap, strokeCtx.LineJoin, strokeCtx.MiterLimit, strokeCtx.DashPattern, strokeCtx.DashPhase);
 		}
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Ends the path: sorts the edges by first row and works out the bounds.
 		/// </summary>
-		internal void InsertGroup()
+		internal void EndPath()
 		{
 			this.userDataLength.Sort((a, b) => a.rootSession.CompareTo(b.rootSession));
 			this.propStoreMap.Clear();
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Moves to sub-pixel row y: edges ending at or above it leave the active list, edges
 		/// starting at it join, and the active list is kept sorted by x.
 		/// </summary>
-		internal void AllocateCommand(int y, ref int edgeIndex)
+		internal void MoveToRow(int y, ref int edgeIndex)
 		{
 			for (int i = this.propStoreMap.Count - 1; i >= 0; i--)
 			{
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Steps every active edge down one sub-pixel row.
 		/// </summary>
-		internal void HideOptions()
+		internal void StepRow()
 		{
 			for (int i = 0; i < this.propStoreMap.Count; i++)
 			{

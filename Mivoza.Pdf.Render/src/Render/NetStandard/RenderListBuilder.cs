@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double iyoFlattenLength = 0.3 / num;
 			Rasterizer processEditor = new Rasterizer();
 			// The editor gets a ±999999 bounding box before any path segments are passed to it.
-			processEditor.NavigateMemory(new BoundingBox(-999999.0, -999999.0, 999999.0, 999999.0));
+			processEditor.BeginPath(new BoundingBox(-999999.0, -999999.0, 999999.0, 999999.0));
 			if (propStoreMap)
 			{
 				double pixelAdjustedWidth = rootSession.LineWidth;
@@ -82,22 +82,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// stroked as a solid line.
 				if (rootSession.DashPattern != null && rootSession.DashPattern.Length != 0)
 				{
-					processEditor.SortTextFile(variableToken.Start, rootSession, userDataLength, iyoFlattenLength, pixelAdjustedWidth);
+					processEditor.AddDashedStroke(variableToken.Start, rootSession, userDataLength, iyoFlattenLength, pixelAdjustedWidth);
 				}
 				else
 				{
-					processEditor.ResolveMemory(variableToken.Start, rootSession, userDataLength, iyoFlattenLength, pixelAdjustedWidth);
+					processEditor.AddStroke(variableToken.Start, rootSession, userDataLength, iyoFlattenLength, pixelAdjustedWidth);
 				}
 			}
 			else
 			{
 				// When not stroking, the path is only flattened. Line width and graphics state are
 				// not used.
-				processEditor.RemoveConfig(variableToken.Start, userDataLength, iyoFlattenLength);
+				processEditor.AddFill(variableToken.Start, userDataLength, iyoFlattenLength);
 			}
 			// This runs after the path has been fed in and before SaveToolbar is read.
-			processEditor.InsertGroup();
-			return processEditor.SaveToolbar.ToArray();
+			processEditor.EndPath();
+			return processEditor.PixelBounds.ToArray();
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]

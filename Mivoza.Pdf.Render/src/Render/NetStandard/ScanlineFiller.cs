@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     System.Array.Clear(deltas, 0, offset + width);
                 }
                 cellY = row;
-                editor.AllocateCommand(y, ref edgeIndex);
+                editor.MoveToRow(y, ref edgeIndex);
                 if ((cellY >= bounds.Y1) && (cellY < bounds.Y2))
                 {
                     if (fillMode == PdfFillMode.EvenOdd)
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         BatchBuildMenu(editor, deltas, xStartFixed);
                     }
                 }
-                editor.HideOptions();
+                editor.StepRow();
                 // With active edges, every sub-pixel row is stepped through. Otherwise y jumps
                 // straight to the next edge's start, skipping empty rows.
                 if (editor.propStoreMap.Count > 0)
