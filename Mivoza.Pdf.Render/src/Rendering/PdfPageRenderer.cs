@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Rendering
         private PdfPage _page;
         private PdfRenderingError[] _renderingErrors;
         private PdfMatrix _rootTransform;
-        private AspectContext renderingContext;
+        private PageRenderingContext renderingContext;
         private volatile bool stopRendering;
         private IGraphicRenderer graphicRenderer;
 
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Rendering
 
             // Throws when the surface cannot take the page's pixel width and height at this
             // resolution.
-            if (!surface.HideServer(box.X2 - box.X1, box.Y2 - box.Y1))
+            if (!surface.BitmapFits(box.X2 - box.X1, box.Y2 - box.Y1))
             {
                 throw new ArgumentException("Rendering surface is too small for the page.");
             }
@@ -201,8 +201,8 @@ namespace Mivoza.Pdf.Rendering
             surface.Bounds = new BoundingBox(box);
             // Width and height in pixels; the PNG and CCITT encoders read them back from these
             // fields.
-            surface.captionHandle = box.X2 - box.X1;
-            surface.urlHandle = box.Y2 - box.Y1;
+            surface.width = box.X2 - box.X1;
+            surface.height = box.Y2 - box.Y1;
 
             PdfTileRenderer renderer = new PdfTileRenderer(settings.EnableRenderingCache);
             renderer.GraphicRenderer = this.graphicRenderer;
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Rendering
             List<PdfRenderingError> renderingErrors = new List<PdfRenderingError>();
 
             // Stays -1 when the page belongs to no document, and this value is handed with the
-            // error list to AspectContext.
+            // error list to PageRenderingContext.
             int pageIndex = -1;
 
             if (this._page.Document != null)
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Rendering
                 pageIndex = this._page.Document.Pages.IndexOf(this._page);
             }
 
-            this.renderingContext = new AspectContext(this._page, pageIndex, renderingErrors);
+            this.renderingContext = new PageRenderingContext(this._page, pageIndex, renderingErrors);
 
             // With no custom renderer the shared default gets the single "Quadrifoglio" flag set
             // to true; a custom renderer supplies its own map.
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Rendering
                     default:
                         // Any other format, Raw included, writes the surface's own pixel data
                         // without an image container.
-                        surface.Uncheck(stream);
+                        surface.WriteBitmap(stream);
                         break;
                 }
                     
@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.Rendering
 
             // Kept in a field so StopPageToRenderListConversion, called from another thread, can
             // reach the context in use.
-            this.renderingContext = new AspectContext(this._page, pageIndex, renderingErrors);
+            this.renderingContext = new PageRenderingContext(this._page, pageIndex, renderingErrors);
 
             // A stop requested before this point returns null without building anything;
             // stopRendering is never reset, so this renderer yields null from then on.
@@ -399,14 +399,14 @@ namespace Mivoza.Pdf.Rendering
                 surface = new PdfRgbaByteRenderingSurface(box.X1, box.Y1, box.X2 - box.X1, box.Y2 - box.Y1);
             }
 
-            if (!surface.HideServer(box.X2 - box.X1, box.Y2 - box.Y1))
+            if (!surface.BitmapFits(box.X2 - box.X1, box.Y2 - box.Y1))
             {
                 throw new ArgumentException("Rendering surface is too small for the page.");
             }
 
             surface.Bounds = new BoundingBox(box);
-            surface.captionHandle = box.X2 - box.X1;
-            surface.urlHandle = box.Y2 - box.Y1;
+            surface.width = box.X2 - box.X1;
+            surface.height = box.Y2 - box.Y1;
 
             PdfTileRenderer renderer = new PdfTileRenderer();
             renderer.GraphicRenderer = this.graphicRenderer;
@@ -433,7 +433,7 @@ namespace Mivoza.Pdf.Rendering
                         this.WriteTiffImage(surface, settings, stream, (int)pageImageFormat);
                         break;
                     default:
-                        surface.Uncheck(stream);
+                        surface.WriteBitmap(stream);
                         break;
                 }
 
@@ -459,14 +459,14 @@ namespace Mivoza.Pdf.Rendering
                 }
             }
 
-            PngEncoder encoder = new PngEncoder(surface.captionHandle, surface.urlHandle, surface.AttachStub());
+            PngEncoder encoder = new PngEncoder(surface.width, surface.height, surface.GetRawStream());
             encoder.BitsPerComponent = bitsPerComponent;
             encoder.Encode(outputStream);
         }
 
         private void WriteTiffImage(PdfRenderingSurface surface, PdfRendererSettings settings, Stream outputStream, int compression)
         {
-            PdfStream stream = surface.AttachStub();
+            PdfStream stream = surface.GetRawStream();
             // TIFF photometric 2 is RGB and 1 is grayscale with black at zero.
             short photometricInterpretation = 2;
             int bitsPerComponent = 8;
@@ -486,7 +486,7 @@ namespace Mivoza.Pdf.Rendering
                     surface = bwSurface;
                     // Black-and-white data is CCITT encoded here, so compression 0 stops the TIFF
                     // encoder compressing it again.
-                    stream = new CcittEncoder(bwSurface.captionHandle, bwSurface.urlHandle, bwSurface.AttachStub(), true).Encode();
+                    stream = new CcittEncoder(bwSurface.width, bwSurface.height, bwSurface.GetRawStream(), true).Encode();
                     compression = 0;
                 }
             }

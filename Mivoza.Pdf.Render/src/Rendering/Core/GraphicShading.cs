@@ -243,13 +243,13 @@ namespace Mivoza.Pdf.Rendering.Core
 			if (background != null)
 			{
 				shading.UseBackground = true;
-				shading.Background = ImageOptions.DisconnectSelection(background);
+				shading.Background = CosNumberArray.ToDoubles(background);
 			}
 
 			PdfCosArray bbox = dictionary[PdfNames.BBox] as PdfCosArray;
 			if (bbox != null)
 			{
-				shading.Bbox = ImageOptions.DisconnectSelection(bbox);
+				shading.Bbox = CosNumberArray.ToDoubles(bbox);
 			}
 
 			PdfCosDictionary function = dictionary[PdfNames.Function] as PdfCosDictionary;
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		private static void BuildFunctionMesh(PdfCosDictionary dictionary, GraphicShading shading)
 		{
 			double i, j, k, l;
-			FormEditor[] args = new FormEditor[] { new FormEditor(), new FormEditor(), new FormEditor(), new FormEditor() };
+			MeshVertex[] args = new MeshVertex[] { new MeshVertex(), new MeshVertex(), new MeshVertex(), new MeshVertex() };
 			i = j = 0;
 			k = l = 1;
 
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (domain.Length == 4)
 				{
-					var domainValues = ImageOptions.DisconnectSelection(domain);
+					var domainValues = CosNumberArray.ToDoubles(domain);
 					i = domainValues[0];
 					k = domainValues[1];
 					j = domainValues[2];
@@ -367,7 +367,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (matrix.Length == 6)
 				{
-					var matrixValues = ImageOptions.DisconnectSelection(matrix);
+					var matrixValues = CosNumberArray.ToDoubles(matrix);
 					transform = new PdfMatrix(matrixValues[0], matrixValues[1], matrixValues[2], matrixValues[3], matrixValues[4], matrixValues[5]);
 				}
 			}
@@ -387,26 +387,26 @@ namespace Mivoza.Pdf.Rendering.Core
 					x0 = i + (k - i) * x / userDataLength;
 					x1 = i + (k - i) * (x + 1) / userDataLength;
 
-					args[0].variableToken = x0;
-					args[0].rootSession = y0;
-					args[1].variableToken = x1;
-					args[1].rootSession = y0;
-					args[2].variableToken = x1;
-					args[2].rootSession = y1;
-					args[3].variableToken = x0;
-					args[3].rootSession = y1;
+					args[0].x = x0;
+					args[0].y = y0;
+					args[1].x = x1;
+					args[1].y = y0;
+					args[2].x = x1;
+					args[2].y = y1;
+					args[3].x = x0;
+					args[3].y = y1;
 
 					for (r = 0; r < 4; r++)
 					{
-						item[0] = args[r].variableToken;
-						item[1] = args[r].rootSession;
-						args[r].userDataLength = shading.CalculateColor(item);
+						item[0] = args[r].x;
+						item[1] = args[r].y;
+						args[r].components = shading.CalculateColor(item);
 
-						point.X = args[r].variableToken;
-						point.Y = args[r].rootSession;
+						point.X = args[r].x;
+						point.Y = args[r].y;
 						point = transform.TransformPoint(point.X, point.Y);
-						args[r].variableToken = point.X;
-						args[r].rootSession = point.Y;
+						args[r].x = point.X;
+						args[r].y = point.Y;
 					}
 					AddQuad(shading, args[0], args[1], args[2], args[3]);
 				}
@@ -427,7 +427,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (coords.Length == 4)
 				{
-					var coordsArray = ImageOptions.DisconnectSelection(coords);
+					var coordsArray = CosNumberArray.ToDoubles(coords);
 					x0 = coordsArray[0];
 					y0 = coordsArray[1];
 					x1 = coordsArray[2];
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (domain.Length == 2)
 				{
-					var domainValues = ImageOptions.DisconnectSelection(domain);
+					var domainValues = CosNumberArray.ToDoubles(domain);
 					t0 = domainValues[0];
 					t1 = domainValues[1];
 				}
@@ -470,16 +470,16 @@ namespace Mivoza.Pdf.Rendering.Core
 			shading.Extend[0] = extend0;
 			shading.Extend[1] = extend1;
 
-			FormEditor p0 = new FormEditor();
-			p0.variableToken = x0;
-			p0.rootSession = y0;
-			p0.userDataLength[0] = 0;
+			MeshVertex p0 = new MeshVertex();
+			p0.x = x0;
+			p0.y = y0;
+			p0.components[0] = 0;
 			AddVertex(shading, p0);
 
-			FormEditor p1 = new FormEditor();
-			p1.variableToken = x1;
-			p1.rootSession = y1;
-			p1.userDataLength[0] = 0;
+			MeshVertex p1 = new MeshVertex();
+			p1.x = x1;
+			p1.y = y1;
+			p1.components[0] = 0;
 			AddVertex(shading, p1);
 		}
 
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (coords.Length == 6)
 				{
-					var coordsArray = ImageOptions.DisconnectSelection(coords);
+					var coordsArray = CosNumberArray.ToDoubles(coords);
 					x0 = coordsArray[0];
 					y0 = coordsArray[1];
 					r0 = coordsArray[2];
@@ -519,7 +519,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				if (domain.Length == 2)
 				{
-					var domainValues = ImageOptions.DisconnectSelection(domain);
+					var domainValues = CosNumberArray.ToDoubles(domain);
 					t0 = domainValues[0];
 					t1 = domainValues[1];
 				}
@@ -544,50 +544,50 @@ namespace Mivoza.Pdf.Rendering.Core
 			shading.Extend[0] = extend0;
 			shading.Extend[1] = extend1;
 
-			FormEditor p0 = new FormEditor();
-			p0.variableToken = x0;
-			p0.rootSession = y0;
-			p0.userDataLength[0] = r0;
+			MeshVertex p0 = new MeshVertex();
+			p0.x = x0;
+			p0.y = y0;
+			p0.components[0] = r0;
 			AddVertex(shading, p0);
 
-			FormEditor p1 = new FormEditor();
-			p1.variableToken = x1;
-			p1.rootSession = y1;
-			p1.userDataLength[0] = r1;
+			MeshVertex p1 = new MeshVertex();
+			p1.x = x1;
+			p1.y = y1;
+			p1.components[0] = r1;
 			AddVertex(shading, p1);
 		}
 
 		internal static void Uncheck(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
 		{
 			int term, edgeFlag, index;
-			ContextTree bits = FormatBookmark(dictionary);
+			MeshShadingParameters bits = FormatBookmark(dictionary);
 
 			if (functionList.Count > 0)
 			{
 				term = 1;
-				SearchView(shading, functionList, bits.activeHandler[0], bits.parentQuery[0]);
+				SearchView(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
 			}
 			else
 			{
 				term = shading.ColorSpace.ColorComponentCount;
 			}
 
-			FormEditor p0 = new FormEditor();
-			FormEditor p1 = new FormEditor();
-			FormEditor p2 = new FormEditor();
-			FormEditor p3 = new FormEditor();
+			MeshVertex p0 = new MeshVertex();
+			MeshVertex p1 = new MeshVertex();
+			MeshVertex p2 = new MeshVertex();
+			MeshVertex p3 = new MeshVertex();
 			BitStreamReader stream = new BitStreamReader(decodedStream);
 
 			while (!stream.NoMoreData)
 			{
-				p3 = new FormEditor();
-				edgeFlag = stream.ReadBits(bits.rootSession);
-				p3.variableToken = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
-				p3.rootSession = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
+				p3 = new MeshVertex();
+				edgeFlag = stream.ReadBits(bits.bitsPerFlag);
+				p3.x = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+				p3.y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 				for (index = 0; index < term; index++)
 				{
-					p3.userDataLength[index] = FormatEditor(stream, bits.propStoreMap, bits.activeHandler[index], bits.parentQuery[index]);
+					p3.components[index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 				}
 
 				switch (edgeFlag)
@@ -595,22 +595,22 @@ namespace Mivoza.Pdf.Rendering.Core
 					case 0:
 						{
 							p0 = p3;
-							int flag = stream.ReadBits(bits.rootSession);
-							p1.variableToken = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
-							p1.rootSession = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
+							int flag = stream.ReadBits(bits.bitsPerFlag);
+							p1.x = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+							p1.y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 							for (index = 0; index < term; index++)
 							{
-								p1.userDataLength[index] = FormatEditor(stream, bits.propStoreMap, bits.activeHandler[index], bits.parentQuery[index]);
+								p1.components[index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 							}
 
-							int nextFlag = stream.ReadBits(bits.rootSession);
-							p2.variableToken = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
-							p2.rootSession = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
+							int nextFlag = stream.ReadBits(bits.bitsPerFlag);
+							p2.x = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+							p2.y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 							for (index = 0; index < term; index++)
 							{
-								p2.userDataLength[index] = FormatEditor(stream, bits.propStoreMap, bits.activeHandler[index], bits.parentQuery[index]);
+								p2.components[index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 							}
 
 							AddTriangle(shading, p0, p1, p2);
@@ -634,12 +634,12 @@ namespace Mivoza.Pdf.Rendering.Core
 		internal static void ListDevice(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
 		{
 			int term, index, i;
-			ContextTree bits = FormatBookmark(dictionary);
+			MeshShadingParameters bits = FormatBookmark(dictionary);
 
 			if (functionList.Count > 0)
 			{
 				term = 1;
-				SearchView(shading, functionList, bits.activeHandler[0], bits.parentQuery[0]);
+				SearchView(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
 			}
 			else
 			{
@@ -650,22 +650,22 @@ namespace Mivoza.Pdf.Rendering.Core
 			// so such a lattice produces no quads.
 			if (decodedStream != null && decodedStream.CanSeek)
 			{
-				long bitsPerVertex = 2L * bits.userDataLength + (long)term * bits.propStoreMap;
+				long bitsPerVertex = 2L * bits.bitsPerCoordinate + (long)term * bits.bitsPerComponent;
 				long availableBits = (decodedStream.Length - decodedStream.Position) * 8L;
 
-				if ((long)bits.variableToken * bitsPerVertex > availableBits)
+				if ((long)bits.verticesPerRow * bitsPerVertex > availableBits)
 				{
 					return;
 				}
 			}
 
-			FormEditor[] cbuf = new FormEditor[bits.variableToken];
-			FormEditor[] lbuf = new FormEditor[bits.variableToken];
+			MeshVertex[] cbuf = new MeshVertex[bits.verticesPerRow];
+			MeshVertex[] lbuf = new MeshVertex[bits.verticesPerRow];
 
-			for (index = 0; index < bits.variableToken; index++)
+			for (index = 0; index < bits.verticesPerRow; index++)
 			{
-				cbuf[index] = new FormEditor();
-				lbuf[index] = new FormEditor();
+				cbuf[index] = new MeshVertex();
+				lbuf[index] = new MeshVertex();
 			}
 
 			bool flag = true;
@@ -673,27 +673,27 @@ namespace Mivoza.Pdf.Rendering.Core
 
 			while (!stream.NoMoreData)
 			{
-				for (index = 0; index < bits.variableToken; index++)
+				for (index = 0; index < bits.verticesPerRow; index++)
 				{
-					cbuf[index].variableToken = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
-					cbuf[index].rootSession = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
+					cbuf[index].x = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+					cbuf[index].y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 					for (i = 0; i < term; ++i)
 					{
-						cbuf[index].userDataLength[i] = FormatEditor(stream, bits.propStoreMap, bits.activeHandler[i], bits.parentQuery[i]);
+						cbuf[index].components[i] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[i], bits.componentMax[i]);
 					}
 				}
 
 				if (!flag)
 				{
-					for (index = 0; index < bits.variableToken - 1; ++index)
+					for (index = 0; index < bits.verticesPerRow - 1; ++index)
 					{
 						AddQuad(shading, lbuf[index], lbuf[index + 1], cbuf[index + 1], cbuf[index]);
 					}
 				}
 
 				// swap
-				FormEditor[] tmpBuf = lbuf;
+				MeshVertex[] tmpBuf = lbuf;
 				lbuf = cbuf;
 				cbuf = tmpBuf;
 				flag = false;
@@ -704,21 +704,21 @@ namespace Mivoza.Pdf.Rendering.Core
 		{
 			bool hasNext;
 			bool isInit = false;
-			double[][] editors = BitmapEditor.JoinProcess<double>(4, userDataLength);
+			double[][] editors = MeshShadingPainter.NewGrid<double>(4, userDataLength);
 			int term, index, i;
-			DialogStream[] prev = new DialogStream[3 * 4];
+			PatchControlPoint[] prev = new PatchControlPoint[3 * 4];
 
 			for (i=0; i < prev.Length; i++)
 			{
-				prev[i] = new DialogStream();
+				prev[i] = new PatchControlPoint();
 			}
 
-			ContextTree bits = FormatBookmark(dictionary);
+			MeshShadingParameters bits = FormatBookmark(dictionary);
 
 			if (functionList.Count > 0)
 			{
 				term = 1;
-				SearchView(shading, functionList, bits.activeHandler[0], bits.parentQuery[0]);
+				SearchView(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
 			}
 			else
 			{
@@ -726,19 +726,19 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 
 			BitStreamReader stream = new BitStreamReader(decodedStream);
-			DialogStream[] args = new DialogStream[3 * 4];
+			PatchControlPoint[] args = new PatchControlPoint[3 * 4];
 
 			for (i = 0; i < args.Length; i++)
 			{
-				args[i] = new DialogStream();
+				args[i] = new PatchControlPoint();
 			}
 
-			double[][] item = BitmapEditor.JoinProcess<double>(4, userDataLength);
+			double[][] item = MeshShadingPainter.NewGrid<double>(4, userDataLength);
 
 			while (!stream.NoMoreData)
 			{
 				int end, start;
-				int flag = stream.ReadBits(bits.rootSession);
+				int flag = stream.ReadBits(bits.bitsPerFlag);
 
 				if (flag != 0)
 				{
@@ -753,15 +753,15 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				for (i = end; i < 12; ++i)
 				{
-					args[i].BatchBuildMenu = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
-					args[i].ConnectRegistry = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
+					args[i].X = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+					args[i].Y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 				}
 
 				for (i = start; i < 4; ++i)
 				{
 					for (index = 0; index < term; ++index)
 					{
-						item[i][index] = FormatEditor(stream, bits.propStoreMap, bits.activeHandler[index], bits.parentQuery[index]);
+						item[i][index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 					}
 				}
 
@@ -804,17 +804,17 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				if (hasNext)
 				{
-					ReferenceQueue buf = OpenDialog(6, args);
+					TensorPatch buf = OpenDialog(6, args);
 
 					for (index = 0; index < 4; ++index)
 					{
-						System.Array.Copy(item[index], buf.rootSession[index], term);
+						System.Array.Copy(item[index], buf.colors[index], term);
 					}
 					EnableFunction(shading, buf, 3, 3);
 
 					for(index = 0;index < 12;index++)
 					{
-						prev[index] = new DialogStream { BatchBuildMenu = args[index].BatchBuildMenu, ConnectRegistry = args[index].ConnectRegistry };
+						prev[index] = new PatchControlPoint { X = args[index].X, Y = args[index].Y };
 					}
 
 					for (index = 0; index < 4; ++index)
@@ -830,21 +830,21 @@ namespace Mivoza.Pdf.Rendering.Core
 		{
 			bool hasNext;
 			bool isInit = false;
-			double[][] editors = BitmapEditor.JoinProcess<double>(4, userDataLength);
+			double[][] editors = MeshShadingPainter.NewGrid<double>(4, userDataLength);
 			int term, index, i;
-			DialogStream[] prev = new DialogStream[4 * 4];
+			PatchControlPoint[] prev = new PatchControlPoint[4 * 4];
 
 			for (i = 0; i < prev.Length; i++)
 			{
-				prev[i] = new DialogStream();
+				prev[i] = new PatchControlPoint();
 			}
 
-			ContextTree bits = FormatBookmark(dictionary);
+			MeshShadingParameters bits = FormatBookmark(dictionary);
 
 			if (functionList.Count > 0)
 			{
 				term = 1;
-				SearchView(shading, functionList, bits.activeHandler[0], bits.parentQuery[0]);
+				SearchView(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
 			}
 			else
 			{
@@ -852,19 +852,19 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 
 			BitStreamReader stream = new BitStreamReader(decodedStream);
-			DialogStream[] args = new DialogStream[4 * 4];
+			PatchControlPoint[] args = new PatchControlPoint[4 * 4];
 
 			for (i = 0; i < args.Length; i++)
 			{
-				args[i] = new DialogStream();
+				args[i] = new PatchControlPoint();
 			}
 
-			double[][] item = BitmapEditor.JoinProcess<double>(4, userDataLength);
+			double[][] item = MeshShadingPainter.NewGrid<double>(4, userDataLength);
 
 			while (!stream.NoMoreData)
 			{
 				int end, start;
-				int flag = stream.ReadBits(bits.rootSession);
+				int flag = stream.ReadBits(bits.bitsPerFlag);
 
 				if (flag != 0)
 				{
@@ -879,15 +879,15 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				for (i = end; i < 16; ++i)
 				{
-					args[i].BatchBuildMenu = FormatEditor(stream, bits.userDataLength, bits.generatorAvailable, bits.captionHandle);
-					args[i].ConnectRegistry = FormatEditor(stream, bits.userDataLength, bits.urlHandle, bits.propStoreInstance);
+					args[i].X = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+					args[i].Y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 				}
 
 				for (i = start; i < 4; ++i)
 				{
 					for (index = 0; index < term; ++index)
 					{
-						item[i][index] = FormatEditor(stream, bits.propStoreMap, bits.activeHandler[index], bits.parentQuery[index]);
+						item[i][index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 					}
 				}
 
@@ -930,17 +930,17 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				if (hasNext)
 				{
-					ReferenceQueue buf = OpenDialog(7, args);
+					TensorPatch buf = OpenDialog(7, args);
 
 					for (index = 0; index < 4; ++index)
 					{
-						System.Array.Copy(item[index], buf.rootSession[index], term);
+						System.Array.Copy(item[index], buf.colors[index], term);
 					}
 					EnableFunction(shading, buf, 3, 3);
 
 					for (index = 0; index < 16; index++)
 					{
-						prev[index] = new DialogStream { BatchBuildMenu = args[index].BatchBuildMenu, ConnectRegistry = args[index].ConnectRegistry };
+						prev[index] = new PatchControlPoint { X = args[index].X, Y = args[index].Y };
 					}
 
 					for (index = 0; index < 4; ++index)
@@ -952,28 +952,28 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		static void AddQuad(GraphicShading shading, FormEditor p0, FormEditor p1, FormEditor p2, FormEditor p3)
+		static void AddQuad(GraphicShading shading, MeshVertex p0, MeshVertex p1, MeshVertex p2, MeshVertex p3)
 		{
 			AddTriangle(shading, p0, p1, p3);
 			AddTriangle(shading, p1, p3, p2);
 		}
 
-		static void AddTriangle(GraphicShading shading, FormEditor p0, FormEditor p1, FormEditor p2)
+		static void AddTriangle(GraphicShading shading, MeshVertex p0, MeshVertex p1, MeshVertex p2)
 		{
 			AddVertex(shading, p0);
 			AddVertex(shading, p1);
 			AddVertex(shading, p2);
 		}
 
-		static void AddVertex(GraphicShading shading, FormEditor vertex)
+		static void AddVertex(GraphicShading shading, MeshVertex vertex)
 		{
 			int size = shading.UseFunction ? 1 : shading.ColorSpace.ColorComponentCount;
-            shading.Mesh.Add(vertex.variableToken);
-            shading.Mesh.Add(vertex.rootSession);
+            shading.Mesh.Add(vertex.x);
+            shading.Mesh.Add(vertex.y);
 
 			for (int i = 0; i < size; ++i)
 			{
-                shading.Mesh.Add(vertex.userDataLength[i]);
+                shading.Mesh.Add(vertex.components[i]);
 			}
 		}
 
@@ -1024,61 +1024,61 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static ContextTree FormatBookmark(PdfCosDictionary dictionary)
+		internal static MeshShadingParameters FormatBookmark(PdfCosDictionary dictionary)
 		{
 			int i, decodeLength;
 
-			ContextTree bits = new ContextTree();
-			bits.generatorAvailable = bits.urlHandle = 0;
-			bits.captionHandle = bits.propStoreInstance = 1;
+			MeshShadingParameters bits = new MeshShadingParameters();
+			bits.xMin = bits.yMin = 0;
+			bits.xMax = bits.yMax = 1;
 
-            for (i = 0; i < bits.activeHandler.Length; i++)
+            for (i = 0; i < bits.componentMin.Length; i++)
             {
-                bits.activeHandler[i] = 0;
-                bits.parentQuery[i] = 1;
+                bits.componentMin[i] = 0;
+                bits.componentMax[i] = 1;
             }
-			bits.variableToken = (int)dictionary.GetKeyValueAsNumber(PdfNames.VerticesPerRow, 0);
-			bits.rootSession = (int)dictionary.GetKeyValueAsNumber(PdfNames.BitsPerFlag, 0);
-			bits.userDataLength = (int)dictionary.GetKeyValueAsNumber(PdfNames.BitsPerCoordinate, 0);
-			bits.propStoreMap = (int)dictionary.GetKeyValueAsNumber(PdfNames.BitsPerComponent, 0);
+			bits.verticesPerRow = (int)dictionary.GetKeyValueAsNumber(PdfNames.VerticesPerRow, 0);
+			bits.bitsPerFlag = (int)dictionary.GetKeyValueAsNumber(PdfNames.BitsPerFlag, 0);
+			bits.bitsPerCoordinate = (int)dictionary.GetKeyValueAsNumber(PdfNames.BitsPerCoordinate, 0);
+			bits.bitsPerComponent = (int)dictionary.GetKeyValueAsNumber(PdfNames.BitsPerComponent, 0);
 			PdfCosArray decode = dictionary[PdfNames.Decode] as PdfCosArray;
 
 			if (decode != null && decode.Length >= 6)
 			{
-				var bitsValues = ImageOptions.DisconnectSelection(decode);
+				var bitsValues = CosNumberArray.ToDoubles(decode);
 
 				decodeLength = (bitsValues.Length - 4) / 2;
 
-				bits.generatorAvailable = bitsValues[0];
-				bits.captionHandle = bitsValues[1];
-				bits.urlHandle = bitsValues[2];
-				bits.propStoreInstance = bitsValues[3];
+				bits.xMin = bitsValues[0];
+				bits.xMax = bitsValues[1];
+				bits.yMin = bitsValues[2];
+				bits.yMax = bitsValues[3];
 
 				for (i = 0; i < decodeLength; i++)
 				{
-					bits.activeHandler[i] = bitsValues[4 + i * 2];
-					bits.parentQuery[i] = bitsValues[5 + i * 2];
+					bits.componentMin[i] = bitsValues[4 + i * 2];
+					bits.componentMax[i] = bitsValues[5 + i * 2];
 				}
 			}
 
-			if (bits.variableToken < 2)
+			if (bits.verticesPerRow < 2)
 			{
-				bits.variableToken = 2;
+				bits.verticesPerRow = 2;
 			}
 
-			if (bits.rootSession != 2 && bits.rootSession != 4 && bits.rootSession != 8)
+			if (bits.bitsPerFlag != 2 && bits.bitsPerFlag != 4 && bits.bitsPerFlag != 8)
 			{
-				bits.rootSession = 8;
+				bits.bitsPerFlag = 8;
 			}
 
-			if (bits.userDataLength != 1 && bits.userDataLength != 2 && bits.userDataLength != 4 && bits.userDataLength != 8 && bits.userDataLength != 12 && bits.userDataLength != 16 && bits.userDataLength != 24 && bits.userDataLength != 32)
+			if (bits.bitsPerCoordinate != 1 && bits.bitsPerCoordinate != 2 && bits.bitsPerCoordinate != 4 && bits.bitsPerCoordinate != 8 && bits.bitsPerCoordinate != 12 && bits.bitsPerCoordinate != 16 && bits.bitsPerCoordinate != 24 && bits.bitsPerCoordinate != 32)
 			{
-				bits.userDataLength = 8;
+				bits.bitsPerCoordinate = 8;
 			}
 
-			if (bits.propStoreMap != 1 && bits.propStoreMap != 2 && bits.propStoreMap != 4 && bits.propStoreMap != 8 && bits.propStoreMap != 12 && bits.propStoreMap != 16)
+			if (bits.bitsPerComponent != 1 && bits.bitsPerComponent != 2 && bits.bitsPerComponent != 4 && bits.bitsPerComponent != 8 && bits.bitsPerComponent != 12 && bits.bitsPerComponent != 16)
 			{
-				bits.propStoreMap = 8;
+				bits.bitsPerComponent = 8;
 			}
 			return bits;
 		}
@@ -1089,76 +1089,76 @@ namespace Mivoza.Pdf.Rendering.Core
 			return min + reader.ReadBits(bitCount) * (max - min) * mask; 
 		}
 
-		internal static ReferenceQueue OpenDialog(int patchType, DialogStream[] points)
+		internal static TensorPatch OpenDialog(int patchType, PatchControlPoint[] points)
 		{
-			ReferenceQueue buf = new ReferenceQueue();
+			TensorPatch buf = new TensorPatch();
 
 			if (patchType == 6)
 			{
-				buf.variableToken[0][0] = points[0];
-				buf.variableToken[0][1] = points[1];
-				buf.variableToken[0][2] = points[2];
-				buf.variableToken[0][3] = points[3];
-				buf.variableToken[1][3] = points[4];
-				buf.variableToken[2][3] = points[5];
-				buf.variableToken[3][3] = points[6];
-				buf.variableToken[3][2] = points[7];
-				buf.variableToken[3][1] = points[8];
-				buf.variableToken[3][0] = points[9];
-				buf.variableToken[2][0] = points[10];
-				buf.variableToken[1][0] = points[11];
-				buf.variableToken[1][1] = DisconnectNetwork(buf.variableToken[0][0], buf.variableToken[0][1], buf.variableToken[1][0], buf.variableToken[0][3], buf.variableToken[3][0], buf.variableToken[3][1], buf.variableToken[1][3], buf.variableToken[3][3]);
-				buf.variableToken[1][2] = DisconnectNetwork(buf.variableToken[0][3], buf.variableToken[0][2], buf.variableToken[1][3], buf.variableToken[0][0], buf.variableToken[3][3], buf.variableToken[3][2], buf.variableToken[1][0], buf.variableToken[3][0]);
-				buf.variableToken[2][1] = DisconnectNetwork(buf.variableToken[3][0], buf.variableToken[3][1], buf.variableToken[2][0], buf.variableToken[3][3], buf.variableToken[0][0], buf.variableToken[0][1], buf.variableToken[2][3], buf.variableToken[0][3]);
-				buf.variableToken[2][2] = DisconnectNetwork(buf.variableToken[3][3], buf.variableToken[3][2], buf.variableToken[2][3], buf.variableToken[3][0], buf.variableToken[0][3], buf.variableToken[0][2], buf.variableToken[2][0], buf.variableToken[0][0]);
+				buf.points[0][0] = points[0];
+				buf.points[0][1] = points[1];
+				buf.points[0][2] = points[2];
+				buf.points[0][3] = points[3];
+				buf.points[1][3] = points[4];
+				buf.points[2][3] = points[5];
+				buf.points[3][3] = points[6];
+				buf.points[3][2] = points[7];
+				buf.points[3][1] = points[8];
+				buf.points[3][0] = points[9];
+				buf.points[2][0] = points[10];
+				buf.points[1][0] = points[11];
+				buf.points[1][1] = DisconnectNetwork(buf.points[0][0], buf.points[0][1], buf.points[1][0], buf.points[0][3], buf.points[3][0], buf.points[3][1], buf.points[1][3], buf.points[3][3]);
+				buf.points[1][2] = DisconnectNetwork(buf.points[0][3], buf.points[0][2], buf.points[1][3], buf.points[0][0], buf.points[3][3], buf.points[3][2], buf.points[1][0], buf.points[3][0]);
+				buf.points[2][1] = DisconnectNetwork(buf.points[3][0], buf.points[3][1], buf.points[2][0], buf.points[3][3], buf.points[0][0], buf.points[0][1], buf.points[2][3], buf.points[0][3]);
+				buf.points[2][2] = DisconnectNetwork(buf.points[3][3], buf.points[3][2], buf.points[2][3], buf.points[3][0], buf.points[0][3], buf.points[0][2], buf.points[2][0], buf.points[0][0]);
 			}
 			else if (patchType == 7)
 			{
-				buf.variableToken[0][0] = points[0];
-				buf.variableToken[0][1] = points[1];
-				buf.variableToken[0][2] = points[2];
-				buf.variableToken[0][3] = points[3];
-				buf.variableToken[1][3] = points[4];
-				buf.variableToken[2][3] = points[5];
-				buf.variableToken[3][3] = points[6];
-				buf.variableToken[3][2] = points[7];
-				buf.variableToken[3][1] = points[8];
-				buf.variableToken[3][0] = points[9];
-				buf.variableToken[2][0] = points[10];
-				buf.variableToken[1][0] = points[11];
-				buf.variableToken[1][1] = points[12];
-				buf.variableToken[1][2] = points[13];
-				buf.variableToken[2][2] = points[14];
-				buf.variableToken[2][1] = points[15];
+				buf.points[0][0] = points[0];
+				buf.points[0][1] = points[1];
+				buf.points[0][2] = points[2];
+				buf.points[0][3] = points[3];
+				buf.points[1][3] = points[4];
+				buf.points[2][3] = points[5];
+				buf.points[3][3] = points[6];
+				buf.points[3][2] = points[7];
+				buf.points[3][1] = points[8];
+				buf.points[3][0] = points[9];
+				buf.points[2][0] = points[10];
+				buf.points[1][0] = points[11];
+				buf.points[1][1] = points[12];
+				buf.points[1][2] = points[13];
+				buf.points[2][2] = points[14];
+				buf.points[2][1] = points[15];
 			}
 			return buf;
 		}
 
-		internal static DialogStream DisconnectNetwork(DialogStream p0, DialogStream p1, DialogStream p2, DialogStream p3, DialogStream p4, DialogStream p5, DialogStream p6, DialogStream p7)
+		internal static PatchControlPoint DisconnectNetwork(PatchControlPoint p0, PatchControlPoint p1, PatchControlPoint p2, PatchControlPoint p3, PatchControlPoint p4, PatchControlPoint p5, PatchControlPoint p6, PatchControlPoint p7)
 		{
-			DialogStream result = new DialogStream();
-			result.BatchBuildMenu = -4 * p0.BatchBuildMenu;
-			result.BatchBuildMenu += 6 *(p1.BatchBuildMenu + p2.BatchBuildMenu);
-			result.BatchBuildMenu += -2 * (p3.BatchBuildMenu + p4.BatchBuildMenu);
-			result.BatchBuildMenu += 3 * (p5.BatchBuildMenu + p6.BatchBuildMenu);
-			result.BatchBuildMenu += -1 * p7.BatchBuildMenu; 
-			result.BatchBuildMenu /= 9.0;
+			PatchControlPoint result = new PatchControlPoint();
+			result.X = -4 * p0.X;
+			result.X += 6 *(p1.X + p2.X);
+			result.X += -2 * (p3.X + p4.X);
+			result.X += 3 * (p5.X + p6.X);
+			result.X += -1 * p7.X; 
+			result.X /= 9.0;
 
 
-			result.ConnectRegistry = -4 * p0.ConnectRegistry;
-			result.ConnectRegistry += 6 * (p1.ConnectRegistry + p2.ConnectRegistry);
-			result.ConnectRegistry += -2 * (p3.ConnectRegistry + p4.ConnectRegistry);
-			result.ConnectRegistry += 3 * (p5.ConnectRegistry + p6.ConnectRegistry);
-			result.ConnectRegistry += -1 * p7.ConnectRegistry;
-			result.ConnectRegistry /= 9.0;
+			result.Y = -4 * p0.Y;
+			result.Y += 6 * (p1.Y + p2.Y);
+			result.Y += -2 * (p3.Y + p4.Y);
+			result.Y += 3 * (p5.Y + p6.Y);
+			result.Y += -1 * p7.Y;
+			result.Y /= 9.0;
 
 			return result;
 		}
 
-		internal static void EnableFunction(GraphicShading shading, ReferenceQueue patch, int depth, int subDepth)
+		internal static void EnableFunction(GraphicShading shading, TensorPatch patch, int depth, int subDepth)
 		{
-			ReferenceQueue item0 = new ReferenceQueue();
-			ReferenceQueue item1 = new ReferenceQueue();
+			TensorPatch item0 = new TensorPatch();
+			TensorPatch item1 = new TensorPatch();
 			ClearBookmark(patch, item0, item1);
 			depth = depth - 1;
 
@@ -1174,20 +1174,20 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void ClearBookmark(ReferenceQueue source, ReferenceQueue first, ReferenceQueue second)
+		internal static void ClearBookmark(TensorPatch source, TensorPatch first, TensorPatch second)
 		{
-			SplitPage(source.variableToken[0], first.variableToken[0], second.variableToken[0], 1);
-			SplitPage(source.variableToken[1], first.variableToken[1], second.variableToken[1], 1);
-			SplitPage(source.variableToken[2], first.variableToken[2], second.variableToken[2], 1); 
-			SplitPage(source.variableToken[3], first.variableToken[3], second.variableToken[3], 1);
-			Array.Copy(source.rootSession[0], first.rootSession[0], source.rootSession[0].Length);
-			DetachWindow(first.rootSession[1], source.rootSession[0], source.rootSession[1]);
-			DetachWindow(first.rootSession[2], source.rootSession[2], source.rootSession[3]);
-			Array.Copy(source.rootSession[3], first.rootSession[3], source.rootSession[3].Length);
-			Array.Copy(first.rootSession[1], second.rootSession[0], first.rootSession[1].Length);
-			Array.Copy(source.rootSession[1], second.rootSession[1], source.rootSession[1].Length);
-			Array.Copy(source.rootSession[2], second.rootSession[2], source.rootSession[2].Length);
-			Array.Copy(first.rootSession[2], second.rootSession[3], first.rootSession[2].Length);
+			SplitPage(source.points[0], first.points[0], second.points[0], 1);
+			SplitPage(source.points[1], first.points[1], second.points[1], 1);
+			SplitPage(source.points[2], first.points[2], second.points[2], 1); 
+			SplitPage(source.points[3], first.points[3], second.points[3], 1);
+			Array.Copy(source.colors[0], first.colors[0], source.colors[0].Length);
+			DetachWindow(first.colors[1], source.colors[0], source.colors[1]);
+			DetachWindow(first.colors[2], source.colors[2], source.colors[3]);
+			Array.Copy(source.colors[3], first.colors[3], source.colors[3].Length);
+			Array.Copy(first.colors[1], second.colors[0], first.colors[1].Length);
+			Array.Copy(source.colors[1], second.colors[1], source.colors[1].Length);
+			Array.Copy(source.colors[2], second.colors[2], source.colors[2].Length);
+			Array.Copy(first.colors[2], second.colors[3], first.colors[2].Length);
 		}
 
 		internal static void DetachWindow(double[] target, double[] first, double[] second)
@@ -1200,32 +1200,32 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void SplitPage(DialogStream[] source, DialogStream[] first, DialogStream[] second, int step)
+		internal static void SplitPage(PatchControlPoint[] source, PatchControlPoint[] first, PatchControlPoint[] second, int step)
 		{
-			double p = (source[step].BatchBuildMenu + source[2 * step].BatchBuildMenu) * 0.5;
-			double q = (source[step].ConnectRegistry + source[2 * step].ConnectRegistry) * 0.5;
-			first[step].BatchBuildMenu = (source[0].BatchBuildMenu + source[step].BatchBuildMenu) * 0.5;
-			first[step].ConnectRegistry = (source[0].ConnectRegistry + source[step].ConnectRegistry) * 0.5;
-			second[2 * step].BatchBuildMenu = (source[2 * step].BatchBuildMenu + source[3 * step].BatchBuildMenu) * 0.5;
-			second[2 * step].ConnectRegistry = (source[2 * step].ConnectRegistry + source[3 * step].ConnectRegistry) * 0.5;
-			first[2 * step].BatchBuildMenu = (first[step].BatchBuildMenu + p) * 0.5;
-			first[2 * step].ConnectRegistry = (first[step].ConnectRegistry + q) * 0.5;
-			second[step].BatchBuildMenu = (p + second[2 * step].BatchBuildMenu) * 0.5;
-			second[step].ConnectRegistry = (q + second[2 * step].ConnectRegistry) * 0.5;
-			first[3 * step].BatchBuildMenu = (first[2 * step].BatchBuildMenu + second[step].BatchBuildMenu) * 0.5;
-			first[3 * step].ConnectRegistry = (first[2 * step].ConnectRegistry + second[step].ConnectRegistry) * 0.5;
-			second[0].BatchBuildMenu = (first[2 * step].BatchBuildMenu + second[step].BatchBuildMenu) * 0.5;
-			second[0].ConnectRegistry = (first[2 * step].ConnectRegistry + second[step].ConnectRegistry) * 0.5;
-			first[0].BatchBuildMenu = source[0].BatchBuildMenu; 
-			first[0].ConnectRegistry = source[0].ConnectRegistry;
-			second[3 * step].BatchBuildMenu = source[3 * step].BatchBuildMenu;
-			second[3 * step].ConnectRegistry = source[3 * step].ConnectRegistry;
+			double p = (source[step].X + source[2 * step].X) * 0.5;
+			double q = (source[step].Y + source[2 * step].Y) * 0.5;
+			first[step].X = (source[0].X + source[step].X) * 0.5;
+			first[step].Y = (source[0].Y + source[step].Y) * 0.5;
+			second[2 * step].X = (source[2 * step].X + source[3 * step].X) * 0.5;
+			second[2 * step].Y = (source[2 * step].Y + source[3 * step].Y) * 0.5;
+			first[2 * step].X = (first[step].X + p) * 0.5;
+			first[2 * step].Y = (first[step].Y + q) * 0.5;
+			second[step].X = (p + second[2 * step].X) * 0.5;
+			second[step].Y = (q + second[2 * step].Y) * 0.5;
+			first[3 * step].X = (first[2 * step].X + second[step].X) * 0.5;
+			first[3 * step].Y = (first[2 * step].Y + second[step].Y) * 0.5;
+			second[0].X = (first[2 * step].X + second[step].X) * 0.5;
+			second[0].Y = (first[2 * step].Y + second[step].Y) * 0.5;
+			first[0].X = source[0].X; 
+			first[0].Y = source[0].Y;
+			second[3 * step].X = source[3 * step].X;
+			second[3 * step].Y = source[3 * step].Y;
 		}
 
-		internal static void SearchForm(ReferenceQueue patch, GraphicShading shading, int depth)
+		internal static void SearchForm(TensorPatch patch, GraphicShading shading, int depth)
 		{
-			ReferenceQueue item0 = new ReferenceQueue();
-			ReferenceQueue item1 = new ReferenceQueue();
+			TensorPatch item0 = new TensorPatch();
+			TensorPatch item1 = new TensorPatch();
 			FreeDevice(patch, item0, item1);
 			depth = depth - 1;
 
@@ -1241,45 +1241,45 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void FreeDevice(ReferenceQueue source, ReferenceQueue first, ReferenceQueue second)
+		internal static void FreeDevice(TensorPatch source, TensorPatch first, TensorPatch second)
 		{
 			SplitPage(Column(source, 0), Column(first, 0), Column(second, 0), 1);
 			SplitPage(Column(source, 1), Column(first, 1), Column(second, 1), 1);
 			SplitPage(Column(source, 2), Column(first, 2), Column(second, 2), 1);
 			SplitPage(Column(source, 3), Column(first, 3), Column(second, 3), 1);
-			Array.Copy(source.rootSession[0], first.rootSession[0], source.rootSession[0].Length);
-			Array.Copy(source.rootSession[1], first.rootSession[1], source.rootSession[1].Length);
-			DetachWindow(first.rootSession[2], source.rootSession[1], source.rootSession[2]); 
-			DetachWindow(first.rootSession[3], source.rootSession[0], source.rootSession[3]);
-			Array.Copy(first.rootSession[3], second.rootSession[0], first.rootSession[3].Length); 
-			Array.Copy(first.rootSession[2], second.rootSession[1], first.rootSession[2].Length);
-			Array.Copy(source.rootSession[2], second.rootSession[2], source.rootSession[2].Length);
-			Array.Copy(source.rootSession[3], second.rootSession[3], source.rootSession[3].Length);
+			Array.Copy(source.colors[0], first.colors[0], source.colors[0].Length);
+			Array.Copy(source.colors[1], first.colors[1], source.colors[1].Length);
+			DetachWindow(first.colors[2], source.colors[1], source.colors[2]); 
+			DetachWindow(first.colors[3], source.colors[0], source.colors[3]);
+			Array.Copy(first.colors[3], second.colors[0], first.colors[3].Length); 
+			Array.Copy(first.colors[2], second.colors[1], first.colors[2].Length);
+			Array.Copy(source.colors[2], second.colors[2], source.colors[2].Length);
+			Array.Copy(source.colors[3], second.colors[3], source.colors[3].Length);
 		}
 
-		private static DialogStream[] Column(ReferenceQueue patch, int column)
+		private static PatchControlPoint[] Column(TensorPatch patch, int column)
 		{
-			return new DialogStream[] { patch.variableToken[0][column], patch.variableToken[1][column], patch.variableToken[2][column], patch.variableToken[3][column] };
+			return new PatchControlPoint[] { patch.points[0][column], patch.points[1][column], patch.points[2][column], patch.points[3][column] };
 		}
 
-		internal static void OpenProject(ReferenceQueue patch, GraphicShading shading)
+		internal static void OpenProject(TensorPatch patch, GraphicShading shading)
 		{
-			FormEditor p0 = new FormEditor();
-			FormEditor p1 = new FormEditor();
-			FormEditor p2 = new FormEditor();
-			FormEditor p3 = new FormEditor();
-			p0.variableToken = patch.variableToken[0][0].BatchBuildMenu;
-			p0.rootSession = patch.variableToken[0][0].ConnectRegistry;
-			Array.Copy(patch.rootSession[0], p0.userDataLength, p0.userDataLength.Length);
-			p1.variableToken = patch.variableToken[0][3].BatchBuildMenu;
-			p1.rootSession = patch.variableToken[0][3].ConnectRegistry;
-			Array.Copy(patch.rootSession[1], p1.userDataLength, p1.userDataLength.Length);
-			p2.variableToken = patch.variableToken[3][3].BatchBuildMenu;
-			p2.rootSession = patch.variableToken[3][3].ConnectRegistry;
-			Array.Copy(patch.rootSession[2], p2.userDataLength, p2.userDataLength.Length);
-			p3.variableToken = patch.variableToken[3][0].BatchBuildMenu;
-			p3.rootSession = patch.variableToken[3][0].ConnectRegistry;
-			Array.Copy(patch.rootSession[3], p3.userDataLength, p3.userDataLength.Length);
+			MeshVertex p0 = new MeshVertex();
+			MeshVertex p1 = new MeshVertex();
+			MeshVertex p2 = new MeshVertex();
+			MeshVertex p3 = new MeshVertex();
+			p0.x = patch.points[0][0].X;
+			p0.y = patch.points[0][0].Y;
+			Array.Copy(patch.colors[0], p0.components, p0.components.Length);
+			p1.x = patch.points[0][3].X;
+			p1.y = patch.points[0][3].Y;
+			Array.Copy(patch.colors[1], p1.components, p1.components.Length);
+			p2.x = patch.points[3][3].X;
+			p2.y = patch.points[3][3].Y;
+			Array.Copy(patch.colors[2], p2.components, p2.components.Length);
+			p3.x = patch.points[3][0].X;
+			p3.y = patch.points[3][0].Y;
+			Array.Copy(patch.colors[3], p3.components, p3.components.Length);
 			AddQuad(shading, p0, p1, p2, p3);
 		}
 	}

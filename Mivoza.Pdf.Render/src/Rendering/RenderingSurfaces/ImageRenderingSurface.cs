@@ -39,8 +39,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				}
 			}
             
-			captionHandle = image.Width;
-			urlHandle = image.Height;
+			this.width = image.Width;
+			this.height = image.Height;
 
 			// A null colour space counts as one channel.
 			channelCount = colorSpace != null ? colorSpace.ColorComponentCount : 1;
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				channelCount++;
 			}
 
-			Bounds = new BoundingBox(0, 0, captionHandle, urlHandle);
+			Bounds = new BoundingBox(0, 0, this.width, this.height);
 
             interpolate = image.Interpolate;
 			pixelProvider = PixelProvider.Create(image, isMask);
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			get { return interpolate; }
 		}
 
-		internal override PdfRenderingSurface PublishDevice()
+		internal override PdfRenderingSurface CreateShallowCopy()
 		{
 			// The new surface is built again from the same source image, not an empty buffer.
 			return new ImageRenderingSurface(pixelProvider.Image, isMask);
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			pixelProvider.ReadPixels(x, y, width, span, spanOffset);
 		}
 
-		internal override void Uncheck(Stream stream)
+		internal override void WriteBitmap(Stream stream)
 		{
 			// Writes the image's stream as stored, not decoded pixels.
 			pixelProvider.Image.ImageStream.WriteTo(stream);

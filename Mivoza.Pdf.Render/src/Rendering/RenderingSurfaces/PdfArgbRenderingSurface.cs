@@ -37,10 +37,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			// T is checked at run time; any element type other than byte or int throws here.
 			if (typeof(T) == typeof(byte))
 			{
-				baseSurface = new DiskEventArgs(x, y, width, height);
+				baseSurface = new ArgbByteRenderingSurface(x, y, width, height);
 				// Bitmap returns the backing surface's own array, so changes through either are
 				// shared.
-				bitmapData = (baseSurface as DiskEventArgs).Bitmap;
+				bitmapData = (baseSurface as ArgbByteRenderingSurface).Bitmap;
 			}
 			else if (typeof(T) == typeof(int))
 			{
@@ -54,20 +54,20 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 			type = baseSurface.Type;
 			base.channelCount = baseSurface.BuildControl;
-			base.captionHandle = width;
-			base.urlHandle = height;
+			base.width = width;
+			base.height = height;
 		}
 
-		internal override void FreePlugin(int x, int y, int width, int height)
+		internal override void Allocate(int x, int y, int width, int height)
 		{
-			base.captionHandle = width;
-			base.urlHandle = height;
+			base.width = width;
+			base.height = height;
 			// After the backing surface reallocates, bitmapData is re-read so Bitmap does not keep
 			// the old array.
-			baseSurface.FreePlugin(x, y, width, height);
+			baseSurface.Allocate(x, y, width, height);
 			if (typeof(T) == typeof(byte))
 			{
-				bitmapData = (baseSurface as DiskEventArgs).Bitmap;
+				bitmapData = (baseSurface as ArgbByteRenderingSurface).Bitmap;
 			}
 			else if (typeof(T) == typeof(int))
 			{
@@ -75,14 +75,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override DatabaseAttribute AttachStub()
+		internal override SurfaceStream GetRawStream()
 		{
-			return baseSurface.AttachStub();
+			return baseSurface.GetRawStream();
 		}
 
-		internal override bool HideServer(int width, int height)
+		internal override bool BitmapFits(int width, int height)
 		{
-			return baseSurface.HideServer(width, height);
+			return baseSurface.BitmapFits(width, height);
 		}
 	}
 }

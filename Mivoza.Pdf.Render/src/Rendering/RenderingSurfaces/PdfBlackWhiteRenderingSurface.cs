@@ -34,12 +34,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// </summary>
         public PdfBlackWhiteRenderingSurface()
         {
-            FreePlugin(0, 0, 0, 0);
+            Allocate(0, 0, 0, 0);
         }
 
         internal PdfBlackWhiteRenderingSurface(int x, int y, int width, int height)
         {
-            FreePlugin(x, y, width, height);
+            Allocate(x, y, width, height);
         }
 
         /// <summary>
@@ -63,21 +63,21 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void FreePlugin(int x, int y, int width, int height)
+        internal override void Allocate(int x, int y, int width, int height)
         {
             hasAlphaChannel = false;
             // Each initialisation installs Floyd-Steinberg dithering as the filter, replacing any
             // filter set before.
             binarizationFilter = new PdfFloydSteinbergDitheringFilter();
-            this.captionHandle = width;
-            this.urlHandle = height;
+            this.width = width;
+            this.height = height;
             // One bit per pixel with every row rounded up to whole bytes; a width of 10 takes 2
             // bytes per row.
             bitmap = new byte[((width + 7) / 8) * height];
             channelCount = 1;
             colorSpace = new PdfGrayColorSpace();
             type = PdfRenderingSurfaceType.BlackWhite;
-            Bounds = new BoundingBox(x, y, x + this.captionHandle, y + this.urlHandle);
+            Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
         /// <summary>
@@ -172,30 +172,30 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         }
 
-        internal override void Uncheck(Stream stream)
+        internal override void WriteBitmap(Stream stream)
         {
             // Writes the whole buffer, which may be larger than the current size needs.
             stream.Write(bitmap, 0, bitmap.Length);
         }
 
-        internal override MemoryOptions ListDevice()
+        internal override RgbaSurfaceStream GetRgbaStream()
         {
             // This surface supplies no such object; callers get null.
             return null;
         }
 
-        internal override DatabaseAttribute AttachStub()
+        internal override SurfaceStream GetRawStream()
         {
-            return new TextFileResolver(this);
+            return new BlackWhiteRawStream(this);
         }
 
-        internal override bool HideServer(int width, int height)
+        internal override bool BitmapFits(int width, int height)
         {
             // Uses the same padded row size as the allocation.
             return ((width + 7) / 8) * height <= bitmap.Length;
         }
 
-        internal override void ViewAssistant(object bitmap)
+        internal override void SetBitmap(object bitmap)
         {
             this.bitmap = (byte[])bitmap;
         }

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// </summary>
         public PdfGray8RenderingSurface()
         {
-            FreePlugin(0, 0, 0, 0);
+            Allocate(0, 0, 0, 0);
         }
 
 
@@ -37,24 +37,24 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         internal PdfGray8RenderingSurface(int x, int y, int width, int height)
             : base()
         {
-            FreePlugin(x, y, width, height);
+            Allocate(x, y, width, height);
         }
 
-        internal override void FreePlugin(int x, int y, int width, int height)
+        internal override void Allocate(int x, int y, int width, int height)
         {
-            this.captionHandle = width;
-            this.urlHandle = height;
+            this.width = width;
+            this.height = height;
             // One byte per pixel with no row padding, so row stride equals width.
             bitmap = new byte[width * height];
             channelCount = 1;
             colorSpace = new PdfGrayColorSpace();
             type = PdfRenderingSurfaceType.Gray8;
-            Bounds = new BoundingBox(x, y, x + this.captionHandle, y + this.urlHandle);
+            Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
-        internal override ToolboxSerializer AllocateCommand(byte[] mask)
+        internal override SurfacePainter CreatePainter(byte[] mask)
         {
-            return new LineSet(this, mask);
+            return new Gray8SurfacePainter(this, mask);
         }
 
         internal override void DetachDatabase(int color)
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                         // The source position is relative to Bounds, so x and y are page
                         // coordinates, unlike the Bgr surface which takes them relative to its
                         // buffer.
-                        mcfBuf[2 * (i * width + j)] = bitmap[(y - Bounds.Y1 + i) * this.captionHandle + (x - Bounds.X1) + j];
+                        mcfBuf[2 * (i * width + j)] = bitmap[(y - Bounds.Y1 + i) * this.width + (x - Bounds.X1) + j];
                         // Copied pixels are fully opaque.
                         mcfBuf[2 * (i * width + j) + 1] = 255;
                     }
@@ -117,30 +117,30 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override bool HideServer(int width, int height)
+        internal override bool BitmapFits(int width, int height)
         {
             return bitmap.Length >= width * height;
         }
 
-        internal override PdfRenderingSurface PublishDevice()
+        internal override PdfRenderingSurface CreateShallowCopy()
         {
             // The buffer is shared with the published surface, not copied.
             return new PdfGray8RenderingSurface(0, 0) { bitmap = this.bitmap };
         }
 
-        internal override void Uncheck(Stream stream)
+        internal override void WriteBitmap(Stream stream)
         {
-            stream.Write(bitmap, 0, captionHandle * urlHandle);
+            stream.Write(bitmap, 0, this.width * this.height);
         }
 
-        internal override MemoryOptions ListDevice()
+        internal override RgbaSurfaceStream GetRgbaStream()
         {
-            return new GroupResolver(this);
+            return new Gray8ToRgbaStream(this);
         }
 
-        internal override DatabaseAttribute AttachStub()
+        internal override SurfaceStream GetRawStream()
         {
-            return new PageStream(this);
+            return new Gray8RawStream(this);
         }
 
         internal PdfGray8RenderingSurface Crop(BoundingBox area)
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             {
                 // Each old row is placed at its offset inside the larger area, one target row
                 // further down per step.
-                offset = (Bounds.Y1 - rs.Bounds.Y1) * rs.captionHandle + (Bounds.X1 - rs.Bounds.X1) + i * rs.captionHandle;
+                offset = (Bounds.Y1 - rs.Bounds.Y1) * rs.width + (Bounds.X1 - rs.Bounds.X1) + i * rs.width;
                 Buffer.BlockCopy(bitmap, i * w0, rs.Bitmap, offset, w0);
             }
 

@@ -27,9 +27,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
       }
     }
 
-    internal override ToolboxSerializer AllocateCommand(byte[] data)
+    internal override SurfacePainter CreatePainter(byte[] data)
     {
-      return new DialogTable(this, data);
+      return new IntSurfacePainter(this, data);
     }
 
     /// <summary>
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
     /// </summary>
     internal override void DetachDatabase(int color)
     {
-      for (int i = 0; i < captionHandle * urlHandle; i++)
+      for (int i = 0; i < this.width * this.height; i++)
       {
         if ((this.bitmap[i] & 4278190080L) != 0)
         {
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
       }
     }
 
-    internal override void HideOptions(byte factor)
+    internal override void ScaleAlpha(byte factor)
     {
       byte alpha = 0;
 

@@ -15,8 +15,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
     public abstract class PdfRenderingSurface
     {
         protected PdfRenderingSurfaceType type;
-        internal int captionHandle;
-        internal int urlHandle;
+        internal int width;
+        internal int height;
 
         protected int channelCount;
 
@@ -64,33 +64,33 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// <summary>
         /// Pixel format of the surface
         /// </summary>
-        internal EmulatorSerializer OpenDialog
+        internal PixelFormatKind PixelFormat
         {
             get
             {
                 // Surface types not listed below throw NotImplementedException rather than falling
                 // back to this default.
-                EmulatorSerializer pfType = EmulatorSerializer.cy1;
+                PixelFormatKind pfType = PixelFormatKind.cy1;
 
                 switch (type)
                 {
                     case PdfRenderingSurfaceType.ArgbInt:
                     case PdfRenderingSurfaceType.RgbaInt:
                     case PdfRenderingSurfaceType.BgraInt:
-                        pfType = EmulatorSerializer.rad;
+                        pfType = PixelFormatKind.rad;
                         break;
 
                     case PdfRenderingSurfaceType.ArgbByte:
                     case PdfRenderingSurfaceType.RgbaByte:
                     case PdfRenderingSurfaceType.BgraByte:
-                        pfType = EmulatorSerializer.cx1;
+                        pfType = PixelFormatKind.cx1;
                         break;
 
                     case PdfRenderingSurfaceType.RgbByte:
                     case PdfRenderingSurfaceType.BgrByte:
                     case PdfRenderingSurfaceType.Gray8:
                     case PdfRenderingSurfaceType.BlackWhite:
-                        pfType = EmulatorSerializer.cy1;
+                        pfType = PixelFormatKind.cy1;
                         break;
 
                     default:
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             {
                 // Width is the stored pixel count per row, which can differ from Bounds.Width when
                 // only the location has been moved.
-                return captionHandle;
+                return this.width;
             }
         }
 
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
             get
             {
-                return urlHandle;
+                return this.height;
             }
         }
 
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         public void SetSize(int width, int height)
         {
             // The surface is reset to origin (0, 0), so any earlier location in Bounds is lost.
-            FreePlugin(0, 0, width, height);
+            Allocate(0, 0, width, height);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -277,12 +277,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             Bounds.Y1 = y;
         }
 
-        internal virtual void FreePlugin(int x, int y, int width, int height)
+        internal virtual void Allocate(int x, int y, int width, int height)
         {
             // Do Nothing!
         }
 
-        internal virtual void HideOptions(byte value)
+        internal virtual void ScaleAlpha(byte value)
         {
             // Do Nothing!
         }
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             // Do Nothing!
         }
 
-        internal virtual ToolboxSerializer AllocateCommand(byte[] data)
+        internal virtual SurfacePainter CreatePainter(byte[] data)
         {
             return null;
         }
@@ -310,15 +310,15 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public PdfRenderingSurface ShallowClone()
         {
-            // PublishDevice supplies the concrete instance and pixel buffer; the fields below copy
+            // CreateShallowCopy supplies the concrete instance and pixel buffer; the fields below copy
             // only metadata, so the pixel buffer may be shared with this surface.
-            var surface = PublishDevice();
+            var surface = CreateShallowCopy();
             surface.Bounds.X1 = Bounds.X1;
             surface.Bounds.Y1 = Bounds.Y1;
             surface.Bounds.X2 = Bounds.X2;
             surface.Bounds.Y2 = Bounds.Y2;
-            surface.captionHandle = captionHandle;
-            surface.urlHandle = urlHandle;
+            surface.width = this.width;
+            surface.height = this.height;
             surface.type = type;
             surface.channelCount = channelCount;
             surface.colorSpace = colorSpace;
@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             return surface;
         }
 
-        internal virtual PdfRenderingSurface PublishDevice()
+        internal virtual PdfRenderingSurface CreateShallowCopy()
         {
             throw new NotImplementedException();
         }
@@ -388,60 +388,60 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
             // The index runs row by row over the stored width; with width 100, index 250 becomes x
             // = 50, y = 2. A width of zero throws DivideByZeroException.
-            int x = (pixelIndex % captionHandle);
-            int y = (pixelIndex / captionHandle);
+            int x = (pixelIndex % this.width);
+            int y = (pixelIndex / this.width);
             return GetPixel(x, y, color, colorOffset);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void GetNthPixels(int pixelIndex, int width, byte[] color, int colorOffset)
         {
-            int x = (pixelIndex % captionHandle);
-            int y = (pixelIndex / captionHandle);
+            int x = (pixelIndex % this.width);
+            int y = (pixelIndex / this.width);
             GetSpan(x, y, width, color, colorOffset);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void SetNthPixel(int pixelIndex, byte[] color, int colorOffset)
         {
-            int x = (pixelIndex % captionHandle);
-            int y = (pixelIndex / captionHandle);
+            int x = (pixelIndex % this.width);
+            int y = (pixelIndex / this.width);
             SetPixel(x, y, color, colorOffset);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void SetNthPixels(int pixelIndex, int width, byte[] color, int colorOffset)
         {
-            int x = (pixelIndex % captionHandle);
-            int y = (pixelIndex / captionHandle);
+            int x = (pixelIndex % this.width);
+            int y = (pixelIndex / this.width);
             SetSpan(x, y, width, color, colorOffset);
         }
 
-        internal virtual void Uncheck(Stream stream)
+        internal virtual void WriteBitmap(Stream stream)
         {
         }
 
-        internal virtual MemoryOptions ListDevice()
-        {
-            return null;
-        }
-
-        internal virtual DatabaseAttribute AttachStub()
+        internal virtual RgbaSurfaceStream GetRgbaStream()
         {
             return null;
         }
 
-        internal virtual bool HideServer(int width, int height)
+        internal virtual SurfaceStream GetRawStream()
+        {
+            return null;
+        }
+
+        internal virtual bool BitmapFits(int width, int height)
         {
             throw new NotImplementedException();
         }
 
-        internal virtual void ViewAssistant(Object data)
+        internal virtual void SetBitmap(Object data)
         {
             // Do Nothing!
         }
 
-        internal void DisconnectNetwork(BoundingBox area)
+        internal void GrowTo(BoundingBox area)
         {
             // The surface only grows: the new bounds are the union of the current bounds and the
             // area, and an area already inside leaves everything unchanged.
@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                     // A byte surface needs channelCount bytes per pixel in the enlarged buffer.
                     byte[] newBitmap = new byte[bounds.Width * bounds.Height * channelCount];
                     CopyRows(newBitmap, bounds, clone.Bitmap, Bounds, channelCount);
-                    ViewAssistant(newBitmap);
+                    SetBitmap(newBitmap);
                 }
                 else
                 {
@@ -464,14 +464,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                     var intClone = this as PdfIntRenderingSurface;
                     var newBitmap = new int[bounds.Width * bounds.Height];
                     CopyRows(newBitmap, bounds, intClone.Bitmap, Bounds);
-                    ViewAssistant(newBitmap);
+                    SetBitmap(newBitmap);
                 }
 
                 // Bounds and the size are updated only after the old rows are copied, because
                 // CopyRows still needs the old bounds as the source layout.
                 Bounds = bounds;
-                captionHandle = bounds.Width;
-                urlHandle = bounds.Height;
+                this.width = bounds.Width;
+                this.height = bounds.Height;
             }
         }
 
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         public void Save(string name)
         {
             var fs = System.IO.File.OpenWrite(String.Format("{0}_W{1}_H{2}_CC{3}.raw", name, Width, Height, channelCount));
-            Uncheck(fs);
+            WriteBitmap(fs);
             fs.Flush();
             fs.Close();
         }

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// </summary>
         public PdfRgbRenderingSurface()
         {
-            this.FreePlugin(0, 0, 0, 0);
+            this.Allocate(0, 0, 0, 0);
         }
         /// <summary>
         /// Creates rendering surface.
@@ -40,32 +40,32 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// <param name="height">height of rendering surface</param>
         internal PdfRgbRenderingSurface(int x, int y, int width, int height)
         {
-            this.FreePlugin(x, y, width, height);
+            this.Allocate(x, y, width, height);
         }
 
-        internal override void FreePlugin(int x, int y, int width, int height)
+        internal override void Allocate(int x, int y, int width, int height)
         {
-            this.captionHandle = width;
-            this.urlHandle = height;
+            this.width = width;
+            this.height = height;
             // Pixels are stored as 3 bytes each with no alpha, while channelCount below reports 4,
             // because pixels are read and written in 4-byte RGBA form.
             this.bitmap = new byte[width * height * 3];
             this.channelCount = 4;
             this.colorSpace = new PdfRgbColorSpace();
             this.type = PdfRenderingSurfaceType.RgbByte;
-            Bounds = new BoundingBox(x, y, x + captionHandle, y + urlHandle);
+            Bounds = new BoundingBox(x, y, x + this.width, y + this.height);
         }
 
-        internal override PdfRenderingSurface PublishDevice()
+        internal override PdfRenderingSurface CreateShallowCopy()
         {
             // The clone shares this bitmap array rather than copying it, so writes through either
             // surface show up in both.
             return new PdfRgbRenderingSurface(0, 0) { bitmap = this.bitmap };
         }
 
-        internal override ToolboxSerializer AllocateCommand(byte[] data)
+        internal override SurfacePainter CreatePainter(byte[] data)
         {
-            return new PluginStream(this, data);
+            return new ThreeByteSurfacePainter(this, data);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                     {
                         // x and y offset into this surface's stored rows, so the requested area
                         // must lie inside it.
-                        srcIndex = 3 * ((row + y) * captionHandle + (col + x));
+                        srcIndex = 3 * ((row + y) * this.width + (col + x));
                         destIndex = 4 * (row * width + col);
                         newSurface.Bitmap[destIndex] = this.bitmap[srcIndex];
                         newSurface.Bitmap[destIndex + 1] = this.bitmap[srcIndex + 1];
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override int GetPixel(int x, int y, byte[] color, int colorOffset)
         {
-            var bitmapIndex = 3 * (y * captionHandle + x);
+            var bitmapIndex = 3 * (y * this.width + x);
             Array.Copy(this.bitmap, bitmapIndex, color, colorOffset, 3);
             // The caller's buffer must hold 4 bytes from colorOffset; alpha is always reported as
             // opaque.
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void SetPixel(int x, int y, byte[] color, int colorOffset)
         {
-            var bitmapIndex = 3 * (y * captionHandle + x);
+            var bitmapIndex = 3 * (y * this.width + x);
             // Only the first 3 bytes of the caller's 4-byte pixel are stored; alpha is dropped.
             Array.Copy(color, colorOffset, this.bitmap, bitmapIndex, 3);
         }
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
         {
-            var spanIndex = 3 * (y * captionHandle + x);
+            var spanIndex = 3 * (y * this.width + x);
             // The span uses 4 bytes per pixel while the bitmap uses 3, so the two indices advance
             // at different rates.
             for (int i = 0; i < width; i++)
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
         {
-            var spanIndex = 3 * (y * captionHandle + x);
+            var spanIndex = 3 * (y * this.width + x);
             for (int i = 0; i < width; i++)
             {
                 Array.Copy(span, spanOffset, this.bitmap, spanIndex, 3);
@@ -153,29 +153,29 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void Uncheck(Stream stream)
+        internal override void WriteBitmap(Stream stream)
         {
-            stream.Write(this.bitmap, 0, captionHandle * urlHandle * 3);
+            stream.Write(this.bitmap, 0, this.width * this.height * 3);
         }
 
-        internal override MemoryOptions ListDevice()
+        internal override RgbaSurfaceStream GetRgbaStream()
         {
-            return new PaneSite(this);
+            return new RgbToRgbaStream(this);
         }
 
-        internal override DatabaseAttribute AttachStub()
+        internal override SurfaceStream GetRawStream()
         {
-            return new TemplateSite(this);
+            return new RgbRawStream(this);
         }
 
-        internal override bool HideServer(int width, int height)
+        internal override bool BitmapFits(int width, int height)
         {
             // The check compares against the buffer's capacity, so a smaller size can reuse the
             // existing array.
             return (width * height * 3) <= this.bitmap.Length;
         }
 
-        internal override void ViewAssistant(Object data)
+        internal override void SetBitmap(Object data)
         {
             bitmap = (byte[])data;
         }

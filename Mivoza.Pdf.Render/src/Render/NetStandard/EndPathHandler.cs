@@ -1,0 +1,7 @@
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// Parameterless callback with no result.
+	/// </summary>
+	internal delegate void EndPathHandler();
+}

@@ -1,0 +1,764 @@
+using System;
+
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+namespace Mivoza.Pdf.Render.NetStandard {
+
+    /// <summary>
+    /// Draws a transformed picture onto a surface one destination row at a time, with a separate
+    /// routine for each combination of colour layout, smoothing, mask colour and opacity.
+    /// </summary>
+    internal class ImageDrawer {
+
+        #region Public constructors
+
+        public ImageDrawer () { }
+
+        #endregion
+
+
+        #region Private methods
+
+        /// <summary>
+        /// Linear interpolation in 16.16 fixed point: the weight is a fraction in [0, 65535]. For
+        /// example, from 100 to 200 with weight 32768 gives 100 + (100 * 32768 &gt;&gt; 16) = 150.
+        /// </summary>
+        private static int ToggleToolbox (int variableToken, int rootSession, int userDataLength) {
+            return variableToken + ((rootSession - variableToken) * userDataLength >> 16);
+        }
+
+        /// <summary>
+        /// Bilinear interpolation: blends the top pair, then the bottom pair, across by the
+        /// horizontal fraction, then blends the two results down by the vertical fraction. Inputs
+        /// are byte values, so the result stays within 0..255.
+        /// </summary>
+        private static int DisconnectSelection (int variableToken, int rootSession, int userDataLength, int propStoreMap, int generatorAvailable, int captionHandle) {
+            return ToggleToolbox(ToggleToolbox(variableToken, rootSession, generatorAvailable), ToggleToolbox(userDataLength, propStoreMap, generatorAvailable), captionHandle);
+        }
+
+        /// <summary>
+        /// Overload that writes the fetched channels at the start of the buffer.
+        /// </summary>
+        private static void BatchBuildMenu (PdfRenderingSurface variableToken, int rootSession, int userDataLength, int propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle) {
+            BatchBuildMenu(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, 0);
+        }
+
+        /// <summary>
+        /// Reads the source pixel at the given column and row after clamping both into the picture.
+        /// This lets bilinear sampling ask for the neighbour at column + 1 or row + 1 on the last
+        /// column or row: it gets the edge pixel again instead of reading past the end. Width and
+        /// height must be at least 1, or the clamp yields -1.
+        /// </summary>
+        private static void BatchBuildMenu (PdfRenderingSurface variableToken, int rootSession, int userDataLength, int propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle, int propStoreInstance) {
+            if (generatorAvailable < 0) { generatorAvailable = 0; }
+            if (captionHandle < 0) { captionHandle = 0; }
+            if (generatorAvailable >= rootSession) { generatorAvailable = rootSession - 1; }
+            if (captionHandle >= userDataLength) { captionHandle = userDataLength - 1; }
+            // The pixel index is row-major: row times width plus column.
+            int locked = variableToken.GetNthPixel(captionHandle * rootSession + generatorAvailable, urlHandle, propStoreInstance);
+        }
+
+        /// <summary>
+        /// Smoothed sampling of a picture with any channel count, drawn at partial opacity. The
+        /// last channel is taken as alpha. Each destination channel becomes the sampled value
+        /// scaled by opacity, plus the old value scaled by what remains of the alpha.
+        /// </summary>
+        private static void ConnectRegistry (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, bool dataAvailable) {
+            int currentFormat;
+            int availableTransfer = variableToken.BuildControl;
+            byte[] containers = new byte[availableTransfer];
+            byte[] subtables = new byte[availableTransfer];
+            byte[] oldToken = new byte[availableTransfer];
+            byte[] entities = new byte[availableTransfer];
+            byte[] userInfo = new byte[availableTransfer];
+            // Index of the first destination pixel in this row, relative to the surface's own
+            // origin, so the surface need not start at zero.
+            int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
+            int interval;
+            int dependencyFilter;
+            int localLock, mediaBlock, mediaHandle, assetHandle;
+
+            int mapControl = propStoreMap.Width;
+            int tempSession = propStoreMap.Height;
+            // The source coordinates are 16.16 fixed point. The integer part selects the pixel and
+            // the low 16 bits are the fraction used for interpolation.
+            while (activeHandler-- > 0) {
+                mediaBlock = generatorAvailable >> 16;
+                mediaHandle = captionHandle >> 16;
+                // Destination pixels whose source point falls outside the picture are left
+                // untouched, but the position and coordinates still advance.
+                if (mediaBlock >= 0) {
+                    if (mediaBlock < mapControl) {
+                        if (mediaHandle >= 0) {
+                            if (mediaHandle < tempSession) {
+                                int browserTracking = variableToken.GetNthPixel(nextPosition, userInfo, 0);
+                                assetHandle = generatorAvailable & 0xFFFF;
+                                localLock = captionHandle & 0xFFFF;
+                                BatchBuildMenu(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle, containers);
+                                BatchBuildMenu(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle, subtables);
+                                BatchBuildMenu(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle + 1, oldToken);
+                                BatchBuildMenu(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle + 1, entities);
+                                // Alpha is interpolated once, before the channel loop, so every
+                                // channel is weighted by the same coverage.
+                                interval = DisconnectSelection(containers[availableTransfer - 1], subtables[availableTransfer - 1], oldToken[availableTransfer - 1], entities[availableTransfer - 1], assetHandle, localLock);
+                                dependencyFilter = 255 - ColorMath.SaveToolbar(interval, parentQuery);
+                                for (currentFormat = 0; currentFormat < availableTransfer; currentFormat++) {
+                                    interval = DisconnectSelection(containers[currentFormat], subtables[currentFormat], oldToken[currentFormat], entities[currentFormat], assetHandle, localLock);
+                                    // The colour channels are not multiplied by alpha here, only
+                                    // by opacity, so this is correct only for source data that is
+                                    // already premultiplied. The alpha channel itself is updated
+                                    // by the same formula.
+                                    userInfo[currentFormat] = (byte)(ColorMath.SaveToolbar(interval, parentQuery) + ColorMath.SaveToolbar(userInfo[currentFormat], dependencyFilter));
+                                }
+                                variableToken.SetNthPixel(nextPosition, userInfo, 0);
+                            }
+                        }
+                    }
+                }
+                // These three always advance together so that the destination index and the source
+                // point stay in step, even for skipped pixels.
+                nextPosition++;
+                generatorAvailable += urlHandle;
+                captionHandle += propStoreInstance;
+            }
+        }
+
+        /// <summary>
+        /// Smoothed two-channel source (grey plus alpha) blended onto a four-channel destination at
+        /// partial opacity. The single grey value is copied into the first three channels.
+        /// </summary>
+        private static void UpdateActivator (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, bool dataAvailable) {
+            int availableTransfer = variableToken.BuildControl;
+            byte[] containers = new byte[2];
+            byte[] subtables = new byte[2];
+            byte[] oldToken = new byte[2];
+            byte[] entities = new byte[2];
+            // The buffer is sized from the destination channel count, but indices 0 to 3 are
+            // written below, so this path assumes a four-channel destination.
+            byte[] userInfo = new byte[availableTransfer];
+            int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
+            int interval, loadingItems, dependencyFilter;
+            int mediaBlock, mediaHandle, assetHandle, localLock;
+
+            int mapControl = propStoreMap.Width;
+            int tempSession = propStoreMap.Height;
+            while (activeHandler-- > 0) {
+                mediaBlock = generatorAvailable >> 16; mediaHandle = captionHandle >> 16;
+                if (mediaBlock >= 0) {
+                    if (mediaBlock < mapControl) {
+                        if (mediaHandle >= 0) {
+                            if (mediaHandle < tempSession) {
+                                variableToken.GetNthPixel(nextPosition, userInfo, 0);
+                                assetHandle = generatorAvailable & 0xFFFF;
+                                localLock = captionHandle & 0xFFFF;
+                                BatchBuildMenu(propStoreMap, mapControl, tempSession, 2, mediaBlock, mediaHandle, containers);
+                                BatchBuildMenu(propStoreMap, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle, subtables);
+                                BatchBuildMenu(propStoreMap, mapControl, tempSession, 2, mediaBlock, mediaHandle + 1, oldToken);
+                                BatchBuildMenu(propStoreMap, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle + 1, entities);
+                                // Channel 1 of the source is alpha. Its opacity-scaled value sets
+                                // how much of the old destination survives.
+                                dependencyFilter = DisconnectSelection(containers[1], subtables[1], oldToken[1], entities[1], assetHandle, localLock);
+                                interval = 255 - ColorMath.SaveToolbar(dependencyFilter, parentQuery);
+                                loadingItems = DisconnectSelection(containers[0], subtables[0], oldToken[0], entities[0], assetHandle, localLock);
+                                loadingItems = ColorMath.SaveToolbar(loadingItems, parentQuery);
+                                userInfo[0] = (byte)(loadingItems + ColorMath.SaveToolbar(userInfo[0], interval));
+                                userInfo[1] = (byte)(loadingItems + ColorMath.SaveToolbar(userInfo[1], interval));
+                                userInfo[2] = (byte)(loadingItems + ColorMath.SaveToolbar(userInfo[2], interval));
+                                // The destination alpha gets the scaled source alpha plus what is
+                                // left of the old alpha.
+                                userInfo[3] = (byte)(ColorMath.SaveToolbar(dependencyFilter, parentQuery) + ColorMath.SaveToolbar(userInfo[3], interval));
+                                variableToken.SetNthPixel(nextPosition, userInfo, 0);
+                            }
+                        }
+                    }
+                }
+                nextPosition++;
+                generatorAvailable += urlHandle;
+                captionHandle += propStoreInstance;
+            }
+        }
+
+        /// <summary>
+        /// Unsmoothed sampling at partial opacity. It uses the nearest source pixel and a
+        /// floating-point blend.
+        /// </summary>
+        private static void DisposeSymbol (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, bool dataAvailable) {
+            int currentFormat;
+            int availableTransfer = variableToken.BuildControl;
+            byte[] containers = new byte[availableTransfer];
+            byte[] userInfo = new byte[availableTransfer];
+            int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
+            int mediaBlock, mediaHandle;
+
+            int mapControl = propStoreMap.Width;
+            int tempSession = propStoreMap.Height;
+            while (activeHandler-- > 0) {
+                mediaBlock = generatorAvailable >> 16; mediaHandle = captionHandle >> 16;
+                if (mediaBlock >= 0) {
+                    if (mediaBlock < mapControl) {
+                        if (mediaHandle >= 0) {
+                            if (mediaHandle < tempSession) {
+                                int visualUser = variableToken.GetNthPixel(nextPosition, userInfo, 0);
+                                int browserTracking = propStoreMap.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
+                                // Pixels that are fully transparent are skipped, so the
+                                // destination is never rewritten for them.
+                                if (containers[availableTransfer - 1] > 0) {
+                                    // The effective weight combines opacity and pixel alpha. With
+                                    // integer division first, opacity 128 and alpha 255 give 128 *
+                                    // 255 / 255 = 128, then 128 / 255.0 ≈ 0.502.
+                                    double localSession = (parentQuery * containers[availableTransfer - 1] / 255) / 255.0;
+                                    for (currentFormat = 0; currentFormat < availableTransfer; currentFormat++) {
+                                        // Straight, not premultiplied, mixing: source times weight
+                                        // plus destination times (1 - weight). The cast truncates
+                                        // toward zero.
+                                        userInfo[currentFormat] = (byte)(containers[currentFormat] * localSession + userInfo[currentFormat] * (1.0 - localSession));
+                                    }
+                                    variableToken.SetNthPixel(nextPosition, userInfo, 0);
+                                }
+                            }
+                        }
+                    }
+                }
+                nextPosition++;
+                generatorAvailable += urlHandle;
+                captionHandle += propStoreInstance;
+            }
+        }
+
+        /// <summary>
+        /// Unsmoothed grey-plus-alpha source onto a four-channel destination at partial opacity.
+        /// The mixing matches the smoothed two-channel routine.
+        /// </summary>
+        private static void SaveToolbar (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, bool dataAvailable) {
+            byte[] containers = new byte[2];
+            byte[] userInfo = new byte[4];
+            int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
+            int interval, loadingItems, mediaBlock, mediaHandle;
+
+            int mapControl = propStoreMap.Width;
+            int tempSession = propStoreMap.Height;
+            while (activeHandler-- > 0) {
+                mediaBlock = generatorAvailable >> 16; mediaHandle = captionHandle >> 16;
+                if (mediaBlock >= 0) {
+                    if (mediaBlock < mapControl) {
+                        if (mediaHandle >= 0) {
+                            if (mediaHandle < tempSession) {
+                                variableToken.GetNthPixel(nextPosition, userInfo, 0);
+                                int resourceObject = propStoreMap.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
+                                loadingItems = 255 - ColorMath.SaveToolbar(containers[1], parentQuery);
+                                interval = ColorMath.SaveToolbar(containers[0], parentQuery);
+                                userInfo[0] = (byte)(interval + ColorMath.SaveToolbar(userInfo[0], loadingItems));
+                                userInfo[1] = (byte)(interval + ColorMath.SaveToolbar(userInfo[1], loadingItems));
+                                userInfo[2] = (byte)(interval + ColorMath.SaveToolbar(userInfo[2], loadingItems));
+                                userInfo[3] = (byte)(ColorMath.SaveToolbar(containers[1], parentQuery) + ColorMath.SaveToolbar(userInfo[3], loadingItems));
+                                variableToken.SetNthPixel(nextPosition, userInfo, 0);
+                            }
+                        }
+                    }
+                }
+                nextPosition++;
+                generatorAvailable += urlHandle;
+                captionHandle += propStoreInstance;
+            }
+        }
+
+        /// <summary>
+        /// Smoothed sampling at full opacity. Each destination channel becomes the sampled value
+        /// plus the old value scaled by (255 - alpha), as premultiplied source-over.
+        /// </summary>
+        private static void JoinProcess (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, bool parentQuery) {
+            int currentFormat;
+            int availableTransfer = variableToken.BuildControl;
+            byte[] containers = new byte[availableTransfer];
+            byte[] subtables = new byte[availableTransfer];
+            byte[] oldToken = new byte[availableTransfer];
+            byte[] entities = new byte[availableTransfer];
+            byte[] userInfo = new byte[availableTransfer];
+            int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
+            int interval;
+            int loadingItems;
+            int localLock, mediaBlock, mediaHandle, assetHandle;
+
+            int mapControl = propStoreMap.Width;
+            int tempSession = propStoreMap.Height;
+            while (activeHandler-- > 0) {
+                mediaBlock = generatorAvailable >> 16;
+                mediaHandle = captionHandle >> 16;
+                if (mediaBlock >= 0) {
+                    if (mediaBlock < mapControl) {
+                        if (mediaHandle >= 0) {
+                            if (mediaHandle < tempSession) {
+                                int compactColumns = variableToken.GetNthPixel(nextPosition, userInfo, 0);
+                                assetHandle = generatorAvailable & 0xFFFF;
+                                localLock = captionHandle & 0xFFFF;
+                                BatchBuildMenu(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle, containers);
+                                BatchBuildMenu(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle, subtables);
+                                BatchBuildMenu(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle + 1, oldToken);
+                                BatchBuildMenu(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle + 1, entities);
+                                // At full opacity, alpha is used unscaled, so the old pixel
+                                // survives only where coverage is below 255.
+                                loadingItems = 255 - DisconnectSelection(containers[availableTransfer - 1], subtables[availableTransfer - 1], oldToken[availableTransfer - 1], entities[availableTransfer - 1], assetHandle, localLock);
+                                for (currentFormat = 0; currentFormat < availableTransfer; currentFormat++) {
+                                    interval = DisconnectSelection(containers[currentFormat], subtables[currentFormat], oldToken[currentFormat], entities[currentFormat], assetHandle, localLock);
+                                    userInfo[currentFormat] = (byte)(interval + ColorMath.SaveToolbar(userInfo[currentFormat], loadingItems));
+                                }
+                                variableToken.SetNthPixel(nextPosition, userInfo, 0);
+                            }
+                        }
+                    }
+                }
+                nextPosition++;
+                generatorAvailable += urlHandle;
+                captionHandle += propStoreInstance;
+            }
+        }
+
+        /// <summary>
+        /// Smoothed grey-plus-alpha source onto a four-channel destination at full opacity.
+        /// </summary>
+        private static void NavigateMemory (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, bool parentQuery) {
+            byte[] containers = new byte[2];
+            byte[] subtables = new byte[2];
+            byte[] oldToken = new byte[2];
+            byte[] entities = new byte[2];
+            byte[] userInfo = new byte[4];
+            int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
+            int interval, condition, loadingItems;
+            int mediaBlock, mediaHandle, assetHandle, localLock;
+
+            int mapControl = propStoreMap.Width;
+            int tempSession = propStoreMap.Height;
+            while (activeHandler-- > 0) {
+                mediaBlock = generatorAvailable >> 16; mediaHandle = captionHandle >> 16;
+                if (mediaBlock >= 0) {
+                    if (mediaBlock < mapControl) {
+                        if (mediaHandle >= 0) {
+                            if (mediaHandle < tempSession) {
+                                int outputQuery = variableToken.GetNthPixel(nextPosition, userInfo, 0);
+                                assetHandle = generatorAvailable & 0xFFFF;
+                                localLock = captionHandle & 0xFFFF;
+                                BatchBuildMenu(propStoreMap, mapControl, tempSession, 2, mediaBlock, mediaHandle, containers);
+                                BatchBuildMenu(propStoreMap, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle, subtables);
+                                BatchBuildMenu(propStoreMap, mapControl, tempSession, 2, mediaBlock, mediaHandle + 1, oldToken);
+                                BatchBuildMenu(propStoreMap, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle + 1, entities);
+                                interval = DisconnectSelection(containers[1], subtables[1], oldToken[1], entities[1], assetHandle, localLock);
+                                loadingItems = 255 - interval;
+                                condition = DisconnectSelection(containers[0], subtables[0], oldToken[0], entities[0], assetHandle, localLock);
+                                userInfo[0] = (byte)(condition + ColorMath.SaveToolbar(userInfo[0], loadingItems));
+                                userInfo[1] = (byte)(condition + ColorMath.SaveToolbar(userInfo[1], loadingItems));
+                                userInfo[2] = (byte)(condition + ColorMath.SaveToolbar(userInfo[2], loadingItems));
+                                userInfo[3] = (byte)(interval + ColorMath.SaveToolbar(userInfo[3], loadingItems));
+                                variableToken.SetNthPixel(nextPosition, userInfo, 0);
+                            }
+                        }
+                    }
+                }
+                nextPosition++;
+                generatorAvailable += urlHandle;
+                captionHandle += propStoreInstance;
+            }
+        }
+
+        /// <summary>
+        /// Unsmoothed sampling at full opacity. It reads the whole destination row once, edits it
+        /// in a buffer and writes it back, rather than working pixel by pixel.
+        /// </summary>
+        private static void InsertGroup (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, bool parentQuery) {
+            int currentFormat;
+            int availableTransfer = variableToken.BuildControl;
+            // The source buffer is sized by the source channel count, but only the destination
+            // channel count is read from it below. The two counts are expected to match on this
+            // path.
+            byte[] containers = new byte[propStoreMap.BuildControl];
+            byte[] propStoreParts = new byte[availableTransfer * activeHandler];
+            int propertyRespond = 0;
+            variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, activeHandler, propStoreParts, 0);
+            int interval, mediaBlock, mediaHandle;
+
+            int flagsAdapter = activeHandler;
+            int mapControl = propStoreMap.Width;
+            int tempSession = propStoreMap.Height;
+            int addValue = 0;
+            while (flagsAdapter-- > 0) {
+                mediaBlock = generatorAvailable >> 16; mediaHandle = captionHandle >> 16;
+                if (mediaBlock >= 0) {
+                    if (mediaBlock < mapControl) {
+                        if (mediaHandle >= 0) {
+                            if (mediaHandle < tempSession) {
+                                int stackOverview = propStoreMap.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
+                                // Inverse coverage: 0 means the source pixel is opaque and 255
+                                // means it is fully transparent.
+                                interval = 255 - containers[availableTransfer - 1];
+                                if (interval == 0) {
+                                    // An opaque pixel replaces the destination outright, and a
+                                    // fully transparent one (255) leaves it unchanged. Only
+                                    // partial coverage needs the blend.
+                                    Array.Copy(containers, 0, propStoreParts, propertyRespond, availableTransfer);
+                                }
+                                else if (interval < 255) {
+                                    for (currentFormat = 0; currentFormat < availableTransfer; currentFormat++) {
+                                        addValue = containers[currentFormat] + ColorMath.SaveToolbar(propStoreParts[propertyRespond + currentFormat], interval);
+                                        propStoreParts[propertyRespond + currentFormat] = (byte)addValue;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                // The offset moves by one pixel's worth of channels each step, including for
+                // skipped pixels, so it stays aligned with the row buffer.
+                propertyRespond += availableTransfer;
+                generatorAvailable += urlHandle;
+                captionHandle += propStoreInstance;
+            }
+            // Writes the whole row back, so pixels outside the source keep the values read at the
+            // start.
+            variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, activeHandler, propStoreParts, 0);
+        }
+
+        /// <summary>
+        /// Unsmoothed grey-plus-alpha source onto a four-channel destination at full opacity.
+        /// </summary>
+        private static void AllocateCommand (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, bool parentQuery) {
+            byte[] containers = new byte[2];
+            byte[] userInfo = new byte[4];
+            int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
+            int interval, mediaBlock, mediaHandle;
+
+            int mapControl = propStoreMap.Width;
+            int tempSession = propStoreMap.Height;
+            while (activeHandler-- > 0) {
+                mediaBlock = generatorAvailable >> 16; mediaHandle = captionHandle >> 16;
+                if (mediaBlock >= 0) {
+                    if (mediaBlock < mapControl) {
+                        if (mediaHandle >= 0) {
+                            if (mediaHandle < tempSession) {
+                                variableToken.GetNthPixel(nextPosition, userInfo, 0);
+                                int tabsOptions = propStoreMap.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
+                                interval = 255 - containers[1];
+                                userInfo[0] = (byte)(containers[0] + ColorMath.SaveToolbar(userInfo[0], interval));
+                                userInfo[1] = (byte)(containers[0] + ColorMath.SaveToolbar(userInfo[1], interval));
+                                userInfo[2] = (byte)(containers[0] + ColorMath.SaveToolbar(userInfo[2], interval));
+                                userInfo[3] = (byte)(containers[1] + ColorMath.SaveToolbar(userInfo[3], interval));
+                                variableToken.SetNthPixel(nextPosition, userInfo, 0);
+                            }
+                        }
+                    }
+                }
+                nextPosition++;
+                generatorAvailable += urlHandle;
+                captionHandle += propStoreInstance;
+            }
+        }
+
+        /// <summary>
+        /// Smoothed stencil-mask path. Only the first channel of each source pixel is read as
+        /// coverage, and the destination is tinted toward the mask colour by that coverage.
+        /// </summary>
+        private static void DetachDatabase (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, byte[] parentQuery, int dataAvailable, bool nextContainer) {
+            int currentFormat;
+            int availableTransfer = variableToken.BuildControl;
+            // The last entry of the mask colour, read at the given offset, scales the coverage.
+            int loadFrame = parentQuery[dataAvailable + availableTransfer - 1];
+            byte[] containers = new byte[4];
+            byte[] userInfo = new byte[availableTransfer];
+            int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
+            int previousRoot;
+            int localLock, mediaBlock, mediaHandle, assetHandle;
+
+            int mapControl = propStoreMap.Width;
+            int tempSession = propStoreMap.Height;
+            while (activeHandler-- > 0) {
+                mediaBlock = generatorAvailable >> 16; mediaHandle = captionHandle >> 16;
+                if ((mediaBlock >= 0) && (mediaBlock < mapControl)) {
+                    if ((mediaHandle >= 0) && (mediaHandle < tempSession)) {
+                        int compactColumns = variableToken.GetNthPixel(nextPosition, userInfo, 0);
+                        assetHandle = generatorAvailable & 0xFFFF;
+                        localLock = captionHandle & 0xFFFF;
+                        // Each neighbour is fetched as a single channel into its own slot of one
+                        // four-byte buffer.
+                        BatchBuildMenu(propStoreMap, mapControl, tempSession, 1, mediaBlock, mediaHandle, containers, 0);
+                        BatchBuildMenu(propStoreMap, mapControl, tempSession, 1, mediaBlock + 1, mediaHandle, containers, 1);
+                        BatchBuildMenu(propStoreMap, mapControl, tempSession, 1, mediaBlock, mediaHandle + 1, containers, 2);
+                        BatchBuildMenu(propStoreMap, mapControl, tempSession, 1, mediaBlock + 1, mediaHandle + 1, containers, 3);
+                        previousRoot = ColorMath.DisconnectSelection(
+                            ColorMath.ToggleToolbox(DisconnectSelection(containers[0], containers[1], containers[2], containers[3], assetHandle, localLock)), loadFrame);
+
+                        // Colour channels move toward the mask colour. The last destination
+                        // channel is handled after the loop with 255 as its target, so alpha
+                        // builds up toward opaque.
+                        for (currentFormat = 0; currentFormat < availableTransfer - 1; currentFormat++) {
+                            userInfo[currentFormat] = (byte)ColorMath.DisposeSymbol(parentQuery[dataAvailable + currentFormat], userInfo[currentFormat], previousRoot);
+                        }
+                        userInfo[currentFormat] = (byte)ColorMath.DisposeSymbol(255, userInfo[currentFormat], previousRoot);
+                        variableToken.SetNthPixel(nextPosition, userInfo, 0);
+                    }
+                }
+                nextPosition++;
+                generatorAvailable += urlHandle;
+                captionHandle += propStoreInstance;
+            }
+        }
+
+        /// <summary>
+        /// Unsmoothed stencil-mask path. Like the other row-buffer routine, it reads the span,
+        /// tints it in place and writes it back in one call.
+        /// </summary>
+        private static void HideOptions (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, byte[] parentQuery, int dataAvailable, bool nextContainer) {
+            int currentFormat;
+            int availableTransfer = variableToken.BuildControl;
+            int loadFrame = parentQuery[dataAvailable + availableTransfer - 1];
+            byte[] containers = new byte[availableTransfer];
+            byte[] propStoreParts = new byte[availableTransfer * activeHandler];
+            int propertyRespond = 0;
+            int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
+            int mediaBlock, mediaHandle, categoryHandle;
+
+            int flagsAdapter = activeHandler;
+            int mapControl = propStoreMap.Width;
+            int tempSession = propStoreMap.Height;
+
+            variableToken.GetNthPixels(nextPosition, activeHandler, propStoreParts, 0);
+
+            while (flagsAdapter-- > 0) {
+                mediaBlock = generatorAvailable >> 16; mediaHandle = captionHandle >> 16;
+                if (mediaBlock >= 0) {
+                    if (mediaBlock < mapControl) {
+                        if (mediaHandle >= 0) {
+                            if (mediaHandle < tempSession) {
+                                int extractedProp = propStoreMap.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
+                                categoryHandle = ColorMath.DisconnectSelection(
+                                    ColorMath.ToggleToolbox(containers[0]), loadFrame);
+                                // Colour channels are tinted toward the mask colour. The channel
+                                // left at the loop's end index is the alpha, which moves toward
+                                // 255.
+                                for (currentFormat = 0; currentFormat < availableTransfer - 1; currentFormat++) {
+                                    propStoreParts[propertyRespond + currentFormat] = (byte)ColorMath.DisposeSymbol(parentQuery[dataAvailable + currentFormat], propStoreParts[propertyRespond + currentFormat], categoryHandle);
+                                }
+                                propStoreParts[propertyRespond + currentFormat] = (byte)ColorMath.DisposeSymbol(255, propStoreParts[propertyRespond + currentFormat], categoryHandle);
+                            }
+                        }
+                    }
+                }
+                propertyRespond += availableTransfer;
+                generatorAvailable += urlHandle;
+                captionHandle += propStoreInstance;
+            }
+            // The pixel count written back equals the count read at the start, because the buffer
+            // holds exactly that many pixels.
+            variableToken.SetNthPixels(nextPosition, propStoreParts.Length / availableTransfer, propStoreParts, 0);
+        }
+
+        /// <summary>
+        /// Dispatch for smoothed colour sources. Opacity 255 takes the cheaper full-opacity path,
+        /// and opacity 0 draws nothing.
+        /// </summary>
+        private static void RemoveConfig (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
+            if (parentQuery == 0xFF)
+            {
+                JoinProcess(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, categoryHandle);
+            }
+            else if (parentQuery > 0)
+            {
+                ConnectRegistry(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, parentQuery, categoryHandle);
+            }
+        }
+
+        /// <summary>
+        /// Dispatch for smoothed grey-plus-alpha sources on a four-channel destination. Opacity 255
+        /// and 0 are treated as in the colour dispatch.
+        /// </summary>
+        private static void ResolveMemory (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
+            if (parentQuery == 0xFF)
+            {
+                NavigateMemory(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, categoryHandle);
+            }
+            else if (parentQuery > 0)
+            {
+                UpdateActivator(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, parentQuery, categoryHandle);
+            }
+        }
+
+        /// <summary>
+        /// Dispatch for unsmoothed colour sources. Opacity 255 and 0 are treated as in the other
+        /// dispatch routines.
+        /// </summary>
+        private static void SortTextFile (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
+            if (parentQuery == 0xFF)
+            {
+                InsertGroup(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, categoryHandle);
+            }
+            else if (parentQuery > 0)
+            {
+                DisposeSymbol(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, parentQuery, categoryHandle);
+            }
+        }
+
+        /// <summary>
+        /// Dispatch for unsmoothed grey-plus-alpha sources.
+        /// </summary>
+        private static void FreePlugin (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
+            if (parentQuery == 0xFF)
+            {
+                AllocateCommand(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, categoryHandle);
+            }
+            else if (parentQuery > 0)
+            {
+                SaveToolbar(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, parentQuery, categoryHandle);
+            }
+        }
+
+        /// <summary>
+        /// The mask paths ignore opacity.
+        /// </summary>
+        private static void PublishDevice (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
+            DetachDatabase(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, dataAvailable, nextContainer, categoryHandle);
+        }
+
+        private static void Uncheck (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
+            HideOptions(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, dataAvailable, nextContainer, categoryHandle);
+        }
+
+        #endregion
+
+
+        #region Internal static methods
+
+        /// <summary>
+        /// Draws the picture through the given matrix, clipped to the given box, using the mask
+        /// colour (if any) and opacity.
+        /// </summary>
+        internal static void Draw (GraphicImage variableToken, PdfRenderingSurface rootSession, BoundingBox userDataLength, PdfMatrix propStoreMap, byte[] generatorAvailable, int captionHandle, int urlHandle) {
+            // When the test passes, the matrix is rounded outward on its scale terms and its
+            // translation is floored, so the picture lands on whole pixels without a gap or a
+            // one-pixel shrink.
+            if (MatrixHelper.IsRectilinear(propStoreMap)) {
+                propStoreMap.M11 = propStoreMap.M11 < 0.0 ? Math.Floor(propStoreMap.M11) : Math.Ceiling(propStoreMap.M11);
+                propStoreMap.M12 = propStoreMap.M12 < 0.0 ? Math.Floor(propStoreMap.M12) : Math.Ceiling(propStoreMap.M12);
+                propStoreMap.M21 = propStoreMap.M21 < 0.0 ? Math.Floor(propStoreMap.M21) : Math.Ceiling(propStoreMap.M21);
+                propStoreMap.M22 = propStoreMap.M22 < 0.0 ? Math.Floor(propStoreMap.M22) : Math.Ceiling(propStoreMap.M22);
+                propStoreMap.TX = Math.Floor(propStoreMap.TX);
+                propStoreMap.TY = Math.Floor(propStoreMap.TY);
+            }
+
+            // Set only for a pure axis-aligned scale without rotation or skew.
+            bool localCase = ((propStoreMap.M11 != 0.0 && propStoreMap.M12 == 0.0 && propStoreMap.M21 == 0.0 && propStoreMap.M22 != 0.0));
+            bool localState = false;
+            // Smoothing is chosen when the matrix fails the test above, or when the picture is
+            // drawn larger than its pixel size.
+            if (!MatrixHelper.IsRectilinear(propStoreMap)) { localState = true; }
+            if (Math.Sqrt(propStoreMap.M11 * propStoreMap.M11 + propStoreMap.M12 * propStoreMap.M12) > variableToken.Image.Width) { localState = true; }
+            if (Math.Sqrt(propStoreMap.M21 * propStoreMap.M21 + propStoreMap.M22 * propStoreMap.M22) > variableToken.Image.Height) { localState = true; }
+
+            // A picture marked as not to be smoothed is still smoothed at up to twice its size.
+            // Beyond that, pixels are kept sharp, so strong enlargement shows blocks rather than
+            // blur.
+            if (!variableToken.Interpolate) {
+                if (Math.Sqrt(propStoreMap.M11 * propStoreMap.M11 + propStoreMap.M12 * propStoreMap.M12) > variableToken.Image.Width * 2) { localState = false; }
+                if (Math.Sqrt(propStoreMap.M21 * propStoreMap.M21 + propStoreMap.M22 * propStoreMap.M22) > variableToken.Image.Height * 2) { localState = false; }
+            }
+
+            // Maps the unit square (picture space) to device space and clips it, giving the rows
+            // and columns that are actually written.
+            double[] bounding = propStoreMap.TransformRectangle(0.0, 0.0, 1.0, 1.0);
+            BoundingBox queryFilter = new BoundingBox(bounding[0], bounding[1], bounding[2], bounding[3]);
+            queryFilter = BoundingBox.Intersect(queryFilter, userDataLength);
+
+            int fileQuery = queryFilter.X1;
+            int screenData = queryFilter.Y1;
+            int userSession = queryFilter.X2 - queryFilter.X1;
+            int globalMapping = queryFilter.Y2 - queryFilter.Y1;
+
+            // Builds the map from picture pixels to device pixels. The picture is scaled to the
+            // unit square and flipped vertically (row 0 at the top), then the drawing matrix is
+            // applied. Inverting this gives device-to-picture for sampling.
+            PdfMatrix tempStorage = new PdfMatrix();
+            tempStorage.Scale(1.0 / variableToken.Image.Width, -1.0 / variableToken.Image.Height);
+            tempStorage.Multiply(new PdfMatrix(1.0, 0.0, 0.0, 1.0, 0.0, 1.0), true);
+            tempStorage.Multiply(propStoreMap, true);
+            tempStorage.Invert();
+
+            // The inverse terms are turned into 16.16 fixed-point steps: moving one device pixel
+            // right or down adds these amounts to the source coordinates.
+            int requestUser = (int)(tempStorage.M11 * 65536.0);
+            int requestLb = (int)(tempStorage.M12 * 65536.0);
+            int requestAuto = (int)(tempStorage.M21 * 65536.0);
+            int requestAdmin = (int)(tempStorage.M22 * 65536.0);
+
+            // Source coordinate for the first pixel of the first row. Adding half a step in each
+            // direction samples at pixel centres. For example, with a step of 65536 the offset is
+            // (65536 + 0) >> 1 = 32768, which is half a source pixel.
+            int trackingItem = (int)((requestUser * fileQuery) + (requestAuto * screenData) + (tempStorage.TX * 65536.0) + ((requestUser + requestAuto) >> 1));
+            int resourceObject = (int)((requestLb * fileQuery) + (requestAdmin * screenData) + (tempStorage.TY * 65536.0) + ((requestLb + requestAdmin) >> 1));
+
+            ImageRowDrawer setupNode = null;
+            // Grey-plus-alpha routines need a four-channel destination. Any other destination uses
+            // the general routines.
+            if (rootSession.BuildControl == 4) {
+                if (variableToken.Image.BuildControl == 2) {
+                    if (localState) {
+                        setupNode = ResolveMemory;
+                    }
+                    else {
+                        setupNode = FreePlugin;
+                    }
+                }
+                else {
+                    if (localState) {
+                        if (generatorAvailable == null) {
+                            setupNode = RemoveConfig;
+                        }
+                        else {
+                            setupNode = PublishDevice;
+                        }
+                    }
+                    else {
+                        if (generatorAvailable == null) {
+                            setupNode = SortTextFile;
+                        }
+                        else {
+                            setupNode = Uncheck;
+                        }
+                    }
+                }
+            }
+            else {
+                if (localState) {
+                    if (generatorAvailable == null) {
+                        setupNode = RemoveConfig;
+                    }
+                    else {
+                        setupNode = PublishDevice;
+                    }
+                }
+                else {
+                    if (generatorAvailable == null) {
+                        setupNode = SortTextFile;
+                    }
+                    else {
+                        setupNode = Uncheck;
+                    }
+                }
+            }
+
+            PdfRenderingSurface renderTask = variableToken.Image;
+
+            // Each row starts at the saved fixed-point point. Moving down a row advances it by the
+            // vertical step, and the routine then walks across the row by the horizontal step.
+            while (globalMapping-- > 0) {
+
+                setupNode(rootSession, fileQuery, screenData, renderTask, trackingItem, resourceObject, requestUser, requestLb, userSession, urlHandle, generatorAvailable, captionHandle, localCase);
+
+                screenData++;
+                trackingItem += requestAuto;
+                resourceObject += requestAdmin;
+            }
+        }
+
+        #endregion
+
+    }
+
+}

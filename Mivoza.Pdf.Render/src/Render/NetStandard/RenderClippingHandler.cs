@@ -1,0 +1,10 @@
+using Mivoza.Pdf.Rendering;
+using Mivoza.Pdf.Rendering.Core;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// Callback receiving the current graphics state.
+	/// </summary>
+	internal delegate void RenderClippingHandler(PdfRenderingGraphicsState gs);
+}
