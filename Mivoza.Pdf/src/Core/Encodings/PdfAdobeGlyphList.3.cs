@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Core.Encodings
 {
    public partial class PdfAdobeGlyphList
    {
-      private static Dictionary<string, char> variableToken;
+      private static Dictionary<string, char> glyphNameTable;
 
       public PdfAdobeGlyphList()
       {
@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Core.Encodings
       {
          get
          {
-            return variableToken;
+            return glyphNameTable;
          }
       }
 
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Core.Encodings
          }
 
          char mapped = '\0';
-         if (variableToken.TryGetValue(charName, out mapped))
+         if (glyphNameTable.TryGetValue(charName, out mapped))
          {
             return mapped;
          }
