@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.NetStandard
                             glyph = glyph.Remove(glyph.Length - 3); // remove .sc postfix, .small capitals glyphs are missing in Adobe Glyph List.
 
                         char ch;
-                        if (PdfAdobeGlyphList.DisconnectSelection.TryGetValue(glyph, out ch))
+                        if (PdfAdobeGlyphList.GlyphNameTable.TryGetValue(glyph, out ch))
                             activator.RemoveConfig(index, ch.ToString());
                         else if (glyph.StartsWith("uni")) // try to parse unicode representation, uniXXXX
                         {

@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (namesByCharacter == null)
 			{
 				namesByCharacter = new Dictionary<char, string>();
-				foreach (KeyValuePair<string, char> entry in PdfAdobeGlyphList.DisconnectSelection)
+				foreach (KeyValuePair<string, char> entry in PdfAdobeGlyphList.GlyphNameTable)
 				{
 					string known;
 					// Where several names share a character, the plain name (no "uni"/"afii" form)

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Core.Encodings
       {
       }
 
-      internal static Dictionary<string, char> DisconnectSelection
+      internal static Dictionary<string, char> GlyphNameTable
       {
          get
          {
