@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.NetStandard {
 
 
 		   
-			table.handlerID = ClearStream( variableToken, ref  table.isValid);
+			table.handlerID = ReadUInt16( variableToken, ref  table.isValid);
 
 			table.urlMap = new List<ConfigInfo>();
 

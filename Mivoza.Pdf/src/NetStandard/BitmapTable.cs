@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
             if (tableLength > 0)
                 table.IsValid = (start + tableLength) <= stream.Length;
 
-            table.version = ClearStream(stream, ref table.isValid);
+            table.version = ReadUInt16(stream, ref table.isValid);
             uint documentListOffset = ListQueue(stream, ref table.isValid);
             if (!table.isValid || documentListOffset == 0)
             {
@@ -50,13 +50,13 @@ namespace Mivoza.Pdf.NetStandard
 
             long listStart = start + documentListOffset;
             stream.Position = listStart;
-            ushort count = ClearStream(stream, ref table.isValid);
+            ushort count = ReadUInt16(stream, ref table.isValid);
             uint[] offsets = new uint[count];
             uint[] lengths = new uint[count];
             for (int i = 0; i < count && table.isValid; i++)
             {
-                table.startGlyphs.Add(ClearStream(stream, ref table.isValid));
-                table.endGlyphs.Add(ClearStream(stream, ref table.isValid));
+                table.startGlyphs.Add(ReadUInt16(stream, ref table.isValid));
+                table.endGlyphs.Add(ReadUInt16(stream, ref table.isValid));
                 offsets[i] = ListQueue(stream, ref table.isValid);
                 lengths[i] = ListQueue(stream, ref table.isValid);
             }

@@ -27,12 +27,12 @@ internal class BookmarkManager : XmlFileInfo
     {
         long position = variableToken.Position;
         var topicToken = new BookmarkManager();
-        topicToken.generatorLength = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
-        ushort offset2 = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
-        ushort offset3 = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
-        ushort offset4 = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
-        ushort setCount = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
+        topicToken.generatorLength = OtfTable.ReadUInt16(variableToken, ref topicToken.isValid);
+        ushort offset = OtfTable.ReadUInt16(variableToken, ref topicToken.isValid);
+        ushort offset2 = OtfTable.ReadUInt16(variableToken, ref topicToken.isValid);
+        ushort offset3 = OtfTable.ReadUInt16(variableToken, ref topicToken.isValid);
+        ushort offset4 = OtfTable.ReadUInt16(variableToken, ref topicToken.isValid);
+        ushort setCount = OtfTable.ReadUInt16(variableToken, ref topicToken.isValid);
         ushort[] array = new ushort[(int)setCount];
         // Class set offsets are read in the header, before any seek, because later seeks lose the
         // header position.
@@ -69,7 +69,7 @@ internal class BookmarkManager : XmlFileInfo
             if (array[i] != 0)
             {
                 variableToken.Seek(position + array[i], SeekOrigin.Begin);
-                ushort ruleCount = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
+                ushort ruleCount = OtfTable.ReadUInt16(variableToken, ref topicToken.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
                 OtfTable.BuildAssembly(variableToken, array2, ref topicToken.isValid);
                 topicToken.fontHeader[i] = new GroupSite[(int)ruleCount];

@@ -22,8 +22,8 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			BookmarkSerializer coverage = new BookmarkSerializer();
 			bool isValid = true;
-			ushort format = OtfTable.ClearStream(stream, ref isValid);
-			ushort count = OtfTable.ClearStream(stream, ref isValid);
+			ushort format = OtfTable.ReadUInt16(stream, ref isValid);
+			ushort count = OtfTable.ReadUInt16(stream, ref isValid);
 			if (format == 1)
 			{
 				coverage.glyphs = new ushort[count];
@@ -36,9 +36,9 @@ namespace Mivoza.Pdf.NetStandard
 				coverage.rangeStartIndexes = new ushort[count];
 				for (int i = 0; i < count; i++)
 				{
-					coverage.rangeStarts[i] = OtfTable.ClearStream(stream, ref isValid);
-					coverage.rangeEnds[i] = OtfTable.ClearStream(stream, ref isValid);
-					coverage.rangeStartIndexes[i] = OtfTable.ClearStream(stream, ref isValid);
+					coverage.rangeStarts[i] = OtfTable.ReadUInt16(stream, ref isValid);
+					coverage.rangeEnds[i] = OtfTable.ReadUInt16(stream, ref isValid);
+					coverage.rangeStartIndexes[i] = OtfTable.ReadUInt16(stream, ref isValid);
 				}
 			}
 			return coverage;

@@ -53,10 +53,10 @@ namespace Mivoza.Pdf.NetStandard
             if (tableLength > 0)
                 table.IsValid = (start + tableLength) <= stream.Length;
 
-            table.version = ClearStream(stream, ref table.isValid);
-            table.length = ClearStream(stream, ref table.isValid);
+            table.version = ReadUInt16(stream, ref table.isValid);
+            table.length = ReadUInt16(stream, ref table.isValid);
 
-            ushort coverage = ClearStream(stream, ref table.isValid);
+            ushort coverage = ReadUInt16(stream, ref table.isValid);
             table.horizontal = (coverage & 0x1) == 1;
             table.minimum = (coverage & 0x2) == 0x2;
             table.crossStream = (coverage & 0x4) == 0x4;
@@ -70,15 +70,15 @@ namespace Mivoza.Pdf.NetStandard
                 // pair header, 6 per pair. A length of 50 allows (50-14)/6 = 6 pairs; a length
                 // under 14 allows none.
                 ushort pairsCount = table.length >= 6 + 8 ? (ushort)((table.length - 6 - 8) / 6) : (ushort)0;
-                ushort nPairs = ClearStream(stream, ref table.isValid);
+                ushort nPairs = ReadUInt16(stream, ref table.isValid);
                 if (nPairs > pairsCount) nPairs = pairsCount;
 
                 // Skips searchRange, entrySelector and rangeShift.
                 stream.Seek(6, SeekOrigin.Current);
                 for (int index = 0; index < nPairs; index++)
                 {
-                    ushort leftClass = ClearStream(stream, ref table.isValid);
-                    ushort rightClass = ClearStream(stream, ref table.isValid);
+                    ushort leftClass = ReadUInt16(stream, ref table.isValid);
+                    ushort rightClass = ReadUInt16(stream, ref table.isValid);
                     short value = LoadDeployment(stream, ref table.isValid);
 
                     // Rounds half up toward positive infinity, so -120 at 2048 units gives -58.1

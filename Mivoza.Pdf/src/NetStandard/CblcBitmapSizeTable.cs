@@ -76,8 +76,8 @@ namespace Mivoza.Pdf.NetStandard
             table._hori = SbitLineMetrics.ReadTable(stream, 0);
             table._vert = SbitLineMetrics.ReadTable(stream, 0);
 
-            table._startGlyphIndex = OtfTable.ClearStream(stream, ref table.isValid);
-            table._endGlyphIndex = OtfTable.ClearStream(stream, ref table.isValid);
+            table._startGlyphIndex = OtfTable.ReadUInt16(stream, ref table.isValid);
+            table._endGlyphIndex = OtfTable.ReadUInt16(stream, ref table.isValid);
             table._ppemX = OtfTable.ReadByte(stream, ref table.isValid);
             table._ppemY = OtfTable.ReadByte(stream, ref table.isValid);
             table._bitDepth = OtfTable.ReadByte(stream, ref table.isValid);

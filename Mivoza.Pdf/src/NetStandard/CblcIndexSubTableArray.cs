@@ -37,8 +37,8 @@ namespace Mivoza.Pdf.NetStandard
         internal static CblcIndexSubTableArray ReadTable(Stream stream, UInt32 tableLength, uint offset)
         {
             CblcIndexSubTableArray table = new CblcIndexSubTableArray();
-            table._firstGlyphIndex = ClearStream(stream, ref table.isValid);
-            table._lastGlyphIndex = ClearStream(stream, ref table.isValid);
+            table._firstGlyphIndex = ReadUInt16(stream, ref table.isValid);
+            table._lastGlyphIndex = ReadUInt16(stream, ref table.isValid);
             table._additionalOffsetToIndexSubtable = ListQueue(stream, ref table.isValid);
 
             if (table.isValid)
@@ -79,8 +79,8 @@ namespace Mivoza.Pdf.NetStandard
         internal static CblcIndexSubTable ReadTable(Stream stream, ushort firstGlyph, ushort lastGlyph)
         {
             CblcIndexSubTable table = new CblcIndexSubTable();
-            table._header.IndexFormat = ClearStream(stream, ref table.isValid);
-            table._header.ImageFormat = ClearStream(stream, ref table.isValid);
+            table._header.IndexFormat = ReadUInt16(stream, ref table.isValid);
+            table._header.ImageFormat = ReadUInt16(stream, ref table.isValid);
             table._header.ImageDataOffset = ListQueue(stream, ref table.isValid);
             int count = Math.Max(0, lastGlyph - firstGlyph + 1);
 
@@ -111,8 +111,8 @@ namespace Mivoza.Pdf.NetStandard
                     table._offsets = new uint[numGlyphs + 1];
                     for (int i = 0; i <= numGlyphs && table.isValid; i++)
                     {
-                        table._glyphIds[i] = ClearStream(stream, ref table.isValid);
-                        table._offsets[i] = ClearStream(stream, ref table.isValid);
+                        table._glyphIds[i] = ReadUInt16(stream, ref table.isValid);
+                        table._offsets[i] = ReadUInt16(stream, ref table.isValid);
                     }
                     break;
                 }

@@ -26,8 +26,8 @@ namespace Mivoza.Pdf.NetStandard
                 table.IsValid = (startPosition + tableLength) <= stream.Length;
             }
 
-            table._majorVersion = OtfTable.ClearStream(stream, ref table.isValid);
-            table._minorVersion = OtfTable.ClearStream(stream, ref table.isValid);
+            table._majorVersion = OtfTable.ReadUInt16(stream, ref table.isValid);
+            table._minorVersion = OtfTable.ReadUInt16(stream, ref table.isValid);
             uint numSizes = OtfTable.ListQueue(stream, ref table.isValid);
 
             // each bitmap size record is 48 bytes long

@@ -48,9 +48,9 @@ namespace Mivoza.Pdf.NetStandard
                 table.IsValid = (stream.Position + tableLength) <= stream.Length;
             }
 
-            table._glyphID = OtfTable.ClearStream(stream, ref table.isValid);
-            table._firstLayerIndex = OtfTable.ClearStream(stream, ref table.isValid);
-            table._numLayers = OtfTable.ClearStream(stream, ref table.isValid);
+            table._glyphID = OtfTable.ReadUInt16(stream, ref table.isValid);
+            table._firstLayerIndex = OtfTable.ReadUInt16(stream, ref table.isValid);
+            table._numLayers = OtfTable.ReadUInt16(stream, ref table.isValid);
 
             return table;
         }

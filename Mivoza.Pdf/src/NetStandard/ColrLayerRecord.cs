@@ -37,8 +37,8 @@ namespace Mivoza.Pdf.NetStandard
                 table.IsValid = (stream.Position + tableLength) <= stream.Length;
             }
 
-            table._glyphID = OtfTable.ClearStream(stream, ref table.isValid);
-            table._paletteIndex = OtfTable.ClearStream(stream, ref table.isValid);
+            table._glyphID = OtfTable.ReadUInt16(stream, ref table.isValid);
+            table._paletteIndex = OtfTable.ReadUInt16(stream, ref table.isValid);
 
             return table;
         }

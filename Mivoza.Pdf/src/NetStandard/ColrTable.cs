@@ -45,13 +45,13 @@ namespace Mivoza.Pdf.NetStandard
                 table.IsValid = (startPosition + tableLength) <= stream.Length;
             }
 
-            table._version = OtfTable.ClearStream(stream, ref table.isValid);
+            table._version = OtfTable.ReadUInt16(stream, ref table.isValid);
 
-            ushort numBaseColorGlyphs = OtfTable.ClearStream(stream, ref table.isValid);
+            ushort numBaseColorGlyphs = OtfTable.ReadUInt16(stream, ref table.isValid);
             UInt32 baseColorGlyphsOffset = OtfTable.ListQueue(stream, ref table.isValid);
             UInt32 layerRecordsOffset = OtfTable.ListQueue(stream, ref table.isValid);
 
-            ushort numLayerRecords = OtfTable.ClearStream(stream, ref table.isValid);
+            ushort numLayerRecords = OtfTable.ReadUInt16(stream, ref table.isValid);
 
             stream.Seek(startPosition + baseColorGlyphsOffset, SeekOrigin.Begin);
 

@@ -25,10 +25,10 @@ namespace Mivoza.Pdf.NetStandard
         {
             long offset = variableToken.Position;
             ComponentStream retval = new ComponentStream();
-            retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort statHandler = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort iconConfig = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort iconManager = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.generatorLength = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort statHandler = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort iconConfig = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort iconManager = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort[] pathLength = new ushort[iconManager];
             OtfTable.BuildAssembly(variableToken, pathLength, ref retval.isValid);
             if (statHandler > 0)
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (pathLength[i] != 0)
                 {
                     variableToken.Seek(offset + pathLength[i], SeekOrigin.Begin);
-                    ushort securityContext = OtfTable.ClearStream(variableToken, ref retval.isValid);
+                    ushort securityContext = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
                     ushort[] directoryPath = new ushort[securityContext];
                     OtfTable.BuildAssembly(variableToken, directoryPath, ref retval.isValid);
                     retval.timerCount[i] = new DialogInvoker[securityContext];

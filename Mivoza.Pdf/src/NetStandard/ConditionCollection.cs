@@ -23,24 +23,24 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			ConditionCollection classDef = new ConditionCollection();
 			bool isValid = true;
-			ushort format = OtfTable.ClearStream(stream, ref isValid);
+			ushort format = OtfTable.ReadUInt16(stream, ref isValid);
 			if (format == 1)
 			{
-				classDef.startGlyph = OtfTable.ClearStream(stream, ref isValid);
-				classDef.classValues = new ushort[OtfTable.ClearStream(stream, ref isValid)];
+				classDef.startGlyph = OtfTable.ReadUInt16(stream, ref isValid);
+				classDef.classValues = new ushort[OtfTable.ReadUInt16(stream, ref isValid)];
 				OtfTable.BuildAssembly(stream, classDef.classValues, ref isValid);
 			}
 			else if (format == 2)
 			{
-				ushort count = OtfTable.ClearStream(stream, ref isValid);
+				ushort count = OtfTable.ReadUInt16(stream, ref isValid);
 				classDef.rangeStarts = new ushort[count];
 				classDef.rangeEnds = new ushort[count];
 				classDef.rangeClasses = new ushort[count];
 				for (int i = 0; i < count; i++)
 				{
-					classDef.rangeStarts[i] = OtfTable.ClearStream(stream, ref isValid);
-					classDef.rangeEnds[i] = OtfTable.ClearStream(stream, ref isValid);
-					classDef.rangeClasses[i] = OtfTable.ClearStream(stream, ref isValid);
+					classDef.rangeStarts[i] = OtfTable.ReadUInt16(stream, ref isValid);
+					classDef.rangeEnds[i] = OtfTable.ReadUInt16(stream, ref isValid);
+					classDef.rangeClasses[i] = OtfTable.ReadUInt16(stream, ref isValid);
 				}
 			}
 			return classDef;

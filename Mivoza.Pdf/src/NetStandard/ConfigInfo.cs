@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard {
 				table.IsValid = (originalPos + rootSession <= variableToken.Length);
 
 			table.currentOptions = (OptionsLoader)ListQueue( variableToken, ref table.isValid);
-			table.rootUserData = ClearStream( variableToken, ref table.isValid);
+			table.rootUserData = ReadUInt16( variableToken, ref table.isValid);
 
 			if (
 				(table.currentOptions == OptionsLoader.containerInitialized && propStoreMap.HideOptions)

@@ -83,8 +83,8 @@ namespace Mivoza.Pdf.NetStandard {
             if (rootSession > 0)
                 table.IsValid = (originalPos + rootSession <= variableToken.Length);
 
-            table.outputInitialized = ClearStream(variableToken, ref  table.isValid);
-            table.cancelCount = ClearStream(variableToken, ref  table.isValid);
+            table.outputInitialized = ReadUInt16(variableToken, ref  table.isValid);
+            table.cancelCount = ReadUInt16(variableToken, ref  table.isValid);
 
             // A count of zero gives an empty array, and nothing is read after the two fields.
             table.firstUserData = new ushort[table.cancelCount];

@@ -37,14 +37,14 @@ namespace Mivoza.Pdf.NetStandard
                 table.IsValid = (startPosition + (long)tableLength) <= stream.Length;
             }
 
-            table._version = OtfTable.ClearStream(stream, ref table.isValid);
-            table._numPaletteEntries = OtfTable.ClearStream(stream, ref table.isValid);
+            table._version = OtfTable.ReadUInt16(stream, ref table.isValid);
+            table._numPaletteEntries = OtfTable.ReadUInt16(stream, ref table.isValid);
 
-            ushort numPalettes = OtfTable.ClearStream(stream, ref table.isValid);
+            ushort numPalettes = OtfTable.ReadUInt16(stream, ref table.isValid);
 
             table._colorRecordIndices = new ushort[(int)numPalettes];
 
-            ushort numColorRecords = OtfTable.ClearStream(stream, ref table.isValid);
+            ushort numColorRecords = OtfTable.ReadUInt16(stream, ref table.isValid);
 
             table._palette = new uint[numColorRecords];
 

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard
             long cacheSize = variableToken.Position;
             DeploymentDictionary bannerFrame = null;
             bool isValid = true;
-            ushort symbolGenerator = OtfTable.ClearStream(variableToken, ref isValid);
+            ushort symbolGenerator = OtfTable.ReadUInt16(variableToken, ref isValid);
             if (isValid)
             {
                 variableToken.Seek(-2, System.IO.SeekOrigin.Current);

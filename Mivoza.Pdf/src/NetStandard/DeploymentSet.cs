@@ -26,20 +26,20 @@ internal class DeploymentSet : XmlFileInfo
     {
         long position = variableToken.Position;
         var deploymentSet = new DeploymentSet();
-        deploymentSet.generatorLength = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
-        ushort backtrackCount = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
+        deploymentSet.generatorLength = OtfTable.ReadUInt16(variableToken, ref deploymentSet.isValid);
+        ushort backtrackCount = OtfTable.ReadUInt16(variableToken, ref deploymentSet.isValid);
         ushort[] array = new ushort[(int)backtrackCount];
         OtfTable.BuildAssembly(variableToken, array, ref deploymentSet.isValid);
         deploymentSet.lastKeywords = new BookmarkSerializer[(int)backtrackCount];
-        ushort inputCount = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
+        ushort inputCount = OtfTable.ReadUInt16(variableToken, ref deploymentSet.isValid);
         ushort[] array2 = new ushort[(int)inputCount];
         OtfTable.BuildAssembly(variableToken, array2, ref deploymentSet.isValid);
         deploymentSet.parentLine = new BookmarkSerializer[(int)inputCount];
-        ushort lookaheadCount = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
+        ushort lookaheadCount = OtfTable.ReadUInt16(variableToken, ref deploymentSet.isValid);
         ushort[] array3 = new ushort[(int)lookaheadCount];
         OtfTable.BuildAssembly(variableToken, array3, ref deploymentSet.isValid);
         deploymentSet.lastHandler = new BookmarkSerializer[(int)lookaheadCount];
-        ushort lookupCount = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
+        ushort lookupCount = OtfTable.ReadUInt16(variableToken, ref deploymentSet.isValid);
         // Each lookup record is two ushorts, so 3 records take 6 entries, stored flat as read.
         deploymentSet.lastCancel = new ushort[(int)lookupCount * 2];
         OtfTable.BuildAssembly(variableToken, deploymentSet.lastCancel, ref deploymentSet.isValid);

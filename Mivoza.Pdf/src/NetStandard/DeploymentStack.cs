@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard {
 			if (rootSession > 0)
 				table.IsValid = (originalPos + rootSession <= variableToken.Length);
 
-			table.variableHandle = ClearStream(variableToken, ref  table.isValid);
+			table.variableHandle = ReadUInt16(variableToken, ref  table.isValid);
 
 			// Device tables
 			table.filterCount = new ushort[table.variableHandle];

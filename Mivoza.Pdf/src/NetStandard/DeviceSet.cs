@@ -119,10 +119,10 @@ namespace Mivoza.Pdf.NetStandard {
 		/// </summary>
 		internal static void HidePage(DeviceSet variableToken, Stream rootSession)
 		{
-			variableToken.queryID = ClearStream(rootSession, ref variableToken.isValid);
-			variableToken.addressID = (DeviceTree)ClearStream(rootSession, ref  variableToken.isValid);
+			variableToken.queryID = ReadUInt16(rootSession, ref variableToken.isValid);
+			variableToken.addressID = (DeviceTree)ReadUInt16(rootSession, ref  variableToken.isValid);
 
-			variableToken.optionsCache = ClearStream(rootSession, ref  variableToken.isValid);
+			variableToken.optionsCache = ReadUInt16(rootSession, ref  variableToken.isValid);
 			// The array length is taken from the largest-size field as read, so a zero value gives
 			// an empty array.
 			variableToken.rootQuery = new ushort[variableToken.optionsCache];
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.NetStandard {
 			// The trailing field is read only when the format carries the generatorAvailable flag.
 			if ((variableToken.UpdateBitmap & DeviceTree.generatorAvailable) == DeviceTree.generatorAvailable)
 			{
-				variableToken.pathPosition = ClearStream( rootSession, ref  variableToken.isValid);
+				variableToken.pathPosition = ReadUInt16( rootSession, ref  variableToken.isValid);
 			}
 		}
 	}

@@ -43,8 +43,8 @@ namespace Mivoza.Pdf.NetStandard
         internal static DialogInvoker CheckTreeNode(Stream variableToken)
         {
             DialogInvoker retval = new DialogInvoker();
-            retval.queryList = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort dataView = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.queryList = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort dataView = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             retval.rootMessage = new ushort[retval.queryList - 1];
             OtfTable.BuildAssembly(variableToken, retval.rootMessage, ref retval.isValid);
             retval.lastCancel = new ushort[dataView * 2];

@@ -26,9 +26,9 @@ internal class DockingPaneList : FileScope
     {
         long position = variableToken.Position;
         var dockingPaneList = new DockingPaneList();
-        dockingPaneList.generatorLength = OtfTable.ClearStream(variableToken, ref dockingPaneList.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref dockingPaneList.isValid);
-        ushort entryCount = OtfTable.ClearStream(variableToken, ref dockingPaneList.isValid);
+        dockingPaneList.generatorLength = OtfTable.ReadUInt16(variableToken, ref dockingPaneList.isValid);
+        ushort offset = OtfTable.ReadUInt16(variableToken, ref dockingPaneList.isValid);
+        ushort entryCount = OtfTable.ReadUInt16(variableToken, ref dockingPaneList.isValid);
         // The entry and exit offsets of every record are kept flat: index 2n is entry and 2n+1 is
         // exit, so 4 records give 8 slots.
         dockingPaneList.containerInitialized = new OptionsAttribute[(int)entryCount * 2];

@@ -16,8 +16,8 @@ namespace Mivoza.Pdf.NetStandard
         {
             long offset = variableToken.Position;
             bool eventBinder = true;
-            ushort allocateSelection = OtfTable.ClearStream(variableToken, ref eventBinder);
-            userDataLength = OtfTable.ClearStream(variableToken, ref eventBinder);
+            ushort allocateSelection = OtfTable.ReadUInt16(variableToken, ref eventBinder);
+            userDataLength = OtfTable.ReadUInt16(variableToken, ref eventBinder);
             uint allocateFile = OtfTable.ListQueue(variableToken, ref eventBinder);
             long lastOffset = variableToken.Seek(offset + allocateFile, SeekOrigin.Begin);
             switch (userDataLength)

@@ -18,8 +18,8 @@ internal class EditorContext : OtfTable
     internal static EditorContext CheckTreeNode(Stream variableToken, uint rootSession)
     {
         var editorContext = new EditorContext();
-        editorContext.pathInitialized = OtfTable.ClearStream(variableToken, ref editorContext.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref editorContext.isValid);
+        editorContext.pathInitialized = OtfTable.ReadUInt16(variableToken, ref editorContext.isValid);
+        ushort offset = OtfTable.ReadUInt16(variableToken, ref editorContext.isValid);
         // A zero anchor offset leaves the anchor null.
         if (offset != 0)
         {

@@ -118,9 +118,9 @@ namespace Mivoza.Pdf.NetStandard {
 			long originalPos = variableToken.Position;
 			FunctionStream table = new FunctionStream();
 
-			table.generatorLength = ClearStream(variableToken, ref  table.isValid);
+			table.generatorLength = ReadUInt16(variableToken, ref  table.isValid);
 
-			table.logHeader = ClearStream(variableToken, ref  table.isValid);
+			table.logHeader = ReadUInt16(variableToken, ref  table.isValid);
 
 			// Format 1 stores a signed delta and format 2 stores a glyph array; any other format
 			// marks the table invalid but still reads the coverage.
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.NetStandard {
 					break;
 
 				case 2:
-					table.queryList = ClearStream(variableToken, ref  table.isValid);
+					table.queryList = ReadUInt16(variableToken, ref  table.isValid);
 					table.firstWindow = new ushort[table.queryList];
 					BuildAssembly(variableToken, table.firstWindow, ref  table.isValid);
 					break;

@@ -54,8 +54,8 @@ namespace Mivoza.Pdf.NetStandard
                 test.IsValid = (startPosition + rootSession > variableToken.Length) ? false : true;
             }
 
-            test.colorCollection = ClearStream(variableToken, ref test.isValid);
-            test.keywordsCollection = ClearStream(variableToken, ref test.isValid);
+            test.colorCollection = ReadUInt16(variableToken, ref test.isValid);
+            test.keywordsCollection = ReadUInt16(variableToken, ref test.isValid);
             uint publishProxy = ListQueue(variableToken, ref test.isValid);
 
             long dummy = variableToken.Seek(userDataLength + publishProxy, SeekOrigin.Begin);
@@ -113,8 +113,8 @@ namespace Mivoza.Pdf.NetStandard
                 categoryObject.IsValid = (startPosition + rootSession > variableToken.Length) ? false : true;
             }
 
-            categoryObject.timerHandle = ClearStream(variableToken, ref categoryObject.isValid);
-            categoryObject.activeSession = ClearStream(variableToken, ref categoryObject.isValid);
+            categoryObject.timerHandle = ReadUInt16(variableToken, ref categoryObject.isValid);
+            categoryObject.activeSession = ReadUInt16(variableToken, ref categoryObject.isValid);
             categoryObject.propStoreCache = ListQueue(variableToken, ref categoryObject.isValid);
 
             return categoryObject;

@@ -39,26 +39,26 @@ namespace Mivoza.Pdf.NetStandard
             if (rootSession > 0)
                 table.IsValid = (originalPos + rootSession <= variableToken.Length);
 
-            table.scriptCount = ClearStream(variableToken, ref table.isValid);
+            table.scriptCount = ReadUInt16(variableToken, ref table.isValid);
             uint[] tags = new uint[table.scriptCount];
             ushort[] offsets = new ushort[table.scriptCount];
             for (int i = 0; i < table.scriptCount && table.isValid; i++)
             {
                 tags[i] = ListQueue(variableToken, ref table.isValid);
-                offsets[i] = ClearStream(variableToken, ref table.isValid);
+                offsets[i] = ReadUInt16(variableToken, ref table.isValid);
             }
 
             for (int i = 0; i < table.scriptCount && table.isValid; i++)
             {
                 long scriptStart = originalPos + offsets[i];
                 variableToken.Position = scriptStart;
-                ushort defaultLangSysOffset = ClearStream(variableToken, ref table.isValid);
+                ushort defaultLangSysOffset = ReadUInt16(variableToken, ref table.isValid);
                 ushort[] featureIndices = new ushort[0];
                 if (defaultLangSysOffset != 0)
                 {
                     // LangSys: lookupOrder, requiredFeatureIndex, featureIndexCount, indices.
                     variableToken.Position = scriptStart + defaultLangSysOffset + 4;
-                    ushort featureCount = ClearStream(variableToken, ref table.isValid);
+                    ushort featureCount = ReadUInt16(variableToken, ref table.isValid);
                     featureIndices = new ushort[featureCount];
                     BuildAssembly(variableToken, featureIndices, ref table.isValid);
                 }

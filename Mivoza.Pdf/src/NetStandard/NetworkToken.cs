@@ -98,11 +98,11 @@ namespace Mivoza.Pdf.NetStandard
             if (tableLength > 0)
                 table.IsValid = start + tableLength <= stream.Length;
 
-            table.majorVersion = ClearStream(stream, ref table.isValid);
-            table.minorVersion = ClearStream(stream, ref table.isValid);
-            table.scriptListOffset = ClearStream(stream, ref table.isValid);
-            table.featureListOffset = ClearStream(stream, ref table.isValid);
-            table.lookupListOffset = ClearStream(stream, ref table.isValid);
+            table.majorVersion = ReadUInt16(stream, ref table.isValid);
+            table.minorVersion = ReadUInt16(stream, ref table.isValid);
+            table.scriptListOffset = ReadUInt16(stream, ref table.isValid);
+            table.featureListOffset = ReadUInt16(stream, ref table.isValid);
+            table.lookupListOffset = ReadUInt16(stream, ref table.isValid);
 
             // Offsets are 16-bit, so every list must lie within 65535 bytes of the table start.
             // The seeks happen even when the header read already marked the table invalid.

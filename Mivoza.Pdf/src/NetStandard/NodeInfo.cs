@@ -24,9 +24,9 @@ internal class NodeInfo : XmlFileInfo
     {
         long position = variableToken.Position;
         var nodeInfo = new NodeInfo();
-        nodeInfo.generatorLength = OtfTable.ClearStream(variableToken, ref nodeInfo.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref nodeInfo.isValid);
-        ushort setCount = OtfTable.ClearStream(variableToken, ref nodeInfo.isValid);
+        nodeInfo.generatorLength = OtfTable.ReadUInt16(variableToken, ref nodeInfo.isValid);
+        ushort offset = OtfTable.ReadUInt16(variableToken, ref nodeInfo.isValid);
+        ushort setCount = OtfTable.ReadUInt16(variableToken, ref nodeInfo.isValid);
         ushort[] array = new ushort[(int)setCount];
         // The set offsets are read before any seek, since seeking moves the stream away from the
         // header.
@@ -45,7 +45,7 @@ internal class NodeInfo : XmlFileInfo
             if (array[i] != 0)
             {
                 variableToken.Seek(position + array[i], SeekOrigin.Begin);
-                ushort ruleCount = OtfTable.ClearStream(variableToken, ref nodeInfo.isValid);
+                ushort ruleCount = OtfTable.ReadUInt16(variableToken, ref nodeInfo.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
                 OtfTable.BuildAssembly(variableToken, array2, ref nodeInfo.isValid);
                 nodeInfo.logCache[i] = new MethodSerializer[(int)ruleCount];

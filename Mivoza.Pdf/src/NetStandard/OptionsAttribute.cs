@@ -31,12 +31,12 @@ namespace Mivoza.Pdf.NetStandard
         internal static OptionsAttribute CheckTreeNode(Stream variableToken)
         {
             OptionsAttribute anchor = new OptionsAttribute();
-            anchor.anchorFormat = ClearStream(variableToken, ref anchor.isValid);
+            anchor.anchorFormat = ReadUInt16(variableToken, ref anchor.isValid);
             anchor.xCoordinate = LoadDeployment(variableToken, ref anchor.isValid);
             anchor.yCoordinate = LoadDeployment(variableToken, ref anchor.isValid);
             if (anchor.anchorFormat == 2)
             {
-                anchor.anchorPoint = ClearStream(variableToken, ref anchor.isValid);
+                anchor.anchorPoint = ReadUInt16(variableToken, ref anchor.isValid);
             }
             return anchor;
         }

@@ -22,9 +22,9 @@ namespace Mivoza.Pdf.NetStandard
         {
             long offset = variableToken.Position;
             OptionsManager retval = new OptionsManager();
-            retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort statHandler = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort cacheKey = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.generatorLength = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort statHandler = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort cacheKey = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort[] pathLength = new ushort[cacheKey];
             OtfTable.BuildAssembly(variableToken, pathLength, ref retval.isValid);
             if (statHandler > 0)
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (pathLength[i] != 0)
                 {
                     variableToken.Seek(offset + pathLength[i], SeekOrigin.Begin);
-                    ushort securityContext = OtfTable.ClearStream(variableToken, ref retval.isValid);
+                    ushort securityContext = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
                     ushort[] directoryPath = new ushort[securityContext];
                     OtfTable.BuildAssembly(variableToken, directoryPath, ref retval.isValid);
                     retval.timerCount[i] = new DialogInvoker[securityContext];

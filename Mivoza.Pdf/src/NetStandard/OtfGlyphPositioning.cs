@@ -26,13 +26,13 @@ namespace Mivoza.Pdf.NetStandard
             StreamTree table = new StreamTree();
             // All six header fields are read in order before any Seek. Moving a Seek earlier would
             // lose the stream position the next field depends on.
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort firstCoverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort secondCoverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort firstCoverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort secondCoverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             // The number of columns in the anchor matrix read below.
-            ushort classCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort firstArrayOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort secondArrayOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            ushort classCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort firstArrayOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort secondArrayOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
 
             if (firstCoverageOffset > 0)
             {
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.NetStandard
                 // The matrix has recordCount rows and classCount columns, stored row by row as
                 // flat offsets. With 2 records and 3 classes, 6 offsets are read, and row 1,
                 // column 2 sits at 1 * 3 + 2 = 5.
-                ushort recordCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+                ushort recordCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
                 ushort[] anchorOffsets = new ushort[recordCount * classCount];
                 Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, anchorOffsets, ref table.isValid);
                 table.versionLength = new OptionsAttribute[(int)recordCount][];
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             SymbolOptions table = null;
             bool isValid = true;
-            ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref isValid);
+            ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref isValid);
             if (isValid)
             {
                 // Steps back over the two-byte format word so the format-specific reader starts at
@@ -148,13 +148,13 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = variableToken.Position;
             ProjectSet table = new ProjectSet();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             // The two value format words decide whether each pair carries a first and a second
             // value record. Zero means that record is not present in the stream at all.
-            table.nameDisposed = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.activeGenerator = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.nameDisposed = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            table.activeGenerator = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             ushort[] setOffsets = new ushort[(int)setCount];
             Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, setOffsets, ref table.isValid);
             table.valuesSet = new NetworkEventArgs[(int)setCount][];
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.NetStandard
             for (int set = 0; set < setCount; set++)
             {
                 variableToken.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
-                ushort pairCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+                ushort pairCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
                 table.valuesSet[set] = new NetworkEventArgs[(int)pairCount];
                 for (int pair = 0; pair < pairCount; pair++)
                     table.valuesSet[set][pair] = NetworkEventArgs.CheckTreeNode(variableToken, true, table.nameDisposed, table.activeGenerator);
@@ -200,14 +200,14 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = variableToken.Position;
             DialogManager table = new DialogManager();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.nameDisposed = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.activeGenerator = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort firstClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort secondClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort firstClassCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort secondClassCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            table.nameDisposed = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            table.activeGenerator = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort firstClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort secondClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort firstClassCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort secondClassCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             // With 3 first classes and 4 second classes, 12 cells are read row by row.
             table.pathCache = new NetworkEventArgs[(int)firstClassCount][];
 
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.NetStandard
             // Only format 1 pair records begin with the second glyph id.
             if (rootSession)
             {
-                record.lastId = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref record.isValid);
+                record.lastId = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref record.isValid);
             }
 
             // A zero format word means the first value record is absent, so nothing is read and
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             ClientDesigner table = null;
             bool isValid = true;
-            ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref isValid);
+            ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref isValid);
             if (isValid)
             {
                 // Rewinds over the format word so the format reader sees the whole subtable from
@@ -337,9 +337,9 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = variableToken.Position;
             DiskProvider table = new DiskProvider();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.nodePosition = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            table.nodePosition = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             // The value record directly follows the header. Coverage is read only afterwards,
             // because the Seek would move past it.
             table.parentFilter = LineList.CheckTreeNode(variableToken);
@@ -371,10 +371,10 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = variableToken.Position;
             BitmapSerializer table = new BitmapSerializer();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.nodePosition = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort valueCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            table.nodePosition = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort valueCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             table.rootOutput = new LineList[(int)valueCount];
 
             for (int index = 0; index < valueCount; index++)
@@ -418,10 +418,10 @@ namespace Mivoza.Pdf.NetStandard
             // The four unsigned values are read and discarded. Removing these reads would leave
             // the stream eight bytes short, and the next record would be parsed from the wrong
             // place.
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref value.isValid);
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref value.isValid);
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref value.isValid);
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref value.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref value.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref value.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref value.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref value.isValid);
             return value;
         }
     }
@@ -449,9 +449,9 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = variableToken.Position;
             CommandSerializer table = new CommandSerializer();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.logHeader = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            table.logHeader = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             // Set offsets are relative to the subtable start and are all read before the Seek to
             // coverage.
             ushort[] setOffsets = new ushort[(int)setCount];
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.NetStandard
                 // Unlike the chaining readers, a zero set offset is not skipped here. It seeks to
                 // the subtable start.
                 variableToken.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
-                ushort glyphCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+                ushort glyphCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
                 table.handlerInitialized[set] = new ushort[(int)glyphCount];
                 Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, table.handlerInitialized[set], ref table.isValid);
             }
@@ -532,7 +532,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             PcitureToken table = null;
             bool isValid = true;
-            ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref isValid);
+            ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref isValid);
             if (isValid)
             {
                 // Rewinds over the format word so each reader's start position is the subtable
@@ -591,9 +591,9 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = variableToken.Position;
             DockingPaneType table = new DockingPaneType();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             ushort[] setOffsets = new ushort[(int)setCount];
             Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, setOffsets, ref table.isValid);
             if (coverageOffset > 0)
@@ -608,7 +608,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (setOffsets[set] != 0)
                 {
                     variableToken.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
-                    ushort ruleCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+                    ushort ruleCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
                     ushort[] ruleOffsets = new ushort[(int)ruleCount];
                     Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, ruleOffsets, ref table.isValid);
                     table.logCache[set] = new MethodSerializer[(int)ruleCount];
@@ -758,12 +758,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = variableToken.Position;
             PcitureSet table = new PcitureSet();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort backtrackClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort inputClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort lookaheadClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort backtrackClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort inputClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort lookaheadClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             ushort[] setOffsets = new ushort[(int)setCount];
             Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, setOffsets, ref table.isValid);
 
@@ -799,7 +799,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (setOffsets[set] != 0)
                 {
                     variableToken.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
-                    ushort ruleCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+                    ushort ruleCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
                     ushort[] ruleOffsets = new ushort[(int)ruleCount];
                     Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, ruleOffsets, ref table.isValid);
                     table.fontHeader[set] = new GroupSite[(int)ruleCount];

@@ -80,8 +80,8 @@ namespace Mivoza.Pdf.NetStandard
 
             long dataPosition = variableToken.Position;
             test.parentQuery = ListQueue(variableToken, ref test.isValid);
-            test.windowID = ClearStream(variableToken, ref test.isValid);
-            test.namesMap = ClearStream(variableToken, ref test.isValid);
+            test.windowID = ReadUInt16(variableToken, ref test.isValid);
+            test.namesMap = ReadUInt16(variableToken, ref test.isValid);
 
             test.fontCollection = new OutlineContext[test.windowID];
 
@@ -254,8 +254,8 @@ namespace Mivoza.Pdf.NetStandard
                 test.IsValid = ((variableToken.Position + rootSession > variableToken.Length) ? false : true);
             }
 
-            test.syncObjectList = ClearStream(variableToken, ref test.isValid);
-            test.dataDisposed = ClearStream(variableToken, ref test.isValid);
+            test.syncObjectList = ReadUInt16(variableToken, ref test.isValid);
+            test.dataDisposed = ReadUInt16(variableToken, ref test.isValid);
             test.reasonID = ListQueue(variableToken, ref test.isValid);
             uint dataLength = test.reasonID;
             long available = Math.Max(0L, variableToken.Length - variableToken.Position);

@@ -28,9 +28,9 @@ namespace Mivoza.Pdf.NetStandard
         {
             long offset = variableToken.Position;
             PageStack retval = new PageStack();
-            retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort backdrop = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort dataView = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.generatorLength = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort backdrop = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort dataView = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort[] lastRequest = new ushort[backdrop];
             OtfTable.BuildAssembly(variableToken, lastRequest, ref retval.isValid);
             retval.syncObjectEnabled = new BookmarkSerializer[backdrop];

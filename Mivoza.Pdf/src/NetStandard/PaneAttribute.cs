@@ -18,8 +18,8 @@ internal class PaneAttribute : AspectSerializer
         long position = variableToken.Position;
         bool generatorAvailable = true;
         // The format word is read only to skip over it.
-        OtfTable.ClearStream(variableToken, ref generatorAvailable);
-        userDataLength = OtfTable.ClearStream(variableToken, ref generatorAvailable);
+        OtfTable.ReadUInt16(variableToken, ref generatorAvailable);
+        userDataLength = OtfTable.ReadUInt16(variableToken, ref generatorAvailable);
         // The offset is 32 bits, unlike the 16-bit offsets elsewhere, and counts from the start of
         // this subtable.
         uint offset = OtfTable.ListQueue(variableToken, ref generatorAvailable);

@@ -46,9 +46,9 @@ namespace Mivoza.Pdf.NetStandard
             if (tableLength > 0)
                 table.IsValid = (start + tableLength) <= stream.Length;
 
-            table.version = ClearStream(stream, ref table.isValid);
+            table.version = ReadUInt16(stream, ref table.isValid);
             // A zero count yields an empty subtable array, never null.
-            ushort n = ClearStream(stream, ref table.isValid);
+            ushort n = ReadUInt16(stream, ref table.isValid);
             table.subtables = new BuilderToken[n];
 
             for (int index = 0; index < n; index++)

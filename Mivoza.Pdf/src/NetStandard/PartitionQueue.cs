@@ -85,9 +85,9 @@ namespace Mivoza.Pdf.NetStandard
             if (tableLength > 0)
                 table.IsValid = (start + tableLength) <= stream.Length;
 
-            table.format = ClearStream(stream, ref table.isValid);
-            table.count = ClearStream(stream, ref table.isValid);
-            table.stringOffset = ClearStream(stream, ref table.isValid);
+            table.format = ReadUInt16(stream, ref table.isValid);
+            table.count = ReadUInt16(stream, ref table.isValid);
+            table.stringOffset = ReadUInt16(stream, ref table.isValid);
             table.nameRecords = new PartitionSettings[table.count];
 
             for (int index = 0; index < table.count; index++)

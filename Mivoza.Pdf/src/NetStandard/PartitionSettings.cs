@@ -76,13 +76,13 @@ namespace Mivoza.Pdf.NetStandard
             if (tableLength > 0)
                 record.IsValid = (start + tableLength) <= stream.Length;
 
-            record.platformId = ClearStream(stream, ref record.isValid);
-            record.encodingId = ClearStream(stream, ref record.isValid);
-            record.languageId = ClearStream(stream, ref record.isValid);
-            record.nameId = ClearStream(stream, ref record.isValid);
+            record.platformId = ReadUInt16(stream, ref record.isValid);
+            record.encodingId = ReadUInt16(stream, ref record.isValid);
+            record.languageId = ReadUInt16(stream, ref record.isValid);
+            record.nameId = ReadUInt16(stream, ref record.isValid);
             // Length and offset are in bytes within the string storage area.
-            record.length = ClearStream(stream, ref record.isValid);
-            record.offset = ClearStream(stream, ref record.isValid);
+            record.length = ReadUInt16(stream, ref record.isValid);
+            record.offset = ReadUInt16(stream, ref record.isValid);
             return record;
         }
 

@@ -46,8 +46,8 @@ namespace Mivoza.Pdf.NetStandard
         internal static PcitureList CheckTreeNode(Stream variableToken)
         {
             PcitureList retval = new PcitureList();
-            retval.queryCache = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort statHandler = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.queryCache = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort statHandler = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             retval.pathLength = new ushort[statHandler - 1];
             OtfTable.BuildAssembly(variableToken, retval.pathLength, ref retval.isValid);
             return retval;

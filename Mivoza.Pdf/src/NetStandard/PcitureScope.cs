@@ -28,20 +28,20 @@ namespace Mivoza.Pdf.NetStandard
         {
             long offset = variableToken.Position;
             PcitureScope retval = new PcitureScope();
-            retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort backdrop = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.generatorLength = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort backdrop = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort[] lastRequest = new ushort[backdrop];
             OtfTable.BuildAssembly(variableToken, lastRequest, ref retval.isValid);
             retval.lastKeywords = new BookmarkSerializer[backdrop];
-            ushort scenarioReader = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort scenarioReader = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort[] cacheKey = new ushort[scenarioReader];
             OtfTable.BuildAssembly(variableToken, cacheKey, ref retval.isValid);
             retval.parentLine = new BookmarkSerializer[scenarioReader];
-            ushort relationshipTree = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort relationshipTree = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort[] procedureStack = new ushort[relationshipTree];
             OtfTable.BuildAssembly(variableToken, procedureStack, ref retval.isValid);
             retval.lastHandler = new BookmarkSerializer[relationshipTree];
-            ushort queueManager = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort queueManager = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             retval.lastCancel = new ushort[queueManager * 2];
             OtfTable.BuildAssembly(variableToken, retval.lastCancel, ref retval.isValid);
             for (int i = 0; i < backdrop; ++i)

@@ -82,9 +82,9 @@ namespace Mivoza.Pdf.NetStandard
         {
             long offset = variableToken.Position;
             PcitureService retval = new PcitureService();
-            retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            retval.logHeader = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort cacheKey = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.generatorLength = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            retval.logHeader = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort cacheKey = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort[] pathLength = new ushort[cacheKey];
             OtfTable.BuildAssembly(variableToken, pathLength, ref retval.isValid);
             if (retval.logHeader > 0)
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.NetStandard
             for (int i = 0; i < cacheKey; ++i)
             {
                 variableToken.Seek(offset + pathLength[i], SeekOrigin.Begin);
-                ushort securityContext = OtfTable.ClearStream(variableToken, ref retval.isValid);
+                ushort securityContext = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
                 ushort[] directoryPath = new ushort[securityContext];
                 OtfTable.BuildAssembly(variableToken, directoryPath, ref retval.isValid);
                 retval.lastOutput[i] = new PcitureList[securityContext];

@@ -25,10 +25,10 @@ internal class ProjectQueue : ProjectScope
     {
         long position = variableToken.Position;
         var projectQueue = new ProjectQueue();
-        projectQueue.generatorLength = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
-        ushort offset2 = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
-        ushort setCount = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
+        projectQueue.generatorLength = OtfTable.ReadUInt16(variableToken, ref projectQueue.isValid);
+        ushort offset = OtfTable.ReadUInt16(variableToken, ref projectQueue.isValid);
+        ushort offset2 = OtfTable.ReadUInt16(variableToken, ref projectQueue.isValid);
+        ushort setCount = OtfTable.ReadUInt16(variableToken, ref projectQueue.isValid);
         ushort[] array = new ushort[(int)setCount];
         // The class set offsets are read before any seek, since seeking moves past the header.
         OtfTable.BuildAssembly(variableToken, array, ref projectQueue.isValid);
@@ -52,7 +52,7 @@ internal class ProjectQueue : ProjectScope
             if (array[i] != 0)
             {
                 variableToken.Seek(position + array[i], SeekOrigin.Begin);
-                ushort ruleCount = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
+                ushort ruleCount = OtfTable.ReadUInt16(variableToken, ref projectQueue.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
                 OtfTable.BuildAssembly(variableToken, array2, ref projectQueue.isValid);
                 projectQueue.timerCount[i] = new DialogInvoker[(int)ruleCount];

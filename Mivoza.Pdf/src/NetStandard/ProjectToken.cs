@@ -23,9 +23,9 @@ internal class ProjectToken : ProjectScope
     {
         long position = variableToken.Position;
         var projectToken = new ProjectToken();
-        projectToken.generatorLength = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
-        ushort setCount = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
+        projectToken.generatorLength = OtfTable.ReadUInt16(variableToken, ref projectToken.isValid);
+        ushort offset = OtfTable.ReadUInt16(variableToken, ref projectToken.isValid);
+        ushort setCount = OtfTable.ReadUInt16(variableToken, ref projectToken.isValid);
         ushort[] array = new ushort[(int)setCount];
         // The whole offset array is read before seeking, because the seeks leave the header.
         OtfTable.BuildAssembly(variableToken, array, ref projectToken.isValid);
@@ -42,7 +42,7 @@ internal class ProjectToken : ProjectScope
             if (array[i] != 0)
             {
                 variableToken.Seek(position + array[i], SeekOrigin.Begin);
-                ushort ruleCount = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
+                ushort ruleCount = OtfTable.ReadUInt16(variableToken, ref projectToken.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
                 OtfTable.BuildAssembly(variableToken, array2, ref projectToken.isValid);
                 projectToken.timerCount[i] = new DialogInvoker[(int)ruleCount];

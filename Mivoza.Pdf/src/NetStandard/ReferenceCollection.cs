@@ -152,11 +152,11 @@ namespace Mivoza.Pdf.NetStandard
                 test.IsValid = ((initialPosition + rootSession > variableToken.Length) ? false : true);
             }
 
-            test.variableToken = ClearStream(variableToken, ref test.isValid);
-            test.rootSession = ClearStream(variableToken, ref test.isValid);
-            test.lastCategory = ClearStream(variableToken, ref test.isValid);
-            test.currentWrapper = ClearStream(variableToken, ref test.isValid);
-            test.lineMap = ClearStream(variableToken, ref test.isValid);
+            test.variableToken = ReadUInt16(variableToken, ref test.isValid);
+            test.rootSession = ReadUInt16(variableToken, ref test.isValid);
+            test.lastCategory = ReadUInt16(variableToken, ref test.isValid);
+            test.currentWrapper = ReadUInt16(variableToken, ref test.isValid);
+            test.lineMap = ReadUInt16(variableToken, ref test.isValid);
 
             long dataPosition = variableToken.Seek(initialPosition + test.lastCategory, SeekOrigin.Begin);
 

@@ -924,11 +924,11 @@ namespace Mivoza.Pdf.NetStandard {
             if (length > 0)
                 table.IsValid = stream.Position + length <= stream.Length;
 
-            table.majorVersion = Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
-            table.minorVersion = Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            table.majorVersion = Graphics.Fonts.Otf.OtfTable.ReadUInt16(stream, ref table.isValid);
+            table.minorVersion = Graphics.Fonts.Otf.OtfTable.ReadUInt16(stream, ref table.isValid);
 
-            table.reserved = Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
-            table.axisCount = Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid); // (Number of axes)
+            table.reserved = Graphics.Fonts.Otf.OtfTable.ReadUInt16(stream, ref table.isValid);
+            table.axisCount = Graphics.Fonts.Otf.OtfTable.ReadUInt16(stream, ref table.isValid); // (Number of axes)
 
             // An axis count of 0 gives an empty array, and no segment maps are read.
             table.segmentMaps = new MethodEventArgs[table.axisCount];
@@ -966,7 +966,7 @@ namespace Mivoza.Pdf.NetStandard {
             if (length > 0)
                 table.IsValid = stream.Position + length <= stream.Length;
 
-            table.positionMapCount = Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            table.positionMapCount = Graphics.Fonts.Otf.OtfTable.ReadUInt16(stream, ref table.isValid);
 
             table.axisValueMaps = new ConfigHelper[table.positionMapCount];
 

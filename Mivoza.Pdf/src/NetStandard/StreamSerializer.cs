@@ -29,12 +29,12 @@ internal class StreamSerializer : FileScope
         // Every top-level offset is relative to this starting position.
         long position = variableToken.Position;
         var streamSerializer = new StreamSerializer();
-        streamSerializer.generatorLength = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
-        ushort markCoverageOffset = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
-        ushort ligatureCoverageOffset = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
-        ushort classCount = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
-        ushort ligatureArrayOffset = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
+        streamSerializer.generatorLength = OtfTable.ReadUInt16(variableToken, ref streamSerializer.isValid);
+        ushort markCoverageOffset = OtfTable.ReadUInt16(variableToken, ref streamSerializer.isValid);
+        ushort ligatureCoverageOffset = OtfTable.ReadUInt16(variableToken, ref streamSerializer.isValid);
+        ushort classCount = OtfTable.ReadUInt16(variableToken, ref streamSerializer.isValid);
+        ushort offset = OtfTable.ReadUInt16(variableToken, ref streamSerializer.isValid);
+        ushort ligatureArrayOffset = OtfTable.ReadUInt16(variableToken, ref streamSerializer.isValid);
         if (markCoverageOffset > 0)
         {
             variableToken.Seek(position + markCoverageOffset, SeekOrigin.Begin);
@@ -56,7 +56,7 @@ internal class StreamSerializer : FileScope
         if (ligatureArrayOffset > 0)
         {
             variableToken.Seek(position + ligatureArrayOffset, SeekOrigin.Begin);
-            ushort ligatureCount = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
+            ushort ligatureCount = OtfTable.ReadUInt16(variableToken, ref streamSerializer.isValid);
             ushort[] array = new ushort[(int)ligatureCount];
             OtfTable.BuildAssembly(variableToken, array, ref streamSerializer.isValid);
             // Indexed by ligature, then component, then mark class.
@@ -66,7 +66,7 @@ internal class StreamSerializer : FileScope
                 // A ligature attach table offset is relative to the ligature array; a zero offset
                 // is not skipped here.
                 variableToken.Seek(position + ligatureArrayOffset + array[i], SeekOrigin.Begin);
-                ushort componentCount = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
+                ushort componentCount = OtfTable.ReadUInt16(variableToken, ref streamSerializer.isValid);
                 streamSerializer.firstData[i] = new OptionsAttribute[(int)componentCount][];
                 // Anchors are row-major by component, so component j and class k are at index j
                 // times classCount plus k.

@@ -19,7 +19,7 @@ internal class SymbolCollection : OtfTable
         // Anchor offsets in the records are relative to the array start, so it is passed to each
         // record.
         uint start = (uint)variableToken.Position;
-        ushort count = OtfTable.ClearStream(variableToken, ref generatorAvailable);
+        ushort count = OtfTable.ReadUInt16(variableToken, ref generatorAvailable);
         array = new EditorContext[(int)count];
         for (ushort i = 0; i < count; i++)
         {

@@ -20,11 +20,11 @@ internal class VectorInfo : ProjectScope
     {
         long position = variableToken.Position;
         var vectorInfo = new VectorInfo();
-        vectorInfo.generatorLength = OtfTable.ClearStream(variableToken, ref vectorInfo.isValid);
+        vectorInfo.generatorLength = OtfTable.ReadUInt16(variableToken, ref vectorInfo.isValid);
         // The two counts come before both arrays, so the lookup count is read before the coverage
         // offsets.
-        ushort glyphCount = OtfTable.ClearStream(variableToken, ref vectorInfo.isValid);
-        ushort lookupCount = OtfTable.ClearStream(variableToken, ref vectorInfo.isValid);
+        ushort glyphCount = OtfTable.ReadUInt16(variableToken, ref vectorInfo.isValid);
+        ushort lookupCount = OtfTable.ReadUInt16(variableToken, ref vectorInfo.isValid);
         ushort[] array = new ushort[(int)glyphCount];
         OtfTable.BuildAssembly(variableToken, array, ref vectorInfo.isValid);
         vectorInfo.syncObjectEnabled = new BookmarkSerializer[(int)glyphCount];

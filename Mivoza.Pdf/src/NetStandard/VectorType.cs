@@ -87,11 +87,11 @@ namespace Mivoza.Pdf.NetStandard {
 		   long originalPos = variableToken.Position;
 		   VectorType table = new VectorType();
 
-		   table.generatorLength = ClearStream(variableToken, ref  table.isValid);
+		   table.generatorLength = ReadUInt16(variableToken, ref  table.isValid);
 
-		   table.logHeader = ClearStream(variableToken, ref table.isValid);
+		   table.logHeader = ReadUInt16(variableToken, ref table.isValid);
 		   // Number of substitute sequences; one offset per covered glyph follows.
-		   ushort rangeCount = ClearStream(variableToken, ref  table.isValid);
+		   ushort rangeCount = ReadUInt16(variableToken, ref  table.isValid);
 
 		   ushort[] rangeOffsets = new ushort[rangeCount];
 		   // All offsets are read before any seek, because the seeks below move the stream away
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.NetStandard {
 			   // does not matter.
 			   variableToken.Seek(originalPos + rangeOffsets[rangeIndex], System.IO.SeekOrigin.Begin);
 
-			   ushort glyphCount = ClearStream(variableToken, ref  table.isValid);
+			   ushort glyphCount = ReadUInt16(variableToken, ref  table.isValid);
 
 			   // A glyph count of zero gives an empty sequence, so that glyph is deleted from the
 			   // output.

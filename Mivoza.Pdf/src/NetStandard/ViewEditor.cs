@@ -29,12 +29,12 @@ internal class ViewEditor : FileScope
         // Every top-level offset is relative to this starting position.
         long position = variableToken.Position;
         var viewEditor = new ViewEditor();
-        viewEditor.generatorLength = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
-        ushort markCoverageOffset = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
-        ushort baseCoverageOffset = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
-        ushort classCount = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
-        ushort baseArrayOffset = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
+        viewEditor.generatorLength = OtfTable.ReadUInt16(variableToken, ref viewEditor.isValid);
+        ushort markCoverageOffset = OtfTable.ReadUInt16(variableToken, ref viewEditor.isValid);
+        ushort baseCoverageOffset = OtfTable.ReadUInt16(variableToken, ref viewEditor.isValid);
+        ushort classCount = OtfTable.ReadUInt16(variableToken, ref viewEditor.isValid);
+        ushort offset = OtfTable.ReadUInt16(variableToken, ref viewEditor.isValid);
+        ushort baseArrayOffset = OtfTable.ReadUInt16(variableToken, ref viewEditor.isValid);
         if (markCoverageOffset > 0)
         {
             variableToken.Seek(position + markCoverageOffset, SeekOrigin.Begin);
@@ -58,7 +58,7 @@ internal class ViewEditor : FileScope
         if (baseArrayOffset > 0)
         {
             variableToken.Seek(position + baseArrayOffset, SeekOrigin.Begin);
-            ushort baseCount = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
+            ushort baseCount = OtfTable.ReadUInt16(variableToken, ref viewEditor.isValid);
             // For example, 3 bases and 2 classes give 6 offsets, and base 1, class 0 is at index
             // 2.
             ushort[] array = new ushort[(int)baseCount * (int)classCount];

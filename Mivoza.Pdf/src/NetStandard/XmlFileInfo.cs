@@ -34,7 +34,7 @@ internal class XmlFileInfo : FileScope
         bool formatValid = true;
         // The format is only peeked at; the stream is stepped back 2 bytes so the chosen parser
         // reads it again as its own first field.
-        ushort format = OtfTable.ClearStream(variableToken, ref formatValid);
+        ushort format = OtfTable.ReadUInt16(variableToken, ref formatValid);
         if (formatValid)
         {
             variableToken.Seek(-2L, SeekOrigin.Current);

@@ -114,8 +114,8 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                 table.IsValid = (startPosition + (long)tableLength) <= stream.Length;
             }
 
-            table._version = OtfTable.ClearStream(stream, ref table.isValid);
-            table._numTables = OtfTable.ClearStream(stream, ref table.isValid);
+            table._version = OtfTable.ReadUInt16(stream, ref table.isValid);
+            table._numTables = OtfTable.ReadUInt16(stream, ref table.isValid);
 
             table._encodingRecords = new OtfEncodingRecordTable[(int)table._numTables];
             for (int i = 0; i < table._numTables; i++)
@@ -132,14 +132,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                     {
                         stream.Seek(startPosition + (long)table.EncodingRecords[i].Offset, SeekOrigin.Begin);
 
-                        table.EncodingRecords[i].Format = OtfTable.ClearStream(stream, ref table.isValid);
+                        table.EncodingRecords[i].Format = OtfTable.ReadUInt16(stream, ref table.isValid);
 
                         switch (table.EncodingRecords[i].Format)
                         {
                             case 0:
                                 {
-                                    ushort version = OtfTable.ClearStream(stream, ref table.isValid);
-                                    table.EncodingRecords[i].Language = OtfTable.ClearStream(stream, ref table.isValid);
+                                    ushort version = OtfTable.ReadUInt16(stream, ref table.isValid);
+                                    table.EncodingRecords[i].Language = OtfTable.ReadUInt16(stream, ref table.isValid);
                                     for (ushort j = 0; j < 256; j++)
                                     {
                                         table.EncodingRecords[i].EncodingMap[j] = (int)OtfTable.ReadByte(stream, ref table.isValid);
@@ -150,8 +150,8 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
                             case 2:
                                 {
-                                    ushort version = OtfTable.ClearStream(stream, ref table.isValid);
-                                    table.EncodingRecords[i].Language = OtfTable.ClearStream(stream, ref table.isValid);
+                                    ushort version = OtfTable.ReadUInt16(stream, ref table.isValid);
+                                    table.EncodingRecords[i].Language = OtfTable.ReadUInt16(stream, ref table.isValid);
 
                                     ushort[] subHeaderKeys = new ushort[256];
                                     int maxSubHeaderIndex = 0;
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                                         // read sub-header keys
                                         // Array that maps high bytes to subHeaders: value is subHeader index  8
                                         // One entry for each possible byte (8 bit value) in the high byte of possibly multi byte character codes
-                                        subHeaderKeys[j] = OtfTable.ClearStream(stream, ref table.isValid);
+                                        subHeaderKeys[j] = OtfTable.ReadUInt16(stream, ref table.isValid);
                                         maxSubHeaderIndex = Math.Max(maxSubHeaderIndex, subHeaderKeys[j] / 8);
                                     }
 
@@ -177,14 +177,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                                     for (int j = 0; j <= maxSubHeaderIndex; j++)
                                     {
                                         // First valid low - byte for this sub header
-                                        firstCodes[j] = OtfTable.ClearStream(stream, ref table.isValid);
+                                        firstCodes[j] = OtfTable.ReadUInt16(stream, ref table.isValid);
                                         //  Number of valid low - bytes for this sub header
-                                        entryCounts[j] = OtfTable.ClearStream(stream, ref table.isValid);
+                                        entryCounts[j] = OtfTable.ReadUInt16(stream, ref table.isValid);
 
                                         idDeltas[j] = OtfTable.LoadDeployment(stream, ref table.isValid);
 
                                         idRangeOffsetBasePositions[j] = stream.Position;
-                                        idRangeOffset[j] = OtfTable.ClearStream(stream, ref table.isValid);
+                                        idRangeOffset[j] = OtfTable.ReadUInt16(stream, ref table.isValid);
                                     }
 
                                     // Process tables
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                                             // Get cmap data for each sub-header which are used to get actual glyph index
                                             int key = (j * 8 << 8) + (firstCode + k);
 
-                                            int value = OtfTable.ClearStream(stream, ref table.isValid);
+                                            int value = OtfTable.ReadUInt16(stream, ref table.isValid);
                                             value += idDeltas[j] % 65536;
 
                                             table.EncodingRecords[i].EncodingMap[(ushort)key] = value;
@@ -211,13 +211,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
                             case 4:
                                 {
-                                    int length = OtfTable.ClearStream(stream, ref table.isValid);
-                                    table.EncodingRecords[i].Language = OtfTable.ClearStream(stream, ref table.isValid);
+                                    int length = OtfTable.ReadUInt16(stream, ref table.isValid);
+                                    table.EncodingRecords[i].Language = OtfTable.ReadUInt16(stream, ref table.isValid);
 
-                                    ushort segCountX2 = (ushort)(OtfTable.ClearStream(stream, ref table.isValid) / 2U);
-                                    ushort searchRange = OtfTable.ClearStream(stream, ref table.isValid);
-                                    ushort rangeShift = OtfTable.ClearStream(stream, ref table.isValid);
-                                    ushort entrySelector = OtfTable.ClearStream(stream, ref table.isValid);
+                                    ushort segCountX2 = (ushort)(OtfTable.ReadUInt16(stream, ref table.isValid) / 2U);
+                                    ushort searchRange = OtfTable.ReadUInt16(stream, ref table.isValid);
+                                    ushort rangeShift = OtfTable.ReadUInt16(stream, ref table.isValid);
+                                    ushort entrySelector = OtfTable.ReadUInt16(stream, ref table.isValid);
 
                                     ushort[] startCodes = new ushort[(int)segCountX2];
                                     ushort[] endCodes = new ushort[(int)segCountX2];
@@ -226,16 +226,16 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
                                     for (int j = 0; j < segCountX2; j++)
                                     {
-                                        endCodes[j] = OtfTable.ClearStream(stream, ref table.isValid);
+                                        endCodes[j] = OtfTable.ReadUInt16(stream, ref table.isValid);
                                     }
 
-                                    ushort reservedpaddingvalue = OtfTable.ClearStream(stream, ref table.isValid);
+                                    ushort reservedpaddingvalue = OtfTable.ReadUInt16(stream, ref table.isValid);
 
                                     // count codes
                                     ushort countCodes = 0;
                                     for (int j = 0; j < segCountX2; j++)
                                     {
-                                        startCodes[j] = OtfTable.ClearStream(stream, ref table.isValid);
+                                        startCodes[j] = OtfTable.ReadUInt16(stream, ref table.isValid);
                                         if (endCodes[j] != 65535)
                                         {
                                             countCodes += (ushort)(endCodes[j] - startCodes[j] + 1);
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
                                     for (int j = 0; j < segCountX2; j++)
                                     {
-                                        idRangeOffsets[j] = OtfTable.ClearStream(stream, ref table.isValid);
+                                        idRangeOffsets[j] = OtfTable.ReadUInt16(stream, ref table.isValid);
                                     }
 
                                     length -= segCountX2 * 8 + 16;
@@ -261,7 +261,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                                     ushort[] glyphIndexArray = new ushort[length / 2];
                                     for (int j = 0; j < glyphIndexArray.Length; j++)
                                     {
-                                        glyphIndexArray[j] = OtfTable.ClearStream(stream, ref table.isValid);
+                                        glyphIndexArray[j] = OtfTable.ReadUInt16(stream, ref table.isValid);
                                     }
                                     // cmap
                                     ushort count = 0;
@@ -307,16 +307,16 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
                             case 6:
                                 {
-                                    int length = OtfTable.ClearStream(stream, ref table.isValid);
-                                    table.EncodingRecords[i].Language = OtfTable.ClearStream(stream, ref table.isValid);
+                                    int length = OtfTable.ReadUInt16(stream, ref table.isValid);
+                                    table.EncodingRecords[i].Language = OtfTable.ReadUInt16(stream, ref table.isValid);
 
-                                    ushort firstCode = OtfTable.ClearStream(stream, ref table.isValid);
-                                    ushort entryCount = OtfTable.ClearStream(stream, ref table.isValid);
+                                    ushort firstCode = OtfTable.ReadUInt16(stream, ref table.isValid);
+                                    ushort entryCount = OtfTable.ReadUInt16(stream, ref table.isValid);
 
                                     // cmap
                                     for (ushort j = 0; j < entryCount; j++)
                                     {
-                                        table.EncodingRecords[i].EncodingMap[(ushort)(j + firstCode)] = OtfTable.ClearStream(stream, ref table.isValid);
+                                        table.EncodingRecords[i].EncodingMap[(ushort)(j + firstCode)] = OtfTable.ReadUInt16(stream, ref table.isValid);
                                     }
 
                                     break;
@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
                             case 12:
                                 {
-                                    ushort reserverd = OtfTable.ClearStream(stream, ref table.isValid);
+                                    ushort reserverd = OtfTable.ReadUInt16(stream, ref table.isValid);
 
                                     if (OtfTable.ListQueue(stream, ref table.isValid) > 0U)
                                     {

@@ -152,8 +152,8 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                 table.IsValid = (startPosition + tableLength) <= stream.Length;
             }
 
-            table._platformID = OtfTable.ClearStream(stream, ref table.isValid);
-            table._encodingID = OtfTable.ClearStream(stream, ref table.isValid);
+            table._platformID = OtfTable.ReadUInt16(stream, ref table.isValid);
+            table._encodingID = OtfTable.ReadUInt16(stream, ref table.isValid);
             table._offset = OtfTable.ListQueue(stream, ref table.isValid);
 
             table.Encoding = ConvertPlatformAndEncodingIDToPdfFontEncoding(table._platformID, table._encodingID);

@@ -186,8 +186,8 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             if (tableLength > 0)
                 table.IsValid = (start + tableLength) <= stream.Length;
 
-            table.majorVersion = ClearStream(stream, ref table.isValid);
-            table.minorVersion = ClearStream(stream, ref table.isValid);
+            table.majorVersion = ReadUInt16(stream, ref table.isValid);
+            table.minorVersion = ReadUInt16(stream, ref table.isValid);
 
             // Version and revision are 16.16 fixed-point values; only the revision is kept as a
             // double, the version is kept as two ushorts.
@@ -196,10 +196,10 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             table.checkSumAdjustment = ListQueue(stream, ref table.isValid);
             table.magicNumber = ListQueue(stream, ref table.isValid);
 
-            table.flags = ClearStream(stream, ref table.isValid);
+            table.flags = ReadUInt16(stream, ref table.isValid);
             // Every metric scaled to 1000 units divides by this value, so a zero here makes those
             // divisions fail later.
-            table.unitsPerEm = ClearStream(stream, ref table.isValid);
+            table.unitsPerEm = ReadUInt16(stream, ref table.isValid);
 
             // Four 32-bit reads discard the created and modified timestamps (two 64-bit values),
             // so the created and modified fields stay at zero. Removing these reads would shift
@@ -214,8 +214,8 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             table.xMax = LoadDeployment(stream, ref table.isValid);
             table.yMax = LoadDeployment(stream, ref table.isValid);
 
-            table.macStyle = ClearStream(stream, ref table.isValid);
-            table.lowestRecPpem = ClearStream(stream, ref table.isValid);
+            table.macStyle = ReadUInt16(stream, ref table.isValid);
+            table.lowestRecPpem = ReadUInt16(stream, ref table.isValid);
             table.fontDirectionHint = LoadDeployment(stream, ref table.isValid);
             // Selects the 'loca' layout: 0 means 16-bit halved offsets, 1 means 32-bit offsets.
             table.indexToLocFormat = LoadDeployment(stream, ref table.isValid);

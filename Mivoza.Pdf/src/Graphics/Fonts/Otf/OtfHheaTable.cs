@@ -230,14 +230,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             if (tableLength > 0)
                 table.IsValid = (start + tableLength) <= stream.Length;
 
-            table.majorVersion = ClearStream(stream, ref table.isValid);
-            table.minorVersion = ClearStream(stream, ref table.isValid);
+            table.majorVersion = ReadUInt16(stream, ref table.isValid);
+            table.minorVersion = ReadUInt16(stream, ref table.isValid);
 
             table.ascender = LoadDeployment(stream, ref table.isValid);
             table.descender = LoadDeployment(stream, ref table.isValid);
             table.lineGap = LoadDeployment(stream, ref table.isValid);
 
-            table.advanceWidthMax = ClearStream(stream, ref table.isValid);
+            table.advanceWidthMax = ReadUInt16(stream, ref table.isValid);
             table.minLeftSideBearing = LoadDeployment(stream, ref table.isValid);
             table.minRightSideBearing = LoadDeployment(stream, ref table.isValid);
             table.xMaxExtent = LoadDeployment(stream, ref table.isValid);
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             table.reserved3 = LoadDeployment(stream, ref table.isValid);
             table.reserved4 = LoadDeployment(stream, ref table.isValid);
             table.metricDataFormat = LoadDeployment(stream, ref table.isValid);
-            table.numberOfHMetrics = ClearStream(stream, ref table.isValid);
+            table.numberOfHMetrics = ReadUInt16(stream, ref table.isValid);
 
             return table;
         }

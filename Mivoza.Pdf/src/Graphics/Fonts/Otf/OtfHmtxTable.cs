@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             for (int index = 0; index < metricsCount; index++)
             {
-                table.advanceWidths[index] = ClearStream(stream, ref table.isValid);
+                table.advanceWidths[index] = ReadUInt16(stream, ref table.isValid);
                 // Rounded half up to a 1000-unit em: an advance of 1139 at 2048 units gives 556.6,
                 // stored as 556. Results above 65535 wrap when cast.
                 table.scaledWidths[index] = (ushort)((table.advanceWidths[index] * 1000.0 / unitsPerEm) + 0.5);

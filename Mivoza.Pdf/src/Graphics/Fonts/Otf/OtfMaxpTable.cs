@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             table.version = ListQueue(stream, ref table.isValid);
             // This count sizes the loca array, which gets one extra entry.
-            table.numGlyphs = ClearStream(stream, ref table.isValid);
+            table.numGlyphs = ReadUInt16(stream, ref table.isValid);
             return table;
         }
 

@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             if (tableLength > 0)
                 table.IsValid = (start + tableLength) <= stream.Length;
 
-            table.version = ClearStream(stream, ref table.isValid);
+            table.version = ReadUInt16(stream, ref table.isValid);
             // xAvgCharWidth .. sFamilyClass: 15 16-bit values, panose: 10 bytes,
             // ulUnicodeRange1..4: 16 bytes, achVendID: 4 bytes, fsSelection, usFirstCharIndex,
             // usLastCharIndex: 3 16-bit values.

@@ -308,10 +308,10 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             if ((version >> 16) == 0x1 || version == 0x74727565 /*'true'*/ || version == 0x4F54544F /*'OTTO'*/)
             {
-                ushort numTables = OtfTable.ClearStream(otfStream, ref isValid);
-                ushort searchRange = OtfTable.ClearStream(otfStream, ref isValid);
-                ushort entrySelector = OtfTable.ClearStream(otfStream, ref isValid);
-                ushort rangeShift = OtfTable.ClearStream(otfStream, ref isValid);
+                ushort numTables = OtfTable.ReadUInt16(otfStream, ref isValid);
+                ushort searchRange = OtfTable.ReadUInt16(otfStream, ref isValid);
+                ushort entrySelector = OtfTable.ReadUInt16(otfStream, ref isValid);
+                ushort rangeShift = OtfTable.ReadUInt16(otfStream, ref isValid);
 
                 int tagCount = 0;
 

@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             }
             else if (table.version == 0x00020000 && table.isValid)
             {
-                int count = ClearStream(stream, ref table.isValid);
+                int count = ReadUInt16(stream, ref table.isValid);
                 ushort[] nameIndex = new ushort[count];
                 BuildAssembly(stream, nameIndex, ref table.isValid);
 

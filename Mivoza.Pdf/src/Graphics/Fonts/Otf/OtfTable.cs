@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// <summary>
         /// Reads a big-endian unsigned 16-bit value (uint16, Offset16).
         /// </summary>
-        internal static ushort ClearStream(Stream stream, ref bool isValid)
+        internal static ushort ReadUInt16(Stream stream, ref bool isValid)
         {
             int high = stream.ReadByte();
             int low = stream.ReadByte();
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// </summary>
         internal static short LoadDeployment(Stream stream, ref bool isValid)
         {
-            return (short)ClearStream(stream, ref isValid);
+            return (short)ReadUInt16(stream, ref isValid);
         }
 
         /// <summary>
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         {
             for (int i = 0; i < values.Length; i++)
             {
-                values[i] = ClearStream(stream, ref isValid);
+                values[i] = ReadUInt16(stream, ref isValid);
             }
         }
 
