@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     ushort leftClass = ReadUInt16(stream, ref table.isValid);
                     ushort rightClass = ReadUInt16(stream, ref table.isValid);
-                    short value = LoadDeployment(stream, ref table.isValid);
+                    short value = ReadInt16(stream, ref table.isValid);
 
                     // Rounds half up toward positive infinity, so -120 at 2048 units gives -58.1
                     // and becomes -58.

@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.NetStandard {
 			switch (table.generatorLength)
 			{
 				case 1:
-					table.outputCollection = LoadDeployment(variableToken, ref  table.isValid);
+					table.outputCollection = ReadInt16(variableToken, ref  table.isValid);
 					break;
 
 				case 2:

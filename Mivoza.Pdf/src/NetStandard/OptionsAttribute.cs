@@ -32,8 +32,8 @@ namespace Mivoza.Pdf.NetStandard
         {
             OptionsAttribute anchor = new OptionsAttribute();
             anchor.anchorFormat = ReadUInt16(variableToken, ref anchor.isValid);
-            anchor.xCoordinate = LoadDeployment(variableToken, ref anchor.isValid);
-            anchor.yCoordinate = LoadDeployment(variableToken, ref anchor.isValid);
+            anchor.xCoordinate = ReadInt16(variableToken, ref anchor.isValid);
+            anchor.yCoordinate = ReadInt16(variableToken, ref anchor.isValid);
             if (anchor.anchorFormat == 2)
             {
                 anchor.anchorPoint = ReadUInt16(variableToken, ref anchor.isValid);

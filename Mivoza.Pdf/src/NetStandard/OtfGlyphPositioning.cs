@@ -411,10 +411,10 @@ namespace Mivoza.Pdf.NetStandard
         internal static LineList CheckTreeNode(System.IO.Stream variableToken)
         {
             LineList value = new LineList();
-            value.nodeInitialized = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(variableToken, ref value.isValid);
-            value.idHandle = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(variableToken, ref value.isValid);
-            value.optionsSet = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(variableToken, ref value.isValid);
-            value.colorList = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(variableToken, ref value.isValid);
+            value.nodeInitialized = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadInt16(variableToken, ref value.isValid);
+            value.idHandle = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadInt16(variableToken, ref value.isValid);
+            value.optionsSet = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadInt16(variableToken, ref value.isValid);
+            value.colorList = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadInt16(variableToken, ref value.isValid);
             // The four unsigned values are read and discarded. Removing these reads would leave
             // the stream eight bytes short, and the next record would be parsed from the wrong
             // place.

@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                                         //  Number of valid low - bytes for this sub header
                                         entryCounts[j] = OtfTable.ReadUInt16(stream, ref table.isValid);
 
-                                        idDeltas[j] = OtfTable.LoadDeployment(stream, ref table.isValid);
+                                        idDeltas[j] = OtfTable.ReadInt16(stream, ref table.isValid);
 
                                         idRangeOffsetBasePositions[j] = stream.Position;
                                         idRangeOffset[j] = OtfTable.ReadUInt16(stream, ref table.isValid);
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
                                     for (int j = 0; j < segCountX2; j++)
                                     {
-                                        idDeltas[j] = OtfTable.LoadDeployment(stream, ref table.isValid);
+                                        idDeltas[j] = OtfTable.ReadInt16(stream, ref table.isValid);
                                     }
 
                                     for (int j = 0; j < segCountX2; j++)

@@ -209,17 +209,17 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             ListQueue(stream, ref table.isValid);
             ListQueue(stream, ref table.isValid);
 
-            table.xMin = LoadDeployment(stream, ref table.isValid);
-            table.yMin = LoadDeployment(stream, ref table.isValid);
-            table.xMax = LoadDeployment(stream, ref table.isValid);
-            table.yMax = LoadDeployment(stream, ref table.isValid);
+            table.xMin = ReadInt16(stream, ref table.isValid);
+            table.yMin = ReadInt16(stream, ref table.isValid);
+            table.xMax = ReadInt16(stream, ref table.isValid);
+            table.yMax = ReadInt16(stream, ref table.isValid);
 
             table.macStyle = ReadUInt16(stream, ref table.isValid);
             table.lowestRecPpem = ReadUInt16(stream, ref table.isValid);
-            table.fontDirectionHint = LoadDeployment(stream, ref table.isValid);
+            table.fontDirectionHint = ReadInt16(stream, ref table.isValid);
             // Selects the 'loca' layout: 0 means 16-bit halved offsets, 1 means 32-bit offsets.
-            table.indexToLocFormat = LoadDeployment(stream, ref table.isValid);
-            table.glyphDataFormat = LoadDeployment(stream, ref table.isValid);
+            table.indexToLocFormat = ReadInt16(stream, ref table.isValid);
+            table.glyphDataFormat = ReadInt16(stream, ref table.isValid);
             return table;
         }
 

@@ -233,22 +233,22 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             table.majorVersion = ReadUInt16(stream, ref table.isValid);
             table.minorVersion = ReadUInt16(stream, ref table.isValid);
 
-            table.ascender = LoadDeployment(stream, ref table.isValid);
-            table.descender = LoadDeployment(stream, ref table.isValid);
-            table.lineGap = LoadDeployment(stream, ref table.isValid);
+            table.ascender = ReadInt16(stream, ref table.isValid);
+            table.descender = ReadInt16(stream, ref table.isValid);
+            table.lineGap = ReadInt16(stream, ref table.isValid);
 
             table.advanceWidthMax = ReadUInt16(stream, ref table.isValid);
-            table.minLeftSideBearing = LoadDeployment(stream, ref table.isValid);
-            table.minRightSideBearing = LoadDeployment(stream, ref table.isValid);
-            table.xMaxExtent = LoadDeployment(stream, ref table.isValid);
-            table.caretSlopeRise = LoadDeployment(stream, ref table.isValid);
-            table.caretSlopeRun = LoadDeployment(stream, ref table.isValid);
-            table.caretOffset = LoadDeployment(stream, ref table.isValid);
-            table.reserved1 = LoadDeployment(stream, ref table.isValid);
-            table.reserved2 = LoadDeployment(stream, ref table.isValid);
-            table.reserved3 = LoadDeployment(stream, ref table.isValid);
-            table.reserved4 = LoadDeployment(stream, ref table.isValid);
-            table.metricDataFormat = LoadDeployment(stream, ref table.isValid);
+            table.minLeftSideBearing = ReadInt16(stream, ref table.isValid);
+            table.minRightSideBearing = ReadInt16(stream, ref table.isValid);
+            table.xMaxExtent = ReadInt16(stream, ref table.isValid);
+            table.caretSlopeRise = ReadInt16(stream, ref table.isValid);
+            table.caretSlopeRun = ReadInt16(stream, ref table.isValid);
+            table.caretOffset = ReadInt16(stream, ref table.isValid);
+            table.reserved1 = ReadInt16(stream, ref table.isValid);
+            table.reserved2 = ReadInt16(stream, ref table.isValid);
+            table.reserved3 = ReadInt16(stream, ref table.isValid);
+            table.reserved4 = ReadInt16(stream, ref table.isValid);
+            table.metricDataFormat = ReadInt16(stream, ref table.isValid);
             table.numberOfHMetrics = ReadUInt16(stream, ref table.isValid);
 
             return table;

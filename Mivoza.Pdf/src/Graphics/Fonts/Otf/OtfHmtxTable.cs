@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                 // stored as 556. Results above 65535 wrap when cast.
                 table.scaledWidths[index] = (ushort)((table.advanceWidths[index] * 1000.0 / unitsPerEm) + 0.5);
                 // Discards the left side bearing so the next read starts on the next pair.
-                LoadDeployment(stream, ref table.isValid);
+                ReadInt16(stream, ref table.isValid);
             }
 
             return table;

@@ -83,15 +83,15 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             // ulUnicodeRange1..4: 16 bytes, achVendID: 4 bytes, fsSelection, usFirstCharIndex,
             // usLastCharIndex: 3 16-bit values.
             stream.Position = start + 2 + 30 + 10 + 16 + 4 + 6;
-            table.sTypoAscender = LoadDeployment(stream, ref table.isValid);
-            table.sTypoDescender = LoadDeployment(stream, ref table.isValid);
-            table.sTypoLineGap = LoadDeployment(stream, ref table.isValid);
+            table.sTypoAscender = ReadInt16(stream, ref table.isValid);
+            table.sTypoDescender = ReadInt16(stream, ref table.isValid);
+            table.sTypoLineGap = ReadInt16(stream, ref table.isValid);
 
             if (table.version >= 2 && tableLength >= 90)
             {
                 // usWinAscent, usWinDescent, ulCodePageRange1..2, sxHeight.
                 stream.Position = start + 68 + 4 + 8 + 2;
-                table.sCapHeight = LoadDeployment(stream, ref table.isValid);
+                table.sCapHeight = ReadInt16(stream, ref table.isValid);
             }
 
             return table;

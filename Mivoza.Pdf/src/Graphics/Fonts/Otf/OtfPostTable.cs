@@ -102,8 +102,8 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             table.version = ListQueue(stream, ref table.isValid);
             int angle = (int)ListQueue(stream, ref table.isValid);
             table.italicAngle = angle / 65536.0;
-            LoadDeployment(stream, ref table.isValid); // underlinePosition
-            LoadDeployment(stream, ref table.isValid); // underlineThickness
+            ReadInt16(stream, ref table.isValid); // underlinePosition
+            ReadInt16(stream, ref table.isValid); // underlineThickness
             table.isFixedPitch = ListQueue(stream, ref table.isValid);
             stream.Position = start + 32;
 

@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// <summary>
         /// Reads a big-endian signed 16-bit value (int16, FWORD).
         /// </summary>
-        internal static short LoadDeployment(Stream stream, ref bool isValid)
+        internal static short ReadInt16(Stream stream, ref bool isValid)
         {
             return (short)ReadUInt16(stream, ref isValid);
         }
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// </summary>
         internal static double ListRegistry(Stream stream, ref bool isValid)
         {
-            return LoadDeployment(stream, ref isValid) / 16384.0;
+            return ReadInt16(stream, ref isValid) / 16384.0;
         }
 
         /// <summary>
