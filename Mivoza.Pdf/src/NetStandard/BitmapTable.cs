@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
                 table.IsValid = (start + tableLength) <= stream.Length;
 
             table.version = ReadUInt16(stream, ref table.isValid);
-            uint documentListOffset = ListQueue(stream, ref table.isValid);
+            uint documentListOffset = ReadUInt32(stream, ref table.isValid);
             if (!table.isValid || documentListOffset == 0)
             {
                 return table;
@@ -57,8 +57,8 @@ namespace Mivoza.Pdf.NetStandard
             {
                 table.startGlyphs.Add(ReadUInt16(stream, ref table.isValid));
                 table.endGlyphs.Add(ReadUInt16(stream, ref table.isValid));
-                offsets[i] = ListQueue(stream, ref table.isValid);
-                lengths[i] = ListQueue(stream, ref table.isValid);
+                offsets[i] = ReadUInt32(stream, ref table.isValid);
+                lengths[i] = ReadUInt32(stream, ref table.isValid);
             }
             for (int i = 0; i < table.startGlyphs.Count && table.isValid; i++)
             {

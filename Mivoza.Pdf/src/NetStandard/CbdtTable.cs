@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard
 
         private byte[] ReadGlyphData(ref bool isValid)
         {
-            uint dataLength = OtfTable.ListQueue(_memoryStream, ref isValid);
+            uint dataLength = OtfTable.ReadUInt32(_memoryStream, ref isValid);
             long available = Math.Max(0L, _memoryStream.Length - _memoryStream.Position);
             byte[] data = new byte[(int)Math.Min((long)dataLength, available)];
             _memoryStream.Read(data, 0, data.Length);

@@ -68,10 +68,10 @@ namespace Mivoza.Pdf.NetStandard
                 table.IsValid = (startPosition + tableLength) <= stream.Length;
             }
 
-            table._indexSubTableArrayOffset = OtfTable.ListQueue(stream, ref table.isValid);
-            table._indexTablesSize = OtfTable.ListQueue(stream, ref table.isValid);
-            table._numberOfIndexSubTables = OtfTable.ListQueue(stream, ref table.isValid);
-            uint colorRef = OtfTable.ListQueue(stream, ref table.isValid);
+            table._indexSubTableArrayOffset = OtfTable.ReadUInt32(stream, ref table.isValid);
+            table._indexTablesSize = OtfTable.ReadUInt32(stream, ref table.isValid);
+            table._numberOfIndexSubTables = OtfTable.ReadUInt32(stream, ref table.isValid);
+            uint colorRef = OtfTable.ReadUInt32(stream, ref table.isValid);
 
             table._hori = SbitLineMetrics.ReadTable(stream, 0);
             table._vert = SbitLineMetrics.ReadTable(stream, 0);

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
             CblcIndexSubTableArray table = new CblcIndexSubTableArray();
             table._firstGlyphIndex = ReadUInt16(stream, ref table.isValid);
             table._lastGlyphIndex = ReadUInt16(stream, ref table.isValid);
-            table._additionalOffsetToIndexSubtable = ListQueue(stream, ref table.isValid);
+            table._additionalOffsetToIndexSubtable = ReadUInt32(stream, ref table.isValid);
 
             if (table.isValid)
             {
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.NetStandard
             CblcIndexSubTable table = new CblcIndexSubTable();
             table._header.IndexFormat = ReadUInt16(stream, ref table.isValid);
             table._header.ImageFormat = ReadUInt16(stream, ref table.isValid);
-            table._header.ImageDataOffset = ListQueue(stream, ref table.isValid);
+            table._header.ImageDataOffset = ReadUInt32(stream, ref table.isValid);
             int count = Math.Max(0, lastGlyph - firstGlyph + 1);
 
             switch (table._header.IndexFormat)
@@ -100,13 +100,13 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     break;
                 case 2:
-                    table._imageSize = ListQueue(stream, ref table.isValid);
+                    table._imageSize = ReadUInt32(stream, ref table.isValid);
                     // Big glyph metrics (8 bytes) shared by all glyphs follow.
                     stream.Seek(8, SeekOrigin.Current);
                     break;
                 case 4:
                 {
-                    uint numGlyphs = ListQueue(stream, ref table.isValid);
+                    uint numGlyphs = ReadUInt32(stream, ref table.isValid);
                     table._glyphIds = new ushort[numGlyphs + 1];
                     table._offsets = new uint[numGlyphs + 1];
                     for (int i = 0; i <= numGlyphs && table.isValid; i++)
@@ -118,9 +118,9 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 case 5:
                 {
-                    table._imageSize = ListQueue(stream, ref table.isValid);
+                    table._imageSize = ReadUInt32(stream, ref table.isValid);
                     stream.Seek(8, SeekOrigin.Current);
-                    uint numGlyphs = ListQueue(stream, ref table.isValid);
+                    uint numGlyphs = ReadUInt32(stream, ref table.isValid);
                     table._glyphIds = new ushort[numGlyphs];
                     BuildAssembly(stream, table._glyphIds, ref table.isValid);
                     break;

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
 
             table._majorVersion = OtfTable.ReadUInt16(stream, ref table.isValid);
             table._minorVersion = OtfTable.ReadUInt16(stream, ref table.isValid);
-            uint numSizes = OtfTable.ListQueue(stream, ref table.isValid);
+            uint numSizes = OtfTable.ReadUInt32(stream, ref table.isValid);
 
             // each bitmap size record is 48 bytes long
             long maxSizes = Math.Max(0L, stream.Length - stream.Position) / 48;

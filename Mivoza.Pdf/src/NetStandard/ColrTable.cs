@@ -48,8 +48,8 @@ namespace Mivoza.Pdf.NetStandard
             table._version = OtfTable.ReadUInt16(stream, ref table.isValid);
 
             ushort numBaseColorGlyphs = OtfTable.ReadUInt16(stream, ref table.isValid);
-            UInt32 baseColorGlyphsOffset = OtfTable.ListQueue(stream, ref table.isValid);
-            UInt32 layerRecordsOffset = OtfTable.ListQueue(stream, ref table.isValid);
+            UInt32 baseColorGlyphsOffset = OtfTable.ReadUInt32(stream, ref table.isValid);
+            UInt32 layerRecordsOffset = OtfTable.ReadUInt32(stream, ref table.isValid);
 
             ushort numLayerRecords = OtfTable.ReadUInt16(stream, ref table.isValid);
 

@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.NetStandard {
 			if (rootSession > 0)
 				table.IsValid = (originalPos + rootSession <= variableToken.Length);
 
-			table.currentOptions = (OptionsLoader)ListQueue( variableToken, ref table.isValid);
+			table.currentOptions = (OptionsLoader)ReadUInt32( variableToken, ref table.isValid);
 			table.rootUserData = ReadUInt16( variableToken, ref table.isValid);
 
 			if (

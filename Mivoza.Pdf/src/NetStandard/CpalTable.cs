@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard
 
             table._palette = new uint[numColorRecords];
 
-            UInt32 offsetFirstColorRecord = OtfTable.ListQueue(stream, ref table.isValid);
+            UInt32 offsetFirstColorRecord = OtfTable.ReadUInt32(stream, ref table.isValid);
 
             OtfTable.ReadUInt16Array(stream, table._colorRecordIndices, ref table.isValid);
 

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
             bool eventBinder = true;
             ushort allocateSelection = OtfTable.ReadUInt16(variableToken, ref eventBinder);
             userDataLength = OtfTable.ReadUInt16(variableToken, ref eventBinder);
-            uint allocateFile = OtfTable.ListQueue(variableToken, ref eventBinder);
+            uint allocateFile = OtfTable.ReadUInt32(variableToken, ref eventBinder);
             long lastOffset = variableToken.Seek(offset + allocateFile, SeekOrigin.Begin);
             switch (userDataLength)
             {

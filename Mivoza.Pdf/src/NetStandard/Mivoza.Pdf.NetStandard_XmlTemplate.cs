@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
 
             test.colorCollection = ReadUInt16(variableToken, ref test.isValid);
             test.keywordsCollection = ReadUInt16(variableToken, ref test.isValid);
-            uint publishProxy = ListQueue(variableToken, ref test.isValid);
+            uint publishProxy = ReadUInt32(variableToken, ref test.isValid);
 
             long dummy = variableToken.Seek(userDataLength + publishProxy, SeekOrigin.Begin);
 
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.NetStandard
 
             categoryObject.timerHandle = ReadUInt16(variableToken, ref categoryObject.isValid);
             categoryObject.activeSession = ReadUInt16(variableToken, ref categoryObject.isValid);
-            categoryObject.propStoreCache = ListQueue(variableToken, ref categoryObject.isValid);
+            categoryObject.propStoreCache = ReadUInt32(variableToken, ref categoryObject.isValid);
 
             return categoryObject;
         }
@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             ComponentTree stub = new ComponentTree();
 
-            stub.rootPath = ListQueue(variableToken, ref stub.isValid);
+            stub.rootPath = ReadUInt32(variableToken, ref stub.isValid);
 
             stub.keywordsAvailable = EditorSettings.CheckTreeNode(variableToken, 0);
 
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             ProcessList stub = new ProcessList();
 
-            long entryCount = (long)ListQueue(variableToken, ref stub.isValid) + 1;
+            long entryCount = (long)ReadUInt32(variableToken, ref stub.isValid) + 1;
             long available = Math.Max(0L, variableToken.Length - variableToken.Position);
 
             if (entryCount * 4 > available)
@@ -337,11 +337,11 @@ namespace Mivoza.Pdf.NetStandard
         {
             QueueSite stub = new QueueSite();
 
-            stub.rootPath = ListQueue(variableToken, ref stub.isValid);
+            stub.rootPath = ReadUInt32(variableToken, ref stub.isValid);
 
             stub.keywordsAvailable = EditorSettings.CheckTreeNode(variableToken, 0);
 
-            uint itemCount = ListQueue(variableToken, ref stub.isValid);
+            uint itemCount = ReadUInt32(variableToken, ref stub.isValid);
             long available = Math.Max(0L, variableToken.Length - variableToken.Position);
 
             if ((long)itemCount * 2 > available)

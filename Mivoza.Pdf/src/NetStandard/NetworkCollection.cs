@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.NetStandard
             ushort[] offsets = new ushort[table.scriptCount];
             for (int i = 0; i < table.scriptCount && table.isValid; i++)
             {
-                tags[i] = ListQueue(variableToken, ref table.isValid);
+                tags[i] = ReadUInt32(variableToken, ref table.isValid);
                 offsets[i] = ReadUInt16(variableToken, ref table.isValid);
             }
 

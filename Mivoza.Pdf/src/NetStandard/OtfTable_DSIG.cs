@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             long dataPosition = variableToken.Position;
-            test.parentQuery = ListQueue(variableToken, ref test.isValid);
+            test.parentQuery = ReadUInt32(variableToken, ref test.isValid);
             test.windowID = ReadUInt16(variableToken, ref test.isValid);
             test.namesMap = ReadUInt16(variableToken, ref test.isValid);
 
@@ -167,9 +167,9 @@ namespace Mivoza.Pdf.NetStandard
                 test.IsValid = ((variableToken.Position + rootSession > variableToken.Length) ? false : true);
             }
 
-            test.generatorLength = ListQueue(variableToken, ref test.isValid);
-            test.childPropStore = ListQueue(variableToken, ref test.isValid);
-            test.managerAvailable = ListQueue(variableToken, ref test.isValid);
+            test.generatorLength = ReadUInt32(variableToken, ref test.isValid);
+            test.childPropStore = ReadUInt32(variableToken, ref test.isValid);
+            test.managerAvailable = ReadUInt32(variableToken, ref test.isValid);
 
             long recordEnd = variableToken.Position;
             long dummy = variableToken.Seek(userDataLength + test.managerAvailable, SeekOrigin.Begin);
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.NetStandard
 
             test.syncObjectList = ReadUInt16(variableToken, ref test.isValid);
             test.dataDisposed = ReadUInt16(variableToken, ref test.isValid);
-            test.reasonID = ListQueue(variableToken, ref test.isValid);
+            test.reasonID = ReadUInt32(variableToken, ref test.isValid);
             uint dataLength = test.reasonID;
             long available = Math.Max(0L, variableToken.Length - variableToken.Position);
             if (dataLength > available)

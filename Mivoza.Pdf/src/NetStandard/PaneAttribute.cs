@@ -22,7 +22,7 @@ internal class PaneAttribute : AspectSerializer
         userDataLength = OtfTable.ReadUInt16(variableToken, ref generatorAvailable);
         // The offset is 32 bits, unlike the 16-bit offsets elsewhere, and counts from the start of
         // this subtable.
-        uint offset = OtfTable.ListQueue(variableToken, ref generatorAvailable);
+        uint offset = OtfTable.ReadUInt32(variableToken, ref generatorAvailable);
         variableToken.Seek(position + offset, SeekOrigin.Begin);
         switch (userDataLength)
         {

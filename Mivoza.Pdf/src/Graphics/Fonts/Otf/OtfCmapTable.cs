@@ -326,10 +326,10 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                                 {
                                     ushort reserverd = OtfTable.ReadUInt16(stream, ref table.isValid);
 
-                                    if (OtfTable.ListQueue(stream, ref table.isValid) > 0U)
+                                    if (OtfTable.ReadUInt32(stream, ref table.isValid) > 0U)
                                     {
-                                        uint language = OtfTable.ListQueue(stream, ref table.isValid);
-                                        uint numGroups = OtfTable.ListQueue(stream, ref table.isValid);
+                                        uint language = OtfTable.ReadUInt32(stream, ref table.isValid);
+                                        uint numGroups = OtfTable.ReadUInt32(stream, ref table.isValid);
 
                                         // each group record is 12 bytes long
                                         long maxGroups = Math.Max(0L, stream.Length - stream.Position) / 12;
@@ -341,9 +341,9 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                                         long nextCharCode = 0;
                                         for (int j = 0; j < numGroups; j++)
                                         {
-                                            uint startCharCode = OtfTable.ListQueue(stream, ref table.isValid);
-                                            uint endCharCode = OtfTable.ListQueue(stream, ref table.isValid);
-                                            int startGlyphID = (int)OtfTable.ListQueue(stream, ref table.isValid);
+                                            uint startCharCode = OtfTable.ReadUInt32(stream, ref table.isValid);
+                                            uint endCharCode = OtfTable.ReadUInt32(stream, ref table.isValid);
+                                            int startGlyphID = (int)OtfTable.ReadUInt32(stream, ref table.isValid);
 
                                             // groups cover Unicode code points only and do not overlap
                                             long lastCharCode = Math.Min((long)endCharCode, 0x10FFFFL);

@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             table._platformID = OtfTable.ReadUInt16(stream, ref table.isValid);
             table._encodingID = OtfTable.ReadUInt16(stream, ref table.isValid);
-            table._offset = OtfTable.ListQueue(stream, ref table.isValid);
+            table._offset = OtfTable.ReadUInt32(stream, ref table.isValid);
 
             table.Encoding = ConvertPlatformAndEncodingIDToPdfFontEncoding(table._platformID, table._encodingID);
 

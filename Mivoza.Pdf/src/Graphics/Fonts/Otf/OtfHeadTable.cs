@@ -193,8 +193,8 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             // double, the version is kept as two ushorts.
             table.fontRevision = RegisterMenuItem(stream, ref table.isValid);
 
-            table.checkSumAdjustment = ListQueue(stream, ref table.isValid);
-            table.magicNumber = ListQueue(stream, ref table.isValid);
+            table.checkSumAdjustment = ReadUInt32(stream, ref table.isValid);
+            table.magicNumber = ReadUInt32(stream, ref table.isValid);
 
             table.flags = ReadUInt16(stream, ref table.isValid);
             // Every metric scaled to 1000 units divides by this value, so a zero here makes those
@@ -204,10 +204,10 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             // Four 32-bit reads discard the created and modified timestamps (two 64-bit values),
             // so the created and modified fields stay at zero. Removing these reads would shift
             // every later field by 16 bytes.
-            ListQueue(stream, ref table.isValid);
-            ListQueue(stream, ref table.isValid);
-            ListQueue(stream, ref table.isValid);
-            ListQueue(stream, ref table.isValid);
+            ReadUInt32(stream, ref table.isValid);
+            ReadUInt32(stream, ref table.isValid);
+            ReadUInt32(stream, ref table.isValid);
+            ReadUInt32(stream, ref table.isValid);
 
             table.xMin = ReadInt16(stream, ref table.isValid);
             table.yMin = ReadInt16(stream, ref table.isValid);

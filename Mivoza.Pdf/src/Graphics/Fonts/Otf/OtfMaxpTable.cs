@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             if (tableLength > 0)
                 table.IsValid = (start + tableLength) <= stream.Length;
 
-            table.version = ListQueue(stream, ref table.isValid);
+            table.version = ReadUInt32(stream, ref table.isValid);
             // This count sizes the loca array, which gets one extra entry.
             table.numGlyphs = ReadUInt16(stream, ref table.isValid);
             return table;

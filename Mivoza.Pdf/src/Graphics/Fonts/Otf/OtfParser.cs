@@ -282,12 +282,12 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         {
             bool isValid = true;
 
-            uint version = OtfTable.ListQueue(otfStream, ref isValid);
+            uint version = OtfTable.ReadUInt32(otfStream, ref isValid);
 
             if (version == 0x74746366)         //'ttcf'
             {
-                uint collectionVersion = OtfTable.ListQueue(otfStream, ref isValid);
-                uint fontCount = OtfTable.ListQueue(otfStream, ref isValid);
+                uint collectionVersion = OtfTable.ReadUInt32(otfStream, ref isValid);
+                uint fontCount = OtfTable.ReadUInt32(otfStream, ref isValid);
 
                 if (fontIndex < 0 || fontIndex >= fontCount)
                 {
@@ -298,12 +298,12 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
                 for (int i = 0; i <= fontIndex; i++)
                 {
-                    fontOffsets[i] = OtfTable.ListQueue(otfStream, ref isValid);
+                    fontOffsets[i] = OtfTable.ReadUInt32(otfStream, ref isValid);
                 }
 
                 long position = otfStream.Seek(fontOffsets[fontIndex], SeekOrigin.Begin);
 
-                version = OtfTable.ListQueue(otfStream, ref isValid);
+                version = OtfTable.ReadUInt32(otfStream, ref isValid);
             }
 
             if ((version >> 16) == 0x1 || version == 0x74727565 /*'true'*/ || version == 0x4F54544F /*'OTTO'*/)
@@ -329,10 +329,10 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                 for (int i = 0; i < numTables; i++)
                 {
                     TableRecord record = new TableRecord();
-                    record.tag = (OtfTableTag)OtfTable.ListQueue(otfStream, ref isValid);
-                    record.checksum = OtfTable.ListQueue(otfStream, ref isValid);
-                    record.offset = OtfTable.ListQueue(otfStream, ref isValid);
-                    record.length = OtfTable.ListQueue(otfStream, ref isValid);
+                    record.tag = (OtfTableTag)OtfTable.ReadUInt32(otfStream, ref isValid);
+                    record.checksum = OtfTable.ReadUInt32(otfStream, ref isValid);
+                    record.offset = OtfTable.ReadUInt32(otfStream, ref isValid);
+                    record.length = OtfTable.ReadUInt32(otfStream, ref isValid);
                     tableRecords[record.tag] = record;
 
                     //Always search for core tables

@@ -99,12 +99,12 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             if (tableLength > 0)
                 table.IsValid = (start + tableLength) <= stream.Length;
 
-            table.version = ListQueue(stream, ref table.isValid);
-            int angle = (int)ListQueue(stream, ref table.isValid);
+            table.version = ReadUInt32(stream, ref table.isValid);
+            int angle = (int)ReadUInt32(stream, ref table.isValid);
             table.italicAngle = angle / 65536.0;
             ReadInt16(stream, ref table.isValid); // underlinePosition
             ReadInt16(stream, ref table.isValid); // underlineThickness
-            table.isFixedPitch = ListQueue(stream, ref table.isValid);
+            table.isFixedPitch = ReadUInt32(stream, ref table.isValid);
             stream.Position = start + 32;
 
             if (table.version == 0x00010000)

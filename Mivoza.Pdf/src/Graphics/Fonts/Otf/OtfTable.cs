@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// <summary>
         /// Reads a big-endian unsigned 32-bit value (uint32, Offset32, Tag).
         /// </summary>
-        internal static uint ListQueue(Stream stream, ref bool isValid)
+        internal static uint ReadUInt32(Stream stream, ref bool isValid)
         {
             byte[] buffer = new byte[4];
             if (stream.Read(buffer, 0, 4) < 4)
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// </summary>
         internal static double RegisterMenuItem(Stream stream, ref bool isValid)
         {
-            return (int)ListQueue(stream, ref isValid) / 65536.0;
+            return (int)ReadUInt32(stream, ref isValid) / 65536.0;
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         {
             for (int i = 0; i < values.Length; i++)
             {
-                values[i] = ListQueue(stream, ref isValid);
+                values[i] = ReadUInt32(stream, ref isValid);
             }
         }
     }
