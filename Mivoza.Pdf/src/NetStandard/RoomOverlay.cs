@@ -1000,8 +1000,8 @@ namespace Mivoza.Pdf.NetStandard {
 
             // Per the 'avar' layout, each pair maps a normalized input coordinate to the output
             // coordinate used in its place.
-            table.fromCoordinate = Graphics.Fonts.Otf.OtfTable.ListRegistry(stream, ref table.isValid);
-            table.toCoordinate = Graphics.Fonts.Otf.OtfTable.ListRegistry(stream, ref table.isValid);
+            table.fromCoordinate = Graphics.Fonts.Otf.OtfTable.ReadF2Dot14(stream, ref table.isValid);
+            table.toCoordinate = Graphics.Fonts.Otf.OtfTable.ReadF2Dot14(stream, ref table.isValid);
 
             return table;
         }

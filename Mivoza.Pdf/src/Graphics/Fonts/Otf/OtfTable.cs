@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// <summary>
         /// Reads a 2.14 fixed-point value (F2DOT14).
         /// </summary>
-        internal static double ListRegistry(Stream stream, ref bool isValid)
+        internal static double ReadF2Dot14(Stream stream, ref bool isValid)
         {
             return ReadInt16(stream, ref isValid) / 16384.0;
         }
