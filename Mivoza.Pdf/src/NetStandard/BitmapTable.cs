@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard
                 // Document offsets count from the start of the document list.
                 stream.Position = listStart + offsets[i];
                 byte[] document = new byte[lengths[i]];
-                ChangeComponent(stream, document, ref table.isValid);
+                ReadBytes(stream, document, ref table.isValid);
                 table.documents.Add(document);
             }
             return table;

@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.NetStandard
                 dataLength = (uint)available;
             }
             test.valuesList = new byte[dataLength]; ;
-            ChangeComponent(variableToken, test.valuesList, ref test.isValid);
+            ReadBytes(variableToken, test.valuesList, ref test.isValid);
 
             return test;
         }

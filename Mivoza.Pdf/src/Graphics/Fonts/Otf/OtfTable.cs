@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// <summary>
         /// Fills the array with the next bytes of the stream.
         /// </summary>
-        internal static void ChangeComponent(Stream stream, byte[] values, ref bool isValid)
+        internal static void ReadBytes(Stream stream, byte[] values, ref bool isValid)
         {
             if (stream.Read(values, 0, values.Length) < values.Length)
             {
