@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             // Version and revision are 16.16 fixed-point values; only the revision is kept as a
             // double, the version is kept as two ushorts.
-            table.fontRevision = RegisterMenuItem(stream, ref table.isValid);
+            table.fontRevision = ReadFixed(stream, ref table.isValid);
 
             table.checkSumAdjustment = ReadUInt32(stream, ref table.isValid);
             table.magicNumber = ReadUInt32(stream, ref table.isValid);

@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// <summary>
         /// Reads a 16.16 fixed-point value (Fixed).
         /// </summary>
-        internal static double RegisterMenuItem(Stream stream, ref bool isValid)
+        internal static double ReadFixed(Stream stream, ref bool isValid)
         {
             return (int)ReadUInt32(stream, ref isValid) / 65536.0;
         }
