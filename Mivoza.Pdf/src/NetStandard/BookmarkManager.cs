@@ -36,7 +36,7 @@ internal class BookmarkManager : XmlFileInfo
         ushort[] array = new ushort[(int)setCount];
         // Class set offsets are read in the header, before any seek, because later seeks lose the
         // header position.
-        OtfTable.BuildAssembly(variableToken, array, ref topicToken.isValid);
+        OtfTable.ReadUInt16Values(variableToken, array, ref topicToken.isValid);
         if (offset > 0)
         {
             variableToken.Seek(position + offset, SeekOrigin.Begin);
@@ -71,7 +71,7 @@ internal class BookmarkManager : XmlFileInfo
                 variableToken.Seek(position + array[i], SeekOrigin.Begin);
                 ushort ruleCount = OtfTable.ReadUInt16(variableToken, ref topicToken.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
-                OtfTable.BuildAssembly(variableToken, array2, ref topicToken.isValid);
+                OtfTable.ReadUInt16Values(variableToken, array2, ref topicToken.isValid);
                 topicToken.fontHeader[i] = new GroupSite[(int)ruleCount];
                 for (int j = 0; j < ruleCount; j++)
                 {

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (format == 1)
 			{
 				coverage.glyphs = new ushort[count];
-				OtfTable.BuildAssembly(stream, coverage.glyphs, ref isValid);
+				OtfTable.ReadUInt16Values(stream, coverage.glyphs, ref isValid);
 			}
 			else if (format == 2)
 			{

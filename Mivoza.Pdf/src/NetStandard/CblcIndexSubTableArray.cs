@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 case 3:
                     ushort[] shortOffsets = new ushort[count + 1];
-                    BuildAssembly(stream, shortOffsets, ref table.isValid);
+                    ReadUInt16Values(stream, shortOffsets, ref table.isValid);
                     table._offsets = new uint[count + 1];
                     for (int i = 0; i < shortOffsets.Length; i++)
                     {
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.NetStandard
                     stream.Seek(8, SeekOrigin.Current);
                     uint numGlyphs = ReadUInt32(stream, ref table.isValid);
                     table._glyphIds = new ushort[numGlyphs];
-                    BuildAssembly(stream, table._glyphIds, ref table.isValid);
+                    ReadUInt16Values(stream, table._glyphIds, ref table.isValid);
                     break;
                 }
             }

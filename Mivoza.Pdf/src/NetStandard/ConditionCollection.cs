@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				classDef.startGlyph = OtfTable.ReadUInt16(stream, ref isValid);
 				classDef.classValues = new ushort[OtfTable.ReadUInt16(stream, ref isValid)];
-				OtfTable.BuildAssembly(stream, classDef.classValues, ref isValid);
+				OtfTable.ReadUInt16Values(stream, classDef.classValues, ref isValid);
 			}
 			else if (format == 2)
 			{

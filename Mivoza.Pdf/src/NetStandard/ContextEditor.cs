@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard {
             // A count of zero gives an empty array, and nothing is read after the two fields.
             table.firstUserData = new ushort[table.cancelCount];
 
-            BuildAssembly(variableToken, table.firstUserData, ref  table.isValid);
+            ReadUInt16Values(variableToken, table.firstUserData, ref  table.isValid);
 
             return table;
         }

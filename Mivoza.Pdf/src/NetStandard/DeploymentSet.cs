@@ -29,20 +29,20 @@ internal class DeploymentSet : XmlFileInfo
         deploymentSet.generatorLength = OtfTable.ReadUInt16(variableToken, ref deploymentSet.isValid);
         ushort backtrackCount = OtfTable.ReadUInt16(variableToken, ref deploymentSet.isValid);
         ushort[] array = new ushort[(int)backtrackCount];
-        OtfTable.BuildAssembly(variableToken, array, ref deploymentSet.isValid);
+        OtfTable.ReadUInt16Values(variableToken, array, ref deploymentSet.isValid);
         deploymentSet.lastKeywords = new BookmarkSerializer[(int)backtrackCount];
         ushort inputCount = OtfTable.ReadUInt16(variableToken, ref deploymentSet.isValid);
         ushort[] array2 = new ushort[(int)inputCount];
-        OtfTable.BuildAssembly(variableToken, array2, ref deploymentSet.isValid);
+        OtfTable.ReadUInt16Values(variableToken, array2, ref deploymentSet.isValid);
         deploymentSet.parentLine = new BookmarkSerializer[(int)inputCount];
         ushort lookaheadCount = OtfTable.ReadUInt16(variableToken, ref deploymentSet.isValid);
         ushort[] array3 = new ushort[(int)lookaheadCount];
-        OtfTable.BuildAssembly(variableToken, array3, ref deploymentSet.isValid);
+        OtfTable.ReadUInt16Values(variableToken, array3, ref deploymentSet.isValid);
         deploymentSet.lastHandler = new BookmarkSerializer[(int)lookaheadCount];
         ushort lookupCount = OtfTable.ReadUInt16(variableToken, ref deploymentSet.isValid);
         // Each lookup record is two ushorts, so 3 records take 6 entries, stored flat as read.
         deploymentSet.lastCancel = new ushort[(int)lookupCount * 2];
-        OtfTable.BuildAssembly(variableToken, deploymentSet.lastCancel, ref deploymentSet.isValid);
+        OtfTable.ReadUInt16Values(variableToken, deploymentSet.lastCancel, ref deploymentSet.isValid);
         // Coverage tables are parsed only after the whole header is read, since every seek moves
         // away from it.
         for (int i = 0; i < backtrackCount; i++)

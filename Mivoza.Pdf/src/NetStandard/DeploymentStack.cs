@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard {
 
 			// Device tables
 			table.filterCount = new ushort[table.variableHandle];
-			BuildAssembly(variableToken, table.filterCount, ref  table.isValid);
+			ReadUInt16Values(variableToken, table.filterCount, ref  table.isValid);
 
 			table.idEnabled = new DeviceSet[table.variableHandle];
 

@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.NetStandard {
 			// The array length is taken from the largest-size field as read, so a zero value gives
 			// an empty array.
 			variableToken.rootQuery = new ushort[variableToken.optionsCache];
-			BuildAssembly(rootSession, variableToken.rootQuery, ref  variableToken.isValid);
+			ReadUInt16Values(rootSession, variableToken.rootQuery, ref  variableToken.isValid);
 
 			// The trailing field is read only when the format carries the generatorAvailable flag.
 			if ((variableToken.UpdateBitmap & DeviceTree.generatorAvailable) == DeviceTree.generatorAvailable)

@@ -46,9 +46,9 @@ namespace Mivoza.Pdf.NetStandard
             retval.queryList = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort dataView = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             retval.rootMessage = new ushort[retval.queryList - 1];
-            OtfTable.BuildAssembly(variableToken, retval.rootMessage, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, retval.rootMessage, ref retval.isValid);
             retval.lastCancel = new ushort[dataView * 2];
-            OtfTable.BuildAssembly(variableToken, retval.lastCancel, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, retval.lastCancel, ref retval.isValid);
             return retval;
         }
     }

@@ -33,7 +33,7 @@ internal class DockingPaneList : FileScope
         // exit, so 4 records give 8 slots.
         dockingPaneList.containerInitialized = new OptionsAttribute[(int)entryCount * 2];
         ushort[] array = new ushort[(int)entryCount * 2];
-        OtfTable.BuildAssembly(variableToken, array, ref dockingPaneList.isValid);
+        OtfTable.ReadUInt16Values(variableToken, array, ref dockingPaneList.isValid);
         if (offset > 0)
         {
             variableToken.Seek(position + offset, SeekOrigin.Begin);

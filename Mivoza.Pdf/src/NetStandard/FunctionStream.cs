@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.NetStandard {
 				case 2:
 					table.queryList = ReadUInt16(variableToken, ref  table.isValid);
 					table.firstWindow = new ushort[table.queryList];
-					BuildAssembly(variableToken, table.firstWindow, ref  table.isValid);
+					ReadUInt16Values(variableToken, table.firstWindow, ref  table.isValid);
 					break;
 
 				default:

@@ -64,16 +64,16 @@ namespace Mivoza.Pdf.NetStandard
             MethodSerializer retval = new MethodSerializer();
             ushort backdrop = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             retval.containerList = new ushort[backdrop];
-            OtfTable.BuildAssembly(variableToken, retval.containerList, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, retval.containerList, ref retval.isValid);
             retval.queryList = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             retval.rootMessage = new ushort[retval.queryList - 1];
-            OtfTable.BuildAssembly(variableToken, retval.rootMessage, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, retval.rootMessage, ref retval.isValid);
             ushort thumbnailPath = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             retval.categoryCache = new ushort[thumbnailPath];
-            OtfTable.BuildAssembly(variableToken, retval.categoryCache, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, retval.categoryCache, ref retval.isValid);
             ushort dataView = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             retval.lastCancel = new ushort[dataView * 2];
-            OtfTable.BuildAssembly(variableToken, retval.lastCancel, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, retval.lastCancel, ref retval.isValid);
             return retval;
         }
     }

@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.NetStandard
 
             stub.rootFont = new ushort[rootSession];
 
-            BuildAssembly(variableToken, stub.rootFont, ref stub.isValid);
+            ReadUInt16Values(variableToken, stub.rootFont, ref stub.isValid);
 
             return stub;
         }
@@ -300,7 +300,7 @@ namespace Mivoza.Pdf.NetStandard
 
             ushort[] tempLayer = new ushort[entryCount * 2];
 
-            BuildAssembly(variableToken, tempLayer, ref stub.isValid);
+            ReadUInt16Values(variableToken, tempLayer, ref stub.isValid);
 
             stub.parentUrl = new Dictionary<ushort, ushort>();
 
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.NetStandard
 
             stub.categoryMap = new ushort[itemCount];
 
-            BuildAssembly(variableToken, stub.categoryMap, ref stub.isValid);
+            ReadUInt16Values(variableToken, stub.categoryMap, ref stub.isValid);
 
             return stub;
         }

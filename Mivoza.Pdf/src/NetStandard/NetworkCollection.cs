@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.NetStandard
                     variableToken.Position = scriptStart + defaultLangSysOffset + 4;
                     ushort featureCount = ReadUInt16(variableToken, ref table.isValid);
                     featureIndices = new ushort[featureCount];
-                    BuildAssembly(variableToken, featureIndices, ref table.isValid);
+                    ReadUInt16Values(variableToken, featureIndices, ref table.isValid);
                 }
                 table.scripts[tags[i]] = featureIndices;
             }

@@ -30,7 +30,7 @@ internal class NodeInfo : XmlFileInfo
         ushort[] array = new ushort[(int)setCount];
         // The set offsets are read before any seek, since seeking moves the stream away from the
         // header.
-        OtfTable.BuildAssembly(variableToken, array, ref nodeInfo.isValid);
+        OtfTable.ReadUInt16Values(variableToken, array, ref nodeInfo.isValid);
         if (offset > 0)
         {
             variableToken.Seek(position + offset, SeekOrigin.Begin);
@@ -47,7 +47,7 @@ internal class NodeInfo : XmlFileInfo
                 variableToken.Seek(position + array[i], SeekOrigin.Begin);
                 ushort ruleCount = OtfTable.ReadUInt16(variableToken, ref nodeInfo.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
-                OtfTable.BuildAssembly(variableToken, array2, ref nodeInfo.isValid);
+                OtfTable.ReadUInt16Values(variableToken, array2, ref nodeInfo.isValid);
                 nodeInfo.logCache[i] = new MethodSerializer[(int)ruleCount];
                 for (int j = 0; j < ruleCount; j++)
                 {

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
             ushort statHandler = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort cacheKey = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort[] pathLength = new ushort[cacheKey];
-            OtfTable.BuildAssembly(variableToken, pathLength, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, pathLength, ref retval.isValid);
             if (statHandler > 0)
             {
                 variableToken.Seek(offset + statHandler, SeekOrigin.Begin);
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
                     variableToken.Seek(offset + pathLength[i], SeekOrigin.Begin);
                     ushort securityContext = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
                     ushort[] directoryPath = new ushort[securityContext];
-                    OtfTable.BuildAssembly(variableToken, directoryPath, ref retval.isValid);
+                    OtfTable.ReadUInt16Values(variableToken, directoryPath, ref retval.isValid);
                     retval.timerCount[i] = new DialogInvoker[securityContext];
                     for (int j = 0; j < securityContext; ++j)
                     {

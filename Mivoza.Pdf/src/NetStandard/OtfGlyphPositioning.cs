@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
                 // column 2 sits at 1 * 3 + 2 = 5.
                 ushort recordCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
                 ushort[] anchorOffsets = new ushort[recordCount * classCount];
-                Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, anchorOffsets, ref table.isValid);
+                Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16Values(variableToken, anchorOffsets, ref table.isValid);
                 table.versionLength = new OptionsAttribute[(int)recordCount][];
 
                 for (int row = 0; row < recordCount; row++)
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.NetStandard
             table.activeGenerator = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             ushort[] setOffsets = new ushort[(int)setCount];
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, setOffsets, ref table.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16Values(variableToken, setOffsets, ref table.isValid);
             table.valuesSet = new NetworkEventArgs[(int)setCount][];
             // Each pair set is read at its offset from the subtable start. Each one is a count
             // followed by that many pair records.
@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.NetStandard
             // Set offsets are relative to the subtable start and are all read before the Seek to
             // coverage.
             ushort[] setOffsets = new ushort[(int)setCount];
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, setOffsets, ref table.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16Values(variableToken, setOffsets, ref table.isValid);
             if (table.logHeader > 0)
             {
                 variableToken.Seek(start + table.logHeader, System.IO.SeekOrigin.Begin);
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.NetStandard
                 variableToken.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
                 ushort glyphCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
                 table.handlerInitialized[set] = new ushort[(int)glyphCount];
-                Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, table.handlerInitialized[set], ref table.isValid);
+                Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16Values(variableToken, table.handlerInitialized[set], ref table.isValid);
             }
             return table;
         }
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.NetStandard
             ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             ushort[] setOffsets = new ushort[(int)setCount];
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, setOffsets, ref table.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16Values(variableToken, setOffsets, ref table.isValid);
             if (coverageOffset > 0)
             {
                 variableToken.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
@@ -610,7 +610,7 @@ namespace Mivoza.Pdf.NetStandard
                     variableToken.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
                     ushort ruleCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
                     ushort[] ruleOffsets = new ushort[(int)ruleCount];
-                    Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, ruleOffsets, ref table.isValid);
+                    Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16Values(variableToken, ruleOffsets, ref table.isValid);
                     table.logCache[set] = new MethodSerializer[(int)ruleCount];
                     for (int rule = 0; rule < ruleCount; rule++)
                     {
@@ -765,7 +765,7 @@ namespace Mivoza.Pdf.NetStandard
             ushort lookaheadClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             ushort[] setOffsets = new ushort[(int)setCount];
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, setOffsets, ref table.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16Values(variableToken, setOffsets, ref table.isValid);
 
             // Coverage and the three class definitions are all read before the rule sets. Each one
             // is skipped when its offset is zero.
@@ -801,7 +801,7 @@ namespace Mivoza.Pdf.NetStandard
                     variableToken.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
                     ushort ruleCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
                     ushort[] ruleOffsets = new ushort[(int)ruleCount];
-                    Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, ruleOffsets, ref table.isValid);
+                    Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16Values(variableToken, ruleOffsets, ref table.isValid);
                     table.fontHeader[set] = new GroupSite[(int)ruleCount];
                     for (int rule = 0; rule < ruleCount; rule++)
                     {

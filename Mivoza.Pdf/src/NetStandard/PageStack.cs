@@ -32,10 +32,10 @@ namespace Mivoza.Pdf.NetStandard
             ushort backdrop = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort dataView = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort[] lastRequest = new ushort[backdrop];
-            OtfTable.BuildAssembly(variableToken, lastRequest, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, lastRequest, ref retval.isValid);
             retval.syncObjectEnabled = new BookmarkSerializer[backdrop];
             retval.lastCancel = new ushort[dataView * 2];
-            OtfTable.BuildAssembly(variableToken, retval.lastCancel, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, retval.lastCancel, ref retval.isValid);
             for (int i = 0; i < lastRequest.Length; ++i)
             {
                 if (lastRequest[i] > 0)

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
             retval.queryCache = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort statHandler = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             retval.pathLength = new ushort[statHandler - 1];
-            OtfTable.BuildAssembly(variableToken, retval.pathLength, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, retval.pathLength, ref retval.isValid);
             return retval;
         }
     }

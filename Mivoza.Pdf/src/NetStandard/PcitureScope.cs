@@ -31,19 +31,19 @@ namespace Mivoza.Pdf.NetStandard
             retval.generatorLength = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort backdrop = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort[] lastRequest = new ushort[backdrop];
-            OtfTable.BuildAssembly(variableToken, lastRequest, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, lastRequest, ref retval.isValid);
             retval.lastKeywords = new BookmarkSerializer[backdrop];
             ushort scenarioReader = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort[] cacheKey = new ushort[scenarioReader];
-            OtfTable.BuildAssembly(variableToken, cacheKey, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, cacheKey, ref retval.isValid);
             retval.parentLine = new BookmarkSerializer[scenarioReader];
             ushort relationshipTree = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort[] procedureStack = new ushort[relationshipTree];
-            OtfTable.BuildAssembly(variableToken, procedureStack, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, procedureStack, ref retval.isValid);
             retval.lastHandler = new BookmarkSerializer[relationshipTree];
             ushort queueManager = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             retval.lastCancel = new ushort[queueManager * 2];
-            OtfTable.BuildAssembly(variableToken, retval.lastCancel, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, retval.lastCancel, ref retval.isValid);
             for (int i = 0; i < backdrop; ++i)
             {
                 if (lastRequest[i] > 0)

@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
             retval.logHeader = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort cacheKey = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort[] pathLength = new ushort[cacheKey];
-            OtfTable.BuildAssembly(variableToken, pathLength, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, pathLength, ref retval.isValid);
             if (retval.logHeader > 0)
             {
                 variableToken.Seek(offset + retval.logHeader, SeekOrigin.Begin);
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.NetStandard
                 variableToken.Seek(offset + pathLength[i], SeekOrigin.Begin);
                 ushort securityContext = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
                 ushort[] directoryPath = new ushort[securityContext];
-                OtfTable.BuildAssembly(variableToken, directoryPath, ref retval.isValid);
+                OtfTable.ReadUInt16Values(variableToken, directoryPath, ref retval.isValid);
                 retval.lastOutput[i] = new PcitureList[securityContext];
                 for (int j = 0; j < securityContext; ++j)
                 {

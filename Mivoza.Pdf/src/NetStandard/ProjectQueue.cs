@@ -31,7 +31,7 @@ internal class ProjectQueue : ProjectScope
         ushort setCount = OtfTable.ReadUInt16(variableToken, ref projectQueue.isValid);
         ushort[] array = new ushort[(int)setCount];
         // The class set offsets are read before any seek, since seeking moves past the header.
-        OtfTable.BuildAssembly(variableToken, array, ref projectQueue.isValid);
+        OtfTable.ReadUInt16Values(variableToken, array, ref projectQueue.isValid);
         if (offset > 0)
         {
             variableToken.Seek(position + offset, SeekOrigin.Begin);
@@ -54,7 +54,7 @@ internal class ProjectQueue : ProjectScope
                 variableToken.Seek(position + array[i], SeekOrigin.Begin);
                 ushort ruleCount = OtfTable.ReadUInt16(variableToken, ref projectQueue.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
-                OtfTable.BuildAssembly(variableToken, array2, ref projectQueue.isValid);
+                OtfTable.ReadUInt16Values(variableToken, array2, ref projectQueue.isValid);
                 projectQueue.timerCount[i] = new DialogInvoker[(int)ruleCount];
                 for (int j = 0; j < ruleCount; j++)
                 {

@@ -28,7 +28,7 @@ internal class ProjectToken : ProjectScope
         ushort setCount = OtfTable.ReadUInt16(variableToken, ref projectToken.isValid);
         ushort[] array = new ushort[(int)setCount];
         // The whole offset array is read before seeking, because the seeks leave the header.
-        OtfTable.BuildAssembly(variableToken, array, ref projectToken.isValid);
+        OtfTable.ReadUInt16Values(variableToken, array, ref projectToken.isValid);
         if (offset > 0)
         {
             variableToken.Seek(position + offset, SeekOrigin.Begin);
@@ -44,7 +44,7 @@ internal class ProjectToken : ProjectScope
                 variableToken.Seek(position + array[i], SeekOrigin.Begin);
                 ushort ruleCount = OtfTable.ReadUInt16(variableToken, ref projectToken.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
-                OtfTable.BuildAssembly(variableToken, array2, ref projectToken.isValid);
+                OtfTable.ReadUInt16Values(variableToken, array2, ref projectToken.isValid);
                 projectToken.timerCount[i] = new DialogInvoker[(int)ruleCount];
                 for (int j = 0; j < ruleCount; j++)
                 {

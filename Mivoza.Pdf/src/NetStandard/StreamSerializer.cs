@@ -58,7 +58,7 @@ internal class StreamSerializer : FileScope
             variableToken.Seek(position + ligatureArrayOffset, SeekOrigin.Begin);
             ushort ligatureCount = OtfTable.ReadUInt16(variableToken, ref streamSerializer.isValid);
             ushort[] array = new ushort[(int)ligatureCount];
-            OtfTable.BuildAssembly(variableToken, array, ref streamSerializer.isValid);
+            OtfTable.ReadUInt16Values(variableToken, array, ref streamSerializer.isValid);
             // Indexed by ligature, then component, then mark class.
             streamSerializer.firstData = new OptionsAttribute[(int)ligatureCount][][];
             for (int i = 0; i < ligatureCount; i++)
@@ -71,7 +71,7 @@ internal class StreamSerializer : FileScope
                 // Anchors are row-major by component, so component j and class k are at index j
                 // times classCount plus k.
                 ushort[] array2 = new ushort[(int)componentCount * (int)classCount];
-                OtfTable.BuildAssembly(variableToken, array2, ref streamSerializer.isValid);
+                OtfTable.ReadUInt16Values(variableToken, array2, ref streamSerializer.isValid);
                 for (int j = 0; j < componentCount; j++)
                 {
                     streamSerializer.firstData[i][j] = new OptionsAttribute[(int)classCount];

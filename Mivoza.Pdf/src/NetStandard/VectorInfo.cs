@@ -26,11 +26,11 @@ internal class VectorInfo : ProjectScope
         ushort glyphCount = OtfTable.ReadUInt16(variableToken, ref vectorInfo.isValid);
         ushort lookupCount = OtfTable.ReadUInt16(variableToken, ref vectorInfo.isValid);
         ushort[] array = new ushort[(int)glyphCount];
-        OtfTable.BuildAssembly(variableToken, array, ref vectorInfo.isValid);
+        OtfTable.ReadUInt16Values(variableToken, array, ref vectorInfo.isValid);
         vectorInfo.syncObjectEnabled = new BookmarkSerializer[(int)glyphCount];
         // Each lookup record is two ushorts, so the flat array holds twice the lookup count.
         vectorInfo.lastCancel = new ushort[(int)lookupCount * 2];
-        OtfTable.BuildAssembly(variableToken, vectorInfo.lastCancel, ref vectorInfo.isValid);
+        OtfTable.ReadUInt16Values(variableToken, vectorInfo.lastCancel, ref vectorInfo.isValid);
         for (int i = 0; i < array.Length; i++)
         {
             // A zero offset leaves that coverage null.

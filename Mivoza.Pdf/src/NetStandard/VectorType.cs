@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.NetStandard {
 		   ushort[] rangeOffsets = new ushort[rangeCount];
 		   // All offsets are read before any seek, because the seeks below move the stream away
 		   // from this offset array.
-		   BuildAssembly(variableToken, rangeOffsets, ref  table.isValid);
+		   ReadUInt16Values(variableToken, rangeOffsets, ref  table.isValid);
 
 
 		   // A zero coverage offset leaves the coverage table null, and then ReduceDomain returns
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.NetStandard {
 			   // A glyph count of zero gives an empty sequence, so that glyph is deleted from the
 			   // output.
 			   table.rootUri[rangeIndex] = new ushort[glyphCount];
-			   BuildAssembly(variableToken, table.rootUri[rangeIndex], ref  table.isValid);
+			   ReadUInt16Values(variableToken, table.rootUri[rangeIndex], ref  table.isValid);
 		   }
 
 		   return table;

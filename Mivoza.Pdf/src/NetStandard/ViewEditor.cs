@@ -62,7 +62,7 @@ internal class ViewEditor : FileScope
             // For example, 3 bases and 2 classes give 6 offsets, and base 1, class 0 is at index
             // 2.
             ushort[] array = new ushort[(int)baseCount * (int)classCount];
-            OtfTable.BuildAssembly(variableToken, array, ref viewEditor.isValid);
+            OtfTable.ReadUInt16Values(variableToken, array, ref viewEditor.isValid);
             viewEditor.previousColor = new OptionsAttribute[(int)baseCount][];
             for (int i = 0; i < baseCount; i++)
             {

@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                     ushort[] shortOffsets = new ushort[Math.Min(table.offsets.Length, tableLength / 2)];
                     table.isValid = table.isValid && table.offsets.Length == shortOffsets.Length;
 
-                    OtfTable.BuildAssembly(stream, shortOffsets, ref table.isValid);
+                    OtfTable.ReadUInt16Values(stream, shortOffsets, ref table.isValid);
                     for (int index = 0; index < shortOffsets.Length; index++)
                     {
                         // Short offsets are stored halved, so 0x1234 means byte 0x2468.

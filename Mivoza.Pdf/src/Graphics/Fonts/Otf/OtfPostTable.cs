@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             {
                 int count = ReadUInt16(stream, ref table.isValid);
                 ushort[] nameIndex = new ushort[count];
-                BuildAssembly(stream, nameIndex, ref table.isValid);
+                ReadUInt16Values(stream, nameIndex, ref table.isValid);
 
                 // Names past the standard set are Pascal strings stored in index order.
                 System.Collections.Generic.List<string> extraNames = new System.Collections.Generic.List<string>();

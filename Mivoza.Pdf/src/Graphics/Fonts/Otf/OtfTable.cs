@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// </summary>
         internal static void ReadUInt16Array(Stream stream, ushort[] values, ref bool isValid)
         {
-            BuildAssembly(stream, values, ref isValid);
+            ReadUInt16Values(stream, values, ref isValid);
         }
 
         /// <summary>
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// <summary>
         /// Fills the array with big-endian unsigned 16-bit values.
         /// </summary>
-        internal static void BuildAssembly(Stream stream, ushort[] values, ref bool isValid)
+        internal static void ReadUInt16Values(Stream stream, ushort[] values, ref bool isValid)
         {
             for (int i = 0; i < values.Length; i++)
             {
