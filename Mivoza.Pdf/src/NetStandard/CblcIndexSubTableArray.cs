@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 case 1:
                     table._offsets = new uint[count + 1];
-                    DisableMemory(stream, table._offsets, ref table.isValid);
+                    ReadUInt32Array(stream, table._offsets, ref table.isValid);
                     break;
                 case 3:
                     ushort[] shortOffsets = new ushort[count + 1];

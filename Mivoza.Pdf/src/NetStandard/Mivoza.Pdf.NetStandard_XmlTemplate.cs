@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.NetStandard
 
             stub.rootFont = new uint[rootSession];
 
-            DisableMemory(variableToken, stub.rootFont, ref stub.isValid);
+            ReadUInt32Array(variableToken, stub.rootFont, ref stub.isValid);
 
             return stub;
         }

@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                 // offsets at zero.
                 case 256:
                     // ULONG[var] OFF_LONG;  // Uses ULONG[n+ 1] Loca table data is n+1 ULONG values. Actual size: (n + 1) * 4 
-                    OtfTable.DisableMemory(stream, table.offsets, ref table.isValid);
+                    OtfTable.ReadUInt32Array(stream, table.offsets, ref table.isValid);
                     break;
             }
 

@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// <summary>
         /// Fills the array with big-endian unsigned 32-bit values.
         /// </summary>
-        internal static void DisableMemory(Stream stream, uint[] values, ref bool isValid)
+        internal static void ReadUInt32Array(Stream stream, uint[] values, ref bool isValid)
         {
             for (int i = 0; i < values.Length; i++)
             {
