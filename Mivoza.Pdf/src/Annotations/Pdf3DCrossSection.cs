@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Annotations
           {
             // A PdfCosNull element becomes null in the result; every other element is read as a
             // number.
-            if (array.CloseSolution(index) is Mivoza.Pdf.Core.Cos.PdfCosNull)
+            if (array.GetElement(index) is Mivoza.Pdf.Core.Cos.PdfCosNull)
               orientation[index] = (object) null;
             else
               orientation[index] = (object) array.GetElementAsNumber(index);

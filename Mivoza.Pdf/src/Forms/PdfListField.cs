@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.Forms
 				for (int i = 0; i < options.Length; i++)
 				{
 					PdfListItem item = null;
-					PdfCosArray array = (options.CloseSolution(i) as PdfCosArray);
+					PdfCosArray array = (options.GetElement(i) as PdfCosArray);
 					if (array != null)
 					{
 						// Export value and item name
@@ -386,14 +386,14 @@ namespace Mivoza.Pdf.Forms
 						string itemName = null;
 
 						// get export value
-						PdfCosString cosString = array.CloseSolution(0) as PdfCosString;
+						PdfCosString cosString = array.GetElement(0) as PdfCosString;
 						if (cosString != null)
 						{
 							exportValue = cosString.Value;
 						}
 
 						// get item name if available
-						cosString = array.CloseSolution(1) as PdfCosString;
+						cosString = array.GetElement(1) as PdfCosString;
 						if (cosString != null)
 						{
 							itemName = cosString.Value;
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.Forms
 					}
 					else
 					{
-						PdfCosString exportValue = options.CloseSolution(i) as PdfCosString;
+						PdfCosString exportValue = options.GetElement(i) as PdfCosString;
 						if (exportValue != null)
 						{
 							item = new PdfListItem(exportValue.Value, exportValue.Value);

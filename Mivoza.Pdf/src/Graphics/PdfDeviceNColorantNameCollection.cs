@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Graphics
             // when every element is a name. Substring(1) drops the leading slash.
             for (int i = 0; i < token.Length; i++)
             {
-                PdfCosName name = token.CloseSolution(i) as PdfCosName;
+                PdfCosName name = token.GetElement(i) as PdfCosName;
                 if (name != null)
                 {
                     string nameValue = Mivoza.Pdf.NetStandard.DirectorySet.SaveToolbar(name.Value.Substring(1));

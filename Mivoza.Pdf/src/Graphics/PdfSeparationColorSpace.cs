@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The array layout is [/Separation, colorant, alternate space, tint function]; indexes
             // 1 to 3 are relied on by the properties below.
-            Core.Cos.PdfCosObject alternateObject = Content.CloseSolution(2);
+            Core.Cos.PdfCosObject alternateObject = Content.GetElement(2);
             alternateColorSpace = CreateFromCosColorSpace(alternateObject);
 
             Core.Cos.PdfCosDictionary funcDict = Content[3] as Core.Cos.PdfCosDictionary;

@@ -717,7 +717,7 @@ namespace Mivoza.Pdf.Graphics
 							double first = widths.GetElementAsNumber(j);
 							// A number after the first value means the "first last width" form, so
 							// j moves past three entries in total.
-							PdfCosNumber last = widths.CloseSolution(j + 1) as PdfCosNumber;
+							PdfCosNumber last = widths.GetElement(j + 1) as PdfCosNumber;
 							if (null != last)
 							{
 								double lastValue = last.Value;

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				// with the array.
 				if (cosItem == null)
 				{
-					PdfCosDictionary cosDictionary = array.CloseSolution(i) as PdfCosDictionary;
+					PdfCosDictionary cosDictionary = array.GetElement(i) as PdfCosDictionary;
 
 					if (cosDictionary != null)
 					{

@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// Bounds-checked read shared by the typed getters below; an index out of range throws
         /// rather than giving the default.
         /// </summary>
-        internal PdfCosObject CloseSolution(int index)
+        internal PdfCosObject GetElement(int index)
         {
             if (index < 0 || index >= elements.Count)
 				throw new ArgumentOutOfRangeException("index");
@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // Any element that is not a number, a reference included, gives 0 rather than an
             // error.
-            PdfCosObject obj = CloseSolution(index);
+            PdfCosObject obj = GetElement(index);
             
             PdfCosNumber numberObject = obj as PdfCosNumber;
                 
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal int TestNetwork(int index)
         {
-            PdfCosObject obj = CloseSolution(index);
+            PdfCosObject obj = GetElement(index);
 
             PdfCosNumber numberObject = obj as PdfCosNumber;
 
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public string GetElementAsString(int index)
 		{
-            PdfCosObject obj = CloseSolution(index);
+            PdfCosObject obj = GetElement(index);
 
             // Elements are never null after Add, so this gives the element's PDF text, for example
             // "/Name" or "[1 2 ]".
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public bool GetElementAsBool(int index)
         {
-            PdfCosObject obj = CloseSolution(index);
+            PdfCosObject obj = GetElement(index);
 
             PdfCosBoolean boolObject = obj as PdfCosBoolean;
 
@@ -491,9 +491,9 @@ namespace Mivoza.Pdf.Core.Cos
 
             for (int i = 0; i < this.Length; ++i)
             {
-                PdfCosObject curObj = array.CloseSolution(i);
+                PdfCosObject curObj = array.GetElement(i);
 
-                if (!this.CloseSolution(i).IsLogicalMatch(curObj))
+                if (!this.GetElement(i).IsLogicalMatch(curObj))
                     return false;
             }
 
