@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 // The reverse of the setter: hival + 1.
-                return this.Array.TestNetwork(2) + 1;
+                return this.Array.GetElementAsInt(2) + 1;
             }
         }
 

@@ -1653,9 +1653,9 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosArray fieldWidths = xrefStream["/W"] as PdfCosArray;
                 if (fieldWidths != null)
                 {
-                    int typeWidth = fieldWidths.TestNetwork(0);
-                    int offsetWidth = fieldWidths.TestNetwork(1);
-                    int generationWidth = fieldWidths.TestNetwork(2);
+                    int typeWidth = fieldWidths.GetElementAsInt(0);
+                    int offsetWidth = fieldWidths.GetElementAsInt(1);
+                    int generationWidth = fieldWidths.GetElementAsInt(2);
                     PdfBlockStream entryData = xrefStream.DecodedStream as PdfBlockStream;
                     PdfCosArray subsections = xrefStream["/Index"] as PdfCosArray;
                     if (subsections == null)
@@ -1666,8 +1666,8 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         for (int subsectionIndex = 0; subsectionIndex + 1 < subsections.Length; subsectionIndex += 2)
                         {
-                            int firstObject = subsections.TestNetwork(subsectionIndex);
-                            int objectCount = subsections.TestNetwork(subsectionIndex + 1);
+                            int firstObject = subsections.GetElementAsInt(subsectionIndex);
+                            int objectCount = subsections.GetElementAsInt(subsectionIndex + 1);
                             loaded = ConnectSymbol(entryData, firstObject, objectCount, typeWidth, offsetWidth, generationWidth, offsetShift);
                             if (!loaded)
                             {

@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Core.Cos
             return numberObject.Value;             
         }
 
-        internal int TestNetwork(int index)
+        internal int GetElementAsInt(int index)
         {
             PdfCosObject obj = GetElement(index);
 
