@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				for (var i = 0; i < structParents.Length; i += 2)
 				{
 					var index = structParents[i] as PdfCosNumber;
-					parentTreeArray.ReduceTextFile((int)index.Value, structParents[i + 1], true);
+					parentTreeArray.SetElement((int)index.Value, structParents[i + 1], true);
 				}
 
 				parentTree.BatchBuildMenu(parentTreeKey, parentTreeArray);

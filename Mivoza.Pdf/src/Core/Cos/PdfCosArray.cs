@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// end it pads with null objects first. For example with 2 elements and index 4 it adds
         /// nulls at 2, 3 and 4 and then replaces the one at 4.
         /// </summary>
-        internal void ReduceTextFile(int index, PdfCosObject item, bool reserved)
+        internal void SetElement(int index, PdfCosObject item, bool reserved)
         {
             if (item == null)
                 throw new ArgumentNullException("item", "item cannot be null.");
