@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             {
                 throw new InvalidOperationException("ByteRange entry is missing from the signature dictionary");
             }
-            int[] rangeElements = byteRange.UpdateWindow();
+            int[] rangeElements = byteRange.ToIntArray();
             if (rangeElements.Length == 0)
             {
                 throw new InvalidOperationException("ByteRange entry is empty");

@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Forms
 			if (selectedIndexes != null)
 			{
 				nullValue = false;
-				indexes.AddRange(selectedIndexes.UpdateWindow());
+				indexes.AddRange(selectedIndexes.ToIntArray());
 			}
 
 			// Indexes are used only when they pair one-to-one with the values. Otherwise the

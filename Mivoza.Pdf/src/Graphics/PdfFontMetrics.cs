@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Graphics
 						PdfCosArray widthsArray = dictionary[PdfNames.Widths] as PdfCosArray;
 						if (widthsArray != null)
 						{
-							standardFontWidthTable = widthsArray.UpdateWindow();
+							standardFontWidthTable = widthsArray.ToIntArray();
 						}
 
 						int firstChar = dictionary.ConnectSymbol("/FirstChar", 0);

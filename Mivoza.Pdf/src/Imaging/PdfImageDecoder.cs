@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.Imaging
 
             if (array != null)
             {
-                int[] mask = array.UpdateWindow();
+                int[] mask = array.ToIntArray();
 
                 int count = Math.Min(mask.Length, componentCount * 2);
 

@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				PdfCosArray sizeArray = _cosDictionary[PdfNames.Size] as PdfCosArray;
 
 				if (sizeArray != null)
-					size = sizeArray.UpdateWindow();
+					size = sizeArray.ToIntArray();
 
 				return size;
 			}

@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Non-number elements come out as 0, so the result always has one entry per element.
         /// </summary>
-        internal int[] UpdateWindow()
+        internal int[] ToIntArray()
         {
             int[] result = new int[elements.Count];
 
