@@ -201,7 +201,7 @@ namespace Mivoza.Pdf
 				{
 					if (colorArray.Length == 3)
 					{
-						double[] c = colorArray.UnregisterDockingPane();
+						double[] c = colorArray.ToDoubleArray();
 						// Components run from 0 to 1 and are scaled to bytes with rounding, e.g.
 						// 0.5 gives 128.
 						return new PdfRgbColor((byte)(255 * c[0] + 0.5), (byte)(255 * c[1] + 0.5), (byte)(255 * c[2] + 0.5));

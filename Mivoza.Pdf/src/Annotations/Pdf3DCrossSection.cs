@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
         Mivoza.Pdf.Core.Cos.PdfCosArray array = this.dictionary[Mivoza.Pdf.Core.PdfNames.C] as Mivoza.Pdf.Core.Cos.PdfCosArray;
         // The getter does not check length, so a /C array of any length is returned as it is.
         if (array != null)
-          center = array.UnregisterDockingPane();
+          center = array.ToDoubleArray();
         return center;
       }
       set

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Annotations
         // The getter does not check length, so a stored /M array of any length is returned as it
         // is.
         if (array != null)
-          matrix = array.UnregisterDockingPane();
+          matrix = array.ToDoubleArray();
         return matrix;
       }
       set

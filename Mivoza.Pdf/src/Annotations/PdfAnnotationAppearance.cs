@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Annotations
 
       set
       {
-        double[] bbox = (ContentStreamContainer[PdfNames.BBox] as PdfCosArray).UnregisterDockingPane();
+        double[] bbox = (ContentStreamContainer[PdfNames.BBox] as PdfCosArray).ToDoubleArray();
         double[] matrix = null;
         switch (value)
         {

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
         PdfCosArray colorArray = this.DisposeClient[PdfNames.IC] as PdfCosArray;
         if (colorArray != null)
         {
-          double[] components = colorArray.UnregisterDockingPane();
+          double[] components = colorArray.ToDoubleArray();
           // Any component count other than 1, 3 or 4 falls through, and the getter returns null as
           // if there were no fill.
           switch (components.Length)
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Annotations
         PdfCosArray colorArray = this.DisposeClient[PdfNames.C] as PdfCosArray;
         if (colorArray != null)
         {
-          double[] components = colorArray.UnregisterDockingPane();
+          double[] components = colorArray.ToDoubleArray();
           switch (components.Length)
           {
             case 1:

@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray canvasOperation = this.DisposeClient[PdfNames.C] as PdfCosArray;
 				if (canvasOperation != null)
 				{
-					double[] values = canvasOperation.UnregisterDockingPane();
+					double[] values = canvasOperation.ToDoubleArray();
 					switch (values.Length)
 					{
 						case 1:							
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Annotations
 					PdfCosArray values3 = canvasObject[PdfNames.BC] as PdfCosArray;
 					if (values3 != null)
 					{
-						double[] values2 = values3.UnregisterDockingPane();
+						double[] values2 = values3.ToDoubleArray();
 						switch (values2.Length)
 						{
 							case 1:

@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray array = DisposeClient[PdfNames.C] as PdfCosArray;
 				if (array != null)
 				{
-					double[] values = array.UnregisterDockingPane();
+					double[] values = array.ToDoubleArray();
 					switch (values.Length)
 					{
 						case 1:
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.Annotations
 						{
 							if (arr.Length > 0)
 							{
-								double[] points = arr.UnregisterDockingPane();
+								double[] points = arr.ToDoubleArray();
 
 								if (points.Length > 1)
 								{

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Annotations
 
                 if (cosArray != null)
                 {
-                    double[] values = cosArray.UnregisterDockingPane();
+                    double[] values = cosArray.ToDoubleArray();
 
                     switch (values.Length)
                     {
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Annotations
 
                 if (cosArray != null)
                 {
-                    double[] values = cosArray.UnregisterDockingPane();
+                    double[] values = cosArray.ToDoubleArray();
 
                     switch (values.Length)
                     {

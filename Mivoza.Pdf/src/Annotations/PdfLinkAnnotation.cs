@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					// The number of components picks the color space: 1 is gray, 3 is RGB and 4 is
 					// CMYK. Any other length returns null, as does a missing /C.
-					double[] array = CosBorderColorArray.UnregisterDockingPane();
+					double[] array = CosBorderColorArray.ToDoubleArray();
 					switch (array.Length)
 					{
 						case 1:

@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray cosColor = DisposeClient[PdfNames.IC] as PdfCosArray;
                 if (cosColor != null)
                 {
-                    double[] colorArr = cosColor.UnregisterDockingPane();
+                    double[] colorArr = cosColor.ToDoubleArray();
                     switch (colorArr.Length)
                     {
                         case 1:
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray cosColor = DisposeClient[PdfNames.C] as PdfCosArray;
                 if (cosColor != null)
                 {
-                    double[] colorArr = cosColor.UnregisterDockingPane();
+                    double[] colorArr = cosColor.ToDoubleArray();
                     switch (colorArr.Length)
                     {
                         case 1:
@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 if (cosPoints.Length > 0)
                 {
-                    double[] points = cosPoints.UnregisterDockingPane();
+                    double[] points = cosPoints.ToDoubleArray();
                     if (points.Length > 1)
                     {
                         // Vertices are in page space, so each one is shifted by the rectangle's

@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // Components are expected in the range 0..1 and scaled to bytes with rounding,
                     // so 0.5 gives (byte)(127.5 + 0.5) = 128.
-                    double[] comp = arr.UnregisterDockingPane();
+                    double[] comp = arr.ToDoubleArray();
 
                     switch (comp.Length)
                     {
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray colArr = DisposeClient[PdfNames.C] as PdfCosArray;
                 if (colArr != null)
                 {
-                    double[] comp = colArr.UnregisterDockingPane();
+                    double[] comp = colArr.ToDoubleArray();
 
                     // The entry's length decides the color space: 1 is gray, 3 is RGB and 4 is
                     // CMYK; any other length returns null.

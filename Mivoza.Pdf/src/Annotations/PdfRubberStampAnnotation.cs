@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray colors = CosDictionary[PdfNames.C] as PdfCosArray;
                 if (colors != null)
                 {
-                    double[] compColors = colors.UnregisterDockingPane();
+                    double[] compColors = colors.ToDoubleArray();
                     switch (compColors.Length)
                     {
                         case 1:

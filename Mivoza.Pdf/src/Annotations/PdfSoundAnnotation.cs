@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Annotations {
                 // the same key the constructor fills with black.
                 PdfCosArray array = DisposeClient[PdfNames.C] as PdfCosArray;
                 if (array != null) {
-                    double[] componentAry = array.UnregisterDockingPane();
+                    double[] componentAry = array.ToDoubleArray();
                     switch (componentAry.Length) {
                         case 1:
                             color = new PdfGrayColor(componentAry[0]);
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Annotations {
                 // Kept under a private-prefixed key.
                 PdfCosArray array = DisposeClient["/XFPDF:OC"] as PdfCosArray;
                 if (array != null) {
-                    double[] componentAry = array.UnregisterDockingPane();
+                    double[] componentAry = array.ToDoubleArray();
                     switch (componentAry.Length) {
                         case 1:
                             color = new PdfGrayColor(componentAry[0]);

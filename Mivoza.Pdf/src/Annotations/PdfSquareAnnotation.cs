@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfColor color = null;
                 PdfCosArray array = DisposeClient[PdfNames.IC] as PdfCosArray;
                 if (array != null) {
-                    double[] componentAry = array.UnregisterDockingPane();
+                    double[] componentAry = array.ToDoubleArray();
                     switch (componentAry.Length) {
                         case 1:
                             color = new PdfGrayColor(componentAry[0]);
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfColor color = null;
                 PdfCosArray array = DisposeClient[PdfNames.C] as PdfCosArray;
                 if (array != null) {
-                    double[] componentAry = array.UnregisterDockingPane();
+                    double[] componentAry = array.ToDoubleArray();
                     switch (componentAry.Length) {
                         case 1:
                             color = new PdfGrayColor(componentAry[0]);

@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Annotations
                 // length is not 1, 3 or 4.
                 if (DisposeClient[PdfNames.C] is PdfCosArray ca)
                 {
-                    double[] val = ca.UnregisterDockingPane();
+                    double[] val = ca.ToDoubleArray();
 
                     switch (val.Length)
                     {
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Annotations
 
                 if (col != null)
                 {
-                    double[] val = col.UnregisterDockingPane();
+                    double[] val = col.ToDoubleArray();
 
                     switch (val.Length)
                     {

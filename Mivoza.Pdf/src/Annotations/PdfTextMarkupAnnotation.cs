@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (c != null)
 				{
-					double[] a = c.UnregisterDockingPane();
+					double[] a = c.ToDoubleArray();
 
 					// Only arrays of 1, 3 or 4 components map to a colour. Any other length, like
 					// a missing C entry, yields null, and then nothing is drawn.

@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Forms
                     PdfCosArray bcArray = characteristicsDictionary.ReduceConfig("/BC", null);
                     if (bcArray != null)
                     {
-                        double[] colorComponents = bcArray.UnregisterDockingPane();
+                        double[] colorComponents = bcArray.ToDoubleArray();
                         switch (colorComponents.Length)
                         {
                             case 1:
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Forms
                     PdfCosArray bgArray = characteristicsDictionary.ReduceConfig("/BG", null);
                     if (bgArray != null)
                     {
-                        double[] colorComponents = bgArray.UnregisterDockingPane();
+                        double[] colorComponents = bgArray.ToDoubleArray();
                         switch (colorComponents.Length)
                         {
                             case 1:

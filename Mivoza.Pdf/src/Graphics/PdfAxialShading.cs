@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					// This assumes Coords has at least four entries; a shorter array loaded from a
 					// document throws IndexOutOfRangeException.
-					double[] coords = array.UnregisterDockingPane();
+					double[] coords = array.ToDoubleArray();
 					ans = new PdfPoint(coords[0], coords[1]);
 				}
 
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (array != null)
 				{
-					double[] coords = array.UnregisterDockingPane();
+					double[] coords = array.ToDoubleArray();
 					ans = new PdfPoint(coords[2], coords[3]);
 				}
 
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (array != null)
 				{
-					ans = array.UnregisterDockingPane();
+					ans = array.ToDoubleArray();
 				}
 
 				return ans;

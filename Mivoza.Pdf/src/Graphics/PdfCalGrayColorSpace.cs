@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Graphics
                 // Returns null when the dictionary has no WhitePoint array.
                 PdfCosArray cosArrayTmp = (this.Uncheck[1] as PdfCosDictionary)[PdfNames.WhitePoint] as PdfCosArray;
                 if (cosArrayTmp != null)
-                    whitePoint = cosArrayTmp.UnregisterDockingPane();
+                    whitePoint = cosArrayTmp.ToDoubleArray();
 
                 return whitePoint;
             }
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
                 double[] blackPoint = null;
                 PdfCosArray cosArrayTmp = (this.Uncheck[1] as PdfCosDictionary)[PdfNames.BlackPoint] as PdfCosArray;
                 if (cosArrayTmp != null)
-                    blackPoint = cosArrayTmp.UnregisterDockingPane();
+                    blackPoint = cosArrayTmp.ToDoubleArray();
 
                 return blackPoint;
             }

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray array = (ListDevice[1] as PdfCosDictionary)[PdfNames.WhitePoint] as PdfCosArray;
 				if (array != null)
 				{
-					result = array.UnregisterDockingPane();
+					result = array.ToDoubleArray();
 				}
 
 				return result;
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray array = (ListDevice[1] as PdfCosDictionary)[PdfNames.BlackPoint] as PdfCosArray;
 				if (array != null)
 				{
-					result = array.UnregisterDockingPane();
+					result = array.ToDoubleArray();
 				}
 
 				return result;
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray array = (ListDevice[1] as PdfCosDictionary)[PdfNames.Gamma] as PdfCosArray;
 				if (array != null)
 				{
-					result = array.UnregisterDockingPane();
+					result = array.ToDoubleArray();
 				}
 
 				return result;
@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray array = (ListDevice[1] as PdfCosDictionary)[PdfNames.Matrix] as PdfCosArray;
 				if (array != null)
 				{
-					result = array.UnregisterDockingPane();
+					result = array.ToDoubleArray();
 				}
 
 				return result;

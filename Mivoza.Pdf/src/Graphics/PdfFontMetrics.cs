@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray fontBBoxArray = dictionary[PdfNames.FontBBox] as PdfCosArray;
 				if ((fontBBoxArray != null) && (fontBBoxArray.Length == 4))
 				{
-					double[] fontBBoxLLURArray = fontBBoxArray.UnregisterDockingPane();
+					double[] fontBBoxLLURArray = fontBBoxArray.ToDoubleArray();
 					width = Math.Abs(fontBBoxLLURArray[3] - fontBBoxLLURArray[1])*fontMatrixScaleY*1000;
 					ascent = width;
 				}
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Graphics
 				if (widthsArray != null)
 				{
 					standardFontWidthTable = new int[widthsArray.Length];
-					double[] widthsLLURArray = widthsArray.UnregisterDockingPane();
+					double[] widthsLLURArray = widthsArray.ToDoubleArray();
 					for (int i = 0; i < standardFontWidthTable.Length; i++)
 					{
 						standardFontWidthTable[i] = (int)(widthsLLURArray[i] * fontMatrixScaleX * 1000 + 0.5);
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Graphics
 											var nextValue = widthsArray[i + 1] as PdfCosArray;
 											if (nextValue != null)
 											{
-												double[] nextItems = nextValue.UnregisterDockingPane();
+												double[] nextItems = nextValue.ToDoubleArray();
 												for (int j = 0; j < nextItems.Length; j++)
 												{
 													cidFontMetrics.CharWidthTable[cidBaseValue + j] = (nextItems[j]);

@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				PdfCosArray cosMatrix = ContentStreamContainer[PdfNames.Matrix] as PdfCosArray;
-				return cosMatrix != null ? new PdfMatrix(cosMatrix.UnregisterDockingPane()) : null;
+				return cosMatrix != null ? new PdfMatrix(cosMatrix.ToDoubleArray()) : null;
 			}
 		}
 

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (array != null)
 				{
-					ans = array.UnregisterDockingPane();
+					ans = array.ToDoubleArray();
 				}
 
 				return ans;
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (array != null)
 				{
-					ans = array.UnregisterDockingPane();
+					ans = array.ToDoubleArray();
 				}
 
 				return ans;

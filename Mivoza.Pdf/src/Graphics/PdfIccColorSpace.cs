@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Graphics
                 if (arr != null)
                 {
                     // Returns null when /Range is absent, rather than the default [0, 1] pairs.
-                    range = arr.UnregisterDockingPane();
+                    range = arr.ToDoubleArray();
                 }
                 return range;
             }

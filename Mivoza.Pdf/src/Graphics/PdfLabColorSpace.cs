@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
         {
           // Returns a new double array built from the stored entry, or null when the key is
           // absent.
-          result = value.UnregisterDockingPane();
+          result = value.ToDoubleArray();
         }
 
         return result;
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
 
         if (value != null)
         {
-          result = value.UnregisterDockingPane();
+          result = value.ToDoubleArray();
         }
 
         return result;
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Graphics
 
         if (value != null)
         {
-          result = value.UnregisterDockingPane();
+          result = value.ToDoubleArray();
         }
 
         return result;

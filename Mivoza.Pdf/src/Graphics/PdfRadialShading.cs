@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					// This assumes Coords has six entries; a shorter loaded array throws
 					// IndexOutOfRangeException.
-					double[] coords = array.UnregisterDockingPane();
+					double[] coords = array.ToDoubleArray();
 					ans = new PdfPoint(coords[0], coords[1]);
 				}
 
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (array != null)
 				{
-					double[] coords = array.UnregisterDockingPane();
+					double[] coords = array.ToDoubleArray();
 					// Index 2 holds the start radius, between the start center and the end center.
 					ans = coords[2]; 
 				}
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (array != null)
 				{
-					double[] coords = array.UnregisterDockingPane();
+					double[] coords = array.ToDoubleArray();
 					// The end center is stored at indexes 3 and 4, after the start radius.
 					ans = new PdfPoint(coords[3], coords[4]);
 				}
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (array != null)
 				{
-					double[] coords = array.UnregisterDockingPane();
+					double[] coords = array.ToDoubleArray();
 					// Index 5 holds the end radius, the last of the six Coords values.
 					ans = coords[5];
 				}
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (array != null)
 				{
-					ans = array.UnregisterDockingPane();
+					ans = array.ToDoubleArray();
 				}
 
 				return ans;

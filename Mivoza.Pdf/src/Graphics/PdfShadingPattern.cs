@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
 				
 				if (cosMatrix != null)
 				{
-					matrix = new PdfMatrix(cosMatrix.UnregisterDockingPane());
+					matrix = new PdfMatrix(cosMatrix.ToDoubleArray());
 				}
 
 				return matrix;

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The corners are swapped in the given array itself, which is then kept, so the
             // caller's array is normalized as well as this rectangle.
-            double[] values = box.UnregisterDockingPane();
+            double[] values = box.ToDoubleArray();
             if (values[0] > values[2])
             {
                 PdfCosObject temp = box[0];
@@ -300,7 +300,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal double[] GetValues()
         {
-            return this.rectangle.UnregisterDockingPane();
+            return this.rectangle.ToDoubleArray();
         }
 
         internal bool IsZeroArea

@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray cosMatrix = this.patternContainer.ContentStreamContainer[PdfNames.Matrix] as PdfCosArray;
 				if (cosMatrix != null)
 				{
-					matrix = new PdfMatrix(cosMatrix.UnregisterDockingPane());
+					matrix = new PdfMatrix(cosMatrix.ToDoubleArray());
 				}
 
 				return matrix;

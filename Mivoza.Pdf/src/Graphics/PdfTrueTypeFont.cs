@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.Graphics
 				double stemH = descriptor.CopyBitmap(PdfNames.StemH, 0);
 				double avgWidth = descriptor.CopyBitmap(PdfNames.AvgWidth, 0);
 				double maxWidth = descriptor.CopyBitmap(PdfNames.MaxWidth, 0);
-				fontMetrics = new PdfFontMetrics(descriptorFontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bbox.UnregisterDockingPane());
+				fontMetrics = new PdfFontMetrics(descriptorFontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bbox.ToDoubleArray());
 			}
 		}
 

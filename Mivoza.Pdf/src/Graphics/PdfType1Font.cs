@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics
             PdfCosArray mywidths = fontDictionary[PdfNames.Widths] as PdfCosArray;
             if (mywidths != null)
             {
-                double[] myarray = mywidths.UnregisterDockingPane();
+                double[] myarray = mywidths.ToDoubleArray();
                 int mystart = fontDictionary.ConnectSymbol("/FirstChar", 0);
                 int myend = fontDictionary.ConnectSymbol("/LastChar", 255);
                 widths = new double[256];
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Graphics
 
                 fontMetrics = new PdfFontMetrics(fontName, fontAscent, fontDescent, fontLeading,
                     fontCapHeight, fontXHeight, stemV, stemH, avgWidth,
-                    maxWidth, fontBBox.UnregisterDockingPane());
+                    maxWidth, fontBBox.ToDoubleArray());
             }
         }
 

@@ -469,7 +469,7 @@ namespace Mivoza.Pdf.Imaging
 
             if (decodeArray != null)
             {
-                double[] array = decodeArray.UnregisterDockingPane();
+                double[] array = decodeArray.ToDoubleArray();
 
                 for (int k = Math.Min(componentCount * 2, array.Length), i = 0; i < k; i++)
                 {

@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     // length gives null.
                     if (cosArr.Length == 4)
                     {
-                        result = new PdfStandardRectangle(cosArr.UnregisterDockingPane());
+                        result = new PdfStandardRectangle(cosArr.ToDoubleArray());
                     }
                 }
 

@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (objMatrix != null)
                         {
-                            PdfMatrix matrix = new PdfMatrix(objMatrix.UnregisterDockingPane());
+                            PdfMatrix matrix = new PdfMatrix(objMatrix.ToDoubleArray());
 
                             // The form matrix is applied to a copy of the state, so the caller's
                             // CTM stays unchanged after the form is processed.

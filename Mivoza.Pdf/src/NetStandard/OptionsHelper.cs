@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.NetStandard
 							PdfCosArray pdfCosArray6 = pdfCosStream[PdfNames.Matrix] as PdfCosArray;
 							if (pdfCosArray6 != null)
 							{
-								PdfMatrix matrix = new PdfMatrix(pdfCosArray6.UnregisterDockingPane());
+								PdfMatrix matrix = new PdfMatrix(pdfCosArray6.ToDoubleArray());
 								// The state is copied before the form Matrix is applied, so the
 								// caller's graphics state on the stack keeps its CTM. The copy is
 								// also what the form visual object records below. With a Matrix of
@@ -447,7 +447,7 @@ namespace Mivoza.Pdf.NetStandard
 								// both zero.
 								if (pdfCosArray7 != null)
 								{
-									double[] bbox = pdfCosArray7.UnregisterDockingPane();
+									double[] bbox = pdfCosArray7.ToDoubleArray();
 									// Min and Max put the corners in order, so a BBox written as
 									// [100 50 0 0] still gives left 0, bottom 0, right 100, top
 									// 50. The Width is then 100 and the Height 50.

@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.NetStandard
 				double stemH = descriptor.CopyBitmap(PdfNames.StemH, 0);
 				double avgWidth = descriptor.CopyBitmap(PdfNames.AvgWidth, 0);
 				double maxWidth = descriptor.CopyBitmap(PdfNames.MaxWidth, 0);
-				fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bbox.UnregisterDockingPane());
+				fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bbox.ToDoubleArray());
 			}
 		}
 

@@ -648,7 +648,7 @@ namespace Mivoza.Pdf.NetStandard {
             var matrix = form[PdfNames.Matrix] as PdfCosArray;
             if (matrix != null)
             {
-                PdfMatrix m = new PdfMatrix(matrix.UnregisterDockingPane());
+                PdfMatrix m = new PdfMatrix(matrix.ToDoubleArray());
                 state = new PdfGraphicsState(state);
                 state.CTM.Multiply(m);
             }

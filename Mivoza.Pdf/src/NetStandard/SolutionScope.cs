@@ -677,7 +677,7 @@ namespace Mivoza.Pdf.NetStandard
 				PdfCosArray pdfCosArray4 = pdfCosStream[PdfNames.Matrix] as PdfCosArray;
 				if (pdfCosArray4 != null)
 				{
-					array = pdfCosArray4.UnregisterDockingPane();
+					array = pdfCosArray4.ToDoubleArray();
 					// A short /Matrix is zero-padded to six entries and written back, so the
 					// PdfMatrix constructor below never indexes past the end. The padded entries
 					// are 0, not identity values.
@@ -704,7 +704,7 @@ namespace Mivoza.Pdf.NetStandard
 					});
 					pdfCosStream[PdfNames.BBox] = pdfCosArray5;
 				}
-				double[] array2 = pdfCosArray5.UnregisterDockingPane();
+				double[] array2 = pdfCosArray5.ToDoubleArray();
 				double[] array3 = pdfMatrix.TransformRectangle(array2[0], array2[1], array2[2], array2[3]);
 				// Scale maps the transformed BBox width onto the widget rect width; for example, a
 				// rect 100 wide with a BBox of 0..50 gives a scale of 2. A degenerate BBox gives a

@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosArray matrix = s[PdfNames.Matrix] as PdfCosArray;
             if (matrix != null)
             {
-              PdfMatrix m = new PdfMatrix(matrix.UnregisterDockingPane());
+              PdfMatrix m = new PdfMatrix(matrix.ToDoubleArray());
               newGraphicsState = new PdfGraphicsState(newGraphicsState);
               newGraphicsState.CTM.Multiply(m);
             }

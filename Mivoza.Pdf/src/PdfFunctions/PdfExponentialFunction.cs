@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
 				if (c0Array != null)
 				{
-					c0 = c0Array.UnregisterDockingPane();
+					c0 = c0Array.ToDoubleArray();
 				}
 
 				return c0;
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
 				if (c1Array != null)
 				{
-					c1 = c1Array.UnregisterDockingPane();
+					c1 = c1Array.ToDoubleArray();
 				}
 
 				return c1;

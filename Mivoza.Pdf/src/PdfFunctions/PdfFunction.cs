@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                 if (domainArray != null)
                 {
-                    domain = domainArray.UnregisterDockingPane();
+                    domain = domainArray.ToDoubleArray();
                 }
 
                 return domain;
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                 if (rangeArray != null)
                 {
-                    range = rangeArray.UnregisterDockingPane();
+                    range = rangeArray.ToDoubleArray();
                 }
 
                 return range;

@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				PdfCosArray encodeArray = _cosDictionary[PdfNames.Encode] as PdfCosArray;
 
 				if (encodeArray != null)
-					encode = encodeArray.UnregisterDockingPane();
+					encode = encodeArray.ToDoubleArray();
 
 				return encode;
 			}
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				PdfCosArray decodeArray = _cosDictionary[PdfNames.Decode] as PdfCosArray;
 
 				if (decodeArray != null)
-					decode = decodeArray.UnregisterDockingPane();
+					decode = decodeArray.ToDoubleArray();
 
 				return decode;
 			}

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				PdfCosArray boundsArray = _cosDictionary[PdfNames.Bounds] as PdfCosArray;
 
 				if (boundsArray != null)
-					bounds = boundsArray.UnregisterDockingPane();
+					bounds = boundsArray.ToDoubleArray();
 
 				return bounds;
 			}
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				PdfCosArray encodesArray = _cosDictionary[PdfNames.Encode] as PdfCosArray;
 
 				if (encodesArray != null)
-					encodes = encodesArray.UnregisterDockingPane();
+					encodes = encodesArray.ToDoubleArray();
 
 				return encodes;
 			}

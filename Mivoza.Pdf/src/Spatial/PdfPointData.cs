@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Spatial
 
 						if (xpts != null)
 						{
-							retValue[i] = xpts.UnregisterDockingPane();
+							retValue[i] = xpts.ToDoubleArray();
 						}
 					}
 				}

@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Spatial
 
 				if (cosOrigin != null)
 				{
-					double[] origin = cosOrigin.UnregisterDockingPane();
+					double[] origin = cosOrigin.ToDoubleArray();
 
 					// An /O array with any length other than two gives null, as does a missing
 					// one.

@@ -525,7 +525,7 @@ namespace Mivoza.Pdf.Transforms
         private PdfCosArray ConvertMatteToCmyk(PdfCosArray matteArray, PdfColorSpace cs)
         {
             double[] converted = new double[4];
-            double[] colorComponents = matteArray.UnregisterDockingPane();
+            double[] colorComponents = matteArray.ToDoubleArray();
             // Matte values are taken as components of the picture's space and resolved in the same
             // way as color operators, so an RGB matte is turned into four CMYK numbers.
             cs.ResolveMemory(colorComponents, 0, pixelBuffer, 0);

@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Core.Cos
             return result;
         }
 
-        internal double[] UnregisterDockingPane()
+        internal double[] ToDoubleArray()
         {
             double[] result = new double[elements.Count];
 
