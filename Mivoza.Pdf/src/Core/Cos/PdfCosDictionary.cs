@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <param name="key">The string key PdfCosName to be used for this operation, must begin with "/".</param>
 		/// <param name="defaultValue">Value returned if string cannot be returned from dictionary.</param>
 		/// <returns>String value or provided default value.</returns>
-		internal byte[] CloneReference(string key, byte[] defaultValue)
+		internal byte[] GetKeyValueAsBytes(string key, byte[] defaultValue)
 		{
 			// Only PdfCosString values count; other types give the default.
 			PdfCosString value = this[key] as PdfCosString;

@@ -903,7 +903,7 @@ namespace Mivoza.Pdf.Core.Security
 			}
 			int keyValueLength = keyBits == 256 ? 48 : 32;
 
-			userKeyValue = encryptDictionary.CloneReference(PdfNames.U, null);
+			userKeyValue = encryptDictionary.GetKeyValueAsBytes(PdfNames.U, null);
 			if (userKeyValue == null)
 			{
 				throw new PdfEncryptionException("/U key is mising.");
@@ -913,7 +913,7 @@ namespace Mivoza.Pdf.Core.Security
 				throw new PdfEncryptionException("/U key is too short.");
 			}
 
-			ownerKeyValue = encryptDictionary.CloneReference(PdfNames.O, null);
+			ownerKeyValue = encryptDictionary.GetKeyValueAsBytes(PdfNames.O, null);
 			if (ownerKeyValue == null)
 			{
 				throw new PdfEncryptionException("/O key is missing.");
@@ -922,9 +922,9 @@ namespace Mivoza.Pdf.Core.Security
 			{
 				throw new PdfEncryptionException("/O key is too short.");
 			}
-			userEncryptionKey = encryptDictionary.CloneReference("/UE", null);
-			ownerEncryptionKey = encryptDictionary.CloneReference("/OE", null);
-			permsValue = encryptDictionary.CloneReference("/Perms", null);
+			userEncryptionKey = encryptDictionary.GetKeyValueAsBytes("/UE", null);
+			ownerEncryptionKey = encryptDictionary.GetKeyValueAsBytes("/OE", null);
+			permsValue = encryptDictionary.GetKeyValueAsBytes("/Perms", null);
 			PdfStandardSecurityHandler shandler = null;
 			if ((v == 4 && r == 4) || (v == 5 && r == 6) || (v == 5 && r == 5)) // aes
 			{
