@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Annotations
       this.dictionary = dictionary;
       // Non-dictionary elements of /SA are skipped, so Count can be smaller than the length of the
       // array.
-      Mivoza.Pdf.Core.Cos.PdfCosArray array = dictionary.ReduceConfig("/SA", (Mivoza.Pdf.Core.Cos.PdfCosArray) null);
+      Mivoza.Pdf.Core.Cos.PdfCosArray array = dictionary.GetKeyValueAsArray("/SA", (Mivoza.Pdf.Core.Cos.PdfCosArray) null);
       if (array == null)
         return;
       int index = 0;
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Annotations
     protected override void InsertItem(int index, Pdf3DCrossSection newItem)
     {
       // The /SA array is created on the first insert.
-      Mivoza.Pdf.Core.Cos.PdfCosArray array = this.dictionary.ReduceConfig("/SA", (Mivoza.Pdf.Core.Cos.PdfCosArray) null);
+      Mivoza.Pdf.Core.Cos.PdfCosArray array = this.dictionary.GetKeyValueAsArray("/SA", (Mivoza.Pdf.Core.Cos.PdfCosArray) null);
       if (array == null)
       {
         array = new Mivoza.Pdf.Core.Cos.PdfCosArray();
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Annotations
 
     protected override void SetItem(int index, Pdf3DCrossSection newItem)
     {
-      Mivoza.Pdf.Core.Cos.PdfCosArray array = this.dictionary.ReduceConfig("/SA", (Mivoza.Pdf.Core.Cos.PdfCosArray) null);
+      Mivoza.Pdf.Core.Cos.PdfCosArray array = this.dictionary.GetKeyValueAsArray("/SA", (Mivoza.Pdf.Core.Cos.PdfCosArray) null);
       if (array == null)
       {
         array = new Mivoza.Pdf.Core.Cos.PdfCosArray();

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			this.variableToken = variableToken;
 
-			PdfCosArray value = (PdfCosArray)variableToken.ReduceConfig("/NA", null);
+			PdfCosArray value = (PdfCosArray)variableToken.GetKeyValueAsArray("/NA", null);
 
 			if (value != null)
 			{
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Annotations
 
 		protected override void InsertItem(int index, Pdf3DNode newItem)
 		{
-			PdfCosArray value = (PdfCosArray)variableToken.ReduceConfig("/NA", null);
+			PdfCosArray value = (PdfCosArray)variableToken.GetKeyValueAsArray("/NA", null);
 
 			if (value == null)
 			{
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Annotations
 
 		protected override void SetItem(int index, Pdf3DNode newItem)
 		{
-			PdfCosArray value = (PdfCosArray)variableToken.ReduceConfig("/NA", null);
+			PdfCosArray value = (PdfCosArray)variableToken.GetKeyValueAsArray("/NA", null);
 
 			if (value == null)
 			{
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Annotations
 
 			base.RemoveItem(index);
 
-			PdfCosArray value = (PdfCosArray)variableToken.ReduceConfig("/NA", null);
+			PdfCosArray value = (PdfCosArray)variableToken.GetKeyValueAsArray("/NA", null);
 
 			if (value != null)
 			{

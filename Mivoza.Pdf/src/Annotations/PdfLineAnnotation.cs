@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfLineEndSymbol lineEndType = PdfLineEndSymbol.None;
 
-                PdfCosArray lineEndArray = this.DisposeClient.ReduceConfig("/LE", null);
+                PdfCosArray lineEndArray = this.DisposeClient.GetKeyValueAsArray("/LE", null);
 
                 if (lineEndArray != null)
                 {
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfLineEndSymbol lineEndType = PdfLineEndSymbol.None;
 
-                PdfCosArray lineEndArray = this.DisposeClient.ReduceConfig("/LE", null);
+                PdfCosArray lineEndArray = this.DisposeClient.GetKeyValueAsArray("/LE", null);
 
                 if (lineEndArray != null)
                 {

@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Forms
                 if (characteristicsDictionary != null)
                 {
                     // Arrays with a component count other than 1, 3 or 4 yield a null colour.
-                    PdfCosArray bcArray = characteristicsDictionary.ReduceConfig("/BC", null);
+                    PdfCosArray bcArray = characteristicsDictionary.GetKeyValueAsArray("/BC", null);
                     if (bcArray != null)
                     {
                         double[] colorComponents = bcArray.ToDoubleArray();
@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary characteristicsDictionary = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
                 if (characteristicsDictionary != null)
                 {
-                    PdfCosArray bgArray = characteristicsDictionary.ReduceConfig("/BG", null);
+                    PdfCosArray bgArray = characteristicsDictionary.GetKeyValueAsArray("/BG", null);
                     if (bgArray != null)
                     {
                         double[] colorComponents = bgArray.ToDoubleArray();

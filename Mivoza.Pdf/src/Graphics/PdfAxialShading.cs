@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Graphics
 				bool ans = false;
 
 				// This reads /Extend by name, while the other accessors use PdfNames.Extend.
-				PdfCosArray array = this.SaveToolbar.ReduceConfig("/Extend", null);
+				PdfCosArray array = this.SaveToolbar.GetKeyValueAsArray("/Extend", null);
 
 				if (array != null)
 				{

@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Standards
         {
             // Annotations are indexed by their position in the /Annots array, and that index
             // appears in every message for the annotation.
-            PdfCosArray annots = page.ReduceConfig("/Annots", null);
+            PdfCosArray annots = page.GetKeyValueAsArray("/Annots", null);
             if (annots != null)
             {
                 for (var i = 0; i < annots.Length; i++)
@@ -831,7 +831,7 @@ namespace Mivoza.Pdf.Standards
             // dictionary are not counted.
             foreach (string key in colorSpaces.Keys)
             {
-                var cs = colorSpaces.ReduceConfig(key, null);
+                var cs = colorSpaces.GetKeyValueAsArray(key, null);
                 if (cs != null)
                 {
                     var csType = cs[0] as PdfCosName;

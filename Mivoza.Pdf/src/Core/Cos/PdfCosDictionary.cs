@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <param name="key">The string key PdfCosName to be used for this operation, must begin with "/".</param>
 		/// <param name="defaultValue">Value returned if array cannot be returned from dictionary.</param>
 		/// <returns>PdfCosArray value or provided default value.</returns>
-		internal PdfCosArray ReduceConfig(string key, PdfCosArray defaultValue)
+		internal PdfCosArray GetKeyValueAsArray(string key, PdfCosArray defaultValue)
 		{
 			PdfCosArray value = this[key] as PdfCosArray;
 
