@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.NetStandard
 						PdfCosDictionary pdfCosDictionary8 = pdfCosDictionary7[PdfNames.Font] as PdfCosDictionary;
 						if (pdfCosDictionary8 != null)
 						{
-							pdfCosDictionary = (pdfCosDictionary8.DeleteLine(array[num], null) as PdfCosDictionary);
+							pdfCosDictionary = (pdfCosDictionary8.GetKeyValueAsDictionary(array[num], null) as PdfCosDictionary);
 						}
 					}
 					if (pdfCosDictionary != null)

@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <param name="key">The string key PdfCosName to be used for this operation, must begin with "/".</param>
         /// <param name="defaultValue">Value returned if dictionary cannot be returned from dictionary.</param>
         /// <returns>PdfCosDictionaryContainer value or provided default value.</returns>
-        internal PdfCosDictionaryContainer DeleteLine(string key, PdfCosDictionaryContainer defaultValue)
+        internal PdfCosDictionaryContainer GetKeyValueAsDictionary(string key, PdfCosDictionaryContainer defaultValue)
         {
             PdfCosDictionaryContainer value = this[key] as PdfCosDictionaryContainer;
 
