@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        return this.dictionary.CopyBitmap("/TM", 1.0);
+        return this.dictionary.GetKeyValueAsNumber("/TM", 1.0);
       }
       set
       {

@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         // A missing /PO reads as 0.5, the same value the constructor writes.
-        return this.dictionary.CopyBitmap("/PO", 0.5);
+        return this.dictionary.GetKeyValueAsNumber("/PO", 0.5);
       }
       set
       {

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         // A missing /O reads as 1, fully opaque.
-        return this.dictionary.CopyBitmap("/O", 1.0);
+        return this.dictionary.GetKeyValueAsNumber("/O", 1.0);
       }
       set
       {

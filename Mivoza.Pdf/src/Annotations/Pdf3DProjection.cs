@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return variableToken.CopyBitmap("/F", 0);
+				return variableToken.GetKeyValueAsNumber("/F", 0);
 			}
 			set
 			{
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return variableToken.CopyBitmap("/N", 0);
+				return variableToken.GetKeyValueAsNumber("/N", 0);
 			}
 			set
 			{
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return variableToken.CopyBitmap("/FOV", 0);
+				return variableToken.GetKeyValueAsNumber("/FOV", 0);
 			}
 			set
 			{
@@ -144,11 +144,11 @@ namespace Mivoza.Pdf.Annotations
 			{
 				if (Type == Pdf3DProjectionType.Orthographic)
 				{
-					return variableToken.CopyBitmap("/OS", 0);
+					return variableToken.GetKeyValueAsNumber("/OS", 0);
 				}
 				else
 				{
-					return variableToken.CopyBitmap("/PS", 0);
+					return variableToken.GetKeyValueAsNumber("/PS", 0);
 				}
 			}
 			set

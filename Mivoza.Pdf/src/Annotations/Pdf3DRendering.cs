@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// Missing /O reads as 0.5, the same as a new object.
-				return variableToken.CopyBitmap("/O", 0.5);
+				return variableToken.GetKeyValueAsNumber("/O", 0.5);
 			}
 			set
 			{
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return variableToken.CopyBitmap("/CV", 45);
+				return variableToken.GetKeyValueAsNumber("/CV", 45);
 			}
 			set
 			{

@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Annotations
         {
           // A missing border style or a missing width entry both read as 1 point, which is the
           // default the constructor relies on.
-          width = borderStyle.CopyBitmap("/W", 1);
+          width = borderStyle.GetKeyValueAsNumber("/W", 1);
         }
 
         return width;

@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosDictionary dictionary = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
 				if (dictionary != null)
 				{
-					width = dictionary.CopyBitmap("/W", 1.0d);
+					width = dictionary.GetKeyValueAsNumber("/W", 1.0d);
 				}
 
 				return width;

@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosDictionary borderStyle = DisposeClient[PdfNames.BS] as PdfCosDictionary;
 				if (borderStyle != null)
 				{
-					width = borderStyle.CopyBitmap("/W", 1);
+					width = borderStyle.GetKeyValueAsNumber("/W", 1);
 				}
 
 				return width;

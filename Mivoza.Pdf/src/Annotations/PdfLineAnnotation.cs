@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Annotations
                 if (borderStyleDictionary != null)
                 {
                     // A missing /BS or /W falls back to a width of 1.
-                    width = borderStyleDictionary.CopyBitmap("/W", 1);
+                    width = borderStyleDictionary.GetKeyValueAsNumber("/W", 1);
                 }
                 return width;
             }

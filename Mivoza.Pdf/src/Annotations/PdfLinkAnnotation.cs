@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosDictionary CosBorderStyleDictionary = DisposeClient[PdfNames.BS] as PdfCosDictionary;
 				if (CosBorderStyleDictionary != null)
 				{
-					result = CosBorderStyleDictionary.CopyBitmap("/W", 1);
+					result = CosBorderStyleDictionary.GetKeyValueAsNumber("/W", 1);
 				}
 				return result;
 			}

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// Values outside the 0 to 1 range are clamped both when read and when written. A
 				// missing /CA reads as 1.
-				double result = DisposeClient.CopyBitmap("/CA", 1);
+				double result = DisposeClient.GetKeyValueAsNumber("/CA", 1);
 				if (result > 1)
 				{
 					result = 1;

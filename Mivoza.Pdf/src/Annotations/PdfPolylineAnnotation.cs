@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.Annotations
                 if (borderStyle != null)
                 {
                     // With no /W entry the width defaults to 1, the same as when BS is absent.
-                    width = borderStyle.CopyBitmap("/W", 1);
+                    width = borderStyle.GetKeyValueAsNumber("/W", 1);
                 }
 
                 return width;

@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosDictionary bs = DisposeClient[PdfNames.BS] as PdfCosDictionary;
                 if (bs != null)
                 {
-                    width = bs.CopyBitmap("/W", 1);
+                    width = bs.GetKeyValueAsNumber("/W", 1);
                 }
 
                 return width;

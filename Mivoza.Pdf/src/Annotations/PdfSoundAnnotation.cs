@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Annotations {
         public double SamplingRate {
             get {
                 // Reads /R from the sound stream and returns 0 when it is absent.
-                return childUri.CopyBitmap("/R", 0);
+                return childUri.GetKeyValueAsNumber("/R", 0);
             }
 
             set {

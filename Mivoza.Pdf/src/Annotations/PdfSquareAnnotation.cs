@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Annotations
                 double width = 1;
                 PdfCosDictionary borderStyle = DisposeClient[PdfNames.BS] as PdfCosDictionary;
                 if (borderStyle != null) {
-                    width = borderStyle.CopyBitmap("/W", 1);
+                    width = borderStyle.GetKeyValueAsNumber("/W", 1);
                 }
 
                 return width;

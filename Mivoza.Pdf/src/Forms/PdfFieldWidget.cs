@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary borderStyleDictionary = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
                 if (borderStyleDictionary != null)
                 {
-                    width = borderStyleDictionary.CopyBitmap("/W", 1);
+                    width = borderStyleDictionary.GetKeyValueAsNumber("/W", 1);
                 }
 
                 return width;

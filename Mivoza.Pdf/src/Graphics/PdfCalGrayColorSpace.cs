@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 // A missing Gamma entry reads as 1.
-                return (this.Uncheck[1] as PdfCosDictionary).CopyBitmap("/Gamma", 1);
+                return (this.Uncheck[1] as PdfCosDictionary).GetKeyValueAsNumber("/Gamma", 1);
             }
             set
             {

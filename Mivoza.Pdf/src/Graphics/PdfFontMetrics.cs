@@ -245,9 +245,9 @@ namespace Mivoza.Pdf.Graphics
 					}
 					else
 					{
-						double ascent = fontDescriptor.CopyBitmap("/Ascent", 750);
-						double descent = fontDescriptor.CopyBitmap("/Descent", -250);
-						double capHeight = fontDescriptor.CopyBitmap("/CapHeight", 750);
+						double ascent = fontDescriptor.GetKeyValueAsNumber("/Ascent", 750);
+						double descent = fontDescriptor.GetKeyValueAsNumber("/Descent", -250);
+						double capHeight = fontDescriptor.GetKeyValueAsNumber("/CapHeight", 750);
 						var standardFontMetrics = new SimpleFontMetrics(name, ascent, descent, 0, capHeight, 0, 0,
 							0, 0, 0, new double[4]);
 
@@ -292,14 +292,14 @@ namespace Mivoza.Pdf.Graphics
 						{
 							fontDescriptor = cidDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 
-							double ascent = fontDescriptor.CopyBitmap("/Ascent", 750);
-							double descent = fontDescriptor.CopyBitmap("/Descent", -250);
-							double capHeight = fontDescriptor.CopyBitmap("/CapHeight", 750);
+							double ascent = fontDescriptor.GetKeyValueAsNumber("/Ascent", 750);
+							double descent = fontDescriptor.GetKeyValueAsNumber("/Descent", -250);
+							double capHeight = fontDescriptor.GetKeyValueAsNumber("/CapHeight", 750);
 
 							var cidFontMetrics = new CidFontMetrics(name, ascent, descent, 0, capHeight, 0, 
 								0, 0, 0, 0, new double[4])
 							{
-								DefaultWidth = cidDictionary.CopyBitmap("/DW", 1000),
+								DefaultWidth = cidDictionary.GetKeyValueAsNumber("/DW", 1000),
 								Encoding = encoding
 							};
 

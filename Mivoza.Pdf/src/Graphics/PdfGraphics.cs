@@ -1072,8 +1072,8 @@ namespace Mivoza.Pdf.Graphics
 
             // The mask's pixel size gives the aspect ratio used by the negative and zero size
             // rules below. These rules are the same as in DrawImage.
-            double maskWidth = formXObjectToken.CopyBitmap("/Width", 0);
-            double maskHeight = formXObjectToken.CopyBitmap("/Height", 0);            
+            double maskWidth = formXObjectToken.GetKeyValueAsNumber("/Width", 0);
+            double maskHeight = formXObjectToken.GetKeyValueAsNumber("/Height", 0);            
 
             PdfSize result = new PdfSize(width, height);
 

@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				// Returns the post-rotation width stored during loading, not the BBox width.
-				return contentStreamContainer.CopyBitmap("/XFSPDF:SourceWidth", 0);
+				return contentStreamContainer.GetKeyValueAsNumber("/XFSPDF:SourceWidth", 0);
 			}
 		}
 
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return contentStreamContainer.CopyBitmap("/XFSPDF:SourceHeight", 0);
+				return contentStreamContainer.GetKeyValueAsNumber("/XFSPDF:SourceHeight", 0);
 			}
 		}
 

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     public double StrokeAlpha
     {
-      get { return graphicState.CopyBitmap("/CA", 1); }
+      get { return graphicState.GetKeyValueAsNumber("/CA", 1); }
       set { graphicState[PdfNames.CA] = new PdfCosNumber(value); }
     }
 
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     public double FillAlpha
     {
-      get { return graphicState.CopyBitmap("/ca", 1); }
+      get { return graphicState.GetKeyValueAsNumber("/ca", 1); }
       set { graphicState[PdfNames.ca] = new PdfCosNumber(value); }
     }
 

@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				// Falls back to 0 when /XStep is absent.
-				return this.patternContainer.ContentStreamContainer.CopyBitmap("/XStep", 0);
+				return this.patternContainer.ContentStreamContainer.GetKeyValueAsNumber("/XStep", 0);
 			}
 			set
 			{
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return this.patternContainer.ContentStreamContainer.CopyBitmap("/YStep", 0);
+				return this.patternContainer.ContentStreamContainer.GetKeyValueAsNumber("/YStep", 0);
 			}
 			set
 			{

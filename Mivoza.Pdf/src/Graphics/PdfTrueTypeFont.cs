@@ -188,11 +188,11 @@ namespace Mivoza.Pdf.Graphics
 					descriptor = (((DetachWindow[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary);
 				}
 
-				ascent = descriptor.CopyBitmap(PdfNames.Ascent, -1);
+				ascent = descriptor.GetKeyValueAsNumber(PdfNames.Ascent, -1);
 
 				if (ascent < 0)
 				{
-					ascent = descriptor.CopyBitmap(PdfNames.CapHeight, -1);
+					ascent = descriptor.GetKeyValueAsNumber(PdfNames.CapHeight, -1);
 
 					if (ascent < 0)
 					{
@@ -307,15 +307,15 @@ namespace Mivoza.Pdf.Graphics
 					bbox = new PdfCosArray(new double[] { 0, 0, 0, 0 });
 				}
 
-				double ascent = descriptor.CopyBitmap(PdfNames.Ascent, 0);
-				double descent = descriptor.CopyBitmap(PdfNames.Descent, 0);
-				double leading = descriptor.CopyBitmap(PdfNames.Leading, 0);
-				double capHeight = descriptor.CopyBitmap(PdfNames.CapHeight, 0);
-				double xHeight = descriptor.CopyBitmap(PdfNames.XHeight, 0);
-				double stemV = descriptor.CopyBitmap(PdfNames.StemV, 0);
-				double stemH = descriptor.CopyBitmap(PdfNames.StemH, 0);
-				double avgWidth = descriptor.CopyBitmap(PdfNames.AvgWidth, 0);
-				double maxWidth = descriptor.CopyBitmap(PdfNames.MaxWidth, 0);
+				double ascent = descriptor.GetKeyValueAsNumber(PdfNames.Ascent, 0);
+				double descent = descriptor.GetKeyValueAsNumber(PdfNames.Descent, 0);
+				double leading = descriptor.GetKeyValueAsNumber(PdfNames.Leading, 0);
+				double capHeight = descriptor.GetKeyValueAsNumber(PdfNames.CapHeight, 0);
+				double xHeight = descriptor.GetKeyValueAsNumber(PdfNames.XHeight, 0);
+				double stemV = descriptor.GetKeyValueAsNumber(PdfNames.StemV, 0);
+				double stemH = descriptor.GetKeyValueAsNumber(PdfNames.StemH, 0);
+				double avgWidth = descriptor.GetKeyValueAsNumber(PdfNames.AvgWidth, 0);
+				double maxWidth = descriptor.GetKeyValueAsNumber(PdfNames.MaxWidth, 0);
 				fontMetrics = new PdfFontMetrics(descriptorFontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bbox.ToDoubleArray());
 			}
 		}

@@ -204,15 +204,15 @@ namespace Mivoza.Pdf.Graphics
                 if (fontBBox == null)
                     fontBBox = new PdfCosArray(new double[4]);
 
-                double fontAscent = fontDescriptorDict.CopyBitmap("/Ascent", 0);
-                double fontDescent = fontDescriptorDict.CopyBitmap("/Descent", 0);
-                double fontLeading = fontDescriptorDict.CopyBitmap("/Leading", 0);
-                double fontCapHeight = fontDescriptorDict.CopyBitmap("/CapHeight", 0);
-                double fontXHeight = fontDescriptorDict.CopyBitmap("/XHeight", 0);
-                double stemV = fontDescriptorDict.CopyBitmap("/StemV", 0);
-                double stemH = fontDescriptorDict.CopyBitmap("/StemH", 0);
-                double avgWidth = fontDescriptorDict.CopyBitmap("/AvgWidth", 0);
-                double maxWidth = fontDescriptorDict.CopyBitmap("/MaxWidth", 0);
+                double fontAscent = fontDescriptorDict.GetKeyValueAsNumber("/Ascent", 0);
+                double fontDescent = fontDescriptorDict.GetKeyValueAsNumber("/Descent", 0);
+                double fontLeading = fontDescriptorDict.GetKeyValueAsNumber("/Leading", 0);
+                double fontCapHeight = fontDescriptorDict.GetKeyValueAsNumber("/CapHeight", 0);
+                double fontXHeight = fontDescriptorDict.GetKeyValueAsNumber("/XHeight", 0);
+                double stemV = fontDescriptorDict.GetKeyValueAsNumber("/StemV", 0);
+                double stemH = fontDescriptorDict.GetKeyValueAsNumber("/StemH", 0);
+                double avgWidth = fontDescriptorDict.GetKeyValueAsNumber("/AvgWidth", 0);
+                double maxWidth = fontDescriptorDict.GetKeyValueAsNumber("/MaxWidth", 0);
 
                 fontMetrics = new PdfFontMetrics(fontName, fontAscent, fontDescent, fontLeading,
                     fontCapHeight, fontXHeight, stemV, stemH, avgWidth,
@@ -229,11 +229,11 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosDictionary fontDescriptorDict = DetachWindow[PdfNames.FontDescriptor] as PdfCosDictionary;
                 // Try capHeight first, if it is not found try ascent.
                 if (fontDescriptorDict != null)
-                    fontAscent = fontDescriptorDict.CopyBitmap("/CapHeight", -1);
+                    fontAscent = fontDescriptorDict.GetKeyValueAsNumber("/CapHeight", -1);
 
                 if (fontAscent < 0)
                 {
-                    fontAscent = fontDescriptorDict.CopyBitmap("/Ascent", -1);
+                    fontAscent = fontDescriptorDict.GetKeyValueAsNumber("/Ascent", -1);
                     if (fontAscent < 0)
                         fontAscent = 750;
                 }

@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.NetStandard
             if (durationType == "/T")
             {
               if (pdfCosDictionary[Core.PdfNames.T] is PdfCosDictionary cosDictionary3)
-                num = cosDictionary3.CopyBitmap("/V", -1.0);
+                num = cosDictionary3.GetKeyValueAsNumber("/V", -1.0);
             }
             else if (durationType == "/F")
             {

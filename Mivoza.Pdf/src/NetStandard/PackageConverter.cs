@@ -161,12 +161,12 @@ namespace Mivoza.Pdf.NetStandard
 						fieldState.Value = fieldObject.GetKeyValueAsString(PdfNames.V, "");
 					}
 
-					fieldState.FieldFlags = (long)fieldObject.CopyBitmap("/Ff", long.MaxValue);
-					fieldState.SetFieldFlags = (long)fieldObject.CopyBitmap("/SetFf", long.MaxValue);
-					fieldState.ClearFieldFlags = (long)fieldObject.CopyBitmap("/ClrFf", long.MaxValue);
-					fieldState.AnnotationFlags = (long)fieldObject.CopyBitmap("/F", long.MaxValue);
-					fieldState.SetAnnotationFlags = (long)fieldObject.CopyBitmap("/SetF", long.MaxValue);
-					fieldState.ClearAnnotationFlags = (long)fieldObject.CopyBitmap("/ClrF", long.MaxValue);
+					fieldState.FieldFlags = (long)fieldObject.GetKeyValueAsNumber("/Ff", long.MaxValue);
+					fieldState.SetFieldFlags = (long)fieldObject.GetKeyValueAsNumber("/SetFf", long.MaxValue);
+					fieldState.ClearFieldFlags = (long)fieldObject.GetKeyValueAsNumber("/ClrFf", long.MaxValue);
+					fieldState.AnnotationFlags = (long)fieldObject.GetKeyValueAsNumber("/F", long.MaxValue);
+					fieldState.SetAnnotationFlags = (long)fieldObject.GetKeyValueAsNumber("/SetF", long.MaxValue);
+					fieldState.ClearAnnotationFlags = (long)fieldObject.GetKeyValueAsNumber("/ClrF", long.MaxValue);
 
 					fieldsState.Add(fieldState);
 				}

@@ -1477,7 +1477,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 PdfCosStream trailer = trailers[trailers.Count -
                 1];
-                long xrefStreamOffset = (long)trailer.CopyBitmap("/XRefStm", -1);
+                long xrefStreamOffset = (long)trailer.GetKeyValueAsNumber("/XRefStm", -1);
                 if (xrefStreamOffset > 0)
                 {
                     if (!CloneReference(tokenBuffer, xrefStreamOffset, headerOffset))
@@ -1485,7 +1485,7 @@ namespace Mivoza.Pdf.NetStandard
                         return false;
                     }
                 }
-                long previousOffset = (long)trailer.CopyBitmap("/Prev", -1);
+                long previousOffset = (long)trailer.GetKeyValueAsNumber("/Prev", -1);
                 if (previousOffset > 0)
                 {
                     if (previousOffset == xrefOffset)

@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			get
 			{
 				// Defaults to 0 when /N is absent; x raised to 0 is 1, so each output becomes C1.
-				return SaveToolbar.CopyBitmap("/N", 0);
+				return SaveToolbar.GetKeyValueAsNumber("/N", 0);
 			}
 
 			set

@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Spatial
 			get
 			{
 				// Returns 0 when /CXY is absent.
-				return cosMeasure.CopyBitmap("/CXY", 0d);
+				return cosMeasure.GetKeyValueAsNumber("/CXY", 0d);
 			}
 			set
 			{

@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.Standards
             {
                 // The opacity rule applies only to PDF/A-1b. A missing /CA counts as 1, which
                 // passes.
-                var ca = annot.CopyBitmap("/CA", 1d);
+                var ca = annot.GetKeyValueAsNumber("/CA", 1d);
                 if (ca < 1)
                 {
                     errors.Add(new PdfAException(PdfAError.AnnotationOpacityIsNotAllowed, "Page " + pageIndex.ToString() + " Annotation " + annotIndex.ToString() + ": Annotation opacity cannot be less than 1 in a " + standardName + " document."));
@@ -806,14 +806,14 @@ namespace Mivoza.Pdf.Standards
                 {
                     errors.Add(new PdfAException(PdfAError.ExtendedGraphicStateBlendModeIsNotAllowed, location + " Extended Graphic State Resource: Blend mode \"" + blendMode + "\" is not allowed in an extended graphic state in a " + standardName + " document."));
                 }
-                var ca = egs.CopyBitmap("/CA", 1d);
+                var ca = egs.GetKeyValueAsNumber("/CA", 1d);
                 // The check rejects any alpha that is not exactly 1, above or below. A missing key
                 // counts as 1.
                 if (ca < 1 || ca > 1)
                 {
                     errors.Add(new PdfAException(PdfAError.ExtendedGraphicStateAlphaChannelIsNotAllowed, location + " Extended Graphic State Resource: Stroke alpha with a value less than 1 is not allowed in an extended graphic state in a " + standardName + " document."));
                 }
-                ca = egs.CopyBitmap("/ca", 1d);
+                ca = egs.GetKeyValueAsNumber("/ca", 1d);
                 if (ca < 1 || ca > 1)
                 {
                     errors.Add(new PdfAException(PdfAError.ExtendedGraphicStateAlphaChannelIsNotAllowed, location + " Extended Graphic State Resource: Fill alpha with a value less than 1 is not allowed in an extended graphic state in a " + standardName + " document."));

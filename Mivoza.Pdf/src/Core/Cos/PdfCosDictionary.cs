@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <param name="key">The string key PdfCosName to be used for this operation, must begin with "/".</param>
 		/// <param name="defaultValue">Value returned if number cannot be returned from dictionary.</param>
 		/// <returns>Number value or provided default value.</returns>
-		internal double CopyBitmap(string key, double defaultValue)
+		internal double GetKeyValueAsNumber(string key, double defaultValue)
 		{
 			PdfCosNumber value = this[key] as PdfCosNumber;
 

@@ -894,7 +894,7 @@ namespace Mivoza.Pdf.Core.Security
 				throw new PdfEncryptionException("Unknown encryption algorithm.");
 			}
 
-			long p = (long)encryptDictionary.CopyBitmap(PdfNames.P, -1d);
+			long p = (long)encryptDictionary.GetKeyValueAsNumber(PdfNames.P, -1d);
 			int length = (int)encryptDictionary.ConnectSymbol(PdfNames.Length, -1);
 			int keyBits = v == 1 ? 40 : length;
 			if (keyBits != 256 && (keyBits < 40 || keyBits > 128))
