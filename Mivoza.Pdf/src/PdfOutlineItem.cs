@@ -231,7 +231,7 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				int style = itemDictionary.ConnectSymbol("/F", 0);
+				int style = itemDictionary.GetKeyValueAsInt("/F", 0);
 				// F values above 3 read as Default; the setter maps any out-of-range value to 0.
 				if (style > 3)
 				{
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				return itemDictionary.ConnectSymbol("/Count", 0);
+				return itemDictionary.GetKeyValueAsInt("/Count", 0);
 			}
 			set
 			{

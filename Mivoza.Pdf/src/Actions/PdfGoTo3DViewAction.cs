@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Actions
 			get
 			{
 				// Returns -1 when /V is not a number.
-				return base.CosAction.ConnectSymbol("/V", -1);
+				return base.CosAction.GetKeyValueAsInt("/V", -1);
 			}
 			set
 			{

@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         // A missing /PC reads as 0.
-        return this.dictionary.ConnectSymbol("/PC", 0);
+        return this.dictionary.GetKeyValueAsInt("/PC", 0);
       }
       set
       {

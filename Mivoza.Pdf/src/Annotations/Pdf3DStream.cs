@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// Reads -1 when /DV is missing or not numeric.
-				return variableToken.ConnectSymbol("/DV", -1);
+				return variableToken.GetKeyValueAsInt("/DV", -1);
 			}
 			set
 			{

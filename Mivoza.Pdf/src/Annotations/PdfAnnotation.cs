@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        int angle = annotationDictionary.ConnectSymbol("/Rotate", 0);
+        int angle = annotationDictionary.GetKeyValueAsInt("/Rotate", 0);
         // A negative stored /Rotate is normalised, so -90 reads as 270.
         if (angle < 0)
         {

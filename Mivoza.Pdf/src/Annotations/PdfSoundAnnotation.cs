@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Annotations {
         public int SoundChannels {
             get {
                 // Returns 0 when /C is absent, although the setter never stores less than 1.
-                return childUri.ConnectSymbol("/C", 0);
+                return childUri.GetKeyValueAsInt("/C", 0);
             }
 
             set {
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Annotations {
 
         public int BitsPerSample {
             get {
-                return childUri.ConnectSymbol("/B", 0);
+                return childUri.GetKeyValueAsInt("/B", 0);
             }
 
             set {

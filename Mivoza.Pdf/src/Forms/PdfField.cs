@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 // The flags default to 0 when /Ff is missing.
-                return cosDictionary.ConnectSymbol("/Ff", 0);
+                return cosDictionary.GetKeyValueAsInt("/Ff", 0);
             }
             set
             {

@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary characteristicsDictionary = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
                 if (characteristicsDictionary != null)
                 {
-                    rotation = characteristicsDictionary.ConnectSymbol("/R", 0);
+                    rotation = characteristicsDictionary.GetKeyValueAsInt("/R", 0);
                 }
 
                 return rotation;

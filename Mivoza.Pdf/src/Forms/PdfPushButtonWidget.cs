@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					// A missing /TP reads as layout 0; the enum value is written and read back as
 					// the raw number.
-					result = (PdfPushButtonIconLayout)mkDictionary.ConnectSymbol("/TP", 0);
+					result = (PdfPushButtonIconLayout)mkDictionary.GetKeyValueAsInt("/TP", 0);
 				}
 
 				return result;
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// A missing /Q reads as 1.
-				return (PdfStringHorizontalAlign)CosDictionary.ConnectSymbol("/Q", 1);
+				return (PdfStringHorizontalAlign)CosDictionary.GetKeyValueAsInt("/Q", 1);
 			}
 
 			set

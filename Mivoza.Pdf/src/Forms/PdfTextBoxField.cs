@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 // Reads 0 when MaxLen is absent; writing the current value again adds no entry.
-                return SortTextFile.ConnectSymbol("/MaxLen", 0);
+                return SortTextFile.GetKeyValueAsInt("/MaxLen", 0);
             }
             set
             {

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics
       get
       {
         // Returns 0 when the dictionary has no /Width entry.
-        return DetachDatabase.ConnectSymbol("/Width", 0);
+        return DetachDatabase.GetKeyValueAsInt("/Width", 0);
       }
       set
       {
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return DetachDatabase.ConnectSymbol("/Height", 0);
+        return DetachDatabase.GetKeyValueAsInt("/Height", 0);
       }
       set
       {

@@ -162,8 +162,8 @@ namespace Mivoza.Pdf.Graphics
 					}
 				}
 
-				int firstChar = dictionary.ConnectSymbol("/FirstChar", 0);
-				int lastChar = dictionary.ConnectSymbol("/LastChar", 255);
+				int firstChar = dictionary.GetKeyValueAsInt("/FirstChar", 0);
+				int lastChar = dictionary.GetKeyValueAsInt("/LastChar", 255);
 
 				for (int i = 0; i < standardFontMetrics.CharWidthTable.Length; i++)
 				{
@@ -261,8 +261,8 @@ namespace Mivoza.Pdf.Graphics
 							standardFontWidthTable = widthsArray.ToIntArray();
 						}
 
-						int firstChar = dictionary.ConnectSymbol("/FirstChar", 0);
-						int lastChar = dictionary.ConnectSymbol("/LastChar", 255);
+						int firstChar = dictionary.GetKeyValueAsInt("/FirstChar", 0);
+						int lastChar = dictionary.GetKeyValueAsInt("/LastChar", 255);
 
 						for (int i = 0; i < standardFontMetrics.CharWidthTable.Length; i++)
 						{

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // Without an alternate, /N picks gray, RGB or CMYK; any other value leaves the
                 // alternate null.
-                int componetnsCount = stream.ConnectSymbol("/N", 0);
+                int componetnsCount = stream.GetKeyValueAsInt("/N", 0);
                 switch (componetnsCount)
                 {
                     case 1:
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 // A missing /N reads as 0.
-                return (this.Array[1] as PdfCosStream).ConnectSymbol("/N", 0);
+                return (this.Array[1] as PdfCosStream).GetKeyValueAsInt("/N", 0);
             }
             set
             {

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     public int BitsPerComponent
     {
-      get { return imageStream.ConnectSymbol("/BitsPerComponent", 8); }
+      get { return imageStream.GetKeyValueAsInt("/BitsPerComponent", 8); }
     }
 
     /// <summary>

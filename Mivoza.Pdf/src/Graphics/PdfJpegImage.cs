@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return DetachDatabase.ConnectSymbol("/Width", 0);
+        return DetachDatabase.GetKeyValueAsInt("/Width", 0);
       }
       set
       {
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return DetachDatabase.ConnectSymbol("/Height", 0);
+        return DetachDatabase.GetKeyValueAsInt("/Height", 0);
       }
       set
       {

@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Graphics
 			// The rotation is normalized into 0..359. For example, -90 % 360 is -90, and adding
 			// 360 gives 270. A value that is not a multiple of 90 matches no case and leaves the
 			// matrix null.
-			int rotation = pageDictionary.ConnectSymbol("/Rotate", 0);
+			int rotation = pageDictionary.GetKeyValueAsInt("/Rotate", 0);
 			rotation %= 360;
 
 			if (rotation < 0)

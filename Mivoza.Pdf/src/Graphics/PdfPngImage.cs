@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return DetachDatabase.ConnectSymbol("/Width", 0);
+        return DetachDatabase.GetKeyValueAsInt("/Width", 0);
       }
       set
       {
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return DetachDatabase.ConnectSymbol("/Height", 0);
+        return DetachDatabase.GetKeyValueAsInt("/Height", 0);
       }
       set
       {

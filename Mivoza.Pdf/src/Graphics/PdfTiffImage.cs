@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics
 
     public override int Width
     {
-      get { return DetachDatabase.ConnectSymbol("/Width", 0); }
+      get { return DetachDatabase.GetKeyValueAsInt("/Width", 0); }
       set
       {
         if (value <= 0)
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Graphics
 
     public override int Height
     {
-      get { return DetachDatabase.ConnectSymbol("/Height", 0); }
+      get { return DetachDatabase.GetKeyValueAsInt("/Height", 0); }
       set
       {
         if (value <= 0)

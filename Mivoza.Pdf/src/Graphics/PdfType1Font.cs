@@ -55,8 +55,8 @@ namespace Mivoza.Pdf.Graphics
             if (mywidths != null)
             {
                 double[] myarray = mywidths.ToDoubleArray();
-                int mystart = fontDictionary.ConnectSymbol("/FirstChar", 0);
-                int myend = fontDictionary.ConnectSymbol("/LastChar", 255);
+                int mystart = fontDictionary.GetKeyValueAsInt("/FirstChar", 0);
+                int myend = fontDictionary.GetKeyValueAsInt("/LastChar", 255);
                 widths = new double[256];
                 for (int i = Math.Max(mystart, 0); i <= myend && i < widths.Length; i++)
                 {

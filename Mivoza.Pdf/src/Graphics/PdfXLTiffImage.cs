@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return DetachDatabase.ConnectSymbol("/Width", 0);
+        return DetachDatabase.GetKeyValueAsInt("/Width", 0);
       }
       set
       {
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return DetachDatabase.ConnectSymbol("/Height", 0);
+        return DetachDatabase.GetKeyValueAsInt("/Height", 0);
       }
       set
       {

@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Imaging
             if (isJPX)
             {
                 // For JPX image, SMaskInData indicates the JPX color/alpha decoding
-                sMaskInData = imageObject.ConnectSymbol("/SMaskInData", 0);
+                sMaskInData = imageObject.GetKeyValueAsInt("/SMaskInData", 0);
             }
 
             // Keep JPEG images encoded when they are not to be decoded

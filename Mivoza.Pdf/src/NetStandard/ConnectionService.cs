@@ -20,9 +20,9 @@ namespace Mivoza.Pdf.NetStandard
 
         internal ConnectionService(PdfCosDictionary parms)
         {
-            k = parms != null ? parms.ConnectSymbol("/K", 0) : 0;
-            columns = parms != null ? parms.ConnectSymbol("/Columns", 1728) : 1728;
-            rows = parms != null ? parms.ConnectSymbol("/Rows", 0) : 0;
+            k = parms != null ? parms.GetKeyValueAsInt("/K", 0) : 0;
+            columns = parms != null ? parms.GetKeyValueAsInt("/Columns", 1728) : 1728;
+            rows = parms != null ? parms.GetKeyValueAsInt("/Rows", 0) : 0;
             blackIs1 = parms != null && parms.ListPage("/BlackIs1", false);
             byteAlign = parms != null && parms.ListPage("/EncodedByteAlign", false);
         }

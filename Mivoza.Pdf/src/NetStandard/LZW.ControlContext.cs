@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard
             this.state.AllocateCommand = false;
 
             // EarlyChange defaults to 1 when there are no parameters or the key is absent.
-            this.state.DetachDatabase = decodeParms == null ? 1 : decodeParms.ConnectSymbol("/EarlyChange", 1);
+            this.state.DetachDatabase = decodeParms == null ? 1 : decodeParms.GetKeyValueAsInt("/EarlyChange", 1);
             
             for ( int d = 0 ; d < 256 ; d ++)
             {

@@ -8,8 +8,8 @@ namespace Mivoza.Pdf.NetStandard
     {
         internal static void ToggleToolbox(Mivoza.Pdf.Core.Cos.PdfCosStream image, double opacity)
         {
-            int width = image.ConnectSymbol("/Width", 0);
-            int height = image.ConnectSymbol("/Height", 0);
+            int width = image.GetKeyValueAsInt("/Width", 0);
+            int height = image.GetKeyValueAsInt("/Height", 0);
             Mivoza.Pdf.Core.Cos.PdfCosStream softMask = image[Mivoza.Pdf.Core.PdfNames.SMask] as Mivoza.Pdf.Core.Cos.PdfCosStream;
 
             if (softMask == null)

@@ -517,18 +517,18 @@ namespace Mivoza.Pdf.NetStandard
 						};
 						pdfGraphicsState.CTM.TransformPoints(points3);
 						pdfVisualImage2.ImageCorners = points3;
-						pdfVisualImage2.Width = pdfCosDictionary.ConnectSymbol("/Width", 0);
+						pdfVisualImage2.Width = pdfCosDictionary.GetKeyValueAsInt("/Width", 0);
 						// Inline image dictionaries may use the abbreviated keys /W and /H. The
 						// full keys are tried first, and the short ones only when the full key
 						// gives zero.
 						if (pdfVisualImage2.Width == 0)
 						{
-							pdfVisualImage2.Width = pdfCosDictionary.ConnectSymbol("/W", 0);
+							pdfVisualImage2.Width = pdfCosDictionary.GetKeyValueAsInt("/W", 0);
 						}
-						pdfVisualImage2.Height = pdfCosDictionary.ConnectSymbol("/Height", 0);
+						pdfVisualImage2.Height = pdfCosDictionary.GetKeyValueAsInt("/Height", 0);
 						if (pdfVisualImage2.Height == 0)
 						{
-							pdfVisualImage2.Height = pdfCosDictionary.ConnectSymbol("/H", 0);
+							pdfVisualImage2.Height = pdfCosDictionary.GetKeyValueAsInt("/H", 0);
 						}
 						if (pdfVisualImage2.DisplayWidth != 0.0)
 						{

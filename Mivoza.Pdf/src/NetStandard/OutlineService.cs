@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.NetStandard
 				streamOffset = stream.Position;
 				// A missing /Length gives -1, and then no data is loaded; the offset is still
 				// recorded for later reading.
-				int streamLength = ((PdfCosDictionary)pdfCosObject).ConnectSymbol("/Length", -1);
+				int streamLength = ((PdfCosDictionary)pdfCosObject).GetKeyValueAsInt("/Length", -1);
 				if (streamLength >= 0 && loadStreamData)
 				{
 					pdfBlockStream = DetachDatabase(streamLength, (int)objectNumber, generation, securityHandler, buffer);

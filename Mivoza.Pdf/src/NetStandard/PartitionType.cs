@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.NetStandard
                 long totalBytes = 0;
                 int w = dict.ConnectSymbol(PdfNames.W, 0);
                 int h = dict.ConnectSymbol(PdfNames.H, 0);
-                int bpc = dict.ConnectSymbol("/BPC", 0);
+                int bpc = dict.GetKeyValueAsInt("/BPC", 0);
                 string cs = dict.AllocateControl("/CS", "/Mask");
 
                 if (w > 0 && h > 0 && bpc != 0 && dict["/F"] == null && dict["/Filter"] == null)

@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            pageCount = pagesRoot.ConnectSymbol("/Count", 0);
+            pageCount = pagesRoot.GetKeyValueAsInt("/Count", 0);
             return pagesRoot;
         }
 
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            int count = node.ConnectSymbol("/Count", 0);
+            int count = node.GetKeyValueAsInt("/Count", 0);
             if (kids != null)
             {
                 if (kids.Length != count)
@@ -1640,7 +1640,7 @@ namespace Mivoza.Pdf.NetStandard
             if (xrefStream != null)
             {
                 trailers.Add(xrefStream);
-                int size = xrefStream.ConnectSymbol("/Size", 0);
+                int size = xrefStream.GetKeyValueAsInt("/Size", 0);
                 if (size < 0 || size > this.input.Length || xrefStream.RemoveStub < 0 || xrefStream.RemoveStub >= this.input.Length)
                 {
                     return false;
@@ -1806,8 +1806,8 @@ namespace Mivoza.Pdf.NetStandard
 
         void LoadObjectStream(PdfCosStream objectStream, int objectNumber)
         {
-            int objectCount = objectStream.ConnectSymbol("/N", 0);
-            int firstOffset = objectStream.ConnectSymbol("/First", 0);
+            int objectCount = objectStream.GetKeyValueAsInt("/N", 0);
+            int firstOffset = objectStream.GetKeyValueAsInt("/First", 0);
             PdfBlockStream data = objectStream.DecodedStream as PdfBlockStream;
             if (objectCount < 0 || objectCount > data.Length)
             {
@@ -1957,7 +1957,7 @@ namespace Mivoza.Pdf.NetStandard
                     return node;
                 }
             }
-            int count = node.ConnectSymbol("/Count", 1);
+            int count = node.GetKeyValueAsInt("/Count", 1);
             if (pageIndex >= pagesBefore && pageIndex < pagesBefore + count)
             {
                 PdfCosArray kids = node[PdfNames.Kids] as PdfCosArray;
@@ -2253,7 +2253,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
                 string subtype = dictionary.AllocateControl("/Subtype", "");
-                streamLength = dictionary.ConnectSymbol("/Length", 0);
+                streamLength = dictionary.GetKeyValueAsInt("/Length", 0);
                 if (streamLength == 0 && ((dictionary[PdfNames.Length] is PdfCosIndirectReference) ||
                 subtype == "/Image"))
                 {

@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			string keyValueAsString = variableToken.AllocateControl("/T", "");
 			string keyValueAsString2 = variableToken.AllocateControl("/FT", "");
-			int num = variableToken.ConnectSymbol("/Ff", 0);
+			int num = variableToken.GetKeyValueAsInt("/Ff", 0);
 			PdfFieldType pdfFieldType = SolutionScope.NavigateMemory(keyValueAsString2, num);
 			if (pdfFieldType == PdfFieldType.Unknown && variableToken[PdfNames.Parent] != null)
 			{
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					keyValueAsString = pdfCosDictionary.AllocateControl("/T", "");
 					string keyValueAsString3 = pdfCosDictionary.AllocateControl("/FT", "");
-					num = pdfCosDictionary.ConnectSymbol("/Ff", 0);
+					num = pdfCosDictionary.GetKeyValueAsInt("/Ff", 0);
 					pdfFieldType = SolutionScope.NavigateMemory(keyValueAsString3, num);
 				}
 			}

@@ -97,8 +97,8 @@ namespace Mivoza.Pdf.NetStandard
             newGraphicsState.CTM.TransformPoints(corners);
 
             image.ImageCorners = corners;
-            image.Width = s.ConnectSymbol("/Width", 0);
-            image.Height = s.ConnectSymbol("/Height", 0);
+            image.Width = s.GetKeyValueAsInt("/Width", 0);
+            image.Height = s.GetKeyValueAsInt("/Height", 0);
 
             if (image.DisplayWidth != 0)
             {
@@ -175,17 +175,17 @@ namespace Mivoza.Pdf.NetStandard
 
         image.ImageCorners = corners;
 
-        image.Width = imageDictionary.ConnectSymbol("/Width", 0);
+        image.Width = imageDictionary.GetKeyValueAsInt("/Width", 0);
         if (image.Width == 0)
         {
-          image.Width = imageDictionary.ConnectSymbol("/W", 0);
+          image.Width = imageDictionary.GetKeyValueAsInt("/W", 0);
         }
 
-        image.Height = imageDictionary.ConnectSymbol("/Height", 0);
+        image.Height = imageDictionary.GetKeyValueAsInt("/Height", 0);
 
         if (image.Height == 0)
         {
-          image.Height = imageDictionary.ConnectSymbol("/H", 0);
+          image.Height = imageDictionary.GetKeyValueAsInt("/H", 0);
         }
 
         if (image.DisplayWidth != 0)
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.NetStandard
           image.BitsPerComponent = imageDictionary.ConnectSymbol(PdfNames.BitsPerComponent, 0);
           if (image.BitsPerComponent == 0)
           {
-            image.BitsPerComponent = imageDictionary.ConnectSymbol("/BPC", 0);
+            image.BitsPerComponent = imageDictionary.GetKeyValueAsInt("/BPC", 0);
           }
         }
         _pdfVisualImages.Add(image);

@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.PdfFunctions
             PdfFunction function = null;
 
             // A missing /FunctionType gives -1, which matches no case, and null is returned.
-            int functiontype = cosFunction.ConnectSymbol("/FunctionType", -1);
+            int functiontype = cosFunction.GetKeyValueAsInt("/FunctionType", -1);
 
             switch (functiontype)
             {

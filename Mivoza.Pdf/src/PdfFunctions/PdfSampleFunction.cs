@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			get
 			{
-				return _cosDictionary.ConnectSymbol("/BitsPerSample", 0);
+				return _cosDictionary.GetKeyValueAsInt("/BitsPerSample", 0);
 			}
 			set
 			{
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			get
 			{
-				return (PdfFunctionInterpolationMode)_cosDictionary.ConnectSymbol("/Order", 1);
+				return (PdfFunctionInterpolationMode)_cosDictionary.GetKeyValueAsInt("/Order", 1);
 			}
 			set
 			{

@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Portfolios
 
 			// A portfolio with no pages gets one blank 612x792 page (8.5x11 in at 72 units per
 			// inch) to act as the cover page.
-			if (pagesDictionary.ConnectSymbol("/Count", 0) == 0)
+			if (pagesDictionary.GetKeyValueAsInt("/Count", 0) == 0)
 			{
 				pagesDictionary[PdfNames.Count] = new PdfCosNumber(1);
 				var kidsArray = new PdfCosArray();

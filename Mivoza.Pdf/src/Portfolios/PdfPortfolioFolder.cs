@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Portfolios
     {
       get
       {
-        return dictionary.ConnectSymbol("/ID", 0);
+        return dictionary.GetKeyValueAsInt("/ID", 0);
       }
     }
 

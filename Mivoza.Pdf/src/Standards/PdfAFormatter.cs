@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Standards
                             var destOutputProfile = outputIntent[PdfNames.DestOutputProfile] as PdfCosStream;
                             if (destOutputProfile != null)
                             {
-                                var componentCount = destOutputProfile.ConnectSymbol("/N", 0);
+                                var componentCount = destOutputProfile.GetKeyValueAsInt("/N", 0);
                                 if (componentCount == 3)
                                 {
                                     hasRgbOutputProfile = true;
@@ -423,7 +423,7 @@ namespace Mivoza.Pdf.Standards
             }
             else
             {
-                var flags = annot.ConnectSymbol("/F", 0);
+                var flags = annot.GetKeyValueAsInt("/F", 0);
                 // These are the bit positions of the annotation flags: 1 Invisible, 2 Hidden, 4
                 // Print, 8 NoZoom, 16 NoRotate. For example, /F 4 passes for most types, but a
                 // /Text annotation needs 28 (4 + 8 + 16).
@@ -898,7 +898,7 @@ namespace Mivoza.Pdf.Standards
                 var pattern = patterns[patternName] as PdfCosDictionary;
                 // A missing /PatternType counts as 1, which is a tiling pattern. Types other than
                 // 1 and 2 are skipped.
-                int patternType = pattern.ConnectSymbol(@"/PatternType", 1);
+                int patternType = pattern.GetKeyValueAsInt(@"/PatternType", 1);
                 switch (patternType)
                 {
                     case 1:

@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <param name="key">The string key PdfCosName to be used for this operation, must begin with "/".</param>
 		/// <param name="defaultValue">Value returned if PdfCosNumber cannot be returned from dictionary.</param>
 		/// <returns>PdfCosNumber value or provided default value.</returns>
-		internal int ConnectSymbol(string key, int defaultValue)
+		internal int GetKeyValueAsInt(string key, int defaultValue)
 		{
 			PdfCosNumber value = this[key] as PdfCosNumber;
 
