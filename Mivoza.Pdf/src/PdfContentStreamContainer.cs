@@ -57,10 +57,10 @@ namespace Mivoza.Pdf
             get
             {
                 int retVal = -1;
-                retVal = (int)contentStreamContainer.ConnectSymbol(PdfNames.StructParent, -1);
+                retVal = (int)contentStreamContainer.GetKeyValueAsInt(PdfNames.StructParent, -1);
                 if (retVal == -1)
                 {
-                    retVal = (int)contentStreamContainer.ConnectSymbol(PdfNames.StructParents, -1);
+                    retVal = (int)contentStreamContainer.GetKeyValueAsInt(PdfNames.StructParents, -1);
                 }
                 return retVal;
             }

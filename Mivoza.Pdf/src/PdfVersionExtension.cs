@@ -43,7 +43,7 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public int Level
 		{
-			get { return extensionDictionary.ConnectSymbol(PdfNames.ExtensionLevel, 0); }
+			get { return extensionDictionary.GetKeyValueAsInt(PdfNames.ExtensionLevel, 0); }
 			set { extensionDictionary[PdfNames.ExtensionLevel] = new PdfCosNumber(value); }
 		}
 

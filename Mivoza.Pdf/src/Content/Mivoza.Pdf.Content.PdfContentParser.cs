@@ -1253,9 +1253,9 @@ namespace Mivoza.Pdf.Content
 			}
 			else if(pdfCosStream[Mivoza.Pdf.Core.PdfNames.Filter] == null)
 			{
-				int width = pdfCosStream.ConnectSymbol(Mivoza.Pdf.Core.PdfNames.Width, 0);
-				int height = pdfCosStream.ConnectSymbol(Mivoza.Pdf.Core.PdfNames.Height, 0);
-				int bitsPerComponent = pdfCosStream.ConnectSymbol(Mivoza.Pdf.Core.PdfNames.BitsPerComponent, 0);
+				int width = pdfCosStream.GetKeyValueAsInt(Mivoza.Pdf.Core.PdfNames.Width, 0);
+				int height = pdfCosStream.GetKeyValueAsInt(Mivoza.Pdf.Core.PdfNames.Height, 0);
+				int bitsPerComponent = pdfCosStream.GetKeyValueAsInt(Mivoza.Pdf.Core.PdfNames.BitsPerComponent, 0);
 				int componentCount;
 				if(pdfCosStream[Mivoza.Pdf.Core.PdfNames.ColorSpace] != null)
 				{

@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Core
                 double top = mediaBox.GetElementAsNumber(1);
                 double right = mediaBox.GetElementAsNumber(2);
                 double bottom = mediaBox.GetElementAsNumber(3);
-                int rotate = cosPageDictionary.ConnectSymbol(PdfNames.Rotate, 0);
+                int rotate = cosPageDictionary.GetKeyValueAsInt(PdfNames.Rotate, 0);
 
                 // The clip rectangle is mapped into page space using the box and the rotation, and
                 // then replaces the CropBox.

@@ -40,12 +40,12 @@ namespace Mivoza.Pdf.Forms
                 // The alignment is inherited: the widget's own Q entry wins, otherwise the nearest
                 // ancestor in the Parent chain that has one.
                 PdfCosDictionary parent = DisposeClient[PdfNames.Parent] as PdfCosDictionary;
-                int align = DisposeClient.ConnectSymbol(PdfNames.Q, -1);
+                int align = DisposeClient.GetKeyValueAsInt(PdfNames.Q, -1);
 
                 while ((-1 == align) &&
                     (null != parent))
                 {
-                    align = parent.ConnectSymbol(PdfNames.Q, -1);
+                    align = parent.GetKeyValueAsInt(PdfNames.Q, -1);
                     parent = parent[PdfNames.Parent] as PdfCosDictionary;
                 }
 

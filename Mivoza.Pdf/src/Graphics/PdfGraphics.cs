@@ -2886,7 +2886,7 @@ namespace Mivoza.Pdf.Graphics
 
             // A caller-supplied MCID is kept and does not advance the counter. Only a missing one
             // takes the next value, which avoids clashes with later automatic identifiers.
-            int mcid = properties.ConnectSymbol(PdfNames.MCID, -1);
+            int mcid = properties.GetKeyValueAsInt(PdfNames.MCID, -1);
             if(mcid == -1)
             {
                 mcid = this.mcidCount++;

@@ -26,13 +26,13 @@ namespace Mivoza.Pdf.Graphics
 		{
 			PdfPattern pattern = null;
 
-			switch (patternDictionary.ConnectSymbol(PdfNames.PatternType, 0))
+			switch (patternDictionary.GetKeyValueAsInt(PdfNames.PatternType, 0))
 			{
 				case 1:
 					{
 						var patternForm = new PdfFormXObject(patternDictionary as PdfCosStream);
 
-						switch (patternDictionary.ConnectSymbol(PdfNames.PaintType, 0))
+						switch (patternDictionary.GetKeyValueAsInt(PdfNames.PaintType, 0))
 						{
 							case 1:
 								// The 1x1 size is a placeholder, because the container is

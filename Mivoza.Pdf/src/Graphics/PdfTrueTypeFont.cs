@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (simpleWidths != null)
 			{
-				int code = DetachWindow.ConnectSymbol(PdfNames.FirstChar, 0);
+				int code = DetachWindow.GetKeyValueAsInt(PdfNames.FirstChar, 0);
 				for (int i = 0; i < simpleWidths.Length; i++)
 				{
 					double width = simpleWidths.GetElementAsNumber(i);

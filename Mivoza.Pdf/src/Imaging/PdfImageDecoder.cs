@@ -35,12 +35,12 @@ namespace Mivoza.Pdf.Imaging
 
             bool alignStrideTo4Bytes = context != null && context.AlignStrideTo4Bytes && forNextGen;
 
-            int imageWidth = imageObject.ConnectSymbol(PdfNames.Width, 0);
+            int imageWidth = imageObject.GetKeyValueAsInt(PdfNames.Width, 0);
 
-            int imageHeight = imageObject.ConnectSymbol(PdfNames.Height, 0);
+            int imageHeight = imageObject.GetKeyValueAsInt(PdfNames.Height, 0);
 
             // Explicitly specified bits per component
-            int bitsPerComponent = imageObject.ConnectSymbol(PdfNames.BitsPerComponent, 8);
+            int bitsPerComponent = imageObject.GetKeyValueAsInt(PdfNames.BitsPerComponent, 8);
 
             // Determined color component count for uncompressed image
             int colorComponentCount = 0;
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.Imaging
 
         private static bool CanDecodeRgbJpeg(PdfCosStream imageObject)
         {
-            int bitsPerComponent = imageObject.ConnectSymbol(PdfNames.BitsPerComponent, 0);
+            int bitsPerComponent = imageObject.GetKeyValueAsInt(PdfNames.BitsPerComponent, 0);
 
             string colorSpace = imageObject.GetKeyValueAsString(PdfNames.ColorSpace, "");
 

@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.LogicalStructure
             get
             {
                 // A missing MCID reads as 0, so it cannot be told apart from an explicit 0.
-                return cosDict.ConnectSymbol(PdfNames.MCID, 0);
+                return cosDict.GetKeyValueAsInt(PdfNames.MCID, 0);
             }
 
             set

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			get
 			{
 				// Reads 0 when the key is missing.
-				return CosDictionary.ConnectSymbol(Mivoza.Pdf.Core.PdfNames.RowSpan, 0);
+				return CosDictionary.GetKeyValueAsInt(Mivoza.Pdf.Core.PdfNames.RowSpan, 0);
 			}
 			set
 			{
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.LogicalStructure
 		{
 			get
 			{
-				return CosDictionary.ConnectSymbol(Mivoza.Pdf.Core.PdfNames.ColSpan, 0);
+				return CosDictionary.GetKeyValueAsInt(Mivoza.Pdf.Core.PdfNames.ColSpan, 0);
 			}
 			set
 			{

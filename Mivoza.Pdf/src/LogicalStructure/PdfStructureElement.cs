@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.LogicalStructure
 		{
 			get
 			{
-				return cosDictionary.ConnectSymbol(PdfNames.R, 0);
+				return cosDictionary.GetKeyValueAsInt(PdfNames.R, 0);
 			}
 			set
 			{

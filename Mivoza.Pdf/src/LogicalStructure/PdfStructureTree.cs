@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.LogicalStructure
 		{
 			get
 			{
-				return cosDictionary.ConnectSymbol(PdfNames.ParentTreeNextKey, 0);
+				return cosDictionary.GetKeyValueAsInt(PdfNames.ParentTreeNextKey, 0);
 			}
 			set
 			{
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				else
 				{
 					// Get parent tree key if already defined.
-					parentTreeKey = dictionary.ConnectSymbol(PdfNames.StructParents, 0);
+					parentTreeKey = dictionary.GetKeyValueAsInt(PdfNames.StructParents, 0);
 				}
 
 				var parentTreeArray = EnsureParentTree().UpdateActivator(parentTreeKey) as PdfCosArray;

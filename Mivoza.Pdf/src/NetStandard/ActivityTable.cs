@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
                 rootSession = DisposeSymbol(this.variableToken);
 
                 // A missing /Height is stored as -1.
-                userDataLength = this.variableToken.ConnectSymbol(PdfNames.Height, -1);
+                userDataLength = this.variableToken.GetKeyValueAsInt(PdfNames.Height, -1);
             }
         }
 
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     // A profile without /N falls back to 0 and so counts as not
                                     // CMYK.
-                                    iccCmyk = (profile.ConnectSymbol(PdfNames.N, 0) == 4);
+                                    iccCmyk = (profile.GetKeyValueAsInt(PdfNames.N, 0) == 4);
                                 }
                             }
                         }

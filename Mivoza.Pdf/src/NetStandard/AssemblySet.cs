@@ -207,8 +207,8 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (firstFontFile != null && secondFontFile != null)
 				{
-					var firstLength = firstFontFile.ConnectSymbol(PdfNames.Length, -1);
-					var secondLength = secondFontFile.ConnectSymbol(PdfNames.Length, -1);
+					var firstLength = firstFontFile.GetKeyValueAsInt(PdfNames.Length, -1);
+					var secondLength = secondFontFile.GetKeyValueAsInt(PdfNames.Length, -1);
 
 					if (firstLength != secondLength)
 					{
@@ -226,8 +226,8 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (firstFontFile != null && secondFontFile != null)
 				{
-					var firstLength = firstFontFile.ConnectSymbol(PdfNames.Length, -1);
-					var secondLength = secondFontFile.ConnectSymbol(PdfNames.Length, -1);
+					var firstLength = firstFontFile.GetKeyValueAsInt(PdfNames.Length, -1);
+					var secondLength = secondFontFile.GetKeyValueAsInt(PdfNames.Length, -1);
 
 					if (firstLength != secondLength)
 					{
@@ -245,8 +245,8 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (firstFontFile != null && secondFontFile != null)
 				{
-					var firstLength = firstFontFile.ConnectSymbol(PdfNames.Length, -1);
-					var secondLength = secondFontFile.ConnectSymbol(PdfNames.Length, -1);
+					var firstLength = firstFontFile.GetKeyValueAsInt(PdfNames.Length, -1);
+					var secondLength = secondFontFile.GetKeyValueAsInt(PdfNames.Length, -1);
 
 					if (firstLength != secondLength)
 					{

@@ -131,8 +131,8 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		private static bool AreImagesEquivalent(PdfCosStream firstImage, PdfCosStream secondImage)
 		{
-			int firstWidth = firstImage.ConnectSymbol(PdfNames.Width, 0);
-			int secondWidth = secondImage.ConnectSymbol(PdfNames.Width, 0);
+			int firstWidth = firstImage.GetKeyValueAsInt(PdfNames.Width, 0);
+			int secondWidth = secondImage.GetKeyValueAsInt(PdfNames.Width, 0);
 
 			// A value of 0 means the entry is missing. Two missing entries are treated as
 			// different, so images without a width are never merged. The same rule applies to
@@ -142,16 +142,16 @@ namespace Mivoza.Pdf.NetStandard
 				return false;
 			}
 
-			int firstHeight = firstImage.ConnectSymbol(PdfNames.Height, 0);
-			int secondHeight = secondImage.ConnectSymbol(PdfNames.Height, 0);
+			int firstHeight = firstImage.GetKeyValueAsInt(PdfNames.Height, 0);
+			int secondHeight = secondImage.GetKeyValueAsInt(PdfNames.Height, 0);
 
 			if (firstHeight != secondHeight || (firstHeight == secondHeight && firstHeight == 0))
 			{
 				return false;
 			}
 
-			int firstBitsPerComponent       = firstImage.ConnectSymbol(PdfNames.BitsPerComponent, 0);
-			int secondBitsPerComponent = secondImage.ConnectSymbol(PdfNames.BitsPerComponent, 0);
+			int firstBitsPerComponent       = firstImage.GetKeyValueAsInt(PdfNames.BitsPerComponent, 0);
+			int secondBitsPerComponent = secondImage.GetKeyValueAsInt(PdfNames.BitsPerComponent, 0);
 
 			if (firstBitsPerComponent != secondBitsPerComponent || (firstBitsPerComponent == secondBitsPerComponent && firstBitsPerComponent == 0))
 			{
@@ -176,8 +176,8 @@ namespace Mivoza.Pdf.NetStandard
 
 			// Only the declared Length of the stream is compared, not the encoded bytes
 			// themselves.
-			int firstLength = firstImage.ConnectSymbol(PdfNames.Length, 0);
-			int secondLength = secondImage.ConnectSymbol(PdfNames.Length, 0);
+			int firstLength = firstImage.GetKeyValueAsInt(PdfNames.Length, 0);
+			int secondLength = secondImage.GetKeyValueAsInt(PdfNames.Length, 0);
 
 			if (firstLength != secondLength || (firstLength == secondLength && firstLength == 0))
 			{

@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.NetStandard
 								// markedContentId is replaced only when it is -1. A nested MCID
 								// does not override its parent's, and a value passed in by the
 								// constructor is never replaced.
-								int mcid = pdfCosDictionary.ConnectSymbol(PdfNames.MCID, -1);
+								int mcid = pdfCosDictionary.GetKeyValueAsInt(PdfNames.MCID, -1);
 								if (mcid != -1 && markedContentId == -1)
 								{
 									markedContentId = mcid;
@@ -353,8 +353,8 @@ namespace Mivoza.Pdf.NetStandard
 							};
 							pdfGraphicsState.CTM.TransformPoints(points);
 							pdfVisualImage.ImageCorners = points;
-							pdfVisualImage.Width = pdfCosStream.ConnectSymbol(PdfNames.Width, 0);
-							pdfVisualImage.Height = pdfCosStream.ConnectSymbol(PdfNames.Height, 0);
+							pdfVisualImage.Width = pdfCosStream.GetKeyValueAsInt(PdfNames.Width, 0);
+							pdfVisualImage.Height = pdfCosStream.GetKeyValueAsInt(PdfNames.Height, 0);
 							// The DPI is the pixel count per inch of displayed size at 72 units
 							// per inch. An image 300 pixels wide shown 72 units wide gives 300
 							// DPI. A zero display size leaves the DPI unset rather than dividing
@@ -367,7 +367,7 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								pdfVisualImage.DpiY = pdfVisualImage.Height * 72 / pdfVisualImage.DisplayHeight;
 							}
-							pdfVisualImage.BitsPerComponent = pdfCosStream.ConnectSymbol(PdfNames.BitsPerComponent, 0);
+							pdfVisualImage.BitsPerComponent = pdfCosStream.GetKeyValueAsInt(PdfNames.BitsPerComponent, 0);
 							if (pdfCosStream[PdfNames.ColorSpace] != null)
 							{
 								pdfVisualImage.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(pdfCosStream[PdfNames.ColorSpace]);

@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
 				PdfCosDictionary cidFont = descendantFonts[0] as PdfCosDictionary;
 				if (cidFont != null)
 				{
-					defaultWidth = cidFont.ConnectSymbol(PdfNames.DW, 1000);
+					defaultWidth = cidFont.GetKeyValueAsInt(PdfNames.DW, 1000);
 					PdfCosArray widthArray = cidFont[PdfNames.W] as PdfCosArray;
 					if (widthArray != null)
 					{

@@ -289,8 +289,8 @@ namespace Mivoza.Pdf.NetStandard
                 // Gray or mask. For example W=10, H=4 at 1 bpc gives ((10+7)/8)*4 = 8 bytes. Any
                 // other case falls back to scanning for EI.
                 long totalBytes = 0;
-                int w = dict.ConnectSymbol(PdfNames.W, 0);
-                int h = dict.ConnectSymbol(PdfNames.H, 0);
+                int w = dict.GetKeyValueAsInt(PdfNames.W, 0);
+                int h = dict.GetKeyValueAsInt(PdfNames.H, 0);
                 int bpc = dict.GetKeyValueAsInt("/BPC", 0);
                 string cs = dict.AllocateControl("/CS", "/Mask");
 

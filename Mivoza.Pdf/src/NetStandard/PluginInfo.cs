@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosDictionary nextAncestor = node;
                         while (ancestor != null)
                         {
-                            int count = ancestor.ConnectSymbol(PdfNames.Count, 0);
+                            int count = ancestor.GetKeyValueAsInt(PdfNames.Count, 0);
                             if (count != 0)
                             {
                                 count--;
@@ -510,8 +510,8 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosNumber length = AllocateControl(lengthReference, this.securityHandler) as PdfCosNumber;
                             if (length == null)
                             {
-                                int width = stream.ConnectSymbol(PdfNames.Width, 0);
-                                int height = stream.ConnectSymbol(PdfNames.Height, 0);
+                                int width = stream.GetKeyValueAsInt(PdfNames.Width, 0);
+                                int height = stream.GetKeyValueAsInt(PdfNames.Height, 0);
                                 length = new PdfCosNumber(width * height * 3);
                             }
                             if (length == null)

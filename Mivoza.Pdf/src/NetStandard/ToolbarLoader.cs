@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
             else
             {
               image = new PdfVisualImage();
-              image.BitsPerComponent = s.ConnectSymbol(PdfNames.BitsPerComponent, 0);
+              image.BitsPerComponent = s.GetKeyValueAsInt(PdfNames.BitsPerComponent, 0);
               PdfCosObject c = s[PdfNames.ColorSpace];
               if (c != null)
               {
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.NetStandard
           {
             image.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(colorObject);
           }
-          image.BitsPerComponent = imageDictionary.ConnectSymbol(PdfNames.BitsPerComponent, 0);
+          image.BitsPerComponent = imageDictionary.GetKeyValueAsInt(PdfNames.BitsPerComponent, 0);
           if (image.BitsPerComponent == 0)
           {
             image.BitsPerComponent = imageDictionary.GetKeyValueAsInt("/BPC", 0);

@@ -403,15 +403,15 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		private static PdfStream Predict(PdfBlockStream data, PdfCosDictionary decodeParms)
 		{
-			int predictor = decodeParms != null ? decodeParms.ConnectSymbol(PdfNames.Predictor, 1) : 1;
+			int predictor = decodeParms != null ? decodeParms.GetKeyValueAsInt(PdfNames.Predictor, 1) : 1;
 			if (predictor <= 1)
 			{
 				return data;
 			}
 
-			int colors = decodeParms.ConnectSymbol(PdfNames.Colors, 1);
-			int bits = decodeParms.ConnectSymbol(PdfNames.BitsPerComponent, 8);
-			int columns = decodeParms.ConnectSymbol(PdfNames.Columns, 1);
+			int colors = decodeParms.GetKeyValueAsInt(PdfNames.Colors, 1);
+			int bits = decodeParms.GetKeyValueAsInt(PdfNames.BitsPerComponent, 8);
+			int columns = decodeParms.GetKeyValueAsInt(PdfNames.Columns, 1);
 			int bytesPerPixel = Math.Max(1, (colors * bits + 7) / 8);
 			int rowLength = (colors * bits * columns + 7) / 8;
 			byte[] input = data.ToArray();

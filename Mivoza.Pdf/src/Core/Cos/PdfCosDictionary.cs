@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <param name="key">The PdfCosName key to be used for this operation.</param>
         /// <param name="defaultValue">Value returned if PdfCosNumber cannot be returned from dictionary.</param>
         /// <returns>PdfCosNumber value or provided default value.</returns>
-        internal int ConnectSymbol(PdfCosName key, int defaultValue)
+        internal int GetKeyValueAsInt(PdfCosName key, int defaultValue)
         {
             PdfCosNumber value = this[key] as PdfCosNumber;
 

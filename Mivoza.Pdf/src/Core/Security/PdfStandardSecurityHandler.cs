@@ -885,8 +885,8 @@ namespace Mivoza.Pdf.Core.Security
 			{
 				throw new PdfEncryptionException("Unknown encryption filter.");
 			}
-			int v = (int)encryptDictionary.ConnectSymbol(PdfNames.V, -1);
-			int r = (int)encryptDictionary.ConnectSymbol(PdfNames.R, -1);
+			int v = (int)encryptDictionary.GetKeyValueAsInt(PdfNames.V, -1);
+			int r = (int)encryptDictionary.GetKeyValueAsInt(PdfNames.R, -1);
 
 			if (!((v == 1 && r == 2) || (v == 1 && r == 3) || (v == 2 && r == 3) || (v == 2 && r == 2) ||
 				(v == 5 && r == 5) || (v == 5 && r == 6) || (v == 4 && r == 4)))
@@ -895,7 +895,7 @@ namespace Mivoza.Pdf.Core.Security
 			}
 
 			long p = (long)encryptDictionary.GetKeyValueAsNumber(PdfNames.P, -1d);
-			int length = (int)encryptDictionary.ConnectSymbol(PdfNames.Length, -1);
+			int length = (int)encryptDictionary.GetKeyValueAsInt(PdfNames.Length, -1);
 			int keyBits = v == 1 ? 40 : length;
 			if (keyBits != 256 && (keyBits < 40 || keyBits > 128))
 			{
