@@ -101,7 +101,7 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public DateTime CreationDate
 		{
-			get { return ActionManager.SaveToolbar(infoDictionary.AllocateControl("/CreationDate", "")); }
+			get { return ActionManager.SaveToolbar(infoDictionary.GetKeyValueAsString("/CreationDate", "")); }
 			set { infoDictionary[PdfNames.CreationDate] = value == DateTime.MinValue ? null : new PdfCosString(ActionManager.DisposeSymbol(value)); }
 		}
 
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public DateTime ModifyDate
 		{
-			get { return ActionManager.SaveToolbar(infoDictionary.AllocateControl("/ModDate", "")); }
+			get { return ActionManager.SaveToolbar(infoDictionary.GetKeyValueAsString("/ModDate", "")); }
 			set { infoDictionary[PdfNames.ModDate] = value == DateTime.MinValue ? null : new PdfCosString(ActionManager.DisposeSymbol(value)); }
 		}
 

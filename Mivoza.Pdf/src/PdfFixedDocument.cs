@@ -914,7 +914,7 @@ namespace Mivoza.Pdf
 			get
 			{
 				PdfPageLayout result = PdfPageLayout.SinglePage;
-				string key = base.CloneDrive.HideOptions.AllocateControl("/PageLayout", "/SinglePage");
+				string key = base.CloneDrive.HideOptions.GetKeyValueAsString("/PageLayout", "/SinglePage");
 				if (key == "/SinglePage")
 				{
 					result = PdfPageLayout.SinglePage;

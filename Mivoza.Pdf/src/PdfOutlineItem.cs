@@ -136,7 +136,7 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				return itemDictionary.AllocateControl("/Title", null);
+				return itemDictionary.GetKeyValueAsString("/Title", null);
 			}
 			set
 			{

@@ -516,7 +516,7 @@ namespace Mivoza.Pdf
 			m_fields.ConnectRegistry = true;
 			for (int i = 0; i < m_annotations.Count; i++)
 			{
-				if (m_annotations[i].DisposeClient.AllocateControl("/Subtype", "") == "/Widget")
+				if (m_annotations[i].DisposeClient.GetKeyValueAsString("/Subtype", "") == "/Widget")
 				{
 					PdfCosDictionary fieldDictionary = SolutionScope.UpdateActivator(m_annotations[i].DisposeClient);
 					if (fieldDictionary != null)

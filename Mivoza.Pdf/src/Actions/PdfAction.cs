@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Actions
 			PdfAction result = null;
 			if (cosAction != null)
 			{
-				string text = cosAction.AllocateControl("/S", "");
+				string text = cosAction.GetKeyValueAsString("/S", "");
 				if (text == "/GoTo")
 				{
 					result = new PdfGoToAction(cosAction);

@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Actions
 		{
 			get
 			{
-				return base.CosAction.AllocateControl("/V", "");
+				return base.CosAction.GetKeyValueAsString("/V", "");
 			}
 			set
 			{

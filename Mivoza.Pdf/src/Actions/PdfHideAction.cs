@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Actions
 			get
 			{
 				// Returns an empty string when /T is missing.
-				return base.CosAction.AllocateControl("/T", "");
+				return base.CosAction.GetKeyValueAsString("/T", "");
 			}
 			set
 			{

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Actions
 		/// </summary>
 		public string Name
 		{
-			get { return base.CosAction.AllocateControl("/N", "/").Substring(1); }
+			get { return base.CosAction.GetKeyValueAsString("/N", "/").Substring(1); }
 			set { base.CosAction[PdfNames.N] = new PdfCosName("/" + value); }
 		}
 	}

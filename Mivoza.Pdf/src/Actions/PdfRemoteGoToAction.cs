@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Actions
 				PdfCosDictionary fileSpecification = value as PdfCosDictionary;
 				if (fileSpecification != null)
 				{
-					return fileSpecification.AllocateControl("/F", "");
+					return fileSpecification.GetKeyValueAsString("/F", "");
 				}
 				return value != null ? value.ToString() : "";
 			}

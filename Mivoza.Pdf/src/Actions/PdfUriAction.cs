@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Actions
 		/// </summary>
 		public string URI
 		{
-			get { return base.CosAction.AllocateControl("/URI", ""); }
+			get { return base.CosAction.GetKeyValueAsString("/URI", ""); }
 			set { base.CosAction["/URI"] = value == null ? null : new PdfCosString(value); }
 		}
 	}

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Annotations
       {
         // A missing or unknown /A name falls back to explicit activation.
         Pdf3DActivationMode mode = Pdf3DActivationMode.ExplicitActivation;
-        string name = this.DisconnectSelection.AllocateControl("/A", "");
+        string name = this.DisconnectSelection.GetKeyValueAsString("/A", "");
         if (name == "/PO")
           mode = Pdf3DActivationMode.PageOpen;
         else if (name == "/PV")
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         // A missing /AIS reads as Live; any name other than /L reads as Instantiated.
-        if (!(this.DisconnectSelection.AllocateControl("/AIS", "/L") == "/L"))
+        if (!(this.DisconnectSelection.GetKeyValueAsString("/AIS", "/L") == "/L"))
           return Pdf3DActivationState.Instantiated;
         return Pdf3DActivationState.Live;
       }
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Annotations
         // A missing /D, /XD, or an unknown name all read as explicit deactivation; only /PC and
         // /PI map to other modes.
         Pdf3DDeactivationMode mode = Pdf3DDeactivationMode.ExplicitDeactivation;
-        string name = this.DisconnectSelection.AllocateControl("/D", "");
+        string name = this.DisconnectSelection.GetKeyValueAsString("/D", "");
         if (name == "/PC")
           mode = Pdf3DDeactivationMode.PageClose;
         else if (name == "/PI")
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Annotations
       {
         // A missing or unknown /DIS reads as Uninstantiated.
         Pdf3DDeactivationState state = Pdf3DDeactivationState.Uninstantiated;
-        string name = this.DisconnectSelection.AllocateControl("/DIS", "");
+        string name = this.DisconnectSelection.GetKeyValueAsString("/DIS", "");
         if (name == "/L")
           state = Pdf3DDeactivationState.Live;
         else if (name == "/I")

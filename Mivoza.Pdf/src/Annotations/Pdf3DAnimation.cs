@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Annotations
       {
         // A missing /Subtype reads as None, and so does any unknown name.
         Pdf3DAnimationStyle style = Pdf3DAnimationStyle.None;
-        string name = this.dictionary.AllocateControl("/Subtype", "/None");
+        string name = this.dictionary.GetKeyValueAsString("/Subtype", "/None");
         if (name == "/None")
         {
           style = Pdf3DAnimationStyle.None;

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Annotations
       {
         // A missing /Subtype reads as Artwork, and so does any unknown name.
         Pdf3DLightingStyle style = Pdf3DLightingStyle.Artwork;
-        string name = this.dictionary.AllocateControl("/Subtype", "/Artwork");
+        string name = this.dictionary.GetKeyValueAsString("/Subtype", "/Artwork");
         if (name == "/Artwork")
         {
           style = Pdf3DLightingStyle.Artwork;

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         // Returns null when /N is missing.
-        return this.dictionary.AllocateControl("/N", (string) null);
+        return this.dictionary.GetKeyValueAsString("/N", (string) null);
       }
       set
       {

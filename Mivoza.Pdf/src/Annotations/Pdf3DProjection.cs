@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// A missing /Subtype reads as orthographic, even though the new-object default is
 				// perspective.
-				string subtype = variableToken.AllocateControl("/Subtype", "/O");
+				string subtype = variableToken.GetKeyValueAsString("/Subtype", "/O");
 
 				if (subtype == "/O")
 				{
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				string cs = variableToken.AllocateControl("/CS", "/ANF");
+				string cs = variableToken.GetKeyValueAsString("/CS", "/ANF");
 
 				// Any /CS value other than /ANF, including unknown ones, reads as explicit
 				// near/far.
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Annotations
 				Pdf3DProjectionOrthoScaleStrategy os = Pdf3DProjectionOrthoScaleStrategy.Absolute;
 
 				// A missing or unrecognised /OB reads as Absolute.
-				string ob = variableToken.AllocateControl("/OB", "");
+				string ob = variableToken.GetKeyValueAsString("/OB", "");
 
 				if (ob == "/W")
 				{

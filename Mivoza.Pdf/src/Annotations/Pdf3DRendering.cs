@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Annotations
 				Pdf3DRenderingMode value = Pdf3DRenderingMode.Solid;
 
 				// Unrecognised /Subtype values fall back to Solid.
-				string mode = variableToken.AllocateControl("/Subtype", "/Solid");
+				string mode = variableToken.GetKeyValueAsString("/Subtype", "/Solid");
 
 				if (mode == "/Solid")
 				{

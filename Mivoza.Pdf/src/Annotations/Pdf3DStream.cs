@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// Reads null when /DV is absent.
-				return variableToken.AllocateControl("/DV", null);
+				return variableToken.GetKeyValueAsString("/DV", null);
 			}
 			set
 			{

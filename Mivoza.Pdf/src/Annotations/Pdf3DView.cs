@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public string ExternalName
 		{
-			get { return viewDictionary.AllocateControl("/XN", ""); }
+			get { return viewDictionary.GetKeyValueAsString("/XN", ""); }
 			set { viewDictionary["/XN"] = value == null ? null : new PdfCosString(value); }
 		}
 

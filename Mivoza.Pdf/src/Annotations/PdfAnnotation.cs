@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        return annotationDictionary.AllocateControl("/Contents", "");
+        return annotationDictionary.GetKeyValueAsString("/Contents", "");
       }
       set
       {
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        return ActionManager.SaveToolbar(annotationDictionary.AllocateControl("/CreationDate", ""));
+        return ActionManager.SaveToolbar(annotationDictionary.GetKeyValueAsString("/CreationDate", ""));
       }
       set
       {
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        return ActionManager.SaveToolbar(annotationDictionary.AllocateControl("/M", ""));
+        return ActionManager.SaveToolbar(annotationDictionary.GetKeyValueAsString("/M", ""));
       }
       set
       {

@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfLinkAnnotationHighlightStyle result = PdfLinkAnnotationHighlightStyle.None;
 				// An absent /H or an unrecognized value reads back as None.
-				string val = DisposeClient.AllocateControl("/H", "");
+				string val = DisposeClient.GetKeyValueAsString("/H", "");
 				switch (val)
 				{
 					case "/I":

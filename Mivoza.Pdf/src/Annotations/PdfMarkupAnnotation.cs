@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return DisposeClient.AllocateControl("/T", "");
+				return DisposeClient.GetKeyValueAsString("/T", "");
 			}
 			set
 			{
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return DisposeClient.AllocateControl("/Subj", "");
+				return DisposeClient.GetKeyValueAsString("/Subj", "");
 			}
 			set
 			{

@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Annotations
 
 				// A missing Condition reads as XA, and an unrecognised one also reads as
 				// ExplicitActivation.
-				string condition = _activationDictionary.AllocateControl("/Condition", "/XA");
+				string condition = _activationDictionary.GetKeyValueAsString("/Condition", "/XA");
 
 				if (condition == "/XA")
 				{

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Annotations
 
 				// A missing Condition reads as XD, and unknown names also read as
 				// ExplicitDeactivation.
-				string condition = _deactivationDictionary.AllocateControl("/Condition", "/XD");
+				string condition = _deactivationDictionary.GetKeyValueAsString("/Condition", "/XD");
 
 				if (condition == "/XD")
 				{

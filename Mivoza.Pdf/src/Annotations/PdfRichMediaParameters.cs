@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// Returns an empty string when /FlashVars is missing.
-				return cosDictionary.AllocateControl("/FlashVars", "");
+				return cosDictionary.GetKeyValueAsString("/FlashVars", "");
 			}
 			set
 			{

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A missing name reads as "/" and yields an empty string. The leading slash of the
                 // PDF name is stripped before decoding.
-                return DirectorySet.SaveToolbar(CosDictionary.AllocateControl("/Name", "/").Substring(1));
+                return DirectorySet.SaveToolbar(CosDictionary.GetKeyValueAsString("/Name", "/").Substring(1));
             }
             set
             {

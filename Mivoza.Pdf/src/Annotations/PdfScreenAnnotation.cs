@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return CosDictionary.AllocateControl("/T", "");
+                return CosDictionary.GetKeyValueAsString("/T", "");
             }
             set
             {

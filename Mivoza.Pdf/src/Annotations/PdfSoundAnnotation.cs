@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Annotations {
             get {
                 // The stored name keeps its leading slash, so Substring(1) strips it; a missing
                 // Name falls back to "/", which yields an empty string before decoding.
-                return Foo.SaveToolbar(DisposeClient.AllocateControl("/Name", "/").Substring(1));
+                return Foo.SaveToolbar(DisposeClient.GetKeyValueAsString("/Name", "/").Substring(1));
             }
 
             set {
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Annotations {
             get {
                 // Missing or unrecognised /E values read back as Raw.
                 PdfSoundAnnotationDataEncoding encoding = PdfSoundAnnotationDataEncoding.Raw;
-                string str = childUri.AllocateControl("/E", "");
+                string str = childUri.GetKeyValueAsString("/E", "");
                 switch (str) {
                     case "/Raw":
                         encoding = PdfSoundAnnotationDataEncoding.Raw;

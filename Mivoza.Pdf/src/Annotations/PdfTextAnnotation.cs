@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
                 // None and "Marked" gives Unmarked. Then a recognised /State value overrides that
                 // default. If both entries are absent, the result is NoState.
                 PdfTextAnnotationState state = PdfTextAnnotationState.NoState;
-                string stateModel = DisposeClient.AllocateControl("/StateModel", "");
+                string stateModel = DisposeClient.GetKeyValueAsString("/StateModel", "");
                 if (stateModel == "Review")
                 {
                     state = PdfTextAnnotationState.None;
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     state = PdfTextAnnotationState.Unmarked;
                 }
-                string innerState = DisposeClient.AllocateControl("/State", "");
+                string innerState = DisposeClient.GetKeyValueAsString("/State", "");
                 if (innerState == "NoState")
                 {
                     state = PdfTextAnnotationState.NoState;
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // The default "/" makes Substring(1) yield an empty string when /Name is absent,
                 // so the Substring call cannot throw on a missing entry.
-                string name = DisposeClient.AllocateControl("/Name", "/");
+                string name = DisposeClient.GetKeyValueAsString("/Name", "/");
                 return DirectorySet.SaveToolbar(name.Substring(1));
             }
             set

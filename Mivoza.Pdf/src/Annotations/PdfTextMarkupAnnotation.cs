@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Annotations
 				// An unknown or missing Subtype falls back to Highlight. A subtype the code does
 				// not recognise therefore reads as a highlight and is also drawn as one.
 				PdfTextMarkupAnnotationType result = PdfTextMarkupAnnotationType.Highlight;
-				string subtype = DisposeClient.AllocateControl("/Subtype", string.Empty);
+				string subtype = DisposeClient.GetKeyValueAsString("/Subtype", string.Empty);
 
 				if (subtype == "/Highlight")
 				{

@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Content
                     PdfCosDictionary applicationData = (pieceInfo[key] as PdfCosDictionary);
                     if (applicationData != null)
                     {
-                        if (applicationData.AllocateControl("/Private", "") == "/BatesN")
+                        if (applicationData.GetKeyValueAsString("/Private", "") == "/BatesN")
                         {
                             pieceInfo[key] = null;
                         }
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Content
                         PdfCosDictionary xObject = (xObjects[name] as PdfCosDictionary);
                         if (xObject != null)
                         {
-                            if (xObject.AllocateControl("/Subtype", "") == "/Form")
+                            if (xObject.GetKeyValueAsString("/Subtype", "") == "/Form")
                             {
                                 RemovePieceInfo(xObject);
                             }

@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return DisposeClient.AllocateControl("/AS", "/Off");
+                return DisposeClient.GetKeyValueAsString("/AS", "/Off");
             }
             set
             {
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Forms
 
                     // /V is updated only when it already holds a non-empty value. A widget that
                     // has no /V does not get one here.
-                    if(DisposeClient.AllocateControl("/V", "") != "")
+                    if(DisposeClient.GetKeyValueAsString("/V", "") != "")
                     {
                         DisposeClient[PdfNames.V] = new PdfCosName(value);
                     }
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Forms
 
                 if (mk != null)
                 {
-                    String ca = mk.AllocateControl("/CA", "");
+                    String ca = mk.GetKeyValueAsString("/CA", "");
 
                     // The /CA caption holds one character that selects the mark. Several
                     // characters read as Cross, but the setter always writes "8".
@@ -362,7 +362,7 @@ namespace Mivoza.Pdf.Forms
                 // kid, and its parent holds /V.
                 PdfCosDictionary fields = this.Field.SortTextFile;
 
-                if (fields.AllocateControl("/T", "") == "")
+                if (fields.GetKeyValueAsString("/T", "") == "")
                 {
                     fields = fields[PdfNames.Parent] as PdfCosDictionary;
                 }
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.Forms
                         {
                             // /V is cleared only when it points at the state being turned off, so
                             // a different selected value is kept.
-                            if (fields.AllocateControl("/V", "") == childWidget.ApState)
+                            if (fields.GetKeyValueAsString("/V", "") == childWidget.ApState)
                             {
                                 fields[PdfNames.V] = PdfNames.Off;
                             }

@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Forms
 
                 while (true)
                 {
-                    string partialName = current.AllocateControl("/T", "");
+                    string partialName = current.GetKeyValueAsString("/T", "");
 
                     if (partialName == "" && !flag)
                     {
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return cosDictionary.AllocateControl("/TU", null);
+                return cosDictionary.GetKeyValueAsString("/TU", null);
             }
             set
             {
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return cosDictionary.AllocateControl("/TM", null);
+                return cosDictionary.GetKeyValueAsString("/TM", null);
             }
             set
             {
@@ -512,7 +512,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         protected virtual object GetFieldValue()
         {
-            return cosDictionary.AllocateControl("/V", "");
+            return cosDictionary.GetKeyValueAsString("/V", "");
         }
 
         /// <summary>
@@ -536,7 +536,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>  
         protected virtual object GetFieldDefaultValue()
         {
-            return cosDictionary.AllocateControl("/DV", "");
+            return cosDictionary.GetKeyValueAsString("/DV", "");
         }
 
         /// <summary>  
@@ -566,7 +566,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal void AttachStub()
         {
-            if (cosDictionary.AllocateControl("/Subtype", "") == "/Widget")
+            if (cosDictionary.GetKeyValueAsString("/Subtype", "") == "/Widget")
             {
                 int index = -1;
                 // index stays -1 when the widget has no page or is not in its annotations, and
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.Forms
         {
             // A merged field/widget dictionary gives exactly one widget; otherwise each dictionary
             // in /Kids becomes a widget.
-            if (cosDictionary.AllocateControl("/Subtype", "") == "/Widget")
+            if (cosDictionary.GetKeyValueAsString("/Subtype", "") == "/Widget")
             {
                 PdfFieldWidget widget = CreateWidget(cosDictionary);
                 widgets.Add(widget);

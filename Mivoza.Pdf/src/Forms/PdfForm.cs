@@ -153,11 +153,11 @@ namespace Mivoza.Pdf.Forms
 				for (int i = 0; i < fieldHierarchy.Count; i++)
 				{
 					bool flag = false;
-					string text = fieldHierarchy[i].AllocateControl("/T", "");
+					string text = fieldHierarchy[i].GetKeyValueAsString("/T", "");
 					for (int j = 0; j < pdfCosArray.Length; j++)
 					{
 						PdfCosDictionary pdfCosDictionary2 = pdfCosArray[j] as PdfCosDictionary;
-						if (pdfCosDictionary2.AllocateControl("/T", "") == text)
+						if (pdfCosDictionary2.GetKeyValueAsString("/T", "") == text)
 						{
 							flag = true;
 							pdfCosDictionary = pdfCosDictionary2;
@@ -696,8 +696,8 @@ namespace Mivoza.Pdf.Forms
 
 		private void HideServer(System.Xml.XmlWriter xmlWriter, PdfCosDictionary fdfDictionary)
 		{
-			string text = fdfDictionary.AllocateControl("/T", "");
-			string text2 = fdfDictionary.AllocateControl("/V", "");
+			string text = fdfDictionary.GetKeyValueAsString("/T", "");
+			string text2 = fdfDictionary.GetKeyValueAsString("/V", "");
 			PdfCosArray pdfCosArray = fdfDictionary[PdfNames.V] as PdfCosArray;
 			PdfCosArray pdfCosArray2 = fdfDictionary[PdfNames.Kids] as PdfCosArray;
 			// An entry is skipped only when it has no name and no kids, so an unnamed parent still
@@ -765,8 +765,8 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		private void BuildControl(System.Xml.XmlWriter xmlWriter, PdfCosDictionary xfdfDictionary)
 		{
-			string text = xfdfDictionary.AllocateControl("/T", "");
-			string text2 = xfdfDictionary.AllocateControl("/V", "");
+			string text = xfdfDictionary.GetKeyValueAsString("/T", "");
+			string text2 = xfdfDictionary.GetKeyValueAsString("/V", "");
 			PdfCosArray pdfCosArray = xfdfDictionary[PdfNames.V] as PdfCosArray;
 			PdfCosArray pdfCosArray2 = xfdfDictionary[PdfNames.Kids] as PdfCosArray;
 			if (!(text != ""))

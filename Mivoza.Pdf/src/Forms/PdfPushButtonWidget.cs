@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Forms
 				PdfPushButtonHighlightMode result = PdfPushButtonHighlightMode.None;
 
 				string mode = null;
-				mode = CosDictionary.AllocateControl("/H", "");
+				mode = CosDictionary.GetKeyValueAsString("/H", "");
 
 				switch (mode)
 				{
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Forms
 				PdfCosDictionary mkDict = CosDictionary[PdfNames.MK] as PdfCosDictionary;
 				if (mkDict != null)
 				{
-					result = mkDict.AllocateControl("/CA", "");
+					result = mkDict.GetKeyValueAsString("/CA", "");
 				}
 
 				return result;

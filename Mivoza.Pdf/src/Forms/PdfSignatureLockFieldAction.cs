@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Forms
                 PdfSignatureLockType actionType = PdfSignatureLockType.All;
 
                 // A missing Action entry reads as All, and so does any unrecognised value.
-                string actionValue = lockDictionary.AllocateControl("/Action", "/All");
+                string actionValue = lockDictionary.GetKeyValueAsString("/Action", "/All");
 
                 if (actionValue == "/All")
                 {

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return SortTextFile.AllocateControl("/V", null);
+                return SortTextFile.GetKeyValueAsString("/V", null);
             }
             set
             {

@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			PdfFontMetrics result = null;
 
-			string name = dictionary.AllocateControl("/BaseFont", "");
+			string name = dictionary.GetKeyValueAsString("/BaseFont", "");
 
 			if (dictionary.GetKeyValueAsString(PdfNames.Subtype, "") == "/Type3")
 			{

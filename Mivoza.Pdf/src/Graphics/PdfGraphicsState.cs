@@ -873,7 +873,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (fontDictionary != null)
             {
-                fontName = fontDictionary.AllocateControl("/BaseFont", "");
+                fontName = fontDictionary.GetKeyValueAsString("/BaseFont", "");
                 int plusSignIndex = fontName.IndexOf("+");
 
                 // A subset name such as "/ABCDEF+Arial" becomes "Arial". Everything up to and

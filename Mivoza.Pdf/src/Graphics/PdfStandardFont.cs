@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			DetachWindow = dictionary;
 
-			string baseFont = dictionary.AllocateControl("/BaseFont", null);
+			string baseFont = dictionary.GetKeyValueAsString("/BaseFont", null);
 
 			if (baseFont == "/Helvetica")
 			{

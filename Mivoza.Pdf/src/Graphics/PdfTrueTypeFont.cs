@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 				else
 				{
-					fontName = fontDictionary.AllocateControl(PdfNames.BaseFont, "/").Substring(1);
+					fontName = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "/").Substring(1);
 					int plusIndex = fontName.IndexOf("+");
 					if (plusIndex != -1)
 					{
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics
 					if (!subsetEnabled)
 					{
 						// update names to subset name.
-						string baseFont = DetachWindow.AllocateControl(PdfNames.BaseFont, string.Empty);
+						string baseFont = DetachWindow.GetKeyValueAsString(PdfNames.BaseFont, string.Empty);
 						// truncate 'subset' prefix:
 						int plusIndex = baseFont.IndexOf("+");
 						if (plusIndex >= 0)
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// True only for the simple TrueType subtype; Type0 fonts return false.
 		/// </summary>
-		internal override bool ViewAssistant => DetachWindow.AllocateControl(PdfNames.Subtype, "") == PdfNames.TrueType;
+		internal override bool ViewAssistant => DetachWindow.GetKeyValueAsString(PdfNames.Subtype, "") == PdfNames.TrueType;
 
 		public string Name => fontName;
 
@@ -300,7 +300,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (descriptor != null)
 			{
-				var descriptorFontName = DirectorySet.SaveToolbar(descriptor.AllocateControl(PdfNames.FontName, "/").Substring(1));
+				var descriptorFontName = DirectorySet.SaveToolbar(descriptor.GetKeyValueAsString(PdfNames.FontName, "/").Substring(1));
 				var bbox = descriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (bbox == null)
 				{

@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (fontDescriptorDict != null)
             {
-                string fontName = DirectorySet.SaveToolbar(fontDescriptorDict.AllocateControl("/FontName", "/").Substring(1));
+                string fontName = DirectorySet.SaveToolbar(fontDescriptorDict.GetKeyValueAsString("/FontName", "/").Substring(1));
 
                 PdfCosArray fontBBox = fontDescriptorDict[PdfNames.FontBBox] as PdfCosArray;
                 if (fontBBox == null)

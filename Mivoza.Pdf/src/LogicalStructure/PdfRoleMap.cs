@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
                 // The getter always adds a slash, unlike the setter, so a key passed with its own
                 // slash is looked up as "//Type".
-                string mapping = cosDict.AllocateControl("/" + structureType, null);
+                string mapping = cosDict.GetKeyValueAsString("/" + structureType, null);
                 
                 if (mapping != null)
                 {

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.NetStandard
             if (this.variableToken != null)
             {
 
-                string colorSpace = this.variableToken.AllocateControl("/ColorSpace", "");
+                string colorSpace = this.variableToken.GetKeyValueAsString("/ColorSpace", "");
 
                 rootSession = DisposeSymbol(this.variableToken);
 

@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     // Only form XObjects carry content streams that can hold nested Bates numbers;
                     // images are ignored.
-                    if (xObject.AllocateControl("/Subtype", "") == "/Form")
+                    if (xObject.GetKeyValueAsString("/Subtype", "") == "/Form")
                     {
                         DirectoryCollection formParser = new DirectoryCollection();
                         // The form gets a temporary Parent so resource lookups inside it can fall
@@ -174,9 +174,9 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosDictionary properties = objectOperands[1] as PdfCosDictionary;
                     // Only BDC blocks whose property list has Subtype /BatesN count; an empty
                     // /Contents is not recorded.
-                    if (properties != null && properties.AllocateControl("/Subtype", "") == "/BatesN")
+                    if (properties != null && properties.GetKeyValueAsString("/Subtype", "") == "/BatesN")
                     {
-                        string batesNumber = properties.AllocateControl("/Contents", "");
+                        string batesNumber = properties.GetKeyValueAsString("/Contents", "");
                         if (batesNumber != "")
                         {
                             _batesNumbers.Add(batesNumber);
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosDictionary properties = objectOperands[1] as PdfCosDictionary;
                     if (properties != null)
                     {
-                        if (properties.AllocateControl("/Subtype", "") == "/BatesN")
+                        if (properties.GetKeyValueAsString("/Subtype", "") == "/BatesN")
                         {
                             _markedContentDepth++;
                             _batesStartIndex = operatorStartIndex;

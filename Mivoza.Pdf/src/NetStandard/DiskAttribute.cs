@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard {
 				PdfCosStream pdfCosStream = this.FindXObjectInResources(this.context as PdfCosDictionary, pdfCosName);
 				// Only form XObjects are walked; image XObjects carry no drawing operators to
 				// inspect.
-				if(pdfCosStream != null && pdfCosStream.AllocateControl ("/Subtype", "") == "/Form"){
+				if(pdfCosStream != null && pdfCosStream.GetKeyValueAsString ("/Subtype", "") == "/Form"){
 					DiskAttribute pdfPageStructureAnalysis = new DiskAttribute();
 					// Parent is set for the nested parse so resource lookup can fall back to this
 					// context, then cleared so the stream is left as found.

@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.NetStandard
                             var otfFont = layout.FormatTemplate as OtfFont;
 
                             // Identity-H fonts get a ToUnicode map so text can be extracted.
-                            if (fontDictionary.AllocateControl("/Encoding", "") == "/Identity-H")
+                            if (fontDictionary.GetKeyValueAsString("/Encoding", "") == "/Identity-H")
                             {
                                 fontDictionary["/ToUnicode"] = otfFont.BuildToUnicodeStream();
                             }
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 Mivoza.Pdf.Core.PdfBlockStream fontData = otfFont.CreateSubset(cidSet);
                                 bool keepSubsetName = otfFont.AllowGrowth;
-                                string baseFont = fontDictionary.AllocateControl("/BaseFont", "");
+                                string baseFont = fontDictionary.GetKeyValueAsString("/BaseFont", "");
 
                                 // A subset prefix is six tag letters plus '+' after the leading
                                 // '/', so Substring(8) keeps only the real name: "/ABCDEF+Arial"
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (xObject != null)
                     {
-                        if (xObject.AllocateControl("/Subtype", "") == "/Form")
+                        if (xObject.GetKeyValueAsString("/Subtype", "") == "/Form")
                         {
                             var formResources = xObject[Mivoza.Pdf.Core.PdfNames.Resources] as PdfCosDictionary;
 

@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.NetStandard
                     // Only Form XObjects are descended into. ActiveForms.Add returns false for a
                     // form that is already being processed higher up, which stops self-referencing
                     // forms from recursing forever.
-                    if (XObject.AllocateControl(@"/Subtype", "") == @"/Form" && contextLocal.ActiveForms.Add(XObject))
+                    if (XObject.GetKeyValueAsString(@"/Subtype", "") == @"/Form" && contextLocal.ActiveForms.Add(XObject))
                     {
                         //Contains a 3x3 matrix to apply to all points in the Form XObject
                         PdfCosArray objMatrix = XObject[Mivoza.Pdf.Core.PdfNames.Matrix] as PdfCosArray;

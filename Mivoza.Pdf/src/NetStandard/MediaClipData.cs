@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.NetStandard
     {
       get
       {
-        return dictionary.AllocateControl("/N", "");
+        return dictionary.GetKeyValueAsString("/N", "");
       }
       set
       {
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard
     {
       get
       {
-        return dictionary.AllocateControl("/CT", "");
+        return dictionary.GetKeyValueAsString("/CT", "");
       }
       set
       {

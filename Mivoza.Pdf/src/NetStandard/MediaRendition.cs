@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
     {
       get
       {
-        return dictionary.AllocateControl("/N", "");
+        return dictionary.GetKeyValueAsString("/N", "");
       }
       set
       {
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.NetStandard
           PdfCosDictionary cosDictionary2 = cosDictionary1[Core.PdfNames.BE] as PdfCosDictionary;
           if (cosDictionary2 != null && cosDictionary2[Core.PdfNames.D] is PdfCosDictionary pdfCosDictionary)
           {
-            string durationType = pdfCosDictionary.AllocateControl("/S", "");
+            string durationType = pdfCosDictionary.GetKeyValueAsString("/S", "");
             if (durationType == "/T")
             {
               if (pdfCosDictionary[Core.PdfNames.T] is PdfCosDictionary cosDictionary3)

@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				string mimeType = this.fileStream.AllocateControl("/Subtype", "");
+				string mimeType = this.fileStream.GetKeyValueAsString("/Subtype", "");
 
 				// A stored subtype is a name such as "/text#2Fplain"; the leading slash is dropped
 				// before conversion, and an absent subtype yields an empty string.
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (dict != null)
 				{
-					string creationDate = dict.AllocateControl("/CreationDate", "");
+					string creationDate = dict.GetKeyValueAsString("/CreationDate", "");
 					if (creationDate != "")
 						result = ActionManager.SaveToolbar(creationDate);
 				}
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (dict != null)
 				{
-					string modDate = dict.AllocateControl("/ModDate", "");
+					string modDate = dict.GetKeyValueAsString("/ModDate", "");
 					if (modDate != "")
 					{
 						result = ActionManager.SaveToolbar(modDate);

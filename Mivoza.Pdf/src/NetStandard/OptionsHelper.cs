@@ -334,7 +334,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							break;
 						}
-						string subtype = pdfCosStream.AllocateControl("/Subtype", "");
+						string subtype = pdfCosStream.GetKeyValueAsString("/Subtype", "");
 						if (subtype == "/Image")
 						{
 							// Pixel data is decoded only when Uncheck is set. Otherwise an empty

@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
-			SourceFile = fdfDictionary.AllocateControl("/F", "");
+			SourceFile = fdfDictionary.GetKeyValueAsString("/F", "");
 
 			if (FilePath != "")
 				inputStream.Dispose();
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				PdfCosDictionary fieldObject = fieldsArray[i] as PdfCosDictionary;
 
-				string fieldName = fieldObject.AllocateControl("/T", "");
+				string fieldName = fieldObject.GetKeyValueAsString("/T", "");
 
 				if (name != "")
 				{

@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				// FontName is stored with its leading slash; the default "/" gives an empty name
 				// after Substring(1).
-				var fontName = DirectorySet.SaveToolbar(descriptor.AllocateControl(PdfNames.FontName, "/").Substring(1));
+				var fontName = DirectorySet.SaveToolbar(descriptor.GetKeyValueAsString(PdfNames.FontName, "/").Substring(1));
 				var bbox = descriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (bbox == null)
 				{

@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.NetStandard
                 int w = dict.GetKeyValueAsInt(PdfNames.W, 0);
                 int h = dict.GetKeyValueAsInt(PdfNames.H, 0);
                 int bpc = dict.GetKeyValueAsInt("/BPC", 0);
-                string cs = dict.AllocateControl("/CS", "/Mask");
+                string cs = dict.GetKeyValueAsString("/CS", "/Mask");
 
                 if (w > 0 && h > 0 && bpc != 0 && dict["/F"] == null && dict["/Filter"] == null)
                 {
@@ -485,7 +485,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (mcNameWork.Value == "/OC" && propsDict != null)
                 {
-                    string ocgName = propsDict.AllocateControl("/Name", string.Empty);
+                    string ocgName = propsDict.GetKeyValueAsString("/Name", string.Empty);
 
                     if (ocgName == this.generatorLength)
                     {

@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard {
                 PdfCosStream xobject = FindXObjectInResources(resources, objectName);
                 if (xobject != null)
                 {
-                    var typeName = xobject.AllocateControl("/Subtype", "");
+                    var typeName = xobject.GetKeyValueAsString("/Subtype", "");
                     if (typeName == "/Image")
                     {
                         RedactImage(graphicsState.Peek(), context as ConditionStack, xobject);
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.NetStandard {
                 // use. Everything else is written back with Flate.
                 if (img.IsImageMask || ((img.BitsPerComponent * img.ColorSpace.ColorComponentCount) == 1))
                 {
-                    var filterName = imageStream.AllocateControl("/Filter", "");
+                    var filterName = imageStream.GetKeyValueAsString("/Filter", "");
                     if (filterName.IndexOf("CCITT") != -1 || filterName.IndexOf("CCF") != -1)
                     {
                         CcittEncoder ccittEncoder = new CcittEncoder(img.Width, img.Height, img.ImageStream, true);

@@ -625,7 +625,7 @@ namespace Mivoza.Pdf.NetStandard
                 foreach (KeyValuePair<int, PdfCosStream> pending in pendingStreams)
                 {
                     PdfCosStream pendingStream = pending.Value;
-                    string subtype = pendingStream.AllocateControl("/Subtype", "");
+                    string subtype = pendingStream.GetKeyValueAsString("/Subtype", "");
                     PdfCosNumber pendingLength = null;
                     PdfCosIndirectReference pendingLengthReference = pendingStream[PdfNames.Length] as PdfCosIndirectReference;
                     if (pendingLengthReference != null)
@@ -1950,7 +1950,7 @@ namespace Mivoza.Pdf.NetStandard
 
         PdfCosDictionary FindPage(PdfCosDictionary node, int pageIndex, ref int pagesBefore)
         {
-            if (node.AllocateControl("/Type", "") == "/Page" || node[PdfNames.Kids] == null)
+            if (node.GetKeyValueAsString("/Type", "") == "/Page" || node[PdfNames.Kids] == null)
             {
                 if (pageIndex == pagesBefore)
                 {
@@ -2037,7 +2037,7 @@ namespace Mivoza.Pdf.NetStandard
                                     {
                                         current = current as PdfCosDictionaryContainer;
                                         valueType = PdfCosObjectType.Dictionary;
-                                        string objectType = (current as PdfCosDictionary).AllocateControl("/Type", "");
+                                        string objectType = (current as PdfCosDictionary).GetKeyValueAsString("/Type", "");
                                         if (objectType == "/Page" || objectType == "/Pages")
                                         {
                                             valueType = PdfCosObjectType.IndirectReference;
@@ -2067,7 +2067,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     if (current.Type == PdfCosObjectType.Cos)
                                     {
-                                        if ((current as PdfCosDictionary).AllocateControl("/Type", "") != "/Page")
+                                        if ((current as PdfCosDictionary).GetKeyValueAsString("/Type", "") != "/Page")
                                         {
                                             array[itemIndex] = current;
                                             itemType = PdfCosObjectType.Dictionary;
@@ -2241,7 +2241,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     throw new PdfInvalidDataException("Cannot parse dictionary.");
                 }
-                if (dictionary.AllocateControl("/Type", "") == "/XRef")
+                if (dictionary.GetKeyValueAsString("/Type", "") == "/XRef")
                 {
                     if (dictionary[PdfNames.Encrypt] != null)
                     {
@@ -2252,7 +2252,7 @@ namespace Mivoza.Pdf.NetStandard
                         id = dictionary[PdfNames.ID];
                     }
                 }
-                string subtype = dictionary.AllocateControl("/Subtype", "");
+                string subtype = dictionary.GetKeyValueAsString("/Subtype", "");
                 streamLength = dictionary.GetKeyValueAsInt("/Length", 0);
                 if (streamLength == 0 && ((dictionary[PdfNames.Length] is PdfCosIndirectReference) ||
                 subtype == "/Image"))

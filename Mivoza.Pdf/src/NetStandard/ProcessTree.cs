@@ -54,11 +54,11 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				// The Unicode name UF takes precedence over F; an empty string is returned only
 				// when both are absent.
-				string result = fileSpecDictionary.AllocateControl("/UF", null);
+				string result = fileSpecDictionary.GetKeyValueAsString("/UF", null);
 
 				if (result == null)
 				{
-					result = fileSpecDictionary.AllocateControl("/F", "");
+					result = fileSpecDictionary.GetKeyValueAsString("/F", "");
 				}
 
 				return result;
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return fileSpecDictionary.AllocateControl("/Desc", "");
+				return fileSpecDictionary.GetKeyValueAsString("/Desc", "");
 			}
 			set
 			{

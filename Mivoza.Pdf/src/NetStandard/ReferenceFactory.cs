@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				switch (this.variableToken.AllocateControl("/View", "/D"))
+				switch (this.variableToken.GetKeyValueAsString("/View", "/D"))
 				{
 					case "/T":
 						return PdfPortfolioDisplayMode.Tile;

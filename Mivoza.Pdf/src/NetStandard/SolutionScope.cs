@@ -26,8 +26,8 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static PdfCosDictionary ToggleToolbox(PdfCosDictionary variableToken)
 		{
-			string keyValueAsString = variableToken.AllocateControl("/Subtype", "");
-			string keyValueAsString2 = variableToken.AllocateControl("/FT", "");
+			string keyValueAsString = variableToken.GetKeyValueAsString("/Subtype", "");
+			string keyValueAsString2 = variableToken.GetKeyValueAsString("/FT", "");
 			PdfCosDictionaryContainer pdfCosDictionaryContainer = null;
 			PdfCosArray pdfCosArray = variableToken[PdfNames.Kids] as PdfCosArray;
 			if (pdfCosArray == null && keyValueAsString == "/Widget" && keyValueAsString2 == "")
@@ -78,10 +78,10 @@ namespace Mivoza.Pdf.NetStandard
 		internal static string BatchBuildMenu(PdfCosDictionary variableToken)
 		{
 			PdfCosDictionary pdfCosDictionary = variableToken[PdfNames.Parent] as PdfCosDictionary;
-			string text = variableToken.AllocateControl("/DA", "");
+			string text = variableToken.GetKeyValueAsString("/DA", "");
 			while (text == "" && pdfCosDictionary != null)
 			{
-				text = pdfCosDictionary.AllocateControl("/DA", "");
+				text = pdfCosDictionary.GetKeyValueAsString("/DA", "");
 				pdfCosDictionary = (pdfCosDictionary[PdfNames.Parent] as PdfCosDictionary);
 			}
 			return text;
@@ -183,24 +183,24 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			PdfCosDictionaryContainer pdfCosDictionaryContainer = new PdfCosDictionaryContainer(variableToken);
 			pdfCosDictionaryContainer[PdfNames.Parent] = null;
-			string text = variableToken.AllocateControl("/T", "");
-			string text2 = variableToken.AllocateControl("/FT", "");
+			string text = variableToken.GetKeyValueAsString("/T", "");
+			string text2 = variableToken.GetKeyValueAsString("/FT", "");
 			// /FT is checked both before and after the /T test, so an untitled ancestor can still
 			// supply the type before the walk stops.
 			for (PdfCosDictionary pdfCosDictionary = variableToken[PdfNames.Parent] as PdfCosDictionary; pdfCosDictionary != null; pdfCosDictionary = (pdfCosDictionary[PdfNames.Parent] as PdfCosDictionary))
 			{
 				if (text2 == "")
 				{
-					text2 = pdfCosDictionary.AllocateControl("/FT", "");
+					text2 = pdfCosDictionary.GetKeyValueAsString("/FT", "");
 				}
-				string text3 = pdfCosDictionary.AllocateControl("/T", "");
+				string text3 = pdfCosDictionary.GetKeyValueAsString("/T", "");
 				if (text3 == "")
 				{
 					break;
 				}
 				if (text2 == "")
 				{
-					text2 = pdfCosDictionary.AllocateControl("/FT", "");
+					text2 = pdfCosDictionary.GetKeyValueAsString("/FT", "");
 				}
 				text = ((text != "") ? (text3 + "." + text) : text3);
 				using (IEnumerator<string> enumerator = ((IEnumerable<string>)pdfCosDictionary.Keys).GetEnumerator())
@@ -267,8 +267,8 @@ namespace Mivoza.Pdf.NetStandard
 						PdfCosDictionary pdfCosDictionary2 = pdfCosArray[0] as PdfCosDictionary;
 						if (pdfCosDictionary2 != null)
 						{
-							string keyValueAsString = pdfCosDictionary2.AllocateControl("/Subtype", "");
-							string keyValueAsString2 = pdfCosDictionary2.AllocateControl("/T", "");
+							string keyValueAsString = pdfCosDictionary2.GetKeyValueAsString("/Subtype", "");
+							string keyValueAsString2 = pdfCosDictionary2.GetKeyValueAsString("/T", "");
 							if (keyValueAsString == "/Widget" && keyValueAsString2.Length == 0)
 							{
 								flag = false;
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static PdfCosDictionary SaveToolbar(PdfCosDictionary variableToken)
 		{
-			string[] array = variableToken.AllocateControl("/T", "").Split(new char[]
+			string[] array = variableToken.GetKeyValueAsString("/T", "").Split(new char[]
 			{
 				'.'
 			});
@@ -324,8 +324,8 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static PdfField JoinProcess(PdfCosDictionary variableToken, bool rootSession)
 		{
-			string keyValueAsString = variableToken.AllocateControl("/T", "");
-			string keyValueAsString2 = variableToken.AllocateControl("/FT", "");
+			string keyValueAsString = variableToken.GetKeyValueAsString("/T", "");
+			string keyValueAsString2 = variableToken.GetKeyValueAsString("/FT", "");
 			int num = variableToken.GetKeyValueAsInt("/Ff", 0);
 			PdfFieldType pdfFieldType = SolutionScope.NavigateMemory(keyValueAsString2, num);
 			if (pdfFieldType == PdfFieldType.Unknown && variableToken[PdfNames.Parent] != null)
@@ -333,8 +333,8 @@ namespace Mivoza.Pdf.NetStandard
 				PdfCosDictionary pdfCosDictionary = variableToken[PdfNames.Parent] as PdfCosDictionary;
 				if (pdfCosDictionary != null)
 				{
-					keyValueAsString = pdfCosDictionary.AllocateControl("/T", "");
-					string keyValueAsString3 = pdfCosDictionary.AllocateControl("/FT", "");
+					keyValueAsString = pdfCosDictionary.GetKeyValueAsString("/T", "");
+					string keyValueAsString3 = pdfCosDictionary.GetKeyValueAsString("/FT", "");
 					num = pdfCosDictionary.GetKeyValueAsInt("/Ff", 0);
 					pdfFieldType = SolutionScope.NavigateMemory(keyValueAsString3, num);
 				}

@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.NetStandard
         if (s != null)
         {
           PdfGraphicsState newGraphicsState = graphicsState.Peek();
-          string subType = s.AllocateControl("/Subtype", "");
+          string subType = s.GetKeyValueAsString("/Subtype", "");
           if (subType == "/Image")
           {
             PdfVisualImage image = null;

@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Portfolios
 
 				// /D names the startup file. It is matched against the name entries in the name
 				// array, which sit at even indexes, with item i/2 owning entry i.
-				var initialDocument = _collection.DisposeSymbol.AllocateControl("/D", "");
+				var initialDocument = _collection.DisposeSymbol.GetKeyValueAsString("/D", "");
 				if (initialDocument != "")
 				{
 					for (int i = 0; i < _items.NamesArray.Length; i += 2)
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Portfolios
 			get
 			{
 				var result = PdfVersion.Unknown;
-				var version = CloneDrive.HideOptions.AllocateControl("/Version", "");
+				var version = CloneDrive.HideOptions.GetKeyValueAsString("/Version", "");
 				switch (version)
 				{
 					case "/1.0":

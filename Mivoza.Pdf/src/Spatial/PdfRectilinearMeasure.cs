@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Spatial
 			get
 			{
 				// Returns null when /R is absent.
-				return cosMeasure.AllocateControl("/R", null);
+				return cosMeasure.GetKeyValueAsString("/R", null);
 			}
 			set
 			{

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-				return variableToken.AllocateControl("/Name", null);
+				return variableToken.GetKeyValueAsString("/Name", null);
 			}
 			set
 			{

@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Standards
             var openAction = catalog[PdfNames.OpenAction] as PdfCosDictionary;
             if (openAction != null)
             {
-                var actionType = openAction.AllocateControl("/S", "");
+                var actionType = openAction.GetKeyValueAsString("/S", "");
                 if (IsActionTypeNotAllowed(actionType))
                 {
                     errors.Add(new PdfAException(PdfAError.DocumentOpenActionTypeIsNotAllowed, "Document: The type of the document's open action is not allowed in a " + standardName + " document."));
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.Standards
                     var outputIntent = outputIntents[i] as PdfCosDictionary;
                     if (outputIntent != null)
                     {
-                        if (outputIntent.AllocateControl("/S", "") == "/GTS_PDFA1")
+                        if (outputIntent.GetKeyValueAsString("/S", "") == "/GTS_PDFA1")
                         {
                             var destOutputProfile = outputIntent[PdfNames.DestOutputProfile] as PdfCosStream;
                             if (destOutputProfile != null)
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Standards
                 for (var i = 0; i < annots.Length; i++)
                 {
                     var annot = annots[i] as PdfCosDictionary;
-                    var subtype = annot.AllocateControl("/Subtype", "");
+                    var subtype = annot.GetKeyValueAsString("/Subtype", "");
                     // Every annotation gets the general checks. Widgets also get the
                     // widget-specific checks, so one widget can report both an action error and a
                     // widget action error.
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.Standards
 
         void VerifyAnnotation(PdfCosDictionary annot, int pageIndex, int annotIndex, bool verifyTrueTypeFonts, PdfAFormat format, string standardName)
         {
-            var annotationType = annot.AllocateControl("/Subtype", "");
+            var annotationType = annot.GetKeyValueAsString("/Subtype", "");
             // Any subtype not in this list is rejected. This includes an annotation with no
             // /Subtype at all, which reads as an empty string.
             if (!(annotationType == "/Text" || annotationType == "/Link" ||
@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Standards
             var action = annot[PdfNames.A] as PdfCosDictionary;
             if (action != null)
             {
-                var actionType = action.AllocateControl("/S", "");
+                var actionType = action.GetKeyValueAsString("/S", "");
                 if (IsActionTypeNotAllowed(actionType))
                 {
                     errors.Add(new PdfAException(PdfAError.AnnotationActionTypeIsNotAllowed, "Page " + pageIndex.ToString() + " Annotation " + annotIndex.ToString() + ": Annotation action type \"" + actionType + "\" is not allowed in a " + standardName + " document."));
@@ -621,7 +621,7 @@ namespace Mivoza.Pdf.Standards
                     {
                         VerifyXObjectTransparency(xObject, location + " " + key, standardName);
                     }
-                    var subType = xObject.AllocateControl("/Subtype", "");
+                    var subType = xObject.GetKeyValueAsString("/Subtype", "");
                     if (subType == "/Image")
                     {
                         VerifyImage(xObject, location + " " + key, standardName);
@@ -650,13 +650,13 @@ namespace Mivoza.Pdf.Standards
         {
             // A missing /SMask counts as /None. Any other value, including a mask stream, is
             // rejected.
-            if (xObject.AllocateControl("/SMask", @"/None") != @"/None")
+            if (xObject.GetKeyValueAsString("/SMask", @"/None") != @"/None")
             {
                 errors.Add(new PdfAException(PdfAError.XObjectSoftMaskIsNotAllowed, location + " XObject Resource: XObject softmask is not allowed in a " + standardName + " document."));
             }
             var group = xObject[PdfNames.Group] as PdfCosDictionary;
             // Only groups whose /S is /Transparency are rejected. Other group types pass.
-            if (group != null && group.AllocateControl("/S", "") == @"/Transparency")
+            if (group != null && group.GetKeyValueAsString("/S", "") == @"/Transparency")
             {
                 errors.Add(new PdfAException(PdfAError.XObjectTransparencyGroupIsNotAllowed, location + " XObject Resource: XObject transparency group is not allowed in a " + standardName + " document."));
             }
@@ -679,7 +679,7 @@ namespace Mivoza.Pdf.Standards
 
             // A missing /Intent counts as /RelativeColorimetric. Only the four standard rendering
             // intents pass.
-            var intent = image.AllocateControl("/Intent", "/RelativeColorimetric");
+            var intent = image.GetKeyValueAsString("/Intent", "/RelativeColorimetric");
             if (intent != "/RelativeColorimetric" &&
                 intent != "/AbsoluteColorimetric" &&
                 intent != "/Perceptual" &&
@@ -747,7 +747,7 @@ namespace Mivoza.Pdf.Standards
             bool fontFile = fontDescriptor[PdfNames.FontFile] is PdfCosStream;
             bool fontFile2 = fontDescriptor[PdfNames.FontFile2] is PdfCosStream;
             bool fontFile3 = fontDescriptor[PdfNames.FontFile3] is PdfCosStream;
-            var fontType = font.AllocateControl("/Subtype", "");
+            var fontType = font.GetKeyValueAsString("/Subtype", "");
             // A Type1 font passes when it has either /FontFile or /FontFile3. TrueType and
             // CIDFontType2 fonts need /FontFile2, and CIDFontType0 fonts need /FontFile3.
             if (fontType == "/Type1" && !fontFile3 && !fontFile)
@@ -783,11 +783,11 @@ namespace Mivoza.Pdf.Standards
             }
             // A missing /TR2 counts as /Default, so only an explicit non-default transfer function
             // is rejected. Any /TR at all is rejected above.
-            if (egs.AllocateControl("/TR2", "/Default") != "/Default")
+            if (egs.GetKeyValueAsString("/TR2", "/Default") != "/Default")
             {
                 errors.Add(new PdfAException(PdfAError.ExtendedGraphicStateTR2KeyIsNotAllowed, location + " Extended Graphic State Resource: /TR2 key with a value other than \"Default\" is not allowed in an extended graphic state in a " + standardName + " document."));
             }
-            var ri = egs.AllocateControl("/RI", "/RelativeColorimetric");
+            var ri = egs.GetKeyValueAsString("/RI", "/RelativeColorimetric");
             if (ri != "/RelativeColorimetric" && ri != "/AbsoluteColorimetric" &&
                 ri != "/Perceptual" && ri != "/Saturation")
             {
@@ -797,11 +797,11 @@ namespace Mivoza.Pdf.Standards
             // accept them here.
             if (targetFormat == PdfAFormat.PdfA1b)
             {
-                if (egs.AllocateControl("/SMask", "/None") != "/None")
+                if (egs.GetKeyValueAsString("/SMask", "/None") != "/None")
                 {
                     errors.Add(new PdfAException(PdfAError.ExtendedGraphicStateSoftMaskIsNotAllowed, location + " Extended Graphic State Resource: Softmask is not allowed in an extended graphic state in a " + standardName + " document."));
                 }
-                var blendMode = egs.AllocateControl("/BM", @"/Normal");
+                var blendMode = egs.GetKeyValueAsString("/BM", @"/Normal");
                 if (blendMode != @"/Normal" && blendMode != @"/Compatible")
                 {
                     errors.Add(new PdfAException(PdfAError.ExtendedGraphicStateBlendModeIsNotAllowed, location + " Extended Graphic State Resource: Blend mode \"" + blendMode + "\" is not allowed in an extended graphic state in a " + standardName + " document."));

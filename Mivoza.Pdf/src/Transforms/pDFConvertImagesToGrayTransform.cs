@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Transforms
 						PdfCosStream image = xObject[disImageOper.ImageID] as PdfCosStream;
 						if (image != null)
 						{
-							string cs = image.AllocateControl("/ColorSpace", "");
+							string cs = image.GetKeyValueAsString("/ColorSpace", "");
 
 							// Images whose colour space is DeviceGray or reported as empty are
 							// left as they are.

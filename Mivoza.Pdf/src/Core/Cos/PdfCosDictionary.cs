@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <param name="key">The string key PdfCosName to be used for this operation, must begin with "/".</param>
 		/// <param name="defaultValue">Value returned if string cannot be returned from dictionary.</param>
 		/// <returns>String value or provided default value.</returns>
-		internal string AllocateControl(string key, string defaultValue)
+		internal string GetKeyValueAsString(string key, string defaultValue)
 		{
 			// Any value type is turned into text with ToString, so a number 5 gives "5" rather
 			// than the default.

@@ -880,7 +880,7 @@ namespace Mivoza.Pdf.Core.Security
 			out byte[] userKeyValue, out byte[] ownerKeyValue, out byte[] userEncryptionKey, out byte[] ownerEncryptionKey, out byte[] permsValue
 			)
 		{
-			var filter = encryptDictionary.AllocateControl(PdfNames.Filter, "");
+			var filter = encryptDictionary.GetKeyValueAsString(PdfNames.Filter, "");
 			if (filter != PdfNames.Standard)
 			{
 				throw new PdfEncryptionException("Unknown encryption filter.");
@@ -928,14 +928,14 @@ namespace Mivoza.Pdf.Core.Security
 			PdfStandardSecurityHandler shandler = null;
 			if ((v == 4 && r == 4) || (v == 5 && r == 6) || (v == 5 && r == 5)) // aes
 			{
-				string sm = encryptDictionary.AllocateControl(PdfNames.StmF, "");
+				string sm = encryptDictionary.GetKeyValueAsString(PdfNames.StmF, "");
 				PdfCosDictionary cf = encryptDictionary[PdfNames.CF] as PdfCosDictionary;
 				if (cf != null)
 				{
 					PdfCosDictionary sm2 = cf[sm] as PdfCosDictionary;
 					if (sm2 != null)
 					{
-						string name = sm2.AllocateControl(PdfNames.CFM, "");
+						string name = sm2.GetKeyValueAsString(PdfNames.CFM, "");
 						if (name == PdfNames.AESV2 || name == PdfNames.AESV3)
 						{
 							shandler = new PdfAesSecurityHandler();
