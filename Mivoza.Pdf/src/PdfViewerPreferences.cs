@@ -38,7 +38,7 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public bool DisplayDocumentTitle
 		{
-			get { return preferencesDictionary.ListPage("/DisplayDocTitle", false); }
+			get { return preferencesDictionary.GetKeyValueAsBool("/DisplayDocTitle", false); }
 			set { preferencesDictionary["/DisplayDocTitle"] = value ? PdfCosBoolean.True : PdfCosBoolean.False; }
 		}
 	}

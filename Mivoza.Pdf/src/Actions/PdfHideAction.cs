@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Actions
 			get
 			{
 				// When /H is missing the value is true, meaning hide.
-				return base.CosAction.ListPage("/H", true);
+				return base.CosAction.GetKeyValueAsBool("/H", true);
 			}
 			set
 			{

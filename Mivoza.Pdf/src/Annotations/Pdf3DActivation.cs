@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         // A missing /TB reads as true, so the toolbar shows unless it is turned off explicitly.
-        return this.DisconnectSelection.ListPage("/TB", true);
+        return this.DisconnectSelection.GetKeyValueAsBool("/TB", true);
       }
       set
       {
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        return this.DisconnectSelection.ListPage("/NP", true);
+        return this.DisconnectSelection.GetKeyValueAsBool("/NP", true);
       }
       set
       {

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         // A missing /EA reads as false.
-        return this.dictionary.ListPage("/EA", false);
+        return this.dictionary.GetKeyValueAsBool("/EA", false);
       }
       set
       {

@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         // A missing /IV reads as false.
-        return this.dictionary.ListPage("/IV", false);
+        return this.dictionary.GetKeyValueAsBool("/IV", false);
       }
       set
       {

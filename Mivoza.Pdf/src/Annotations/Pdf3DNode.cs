@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         // A missing /V reads as true.
-        return this.dictionary.ListPage("/V", true);
+        return this.dictionary.GetKeyValueAsBool("/V", true);
       }
       set
       {

@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return DisposeClient.ListPage("/Open", false);
+                return DisposeClient.GetKeyValueAsBool("/Open", false);
             }
             set
             {

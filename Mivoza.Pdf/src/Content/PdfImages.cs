@@ -316,14 +316,14 @@ namespace Mivoza.Pdf.Content
 
         if (_baseObject[PdfNames.ImageMask] != null)
         {
-          photometricInterpretation = (short)(_baseObject.ListPage("/ImageMask", false) ? 0 : 1);
+          photometricInterpretation = (short)(_baseObject.GetKeyValueAsBool("/ImageMask", false) ? 0 : 1);
         }
         else
         {
           PdfCosDictionary decodeParms = _baseObject[PdfNames.DecodeParms] as PdfCosDictionary;
           if (decodeParms != null)
           {
-            photometricInterpretation = (short)(decodeParms.ListPage("/BlackIs1", false) ? 0 : 1);
+            photometricInterpretation = (short)(decodeParms.GetKeyValueAsBool("/BlackIs1", false) ? 0 : 1);
           }
         }
 

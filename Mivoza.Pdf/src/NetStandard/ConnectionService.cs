@@ -23,8 +23,8 @@ namespace Mivoza.Pdf.NetStandard
             k = parms != null ? parms.GetKeyValueAsInt("/K", 0) : 0;
             columns = parms != null ? parms.GetKeyValueAsInt("/Columns", 1728) : 1728;
             rows = parms != null ? parms.GetKeyValueAsInt("/Rows", 0) : 0;
-            blackIs1 = parms != null && parms.ListPage("/BlackIs1", false);
-            byteAlign = parms != null && parms.ListPage("/EncodedByteAlign", false);
+            blackIs1 = parms != null && parms.GetKeyValueAsBool("/BlackIs1", false);
+            byteAlign = parms != null && parms.GetKeyValueAsBool("/EncodedByteAlign", false);
         }
 
         /// <summary>

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
         bool flag = false;
         // Reports false when the P or BE dictionary is missing.
         if (dictionary[Core.PdfNames.P] is PdfCosDictionary cosDictionary && cosDictionary[Core.PdfNames.BE] is PdfCosDictionary pdfCosDictionary)
-          flag = pdfCosDictionary.ListPage("/C", false);
+          flag = pdfCosDictionary.GetKeyValueAsBool("/C", false);
         return flag;
       }
       set

@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Standards
             if (acroForm != null)
             {
                 // A missing /NeedAppearances counts as false, which passes.
-                if (acroForm.ListPage("/NeedAppearances", false))
+                if (acroForm.GetKeyValueAsBool("/NeedAppearances", false))
                 {
                     errors.Add(new PdfAException(PdfAError.DocumentAcroFormNeedAppearancesKeyIsNotAllowed, "Document: The /NeedAppearances key in document's AcroForm cannot be set to true in a " + standardName + " document."));
                 }
@@ -672,7 +672,7 @@ namespace Mivoza.Pdf.Standards
             {
                 errors.Add(new PdfAException(PdfAError.ImageOPIKeyIsNotAllowed, location + " XObject Resource: /OPI key in image XObject is not allowed in a " + standardName + " document."));
             }
-            if (image.ListPage("/Interpolate", false))
+            if (image.GetKeyValueAsBool("/Interpolate", false))
             {
                 errors.Add(new PdfAException(PdfAError.ImageInterpolateKeyIsNotAllowed, location + " XObject Resource: /Interpolate key in image XObject is not allowed in a " + standardName + " document."));
             }

@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <param name="key">The string key PdfCosName to be used for this operation, must begin with "/".</param>
 		/// <param name="defaultValue">Value returned if boolean cannot be returned from dictionary.</param>
 		/// <returns>Boolean value or provided default value.</returns>
-		internal bool ListPage(string key, bool defaultValue)
+		internal bool GetKeyValueAsBool(string key, bool defaultValue)
 		{
 			PdfCosBoolean value = this[key] as PdfCosBoolean;
 

@@ -954,7 +954,7 @@ namespace Mivoza.Pdf.Core.Security
 				{
 					shandler = v == 5 ? (PdfStandardSecurityHandler)new PdfAesSecurityHandler() { UseEnhancedPasswordValidation = r == 6 } : new PdfRc4SecurityHandler();
 				}
-				shandler.EncryptMetadata = encryptDictionary.ListPage(PdfNames.EncryptMetadata, true);
+				shandler.EncryptMetadata = encryptDictionary.GetKeyValueAsBool(PdfNames.EncryptMetadata, true);
 			}
 			else
 			{
