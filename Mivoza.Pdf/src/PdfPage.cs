@@ -698,7 +698,7 @@ namespace Mivoza.Pdf
 				{
 					// Null removes /CropBox, so drawing space and Width/Height fall back to the
 					// media box.
-					this.ContentStreamContainer.ToggleServer("/CropBox");
+					this.ContentStreamContainer.RemoveKey("/CropBox");
 					m_cropBox = value;
 				}
 				else
@@ -730,7 +730,7 @@ namespace Mivoza.Pdf
 			{
 				if (value == null)
 				{
-					this.ContentStreamContainer.ToggleServer("/ArtBox");
+					this.ContentStreamContainer.RemoveKey("/ArtBox");
 					m_artBox = value;
 				}
 				else
@@ -751,7 +751,7 @@ namespace Mivoza.Pdf
 			{
 				if (value == null)
 				{
-					this.ContentStreamContainer.ToggleServer("/TrimBox");
+					this.ContentStreamContainer.RemoveKey("/TrimBox");
 					m_trimBox = value;
 				}
 				else
@@ -772,7 +772,7 @@ namespace Mivoza.Pdf
 			{
 				if (value == null)
 				{
-					this.ContentStreamContainer.ToggleServer("/BleedBox");
+					this.ContentStreamContainer.RemoveKey("/BleedBox");
 					m_bleedBox = value;
 				}
 				else

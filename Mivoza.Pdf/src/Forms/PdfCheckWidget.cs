@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Forms
                             // the dictionary.
                             PdfCosObject temp = n[exportName];
 
-                            n.ToggleServer(exportName);
+                            n.RemoveKey(exportName);
 
                             n["/" + exportValue] = temp;
                         }
@@ -594,12 +594,12 @@ namespace Mivoza.Pdf.Forms
                     {
                         // A null appearance removes the entry. An emptied subdictionary is removed
                         // as well, so no empty /N, /R or /D is left behind.
-                        state.ToggleServer(exportState);
+                        state.RemoveKey(exportState);
 
                         // The /AP dictionary itself is kept even when it becomes empty.
                         if (state.Count == 0)
                         {
-                            apDictionary.ToggleServer(aPState);
+                            apDictionary.RemoveKey(aPState);
                         }
                     }
                 }

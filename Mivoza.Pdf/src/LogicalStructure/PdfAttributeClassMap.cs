@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
             // Uses the same normalisation as CreateMapping, so a name removes the entry it
             // created.
-            cosDict.ToggleServer(name);
+            cosDict.RemoveKey(name);
         }
 
         /// <summary>

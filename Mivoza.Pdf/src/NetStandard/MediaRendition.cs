@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.NetStandard
           // Once the D entry is removed there is nothing left to fill, so the method returns
           // below.
           cosDictionary3 = null;
-          cosDictionary2.ToggleServer("/D");
+          cosDictionary2.RemoveKey("/D");
         }
         if (cosDictionary3 == null)
           return;

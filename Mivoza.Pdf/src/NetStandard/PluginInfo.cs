@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
             }
-            node.ToggleServer("/Visited");
+            node.RemoveKey("/Visited");
             node.SearchDeployment = false;
         }
 
@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.NetStandard
                 pages.Add(node);
                 pageObjectNumbers.Add((node as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
-            node.ToggleServer("/Visited");
+            node.RemoveKey("/Visited");
             node.SearchDeployment = false;
         }
 
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 pageObjectNumbers.Add((node as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
-            node.ToggleServer("/Visited");
+            node.RemoveKey("/Visited");
             node.SearchDeployment = false;
         }
 

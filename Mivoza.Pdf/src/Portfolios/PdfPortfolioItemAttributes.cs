@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Portfolios
         if (value != null)
           dictionary[attributeKey] = value;
         else
-          dictionary.ToggleServer(attributeKey);
+          dictionary.RemoveKey(attributeKey);
       }
     }
 

@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// Removed entry from dictionary.
 		/// </summary>
 		/// <param name="key">The string key PdfCosName to be used for this operation, must begin with "/".</param>
-		internal void ToggleServer(string key)
+		internal void RemoveKey(string key)
 		{
 			// Unlike the setter, this always checks the key and always marks the dictionary
 			// modified, even when nothing was removed.
