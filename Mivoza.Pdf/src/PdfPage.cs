@@ -492,11 +492,11 @@ namespace Mivoza.Pdf
 				if (m_annotations[i].Type == PdfAnnotationType.Popup)
 				{
 					PdfPopupAnnotation popup = m_annotations[i] as PdfPopupAnnotation;
-					if (popup.DisposeClient[PdfNames.Parent] != null)
+					if (popup.AnnotationDictionary[PdfNames.Parent] != null)
 					{
 						for (int j = 0; j < m_annotations.Count; j++)
 						{
-							if (popup.DisposeClient[PdfNames.Parent] == m_annotations[j].DisposeClient)
+							if (popup.AnnotationDictionary[PdfNames.Parent] == m_annotations[j].AnnotationDictionary)
 							{
 								popup.Parent = m_annotations[j];
 								break;
@@ -516,9 +516,9 @@ namespace Mivoza.Pdf
 			m_fields.ConnectRegistry = true;
 			for (int i = 0; i < m_annotations.Count; i++)
 			{
-				if (m_annotations[i].DisposeClient.GetKeyValueAsString("/Subtype", "") == "/Widget")
+				if (m_annotations[i].AnnotationDictionary.GetKeyValueAsString("/Subtype", "") == "/Widget")
 				{
-					PdfCosDictionary fieldDictionary = SolutionScope.UpdateActivator(m_annotations[i].DisposeClient);
+					PdfCosDictionary fieldDictionary = SolutionScope.UpdateActivator(m_annotations[i].AnnotationDictionary);
 					if (fieldDictionary != null)
 					{
 						// The field dictionary is given a link to the AcroForm before the field is

@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Actions
 				targetAnnotation = value;
 				if (targetAnnotation != null)
 				{
-					base.CosAction[PdfNames.TA] = targetAnnotation.DisposeClient;
+					base.CosAction[PdfNames.TA] = targetAnnotation.AnnotationDictionary;
 				}
 				else
 				{

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Annotations
     public Pdf3DAnnotation()
     {
       // A new annotation gets /Subtype /3D so that readers recognise it as a 3D annotation.
-      this.DisposeClient[Mivoza.Pdf.Core.PdfNames.Subtype] = (Mivoza.Pdf.Core.Cos.PdfCosObject) Mivoza.Pdf.Core.PdfNames._3D;
+      this.AnnotationDictionary[Mivoza.Pdf.Core.PdfNames.Subtype] = (Mivoza.Pdf.Core.Cos.PdfCosObject) Mivoza.Pdf.Core.PdfNames._3D;
       this.annotationType = PdfAnnotationType._3D;
     }
 
@@ -23,10 +23,10 @@ namespace Mivoza.Pdf.Annotations
     {
       // Wrappers are created only when the entry is a dictionary, so any other kind of value
       // leaves the property null.
-      Mivoza.Pdf.Core.Cos.PdfCosDictionary streamDictionary = this.DisposeClient[Mivoza.Pdf.Core.PdfNames._3DD] as Mivoza.Pdf.Core.Cos.PdfCosDictionary;
+      Mivoza.Pdf.Core.Cos.PdfCosDictionary streamDictionary = this.AnnotationDictionary[Mivoza.Pdf.Core.PdfNames._3DD] as Mivoza.Pdf.Core.Cos.PdfCosDictionary;
       if (streamDictionary != null)
         this.stream = new Pdf3DStream(streamDictionary);
-      Mivoza.Pdf.Core.Cos.PdfCosDictionary activationDictionary = this.DisposeClient[Mivoza.Pdf.Core.PdfNames._3DA] as Mivoza.Pdf.Core.Cos.PdfCosDictionary;
+      Mivoza.Pdf.Core.Cos.PdfCosDictionary activationDictionary = this.AnnotationDictionary[Mivoza.Pdf.Core.PdfNames._3DA] as Mivoza.Pdf.Core.Cos.PdfCosDictionary;
       if (activationDictionary != null)
         this.activation = new Pdf3DActivation(activationDictionary);
       this.annotationType = PdfAnnotationType._3D;
@@ -46,12 +46,12 @@ namespace Mivoza.Pdf.Annotations
         {
           // Stores the stream's own object, so later changes through the Pdf3DStream show up in
           // the annotation.
-          this.DisposeClient[Mivoza.Pdf.Core.PdfNames._3DD] = (Mivoza.Pdf.Core.Cos.PdfCosObject) this.stream.DisposeSymbol;
+          this.AnnotationDictionary[Mivoza.Pdf.Core.PdfNames._3DD] = (Mivoza.Pdf.Core.Cos.PdfCosObject) this.stream.DisposeSymbol;
         }
         else
         {
           // Setting null writes null into the /3DD entry.
-          this.DisposeClient[Mivoza.Pdf.Core.PdfNames._3DD] = (Mivoza.Pdf.Core.Cos.PdfCosObject) null;
+          this.AnnotationDictionary[Mivoza.Pdf.Core.PdfNames._3DD] = (Mivoza.Pdf.Core.Cos.PdfCosObject) null;
         }
       }
     }
@@ -70,11 +70,11 @@ namespace Mivoza.Pdf.Annotations
         {
           // Shares the activation's dictionary, so later edits to the activation still reach the
           // annotation.
-          this.DisposeClient[Mivoza.Pdf.Core.PdfNames._3DA] = (Mivoza.Pdf.Core.Cos.PdfCosObject) this.activation.DisconnectSelection;
+          this.AnnotationDictionary[Mivoza.Pdf.Core.PdfNames._3DA] = (Mivoza.Pdf.Core.Cos.PdfCosObject) this.activation.DisconnectSelection;
         }
         else
         {
-          this.DisposeClient[Mivoza.Pdf.Core.PdfNames._3DA] = (Mivoza.Pdf.Core.Cos.PdfCosObject) null;
+          this.AnnotationDictionary[Mivoza.Pdf.Core.PdfNames._3DA] = (Mivoza.Pdf.Core.Cos.PdfCosObject) null;
         }
       }
     }

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Annotations
       }
     }
 
-    internal PdfCosDictionary DisposeClient { get { return annotationDictionary; } set { annotationDictionary = value; } }
+    internal PdfCosDictionary AnnotationDictionary { get { return annotationDictionary; } set { annotationDictionary = value; } }
 
     public PdfCosDictionary CosDictionary
     {
@@ -250,11 +250,11 @@ namespace Mivoza.Pdf.Annotations
         popup = value;
         if (popup == null)
         {
-          DisposeClient[PdfNames.Popup] = null;
+          AnnotationDictionary[PdfNames.Popup] = null;
         }
         else
         {
-          DisposeClient[PdfNames.Popup] = popup.DisposeClient;
+          AnnotationDictionary[PdfNames.Popup] = popup.AnnotationDictionary;
           popup.FreeStore(this);
         }
       }

@@ -33,10 +33,10 @@ namespace Mivoza.Pdf.Annotations
         newItem.Page = jPage;
         // /P is set only when the dictionary is not already in /Annots. A loaded annotation that
         // is already in the array keeps its /Annots position.
-        if (pdfAnnots.IndexOf(newItem.DisposeClient) == -1)
+        if (pdfAnnots.IndexOf(newItem.AnnotationDictionary) == -1)
         {
-          pdfAnnots.Insert(index, newItem.DisposeClient);
-          newItem.DisposeClient[PdfNames.P] = jPage.ContentStreamContainer;
+          pdfAnnots.Insert(index, newItem.AnnotationDictionary);
+          newItem.AnnotationDictionary[PdfNames.P] = jPage.ContentStreamContainer;
         }
       }
     }
@@ -53,8 +53,8 @@ namespace Mivoza.Pdf.Annotations
         pdfAnnots = new PdfCosArray();
         jPage.ContentStreamContainer[PdfNames.Annots] = pdfAnnots;
       }
-      pdfAnnots[index] = newItem.DisposeClient;
-      newItem.DisposeClient[PdfNames.P] = jPage.ContentStreamContainer;
+      pdfAnnots[index] = newItem.AnnotationDictionary;
+      newItem.AnnotationDictionary[PdfNames.P] = jPage.ContentStreamContainer;
     }
 
     protected override void RemoveItem(int index)
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations
       // Only /P is cleared here; Page stays set, and the whole /Annots array is then dropped.
       for (int i = Count - 1; i >= 0; i--)
       {
-        this[i].DisposeClient[PdfNames.P] = null;
+        this[i].AnnotationDictionary[PdfNames.P] = null;
       }
       jPage.ContentStreamContainer[PdfNames.Annots] = null;
       base.ClearItems();

@@ -18,9 +18,9 @@ namespace Mivoza.Pdf.Annotations
     /// </summary>
     public PdfCircleAnnotation()
     {
-      this.DisposeClient[PdfNames.Subtype] = PdfNames.Circle;
-      this.DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[4] { 0, 0, 1, 1 });
-      this.DisposeClient[PdfNames.C] = new PdfCosArray(new double[3] { 1, 0, 0 });
+      this.AnnotationDictionary[PdfNames.Subtype] = PdfNames.Circle;
+      this.AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[4] { 0, 0, 1, 1 });
+      this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[3] { 1, 0, 0 });
       this.annotationType = PdfAnnotationType.Circle;
       // The appearance is built right away, so a new note displays as a red-bordered unfilled
       // ellipse without any further setter calls.
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         PdfColor color = null;
-        PdfCosArray colorArray = this.DisposeClient[PdfNames.IC] as PdfCosArray;
+        PdfCosArray colorArray = this.AnnotationDictionary[PdfNames.IC] as PdfCosArray;
         if (colorArray != null)
         {
           double[] components = colorArray.ToDoubleArray();
@@ -92,11 +92,11 @@ namespace Mivoza.Pdf.Annotations
             }
 
             double[] components = value.Uncheck;
-            this.DisposeClient[PdfNames.IC] = new PdfCosArray(components);
+            this.AnnotationDictionary[PdfNames.IC] = new PdfCosArray(components);
           }
           else
           {
-            this.DisposeClient[PdfNames.IC] = null;
+            this.AnnotationDictionary[PdfNames.IC] = null;
           }
 
           this.DeleteLine();
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         PdfColor color = null;
-        PdfCosArray colorArray = this.DisposeClient[PdfNames.C] as PdfCosArray;
+        PdfCosArray colorArray = this.AnnotationDictionary[PdfNames.C] as PdfCosArray;
         if (colorArray != null)
         {
           double[] components = colorArray.ToDoubleArray();
@@ -156,11 +156,11 @@ namespace Mivoza.Pdf.Annotations
           }
 
           double[] components = value.Uncheck;
-          this.DisposeClient[PdfNames.C] = new PdfCosArray(components);
+          this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
         }
         else
         {
-          this.DisposeClient[PdfNames.C] = null;
+          this.AnnotationDictionary[PdfNames.C] = null;
         }
 
         this.DeleteLine();
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         double width = 1;
-        PdfCosDictionary borderStyle = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
+        PdfCosDictionary borderStyle = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
         if (borderStyle != null)
         {
           // A missing border style or a missing width entry both read as 1 point, which is the
@@ -198,11 +198,11 @@ namespace Mivoza.Pdf.Annotations
         // An unchanged width leaves the dictionary alone and skips the rebuild.
         if (value != this.BorderWidth)
         {
-          PdfCosDictionary borderStyle = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
+          PdfCosDictionary borderStyle = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
           if (borderStyle == null)
           {
             borderStyle = new PdfCosDictionary();
-            this.DisposeClient[PdfNames.BS] = borderStyle;
+            this.AnnotationDictionary[PdfNames.BS] = borderStyle;
             borderStyle[PdfNames.S] = PdfNames.S;
           }
 
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Annotations
       PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
       appearanceDictionary[PdfNames.N] = stream;
       // Each rebuild replaces the whole appearance dictionary and keeps only a normal appearance.
-      this.DisposeClient[PdfNames.AP] = appearanceDictionary;
+      this.AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
       this.appearance = new PdfAnnotationAppearance(stream);
     }
   }

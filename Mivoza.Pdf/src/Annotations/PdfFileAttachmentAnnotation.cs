@@ -18,9 +18,9 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public PdfFileAttachmentAnnotation()
 		{
-			DisposeClient[PdfNames.Subtype] = new PdfCosName("/FileAttachment");
-			DisposeClient[PdfNames.Name] = new PdfCosName("/PushPin");
-			DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
+			AnnotationDictionary[PdfNames.Subtype] = new PdfCosName("/FileAttachment");
+			AnnotationDictionary[PdfNames.Name] = new PdfCosName("/PushPin");
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
 			annotationType = PdfAnnotationType.FileAttachment;
 		}
 
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
 			set
 			{
 				fileAttachment = value;
-				DisposeClient[PdfNames.FS] = value != null ? value.FileSpecification.BatchBuildMenu : null;
+				AnnotationDictionary[PdfNames.FS] = value != null ? value.FileSpecification.BatchBuildMenu : null;
 			}
 		}
 

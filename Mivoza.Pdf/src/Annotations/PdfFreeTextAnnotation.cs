@@ -32,8 +32,8 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// DA is seeded before Font is set, and the Font setter then rewrites it from the font
 			// and TextColor.
-			this.DisposeClient[PdfNames.Subtype] = PdfNames.FreeText;
-			this.DisposeClient[PdfNames.DA] = new PdfCosString("/Courier 12 Tf 0 0 0 rg");
+			this.AnnotationDictionary[PdfNames.Subtype] = PdfNames.FreeText;
+			this.AnnotationDictionary[PdfNames.DA] = new PdfCosString("/Courier 12 Tf 0 0 0 rg");
 			this.BorderColor = new PdfRgbColor(0, 0, 0);
 			this.BorderWidth = 1;
 			this.Font = new PdfStandardFont(PdfStandardFontFace.Courier, 12d);
@@ -72,11 +72,11 @@ namespace Mivoza.Pdf.Annotations
 				{
 					if (value != null)
 					{
-						this.DisposeClient[PdfNames.Contents] = new PdfCosString(value);
+						this.AnnotationDictionary[PdfNames.Contents] = new PdfCosString(value);
 					}
 					else
 					{
-						this.DisposeClient[PdfNames.Contents] = null;
+						this.AnnotationDictionary[PdfNames.Contents] = null;
 					}
 
 					this.DeleteLine();
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				PdfCosArray canvasOperation = this.DisposeClient[PdfNames.C] as PdfCosArray;
+				PdfCosArray canvasOperation = this.AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (canvasOperation != null)
 				{
 					double[] values = canvasOperation.ToDoubleArray();
@@ -146,11 +146,11 @@ namespace Mivoza.Pdf.Annotations
 					}
 
 					double[] values = value.Uncheck;
-					this.DisposeClient[PdfNames.C] = new PdfCosArray(values);
+					this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(values);
 				}
 				else
 				{
-					this.DisposeClient[PdfNames.C] = null;
+					this.AnnotationDictionary[PdfNames.C] = null;
 				}
 
 				this.DeleteLine();
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				PdfCosDictionary canvasObject = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary canvasObject = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (canvasObject != null)
 				{
 					PdfCosArray values3 = canvasObject[PdfNames.BC] as PdfCosArray;
@@ -194,11 +194,11 @@ namespace Mivoza.Pdf.Annotations
 
 			set
 			{
-				PdfCosDictionary dictionary = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary dictionary = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (dictionary == null)
 				{
 					dictionary = new PdfCosDictionary();
-					this.DisposeClient[PdfNames.BS] = dictionary;
+					this.AnnotationDictionary[PdfNames.BS] = dictionary;
 					// A newly created BS dictionary gets an S entry before any width or colour is
 					// set.
 					dictionary[PdfNames.S] = PdfNames.S;
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Annotations
 				// When BS or its W entry is missing, the width reads as 1, the same as the
 				// default.
 				double width = 1;
-				PdfCosDictionary dictionary = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary dictionary = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (dictionary != null)
 				{
 					width = dictionary.GetKeyValueAsNumber("/W", 1.0d);
@@ -261,11 +261,11 @@ namespace Mivoza.Pdf.Annotations
 				// Setting the current width again does not write to BS or redraw the appearance.
 				if (value != this.BorderWidth)
 				{
-					PdfCosDictionary dictionary = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
+					PdfCosDictionary dictionary = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 					if (dictionary == null)
 					{
 						dictionary = new PdfCosDictionary();
-						this.DisposeClient[PdfNames.BS] = dictionary;
+						this.AnnotationDictionary[PdfNames.BS] = dictionary;
 						dictionary[PdfNames.S] = PdfNames.S;
 					}
 
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				string operations = SolutionScope.BatchBuildMenu(this.DisposeClient);
+				string operations = SolutionScope.BatchBuildMenu(this.AnnotationDictionary);
 				if (operations != string.Empty)
 				{
 					string[] items = operations.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -448,7 +448,7 @@ namespace Mivoza.Pdf.Annotations
 
 			string fontResourceName = string.Empty;
 			double fontSize = 0;
-			string operations = SolutionScope.BatchBuildMenu(this.DisposeClient);
+			string operations = SolutionScope.BatchBuildMenu(this.AnnotationDictionary);
 			if (operations != string.Empty)
 			{
 				// The tokens are split on '/' as well, so the resource name is stored without its
@@ -473,7 +473,7 @@ namespace Mivoza.Pdf.Annotations
 			// dictionary, that value is null.
 			if (fontResourceName != string.Empty)
 			{
-				PdfCosDictionary dictionary = SolutionScope.ConnectRegistry(this.DisposeClient, fontResourceName);
+				PdfCosDictionary dictionary = SolutionScope.ConnectRegistry(this.AnnotationDictionary, fontResourceName);
 				if (dictionary != null)
 				{
 					this.textFont = PdfFont.FreeDevice(dictionary);
@@ -493,15 +493,15 @@ namespace Mivoza.Pdf.Annotations
 		private void UpdateDefaultAppearance(PdfFont font, PdfColor color)
 		{
 			string resource = this.FormatDefaultAppearance(font, color);
-			this.DisposeClient[PdfNames.DA] = new PdfCosString(resource);
+			this.AnnotationDictionary[PdfNames.DA] = new PdfCosString(resource);
 
 			if (font != null)
 			{
-				PdfCosDictionary dictionary = this.DisposeClient[PdfNames.DR] as PdfCosDictionary;
+				PdfCosDictionary dictionary = this.AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
 				if (dictionary == null)
 				{
 					dictionary = new PdfCosDictionary();
-					this.DisposeClient[PdfNames.DR] = dictionary;
+					this.AnnotationDictionary[PdfNames.DR] = dictionary;
 				}
 
 				PdfCosDictionary dictionary1 = new PdfCosDictionary();
@@ -646,11 +646,11 @@ namespace Mivoza.Pdf.Annotations
 			}
 
 			// resource
-			PdfCosDictionary productionCode = this.DisposeClient[PdfNames.DR] as PdfCosDictionary;
+			PdfCosDictionary productionCode = this.AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
 			if (productionCode == null)
 			{
 				productionCode = new PdfCosDictionary();
-				this.DisposeClient[PdfNames.DR] = productionCode;
+				this.AnnotationDictionary[PdfNames.DR] = productionCode;
 			}
 
 			PdfCosDictionary fonts = new PdfCosDictionary();
@@ -663,7 +663,7 @@ namespace Mivoza.Pdf.Annotations
 			// DA is built from Font, but the text is drawn with the possibly different eventData.
 			// So DA can name a different font resource than the one drawn.
 			string da = this.FormatDefaultAppearance(this.Font, this.TextColor);
-			this.DisposeClient[PdfNames.DA] = new PdfCosString(da);
+			this.AnnotationDictionary[PdfNames.DA] = new PdfCosString(da);
 
 			string contents = this.Contents ?? string.Empty;
 			

@@ -13,10 +13,10 @@ namespace Mivoza.Pdf.Annotations
 	{
 		public PdfInkAnnotation()
 		{
-			DisposeClient[PdfNames.Subtype] = PdfNames.Ink;
-			DisposeClient[PdfNames.InkList] = new PdfCosArray();
-			DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-			DisposeClient[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Ink;
+			AnnotationDictionary[PdfNames.InkList] = new PdfCosArray();
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
 			annotationType = PdfAnnotationType.Ink;
 		}
 
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfPoint[][] points = null;
 
-				PdfCosArray inkList = DisposeClient[PdfNames.InkList] as PdfCosArray;
+				PdfCosArray inkList = AnnotationDictionary[PdfNames.InkList] as PdfCosArray;
 				if (inkList != null)
 				{
 					if (inkList.Length > 0)
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (value == null)
 				{
-					DisposeClient[PdfNames.InkList] = null;
+					AnnotationDictionary[PdfNames.InkList] = null;
 					DeleteLine();
 				}
 				else
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Annotations
 					double maxY = -999999;
 					bool somePointsAreSet = false;
 					PdfCosArray masterCos = new PdfCosArray();
-					DisposeClient[PdfNames.InkList] = masterCos;
+					AnnotationDictionary[PdfNames.InkList] = masterCos;
 
 					for (int i = 0; i < value.Length; i++)
 					{
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Annotations
 						// The rectangle is padded by 25 units on every side so the stroke width
 						// and round caps stay inside it; for example points spanning x 100..200
 						// give a Rect from 75 to 225.
-						DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { minX - 25, minY - 25, maxX + 25, maxY + 25 });
+						AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { minX - 25, minY - 25, maxX + 25, maxY + 25 });
 					}
 
 					// The appearance stream is rebuilt after every change that affects rendering,
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfColor color = null;
 
-				PdfCosArray array = DisposeClient[PdfNames.C] as PdfCosArray;
+				PdfCosArray array = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (array != null)
 				{
 					double[] values = array.ToDoubleArray();
@@ -205,11 +205,11 @@ namespace Mivoza.Pdf.Annotations
 					}
 
 					double[] values = value.Uncheck;
-					DisposeClient[PdfNames.C] = new PdfCosArray(values);
+					AnnotationDictionary[PdfNames.C] = new PdfCosArray(values);
 				}
 				else
 				{
-					DisposeClient[PdfNames.C] = null;
+					AnnotationDictionary[PdfNames.C] = null;
 				}
 
 				DeleteLine();
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				double width = 1;
 
-				PdfCosDictionary borderStyle = DisposeClient[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (borderStyle != null)
 				{
 					width = borderStyle.GetKeyValueAsNumber("/W", 1);
@@ -244,11 +244,11 @@ namespace Mivoza.Pdf.Annotations
 				// Writing is skipped when the width is unchanged, avoiding an appearance rebuild.
 				if (value != InkWidth)
 				{
-					PdfCosDictionary borderStyle = DisposeClient[PdfNames.BS] as PdfCosDictionary;
+					PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 					if (borderStyle == null)
 					{
 						borderStyle = new PdfCosDictionary();
-						DisposeClient[PdfNames.BS] = borderStyle;
+						AnnotationDictionary[PdfNames.BS] = borderStyle;
 						// A newly created border style is given a style entry along with the
 						// width.
 						borderStyle[PdfNames.S] = PdfNames.S;
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Annotations
 			double maxY = -999999;
 			bool somePointsAreSet = false;
 
-			PdfCosArray masterCos = DisposeClient[PdfNames.InkList] as PdfCosArray;
+			PdfCosArray masterCos = AnnotationDictionary[PdfNames.InkList] as PdfCosArray;
 			if (masterCos != null && masterCos.Length > 0)
 			{
 				for (int i = 0; i < masterCos.Length; i++)
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Annotations
 			PdfStandardRectangle rect = ToggleServer;
 			if (somePointsAreSet && (rect.IsPointInRectangle(minX, minY) == false || rect.IsPointInRectangle(maxX, maxY) == false))
 			{
-				DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { minX - 25, minY - 25, maxX + 25, maxY + 25 });
+				AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { minX - 25, minY - 25, maxX + 25, maxY + 25 });
 			}
 		}
 
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Annotations
 				// Round joins and caps give the freehand lines smooth corners and ends.
 				PathQueue.DisconnectSelection(streamCos.InternalStream, "1 j 1 J\n");
 
-				PdfCosArray masterCos = DisposeClient[PdfNames.InkList] as PdfCosArray;
+				PdfCosArray masterCos = AnnotationDictionary[PdfNames.InkList] as PdfCosArray;
 				if (masterCos != null)
 				{
 					for (int i = 0; i < masterCos.Length; i++)
@@ -466,7 +466,7 @@ namespace Mivoza.Pdf.Annotations
 			PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
 			appearanceDictionary[PdfNames.N] = streamCos;
 
-			DisposeClient[PdfNames.AP] = appearanceDictionary;
+			AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
 			appearance = new PdfAnnotationAppearance(streamCos);
 		}
 	}

@@ -20,10 +20,10 @@ namespace Mivoza.Pdf.Annotations
         {
             // The defaults are a red RGB line from (0,0) to (1,1) inside a 1×1 Rect. They ensure
             // DeleteLine has coordinates and a colour to draw the first appearance.
-            this.DisposeClient[PdfNames.Subtype] = PdfNames.Line;
-            this.DisposeClient[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
-            this.DisposeClient[PdfNames.Rect] =  new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            this.DisposeClient[PdfNames.L] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            this.AnnotationDictionary[PdfNames.Subtype] = PdfNames.Line;
+            this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+            this.AnnotationDictionary[PdfNames.Rect] =  new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            this.AnnotationDictionary[PdfNames.L] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
             this.annotationType = PdfAnnotationType.Line;
             DeleteLine();
         }
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfColor color = null;
 
-                PdfCosArray cosArray = this.DisposeClient[PdfNames.IC] as PdfCosArray;
+                PdfCosArray cosArray = this.AnnotationDictionary[PdfNames.IC] as PdfCosArray;
 
                 if (cosArray != null)
                 {
@@ -91,11 +91,11 @@ namespace Mivoza.Pdf.Annotations
 
                         double[] values = value.Uncheck;
 
-                        this.DisposeClient[PdfNames.IC] = new PdfCosArray(values);
+                        this.AnnotationDictionary[PdfNames.IC] = new PdfCosArray(values);
                     }
                     else
                     {
-                        this.DisposeClient[PdfNames.IC] = null;
+                        this.AnnotationDictionary[PdfNames.IC] = null;
                     }
 
                     DeleteLine();
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfColor color = null;
 
-                PdfCosArray cosArray = this.DisposeClient[PdfNames.C] as PdfCosArray;
+                PdfCosArray cosArray = this.AnnotationDictionary[PdfNames.C] as PdfCosArray;
 
                 if (cosArray != null)
                 {
@@ -151,11 +151,11 @@ namespace Mivoza.Pdf.Annotations
 
                     double[] values = value.Uncheck;
 
-                    this.DisposeClient[PdfNames.C] = new PdfCosArray(values);
+                    this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(values);
                 }
                 else
                 {
-                    this.DisposeClient[PdfNames.C] = null;
+                    this.AnnotationDictionary[PdfNames.C] = null;
                 }
 
                 DeleteLine();
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 double width = 1;
 
-                PdfCosDictionary borderStyleDictionary = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary borderStyleDictionary = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 
                 if (borderStyleDictionary != null)
                 {
@@ -189,12 +189,12 @@ namespace Mivoza.Pdf.Annotations
 
                 if (value != this.LineWidth)
                 {
-                    PdfCosDictionary borderStyleDictionary = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary borderStyleDictionary = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 
                     if (borderStyleDictionary == null)
                     {
                         borderStyleDictionary = new PdfCosDictionary();
-                        this.DisposeClient[PdfNames.BS] = borderStyleDictionary;
+                        this.AnnotationDictionary[PdfNames.BS] = borderStyleDictionary;
                         // A new border style dictionary is created with style S, so the width
                         // applies to a solid border.
                         borderStyleDictionary[PdfNames.S] = PdfNames.S; //solid border
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Annotations
 
                     borderStyleDictionary[PdfNames.W] = new PdfCosNumber(value);
 
-                    PdfCosArray lineCoordinates = this.DisposeClient[PdfNames.L] as PdfCosArray;
+                    PdfCosArray lineCoordinates = this.AnnotationDictionary[PdfNames.L] as PdfCosArray;
 
                     if (lineCoordinates != null)
                     {
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Annotations
                             // The Rect is padded by 5 × LineWidth on each side so the end symbols
                             // fit inside it. Their size is at most 5 × LineWidth. Example: a line
                             // from (10,10) to (50,20) with width 2 gives [0, 0, 60, 30].
-                            this.DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { Math.Min(x1, x2) - 5*lineWidth, Math.Min(y1, y2) - 5*lineWidth, Math.Max(x1, x2) + 5*lineWidth, Math.Max(y1, y2) + 5*lineWidth });
+                            this.AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { Math.Min(x1, x2) - 5*lineWidth, Math.Min(y1, y2) - 5*lineWidth, Math.Max(x1, x2) + 5*lineWidth, Math.Max(y1, y2) + 5*lineWidth });
                         }
                     }
 
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfLineEndSymbol lineEndType = PdfLineEndSymbol.None;
 
-                PdfCosArray lineEndArray = this.DisposeClient.GetKeyValueAsArray("/LE", null);
+                PdfCosArray lineEndArray = this.AnnotationDictionary.GetKeyValueAsArray("/LE", null);
 
                 if (lineEndArray != null)
                 {
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 if (value != this.StartLineSymbol)
                 {
-                    PdfCosArray lineEndArray = this.DisposeClient[PdfNames.LE] as PdfCosArray;
+                    PdfCosArray lineEndArray = this.AnnotationDictionary[PdfNames.LE] as PdfCosArray;
 
                     // /LE must always hold two entries (start, end). Both are created as /None so
                     // the other end keeps its meaning.
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.Annotations
                         lineEndArray = new PdfCosArray();
                         lineEndArray.Add(new PdfCosName("/None"));
                         lineEndArray.Add(new PdfCosName("/None"));
-                        this.DisposeClient[PdfNames.LE] = lineEndArray;
+                        this.AnnotationDictionary[PdfNames.LE] = lineEndArray;
                     }
 
                     // The enum member name becomes the PDF name, so the enum names must match the
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfLineEndSymbol lineEndType = PdfLineEndSymbol.None;
 
-                PdfCosArray lineEndArray = this.DisposeClient.GetKeyValueAsArray("/LE", null);
+                PdfCosArray lineEndArray = this.AnnotationDictionary.GetKeyValueAsArray("/LE", null);
 
                 if (lineEndArray != null)
                 {
@@ -327,14 +327,14 @@ namespace Mivoza.Pdf.Annotations
             {
                 if (value != this.EndLineSymbol)
                 {
-                    PdfCosArray lineEndArray = this.DisposeClient[PdfNames.LE] as PdfCosArray;
+                    PdfCosArray lineEndArray = this.AnnotationDictionary[PdfNames.LE] as PdfCosArray;
 
                     if (lineEndArray == null)
                     {
                         lineEndArray = new PdfCosArray();
                         lineEndArray.Add(new PdfCosName("/None"));
                         lineEndArray.Add(new PdfCosName("/None"));
-                        this.DisposeClient[PdfNames.LE] = lineEndArray;
+                        this.AnnotationDictionary[PdfNames.LE] = lineEndArray;
                     }
 
                     lineEndArray[1] = new PdfCosName("/" + value.ToString());
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfPoint point = null;
 
-                PdfCosArray lineCoordinates = this.DisposeClient[PdfNames.L] as PdfCosArray;
+                PdfCosArray lineCoordinates = this.AnnotationDictionary[PdfNames.L] as PdfCosArray;
 
                 if (lineCoordinates != null)
                 {
@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.Annotations
                     throw new ArgumentNullException("StartPoint");
                 }
 
-                PdfCosArray lineCoordinates = this.DisposeClient[PdfNames.L] as PdfCosArray;
+                PdfCosArray lineCoordinates = this.AnnotationDictionary[PdfNames.L] as PdfCosArray;
 
                 // A missing or malformed /L is reset to (0,0)-(1,1) before one of its ends is
                 // overwritten.
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Annotations
                     lineCoordinates.Add(new PdfCosNumber(0));
                     lineCoordinates.Add(new PdfCosNumber(1));
                     lineCoordinates.Add(new PdfCosNumber(1));
-                    this.DisposeClient[PdfNames.L] = lineCoordinates;
+                    this.AnnotationDictionary[PdfNames.L] = lineCoordinates;
                 }
 
                 // The value is converted back to stored page coordinates before it is written into
@@ -431,7 +431,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // This uses the same 5 × LineWidth padding as the LineWidth setter, so the Rect
                 // always encloses the line and its end symbols.
-                this.DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { Math.Min(value.X, x2) - 5*lineWidth, Math.Min(value.Y, y2) - 5*lineWidth, Math.Max(value.X, x2) + 5*lineWidth, Math.Max(value.Y, y2) + 5*lineWidth });
+                this.AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { Math.Min(value.X, x2) - 5*lineWidth, Math.Min(value.Y, y2) - 5*lineWidth, Math.Max(value.X, x2) + 5*lineWidth, Math.Max(value.Y, y2) + 5*lineWidth });
 
                 this.DeleteLine();
             }
@@ -446,7 +446,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfPoint point = null;
 
-                PdfCosArray lineCoordinates = this.DisposeClient[PdfNames.L] as PdfCosArray;
+                PdfCosArray lineCoordinates = this.AnnotationDictionary[PdfNames.L] as PdfCosArray;
 
                 if (lineCoordinates != null)
                 {
@@ -477,7 +477,7 @@ namespace Mivoza.Pdf.Annotations
                     throw new ArgumentNullException("EndPoint");
                 }
 
-                PdfCosArray lineCoordinates = this.DisposeClient[PdfNames.L] as PdfCosArray;
+                PdfCosArray lineCoordinates = this.AnnotationDictionary[PdfNames.L] as PdfCosArray;
 
                 if ((lineCoordinates == null) || (lineCoordinates.Length != 4))
                 {
@@ -486,7 +486,7 @@ namespace Mivoza.Pdf.Annotations
                     lineCoordinates.Add(new PdfCosNumber(0));
                     lineCoordinates.Add(new PdfCosNumber(1));
                     lineCoordinates.Add(new PdfCosNumber(1));
-                    this.DisposeClient[PdfNames.L] = lineCoordinates;
+                    this.AnnotationDictionary[PdfNames.L] = lineCoordinates;
                 }
 
                 value = GroupFactory.DisconnectSelection(value, this.Page);
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.Annotations
                 double y1 = lineCoordinates.GetElementAsNumber(1);
                 double lineWidth = this.LineWidth;
 
-                this.DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { Math.Min(value.X, x1) - 5 * lineWidth, Math.Min(value.Y, y1) - 5 * lineWidth, Math.Max(value.X, x1) + 5 * lineWidth, Math.Max(value.Y, y1) + 5 * lineWidth });
+                this.AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { Math.Min(value.X, x1) - 5 * lineWidth, Math.Min(value.Y, y1) - 5 * lineWidth, Math.Max(value.X, x1) + 5 * lineWidth, Math.Max(value.Y, y1) + 5 * lineWidth });
 
                 this.DeleteLine();
             }
@@ -614,7 +614,7 @@ namespace Mivoza.Pdf.Annotations
             }
 
             // Draw line path.
-            PdfCosArray lineCoordinates = this.DisposeClient[PdfNames.L] as PdfCosArray;
+            PdfCosArray lineCoordinates = this.AnnotationDictionary[PdfNames.L] as PdfCosArray;
 
             if (lineCoordinates != null)
             {
@@ -646,7 +646,7 @@ namespace Mivoza.Pdf.Annotations
             PdfCosDictionary appearances = new PdfCosDictionary();
 
             appearances[PdfNames.N] = lineAppearanceStream;
-            this.DisposeClient[PdfNames.AP] = appearances;
+            this.AnnotationDictionary[PdfNames.AP] = appearances;
 
             this.appearance = new PdfAnnotationAppearance(lineAppearanceStream);
         }

@@ -24,9 +24,9 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public PdfLinkAnnotation()
 		{
-			DisposeClient[PdfNames.Subtype] = PdfNames.Link;
-			DisposeClient[PdfNames.H] = PdfNames.I;
-			DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Link;
+			AnnotationDictionary[PdfNames.H] = PdfNames.I;
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 			annotationType = PdfAnnotationType.Link;
 		}
 
@@ -38,12 +38,12 @@ namespace Mivoza.Pdf.Annotations
 		internal PdfLinkAnnotation(PdfCosDictionary variableToken)
 			: base(variableToken)
 		{
-			PdfCosDictionary CosActionDictionary = DisposeClient[PdfNames.A] as PdfCosDictionary;
+			PdfCosDictionary CosActionDictionary = AnnotationDictionary[PdfNames.A] as PdfCosDictionary;
 			if (CosActionDictionary != null)
 			{
 				action = PdfAction.CreateAction(CosActionDictionary);
 			}
-			PdfCosArray CosDestArray = DisposeClient[PdfNames.Dest] as PdfCosArray;
+			PdfCosArray CosDestArray = AnnotationDictionary[PdfNames.Dest] as PdfCosArray;
 			if (CosDestArray != null)
 			{
 				// An explicit destination array starting with a number refers to a page by index;
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// A destination given as a string or a name is a named destination. Any other
 				// /Dest type leaves the destination null.
-				PdfCosString cosString = DisposeClient[PdfNames.Dest] as PdfCosString;
+				PdfCosString cosString = AnnotationDictionary[PdfNames.Dest] as PdfCosString;
 				if (cosString != null)
 				{
 					destination = new PdfNamedDestination();
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					PdfCosName cosName = DisposeClient[PdfNames.Dest] as PdfCosName;
+					PdfCosName cosName = AnnotationDictionary[PdfNames.Dest] as PdfCosName;
 					if (cosName != null)
 					{
 						destination = new PdfNamedDestination();
@@ -98,13 +98,13 @@ namespace Mivoza.Pdf.Annotations
 					action = value;
 					if (action != null)
 					{
-						DisposeClient[PdfNames.A] = action.CosAction;
-						DisposeClient[PdfNames.Dest] = null;
+						AnnotationDictionary[PdfNames.A] = action.CosAction;
+						AnnotationDictionary[PdfNames.Dest] = null;
 						destination = null;
 					}
 					else
 					{
-						DisposeClient[PdfNames.A] = null;
+						AnnotationDictionary[PdfNames.A] = null;
 					}
 				}
 			}
@@ -128,12 +128,12 @@ namespace Mivoza.Pdf.Annotations
 					destination = value;
 					if (destination == null)
 					{
-						DisposeClient[PdfNames.Dest] = null;
+						AnnotationDictionary[PdfNames.Dest] = null;
 					}
 					else
 					{
-						DisposeClient[PdfNames.Dest] = destination.DisposeSymbol;
-						DisposeClient[PdfNames.A] = null;
+						AnnotationDictionary[PdfNames.Dest] = destination.DisposeSymbol;
+						AnnotationDictionary[PdfNames.A] = null;
 						action = null;
 					}
 				}
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfLinkAnnotationHighlightStyle result = PdfLinkAnnotationHighlightStyle.None;
 				// An absent /H or an unrecognized value reads back as None.
-				string val = DisposeClient.GetKeyValueAsString("/H", "");
+				string val = AnnotationDictionary.GetKeyValueAsString("/H", "");
 				switch (val)
 				{
 					case "/I":
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// Writes the first letter of the enum member name, so Invert becomes /I, Outline
 				// /O and Push /P. None becomes /N.
-				DisposeClient[PdfNames.H] = new PdfCosName("/" + value.ToString().Substring(0, 1));
+				AnnotationDictionary[PdfNames.H] = new PdfCosName("/" + value.ToString().Substring(0, 1));
 			}
 		}
 
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor result = null;
-				PdfCosArray CosBorderColorArray = DisposeClient[PdfNames.C] as PdfCosArray;
+				PdfCosArray CosBorderColorArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (CosBorderColorArray != null)
 				{
 					// The number of components picks the color space: 1 is gray, 3 is RGB and 4 is
@@ -222,11 +222,11 @@ namespace Mivoza.Pdf.Annotations
 					}
 					double[] array = value.Uncheck;
 					PdfCosArray CosBorderColorArray = new PdfCosArray(array);
-					DisposeClient[PdfNames.C] = CosBorderColorArray;
+					AnnotationDictionary[PdfNames.C] = CosBorderColorArray;
 				}
 				else
 				{
-					DisposeClient[PdfNames.C] = null;
+					AnnotationDictionary[PdfNames.C] = null;
 				}
 				// The appearance is rebuilt after every assignment, including null, so the drawn
 				// border follows the new color.
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Annotations
 				// Without a /BS dictionary the width reads as 1, but DeleteLine draws no border in
 				// that case unless /Border gives a width.
 				double result = 1;
-				PdfCosDictionary CosBorderStyleDictionary = DisposeClient[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary CosBorderStyleDictionary = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (CosBorderStyleDictionary != null)
 				{
 					result = CosBorderStyleDictionary.GetKeyValueAsNumber("/W", 1);
@@ -261,11 +261,11 @@ namespace Mivoza.Pdf.Annotations
 				// /BS, changes nothing and does not create /BS.
 				if (value != BorderWidth)
 				{
-					PdfCosDictionary CosBorderStyleDictionary = DisposeClient[PdfNames.BS] as PdfCosDictionary;
+					PdfCosDictionary CosBorderStyleDictionary = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 					if (CosBorderStyleDictionary == null)
 					{
 						CosBorderStyleDictionary = new PdfCosDictionary();
-						DisposeClient[PdfNames.BS] = CosBorderStyleDictionary;
+						AnnotationDictionary[PdfNames.BS] = CosBorderStyleDictionary;
 						// A new border style dictionary is given /S as its style value.
 						CosBorderStyleDictionary[PdfNames.S] = PdfNames.S;
 					}
@@ -323,13 +323,13 @@ namespace Mivoza.Pdf.Annotations
 			double border = 0;
 			// The /BS width takes precedence. Otherwise the third element of the /Border array is
 			// used as the width.
-			if (DisposeClient[PdfNames.BS] != null)
+			if (AnnotationDictionary[PdfNames.BS] != null)
 			{
 				border = BorderWidth;
 			}
 			else
 			{
-				PdfCosArray CosBorderArray = DisposeClient[PdfNames.Border] as PdfCosArray;
+				PdfCosArray CosBorderArray = AnnotationDictionary[PdfNames.Border] as PdfCosArray;
 				if (CosBorderArray != null)
 				{
 					if (CosBorderArray.Length >= 3)
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Annotations
 			CosAppearanceStream[PdfNames.Filter] = PdfNames.FlateDecode;
 			PdfCosDictionary CosAppearanceDictionary = new PdfCosDictionary();
 			CosAppearanceDictionary[PdfNames.N] = CosAppearanceStream;
-			DisposeClient[PdfNames.AP] = CosAppearanceDictionary;
+			AnnotationDictionary[PdfNames.AP] = CosAppearanceDictionary;
 			appearance = new PdfAnnotationAppearance(CosAppearanceStream);
 		}
 	}

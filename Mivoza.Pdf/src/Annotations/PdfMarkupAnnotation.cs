@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// New markup annotations record their creation time, and the default subject is the
 			// runtime class name, so subclasses get their own name.
-			DisposeClient[PdfNames.CreationDate] = new PdfCosString(ActionManager.DisposeSymbol(System.DateTime.Now));
+			AnnotationDictionary[PdfNames.CreationDate] = new PdfCosString(ActionManager.DisposeSymbol(System.DateTime.Now));
 			Subject = GetType().Name;
 		}
 
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// Values outside the 0 to 1 range are clamped both when read and when written. A
 				// missing /CA reads as 1.
-				double result = DisposeClient.GetKeyValueAsNumber("/CA", 1);
+				double result = AnnotationDictionary.GetKeyValueAsNumber("/CA", 1);
 				if (result > 1)
 				{
 					result = 1;
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Annotations
 					{
 						value = 0;
 					}
-					DisposeClient[PdfNames.CA] = new PdfCosNumber(value);
+					AnnotationDictionary[PdfNames.CA] = new PdfCosNumber(value);
 					DeleteLine();
 				}
 			}
@@ -74,13 +74,13 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return DisposeClient.GetKeyValueAsString("/T", "");
+				return AnnotationDictionary.GetKeyValueAsString("/T", "");
 			}
 			set
 			{
 				if (value != Author)
 				{
-					DisposeClient[PdfNames.T] = new PdfCosString(value);
+					AnnotationDictionary[PdfNames.T] = new PdfCosString(value);
 				}
 			}
 		}
@@ -92,13 +92,13 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return DisposeClient.GetKeyValueAsString("/Subj", "");
+				return AnnotationDictionary.GetKeyValueAsString("/Subj", "");
 			}
 			set
 			{
 				if (value != Subject)
 				{
-					DisposeClient[PdfNames.Subj] = new PdfCosString(value);
+					AnnotationDictionary[PdfNames.Subj] = new PdfCosString(value);
 				}
 			}
 		}
@@ -117,25 +117,25 @@ namespace Mivoza.Pdf.Annotations
 				// Setting a reply target hides this annotation and points /IRT at the target's
 				// dictionary. It also fills in /RT as R and copies the target's /Rect when they
 				// are missing. Clearing the target removes /IRT and /RT.
-				if (value != InReplyTo || (value == null && DisposeClient[PdfNames.IRT] != null))
+				if (value != InReplyTo || (value == null && AnnotationDictionary[PdfNames.IRT] != null))
 				{
 					replyTo = value;
 					if (replyTo == null)
 					{
-						DisposeClient[PdfNames.IRT] = null;
-						DisposeClient[PdfNames.RT] = null;
+						AnnotationDictionary[PdfNames.IRT] = null;
+						AnnotationDictionary[PdfNames.RT] = null;
 					}
 					else
 					{
-						DisposeClient[PdfNames.IRT] = replyTo.DisposeClient;
+						AnnotationDictionary[PdfNames.IRT] = replyTo.AnnotationDictionary;
 						Hidden = true;
-						if (DisposeClient[PdfNames.RT] == null)
+						if (AnnotationDictionary[PdfNames.RT] == null)
 						{
-							DisposeClient[PdfNames.RT] = PdfNames.R;
+							AnnotationDictionary[PdfNames.RT] = PdfNames.R;
 						}
-						if (DisposeClient[PdfNames.Rect] == null)
+						if (AnnotationDictionary[PdfNames.Rect] == null)
 						{
-							DisposeClient[PdfNames.Rect] = replyTo.DisposeClient[PdfNames.Rect];
+							AnnotationDictionary[PdfNames.Rect] = replyTo.AnnotationDictionary[PdfNames.Rect];
 						}
 					}
 				}

@@ -16,9 +16,9 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public PdfPolygonAnnotation()
 		{
-			DisposeClient[PdfNames.Subtype] = PdfNames.Polygon;
-			DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-			DisposeClient[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Polygon;
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
 			annotationType = PdfAnnotationType.Polygon;
 			DeleteLine();
 		}

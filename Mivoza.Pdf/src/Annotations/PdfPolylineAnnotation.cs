@@ -18,9 +18,9 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfPolylineAnnotation()
         {
-            DisposeClient[PdfNames.Subtype] = PdfNames.PolyLine;
-            DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            DisposeClient[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.PolyLine;
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
             this.annotationType = PdfAnnotationType.Polyline;
             DeleteLine();
         }
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfPoint[] points = null;
-                PdfCosArray cosPoints = DisposeClient[PdfNames.Vertices] as PdfCosArray;
+                PdfCosArray cosPoints = AnnotationDictionary[PdfNames.Vertices] as PdfCosArray;
                 if (cosPoints != null)
                 {
                     if (cosPoints.Length > 0)
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Annotations
 
                 if (value == null)
                 {
-                    DisposeClient[PdfNames.Vertices] = null;
+                    AnnotationDictionary[PdfNames.Vertices] = null;
                     return;
                 }
                 else
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Annotations
                     bool isValidPath = false;
 
                     PdfCosArray cosPoints = new PdfCosArray();
-                    DisposeClient[PdfNames.Vertices] = cosPoints;
+                    AnnotationDictionary[PdfNames.Vertices] = cosPoints;
                     for (int i = 0; i < value.Length; i++)
                     {
                         // Null entries are skipped, so they add no vertex and do not affect the
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // The box is padded by 25 on each side; points spanning (10,20) to
                         // (110,70) give Rect [-15, -5, 135, 95].
-                        DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { minX - 25, minY - 25, maxX + 25, maxY + 25 });
+                        AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { minX - 25, minY - 25, maxX + 25, maxY + 25 });
                     }
                 }
 
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor color = null;
-                PdfCosArray cosColor = DisposeClient[PdfNames.IC] as PdfCosArray;
+                PdfCosArray cosColor = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
                 if (cosColor != null)
                 {
                     double[] colorArr = cosColor.ToDoubleArray();
@@ -198,11 +198,11 @@ namespace Mivoza.Pdf.Annotations
                         }
 
                         double[] colorArr = value.Uncheck;
-                        DisposeClient[PdfNames.IC] = new PdfCosArray(colorArr);
+                        AnnotationDictionary[PdfNames.IC] = new PdfCosArray(colorArr);
                     }
                     else
                     {
-                        DisposeClient[PdfNames.IC] = null;
+                        AnnotationDictionary[PdfNames.IC] = null;
                     }
 
                     DeleteLine();
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor color = null;
-                PdfCosArray cosColor = DisposeClient[PdfNames.C] as PdfCosArray;
+                PdfCosArray cosColor = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (cosColor != null)
                 {
                     double[] colorArr = cosColor.ToDoubleArray();
@@ -254,11 +254,11 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     double[] colorArr = value.Uncheck;
-                    DisposeClient[PdfNames.C] = new PdfCosArray(colorArr);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(colorArr);
                 }
                 else
                 {
-                    DisposeClient[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
 
                 DeleteLine();
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 double width = 1;
-                PdfCosDictionary borderStyle = DisposeClient[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (borderStyle != null)
                 {
                     // With no /W entry the width defaults to 1, the same as when BS is absent.
@@ -294,11 +294,11 @@ namespace Mivoza.Pdf.Annotations
 
                 if (value != LineWidth)
                 {
-                    PdfCosDictionary borderStyle = DisposeClient[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (borderStyle == null)
                     {
                         borderStyle = new PdfCosDictionary();
-                        DisposeClient[PdfNames.BS] = borderStyle;
+                        AnnotationDictionary[PdfNames.BS] = borderStyle;
                         // A newly created border style gets S set to the name S.
                         borderStyle[PdfNames.S] = PdfNames.S;
                     }
@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.Annotations
                 PathQueue.DisconnectSelection(cosStream.InternalStream, "w\n");
             }
 
-            PdfCosArray cosPoints = DisposeClient[PdfNames.Vertices] as PdfCosArray;
+            PdfCosArray cosPoints = AnnotationDictionary[PdfNames.Vertices] as PdfCosArray;
             if (cosPoints != null)
             {
                 if (cosPoints.Length > 0)
@@ -449,7 +449,7 @@ namespace Mivoza.Pdf.Annotations
             cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary ap = new PdfCosDictionary();
             ap[PdfNames.N] = cosStream;
-            DisposeClient[PdfNames.AP] = ap;
+            AnnotationDictionary[PdfNames.AP] = ap;
             this.appearance = new PdfAnnotationAppearance(cosStream);
         }
     }

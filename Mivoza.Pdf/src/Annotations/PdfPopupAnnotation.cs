@@ -18,8 +18,8 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfPopupAnnotation()
         {
-            DisposeClient[PdfNames.Subtype] = PdfNames.Popup;
-            DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Popup;
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
             this.annotationType = PdfAnnotationType.Popup;
         }
         #endregion
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         internal void SortMemory()
         {
-            DisposeClient[PdfNames.Parent] = null;
+            AnnotationDictionary[PdfNames.Parent] = null;
             this.parent = null;
         }
 
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // Stores the parent's dictionary as /Parent without updating the parent's Popup
             // property.
-            DisposeClient[PdfNames.Parent] = variableToken.DisposeClient;
+            AnnotationDictionary[PdfNames.Parent] = variableToken.AnnotationDictionary;
             this.parent = variableToken;
         }
     }

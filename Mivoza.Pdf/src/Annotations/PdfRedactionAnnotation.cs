@@ -16,10 +16,10 @@ namespace Mivoza.Pdf.Annotations
 
         public PdfRedactionAnnotation()
         {
-            DisposeClient[PdfNames.Subtype] = PdfNames.Redact;
-            DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            DisposeClient[PdfNames.C] = new PdfCosArray(new double[3]);
-            DisposeClient[PdfNames.IC] = new PdfCosArray(new double[3]);
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Redact;
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[3]);
+            AnnotationDictionary[PdfNames.IC] = new PdfCosArray(new double[3]);
 
             this.annotationType = PdfAnnotationType.Redaction;
 
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfRgbColor result = null;
 
-                PdfCosArray arr = DisposeClient[PdfNames.IC] as PdfCosArray;
+                PdfCosArray arr = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
                 if (arr != null)
                 {
                     // Components are expected in the range 0..1 and scaled to bytes with rounding,
@@ -91,13 +91,13 @@ namespace Mivoza.Pdf.Annotations
                 {
                     if (value != null)
                     {
-                        DisposeClient[PdfNames.IC] = new PdfCosArray(value.Uncheck);
+                        AnnotationDictionary[PdfNames.IC] = new PdfCosArray(value.Uncheck);
                     }
                     else
                     {
                         // A null color removes /IC, and the overlay rectangle is then drawn with
                         // no paint operator.
-                        DisposeClient[PdfNames.IC] = null;
+                        AnnotationDictionary[PdfNames.IC] = null;
                     }
 
                     this.DeleteLine();
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfColor color = null;
 
-                PdfCosArray colArr = DisposeClient[PdfNames.C] as PdfCosArray;
+                PdfCosArray colArr = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (colArr != null)
                 {
                     double[] comp = colArr.ToDoubleArray();
@@ -148,11 +148,11 @@ namespace Mivoza.Pdf.Annotations
                         value.ColorSpace.Type != PdfColorSpaceType.Cmyk)
                         throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
 
-                    DisposeClient[PdfNames.C] = new PdfCosArray(value.Uncheck);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(value.Uncheck);
                 }
                 else
                 {
-                    DisposeClient[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
 
                 // The appearance is rebuilt on every set, even when the value has not changed.
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Without a /BS dictionary or a /W entry the width defaults to 1.
                 double width = 1;
-                PdfCosDictionary bs = DisposeClient[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary bs = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (bs != null)
                 {
                     width = bs.GetKeyValueAsNumber("/W", 1);
@@ -184,13 +184,13 @@ namespace Mivoza.Pdf.Annotations
 
                 if (value != this.BorderWidth)
                 {
-                    PdfCosDictionary bs = DisposeClient[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary bs = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (bs == null)
                     {
                         // A new /BS dictionary is created on first use, so later reads find the
                         // width that was written here.
                         bs = new PdfCosDictionary();
-                        DisposeClient[PdfNames.BS] = bs;
+                        AnnotationDictionary[PdfNames.BS] = bs;
                         bs[PdfNames.S] = PdfNames.S;
                     }
 
@@ -213,11 +213,11 @@ namespace Mivoza.Pdf.Annotations
                 this.previousPropStore = value;
                 if (this.previousPropStore != null)
                 {
-                    DisposeClient[PdfNames.RO] = this.previousPropStore.ContentStreamContainer;
+                    AnnotationDictionary[PdfNames.RO] = this.previousPropStore.ContentStreamContainer;
                 }
                 else
                 {
-                    DisposeClient[PdfNames.RO] = null;
+                    AnnotationDictionary[PdfNames.RO] = null;
                 }
             }
         }
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Annotations
             dict[PdfNames.R] = downState;
             dict[PdfNames.D] = downState;
 
-            this.DisposeClient[PdfNames.AP] = dict;
+            this.AnnotationDictionary[PdfNames.AP] = dict;
 
             appearance = new PdfAnnotationAppearance(apNStream as PdfCosStream);
         }

@@ -21,13 +21,13 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfRichMediaAnnotation()
         {
-            DisposeClient[PdfNames.Subtype] = PdfNames.RichMedia;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.RichMedia;
             this.annotationType = PdfAnnotationType.RichMedia;
             this.content = new PdfRichMediaContent();
-            DisposeClient[PdfNames.RichMediaContent] = this.content.ConnectRegistry;
+            AnnotationDictionary[PdfNames.RichMediaContent] = this.content.ConnectRegistry;
 
             this.settings = new PdfRichMediaSettings();
-            DisposeClient[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
+            AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
         }
 
         internal PdfRichMediaAnnotation(PdfCosDictionary dict)
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Annotations
         {
             this.annotationType = PdfAnnotationType.RichMedia;
 
-            PdfCosDictionary cosDict = DisposeClient[PdfNames.RichMediaSettings] as PdfCosDictionary;
+            PdfCosDictionary cosDict = AnnotationDictionary[PdfNames.RichMediaSettings] as PdfCosDictionary;
             if (cosDict != null)
             {
                 this.settings = new PdfRichMediaSettings(cosDict);
@@ -45,18 +45,18 @@ namespace Mivoza.Pdf.Annotations
                 // Missing settings are created and written back into the dictionary, so Settings
                 // is never null after loading.
                 this.settings = new PdfRichMediaSettings();
-                DisposeClient[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
+                AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
             }
 
             // Content is only read here and is not created when missing; it stays null until
             // FlashPayload is set.
-            cosDict = DisposeClient[PdfNames.RichMediaContent] as PdfCosDictionary;
+            cosDict = AnnotationDictionary[PdfNames.RichMediaContent] as PdfCosDictionary;
             if (cosDict != null)
             {
                 this.content = new PdfRichMediaContent(cosDict);
             }
 
-            cosDict = DisposeClient[PdfNames.MK] as PdfCosDictionary;
+            cosDict = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
             if (cosDict != null)
             {
                 PdfCosStream cosStream = cosDict[PdfNames.I] as PdfCosStream;
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
             internal set
             {
                 this.settings = value;
-                DisposeClient[PdfNames.RichMediaSettings] = this.settings != null ? this.settings.ConnectRegistry : null;
+                AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings != null ? this.settings.ConnectRegistry : null;
             }
         }
 
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.content == null)
                 {
                     this.content = new PdfRichMediaContent();
-                    DisposeClient[PdfNames.RichMediaContent] = this.content.ConnectRegistry;
+                    AnnotationDictionary[PdfNames.RichMediaContent] = this.content.ConnectRegistry;
                 }
 
                 PdfRichMediaAsset asset = new PdfRichMediaAsset("FlashData", value);
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.settings == null)
                 {
                     this.settings = new PdfRichMediaSettings();
-                    DisposeClient[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
+                    AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
                 }
                 this.settings.MediaActivation.ActivationCondition = value;
             }
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.settings == null)
                 {
                     this.settings = new PdfRichMediaSettings();
-                    DisposeClient[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
+                    AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
                 }
                 this.settings.MediaDeactivation.DeactivationCondition = value;
             }
@@ -253,18 +253,18 @@ namespace Mivoza.Pdf.Annotations
                     this.placeholder = value;
                     if (this.placeholder != null)
                     {
-                        PdfCosDictionary MK = DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                        PdfCosDictionary MK = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                         if (MK == null)
                         {
                             MK = new PdfCosDictionary();
-                            DisposeClient[PdfNames.MK] = MK;
+                            AnnotationDictionary[PdfNames.MK] = MK;
                         }
 
                         MK[PdfNames.I] = this.placeholder.ContentStreamContainer;
                     }
                     else
                     {
-                        PdfCosDictionary MK = DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                        PdfCosDictionary MK = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                         if (MK != null)
                         {
                             MK[PdfNames.I] = null;
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.Annotations
                             // dictionary is left behind.
                             if (MK.Count == 0)
                             {
-                                DisposeClient[PdfNames.MK] = null;
+                                AnnotationDictionary[PdfNames.MK] = null;
                             }
                         }
                     }

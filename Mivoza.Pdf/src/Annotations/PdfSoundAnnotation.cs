@@ -14,15 +14,15 @@ namespace Mivoza.Pdf.Annotations {
         private PdfCosStream childUri;
 
         public PdfSoundAnnotation() {
-            DisposeClient[PdfNames.Subtype] = PdfNames.Sound;
-            DisposeClient[PdfNames.Name] = PdfNames.Note;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Sound;
+            AnnotationDictionary[PdfNames.Name] = PdfNames.Note;
             // A fresh annotation is a 20 by 20 icon at the origin with a black colour array.
-            DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
-            DisposeClient[PdfNames.C] = new PdfCosArray(new double[] { 0, 0, 0 });
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 0, 0, 0 });
             // The sound stream is created and attached before any payload or format property can
             // be set, so the property accessors never see a null stream.
             childUri = new PdfCosStream();
-            DisposeClient[PdfNames.Sound] = childUri;
+            AnnotationDictionary[PdfNames.Sound] = childUri;
             childUri[PdfNames.Type] = PdfNames.Sound;
             annotationType = PdfAnnotationType.Sound;
             NoZoom = true;
@@ -37,10 +37,10 @@ namespace Mivoza.Pdf.Annotations {
             annotationType = PdfAnnotationType.Sound;
             // A dictionary loaded from a file may lack the Sound entry or hold a non-stream there;
             // either way a new empty stream replaces it.
-            childUri = DisposeClient[PdfNames.Sound] as PdfCosStream;
+            childUri = AnnotationDictionary[PdfNames.Sound] as PdfCosStream;
             if (childUri == null) {
                 childUri = new PdfCosStream();
-                DisposeClient[PdfNames.Sound] = childUri;
+                AnnotationDictionary[PdfNames.Sound] = childUri;
             }
 
             // The Type is rewritten even on an existing stream, so a loaded stream always ends up
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Annotations {
             get {
                 // The stored name keeps its leading slash, so Substring(1) strips it; a missing
                 // Name falls back to "/", which yields an empty string before decoding.
-                return Foo.SaveToolbar(DisposeClient.GetKeyValueAsString("/Name", "/").Substring(1));
+                return Foo.SaveToolbar(AnnotationDictionary.GetKeyValueAsString("/Name", "/").Substring(1));
             }
 
             set {
@@ -66,12 +66,12 @@ namespace Mivoza.Pdf.Annotations {
                     // any other name goes through Foo.DisposeSymbol and leaves the appearance as
                     // it is.
                     if (PdfTextAnnotationName.IsKnownName(value)) {
-                        DisposeClient[PdfNames.Name] = new PdfCosName("/" + value);
+                        AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + value);
                         DeleteLine();
                         return;
                     }
 
-                    DisposeClient[PdfNames.Name] = new PdfCosName("/" + Foo.DisposeSymbol(value));
+                    AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + Foo.DisposeSymbol(value));
                 }
             }
         }
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Annotations {
                 PdfColor color = null;
                 // On this annotation InteriorColor is read from and written to the C key, which is
                 // the same key the constructor fills with black.
-                PdfCosArray array = DisposeClient[PdfNames.C] as PdfCosArray;
+                PdfCosArray array = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (array != null) {
                     double[] componentAry = array.ToDoubleArray();
                     switch (componentAry.Length) {
@@ -116,10 +116,10 @@ namespace Mivoza.Pdf.Annotations {
                     }
 
                     double[] doubleAry = value.Uncheck;
-                    DisposeClient[PdfNames.C] = new PdfCosArray(doubleAry);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(doubleAry);
                 } else {
                     // Null removes the colour entry and is allowed, unlike OutlineColor.
-                    DisposeClient[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
 
                 DeleteLine();
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Annotations {
                 // also leaves black rather than null.
                 PdfColor color = new PdfRgbColor(0, 0, 0);
                 // Kept under a private-prefixed key.
-                PdfCosArray array = DisposeClient["/XFPDF:OC"] as PdfCosArray;
+                PdfCosArray array = AnnotationDictionary["/XFPDF:OC"] as PdfCosArray;
                 if (array != null) {
                     double[] componentAry = array.ToDoubleArray();
                     switch (componentAry.Length) {
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Annotations {
                 }
 
                 double[] doubleAry = value.Uncheck;
-                DisposeClient["/XFPDF:OC"] = new PdfCosArray(doubleAry);
+                AnnotationDictionary["/XFPDF:OC"] = new PdfCosArray(doubleAry);
                 DeleteLine();
             }
         }
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Annotations {
                     if (appearance != null) {
                         PdfCosDictionary dict = new PdfCosDictionary();
                         dict[PdfNames.N] = appearance.ContentStreamContainer;
-                        DisposeClient[PdfNames.AP] = dict;
+                        AnnotationDictionary[PdfNames.AP] = dict;
                         // From here on the appearance is caller-supplied.
                         isStandardAppearance = false;
                         PdfVisualRectangle vRect = VisualRectangle;
@@ -196,11 +196,11 @@ namespace Mivoza.Pdf.Annotations {
                             vRect.Height = appearance.Height;
                             if (page != null) {
                                 PdfStandardRectangle rect = Bar.ConnectRegistry(vRect, page);
-                                DisposeClient[PdfNames.Rect] = rect.MediaBoxArray;
+                                AnnotationDictionary[PdfNames.Rect] = rect.MediaBoxArray;
                             }
                         }
                     } else {
-                        DisposeClient[PdfNames.AP] = null;
+                        AnnotationDictionary[PdfNames.AP] = null;
                     }
                 }
             }

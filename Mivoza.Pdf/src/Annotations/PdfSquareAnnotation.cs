@@ -10,10 +10,10 @@ namespace Mivoza.Pdf.Annotations
     public class PdfSquareAnnotation : PdfMarkupAnnotation
     {
         public PdfSquareAnnotation() {
-            DisposeClient[PdfNames.Subtype] = PdfNames.Square;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Square;
             // A new square starts as a 1 by 1 rectangle with a red border colour.
-            DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            DisposeClient[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
             annotationType = PdfAnnotationType.Square;
             DeleteLine();
         }
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Annotations
         public PdfColor InteriorColor {
             get {
                 PdfColor color = null;
-                PdfCosArray array = DisposeClient[PdfNames.IC] as PdfCosArray;
+                PdfCosArray array = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
                 if (array != null) {
                     double[] componentAry = array.ToDoubleArray();
                     switch (componentAry.Length) {
@@ -64,9 +64,9 @@ namespace Mivoza.Pdf.Annotations
                         }
 
                         double[] doubleAry = value.Uncheck;
-                        DisposeClient[PdfNames.IC] = new PdfCosArray(doubleAry);
+                        AnnotationDictionary[PdfNames.IC] = new PdfCosArray(doubleAry);
                     } else {
-                        DisposeClient[PdfNames.IC] = null;
+                        AnnotationDictionary[PdfNames.IC] = null;
                     }
 
                     DeleteLine();
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Annotations
         public PdfColor BorderColor {
             get {
                 PdfColor color = null;
-                PdfCosArray array = DisposeClient[PdfNames.C] as PdfCosArray;
+                PdfCosArray array = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (array != null) {
                     double[] componentAry = array.ToDoubleArray();
                     switch (componentAry.Length) {
@@ -109,9 +109,9 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     double[] doubleAry = value.Uncheck;
-                    DisposeClient[PdfNames.C] = new PdfCosArray(doubleAry);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(doubleAry);
                 } else {
-                    DisposeClient[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
 
                 DeleteLine();
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Annotations
         public double BorderWidth {
             get {
                 double width = 1;
-                PdfCosDictionary borderStyle = DisposeClient[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (borderStyle != null) {
                     width = borderStyle.GetKeyValueAsNumber("/W", 1);
                 }
@@ -137,10 +137,10 @@ namespace Mivoza.Pdf.Annotations
                 // Width 1 is also the default, so setting 1 on an annotation with no BS creates
                 // nothing.
                 if (value != BorderWidth) {
-                    PdfCosDictionary borderStyle = DisposeClient[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (borderStyle == null) {
                         borderStyle = new PdfCosDictionary();
-                        DisposeClient[PdfNames.BS] = borderStyle;
+                        AnnotationDictionary[PdfNames.BS] = borderStyle;
                         // A newly created border style gets S as its style, i.e. a solid border.
                         borderStyle[PdfNames.S] = PdfNames.S;
                     }
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Annotations
             stream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary dict = new PdfCosDictionary();
             dict[PdfNames.N] = stream;
-            DisposeClient[PdfNames.AP] = dict;
+            AnnotationDictionary[PdfNames.AP] = dict;
             appearance = new PdfAnnotationAppearance(stream);
         }
     }

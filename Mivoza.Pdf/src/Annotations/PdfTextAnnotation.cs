@@ -37,12 +37,12 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfTextAnnotation()
         {
-            DisposeClient[PdfNames.Subtype] = PdfNames.Text;
-            DisposeClient[PdfNames.Name] = PdfNames.Note;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Text;
+            AnnotationDictionary[PdfNames.Name] = PdfNames.Note;
             // Default Rect and BBox are both 20 by 20, the size every icon is drawn for.
-            DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0d, 0d, 20d, 20d });
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0d, 0d, 20d, 20d });
             // /C holds the interior (fill) color here; white by default.
-            DisposeClient[PdfNames.C] = new PdfCosArray(new double[] { 1d, 1d, 1d });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1d, 1d, 1d });
             annotationType = PdfAnnotationType.Text;
             // The note keeps its size and orientation regardless of zoom and page rotation.
             NoZoom = true;
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
                 // None and "Marked" gives Unmarked. Then a recognised /State value overrides that
                 // default. If both entries are absent, the result is NoState.
                 PdfTextAnnotationState state = PdfTextAnnotationState.NoState;
-                string stateModel = DisposeClient.GetKeyValueAsString("/StateModel", "");
+                string stateModel = AnnotationDictionary.GetKeyValueAsString("/StateModel", "");
                 if (stateModel == "Review")
                 {
                     state = PdfTextAnnotationState.None;
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     state = PdfTextAnnotationState.Unmarked;
                 }
-                string innerState = DisposeClient.GetKeyValueAsString("/State", "");
+                string innerState = AnnotationDictionary.GetKeyValueAsString("/State", "");
                 if (innerState == "NoState")
                 {
                     state = PdfTextAnnotationState.NoState;
@@ -143,23 +143,23 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // NoState is represented by removing both entries rather than storing a
                         // name.
-                        DisposeClient[PdfNames.State] = null;
-                        DisposeClient[PdfNames.StateModel] = null;
+                        AnnotationDictionary[PdfNames.State] = null;
+                        AnnotationDictionary[PdfNames.StateModel] = null;
                     }
                     else
                     {
                         // The enum member name is stored directly as the state string, so renaming
                         // enum members changes what gets written to the file.
-                        DisposeClient[PdfNames.State] = new PdfCosString(value.ToString());
+                        AnnotationDictionary[PdfNames.State] = new PdfCosString(value.ToString());
                         // Marked and Unmarked belong to the "Marked" model. Every other state
                         // falls under "Review".
                         if (value == PdfTextAnnotationState.Marked || value == PdfTextAnnotationState.Unmarked)
                         {
-                            DisposeClient[PdfNames.StateModel] = new PdfCosString("Marked");
+                            AnnotationDictionary[PdfNames.StateModel] = new PdfCosString("Marked");
                         }
                         else
                         {
-                            DisposeClient[PdfNames.StateModel] = new PdfCosString("Review");
+                            AnnotationDictionary[PdfNames.StateModel] = new PdfCosString("Review");
                         }
                     }
                 }
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // The default "/" makes Substring(1) yield an empty string when /Name is absent,
                 // so the Substring call cannot throw on a missing entry.
-                string name = DisposeClient.GetKeyValueAsString("/Name", "/");
+                string name = AnnotationDictionary.GetKeyValueAsString("/Name", "/");
                 return DirectorySet.SaveToolbar(name.Substring(1));
             }
             set
@@ -190,12 +190,12 @@ namespace Mivoza.Pdf.Annotations
                     // it is.
                     if (PdfTextAnnotationName.IsKnownName(value))
                     {
-                        DisposeClient[PdfNames.Name] = new PdfCosName("/" + value);
+                        AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + value);
                         DeleteLine();
                     }
                     else
                     {
-                        DisposeClient[PdfNames.Name] = new PdfCosName("/" + DirectorySet.DisposeSymbol(value));
+                        AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + DirectorySet.DisposeSymbol(value));
                     }
                 }
             }
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfColor color = null;
                 // Returns null when /C is missing or is not an array, and also when the array's
                 // length is not 1, 3 or 4.
-                if (DisposeClient[PdfNames.C] is PdfCosArray ca)
+                if (AnnotationDictionary[PdfNames.C] is PdfCosArray ca)
                 {
                     double[] val = ca.ToDoubleArray();
 
@@ -245,11 +245,11 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                     }
                     double[] val = value.Uncheck;
-                    DisposeClient[PdfNames.C] = new PdfCosArray(val);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(val);
                 }
                 else
                 {
-                    DisposeClient[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
                 // The appearance is rebuilt on every assignment, including assigning null.
                 DeleteLine();
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Annotations
                 // Black is returned when the private /XFPDF:OC entry is absent, or when its length
                 // is not 1, 3 or 4.
                 PdfColor color = new PdfRgbColor(0, 0, 0);
-                PdfCosArray col = DisposeClient["/XFPDF:OC"] as PdfCosArray;
+                PdfCosArray col = AnnotationDictionary["/XFPDF:OC"] as PdfCosArray;
 
                 if (col != null)
                 {
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // The outline color is kept under a private key rather than a standard annotation
                 // entry, so only this code reads it back.
-                DisposeClient["/XFPDF:OC"] = new PdfCosArray(val);
+                AnnotationDictionary["/XFPDF:OC"] = new PdfCosArray(val);
                 DeleteLine();
             }
         }
@@ -319,12 +319,12 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return DisposeClient.GetKeyValueAsBool("/Open", false);
+                return AnnotationDictionary.GetKeyValueAsBool("/Open", false);
             }
             set
             {
                 // Always writes an explicit boolean. The getter treats an absent entry as false.
-                DisposeClient[PdfNames.Open] = new PdfCosBoolean(value);
+                AnnotationDictionary[PdfNames.Open] = new PdfCosBoolean(value);
             }
         }
 
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Annotations
                             [PdfNames.N] = appearance.ContentStreamContainer
                         };
 
-                        DisposeClient[PdfNames.AP] = appearanceD;
+                        AnnotationDictionary[PdfNames.AP] = appearanceD;
                         isStandardAppearance = false;
                         // The annotation is resized to the appearance's width and height. Rect is
                         // recomputed only when the annotation is already attached to a page, since
@@ -362,13 +362,13 @@ namespace Mivoza.Pdf.Annotations
                             if (page != null)
                             {
                                 PdfStandardRectangle stdRect = GroupFactory.ConnectRegistry(visualRect, page);
-                                DisposeClient[PdfNames.Rect] = stdRect.MediaBoxArray;
+                                AnnotationDictionary[PdfNames.Rect] = stdRect.MediaBoxArray;
                             }
                         }
                     }
                     else
                     {
-                        DisposeClient[PdfNames.AP] = null;
+                        AnnotationDictionary[PdfNames.AP] = null;
                     }
                 }
             }
@@ -546,7 +546,7 @@ namespace Mivoza.Pdf.Annotations
             };
             // Writing /AP here overwrites any custom NormalAppearance set earlier. Every setter
             // that calls DeleteLine therefore discards a custom appearance.
-            DisposeClient[PdfNames.AP] = appD;
+            AnnotationDictionary[PdfNames.AP] = appD;
             appearance = new PdfAnnotationAppearance(appearanceStream);
         }
     }

@@ -19,9 +19,9 @@ namespace Mivoza.Pdf.Annotations
 			// A new markup annotation starts as a highlight over a 1 by 1 rectangle with a yellow
 			// colour. This gives UpdateAppearance a type, a size and a colour to draw with before
 			// the caller sets any of them.
-			DisposeClient[PdfNames.Subtype] = PdfNames.Highlight;
-			DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-			DisposeClient[PdfNames.C] = new PdfCosArray(new double[] { 1, 1, 0 }); //yellow
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Highlight;
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 1, 0 }); //yellow
 
 			annotationType = PdfAnnotationType.TextMarkup;
 
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Annotations
 				// An unknown or missing Subtype falls back to Highlight. A subtype the code does
 				// not recognise therefore reads as a highlight and is also drawn as one.
 				PdfTextMarkupAnnotationType result = PdfTextMarkupAnnotationType.Highlight;
-				string subtype = DisposeClient.GetKeyValueAsString("/Subtype", string.Empty);
+				string subtype = AnnotationDictionary.GetKeyValueAsString("/Subtype", string.Empty);
 
 				if (subtype == "/Highlight")
 				{
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Annotations
 				// must match the PDF subtype names.
 				if (value != this.TextMarkupType)
 				{
-					DisposeClient[PdfNames.Subtype] = new PdfCosName("/" + value.ToString());
+					AnnotationDictionary[PdfNames.Subtype] = new PdfCosName("/" + value.ToString());
 					this.DeleteLine();
 				}
 			}
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Annotations
 				// QuadPoints is written in the order upper-left, upper-right, lower-left,
 				// lower-right. For example, a rectangle (10,20)-(50,30) gives 10 30 50 30 10 20 50
 				// 20.
-				DisposeClient[PdfNames.QuadPoints] = new PdfCosArray(new double[] { value.LLX, value.URY, value.URX, value.URY, value.LLX, value.LLY, value.URX, value.LLY });
+				AnnotationDictionary[PdfNames.QuadPoints] = new PdfCosArray(new double[] { value.LLX, value.URY, value.URX, value.URY, value.LLX, value.LLY, value.URX, value.LLY });
 
 				this.DeleteLine();
 			}
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfColor result = null;
 
-				PdfCosArray c = DisposeClient[PdfNames.C] as PdfCosArray;
+				PdfCosArray c = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 
 				if (c != null)
 				{
@@ -148,11 +148,11 @@ namespace Mivoza.Pdf.Annotations
 				if (value != null)
 				{
 					double[] array = value.Uncheck;
-					DisposeClient[PdfNames.C] = new PdfCosArray(array);
+					AnnotationDictionary[PdfNames.C] = new PdfCosArray(array);
 				}
 				else
 				{
-					DisposeClient[PdfNames.C] = null;
+					AnnotationDictionary[PdfNames.C] = null;
 				}
 
 				this.DeleteLine();
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Annotations
 			PdfCosDictionary ap = new PdfCosDictionary();
 			ap[PdfNames.N] = apStream;
 
-			DisposeClient[PdfNames.AP] = ap;
+			AnnotationDictionary[PdfNames.AP] = ap;
 
 			appearance = new PdfAnnotationAppearance(apStream);
 		}

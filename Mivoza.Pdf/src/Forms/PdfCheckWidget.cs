@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Forms
             exportValue = "Yes";
             m_radioFieldValue = -1;
 
-            PdfCosDictionary ap = this.DisposeClient[PdfNames.AP] as PdfCosDictionary;
+            PdfCosDictionary ap = this.AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
             if (ap != null)
             {
@@ -70,11 +70,11 @@ namespace Mivoza.Pdf.Forms
 
                             // The widget's own /Opt is preferred. The parent field's /Opt is the
                             // fallback.
-                            m_radioFieldOpt = this.DisposeClient[PdfNames.Opt] as PdfCosArray;
+                            m_radioFieldOpt = this.AnnotationDictionary[PdfNames.Opt] as PdfCosArray;
 
                             if (m_radioFieldOpt == null)
                             {
-                                PdfCosDictionary parentFieldDictionary = this.DisposeClient[PdfNames.Parent] as PdfCosDictionary;
+                                PdfCosDictionary parentFieldDictionary = this.AnnotationDictionary[PdfNames.Parent] as PdfCosDictionary;
 
                                 if (parentFieldDictionary != null)
                                 {
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return DisposeClient.GetKeyValueAsString("/AS", "/Off");
+                return AnnotationDictionary.GetKeyValueAsString("/AS", "/Off");
             }
             set
             {
@@ -156,13 +156,13 @@ namespace Mivoza.Pdf.Forms
                 // value.
                 if (value != this.ApState)
                 {
-                    DisposeClient[PdfNames.AS] = new PdfCosName(value);
+                    AnnotationDictionary[PdfNames.AS] = new PdfCosName(value);
 
                     // /V is updated only when it already holds a non-empty value. A widget that
                     // has no /V does not get one here.
-                    if(DisposeClient.GetKeyValueAsString("/V", "") != "")
+                    if(AnnotationDictionary.GetKeyValueAsString("/V", "") != "")
                     {
-                        DisposeClient[PdfNames.V] = new PdfCosName(value);
+                        AnnotationDictionary[PdfNames.V] = new PdfCosName(value);
                     }
                 }
             }
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Forms
             {
                 PdfCheckStyle checkStyle = PdfCheckStyle.Unknown;
 
-                PdfCosDictionary mk = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary mk = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
                 if (mk != null)
                 {
@@ -219,12 +219,12 @@ namespace Mivoza.Pdf.Forms
             {
                 if (value != PdfCheckStyle.Unknown)
                 {
-                     PdfCosDictionary mk = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                     PdfCosDictionary mk = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
                     if (mk == null)
                     {
                         mk = new PdfCosDictionary();
-                        this.DisposeClient[PdfNames.MK] = mk;
+                        this.AnnotationDictionary[PdfNames.MK] = mk;
                     }
 
                     // Styles not listed below fall back to the Check character.
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Forms
                 }
                 else
                 {
-                    PdfCosDictionary mk = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary mk = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
                     if (mk != null)
                     {
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Forms
 
                         if (mk.Count == 0)
                         {
-                            this.DisposeClient[PdfNames.MK] = null;
+                            this.AnnotationDictionary[PdfNames.MK] = null;
                         }
                     }
                 }
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Forms
 
                     exportValue = value;
 
-                    PdfCosDictionary ap = this.DisposeClient[PdfNames.AP] as PdfCosDictionary;
+                    PdfCosDictionary ap = this.AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
                     if (ap != null)
                     {
@@ -562,12 +562,12 @@ namespace Mivoza.Pdf.Forms
             
             if (ap != null)
             {
-                PdfCosDictionary apDictionary = this.DisposeClient[PdfNames.AP] as PdfCosDictionary;
+                PdfCosDictionary apDictionary = this.AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
                 
                 if (apDictionary == null)
                 {
                     apDictionary = new PdfCosDictionary();
-                    this.DisposeClient[PdfNames.AP] = apDictionary;
+                    this.AnnotationDictionary[PdfNames.AP] = apDictionary;
                 }
                 
                 PdfCosDictionary state = apDictionary[aPState] as PdfCosDictionary;
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.Forms
             }
             else
             {
-                PdfCosDictionary apDictionary = this.DisposeClient[PdfNames.AP] as PdfCosDictionary;
+                PdfCosDictionary apDictionary = this.AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
                 if (apDictionary != null)
                 {
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		internal override void ReduceConfig()
 		{
-			PdfCosDictionary apDictionary = this.DisposeClient[PdfNames.AP] as PdfCosDictionary;
+			PdfCosDictionary apDictionary = this.AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
 			if (apDictionary != null)
 			{

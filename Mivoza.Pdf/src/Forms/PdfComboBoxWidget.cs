@@ -90,11 +90,11 @@ namespace Mivoza.Pdf.Forms
                 return;
             }
 
-            PdfCosDictionary defaultResources = DisposeClient[PdfNames.DR] as PdfCosDictionary;
+            PdfCosDictionary defaultResources = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
             if (defaultResources == null)
             {
                 defaultResources = new PdfCosDictionary();
-                DisposeClient[PdfNames.DR] = defaultResources;
+                AnnotationDictionary[PdfNames.DR] = defaultResources;
             }
 
             // The /Font entry under /DR is replaced with a new dictionary that holds only this
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Forms
             string text = CopyBitmap(Font, TextColor);
 
             // /DA is taken from the widget font, even when a copy of it is used below for drawing.
-            DisposeClient[PdfNames.DA] = new PdfCosString(text);
+            AnnotationDictionary[PdfNames.DA] = new PdfCosString(text);
 
             string selectedText = ExitForm.SelectedItem.Name;
 

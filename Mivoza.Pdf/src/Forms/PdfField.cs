@@ -582,7 +582,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary ancestor = SolutionScope.ToggleToolbox(cosDictionary);
                 if (ancestor != null)
                 {
-                    widgets[0].DisposeClient = ancestor;
+                    widgets[0].AnnotationDictionary = ancestor;
                     if (index != -1)
                     {
                         (widgets[0].Page.ContentStreamContainer[PdfNames.Annots] as PdfCosArray)[index] = ancestor;

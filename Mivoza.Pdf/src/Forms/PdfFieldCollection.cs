@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Forms
 
                 for (int j = 0; j < widgets.Count; j++)
                 {
-                    if (widgets[j].DisposeClient == widgetDict)
+                    if (widgets[j].AnnotationDictionary == widgetDict)
                     {
                         return widgets[j];
                     }

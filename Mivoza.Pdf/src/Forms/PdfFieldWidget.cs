@@ -29,12 +29,12 @@ namespace Mivoza.Pdf.Forms
         {
             // A new widget gets the Widget subtype and a border style of width 1, which is also
             // the width the getter reports when none is stored.
-            DisposeClient[PdfNames.Subtype] = PdfNames.Widget;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Widget;
 
             PdfCosDictionary bsDictionary = new PdfCosDictionary();
             bsDictionary[PdfNames.S] = PdfNames.S;
             bsDictionary[PdfNames.W] = new PdfCosNumber(1);
-            DisposeClient[PdfNames.BS] = bsDictionary;
+            AnnotationDictionary[PdfNames.BS] = bsDictionary;
 
             annotationType = PdfAnnotationType.Widget;
         }
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Forms
             {
                 PdfColor color = null;
 
-                PdfCosDictionary characteristicsDictionary = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary characteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (characteristicsDictionary != null)
                 {
                     // Arrays with a component count other than 1, 3 or 4 yield a null colour.
@@ -144,18 +144,18 @@ namespace Mivoza.Pdf.Forms
                         throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
                     }
 
-                    PdfCosDictionary characteristicsDictionary = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary characteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (characteristicsDictionary == null)
                     {
                         characteristicsDictionary = new PdfCosDictionary();
-                        this.DisposeClient[PdfNames.MK] = characteristicsDictionary;
+                        this.AnnotationDictionary[PdfNames.MK] = characteristicsDictionary;
                     }
                     PdfCosArray bcArray = new PdfCosArray(value.Uncheck);
                     characteristicsDictionary[PdfNames.BC] = bcArray;
                 }
                 else
                 {
-                    PdfCosDictionary characteristicsDictionary = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary characteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (characteristicsDictionary != null)
                     {
                         characteristicsDictionary[PdfNames.BC] = null;
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Forms
                         // gone, so no empty dictionary is written.
                         if (characteristicsDictionary.Count == 0)
                         {
-                            this.DisposeClient[PdfNames.MK] = null;
+                            this.AnnotationDictionary[PdfNames.MK] = null;
                         }
                     }
                 }
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Forms
                 // A missing border style dictionary or width entry means width 1.
                 double width = 1;
 
-                PdfCosDictionary borderStyleDictionary = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary borderStyleDictionary = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (borderStyleDictionary != null)
                 {
                     width = borderStyleDictionary.GetKeyValueAsNumber("/W", 1);
@@ -204,11 +204,11 @@ namespace Mivoza.Pdf.Forms
                 // the appearance for no change.
                 if (value != this.BorderWidth)
                 {
-                    PdfCosDictionary borderStyleDictionary = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary borderStyleDictionary = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (borderStyleDictionary == null)
                     {
                         borderStyleDictionary = new PdfCosDictionary();
-                        this.DisposeClient[PdfNames.BS] = borderStyleDictionary;
+                        this.AnnotationDictionary[PdfNames.BS] = borderStyleDictionary;
                         // A newly created border style dictionary also receives the style entry,
                         // matching the constructor's defaults.
                         borderStyleDictionary[PdfNames.S] = PdfNames.S;
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Forms
             {
                 PdfColor color = null;
 
-                PdfCosDictionary characteristicsDictionary = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary characteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (characteristicsDictionary != null)
                 {
                     PdfCosArray bgArray = characteristicsDictionary.GetKeyValueAsArray("/BG", null);
@@ -263,24 +263,24 @@ namespace Mivoza.Pdf.Forms
                         throw new ArgumentOutOfRangeException("BackgroundColor", "BackgroundColor must be Gray, RGB or CMYK.");
                     }
 
-                    PdfCosDictionary characteristicsDictionary = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary characteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (characteristicsDictionary == null)
                     {
                         characteristicsDictionary = new PdfCosDictionary();
-                        this.DisposeClient[PdfNames.MK] = characteristicsDictionary;
+                        this.AnnotationDictionary[PdfNames.MK] = characteristicsDictionary;
                     }
                     PdfCosArray bgArray = new PdfCosArray(value.Uncheck);
                     characteristicsDictionary[PdfNames.BG] = bgArray;
                 }
                 else
                 {
-                    PdfCosDictionary characteristicsDictionary = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary characteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (characteristicsDictionary != null)
                     {
                         characteristicsDictionary[PdfNames.BG] = null;
                         if (characteristicsDictionary.Count == 0)
                         {
-                            this.DisposeClient[PdfNames.MK] = null;
+                            this.AnnotationDictionary[PdfNames.MK] = null;
                         }
                     }
                 }
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Forms
 
                 // The text colour is read back from the default appearance string, scanning tokens
                 // from the end so the last colour operator wins.
-                string regionList = SolutionScope.BatchBuildMenu(DisposeClient);
+                string regionList = SolutionScope.BatchBuildMenu(AnnotationDictionary);
                 if (regionList != "")
                 {
                     string[] tokens = regionList.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.Forms
             {
                 int rotation = 0;
 
-                PdfCosDictionary characteristicsDictionary = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary characteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (characteristicsDictionary != null)
                 {
                     rotation = characteristicsDictionary.GetKeyValueAsInt("/R", 0);
@@ -428,11 +428,11 @@ namespace Mivoza.Pdf.Forms
 
                 if (value != this.Rotation)
                 {
-                    PdfCosDictionary characteristicsDictionary = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary characteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (characteristicsDictionary == null)
                     {
                         characteristicsDictionary = new PdfCosDictionary();
-                        this.DisposeClient[PdfNames.MK] = characteristicsDictionary;
+                        this.AnnotationDictionary[PdfNames.MK] = characteristicsDictionary;
                     }
                     characteristicsDictionary[PdfNames.R] = new PdfCosNumber(value);
                     DeleteLine();
@@ -537,7 +537,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // The enum value is written directly as the annotation flags, replacing every
                 // other flag bit.
-                this.DisposeClient[PdfNames.F] = new PdfCosNumber((int)value);
+                this.AnnotationDictionary[PdfNames.F] = new PdfCosNumber((int)value);
             }
         }
 
@@ -670,7 +670,7 @@ namespace Mivoza.Pdf.Forms
             // string.
             base.ReduceConfig();
 
-            string regionList = SolutionScope.BatchBuildMenu(DisposeClient);
+            string regionList = SolutionScope.BatchBuildMenu(AnnotationDictionary);
             if (regionList != "")
             {
                 string[] tokens = regionList.Split(new char[] { ' ', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
@@ -693,7 +693,7 @@ namespace Mivoza.Pdf.Forms
 
             if (fontResourceName != "")
             {
-                PdfCosDictionary fontDictionary = SolutionScope.ConnectRegistry(DisposeClient, fontResourceName);
+                PdfCosDictionary fontDictionary = SolutionScope.ConnectRegistry(AnnotationDictionary, fontResourceName);
                 if (fontDictionary != null)
                 {
                     this.font = PdfFont.FreeDevice(fontDictionary);
@@ -710,7 +710,7 @@ namespace Mivoza.Pdf.Forms
         {
             base.ConnectSymbol();
 
-            PdfCosDictionary aaDictionary = this.DisposeClient[PdfNames.AA] as PdfCosDictionary;
+            PdfCosDictionary aaDictionary = this.AnnotationDictionary[PdfNames.AA] as PdfCosDictionary;
             if (aaDictionary != null)
             {
                 InitAdditionalAction(aaDictionary, "/Fo", ref this.focusAction);
@@ -755,15 +755,15 @@ namespace Mivoza.Pdf.Forms
         {
             string input = CopyBitmap(textFont, textColor);
 
-            DisposeClient[PdfNames.DA] = new PdfCosString(input);
+            AnnotationDictionary[PdfNames.DA] = new PdfCosString(input);
 
             if (textFont != null)
             {
-                PdfCosDictionary drDictionary = this.DisposeClient[PdfNames.DR] as PdfCosDictionary;
+                PdfCosDictionary drDictionary = this.AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
                 if (drDictionary == null)
                 {
                     drDictionary = new PdfCosDictionary();
-                    this.DisposeClient[PdfNames.DR] = drDictionary;
+                    this.AnnotationDictionary[PdfNames.DR] = drDictionary;
                 }
 
                 PdfCosDictionary tempList = new PdfCosDictionary();

@@ -72,10 +72,10 @@ namespace Mivoza.Pdf.Forms
 					PdfCosArray kidsArray = this.field.SortTextFile[PdfNames.Kids] as PdfCosArray;
 					if (kidsArray != null)
 					{
-						if (kidsArray.IndexOf (newItem.DisposeClient) == -1)
+						if (kidsArray.IndexOf (newItem.AnnotationDictionary) == -1)
 						{
-							kidsArray.Add (newItem.DisposeClient);
-							newItem.DisposeClient[PdfNames.Parent] = this.field.SortTextFile;
+							kidsArray.Add (newItem.AnnotationDictionary);
+							newItem.AnnotationDictionary[PdfNames.Parent] = this.field.SortTextFile;
 						}
 					}
 				}
@@ -85,14 +85,14 @@ namespace Mivoza.Pdf.Forms
 			{
 				// A widget whose dictionary is the field's own dictionary (merged field and
 				// widget) is not added as its own kid.
-				if (newItem.DisposeClient != this.field.SortTextFile)
+				if (newItem.AnnotationDictionary != this.field.SortTextFile)
 				{
 					this.field.AttachStub ();
 					PdfCosArray kidsArray = this.field.SortTextFile[PdfNames.Kids] as PdfCosArray;
-					if (kidsArray.IndexOf (newItem.DisposeClient) == -1)
+					if (kidsArray.IndexOf (newItem.AnnotationDictionary) == -1)
 					{
-						kidsArray.Add (newItem.DisposeClient);
-						newItem.DisposeClient[PdfNames.Parent] = this.field.SortTextFile;
+						kidsArray.Add (newItem.AnnotationDictionary);
+						newItem.AnnotationDictionary[PdfNames.Parent] = this.field.SortTextFile;
 					}
 				}
 
@@ -118,8 +118,8 @@ namespace Mivoza.Pdf.Forms
 			item.Field.AttachStub ();
 			item.Field = null;
 
-			(this.field.SortTextFile[PdfNames.Kids] as PdfCosArray).Remove (item.DisposeClient);
-			item.DisposeClient[PdfNames.Parent] = null;
+			(this.field.SortTextFile[PdfNames.Kids] as PdfCosArray).Remove (item.AnnotationDictionary);
+			item.AnnotationDictionary[PdfNames.Parent] = null;
 			if (item.Page != null)
 			{
 				// A removed widget is also taken off its page.

@@ -294,14 +294,14 @@ namespace Mivoza.Pdf.Forms
 							}
 							if (pdfCosArray2 != null)
 							{
-								if (pdfCosArray2.IndexOf(pdfField.Widgets[k].DisposeClient) != -1)
+								if (pdfCosArray2.IndexOf(pdfField.Widgets[k].AnnotationDictionary) != -1)
 								{
 									num = l;
 									break;
 								}
 								// A widget that is not found by identity is also matched by object
 								// number against indirect references in Annots.
-								if (pdfField.Widgets[k].DisposeClient is PdfCosDictionaryContainer pdfCosDictionaryContainer)
+								if (pdfField.Widgets[k].AnnotationDictionary is PdfCosDictionaryContainer pdfCosDictionaryContainer)
 								{
 									PdfCosIndirectReference pdfCosIndirectReference2 = null;
 									for (int m = 0; m < pdfCosArray2.Length; m++)

@@ -91,11 +91,11 @@ namespace Mivoza.Pdf.Forms
 			{
 				// The font is registered both in DR under DisposeClient and in the appearance's
 				// own resources, so that the name used in DA resolves in both places.
-				PdfCosDictionary document = this.DisposeClient[PdfNames.DR] as PdfCosDictionary;
+				PdfCosDictionary document = this.AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
 				if (document == null)
 				{
 					document = new PdfCosDictionary();
-					this.DisposeClient[PdfNames.DR] = document;
+					this.AnnotationDictionary[PdfNames.DR] = document;
 				}
 
 				PdfCosDictionary dictionary = new PdfCosDictionary();
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Forms
 				dictionary[this.Font.SplitPage] = this.Font.DetachWindow;
 				string fontColor = this.CopyBitmap(this.Font, this.TextColor);
 
-				this.DisposeClient[PdfNames.DA] = new PdfCosString(fontColor);
+				this.AnnotationDictionary[PdfNames.DA] = new PdfCosString(fontColor);
 
 				PdfCosDictionary appearanceResources = this.appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
 				if (appearanceResources == null)

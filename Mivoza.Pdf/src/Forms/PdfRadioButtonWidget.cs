@@ -20,15 +20,15 @@ namespace Mivoza.Pdf.Forms
         public PdfRadioButtonWidget()
         {
             // Initialize Constants.
-            DisposeClient[PdfNames.Type] = PdfNames.Annot;
-            DisposeClient[PdfNames.Subtype] = PdfNames.Widget;
+            AnnotationDictionary[PdfNames.Type] = PdfNames.Annot;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Widget;
 
-            DisposeClient[PdfNames.H] = PdfNames.I;
-            DisposeClient[PdfNames.AS] = PdfNames.Off;
+            AnnotationDictionary[PdfNames.H] = PdfNames.I;
+            AnnotationDictionary[PdfNames.AS] = PdfNames.Off;
 
             // Placeholder 1x1 rectangle; the matching 1x1 appearances below share that size.
-            DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            DisposeClient[PdfNames.F] = new PdfCosNumber((double)4);
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            AnnotationDictionary[PdfNames.F] = new PdfCosNumber((double)4);
 
             PdfCosDictionary AP = new PdfCosDictionary();
             // The normal appearance starts with a Yes entry holding a null placeholder, and the
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Forms
             PdfCosDictionary N = new PdfCosDictionary();
             N[PdfNames.N] = AP;
 
-            DisposeClient[PdfNames.AP] = N;
+            AnnotationDictionary[PdfNames.AP] = N;
 
             // ZapfDingbats at size 1 is the default glyph font for the check mark.
             Font = new PdfStandardFont(PdfStandardFontFace.ZapfDingbats, 1);

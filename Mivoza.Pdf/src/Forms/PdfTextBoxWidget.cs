@@ -39,8 +39,8 @@ namespace Mivoza.Pdf.Forms
             {
                 // The alignment is inherited: the widget's own Q entry wins, otherwise the nearest
                 // ancestor in the Parent chain that has one.
-                PdfCosDictionary parent = DisposeClient[PdfNames.Parent] as PdfCosDictionary;
-                int align = DisposeClient.GetKeyValueAsInt(PdfNames.Q, -1);
+                PdfCosDictionary parent = AnnotationDictionary[PdfNames.Parent] as PdfCosDictionary;
+                int align = AnnotationDictionary.GetKeyValueAsInt(PdfNames.Q, -1);
 
                 while ((-1 == align) &&
                     (null != parent))
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Forms
                 // setting the same value twice costs nothing.
                 if (value != Align)
                 {
-                    DisposeClient[PdfNames.Q] = new PdfCosNumber((int)value);
+                    AnnotationDictionary[PdfNames.Q] = new PdfCosNumber((int)value);
                     DeleteLine();
                 }
             }
@@ -145,11 +145,11 @@ namespace Mivoza.Pdf.Forms
                 return;
             }
 
-            PdfCosDictionary defaultResources = DisposeClient[PdfNames.DR] as PdfCosDictionary;
+            PdfCosDictionary defaultResources = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
             if (null == defaultResources)
             {
                 defaultResources = new PdfCosDictionary();
-                DisposeClient[PdfNames.DR] = defaultResources;
+                AnnotationDictionary[PdfNames.DR] = defaultResources;
             }
 
             PdfCosDictionary fontResources = new PdfCosDictionary();
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Forms
 
             string defaultAppearance = CopyBitmap(Font, TextColor);
 
-            DisposeClient[PdfNames.DA] = new PdfCosString(defaultAppearance);
+            AnnotationDictionary[PdfNames.DA] = new PdfCosString(defaultAppearance);
 
             // A null field value is drawn as empty text.
             string text = CheckPartition.Text ?? "";

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
 			set
 			{
 				annotation = value;
-				CosAction["/AN"] = annotation != null ? annotation.DisposeClient : null;
+				CosAction["/AN"] = annotation != null ? annotation.AnnotationDictionary : null;
 			}
 		}
 
