@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.FlowDocument
         internal override void UnregisterActivity(PdfGraphics graphics, double x, double y, double width,
             double height, PdfVisualRectangle[] rectangles)
         {
-            OnBeforeContentDraw((graphics as PdfPageGraphics).DisposeSymbol as PdfPage, rectangles);
+            OnBeforeContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, rectangles);
 
             if (Background != null)
             {
@@ -355,7 +355,7 @@ namespace Mivoza.Pdf.FlowDocument
                 graphics.EndMarkedContent();
             }
 
-            PdfPage page = graphics.DisposeSymbol as PdfPage;
+            PdfPage page = graphics.GraphicsContainer as PdfPage;
             if (null != page)
             {
                 // The annotation is added to the page on each draw; text and attachment
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.FlowDocument
                 }
             }
 
-            OnAfterContentDraw((graphics as PdfPageGraphics).DisposeSymbol as PdfPage, rectangles);
+            OnAfterContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, rectangles);
         }
 
 

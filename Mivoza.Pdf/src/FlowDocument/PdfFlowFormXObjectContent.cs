@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.FlowDocument
         {
             // Assumes a page graphics object. A different PdfGraphics would make the cast null and
             // fail here.
-            OnBeforeContentDraw((graphics as PdfPageGraphics).DisposeSymbol as PdfPage, bounds);
+            OnBeforeContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, bounds);
 
             if (base.Background != null)
             {
@@ -379,8 +379,8 @@ namespace Mivoza.Pdf.FlowDocument
                 PdfObjectReference objectReference = base.structureElement.Children as PdfObjectReference;
                 if (objectReference != null)
                 {
-                    (graphics.DisposeSymbol as PdfPage).Document.StructureTree.MapObjectReference(this._pFormXObject, base.structureElement);
-                    objectReference.Page = graphics.DisposeSymbol as PdfPage;
+                    (graphics.GraphicsContainer as PdfPage).Document.StructureTree.MapObjectReference(this._pFormXObject, base.structureElement);
+                    objectReference.Page = graphics.GraphicsContainer as PdfPage;
                 }
             }
 
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.FlowDocument
                 graphics.EndStructureElement();
             }
 
-            OnAfterContentDraw((graphics as PdfPageGraphics).DisposeSymbol as PdfPage, bounds);
+            OnAfterContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, bounds);
         }
 
         internal override void CloseSolution(PdfStructureElement element)

@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.FlowDocument
 		{
 			// This assumes the graphics object is page graphics. Any other kind makes the cast
 			// return null.
-			OnBeforeContentDraw((graphics as PdfPageGraphics).DisposeSymbol as PdfPage, contentRectangles);
+			OnBeforeContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, contentRectangles);
 
 			if (Background != null)
 			{
@@ -384,8 +384,8 @@ namespace Mivoza.Pdf.FlowDocument
 
 				if (refContent != null)
 				{
-					((graphics.DisposeSymbol as PdfPage)).Document.StructureTree.MapObjectReference(m_image, structureElement);
-					refContent.Page = graphics.DisposeSymbol as PdfPage;
+					((graphics.GraphicsContainer as PdfPage)).Document.StructureTree.MapObjectReference(m_image, structureElement);
+					refContent.Page = graphics.GraphicsContainer as PdfPage;
 				}
 			}
 
@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.FlowDocument
 				}
 			}
 
-			OnAfterContentDraw((graphics as PdfPageGraphics).DisposeSymbol as PdfPage, contentRectangles);
+			OnAfterContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, contentRectangles);
 		}
 
 		internal override void CloseSolution(PdfStructureElement containerStructureElement)

@@ -753,7 +753,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// </summary>
         internal override void UnregisterActivity(PdfGraphics graphics, double xPosition, double yPosition, double sampleCount, double height, PdfVisualRectangle[] bounds)
         {
-            PdfPage page = ((PdfPageGraphics)graphics).DisposeSymbol as PdfPage;
+            PdfPage page = ((PdfPageGraphics)graphics).GraphicsContainer as PdfPage;
 
             OnBeforeContentDraw(page, bounds);
 
@@ -849,7 +849,7 @@ namespace Mivoza.Pdf.FlowDocument
                 currentY += rowHeight;
             }
 
-            OnAfterContentDraw(((PdfPageGraphics)graphics).DisposeSymbol as PdfPage, bounds);
+            OnAfterContentDraw(((PdfPageGraphics)graphics).GraphicsContainer as PdfPage, bounds);
         }
         #region private
         /// <summary>

@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     // The bounding box attribute is only added when drawing onto a page, since the
                     // rectangle has to be converted into that page's coordinates.
-                    PdfPage page = graphics.DisposeSymbol as PdfPage;
+                    PdfPage page = graphics.GraphicsContainer as PdfPage;
                     if (page != null)
                     {
                         PdfStandardRectangle rectangle = page.ConvertVisualRectangleToStandardRectangle(new PdfVisualRectangle(drawX, drawY, this.imageBounds.Width, this.imageBounds.Height));

@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     // The bounding box is only set on a page, where the position can be converted
                     // into page coordinates.
-                    PdfPage page = graphics.DisposeSymbol as PdfPage;
+                    PdfPage page = graphics.GraphicsContainer as PdfPage;
                     if (page != null)
                     {
                         PdfStandardRectangle rectangle = page.ConvertVisualRectangleToStandardRectangle(new PdfVisualRectangle(drawX, drawY, this.imageBounds.Width, this.imageBounds.Height));

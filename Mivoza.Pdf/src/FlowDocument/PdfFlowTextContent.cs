@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <param name="bounds">Bounds to draw the content.</param>
 		internal override void UnregisterActivity(PdfGraphics graphics, double left, double top, double width, double height, PdfVisualRectangle[] bounds)
 		{
-			OnBeforeContentDraw((graphics as PdfPageGraphics).DisposeSymbol as PdfPage, bounds);
+			OnBeforeContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, bounds);
 
 			PdfFormattedContent fitContent = null;
 
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.FlowDocument
 				graphics.DrawFormattedContent(fitContent, bounds[0].Left, bounds[0].Top);
 			}
 
-			OnAfterContentDraw((graphics as PdfPageGraphics).DisposeSymbol as PdfPage, bounds);
+			OnAfterContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, bounds);
 		}
 
 		/// <summary>

@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-		internal PdfContentStreamContainer DisposeSymbol
+		internal PdfContentStreamContainer GraphicsContainer
 		{
 			get
 			{

@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Graphics
 
             PdfGraphics tileGraphics = ((color.ColorSpace as PdfPatternColorSpace).Pattern as PdfColoredTilingPattern).Graphics;
             tileGraphics.ConnectRegistry();
-            tileGraphics.DisposeSymbol.SplitPage();
+            tileGraphics.GraphicsContainer.SplitPage();
 
             // The background is drawn first, so the hatch lies on top of it.
             if (backgroundBrush != null)
