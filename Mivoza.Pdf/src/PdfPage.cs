@@ -78,7 +78,7 @@ namespace Mivoza.Pdf
 			this.ContentStreamContainer[PdfNames.Contents] = contents;
 
 			contents.Add(m_defaultGraphics.HeaderStream);
-			contents.Add(m_defaultGraphics.SaveToolbar);
+			contents.Add(m_defaultGraphics.ContentStream);
 			contents.Add(m_defaultGraphics.DataStream);
 
 
@@ -379,7 +379,7 @@ namespace Mivoza.Pdf
 				// The three overlay streams take indexes 0 to 2, ahead of the envelope. This layer
 				// is therefore painted first, beneath the existing content.
 				contents.Insert(0, m_overlayGraphics.HeaderStream);
-				contents.Insert(1, m_overlayGraphics.SaveToolbar);
+				contents.Insert(1, m_overlayGraphics.ContentStream);
 				contents.Insert(2, m_overlayGraphics.DataStream);
 				m_overlayGraphics.StartContent(m_cropBox != null ? m_cropBox : m_mediaBox);
 			}
@@ -389,7 +389,7 @@ namespace Mivoza.Pdf
 				// The default layer's streams are appended after the closing Q. They paint over
 				// the existing content, starting from a restored graphics state.
 				contents.Add(m_defaultGraphics.HeaderStream);
-				contents.Add(m_defaultGraphics.SaveToolbar);
+				contents.Add(m_defaultGraphics.ContentStream);
 				contents.Add(m_defaultGraphics.DataStream);
 				m_defaultGraphics.StartContent(m_cropBox != null ? m_cropBox : m_mediaBox);
 			}
@@ -622,16 +622,16 @@ namespace Mivoza.Pdf
 
 		internal override void DetachWindow()
 		{
-			FileProvider.BuildControl(m_graphics.SaveToolbar.InternalStream);
+			FileProvider.BuildControl(m_graphics.ContentStream.InternalStream);
 		}
 
 		internal override void SplitPage()
 		{
-			m_graphics.SaveToolbar.InternalStream.SetLength(0);
+			m_graphics.ContentStream.InternalStream.SetLength(0);
 			// The page transform uses the crop box when one is set, otherwise the media box, plus
 			// the current rotation.
 			PdfStandardRectangle graphicsBox = m_cropBox != null ? m_cropBox : m_mediaBox;
-			FileProvider.ResolveMemory(m_graphics.SaveToolbar.InternalStream, graphicsBox.LLX, graphicsBox.LLY, graphicsBox.URX, graphicsBox.URY, this.Rotation);
+			FileProvider.ResolveMemory(m_graphics.ContentStream.InternalStream, graphicsBox.LLX, graphicsBox.LLY, graphicsBox.URX, graphicsBox.URY, this.Rotation);
 		}
 
 		internal override PdfOptionalContentGroup SearchForm(string name)

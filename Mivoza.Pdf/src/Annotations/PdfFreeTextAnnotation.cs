@@ -619,14 +619,14 @@ namespace Mivoza.Pdf.Annotations
 
 				// The gs operator is written first, so the opacity also covers the border, the
 				// fill and the text that follow.
-				PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "/Opacity gs\r\n");
+				PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, "/Opacity gs\r\n");
 			}
 
 			double[] team = this.DrawBorder(this.appearance, false);
 			// The clip rectangle is inset by the border on each side. With width 100, height 50
 			// and a border of 1, the clip is at (1,1) with size 98 x 48.
-			FileProvider.ToggleDisk(this.appearance.Graphics.SaveToolbar.InternalStream, team[0], team[1], width - team[0] - team[2], height - team[1] - team[3], 0d);
-			FileProvider.RebuildTreeNode(this.appearance.Graphics.SaveToolbar.InternalStream);
+			FileProvider.ToggleDisk(this.appearance.Graphics.ContentStream.InternalStream, team[0], team[1], width - team[0] - team[2], height - team[1] - team[3], 0d);
+			FileProvider.RebuildTreeNode(this.appearance.Graphics.ContentStream.InternalStream);
 
 			// fill color bounding
 			PdfColor rect = this.InteriorColor;
@@ -717,12 +717,12 @@ namespace Mivoza.Pdf.Annotations
 			// name. That name must match the Tf that follows.
 			dictionary[eventData.SplitPage] = eventData.DetachWindow;
 			
-			PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "/Tx BMC\nBT\n");
+			PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 
 			// TF
 			string fontString = this.FormatDefaultAppearance(eventData, this.TextColor);
-			PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, fontString);
-			PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "\n");
+			PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, fontString);
+			PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, "\n");
 
 			// TL
 			List<string> lines = null;
@@ -752,19 +752,19 @@ namespace Mivoza.Pdf.Annotations
 				// first line move by the full inset and every later line move 0 horizontally. The
 				// inset is twice the border width, with a minimum of 2.
 				offsetX = Math.Max(team[0] * 2, 2d);
-				PathQueue.ConnectRegistry((Stream)this.appearance.Graphics.SaveToolbar.InternalStream, new double[] { offsetX - xPrev, offsetYFirst });
+				PathQueue.ConnectRegistry((Stream)this.appearance.Graphics.ContentStream.InternalStream, new double[] { offsetX - xPrev, offsetYFirst });
 
-				PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
+				PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, "Td\n");
 				byte[] text = eventData.BuildControl(lines[i].TrimEnd(new char[] { '\r', '\n' }), false);
-				this.appearance.Graphics.SaveToolbar.InternalStream.Write(text, 0, text.Length);
-				PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
+				this.appearance.Graphics.ContentStream.InternalStream.Write(text, 0, text.Length);
+				PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 				xPrev = offsetX;
 				// After the first line, every move is only downward, by Size * 1.2. With size 12
 				// that is -14.4.
 				offsetYFirst = -eventData.Size * offsetY;
 			}
 
-			PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
+			PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
 			this.appearance.Graphics.CompressAndClose();
 		}
 
@@ -788,18 +788,18 @@ namespace Mivoza.Pdf.Annotations
 				double height = token.Height;
 				// The stroke path sits half a border width inside each edge, so the whole line
 				// stays inside the box.
-				FileProvider.SaveDialog(token.Graphics.SaveToolbar.InternalStream, borderWidth / 2, borderWidth / 2);
-				FileProvider.SortFunction(token.Graphics.SaveToolbar.InternalStream, width - borderWidth / 2, borderWidth / 2);
-				FileProvider.SortFunction(token.Graphics.SaveToolbar.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
-				FileProvider.SortFunction(token.Graphics.SaveToolbar.InternalStream, borderWidth / 2, height - borderWidth / 2);
-				FileProvider.JoinPackage(token.Graphics.SaveToolbar.InternalStream);
-				FileProvider.ClearGroup(token.Graphics.SaveToolbar.InternalStream, borderColor.ColorSpace.FreePlugin);
+				FileProvider.SaveDialog(token.Graphics.ContentStream.InternalStream, borderWidth / 2, borderWidth / 2);
+				FileProvider.SortFunction(token.Graphics.ContentStream.InternalStream, width - borderWidth / 2, borderWidth / 2);
+				FileProvider.SortFunction(token.Graphics.ContentStream.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
+				FileProvider.SortFunction(token.Graphics.ContentStream.InternalStream, borderWidth / 2, height - borderWidth / 2);
+				FileProvider.JoinPackage(token.Graphics.ContentStream.InternalStream);
+				FileProvider.ClearGroup(token.Graphics.ContentStream.InternalStream, borderColor.ColorSpace.FreePlugin);
 				// doubleBuffer is shared by the border and the fill, and each call reads only the
 				// number of components just written.
 				int colorComponents = borderColor.PublishDevice(doubleBuffer, 0);
-				FileProvider.FormatBookmark(token.Graphics.SaveToolbar.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, colorComponents);
-				FileProvider.SortTextFile(token.Graphics.SaveToolbar.InternalStream, borderWidth);
-				FileProvider.EnableFunction(token.Graphics.SaveToolbar.InternalStream);
+				FileProvider.FormatBookmark(token.Graphics.ContentStream.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, colorComponents);
+				FileProvider.SortTextFile(token.Graphics.ContentStream.InternalStream, borderWidth);
+				FileProvider.EnableFunction(token.Graphics.ContentStream.InternalStream);
 				left = right = top = bottom = borderWidth;
 			}
 
@@ -815,15 +815,15 @@ namespace Mivoza.Pdf.Annotations
 		{
 			double width = token.Width, height = token.Height;
 
-			FileProvider.SaveDialog(token.Graphics.SaveToolbar.InternalStream, 0.0d, 0.0d);
-			FileProvider.SortFunction(token.Graphics.SaveToolbar.InternalStream, width, 0.0d);
-			FileProvider.SortFunction(token.Graphics.SaveToolbar.InternalStream, width, height);
-			FileProvider.SortFunction(token.Graphics.SaveToolbar.InternalStream, 0.0d, height);
-			FileProvider.JoinPackage(token.Graphics.SaveToolbar.InternalStream);
-			FileProvider.SearchSymbol(token.Graphics.SaveToolbar.InternalStream, color.ColorSpace.FreePlugin);
+			FileProvider.SaveDialog(token.Graphics.ContentStream.InternalStream, 0.0d, 0.0d);
+			FileProvider.SortFunction(token.Graphics.ContentStream.InternalStream, width, 0.0d);
+			FileProvider.SortFunction(token.Graphics.ContentStream.InternalStream, width, height);
+			FileProvider.SortFunction(token.Graphics.ContentStream.InternalStream, 0.0d, height);
+			FileProvider.JoinPackage(token.Graphics.ContentStream.InternalStream);
+			FileProvider.SearchSymbol(token.Graphics.ContentStream.InternalStream, color.ColorSpace.FreePlugin);
 			int colorComponents = color.PublishDevice(doubleBuffer, 0);
-			FileProvider.OpenDialog(token.Graphics.SaveToolbar.InternalStream, color.ColorSpace, doubleBuffer, 0, colorComponents);
-			FileProvider.ClearBookmark(token.Graphics.SaveToolbar.InternalStream);
+			FileProvider.OpenDialog(token.Graphics.ContentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, colorComponents);
+			FileProvider.ClearBookmark(token.Graphics.ContentStream.InternalStream);
 		}
 	}
 }

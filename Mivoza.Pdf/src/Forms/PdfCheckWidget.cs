@@ -803,10 +803,10 @@ namespace Mivoza.Pdf.Forms
             {
                 Int32 textColorComponentCount = textColor.PublishDevice(doubleBuffer, 0);
 
-                FileProvider.SearchSymbol(ap.Graphics.SaveToolbar.InternalStream, textColor.ColorSpace.FreePlugin);
-                FileProvider.OpenDialog(ap.Graphics.SaveToolbar.InternalStream, textColor.ColorSpace, doubleBuffer, 0, textColorComponentCount);
-                FileProvider.ClearGroup(ap.Graphics.SaveToolbar.InternalStream, textColor.ColorSpace.FreePlugin);
-                FileProvider.FormatBookmark(ap.Graphics.SaveToolbar.InternalStream, textColor.ColorSpace, doubleBuffer, 0, textColorComponentCount);
+                FileProvider.SearchSymbol(ap.Graphics.ContentStream.InternalStream, textColor.ColorSpace.FreePlugin);
+                FileProvider.OpenDialog(ap.Graphics.ContentStream.InternalStream, textColor.ColorSpace, doubleBuffer, 0, textColorComponentCount);
+                FileProvider.ClearGroup(ap.Graphics.ContentStream.InternalStream, textColor.ColorSpace.FreePlugin);
+                FileProvider.FormatBookmark(ap.Graphics.ContentStream.InternalStream, textColor.ColorSpace, doubleBuffer, 0, textColorComponentCount);
 
                 PdfCheckStyle checkStyle = this.CheckStyle;
 
@@ -818,65 +818,65 @@ namespace Mivoza.Pdf.Forms
                             // It is moved to the top-left of the mark box, scaled to fill it,
                             // shifted by the path's own minimum, and flipped in y, since the
                             // path's y grows downward.
-                            FileProvider.AttachStub(ap.Graphics.SaveToolbar.InternalStream, 1.0, 0.0, 0.0, 1.0, rect.LLX, rect.URY);
-                            FileProvider.AttachStub(ap.Graphics.SaveToolbar.InternalStream, rect.Width / 11.83, 0.0, 0.0, rect.Height / 11.426, 0.0, 0.0);
-                            FileProvider.AttachStub(ap.Graphics.SaveToolbar.InternalStream, 1.0, 0.0, 0.0, 1.0, -1.3007813, 1.4000387);
-                            FileProvider.AttachStub(ap.Graphics.SaveToolbar.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 0.0);
+                            FileProvider.AttachStub(ap.Graphics.ContentStream.InternalStream, 1.0, 0.0, 0.0, 1.0, rect.LLX, rect.URY);
+                            FileProvider.AttachStub(ap.Graphics.ContentStream.InternalStream, rect.Width / 11.83, 0.0, 0.0, rect.Height / 11.426, 0.0, 0.0);
+                            FileProvider.AttachStub(ap.Graphics.ContentStream.InternalStream, 1.0, 0.0, 0.0, 1.0, -1.3007813, 1.4000387);
+                            FileProvider.AttachStub(ap.Graphics.ContentStream.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 0.0);
 
                             String path = "12.867188 1.4000387 m 13.130859 1.85707 l 11.414063 3.0699606 9.8232422 4.6051168 8.3583984 6.4625387 c 6.8935547 8.3199606 5.8359375 10.139297 5.1855469 11.920547 c 4.7988281 12.175429 l 4.4648438 12.392226 4.1777344 12.609023 3.9375 12.82582 c 3.8964844 12.614882 3.7822266 12.275039 3.5947266 11.806289 c 3.3925781 11.305312 l 2.953125 10.221328 2.5825195 9.4640036 2.2807617 9.0333395 c 1.9790039 8.6026754 1.6523438 8.3697653 1.3007813 8.334609 c 1.7753906 7.9010153 2.1884766 7.6842184 2.5400391 7.6842184 c 3.0263672 7.6842184 3.5595703 8.3375387 4.1396484 9.6441793 c 4.4560547 10.347304 l 5.4931641 8.4898825 6.7456055 6.778945 8.2133789 5.2144918 c 9.6811523 3.6500387 11.232422 2.3785543 12.867188 1.4000387 c f ";
 
-                            PathQueue.DecompressData(ap.Graphics.SaveToolbar.InternalStream, path);
+                            PathQueue.DecompressData(ap.Graphics.ContentStream.InternalStream, path);
 
                             break;
                         }
                     case PdfCheckStyle.Circle:
                         {
-                            FileProvider.ReduceTextFile(ap.Graphics.SaveToolbar.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
-                            FileProvider.ClearBookmark(ap.Graphics.SaveToolbar.InternalStream);
+                            FileProvider.ReduceTextFile(ap.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
+                            FileProvider.ClearBookmark(ap.Graphics.ContentStream.InternalStream);
                             break;
                         }
                     case PdfCheckStyle.Cross:
                         {
-                            FileProvider.SortTextFile(ap.Graphics.SaveToolbar.InternalStream, 1.0);
+                            FileProvider.SortTextFile(ap.Graphics.ContentStream.InternalStream, 1.0);
 
                             // Two diagonals corner to corner, stroked at 1 unit width in the text
                             // colour.
-                            FileProvider.ToggleNode(ap.Graphics.SaveToolbar.InternalStream, rect.LLX, rect.LLY, rect.URX, rect.URY);
-                            FileProvider.ToggleNode(ap.Graphics.SaveToolbar.InternalStream, rect.LLX, rect.URY, rect.URX, rect.LLY);
+                            FileProvider.ToggleNode(ap.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY, rect.URX, rect.URY);
+                            FileProvider.ToggleNode(ap.Graphics.ContentStream.InternalStream, rect.LLX, rect.URY, rect.URX, rect.LLY);
 
                             // Whether the path is stroked depends on how FileProvider.EnableFunction
                             // is defined. The stroke colour is set above for this case.
-                            FileProvider.EnableFunction(ap.Graphics.SaveToolbar.InternalStream);
+                            FileProvider.EnableFunction(ap.Graphics.ContentStream.InternalStream);
                             break;
                         }
                     case PdfCheckStyle.Diamond:
                         {
                             // A closed four-point diamond through the midpoints of the mark box's
                             // edges.
-                            FileProvider.SaveDialog(ap.Graphics.SaveToolbar.InternalStream, rect.LLX, rect.LLY + rect.Height / 2.0);
-                            FileProvider.SortFunction(ap.Graphics.SaveToolbar.InternalStream, rect.LLX + rect.Width / 2.0, rect.URY);
-                            FileProvider.SortFunction(ap.Graphics.SaveToolbar.InternalStream, rect.URX, rect.LLY + rect.Height / 2.0);
-                            FileProvider.SortFunction(ap.Graphics.SaveToolbar.InternalStream, rect.LLX + rect.Width / 2.0, rect.LLY);
-                            FileProvider.ClearBookmark(ap.Graphics.SaveToolbar.InternalStream);
+                            FileProvider.SaveDialog(ap.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY + rect.Height / 2.0);
+                            FileProvider.SortFunction(ap.Graphics.ContentStream.InternalStream, rect.LLX + rect.Width / 2.0, rect.URY);
+                            FileProvider.SortFunction(ap.Graphics.ContentStream.InternalStream, rect.URX, rect.LLY + rect.Height / 2.0);
+                            FileProvider.SortFunction(ap.Graphics.ContentStream.InternalStream, rect.LLX + rect.Width / 2.0, rect.LLY);
+                            FileProvider.ClearBookmark(ap.Graphics.ContentStream.InternalStream);
                             break;
                         }
                     case PdfCheckStyle.Square:
                         {
-                            FileProvider.ToggleDisk(ap.Graphics.SaveToolbar.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
-                            FileProvider.ClearBookmark(ap.Graphics.SaveToolbar.InternalStream);
+                            FileProvider.ToggleDisk(ap.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
+                            FileProvider.ClearBookmark(ap.Graphics.ContentStream.InternalStream);
                             break;
                         }
                     case PdfCheckStyle.Star:
                         {
                             // Same placement as the Check mark, for a star path of about 11.9 by
                             // 11.324 units.
-                            FileProvider.AttachStub(ap.Graphics.SaveToolbar.InternalStream, 1.0, 0.0, 0.0, 1.0, rect.LLX, rect.URY);
-                            FileProvider.AttachStub(ap.Graphics.SaveToolbar.InternalStream, rect.Width / 11.9, 0.0, 0.0, rect.Height / 11.324, 0.0, 0.0);
-                            FileProvider.AttachStub(ap.Graphics.SaveToolbar.InternalStream, 1.0, 0.0, 0.0, 1.0, -1.7688802, 3.052578);
-                            FileProvider.AttachStub(ap.Graphics.SaveToolbar.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 0.0);
+                            FileProvider.AttachStub(ap.Graphics.ContentStream.InternalStream, 1.0, 0.0, 0.0, 1.0, rect.LLX, rect.URY);
+                            FileProvider.AttachStub(ap.Graphics.ContentStream.InternalStream, rect.Width / 11.9, 0.0, 0.0, rect.Height / 11.324, 0.0, 0.0);
+                            FileProvider.AttachStub(ap.Graphics.ContentStream.InternalStream, 1.0, 0.0, 0.0, 1.0, -1.7688802, 3.052578);
+                            FileProvider.AttachStub(ap.Graphics.ContentStream.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 0.0);
                             String star = "7.71875 3.052578 m 9.1236982 7.3774481 l 13.66862 7.3774481 l 9.9954424 10.051928 l 11.400391 14.376797 l 7.71875 11.702318 l 4.0371094 14.376797 l 5.4420571 10.051928 l 1.7688802 7.3774481 l 6.3138022 7.3774481 l f";
 
-                            PathQueue.DecompressData(ap.Graphics.SaveToolbar.InternalStream, star);
+                            PathQueue.DecompressData(ap.Graphics.ContentStream.InternalStream, star);
                             break;
                         }
                     // Unknown style draws no mark, although the colours above are already set.

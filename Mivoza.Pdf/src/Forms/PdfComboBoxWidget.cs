@@ -80,8 +80,8 @@ namespace Mivoza.Pdf.Forms
             // each on a 100x20 box, which leaves a 98x18 area.
             double[] factor = ListPage(appearance, false);
 
-            FileProvider.ToggleDisk(appearance.Graphics.SaveToolbar.InternalStream, factor[0], factor[1], width - factor[0] - factor[2], height - factor[1] - factor[3], 0.0);
-            FileProvider.RebuildTreeNode(appearance.Graphics.SaveToolbar.InternalStream);
+            FileProvider.ToggleDisk(appearance.Graphics.ContentStream.InternalStream, factor[0], factor[1], width - factor[0] - factor[2], height - factor[1] - factor[3], 0.0);
+            FileProvider.RebuildTreeNode(appearance.Graphics.ContentStream.InternalStream);
 
             // With no font or no selected item, only the background and border are drawn and no
             // text is added.
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Forms
 
             // The text is wrapped in a /Tx marked-content block so viewers can tell which part of
             // the appearance is the field text.
-            PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "/Tx BMC\nBT\n");
+            PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 
             string text2 = CopyBitmap(font, TextColor);
 
@@ -188,8 +188,8 @@ namespace Mivoza.Pdf.Forms
                 font.Size = 0.0;
             }
 
-            PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, text2);
-            PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "\n");
+            PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, text2);
+            PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, "\n");
 
             // The text is centred vertically: a height of 20 and a font value of 8 gives 6. If the
             // text is taller than the box, it is placed 1 unit up.
@@ -203,22 +203,22 @@ namespace Mivoza.Pdf.Forms
             // The left indent is twice the left inset, and never less than 2.
             double offsetX = Math.Max(factor[0] * 2.0, 2.0);
 
-            PathQueue.ConnectRegistry(appearance.Graphics.SaveToolbar.InternalStream, new double[2]
+            PathQueue.ConnectRegistry(appearance.Graphics.ContentStream.InternalStream, new double[2]
             {
                 offsetX,
                 offsetY
             });
 
-            PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
+            PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
             // The text is encoded by the chosen font, so it has to be the same font that was
             // registered in the resources above.
             byte[] array = font.BuildControl(selectedText, false);
 
-            appearance.Graphics.SaveToolbar.InternalStream.Write(array, 0, array.Length);
+            appearance.Graphics.ContentStream.InternalStream.Write(array, 0, array.Length);
 
-            PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
-            PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
+            PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
+            PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
 
             // The marked block and BT/ET are closed before the stream is compressed and closed.
             appearance.Graphics.CompressAndClose();

@@ -786,16 +786,16 @@ namespace Mivoza.Pdf.Forms
                 double width = appearance.Width;
                 double height = appearance.Height;
 
-                FileProvider.SaveDialog(appearance.Graphics.SaveToolbar.InternalStream, 0, 0);
-                FileProvider.SortFunction(appearance.Graphics.SaveToolbar.InternalStream, width, 0);
-                FileProvider.SortFunction(appearance.Graphics.SaveToolbar.InternalStream, width, height);
-                FileProvider.SortFunction(appearance.Graphics.SaveToolbar.InternalStream, 0, height);
-                FileProvider.JoinPackage(appearance.Graphics.SaveToolbar.InternalStream);
-                FileProvider.SearchSymbol(appearance.Graphics.SaveToolbar.InternalStream, color.ColorSpace.FreePlugin);
+                FileProvider.SaveDialog(appearance.Graphics.ContentStream.InternalStream, 0, 0);
+                FileProvider.SortFunction(appearance.Graphics.ContentStream.InternalStream, width, 0);
+                FileProvider.SortFunction(appearance.Graphics.ContentStream.InternalStream, width, height);
+                FileProvider.SortFunction(appearance.Graphics.ContentStream.InternalStream, 0, height);
+                FileProvider.JoinPackage(appearance.Graphics.ContentStream.InternalStream);
+                FileProvider.SearchSymbol(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace.FreePlugin);
 
                 int componentCount = color.PublishDevice(doubleBuffer, 0);
-                FileProvider.OpenDialog(appearance.Graphics.SaveToolbar.InternalStream, color.ColorSpace, doubleBuffer, 0, componentCount);
-                FileProvider.ClearBookmark(appearance.Graphics.SaveToolbar.InternalStream);
+                FileProvider.OpenDialog(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, componentCount);
+                FileProvider.ClearBookmark(appearance.Graphics.ContentStream.InternalStream);
             }
         }
 
@@ -817,17 +817,17 @@ namespace Mivoza.Pdf.Forms
                 double areaWidth = appearance.Width;
                 double areaHeight = appearance.Height;
 
-                FileProvider.SaveDialog(appearance.Graphics.SaveToolbar.InternalStream, width / 2, width / 2);
-                FileProvider.SortFunction(appearance.Graphics.SaveToolbar.InternalStream, areaWidth - width / 2, width / 2);
-                FileProvider.SortFunction(appearance.Graphics.SaveToolbar.InternalStream, areaWidth - width / 2, areaHeight - width / 2);
-                FileProvider.SortFunction(appearance.Graphics.SaveToolbar.InternalStream, width / 2, areaHeight - width / 2);
-                FileProvider.JoinPackage(appearance.Graphics.SaveToolbar.InternalStream);
-                FileProvider.ClearGroup(appearance.Graphics.SaveToolbar.InternalStream, color.ColorSpace.FreePlugin);
+                FileProvider.SaveDialog(appearance.Graphics.ContentStream.InternalStream, width / 2, width / 2);
+                FileProvider.SortFunction(appearance.Graphics.ContentStream.InternalStream, areaWidth - width / 2, width / 2);
+                FileProvider.SortFunction(appearance.Graphics.ContentStream.InternalStream, areaWidth - width / 2, areaHeight - width / 2);
+                FileProvider.SortFunction(appearance.Graphics.ContentStream.InternalStream, width / 2, areaHeight - width / 2);
+                FileProvider.JoinPackage(appearance.Graphics.ContentStream.InternalStream);
+                FileProvider.ClearGroup(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace.FreePlugin);
 
                 int componentCount = color.PublishDevice(doubleBuffer, 0);
-                FileProvider.FormatBookmark(appearance.Graphics.SaveToolbar.InternalStream, color.ColorSpace, doubleBuffer, 0, componentCount);
-                FileProvider.SortTextFile(appearance.Graphics.SaveToolbar.InternalStream, width);
-                FileProvider.EnableFunction(appearance.Graphics.SaveToolbar.InternalStream);
+                FileProvider.FormatBookmark(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, componentCount);
+                FileProvider.SortTextFile(appearance.Graphics.ContentStream.InternalStream, width);
+                FileProvider.EnableFunction(appearance.Graphics.ContentStream.InternalStream);
 
                 // Returns the inset on each side, the full border width; all zeros when no border
                 // is drawn. With width 2, a 100 by 20 box is stroked from (1,1) to (99,19) and the

@@ -83,9 +83,9 @@ namespace Mivoza.Pdf.Forms
 			// these, and is passed along as x, y, width, height.
 			double[] cropBoxMargins = this.ListPage(this.appearance, false);
 
-			FileProvider.ToggleDisk(this.appearance.Graphics.SaveToolbar.InternalStream, cropBoxMargins[0], cropBoxMargins[1], width - cropBoxMargins[0] - cropBoxMargins[2], height - cropBoxMargins[1] - cropBoxMargins[3], 0);
+			FileProvider.ToggleDisk(this.appearance.Graphics.ContentStream.InternalStream, cropBoxMargins[0], cropBoxMargins[1], width - cropBoxMargins[0] - cropBoxMargins[2], height - cropBoxMargins[1] - cropBoxMargins[3], 0);
 
-			FileProvider.RebuildTreeNode(this.appearance.Graphics.SaveToolbar.InternalStream);
+			FileProvider.RebuildTreeNode(this.appearance.Graphics.ContentStream.InternalStream);
 
 			if (this.Font != null)
 			{
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Forms
 					}
 				}
 
-				PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "/Tx BMC\n");
+				PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\n");
 
 				int[] selectedOptions = this.ListBoxField.SelectedIndexes;
 				if (selectedOptions == null)
@@ -195,11 +195,11 @@ namespace Mivoza.Pdf.Forms
 					}
 				}
 
-				PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "BT\n");
+				PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, "BT\n");
 
 				string opiColor = this.CopyBitmap(this.Font, this.TextColor);
-				PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, opiColor);
-				PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "\n");
+				PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, opiColor);
+				PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, "\n");
 
 				double nextYPos = yPos;
 				// The first Td is absolute from the text origin, with at least 2 pt of inset. Each
@@ -208,18 +208,18 @@ namespace Mivoza.Pdf.Forms
 
 				for (int i = startIndex; i <= lastIndex; i++)
 				{
-					PathQueue.ConnectRegistry(this.appearance.Graphics.SaveToolbar.InternalStream, new[] { nextXPos, nextYPos });
-					PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
+					PathQueue.ConnectRegistry(this.appearance.Graphics.ContentStream.InternalStream, new[] { nextXPos, nextYPos });
+					PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, "Td\n");
 					byte[] itemTokenData = this.Font.BuildControl(this.ListBoxField.Items[i].Name, false);
-					this.appearance.Graphics.SaveToolbar.InternalStream.Write(itemTokenData, 0, itemTokenData.Length);
-					PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
+					this.appearance.Graphics.ContentStream.InternalStream.Write(itemTokenData, 0, itemTokenData.Length);
+					PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 					nextXPos = 0;
 					// Td offsets are relative, so every later line moves down by exactly one row
 					// pitch.
 					nextYPos = -this.Font.Size * lineHeight;
 				}
 
-				PathQueue.DisconnectSelection(this.appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
+				PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
 				this.appearance.Graphics.CompressAndClose();
 			}
 		}

@@ -449,8 +449,8 @@ namespace Mivoza.Pdf.Forms
 			double right = borders[2];
 			double top = borders[3];
 
-			FileProvider.ToggleDisk(appearance.Graphics.SaveToolbar.InternalStream, left, bottom, width - left - right, height - bottom - top, 0);
-			FileProvider.RebuildTreeNode(appearance.Graphics.SaveToolbar.InternalStream);
+			FileProvider.ToggleDisk(appearance.Graphics.ContentStream.InternalStream, left, bottom, width - left - right, height - bottom - top, 0);
+			FileProvider.RebuildTreeNode(appearance.Graphics.ContentStream.InternalStream);
 
 			string caption = Caption;
 			// With no font or no caption, only the background and border are drawn, and no text
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.Forms
 			procSet.Add(PdfNames.ImageI);
 			resources[PdfNames.ProcSet] = procSet;
 
-			PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "BT\n");
+			PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, "BT\n");
 
 			string tc = CopyBitmap(captionFont, TextColor);
 
@@ -503,7 +503,7 @@ namespace Mivoza.Pdf.Forms
 				tc = CopyBitmap(captionFont, TextColor);
 			}
 
-			PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, tc + "\n");
+			PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, tc + "\n");
 
 			// Calculate start point
 			double y = 0;
@@ -643,16 +643,16 @@ namespace Mivoza.Pdf.Forms
 
 			if (IconLayout != PdfPushButtonIconLayout.IconOnly)
 			{
-				PathQueue.ConnectRegistry(appearance.Graphics.SaveToolbar.InternalStream, new double[] { x, y });
-				PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
+				PathQueue.ConnectRegistry(appearance.Graphics.ContentStream.InternalStream, new double[] { x, y });
+				PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
 				// The caption bytes come from the font's encoding and are written raw, placed
 				// between Td and Tj.
 				byte[] shBmp = captionFont.BuildControl(caption, false);
-				appearance.Graphics.SaveToolbar.InternalStream.Write(shBmp, 0, shBmp.Length);
+				appearance.Graphics.ContentStream.InternalStream.Write(shBmp, 0, shBmp.Length);
 
-				PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
-				PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "ET\n");
+				PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
+				PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, "ET\n");
 			}
 
 			appearance.Graphics.CompressAndClose();

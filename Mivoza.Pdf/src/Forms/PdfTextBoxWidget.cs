@@ -113,9 +113,9 @@ namespace Mivoza.Pdf.Forms
             // box shrunk by these four values.
             double[] padding = ListPage(appearance, false);
 
-            Mivoza.Pdf.NetStandard.FileProvider.ToggleDisk(appearance.Graphics.SaveToolbar.InternalStream, padding[0], padding[1],
+            Mivoza.Pdf.NetStandard.FileProvider.ToggleDisk(appearance.Graphics.ContentStream.InternalStream, padding[0], padding[1],
                 width - padding[0] - padding[2], height - padding[1] - padding[3], 0);
-            Mivoza.Pdf.NetStandard.FileProvider.RebuildTreeNode(appearance.Graphics.SaveToolbar.InternalStream);
+            Mivoza.Pdf.NetStandard.FileProvider.RebuildTreeNode(appearance.Graphics.ContentStream.InternalStream);
 
             double cellWidth = 0;
 
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Forms
 
             annotResources[PdfNames.ProcSet] = procSet;
 
-            Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream,
+            Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream,
                 "/Tx BMC\nBT\n0 Tr\n0 Tc\n");
 
             string fontOperator = CopyBitmap(font, TextColor);
@@ -273,8 +273,8 @@ namespace Mivoza.Pdf.Forms
                 fontOperator = CopyBitmap(font, TextColor);
             }
 
-            Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, fontOperator);
-            Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "\n");
+            Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, fontOperator);
+            Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, "\n");
 
             bool hasXfa = Field.Form == null ? false : Field.Form.CosDictionary[PdfNames.XFA] != null;
 
@@ -376,13 +376,13 @@ namespace Mivoza.Pdf.Forms
 
                     // Td moves are relative, so x is given as the difference from the previous
                     // line and y after the first line is minus one line height.
-                    Mivoza.Pdf.NetStandard.PathQueue.ConnectRegistry(appearance.Graphics.SaveToolbar.InternalStream, lineX - previousX, lineY);
-                    Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
+                    Mivoza.Pdf.NetStandard.PathQueue.ConnectRegistry(appearance.Graphics.ContentStream.InternalStream, lineX - previousX, lineY);
+                    Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
                     byte[] chars = font.BuildControl(lines[i].TrimEnd(new char[] { '\r', '\n' }), false);
 
-                    appearance.Graphics.SaveToolbar.InternalStream.Write(chars, 0, chars.Length);
-                    Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
+                    appearance.Graphics.ContentStream.InternalStream.Write(chars, 0, chars.Length);
+                    Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
                     previousX = lineX;
                     lineY = -font.Size * lineHeight;
@@ -418,13 +418,13 @@ namespace Mivoza.Pdf.Forms
 
                     double dif = charDistance - previousPosition;
 
-                    Mivoza.Pdf.NetStandard.PathQueue.ConnectRegistry(appearance.Graphics.SaveToolbar.InternalStream, dif, lineY);
-                    Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
+                    Mivoza.Pdf.NetStandard.PathQueue.ConnectRegistry(appearance.Graphics.ContentStream.InternalStream, dif, lineY);
+                    Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
                     byte[] chars = font.BuildControl(text.Substring(n, 1), false);
 
-                    appearance.Graphics.SaveToolbar.InternalStream.Write(chars, 0, chars.Length);
-                    Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
+                    appearance.Graphics.ContentStream.InternalStream.Write(chars, 0, chars.Length);
+                    Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
                     previousPosition = charDistance;
                     // After the first Td all comb characters stay on the same baseline.
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.Forms
                 }
             }
 
-            Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
+            Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
 
             appearance.Graphics.CompressAndClose();
         }

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Graphics
 
         private Stream Stream
         {
-            get { return this.graphics.SaveToolbar.InternalStream; }
+            get { return this.graphics.ContentStream.InternalStream; }
         }
 
         /// <summary>

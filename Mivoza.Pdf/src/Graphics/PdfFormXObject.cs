@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
 				if (graphics == null)
 				{
 					graphics = new PdfGraphics(this);
-					graphics.SaveToolbar = UnderlyingObject;
+					graphics.ContentStream = UnderlyingObject;
 				}
 				return graphics;
 			}

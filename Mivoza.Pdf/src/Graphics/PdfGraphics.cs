@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal PdfCosStream SaveToolbar
+		internal PdfCosStream ContentStream
 		{
 			get
 			{

@@ -85,10 +85,10 @@ namespace Mivoza.Pdf.Graphics
             var contents = this.graphicsContainer.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
             contents.Clear();
 
-            this.SaveToolbar = new PdfCosStream();
-            this.SaveToolbar.InternalStream = new PdfBlockStream();
-            this.SaveToolbar.CheckPartition = true;
-            contents.Add(SaveToolbar);
+            this.ContentStream = new PdfCosStream();
+            this.ContentStream.InternalStream = new PdfBlockStream();
+            this.ContentStream.CheckPartition = true;
+            contents.Add(ContentStream);
         }
 
         /// <summary>
@@ -98,20 +98,20 @@ namespace Mivoza.Pdf.Graphics
         {
             // The filter entry is set first so the dictionary names the encoding that the
             // compressed data now uses.
-            this.SaveToolbar[PdfNames.Filter] = PdfNames.FlateDecode;
+            this.ContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
-            this.SaveToolbar.InternalStream = ViewSettings.InsertGroup(this.SaveToolbar.InternalStream);
+            this.ContentStream.InternalStream = ViewSettings.InsertGroup(this.ContentStream.InternalStream);
 
             var contents = this.graphicsContainer.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
 
             // The compressed stream keeps its slot and a new empty body stream goes just after it,
             // so later drawing lands after the compressed content in page order.
-            int index = contents.IndexOf(this.SaveToolbar);
+            int index = contents.IndexOf(this.ContentStream);
 
-            this.SaveToolbar = new PdfCosStream();
-            this.SaveToolbar.InternalStream = new PdfBlockStream();
-            this.SaveToolbar.CheckPartition = true;
-            contents.Insert(index + 1, this.SaveToolbar);
+            this.ContentStream = new PdfCosStream();
+            this.ContentStream.InternalStream = new PdfBlockStream();
+            this.ContentStream.CheckPartition = true;
+            contents.Insert(index + 1, this.ContentStream);
         }
 
         /// <summary>
@@ -133,9 +133,9 @@ namespace Mivoza.Pdf.Graphics
             // The graphics state stack ends up holding only this sentinel state.
             graphicsState.Push(state);
 
-            this.SaveToolbar = new PdfCosStream();
-            this.SaveToolbar.InternalStream = new PdfBlockStream();
-            this.SaveToolbar.CheckPartition = true;
+            this.ContentStream = new PdfCosStream();
+            this.ContentStream.InternalStream = new PdfBlockStream();
+            this.ContentStream.CheckPartition = true;
 
             var arr = new PdfCosArray();
             graphicsContainer.ContentStreamContainer[PdfNames.Contents] = arr;
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Order is setup, body, close, so the body draws inside the q ... Q pair.
             arr.Add(m_SetupStream);
-            arr.Add(this.SaveToolbar);
+            arr.Add(this.ContentStream);
             arr.Add(m_CloseStream);
         }
 
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Opens a marked content section for the group; it must be closed by
             // EndOptionalContentGroup, otherwise the stream stays unbalanced.
-            FileProvider.HideQueue(this.SaveToolbar.InternalStream, resourceName);
+            FileProvider.HideQueue(this.ContentStream.InternalStream, resourceName);
         }
 
         /// <summary>
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void EndOptionalContentGroup()
         {
-            FileProvider.DetachRegistry(this.SaveToolbar.InternalStream);
+            FileProvider.DetachRegistry(this.ContentStream.InternalStream);
         }
     }
 }

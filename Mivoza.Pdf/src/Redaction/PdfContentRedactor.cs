@@ -295,8 +295,8 @@ namespace Mivoza.Pdf.Redaction
 			// Fill rectangles are appended at the end of the page graphics so they are painted
 			// over any remaining content. The space keeps them from joining the previous last
 			// token.
-			var contentStreamPosition = redactedPage.Graphics.SaveToolbar.InternalStream.Seek(0, SeekOrigin.End);
-			redactedPage.Graphics.SaveToolbar.InternalStream.WriteByte((byte)' ');
+			var contentStreamPosition = redactedPage.Graphics.ContentStream.InternalStream.Seek(0, SeekOrigin.End);
+			redactedPage.Graphics.ContentStream.InternalStream.WriteByte((byte)' ');
 			for (int rectIndex = 0; rectIndex < areas.Count; rectIndex++)
 			{
 				// A null colour means the area is cleared but not filled.

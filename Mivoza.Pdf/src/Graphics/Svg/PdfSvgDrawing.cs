@@ -250,8 +250,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 					PdfCosArray bbox = new PdfCosArray(new double[] { 0, 0, width, height });
 					contentStreamContainer[PdfNames.BBox] = bbox;
 
-					Graphics.SaveToolbar.InternalStream = new PdfBlockStream();
-					FileProvider.ResolveMemory(Graphics.SaveToolbar.InternalStream, 0, 0, width, height, 0);
+					Graphics.ContentStream.InternalStream = new PdfBlockStream();
+					FileProvider.ResolveMemory(Graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
 				}
 
 				PdfGraphics graphics = Graphics;
