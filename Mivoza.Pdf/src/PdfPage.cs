@@ -345,8 +345,8 @@ namespace Mivoza.Pdf
 			if ((graphicsPosition & 2) == 2)
 			{
 				m_overlayGraphics = new PdfPageGraphics(this);
-				m_overlayGraphics.JoinProcess.StrokeColorSpace = null;
-				m_overlayGraphics.JoinProcess.FillColorSpace = null;
+				m_overlayGraphics.CurrentGraphicsState.StrokeColorSpace = null;
+				m_overlayGraphics.CurrentGraphicsState.FillColorSpace = null;
 				// When both bits are set, m_graphics is assigned the overlay layer first and then
 				// the default layer below, so the default layer becomes the active one.
 				m_graphics = m_overlayGraphics;
@@ -355,8 +355,8 @@ namespace Mivoza.Pdf
 			if ((graphicsPosition & 1) == 1)
 			{
 				m_defaultGraphics = new PdfPageGraphics(this);
-				m_defaultGraphics.JoinProcess.StrokeColorSpace = null;
-				m_defaultGraphics.JoinProcess.FillColorSpace = null;
+				m_defaultGraphics.CurrentGraphicsState.StrokeColorSpace = null;
+				m_defaultGraphics.CurrentGraphicsState.FillColorSpace = null;
 				m_graphics = m_defaultGraphics;
 			}
 

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
         internal void SetFillColor(double[] components)
         {
             PdfBrush brush = new PdfBrush(this.fillColorSpace.SortTextFile(components));
-            this.graphics.JoinProcess.ToggleNode(this.Stream, brush, this.graphics.GraphicsContainer);
+            this.graphics.CurrentGraphicsState.ToggleNode(this.Stream, brush, this.graphics.GraphicsContainer);
         }
 
         /// <summary>

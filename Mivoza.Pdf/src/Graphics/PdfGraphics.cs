@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal PdfGraphicsState JoinProcess 
+		internal PdfGraphicsState CurrentGraphicsState 
 		{
 			get { return this.graphicsState.Peek (); }
 		}
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null) {
 				// The pen is written through the current state, so it is emitted before the path
 				// that uses it.
-				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
 				FileProvider.ToggleNode (this.contentStream.InternalStream, x1, y1, x2, y2);
 				FileProvider.EnableFunction (this.contentStream.InternalStream);
 			}
@@ -217,8 +217,8 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// With neither pen nor brush nothing is written, not even the path.
 			if (pen != null || brush != null) {
-				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
-				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
 				FileProvider.ToggleDisk (this.contentStream.InternalStream, x, y, width, height, rotation);
 
 				// Pen and brush together, pen alone and brush alone each finish the path with a
@@ -326,8 +326,8 @@ namespace Mivoza.Pdf.Graphics
         public void DrawRoundRectangle(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double ellipseWidth, double ellipseHeight, double rotation)
 		{
 			if (pen != null || brush != null) {
-				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
-				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
 				FileProvider.UnregisterActivity (this.contentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
 
 				if (pen != null && brush != null) {
@@ -395,8 +395,8 @@ namespace Mivoza.Pdf.Graphics
 				throw new ArgumentNullException ("path", "path cannot be null.");
 			}
 			if (pen != null || brush != null) {
-				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
-				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
 
 				// The path's buffered content is copied as-is. The path object is not changed, so
 				// it can be drawn again or used for clipping.
@@ -503,8 +503,8 @@ namespace Mivoza.Pdf.Graphics
         public void DrawEllipse(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double rotation)
 		{
 			if (pen != null || brush != null) {
-				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
-				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
 				FileProvider.ReduceTextFile (this.contentStream.InternalStream, x, y, width, height, rotation);
 
 				if (pen != null && brush != null) {
@@ -610,8 +610,8 @@ namespace Mivoza.Pdf.Graphics
         public void DrawArc(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double startAngle, double sweepAngle, double rotation)
 		{
 			if (pen != null || brush != null) {
-				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
-				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
 				// The final argument selects the shape: 0 for an arc, 1 for a pie, 2 for a chord.
 				FileProvider.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 0);
 
@@ -718,8 +718,8 @@ namespace Mivoza.Pdf.Graphics
         public void DrawPie(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double startAngle, double sweepAngle, double rotation)
 		{
 			if (pen != null || brush != null) {
-				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
-				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
 				FileProvider.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 1);
 
 				if (pen != null && brush != null) {
@@ -825,8 +825,8 @@ namespace Mivoza.Pdf.Graphics
         public void DrawChord(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double startAngle, double sweepAngle, double rotation)
 		{
 			if (pen != null || brush != null) {
-				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
-				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
 				FileProvider.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 2);
 
 				if (pen != null && brush != null) {
@@ -867,7 +867,7 @@ namespace Mivoza.Pdf.Graphics
         public void DrawBezier(PdfPen pen, double x1, double y1, double x2, double y2, double x3, double y3, double x4, double y4)
 		{
 			if (pen != null) {
-				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
 				FileProvider.UnregisterDockingPane (contentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
 				FileProvider.EnableFunction (contentStream.InternalStream);
 			}
@@ -1114,7 +1114,7 @@ namespace Mivoza.Pdf.Graphics
             int hflip = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip ? -1 : 1;
 
             // The brush colour is written before the mask is placed, so the mask is painted in it.
-            JoinProcess.ToggleNode((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
+            CurrentGraphicsState.ToggleNode((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
             FileProvider.CheckAssembly(contentStream.InternalStream, ixoName, x, y, width, height, rotation, width, height, vflip, hflip);
 
             return result;
@@ -1252,8 +1252,8 @@ namespace Mivoza.Pdf.Graphics
 			// With neither pen nor brush the colours in effect are kept.
 			if(pen != null || brush != null)
 			{
-				this.JoinProcess.ToggleNode (this.contentStream.InternalStream, pen, this.graphicsContainer);
-				this.JoinProcess.ToggleNode (this.contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode (this.contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode (this.contentStream.InternalStream, brush, this.graphicsContainer);
 			}
 
 			string fontToken = this.graphicsContainer.CloneDrive (font);
@@ -1370,8 +1370,8 @@ namespace Mivoza.Pdf.Graphics
             // effect.
             if((appearanceOptions.Pen != null && appearanceOptions.Pen.Color != null) || (appearanceOptions.Brush != null && appearanceOptions.Brush.Color != null))
             {
-				this.JoinProcess.ToggleNode (this.contentStream.InternalStream, appearanceOptions.Pen, this.graphicsContainer);
-				this.JoinProcess.ToggleNode (this.contentStream.InternalStream, appearanceOptions.Brush, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode (this.contentStream.InternalStream, appearanceOptions.Pen, this.graphicsContainer);
+				this.CurrentGraphicsState.ToggleNode (this.contentStream.InternalStream, appearanceOptions.Brush, this.graphicsContainer);
             }
 
             string fontToken = this.graphicsContainer.CloneDrive(appearanceOptions.Font);
@@ -1633,7 +1633,7 @@ namespace Mivoza.Pdf.Graphics
 			// The pushed copy keeps the state stack in step with the ViewAssistant/BuildControl
 			// bracket, as in SaveGraphicsState and RestoreGraphicsState. Colour changes made
 			// inside the block are dropped when it is popped.
-			PdfGraphicsState state = new PdfGraphicsState(this.JoinProcess);
+			PdfGraphicsState state = new PdfGraphicsState(this.CurrentGraphicsState);
 			this.graphicsState.Push(state);
 
 			FileProvider.ViewAssistant(this.contentStream.InternalStream);
@@ -1706,7 +1706,7 @@ namespace Mivoza.Pdf.Graphics
 
 					if (lines[i].ResolveMemory.BackgroundColor != null) {
 						if (lines[i].ResolveMemory.BackgroundColor.Color != null) {
-							this.JoinProcess.ToggleNode (this.contentStream.InternalStream, lines [i].ResolveMemory.BackgroundColor, this.graphicsContainer);
+							this.CurrentGraphicsState.ToggleNode (this.contentStream.InternalStream, lines [i].ResolveMemory.BackgroundColor, this.graphicsContainer);
 
 							// The height is negative so the rectangle extends upward from the
 							// paragraph bottom to beginY.
@@ -1780,7 +1780,7 @@ namespace Mivoza.Pdf.Graphics
 
 					if (block.BackgroundColor != null) {
 						if (block.BackgroundColor.Color != null) {
-							this.JoinProcess.ToggleNode (this.contentStream.InternalStream, block.BackgroundColor, this.graphicsContainer);
+							this.CurrentGraphicsState.ToggleNode (this.contentStream.InternalStream, block.BackgroundColor, this.graphicsContainer);
 
 							FileProvider.ToggleDisk (this.contentStream.InternalStream, startX, startY - block.BackgroundBaselineOffset, width, -lines [i].NavigateMemory, 0);
 							FileProvider.ClearBookmark (this.contentStream.InternalStream);
@@ -1810,7 +1810,7 @@ namespace Mivoza.Pdf.Graphics
 
 							if (scriptBlock.BackgroundColor != null) {
 								if (scriptBlock.BackgroundColor.Color != null) {
-									this.JoinProcess.ToggleNode (this.contentStream.InternalStream, scriptBlock.BackgroundColor, this.graphicsContainer);
+									this.CurrentGraphicsState.ToggleNode (this.contentStream.InternalStream, scriptBlock.BackgroundColor, this.graphicsContainer);
 
 									FileProvider.ToggleDisk (this.contentStream.InternalStream, m_start_x, -m_d + startY, block_width, -scriptBlock.DetachDatabase, 0);
 									FileProvider.ClearBookmark (this.contentStream.InternalStream);
@@ -1910,7 +1910,7 @@ namespace Mivoza.Pdf.Graphics
 
 					if (block.TextColor != null) {
 						if (block.TextColor.Color != null) {
-							this.JoinProcess.ToggleNode (this.contentStream.InternalStream, block.TextColor, this.graphicsContainer);
+							this.CurrentGraphicsState.ToggleNode (this.contentStream.InternalStream, block.TextColor, this.graphicsContainer);
 						}
 					}
 
@@ -2103,7 +2103,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         if (block.TextColor.Color != null)
                         {
-                            this.JoinProcess.ToggleNode(this.contentStream.InternalStream, block.TextColor, this.graphicsContainer);
+                            this.CurrentGraphicsState.ToggleNode(this.contentStream.InternalStream, block.TextColor, this.graphicsContainer);
                         }
                     }
 
@@ -2232,7 +2232,7 @@ namespace Mivoza.Pdf.Graphics
 
                                 PdfPen decorationPen = new PdfPen(block.TextColor.Color, lineWidth * 0.75);
 
-                                this.JoinProcess.ToggleNode(this.contentStream.InternalStream, decorationPen, this.graphicsContainer);
+                                this.CurrentGraphicsState.ToggleNode(this.contentStream.InternalStream, decorationPen, this.graphicsContainer);
 
                                 if (block.Font.Underline)
                                 {
@@ -2296,7 +2296,7 @@ namespace Mivoza.Pdf.Graphics
 
                                         PdfPen decorationPen = new PdfPen(mb.TextColor.Color, lineWidth * 0.75);
 
-                                        this.JoinProcess.ToggleNode(this.contentStream.InternalStream, decorationPen, this.graphicsContainer);
+                                        this.CurrentGraphicsState.ToggleNode(this.contentStream.InternalStream, decorationPen, this.graphicsContainer);
 
                                         if (mb.Font.Underline)
                                         {
@@ -2600,7 +2600,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// The new state copies the current one, so changes after the save can be dropped on
 			// restore.
-			PdfGraphicsState state = new PdfGraphicsState (this.JoinProcess);
+			PdfGraphicsState state = new PdfGraphicsState (this.CurrentGraphicsState);
 			this.graphicsState.Push (state);
 
 			FileProvider.ViewAssistant (this.contentStream.InternalStream);
