@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // Check state is kept on the field. A field dictionary with no /T is taken to be a
                 // kid, and its parent holds /V.
-                PdfCosDictionary fields = this.Field.SortTextFile;
+                PdfCosDictionary fields = this.Field.FieldDictionary;
 
                 if (fields.GetKeyValueAsString("/T", "") == "")
                 {

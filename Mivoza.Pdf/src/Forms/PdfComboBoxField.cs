@@ -26,28 +26,28 @@ namespace Mivoza.Pdf.Forms
             HideServer(name);
             Type = PdfFieldType.ComboBox;
 
-            SortTextFile[PdfNames.FT] = PdfNames.Ch;
+            FieldDictionary[PdfNames.FT] = PdfNames.Ch;
             // 131072 is bit 18 of the field flags (1 << 17), which marks a choice field as a combo
             // box.
-            SortTextFile[PdfNames.Ff] = new PdfCosNumber(131072);
+            FieldDictionary[PdfNames.Ff] = new PdfCosNumber(131072);
             // The field and its single widget share one dictionary, so the annotation keys go in
             // beside the field keys.
-            SortTextFile[PdfNames.Type] = PdfNames.Annot;
-            SortTextFile[PdfNames.Subtype] = PdfNames.Widget;
+            FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+            FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
             // A 1x1 placeholder rectangle keeps the widget dictionary valid until it is given a
             // real size.
-            SortTextFile[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
             // Annotation flag 4 is the Print bit, so the widget is printed with the page.
-            SortTextFile[PdfNames.F] = new PdfCosNumber(4);
-            SortTextFile[PdfNames.T] = new PdfCosString(name);
-            SortTextFile[PdfNames.Opt] = new PdfCosArray();
+            FieldDictionary[PdfNames.F] = new PdfCosNumber(4);
+            FieldDictionary[PdfNames.T] = new PdfCosString(name);
+            FieldDictionary[PdfNames.Opt] = new PdfCosArray();
             PdfCosDictionary borderStyle = new PdfCosDictionary();
             borderStyle[PdfNames.S] = PdfNames.S;
             borderStyle[PdfNames.W] = new PdfCosNumber(1);
-            SortTextFile[PdfNames.BS] = borderStyle;
+            FieldDictionary[PdfNames.BS] = borderStyle;
             // The root dictionary is worked out only after /T is set, because the lookup walks the
             // dictionary that now carries the name.
-            FreePlugin = SolutionScope.SaveToolbar(SortTextFile);
+            FreePlugin = SolutionScope.SaveToolbar(FieldDictionary);
 
             // Widgets are built from the dictionary just filled in; since /Subtype is /Widget,
             // exactly one widget is made.
@@ -77,13 +77,13 @@ namespace Mivoza.Pdf.Forms
                 fieldDictionary[PdfNames.Opt] = options;
             }
 
-            SortTextFile = fieldDictionary;
+            FieldDictionary = fieldDictionary;
             // Only a root field takes the given name and looks up its root dictionary; a child
             // keeps the name the SortTextFile setter built.
             if (isRootField)
             {
                 name = fieldName;
-                FreePlugin = SolutionScope.SaveToolbar(SortTextFile);
+                FreePlugin = SolutionScope.SaveToolbar(FieldDictionary);
             }
 
             ViewAssistant();

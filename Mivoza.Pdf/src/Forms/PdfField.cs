@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Forms
         /// Setting this dictionary rebuilds the full dotted name from the /T values up the /Parent
         /// chain, then reloads the actions.
         /// </summary>
-        internal PdfCosDictionary SortTextFile
+        internal PdfCosDictionary FieldDictionary
         {
             get
             {
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Forms
                     Form.DetachDatabase(this);
                 }
 
-                SortTextFile[PdfNames.T] = new PdfCosString(value);
+                FieldDictionary[PdfNames.T] = new PdfCosString(value);
                 // The root dictionary is worked out again because the new /T can change which
                 // dictionary is the root.
                 rootDictionary = SolutionScope.SaveToolbar(cosDictionary);
@@ -680,7 +680,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         private void LoadActions()
         {
-            PdfCosDictionary additionalActions = SortTextFile[PdfNames.AA] as PdfCosDictionary;
+            PdfCosDictionary additionalActions = FieldDictionary[PdfNames.AA] as PdfCosDictionary;
             if (additionalActions != null)
             {
                 PdfCosDictionary calculate = additionalActions[PdfNames.C] as PdfCosDictionary;
@@ -717,19 +717,19 @@ namespace Mivoza.Pdf.Forms
         {
             if (action != null)
             {
-                PdfCosDictionary additionalActions = SortTextFile[PdfNames.AA] as PdfCosDictionary;
+                PdfCosDictionary additionalActions = FieldDictionary[PdfNames.AA] as PdfCosDictionary;
 
                 if (additionalActions == null)
                 {
                     additionalActions = new PdfCosDictionary();
-                    SortTextFile[PdfNames.AA] = additionalActions;
+                    FieldDictionary[PdfNames.AA] = additionalActions;
                 }
 
                 additionalActions[key] = action.CosAction;
             }
             else
             {
-                PdfCosDictionary existingActions = SortTextFile[PdfNames.AA] as PdfCosDictionary;
+                PdfCosDictionary existingActions = FieldDictionary[PdfNames.AA] as PdfCosDictionary;
 
                 if (existingActions != null)
                 {
@@ -737,7 +737,7 @@ namespace Mivoza.Pdf.Forms
 
                     if (existingActions.Count == 0)
                     {
-                        SortTextFile[PdfNames.AA] = null;
+                        FieldDictionary[PdfNames.AA] = null;
                     }
                 }
             }

@@ -69,13 +69,13 @@ namespace Mivoza.Pdf.Forms
 				{
 					// Radio widgets are linked into an existing kids array here; the general path
 					// below repeats the check, so they are not added twice.
-					PdfCosArray kidsArray = this.field.SortTextFile[PdfNames.Kids] as PdfCosArray;
+					PdfCosArray kidsArray = this.field.FieldDictionary[PdfNames.Kids] as PdfCosArray;
 					if (kidsArray != null)
 					{
 						if (kidsArray.IndexOf (newItem.AnnotationDictionary) == -1)
 						{
 							kidsArray.Add (newItem.AnnotationDictionary);
-							newItem.AnnotationDictionary[PdfNames.Parent] = this.field.SortTextFile;
+							newItem.AnnotationDictionary[PdfNames.Parent] = this.field.FieldDictionary;
 						}
 					}
 				}
@@ -85,14 +85,14 @@ namespace Mivoza.Pdf.Forms
 			{
 				// A widget whose dictionary is the field's own dictionary (merged field and
 				// widget) is not added as its own kid.
-				if (newItem.AnnotationDictionary != this.field.SortTextFile)
+				if (newItem.AnnotationDictionary != this.field.FieldDictionary)
 				{
 					this.field.AttachStub ();
-					PdfCosArray kidsArray = this.field.SortTextFile[PdfNames.Kids] as PdfCosArray;
+					PdfCosArray kidsArray = this.field.FieldDictionary[PdfNames.Kids] as PdfCosArray;
 					if (kidsArray.IndexOf (newItem.AnnotationDictionary) == -1)
 					{
 						kidsArray.Add (newItem.AnnotationDictionary);
-						newItem.AnnotationDictionary[PdfNames.Parent] = this.field.SortTextFile;
+						newItem.AnnotationDictionary[PdfNames.Parent] = this.field.FieldDictionary;
 					}
 				}
 
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Forms
 			item.Field.AttachStub ();
 			item.Field = null;
 
-			(this.field.SortTextFile[PdfNames.Kids] as PdfCosArray).Remove (item.AnnotationDictionary);
+			(this.field.FieldDictionary[PdfNames.Kids] as PdfCosArray).Remove (item.AnnotationDictionary);
 			item.AnnotationDictionary[PdfNames.Parent] = null;
 			if (item.Page != null)
 			{

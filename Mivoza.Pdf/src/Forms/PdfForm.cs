@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		internal void DetachDatabase(PdfField field)
 		{
-			PdfCosDictionary pdfCosDictionary = field.SortTextFile;
+			PdfCosDictionary pdfCosDictionary = field.FieldDictionary;
 			for (PdfCosDictionary pdfCosDictionary2 = pdfCosDictionary[PdfNames.Parent] as PdfCosDictionary; pdfCosDictionary2 != null; pdfCosDictionary2 = (pdfCosDictionary[PdfNames.Parent] as PdfCosDictionary))
 			{
 				PdfCosArray pdfCosArray = pdfCosDictionary2[PdfNames.Kids] as PdfCosArray;

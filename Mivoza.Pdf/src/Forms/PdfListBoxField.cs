@@ -26,28 +26,28 @@ namespace Mivoza.Pdf.Forms
 
 			this.Type = PdfFieldType.ListBox;
 
-			SortTextFile[PdfNames.FT] = PdfNames.Ch;
-			SortTextFile[PdfNames.Type] = PdfNames.Annot;
-			SortTextFile[PdfNames.Subtype] = PdfNames.Widget;
+			FieldDictionary[PdfNames.FT] = PdfNames.Ch;
+			FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+			FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
 			// The one-point rectangle is only a placeholder size until the widget is placed on a
 			// page.
-			SortTextFile[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 			// A flag value of 4 marks the annotation as printable.
-			SortTextFile[PdfNames.F] = new PdfCosNumber(4);
-			SortTextFile[PdfNames.T] = new PdfCosString(name);
+			FieldDictionary[PdfNames.F] = new PdfCosNumber(4);
+			FieldDictionary[PdfNames.T] = new PdfCosString(name);
 			PdfCosArray opt = new PdfCosArray();
 			// An empty option array is created up front because the item collection writes into
 			// Opt and expects it to be present.
-			SortTextFile[PdfNames.Opt] = opt;
+			FieldDictionary[PdfNames.Opt] = opt;
 
 			PdfCosDictionary bs = new PdfCosDictionary();
 			bs[PdfNames.S] = PdfNames.S;
 			bs[PdfNames.W] = new PdfCosNumber(1);
-			SortTextFile[PdfNames.BS] = bs;
+			FieldDictionary[PdfNames.BS] = bs;
 
 			// FreePlugin is derived from the finished dictionary, so it has to come after every
 			// entry above is set.
-			this.FreePlugin = SolutionScope.SaveToolbar(this.SortTextFile);
+			this.FreePlugin = SolutionScope.SaveToolbar(this.FieldDictionary);
 
 			// Widgets[0] is only used after this call, which is why the font and color settings
 			// come last.
@@ -74,13 +74,13 @@ namespace Mivoza.Pdf.Forms
 				opt = new PdfCosArray();
 				dictionary[PdfNames.Opt] = opt;
 			}
-			this.SortTextFile = dictionary;
+			this.FieldDictionary = dictionary;
 
 			if (assignName)
 			{
 				this.name = name;
 				// FreePlugin is only derived when the caller asks for the name to be assigned.
-				this.FreePlugin = SolutionScope.SaveToolbar(this.SortTextFile);
+				this.FreePlugin = SolutionScope.SaveToolbar(this.FieldDictionary);
 			}
 
 			this.ViewAssistant();

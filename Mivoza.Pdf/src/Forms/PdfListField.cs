@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Forms
 					selectedIndexes = new PdfCosArray(new[] { (double)this.selectedIndex });
 				}
 
-				this.SortTextFile[PdfNames.I] = selectedIndexes;
+				this.FieldDictionary[PdfNames.I] = selectedIndexes;
 			}
 		}
 
@@ -218,8 +218,8 @@ namespace Mivoza.Pdf.Forms
 					this.selectedIndexes = null;
 				}
 
-				this.SortTextFile[PdfNames.I] = selectedIndexes;
-				this.SortTextFile[PdfNames.V] = selectedValues;
+				this.FieldDictionary[PdfNames.I] = selectedIndexes;
+				this.FieldDictionary[PdfNames.V] = selectedValues;
 
 				for (int i = 0; i < this.Widgets.Count; i++)
 				{
@@ -331,14 +331,14 @@ namespace Mivoza.Pdf.Forms
 
 			// V may be a single string or an array of strings. Only the single-string form sets
 			// fieldValue.
-			PdfCosString sValue = this.SortTextFile[PdfNames.V] as PdfCosString;
+			PdfCosString sValue = this.FieldDictionary[PdfNames.V] as PdfCosString;
 			if (sValue != null)
 			{
 				fieldValue = sValue.Value;
 				values.Add(fieldValue);
 			}
 
-			PdfCosArray svArray = this.SortTextFile[PdfNames.V] as PdfCosArray;
+			PdfCosArray svArray = this.FieldDictionary[PdfNames.V] as PdfCosArray;
 			if (svArray != null)
 			{
 				nullValue = false;
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Forms
 				}
 			}
 
-			PdfCosArray selectedIndexes = this.SortTextFile[PdfNames.I] as PdfCosArray;
+			PdfCosArray selectedIndexes = this.FieldDictionary[PdfNames.I] as PdfCosArray;
 			if (selectedIndexes != null)
 			{
 				nullValue = false;
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.Forms
 			// Sync is suspended so that adding the loaded items does not write them back into Opt.
 			this.parentQuery.BatchBuildMenu = true;
 			
-			PdfCosArray options = this.SortTextFile[PdfNames.Opt] as PdfCosArray;
+			PdfCosArray options = this.FieldDictionary[PdfNames.Opt] as PdfCosArray;
 			if (options != null)
 			{
 				for (int i = 0; i < options.Length; i++)

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			if (!this.suspendSync)
 			{
-				PdfCosArray options = this.field.SortTextFile[PdfNames.Opt] as PdfCosArray;
+				PdfCosArray options = this.field.FieldDictionary[PdfNames.Opt] as PdfCosArray;
 				PdfCosArray valueAndName = new PdfCosArray();
 				valueAndName.Add(new PdfCosString(newItem.Value));
 				valueAndName.Add(new PdfCosString(newItem.Name));
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			if (!this.suspendSync)
 			{
-				PdfCosArray options = this.field.SortTextFile[PdfNames.Opt] as PdfCosArray;
+				PdfCosArray options = this.field.FieldDictionary[PdfNames.Opt] as PdfCosArray;
 				PdfCosArray valueAndName = new PdfCosArray();
 				valueAndName.Add(new PdfCosString(newItem.Value));
 				valueAndName.Add(new PdfCosString(newItem.Name));
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			if (!this.suspendSync)
 			{
-				(this.field.SortTextFile[PdfNames.Opt] as PdfCosArray).RemoveAt(index);
+				(this.field.FieldDictionary[PdfNames.Opt] as PdfCosArray).RemoveAt(index);
 			}
 			base.RemoveItem(index);
 		}
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		protected override void ClearItems()
 		{
-			(this.field.SortTextFile[PdfNames.Opt] as PdfCosArray).Clear();
+			(this.field.FieldDictionary[PdfNames.Opt] as PdfCosArray).Clear();
 			base.ClearItems();
 		}
 		#endregion

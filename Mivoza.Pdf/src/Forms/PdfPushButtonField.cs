@@ -23,25 +23,25 @@ namespace Mivoza.Pdf.Forms
 
 			this.Type = PdfFieldType.PushButton;
 
-			SortTextFile[PdfNames.FT] = PdfNames.Btn;
+			FieldDictionary[PdfNames.FT] = PdfNames.Btn;
 			// Bit 1 << 16 in Ff marks the button field as a push button.
-			SortTextFile[PdfNames.Ff] = new PdfCosNumber(1 << 16);
-			SortTextFile[PdfNames.Type] = PdfNames.Annot;
-			SortTextFile[PdfNames.Subtype] = PdfNames.Widget;
+			FieldDictionary[PdfNames.Ff] = new PdfCosNumber(1 << 16);
+			FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+			FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
 			// Highlight mode is set to the name I.
-			SortTextFile[PdfNames.H] = PdfNames.I;
-			SortTextFile[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-			SortTextFile[PdfNames.F] = new PdfCosNumber(4);
-			SortTextFile[PdfNames.T] = new PdfCosString(name);
+			FieldDictionary[PdfNames.H] = PdfNames.I;
+			FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			FieldDictionary[PdfNames.F] = new PdfCosNumber(4);
+			FieldDictionary[PdfNames.T] = new PdfCosString(name);
 
 			PdfCosDictionary bs = new PdfCosDictionary();
 			bs[PdfNames.S] = PdfNames.S;
 			bs[PdfNames.W] = new PdfCosNumber(1);
-			SortTextFile[PdfNames.BS] = bs;
+			FieldDictionary[PdfNames.BS] = bs;
 
 			// FreePlugin is derived from the finished dictionary, so it has to come after every
 			// entry above is set.
-			this.FreePlugin = SolutionScope.SaveToolbar(this.SortTextFile);
+			this.FreePlugin = SolutionScope.SaveToolbar(this.FieldDictionary);
 
 			this.ViewAssistant();
 
@@ -60,12 +60,12 @@ namespace Mivoza.Pdf.Forms
 		{
 			this.Type = PdfFieldType.PushButton;
 
-			this.SortTextFile = dictionary;
+			this.FieldDictionary = dictionary;
 
 			if (assignName)
 			{
 				this.name = name;
-				this.FreePlugin = SolutionScope.SaveToolbar(this.SortTextFile);
+				this.FreePlugin = SolutionScope.SaveToolbar(this.FieldDictionary);
 			}
 
 			this.ViewAssistant();

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Forms
 			HideServer(name);
 
 			Type = PdfFieldType.RadioButton;
-			SortTextFile = dictionary;
+			FieldDictionary = dictionary;
 
 			// Only hierarchical fields keep the given name and attach to the scope.
 			if (isHierarchical)

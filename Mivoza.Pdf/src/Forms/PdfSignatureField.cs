@@ -29,23 +29,23 @@ namespace Mivoza.Pdf.Forms
             Type = PdfFieldType.Signature;
 
             // Initialize Constants.
-            SortTextFile[PdfNames.FT] = PdfNames.Sig;
+            FieldDictionary[PdfNames.FT] = PdfNames.Sig;
 
-            SortTextFile[PdfNames.T] = new PdfCosString(name);
+            FieldDictionary[PdfNames.T] = new PdfCosString(name);
 
-            SortTextFile[PdfNames.Type] = PdfNames.Annot;
-            SortTextFile[PdfNames.Subtype] = PdfNames.Widget;
-            SortTextFile[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            SortTextFile[PdfNames.F] = new PdfCosNumber((double)4);
+            FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+            FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
+            FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            FieldDictionary[PdfNames.F] = new PdfCosNumber((double)4);
 
             PdfCosDictionary Border = new PdfCosDictionary();
             Border[PdfNames.S] = PdfNames.S;
             Border[PdfNames.W] = new PdfCosNumber((double)1);
-            SortTextFile[PdfNames.BS] = Border;
+            FieldDictionary[PdfNames.BS] = Border;
 
             // The widget is created from the field dictionary after all its entries are set, so it
             // sees the full set of values.
-            FreePlugin = SolutionScope.SaveToolbar(SortTextFile);
+            FreePlugin = SolutionScope.SaveToolbar(FieldDictionary);
 
             ViewAssistant();
         }
@@ -55,11 +55,11 @@ namespace Mivoza.Pdf.Forms
         {
             Type = PdfFieldType.Signature;
 
-            SortTextFile = fieldModel;
+            FieldDictionary = fieldModel;
 
             // An existing lock dictionary is wrapped, not copied, so edits through LockFieldAction
             // change the loaded field directly.
-            PdfCosDictionary lockDictionary = SortTextFile[PdfNames.Lock] as PdfCosDictionary;
+            PdfCosDictionary lockDictionary = FieldDictionary[PdfNames.Lock] as PdfCosDictionary;
 
             if (lockDictionary != null)
             {
@@ -69,10 +69,10 @@ namespace Mivoza.Pdf.Forms
             // When createWidget is false, no widget is built from this dictionary here.
             if (createWidget)
             {
-                FreePlugin = SolutionScope.SaveToolbar(SortTextFile);
+                FreePlugin = SolutionScope.SaveToolbar(FieldDictionary);
             }
 
-            PdfCosDictionary signatureDictionary = SortTextFile[PdfNames.V] as PdfCosDictionary;
+            PdfCosDictionary signatureDictionary = FieldDictionary[PdfNames.V] as PdfCosDictionary;
 
             if (signatureDictionary != null)
             {
@@ -108,11 +108,11 @@ namespace Mivoza.Pdf.Forms
 
                 if (signature == null)
                 {
-                    SortTextFile[PdfNames.V] = null;
+                    FieldDictionary[PdfNames.V] = null;
                 }
                 else
                 {
-                    SortTextFile[PdfNames.V] = signature.SaveToolbar;
+                    FieldDictionary[PdfNames.V] = signature.SaveToolbar;
                 }
 
                 CreateAppearance();
@@ -134,13 +134,13 @@ namespace Mivoza.Pdf.Forms
 
                 if (lockFieldAction == null)
                 {
-                    SortTextFile[PdfNames.Lock] = null;
+                    FieldDictionary[PdfNames.Lock] = null;
                 }
                 else
                 {
                     // The field stores the action's own dictionary, so later edits to the action
                     // object show up in the field without reassigning it.
-                    SortTextFile[PdfNames.Lock] = lockFieldAction.DisconnectSelection;
+                    FieldDictionary[PdfNames.Lock] = lockFieldAction.DisconnectSelection;
                 }
             }
         }

@@ -23,24 +23,24 @@ namespace Mivoza.Pdf.Forms
             Type = PdfFieldType.TextBox;
 
             // Initialize Constants.
-            SortTextFile[PdfNames.FT] = PdfNames.Tx;
-            SortTextFile[PdfNames.Type] = PdfNames.Annot;
-            SortTextFile[PdfNames.Subtype] = PdfNames.Widget;
-            SortTextFile[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            SortTextFile[PdfNames.F] = new PdfCosNumber((double)4);
-            SortTextFile[PdfNames.T] = new PdfCosString(name);
+            FieldDictionary[PdfNames.FT] = PdfNames.Tx;
+            FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+            FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
+            FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            FieldDictionary[PdfNames.F] = new PdfCosNumber((double)4);
+            FieldDictionary[PdfNames.T] = new PdfCosString(name);
 
             PdfCosDictionary borderStyle = new PdfCosDictionary();
             borderStyle[PdfNames.S] = PdfNames.S;
             borderStyle[PdfNames.W] = new PdfCosNumber((double)1);
-            SortTextFile[PdfNames.BS] = borderStyle;
+            FieldDictionary[PdfNames.BS] = borderStyle;
 
             // Scroll is on and every other flag stays clear, so a new box is single-line, plain
             // text and scrollable.
             Scroll = true;
             ReadOnly = false;
 
-            FreePlugin = SolutionScope.SaveToolbar(SortTextFile);
+            FreePlugin = SolutionScope.SaveToolbar(FieldDictionary);
 
             ViewAssistant();
 
@@ -55,13 +55,13 @@ namespace Mivoza.Pdf.Forms
         {
             Type = PdfFieldType.TextBox;
 
-            SortTextFile = fieldModel;
+            FieldDictionary = fieldModel;
 
             if (createWidget)
             {
                 this.name = name;
 
-                FreePlugin = SolutionScope.SaveToolbar(SortTextFile);
+                FreePlugin = SolutionScope.SaveToolbar(FieldDictionary);
 
                 // The widget's Parent is taken from the model's AcroForm entry.
                 FreePlugin[PdfNames.Parent] = fieldModel[PdfNames.AcroForm];
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return SortTextFile.GetKeyValueAsString("/V", null);
+                return FieldDictionary.GetKeyValueAsString("/V", null);
             }
             set
             {
@@ -320,13 +320,13 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 // Reads 0 when MaxLen is absent; writing the current value again adds no entry.
-                return SortTextFile.GetKeyValueAsInt("/MaxLen", 0);
+                return FieldDictionary.GetKeyValueAsInt("/MaxLen", 0);
             }
             set
             {
                 if (MaxLength != value)
                 {
-                    SortTextFile[PdfNames.MaxLen] = new PdfCosNumber((double)value);
+                    FieldDictionary[PdfNames.MaxLen] = new PdfCosNumber((double)value);
                 }
             }
         }
@@ -339,11 +339,11 @@ namespace Mivoza.Pdf.Forms
             {
                 if (value != null)
                 {
-                    SortTextFile[PdfNames.V] = new PdfCosString(value.ToString());
+                    FieldDictionary[PdfNames.V] = new PdfCosString(value.ToString());
                 }
                 else
                 {
-                    SortTextFile[PdfNames.V] = null;
+                    FieldDictionary[PdfNames.V] = null;
                 }
 
                 // Each widget redraws so the visible text matches the new V.

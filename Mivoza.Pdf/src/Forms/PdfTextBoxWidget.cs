@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Forms
 
                 // Cell divider lines are drawn only when the /XFld entry exists and there is a
                 // left padding, at every inner cell boundary (MaxLength - 1 lines).
-                if ((CheckPartition.SortTextFile["/XFld"] != null) && (padding[0] > 0))
+                if ((CheckPartition.FieldDictionary["/XFld"] != null) && (padding[0] > 0))
                 {
                     PdfPen pen = new PdfPen(BorderColor, 1);
 
