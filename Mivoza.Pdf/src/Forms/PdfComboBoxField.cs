@@ -99,11 +99,11 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return (Uncheck & (int)Flags.ComboBoxEdit) == (int)Flags.ComboBoxEdit;
+                return (FieldFlags & (int)Flags.ComboBoxEdit) == (int)Flags.ComboBoxEdit;
             }
             set
             {
-                int flags = Uncheck;
+                int flags = FieldFlags;
                 if (value)
                 {
                     flags |= (int)Flags.ComboBoxEdit;
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Forms
                     flags &= ~((int)Flags.ComboBoxEdit);
                 }
 
-                Uncheck = flags;
+                FieldFlags = flags;
 
                 // The cached edit state is read back from the flag word after it is written, which
                 // keeps the two in step.
@@ -130,11 +130,11 @@ namespace Mivoza.Pdf.Forms
             {
                 // A set bit means spell checking is off, so the getter returns the negation of the
                 // bit.
-                return !((Uncheck & (int)Flags.ComboBoxDontSpellCheck) == (int)Flags.ComboBoxDontSpellCheck);
+                return !((FieldFlags & (int)Flags.ComboBoxDontSpellCheck) == (int)Flags.ComboBoxDontSpellCheck);
             }
             set
             {
-                int flags = Uncheck;
+                int flags = FieldFlags;
                 if (value)
                 {
                     flags &= ~((int)Flags.ComboBoxDontSpellCheck);
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Forms
                     flags |= (int)Flags.ComboBoxDontSpellCheck;
                 }
 
-                Uncheck = flags;
+                FieldFlags = flags;
             }
         }
 

@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal int Uncheck
+        internal int FieldFlags
         {
             get
             {
@@ -375,11 +375,11 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return (Uncheck & (int)Flags.ReadOnly) == (int)Flags.ReadOnly;
+                return (FieldFlags & (int)Flags.ReadOnly) == (int)Flags.ReadOnly;
             }
             set
             {
-                int flags = Uncheck;
+                int flags = FieldFlags;
                 if (value)
                 {
                     flags |= (int)Flags.ReadOnly;
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     flags &= ~((int)Flags.ReadOnly);
                 }
-                Uncheck = flags;
+                FieldFlags = flags;
             }
         }
 
@@ -399,11 +399,11 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return (Uncheck & (int)Flags.Required) == (int)Flags.Required;
+                return (FieldFlags & (int)Flags.Required) == (int)Flags.Required;
             }
             set
             {
-                int flags = Uncheck;
+                int flags = FieldFlags;
                 if (value)
                 {
                     flags |= (int)Flags.Required;
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.Forms
                     flags &= ~((int)Flags.Required);
                 }
 
-                Uncheck = flags;
+                FieldFlags = flags;
             }
         }
 
@@ -426,11 +426,11 @@ namespace Mivoza.Pdf.Forms
             {
                 // NoExport is the inverse of Export, so a set bit means the field is left out of a
                 // submit.
-                return !((Uncheck & (int)Flags.NoExport) == (int)Flags.NoExport);
+                return !((FieldFlags & (int)Flags.NoExport) == (int)Flags.NoExport);
             }
             set
             {
-                int flags = Uncheck;
+                int flags = FieldFlags;
                 if (value)
                 {
                     flags &= ~((int)Flags.NoExport);
@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     flags |= (int)Flags.NoExport;
                 }
-                Uncheck = flags;
+                FieldFlags = flags;
             }
         }
 

@@ -100,11 +100,11 @@ namespace Mivoza.Pdf.Forms
 			{
 				// Bit 0x200000 of the field flags controls multi selection. The sort and commit
 				// bits are kept in the same flags word.
-				return (this.Uncheck & 0x200000) == 0x200000;
+				return (this.FieldFlags & 0x200000) == 0x200000;
 			}
 			set
 			{
-				int flags = this.Uncheck;
+				int flags = this.FieldFlags;
 				if (value)
 				{
 					flags |= 0x200000;
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					flags &= ~0x200000;
 				}
-				this.Uncheck = flags;
+				this.FieldFlags = flags;
 			}
 		}
 

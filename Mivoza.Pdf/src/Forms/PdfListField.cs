@@ -56,11 +56,11 @@ namespace Mivoza.Pdf.Forms
 			{
 				// Bit 0x80000 is the sort flag. It is stored in the field flags only, and the
 				// items themselves are not reordered here.
-				return (this.Uncheck & 0x80000) == 0x80000;
+				return (this.FieldFlags & 0x80000) == 0x80000;
 			}
 			set
 			{
-				int flags = this.Uncheck;
+				int flags = this.FieldFlags;
 				if (value)
 				{
 					flags |= 0x80000;
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					flags &= ~0x80000;
 				}
-				this.Uncheck = flags;
+				this.FieldFlags = flags;
 			}
 		}
 
@@ -81,11 +81,11 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// Bit 0x4000000 is the commit-on-selection-change flag.
-				return (this.Uncheck & 0x4000000) == 0x4000000;
+				return (this.FieldFlags & 0x4000000) == 0x4000000;
 			}
 			set
 			{
-				int flags = this.Uncheck;
+				int flags = this.FieldFlags;
 				if (value)
 				{
 					flags |= 0x4000000;
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					flags &= ~0x4000000;
 				}
-				this.Uncheck = flags;
+				this.FieldFlags = flags;
 			}
 		}
 
@@ -367,7 +367,7 @@ namespace Mivoza.Pdf.Forms
 			}
 
 			// Bit 0x40000 marks the field as editable, which allows free-text values.
-			this.edit = (this.Uncheck & 0x40000) == 0x40000;
+			this.edit = (this.FieldFlags & 0x40000) == 0x40000;
 
 			// Sync is suspended so that adding the loaded items does not write them back into Opt.
 			this.parentQuery.BatchBuildMenu = true;

@@ -57,12 +57,12 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// Bit 14 (0x4000) is the NoToggleToOff flag.
-				return ((Uncheck & (1 << 14)) == (1 << 14));
+				return ((FieldFlags & (1 << 14)) == (1 << 14));
 			}
 
 			set
 			{
-				int flags = Uncheck;
+				int flags = FieldFlags;
 
 				if (value)
 				{
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Forms
 					flags &= ~(1 << 14);
 				}
 
-				Uncheck = flags;
+				FieldFlags = flags;
 			}
 		}
 
@@ -85,12 +85,12 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// Bit 25 is the RadiosInUnison flag.
-				return ((Uncheck & (1 << 25)) == (1 << 25));
+				return ((FieldFlags & (1 << 25)) == (1 << 25));
 			}
 
 			set
 			{
-				int flags = Uncheck;
+				int flags = FieldFlags;
 
 				if (value)
 				{
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Forms
 					flags &= ~(1 << 25);
 				}
 
-				Uncheck = flags;
+				FieldFlags = flags;
 			}
 		}
 

@@ -94,11 +94,11 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 // 4096 is flag bit 13, Multiline.
-                return (Uncheck & 4096) == 4096;
+                return (FieldFlags & 4096) == 4096;
             }
             set
             {
-                int setflag = Uncheck;
+                int setflag = FieldFlags;
 
                 if (value)
                 {
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Forms
                     setflag &= ~4096;
                 }
 
-                Uncheck = setflag;
+                FieldFlags = setflag;
 
                 // Multiline, Password and Comb exclude each other; turning one on clears the
                 // others, and each setter only clears flags the others own.
@@ -130,12 +130,12 @@ namespace Mivoza.Pdf.Forms
             {
                 // Bit 24 (8388608) is a do-not-scroll flag, so a clear bit means scrolling is on
                 // and the setter inverts the value.
-                return !((Uncheck & 8388608) == 8388608);
+                return !((FieldFlags & 8388608) == 8388608);
             }
             set
             {
 
-                int setflag = Uncheck;
+                int setflag = FieldFlags;
 
                 if (value)
                 {
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Forms
                     setflag |= 8388608;
                 }
 
-                Uncheck = setflag;
+                FieldFlags = setflag;
             }
         }
 
@@ -159,12 +159,12 @@ namespace Mivoza.Pdf.Forms
             {
                 // Bit 23 (4194304) is a do-not-spell-check flag, inverted in the same way as
                 // Scroll.
-                return !((Uncheck & 4194304) == 4194304);
+                return !((FieldFlags & 4194304) == 4194304);
             }
             set
             {
 
-                int setflag = Uncheck;
+                int setflag = FieldFlags;
 
                 if (value)
                 {
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Forms
                     setflag |= 4194304;
                 }
 
-                Uncheck = setflag;
+                FieldFlags = setflag;
             }
         }
 
@@ -186,12 +186,12 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return (Uncheck & 8192) == 8192;
+                return (FieldFlags & 8192) == 8192;
             }
             set
             {
 
-                int setflag = Uncheck;
+                int setflag = FieldFlags;
 
                 if (value)
                 {
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Forms
                     setflag &= ~8192;
                 }
 
-                Uncheck = setflag;
+                FieldFlags = setflag;
 
                 if (Password)
                 {
@@ -220,12 +220,12 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 // 16777216 is bit 25, Comb.
-                return (Uncheck & 16777216) == 16777216;
+                return (FieldFlags & 16777216) == 16777216;
             }
             set
             {
 
-                int setflag = Uncheck;
+                int setflag = FieldFlags;
 
                 if (value)
                 {
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Forms
                     setflag &= ~16777216;
                 }
 
-                Uncheck = setflag;
+                FieldFlags = setflag;
 
                 // Unlike Multiline and Password, this tests the requested value rather than
                 // reading the flag back; both give the same result.
@@ -257,12 +257,12 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return (Uncheck & 1048576) == 1048576;
+                return (FieldFlags & 1048576) == 1048576;
             }
             set
             {
 
-                int setflag = Uncheck;
+                int setflag = FieldFlags;
 
                 if (value)
                 {
@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.Forms
                     setflag &= ~1048576;
                 }
 
-                Uncheck = setflag;
+                FieldFlags = setflag;
 
                 // File select forces single-line, unmasked, scrollable input with spell check off.
                 if (FileSelect)
@@ -293,11 +293,11 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 // 33554432 is bit 26, the rich-text flag.
-                return (Uncheck & 33554432) == 33554432;
+                return (FieldFlags & 33554432) == 33554432;
             }
             set
             {
-                int setflag = Uncheck;
+                int setflag = FieldFlags;
 
                 if (value)
                 {
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Forms
                     setflag &= ~33554432;
                 }
 
-                Uncheck = setflag;
+                FieldFlags = setflag;
             }
         }
 
