@@ -47,7 +47,7 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public PdfCosDictionary CosDictionary
 		{
-			get { return pdfFile.HideOptions; }
+			get { return pdfFile.Catalog; }
 		}
 
 		/// <summary>
@@ -65,12 +65,12 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				PdfCosString language = pdfFile.HideOptions[PdfNames.Lang] as PdfCosString;
+				PdfCosString language = pdfFile.Catalog[PdfNames.Lang] as PdfCosString;
 				return language != null ? language.Value : null;
 			}
 			set
 			{
-				pdfFile.HideOptions[PdfNames.Lang] = value == null ? null : new PdfCosString(value);
+				pdfFile.Catalog[PdfNames.Lang] = value == null ? null : new PdfCosString(value);
 			}
 		}
 

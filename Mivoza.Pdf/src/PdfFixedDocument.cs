@@ -488,7 +488,7 @@ namespace Mivoza.Pdf
 				// An explicit catalog Version entry wins; otherwise the version from the file
 				// header is used with a leading slash so both sources share the same comparison
 				// strings. Unrecognized values return Unknown.
-				string version = base.CloneDrive.HideOptions.GetKeyValueAsString(PdfNames.Version, "");
+				string version = base.CloneDrive.Catalog.GetKeyValueAsString(PdfNames.Version, "");
 				if (version == "")
 				{
 					version = "/" + pdfFile.SortTextFile.RegisterPane;
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf
 					text = "/2.0";
 					break;
 				}
-				base.CloneDrive.HideOptions[PdfNames.Version] = new PdfCosName(text);
+				base.CloneDrive.Catalog[PdfNames.Version] = new PdfCosName(text);
 			}
 		}
 
@@ -584,11 +584,11 @@ namespace Mivoza.Pdf
 					versionExtension = value;
 					if (versionExtension != null)
 					{
-						PdfCosDictionary pdfCosDictionary = base.CloneDrive.HideOptions[PdfNames.Extensions] as PdfCosDictionary;
+						PdfCosDictionary pdfCosDictionary = base.CloneDrive.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 						if (pdfCosDictionary == null)
 						{
 							pdfCosDictionary = new PdfCosDictionary();
-							base.CloneDrive.HideOptions[PdfNames.Extensions] = pdfCosDictionary;
+							base.CloneDrive.Catalog[PdfNames.Extensions] = pdfCosDictionary;
 						}
 						PdfCosDictionary pdfCosDictionary2 = pdfCosDictionary[versionExtension.ExtensionDeveloperID] as PdfCosDictionary;
 						if (pdfCosDictionary2 == null)
@@ -603,7 +603,7 @@ namespace Mivoza.Pdf
 					}
 					else
 					{
-						PdfCosDictionary pdfCosDictionary3 = base.CloneDrive.HideOptions[PdfNames.Extensions] as PdfCosDictionary;
+						PdfCosDictionary pdfCosDictionary3 = base.CloneDrive.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 						if (pdfCosDictionary3 != null)
 						{
 							PdfCosDictionary pdfCosDictionary4 = pdfCosDictionary3[PdfNames.ADBE] as PdfCosDictionary;
@@ -677,11 +677,11 @@ namespace Mivoza.Pdf
 				outputIntents = value;
 				if (outputIntents != null)
 				{
-					pdfFile.HideOptions[PdfNames.OutputIntents] = outputIntents.DisconnectSelection;
+					pdfFile.Catalog[PdfNames.OutputIntents] = outputIntents.DisconnectSelection;
 				}
 				else
 				{
-					pdfFile.HideOptions[PdfNames.OutputIntents] = null;
+					pdfFile.Catalog[PdfNames.OutputIntents] = null;
 				}
 			}
 		}
@@ -705,11 +705,11 @@ namespace Mivoza.Pdf
 				optionalContentProperties = value;
 				if (optionalContentProperties != null)
 				{
-					pdfFile.HideOptions[PdfNames.OCProperties] = optionalContentProperties.SaveToolbar;
+					pdfFile.Catalog[PdfNames.OCProperties] = optionalContentProperties.SaveToolbar;
 				}
 				else
 				{
-					pdfFile.HideOptions[PdfNames.OCProperties] = null;
+					pdfFile.Catalog[PdfNames.OCProperties] = null;
 				}
 			}
 		}
@@ -725,11 +725,11 @@ namespace Mivoza.Pdf
 				xmpMetadata = value;
 				if (xmpMetadata != null)
 				{
-					pdfFile.HideOptions[PdfNames.Metadata] = xmpMetadata.AllocateCommand;
+					pdfFile.Catalog[PdfNames.Metadata] = xmpMetadata.AllocateCommand;
 				}
 				else
 				{
-					pdfFile.HideOptions[PdfNames.Metadata] = null;
+					pdfFile.Catalog[PdfNames.Metadata] = null;
 				}
 			}
 		}
@@ -745,11 +745,11 @@ namespace Mivoza.Pdf
 				openAction = value;
 				if (openAction != null)
 				{
-					base.CloneDrive.HideOptions[PdfNames.OpenAction] = openAction.CosAction;
+					base.CloneDrive.Catalog[PdfNames.OpenAction] = openAction.CosAction;
 				}
 				else
 				{
-					base.CloneDrive.HideOptions[PdfNames.OpenAction] = null;
+					base.CloneDrive.Catalog[PdfNames.OpenAction] = null;
 				}
 			}
 		}
@@ -838,7 +838,7 @@ namespace Mivoza.Pdf
 						return;
 					}
 					base.CloneDrive.RemoveConfig = null;
-					base.CloneDrive.HideOptions[PdfNames.Metadata] = null;
+					base.CloneDrive.Catalog[PdfNames.Metadata] = null;
 				}
 			}
 		}
@@ -856,11 +856,11 @@ namespace Mivoza.Pdf
 					viewerPreferences = value;
 					if (viewerPreferences != null)
 					{
-						base.CloneDrive.HideOptions[PdfNames.ViewerPreferences] = viewerPreferences.CosDictionary;
+						base.CloneDrive.Catalog[PdfNames.ViewerPreferences] = viewerPreferences.CosDictionary;
 					}
 					else
 					{
-						base.CloneDrive.HideOptions[PdfNames.ViewerPreferences] = null;
+						base.CloneDrive.Catalog[PdfNames.ViewerPreferences] = null;
 					}
 				}
 			}
@@ -871,7 +871,7 @@ namespace Mivoza.Pdf
 			get
 			{
 				PdfDisplayMode result = PdfDisplayMode.UseNone;
-				string key = base.CloneDrive.HideOptions.GetKeyValueAsString(PdfNames.PageMode, "/UseNone");
+				string key = base.CloneDrive.Catalog.GetKeyValueAsString(PdfNames.PageMode, "/UseNone");
 				if (key == "/UseNone")
 				{
 					result = PdfDisplayMode.UseNone;
@@ -904,7 +904,7 @@ namespace Mivoza.Pdf
 				// the PDF PageMode values.
 				if (DisplayMode != value)
 				{
-					base.CloneDrive.HideOptions[PdfNames.PageMode] = new PdfCosName("/" + value);
+					base.CloneDrive.Catalog[PdfNames.PageMode] = new PdfCosName("/" + value);
 				}
 			}
 		}
@@ -914,7 +914,7 @@ namespace Mivoza.Pdf
 			get
 			{
 				PdfPageLayout result = PdfPageLayout.SinglePage;
-				string key = base.CloneDrive.HideOptions.GetKeyValueAsString("/PageLayout", "/SinglePage");
+				string key = base.CloneDrive.Catalog.GetKeyValueAsString("/PageLayout", "/SinglePage");
 				if (key == "/SinglePage")
 				{
 					result = PdfPageLayout.SinglePage;
@@ -946,7 +946,7 @@ namespace Mivoza.Pdf
 				// As with DisplayMode, the enum member names are written as PDF PageLayout names.
 				if (PageLayout != value)
 				{
-					base.CloneDrive.HideOptions[PdfNames.PageLayout] = new PdfCosName("/" + value);
+					base.CloneDrive.Catalog[PdfNames.PageLayout] = new PdfCosName("/" + value);
 				}
 			}
 		}
@@ -962,12 +962,12 @@ namespace Mivoza.Pdf
 				structureTree = value;
 				if (structureTree != null)
 				{
-					base.CloneDrive.HideOptions[PdfNames.StructTreeRoot] = structureTree.NavigateMemory;
+					base.CloneDrive.Catalog[PdfNames.StructTreeRoot] = structureTree.NavigateMemory;
 					structureTree.InsertGroup = this;
 				}
 				else
 				{
-					base.CloneDrive.HideOptions[PdfNames.StructTreeRoot] = null;
+					base.CloneDrive.Catalog[PdfNames.StructTreeRoot] = null;
 				}
 			}
 		}
@@ -983,11 +983,11 @@ namespace Mivoza.Pdf
 				markInformation = value;
 				if (markInformation != null)
 				{
-					base.CloneDrive.HideOptions[PdfNames.MarkInfo] = markInformation.CosDictionary;
+					base.CloneDrive.Catalog[PdfNames.MarkInfo] = markInformation.CosDictionary;
 				}
 				else
 				{
-					base.CloneDrive.HideOptions[PdfNames.MarkInfo] = null;
+					base.CloneDrive.Catalog[PdfNames.MarkInfo] = null;
 				}
 			}
 		}
@@ -1000,22 +1000,22 @@ namespace Mivoza.Pdf
 		{
 			if (action != null)
 			{
-				PdfCosDictionary pdfCosDictionary = base.CloneDrive.HideOptions[PdfNames.AA] as PdfCosDictionary;
+				PdfCosDictionary pdfCosDictionary = base.CloneDrive.Catalog[PdfNames.AA] as PdfCosDictionary;
 				if (pdfCosDictionary == null)
 				{
 					pdfCosDictionary = new PdfCosDictionary();
-					base.CloneDrive.HideOptions[PdfNames.AA] = pdfCosDictionary;
+					base.CloneDrive.Catalog[PdfNames.AA] = pdfCosDictionary;
 				}
 				pdfCosDictionary[actionName] = action.CosAction;
 				return;
 			}
-			PdfCosDictionary pdfCosDictionary2 = base.CloneDrive.HideOptions[PdfNames.AA] as PdfCosDictionary;
+			PdfCosDictionary pdfCosDictionary2 = base.CloneDrive.Catalog[PdfNames.AA] as PdfCosDictionary;
 			if (pdfCosDictionary2 != null)
 			{
 				pdfCosDictionary2[actionName] = null;
 				if (pdfCosDictionary2.Count == 0)
 				{
-					base.CloneDrive.HideOptions[PdfNames.AA] = null;
+					base.CloneDrive.Catalog[PdfNames.AA] = null;
 				}
 			}
 		}
@@ -1079,11 +1079,11 @@ namespace Mivoza.Pdf
 			{
 				return;
 			}
-			PdfCosDictionary pdfCosDictionary = pdfFile.HideOptions[PdfNames.Names] as PdfCosDictionary;
+			PdfCosDictionary pdfCosDictionary = pdfFile.Catalog[PdfNames.Names] as PdfCosDictionary;
 			if (pdfCosDictionary == null)
 			{
 				pdfCosDictionary = new PdfCosDictionary();
-				pdfFile.HideOptions[PdfNames.Names] = pdfCosDictionary;
+				pdfFile.Catalog[PdfNames.Names] = pdfCosDictionary;
 			}
 			PdfCosDictionary pdfCosDictionary2 = pdfCosDictionary[PdfNames.JavaScript] as PdfCosDictionary;
 			if (pdfCosDictionary2 == null)
@@ -1101,11 +1101,11 @@ namespace Mivoza.Pdf
 			{
 				return;
 			}
-			PdfCosDictionary pdfCosDictionary = pdfFile.HideOptions[PdfNames.Names] as PdfCosDictionary;
+			PdfCosDictionary pdfCosDictionary = pdfFile.Catalog[PdfNames.Names] as PdfCosDictionary;
 			if (pdfCosDictionary == null)
 			{
 				pdfCosDictionary = new PdfCosDictionary();
-				pdfFile.HideOptions[PdfNames.Names] = pdfCosDictionary;
+				pdfFile.Catalog[PdfNames.Names] = pdfCosDictionary;
 			}
 			PdfCosDictionary pdfCosDictionary2 = pdfCosDictionary[PdfNames.Dests] as PdfCosDictionary;
 			if (pdfCosDictionary2 == null)
@@ -1126,11 +1126,11 @@ namespace Mivoza.Pdf
 			{
 				return;
 			}
-			PdfCosDictionary pdfCosDictionary = base.CloneDrive.HideOptions[PdfNames.Names] as PdfCosDictionary;
+			PdfCosDictionary pdfCosDictionary = base.CloneDrive.Catalog[PdfNames.Names] as PdfCosDictionary;
 			if (pdfCosDictionary == null)
 			{
 				pdfCosDictionary = new PdfCosDictionary();
-				base.CloneDrive.HideOptions[PdfNames.Names] = pdfCosDictionary;
+				base.CloneDrive.Catalog[PdfNames.Names] = pdfCosDictionary;
 			}
 			PdfCosDictionary pdfCosDictionary2 = pdfCosDictionary[PdfNames.EmbeddedFiles] as PdfCosDictionary;
 			if (pdfCosDictionary2 == null)
@@ -1149,17 +1149,17 @@ namespace Mivoza.Pdf
 		/// </summary>
 		private void CleanupOutlines()
 		{
-			if (!(pdfFile.HideOptions[PdfNames.Outlines] is PdfCosDictionary pdfCosDictionary) || pdfCosDictionary["/Source:MIVOZA.Pdf"] == null)
+			if (!(pdfFile.Catalog[PdfNames.Outlines] is PdfCosDictionary pdfCosDictionary) || pdfCosDictionary["/Source:MIVOZA.Pdf"] == null)
 			{
 				return;
 			}
-			bool searchDeployment = pdfFile.HideOptions.SearchDeployment;
+			bool searchDeployment = pdfFile.Catalog.SearchDeployment;
 			if (Outline.Count == 0)
 			{
-				pdfFile.HideOptions[PdfNames.Outlines] = null;
+				pdfFile.Catalog[PdfNames.Outlines] = null;
 			}
 			pdfCosDictionary["/Source:MIVOZA.Pdf"] = null;
-			pdfFile.HideOptions.SearchDeployment = searchDeployment;
+			pdfFile.Catalog.SearchDeployment = searchDeployment;
 		}
 
 		/// <summary>
@@ -1170,9 +1170,9 @@ namespace Mivoza.Pdf
 		{
 			if (pageLabelingRanges.Count == 0)
 			{
-				bool searchDeployment = pdfFile.HideOptions.SearchDeployment;
-				base.CloneDrive.HideOptions[PdfNames.PageLabels] = null;
-				pdfFile.HideOptions.SearchDeployment = searchDeployment;
+				bool searchDeployment = pdfFile.Catalog.SearchDeployment;
+				base.CloneDrive.Catalog[PdfNames.PageLabels] = null;
+				pdfFile.Catalog.SearchDeployment = searchDeployment;
 			}
 		}
 
@@ -1192,7 +1192,7 @@ namespace Mivoza.Pdf
 		/// </summary>
 		private void UpdateOptionalContent()
 		{
-			bool searchDeployment = pdfFile.HideOptions.SearchDeployment;
+			bool searchDeployment = pdfFile.Catalog.SearchDeployment;
 			if (optionalContentProperties != null && optionalContentProperties.JoinProcess.Count > 0)
 			{
 				PdfCosArray pdfCosArray = new PdfCosArray();
@@ -1265,8 +1265,8 @@ namespace Mivoza.Pdf
 				}
 				return;
 			}
-			pdfFile.HideOptions[PdfNames.OCProperties] = null;
-			pdfFile.HideOptions.SearchDeployment = searchDeployment;
+			pdfFile.Catalog[PdfNames.OCProperties] = null;
+			pdfFile.Catalog.SearchDeployment = searchDeployment;
 		}
 
 		public override void Save(Stream stream, PdfSecurityHandler securityHandler, bool enableObjectCompression)
@@ -1522,11 +1522,11 @@ namespace Mivoza.Pdf
 				throw new ArgumentException("The signature field does not include a valid signature.");
 			}
 			(signatureField.Signature as PdfDigitalSignature).ListDevice(allowedChanges);
-			PdfCosDictionary pdfCosDictionary = pdfFile.HideOptions[PdfNames.Perms] as PdfCosDictionary;
+			PdfCosDictionary pdfCosDictionary = pdfFile.Catalog[PdfNames.Perms] as PdfCosDictionary;
 			if (pdfCosDictionary == null)
 			{
 				pdfCosDictionary = new PdfCosDictionary();
-				pdfFile.HideOptions[PdfNames.Perms] = pdfCosDictionary;
+				pdfFile.Catalog[PdfNames.Perms] = pdfCosDictionary;
 			}
 			pdfCosDictionary[PdfNames.DocMDP] = signatureField.Signature.SaveToolbar;
 		}
@@ -1544,7 +1544,7 @@ namespace Mivoza.Pdf
 			// The features field, not the parameter, decides here; constructors assign it before
 			// calling InitDocument.
 			PdfDocumentFeatures pdfDocumentFeatures = features ?? new PdfDocumentFeatures(true);
-			file.HideOptions[PdfNames.Perms] = null;
+			file.Catalog[PdfNames.Perms] = null;
 			if (pdfDocumentFeatures.EnablePages)
 			{
 				pages = new PdfPageCollection(this, pdfDocumentFeatures.EnablePageGraphics, pdfDocumentFeatures.EnablePageAnnotations, pdfDocumentFeatures.EnableDocumentFormFields);
@@ -1556,7 +1556,7 @@ namespace Mivoza.Pdf
 			}
 			if (pdfDocumentFeatures.EnablePages && pdfDocumentFeatures.EnableDocumentFormFields)
 			{
-				LoadForm(file.HideOptions);
+				LoadForm(file.Catalog);
 			}
 			if (pdfDocumentFeatures.EnablePages && pdfDocumentFeatures.EnablePageAnnotations)
 			{
@@ -1579,12 +1579,12 @@ namespace Mivoza.Pdf
 			LoadOutputIntents();
 			LoadOptionalContent();
 			LoadDocumentInformation();
-			if (pdfFile.HideOptions[PdfNames.DSS] is PdfCosDictionary securityStoreDictionary)
+			if (pdfFile.Catalog[PdfNames.DSS] is PdfCosDictionary securityStoreDictionary)
 			{
 				documentSecurityStore = new PdfDocumentSecurityStore(securityStoreDictionary);
 			}
 			// Incremental saves start after the original file data; a full save uses 1.
-			pdfFile.HideOptions.SearchDeployment = false;
+			pdfFile.Catalog.SearchDeployment = false;
 			incrementalUpdateStart = 1L;
 			if (features != null)
 			{
@@ -1607,7 +1607,7 @@ namespace Mivoza.Pdf
 
 		private void LoadVersionExtension()
 		{
-			PdfCosDictionary extensions = base.CloneDrive.HideOptions[PdfNames.Extensions] as PdfCosDictionary;
+			PdfCosDictionary extensions = base.CloneDrive.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 			if (extensions != null && extensions[PdfNames.ADBE] is PdfCosDictionary extension)
 			{
 				versionExtension = new PdfVersionExtension(extension);
@@ -1659,7 +1659,7 @@ namespace Mivoza.Pdf
 			outline.UpdateActivator = this;
 			// Existing outlines are loaded; otherwise an empty root is created and marked so
 			// CleanupOutlines can remove it if it stays empty.
-			if (base.CloneDrive.HideOptions[PdfNames.Outlines] is PdfCosDictionary outlines)
+			if (base.CloneDrive.Catalog[PdfNames.Outlines] is PdfCosDictionary outlines)
 			{
 				PdfCosDictionary pdfCosDictionary = outlines[PdfNames.First] as PdfCosDictionary;
 				Dictionary<PdfCosDictionary, PdfCosDictionary> visitedItems = new Dictionary<PdfCosDictionary, PdfCosDictionary>();
@@ -1672,7 +1672,7 @@ namespace Mivoza.Pdf
 			outlines[PdfNames.Count] = new PdfCosNumber(0.0);
 			outlines["/Source:MIVOZA.Pdf"] = new PdfCosBoolean(true);
 			outlines.SearchDeployment = false;
-			base.CloneDrive.HideOptions[PdfNames.Outlines] = outlines;
+			base.CloneDrive.Catalog[PdfNames.Outlines] = outlines;
 		}
 
 		/// <summary>
@@ -1753,11 +1753,11 @@ namespace Mivoza.Pdf
 
 		private void LoadActions()
 		{
-			if (base.CloneDrive.HideOptions[PdfNames.OpenAction] is PdfCosDictionary openActionDictionary)
+			if (base.CloneDrive.Catalog[PdfNames.OpenAction] is PdfCosDictionary openActionDictionary)
 			{
 				openAction = PdfAction.CreateAction(openActionDictionary);
 			}
-			if (!(base.CloneDrive.HideOptions[PdfNames.AA] is PdfCosDictionary pdfCosDictionary))
+			if (!(base.CloneDrive.Catalog[PdfNames.AA] is PdfCosDictionary pdfCosDictionary))
 			{
 				return;
 			}
@@ -1789,11 +1789,11 @@ namespace Mivoza.Pdf
 			{
 				documentInformation = new PdfDocumentInformation(base.CloneDrive.RemoveConfig);
 			}
-			if (base.CloneDrive.HideOptions[PdfNames.ViewerPreferences] is PdfCosDictionary preferencesDictionary)
+			if (base.CloneDrive.Catalog[PdfNames.ViewerPreferences] is PdfCosDictionary preferencesDictionary)
 			{
 				viewerPreferences = new PdfViewerPreferences(preferencesDictionary);
 			}
-			if (base.CloneDrive.HideOptions[PdfNames.Metadata] is PdfCosStream metadataStream)
+			if (base.CloneDrive.Catalog[PdfNames.Metadata] is PdfCosStream metadataStream)
 			{
 				xmpMetadata = new PdfXmpMetadata(metadataStream);
 			}
@@ -1801,12 +1801,12 @@ namespace Mivoza.Pdf
 
 		private void LoadJavaScriptBlocks()
 		{
-			javaScriptBlocks = new PdfJavaScriptBlockCollection(pdfFile.HideOptions);
+			javaScriptBlocks = new PdfJavaScriptBlockCollection(pdfFile.Catalog);
 		}
 
 		private void LoadNamedDestinations()
 		{
-			namedDestinations = new PdfNamedDestinationCollection(pdfFile.HideOptions, false);
+			namedDestinations = new PdfNamedDestinationCollection(pdfFile.Catalog, false);
 			for (int i = 0; i < namedDestinations.Count; i++)
 			{
 				if (!(namedDestinations[i].Destination is PdfPageDirectDestination pdfPageDirectDestination))
@@ -1829,13 +1829,13 @@ namespace Mivoza.Pdf
 		private void LoadFileAttachments()
 		{
 			// The document-level AF array is reset to empty before attachments are loaded.
-			pdfFile.HideOptions["/AF"] = new PdfCosArray();
-			fileAttachments = new PdfDocumentFileAttachmentCollection(pdfFile.HideOptions);
+			pdfFile.Catalog["/AF"] = new PdfCosArray();
+			fileAttachments = new PdfDocumentFileAttachmentCollection(pdfFile.Catalog);
 		}
 
 		private void LoadOutputIntents()
 		{
-			if (base.CloneDrive.HideOptions[PdfNames.OutputIntents] is PdfCosArray intentsArray)
+			if (base.CloneDrive.Catalog[PdfNames.OutputIntents] is PdfCosArray intentsArray)
 			{
 				outputIntents = new PdfOutputIntentCollection(intentsArray);
 			}
@@ -1843,7 +1843,7 @@ namespace Mivoza.Pdf
 
 		private void LoadOptionalContent()
 		{
-			if (pdfFile.HideOptions[PdfNames.OCProperties] is PdfCosDictionary propertiesDictionary)
+			if (pdfFile.Catalog[PdfNames.OCProperties] is PdfCosDictionary propertiesDictionary)
 			{
 				optionalContentProperties = new PdfOptionalContentProperties(propertiesDictionary);
 				for (int i = 0; pages != null && i < pages.Count; i++)
@@ -1874,7 +1874,7 @@ namespace Mivoza.Pdf
 
 		private void LoadPageLabelingRanges()
 		{
-			pageLabelingRanges = new PdfPageLabelingRangeCollection(pdfFile.HideOptions);
+			pageLabelingRanges = new PdfPageLabelingRangeCollection(pdfFile.Catalog);
 		}
 	}
 }

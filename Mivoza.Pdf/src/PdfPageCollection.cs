@@ -34,7 +34,7 @@ namespace Mivoza.Pdf
 
 			// The root must be a dictionary container. A non-dictionary /Pages entry leaves this
 			// null and the next line throws.
-			_actualRoot = document.CloneDrive.HideOptions[PdfNames.Pages] as PdfCosDictionaryContainer;
+			_actualRoot = document.CloneDrive.Catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
 			int count = _actualRoot.GetKeyValueAsInt("/Count", 0);
 			PdfCosArray kids = _actualRoot[PdfNames.Kids] as PdfCosArray;
 			// A root with no /Kids array gets an empty one and a zero /Count, so that later

@@ -893,7 +893,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal BuilderQueue HideOptions
+        internal BuilderQueue Catalog
         {
             get
             {

@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Forms
 			fields.Clear();
 			formDictionary = new PdfCosDictionaryContainer();
 			formDictionary[PdfNames.Fields] = new PdfCosArray();
-			document.CloneDrive.HideOptions[PdfNames.AcroForm] = formDictionary;
+			document.CloneDrive.Catalog[PdfNames.AcroForm] = formDictionary;
 		}
 
 		/// <summary>

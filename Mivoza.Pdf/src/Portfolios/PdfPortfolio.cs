@@ -103,8 +103,8 @@ namespace Mivoza.Pdf.Portfolios
 			VersionExtension = versionExtension;
 			// Opening in attachments mode makes viewers show the embedded files instead of only
 			// the cover page.
-			file.HideOptions[PdfNames.PageMode] = PdfNames.UseAttachments;
-			file.HideOptions[PdfNames.Perms] = null;
+			file.Catalog[PdfNames.PageMode] = PdfNames.UseAttachments;
+			file.Catalog[PdfNames.Perms] = null;
 
 			InitCoverPage();
 			InitCollection();
@@ -116,12 +116,12 @@ namespace Mivoza.Pdf.Portfolios
 
 		private void InitCoverPage()
 		{
-			var pagesDictionary = pdfFile.HideOptions[PdfNames.Pages] as PdfCosDictionary;
+			var pagesDictionary = pdfFile.Catalog[PdfNames.Pages] as PdfCosDictionary;
 			if (pagesDictionary == null)
 			{
 				pagesDictionary = new PdfCosDictionaryContainer();
 				pagesDictionary[PdfNames.Type] = PdfNames.Pages;
-				pdfFile.HideOptions[PdfNames.Pages] = pagesDictionary;
+				pdfFile.Catalog[PdfNames.Pages] = pagesDictionary;
 			}
 
 			// A portfolio with no pages gets one blank 612x792 page (8.5x11 in at 72 units per
@@ -152,9 +152,9 @@ namespace Mivoza.Pdf.Portfolios
 
 		private void InitCollection()
 		{
-			_items = new PdfPortfolioItemCollection(pdfFile.HideOptions);
+			_items = new PdfPortfolioItemCollection(pdfFile.Catalog);
 
-			var collectionDictionary = pdfFile.HideOptions[PdfNames.Collection] as PdfCosDictionary;
+			var collectionDictionary = pdfFile.Catalog[PdfNames.Collection] as PdfCosDictionary;
 			if (collectionDictionary != null)
 			{
 				_collection = new ReferenceFactory(collectionDictionary);
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Portfolios
 				// A new collection starts in Details display mode.
 				_collection = new ReferenceFactory();
 				_collection.SaveToolbar = PdfPortfolioDisplayMode.Details;
-				pdfFile.HideOptions[PdfNames.Collection] = _collection.DisposeSymbol;
+				pdfFile.Catalog[PdfNames.Collection] = _collection.DisposeSymbol;
 			}
 		}
 
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Portfolios
 			get
 			{
 				var result = PdfVersion.Unknown;
-				var version = CloneDrive.HideOptions.GetKeyValueAsString("/Version", "");
+				var version = CloneDrive.Catalog.GetKeyValueAsString("/Version", "");
 				switch (version)
 				{
 					case "/1.0":
@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Portfolios
 						break;
 				}
 
-				CloneDrive.HideOptions[PdfNames.Version] = new PdfCosName(version);
+				CloneDrive.Catalog[PdfNames.Version] = new PdfCosName(version);
 			}
 		}
 
@@ -306,11 +306,11 @@ namespace Mivoza.Pdf.Portfolios
 
 					if (_versionExtension != null)
 					{
-						var extensionsDictionary = CloneDrive.HideOptions[PdfNames.Extensions] as PdfCosDictionary;
+						var extensionsDictionary = CloneDrive.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 						if (extensionsDictionary == null)
 						{
 							extensionsDictionary = new PdfCosDictionary();
-							CloneDrive.HideOptions[PdfNames.Extensions] = extensionsDictionary;
+							CloneDrive.Catalog[PdfNames.Extensions] = extensionsDictionary;
 						}
 						var extensionDictionary = extensionsDictionary[PdfNames.ADBE] as PdfCosDictionary;
 						if (extensionDictionary == null)
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.Portfolios
 					}
 					else
 					{
-						var extensionsDictionary = CloneDrive.HideOptions[PdfNames.Extensions] as PdfCosDictionary;
+						var extensionsDictionary = CloneDrive.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 						if (extensionsDictionary != null)
 						{
 							var extensionDictionary = extensionsDictionary[PdfNames.ADBE] as PdfCosDictionary;
@@ -469,11 +469,11 @@ namespace Mivoza.Pdf.Portfolios
 			{
 				if (_items.Count > 0)
 				{
-					var namesDict = CloneDrive.HideOptions[PdfNames.Names] as PdfCosDictionary;
+					var namesDict = CloneDrive.Catalog[PdfNames.Names] as PdfCosDictionary;
 					if (namesDict == null)
 					{
 						namesDict = new PdfCosDictionary();
-						CloneDrive.HideOptions[PdfNames.Names] = namesDict;
+						CloneDrive.Catalog[PdfNames.Names] = namesDict;
 					}
 					var embeddedFilesDict = namesDict[PdfNames.EmbeddedFiles] as PdfCosDictionary;
 					if (embeddedFilesDict == null)

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Utilities
 			// which are then rewritten.
 			PdfFile file = new PdfFile(input, inputPassword, null);
 
-			PdfCosDictionary root = file.HideOptions[PdfNames.Pages] as PdfCosDictionary;
+			PdfCosDictionary root = file.Catalog[PdfNames.Pages] as PdfCosDictionary;
 
 			// A fresh random 16-byte file identifier is made for every run. Two encryptions of the
 			// same input therefore produce different IDs and keys.
