@@ -230,9 +230,9 @@ namespace Mivoza.Pdf
 			{
 				return;
 			}
-			if (sourceFile.SortTextFile.UnregisterActivity != null)
+			if (sourceFile.FileParser.UnregisterActivity != null)
 			{
-				PdfCosDictionary pdfCosDictionary = sourceFile.SortTextFile.UnregisterActivity[PdfNames.D] as PdfCosDictionary;
+				PdfCosDictionary pdfCosDictionary = sourceFile.FileParser.UnregisterActivity[PdfNames.D] as PdfCosDictionary;
 				if (pdfCosDictionary != null)
 				{
 					PdfCosArray pdfCosArray = pdfCosDictionary[PdfNames.Order] as PdfCosArray;
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf
 				string version = base.CloneDrive.Catalog.GetKeyValueAsString(PdfNames.Version, "");
 				if (version == "")
 				{
-					version = "/" + pdfFile.SortTextFile.RegisterPane;
+					version = "/" + pdfFile.FileParser.RegisterPane;
 				}
 				switch (version)
 				{
@@ -1588,18 +1588,18 @@ namespace Mivoza.Pdf
 			incrementalUpdateStart = 1L;
 			if (features != null)
 			{
-				incrementalUpdateStart = pdfFile.SortTextFile.FormatTemplate;
+				incrementalUpdateStart = pdfFile.FileParser.FormatTemplate;
 			}
-			if (pdfFile.SortTextFile != null)
+			if (pdfFile.FileParser != null)
 			{
 				// Snapshot of the objects referenced by the cross-reference table, indexed by
 				// object number.
-				cosObjects = new PdfCosObject[pdfFile.SortTextFile.ReduceTextFile.Length];
+				cosObjects = new PdfCosObject[pdfFile.FileParser.ReduceTextFile.Length];
 				for (int i = 0; i < cosObjects.Length; i++)
 				{
-					if (pdfFile.SortTextFile.ReduceTextFile[i] != null)
+					if (pdfFile.FileParser.ReduceTextFile[i] != null)
 					{
-						cosObjects[i] = pdfFile.SortTextFile.ReduceTextFile[i].ReferencedObject;
+						cosObjects[i] = pdfFile.FileParser.ReduceTextFile[i].ReferencedObject;
 					}
 				}
 			}
@@ -1817,7 +1817,7 @@ namespace Mivoza.Pdf
 				{
 					// The page index comes from the object number of the page dictionary; a
 					// negative result means the target is not a page of this document.
-					int pageIndex = pdfFile.SortTextFile.RemoveStub(pdfCosDictionaryContainer.RemoveStub);
+					int pageIndex = pdfFile.FileParser.RemoveStub(pdfCosDictionaryContainer.RemoveStub);
 					if (pageIndex >= 0)
 					{
 						pdfPageDirectDestination.Page = pages[pageIndex];

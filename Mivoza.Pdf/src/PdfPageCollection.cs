@@ -46,9 +46,9 @@ namespace Mivoza.Pdf
 				_actualRoot[PdfNames.Count] = new PdfCosNumber(0);
 			}
 
-			if (document.CloneDrive.SortTextFile != null)
+			if (document.CloneDrive.FileParser != null)
 			{
-				count = document.CloneDrive.SortTextFile.UpdateWindow.Count;
+				count = document.CloneDrive.FileParser.UpdateWindow.Count;
 			}
 			else
 			{
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf
 			for (int i = 0; i < count; i++)
 			{
 				// The loop only runs when the list used for the count is present.
-				PdfCosDictionaryContainer pageDictionary = document.CloneDrive.SortTextFile.UpdateWindow[i] as PdfCosDictionaryContainer;
+				PdfCosDictionaryContainer pageDictionary = document.CloneDrive.FileParser.UpdateWindow[i] as PdfCosDictionaryContainer;
 				int depth = root ? 3 : 0;
 				PdfPage pdfPage = new PdfPage(pageDictionary, depth, progress, enableRegistry);
 				pdfPage.Document = document;

@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         public int GetCosObjectCount()
         {
-            return this.SortTextFile.ReduceTextFile.Length;
+            return this.FileParser.ReduceTextFile.Length;
         }
 
         /// <summary>
@@ -242,9 +242,9 @@ namespace Mivoza.Pdf.Core
 
             // Numbers past the end of the table and free slots (null entries) return null instead
             // of throwing.
-            if (objectNumber < this.SortTextFile.ReduceTextFile.Length)
+            if (objectNumber < this.FileParser.ReduceTextFile.Length)
             {
-                PdfXrefEntry xrefEntry = this.SortTextFile.ReduceTextFile[objectNumber];
+                PdfXrefEntry xrefEntry = this.FileParser.ReduceTextFile[objectNumber];
                 if (xrefEntry != null)
                 {
                     cosObject = xrefEntry.ReferencedObject;
@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.Core
                     if ((cosObject == null) || loadContent)
                     {
                         PdfCosIndirectReference indirectReference = new PdfCosIndirectReference((int)objectNumber, 0);
-                        cosObject = this.SortTextFile.AllocateControl(indirectReference, this.securityHandler, loadStreamContent, "");
+                        cosObject = this.FileParser.AllocateControl(indirectReference, this.securityHandler, loadStreamContent, "");
                         xrefEntry.ReferencedObject = cosObject;
                     }
                 }
@@ -287,10 +287,10 @@ namespace Mivoza.Pdf.Core
         {
             string xmpMetadata = null;
 
-            PdfCosStream metadataStream = this.SortTextFile.SearchDeployment[PdfNames.Metadata] as PdfCosStream;
+            PdfCosStream metadataStream = this.FileParser.SearchDeployment[PdfNames.Metadata] as PdfCosStream;
             if (metadataStream == null)
             {
-                PdfCosIndirectReference metadataReference = this.SortTextFile.SearchDeployment[PdfNames.Metadata] as PdfCosIndirectReference;
+                PdfCosIndirectReference metadataReference = this.FileParser.SearchDeployment[PdfNames.Metadata] as PdfCosIndirectReference;
                 if (metadataReference != null)
                 {
                     metadataStream = this.GetCosObjectByNumber((uint)metadataReference.ObjectNumber) as PdfCosStream;
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.Core
         /// <param name="includeFormFields">Specifies whenever form fields should be included in exctracted content.</param>
         public PdfPageContent ExtractPageContent(int pageNumber, PdfVisualRectangle clipRectangle, bool includeAnnotations = false, bool includeFormFields = false)
         {
-            PdfCosDictionary cosPageDictionary = this.SortTextFile.SortFunction(pageNumber);
+            PdfCosDictionary cosPageDictionary = this.FileParser.SortFunction(pageNumber);
 
             if (clipRectangle != null)
             {
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Core
             PdfCosDictionary cosSeparationInfoDictionary = cosPageDictionary["/SeparationInfo"] as PdfCosDictionary;
             if (cosSeparationInfoDictionary != null)
             {
-                pageContent.SeparationInfo = new PdfSeparationInfo(cosSeparationInfoDictionary, this.SortTextFile);
+                pageContent.SeparationInfo = new PdfSeparationInfo(cosSeparationInfoDictionary, this.FileParser);
             }
 
             return pageContent;
@@ -505,12 +505,12 @@ namespace Mivoza.Pdf.Core
         /// <param name="pageNumber">Page number.</param>
         public string[] ExtractPageOptionalContentGroupNames(int pageNumber)
         {
-            if ((pageNumber < 0) || (pageNumber >= this.SortTextFile.UnregisterDockingPane))
+            if ((pageNumber < 0) || (pageNumber >= this.FileParser.UnregisterDockingPane))
             {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
 
-            PdfCosDictionary[] cosPages = this.SortTextFile.FreeDevice(new int[] { pageNumber }, true, false);
+            PdfCosDictionary[] cosPages = this.FileParser.FreeDevice(new int[] { pageNumber }, true, false);
             List<string> onContentGroupNames = new List<string>();
             PdfCosDictionary cosResourcesDictionary = cosPages[0][PdfNames.Resources] as PdfCosDictionary;
             if (cosResourcesDictionary != null)
@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.Core
         {
             PdfPageOptionalContent pageOptionalContent = null;
 
-            PdfCosDictionary cosPageDictionary = this.SortTextFile.SortFunction(pageNumber);
+            PdfCosDictionary cosPageDictionary = this.FileParser.SortFunction(pageNumber);
 
             PdfCosArray contentArray = cosPageDictionary[PdfNames.Contents] as PdfCosArray;
             if (contentArray == null)
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.Core
         /// <param name="pageNumber">Page number.</param>
         public PdfPage ExtractPage(int pageNumber)
         {
-            if ((pageNumber < 0) || (pageNumber >= this.SortTextFile.UnregisterDockingPane))
+            if ((pageNumber < 0) || (pageNumber >= this.FileParser.UnregisterDockingPane))
             {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
@@ -630,12 +630,12 @@ namespace Mivoza.Pdf.Core
         /// <param name="toPage">To page.</param>
         public PdfPage[] ExtractPages(int fromPage, int toPage)
         {
-            if ((fromPage < 0) || (fromPage >= this.SortTextFile.UnregisterDockingPane))
+            if ((fromPage < 0) || (fromPage >= this.FileParser.UnregisterDockingPane))
             {
                 throw new ArgumentOutOfRangeException("fromPage");
             }
 
-            if ((toPage < 0) || (toPage >= this.SortTextFile.UnregisterDockingPane))
+            if ((toPage < 0) || (toPage >= this.FileParser.UnregisterDockingPane))
             {
                 throw new ArgumentOutOfRangeException("toPage");
             }
@@ -663,18 +663,18 @@ namespace Mivoza.Pdf.Core
         /// <param name="pageNumber">Page number.</param>
         public PdfPageInfo ExtractPageInfo(int pageNumber)
         {
-            if ((pageNumber < 0) || (pageNumber >= this.SortTextFile.UnregisterDockingPane))
+            if ((pageNumber < 0) || (pageNumber >= this.FileParser.UnregisterDockingPane))
             {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
 
-            PdfCosDictionary[] cosPages = this.SortTextFile.FreeDevice(new int[] { pageNumber }, false, false);
+            PdfCosDictionary[] cosPages = this.FileParser.FreeDevice(new int[] { pageNumber }, false, false);
             PdfPageInfo pageInfo = new PdfPageInfo(cosPages[0]);
 
             PdfCosDictionary cosSeparationInfoDictionary = cosPages[0]["/SeparationInfo"] as PdfCosDictionary;
             if (cosSeparationInfoDictionary != null)
             {
-                pageInfo.SeparationInfo = new PdfSeparationInfo(cosSeparationInfoDictionary, this.SortTextFile);
+                pageInfo.SeparationInfo = new PdfSeparationInfo(cosSeparationInfoDictionary, this.FileParser);
             }
 
             return pageInfo;
@@ -936,7 +936,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal PluginInfo SortTextFile
+        internal PluginInfo FileParser
         {
             get
             {

@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.Forms
 								PdfCosIndirectReference pdfCosIndirectReference = contentStreamContainer[PdfNames.Annots] as PdfCosIndirectReference;
 								if (pdfCosIndirectReference != null)
 								{
-									pdfCosArray2 = (document.CloneDrive.SortTextFile.AllocateControl(pdfCosIndirectReference, document.CloneDrive.SortTextFile.CloneDrive, true, "") as PdfCosArray);
+									pdfCosArray2 = (document.CloneDrive.FileParser.AllocateControl(pdfCosIndirectReference, document.CloneDrive.FileParser.CloneDrive, true, "") as PdfCosArray);
 								}
 							}
 							if (pdfCosArray2 != null)

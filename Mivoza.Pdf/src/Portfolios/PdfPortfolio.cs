@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Portfolios
 
 			// This runs after InitCoverPage, which reads SortTextFile when the file already has
 			// pages.
-			pdfFile.SortTextFile = null;
+			pdfFile.FileParser = null;
 		}
 
 		private void InitCoverPage()
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Portfolios
 			else
 			{
 				// If pages exist, the first entry is taken as the cover page.
-				_coverPage = new PdfPage((pdfFile.SortTextFile.UpdateWindow[0] as PdfCosDictionaryContainer), 3, true, true);
+				_coverPage = new PdfPage((pdfFile.FileParser.UpdateWindow[0] as PdfCosDictionaryContainer), 3, true, true);
 			}
 			// The parent is kept so the CoverPage setter can swap entries in its /Kids array.
 			_pagesDictionary = _coverPage.CosDictionary[PdfNames.Parent] as PdfCosDictionary;
