@@ -323,9 +323,9 @@ namespace Mivoza.Pdf
 						{
 							PdfPageNumberDestination pdfPageNumberDestination = pdfLinkAnnotation.Destination as PdfPageNumberDestination;
 							PdfCosArray pdfCosArray = new PdfCosArray();
-							for (int k = 0; k < pdfPageNumberDestination.DisposeSymbol.Length; k++)
+							for (int k = 0; k < pdfPageNumberDestination.DestinationArray.Length; k++)
 							{
-								pdfCosArray.Add(pdfPageNumberDestination.DisposeSymbol[k]);
+								pdfCosArray.Add(pdfPageNumberDestination.DestinationArray[k]);
 							}
 							PdfPageDirectDestination pdfPageDirectDestination = null;
 							// Bounds check keeps a malformed page number from indexing past the
@@ -357,9 +357,9 @@ namespace Mivoza.Pdf
 					{
 						PdfPageNumberDestination pdfPageNumberDestination2 = pdfGoToAction.Destination as PdfPageNumberDestination;
 						PdfCosArray pdfCosArray2 = new PdfCosArray();
-						for (int l = 0; l < pdfPageNumberDestination2.DisposeSymbol.Length; l++)
+						for (int l = 0; l < pdfPageNumberDestination2.DestinationArray.Length; l++)
 						{
-							pdfCosArray2.Add(pdfPageNumberDestination2.DisposeSymbol[l]);
+							pdfCosArray2.Add(pdfPageNumberDestination2.DestinationArray[l]);
 						}
 						PdfPageDirectDestination pdfPageDirectDestination2 = null;
 						if (pageIndex + pdfPageNumberDestination2.PageNumber < document.Pages.Count)
@@ -395,9 +395,9 @@ namespace Mivoza.Pdf
 					{
 						PdfPageNumberDestination pdfPageNumberDestination = outlineItems[i].Destination as PdfPageNumberDestination;
 						PdfCosArray pdfCosArray = new PdfCosArray();
-						for (int j = 0; j < pdfPageNumberDestination.DisposeSymbol.Length; j++)
+						for (int j = 0; j < pdfPageNumberDestination.DestinationArray.Length; j++)
 						{
-							pdfCosArray.Add(pdfPageNumberDestination.DisposeSymbol[j]);
+							pdfCosArray.Add(pdfPageNumberDestination.DestinationArray[j]);
 						}
 						PdfPageDirectDestination pdfPageDirectDestination = new PdfPageDirectDestination(pdfCosArray);
 						pdfPageDirectDestination.Page = document.Pages[pageIndex + pdfPageNumberDestination.PageNumber];
@@ -421,9 +421,9 @@ namespace Mivoza.Pdf
 						{
 							PdfPageNumberDestination pdfPageNumberDestination2 = pdfGoToAction.Destination as PdfPageNumberDestination;
 							PdfCosArray pdfCosArray2 = new PdfCosArray();
-							for (int k = 0; k < pdfPageNumberDestination2.DisposeSymbol.Length; k++)
+							for (int k = 0; k < pdfPageNumberDestination2.DestinationArray.Length; k++)
 							{
-								pdfCosArray2.Add(pdfPageNumberDestination2.DisposeSymbol[k]);
+								pdfCosArray2.Add(pdfPageNumberDestination2.DestinationArray[k]);
 							}
 							PdfPageDirectDestination pdfPageDirectDestination2 = new PdfPageDirectDestination(pdfCosArray2);
 							pdfPageDirectDestination2.Page = document.Pages[pageIndex + pdfPageNumberDestination2.PageNumber];
@@ -1631,7 +1631,7 @@ namespace Mivoza.Pdf
 						// Only direct destinations whose first element is a page dictionary are
 						// resolved to a page; the cast assumes such a destination is a direct page
 						// destination.
-						if (!(pdfGoToAction.Destination.DisposeSymbol[0] is PdfCosDictionary pdfCosDictionary))
+						if (!(pdfGoToAction.Destination.DestinationArray[0] is PdfCosDictionary pdfCosDictionary))
 						{
 							continue;
 						}
@@ -1641,7 +1641,7 @@ namespace Mivoza.Pdf
 							(pdfGoToAction.Destination as PdfPageDirectDestination).Page = pages[actionPageIndex];
 						}
 					}
-					else if (pdfLinkAnnotation.Destination is PdfPageDirectDestination pageDestination && pageDestination.DisposeSymbol[0] is PdfCosDictionary pageDictionary)
+					else if (pdfLinkAnnotation.Destination is PdfPageDirectDestination pageDestination && pageDestination.DestinationArray[0] is PdfCosDictionary pageDictionary)
 					{
 						int pageIndex = pages.BatchBuildMenu(pageDictionary);
 						if (pageIndex != -1 && pageIndex < pages.Count)
@@ -1703,7 +1703,7 @@ namespace Mivoza.Pdf
 				}
 				if (pdfOutlineItem.Destination is PdfPageDirectDestination pdfPageDirectDestination)
 				{
-					if (pdfPageDirectDestination.DisposeSymbol[0] is PdfCosDictionary pdfCosDictionary2)
+					if (pdfPageDirectDestination.DestinationArray[0] is PdfCosDictionary pdfCosDictionary2)
 					{
 						for (int i = 0; i < pages.Count; i++)
 						{
@@ -1715,7 +1715,7 @@ namespace Mivoza.Pdf
 						}
 					}
 				}
-				else if (pdfOutlineItem.Action is PdfGoToAction pdfGoToAction && pdfGoToAction.Destination is PdfPageDirectDestination pdfPageDirectDestination2 && pdfPageDirectDestination2.DisposeSymbol[0] is PdfCosDictionary pdfCosDictionary3)
+				else if (pdfOutlineItem.Action is PdfGoToAction pdfGoToAction && pdfGoToAction.Destination is PdfPageDirectDestination pdfPageDirectDestination2 && pdfPageDirectDestination2.DestinationArray[0] is PdfCosDictionary pdfCosDictionary3)
 				{
 					for (int j = 0; j < pages.Count; j++)
 					{
@@ -1813,7 +1813,7 @@ namespace Mivoza.Pdf
 				{
 					continue;
 				}
-				if (pdfPageDirectDestination.DisposeSymbol[0] is PdfCosDictionaryContainer pdfCosDictionaryContainer)
+				if (pdfPageDirectDestination.DestinationArray[0] is PdfCosDictionaryContainer pdfCosDictionaryContainer)
 				{
 					// The page index comes from the object number of the page dictionary; a
 					// negative result means the target is not a page of this document.

@@ -312,7 +312,7 @@ namespace Mivoza.Pdf
 						}
 						else
 						{
-							itemDictionary[PdfNames.Dest] = destination.DisposeSymbol;
+							itemDictionary[PdfNames.Dest] = destination.DestinationArray;
 						}
 						// Setting a destination likewise clears the action entry and the cached
 						// action.

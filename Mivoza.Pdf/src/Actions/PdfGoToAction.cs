@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Actions
 					}
 					else
 					{
-						base.CosAction[PdfNames.D] = destination.DisposeSymbol;
+						base.CosAction[PdfNames.D] = destination.DestinationArray;
 					}
 				}
 			}

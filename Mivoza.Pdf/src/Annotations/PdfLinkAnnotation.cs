@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Annotations
 					}
 					else
 					{
-						AnnotationDictionary[PdfNames.Dest] = destination.DisposeSymbol;
+						AnnotationDictionary[PdfNames.Dest] = destination.DestinationArray;
 						AnnotationDictionary[PdfNames.A] = null;
 						action = null;
 					}

@@ -724,14 +724,14 @@ namespace Mivoza.Pdf.Core
                     PdfPageDirectDestination directDestination = link.Destination as PdfPageDirectDestination;
                     if (directDestination != null)
                     {
-                        PdfCosIndirectReference pageReference = directDestination.DisposeSymbol[0] as PdfCosIndirectReference;
+                        PdfCosIndirectReference pageReference = directDestination.DestinationArray[0] as PdfCosIndirectReference;
                         if (pageReference != null)
                         {
                             int pageIndex = this.fileParser.RemoveStub(pageReference.ObjectNumber);
                             if (pageIndex >= 0)
                             {
-                                directDestination.DisposeSymbol[0] = new PdfCosNumber((double)pageIndex);
-                                link.Destination = new PdfPageNumberDestination(directDestination.DisposeSymbol);
+                                directDestination.DestinationArray[0] = new PdfCosNumber((double)pageIndex);
+                                link.Destination = new PdfPageNumberDestination(directDestination.DestinationArray);
                             }
                         }
                     }
@@ -743,14 +743,14 @@ namespace Mivoza.Pdf.Core
                             directDestination = goToAction.Destination as PdfPageDirectDestination;
                             if (directDestination != null)
                             {
-                                PdfCosIndirectReference pageReference = directDestination.DisposeSymbol[0] as PdfCosIndirectReference;
+                                PdfCosIndirectReference pageReference = directDestination.DestinationArray[0] as PdfCosIndirectReference;
                                 if (pageReference != null)
                                 {
                                     int pageIndex = this.fileParser.RemoveStub(pageReference.ObjectNumber);
                                     if (pageIndex >= 0)
                                     {
-                                        directDestination.DisposeSymbol[0] = new PdfCosNumber((double)pageIndex);
-                                        goToAction.Destination = new PdfPageNumberDestination(directDestination.DisposeSymbol);
+                                        directDestination.DestinationArray[0] = new PdfCosNumber((double)pageIndex);
+                                        goToAction.Destination = new PdfPageNumberDestination(directDestination.DestinationArray);
                                     }
                                 }
                             }
@@ -794,14 +794,14 @@ namespace Mivoza.Pdf.Core
                 PdfPageDirectDestination directDestination = namedDestinations[i].Destination as PdfPageDirectDestination;
                 if (directDestination != null)
                 {
-                    PdfCosIndirectReference pageReference = directDestination.DisposeSymbol[0] as PdfCosIndirectReference;
+                    PdfCosIndirectReference pageReference = directDestination.DestinationArray[0] as PdfCosIndirectReference;
                     if (pageReference != null)
                     {
                         int pageIndex = this.fileParser.RemoveStub(pageReference.ObjectNumber);
                         if (pageIndex >= 0)
                         {
-                            directDestination.DisposeSymbol[0] = new PdfCosNumber((double)pageIndex);
-                            namedDestinations[i].Destination = new PdfPageNumberDestination(directDestination.DisposeSymbol);
+                            directDestination.DestinationArray[0] = new PdfCosNumber((double)pageIndex);
+                            namedDestinations[i].Destination = new PdfPageNumberDestination(directDestination.DestinationArray);
                         }
                     }
                 }
@@ -854,14 +854,14 @@ namespace Mivoza.Pdf.Core
                 PdfPageDirectDestination directDestination = item.Destination as PdfPageDirectDestination;
                 if (directDestination != null)
                 {
-                    PdfCosIndirectReference pageReference = directDestination.DisposeSymbol[0] as PdfCosIndirectReference;
+                    PdfCosIndirectReference pageReference = directDestination.DestinationArray[0] as PdfCosIndirectReference;
                     if (pageReference != null)
                     {
                         int pageIndex = this.fileParser.RemoveStub(pageReference.ObjectNumber);
                         if (pageIndex >= 0)
                         {
-                            directDestination.DisposeSymbol[0] = new PdfCosNumber((double)pageIndex);
-                            item.Destination = new PdfPageNumberDestination(directDestination.DisposeSymbol);
+                            directDestination.DestinationArray[0] = new PdfCosNumber((double)pageIndex);
+                            item.Destination = new PdfPageNumberDestination(directDestination.DestinationArray);
                         }
                     }
                 }
@@ -873,14 +873,14 @@ namespace Mivoza.Pdf.Core
                         directDestination = goToAction.Destination as PdfPageDirectDestination;
                         if (directDestination != null)
                         {
-                            PdfCosIndirectReference pageReference = directDestination.DisposeSymbol[0] as PdfCosIndirectReference;
+                            PdfCosIndirectReference pageReference = directDestination.DestinationArray[0] as PdfCosIndirectReference;
                             if (pageReference != null)
                             {
                                 int pageIndex = this.fileParser.RemoveStub(pageReference.ObjectNumber);
                                 if (pageIndex >= 0)
                                 {
-                                    directDestination.DisposeSymbol[0] = new PdfCosNumber((double)pageIndex);
-                                    goToAction.Destination = new PdfPageNumberDestination(directDestination.DisposeSymbol);
+                                    directDestination.DestinationArray[0] = new PdfCosNumber((double)pageIndex);
+                                    goToAction.Destination = new PdfPageNumberDestination(directDestination.DestinationArray);
                                 }
                             }
                         }

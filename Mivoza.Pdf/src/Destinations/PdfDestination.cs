@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Destinations
         /// Holds the raw destination array that is written to the file; subclasses read and write
         /// its slots by position, so the element order must follow the view mode.
         /// </summary>
-        internal Core.Cos.PdfCosArray DisposeSymbol
+        internal Core.Cos.PdfCosArray DestinationArray
         {
             get { return destinationArray; }
             set { destinationArray = value; }

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Destinations
         {
             // A named destination has no array of its own; its target is kept under the D key of
             // its dictionary.
-            DisposeSymbol = null;
+            DestinationArray = null;
             // Without a name, the current tick count becomes a unique-ish identifier, so two
             // instances created within one tick can collide.
             nameObject = new Core.Cos.PdfCosString(DateTime.Now.Ticks.ToString());
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Destinations
                 throw new ArgumentNullException("name");
             }
 
-            DisposeSymbol = null;
+            DestinationArray = null;
             nameObject = new Core.Cos.PdfCosString(name);
             destinationDictionary = new Core.Cos.PdfCosDictionaryContainer();
             type = PdfDestinationType.NamedDestination;
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Destinations
         internal PdfNamedDestination(Mivoza.Pdf.Core.Cos.PdfCosDictionary dictionary)
             : base()
         {
-            DisposeSymbol = null;
+            DestinationArray = null;
             destinationDictionary = dictionary;
             // A D entry that is not an array leaves Destination null.
             Mivoza.Pdf.Core.Cos.PdfCosArray destinationArray = dictionary[PdfNames.D] as Mivoza.Pdf.Core.Cos.PdfCosArray;
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Destinations
                 destination = value;
                 // Stores the inner destination's array under D, so the target travels with this
                 // dictionary when it is written out.
-                destinationDictionary[Core.PdfNames.D] = (Core.Cos.PdfCosObject)destination.DisposeSymbol;
+                destinationDictionary[Core.PdfNames.D] = (Core.Cos.PdfCosObject)destination.DestinationArray;
             }
         }
 

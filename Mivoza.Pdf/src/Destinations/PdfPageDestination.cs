@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Destinations
             {
                 // A missing or unknown mode name reads as XYZ.
                 PdfDestinationZoomMode value = PdfDestinationZoomMode.XYZ;
-                PdfCosName zoomName = DisposeSymbol[1] as PdfCosName;
+                PdfCosName zoomName = DestinationArray[1] as PdfCosName;
                 if (zoomName != null)
                 {
                     switch (zoomName.Value)
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Destinations
                 {
                     // Each mode keeps a fixed number of array slots, so the array is resized at
                     // once to keep positional reads valid.
-                    DisposeSymbol[1] = new PdfCosName("/" + value.ToString());
+                    DestinationArray[1] = new PdfCosName("/" + value.ToString());
                     AdjustArrayLength();
                 }
             }
@@ -90,14 +90,14 @@ namespace Mivoza.Pdf.Destinations
                 switch (ZoomMode)
                 {
                     case PdfDestinationZoomMode.XYZ:
-                        value = DisposeSymbol.GetElementAsNumber(3);
+                        value = DestinationArray.GetElementAsNumber(3);
                         break;
                     case PdfDestinationZoomMode.FitH:
                     case PdfDestinationZoomMode.FitBH:
-                        value = DisposeSymbol.GetElementAsNumber(2);
+                        value = DestinationArray.GetElementAsNumber(2);
                         break;
                     case PdfDestinationZoomMode.FitR:
-                        value = DisposeSymbol.GetElementAsNumber(5);
+                        value = DestinationArray.GetElementAsNumber(5);
                         break;
                 }
 
@@ -108,14 +108,14 @@ namespace Mivoza.Pdf.Destinations
                 switch (ZoomMode)
                 {
                     case PdfDestinationZoomMode.XYZ:
-                        DisposeSymbol[3] = new PdfCosNumber(value);
+                        DestinationArray[3] = new PdfCosNumber(value);
                         break;
                     case PdfDestinationZoomMode.FitH:
                     case PdfDestinationZoomMode.FitBH:
-                        DisposeSymbol[2] = new PdfCosNumber(value);
+                        DestinationArray[2] = new PdfCosNumber(value);
                         break;
                     case PdfDestinationZoomMode.FitR:
-                        DisposeSymbol[5] = new PdfCosNumber(value);
+                        DestinationArray[5] = new PdfCosNumber(value);
                         break;
                 }
             }
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Destinations
                     case PdfDestinationZoomMode.FitV:
                     case PdfDestinationZoomMode.FitR:
                     case PdfDestinationZoomMode.FitBV:
-                        value = DisposeSymbol.GetElementAsNumber(2);
+                        value = DestinationArray.GetElementAsNumber(2);
                         break;
                 }
 
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Destinations
                     case PdfDestinationZoomMode.FitV:
                     case PdfDestinationZoomMode.FitR:
                     case PdfDestinationZoomMode.FitBV:
-                        DisposeSymbol[2] = new PdfCosNumber(value);
+                        DestinationArray[2] = new PdfCosNumber(value);
                         break;
                 }
             }
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Destinations
                 switch (ZoomMode)
                 {
                     case PdfDestinationZoomMode.FitR:
-                        value = DisposeSymbol.GetElementAsNumber(3);
+                        value = DestinationArray.GetElementAsNumber(3);
                         break;
                 }
 
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Destinations
                 switch (ZoomMode)
                 {
                     case PdfDestinationZoomMode.FitR:
-                        DisposeSymbol[3] = new PdfCosNumber(value);
+                        DestinationArray[3] = new PdfCosNumber(value);
                         break;
                 }
             }
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Destinations
                 switch (ZoomMode)
                 {
                     case PdfDestinationZoomMode.FitR:
-                        value = DisposeSymbol.GetElementAsNumber(4);
+                        value = DestinationArray.GetElementAsNumber(4);
                         break;
                 }
 
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Destinations
                 switch (ZoomMode)
                 {
                     case PdfDestinationZoomMode.FitR:
-                        DisposeSymbol[4] = new PdfCosNumber(value);
+                        DestinationArray[4] = new PdfCosNumber(value);
                         break;
                 }
             }
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Destinations
                 switch (ZoomMode)
                 {
                     case PdfDestinationZoomMode.XYZ:
-                        value = DisposeSymbol.GetElementAsNumber(4);
+                        value = DestinationArray.GetElementAsNumber(4);
                         break;
                 }
 
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Destinations
                 switch (ZoomMode)
                 {
                     case PdfDestinationZoomMode.XYZ:
-                        DisposeSymbol[4] = new PdfCosNumber(value / 100);
+                        DestinationArray[4] = new PdfCosNumber(value / 100);
                         break;
                 }
             }
@@ -259,41 +259,41 @@ namespace Mivoza.Pdf.Destinations
             switch (ZoomMode)
             {
                 case PdfDestinationZoomMode.XYZ:
-                    while (DisposeSymbol.Length > 5)
+                    while (DestinationArray.Length > 5)
                     {
-                        DisposeSymbol.RemoveAt(DisposeSymbol.Length - 1);
+                        DestinationArray.RemoveAt(DestinationArray.Length - 1);
                     }
 
-                    while (DisposeSymbol.Length < 5)
+                    while (DestinationArray.Length < 5)
                     {
-                        DisposeSymbol.Add(new PdfCosNumber(0));
+                        DestinationArray.Add(new PdfCosNumber(0));
                     }
                     break;
                 case PdfDestinationZoomMode.Fit:
                 case PdfDestinationZoomMode.FitB:
-                    while (DisposeSymbol.Length > 2)
+                    while (DestinationArray.Length > 2)
                     {
-                        DisposeSymbol.RemoveAt(DisposeSymbol.Length - 1);
+                        DestinationArray.RemoveAt(DestinationArray.Length - 1);
                     }
                     break;
                 case PdfDestinationZoomMode.FitH:
                 case PdfDestinationZoomMode.FitV:
                 case PdfDestinationZoomMode.FitBH:
                 case PdfDestinationZoomMode.FitBV:
-                    while (DisposeSymbol.Length > 3)
+                    while (DestinationArray.Length > 3)
                     {
-                        DisposeSymbol.RemoveAt(DisposeSymbol.Length - 1);
+                        DestinationArray.RemoveAt(DestinationArray.Length - 1);
                     }
 
-                    while (DisposeSymbol.Length < 3)
+                    while (DestinationArray.Length < 3)
                     {
-                        DisposeSymbol.Add(new PdfCosNumber(0));
+                        DestinationArray.Add(new PdfCosNumber(0));
                     }
                     break;
                 case PdfDestinationZoomMode.FitR:
-                    while (DisposeSymbol.Length < 6)
+                    while (DestinationArray.Length < 6)
                     {
-                        DisposeSymbol.Add(new PdfCosNumber(0));
+                        DestinationArray.Add(new PdfCosNumber(0));
                     }
                     break;
             }

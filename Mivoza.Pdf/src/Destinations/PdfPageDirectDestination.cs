@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Destinations
         internal PdfPageDirectDestination(Core.Cos.PdfCosArray destinationArray)
             : base()
         {
-            DisposeSymbol = destinationArray;
+            DestinationArray = destinationArray;
             type = PdfDestinationType.PageDestination;
         }
 
@@ -50,11 +50,11 @@ namespace Mivoza.Pdf.Destinations
                     if (page == null)
                     {
                         // Clearing the page writes a null reference into the page slot.
-                        DisposeSymbol[0] = new PdfCosNull();
+                        DestinationArray[0] = new PdfCosNull();
                     }
                     else
                     {
-                        DisposeSymbol[0] = page.ContentStreamContainer;
+                        DestinationArray[0] = page.ContentStreamContainer;
                     }
                 }
             }

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Destinations
         internal PdfPageNumberDestination(Core.Cos.PdfCosArray destinationArray)
             : base()
         {
-            DisposeSymbol = destinationArray;
+            DestinationArray = destinationArray;
             type = PdfDestinationType.PageNumberDestination;
         }
 
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Destinations
             {
                 // Throws if the first slot is not a number, for example after the default
                 // constructor, which leaves a null page there.
-                return (int)((DisposeSymbol[0] as PdfCosNumber).Value);
+                return (int)((DestinationArray[0] as PdfCosNumber).Value);
             }
             set
             {
@@ -49,11 +49,11 @@ namespace Mivoza.Pdf.Destinations
                 }
 
                 // A non-numeric first slot is replaced with a new number before the value is set.
-                PdfCosNumber pageNumber = DisposeSymbol[0] as PdfCosNumber;
+                PdfCosNumber pageNumber = DestinationArray[0] as PdfCosNumber;
                 if (pageNumber == null)
                 {
                     pageNumber = new PdfCosNumber();
-                    DisposeSymbol[0] = pageNumber;
+                    DestinationArray[0] = pageNumber;
                 }
                 pageNumber.Value = value;
             }
