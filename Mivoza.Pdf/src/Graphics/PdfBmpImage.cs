@@ -45,9 +45,9 @@ namespace Mivoza.Pdf.Graphics
       bmpDecoder.SaveToolbar(stream);
       // The decoder supplies the whole image dictionary, so Width, Height and ColorSpace below all
       // read from it.
-      DetachDatabase = bmpDecoder.JoinProcess();
+      ImageStream = bmpDecoder.JoinProcess();
 
-      colorSpace = PdfColorSpace.CreateFromCosColorSpace(DetachDatabase[PdfNames.ColorSpace]);
+      colorSpace = PdfColorSpace.CreateFromCosColorSpace(ImageStream[PdfNames.ColorSpace]);
     }
 
     public override int Width
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics
       get
       {
         // Returns 0 when the dictionary has no /Width entry.
-        return DetachDatabase.GetKeyValueAsInt("/Width", 0);
+        return ImageStream.GetKeyValueAsInt("/Width", 0);
       }
       set
       {
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Graphics
           throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
         }
 
-        DetachDatabase[PdfNames.Width] = new PdfCosNumber(value);
+        ImageStream[PdfNames.Width] = new PdfCosNumber(value);
       }
     }
 
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return DetachDatabase.GetKeyValueAsInt("/Height", 0);
+        return ImageStream.GetKeyValueAsInt("/Height", 0);
       }
       set
       {
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics
           throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
         }
 
-        DetachDatabase[PdfNames.Height] = new PdfCosNumber(value);
+        ImageStream[PdfNames.Height] = new PdfCosNumber(value);
       }
     }
 

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
 				case PdfImageOrientation.LeftBottom: matrix = new double[] { 0, h, -w, 0, w, 0 }; break;
 				default: matrix = new double[] { w, 0, 0, h, 0, 0 }; break;
 			}
-			string imageName = SortFunction(image.DetachDatabase);
+			string imageName = SortFunction(image.ImageStream);
 			System.IO.Stream content = UnderlyingObject.InternalStream;
 			Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(content, "q\n");
 			Mivoza.Pdf.NetStandard.PathQueue.ConnectRegistry(content, matrix);

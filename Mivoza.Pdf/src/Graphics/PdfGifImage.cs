@@ -43,15 +43,15 @@ namespace Mivoza.Pdf.Graphics
       {
         throw new GifDecodeException("GIF data holds no image.");
       }
-      DetachDatabase = gifDecoder.Blocks[0].GetImage(false);
-      colorSpace = PdfColorSpace.CreateFromCosColorSpace(DetachDatabase[PdfNames.ColorSpace]);
+      ImageStream = gifDecoder.Blocks[0].GetImage(false);
+      colorSpace = PdfColorSpace.CreateFromCosColorSpace(ImageStream[PdfNames.ColorSpace]);
     }
 
     public override int Width
     {
       get
       {
-        return DetachDatabase.GetKeyValueAsInt("/Width", 0);
+        return ImageStream.GetKeyValueAsInt("/Width", 0);
       }
       set
       {
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
           throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
         }
 
-        DetachDatabase[PdfNames.Width] = new PdfCosNumber(value);
+        ImageStream[PdfNames.Width] = new PdfCosNumber(value);
       }
     }
 
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return DetachDatabase.GetKeyValueAsInt("/Height", 0);
+        return ImageStream.GetKeyValueAsInt("/Height", 0);
       }
       set
       {
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics
           throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
         }
 
-        DetachDatabase[PdfNames.Height] = new PdfCosNumber(value);
+        ImageStream[PdfNames.Height] = new PdfCosNumber(value);
       }
     }
   }

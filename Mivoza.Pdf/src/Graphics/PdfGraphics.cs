@@ -984,7 +984,7 @@ namespace Mivoza.Pdf.Graphics
                 // orientation.
                 case PdfImageOrientation.TopLeft:
                     {
-                        string ixoName = this.graphicsContainer.SortFunction(image.DetachDatabase);
+                        string ixoName = this.graphicsContainer.SortFunction(image.ImageStream);
 
                         // A flag selects -1 to mirror that axis and 1 to leave it.
                         int vflip = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip ? -1 : 1;

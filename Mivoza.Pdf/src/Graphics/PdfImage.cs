@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Graphics
     {
     }
 
-    internal PdfCosStream DetachDatabase
+    internal PdfCosStream ImageStream
     {
       get { return imageStream; }
       set { imageStream = value; }

@@ -39,34 +39,34 @@ namespace Mivoza.Pdf.Graphics
 
     private void LoadImage(Stream stream)
     {
-      DetachDatabase = new PdfCosStream();
-      DetachDatabase[PdfNames.Subtype] = PdfNames.Image;
+      ImageStream = new PdfCosStream();
+      ImageStream[PdfNames.Subtype] = PdfNames.Image;
 
       // A block stream is used as it is, so its bytes are not copied a second time.
       PdfBlockStream blockStream = stream as PdfBlockStream;
 
       if (blockStream != null)
       {
-        DetachDatabase.InternalStream = blockStream;
+        ImageStream.InternalStream = blockStream;
       }
       else
       {
         // Any other stream is copied in 64 KB chunks from its current position to its end.
         byte[] buffer = new byte[65536];
-        DetachDatabase.InternalStream = new PdfBlockStream();
+        ImageStream.InternalStream = new PdfBlockStream();
         int bytesRead = stream.Read(buffer, 0, buffer.Length);
         while (bytesRead > 0)
         {
-          DetachDatabase.InternalStream.Write(buffer, 0, bytesRead);
+          ImageStream.InternalStream.Write(buffer, 0, bytesRead);
           bytesRead = stream.Read(buffer, 0, buffer.Length);
         }
         // Rewinds so the header parser below starts at the first byte of the copy.
-        DetachDatabase.InternalStream.Position = 0;
+        ImageStream.InternalStream.Position = 0;
       }
 
-      DetachDatabase[PdfNames.Filter] = PdfNames.DCTDecode;
+      ImageStream[PdfNames.Filter] = PdfNames.DCTDecode;
 
-      TextFileConverter jpegInfo = new TextFileConverter(DetachDatabase.InternalStream);
+      TextFileConverter jpegInfo = new TextFileConverter(ImageStream.InternalStream);
       if (!jpegInfo.SelectPane())
       {
         throw new JpegDecodeException("Invalid JPEG image");
@@ -92,14 +92,14 @@ namespace Mivoza.Pdf.Graphics
         decode.Add(new PdfCosNumber(min));
         decode.Add(new PdfCosNumber(max));
       }
-      DetachDatabase[PdfNames.Decode] = decode;
+      ImageStream[PdfNames.Decode] = decode;
 
       Orientation = (PdfImageOrientation) jpegInfo.FormatTemplate;
 
       // Setting a zero width or height throws, so a header with no size fails here.
       Width = jpegInfo.ReduceTextFile;
       Height = jpegInfo.UpdateWindow;
-      DetachDatabase[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
+      ImageStream[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
 
       // Components other than 1, 3 or 4 leave the colour space unset.
       switch (jpegInfo.UnregisterDockingPane)
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return DetachDatabase.GetKeyValueAsInt("/Width", 0);
+        return ImageStream.GetKeyValueAsInt("/Width", 0);
       }
       set
       {
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Graphics
           throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
         }
 
-        DetachDatabase[PdfNames.Width] = new PdfCosNumber(value);
+        ImageStream[PdfNames.Width] = new PdfCosNumber(value);
       }
     }
 
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return DetachDatabase.GetKeyValueAsInt("/Height", 0);
+        return ImageStream.GetKeyValueAsInt("/Height", 0);
       }
       set
       {
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Graphics
           throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
         }
 
-        DetachDatabase[PdfNames.Height] = new PdfCosNumber(value);
+        ImageStream[PdfNames.Height] = new PdfCosNumber(value);
       }
     }
 

@@ -38,15 +38,15 @@ namespace Mivoza.Pdf.Graphics
     {
       FormFactory pngDecoder = new FormFactory();
       pngDecoder.Decode(stream);
-      DetachDatabase = pngDecoder.GetImage();
-      colorSpace = PdfColorSpace.CreateFromCosColorSpace(DetachDatabase[PdfNames.ColorSpace]);
+      ImageStream = pngDecoder.GetImage();
+      colorSpace = PdfColorSpace.CreateFromCosColorSpace(ImageStream[PdfNames.ColorSpace]);
     }
 
     public override int Width
     {
       get
       {
-        return DetachDatabase.GetKeyValueAsInt("/Width", 0);
+        return ImageStream.GetKeyValueAsInt("/Width", 0);
       }
       set
       {
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics
           throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
         }
 
-        DetachDatabase[PdfNames.Width] = new PdfCosNumber(value);
+        ImageStream[PdfNames.Width] = new PdfCosNumber(value);
       }
     }
 
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return DetachDatabase.GetKeyValueAsInt("/Height", 0);
+        return ImageStream.GetKeyValueAsInt("/Height", 0);
       }
       set
       {
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
           throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
         }
 
-        DetachDatabase[PdfNames.Height] = new PdfCosNumber(value);
+        ImageStream[PdfNames.Height] = new PdfCosNumber(value);
       }
     }
   }

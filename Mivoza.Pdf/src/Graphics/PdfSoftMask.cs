@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Graphics
     /// <param name="image">8-bit gray image giving the opacity.</param>
     public PdfSoftMask(PdfImage image)
     {
-      maskStream = image.DetachDatabase;
+      maskStream = image.ImageStream;
       maskStream[PdfNames.Type] = PdfNames.XObject;
       maskStream[PdfNames.Subtype] = PdfNames.Image;
       maskStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;

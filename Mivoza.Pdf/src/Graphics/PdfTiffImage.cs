@@ -47,8 +47,8 @@ namespace Mivoza.Pdf.Graphics
       frame.ReadMinSampleVals();
       frame.ReadColorMap();
       frame.ReadSampleInformation();
-      DetachDatabase = frame.ReadImageObject(false);
-      colorSpace = PdfColorSpace.CreateFromCosColorSpace(DetachDatabase[PdfNames.ColorSpace]);
+      ImageStream = frame.ReadImageObject(false);
+      colorSpace = PdfColorSpace.CreateFromCosColorSpace(ImageStream[PdfNames.ColorSpace]);
     }
 
     /// <summary>
@@ -61,27 +61,27 @@ namespace Mivoza.Pdf.Graphics
 
     public override int Width
     {
-      get { return DetachDatabase.GetKeyValueAsInt("/Width", 0); }
+      get { return ImageStream.GetKeyValueAsInt("/Width", 0); }
       set
       {
         if (value <= 0)
         {
           throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
         }
-        DetachDatabase[PdfNames.Width] = new PdfCosNumber(value);
+        ImageStream[PdfNames.Width] = new PdfCosNumber(value);
       }
     }
 
     public override int Height
     {
-      get { return DetachDatabase.GetKeyValueAsInt("/Height", 0); }
+      get { return ImageStream.GetKeyValueAsInt("/Height", 0); }
       set
       {
         if (value <= 0)
         {
           throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
         }
-        DetachDatabase[PdfNames.Height] = new PdfCosNumber(value);
+        ImageStream[PdfNames.Height] = new PdfCosNumber(value);
       }
     }
   }

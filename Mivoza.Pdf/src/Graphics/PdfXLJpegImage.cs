@@ -53,10 +53,10 @@ namespace Mivoza.Pdf.Graphics
       // WriteImageData is called at save time to copy the image bytes into the output.
       imageStream.activeHandler += new ConfigStack(WriteImageData);
 
-      DetachDatabase = imageStream;
+      ImageStream = imageStream;
 
-      DetachDatabase[PdfNames.Subtype] = PdfNames.Image;
-      DetachDatabase[PdfNames.Filter] = PdfNames.DCTDecode;
+      ImageStream[PdfNames.Subtype] = PdfNames.Image;
+      ImageStream[PdfNames.Filter] = PdfNames.DCTDecode;
 
       TextFileConverter jpegInfo = new TextFileConverter(stream);
       // The parse result is ignored, so invalid data is not rejected here; the Width and Height
@@ -84,13 +84,13 @@ namespace Mivoza.Pdf.Graphics
         decode.Add(new PdfCosNumber(min));
         decode.Add(new PdfCosNumber(max));
       }
-      DetachDatabase[PdfNames.Decode] = decode;
+      ImageStream[PdfNames.Decode] = decode;
 
       Orientation = (PdfImageOrientation) jpegInfo.FormatTemplate;
 
       Width = jpegInfo.ReduceTextFile;
       Height = jpegInfo.UpdateWindow;
-      DetachDatabase[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
+      ImageStream[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
 
       switch (jpegInfo.UnregisterDockingPane)
       {
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return DetachDatabase.GetKeyValueAsInt("/Width", 0);
+        return ImageStream.GetKeyValueAsInt("/Width", 0);
       }
       set
       {
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
           throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
         }
 
-        DetachDatabase[PdfNames.Width] = new PdfCosNumber(value);
+        ImageStream[PdfNames.Width] = new PdfCosNumber(value);
       }
     }
 
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return DetachDatabase.GetKeyValueAsInt("/Height", 0);
+        return ImageStream.GetKeyValueAsInt("/Height", 0);
       }
       set
       {
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Graphics
           throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
         }
 
-        DetachDatabase[PdfNames.Height] = new PdfCosNumber(value);
+        ImageStream[PdfNames.Height] = new PdfCosNumber(value);
       }
     }
 

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return DetachDatabase.GetKeyValueAsInt("/Width", 0);
+        return ImageStream.GetKeyValueAsInt("/Width", 0);
       }
       set
       {
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics
           throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
         }
 
-        DetachDatabase[PdfNames.Width] = new PdfCosNumber(value);
+        ImageStream[PdfNames.Width] = new PdfCosNumber(value);
       }
     }
 
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics
     {
       get
       {
-        return DetachDatabase.GetKeyValueAsInt("/Height", 0);
+        return ImageStream.GetKeyValueAsInt("/Height", 0);
       }
       set
       {
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
           throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
         }
 
-        DetachDatabase[PdfNames.Height] = new PdfCosNumber(value);
+        ImageStream[PdfNames.Height] = new PdfCosNumber(value);
       }
     }
 
@@ -161,11 +161,11 @@ namespace Mivoza.Pdf.Graphics
 
       // The frame builds the image dictionary; disposeStream decides whether that object closes
       // the source stream.
-      DetachDatabase = frame.ReadImageObject(disposeStream);
+      ImageStream = frame.ReadImageObject(disposeStream);
 
       // The colour space follows the dictionary's /ColorSpace entry, so it matches the chosen
       // frame.
-      colorSpace = PdfColorSpace.CreateFromCosColorSpace(DetachDatabase[PdfNames.ColorSpace]);
+      colorSpace = PdfColorSpace.CreateFromCosColorSpace(ImageStream[PdfNames.ColorSpace]);
     }
   }
 }

@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Transforms {
 								if(pdfReplaceImageEventArgs.NewImage != null){
 									// The new image is stored under NewImageID, overwriting any
 									// resource already using that name; the old entry stays.
-									pdfCosDictionary2 [pdfReplaceImageEventArgs.NewImageID] = pdfReplaceImageEventArgs.NewImage.DetachDatabase;
+									pdfCosDictionary2 [pdfReplaceImageEventArgs.NewImageID] = pdfReplaceImageEventArgs.NewImage.ImageStream;
 									input = new PdfDisplayImageXObjectOperator (pdfReplaceImageEventArgs.NewImageID);
 								} else {
 									// With no new image, both the operator and its resource entry
