@@ -187,7 +187,7 @@ namespace Mivoza.Pdf
             {
                 // Fonts are matched by reference on their COS object, so re-registering the same
                 // font returns its existing /F name.
-                if (i.Value == variableToken.DetachWindow)
+                if (i.Value == variableToken.FontDictionary)
                 {
                     retVal = i.Key.Value;
                     break;
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf
                     rootSession++;
                     retVal = string.Format("/F{0}", rootSession);
                 }
-                font[retVal] = variableToken.DetachWindow;
+                font[retVal] = variableToken.FontDictionary;
             }
             return retVal;
         }

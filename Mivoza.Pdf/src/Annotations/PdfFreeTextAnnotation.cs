@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 
 				PdfCosDictionary dictionary1 = new PdfCosDictionary();
-				dictionary1[font.SplitPage] = font.DetachWindow;
+				dictionary1[font.SplitPage] = font.FontDictionary;
 				// The font dictionary is replaced, not merged, so DR only ever keeps one font.
 				dictionary[PdfNames.Font] = dictionary1;
 			}
@@ -658,7 +658,7 @@ namespace Mivoza.Pdf.Annotations
 			// current Font.
 			productionCode[PdfNames.Font] = fonts;
 
-			fonts[this.Font.SplitPage] = this.Font.DetachWindow;
+			fonts[this.Font.SplitPage] = this.Font.FontDictionary;
 			
 			// DA is built from Font, but the text is drawn with the possibly different eventData.
 			// So DA can name a different font resource than the one drawn.
@@ -715,7 +715,7 @@ namespace Mivoza.Pdf.Annotations
 
 			// The font actually used to draw, which may be the copy, goes under its own resource
 			// name. That name must match the Tf that follows.
-			dictionary[eventData.SplitPage] = eventData.DetachWindow;
+			dictionary[eventData.SplitPage] = eventData.FontDictionary;
 			
 			PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 

@@ -767,7 +767,7 @@ namespace Mivoza.Pdf.Forms
                 }
 
                 PdfCosDictionary tempList = new PdfCosDictionary();
-                tempList[textFont.SplitPage] = textFont.DetachWindow;
+                tempList[textFont.SplitPage] = textFont.FontDictionary;
                 // Replaces the font resources with only this font, dropping any earlier font
                 // entries.
                 drDictionary[PdfNames.Font] = tempList;

@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// The font dictionary.
 		/// </summary>
-		internal PdfCosDictionary DetachWindow
+		internal PdfCosDictionary FontDictionary
 		{
 			get { return fontDictionary; }
 			set { fontDictionary = value; }

@@ -1263,7 +1263,7 @@ namespace Mivoza.Pdf.Graphics
 			PdfTrueTypeFont trueTypeFont = font as PdfTrueTypeFont;
 			if(trueTypeFont != null)
 			{
-				PartitionLayout fontData = font.DetachWindow[DeploymentToken.userDataLength] as PartitionLayout;
+				PartitionLayout fontData = font.FontDictionary[DeploymentToken.userDataLength] as PartitionLayout;
 				if(fontData != null)
 				{
 					trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
@@ -1379,7 +1379,7 @@ namespace Mivoza.Pdf.Graphics
             PdfTrueTypeFont trueTypeFont = appearanceOptions.Font as PdfTrueTypeFont;
 			if(trueTypeFont != null)
             {
-				PartitionLayout fontData = appearanceOptions.Font.DetachWindow[DeploymentToken.userDataLength] as PartitionLayout;
+				PartitionLayout fontData = appearanceOptions.Font.FontDictionary[DeploymentToken.userDataLength] as PartitionLayout;
 				if(fontData != null)
                 {
 					trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
@@ -1930,7 +1930,7 @@ namespace Mivoza.Pdf.Graphics
 
 					PdfTrueTypeFont trueTypeFont = block.Font as PdfTrueTypeFont;
 					if (trueTypeFont != null) {
-						PartitionLayout fontData = block.Font.DetachWindow [DeploymentToken.userDataLength] as PartitionLayout;
+						PartitionLayout fontData = block.Font.FontDictionary [DeploymentToken.userDataLength] as PartitionLayout;
 						if (fontData != null) {
 							trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
 						}
@@ -2121,7 +2121,7 @@ namespace Mivoza.Pdf.Graphics
                     PdfTrueTypeFont trueTypeFont = block.Font as PdfTrueTypeFont;
                     if (trueTypeFont != null)
                     {
-                        PartitionLayout fontData = block.Font.DetachWindow[DeploymentToken.userDataLength] as PartitionLayout;
+                        PartitionLayout fontData = block.Font.FontDictionary[DeploymentToken.userDataLength] as PartitionLayout;
                         if (fontData != null)
                         {
                             trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;

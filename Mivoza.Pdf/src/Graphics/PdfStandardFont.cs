@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal PdfStandardFont(PdfCosDictionary dictionary)
 		{
-			DetachWindow = dictionary;
+			FontDictionary = dictionary;
 
 			string baseFont = dictionary.GetKeyValueAsString("/BaseFont", null);
 
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics
 			Underline = false;
 			Strikethrough = false;
 
-			DetachWindow = CreateFontDictionary();
+			FontDictionary = CreateFontDictionary();
 		}
 
 		public PdfStandardFont(PdfStandardFont font)
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics
 			Underline = font.Underline;
 			Strikethrough = font.Strikethrough;
 
-			DetachWindow = CreateFontDictionary();
+			FontDictionary = CreateFontDictionary();
 		}
 
 		public PdfStandardFontFace FontFace
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics
 				if (_fontFace != value)
 				{
 					_fontFace = value;
-					DetachWindow = CreateFontDictionary();
+					FontDictionary = CreateFontDictionary();
 				}
 			}
 		}
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Graphics
 			else
 			{
 				_embeddedType1Font = new EmulatorTree(_fontFace, Size);
-				dictionary = _embeddedType1Font.DetachWindow as PdfCosDictionaryContainer;
+				dictionary = _embeddedType1Font.FontDictionary as PdfCosDictionaryContainer;
 				encoding = new ServerTable();
 			}
 

@@ -39,10 +39,10 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// A default context that carries no custom table tags.
 			parentGenerator = new PathContext();
-			DetachWindow = fontDictionary;
+			FontDictionary = fontDictionary;
 
 			/// load descriptor
-			var descriptor = DetachWindow[PdfNames.FontDescriptor] as PdfCosDictionary;
+			var descriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 			if (descriptor != null)
 			{
 				PdfCosStream fontFile = descriptor[PdfNames.FontFile2] as PdfCosStream;
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			Size = font.Size;
 			otfFont = font.OpenProject;
-			DetachWindow = font.DetachWindow;
+			FontDictionary = font.FontDictionary;
 			fontMetrics = font.fontMetrics;
 			widthRanges = font.widthRanges;
 			encoding = font.ClearBookmark;
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics
 					if (!subsetEnabled)
 					{
 						// update names to subset name.
-						string baseFont = DetachWindow.GetKeyValueAsString(PdfNames.BaseFont, string.Empty);
+						string baseFont = FontDictionary.GetKeyValueAsString(PdfNames.BaseFont, string.Empty);
 						// truncate 'subset' prefix:
 						int plusIndex = baseFont.IndexOf("+");
 						if (plusIndex >= 0)
@@ -159,8 +159,8 @@ namespace Mivoza.Pdf.Graphics
 							// and not "Family".
 							baseFont = "/" + baseFont.Substring(plusIndex + 1);
 						}
-						DetachWindow[PdfNames.BaseFont] = new PdfCosName(baseFont);
-						DetachWindow[PdfNames.Name] = new PdfCosName(baseFont);
+						FontDictionary[PdfNames.BaseFont] = new PdfCosName(baseFont);
+						FontDictionary[PdfNames.Name] = new PdfCosName(baseFont);
 					}
 				}
 			}
@@ -179,13 +179,13 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosDictionary descriptor = null;
 				if (ViewAssistant)
 				{
-					descriptor = DetachWindow[PdfNames.FontDescriptor] as PdfCosDictionary;
+					descriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 				}
 				else
 				{
 					// Type0 fonts keep the descriptor on the first descendant; this throws if that
 					// chain is missing.
-					descriptor = (((DetachWindow[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary);
+					descriptor = (((FontDictionary[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary);
 				}
 
 				ascent = descriptor.GetKeyValueAsNumber(PdfNames.Ascent, -1);
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// True only for the simple TrueType subtype; Type0 fonts return false.
 		/// </summary>
-		internal override bool ViewAssistant => DetachWindow.GetKeyValueAsString(PdfNames.Subtype, "") == PdfNames.TrueType;
+		internal override bool ViewAssistant => FontDictionary.GetKeyValueAsString(PdfNames.Subtype, "") == PdfNames.TrueType;
 
 		public string Name => fontName;
 
@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.Graphics
 			encoding = SymbolLoader.FreePlugin;
 			fontName = otfFont.Family;
 
-			DetachWindow = otfFont.CreateFontDictionary(embed, isUnicode);
+			FontDictionary = otfFont.CreateFontDictionary(embed, isUnicode);
 			InitializeMetrics();
 		}
 
@@ -283,11 +283,11 @@ namespace Mivoza.Pdf.Graphics
 			// the first descendant's descriptor.
 			LoadWidths();
 			/// mount widths
-			PdfCosDictionary descriptor = DetachWindow[PdfNames.FontDescriptor] as PdfCosDictionary;
+			PdfCosDictionary descriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 
 			if (descriptor == null)
 			{
-				var descendantFonts = DetachWindow[PdfNames.DescendantFonts] as PdfCosArray;
+				var descendantFonts = FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 				if (descendantFonts != null)
 				{
 					PdfCosDictionary cidFont = descendantFonts[0] as PdfCosDictionary;
@@ -327,12 +327,12 @@ namespace Mivoza.Pdf.Graphics
 			PdfCosArray cidWidths = null;
 			PdfCosNumber defaultWidth = null;
 			// simple font subtype
-			PdfCosArray simpleWidths = DetachWindow[PdfNames.Widths] as PdfCosArray;
+			PdfCosArray simpleWidths = FontDictionary[PdfNames.Widths] as PdfCosArray;
 
 			// fetch CompositeFont
 			if (simpleWidths == null)
 			{
-				var descendantFonts = DetachWindow[PdfNames.DescendantFonts] as PdfCosArray;
+				var descendantFonts = FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 				if (descendantFonts != null)
 				{
 					PdfCosDictionary cidFont = descendantFonts[0] as PdfCosDictionary;
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (simpleWidths != null)
 			{
-				int code = DetachWindow.GetKeyValueAsInt(PdfNames.FirstChar, 0);
+				int code = FontDictionary.GetKeyValueAsInt(PdfNames.FirstChar, 0);
 				for (int i = 0; i < simpleWidths.Length; i++)
 				{
 					double width = simpleWidths.GetElementAsNumber(i);
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.Graphics
 			if (otfFont == null)
 			{
 				/// load descriptor
-				PdfCosDictionary descriptor = DetachWindow[PdfNames.FontDescriptor] as PdfCosDictionary;
+				PdfCosDictionary descriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 				if (descriptor != null)
 				{
 					PdfCosStream fontFile = descriptor[PdfNames.FontFile2] as PdfCosStream;
@@ -438,11 +438,11 @@ namespace Mivoza.Pdf.Graphics
 
 			if (otfFont != null)
 			{
-				clone = new PdfTrueTypeFont(this.DetachWindow, false);
+				clone = new PdfTrueTypeFont(this.FontDictionary, false);
 				clone.otfFont = otfFont;
 				// The clone is rebuilt as a composite font with embedding on, so it can address
 				// glyphs by identifier.
-				clone.DetachWindow = otfFont.CreateFontDictionary(true, true);
+				clone.FontDictionary = otfFont.CreateFontDictionary(true, true);
 				clone.Size = this.Size;
 				// init widths and glyphs
 				clone.InitializeMetrics();
@@ -704,7 +704,7 @@ namespace Mivoza.Pdf.Graphics
 			if (!ViewAssistant)
 			{
 				// update width and glyphs
-				PdfCosArray widths = (((DetachWindow[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.W] as PdfCosArray);
+				PdfCosArray widths = (((FontDictionary[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.W] as PdfCosArray);
 				for (int i = 0; i < glyphs.Length; i++)
 				{
 					bool found = false;

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics
                 afmInfo = pfmData.DisconnectSelection(metricsStream);
             }
 
-            DetachWindow = DisconnectNetwork(afmInfo, embed ? fontStream : null);
+            FontDictionary = DisconnectNetwork(afmInfo, embed ? fontStream : null);
 
             encoding = SymbolLoader.FreePlugin;
 
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="fontDictionary">A PDF Dictionary object which represents the font dictionary of a content stream.</param>
         internal PdfType1Font(PdfCosDictionary fontDictionary)
         {
-            DetachWindow = fontDictionary;
+            FontDictionary = fontDictionary;
             PdfCosArray mywidths = fontDictionary[PdfNames.Widths] as PdfCosArray;
             if (mywidths != null)
             {
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         void FontClosed()
         {
-            PdfCosDictionary fontDescriptorDict = DetachWindow[PdfNames.FontDescriptor] as PdfCosDictionary;
+            PdfCosDictionary fontDescriptorDict = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 
             if (fontDescriptorDict != null)
             {
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 double fontAscent = 750;
 
-                PdfCosDictionary fontDescriptorDict = DetachWindow[PdfNames.FontDescriptor] as PdfCosDictionary;
+                PdfCosDictionary fontDescriptorDict = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
                 // Try capHeight first, if it is not found try ascent.
                 if (fontDescriptorDict != null)
                     fontAscent = fontDescriptorDict.GetKeyValueAsNumber("/CapHeight", -1);

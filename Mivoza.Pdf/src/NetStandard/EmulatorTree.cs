@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
 			font[PdfNames.BaseFont] = new PdfCosName(baseFont + "-" + cmaps[index].Substring(1));
 			font[PdfNames.Encoding] = new PdfCosName(cmaps[index]);
 			font[PdfNames.DescendantFonts] = descendants;
-			DetachWindow = font;
+			FontDictionary = font;
 
 			encoding = ServerTable.FreePlugin;
 			fontMetrics = new PdfFontMetrics(baseFonts[index] + styles[style], 880, -120, 0, 700, 500, 80, 0, 1000, 1000, new double[] { -100, -150, 1100, 900 });

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal PackageSettings(PdfCosDictionary fontDictionary)
 		{
-			DetachWindow = fontDictionary;
+			FontDictionary = fontDictionary;
 			widths = new Dictionary<int, int>();
 			// Used until the descendant's DW entry is read; also the fallback when DW is missing.
 			defaultWidth = 1000;
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					// Assumes a Type0 dictionary with a DescendantFonts array whose first entry
 					// carries a FontDescriptor; any other shape throws here.
-					descriptor = (((DetachWindow[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary);
+					descriptor = (((FontDictionary[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary);
 				}
 
 				ascent = descriptor.GetKeyValueAsNumber(PdfNames.CapHeight, -1);
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			/// mount widths
 			PdfCosDictionary descriptor = null;
-			PdfCosArray descendantFonts = DetachWindow[PdfNames.DescendantFonts] as PdfCosArray;
+			PdfCosArray descendantFonts = FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 			if (descendantFonts != null)
 			{
 				PdfCosDictionary cidFont = descendantFonts[0] as PdfCosDictionary;

@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 							resources[PdfNames.Font] = fonts;
 						}
 
-						fonts[m_fontID] = m_font.DetachWindow;
+						fonts[m_fontID] = m_font.FontDictionary;
 					}
 				}
 			}
