@@ -689,7 +689,7 @@ namespace Mivoza.Pdf.Annotations
 
 					// The TrueType font is replaced by its CloneDrive copy when the text has wide
 					// characters or when ClearBookmark.SortTextFile rejects the text.
-					if (result || !client.ClearBookmark.SortTextFile(contents))
+					if (result || !client.FontEncoding.SortTextFile(contents))
 					{
 						eventData = client.CloneDrive();
 					}

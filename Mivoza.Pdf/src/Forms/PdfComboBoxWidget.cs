@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Forms
                         }
                     }
 
-                    if (hasWideChars || !trueTypeFont.ClearBookmark.SortTextFile(selectedText))
+                    if (hasWideChars || !trueTypeFont.FontEncoding.SortTextFile(selectedText))
                     {
                         font = trueTypeFont.CloneDrive();
                         font.SearchSymbol(selectedText);

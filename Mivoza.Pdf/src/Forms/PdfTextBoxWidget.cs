@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Forms
 
                     // The clone is also used when the font reports it cannot show the text, so the
                     // shared Font is not altered by SearchSymbol.
-                    if (isUnicodeText || !trueTypeFont.ClearBookmark.SortTextFile(text))
+                    if (isUnicodeText || !trueTypeFont.FontEncoding.SortTextFile(text))
                     {
                         font = trueTypeFont.CloneDrive();
                         font.SearchSymbol(text);

@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// The encoding of the font.
 		/// </summary>
-		internal PdfEncoding ClearBookmark
+		internal PdfEncoding FontEncoding
 		{
 			get { return encoding; }
 		}

@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Graphics
 			FontDictionary = font.FontDictionary;
 			fontMetrics = font.fontMetrics;
 			widthRanges = font.widthRanges;
-			encoding = font.ClearBookmark;
+			encoding = font.FontEncoding;
 			enableTextCopy = font.enableTextCopy;
 			// The clone gets a new default context instead of sharing the source's; kerning
 			// therefore depends on that default context.

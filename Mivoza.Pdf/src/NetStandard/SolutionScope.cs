@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else if (num == 3)
 				{
-					if (variableToken.ClearBookmark != null && variableToken.ClearBookmark is ServerTable)
+					if (variableToken.FontEncoding != null && variableToken.FontEncoding is ServerTable)
 					{
 						pdfFont = variableToken;
 					}
@@ -494,7 +494,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else if (num == 4)
 				{
-					if (variableToken.ClearBookmark != null && variableToken.ClearBookmark is ServerTable)
+					if (variableToken.FontEncoding != null && variableToken.FontEncoding is ServerTable)
 					{
 						pdfFont = variableToken;
 					}
@@ -510,7 +510,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else if (num == 2)
 				{
-					if (variableToken.ClearBookmark != null && variableToken.ClearBookmark is ServerTable)
+					if (variableToken.FontEncoding != null && variableToken.FontEncoding is ServerTable)
 					{
 						pdfFont = variableToken;
 					}
