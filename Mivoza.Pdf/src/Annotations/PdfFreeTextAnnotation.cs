@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 
 				PdfCosDictionary dictionary1 = new PdfCosDictionary();
-				dictionary1[font.SplitPage] = font.FontDictionary;
+				dictionary1[font.ResourceName] = font.FontDictionary;
 				// The font dictionary is replaced, not merged, so DR only ever keeps one font.
 				dictionary[PdfNames.Font] = dictionary1;
 			}
@@ -524,7 +524,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// The size is written with up to six decimals and an invariant culture, so the
 				// decimal point is always '.'. A size of 12 is written as "12" and 10.5 as "10.5".
-				fontString = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", font.SplitPage, font.Size);
+				fontString = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", font.ResourceName, font.Size);
 			}
 
 			string colorString = string.Empty;
@@ -658,7 +658,7 @@ namespace Mivoza.Pdf.Annotations
 			// current Font.
 			productionCode[PdfNames.Font] = fonts;
 
-			fonts[this.Font.SplitPage] = this.Font.FontDictionary;
+			fonts[this.Font.ResourceName] = this.Font.FontDictionary;
 			
 			// DA is built from Font, but the text is drawn with the possibly different eventData.
 			// So DA can name a different font resource than the one drawn.
@@ -715,7 +715,7 @@ namespace Mivoza.Pdf.Annotations
 
 			// The font actually used to draw, which may be the copy, goes under its own resource
 			// name. That name must match the Tf that follows.
-			dictionary[eventData.SplitPage] = eventData.FontDictionary;
+			dictionary[eventData.ResourceName] = eventData.FontDictionary;
 			
 			PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 

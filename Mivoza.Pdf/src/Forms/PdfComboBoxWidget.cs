@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Forms
             PdfCosDictionary defaultFonts = new PdfCosDictionary();
             defaultResources[PdfNames.Font] = defaultFonts;
 
-            defaultFonts[Font.SplitPage] = Font.FontDictionary;
+            defaultFonts[Font.ResourceName] = Font.FontDictionary;
 
             string text = CopyBitmap(Font, TextColor);
 
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Forms
 
             // The font used for drawing must be in the appearance's own resources, because the
             // stream's Tf operator refers to it by name.
-            fonts[font.SplitPage] = font.FontDictionary;
+            fonts[font.ResourceName] = font.FontDictionary;
 
             PdfCosArray procSet = new PdfCosArray();
             procSet.Add(PdfNames.PDF);

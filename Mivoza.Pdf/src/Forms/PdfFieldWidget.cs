@@ -724,7 +724,7 @@ namespace Mivoza.Pdf.Forms
             if (textFont != null)
             {
                 // Sizes print with up to six decimals in invariant culture, e.g. "/F1 12 Tf ".
-                determinedPattern = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", textFont.SplitPage, textFont.Size);
+                determinedPattern = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", textFont.ResourceName, textFont.Size);
             }
 
             string retStr = "";
@@ -767,7 +767,7 @@ namespace Mivoza.Pdf.Forms
                 }
 
                 PdfCosDictionary tempList = new PdfCosDictionary();
-                tempList[textFont.SplitPage] = textFont.FontDictionary;
+                tempList[textFont.ResourceName] = textFont.FontDictionary;
                 // Replaces the font resources with only this font, dropping any earlier font
                 // entries.
                 drDictionary[PdfNames.Font] = tempList;

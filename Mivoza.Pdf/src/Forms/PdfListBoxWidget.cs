@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Forms
 				// This replaces any existing font dictionary under DR.
 				document[PdfNames.Font] = dictionary;
 
-				dictionary[this.Font.SplitPage] = this.Font.FontDictionary;
+				dictionary[this.Font.ResourceName] = this.Font.FontDictionary;
 				string fontColor = this.CopyBitmap(this.Font, this.TextColor);
 
 				this.AnnotationDictionary[PdfNames.DA] = new PdfCosString(fontColor);
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Forms
 					appearanceResources[PdfNames.Font] = fonts;
 				}
 
-				fonts[this.Font.SplitPage] = this.Font.FontDictionary;
+				fonts[this.Font.ResourceName] = this.Font.FontDictionary;
 
 				PdfCosArray procSet = new PdfCosArray();
 				procSet.Add(PdfNames.PDF);

@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.Forms
 
 			// The font must be registered in the stream resources before the text operators refer
 			// to it by name.
-			fonts[captionFont.SplitPage] = captionFont.FontDictionary;
+			fonts[captionFont.ResourceName] = captionFont.FontDictionary;
 
 			PdfCosArray procSet = new PdfCosArray();
 			procSet.Add(PdfNames.PDF);

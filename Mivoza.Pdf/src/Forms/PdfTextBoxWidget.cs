@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Forms
             // font.
             defaultResources[PdfNames.Font] = fontResources;
 
-            fontResources[Font.SplitPage] = Font.FontDictionary;
+            fontResources[Font.ResourceName] = Font.FontDictionary;
 
             string defaultAppearance = CopyBitmap(Font, TextColor);
 
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Forms
 
             // Registers the font actually used for drawing, which may be the clone and differ from
             // the one in DR.
-            fonts[font.SplitPage] = font.FontDictionary;
+            fonts[font.ResourceName] = font.FontDictionary;
 
             PdfCosArray procSet = new PdfCosArray();
             procSet.Add(PdfNames.PDF);

@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Resource name under which the font is listed in default resources (for example a
 		/// form's /DR) and in default appearance strings.
 		/// </summary>
-		internal string SplitPage
+		internal string ResourceName
 		{
 			get
 			{

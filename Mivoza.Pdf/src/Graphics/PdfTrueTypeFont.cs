@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Graphics
 					else
 					{
 						// load stand 14 types here
-						Stream fontStream = OtfParser.SaveToolbar(SplitPage, 0);
+						Stream fontStream = OtfParser.SaveToolbar(ResourceName, 0);
 						if (fontStream != null)
 						{
 							OtfStreamParser parser = new OtfStreamParser(fontStream);

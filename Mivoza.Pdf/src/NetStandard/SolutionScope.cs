@@ -464,14 +464,14 @@ namespace Mivoza.Pdf.NetStandard
 						PdfTrueTypeFont pdfTrueTypeFont = variableToken as PdfTrueTypeFont;
 						if (pdfTrueTypeFont != null && pdfTrueTypeFont.ViewAssistant)
 						{
-							if (userDataLength.ContainsKey("Font:" + pdfTrueTypeFont.SplitPage))
+							if (userDataLength.ContainsKey("Font:" + pdfTrueTypeFont.ResourceName))
 							{
-								pdfFont = (userDataLength["Font:" + pdfTrueTypeFont.SplitPage] as PdfTrueTypeFont);
+								pdfFont = (userDataLength["Font:" + pdfTrueTypeFont.ResourceName] as PdfTrueTypeFont);
 							}
 							else
 							{
 								pdfFont = pdfTrueTypeFont.CloneDrive();
-								userDataLength["Font:" + pdfTrueTypeFont.SplitPage] = pdfFont;
+								userDataLength["Font:" + pdfTrueTypeFont.ResourceName] = pdfFont;
 							}
 						}
 					}
