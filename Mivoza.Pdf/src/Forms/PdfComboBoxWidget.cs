@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Forms
 
             // The text is centred vertically: a height of 20 and a font value of 8 gives 6. If the
             // text is taller than the box, it is placed 1 unit up.
-            double offsetY = (height - font.AttachStub) / 2.0;
+            double offsetY = (height - font.Ascent) / 2.0;
 
             if (offsetY < 0.0)
             {

@@ -510,7 +510,7 @@ namespace Mivoza.Pdf.Forms
 
 			// The caption is centred vertically on Font.AttachStub; when the text is taller than the
 			// box, y is clamped to 1.
-			y = (height - Font.AttachStub) / 2;
+			y = (height - Font.Ascent) / 2;
 			if (y < 0)
 			{
 				y = 1;
@@ -553,20 +553,20 @@ namespace Mivoza.Pdf.Forms
 							// The icon and the caption are centred together as one block: with a
 							// height of 40, a point size of 10 and an icon 20 high, the icon sits
 							// at y = 5 and the text baseline at 36.
-							double iY = (height - Font.AttachStub - mIconSize.Height) / 2;
+							double iY = (height - Font.Ascent - mIconSize.Height) / 2;
 
 							appearance.Graphics.DrawFormXObject(mIcon, (appearance.Width - mIconSize.Width) / 2, iY, mIconSize.Width, mIconSize.Height);
-							y = iY + mIconSize.Height + Font.AttachStub + 1;
+							y = iY + mIconSize.Height + Font.Ascent + 1;
 						}
 
 						break;
 
 					case PdfPushButtonIconLayout.IconBottom:
 						{
-							double iY = (height - Font.AttachStub - mIconSize.Height) / 2 + Font.AttachStub + 1;
+							double iY = (height - Font.Ascent - mIconSize.Height) / 2 + Font.Ascent + 1;
 
 							appearance.Graphics.DrawFormXObject(mIcon, (appearance.Width - mIconSize.Width) / 2, iY, mIconSize.Width, mIconSize.Height);
-							y = iY - Font.AttachStub;
+							y = iY - Font.Ascent;
 						}
 
 						break;

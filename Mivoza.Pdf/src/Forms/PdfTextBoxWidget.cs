@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.Forms
                 }
                 else
                 {
-                    initialLineOffset = height - 1 - font.AttachStub;
+                    initialLineOffset = height - 1 - font.Ascent;
                 }
             }
             else
@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.Forms
 
                 // Single-line text is centered vertically, then raised if needed so descenders
                 // stay inside the box.
-                initialLineOffset = (height - font.AttachStub) / 2;
+                initialLineOffset = (height - font.Ascent) / 2;
 
                 if (null != font.Metrics)
                 {

@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Height of the font above the baseline at the current size.
 		/// </summary>
-		internal abstract double AttachStub { get; }
+		internal abstract double Ascent { get; }
 
 		/// <summary>
 		/// Distance between two baselines at the current size.

@@ -1339,8 +1339,8 @@ namespace Mivoza.Pdf.Graphics
 					// A StrikethroughOffset of zero means none was set. The line is then placed
 					// half of AttachStub above the baseline and nudged down by one base width.
 					if (font.StrikethroughOffset == 0) {
-						y1 = y1 - font.AttachStub / 2 + lineWidth;
-						y2 = y2 - font.AttachStub / 2 + lineWidth;
+						y1 = y1 - font.Ascent / 2 + lineWidth;
+						y2 = y2 - font.Ascent / 2 + lineWidth;
 					} else {
 						y1 -= font.StrikethroughOffset;
 						y2 -= font.StrikethroughOffset;
@@ -1517,10 +1517,10 @@ namespace Mivoza.Pdf.Graphics
 						if (appearanceOptions.Font.Strikethrough) {
 
 							double x1 = lineInfoData [i];
-							double y1 = lineInfoData [i + 1] - appearanceOptions.Font.AttachStub / 2;
+							double y1 = lineInfoData [i + 1] - appearanceOptions.Font.Ascent / 2;
 
 							double x2 = x1 + lineInfoData [i + 2];
-							double y2 = lineInfoData [i + 1] - appearanceOptions.Font.AttachStub / 2;
+							double y2 = lineInfoData [i + 1] - appearanceOptions.Font.Ascent / 2;
 
 							FileProvider.ToggleToolbox (xStart, yStart, x1, y1, layoutOptions.Rotation, out x1, out y1);
 							FileProvider.ToggleToolbox (xStart, yStart, x2, y2, layoutOptions.Rotation, out x2, out y2);
@@ -2246,7 +2246,7 @@ namespace Mivoza.Pdf.Graphics
                                 {
                                     // A StrikethroughOffset of zero falls back to half of the
                                     // font's AttachStub value.
-                                    double offset = block.Font.StrikethroughOffset == 0 ? block.Font.AttachStub / 2 : block.Font.StrikethroughOffset;
+                                    double offset = block.Font.StrikethroughOffset == 0 ? block.Font.Ascent / 2 : block.Font.StrikethroughOffset;
 
                                     FileProvider.SaveDialog(this.contentStream.InternalStream, startX, startY - offset);
                                     FileProvider.SortFunction(this.contentStream.InternalStream, startX + width, startY - offset);
@@ -2309,8 +2309,8 @@ namespace Mivoza.Pdf.Graphics
 
                                             // Script strikethroughs always use half of AttachStub
                                             // and ignore StrikethroughOffset.
-                                            FileProvider.SaveDialog(this.contentStream.InternalStream, m_start_x, -m_d + startY - (mb.Font.AttachStub / 2));
-                                            FileProvider.SortFunction(this.contentStream.InternalStream, m_start_x + block_width, -m_d + startY - (mb.Font.AttachStub / 2));
+                                            FileProvider.SaveDialog(this.contentStream.InternalStream, m_start_x, -m_d + startY - (mb.Font.Ascent / 2));
+                                            FileProvider.SortFunction(this.contentStream.InternalStream, m_start_x + block_width, -m_d + startY - (mb.Font.Ascent / 2));
 
                                         }
 

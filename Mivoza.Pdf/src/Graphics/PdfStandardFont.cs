@@ -317,11 +317,11 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override double AttachStub
+		internal override double Ascent
 		{
 			get
 			{
-				return _embeddedType1Font == null ? Size  * AssemblyConverter.sessionCollection[(int)_fontFace] / 1000 : _embeddedType1Font.AttachStub;
+				return _embeddedType1Font == null ? Size  * AssemblyConverter.sessionCollection[(int)_fontFace] / 1000 : _embeddedType1Font.Ascent;
 			}
 		}
 

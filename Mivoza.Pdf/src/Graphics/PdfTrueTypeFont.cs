@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Ascent scaled to Size, tried in this order: Ascent, CapHeight, then 750 units. For
 		/// example, Size 10 with Ascent 900 gives 9.
 		/// </summary>
-		internal override double AttachStub
+		internal override double Ascent
 		{
 			get
 			{

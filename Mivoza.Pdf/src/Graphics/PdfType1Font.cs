@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override double AttachStub
+        internal override double Ascent
         {
             get 
             {

@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.NetStandard
 			return OpenDialog(character);
 		}
 
-		internal override double AttachStub
+		internal override double Ascent
 		{
 			get { return Size * 700 / 1000; }
 		}

@@ -86,13 +86,13 @@ namespace Mivoza.Pdf.NetStandard
 
             if (verticalAlign == PdfStringVerticalAlign.Top)
             {
-                offsetY = font.AttachStub;
+                offsetY = font.Ascent;
             }
 
             if (verticalAlign == PdfStringVerticalAlign.Middle)
             {
                 // Middle shifts by half the ascent, not half the full line height.
-                offsetY = font.AttachStub / 2;
+                offsetY = font.Ascent / 2;
             }
 
             if (verticalAlign == PdfStringVerticalAlign.Bottom)
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (layout.VerticalAlign == PdfStringVerticalAlign.Top)
             {
-                firstBaseline = appearance.Font.AttachStub;
+                firstBaseline = appearance.Font.Ascent;
 
                 double usedHeight = 0;
 
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Text height is the first line's ascent plus one spaced line for each further
                 // line; e.g. ascent 10, line height 12 and 3 lines give 10 + 2 * 12 = 34.
-                double textHeight = appearance.Font.AttachStub + (lines.Count - 1) * (lineHeight + layout.LineSpacingAdjustment);
+                double textHeight = appearance.Font.Ascent + (lines.Count - 1) * (lineHeight + layout.LineSpacingAdjustment);
                 double position = (layout.Height - textHeight) / 2;
                 double step = lineHeight;
 
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (i == 0)
                     {
-                        step = appearance.Font.AttachStub;
+                        step = appearance.Font.Ascent;
                     }
                     else
                     {
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if (double.IsNaN(firstBaseline))
                         {
-                            firstBaseline = position + appearance.Font.AttachStub;
+                            firstBaseline = position + appearance.Font.Ascent;
                         }
 
                         result.Add(lines[i]);
@@ -255,11 +255,11 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         // Lines still above the top of the box are skipped but still move the
                         // position.
-                        if (position + lineHeight > appearance.Font.AttachStub)
+                        if (position + lineHeight > appearance.Font.Ascent)
                         {
                             if (double.IsNaN(firstBaseline))
                             {
-                                firstBaseline = position + appearance.Font.AttachStub;
+                                firstBaseline = position + appearance.Font.Ascent;
                             }
                             if (position + step > layout.Height)
                             {
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.NetStandard
                         continue;
                     }
 
-                    if (bottom - appearance.Font.AttachStub > 0)
+                    if (bottom - appearance.Font.Ascent > 0)
                     {
                         result.Insert(0, lines[i]);
                         bottom -= lineHeight;

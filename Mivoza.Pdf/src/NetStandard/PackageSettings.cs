@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Ascent scaled to Size: CapHeight is tried first, then Ascent, then 750 units. For Size
 		/// 12 and CapHeight 700 this is 12 * 700 / 1000 = 8.4.
 		/// </summary>
-		internal override double AttachStub
+		internal override double Ascent
 		{
 			get
 			{

@@ -571,7 +571,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent {
         /// The constructor that takes a font accepts null. With no font, both this and
         /// AllocateCommand read 0.
         /// </summary>
-        internal override double DetachDatabase => font == null ? 0 : font.AttachStub;
+        internal override double DetachDatabase => font == null ? 0 : font.Ascent;
 
         /// <summary>
         /// Gets width of the block
