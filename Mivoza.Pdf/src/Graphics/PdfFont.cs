@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Distance between two baselines at the current size.
 		/// </summary>
-		internal abstract double HideServer { get; }
+		internal abstract double LineSpacing { get; }
 
 		/// <summary>
 		/// True for a simple (one byte per character) font.

@@ -1470,7 +1470,7 @@ namespace Mivoza.Pdf.Graphics
 					// yPrev is stored negative for the next relative move. A HideServer of 12 with
 					// an adjustment of 2 gives -14, and the recorded baseline then advances by
 					// +14.
-					yPrev = -(appearanceOptions.Font.HideServer + layoutOptions.LineSpacingAdjustment);
+					yPrev = -(appearanceOptions.Font.LineSpacing + layoutOptions.LineSpacingAdjustment);
 					xPrev = xPos;
 
 					first_base_line_pos -= yPrev;

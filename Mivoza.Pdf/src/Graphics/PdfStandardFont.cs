@@ -325,11 +325,11 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override double HideServer
+		internal override double LineSpacing
 		{
 			get
 			{
-				return _embeddedType1Font == null ? Size : _embeddedType1Font.HideServer;
+				return _embeddedType1Font == null ? Size : _embeddedType1Font.LineSpacing;
 			}
 		}
 

@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override double HideServer
+		internal override double LineSpacing
 		{
 			get
 			{

@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override double HideServer
+        internal override double LineSpacing
         {
             get
             {

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
 			get { return Size * 700 / 1000; }
 		}
 
-		internal override double HideServer
+		internal override double LineSpacing
 		{
 			get { return Size; }
 		}

@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.NetStandard
 
             // The first line uses plain line height; spacing adjustment applies from the second
             // line on.
-            double lineHeight = appearance.Font.HideServer;
+            double lineHeight = appearance.Font.LineSpacing;
             bool unbounded = layout.Height <= 0;
             List<string> result = new List<string>();
 
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (i > 0)
                         {
-                            lineHeight = appearance.Font.HideServer + layout.LineSpacingAdjustment;
+                            lineHeight = appearance.Font.LineSpacing + layout.LineSpacingAdjustment;
                         }
                     }
                 }
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (i > 0)
                         {
-                            lineHeight = appearance.Font.HideServer + layout.LineSpacingAdjustment;
+                            lineHeight = appearance.Font.LineSpacing + layout.LineSpacingAdjustment;
                         }
                     }
                 }
@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (i > 0)
                     {
-                        lineHeight = appearance.Font.HideServer + layout.LineSpacingAdjustment;
+                        lineHeight = appearance.Font.LineSpacing + layout.LineSpacingAdjustment;
                     }
                 }
             }

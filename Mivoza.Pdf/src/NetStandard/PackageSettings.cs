@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Line height is simply the font size, with no metric-based scaling.
 		/// </summary>
-		internal override double HideServer => Size;
+		internal override double LineSpacing => Size;
 
 		/// <summary>
 		/// Always false, so this font never takes the simple TrueType code paths.

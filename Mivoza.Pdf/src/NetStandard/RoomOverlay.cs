@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent {
         /// <summary>
         /// Gets height of the block
         /// </summary>
-        internal override double AllocateCommand => font == null ? 0 : font.HideServer;
+        internal override double AllocateCommand => font == null ? 0 : font.LineSpacing;
 
         /// <summary>
         /// The constructor that takes a font accepts null. With no font, both this and

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Graphics.Text
             // line breaks included.
             PdfSize measuredSize = new PdfSize();
             measuredSize.Width = font.FormatBookmark(s);
-            measuredSize.Height = font.HideServer;
+            measuredSize.Height = font.LineSpacing;
             return measuredSize;
         }
 
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Graphics.Text
 
                 // Every rectangle starts at 0,0 and has the font height, so the lines carry no
                 // vertical offset and callers have to stack them.
-                PdfTextLine textLine = new PdfTextLine(text, new PdfVisualRectangle(0.0, 0.0, font.FormatBookmark(text), font.HideServer));
+                PdfTextLine textLine = new PdfTextLine(text, new PdfVisualRectangle(0.0, 0.0, font.FormatBookmark(text), font.LineSpacing));
                 linesList.Add(textLine);
             }
 
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Graphics.Text
             PdfTextLineCollection layoutInfo = WrapString(s, font, width, forceLongWordsWrap);
             // The height is the line count times the font height, e.g. 3 lines at height 12 give
             // 36; an empty line list gives 0.
-            return (layoutInfo.Count * font.HideServer);
+            return (layoutInfo.Count * font.LineSpacing);
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Graphics.Text
             // 3.33 is truncated to 3 lines. A height below one font height, or a negative height,
             // keeps none and returns an empty string, since the loop does not run for a count of 0
             // or less.
-            int count = Math.Min((int)(height / font.HideServer), linesArray.Count);
+            int count = Math.Min((int)(height / font.LineSpacing), linesArray.Count);
             StringBuilder sb = new StringBuilder();
 
             for (int i = 0; i < count; i++)
