@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// True for a simple (one byte per character) font.
 		/// </summary>
-		internal abstract bool ViewAssistant { get; }
+		internal abstract bool IsSimpleFont { get; }
 
 		/// <summary>
 		/// True when the font applies kerning to drawn text.

@@ -333,11 +333,11 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override bool ViewAssistant
+		internal override bool IsSimpleFont
 		{
 			get
 			{
-				return _embeddedType1Font == null ? true : _embeddedType1Font.ViewAssistant;
+				return _embeddedType1Font == null ? true : _embeddedType1Font.IsSimpleFont;
 			}
 		}
 

@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Graphics
 				double ascent = 750;
 
 				PdfCosDictionary descriptor = null;
-				if (ViewAssistant)
+				if (IsSimpleFont)
 				{
 					descriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 				}
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// True only for the simple TrueType subtype; Type0 fonts return false.
 		/// </summary>
-		internal override bool ViewAssistant => FontDictionary.GetKeyValueAsString(PdfNames.Subtype, "") == PdfNames.TrueType;
+		internal override bool IsSimpleFont => FontDictionary.GetKeyValueAsString(PdfNames.Subtype, "") == PdfNames.TrueType;
 
 		public string Name => fontName;
 
@@ -511,7 +511,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			byte[] bytes = null;
-			if (ViewAssistant)
+			if (IsSimpleFont)
 			{
 				text = ClearGroup(text);
 				bytes = SymbolLoader.FreePlugin.DetachDatabase(text);
@@ -543,7 +543,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			byte[] bytes = null;
 
-			if (ViewAssistant)
+			if (IsSimpleFont)
 			{
 				text = $"({ClearGroup(text)})";
 				bytes = encoding.DetachDatabase(text);
@@ -617,7 +617,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			byte[] bytes = null;
 
-			if (ViewAssistant)
+			if (IsSimpleFont)
 			{
 				bytes = base.RebuildTreeNode(text, width, false);
 			}
@@ -701,7 +701,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// use for widths, that means it is called always after hte encode_char
 			otfFont.MarkUsed(glyphs);
-			if (!ViewAssistant)
+			if (!IsSimpleFont)
 			{
 				// update width and glyphs
 				PdfCosArray widths = (((FontDictionary[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.W] as PdfCosArray);

@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override bool ViewAssistant
+        internal override bool IsSimpleFont
         {
             get
             {

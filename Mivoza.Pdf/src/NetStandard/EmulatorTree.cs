@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.NetStandard
 			get { return Size; }
 		}
 
-		internal override bool ViewAssistant
+		internal override bool IsSimpleFont
 		{
 			get { return false; }
 		}

@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Always false, so this font never takes the simple TrueType code paths.
 		/// </summary>
-		internal override bool ViewAssistant => false;
+		internal override bool IsSimpleFont => false;
 
 		/// <summary>
 		/// Reads DW and W from the first descendant font, then builds font metrics from its

@@ -462,7 +462,7 @@ namespace Mivoza.Pdf.NetStandard
 					else
 					{
 						PdfTrueTypeFont pdfTrueTypeFont = variableToken as PdfTrueTypeFont;
-						if (pdfTrueTypeFont != null && pdfTrueTypeFont.ViewAssistant)
+						if (pdfTrueTypeFont != null && pdfTrueTypeFont.IsSimpleFont)
 						{
 							if (userDataLength.ContainsKey("Font:" + pdfTrueTypeFont.ResourceName))
 							{
