@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// True when the font applies kerning to drawn text.
 		/// </summary>
-		internal virtual bool SearchView
+		internal virtual bool AppliesKerning
 		{
 			get { return false; }
 		}

@@ -1278,7 +1278,7 @@ namespace Mivoza.Pdf.Graphics
 				textRenderingOp = MethodSet.DisconnectSelection (pen ,brush);
 			}
 
-			byte[] encodedText = font.BuildControl (text, font.SearchView);
+			byte[] encodedText = font.BuildControl (text, font.AppliesKerning);
 
 
 			// Adjusts x and y in place for the alignments, so the decorations below start from the
@@ -1454,12 +1454,12 @@ namespace Mivoza.Pdf.Graphics
                     {
 						if (i != lines.Count - 1)
                         {
-							encodedLineText = appearanceOptions.Font.RebuildTreeNode (lineText, layoutOptions.Width, appearanceOptions.Font.SearchView);
+							encodedLineText = appearanceOptions.Font.RebuildTreeNode (lineText, layoutOptions.Width, appearanceOptions.Font.AppliesKerning);
 						} else {
-							encodedLineText = appearanceOptions.Font.BuildControl (lineText, appearanceOptions.Font.SearchView);
+							encodedLineText = appearanceOptions.Font.BuildControl (lineText, appearanceOptions.Font.AppliesKerning);
 						}
 					} else {
-                        encodedLineText = appearanceOptions.Font.BuildControl(lineText, appearanceOptions.Font.SearchView);
+                        encodedLineText = appearanceOptions.Font.BuildControl(lineText, appearanceOptions.Font.AppliesKerning);
 					}
 					FileProvider.CloneReference (this.contentStream.InternalStream, encodedLineText);
 
@@ -1947,10 +1947,10 @@ namespace Mivoza.Pdf.Graphics
 					if (lines [i].ResolveMemory.HorizontalAlign == PdfStringHorizontalAlign.Justified &&
                         (!lines[i].RemoveConfig && !lines[i].DetachDatabase)) {
                             block_width = block.RemoveConfig;
-							encodedBlockText = block.Font.RebuildTreeNode (blockText, block_width, block.Font.SearchView);
+							encodedBlockText = block.Font.RebuildTreeNode (blockText, block_width, block.Font.AppliesKerning);
 					} else {
 						block_width = block.HideOptions;
-						encodedBlockText = block.Font.BuildControl (blockText, block.Font.SearchView);
+						encodedBlockText = block.Font.BuildControl (blockText, block.Font.AppliesKerning);
 					}
 
 					// block_width excludes the script gap. The cursor moves by block_width, the
@@ -2137,7 +2137,7 @@ namespace Mivoza.Pdf.Graphics
                     double max_asc_desc = System.Math.Max(block.BuildControl, block.HideServer);
 
                     block_width = block.HideOptions;
-                    encodedBlockText = block.Font.BuildControl(block.Text, block.Font.SearchView);
+                    encodedBlockText = block.Font.BuildControl(block.Text, block.Font.AppliesKerning);
 
                     block_width -= max_asc_desc;
 

@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// True if this font has kerning information and requested to apply this information.
 		/// </summary>
-		internal override bool SearchView => parentGenerator != null && parentGenerator.DetachDatabase && otfFont != null && otfFont.Tables.ContainsKey(OtfTableTag.Kern);
+		internal override bool AppliesKerning => parentGenerator != null && parentGenerator.DetachDatabase && otfFont != null && otfFont.Tables.ContainsKey(OtfTableTag.Kern);
 
 		internal bool JoinPackage
 		{
@@ -457,7 +457,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <returns>Text width.</returns>
 		internal override double FormatBookmark(string text)
 		{
-			if (SearchView)
+			if (AppliesKerning)
 			{
 				double width = 0;
 				// get initial glyph
