@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Width of a character in thousandths of the font size.
 		/// </summary>
-		internal abstract double ListDevice(char character);
+		internal abstract double GetCharWidth(char character);
 
 		/// <summary>
 		/// Encodes text as a string operand of a text showing operator.
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Graphics
 			double width = 0;
 			for (int i = 0; i < text.Length; i++)
 			{
-				width += ListDevice(text[i]);
+				width += GetCharWidth(text[i]);
 			}
 			return width * size / 1000;
 		}
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Graphics
 					return ((i + 1 < text.Length) && (text[i + 1] == '\n')) ? i + 2 : i + 1;
 				}
 
-				lineWidth += ListDevice(c) * size / 1000 + characterSpacing;
+				lineWidth += GetCharWidth(c) * size / 1000 + characterSpacing;
 				if ((lineWidth > width) && (c != ' '))
 				{
 					if (lastSpace >= 0)

@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override double ListDevice(char charValue)
+		internal override double GetCharWidth(char charValue)
 		{
 
 			if (_embeddedType1Font == null)

@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.Graphics
 					// A single character takes the ListDevice path, so no kerning lookup is made.
 					if (text.Length == 1)
 					{
-						width = ListDevice(text[0]);
+						width = GetCharWidth(text[0]);
 					}
 					else
 					{
@@ -842,7 +842,7 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 		// get glyph width in PdfFont.TextSpaceScale units
-		internal override double ListDevice(char ch)
+		internal override double GetCharWidth(char ch)
 		{
 			double width = 0;
 

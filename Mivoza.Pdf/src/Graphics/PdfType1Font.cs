@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Graphics
             return encoding.DetachDatabase(text);
         }
 
-        internal override double ListDevice(char charCode)
+        internal override double GetCharWidth(char charCode)
         {
             byte[] bytes = SymbolLoader.FreePlugin.DetachDatabase(charCode.ToString());
             double v = 0;

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.NetStandard
 			return character < 0x7F ? 500 : 1000;
 		}
 
-		internal override double ListDevice(char character)
+		internal override double GetCharWidth(char character)
 		{
 			return OpenDialog(character);
 		}

@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.NetStandard
 			return ServerTable.FreePlugin.DetachDatabase(text);
 		}
 
-		internal override double ListDevice(char ch)
+		internal override double GetCharWidth(char ch)
 		{
 			int result = defaultWidth;
 			// TryGetValue sets result to 0 when the key is missing, so defaultWidth has to be
