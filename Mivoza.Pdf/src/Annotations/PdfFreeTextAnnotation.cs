@@ -755,7 +755,7 @@ namespace Mivoza.Pdf.Annotations
 				PathQueue.ConnectRegistry((Stream)this.appearance.Graphics.ContentStream.InternalStream, new double[] { offsetX - xPrev, offsetYFirst });
 
 				PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, "Td\n");
-				byte[] text = eventData.BuildControl(lines[i].TrimEnd(new char[] { '\r', '\n' }), false);
+				byte[] text = eventData.EncodeText(lines[i].TrimEnd(new char[] { '\r', '\n' }), false);
 				this.appearance.Graphics.ContentStream.InternalStream.Write(text, 0, text.Length);
 				PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 				xPrev = offsetX;

@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Forms
 
             // The text is encoded by the chosen font, so it has to be the same font that was
             // registered in the resources above.
-            byte[] array = font.BuildControl(selectedText, false);
+            byte[] array = font.EncodeText(selectedText, false);
 
             appearance.Graphics.ContentStream.InternalStream.Write(array, 0, array.Length);
 

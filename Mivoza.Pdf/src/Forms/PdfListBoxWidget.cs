@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					PathQueue.ConnectRegistry(this.appearance.Graphics.ContentStream.InternalStream, new[] { nextXPos, nextYPos });
 					PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, "Td\n");
-					byte[] itemTokenData = this.Font.BuildControl(this.ListBoxField.Items[i].Name, false);
+					byte[] itemTokenData = this.Font.EncodeText(this.ListBoxField.Items[i].Name, false);
 					this.appearance.Graphics.ContentStream.InternalStream.Write(itemTokenData, 0, itemTokenData.Length);
 					PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 					nextXPos = 0;

@@ -648,7 +648,7 @@ namespace Mivoza.Pdf.Forms
 
 				// The caption bytes come from the font's encoding and are written raw, placed
 				// between Td and Tj.
-				byte[] shBmp = captionFont.BuildControl(caption, false);
+				byte[] shBmp = captionFont.EncodeText(caption, false);
 				appearance.Graphics.ContentStream.InternalStream.Write(shBmp, 0, shBmp.Length);
 
 				PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, " Tj\n");

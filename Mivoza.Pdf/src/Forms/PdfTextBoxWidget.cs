@@ -379,7 +379,7 @@ namespace Mivoza.Pdf.Forms
                     Mivoza.Pdf.NetStandard.PathQueue.ConnectRegistry(appearance.Graphics.ContentStream.InternalStream, lineX - previousX, lineY);
                     Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
-                    byte[] chars = font.BuildControl(lines[i].TrimEnd(new char[] { '\r', '\n' }), false);
+                    byte[] chars = font.EncodeText(lines[i].TrimEnd(new char[] { '\r', '\n' }), false);
 
                     appearance.Graphics.ContentStream.InternalStream.Write(chars, 0, chars.Length);
                     Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
@@ -421,7 +421,7 @@ namespace Mivoza.Pdf.Forms
                     Mivoza.Pdf.NetStandard.PathQueue.ConnectRegistry(appearance.Graphics.ContentStream.InternalStream, dif, lineY);
                     Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
-                    byte[] chars = font.BuildControl(text.Substring(n, 1), false);
+                    byte[] chars = font.EncodeText(text.Substring(n, 1), false);
 
                     appearance.Graphics.ContentStream.InternalStream.Write(chars, 0, chars.Length);
                     Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, " Tj\n");

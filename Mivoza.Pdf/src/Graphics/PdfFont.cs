@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Encodes text as a string operand of a text showing operator.
 		/// </summary>
-		internal abstract byte[] BuildControl(string text, bool kerning);
+		internal abstract byte[] EncodeText(string text, bool kerning);
 
 		/// <summary>
 		/// Width of the text at the current size.
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if ((spaceCount == 0) || (size == 0))
 			{
-				return BuildControl(text, kerning);
+				return EncodeText(text, kerning);
 			}
 
 			double adjustment = (1000 * (width - FormatBookmark(text))) / spaceCount / size;
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public virtual byte[] EncodeString(string text)
 		{
-			return BuildControl(text, false);
+			return EncodeText(text, false);
 		}
 
 		/// <summary>

@@ -1278,7 +1278,7 @@ namespace Mivoza.Pdf.Graphics
 				textRenderingOp = MethodSet.DisconnectSelection (pen ,brush);
 			}
 
-			byte[] encodedText = font.BuildControl (text, font.AppliesKerning);
+			byte[] encodedText = font.EncodeText (text, font.AppliesKerning);
 
 
 			// Adjusts x and y in place for the alignments, so the decorations below start from the
@@ -1456,10 +1456,10 @@ namespace Mivoza.Pdf.Graphics
                         {
 							encodedLineText = appearanceOptions.Font.RebuildTreeNode (lineText, layoutOptions.Width, appearanceOptions.Font.AppliesKerning);
 						} else {
-							encodedLineText = appearanceOptions.Font.BuildControl (lineText, appearanceOptions.Font.AppliesKerning);
+							encodedLineText = appearanceOptions.Font.EncodeText (lineText, appearanceOptions.Font.AppliesKerning);
 						}
 					} else {
-                        encodedLineText = appearanceOptions.Font.BuildControl(lineText, appearanceOptions.Font.AppliesKerning);
+                        encodedLineText = appearanceOptions.Font.EncodeText(lineText, appearanceOptions.Font.AppliesKerning);
 					}
 					FileProvider.CloneReference (this.contentStream.InternalStream, encodedLineText);
 
@@ -1950,7 +1950,7 @@ namespace Mivoza.Pdf.Graphics
 							encodedBlockText = block.Font.RebuildTreeNode (blockText, block_width, block.Font.AppliesKerning);
 					} else {
 						block_width = block.HideOptions;
-						encodedBlockText = block.Font.BuildControl (blockText, block.Font.AppliesKerning);
+						encodedBlockText = block.Font.EncodeText (blockText, block.Font.AppliesKerning);
 					}
 
 					// block_width excludes the script gap. The cursor moves by block_width, the
@@ -1975,7 +1975,7 @@ namespace Mivoza.Pdf.Graphics
 							if (fillCharCount > 0) {
 								FileProvider.DeleteLine (this.contentStream.InternalStream, fieldWidth - fillCharCount * fillCharWidth, 0);
 								string str = "".PadLeft (fillCharCount, field_block.AttachStub);
-								byte[] stringBytes = field_block.Font.BuildControl (str, false);
+								byte[] stringBytes = field_block.Font.EncodeText (str, false);
 
 								// Fill characters are padding, so they are tagged as an artifact
 								// and not as content.
@@ -2137,7 +2137,7 @@ namespace Mivoza.Pdf.Graphics
                     double max_asc_desc = System.Math.Max(block.BuildControl, block.HideServer);
 
                     block_width = block.HideOptions;
-                    encodedBlockText = block.Font.BuildControl(block.Text, block.Font.AppliesKerning);
+                    encodedBlockText = block.Font.EncodeText(block.Text, block.Font.AppliesKerning);
 
                     block_width -= max_asc_desc;
 

@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override byte[] BuildControl(string text, bool attach)
+		internal override byte[] EncodeText(string text, bool attach)
 		{
 			if (_embeddedType1Font == null)
 			{
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			else
 			{
-				return _embeddedType1Font.BuildControl(text, attach);
+				return _embeddedType1Font.EncodeText(text, attach);
 			}
 		}
 	}

@@ -539,7 +539,7 @@ namespace Mivoza.Pdf.Graphics
 			return bytes;
 		}
 
-		internal override byte[] BuildControl(string text, bool kerning)
+		internal override byte[] EncodeText(string text, bool kerning)
 		{
 			byte[] bytes = null;
 

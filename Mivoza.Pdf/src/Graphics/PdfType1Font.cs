@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Graphics
         }
 
 
-        internal override byte[] BuildControl(string text, bool isSelectedEncoding)
+        internal override byte[] EncodeText(string text, bool isSelectedEncoding)
         {
             text = "(" + ClearGroup(text) + ")";
             return encoding.DetachDatabase(text);

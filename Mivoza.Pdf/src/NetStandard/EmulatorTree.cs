@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The text as a hex string of UCS-2 codes.
 		/// </summary>
-		internal override byte[] BuildControl(string text, bool kerning)
+		internal override byte[] EncodeText(string text, bool kerning)
 		{
 			StringBuilder sb = new StringBuilder("<");
 			for (int i = 0; i < text.Length; i++)

@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override byte[] BuildControl(string text, bool kerning)
+		internal override byte[] EncodeText(string text, bool kerning)
 		{
 			// The text goes into a literal string in parentheses and is encoded with one fixed
 			// encoding; kerning is ignored.
