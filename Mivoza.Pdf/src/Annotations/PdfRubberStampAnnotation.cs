@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Annotations
             // be scaled to fill the frame.
             string stampText = (StampName ?? " ").ToUpper();
             PdfStandardFont titleFont = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 10);
-            PdfFormXObject headerGraphics = new PdfFormXObject(titleFont.FormatBookmark(stampText), titleFont.Size);
+            PdfFormXObject headerGraphics = new PdfFormXObject(titleFont.GetTextWidth(stampText), titleFont.Size);
             PdfStringAppearanceOptions options = new PdfStringAppearanceOptions();
             options.Font = titleFont;
             options.Brush = new PdfBrush(Color);

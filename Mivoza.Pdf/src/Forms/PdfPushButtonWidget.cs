@@ -517,7 +517,7 @@ namespace Mivoza.Pdf.Forms
 			}
 
 			// This default x is only kept when Align matches none of the cases below.
-			double x = (width - (left + 2) - (bottom + 2) - Font.FormatBookmark(caption)) / 2;
+			double x = (width - (left + 2) - (bottom + 2) - Font.GetTextWidth(caption)) / 2;
 
 			switch (Align)
 			{
@@ -528,11 +528,11 @@ namespace Mivoza.Pdf.Forms
 					break;
 
 				case PdfStringHorizontalAlign.Center:
-					x = (width - Font.FormatBookmark(caption)) / 2;
+					x = (width - Font.GetTextWidth(caption)) / 2;
 					break;
 
 				case PdfStringHorizontalAlign.Right:
-					x = (width - (right + 2) - Font.FormatBookmark(caption));
+					x = (width - (right + 2) - Font.GetTextWidth(caption));
 					break;
 
 				default:
@@ -609,17 +609,17 @@ namespace Mivoza.Pdf.Forms
 							{
 								case PdfStringHorizontalAlign.Left:
 								case PdfStringHorizontalAlign.Justified:
-									appearance.Graphics.DrawFormXObject(mIcon, x + Font.FormatBookmark(caption) + 1, iY, mIconSize.Width, mIconSize.Height);
+									appearance.Graphics.DrawFormXObject(mIcon, x + Font.GetTextWidth(caption) + 1, iY, mIconSize.Width, mIconSize.Height);
 									break;
 
 								case PdfStringHorizontalAlign.Center:
 									x -= (mIconSize.Width / 2);
-									appearance.Graphics.DrawFormXObject(mIcon, x + Font.FormatBookmark(caption) + 1, iY, mIconSize.Width, mIconSize.Height);
+									appearance.Graphics.DrawFormXObject(mIcon, x + Font.GetTextWidth(caption) + 1, iY, mIconSize.Width, mIconSize.Height);
 									break;
 
 								case PdfStringHorizontalAlign.Right:
 									x -= mIconSize.Width;
-									appearance.Graphics.DrawFormXObject(mIcon, x + Font.FormatBookmark(caption) + 1, iY, mIconSize.Width, mIconSize.Height);
+									appearance.Graphics.DrawFormXObject(mIcon, x + Font.GetTextWidth(caption) + 1, iY, mIconSize.Width, mIconSize.Height);
 									break;
 
 								default:

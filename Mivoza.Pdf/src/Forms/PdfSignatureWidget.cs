@@ -103,11 +103,11 @@ namespace Mivoza.Pdf.Forms
                 dateString = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}", ActionManager.SaveToolbar(dateObject.Value));
             }
 
-            double contactStringWidth = signatureFont.FormatBookmark(contactString);
-            double reasonStringWidth = signatureFont.FormatBookmark(reasonString);
+            double contactStringWidth = signatureFont.GetTextWidth(contactString);
+            double reasonStringWidth = signatureFont.GetTextWidth(reasonString);
             
-            double locationStringWidth = signatureFont.FormatBookmark(locationString);
-            double dateStringWidth = signatureFont.FormatBookmark(dateString);
+            double locationStringWidth = signatureFont.GetTextWidth(locationString);
+            double dateStringWidth = signatureFont.GetTextWidth(dateString);
 
             // The text layer is as wide as the longest line plus 2, giving the 1-unit left offset
             // room on both sides.

@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     if (text != "")
                     {
-                        double textWidth = font.FormatBookmark(text);
+                        double textWidth = font.GetTextWidth(text);
                         // E.g. a 96-wide box and text 46 wide at 10 pt give scale 2 and a 20 pt
                         // font.
                         double scale = (width - 4) / textWidth;
@@ -367,10 +367,10 @@ namespace Mivoza.Pdf.Forms
                             lineX = Math.Max(padding[0] * 2, 2);
                             break;
                         case PdfStringHorizontalAlign.Center:
-                            lineX = (width - font.FormatBookmark(lines[i])) / 2;
+                            lineX = (width - font.GetTextWidth(lines[i])) / 2;
                             break;
                         case PdfStringHorizontalAlign.Right:
-                            lineX = width - (padding[2] + 2) - font.FormatBookmark(lines[i]);
+                            lineX = width - (padding[2] + 2) - font.GetTextWidth(lines[i]);
                             break;
                     }
 
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     string textInChar = CheckPartition.Text.Substring(n, 1);
 
-                    double charWidth = font.FormatBookmark(textInChar);
+                    double charWidth = font.GetTextWidth(textInChar);
 
                     // Each character is centered in its cell, e.g. cell 20, glyph 8, third
                     // character: 2*20 + 6 = 46.

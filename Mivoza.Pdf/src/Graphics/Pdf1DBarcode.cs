@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Graphics
       var barcodeText = GetBarcodeText();
       if (barcodeTextPosition != PdfBarcodeTextPosition.None)
       {
-        textWidth = font.FormatBookmark(barcodeText);
+        textWidth = font.GetTextWidth(barcodeText);
         textFontHeight = font.Size;
       }
       if (backgroundColor != null)

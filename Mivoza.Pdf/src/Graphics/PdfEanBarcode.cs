@@ -346,14 +346,14 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // The first digit is printed outside the bars on the left, so its text width
                     // is added to the barcode width.
-                    actualWidth += this.font.FormatBookmark(firstDigit);
+                    actualWidth += this.font.GetTextWidth(firstDigit);
                 }
 
                 if (this.separateCheckDigit)
                 {
                     // calculate space for the separeted check digit
                     char[] checkSumSymbols = this.GetCheckSumSymbols();
-                    actualWidth += this.font.FormatBookmark(new string(checkSumSymbols));
+                    actualWidth += this.font.GetTextWidth(new string(checkSumSymbols));
                 }
                 else
                 {
@@ -362,7 +362,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         // The width of the first digit is added a second time to keep the right
                         // margin as wide as the left one.
-                        actualWidth += this.font.FormatBookmark(firstDigit);
+                        actualWidth += this.font.GetTextWidth(firstDigit);
                     }
                 }
             }
@@ -646,7 +646,7 @@ namespace Mivoza.Pdf.Graphics
             double textWidth = 0;
             double fontHeight = 0;
             string barcodeText = this.GetBarcodeText();   // barcode human readable text, without leading UPC-0 for example
-            textWidth = this.font.FormatBookmark(barcodeText);
+            textWidth = this.font.GetTextWidth(barcodeText);
             fontHeight = this.font.Size;
 
             if (this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded
@@ -673,7 +673,7 @@ namespace Mivoza.Pdf.Graphics
                 actualHeight -= (this.DisposeAddin + this.NavigateMenu) * actualXDimension;
 
                 // calculate space for the first digit
-                double firstDigitSpace = this.font.FormatBookmark(this.GetFirstDigit());
+                double firstDigitSpace = this.font.GetTextWidth(this.GetFirstDigit());
 
                 // calculate space for the last digit
                 double lastDigitSpace = 0;
@@ -681,7 +681,7 @@ namespace Mivoza.Pdf.Graphics
                 if (this.separateCheckDigit)
                 {
                     output = this.GetCheckSumSymbols();
-                    lastDigitSpace = this.font.FormatBookmark(new string(output));
+                    lastDigitSpace = this.font.GetTextWidth(new string(output));
                 }
 
                 double actualLeft = this.SortMemory * actualXDimension + firstDigitSpace;
@@ -739,7 +739,7 @@ namespace Mivoza.Pdf.Graphics
                     // For ISBN, groupOffset skips the first prefix digit, and the two groups each
                     // take 6 of the 12 remaining characters before the check digit is counted.
                     string firstGroup = barcodeText.Substring(groupOffset, this.groupDisplayCount);
-                    textWidth = this.font.FormatBookmark(firstGroup);
+                    textWidth = this.font.GetTextWidth(firstGroup);
 
                     this.addressMap.UpdateActivator(firstGroup, this.font, this.left + (this.SortMemory * actualXDimension) + firstDigitSpace + sideGuardAdjustment, actualTop, sideGuardWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
 
@@ -749,7 +749,7 @@ namespace Mivoza.Pdf.Graphics
                         secondGroup = secondGroup.Substring(0, secondGroup.Length - 1);
                     }
 
-                    textWidth = this.font.FormatBookmark(secondGroup);
+                    textWidth = this.font.GetTextWidth(secondGroup);
 
                     // The second group starts after the left guard, the first group and a 4-module
                     // middle offset made up of two side adjustments and one extra module.
@@ -936,7 +936,7 @@ namespace Mivoza.Pdf.Graphics
                     if (this.supplementTextPosition != PdfBarcodeTextPosition.None)
                     {
                         PdfStringVerticalAlign verticalAlign = (this.supplementTextPosition == PdfBarcodeTextPosition.TopEmbedded || this.supplementTextPosition == PdfBarcodeTextPosition.Top ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
-                        double supplementTextWidth = this.font.FormatBookmark(this.supplement);
+                        double supplementTextWidth = this.font.GetTextWidth(this.supplement);
                         this.addressMap.UpdateActivator(this.supplement, this.font, this.left + this.Width - supplementWidth, actualTop, supplementWidth, supplementTextSpace, supplementTextWidth, verticalAlign, this.textColor, null);
                     }
                 }

@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Width of the text at the current size.
 		/// </summary>
-		internal virtual double FormatBookmark(string text)
+		internal virtual double GetTextWidth(string text)
 		{
 			double width = 0;
 			for (int i = 0; i < text.Length; i++)
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Graphics
 				return EncodeText(text, kerning);
 			}
 
-			double adjustment = (1000 * (width - FormatBookmark(text))) / spaceCount / size;
+			double adjustment = (1000 * (width - GetTextWidth(text))) / spaceCount / size;
 			string separator = string.Format(CultureInfo.InvariantCulture, ") {0:0.######} (", -adjustment);
 			StringBuilder sb = new StringBuilder("(");
 			string[] words = text.Split(' ');

@@ -1301,8 +1301,8 @@ namespace Mivoza.Pdf.Graphics
 					this.BeginArtifactMarkedContent ();
 				}
 
-				double letterIWidth = font.FormatBookmark ("i");
-				double letterMWidth = font.FormatBookmark ("m");
+				double letterIWidth = font.GetTextWidth ("i");
+				double letterMWidth = font.GetTextWidth ("m");
 
 				double lineWidth = letterIWidth == letterMWidth ? letterIWidth / 10 : letterIWidth / 3;
 
@@ -1319,7 +1319,7 @@ namespace Mivoza.Pdf.Graphics
 
 					// Both ends are computed unrotated, then turned around (x, y) by
 					// ToggleToolbox.
-					double x2 = x1 + font.FormatBookmark (text);
+					double x2 = x1 + font.GetTextWidth (text);
 					double y2 = y + lineWidth;
 
 					FileProvider.ToggleToolbox (x, y, x1, y1, rotation, out x1, out y1);
@@ -1331,7 +1331,7 @@ namespace Mivoza.Pdf.Graphics
 				if (font.Strikethrough) {
 
 					double x1 = x;
-					double x2 = x1 + font.FormatBookmark (text);
+					double x2 = x1 + font.GetTextWidth (text);
 
 					double y1 = y;
 					double y2 = y;
@@ -1425,7 +1425,7 @@ namespace Mivoza.Pdf.Graphics
 					bool isEndsWithBreak = lines[i].EndsWith ("\r") || lines [i].EndsWith ("\n");
 					string lineText = lines [i].TrimEnd (new char[]{ '\r', '\n', ' ' });
 					double xPos = 0;
-					double lineWidth = appearanceOptions.Font.FormatBookmark (lineText);
+					double lineWidth = appearanceOptions.Font.GetTextWidth (lineText);
 
 					if ((int)layoutOptions.HorizontalAlign == 0)
                     {
@@ -1489,8 +1489,8 @@ namespace Mivoza.Pdf.Graphics
 						this.BeginArtifactMarkedContent ();
 					}
 
-					double letterIWidth = appearanceOptions.Font.FormatBookmark ("i");
-					double letterMWidth = appearanceOptions.Font.FormatBookmark ("m");
+					double letterIWidth = appearanceOptions.Font.GetTextWidth ("i");
+					double letterMWidth = appearanceOptions.Font.GetTextWidth ("m");
 
                     double lineWidth = letterIWidth == letterMWidth ? letterIWidth / 10 : letterIWidth / 3;
 
@@ -1966,7 +1966,7 @@ namespace Mivoza.Pdf.Graphics
 						if (field_block.AttachStub != 0) {
 							char fillChar = field_block.AttachStub;
 
-							double fillCharWidth = block.Font.FormatBookmark (fillChar.ToString ());
+							double fillCharWidth = block.Font.GetTextWidth (fillChar.ToString ());
 							// Only whole characters fit. For example, a gap of 50 with a 6-wide
 							// fill character gives 8 characters (48). The 2 left over are skipped
 							// first, so the fill ends flush against the field text.
@@ -2222,8 +2222,8 @@ namespace Mivoza.Pdf.Graphics
                         {
                             if (block.Font.Underline || block.Font.Strikethrough)
                             {
-                                double letterIWidth = block.Font.FormatBookmark("i");
-                                double letterMWidth = block.Font.FormatBookmark("m");
+                                double letterIWidth = block.Font.GetTextWidth("i");
+                                double letterMWidth = block.Font.GetTextWidth("m");
 
                                 // When 'i' and 'm' measure the same width the stroke is 1/10 of
                                 // 'i', otherwise 1/3. For example, i=3 and m=9 give a 1.0 base and
@@ -2289,8 +2289,8 @@ namespace Mivoza.Pdf.Graphics
                                 {
                                     if (mb.Font.Underline || mb.Font.Strikethrough)
                                     {
-                                        double letterIWidth = mb.Font.FormatBookmark("i");
-                                        double letterMWidth = mb.Font.FormatBookmark("m");
+                                        double letterIWidth = mb.Font.GetTextWidth("i");
+                                        double letterMWidth = mb.Font.GetTextWidth("m");
 
                                         double lineWidth = letterIWidth == letterMWidth ? letterIWidth / 10 : letterIWidth / 3;
 

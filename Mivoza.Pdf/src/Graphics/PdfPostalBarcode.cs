@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (this.barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
-                textWidth = this.font.FormatBookmark(barcodeText);
+                textWidth = this.font.GetTextWidth(barcodeText);
                 fontHeight = this.font.Size;
                 // The bars give up the font height plus 1 point of padding between the bars and
                 // the text.

@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		/// <param name="text">Text for width calculation.</param>
 		/// <returns>Text width.</returns>
-		internal override double FormatBookmark(string text)
+		internal override double GetTextWidth(string text)
 		{
 			if (AppliesKerning)
 			{
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			else
 			{
-				return base.FormatBookmark(text);
+				return base.GetTextWidth(text);
 			}
 		}
 
@@ -637,7 +637,7 @@ namespace Mivoza.Pdf.Graphics
 					// Spreads the extra width over the spaces in thousandths of text space. Width
 					// 100, measured 88, 3 spaces and Size 12 give 1000 * 12 / 3 / 12 ≈ 333.33,
 					// written as ">-333.333333<".
-					double adjustment = (1000 * (width - FormatBookmark(text))) / spaceCount / Size;
+					double adjustment = (1000 * (width - GetTextWidth(text))) / spaceCount / Size;
 					spaceAdjustment = string.Format(CultureInfo.InvariantCulture, ">{0:0.######}<", -adjustment);
 				}
 

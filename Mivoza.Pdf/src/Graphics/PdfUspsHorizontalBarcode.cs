@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
             string barcodeText = this.GetBarcodeText();
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
-                text_width_ = font.FormatBookmark(barcodeText);
+                text_width_ = font.GetTextWidth(barcodeText);
                 text_height_ = font.Size;
             }
             if (this.backgroundColor != null)

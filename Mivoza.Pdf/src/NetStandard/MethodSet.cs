@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal static void BatchBuildMenu(string text, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
         {
-            MethodSet.BatchBuildMenu(font.FormatBookmark(text), font, horizontalAlign, verticalAlign, ref x, ref y, angle);
+            MethodSet.BatchBuildMenu(font.GetTextWidth(text), font, horizontalAlign, verticalAlign, ref x, ref y, angle);
         }
 
         /// <summary>

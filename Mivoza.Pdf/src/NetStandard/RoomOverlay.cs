@@ -582,7 +582,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent {
                 // With no font, the width is only the script width.
                 if (font != null && text != null)
                 {
-                    result = font.FormatBookmark(text);
+                    result = font.GetTextWidth(text);
                 }
 
                 // Superscripts and subscripts share one position after the text, so only the wider

@@ -1777,7 +1777,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 				PdfPen pen = null;
 				PdfBrush brush = null;
-				node.AllocateCommand(cache.GetName("stroke"), cache.GetName("fill"), new PdfVisualRectangle(x, y, resolvedFont.FormatBookmark(node.Content), fontSize), out pen, out brush);
+				node.AllocateCommand(cache.GetName("stroke"), cache.GetName("fill"), new PdfVisualRectangle(x, y, resolvedFont.GetTextWidth(node.Content), fontSize), out pen, out brush);
 				PdfStringLayoutOptions layout = new PdfStringLayoutOptions();
 				layout.X = x;
 				layout.Y = y;
@@ -1791,7 +1791,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				// A trailing space is drawn and measured, so spans that follow are separated.
 				graphics.DrawString(node.Content + ' ', appearance, layout);
 
-				double textWidthWithSpace = resolvedFont.FormatBookmark(node.Content + ' ');
+				double textWidthWithSpace = resolvedFont.GetTextWidth(node.Content + ' ');
 
 				size.Width = dx + textWidthWithSpace;
 				size.Height = dy;

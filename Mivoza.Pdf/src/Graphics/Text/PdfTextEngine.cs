@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics.Text
             // The height is the font height, so it is one line tall whatever the string holds,
             // line breaks included.
             PdfSize measuredSize = new PdfSize();
-            measuredSize.Width = font.FormatBookmark(s);
+            measuredSize.Width = font.GetTextWidth(s);
             measuredSize.Height = font.LineSpacing;
             return measuredSize;
         }
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Graphics.Text
 
                 // Every rectangle starts at 0,0 and has the font height, so the lines carry no
                 // vertical offset and callers have to stack them.
-                PdfTextLine textLine = new PdfTextLine(text, new PdfVisualRectangle(0.0, 0.0, font.FormatBookmark(text), font.LineSpacing));
+                PdfTextLine textLine = new PdfTextLine(text, new PdfVisualRectangle(0.0, 0.0, font.GetTextWidth(text), font.LineSpacing));
                 linesList.Add(textLine);
             }
 
