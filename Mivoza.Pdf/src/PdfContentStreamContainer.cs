@@ -291,7 +291,7 @@ namespace Mivoza.Pdf
             {
                 // Shadings are matched by reference, so the same shading object keeps a single /SH
                 // name.
-                if (i.Value == variableToken.SaveToolbar)
+                if (i.Value == variableToken.ShadingDictionary)
                 {
                     retVal = i.Key.Value;
                     break;
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf
                     rootSession++;
                     retVal = string.Format("/SH{0}", rootSession);
                 }
-                shading[retVal] = variableToken.SaveToolbar;
+                shading[retVal] = variableToken.ShadingDictionary;
             }
             return retVal;
         }

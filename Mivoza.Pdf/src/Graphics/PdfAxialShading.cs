@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Graphics
 		public PdfAxialShading() : base()
 		{
 			// Shading type 2 marks this dictionary as axial.
-			this.SaveToolbar[PdfNames.ShadingType] = new PdfCosNumber(2d);
+			this.ShadingDictionary[PdfNames.ShadingType] = new PdfCosNumber(2d);
 			// The default function is linear over [0,1] with exponent 1, so it interpolates evenly
 			// from C0 to C1.
 			PdfExponentialFunction function = new PdfExponentialFunction();
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics
 			this.EndColor = new PdfRgbColor(1, 1, 1);
 			// Coords holds four zeros, x0 y0 x1 y1, so StartPoint and EndPoint can write into the
 			// array without creating it.
-			this.SaveToolbar[PdfNames.Coords] = new PdfCosArray(new double[4]);
+			this.ShadingDictionary[PdfNames.Coords] = new PdfCosArray(new double[4]);
 		}
 
 		internal PdfAxialShading(PdfCosDictionary dictionary) : base(dictionary) 
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics
 				this.function = value;
 				// The function's own object is stored in the dictionary, so later changes to the
 				// function show up in the saved shading.
-				this.SaveToolbar[PdfNames.Function] = this.function.SaveToolbar;
+				this.ShadingDictionary[PdfNames.Function] = this.function.SaveToolbar;
 			}
 		}
 
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				PdfPoint ans = null;
 
-				PdfCosArray array = this.SaveToolbar[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Coords] as PdfCosArray;
 
 				if (array != null)
 				{
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Graphics
 
 				// There is no check that Coords exists; the setter relies on the constructor
 				// having created the array.
-				PdfCosArray array = this.SaveToolbar[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Coords] as PdfCosArray;
 
 				array[0] = new PdfCosNumber(value.X);
 				array[1] = new PdfCosNumber(value.Y);
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				PdfPoint ans = null;
 
-				PdfCosArray array = this.SaveToolbar[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Coords] as PdfCosArray;
 
 				if (array != null)
 				{
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentNullException("EndPoint cannot be null.");
 				}
 
-				PdfCosArray array = this.SaveToolbar[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Coords] as PdfCosArray;
 
 				array[2] = new PdfCosNumber(value.X);
 				array[3] = new PdfCosNumber(value.Y);
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				double[] ans = null;
 
-				PdfCosArray array = this.SaveToolbar[PdfNames.Domain] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Domain] as PdfCosArray;
 
 				if (array != null)
 				{
@@ -206,12 +206,12 @@ namespace Mivoza.Pdf.Graphics
 						value[1] = 1;
 					}
 
-					this.SaveToolbar[PdfNames.Domain] = new PdfCosArray(value);
+					this.ShadingDictionary[PdfNames.Domain] = new PdfCosArray(value);
 				}
 				else
 				{
 					// Assigning null removes the Domain entry from the dictionary.
-					this.SaveToolbar[PdfNames.Domain] = null;
+					this.ShadingDictionary[PdfNames.Domain] = null;
 				}
 			}
 		}
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Graphics
 				bool ans = false;
 
 				// This reads /Extend by name, while the other accessors use PdfNames.Extend.
-				PdfCosArray array = this.SaveToolbar.GetKeyValueAsArray("/Extend", null);
+				PdfCosArray array = this.ShadingDictionary.GetKeyValueAsArray("/Extend", null);
 
 				if (array != null)
 				{
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			set
 			{
-				PdfCosArray array = this.SaveToolbar[PdfNames.Extend] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Extend] as PdfCosArray;
 
 				if (array == null)
 				{
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Graphics
 					array.Add(new PdfCosBoolean(false));
 					array.Add(new PdfCosBoolean(false));
 
-					this.SaveToolbar[PdfNames.Extend] = array;
+					this.ShadingDictionary[PdfNames.Extend] = array;
 				}
 
 				// A one-entry array is padded to two entries so that index 1 exists.
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				bool ans = false;
 
-				PdfCosArray array = this.SaveToolbar[PdfNames.Extend] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Extend] as PdfCosArray;
 
 				if (array != null)
 				{
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			set
 			{
-				PdfCosArray array = this.SaveToolbar[PdfNames.Extend] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Extend] as PdfCosArray;
 
 				if (array == null)
 				{
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Graphics
 					array.Add(new PdfCosBoolean(false));
 					array.Add(new PdfCosBoolean(false));
 
-					this.SaveToolbar[PdfNames.Extend] = array;
+					this.ShadingDictionary[PdfNames.Extend] = array;
 				}
 
 				if (array.Length == 1)

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Shading type 1 is function-based. No Function is set by default, so it must be
 			// assigned before the shading is usable.
-			this.SaveToolbar[PdfNames.ShadingType] = new PdfCosNumber(1d);
+			this.ShadingDictionary[PdfNames.ShadingType] = new PdfCosNumber(1d);
 		}
 
 		internal PdfFunctionShading(PdfCosDictionary dictionary) : base(dictionary) 
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentNullException("Function", "Function cannot be null.");
 				}
 				this.function = value;
-				this.SaveToolbar[PdfNames.Function] = this.function.SaveToolbar;
+				this.ShadingDictionary[PdfNames.Function] = this.function.SaveToolbar;
 			}
 		}
 
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				double[] ans = null;
 
-				PdfCosArray array = this.SaveToolbar[PdfNames.Domain] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Domain] as PdfCosArray;
 
 				if (array != null)
 				{
@@ -122,12 +122,12 @@ namespace Mivoza.Pdf.Graphics
 						value[3] = 1;
 					}
 
-					this.SaveToolbar[PdfNames.Domain] = new PdfCosArray(value);
+					this.ShadingDictionary[PdfNames.Domain] = new PdfCosArray(value);
 				}
 				else
 				{
 					// Assigning null removes the Domain entry from the dictionary.
-					this.SaveToolbar[PdfNames.Domain] = null;
+					this.ShadingDictionary[PdfNames.Domain] = null;
 				}
 			}
 		}
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				double[] ans = null;
 
-				PdfCosArray array = this.SaveToolbar[PdfNames.Matrix] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Matrix] as PdfCosArray;
 
 				if (array != null)
 				{
@@ -161,11 +161,11 @@ namespace Mivoza.Pdf.Graphics
 						throw new ArgumentOutOfRangeException("Matrix", "Matrix array must have 6 elements.");
 					}
 
-					this.SaveToolbar[PdfNames.Matrix] = new PdfCosArray(value);
+					this.ShadingDictionary[PdfNames.Matrix] = new PdfCosArray(value);
 				}
 				else
 				{
-					this.SaveToolbar[PdfNames.Matrix] = null; 
+					this.ShadingDictionary[PdfNames.Matrix] = null; 
 				}
 			}
 		}

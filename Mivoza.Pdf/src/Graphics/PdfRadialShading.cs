@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Graphics
 		public PdfRadialShading() : base()
 		{
 			// Shading type 3 marks this dictionary as radial.
-			this.SaveToolbar[PdfNames.ShadingType] = new PdfCosNumber(3d);
+			this.ShadingDictionary[PdfNames.ShadingType] = new PdfCosNumber(3d);
 			PdfExponentialFunction function = new PdfExponentialFunction();
 			function.Domain = new double[] { 0, 1 };
 			function.Exponent = 1;
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Graphics
 			this.EndColor = new PdfRgbColor(1, 1, 1);
 			// Coords holds six entries, x0 y0 r0 x1 y1 r1, and all start at zero, so both circles
 			// begin as points at the origin.
-			this.SaveToolbar[PdfNames.Coords] = new PdfCosArray(new double[6]);
+			this.ShadingDictionary[PdfNames.Coords] = new PdfCosArray(new double[6]);
 		}
 
 		internal PdfRadialShading(PdfCosDictionary dictionary) : base(dictionary) 
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Graphics
 				this.function = value;
 				// The function's own object is stored in the dictionary, so later changes to the
 				// function show up in the saved shading.
-				this.SaveToolbar[PdfNames.Function] = this.function.SaveToolbar;
+				this.ShadingDictionary[PdfNames.Function] = this.function.SaveToolbar;
 			}
 		}
 
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				PdfPoint ans = null;
 
-				PdfCosArray array = this.SaveToolbar[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Coords] as PdfCosArray;
 
 				if (array != null)
 				{
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentNullException("StartCircleCenter cannot be null.");
 				}
 
-				PdfCosArray array = this.SaveToolbar[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Coords] as PdfCosArray;
 
 				array[0] = new PdfCosNumber(value.X);
 				array[1] = new PdfCosNumber(value.Y);
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				double ans = 0;
 
-				PdfCosArray array = this.SaveToolbar[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Coords] as PdfCosArray;
 
 				if (array != null)
 				{
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics
 
 				// There is no check that Coords exists; the setter relies on the constructor
 				// having created the array.
-				PdfCosArray array = this.SaveToolbar[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Coords] as PdfCosArray;
 
 				array[2] = new PdfCosNumber(value);
 			}
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				PdfPoint ans = null;
 
-				PdfCosArray array = this.SaveToolbar[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Coords] as PdfCosArray;
 
 				if (array != null)
 				{
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentNullException("EndCircleCenter cannot be null.");
 				}
 
-				PdfCosArray array = this.SaveToolbar[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Coords] as PdfCosArray;
 
 				array[3] = new PdfCosNumber(value.X);
 				array[4] = new PdfCosNumber(value.Y);
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				double ans = 0;
 
-				PdfCosArray array = this.SaveToolbar[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Coords] as PdfCosArray;
 
 				if (array != null)
 				{
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Graphics
 					value = 0;
 				}
 
-				PdfCosArray array = this.SaveToolbar[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Coords] as PdfCosArray;
 
 				array[5] = new PdfCosNumber(value);
 			}
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				double[] ans = null;
 
-				PdfCosArray array = this.SaveToolbar[PdfNames.Domain] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Domain] as PdfCosArray;
 
 				if (array != null)
 				{
@@ -273,11 +273,11 @@ namespace Mivoza.Pdf.Graphics
 						value[1] = 1;
 					}
 
-					this.SaveToolbar[PdfNames.Domain] = new PdfCosArray(value);
+					this.ShadingDictionary[PdfNames.Domain] = new PdfCosArray(value);
 				}
 				else
 				{
-					this.SaveToolbar[PdfNames.Domain] = null;
+					this.ShadingDictionary[PdfNames.Domain] = null;
 				}
 			}
 		}
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				bool ans = false;
 
-				PdfCosArray array = this.SaveToolbar[PdfNames.Extend] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Extend] as PdfCosArray;
 
 				if (array != null)
 				{
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			set
 			{
-				PdfCosArray array = this.SaveToolbar[PdfNames.Extend] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Extend] as PdfCosArray;
 
 				if (array == null)
 				{
@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.Graphics
 					array.Add(new PdfCosBoolean(false));
 					array.Add(new PdfCosBoolean(false));
 
-					this.SaveToolbar[PdfNames.Extend] = array;
+					this.ShadingDictionary[PdfNames.Extend] = array;
 				}
 
 				// A one-entry array is padded to two entries so that the end flag at index 1 can
@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				bool ans = false;
 
-				PdfCosArray array = this.SaveToolbar[PdfNames.Extend] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Extend] as PdfCosArray;
 
 				if (array != null)
 				{
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			set
 			{
-				PdfCosArray array = this.SaveToolbar[PdfNames.Extend] as PdfCosArray;
+				PdfCosArray array = this.ShadingDictionary[PdfNames.Extend] as PdfCosArray;
 
 				if (array == null)
 				{
@@ -430,7 +430,7 @@ namespace Mivoza.Pdf.Graphics
 					array.Add(new PdfCosBoolean(false));
 					array.Add(new PdfCosBoolean(false));
 
-					this.SaveToolbar[PdfNames.Extend] = array;
+					this.ShadingDictionary[PdfNames.Extend] = array;
 				}
 
 				if (array.Length == 1)

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal PdfCosDictionary SaveToolbar
+        internal PdfCosDictionary ShadingDictionary
         {
             get 
             {

@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics
 				
 				if (this.shading != null)
 				{
-					this.patternDictionary[PdfNames.Shading] = this.shading.SaveToolbar;
+					this.patternDictionary[PdfNames.Shading] = this.shading.ShadingDictionary;
 				}
 				else
 				{
