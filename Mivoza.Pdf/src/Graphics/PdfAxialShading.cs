@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics
 				this.function = value;
 				// The function's own object is stored in the dictionary, so later changes to the
 				// function show up in the saved shading.
-				this.ShadingDictionary[PdfNames.Function] = this.function.SaveToolbar;
+				this.ShadingDictionary[PdfNames.Function] = this.function.FunctionDictionary;
 			}
 		}
 

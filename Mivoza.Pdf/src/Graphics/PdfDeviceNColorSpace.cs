@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics
             m_tintTransform.Domain = new double[] { 0, 1 };
             m_tintTransform.Range = new double[] { 0, 1, 0, 1, 0, 1, 0, 1 };
             (m_tintTransform as PdfPostScriptFunction).PostScript = new byte[] { 0x7B, 0x64, 0x75, 0x70, 0x20, 0x64, 0x75, 0x70, 0x20, 0x64, 0x75, 0x70, 0x7D };
-            this.Array.Add(m_tintTransform.SaveToolbar);
+            this.Array.Add(m_tintTransform.FunctionDictionary);
 
             this.type = PdfColorSpaceType.DeviceN;
             this.strokeOperator = "SCN";
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics
                 m_tintTransform = value;
                 // Item 3 of the COS array is kept in step with the field so the written document
                 // matches.
-                Array[3] = m_tintTransform.SaveToolbar;
+                Array[3] = m_tintTransform.FunctionDictionary;
             }
         }
 

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentNullException("Function", "Function cannot be null.");
 				}
 				this.function = value;
-				this.ShadingDictionary[PdfNames.Function] = this.function.SaveToolbar;
+				this.ShadingDictionary[PdfNames.Function] = this.function.FunctionDictionary;
 			}
 		}
 

@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics
             tintTransform.Range = new double[] { 0, 1, 0, 1, 0, 1, 0, 1 };
             ((tintTransform as PdfFunctions.PdfPostScriptFunction)).PostScript = System.Text.Encoding.ASCII.GetBytes("{dup dup dup}");
 
-            Content.Add(tintTransform.SaveToolbar);
+            Content.Add(tintTransform.FunctionDictionary);
 
             type = PdfColorSpaceType.Separation;
             strokeOperator = "SCN";
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics
 
                 tintTransform = value;
                 // The array slot is updated along with the field so the stored content matches.
-                Content[3] = tintTransform.SaveToolbar;
+                Content[3] = tintTransform.FunctionDictionary;
             }
         }
 

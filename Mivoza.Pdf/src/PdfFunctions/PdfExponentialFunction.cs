@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
 		public PdfExponentialFunction()
 		{
-			SaveToolbar[PdfNames.FunctionType] = new PdfCosNumber(2);
+			FunctionDictionary[PdfNames.FunctionType] = new PdfCosNumber(2);
 		}
 
 		/// <summary>
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			this.Exponent = 1;
 			this.C0 = new double[] { 0, 0, 0, 0 };
 
-			SaveToolbar[PdfNames.FunctionType] = new PdfCosNumber(2);
+			FunctionDictionary[PdfNames.FunctionType] = new PdfCosNumber(2);
 		}
 
 		/// <summary>
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			this.C1 = c1;
 			this.Exponent = exponent;
 
-			SaveToolbar[PdfNames.FunctionType] = new PdfCosNumber(2);
+			FunctionDictionary[PdfNames.FunctionType] = new PdfCosNumber(2);
 		}
 
 		public double[] C0
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			{
 				double[] c0 = null;
 
-				PdfCosArray c0Array = SaveToolbar[PdfNames.C0] as PdfCosArray;
+				PdfCosArray c0Array = FunctionDictionary[PdfNames.C0] as PdfCosArray;
 
 				if (c0Array != null)
 				{
@@ -64,11 +64,11 @@ namespace Mivoza.Pdf.PdfFunctions
 			{
 				if (value != null)
 				{
-					SaveToolbar[PdfNames.C0] = new PdfCosArray(value);
+					FunctionDictionary[PdfNames.C0] = new PdfCosArray(value);
 				}
 				else
 				{
-					SaveToolbar[PdfNames.C0] = null;
+					FunctionDictionary[PdfNames.C0] = null;
 				}
 			}
 		}
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			{
 				double[] c1 = null;
 
-				PdfCosArray c1Array = SaveToolbar[PdfNames.C1] as PdfCosArray;
+				PdfCosArray c1Array = FunctionDictionary[PdfNames.C1] as PdfCosArray;
 
 				if (c1Array != null)
 				{
@@ -93,11 +93,11 @@ namespace Mivoza.Pdf.PdfFunctions
 			{
 				if (value != null)
 				{
-					SaveToolbar[PdfNames.C1] = new PdfCosArray(value);
+					FunctionDictionary[PdfNames.C1] = new PdfCosArray(value);
 				}
 				else
 				{
-					SaveToolbar[PdfNames.C1] = null;
+					FunctionDictionary[PdfNames.C1] = null;
 				}
 			}
 		}
@@ -107,12 +107,12 @@ namespace Mivoza.Pdf.PdfFunctions
 			get
 			{
 				// Defaults to 0 when /N is absent; x raised to 0 is 1, so each output becomes C1.
-				return SaveToolbar.GetKeyValueAsNumber("/N", 0);
+				return FunctionDictionary.GetKeyValueAsNumber("/N", 0);
 			}
 
 			set
 			{
-				SaveToolbar[PdfNames.N] = new PdfCosNumber(value);
+				FunctionDictionary[PdfNames.N] = new PdfCosNumber(value);
 			}
 		}
 

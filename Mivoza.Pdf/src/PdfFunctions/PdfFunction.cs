@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.PdfFunctions
             _cosDictionary = new PdfCosDictionaryContainer();
         }
 
-        internal PdfCosDictionary SaveToolbar
+        internal PdfCosDictionary FunctionDictionary
         {
             get
             {
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 double[] domain = null;
 
-                PdfCosArray domainArray = SaveToolbar[PdfNames.Domain] as PdfCosArray;
+                PdfCosArray domainArray = FunctionDictionary[PdfNames.Domain] as PdfCosArray;
 
                 if (domainArray != null)
                 {
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     throw new System.ArgumentNullException("Domain");
                 }
 
-                SaveToolbar[PdfNames.Domain] = new PdfCosArray(value);
+                FunctionDictionary[PdfNames.Domain] = new PdfCosArray(value);
             }
         }
 
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 double[] range = null;
 
-                PdfCosArray rangeArray = SaveToolbar[PdfNames.Range] as PdfCosArray;
+                PdfCosArray rangeArray = FunctionDictionary[PdfNames.Range] as PdfCosArray;
 
                 if (rangeArray != null)
                 {
@@ -119,11 +119,11 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 if (value != null)
                 {
-                    SaveToolbar[PdfNames.Range] = new PdfCosArray(value);
+                    FunctionDictionary[PdfNames.Range] = new PdfCosArray(value);
                 }
                 else
                 {
-                    SaveToolbar[PdfNames.Range] = null;
+                    FunctionDictionary[PdfNames.Range] = null;
                 }
             }
         }

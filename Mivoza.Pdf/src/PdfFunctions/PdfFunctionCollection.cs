@@ -45,9 +45,9 @@ namespace Mivoza.Pdf.PdfFunctions
 
 			// The dictionary is added only when it is not already present, so wrapping an existing
 			// entry does not duplicate it.
-			if (array.IndexOf(newItem.SaveToolbar) == -1)
+			if (array.IndexOf(newItem.FunctionDictionary) == -1)
 			{
-				array.Insert(index, newItem.SaveToolbar);
+				array.Insert(index, newItem.FunctionDictionary);
 			}
 		}
 
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			base.SetItem(index, newItem);
 			// The array slot is replaced directly, so both lists must already share the same
 			// indexing.
-			array[index] = newItem.SaveToolbar;
+			array[index] = newItem.FunctionDictionary;
 		}
 
 		protected override void RemoveItem(int index)
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			base.RemoveItem(index);
 			// The dictionary is removed by value rather than by index, so its first match in the
 			// array is the one removed.
-			array.Remove(removedItem.SaveToolbar);
+			array.Remove(removedItem.FunctionDictionary);
 		}
 		
 		protected override void ClearItems()

@@ -22,20 +22,20 @@ namespace Mivoza.Pdf.PdfFunctions {
          }
          public PdfPostScriptFunction()
             : base(new PdfCosStream()) {
-            SaveToolbar[PdfNames.FunctionType] = new PdfCosNumber(4d);
+            FunctionDictionary[PdfNames.FunctionType] = new PdfCosNumber(4d);
          }
          public PdfPostScriptFunction(byte[] postScript)
             : this() {
             PostScript = postScript;
-            SaveToolbar[PdfNames.FunctionType] = new PdfCosNumber(4d);
+            FunctionDictionary[PdfNames.FunctionType] = new PdfCosNumber(4d);
          }
          public byte[] PostScript {
-            get { return ((PdfCosStream)SaveToolbar).Stream; }
+            get { return ((PdfCosStream)FunctionDictionary).Stream; }
             set {
                if (value == null) {
                   throw new ArgumentNullException("Stream", "Stream cannot be null.");
                }
-               ((PdfCosStream)SaveToolbar).Stream = value;
+               ((PdfCosStream)FunctionDictionary).Stream = value;
             }
          }
          internal void ParseProgram() {
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.PdfFunctions {
             }
             program = new List<Operation>();
             byte[] buffer = new byte[64];
-            ProcessLoader lexer = new ProcessLoader(((PdfCosStream)SaveToolbar).DecodedStream);
+            ProcessLoader lexer = new ProcessLoader(((PdfCosStream)FunctionDictionary).DecodedStream);
             bool success = ParseBlock(program, lexer, buffer);
             if (program.Count == 1) {
                if (program[0].Type == OperationType.Block) {
