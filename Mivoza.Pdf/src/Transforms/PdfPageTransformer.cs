@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Transforms
             PdfBlockStream newContent = new PdfBlockStream();
             for (int i = 0; i < output.Count; i++)
             {
-                output[i].SelectPane(newContent);
+                output[i].Write(newContent);
                 newContent.WriteByte(10);
             }
             PdfCosStream newStream = new PdfCosStream();

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #endregion
 
-        internal override void SelectPane(Stream stream)
+        internal override void Write(Stream stream)
         {
             PathQueue.DisconnectSelection(stream, "BI\n");
             if (_imageDictionary != null)
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 _imageDictionary.AllocateGroup(serializer, 0);
             }
             PathQueue.DisconnectSelection(stream, "\n");
-            base.SelectPane(stream);
+            base.Write(stream);
             stream.WriteByte(10);
             if (_imageData != null)
             {

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// The tag is written before the operator because PDF operands precede their operator. With
         /// no tag, only the bare operator is written.
         /// </summary>
-        internal override void SelectPane(Stream stream)
+        internal override void Write(Stream stream)
         {
             if (_tag != null)
             {
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 stream.WriteByte(32);
             }
 
-            base.SelectPane(stream);
+            base.Write(stream);
         }
     }
 }

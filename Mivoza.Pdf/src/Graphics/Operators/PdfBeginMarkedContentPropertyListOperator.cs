@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// operator. Values passed to the constructor skip the setter checks and may be null; null
         /// operands are silently omitted.
         /// </summary>
-        internal override void SelectPane(Stream stream)
+        internal override void Write(Stream stream)
         {
             ConnectionDesigner session = new ConnectionDesigner();
             QueueSerializer serializer = new QueueSerializer(0, stream, session, false);
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             if (_properties != null)
                 _properties.Save(serializer, 0);
 
-            base.SelectPane(stream);
+            base.Write(stream);
         }
     }
 }

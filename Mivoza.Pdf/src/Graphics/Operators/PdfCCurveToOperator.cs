@@ -78,12 +78,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #endregion
 
-        internal override void SelectPane(Stream stream)
+        internal override void Write(Stream stream)
         {
             // The order is fixed by the operator: first control point, second control point, then
             // end point. Reordering the array changes the curve's shape.
             PathQueue.ConnectRegistry(stream, new double[] { _x1, _y1, _x2, _y2, _x3, _y3 });
-            base.SelectPane(stream);
+            base.Write(stream);
         }        
     }
 }

@@ -82,12 +82,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #endregion
 
-        internal override void SelectPane(Stream stream)
+        internal override void Write(Stream stream)
         {
             // The six values must stay in row order a b c d e f. For example, a pure translation
             // by (10, 20) is 1 0 0 1 10 20.
             PathQueue.ConnectRegistry(stream, new double[] { _m11, _m12, _m21, _m22, _dx, _dy });
-            base.SelectPane(stream);
+            base.Write(stream);
         }        
     }
 }

@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Subclasses write their operands first and then call this, so the opcode always comes
         /// last.
         /// </summary>
-        internal virtual void SelectPane(Stream stream)
+        internal virtual void Write(Stream stream)
         {
             PathQueue.DisconnectSelection(stream, _opCodes[_type]);
         }

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #endregion
 
-        internal override void SelectPane(Stream stream)
+        internal override void Write(Stream stream)
         {
             if (_tag != null)
             {
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 stream.WriteByte(32);
             }
 
-            base.SelectPane(stream);
+            base.Write(stream);
         }
     }
 }

@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// Unlike the BDC writer, this version writes a space after each operand, so the operands
         /// and the opcode are separated explicitly.
         /// </summary>
-        internal override void SelectPane(Stream stream)
+        internal override void Write(Stream stream)
         {
             if (_tag != null)
             {
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 stream.WriteByte(32);
             }
 
-            base.SelectPane(stream);
+            base.Write(stream);
         }       
     }
 }

@@ -122,14 +122,14 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// With no name, nothing is written, not even the opcode, so no dangling Do reaches the
         /// stream.
         /// </summary>
-        internal override void SelectPane(Stream stream)
+        internal override void Write(Stream stream)
         {
             if (_xObjectID != null)
             {
                 PathQueue.DisconnectSelection(stream, _xObjectID.Value);
                 stream.WriteByte(32);
 
-                base.SelectPane(stream);
+                base.Write(stream);
             }
         }        
     }

@@ -78,14 +78,14 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// With no image name, the whole operator is omitted, not just its operand.
         /// </summary>
-        internal override void SelectPane(Stream stream)
+        internal override void Write(Stream stream)
         {
             if (_imageXObjectID != null)
             {
                 PathQueue.DisconnectSelection(stream, _imageXObjectID.Value);
                 stream.WriteByte(32);
 
-                base.SelectPane(stream);
+                base.Write(stream);
             }
         }        
     }

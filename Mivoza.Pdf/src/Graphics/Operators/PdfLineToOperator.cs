@@ -45,11 +45,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #endregion
 
-        internal override void SelectPane(Stream stream)
+        internal override void Write(Stream stream)
         {
             // x is written before y, as the operator expects. The opcode follows the operands.
             PathQueue.ConnectRegistry(stream, new double[] { _x, _y });
-            base.SelectPane(stream);
+            base.Write(stream);
         }        
     }
 }

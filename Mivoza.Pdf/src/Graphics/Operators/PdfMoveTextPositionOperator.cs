@@ -46,12 +46,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #endregion
 
-        internal override void SelectPane(Stream stream)
+        internal override void Write(Stream stream)
         {
             // The offset is relative, so writing the same values twice moves the text position
             // twice.
             PathQueue.ConnectRegistry(stream, new double[] { _tx, _ty });
-            base.SelectPane(stream);
+            base.Write(stream);
         }        
     }
 }

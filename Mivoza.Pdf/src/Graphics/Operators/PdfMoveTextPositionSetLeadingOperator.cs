@@ -48,10 +48,10 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// <summary>
         /// For example, tx = 0 and ty = -14 moves down 14 units and sets the leading to 14.
         /// </summary>
-        internal override void SelectPane(Stream stream)
+        internal override void Write(Stream stream)
         {
             PathQueue.ConnectRegistry(stream, new double[] { _tx, _ty });
-            base.SelectPane(stream);
+            base.Write(stream);
         }        
     }
 }

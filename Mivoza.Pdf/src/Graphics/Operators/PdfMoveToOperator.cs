@@ -45,12 +45,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #endregion
 
-        internal override void SelectPane(Stream stream)
+        internal override void Write(Stream stream)
         {
             // x is written before y. This must come before any segment operators of the same
             // subpath.
             PathQueue.ConnectRegistry(stream, new double[] { _x, _y });
-            base.SelectPane(stream);
+            base.Write(stream);
         }        
     }
 }

@@ -66,10 +66,10 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// The operand order is x, y, width, height. A negative width or height is passed through
         /// unchanged and extends the rectangle in the opposite direction.
         /// </summary>
-        internal override void SelectPane(Stream stream)
+        internal override void Write(Stream stream)
         {
             PathQueue.ConnectRegistry(stream, new double[] { _x, _y, _width, _height });
-            base.SelectPane(stream);
+            base.Write(stream);
         }        
     }
 }

@@ -38,12 +38,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #endregion
 
-        internal override void SelectPane(Stream stream)
+        internal override void Write(Stream stream)
         {
             // The single value is written unchanged. Zero means no extra spacing, and negative
             // values bring glyphs closer together.
             PathQueue.ConnectRegistry(stream, new double[] { _characterSpacing });
-            base.SelectPane(stream);
+            base.Write(stream);
         }        
     }
 }

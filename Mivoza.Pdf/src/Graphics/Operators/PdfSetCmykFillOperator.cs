@@ -65,11 +65,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #endregion
 
-        internal override void SelectPane(Stream stream)
+        internal override void Write(Stream stream)
         {
             // The operand order must be C, M, Y, K.
             PathQueue.ConnectRegistry(stream, new double[] { _c, _m, _y, _k });
-            base.SelectPane(stream);
+            base.Write(stream);
         }        
     }
 }

@@ -78,12 +78,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// The four operands are written in C, M, Y, K order before the base class writes the
 		/// operator. The setters clamp each value, so the operands are always within 0 to 1.
 		/// </summary>
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// A new array is built on each write. The parameterless constructor leaves all four
 			// components at 0.
 			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_c, m_m, m_y, m_k });
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 	}
 }

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_patternID = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// With no components set, only the pattern name, if any, is written. A pattern-only
 			// colour therefore writes the name without numbers.
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				stream.WriteByte(Convert.ToByte(' '));
 			}
 
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 	}
 }

@@ -47,12 +47,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// The components are written as given, with no clamping and no check against the
 			// colour space's component count.
 			NetStandard.PathQueue.ConnectRegistry(stream, m_colorComponents);
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 	}
 }

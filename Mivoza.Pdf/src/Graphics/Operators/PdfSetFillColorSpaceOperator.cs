@@ -68,14 +68,14 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// When no ID is set, nothing at all is written, not even the operator.
 			if (m_colorSpaceID != null)
 			{
 				NetStandard.PathQueue.DisconnectSelection(stream, m_colorSpaceID.Value);
 				stream.WriteByte(Convert.ToByte(' '));
-				base.SelectPane(stream);
+				base.Write(stream);
 
 				// The resource is registered only when a new colour space was assigned through the
 				// property and an owning context exists. Otherwise the stream refers to a name

@@ -37,11 +37,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_i = value < 0 ? 0 : value > 100 ? 100 : value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// The single tolerance value is written as the operand, followed by the operator.
 			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_i });
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 	}
 }

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// The operator is written only when a name is present, so a graphics state without an
 			// ID produces no output.
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				// to the resources.
 				NetStandard.PathQueue.DisconnectSelection(stream, m_graphicsStateID.Value);
 				stream.WriteByte(Convert.ToByte(' '));
-				base.SelectPane(stream);
+				base.Write(stream);
 			}
 		}
 	}

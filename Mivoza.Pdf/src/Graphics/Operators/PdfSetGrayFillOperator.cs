@@ -36,11 +36,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_g = value < 0 ? 0 : value > 1 ? 1 : value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// Writes the gray level as a single operand before the operator.
 			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_g });
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 	}
 }

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_dashPhase = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// The brackets are always written. A null array produces an empty dash array, which
 			// gives a solid line.
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			// The phase follows the array after a space. Neither value is checked for being
 			// negative.
 			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_dashPhase });
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 	}
 }

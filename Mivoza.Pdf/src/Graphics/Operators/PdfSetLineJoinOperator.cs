@@ -36,12 +36,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_lineJoin = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// The enum's numeric value is written as an integer operand. This relies on the enum's
 			// values matching the join-style codes in the stream.
 			NetStandard.PathQueue.UpdateActivator(stream, new long[] { (long)m_lineJoin });
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 	}
 }

@@ -37,10 +37,10 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_w = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_w });
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 	}
 }

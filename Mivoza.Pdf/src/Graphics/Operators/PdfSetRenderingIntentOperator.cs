@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// When the intent is null, nothing is written. Only the setter rejects null, and the
 			// constructors do not.
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				// rendering intent.
 				NetStandard.PathQueue.DisconnectSelection(stream, m_renderingIntent.Value);
 				stream.WriteByte(Convert.ToByte(' '));
-				base.SelectPane(stream);
+				base.Write(stream);
 			}
 		}
 	}

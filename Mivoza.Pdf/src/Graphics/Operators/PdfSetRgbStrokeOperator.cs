@@ -62,10 +62,10 @@ namespace Mivoza.Pdf.Graphics.Operators
 		/// <summary>
 		/// The operands are written in R, G, B order before the operator.
 		/// </summary>
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_r, m_g, m_b });
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 	}
 }

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// When no shading ID is set, nothing is written. This operator never registers the
 			// shading in the resources.
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			{
 				NetStandard.PathQueue.DisconnectSelection(stream, m_shadingID.Value);
 				stream.WriteByte(Convert.ToByte(' '));
-				base.SelectPane(stream);
+				base.Write(stream);
 			}
 		}
 	}

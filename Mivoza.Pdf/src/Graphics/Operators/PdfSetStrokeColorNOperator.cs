@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_patternID = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// Components may be null, which gives a pattern-only operator. They are written
 			// without a range check.
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				stream.WriteByte(Convert.ToByte(' '));
 			}
 
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 	}
 }

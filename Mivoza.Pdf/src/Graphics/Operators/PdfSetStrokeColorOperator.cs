@@ -45,11 +45,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// The components are written as given, with no clamping and no count check.
 			NetStandard.PathQueue.ConnectRegistry(stream, m_colorComponents);
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 	}
 }

@@ -68,14 +68,14 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// When the ID is null, nothing is written.
 			if (m_colorSpaceID != null)
 			{
 				NetStandard.PathQueue.DisconnectSelection(stream, m_colorSpaceID.Value);
 				stream.WriteByte(Convert.ToByte(' '));
-				base.SelectPane(stream);
+				base.Write(stream);
 
 				// Registration needs both a changed colour space and a context. Otherwise the name
 				// must already resolve in the resources.

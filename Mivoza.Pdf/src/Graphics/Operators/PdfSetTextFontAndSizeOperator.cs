@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			}
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// Without a font ID, neither the operands nor the operator are written.
 			if (m_fontID != null)
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				// The size follows the name, giving the order name, size, operator. The size is
 				// not range-checked.
 				NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_fontSize });
-				base.SelectPane(stream);
+				base.Write(stream);
 
 				// The font is added to the resources only when it was newly assigned through the
 				// property and a context exists.

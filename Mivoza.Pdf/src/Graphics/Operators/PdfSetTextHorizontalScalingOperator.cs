@@ -36,11 +36,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_horizontalScaling = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// Writes the scaling as a single operand before the operator.
 			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_horizontalScaling });
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 	}
 }

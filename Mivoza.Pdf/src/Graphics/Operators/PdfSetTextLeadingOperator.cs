@@ -36,11 +36,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_textLeading = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// Writes the leading as a single operand before the operator.
 			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_textLeading });
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 	}
 }

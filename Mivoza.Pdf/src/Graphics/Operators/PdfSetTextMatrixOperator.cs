@@ -102,13 +102,13 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_dy = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// Operands are written first, in the order m11 m12 m21 m22 dx dy, and the base class
 			// then appends the operator keyword; swapping these two steps would put the keyword
 			// before its operands.
 			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_m11, m_m12, m_m21, m_m22, m_dx, m_dy });
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 	} // End of PdfSetTextMatrixOperator
 } // End of namespace Mivoza.Pdf.Graphics.Operators

@@ -38,11 +38,11 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_textRendering = value < 0 ? 0 : value > 7 ? 7 : value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// The mode is written as an integer operand, so no decimal point is emitted.
 			NetStandard.PathQueue.UpdateActivator(stream, new long[] { m_textRendering });
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 
 	} // End of PdfSetTextRenderingOperator

@@ -37,12 +37,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_textRise = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// One numeric operand is written first, followed by the operator keyword from the base
 			// class.
 			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_textRise});
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 
 	} // End of PdfSetTextRiseOperator

@@ -101,13 +101,13 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_ury = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// The order wx wy llx lly urx ury is the operand order of the operator, so the fields
 			// must not be reordered here. No check is made that llx is at most urx or that lly is
 			// at most ury.
 			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_wx, m_wy, m_llx, m_lly, m_urx, m_ury });
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 	} // End of PdfSetType3GlyphWidthAndBoundingBoxOperator
 } // End of namespace Mivoza.Pdf.Graphics.Operators

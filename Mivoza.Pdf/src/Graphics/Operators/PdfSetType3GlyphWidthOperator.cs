@@ -49,12 +49,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_wy = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// The two operands are written in the order wx then wy, followed by the operator
 			// keyword.
 			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_wx, m_wy });
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 	} // End of PdfSetType3GlyphWidthOperator
 } // End of namespace Mivoza.Pdf.Graphics.Operators

@@ -36,12 +36,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_wordSpace = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// One numeric operand is written before the operator keyword. Its value applies to
 			// text shown after this operator.
 			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_wordSpace });
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 
 	} // End of PdfSetWordSpacingOperator

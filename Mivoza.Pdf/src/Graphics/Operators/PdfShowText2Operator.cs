@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_text = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// When the array is null, nothing is written at all, not even the keyword, so the
 			// operator silently disappears from the stream.
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 					}
 				} // End of for
 				stream.WriteByte((byte)']');
-				base.SelectPane(stream);
+				base.Write(stream);
 			} // End of if
 		} // End of Save
 	} // End of PdfShowText2Operator

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_text = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			if (m_text != null)
 			{
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				// including the keyword.
 				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : NetStandard.ActionManager.ToggleToolbox(m_text.Value);
 				m_text.InsertDockingPane(stream, data);
-				base.SelectPane(stream);
+				base.Write(stream);
 			} // End of if
 		} // End of Save
 	} // End of PdfShowText3Operator

@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_characterSpacing = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			if (m_text != null)
 			{
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_wordSpacing, m_characterSpacing });
 				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : NetStandard.ActionManager.ToggleToolbox(m_text.Value);
 				m_text.InsertDockingPane(stream, data);
-				base.SelectPane(stream);
+				base.Write(stream);
 			} // End of if
 		} // End of Save
 	} // End of PdfShowText4Operator

@@ -37,14 +37,14 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_text = value; }
 		}
 		
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			if (m_text != null)
 			{
 				// A null text produces no output for this operator.
 				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : NetStandard.ActionManager.ToggleToolbox(m_text.Value);
 				m_text.InsertDockingPane(stream, data);
-				base.SelectPane(stream);
+				base.Write(stream);
 			} // End of if
 		} // End of Save
 	} // End of PdfShowTextOperator

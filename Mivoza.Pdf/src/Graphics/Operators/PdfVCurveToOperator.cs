@@ -72,12 +72,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_y3 = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// Only the second control point and the end point are written, because the first
 			// control point is the current point.
 			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_x2, m_y2, m_x3, m_y3 });
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 	} // End of PdfVCurveToOperator
 } // End of namespace Mivoza.Pdf.Graphics.Operators

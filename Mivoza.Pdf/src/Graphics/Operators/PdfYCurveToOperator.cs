@@ -71,12 +71,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_y3 = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			// Only the first control point and the end point are written, because the second
 			// control point equals the end point.
 			NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_x1, m_y1, m_x3, m_y3 });
-			base.SelectPane(stream);
+			base.Write(stream);
 		}
 	} // End of PdfYCurveToOperator
 } // End of namespace Mivoza.Pdf.Graphics.Operators
