@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Graphics
 
     protected string allowedSymbols;
 
-    internal Dictionary<char, DeviceContext> previousPropStore;
+    internal Dictionary<char, DeviceContext> symbolTable;
 
     public Pdf1DBarcode()
     {
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics
       startSymbol = '\0';
       stopSymbol = '\0';
       allowedSymbols = "";
-      previousPropStore = new Dictionary<char, DeviceContext>();
+      symbolTable = new Dictionary<char, DeviceContext>();
       barWidthReduction = 0;
       // This runs last so the subclass override can overwrite the defaults set above and fill the
       // symbol table.
@@ -139,8 +139,8 @@ namespace Mivoza.Pdf.Graphics
 
     internal Dictionary<char, DeviceContext> ResolveAddin
     {
-      get { return previousPropStore; }
-      set { previousPropStore = value; }
+      get { return symbolTable; }
+      set { symbolTable = value; }
     }
 
     /// <summary>
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Graphics
     {
       // The indexer throws for any symbol without an entry, so every allowed, start, stop and
       // check symbol needs one.
-      var deviceContext = previousPropStore[symbol];
+      var deviceContext = symbolTable[symbol];
       var unitX = x;
       x = left + x;
       if (deviceContext != null)
@@ -306,10 +306,10 @@ namespace Mivoza.Pdf.Graphics
     internal virtual double FormatTemplate(char symbol)
     {
       double encodedSymbolWidth = 0;
-      if (previousPropStore.ContainsKey(symbol))
+      if (symbolTable.ContainsKey(symbol))
       {
         // A ratio of 1 returns the plain sum of the module widths.
-        encodedSymbolWidth = previousPropStore[symbol].ConnectRegistry(1);
+        encodedSymbolWidth = symbolTable[symbol].ConnectRegistry(1);
       }
       return encodedSymbolWidth;
     }
@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.Graphics
 
     protected char GetSymbolByValue(int checkValue)
     {
-      foreach (var keyValuePair in previousPropStore)
+      foreach (var keyValuePair in symbolTable)
       {
         if (keyValuePair.Value.DisposeSymbol == checkValue)
         {

@@ -31,24 +31,24 @@ namespace Mivoza.Pdf.Graphics
       allowedSymbols = "0123456789-$:/.+";
 
       // All values are 0 because Codabar builds no check symbol from this table.
-      previousPropStore['0'] = new NetStandard.DeviceContext('0', 0, new byte[] { 1, 1, 1, 1, 1, 2, 2 });
-      previousPropStore['1'] = new NetStandard.DeviceContext('1', 0, new byte[] { 1, 1, 1, 1, 2, 2, 1 });
-      previousPropStore['2'] = new NetStandard.DeviceContext('2', 0, new byte[] { 1, 1, 1, 2, 1, 1, 2 });
-      previousPropStore['3'] = new NetStandard.DeviceContext('3', 0, new byte[] { 2, 2, 1, 1, 1, 1, 1 });
-      previousPropStore['4'] = new NetStandard.DeviceContext('4', 0, new byte[] { 1, 1, 2, 1, 1, 2, 1 });
-      previousPropStore['5'] = new NetStandard.DeviceContext('5', 0, new byte[] { 2, 1, 1, 1, 1, 2, 1 });
-      previousPropStore['6'] = new NetStandard.DeviceContext('6', 0, new byte[] { 1, 2, 1, 1, 1, 1, 2 });
-      previousPropStore['7'] = new NetStandard.DeviceContext('7', 0, new byte[] { 1, 2, 1, 1, 2, 1, 1 });
-      previousPropStore['8'] = new NetStandard.DeviceContext('8', 0, new byte[] { 1, 2, 2, 1, 1, 1, 1 });
-      previousPropStore['9'] = new NetStandard.DeviceContext('9', 0, new byte[] { 2, 1, 1, 2, 1, 1, 1 });
-      previousPropStore['-'] = new NetStandard.DeviceContext('-', 0, new byte[] { 1, 1, 1, 2, 2, 1, 1 });
-      previousPropStore['$'] = new NetStandard.DeviceContext('$', 0, new byte[] { 1, 1, 2, 2, 1, 1, 1 });
-      previousPropStore[':'] = new NetStandard.DeviceContext(':', 0, new byte[] { 2, 1, 1, 1, 2, 1, 2 });
-      previousPropStore['/'] = new NetStandard.DeviceContext('/', 0, new byte[] { 2, 1, 2, 1, 1, 1, 2 });
-      previousPropStore['.'] = new NetStandard.DeviceContext('.', 0, new byte[] { 2, 1, 2, 1, 2, 1, 1 });
-      previousPropStore['+'] = new NetStandard.DeviceContext('+', 0, new byte[] { 1, 1, 2, 1, 2, 1, 2 });
-      previousPropStore['A'] = new NetStandard.DeviceContext('A', 0, new byte[] { 1, 1, 2, 2, 1, 2, 1 });
-      previousPropStore['B'] = new NetStandard.DeviceContext('B', 0, new byte[] { 1, 2, 1, 2, 1, 1, 2 });
+      symbolTable['0'] = new NetStandard.DeviceContext('0', 0, new byte[] { 1, 1, 1, 1, 1, 2, 2 });
+      symbolTable['1'] = new NetStandard.DeviceContext('1', 0, new byte[] { 1, 1, 1, 1, 2, 2, 1 });
+      symbolTable['2'] = new NetStandard.DeviceContext('2', 0, new byte[] { 1, 1, 1, 2, 1, 1, 2 });
+      symbolTable['3'] = new NetStandard.DeviceContext('3', 0, new byte[] { 2, 2, 1, 1, 1, 1, 1 });
+      symbolTable['4'] = new NetStandard.DeviceContext('4', 0, new byte[] { 1, 1, 2, 1, 1, 2, 1 });
+      symbolTable['5'] = new NetStandard.DeviceContext('5', 0, new byte[] { 2, 1, 1, 1, 1, 2, 1 });
+      symbolTable['6'] = new NetStandard.DeviceContext('6', 0, new byte[] { 1, 2, 1, 1, 1, 1, 2 });
+      symbolTable['7'] = new NetStandard.DeviceContext('7', 0, new byte[] { 1, 2, 1, 1, 2, 1, 1 });
+      symbolTable['8'] = new NetStandard.DeviceContext('8', 0, new byte[] { 1, 2, 2, 1, 1, 1, 1 });
+      symbolTable['9'] = new NetStandard.DeviceContext('9', 0, new byte[] { 2, 1, 1, 2, 1, 1, 1 });
+      symbolTable['-'] = new NetStandard.DeviceContext('-', 0, new byte[] { 1, 1, 1, 2, 2, 1, 1 });
+      symbolTable['$'] = new NetStandard.DeviceContext('$', 0, new byte[] { 1, 1, 2, 2, 1, 1, 1 });
+      symbolTable[':'] = new NetStandard.DeviceContext(':', 0, new byte[] { 2, 1, 1, 1, 2, 1, 2 });
+      symbolTable['/'] = new NetStandard.DeviceContext('/', 0, new byte[] { 2, 1, 2, 1, 1, 1, 2 });
+      symbolTable['.'] = new NetStandard.DeviceContext('.', 0, new byte[] { 2, 1, 2, 1, 2, 1, 1 });
+      symbolTable['+'] = new NetStandard.DeviceContext('+', 0, new byte[] { 1, 1, 2, 1, 2, 1, 2 });
+      symbolTable['A'] = new NetStandard.DeviceContext('A', 0, new byte[] { 1, 1, 2, 2, 1, 2, 1 });
+      symbolTable['B'] = new NetStandard.DeviceContext('B', 0, new byte[] { 1, 2, 1, 2, 1, 1, 2 });
     }
   }
 }

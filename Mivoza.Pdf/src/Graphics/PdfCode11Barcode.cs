@@ -24,21 +24,21 @@ namespace Mivoza.Pdf.Graphics
       allowedSymbols = "0123456789-";
       // This is on by default, so C, and K when long enough, are appended unless it is turned off.
       enableCheckSum = true;
-      previousPropStore['0'] = new NetStandard.DeviceContext('0', 0, new byte[] { 1, 1, 1, 1, 2 });
-      previousPropStore['1'] = new NetStandard.DeviceContext('1', 1, new byte[] { 2, 1, 1, 1, 2 });
-      previousPropStore['2'] = new NetStandard.DeviceContext('2', 2, new byte[] { 1, 2, 1, 1, 2 });
-      previousPropStore['3'] = new NetStandard.DeviceContext('3', 3, new byte[] { 2, 2, 1, 1, 1 });
-      previousPropStore['4'] = new NetStandard.DeviceContext('4', 4, new byte[] { 1, 1, 2, 1, 2 });
-      previousPropStore['5'] = new NetStandard.DeviceContext('5', 5, new byte[] { 2, 1, 2, 1, 1 });
-      previousPropStore['6'] = new NetStandard.DeviceContext('6', 6, new byte[] { 1, 2, 2, 1, 1 });
-      previousPropStore['7'] = new NetStandard.DeviceContext('7', 7, new byte[] { 1, 1, 1, 2, 2 });
-      previousPropStore['8'] = new NetStandard.DeviceContext('8', 8, new byte[] { 2, 1, 1, 2, 1 });
-      previousPropStore['9'] = new NetStandard.DeviceContext('9', 9, new byte[] { 2, 1, 1, 1, 1 });
+      symbolTable['0'] = new NetStandard.DeviceContext('0', 0, new byte[] { 1, 1, 1, 1, 2 });
+      symbolTable['1'] = new NetStandard.DeviceContext('1', 1, new byte[] { 2, 1, 1, 1, 2 });
+      symbolTable['2'] = new NetStandard.DeviceContext('2', 2, new byte[] { 1, 2, 1, 1, 2 });
+      symbolTable['3'] = new NetStandard.DeviceContext('3', 3, new byte[] { 2, 2, 1, 1, 1 });
+      symbolTable['4'] = new NetStandard.DeviceContext('4', 4, new byte[] { 1, 1, 2, 1, 2 });
+      symbolTable['5'] = new NetStandard.DeviceContext('5', 5, new byte[] { 2, 1, 2, 1, 1 });
+      symbolTable['6'] = new NetStandard.DeviceContext('6', 6, new byte[] { 1, 2, 2, 1, 1 });
+      symbolTable['7'] = new NetStandard.DeviceContext('7', 7, new byte[] { 1, 1, 1, 2, 2 });
+      symbolTable['8'] = new NetStandard.DeviceContext('8', 8, new byte[] { 2, 1, 1, 2, 1 });
+      symbolTable['9'] = new NetStandard.DeviceContext('9', 9, new byte[] { 2, 1, 1, 1, 1 });
       // Value 10 is reachable as a mod-11 remainder, so a check symbol can be '-'.
-      previousPropStore['-'] = new NetStandard.DeviceContext('-',10, new byte[] { 1, 1, 2, 1, 1 });
+      symbolTable['-'] = new NetStandard.DeviceContext('-',10, new byte[] { 1, 1, 2, 1, 1 });
       // '*' also has value 0, so GetSymbolByValue(0) may return '*' or '0' depending on dictionary
       // order.
-      previousPropStore['*'] = new NetStandard.DeviceContext('*', 0, new byte[] { 1, 1, 2, 2, 1 });
+      symbolTable['*'] = new NetStandard.DeviceContext('*', 0, new byte[] { 1, 1, 2, 2, 1 });
     }
 
     protected internal override char[] GetCheckSumSymbols()
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics
           {
             weight = 10;
           }
-          var deviceContext = previousPropStore[data1[i]];
+          var deviceContext = symbolTable[data1[i]];
           if (deviceContext != null)
           {
             checkValue += deviceContext.DisposeSymbol * weight;
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics
             {
               weight = 9;
             }
-            var deviceContext = previousPropStore[data1[i]];
+            var deviceContext = symbolTable[data1[i]];
             if (deviceContext != null)
             {
               checkValue += deviceContext.DisposeSymbol * weight;

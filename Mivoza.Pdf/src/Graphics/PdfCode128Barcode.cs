@@ -66,12 +66,12 @@ namespace Mivoza.Pdf.Graphics
 				// This recomputes the same sum as GetDataToEncode, seeding it with the start
 				// symbol's value and weighting each symbol by its 1-based position, including set
 				// switch and shift symbols.
-				int weightedSum = previousPropStore[startSymbol].DisposeSymbol;
+				int weightedSum = symbolTable[startSymbol].DisposeSymbol;
 				for (int i = 0; i < dataToEncode.Length; i++)
 				{
-					if (previousPropStore.ContainsKey(dataToEncode[i]))
+					if (symbolTable.ContainsKey(dataToEncode[i]))
 					{
-						weightedSum += previousPropStore[dataToEncode[i]].DisposeSymbol * (i+1);
+						weightedSum += symbolTable[dataToEncode[i]].DisposeSymbol * (i+1);
 					}
 				}
 
@@ -118,19 +118,19 @@ namespace Mivoza.Pdf.Graphics
 
 			// The table is rebuilt on every call, so entries from an earlier call can never
 			// collide with this data's virtual symbols.
-			previousPropStore.Clear();
+			symbolTable.Clear();
 
 			// Empty data still gets set A start and stop symbols, so the barcode is drawn with no
 			// data symbols.
 			if (string.IsNullOrEmpty(originalData))
 			{
 				startSymbol = aBarcode.captionHandle;
-				previousPropStore[aBarcode.captionHandle] = aBarcode.ResolveAddin[aBarcode.captionHandle];
+				symbolTable[aBarcode.captionHandle] = aBarcode.ResolveAddin[aBarcode.captionHandle];
 
 				stopSymbol = aBarcode.urlHandle;
-				previousPropStore[aBarcode.urlHandle] = aBarcode.ResolveAddin[aBarcode.urlHandle];
+				symbolTable[aBarcode.urlHandle] = aBarcode.ResolveAddin[aBarcode.urlHandle];
 
-				previousPropStore['\0'] = aBarcode.ResolveAddin['\0'];
+				symbolTable['\0'] = aBarcode.ResolveAddin['\0'];
 
 				return "";
 			}
@@ -143,12 +143,12 @@ namespace Mivoza.Pdf.Graphics
 					weightedSum = 103;
 
 					startSymbol = aBarcode.captionHandle;
-					previousPropStore[aBarcode.captionHandle] = aBarcode.ResolveAddin[aBarcode.captionHandle];
+					symbolTable[aBarcode.captionHandle] = aBarcode.ResolveAddin[aBarcode.captionHandle];
 
 					stopSymbol = aBarcode.urlHandle;
-					previousPropStore[aBarcode.urlHandle] = aBarcode.ResolveAddin[aBarcode.urlHandle];
+					symbolTable[aBarcode.urlHandle] = aBarcode.ResolveAddin[aBarcode.urlHandle];
 
-					previousPropStore[originalData[0]] = aBarcode.ResolveAddin[originalData[0]];
+					symbolTable[originalData[0]] = aBarcode.ResolveAddin[originalData[0]];
 					symbol = aBarcode.ResolveAddin[originalData[0]];
 					weightedSum = (weightedSum + symbol.DisposeSymbol) % 103;
 
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics
 					// slot again from the plain sum.
 					char mIndex = GetVirtualSymbol((char)(weightedSum));
 					checkSumOffset = (int)mIndex - weightedSum;
-					previousPropStore[mIndex] = aBarcode.ResolveAddin[symbol1];
+					symbolTable[mIndex] = aBarcode.ResolveAddin[symbol1];
 
 					return originalData;
 				}
@@ -168,12 +168,12 @@ namespace Mivoza.Pdf.Graphics
 					weightedSum = 104;
 
 					startSymbol = bBarcode.captionHandle;
-					previousPropStore[bBarcode.captionHandle] = bBarcode.ResolveAddin[bBarcode.captionHandle];
+					symbolTable[bBarcode.captionHandle] = bBarcode.ResolveAddin[bBarcode.captionHandle];
 
 					stopSymbol = bBarcode.urlHandle;
-					previousPropStore[bBarcode.urlHandle] = bBarcode.ResolveAddin[bBarcode.urlHandle];
+					symbolTable[bBarcode.urlHandle] = bBarcode.ResolveAddin[bBarcode.urlHandle];
 
-					previousPropStore[originalData[0]] = bBarcode.ResolveAddin[originalData[0]];
+					symbolTable[originalData[0]] = bBarcode.ResolveAddin[originalData[0]];
 					symbol = bBarcode.ResolveAddin[originalData[0]];
 					weightedSum = (weightedSum + symbol.DisposeSymbol) % 103;
 
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Graphics
 
 					char mIndex = GetVirtualSymbol((char)(weightedSum));
 					checkSumOffset = (int)mIndex - weightedSum;
-					previousPropStore[mIndex] = bBarcode.ResolveAddin[symbol1];
+					symbolTable[mIndex] = bBarcode.ResolveAddin[symbol1];
 
 					return originalData;
 				}
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Graphics
 				weightedSum = 105;
 
 				startSymbol = cBarcode.captionHandle;
-				previousPropStore[cBarcode.captionHandle] = cBarcode.ResolveAddin[cBarcode.captionHandle];
+				symbolTable[cBarcode.captionHandle] = cBarcode.ResolveAddin[cBarcode.captionHandle];
 
 				// Two ASCII digits become one set C value, so "47" gives (52-48)*10 + (55-48) =
 				// 47.
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Graphics
 				// occurrence gets its own key in the shared table. That keeps its pattern and
 				// value apart from the others.
 				char pIndex = GetVirtualSymbol(digitPair);
-				previousPropStore[pIndex] = cBarcode.ResolveAddin[digitPair];
+				symbolTable[pIndex] = cBarcode.ResolveAddin[digitPair];
 				dataToEncode.Append(pIndex);
 
 				position += 2;
@@ -225,14 +225,14 @@ namespace Mivoza.Pdf.Graphics
 				weightedSum = 104;
 
 				startSymbol = bBarcode.captionHandle;
-				previousPropStore[bBarcode.captionHandle] = bBarcode.ResolveAddin[bBarcode.captionHandle];
+				symbolTable[bBarcode.captionHandle] = bBarcode.ResolveAddin[bBarcode.captionHandle];
 
 				char pIndex = GetVirtualSymbol(originalData[0]);
-				previousPropStore[pIndex] = bBarcode.ResolveAddin[originalData[0]];
+				symbolTable[pIndex] = bBarcode.ResolveAddin[originalData[0]];
 				dataToEncode.Append(pIndex);
 
 				pIndex = GetVirtualSymbol(originalData[1]);
-				previousPropStore[pIndex] = bBarcode.ResolveAddin[originalData[1]];
+				symbolTable[pIndex] = bBarcode.ResolveAddin[originalData[1]];
 				dataToEncode.Append(pIndex);
 
 				position += 2;
@@ -249,14 +249,14 @@ namespace Mivoza.Pdf.Graphics
 				weightedSum = 103;
 
 				startSymbol = aBarcode.captionHandle;
-				previousPropStore[aBarcode.captionHandle] = aBarcode.ResolveAddin[aBarcode.captionHandle];
+				symbolTable[aBarcode.captionHandle] = aBarcode.ResolveAddin[aBarcode.captionHandle];
 
 				char pIndex = GetVirtualSymbol(originalData[0]);
-				previousPropStore[pIndex] = aBarcode.ResolveAddin[originalData[0]];
+				symbolTable[pIndex] = aBarcode.ResolveAddin[originalData[0]];
 				dataToEncode.Append(pIndex);
 
 				pIndex = GetVirtualSymbol(originalData[1]);
-				previousPropStore[pIndex] = aBarcode.ResolveAddin[originalData[1]];
+				symbolTable[pIndex] = aBarcode.ResolveAddin[originalData[1]];
 				dataToEncode.Append(pIndex);
 
 				position += 2;
@@ -273,10 +273,10 @@ namespace Mivoza.Pdf.Graphics
 				weightedSum = 104;
 
 				startSymbol = bBarcode.captionHandle;
-				previousPropStore[bBarcode.captionHandle] = bBarcode.ResolveAddin[bBarcode.captionHandle];
+				symbolTable[bBarcode.captionHandle] = bBarcode.ResolveAddin[bBarcode.captionHandle];
 
 				char pIndex = GetVirtualSymbol(originalData[0]);
-				previousPropStore[pIndex] = bBarcode.ResolveAddin[originalData[0]];
+				symbolTable[pIndex] = bBarcode.ResolveAddin[originalData[0]];
 				dataToEncode.Append(pIndex);
 
 				position++;
@@ -290,10 +290,10 @@ namespace Mivoza.Pdf.Graphics
 				weightedSum = 103;
 
 				startSymbol = aBarcode.captionHandle;
-				previousPropStore[aBarcode.captionHandle] = aBarcode.ResolveAddin[aBarcode.captionHandle];
+				symbolTable[aBarcode.captionHandle] = aBarcode.ResolveAddin[aBarcode.captionHandle];
 
 				char pIndex = GetVirtualSymbol(originalData[0]);
-				previousPropStore[pIndex] = aBarcode.ResolveAddin[originalData[0]];
+				symbolTable[pIndex] = aBarcode.ResolveAddin[originalData[0]];
 				dataToEncode.Append(pIndex);
 
 				position++;
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						barcodetype = "C";
 						dataToEncode.Append('ü');
-						previousPropStore['ü'] = aBarcode.ResolveAddin['ü'];
+						symbolTable['ü'] = aBarcode.ResolveAddin['ü'];
 
 						symbol = aBarcode.ResolveAddin['ü'];
 						weightedSum += symbol.DisposeSymbol * index;
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						char pIndex = GetVirtualSymbol(originalData[position]);
 						dataToEncode.Append(pIndex);
-						previousPropStore[pIndex] = aBarcode.ResolveAddin[originalData[position]];
+						symbolTable[pIndex] = aBarcode.ResolveAddin[originalData[position]];
 
 						symbol = aBarcode.ResolveAddin[originalData[position]];
 						weightedSum += symbol.DisposeSymbol * index;
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.Graphics
 						{
 							barcodetype = "B";
 							dataToEncode.Append('û');
-							previousPropStore['û'] = aBarcode.ResolveAddin['û'];
+							symbolTable['û'] = aBarcode.ResolveAddin['û'];
 
 							symbol = aBarcode.ResolveAddin['û'];
 							weightedSum += symbol.DisposeSymbol * index;
@@ -369,11 +369,11 @@ namespace Mivoza.Pdf.Graphics
 						// The shift symbol is followed by a set B character, but barcodetype stays
 						// "A", so the next character is still read from set A.
 						dataToEncode.Append('ô');
-						previousPropStore['ô'] = aBarcode.ResolveAddin['ô'];
+						symbolTable['ô'] = aBarcode.ResolveAddin['ô'];
 
 						char pIndex = GetVirtualSymbol(originalData[position]);
 						dataToEncode.Append(pIndex);
-						previousPropStore[pIndex] = bBarcode.ResolveAddin[originalData[position]];
+						symbolTable[pIndex] = bBarcode.ResolveAddin[originalData[position]];
 
 						symbol = aBarcode.ResolveAddin['ô'];
 						weightedSum += symbol.DisposeSymbol * index;
@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						barcodetype = "C";
 						dataToEncode.Append('ü');
-						previousPropStore['ü'] = bBarcode.ResolveAddin['ü'];
+						symbolTable['ü'] = bBarcode.ResolveAddin['ü'];
 
 						symbol = bBarcode.ResolveAddin['ü'];
 						weightedSum += symbol.DisposeSymbol * index;
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						char pIndex = GetVirtualSymbol(originalData[position]);
 						dataToEncode.Append(pIndex);
-						previousPropStore[pIndex] = bBarcode.ResolveAddin[originalData[position]];
+						symbolTable[pIndex] = bBarcode.ResolveAddin[originalData[position]];
 
 						symbol = bBarcode.ResolveAddin[originalData[position]];
 						weightedSum += symbol.DisposeSymbol * index;
@@ -431,7 +431,7 @@ namespace Mivoza.Pdf.Graphics
 						{
 							barcodetype = "A";
 							dataToEncode.Append('ú');
-							previousPropStore['ú'] = bBarcode.ResolveAddin['ú'];
+							symbolTable['ú'] = bBarcode.ResolveAddin['ú'];
 
 							symbol = bBarcode.ResolveAddin['ú'];
 							weightedSum += symbol.DisposeSymbol * index;
@@ -441,11 +441,11 @@ namespace Mivoza.Pdf.Graphics
 						}
 
 						dataToEncode.Append('ô');
-						previousPropStore['ô'] = bBarcode.ResolveAddin['ô'];
+						symbolTable['ô'] = bBarcode.ResolveAddin['ô'];
 
 						char pIndex = GetVirtualSymbol(originalData[position]);
 						dataToEncode.Append(pIndex);
-						previousPropStore[pIndex] = aBarcode.ResolveAddin[originalData[position]];
+						symbolTable[pIndex] = aBarcode.ResolveAddin[originalData[position]];
 
 						symbol = bBarcode.ResolveAddin['ô'];
 						weightedSum += symbol.DisposeSymbol * index;
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						char digitPair = (char)(((int)originalData[position] - 48) * 10 + (int)originalData[position+1] - 48);
 						char pIndex = GetVirtualSymbol(digitPair);
-						previousPropStore[pIndex] = cBarcode.ResolveAddin[digitPair];
+						symbolTable[pIndex] = cBarcode.ResolveAddin[digitPair];
 						dataToEncode.Append(pIndex);
 
 						position += 2;
@@ -480,7 +480,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						barcodetype = "B";
 						dataToEncode.Append('û');
-						previousPropStore['û'] = cBarcode.ResolveAddin['û'];
+						symbolTable['û'] = cBarcode.ResolveAddin['û'];
 
 						symbol = cBarcode.ResolveAddin['û'];
 						weightedSum += symbol.DisposeSymbol * index;
@@ -493,7 +493,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						barcodetype = "A";
 						dataToEncode.Append('ú');
-						previousPropStore['ú'] = cBarcode.ResolveAddin['ú'];
+						symbolTable['ú'] = cBarcode.ResolveAddin['ú'];
 
 						symbol = cBarcode.ResolveAddin['ú'];
 						weightedSum += symbol.DisposeSymbol * index;
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						barcodetype = "B";
 						dataToEncode.Append('û');
-						previousPropStore['û'] = cBarcode.ResolveAddin['û'];
+						symbolTable['û'] = cBarcode.ResolveAddin['û'];
 
 						symbol = cBarcode.ResolveAddin['û'];
 						weightedSum += symbol.DisposeSymbol * index;
@@ -519,7 +519,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						barcodetype = "A";
 						dataToEncode.Append('ú');
-						previousPropStore['ú'] = cBarcode.ResolveAddin['ú'];
+						symbolTable['ú'] = cBarcode.ResolveAddin['ú'];
 
 						symbol = cBarcode.ResolveAddin['ú'];
 						weightedSum += symbol.DisposeSymbol * index;
@@ -535,10 +535,10 @@ namespace Mivoza.Pdf.Graphics
 			char checkSymbol = aBarcode.GetSymbolByValue(weightedSum);
 			char gIndex = GetVirtualSymbol((char)(weightedSum));
 			checkSumOffset = (int)gIndex - weightedSum;
-			previousPropStore[gIndex] = aBarcode.ResolveAddin[checkSymbol];
+			symbolTable[gIndex] = aBarcode.ResolveAddin[checkSymbol];
 
 			stopSymbol = aBarcode.urlHandle;
-			previousPropStore[aBarcode.urlHandle] = aBarcode.ResolveAddin[aBarcode.urlHandle];
+			symbolTable[aBarcode.urlHandle] = aBarcode.ResolveAddin[aBarcode.urlHandle];
 
 			return dataToEncode.ToString();
 		}
@@ -552,7 +552,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Adding 256 moves the key above every real symbol, and the step repeats until it
 			// finds a free slot. A key is therefore never reused within one call.
-			while (previousPropStore.ContainsKey(realSymbol))
+			while (symbolTable.ContainsKey(realSymbol))
 			{
 				realSymbol += (char)256;
 			}

@@ -46,20 +46,20 @@ namespace Mivoza.Pdf.Graphics
             // Default ratio; the table stores 3 for wide elements, but drawing and width use only
             // whether a value exceeds 1, so changing the ratio needs no change to the table.
             wideToNarrowRatio = 3;
-            previousPropStore['0'] = new DeviceContext('0', 0, new byte[] {1, 1, 1, 1, 3, 1, 3, 1, 1});
-            previousPropStore['1'] = new DeviceContext('1', 1, new byte[] {3, 1, 1, 1, 1, 1, 1, 1, 3});
-            previousPropStore['2'] = new DeviceContext('2', 2, new byte[] {1, 1, 3, 1, 1, 1, 1, 1, 3});
-            previousPropStore['3'] = new DeviceContext('3', 3, new byte[] {3, 1, 3, 1, 1, 1, 1, 1, 1});
-            previousPropStore['4'] = new DeviceContext('4', 4, new byte[] {1, 1, 1, 1, 3, 1, 1, 1, 3});
-            previousPropStore['5'] = new DeviceContext('5', 5, new byte[] {3, 1, 1, 1, 3, 1, 1, 1, 1});
-            previousPropStore['6'] = new DeviceContext('6', 6, new byte[] {1, 1, 3, 1, 3, 1, 1, 1, 1});
-            previousPropStore['7'] = new DeviceContext('7', 7, new byte[] {1, 1, 1, 1, 1, 1, 3, 1, 3});
-            previousPropStore['8'] = new DeviceContext('8', 8, new byte[] {3, 1, 1, 1, 1, 1, 3, 1, 1});
-            previousPropStore['9'] = new DeviceContext('9', 9, new byte[] {1, 1, 3, 1, 1, 1, 3, 1, 1});
+            symbolTable['0'] = new DeviceContext('0', 0, new byte[] {1, 1, 1, 1, 3, 1, 3, 1, 1});
+            symbolTable['1'] = new DeviceContext('1', 1, new byte[] {3, 1, 1, 1, 1, 1, 1, 1, 3});
+            symbolTable['2'] = new DeviceContext('2', 2, new byte[] {1, 1, 3, 1, 1, 1, 1, 1, 3});
+            symbolTable['3'] = new DeviceContext('3', 3, new byte[] {3, 1, 3, 1, 1, 1, 1, 1, 1});
+            symbolTable['4'] = new DeviceContext('4', 4, new byte[] {1, 1, 1, 1, 3, 1, 1, 1, 3});
+            symbolTable['5'] = new DeviceContext('5', 5, new byte[] {3, 1, 1, 1, 3, 1, 1, 1, 1});
+            symbolTable['6'] = new DeviceContext('6', 6, new byte[] {1, 1, 3, 1, 3, 1, 1, 1, 1});
+            symbolTable['7'] = new DeviceContext('7', 7, new byte[] {1, 1, 1, 1, 1, 1, 3, 1, 3});
+            symbolTable['8'] = new DeviceContext('8', 8, new byte[] {3, 1, 1, 1, 1, 1, 3, 1, 1});
+            symbolTable['9'] = new DeviceContext('9', 9, new byte[] {1, 1, 3, 1, 1, 1, 3, 1, 1});
             // Start and stop entries have value 0 and five elements instead of nine; they are
             // keyed at 254 and 255 so they stay out of the digit range.
-            previousPropStore[(char) 254] = new DeviceContext((char) 254, 0, new byte[] {3, 1, 3, 1, 1});
-            previousPropStore[(char) 255] = new DeviceContext((char) 255, 0, new byte[] {3, 1, 1, 1, 3});
+            symbolTable[(char) 254] = new DeviceContext((char) 254, 0, new byte[] {3, 1, 3, 1, 1});
+            symbolTable[(char) 255] = new DeviceContext((char) 255, 0, new byte[] {3, 1, 1, 1, 3});
         }
 
         #endregion
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         internal override double FormatTemplate(char variableToken)
         {
-            DeviceContext content = previousPropStore[variableToken];
+            DeviceContext content = symbolTable[variableToken];
             if (content == null)
             {
                 return 0;
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Graphics
         internal override double UnregisterDockingPane(char variableToken, double left, double top,
             double height, double moduleWidth)
         {
-            DeviceContext componentRef = previousPropStore[variableToken];
+            DeviceContext componentRef = symbolTable[variableToken];
 
             double startX = this.left + left;
 

@@ -48,39 +48,39 @@ namespace Mivoza.Pdf.Graphics
 			// Keys are the characters in timerSet, with values equal to their index. The nine
 			// elements use 1 for narrow and 3 for wide, matching wideToNarrowRatio. '*' serves as
 			// both start and stop.
-			previousPropStore['0'] = new DeviceContext('0', 0, new byte[0x09] { 1, 1, 1, 3, 3, 1, 3, 1, 1 });
-			previousPropStore['1'] = new DeviceContext('1', 1, new byte[0x09] { 3, 1, 1, 3, 1, 1, 1, 1, 3 });
-			previousPropStore['2'] = new DeviceContext('2', 2, new byte[0x09] { 1, 1, 3, 3, 1, 1, 1, 1, 3 });
-			previousPropStore['3'] = new DeviceContext('3', 3, new byte[0x09] { 3, 1, 3, 3, 1, 1, 1, 1, 1 });
-			previousPropStore['4'] = new DeviceContext('4', 4, new byte[0x09] { 1, 1, 1, 3, 3, 1, 1, 1, 3 });
-			previousPropStore['5'] = new DeviceContext('5', 5, new byte[0x09] { 3, 1, 1, 3, 3, 1, 1, 1, 1 });
-			previousPropStore['6'] = new DeviceContext('6', 6, new byte[0x09] { 1, 1, 3, 3, 3, 1, 1, 1, 1 });
-			previousPropStore['7'] = new DeviceContext('7', 7, new byte[0x09] { 1, 1, 1, 3, 1, 1, 3, 1, 3 });
-			previousPropStore['8'] = new DeviceContext('8', 8, new byte[0x09] { 3, 1, 1, 3, 1, 1, 3, 1, 1 });
-			previousPropStore['9'] = new DeviceContext('9', 9, new byte[0x09] { 1, 1, 3, 3, 1, 1, 3, 1, 1 });
-			previousPropStore['B'] = new DeviceContext('B', 10, new byte[0x09] { 1, 1, 3, 1, 1, 3, 1, 1, 3 });
-			previousPropStore['C'] = new DeviceContext('C', 11, new byte[0x09] { 3, 1, 3, 1, 1, 3, 1, 1, 1 });
-			previousPropStore['D'] = new DeviceContext('D', 12, new byte[0x09] { 1, 1, 1, 1, 3, 3, 1, 1, 3 });
-			previousPropStore['F'] = new DeviceContext('F', 13, new byte[0x09] { 1, 1, 3, 1, 3, 3, 1, 1, 1 });
-			previousPropStore['G'] = new DeviceContext('G', 14, new byte[0x09] { 1, 1, 1, 1, 1, 3, 3, 1, 3 });
-			previousPropStore['H'] = new DeviceContext('H', 15, new byte[0x09] { 3, 1, 1, 1, 1, 3, 3, 1, 1 });
-			previousPropStore['J'] = new DeviceContext('J', 16, new byte[0x09] { 1, 1, 1, 1, 3, 3, 3, 1, 1 });
-			previousPropStore['K'] = new DeviceContext('K', 17, new byte[0x09] { 3, 1, 1, 1, 1, 1, 1, 3, 3 });
-			previousPropStore['L'] = new DeviceContext('L', 18, new byte[0x09] { 1, 1, 3, 1, 1, 1, 1, 3, 3 });
-			previousPropStore['M'] = new DeviceContext('M', 19, new byte[0x09] { 3, 1, 3, 1, 1, 1, 1, 3, 1 });
-			previousPropStore['N'] = new DeviceContext('N', 20, new byte[0x09] { 1, 1, 1, 1, 3, 1, 1, 3, 3 });
-			previousPropStore['P'] = new DeviceContext('P', 21, new byte[0x09] { 1, 1, 3, 1, 3, 1, 1, 3, 1 });
-			previousPropStore['Q'] = new DeviceContext('Q', 22, new byte[0x09] { 1, 1, 1, 1, 1, 1, 3, 3, 3 });
-			previousPropStore['R'] = new DeviceContext('R', 23, new byte[0x09] { 3, 1, 1, 1, 1, 1, 3, 3, 1 });
-			previousPropStore['S'] = new DeviceContext('S', 24, new byte[0x09] { 1, 1, 3, 1, 1, 1, 3, 3, 1 });
-			previousPropStore['T'] = new DeviceContext('T', 25, new byte[0x09] { 1, 1, 1, 1, 3, 1, 3, 3, 1 });
-			previousPropStore['U'] = new DeviceContext('U', 26, new byte[0x09] { 3, 3, 1, 1, 1, 1, 1, 1, 3 });
-			previousPropStore['V'] = new DeviceContext('V', 27, new byte[0x09] { 1, 3, 3, 1, 1, 1, 1, 1, 3 });
-			previousPropStore['W'] = new DeviceContext('W', 28, new byte[0x09] { 3, 3, 3, 1, 1, 1, 1, 1, 1 });
-			previousPropStore['X'] = new DeviceContext('X', 29, new byte[0x09] { 1, 3, 1, 1, 3, 1, 1, 1, 3 });
-			previousPropStore['Y'] = new DeviceContext('Y', 30, new byte[0x09] { 3, 3, 1, 1, 3, 1, 1, 1, 1 });
-			previousPropStore['Z'] = new DeviceContext('Z', 31, new byte[0x09] { 1, 3, 3, 1, 3, 1, 1, 1, 1 });
-			previousPropStore['*'] = new DeviceContext('*', 0, new byte[0x09] { 1, 3, 1, 1, 3, 1, 3, 1, 1 });
+			symbolTable['0'] = new DeviceContext('0', 0, new byte[0x09] { 1, 1, 1, 3, 3, 1, 3, 1, 1 });
+			symbolTable['1'] = new DeviceContext('1', 1, new byte[0x09] { 3, 1, 1, 3, 1, 1, 1, 1, 3 });
+			symbolTable['2'] = new DeviceContext('2', 2, new byte[0x09] { 1, 1, 3, 3, 1, 1, 1, 1, 3 });
+			symbolTable['3'] = new DeviceContext('3', 3, new byte[0x09] { 3, 1, 3, 3, 1, 1, 1, 1, 1 });
+			symbolTable['4'] = new DeviceContext('4', 4, new byte[0x09] { 1, 1, 1, 3, 3, 1, 1, 1, 3 });
+			symbolTable['5'] = new DeviceContext('5', 5, new byte[0x09] { 3, 1, 1, 3, 3, 1, 1, 1, 1 });
+			symbolTable['6'] = new DeviceContext('6', 6, new byte[0x09] { 1, 1, 3, 3, 3, 1, 1, 1, 1 });
+			symbolTable['7'] = new DeviceContext('7', 7, new byte[0x09] { 1, 1, 1, 3, 1, 1, 3, 1, 3 });
+			symbolTable['8'] = new DeviceContext('8', 8, new byte[0x09] { 3, 1, 1, 3, 1, 1, 3, 1, 1 });
+			symbolTable['9'] = new DeviceContext('9', 9, new byte[0x09] { 1, 1, 3, 3, 1, 1, 3, 1, 1 });
+			symbolTable['B'] = new DeviceContext('B', 10, new byte[0x09] { 1, 1, 3, 1, 1, 3, 1, 1, 3 });
+			symbolTable['C'] = new DeviceContext('C', 11, new byte[0x09] { 3, 1, 3, 1, 1, 3, 1, 1, 1 });
+			symbolTable['D'] = new DeviceContext('D', 12, new byte[0x09] { 1, 1, 1, 1, 3, 3, 1, 1, 3 });
+			symbolTable['F'] = new DeviceContext('F', 13, new byte[0x09] { 1, 1, 3, 1, 3, 3, 1, 1, 1 });
+			symbolTable['G'] = new DeviceContext('G', 14, new byte[0x09] { 1, 1, 1, 1, 1, 3, 3, 1, 3 });
+			symbolTable['H'] = new DeviceContext('H', 15, new byte[0x09] { 3, 1, 1, 1, 1, 3, 3, 1, 1 });
+			symbolTable['J'] = new DeviceContext('J', 16, new byte[0x09] { 1, 1, 1, 1, 3, 3, 3, 1, 1 });
+			symbolTable['K'] = new DeviceContext('K', 17, new byte[0x09] { 3, 1, 1, 1, 1, 1, 1, 3, 3 });
+			symbolTable['L'] = new DeviceContext('L', 18, new byte[0x09] { 1, 1, 3, 1, 1, 1, 1, 3, 3 });
+			symbolTable['M'] = new DeviceContext('M', 19, new byte[0x09] { 3, 1, 3, 1, 1, 1, 1, 3, 1 });
+			symbolTable['N'] = new DeviceContext('N', 20, new byte[0x09] { 1, 1, 1, 1, 3, 1, 1, 3, 3 });
+			symbolTable['P'] = new DeviceContext('P', 21, new byte[0x09] { 1, 1, 3, 1, 3, 1, 1, 3, 1 });
+			symbolTable['Q'] = new DeviceContext('Q', 22, new byte[0x09] { 1, 1, 1, 1, 1, 1, 3, 3, 3 });
+			symbolTable['R'] = new DeviceContext('R', 23, new byte[0x09] { 3, 1, 1, 1, 1, 1, 3, 3, 1 });
+			symbolTable['S'] = new DeviceContext('S', 24, new byte[0x09] { 1, 1, 3, 1, 1, 1, 3, 3, 1 });
+			symbolTable['T'] = new DeviceContext('T', 25, new byte[0x09] { 1, 1, 1, 1, 3, 1, 3, 3, 1 });
+			symbolTable['U'] = new DeviceContext('U', 26, new byte[0x09] { 3, 3, 1, 1, 1, 1, 1, 1, 3 });
+			symbolTable['V'] = new DeviceContext('V', 27, new byte[0x09] { 1, 3, 3, 1, 1, 1, 1, 1, 3 });
+			symbolTable['W'] = new DeviceContext('W', 28, new byte[0x09] { 3, 3, 3, 1, 1, 1, 1, 1, 1 });
+			symbolTable['X'] = new DeviceContext('X', 29, new byte[0x09] { 1, 3, 1, 1, 3, 1, 1, 1, 3 });
+			symbolTable['Y'] = new DeviceContext('Y', 30, new byte[0x09] { 3, 3, 1, 1, 3, 1, 1, 1, 1 });
+			symbolTable['Z'] = new DeviceContext('Z', 31, new byte[0x09] { 1, 3, 3, 1, 3, 1, 1, 1, 1 });
+			symbolTable['*'] = new DeviceContext('*', 0, new byte[0x09] { 1, 3, 1, 1, 3, 1, 3, 1, 1 });
 		}
 
 		/// <summary>

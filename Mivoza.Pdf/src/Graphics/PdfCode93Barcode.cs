@@ -46,57 +46,57 @@ namespace Mivoza.Pdf.Graphics
 			intercharacterGapSize = 0d;
 			// Each pattern lists element widths in modules, starting with a bar and then
 			// alternating. The second argument is the symbol's checksum value, from 0 to 46.
-			previousPropStore['0'] = new DeviceContext('0', 0, new byte[6] { 1, 3, 1, 1, 1, 2 });
-			previousPropStore['1'] = new DeviceContext('1', 1, new byte[6] { 1, 1, 1, 2, 1, 3 });
-			previousPropStore['2'] = new DeviceContext('2', 2, new byte[6] { 1, 1, 1, 3, 1, 2 });
-			previousPropStore['3'] = new DeviceContext('3', 3, new byte[6] { 1, 1, 1, 4, 1, 1 });
-			previousPropStore['4'] = new DeviceContext('4', 4, new byte[6] { 1, 2, 1, 1, 1, 3 });
-			previousPropStore['5'] = new DeviceContext('5', 5, new byte[6] { 1, 2, 1, 2, 1, 2 });
-			previousPropStore['6'] = new DeviceContext('6', 6, new byte[6] { 1, 2, 1, 3, 1, 1 });
-			previousPropStore['7'] = new DeviceContext('7', 7, new byte[6] { 1, 1, 1, 1, 1, 4 });
-			previousPropStore['8'] = new DeviceContext('8', 8, new byte[6] { 1, 3, 1, 2, 1, 1 });
-			previousPropStore['9'] = new DeviceContext('9', 9, new byte[6] { 1, 4, 1, 1, 1, 1 });
-			previousPropStore['A'] = new DeviceContext('A', 10, new byte[6] { 2, 1, 1, 1, 1, 3 });
-			previousPropStore['B'] = new DeviceContext('B', 11, new byte[6] { 2, 1, 1, 2, 1, 2 });
-			previousPropStore['C'] = new DeviceContext('C', 12, new byte[6] { 2, 1, 1, 3, 1, 1 });
-			previousPropStore['D'] = new DeviceContext('D', 13, new byte[6] { 2, 2, 1, 1, 1, 2 });
-			previousPropStore['E'] = new DeviceContext('E', 14, new byte[6] { 2, 2, 1, 2, 1, 1 });
-			previousPropStore['F'] = new DeviceContext('F', 15, new byte[6] { 2, 3, 1, 1, 1, 1 });
-			previousPropStore['G'] = new DeviceContext('G', 16, new byte[6] { 1, 1, 2, 1, 1, 3 });
-			previousPropStore['H'] = new DeviceContext('H', 17, new byte[6] { 1, 1, 2, 2, 1, 2 });
-			previousPropStore['I'] = new DeviceContext('I', 18, new byte[6] { 1, 1, 2, 3, 1, 1 });
-			previousPropStore['J'] = new DeviceContext('J', 19, new byte[6] { 1, 2, 2, 1, 1, 2 });
-			previousPropStore['K'] = new DeviceContext('K', 20, new byte[6] { 1, 3, 2, 1, 1, 1 });
-			previousPropStore['L'] = new DeviceContext('L', 21, new byte[6] { 1, 1, 1, 1, 2, 3 });
-			previousPropStore['M'] = new DeviceContext('M', 22, new byte[6] { 1, 1, 1, 2, 2, 2 });
-			previousPropStore['N'] = new DeviceContext('N', 23, new byte[6] { 1, 1, 1, 3, 2, 1 });
-			previousPropStore['O'] = new DeviceContext('O', 24, new byte[6] { 1, 2, 1, 1, 2, 2 });
-			previousPropStore['P'] = new DeviceContext('P', 25, new byte[6] { 1, 3, 1, 1, 2, 1 });
-			previousPropStore['Q'] = new DeviceContext('Q', 26, new byte[6] { 2, 1, 2, 1, 1, 2 });
-			previousPropStore['R'] = new DeviceContext('R', 27, new byte[6] { 2, 1, 2, 2, 1, 1 });
-			previousPropStore['S'] = new DeviceContext('S', 28, new byte[6] { 2, 1, 1, 1, 2, 2 });
-			previousPropStore['T'] = new DeviceContext('T', 29, new byte[6] { 2, 1, 1, 2, 2, 1 });
-			previousPropStore['U'] = new DeviceContext('U', 30, new byte[6] { 2, 2, 1, 1, 2, 1 });
-			previousPropStore['V'] = new DeviceContext('V', 31, new byte[6] { 2, 2, 2, 1, 1, 1 });
-			previousPropStore['W'] = new DeviceContext('W', 32, new byte[6] { 1, 1, 2, 1, 2, 2 });
-			previousPropStore['X'] = new DeviceContext('X', 33, new byte[6] { 1, 1, 2, 2, 2, 1 });
-			previousPropStore['Y'] = new DeviceContext('Y', 34, new byte[6] { 1, 2, 2, 1, 2, 1 });
-			previousPropStore['Z'] = new DeviceContext('Z', 35, new byte[6] { 1, 2, 3, 1, 1, 1 });
-			previousPropStore['-'] = new DeviceContext('-', 36, new byte[6] { 1, 2, 1, 1, 3, 1 });
-			previousPropStore['.'] = new DeviceContext('.', 37, new byte[6] { 3, 1, 1, 1, 1, 2 });
-			previousPropStore[' '] = new DeviceContext(' ', 38, new byte[6] { 3, 1, 1, 2, 1, 1 });
-			previousPropStore['$'] = new DeviceContext('$', 39, new byte[6] { 3, 2, 1, 1, 1, 1 });
-			previousPropStore['/'] = new DeviceContext('/', 40, new byte[6] { 1, 1, 2, 1, 3, 1 });
-			previousPropStore['+'] = new DeviceContext('+', 41, new byte[6] { 1, 1, 3, 1, 2, 1 });
-			previousPropStore['%'] = new DeviceContext('%', 42, new byte[6] { 2, 1, 1, 1, 3, 1 });
-			previousPropStore['*'] = new DeviceContext('*', 0, new byte[6] { 1, 1, 1, 1, 4, 1 });
-			previousPropStore['ÿ'] = new DeviceContext('ÿ', 0, new byte[7] { 1, 1, 1, 1, 4, 1, 1 });
+			symbolTable['0'] = new DeviceContext('0', 0, new byte[6] { 1, 3, 1, 1, 1, 2 });
+			symbolTable['1'] = new DeviceContext('1', 1, new byte[6] { 1, 1, 1, 2, 1, 3 });
+			symbolTable['2'] = new DeviceContext('2', 2, new byte[6] { 1, 1, 1, 3, 1, 2 });
+			symbolTable['3'] = new DeviceContext('3', 3, new byte[6] { 1, 1, 1, 4, 1, 1 });
+			symbolTable['4'] = new DeviceContext('4', 4, new byte[6] { 1, 2, 1, 1, 1, 3 });
+			symbolTable['5'] = new DeviceContext('5', 5, new byte[6] { 1, 2, 1, 2, 1, 2 });
+			symbolTable['6'] = new DeviceContext('6', 6, new byte[6] { 1, 2, 1, 3, 1, 1 });
+			symbolTable['7'] = new DeviceContext('7', 7, new byte[6] { 1, 1, 1, 1, 1, 4 });
+			symbolTable['8'] = new DeviceContext('8', 8, new byte[6] { 1, 3, 1, 2, 1, 1 });
+			symbolTable['9'] = new DeviceContext('9', 9, new byte[6] { 1, 4, 1, 1, 1, 1 });
+			symbolTable['A'] = new DeviceContext('A', 10, new byte[6] { 2, 1, 1, 1, 1, 3 });
+			symbolTable['B'] = new DeviceContext('B', 11, new byte[6] { 2, 1, 1, 2, 1, 2 });
+			symbolTable['C'] = new DeviceContext('C', 12, new byte[6] { 2, 1, 1, 3, 1, 1 });
+			symbolTable['D'] = new DeviceContext('D', 13, new byte[6] { 2, 2, 1, 1, 1, 2 });
+			symbolTable['E'] = new DeviceContext('E', 14, new byte[6] { 2, 2, 1, 2, 1, 1 });
+			symbolTable['F'] = new DeviceContext('F', 15, new byte[6] { 2, 3, 1, 1, 1, 1 });
+			symbolTable['G'] = new DeviceContext('G', 16, new byte[6] { 1, 1, 2, 1, 1, 3 });
+			symbolTable['H'] = new DeviceContext('H', 17, new byte[6] { 1, 1, 2, 2, 1, 2 });
+			symbolTable['I'] = new DeviceContext('I', 18, new byte[6] { 1, 1, 2, 3, 1, 1 });
+			symbolTable['J'] = new DeviceContext('J', 19, new byte[6] { 1, 2, 2, 1, 1, 2 });
+			symbolTable['K'] = new DeviceContext('K', 20, new byte[6] { 1, 3, 2, 1, 1, 1 });
+			symbolTable['L'] = new DeviceContext('L', 21, new byte[6] { 1, 1, 1, 1, 2, 3 });
+			symbolTable['M'] = new DeviceContext('M', 22, new byte[6] { 1, 1, 1, 2, 2, 2 });
+			symbolTable['N'] = new DeviceContext('N', 23, new byte[6] { 1, 1, 1, 3, 2, 1 });
+			symbolTable['O'] = new DeviceContext('O', 24, new byte[6] { 1, 2, 1, 1, 2, 2 });
+			symbolTable['P'] = new DeviceContext('P', 25, new byte[6] { 1, 3, 1, 1, 2, 1 });
+			symbolTable['Q'] = new DeviceContext('Q', 26, new byte[6] { 2, 1, 2, 1, 1, 2 });
+			symbolTable['R'] = new DeviceContext('R', 27, new byte[6] { 2, 1, 2, 2, 1, 1 });
+			symbolTable['S'] = new DeviceContext('S', 28, new byte[6] { 2, 1, 1, 1, 2, 2 });
+			symbolTable['T'] = new DeviceContext('T', 29, new byte[6] { 2, 1, 1, 2, 2, 1 });
+			symbolTable['U'] = new DeviceContext('U', 30, new byte[6] { 2, 2, 1, 1, 2, 1 });
+			symbolTable['V'] = new DeviceContext('V', 31, new byte[6] { 2, 2, 2, 1, 1, 1 });
+			symbolTable['W'] = new DeviceContext('W', 32, new byte[6] { 1, 1, 2, 1, 2, 2 });
+			symbolTable['X'] = new DeviceContext('X', 33, new byte[6] { 1, 1, 2, 2, 2, 1 });
+			symbolTable['Y'] = new DeviceContext('Y', 34, new byte[6] { 1, 2, 2, 1, 2, 1 });
+			symbolTable['Z'] = new DeviceContext('Z', 35, new byte[6] { 1, 2, 3, 1, 1, 1 });
+			symbolTable['-'] = new DeviceContext('-', 36, new byte[6] { 1, 2, 1, 1, 3, 1 });
+			symbolTable['.'] = new DeviceContext('.', 37, new byte[6] { 3, 1, 1, 1, 1, 2 });
+			symbolTable[' '] = new DeviceContext(' ', 38, new byte[6] { 3, 1, 1, 2, 1, 1 });
+			symbolTable['$'] = new DeviceContext('$', 39, new byte[6] { 3, 2, 1, 1, 1, 1 });
+			symbolTable['/'] = new DeviceContext('/', 40, new byte[6] { 1, 1, 2, 1, 3, 1 });
+			symbolTable['+'] = new DeviceContext('+', 41, new byte[6] { 1, 1, 3, 1, 2, 1 });
+			symbolTable['%'] = new DeviceContext('%', 42, new byte[6] { 2, 1, 1, 1, 3, 1 });
+			symbolTable['*'] = new DeviceContext('*', 0, new byte[6] { 1, 1, 1, 1, 4, 1 });
+			symbolTable['ÿ'] = new DeviceContext('ÿ', 0, new byte[7] { 1, 1, 1, 1, 4, 1, 1 });
 			// The values 43 to 46 belong to characters that are not in allowedSymbols. They are
 			// still needed so that checksum results from 43 to 46 map to a symbol.
-			previousPropStore['û'] = new DeviceContext('û', 43, new byte[6] { 1, 2, 1, 2, 2, 1 });
-			previousPropStore['ü'] = new DeviceContext('ü', 44, new byte[6] { 3, 1, 2, 1, 1, 1 });
-			previousPropStore['ý'] = new DeviceContext('ý', 45, new byte[6] { 3, 1, 1, 1, 2, 1 });
-			previousPropStore['þ'] = new DeviceContext('þ', 46, new byte[6] { 1, 2, 2, 2, 1, 1 });
+			symbolTable['û'] = new DeviceContext('û', 43, new byte[6] { 1, 2, 1, 2, 2, 1 });
+			symbolTable['ü'] = new DeviceContext('ü', 44, new byte[6] { 3, 1, 2, 1, 1, 1 });
+			symbolTable['ý'] = new DeviceContext('ý', 45, new byte[6] { 3, 1, 1, 1, 2, 1 });
+			symbolTable['þ'] = new DeviceContext('þ', 46, new byte[6] { 1, 2, 2, 2, 1, 1 });
 		}
 
 		/// <summary>
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Graphics
 					}
 					// Every character that passed allowedSymbols has an entry here, so the value
 					// lookup always succeeds for valid data.
-					DeviceContext deviceContext = previousPropStore[dataToEncode[i]];
+					DeviceContext deviceContext = symbolTable[dataToEncode[i]];
 					if (deviceContext != null)
 					{
 						sum += deviceContext.DisposeSymbol * weight;
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						weight = 15;
 					}
-					DeviceContext deviceContext = previousPropStore[dataToEncode[i]];
+					DeviceContext deviceContext = symbolTable[dataToEncode[i]];
 					if (deviceContext != null)
 					{
 						sum += deviceContext.DisposeSymbol * weight;

@@ -277,47 +277,47 @@ namespace Mivoza.Pdf.Graphics
             // Keys 0 to 9 and 16 to 25 are digit values plus the parity offset 0 or 16; each pair
             // of entries with the same digit holds the same widths in reverse order. The leading 0
             // width keeps the first element a space, so the first drawn element is a bar.
-            this.previousPropStore['\0'] = new DeviceContext('\0', 0, new byte[] { 0, 3, 2, 1, 1 });
-            this.previousPropStore['\u0001'] = new DeviceContext('\u0001', 1, new byte[] { 0, 2, 2, 2, 1 });
-            this.previousPropStore['\u0002'] = new DeviceContext('\u0002', 2, new byte[] { 0, 2, 1, 2, 2 });
-            this.previousPropStore['\u0003'] = new DeviceContext('\u0003', 3, new byte[] { 0, 1, 4, 1, 1 });
-            this.previousPropStore['\u0004'] = new DeviceContext('\u0004', 4, new byte[] { 0, 1, 1, 3, 2 });
-            this.previousPropStore['\u0005'] = new DeviceContext('\u0005', 5, new byte[] { 0, 1, 2, 3, 1 });
-            this.previousPropStore['\u0006'] = new DeviceContext('\u0006', 6, new byte[] { 0, 1, 1, 1, 4 });
-            this.previousPropStore['\u0007'] = new DeviceContext('\u0007', 7, new byte[] { 0, 1, 3, 1, 2 });
-            this.previousPropStore['\u0008'] = new DeviceContext('\u0008', 8, new byte[] { 0, 1, 2, 1, 3 });
-            this.previousPropStore['\t'] = new DeviceContext('\t', 9, new byte[] { 0, 3, 1, 1, 2 });
-            this.previousPropStore['\u0010'] = new DeviceContext('\u0010', 0, new byte[] { 0, 1, 1, 2, 3 });
-            this.previousPropStore['\u0011'] = new DeviceContext('\u0011', 1, new byte[] { 0, 1, 2, 2, 2 });
-            this.previousPropStore['\u0012'] = new DeviceContext('\u0012', 2, new byte[] { 0, 2, 2, 1, 2 });
-            this.previousPropStore['\u0013'] = new DeviceContext('\u0013', 3, new byte[] { 0, 1, 1, 4, 1 });
-            this.previousPropStore['\u0014'] = new DeviceContext('\u0014', 4, new byte[] { 0, 2, 3, 1, 1 });
-            this.previousPropStore['\u0015'] = new DeviceContext('\u0015', 5, new byte[] { 0, 1, 3, 2, 1 });
-            this.previousPropStore['\u0016'] = new DeviceContext('\u0016', 6, new byte[] { 0, 4, 1, 1, 1 });
-            this.previousPropStore['\u0017'] = new DeviceContext('\u0017', 7, new byte[] { 0, 2, 1, 3, 1 });
-            this.previousPropStore['\u0018'] = new DeviceContext('\u0018', 8, new byte[] { 0, 3, 1, 2, 1 });
-            this.previousPropStore['\u0019'] = new DeviceContext('\u0019', 9, new byte[] { 0, 2, 1, 1, 3 });
+            this.symbolTable['\0'] = new DeviceContext('\0', 0, new byte[] { 0, 3, 2, 1, 1 });
+            this.symbolTable['\u0001'] = new DeviceContext('\u0001', 1, new byte[] { 0, 2, 2, 2, 1 });
+            this.symbolTable['\u0002'] = new DeviceContext('\u0002', 2, new byte[] { 0, 2, 1, 2, 2 });
+            this.symbolTable['\u0003'] = new DeviceContext('\u0003', 3, new byte[] { 0, 1, 4, 1, 1 });
+            this.symbolTable['\u0004'] = new DeviceContext('\u0004', 4, new byte[] { 0, 1, 1, 3, 2 });
+            this.symbolTable['\u0005'] = new DeviceContext('\u0005', 5, new byte[] { 0, 1, 2, 3, 1 });
+            this.symbolTable['\u0006'] = new DeviceContext('\u0006', 6, new byte[] { 0, 1, 1, 1, 4 });
+            this.symbolTable['\u0007'] = new DeviceContext('\u0007', 7, new byte[] { 0, 1, 3, 1, 2 });
+            this.symbolTable['\u0008'] = new DeviceContext('\u0008', 8, new byte[] { 0, 1, 2, 1, 3 });
+            this.symbolTable['\t'] = new DeviceContext('\t', 9, new byte[] { 0, 3, 1, 1, 2 });
+            this.symbolTable['\u0010'] = new DeviceContext('\u0010', 0, new byte[] { 0, 1, 1, 2, 3 });
+            this.symbolTable['\u0011'] = new DeviceContext('\u0011', 1, new byte[] { 0, 1, 2, 2, 2 });
+            this.symbolTable['\u0012'] = new DeviceContext('\u0012', 2, new byte[] { 0, 2, 2, 1, 2 });
+            this.symbolTable['\u0013'] = new DeviceContext('\u0013', 3, new byte[] { 0, 1, 1, 4, 1 });
+            this.symbolTable['\u0014'] = new DeviceContext('\u0014', 4, new byte[] { 0, 2, 3, 1, 1 });
+            this.symbolTable['\u0015'] = new DeviceContext('\u0015', 5, new byte[] { 0, 1, 3, 2, 1 });
+            this.symbolTable['\u0016'] = new DeviceContext('\u0016', 6, new byte[] { 0, 4, 1, 1, 1 });
+            this.symbolTable['\u0017'] = new DeviceContext('\u0017', 7, new byte[] { 0, 2, 1, 3, 1 });
+            this.symbolTable['\u0018'] = new DeviceContext('\u0018', 8, new byte[] { 0, 3, 1, 2, 1 });
+            this.symbolTable['\u0019'] = new DeviceContext('\u0019', 9, new byte[] { 0, 2, 1, 1, 3 });
             // The plain digit keys are used for the right half, which GetDataToEncode copies
             // without any offset; these patterns begin with a bar.
-            this.previousPropStore['0'] = new DeviceContext('0', 0, new byte[] { 3, 2, 1, 1 });
-            this.previousPropStore['1'] = new DeviceContext('1', 1, new byte[] { 2, 2, 2, 1 });
-            this.previousPropStore['2'] = new DeviceContext('2', 2, new byte[] { 2, 1, 2, 2 });
-            this.previousPropStore['3'] = new DeviceContext('3', 3, new byte[] { 1, 4, 1, 1 });
-            this.previousPropStore['4'] = new DeviceContext('4', 4, new byte[] { 1, 1, 3, 2 });
-            this.previousPropStore['5'] = new DeviceContext('5', 5, new byte[] { 1, 2, 3, 1 });
-            this.previousPropStore['6'] = new DeviceContext('6', 6, new byte[] { 1, 1, 1, 4 });
-            this.previousPropStore['7'] = new DeviceContext('7', 7, new byte[] { 1, 3, 1, 2 });
-            this.previousPropStore['8'] = new DeviceContext('8', 8, new byte[] { 1, 2, 1, 3 });
-            this.previousPropStore['9'] = new DeviceContext('9', 9, new byte[] { 3, 1, 1, 2 });
+            this.symbolTable['0'] = new DeviceContext('0', 0, new byte[] { 3, 2, 1, 1 });
+            this.symbolTable['1'] = new DeviceContext('1', 1, new byte[] { 2, 2, 2, 1 });
+            this.symbolTable['2'] = new DeviceContext('2', 2, new byte[] { 2, 1, 2, 2 });
+            this.symbolTable['3'] = new DeviceContext('3', 3, new byte[] { 1, 4, 1, 1 });
+            this.symbolTable['4'] = new DeviceContext('4', 4, new byte[] { 1, 1, 3, 2 });
+            this.symbolTable['5'] = new DeviceContext('5', 5, new byte[] { 1, 2, 3, 1 });
+            this.symbolTable['6'] = new DeviceContext('6', 6, new byte[] { 1, 1, 1, 4 });
+            this.symbolTable['7'] = new DeviceContext('7', 7, new byte[] { 1, 3, 1, 2 });
+            this.symbolTable['8'] = new DeviceContext('8', 8, new byte[] { 1, 2, 1, 3 });
+            this.symbolTable['9'] = new DeviceContext('9', 9, new byte[] { 3, 1, 1, 2 });
             // The supplement start symbol and the one-module separator that GetSupplementSymbols
             // places between supplement digits.
-            this.previousPropStore['ð'] = new DeviceContext('ð', 0, new byte[] { 1, 1, 2 });
-            this.previousPropStore['ñ'] = new DeviceContext('ñ', 1, new byte[] { 0, 1, 1 });
-            this.previousPropStore['ý'] = new DeviceContext('ý', 0, new byte[] { 1, 1, 1 });
+            this.symbolTable['ð'] = new DeviceContext('ð', 0, new byte[] { 1, 1, 2 });
+            this.symbolTable['ñ'] = new DeviceContext('ñ', 1, new byte[] { 0, 1, 1 });
+            this.symbolTable['ý'] = new DeviceContext('ý', 0, new byte[] { 1, 1, 1 });
             // The middle guard begins with a zero width so that its first drawn element is a
             // space.
-            this.previousPropStore['þ'] = new DeviceContext('þ', 0, new byte[] { 0, 1, 1, 1, 1, 1 });
-            this.previousPropStore['ÿ'] = new DeviceContext('ÿ', 0, new byte[] { 1, 1, 1 });
+            this.symbolTable['þ'] = new DeviceContext('þ', 0, new byte[] { 0, 1, 1, 1, 1, 1 });
+            this.symbolTable['ÿ'] = new DeviceContext('ÿ', 0, new byte[] { 1, 1, 1 });
         }
 
         /// <summary>
@@ -617,7 +617,7 @@ namespace Mivoza.Pdf.Graphics
 
                     for (int i = 0; i < symbol.Length; i++)
                     {
-                        DeviceContext dContextSymbol = this.previousPropStore[symbol[i]];
+                        DeviceContext dContextSymbol = this.symbolTable[symbol[i]];
                         // Each symbol width is counted in modules and then multiplied by
                         // xDimension.
                         width += dContextSymbol.ConnectRegistry(1.0) * this.xDimension;
@@ -860,7 +860,7 @@ namespace Mivoza.Pdf.Graphics
                     break;
             }
 
-            DeviceContext deviceContext = this.previousPropStore[symbol];
+            DeviceContext deviceContext = this.symbolTable[symbol];
 
             double startLeft = symbolLeft;
             symbolLeft = this.left + symbolLeft;

@@ -42,18 +42,18 @@ namespace Mivoza.Pdf.Graphics
             // Each pattern has nine elements, alternating bar and space, and the bars carry all
             // the wide elements while every space is narrow. Two of the five bars are wide, for
             // example 1 and 4 for the digit 1.
-            this.previousPropStore['0'] = new DeviceContext('0', 0, new byte[] { 1, 1, 1, 1, 2, 1, 2, 1, 1 });
-            this.previousPropStore['1'] = new DeviceContext('1', 1, new byte[] { 2, 1, 1, 1, 1, 1, 1, 1, 2 });
-            this.previousPropStore['2'] = new DeviceContext('2', 2, new byte[] { 1, 1, 2, 1, 1, 1, 1, 1, 2 });
-            this.previousPropStore['3'] = new DeviceContext('3', 3, new byte[] { 2, 1, 2, 1, 1, 1, 1, 1, 1 });
-            this.previousPropStore['4'] = new DeviceContext('4', 4, new byte[] { 1, 1, 1, 1, 2, 1, 1, 1, 2 });
-            this.previousPropStore['5'] = new DeviceContext('5', 5, new byte[] { 2, 1, 1, 1, 2, 1, 1, 1, 1 });
-            this.previousPropStore['6'] = new DeviceContext('6', 6, new byte[] { 1, 1, 2, 1, 2, 1, 1, 1, 1 });
-            this.previousPropStore['7'] = new DeviceContext('7', 7, new byte[] { 1, 1, 1, 1, 1, 1, 2, 1, 2 });
-            this.previousPropStore['8'] = new DeviceContext('8', 8, new byte[] { 2, 1, 1, 1, 1, 1, 2, 1, 1 });
-            this.previousPropStore['9'] = new DeviceContext('9', 9, new byte[] { 1, 1, 2, 1, 1, 1, 2, 1, 1 });
-            this.previousPropStore['þ'] = new DeviceContext('þ', 0, new byte[] { 1, 1, 1 });
-            this.previousPropStore['ÿ'] = new DeviceContext('ÿ', 0, new byte[] { 2, 1, 1 });
+            this.symbolTable['0'] = new DeviceContext('0', 0, new byte[] { 1, 1, 1, 1, 2, 1, 2, 1, 1 });
+            this.symbolTable['1'] = new DeviceContext('1', 1, new byte[] { 2, 1, 1, 1, 1, 1, 1, 1, 2 });
+            this.symbolTable['2'] = new DeviceContext('2', 2, new byte[] { 1, 1, 2, 1, 1, 1, 1, 1, 2 });
+            this.symbolTable['3'] = new DeviceContext('3', 3, new byte[] { 2, 1, 2, 1, 1, 1, 1, 1, 1 });
+            this.symbolTable['4'] = new DeviceContext('4', 4, new byte[] { 1, 1, 1, 1, 2, 1, 1, 1, 2 });
+            this.symbolTable['5'] = new DeviceContext('5', 5, new byte[] { 2, 1, 1, 1, 2, 1, 1, 1, 1 });
+            this.symbolTable['6'] = new DeviceContext('6', 6, new byte[] { 1, 1, 2, 1, 2, 1, 1, 1, 1 });
+            this.symbolTable['7'] = new DeviceContext('7', 7, new byte[] { 1, 1, 1, 1, 1, 1, 2, 1, 2 });
+            this.symbolTable['8'] = new DeviceContext('8', 8, new byte[] { 2, 1, 1, 1, 1, 1, 2, 1, 1 });
+            this.symbolTable['9'] = new DeviceContext('9', 9, new byte[] { 1, 1, 2, 1, 1, 1, 2, 1, 1 });
+            this.symbolTable['þ'] = new DeviceContext('þ', 0, new byte[] { 1, 1, 1 });
+            this.symbolTable['ÿ'] = new DeviceContext('ÿ', 0, new byte[] { 2, 1, 1 });
         }
 
         #endregion

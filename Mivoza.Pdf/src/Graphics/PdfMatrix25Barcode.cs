@@ -25,18 +25,18 @@ namespace Mivoza.Pdf.Graphics
 			allowedSymbols = "0123456789";
 			wideToNarrowRatio = 2.0;
 
-            previousPropStore['0'] = new DeviceContext('0', 0, new byte[] { 1, 1, 2, 2, 1 });
-            previousPropStore['1'] = new DeviceContext('1', 1, new byte[] { 2, 1, 1, 1, 2 });
-            previousPropStore['2'] = new DeviceContext('2', 2, new byte[] { 1, 2, 1, 1, 2 });
-            previousPropStore['3'] = new DeviceContext('3', 3, new byte[] { 2, 2, 1, 1, 1 });
-            previousPropStore['4'] = new DeviceContext('4', 4, new byte[] { 1, 1, 2, 1, 2 });
-            previousPropStore['5'] = new DeviceContext('5', 5, new byte[] { 2, 1, 2, 1, 1 });
-            previousPropStore['6'] = new DeviceContext('6', 6, new byte[] { 1, 2, 2, 1, 1 });
-            previousPropStore['7'] = new DeviceContext('7', 7, new byte[] { 1, 1, 1, 2, 2 });
-            previousPropStore['8'] = new DeviceContext('8', 8, new byte[] { 2, 1, 1, 2, 1 });
-            previousPropStore['9'] = new DeviceContext('9', 9, new byte[] { 1, 2, 1, 2, 1 });
+            symbolTable['0'] = new DeviceContext('0', 0, new byte[] { 1, 1, 2, 2, 1 });
+            symbolTable['1'] = new DeviceContext('1', 1, new byte[] { 2, 1, 1, 1, 2 });
+            symbolTable['2'] = new DeviceContext('2', 2, new byte[] { 1, 2, 1, 1, 2 });
+            symbolTable['3'] = new DeviceContext('3', 3, new byte[] { 2, 2, 1, 1, 1 });
+            symbolTable['4'] = new DeviceContext('4', 4, new byte[] { 1, 1, 2, 1, 2 });
+            symbolTable['5'] = new DeviceContext('5', 5, new byte[] { 2, 1, 2, 1, 1 });
+            symbolTable['6'] = new DeviceContext('6', 6, new byte[] { 1, 2, 2, 1, 1 });
+            symbolTable['7'] = new DeviceContext('7', 7, new byte[] { 1, 1, 1, 2, 2 });
+            symbolTable['8'] = new DeviceContext('8', 8, new byte[] { 2, 1, 1, 2, 1 });
+            symbolTable['9'] = new DeviceContext('9', 9, new byte[] { 1, 2, 1, 2, 1 });
             // Each pattern lists five element widths, 1 narrow and 2 wide.
-            previousPropStore['\xff'] = new DeviceContext('\xff', 0, new byte[] { 2, 1, 1, 1, 1 }); //start, stop symbol
+            symbolTable['\xff'] = new DeviceContext('\xff', 0, new byte[] { 2, 1, 1, 1, 1 }); //start, stop symbol
 		}
     }
 }

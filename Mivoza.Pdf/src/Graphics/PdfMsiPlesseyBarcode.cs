@@ -26,18 +26,18 @@ namespace Mivoza.Pdf.Graphics
 			allowedSymbols = "0123456789";
 			// No gap between symbols; the eight-element patterns run straight on.
 			intercharacterGapSize = 0.0;
-            previousPropStore['0'] = new DeviceContext('0', 0, new byte[] { 1, 2, 1, 2, 1, 2, 1, 2 });
-            previousPropStore['1'] = new DeviceContext('1', 1, new byte[] { 1, 2, 1, 2, 1, 2, 2, 1 });
-            previousPropStore['2'] = new DeviceContext('2', 2, new byte[] { 1, 2, 1, 2, 2, 1, 1, 2 });
-            previousPropStore['3'] = new DeviceContext('3', 3, new byte[] { 1, 2, 1, 2, 2, 1, 2, 1 });
-            previousPropStore['4'] = new DeviceContext('4', 4, new byte[] { 1, 2, 2, 1, 1, 2, 1, 2 });
-            previousPropStore['5'] = new DeviceContext('5', 5, new byte[] { 1, 2, 2, 1, 1, 2, 2, 1 });
-            previousPropStore['6'] = new DeviceContext('6', 6, new byte[] { 1, 2, 2, 1, 2, 1, 1, 2 });
-            previousPropStore['7'] = new DeviceContext('7', 7, new byte[] { 1, 2, 2, 1, 2, 1, 2, 1 });
-            previousPropStore['8'] = new DeviceContext('8', 8, new byte[] { 2, 1, 1, 2, 1, 2, 1, 2 });
-            previousPropStore['9'] = new DeviceContext('9', 9, new byte[] { 2, 1, 1, 2, 1, 2, 2, 1 });
-            previousPropStore['\xfe'] = new DeviceContext('\xfe', 0, new byte[] { 2, 1 });
-            previousPropStore['\xff'] = new DeviceContext('\xff', 0, new byte[] { 1, 2, 1 });
+            symbolTable['0'] = new DeviceContext('0', 0, new byte[] { 1, 2, 1, 2, 1, 2, 1, 2 });
+            symbolTable['1'] = new DeviceContext('1', 1, new byte[] { 1, 2, 1, 2, 1, 2, 2, 1 });
+            symbolTable['2'] = new DeviceContext('2', 2, new byte[] { 1, 2, 1, 2, 2, 1, 1, 2 });
+            symbolTable['3'] = new DeviceContext('3', 3, new byte[] { 1, 2, 1, 2, 2, 1, 2, 1 });
+            symbolTable['4'] = new DeviceContext('4', 4, new byte[] { 1, 2, 2, 1, 1, 2, 1, 2 });
+            symbolTable['5'] = new DeviceContext('5', 5, new byte[] { 1, 2, 2, 1, 1, 2, 2, 1 });
+            symbolTable['6'] = new DeviceContext('6', 6, new byte[] { 1, 2, 2, 1, 2, 1, 1, 2 });
+            symbolTable['7'] = new DeviceContext('7', 7, new byte[] { 1, 2, 2, 1, 2, 1, 2, 1 });
+            symbolTable['8'] = new DeviceContext('8', 8, new byte[] { 2, 1, 1, 2, 1, 2, 1, 2 });
+            symbolTable['9'] = new DeviceContext('9', 9, new byte[] { 2, 1, 1, 2, 1, 2, 2, 1 });
+            symbolTable['\xfe'] = new DeviceContext('\xfe', 0, new byte[] { 2, 1 });
+            symbolTable['\xff'] = new DeviceContext('\xff', 0, new byte[] { 1, 2, 1 });
 		}
 
 		protected internal override Char[] GetCheckSumSymbols()

@@ -44,13 +44,13 @@ namespace Mivoza.Pdf.Graphics
 
             // Only the first width counts: above 1 means a wide bar drawn at wideToNarrowRatio
             // times the narrow width.
-            previousPropStore['0'] = new DeviceContext('0', 0, new byte[] {3});
-            previousPropStore['1'] = new DeviceContext('1', 1, new byte[] {1});
+            symbolTable['0'] = new DeviceContext('0', 0, new byte[] {3});
+            symbolTable['1'] = new DeviceContext('1', 1, new byte[] {1});
 		}
 
         internal override double UnregisterDockingPane(Char symbolChar, double x, double y, double height, double narrowWidth)
         {
-            var symbol = previousPropStore[symbolChar];
+            var symbol = symbolTable[symbolChar];
             var offset = x;
 
             x += left;

@@ -24,17 +24,17 @@ namespace Mivoza.Pdf.Graphics
 			allowedSymbols = "0123456789";
 			requiredLength = new[] {05, 09, 11};
 
-			previousPropStore['0'] = new StoreHelper('0', 0, new byte[] { 2, 2, 1, 1, 1 });
-			previousPropStore['1'] = new StoreHelper('1', 1, new byte[] { 1, 1, 1, 2, 2 });
-			previousPropStore['2'] = new StoreHelper('2', 2, new byte[] { 1, 1, 2, 1, 2 });
-			previousPropStore['3'] = new StoreHelper('3', 3, new byte[] { 1, 1, 2, 2, 1 });
-			previousPropStore['4'] = new StoreHelper('4', 4, new byte[] { 1, 2, 1, 1, 2 });
-			previousPropStore['5'] = new StoreHelper('5', 5, new byte[] { 1, 2, 1, 2, 1 });
-			previousPropStore['6'] = new StoreHelper('6', 6, new byte[] { 1, 2, 2, 1, 1 });
-			previousPropStore['7'] = new StoreHelper('7', 7, new byte[] { 2, 1, 1, 1, 2 });
-			previousPropStore['8'] = new StoreHelper('8', 8, new byte[] { 2, 1, 1, 2, 1 });
-			previousPropStore['9'] = new StoreHelper('9', 9, new byte[] { 2, 1, 2, 1, 1 });
-			previousPropStore['*'] = new StoreHelper('*', 0, new byte[] {2}); //start, stop symbol
+			symbolTable['0'] = new StoreHelper('0', 0, new byte[] { 2, 2, 1, 1, 1 });
+			symbolTable['1'] = new StoreHelper('1', 1, new byte[] { 1, 1, 1, 2, 2 });
+			symbolTable['2'] = new StoreHelper('2', 2, new byte[] { 1, 1, 2, 1, 2 });
+			symbolTable['3'] = new StoreHelper('3', 3, new byte[] { 1, 1, 2, 2, 1 });
+			symbolTable['4'] = new StoreHelper('4', 4, new byte[] { 1, 2, 1, 1, 2 });
+			symbolTable['5'] = new StoreHelper('5', 5, new byte[] { 1, 2, 1, 2, 1 });
+			symbolTable['6'] = new StoreHelper('6', 6, new byte[] { 1, 2, 2, 1, 1 });
+			symbolTable['7'] = new StoreHelper('7', 7, new byte[] { 2, 1, 1, 1, 2 });
+			symbolTable['8'] = new StoreHelper('8', 8, new byte[] { 2, 1, 1, 2, 1 });
+			symbolTable['9'] = new StoreHelper('9', 9, new byte[] { 2, 1, 2, 1, 1 });
+			symbolTable['*'] = new StoreHelper('*', 0, new byte[] {2}); //start, stop symbol
 		}
 
 		protected internal override Char[] GetCheckSumSymbols()

@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The cast assumes every entry in previousPropStore for a postal barcode is a
             // StoreHelper; any other type throws an InvalidCastException.
-            StoreHelper deviceContext = (StoreHelper)this.previousPropStore[symbol];
+            StoreHelper deviceContext = (StoreHelper)this.symbolTable[symbol];
 
             double startLeft = symbolLeft;
             symbolLeft = this.left + symbolLeft;

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics
 			var value = GetDataToEncode(data);
 			for (var i = 0; i < value.Length; i++)
 			{
-                var ctx = previousPropStore[value[i]];
+                var ctx = symbolTable[value[i]];
 				sum += ctx.DisposeSymbol*factor;
 				factor++;
 			}

@@ -44,45 +44,45 @@ namespace Mivoza.Pdf.Graphics
 
 			// High byte is the row value and low byte the column value, each 0 to 5; the trailing
 			// comment lists the table position.
-			previousPropStore['0'] = new StoreHelper('0', 0x0101, new byte[] { 0, 0, 2, 2 }); //0 0
-			previousPropStore['1'] = new StoreHelper('1', 0x0102, new byte[] { 0, 6, 3, 2 }); //0 1
-			previousPropStore['2'] = new StoreHelper('2', 0x0103, new byte[] { 0, 6, 2, 3 }); //0 2
-			previousPropStore['3'] = new StoreHelper('3', 0x0104, new byte[] { 6, 0, 3, 2 }); //0 3
-			previousPropStore['4'] = new StoreHelper('4', 0x0105, new byte[] { 6, 0, 2, 3 }); //0 4
-			previousPropStore['5'] = new StoreHelper('5', 0x0100, new byte[] { 6, 6, 3, 3 }); //0 5
-			previousPropStore['6'] = new StoreHelper('6', 0x0201, new byte[] { 0, 3, 6, 2 }); //1 0
-			previousPropStore['7'] = new StoreHelper('7', 0x0202, new byte[] { 0, 2, 0, 2 }); //1 1
-			previousPropStore['8'] = new StoreHelper('8', 0x0203, new byte[] { 0, 2, 6, 3 }); //1 2
-			previousPropStore['9'] = new StoreHelper('9', 0x0204, new byte[] { 6, 3, 0, 2 }); //1 3
-			previousPropStore['A'] = new StoreHelper('A', 0x0205, new byte[] { 6, 3, 6, 3 }); //1 4
-			previousPropStore['B'] = new StoreHelper('B', 0x0200, new byte[] { 6, 2, 0, 3 }); //1 5
-			previousPropStore['C'] = new StoreHelper('C', 0x0301, new byte[] { 0, 3, 2, 6 }); //2 0
-			previousPropStore['D'] = new StoreHelper('D', 0x0302, new byte[] { 0, 2, 3, 6 }); //2 1
-			previousPropStore['E'] = new StoreHelper('E', 0x0303, new byte[] { 0, 2, 2, 0 }); //2 2
-			previousPropStore['F'] = new StoreHelper('F', 0x0304, new byte[] { 6, 3, 3, 6 }); //2 3
-			previousPropStore['G'] = new StoreHelper('G', 0x0305, new byte[] { 6, 3, 2, 0 }); //2 4
-			previousPropStore['H'] = new StoreHelper('H', 0x0300, new byte[] { 6, 2, 3, 0 }); //2 5
-			previousPropStore['I'] = new StoreHelper('I', 0x0401, new byte[] { 3, 0, 6, 2 }); //3 0
-			previousPropStore['J'] = new StoreHelper('J', 0x0402, new byte[] { 3, 6, 0, 2 }); //3 1
-			previousPropStore['K'] = new StoreHelper('K', 0x0403, new byte[] { 3, 6, 6, 3 }); //3 2
-			previousPropStore['L'] = new StoreHelper('L', 0x0404, new byte[] { 2, 0, 0, 2 }); //3 3
-			previousPropStore['M'] = new StoreHelper('M', 0x0405, new byte[] { 2, 0, 6, 3 }); //3 4
-			previousPropStore['N'] = new StoreHelper('N', 0x0400, new byte[] { 2, 6, 0, 3 }); //3 5
-			previousPropStore['O'] = new StoreHelper('O', 0x0501, new byte[] { 3, 0, 2, 6 }); //4 0
-			previousPropStore['P'] = new StoreHelper('P', 0x0502, new byte[] { 3, 6, 3, 6 }); //4 1
-			previousPropStore['Q'] = new StoreHelper('Q', 0x0503, new byte[] { 3, 6, 2, 0 }); //4 2
-			previousPropStore['R'] = new StoreHelper('R', 0x0504, new byte[] { 2, 0, 3, 6 }); //4 3
-			previousPropStore['S'] = new StoreHelper('S', 0x0505, new byte[] { 2, 0, 2, 0 }); //4 4
-			previousPropStore['T'] = new StoreHelper('T', 0x0500, new byte[] { 2, 6, 3, 0 }); //4 5
-			previousPropStore['U'] = new StoreHelper('U', 0x0001, new byte[] { 3, 3, 6, 6 }); //5 0
-			previousPropStore['V'] = new StoreHelper('V', 0x0002, new byte[] { 3, 2, 0, 6 }); //5 1
-			previousPropStore['W'] = new StoreHelper('W', 0x0003, new byte[] { 3, 2, 6, 0 }); //5 2
-			previousPropStore['X'] = new StoreHelper('X', 0x0004, new byte[] { 2, 3, 0, 6 }); //5 3
-			previousPropStore['Y'] = new StoreHelper('Y', 0x0005, new byte[] { 2, 3, 6, 0 }); //5 4
-			previousPropStore['Z'] = new StoreHelper('Z', 0x0000, new byte[] { 2, 2, 0, 0 }); //5 5
+			symbolTable['0'] = new StoreHelper('0', 0x0101, new byte[] { 0, 0, 2, 2 }); //0 0
+			symbolTable['1'] = new StoreHelper('1', 0x0102, new byte[] { 0, 6, 3, 2 }); //0 1
+			symbolTable['2'] = new StoreHelper('2', 0x0103, new byte[] { 0, 6, 2, 3 }); //0 2
+			symbolTable['3'] = new StoreHelper('3', 0x0104, new byte[] { 6, 0, 3, 2 }); //0 3
+			symbolTable['4'] = new StoreHelper('4', 0x0105, new byte[] { 6, 0, 2, 3 }); //0 4
+			symbolTable['5'] = new StoreHelper('5', 0x0100, new byte[] { 6, 6, 3, 3 }); //0 5
+			symbolTable['6'] = new StoreHelper('6', 0x0201, new byte[] { 0, 3, 6, 2 }); //1 0
+			symbolTable['7'] = new StoreHelper('7', 0x0202, new byte[] { 0, 2, 0, 2 }); //1 1
+			symbolTable['8'] = new StoreHelper('8', 0x0203, new byte[] { 0, 2, 6, 3 }); //1 2
+			symbolTable['9'] = new StoreHelper('9', 0x0204, new byte[] { 6, 3, 0, 2 }); //1 3
+			symbolTable['A'] = new StoreHelper('A', 0x0205, new byte[] { 6, 3, 6, 3 }); //1 4
+			symbolTable['B'] = new StoreHelper('B', 0x0200, new byte[] { 6, 2, 0, 3 }); //1 5
+			symbolTable['C'] = new StoreHelper('C', 0x0301, new byte[] { 0, 3, 2, 6 }); //2 0
+			symbolTable['D'] = new StoreHelper('D', 0x0302, new byte[] { 0, 2, 3, 6 }); //2 1
+			symbolTable['E'] = new StoreHelper('E', 0x0303, new byte[] { 0, 2, 2, 0 }); //2 2
+			symbolTable['F'] = new StoreHelper('F', 0x0304, new byte[] { 6, 3, 3, 6 }); //2 3
+			symbolTable['G'] = new StoreHelper('G', 0x0305, new byte[] { 6, 3, 2, 0 }); //2 4
+			symbolTable['H'] = new StoreHelper('H', 0x0300, new byte[] { 6, 2, 3, 0 }); //2 5
+			symbolTable['I'] = new StoreHelper('I', 0x0401, new byte[] { 3, 0, 6, 2 }); //3 0
+			symbolTable['J'] = new StoreHelper('J', 0x0402, new byte[] { 3, 6, 0, 2 }); //3 1
+			symbolTable['K'] = new StoreHelper('K', 0x0403, new byte[] { 3, 6, 6, 3 }); //3 2
+			symbolTable['L'] = new StoreHelper('L', 0x0404, new byte[] { 2, 0, 0, 2 }); //3 3
+			symbolTable['M'] = new StoreHelper('M', 0x0405, new byte[] { 2, 0, 6, 3 }); //3 4
+			symbolTable['N'] = new StoreHelper('N', 0x0400, new byte[] { 2, 6, 0, 3 }); //3 5
+			symbolTable['O'] = new StoreHelper('O', 0x0501, new byte[] { 3, 0, 2, 6 }); //4 0
+			symbolTable['P'] = new StoreHelper('P', 0x0502, new byte[] { 3, 6, 3, 6 }); //4 1
+			symbolTable['Q'] = new StoreHelper('Q', 0x0503, new byte[] { 3, 6, 2, 0 }); //4 2
+			symbolTable['R'] = new StoreHelper('R', 0x0504, new byte[] { 2, 0, 3, 6 }); //4 3
+			symbolTable['S'] = new StoreHelper('S', 0x0505, new byte[] { 2, 0, 2, 0 }); //4 4
+			symbolTable['T'] = new StoreHelper('T', 0x0500, new byte[] { 2, 6, 3, 0 }); //4 5
+			symbolTable['U'] = new StoreHelper('U', 0x0001, new byte[] { 3, 3, 6, 6 }); //5 0
+			symbolTable['V'] = new StoreHelper('V', 0x0002, new byte[] { 3, 2, 0, 6 }); //5 1
+			symbolTable['W'] = new StoreHelper('W', 0x0003, new byte[] { 3, 2, 6, 0 }); //5 2
+			symbolTable['X'] = new StoreHelper('X', 0x0004, new byte[] { 2, 3, 0, 6 }); //5 3
+			symbolTable['Y'] = new StoreHelper('Y', 0x0005, new byte[] { 2, 3, 6, 0 }); //5 4
+			symbolTable['Z'] = new StoreHelper('Z', 0x0000, new byte[] { 2, 2, 0, 0 }); //5 5
 
-			previousPropStore['('] = new StoreHelper('(', 0, new byte[] { 3 });
-			previousPropStore[')'] = new StoreHelper(')', 0, new byte[] { 2 });
+			symbolTable['('] = new StoreHelper('(', 0, new byte[] { 3 });
+			symbolTable[')'] = new StoreHelper(')', 0, new byte[] { 2 });
 		}
 
 		protected internal override Char[] GetCheckSumSymbols()
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Graphics
 
 				for (var i = 0; i < data.Length; i++)
 				{
-                    var ctx = (StoreHelper)previousPropStore[data[i]];
+                    var ctx = (StoreHelper)symbolTable[data[i]];
 					// For "1A" the rows add 1 + 1 = 2 and the columns 2 + 5 = 7, which gives 1
 					// after mod 6, so the check is checkValues[2][1] = '6'.
 					row += ctx.DisposeSymbol >> 8;

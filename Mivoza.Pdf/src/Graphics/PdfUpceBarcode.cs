@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics
             this.colorCollection[19] = new byte[] { 0, 16, 16, 0, 16, 0 };
 
             // Pattern for the symbol '\xff', registered alongside the digit parity table.
-            this.previousPropStore['\xff'] = new DeviceContext('\xff', 0, new byte[] { 0, 1, 1, 1, 1, 1, 1 });
+            this.symbolTable['\xff'] = new DeviceContext('\xff', 0, new byte[] { 0, 1, 1, 1, 1, 1, 1 });
         }
 
         /// <summary>

@@ -47,10 +47,10 @@ namespace Mivoza.Pdf.Graphics
 
             // Each pattern is a fixed sequence of element widths registered under its letter. The
             // four patterns have different lengths, so the barcode width depends on the letter.
-            this.previousPropStore['A'] = new DeviceContext('A', 0, new byte[] { 1, 1, 1, 5, 1, 5, 1, 1, 1 });
-            this.previousPropStore['B'] = new DeviceContext('B', 1, new byte[] { 1, 3, 1, 1, 1, 3, 1, 1, 1, 3, 1 });
-            this.previousPropStore['C'] = new DeviceContext('C', 2, new byte[] { 1, 1, 1, 3, 1, 3, 1, 3, 1, 1, 1 });
-            this.previousPropStore['D'] = new DeviceContext('D', 3, new byte[] { 1, 1, 1, 1, 1, 3, 1, 3, 1, 1, 1, 1, 1 });
+            this.symbolTable['A'] = new DeviceContext('A', 0, new byte[] { 1, 1, 1, 5, 1, 5, 1, 1, 1 });
+            this.symbolTable['B'] = new DeviceContext('B', 1, new byte[] { 1, 3, 1, 1, 1, 3, 1, 1, 1, 3, 1 });
+            this.symbolTable['C'] = new DeviceContext('C', 2, new byte[] { 1, 1, 1, 3, 1, 3, 1, 3, 1, 1, 1 });
+            this.symbolTable['D'] = new DeviceContext('D', 3, new byte[] { 1, 1, 1, 1, 1, 3, 1, 3, 1, 1, 1, 1, 1 });
         }
     }
 }

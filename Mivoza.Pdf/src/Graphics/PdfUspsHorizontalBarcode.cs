@@ -43,8 +43,8 @@ namespace Mivoza.Pdf.Graphics
             this.yDimension = 72;
             this.intercharacterGapSize = 0;
 
-            this.previousPropStore['1'] = new DeviceContext('1', 1, new byte[] { 1, 1 });
-            this.previousPropStore['E'] = new DeviceContext('E', 1, new byte[] { 1 });
+            this.symbolTable['1'] = new DeviceContext('1', 1, new byte[] { 1, 1 });
+            this.symbolTable['E'] = new DeviceContext('E', 1, new byte[] { 1 });
         }
 
         /// <summary>
