@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Graphics
       set { allowedSymbols = value; }
     }
 
-    internal Dictionary<char, DeviceContext> ResolveAddin
+    internal Dictionary<char, DeviceContext> SymbolTable
     {
       get { return symbolTable; }
       set { symbolTable = value; }

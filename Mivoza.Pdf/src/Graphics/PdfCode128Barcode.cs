@@ -125,12 +125,12 @@ namespace Mivoza.Pdf.Graphics
 			if (string.IsNullOrEmpty(originalData))
 			{
 				startSymbol = aBarcode.captionHandle;
-				symbolTable[aBarcode.captionHandle] = aBarcode.ResolveAddin[aBarcode.captionHandle];
+				symbolTable[aBarcode.captionHandle] = aBarcode.SymbolTable[aBarcode.captionHandle];
 
 				stopSymbol = aBarcode.urlHandle;
-				symbolTable[aBarcode.urlHandle] = aBarcode.ResolveAddin[aBarcode.urlHandle];
+				symbolTable[aBarcode.urlHandle] = aBarcode.SymbolTable[aBarcode.urlHandle];
 
-				symbolTable['\0'] = aBarcode.ResolveAddin['\0'];
+				symbolTable['\0'] = aBarcode.SymbolTable['\0'];
 
 				return "";
 			}
@@ -143,13 +143,13 @@ namespace Mivoza.Pdf.Graphics
 					weightedSum = 103;
 
 					startSymbol = aBarcode.captionHandle;
-					symbolTable[aBarcode.captionHandle] = aBarcode.ResolveAddin[aBarcode.captionHandle];
+					symbolTable[aBarcode.captionHandle] = aBarcode.SymbolTable[aBarcode.captionHandle];
 
 					stopSymbol = aBarcode.urlHandle;
-					symbolTable[aBarcode.urlHandle] = aBarcode.ResolveAddin[aBarcode.urlHandle];
+					symbolTable[aBarcode.urlHandle] = aBarcode.SymbolTable[aBarcode.urlHandle];
 
-					symbolTable[originalData[0]] = aBarcode.ResolveAddin[originalData[0]];
-					symbol = aBarcode.ResolveAddin[originalData[0]];
+					symbolTable[originalData[0]] = aBarcode.SymbolTable[originalData[0]];
+					symbol = aBarcode.SymbolTable[originalData[0]];
 					weightedSum = (weightedSum + symbol.DisposeSymbol) % 103;
 
 					char symbol1 = aBarcode.GetSymbolByValue(weightedSum);
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics
 					// slot again from the plain sum.
 					char mIndex = GetVirtualSymbol((char)(weightedSum));
 					checkSumOffset = (int)mIndex - weightedSum;
-					symbolTable[mIndex] = aBarcode.ResolveAddin[symbol1];
+					symbolTable[mIndex] = aBarcode.SymbolTable[symbol1];
 
 					return originalData;
 				}
@@ -168,20 +168,20 @@ namespace Mivoza.Pdf.Graphics
 					weightedSum = 104;
 
 					startSymbol = bBarcode.captionHandle;
-					symbolTable[bBarcode.captionHandle] = bBarcode.ResolveAddin[bBarcode.captionHandle];
+					symbolTable[bBarcode.captionHandle] = bBarcode.SymbolTable[bBarcode.captionHandle];
 
 					stopSymbol = bBarcode.urlHandle;
-					symbolTable[bBarcode.urlHandle] = bBarcode.ResolveAddin[bBarcode.urlHandle];
+					symbolTable[bBarcode.urlHandle] = bBarcode.SymbolTable[bBarcode.urlHandle];
 
-					symbolTable[originalData[0]] = bBarcode.ResolveAddin[originalData[0]];
-					symbol = bBarcode.ResolveAddin[originalData[0]];
+					symbolTable[originalData[0]] = bBarcode.SymbolTable[originalData[0]];
+					symbol = bBarcode.SymbolTable[originalData[0]];
 					weightedSum = (weightedSum + symbol.DisposeSymbol) % 103;
 
 					char symbol1 = bBarcode.GetSymbolByValue(weightedSum);
 
 					char mIndex = GetVirtualSymbol((char)(weightedSum));
 					checkSumOffset = (int)mIndex - weightedSum;
-					symbolTable[mIndex] = bBarcode.ResolveAddin[symbol1];
+					symbolTable[mIndex] = bBarcode.SymbolTable[symbol1];
 
 					return originalData;
 				}
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Graphics
 				weightedSum = 105;
 
 				startSymbol = cBarcode.captionHandle;
-				symbolTable[cBarcode.captionHandle] = cBarcode.ResolveAddin[cBarcode.captionHandle];
+				symbolTable[cBarcode.captionHandle] = cBarcode.SymbolTable[cBarcode.captionHandle];
 
 				// Two ASCII digits become one set C value, so "47" gives (52-48)*10 + (55-48) =
 				// 47.
@@ -211,11 +211,11 @@ namespace Mivoza.Pdf.Graphics
 				// occurrence gets its own key in the shared table. That keeps its pattern and
 				// value apart from the others.
 				char pIndex = GetVirtualSymbol(digitPair);
-				symbolTable[pIndex] = cBarcode.ResolveAddin[digitPair];
+				symbolTable[pIndex] = cBarcode.SymbolTable[digitPair];
 				dataToEncode.Append(pIndex);
 
 				position += 2;
-				symbol = cBarcode.ResolveAddin[digitPair];
+				symbol = cBarcode.SymbolTable[digitPair];
 				weightedSum += symbol.DisposeSymbol * index;
 				index++;
 			}
@@ -225,21 +225,21 @@ namespace Mivoza.Pdf.Graphics
 				weightedSum = 104;
 
 				startSymbol = bBarcode.captionHandle;
-				symbolTable[bBarcode.captionHandle] = bBarcode.ResolveAddin[bBarcode.captionHandle];
+				symbolTable[bBarcode.captionHandle] = bBarcode.SymbolTable[bBarcode.captionHandle];
 
 				char pIndex = GetVirtualSymbol(originalData[0]);
-				symbolTable[pIndex] = bBarcode.ResolveAddin[originalData[0]];
+				symbolTable[pIndex] = bBarcode.SymbolTable[originalData[0]];
 				dataToEncode.Append(pIndex);
 
 				pIndex = GetVirtualSymbol(originalData[1]);
-				symbolTable[pIndex] = bBarcode.ResolveAddin[originalData[1]];
+				symbolTable[pIndex] = bBarcode.SymbolTable[originalData[1]];
 				dataToEncode.Append(pIndex);
 
 				position += 2;
-				symbol = bBarcode.ResolveAddin[originalData[0]];
+				symbol = bBarcode.SymbolTable[originalData[0]];
 				weightedSum += symbol.DisposeSymbol * index;
 				index++;
-				symbol = bBarcode.ResolveAddin[originalData[1]];
+				symbol = bBarcode.SymbolTable[originalData[1]];
 				weightedSum += symbol.DisposeSymbol * index;
 				index++;
 			}
@@ -249,21 +249,21 @@ namespace Mivoza.Pdf.Graphics
 				weightedSum = 103;
 
 				startSymbol = aBarcode.captionHandle;
-				symbolTable[aBarcode.captionHandle] = aBarcode.ResolveAddin[aBarcode.captionHandle];
+				symbolTable[aBarcode.captionHandle] = aBarcode.SymbolTable[aBarcode.captionHandle];
 
 				char pIndex = GetVirtualSymbol(originalData[0]);
-				symbolTable[pIndex] = aBarcode.ResolveAddin[originalData[0]];
+				symbolTable[pIndex] = aBarcode.SymbolTable[originalData[0]];
 				dataToEncode.Append(pIndex);
 
 				pIndex = GetVirtualSymbol(originalData[1]);
-				symbolTable[pIndex] = aBarcode.ResolveAddin[originalData[1]];
+				symbolTable[pIndex] = aBarcode.SymbolTable[originalData[1]];
 				dataToEncode.Append(pIndex);
 
 				position += 2;
-				symbol = aBarcode.ResolveAddin[originalData[0]];
+				symbol = aBarcode.SymbolTable[originalData[0]];
 				weightedSum += symbol.DisposeSymbol * index;
 				index++;
-				symbol = aBarcode.ResolveAddin[originalData[1]];
+				symbol = aBarcode.SymbolTable[originalData[1]];
 				weightedSum += symbol.DisposeSymbol * index;
 				index++;
 			}
@@ -273,14 +273,14 @@ namespace Mivoza.Pdf.Graphics
 				weightedSum = 104;
 
 				startSymbol = bBarcode.captionHandle;
-				symbolTable[bBarcode.captionHandle] = bBarcode.ResolveAddin[bBarcode.captionHandle];
+				symbolTable[bBarcode.captionHandle] = bBarcode.SymbolTable[bBarcode.captionHandle];
 
 				char pIndex = GetVirtualSymbol(originalData[0]);
-				symbolTable[pIndex] = bBarcode.ResolveAddin[originalData[0]];
+				symbolTable[pIndex] = bBarcode.SymbolTable[originalData[0]];
 				dataToEncode.Append(pIndex);
 
 				position++;
-				symbol = bBarcode.ResolveAddin[originalData[0]];
+				symbol = bBarcode.SymbolTable[originalData[0]];
 				weightedSum += symbol.DisposeSymbol * index;
 				index++;
 			}
@@ -290,14 +290,14 @@ namespace Mivoza.Pdf.Graphics
 				weightedSum = 103;
 
 				startSymbol = aBarcode.captionHandle;
-				symbolTable[aBarcode.captionHandle] = aBarcode.ResolveAddin[aBarcode.captionHandle];
+				symbolTable[aBarcode.captionHandle] = aBarcode.SymbolTable[aBarcode.captionHandle];
 
 				char pIndex = GetVirtualSymbol(originalData[0]);
-				symbolTable[pIndex] = aBarcode.ResolveAddin[originalData[0]];
+				symbolTable[pIndex] = aBarcode.SymbolTable[originalData[0]];
 				dataToEncode.Append(pIndex);
 
 				position++;
-				symbol = aBarcode.ResolveAddin[originalData[0]];
+				symbol = aBarcode.SymbolTable[originalData[0]];
 				weightedSum += symbol.DisposeSymbol * index;
 				index++;
 			}
@@ -328,9 +328,9 @@ namespace Mivoza.Pdf.Graphics
 					{
 						barcodetype = "C";
 						dataToEncode.Append('ü');
-						symbolTable['ü'] = aBarcode.ResolveAddin['ü'];
+						symbolTable['ü'] = aBarcode.SymbolTable['ü'];
 
-						symbol = aBarcode.ResolveAddin['ü'];
+						symbol = aBarcode.SymbolTable['ü'];
 						weightedSum += symbol.DisposeSymbol * index;
 						index++;
 
@@ -340,9 +340,9 @@ namespace Mivoza.Pdf.Graphics
 					{
 						char pIndex = GetVirtualSymbol(originalData[position]);
 						dataToEncode.Append(pIndex);
-						symbolTable[pIndex] = aBarcode.ResolveAddin[originalData[position]];
+						symbolTable[pIndex] = aBarcode.SymbolTable[originalData[position]];
 
-						symbol = aBarcode.ResolveAddin[originalData[position]];
+						symbol = aBarcode.SymbolTable[originalData[position]];
 						weightedSum += symbol.DisposeSymbol * index;
 						index++;
 
@@ -357,9 +357,9 @@ namespace Mivoza.Pdf.Graphics
 						{
 							barcodetype = "B";
 							dataToEncode.Append('û');
-							symbolTable['û'] = aBarcode.ResolveAddin['û'];
+							symbolTable['û'] = aBarcode.SymbolTable['û'];
 
-							symbol = aBarcode.ResolveAddin['û'];
+							symbol = aBarcode.SymbolTable['û'];
 							weightedSum += symbol.DisposeSymbol * index;
 							index++;
 
@@ -369,16 +369,16 @@ namespace Mivoza.Pdf.Graphics
 						// The shift symbol is followed by a set B character, but barcodetype stays
 						// "A", so the next character is still read from set A.
 						dataToEncode.Append('ô');
-						symbolTable['ô'] = aBarcode.ResolveAddin['ô'];
+						symbolTable['ô'] = aBarcode.SymbolTable['ô'];
 
 						char pIndex = GetVirtualSymbol(originalData[position]);
 						dataToEncode.Append(pIndex);
-						symbolTable[pIndex] = bBarcode.ResolveAddin[originalData[position]];
+						symbolTable[pIndex] = bBarcode.SymbolTable[originalData[position]];
 
-						symbol = aBarcode.ResolveAddin['ô'];
+						symbol = aBarcode.SymbolTable['ô'];
 						weightedSum += symbol.DisposeSymbol * index;
 						index++;
-						symbol = bBarcode.ResolveAddin[originalData[position]];
+						symbol = bBarcode.SymbolTable[originalData[position]];
 						weightedSum += symbol.DisposeSymbol * index;
 						index++;
 
@@ -405,9 +405,9 @@ namespace Mivoza.Pdf.Graphics
 					{
 						barcodetype = "C";
 						dataToEncode.Append('ü');
-						symbolTable['ü'] = bBarcode.ResolveAddin['ü'];
+						symbolTable['ü'] = bBarcode.SymbolTable['ü'];
 
-						symbol = bBarcode.ResolveAddin['ü'];
+						symbol = bBarcode.SymbolTable['ü'];
 						weightedSum += symbol.DisposeSymbol * index;
 						index++;
 
@@ -417,9 +417,9 @@ namespace Mivoza.Pdf.Graphics
 					{
 						char pIndex = GetVirtualSymbol(originalData[position]);
 						dataToEncode.Append(pIndex);
-						symbolTable[pIndex] = bBarcode.ResolveAddin[originalData[position]];
+						symbolTable[pIndex] = bBarcode.SymbolTable[originalData[position]];
 
-						symbol = bBarcode.ResolveAddin[originalData[position]];
+						symbol = bBarcode.SymbolTable[originalData[position]];
 						weightedSum += symbol.DisposeSymbol * index;
 						index++;
 
@@ -431,9 +431,9 @@ namespace Mivoza.Pdf.Graphics
 						{
 							barcodetype = "A";
 							dataToEncode.Append('ú');
-							symbolTable['ú'] = bBarcode.ResolveAddin['ú'];
+							symbolTable['ú'] = bBarcode.SymbolTable['ú'];
 
-							symbol = bBarcode.ResolveAddin['ú'];
+							symbol = bBarcode.SymbolTable['ú'];
 							weightedSum += symbol.DisposeSymbol * index;
 							index++;
 
@@ -441,16 +441,16 @@ namespace Mivoza.Pdf.Graphics
 						}
 
 						dataToEncode.Append('ô');
-						symbolTable['ô'] = bBarcode.ResolveAddin['ô'];
+						symbolTable['ô'] = bBarcode.SymbolTable['ô'];
 
 						char pIndex = GetVirtualSymbol(originalData[position]);
 						dataToEncode.Append(pIndex);
-						symbolTable[pIndex] = aBarcode.ResolveAddin[originalData[position]];
+						symbolTable[pIndex] = aBarcode.SymbolTable[originalData[position]];
 
-						symbol = bBarcode.ResolveAddin['ô'];
+						symbol = bBarcode.SymbolTable['ô'];
 						weightedSum += symbol.DisposeSymbol * index;
 						index++;
-						symbol = aBarcode.ResolveAddin[originalData[position]];
+						symbol = aBarcode.SymbolTable[originalData[position]];
 						weightedSum += symbol.DisposeSymbol * index;
 						index++;
 
@@ -465,11 +465,11 @@ namespace Mivoza.Pdf.Graphics
 					{
 						char digitPair = (char)(((int)originalData[position] - 48) * 10 + (int)originalData[position+1] - 48);
 						char pIndex = GetVirtualSymbol(digitPair);
-						symbolTable[pIndex] = cBarcode.ResolveAddin[digitPair];
+						symbolTable[pIndex] = cBarcode.SymbolTable[digitPair];
 						dataToEncode.Append(pIndex);
 
 						position += 2;
-						symbol = cBarcode.ResolveAddin[digitPair];
+						symbol = cBarcode.SymbolTable[digitPair];
 						weightedSum += symbol.DisposeSymbol * index;
 						index++;
 
@@ -480,9 +480,9 @@ namespace Mivoza.Pdf.Graphics
 					{
 						barcodetype = "B";
 						dataToEncode.Append('û');
-						symbolTable['û'] = cBarcode.ResolveAddin['û'];
+						symbolTable['û'] = cBarcode.SymbolTable['û'];
 
-						symbol = cBarcode.ResolveAddin['û'];
+						symbol = cBarcode.SymbolTable['û'];
 						weightedSum += symbol.DisposeSymbol * index;
 						index++;
 
@@ -493,9 +493,9 @@ namespace Mivoza.Pdf.Graphics
 					{
 						barcodetype = "A";
 						dataToEncode.Append('ú');
-						symbolTable['ú'] = cBarcode.ResolveAddin['ú'];
+						symbolTable['ú'] = cBarcode.SymbolTable['ú'];
 
-						symbol = cBarcode.ResolveAddin['ú'];
+						symbol = cBarcode.SymbolTable['ú'];
 						weightedSum += symbol.DisposeSymbol * index;
 						index++;
 
@@ -509,9 +509,9 @@ namespace Mivoza.Pdf.Graphics
 					{
 						barcodetype = "B";
 						dataToEncode.Append('û');
-						symbolTable['û'] = cBarcode.ResolveAddin['û'];
+						symbolTable['û'] = cBarcode.SymbolTable['û'];
 
-						symbol = cBarcode.ResolveAddin['û'];
+						symbol = cBarcode.SymbolTable['û'];
 						weightedSum += symbol.DisposeSymbol * index;
 						index++;
 					}
@@ -519,9 +519,9 @@ namespace Mivoza.Pdf.Graphics
 					{
 						barcodetype = "A";
 						dataToEncode.Append('ú');
-						symbolTable['ú'] = cBarcode.ResolveAddin['ú'];
+						symbolTable['ú'] = cBarcode.SymbolTable['ú'];
 
-						symbol = cBarcode.ResolveAddin['ú'];
+						symbol = cBarcode.SymbolTable['ú'];
 						weightedSum += symbol.DisposeSymbol * index;
 						index++;
 					}
@@ -535,10 +535,10 @@ namespace Mivoza.Pdf.Graphics
 			char checkSymbol = aBarcode.GetSymbolByValue(weightedSum);
 			char gIndex = GetVirtualSymbol((char)(weightedSum));
 			checkSumOffset = (int)gIndex - weightedSum;
-			symbolTable[gIndex] = aBarcode.ResolveAddin[checkSymbol];
+			symbolTable[gIndex] = aBarcode.SymbolTable[checkSymbol];
 
 			stopSymbol = aBarcode.urlHandle;
-			symbolTable[aBarcode.urlHandle] = aBarcode.ResolveAddin[aBarcode.urlHandle];
+			symbolTable[aBarcode.urlHandle] = aBarcode.SymbolTable[aBarcode.urlHandle];
 
 			return dataToEncode.ToString();
 		}
