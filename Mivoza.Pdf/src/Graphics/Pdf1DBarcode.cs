@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Graphics
       set { showCheckSum = value; }
     }
 
-    internal int[] SelectDisk
+    internal int[] RequiredLength
     {
       get { return requiredLength; }
       set { requiredLength = value; }
