@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Graphics
       set { requiredLength = value; }
     }
 
-    internal char captionHandle
+    internal char StartSymbol
     {
       get { return startSymbol; }
       set { startSymbol = value; }

@@ -124,8 +124,8 @@ namespace Mivoza.Pdf.Graphics
 			// data symbols.
 			if (string.IsNullOrEmpty(originalData))
 			{
-				startSymbol = aBarcode.captionHandle;
-				symbolTable[aBarcode.captionHandle] = aBarcode.SymbolTable[aBarcode.captionHandle];
+				startSymbol = aBarcode.StartSymbol;
+				symbolTable[aBarcode.StartSymbol] = aBarcode.SymbolTable[aBarcode.StartSymbol];
 
 				stopSymbol = aBarcode.urlHandle;
 				symbolTable[aBarcode.urlHandle] = aBarcode.SymbolTable[aBarcode.urlHandle];
@@ -142,8 +142,8 @@ namespace Mivoza.Pdf.Graphics
 				{
 					weightedSum = 103;
 
-					startSymbol = aBarcode.captionHandle;
-					symbolTable[aBarcode.captionHandle] = aBarcode.SymbolTable[aBarcode.captionHandle];
+					startSymbol = aBarcode.StartSymbol;
+					symbolTable[aBarcode.StartSymbol] = aBarcode.SymbolTable[aBarcode.StartSymbol];
 
 					stopSymbol = aBarcode.urlHandle;
 					symbolTable[aBarcode.urlHandle] = aBarcode.SymbolTable[aBarcode.urlHandle];
@@ -167,8 +167,8 @@ namespace Mivoza.Pdf.Graphics
 				{
 					weightedSum = 104;
 
-					startSymbol = bBarcode.captionHandle;
-					symbolTable[bBarcode.captionHandle] = bBarcode.SymbolTable[bBarcode.captionHandle];
+					startSymbol = bBarcode.StartSymbol;
+					symbolTable[bBarcode.StartSymbol] = bBarcode.SymbolTable[bBarcode.StartSymbol];
 
 					stopSymbol = bBarcode.urlHandle;
 					symbolTable[bBarcode.urlHandle] = bBarcode.SymbolTable[bBarcode.urlHandle];
@@ -201,8 +201,8 @@ namespace Mivoza.Pdf.Graphics
 				barcodetype = "C";
 				weightedSum = 105;
 
-				startSymbol = cBarcode.captionHandle;
-				symbolTable[cBarcode.captionHandle] = cBarcode.SymbolTable[cBarcode.captionHandle];
+				startSymbol = cBarcode.StartSymbol;
+				symbolTable[cBarcode.StartSymbol] = cBarcode.SymbolTable[cBarcode.StartSymbol];
 
 				// Two ASCII digits become one set C value, so "47" gives (52-48)*10 + (55-48) =
 				// 47.
@@ -224,8 +224,8 @@ namespace Mivoza.Pdf.Graphics
 				barcodetype = "B";
 				weightedSum = 104;
 
-				startSymbol = bBarcode.captionHandle;
-				symbolTable[bBarcode.captionHandle] = bBarcode.SymbolTable[bBarcode.captionHandle];
+				startSymbol = bBarcode.StartSymbol;
+				symbolTable[bBarcode.StartSymbol] = bBarcode.SymbolTable[bBarcode.StartSymbol];
 
 				char pIndex = GetVirtualSymbol(originalData[0]);
 				symbolTable[pIndex] = bBarcode.SymbolTable[originalData[0]];
@@ -248,8 +248,8 @@ namespace Mivoza.Pdf.Graphics
 				barcodetype = "A";
 				weightedSum = 103;
 
-				startSymbol = aBarcode.captionHandle;
-				symbolTable[aBarcode.captionHandle] = aBarcode.SymbolTable[aBarcode.captionHandle];
+				startSymbol = aBarcode.StartSymbol;
+				symbolTable[aBarcode.StartSymbol] = aBarcode.SymbolTable[aBarcode.StartSymbol];
 
 				char pIndex = GetVirtualSymbol(originalData[0]);
 				symbolTable[pIndex] = aBarcode.SymbolTable[originalData[0]];
@@ -272,8 +272,8 @@ namespace Mivoza.Pdf.Graphics
 				barcodetype = "B";
 				weightedSum = 104;
 
-				startSymbol = bBarcode.captionHandle;
-				symbolTable[bBarcode.captionHandle] = bBarcode.SymbolTable[bBarcode.captionHandle];
+				startSymbol = bBarcode.StartSymbol;
+				symbolTable[bBarcode.StartSymbol] = bBarcode.SymbolTable[bBarcode.StartSymbol];
 
 				char pIndex = GetVirtualSymbol(originalData[0]);
 				symbolTable[pIndex] = bBarcode.SymbolTable[originalData[0]];
@@ -289,8 +289,8 @@ namespace Mivoza.Pdf.Graphics
 				barcodetype = "A";
 				weightedSum = 103;
 
-				startSymbol = aBarcode.captionHandle;
-				symbolTable[aBarcode.captionHandle] = aBarcode.SymbolTable[aBarcode.captionHandle];
+				startSymbol = aBarcode.StartSymbol;
+				symbolTable[aBarcode.StartSymbol] = aBarcode.SymbolTable[aBarcode.StartSymbol];
 
 				char pIndex = GetVirtualSymbol(originalData[0]);
 				symbolTable[pIndex] = aBarcode.SymbolTable[originalData[0]];
