@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
       set { startSymbol = value; }
     }
 
-    internal char urlHandle
+    internal char StopSymbol
     {
       get { return stopSymbol; }
       set { stopSymbol = value; }

@@ -127,8 +127,8 @@ namespace Mivoza.Pdf.Graphics
 				startSymbol = aBarcode.StartSymbol;
 				symbolTable[aBarcode.StartSymbol] = aBarcode.SymbolTable[aBarcode.StartSymbol];
 
-				stopSymbol = aBarcode.urlHandle;
-				symbolTable[aBarcode.urlHandle] = aBarcode.SymbolTable[aBarcode.urlHandle];
+				stopSymbol = aBarcode.StopSymbol;
+				symbolTable[aBarcode.StopSymbol] = aBarcode.SymbolTable[aBarcode.StopSymbol];
 
 				symbolTable['\0'] = aBarcode.SymbolTable['\0'];
 
@@ -145,8 +145,8 @@ namespace Mivoza.Pdf.Graphics
 					startSymbol = aBarcode.StartSymbol;
 					symbolTable[aBarcode.StartSymbol] = aBarcode.SymbolTable[aBarcode.StartSymbol];
 
-					stopSymbol = aBarcode.urlHandle;
-					symbolTable[aBarcode.urlHandle] = aBarcode.SymbolTable[aBarcode.urlHandle];
+					stopSymbol = aBarcode.StopSymbol;
+					symbolTable[aBarcode.StopSymbol] = aBarcode.SymbolTable[aBarcode.StopSymbol];
 
 					symbolTable[originalData[0]] = aBarcode.SymbolTable[originalData[0]];
 					symbol = aBarcode.SymbolTable[originalData[0]];
@@ -170,8 +170,8 @@ namespace Mivoza.Pdf.Graphics
 					startSymbol = bBarcode.StartSymbol;
 					symbolTable[bBarcode.StartSymbol] = bBarcode.SymbolTable[bBarcode.StartSymbol];
 
-					stopSymbol = bBarcode.urlHandle;
-					symbolTable[bBarcode.urlHandle] = bBarcode.SymbolTable[bBarcode.urlHandle];
+					stopSymbol = bBarcode.StopSymbol;
+					symbolTable[bBarcode.StopSymbol] = bBarcode.SymbolTable[bBarcode.StopSymbol];
 
 					symbolTable[originalData[0]] = bBarcode.SymbolTable[originalData[0]];
 					symbol = bBarcode.SymbolTable[originalData[0]];
@@ -537,8 +537,8 @@ namespace Mivoza.Pdf.Graphics
 			checkSumOffset = (int)gIndex - weightedSum;
 			symbolTable[gIndex] = aBarcode.SymbolTable[checkSymbol];
 
-			stopSymbol = aBarcode.urlHandle;
-			symbolTable[aBarcode.urlHandle] = aBarcode.SymbolTable[aBarcode.urlHandle];
+			stopSymbol = aBarcode.StopSymbol;
+			symbolTable[aBarcode.StopSymbol] = aBarcode.SymbolTable[aBarcode.StopSymbol];
 
 			return dataToEncode.ToString();
 		}
