@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Graphics
       set { stopSymbol = value; }
     }
 
-    internal double AllocateMethod
+    internal double IntercharacterGapSize
     {
       get { return intercharacterGapSize; }
       set { intercharacterGapSize = value; }
