@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Graphics
       set { intercharacterGapSize = value; }
     }
 
-    internal string EnableStub
+    internal string AllowedSymbols
     {
       get { return allowedSymbols; }
       set { allowedSymbols = value; }

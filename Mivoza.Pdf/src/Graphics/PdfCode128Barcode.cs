@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// A single character is encoded directly, with no set switch: set A if that set
 				// contains it, otherwise set B.
-				if (aBarcode.EnableStub.IndexOf(originalData[0]) != -1)
+				if (aBarcode.AllowedSymbols.IndexOf(originalData[0]) != -1)
 				{
 					weightedSum = 103;
 
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Graphics
 				weightedSum += symbol.DisposeSymbol * index;
 				index++;
 			}
-			else if (bBarcode.EnableStub.IndexOf(originalData[0]) != -1 && bBarcode.EnableStub.IndexOf(originalData[1]) != -1)
+			else if (bBarcode.AllowedSymbols.IndexOf(originalData[0]) != -1 && bBarcode.AllowedSymbols.IndexOf(originalData[1]) != -1)
 			{
 				barcodetype = "B";
 				weightedSum = 104;
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Graphics
 				weightedSum += symbol.DisposeSymbol * index;
 				index++;
 			}
-			else if (aBarcode.EnableStub.IndexOf(originalData[0]) != -1 && aBarcode.EnableStub.IndexOf(originalData[1]) != -1)
+			else if (aBarcode.AllowedSymbols.IndexOf(originalData[0]) != -1 && aBarcode.AllowedSymbols.IndexOf(originalData[1]) != -1)
 			{
 				barcodetype = "A";
 				weightedSum = 103;
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Graphics
 				weightedSum += symbol.DisposeSymbol * index;
 				index++;
 			}
-			else if (bBarcode.EnableStub.IndexOf(originalData[0]) != -1)
+			else if (bBarcode.AllowedSymbols.IndexOf(originalData[0]) != -1)
 			{
 				barcodetype = "B";
 				weightedSum = 104;
@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.Graphics
 
 						continue;
 					}
-					else if (aBarcode.EnableStub.IndexOf(originalData[position]) != -1)
+					else if (aBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 					{
 						char pIndex = GetVirtualSymbol(originalData[position]);
 						dataToEncode.Append(pIndex);
@@ -348,12 +348,12 @@ namespace Mivoza.Pdf.Graphics
 
 						position++;
 					}
-					else if (bBarcode.EnableStub.IndexOf(originalData[position]) != -1)
+					else if (bBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 					{
 						// If the next character also needs set B, the code switches to set B. A
 						// lone set B character is sent through the one-symbol shift instead, and
 						// the encoder stays in set A.
-						if (position + 1 < originalData.Length && bBarcode.EnableStub.IndexOf(originalData[position + 1]) != -1)
+						if (position + 1 < originalData.Length && bBarcode.AllowedSymbols.IndexOf(originalData[position + 1]) != -1)
 						{
 							barcodetype = "B";
 							dataToEncode.Append('û');
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.Graphics
 
 						continue;
 					}
-					else if (bBarcode.EnableStub.IndexOf(originalData[position]) != -1)
+					else if (bBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 					{
 						char pIndex = GetVirtualSymbol(originalData[position]);
 						dataToEncode.Append(pIndex);
@@ -425,9 +425,9 @@ namespace Mivoza.Pdf.Graphics
 
 						position++;
 					}
-					else if (aBarcode.EnableStub.IndexOf(originalData[position]) != -1)
+					else if (aBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 					{
-						if (position + 1 < originalData.Length && aBarcode.EnableStub.IndexOf(originalData[position + 1]) != -1)
+						if (position + 1 < originalData.Length && aBarcode.AllowedSymbols.IndexOf(originalData[position + 1]) != -1)
 						{
 							barcodetype = "A";
 							dataToEncode.Append('ú');
@@ -476,7 +476,7 @@ namespace Mivoza.Pdf.Graphics
 						continue;
 					}
 
-					if (position + 1 < originalData.Length && bBarcode.EnableStub.IndexOf(originalData[position]) != -1 && bBarcode.EnableStub.IndexOf(originalData[position + 1]) != -1)
+					if (position + 1 < originalData.Length && bBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1 && bBarcode.AllowedSymbols.IndexOf(originalData[position + 1]) != -1)
 					{
 						barcodetype = "B";
 						dataToEncode.Append('û');
@@ -489,7 +489,7 @@ namespace Mivoza.Pdf.Graphics
 						continue;
 					}
 
-					if (position + 1 < originalData.Length && aBarcode.EnableStub.IndexOf(originalData[position]) != -1 && aBarcode.EnableStub.IndexOf(originalData[position]) != -1)
+					if (position + 1 < originalData.Length && aBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1 && aBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 					{
 						barcodetype = "A";
 						dataToEncode.Append('ú');
@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.Graphics
 					// With only one character left, or with two characters that no single set can
 					// pair, one switch is made based on the current character, and the next pass
 					// encodes it.
-					if (bBarcode.EnableStub.IndexOf(originalData[position]) != -1)
+					if (bBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 					{
 						barcodetype = "B";
 						dataToEncode.Append('û');
