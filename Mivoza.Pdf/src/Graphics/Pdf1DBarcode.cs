@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Graphics
           }
         }
       }
-      var unit = SortMemory * xDimension;
+      var unit = QuietZoneLeft * xDimension;
       for (var l = 0; l < symbols.Length; l++)
       {
         // The offset is relative to left; UnregisterDockingPane adds left itself.
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     protected internal virtual double GetBarcodeWidth()
     {
-      double barcodeWidth = SortMemory;
+      double barcodeWidth = QuietZoneLeft;
       var symbols = GetBarcodeSymbols();
       for (var i = 0; i < symbols.Length; i++)
       {

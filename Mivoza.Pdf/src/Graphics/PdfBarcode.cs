@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Graphics
       set { addressMap.DisconnectSelection = value; }
     }
 
-    internal double SortMemory
+    internal double QuietZoneLeft
     {
       get { return quietZones.Left; }
     }

@@ -684,7 +684,7 @@ namespace Mivoza.Pdf.Graphics
                     lastDigitSpace = this.font.GetTextWidth(new string(output));
                 }
 
-                double actualLeft = this.SortMemory * actualXDimension + firstDigitSpace;
+                double actualLeft = this.QuietZoneLeft * actualXDimension + firstDigitSpace;
 
                 // iterate through barcode symbols and render each of them
                 double symbolWidth = 0;
@@ -724,7 +724,7 @@ namespace Mivoza.Pdf.Graphics
                     // bars and not under them.
                     double top = this.firstDigitOnSameBaseline ? actualTop : (actualTop + fontHeight / 2);
                     double height = this.firstDigitOnSameBaseline ? actualHeight : (actualHeight - (fontHeight));
-                    this.addressMap.UpdateActivator(this.GetFirstDigit(), this.font, this.left + (this.SortMemory * actualXDimension), top, firstDigitSpace, height, firstDigitSpace, PdfStringHorizontalAlign.Left, verticalAlign, this.textColor, null);
+                    this.addressMap.UpdateActivator(this.GetFirstDigit(), this.font, this.left + (this.QuietZoneLeft * actualXDimension), top, firstDigitSpace, height, firstDigitSpace, PdfStringHorizontalAlign.Left, verticalAlign, this.textColor, null);
                 }
 
                 // The left guard is 3 modules wide, so the text starts after it.
@@ -741,7 +741,7 @@ namespace Mivoza.Pdf.Graphics
                     string firstGroup = barcodeText.Substring(groupOffset, this.groupDisplayCount);
                     textWidth = this.font.GetTextWidth(firstGroup);
 
-                    this.addressMap.UpdateActivator(firstGroup, this.font, this.left + (this.SortMemory * actualXDimension) + firstDigitSpace + sideGuardAdjustment, actualTop, sideGuardWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
+                    this.addressMap.UpdateActivator(firstGroup, this.font, this.left + (this.QuietZoneLeft * actualXDimension) + firstDigitSpace + sideGuardAdjustment, actualTop, sideGuardWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
 
                     string secondGroup = barcodeText.Substring(this.groupDisplayCount + groupOffset);
                     if (this.separateCheckDigit)
@@ -753,7 +753,7 @@ namespace Mivoza.Pdf.Graphics
 
                     // The second group starts after the left guard, the first group and a 4-module
                     // middle offset made up of two side adjustments and one extra module.
-                    this.addressMap.UpdateActivator(secondGroup, this.font, this.left + (this.SortMemory * actualXDimension) + firstDigitSpace + sideGuardAdjustment + sideGuardWidth + sideGuardAdjustment + actualXDimension, actualTop, sideGuardWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
+                    this.addressMap.UpdateActivator(secondGroup, this.font, this.left + (this.QuietZoneLeft * actualXDimension) + firstDigitSpace + sideGuardAdjustment + sideGuardWidth + sideGuardAdjustment + actualXDimension, actualTop, sideGuardWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
                 }
                 else
                 {
@@ -772,7 +772,7 @@ namespace Mivoza.Pdf.Graphics
                         humanReadableText = humanReadableText.Substring(0, humanReadableText.Length - 1);
                     }
 
-                    this.addressMap.UpdateActivator(humanReadableText, this.font, this.left + (this.SortMemory * actualXDimension) + firstDigitSpace + 1 + sideGuardAdjustment, actualTop, textWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
+                    this.addressMap.UpdateActivator(humanReadableText, this.font, this.left + (this.QuietZoneLeft * actualXDimension) + firstDigitSpace + 1 + sideGuardAdjustment, actualTop, textWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
                 }
 
                 // Add check digit
@@ -781,9 +781,9 @@ namespace Mivoza.Pdf.Graphics
                     PdfStringVerticalAlign verticalAlignSupplement = (this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
                     // The check digit box is placed right after the bars of the base symbol, with
                     // the quiet zones removed.
-                    double checkDigitAdjustment = base.GetActualWidth() - ((this.SortMemory + this.FreeStore) * actualXDimension);
+                    double checkDigitAdjustment = base.GetActualWidth() - ((this.QuietZoneLeft + this.FreeStore) * actualXDimension);
                     string checkDigit = barcodeText.Substring(barcodeText.Length - 1);
-                    this.addressMap.UpdateActivator(checkDigit, this.font, this.left + (this.SortMemory * actualXDimension) + firstDigitSpace + checkDigitAdjustment, actualTop + fontHeight / 2, lastDigitSpace, actualHeight - fontHeight, lastDigitSpace, PdfStringHorizontalAlign.Right, verticalAlignSupplement, this.textColor, null);
+                    this.addressMap.UpdateActivator(checkDigit, this.font, this.left + (this.QuietZoneLeft * actualXDimension) + firstDigitSpace + checkDigitAdjustment, actualTop + fontHeight / 2, lastDigitSpace, actualHeight - fontHeight, lastDigitSpace, PdfStringHorizontalAlign.Right, verticalAlignSupplement, this.textColor, null);
                 }
             }
             else

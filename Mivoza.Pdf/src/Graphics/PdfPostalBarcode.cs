@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Graphics
                 this.addressMap.ConnectRegistry(this.left, this.activeUrl, actualWidth, actualHeight, this.backgroundColor);
             }
 
-            double actualLeft = this.SortMemory * this.xDimension;
+            double actualLeft = this.QuietZoneLeft * this.xDimension;
 
             // iterate through barcode symbols and render each of then
             for (int i = 0; i < barcodeChars.Length; i++)

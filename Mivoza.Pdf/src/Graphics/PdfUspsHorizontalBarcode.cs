@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Here the horizontal start is called currentY and the vertical position currentX,
             // because the barcode is drawn rotated.
-            double currentY = this.left + this.SortMemory * this.xDimension;
+            double currentY = this.left + this.QuietZoneLeft * this.xDimension;
 
             for (int i = 0; i < barcodeData.Length; i++)
             {
