@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Graphics
           barcodeWidth += intercharacterGapSize;
         }
       }
-      barcodeWidth += FreeStore;
+      barcodeWidth += QuietZoneRight;
       return barcodeWidth;
     }
 

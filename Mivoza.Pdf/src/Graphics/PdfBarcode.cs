@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics
       get { return quietZones.Left; }
     }
 
-    internal double FreeStore
+    internal double QuietZoneRight
     {
       get { return quietZones.Right; }
     }

@@ -625,7 +625,7 @@ namespace Mivoza.Pdf.Graphics
 
                     // The gap and the right quiet zone are added only when a supplement is
                     // present; without one the width stays 0.
-                    width = width + (this.supplementGap * this.xDimension) + (this.FreeStore * this.xDimension);
+                    width = width + (this.supplementGap * this.xDimension) + (this.QuietZoneRight * this.xDimension);
                 }
             }
 
@@ -781,7 +781,7 @@ namespace Mivoza.Pdf.Graphics
                     PdfStringVerticalAlign verticalAlignSupplement = (this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
                     // The check digit box is placed right after the bars of the base symbol, with
                     // the quiet zones removed.
-                    double checkDigitAdjustment = base.GetActualWidth() - ((this.QuietZoneLeft + this.FreeStore) * actualXDimension);
+                    double checkDigitAdjustment = base.GetActualWidth() - ((this.QuietZoneLeft + this.QuietZoneRight) * actualXDimension);
                     string checkDigit = barcodeText.Substring(barcodeText.Length - 1);
                     this.addressMap.UpdateActivator(checkDigit, this.font, this.left + (this.QuietZoneLeft * actualXDimension) + firstDigitSpace + checkDigitAdjustment, actualTop + fontHeight / 2, lastDigitSpace, actualHeight - fontHeight, lastDigitSpace, PdfStringHorizontalAlign.Right, verticalAlignSupplement, this.textColor, null);
                 }
