@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Graphics
     protected override double GetActualHeight()
     {
       // Top and bottom quiet zones are in modules and get scaled; yDimension is already in points.
-      var barcodeHeight = yDimension + (DisposeAddin + NavigateMenu) * xDimension;
+      var barcodeHeight = yDimension + (QuietZoneTop + NavigateMenu) * xDimension;
       if (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.Bottom)
       {
         if (font != null)
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Graphics
       double textFontHeight = 0;
       var barcodeHeight = Height;
       var barcodeWidth1 = Width;
-      var top = activeUrl + DisposeAddin * xDimension;
+      var top = activeUrl + QuietZoneTop * xDimension;
       var barcodeText = GetBarcodeText();
       if (barcodeTextPosition != PdfBarcodeTextPosition.None)
       {
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Graphics
         addressMap.ConnectRegistry(left, activeUrl, barcodeWidth1, barcodeHeight, backgroundColor);
       }
       // From here on, barcodeHeight means the height inside the top and bottom quiet zones.
-      barcodeHeight -= (DisposeAddin + NavigateMenu) * xDimension;
+      barcodeHeight -= (QuietZoneTop + NavigateMenu) * xDimension;
       var barHeight = barcodeHeight;
       if (barcodeTextPosition != PdfBarcodeTextPosition.None)
       {
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Graphics
         var valign = barcodeTextPosition == PdfBarcodeTextPosition.Top ||
                      barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ?
                    PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
-        addressMap.UpdateActivator(barcodeText, font, left, activeUrl + DisposeAddin * xDimension, barcodeWidth,
+        addressMap.UpdateActivator(barcodeText, font, left, activeUrl + QuietZoneTop * xDimension, barcodeWidth,
           barcodeHeight, textWidth, valign, textColor, backgroundColor);
       }
     }

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
       get { return quietZones.Right; }
     }
 
-    internal double DisposeAddin
+    internal double QuietZoneTop
     {
       get { return quietZones.Top; }
     }

@@ -52,9 +52,9 @@ namespace Mivoza.Pdf.Graphics
             double textWidth = 0;
             double fontHeight = 0;
             double actualHeight = this.Height;
-            double actualBarHeight = actualHeight - (this.DisposeAddin + this.NavigateMenu) * this.xDimension;
+            double actualBarHeight = actualHeight - (this.QuietZoneTop + this.NavigateMenu) * this.xDimension;
             double actualWidth = this.Width;
-            double actualTop = this.activeUrl + (this.DisposeAddin * this.xDimension);
+            double actualTop = this.activeUrl + (this.QuietZoneTop * this.xDimension);
             string barcodeText = this.GetBarcodeText();   // barcode human readable text, without leading UPC-0 for example
 
             if (this.barcodeTextPosition != PdfBarcodeTextPosition.None)
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (this.barcodeTextPosition == PdfBarcodeTextPosition.Top || this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded)
                 {
-                    actualTop = this.activeUrl + (this.DisposeAddin * this.xDimension) + fontHeight + 1; // padding 1 is between text and bars
+                    actualTop = this.activeUrl + (this.QuietZoneTop * this.xDimension) + fontHeight + 1; // padding 1 is between text and bars
                 }
             }
 
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // calculate text position - top/bottom
                 PdfStringVerticalAlign verticalAlign = this.barcodeTextPosition == PdfBarcodeTextPosition.Top || this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
-                this.addressMap.UpdateActivator(barcodeText, this.font, this.left, this.activeUrl + (this.DisposeAddin * this.xDimension), this.Width, actualHeight - (this.DisposeAddin + this.NavigateMenu) * this.xDimension, textWidth, verticalAlign, this.textColor, this.backgroundColor);
+                this.addressMap.UpdateActivator(barcodeText, this.font, this.left, this.activeUrl + (this.QuietZoneTop * this.xDimension), this.Width, actualHeight - (this.QuietZoneTop + this.NavigateMenu) * this.xDimension, textWidth, verticalAlign, this.textColor, this.backgroundColor);
             }
         }
 

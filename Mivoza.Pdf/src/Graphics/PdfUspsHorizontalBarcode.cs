@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // With the bars rotated, the width is the bar length plus two quiet-zone sides
             // measured in xDimension units. Text at the top or bottom adds one font size.
-            double width_ = this.yDimension + (this.DisposeAddin + this.NavigateMenu) * this.xDimension;
+            double width_ = this.yDimension + (this.QuietZoneTop + this.NavigateMenu) * this.xDimension;
             if (this.barcodeTextPosition == PdfBarcodeTextPosition.Top || this.barcodeTextPosition == PdfBarcodeTextPosition.Bottom)
             {
                 if (this.font != null)
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
             double text_height_ = 0;
             double actualHeight = this.Height;
             double actualTotalWidth = this.Width;
-            double currentX = this.activeUrl + this.DisposeAddin * xDimension;
+            double currentX = this.activeUrl + this.QuietZoneTop * xDimension;
             string barcodeText = this.GetBarcodeText();
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics
                 this.addressMap.ConnectRegistry(this.left, this.activeUrl, actualTotalWidth, actualHeight, this.backgroundColor);
 
             // The quiet-zone margins are removed from the height available for the text area.
-            actualHeight -= (this.DisposeAddin + this.NavigateMenu) * this.xDimension;
+            actualHeight -= (this.QuietZoneTop + this.NavigateMenu) * this.xDimension;
 
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 PdfStringVerticalAlign textVerAlign = this.barcodeTextPosition == PdfBarcodeTextPosition.Top || this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
 
-                this.addressMap.UpdateActivator(barcodeText, this.font, this.left, this.activeUrl + this.DisposeAddin * this.xDimension, actualWidth, actualHeight, text_width_, textVerAlign, this.textColor, this.backgroundColor);
+                this.addressMap.UpdateActivator(barcodeText, this.font, this.left, this.activeUrl + this.QuietZoneTop * this.xDimension, actualWidth, actualHeight, text_width_, textVerAlign, this.textColor, this.backgroundColor);
 
             }
         }
