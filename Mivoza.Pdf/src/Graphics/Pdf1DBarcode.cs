@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Graphics
     protected override double GetActualHeight()
     {
       // Top and bottom quiet zones are in modules and get scaled; yDimension is already in points.
-      var barcodeHeight = yDimension + (QuietZoneTop + NavigateMenu) * xDimension;
+      var barcodeHeight = yDimension + (QuietZoneTop + QuietZoneBottom) * xDimension;
       if (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.Bottom)
       {
         if (font != null)
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Graphics
         addressMap.ConnectRegistry(left, activeUrl, barcodeWidth1, barcodeHeight, backgroundColor);
       }
       // From here on, barcodeHeight means the height inside the top and bottom quiet zones.
-      barcodeHeight -= (QuietZoneTop + NavigateMenu) * xDimension;
+      barcodeHeight -= (QuietZoneTop + QuietZoneBottom) * xDimension;
       var barHeight = barcodeHeight;
       if (barcodeTextPosition != PdfBarcodeTextPosition.None)
       {

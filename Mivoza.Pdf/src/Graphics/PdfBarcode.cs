@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics
       get { return quietZones.Top; }
     }
 
-    internal double NavigateMenu
+    internal double QuietZoneBottom
     {
       get { return quietZones.Bottom; }
     }

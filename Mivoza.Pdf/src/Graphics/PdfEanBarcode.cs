@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The height is the bar height plus the space above and below the symbol; both are
             // counted in modules, so they are multiplied by xDimension.
-            double actualHeight = this.yDimension + (this.QuietZoneTop + this.NavigateMenu) * this.xDimension;
+            double actualHeight = this.yDimension + (this.QuietZoneTop + this.QuietZoneBottom) * this.xDimension;
 
             if (this.barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
@@ -670,7 +670,7 @@ namespace Mivoza.Pdf.Graphics
 
                 // From here on actualHeight leaves out the margins above and below, so the text
                 // areas match the bar area.
-                actualHeight -= (this.QuietZoneTop + this.NavigateMenu) * actualXDimension;
+                actualHeight -= (this.QuietZoneTop + this.QuietZoneBottom) * actualXDimension;
 
                 // calculate space for the first digit
                 double firstDigitSpace = this.font.GetTextWidth(this.GetFirstDigit());
@@ -794,7 +794,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Add supplement
             bool heightReduced = this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded || this.barcodeTextPosition == PdfBarcodeTextPosition.BottomEmbedded;
-            this.RenderSupplement(heightReduced ? actualHeight : actualHeight - (this.QuietZoneTop + this.NavigateMenu) * actualXDimension, fontHeight);
+            this.RenderSupplement(heightReduced ? actualHeight : actualHeight - (this.QuietZoneTop + this.QuietZoneBottom) * actualXDimension, fontHeight);
         }
 
         /// <inheritdoc />

@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics
             double textWidth = 0;
             double fontHeight = 0;
             double actualHeight = this.Height;
-            double actualBarHeight = actualHeight - (this.QuietZoneTop + this.NavigateMenu) * this.xDimension;
+            double actualBarHeight = actualHeight - (this.QuietZoneTop + this.QuietZoneBottom) * this.xDimension;
             double actualWidth = this.Width;
             double actualTop = this.activeUrl + (this.QuietZoneTop * this.xDimension);
             string barcodeText = this.GetBarcodeText();   // barcode human readable text, without leading UPC-0 for example
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // calculate text position - top/bottom
                 PdfStringVerticalAlign verticalAlign = this.barcodeTextPosition == PdfBarcodeTextPosition.Top || this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
-                this.addressMap.UpdateActivator(barcodeText, this.font, this.left, this.activeUrl + (this.QuietZoneTop * this.xDimension), this.Width, actualHeight - (this.QuietZoneTop + this.NavigateMenu) * this.xDimension, textWidth, verticalAlign, this.textColor, this.backgroundColor);
+                this.addressMap.UpdateActivator(barcodeText, this.font, this.left, this.activeUrl + (this.QuietZoneTop * this.xDimension), this.Width, actualHeight - (this.QuietZoneTop + this.QuietZoneBottom) * this.xDimension, textWidth, verticalAlign, this.textColor, this.backgroundColor);
             }
         }
 

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // With the bars rotated, the width is the bar length plus two quiet-zone sides
             // measured in xDimension units. Text at the top or bottom adds one font size.
-            double width_ = this.yDimension + (this.QuietZoneTop + this.NavigateMenu) * this.xDimension;
+            double width_ = this.yDimension + (this.QuietZoneTop + this.QuietZoneBottom) * this.xDimension;
             if (this.barcodeTextPosition == PdfBarcodeTextPosition.Top || this.barcodeTextPosition == PdfBarcodeTextPosition.Bottom)
             {
                 if (this.font != null)
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics
                 this.addressMap.ConnectRegistry(this.left, this.activeUrl, actualTotalWidth, actualHeight, this.backgroundColor);
 
             // The quiet-zone margins are removed from the height available for the text area.
-            actualHeight -= (this.QuietZoneTop + this.NavigateMenu) * this.xDimension;
+            actualHeight -= (this.QuietZoneTop + this.QuietZoneBottom) * this.xDimension;
 
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
