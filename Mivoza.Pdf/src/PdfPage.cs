@@ -1272,7 +1272,7 @@ namespace Mivoza.Pdf
 				{
 					if (stream[PdfNames.Filter] != null)
 					{
-						stream.Save(m_document.SearchDeployment, stream.RegisterPane);
+						stream.Save(m_document.SearchDeployment, stream.ObjectNumber);
 						// Stream data is released after writing, so the stream cannot be written
 						// again with content.
 						stream.InternalStream = null;

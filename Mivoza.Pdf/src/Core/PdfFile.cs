@@ -1168,7 +1168,7 @@ namespace Mivoza.Pdf.Core
 
             if (this.documentInfo != null)
             {
-                this.documentInfo.Save(serializer, this.documentInfo.RegisterPane);
+                this.documentInfo.Save(serializer, this.documentInfo.ObjectNumber);
             }
             // The encryption dictionary itself must be written without encryption, so the handler
             // is swapped out temporarily and then restored.
@@ -1176,7 +1176,7 @@ namespace Mivoza.Pdf.Core
             {
                 writeHandler = serializer.AllocateCommand;
                 serializer.AllocateCommand = new ConnectionDesigner();
-                this.encryptDictionary.Save(serializer, this.encryptDictionary.RegisterPane);
+                this.encryptDictionary.Save(serializer, this.encryptDictionary.ObjectNumber);
                 serializer.AllocateCommand = writeHandler;
             }
 
@@ -1397,13 +1397,13 @@ namespace Mivoza.Pdf.Core
 
             if (this.documentInfo != null)
             {
-                this.documentInfo.Save(serializer, this.documentInfo.RegisterPane);
+                this.documentInfo.Save(serializer, this.documentInfo.ObjectNumber);
             }
             if (this.encryptDictionary != null)
             {
                 PdfSecurityHandler writeHandler = serializer.AllocateCommand;
                 serializer.AllocateCommand = new ConnectionDesigner();
-                this.encryptDictionary.Save(serializer, this.encryptDictionary.RegisterPane);
+                this.encryptDictionary.Save(serializer, this.encryptDictionary.ObjectNumber);
                 serializer.AllocateCommand = writeHandler;
             }
 
@@ -1465,7 +1465,7 @@ namespace Mivoza.Pdf.Core
 
             if (this.documentInfo != null)
             {
-                this.documentInfo.Save(serializer, this.documentInfo.RegisterPane);
+                this.documentInfo.Save(serializer, this.documentInfo.ObjectNumber);
             }
 
             foreach (KeyValuePair<AddinEditor, bool> entry in objects)

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", new object[]
 			{
-				this.RegisterPane,
+				this.ObjectNumber,
 				this.ToggleNode,
 				base.ToString()
 			});
@@ -53,18 +53,18 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			QueueSerializer queueSerializer = saveContextObj as QueueSerializer;
 			this.saveContextID = queueSerializer.NavigateMemory;
-			queueSerializer.DetachDatabase[this.RegisterPane] = queueSerializer.InsertGroup.Position;
+			queueSerializer.DetachDatabase[this.ObjectNumber] = queueSerializer.InsertGroup.Position;
 			PathQueue.UpdateActivator(queueSerializer.InsertGroup, new long[]
 			{
-				this.RegisterPane
+				this.ObjectNumber
 			});
 			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.parentValues, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.lastWrapper);
-			this.UnregisterFunction(queueSerializer, this.RegisterPane);
+			this.UnregisterFunction(queueSerializer, this.ObjectNumber);
 			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.windowLength, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.versionHandle);
 			long position = queueSerializer.InsertGroup.Position;
 			if (this.activeHandler != null)
 			{
-				this.activeHandler(this.urlHandle, queueSerializer, this.RegisterPane);
+				this.activeHandler(this.urlHandle, queueSerializer, this.ObjectNumber);
 			}
 			long endPosition = queueSerializer.InsertGroup.Position;
 			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.activeId, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.variableInitialized);

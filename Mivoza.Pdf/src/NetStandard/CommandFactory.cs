@@ -65,8 +65,8 @@ namespace Mivoza.Pdf.NetStandard
 			QueueSerializer saveContext = saveContextObj as QueueSerializer;
 
 			saveContextID = saveContext.NavigateMemory;
-			saveContext.DetachDatabase[RegisterPane] = saveContext.InsertGroup.Position;
-			PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { RegisterPane });
+			saveContext.DetachDatabase[ObjectNumber] = saveContext.InsertGroup.Position;
+			PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { ObjectNumber });
 			saveContext.InsertGroup.Write(parentValues, 0, lastWrapper);
 
 			PathQueue.DisconnectSelection(saveContext.InsertGroup, "<<");
@@ -88,17 +88,17 @@ namespace Mivoza.Pdf.NetStandard
 				if (pair.Key.Equals(PdfNames.Contents))
 				{
 					contentsStart = saveContext.InsertGroup.Position;
-					pair.Value.Save(saveContext, RegisterPane);
+					pair.Value.Save(saveContext, ObjectNumber);
 					contentsEnd = saveContext.InsertGroup.Position;
 				}
 				else if (pair.Key.Equals(PdfNames.ByteRange))
 				{
 					byteRangeOffset = saveContext.InsertGroup.Position;
-					pair.Value.Save(saveContext, RegisterPane);
+					pair.Value.Save(saveContext, ObjectNumber);
 				}
 				else
 				{
-					pair.Value.Save(saveContext, RegisterPane);
+					pair.Value.Save(saveContext, ObjectNumber);
 				}
 			}
 			PathQueue.DisconnectSelection(saveContext.InsertGroup, ">>");

@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.Core.Cos
                 // Indirect objects are written as references.
                 if (dic != null)
                 {
-                    PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { dic.RegisterPane });
+                    PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { dic.ObjectNumber });
                     PathQueue.DisconnectSelection(saveContext.InsertGroup, "0 R ");
                     continue;
                 }
@@ -519,7 +519,7 @@ namespace Mivoza.Pdf.Core.Cos
                 {
                     // Before a number is assigned the stub number is shown instead, so unsaved
                     // objects can still be told apart.
-                    sb.AppendFormat(CultureInfo.InvariantCulture, "{0} 0 R ", dic.RegisterPane == 0 ? dic.RemoveStub : dic.RegisterPane);
+                    sb.AppendFormat(CultureInfo.InvariantCulture, "{0} 0 R ", dic.ObjectNumber == 0 ? dic.RemoveStub : dic.ObjectNumber);
                 }
                 else
                     sb.AppendFormat(CultureInfo.InvariantCulture, "{0} ", elements[i].ToString());

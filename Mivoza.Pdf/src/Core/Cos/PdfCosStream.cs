@@ -123,15 +123,15 @@ namespace Mivoza.Pdf.Core.Cos
 			QueueSerializer saveContext = saveContextObj as QueueSerializer;
 
 			saveContextID = saveContext.NavigateMemory;
-			saveContext.DetachDatabase[RegisterPane] = saveContext.InsertGroup.Position;
+			saveContext.DetachDatabase[ObjectNumber] = saveContext.InsertGroup.Position;
 
 			byte[] data = internalStream != null ? internalStream.ToArray() : new byte[0];
-			data = saveContext.AllocateCommand.SearchView(data, (int)RegisterPane, 0);
+			data = saveContext.AllocateCommand.SearchView(data, (int)ObjectNumber, 0);
 			this[PdfNames.Length] = new PdfCosNumber(data.Length);
 
-			PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { RegisterPane });
+			PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { ObjectNumber });
 			saveContext.InsertGroup.Write(parentValues, 0, lastWrapper);
-			UnregisterFunction(saveContext, RegisterPane);
+			UnregisterFunction(saveContext, ObjectNumber);
 			saveContext.InsertGroup.Write(windowLength, 0, versionHandle);
 			saveContext.InsertGroup.Write(data, 0, data.Length);
 			saveContext.InsertGroup.Write(activeId, 0, variableInitialized);
