@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard
 			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", new object[]
 			{
 				this.ObjectNumber,
-				this.ToggleNode,
+				this.SecondaryNumber,
 				base.ToString()
 			});
 		}

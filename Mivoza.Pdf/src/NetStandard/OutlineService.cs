@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.NetStandard
 				// identity from the file.
 				container.RemoveStub = objectNumber;
 				container.OriginalObjectNumber = objectNumber;
-				container.ToggleNode = generation;
+				container.SecondaryNumber = generation;
 				pdfCosObject = container;
 			}
 			return pdfCosObject;

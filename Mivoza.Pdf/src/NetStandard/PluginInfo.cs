@@ -521,7 +521,7 @@ namespace Mivoza.Pdf.NetStandard
                             input.Seek(stream.AllocatePackage, SeekOrigin.Begin);
                             int streamLength = (int)length.Value;
                             stream.InternalStream = parser.DetachDatabase(streamLength, (int)stream.RemoveStub,
-                            (int)stream.ToggleNode, this.securityHandler, buffer);
+                            (int)stream.SecondaryNumber, this.securityHandler, buffer);
                             continue;
 
                         case 'o':
@@ -598,7 +598,7 @@ namespace Mivoza.Pdf.NetStandard
                                         long streamPosition = input.Seek(objectStream.AllocatePackage, SeekOrigin.Begin);
                                         int streamLength = (int)length.Value;
                                         objectStream.InternalStream = parser.DetachDatabase(streamLength,
-                                        (int)objectStream.RemoveStub, (int)objectStream.ToggleNode, this.securityHandler, buffer);
+                                        (int)objectStream.RemoveStub, (int)objectStream.SecondaryNumber, this.securityHandler, buffer);
                                         bool removed = pendingStreams.Remove((int)objectStream.OriginalObjectNumber);
                                     }
                                 }
@@ -669,7 +669,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (dataLength > 0)
                         {
                             pendingStream.InternalStream = parser.DetachDatabase(dataLength, (int)pendingStream.RemoveStub,
-                            (int)pendingStream.ToggleNode, securityHandler, buffer);
+                            (int)pendingStream.SecondaryNumber, securityHandler, buffer);
                             if (subtype != "/Image" & lengthGuessed)
                             {
                                 byte[] endStreamKeyword = new byte[] {
@@ -1767,7 +1767,7 @@ namespace Mivoza.Pdf.NetStandard
                                         {
                                             long position = this.input.Seek(stream.AllocatePackage, SeekOrigin.Begin);
                                             stream.InternalStream = this.parser.DetachDatabase((int)length.Value,
-                                            (int)stream.RemoveStub, (int)stream.ToggleNode, handler, buffer);
+                                            (int)stream.RemoveStub, (int)stream.SecondaryNumber, handler, buffer);
                                         }
                                     }
                                 }

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Core.Cos
 			set { number = value; }
 		}
 
-		internal long ToggleNode
+		internal long SecondaryNumber
 		{
 			get { return secondaryNumber; }
 			set { secondaryNumber = value; }
