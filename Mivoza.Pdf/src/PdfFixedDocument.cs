@@ -1817,7 +1817,7 @@ namespace Mivoza.Pdf
 				{
 					// The page index comes from the object number of the page dictionary; a
 					// negative result means the target is not a page of this document.
-					int pageIndex = pdfFile.FileParser.RemoveStub(pdfCosDictionaryContainer.RemoveStub);
+					int pageIndex = pdfFile.FileParser.RemoveStub(pdfCosDictionaryContainer.StubNumber);
 					if (pageIndex >= 0)
 					{
 						pdfPageDirectDestination.Page = pages[pageIndex];

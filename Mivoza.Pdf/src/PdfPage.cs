@@ -1089,7 +1089,7 @@ namespace Mivoza.Pdf
 				dynamicCosObject = dynamicObject.Key as PdfCosDictionaryContainer;
 				// Objects carrying an original object number already exist in the source file and
 				// are not written again.
-				if ((dynamicCosObject == null) || (dynamicCosObject.RemoveStub == 0))
+				if ((dynamicCosObject == null) || (dynamicCosObject.StubNumber == 0))
 				{
 					// Write only dynamic objects that do not represent existing document objects.
 					dynamicObject.Key.Write(m_document.SearchDeployment, dynamicObject.Key.Number);

@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Forms
 									for (int m = 0; m < pdfCosArray2.Length; m++)
 									{
 										pdfCosIndirectReference2 = (pdfCosArray2[m] as PdfCosIndirectReference);
-										if (pdfCosIndirectReference2 != null && pdfCosIndirectReference2.ObjectNumber == pdfCosDictionaryContainer.RemoveStub)
+										if (pdfCosIndirectReference2 != null && pdfCosIndirectReference2.ObjectNumber == pdfCosDictionaryContainer.StubNumber)
 										{
 											num = l;
 										}

@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.NetStandard
 					return null;
 				}
 				PdfCosDictionaryContainer container = new PdfCosDictionaryContainer(dictionary);
-				container.RemoveStub = objectNumber;
+				container.StubNumber = objectNumber;
 				container.OriginalObjectNumber = objectNumber;
 				pdfCosObject = container;
 				break;
@@ -593,7 +593,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				// Both number fields get the header's object number so the container keeps its
 				// identity from the file.
-				container.RemoveStub = objectNumber;
+				container.StubNumber = objectNumber;
 				container.OriginalObjectNumber = objectNumber;
 				container.SecondaryNumber = generation;
 				pdfCosObject = container;

@@ -113,9 +113,9 @@ namespace Mivoza.Pdf.NetStandard
                 throw new PdfInvalidDataException("Root object is missing in Pdf file.");
             }
             catalog = new BuilderQueue(root);
-            catalog.RemoveStub = root.RemoveStub;
-            catalog.OriginalObjectNumber = root.RemoveStub;
-            xrefEntries[root.RemoveStub].ReferencedObject = catalog;
+            catalog.StubNumber = root.StubNumber;
+            catalog.OriginalObjectNumber = root.StubNumber;
+            xrefEntries[root.StubNumber].ReferencedObject = catalog;
         }
 
         internal void AttachStub()
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.NetStandard
             if (pagesObject.Type == PdfCosObjectType.Dictionary)
             {
                 pagesRoot = new PdfCosDictionaryContainer(pagesObject as PdfCosDictionary);
-                pagesRoot.RemoveStub = pagesReference.ObjectNumber;
+                pagesRoot.StubNumber = pagesReference.ObjectNumber;
                 pagesRoot.OriginalObjectNumber = pagesReference.ObjectNumber;
             }
             else
@@ -520,7 +520,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             input.Seek(stream.AllocatePackage, SeekOrigin.Begin);
                             int streamLength = (int)length.Value;
-                            stream.InternalStream = parser.DetachDatabase(streamLength, (int)stream.RemoveStub,
+                            stream.InternalStream = parser.DetachDatabase(streamLength, (int)stream.StubNumber,
                             (int)stream.SecondaryNumber, this.securityHandler, buffer);
                             continue;
 
@@ -598,7 +598,7 @@ namespace Mivoza.Pdf.NetStandard
                                         long streamPosition = input.Seek(objectStream.AllocatePackage, SeekOrigin.Begin);
                                         int streamLength = (int)length.Value;
                                         objectStream.InternalStream = parser.DetachDatabase(streamLength,
-                                        (int)objectStream.RemoveStub, (int)objectStream.SecondaryNumber, this.securityHandler, buffer);
+                                        (int)objectStream.StubNumber, (int)objectStream.SecondaryNumber, this.securityHandler, buffer);
                                         bool removed = pendingStreams.Remove((int)objectStream.OriginalObjectNumber);
                                     }
                                 }
@@ -668,7 +668,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         if (dataLength > 0)
                         {
-                            pendingStream.InternalStream = parser.DetachDatabase(dataLength, (int)pendingStream.RemoveStub,
+                            pendingStream.InternalStream = parser.DetachDatabase(dataLength, (int)pendingStream.StubNumber,
                             (int)pendingStream.SecondaryNumber, securityHandler, buffer);
                             if (subtype != "/Image" & lengthGuessed)
                             {
@@ -1641,14 +1641,14 @@ namespace Mivoza.Pdf.NetStandard
             {
                 trailers.Add(xrefStream);
                 int size = xrefStream.GetKeyValueAsInt("/Size", 0);
-                if (size < 0 || size > this.input.Length || xrefStream.RemoveStub < 0 || xrefStream.RemoveStub >= this.input.Length)
+                if (size < 0 || size > this.input.Length || xrefStream.StubNumber < 0 || xrefStream.StubNumber >= this.input.Length)
                 {
                     return false;
                 }
                 EnsureXrefCapacity(size);
-                if (xrefStream.RemoveStub >= xrefEntries.Length)
+                if (xrefStream.StubNumber >= xrefEntries.Length)
                 {
-                    EnsureXrefCapacity(xrefStream.RemoveStub + 1);
+                    EnsureXrefCapacity(xrefStream.StubNumber + 1);
                 }
                 PdfCosArray fieldWidths = xrefStream["/W"] as PdfCosArray;
                 if (fieldWidths != null)
@@ -1767,7 +1767,7 @@ namespace Mivoza.Pdf.NetStandard
                                         {
                                             long position = this.input.Seek(stream.AllocatePackage, SeekOrigin.Begin);
                                             stream.InternalStream = this.parser.DetachDatabase((int)length.Value,
-                                            (int)stream.RemoveStub, (int)stream.SecondaryNumber, handler, buffer);
+                                            (int)stream.StubNumber, (int)stream.SecondaryNumber, handler, buffer);
                                         }
                                     }
                                 }
@@ -1784,7 +1784,7 @@ namespace Mivoza.Pdf.NetStandard
                                     if (dictionary != null)
                                     {
                                         PdfCosDictionaryContainer container = new PdfCosDictionaryContainer(dictionary);
-                                        container.RemoveStub = objectNumber;
+                                        container.StubNumber = objectNumber;
                                         container.OriginalObjectNumber = objectNumber;
                                         xrefEntries[objectNumber].ReferencedObject = container;
                                         result = container;
@@ -1841,7 +1841,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosObject loadedObject = streamParser.InsertGroup(buffer, objectNumbers[objectIndex]);
                 if (xrefEntries[objectNumbers[objectIndex]].Type == 'o')
                 {
-                    if (xrefEntries[objectNumbers[objectIndex]].Offset == objectStream.RemoveStub)
+                    if (xrefEntries[objectNumbers[objectIndex]].Offset == objectStream.StubNumber)
                     {
                         xrefEntries[objectNumbers[objectIndex]].ReferencedObject = loadedObject;
                     }
@@ -2015,7 +2015,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (detach)
                             {
-                                (current as PdfCosDictionaryContainer).RemoveStub = 0;
+                                (current as PdfCosDictionaryContainer).StubNumber = 0;
                                 (current as PdfCosDictionaryContainer).SearchDeployment = true;
                             }
                         }

@@ -519,7 +519,7 @@ namespace Mivoza.Pdf.Core.Cos
                 {
                     // Before a number is assigned the stub number is shown instead, so unsaved
                     // objects can still be told apart.
-                    sb.AppendFormat(CultureInfo.InvariantCulture, "{0} 0 R ", dic.ObjectNumber == 0 ? dic.RemoveStub : dic.ObjectNumber);
+                    sb.AppendFormat(CultureInfo.InvariantCulture, "{0} 0 R ", dic.ObjectNumber == 0 ? dic.StubNumber : dic.ObjectNumber);
                 }
                 else
                     sb.AppendFormat(CultureInfo.InvariantCulture, "{0} ", elements[i].ToString());

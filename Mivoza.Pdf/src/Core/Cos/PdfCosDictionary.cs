@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Core.Cos
 			{
                 PdfCosDictionaryContainer dic = pair.Value as PdfCosDictionaryContainer;
                 if (dic != null)
-                    sb.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} 0 R\n", pair.Key, dic.ObjectNumber == 0 ? dic.RemoveStub : dic.ObjectNumber);
+                    sb.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} 0 R\n", pair.Key, dic.ObjectNumber == 0 ? dic.StubNumber : dic.ObjectNumber);
                 else
                     sb.AppendFormat(CultureInfo.InvariantCulture, "{0} {1}\n", pair.Key, pair.Value.ToString());
 			}

@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Core.Cos
 			get { return secondaryNumber; }
 			set { secondaryNumber = value; }
 		}
-		internal long RemoveStub
+		internal long StubNumber
 		{
 			get { return stubNumber; }
 			set { stubNumber = value; }
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			// Skipped only when stub reuse is on, the object is unchanged and it kept its stub
 			// number; otherwise it is written at most once per save context.
-			if (SearchDeployment == true || (saveContext.RemoveConfig == false || RemoveStub != ObjectNumber))
+			if (SearchDeployment == true || (saveContext.RemoveConfig == false || StubNumber != ObjectNumber))
 			{
 				if (saveContext.NavigateMemory != saveContextID)
 				{
