@@ -1055,9 +1055,9 @@ namespace Mivoza.Pdf
 						{
 							continue;
 						}
-						bool searchDeployment = pdfCosDictionary2.SearchDeployment;
+						bool searchDeployment = pdfCosDictionary2.IsModified;
 						pdfCosDictionary2[PdfNames.Parent] = null;
-						pdfCosDictionary2.SearchDeployment = searchDeployment;
+						pdfCosDictionary2.IsModified = searchDeployment;
 						PdfCosDictionary pdfCosDictionary3 = pdfCosDictionary2[PdfNames.DR] as PdfCosDictionary;
 						if (pdfCosDictionary3 != null)
 						{
@@ -1153,13 +1153,13 @@ namespace Mivoza.Pdf
 			{
 				return;
 			}
-			bool searchDeployment = pdfFile.Catalog.SearchDeployment;
+			bool searchDeployment = pdfFile.Catalog.IsModified;
 			if (Outline.Count == 0)
 			{
 				pdfFile.Catalog[PdfNames.Outlines] = null;
 			}
 			pdfCosDictionary["/Source:MIVOZA.Pdf"] = null;
-			pdfFile.Catalog.SearchDeployment = searchDeployment;
+			pdfFile.Catalog.IsModified = searchDeployment;
 		}
 
 		/// <summary>
@@ -1170,9 +1170,9 @@ namespace Mivoza.Pdf
 		{
 			if (pageLabelingRanges.Count == 0)
 			{
-				bool searchDeployment = pdfFile.Catalog.SearchDeployment;
+				bool searchDeployment = pdfFile.Catalog.IsModified;
 				base.CloneDrive.Catalog[PdfNames.PageLabels] = null;
-				pdfFile.Catalog.SearchDeployment = searchDeployment;
+				pdfFile.Catalog.IsModified = searchDeployment;
 			}
 		}
 
@@ -1192,7 +1192,7 @@ namespace Mivoza.Pdf
 		/// </summary>
 		private void UpdateOptionalContent()
 		{
-			bool searchDeployment = pdfFile.Catalog.SearchDeployment;
+			bool searchDeployment = pdfFile.Catalog.IsModified;
 			if (optionalContentProperties != null && optionalContentProperties.JoinProcess.Count > 0)
 			{
 				PdfCosArray pdfCosArray = new PdfCosArray();
@@ -1266,7 +1266,7 @@ namespace Mivoza.Pdf
 				return;
 			}
 			pdfFile.Catalog[PdfNames.OCProperties] = null;
-			pdfFile.Catalog.SearchDeployment = searchDeployment;
+			pdfFile.Catalog.IsModified = searchDeployment;
 		}
 
 		public override void Save(Stream stream, PdfSecurityHandler securityHandler, bool enableObjectCompression)
@@ -1584,7 +1584,7 @@ namespace Mivoza.Pdf
 				documentSecurityStore = new PdfDocumentSecurityStore(securityStoreDictionary);
 			}
 			// Incremental saves start after the original file data; a full save uses 1.
-			pdfFile.Catalog.SearchDeployment = false;
+			pdfFile.Catalog.IsModified = false;
 			incrementalUpdateStart = 1L;
 			if (features != null)
 			{
@@ -1664,14 +1664,14 @@ namespace Mivoza.Pdf
 				PdfCosDictionary pdfCosDictionary = outlines[PdfNames.First] as PdfCosDictionary;
 				Dictionary<PdfCosDictionary, PdfCosDictionary> visitedItems = new Dictionary<PdfCosDictionary, PdfCosDictionary>();
 				LoadOutlineItems(pdfCosDictionary, outline, visitedItems);
-				outlines.SearchDeployment = false;
+				outlines.IsModified = false;
 				return;
 			}
 			outlines = new PdfCosDictionaryContainer();
 			outlines[PdfNames.Type] = PdfNames.Outlines;
 			outlines[PdfNames.Count] = new PdfCosNumber(0.0);
 			outlines["/Source:MIVOZA.Pdf"] = new PdfCosBoolean(true);
-			outlines.SearchDeployment = false;
+			outlines.IsModified = false;
 			base.CloneDrive.Catalog[PdfNames.Outlines] = outlines;
 		}
 
@@ -1699,7 +1699,7 @@ namespace Mivoza.Pdf
 				items.Add(pdfOutlineItem);
 				if (items.ConnectRegistry != null)
 				{
-					items.ConnectRegistry.DisposeSymbol.SearchDeployment = false;
+					items.ConnectRegistry.DisposeSymbol.IsModified = false;
 				}
 				if (pdfOutlineItem.Destination is PdfPageDirectDestination pdfPageDirectDestination)
 				{
@@ -1728,7 +1728,7 @@ namespace Mivoza.Pdf
 				}
 				LoadOutlineItems(item[PdfNames.First] as PdfCosDictionary, pdfOutlineItem.Items, visitedItems);
 				item = pdfCosDictionary;
-				pdfOutlineItem.DisposeSymbol.SearchDeployment = false;
+				pdfOutlineItem.DisposeSymbol.IsModified = false;
 				if (item != null)
 				{
 					if (visitedItems.ContainsKey(item) || dictionary.ContainsKey(item))

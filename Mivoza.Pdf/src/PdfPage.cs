@@ -482,7 +482,7 @@ namespace Mivoza.Pdf
 					m_annotations.Add(annotation);
 					// The modified flag is reset after loading. Setting /P above does not by
 					// itself make the annotation count as changed.
-					annotDictionary.SearchDeployment = false;
+					annotDictionary.IsModified = false;
 				}
 			}
 

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf
 				int depth = root ? 3 : 0;
 				PdfPage pdfPage = new PdfPage(pageDictionary, depth, progress, enableRegistry);
 				pdfPage.Document = document;
-				pdfPage.ContentStreamContainer.SearchDeployment = false;
+				pdfPage.ContentStreamContainer.IsModified = false;
 				// This calls the base insert directly, bypassing the override, because these pages
 				// already sit in the page tree and already have Document set.
 				base.InsertItem(i, pdfPage);

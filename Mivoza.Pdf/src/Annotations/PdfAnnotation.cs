@@ -776,7 +776,7 @@ namespace Mivoza.Pdf.Annotations
           if (appearanceStream[PdfNames.BBox] != null)
           {
             appearance = new PdfAnnotationAppearance(appearanceStream);
-            appearanceStream.SearchDeployment = false;
+            appearanceStream.IsModified = false;
           }
         }
       }

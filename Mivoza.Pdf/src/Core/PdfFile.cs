@@ -1111,7 +1111,7 @@ namespace Mivoza.Pdf.Core
 
                 // Clearing this flag after all catalog entries are handled changes how the loaded
                 // catalog is written later.
-                this.fileParser.SearchDeployment.SearchDeployment = false;
+                this.fileParser.SearchDeployment.IsModified = false;
             }
 
             return xrefOffset;

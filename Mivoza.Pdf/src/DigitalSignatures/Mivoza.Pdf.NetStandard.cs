@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
 		{
 			SaveToolbar = new CommandFactory(cosDictionary);
-			SaveToolbar.SearchDeployment = false;
+			SaveToolbar.IsModified = false;
 		}
 
 

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         internal PdfComputedDigitalSignature(PdfCosDictionary signatureFormField)
         {
             SaveToolbar = new CommandFactory(signatureFormField);
-            SaveToolbar.SearchDeployment = false;
+            SaveToolbar.IsModified = false;
         }
         public PdfCosDictionary CosDictionary
         {

@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.Forms
 					if (pdfCosDictionary != null && pdfCosDictionary[PdfNames.Parent] == null)
 					{
 						pdfCosDictionary[PdfNames.Parent] = formDictionary;
-						pdfCosDictionary.SearchDeployment = false;
+						pdfCosDictionary.IsModified = false;
 					}
 				}
 				if (pdfCosArray != null)
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				if (acroFormFields[i] is PdfCosDictionary pdfCosDictionary && !processed.ContainsKey(pdfCosDictionary))
 				{
-					pdfCosDictionary.SearchDeployment = flag;
+					pdfCosDictionary.IsModified = flag;
 					processed[pdfCosDictionary] = true;
 					PdfCosArray pdfCosArray = pdfCosDictionary[PdfNames.Kids] as PdfCosArray;
 					if (pdfCosArray != null)
@@ -377,7 +377,7 @@ namespace Mivoza.Pdf.Forms
 						pdfCosDictionary2.UnregisterActivity(flag, seed);
 						if (pdfCosDictionary2[PdfNames.N] is PdfCosDictionary pdfCosDictionary3)
 						{
-							pdfCosDictionary3.SearchDeployment = flag;
+							pdfCosDictionary3.IsModified = flag;
 							pdfCosDictionary3.UnregisterActivity(flag, seed);
 						}
 					}

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 		internal override void Save(QueueSerializer saveContext, long objectNumber)
 		{
-			if (SearchDeployment || !saveContext.RemoveConfig)
+			if (IsModified || !saveContext.RemoveConfig)
 			{
 				if (saveContext.NavigateMemory != this.saveContextID)
 				{

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				copy.CheckAssembly[pair.Key] = CopyDirect(pair.Value);
 			}
-			copy.SearchDeployment = true;
+			copy.IsModified = true;
 			return copy;
 		}
 

@@ -341,7 +341,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
             node.RemoveKey("/Visited");
-            node.SearchDeployment = false;
+            node.IsModified = false;
         }
 
         internal void ClearGroup(PdfCosDictionary node)
@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.NetStandard
                 pageObjectNumbers.Add((node as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
             node.RemoveKey("/Visited");
-            node.SearchDeployment = false;
+            node.IsModified = false;
         }
 
         internal void SearchSymbol()
@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.NetStandard
                 pageObjectNumbers.Add((node as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
             node.RemoveKey("/Visited");
-            node.SearchDeployment = false;
+            node.IsModified = false;
         }
 
         internal void FormatBookmark()
@@ -976,7 +976,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             resourcesDictionary[PdfNames.Properties] = AllocateControl(propertiesReference, this.securityHandler);
                         }
-                        resourcesDictionary.SearchDeployment = false;
+                        resourcesDictionary.IsModified = false;
                         continue;
 
                     default:
@@ -989,7 +989,7 @@ namespace Mivoza.Pdf.NetStandard
                         continue;
                 }
             }
-            page.SearchDeployment = false;
+            page.IsModified = false;
             return page;
         }
 
@@ -2016,7 +2016,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (detach)
                             {
                                 (current as PdfCosDictionaryContainer).StubNumber = 0;
-                                (current as PdfCosDictionaryContainer).SearchDeployment = true;
+                                (current as PdfCosDictionaryContainer).IsModified = true;
                             }
                         }
                         PdfCosDictionary dictionary = current as PdfCosDictionary;
@@ -2051,7 +2051,7 @@ namespace Mivoza.Pdf.NetStandard
                                 pending.Push(current);
                             }
                         }
-                        dictionary.SearchDeployment = false;
+                        dictionary.IsModified = false;
                         continue;
 
                     case PdfCosObjectType.Array:

@@ -101,8 +101,8 @@ namespace Mivoza.Pdf.Core.Cos
                     PdfCosDictionary curDictionary = elements[i] as PdfCosDictionary;
                     if (curDictionary != null && curDictionary.Type == PdfCosObjectType.Dictionary)
                     {
-                        if (curDictionary.SearchDeployment == true)
-                            return curDictionary.SearchDeployment;
+                        if (curDictionary.IsModified == true)
+                            return curDictionary.IsModified;
                     }
                     else
                     {

@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// Same rule as PdfCosArray: true if this dictionary or any nested dictionary or array is
         /// modified.
         /// </summary>
-        internal bool SearchDeployment
+        internal bool IsModified
         {
             get
             {
@@ -75,8 +75,8 @@ namespace Mivoza.Pdf.Core.Cos
                     PdfCosDictionary curDictionary = pair.Value as PdfCosDictionary;
                     if (curDictionary != null && curDictionary.Type == PdfCosObjectType.Dictionary)
                     {
-                        if (curDictionary.SearchDeployment == true)
-                            return curDictionary.SearchDeployment;
+                        if (curDictionary.IsModified == true)
+                            return curDictionary.IsModified;
                     }
                     else
                     {

@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Core.Cos
 
             // Copying the entries sets the modified flag, so it is cleared again to treat the copy
             // as unchanged.
-            SearchDeployment = false;
+            IsModified = false;
         }
 		#endregion
 
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			// Skipped only when stub reuse is on, the object is unchanged and it kept its stub
 			// number; otherwise it is written at most once per save context.
-			if (SearchDeployment == true || (saveContext.RemoveConfig == false || StubNumber != ObjectNumber))
+			if (IsModified == true || (saveContext.RemoveConfig == false || StubNumber != ObjectNumber))
 			{
 				if (saveContext.NavigateMemory != saveContextID)
 				{

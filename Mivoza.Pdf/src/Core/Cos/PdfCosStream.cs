@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Core.Cos
 				internalStream = data;
 				this[PdfNames.Filter] = null;
 				this[PdfNames.DecodeParms] = null;
-				SearchDeployment = true;
+				IsModified = true;
 			}
 		}
 
