@@ -240,12 +240,12 @@ namespace Mivoza.Pdf.NetStandard
                 if (string.CompareOrdinal(key, minS) < 0)
                 {
                     limits[0] = new PdfCosString(key);
-                    limits.SearchDeployment = true;
+                    limits.IsModified = true;
                 }
                 if (string.CompareOrdinal(key, maxS) > 0)
                 {
                     limits[1] = new PdfCosString(key);
-                    limits.SearchDeployment = true;
+                    limits.IsModified = true;
                 }
             }
         }

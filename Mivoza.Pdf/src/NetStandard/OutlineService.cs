@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.NetStandard
 				switch (tokenType)
 				{
 				case ConnectionStack.nextVersion:
-					pdfCosArray.SearchDeployment = false;
+					pdfCosArray.IsModified = false;
 					return pdfCosArray;
 				case ConnectionStack.variableToken:
 					if (pendingNumbers == 0)

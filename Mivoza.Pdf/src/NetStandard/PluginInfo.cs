@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                         }
                     }
-                    kids.SearchDeployment = false;
+                    kids.IsModified = false;
                 }
                 else
                 {
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
                 }
-                kids.SearchDeployment = false;
+                kids.IsModified = false;
             }
             else
             {
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.NetStandard
                         ClearGroup(kid as PdfCosDictionaryContainer);
                     }
                 }
-                kids.SearchDeployment = false;
+                kids.IsModified = false;
             }
             else
             {
@@ -2085,7 +2085,7 @@ namespace Mivoza.Pdf.NetStandard
                                 pending.Push(current);
                             }
                         }
-                        array.SearchDeployment = false;
+                        array.IsModified = false;
                         continue;
                 }
             }

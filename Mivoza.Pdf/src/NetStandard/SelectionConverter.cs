@@ -233,13 +233,13 @@ namespace Mivoza.Pdf.NetStandard
                 if (key < lowerLimit)
                 {
                     (limits[0] as PdfCosNumber).Value = key;
-                    limits.SearchDeployment = true;
+                    limits.IsModified = true;
                 }
 
                 if (key > upperLimit)
                 {
                     (limits[1] as PdfCosNumber).Value = key;
-                    limits.SearchDeployment = true;
+                    limits.IsModified = true;
                 }
             }
         }

@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// True when this array or any nested dictionary or array is modified; the getter stops at
         /// the first modified one, while the setter only sets this array's own flag.
         /// </summary>
-        internal bool SearchDeployment
+        internal bool IsModified
         {
             get 
             {
@@ -109,8 +109,8 @@ namespace Mivoza.Pdf.Core.Cos
                         PdfCosArray curArray = elements[i] as PdfCosArray;
                         if (curArray != null)
                         {
-                            if (curArray.SearchDeployment == true)
-                                return curArray.SearchDeployment;
+                            if (curArray.IsModified == true)
+                                return curArray.IsModified;
                         }
                     }
                 }

@@ -83,8 +83,8 @@ namespace Mivoza.Pdf.Core.Cos
                         PdfCosArray curArray = pair.Value as PdfCosArray;
                         if (curArray != null)
                         {
-                            if (curArray.SearchDeployment == true)
-                                return curArray.SearchDeployment;
+                            if (curArray.IsModified == true)
+                                return curArray.IsModified;
                         }
                     }
                 }
