@@ -91,7 +91,7 @@ namespace Mivoza.Pdf
                 resources[PdfNames.XObject] = xObject;
             }
             string retVal = "";
-            foreach (var i in xObject.CheckAssembly)
+            foreach (var i in xObject.Items)
             {
                 // Matching is by reference equality on the COS objects, so an XObject already in
                 // this dictionary is given back its existing name rather than being registered
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf
                     resources[PdfNames.ColorSpace] = colorSpace;
                 }
                 string retVal = "";
-                foreach (var i in colorSpace.CheckAssembly)
+                foreach (var i in colorSpace.Items)
                 {
                     // Identity is checked against the colour space's COS object, so the same
                     // colour space object always maps back to the same /CS name.
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf
                 resources[PdfNames.Font] = font;
             }
             string retVal = "";
-            foreach (var i in font.CheckAssembly)
+            foreach (var i in font.Items)
             {
                 // Fonts are matched by reference on their COS object, so re-registering the same
                 // font returns its existing /F name.
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf
                 resources[PdfNames.Pattern] = pattern;
             }
             string retVal = "";
-            foreach (var i in pattern.CheckAssembly)
+            foreach (var i in pattern.Items)
             {
                 // Patterns are matched by reference, so the same pattern object keeps a single
                 // /PAT name.
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf
                 resources[PdfNames.Shading] = shading;
             }
             string retVal = "";
-            foreach (var i in shading.CheckAssembly)
+            foreach (var i in shading.Items)
             {
                 // Shadings are matched by reference, so the same shading object keeps a single /SH
                 // name.

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Destinations
                 // Flattens the dictionary into the same [name, value, name, value, ...] layout
                 // that a name tree yields, so the loop below handles both sources alike.
                 destinationsArray = new Core.Cos.PdfCosArray();
-                foreach (KeyValuePair<Core.Cos.PdfCosName, Core.Cos.PdfCosObject> pair in destsDictionary.CheckAssembly)
+                foreach (KeyValuePair<Core.Cos.PdfCosName, Core.Cos.PdfCosObject> pair in destsDictionary.Items)
                 {
                     destinationsArray.Add(new Core.Cos.PdfCosString(pair.Key.Value));
                     destinationsArray.Add(pair.Value);

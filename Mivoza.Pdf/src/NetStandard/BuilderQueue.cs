@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.NetStandard
 			PdfCosDictionary dictionary = current as PdfCosDictionary;
 			if (dictionary != null)
 			{
-				List<PdfCosObject> values = new List<PdfCosObject>(dictionary.CheckAssembly.Values);
+				List<PdfCosObject> values = new List<PdfCosObject>(dictionary.Items.Values);
 				for (int i = values.Count - 1; i >= 0; i--)
 				{
 					pending.Push(values[i]);

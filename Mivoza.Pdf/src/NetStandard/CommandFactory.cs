@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.NetStandard
 			saveContext.InsertGroup.Write(parentValues, 0, lastWrapper);
 
 			PathQueue.DisconnectSelection(saveContext.InsertGroup, "<<");
-			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in CheckAssembly)
+			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in Items)
 			{
 				PathQueue.DisconnectSelection(saveContext.InsertGroup, DirectorySet.DisposeSymbol(pair.Key.Value, true));
 				saveContext.InsertGroup.WriteByte((byte)' ');

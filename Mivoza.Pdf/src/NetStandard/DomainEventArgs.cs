@@ -16,9 +16,9 @@ namespace Mivoza.Pdf.NetStandard
 		internal static PdfCosDictionary ToggleToolbox(PdfCosDictionary source)
 		{
 			PdfCosDictionaryContainer copy = new PdfCosDictionaryContainer();
-			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in source.CheckAssembly)
+			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in source.Items)
 			{
-				copy.CheckAssembly[pair.Key] = CopyDirect(pair.Value);
+				copy.Items[pair.Key] = CopyDirect(pair.Value);
 			}
 			copy.IsModified = true;
 			return copy;
@@ -35,9 +35,9 @@ namespace Mivoza.Pdf.NetStandard
 			if (dictionary != null)
 			{
 				PdfCosDictionary copy = new PdfCosDictionary();
-				foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in dictionary.CheckAssembly)
+				foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in dictionary.Items)
 				{
-					copy.CheckAssembly[pair.Key] = CopyDirect(pair.Value);
+					copy.Items[pair.Key] = CopyDirect(pair.Value);
 				}
 				return copy;
 			}

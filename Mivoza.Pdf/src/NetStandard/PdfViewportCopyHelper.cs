@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard
 			// deep-copied.
 			PdfCosDictionary retValue = cosDictionary is PdfCosDictionaryContainer ? new PdfCosDictionaryContainer() : new PdfCosDictionary();
 
-			foreach (System.Collections.Generic.KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in cosDictionary.CheckAssembly)
+			foreach (System.Collections.Generic.KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in cosDictionary.Items)
 			{
 				retValue[keyValuePair.Key] = keyValuePair.Value;
 			}

@@ -1272,7 +1272,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (resources.Type == PdfCosObjectType.Cos)
                 {
-                    resources = new PdfCosDictionary(resources.CheckAssembly);
+                    resources = new PdfCosDictionary(resources.Items);
                 }
                 page[PdfNames.Resources] = resources;
             }

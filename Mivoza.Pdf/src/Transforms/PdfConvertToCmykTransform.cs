@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Transforms
                     // them.
                     if (cs.Type != PdfColorSpaceType.Gray && imgBegin.ImageData != null)
                     {
-                        PdfCosStream stream = new PdfCosStream(imgBegin.ImageDictionary.CheckAssembly);
+                        PdfCosStream stream = new PdfCosStream(imgBegin.ImageDictionary.Items);
                         stream.InternalStream = new PdfBlockStream();
                         stream.InternalStream.Write(imgBegin.ImageData, 0, imgBegin.ImageData.Length);
                         stream.InternalStream.Position = 0;

@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Transforms
                     // are.
                     if (colorSpace.Type != PdfColorSpaceType.Gray && op.ImageData != null)
                     {
-                        PdfCosStream imageXObject = new PdfCosStream(op.ImageDictionary.CheckAssembly);
+                        PdfCosStream imageXObject = new PdfCosStream(op.ImageDictionary.Items);
                         imageXObject.InternalStream = new PdfBlockStream();
                         imageXObject.InternalStream.Write(op.ImageData, 0, op.ImageData.Length);
                         // updateResource is false here, so the gray data stays unfiltered. It is

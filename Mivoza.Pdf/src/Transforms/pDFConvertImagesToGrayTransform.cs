@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Transforms
 			}
 			else if (visualImage.ColorSpace.Type == PdfColorSpaceType.CalGray)
 			{
-				gray = new PdfCosStream(visualImage.BaseObject.CheckAssembly);
+				gray = new PdfCosStream(visualImage.BaseObject.Items);
 				gray[PdfNames.Filter] = PdfNames.FlateDecode;
 				gray[PdfNames.ColorSpace] = PdfNames.DeviceGray;
 				// CalGray samples are already one gray component, so the data is reused and only
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Transforms
 			// Rewinds the stream so the data is read from the start when it is wrapped.
 			grayStream.Position = 0;
 
-			PdfCosStream cosStreamGray = new PdfCosStream(visualImage.BaseObject.CheckAssembly)
+			PdfCosStream cosStreamGray = new PdfCosStream(visualImage.BaseObject.Items)
 			{
 				[PdfNames.Filter] = PdfNames.FlateDecode,
 				[PdfNames.ColorSpace] = PdfNames.DeviceGray,
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.Transforms
 			grayIndexedColorSpace.ColorCount = grayColorTable.Length;
 			grayIndexedColorSpace.ColorTable = grayColorTable;
 
-			PdfCosStream grayStream = new PdfCosStream(visualImage.BaseObject.CheckAssembly)
+			PdfCosStream grayStream = new PdfCosStream(visualImage.BaseObject.Items)
 			{
 				[PdfNames.Filter] = PdfNames.FlateDecode,
 				[PdfNames.ColorSpace] = grayIndexedColorSpace.ViewAssistant,
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Transforms
 
 			grayImageStream.Position = 0;
 
-			PdfCosStream cosStreamGray = new PdfCosStream(visualImage.BaseObject.CheckAssembly)
+			PdfCosStream cosStreamGray = new PdfCosStream(visualImage.BaseObject.Items)
 			{
 				[PdfNames.Filter] = PdfNames.FlateDecode,
 				[PdfNames.ColorSpace] = PdfNames.DeviceGray,

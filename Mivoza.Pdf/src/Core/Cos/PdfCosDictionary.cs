@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Exposes the live storage, so changes made through it skip the modified flag.
         /// </summary>
-        internal Dictionary<PdfCosName, PdfCosObject> CheckAssembly
+        internal Dictionary<PdfCosName, PdfCosObject> Items
         {
             get { return items; }
         }
@@ -493,7 +493,7 @@ namespace Mivoza.Pdf.Core.Cos
 
             // Counts are checked first, so each key of the other dictionary only needs to be found
             // here.
-            if (objectToCompare.CheckAssembly.Count != this.items.Count)
+            if (objectToCompare.Items.Count != this.items.Count)
                 return false;
 
             foreach (KeyValuePair<PdfCosName, PdfCosObject> curPair in objectToCompare.items)

@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		internal override void JoinPackage()
 		{
-			CheckAssembly.Clear();
+			Items.Clear();
 		}
 
 		/// <summary>
