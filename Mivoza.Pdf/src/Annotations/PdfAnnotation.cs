@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Annotations
         {
           if (visualRectangle != null)
           {
-            ToggleServer = GroupFactory.ConnectRegistry(visualRectangle, page);
+            Rectangle = GroupFactory.ConnectRegistry(visualRectangle, page);
           }
           // The page rotation is copied only when no rotation is set and the dictionary has no /P
           // entry yet. An annotation that is being loaded or re-attached keeps its stored
@@ -488,7 +488,7 @@ namespace Mivoza.Pdf.Annotations
       }
     }
 
-    internal virtual Graphics.PdfStandardRectangle ToggleServer
+    internal virtual Graphics.PdfStandardRectangle Rectangle
     {
       get
       {
@@ -533,14 +533,14 @@ namespace Mivoza.Pdf.Annotations
         {
           return visualRectangle;
         }
-        return GroupFactory.BatchBuildMenu(ToggleServer, Page);
+        return GroupFactory.BatchBuildMenu(Rectangle, Page);
       }
       set
       {
         visualRectangle = value;
         if (page != null)
         {
-          ToggleServer = GroupFactory.ConnectRegistry(value, page);
+          Rectangle = GroupFactory.ConnectRegistry(value, page);
         }
       }
     }
@@ -866,15 +866,15 @@ namespace Mivoza.Pdf.Annotations
       {
         case 90:
         case -270:
-          matrix = new PdfCosArray(new double[] { 0, 1, -1, 0, ToggleServer.Width, 0 });
+          matrix = new PdfCosArray(new double[] { 0, 1, -1, 0, Rectangle.Width, 0 });
           break;
         case 180:
         case -180:
-          matrix = new PdfCosArray(new double[] { -1, 0, 0, -1, ToggleServer.Width, ToggleServer.Height });
+          matrix = new PdfCosArray(new double[] { -1, 0, 0, -1, Rectangle.Width, Rectangle.Height });
           break;
         case 270:
         case -90:
-          matrix = new PdfCosArray(new double[] { 0, -1, 1, 0, 0, ToggleServer.Height });
+          matrix = new PdfCosArray(new double[] { 0, -1, 1, 0, 0, Rectangle.Height });
           break;
       }
       return matrix;

@@ -212,18 +212,18 @@ namespace Mivoza.Pdf.Annotations
       }
     }
 
-    internal override PdfStandardRectangle ToggleServer
+    internal override PdfStandardRectangle Rectangle
     {
       get
       {
-        return base.ToggleServer;
+        return base.Rectangle;
       }
 
       set
       {
         // Changing the area always rebuilds the appearance, because the bounding box and radii
         // come from it.
-        base.ToggleServer = value;
+        base.Rectangle = value;
         this.DeleteLine();
       }
     }
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Annotations
       }
 
       stream[PdfNames.Resources] = resources;
-      PdfStandardRectangle rectangle = this.ToggleServer;
+      PdfStandardRectangle rectangle = this.Rectangle;
       double width = rectangle.Width;
       double height = rectangle.Height;
       int rotation = this.Rotation;

@@ -425,16 +425,16 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// Gets or sets a bounding box of the annotation (in default user space units).
 		/// </summary>
-		internal override PdfStandardRectangle ToggleServer
+		internal override PdfStandardRectangle Rectangle
 		{
 			get
 			{
-				return base.ToggleServer;
+				return base.Rectangle;
 			}
 
 			set
 			{
-				base.ToggleServer = value;
+				base.Rectangle = value;
 				this.DeleteLine();
 			}
 		}
@@ -555,13 +555,13 @@ namespace Mivoza.Pdf.Annotations
 		[SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification = "Refactoring this method would introduce additional complexity.")]
 		internal override void DeleteLine()
 		{
-			if (this.ToggleServer.IsZeroArea)
+			if (this.Rectangle.IsZeroArea)
 			{
 				return;
 			}
 
 			// RECT
-			PdfStandardRectangle r = this.ToggleServer;
+			PdfStandardRectangle r = this.Rectangle;
 
 			int actions = this.Rotation;
 			double width = r.Width;

@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 			}
 
-			PdfStandardRectangle rect = ToggleServer;
+			PdfStandardRectangle rect = Rectangle;
 			if (somePointsAreSet && (rect.IsPointInRectangle(minX, minY) == false || rect.IsPointInRectangle(maxX, maxY) == false))
 			{
 				AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { minX - 25, minY - 25, maxX + 25, maxY + 25 });
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Annotations
 			streamCos.InternalStream = new PdfBlockStream();
 			PathQueue.DisconnectSelection(streamCos.InternalStream, gsLine);
 
-			PdfStandardRectangle rect = ToggleServer;
+			PdfStandardRectangle rect = Rectangle;
 			double width = rect.Width;
 			double height = rect.Height;
 

@@ -553,7 +553,7 @@ namespace Mivoza.Pdf.Annotations
             // it.
             PathQueue.DisconnectSelection(lineAppearanceStream.InternalStream, graphicsState);
 
-            PdfStandardRectangle clipRectangle = this.ToggleServer;
+            PdfStandardRectangle clipRectangle = this.Rectangle;
             double width = clipRectangle.Width;
             double height = clipRectangle.Height;
 

@@ -276,17 +276,17 @@ namespace Mivoza.Pdf.Annotations
 		}
 
 		/// <exclude />
-		internal override PdfStandardRectangle ToggleServer
+		internal override PdfStandardRectangle Rectangle
 		{
 			get
 			{
-				return base.ToggleServer;
+				return base.Rectangle;
 			}
 			set
 			{
 				// Changing the rectangle rebuilds the appearance so the border matches the new
 				// size.
-				base.ToggleServer = value;
+				base.Rectangle = value;
 				DeleteLine();
 			}
 		}
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Annotations
 			PdfCosDictionary ResourcesDictionary = new PdfCosDictionary();
 			ResourcesDictionary[PdfNames.ProcSet] = ProcSetArray;
 			CosAppearanceStream[PdfNames.Resources] = ResourcesDictionary;
-			PdfStandardRectangle rect = ToggleServer;
+			PdfStandardRectangle rect = Rectangle;
 			double width = rect.Width;
 			double height = rect.Height;
 			int rotation = Rotation;

@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Annotations
             cosStream.InternalStream = new PdfBlockStream();
             PathQueue.DisconnectSelection(cosStream.InternalStream, opacity);
 
-            PdfStandardRectangle rectangle = ToggleServer;
+            PdfStandardRectangle rectangle = Rectangle;
             double width = rectangle.Width;
             double height = rectangle.Height;
             int rotation = Rotation;

@@ -224,17 +224,17 @@ namespace Mivoza.Pdf.Annotations
 
         #endregion
 
-        internal override PdfStandardRectangle ToggleServer
+        internal override PdfStandardRectangle Rectangle
         {
             get
             {
-                return base.ToggleServer;
+                return base.Rectangle;
             }
             set
             {
                 // Moving or resizing changes the BBox, so the appearance streams are regenerated
                 // right after.
-                base.ToggleServer = value;
+                base.Rectangle = value;
 
                 this.DeleteLine();
             }
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Annotations
 
             apNStream[PdfNames.Resources] = apResources;
 
-            PdfStandardRectangle box = this.ToggleServer;
+            PdfStandardRectangle box = this.Rectangle;
             double width = box.Width;
             double height = box.Height;
 
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Annotations
 
             apNStream[PdfNames.Resources] = apResources;
 
-            PdfStandardRectangle box = this.ToggleServer;
+            PdfStandardRectangle box = this.Rectangle;
             double width = box.Width;
             double height = box.Height;
 

@@ -152,15 +152,15 @@ namespace Mivoza.Pdf.Annotations
                 DeleteLine();
             }
         }
-        internal override PdfStandardRectangle ToggleServer
+        internal override PdfStandardRectangle Rectangle
         {
             get
             {
-                return base.ToggleServer;
+                return base.Rectangle;
             }
             set
             {
-                base.ToggleServer = value;
+                base.Rectangle = value;
                 if (PdfRubberStampAnnotationName.IsDefault(StampName))
                 {
                     DeleteLine();
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Annotations
             cosStreamForm[PdfNames.Resources] = resourceDictionary;
             cosStreamForm.InternalStream = new PdfBlockStream();
             FileProvider.HideServer(cosStreamForm.InternalStream, gState);
-            double[] rectArr = ToggleServer.GetValues();
+            double[] rectArr = Rectangle.GetValues();
             // The box is taken from the absolute size of the rectangle, so it starts at the origin
             // whatever the corner order is.
             double[] bboxArr = new double[] { 0, 0, Math.Abs(rectArr[2] - rectArr[0]), Math.Abs(rectArr[3] - rectArr[1]) };

@@ -151,14 +151,14 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal override PdfStandardRectangle ToggleServer {
+        internal override PdfStandardRectangle Rectangle {
             get {
-                return base.ToggleServer;
+                return base.Rectangle;
             }
 
             set {
                 // Moving or resizing the rectangle redraws the appearance to fit it.
-                base.ToggleServer = value;
+                base.Rectangle = value;
                 DeleteLine();
             }
         }
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Annotations
             }
 
             stream[PdfNames.Resources] = resources;
-            PdfStandardRectangle rect = ToggleServer;
+            PdfStandardRectangle rect = Rectangle;
             double width = rect.Width;
             double height = rect.Height;
             int rotate = Rotation;

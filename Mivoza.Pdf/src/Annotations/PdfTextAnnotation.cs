@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Annotations
             // Loaded annotations narrower or shorter than 20 units are widened to 20, and the
             // bottom edge is moved so the box is 20 high. The top edge stays put, so the icon
             // keeps its upper anchor. For example, URY 700 gives LLY 680.
-            PdfStandardRectangle standardRect = ToggleServer;
+            PdfStandardRectangle standardRect = Rectangle;
             if (standardRect.Width < 20d || standardRect.Height < 20d)
             {
                 standardRect.Width = 20d;

@@ -82,15 +82,15 @@ namespace Mivoza.Pdf.Annotations
 			}
 		}
 
-		internal override PdfStandardRectangle ToggleServer
+		internal override PdfStandardRectangle Rectangle
 		{
 			get
 			{
-				return base.ToggleServer;
+				return base.Rectangle;
 			}
 			set
 			{
-				base.ToggleServer = value;
+				base.Rectangle = value;
 
 				// QuadPoints is written in the order upper-left, upper-right, lower-left,
 				// lower-right. For example, a rectangle (10,20)-(50,30) gives 10 30 50 30 10 20 50
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Annotations
 
 			apStream[PdfNames.Resources] = resources;
 
-			PdfStandardRectangle rect = ToggleServer;
+			PdfStandardRectangle rect = Rectangle;
 
 			double width = rect.Width;
 			double height = rect.Height;

@@ -712,12 +712,12 @@ namespace Mivoza.Pdf.Forms
 		{
 			// An empty rectangle has no size to draw into, so existing appearances are left as
 			// they are.
-			if (this.ToggleServer.IsZeroArea == true)
+			if (this.Rectangle.IsZeroArea == true)
 			{
 				return;
 			}
 
-			PdfStandardRectangle rect = this.ToggleServer;
+			PdfStandardRectangle rect = this.Rectangle;
 
 			int rotate = this.Rotation;
 

@@ -41,12 +41,12 @@ namespace Mivoza.Pdf.Forms
         internal override void DeleteLine()
         {
             // Nothing is drawn when this check on the widget rectangle is true.
-            if (ToggleServer.IsZeroArea)
+            if (Rectangle.IsZeroArea)
             {
                 return;
             }
 
-            PdfStandardRectangle rectangle = ToggleServer;
+            PdfStandardRectangle rectangle = Rectangle;
 
             double width = rectangle.Width;
             double height = rectangle.Height;

@@ -41,11 +41,11 @@ namespace Mivoza.Pdf.Forms
 
 		internal override void DeleteLine()
 		{
-			if (this.ToggleServer.IsZeroArea)
+			if (this.Rectangle.IsZeroArea)
 			{
 				return;
 			}
-			PdfStandardRectangle mediaBox = this.ToggleServer;
+			PdfStandardRectangle mediaBox = this.Rectangle;
 			// At 90 or 270 degrees the appearance box is built with width and height swapped. For
 			// example, a 100x20 box becomes 20x100.
 			int rotation = this.Rotation;

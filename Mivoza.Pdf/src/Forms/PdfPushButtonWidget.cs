@@ -403,15 +403,15 @@ namespace Mivoza.Pdf.Forms
 		internal override void DeleteLine()
 		{	
 			// Does nothing while this condition holds, and the existing appearance stays as it is.
-			if (ToggleServer.IsZeroArea)
+			if (Rectangle.IsZeroArea)
 			{
 				return;
 			}
 
 			int rot = Rotation;
 
-			double width = ToggleServer.Width;
-			double height = ToggleServer.Height;
+			double width = Rectangle.Width;
+			double height = Rectangle.Height;
 
 			// At a quarter or three-quarter turn, width and height swap, so a 100 by 20 rectangle
 			// gets a 20 by 100 appearance box.

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Forms
                 return;
             }
 
-            PdfStandardRectangle widgetRectangle = ToggleServer;
+            PdfStandardRectangle widgetRectangle = Rectangle;
 
             int rotation = Rotation;
 

@@ -73,12 +73,12 @@ namespace Mivoza.Pdf.Forms
         internal override void DeleteLine()
         {
             // Nothing is drawn when the widget rectangle reports this state.
-            if (ToggleServer.IsZeroArea)
+            if (Rectangle.IsZeroArea)
             {
                 return;
             }
 
-            PdfStandardRectangle rectangle = ToggleServer;
+            PdfStandardRectangle rectangle = Rectangle;
             int rotation = Rotation;
 
             double width = rectangle.Width;

@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Redaction
 				var redactionAnnotation = redactedPage.Annotations[annotationIndex] as PdfRedactionAnnotation;
 				if (redactionAnnotation != null)
 				{
-					annotationAreas.Add(redactionAnnotation.ToggleServer);
+					annotationAreas.Add(redactionAnnotation.Rectangle);
 					annotationColors.Add(null);
 					annotationRedactTypes.Add(PdfContentRedactType.Text | PdfContentRedactType.Image);
 					annotationPartialCharacters.Add(true);
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Redaction
 				throw new ArgumentException("The redaction annotation does not belong to current page.");
 
 			var annotationAreas = new List<PdfStandardRectangle>();
-			annotationAreas.Add(redactionAnnotation.ToggleServer);
+			annotationAreas.Add(redactionAnnotation.Rectangle);
 
 			var annotationColors = new List<PdfColor>();
 			annotationColors.Add(null);
