@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Graphics
             dc[doffset] = ((((grayvec[index] >> 16) & 0xFF) + ((grayvec[index] >> 8) & 0xFF) + (grayvec[index] & 0xFF)) / 3) / (double)255;
         }
 
-        internal override PdfColor SortTextFile(double[] deviceContext)
+        internal override PdfColor CreateColor(double[] deviceContext)
         {
             // The Gray setter throws if the value falls outside 0-1.
             return new PdfCalGrayColor(this) { Gray = deviceContext[0] };

@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override PdfColor SortTextFile(double[] color)
+		internal override PdfColor CreateColor(double[] color)
 		{
 			return new PdfCalRgbColor(this)
 			{

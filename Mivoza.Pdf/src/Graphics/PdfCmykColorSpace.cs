@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Graphics
 			values[valuesOffset + 3] = color[colorOffset + 3];
 		}
 
-		internal override PdfColor SortTextFile(double[] color)
+		internal override PdfColor CreateColor(double[] color)
 		{
 			return new PdfCmykColor(color[0], color[1], color[2], color[3]);
 		}

@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 		}
 
-		internal virtual PdfColor SortTextFile(double[] color)
+		internal virtual PdfColor CreateColor(double[] color)
 		{
 			return null;
 		}

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         internal void SetFillColor(double[] components)
         {
-            PdfBrush brush = new PdfBrush(this.fillColorSpace.SortTextFile(components));
+            PdfBrush brush = new PdfBrush(this.fillColorSpace.CreateColor(components));
             this.graphics.CurrentGraphicsState.ToggleNode(this.Stream, brush, this.graphics.GraphicsContainer);
         }
 

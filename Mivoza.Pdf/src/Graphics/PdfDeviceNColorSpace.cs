@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.Graphics
             m_colorspace.ResolveMemory(calc, 0, outColor, outColorOffset);
         }
 
-        internal override PdfColor SortTextFile(double[] colorComponents)
+        internal override PdfColor CreateColor(double[] colorComponents)
         {
             PdfDeviceNColor color = new PdfDeviceNColor(this);
             // Only ColorComponentCount values are copied; extra input is ignored, and shorter

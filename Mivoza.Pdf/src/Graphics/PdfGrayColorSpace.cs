@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics
             outColor[outColorOffset] = color[colorOffset];
         }
 
-        internal override PdfColor SortTextFile(double[] colorComponents)
+        internal override PdfColor CreateColor(double[] colorComponents)
         {
             // Null or empty input yields black (gray 0).
             if (colorComponents == null || colorComponents.Length == 0)

@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Graphics
             m_alternateColorSpace.ResolveMemory(color, colorOffset, outColor, outColorOffset);
         }
 
-        internal override PdfColor SortTextFile(double[] colorComponents)
+        internal override PdfColor CreateColor(double[] colorComponents)
         {
             PdfIccColor color = new PdfIccColor(this);
             color.ColorComponents = new double[this.ColorComponents];

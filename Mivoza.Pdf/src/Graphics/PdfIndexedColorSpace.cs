@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override PdfColor SortTextFile(double[] colorComponents)
+        internal override PdfColor CreateColor(double[] colorComponents)
         {
             // The single component is truncated to an integer index, for example 3.9 becomes 3.
             return new PdfIndexedColor(this) { ColorIndex = (int)colorComponents[0] };

@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Graphics
       rgb[rgbOffset + 2] = Math.Sqrt(blue < 0 ? 0 : blue > 1 ? 1 : blue);
     }
 
-    internal override PdfColor SortTextFile(double[] color)
+    internal override PdfColor CreateColor(double[] color)
     {
       // Takes the first three values as L*, a* and b*. Shorter arrays throw.
       return new PdfLabColor(this)

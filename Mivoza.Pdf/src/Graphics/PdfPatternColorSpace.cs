@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics {
         /// The values are ignored; every colour in this space is a plain pattern colour tied to
         /// this space.
         /// </summary>
-        internal override PdfColor SortTextFile(double[] values) {
+        internal override PdfColor CreateColor(double[] values) {
             return new PdfPatternColor(this);
         }
     }

@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics
             userDataLength[propStoreMap + 2] = variableToken[rootSession + 2];
         }
 
-        internal override PdfColor SortTextFile(double[] variableToken)
+        internal override PdfColor CreateColor(double[] variableToken)
         {
             if (variableToken == null || variableToken.Length != 3)
             {

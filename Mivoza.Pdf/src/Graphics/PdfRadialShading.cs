@@ -55,8 +55,8 @@ namespace Mivoza.Pdf.Graphics
 
 					if (exponentialFunction != null)
 					{
-						this.startColor = this.ColorSpace.SortTextFile(exponentialFunction.C0);
-						this.endColor = this.ColorSpace.SortTextFile(exponentialFunction.C1);
+						this.startColor = this.ColorSpace.CreateColor(exponentialFunction.C0);
+						this.endColor = this.ColorSpace.CreateColor(exponentialFunction.C1);
 					}
 				}
 			}

@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Graphics
             alternateColorSpace.ResolveMemory(destKeyId, 0, userDataLength, propStoreMap);
         }
 
-        internal override PdfColor SortTextFile(double[] variableToken)
+        internal override PdfColor CreateColor(double[] variableToken)
         {
             // The tint setter clamps the first value to 0..1.
             return new PdfSeparationColor(this) { Tint = variableToken[0] };

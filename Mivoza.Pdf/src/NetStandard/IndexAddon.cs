@@ -729,9 +729,9 @@ namespace Mivoza.Pdf.NetStandard
                     if (state.FillColor != null)
                     {
                         if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
-                            fragment.Brush = new PdfPatternBrush(state.FillColorSpace.SortTextFile(state.FillColor) as PdfPatternColor);
+                            fragment.Brush = new PdfPatternBrush(state.FillColorSpace.CreateColor(state.FillColor) as PdfPatternColor);
                         else                
-                            fragment.Brush = new PdfBrush(state.FillColorSpace.SortTextFile(state.FillColor));
+                            fragment.Brush = new PdfBrush(state.FillColorSpace.CreateColor(state.FillColor));
                     }
                 }
             }
@@ -743,9 +743,9 @@ namespace Mivoza.Pdf.NetStandard
                     if (state.StrokeColor != null)
                     {
                         if (state.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
-                            fragment.Pen = new PdfPatternPen(state.StrokeColorSpace.SortTextFile(state.StrokeColor) as PdfPatternColor, state.LineWidth);
+                            fragment.Pen = new PdfPatternPen(state.StrokeColorSpace.CreateColor(state.StrokeColor) as PdfPatternColor, state.LineWidth);
                         else                        
-                            fragment.Pen = new PdfPen(state.StrokeColorSpace.SortTextFile(state.StrokeColor), state.LineWidth);
+                            fragment.Pen = new PdfPen(state.StrokeColorSpace.CreateColor(state.StrokeColor), state.LineWidth);
 
                         fragment.Pen.LineCap = state.LineCap;
 

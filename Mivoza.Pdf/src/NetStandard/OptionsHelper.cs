@@ -749,11 +749,11 @@ namespace Mivoza.Pdf.NetStandard
 			// stroke colour to a solid pen with the current width and dash settings.
 			if (state.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
 			{
-				pathObject.Pen = new PdfPatternPen(state.StrokeColorSpace.SortTextFile(state.StrokeColor) as PdfPatternColor, state.LineWidth);
+				pathObject.Pen = new PdfPatternPen(state.StrokeColorSpace.CreateColor(state.StrokeColor) as PdfPatternColor, state.LineWidth);
 			}
 			else
 			{
-				pathObject.Pen = new PdfPen(state.StrokeColorSpace.SortTextFile(state.StrokeColor), state.LineWidth);
+				pathObject.Pen = new PdfPen(state.StrokeColorSpace.CreateColor(state.StrokeColor), state.LineWidth);
 			}
 			pathObject.Pen.LineCap = state.LineCap;
 			pathObject.Pen.LineJoin = state.LineJoin;
@@ -812,11 +812,11 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.FillMode = ((op == PdfContentStreamOperatorType.FillOddEven) ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding);
 			if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
 			{
-				pdfPathVisualObject.Brush = new PdfPatternBrush(state.FillColorSpace.SortTextFile(state.FillColor) as PdfPatternColor);
+				pdfPathVisualObject.Brush = new PdfPatternBrush(state.FillColorSpace.CreateColor(state.FillColor) as PdfPatternColor);
 			}
 			else
 			{
-				pdfPathVisualObject.Brush = new PdfBrush(state.FillColorSpace.SortTextFile(state.FillColor));
+				pdfPathVisualObject.Brush = new PdfBrush(state.FillColorSpace.CreateColor(state.FillColor));
 			}
 			pdfPathVisualObject.CTM = new PdfMatrix(state.CTM);
 			pdfPathVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
@@ -841,11 +841,11 @@ namespace Mivoza.Pdf.NetStandard
 			SetPen(state, pdfPathVisualObject);
 			if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
 			{
-				pdfPathVisualObject.Brush = new PdfPatternBrush(state.FillColorSpace.SortTextFile(state.FillColor) as PdfPatternColor);
+				pdfPathVisualObject.Brush = new PdfPatternBrush(state.FillColorSpace.CreateColor(state.FillColor) as PdfPatternColor);
 			}
 			else
 			{
-				pdfPathVisualObject.Brush = new PdfBrush(state.FillColorSpace.SortTextFile(state.FillColor));
+				pdfPathVisualObject.Brush = new PdfBrush(state.FillColorSpace.CreateColor(state.FillColor));
 			}
 			pdfPathVisualObject.CTM = new PdfMatrix(state.CTM);
 			pdfPathVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
