@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public virtual PdfRgbColor ToRgbColor()
 		{
-			return colorSpace.PublishDevice(this.Uncheck);
+			return colorSpace.ToRgbColor(this.Uncheck);
 		}
 
 		public virtual PdfColor Copy()

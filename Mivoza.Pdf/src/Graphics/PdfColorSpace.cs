@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
 			get { return PdfColorSpaceType.Gray; }
 		}
 
-		internal virtual PdfRgbColor PublishDevice(double[] color)
+		internal virtual PdfRgbColor ToRgbColor(double[] color)
 		{
 			this.ConvertToRgb(color, 0, this.workBuffer, 0);
 
