@@ -215,7 +215,7 @@ namespace Mivoza.Pdf
 			{
 				if (value != null)
 				{
-					itemDictionary[PdfNames.C] = new PdfCosArray(value.Uncheck);
+					itemDictionary[PdfNames.C] = new PdfCosArray(value.Components);
 				}
 				else
 				{

@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Annotations
               }
             }
 
-            double[] components = value.Uncheck;
+            double[] components = value.Components;
             this.AnnotationDictionary[PdfNames.IC] = new PdfCosArray(components);
           }
           else
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Annotations
             }
           }
 
-          double[] components = value.Uncheck;
+          double[] components = value.Components;
           this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
         }
         else

@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Annotations
 						}
 					}
 
-					double[] values = value.Uncheck;
+					double[] values = value.Components;
 					this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(values);
 				}
 				else
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Annotations
 						}
 					}
 
-					double[] values = value.Uncheck;
+					double[] values = value.Components;
 					dictionary[PdfNames.BC] = new PdfCosArray(values);
 				}
 				else
@@ -530,7 +530,7 @@ namespace Mivoza.Pdf.Annotations
 			string colorString = string.Empty;
 			if (color != null)
 			{
-				double[] components = color.Uncheck;
+				double[] components = color.Components;
 				// Any component count other than 1, 3 or 4 adds no colour operator.
 				switch (components.Length)
 				{

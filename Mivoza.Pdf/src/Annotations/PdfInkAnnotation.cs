@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Annotations
 						throw new ArgumentOutOfRangeException("InkColor", "InkColor must be Gray, RGB or CMYK.");
 					}
 
-					double[] values = value.Uncheck;
+					double[] values = value.Components;
 					AnnotationDictionary[PdfNames.C] = new PdfCosArray(values);
 				}
 				else

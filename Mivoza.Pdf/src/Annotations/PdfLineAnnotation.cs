@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
                             throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                         }
 
-                        double[] values = value.Uncheck;
+                        double[] values = value.Components;
 
                         this.AnnotationDictionary[PdfNames.IC] = new PdfCosArray(values);
                     }
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException("LineColor", "LineColor must be Gray, RGB or CMYK.");
                     }
 
-                    double[] values = value.Uncheck;
+                    double[] values = value.Components;
 
                     this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(values);
                 }

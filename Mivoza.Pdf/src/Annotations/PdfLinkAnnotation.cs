@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Annotations
 							}
 						}
 					}
-					double[] array = value.Uncheck;
+					double[] array = value.Components;
 					PdfCosArray CosBorderColorArray = new PdfCosArray(array);
 					AnnotationDictionary[PdfNames.C] = CosBorderColorArray;
 				}

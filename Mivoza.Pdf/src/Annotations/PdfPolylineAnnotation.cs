@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Annotations
                             throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                         }
 
-                        double[] colorArr = value.Uncheck;
+                        double[] colorArr = value.Components;
                         AnnotationDictionary[PdfNames.IC] = new PdfCosArray(colorArr);
                     }
                     else
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException("LineColor", "LineColor must be Gray, RGB or CMYK.");
                     }
 
-                    double[] colorArr = value.Uncheck;
+                    double[] colorArr = value.Components;
                     AnnotationDictionary[PdfNames.C] = new PdfCosArray(colorArr);
                 }
                 else

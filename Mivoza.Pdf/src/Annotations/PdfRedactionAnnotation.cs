@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     if (value != null)
                     {
-                        AnnotationDictionary[PdfNames.IC] = new PdfCosArray(value.Uncheck);
+                        AnnotationDictionary[PdfNames.IC] = new PdfCosArray(value.Components);
                     }
                     else
                     {
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Annotations
                         value.ColorSpace.Type != PdfColorSpaceType.Cmyk)
                         throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
 
-                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(value.Uncheck);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(value.Components);
                 }
                 else
                 {

@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Annotations
                             }
                         }
                     }
-                    double[] comps = value.Uncheck;
+                    double[] comps = value.Components;
                     CosDictionary[PdfNames.C] = new PdfCosArray(comps);
                 }
                 else

@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Annotations {
                         throw new System.ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                     }
 
-                    double[] doubleAry = value.Uncheck;
+                    double[] doubleAry = value.Components;
                     AnnotationDictionary[PdfNames.C] = new PdfCosArray(doubleAry);
                 } else {
                     // Null removes the colour entry and is allowed, unlike OutlineColor.
@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Annotations {
                     throw new System.ArgumentOutOfRangeException("OutlineColor", "OutlineColor must be Gray, RGB or CMYK.");
                 }
 
-                double[] doubleAry = value.Uncheck;
+                double[] doubleAry = value.Components;
                 AnnotationDictionary["/XFPDF:OC"] = new PdfCosArray(doubleAry);
                 DeleteLine();
             }

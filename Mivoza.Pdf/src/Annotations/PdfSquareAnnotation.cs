@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Annotations
                             throw new System.ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                         }
 
-                        double[] doubleAry = value.Uncheck;
+                        double[] doubleAry = value.Components;
                         AnnotationDictionary[PdfNames.IC] = new PdfCosArray(doubleAry);
                     } else {
                         AnnotationDictionary[PdfNames.IC] = null;
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Annotations
                         throw new System.ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
                     }
 
-                    double[] doubleAry = value.Uncheck;
+                    double[] doubleAry = value.Components;
                     AnnotationDictionary[PdfNames.C] = new PdfCosArray(doubleAry);
                 } else {
                     AnnotationDictionary[PdfNames.C] = null;

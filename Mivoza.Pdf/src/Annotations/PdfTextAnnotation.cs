@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                     }
-                    double[] val = value.Uncheck;
+                    double[] val = value.Components;
                     AnnotationDictionary[PdfNames.C] = new PdfCosArray(val);
                 }
                 else
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Annotations
                     throw new ArgumentOutOfRangeException("OutlineColor", "OutlineColor must be Gray, RGB or CMYK.");
                 }
 
-                double[] val = value.Uncheck;
+                double[] val = value.Components;
 
                 // The outline color is kept under a private key rather than a standard annotation
                 // entry, so only this code reads it back.

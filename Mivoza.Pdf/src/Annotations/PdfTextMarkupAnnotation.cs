@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (value != null)
 				{
-					double[] array = value.Uncheck;
+					double[] array = value.Components;
 					AnnotationDictionary[PdfNames.C] = new PdfCosArray(array);
 				}
 				else

@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Forms
                         characteristicsDictionary = new PdfCosDictionary();
                         this.AnnotationDictionary[PdfNames.MK] = characteristicsDictionary;
                     }
-                    PdfCosArray bcArray = new PdfCosArray(value.Uncheck);
+                    PdfCosArray bcArray = new PdfCosArray(value.Components);
                     characteristicsDictionary[PdfNames.BC] = bcArray;
                 }
                 else
@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.Forms
                         characteristicsDictionary = new PdfCosDictionary();
                         this.AnnotationDictionary[PdfNames.MK] = characteristicsDictionary;
                     }
-                    PdfCosArray bgArray = new PdfCosArray(value.Uncheck);
+                    PdfCosArray bgArray = new PdfCosArray(value.Components);
                     characteristicsDictionary[PdfNames.BG] = bgArray;
                 }
                 else

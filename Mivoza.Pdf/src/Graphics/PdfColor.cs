@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Graphics
 		/// The buffer is sized from the space's component count, and PublishDevice must write no
 		/// more than that many values.
 		/// </summary>
-		internal double[] Uncheck
+		internal double[] Components
 		{
 			get
 			{
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public virtual PdfRgbColor ToRgbColor()
 		{
-			return colorSpace.ToRgbColor(this.Uncheck);
+			return colorSpace.ToRgbColor(this.Components);
 		}
 
 		public virtual PdfColor Copy()

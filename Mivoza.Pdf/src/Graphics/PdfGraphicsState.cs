@@ -706,7 +706,7 @@ namespace Mivoza.Pdf.Graphics
                             throw new ArgumentException("The pattern pen uses an uncolored pattern but it does not specify a color for painting the pattern.");
                         }
 
-                        tilecolor = pen.UncoloredPatternPaintColor.Uncheck;
+                        tilecolor = pen.UncoloredPatternPaintColor.Components;
                         string patCS = container.ProcessDrive(pen.UncoloredPatternPaintColor.ColorSpace);
                         patColor = container.ProcessDrive(strokePen.Color.ColorSpace);
                         (strokePen.Color.ColorSpace as PdfPatternColorSpace).FormatBookmark[1] = new PdfCosName(patCS);
@@ -735,7 +735,7 @@ namespace Mivoza.Pdf.Graphics
                         FileProvider.ClearGroup(stream, patColor);
                     }
 
-                    strokeColor = strokePen.Color.Uncheck;
+                    strokeColor = strokePen.Color.Components;
                     strokeColorSpace = strokePen.Color.ColorSpace;
                     // Without a pattern ID the components are written directly. With one, the
                     // pattern name is written, plus the tint components for an uncoloured pattern.
@@ -818,7 +818,7 @@ namespace Mivoza.Pdf.Graphics
                         throw new ArgumentException("The pattern brush uses an uncolored pattern but it does not specify a color for painting the pattern.");
                     }
 
-                    tilecolor = brush.UncoloredPatternPaintColor.Uncheck;
+                    tilecolor = brush.UncoloredPatternPaintColor.Components;
                     string patCS = container.ProcessDrive(brush.UncoloredPatternPaintColor.ColorSpace);
                     patColor = container.ProcessDrive(fillBrush.Color.ColorSpace);
                     (fillBrush.Color.ColorSpace as PdfPatternColorSpace).FormatBookmark[1] = new PdfCosName(patCS);
@@ -843,7 +843,7 @@ namespace Mivoza.Pdf.Graphics
                     FileProvider.SearchSymbol(stream, patColor);
                 }
 
-                fillColor = fillBrush.Color.Uncheck;
+                fillColor = fillBrush.Color.Components;
                 fillColorSpace = fillBrush.Color.ColorSpace;
                 if (patID == null)
                 {

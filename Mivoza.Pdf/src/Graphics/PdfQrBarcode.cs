@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics
                 var contentStream = new PdfContentStream(addressMap.DisconnectSelection);
 
                 contentStream.SetFillColorSpace(barColor.ColorSpace);
-                contentStream.SetFillColor(barColor.Uncheck);
+                contentStream.SetFillColor(barColor.Components);
 
                 for (int i = 0; i < matrix.Length; i++)
                 {

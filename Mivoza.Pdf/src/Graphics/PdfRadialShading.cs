@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentException("StartColor can be set only when the shading function is a PdfExponentialFunction object.");
 				}
 
-				exponentialFunction.C0 = this.startColor.Uncheck;
+				exponentialFunction.C0 = this.startColor.Components;
 			}
 		}
 
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentException("EndColor can be set only when the shading function is a PdfExponentialFunction object.");
 				}
 
-				exponentialFunction.C1 = this.endColor.Uncheck;
+				exponentialFunction.C1 = this.endColor.Components;
 			}
 		}
 

@@ -586,8 +586,8 @@ namespace Mivoza.Pdf.NetStandard
 				exponentialFunction.Exponent = 1;
 				exponentialFunction.Domain = new double[] { 0, 1 };
 
-				exponentialFunction.C0 = colors[0].Uncheck;
-				exponentialFunction.C1 = colors[1].Uncheck;
+				exponentialFunction.C0 = colors[0].Components;
+				exponentialFunction.C1 = colors[1].Components;
 
 				function = exponentialFunction;
 			}
@@ -603,8 +603,8 @@ namespace Mivoza.Pdf.NetStandard
 					exponentialFunction.Exponent = 1;
 					exponentialFunction.Domain = new double[] { 0, 1 };
 
-					exponentialFunction.C0 = colors[i].Uncheck;
-					exponentialFunction.C1 = colors[i + 1].Uncheck;
+					exponentialFunction.C0 = colors[i].Components;
+					exponentialFunction.C1 = colors[i + 1].Components;
 
 					stitchingFunction.Functions.Add(exponentialFunction);
 
