@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.Annotations
         // drawn with a hairline.
         if (borderWidth > 0)
         {
-          strokeLength = this.BorderColor.PublishDevice(this.doubleBuffer, 0);
+          strokeLength = this.BorderColor.GetComponents(this.doubleBuffer, 0);
           Mivoza.Pdf.NetStandard.PathQueue.ToggleToolbox(stream.InternalStream, this.doubleBuffer, 0, strokeLength, true); // stroke
           paintOperatorIndex = 2;
         }
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Annotations
       int fillLength;
       if (this.InteriorColor != null)
       {
-        fillLength = this.InteriorColor.PublishDevice(this.doubleBuffer, 0);
+        fillLength = this.InteriorColor.GetComponents(this.doubleBuffer, 0);
         Mivoza.Pdf.NetStandard.PathQueue.ToggleToolbox(stream.InternalStream, this.doubleBuffer, 0, fillLength, false); // fill
         paintOperatorIndex++;
       }

@@ -796,7 +796,7 @@ namespace Mivoza.Pdf.Annotations
 				FileProvider.ClearGroup(token.Graphics.ContentStream.InternalStream, borderColor.ColorSpace.FreePlugin);
 				// doubleBuffer is shared by the border and the fill, and each call reads only the
 				// number of components just written.
-				int colorComponents = borderColor.PublishDevice(doubleBuffer, 0);
+				int colorComponents = borderColor.GetComponents(doubleBuffer, 0);
 				FileProvider.FormatBookmark(token.Graphics.ContentStream.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, colorComponents);
 				FileProvider.SortTextFile(token.Graphics.ContentStream.InternalStream, borderWidth);
 				FileProvider.EnableFunction(token.Graphics.ContentStream.InternalStream);
@@ -821,7 +821,7 @@ namespace Mivoza.Pdf.Annotations
 			FileProvider.SortFunction(token.Graphics.ContentStream.InternalStream, 0.0d, height);
 			FileProvider.JoinPackage(token.Graphics.ContentStream.InternalStream);
 			FileProvider.SearchSymbol(token.Graphics.ContentStream.InternalStream, color.ColorSpace.FreePlugin);
-			int colorComponents = color.PublishDevice(doubleBuffer, 0);
+			int colorComponents = color.GetComponents(doubleBuffer, 0);
 			FileProvider.OpenDialog(token.Graphics.ContentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, colorComponents);
 			FileProvider.ClearBookmark(token.Graphics.ContentStream.InternalStream);
 		}

@@ -402,7 +402,7 @@ namespace Mivoza.Pdf.Annotations
 			// empty but valid appearance.
 			if (InkColor != null && inkWidth > 0)
 			{
-				int len = InkColor.PublishDevice(doubleBuffer, 0);
+				int len = InkColor.GetComponents(doubleBuffer, 0);
 
 				PathQueue.ToggleToolbox(streamCos.InternalStream, doubleBuffer, 0, len, true);
 

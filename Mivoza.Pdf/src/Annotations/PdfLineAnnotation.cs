@@ -593,7 +593,7 @@ namespace Mivoza.Pdf.Annotations
             // set, only "f" is then used.
             if ((this.LineColor != null) && (lineWidth > 0))
             {
-                int lineColorArraySize = this.LineColor.PublishDevice(doubleBuffer, 0);
+                int lineColorArraySize = this.LineColor.GetComponents(doubleBuffer, 0);
                 PathQueue.ToggleToolbox(lineAppearanceStream.InternalStream, doubleBuffer, 0, lineColorArraySize, true);
                 pathPaintIndex = pathPaintIndex | 2;
             }
@@ -601,7 +601,7 @@ namespace Mivoza.Pdf.Annotations
             // Set fill color.
             if (this.InteriorColor != null)
             {
-                int interiorColorArraySize = this.InteriorColor.PublishDevice(doubleBuffer, 0);
+                int interiorColorArraySize = this.InteriorColor.GetComponents(doubleBuffer, 0);
                 PathQueue.ToggleToolbox(lineAppearanceStream.InternalStream, doubleBuffer, 0, interiorColorArraySize, false);
                 pathPaintIndex = pathPaintIndex | 1;
             }

@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.Annotations
 			// the stream stays empty.
 			if (BorderColor != null && border > 0)
 			{
-				int colorSpaceIndex = BorderColor.PublishDevice(doubleBuffer, 0);
+				int colorSpaceIndex = BorderColor.GetComponents(doubleBuffer, 0);
 				PathQueue.ToggleToolbox(CosAppearanceStream.InternalStream, doubleBuffer, 0, colorSpaceIndex,
 							    true);
 				PathQueue.ConnectRegistry(CosAppearanceStream.InternalStream, new double[] { border });

@@ -381,14 +381,14 @@ namespace Mivoza.Pdf.Annotations
             // fill uses "f".
             if (LineColor != null && lineWidth > 0)
             {
-                int count = LineColor.PublishDevice(doubleBuffer, 0);
+                int count = LineColor.GetComponents(doubleBuffer, 0);
                 PathQueue.ToggleToolbox(cosStream.InternalStream, doubleBuffer, 0, count, true);
                 paintType = 2;
             }
 
             if (InteriorColor != null)
             {
-                int count = InteriorColor.PublishDevice(doubleBuffer, 0);
+                int count = InteriorColor.GetComponents(doubleBuffer, 0);
                 PathQueue.ToggleToolbox(cosStream.InternalStream, doubleBuffer, 0, count, false);
                 paintType++;
             }

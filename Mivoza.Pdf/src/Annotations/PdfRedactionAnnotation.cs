@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // The stroke color has to be set before the path; without a color only the width
                 // and rectangle are written and nothing is painted.
-                int descriptor = this.BorderColor.PublishDevice(doubleBuffer, 0);
+                int descriptor = this.BorderColor.GetComponents(doubleBuffer, 0);
                 PathQueue.ToggleToolbox(apNStream.InternalStream, doubleBuffer, 0, descriptor, true);
 
                 apStateIndex = 2;
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Annotations
                 int apStateIndex = 0;
                 if (this.OverlayInteriorColor != null)
                 {
-                    int descriptor = this.OverlayInteriorColor.PublishDevice(doubleBuffer, 0);
+                    int descriptor = this.OverlayInteriorColor.GetComponents(doubleBuffer, 0);
                     PathQueue.ToggleToolbox(apNStream.InternalStream, doubleBuffer, 0, descriptor, false);
                     apStateIndex++;
                 }

@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Annotations
             // graphics state.
             if (Color != null)
             {
-                int len = Color.PublishDevice(doubleBuffer, 0);
+                int len = Color.GetComponents(doubleBuffer, 0);
                 FileProvider.SearchSymbol(cosStreamForm.InternalStream, Color.ColorSpace.FreePlugin);
                 FileProvider.OpenDialog(cosStreamForm.InternalStream, Color.ColorSpace, doubleBuffer, 0, len);
                 FileProvider.ClearGroup(cosStreamForm.InternalStream, Color.ColorSpace.FreePlugin);

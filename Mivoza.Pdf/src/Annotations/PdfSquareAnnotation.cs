@@ -217,14 +217,14 @@ namespace Mivoza.Pdf.Annotations
             int spid;
             // A zero width suppresses the stroke even when a border colour is set.
             if (BorderColor != null && borderWidth > 0) {
-                spid = BorderColor.PublishDevice(doubleBuffer, 0);
+                spid = BorderColor.GetComponents(doubleBuffer, 0);
                 Foo.ToggleToolbox(stream.InternalStream, doubleBuffer, 0, spid, true);
                 opid = 2;
             }
 
             int spid1;
             if (InteriorColor != null) {
-                spid1 = InteriorColor.PublishDevice(doubleBuffer, 0);
+                spid1 = InteriorColor.GetComponents(doubleBuffer, 0);
                 Foo.ToggleToolbox(stream.InternalStream, doubleBuffer, 0, spid1, false);
                 opid++;
             }

@@ -461,13 +461,13 @@ namespace Mivoza.Pdf.Annotations
             // that follows; an empty string writes nothing.
             PathQueue.DisconnectSelection(appearanceStream.InternalStream, opacityContent);
             // Colors.
-            int res = OutlineColor.PublishDevice(doubleBuffer, 0);
+            int res = OutlineColor.GetComponents(doubleBuffer, 0);
             PathQueue.ToggleToolbox(appearanceStream.InternalStream, doubleBuffer, 0, res, true);
             // InteriorColor can be null after its setter receives null, and then no fill color is
             // emitted at all.
             if (InteriorColor != null)
             {
-                res = InteriorColor.PublishDevice(doubleBuffer, 0);
+                res = InteriorColor.GetComponents(doubleBuffer, 0);
                 PathQueue.ToggleToolbox(appearanceStream.InternalStream, doubleBuffer, 0, res, false);
             }
             // IconName is read back from the dictionary rather than passed in, so whatever the

@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Annotations
 
 			if (color != null)
 			{
-				int colorLength = color.PublishDevice(doubleBuffer, 0);
+				int colorLength = color.GetComponents(doubleBuffer, 0);
 
 				switch (this.TextMarkupType)
 				{

@@ -801,7 +801,7 @@ namespace Mivoza.Pdf.Forms
             // border and background.
             if (textColor != null)
             {
-                Int32 textColorComponentCount = textColor.PublishDevice(doubleBuffer, 0);
+                Int32 textColorComponentCount = textColor.GetComponents(doubleBuffer, 0);
 
                 FileProvider.SearchSymbol(ap.Graphics.ContentStream.InternalStream, textColor.ColorSpace.FreePlugin);
                 FileProvider.OpenDialog(ap.Graphics.ContentStream.InternalStream, textColor.ColorSpace, doubleBuffer, 0, textColorComponentCount);

@@ -732,7 +732,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // The returned component count picks the operator; other counts add no colour
                 // operator.
-                switch (textColor.PublishDevice(doubleBuffer, 0))
+                switch (textColor.GetComponents(doubleBuffer, 0))
                 {
                     case 1:
                         retStr = string.Format(CultureInfo.InvariantCulture, "{0:0.######} g ", doubleBuffer[0]);
@@ -793,7 +793,7 @@ namespace Mivoza.Pdf.Forms
                 FileProvider.JoinPackage(appearance.Graphics.ContentStream.InternalStream);
                 FileProvider.SearchSymbol(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace.FreePlugin);
 
-                int componentCount = color.PublishDevice(doubleBuffer, 0);
+                int componentCount = color.GetComponents(doubleBuffer, 0);
                 FileProvider.OpenDialog(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, componentCount);
                 FileProvider.ClearBookmark(appearance.Graphics.ContentStream.InternalStream);
             }
@@ -824,7 +824,7 @@ namespace Mivoza.Pdf.Forms
                 FileProvider.JoinPackage(appearance.Graphics.ContentStream.InternalStream);
                 FileProvider.ClearGroup(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace.FreePlugin);
 
-                int componentCount = color.PublishDevice(doubleBuffer, 0);
+                int componentCount = color.GetComponents(doubleBuffer, 0);
                 FileProvider.FormatBookmark(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, componentCount);
                 FileProvider.SortTextFile(appearance.Graphics.ContentStream.InternalStream, width);
                 FileProvider.EnableFunction(appearance.Graphics.ContentStream.InternalStream);

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="deviceContext">Array that will contains this color values.</param>
         /// <param name="offset">Offset at which values will be places in an array.</param>
         /// <returns>The number of value contained in this color.</returns>
-        internal override int PublishDevice(double[] deviceContext, int offset)
+        internal override int GetComponents(double[] deviceContext, int offset)
         {
             // Writes one component and returns 1, so callers move the offset forward by one.
             deviceContext[offset] = this.gray;

@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Graphics
             return new PdfCalRgbColor(this.ColorSpace as PdfCalRgbColorSpace) { Red = this.Red, Green = this.Green, Blue = this.Blue };
         }
 
-        internal override int PublishDevice(double[] deviceContext, int offset)
+        internal override int GetComponents(double[] deviceContext, int offset)
         {
             deviceContext[offset] = this.red;
             deviceContext[offset + 1] = this.green;

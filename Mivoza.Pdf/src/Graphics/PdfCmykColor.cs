@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Writes C, M, Y, K in that order and returns the number of slots written.
 		/// </summary>
-		internal override int PublishDevice(double[] color, int colorOffset)
+		internal override int GetComponents(double[] color, int colorOffset)
 		{
 			color[colorOffset] = this.c;
 			color[colorOffset + 1] = this.m;

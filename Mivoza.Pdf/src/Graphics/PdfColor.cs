@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				double[] color = new double[colorSpace.ColorComponentCount];
-				int count = this.PublishDevice(color, 0);
+				int count = this.GetComponents(color, 0);
 
 				return color;
 			}
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics
 			return base.GetHashCode();
 		}
 
-		internal virtual int PublishDevice(double[] color, int colorOffset)
+		internal virtual int GetComponents(double[] color, int colorOffset)
 		{
 			return 0;
 		}

@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Copies every stored component and returns how many were copied. The target needs that
 		/// much room from colorOffset.
 		/// </summary>
-		internal override int PublishDevice(double[] color, int colorOffset)
+		internal override int GetComponents(double[] color, int colorOffset)
 		{
 			int compCount = this.colorComponents.Length;
 			

@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics
             return new PdfGrayColor(m_g);
         }
 
-        internal override int PublishDevice(double[] components, int offset)
+        internal override int GetComponents(double[] components, int offset)
         {
             // Gray writes one component and reports 1 so the caller can advance its offset.
             components[offset] = m_g;

@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Graphics
             return d.GetHashCode();
         }
 
-        internal override int PublishDevice(double[] components, int offset)
+        internal override int GetComponents(double[] components, int offset)
         {
             int len = m_colorComponents.Length;
             // Copies all stored components and returns the count so the caller can advance its

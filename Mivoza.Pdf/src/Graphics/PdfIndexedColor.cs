@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics
             return new PdfIndexedColor(this.ColorSpace as PdfIndexedColorSpace) { ColorIndex = this.ColorIndex };
         }
 
-        internal override int PublishDevice(double[] components, int offset)
+        internal override int GetComponents(double[] components, int offset)
         {
             // The index is written as the single component, as a double.
             components[offset] = m_index;

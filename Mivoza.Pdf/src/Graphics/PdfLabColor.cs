@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics
             return new PdfLabColor(this.ColorSpace as PdfLabColorSpace) { L = m_L, A = m_A, B = m_B };
         }
 
-        internal override int PublishDevice(double[] components, int offset)
+        internal override int GetComponents(double[] components, int offset)
         {
             components[offset] = m_L;
             components[offset + 1] = m_A;

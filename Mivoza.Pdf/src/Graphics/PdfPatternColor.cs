@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Graphics {
         /// A pattern has no device component values, so nothing is written and zero values are
         /// reported.
         /// </summary>
-        internal override int PublishDevice(double[] values, int index) {
+        internal override int GetComponents(double[] values, int index) {
             return 0;
         }
 

@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Graphics
         /// Writes three components scaled to 0..1 starting at startIndex; the array must hold
         /// startIndex + 3 entries. The return value is the number of slots written.
         /// </summary>
-        internal override int PublishDevice(double[] colorComponents, int startIndex)
+        internal override int GetComponents(double[] colorComponents, int startIndex)
         {
             // Example: red 255 gives 1.0 and 128 gives about 0.502.
             colorComponents[startIndex] = (red / 255d);

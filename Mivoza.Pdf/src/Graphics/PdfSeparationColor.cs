@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
             return tint.GetHashCode();
         }
 
-        internal override int PublishDevice(double[] colorComponents, int startIndex)
+        internal override int GetComponents(double[] colorComponents, int startIndex)
         {
             // A separation color has one component, the tint, and writes one slot.
             colorComponents[startIndex] = tint;
