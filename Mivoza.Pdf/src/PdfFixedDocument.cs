@@ -1528,7 +1528,7 @@ namespace Mivoza.Pdf
 				pdfCosDictionary = new PdfCosDictionary();
 				pdfFile.Catalog[PdfNames.Perms] = pdfCosDictionary;
 			}
-			pdfCosDictionary[PdfNames.DocMDP] = signatureField.Signature.SaveToolbar;
+			pdfCosDictionary[PdfNames.DocMDP] = signatureField.Signature.Signature;
 		}
 
 		/// <summary>

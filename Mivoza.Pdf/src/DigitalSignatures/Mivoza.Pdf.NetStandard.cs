@@ -66,8 +66,8 @@ namespace Mivoza.Pdf.DigitalSignatures
 		PdfDigitalSignature(PdfCosDictionary cosDictionary)
 
 		{
-			SaveToolbar = new CommandFactory(cosDictionary);
-			SaveToolbar.IsModified = false;
+			Signature = new CommandFactory(cosDictionary);
+			Signature.IsModified = false;
 		}
 
 
@@ -76,20 +76,20 @@ namespace Mivoza.Pdf.DigitalSignatures
 			: base()
 
 		{
-			SaveToolbar = new CommandFactory(this);
+			Signature = new CommandFactory(this);
 
 			// The ByteRange holds only spaces as a fixed-width placeholder, so the real offsets
 			// can be written over it later without shifting any byte after it.
-			SaveToolbar[PdfNames.ByteRange] = new PdfCosRawString("[                                ]");
-			SaveToolbar[PdfNames.Type] = PdfNames.Sig;
-			SaveToolbar[PdfNames.Filter] = new PdfCosName("/Adobe.PPKLite");
-			SaveToolbar[PdfNames.SubFilter] = new PdfCosName("/adbe.pkcs7.detached");
-			SaveToolbar[PdfNames.M] = new PdfCosString(ActionManager.DisposeSymbol(DateTime.Now));
+			Signature[PdfNames.ByteRange] = new PdfCosRawString("[                                ]");
+			Signature[PdfNames.Type] = PdfNames.Sig;
+			Signature[PdfNames.Filter] = new PdfCosName("/Adobe.PPKLite");
+			Signature[PdfNames.SubFilter] = new PdfCosName("/adbe.pkcs7.detached");
+			Signature[PdfNames.M] = new PdfCosString(ActionManager.DisposeSymbol(DateTime.Now));
 
 			// Contents is reserved as contentsLength zero bytes, so the signature written later
 			// must fit inside this space.
 			string data = ActionManager.BatchBuildMenu(new byte[contentsLength]);
-			SaveToolbar[PdfNames.Contents] = new PdfCosRawString(data);
+			Signature[PdfNames.Contents] = new PdfCosRawString(data);
 
 
 			//default values
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 			PdfCosArray referenceArray = new PdfCosArray();
 			referenceArray.Add(reference);
 
-			SaveToolbar[PdfNames.Reference] = referenceArray;
+			Signature[PdfNames.Reference] = referenceArray;
 		}
 
 
@@ -745,11 +745,11 @@ namespace Mivoza.Pdf.DigitalSignatures
 
 		{
 			// Document timestamps carry no signing date, so M is removed.
-			SaveToolbar[PdfNames.Type] = PdfNames.DocTimeStamp;
-			SaveToolbar[PdfNames.SubFilter] = new PdfCosName("/ETSI.RFC3161");
+			Signature[PdfNames.Type] = PdfNames.DocTimeStamp;
+			Signature[PdfNames.SubFilter] = new PdfCosName("/ETSI.RFC3161");
 
 			//no signing date
-			SaveToolbar[PdfNames.M] = null;
+			Signature[PdfNames.M] = null;
 		}
 
 		internal override 
@@ -812,7 +812,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 		public PdfPadesDigitalSignature() : base()
 		{
 			//override adbe.pkcs7.detached
-			SaveToolbar[PdfNames.SubFilter] = new PdfCosName("/ETSI.CAdES.detached");
+			Signature[PdfNames.SubFilter] = new PdfCosName("/ETSI.CAdES.detached");
 		}
 	}
 }

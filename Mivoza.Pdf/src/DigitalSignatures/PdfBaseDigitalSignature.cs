@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 		}
 
 
-		internal CommandFactory SaveToolbar
+		internal CommandFactory Signature
 		{
 			get
 			{

@@ -29,12 +29,12 @@ namespace Mivoza.Pdf.DigitalSignatures
         /// </summary>
         internal PdfComputedDigitalSignature(PdfCosDictionary signatureFormField)
         {
-            SaveToolbar = new CommandFactory(signatureFormField);
-            SaveToolbar.IsModified = false;
+            Signature = new CommandFactory(signatureFormField);
+            Signature.IsModified = false;
         }
         public PdfCosDictionary CosDictionary
         {
-            get { return (SaveToolbar); }
+            get { return (Signature); }
         }
         public override X509Certificate2 Certificate
         {
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         public string GetRawSignatureData()
         {
             string signatureData = null;
-            PdfCosRawString contents = SaveToolbar[PdfNames.Contents] as PdfCosRawString;
+            PdfCosRawString contents = Signature[PdfNames.Contents] as PdfCosRawString;
             if (contents != null)
             {
                 signatureData = contents.Value;
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.DigitalSignatures
         /// </summary>
         long[] GetByteRange()
         {
-            PdfCosArray byteRange = SaveToolbar[PdfNames.ByteRange] as PdfCosArray;
+            PdfCosArray byteRange = Signature[PdfNames.ByteRange] as PdfCosArray;
             if (byteRange == null)
             {
                 throw new InvalidOperationException("ByteRange entry is missing from the signature dictionary");

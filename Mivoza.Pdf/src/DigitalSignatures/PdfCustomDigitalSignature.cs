@@ -14,20 +14,20 @@ namespace Mivoza.Pdf.DigitalSignatures
         protected PdfCustomDigitalSignature(int signatureSize)
         {
             contentsLength = signatureSize;
-            SaveToolbar = new CommandFactory(this);
+            Signature = new CommandFactory(this);
             // ByteRange starts as a fixed-width placeholder of spaces inside brackets rather than
             // as an array of numbers.
-            SaveToolbar[PdfNames.ByteRange] = new PdfCosRawString("[                                ]");
-            SaveToolbar[PdfNames.Type] = PdfNames.Sig;
-            SaveToolbar[PdfNames.Filter] = new PdfCosName("/Adobe.PPKLite");
-            SaveToolbar[PdfNames.SubFilter] = new PdfCosName("/adbe.pkcs7.detached");
+            Signature[PdfNames.ByteRange] = new PdfCosRawString("[                                ]");
+            Signature[PdfNames.Type] = PdfNames.Sig;
+            Signature[PdfNames.Filter] = new PdfCosName("/Adobe.PPKLite");
+            Signature[PdfNames.SubFilter] = new PdfCosName("/adbe.pkcs7.detached");
             // The signing time uses the local clock at construction, not the time CreateSignature
             // runs.
-            SaveToolbar[PdfNames.M] = new PdfCosString(ActionManager.DisposeSymbol(DateTime.Now));
+            Signature[PdfNames.M] = new PdfCosString(ActionManager.DisposeSymbol(DateTime.Now));
             // Contents is reserved from signatureSize zero bytes. That size is also the length
             // reported through ConnectRegistry.
             string signatureReserveBlock = ActionManager.BatchBuildMenu(new byte[signatureSize]);
-            SaveToolbar[PdfNames.Contents] = new PdfCosRawString(signatureReserveBlock);
+            Signature[PdfNames.Contents] = new PdfCosRawString(signatureReserveBlock);
         }
         internal override byte[] BatchBuildMenu(ProjectResolver contentStream)
         {

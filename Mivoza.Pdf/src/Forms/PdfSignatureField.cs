@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Forms
                 }
                 else
                 {
-                    FieldDictionary[PdfNames.V] = signature.SaveToolbar;
+                    FieldDictionary[PdfNames.V] = signature.Signature;
                 }
 
                 CreateAppearance();

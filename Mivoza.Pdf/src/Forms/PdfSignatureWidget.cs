@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Forms
 
             string dateString = "";
 
-            PdfCosString dateObject = RebuildResource.Signature.SaveToolbar[PdfNames.M] as PdfCosString;
+            PdfCosString dateObject = RebuildResource.Signature.Signature[PdfNames.M] as PdfCosString;
 
             if (dateObject != null)
             {
