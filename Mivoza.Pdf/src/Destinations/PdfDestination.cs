@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Destinations
             // The default array is [null page, /XYZ, 0, 792, 1]: no page yet, left 0, top 792,
             // zoom factor 1 (shown as 100 by Zoom).
             destinationArray = new Mivoza.Pdf.Core.Cos.PdfCosArray();
-            destinationArray.Add(Core.Cos.PdfCosNull.SaveImage);
+            destinationArray.Add(Core.Cos.PdfCosNull.Instance);
             destinationArray.Add(Core.PdfNames.XYZ);
             destinationArray.Add(new Core.Cos.PdfCosNumber(0));
             destinationArray.Add(new Core.Cos.PdfCosNumber(792));

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Forms
             PdfCosDictionary AP = new PdfCosDictionary();
             // The normal appearance starts with a Yes entry holding a null placeholder, and the
             // appearance state starts as Off, so a new button is unchecked.
-            AP[PdfNames.Yes] = PdfCosNull.SaveImage;
+            AP[PdfNames.Yes] = PdfCosNull.Instance;
 
             PdfCosDictionary N = new PdfCosDictionary();
             N[PdfNames.N] = AP;

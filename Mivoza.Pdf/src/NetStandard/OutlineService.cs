@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.NetStandard
 					pdfCosArray.Add(new PdfCosBoolean(false));
 					break;
 				case ConnectionStack.activeHandler:
-					pdfCosArray.Add(PdfCosNull.SaveImage);
+					pdfCosArray.Add(PdfCosNull.Instance);
 					break;
 				default:
 					return null;
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.NetStandard
 						node = new PdfCosBoolean(false);
 						break;
 					case ConnectionStack.activeHandler:
-						node = PdfCosNull.SaveImage;
+						node = PdfCosNull.Instance;
 						break;
 					case ConnectionStack.variableToken:
 					{
@@ -486,7 +486,7 @@ namespace Mivoza.Pdf.NetStandard
 				else
 				{
 					// Here a failed decryption yields the null object rather than an empty string.
-					pdfCosObject = PdfCosNull.SaveImage;
+					pdfCosObject = PdfCosNull.Instance;
 				}
 				break;
 			}
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.NetStandard
 				pdfCosObject = new PdfCosBoolean(false);
 				break;
 			case ConnectionStack.activeHandler:
-				pdfCosObject = PdfCosNull.SaveImage;
+				pdfCosObject = PdfCosNull.Instance;
 				break;
 			case ConnectionStack.variableToken:
 			{
@@ -532,7 +532,7 @@ namespace Mivoza.Pdf.NetStandard
 				return null;
 			}
 			case ConnectionStack.propStoreInstance:
-				pdfCosObject = PdfCosNull.SaveImage;
+				pdfCosObject = PdfCosNull.Instance;
 				nextTokenRead = true;
 				break;
 			default:

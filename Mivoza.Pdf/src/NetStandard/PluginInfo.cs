@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.NetStandard
                 return;
             }
 
-            node["/Visited"] = PdfCosNull.SaveImage;
+            node["/Visited"] = PdfCosNull.Instance;
             PdfCosArray kids = node[PdfNames.Kids] as PdfCosArray;
             if (kids == null)
             {
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.NetStandard
                 return;
             }
 
-            node["/Visited"] = PdfCosNull.SaveImage;
+            node["/Visited"] = PdfCosNull.Instance;
             PdfCosArray kids = node[PdfNames.Kids] as PdfCosArray;
             if (kids == null)
             {
@@ -435,7 +435,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 return;
             }
-            node["/Visited"] = PdfCosNull.SaveImage;
+            node["/Visited"] = PdfCosNull.Instance;
             PdfCosArray kids = node[PdfNames.Kids] as PdfCosArray;
             if (kids == null)
             {
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.NetStandard
                             continue;
 
                         case 'f':
-                            xrefEntries[objectNumber].ReferencedObject = PdfCosNull.SaveImage;
+                            xrefEntries[objectNumber].ReferencedObject = PdfCosNull.Instance;
                             continue;
 
                         default:
@@ -611,7 +611,7 @@ namespace Mivoza.Pdf.NetStandard
                             continue;
 
                         case 'f':
-                            xrefEntries[objectNumber].ReferencedObject = PdfCosNull.SaveImage;
+                            xrefEntries[objectNumber].ReferencedObject = PdfCosNull.Instance;
                             continue;
 
                         default:
@@ -1793,7 +1793,7 @@ namespace Mivoza.Pdf.NetStandard
                                 break;
 
                             case 'f':
-                                result = PdfCosNull.SaveImage;
+                                result = PdfCosNull.Instance;
                                 break;
                         }
 
@@ -1889,7 +1889,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosObject value = AllocateControl(dictionary[key] as PdfCosIndirectReference, this.securityHandler);
                         if (value == null)
                         {
-                            value = PdfCosNull.SaveImage;
+                            value = PdfCosNull.Instance;
                         }
                         dictionary[key] = value;
                         break;
@@ -1916,7 +1916,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosObject item = AllocateControl(array[itemIndex] as PdfCosIndirectReference, this.securityHandler);
                         if (item == null)
                         {
-                            item = PdfCosNull.SaveImage;
+                            item = PdfCosNull.Instance;
                         }
                         array[itemIndex] = item;
                         break;

@@ -175,13 +175,13 @@ namespace Mivoza.Pdf.NetStandard
 				for (int i = 0; i < filterArray.Length; i++)
 				{
 					filters.Add(filterArray[i]);
-					filterParams.Add(parmsArray != null && i < parmsArray.Length ? parmsArray[i] : PdfCosNull.SaveImage);
+					filterParams.Add(parmsArray != null && i < parmsArray.Length ? parmsArray[i] : PdfCosNull.Instance);
 				}
 			}
 			else if (filterObject is PdfCosName)
 			{
 				filters.Add(filterObject);
-				filterParams.Add(parmsObject is PdfCosDictionary ? parmsObject : PdfCosNull.SaveImage);
+				filterParams.Add(parmsObject is PdfCosDictionary ? parmsObject : PdfCosNull.Instance);
 			}
 		}
 

@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Core.Cos
             else
             {
                 for (int i = elements.Count; i <= index; i++)
-                    Add(PdfCosNull.SaveImage);
+                    Add(PdfCosNull.Instance);
 
                 this[index] = item;
             }

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// The shared null object.
 		/// </summary>
-		internal static PdfCosNull SaveImage
+		internal static PdfCosNull Instance
 		{
 			get { return nullValue; }
 		}

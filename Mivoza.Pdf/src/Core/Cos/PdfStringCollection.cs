@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Core.Cos
             // The list is updated first, so an invalid index throws before the PDF array is
             // touched.
             base.InsertItem(index, newItem);
-            PdfCosObject cosObject = (newItem == null) ? PdfCosNull.SaveImage : new PdfCosString(newItem);
+            PdfCosObject cosObject = (newItem == null) ? PdfCosNull.Instance : new PdfCosString(newItem);
             cosArray.Insert(index, cosObject);
         }
 
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Core.Cos
         protected override void SetItem(int index, string newItem)
         {
             base.SetItem(index, newItem);
-            PdfCosObject cosObject = (newItem == null) ? PdfCosNull.SaveImage : new PdfCosString(newItem);
+            PdfCosObject cosObject = (newItem == null) ? PdfCosNull.Instance : new PdfCosString(newItem);
             cosArray[index] = cosObject;
         }
         /// <summary>

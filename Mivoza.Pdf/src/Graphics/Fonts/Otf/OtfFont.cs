@@ -1103,7 +1103,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             font[PdfNames.FontBBox] = new PdfCosArray(rect);
 
             font[PdfNames.Flags] = new PdfCosNumber(Flags);
-            font[DeploymentToken.userDataLength] = PdfCosNull.SaveImage;
+            font[DeploymentToken.userDataLength] = PdfCosNull.Instance;
 
             PdfCosDictionaryContainer fontDict = new PdfCosDictionaryContainer();
             fontDict[PdfNames.Type] = PdfNames.Font;
@@ -1154,7 +1154,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             font[PdfNames.FontBBox] = new PdfCosArray(rect);
 
             font[PdfNames.Flags] = new PdfCosNumber(Flags);
-            font[DeploymentToken.userDataLength] = PdfCosNull.SaveImage;
+            font[DeploymentToken.userDataLength] = PdfCosNull.Instance;
 
             PdfCosDictionary sprops = new PdfCosDictionary();
             sprops[PdfNames.Registry] = new PdfCosString("Adobe");
