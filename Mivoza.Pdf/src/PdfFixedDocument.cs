@@ -264,11 +264,11 @@ namespace Mivoza.Pdf
 				PdfCosIndirectReference pdfCosIndirectReference = order[i] as PdfCosIndirectReference;
 				if (pdfCosIndirectReference != null)
 				{
-					for (int j = 0; j < optionalContentProperties.JoinProcess.Count; j++)
+					for (int j = 0; j < optionalContentProperties.Groups.Count; j++)
 					{
-						if (((optionalContentProperties.JoinProcess[j].UpdateActivator as PdfCosDictionaryContainer).OriginalObjectNumber == pdfCosIndirectReference.ObjectNumber))
+						if (((optionalContentProperties.Groups[j].UpdateActivator as PdfCosDictionaryContainer).OriginalObjectNumber == pdfCosIndirectReference.ObjectNumber))
 						{
-							pdfOptionalContentDisplayTreeNode = new PdfOptionalContentDisplayTreeNode(optionalContentProperties.JoinProcess[j]);
+							pdfOptionalContentDisplayTreeNode = new PdfOptionalContentDisplayTreeNode(optionalContentProperties.Groups[j]);
 							parentNode.Nodes.Add(pdfOptionalContentDisplayTreeNode);
 						}
 					}
@@ -1193,36 +1193,36 @@ namespace Mivoza.Pdf
 		private void UpdateOptionalContent()
 		{
 			bool searchDeployment = pdfFile.Catalog.IsModified;
-			if (optionalContentProperties != null && optionalContentProperties.JoinProcess.Count > 0)
+			if (optionalContentProperties != null && optionalContentProperties.Groups.Count > 0)
 			{
 				PdfCosArray pdfCosArray = new PdfCosArray();
 				PdfCosArray pdfCosArray2 = new PdfCosArray();
 				PdfCosArray pdfCosArray3 = new PdfCosArray();
-				for (int i = 0; i < optionalContentProperties.JoinProcess.Count; i++)
+				for (int i = 0; i < optionalContentProperties.Groups.Count; i++)
 				{
-					if (optionalContentProperties.JoinProcess[i].DefaultState == PdfOptionalContentGroupDefaultState.On)
+					if (optionalContentProperties.Groups[i].DefaultState == PdfOptionalContentGroupDefaultState.On)
 					{
-						optionalContentProperties.NavigateMemory.Add(optionalContentProperties.JoinProcess[i]);
+						optionalContentProperties.NavigateMemory.Add(optionalContentProperties.Groups[i]);
 					}
-					else if (optionalContentProperties.JoinProcess[i].DefaultState == PdfOptionalContentGroupDefaultState.Off)
+					else if (optionalContentProperties.Groups[i].DefaultState == PdfOptionalContentGroupDefaultState.Off)
 					{
-						optionalContentProperties.InsertGroup.Add(optionalContentProperties.JoinProcess[i]);
+						optionalContentProperties.InsertGroup.Add(optionalContentProperties.Groups[i]);
 					}
-					if (optionalContentProperties.JoinProcess[i].Locked)
+					if (optionalContentProperties.Groups[i].Locked)
 					{
-						optionalContentProperties.AllocateCommand.Add(optionalContentProperties.JoinProcess[i]);
+						optionalContentProperties.AllocateCommand.Add(optionalContentProperties.Groups[i]);
 					}
-					if (optionalContentProperties.JoinProcess[i].VisibilityState != 0)
+					if (optionalContentProperties.Groups[i].VisibilityState != 0)
 					{
-						pdfCosArray.Add(optionalContentProperties.JoinProcess[i].UpdateActivator);
+						pdfCosArray.Add(optionalContentProperties.Groups[i].UpdateActivator);
 					}
-					if (optionalContentProperties.JoinProcess[i].PrintState != 0)
+					if (optionalContentProperties.Groups[i].PrintState != 0)
 					{
-						pdfCosArray2.Add(optionalContentProperties.JoinProcess[i].UpdateActivator);
+						pdfCosArray2.Add(optionalContentProperties.Groups[i].UpdateActivator);
 					}
-					if (optionalContentProperties.JoinProcess[i].ExportState != 0)
+					if (optionalContentProperties.Groups[i].ExportState != 0)
 					{
-						pdfCosArray3.Add(optionalContentProperties.JoinProcess[i].UpdateActivator);
+						pdfCosArray3.Add(optionalContentProperties.Groups[i].UpdateActivator);
 					}
 				}
 				PdfCosDictionary pdfCosDictionary = optionalContentProperties.SaveToolbar[PdfNames.D] as PdfCosDictionary;
@@ -1861,7 +1861,7 @@ namespace Mivoza.Pdf
 						{
 							continue;
 						}
-						PdfOptionalContentGroup optionalContentGroupForCosObject = optionalContentProperties.JoinProcess.GetOptionalContentGroupForCosObject(groupDictionary);
+						PdfOptionalContentGroup optionalContentGroupForCosObject = optionalContentProperties.Groups.GetOptionalContentGroupForCosObject(groupDictionary);
 						if (optionalContentGroupForCosObject != null)
 						{
 							pages[i].OptionalContentGroups.UpdateActivator(item, optionalContentGroupForCosObject);

@@ -137,10 +137,10 @@ namespace Mivoza.Pdf
 
 					for (int i = 0; i < newItem.OptionalContentGroups.Count; i++)
 					{
-						PdfOptionalContentGroup ocg = _document.OptionalContentProperties.JoinProcess.GetOptionalContentGroupForCosObject(newItem.OptionalContentGroups[i].UpdateActivator);
+						PdfOptionalContentGroup ocg = _document.OptionalContentProperties.Groups.GetOptionalContentGroupForCosObject(newItem.OptionalContentGroups[i].UpdateActivator);
 						if (ocg == null)
 						{
-							_document.OptionalContentProperties.JoinProcess.Add(newItem.OptionalContentGroups[i]);
+							_document.OptionalContentProperties.Groups.Add(newItem.OptionalContentGroups[i]);
 						}
 						else
 						{

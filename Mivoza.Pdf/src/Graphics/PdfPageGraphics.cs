@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Added to the document list on each call; only the page list is checked for
             // duplicates.
-            page.Document.OptionalContentProperties.JoinProcess.Add(ocg);
+            page.Document.OptionalContentProperties.Groups.Add(ocg);
 
             // avoid duplicate ocgs on the same page when painting a page copy.
             if (page.OptionalContentGroups.IndexOf(ocg) == -1)

@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 		/// <summary>
 		/// All groups of the document (/OCGs).
 		/// </summary>
-		internal PdfOptionalContentGroupCollection JoinProcess
+		internal PdfOptionalContentGroupCollection Groups
 		{
 			get { return groups; }
 		}
