@@ -464,7 +464,7 @@ namespace Mivoza.Pdf
 			}
 		}
 
-		internal QueueSerializer SearchDeployment
+		internal QueueSerializer SaveSerializer
 		{
 			get
 			{

@@ -1061,7 +1061,7 @@ namespace Mivoza.Pdf
 				throw new InvalidOperationException("The page must be included in a document before it can be saved.");
 			}
 
-			if (m_document.SearchDeployment == null)
+			if (m_document.SaveSerializer == null)
 			{
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the page.");
 			}
@@ -1069,18 +1069,18 @@ namespace Mivoza.Pdf
 			// Write the resource strams and register the stream offsets in crossReferenceTable.
 
 			Dictionary<AddinEditor, bool> dynamicObjects = BuilderQueue.GenerateBitmap(this.contentStreamContainer);
-			long saveOffset = m_document.SearchDeployment.HideOptions;
+			long saveOffset = m_document.SaveSerializer.HideOptions;
 
 			// All object numbers are assigned first so that cross-references between the written
 			// objects resolve. AllocateForwardOffset then reserves their table slots before
 			// anything is written.
 			foreach (KeyValuePair<AddinEditor, bool> dynamicObject in dynamicObjects)
 			{
-				saveOffset = dynamicObject.Key.AssignObjectNumber(m_document.SearchDeployment, saveOffset);
+				saveOffset = dynamicObject.Key.AssignObjectNumber(m_document.SaveSerializer, saveOffset);
 			}
 
 			// Generate empty data for cross reference table.
-			m_document.SearchDeployment.ResolveMemory(saveOffset - 1);
+			m_document.SaveSerializer.ResolveMemory(saveOffset - 1);
 
 			PdfCosDictionaryContainer dynamicCosObject = null;
 
@@ -1092,11 +1092,11 @@ namespace Mivoza.Pdf
 				if ((dynamicCosObject == null) || (dynamicCosObject.StubNumber == 0))
 				{
 					// Write only dynamic objects that do not represent existing document objects.
-					dynamicObject.Key.Write(m_document.SearchDeployment, dynamicObject.Key.Number);
+					dynamicObject.Key.Write(m_document.SaveSerializer, dynamicObject.Key.Number);
 				}
 			}
 
-			m_document.SearchDeployment.HideOptions = saveOffset;
+			m_document.SaveSerializer.HideOptions = saveOffset;
 
 			m_annotations = null;
 			m_fields = null;
@@ -1162,7 +1162,7 @@ namespace Mivoza.Pdf
 				throw new InvalidOperationException("The page must be included in a document before images can be saved.");
 			}
 
-			if (m_document.SearchDeployment == null)
+			if (m_document.SaveSerializer == null)
 			{
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
 			}
@@ -1197,24 +1197,24 @@ namespace Mivoza.Pdf
 			}
 
 			// Registers resource offset in cross reference table. (no actual writing happens here);
-			long saveOffset = m_document.SearchDeployment.HideOptions;
+			long saveOffset = m_document.SaveSerializer.HideOptions;
 
 			// As in Save, numbers are reserved for every object before any is written.
 			foreach (AddinEditor dynamicObject in dynamicObjects)
 			{
-				saveOffset = dynamicObject.AssignObjectNumber(m_document.SearchDeployment, saveOffset);
+				saveOffset = dynamicObject.AssignObjectNumber(m_document.SaveSerializer, saveOffset);
 			}
 
 			// Generate empty data for cross reference table.
-			m_document.SearchDeployment.ResolveMemory(saveOffset - 1);
+			m_document.SaveSerializer.ResolveMemory(saveOffset - 1);
 
 			// Write resources
 			foreach (AddinEditor dynamicObject in dynamicObjects)
 			{
-				dynamicObject.Write(m_document.SearchDeployment, dynamicObject.Number);
+				dynamicObject.Write(m_document.SaveSerializer, dynamicObject.Number);
 			}
 
-			m_document.SearchDeployment.HideOptions = saveOffset;
+			m_document.SaveSerializer.HideOptions = saveOffset;
 
 			// cleanup memory
 			foreach (AddinEditor dynamicObject in dynamicObjects)
@@ -1240,12 +1240,12 @@ namespace Mivoza.Pdf
 				throw new InvalidOperationException("The page must be included in a document before images can be saved.");
 			}
 
-			if (m_document.SearchDeployment == null)
+			if (m_document.SaveSerializer == null)
 			{
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
 			}
 
-			long saveOffset = m_document.SearchDeployment.HideOptions;
+			long saveOffset = m_document.SaveSerializer.HideOptions;
 
 			PdfCosArray contents = contentStreamContainer[PdfNames.Contents] as PdfCosArray;
 			// Only content streams that have a /Filter are numbered and written here. Unfiltered
@@ -1257,13 +1257,13 @@ namespace Mivoza.Pdf
 				{
 					if (stream[PdfNames.Filter] != null)
 					{
-						saveOffset = stream.ProcessDrive(m_document.SearchDeployment, saveOffset);
+						saveOffset = stream.ProcessDrive(m_document.SaveSerializer, saveOffset);
 					}
 				}
 			}
 
 			// Generate empty data for cross reference table.
-			m_document.SearchDeployment.ResolveMemory(saveOffset - 1);
+			m_document.SaveSerializer.ResolveMemory(saveOffset - 1);
 
 			for (int i = 0; i < contents.Length; i++)
 			{
@@ -1272,7 +1272,7 @@ namespace Mivoza.Pdf
 				{
 					if (stream[PdfNames.Filter] != null)
 					{
-						stream.Save(m_document.SearchDeployment, stream.ObjectNumber);
+						stream.Save(m_document.SaveSerializer, stream.ObjectNumber);
 						// Stream data is released after writing, so the stream cannot be written
 						// again with content.
 						stream.InternalStream = null;
@@ -1280,7 +1280,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			m_document.SearchDeployment.HideOptions = saveOffset;
+			m_document.SaveSerializer.HideOptions = saveOffset;
 		}
 
 		public PdfPoint ConvertVisualPointToStandardPoint(PdfPoint point)
