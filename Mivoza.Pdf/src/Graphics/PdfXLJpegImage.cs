@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Graphics
     {
       // The last argument is the number of the image object; the JPEG bytes are copied from the
       // source stream through the security handler, which encrypts them for that object.
-      context.AllocateCommand.SearchSymbol((int) length, 0);
+      context.AllocateCommand.BeginStreamData((int) length, 0);
       byte[] buffer = new byte[16384];
       int count;
       while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)

@@ -870,7 +870,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 case PageDictionary.variableToken:
                     {
-                        output.AllocateCommand.SearchSymbol((int)user_obj, 0);
+                        output.AllocateCommand.BeginStreamData((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
@@ -918,7 +918,7 @@ namespace Mivoza.Pdf.NetStandard
                         DiskFactory stripDecoder =
                             new DiskFactory(stripsStream, ProjectLayout.rootSession, DialogSerializer.activeHandler);
 
-                        output.AllocateCommand.SearchSymbol((int)user_obj, 0);
+                        output.AllocateCommand.BeginStreamData((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
@@ -1019,7 +1019,7 @@ namespace Mivoza.Pdf.NetStandard
                             bps++;
                         int width = ImageWidth;
 
-                        output.AllocateCommand.SearchSymbol((int)user_obj, 0);
+                        output.AllocateCommand.BeginStreamData((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             predictorState[0] = predictorState[1] = predictorState[2] = predictorState[3] = 0;
@@ -1146,7 +1146,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 case PageDictionary.variableToken:
                     {
-                        output.AllocateCommand.SearchSymbol((int)user_obj, 0);
+                        output.AllocateCommand.BeginStreamData((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
@@ -1185,7 +1185,7 @@ namespace Mivoza.Pdf.NetStandard
                         DiskFactory stripDecoder =
                             new DiskFactory(stripsStream, ProjectLayout.rootSession, DialogSerializer.activeHandler);
 
-                        output.AllocateCommand.SearchSymbol((int)user_obj, 0);
+                        output.AllocateCommand.BeginStreamData((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             long pos = val.Seek(stripOffsets[i], SeekOrigin.Begin);
@@ -1252,7 +1252,7 @@ namespace Mivoza.Pdf.NetStandard
                             bps++;
                         int width = ImageWidth;
 
-                        output.AllocateCommand.SearchSymbol((int)user_obj, 0);
+                        output.AllocateCommand.BeginStreamData((int)user_obj, 0);
                         for (int i = 0; i < stripOffsets.Length; i++)
                         {
                             predictorState[0] = predictorState[1] = predictorState[2] = predictorState[3] = 0;

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Core.Security
 		/// <summary>
 		/// Starts stream data of the given object that is handed over in parts.
 		/// </summary>
-		internal void SearchSymbol(int objectNumber, int generationNumber)
+		internal void BeginStreamData(int objectNumber, int generationNumber)
 		{
 			pendingData = new MemoryStream();
 			pendingObjectNumber = objectNumber;
