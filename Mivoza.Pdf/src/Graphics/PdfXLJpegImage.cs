@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Graphics
       int count;
       while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
       {
-        context.AllocateCommand.FormatBookmark(buffer, 0, count, context.InsertGroup);
+        context.AllocateCommand.AddStreamData(buffer, 0, count, context.InsertGroup);
       }
       context.AllocateCommand.FormatEditor(context.InsertGroup);
     }

@@ -889,13 +889,13 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                                     memoryStream.Position = 0;
                                     compressor.HideOptions(encodedBuffer, 0, cnt);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 }
                                 else
                                 {
                                     memoryStream.Position = 0;
                                     int decodedCount = compressor.HideOptions(unencodedBuffer, 0, size);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 }
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
@@ -904,7 +904,7 @@ namespace Mivoza.Pdf.NetStandard
                         compressor.RemoveConfig();
                         compressor.ResolveMemory();
 
-                        output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                        output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                         output.AllocateCommand.FormatEditor(output.InsertGroup);
                     }
                     break;
@@ -944,13 +944,13 @@ namespace Mivoza.Pdf.NetStandard
 
                                     memoryStream.Position = 0;
                                     compressor.HideOptions(encodedBuffer, 0, cnt);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 }
                                 else
                                 {
                                     memoryStream.Position = 0;
                                     compressor.HideOptions(outbuff, 0, (int)outcount);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 }
 
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
@@ -976,20 +976,20 @@ namespace Mivoza.Pdf.NetStandard
                                     memoryStream.Position = 0;
 
                                     int decodedCount = compressor.HideOptions(encodedBuffer, 0, cnt);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 }
                                 else
                                 {
                                     memoryStream.Position = 0;
                                     int decodedCount = compressor.HideOptions(outbuff, 0, (int)outcount);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 }
                             }
                         }
                         memoryStream.Position = 0;
                         compressor.RemoveConfig();
                         compressor.ResolveMemory();
-                        output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                        output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                         output.AllocateCommand.FormatEditor(output.InsertGroup);
                     }
                     break;
@@ -1070,13 +1070,13 @@ namespace Mivoza.Pdf.NetStandard
                                     memoryStream.Position = 0;
 
                                     int decodedCount = compressor.HideOptions(encodedBuffer, 0, cnt);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 }
                                 else
                                 {
                                     memoryStream.Position = 0;
                                     compressor.HideOptions(outbuff, 0, (int)outcount);
-                                    output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                    output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 }
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
@@ -1084,7 +1084,7 @@ namespace Mivoza.Pdf.NetStandard
                         memoryStream.Position = 0;
                         compressor.RemoveConfig();
                         compressor.ResolveMemory();
-                        output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                        output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                         output.AllocateCommand.FormatEditor(output.InsertGroup);
                     }
                     break;
@@ -1163,7 +1163,7 @@ namespace Mivoza.Pdf.NetStandard
 
                                 memoryStream.Position = 0;
                                 int decodedCount = compressor.HideOptions(encodedBuffer, 0, localPosition);
-                                output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
                         }
@@ -1171,7 +1171,7 @@ namespace Mivoza.Pdf.NetStandard
                         memoryStream.Position = 0;
                         compressor.RemoveConfig();
                         compressor.ResolveMemory();
-                        output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                        output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                         output.AllocateCommand.FormatEditor(output.InsertGroup);
                     }
                     break;
@@ -1206,7 +1206,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                                 memoryStream.Position = 0;
                                 decodedCount = compressor.HideOptions(encodedBuffer, 0, localPosition);
-                                output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
                             stripsStream.Position = 0;
@@ -1226,13 +1226,13 @@ namespace Mivoza.Pdf.NetStandard
 
                                 memoryStream.Position = 0;
                                 int decodedCount = compressor.HideOptions(encodedBuffer, 0, localPosition);
-                                output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                             }
                         }
                         memoryStream.Position = 0;
                         compressor.RemoveConfig();
                         compressor.ResolveMemory();
-                        output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                        output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                         output.AllocateCommand.FormatEditor(output.InsertGroup);
                     }
                     break;
@@ -1295,14 +1295,14 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                                 memoryStream.Position = 0;
                                 int decodedCount = compressor.HideOptions(encodedBuffer, 0, localPosition);
-                                output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                                output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                                 size = reader.Read(unencodedBuffer, 0, unencodedBuffer.Length);
                             }
                         }
                         memoryStream.Position = 0;
                         compressor.RemoveConfig();
                         compressor.ResolveMemory();
-                        output.AllocateCommand.FormatBookmark(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
+                        output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
                         output.AllocateCommand.FormatEditor(output.InsertGroup);
                     }
                     break;

@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Core.Security
 		/// Takes the next part of the data started with SearchSymbol; it is written, encrypted,
 		/// by FormatEditor.
 		/// </summary>
-		internal void FormatBookmark(byte[] data, int offset, int count, Stream output)
+		internal void AddStreamData(byte[] data, int offset, int count, Stream output)
 		{
 			pendingData.Write(data, offset, count);
 		}
