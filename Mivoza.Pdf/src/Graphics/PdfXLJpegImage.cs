@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Graphics
       {
         context.AllocateCommand.AddStreamData(buffer, 0, count, context.InsertGroup);
       }
-      context.AllocateCommand.FormatEditor(context.InsertGroup);
+      context.AllocateCommand.EndStreamData(context.InsertGroup);
     }
   }
 }

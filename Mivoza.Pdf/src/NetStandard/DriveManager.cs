@@ -905,7 +905,7 @@ namespace Mivoza.Pdf.NetStandard
                         compressor.ResolveMemory();
 
                         output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
-                        output.AllocateCommand.FormatEditor(output.InsertGroup);
+                        output.AllocateCommand.EndStreamData(output.InsertGroup);
                     }
                     break;
                 case PageDictionary.propStoreInstance:
@@ -990,7 +990,7 @@ namespace Mivoza.Pdf.NetStandard
                         compressor.RemoveConfig();
                         compressor.ResolveMemory();
                         output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
-                        output.AllocateCommand.FormatEditor(output.InsertGroup);
+                        output.AllocateCommand.EndStreamData(output.InsertGroup);
                     }
                     break;
                 case PageDictionary.generatorAvailable:
@@ -1085,7 +1085,7 @@ namespace Mivoza.Pdf.NetStandard
                         compressor.RemoveConfig();
                         compressor.ResolveMemory();
                         output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
-                        output.AllocateCommand.FormatEditor(output.InsertGroup);
+                        output.AllocateCommand.EndStreamData(output.InsertGroup);
                     }
                     break;
                 case PageDictionary.rootSession:
@@ -1172,7 +1172,7 @@ namespace Mivoza.Pdf.NetStandard
                         compressor.RemoveConfig();
                         compressor.ResolveMemory();
                         output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
-                        output.AllocateCommand.FormatEditor(output.InsertGroup);
+                        output.AllocateCommand.EndStreamData(output.InsertGroup);
                     }
                     break;
                 case PageDictionary.propStoreInstance:
@@ -1233,7 +1233,7 @@ namespace Mivoza.Pdf.NetStandard
                         compressor.RemoveConfig();
                         compressor.ResolveMemory();
                         output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
-                        output.AllocateCommand.FormatEditor(output.InsertGroup);
+                        output.AllocateCommand.EndStreamData(output.InsertGroup);
                     }
                     break;
                 case PageDictionary.generatorAvailable:
@@ -1303,7 +1303,7 @@ namespace Mivoza.Pdf.NetStandard
                         compressor.RemoveConfig();
                         compressor.ResolveMemory();
                         output.AllocateCommand.AddStreamData(externalData, 0, (int)memoryStream.Position, output.InsertGroup);
-                        output.AllocateCommand.FormatEditor(output.InsertGroup);
+                        output.AllocateCommand.EndStreamData(output.InsertGroup);
                     }
                     break;
             }

@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Core.Security
 		/// <summary>
 		/// Encrypts the data handed over since SearchSymbol and writes it to the output.
 		/// </summary>
-		internal void FormatEditor(Stream output)
+		internal void EndStreamData(Stream output)
 		{
 			byte[] encrypted = SearchView(pendingData.ToArray(), pendingObjectNumber, pendingGenerationNumber);
 			output.Write(encrypted, 0, encrypted.Length);
