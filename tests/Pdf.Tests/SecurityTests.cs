@@ -129,7 +129,7 @@ namespace Pdf.Tests
             byte[] encrypted = writer.SearchView(plain, 7, 0);
             Assert.NotEqual(plain, encrypted);
 
-            PdfCosDictionary dictionary = writer.DisconnectNetwork();
+            PdfCosDictionary dictionary = writer.CreateEncryptDictionary();
             foreach (string password in new string[] { "user", "owner" })
             {
                 PdfStandardSecurityHandler reader = (PdfStandardSecurityHandler)PdfStandardSecurityHandler.CloseSolution(dictionary, id, password);
@@ -172,7 +172,7 @@ namespace Pdf.Tests
             byte[] plain = Encoding.ASCII.GetBytes("(secret)");
             byte[] encrypted = writer.SearchView(plain, 7, 0);
 
-            PdfCosDictionary dictionary = writer.DisconnectNetwork();
+            PdfCosDictionary dictionary = writer.CreateEncryptDictionary();
             dictionary[PdfNames.StmF] = null;
             PdfStandardSecurityHandler reader = (PdfStandardSecurityHandler)PdfStandardSecurityHandler.CloseSolution(dictionary, id, "user");
             Assert.Equal(256, reader.KeySize);

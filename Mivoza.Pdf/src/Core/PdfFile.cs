@@ -1152,7 +1152,7 @@ namespace Mivoza.Pdf.Core
             }
             if (handler != null)
             {
-                this.encryptDictionary = handler.DisconnectNetwork();
+                this.encryptDictionary = handler.CreateEncryptDictionary();
                 objectNumber = this.encryptDictionary.ProcessDrive(serializer, objectNumber);
             }
 
@@ -1329,7 +1329,7 @@ namespace Mivoza.Pdf.Core
 
             if (handler != null)
             {
-                this.encryptDictionary = handler.DisconnectNetwork();
+                this.encryptDictionary = handler.CreateEncryptDictionary();
             }
 
             Random serializerRandom = new Random();

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
 			return data;
 		}
 
-		internal override PdfCosDictionaryContainer DisconnectNetwork()
+		internal override PdfCosDictionaryContainer CreateEncryptDictionary()
 		{
 			return null;
 		}

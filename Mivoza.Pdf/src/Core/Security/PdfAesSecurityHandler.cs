@@ -126,9 +126,9 @@ namespace Mivoza.Pdf.Core.Security
 			return ToStream(ClearGroup(ToArray(data), objectNumber, generationNumber));
 		}
 
-		internal override PdfCosDictionaryContainer DisconnectNetwork()
+		internal override PdfCosDictionaryContainer CreateEncryptDictionary()
 		{
-			PdfCosDictionaryContainer encrypt = base.DisconnectNetwork();
+			PdfCosDictionaryContainer encrypt = base.CreateEncryptDictionary();
 			PdfCosDictionary filter = new PdfCosDictionary();
 			filter[PdfNames.Type] = new PdfCosName("/CryptFilter");
 			filter["/AuthEvent"] = new PdfCosName("/DocOpen");

@@ -45,9 +45,9 @@ namespace Mivoza.Pdf.Core.Security
 			return TransformStream(data, objectNumber, generationNumber);
 		}
 
-		internal override PdfCosDictionaryContainer DisconnectNetwork()
+		internal override PdfCosDictionaryContainer CreateEncryptDictionary()
 		{
-			PdfCosDictionaryContainer encrypt = base.DisconnectNetwork();
+			PdfCosDictionaryContainer encrypt = base.CreateEncryptDictionary();
 			encrypt[PdfNames.V] = new PdfCosNumber(KeySize == 40 ? 1 : 2);
 			encrypt[PdfNames.R] = new PdfCosNumber(SaveDialog);
 			return encrypt;

@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Core.Security
 		/// <summary>
 		/// Builds the /Encrypt dictionary written to the file.
 		/// </summary>
-		internal abstract PdfCosDictionaryContainer DisconnectNetwork();
+		internal abstract PdfCosDictionaryContainer CreateEncryptDictionary();
 
 		private MemoryStream pendingData;
 		private int pendingObjectNumber;

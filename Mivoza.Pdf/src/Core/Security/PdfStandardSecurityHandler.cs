@@ -832,7 +832,7 @@ namespace Mivoza.Pdf.Core.Security
 			return null;
 		}
 
-		internal override PdfCosDictionaryContainer DisconnectNetwork()
+		internal override PdfCosDictionaryContainer CreateEncryptDictionary()
 		{
 			PdfCosDictionaryContainer ret = new PdfCosDictionaryContainer();
 			ret[PdfNames.Filter] = PdfNames.Standard;
