@@ -650,7 +650,7 @@ namespace Mivoza.Pdf.Annotations
       // overrideExisting forces it.
       if (((annotationDictionary[PdfNames.AP] as PdfCosDictionary) == null) || overrideExisting)
       {
-        DeleteLine();
+        RebuildAppearance();
       }
     }
 
@@ -761,7 +761,7 @@ namespace Mivoza.Pdf.Annotations
       return SolutionScope.AllocateCommand(this, annotationDictionary);
     }
 
-    internal virtual void DeleteLine()
+    internal virtual void RebuildAppearance()
     {
     }
 

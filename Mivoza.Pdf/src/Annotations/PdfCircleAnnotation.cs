@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Annotations
       this.annotationType = PdfAnnotationType.Circle;
       // The appearance is built right away, so a new note displays as a red-bordered unfilled
       // ellipse without any further setter calls.
-      this.DeleteLine();
+      this.RebuildAppearance();
     }
 
     internal PdfCircleAnnotation(PdfCosDictionary dictionary)
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Annotations
             this.AnnotationDictionary[PdfNames.IC] = null;
           }
 
-          this.DeleteLine();
+          this.RebuildAppearance();
         }
       }
     }
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Annotations
           this.AnnotationDictionary[PdfNames.C] = null;
         }
 
-        this.DeleteLine();
+        this.RebuildAppearance();
       }
     }
 
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Annotations
           }
 
           borderStyle[PdfNames.W] = new PdfCosNumber(value);
-          this.DeleteLine();
+          this.RebuildAppearance();
         }
       }
     }
@@ -224,11 +224,11 @@ namespace Mivoza.Pdf.Annotations
         // Changing the area always rebuilds the appearance, because the bounding box and radii
         // come from it.
         base.Rectangle = value;
-        this.DeleteLine();
+        this.RebuildAppearance();
       }
     }
 
-    internal override void DeleteLine()
+    internal override void RebuildAppearance()
     {
       PdfCosStream stream = new PdfCosStream();
       stream[PdfNames.Type] = PdfNames.XObject;

@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Annotations
 						this.AnnotationDictionary[PdfNames.Contents] = null;
 					}
 
-					this.DeleteLine();
+					this.RebuildAppearance();
 				}
 			}
 		}
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Annotations
 					this.AnnotationDictionary[PdfNames.C] = null;
 				}
 
-				this.DeleteLine();
+				this.RebuildAppearance();
 			}
 		}
 
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Annotations
 					dictionary[PdfNames.BC] = null;
 				}
 
-				this.DeleteLine();
+				this.RebuildAppearance();
 			}
 		}
 
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Annotations
 					}
 
 					dictionary[PdfNames.W] = new PdfCosNumber(value);
-					this.DeleteLine();
+					this.RebuildAppearance();
 				}
 			}
 		}
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				this.textFont = value;
 				this.UpdateDefaultAppearance(this.textFont, this.TextColor);
-				this.DeleteLine();
+				this.RebuildAppearance();
 			}
 		}
 
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.Annotations
 				// A null value writes a DA with no colour operator. After that, the getter returns
 				// null.
 				this.UpdateDefaultAppearance(this.textFont, value);
-				this.DeleteLine();
+				this.RebuildAppearance();
 			}
 		}
 
@@ -435,7 +435,7 @@ namespace Mivoza.Pdf.Annotations
 			set
 			{
 				base.Rectangle = value;
-				this.DeleteLine();
+				this.RebuildAppearance();
 			}
 		}
 
@@ -553,7 +553,7 @@ namespace Mivoza.Pdf.Annotations
 		/// Update the annotation appearance after modifying annotation.
 		/// </summary>
 		[SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification = "Refactoring this method would introduce additional complexity.")]
-		internal override void DeleteLine()
+		internal override void RebuildAppearance()
 		{
 			if (this.Rectangle.IsZeroArea)
 			{

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Annotations
 				if (value == null)
 				{
 					AnnotationDictionary[PdfNames.InkList] = null;
-					DeleteLine();
+					RebuildAppearance();
 				}
 				else
 				{
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Annotations
 
 					// The appearance stream is rebuilt after every change that affects rendering,
 					// otherwise viewers would show the stale drawing.
-					DeleteLine();
+					RebuildAppearance();
 				}
 			}
 		}
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Annotations
 					AnnotationDictionary[PdfNames.C] = null;
 				}
 
-				DeleteLine();
+				RebuildAppearance();
 			}
 		}
 
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Annotations
 
 					borderStyle[PdfNames.W] = new PdfCosNumber(value);
 
-					DeleteLine();
+					RebuildAppearance();
 				}
 			}
 		}
@@ -334,7 +334,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 		}
 
-		internal override void DeleteLine()
+		internal override void RebuildAppearance()
 		{
 			PdfCosStream streamCos = new PdfCosStream();
 			streamCos[PdfNames.Type] = PdfNames.XObject;

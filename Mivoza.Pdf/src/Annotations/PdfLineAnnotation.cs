@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Annotations
             this.AnnotationDictionary[PdfNames.Rect] =  new PdfCosArray(new double[] { 0, 0, 1, 1 });
             this.AnnotationDictionary[PdfNames.L] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
             this.annotationType = PdfAnnotationType.Line;
-            DeleteLine();
+            RebuildAppearance();
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Annotations
                         this.AnnotationDictionary[PdfNames.IC] = null;
                     }
 
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Annotations
                     this.AnnotationDictionary[PdfNames.C] = null;
                 }
 
-                DeleteLine();
+                RebuildAppearance();
             }
         }
 
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Annotations
                         }
                     }
 
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Annotations
                     // The enum member name becomes the PDF name, so the enum names must match the
                     // /LE names exactly.
                     lineEndArray[0] = new PdfCosName("/" + value.ToString());
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     lineEndArray[1] = new PdfCosName("/" + value.ToString());
-                    DeleteLine();
+                    RebuildAppearance();
 
                 }
             }
@@ -433,7 +433,7 @@ namespace Mivoza.Pdf.Annotations
                 // always encloses the line and its end symbols.
                 this.AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { Math.Min(value.X, x2) - 5*lineWidth, Math.Min(value.Y, y2) - 5*lineWidth, Math.Max(value.X, x2) + 5*lineWidth, Math.Max(value.Y, y2) + 5*lineWidth });
 
-                this.DeleteLine();
+                this.RebuildAppearance();
             }
         }
 
@@ -500,7 +500,7 @@ namespace Mivoza.Pdf.Annotations
 
                 this.AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { Math.Min(value.X, x1) - 5 * lineWidth, Math.Min(value.Y, y1) - 5 * lineWidth, Math.Max(value.X, x1) + 5 * lineWidth, Math.Max(value.Y, y1) + 5 * lineWidth });
 
-                this.DeleteLine();
+                this.RebuildAppearance();
             }
         }
 
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.Annotations
         /// symbols and Opacity, and replaces any existing appearance. Every setter that changes the
         /// drawing must call this afterwards, or the shown appearance goes stale.
         /// </summary>
-        internal override void DeleteLine()
+        internal override void RebuildAppearance()
         {
             // Create 1st AP (Appearance) stream for PDF line annotation.
             PdfCosStream lineAppearanceStream = new PdfCosStream();

@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				// The appearance is rebuilt after every assignment, including null, so the drawn
 				// border follows the new color.
-				DeleteLine();
+				RebuildAppearance();
 			}
 		}
 
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Annotations
 						CosBorderStyleDictionary[PdfNames.S] = PdfNames.S;
 					}
 					CosBorderStyleDictionary[PdfNames.W] = new PdfCosNumber(value);
-					DeleteLine();
+					RebuildAppearance();
 				}
 			}
 		}
@@ -287,12 +287,12 @@ namespace Mivoza.Pdf.Annotations
 				// Changing the rectangle rebuilds the appearance so the border matches the new
 				// size.
 				base.Rectangle = value;
-				DeleteLine();
+				RebuildAppearance();
 			}
 		}
 
 		/// <exclude />
-		internal override void DeleteLine()
+		internal override void RebuildAppearance()
 		{
 			PdfCosStream CosAppearanceStream = new PdfCosStream();
 			CosAppearanceStream[PdfNames.Type] = PdfNames.XObject;

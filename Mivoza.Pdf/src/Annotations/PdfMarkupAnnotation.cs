@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Annotations
 						value = 0;
 					}
 					AnnotationDictionary[PdfNames.CA] = new PdfCosNumber(value);
-					DeleteLine();
+					RebuildAppearance();
 				}
 			}
 		}

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Annotations
 			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 			AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
 			annotationType = PdfAnnotationType.Polygon;
-			DeleteLine();
+			RebuildAppearance();
 		}
 
 		/// <summary>

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Annotations
             AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
             AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
             this.annotationType = PdfAnnotationType.Polyline;
-            DeleteLine();
+            RebuildAppearance();
         }
         #endregion
 
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // The appearance is rebuilt after every vertex change, and the null branch returns
                 // before this, so clearing the points keeps the old appearance.
-                DeleteLine();
+                RebuildAppearance();
             }
         }
         #endregion
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Annotations
                         AnnotationDictionary[PdfNames.IC] = null;
                     }
 
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
@@ -261,7 +261,7 @@ namespace Mivoza.Pdf.Annotations
                     AnnotationDictionary[PdfNames.C] = null;
                 }
 
-                DeleteLine();
+                RebuildAppearance();
             }
         }
         #endregion
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Annotations
 
                     borderStyle[PdfNames.W] = new PdfCosNumber(value);
 
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.Annotations
         /// Builds the normal appearance stream from the current vertices, colours, width and
         /// opacity, replacing any existing AP entry.
         /// </summary>
-        internal override void DeleteLine()
+        internal override void RebuildAppearance()
         {
             PdfCosStream cosStream = new PdfCosStream();
             cosStream[PdfNames.Type] = PdfNames.XObject;

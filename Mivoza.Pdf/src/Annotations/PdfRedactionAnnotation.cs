@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The appearance is built from Rect, C and IC, so it must run after those three
             // entries are set; the defaults give a 1x1 box with black border and black interior.
-            this.DeleteLine();
+            this.RebuildAppearance();
         }
 
         internal PdfRedactionAnnotation(PdfCosDictionary dict)
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Annotations
                         AnnotationDictionary[PdfNames.IC] = null;
                     }
 
-                    this.DeleteLine();
+                    this.RebuildAppearance();
                 }
             }
         }
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Annotations
                 }
 
                 // The appearance is rebuilt on every set, even when the value has not changed.
-                this.DeleteLine();
+                this.RebuildAppearance();
             }
         }
 
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Annotations
 
                     bs[PdfNames.W] = new PdfCosNumber(value);
 
-                    this.DeleteLine();
+                    this.RebuildAppearance();
                 }
             }
         }
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Annotations
                 // right after.
                 base.Rectangle = value;
 
-                this.DeleteLine();
+                this.RebuildAppearance();
             }
         }
 
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Annotations
         /// Rebuilds /AP: /N draws the border and /R and /D share one overlay stream; the shared
         /// object means a change to one changes both.
         /// </summary>
-        internal override void DeleteLine()
+        internal override void RebuildAppearance()
         {
             PdfCosStream apNStream = new PdfCosStream();
             apNStream[PdfNames.Type] = PdfNames.XObject;

@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Annotations
                     // Setting a placeholder switches to the generated look, replacing any
                     // appearance loaded with the file.
                     this.isStandardAppearance = true;
-                    this.DeleteLine();
+                    this.RebuildAppearance();
                 }
             }
         }
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Annotations
         /// normal appearance when none is set. For a loaded look it only refreshes the stream's
         /// Matrix.
         /// </summary>
-        internal override void DeleteLine()
+        internal override void RebuildAppearance()
         {
             if (this.isStandardAppearance)
             {

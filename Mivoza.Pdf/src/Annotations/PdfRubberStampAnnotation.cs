@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Annotations
                     if (PdfRubberStampAnnotationName.IsDefault(value))
                     {
                         CosDictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + value);
-                        DeleteLine();
+                        RebuildAppearance();
                     }
                     else
                     {
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Annotations
                     base.Opacity = value;
                     if (PdfRubberStampAnnotationName.IsDefault(StampName))
                     {
-                        DeleteLine();
+                        RebuildAppearance();
                     }
                 }
             }
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 // The appearance is rebuilt even for a custom stamp name. With a null colour the
                 // rebuilt stream holds no frame or label.
-                DeleteLine();
+                RebuildAppearance();
             }
         }
         internal override PdfStandardRectangle Rectangle
@@ -163,12 +163,12 @@ namespace Mivoza.Pdf.Annotations
                 base.Rectangle = value;
                 if (PdfRubberStampAnnotationName.IsDefault(StampName))
                 {
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
         internal override void 
-        DeleteLine()
+        RebuildAppearance()
         {
             isStandardAppearance = true;
             // The label is the stamp name in upper case, drawn centred in its own form so it can

@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Annotations
                     // Setting a placeholder switches to a generated appearance, replacing any
                     // appearance that was loaded from the file.
                     isStandardAppearance = true;
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal override void DeleteLine()
+        internal override void RebuildAppearance()
         {
             if (isStandardAppearance)
             {

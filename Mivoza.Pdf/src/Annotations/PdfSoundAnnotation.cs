@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Annotations {
             NoRotate = true;
             Print = true;
             // Regenerates the appearance only after every key it reads has been set.
-            DeleteLine();
+            RebuildAppearance();
         }
 
         internal PdfSoundAnnotation(PdfCosDictionary variableToken)
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Annotations {
                     // it is.
                     if (PdfTextAnnotationName.IsKnownName(value)) {
                         AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + value);
-                        DeleteLine();
+                        RebuildAppearance();
                         return;
                     }
 
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Annotations {
                     AnnotationDictionary[PdfNames.C] = null;
                 }
 
-                DeleteLine();
+                RebuildAppearance();
             }
         }
 
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Annotations {
 
                 double[] doubleAry = value.Components;
                 AnnotationDictionary["/XFPDF:OC"] = new PdfCosArray(doubleAry);
-                DeleteLine();
+                RebuildAppearance();
             }
         }
 

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Annotations
             AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
             AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
             annotationType = PdfAnnotationType.Square;
-            DeleteLine();
+            RebuildAppearance();
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations
                         AnnotationDictionary[PdfNames.IC] = null;
                     }
 
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Annotations
                     AnnotationDictionary[PdfNames.C] = null;
                 }
 
-                DeleteLine();
+                RebuildAppearance();
             }
         }
 
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     borderStyle[PdfNames.W] = new PdfCosNumber(value);
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Annotations
             set {
                 // Moving or resizing the rectangle redraws the appearance to fit it.
                 base.Rectangle = value;
-                DeleteLine();
+                RebuildAppearance();
             }
         }
 
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Annotations
         /// Rebuilds the whole normal appearance from the current colours, width, opacity, rectangle
         /// and rotation, replacing any custom AP.
         /// </summary>
-        internal override void DeleteLine() {
+        internal override void RebuildAppearance() {
             PdfCosStream stream = new PdfCosStream();
             stream[PdfNames.Type] = PdfNames.XObject;
             stream[PdfNames.Subtype] = PdfNames.Form;

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Annotations
             NoRotate = true;
             Print = true;
             // Create appearance stream.
-            DeleteLine();
+            RebuildAppearance();
         }
 
         // Constructor for loading existing annotation.
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Annotations
                     if (PdfTextAnnotationName.IsKnownName(value))
                     {
                         AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + value);
-                        DeleteLine();
+                        RebuildAppearance();
                     }
                     else
                     {
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.Annotations
                     AnnotationDictionary[PdfNames.C] = null;
                 }
                 // The appearance is rebuilt on every assignment, including assigning null.
-                DeleteLine();
+                RebuildAppearance();
             }
         }
 
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Annotations
                 // The outline color is kept under a private key rather than a standard annotation
                 // entry, so only this code reads it back.
                 AnnotationDictionary["/XFPDF:OC"] = new PdfCosArray(val);
-                DeleteLine();
+                RebuildAppearance();
             }
         }
 
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.Annotations
         // Internal methods.
 
         // Creates the appearance stream of the annotation.
-        internal override void DeleteLine()
+        internal override void RebuildAppearance()
         {
             PdfCosStream appearanceStream = new PdfCosStream();
             appearanceStream[PdfNames.Type] = PdfNames.XObject;

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Annotations
 			// The appearance is built in the constructor so that a new annotation already has an
 			// AP entry. The dictionary constructor does not rebuild it and keeps the stored
 			// appearance.
-			DeleteLine();
+			RebuildAppearance();
 		}
 
 		internal PdfTextMarkupAnnotation(PdfCosDictionary annotationDictionary)
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Annotations
 				if (value != this.TextMarkupType)
 				{
 					AnnotationDictionary[PdfNames.Subtype] = new PdfCosName("/" + value.ToString());
-					this.DeleteLine();
+					this.RebuildAppearance();
 				}
 			}
 		}
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Annotations
 				// 20.
 				AnnotationDictionary[PdfNames.QuadPoints] = new PdfCosArray(new double[] { value.LLX, value.URY, value.URX, value.URY, value.LLX, value.LLY, value.URX, value.LLY });
 
-				this.DeleteLine();
+				this.RebuildAppearance();
 			}
 		}
 
@@ -155,11 +155,11 @@ namespace Mivoza.Pdf.Annotations
 					AnnotationDictionary[PdfNames.C] = null;
 				}
 
-				this.DeleteLine();
+				this.RebuildAppearance();
 			}
 		}
 
-		internal override void DeleteLine()
+		internal override void RebuildAppearance()
 		{
 			PdfCosStream apStream = new PdfCosStream();
 

@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Forms
                 }
 
                 // A style change redraws the appearances so the mark matches the new /CA value.
-                this.DeleteLine();
+                this.RebuildAppearance();
             }
         }
         #endregion
@@ -708,7 +708,7 @@ namespace Mivoza.Pdf.Forms
 		/// Regenerates the normal checked and unchecked appearances from the widget rectangle,
 		/// colours and check style. The rollover and down appearances are not rebuilt.
 		/// </summary>
-		internal override void DeleteLine()
+		internal override void RebuildAppearance()
 		{
 			// An empty rectangle has no size to draw into, so existing appearances are left as
 			// they are.

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void DeleteLine()
+        internal override void RebuildAppearance()
         {
             // Nothing is drawn when this check on the widget rectangle is true.
             if (Rectangle.IsZeroArea)

@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Forms
                 }
 
                 // Appearance-affecting change; the stored appearance is refreshed afterwards.
-                DeleteLine();
+                RebuildAppearance();
             }
         }
 
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Forms
                         borderStyleDictionary[PdfNames.S] = PdfNames.S;
                     }
                     borderStyleDictionary[PdfNames.W] = new PdfCosNumber(value);
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Forms
                     }
                 }
 
-                DeleteLine();
+                RebuildAppearance();
             }
         }
 
@@ -394,7 +394,7 @@ namespace Mivoza.Pdf.Forms
                 // The whole default appearance string is rebuilt from the current font and the new
                 // colour, so setting the colour keeps the font operator.
                 GenerateBitmap(this.font, value);
-                DeleteLine();
+                RebuildAppearance();
             }
         }
 
@@ -435,7 +435,7 @@ namespace Mivoza.Pdf.Forms
                         this.AnnotationDictionary[PdfNames.MK] = characteristicsDictionary;
                     }
                     characteristicsDictionary[PdfNames.R] = new PdfCosNumber(value);
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.Forms
                 // TextColor is read from the old appearance string before it is overwritten, so
                 // the colour survives a font change.
                 GenerateBitmap(this.font, this.TextColor);
-                DeleteLine();
+                RebuildAppearance();
             }
         }
 

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void DeleteLine()
+		internal override void RebuildAppearance()
 		{
 			if (this.Rectangle.IsZeroArea)
 			{

@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Forms
 
 					for (int i = 0; i < this.Widgets.Count; i++)
 					{
-						this.Widgets[i].DeleteLine();
+						this.Widgets[i].RebuildAppearance();
 					}
 				}
 			}
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Forms
 
 				for (int i = 0; i < this.Widgets.Count; i++)
 				{
-					this.Widgets[i].DeleteLine();
+					this.Widgets[i].RebuildAppearance();
 				}
 			}
 		}

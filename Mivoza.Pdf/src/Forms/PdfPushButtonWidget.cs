@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Forms
 				}
 
 				// The look is redrawn even when the caption is unchanged.
-				DeleteLine();
+				RebuildAppearance();
 			}
 		}
 
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Forms
 						}
 					}
 
-					DeleteLine();
+					RebuildAppearance();
 				}
 			}
 		}
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Forms
 				if (mIconSize != value)
 				{
 					mIconSize = value;
-					DeleteLine();
+					RebuildAppearance();
 				}
 			}
 		}
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.Forms
 
 					mkDictionary[PdfNames.TP] = new PdfCosNumber((int)value);
 
-					DeleteLine();
+					RebuildAppearance();
 				}
 			}
 		}
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					CosDictionary[PdfNames.Q] = new PdfCosNumber((int)value);
 
-					DeleteLine();
+					RebuildAppearance();
 				}
 			}
 		}
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void DeleteLine()
+		internal override void RebuildAppearance()
 		{	
 			// Does nothing while this condition holds, and the existing appearance stays as it is.
 			if (Rectangle.IsZeroArea)

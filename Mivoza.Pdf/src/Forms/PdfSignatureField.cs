@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Forms
             }
             else
             {
-                signatureWidget.DeleteLine();
+                signatureWidget.RebuildAppearance();
             }
         }
     }

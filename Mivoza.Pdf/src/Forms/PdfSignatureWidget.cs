@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Forms
         /// Builds the visible block only when the owning field has a signature; otherwise the
         /// existing appearance is left unchanged.
         /// </summary>
-        internal override void DeleteLine()
+        internal override void RebuildAppearance()
         {
             if (RebuildResource.Signature == null)
             {

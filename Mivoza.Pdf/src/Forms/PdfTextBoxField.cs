@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Forms
                 // Each widget redraws so the visible text matches the new V.
                 for(int i = 0;i < Widgets.Count;i++)
                 {
-                    Widgets[i].DeleteLine();
+                    Widgets[i].RebuildAppearance();
                 }
             }
         }

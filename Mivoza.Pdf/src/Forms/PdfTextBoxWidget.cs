@@ -65,12 +65,12 @@ namespace Mivoza.Pdf.Forms
                 if (value != Align)
                 {
                     AnnotationDictionary[PdfNames.Q] = new PdfCosNumber((int)value);
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
 
-        internal override void DeleteLine()
+        internal override void RebuildAppearance()
         {
             // Nothing is drawn when the widget rectangle reports this state.
             if (Rectangle.IsZeroArea)

@@ -539,7 +539,7 @@ namespace Mivoza.Pdf.NetStandard
 			PdfCosDictionary pdfCosDictionary = rootSession[PdfNames.AP] as PdfCosDictionary;
 			if (pdfCosDictionary == null && variableToken != null)
 			{
-				variableToken.DeleteLine();
+				variableToken.RebuildAppearance();
 				pdfCosDictionary = (rootSession[PdfNames.AP] as PdfCosDictionary);
 			}
 			if (pdfCosDictionary != null)
