@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Annotations
       annotationDictionary = cosDictionary;
       annotationType = PdfAnnotationType.Unknown;
       doubleBuffer = new double[32];
-      ReduceConfig();
+      LoadAppearance();
       ConnectSymbol();
     }
 
@@ -765,7 +765,7 @@ namespace Mivoza.Pdf.Annotations
     {
     }
 
-    internal virtual void ReduceConfig()
+    internal virtual void LoadAppearance()
     {
       if (annotationDictionary[PdfNames.AP] is PdfCosDictionary tmp)
       {

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Annotations
 			this.annotationType = PdfAnnotationType.FreeText;
 			// ReduceConfig rebuilds the font from the DA and DR that were loaded. It does not
 			// redraw the appearance.
-			this.ReduceConfig();
+			this.LoadAppearance();
 		}
 
 		/// <summary>
@@ -442,9 +442,9 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// Loads the annotation font and its size from the default appearance string.
 		/// </summary>
-		internal override void ReduceConfig()
+		internal override void LoadAppearance()
 		{
-			base.ReduceConfig();
+			base.LoadAppearance();
 
 			string fontResourceName = string.Empty;
 			double fontSize = 0;

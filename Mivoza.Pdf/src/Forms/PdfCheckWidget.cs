@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.Forms
 		/// unchecked slot, and any other key to the checked slot. If there are several checked
 		/// keys, the last one iterated wins.
 		/// </summary>
-		internal override void ReduceConfig()
+		internal override void LoadAppearance()
 		{
 			PdfCosDictionary apDictionary = this.AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 

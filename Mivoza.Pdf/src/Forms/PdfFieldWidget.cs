@@ -661,14 +661,14 @@ namespace Mivoza.Pdf.Forms
             this.page = null;
         }
 
-        internal override void ReduceConfig()
+        internal override void LoadAppearance()
         {
             string fontResourceName = "";
             double fontSize = 0;
 
             // Base state is loaded first; the font is then rebuilt from the default appearance
             // string.
-            base.ReduceConfig();
+            base.LoadAppearance();
 
             string regionList = SolutionScope.BatchBuildMenu(AnnotationDictionary);
             if (regionList != "")

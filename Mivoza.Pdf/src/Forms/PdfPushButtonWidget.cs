@@ -362,9 +362,9 @@ namespace Mivoza.Pdf.Forms
 		/// Rebuilds the cached appearance and icon objects from the /AP and /MK entries of a loaded
 		/// dictionary, so the getters match the file contents.
 		/// </summary>
-		internal override void ReduceConfig()
+		internal override void LoadAppearance()
 		{
-			base.ReduceConfig();
+			base.LoadAppearance();
 
 			PdfCosDictionary apDict = CosDictionary[PdfNames.AP] as PdfCosDictionary;
 			if (apDict != null)
