@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Annotations
       annotationType = PdfAnnotationType.Unknown;
       doubleBuffer = new double[32];
       LoadAppearance();
-      ConnectSymbol();
+      LoadActions();
     }
 
     public PdfAnnotationType Type
@@ -782,7 +782,7 @@ namespace Mivoza.Pdf.Annotations
       }
     }
 
-    internal virtual void ConnectSymbol()
+    internal virtual void LoadActions()
     {
       if (annotationDictionary[PdfNames.AA] is PdfCosDictionary AA)
       {

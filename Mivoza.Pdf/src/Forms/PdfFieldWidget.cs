@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Forms
         {
             annotationType = PdfAnnotationType.Widget;
             // Loads the focus and blur actions from an existing additional-actions dictionary.
-            ConnectSymbol();
+            LoadActions();
         }
 
         /// <summary>
@@ -706,9 +706,9 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void ConnectSymbol()
+        internal override void LoadActions()
         {
-            base.ConnectSymbol();
+            base.LoadActions();
 
             PdfCosDictionary aaDictionary = this.AnnotationDictionary[PdfNames.AA] as PdfCosDictionary;
             if (aaDictionary != null)
