@@ -126,7 +126,7 @@ namespace Pdf.Tests
             writer.EnableFunction();
 
             byte[] plain = Encoding.ASCII.GetBytes("BT /F1 12 Tf 72 712 Td (secret) Tj ET");
-            byte[] encrypted = writer.SearchView(plain, 7, 0);
+            byte[] encrypted = writer.Encrypt(plain, 7, 0);
             Assert.NotEqual(plain, encrypted);
 
             PdfCosDictionary dictionary = writer.CreateEncryptDictionary();
@@ -170,7 +170,7 @@ namespace Pdf.Tests
             writer.JoinPackage = id;
             writer.EnableFunction();
             byte[] plain = Encoding.ASCII.GetBytes("(secret)");
-            byte[] encrypted = writer.SearchView(plain, 7, 0);
+            byte[] encrypted = writer.Encrypt(plain, 7, 0);
 
             PdfCosDictionary dictionary = writer.CreateEncryptDictionary();
             dictionary[PdfNames.StmF] = null;

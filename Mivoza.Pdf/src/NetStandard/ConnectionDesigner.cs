@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal class ConnectionDesigner : PdfSecurityHandler
 	{
-		internal override byte[] SearchView(byte[] data, int objectNumber, int generationNumber)
+		internal override byte[] Encrypt(byte[] data, int objectNumber, int generationNumber)
 		{
 			return data;
 		}

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Core.Cos
 			int index = 0;
 
             // Encrypt given string.
-            byte[] encodedData = saveContext.AllocateCommand.SearchView(data, (int)objectNumber, 0);
+            byte[] encodedData = saveContext.AllocateCommand.Encrypt(data, (int)objectNumber, 0);
 
 			// Write open hexadecimal brachet
 			saveContext.InsertGroup.WriteByte((byte)'<');

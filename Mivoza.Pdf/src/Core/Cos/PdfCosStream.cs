@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Core.Cos
 			saveContext.DetachDatabase[ObjectNumber] = saveContext.InsertGroup.Position;
 
 			byte[] data = internalStream != null ? internalStream.ToArray() : new byte[0];
-			data = saveContext.AllocateCommand.SearchView(data, (int)ObjectNumber, 0);
+			data = saveContext.AllocateCommand.Encrypt(data, (int)ObjectNumber, 0);
 			this[PdfNames.Length] = new PdfCosNumber(data.Length);
 
 			PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { ObjectNumber });

@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Core.Cos
                 veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries = binaryValue;
             // A null byte array skips the encryption step and is written as an empty literal "()".
             if (veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries != null)
-                veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries = saveContext.AllocateCommand.SearchView(veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries, (int)objectNumber, 0);
+                veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries = saveContext.AllocateCommand.Encrypt(veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries, (int)objectNumber, 0);
             InsertDockingPane(saveContext.InsertGroup, veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries);
         }
 

@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Core.Security
 			fileKey = AesCbc(false, intermediate, new byte[16], Range(encryptedKey, 0, 32));
 		}
 
-		internal override byte[] SearchView(byte[] data, int objectNumber, int generationNumber)
+		internal override byte[] Encrypt(byte[] data, int objectNumber, int generationNumber)
 		{
 			byte[] iv = new byte[16];
 			using (RandomNumberGenerator random = RandomNumberGenerator.Create())
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Core.Security
 
 		internal override Stream SearchView(Stream data, int objectNumber, int generationNumber)
 		{
-			return ToStream(SearchView(ToArray(data), objectNumber, generationNumber));
+			return ToStream(Encrypt(ToArray(data), objectNumber, generationNumber));
 		}
 
 		internal override Stream ClearGroup(Stream data, int objectNumber, int generationNumber)

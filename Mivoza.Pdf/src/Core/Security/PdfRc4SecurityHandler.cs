@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Core.Security
 			base.EnableFunction();
 		}
 
-		internal override byte[] SearchView(byte[] data, int objectNumber, int generationNumber)
+		internal override byte[] Encrypt(byte[] data, int objectNumber, int generationNumber)
 		{
 			return Transform(data, objectNumber, generationNumber);
 		}

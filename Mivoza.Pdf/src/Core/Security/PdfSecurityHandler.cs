@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Core.Security
 		/// <summary>
 		/// Encrypts data of the given object.
 		/// </summary>
-		internal abstract byte[] SearchView(byte[] data, int objectNumber, int generationNumber);
+		internal abstract byte[] Encrypt(byte[] data, int objectNumber, int generationNumber);
 
 		/// <summary>
 		/// Decrypts data of the given object.
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Core.Security
 		/// </summary>
 		internal void EndStreamData(Stream output)
 		{
-			byte[] encrypted = SearchView(pendingData.ToArray(), pendingObjectNumber, pendingGenerationNumber);
+			byte[] encrypted = Encrypt(pendingData.ToArray(), pendingObjectNumber, pendingGenerationNumber);
 			output.Write(encrypted, 0, encrypted.Length);
 			pendingData = null;
 		}

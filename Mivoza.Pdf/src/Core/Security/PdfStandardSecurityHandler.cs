@@ -812,7 +812,7 @@ namespace Mivoza.Pdf.Core.Security
 			return k;
 		}
 
-		internal override byte[] SearchView(byte[] data, int objectNumber, int generationNumber)
+		internal override byte[] Encrypt(byte[] data, int objectNumber, int generationNumber)
 		{
 			return data;
 		}
