@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.NetStandard
 			return data;
 		}
 
-		internal override Stream SearchView(Stream data, int objectNumber, int generationNumber)
+		internal override Stream Encrypt(Stream data, int objectNumber, int generationNumber)
 		{
 			return data;
 		}

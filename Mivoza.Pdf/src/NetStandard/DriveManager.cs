@@ -1113,7 +1113,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         CcittEncoder ccittEncoder = new Mivoza.Pdf.Core.Filters.CcittEncoder(ImageWidth, ImageLength, sb, (this.photometricType == ConfigSerializer.variableToken));
                         sb = (PdfBlockStream)ccittEncoder.Encode();
-                        sb = (PdfBlockStream)output.AllocateCommand.SearchView(sb, (int)user_obj, 0);
+                        sb = (PdfBlockStream)output.AllocateCommand.Encrypt(sb, (int)user_obj, 0);
 
                         sb.WriteTo(output.InsertGroup);
                     }

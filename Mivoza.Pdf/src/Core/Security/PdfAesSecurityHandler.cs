@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Core.Security
 			return Range(decrypted, 0, decrypted.Length - padding);
 		}
 
-		internal override Stream SearchView(Stream data, int objectNumber, int generationNumber)
+		internal override Stream Encrypt(Stream data, int objectNumber, int generationNumber)
 		{
 			return ToStream(Encrypt(ToArray(data), objectNumber, generationNumber));
 		}

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Core.Security
 			return Transform(data, objectNumber, generationNumber);
 		}
 
-		internal override Stream SearchView(Stream data, int objectNumber, int generationNumber)
+		internal override Stream Encrypt(Stream data, int objectNumber, int generationNumber)
 		{
 			return TransformStream(data, objectNumber, generationNumber);
 		}

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Core.Security
 		/// <summary>
 		/// Encrypts stream data of the given object.
 		/// </summary>
-		internal abstract Stream SearchView(Stream data, int objectNumber, int generationNumber);
+		internal abstract Stream Encrypt(Stream data, int objectNumber, int generationNumber);
 
 		/// <summary>
 		/// Decrypts stream data of the given object.

@@ -822,7 +822,7 @@ namespace Mivoza.Pdf.Core.Security
 			return data;
 		}
 
-		internal override Stream SearchView(Stream data, int objectNumber, int generationNumber)
+		internal override Stream Encrypt(Stream data, int objectNumber, int generationNumber)
 		{
 			return null;
 		}
