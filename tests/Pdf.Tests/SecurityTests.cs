@@ -135,7 +135,7 @@ namespace Pdf.Tests
                 PdfStandardSecurityHandler reader = (PdfStandardSecurityHandler)PdfStandardSecurityHandler.CloseSolution(dictionary, id, password);
                 Assert.Equal(keySize, reader.KeySize);
                 Assert.False(reader.EnablePrint);
-                Assert.Equal(plain, reader.ClearGroup(encrypted, 7, 0));
+                Assert.Equal(plain, reader.Decrypt(encrypted, 7, 0));
             }
             Assert.Throws<PdfInvalidPasswordException>(() => PdfStandardSecurityHandler.CloseSolution(dictionary, id, "nobody"));
         }
@@ -176,7 +176,7 @@ namespace Pdf.Tests
             dictionary[PdfNames.StmF] = null;
             PdfStandardSecurityHandler reader = (PdfStandardSecurityHandler)PdfStandardSecurityHandler.CloseSolution(dictionary, id, "user");
             Assert.Equal(256, reader.KeySize);
-            Assert.Equal(plain, reader.ClearGroup(encrypted, 7, 0));
+            Assert.Equal(plain, reader.Decrypt(encrypted, 7, 0));
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
 			return data;
 		}
 
-		internal override byte[] ClearGroup(byte[] data, int objectNumber, int generationNumber)
+		internal override byte[] Decrypt(byte[] data, int objectNumber, int generationNumber)
 		{
 			return data;
 		}

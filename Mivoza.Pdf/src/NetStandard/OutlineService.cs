@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.NetStandard
 					// The string is decrypted with the owning object's number and generation; a
 					// null result becomes an empty byte array, so the array still gets a string
 					// item.
-					data = securityHandler.ClearGroup(data, (int)objectNumber, generation);
+					data = securityHandler.Decrypt(data, (int)objectNumber, generation);
 					if (data == null)
 					{
 						data = new byte[0];
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						byte[] data = new byte[tokenLength];
 						Array.Copy(buffer, data, tokenLength);
-						data = securityHandler.ClearGroup(data, (int)objectNumber, generation);
+						data = securityHandler.Decrypt(data, (int)objectNumber, generation);
 						// Unlike arrays, a failed decryption here stores a string built with no
 						// data.
 						node = ((data == null) ? ((PdfCosObject)new PdfCosString()) : ((PdfCosObject)new PdfCosString(ActionManager.DisconnectSelection(data, 0, data.Length)) { BinaryValue = data }));
@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				byte[] data = new byte[tokenLength];
 				Array.Copy(buffer, data, tokenLength);
-				data = securityHandler.ClearGroup(data, (int)objectNumber, generation);
+				data = securityHandler.Decrypt(data, (int)objectNumber, generation);
 				if (data != null)
 				{
 					pdfCosObject = new PdfCosString(ActionManager.DisconnectSelection(data, 0, data.Length))

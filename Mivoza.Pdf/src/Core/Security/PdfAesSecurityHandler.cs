@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Core.Security
 			}
 		}
 
-		internal override byte[] ClearGroup(byte[] data, int objectNumber, int generationNumber)
+		internal override byte[] Decrypt(byte[] data, int objectNumber, int generationNumber)
 		{
 			if (data.Length < 32)
 			{
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Core.Security
 
 		internal override Stream ClearGroup(Stream data, int objectNumber, int generationNumber)
 		{
-			return ToStream(ClearGroup(ToArray(data), objectNumber, generationNumber));
+			return ToStream(Decrypt(ToArray(data), objectNumber, generationNumber));
 		}
 
 		internal override PdfCosDictionaryContainer CreateEncryptDictionary()

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Core.Security
 			return Transform(data, objectNumber, generationNumber);
 		}
 
-		internal override byte[] ClearGroup(byte[] data, int objectNumber, int generationNumber)
+		internal override byte[] Decrypt(byte[] data, int objectNumber, int generationNumber)
 		{
 			return Transform(data, objectNumber, generationNumber);
 		}

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Core.Security
 		/// <summary>
 		/// Decrypts data of the given object.
 		/// </summary>
-		internal abstract byte[] ClearGroup(byte[] data, int objectNumber, int generationNumber);
+		internal abstract byte[] Decrypt(byte[] data, int objectNumber, int generationNumber);
 
 		/// <summary>
 		/// Encrypts stream data of the given object.

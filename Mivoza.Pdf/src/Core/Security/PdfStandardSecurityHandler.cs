@@ -817,7 +817,7 @@ namespace Mivoza.Pdf.Core.Security
 			return data;
 		}
 
-		internal override byte[] ClearGroup(byte[] data, int objectNumber, int generationNumber)
+		internal override byte[] Decrypt(byte[] data, int objectNumber, int generationNumber)
 		{
 			return data;
 		}
