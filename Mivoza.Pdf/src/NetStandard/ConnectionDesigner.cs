@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
 			return data;
 		}
 
-		internal override Stream ClearGroup(Stream data, int objectNumber, int generationNumber)
+		internal override Stream Decrypt(Stream data, int objectNumber, int generationNumber)
 		{
 			return data;
 		}

@@ -623,7 +623,7 @@ namespace Mivoza.Pdf.NetStandard
 			// Rewound before decryption so the handler sees the data from the start.
 			pdfBlockStream.Position = 0L;
 			// The "as" cast gives null if the handler returns a stream of another type.
-			pdfBlockStream = handler.ClearGroup(pdfBlockStream, objectNumber, generation) as PdfBlockStream;
+			pdfBlockStream = handler.Decrypt(pdfBlockStream, objectNumber, generation) as PdfBlockStream;
 			return pdfBlockStream;
 		}
 	}

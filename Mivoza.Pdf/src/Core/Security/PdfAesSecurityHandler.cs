@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Core.Security
 			return ToStream(Encrypt(ToArray(data), objectNumber, generationNumber));
 		}
 
-		internal override Stream ClearGroup(Stream data, int objectNumber, int generationNumber)
+		internal override Stream Decrypt(Stream data, int objectNumber, int generationNumber)
 		{
 			return ToStream(Decrypt(ToArray(data), objectNumber, generationNumber));
 		}

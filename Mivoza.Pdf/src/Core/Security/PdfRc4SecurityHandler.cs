@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Core.Security
 			return TransformStream(data, objectNumber, generationNumber);
 		}
 
-		internal override Stream ClearGroup(Stream data, int objectNumber, int generationNumber)
+		internal override Stream Decrypt(Stream data, int objectNumber, int generationNumber)
 		{
 			return TransformStream(data, objectNumber, generationNumber);
 		}

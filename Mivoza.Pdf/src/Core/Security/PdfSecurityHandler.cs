@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Core.Security
 		/// <summary>
 		/// Decrypts stream data of the given object.
 		/// </summary>
-		internal abstract Stream ClearGroup(Stream data, int objectNumber, int generationNumber);
+		internal abstract Stream Decrypt(Stream data, int objectNumber, int generationNumber);
 
 		/// <summary>
 		/// Builds the /Encrypt dictionary written to the file.

@@ -827,7 +827,7 @@ namespace Mivoza.Pdf.Core.Security
 			return null;
 		}
 
-		internal override Stream ClearGroup(Stream data, int objectNumber, int generationNumber)
+		internal override Stream Decrypt(Stream data, int objectNumber, int generationNumber)
 		{
 			return null;
 		}
