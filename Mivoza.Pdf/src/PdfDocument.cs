@@ -37,7 +37,7 @@ namespace Mivoza.Pdf
 		/// <summary>
 		/// Gets the underlying file.
 		/// </summary>
-		internal PdfFile CloneDrive
+		internal PdfFile PdfFile
 		{
 			get { return pdfFile; }
 		}

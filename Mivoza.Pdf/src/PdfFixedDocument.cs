@@ -488,7 +488,7 @@ namespace Mivoza.Pdf
 				// An explicit catalog Version entry wins; otherwise the version from the file
 				// header is used with a leading slash so both sources share the same comparison
 				// strings. Unrecognized values return Unknown.
-				string version = base.CloneDrive.Catalog.GetKeyValueAsString(PdfNames.Version, "");
+				string version = base.PdfFile.Catalog.GetKeyValueAsString(PdfNames.Version, "");
 				if (version == "")
 				{
 					version = "/" + pdfFile.FileParser.RegisterPane;
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf
 					text = "/2.0";
 					break;
 				}
-				base.CloneDrive.Catalog[PdfNames.Version] = new PdfCosName(text);
+				base.PdfFile.Catalog[PdfNames.Version] = new PdfCosName(text);
 			}
 		}
 
@@ -584,11 +584,11 @@ namespace Mivoza.Pdf
 					versionExtension = value;
 					if (versionExtension != null)
 					{
-						PdfCosDictionary pdfCosDictionary = base.CloneDrive.Catalog[PdfNames.Extensions] as PdfCosDictionary;
+						PdfCosDictionary pdfCosDictionary = base.PdfFile.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 						if (pdfCosDictionary == null)
 						{
 							pdfCosDictionary = new PdfCosDictionary();
-							base.CloneDrive.Catalog[PdfNames.Extensions] = pdfCosDictionary;
+							base.PdfFile.Catalog[PdfNames.Extensions] = pdfCosDictionary;
 						}
 						PdfCosDictionary pdfCosDictionary2 = pdfCosDictionary[versionExtension.ExtensionDeveloperID] as PdfCosDictionary;
 						if (pdfCosDictionary2 == null)
@@ -603,7 +603,7 @@ namespace Mivoza.Pdf
 					}
 					else
 					{
-						PdfCosDictionary pdfCosDictionary3 = base.CloneDrive.Catalog[PdfNames.Extensions] as PdfCosDictionary;
+						PdfCosDictionary pdfCosDictionary3 = base.PdfFile.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 						if (pdfCosDictionary3 != null)
 						{
 							PdfCosDictionary pdfCosDictionary4 = pdfCosDictionary3[PdfNames.ADBE] as PdfCosDictionary;
@@ -745,11 +745,11 @@ namespace Mivoza.Pdf
 				openAction = value;
 				if (openAction != null)
 				{
-					base.CloneDrive.Catalog[PdfNames.OpenAction] = openAction.CosAction;
+					base.PdfFile.Catalog[PdfNames.OpenAction] = openAction.CosAction;
 				}
 				else
 				{
-					base.CloneDrive.Catalog[PdfNames.OpenAction] = null;
+					base.PdfFile.Catalog[PdfNames.OpenAction] = null;
 				}
 			}
 		}
@@ -834,11 +834,11 @@ namespace Mivoza.Pdf
 					documentInformation = value;
 					if (documentInformation != null)
 					{
-						base.CloneDrive.RemoveConfig = documentInformation.DisconnectSelection;
+						base.PdfFile.RemoveConfig = documentInformation.DisconnectSelection;
 						return;
 					}
-					base.CloneDrive.RemoveConfig = null;
-					base.CloneDrive.Catalog[PdfNames.Metadata] = null;
+					base.PdfFile.RemoveConfig = null;
+					base.PdfFile.Catalog[PdfNames.Metadata] = null;
 				}
 			}
 		}
@@ -856,11 +856,11 @@ namespace Mivoza.Pdf
 					viewerPreferences = value;
 					if (viewerPreferences != null)
 					{
-						base.CloneDrive.Catalog[PdfNames.ViewerPreferences] = viewerPreferences.CosDictionary;
+						base.PdfFile.Catalog[PdfNames.ViewerPreferences] = viewerPreferences.CosDictionary;
 					}
 					else
 					{
-						base.CloneDrive.Catalog[PdfNames.ViewerPreferences] = null;
+						base.PdfFile.Catalog[PdfNames.ViewerPreferences] = null;
 					}
 				}
 			}
@@ -871,7 +871,7 @@ namespace Mivoza.Pdf
 			get
 			{
 				PdfDisplayMode result = PdfDisplayMode.UseNone;
-				string key = base.CloneDrive.Catalog.GetKeyValueAsString(PdfNames.PageMode, "/UseNone");
+				string key = base.PdfFile.Catalog.GetKeyValueAsString(PdfNames.PageMode, "/UseNone");
 				if (key == "/UseNone")
 				{
 					result = PdfDisplayMode.UseNone;
@@ -904,7 +904,7 @@ namespace Mivoza.Pdf
 				// the PDF PageMode values.
 				if (DisplayMode != value)
 				{
-					base.CloneDrive.Catalog[PdfNames.PageMode] = new PdfCosName("/" + value);
+					base.PdfFile.Catalog[PdfNames.PageMode] = new PdfCosName("/" + value);
 				}
 			}
 		}
@@ -914,7 +914,7 @@ namespace Mivoza.Pdf
 			get
 			{
 				PdfPageLayout result = PdfPageLayout.SinglePage;
-				string key = base.CloneDrive.Catalog.GetKeyValueAsString("/PageLayout", "/SinglePage");
+				string key = base.PdfFile.Catalog.GetKeyValueAsString("/PageLayout", "/SinglePage");
 				if (key == "/SinglePage")
 				{
 					result = PdfPageLayout.SinglePage;
@@ -946,7 +946,7 @@ namespace Mivoza.Pdf
 				// As with DisplayMode, the enum member names are written as PDF PageLayout names.
 				if (PageLayout != value)
 				{
-					base.CloneDrive.Catalog[PdfNames.PageLayout] = new PdfCosName("/" + value);
+					base.PdfFile.Catalog[PdfNames.PageLayout] = new PdfCosName("/" + value);
 				}
 			}
 		}
@@ -962,12 +962,12 @@ namespace Mivoza.Pdf
 				structureTree = value;
 				if (structureTree != null)
 				{
-					base.CloneDrive.Catalog[PdfNames.StructTreeRoot] = structureTree.NavigateMemory;
+					base.PdfFile.Catalog[PdfNames.StructTreeRoot] = structureTree.NavigateMemory;
 					structureTree.InsertGroup = this;
 				}
 				else
 				{
-					base.CloneDrive.Catalog[PdfNames.StructTreeRoot] = null;
+					base.PdfFile.Catalog[PdfNames.StructTreeRoot] = null;
 				}
 			}
 		}
@@ -983,11 +983,11 @@ namespace Mivoza.Pdf
 				markInformation = value;
 				if (markInformation != null)
 				{
-					base.CloneDrive.Catalog[PdfNames.MarkInfo] = markInformation.CosDictionary;
+					base.PdfFile.Catalog[PdfNames.MarkInfo] = markInformation.CosDictionary;
 				}
 				else
 				{
-					base.CloneDrive.Catalog[PdfNames.MarkInfo] = null;
+					base.PdfFile.Catalog[PdfNames.MarkInfo] = null;
 				}
 			}
 		}
@@ -1000,22 +1000,22 @@ namespace Mivoza.Pdf
 		{
 			if (action != null)
 			{
-				PdfCosDictionary pdfCosDictionary = base.CloneDrive.Catalog[PdfNames.AA] as PdfCosDictionary;
+				PdfCosDictionary pdfCosDictionary = base.PdfFile.Catalog[PdfNames.AA] as PdfCosDictionary;
 				if (pdfCosDictionary == null)
 				{
 					pdfCosDictionary = new PdfCosDictionary();
-					base.CloneDrive.Catalog[PdfNames.AA] = pdfCosDictionary;
+					base.PdfFile.Catalog[PdfNames.AA] = pdfCosDictionary;
 				}
 				pdfCosDictionary[actionName] = action.CosAction;
 				return;
 			}
-			PdfCosDictionary pdfCosDictionary2 = base.CloneDrive.Catalog[PdfNames.AA] as PdfCosDictionary;
+			PdfCosDictionary pdfCosDictionary2 = base.PdfFile.Catalog[PdfNames.AA] as PdfCosDictionary;
 			if (pdfCosDictionary2 != null)
 			{
 				pdfCosDictionary2[actionName] = null;
 				if (pdfCosDictionary2.Count == 0)
 				{
-					base.CloneDrive.Catalog[PdfNames.AA] = null;
+					base.PdfFile.Catalog[PdfNames.AA] = null;
 				}
 			}
 		}
@@ -1126,11 +1126,11 @@ namespace Mivoza.Pdf
 			{
 				return;
 			}
-			PdfCosDictionary pdfCosDictionary = base.CloneDrive.Catalog[PdfNames.Names] as PdfCosDictionary;
+			PdfCosDictionary pdfCosDictionary = base.PdfFile.Catalog[PdfNames.Names] as PdfCosDictionary;
 			if (pdfCosDictionary == null)
 			{
 				pdfCosDictionary = new PdfCosDictionary();
-				base.CloneDrive.Catalog[PdfNames.Names] = pdfCosDictionary;
+				base.PdfFile.Catalog[PdfNames.Names] = pdfCosDictionary;
 			}
 			PdfCosDictionary pdfCosDictionary2 = pdfCosDictionary[PdfNames.EmbeddedFiles] as PdfCosDictionary;
 			if (pdfCosDictionary2 == null)
@@ -1171,7 +1171,7 @@ namespace Mivoza.Pdf
 			if (pageLabelingRanges.Count == 0)
 			{
 				bool searchDeployment = pdfFile.Catalog.IsModified;
-				base.CloneDrive.Catalog[PdfNames.PageLabels] = null;
+				base.PdfFile.Catalog[PdfNames.PageLabels] = null;
 				pdfFile.Catalog.IsModified = searchDeployment;
 			}
 		}
@@ -1607,7 +1607,7 @@ namespace Mivoza.Pdf
 
 		private void LoadVersionExtension()
 		{
-			PdfCosDictionary extensions = base.CloneDrive.Catalog[PdfNames.Extensions] as PdfCosDictionary;
+			PdfCosDictionary extensions = base.PdfFile.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 			if (extensions != null && extensions[PdfNames.ADBE] is PdfCosDictionary extension)
 			{
 				versionExtension = new PdfVersionExtension(extension);
@@ -1659,7 +1659,7 @@ namespace Mivoza.Pdf
 			outline.UpdateActivator = this;
 			// Existing outlines are loaded; otherwise an empty root is created and marked so
 			// CleanupOutlines can remove it if it stays empty.
-			if (base.CloneDrive.Catalog[PdfNames.Outlines] is PdfCosDictionary outlines)
+			if (base.PdfFile.Catalog[PdfNames.Outlines] is PdfCosDictionary outlines)
 			{
 				PdfCosDictionary pdfCosDictionary = outlines[PdfNames.First] as PdfCosDictionary;
 				Dictionary<PdfCosDictionary, PdfCosDictionary> visitedItems = new Dictionary<PdfCosDictionary, PdfCosDictionary>();
@@ -1672,7 +1672,7 @@ namespace Mivoza.Pdf
 			outlines[PdfNames.Count] = new PdfCosNumber(0.0);
 			outlines["/Source:MIVOZA.Pdf"] = new PdfCosBoolean(true);
 			outlines.IsModified = false;
-			base.CloneDrive.Catalog[PdfNames.Outlines] = outlines;
+			base.PdfFile.Catalog[PdfNames.Outlines] = outlines;
 		}
 
 		/// <summary>
@@ -1753,11 +1753,11 @@ namespace Mivoza.Pdf
 
 		private void LoadActions()
 		{
-			if (base.CloneDrive.Catalog[PdfNames.OpenAction] is PdfCosDictionary openActionDictionary)
+			if (base.PdfFile.Catalog[PdfNames.OpenAction] is PdfCosDictionary openActionDictionary)
 			{
 				openAction = PdfAction.CreateAction(openActionDictionary);
 			}
-			if (!(base.CloneDrive.Catalog[PdfNames.AA] is PdfCosDictionary pdfCosDictionary))
+			if (!(base.PdfFile.Catalog[PdfNames.AA] is PdfCosDictionary pdfCosDictionary))
 			{
 				return;
 			}
@@ -1785,15 +1785,15 @@ namespace Mivoza.Pdf
 
 		private void LoadDocumentInformation()
 		{
-			if (base.CloneDrive.RemoveConfig != null)
+			if (base.PdfFile.RemoveConfig != null)
 			{
-				documentInformation = new PdfDocumentInformation(base.CloneDrive.RemoveConfig);
+				documentInformation = new PdfDocumentInformation(base.PdfFile.RemoveConfig);
 			}
-			if (base.CloneDrive.Catalog[PdfNames.ViewerPreferences] is PdfCosDictionary preferencesDictionary)
+			if (base.PdfFile.Catalog[PdfNames.ViewerPreferences] is PdfCosDictionary preferencesDictionary)
 			{
 				viewerPreferences = new PdfViewerPreferences(preferencesDictionary);
 			}
-			if (base.CloneDrive.Catalog[PdfNames.Metadata] is PdfCosStream metadataStream)
+			if (base.PdfFile.Catalog[PdfNames.Metadata] is PdfCosStream metadataStream)
 			{
 				xmpMetadata = new PdfXmpMetadata(metadataStream);
 			}
@@ -1835,7 +1835,7 @@ namespace Mivoza.Pdf
 
 		private void LoadOutputIntents()
 		{
-			if (base.CloneDrive.Catalog[PdfNames.OutputIntents] is PdfCosArray intentsArray)
+			if (base.PdfFile.Catalog[PdfNames.OutputIntents] is PdfCosArray intentsArray)
 			{
 				outputIntents = new PdfOutputIntentCollection(intentsArray);
 			}

@@ -407,7 +407,7 @@ namespace Mivoza.Pdf
 				PdfCosIndirectReference annotsReference = this.ContentStreamContainer[PdfNames.Annots] as PdfCosIndirectReference;
 				if (annotsReference != null)
 				{
-					annots = m_document.CloneDrive.FileParser.AllocateControl(annotsReference, m_document.CloneDrive.SecurityHandler, true, "") as PdfCosArray;
+					annots = m_document.PdfFile.FileParser.AllocateControl(annotsReference, m_document.PdfFile.SecurityHandler, true, "") as PdfCosArray;
 				}
 			}
 
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf
 					PdfCosIndirectReference annotReference = annots[i] as PdfCosIndirectReference;
 					if (annotReference != null)
 					{
-						annotDictionary = m_document.CloneDrive.FileParser.AllocateControl(annotReference, m_document.CloneDrive.SecurityHandler, true, "") as PdfCosDictionary;
+						annotDictionary = m_document.PdfFile.FileParser.AllocateControl(annotReference, m_document.PdfFile.SecurityHandler, true, "") as PdfCosDictionary;
 					}
 				}
 

@@ -34,7 +34,7 @@ namespace Mivoza.Pdf
 
 			// The root must be a dictionary container. A non-dictionary /Pages entry leaves this
 			// null and the next line throws.
-			_actualRoot = document.CloneDrive.Catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
+			_actualRoot = document.PdfFile.Catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
 			int count = _actualRoot.GetKeyValueAsInt("/Count", 0);
 			PdfCosArray kids = _actualRoot[PdfNames.Kids] as PdfCosArray;
 			// A root with no /Kids array gets an empty one and a zero /Count, so that later
@@ -46,9 +46,9 @@ namespace Mivoza.Pdf
 				_actualRoot[PdfNames.Count] = new PdfCosNumber(0);
 			}
 
-			if (document.CloneDrive.FileParser != null)
+			if (document.PdfFile.FileParser != null)
 			{
-				count = document.CloneDrive.FileParser.UpdateWindow.Count;
+				count = document.PdfFile.FileParser.UpdateWindow.Count;
 			}
 			else
 			{
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf
 			for (int i = 0; i < count; i++)
 			{
 				// The loop only runs when the list used for the count is present.
-				PdfCosDictionaryContainer pageDictionary = document.CloneDrive.FileParser.UpdateWindow[i] as PdfCosDictionaryContainer;
+				PdfCosDictionaryContainer pageDictionary = document.PdfFile.FileParser.UpdateWindow[i] as PdfCosDictionaryContainer;
 				int depth = root ? 3 : 0;
 				PdfPage pdfPage = new PdfPage(pageDictionary, depth, progress, enableRegistry);
 				pdfPage.Document = document;

@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.Forms
 								PdfCosIndirectReference pdfCosIndirectReference = contentStreamContainer[PdfNames.Annots] as PdfCosIndirectReference;
 								if (pdfCosIndirectReference != null)
 								{
-									pdfCosArray2 = (document.CloneDrive.FileParser.AllocateControl(pdfCosIndirectReference, document.CloneDrive.FileParser.CloneDrive, true, "") as PdfCosArray);
+									pdfCosArray2 = (document.PdfFile.FileParser.AllocateControl(pdfCosIndirectReference, document.PdfFile.FileParser.CloneDrive, true, "") as PdfCosArray);
 								}
 							}
 							if (pdfCosArray2 != null)
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Forms
 			fields.Clear();
 			formDictionary = new PdfCosDictionaryContainer();
 			formDictionary[PdfNames.Fields] = new PdfCosArray();
-			document.CloneDrive.Catalog[PdfNames.AcroForm] = formDictionary;
+			document.PdfFile.Catalog[PdfNames.AcroForm] = formDictionary;
 		}
 
 		/// <summary>

@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Portfolios
 			get
 			{
 				var result = PdfVersion.Unknown;
-				var version = CloneDrive.Catalog.GetKeyValueAsString("/Version", "");
+				var version = PdfFile.Catalog.GetKeyValueAsString("/Version", "");
 				switch (version)
 				{
 					case "/1.0":
@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Portfolios
 						break;
 				}
 
-				CloneDrive.Catalog[PdfNames.Version] = new PdfCosName(version);
+				PdfFile.Catalog[PdfNames.Version] = new PdfCosName(version);
 			}
 		}
 
@@ -306,11 +306,11 @@ namespace Mivoza.Pdf.Portfolios
 
 					if (_versionExtension != null)
 					{
-						var extensionsDictionary = CloneDrive.Catalog[PdfNames.Extensions] as PdfCosDictionary;
+						var extensionsDictionary = PdfFile.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 						if (extensionsDictionary == null)
 						{
 							extensionsDictionary = new PdfCosDictionary();
-							CloneDrive.Catalog[PdfNames.Extensions] = extensionsDictionary;
+							PdfFile.Catalog[PdfNames.Extensions] = extensionsDictionary;
 						}
 						var extensionDictionary = extensionsDictionary[PdfNames.ADBE] as PdfCosDictionary;
 						if (extensionDictionary == null)
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.Portfolios
 					}
 					else
 					{
-						var extensionsDictionary = CloneDrive.Catalog[PdfNames.Extensions] as PdfCosDictionary;
+						var extensionsDictionary = PdfFile.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 						if (extensionsDictionary != null)
 						{
 							var extensionDictionary = extensionsDictionary[PdfNames.ADBE] as PdfCosDictionary;
@@ -469,11 +469,11 @@ namespace Mivoza.Pdf.Portfolios
 			{
 				if (_items.Count > 0)
 				{
-					var namesDict = CloneDrive.Catalog[PdfNames.Names] as PdfCosDictionary;
+					var namesDict = PdfFile.Catalog[PdfNames.Names] as PdfCosDictionary;
 					if (namesDict == null)
 					{
 						namesDict = new PdfCosDictionary();
-						CloneDrive.Catalog[PdfNames.Names] = namesDict;
+						PdfFile.Catalog[PdfNames.Names] = namesDict;
 					}
 					var embeddedFilesDict = namesDict[PdfNames.EmbeddedFiles] as PdfCosDictionary;
 					if (embeddedFilesDict == null)
