@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Graphics
 
             // The tag name is copied through the internal RegisterPane property, not through a
             // public one.
-            tagName = source.RegisterPane;
+            tagName = source.TagName;
 
             pathVisualObject = source.pathVisualObject;
         }
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal string RegisterPane
+        internal string TagName
         {
             get
             {

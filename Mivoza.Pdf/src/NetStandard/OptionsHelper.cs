@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.NetStandard
 				case PdfContentStreamOperatorType.SetGraphicsState:
 					{
 						PdfCosName pdfCosName5 = objectOperands[0] as PdfCosName;
-						pdfGraphicsState.RegisterPane = pdfCosName5.Value;
+						pdfGraphicsState.TagName = pdfCosName5.Value;
 						PdfCosDictionary pdfCosDictionary3 = FindExtGStateInResources((context as XmlFileOptions).Resources, pdfCosName5);
 						if (pdfCosDictionary3 != null)
 						{
@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.NetStandard
 							pdfVisualObject.GraphicsState.ClippingPath = pdfGraphicsState.CloneDrive;
 							pdfVisualObject.GraphicsState.FillAlpha = pdfGraphicsState.FillAlpha;
 							pdfVisualObject.GraphicsState.StrokeAlpha = pdfGraphicsState.StrokeAlpha;
-							pdfVisualObject.GraphicsState.UpdateActivator = pdfGraphicsState.RegisterPane;
+							pdfVisualObject.GraphicsState.UpdateActivator = pdfGraphicsState.TagName;
 							pdfVisualObject.ResourceKey = markedContentId;
 							pdfVisualObject.OptionalContentGroup = NavigateMenu;
 							visualObjects.Add(pdfVisualObject);
@@ -477,7 +477,7 @@ namespace Mivoza.Pdf.NetStandard
 								pdfFormXObjectVisualObject.GraphicsState.FillAlpha = pdfGraphicsState.FillAlpha;
 								pdfFormXObjectVisualObject.GraphicsState.StrokeAlpha = pdfGraphicsState.StrokeAlpha;
 								pdfFormXObjectVisualObject.GraphicsState.ClippingPath = pdfGraphicsState.CloneDrive;
-								pdfFormXObjectVisualObject.GraphicsState.UpdateActivator = pdfGraphicsState.RegisterPane;
+								pdfFormXObjectVisualObject.GraphicsState.UpdateActivator = pdfGraphicsState.TagName;
 								pdfFormXObjectVisualObject.FormXObjectCorners = points2;
 								pdfFormXObjectVisualObject.Width = right - left;
 								pdfFormXObjectVisualObject.Height = top - bottom;
@@ -553,7 +553,7 @@ namespace Mivoza.Pdf.NetStandard
 						pdfVisualObject2.GraphicsState.ClippingPath = pdfGraphicsState.CloneDrive;
 						pdfVisualObject2.GraphicsState.FillAlpha = pdfGraphicsState.FillAlpha;
 						pdfVisualObject2.GraphicsState.StrokeAlpha = pdfGraphicsState.StrokeAlpha;
-						pdfVisualObject2.GraphicsState.UpdateActivator = pdfGraphicsState.RegisterPane;
+						pdfVisualObject2.GraphicsState.UpdateActivator = pdfGraphicsState.TagName;
 						pdfVisualObject2.ResourceKey = markedContentId;
 						pdfVisualObject2.OptionalContentGroup = NavigateMenu;
 						visualObjects.Add(pdfVisualObject2);
@@ -643,7 +643,7 @@ namespace Mivoza.Pdf.NetStandard
 										ClippingPath = pdfGraphicsState.CloneDrive,
 										FillAlpha = pdfGraphicsState.FillAlpha,
 										StrokeAlpha = pdfGraphicsState.StrokeAlpha,
-										UpdateActivator = pdfGraphicsState.RegisterPane
+										UpdateActivator = pdfGraphicsState.TagName
 									},
 									ResourceKey = markedContentId,
 									OptionalContentGroup = NavigateMenu
@@ -721,7 +721,7 @@ namespace Mivoza.Pdf.NetStandard
 									ClippingPath = pdfGraphicsState.CloneDrive,
 									FillAlpha = pdfGraphicsState.FillAlpha,
 									StrokeAlpha = pdfGraphicsState.StrokeAlpha,
-									UpdateActivator = pdfGraphicsState.RegisterPane
+									UpdateActivator = pdfGraphicsState.TagName
 								},
 								CharacterSpacing = pdfGraphicsState.CharacterSpacing,
 								WordSpacing = pdfGraphicsState.WordSpacing,
@@ -794,7 +794,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.GraphicsState.ClippingPath = state.CloneDrive;
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
+			pdfPathVisualObject.GraphicsState.UpdateActivator = state.TagName;
 			pdfPathVisualObject.ResourceKey = markedContentId;
 			pdfPathVisualObject.OptionalContentGroup = NavigateMenu;
 			visualObjects.Add(pdfPathVisualObject);
@@ -823,7 +823,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.GraphicsState.ClippingPath = state.CloneDrive;
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
+			pdfPathVisualObject.GraphicsState.UpdateActivator = state.TagName;
 			pdfPathVisualObject.ResourceKey = markedContentId;
 			pdfPathVisualObject.OptionalContentGroup = NavigateMenu;
 			visualObjects.Add(pdfPathVisualObject);
@@ -852,7 +852,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.GraphicsState.ClippingPath = state.CloneDrive;
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
+			pdfPathVisualObject.GraphicsState.UpdateActivator = state.TagName;
 			pdfPathVisualObject.ResourceKey = markedContentId;
 			pdfPathVisualObject.OptionalContentGroup = NavigateMenu;
 			visualObjects.Add(pdfPathVisualObject);
@@ -871,7 +871,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.GraphicsState.ClippingPath = state.CloneDrive;
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
+			pdfPathVisualObject.GraphicsState.UpdateActivator = state.TagName;
 			pdfPathVisualObject.ResourceKey = markedContentId;
 			pdfPathVisualObject.OptionalContentGroup = NavigateMenu;
 			visualObjects.Add(pdfPathVisualObject);
@@ -909,7 +909,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.GraphicsState.ClippingPath = state.CloneDrive;
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
+			pdfPathVisualObject.GraphicsState.UpdateActivator = state.TagName;
 			pdfPathVisualObject.ResourceKey = markedContentId;
 			pdfPathVisualObject.OptionalContentGroup = NavigateMenu;
 			visualObjects.Add(pdfPathVisualObject);
