@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Graphics
 
         #region Internal properties
 
-        internal Mivoza.Pdf.Content.PdfPathVisualObject CloneDrive
+        internal Mivoza.Pdf.Content.PdfPathVisualObject PathVisualObject
         {
             get
             {

@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.NetStandard
 							PdfVisualObject pdfVisualObject = new PdfImageVisualObject(pdfVisualImage, contentContainer);
 							pdfVisualObject.CTM = new PdfMatrix(pdfGraphicsState.CTM);
 							pdfVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-							pdfVisualObject.GraphicsState.ClippingPath = pdfGraphicsState.CloneDrive;
+							pdfVisualObject.GraphicsState.ClippingPath = pdfGraphicsState.PathVisualObject;
 							pdfVisualObject.GraphicsState.FillAlpha = pdfGraphicsState.FillAlpha;
 							pdfVisualObject.GraphicsState.StrokeAlpha = pdfGraphicsState.StrokeAlpha;
 							pdfVisualObject.GraphicsState.UpdateActivator = pdfGraphicsState.TagName;
@@ -476,7 +476,7 @@ namespace Mivoza.Pdf.NetStandard
 								pdfFormXObjectVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
 								pdfFormXObjectVisualObject.GraphicsState.FillAlpha = pdfGraphicsState.FillAlpha;
 								pdfFormXObjectVisualObject.GraphicsState.StrokeAlpha = pdfGraphicsState.StrokeAlpha;
-								pdfFormXObjectVisualObject.GraphicsState.ClippingPath = pdfGraphicsState.CloneDrive;
+								pdfFormXObjectVisualObject.GraphicsState.ClippingPath = pdfGraphicsState.PathVisualObject;
 								pdfFormXObjectVisualObject.GraphicsState.UpdateActivator = pdfGraphicsState.TagName;
 								pdfFormXObjectVisualObject.FormXObjectCorners = points2;
 								pdfFormXObjectVisualObject.Width = right - left;
@@ -550,7 +550,7 @@ namespace Mivoza.Pdf.NetStandard
 						PdfVisualObject pdfVisualObject2 = new PdfImageVisualObject(pdfVisualImage2, contentContainer);
 						pdfVisualObject2.CTM = new PdfMatrix(pdfGraphicsState.CTM);
 						pdfVisualObject2.GraphicsState = new PdfVisualObjectGraphicsState();
-						pdfVisualObject2.GraphicsState.ClippingPath = pdfGraphicsState.CloneDrive;
+						pdfVisualObject2.GraphicsState.ClippingPath = pdfGraphicsState.PathVisualObject;
 						pdfVisualObject2.GraphicsState.FillAlpha = pdfGraphicsState.FillAlpha;
 						pdfVisualObject2.GraphicsState.StrokeAlpha = pdfGraphicsState.StrokeAlpha;
 						pdfVisualObject2.GraphicsState.UpdateActivator = pdfGraphicsState.TagName;
@@ -640,7 +640,7 @@ namespace Mivoza.Pdf.NetStandard
 									CTM = new PdfMatrix(pdfGraphicsState.CTM),
 									GraphicsState = new PdfVisualObjectGraphicsState()
 									{
-										ClippingPath = pdfGraphicsState.CloneDrive,
+										ClippingPath = pdfGraphicsState.PathVisualObject,
 										FillAlpha = pdfGraphicsState.FillAlpha,
 										StrokeAlpha = pdfGraphicsState.StrokeAlpha,
 										UpdateActivator = pdfGraphicsState.TagName
@@ -718,7 +718,7 @@ namespace Mivoza.Pdf.NetStandard
 								TextMatrix = new PdfMatrix(pdfGraphicsState.Tm),
 								GraphicsState = new PdfVisualObjectGraphicsState()
 								{
-									ClippingPath = pdfGraphicsState.CloneDrive,
+									ClippingPath = pdfGraphicsState.PathVisualObject,
 									FillAlpha = pdfGraphicsState.FillAlpha,
 									StrokeAlpha = pdfGraphicsState.StrokeAlpha,
 									UpdateActivator = pdfGraphicsState.TagName
@@ -791,7 +791,7 @@ namespace Mivoza.Pdf.NetStandard
 			SetPen(state, pdfPathVisualObject);
 			pdfPathVisualObject.CTM = new PdfMatrix(state.CTM);
 			pdfPathVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-			pdfPathVisualObject.GraphicsState.ClippingPath = state.CloneDrive;
+			pdfPathVisualObject.GraphicsState.ClippingPath = state.PathVisualObject;
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			pdfPathVisualObject.GraphicsState.UpdateActivator = state.TagName;
@@ -820,7 +820,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			pdfPathVisualObject.CTM = new PdfMatrix(state.CTM);
 			pdfPathVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-			pdfPathVisualObject.GraphicsState.ClippingPath = state.CloneDrive;
+			pdfPathVisualObject.GraphicsState.ClippingPath = state.PathVisualObject;
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			pdfPathVisualObject.GraphicsState.UpdateActivator = state.TagName;
@@ -849,7 +849,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			pdfPathVisualObject.CTM = new PdfMatrix(state.CTM);
 			pdfPathVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-			pdfPathVisualObject.GraphicsState.ClippingPath = state.CloneDrive;
+			pdfPathVisualObject.GraphicsState.ClippingPath = state.PathVisualObject;
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			pdfPathVisualObject.GraphicsState.UpdateActivator = state.TagName;
@@ -868,7 +868,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.IsClippingPath = true;
 			pdfPathVisualObject.CTM = new PdfMatrix(state.CTM);
 			pdfPathVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-			pdfPathVisualObject.GraphicsState.ClippingPath = state.CloneDrive;
+			pdfPathVisualObject.GraphicsState.ClippingPath = state.PathVisualObject;
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			pdfPathVisualObject.GraphicsState.UpdateActivator = state.TagName;
@@ -878,7 +878,7 @@ namespace Mivoza.Pdf.NetStandard
 			// The clip is stored in the current state, so later items reference it and a Q
 			// restores the earlier clip. The current path is deliberately kept so that a following
 			// paint or n can consume it.
-			state.CloneDrive = pdfPathVisualObject;
+			state.PathVisualObject = pdfPathVisualObject;
 		}
 
 		private void AddEndPath(PdfGraphicsState state)
@@ -906,7 +906,7 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.PathItems = new PdfPathItemCollection(list);
 			pdfPathVisualObject.CTM = new PdfMatrix(state.CTM);
 			pdfPathVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-			pdfPathVisualObject.GraphicsState.ClippingPath = state.CloneDrive;
+			pdfPathVisualObject.GraphicsState.ClippingPath = state.PathVisualObject;
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 			pdfPathVisualObject.GraphicsState.UpdateActivator = state.TagName;
