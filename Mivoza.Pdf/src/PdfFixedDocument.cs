@@ -1699,7 +1699,7 @@ namespace Mivoza.Pdf
 				items.Add(pdfOutlineItem);
 				if (items.ConnectRegistry != null)
 				{
-					items.ConnectRegistry.DisposeSymbol.IsModified = false;
+					items.ConnectRegistry.ItemDictionary.IsModified = false;
 				}
 				if (pdfOutlineItem.Destination is PdfPageDirectDestination pdfPageDirectDestination)
 				{
@@ -1728,7 +1728,7 @@ namespace Mivoza.Pdf
 				}
 				LoadOutlineItems(item[PdfNames.First] as PdfCosDictionary, pdfOutlineItem.Items, visitedItems);
 				item = pdfCosDictionary;
-				pdfOutlineItem.DisposeSymbol.IsModified = false;
+				pdfOutlineItem.ItemDictionary.IsModified = false;
 				if (item != null)
 				{
 					if (visitedItems.ContainsKey(item) || dictionary.ContainsKey(item))

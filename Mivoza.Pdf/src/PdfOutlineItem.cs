@@ -106,7 +106,7 @@ namespace Mivoza.Pdf
 		/// <summary>
 		/// Gets or sets an underlying cos dictionary object.
 		/// </summary>
-		internal PdfCosDictionary DisposeSymbol
+		internal PdfCosDictionary ItemDictionary
 		{
 			get
 			{
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf
 					parent = value;
 					if (parent != null)
 					{
-						itemDictionary[PdfNames.Parent] = parent.DisposeSymbol;
+						itemDictionary[PdfNames.Parent] = parent.ItemDictionary;
 					}
 					else
 					{

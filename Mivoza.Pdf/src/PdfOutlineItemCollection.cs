@@ -69,8 +69,8 @@ namespace Mivoza.Pdf
 		{
 			PdfOutlineItem item = this[index];
 			base.RemoveItem(index);
-			item.DisposeSymbol[PdfNames.Prev] = null;
-			item.DisposeSymbol[PdfNames.Next] = null;
+			item.ItemDictionary[PdfNames.Prev] = null;
+			item.ItemDictionary[PdfNames.Next] = null;
 			Relink();
 		}
 
@@ -85,16 +85,16 @@ namespace Mivoza.Pdf
 		/// </summary>
 		private void Relink()
 		{
-			PdfCosDictionary owner = parent != null ? parent.DisposeSymbol : OutlineRoot();
+			PdfCosDictionary owner = parent != null ? parent.ItemDictionary : OutlineRoot();
 			for (int i = 0; i < Count; i++)
 			{
-				PdfCosDictionary item = this[i].DisposeSymbol;
+				PdfCosDictionary item = this[i].ItemDictionary;
 				if ((parent == null) && (owner != null))
 				{
 					item[PdfNames.Parent] = owner;
 				}
-				item[PdfNames.Prev] = i > 0 ? this[i - 1].DisposeSymbol : null;
-				item[PdfNames.Next] = i < Count - 1 ? this[i + 1].DisposeSymbol : null;
+				item[PdfNames.Prev] = i > 0 ? this[i - 1].ItemDictionary : null;
+				item[PdfNames.Next] = i < Count - 1 ? this[i + 1].ItemDictionary : null;
 			}
 
 			if (owner == null)
@@ -102,8 +102,8 @@ namespace Mivoza.Pdf
 				return;
 			}
 
-			owner[PdfNames.First] = Count > 0 ? this[0].DisposeSymbol : null;
-			owner[PdfNames.Last] = Count > 0 ? this[Count - 1].DisposeSymbol : null;
+			owner[PdfNames.First] = Count > 0 ? this[0].ItemDictionary : null;
+			owner[PdfNames.Last] = Count > 0 ? this[Count - 1].ItemDictionary : null;
 			if (parent != null)
 			{
 				// A negative count keeps the item collapsed.
