@@ -332,7 +332,7 @@ namespace Mivoza.Pdf
 			{
 				// A negative Count means collapsed; zero, meaning no open descendants, counts as
 				// expanded.
-				return SaveToolbar >= 0;
+				return CountEntry >= 0;
 			}
 			set
 			{
@@ -340,12 +340,12 @@ namespace Mivoza.Pdf
 				{
 					// Negation flips the state while keeping the magnitude of the open-descendant
 					// count; at zero it has no effect.
-					SaveToolbar = -SaveToolbar;
+					CountEntry = -CountEntry;
 				}
 			}
 		}
 
-		internal int SaveToolbar
+		internal int CountEntry
 		{
 			get
 			{
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf
 			}
 			set
 			{
-				if (value != SaveToolbar)
+				if (value != CountEntry)
 				{
 					itemDictionary[PdfNames.Count] = new PdfCosNumber(value);
 				}

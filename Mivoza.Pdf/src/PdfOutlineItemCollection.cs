@@ -107,7 +107,7 @@ namespace Mivoza.Pdf
 			if (parent != null)
 			{
 				// A negative count keeps the item collapsed.
-				parent.SaveToolbar = parent.Expanded ? Count : -Count;
+				parent.CountEntry = parent.Expanded ? Count : -Count;
 			}
 			else
 			{
