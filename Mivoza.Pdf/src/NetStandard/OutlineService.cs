@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					container = ((PdfCosDictionary)pdfCosObject).DetachRegistry();
 					((PdfCosStream)container).InternalStream = pdfBlockStream;
-					((PdfCosStream)container).AllocatePackage = streamOffset;
+					((PdfCosStream)container).DataOffset = streamOffset;
 					((PdfCosStream)container).RebuildResource = !loadStreamData;
 				}
 				else

@@ -494,7 +494,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 continue;
                             }
-                            if (stream.AllocatePackage <= 0)
+                            if (stream.DataOffset <= 0)
                             {
                                 continue;
                             }
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 continue;
                             }
-                            input.Seek(stream.AllocatePackage, SeekOrigin.Begin);
+                            input.Seek(stream.DataOffset, SeekOrigin.Begin);
                             int streamLength = (int)length.Value;
                             stream.InternalStream = parser.DetachDatabase(streamLength, (int)stream.StubNumber,
                             (int)stream.SecondaryNumber, this.securityHandler, buffer);
@@ -566,7 +566,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 continue;
                             }
-                            if (stream.AllocatePackage <= 0)
+                            if (stream.DataOffset <= 0)
                             {
                                 continue;
                             }
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.NetStandard
                                     PdfCosNumber length = AllocateControl(lengthReference, this.securityHandler) as PdfCosNumber;
                                     if (length != null)
                                     {
-                                        long streamPosition = input.Seek(objectStream.AllocatePackage, SeekOrigin.Begin);
+                                        long streamPosition = input.Seek(objectStream.DataOffset, SeekOrigin.Begin);
                                         int streamLength = (int)length.Value;
                                         objectStream.InternalStream = parser.DetachDatabase(streamLength,
                                         (int)objectStream.StubNumber, (int)objectStream.SecondaryNumber, this.securityHandler, buffer);
@@ -643,7 +643,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (pendingLength != null)
                     {
                         bool lengthGuessed = false;
-                        this.input.Seek(pendingStream.AllocatePackage, SeekOrigin.Begin);
+                        this.input.Seek(pendingStream.DataOffset, SeekOrigin.Begin);
                         int dataLength = (int)pendingLength.Value;
                         if (dataLength == 0)
                         {
@@ -656,11 +656,11 @@ namespace Mivoza.Pdf.NetStandard
                                     ;
                                 if (offsetIndex == sortedOffsets.Length)
                                 {
-                                    dataLength = (int)(parser.ConnectRegistry.Length - pendingStream.AllocatePackage);
+                                    dataLength = (int)(parser.ConnectRegistry.Length - pendingStream.DataOffset);
                                 }
                                 else
                                 {
-                                    dataLength = (int)(sortedOffsets[offsetIndex] - pendingStream.AllocatePackage);
+                                    dataLength = (int)(sortedOffsets[offsetIndex] - pendingStream.DataOffset);
                                 }
 
                                 lengthGuessed = true;
@@ -1757,7 +1757,7 @@ namespace Mivoza.Pdf.NetStandard
                                 this.input.Seek(entry.Offset, SeekOrigin.Begin);
                                 result = this.parser.AllocateCommand(buffer, loadStream, expectedType);
                                 PdfCosStream stream = result as PdfCosStream;
-                                if ((stream != null && stream.AllocatePackage > 0) && loadStream && stream.InternalStream == null)
+                                if ((stream != null && stream.DataOffset > 0) && loadStream && stream.InternalStream == null)
                                 {
                                     PdfCosIndirectReference lengthReference = stream[PdfNames.Length] as PdfCosIndirectReference;
                                     if (lengthReference != null)
@@ -1765,7 +1765,7 @@ namespace Mivoza.Pdf.NetStandard
                                         PdfCosNumber length = AllocateControl(lengthReference, handler, loadStream, "number") as PdfCosNumber;
                                         if (length != null)
                                         {
-                                            long position = this.input.Seek(stream.AllocatePackage, SeekOrigin.Begin);
+                                            long position = this.input.Seek(stream.DataOffset, SeekOrigin.Begin);
                                             stream.InternalStream = this.parser.DetachDatabase((int)length.Value,
                                             (int)stream.StubNumber, (int)stream.SecondaryNumber, handler, buffer);
                                         }

@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// File offset of the stream data in the loaded file.
 		/// </summary>
-		internal long AllocatePackage
+		internal long DataOffset
 		{
 			get { return dataOffset; }
 			set { dataOffset = value; }
