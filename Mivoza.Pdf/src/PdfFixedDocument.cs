@@ -1393,7 +1393,7 @@ namespace Mivoza.Pdf
 			{
 				pdfCosObject = cosObjects[(int)objectNumber];
 				PdfCosStream pdfCosStream = pdfCosObject as PdfCosStream;
-				bool reloadStream = pdfCosStream != null && pdfCosStream.RebuildResource && loadStreamContent;
+				bool reloadStream = pdfCosStream != null && pdfCosStream.DataNotLoaded && loadStreamContent;
 				if (pdfCosObject == null || reloadStream)
 				{
 					pdfCosObject = pdfFile.GetCosObjectByNumber(objectNumber, loadStreamContent);

@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Core
                     // An object is reloaded when it was never read, or when it is a stream whose
                     // content is not yet loaded and the caller asked for content. The result is
                     // cached on the xref entry.
-                    bool loadContent = (cosObject as PdfCosStream)?.RebuildResource == true && loadStreamContent;
+                    bool loadContent = (cosObject as PdfCosStream)?.DataNotLoaded == true && loadStreamContent;
                     if ((cosObject == null) || loadContent)
                     {
                         PdfCosIndirectReference indirectReference = new PdfCosIndirectReference((int)objectNumber, 0);

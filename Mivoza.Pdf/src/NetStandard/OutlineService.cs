@@ -585,7 +585,7 @@ namespace Mivoza.Pdf.NetStandard
 					container = ((PdfCosDictionary)pdfCosObject).DetachRegistry();
 					((PdfCosStream)container).InternalStream = pdfBlockStream;
 					((PdfCosStream)container).DataOffset = streamOffset;
-					((PdfCosStream)container).RebuildResource = !loadStreamData;
+					((PdfCosStream)container).DataNotLoaded = !loadStreamData;
 				}
 				else
 				{

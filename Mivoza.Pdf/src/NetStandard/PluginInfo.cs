@@ -1748,7 +1748,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     result = entry.ReferencedObject;
                     PdfCosStream cachedStream = result as PdfCosStream;
-                    bool reload = (cachedStream != null && cachedStream.RebuildResource) && loadStream;
+                    bool reload = (cachedStream != null && cachedStream.DataNotLoaded) && loadStream;
                     if (result == null || reload)
                     {
                         switch (entry.Type)

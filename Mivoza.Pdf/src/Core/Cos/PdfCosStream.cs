@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// True while the data of a loaded stream has not been read yet.
 		/// </summary>
-		internal bool RebuildResource
+		internal bool DataNotLoaded
 		{
 			get { return dataNotLoaded; }
 			set { dataNotLoaded = value; }
