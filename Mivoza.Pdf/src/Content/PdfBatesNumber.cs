@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Content
                         // since one operator or block may span several of them; the run is merged
                         // into a single Flate stream when the next stream with CheckPartition true
                         // is reached, or after the last stream.
-                        if (!contentStream.CheckPartition)
+                        if (!contentStream.Partition)
                         {
                             if (firstPendingIndex == -1)
                             {

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Graphics
 			this.contentStream = new PdfCosStream ();
 			this.contentStream.InternalStream = new PdfBlockStream ();
 			// The content is kept in a PdfBlockStream until CompressAndClose replaces it.
-			this.contentStream.CheckPartition = true;
+			this.contentStream.Partition = true;
 		}
 
         /// <summary>

@@ -26,10 +26,10 @@ namespace Mivoza.Pdf.Graphics
         {
             m_SetupStream = new PdfCosStream();
             m_SetupStream.InternalStream = new PdfBlockStream();
-            m_SetupStream.CheckPartition = true;
+            m_SetupStream.Partition = true;
             m_CloseStream = new PdfCosStream();
             m_CloseStream.InternalStream = new PdfBlockStream();
-            m_CloseStream.CheckPartition = true;
+            m_CloseStream.Partition = true;
             // Must pair with the q written in StartContent; without it the saved graphics state
             // stays open.
             PathQueue.DisconnectSelection(m_CloseStream.InternalStream, " Q\n");
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Graphics
 
             this.ContentStream = new PdfCosStream();
             this.ContentStream.InternalStream = new PdfBlockStream();
-            this.ContentStream.CheckPartition = true;
+            this.ContentStream.Partition = true;
             contents.Add(ContentStream);
         }
 
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics
 
             this.ContentStream = new PdfCosStream();
             this.ContentStream.InternalStream = new PdfBlockStream();
-            this.ContentStream.CheckPartition = true;
+            this.ContentStream.Partition = true;
             contents.Insert(index + 1, this.ContentStream);
         }
 
@@ -135,17 +135,17 @@ namespace Mivoza.Pdf.Graphics
 
             this.ContentStream = new PdfCosStream();
             this.ContentStream.InternalStream = new PdfBlockStream();
-            this.ContentStream.CheckPartition = true;
+            this.ContentStream.Partition = true;
 
             var arr = new PdfCosArray();
             graphicsContainer.ContentStreamContainer[PdfNames.Contents] = arr;
 
             m_SetupStream = new PdfCosStream();
             m_SetupStream.InternalStream = new PdfBlockStream();
-            m_SetupStream.CheckPartition = true;
+            m_SetupStream.Partition = true;
             m_CloseStream = new PdfCosStream();
             m_CloseStream.InternalStream = new PdfBlockStream();
-            m_CloseStream.CheckPartition = true;
+            m_CloseStream.Partition = true;
             PathQueue.DisconnectSelection(m_CloseStream.InternalStream, " Q\n");
 
             // Order is setup, body, close, so the body draws inside the q ... Q pair.

@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.Redaction
 						// Streams without the partition flag are joined into one buffer, with a
 						// space between them, so that an operator split across two streams is
 						// parsed as a whole. A flagged stream or the end of the array closes the run.
-						if (!atEnd && !contentStream.CheckPartition && contentsArray != null)
+						if (!atEnd && !contentStream.Partition && contentsArray != null)
 						{
 							if (previousPartitionIndex == -1)
 								previousPartitionIndex = streamIndex;

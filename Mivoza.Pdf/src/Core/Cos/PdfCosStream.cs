@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// True for a content stream made by this library that holds whole operators, so it is
 		/// not joined with the page's other content streams when parsed.
 		/// </summary>
-		internal bool CheckPartition
+		internal bool Partition
 		{
 			get { return partition; }
 			set { partition = value; }
