@@ -1231,7 +1231,7 @@ namespace Mivoza.Pdf.Content
 			if(decodeImageData)
 			{
 				pdfCosStream.InternalStream = this.windowLength.ConnectRegistry;
-				pdfCosStream.DisposeClient = true;
+				pdfCosStream.IsInlineImage = true;
 				long position = this.windowLength.ConnectRegistry.Position;
 				result = Mivoza.Pdf.Imaging.PdfImageDecoder.Decode(pdfCosStream, true, true, false, imageDecoderContext);
 				long position2 = this.windowLength.ConnectRegistry.Position;

@@ -435,7 +435,7 @@ namespace Mivoza.Pdf.Imaging
         {
             PdfStream dataStream = imageObject.InternalStream.Clone();
 
-            if (imageObject.DisposeClient == false)
+            if (imageObject.IsInlineImage == false)
             {
                 dataStream.Position = 0;
             }
@@ -446,14 +446,14 @@ namespace Mivoza.Pdf.Imaging
 
             ViewSettings.ToggleToolbox(imageObject, filters, filterParams);
 
-            if (imageObject.DisposeClient)
+            if (imageObject.IsInlineImage)
             {
                 dataStream.Position = imageObject.InternalStream.Position;
             }
 
-            PdfImageStream imageStream = ViewSettings.BatchBuildMenu(dataStream, filters, filterParams, decodeJpeg, imageObject.DisposeClient, noSMaskInData, scanLineLength, ref width, ref height);
+            PdfImageStream imageStream = ViewSettings.BatchBuildMenu(dataStream, filters, filterParams, decodeJpeg, imageObject.IsInlineImage, noSMaskInData, scanLineLength, ref width, ref height);
 
-            if (imageObject.DisposeClient)
+            if (imageObject.IsInlineImage)
             {
                 imageObject.InternalStream.Position = dataStream.Position;
             }

@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// True for the data of an inline image (BI ... ID ... EI) of a content stream.
 		/// </summary>
-		internal bool DisposeClient
+		internal bool IsInlineImage
 		{
 			get { return inlineImage; }
 			set { inlineImage = value; }
