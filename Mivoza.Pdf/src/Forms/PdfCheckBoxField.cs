@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Forms
 			CosDictionary[PdfNames.V] = PdfNames.Off;
 			CosDictionary[PdfNames.Kids] = new PdfCosArray();
 
-			FreePlugin = SolutionScope.SaveToolbar(CosDictionary);
+			RootDictionary = SolutionScope.SaveToolbar(CosDictionary);
 		}
 
 		internal PdfCheckBoxField(string name, PdfCosDictionary dictionary, bool isHierarchical) : base(name)
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Forms
 			if (isHierarchical)
 			{
 				this.name = name;
-				FreePlugin = SolutionScope.SaveToolbar(CosDictionary);
+				RootDictionary = SolutionScope.SaveToolbar(CosDictionary);
 			}
 
 			ViewAssistant();

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Forms
             FieldDictionary[PdfNames.BS] = borderStyle;
             // The root dictionary is worked out only after /T is set, because the lookup walks the
             // dictionary that now carries the name.
-            FreePlugin = SolutionScope.SaveToolbar(FieldDictionary);
+            RootDictionary = SolutionScope.SaveToolbar(FieldDictionary);
 
             // Widgets are built from the dictionary just filled in; since /Subtype is /Widget,
             // exactly one widget is made.
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Forms
             if (isRootField)
             {
                 name = fieldName;
-                FreePlugin = SolutionScope.SaveToolbar(FieldDictionary);
+                RootDictionary = SolutionScope.SaveToolbar(FieldDictionary);
             }
 
             ViewAssistant();

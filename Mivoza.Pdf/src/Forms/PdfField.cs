@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal PdfCosDictionary FreePlugin
+        internal PdfCosDictionary RootDictionary
         {
             get
             {

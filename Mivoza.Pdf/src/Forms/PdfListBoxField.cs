@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Forms
 
 			// FreePlugin is derived from the finished dictionary, so it has to come after every
 			// entry above is set.
-			this.FreePlugin = SolutionScope.SaveToolbar(this.FieldDictionary);
+			this.RootDictionary = SolutionScope.SaveToolbar(this.FieldDictionary);
 
 			// Widgets[0] is only used after this call, which is why the font and color settings
 			// come last.
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				this.name = name;
 				// FreePlugin is only derived when the caller asks for the name to be assigned.
-				this.FreePlugin = SolutionScope.SaveToolbar(this.FieldDictionary);
+				this.RootDictionary = SolutionScope.SaveToolbar(this.FieldDictionary);
 			}
 
 			this.ViewAssistant();

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Forms
 
 			// FreePlugin is derived from the finished dictionary, so it has to come after every
 			// entry above is set.
-			this.FreePlugin = SolutionScope.SaveToolbar(this.FieldDictionary);
+			this.RootDictionary = SolutionScope.SaveToolbar(this.FieldDictionary);
 
 			this.ViewAssistant();
 
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Forms
 			if (assignName)
 			{
 				this.name = name;
-				this.FreePlugin = SolutionScope.SaveToolbar(this.FieldDictionary);
+				this.RootDictionary = SolutionScope.SaveToolbar(this.FieldDictionary);
 			}
 
 			this.ViewAssistant();

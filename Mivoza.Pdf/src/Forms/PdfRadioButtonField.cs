@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Forms
 			CosDictionary[PdfNames.Kids] = new PdfCosArray();
 			CosDictionary[PdfNames.Ff] = new PdfCosNumber((int)32768);   // radio button
 
-			FreePlugin = SolutionScope.SaveToolbar(CosDictionary);
+			RootDictionary = SolutionScope.SaveToolbar(CosDictionary);
 		}
 
 		internal PdfRadioButtonField(string name, PdfCosDictionary dictionary, bool isHierarchical) : base(name)
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Forms
 			if (isHierarchical)
 			{
 				this.name = name;
-				FreePlugin = SolutionScope.SaveToolbar(CosDictionary);
+				RootDictionary = SolutionScope.SaveToolbar(CosDictionary);
 			}
 
 			ViewAssistant();

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Forms
 
             // The widget is created from the field dictionary after all its entries are set, so it
             // sees the full set of values.
-            FreePlugin = SolutionScope.SaveToolbar(FieldDictionary);
+            RootDictionary = SolutionScope.SaveToolbar(FieldDictionary);
 
             ViewAssistant();
         }
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Forms
             // When createWidget is false, no widget is built from this dictionary here.
             if (createWidget)
             {
-                FreePlugin = SolutionScope.SaveToolbar(FieldDictionary);
+                RootDictionary = SolutionScope.SaveToolbar(FieldDictionary);
             }
 
             PdfCosDictionary signatureDictionary = FieldDictionary[PdfNames.V] as PdfCosDictionary;

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Forms
             Scroll = true;
             ReadOnly = false;
 
-            FreePlugin = SolutionScope.SaveToolbar(FieldDictionary);
+            RootDictionary = SolutionScope.SaveToolbar(FieldDictionary);
 
             ViewAssistant();
 
@@ -61,10 +61,10 @@ namespace Mivoza.Pdf.Forms
             {
                 this.name = name;
 
-                FreePlugin = SolutionScope.SaveToolbar(FieldDictionary);
+                RootDictionary = SolutionScope.SaveToolbar(FieldDictionary);
 
                 // The widget's Parent is taken from the model's AcroForm entry.
-                FreePlugin[PdfNames.Parent] = fieldModel[PdfNames.AcroForm];
+                RootDictionary[PdfNames.Parent] = fieldModel[PdfNames.AcroForm];
             }
             
             ViewAssistant();
