@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Forms
 				RootDictionary = SolutionScope.SaveToolbar(CosDictionary);
 			}
 
-			ViewAssistant();
+			LoadWidgets();
 		}
 
 		/// <summary>

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Forms
 
             // Widgets are built from the dictionary just filled in; since /Subtype is /Widget,
             // exactly one widget is made.
-            ViewAssistant();
+            LoadWidgets();
 
             // Widgets[0] is set up only after ViewAssistant has added it.
             Widgets[0].Font = new Graphics.PdfStandardFont(Graphics.PdfStandardFontFace.Helvetica, 10);
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Forms
                 RootDictionary = SolutionScope.SaveToolbar(FieldDictionary);
             }
 
-            ViewAssistant();
+            LoadWidgets();
 
             // Options are read in after the widgets exist.
             PopulateField();

@@ -611,7 +611,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal void ViewAssistant()
+        internal void LoadWidgets()
         {
             // A merged field/widget dictionary gives exactly one widget; otherwise each dictionary
             // in /Kids becomes a widget.

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Forms
 
 			// Widgets[0] is only used after this call, which is why the font and color settings
 			// come last.
-			this.ViewAssistant();
+			this.LoadWidgets();
 
 			this.Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
 			this.Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Forms
 				this.RootDictionary = SolutionScope.SaveToolbar(this.FieldDictionary);
 			}
 
-			this.ViewAssistant();
+			this.LoadWidgets();
 			// Items and selection are read from the dictionary only after the widgets exist.
 			this.PopulateField();
 		}

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Forms
 			// entry above is set.
 			this.RootDictionary = SolutionScope.SaveToolbar(this.FieldDictionary);
 
-			this.ViewAssistant();
+			this.LoadWidgets();
 
 			// Widgets[0] exists only after ViewAssistant has run.
 			this.Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Forms
 				this.RootDictionary = SolutionScope.SaveToolbar(this.FieldDictionary);
 			}
 
-			this.ViewAssistant();
+			this.LoadWidgets();
 		}
 
 		/// <summary>

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Forms
 				RootDictionary = SolutionScope.SaveToolbar(CosDictionary);
 			}
 
-			ViewAssistant();
+			LoadWidgets();
 		}
 
 		/// <summary>

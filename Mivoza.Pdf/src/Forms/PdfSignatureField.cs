@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Forms
             // sees the full set of values.
             RootDictionary = SolutionScope.SaveToolbar(FieldDictionary);
 
-            ViewAssistant();
+            LoadWidgets();
         }
 
         internal PdfSignatureField(string name, PdfCosDictionary fieldModel, bool createWidget)
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Forms
                 }
             }
 
-            ViewAssistant();
+            LoadWidgets();
         }
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Forms
 
             RootDictionary = SolutionScope.SaveToolbar(FieldDictionary);
 
-            ViewAssistant();
+            LoadWidgets();
 
             // Font and color go on the first widget, so they are set only after ViewAssistant has
             // built the widget list.
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Forms
                 RootDictionary[PdfNames.Parent] = fieldModel[PdfNames.AcroForm];
             }
             
-            ViewAssistant();
+            LoadWidgets();
         }
      
         /// <summary>
