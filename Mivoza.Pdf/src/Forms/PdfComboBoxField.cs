@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void HideOptions(FdfFieldState options)
+        internal override void ImportFdfState(FdfFieldState options)
         {
             // ReadOnly is switched off around the SearchSymbol assignment and then restored, so a
             // read-only field can still take the new value.
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Forms
 
             // Base flags are applied after the value, so ReadOnly may be changed again by the
             // options.
-            base.HideOptions(options);
+            base.ImportFdfState(options);
 
             if (options.FieldFlags != long.MaxValue)
             {

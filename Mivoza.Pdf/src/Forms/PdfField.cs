@@ -743,7 +743,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal virtual void HideOptions(FdfFieldState options)
+        internal virtual void ImportFdfState(FdfFieldState options)
         {
             // The first set of bits sets all three flags directly and returns, so the third set is
             // ignored.

@@ -440,7 +440,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					// A failure on one field is swallowed so that the remaining fields are still
 					// imported.
-					pdfField.HideOptions(item);
+					pdfField.ImportFdfState(item);
 				}
 				catch
 				{

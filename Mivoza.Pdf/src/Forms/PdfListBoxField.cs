@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void HideOptions(FdfFieldState fieldData)
+		internal override void ImportFdfState(FdfFieldState fieldData)
 		{
 			var readOnly = this.ReadOnly;
 			// ReadOnly is lifted for the import, because SearchSymbol ignores writes while the
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Forms
 				}
 			}
 			this.ReadOnly = readOnly;
-			base.HideOptions(fieldData);
+			base.ImportFdfState(fieldData);
 
 			// long.MaxValue means the value is absent, so each flag source is applied only when it
 			// is present.

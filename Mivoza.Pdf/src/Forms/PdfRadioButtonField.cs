@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void HideOptions(FdfFieldState formFillingData)
+		internal override void ImportFdfState(FdfFieldState formFillingData)
 		{
 			// ReadOnly is lifted for the duration of the assignment and restored afterwards.
 			bool tmpReadOnly = ReadOnly;
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Forms
 			}
 
 			ReadOnly = tmpReadOnly;
-			base.HideOptions(formFillingData);
+			base.ImportFdfState(formFillingData);
 
 			if (formFillingData.FieldFlags != long.MaxValue)
 			{

@@ -358,7 +358,7 @@ namespace Mivoza.Pdf.Forms
         /// ReadOnly is lifted while the value is assigned and then put back, so import works on
         /// locked fields.
         /// </summary>
-        internal override void HideOptions(FdfFieldState fieldData)
+        internal override void ImportFdfState(FdfFieldState fieldData)
         {
             bool readOnly = ReadOnly;
 
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.Forms
 
             ReadOnly = readOnly;
 
-            base.HideOptions(fieldData);
+            base.ImportFdfState(fieldData);
 
             // long.MaxValue means the value is not set. A full flag word wins and ends the method;
             // otherwise a set-flags word applies next and then a clear-flags word.
