@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Annotations
       {
         // A missing or unknown /A name falls back to explicit activation.
         Pdf3DActivationMode mode = Pdf3DActivationMode.ExplicitActivation;
-        string name = this.DisconnectSelection.GetKeyValueAsString("/A", "");
+        string name = this.EntityDictionary.GetKeyValueAsString("/A", "");
         if (name == "/PO")
           mode = Pdf3DActivationMode.PageOpen;
         else if (name == "/PV")
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Annotations
             name = "/PV";
             break;
         }
-        this.DisconnectSelection[Mivoza.Pdf.Core.PdfNames.A] = (Mivoza.Pdf.Core.Cos.PdfCosObject) Mivoza.Pdf.Core.PdfNames.GetMatchingName(name);
+        this.EntityDictionary[Mivoza.Pdf.Core.PdfNames.A] = (Mivoza.Pdf.Core.Cos.PdfCosObject) Mivoza.Pdf.Core.PdfNames.GetMatchingName(name);
       }
     }
 
@@ -67,14 +67,14 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         // A missing /AIS reads as Live; any name other than /L reads as Instantiated.
-        if (!(this.DisconnectSelection.GetKeyValueAsString("/AIS", "/L") == "/L"))
+        if (!(this.EntityDictionary.GetKeyValueAsString("/AIS", "/L") == "/L"))
           return Pdf3DActivationState.Instantiated;
         return Pdf3DActivationState.Live;
       }
       set
       {
         string name = value == Pdf3DActivationState.Live ? "/L" : "/I";
-        this.DisconnectSelection[Mivoza.Pdf.Core.PdfNames.AIS] = (Mivoza.Pdf.Core.Cos.PdfCosObject) Mivoza.Pdf.Core.PdfNames.GetMatchingName(name);
+        this.EntityDictionary[Mivoza.Pdf.Core.PdfNames.AIS] = (Mivoza.Pdf.Core.Cos.PdfCosObject) Mivoza.Pdf.Core.PdfNames.GetMatchingName(name);
       }
     }
 
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Annotations
         // A missing /D, /XD, or an unknown name all read as explicit deactivation; only /PC and
         // /PI map to other modes.
         Pdf3DDeactivationMode mode = Pdf3DDeactivationMode.ExplicitDeactivation;
-        string name = this.DisconnectSelection.GetKeyValueAsString("/D", "");
+        string name = this.EntityDictionary.GetKeyValueAsString("/D", "");
         if (name == "/PC")
           mode = Pdf3DDeactivationMode.PageClose;
         else if (name == "/PI")
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Annotations
           name = "/PC";
         else if (value == Pdf3DDeactivationMode.PageInvisible)
           name = "/PI";
-        this.DisconnectSelection[Mivoza.Pdf.Core.PdfNames.D] = (Mivoza.Pdf.Core.Cos.PdfCosObject) Mivoza.Pdf.Core.PdfNames.GetMatchingName(name);
+        this.EntityDictionary[Mivoza.Pdf.Core.PdfNames.D] = (Mivoza.Pdf.Core.Cos.PdfCosObject) Mivoza.Pdf.Core.PdfNames.GetMatchingName(name);
       }
     }
 
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Annotations
       {
         // A missing or unknown /DIS reads as Uninstantiated.
         Pdf3DDeactivationState state = Pdf3DDeactivationState.Uninstantiated;
-        string name = this.DisconnectSelection.GetKeyValueAsString("/DIS", "");
+        string name = this.EntityDictionary.GetKeyValueAsString("/DIS", "");
         if (name == "/L")
           state = Pdf3DDeactivationState.Live;
         else if (name == "/I")
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Annotations
         }
         else
           name = "/I";
-        this.DisconnectSelection[Mivoza.Pdf.Core.PdfNames.DIS] = (Mivoza.Pdf.Core.Cos.PdfCosObject) Mivoza.Pdf.Core.PdfNames.GetMatchingName(name);
+        this.EntityDictionary[Mivoza.Pdf.Core.PdfNames.DIS] = (Mivoza.Pdf.Core.Cos.PdfCosObject) Mivoza.Pdf.Core.PdfNames.GetMatchingName(name);
       }
     }
 
@@ -139,11 +139,11 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         // A missing /TB reads as true, so the toolbar shows unless it is turned off explicitly.
-        return this.DisconnectSelection.GetKeyValueAsBool("/TB", true);
+        return this.EntityDictionary.GetKeyValueAsBool("/TB", true);
       }
       set
       {
-        this.DisconnectSelection[Mivoza.Pdf.Core.PdfNames.TB] = (Mivoza.Pdf.Core.Cos.PdfCosObject) new Mivoza.Pdf.Core.Cos.PdfCosBoolean(value);
+        this.EntityDictionary[Mivoza.Pdf.Core.PdfNames.TB] = (Mivoza.Pdf.Core.Cos.PdfCosObject) new Mivoza.Pdf.Core.Cos.PdfCosBoolean(value);
       }
     }
 
@@ -152,11 +152,11 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        return this.DisconnectSelection.GetKeyValueAsBool("/NP", true);
+        return this.EntityDictionary.GetKeyValueAsBool("/NP", true);
       }
       set
       {
-        this.DisconnectSelection[Mivoza.Pdf.Core.PdfNames.NP] = (Mivoza.Pdf.Core.Cos.PdfCosObject) new Mivoza.Pdf.Core.Cos.PdfCosBoolean(value);
+        this.EntityDictionary[Mivoza.Pdf.Core.PdfNames.NP] = (Mivoza.Pdf.Core.Cos.PdfCosObject) new Mivoza.Pdf.Core.Cos.PdfCosBoolean(value);
       }
     }
   }

@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Annotations
         {
           // Shares the activation's dictionary, so later edits to the activation still reach the
           // annotation.
-          this.AnnotationDictionary[Mivoza.Pdf.Core.PdfNames._3DA] = (Mivoza.Pdf.Core.Cos.PdfCosObject) this.activation.DisconnectSelection;
+          this.AnnotationDictionary[Mivoza.Pdf.Core.PdfNames._3DA] = (Mivoza.Pdf.Core.Cos.PdfCosObject) this.activation.EntityDictionary;
         }
         else
         {

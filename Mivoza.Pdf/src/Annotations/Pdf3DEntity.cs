@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Annotations
     }
 
     /// <summary>Gets undelying Pdf dictionary.</summary>
-    internal Mivoza.Pdf.Core.Cos.PdfCosDictionary DisconnectSelection
+    internal Mivoza.Pdf.Core.Cos.PdfCosDictionary EntityDictionary
     {
       get
       {
