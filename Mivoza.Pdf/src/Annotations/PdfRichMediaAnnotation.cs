@@ -110,11 +110,11 @@ namespace Mivoza.Pdf.Annotations
                     {
                         if (this.content.Assets.Count > 0)
                         {
-                            if (this.content.Assets[0].DisconnectSelection != null)
+                            if (this.content.Assets[0].FileSpecification != null)
                             {
-                                if (this.content.Assets[0].DisconnectSelection.DisposeSymbol != null)
+                                if (this.content.Assets[0].FileSpecification.DisposeSymbol != null)
                                 {
-                                    payload = this.content.Assets[0].DisconnectSelection.DisposeSymbol.ConnectRegistry.BatchBuildMenu;
+                                    payload = this.content.Assets[0].FileSpecification.DisposeSymbol.ConnectRegistry.BatchBuildMenu;
                                 }
                             }
                         }
@@ -165,11 +165,11 @@ namespace Mivoza.Pdf.Annotations
                     {
                         if (this.content.Assets.Count > 0)
                         {
-                            if (this.content.Assets[0].DisconnectSelection != null)
+                            if (this.content.Assets[0].FileSpecification != null)
                             {
-                                if (this.content.Assets[0].DisconnectSelection.DisposeSymbol != null)
+                                if (this.content.Assets[0].FileSpecification.DisposeSymbol != null)
                                 {
-                                    file = this.content.Assets[0].DisconnectSelection.ConnectRegistry;
+                                    file = this.content.Assets[0].FileSpecification.ConnectRegistry;
                                 }
                             }
                         }
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // Only the file name part is kept, so a directory path is removed. This needs an
                 // asset to exist, which means FlashPayload must be set first.
-                this.content.Assets[0].DisconnectSelection.ConnectRegistry = System.IO.Path.GetFileName(value);
+                this.content.Assets[0].FileSpecification.ConnectRegistry = System.IO.Path.GetFileName(value);
                 this.content.Assets[0].AssetName = System.IO.Path.GetFileName(value);
             }
         }

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Annotations
 			AssetName = assetName;
 		}
 
-		internal ProcessTree DisconnectSelection
+		internal ProcessTree FileSpecification
 		{
 			get
 			{

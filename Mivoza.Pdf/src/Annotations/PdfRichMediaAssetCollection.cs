@@ -54,10 +54,10 @@ namespace Mivoza.Pdf.Annotations
 			PdfCosArray pdfCosArray = cosDictionary[PdfNames.Names] as PdfCosArray;
 			// An asset dictionary already in the array is silently not added, so the list never
 			// holds the same asset twice.
-			if (pdfCosArray.IndexOf(newItem.DisconnectSelection.BatchBuildMenu) == -1)
+			if (pdfCosArray.IndexOf(newItem.FileSpecification.BatchBuildMenu) == -1)
 			{
 				pdfCosArray.Insert(2 * index, new PdfCosString(newItem.AssetName));
-				pdfCosArray.Insert(2 * index + 1, newItem.DisconnectSelection.BatchBuildMenu);
+				pdfCosArray.Insert(2 * index + 1, newItem.FileSpecification.BatchBuildMenu);
 				base.InsertItem(index, newItem);
 			}
 		}
@@ -66,10 +66,10 @@ namespace Mivoza.Pdf.Annotations
 		{
 			PdfCosArray pdfCosArray = cosDictionary[PdfNames.Names] as PdfCosArray;
 			// When the dictionary is already present, even in this same slot, nothing is replaced.
-			if (pdfCosArray.IndexOf(newItem.DisconnectSelection.BatchBuildMenu) == -1)
+			if (pdfCosArray.IndexOf(newItem.FileSpecification.BatchBuildMenu) == -1)
 			{
 				pdfCosArray[2 * index] = new PdfCosString(newItem.AssetName);
-				pdfCosArray[2 * index + 1] = newItem.DisconnectSelection.BatchBuildMenu;
+				pdfCosArray[2 * index + 1] = newItem.FileSpecification.BatchBuildMenu;
 				base.SetItem(index, newItem);
 			}
 		}

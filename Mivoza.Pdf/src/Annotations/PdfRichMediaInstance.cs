@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					// This stores the asset's own dictionary, so loading can find it again by
 					// reference.
-					cosDictionary[PdfNames.Asset] = asset.DisconnectSelection.BatchBuildMenu;
+					cosDictionary[PdfNames.Asset] = asset.FileSpecification.BatchBuildMenu;
 				}
 				else
 				{
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Annotations
 			// match, the last one wins.
 			for (int i = 0; i < assets.Count; i++)
 			{
-				if (assets[i].DisconnectSelection.BatchBuildMenu == pdfCosDictionary)
+				if (assets[i].FileSpecification.BatchBuildMenu == pdfCosDictionary)
 				{
 					asset = assets[i];
 				}
