@@ -44,7 +44,7 @@ namespace Mivoza.Pdf
 			get { return fileSpecification; }
 		}
 
-		internal PdfCosString ConnectRegistry
+		internal PdfCosString NameKey
 		{
 			get { return nameKey; }
 			set { nameKey = value; }

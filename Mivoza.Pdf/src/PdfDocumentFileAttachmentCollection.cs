@@ -59,7 +59,7 @@ namespace Mivoza.Pdf
 							PdfCosString key = entries[i] as PdfCosString;
 							if (key != null)
 							{
-								attachment.ConnectRegistry = key;
+								attachment.NameKey = key;
 							}
 							Add(attachment);
 						}
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf
 			{
 				for (int i = 0; i < Count; i++)
 				{
-					if (this[i].ConnectRegistry.Value == name)
+					if (this[i].NameKey.Value == name)
 					{
 						return this[i];
 					}
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf
 				PdfCosArray result = new PdfCosArray();
 				for (int i = 0; i < Count; i++)
 				{
-					result.Add(this[i].ConnectRegistry);
+					result.Add(this[i].NameKey);
 					result.Add(this[i].FileSpecification.BatchBuildMenu);
 				}
 				return result;
@@ -125,15 +125,15 @@ namespace Mivoza.Pdf
 		{
 			for (int i = 0; i < Count; i++)
 			{
-				if (string.IsNullOrEmpty(this[i].ConnectRegistry.Value))
+				if (string.IsNullOrEmpty(this[i].NameKey.Value))
 				{
 					string fileName = this[i].FileName;
-					this[i].ConnectRegistry.Value = string.IsNullOrEmpty(fileName) ? DateTime.Now.Ticks.ToString() + i.ToString() : fileName;
+					this[i].NameKey.Value = string.IsNullOrEmpty(fileName) ? DateTime.Now.Ticks.ToString() + i.ToString() : fileName;
 				}
 			}
 
 			List<PdfDocumentFileAttachment> items = new List<PdfDocumentFileAttachment>(this);
-			items.Sort((x, y) => string.CompareOrdinal(x.ConnectRegistry.Value, y.ConnectRegistry.Value));
+			items.Sort((x, y) => string.CompareOrdinal(x.NameKey.Value, y.NameKey.Value));
 			for (int i = 0; i < items.Count; i++)
 			{
 				Items[i] = items[i];

@@ -213,13 +213,13 @@ namespace Mivoza.Pdf
 			for (int m = 0; m < pdfDocumentFileAttachmentCollection.Count; m++)
 			{
 				suffix = 0;
-				if (FileAttachments[pdfDocumentFileAttachmentCollection[m].ConnectRegistry.Value] != null)
+				if (FileAttachments[pdfDocumentFileAttachmentCollection[m].NameKey.Value] != null)
 				{
-					pdfDocumentFileAttachmentCollection[m].ConnectRegistry.Value = pdfDocumentFileAttachmentCollection[m].ConnectRegistry.Value + "_" + suffix;
-					while (FileAttachments[pdfDocumentFileAttachmentCollection[m].ConnectRegistry.Value] != null)
+					pdfDocumentFileAttachmentCollection[m].NameKey.Value = pdfDocumentFileAttachmentCollection[m].NameKey.Value + "_" + suffix;
+					while (FileAttachments[pdfDocumentFileAttachmentCollection[m].NameKey.Value] != null)
 					{
 						suffix++;
-						pdfDocumentFileAttachmentCollection[m].ConnectRegistry.Value = pdfDocumentFileAttachmentCollection[m].ConnectRegistry.Value + "_" + suffix;
+						pdfDocumentFileAttachmentCollection[m].NameKey.Value = pdfDocumentFileAttachmentCollection[m].NameKey.Value + "_" + suffix;
 					}
 				}
 				FileAttachments.Add(pdfDocumentFileAttachmentCollection[m]);
