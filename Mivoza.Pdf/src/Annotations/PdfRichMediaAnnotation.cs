@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Annotations
             AnnotationDictionary[PdfNames.Subtype] = PdfNames.RichMedia;
             this.annotationType = PdfAnnotationType.RichMedia;
             this.content = new PdfRichMediaContent();
-            AnnotationDictionary[PdfNames.RichMediaContent] = this.content.ConnectRegistry;
+            AnnotationDictionary[PdfNames.RichMediaContent] = this.content.ContentDictionary;
 
             this.settings = new PdfRichMediaSettings();
             AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.content == null)
                 {
                     this.content = new PdfRichMediaContent();
-                    AnnotationDictionary[PdfNames.RichMediaContent] = this.content.ConnectRegistry;
+                    AnnotationDictionary[PdfNames.RichMediaContent] = this.content.ContentDictionary;
                 }
 
                 PdfRichMediaAsset asset = new PdfRichMediaAsset("FlashData", value);

@@ -18,12 +18,12 @@ namespace Mivoza.Pdf.Annotations
 
 			// A missing Configurations array is created here so the overrides below can assume it
 			// exists.
-			PdfCosArray configurations = _richMediaContent.ConnectRegistry[PdfNames.Configurations] as PdfCosArray;
+			PdfCosArray configurations = _richMediaContent.ContentDictionary[PdfNames.Configurations] as PdfCosArray;
 
 			if (configurations == null)
 			{
 				configurations = new PdfCosArray();
-				_richMediaContent.ConnectRegistry[PdfNames.Configurations] = configurations;
+				_richMediaContent.ContentDictionary[PdfNames.Configurations] = configurations;
 			}
 
 			int index = 0;
@@ -56,12 +56,12 @@ namespace Mivoza.Pdf.Annotations
 			// appears at most once.
 			if (IndexOf(item) == -1)
 			{
-				PdfCosArray configurations = _richMediaContent.ConnectRegistry[PdfNames.Configurations] as PdfCosArray;
+				PdfCosArray configurations = _richMediaContent.ContentDictionary[PdfNames.Configurations] as PdfCosArray;
 
 				if (configurations == null)
 				{
 					configurations = new PdfCosArray();
-					_richMediaContent.ConnectRegistry[PdfNames.Configurations] = configurations;
+					_richMediaContent.ContentDictionary[PdfNames.Configurations] = configurations;
 				}
 
 				base.InsertItem(index, item);
@@ -82,12 +82,12 @@ namespace Mivoza.Pdf.Annotations
 		{
 			base.SetItem(index, item);
 
-			PdfCosArray configurations = _richMediaContent.ConnectRegistry[PdfNames.Configurations] as PdfCosArray;
+			PdfCosArray configurations = _richMediaContent.ContentDictionary[PdfNames.Configurations] as PdfCosArray;
 
 			if (configurations == null)
 			{
 				configurations = new PdfCosArray();
-				_richMediaContent.ConnectRegistry[PdfNames.Configurations] = configurations;
+				_richMediaContent.ContentDictionary[PdfNames.Configurations] = configurations;
 			}
 
 			configurations[index] = item.BatchBuildMenu;
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			base.RemoveItem(index);
 
-			(_richMediaContent.ConnectRegistry[PdfNames.Configurations] as PdfCosArray).RemoveAt(index);
+			(_richMediaContent.ContentDictionary[PdfNames.Configurations] as PdfCosArray).RemoveAt(index);
 		}
 
 		/// <summary>
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// Clearing removes the whole Configurations entry rather than leaving an empty array.
 			// The next insert creates a new array.
-			_richMediaContent.ConnectRegistry[PdfNames.Configurations] = null;
+			_richMediaContent.ContentDictionary[PdfNames.Configurations] = null;
 			base.ClearItems();
 		}
 	}

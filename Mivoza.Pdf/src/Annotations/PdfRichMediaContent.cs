@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Annotations
 
 		private PdfRichMediaAssetCollection assets;
 
-		internal PdfCosDictionary ConnectRegistry
+		internal PdfCosDictionary ContentDictionary
 		{
 			get
 			{
