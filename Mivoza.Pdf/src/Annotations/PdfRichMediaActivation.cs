@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Annotations
 				// The configuration's dictionary is linked by reference, so later changes to the
 				// configuration appear in the activation. Setting null writes null to the
 				// Configuration entry.
-				_activationDictionary[PdfNames.Configuration] = _configuration != null ? _configuration.BatchBuildMenu : null;
+				_activationDictionary[PdfNames.Configuration] = _configuration != null ? _configuration.ConfigurationDictionary : null;
 			}
 		}
 	}

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Annotations
 
 		private PdfRichMediaInstanceCollection instances;
 
-		internal PdfCosDictionary BatchBuildMenu
+		internal PdfCosDictionary ConfigurationDictionary
 		{
 			get
 			{

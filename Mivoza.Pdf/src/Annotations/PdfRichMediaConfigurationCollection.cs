@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations
 				// The dictionary is appended to the end of the array whatever index was given. An
 				// insert in the middle therefore leaves the array in a different order from the
 				// collection.
-				configurations.Add(item.BatchBuildMenu);
+				configurations.Add(item.ConfigurationDictionary);
 			}
 		}
 
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Annotations
 				_richMediaContent.ContentDictionary[PdfNames.Configurations] = configurations;
 			}
 
-			configurations[index] = item.BatchBuildMenu;
+			configurations[index] = item.ConfigurationDictionary;
 		}
 
 		/// <summary>

@@ -18,13 +18,13 @@ namespace Mivoza.Pdf.Annotations
 
 			// A missing Instances array is created so the configuration always holds one once this
 			// collection exists.
-			PdfCosArray instances = _configuration.BatchBuildMenu[PdfNames.Instances] as PdfCosArray;
+			PdfCosArray instances = _configuration.ConfigurationDictionary[PdfNames.Instances] as PdfCosArray;
 
 			if (instances == null)
 			{
 				instances = new PdfCosArray();
 
-				_configuration.BatchBuildMenu[PdfNames.Instances] = instances;
+				_configuration.ConfigurationDictionary[PdfNames.Instances] = instances;
 			}
 
 			int index = 0;
@@ -56,12 +56,12 @@ namespace Mivoza.Pdf.Annotations
 			// Duplicate instances are ignored.
 			if (IndexOf(item) == -1)
 			{
-				PdfCosArray instances = _configuration.BatchBuildMenu[PdfNames.Instances] as PdfCosArray;
+				PdfCosArray instances = _configuration.ConfigurationDictionary[PdfNames.Instances] as PdfCosArray;
 
 				if (instances == null)
 				{
 					instances = new PdfCosArray();
-					_configuration.BatchBuildMenu[PdfNames.Instances] = instances;
+					_configuration.ConfigurationDictionary[PdfNames.Instances] = instances;
 				}
 
 				base.InsertItem(index, item);
@@ -80,12 +80,12 @@ namespace Mivoza.Pdf.Annotations
 		{
 			base.SetItem(index, item);
 
-			PdfCosArray instances = _configuration.BatchBuildMenu[PdfNames.Instances] as PdfCosArray;
+			PdfCosArray instances = _configuration.ConfigurationDictionary[PdfNames.Instances] as PdfCosArray;
 
 			if (instances == null)
 			{
 				instances = new PdfCosArray();
-				_configuration.BatchBuildMenu[PdfNames.Instances] = instances;
+				_configuration.ConfigurationDictionary[PdfNames.Instances] = instances;
 			}
 
 			instances[index] = item.ConnectRegistry;
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			base.RemoveItem(index);
 
-			(_configuration.BatchBuildMenu[PdfNames.Instances] as PdfCosArray).RemoveAt(index);
+			(_configuration.ConfigurationDictionary[PdfNames.Instances] as PdfCosArray).RemoveAt(index);
 		}
 
 		/// <summary>
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Annotations
 		protected override void ClearItems()
 		{
 			// This drops the Instances entry entirely. A later insert recreates it.
-			_configuration.BatchBuildMenu[PdfNames.Instances] = null;
+			_configuration.ConfigurationDictionary[PdfNames.Instances] = null;
 			base.ClearItems();
 		}
 	}
