@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Encodes text as the elements of a TJ array stretched to the given width: the
 		/// missing width is spread over the spaces.
 		/// </summary>
-		internal virtual byte[] RebuildTreeNode(string text, double width, bool kerning)
+		internal virtual byte[] EncodeJustifiedText(string text, double width, bool kerning)
 		{
 			int spaceCount = 0;
 			for (int i = 0; i < text.Length; i++)

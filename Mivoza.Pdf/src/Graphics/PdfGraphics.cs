@@ -1454,7 +1454,7 @@ namespace Mivoza.Pdf.Graphics
                     {
 						if (i != lines.Count - 1)
                         {
-							encodedLineText = appearanceOptions.Font.RebuildTreeNode (lineText, layoutOptions.Width, appearanceOptions.Font.AppliesKerning);
+							encodedLineText = appearanceOptions.Font.EncodeJustifiedText (lineText, layoutOptions.Width, appearanceOptions.Font.AppliesKerning);
 						} else {
 							encodedLineText = appearanceOptions.Font.EncodeText (lineText, appearanceOptions.Font.AppliesKerning);
 						}
@@ -1947,7 +1947,7 @@ namespace Mivoza.Pdf.Graphics
 					if (lines [i].ResolveMemory.HorizontalAlign == PdfStringHorizontalAlign.Justified &&
                         (!lines[i].RemoveConfig && !lines[i].DetachDatabase)) {
                             block_width = block.RemoveConfig;
-							encodedBlockText = block.Font.RebuildTreeNode (blockText, block_width, block.Font.AppliesKerning);
+							encodedBlockText = block.Font.EncodeJustifiedText (blockText, block_width, block.Font.AppliesKerning);
 					} else {
 						block_width = block.HideOptions;
 						encodedBlockText = block.Font.EncodeText (blockText, block.Font.AppliesKerning);

@@ -613,13 +613,13 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 		// serializes the fonts string in right encoding
-		internal override byte[] RebuildTreeNode(string text, double width, bool kerning)
+		internal override byte[] EncodeJustifiedText(string text, double width, bool kerning)
 		{
 			byte[] bytes = null;
 
 			if (IsSimpleFont)
 			{
-				bytes = base.RebuildTreeNode(text, width, false);
+				bytes = base.EncodeJustifiedText(text, width, false);
 			}
 			else
 			{
