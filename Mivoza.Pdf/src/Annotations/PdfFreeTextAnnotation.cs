@@ -696,14 +696,14 @@ namespace Mivoza.Pdf.Annotations
 
 					// SearchSymbol receives the whole text before any line is encoded. Only a
 					// TrueType Font reaches this call, and a standard Font skips it.
-					eventData.SearchSymbol(contents);
+					eventData.MarkUsedCharacters(contents);
 				}
 			}
 			else
 			{
 				// An AppearanceFont set by the caller is used exactly as given. It is never
 				// replaced by a CloneDrive copy.
-				eventData.SearchSymbol(contents);
+				eventData.MarkUsedCharacters(contents);
 			}
 
 			PdfCosDictionary dictionary = files[PdfNames.Font] as PdfCosDictionary;

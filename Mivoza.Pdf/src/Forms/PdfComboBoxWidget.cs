@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Forms
                     if (hasWideChars || !trueTypeFont.FontEncoding.SortTextFile(selectedText))
                     {
                         font = trueTypeFont.CloneDrive();
-                        font.SearchSymbol(selectedText);
+                        font.MarkUsedCharacters(selectedText);
                     }
                 }
             }
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // An explicit appearance font gets the selected text registered before it is
                 // written to resources.
-                font.SearchSymbol(selectedText);
+                font.MarkUsedCharacters(selectedText);
             }
 
             PdfCosDictionary resources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;

@@ -462,7 +462,7 @@ namespace Mivoza.Pdf.Forms
 
 			// The appearance font, when it is set, is used for the caption in place of Font.
 			PdfFont captionFont = appearanceFont != null ? appearanceFont : Font;
-			captionFont.SearchSymbol(caption);
+			captionFont.MarkUsedCharacters(caption);
 
 			// register resources
 			PdfCosDictionary resources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;

@@ -192,13 +192,13 @@ namespace Mivoza.Pdf.Forms
                     if (isUnicodeText || !trueTypeFont.FontEncoding.SortTextFile(text))
                     {
                         font = trueTypeFont.CloneDrive();
-                        font.SearchSymbol(text);
+                        font.MarkUsedCharacters(text);
                     }
                 }
             }
             else
             {
-                font.SearchSymbol(text);
+                font.MarkUsedCharacters(text);
             }
 
             PdfCosDictionary annotResources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;

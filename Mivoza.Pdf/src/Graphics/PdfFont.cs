@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Records the characters of text as used, so an embedded subset includes them.
 		/// </summary>
-		internal virtual void SearchSymbol(string text)
+		internal virtual void MarkUsedCharacters(string text)
 		{
 		}
 

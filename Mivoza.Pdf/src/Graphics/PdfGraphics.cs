@@ -1269,7 +1269,7 @@ namespace Mivoza.Pdf.Graphics
 					trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
 				}
 
-				trueTypeFont.SearchSymbol (text);
+				trueTypeFont.MarkUsedCharacters (text);
 			}
 
 			int textRenderingOp = (int)font.TextRenderingMode;
@@ -1384,7 +1384,7 @@ namespace Mivoza.Pdf.Graphics
                 {
 					trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
 				}
-				trueTypeFont.SearchSymbol (text);
+				trueTypeFont.MarkUsedCharacters (text);
 			}
 
             int textRenderingOp = (int)appearanceOptions.Font.TextRenderingMode;
@@ -1935,7 +1935,7 @@ namespace Mivoza.Pdf.Graphics
 							trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
 						}
 
-						trueTypeFont.SearchSymbol (blockText);
+						trueTypeFont.MarkUsedCharacters (blockText);
 					}
 
 					FileProvider.CopyBitmap (this.contentStream.InternalStream, fontToken, block.Font.Size);
@@ -2127,7 +2127,7 @@ namespace Mivoza.Pdf.Graphics
                             trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
                         }
 
-                        trueTypeFont.SearchSymbol(block.Text);
+                        trueTypeFont.MarkUsedCharacters(block.Text);
                     }
 
                     FileProvider.CopyBitmap(this.contentStream.InternalStream, fontToken, block.Font.Size);

@@ -766,7 +766,7 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 		// useful for subseting
-		internal override void SearchSymbol(string text)
+		internal override void MarkUsedCharacters(string text)
 		{
 			if (otfFont != null)
 			{
@@ -828,7 +828,7 @@ namespace Mivoza.Pdf.Graphics
 		public void UpdateCharsSubset(char[] chars)
 		{
 			string text = new string(chars);
-			SearchSymbol(text);
+			MarkUsedCharacters(text);
 		}
 
 		/// <summary>
