@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Graphics
 					sb.Append(' ');
 					sb.Append(separator);
 				}
-				sb.Append(ClearGroup(words[i]));
+				sb.Append(EscapeLiteralString(words[i]));
 			}
 			sb.Append(')');
 			return (encoding ?? SymbolLoader.FreePlugin).DetachDatabase(sb.ToString());
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Escapes the characters with a meaning inside a literal string: \ ( ).
 		/// </summary>
-		internal static string ClearGroup(string text)
+		internal static string EscapeLiteralString(string text)
 		{
 			if (text == null)
 			{

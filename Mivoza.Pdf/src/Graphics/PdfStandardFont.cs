@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (_embeddedType1Font == null)
 			{
-				text = "(" + ClearGroup(text) + ")";
+				text = "(" + EscapeLiteralString(text) + ")";
 				return SymbolLoader.FreePlugin.DetachDatabase(text);
 			}
 			else

@@ -513,7 +513,7 @@ namespace Mivoza.Pdf.Graphics
 			byte[] bytes = null;
 			if (IsSimpleFont)
 			{
-				text = ClearGroup(text);
+				text = EscapeLiteralString(text);
 				bytes = SymbolLoader.FreePlugin.DetachDatabase(text);
 			}
 			else if (otfFont != null)
@@ -545,7 +545,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (IsSimpleFont)
 			{
-				text = $"({ClearGroup(text)})";
+				text = $"({EscapeLiteralString(text)})";
 				bytes = encoding.DetachDatabase(text);
 			}
 			else

@@ -261,7 +261,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal override byte[] EncodeText(string text, bool isSelectedEncoding)
         {
-            text = "(" + ClearGroup(text) + ")";
+            text = "(" + EscapeLiteralString(text) + ")";
             return encoding.DetachDatabase(text);
         }
 

@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			// The text goes into a literal string in parentheses and is encoded with one fixed
 			// encoding; kerning is ignored.
-			text = $"({ClearGroup(text)})";
+			text = $"({EscapeLiteralString(text)})";
 			return ServerTable.FreePlugin.DetachDatabase(text);
 		}
 
