@@ -476,7 +476,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosDictionary dictionary = SolutionScope.ConnectRegistry(this.AnnotationDictionary, fontResourceName);
 				if (dictionary != null)
 				{
-					this.textFont = PdfFont.FreeDevice(dictionary);
+					this.textFont = PdfFont.CreateFromDictionary(dictionary);
 					if (this.textFont != null)
 					{
 						this.textFont.Size = fontSize;

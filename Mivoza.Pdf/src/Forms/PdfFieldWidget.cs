@@ -696,7 +696,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary fontDictionary = SolutionScope.ConnectRegistry(AnnotationDictionary, fontResourceName);
                 if (fontDictionary != null)
                 {
-                    this.font = PdfFont.FreeDevice(fontDictionary);
+                    this.font = PdfFont.CreateFromDictionary(fontDictionary);
                     if (this.font != null)
                     {
                         // A failed size parse leaves the size at 0.

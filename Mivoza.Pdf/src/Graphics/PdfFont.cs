@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Creates the font object for a font dictionary read from a file.
 		/// </summary>
-		internal static PdfFont FreeDevice(PdfCosDictionary fontDictionary)
+		internal static PdfFont CreateFromDictionary(PdfCosDictionary fontDictionary)
 		{
 			string subtype = fontDictionary.GetKeyValueAsString(PdfNames.Subtype, "");
 			switch (subtype)
