@@ -582,7 +582,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 
 			this.NormalAppearance = new PdfAnnotationAppearance(width, height);
-			this.NormalAppearance.Graphics.ConnectRegistry();
+			this.NormalAppearance.Graphics.ClearContent();
 
 			PdfCosArray execute = this.UncheckTextFile();
 			this.appearance.ContentStreamContainer[PdfNames.Matrix] = execute;

@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Forms
             }
 
             NormalAppearance = new PdfAnnotationAppearance(width, height);
-            NormalAppearance.Graphics.ConnectRegistry();
+            NormalAppearance.Graphics.ClearContent();
 
             PdfCosArray matrix = UncheckTextFile();
 

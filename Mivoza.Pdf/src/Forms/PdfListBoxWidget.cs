@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Forms
 			}
 
 			this.NormalAppearance = new PdfAnnotationAppearance(width, height);
-			this.NormalAppearance.Graphics.ConnectRegistry();
+			this.NormalAppearance.Graphics.ClearContent();
 
 			PdfCosArray translateMatrix = this.UncheckTextFile();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = translateMatrix; 

@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Forms
 			// Only the normal (/N) look is regenerated; the rollover and down looks are kept as
 			// they are.
 			NormalAppearance = new PdfAnnotationAppearance(width, height);
-			NormalAppearance.Graphics.ConnectRegistry();
+			NormalAppearance.Graphics.ClearContent();
 
 			var matrix = UncheckTextFile();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;

@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Forms
             }
 
             NormalAppearance = new PdfAnnotationAppearance(width, height);
-            NormalAppearance.Graphics.ConnectRegistry();
+            NormalAppearance.Graphics.ClearContent();
 
             // The matrix from UncheckTextFile is stored on the appearance stream so that its
             // content is mapped into the rotated widget rectangle.

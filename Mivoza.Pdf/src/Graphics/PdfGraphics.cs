@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Empties the content but keeps the stream object, so references to it stay valid. The
 		/// filter is removed because the rewritten content starts uncompressed.
 		/// </summary>
-		internal virtual void ConnectRegistry ()
+		internal virtual void ClearContent ()
 		{
 			this.contentStream[PdfNames.Filter] = null;
 			if (this.contentStream.InternalStream != null) {

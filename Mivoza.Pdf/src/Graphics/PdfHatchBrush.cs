@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Graphics
             double height = Height;
 
             PdfGraphics tileGraphics = ((color.ColorSpace as PdfPatternColorSpace).Pattern as PdfColoredTilingPattern).Graphics;
-            tileGraphics.ConnectRegistry();
+            tileGraphics.ClearContent();
             tileGraphics.GraphicsContainer.SplitPage();
 
             // The background is drawn first, so the hatch lies on top of it.

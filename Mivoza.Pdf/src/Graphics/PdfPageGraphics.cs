@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Graphics
             FileProvider.ResolveMemory(m_SetupStream.InternalStream, area.LLX, area.LLY, area.URX, area.URY, rotation);
         }
 
-        internal override void ConnectRegistry()
+        internal override void ClearContent()
         {
             (this.graphicsContainer as PdfPage).NeedsXfaCollation = false;
 
