@@ -266,7 +266,7 @@ namespace Mivoza.Pdf
 				{
 					for (int j = 0; j < optionalContentProperties.Groups.Count; j++)
 					{
-						if (((optionalContentProperties.Groups[j].UpdateActivator as PdfCosDictionaryContainer).OriginalObjectNumber == pdfCosIndirectReference.ObjectNumber))
+						if (((optionalContentProperties.Groups[j].GroupDictionary as PdfCosDictionaryContainer).OriginalObjectNumber == pdfCosIndirectReference.ObjectNumber))
 						{
 							pdfOptionalContentDisplayTreeNode = new PdfOptionalContentDisplayTreeNode(optionalContentProperties.Groups[j]);
 							parentNode.Nodes.Add(pdfOptionalContentDisplayTreeNode);
@@ -1214,15 +1214,15 @@ namespace Mivoza.Pdf
 					}
 					if (optionalContentProperties.Groups[i].VisibilityState != 0)
 					{
-						pdfCosArray.Add(optionalContentProperties.Groups[i].UpdateActivator);
+						pdfCosArray.Add(optionalContentProperties.Groups[i].GroupDictionary);
 					}
 					if (optionalContentProperties.Groups[i].PrintState != 0)
 					{
-						pdfCosArray2.Add(optionalContentProperties.Groups[i].UpdateActivator);
+						pdfCosArray2.Add(optionalContentProperties.Groups[i].GroupDictionary);
 					}
 					if (optionalContentProperties.Groups[i].ExportState != 0)
 					{
-						pdfCosArray3.Add(optionalContentProperties.Groups[i].UpdateActivator);
+						pdfCosArray3.Add(optionalContentProperties.Groups[i].GroupDictionary);
 					}
 				}
 				PdfCosDictionary pdfCosDictionary = optionalContentProperties.SaveToolbar[PdfNames.D] as PdfCosDictionary;

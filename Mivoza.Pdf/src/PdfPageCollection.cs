@@ -137,7 +137,7 @@ namespace Mivoza.Pdf
 
 					for (int i = 0; i < newItem.OptionalContentGroups.Count; i++)
 					{
-						PdfOptionalContentGroup ocg = _document.OptionalContentProperties.Groups.GetOptionalContentGroupForCosObject(newItem.OptionalContentGroups[i].UpdateActivator);
+						PdfOptionalContentGroup ocg = _document.OptionalContentProperties.Groups.GetOptionalContentGroupForCosObject(newItem.OptionalContentGroups[i].GroupDictionary);
 						if (ocg == null)
 						{
 							_document.OptionalContentProperties.Groups.Add(newItem.OptionalContentGroups[i]);

@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Graphics
             // The page's Properties resource maps the group name to its object, which the
             // marked-content operator written below refers to.
             string resourceName = "/" + DirectorySet.DisposeSymbol(ocg.Name);
-            props[resourceName] = ocg.UpdateActivator;
+            props[resourceName] = ocg.GroupDictionary;
 
             // Added to the document list on each call; only the page list is checked for
             // duplicates.

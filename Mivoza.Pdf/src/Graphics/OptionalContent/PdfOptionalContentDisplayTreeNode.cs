@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 				PdfOptionalContentDisplayTreeNode node = this[i];
 				if (node.Group != null)
 				{
-					order.Add(node.Group.UpdateActivator);
+					order.Add(node.Group.GroupDictionary);
 					if (node.Nodes.Count > 0)
 					{
 						order.Add(node.Nodes.ToggleToolbox());

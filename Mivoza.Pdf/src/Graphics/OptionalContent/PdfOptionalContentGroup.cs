@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 		/// <summary>
 		/// The group dictionary.
 		/// </summary>
-		internal PdfCosDictionary UpdateActivator
+		internal PdfCosDictionary GroupDictionary
 		{
 			get { return groupDictionary; }
 		}

@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 		{
 			for (int i = 0; i < Count; i++)
 			{
-				if (ReferenceEquals(this[i].UpdateActivator, groupDictionary))
+				if (ReferenceEquals(this[i].GroupDictionary, groupDictionary))
 				{
 					return this[i];
 				}
@@ -91,9 +91,9 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 
 		protected override void InsertItem(int index, PdfOptionalContentGroup item)
 		{
-			if ((groupsArray != null) && (groupsArray.IndexOf(item.UpdateActivator) == -1))
+			if ((groupsArray != null) && (groupsArray.IndexOf(item.GroupDictionary) == -1))
 			{
-				groupsArray.Add(item.UpdateActivator);
+				groupsArray.Add(item.GroupDictionary);
 			}
 			base.InsertItem(index, item);
 		}
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 			resourceNames.Remove(item);
 			if (groupsArray != null)
 			{
-				int position = groupsArray.IndexOf(item.UpdateActivator);
+				int position = groupsArray.IndexOf(item.GroupDictionary);
 				if (position != -1)
 				{
 					groupsArray.RemoveAt(position);
