@@ -90,7 +90,7 @@ namespace Mivoza.Pdf
 				if (namedDestString != null)
 				{
 					destination = new PdfNamedDestination();
-					(destination as PdfNamedDestination).JoinProcess = namedDestString;
+					(destination as PdfNamedDestination).NameObject = namedDestString;
 					return;
 				}
 
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf
 				if (namedDestName != null)
 				{
 					destination = new PdfNamedDestination();
-					(destination as PdfNamedDestination).JoinProcess = new PdfCosString(namedDestName.Value);
+					(destination as PdfNamedDestination).NameObject = new PdfCosString(namedDestName.Value);
 				}
 			}
 		}
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf
 						PdfNamedDestination namedDest = value as PdfNamedDestination;
 						if (namedDest != null)
 						{
-							itemDictionary[PdfNames.Dest] = namedDest.JoinProcess;
+							itemDictionary[PdfNames.Dest] = namedDest.NameObject;
 						}
 						else
 						{

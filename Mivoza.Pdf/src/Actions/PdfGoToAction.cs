@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Actions
 					}
 					else if (destination is PdfNamedDestination pdfNamedDestination)
 					{
-						base.CosAction[PdfNames.D] = pdfNamedDestination.JoinProcess;
+						base.CosAction[PdfNames.D] = pdfNamedDestination.NameObject;
 					}
 					else
 					{
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Actions
 			else if (cosAction[PdfNames.D] is PdfCosString cosString)
 			{
 				destination = new PdfNamedDestination();
-				(destination as PdfNamedDestination).JoinProcess = cosString;
+				(destination as PdfNamedDestination).NameObject = cosString;
 			}
 		}
 	}

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Annotations
 				if (cosString != null)
 				{
 					destination = new PdfNamedDestination();
-					((PdfNamedDestination)destination).JoinProcess = cosString;
+					((PdfNamedDestination)destination).NameObject = cosString;
 				}
 				else
 				{
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Annotations
 					if (cosName != null)
 					{
 						destination = new PdfNamedDestination();
-						((PdfNamedDestination)destination).JoinProcess = cosName;
+						((PdfNamedDestination)destination).NameObject = cosName;
 					}
 				}
 			}

@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Destinations
             get { return destinationDictionary; }
         }
 
-        internal Core.Cos.PdfCosObject JoinProcess
+        internal Core.Cos.PdfCosObject NameObject
         {
             get { return nameObject; }
             set { nameObject = value; }

@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Destinations
                 if (destinationDictionary != null)
                 {
                     PdfNamedDestination dest = new PdfNamedDestination(destinationDictionary);
-                    dest.JoinProcess = destinationsArray[i] as Mivoza.Pdf.Core.Cos.PdfCosString;
+                    dest.NameObject = destinationsArray[i] as Mivoza.Pdf.Core.Cos.PdfCosString;
                     // Calls the base insert directly so that loaded items are not inserted into
                     // destinationsArray a second time.
                     base.InsertItem(insertIndex, dest);
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Destinations
                 }
                 else
                 {
-                    destinationsArray.Insert(index * 2, newItem.JoinProcess);
+                    destinationsArray.Insert(index * 2, newItem.NameObject);
                 }
 
                 // The insert at 2i must come first so that the target lands right after its name.
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Destinations
         {
             base.SetItem(index, newItem);
             // The name index is rebuilt on each lookup by name, so it is not updated here.
-            destinationsArray[index * 2] = newItem.JoinProcess;
+            destinationsArray[index * 2] = newItem.NameObject;
             destinationsArray[index * 2 + 1] = newItem.SaveToolbar;
         }
 
