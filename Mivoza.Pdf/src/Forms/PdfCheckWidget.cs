@@ -774,7 +774,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		private void GenerateAppearance(PdfAnnotationAppearance ap, string apstate, bool draw)
 		{
-			AllocateControl(ap);
+			DrawBackground(ap);
 
 			// Pressed appearances get different border adjustments from the other states.
 			double[] adjust = ListPage(ap, (apstate == "/D"));

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Forms
             PdfCosArray matrix = UncheckTextFile();
 
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
-            AllocateControl(appearance);
+            DrawBackground(appearance);
 
             // factor gives the left, bottom, right and bottom insets used below, for example 1
             // each on a 100x20 box, which leaves a 98x18 area.

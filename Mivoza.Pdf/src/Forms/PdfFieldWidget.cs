@@ -778,7 +778,7 @@ namespace Mivoza.Pdf.Forms
         /// Fills the whole appearance rectangle with the background colour; nothing is drawn when
         /// it is null.
         /// </summary>
-        internal virtual void AllocateControl(PdfAnnotationAppearance appearance)
+        internal virtual void DrawBackground(PdfAnnotationAppearance appearance)
         {
             PdfColor color = this.BackgroundColor;
             if (color != null)

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Forms
 			PdfCosArray translateMatrix = this.UncheckTextFile();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = translateMatrix; 
 
-			this.AllocateControl(appearance);
+			this.DrawBackground(appearance);
 
 			// The margins come back as left, bottom, right, top. The text area is the box minus
 			// these, and is passed along as x, y, width, height.

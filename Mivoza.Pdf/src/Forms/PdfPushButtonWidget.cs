@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.Forms
 			double width = appearance.Width;
 			double height = appearance.Height;
 
-			AllocateControl(appearance);
+			DrawBackground(appearance);
 			// The fourth argument is true only for the /D look.
 			double[] borders = ListPage(appearance, as1 == "/D");
 

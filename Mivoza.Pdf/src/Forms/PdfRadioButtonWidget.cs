@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Forms
         // internal methods
         #region internal methods
 
-        internal override void AllocateControl(PdfAnnotationAppearance Appearance)
+        internal override void DrawBackground(PdfAnnotationAppearance Appearance)
         {
             // A null background color leaves the background unpainted.
             PdfColor backgroundColor = BackgroundColor;

@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Forms
 
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
-            AllocateControl(appearance);
+            DrawBackground(appearance);
 
             // Padding is read as left, bottom, right, top; the inner rectangle drawn next is the
             // box shrunk by these four values.
