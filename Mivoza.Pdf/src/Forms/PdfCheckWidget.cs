@@ -777,7 +777,7 @@ namespace Mivoza.Pdf.Forms
 			DrawBackground(ap);
 
 			// Pressed appearances get different border adjustments from the other states.
-			double[] adjust = ListPage(ap, (apstate == "/D"));
+			double[] adjust = DrawBorder(ap, (apstate == "/D"));
 			
 			if (draw)
 			{

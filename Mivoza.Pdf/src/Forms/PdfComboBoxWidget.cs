@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Forms
 
             // factor gives the left, bottom, right and bottom insets used below, for example 1
             // each on a 100x20 box, which leaves a 98x18 area.
-            double[] factor = ListPage(appearance, false);
+            double[] factor = DrawBorder(appearance, false);
 
             FileProvider.ToggleDisk(appearance.Graphics.ContentStream.InternalStream, factor[0], factor[1], width - factor[0] - factor[2], height - factor[1] - factor[3], 0.0);
             FileProvider.RebuildTreeNode(appearance.Graphics.ContentStream.InternalStream);

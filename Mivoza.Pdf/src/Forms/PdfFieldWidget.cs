@@ -803,7 +803,7 @@ namespace Mivoza.Pdf.Forms
         /// Strokes the border along a path inset by half the width so the stroke stays inside the
         /// box.
         /// </summary>
-        internal virtual double[] ListPage(PdfAnnotationAppearance appearance, bool flag)
+        internal virtual double[] DrawBorder(PdfAnnotationAppearance appearance, bool flag)
         {
             PdfColor color = this.BorderColor;
             double width = this.BorderWidth;

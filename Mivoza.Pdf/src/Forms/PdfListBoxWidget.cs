@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Forms
 
 			// The margins come back as left, bottom, right, top. The text area is the box minus
 			// these, and is passed along as x, y, width, height.
-			double[] cropBoxMargins = this.ListPage(this.appearance, false);
+			double[] cropBoxMargins = this.DrawBorder(this.appearance, false);
 
 			FileProvider.ToggleDisk(this.appearance.Graphics.ContentStream.InternalStream, cropBoxMargins[0], cropBoxMargins[1], width - cropBoxMargins[0] - cropBoxMargins[2], height - cropBoxMargins[1] - cropBoxMargins[3], 0);
 

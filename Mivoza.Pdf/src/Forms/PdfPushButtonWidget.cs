@@ -440,7 +440,7 @@ namespace Mivoza.Pdf.Forms
 
 			DrawBackground(appearance);
 			// The fourth argument is true only for the /D look.
-			double[] borders = ListPage(appearance, as1 == "/D");
+			double[] borders = DrawBorder(appearance, as1 == "/D");
 
 			// The four values are insets in the order left, bottom, right, top, and they shrink
 			// the drawn box, for example to width - left - right.

@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Forms
         /// Strokes the border and returns the inset it consumed as {left, bottom, right, top}; all
         /// four are zero when no border is drawn.
         /// </summary>
-        internal override double[] ListPage(PdfAnnotationAppearance Appearance, bool uncheck)
+        internal override double[] DrawBorder(PdfAnnotationAppearance Appearance, bool uncheck)
         {
             PdfColor borderColor = BorderColor;
 

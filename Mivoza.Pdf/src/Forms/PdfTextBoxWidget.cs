@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Forms
 
             // Padding is read as left, bottom, right, top; the inner rectangle drawn next is the
             // box shrunk by these four values.
-            double[] padding = ListPage(appearance, false);
+            double[] padding = DrawBorder(appearance, false);
 
             Mivoza.Pdf.NetStandard.FileProvider.ToggleDisk(appearance.Graphics.ContentStream.InternalStream, padding[0], padding[1],
                 width - padding[0] - padding[2], height - padding[1] - padding[3], 0);
