@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Forms
         /// Null when the attached field is not a text box field; the appearance code below reads it
         /// without a check.
         /// </summary>
-        internal PdfTextBoxField CheckPartition => Field as PdfTextBoxField;
+        internal PdfTextBoxField TextBoxField => Field as PdfTextBoxField;
 
         /// <summary>
         /// Gets and stets the text alignment of the widget.
@@ -121,17 +121,17 @@ namespace Mivoza.Pdf.Forms
 
             // Comb fields split the width into MaxLength equal cells, e.g. 100 wide with MaxLength
             // 5 gives 20 per cell; MaxLength must be non-zero here.
-            if (CheckPartition.Comb)
+            if (TextBoxField.Comb)
             {
-                cellWidth = width / CheckPartition.MaxLength;
+                cellWidth = width / TextBoxField.MaxLength;
 
                 // Cell divider lines are drawn only when the /XFld entry exists and there is a
                 // left padding, at every inner cell boundary (MaxLength - 1 lines).
-                if ((CheckPartition.FieldDictionary["/XFld"] != null) && (padding[0] > 0))
+                if ((TextBoxField.FieldDictionary["/XFld"] != null) && (padding[0] > 0))
                 {
                     PdfPen pen = new PdfPen(BorderColor, 1);
 
-                    for (int i = 1; i < CheckPartition.MaxLength; ++i)
+                    for (int i = 1; i < TextBoxField.MaxLength; ++i)
                     {
                         appearance.Graphics.DrawLine(pen, i * cellWidth, 0, i * cellWidth, height);
                     }
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Forms
             AnnotationDictionary[PdfNames.DA] = new PdfCosString(defaultAppearance);
 
             // A null field value is drawn as empty text.
-            string text = CheckPartition.Text ?? "";
+            string text = TextBoxField.Text ?? "";
 
             PdfFont font = appearanceFont ?? Font;
 
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Forms
             {
                 font.Size = 10;
 
-                if (!CheckPartition.Multiline)
+                if (!TextBoxField.Multiline)
                 {
                     if (text != "")
                     {
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Forms
             double initialLineOffset = 0;
             double lineHeight = 1.2F;
 
-            if (CheckPartition.Multiline)
+            if (TextBoxField.Multiline)
             {
                 PdfStringLayoutOptions layoutOptions = new PdfStringLayoutOptions();
 
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Forms
             double lineX = padding[0] * 2;
             double previousX = 0;
 
-            if (false == CheckPartition.Comb)
+            if (false == TextBoxField.Comb)
             {
                 for (int i = 0; i < lines.Count; ++i)
                 {
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Forms
                     case PdfStringHorizontalAlign.Right:
                         // Right-aligned comb text fills the last cells; text longer than MaxLength
                         // gives a negative first cell.
-                        firstCell = CheckPartition.MaxLength - text.Length;
+                        firstCell = TextBoxField.MaxLength - text.Length;
                         break;
                 }
 
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.Forms
 
                 for (int n = 0; n < text.Length; ++n)
                 {
-                    string textInChar = CheckPartition.Text.Substring(n, 1);
+                    string textInChar = TextBoxField.Text.Substring(n, 1);
 
                     double charWidth = font.GetTextWidth(textInChar);
 
