@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Annotations
         mouseEnter = value;
         // Each action property owns one key in the /AA dictionary. Setting null removes that key,
         // and an /AA dictionary left empty is removed as well.
-        InsertDockingPane("/E", mouseEnter);
+        SetAdditionalAction("/E", mouseEnter);
       }
     }
 
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Annotations
       set
       {
         mouseLeave = value;
-        InsertDockingPane("/X", mouseLeave);
+        SetAdditionalAction("/X", mouseLeave);
       }
     }
 
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Annotations
       set
       {
         mouseDown = value;
-        InsertDockingPane("/D", mouseDown);
+        SetAdditionalAction("/D", mouseDown);
       }
     }
 
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Annotations
       set
       {
         mouseUp = value;
-        InsertDockingPane("/U", mouseUp);
+        SetAdditionalAction("/U", mouseUp);
         // MouseUp is also loaded from /A in ConnectSymbol. Clearing /A here leaves /AA /U as the
         // only place the action is stored.
         annotationDictionary[PdfNames.A] = null;
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Annotations
       set
       {
         pageOpen = value;
-        InsertDockingPane("/PO", pageOpen);
+        SetAdditionalAction("/PO", pageOpen);
       }
     }
 
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Annotations
       set
       {
         pageClose = value;
-        InsertDockingPane("/PC", pageClose);
+        SetAdditionalAction("/PC", pageClose);
       }
     }
 
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Annotations
       set
       {
         pageVisible = value;
-        InsertDockingPane("/PV", pageVisible);
+        SetAdditionalAction("/PV", pageVisible);
       }
     }
 
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Annotations
       set
       {
         pageInvisible = value;
-        InsertDockingPane("/PI", pageInvisible);
+        SetAdditionalAction("/PI", pageInvisible);
       }
     }
 
@@ -810,7 +810,7 @@ namespace Mivoza.Pdf.Annotations
       }
     }
 
-    internal void InsertDockingPane(string actionKey, PdfAction action)
+    internal void SetAdditionalAction(string actionKey, PdfAction action)
     {
       PdfCosDictionary aaDictionary;
       if (action != null)

@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Forms
             {
                 this.focusAction = value;
                 // Writes the action under the focus key of the additional actions.
-                InsertDockingPane("/Fo", this.focusAction);
+                SetAdditionalAction("/Fo", this.focusAction);
             }
         }
 
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Forms
             set
             {
                 this.blurAction = value;
-                InsertDockingPane("/Bl", this.blurAction);
+                SetAdditionalAction("/Bl", this.blurAction);
             }
         }
 
