@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0001, value);
+        SetFlag(0x0001, value);
       }
     }
 
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0002, value);
+        SetFlag(0x0002, value);
       }
     }
 
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0004, value);
+        SetFlag(0x0004, value);
       }
     }
 
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0008, value);
+        SetFlag(0x0008, value);
       }
     }
 
@@ -424,7 +424,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0010, value);
+        SetFlag(0x0010, value);
       }
     }
 
@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0020, value);
+        SetFlag(0x0020, value);
       }
     }
 
@@ -448,7 +448,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0040, value);
+        SetFlag(0x0040, value);
       }
     }
 
@@ -460,7 +460,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0080, value);
+        SetFlag(0x0080, value);
       }
     }
 
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0100, value);
+        SetFlag(0x0100, value);
       }
     }
 
@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0200, value);
+        SetFlag(0x0200, value);
       }
     }
 
@@ -917,7 +917,7 @@ namespace Mivoza.Pdf.Annotations
       return (collection & flag) == flag;
     }
 
-    internal void RegisterNode(int flag, bool value)
+    internal void SetFlag(int flag, bool value)
     {
       // A missing /F is created from 0 before the bit is changed.
       PdfCosNumber F = annotationDictionary[PdfNames.F] as PdfCosNumber;
