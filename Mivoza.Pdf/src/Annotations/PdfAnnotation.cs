@@ -857,7 +857,7 @@ namespace Mivoza.Pdf.Annotations
       }
     }
 
-    internal PdfCosArray UncheckTextFile()
+    internal PdfCosArray CreateRotationMatrix()
     {
       PdfCosArray matrix = new PdfCosArray(new double[] { 1, 0, 0, 1, 0, 0 });
       // Maps the rotated form into the Rect box. For a 90 degree turn the translation is (Width,

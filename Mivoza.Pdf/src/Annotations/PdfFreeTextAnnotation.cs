@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.Annotations
 			this.NormalAppearance = new PdfAnnotationAppearance(width, height);
 			this.NormalAppearance.Graphics.ClearContent();
 
-			PdfCosArray execute = this.UncheckTextFile();
+			PdfCosArray execute = this.CreateRotationMatrix();
 			this.appearance.ContentStreamContainer[PdfNames.Matrix] = execute;
 
 			// RESOURCES

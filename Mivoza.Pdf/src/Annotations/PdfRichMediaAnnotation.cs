@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Annotations
             }
             else
             {
-                PdfCosArray matrix = this.UncheckTextFile();
+                PdfCosArray matrix = this.CreateRotationMatrix();
                 appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
             }
         }

@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A non-standard appearance keeps its content, and only its matrix is recomputed
                 // for the current rectangle and rotation.
-                PdfCosArray matrixArr = UncheckTextFile();
+                PdfCosArray matrixArr = CreateRotationMatrix();
                 appearance.ContentStreamContainer[PdfNames.Matrix] = matrixArr;
             }
         }

@@ -753,7 +753,7 @@ namespace Mivoza.Pdf.Forms
 			// widget's export name.
 			this.CheckedStateNormalAppearance = new PdfAnnotationAppearance(width, height);
             this.CheckedStateNormalAppearance.Graphics.CompressAndClose();
-			PdfCosArray m = UncheckTextFile();
+			PdfCosArray m = CreateRotationMatrix();
 			// Both states share one matrix array object.
 			appearance.UnderlyingObject[PdfNames.Matrix] = m;
 			// Only the checked state draws the mark. The unchecked state gets the border and

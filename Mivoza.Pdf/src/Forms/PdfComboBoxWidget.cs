@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Forms
             NormalAppearance = new PdfAnnotationAppearance(width, height);
             NormalAppearance.Graphics.ClearContent();
 
-            PdfCosArray matrix = UncheckTextFile();
+            PdfCosArray matrix = CreateRotationMatrix();
 
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
             DrawBackground(appearance);

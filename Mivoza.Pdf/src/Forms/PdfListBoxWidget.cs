@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Forms
 			this.NormalAppearance = new PdfAnnotationAppearance(width, height);
 			this.NormalAppearance.Graphics.ClearContent();
 
-			PdfCosArray translateMatrix = this.UncheckTextFile();
+			PdfCosArray translateMatrix = this.CreateRotationMatrix();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = translateMatrix; 
 
 			this.DrawBackground(appearance);

@@ -427,7 +427,7 @@ namespace Mivoza.Pdf.Forms
 			NormalAppearance = new PdfAnnotationAppearance(width, height);
 			NormalAppearance.Graphics.ClearContent();
 
-			var matrix = UncheckTextFile();
+			var matrix = CreateRotationMatrix();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
 			GenerateApperanceStream(appearance, "/N");

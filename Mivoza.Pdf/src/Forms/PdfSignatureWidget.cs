@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Forms
                 return;
             }
 
-            PdfCosArray matrixArray = UncheckTextFile();
+            PdfCosArray matrixArray = CreateRotationMatrix();
 
             // The matrix from UncheckTextFile goes into the appearance stream so the content
             // follows the widget rotation.

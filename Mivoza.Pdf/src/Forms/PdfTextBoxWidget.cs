@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Forms
 
             // The matrix from UncheckTextFile is stored on the appearance stream so that its
             // content is mapped into the rotated widget rectangle.
-            PdfCosArray matrix = UncheckTextFile();
+            PdfCosArray matrix = CreateRotationMatrix();
 
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
