@@ -208,14 +208,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             }
 
             // Indices past the end of the array take the last entry.
-            if (glyphIndex >= hmtxTable.ViewAspect.Length)
+            if (glyphIndex >= hmtxTable.ScaledWidths.Length)
             {
-                if (hmtxTable.ViewAspect.Length != 0)
-                    return hmtxTable.ViewAspect[hmtxTable.ViewAspect.Length - 1];
+                if (hmtxTable.ScaledWidths.Length != 0)
+                    return hmtxTable.ScaledWidths[hmtxTable.ScaledWidths.Length - 1];
                 else
                     return 750;
             }
-            return hmtxTable.ViewAspect[glyphIndex];
+            return hmtxTable.ScaledWidths[glyphIndex];
         }
 
         internal ushort GetRawAdvanceWidth(int glyphIndex)

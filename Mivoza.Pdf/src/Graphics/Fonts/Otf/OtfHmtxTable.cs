@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
         #region Properties
 
-        internal ushort[] ViewAspect
+        internal ushort[] ScaledWidths
         {
             get { return scaledWidths; }
             set { scaledWidths = value; }
