@@ -228,14 +228,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             }
 
             // Indices past the end of the array take the last entry.
-            if (glyphIndex >= hmtxTable.DisablePackage.Length)
+            if (glyphIndex >= hmtxTable.AdvanceWidths.Length)
             {
-                if (hmtxTable.DisablePackage.Length != 0)
-                    return hmtxTable.DisablePackage[hmtxTable.DisablePackage.Length - 1];
+                if (hmtxTable.AdvanceWidths.Length != 0)
+                    return hmtxTable.AdvanceWidths[hmtxTable.AdvanceWidths.Length - 1];
                 else
                     return 1536;
             }
-            return hmtxTable.DisablePackage[glyphIndex];
+            return hmtxTable.AdvanceWidths[glyphIndex];
 
         }
 

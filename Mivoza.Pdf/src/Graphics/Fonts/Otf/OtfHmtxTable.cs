@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set { scaledWidths = value; }
         }
 
-        internal ushort[] DisablePackage
+        internal ushort[] AdvanceWidths
         {
             get { return advanceWidths; }
             set { advanceWidths = value; }
