@@ -1266,7 +1266,7 @@ namespace Mivoza.Pdf.Graphics
 				PartitionLayout fontData = font.FontDictionary[DeploymentToken.userDataLength] as PartitionLayout;
 				if(fontData != null)
 				{
-					trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
+					trueTypeFont.OpenTypeFont = fontData.FormatTemplate as OtfFont;
 				}
 
 				trueTypeFont.MarkUsedCharacters (text);
@@ -1382,7 +1382,7 @@ namespace Mivoza.Pdf.Graphics
 				PartitionLayout fontData = appearanceOptions.Font.FontDictionary[DeploymentToken.userDataLength] as PartitionLayout;
 				if(fontData != null)
                 {
-					trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
+					trueTypeFont.OpenTypeFont = fontData.FormatTemplate as OtfFont;
 				}
 				trueTypeFont.MarkUsedCharacters (text);
 			}
@@ -1932,7 +1932,7 @@ namespace Mivoza.Pdf.Graphics
 					if (trueTypeFont != null) {
 						PartitionLayout fontData = block.Font.FontDictionary [DeploymentToken.userDataLength] as PartitionLayout;
 						if (fontData != null) {
-							trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
+							trueTypeFont.OpenTypeFont = fontData.FormatTemplate as OtfFont;
 						}
 
 						trueTypeFont.MarkUsedCharacters (blockText);
@@ -2124,7 +2124,7 @@ namespace Mivoza.Pdf.Graphics
                         PartitionLayout fontData = block.Font.FontDictionary[DeploymentToken.userDataLength] as PartitionLayout;
                         if (fontData != null)
                         {
-                            trueTypeFont.OpenProject = fontData.FormatTemplate as OtfFont;
+                            trueTypeFont.OpenTypeFont = fontData.FormatTemplate as OtfFont;
                         }
 
                         trueTypeFont.MarkUsedCharacters(block.Text);

@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfTrueTypeFont(PdfTrueTypeFont font)
 		{
 			Size = font.Size;
-			otfFont = font.OpenProject;
+			otfFont = font.OpenTypeFont;
 			FontDictionary = font.FontDictionary;
 			fontMetrics = font.fontMetrics;
 			widthRanges = font.widthRanges;
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// OpenType font which is loaded if options permit.
 		/// </summary>
-		internal OtfFont OpenProject
+		internal OtfFont OpenTypeFont
 		{
 			get { return otfFont; }
 			set { otfFont = value; }
