@@ -888,9 +888,9 @@ namespace Mivoza.Pdf.Forms
         #endregion
 
         #region internal override String CopyBitmap(PdfFont font, PdfColor defaultColor)
-        internal override String CopyBitmap(PdfFont font, PdfColor defaultColor)
+        internal override String GetDefaultAppearance(PdfFont font, PdfColor defaultColor)
         {
-            String result = base.CopyBitmap(font, defaultColor);
+            String result = base.GetDefaultAppearance(font, defaultColor);
 
             // With no font given, ZapfDingbats at automatic size (0) is put in front of the
             // appearance string, because the mark characters come from that font.

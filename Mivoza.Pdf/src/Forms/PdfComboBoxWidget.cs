@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Forms
 
             defaultFonts[Font.ResourceName] = Font.FontDictionary;
 
-            string text = CopyBitmap(Font, TextColor);
+            string text = GetDefaultAppearance(Font, TextColor);
 
             // /DA is taken from the widget font, even when a copy of it is used below for drawing.
             AnnotationDictionary[PdfNames.DA] = new PdfCosString(text);
@@ -177,14 +177,14 @@ namespace Mivoza.Pdf.Forms
             // the appearance is the field text.
             PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 
-            string text2 = CopyBitmap(font, TextColor);
+            string text2 = GetDefaultAppearance(font, TextColor);
 
             // With size 0 (auto), the text is written at 10 and the size is then set back to 0, so
             // the field keeps its auto setting.
             if (font.Size == 0.0)
             {
                 font.Size = 10.0;
-                text2 = CopyBitmap(font, TextColor);
+                text2 = GetDefaultAppearance(font, TextColor);
                 font.Size = 0.0;
             }
 

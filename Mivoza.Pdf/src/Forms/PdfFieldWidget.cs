@@ -718,7 +718,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal virtual string CopyBitmap(PdfFont textFont, PdfColor textColor)
+        internal virtual string GetDefaultAppearance(PdfFont textFont, PdfColor textColor)
         {
             string determinedPattern = "";
             if (textFont != null)
@@ -753,7 +753,7 @@ namespace Mivoza.Pdf.Forms
 
         internal void GenerateBitmap(PdfFont textFont, PdfColor textColor)
         {
-            string input = CopyBitmap(textFont, textColor);
+            string input = GetDefaultAppearance(textFont, textColor);
 
             AnnotationDictionary[PdfNames.DA] = new PdfCosString(input);
 

@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Forms
 				document[PdfNames.Font] = dictionary;
 
 				dictionary[this.Font.ResourceName] = this.Font.FontDictionary;
-				string fontColor = this.CopyBitmap(this.Font, this.TextColor);
+				string fontColor = this.GetDefaultAppearance(this.Font, this.TextColor);
 
 				this.AnnotationDictionary[PdfNames.DA] = new PdfCosString(fontColor);
 
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Forms
 
 				PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, "BT\n");
 
-				string opiColor = this.CopyBitmap(this.Font, this.TextColor);
+				string opiColor = this.GetDefaultAppearance(this.Font, this.TextColor);
 				PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, opiColor);
 				PathQueue.DisconnectSelection(this.appearance.Graphics.ContentStream.InternalStream, "\n");
 

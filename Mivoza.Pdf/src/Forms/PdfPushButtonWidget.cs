@@ -493,14 +493,14 @@ namespace Mivoza.Pdf.Forms
 
 			PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, "BT\n");
 
-			string tc = CopyBitmap(captionFont, TextColor);
+			string tc = GetDefaultAppearance(captionFont, TextColor);
 
 			// A font size of 0 is replaced by 10, and the color command is built again so that it
 			// uses the new size.
 			if (captionFont.Size == 0)
 			{
 				captionFont.Size = 10;
-				tc = CopyBitmap(captionFont, TextColor);
+				tc = GetDefaultAppearance(captionFont, TextColor);
 			}
 
 			PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, tc + "\n");

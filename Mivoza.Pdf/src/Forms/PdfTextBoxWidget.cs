@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Forms
 
             fontResources[Font.ResourceName] = Font.FontDictionary;
 
-            string defaultAppearance = CopyBitmap(Font, TextColor);
+            string defaultAppearance = GetDefaultAppearance(Font, TextColor);
 
             AnnotationDictionary[PdfNames.DA] = new PdfCosString(defaultAppearance);
 
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Forms
             Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream,
                 "/Tx BMC\nBT\n0 Tr\n0 Tc\n");
 
-            string fontOperator = CopyBitmap(font, TextColor);
+            string fontOperator = GetDefaultAppearance(font, TextColor);
 
             // Font size 0 means auto size: a 10 pt start, then for single-line text a scale to fit
             // width minus 4, with a floor of 4 pt.
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Forms
 
                 // The font operator is rebuilt because the size has changed since it was first
                 // made.
-                fontOperator = CopyBitmap(font, TextColor);
+                fontOperator = GetDefaultAppearance(font, TextColor);
             }
 
             Mivoza.Pdf.NetStandard.PathQueue.DisconnectSelection(appearance.Graphics.ContentStream.InternalStream, fontOperator);
