@@ -78,7 +78,7 @@ namespace Mivoza.Pdf
         {
             // Resources may be inherited from a parent page node; when none exist anywhere up the
             // chain, a fresh dictionary is attached to this container itself.
-            PdfCosDictionary resources = SearchDeployment();
+            PdfCosDictionary resources = GetInheritedResources();
             if (resources == null)
             {
                 resources = new PdfCosDictionary();
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf
             }
             else
             {
-                PdfCosDictionary resources = SearchDeployment();
+                PdfCosDictionary resources = GetInheritedResources();
                 if (resources == null)
                 {
                     resources = new PdfCosDictionary();
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf
 
         internal string CloneDrive(PdfFont variableToken)
         {
-            PdfCosDictionary resources = SearchDeployment();
+            PdfCosDictionary resources = GetInheritedResources();
             if (resources == null)
             {
                 resources = new PdfCosDictionary();
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf
 
         internal string RegisterPane(PdfExtendedGraphicState variableToken)
         {
-            PdfCosDictionary resources = SearchDeployment();
+            PdfCosDictionary resources = GetInheritedResources();
             if (resources == null)
             {
                 resources = new PdfCosDictionary();
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf
 
         internal string ToggleNode(PdfPattern variableToken)
         {
-            PdfCosDictionary resources = SearchDeployment();
+            PdfCosDictionary resources = GetInheritedResources();
             if (resources == null)
             {
                 resources = new PdfCosDictionary();
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf
 
         internal string ToggleDisk(PdfShading variableToken)
         {
-            PdfCosDictionary resources = SearchDeployment();
+            PdfCosDictionary resources = GetInheritedResources();
             if (resources == null)
             {
                 resources = new PdfCosDictionary();
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf
         /// Walks up the Parent chain until some node has a Resources dictionary. It returns null
         /// when no node in the chain has one.
         /// </summary>
-        internal PdfCosDictionary SearchDeployment()
+        internal PdfCosDictionary GetInheritedResources()
         {
             PdfCosDictionary retVal = contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
             PdfCosDictionary tmpContentStream = contentStreamContainer;

@@ -602,7 +602,7 @@ namespace Mivoza.Pdf
 
 		internal void DetachFromDocument()
 		{
-			PdfCosDictionary resources = SearchDeployment();
+			PdfCosDictionary resources = GetInheritedResources();
 			if (resources != null)
 			{
 				// The visited map lets resource dictionaries that are shared or refer back to each
