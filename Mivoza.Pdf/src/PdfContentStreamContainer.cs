@@ -346,7 +346,7 @@ namespace Mivoza.Pdf
         /// stops at the first level whose category dictionary exists, even if the name is missing
         /// there, so a nearer dictionary hides entries of the same category in ancestors.
         /// </summary>
-        PdfCosObject UnregisterActivity(PdfCosName variableToken, PdfCosName rootSession)
+        PdfCosObject GetResource(PdfCosName variableToken, PdfCosName rootSession)
         {
             PdfCosObject retVal = null;
             PdfCosDictionary currentIDDictionary = null;
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public PdfCosDictionary GetGraphicsStateResource(PdfCosName gsID)
         {
-            return UnregisterActivity(PdfNames.ExtGState, gsID) as PdfCosDictionary;
+            return GetResource(PdfNames.ExtGState, gsID) as PdfCosDictionary;
         }
         /// <summary>
         /// Returns XObject resource from resource dictionary with specified ID.
@@ -398,7 +398,7 @@ namespace Mivoza.Pdf
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public PdfCosObject GetXObjectResource(PdfCosName xObjectID)
         {
-            return UnregisterActivity(PdfNames.XObject, xObjectID);
+            return GetResource(PdfNames.XObject, xObjectID);
         }
         /// <summary>
         /// Returns font resource dictionary from resource dictionary with specified ID.
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public PdfCosDictionary GetFontResource(PdfCosName fontID)
         {
-            return UnregisterActivity(PdfNames.Font, fontID) as PdfCosDictionary;
+            return GetResource(PdfNames.Font, fontID) as PdfCosDictionary;
         }
         /// <summary>
         /// Returns color space resource from resource dictionary with specified ID.
@@ -414,7 +414,7 @@ namespace Mivoza.Pdf
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public PdfCosObject GetColorSpaceResource(PdfCosName colorSpaceID)
         {
-            return UnregisterActivity(PdfNames.ColorSpace, colorSpaceID);
+            return GetResource(PdfNames.ColorSpace, colorSpaceID);
         }
         /// <summary>
         /// Returns pattern resource dictionary from resource dictionary with specified ID.
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public PdfCosDictionary GetPatternResource(PdfCosName patternID)
         {
-            return UnregisterActivity(PdfNames.Pattern, patternID) as PdfCosDictionary;
+            return GetResource(PdfNames.Pattern, patternID) as PdfCosDictionary;
         }
         /// <summary>
         /// Returns shading resource dictionary from resource dictionary with specified ID.
@@ -430,7 +430,7 @@ namespace Mivoza.Pdf
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public PdfCosDictionary GetShadingResource(PdfCosName shadingID)
         {
-            return UnregisterActivity(PdfNames.Shading, shadingID) as PdfCosDictionary;
+            return GetResource(PdfNames.Shading, shadingID) as PdfCosDictionary;
         }
 
         /// <summary>
