@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Graphics
 		/// thirds of the way toward the control point. For example, with current point 0, control 3
 		/// and end 6, the cubic controls are 2 and 4.
 		/// </summary>
-		internal void PublishDevice(double controlX, double controlY, double x, double y)
+		internal void QuadraticCurveTo(double controlX, double controlY, double x, double y)
 		{
 			double firstControlX = ((controlX * 2) + this.currentPoint.X) / 3;
 			double firstControlY = ((controlY * 2) + this.currentPoint.Y) / 3;
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal void Uncheck(double dControlX, double dControlY, double dx, double dy)
 		{
-			this.PublishDevice((this.currentPoint.X + dControlX), (this.currentPoint.Y + dControlY), (this.currentPoint.X + dx), (this.currentPoint.Y + dy));
+			this.QuadraticCurveTo((this.currentPoint.X + dControlX), (this.currentPoint.Y + dControlY), (this.currentPoint.X + dx), (this.currentPoint.Y + dy));
 		}
 
 		/// <summary>
@@ -316,11 +316,11 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (this.reflectedControlPoint != null)
 			{
-				this.PublishDevice(this.reflectedControlPoint.X, this.reflectedControlPoint.Y, x, y);
+				this.QuadraticCurveTo(this.reflectedControlPoint.X, this.reflectedControlPoint.Y, x, y);
 			}
 			else
 			{
-				this.PublishDevice(this.currentPoint.X, this.currentPoint.Y, x, y);
+				this.QuadraticCurveTo(this.currentPoint.X, this.currentPoint.Y, x, y);
 			}
 		}
 

@@ -1490,7 +1490,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 					{
 						for (int i = 0; i < count - 3; i += 4)
 						{
-							path.PublishDevice(data[i + 0], data[i + 1], data[i + 2], data[i + 3]);
+							path.QuadraticCurveTo(data[i + 0], data[i + 1], data[i + 2], data[i + 3]);
 						}
 						break;
 					}

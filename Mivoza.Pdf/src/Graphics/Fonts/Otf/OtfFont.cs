@@ -835,7 +835,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                                 double cury = points[index].Y;
                                 if (flag == 1)
                                 {
-                                    result.PublishDevice(currox * 1000 / 2048, curroy * 1000 / 2048, curx * 1000 / 2048, cury * 1000 / 2048);
+                                    result.QuadraticCurveTo(currox * 1000 / 2048, curroy * 1000 / 2048, curx * 1000 / 2048, cury * 1000 / 2048);
                                     segmentDone = true;
                                     break;
                                 }
@@ -845,7 +845,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                                     double midx = (currox + curx) / 2;
                                     double midy = (curroy + cury) / 2;
 
-                                    result.PublishDevice(currox * 1000 / 2048, curroy * 1000 / 2048, midx * 1000 / 2048, midy * 1000 / 2048);
+                                    result.QuadraticCurveTo(currox * 1000 / 2048, curroy * 1000 / 2048, midx * 1000 / 2048, midy * 1000 / 2048);
 
                                     currox = curx;
                                     curroy = cury;
@@ -861,7 +861,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
                             // The contour ended on an off-curve point, so the last quad closes
                             // back to the start point and no closing line is needed.
-                            result.PublishDevice(currox * 1000 / 2048, curroy * 1000 / 2048, screen0X * 1000 / 2048, screen0Y * 1000 / 2048);
+                            result.QuadraticCurveTo(currox * 1000 / 2048, curroy * 1000 / 2048, screen0X * 1000 / 2048, screen0Y * 1000 / 2048);
                             addClosingLine = false;
                             break;
                         }
