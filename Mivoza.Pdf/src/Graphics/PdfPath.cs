@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal PdfPoint InsertGroup
+		internal PdfPoint CurrentPoint
 		{
 			get
 			{

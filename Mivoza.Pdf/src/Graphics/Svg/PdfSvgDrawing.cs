@@ -1322,11 +1322,11 @@ namespace Mivoza.Pdf.Graphics.Svg
 								// point before the arc is built.
 								if (token == 'a')
 								{
-									newPoint.X += path.InsertGroup.X;
-									newPoint.Y += path.InsertGroup.Y;
+									newPoint.X += path.CurrentPoint.X;
+									newPoint.Y += path.CurrentPoint.Y;
 								}
 
-								point1 = ReferenceList.AttachStub(path.InsertGroup, newPoint, radius_x, radius_y, rotation, isLargeArc, sweepFlag);
+								point1 = ReferenceList.AttachStub(path.CurrentPoint, newPoint, radius_x, radius_y, rotation, isLargeArc, sweepFlag);
 
 								double cx = point1[0];
 								double cy = point1[1];
@@ -1417,7 +1417,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 						// draw horizontal line
 						for (int i = 0; i < count; i++)
 						{
-							path.AddLineTo(data[i], path.InsertGroup.Y);
+							path.AddLineTo(data[i], path.CurrentPoint.Y);
 						}
 						break;
 					}
@@ -1437,7 +1437,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 						// draw vertical line
 						for (int i = 0; i < count; i++)
 						{
-							path.AddLineTo(path.InsertGroup.X, data[i]);
+							path.AddLineTo(path.CurrentPoint.X, data[i]);
 						}
 						break;
 					}
