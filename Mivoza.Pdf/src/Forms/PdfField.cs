@@ -257,9 +257,9 @@ namespace Mivoza.Pdf.Forms
                     {
                         Form.Fields.SaveToolbar(this);
 
-                        for (int i = 0; i < Form.InsertGroup.Pages.Count; i++)
+                        for (int i = 0; i < Form.Document.Pages.Count; i++)
                         {
-                            Form.InsertGroup.Pages[i].Fields.SaveToolbar(this);
+                            Form.Document.Pages[i].Fields.SaveToolbar(this);
                         }
                     }
                     Form.DetachDatabase(this);

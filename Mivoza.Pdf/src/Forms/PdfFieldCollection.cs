@@ -220,11 +220,11 @@ namespace Mivoza.Pdf.Forms
             {
                 // Clearing each page list first removes document fields through the page path; the
                 // final base clear then empties this list.
-                for (int i = 0; i < _form.InsertGroup.Pages.Count; i++)
+                for (int i = 0; i < _form.Document.Pages.Count; i++)
                 {
-                    if (_form.InsertGroup.Pages[i].Fields != null)
+                    if (_form.Document.Pages[i].Fields != null)
                     {
-                        _form.InsertGroup.Pages[i].Fields.Clear();
+                        _form.Document.Pages[i].Fields.Clear();
                     }
                 }
             }

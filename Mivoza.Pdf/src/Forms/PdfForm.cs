@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal PdfFixedDocument InsertGroup => document;
+		internal PdfFixedDocument Document => document;
 
 		public PdfFieldCollection Fields => fields;
 
