@@ -74,7 +74,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal string HideOptions
+        internal string Part
         {
             get
             {

@@ -106,31 +106,31 @@ namespace Mivoza.Pdf.Standards
             switch (targetFormat)
             {
                 case PdfAFormat.PdfA1b:
-                    document.XmpMetadata.HideOptions = "1";
+                    document.XmpMetadata.Part = "1";
                     document.XmpMetadata.RemoveConfig = "B";
                     break;
                 case PdfAFormat.PdfA2a:
-                    document.XmpMetadata.HideOptions = "2";
+                    document.XmpMetadata.Part = "2";
                     document.XmpMetadata.RemoveConfig = "A";
                     break;
                 case PdfAFormat.PdfA2b:
-                    document.XmpMetadata.HideOptions = "2";
+                    document.XmpMetadata.Part = "2";
                     document.XmpMetadata.RemoveConfig = "B";
                     break;
                 case PdfAFormat.PdfA2u:
-                    document.XmpMetadata.HideOptions = "2";
+                    document.XmpMetadata.Part = "2";
                     document.XmpMetadata.RemoveConfig = "U";
                     break;
                 case PdfAFormat.PdfA3a:
-                    document.XmpMetadata.HideOptions = "3";
+                    document.XmpMetadata.Part = "3";
                     document.XmpMetadata.RemoveConfig = "A";
                     break;
                 case PdfAFormat.PdfA3b:
-                    document.XmpMetadata.HideOptions = "3";
+                    document.XmpMetadata.Part = "3";
                     document.XmpMetadata.RemoveConfig = "B";
                     break;
                 case PdfAFormat.PdfA3u:
-                    document.XmpMetadata.HideOptions = "3";
+                    document.XmpMetadata.Part = "3";
                     document.XmpMetadata.RemoveConfig = "U";
                     break;
             }
