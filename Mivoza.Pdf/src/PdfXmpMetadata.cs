@@ -86,7 +86,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal string RemoveConfig
+        internal string Conformance
         {
             get
             {

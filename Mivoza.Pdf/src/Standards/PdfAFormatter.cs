@@ -107,31 +107,31 @@ namespace Mivoza.Pdf.Standards
             {
                 case PdfAFormat.PdfA1b:
                     document.XmpMetadata.Part = "1";
-                    document.XmpMetadata.RemoveConfig = "B";
+                    document.XmpMetadata.Conformance = "B";
                     break;
                 case PdfAFormat.PdfA2a:
                     document.XmpMetadata.Part = "2";
-                    document.XmpMetadata.RemoveConfig = "A";
+                    document.XmpMetadata.Conformance = "A";
                     break;
                 case PdfAFormat.PdfA2b:
                     document.XmpMetadata.Part = "2";
-                    document.XmpMetadata.RemoveConfig = "B";
+                    document.XmpMetadata.Conformance = "B";
                     break;
                 case PdfAFormat.PdfA2u:
                     document.XmpMetadata.Part = "2";
-                    document.XmpMetadata.RemoveConfig = "U";
+                    document.XmpMetadata.Conformance = "U";
                     break;
                 case PdfAFormat.PdfA3a:
                     document.XmpMetadata.Part = "3";
-                    document.XmpMetadata.RemoveConfig = "A";
+                    document.XmpMetadata.Conformance = "A";
                     break;
                 case PdfAFormat.PdfA3b:
                     document.XmpMetadata.Part = "3";
-                    document.XmpMetadata.RemoveConfig = "B";
+                    document.XmpMetadata.Conformance = "B";
                     break;
                 case PdfAFormat.PdfA3u:
                     document.XmpMetadata.Part = "3";
-                    document.XmpMetadata.RemoveConfig = "U";
+                    document.XmpMetadata.Conformance = "U";
                     break;
             }
         }
