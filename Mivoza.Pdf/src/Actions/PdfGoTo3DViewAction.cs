@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Actions
 				view = value;
 				if (value != null)
 				{
-					base.CosAction[PdfNames.V] = value.JoinProcess;
+					base.CosAction[PdfNames.V] = value.ViewDictionary;
 				}
 				else
 				{

@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (propStoreMap != null)
 				{
-					variableToken[PdfNames.DV] = propStoreMap.JoinProcess;
+					variableToken[PdfNames.DV] = propStoreMap.ViewDictionary;
 				}
 				else
 				{

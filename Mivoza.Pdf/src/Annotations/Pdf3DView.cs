@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// The view dictionary.
 		/// </summary>
-		internal PdfCosDictionary JoinProcess
+		internal PdfCosDictionary ViewDictionary
 		{
 			get { return viewDictionary; }
 		}

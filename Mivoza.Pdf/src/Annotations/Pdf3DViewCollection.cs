@@ -27,23 +27,23 @@ namespace Mivoza.Pdf.Annotations
 		protected override void InsertItem(int index, Pdf3DView item)
 		{
 			base.InsertItem(index, item);
-			viewsArray.Insert(Math.Min(index, viewsArray.Length), item.JoinProcess);
+			viewsArray.Insert(Math.Min(index, viewsArray.Length), item.ViewDictionary);
 		}
 
 		protected override void SetItem(int index, Pdf3DView item)
 		{
-			int position = viewsArray.IndexOf(this[index].JoinProcess);
+			int position = viewsArray.IndexOf(this[index].ViewDictionary);
 			base.SetItem(index, item);
 			if (position != -1)
 			{
 				viewsArray.RemoveAt(position);
-				viewsArray.Insert(position, item.JoinProcess);
+				viewsArray.Insert(position, item.ViewDictionary);
 			}
 		}
 
 		protected override void RemoveItem(int index)
 		{
-			int position = viewsArray.IndexOf(this[index].JoinProcess);
+			int position = viewsArray.IndexOf(this[index].ViewDictionary);
 			base.RemoveItem(index);
 			if (position != -1)
 			{
