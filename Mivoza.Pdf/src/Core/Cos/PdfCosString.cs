@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Core.Cos
             // A null byte array skips the encryption step and is written as an empty literal "()".
             if (veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries != null)
                 veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries = saveContext.AllocateCommand.Encrypt(veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries, (int)objectNumber, 0);
-            InsertDockingPane(saveContext.InsertGroup, veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries);
+            WriteLiteralString(saveContext.InsertGroup, veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries);
         }
 
 		/// <summary>
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// form feed become two-character escapes, and backslash and both parentheses are prefixed
 		/// by a backslash. Any other byte goes out unchanged.
 		/// </summary>
-		internal void InsertDockingPane(System.IO.Stream stream, byte[] data)
+		internal void WriteLiteralString(System.IO.Stream stream, byte[] data)
         {
             stream.WriteByte((byte)'(');
             if (data != null)

@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 						// Raw binary bytes are used when present. Otherwise the string value is
 						// converted to bytes.
 						byte[] data = text.BinaryValue != null ? text.BinaryValue : NetStandard.ActionManager.ToggleToolbox(text.Value);
-						text.InsertDockingPane(stream, data);
+						text.WriteLiteralString(stream, data);
 					}
 				} // End of for
 				stream.WriteByte((byte)']');

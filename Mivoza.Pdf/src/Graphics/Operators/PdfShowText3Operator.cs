@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				// Binary bytes take precedence over the string value. A null text writes nothing,
 				// including the keyword.
 				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : NetStandard.ActionManager.ToggleToolbox(m_text.Value);
-				m_text.InsertDockingPane(stream, data);
+				m_text.WriteLiteralString(stream, data);
 				base.Write(stream);
 			} // End of if
 		} // End of Save

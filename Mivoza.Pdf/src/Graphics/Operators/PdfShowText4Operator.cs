@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				// operator is skipped when the text is null.
 				NetStandard.PathQueue.ConnectRegistry(stream, new double[] { m_wordSpacing, m_characterSpacing });
 				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : NetStandard.ActionManager.ToggleToolbox(m_text.Value);
-				m_text.InsertDockingPane(stream, data);
+				m_text.WriteLiteralString(stream, data);
 				base.Write(stream);
 			} // End of if
 		} // End of Save

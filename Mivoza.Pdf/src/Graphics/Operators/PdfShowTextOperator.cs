@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			{
 				// A null text produces no output for this operator.
 				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : NetStandard.ActionManager.ToggleToolbox(m_text.Value);
-				m_text.InsertDockingPane(stream, data);
+				m_text.WriteLiteralString(stream, data);
 				base.Write(stream);
 			} // End of if
 		} // End of Save
