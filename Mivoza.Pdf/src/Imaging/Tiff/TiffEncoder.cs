@@ -152,25 +152,25 @@ namespace Mivoza.Pdf.Imaging.Tiff
 
             writer.Write((System.Int16)nProps);
 
-            JoinProcess(writer, (System.Int16)256, (System.Int16)4, (System.Int32)width);
-            JoinProcess(writer, (System.Int16)257, (System.Int16)4, (System.Int32)height);
-            JoinProcess(writer, (System.Int16)258, (System.Int16)3, (System.Int32)bitsPerComponent);
+            WriteIfdEntry(writer, (System.Int16)256, (System.Int16)4, (System.Int32)width);
+            WriteIfdEntry(writer, (System.Int16)257, (System.Int16)4, (System.Int32)height);
+            WriteIfdEntry(writer, (System.Int16)258, (System.Int16)3, (System.Int32)bitsPerComponent);
             if ((photometricInterpretation == (System.Int16)0) || (photometricInterpretation == (System.Int16)1))
             {
                 // One-bit grey images always get compression value 4, whatever compression was
                 // requested.
                 if (this.bitsPerComponent == 1)
-                    JoinProcess(writer, (System.Int16)259, (System.Int16)3, (System.Int32)4);
+                    WriteIfdEntry(writer, (System.Int16)259, (System.Int16)3, (System.Int32)4);
                 else
-                    JoinProcess(writer, (System.Int16)259, (System.Int16)3, (System.Int32)pageType);
+                    WriteIfdEntry(writer, (System.Int16)259, (System.Int16)3, (System.Int32)pageType);
             }
             else
             {
-                JoinProcess(writer, (System.Int16)259, (System.Int16)3, (System.Int32)pageType);
+                WriteIfdEntry(writer, (System.Int16)259, (System.Int16)3, (System.Int32)pageType);
             }
 
-            JoinProcess(writer, (System.Int16)262, (System.Int16)3, (System.Int32)photometricInterpretation);
-            JoinProcess(writer, (System.Int16)266, (System.Int16)3, (System.Int32)1);
+            WriteIfdEntry(writer, (System.Int16)262, (System.Int16)3, (System.Int32)photometricInterpretation);
+            WriteIfdEntry(writer, (System.Int16)266, (System.Int16)3, (System.Int32)1);
 
             int paletteLen = 0;
 
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Imaging.Tiff
             // palette at imageStart 8 this is 8+2+180+4+16 = 210, and the X rational sits at 194.
             long imageData = imageStart + 2 + (nProps * 12) + 4 + 8 + 8 + paletteLen;
 
-            JoinProcess(writer, (System.Int16)273, (System.Int16)4, (System.Int32)imageData);
+            WriteIfdEntry(writer, (System.Int16)273, (System.Int16)4, (System.Int32)imageData);
 
             int nSamplesPerPixel = 1;
 
@@ -199,24 +199,24 @@ namespace Mivoza.Pdf.Imaging.Tiff
                 nSamplesPerPixel = 4;
             }
 
-            JoinProcess(writer, (System.Int16)277, (System.Int16)3, (System.Int32)nSamplesPerPixel);
+            WriteIfdEntry(writer, (System.Int16)277, (System.Int16)3, (System.Int32)nSamplesPerPixel);
 
             if (includeAlphaChannel)
-                JoinProcess(writer, (System.Int16)338, (System.Int16)3, (System.Int32)1);
+                WriteIfdEntry(writer, (System.Int16)338, (System.Int16)3, (System.Int32)1);
 
             // One strip holds the whole image.
-            JoinProcess(writer, (System.Int16)278, (System.Int16)4, (System.Int32)height);
+            WriteIfdEntry(writer, (System.Int16)278, (System.Int16)4, (System.Int32)height);
             writer.Flush();
             // Remembered so the byte count can be patched once the compressed size is known.
             long imageStreamLenPos = writer.BaseStream.Position;
             // The raw input length is only correct for uncompressed output. It is overwritten
             // after compressing.
-            JoinProcess(writer, (System.Int16)279, (System.Int16)4, (System.Int32)input.Length);
-            JoinProcess(writer, (System.Int16)282, (System.Int16)5, (System.Int32)imageData - paletteLen - 16);
-            JoinProcess(writer, (System.Int16)283, (System.Int16)5, (System.Int32)imageData - paletteLen - 8);
-            JoinProcess(writer, (System.Int16)292, (System.Int16)4, (System.Int32)0);
-            JoinProcess(writer, (System.Int16)293, (System.Int16)4, (System.Int32)0);
-            JoinProcess(writer, (System.Int16)296, (System.Int16)3, (System.Int32)2);
+            WriteIfdEntry(writer, (System.Int16)279, (System.Int16)4, (System.Int32)input.Length);
+            WriteIfdEntry(writer, (System.Int16)282, (System.Int16)5, (System.Int32)imageData - paletteLen - 16);
+            WriteIfdEntry(writer, (System.Int16)283, (System.Int16)5, (System.Int32)imageData - paletteLen - 8);
+            WriteIfdEntry(writer, (System.Int16)292, (System.Int16)4, (System.Int32)0);
+            WriteIfdEntry(writer, (System.Int16)293, (System.Int16)4, (System.Int32)0);
+            WriteIfdEntry(writer, (System.Int16)296, (System.Int16)3, (System.Int32)2);
             if (paletteData != null)
             {
                 // Count is 3 × entries, as TIFF ColorMap expects. The table of 16-bit values
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Imaging.Tiff
                 newPosition += dataSize;
                 // The cast to Int32 limits patchable offsets to 2 GB.
                 long currentPos = writer.Seek((System.Int32)imageStreamLenPos, System.IO.SeekOrigin.Begin);
-                JoinProcess(writer, (System.Int16)279, (System.Int16)4, (System.Int32)dataSize);
+                WriteIfdEntry(writer, (System.Int16)279, (System.Int16)4, (System.Int32)dataSize);
                 if (offsetPos > 0)
                 {
                     long curPos = writer.Seek((System.Int32)offsetPos, System.IO.SeekOrigin.Begin);
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Imaging.Tiff
             }
         }
 
-        private void JoinProcess(System.IO.BinaryWriter writer, System.Int16 tag, System.Int16 type, System.Int32 val)
+        private void WriteIfdEntry(System.IO.BinaryWriter writer, System.Int16 tag, System.Int16 type, System.Int32 val)
         {
             JoinProcess(writer, tag, type, val, 1);
         }
