@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Imaging.Tiff
             {
                 // Count is 3 × entries, as TIFF ColorMap expects. The table of 16-bit values
                 // starts paletteLen bytes before the pixels.
-                JoinProcess(writer, (System.Int16)320, (System.Int16)3, (System.Int32)imageData - paletteLen, paletteData.Length);
+                WriteIfdEntry(writer, (System.Int16)320, (System.Int16)3, (System.Int32)imageData - paletteLen, paletteData.Length);
             }
 
             writer.Flush();
@@ -311,14 +311,14 @@ namespace Mivoza.Pdf.Imaging.Tiff
 
         private void WriteIfdEntry(System.IO.BinaryWriter writer, System.Int16 tag, System.Int16 type, System.Int32 val)
         {
-            JoinProcess(writer, tag, type, val, 1);
+            WriteIfdEntry(writer, tag, type, val, 1);
         }
 
         /// <summary>
         /// Writes one 12-byte IFD entry: tag, type, count, then the value or offset in the last 4
         /// bytes.
         /// </summary>
-        private void JoinProcess(System.IO.BinaryWriter writer, System.Int16 tag, System.Int16 type, System.Int32 val, int cnt)
+        private void WriteIfdEntry(System.IO.BinaryWriter writer, System.Int16 tag, System.Int16 type, System.Int32 val, int cnt)
         {
             writer.Write(tag);
             writer.Write(type);
