@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				this.ObjectNumber
 			});
-			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.objKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.lastWrapper);
+			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.objKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.objKeywordLength);
 			this.UnregisterFunction(queueSerializer, this.ObjectNumber);
 			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.windowLength, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.versionHandle);
 			long position = queueSerializer.InsertGroup.Position;

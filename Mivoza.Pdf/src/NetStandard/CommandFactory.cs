@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard
 			saveContextID = saveContext.NavigateMemory;
 			saveContext.DetachDatabase[ObjectNumber] = saveContext.InsertGroup.Position;
 			PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { ObjectNumber });
-			saveContext.InsertGroup.Write(objKeywordBytes, 0, lastWrapper);
+			saveContext.InsertGroup.Write(objKeywordBytes, 0, objKeywordLength);
 
 			PathQueue.DisconnectSelection(saveContext.InsertGroup, "<<");
 			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in Items)

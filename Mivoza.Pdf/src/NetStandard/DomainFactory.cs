@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					this.rootSession
 				});
-				saveContext.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.objKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.lastWrapper);
+				saveContext.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.objKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.objKeywordLength);
 				this.CloneDrive.Save(saveContext, this.rootSession);
 				saveContext.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.colorDisposed, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.colorSet);
 			}

@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Core.Cos
             PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { ObjectNumber });
 
 			// Writes the "obj" string.
-			saveContext.InsertGroup.Write(objKeywordBytes, 0, lastWrapper);
+			saveContext.InsertGroup.Write(objKeywordBytes, 0, objKeywordLength);
 
 			// Saves the indirect objects container.
             base.Save(saveContext, ObjectNumber);

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Core.Cos
 	{
 		// Byte runs shared by every writer of indirect objects and streams.
 		internal static readonly byte[] objKeywordBytes = Encoding.ASCII.GetBytes("0 obj\n");
-		internal static readonly int lastWrapper = objKeywordBytes.Length;
+		internal static readonly int objKeywordLength = objKeywordBytes.Length;
 		internal static readonly byte[] colorDisposed = Encoding.ASCII.GetBytes("\nendobj\n");
 		internal static readonly int colorSet = colorDisposed.Length;
 		internal static readonly byte[] windowLength = Encoding.ASCII.GetBytes("\nstream\n");

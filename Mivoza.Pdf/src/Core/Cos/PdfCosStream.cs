@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Core.Cos
 			this[PdfNames.Length] = new PdfCosNumber(data.Length);
 
 			PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { ObjectNumber });
-			saveContext.InsertGroup.Write(objKeywordBytes, 0, lastWrapper);
+			saveContext.InsertGroup.Write(objKeywordBytes, 0, objKeywordLength);
 			UnregisterFunction(saveContext, ObjectNumber);
 			saveContext.InsertGroup.Write(windowLength, 0, versionHandle);
 			saveContext.InsertGroup.Write(data, 0, data.Length);
