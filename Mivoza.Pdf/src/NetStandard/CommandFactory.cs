@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			PathQueue.DisconnectSelection(saveContext.InsertGroup, ">>");
 
-			saveContext.InsertGroup.Write(endobjKeywordBytes, 0, colorSet);
+			saveContext.InsertGroup.Write(endobjKeywordBytes, 0, endobjKeywordLength);
 		}
 	}
 }

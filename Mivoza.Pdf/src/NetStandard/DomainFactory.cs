@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.NetStandard
 				});
 				saveContext.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.objKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.objKeywordLength);
 				this.CloneDrive.Save(saveContext, this.rootSession);
-				saveContext.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.endobjKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.colorSet);
+				saveContext.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.endobjKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.endobjKeywordLength);
 			}
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]

@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Core.Cos
             base.Save(saveContext, ObjectNumber);
 
 			// Write the indirect object footer.
-			saveContext.InsertGroup.Write(endobjKeywordBytes, 0, colorSet);
+			saveContext.InsertGroup.Write(endobjKeywordBytes, 0, endobjKeywordLength);
 		}
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

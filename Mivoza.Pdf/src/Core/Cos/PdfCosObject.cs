@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Core.Cos
 		internal static readonly byte[] objKeywordBytes = Encoding.ASCII.GetBytes("0 obj\n");
 		internal static readonly int objKeywordLength = objKeywordBytes.Length;
 		internal static readonly byte[] endobjKeywordBytes = Encoding.ASCII.GetBytes("\nendobj\n");
-		internal static readonly int colorSet = endobjKeywordBytes.Length;
+		internal static readonly int endobjKeywordLength = endobjKeywordBytes.Length;
 		internal static readonly byte[] windowLength = Encoding.ASCII.GetBytes("\nstream\n");
 		internal static readonly int versionHandle = windowLength.Length;
 		internal static readonly byte[] activeId = Encoding.ASCII.GetBytes("\nendstream");

@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Core.Cos
 			saveContext.InsertGroup.Write(windowLength, 0, versionHandle);
 			saveContext.InsertGroup.Write(data, 0, data.Length);
 			saveContext.InsertGroup.Write(activeId, 0, variableInitialized);
-			saveContext.InsertGroup.Write(endobjKeywordBytes, 0, colorSet);
+			saveContext.InsertGroup.Write(endobjKeywordBytes, 0, endobjKeywordLength);
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
