@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.NetStandard
 			});
 			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.objKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.objKeywordLength);
 			this.UnregisterFunction(queueSerializer, this.ObjectNumber);
-			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.streamKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.versionHandle);
+			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.streamKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.streamKeywordLength);
 			long position = queueSerializer.InsertGroup.Position;
 			if (this.activeHandler != null)
 			{

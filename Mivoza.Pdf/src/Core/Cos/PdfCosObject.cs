@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Core.Cos
 		internal static readonly byte[] endobjKeywordBytes = Encoding.ASCII.GetBytes("\nendobj\n");
 		internal static readonly int endobjKeywordLength = endobjKeywordBytes.Length;
 		internal static readonly byte[] streamKeywordBytes = Encoding.ASCII.GetBytes("\nstream\n");
-		internal static readonly int versionHandle = streamKeywordBytes.Length;
+		internal static readonly int streamKeywordLength = streamKeywordBytes.Length;
 		internal static readonly byte[] activeId = Encoding.ASCII.GetBytes("\nendstream");
 		internal static readonly int variableInitialized = activeId.Length;
 

@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Core.Cos
 			PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { ObjectNumber });
 			saveContext.InsertGroup.Write(objKeywordBytes, 0, objKeywordLength);
 			UnregisterFunction(saveContext, ObjectNumber);
-			saveContext.InsertGroup.Write(streamKeywordBytes, 0, versionHandle);
+			saveContext.InsertGroup.Write(streamKeywordBytes, 0, streamKeywordLength);
 			saveContext.InsertGroup.Write(data, 0, data.Length);
 			saveContext.InsertGroup.Write(activeId, 0, variableInitialized);
 			saveContext.InsertGroup.Write(endobjKeywordBytes, 0, endobjKeywordLength);
