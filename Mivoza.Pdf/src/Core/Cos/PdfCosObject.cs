@@ -16,8 +16,8 @@ namespace Mivoza.Pdf.Core.Cos
 		internal static readonly int endobjKeywordLength = endobjKeywordBytes.Length;
 		internal static readonly byte[] streamKeywordBytes = Encoding.ASCII.GetBytes("\nstream\n");
 		internal static readonly int streamKeywordLength = streamKeywordBytes.Length;
-		internal static readonly byte[] activeId = Encoding.ASCII.GetBytes("\nendstream");
-		internal static readonly int variableInitialized = activeId.Length;
+		internal static readonly byte[] endstreamKeywordBytes = Encoding.ASCII.GetBytes("\nendstream");
+		internal static readonly int variableInitialized = endstreamKeywordBytes.Length;
 
 		/// <summary>
 		/// Type of this object, set by each derived constructor.
