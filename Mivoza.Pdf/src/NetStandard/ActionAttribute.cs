@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard
 				this.activeHandler(this.urlHandle, queueSerializer, this.ObjectNumber);
 			}
 			long endPosition = queueSerializer.InsertGroup.Position;
-			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.endstreamKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.variableInitialized);
+			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.endstreamKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.endstreamKeywordLength);
 			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.endobjKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.endobjKeywordLength);
 			((this[PdfNames.Length] as DomainFactory).CloneDrive as PdfCosNumber).Value = (double)(endPosition - position);
 			if (this.propStoreInstance)

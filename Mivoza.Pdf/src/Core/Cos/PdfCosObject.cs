@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Core.Cos
 		internal static readonly byte[] streamKeywordBytes = Encoding.ASCII.GetBytes("\nstream\n");
 		internal static readonly int streamKeywordLength = streamKeywordBytes.Length;
 		internal static readonly byte[] endstreamKeywordBytes = Encoding.ASCII.GetBytes("\nendstream");
-		internal static readonly int variableInitialized = endstreamKeywordBytes.Length;
+		internal static readonly int endstreamKeywordLength = endstreamKeywordBytes.Length;
 
 		/// <summary>
 		/// Type of this object, set by each derived constructor.

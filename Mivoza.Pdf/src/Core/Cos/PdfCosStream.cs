@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Core.Cos
 			UnregisterFunction(saveContext, ObjectNumber);
 			saveContext.InsertGroup.Write(streamKeywordBytes, 0, streamKeywordLength);
 			saveContext.InsertGroup.Write(data, 0, data.Length);
-			saveContext.InsertGroup.Write(endstreamKeywordBytes, 0, variableInitialized);
+			saveContext.InsertGroup.Write(endstreamKeywordBytes, 0, endstreamKeywordLength);
 			saveContext.InsertGroup.Write(endobjKeywordBytes, 0, endobjKeywordLength);
 		}
 
