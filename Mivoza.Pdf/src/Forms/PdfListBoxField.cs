@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Forms
 				int selectedIndex = -1;
 				for (int i = 0; i < fieldData.Values.Length; i++)
 				{
-					selectedIndex = this.parentQuery.ConnectRegistry(fieldData.Values[i]);
+					selectedIndex = this.items.ConnectRegistry(fieldData.Values[i]);
 					if (selectedIndex != -1)
 					{
 						selectedIndexList.Add(selectedIndex);

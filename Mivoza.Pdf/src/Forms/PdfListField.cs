@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		protected bool isUnlistedValue;
 		protected bool edit;
-		internal PdfListItemCollection parentQuery;
+		internal PdfListItemCollection items;
 		protected int selectedIndex;
 		protected int[] selectedIndexes;
 		/// <summary>
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			this.edit = false;
 			this.isUnlistedValue = false;
-			this.parentQuery = new PdfListItemCollection(this);
+			this.items = new PdfListItemCollection(this);
 			this.selectedIndex = -1;
 			this.selectedIndexes = null;
 		}
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return this.parentQuery;
+				return this.items;
 			}
 		}
 
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				// -1 is allowed and clears the selection. Any other value must index an existing
 				// item.
-				if (value < -1 || value >= this.parentQuery.Count)
+				if (value < -1 || value >= this.items.Count)
 				{
 					throw new ArgumentOutOfRangeException("SelectedIndex", "SelectedIndex can not be lower than -1 or greater than or equal to Items.Count");
 				}
@@ -183,10 +183,10 @@ namespace Mivoza.Pdf.Forms
 					{
 						if (value[i] >= 0)
 						{
-							if (value[i] < this.parentQuery.Count)
+							if (value[i] < this.items.Count)
 							{
 								selectedIndexes.Add(new PdfCosNumber(value[i]));
-								selectedValues.Add(new PdfCosString(this.parentQuery[value[i]].Value));
+								selectedValues.Add(new PdfCosString(this.items[value[i]].Value));
 								selectedIndexList.Add(value[i]);
 							}
 						}
@@ -239,13 +239,13 @@ namespace Mivoza.Pdf.Forms
 				{
 					return null;
 				}
-				return this.parentQuery[this.selectedIndex];
+				return this.items[this.selectedIndex];
 			}
 			set
 			{
 				// Null is accepted and yields index -1, which clears the selection. An item that
 				// is not in the list throws.
-				int index = this.parentQuery.IndexOf(value);
+				int index = this.items.IndexOf(value);
 				if (index == -1)
 				{
 					if (value != null)
@@ -276,7 +276,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					return null;
 				}
-				return this.parentQuery[this.selectedIndex].Value;
+				return this.items[this.selectedIndex].Value;
 			}
 			set
 			{
@@ -291,11 +291,11 @@ namespace Mivoza.Pdf.Forms
 					}
 
 					bool found = false;
-					for (int i = 0; i < this.parentQuery.Count; i++)
+					for (int i = 0; i < this.items.Count; i++)
 					{
 						// The first item whose value matches exactly wins, so duplicate values
 						// always select the earliest one.
-						if (this.parentQuery[i].Value == value)
+						if (this.items[i].Value == value)
 						{
 							this.SelectedIndex = i;
 							found = true;
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Forms
 			this.edit = (this.FieldFlags & 0x40000) == 0x40000;
 
 			// Sync is suspended so that adding the loaded items does not write them back into Opt.
-			this.parentQuery.BatchBuildMenu = true;
+			this.items.BatchBuildMenu = true;
 			
 			PdfCosArray options = this.FieldDictionary[PdfNames.Opt] as PdfCosArray;
 			if (options != null)
@@ -431,18 +431,18 @@ namespace Mivoza.Pdf.Forms
 					}
 					if (item != null)
 					{
-						this.parentQuery.Add(item);
+						this.items.Add(item);
 					}
 				}
 			}
 
-			for (int i = 0; i < this.parentQuery.Count; i++)
+			for (int i = 0; i < this.items.Count; i++)
 			{
 				// This path applies only when V is a plain string and there is no I. In that case
 				// the last item matching the value becomes the single selection.
 				if (nullValue)
 				{
-					if (this.parentQuery[i].Value == fieldValue)
+					if (this.items[i].Value == fieldValue)
 					{
 						this.selectedIndex = i;
 						continue;
@@ -453,7 +453,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					selectedList.Add(i);
 				}
-				else if (values.Contains(this.parentQuery[i].Value))
+				else if (values.Contains(this.items[i].Value))
 				{
 					if (indexes.Count == 0)
 					{
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.Forms
 				this.selectedIndexes = selectedList.ToArray();
 			}
 
-			this.parentQuery.BatchBuildMenu = false;
+			this.items.BatchBuildMenu = false;
 		}
 
 		/// <summary>
@@ -512,7 +512,7 @@ namespace Mivoza.Pdf.Forms
 				int selectedIndex = -1;
 				for (int i = 0; i < fieldData.SaveToolbar.Length; i++)
 				{
-					selectedIndex = this.parentQuery.ConnectRegistry(fieldData.SaveToolbar[i]);
+					selectedIndex = this.items.ConnectRegistry(fieldData.SaveToolbar[i]);
 					if (selectedIndex != -1)
 					{
 						selectedIndexList.Add(selectedIndex);
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.Forms
 			int selectedIndex = -1;
 			for (int i = 0; i < values.Length; i++)
 			{
-				selectedIndex = this.parentQuery.ConnectRegistry(values[i]);
+				selectedIndex = this.items.ConnectRegistry(values[i]);
 				if (selectedIndex != -1)
 				{
 					selectedIndexList.Add(selectedIndex);
