@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Content
 			}
 
 			Mivoza.Pdf.Core.Cos.PdfCosObject pdfCosObject = null;
-			this.windowLength = new Mivoza.Pdf.NetStandard.OutlineService(stream);
+			this.streamParser = new Mivoza.Pdf.NetStandard.OutlineService(stream);
 			while(!endOfContent)
 			{
 				if(this.stopRequested)
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Content
 					break;
 				}
 				Mivoza.Pdf.NetStandard.ConnectionStack connectionStack;
-				tokenLength = this.windowLength.UpdateActivator.AllocateCommand(this.workBuffer, out connectionStack);
+				tokenLength = this.streamParser.UpdateActivator.AllocateCommand(this.workBuffer, out connectionStack);
 				if(tokenLength<0)
 				{
 					throw new Mivoza.Pdf.Core.Exceptions.PdfInvalidPageContentException("Invalid token in page content stream.");
@@ -206,11 +206,11 @@ namespace Mivoza.Pdf.Content
 						endOfContent = true;
 						break;
 					case Mivoza.Pdf.NetStandard.ConnectionStack.sessionCollection:
-						pdfCosObject = this.windowLength.SaveToolbar(this.workBuffer, 0L, 0);
+						pdfCosObject = this.streamParser.SaveToolbar(this.workBuffer, 0L, 0);
 						this.objectOperandList.Add(pdfCosObject);
 						break;
 					case Mivoza.Pdf.NetStandard.ConnectionStack.filterList:
-						pdfCosObject = this.windowLength.JoinProcess(this.workBuffer, 0L, 0);
+						pdfCosObject = this.streamParser.JoinProcess(this.workBuffer, 0L, 0);
 						this.objectOperandList.Add(pdfCosObject);
 						break;
 					case Mivoza.Pdf.NetStandard.ConnectionStack.reasonHeader:
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Content
 			{
 				this.HandleEndParsing();
 			}
-			this.windowLength = null;
+			this.streamParser = null;
 		}
 
 		/// <summary>
@@ -1162,16 +1162,16 @@ namespace Mivoza.Pdf.Content
 		{
 			if(imageDictionary == null)
 			{
-				imageDictionary = this.windowLength.JoinProcess(this.workBuffer, 0L, 0);
+				imageDictionary = this.streamParser.JoinProcess(this.workBuffer, 0L, 0);
 			}
 
-			int currentByte = this.windowLength.ConnectRegistry.Peek();
+			int currentByte = this.streamParser.ConnectRegistry.Peek();
 			if(currentByte == 13 || currentByte == 10 || currentByte == 32)
 			{
-				this.windowLength.ConnectRegistry.ReadByte();
-				if(this.windowLength.ConnectRegistry.Peek() == 10)
+				this.streamParser.ConnectRegistry.ReadByte();
+				if(this.streamParser.ConnectRegistry.Peek() == 10)
 				{
-					currentByte = this.windowLength.ConnectRegistry.ReadByte();
+					currentByte = this.streamParser.ConnectRegistry.ReadByte();
 				}
 			}
 
@@ -1230,16 +1230,16 @@ namespace Mivoza.Pdf.Content
 			PdfVisualImage result = null;
 			if(decodeImageData)
 			{
-				pdfCosStream.InternalStream = this.windowLength.ConnectRegistry;
+				pdfCosStream.InternalStream = this.streamParser.ConnectRegistry;
 				pdfCosStream.IsInlineImage = true;
-				long position = this.windowLength.ConnectRegistry.Position;
+				long position = this.streamParser.ConnectRegistry.Position;
 				result = Mivoza.Pdf.Imaging.PdfImageDecoder.Decode(pdfCosStream, true, true, false, imageDecoderContext);
-				long position2 = this.windowLength.ConnectRegistry.Position;
+				long position2 = this.streamParser.ConnectRegistry.Position;
 				if(position == position2)
 				{
-					this.windowLength.ConnectRegistry.Position = this.windowLength.ConnectRegistry.Position + result.ImageStream.Length;
+					this.streamParser.ConnectRegistry.Position = this.streamParser.ConnectRegistry.Position + result.ImageStream.Length;
 				}
-				currentByte = this.windowLength.ConnectRegistry.Peek();
+				currentByte = this.streamParser.ConnectRegistry.Peek();
 				if(currentByte == 73)
 				{
 					currentByte = 69;
@@ -1248,7 +1248,7 @@ namespace Mivoza.Pdf.Content
 				else if(currentByte == 69)
 				{
 					previousByte = 32;
-					this.windowLength.ConnectRegistry.ReadByte();
+					this.streamParser.ConnectRegistry.ReadByte();
 				}
 			}
 			else if(pdfCosStream[Mivoza.Pdf.Core.PdfNames.Filter] == null)
@@ -1275,28 +1275,28 @@ namespace Mivoza.Pdf.Content
 						rowLength = width* componentCount;
 						break;
 				}
-				this.windowLength.ConnectRegistry.Position += (long)(height * rowLength);
+				this.streamParser.ConnectRegistry.Position += (long)(height * rowLength);
 				currentByte = 32;
 			}
 			while(currentByte != -1)
 			{
 				if(currentByte == 69)
 				{
-					currentByte = this.windowLength.ConnectRegistry.ReadByte();
-					if(currentByte == 73 && Mivoza.Pdf.NetStandard.DirectorySet.ConnectRegistry(this.windowLength.ConnectRegistry.Peek()) && (Mivoza.Pdf.NetStandard.DirectorySet.ConnectRegistry(previousByte) || previousByte == 62 || previousByte == 126))
+					currentByte = this.streamParser.ConnectRegistry.ReadByte();
+					if(currentByte == 73 && Mivoza.Pdf.NetStandard.DirectorySet.ConnectRegistry(this.streamParser.ConnectRegistry.Peek()) && (Mivoza.Pdf.NetStandard.DirectorySet.ConnectRegistry(previousByte) || previousByte == 62 || previousByte == 126))
 					{
 						break;
 					}
 				}
 				previousByte = currentByte;
-				currentByte = this.windowLength.ConnectRegistry.ReadByte();
+				currentByte = this.streamParser.ConnectRegistry.ReadByte();
 			}
 			return result;
 		}
 
 		protected System.Collections.Generic.Stack<PdfGraphicsState> graphicsState;
 
-		internal Mivoza.Pdf.NetStandard.OutlineService windowLength;
+		internal Mivoza.Pdf.NetStandard.OutlineService streamParser;
 
 		private volatile bool stopRequested;
 

@@ -135,12 +135,12 @@ namespace Mivoza.Pdf.NetStandard
 
                 // Inline image data is raw bytes that the operator parser cannot tokenize, so it
                 // is skipped by hand up to the EI keyword.
-                PdfCosDictionary inlineImageDictionary = windowLength.JoinProcess(workBuffer, 0, 0);
-                int currentByte = windowLength.ConnectRegistry.ReadByte();
+                PdfCosDictionary inlineImageDictionary = streamParser.JoinProcess(workBuffer, 0, 0);
+                int currentByte = streamParser.ConnectRegistry.ReadByte();
                 // A CR LF pair after ID counts as one separator and is consumed together.
-                if (currentByte == 13 && windowLength.ConnectRegistry.Peek() == 10)
+                if (currentByte == 13 && streamParser.ConnectRegistry.Peek() == 10)
                 {
-                    currentByte = windowLength.ConnectRegistry.ReadByte();
+                    currentByte = streamParser.ConnectRegistry.ReadByte();
                 }
 
                 int previousByte = 0;
@@ -151,10 +151,10 @@ namespace Mivoza.Pdf.NetStandard
                     // two bytes inside binary image data do not end it early.
                     if (currentByte == 69)
                     {
-                        currentByte = windowLength.ConnectRegistry.ReadByte();
+                        currentByte = streamParser.ConnectRegistry.ReadByte();
                         if (currentByte == 73)
                         {
-                            if (DirectorySet.ConnectRegistry(windowLength.ConnectRegistry.Peek()))
+                            if (DirectorySet.ConnectRegistry(streamParser.ConnectRegistry.Peek()))
                             {
                                 if (DirectorySet.ConnectRegistry(previousByte) || previousByte == 62 || previousByte == 126)
                                 {
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
                     previousByte = currentByte;
-                    currentByte = windowLength.ConnectRegistry.ReadByte();
+                    currentByte = streamParser.ConnectRegistry.ReadByte();
                 }
             }
             else if (operatorType == PdfContentStreamOperatorType.BeginMarkedContentPropertyList)
@@ -237,11 +237,11 @@ namespace Mivoza.Pdf.NetStandard
                     base.HandleOperator(operatorType, doubleOperands, objectOperands);
                     // The operator is copied verbatim from its source bytes instead of being
                     // re-serialized, so untouched content keeps its exact bytes.
-                    windowLength.ConnectRegistry.Position = operatorStartIndex;
+                    streamParser.ConnectRegistry.Position = operatorStartIndex;
                     while (operatorLength > 0)
                     {
                         int bytesRead = (int)Math.Min(operatorLength, _copyBuffer.Length);
-                        bytesRead = windowLength.ConnectRegistry.Read(_copyBuffer, 0, bytesRead);
+                        bytesRead = streamParser.ConnectRegistry.Read(_copyBuffer, 0, bytesRead);
                         _outputStream.Write(_copyBuffer, 0, bytesRead);
                         operatorLength -= bytesRead;
                     }

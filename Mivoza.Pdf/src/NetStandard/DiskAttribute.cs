@@ -49,22 +49,22 @@ namespace Mivoza.Pdf.NetStandard {
 			else if(op == PdfContentStreamOperatorType.BeginImage){
 				// Inline image data is raw bytes, so it is skipped by hand up to the end marker
 				// rather than tokenised.
-				PdfCosDictionary pdfCosDictionary = this.windowLength.JoinProcess (base.workBuffer, 0L, 0);
-				int num = this.windowLength.ConnectRegistry.ReadByte();
+				PdfCosDictionary pdfCosDictionary = this.streamParser.JoinProcess (base.workBuffer, 0L, 0);
+				int num = this.streamParser.ConnectRegistry.ReadByte();
 				// A CR LF pair after the image header counts as one separator.
-				if(num == 13 && this.windowLength.ConnectRegistry.Peek() == 10){
-					num = this.windowLength.ConnectRegistry.ReadByte();
+				if(num == 13 && this.streamParser.ConnectRegistry.Peek() == 10){
+					num = this.streamParser.ConnectRegistry.ReadByte();
 				}
 				int num2 = 0;
 				while(num != -1){
 					// The end marker is accepted only when the byte after it passes the
 					// DirectorySet check and the byte before it passes the same check or is '>' or
 					// '~', so those two bytes inside data are not mistaken for it.
-					if(num == 69 && (num = this.windowLength.ConnectRegistry.ReadByte()) == 73 && DirectorySet.ConnectRegistry (this.windowLength.ConnectRegistry.Peek ()) && (DirectorySet.ConnectRegistry (num2) || num2 == 62 || num2 == 126)){
+					if(num == 69 && (num = this.streamParser.ConnectRegistry.ReadByte()) == 73 && DirectorySet.ConnectRegistry (this.streamParser.ConnectRegistry.Peek ()) && (DirectorySet.ConnectRegistry (num2) || num2 == 62 || num2 == 126)){
 							break;
 					}
 					num2 = num;
-					num = this.windowLength.ConnectRegistry.ReadByte();
+					num = this.streamParser.ConnectRegistry.ReadByte();
 				}
 			}
 			else if(op == PdfContentStreamOperatorType.SetStrokeColorSpace){

@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						// This reads the dictionary of the inline image from the current parse
 						// buffer. The image data itself comes from HandleInlineImage below.
-						PdfCosDictionary pdfCosDictionary = windowLength.JoinProcess(workBuffer, 0L, 0);
+						PdfCosDictionary pdfCosDictionary = streamParser.JoinProcess(workBuffer, 0L, 0);
 						PdfVisualImage pdfVisualImage2 = new PdfVisualImage();
 						pdfVisualImage2.ImageID = null;
 						PdfPoint[] points3 = new PdfPoint[4]

@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // The inline image dictionary is parsed before the ID keyword; its data is then
                 // read straight from the underlying stream.
-                PdfCosDictionary dict = this.windowLength.JoinProcess(this.workBuffer, 0L, 0);
+                PdfCosDictionary dict = this.streamParser.JoinProcess(this.workBuffer, 0L, 0);
 
                 if (filterList > 0)
                 {
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // next byte must be whitespace
-                int b = this.windowLength.ConnectRegistry.ReadByte();
+                int b = this.streamParser.ConnectRegistry.ReadByte();
 
                 if (filterList > 0)
                 {
@@ -274,9 +274,9 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (b == '\r')
                 {
-                    if (this.windowLength.ConnectRegistry.Peek() == '\n')
+                    if (this.streamParser.ConnectRegistry.Peek() == '\n')
                     {
-                        b = this.windowLength.ConnectRegistry.ReadByte();
+                        b = this.streamParser.ConnectRegistry.ReadByte();
 
                         if (filterList > 0)
                         {
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     while (remaining > 0)
                     {
-                        int read = this.windowLength.ConnectRegistry.Read(data, 0, (int)Math.Min(remaining, (long)data.Length));
+                        int read = this.streamParser.ConnectRegistry.Read(data, 0, (int)Math.Min(remaining, (long)data.Length));
 
                         if (read <= 0)
                         {
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.NetStandard
                 else
                 {
                     // skip to next EI
-                    b = this.windowLength.ConnectRegistry.ReadByte();
+                    b = this.streamParser.ConnectRegistry.ReadByte();
 
                     if (filterList > 0)
                     {
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (b == 'E')
                     {
-                        b = this.windowLength.ConnectRegistry.ReadByte();
+                        b = this.streamParser.ConnectRegistry.ReadByte();
 
                         if (filterList > 0)
                         {
@@ -379,7 +379,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (b == 'I')
                         {
-                            if (DirectorySet.ConnectRegistry(this.windowLength.ConnectRegistry.Peek()))
+                            if (DirectorySet.ConnectRegistry(this.streamParser.ConnectRegistry.Peek()))
                             {
                                 if (DirectorySet.ConnectRegistry(lastByte) || (lastByte == '>') || (lastByte == '~'))
                                 {
@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     lastByte = b;
-                    b = this.windowLength.ConnectRegistry.ReadByte();
+                    b = this.streamParser.ConnectRegistry.ReadByte();
 
                     if (filterList > 0)
                     {

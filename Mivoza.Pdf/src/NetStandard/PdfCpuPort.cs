@@ -72,11 +72,11 @@ namespace Mivoza.Pdf.NetStandard {
                 base.HandleOperator(op, doubleOperands, objectOperands);
                 // Any operator not rewritten here is copied byte for byte from the source stream
                 // into SplitOptions, in chunks no larger than buffer.
-                windowLength.ConnectRegistry.Position = operatorStartIndex;
+                streamParser.ConnectRegistry.Position = operatorStartIndex;
                 while (length > 0)
                 {
                     var toRead = (int)Math.Min(length, buffer.Length);
-                    toRead = windowLength.ConnectRegistry.Read(buffer, 0, toRead);
+                    toRead = streamParser.ConnectRegistry.Read(buffer, 0, toRead);
                     SplitOptions.Write(buffer, 0, toRead);
                     length -= toRead;
                 }
@@ -100,12 +100,12 @@ namespace Mivoza.Pdf.NetStandard {
             }
             else
             {
-                windowLength.ConnectRegistry.Position = operatorStartIndex;
+                streamParser.ConnectRegistry.Position = operatorStartIndex;
                 var length = operatorEndIndex - operatorStartIndex;
                 while (length > 0)
                 {
                     var toRead = (int)Math.Min(length, buffer.Length);
-                    toRead = windowLength.ConnectRegistry.Read(buffer, 0, toRead);
+                    toRead = streamParser.ConnectRegistry.Read(buffer, 0, toRead);
                     SplitOptions.Write(buffer, 0, toRead);
                     length -= toRead;
                 }

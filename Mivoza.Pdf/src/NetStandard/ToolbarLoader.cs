@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.NetStandard
       else
       if (op == PdfContentStreamOperatorType.BeginImage)
       {
-        PdfCosDictionary imageDictionary = windowLength.JoinProcess(workBuffer, 0, 0);
+        PdfCosDictionary imageDictionary = streamParser.JoinProcess(workBuffer, 0, 0);
 
         PdfVisualImage image = new PdfVisualImage();
         image.ImageID = null;
@@ -199,10 +199,10 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // must be carefull here to exclude the newline char introduced by BI operator.
-        char c = (char)windowLength.ConnectRegistry.ReadByte();
-        if (c == 0x0D && windowLength.ConnectRegistry.Peek() == 0x0A)
+        char c = (char)streamParser.ConnectRegistry.ReadByte();
+        if (c == 0x0D && streamParser.ConnectRegistry.Peek() == 0x0A)
         {
-          int b = windowLength.ConnectRegistry.ReadByte();
+          int b = streamParser.ConnectRegistry.ReadByte();
         }
 
         PdfVisualImage decoded = HandleInlineImage(new PdfContentStreamContainer(context as Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer),

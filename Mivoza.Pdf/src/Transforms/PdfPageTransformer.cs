@@ -123,8 +123,8 @@ namespace Mivoza.Pdf.Transforms
             /// </summary>
             private PdfContentStreamOperator ReadInlineImage()
             {
-                PdfCosDictionary dictionary = windowLength.JoinProcess(workBuffer, 0L, 0);
-                PdfStream stream = windowLength.ConnectRegistry;
+                PdfCosDictionary dictionary = streamParser.JoinProcess(workBuffer, 0L, 0);
+                PdfStream stream = streamParser.ConnectRegistry;
                 long afterId = stream.Position;
                 long start = afterId;
                 int first = stream.ReadByte();
