@@ -834,10 +834,10 @@ namespace Mivoza.Pdf
 					documentInformation = value;
 					if (documentInformation != null)
 					{
-						base.PdfFile.RemoveConfig = documentInformation.DisconnectSelection;
+						base.PdfFile.DocumentInfo = documentInformation.DisconnectSelection;
 						return;
 					}
-					base.PdfFile.RemoveConfig = null;
+					base.PdfFile.DocumentInfo = null;
 					base.PdfFile.Catalog[PdfNames.Metadata] = null;
 				}
 			}
@@ -1785,9 +1785,9 @@ namespace Mivoza.Pdf
 
 		private void LoadDocumentInformation()
 		{
-			if (base.PdfFile.RemoveConfig != null)
+			if (base.PdfFile.DocumentInfo != null)
 			{
-				documentInformation = new PdfDocumentInformation(base.PdfFile.RemoveConfig);
+				documentInformation = new PdfDocumentInformation(base.PdfFile.DocumentInfo);
 			}
 			if (base.PdfFile.Catalog[PdfNames.ViewerPreferences] is PdfCosDictionary preferencesDictionary)
 			{

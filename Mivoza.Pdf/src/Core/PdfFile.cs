@@ -901,7 +901,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal PdfCosDictionaryContainer RemoveConfig
+        internal PdfCosDictionaryContainer DocumentInfo
         {
             get
             {
