@@ -913,7 +913,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal PdfCosDictionaryContainer ResolveMemory
+        internal PdfCosDictionaryContainer EncryptDictionary
         {
             get
             {
