@@ -1301,7 +1301,7 @@ namespace Mivoza.Pdf
 			// incrementalUpdateStart.
 			if (features == null)
 			{
-				pdfFile.AttachStub(stream, id, securityHandler, enableObjectCompression);
+				pdfFile.Save(stream, id, securityHandler, enableObjectCompression);
 			}
 			else
 			{

@@ -1117,7 +1117,7 @@ namespace Mivoza.Pdf.Core
             return xrefOffset;
         }
 
-        internal void AttachStub(Stream stream, byte[] fileId, PdfSecurityHandler handler, bool useXrefStream)
+        internal void Save(Stream stream, byte[] fileId, PdfSecurityHandler handler, bool useXrefStream)
         {
             this.WriteHeader(stream);
             QueueSerializer serializer = this.WriteObjects(stream, handler, useXrefStream);

@@ -526,7 +526,7 @@ namespace Mivoza.Pdf.Portfolios
 		{
 			// File attachments are written back into the catalog before the file is serialized.
 			UpdateFileAttachments();
-			pdfFile.AttachStub(stream, id, securityHandler, enableObjectCompression);
+			pdfFile.Save(stream, id, securityHandler, enableObjectCompression);
 		}
 
 		#endregion

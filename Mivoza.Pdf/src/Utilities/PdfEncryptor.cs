@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Utilities
 				securityHandler.EnableFunction();
 			}
 
-			file.AttachStub(output, fileId, securityHandler, enableObjectCompression);
+			file.Save(output, fileId, securityHandler, enableObjectCompression);
 		}
 #endregion
 
