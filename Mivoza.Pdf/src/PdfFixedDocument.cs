@@ -1305,7 +1305,7 @@ namespace Mivoza.Pdf
 			}
 			else
 			{
-				pdfFile.FormatBookmark(stream, id, securityHandler, incrementalUpdateStart);
+				pdfFile.SaveIncremental(stream, id, securityHandler, incrementalUpdateStart);
 			}
 			WriteSignatures(stream);
 		}

@@ -1425,7 +1425,7 @@ namespace Mivoza.Pdf.Core
             this.WriteTrailer(serializer, xrefOffset, this.previousXrefOffset, fileId, false);
         }
 
-        internal void FormatBookmark(Stream stream, byte[] fileId, PdfSecurityHandler handler, long objectNumber)
+        internal void SaveIncremental(Stream stream, byte[] fileId, PdfSecurityHandler handler, long objectNumber)
         {
             // An incremental update is appended after the existing bytes. The newline keeps the
             // new objects apart from a trailing %%EOF.
