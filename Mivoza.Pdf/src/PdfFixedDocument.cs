@@ -167,7 +167,7 @@ namespace Mivoza.Pdf
 			for (int i = 0; i < sourceFile.PageCount; i++)
 			{
 				pageIndices[0] = i;
-				pdfPage = sourceFile.InsertGroup(pageIndices, true)[0];
+				pdfPage = sourceFile.GetPages(pageIndices, true)[0];
 				Pages.Insert(pageIndex + i, pdfPage);
 			}
 			PdfOutlineItemCollection pdfOutlineItemCollection = sourceFile.ExtractOutlines();

@@ -620,7 +620,7 @@ namespace Mivoza.Pdf.Core
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
 
-            return this.InsertGroup(new int[] { pageNumber }, false)[0];
+            return this.GetPages(new int[] { pageNumber }, false)[0];
         }
 
         /// <summary>
@@ -654,7 +654,7 @@ namespace Mivoza.Pdf.Core
                 pageNumbers[i] = fromPage + i;
             }
 
-            return this.InsertGroup(pageNumbers, false);
+            return this.GetPages(pageNumbers, false);
         }
 
         /// <summary>
@@ -680,7 +680,7 @@ namespace Mivoza.Pdf.Core
             return pageInfo;
         }
 
-        internal PdfPage[] InsertGroup(int[] pageNumbers, bool deepCopy)
+        internal PdfPage[] GetPages(int[] pageNumbers, bool deepCopy)
         {
             PdfCosDictionary[] cosPages = this.fileParser.FreeDevice(pageNumbers, true, deepCopy);
             PdfCosDictionary cosPageDictionary = null;
