@@ -311,7 +311,7 @@ namespace Mivoza.Pdf
             return retVal;
         }
 
-        internal virtual PdfOptionalContentGroup SearchForm(string variableToken)
+        internal virtual PdfOptionalContentGroup GetOptionalContentGroup(string variableToken)
         {
             return null;
         }

@@ -634,7 +634,7 @@ namespace Mivoza.Pdf
 			FileProvider.ResolveMemory(m_graphics.ContentStream.InternalStream, graphicsBox.LLX, graphicsBox.LLY, graphicsBox.URX, graphicsBox.URY, this.Rotation);
 		}
 
-		internal override PdfOptionalContentGroup SearchForm(string name)
+		internal override PdfOptionalContentGroup GetOptionalContentGroup(string name)
 		{
 			return OptionalContentGroups[name];
 		}

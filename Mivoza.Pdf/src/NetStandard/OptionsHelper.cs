@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.NetStandard
 							if (pdfCosName2 != null && flag)
 							{
 								string name = pdfCosName2.Value;
-								pdfOptionalContentGroup = contentContainer.SearchForm(name);
+								pdfOptionalContentGroup = contentContainer.GetOptionalContentGroup(name);
 							}
 						}
 						// Depth is counted only once an MCID is known, so EndMarkedContent can
