@@ -1017,7 +1017,7 @@ namespace Mivoza.Pdf
 		/// tokens from adjacent streams do not run together. Every entry must be a direct stream,
 		/// or the cast throws.
 		/// </summary>
-		internal void CopyPath()
+		internal void MergeContentStreams()
 		{
 			PdfCosArray contents = CosDictionary[PdfNames.Contents] as PdfCosArray;
 			if (contents != null)
