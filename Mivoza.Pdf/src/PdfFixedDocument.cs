@@ -472,7 +472,7 @@ namespace Mivoza.Pdf
 			}
 		}
 
-		internal Dictionary<PdfCosDictionary, PdfStructureElement> UnregisterActivity
+		internal Dictionary<PdfCosDictionary, PdfStructureElement> StructureElements
 		{
 			get
 			{

@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Content
 
 							if (markedContentDictionary != null)
 							{
-								page.Document.UnregisterActivity.TryGetValue(markedContentDictionary, out _StructureElement);
+								page.Document.StructureElements.TryGetValue(markedContentDictionary, out _StructureElement);
 							}
 						}
 					}

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			cosDictionary = element;
 			// Registers the wrapper for this dictionary before the children are loaded. A later
 			// lookup of the same dictionary can then find this instance.
-			document.UnregisterActivity[element] = this;
+			document.StructureElements[element] = this;
 			PdfCosDictionary pageDictionary = element[PdfNames.Pg] as PdfCosDictionary;
 			int num = document.Pages.BatchBuildMenu(pageDictionary);
 			// A Pg entry that matches no page in the document leaves the page null instead of
