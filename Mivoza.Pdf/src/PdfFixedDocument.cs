@@ -1020,7 +1020,7 @@ namespace Mivoza.Pdf
 			}
 		}
 
-		internal void TestNetwork()
+		internal void DetachPagesFromDocument()
 		{
 			if (pages != null)
 			{
@@ -1285,7 +1285,7 @@ namespace Mivoza.Pdf
 			UpdateFileAttachments();
 			UpdateOptionalContent();
 			UpdateXmpMetadata();
-			TestNetwork();
+			DetachPagesFromDocument();
 			// Signatures are prepared before serialization so their placeholders and offsets exist
 			// in the output; WriteSignatures after writing then patches those offsets.
 			PrepareSignatures();
@@ -1359,7 +1359,7 @@ namespace Mivoza.Pdf
 				saveSerializer.JoinProcess.NavigateMemory(this);
 			}
 			UpdateXmpMetadata();
-			TestNetwork();
+			DetachPagesFromDocument();
 			PrepareSignatures();
 			if (saveSerializer.JoinProcess != null)
 			{

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Standards
         public static void Save(PdfFixedDocument document, Stream stream, PdfAFormat format)
         {
             var formatter = new PdfAFormatter(format);
-            document.TestNetwork();
+            document.DetachPagesFromDocument();
             formatter.VerifyDocument(document.CosDictionary, true);
             if (formatter.errors.Count > 0)
             {
