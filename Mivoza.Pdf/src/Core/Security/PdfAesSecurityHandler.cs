@@ -43,12 +43,12 @@ namespace Mivoza.Pdf.Core.Security
 		{
 			if (KeySize == 256)
 			{
-				SaveDialog = enhancedPasswordValidation ? 6 : 5;
+				Revision = enhancedPasswordValidation ? 6 : 5;
 				CreateKeys256();
 				return;
 			}
 
-			SaveDialog = 4;
+			Revision = 4;
 			base.EnableFunction();
 		}
 
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Core.Security
 			encrypt[PdfNames.CF] = filters;
 			encrypt[PdfNames.StmF] = new PdfCosName("/StdCF");
 			encrypt["/StrF"] = new PdfCosName("/StdCF");
-			encrypt[PdfNames.R] = new PdfCosNumber(SaveDialog);
+			encrypt[PdfNames.R] = new PdfCosNumber(Revision);
 			if (!EncryptMetadata)
 			{
 				encrypt[PdfNames.EncryptMetadata] = PdfCosBoolean.False;
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Core.Security
 		{
 			byte[] input = Concat(Concat(password, keySalt), userKey ?? new byte[0]);
 			byte[] hash = new MenuDictionary().ViewAssistant(input);
-			if (SaveDialog == 6)
+			if (Revision == 6)
 			{
 				hash = ComputeStrongHash(password, hash, userKey);
 			}

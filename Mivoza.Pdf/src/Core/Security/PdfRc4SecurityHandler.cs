@@ -18,9 +18,9 @@ namespace Mivoza.Pdf.Core.Security
 
 		internal override void EnableFunction()
 		{
-			if (SaveDialog == 0)
+			if (Revision == 0)
 			{
-				SaveDialog = KeySize == 40 ? 2 : 3;
+				Revision = KeySize == 40 ? 2 : 3;
 			}
 			base.EnableFunction();
 		}
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Core.Security
 		{
 			PdfCosDictionaryContainer encrypt = base.CreateEncryptDictionary();
 			encrypt[PdfNames.V] = new PdfCosNumber(KeySize == 40 ? 1 : 2);
-			encrypt[PdfNames.R] = new PdfCosNumber(SaveDialog);
+			encrypt[PdfNames.R] = new PdfCosNumber(Revision);
 			return encrypt;
 		}
 

@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.Core.Security
 			}
 		}
 
-		internal int SaveDialog
+		internal int Revision
 		{
 			get
 			{
@@ -962,7 +962,7 @@ namespace Mivoza.Pdf.Core.Security
 			}
 
 			shandler.ProcessDrive = p;
-			shandler.SaveDialog = r;
+			shandler.Revision = r;
 			shandler.UserPassword = password;
 			shandler.OwnerPassword = password;
 			shandler.JoinPackage = documentId;
