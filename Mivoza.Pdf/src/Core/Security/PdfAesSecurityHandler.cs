@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Core.Security
 			ownerValue = Concat(Hash(owner, Range(ownerSalts, 0, 8), userValue), ownerSalts);
 			ownerEncryptionKey = AesCbc(true, Hash(owner, Range(ownerSalts, 8, 8), userValue), new byte[16], fileKey);
 
-			long permissions = ProcessDrive;
+			long permissions = Permissions;
 			byte[] perms = new byte[16];
 			for (int i = 0; i < 4; i++)
 			{

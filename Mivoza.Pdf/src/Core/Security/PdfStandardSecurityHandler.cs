@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.Core.Security
 			}
 		}
 
-		internal long ProcessDrive
+		internal long Permissions
 		{
 			get
 			{
@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.Core.Security
 			ms.Write(ownerKey, 0, ownerKey.Length);
 
 			// convert permissions to little endian, the int is int32 but we need only 4 bytes
-			long lp = ProcessDrive;
+			long lp = Permissions;
 			byte[] lb = new byte[4];
 			lb[0] = (byte)lp;
 			lb[1] = (byte)(lp >> 8);
@@ -839,7 +839,7 @@ namespace Mivoza.Pdf.Core.Security
 			ret[PdfNames.Length] = new PdfCosNumber(keySize);
 			ret[PdfNames.O] = new PdfCosString(ownerKey);
 			ret[PdfNames.U] = new PdfCosString(userKey);
-			ret[PdfNames.P] = new PdfCosNumber((int)ProcessDrive);
+			ret[PdfNames.P] = new PdfCosNumber((int)Permissions);
 			return ret;
 		}
 
@@ -961,7 +961,7 @@ namespace Mivoza.Pdf.Core.Security
 				shandler = new PdfRc4SecurityHandler();
 			}
 
-			shandler.ProcessDrive = p;
+			shandler.Permissions = p;
 			shandler.Revision = r;
 			shandler.UserPassword = password;
 			shandler.OwnerPassword = password;
