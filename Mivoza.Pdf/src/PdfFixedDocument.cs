@@ -1293,7 +1293,7 @@ namespace Mivoza.Pdf
 			{
 				// The document id is handed to the security handler before it is enabled, as
 				// encryption keys depend on the file id.
-				securityHandler.JoinPackage = id;
+				securityHandler.DocumentID = id;
 				securityHandler.EnableFunction();
 			}
 			// Without a features object the whole file is rewritten; with one the document was
@@ -1319,7 +1319,7 @@ namespace Mivoza.Pdf
 		{
 			if (securityHandler != null)
 			{
-				securityHandler.JoinPackage = id;
+				securityHandler.DocumentID = id;
 				securityHandler.EnableFunction();
 			}
 			saveSerializer = pdfFile.SearchView(stream, securityHandler, incrementalUpdateStart);

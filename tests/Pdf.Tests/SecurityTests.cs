@@ -122,7 +122,7 @@ namespace Pdf.Tests
             writer.OwnerPassword = "owner";
             writer.EnablePrint = false;
             byte[] id = Guid.NewGuid().ToByteArray();
-            writer.JoinPackage = id;
+            writer.DocumentID = id;
             writer.EnableFunction();
 
             byte[] plain = Encoding.ASCII.GetBytes("BT /F1 12 Tf 72 712 Td (secret) Tj ET");
@@ -167,7 +167,7 @@ namespace Pdf.Tests
             writer.KeySize = 256;
             writer.UserPassword = "user";
             byte[] id = Guid.NewGuid().ToByteArray();
-            writer.JoinPackage = id;
+            writer.DocumentID = id;
             writer.EnableFunction();
             byte[] plain = Encoding.ASCII.GetBytes("(secret)");
             byte[] encrypted = writer.Encrypt(plain, 7, 0);

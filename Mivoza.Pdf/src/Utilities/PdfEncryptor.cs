@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Utilities
 			// derivation uses that ID. With a null handler the output is written unencrypted.
 			if (securityHandler != null)
 			{
-				securityHandler.JoinPackage = fileId;
+				securityHandler.DocumentID = fileId;
 				securityHandler.EnableFunction();
 			}
 

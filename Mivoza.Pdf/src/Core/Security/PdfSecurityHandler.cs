@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Core.Security
 		/// <summary>
 		/// Gets or sets the document ID used in the key computation.
 		/// </summary>
-		internal byte[] JoinPackage
+		internal byte[] DocumentID
 		{
 			get { return documentID; }
 			set { documentID = value; }

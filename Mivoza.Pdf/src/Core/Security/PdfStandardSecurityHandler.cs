@@ -965,7 +965,7 @@ namespace Mivoza.Pdf.Core.Security
 			shandler.Revision = r;
 			shandler.UserPassword = password;
 			shandler.OwnerPassword = password;
-			shandler.JoinPackage = documentId;
+			shandler.DocumentID = documentId;
 
 			if (v == 1)
 			{
