@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Forms
         // internal
         #region internal
 
-        internal PdfSignatureField RebuildResource
+        internal PdfSignatureField SignatureField
         {
             get
             {
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal override void RebuildAppearance()
         {
-            if (RebuildResource.Signature == null)
+            if (SignatureField.Signature == null)
             {
                 return;
             }
@@ -90,13 +90,13 @@ namespace Mivoza.Pdf.Forms
 
             // Each line is left out when its value is null or empty, so the block contains only
             // the details that are present.
-            string contactString = string.IsNullOrEmpty(RebuildResource.Signature.ContactInfo) ? "" : "Digitally signed by " + RebuildResource.Signature.ContactInfo;
-            string reasonString = string.IsNullOrEmpty(RebuildResource.Signature.Reason) ? "" : "Reason: " + RebuildResource.Signature.Reason;
-            string locationString = string.IsNullOrEmpty(RebuildResource.Signature.Location) ? "" : "Location: " + RebuildResource.Signature.Location;
+            string contactString = string.IsNullOrEmpty(SignatureField.Signature.ContactInfo) ? "" : "Digitally signed by " + SignatureField.Signature.ContactInfo;
+            string reasonString = string.IsNullOrEmpty(SignatureField.Signature.Reason) ? "" : "Reason: " + SignatureField.Signature.Reason;
+            string locationString = string.IsNullOrEmpty(SignatureField.Signature.Location) ? "" : "Location: " + SignatureField.Signature.Location;
 
             string dateString = "";
 
-            PdfCosString dateObject = RebuildResource.Signature.Signature[PdfNames.M] as PdfCosString;
+            PdfCosString dateObject = SignatureField.Signature.Signature[PdfNames.M] as PdfCosString;
 
             if (dateObject != null)
             {
