@@ -70,7 +70,7 @@ namespace Mivoza.Pdf
 		/// <summary>
 		/// Gets or sets JavaScript block name.
 		/// </summary>
-		internal PdfCosString ConnectRegistry
+		internal PdfCosString BlockName
 		{
 			get
 			{
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf
 			{
 				PdfJavaScriptBlock block = new PdfJavaScriptBlock(this.namesArray[i + 1] as PdfCosDictionary);
 
-				block.ConnectRegistry = this.namesArray[i] as PdfCosString;
+				block.BlockName = this.namesArray[i] as PdfCosString;
 				base.InsertItem(i / 2, block);
 			}
 		}
@@ -269,12 +269,12 @@ namespace Mivoza.Pdf
 				{
 					// An unnamed block gets a name built from the current ticks and count so names
 					// do not clash, e.g. "638000000000000000" followed by "3".
-					newItem.ConnectRegistry = new PdfCosString(DateTime.Now.Ticks.ToString() + Count.ToString());
-					namesArray.Insert(index * 2, newItem.ConnectRegistry);
+					newItem.BlockName = new PdfCosString(DateTime.Now.Ticks.ToString() + Count.ToString());
+					namesArray.Insert(index * 2, newItem.BlockName);
 				}
 				else
 				{
-					namesArray.Insert(index * 2, newItem.ConnectRegistry);
+					namesArray.Insert(index * 2, newItem.BlockName);
 				}
 				namesArray.Insert((index * 2) + 1, newItem.BatchBuildMenu);
 			}
@@ -283,7 +283,7 @@ namespace Mivoza.Pdf
 		protected override void SetItem(int index, PdfJavaScriptBlock newItem)
 		{
 			base.SetItem(index, newItem);
-			namesArray[index * 2] = newItem.ConnectRegistry;
+			namesArray[index * 2] = newItem.BlockName;
 			namesArray[(index * 2) + 1] = newItem.BatchBuildMenu;
 		}
 
