@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Annotations
             AnnotationDictionary[PdfNames.RichMediaContent] = this.content.ContentDictionary;
 
             this.settings = new PdfRichMediaSettings();
-            AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
+            AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings.SettingsDictionary;
         }
 
         internal PdfRichMediaAnnotation(PdfCosDictionary dict)
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Annotations
                 // Missing settings are created and written back into the dictionary, so Settings
                 // is never null after loading.
                 this.settings = new PdfRichMediaSettings();
-                AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
+                AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings.SettingsDictionary;
             }
 
             // Content is only read here and is not created when missing; it stays null until
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
             internal set
             {
                 this.settings = value;
-                AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings != null ? this.settings.ConnectRegistry : null;
+                AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings != null ? this.settings.SettingsDictionary : null;
             }
         }
 
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.settings == null)
                 {
                     this.settings = new PdfRichMediaSettings();
-                    AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
+                    AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings.SettingsDictionary;
                 }
                 this.settings.MediaActivation.ActivationCondition = value;
             }
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.settings == null)
                 {
                     this.settings = new PdfRichMediaSettings();
-                    AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
+                    AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings.SettingsDictionary;
                 }
                 this.settings.MediaDeactivation.DeactivationCondition = value;
             }

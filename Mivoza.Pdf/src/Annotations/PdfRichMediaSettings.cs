@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Annotations
 
 		private PdfRichMediaDeactivation mediaDeactivation;
 
-		internal PdfCosDictionary ConnectRegistry
+		internal PdfCosDictionary SettingsDictionary
 		{
 			get
 			{
