@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Content
             set { this.textExtractionFilter.Options = value; }
         }
 
-        internal XmlFileOptions ConnectRegistry
+        internal XmlFileOptions RenderOptions
         {
             get { return this.renderOptions; }
         }

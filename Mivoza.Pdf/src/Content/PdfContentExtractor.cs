@@ -149,11 +149,11 @@ namespace Mivoza.Pdf.Content
 
                 // The context is pointed at this page's resources and encodings before parsing, so
                 // whatever it held before is overwritten.
-                context.ConnectRegistry.Resources = this.page.ContentStreamContainer;
-                context.ConnectRegistry.Encodings = this.encodings;
-                context.ConnectRegistry.Uncheck = includeImageData;
-                context.ConnectRegistry.ListDevice = keepGraphicContainers;
-                parser.Context = context.ConnectRegistry;
+                context.RenderOptions.Resources = this.page.ContentStreamContainer;
+                context.RenderOptions.Encodings = this.encodings;
+                context.RenderOptions.Uncheck = includeImageData;
+                context.RenderOptions.ListDevice = keepGraphicContainers;
+                parser.Context = context.RenderOptions;
 
                 PdfBlockStream compoundStream = new PdfBlockStream();
 
