@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Annotations
     }
 
     /// <summary>Gets underlaying Pdf Dictionary.</summary>
-    internal Mivoza.Pdf.Core.Cos.PdfCosDictionary DisconnectSelection
+    internal Mivoza.Pdf.Core.Cos.PdfCosDictionary NodeDictionary
     {
       get
       {

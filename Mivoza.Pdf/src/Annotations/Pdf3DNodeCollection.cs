@@ -44,11 +44,11 @@ namespace Mivoza.Pdf.Annotations
 
 			// A node whose dictionary is already in /NA is silently ignored, so duplicates never
 			// enter either the list or the array.
-			if (value.IndexOf(newItem.DisconnectSelection) == -1)
+			if (value.IndexOf(newItem.NodeDictionary) == -1)
 			{
 				base.InsertItem(index, newItem);
 
-				value.Insert(index, newItem.DisconnectSelection);
+				value.Insert(index, newItem.NodeDictionary);
 			}
 		}
 
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Annotations
 
 			// Assumes /NA already holds at least index+1 entries; the list and array positions
 			// must match.
-			value[index] = newItem.DisconnectSelection;
+			value[index] = newItem.NodeDictionary;
 		}
 
 		protected override void RemoveItem(int index)
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Annotations
 
 			if (value != null)
 			{
-				value.Remove(removedItem.DisconnectSelection);
+				value.Remove(removedItem.NodeDictionary);
 
 				// An empty /NA entry is removed from the dictionary rather than written as an
 				// empty array.
