@@ -345,7 +345,7 @@ namespace Pdf.Tests
             PdfFixedDocument document = new PdfFixedDocument();
             PdfCosArray viewports = new PdfCosArray();
             viewports.Add(new PdfCosNumber(0));
-            viewports.Add(new PdfViewport { Name = "Plan" }.UpdateActivator);
+            viewports.Add(new PdfViewport { Name = "Plan" }.ViewportDictionary);
             document.Pages.Add().CosDictionary[PdfNames.VP] = viewports;
             MemoryStream output = new MemoryStream();
             document.Save(output);

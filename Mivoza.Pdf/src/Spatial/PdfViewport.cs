@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Spatial
 			}
 		}
 
-		internal PdfCosDictionary UpdateActivator
+		internal PdfCosDictionary ViewportDictionary
 		{
 			get
 			{

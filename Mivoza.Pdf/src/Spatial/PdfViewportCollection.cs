@@ -61,9 +61,9 @@ namespace Mivoza.Pdf.Spatial
 
 			// A dictionary already in the array is not added again, which keeps the array free of
 			// duplicates; the managed list, however, can still hold the same viewport twice.
-			if (variableToken.IndexOf(newViewport.UpdateActivator) == -1)
+			if (variableToken.IndexOf(newViewport.ViewportDictionary) == -1)
 			{
-				variableToken.Insert(index, newViewport.UpdateActivator);
+				variableToken.Insert(index, newViewport.ViewportDictionary);
 			}
 		}
 
@@ -76,12 +76,12 @@ namespace Mivoza.Pdf.Spatial
 		{
 			// The old viewport's dictionary in the array is replaced by the new one at its position.
 			PdfViewport oldViewport = this[index];
-			int arrayIndex = variableToken.IndexOf(oldViewport.UpdateActivator);
+			int arrayIndex = variableToken.IndexOf(oldViewport.ViewportDictionary);
 			base.SetItem(index, viewport);
 			if (arrayIndex != -1)
 			{
-				variableToken.Remove(oldViewport.UpdateActivator);
-				variableToken.Insert(arrayIndex, viewport.UpdateActivator);
+				variableToken.Remove(oldViewport.ViewportDictionary);
+				variableToken.Insert(arrayIndex, viewport.ViewportDictionary);
 			}
 		}
 
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Spatial
 			// the array entry.
 			PdfViewport viewport = this[index];
 			base.RemoveItem(index);
-			variableToken.Remove(viewport.UpdateActivator);
+			variableToken.Remove(viewport.ViewportDictionary);
 		}
 
 		/// <summary>
