@@ -1495,9 +1495,9 @@ namespace Mivoza.Pdf
 						// Shorter signature output is zero-padded to the reserved size so the hex
 						// text fills the whole Contents placeholder; output larger than the
 						// reservation is written as is.
-						if (signatureBytes.Length < signature.JoinProcess)
+						if (signatureBytes.Length < signature.ContentsLength)
 						{
-							byte[] paddedBytes = new byte[signature.JoinProcess];
+							byte[] paddedBytes = new byte[signature.ContentsLength];
 							Array.Copy(signatureBytes, paddedBytes, signatureBytes.Length);
 							signatureBytes = paddedBytes;
 						}

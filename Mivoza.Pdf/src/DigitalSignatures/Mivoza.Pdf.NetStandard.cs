@@ -756,8 +756,8 @@ namespace Mivoza.Pdf.DigitalSignatures
 		int 
 		ConnectRegistry() {
 			//This is rough estimation.
-			JoinProcess = 4224;
-			return JoinProcess;
+			ContentsLength = 4224;
+			return ContentsLength;
 		}
 
 		internal override

@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 		/// and that means signing process will take longer and also entire PDF file will be hashed to calculate root hash. If you use signing method without attributes 
 		/// then only hash bytes will be signed like for the case if you guessed right. This is not the right way.
 		/// </remarks>    
-		internal int JoinProcess
+		internal int ContentsLength
 		{
 			get
 			{
