@@ -1071,13 +1071,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             PdfCosDictionaryContainer font = new PdfCosDictionaryContainer();
             font[PdfNames.Type] = PdfNames.FontDescriptor;
             font[PdfNames.FontName] = new PdfCosName(aprefix + afamily);
-            font[PdfNames.CapHeight] = new PdfCosNumber((int)((os2Table.CloneComponent * (double)1000) / headTable.UnitsPerEm));
+            font[PdfNames.CapHeight] = new PdfCosNumber((int)((os2Table.CapHeight * (double)1000) / headTable.UnitsPerEm));
 
             int top = (int)((os2Table.STypoAscender * (double)1000) / headTable.UnitsPerEm);
             // A zero typo ascender is replaced by the value also used for CapHeight.
             if (top == 0)
             {
-                top = (int)((os2Table.CloneComponent * (double)1000) / headTable.UnitsPerEm);
+                top = (int)((os2Table.CapHeight * (double)1000) / headTable.UnitsPerEm);
             }
 
             font[PdfNames.Ascent] = new PdfCosNumber(top);
@@ -1124,12 +1124,12 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             PdfCosDictionaryContainer font = new PdfCosDictionaryContainer();
             font[PdfNames.Type] = PdfNames.FontDescriptor;
             font[PdfNames.FontName] = new PdfCosName(prefix + family);
-            font[PdfNames.CapHeight] = new PdfCosNumber((int)((os2Table.CloneComponent * (double)1000) / headTable.UnitsPerEm));
+            font[PdfNames.CapHeight] = new PdfCosNumber((int)((os2Table.CapHeight * (double)1000) / headTable.UnitsPerEm));
 
             int top = (int)((os2Table.STypoAscender * (double)1000) / headTable.UnitsPerEm);
             if (top == 0)
             {
-                top = (int)((os2Table.CloneComponent * (double)1000) / headTable.UnitsPerEm);
+                top = (int)((os2Table.CapHeight * (double)1000) / headTable.UnitsPerEm);
             }
 
             font[PdfNames.Ascent] = new PdfCosNumber(top);

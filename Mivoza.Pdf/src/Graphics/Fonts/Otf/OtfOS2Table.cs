@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// <summary>
         /// Cap height (sCapHeight); tables before version 2 do not carry it and give 0.
         /// </summary>
-        internal short CloneComponent
+        internal short CapHeight
         {
             get { return sCapHeight; }
         }
