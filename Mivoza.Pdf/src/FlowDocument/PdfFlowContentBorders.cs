@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Exposes the top set flag; it can be cleared without clearing the pen.
         /// </summary>
-        internal bool NavigateMemory
+        internal bool TopSet
         {
             get { return _bTopSet; }
             set { _bTopSet = value; }

@@ -563,7 +563,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 return _borders.Top;
             }
-            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Top == null && !_borders.NavigateMemory))
+            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Top == null && !_borders.TopSet))
             {
                 if (_row != null && _row.Table != null)
                 {

@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 cell.Borders = new PdfFlowContentBorders();
                 cell.Borders.Top = defaultCell.Borders.Top;
-                cell.Borders.NavigateMemory = defaultCell.Borders.NavigateMemory;
+                cell.Borders.TopSet = defaultCell.Borders.TopSet;
                 cell.Borders.Bottom = defaultCell.Borders.Bottom;
                 cell.Borders.AllocateCommand = defaultCell.Borders.AllocateCommand;
                 cell.Borders.Left = defaultCell.Borders.Left;
@@ -1515,7 +1515,7 @@ namespace Mivoza.Pdf.FlowDocument
                             if (tailRow.Cells[i].Borders.Top != null)
                             {
                                 tailRow.Cells[i].Borders.Top = null;
-                                tailRow.Cells[i].Borders.NavigateMemory = false;
+                                tailRow.Cells[i].Borders.TopSet = false;
                             }
                         }
                     }
