@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Exposes the bottom set flag.
         /// </summary>
-        internal bool AllocateCommand
+        internal bool BottomSet
         {
             get { return _bBottomSet; }
             set { _bBottomSet = value; }

@@ -603,7 +603,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 return _borders.Bottom;
             }
-            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Bottom == null && !_borders.AllocateCommand))
+            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Bottom == null && !_borders.BottomSet))
             {
                 if (_row != null && _row.Table != null)
                 {

@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.FlowDocument
                 cell.Borders.Top = defaultCell.Borders.Top;
                 cell.Borders.TopSet = defaultCell.Borders.TopSet;
                 cell.Borders.Bottom = defaultCell.Borders.Bottom;
-                cell.Borders.AllocateCommand = defaultCell.Borders.AllocateCommand;
+                cell.Borders.BottomSet = defaultCell.Borders.BottomSet;
                 cell.Borders.Left = defaultCell.Borders.Left;
                 cell.Borders.DetachDatabase = defaultCell.Borders.DetachDatabase;
                 cell.Borders.Right = defaultCell.Borders.Right;
@@ -1500,7 +1500,7 @@ namespace Mivoza.Pdf.FlowDocument
                             if (headRow.Cells[i].Borders.Bottom != null)
                             {
                                 headRow.Cells[i].Borders.Bottom = null;
-                                headRow.Cells[i].Borders.AllocateCommand = false;
+                                headRow.Cells[i].Borders.BottomSet = false;
                             }
                         }
                     }
