@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null) {
 				// The pen is written through the current state, so it is emitted before the path
 				// that uses it.
-				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
 				FileProvider.ToggleNode (this.contentStream.InternalStream, x1, y1, x2, y2);
 				FileProvider.EnableFunction (this.contentStream.InternalStream);
 			}
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// With neither pen nor brush nothing is written, not even the path.
 			if (pen != null || brush != null) {
-				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
 				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
 				FileProvider.ToggleDisk (this.contentStream.InternalStream, x, y, width, height, rotation);
 
@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Graphics
         public void DrawRoundRectangle(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double ellipseWidth, double ellipseHeight, double rotation)
 		{
 			if (pen != null || brush != null) {
-				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
 				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
 				FileProvider.UnregisterActivity (this.contentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
 
@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.Graphics
 				throw new ArgumentNullException ("path", "path cannot be null.");
 			}
 			if (pen != null || brush != null) {
-				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
 				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
 
 				// The path's buffered content is copied as-is. The path object is not changed, so
@@ -503,7 +503,7 @@ namespace Mivoza.Pdf.Graphics
         public void DrawEllipse(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double rotation)
 		{
 			if (pen != null || brush != null) {
-				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
 				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
 				FileProvider.ReduceTextFile (this.contentStream.InternalStream, x, y, width, height, rotation);
 
@@ -610,7 +610,7 @@ namespace Mivoza.Pdf.Graphics
         public void DrawArc(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double startAngle, double sweepAngle, double rotation)
 		{
 			if (pen != null || brush != null) {
-				this.CurrentGraphicsState.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
 				this.CurrentGraphicsState.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
 				// The final argument selects the shape: 0 for an arc, 1 for a pie, 2 for a chord.
 				FileProvider.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 0);
@@ -718,7 +718,7 @@ namespace Mivoza.Pdf.Graphics
         public void DrawPie(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double startAngle, double sweepAngle, double rotation)
 		{
 			if (pen != null || brush != null) {
-				this.CurrentGraphicsState.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
 				this.CurrentGraphicsState.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
 				FileProvider.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 1);
 
@@ -825,7 +825,7 @@ namespace Mivoza.Pdf.Graphics
         public void DrawChord(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double startAngle, double sweepAngle, double rotation)
 		{
 			if (pen != null || brush != null) {
-				this.CurrentGraphicsState.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
 				this.CurrentGraphicsState.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
 				FileProvider.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 2);
 
@@ -867,7 +867,7 @@ namespace Mivoza.Pdf.Graphics
         public void DrawBezier(PdfPen pen, double x1, double y1, double x2, double y2, double x3, double y3, double x4, double y4)
 		{
 			if (pen != null) {
-				this.CurrentGraphicsState.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
 				FileProvider.UnregisterDockingPane (contentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
 				FileProvider.EnableFunction (contentStream.InternalStream);
 			}
@@ -1252,7 +1252,7 @@ namespace Mivoza.Pdf.Graphics
 			// With neither pen nor brush the colours in effect are kept.
 			if(pen != null || brush != null)
 			{
-				this.CurrentGraphicsState.ToggleNode (this.contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges (this.contentStream.InternalStream, pen, this.graphicsContainer);
 				this.CurrentGraphicsState.ToggleNode (this.contentStream.InternalStream, brush, this.graphicsContainer);
 			}
 
@@ -1370,7 +1370,7 @@ namespace Mivoza.Pdf.Graphics
             // effect.
             if((appearanceOptions.Pen != null && appearanceOptions.Pen.Color != null) || (appearanceOptions.Brush != null && appearanceOptions.Brush.Color != null))
             {
-				this.CurrentGraphicsState.ToggleNode (this.contentStream.InternalStream, appearanceOptions.Pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges (this.contentStream.InternalStream, appearanceOptions.Pen, this.graphicsContainer);
 				this.CurrentGraphicsState.ToggleNode (this.contentStream.InternalStream, appearanceOptions.Brush, this.graphicsContainer);
             }
 
@@ -2232,7 +2232,7 @@ namespace Mivoza.Pdf.Graphics
 
                                 PdfPen decorationPen = new PdfPen(block.TextColor.Color, lineWidth * 0.75);
 
-                                this.CurrentGraphicsState.ToggleNode(this.contentStream.InternalStream, decorationPen, this.graphicsContainer);
+                                this.CurrentGraphicsState.WritePenChanges(this.contentStream.InternalStream, decorationPen, this.graphicsContainer);
 
                                 if (block.Font.Underline)
                                 {
@@ -2296,7 +2296,7 @@ namespace Mivoza.Pdf.Graphics
 
                                         PdfPen decorationPen = new PdfPen(mb.TextColor.Color, lineWidth * 0.75);
 
-                                        this.CurrentGraphicsState.ToggleNode(this.contentStream.InternalStream, decorationPen, this.graphicsContainer);
+                                        this.CurrentGraphicsState.WritePenChanges(this.contentStream.InternalStream, decorationPen, this.graphicsContainer);
 
                                         if (mb.Font.Underline)
                                         {

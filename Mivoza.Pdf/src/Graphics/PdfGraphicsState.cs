@@ -676,7 +676,7 @@ namespace Mivoza.Pdf.Graphics
         /// new values. Writing the same value again would only add redundant operators to the
         /// content stream. A null pen writes nothing.
         /// </summary>
-        internal void ToggleNode(Stream stream, PdfPen strokePen, PdfContentStreamContainer container)
+        internal void WritePenChanges(Stream stream, PdfPen strokePen, PdfContentStreamContainer container)
         {
             if (strokePen == null)
             {
