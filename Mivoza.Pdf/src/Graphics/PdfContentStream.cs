@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
         internal void SetFillColor(double[] components)
         {
             PdfBrush brush = new PdfBrush(this.fillColorSpace.CreateColor(components));
-            this.graphics.CurrentGraphicsState.ToggleNode(this.Stream, brush, this.graphics.GraphicsContainer);
+            this.graphics.CurrentGraphicsState.WriteBrushChanges(this.Stream, brush, this.graphics.GraphicsContainer);
         }
 
         /// <summary>

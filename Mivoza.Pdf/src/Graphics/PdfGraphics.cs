@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Graphics
 			// With neither pen nor brush nothing is written, not even the path.
 			if (pen != null || brush != null) {
 				this.CurrentGraphicsState.WritePenChanges ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
-				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.WriteBrushChanges ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
 				FileProvider.ToggleDisk (this.contentStream.InternalStream, x, y, width, height, rotation);
 
 				// Pen and brush together, pen alone and brush alone each finish the path with a
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (pen != null || brush != null) {
 				this.CurrentGraphicsState.WritePenChanges ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
-				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.WriteBrushChanges ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
 				FileProvider.UnregisterActivity (this.contentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
 
 				if (pen != null && brush != null) {
@@ -396,7 +396,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			if (pen != null || brush != null) {
 				this.CurrentGraphicsState.WritePenChanges ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
-				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.WriteBrushChanges ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
 
 				// The path's buffered content is copied as-is. The path object is not changed, so
 				// it can be drawn again or used for clipping.
@@ -504,7 +504,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (pen != null || brush != null) {
 				this.CurrentGraphicsState.WritePenChanges ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
-				this.CurrentGraphicsState.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.WriteBrushChanges ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
 				FileProvider.ReduceTextFile (this.contentStream.InternalStream, x, y, width, height, rotation);
 
 				if (pen != null && brush != null) {
@@ -611,7 +611,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (pen != null || brush != null) {
 				this.CurrentGraphicsState.WritePenChanges ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
-				this.CurrentGraphicsState.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.WriteBrushChanges ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
 				// The final argument selects the shape: 0 for an arc, 1 for a pie, 2 for a chord.
 				FileProvider.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 0);
 
@@ -719,7 +719,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (pen != null || brush != null) {
 				this.CurrentGraphicsState.WritePenChanges ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
-				this.CurrentGraphicsState.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.WriteBrushChanges ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
 				FileProvider.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 1);
 
 				if (pen != null && brush != null) {
@@ -826,7 +826,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (pen != null || brush != null) {
 				this.CurrentGraphicsState.WritePenChanges ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
-				this.CurrentGraphicsState.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.WriteBrushChanges ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
 				FileProvider.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 2);
 
 				if (pen != null && brush != null) {
@@ -1114,7 +1114,7 @@ namespace Mivoza.Pdf.Graphics
             int hflip = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip ? -1 : 1;
 
             // The brush colour is written before the mask is placed, so the mask is painted in it.
-            CurrentGraphicsState.ToggleNode((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
+            CurrentGraphicsState.WriteBrushChanges((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
             FileProvider.CheckAssembly(contentStream.InternalStream, ixoName, x, y, width, height, rotation, width, height, vflip, hflip);
 
             return result;
@@ -1253,7 +1253,7 @@ namespace Mivoza.Pdf.Graphics
 			if(pen != null || brush != null)
 			{
 				this.CurrentGraphicsState.WritePenChanges (this.contentStream.InternalStream, pen, this.graphicsContainer);
-				this.CurrentGraphicsState.ToggleNode (this.contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.WriteBrushChanges (this.contentStream.InternalStream, brush, this.graphicsContainer);
 			}
 
 			string fontToken = this.graphicsContainer.CloneDrive (font);
@@ -1371,7 +1371,7 @@ namespace Mivoza.Pdf.Graphics
             if((appearanceOptions.Pen != null && appearanceOptions.Pen.Color != null) || (appearanceOptions.Brush != null && appearanceOptions.Brush.Color != null))
             {
 				this.CurrentGraphicsState.WritePenChanges (this.contentStream.InternalStream, appearanceOptions.Pen, this.graphicsContainer);
-				this.CurrentGraphicsState.ToggleNode (this.contentStream.InternalStream, appearanceOptions.Brush, this.graphicsContainer);
+				this.CurrentGraphicsState.WriteBrushChanges (this.contentStream.InternalStream, appearanceOptions.Brush, this.graphicsContainer);
             }
 
             string fontToken = this.graphicsContainer.CloneDrive(appearanceOptions.Font);
@@ -1706,7 +1706,7 @@ namespace Mivoza.Pdf.Graphics
 
 					if (lines[i].ResolveMemory.BackgroundColor != null) {
 						if (lines[i].ResolveMemory.BackgroundColor.Color != null) {
-							this.CurrentGraphicsState.ToggleNode (this.contentStream.InternalStream, lines [i].ResolveMemory.BackgroundColor, this.graphicsContainer);
+							this.CurrentGraphicsState.WriteBrushChanges (this.contentStream.InternalStream, lines [i].ResolveMemory.BackgroundColor, this.graphicsContainer);
 
 							// The height is negative so the rectangle extends upward from the
 							// paragraph bottom to beginY.
@@ -1780,7 +1780,7 @@ namespace Mivoza.Pdf.Graphics
 
 					if (block.BackgroundColor != null) {
 						if (block.BackgroundColor.Color != null) {
-							this.CurrentGraphicsState.ToggleNode (this.contentStream.InternalStream, block.BackgroundColor, this.graphicsContainer);
+							this.CurrentGraphicsState.WriteBrushChanges (this.contentStream.InternalStream, block.BackgroundColor, this.graphicsContainer);
 
 							FileProvider.ToggleDisk (this.contentStream.InternalStream, startX, startY - block.BackgroundBaselineOffset, width, -lines [i].NavigateMemory, 0);
 							FileProvider.ClearBookmark (this.contentStream.InternalStream);
@@ -1810,7 +1810,7 @@ namespace Mivoza.Pdf.Graphics
 
 							if (scriptBlock.BackgroundColor != null) {
 								if (scriptBlock.BackgroundColor.Color != null) {
-									this.CurrentGraphicsState.ToggleNode (this.contentStream.InternalStream, scriptBlock.BackgroundColor, this.graphicsContainer);
+									this.CurrentGraphicsState.WriteBrushChanges (this.contentStream.InternalStream, scriptBlock.BackgroundColor, this.graphicsContainer);
 
 									FileProvider.ToggleDisk (this.contentStream.InternalStream, m_start_x, -m_d + startY, block_width, -scriptBlock.DetachDatabase, 0);
 									FileProvider.ClearBookmark (this.contentStream.InternalStream);
@@ -1910,7 +1910,7 @@ namespace Mivoza.Pdf.Graphics
 
 					if (block.TextColor != null) {
 						if (block.TextColor.Color != null) {
-							this.CurrentGraphicsState.ToggleNode (this.contentStream.InternalStream, block.TextColor, this.graphicsContainer);
+							this.CurrentGraphicsState.WriteBrushChanges (this.contentStream.InternalStream, block.TextColor, this.graphicsContainer);
 						}
 					}
 
@@ -2103,7 +2103,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         if (block.TextColor.Color != null)
                         {
-                            this.CurrentGraphicsState.ToggleNode(this.contentStream.InternalStream, block.TextColor, this.graphicsContainer);
+                            this.CurrentGraphicsState.WriteBrushChanges(this.contentStream.InternalStream, block.TextColor, this.graphicsContainer);
                         }
                     }
 

@@ -792,7 +792,7 @@ namespace Mivoza.Pdf.Graphics
         /// This is the fill counterpart of the pen overload. A brush carries only a colour, so no
         /// line settings are written. A null brush, or a brush without a colour, writes nothing.
         /// </summary>
-        internal void ToggleNode(Stream stream, PdfBrush fillBrush, PdfContentStreamContainer container)
+        internal void WriteBrushChanges(Stream stream, PdfBrush fillBrush, PdfContentStreamContainer container)
         {
             if ((fillBrush == null) || (fillBrush.Color == null))
             {
