@@ -374,11 +374,11 @@ namespace Mivoza.Pdf.Forms
 					PdfCosDictionary pdfCosDictionary2 = pdfCosDictionary[PdfNames.AP] as PdfCosDictionary;
 					if (pdfCosDictionary2 != null)
 					{
-						pdfCosDictionary2.UnregisterActivity(flag, seed);
+						pdfCosDictionary2.SetModified(flag, seed);
 						if (pdfCosDictionary2[PdfNames.N] is PdfCosDictionary pdfCosDictionary3)
 						{
 							pdfCosDictionary3.IsModified = flag;
-							pdfCosDictionary3.UnregisterActivity(flag, seed);
+							pdfCosDictionary3.SetModified(flag, seed);
 						}
 					}
 				}

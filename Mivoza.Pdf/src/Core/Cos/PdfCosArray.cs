@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Core.Cos
             {
                 PdfCosDictionary curDictionary = elements[i] as PdfCosDictionary;
                 if (curDictionary != null)
-                    curDictionary.UnregisterActivity(modified, activityId);
+                    curDictionary.SetModified(modified, activityId);
                 else
                 {
                     PdfCosArray curArray = elements[i] as PdfCosArray;

@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return sb.ToString();
 		}
 
-        internal void UnregisterActivity(bool modified, int activityId)
+        internal void SetModified(bool modified, int activityId)
         {
             if (lastActivityId == activityId)
                 return;
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Core.Cos
             {
                 PdfCosDictionary curDictionary = pair.Value as PdfCosDictionary;
                 if (curDictionary != null)
-                    curDictionary.UnregisterActivity(modified, activityId);
+                    curDictionary.SetModified(modified, activityId);
                 else
                 {
                     PdfCosArray curArray = pair.Value as PdfCosArray;
