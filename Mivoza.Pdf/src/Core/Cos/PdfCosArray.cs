@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// Sets the modified flag on this array and everything nested in it to one value; only
         /// dictionaries and arrays are visited, other elements are left alone.
         /// </summary>
-        internal void UnregisterActivity(bool modified, int activityId)
+        internal void SetModified(bool modified, int activityId)
         {
             if (lastActivityId == activityId)
                 return;
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Core.Cos
                     PdfCosArray curArray = elements[i] as PdfCosArray;
                     if (curArray != null)
                     {
-                        curArray.UnregisterActivity(modified, activityId);
+                        curArray.SetModified(modified, activityId);
                     }
                 }
             }

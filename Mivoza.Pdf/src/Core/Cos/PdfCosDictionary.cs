@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Core.Cos
                     PdfCosArray curArray = pair.Value as PdfCosArray;
                     if (curArray != null)
                     { 
-                        curArray.UnregisterActivity(modified, activityId);
+                        curArray.SetModified(modified, activityId);
                     }
                 }
             }
