@@ -1671,7 +1671,7 @@ namespace Mivoza.Pdf.Core
                 // object data, for example "12 0 13 57 ". /First is set to the header's length, so
                 // the offsets count from just after the header.
                 offsets.AppendFormat("{0} {1} ", objects[i].Number, objectData.Position);
-                (objects[i] as PdfCosDictionaryContainer).UnregisterFunction(objectSerializer, 0);
+                (objects[i] as PdfCosDictionaryContainer).WriteDictionary(objectSerializer, 0);
                 // An entry for an object stored inside an object stream is kept as a negative
                 // value of (stream number << 8) + index. For example, stream 40 with index 3 gives
                 // -((40 << 8) + 3) = -10243. CreateXrefStream later splits it back into a type 2

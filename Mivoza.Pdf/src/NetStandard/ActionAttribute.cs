@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.NetStandard
 				this.ObjectNumber
 			});
 			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.objKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.objKeywordLength);
-			this.UnregisterFunction(queueSerializer, this.ObjectNumber);
+			this.WriteDictionary(queueSerializer, this.ObjectNumber);
 			queueSerializer.InsertGroup.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.streamKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.streamKeywordLength);
 			long position = queueSerializer.InsertGroup.Position;
 			if (this.activeHandler != null)

@@ -220,10 +220,10 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(QueueSerializer saveContext, long objectNumber)
 		{
-			UnregisterFunction(saveContext, objectNumber);
+			WriteDictionary(saveContext, objectNumber);
 		}
 
-        internal void UnregisterFunction(QueueSerializer saveContext, long objectNumber)
+        internal void WriteDictionary(QueueSerializer saveContext, long objectNumber)
         {
             PathQueue.DisconnectSelection(saveContext.InsertGroup, "<<");
 

@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 			PathQueue.UpdateActivator(saveContext.InsertGroup, new long[] { ObjectNumber });
 			saveContext.InsertGroup.Write(objKeywordBytes, 0, objKeywordLength);
-			UnregisterFunction(saveContext, ObjectNumber);
+			WriteDictionary(saveContext, ObjectNumber);
 			saveContext.InsertGroup.Write(streamKeywordBytes, 0, streamKeywordLength);
 			saveContext.InsertGroup.Write(data, 0, data.Length);
 			saveContext.InsertGroup.Write(endstreamKeywordBytes, 0, endstreamKeywordLength);
