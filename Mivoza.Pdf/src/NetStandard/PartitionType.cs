@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     // write inline image
                     PathQueue.DisconnectSelection(this.nextVersion, "\nBI\n");
-                    dict.AllocateGroup(this.sessionCollection, 0L);
+                    dict.WriteEntries(this.sessionCollection, 0L);
                     PathQueue.DisconnectSelection(this.nextVersion, "\nID");
                 }
 

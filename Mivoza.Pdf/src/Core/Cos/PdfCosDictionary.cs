@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Core.Cos
         {
             PathQueue.DisconnectSelection(saveContext.InsertGroup, "<<");
 
-            AllocateGroup(saveContext, objectNumber);
+            WriteEntries(saveContext, objectNumber);
             
             PathQueue.DisconnectSelection(saveContext.InsertGroup, ">>");
         }
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// Writes only the entries without the brackets, so subclasses can wrap them in their own
         /// output.
         /// </summary>
-        internal void AllocateGroup(QueueSerializer saveContext, long objectNumber)
+        internal void WriteEntries(QueueSerializer saveContext, long objectNumber)
         {
             foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in items)
             {

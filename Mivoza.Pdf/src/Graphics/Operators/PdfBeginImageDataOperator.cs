@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 ConnectionDesigner session = new ConnectionDesigner();
                 QueueSerializer serializer = new QueueSerializer(0, stream, session, false);
-                _imageDictionary.AllocateGroup(serializer, 0);
+                _imageDictionary.WriteEntries(serializer, 0);
             }
             PathQueue.DisconnectSelection(stream, "\n");
             base.Write(stream);
