@@ -589,7 +589,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else
 				{
-					container = ((PdfCosDictionary)pdfCosObject).HideQueue();
+					container = ((PdfCosDictionary)pdfCosObject).ToContainer();
 				}
 				// Both number fields get the header's object number so the container keeps its
 				// identity from the file.

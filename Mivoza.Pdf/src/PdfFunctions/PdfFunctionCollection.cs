@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
 					if (cosDictionary != null)
 					{
-						cosItem = cosDictionary.HideQueue();
+						cosItem = cosDictionary.ToContainer();
 					}
 				}
 

@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// The new container shares this dictionary's entries without copying.
         /// </summary>
-        internal PdfCosDictionaryContainer HideQueue()
+        internal PdfCosDictionaryContainer ToContainer()
         {
             return new PdfCosDictionaryContainer(items);
         }
