@@ -1175,7 +1175,7 @@ namespace Mivoza.Pdf.Content
 				}
 			}
 
-			Mivoza.Pdf.Core.Cos.PdfCosStream pdfCosStream = imageDictionary.DetachRegistry();
+			Mivoza.Pdf.Core.Cos.PdfCosStream pdfCosStream = imageDictionary.ToStream();
 			if(pdfCosStream[Mivoza.Pdf.Core.PdfNames.CS] != null)
 			{
 				pdfCosStream[Mivoza.Pdf.Core.PdfNames.ColorSpace] = pdfCosStream[Mivoza.Pdf.Core.PdfNames.CS];

@@ -582,7 +582,7 @@ namespace Mivoza.Pdf.NetStandard
 				// flagged for later reading when loadStreamData is false.
 				if (streamOffset > 0)
 				{
-					container = ((PdfCosDictionary)pdfCosObject).DetachRegistry();
+					container = ((PdfCosDictionary)pdfCosObject).ToStream();
 					((PdfCosStream)container).InternalStream = pdfBlockStream;
 					((PdfCosStream)container).DataOffset = streamOffset;
 					((PdfCosStream)container).DataNotLoaded = !loadStreamData;

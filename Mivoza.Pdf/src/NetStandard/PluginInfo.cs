@@ -1628,7 +1628,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 return false;
             }
-            PdfCosStream trailer = trailerDictionary.DetachRegistry();
+            PdfCosStream trailer = trailerDictionary.ToStream();
             trailers.Add(trailer);
             return true;
         }

@@ -480,7 +480,7 @@ namespace Mivoza.Pdf.Core.Cos
             return new PdfCosDictionaryContainer(items);
         }
 
-        internal PdfCosStream DetachRegistry()
+        internal PdfCosStream ToStream()
         {
             return new PdfCosStream(items);
         }
