@@ -1108,7 +1108,7 @@ namespace Mivoza.Pdf
 			PdfCosObject memParent = contentStreamContainer[PdfNames.Parent];
 			// Parent and Resources are saved and then restored after ClearAll. Without this the
 			// page would lose its place in the page tree and its resources.
-			this.contentStreamContainer.JoinPackage();
+			this.contentStreamContainer.ReleaseChildren();
 			this.contentStreamContainer[PdfNames.Parent] = memParent;
 			this.contentStreamContainer[PdfNames.Resources] = memResources;
 			this.contentStreamContainer[PdfNames.Type] = PdfNames.Page;

@@ -455,10 +455,10 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// Releases children first, then empties this array.
 		/// </summary>
-		internal override void JoinPackage()
+		internal override void ReleaseChildren()
 		{
 			for(int i = 0; i < elements.Count; i++)
-				elements[i].JoinPackage();
+				elements[i].ReleaseChildren();
 
 			elements.Clear();
 		}

@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// Unlike PdfCosArray, this does not release the children; it only empties the entries.
 		/// </summary>
-		internal override void JoinPackage()
+		internal override void ReleaseChildren()
 		{
 			Items.Clear();
 		}

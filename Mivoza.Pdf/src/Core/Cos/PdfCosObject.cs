@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// Releases the children of a container; simple objects have none.
 		/// </summary>
-		internal virtual void JoinPackage()
+		internal virtual void ReleaseChildren()
 		{
 		}
 
