@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								if (pdfCosDictionaryContainer[text4] == null)
 								{
-									pdfCosDictionaryContainer[text4] = pdfCosDictionary[text4].SaveDialog();
+									pdfCosDictionaryContainer[text4] = pdfCosDictionary[text4].Copy();
 								}
 								else if (text4 == "/AA" || pdfCosDictionary[PdfNames.AA] != null)
 								{
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.NetStandard
 									PdfCosDictionary pdfCosDictionary3 = pdfCosDictionary[PdfNames.AA] as PdfCosDictionary;
 									foreach (string text5 in pdfCosDictionary3.Keys)
 									{
-										pdfCosDictionary2[text5] = pdfCosDictionary3[text5].SaveDialog();
+										pdfCosDictionary2[text5] = pdfCosDictionary3[text5].Copy();
 									}
 									if (pdfCosDictionary2.Count > 0)
 									{

@@ -467,12 +467,12 @@ namespace Mivoza.Pdf.Core.Cos
 		/// Deep copy: each element is copied through its own SaveDialog, so the copy shares no
 		/// element objects with this array.
 		/// </summary>
-		internal override PdfCosObject SaveDialog()
+		internal override PdfCosObject Copy()
 		{
 			PdfCosArray result = new PdfCosArray();
 
 			for (int i = 0; i < elements.Count; ++i)
-				result.Add(elements[i].SaveDialog());
+				result.Add(elements[i].Copy());
 
 			return result;
 		}

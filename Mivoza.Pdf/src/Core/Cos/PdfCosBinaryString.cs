@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Core.Cos
             return false;
         }
 
-        internal override PdfCosObject SaveDialog()
+        internal override PdfCosObject Copy()
         {
             // The copy shares the same byte array, so changing its contents shows in both objects.
             return new PdfCosBinaryString(data);

@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Core.Cos
             return objectToCompare.Value == this.Value;
         }
 
-        internal override PdfCosObject SaveDialog()
+        internal override PdfCosObject Copy()
         {
             return new PdfCosBoolean(boolValue);
         }

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return this.Equals(objectToMatch);
 		}
 
-		internal override PdfCosObject SaveDialog()
+		internal override PdfCosObject Copy()
 		{
 			return new PdfCosName(nameValue);
 		}

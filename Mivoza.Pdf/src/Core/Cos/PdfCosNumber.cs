@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return (other != null) && (other.numberValue == numberValue);
 		}
 
-		internal override PdfCosObject SaveDialog()
+		internal override PdfCosObject Copy()
 		{
 			return new PdfCosNumber(numberValue);
 		}

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// Returns a copy of this object.
 		/// </summary>
-		internal virtual PdfCosObject SaveDialog()
+		internal virtual PdfCosObject Copy()
 		{
 			return this;
 		}

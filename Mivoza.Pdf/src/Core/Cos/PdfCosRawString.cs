@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return (other != null) && (other.rawValue == rawValue);
 		}
 
-		internal override PdfCosObject SaveDialog()
+		internal override PdfCosObject Copy()
 		{
 			return new PdfCosRawString(rawValue);
 		}

@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// The copy keeps only the string; any binary value is not carried over.
         /// </summary>
-        internal override PdfCosObject SaveDialog()
+        internal override PdfCosObject Copy()
         {
             return new PdfCosString(stringValue);
         }
