@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
         #region Properties
 
-        internal ushort CheckStore
+        internal ushort MajorVersion
         {
             get { return majorVersion; }
             set { majorVersion = value; }
