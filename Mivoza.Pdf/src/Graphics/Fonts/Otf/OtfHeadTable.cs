@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set { majorVersion = value; }
         }
 
-        internal ushort FreeMemory
+        internal ushort MinorVersion
         {
             get { return minorVersion; }
             set { minorVersion = value; }
