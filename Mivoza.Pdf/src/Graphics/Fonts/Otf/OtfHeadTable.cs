@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set { minorVersion = value; }
         }
 
-        internal double JoinXmlFile
+        internal double FontRevision
         {
             get { return fontRevision; }
             set { fontRevision = value; }
