@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set { fontRevision = value; }
         }
 
-        internal uint NavigateToolbar
+        internal uint CheckSumAdjustment
         {
             get { return checkSumAdjustment; }
             set { checkSumAdjustment = value; }
