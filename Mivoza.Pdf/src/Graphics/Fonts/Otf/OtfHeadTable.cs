@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set { checkSumAdjustment = value; }
         }
 
-        internal uint ClonePage
+        internal uint MagicNumber
         {
             get { return magicNumber; }
             set { magicNumber = value; }
