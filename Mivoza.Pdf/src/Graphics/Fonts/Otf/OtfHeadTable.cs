@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set { magicNumber = value; }
         }
 
-        internal ushort FreeDomain
+        internal ushort Flags
         {
             get { return flags; }
             set { flags = value; }
