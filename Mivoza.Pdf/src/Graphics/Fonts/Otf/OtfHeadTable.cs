@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set { unitsPerEm = value; }
         }
 
-        internal double EditSymbol
+        internal double Created
         {
             get { return created; }
             set { created = value; }
