@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set { created = value; }
         }
 
-        internal double ToggleDockingPane
+        internal double Modified
         {
             get { return modified; }
             set { modified = value; }
