@@ -1213,12 +1213,12 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                     result |= 32;  // nonsymbolic
 
                 // Bit 1 of the head style bits marks italic and bit 0 marks bold.
-                if ((headTable.InsertMenuItem & 0x02) != 0)
+                if ((headTable.MacStyle & 0x02) != 0)
                 {
                     result |= 64;  // Italic font
                 }
 
-                if ((headTable.InsertMenuItem & 0x01) != 0)
+                if ((headTable.MacStyle & 0x01) != 0)
                 {
                     result |= 262144; // Bold Font
                 }

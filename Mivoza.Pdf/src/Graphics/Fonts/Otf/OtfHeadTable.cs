@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set { yMax = value; }
         }
 
-        internal ushort InsertMenuItem
+        internal ushort MacStyle
         {
             get { return macStyle; }
             set { macStyle = value; }
