@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set { macStyle = value; }
         }
 
-        internal ushort CloseRegistry
+        internal ushort LowestRecPpem
         {
             get { return lowestRecPpem; }
             set { lowestRecPpem = value; }
