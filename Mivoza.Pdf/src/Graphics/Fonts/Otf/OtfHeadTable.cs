@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set { lowestRecPpem = value; }
         }
 
-        internal short RegisterBookmark
+        internal short FontDirectionHint
         {
             get { return fontDirectionHint; }
             set { fontDirectionHint = value; }
