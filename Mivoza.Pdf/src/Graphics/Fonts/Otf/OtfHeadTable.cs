@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set { fontDirectionHint = value; }
         }
 
-        internal short AttachPane
+        internal short IndexToLocFormat
         {
             get { return indexToLocFormat; }
             set { indexToLocFormat = value; }

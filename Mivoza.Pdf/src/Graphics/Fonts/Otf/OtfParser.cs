@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
                         case OtfTableTag.Loca:
                             OtfMaxpTable locaMaxpTable = otfFont.GetFontTable(OtfTableTag.Maxp) as OtfMaxpTable;
-                            table = OtfLocaTable.CheckTreeNode(otfStream, tableLength, otfFont.HeadTable.AttachPane, locaMaxpTable.NumGlyphs);
+                            table = OtfLocaTable.CheckTreeNode(otfStream, tableLength, otfFont.HeadTable.IndexToLocFormat, locaMaxpTable.NumGlyphs);
                             break;
 
                         case OtfTableTag.Maxp:
