@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set { indexToLocFormat = value; }
         }
 
-        internal short RebuildActivity
+        internal short GlyphDataFormat
         {
             get { return glyphDataFormat; }
             set { glyphDataFormat = value; }
