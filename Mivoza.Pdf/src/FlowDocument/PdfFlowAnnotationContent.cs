@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.FlowDocument
                 PdfVisualRectangle[] rectangles = new PdfVisualRectangle[3] 
                 { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-                ToggleDisk(); // Resets counter
+                ResetLayout(); // Resets counter
 
                 // A very large height is passed so that only the width can make the trial layout
                 // fail.
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.FlowDocument
             return result;
         }
 
-        internal override void ToggleDisk()
+        internal override void ResetLayout()
         {
             layoutCount = 0;
         }

@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.FlowDocument
             return PdfGraphicAlign.Near;
         }
 
-        internal virtual void ToggleDisk()
+        internal virtual void ResetLayout()
         {
         }
 

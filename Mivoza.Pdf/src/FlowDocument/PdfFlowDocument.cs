@@ -930,7 +930,7 @@ namespace Mivoza.Pdf.FlowDocument
 			// The three rectangles are content, inner and outer bounds, and
 			// GetPreferredDrawingRectangle fills them for each slice drawn.
 			PdfVisualRectangle[] rects = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-			flowContent.ToggleDisk();
+			flowContent.ResetLayout();
 			// The loop repeats on fresh pages until the content reports that it has drawn
 			// completely. Partial and no-space results both close the page first.
 			do

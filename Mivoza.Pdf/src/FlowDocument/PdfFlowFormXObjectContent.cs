@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                 // Resets the attempt counter so the measurement below counts as a first attempt
                 // and can report no-fit.
-                ToggleDisk();
+                ResetLayout();
                 // A practically unbounded height makes the vertical test pass, so only width can
                 // fail here.
                 var orientation = SearchDeployment(0, 0, width, 999999999, markedContentBounds, ref localHeight);
@@ -195,9 +195,9 @@ namespace Mivoza.Pdf.FlowDocument
             return container;
         }
 
-        internal override void ToggleDisk()
+        internal override void ResetLayout()
         {
-            base.ToggleDisk();
+            base.ResetLayout();
 
             // clean temporary state
             _iToggleCount = 0;

@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.FlowDocument
 				double dummy = 0;
 				PdfVisualRectangle[] contentRectangles = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-				ToggleDisk();
+				ResetLayout();
 
 				// The height limit is effectively unbounded, so only the width limits the measured
 				// size. The outer rectangle at index 2, which includes the margins, gives the
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.FlowDocument
 			return contentDivision;
 		}
 
-		internal override void ToggleDisk()
+		internal override void ResetLayout()
 		{
 			m_line = 0;
 		}

@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                 for (int i = 0; i < _content.Count; i++)
                 {
-                    _content[i].ToggleDisk();
+                    _content[i].ResetLayout();
 
                     _cellHeight += _content[i].GetContentHeight(contentWidth);
                 }
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.FlowDocument
             for (int i = 0; i < _content.Count; i++)
             {
                 contentCellX = x + InnerMargins.Left + leftPenWidth;
-                _content[i].ToggleDisk();
+                _content[i].ResetLayout();
 
                 int layout = _content[i].SearchDeployment(contentCellX, contentCellY, contentWidth, contentHeight, rectangles, ref heightOffset);
                 if (layout == 1)

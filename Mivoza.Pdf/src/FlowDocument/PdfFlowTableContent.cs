@@ -444,7 +444,7 @@ namespace Mivoza.Pdf.FlowDocument
                 widthForContentHeight = width;
                 double actualHeight = 0;
                 PdfVisualRectangle[] updated = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-                ToggleDisk();
+                ResetLayout();
                 int result = SearchDeployment(0, 0, width, 999999999.0, updated, ref actualHeight);
                 contentHeight = updated[2].Height;
             }
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             double actualHeight = 0;
             PdfVisualRectangle[] updated = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-            ToggleDisk();
+            ResetLayout();
             int result = SearchDeployment(0, 0, xPosition, yPosition, updated, ref actualHeight);
 
             if (result == -1)
@@ -537,7 +537,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// rebuilds layoutRows from the user's rows, and rebuilds the span map. The header table,
         /// when it has rows, is reset too and takes on this table's background and border.
         /// </summary>
-        internal override void ToggleDisk()
+        internal override void ResetLayout()
         {
             if (headerTable != null)
             {
@@ -545,7 +545,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     headerTable.Background = this.Background;
                     headerTable.Border = this.border;
-                    headerTable.ToggleDisk();
+                    headerTable.ResetLayout();
                 }
             }
 
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 if (headerTable.Rows.Count > 0)
                 {
-                    headerTable.ToggleDisk();
+                    headerTable.ResetLayout();
                     headerTable.OuterMargins = new PdfFlowContentMargins(this.OuterMargins);
                     headerTable.OuterMargins.Bottom = 0;
                     headerTable.InnerMargins = new PdfFlowContentMargins(this.InnerMargins);

@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.FlowDocument
 			};
 
 				// Reset word wrapping state.
-				ToggleDisk();
+				ResetLayout();
 
 				// A very large height limit makes all the text fit, so rs[2].Height gives the full
 				// height, including margins.
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.FlowDocument
 		};
 
 			// Reset word wrapping state.
-			ToggleDisk();
+			ResetLayout();
 
 			// Status 1 keeps this object whole, 0 splits it into a fitting part and a remainder,
 			// and -1 pushes everything to the next box.
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <summary>
 		/// Clears word wrapping state.
 		/// </summary>
-		internal override void ToggleDisk()
+		internal override void ResetLayout()
 		{
 			_part = 0;
 		}
