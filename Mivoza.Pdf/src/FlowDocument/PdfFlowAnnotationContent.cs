@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                 // A very large height is passed so that only the width can make the trial layout
                 // fail.
-                SearchDeployment(0, 0, width,
+                Layout(0, 0, width,
                     999999999, rectangles, ref usedHeight);
                 // The counter is reset so the trial does not count as an attempt for real layout.
                 layoutCount = 0;
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.FlowDocument
             PdfVisualRectangle[] rectangles = new PdfVisualRectangle[3]
             { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-            int layout = SearchDeployment(0, 0, width, height,
+            int layout = Layout(0, 0, width, height,
                 rectangles, ref verticalOffset);
             if (1 == layout)
             {
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.FlowDocument
             layoutCount = 0;
         }
 
-        internal override int SearchDeployment(double x, double y, double width, double height,
+        internal override int Layout(double x, double y, double width, double height,
             PdfVisualRectangle[] rectangles, ref double usedHeight)
         {
             PdfPoint location = new PdfPoint();

@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.FlowDocument
             }
         }
 
-		internal virtual int SearchDeployment(double left, double top, double userWidth, double clientHeight,
+		internal virtual int Layout(double left, double top, double userWidth, double clientHeight,
 			PdfVisualRectangle[] bounds,	ref double actualHeight)
         {
             // The base reports that content fits (1). Subclasses return -1 when the content must

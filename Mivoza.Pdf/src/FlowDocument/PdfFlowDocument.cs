@@ -939,7 +939,7 @@ namespace Mivoza.Pdf.FlowDocument
 				// loop goes straight to a new page.
 				if (ContentHeight > 0d)
 				{
-					r = flowContent.SearchDeployment(m_cpoptions.Margins.Left, m_cy, ContentWidth, ContentHeight, rects, ref th);
+					r = flowContent.Layout(m_cpoptions.Margins.Left, m_cy, ContentWidth, ContentHeight, rects, ref th);
 				}
 				else
 				{

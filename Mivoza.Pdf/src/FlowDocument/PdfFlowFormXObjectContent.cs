@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.FlowDocument
                 ResetLayout();
                 // A practically unbounded height makes the vertical test pass, so only width can
                 // fail here.
-                var orientation = SearchDeployment(0, 0, width, 999999999, markedContentBounds, ref localHeight);
+                var orientation = Layout(0, 0, width, 999999999, markedContentBounds, ref localHeight);
                 _iToggleCount = 0;
 
                 // Uses the outer box height, which includes all margins whatever the alignment.
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             // The counter is zeroed only after a fit, so a piece that failed once is placed on the
             // next call instead of being pushed on forever.
-            var result = SearchDeployment(0, 0, clientWidth, clientHeight, bounds, ref actualHeight);
+            var result = Layout(0, 0, clientWidth, clientHeight, bounds, ref actualHeight);
             if (result == 1)
             {
                 _iToggleCount = 0;
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.FlowDocument
             _iToggleCount = 0;
         }
 
-        internal override int SearchDeployment(double left, double top, double userWidth, double availableHeight,
+        internal override int Layout(double left, double top, double userWidth, double availableHeight,
 			PdfVisualRectangle[] bounds, ref double actualHeight)
         {
             PdfPoint iPoint = new PdfPoint();

@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.FlowDocument
 				// The height limit is effectively unbounded, so only the width limits the measured
 				// size. The outer rectangle at index 2, which includes the margins, gives the
 				// height.
-				int contentMove = SearchDeployment(0, 0, width, 999999999, contentRectangles, ref dummy);
+				int contentMove = Layout(0, 0, width, 999999999, contentRectangles, ref dummy);
 
 				// The attempt counter is reset so that the next real placement counts as a first
 				// attempt again.
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.FlowDocument
 			double dummy = 0;
 			PdfVisualRectangle[] contentRectangles = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-			int contentMove = SearchDeployment(0, 0, width, height, contentRectangles, ref dummy);
+			int contentMove = Layout(0, 0, width, height, contentRectangles, ref dummy);
 
 			if (contentMove == 1)
 			{
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.FlowDocument
 			m_line = 0;
 		}
 
-		internal override int SearchDeployment(double left, double top, double width, double height, PdfVisualRectangle[] contentRectangles, ref double placeHeightIncrements)
+		internal override int Layout(double left, double top, double width, double height, PdfVisualRectangle[] contentRectangles, ref double placeHeightIncrements)
 		{
 			PdfPoint location = new PdfPoint();
 			PdfSize imageSize = new PdfSize();

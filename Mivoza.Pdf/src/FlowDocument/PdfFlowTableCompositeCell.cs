@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.FlowDocument
                 contentCellX = x + InnerMargins.Left + leftPenWidth;
                 _content[i].ResetLayout();
 
-                int layout = _content[i].SearchDeployment(contentCellX, contentCellY, contentWidth, contentHeight, rectangles, ref heightOffset);
+                int layout = _content[i].Layout(contentCellX, contentCellY, contentWidth, contentHeight, rectangles, ref heightOffset);
                 if (layout == 1)
                 {
                     PdfGraphicAlign hAlign = this.HorizontalAlign;

@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.FlowDocument
                 double actualHeight = 0;
                 PdfVisualRectangle[] updated = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
                 ResetLayout();
-                int result = SearchDeployment(0, 0, width, 999999999.0, updated, ref actualHeight);
+                int result = Layout(0, 0, width, 999999999.0, updated, ref actualHeight);
                 contentHeight = updated[2].Height;
             }
             return contentHeight;
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.FlowDocument
             double actualHeight = 0;
             PdfVisualRectangle[] updated = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
             ResetLayout();
-            int result = SearchDeployment(0, 0, xPosition, yPosition, updated, ref actualHeight);
+            int result = Layout(0, 0, xPosition, yPosition, updated, ref actualHeight);
 
             if (result == -1)
             {
@@ -576,7 +576,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// bounds [2]. Each call moves firstLayoutRow forward, so ToggleDisk must run first to
         /// restart from row 0.
         /// </summary>
-        internal override int SearchDeployment(double xPosition, double yPosition, double width, double height, PdfVisualRectangle[] layoutPrepared, ref double actualHeight)
+        internal override int Layout(double xPosition, double yPosition, double width, double height, PdfVisualRectangle[] layoutPrepared, ref double actualHeight)
         {
             double headerHeight = 0;
             double currentHeight = height;
@@ -597,7 +597,7 @@ namespace Mivoza.Pdf.FlowDocument
                         headerTable.OuterMargins.Top = 0;
                         headerTable.InnerMargins.Top = 0;
                     }
-                    int result = headerTable.SearchDeployment(xPosition, yPosition, width, height, layoutPrepared, ref actualHeight);
+                    int result = headerTable.Layout(xPosition, yPosition, width, height, layoutPrepared, ref actualHeight);
 
                     currentHeight -= layoutPrepared[2].Height;
                     headerHeight = layoutPrepared[2].Height;

@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 				// A very large height limit makes all the text fit, so rs[2].Height gives the full
 				// height, including margins.
-				var status = SearchDeployment(0, 0, width, 999999999, rs, ref cl1);
+				var status = Layout(0, 0, width, 999999999, rs, ref cl1);
 
 				// The part counter is reset after measuring, so the next real layout starts as a
 				// first part again.
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 			// Status 1 keeps this object whole, 0 splits it into a fitting part and a remainder,
 			// and -1 pushes everything to the next box.
-			var status = SearchDeployment(0, 0, width, height, rs, ref cl1);
+			var status = Layout(0, 0, width, height, rs, ref cl1);
 
 			_part = 0;
 
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <param name="contentBounds">Parent content layout container.</param>
 		/// <param name="currentHeight">Current drawing height for the content.</param>
 		/// <returns>Returns the possible layout area.</returns>
-		internal override int SearchDeployment(double left, double top, double widthLimit, double heightLimit, PdfVisualRectangle[] contentBounds, ref double currentHeight)
+		internal override int Layout(double left, double top, double widthLimit, double heightLimit, PdfVisualRectangle[] contentBounds, ref double currentHeight)
 		{
 			// Each call counts as a new box for this content, which is why callers reset _part
 			// between independent layouts.
