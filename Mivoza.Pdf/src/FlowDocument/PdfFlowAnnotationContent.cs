@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.FlowDocument
             return this.layoutResult;
         }
 
-        internal override void UnregisterActivity(PdfGraphics graphics, double x, double y, double width,
+        internal override void DrawContent(PdfGraphics graphics, double x, double y, double width,
             double height, PdfVisualRectangle[] rectangles)
         {
             OnBeforeContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, rectangles);

@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.FlowDocument
             return 1;
         }
 
-        internal virtual void UnregisterActivity(PdfGraphics graphics, double left, double top, double width,
+        internal virtual void DrawContent(PdfGraphics graphics, double left, double top, double width,
 			double height, PdfVisualRectangle[] bounds)
         {
         }

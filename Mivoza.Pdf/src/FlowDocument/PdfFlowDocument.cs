@@ -999,7 +999,7 @@ namespace Mivoza.Pdf.FlowDocument
 						m_content_before_draw(this, e);
 					}
 
-					flowContent.UnregisterActivity(
+					flowContent.DrawContent(
 						m_cp.Graphics,
 						m_cpoptions.Margins.Left,
 						m_cy,

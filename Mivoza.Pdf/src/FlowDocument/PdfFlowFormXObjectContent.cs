@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.FlowDocument
             return _iToggleResult;
         }
 
-        internal override void UnregisterActivity(PdfGraphics graphics, double left, double top, double width,
+        internal override void DrawContent(PdfGraphics graphics, double left, double top, double width,
 			double height, PdfVisualRectangle[] bounds)
         {
             // Assumes a page graphics object. A different PdfGraphics would make the cast null and

@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.FlowDocument
 			return m_state;
 		}
 
-		internal override void UnregisterActivity(PdfGraphics graphics, double left, double top, double width, double height, PdfVisualRectangle[] contentRectangles)
+		internal override void DrawContent(PdfGraphics graphics, double left, double top, double width, double height, PdfVisualRectangle[] contentRectangles)
 		{
 			// This assumes the graphics object is page graphics. Any other kind makes the cast
 			// return null.

@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.FlowDocument
                     rectangles[1].Left = contentCellX + _content[i].OuterMargins.Left + _content[i].InnerMargins.Left;
                     rectangles[2].Left = contentCellX;
                 }
-                _content[i].UnregisterActivity(g, contentCellX, contentCellY, contentWidth, contentHeight, rectangles);
+                _content[i].DrawContent(g, contentCellX, contentCellY, contentWidth, contentHeight, rectangles);
 
                 contentCellY += heightOffset;
             }

@@ -751,7 +751,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// lastLayoutRow. The header is drawn first and the rows start below its height without
         /// margins. The graphics must be page graphics.
         /// </summary>
-        internal override void UnregisterActivity(PdfGraphics graphics, double xPosition, double yPosition, double sampleCount, double height, PdfVisualRectangle[] bounds)
+        internal override void DrawContent(PdfGraphics graphics, double xPosition, double yPosition, double sampleCount, double height, PdfVisualRectangle[] bounds)
         {
             PdfPage page = ((PdfPageGraphics)graphics).GraphicsContainer as PdfPage;
 
@@ -776,7 +776,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 if (headerTable.Rows.Count > 0)
                 {
-                    headerTable.UnregisterActivity(graphics, xPosition, yPosition, sampleCount, height, bounds);
+                    headerTable.DrawContent(graphics, xPosition, yPosition, sampleCount, height, bounds);
                     // The header's content height includes its margins, so they are removed to get
                     // the offset where the body rows begin.
                     headerHeight = headerTable.GetContentHeight(sampleCount, true);

@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <param name="width">Target width of the content.</param>
 		/// <param name="height">Target height of the content.</param>
 		/// <param name="bounds">Bounds to draw the content.</param>
-		internal override void UnregisterActivity(PdfGraphics graphics, double left, double top, double width, double height, PdfVisualRectangle[] bounds)
+		internal override void DrawContent(PdfGraphics graphics, double left, double top, double width, double height, PdfVisualRectangle[] bounds)
 		{
 			OnBeforeContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, bounds);
 
