@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.FlowDocument
             return contentHeight;
         }
 
-        internal override PdfFlowContent[] ToggleNode(double width, double height)
+        internal override PdfFlowContent[] Split(double width, double height)
         {
             PdfFlowContent[] result = new PdfFlowContent[2];
 

@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// The base returns null, so callers must handle content types that do not override this.
         /// </summary>
-        internal virtual PdfFlowContent[] ToggleNode(double clientWidth, double clientHeight)
+        internal virtual PdfFlowContent[] Split(double clientWidth, double clientHeight)
         {
             return null;
         }

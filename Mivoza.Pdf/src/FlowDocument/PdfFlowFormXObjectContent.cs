@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <param name="clientWidth">Width of the available client rectangle.</param>
         /// <param name="clientHeight">Height of the available client rectangle.</param>
         /// <returns>Toggled content.</returns>
-        internal override PdfFlowContent[] ToggleNode(double clientWidth, double clientHeight)
+        internal override PdfFlowContent[] Split(double clientWidth, double clientHeight)
         {
             PdfFlowContent[] container = new PdfFlowContent[2];
 

@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.FlowDocument
 			return m_horizontalAlign;
 		}
 
-		internal override PdfFlowContent[] ToggleNode(double width, double height)
+		internal override PdfFlowContent[] Split(double width, double height)
 		{
 			// The image cannot be split. It moves whole into slot 0 when it fits, or is deferred
 			// whole to slot 1.

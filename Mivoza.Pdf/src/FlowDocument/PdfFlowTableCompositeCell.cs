@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.FlowDocument
             }
             else if (breakIndex < _content.Count)
             {
-                PdfFlowContent[] itemParts = _content[breakIndex].ToggleNode(contentWidth, contentHeight - currentHeight);
+                PdfFlowContent[] itemParts = _content[breakIndex].Split(contentWidth, contentHeight - currentHeight);
                 if (itemParts[0] == null && breakIndex == 0)
                 {
                     cell0 = (PdfFlowTableCompositeCell)CreateEmptyCopy();

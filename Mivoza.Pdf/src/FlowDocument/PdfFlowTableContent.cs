@@ -458,7 +458,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// holds the part drawn now and slot 1 holds what continues on the next page. A null in
         /// slot 0 means nothing fits, and a null in slot 1 means everything fits.
         /// </summary>
-        internal override PdfFlowContent[] ToggleNode(double xPosition, double yPosition)
+        internal override PdfFlowContent[] Split(double xPosition, double yPosition)
         {
             PdfFlowContent[] continuationContents = new PdfFlowContent[2];
 

@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <param name="width">Bound width.</param>
 		/// <param name="height">Bound height.</param>
 		/// <returns>Returns array with element of PdfLayoutContent class consist of two elements first part of splitted content and the rest of the content.</returns>
-		internal override PdfFlowContent[] ToggleNode(double width, double height)
+		internal override PdfFlowContent[] Split(double width, double height)
 		{
 			var parts = new PdfFlowContent[2];
 
