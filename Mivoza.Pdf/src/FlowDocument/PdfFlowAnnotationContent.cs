@@ -394,7 +394,7 @@ namespace Mivoza.Pdf.FlowDocument
         }
 
 
-        internal override void CloseSolution(Mivoza.Pdf.LogicalStructure.PdfStructureElement parent)
+        internal override void AppendStructure(Mivoza.Pdf.LogicalStructure.PdfStructureElement parent)
         {
             // The Annot structure element is created once and reused, but is appended to the
             // parent on every call.

@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.FlowDocument
             return null;
         }
 
-        internal virtual void CloseSolution(PdfStructureElement element)
+        internal virtual void AppendStructure(PdfStructureElement element)
         {
 		}
 	}

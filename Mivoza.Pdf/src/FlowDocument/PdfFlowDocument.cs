@@ -841,7 +841,7 @@ namespace Mivoza.Pdf.FlowDocument
 					{
 						if (m_fdoptions.EnableAutomaticTagging)
 						{
-							tocSettings.ContentsTitle.CloseSolution(pdfse);
+							tocSettings.ContentsTitle.AppendStructure(pdfse);
 
 							double h = tocSettings.ContentsTitle.GetContentHeight(999999, true);
 						}
@@ -921,7 +921,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 
 			if (rootSession)
-				flowContent.CloseSolution(m_cpse);
+				flowContent.AppendStructure(m_cpse);
 
 			bool dnset = false;
 			bool nset = false;

@@ -396,7 +396,7 @@ namespace Mivoza.Pdf.FlowDocument
             OnAfterContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, bounds);
         }
 
-        internal override void CloseSolution(PdfStructureElement element)
+        internal override void AppendStructure(PdfStructureElement element)
         {
             // Prefers a structure element set by the caller, then the drawing's own, then a new
             // Figure element.

@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 		#region Internal Methods
 
-		internal override void CloseSolution(PdfStructureElement containerStructureElement)
+		internal override void AppendStructure(PdfStructureElement containerStructureElement)
 		{
 			// An existing structure element is kept. Otherwise one is tagged by level, for example
 			// "H2" for level 2.

@@ -402,7 +402,7 @@ namespace Mivoza.Pdf.FlowDocument
 			OnAfterContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, contentRectangles);
 		}
 
-		internal override void CloseSolution(PdfStructureElement containerStructureElement)
+		internal override void AppendStructure(PdfStructureElement containerStructureElement)
 		{
 			// The element already set on the content comes first, then the image's own element,
 			// and finally a new "Figure" element.

@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             for(int i = 0; i < _content.Count; i++)
             {
-                _content[i].CloseSolution(_structureElement);
+                _content[i].AppendStructure(_structureElement);
             }
         }
 	}

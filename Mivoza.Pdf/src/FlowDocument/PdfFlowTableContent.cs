@@ -1543,7 +1543,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Tags the table as Table, each header cell as TH, and each body cell as TD under the
         /// structure element of its row. It uses the user's rows, not the split layout rows.
         /// </summary>
-        internal override void CloseSolution(PdfStructureElement parent)
+        internal override void AppendStructure(PdfStructureElement parent)
         {
             if (structureElement == null)
             {

@@ -363,7 +363,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// Append layout shape content structure to tagged PDF logical structure.
 		/// </summary>
 		/// <param name="parentStructureElement">Structure element that structure of this layout content should be append to.</param>
-		internal override void CloseSolution(PdfStructureElement parentStructureElement)
+		internal override void AppendStructure(PdfStructureElement parentStructureElement)
 		{
 			if (structureElement == null)
 			{
