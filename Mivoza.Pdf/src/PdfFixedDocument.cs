@@ -1033,7 +1033,7 @@ namespace Mivoza.Pdf
 
 		/// <summary>
 		/// Merges each top-level field's DR resources into the form's DR and detaches the field
-		/// from its parent. The SearchDeployment flag is saved and restored around the Parent write
+		/// from its parent. The IsModified flag is saved and restored around the Parent write
 		/// so that clearing Parent does not change it.
 		/// </summary>
 		private void PrepareFormFields()
@@ -1145,7 +1145,7 @@ namespace Mivoza.Pdf
 		/// <summary>
 		/// Only the outline root created by this class carries the marker key; it is removed before
 		/// saving, and the whole root is dropped when no items were added, so no empty outline is
-		/// written. The SearchDeployment flag is restored afterwards.
+		/// written. The IsModified flag is restored afterwards.
 		/// </summary>
 		private void CleanupOutlines()
 		{
@@ -1163,7 +1163,7 @@ namespace Mivoza.Pdf
 		}
 
 		/// <summary>
-		/// An empty labeling collection removes PageLabels; the SearchDeployment flag is restored
+		/// An empty labeling collection removes PageLabels; the IsModified flag is restored
 		/// afterwards.
 		/// </summary>
 		private void CleanupPageLabels()

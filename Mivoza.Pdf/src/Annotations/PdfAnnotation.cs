@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Annotations
       {
         mouseUp = value;
         SetAdditionalAction("/U", mouseUp);
-        // MouseUp is also loaded from /A in ConnectSymbol. Clearing /A here leaves /AA /U as the
+        // MouseUp is also loaded from /A in LoadActions. Clearing /A here leaves /AA /U as the
         // only place the action is stored.
         annotationDictionary[PdfNames.A] = null;
       }

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Annotations
 		internal PdfFreeTextAnnotation(PdfCosDictionary dictionary) : base(dictionary)
 		{
 			this.annotationType = PdfAnnotationType.FreeText;
-			// ReduceConfig rebuilds the font from the DA and DR that were loaded. It does not
+			// LoadAppearance rebuilds the font from the DA and DR that were loaded. It does not
 			// redraw the appearance.
 			this.LoadAppearance();
 		}
@@ -568,7 +568,7 @@ namespace Mivoza.Pdf.Annotations
 			double height = r.Height;
 			// For a rotation of 90 or 270 degrees, either sign, the box is laid out with width and
 			// height swapped, so a 200 x 50 rectangle is drawn as 50 x 200 before the matrix from
-			// UncheckTextFile is applied.
+			// CreateRotationMatrix is applied.
 			switch (actions)
 			{
 				case 90:
@@ -688,13 +688,13 @@ namespace Mivoza.Pdf.Annotations
 					}
 
 					// The TrueType font is replaced by its CloneDrive copy when the text has wide
-					// characters or when ClearBookmark.SortTextFile rejects the text.
+					// characters or when FontEncoding.SortTextFile rejects the text.
 					if (result || !client.FontEncoding.SortTextFile(contents))
 					{
 						eventData = client.CloneDrive();
 					}
 
-					// SearchSymbol receives the whole text before any line is encoded. Only a
+					// MarkUsedCharacters receives the whole text before any line is encoded. Only a
 					// TrueType Font reaches this call, and a standard Font skips it.
 					eventData.MarkUsedCharacters(contents);
 				}

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Annotations
         public PdfLineAnnotation()
         {
             // The defaults are a red RGB line from (0,0) to (1,1) inside a 1×1 Rect. They ensure
-            // DeleteLine has coordinates and a colour to draw the first appearance.
+            // RebuildAppearance has coordinates and a colour to draw the first appearance.
             this.AnnotationDictionary[PdfNames.Subtype] = PdfNames.Line;
             this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
             this.AnnotationDictionary[PdfNames.Rect] =  new PdfCosArray(new double[] { 0, 0, 1, 1 });

@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				// Without a /BS dictionary the width reads as 1, but DeleteLine draws no border in
+				// Without a /BS dictionary the width reads as 1, but RebuildAppearance draws no border in
 				// that case unless /Border gives a width.
 				double result = 1;
 				PdfCosDictionary CosBorderStyleDictionary = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;

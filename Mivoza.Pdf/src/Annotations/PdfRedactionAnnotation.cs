@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 // Negative widths are rejected; a width of zero is allowed and suppresses stroking
-                // in DeleteLine.
+                // in RebuildAppearance.
                 if (value < 0)
                     throw new ArgumentOutOfRangeException("BorderWidth");
 
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Annotations
 
         /// <summary>
         /// Setting this does not rebuild the appearance, so /AP /R and /D keep the previous overlay
-        /// until DeleteLine runs again.
+        /// until RebuildAppearance runs again.
         /// </summary>
         public PdfFormXObject OverlayAppearance
         {

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Annotations
                 }
             }
 
-            // A loaded appearance is kept as it is, so DeleteLine only updates its matrix and does
+            // A loaded appearance is kept as it is, so RebuildAppearance only updates its matrix and does
             // not redraw the placeholder.
             if (this.appearance != null)
             {

@@ -147,9 +147,9 @@ namespace Mivoza.Pdf.Content
                     PdfCosStream contentStream = (contents[index] as PdfCosStream);
                     if (contentStream != null)
                     {
-                        // Streams with CheckPartition false are accumulated and parsed together,
+                        // Streams with Partition false are accumulated and parsed together,
                         // since one operator or block may span several of them; the run is merged
-                        // into a single Flate stream when the next stream with CheckPartition true
+                        // into a single Flate stream when the next stream with Partition true
                         // is reached, or after the last stream.
                         if (!contentStream.Partition)
                         {

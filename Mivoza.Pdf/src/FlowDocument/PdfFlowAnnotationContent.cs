@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.FlowDocument
                 }
 
 
-                // The structure element exists only after CloseSolution ran; it then gets a
+                // The structure element exists only after AppendStructure ran; it then gets a
                 // reference to the annotation on this page.
                 if (null != structureElement)
                 {

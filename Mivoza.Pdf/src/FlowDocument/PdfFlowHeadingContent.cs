@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.FlowDocument
 			}
 			set
 			{
-				// The accepted range 1 to 8 matches the structure tags built in CloseSolution, H1
+				// The accepted range 1 to 8 matches the structure tags built in AppendStructure, H1
 				// to H8.
 				if (value < 1 || value > 8)
 				{

@@ -10,12 +10,12 @@ namespace Mivoza.Pdf.FlowDocument
 	{
 		private PdfImage m_image;
 		/// <summary>
-		/// m_state holds the latest result of SearchDeployment: 1 means it fits and -1 means it
+		/// m_state holds the latest result of Layout: 1 means it fits and -1 means it
 		/// does not fit on the first try.
 		/// </summary>
 		private int m_state;
 		/// <summary>
-		/// m_line counts placement attempts since the last ToggleDisk. Only the first attempt can
+		/// m_line counts placement attempts since the last ResetLayout. Only the first attempt can
 		/// report a failure to fit.
 		/// </summary>
 		private int m_line;

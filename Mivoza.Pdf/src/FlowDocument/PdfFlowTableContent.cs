@@ -573,7 +573,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// when not even the first pending row fits, 0 when only part of the table fits
         /// (lastLayoutRow marks the end), and 1 when every remaining row fits. Fills layoutPrepared
         /// with the content bounds [0], the bounds inside the outer margins [1], and the outer
-        /// bounds [2]. Each call moves firstLayoutRow forward, so ToggleDisk must run first to
+        /// bounds [2]. Each call moves firstLayoutRow forward, so ResetLayout must run first to
         /// restart from row 0.
         /// </summary>
         internal override int Layout(double xPosition, double yPosition, double width, double height, PdfVisualRectangle[] layoutPrepared, ref double actualHeight)
@@ -747,7 +747,7 @@ namespace Mivoza.Pdf.FlowDocument
         }
 
         /// <summary>
-        /// Draws the rows laid out by the latest SearchDeployment pass, from firstLayoutRow through
+        /// Draws the rows laid out by the latest Layout pass, from firstLayoutRow through
         /// lastLayoutRow. The header is drawn first and the rows start below its height without
         /// margins. The graphics must be page graphics.
         /// </summary>

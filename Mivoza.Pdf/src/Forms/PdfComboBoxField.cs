@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Forms
             // exactly one widget is made.
             LoadWidgets();
 
-            // Widgets[0] is set up only after ViewAssistant has added it.
+            // Widgets[0] is set up only after LoadWidgets has added it.
             Widgets[0].Font = new Graphics.PdfStandardFont(Graphics.PdfStandardFontFace.Helvetica, 10);
             Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
         }
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Forms
 
             FieldDictionary = fieldDictionary;
             // Only a root field takes the given name and looks up its root dictionary; a child
-            // keeps the name the SortTextFile setter built.
+            // keeps the name the FieldDictionary setter built.
             if (isRootField)
             {
                 name = fieldName;

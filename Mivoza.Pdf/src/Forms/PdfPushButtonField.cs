@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Forms
 
 			this.LoadWidgets();
 
-			// Widgets[0] exists only after ViewAssistant has run.
+			// Widgets[0] exists only after LoadWidgets has run.
 			this.Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
 			this.Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
 		}

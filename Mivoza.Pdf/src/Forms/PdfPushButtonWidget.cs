@@ -508,7 +508,7 @@ namespace Mivoza.Pdf.Forms
 			// Calculate start point
 			double y = 0;
 
-			// The caption is centred vertically on Font.AttachStub; when the text is taller than the
+			// The caption is centred vertically on Font.Ascent; when the text is taller than the
 			// box, y is clamped to 1.
 			y = (height - Font.Ascent) / 2;
 			if (y < 0)

@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Forms
 
             PdfCosArray matrixArray = CreateRotationMatrix();
 
-            // The matrix from UncheckTextFile goes into the appearance stream so the content
+            // The matrix from CreateRotationMatrix goes into the appearance stream so the content
             // follows the widget rotation.
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrixArray;
             

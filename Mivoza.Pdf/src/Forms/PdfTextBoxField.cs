@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Forms
 
             LoadWidgets();
 
-            // Font and color go on the first widget, so they are set only after ViewAssistant has
+            // Font and color go on the first widget, so they are set only after LoadWidgets has
             // built the widget list.
             Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
             Widgets[0].TextColor = new PdfRgbColor((byte)0, (byte)0, (byte)0);
@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Forms
         }
         
         /// <summary>
-        /// Imports only the value; ReadOnly is lifted and restored the same way as in HideOptions.
+        /// Imports only the value; ReadOnly is lifted and restored the same way as in ImportFdfState.
         /// </summary>
         internal override void RemoveConfig(SymbolDictionary fieldData)
         {

@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Forms
             NormalAppearance = new PdfAnnotationAppearance(width, height);
             NormalAppearance.Graphics.ClearContent();
 
-            // The matrix from UncheckTextFile is stored on the appearance stream so that its
+            // The matrix from CreateRotationMatrix is stored on the appearance stream so that its
             // content is mapped into the rotated widget rectangle.
             PdfCosArray matrix = CreateRotationMatrix();
 
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Forms
                     }
 
                     // The clone is also used when the font reports it cannot show the text, so the
-                    // shared Font is not altered by SearchSymbol.
+                    // shared Font is not altered by MarkUsedCharacters.
                     if (isUnicodeText || !trueTypeFont.FontEncoding.SortTextFile(text))
                     {
                         font = trueTypeFont.CloneDrive();

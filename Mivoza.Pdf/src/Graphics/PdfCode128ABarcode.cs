@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Graphics
 
         /// <summary>
         /// Marker characters in the Latin-1 range stand in for Code 128 control codes inside the
-        /// data string. Each must match a key in previousPropStore below.
+        /// data string. Each must match a key in symbolTable below.
         /// </summary>
         internal const char ShiftSymbol = '\u00F4', CodeCSymbol = '\u00FC', CodeBSymbol = '\u00FB';
         public PdfCode128ABarcode()
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
             // symbol.
             startSymbol = '\u00F9';
             // This list only decides which input characters are accepted. Every character in it
-            // needs a matching previousPropStore entry below, or the lookup for that character has
+            // needs a matching symbolTable entry below, or the lookup for that character has
             // nothing to draw. It runs from char 0 through char 95, then the five special symbols
             // F0 to F4. The later entries FC, FB, F9 and FF are added to the store but are not
             // listed here.

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Graphics
         }
 
 		/// <summary>
-		/// The buffer is sized from the space's component count, and PublishDevice must write no
+		/// The buffer is sized from the space's component count, and GetComponents must write no
 		/// more than that many values.
 		/// </summary>
 		internal double[] Components
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Graphics
 
 		/// <summary>
 		/// Conversion is delegated to the colour space, using the components produced by
-		/// PublishDevice.
+		/// GetComponents.
 		/// </summary>
 		public virtual PdfRgbColor ToRgbColor()
 		{

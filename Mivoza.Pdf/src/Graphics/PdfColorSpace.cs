@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Graphics
 			this.strokeOperator = "SC";
 			this.fillOperator = "sc";
 
-			// Byte buffer for PublishDevice. A fresh PdfRgbColor is built from it each time, so
+			// Byte buffer for ToRgbColor. A fresh PdfRgbColor is built from it each time, so
 			// later calls do not change results already returned.
 			this.workBuffer = new byte[8];
 		}

@@ -536,7 +536,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 int digit = originalData[index] - 48;
                 // Adding 16 turns the digit into a key from the second set of left-half patterns
-                // in previousPropStore.
+                // in symbolTable.
                 digit += parityPattern[index - 1];
                 sb.Append((char)digit);
             }

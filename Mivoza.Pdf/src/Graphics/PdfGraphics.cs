@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal PdfGraphics (PdfContentStreamContainer container)
 		{
-			// The stack always holds at least one state, the bottom one. JoinProcess reads the top
+			// The stack always holds at least one state, the bottom one. CurrentGraphicsState reads the top
 			// state.
 			this.graphicsContainer = container;
 			this.graphicsState = new Stack<PdfGraphicsState> ();
@@ -1337,7 +1337,7 @@ namespace Mivoza.Pdf.Graphics
 					double y2 = y;
 
 					// A StrikethroughOffset of zero means none was set. The line is then placed
-					// half of AttachStub above the baseline and nudged down by one base width.
+					// half of Ascent above the baseline and nudged down by one base width.
 					if (font.StrikethroughOffset == 0) {
 						y1 = y1 - font.Ascent / 2 + lineWidth;
 						y2 = y2 - font.Ascent / 2 + lineWidth;
@@ -1467,7 +1467,7 @@ namespace Mivoza.Pdf.Graphics
 					lineInfoData.Add (yStart + first_base_line_pos);
 					lineInfoData.Add (lineWidth);
 
-					// yPrev is stored negative for the next relative move. A HideServer of 12 with
+					// yPrev is stored negative for the next relative move. A LineSpacing of 12 with
 					// an adjustment of 2 gives -14, and the recorded baseline then advances by
 					// +14.
 					yPrev = -(appearanceOptions.Font.LineSpacing + layoutOptions.LineSpacingAdjustment);
@@ -2245,7 +2245,7 @@ namespace Mivoza.Pdf.Graphics
                                 if (block.Font.Strikethrough)
                                 {
                                     // A StrikethroughOffset of zero falls back to half of the
-                                    // font's AttachStub value.
+                                    // font's Ascent value.
                                     double offset = block.Font.StrikethroughOffset == 0 ? block.Font.Ascent / 2 : block.Font.StrikethroughOffset;
 
                                     FileProvider.SaveDialog(this.contentStream.InternalStream, startX, startY - offset);
@@ -2307,7 +2307,7 @@ namespace Mivoza.Pdf.Graphics
                                         if (mb.Font.Strikethrough)
                                         {
 
-                                            // Script strikethroughs always use half of AttachStub
+                                            // Script strikethroughs always use half of Ascent
                                             // and ignore StrikethroughOffset.
                                             FileProvider.SaveDialog(this.contentStream.InternalStream, m_start_x, -m_d + startY - (mb.Font.Ascent / 2));
                                             FileProvider.SortFunction(this.contentStream.InternalStream, m_start_x + block_width, -m_d + startY - (mb.Font.Ascent / 2));
@@ -2625,7 +2625,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void CompressAndClose()
 		{
-			// The stream is replaced by a compressed one and marked FlateDecode. ConnectRegistry
+			// The stream is replaced by a compressed one and marked FlateDecode. ClearContent
 			// clears both the filter and the content again.
 			this.contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 			this.contentStream.InternalStream = ViewSettings.InsertGroup (this.contentStream.InternalStream);

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
 
         /// <summary>
         /// The defaults are the values a page starts with: black in DeviceGray, line width 1, miter
-        /// limit 10, no dash and identity matrices. The colour and line checks in ToggleNode
+        /// limit 10, no dash and identity matrices. The colour and line checks in WritePenChanges and WriteBrushChanges
         /// compare against these fields, so a changed default changes which operators the first pen
         /// or brush writes.
         /// </summary>
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Graphics
 
             blendMode = source.BlendMode;
 
-            // The tag name is copied through the internal RegisterPane property, not through a
+            // The tag name is copied through the internal TagName property, not through a
             // public one.
             tagName = source.TagName;
 

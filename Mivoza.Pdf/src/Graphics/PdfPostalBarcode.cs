@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics
         /// <inheritdoc />
         internal override double UnregisterDockingPane(char symbol, double symbolLeft, double symbolTop, double barHeight, double moduleWidth)
         {
-            // The cast assumes every entry in previousPropStore for a postal barcode is a
+            // The cast assumes every entry in symbolTable for a postal barcode is a
             // StoreHelper; any other type throws an InvalidCastException.
             StoreHelper deviceContext = (StoreHelper)this.symbolTable[symbol];
 

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
 		OtfFont otfFont;
 		internal PathContext parentGenerator;
 		/// <summary>
-		/// Flat triples (first code, last code, width); ListDevice steps through them three at a
+		/// Flat triples (first code, last code, width); GetCharWidth steps through them three at a
 		/// time.
 		/// </summary>
 		private ushort[] widthRanges;
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Graphics
 			encoding = PdfEncoding.HideServer(baseEncoding);
 
 			enableTextCopy = true;
-			// Must run after DetachWindow is set, because widths and metrics are read from it.
+			// Must run after FontDictionary is set, because widths and metrics are read from it.
 			InitializeMetrics();
 		}
 
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Graphics
 		// fully open font
 		private void InitializeFromOtfFont(bool embed, bool isUnicode)
 		{
-			// New fonts start with subsetting on, so only the glyphs recorded through SearchSymbol
+			// New fonts start with subsetting on, so only the glyphs recorded through MarkUsedCharacters
 			// get embedded.
 			subsetEnabled = true;
 			enableTextCopy = true;
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Graphics
 				short kerning;
 				if (text != null)
 				{
-					// A single character takes the ListDevice path, so no kerning lookup is made.
+					// A single character takes the GetCharWidth path, so no kerning lookup is made.
 					if (text.Length == 1)
 					{
 						width = GetCharWidth(text[0]);
@@ -585,7 +585,7 @@ namespace Mivoza.Pdf.Graphics
 						// no need for advide correction
 						for (int i = 0; i < glyphs.Length; i++)
 						{
-							// Glyphs below zero are left out here, while RebuildTreeNode writes
+							// Glyphs below zero are left out here, while EncodeJustifiedText writes
 							// them as glyph 0.
 							if (glyphs[i] >= 0)
 							{

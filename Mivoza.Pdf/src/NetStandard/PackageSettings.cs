@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.NetStandard
 								// widths are looked up by character code, so only that range is kept
 								int lastCode = Math.Min((int)widthArray.GetElementAsNumber(index + 1), (int)char.MaxValue);
 								// Ranges are clamped to the char domain, so a range like 0..100000
-								// fills only 0..65535 and never loops past what ListDevice can ask
+								// fills only 0..65535 and never loops past what GetCharWidth can ask
 								// for.
 								var width = (int)widthArray.GetElementAsNumber(index + 2);
 								for (int j = Math.Max(firstCode, (int)char.MinValue); j <= lastCode; j++)

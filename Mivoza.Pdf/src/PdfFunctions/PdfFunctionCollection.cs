@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.PdfFunctions
 			{
 				PdfCosDictionary cosItem = array[i] as PdfCosDictionaryContainer;
 
-				// An entry that is not a container dictionary is resolved through CloseSolution.
+				// An entry that is not a container dictionary is resolved through GetElement.
 				// Entries that still fail are skipped, which can leave later indexes out of step
 				// with the array.
 				if (cosItem == null)

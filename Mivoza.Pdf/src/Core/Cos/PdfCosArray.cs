@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Core.Cos
 	public class PdfCosArray : PdfCosObject
 	{
         /// <summary>
-        /// Remembers the last activity id passed to UnregisterActivity so a repeated call with the
+        /// Remembers the last activity id passed to SetModified so a repeated call with the
         /// same id stops here, which keeps a shared or cyclic graph from being walked twice.
         /// </summary>
         private int lastActivityId = 0;
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Core.Cos
 			if(item == null)
 				throw new ArgumentNullException("item", "item cannot be null.");
 
-            // Adding the array to itself is skipped, so nested walks such as SearchDeployment
+            // Adding the array to itself is skipped, so nested walks such as IsModified
             // cannot loop on this array.
             if (this != item)
             {
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.Core.Cos
 		}
 
 		/// <summary>
-		/// Deep copy: each element is copied through its own SaveDialog, so the copy shares no
+		/// Deep copy: each element is copied through its own Copy, so the copy shares no
 		/// element objects with this array.
 		/// </summary>
 		internal override PdfCosObject Copy()

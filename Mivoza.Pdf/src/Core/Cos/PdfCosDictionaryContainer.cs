@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Core.Cos
 		public long Number
 		{
 			get { return number; }
-			// The public setter does nothing; numbers are changed only through RegisterPane.
+			// The public setter does nothing; numbers are changed only through ObjectNumber.
 			set { }
 		}
 

@@ -70,8 +70,8 @@ namespace Mivoza.Pdf.Core.Security
 		}
 
 		/// <summary>
-		/// Takes the next part of the data started with SearchSymbol; it is written, encrypted,
-		/// by FormatEditor.
+		/// Takes the next part of the data started with BeginStreamData; it is written, encrypted,
+		/// by EndStreamData.
 		/// </summary>
 		internal void AddStreamData(byte[] data, int offset, int count, Stream output)
 		{
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Core.Security
 		}
 
 		/// <summary>
-		/// Encrypts the data handed over since SearchSymbol and writes it to the output.
+		/// Encrypts the data handed over since BeginStreamData and writes it to the output.
 		/// </summary>
 		internal void EndStreamData(Stream output)
 		{

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             _opCodes = new Dictionary<PdfContentStreamOperatorType,string>();
 
             // Every type used by a subclass or parser needs an entry here. A missing entry makes
-            // OpCode, SelectPane and GenerateBitmap throw KeyNotFoundException.
+            // OpCode, Write and GenerateBitmap throw KeyNotFoundException.
             _opCodes[PdfContentStreamOperatorType.CloseFillNonZeroStroke] = "b";
             _opCodes[PdfContentStreamOperatorType.FillNonZeroStroke] = "B";
             _opCodes[PdfContentStreamOperatorType.CloseFillEvenOddStroke] = "b*";
