@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Returns the owning table for a header table, or null for the main table.
         /// </summary>
-        internal PdfFlowTableContent UnregisterFunction
+        internal PdfFlowTableContent RootTable
         {
             get
             {
