@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.FlowDocument
             internal set { tableColumns = value; }
         }
 
-        internal double[] AllocateGroup
+        internal double[] ColumnWidths
         {
             get
             {
