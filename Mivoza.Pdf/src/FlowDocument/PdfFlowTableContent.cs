@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.FlowDocument
             }
         }
 
-        internal PdfFlowTableContent CopyPath
+        internal PdfFlowTableContent HeaderTable
         {
             get
             {
