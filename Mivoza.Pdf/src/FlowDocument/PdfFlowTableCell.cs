@@ -530,7 +530,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// </summary>
         internal int GetIndex()
         {
-            return _row.Table.HideQueue(this);
+            return _row.Table.GetColumnIndex(this);
         }
 
         /// <summary>

@@ -1407,7 +1407,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Maps a cell to its column, counting only normal (0) and origin (2) slots in its row.
         /// Returns -1 when the cell's position is not found.
         /// </summary>
-        internal int HideQueue(PdfFlowTableCell cell)
+        internal int GetColumnIndex(PdfFlowTableCell cell)
         {
             int colIndex = -1;
             int rowIndex = layoutRows.IndexOf(cell.Row);
