@@ -652,7 +652,7 @@ namespace Mivoza.Pdf.FlowDocument
                     {
                         if (layoutRows[rowIndex].EnableRowSplit)
                         {
-                            PdfFlowTableRow[] rowParts = DetachRegistry(layoutRows[rowIndex], fitHeight);
+                            PdfFlowTableRow[] rowParts = SplitRow(layoutRows[rowIndex], fitHeight);
                             if (rowParts[0] != null)
                             {
                                 rowHeights[rowIndex] = fitHeight;
@@ -1436,7 +1436,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// are not split here; the head keeps them and they are left out of the tail, since
         /// SplitSpanningCells handles them.
         /// </summary>
-        internal PdfFlowTableRow[] DetachRegistry(PdfFlowTableRow row, double height)
+        internal PdfFlowTableRow[] SplitRow(PdfFlowTableRow row, double height)
         {
             PdfFlowTableRow headRow = new PdfFlowTableRow();
             PdfFlowTableRow tailRow = new PdfFlowTableRow();
