@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// True if any non-null cell reports true.
         /// </summary>
-        internal bool FormatEditor
+        internal bool IsDrawable
         {
             get
             {
