@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics
         /// Next marked-content identifier. It is shared with anything else writing to this
         /// container's content and must not repeat within the page.
         /// </summary>
-        internal int UpdateActivator
+        internal int McidCount
         {
             get
             {
