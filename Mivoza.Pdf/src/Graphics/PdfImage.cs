@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Graphics
       {
         return new PdfBmpImage(stream);
       }
-      if (PdfJpegImage.FreePlugin(stream))
+      if (PdfJpegImage.IsJpeg(stream))
       {
         return new PdfJpegImage(stream);
       }

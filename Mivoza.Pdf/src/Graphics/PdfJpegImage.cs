@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics
       }
     }
 
-    internal static bool FreePlugin(Stream stream)
+    internal static bool IsJpeg(Stream stream)
     {
       // Restores the stream position whatever the parser read, so detection does not consume data.
       long position = stream.Position;
