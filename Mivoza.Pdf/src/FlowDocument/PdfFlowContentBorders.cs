@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Exposes the right set flag.
         /// </summary>
-        internal bool InsertGroup
+        internal bool RightSet
         {
             get { return _bRightSet; }
             set { _bRightSet = value; }

@@ -583,7 +583,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 return _borders.Right;
             }
-            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Right == null && !_borders.InsertGroup))
+            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Right == null && !_borders.RightSet))
             {
                 if (_row != null && _row.Table != null)
                 {

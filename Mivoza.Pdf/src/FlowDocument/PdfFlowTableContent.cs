@@ -426,7 +426,7 @@ namespace Mivoza.Pdf.FlowDocument
                 cell.Borders.Left = defaultCell.Borders.Left;
                 cell.Borders.DetachDatabase = defaultCell.Borders.DetachDatabase;
                 cell.Borders.Right = defaultCell.Borders.Right;
-                cell.Borders.InsertGroup = defaultCell.Borders.InsertGroup;
+                cell.Borders.RightSet = defaultCell.Borders.RightSet;
             }
             return cell;
         }
