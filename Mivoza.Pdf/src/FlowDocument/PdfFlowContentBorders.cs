@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Exposes the left set flag.
         /// </summary>
-        internal bool DetachDatabase
+        internal bool LeftSet
         {
             get { return _bLeftSet; }
             set { _bLeftSet = value; }

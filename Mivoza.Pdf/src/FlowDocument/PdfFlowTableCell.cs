@@ -543,7 +543,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 return _borders.Left;
             }
-            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Left == null && !_borders.DetachDatabase))
+            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Left == null && !_borders.LeftSet))
             {
                 if (_row != null && _row.Table != null)
                 {

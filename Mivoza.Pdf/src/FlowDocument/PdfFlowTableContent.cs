@@ -424,7 +424,7 @@ namespace Mivoza.Pdf.FlowDocument
                 cell.Borders.Bottom = defaultCell.Borders.Bottom;
                 cell.Borders.BottomSet = defaultCell.Borders.BottomSet;
                 cell.Borders.Left = defaultCell.Borders.Left;
-                cell.Borders.DetachDatabase = defaultCell.Borders.DetachDatabase;
+                cell.Borders.LeftSet = defaultCell.Borders.LeftSet;
                 cell.Borders.Right = defaultCell.Borders.Right;
                 cell.Borders.RightSet = defaultCell.Borders.RightSet;
             }
