@@ -867,7 +867,7 @@ namespace Mivoza.Pdf.Graphics
         /// Returns the active font's base name, without a subset prefix or a leading slash. It
         /// returns an empty string when no font is set or the dictionary has no BaseFont entry.
         /// </summary>
-        internal string ToggleDisk()
+        internal string GetFontBaseName()
         {
             string fontName = "";
 

@@ -276,7 +276,7 @@ namespace Mivoza.Pdf.NetStandard
                         // Tm, giving the size as it appears on the page.
                         fragment.TransformedFontSize = graphicsState.FontSize * currentPointScale.Y;
 
-                        fragment.PostScriptFontName = graphicsState.ToggleDisk();
+                        fragment.PostScriptFontName = graphicsState.GetFontBaseName();
 
                         fragment.FontDictionary = graphicsState.FontDictionary;
 
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     fragment.TransformedFontSize = state.FontSize * currentPointScale.Y;
 
-                    fragment.PostScriptFontName = state.ToggleDisk();
+                    fragment.PostScriptFontName = state.GetFontBaseName();
 
                     fragment.FontDictionary = state.FontDictionary;
 
