@@ -121,7 +121,7 @@ namespace Mivoza.Pdf
 		/// Prepares the keys before saving: a missing key takes the file name (or a unique
 		/// number), and the items are sorted by key as the name tree requires.
 		/// </summary>
-		internal void DisposeSymbol()
+		internal void PrepareKeys()
 		{
 			for (int i = 0; i < Count; i++)
 			{

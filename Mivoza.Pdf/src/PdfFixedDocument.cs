@@ -1138,7 +1138,7 @@ namespace Mivoza.Pdf
 				pdfCosDictionary2 = new PdfCosDictionaryContainer();
 				pdfCosDictionary[PdfNames.EmbeddedFiles] = pdfCosDictionary2;
 			}
-			fileAttachments.DisposeSymbol();
+			fileAttachments.PrepareKeys();
 			pdfCosDictionary2[PdfNames.Names] = fileAttachments.BatchBuildMenu;
 		}
 
