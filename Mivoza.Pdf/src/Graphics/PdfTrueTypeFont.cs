@@ -781,7 +781,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal ushort ToggleNode(int glyph)
+		internal ushort GetGlyphWidth(int glyph)
 		{
 			ushort width = 0;
 			if (otfFont != null)
@@ -798,7 +798,7 @@ namespace Mivoza.Pdf.Graphics
 			int width = 0;
 			for (int i = 0; i < glyphs.Length; i++)
 			{
-				width += ToggleNode(glyphs[i]);
+				width += GetGlyphWidth(glyphs[i]);
 			}
 
 			return width;
