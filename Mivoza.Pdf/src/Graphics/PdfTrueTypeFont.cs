@@ -793,7 +793,7 @@ namespace Mivoza.Pdf.Graphics
 			return width;
 		}
 
-		internal int ToggleDisk(int[] glyphs)
+		internal int GetGlyphsWidth(int[] glyphs)
 		{
 			int width = 0;
 			for (int i = 0; i < glyphs.Length; i++)
