@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (otfFont != null)
 				{
-					int[] codePoints = SearchDeployment(text);
+					int[] codePoints = ToCodePoints(text);
 					// Code points go through SearchDeployment, so surrogate pairs become one code
 					// point and one glyph each.
 					int[] glyphs = otfFont.GetGlyphIndices(codePoints, parentGenerator);
@@ -770,7 +770,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (otfFont != null)
 			{
-				int[] codePoints = SearchDeployment(text);
+				int[] codePoints = ToCodePoints(text);
 				int[] glyphs = otfFont.GetGlyphIndices(codePoints, parentGenerator);
 
 				RegisterPane(glyphs);
@@ -876,7 +876,7 @@ namespace Mivoza.Pdf.Graphics
 			return width;
 		}
 
-		internal int[] SearchDeployment(string text)
+		internal int[] ToCodePoints(string text)
 		{
 			// use ucs-4 string as helper for conversion
 			byte[] bytes = Encoding.UTF32.GetBytes(text);
