@@ -697,7 +697,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Records glyphs for subsetting and, for composite fonts, adds a W entry for each glyph
 		/// not yet covered.
 		/// </summary>
-		internal void RegisterPane(int[] glyphs)
+		internal void RecordGlyphs(int[] glyphs)
 		{
 			// use for widths, that means it is called always after hte encode_char
 			otfFont.MarkUsed(glyphs);
@@ -773,7 +773,7 @@ namespace Mivoza.Pdf.Graphics
 				int[] codePoints = ToCodePoints(text);
 				int[] glyphs = otfFont.GetGlyphIndices(codePoints, parentGenerator);
 
-				RegisterPane(glyphs);
+				RecordGlyphs(glyphs);
 
 				// Records the text too, so the subset can map glyphs back to their characters.
 				if (enableTextCopy)
@@ -838,7 +838,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="glyphs">Array of glyph indexes</param>
 		public void UpdateGlyphsSubset(int[] glyphs)
 		{
-			RegisterPane(glyphs);
+			RecordGlyphs(glyphs);
 		}
 
 		// get glyph width in PdfFont.TextSpaceScale units
