@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Returns null for an unknown PatternType, an unknown PaintType, or a shading pattern
 		/// without a /Shading dictionary.
 		/// </summary>
-		internal static PdfPattern ConnectRegistry(PdfCosDictionary patternDictionary)
+		internal static PdfPattern CreateFromDictionary(PdfCosDictionary patternDictionary)
 		{
 			PdfPattern pattern = null;
 
