@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             otfFont = new OtfFont();
         }
         
-        internal virtual void ConnectRegistry(Mivoza.Pdf.NetStandard.PathContext context)
+        internal virtual void ParseFont(Mivoza.Pdf.NetStandard.PathContext context)
         {}
         
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         
         internal OtfFont UpdateActivator(Mivoza.Pdf.NetStandard.PathContext context, bool skipSplit)
         {
-            ConnectRegistry(context);
+            ParseFont(context);
             otfFont.Context = context;
             
             if (!skipSplit)
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             tableRecords = new Dictionary<OtfTableTag, TableRecord>();
         }
 
-        internal override void ConnectRegistry(Mivoza.Pdf.NetStandard.PathContext context)
+        internal override void ParseFont(Mivoza.Pdf.NetStandard.PathContext context)
         {
             bool isValid = true;
 
