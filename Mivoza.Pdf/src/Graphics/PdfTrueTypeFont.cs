@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			OtfStreamParser parser = new OtfStreamParser(stream, index, tableTags);
 			// Must run before InitializeFromOtfFont, which reads otfFont.
-			this.otfFont = parser.UpdateActivator(parentGenerator, isUnicode);
+			this.otfFont = parser.LoadFont(parentGenerator, isUnicode);
 
 			InitializeFromOtfFont(embed, isUnicode);
 		}

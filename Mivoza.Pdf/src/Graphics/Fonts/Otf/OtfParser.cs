@@ -44,10 +44,10 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         [EditorBrowsable(EditorBrowsableState.Never)]
         public OtfFont LoadFont()
         {
-            return UpdateActivator(new Mivoza.Pdf.NetStandard.PathContext(), false);
+            return LoadFont(new Mivoza.Pdf.NetStandard.PathContext(), false);
         }
         
-        internal OtfFont UpdateActivator(Mivoza.Pdf.NetStandard.PathContext context, bool skipSplit)
+        internal OtfFont LoadFont(Mivoza.Pdf.NetStandard.PathContext context, bool skipSplit)
         {
             ParseFont(context);
             otfFont.Context = context;
