@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             return false;
         }
         
-        internal void DisposeSymbol(Mivoza.Pdf.NetStandard.PathContext context)
+        internal void ReadTables(Mivoza.Pdf.NetStandard.PathContext context)
         {
             for (int i = 0; i < tableTags.Length; i++)
             {
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             if (isValid)
             {
-                DisposeSymbol(context);
+                ReadTables(context);
             }
 
             foreach (KeyValuePair<OtfTableTag, TableRecord> entry in tableRecords)
