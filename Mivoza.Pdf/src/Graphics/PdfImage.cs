@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Graphics
       set
       {
         mask = value;
-        imageStream[PdfNames.SMask] = value != null ? value.DetachDatabase : null;
+        imageStream[PdfNames.SMask] = value != null ? value.MaskStream : null;
       }
     }
 

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
       maskStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
     }
 
-    internal PdfCosStream DetachDatabase
+    internal PdfCosStream MaskStream
     {
       get { return maskStream; }
     }
