@@ -226,7 +226,7 @@ namespace Mivoza.Pdf
             // gives two names. The prefix keeps names from different container instances apart
             // within a shared dictionary.
             string retVal = "/GS" + this.variableToken + rootSession.ToString();
-            extGState[retVal] = variableToken.DisconnectSelection;
+            extGState[retVal] = variableToken.GraphicStateDictionary;
             // The field counter only grows, so names from this instance never repeat, for example
             // /GS followed by the prefix and then 0, 1, 2.
             rootSession++;

@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics
       set { graphicState[PdfNames.ca] = new PdfCosNumber(value); }
     }
 
-    internal PdfCosDictionary DisconnectSelection
+    internal PdfCosDictionary GraphicStateDictionary
     {
       get { return graphicState; }
     }
