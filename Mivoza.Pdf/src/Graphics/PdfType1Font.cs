@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics
                 afmInfo = pfmData.DisconnectSelection(metricsStream);
             }
 
-            FontDictionary = DisconnectNetwork(afmInfo, embed ? fontStream : null);
+            FontDictionary = InitFontDictionaries(afmInfo, embed ? fontStream : null);
 
             encoding = SymbolLoader.FreePlugin;
 
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="afmInfo">Font metrics.</param>
         /// <param name="fontStream">Stream of font file.  Supply null if it is not needed.</param>
         /// <returns></returns>
-        private PdfCosDictionaryContainer DisconnectNetwork(StreamTable afmInfo, Stream fontStream)
+        private PdfCosDictionaryContainer InitFontDictionaries(StreamTable afmInfo, Stream fontStream)
         {
             widths = new double[256];
             for (int k = 0; k < 256; ++k)
