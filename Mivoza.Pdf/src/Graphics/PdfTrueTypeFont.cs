@@ -555,7 +555,7 @@ namespace Mivoza.Pdf.Graphics
 				if (otfFont != null)
 				{
 					int[] codePoints = ToCodePoints(text);
-					// Code points go through SearchDeployment, so surrogate pairs become one code
+					// Code points go through ToCodePoints, so surrogate pairs become one code
 					// point and one glyph each.
 					int[] glyphs = otfFont.GetGlyphIndices(codePoints, parentGenerator);
 					if (kerning && glyphs.Length > 1)
