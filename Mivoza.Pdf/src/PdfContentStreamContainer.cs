@@ -57,10 +57,10 @@ namespace Mivoza.Pdf
             get
             {
                 int retVal = -1;
-                retVal = (int)contentStreamContainer.ConnectSymbol(PdfNames.StructParent, -1);
+                retVal = (int)contentStreamContainer.GetKeyValueAsInt(PdfNames.StructParent, -1);
                 if (retVal == -1)
                 {
-                    retVal = (int)contentStreamContainer.ConnectSymbol(PdfNames.StructParents, -1);
+                    retVal = (int)contentStreamContainer.GetKeyValueAsInt(PdfNames.StructParents, -1);
                 }
                 return retVal;
             }
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf
         {
             // Resources may be inherited from a parent page node; when none exist anywhere up the
             // chain, a fresh dictionary is attached to this container itself.
-            PdfCosDictionary resources = SearchDeployment();
+            PdfCosDictionary resources = GetInheritedResources();
             if (resources == null)
             {
                 resources = new PdfCosDictionary();
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf
                 resources[PdfNames.XObject] = xObject;
             }
             string retVal = "";
-            foreach (var i in xObject.CheckAssembly)
+            foreach (var i in xObject.Items)
             {
                 // Matching is by reference equality on the COS objects, so an XObject already in
                 // this dictionary is given back its existing name rather than being registered
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf
             }
             else
             {
-                PdfCosDictionary resources = SearchDeployment();
+                PdfCosDictionary resources = GetInheritedResources();
                 if (resources == null)
                 {
                     resources = new PdfCosDictionary();
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf
                     resources[PdfNames.ColorSpace] = colorSpace;
                 }
                 string retVal = "";
-                foreach (var i in colorSpace.CheckAssembly)
+                foreach (var i in colorSpace.Items)
                 {
                     // Identity is checked against the colour space's COS object, so the same
                     // colour space object always maps back to the same /CS name.
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf
 
         internal string CloneDrive(PdfFont variableToken)
         {
-            PdfCosDictionary resources = SearchDeployment();
+            PdfCosDictionary resources = GetInheritedResources();
             if (resources == null)
             {
                 resources = new PdfCosDictionary();
@@ -183,11 +183,11 @@ namespace Mivoza.Pdf
                 resources[PdfNames.Font] = font;
             }
             string retVal = "";
-            foreach (var i in font.CheckAssembly)
+            foreach (var i in font.Items)
             {
                 // Fonts are matched by reference on their COS object, so re-registering the same
                 // font returns its existing /F name.
-                if (i.Value == variableToken.DetachWindow)
+                if (i.Value == variableToken.FontDictionary)
                 {
                     retVal = i.Key.Value;
                     break;
@@ -202,14 +202,14 @@ namespace Mivoza.Pdf
                     rootSession++;
                     retVal = string.Format("/F{0}", rootSession);
                 }
-                font[retVal] = variableToken.DetachWindow;
+                font[retVal] = variableToken.FontDictionary;
             }
             return retVal;
         }
 
         internal string RegisterPane(PdfExtendedGraphicState variableToken)
         {
-            PdfCosDictionary resources = SearchDeployment();
+            PdfCosDictionary resources = GetInheritedResources();
             if (resources == null)
             {
                 resources = new PdfCosDictionary();
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf
             // gives two names. The prefix keeps names from different container instances apart
             // within a shared dictionary.
             string retVal = "/GS" + this.variableToken + rootSession.ToString();
-            extGState[retVal] = variableToken.DisconnectSelection;
+            extGState[retVal] = variableToken.GraphicStateDictionary;
             // The field counter only grows, so names from this instance never repeat, for example
             // /GS followed by the prefix and then 0, 1, 2.
             rootSession++;
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf
 
         internal string ToggleNode(PdfPattern variableToken)
         {
-            PdfCosDictionary resources = SearchDeployment();
+            PdfCosDictionary resources = GetInheritedResources();
             if (resources == null)
             {
                 resources = new PdfCosDictionary();
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf
                 resources[PdfNames.Pattern] = pattern;
             }
             string retVal = "";
-            foreach (var i in pattern.CheckAssembly)
+            foreach (var i in pattern.Items)
             {
                 // Patterns are matched by reference, so the same pattern object keeps a single
                 // /PAT name.
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf
 
         internal string ToggleDisk(PdfShading variableToken)
         {
-            PdfCosDictionary resources = SearchDeployment();
+            PdfCosDictionary resources = GetInheritedResources();
             if (resources == null)
             {
                 resources = new PdfCosDictionary();
@@ -287,11 +287,11 @@ namespace Mivoza.Pdf
                 resources[PdfNames.Shading] = shading;
             }
             string retVal = "";
-            foreach (var i in shading.CheckAssembly)
+            foreach (var i in shading.Items)
             {
                 // Shadings are matched by reference, so the same shading object keeps a single /SH
                 // name.
-                if (i.Value == variableToken.SaveToolbar)
+                if (i.Value == variableToken.ShadingDictionary)
                 {
                     retVal = i.Key.Value;
                     break;
@@ -306,12 +306,12 @@ namespace Mivoza.Pdf
                     rootSession++;
                     retVal = string.Format("/SH{0}", rootSession);
                 }
-                shading[retVal] = variableToken.SaveToolbar;
+                shading[retVal] = variableToken.ShadingDictionary;
             }
             return retVal;
         }
 
-        internal virtual PdfOptionalContentGroup SearchForm(string variableToken)
+        internal virtual PdfOptionalContentGroup GetOptionalContentGroup(string variableToken)
         {
             return null;
         }
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf
         /// Walks up the Parent chain until some node has a Resources dictionary. It returns null
         /// when no node in the chain has one.
         /// </summary>
-        internal PdfCosDictionary SearchDeployment()
+        internal PdfCosDictionary GetInheritedResources()
         {
             PdfCosDictionary retVal = contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
             PdfCosDictionary tmpContentStream = contentStreamContainer;
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf
         /// stops at the first level whose category dictionary exists, even if the name is missing
         /// there, so a nearer dictionary hides entries of the same category in ancestors.
         /// </summary>
-        PdfCosObject UnregisterActivity(PdfCosName variableToken, PdfCosName rootSession)
+        PdfCosObject GetResource(PdfCosName variableToken, PdfCosName rootSession)
         {
             PdfCosObject retVal = null;
             PdfCosDictionary currentIDDictionary = null;
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public PdfCosDictionary GetGraphicsStateResource(PdfCosName gsID)
         {
-            return UnregisterActivity(PdfNames.ExtGState, gsID) as PdfCosDictionary;
+            return GetResource(PdfNames.ExtGState, gsID) as PdfCosDictionary;
         }
         /// <summary>
         /// Returns XObject resource from resource dictionary with specified ID.
@@ -398,7 +398,7 @@ namespace Mivoza.Pdf
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public PdfCosObject GetXObjectResource(PdfCosName xObjectID)
         {
-            return UnregisterActivity(PdfNames.XObject, xObjectID);
+            return GetResource(PdfNames.XObject, xObjectID);
         }
         /// <summary>
         /// Returns font resource dictionary from resource dictionary with specified ID.
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public PdfCosDictionary GetFontResource(PdfCosName fontID)
         {
-            return UnregisterActivity(PdfNames.Font, fontID) as PdfCosDictionary;
+            return GetResource(PdfNames.Font, fontID) as PdfCosDictionary;
         }
         /// <summary>
         /// Returns color space resource from resource dictionary with specified ID.
@@ -414,7 +414,7 @@ namespace Mivoza.Pdf
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public PdfCosObject GetColorSpaceResource(PdfCosName colorSpaceID)
         {
-            return UnregisterActivity(PdfNames.ColorSpace, colorSpaceID);
+            return GetResource(PdfNames.ColorSpace, colorSpaceID);
         }
         /// <summary>
         /// Returns pattern resource dictionary from resource dictionary with specified ID.
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public PdfCosDictionary GetPatternResource(PdfCosName patternID)
         {
-            return UnregisterActivity(PdfNames.Pattern, patternID) as PdfCosDictionary;
+            return GetResource(PdfNames.Pattern, patternID) as PdfCosDictionary;
         }
         /// <summary>
         /// Returns shading resource dictionary from resource dictionary with specified ID.
@@ -430,7 +430,7 @@ namespace Mivoza.Pdf
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public PdfCosDictionary GetShadingResource(PdfCosName shadingID)
         {
-            return UnregisterActivity(PdfNames.Shading, shadingID) as PdfCosDictionary;
+            return GetResource(PdfNames.Shading, shadingID) as PdfCosDictionary;
         }
 
         /// <summary>

@@ -101,7 +101,7 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public DateTime CreationDate
 		{
-			get { return PdfTokenConverter.ParseDate(infoDictionary.AllocateControl("/CreationDate", "")); }
+			get { return PdfTokenConverter.ParseDate(infoDictionary.GetKeyValueAsString("/CreationDate", "")); }
 			set { infoDictionary[PdfNames.CreationDate] = value == DateTime.MinValue ? null : new PdfCosString(PdfTokenConverter.FormatDate(value)); }
 		}
 
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public DateTime ModifyDate
 		{
-			get { return PdfTokenConverter.ParseDate(infoDictionary.AllocateControl("/ModDate", "")); }
+			get { return PdfTokenConverter.ParseDate(infoDictionary.GetKeyValueAsString("/ModDate", "")); }
 			set { infoDictionary[PdfNames.ModDate] = value == DateTime.MinValue ? null : new PdfCosString(PdfTokenConverter.FormatDate(value)); }
 		}
 

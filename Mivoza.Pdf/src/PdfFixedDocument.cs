@@ -167,7 +167,7 @@ namespace Mivoza.Pdf
 			for (int i = 0; i < sourceFile.PageCount; i++)
 			{
 				pageIndices[0] = i;
-				pdfPage = sourceFile.InsertGroup(pageIndices, true)[0];
+				pdfPage = sourceFile.GetPages(pageIndices, true)[0];
 				Pages.Insert(pageIndex + i, pdfPage);
 			}
 			PdfOutlineItemCollection pdfOutlineItemCollection = sourceFile.ExtractOutlines();
@@ -213,13 +213,13 @@ namespace Mivoza.Pdf
 			for (int m = 0; m < pdfDocumentFileAttachmentCollection.Count; m++)
 			{
 				suffix = 0;
-				if (FileAttachments[pdfDocumentFileAttachmentCollection[m].ConnectRegistry.Value] != null)
+				if (FileAttachments[pdfDocumentFileAttachmentCollection[m].NameKey.Value] != null)
 				{
-					pdfDocumentFileAttachmentCollection[m].ConnectRegistry.Value = pdfDocumentFileAttachmentCollection[m].ConnectRegistry.Value + "_" + suffix;
-					while (FileAttachments[pdfDocumentFileAttachmentCollection[m].ConnectRegistry.Value] != null)
+					pdfDocumentFileAttachmentCollection[m].NameKey.Value = pdfDocumentFileAttachmentCollection[m].NameKey.Value + "_" + suffix;
+					while (FileAttachments[pdfDocumentFileAttachmentCollection[m].NameKey.Value] != null)
 					{
 						suffix++;
-						pdfDocumentFileAttachmentCollection[m].ConnectRegistry.Value = pdfDocumentFileAttachmentCollection[m].ConnectRegistry.Value + "_" + suffix;
+						pdfDocumentFileAttachmentCollection[m].NameKey.Value = pdfDocumentFileAttachmentCollection[m].NameKey.Value + "_" + suffix;
 					}
 				}
 				FileAttachments.Add(pdfDocumentFileAttachmentCollection[m]);
@@ -230,9 +230,9 @@ namespace Mivoza.Pdf
 			{
 				return;
 			}
-			if (sourceFile.SortTextFile.OCProperties != null)
+			if (sourceFile.FileParser.OCProperties != null)
 			{
-				PdfCosDictionary pdfCosDictionary = sourceFile.SortTextFile.OCProperties[PdfNames.D] as PdfCosDictionary;
+				PdfCosDictionary pdfCosDictionary = sourceFile.FileParser.OCProperties[PdfNames.D] as PdfCosDictionary;
 				if (pdfCosDictionary != null)
 				{
 					PdfCosArray pdfCosArray = pdfCosDictionary[PdfNames.Order] as PdfCosArray;
@@ -264,11 +264,11 @@ namespace Mivoza.Pdf
 				PdfCosIndirectReference pdfCosIndirectReference = order[i] as PdfCosIndirectReference;
 				if (pdfCosIndirectReference != null)
 				{
-					for (int j = 0; j < optionalContentProperties.JoinProcess.Count; j++)
+					for (int j = 0; j < optionalContentProperties.Groups.Count; j++)
 					{
-						if (((optionalContentProperties.JoinProcess[j].UpdateActivator as PdfCosDictionaryContainer).OriginalObjectNumber == pdfCosIndirectReference.ObjectNumber))
+						if (((optionalContentProperties.Groups[j].GroupDictionary as PdfCosDictionaryContainer).OriginalObjectNumber == pdfCosIndirectReference.ObjectNumber))
 						{
-							pdfOptionalContentDisplayTreeNode = new PdfOptionalContentDisplayTreeNode(optionalContentProperties.JoinProcess[j]);
+							pdfOptionalContentDisplayTreeNode = new PdfOptionalContentDisplayTreeNode(optionalContentProperties.Groups[j]);
 							parentNode.Nodes.Add(pdfOptionalContentDisplayTreeNode);
 						}
 					}
@@ -323,9 +323,9 @@ namespace Mivoza.Pdf
 						{
 							PdfPageNumberDestination pdfPageNumberDestination = pdfLinkAnnotation.Destination as PdfPageNumberDestination;
 							PdfCosArray pdfCosArray = new PdfCosArray();
-							for (int k = 0; k < pdfPageNumberDestination.DisposeSymbol.Length; k++)
+							for (int k = 0; k < pdfPageNumberDestination.DestinationArray.Length; k++)
 							{
-								pdfCosArray.Add(pdfPageNumberDestination.DisposeSymbol[k]);
+								pdfCosArray.Add(pdfPageNumberDestination.DestinationArray[k]);
 							}
 							PdfPageDirectDestination pdfPageDirectDestination = null;
 							// Bounds check keeps a malformed page number from indexing past the
@@ -357,9 +357,9 @@ namespace Mivoza.Pdf
 					{
 						PdfPageNumberDestination pdfPageNumberDestination2 = pdfGoToAction.Destination as PdfPageNumberDestination;
 						PdfCosArray pdfCosArray2 = new PdfCosArray();
-						for (int l = 0; l < pdfPageNumberDestination2.DisposeSymbol.Length; l++)
+						for (int l = 0; l < pdfPageNumberDestination2.DestinationArray.Length; l++)
 						{
-							pdfCosArray2.Add(pdfPageNumberDestination2.DisposeSymbol[l]);
+							pdfCosArray2.Add(pdfPageNumberDestination2.DestinationArray[l]);
 						}
 						PdfPageDirectDestination pdfPageDirectDestination2 = null;
 						if (pageIndex + pdfPageNumberDestination2.PageNumber < document.Pages.Count)
@@ -395,9 +395,9 @@ namespace Mivoza.Pdf
 					{
 						PdfPageNumberDestination pdfPageNumberDestination = outlineItems[i].Destination as PdfPageNumberDestination;
 						PdfCosArray pdfCosArray = new PdfCosArray();
-						for (int j = 0; j < pdfPageNumberDestination.DisposeSymbol.Length; j++)
+						for (int j = 0; j < pdfPageNumberDestination.DestinationArray.Length; j++)
 						{
-							pdfCosArray.Add(pdfPageNumberDestination.DisposeSymbol[j]);
+							pdfCosArray.Add(pdfPageNumberDestination.DestinationArray[j]);
 						}
 						PdfPageDirectDestination pdfPageDirectDestination = new PdfPageDirectDestination(pdfCosArray);
 						pdfPageDirectDestination.Page = document.Pages[pageIndex + pdfPageNumberDestination.PageNumber];
@@ -421,9 +421,9 @@ namespace Mivoza.Pdf
 						{
 							PdfPageNumberDestination pdfPageNumberDestination2 = pdfGoToAction.Destination as PdfPageNumberDestination;
 							PdfCosArray pdfCosArray2 = new PdfCosArray();
-							for (int k = 0; k < pdfPageNumberDestination2.DisposeSymbol.Length; k++)
+							for (int k = 0; k < pdfPageNumberDestination2.DestinationArray.Length; k++)
 							{
-								pdfCosArray2.Add(pdfPageNumberDestination2.DisposeSymbol[k]);
+								pdfCosArray2.Add(pdfPageNumberDestination2.DestinationArray[k]);
 							}
 							PdfPageDirectDestination pdfPageDirectDestination2 = new PdfPageDirectDestination(pdfCosArray2);
 							pdfPageDirectDestination2.Page = document.Pages[pageIndex + pdfPageNumberDestination2.PageNumber];
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf
 			}
 		}
 
-		internal PdfSaveContext SearchDeployment
+		internal PdfSaveContext SaveSerializer
 		{
 			get
 			{
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf
 			}
 		}
 
-		internal Dictionary<PdfCosDictionary, PdfStructureElement> UnregisterActivity
+		internal Dictionary<PdfCosDictionary, PdfStructureElement> StructureElements
 		{
 			get
 			{
@@ -488,10 +488,10 @@ namespace Mivoza.Pdf
 				// An explicit catalog Version entry wins; otherwise the version from the file
 				// header is used with a leading slash so both sources share the same comparison
 				// strings. Unrecognized values return Unknown.
-				string version = base.CloneDrive.HideOptions.GetKeyValueAsString(PdfNames.Version, "");
+				string version = base.PdfFile.Catalog.GetKeyValueAsString(PdfNames.Version, "");
 				if (version == "")
 				{
-					version = "/" + pdfFile.SortTextFile.Version;
+					version = "/" + pdfFile.FileParser.Version;
 				}
 				switch (version)
 				{
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf
 					text = "/2.0";
 					break;
 				}
-				base.CloneDrive.HideOptions[PdfNames.Version] = new PdfCosName(text);
+				base.PdfFile.Catalog[PdfNames.Version] = new PdfCosName(text);
 			}
 		}
 
@@ -584,11 +584,11 @@ namespace Mivoza.Pdf
 					versionExtension = value;
 					if (versionExtension != null)
 					{
-						PdfCosDictionary pdfCosDictionary = base.CloneDrive.HideOptions[PdfNames.Extensions] as PdfCosDictionary;
+						PdfCosDictionary pdfCosDictionary = base.PdfFile.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 						if (pdfCosDictionary == null)
 						{
 							pdfCosDictionary = new PdfCosDictionary();
-							base.CloneDrive.HideOptions[PdfNames.Extensions] = pdfCosDictionary;
+							base.PdfFile.Catalog[PdfNames.Extensions] = pdfCosDictionary;
 						}
 						PdfCosDictionary pdfCosDictionary2 = pdfCosDictionary[versionExtension.ExtensionDeveloperID] as PdfCosDictionary;
 						if (pdfCosDictionary2 == null)
@@ -603,7 +603,7 @@ namespace Mivoza.Pdf
 					}
 					else
 					{
-						PdfCosDictionary pdfCosDictionary3 = base.CloneDrive.HideOptions[PdfNames.Extensions] as PdfCosDictionary;
+						PdfCosDictionary pdfCosDictionary3 = base.PdfFile.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 						if (pdfCosDictionary3 != null)
 						{
 							PdfCosDictionary pdfCosDictionary4 = pdfCosDictionary3[PdfNames.ADBE] as PdfCosDictionary;
@@ -677,11 +677,11 @@ namespace Mivoza.Pdf
 				outputIntents = value;
 				if (outputIntents != null)
 				{
-					pdfFile.HideOptions[PdfNames.OutputIntents] = outputIntents.DisconnectSelection;
+					pdfFile.Catalog[PdfNames.OutputIntents] = outputIntents.DisconnectSelection;
 				}
 				else
 				{
-					pdfFile.HideOptions[PdfNames.OutputIntents] = null;
+					pdfFile.Catalog[PdfNames.OutputIntents] = null;
 				}
 			}
 		}
@@ -705,11 +705,11 @@ namespace Mivoza.Pdf
 				optionalContentProperties = value;
 				if (optionalContentProperties != null)
 				{
-					pdfFile.HideOptions[PdfNames.OCProperties] = optionalContentProperties.SaveToolbar;
+					pdfFile.Catalog[PdfNames.OCProperties] = optionalContentProperties.SaveToolbar;
 				}
 				else
 				{
-					pdfFile.HideOptions[PdfNames.OCProperties] = null;
+					pdfFile.Catalog[PdfNames.OCProperties] = null;
 				}
 			}
 		}
@@ -725,11 +725,11 @@ namespace Mivoza.Pdf
 				xmpMetadata = value;
 				if (xmpMetadata != null)
 				{
-					pdfFile.HideOptions[PdfNames.Metadata] = xmpMetadata.AllocateCommand;
+					pdfFile.Catalog[PdfNames.Metadata] = xmpMetadata.AllocateCommand;
 				}
 				else
 				{
-					pdfFile.HideOptions[PdfNames.Metadata] = null;
+					pdfFile.Catalog[PdfNames.Metadata] = null;
 				}
 			}
 		}
@@ -745,11 +745,11 @@ namespace Mivoza.Pdf
 				openAction = value;
 				if (openAction != null)
 				{
-					base.CloneDrive.HideOptions[PdfNames.OpenAction] = openAction.CosAction;
+					base.PdfFile.Catalog[PdfNames.OpenAction] = openAction.CosAction;
 				}
 				else
 				{
-					base.CloneDrive.HideOptions[PdfNames.OpenAction] = null;
+					base.PdfFile.Catalog[PdfNames.OpenAction] = null;
 				}
 			}
 		}
@@ -834,11 +834,11 @@ namespace Mivoza.Pdf
 					documentInformation = value;
 					if (documentInformation != null)
 					{
-						base.CloneDrive.RemoveConfig = documentInformation.DisconnectSelection;
+						base.PdfFile.DocumentInfo = documentInformation.DisconnectSelection;
 						return;
 					}
-					base.CloneDrive.RemoveConfig = null;
-					base.CloneDrive.HideOptions[PdfNames.Metadata] = null;
+					base.PdfFile.DocumentInfo = null;
+					base.PdfFile.Catalog[PdfNames.Metadata] = null;
 				}
 			}
 		}
@@ -856,11 +856,11 @@ namespace Mivoza.Pdf
 					viewerPreferences = value;
 					if (viewerPreferences != null)
 					{
-						base.CloneDrive.HideOptions[PdfNames.ViewerPreferences] = viewerPreferences.CosDictionary;
+						base.PdfFile.Catalog[PdfNames.ViewerPreferences] = viewerPreferences.CosDictionary;
 					}
 					else
 					{
-						base.CloneDrive.HideOptions[PdfNames.ViewerPreferences] = null;
+						base.PdfFile.Catalog[PdfNames.ViewerPreferences] = null;
 					}
 				}
 			}
@@ -871,7 +871,7 @@ namespace Mivoza.Pdf
 			get
 			{
 				PdfDisplayMode result = PdfDisplayMode.UseNone;
-				string key = base.CloneDrive.HideOptions.GetKeyValueAsString(PdfNames.PageMode, "/UseNone");
+				string key = base.PdfFile.Catalog.GetKeyValueAsString(PdfNames.PageMode, "/UseNone");
 				if (key == "/UseNone")
 				{
 					result = PdfDisplayMode.UseNone;
@@ -904,7 +904,7 @@ namespace Mivoza.Pdf
 				// the PDF PageMode values.
 				if (DisplayMode != value)
 				{
-					base.CloneDrive.HideOptions[PdfNames.PageMode] = new PdfCosName("/" + value);
+					base.PdfFile.Catalog[PdfNames.PageMode] = new PdfCosName("/" + value);
 				}
 			}
 		}
@@ -914,7 +914,7 @@ namespace Mivoza.Pdf
 			get
 			{
 				PdfPageLayout result = PdfPageLayout.SinglePage;
-				string key = base.CloneDrive.HideOptions.AllocateControl("/PageLayout", "/SinglePage");
+				string key = base.PdfFile.Catalog.GetKeyValueAsString("/PageLayout", "/SinglePage");
 				if (key == "/SinglePage")
 				{
 					result = PdfPageLayout.SinglePage;
@@ -946,7 +946,7 @@ namespace Mivoza.Pdf
 				// As with DisplayMode, the enum member names are written as PDF PageLayout names.
 				if (PageLayout != value)
 				{
-					base.CloneDrive.HideOptions[PdfNames.PageLayout] = new PdfCosName("/" + value);
+					base.PdfFile.Catalog[PdfNames.PageLayout] = new PdfCosName("/" + value);
 				}
 			}
 		}
@@ -962,12 +962,12 @@ namespace Mivoza.Pdf
 				structureTree = value;
 				if (structureTree != null)
 				{
-					base.CloneDrive.HideOptions[PdfNames.StructTreeRoot] = structureTree.NavigateMemory;
+					base.PdfFile.Catalog[PdfNames.StructTreeRoot] = structureTree.NavigateMemory;
 					structureTree.InsertGroup = this;
 				}
 				else
 				{
-					base.CloneDrive.HideOptions[PdfNames.StructTreeRoot] = null;
+					base.PdfFile.Catalog[PdfNames.StructTreeRoot] = null;
 				}
 			}
 		}
@@ -983,11 +983,11 @@ namespace Mivoza.Pdf
 				markInformation = value;
 				if (markInformation != null)
 				{
-					base.CloneDrive.HideOptions[PdfNames.MarkInfo] = markInformation.CosDictionary;
+					base.PdfFile.Catalog[PdfNames.MarkInfo] = markInformation.CosDictionary;
 				}
 				else
 				{
-					base.CloneDrive.HideOptions[PdfNames.MarkInfo] = null;
+					base.PdfFile.Catalog[PdfNames.MarkInfo] = null;
 				}
 			}
 		}
@@ -1000,27 +1000,27 @@ namespace Mivoza.Pdf
 		{
 			if (action != null)
 			{
-				PdfCosDictionary pdfCosDictionary = base.CloneDrive.HideOptions[PdfNames.AA] as PdfCosDictionary;
+				PdfCosDictionary pdfCosDictionary = base.PdfFile.Catalog[PdfNames.AA] as PdfCosDictionary;
 				if (pdfCosDictionary == null)
 				{
 					pdfCosDictionary = new PdfCosDictionary();
-					base.CloneDrive.HideOptions[PdfNames.AA] = pdfCosDictionary;
+					base.PdfFile.Catalog[PdfNames.AA] = pdfCosDictionary;
 				}
 				pdfCosDictionary[actionName] = action.CosAction;
 				return;
 			}
-			PdfCosDictionary pdfCosDictionary2 = base.CloneDrive.HideOptions[PdfNames.AA] as PdfCosDictionary;
+			PdfCosDictionary pdfCosDictionary2 = base.PdfFile.Catalog[PdfNames.AA] as PdfCosDictionary;
 			if (pdfCosDictionary2 != null)
 			{
 				pdfCosDictionary2[actionName] = null;
 				if (pdfCosDictionary2.Count == 0)
 				{
-					base.CloneDrive.HideOptions[PdfNames.AA] = null;
+					base.PdfFile.Catalog[PdfNames.AA] = null;
 				}
 			}
 		}
 
-		internal void TestNetwork()
+		internal void DetachPagesFromDocument()
 		{
 			if (pages != null)
 			{
@@ -1033,7 +1033,7 @@ namespace Mivoza.Pdf
 
 		/// <summary>
 		/// Merges each top-level field's DR resources into the form's DR and detaches the field
-		/// from its parent. The SearchDeployment flag is saved and restored around the Parent write
+		/// from its parent. The IsModified flag is saved and restored around the Parent write
 		/// so that clearing Parent does not change it.
 		/// </summary>
 		private void PrepareFormFields()
@@ -1055,9 +1055,9 @@ namespace Mivoza.Pdf
 						{
 							continue;
 						}
-						bool searchDeployment = pdfCosDictionary2.SearchDeployment;
+						bool searchDeployment = pdfCosDictionary2.IsModified;
 						pdfCosDictionary2[PdfNames.Parent] = null;
-						pdfCosDictionary2.SearchDeployment = searchDeployment;
+						pdfCosDictionary2.IsModified = searchDeployment;
 						PdfCosDictionary pdfCosDictionary3 = pdfCosDictionary2[PdfNames.DR] as PdfCosDictionary;
 						if (pdfCosDictionary3 != null)
 						{
@@ -1079,11 +1079,11 @@ namespace Mivoza.Pdf
 			{
 				return;
 			}
-			PdfCosDictionary pdfCosDictionary = pdfFile.HideOptions[PdfNames.Names] as PdfCosDictionary;
+			PdfCosDictionary pdfCosDictionary = pdfFile.Catalog[PdfNames.Names] as PdfCosDictionary;
 			if (pdfCosDictionary == null)
 			{
 				pdfCosDictionary = new PdfCosDictionary();
-				pdfFile.HideOptions[PdfNames.Names] = pdfCosDictionary;
+				pdfFile.Catalog[PdfNames.Names] = pdfCosDictionary;
 			}
 			PdfCosDictionary pdfCosDictionary2 = pdfCosDictionary[PdfNames.JavaScript] as PdfCosDictionary;
 			if (pdfCosDictionary2 == null)
@@ -1101,11 +1101,11 @@ namespace Mivoza.Pdf
 			{
 				return;
 			}
-			PdfCosDictionary pdfCosDictionary = pdfFile.HideOptions[PdfNames.Names] as PdfCosDictionary;
+			PdfCosDictionary pdfCosDictionary = pdfFile.Catalog[PdfNames.Names] as PdfCosDictionary;
 			if (pdfCosDictionary == null)
 			{
 				pdfCosDictionary = new PdfCosDictionary();
-				pdfFile.HideOptions[PdfNames.Names] = pdfCosDictionary;
+				pdfFile.Catalog[PdfNames.Names] = pdfCosDictionary;
 			}
 			PdfCosDictionary pdfCosDictionary2 = pdfCosDictionary[PdfNames.Dests] as PdfCosDictionary;
 			if (pdfCosDictionary2 == null)
@@ -1126,11 +1126,11 @@ namespace Mivoza.Pdf
 			{
 				return;
 			}
-			PdfCosDictionary pdfCosDictionary = base.CloneDrive.HideOptions[PdfNames.Names] as PdfCosDictionary;
+			PdfCosDictionary pdfCosDictionary = base.PdfFile.Catalog[PdfNames.Names] as PdfCosDictionary;
 			if (pdfCosDictionary == null)
 			{
 				pdfCosDictionary = new PdfCosDictionary();
-				base.CloneDrive.HideOptions[PdfNames.Names] = pdfCosDictionary;
+				base.PdfFile.Catalog[PdfNames.Names] = pdfCosDictionary;
 			}
 			PdfCosDictionary pdfCosDictionary2 = pdfCosDictionary[PdfNames.EmbeddedFiles] as PdfCosDictionary;
 			if (pdfCosDictionary2 == null)
@@ -1138,41 +1138,41 @@ namespace Mivoza.Pdf
 				pdfCosDictionary2 = new PdfCosDictionaryContainer();
 				pdfCosDictionary[PdfNames.EmbeddedFiles] = pdfCosDictionary2;
 			}
-			fileAttachments.DisposeSymbol();
+			fileAttachments.PrepareKeys();
 			pdfCosDictionary2[PdfNames.Names] = fileAttachments.BatchBuildMenu;
 		}
 
 		/// <summary>
 		/// Only the outline root created by this class carries the marker key; it is removed before
 		/// saving, and the whole root is dropped when no items were added, so no empty outline is
-		/// written. The SearchDeployment flag is restored afterwards.
+		/// written. The IsModified flag is restored afterwards.
 		/// </summary>
 		private void CleanupOutlines()
 		{
-			if (!(pdfFile.HideOptions[PdfNames.Outlines] is PdfCosDictionary pdfCosDictionary) || pdfCosDictionary["/Source:MIVOZA.Pdf"] == null)
+			if (!(pdfFile.Catalog[PdfNames.Outlines] is PdfCosDictionary pdfCosDictionary) || pdfCosDictionary["/Source:MIVOZA.Pdf"] == null)
 			{
 				return;
 			}
-			bool searchDeployment = pdfFile.HideOptions.SearchDeployment;
+			bool searchDeployment = pdfFile.Catalog.IsModified;
 			if (Outline.Count == 0)
 			{
-				pdfFile.HideOptions[PdfNames.Outlines] = null;
+				pdfFile.Catalog[PdfNames.Outlines] = null;
 			}
 			pdfCosDictionary["/Source:MIVOZA.Pdf"] = null;
-			pdfFile.HideOptions.SearchDeployment = searchDeployment;
+			pdfFile.Catalog.IsModified = searchDeployment;
 		}
 
 		/// <summary>
-		/// An empty labeling collection removes PageLabels; the SearchDeployment flag is restored
+		/// An empty labeling collection removes PageLabels; the IsModified flag is restored
 		/// afterwards.
 		/// </summary>
 		private void CleanupPageLabels()
 		{
 			if (pageLabelingRanges.Count == 0)
 			{
-				bool searchDeployment = pdfFile.HideOptions.SearchDeployment;
-				base.CloneDrive.HideOptions[PdfNames.PageLabels] = null;
-				pdfFile.HideOptions.SearchDeployment = searchDeployment;
+				bool searchDeployment = pdfFile.Catalog.IsModified;
+				base.PdfFile.Catalog[PdfNames.PageLabels] = null;
+				pdfFile.Catalog.IsModified = searchDeployment;
 			}
 		}
 
@@ -1192,37 +1192,37 @@ namespace Mivoza.Pdf
 		/// </summary>
 		private void UpdateOptionalContent()
 		{
-			bool searchDeployment = pdfFile.HideOptions.SearchDeployment;
-			if (optionalContentProperties != null && optionalContentProperties.JoinProcess.Count > 0)
+			bool searchDeployment = pdfFile.Catalog.IsModified;
+			if (optionalContentProperties != null && optionalContentProperties.Groups.Count > 0)
 			{
 				PdfCosArray pdfCosArray = new PdfCosArray();
 				PdfCosArray pdfCosArray2 = new PdfCosArray();
 				PdfCosArray pdfCosArray3 = new PdfCosArray();
-				for (int i = 0; i < optionalContentProperties.JoinProcess.Count; i++)
+				for (int i = 0; i < optionalContentProperties.Groups.Count; i++)
 				{
-					if (optionalContentProperties.JoinProcess[i].DefaultState == PdfOptionalContentGroupDefaultState.On)
+					if (optionalContentProperties.Groups[i].DefaultState == PdfOptionalContentGroupDefaultState.On)
 					{
-						optionalContentProperties.NavigateMemory.Add(optionalContentProperties.JoinProcess[i]);
+						optionalContentProperties.NavigateMemory.Add(optionalContentProperties.Groups[i]);
 					}
-					else if (optionalContentProperties.JoinProcess[i].DefaultState == PdfOptionalContentGroupDefaultState.Off)
+					else if (optionalContentProperties.Groups[i].DefaultState == PdfOptionalContentGroupDefaultState.Off)
 					{
-						optionalContentProperties.InsertGroup.Add(optionalContentProperties.JoinProcess[i]);
+						optionalContentProperties.InsertGroup.Add(optionalContentProperties.Groups[i]);
 					}
-					if (optionalContentProperties.JoinProcess[i].Locked)
+					if (optionalContentProperties.Groups[i].Locked)
 					{
-						optionalContentProperties.AllocateCommand.Add(optionalContentProperties.JoinProcess[i]);
+						optionalContentProperties.AllocateCommand.Add(optionalContentProperties.Groups[i]);
 					}
-					if (optionalContentProperties.JoinProcess[i].VisibilityState != 0)
+					if (optionalContentProperties.Groups[i].VisibilityState != 0)
 					{
-						pdfCosArray.Add(optionalContentProperties.JoinProcess[i].UpdateActivator);
+						pdfCosArray.Add(optionalContentProperties.Groups[i].GroupDictionary);
 					}
-					if (optionalContentProperties.JoinProcess[i].PrintState != 0)
+					if (optionalContentProperties.Groups[i].PrintState != 0)
 					{
-						pdfCosArray2.Add(optionalContentProperties.JoinProcess[i].UpdateActivator);
+						pdfCosArray2.Add(optionalContentProperties.Groups[i].GroupDictionary);
 					}
-					if (optionalContentProperties.JoinProcess[i].ExportState != 0)
+					if (optionalContentProperties.Groups[i].ExportState != 0)
 					{
-						pdfCosArray3.Add(optionalContentProperties.JoinProcess[i].UpdateActivator);
+						pdfCosArray3.Add(optionalContentProperties.Groups[i].GroupDictionary);
 					}
 				}
 				PdfCosDictionary pdfCosDictionary = optionalContentProperties.SaveToolbar[PdfNames.D] as PdfCosDictionary;
@@ -1265,8 +1265,8 @@ namespace Mivoza.Pdf
 				}
 				return;
 			}
-			pdfFile.HideOptions[PdfNames.OCProperties] = null;
-			pdfFile.HideOptions.SearchDeployment = searchDeployment;
+			pdfFile.Catalog[PdfNames.OCProperties] = null;
+			pdfFile.Catalog.IsModified = searchDeployment;
 		}
 
 		public override void Save(Stream stream, PdfSecurityHandler securityHandler, bool enableObjectCompression)
@@ -1285,7 +1285,7 @@ namespace Mivoza.Pdf
 			UpdateFileAttachments();
 			UpdateOptionalContent();
 			UpdateXmpMetadata();
-			TestNetwork();
+			DetachPagesFromDocument();
 			// Signatures are prepared before serialization so their placeholders and offsets exist
 			// in the output; WriteSignatures after writing then patches those offsets.
 			PrepareSignatures();
@@ -1293,7 +1293,7 @@ namespace Mivoza.Pdf
 			{
 				// The document id is handed to the security handler before it is enabled, as
 				// encryption keys depend on the file id.
-				securityHandler.JoinPackage = id;
+				securityHandler.DocumentID = id;
 				securityHandler.EnableFunction();
 			}
 			// Without a features object the whole file is rewritten; with one the document was
@@ -1301,11 +1301,11 @@ namespace Mivoza.Pdf
 			// incrementalUpdateStart.
 			if (features == null)
 			{
-				pdfFile.AttachStub(stream, id, securityHandler, enableObjectCompression);
+				pdfFile.Save(stream, id, securityHandler, enableObjectCompression);
 			}
 			else
 			{
-				pdfFile.FormatBookmark(stream, id, securityHandler, incrementalUpdateStart);
+				pdfFile.SaveIncremental(stream, id, securityHandler, incrementalUpdateStart);
 			}
 			WriteSignatures(stream);
 		}
@@ -1319,7 +1319,7 @@ namespace Mivoza.Pdf
 		{
 			if (securityHandler != null)
 			{
-				securityHandler.JoinPackage = id;
+				securityHandler.DocumentID = id;
 				securityHandler.EnableFunction();
 			}
 			saveSerializer = pdfFile.SearchView(stream, securityHandler, incrementalUpdateStart);
@@ -1359,7 +1359,7 @@ namespace Mivoza.Pdf
 				saveSerializer.StandardFormatter.NavigateMemory(this);
 			}
 			UpdateXmpMetadata();
-			TestNetwork();
+			DetachPagesFromDocument();
 			PrepareSignatures();
 			if (saveSerializer.StandardFormatter != null)
 			{
@@ -1393,7 +1393,7 @@ namespace Mivoza.Pdf
 			{
 				pdfCosObject = cosObjects[(int)objectNumber];
 				PdfCosStream pdfCosStream = pdfCosObject as PdfCosStream;
-				bool reloadStream = pdfCosStream != null && pdfCosStream.RebuildResource && loadStreamContent;
+				bool reloadStream = pdfCosStream != null && pdfCosStream.DataNotLoaded && loadStreamContent;
 				if (pdfCosObject == null || reloadStream)
 				{
 					pdfCosObject = pdfFile.GetCosObjectByNumber(objectNumber, loadStreamContent);
@@ -1495,9 +1495,9 @@ namespace Mivoza.Pdf
 						// Shorter signature output is zero-padded to the reserved size so the hex
 						// text fills the whole Contents placeholder; output larger than the
 						// reservation is written as is.
-						if (signatureBytes.Length < signature.JoinProcess)
+						if (signatureBytes.Length < signature.ContentsLength)
 						{
-							byte[] paddedBytes = new byte[signature.JoinProcess];
+							byte[] paddedBytes = new byte[signature.ContentsLength];
 							Array.Copy(signatureBytes, paddedBytes, signatureBytes.Length);
 							signatureBytes = paddedBytes;
 						}
@@ -1522,13 +1522,13 @@ namespace Mivoza.Pdf
 				throw new ArgumentException("The signature field does not include a valid signature.");
 			}
 			(signatureField.Signature as PdfDigitalSignature).ListDevice(allowedChanges);
-			PdfCosDictionary pdfCosDictionary = pdfFile.HideOptions[PdfNames.Perms] as PdfCosDictionary;
+			PdfCosDictionary pdfCosDictionary = pdfFile.Catalog[PdfNames.Perms] as PdfCosDictionary;
 			if (pdfCosDictionary == null)
 			{
 				pdfCosDictionary = new PdfCosDictionary();
-				pdfFile.HideOptions[PdfNames.Perms] = pdfCosDictionary;
+				pdfFile.Catalog[PdfNames.Perms] = pdfCosDictionary;
 			}
-			pdfCosDictionary[PdfNames.DocMDP] = signatureField.Signature.SaveToolbar;
+			pdfCosDictionary[PdfNames.DocMDP] = signatureField.Signature.Signature;
 		}
 
 		/// <summary>
@@ -1544,7 +1544,7 @@ namespace Mivoza.Pdf
 			// The features field, not the parameter, decides here; constructors assign it before
 			// calling InitDocument.
 			PdfDocumentFeatures pdfDocumentFeatures = features ?? new PdfDocumentFeatures(true);
-			file.HideOptions[PdfNames.Perms] = null;
+			file.Catalog[PdfNames.Perms] = null;
 			if (pdfDocumentFeatures.EnablePages)
 			{
 				pages = new PdfPageCollection(this, pdfDocumentFeatures.EnablePageGraphics, pdfDocumentFeatures.EnablePageAnnotations, pdfDocumentFeatures.EnableDocumentFormFields);
@@ -1556,7 +1556,7 @@ namespace Mivoza.Pdf
 			}
 			if (pdfDocumentFeatures.EnablePages && pdfDocumentFeatures.EnableDocumentFormFields)
 			{
-				LoadForm(file.HideOptions);
+				LoadForm(file.Catalog);
 			}
 			if (pdfDocumentFeatures.EnablePages && pdfDocumentFeatures.EnablePageAnnotations)
 			{
@@ -1579,27 +1579,27 @@ namespace Mivoza.Pdf
 			LoadOutputIntents();
 			LoadOptionalContent();
 			LoadDocumentInformation();
-			if (pdfFile.HideOptions[PdfNames.DSS] is PdfCosDictionary securityStoreDictionary)
+			if (pdfFile.Catalog[PdfNames.DSS] is PdfCosDictionary securityStoreDictionary)
 			{
 				documentSecurityStore = new PdfDocumentSecurityStore(securityStoreDictionary);
 			}
 			// Incremental saves start after the original file data; a full save uses 1.
-			pdfFile.HideOptions.SearchDeployment = false;
+			pdfFile.Catalog.IsModified = false;
 			incrementalUpdateStart = 1L;
 			if (features != null)
 			{
-				incrementalUpdateStart = pdfFile.SortTextFile.XrefEntryCount;
+				incrementalUpdateStart = pdfFile.FileParser.XrefEntryCount;
 			}
-			if (pdfFile.SortTextFile != null)
+			if (pdfFile.FileParser != null)
 			{
 				// Snapshot of the objects referenced by the cross-reference table, indexed by
 				// object number.
-				cosObjects = new PdfCosObject[pdfFile.SortTextFile.XrefEntries.Length];
+				cosObjects = new PdfCosObject[pdfFile.FileParser.XrefEntries.Length];
 				for (int i = 0; i < cosObjects.Length; i++)
 				{
-					if (pdfFile.SortTextFile.XrefEntries[i] != null)
+					if (pdfFile.FileParser.XrefEntries[i] != null)
 					{
-						cosObjects[i] = pdfFile.SortTextFile.XrefEntries[i].ReferencedObject;
+						cosObjects[i] = pdfFile.FileParser.XrefEntries[i].ReferencedObject;
 					}
 				}
 			}
@@ -1607,7 +1607,7 @@ namespace Mivoza.Pdf
 
 		private void LoadVersionExtension()
 		{
-			PdfCosDictionary extensions = base.CloneDrive.HideOptions[PdfNames.Extensions] as PdfCosDictionary;
+			PdfCosDictionary extensions = base.PdfFile.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 			if (extensions != null && extensions[PdfNames.ADBE] is PdfCosDictionary extension)
 			{
 				versionExtension = new PdfVersionExtension(extension);
@@ -1631,7 +1631,7 @@ namespace Mivoza.Pdf
 						// Only direct destinations whose first element is a page dictionary are
 						// resolved to a page; the cast assumes such a destination is a direct page
 						// destination.
-						if (!(pdfGoToAction.Destination.DisposeSymbol[0] is PdfCosDictionary pdfCosDictionary))
+						if (!(pdfGoToAction.Destination.DestinationArray[0] is PdfCosDictionary pdfCosDictionary))
 						{
 							continue;
 						}
@@ -1641,7 +1641,7 @@ namespace Mivoza.Pdf
 							(pdfGoToAction.Destination as PdfPageDirectDestination).Page = pages[actionPageIndex];
 						}
 					}
-					else if (pdfLinkAnnotation.Destination is PdfPageDirectDestination pageDestination && pageDestination.DisposeSymbol[0] is PdfCosDictionary pageDictionary)
+					else if (pdfLinkAnnotation.Destination is PdfPageDirectDestination pageDestination && pageDestination.DestinationArray[0] is PdfCosDictionary pageDictionary)
 					{
 						int pageIndex = pages.BatchBuildMenu(pageDictionary);
 						if (pageIndex != -1 && pageIndex < pages.Count)
@@ -1659,20 +1659,20 @@ namespace Mivoza.Pdf
 			outline.UpdateActivator = this;
 			// Existing outlines are loaded; otherwise an empty root is created and marked so
 			// CleanupOutlines can remove it if it stays empty.
-			if (base.CloneDrive.HideOptions[PdfNames.Outlines] is PdfCosDictionary outlines)
+			if (base.PdfFile.Catalog[PdfNames.Outlines] is PdfCosDictionary outlines)
 			{
 				PdfCosDictionary pdfCosDictionary = outlines[PdfNames.First] as PdfCosDictionary;
 				Dictionary<PdfCosDictionary, PdfCosDictionary> visitedItems = new Dictionary<PdfCosDictionary, PdfCosDictionary>();
 				LoadOutlineItems(pdfCosDictionary, outline, visitedItems);
-				outlines.SearchDeployment = false;
+				outlines.IsModified = false;
 				return;
 			}
 			outlines = new PdfCosDictionaryContainer();
 			outlines[PdfNames.Type] = PdfNames.Outlines;
 			outlines[PdfNames.Count] = new PdfCosNumber(0.0);
 			outlines["/Source:MIVOZA.Pdf"] = new PdfCosBoolean(true);
-			outlines.SearchDeployment = false;
-			base.CloneDrive.HideOptions[PdfNames.Outlines] = outlines;
+			outlines.IsModified = false;
+			base.PdfFile.Catalog[PdfNames.Outlines] = outlines;
 		}
 
 		/// <summary>
@@ -1699,11 +1699,11 @@ namespace Mivoza.Pdf
 				items.Add(pdfOutlineItem);
 				if (items.ConnectRegistry != null)
 				{
-					items.ConnectRegistry.DisposeSymbol.SearchDeployment = false;
+					items.ConnectRegistry.ItemDictionary.IsModified = false;
 				}
 				if (pdfOutlineItem.Destination is PdfPageDirectDestination pdfPageDirectDestination)
 				{
-					if (pdfPageDirectDestination.DisposeSymbol[0] is PdfCosDictionary pdfCosDictionary2)
+					if (pdfPageDirectDestination.DestinationArray[0] is PdfCosDictionary pdfCosDictionary2)
 					{
 						for (int i = 0; i < pages.Count; i++)
 						{
@@ -1715,7 +1715,7 @@ namespace Mivoza.Pdf
 						}
 					}
 				}
-				else if (pdfOutlineItem.Action is PdfGoToAction pdfGoToAction && pdfGoToAction.Destination is PdfPageDirectDestination pdfPageDirectDestination2 && pdfPageDirectDestination2.DisposeSymbol[0] is PdfCosDictionary pdfCosDictionary3)
+				else if (pdfOutlineItem.Action is PdfGoToAction pdfGoToAction && pdfGoToAction.Destination is PdfPageDirectDestination pdfPageDirectDestination2 && pdfPageDirectDestination2.DestinationArray[0] is PdfCosDictionary pdfCosDictionary3)
 				{
 					for (int j = 0; j < pages.Count; j++)
 					{
@@ -1728,7 +1728,7 @@ namespace Mivoza.Pdf
 				}
 				LoadOutlineItems(item[PdfNames.First] as PdfCosDictionary, pdfOutlineItem.Items, visitedItems);
 				item = pdfCosDictionary;
-				pdfOutlineItem.DisposeSymbol.SearchDeployment = false;
+				pdfOutlineItem.ItemDictionary.IsModified = false;
 				if (item != null)
 				{
 					if (visitedItems.ContainsKey(item) || dictionary.ContainsKey(item))
@@ -1753,11 +1753,11 @@ namespace Mivoza.Pdf
 
 		private void LoadActions()
 		{
-			if (base.CloneDrive.HideOptions[PdfNames.OpenAction] is PdfCosDictionary openActionDictionary)
+			if (base.PdfFile.Catalog[PdfNames.OpenAction] is PdfCosDictionary openActionDictionary)
 			{
 				openAction = PdfAction.CreateAction(openActionDictionary);
 			}
-			if (!(base.CloneDrive.HideOptions[PdfNames.AA] is PdfCosDictionary pdfCosDictionary))
+			if (!(base.PdfFile.Catalog[PdfNames.AA] is PdfCosDictionary pdfCosDictionary))
 			{
 				return;
 			}
@@ -1785,15 +1785,15 @@ namespace Mivoza.Pdf
 
 		private void LoadDocumentInformation()
 		{
-			if (base.CloneDrive.RemoveConfig != null)
+			if (base.PdfFile.DocumentInfo != null)
 			{
-				documentInformation = new PdfDocumentInformation(base.CloneDrive.RemoveConfig);
+				documentInformation = new PdfDocumentInformation(base.PdfFile.DocumentInfo);
 			}
-			if (base.CloneDrive.HideOptions[PdfNames.ViewerPreferences] is PdfCosDictionary preferencesDictionary)
+			if (base.PdfFile.Catalog[PdfNames.ViewerPreferences] is PdfCosDictionary preferencesDictionary)
 			{
 				viewerPreferences = new PdfViewerPreferences(preferencesDictionary);
 			}
-			if (base.CloneDrive.HideOptions[PdfNames.Metadata] is PdfCosStream metadataStream)
+			if (base.PdfFile.Catalog[PdfNames.Metadata] is PdfCosStream metadataStream)
 			{
 				xmpMetadata = new PdfXmpMetadata(metadataStream);
 			}
@@ -1801,23 +1801,23 @@ namespace Mivoza.Pdf
 
 		private void LoadJavaScriptBlocks()
 		{
-			javaScriptBlocks = new PdfJavaScriptBlockCollection(pdfFile.HideOptions);
+			javaScriptBlocks = new PdfJavaScriptBlockCollection(pdfFile.Catalog);
 		}
 
 		private void LoadNamedDestinations()
 		{
-			namedDestinations = new PdfNamedDestinationCollection(pdfFile.HideOptions, false);
+			namedDestinations = new PdfNamedDestinationCollection(pdfFile.Catalog, false);
 			for (int i = 0; i < namedDestinations.Count; i++)
 			{
 				if (!(namedDestinations[i].Destination is PdfPageDirectDestination pdfPageDirectDestination))
 				{
 					continue;
 				}
-				if (pdfPageDirectDestination.DisposeSymbol[0] is PdfCosDictionaryContainer pdfCosDictionaryContainer)
+				if (pdfPageDirectDestination.DestinationArray[0] is PdfCosDictionaryContainer pdfCosDictionaryContainer)
 				{
 					// The page index comes from the object number of the page dictionary; a
 					// negative result means the target is not a page of this document.
-					int pageIndex = pdfFile.SortTextFile.RemoveStub(pdfCosDictionaryContainer.RemoveStub);
+					int pageIndex = pdfFile.FileParser.RemoveStub(pdfCosDictionaryContainer.StubNumber);
 					if (pageIndex >= 0)
 					{
 						pdfPageDirectDestination.Page = pages[pageIndex];
@@ -1829,13 +1829,13 @@ namespace Mivoza.Pdf
 		private void LoadFileAttachments()
 		{
 			// The document-level AF array is reset to empty before attachments are loaded.
-			pdfFile.HideOptions["/AF"] = new PdfCosArray();
-			fileAttachments = new PdfDocumentFileAttachmentCollection(pdfFile.HideOptions);
+			pdfFile.Catalog["/AF"] = new PdfCosArray();
+			fileAttachments = new PdfDocumentFileAttachmentCollection(pdfFile.Catalog);
 		}
 
 		private void LoadOutputIntents()
 		{
-			if (base.CloneDrive.HideOptions[PdfNames.OutputIntents] is PdfCosArray intentsArray)
+			if (base.PdfFile.Catalog[PdfNames.OutputIntents] is PdfCosArray intentsArray)
 			{
 				outputIntents = new PdfOutputIntentCollection(intentsArray);
 			}
@@ -1843,7 +1843,7 @@ namespace Mivoza.Pdf
 
 		private void LoadOptionalContent()
 		{
-			if (pdfFile.HideOptions[PdfNames.OCProperties] is PdfCosDictionary propertiesDictionary)
+			if (pdfFile.Catalog[PdfNames.OCProperties] is PdfCosDictionary propertiesDictionary)
 			{
 				optionalContentProperties = new PdfOptionalContentProperties(propertiesDictionary);
 				for (int i = 0; pages != null && i < pages.Count; i++)
@@ -1861,7 +1861,7 @@ namespace Mivoza.Pdf
 						{
 							continue;
 						}
-						PdfOptionalContentGroup optionalContentGroupForCosObject = optionalContentProperties.JoinProcess.GetOptionalContentGroupForCosObject(groupDictionary);
+						PdfOptionalContentGroup optionalContentGroupForCosObject = optionalContentProperties.Groups.GetOptionalContentGroupForCosObject(groupDictionary);
 						if (optionalContentGroupForCosObject != null)
 						{
 							pages[i].OptionalContentGroups.UpdateActivator(item, optionalContentGroupForCosObject);
@@ -1874,7 +1874,7 @@ namespace Mivoza.Pdf
 
 		private void LoadPageLabelingRanges()
 		{
-			pageLabelingRanges = new PdfPageLabelingRangeCollection(pdfFile.HideOptions);
+			pageLabelingRanges = new PdfPageLabelingRangeCollection(pdfFile.Catalog);
 		}
 	}
 }

@@ -90,7 +90,7 @@ namespace Mivoza.Pdf
 				if (namedDestString != null)
 				{
 					destination = new PdfNamedDestination();
-					(destination as PdfNamedDestination).JoinProcess = namedDestString;
+					(destination as PdfNamedDestination).NameObject = namedDestString;
 					return;
 				}
 
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf
 				if (namedDestName != null)
 				{
 					destination = new PdfNamedDestination();
-					(destination as PdfNamedDestination).JoinProcess = new PdfCosString(namedDestName.Value);
+					(destination as PdfNamedDestination).NameObject = new PdfCosString(namedDestName.Value);
 				}
 			}
 		}
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf
 		/// <summary>
 		/// Gets or sets an underlying cos dictionary object.
 		/// </summary>
-		internal PdfCosDictionary DisposeSymbol
+		internal PdfCosDictionary ItemDictionary
 		{
 			get
 			{
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				return itemDictionary.AllocateControl("/Title", null);
+				return itemDictionary.GetKeyValueAsString("/Title", null);
 			}
 			set
 			{
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf
 					parent = value;
 					if (parent != null)
 					{
-						itemDictionary[PdfNames.Parent] = parent.DisposeSymbol;
+						itemDictionary[PdfNames.Parent] = parent.ItemDictionary;
 					}
 					else
 					{
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf
 				{
 					if (colorArray.Length == 3)
 					{
-						double[] c = colorArray.UnregisterDockingPane();
+						double[] c = colorArray.ToDoubleArray();
 						// Components run from 0 to 1 and are scaled to bytes with rounding, e.g.
 						// 0.5 gives 128.
 						return new PdfRgbColor((byte)(255 * c[0] + 0.5), (byte)(255 * c[1] + 0.5), (byte)(255 * c[2] + 0.5));
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf
 			{
 				if (value != null)
 				{
-					itemDictionary[PdfNames.C] = new PdfCosArray(value.Uncheck);
+					itemDictionary[PdfNames.C] = new PdfCosArray(value.Components);
 				}
 				else
 				{
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				int style = itemDictionary.ConnectSymbol("/F", 0);
+				int style = itemDictionary.GetKeyValueAsInt("/F", 0);
 				// F values above 3 read as Default; the setter maps any out-of-range value to 0.
 				if (style > 3)
 				{
@@ -308,11 +308,11 @@ namespace Mivoza.Pdf
 						PdfNamedDestination namedDest = value as PdfNamedDestination;
 						if (namedDest != null)
 						{
-							itemDictionary[PdfNames.Dest] = namedDest.JoinProcess;
+							itemDictionary[PdfNames.Dest] = namedDest.NameObject;
 						}
 						else
 						{
-							itemDictionary[PdfNames.Dest] = destination.DisposeSymbol;
+							itemDictionary[PdfNames.Dest] = destination.DestinationArray;
 						}
 						// Setting a destination likewise clears the action entry and the cached
 						// action.
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf
 			{
 				// A negative Count means collapsed; zero, meaning no open descendants, counts as
 				// expanded.
-				return SaveToolbar >= 0;
+				return CountEntry >= 0;
 			}
 			set
 			{
@@ -340,20 +340,20 @@ namespace Mivoza.Pdf
 				{
 					// Negation flips the state while keeping the magnitude of the open-descendant
 					// count; at zero it has no effect.
-					SaveToolbar = -SaveToolbar;
+					CountEntry = -CountEntry;
 				}
 			}
 		}
 
-		internal int SaveToolbar
+		internal int CountEntry
 		{
 			get
 			{
-				return itemDictionary.ConnectSymbol("/Count", 0);
+				return itemDictionary.GetKeyValueAsInt("/Count", 0);
 			}
 			set
 			{
-				if (value != SaveToolbar)
+				if (value != CountEntry)
 				{
 					itemDictionary[PdfNames.Count] = new PdfCosNumber(value);
 				}

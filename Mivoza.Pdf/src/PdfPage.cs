@@ -78,7 +78,7 @@ namespace Mivoza.Pdf
 			this.ContentStreamContainer[PdfNames.Contents] = contents;
 
 			contents.Add(m_defaultGraphics.HeaderStream);
-			contents.Add(m_defaultGraphics.SaveToolbar);
+			contents.Add(m_defaultGraphics.ContentStream);
 			contents.Add(m_defaultGraphics.DataStream);
 
 
@@ -345,8 +345,8 @@ namespace Mivoza.Pdf
 			if ((graphicsPosition & 2) == 2)
 			{
 				m_overlayGraphics = new PdfPageGraphics(this);
-				m_overlayGraphics.JoinProcess.StrokeColorSpace = null;
-				m_overlayGraphics.JoinProcess.FillColorSpace = null;
+				m_overlayGraphics.CurrentGraphicsState.StrokeColorSpace = null;
+				m_overlayGraphics.CurrentGraphicsState.FillColorSpace = null;
 				// When both bits are set, m_graphics is assigned the overlay layer first and then
 				// the default layer below, so the default layer becomes the active one.
 				m_graphics = m_overlayGraphics;
@@ -355,8 +355,8 @@ namespace Mivoza.Pdf
 			if ((graphicsPosition & 1) == 1)
 			{
 				m_defaultGraphics = new PdfPageGraphics(this);
-				m_defaultGraphics.JoinProcess.StrokeColorSpace = null;
-				m_defaultGraphics.JoinProcess.FillColorSpace = null;
+				m_defaultGraphics.CurrentGraphicsState.StrokeColorSpace = null;
+				m_defaultGraphics.CurrentGraphicsState.FillColorSpace = null;
 				m_graphics = m_defaultGraphics;
 			}
 
@@ -379,7 +379,7 @@ namespace Mivoza.Pdf
 				// The three overlay streams take indexes 0 to 2, ahead of the envelope. This layer
 				// is therefore painted first, beneath the existing content.
 				contents.Insert(0, m_overlayGraphics.HeaderStream);
-				contents.Insert(1, m_overlayGraphics.SaveToolbar);
+				contents.Insert(1, m_overlayGraphics.ContentStream);
 				contents.Insert(2, m_overlayGraphics.DataStream);
 				m_overlayGraphics.StartContent(m_cropBox != null ? m_cropBox : m_mediaBox);
 			}
@@ -389,7 +389,7 @@ namespace Mivoza.Pdf
 				// The default layer's streams are appended after the closing Q. They paint over
 				// the existing content, starting from a restored graphics state.
 				contents.Add(m_defaultGraphics.HeaderStream);
-				contents.Add(m_defaultGraphics.SaveToolbar);
+				contents.Add(m_defaultGraphics.ContentStream);
 				contents.Add(m_defaultGraphics.DataStream);
 				m_defaultGraphics.StartContent(m_cropBox != null ? m_cropBox : m_mediaBox);
 			}
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf
 				PdfCosIndirectReference annotsReference = this.ContentStreamContainer[PdfNames.Annots] as PdfCosIndirectReference;
 				if (annotsReference != null)
 				{
-					annots = m_document.CloneDrive.SortTextFile.AllocateControl(annotsReference, m_document.CloneDrive.SecurityHandler, true, "") as PdfCosArray;
+					annots = m_document.PdfFile.FileParser.AllocateControl(annotsReference, m_document.PdfFile.SecurityHandler, true, "") as PdfCosArray;
 				}
 			}
 
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf
 					PdfCosIndirectReference annotReference = annots[i] as PdfCosIndirectReference;
 					if (annotReference != null)
 					{
-						annotDictionary = m_document.CloneDrive.SortTextFile.AllocateControl(annotReference, m_document.CloneDrive.SecurityHandler, true, "") as PdfCosDictionary;
+						annotDictionary = m_document.PdfFile.FileParser.AllocateControl(annotReference, m_document.PdfFile.SecurityHandler, true, "") as PdfCosDictionary;
 					}
 				}
 
@@ -482,7 +482,7 @@ namespace Mivoza.Pdf
 					m_annotations.Add(annotation);
 					// The modified flag is reset after loading. Setting /P above does not by
 					// itself make the annotation count as changed.
-					annotDictionary.SearchDeployment = false;
+					annotDictionary.IsModified = false;
 				}
 			}
 
@@ -492,11 +492,11 @@ namespace Mivoza.Pdf
 				if (m_annotations[i].Type == PdfAnnotationType.Popup)
 				{
 					PdfPopupAnnotation popup = m_annotations[i] as PdfPopupAnnotation;
-					if (popup.DisposeClient[PdfNames.Parent] != null)
+					if (popup.AnnotationDictionary[PdfNames.Parent] != null)
 					{
 						for (int j = 0; j < m_annotations.Count; j++)
 						{
-							if (popup.DisposeClient[PdfNames.Parent] == m_annotations[j].DisposeClient)
+							if (popup.AnnotationDictionary[PdfNames.Parent] == m_annotations[j].AnnotationDictionary)
 							{
 								popup.Parent = m_annotations[j];
 								break;
@@ -516,9 +516,9 @@ namespace Mivoza.Pdf
 			m_fields.ConnectRegistry = true;
 			for (int i = 0; i < m_annotations.Count; i++)
 			{
-				if (m_annotations[i].DisposeClient.AllocateControl("/Subtype", "") == "/Widget")
+				if (m_annotations[i].AnnotationDictionary.GetKeyValueAsString("/Subtype", "") == "/Widget")
 				{
-					PdfCosDictionary fieldDictionary = PdfFormFieldHelper.GetQualifiedCopy(m_annotations[i].DisposeClient);
+					PdfCosDictionary fieldDictionary = PdfFormFieldHelper.GetQualifiedCopy(m_annotations[i].AnnotationDictionary);
 					if (fieldDictionary != null)
 					{
 						// The field dictionary is given a link to the AcroForm before the field is
@@ -602,7 +602,7 @@ namespace Mivoza.Pdf
 
 		internal void DetachFromDocument()
 		{
-			PdfCosDictionary resources = SearchDeployment();
+			PdfCosDictionary resources = GetInheritedResources();
 			if (resources != null)
 			{
 				// The visited map lets resource dictionaries that are shared or refer back to each
@@ -622,19 +622,19 @@ namespace Mivoza.Pdf
 
 		internal override void DetachWindow()
 		{
-			ContentStreamWriter.RestoreGraphicsState(m_graphics.SaveToolbar.InternalStream);
+			ContentStreamWriter.RestoreGraphicsState(m_graphics.ContentStream.InternalStream);
 		}
 
 		internal override void SplitPage()
 		{
-			m_graphics.SaveToolbar.InternalStream.SetLength(0);
+			m_graphics.ContentStream.InternalStream.SetLength(0);
 			// The page transform uses the crop box when one is set, otherwise the media box, plus
 			// the current rotation.
 			PdfStandardRectangle graphicsBox = m_cropBox != null ? m_cropBox : m_mediaBox;
-			ContentStreamWriter.WritePageTransform(m_graphics.SaveToolbar.InternalStream, graphicsBox.LLX, graphicsBox.LLY, graphicsBox.URX, graphicsBox.URY, this.Rotation);
+			ContentStreamWriter.WritePageTransform(m_graphics.ContentStream.InternalStream, graphicsBox.LLX, graphicsBox.LLY, graphicsBox.URX, graphicsBox.URY, this.Rotation);
 		}
 
-		internal override PdfOptionalContentGroup SearchForm(string name)
+		internal override PdfOptionalContentGroup GetOptionalContentGroup(string name)
 		{
 			return OptionalContentGroups[name];
 		}
@@ -698,7 +698,7 @@ namespace Mivoza.Pdf
 				{
 					// Null removes /CropBox, so drawing space and Width/Height fall back to the
 					// media box.
-					this.ContentStreamContainer.ToggleServer("/CropBox");
+					this.ContentStreamContainer.RemoveKey("/CropBox");
 					m_cropBox = value;
 				}
 				else
@@ -730,7 +730,7 @@ namespace Mivoza.Pdf
 			{
 				if (value == null)
 				{
-					this.ContentStreamContainer.ToggleServer("/ArtBox");
+					this.ContentStreamContainer.RemoveKey("/ArtBox");
 					m_artBox = value;
 				}
 				else
@@ -751,7 +751,7 @@ namespace Mivoza.Pdf
 			{
 				if (value == null)
 				{
-					this.ContentStreamContainer.ToggleServer("/TrimBox");
+					this.ContentStreamContainer.RemoveKey("/TrimBox");
 					m_trimBox = value;
 				}
 				else
@@ -772,7 +772,7 @@ namespace Mivoza.Pdf
 			{
 				if (value == null)
 				{
-					this.ContentStreamContainer.ToggleServer("/BleedBox");
+					this.ContentStreamContainer.RemoveKey("/BleedBox");
 					m_bleedBox = value;
 				}
 				else
@@ -1017,7 +1017,7 @@ namespace Mivoza.Pdf
 		/// tokens from adjacent streams do not run together. Every entry must be a direct stream,
 		/// or the cast throws.
 		/// </summary>
-		internal void CopyPath()
+		internal void MergeContentStreams()
 		{
 			PdfCosArray contents = CosDictionary[PdfNames.Contents] as PdfCosArray;
 			if (contents != null)
@@ -1061,7 +1061,7 @@ namespace Mivoza.Pdf
 				throw new InvalidOperationException("The page must be included in a document before it can be saved.");
 			}
 
-			if (m_document.SearchDeployment == null)
+			if (m_document.SaveSerializer == null)
 			{
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the page.");
 			}
@@ -1069,18 +1069,18 @@ namespace Mivoza.Pdf
 			// Write the resource strams and register the stream offsets in crossReferenceTable.
 
 			Dictionary<AddinEditor, bool> dynamicObjects = PdfCatalog.GenerateBitmap(this.contentStreamContainer);
-			long saveOffset = m_document.SearchDeployment.NextObjectNumber;
+			long saveOffset = m_document.SaveSerializer.NextObjectNumber;
 
 			// All object numbers are assigned first so that cross-references between the written
 			// objects resolve. AllocateForwardOffset then reserves their table slots before
 			// anything is written.
 			foreach (KeyValuePair<AddinEditor, bool> dynamicObject in dynamicObjects)
 			{
-				saveOffset = dynamicObject.Key.AssignObjectNumber(m_document.SearchDeployment, saveOffset);
+				saveOffset = dynamicObject.Key.AssignObjectNumber(m_document.SaveSerializer, saveOffset);
 			}
 
 			// Generate empty data for cross reference table.
-			m_document.SearchDeployment.ResizeOffsets(saveOffset - 1);
+			m_document.SaveSerializer.ResizeOffsets(saveOffset - 1);
 
 			PdfCosDictionaryContainer dynamicCosObject = null;
 
@@ -1089,14 +1089,14 @@ namespace Mivoza.Pdf
 				dynamicCosObject = dynamicObject.Key as PdfCosDictionaryContainer;
 				// Objects carrying an original object number already exist in the source file and
 				// are not written again.
-				if ((dynamicCosObject == null) || (dynamicCosObject.RemoveStub == 0))
+				if ((dynamicCosObject == null) || (dynamicCosObject.StubNumber == 0))
 				{
 					// Write only dynamic objects that do not represent existing document objects.
-					dynamicObject.Key.Write(m_document.SearchDeployment, dynamicObject.Key.Number);
+					dynamicObject.Key.Write(m_document.SaveSerializer, dynamicObject.Key.Number);
 				}
 			}
 
-			m_document.SearchDeployment.NextObjectNumber = saveOffset;
+			m_document.SaveSerializer.NextObjectNumber = saveOffset;
 
 			m_annotations = null;
 			m_fields = null;
@@ -1108,7 +1108,7 @@ namespace Mivoza.Pdf
 			PdfCosObject memParent = contentStreamContainer[PdfNames.Parent];
 			// Parent and Resources are saved and then restored after ClearAll. Without this the
 			// page would lose its place in the page tree and its resources.
-			this.contentStreamContainer.JoinPackage();
+			this.contentStreamContainer.ReleaseChildren();
 			this.contentStreamContainer[PdfNames.Parent] = memParent;
 			this.contentStreamContainer[PdfNames.Resources] = memResources;
 			this.contentStreamContainer[PdfNames.Type] = PdfNames.Page;
@@ -1162,7 +1162,7 @@ namespace Mivoza.Pdf
 				throw new InvalidOperationException("The page must be included in a document before images can be saved.");
 			}
 
-			if (m_document.SearchDeployment == null)
+			if (m_document.SaveSerializer == null)
 			{
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
 			}
@@ -1197,24 +1197,24 @@ namespace Mivoza.Pdf
 			}
 
 			// Registers resource offset in cross reference table. (no actual writing happens here);
-			long saveOffset = m_document.SearchDeployment.NextObjectNumber;
+			long saveOffset = m_document.SaveSerializer.NextObjectNumber;
 
 			// As in Save, numbers are reserved for every object before any is written.
 			foreach (AddinEditor dynamicObject in dynamicObjects)
 			{
-				saveOffset = dynamicObject.AssignObjectNumber(m_document.SearchDeployment, saveOffset);
+				saveOffset = dynamicObject.AssignObjectNumber(m_document.SaveSerializer, saveOffset);
 			}
 
 			// Generate empty data for cross reference table.
-			m_document.SearchDeployment.ResizeOffsets(saveOffset - 1);
+			m_document.SaveSerializer.ResizeOffsets(saveOffset - 1);
 
 			// Write resources
 			foreach (AddinEditor dynamicObject in dynamicObjects)
 			{
-				dynamicObject.Write(m_document.SearchDeployment, dynamicObject.Number);
+				dynamicObject.Write(m_document.SaveSerializer, dynamicObject.Number);
 			}
 
-			m_document.SearchDeployment.NextObjectNumber = saveOffset;
+			m_document.SaveSerializer.NextObjectNumber = saveOffset;
 
 			// cleanup memory
 			foreach (AddinEditor dynamicObject in dynamicObjects)
@@ -1240,12 +1240,12 @@ namespace Mivoza.Pdf
 				throw new InvalidOperationException("The page must be included in a document before images can be saved.");
 			}
 
-			if (m_document.SearchDeployment == null)
+			if (m_document.SaveSerializer == null)
 			{
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
 			}
 
-			long saveOffset = m_document.SearchDeployment.NextObjectNumber;
+			long saveOffset = m_document.SaveSerializer.NextObjectNumber;
 
 			PdfCosArray contents = contentStreamContainer[PdfNames.Contents] as PdfCosArray;
 			// Only content streams that have a /Filter are numbered and written here. Unfiltered
@@ -1257,13 +1257,13 @@ namespace Mivoza.Pdf
 				{
 					if (stream[PdfNames.Filter] != null)
 					{
-						saveOffset = stream.ProcessDrive(m_document.SearchDeployment, saveOffset);
+						saveOffset = stream.ProcessDrive(m_document.SaveSerializer, saveOffset);
 					}
 				}
 			}
 
 			// Generate empty data for cross reference table.
-			m_document.SearchDeployment.ResizeOffsets(saveOffset - 1);
+			m_document.SaveSerializer.ResizeOffsets(saveOffset - 1);
 
 			for (int i = 0; i < contents.Length; i++)
 			{
@@ -1272,7 +1272,7 @@ namespace Mivoza.Pdf
 				{
 					if (stream[PdfNames.Filter] != null)
 					{
-						stream.Save(m_document.SearchDeployment, stream.RegisterPane);
+						stream.Save(m_document.SaveSerializer, stream.ObjectNumber);
 						// Stream data is released after writing, so the stream cannot be written
 						// again with content.
 						stream.InternalStream = null;
@@ -1280,7 +1280,7 @@ namespace Mivoza.Pdf
 				}
 			}
 
-			m_document.SearchDeployment.NextObjectNumber = saveOffset;
+			m_document.SaveSerializer.NextObjectNumber = saveOffset;
 		}
 
 		public PdfPoint ConvertVisualPointToStandardPoint(PdfPoint point)

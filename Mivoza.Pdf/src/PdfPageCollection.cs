@@ -34,8 +34,8 @@ namespace Mivoza.Pdf
 
 			// The root must be a dictionary container. A non-dictionary /Pages entry leaves this
 			// null and the next line throws.
-			_actualRoot = document.CloneDrive.HideOptions[PdfNames.Pages] as PdfCosDictionaryContainer;
-			int count = _actualRoot.ConnectSymbol("/Count", 0);
+			_actualRoot = document.PdfFile.Catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
+			int count = _actualRoot.GetKeyValueAsInt("/Count", 0);
 			PdfCosArray kids = _actualRoot[PdfNames.Kids] as PdfCosArray;
 			// A root with no /Kids array gets an empty one and a zero /Count, so that later
 			// inserts always find an array to work on.
@@ -46,9 +46,9 @@ namespace Mivoza.Pdf
 				_actualRoot[PdfNames.Count] = new PdfCosNumber(0);
 			}
 
-			if (document.CloneDrive.SortTextFile != null)
+			if (document.PdfFile.FileParser != null)
 			{
-				count = document.CloneDrive.SortTextFile.Pages.Count;
+				count = document.PdfFile.FileParser.Pages.Count;
 			}
 			else
 			{
@@ -58,11 +58,11 @@ namespace Mivoza.Pdf
 			for (int i = 0; i < count; i++)
 			{
 				// The loop only runs when the list used for the count is present.
-				PdfCosDictionaryContainer pageDictionary = document.CloneDrive.SortTextFile.Pages[i] as PdfCosDictionaryContainer;
+				PdfCosDictionaryContainer pageDictionary = document.PdfFile.FileParser.Pages[i] as PdfCosDictionaryContainer;
 				int depth = root ? 3 : 0;
 				PdfPage pdfPage = new PdfPage(pageDictionary, depth, progress, enableRegistry);
 				pdfPage.Document = document;
-				pdfPage.ContentStreamContainer.SearchDeployment = false;
+				pdfPage.ContentStreamContainer.IsModified = false;
 				// This calls the base insert directly, bypassing the override, because these pages
 				// already sit in the page tree and already have Document set.
 				base.InsertItem(i, pdfPage);
@@ -137,10 +137,10 @@ namespace Mivoza.Pdf
 
 					for (int i = 0; i < newItem.OptionalContentGroups.Count; i++)
 					{
-						PdfOptionalContentGroup ocg = _document.OptionalContentProperties.JoinProcess.GetOptionalContentGroupForCosObject(newItem.OptionalContentGroups[i].UpdateActivator);
+						PdfOptionalContentGroup ocg = _document.OptionalContentProperties.Groups.GetOptionalContentGroupForCosObject(newItem.OptionalContentGroups[i].GroupDictionary);
 						if (ocg == null)
 						{
-							_document.OptionalContentProperties.JoinProcess.Add(newItem.OptionalContentGroups[i]);
+							_document.OptionalContentProperties.Groups.Add(newItem.OptionalContentGroups[i]);
 						}
 						else
 						{

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal string HideOptions
+        internal string Part
         {
             get
             {
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal string RemoveConfig
+        internal string Conformance
         {
             get
             {

@@ -122,20 +122,20 @@ namespace Pdf.Tests
             writer.OwnerPassword = "owner";
             writer.EnablePrint = false;
             byte[] id = Guid.NewGuid().ToByteArray();
-            writer.JoinPackage = id;
+            writer.DocumentID = id;
             writer.EnableFunction();
 
             byte[] plain = Encoding.ASCII.GetBytes("BT /F1 12 Tf 72 712 Td (secret) Tj ET");
-            byte[] encrypted = writer.SearchView(plain, 7, 0);
+            byte[] encrypted = writer.Encrypt(plain, 7, 0);
             Assert.NotEqual(plain, encrypted);
 
-            PdfCosDictionary dictionary = writer.DisconnectNetwork();
+            PdfCosDictionary dictionary = writer.CreateEncryptDictionary();
             foreach (string password in new string[] { "user", "owner" })
             {
                 PdfStandardSecurityHandler reader = (PdfStandardSecurityHandler)PdfStandardSecurityHandler.CloseSolution(dictionary, id, password);
                 Assert.Equal(keySize, reader.KeySize);
                 Assert.False(reader.EnablePrint);
-                Assert.Equal(plain, reader.ClearGroup(encrypted, 7, 0));
+                Assert.Equal(plain, reader.Decrypt(encrypted, 7, 0));
             }
             Assert.Throws<PdfInvalidPasswordException>(() => PdfStandardSecurityHandler.CloseSolution(dictionary, id, "nobody"));
         }
@@ -167,16 +167,16 @@ namespace Pdf.Tests
             writer.KeySize = 256;
             writer.UserPassword = "user";
             byte[] id = Guid.NewGuid().ToByteArray();
-            writer.JoinPackage = id;
+            writer.DocumentID = id;
             writer.EnableFunction();
             byte[] plain = Encoding.ASCII.GetBytes("(secret)");
-            byte[] encrypted = writer.SearchView(plain, 7, 0);
+            byte[] encrypted = writer.Encrypt(plain, 7, 0);
 
-            PdfCosDictionary dictionary = writer.DisconnectNetwork();
+            PdfCosDictionary dictionary = writer.CreateEncryptDictionary();
             dictionary[PdfNames.StmF] = null;
             PdfStandardSecurityHandler reader = (PdfStandardSecurityHandler)PdfStandardSecurityHandler.CloseSolution(dictionary, id, "user");
             Assert.Equal(256, reader.KeySize);
-            Assert.Equal(plain, reader.ClearGroup(encrypted, 7, 0));
+            Assert.Equal(plain, reader.Decrypt(encrypted, 7, 0));
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Actions
 				view = value;
 				if (value != null)
 				{
-					base.CosAction[PdfNames.V] = value.JoinProcess;
+					base.CosAction[PdfNames.V] = value.ViewDictionary;
 				}
 				else
 				{
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Actions
 			get
 			{
 				// Returns -1 when /V is not a number.
-				return base.CosAction.ConnectSymbol("/V", -1);
+				return base.CosAction.GetKeyValueAsInt("/V", -1);
 			}
 			set
 			{
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Actions
 		{
 			get
 			{
-				return base.CosAction.AllocateControl("/V", "");
+				return base.CosAction.GetKeyValueAsString("/V", "");
 			}
 			set
 			{
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Actions
 				targetAnnotation = value;
 				if (targetAnnotation != null)
 				{
-					base.CosAction[PdfNames.TA] = targetAnnotation.DisposeClient;
+					base.CosAction[PdfNames.TA] = targetAnnotation.AnnotationDictionary;
 				}
 				else
 				{

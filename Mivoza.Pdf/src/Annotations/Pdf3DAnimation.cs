@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Annotations
       {
         // A missing /Subtype reads as None, and so does any unknown name.
         Pdf3DAnimationStyle style = Pdf3DAnimationStyle.None;
-        string name = this.dictionary.AllocateControl("/Subtype", "/None");
+        string name = this.dictionary.GetKeyValueAsString("/Subtype", "/None");
         if (name == "/None")
         {
           style = Pdf3DAnimationStyle.None;
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         // A missing /PC reads as 0.
-        return this.dictionary.ConnectSymbol("/PC", 0);
+        return this.dictionary.GetKeyValueAsInt("/PC", 0);
       }
       set
       {
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        return this.dictionary.CopyBitmap("/TM", 1.0);
+        return this.dictionary.GetKeyValueAsNumber("/TM", 1.0);
       }
       set
       {

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
         Mivoza.Pdf.Core.Cos.PdfCosArray array = this.dictionary[Mivoza.Pdf.Core.PdfNames.C] as Mivoza.Pdf.Core.Cos.PdfCosArray;
         // The getter does not check length, so a /C array of any length is returned as it is.
         if (array != null)
-          center = array.UnregisterDockingPane();
+          center = array.ToDoubleArray();
         return center;
       }
       set
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Annotations
           {
             // A PdfCosNull element becomes null in the result; every other element is read as a
             // number.
-            if (array.CloseSolution(index) is Mivoza.Pdf.Core.Cos.PdfCosNull)
+            if (array.GetElement(index) is Mivoza.Pdf.Core.Cos.PdfCosNull)
               orientation[index] = (object) null;
             else
               orientation[index] = (object) array.GetElementAsNumber(index);
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         // A missing /PO reads as 0.5, the same value the constructor writes.
-        return this.dictionary.CopyBitmap("/PO", 0.5);
+        return this.dictionary.GetKeyValueAsNumber("/PO", 0.5);
       }
       set
       {
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         // A missing /IV reads as false.
-        return this.dictionary.ListPage("/IV", false);
+        return this.dictionary.GetKeyValueAsBool("/IV", false);
       }
       set
       {

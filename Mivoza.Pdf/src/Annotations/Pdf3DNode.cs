@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Annotations
     }
 
     /// <summary>Gets underlaying Pdf Dictionary.</summary>
-    internal Mivoza.Pdf.Core.Cos.PdfCosDictionary DisconnectSelection
+    internal Mivoza.Pdf.Core.Cos.PdfCosDictionary NodeDictionary
     {
       get
       {
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         // Returns null when /N is missing.
-        return this.dictionary.AllocateControl("/N", (string) null);
+        return this.dictionary.GetKeyValueAsString("/N", (string) null);
       }
       set
       {
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         // A missing /O reads as 1, fully opaque.
-        return this.dictionary.CopyBitmap("/O", 1.0);
+        return this.dictionary.GetKeyValueAsNumber("/O", 1.0);
       }
       set
       {
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         // A missing /V reads as true.
-        return this.dictionary.ListPage("/V", true);
+        return this.dictionary.GetKeyValueAsBool("/V", true);
       }
       set
       {
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Annotations
         // The getter does not check length, so a stored /M array of any length is returned as it
         // is.
         if (array != null)
-          matrix = array.UnregisterDockingPane();
+          matrix = array.ToDoubleArray();
         return matrix;
       }
       set

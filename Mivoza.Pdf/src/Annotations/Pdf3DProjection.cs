@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// A missing /Subtype reads as orthographic, even though the new-object default is
 				// perspective.
-				string subtype = variableToken.AllocateControl("/Subtype", "/O");
+				string subtype = variableToken.GetKeyValueAsString("/Subtype", "/O");
 
 				if (subtype == "/O")
 				{
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				string cs = variableToken.AllocateControl("/CS", "/ANF");
+				string cs = variableToken.GetKeyValueAsString("/CS", "/ANF");
 
 				// Any /CS value other than /ANF, including unknown ones, reads as explicit
 				// near/far.
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return variableToken.CopyBitmap("/F", 0);
+				return variableToken.GetKeyValueAsNumber("/F", 0);
 			}
 			set
 			{
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return variableToken.CopyBitmap("/N", 0);
+				return variableToken.GetKeyValueAsNumber("/N", 0);
 			}
 			set
 			{
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return variableToken.CopyBitmap("/FOV", 0);
+				return variableToken.GetKeyValueAsNumber("/FOV", 0);
 			}
 			set
 			{
@@ -144,11 +144,11 @@ namespace Mivoza.Pdf.Annotations
 			{
 				if (Type == Pdf3DProjectionType.Orthographic)
 				{
-					return variableToken.CopyBitmap("/OS", 0);
+					return variableToken.GetKeyValueAsNumber("/OS", 0);
 				}
 				else
 				{
-					return variableToken.CopyBitmap("/PS", 0);
+					return variableToken.GetKeyValueAsNumber("/PS", 0);
 				}
 			}
 			set
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Annotations
 				Pdf3DProjectionOrthoScaleStrategy os = Pdf3DProjectionOrthoScaleStrategy.Absolute;
 
 				// A missing or unrecognised /OB reads as Absolute.
-				string ob = variableToken.AllocateControl("/OB", "");
+				string ob = variableToken.GetKeyValueAsString("/OB", "");
 
 				if (ob == "/W")
 				{

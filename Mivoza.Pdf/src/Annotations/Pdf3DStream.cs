@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (propStoreMap != null)
 				{
-					variableToken[PdfNames.DV] = propStoreMap.JoinProcess;
+					variableToken[PdfNames.DV] = propStoreMap.ViewDictionary;
 				}
 				else
 				{
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// Reads -1 when /DV is missing or not numeric.
-				return variableToken.ConnectSymbol("/DV", -1);
+				return variableToken.GetKeyValueAsInt("/DV", -1);
 			}
 			set
 			{
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// Reads null when /DV is absent.
-				return variableToken.AllocateControl("/DV", null);
+				return variableToken.GetKeyValueAsString("/DV", null);
 			}
 			set
 			{

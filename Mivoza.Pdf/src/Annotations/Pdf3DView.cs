@@ -30,14 +30,14 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public string ExternalName
 		{
-			get { return viewDictionary.AllocateControl("/XN", ""); }
+			get { return viewDictionary.GetKeyValueAsString("/XN", ""); }
 			set { viewDictionary["/XN"] = value == null ? null : new PdfCosString(value); }
 		}
 
 		/// <summary>
 		/// The view dictionary.
 		/// </summary>
-		internal PdfCosDictionary JoinProcess
+		internal PdfCosDictionary ViewDictionary
 		{
 			get { return viewDictionary; }
 		}

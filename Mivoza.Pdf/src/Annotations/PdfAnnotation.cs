@@ -62,8 +62,8 @@ namespace Mivoza.Pdf.Annotations
       annotationDictionary = cosDictionary;
       annotationType = PdfAnnotationType.Unknown;
       doubleBuffer = new double[32];
-      ReduceConfig();
-      ConnectSymbol();
+      LoadAppearance();
+      LoadActions();
     }
 
     public PdfAnnotationType Type
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Annotations
       }
     }
 
-    internal PdfCosDictionary DisposeClient { get { return annotationDictionary; } set { annotationDictionary = value; } }
+    internal PdfCosDictionary AnnotationDictionary { get { return annotationDictionary; } set { annotationDictionary = value; } }
 
     public PdfCosDictionary CosDictionary
     {
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Annotations
         mouseEnter = value;
         // Each action property owns one key in the /AA dictionary. Setting null removes that key,
         // and an /AA dictionary left empty is removed as well.
-        InsertDockingPane("/E", mouseEnter);
+        SetAdditionalAction("/E", mouseEnter);
       }
     }
 
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Annotations
       set
       {
         mouseLeave = value;
-        InsertDockingPane("/X", mouseLeave);
+        SetAdditionalAction("/X", mouseLeave);
       }
     }
 
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Annotations
       set
       {
         mouseDown = value;
-        InsertDockingPane("/D", mouseDown);
+        SetAdditionalAction("/D", mouseDown);
       }
     }
 
@@ -138,8 +138,8 @@ namespace Mivoza.Pdf.Annotations
       set
       {
         mouseUp = value;
-        InsertDockingPane("/U", mouseUp);
-        // MouseUp is also loaded from /A in ConnectSymbol. Clearing /A here leaves /AA /U as the
+        SetAdditionalAction("/U", mouseUp);
+        // MouseUp is also loaded from /A in LoadActions. Clearing /A here leaves /AA /U as the
         // only place the action is stored.
         annotationDictionary[PdfNames.A] = null;
       }
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Annotations
       set
       {
         pageOpen = value;
-        InsertDockingPane("/PO", pageOpen);
+        SetAdditionalAction("/PO", pageOpen);
       }
     }
 
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Annotations
       set
       {
         pageClose = value;
-        InsertDockingPane("/PC", pageClose);
+        SetAdditionalAction("/PC", pageClose);
       }
     }
 
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Annotations
       set
       {
         pageVisible = value;
-        InsertDockingPane("/PV", pageVisible);
+        SetAdditionalAction("/PV", pageVisible);
       }
     }
 
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Annotations
       set
       {
         pageInvisible = value;
-        InsertDockingPane("/PI", pageInvisible);
+        SetAdditionalAction("/PI", pageInvisible);
       }
     }
 
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Annotations
         {
           if (visualRectangle != null)
           {
-            ToggleServer = PdfPageHelper.VisualToPageRectangle(visualRectangle, page);
+            Rectangle = PdfPageHelper.VisualToPageRectangle(visualRectangle, page);
           }
           // The page rotation is copied only when no rotation is set and the dictionary has no /P
           // entry yet. An annotation that is being loaded or re-attached keeps its stored
@@ -250,11 +250,11 @@ namespace Mivoza.Pdf.Annotations
         popup = value;
         if (popup == null)
         {
-          DisposeClient[PdfNames.Popup] = null;
+          AnnotationDictionary[PdfNames.Popup] = null;
         }
         else
         {
-          DisposeClient[PdfNames.Popup] = popup.DisposeClient;
+          AnnotationDictionary[PdfNames.Popup] = popup.AnnotationDictionary;
           popup.FreeStore(this);
         }
       }
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        int angle = annotationDictionary.ConnectSymbol("/Rotate", 0);
+        int angle = annotationDictionary.GetKeyValueAsInt("/Rotate", 0);
         // A negative stored /Rotate is normalised, so -90 reads as 270.
         if (angle < 0)
         {
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        return annotationDictionary.AllocateControl("/Contents", "");
+        return annotationDictionary.GetKeyValueAsString("/Contents", "");
       }
       set
       {
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        return PdfTokenConverter.ParseDate(annotationDictionary.AllocateControl("/CreationDate", ""));
+        return PdfTokenConverter.ParseDate(annotationDictionary.GetKeyValueAsString("/CreationDate", ""));
       }
       set
       {
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Annotations
     {
       get
       {
-        return PdfTokenConverter.ParseDate(annotationDictionary.AllocateControl("/M", ""));
+        return PdfTokenConverter.ParseDate(annotationDictionary.GetKeyValueAsString("/M", ""));
       }
       set
       {
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0001, value);
+        SetFlag(0x0001, value);
       }
     }
 
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0002, value);
+        SetFlag(0x0002, value);
       }
     }
 
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0004, value);
+        SetFlag(0x0004, value);
       }
     }
 
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0008, value);
+        SetFlag(0x0008, value);
       }
     }
 
@@ -424,7 +424,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0010, value);
+        SetFlag(0x0010, value);
       }
     }
 
@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0020, value);
+        SetFlag(0x0020, value);
       }
     }
 
@@ -448,7 +448,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0040, value);
+        SetFlag(0x0040, value);
       }
     }
 
@@ -460,7 +460,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0080, value);
+        SetFlag(0x0080, value);
       }
     }
 
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0100, value);
+        SetFlag(0x0100, value);
       }
     }
 
@@ -484,11 +484,11 @@ namespace Mivoza.Pdf.Annotations
       }
       set
       {
-        RegisterNode(0x0200, value);
+        SetFlag(0x0200, value);
       }
     }
 
-    internal virtual Graphics.PdfStandardRectangle ToggleServer
+    internal virtual Graphics.PdfStandardRectangle Rectangle
     {
       get
       {
@@ -533,14 +533,14 @@ namespace Mivoza.Pdf.Annotations
         {
           return visualRectangle;
         }
-        return PdfPageHelper.PageToVisualRectangle(ToggleServer, Page);
+        return PdfPageHelper.PageToVisualRectangle(Rectangle, Page);
       }
       set
       {
         visualRectangle = value;
         if (page != null)
         {
-          ToggleServer = PdfPageHelper.VisualToPageRectangle(value, page);
+          Rectangle = PdfPageHelper.VisualToPageRectangle(value, page);
         }
       }
     }
@@ -650,7 +650,7 @@ namespace Mivoza.Pdf.Annotations
       // overrideExisting forces it.
       if (((annotationDictionary[PdfNames.AP] as PdfCosDictionary) == null) || overrideExisting)
       {
-        DeleteLine();
+        RebuildAppearance();
       }
     }
 
@@ -761,11 +761,11 @@ namespace Mivoza.Pdf.Annotations
       return PdfFormFieldHelper.GetAppearanceStream(this, annotationDictionary);
     }
 
-    internal virtual void DeleteLine()
+    internal virtual void RebuildAppearance()
     {
     }
 
-    internal virtual void ReduceConfig()
+    internal virtual void LoadAppearance()
     {
       if (annotationDictionary[PdfNames.AP] is PdfCosDictionary tmp)
       {
@@ -776,13 +776,13 @@ namespace Mivoza.Pdf.Annotations
           if (appearanceStream[PdfNames.BBox] != null)
           {
             appearance = new PdfAnnotationAppearance(appearanceStream);
-            appearanceStream.SearchDeployment = false;
+            appearanceStream.IsModified = false;
           }
         }
       }
     }
 
-    internal virtual void ConnectSymbol()
+    internal virtual void LoadActions()
     {
       if (annotationDictionary[PdfNames.AA] is PdfCosDictionary AA)
       {
@@ -810,7 +810,7 @@ namespace Mivoza.Pdf.Annotations
       }
     }
 
-    internal void InsertDockingPane(string actionKey, PdfAction action)
+    internal void SetAdditionalAction(string actionKey, PdfAction action)
     {
       PdfCosDictionary aaDictionary;
       if (action != null)
@@ -857,7 +857,7 @@ namespace Mivoza.Pdf.Annotations
       }
     }
 
-    internal PdfCosArray UncheckTextFile()
+    internal PdfCosArray CreateRotationMatrix()
     {
       PdfCosArray matrix = new PdfCosArray(new double[] { 1, 0, 0, 1, 0, 0 });
       // Maps the rotated form into the Rect box. For a 90 degree turn the translation is (Width,
@@ -866,15 +866,15 @@ namespace Mivoza.Pdf.Annotations
       {
         case 90:
         case -270:
-          matrix = new PdfCosArray(new double[] { 0, 1, -1, 0, ToggleServer.Width, 0 });
+          matrix = new PdfCosArray(new double[] { 0, 1, -1, 0, Rectangle.Width, 0 });
           break;
         case 180:
         case -180:
-          matrix = new PdfCosArray(new double[] { -1, 0, 0, -1, ToggleServer.Width, ToggleServer.Height });
+          matrix = new PdfCosArray(new double[] { -1, 0, 0, -1, Rectangle.Width, Rectangle.Height });
           break;
         case 270:
         case -90:
-          matrix = new PdfCosArray(new double[] { 0, -1, 1, 0, 0, ToggleServer.Height });
+          matrix = new PdfCosArray(new double[] { 0, -1, 1, 0, 0, Rectangle.Height });
           break;
       }
       return matrix;
@@ -917,7 +917,7 @@ namespace Mivoza.Pdf.Annotations
       return (collection & flag) == flag;
     }
 
-    internal void RegisterNode(int flag, bool value)
+    internal void SetFlag(int flag, bool value)
     {
       // A missing /F is created from 0 before the bit is changed.
       PdfCosNumber F = annotationDictionary[PdfNames.F] as PdfCosNumber;

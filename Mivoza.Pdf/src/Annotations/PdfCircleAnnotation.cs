@@ -18,13 +18,13 @@ namespace Mivoza.Pdf.Annotations
     /// </summary>
     public PdfCircleAnnotation()
     {
-      this.DisposeClient[PdfNames.Subtype] = PdfNames.Circle;
-      this.DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[4] { 0, 0, 1, 1 });
-      this.DisposeClient[PdfNames.C] = new PdfCosArray(new double[3] { 1, 0, 0 });
+      this.AnnotationDictionary[PdfNames.Subtype] = PdfNames.Circle;
+      this.AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[4] { 0, 0, 1, 1 });
+      this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[3] { 1, 0, 0 });
       this.annotationType = PdfAnnotationType.Circle;
       // The appearance is built right away, so a new note displays as a red-bordered unfilled
       // ellipse without any further setter calls.
-      this.DeleteLine();
+      this.RebuildAppearance();
     }
 
     internal PdfCircleAnnotation(PdfCosDictionary dictionary)
@@ -41,10 +41,10 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         PdfColor color = null;
-        PdfCosArray colorArray = this.DisposeClient[PdfNames.IC] as PdfCosArray;
+        PdfCosArray colorArray = this.AnnotationDictionary[PdfNames.IC] as PdfCosArray;
         if (colorArray != null)
         {
-          double[] components = colorArray.UnregisterDockingPane();
+          double[] components = colorArray.ToDoubleArray();
           // Any component count other than 1, 3 or 4 falls through, and the getter returns null as
           // if there were no fill.
           switch (components.Length)
@@ -91,15 +91,15 @@ namespace Mivoza.Pdf.Annotations
               }
             }
 
-            double[] components = value.Uncheck;
-            this.DisposeClient[PdfNames.IC] = new PdfCosArray(components);
+            double[] components = value.Components;
+            this.AnnotationDictionary[PdfNames.IC] = new PdfCosArray(components);
           }
           else
           {
-            this.DisposeClient[PdfNames.IC] = null;
+            this.AnnotationDictionary[PdfNames.IC] = null;
           }
 
-          this.DeleteLine();
+          this.RebuildAppearance();
         }
       }
     }
@@ -112,10 +112,10 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         PdfColor color = null;
-        PdfCosArray colorArray = this.DisposeClient[PdfNames.C] as PdfCosArray;
+        PdfCosArray colorArray = this.AnnotationDictionary[PdfNames.C] as PdfCosArray;
         if (colorArray != null)
         {
-          double[] components = colorArray.UnregisterDockingPane();
+          double[] components = colorArray.ToDoubleArray();
           switch (components.Length)
           {
             case 1:
@@ -155,15 +155,15 @@ namespace Mivoza.Pdf.Annotations
             }
           }
 
-          double[] components = value.Uncheck;
-          this.DisposeClient[PdfNames.C] = new PdfCosArray(components);
+          double[] components = value.Components;
+          this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
         }
         else
         {
-          this.DisposeClient[PdfNames.C] = null;
+          this.AnnotationDictionary[PdfNames.C] = null;
         }
 
-        this.DeleteLine();
+        this.RebuildAppearance();
       }
     }
 
@@ -175,12 +175,12 @@ namespace Mivoza.Pdf.Annotations
       get
       {
         double width = 1;
-        PdfCosDictionary borderStyle = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
+        PdfCosDictionary borderStyle = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
         if (borderStyle != null)
         {
           // A missing border style or a missing width entry both read as 1 point, which is the
           // default the constructor relies on.
-          width = borderStyle.CopyBitmap("/W", 1);
+          width = borderStyle.GetKeyValueAsNumber("/W", 1);
         }
 
         return width;
@@ -198,37 +198,37 @@ namespace Mivoza.Pdf.Annotations
         // An unchanged width leaves the dictionary alone and skips the rebuild.
         if (value != this.BorderWidth)
         {
-          PdfCosDictionary borderStyle = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
+          PdfCosDictionary borderStyle = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
           if (borderStyle == null)
           {
             borderStyle = new PdfCosDictionary();
-            this.DisposeClient[PdfNames.BS] = borderStyle;
+            this.AnnotationDictionary[PdfNames.BS] = borderStyle;
             borderStyle[PdfNames.S] = PdfNames.S;
           }
 
           borderStyle[PdfNames.W] = new PdfCosNumber(value);
-          this.DeleteLine();
+          this.RebuildAppearance();
         }
       }
     }
 
-    internal override PdfStandardRectangle ToggleServer
+    internal override PdfStandardRectangle Rectangle
     {
       get
       {
-        return base.ToggleServer;
+        return base.Rectangle;
       }
 
       set
       {
         // Changing the area always rebuilds the appearance, because the bounding box and radii
         // come from it.
-        base.ToggleServer = value;
-        this.DeleteLine();
+        base.Rectangle = value;
+        this.RebuildAppearance();
       }
     }
 
-    internal override void DeleteLine()
+    internal override void RebuildAppearance()
     {
       PdfCosStream stream = new PdfCosStream();
       stream[PdfNames.Type] = PdfNames.XObject;
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Annotations
       }
 
       stream[PdfNames.Resources] = resources;
-      PdfStandardRectangle rectangle = this.ToggleServer;
+      PdfStandardRectangle rectangle = this.Rectangle;
       double width = rectangle.Width;
       double height = rectangle.Height;
       int rotation = this.Rotation;
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.Annotations
         // drawn with a hairline.
         if (borderWidth > 0)
         {
-          strokeLength = this.BorderColor.PublishDevice(this.doubleBuffer, 0);
+          strokeLength = this.BorderColor.GetComponents(this.doubleBuffer, 0);
           Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteColor(stream.InternalStream, this.doubleBuffer, 0, strokeLength, true); // stroke
           paintOperatorIndex = 2;
         }
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Annotations
       int fillLength;
       if (this.InteriorColor != null)
       {
-        fillLength = this.InteriorColor.PublishDevice(this.doubleBuffer, 0);
+        fillLength = this.InteriorColor.GetComponents(this.doubleBuffer, 0);
         Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteColor(stream.InternalStream, this.doubleBuffer, 0, fillLength, false); // fill
         paintOperatorIndex++;
       }
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Annotations
       PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
       appearanceDictionary[PdfNames.N] = stream;
       // Each rebuild replaces the whole appearance dictionary and keeps only a normal appearance.
-      this.DisposeClient[PdfNames.AP] = appearanceDictionary;
+      this.AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
       this.appearance = new PdfAnnotationAppearance(stream);
     }
   }

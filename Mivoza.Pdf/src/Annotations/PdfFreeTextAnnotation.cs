@@ -32,8 +32,8 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// DA is seeded before Font is set, and the Font setter then rewrites it from the font
 			// and TextColor.
-			this.DisposeClient[PdfNames.Subtype] = PdfNames.FreeText;
-			this.DisposeClient[PdfNames.DA] = new PdfCosString("/Courier 12 Tf 0 0 0 rg");
+			this.AnnotationDictionary[PdfNames.Subtype] = PdfNames.FreeText;
+			this.AnnotationDictionary[PdfNames.DA] = new PdfCosString("/Courier 12 Tf 0 0 0 rg");
 			this.BorderColor = new PdfRgbColor(0, 0, 0);
 			this.BorderWidth = 1;
 			this.Font = new PdfStandardFont(PdfStandardFontFace.Courier, 12d);
@@ -46,9 +46,9 @@ namespace Mivoza.Pdf.Annotations
 		internal PdfFreeTextAnnotation(PdfCosDictionary dictionary) : base(dictionary)
 		{
 			this.annotationType = PdfAnnotationType.FreeText;
-			// ReduceConfig rebuilds the font from the DA and DR that were loaded. It does not
+			// LoadAppearance rebuilds the font from the DA and DR that were loaded. It does not
 			// redraw the appearance.
-			this.ReduceConfig();
+			this.LoadAppearance();
 		}
 
 		/// <summary>
@@ -72,14 +72,14 @@ namespace Mivoza.Pdf.Annotations
 				{
 					if (value != null)
 					{
-						this.DisposeClient[PdfNames.Contents] = new PdfCosString(value);
+						this.AnnotationDictionary[PdfNames.Contents] = new PdfCosString(value);
 					}
 					else
 					{
-						this.DisposeClient[PdfNames.Contents] = null;
+						this.AnnotationDictionary[PdfNames.Contents] = null;
 					}
 
-					this.DeleteLine();
+					this.RebuildAppearance();
 				}
 			}
 		}
@@ -110,10 +110,10 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				PdfCosArray canvasOperation = this.DisposeClient[PdfNames.C] as PdfCosArray;
+				PdfCosArray canvasOperation = this.AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (canvasOperation != null)
 				{
-					double[] values = canvasOperation.UnregisterDockingPane();
+					double[] values = canvasOperation.ToDoubleArray();
 					switch (values.Length)
 					{
 						case 1:							
@@ -145,15 +145,15 @@ namespace Mivoza.Pdf.Annotations
 						}
 					}
 
-					double[] values = value.Uncheck;
-					this.DisposeClient[PdfNames.C] = new PdfCosArray(values);
+					double[] values = value.Components;
+					this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(values);
 				}
 				else
 				{
-					this.DisposeClient[PdfNames.C] = null;
+					this.AnnotationDictionary[PdfNames.C] = null;
 				}
 
-				this.DeleteLine();
+				this.RebuildAppearance();
 			}
 		}
 
@@ -167,13 +167,13 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				PdfCosDictionary canvasObject = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary canvasObject = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (canvasObject != null)
 				{
 					PdfCosArray values3 = canvasObject[PdfNames.BC] as PdfCosArray;
 					if (values3 != null)
 					{
-						double[] values2 = values3.UnregisterDockingPane();
+						double[] values2 = values3.ToDoubleArray();
 						switch (values2.Length)
 						{
 							case 1:
@@ -194,11 +194,11 @@ namespace Mivoza.Pdf.Annotations
 
 			set
 			{
-				PdfCosDictionary dictionary = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary dictionary = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (dictionary == null)
 				{
 					dictionary = new PdfCosDictionary();
-					this.DisposeClient[PdfNames.BS] = dictionary;
+					this.AnnotationDictionary[PdfNames.BS] = dictionary;
 					// A newly created BS dictionary gets an S entry before any width or colour is
 					// set.
 					dictionary[PdfNames.S] = PdfNames.S;
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Annotations
 						}
 					}
 
-					double[] values = value.Uncheck;
+					double[] values = value.Components;
 					dictionary[PdfNames.BC] = new PdfCosArray(values);
 				}
 				else
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Annotations
 					dictionary[PdfNames.BC] = null;
 				}
 
-				this.DeleteLine();
+				this.RebuildAppearance();
 			}
 		}
 
@@ -242,10 +242,10 @@ namespace Mivoza.Pdf.Annotations
 				// When BS or its W entry is missing, the width reads as 1, the same as the
 				// default.
 				double width = 1;
-				PdfCosDictionary dictionary = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary dictionary = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (dictionary != null)
 				{
-					width = dictionary.CopyBitmap("/W", 1.0d);
+					width = dictionary.GetKeyValueAsNumber("/W", 1.0d);
 				}
 
 				return width;
@@ -261,16 +261,16 @@ namespace Mivoza.Pdf.Annotations
 				// Setting the current width again does not write to BS or redraw the appearance.
 				if (value != this.BorderWidth)
 				{
-					PdfCosDictionary dictionary = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
+					PdfCosDictionary dictionary = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 					if (dictionary == null)
 					{
 						dictionary = new PdfCosDictionary();
-						this.DisposeClient[PdfNames.BS] = dictionary;
+						this.AnnotationDictionary[PdfNames.BS] = dictionary;
 						dictionary[PdfNames.S] = PdfNames.S;
 					}
 
 					dictionary[PdfNames.W] = new PdfCosNumber(value);
-					this.DeleteLine();
+					this.RebuildAppearance();
 				}
 			}
 		}
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				this.textFont = value;
 				this.UpdateDefaultAppearance(this.textFont, this.TextColor);
-				this.DeleteLine();
+				this.RebuildAppearance();
 			}
 		}
 
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				string operations = PdfFormFieldHelper.GetDefaultAppearance(this.DisposeClient);
+				string operations = PdfFormFieldHelper.GetDefaultAppearance(this.AnnotationDictionary);
 				if (operations != string.Empty)
 				{
 					string[] items = operations.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -418,37 +418,37 @@ namespace Mivoza.Pdf.Annotations
 				// A null value writes a DA with no colour operator. After that, the getter returns
 				// null.
 				this.UpdateDefaultAppearance(this.textFont, value);
-				this.DeleteLine();
+				this.RebuildAppearance();
 			}
 		}
 
 		/// <summary>
 		/// Gets or sets a bounding box of the annotation (in default user space units).
 		/// </summary>
-		internal override PdfStandardRectangle ToggleServer
+		internal override PdfStandardRectangle Rectangle
 		{
 			get
 			{
-				return base.ToggleServer;
+				return base.Rectangle;
 			}
 
 			set
 			{
-				base.ToggleServer = value;
-				this.DeleteLine();
+				base.Rectangle = value;
+				this.RebuildAppearance();
 			}
 		}
 
 		/// <summary>
 		/// Loads the annotation font and its size from the default appearance string.
 		/// </summary>
-		internal override void ReduceConfig()
+		internal override void LoadAppearance()
 		{
-			base.ReduceConfig();
+			base.LoadAppearance();
 
 			string fontResourceName = string.Empty;
 			double fontSize = 0;
-			string operations = PdfFormFieldHelper.GetDefaultAppearance(this.DisposeClient);
+			string operations = PdfFormFieldHelper.GetDefaultAppearance(this.AnnotationDictionary);
 			if (operations != string.Empty)
 			{
 				// The tokens are split on '/' as well, so the resource name is stored without its
@@ -473,10 +473,10 @@ namespace Mivoza.Pdf.Annotations
 			// dictionary, that value is null.
 			if (fontResourceName != string.Empty)
 			{
-				PdfCosDictionary dictionary = PdfFormFieldHelper.FindFontDictionary(this.DisposeClient, fontResourceName);
+				PdfCosDictionary dictionary = PdfFormFieldHelper.FindFontDictionary(this.AnnotationDictionary, fontResourceName);
 				if (dictionary != null)
 				{
-					this.textFont = PdfFont.FreeDevice(dictionary);
+					this.textFont = PdfFont.CreateFromDictionary(dictionary);
 					if (this.textFont != null)
 					{
 						this.textFont.Size = fontSize;
@@ -493,19 +493,19 @@ namespace Mivoza.Pdf.Annotations
 		private void UpdateDefaultAppearance(PdfFont font, PdfColor color)
 		{
 			string resource = this.FormatDefaultAppearance(font, color);
-			this.DisposeClient[PdfNames.DA] = new PdfCosString(resource);
+			this.AnnotationDictionary[PdfNames.DA] = new PdfCosString(resource);
 
 			if (font != null)
 			{
-				PdfCosDictionary dictionary = this.DisposeClient[PdfNames.DR] as PdfCosDictionary;
+				PdfCosDictionary dictionary = this.AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
 				if (dictionary == null)
 				{
 					dictionary = new PdfCosDictionary();
-					this.DisposeClient[PdfNames.DR] = dictionary;
+					this.AnnotationDictionary[PdfNames.DR] = dictionary;
 				}
 
 				PdfCosDictionary dictionary1 = new PdfCosDictionary();
-				dictionary1[font.SplitPage] = font.DetachWindow;
+				dictionary1[font.ResourceName] = font.FontDictionary;
 				// The font dictionary is replaced, not merged, so DR only ever keeps one font.
 				dictionary[PdfNames.Font] = dictionary1;
 			}
@@ -524,13 +524,13 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// The size is written with up to six decimals and an invariant culture, so the
 				// decimal point is always '.'. A size of 12 is written as "12" and 10.5 as "10.5".
-				fontString = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", font.SplitPage, font.Size);
+				fontString = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", font.ResourceName, font.Size);
 			}
 
 			string colorString = string.Empty;
 			if (color != null)
 			{
-				double[] components = color.Uncheck;
+				double[] components = color.Components;
 				// Any component count other than 1, 3 or 4 adds no colour operator.
 				switch (components.Length)
 				{
@@ -553,22 +553,22 @@ namespace Mivoza.Pdf.Annotations
 		/// Update the annotation appearance after modifying annotation.
 		/// </summary>
 		[SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification = "Refactoring this method would introduce additional complexity.")]
-		internal override void DeleteLine()
+		internal override void RebuildAppearance()
 		{
-			if (this.ToggleServer.IsZeroArea)
+			if (this.Rectangle.IsZeroArea)
 			{
 				return;
 			}
 
 			// RECT
-			PdfStandardRectangle r = this.ToggleServer;
+			PdfStandardRectangle r = this.Rectangle;
 
 			int actions = this.Rotation;
 			double width = r.Width;
 			double height = r.Height;
 			// For a rotation of 90 or 270 degrees, either sign, the box is laid out with width and
 			// height swapped, so a 200 x 50 rectangle is drawn as 50 x 200 before the matrix from
-			// UncheckTextFile is applied.
+			// CreateRotationMatrix is applied.
 			switch (actions)
 			{
 				case 90:
@@ -582,9 +582,9 @@ namespace Mivoza.Pdf.Annotations
 			}
 
 			this.NormalAppearance = new PdfAnnotationAppearance(width, height);
-			this.NormalAppearance.Graphics.ConnectRegistry();
+			this.NormalAppearance.Graphics.ClearContent();
 
-			PdfCosArray execute = this.UncheckTextFile();
+			PdfCosArray execute = this.CreateRotationMatrix();
 			this.appearance.ContentStreamContainer[PdfNames.Matrix] = execute;
 
 			// RESOURCES
@@ -619,14 +619,14 @@ namespace Mivoza.Pdf.Annotations
 
 				// The gs operator is written first, so the opacity also covers the border, the
 				// fill and the text that follow.
-				PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "/Opacity gs\r\n");
+				PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, "/Opacity gs\r\n");
 			}
 
 			double[] team = this.DrawBorder(this.appearance, false);
 			// The clip rectangle is inset by the border on each side. With width 100, height 50
 			// and a border of 1, the clip is at (1,1) with size 98 x 48.
-			ContentStreamWriter.ToggleDisk(this.appearance.Graphics.SaveToolbar.InternalStream, team[0], team[1], width - team[0] - team[2], height - team[1] - team[3], 0d);
-			ContentStreamWriter.ClipNonZero(this.appearance.Graphics.SaveToolbar.InternalStream);
+			ContentStreamWriter.ToggleDisk(this.appearance.Graphics.ContentStream.InternalStream, team[0], team[1], width - team[0] - team[2], height - team[1] - team[3], 0d);
+			ContentStreamWriter.ClipNonZero(this.appearance.Graphics.ContentStream.InternalStream);
 
 			// fill color bounding
 			PdfColor rect = this.InteriorColor;
@@ -646,11 +646,11 @@ namespace Mivoza.Pdf.Annotations
 			}
 
 			// resource
-			PdfCosDictionary productionCode = this.DisposeClient[PdfNames.DR] as PdfCosDictionary;
+			PdfCosDictionary productionCode = this.AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
 			if (productionCode == null)
 			{
 				productionCode = new PdfCosDictionary();
-				this.DisposeClient[PdfNames.DR] = productionCode;
+				this.AnnotationDictionary[PdfNames.DR] = productionCode;
 			}
 
 			PdfCosDictionary fonts = new PdfCosDictionary();
@@ -658,12 +658,12 @@ namespace Mivoza.Pdf.Annotations
 			// current Font.
 			productionCode[PdfNames.Font] = fonts;
 
-			fonts[this.Font.SplitPage] = this.Font.DetachWindow;
+			fonts[this.Font.ResourceName] = this.Font.FontDictionary;
 			
 			// DA is built from Font, but the text is drawn with the possibly different eventData.
 			// So DA can name a different font resource than the one drawn.
 			string da = this.FormatDefaultAppearance(this.Font, this.TextColor);
-			this.DisposeClient[PdfNames.DA] = new PdfCosString(da);
+			this.AnnotationDictionary[PdfNames.DA] = new PdfCosString(da);
 
 			string contents = this.Contents ?? string.Empty;
 			
@@ -688,22 +688,22 @@ namespace Mivoza.Pdf.Annotations
 					}
 
 					// The TrueType font is replaced by its CloneDrive copy when the text has wide
-					// characters or when ClearBookmark.SortTextFile rejects the text.
-					if (result || !client.ClearBookmark.SortTextFile(contents))
+					// characters or when FontEncoding.SortTextFile rejects the text.
+					if (result || !client.FontEncoding.SortTextFile(contents))
 					{
 						eventData = client.CloneDrive();
 					}
 
-					// SearchSymbol receives the whole text before any line is encoded. Only a
+					// MarkUsedCharacters receives the whole text before any line is encoded. Only a
 					// TrueType Font reaches this call, and a standard Font skips it.
-					eventData.SearchSymbol(contents);
+					eventData.MarkUsedCharacters(contents);
 				}
 			}
 			else
 			{
 				// An AppearanceFont set by the caller is used exactly as given. It is never
 				// replaced by a CloneDrive copy.
-				eventData.SearchSymbol(contents);
+				eventData.MarkUsedCharacters(contents);
 			}
 
 			PdfCosDictionary dictionary = files[PdfNames.Font] as PdfCosDictionary;
@@ -715,14 +715,14 @@ namespace Mivoza.Pdf.Annotations
 
 			// The font actually used to draw, which may be the copy, goes under its own resource
 			// name. That name must match the Tf that follows.
-			dictionary[eventData.SplitPage] = eventData.DetachWindow;
+			dictionary[eventData.ResourceName] = eventData.FontDictionary;
 			
-			PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "/Tx BMC\nBT\n");
+			PdfTokenWriter.Write(this.appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 
 			// TF
 			string fontString = this.FormatDefaultAppearance(eventData, this.TextColor);
-			PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, fontString);
-			PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "\n");
+			PdfTokenWriter.Write(this.appearance.Graphics.ContentStream.InternalStream, fontString);
+			PdfTokenWriter.Write(this.appearance.Graphics.ContentStream.InternalStream, "\n");
 
 			// TL
 			List<string> lines = null;
@@ -752,19 +752,19 @@ namespace Mivoza.Pdf.Annotations
 				// first line move by the full inset and every later line move 0 horizontally. The
 				// inset is twice the border width, with a minimum of 2.
 				offsetX = Math.Max(team[0] * 2, 2d);
-				PdfTokenWriter.WriteNumbers((Stream)this.appearance.Graphics.SaveToolbar.InternalStream, new double[] { offsetX - xPrev, offsetYFirst });
+				PdfTokenWriter.WriteNumbers((Stream)this.appearance.Graphics.ContentStream.InternalStream, new double[] { offsetX - xPrev, offsetYFirst });
 
-				PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
-				byte[] text = eventData.BuildControl(lines[i].TrimEnd(new char[] { '\r', '\n' }), false);
-				this.appearance.Graphics.SaveToolbar.InternalStream.Write(text, 0, text.Length);
-				PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
+				PdfTokenWriter.Write(this.appearance.Graphics.ContentStream.InternalStream, "Td\n");
+				byte[] text = eventData.EncodeText(lines[i].TrimEnd(new char[] { '\r', '\n' }), false);
+				this.appearance.Graphics.ContentStream.InternalStream.Write(text, 0, text.Length);
+				PdfTokenWriter.Write(this.appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 				xPrev = offsetX;
 				// After the first line, every move is only downward, by Size * 1.2. With size 12
 				// that is -14.4.
 				offsetYFirst = -eventData.Size * offsetY;
 			}
 
-			PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
+			PdfTokenWriter.Write(this.appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
 			this.appearance.Graphics.CompressAndClose();
 		}
 
@@ -788,18 +788,18 @@ namespace Mivoza.Pdf.Annotations
 				double height = token.Height;
 				// The stroke path sits half a border width inside each edge, so the whole line
 				// stays inside the box.
-				ContentStreamWriter.MoveTo(token.Graphics.SaveToolbar.InternalStream, borderWidth / 2, borderWidth / 2);
-				ContentStreamWriter.LineTo(token.Graphics.SaveToolbar.InternalStream, width - borderWidth / 2, borderWidth / 2);
-				ContentStreamWriter.LineTo(token.Graphics.SaveToolbar.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
-				ContentStreamWriter.LineTo(token.Graphics.SaveToolbar.InternalStream, borderWidth / 2, height - borderWidth / 2);
-				ContentStreamWriter.ClosePath(token.Graphics.SaveToolbar.InternalStream);
-				ContentStreamWriter.SetStrokeColorSpace(token.Graphics.SaveToolbar.InternalStream, borderColor.ColorSpace.FreePlugin);
+				ContentStreamWriter.MoveTo(token.Graphics.ContentStream.InternalStream, borderWidth / 2, borderWidth / 2);
+				ContentStreamWriter.LineTo(token.Graphics.ContentStream.InternalStream, width - borderWidth / 2, borderWidth / 2);
+				ContentStreamWriter.LineTo(token.Graphics.ContentStream.InternalStream, width - borderWidth / 2, height - borderWidth / 2);
+				ContentStreamWriter.LineTo(token.Graphics.ContentStream.InternalStream, borderWidth / 2, height - borderWidth / 2);
+				ContentStreamWriter.ClosePath(token.Graphics.ContentStream.InternalStream);
+				ContentStreamWriter.SetStrokeColorSpace(token.Graphics.ContentStream.InternalStream, borderColor.ColorSpace.FreePlugin);
 				// doubleBuffer is shared by the border and the fill, and each call reads only the
 				// number of components just written.
-				int colorComponents = borderColor.PublishDevice(doubleBuffer, 0);
-				ContentStreamWriter.SetStrokeColor(token.Graphics.SaveToolbar.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, colorComponents);
-				ContentStreamWriter.SetLineWidth(token.Graphics.SaveToolbar.InternalStream, borderWidth);
-				ContentStreamWriter.Stroke(token.Graphics.SaveToolbar.InternalStream);
+				int colorComponents = borderColor.GetComponents(doubleBuffer, 0);
+				ContentStreamWriter.SetStrokeColor(token.Graphics.ContentStream.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, colorComponents);
+				ContentStreamWriter.SetLineWidth(token.Graphics.ContentStream.InternalStream, borderWidth);
+				ContentStreamWriter.Stroke(token.Graphics.ContentStream.InternalStream);
 				left = right = top = bottom = borderWidth;
 			}
 
@@ -815,15 +815,15 @@ namespace Mivoza.Pdf.Annotations
 		{
 			double width = token.Width, height = token.Height;
 
-			ContentStreamWriter.MoveTo(token.Graphics.SaveToolbar.InternalStream, 0.0d, 0.0d);
-			ContentStreamWriter.LineTo(token.Graphics.SaveToolbar.InternalStream, width, 0.0d);
-			ContentStreamWriter.LineTo(token.Graphics.SaveToolbar.InternalStream, width, height);
-			ContentStreamWriter.LineTo(token.Graphics.SaveToolbar.InternalStream, 0.0d, height);
-			ContentStreamWriter.ClosePath(token.Graphics.SaveToolbar.InternalStream);
-			ContentStreamWriter.SetFillColorSpace(token.Graphics.SaveToolbar.InternalStream, color.ColorSpace.FreePlugin);
-			int colorComponents = color.PublishDevice(doubleBuffer, 0);
-			ContentStreamWriter.SetFillColor(token.Graphics.SaveToolbar.InternalStream, color.ColorSpace, doubleBuffer, 0, colorComponents);
-			ContentStreamWriter.Fill(token.Graphics.SaveToolbar.InternalStream);
+			ContentStreamWriter.MoveTo(token.Graphics.ContentStream.InternalStream, 0.0d, 0.0d);
+			ContentStreamWriter.LineTo(token.Graphics.ContentStream.InternalStream, width, 0.0d);
+			ContentStreamWriter.LineTo(token.Graphics.ContentStream.InternalStream, width, height);
+			ContentStreamWriter.LineTo(token.Graphics.ContentStream.InternalStream, 0.0d, height);
+			ContentStreamWriter.ClosePath(token.Graphics.ContentStream.InternalStream);
+			ContentStreamWriter.SetFillColorSpace(token.Graphics.ContentStream.InternalStream, color.ColorSpace.FreePlugin);
+			int colorComponents = color.GetComponents(doubleBuffer, 0);
+			ContentStreamWriter.SetFillColor(token.Graphics.ContentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, colorComponents);
+			ContentStreamWriter.Fill(token.Graphics.ContentStream.InternalStream);
 		}
 	}
 }

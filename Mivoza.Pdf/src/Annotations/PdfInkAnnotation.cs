@@ -13,10 +13,10 @@ namespace Mivoza.Pdf.Annotations
 	{
 		public PdfInkAnnotation()
 		{
-			DisposeClient[PdfNames.Subtype] = PdfNames.Ink;
-			DisposeClient[PdfNames.InkList] = new PdfCosArray();
-			DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-			DisposeClient[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Ink;
+			AnnotationDictionary[PdfNames.InkList] = new PdfCosArray();
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
 			annotationType = PdfAnnotationType.Ink;
 		}
 
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfPoint[][] points = null;
 
-				PdfCosArray inkList = DisposeClient[PdfNames.InkList] as PdfCosArray;
+				PdfCosArray inkList = AnnotationDictionary[PdfNames.InkList] as PdfCosArray;
 				if (inkList != null)
 				{
 					if (inkList.Length > 0)
@@ -82,8 +82,8 @@ namespace Mivoza.Pdf.Annotations
 
 				if (value == null)
 				{
-					DisposeClient[PdfNames.InkList] = null;
-					DeleteLine();
+					AnnotationDictionary[PdfNames.InkList] = null;
+					RebuildAppearance();
 				}
 				else
 				{
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Annotations
 					double maxY = -999999;
 					bool somePointsAreSet = false;
 					PdfCosArray masterCos = new PdfCosArray();
-					DisposeClient[PdfNames.InkList] = masterCos;
+					AnnotationDictionary[PdfNames.InkList] = masterCos;
 
 					for (int i = 0; i < value.Length; i++)
 					{
@@ -150,12 +150,12 @@ namespace Mivoza.Pdf.Annotations
 						// The rectangle is padded by 25 units on every side so the stroke width
 						// and round caps stay inside it; for example points spanning x 100..200
 						// give a Rect from 75 to 225.
-						DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { minX - 25, minY - 25, maxX + 25, maxY + 25 });
+						AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { minX - 25, minY - 25, maxX + 25, maxY + 25 });
 					}
 
 					// The appearance stream is rebuilt after every change that affects rendering,
 					// otherwise viewers would show the stale drawing.
-					DeleteLine();
+					RebuildAppearance();
 				}
 			}
 		}
@@ -169,10 +169,10 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfColor color = null;
 
-				PdfCosArray array = DisposeClient[PdfNames.C] as PdfCosArray;
+				PdfCosArray array = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (array != null)
 				{
-					double[] values = array.UnregisterDockingPane();
+					double[] values = array.ToDoubleArray();
 					switch (values.Length)
 					{
 						case 1:
@@ -204,15 +204,15 @@ namespace Mivoza.Pdf.Annotations
 						throw new ArgumentOutOfRangeException("InkColor", "InkColor must be Gray, RGB or CMYK.");
 					}
 
-					double[] values = value.Uncheck;
-					DisposeClient[PdfNames.C] = new PdfCosArray(values);
+					double[] values = value.Components;
+					AnnotationDictionary[PdfNames.C] = new PdfCosArray(values);
 				}
 				else
 				{
-					DisposeClient[PdfNames.C] = null;
+					AnnotationDictionary[PdfNames.C] = null;
 				}
 
-				DeleteLine();
+				RebuildAppearance();
 			}
 		}
 
@@ -225,10 +225,10 @@ namespace Mivoza.Pdf.Annotations
 			{
 				double width = 1;
 
-				PdfCosDictionary borderStyle = DisposeClient[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (borderStyle != null)
 				{
-					width = borderStyle.CopyBitmap("/W", 1);
+					width = borderStyle.GetKeyValueAsNumber("/W", 1);
 				}
 
 				return width;
@@ -244,11 +244,11 @@ namespace Mivoza.Pdf.Annotations
 				// Writing is skipped when the width is unchanged, avoiding an appearance rebuild.
 				if (value != InkWidth)
 				{
-					PdfCosDictionary borderStyle = DisposeClient[PdfNames.BS] as PdfCosDictionary;
+					PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 					if (borderStyle == null)
 					{
 						borderStyle = new PdfCosDictionary();
-						DisposeClient[PdfNames.BS] = borderStyle;
+						AnnotationDictionary[PdfNames.BS] = borderStyle;
 						// A newly created border style is given a style entry along with the
 						// width.
 						borderStyle[PdfNames.S] = PdfNames.S;
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Annotations
 
 					borderStyle[PdfNames.W] = new PdfCosNumber(value);
 
-					DeleteLine();
+					RebuildAppearance();
 				}
 			}
 		}
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Annotations
 			double maxY = -999999;
 			bool somePointsAreSet = false;
 
-			PdfCosArray masterCos = DisposeClient[PdfNames.InkList] as PdfCosArray;
+			PdfCosArray masterCos = AnnotationDictionary[PdfNames.InkList] as PdfCosArray;
 			if (masterCos != null && masterCos.Length > 0)
 			{
 				for (int i = 0; i < masterCos.Length; i++)
@@ -327,14 +327,14 @@ namespace Mivoza.Pdf.Annotations
 				}
 			}
 
-			PdfStandardRectangle rect = ToggleServer;
+			PdfStandardRectangle rect = Rectangle;
 			if (somePointsAreSet && (rect.IsPointInRectangle(minX, minY) == false || rect.IsPointInRectangle(maxX, maxY) == false))
 			{
-				DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { minX - 25, minY - 25, maxX + 25, maxY + 25 });
+				AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { minX - 25, minY - 25, maxX + 25, maxY + 25 });
 			}
 		}
 
-		internal override void DeleteLine()
+		internal override void RebuildAppearance()
 		{
 			PdfCosStream streamCos = new PdfCosStream();
 			streamCos[PdfNames.Type] = PdfNames.XObject;
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Annotations
 			streamCos.InternalStream = new PdfBlockStream();
 			PdfTokenWriter.Write(streamCos.InternalStream, gsLine);
 
-			PdfStandardRectangle rect = ToggleServer;
+			PdfStandardRectangle rect = Rectangle;
 			double width = rect.Width;
 			double height = rect.Height;
 
@@ -402,7 +402,7 @@ namespace Mivoza.Pdf.Annotations
 			// empty but valid appearance.
 			if (InkColor != null && inkWidth > 0)
 			{
-				int len = InkColor.PublishDevice(doubleBuffer, 0);
+				int len = InkColor.GetComponents(doubleBuffer, 0);
 
 				PdfTokenWriter.WriteColor(streamCos.InternalStream, doubleBuffer, 0, len, true);
 
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Annotations
 				// Round joins and caps give the freehand lines smooth corners and ends.
 				PdfTokenWriter.Write(streamCos.InternalStream, "1 j 1 J\n");
 
-				PdfCosArray masterCos = DisposeClient[PdfNames.InkList] as PdfCosArray;
+				PdfCosArray masterCos = AnnotationDictionary[PdfNames.InkList] as PdfCosArray;
 				if (masterCos != null)
 				{
 					for (int i = 0; i < masterCos.Length; i++)
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.Annotations
 						{
 							if (arr.Length > 0)
 							{
-								double[] points = arr.UnregisterDockingPane();
+								double[] points = arr.ToDoubleArray();
 
 								if (points.Length > 1)
 								{
@@ -466,7 +466,7 @@ namespace Mivoza.Pdf.Annotations
 			PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
 			appearanceDictionary[PdfNames.N] = streamCos;
 
-			DisposeClient[PdfNames.AP] = appearanceDictionary;
+			AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
 			appearance = new PdfAnnotationAppearance(streamCos);
 		}
 	}

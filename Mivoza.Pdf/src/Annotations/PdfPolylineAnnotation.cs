@@ -18,11 +18,11 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfPolylineAnnotation()
         {
-            DisposeClient[PdfNames.Subtype] = PdfNames.PolyLine;
-            DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            DisposeClient[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.PolyLine;
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
             this.annotationType = PdfAnnotationType.Polyline;
-            DeleteLine();
+            RebuildAppearance();
         }
         #endregion
 
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfPoint[] points = null;
-                PdfCosArray cosPoints = DisposeClient[PdfNames.Vertices] as PdfCosArray;
+                PdfCosArray cosPoints = AnnotationDictionary[PdfNames.Vertices] as PdfCosArray;
                 if (cosPoints != null)
                 {
                     if (cosPoints.Length > 0)
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Annotations
 
                 if (value == null)
                 {
-                    DisposeClient[PdfNames.Vertices] = null;
+                    AnnotationDictionary[PdfNames.Vertices] = null;
                     return;
                 }
                 else
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Annotations
                     bool isValidPath = false;
 
                     PdfCosArray cosPoints = new PdfCosArray();
-                    DisposeClient[PdfNames.Vertices] = cosPoints;
+                    AnnotationDictionary[PdfNames.Vertices] = cosPoints;
                     for (int i = 0; i < value.Length; i++)
                     {
                         // Null entries are skipped, so they add no vertex and do not affect the
@@ -119,13 +119,13 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // The box is padded by 25 on each side; points spanning (10,20) to
                         // (110,70) give Rect [-15, -5, 135, 95].
-                        DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { minX - 25, minY - 25, maxX + 25, maxY + 25 });
+                        AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { minX - 25, minY - 25, maxX + 25, maxY + 25 });
                     }
                 }
 
                 // The appearance is rebuilt after every vertex change, and the null branch returns
                 // before this, so clearing the points keeps the old appearance.
-                DeleteLine();
+                RebuildAppearance();
             }
         }
         #endregion
@@ -158,10 +158,10 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor color = null;
-                PdfCosArray cosColor = DisposeClient[PdfNames.IC] as PdfCosArray;
+                PdfCosArray cosColor = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
                 if (cosColor != null)
                 {
-                    double[] colorArr = cosColor.UnregisterDockingPane();
+                    double[] colorArr = cosColor.ToDoubleArray();
                     switch (colorArr.Length)
                     {
                         case 1:
@@ -197,15 +197,15 @@ namespace Mivoza.Pdf.Annotations
                             throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                         }
 
-                        double[] colorArr = value.Uncheck;
-                        DisposeClient[PdfNames.IC] = new PdfCosArray(colorArr);
+                        double[] colorArr = value.Components;
+                        AnnotationDictionary[PdfNames.IC] = new PdfCosArray(colorArr);
                     }
                     else
                     {
-                        DisposeClient[PdfNames.IC] = null;
+                        AnnotationDictionary[PdfNames.IC] = null;
                     }
 
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
@@ -220,10 +220,10 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor color = null;
-                PdfCosArray cosColor = DisposeClient[PdfNames.C] as PdfCosArray;
+                PdfCosArray cosColor = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (cosColor != null)
                 {
-                    double[] colorArr = cosColor.UnregisterDockingPane();
+                    double[] colorArr = cosColor.ToDoubleArray();
                     switch (colorArr.Length)
                     {
                         case 1:
@@ -253,15 +253,15 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException("LineColor", "LineColor must be Gray, RGB or CMYK.");
                     }
 
-                    double[] colorArr = value.Uncheck;
-                    DisposeClient[PdfNames.C] = new PdfCosArray(colorArr);
+                    double[] colorArr = value.Components;
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(colorArr);
                 }
                 else
                 {
-                    DisposeClient[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
 
-                DeleteLine();
+                RebuildAppearance();
             }
         }
         #endregion
@@ -275,11 +275,11 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 double width = 1;
-                PdfCosDictionary borderStyle = DisposeClient[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (borderStyle != null)
                 {
                     // With no /W entry the width defaults to 1, the same as when BS is absent.
-                    width = borderStyle.CopyBitmap("/W", 1);
+                    width = borderStyle.GetKeyValueAsNumber("/W", 1);
                 }
 
                 return width;
@@ -294,18 +294,18 @@ namespace Mivoza.Pdf.Annotations
 
                 if (value != LineWidth)
                 {
-                    PdfCosDictionary borderStyle = DisposeClient[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (borderStyle == null)
                     {
                         borderStyle = new PdfCosDictionary();
-                        DisposeClient[PdfNames.BS] = borderStyle;
+                        AnnotationDictionary[PdfNames.BS] = borderStyle;
                         // A newly created border style gets S set to the name S.
                         borderStyle[PdfNames.S] = PdfNames.S;
                     }
 
                     borderStyle[PdfNames.W] = new PdfCosNumber(value);
 
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
@@ -315,7 +315,7 @@ namespace Mivoza.Pdf.Annotations
         /// Builds the normal appearance stream from the current vertices, colours, width and
         /// opacity, replacing any existing AP entry.
         /// </summary>
-        internal override void DeleteLine()
+        internal override void RebuildAppearance()
         {
             PdfCosStream cosStream = new PdfCosStream();
             cosStream[PdfNames.Type] = PdfNames.XObject;
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Annotations
             cosStream.InternalStream = new PdfBlockStream();
             PdfTokenWriter.Write(cosStream.InternalStream, opacity);
 
-            PdfStandardRectangle rectangle = ToggleServer;
+            PdfStandardRectangle rectangle = Rectangle;
             double width = rectangle.Width;
             double height = rectangle.Height;
             int rotation = Rotation;
@@ -381,14 +381,14 @@ namespace Mivoza.Pdf.Annotations
             // fill uses "f".
             if (LineColor != null && lineWidth > 0)
             {
-                int count = LineColor.PublishDevice(doubleBuffer, 0);
+                int count = LineColor.GetComponents(doubleBuffer, 0);
                 PdfTokenWriter.WriteColor(cosStream.InternalStream, doubleBuffer, 0, count, true);
                 paintType = 2;
             }
 
             if (InteriorColor != null)
             {
-                int count = InteriorColor.PublishDevice(doubleBuffer, 0);
+                int count = InteriorColor.GetComponents(doubleBuffer, 0);
                 PdfTokenWriter.WriteColor(cosStream.InternalStream, doubleBuffer, 0, count, false);
                 paintType++;
             }
@@ -399,12 +399,12 @@ namespace Mivoza.Pdf.Annotations
                 PdfTokenWriter.Write(cosStream.InternalStream, "w\n");
             }
 
-            PdfCosArray cosPoints = DisposeClient[PdfNames.Vertices] as PdfCosArray;
+            PdfCosArray cosPoints = AnnotationDictionary[PdfNames.Vertices] as PdfCosArray;
             if (cosPoints != null)
             {
                 if (cosPoints.Length > 0)
                 {
-                    double[] points = cosPoints.UnregisterDockingPane();
+                    double[] points = cosPoints.ToDoubleArray();
                     if (points.Length > 1)
                     {
                         // Vertices are in page space, so each one is shifted by the rectangle's
@@ -449,7 +449,7 @@ namespace Mivoza.Pdf.Annotations
             cosStream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary ap = new PdfCosDictionary();
             ap[PdfNames.N] = cosStream;
-            DisposeClient[PdfNames.AP] = ap;
+            AnnotationDictionary[PdfNames.AP] = ap;
             this.appearance = new PdfAnnotationAppearance(cosStream);
         }
     }

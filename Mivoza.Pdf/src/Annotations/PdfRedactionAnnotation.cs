@@ -16,16 +16,16 @@ namespace Mivoza.Pdf.Annotations
 
         public PdfRedactionAnnotation()
         {
-            DisposeClient[PdfNames.Subtype] = PdfNames.Redact;
-            DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            DisposeClient[PdfNames.C] = new PdfCosArray(new double[3]);
-            DisposeClient[PdfNames.IC] = new PdfCosArray(new double[3]);
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Redact;
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[3]);
+            AnnotationDictionary[PdfNames.IC] = new PdfCosArray(new double[3]);
 
             this.annotationType = PdfAnnotationType.Redaction;
 
             // The appearance is built from Rect, C and IC, so it must run after those three
             // entries are set; the defaults give a 1x1 box with black border and black interior.
-            this.DeleteLine();
+            this.RebuildAppearance();
         }
 
         internal PdfRedactionAnnotation(PdfCosDictionary dict)
@@ -58,12 +58,12 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfRgbColor result = null;
 
-                PdfCosArray arr = DisposeClient[PdfNames.IC] as PdfCosArray;
+                PdfCosArray arr = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
                 if (arr != null)
                 {
                     // Components are expected in the range 0..1 and scaled to bytes with rounding,
                     // so 0.5 gives (byte)(127.5 + 0.5) = 128.
-                    double[] comp = arr.UnregisterDockingPane();
+                    double[] comp = arr.ToDoubleArray();
 
                     switch (comp.Length)
                     {
@@ -91,16 +91,16 @@ namespace Mivoza.Pdf.Annotations
                 {
                     if (value != null)
                     {
-                        DisposeClient[PdfNames.IC] = new PdfCosArray(value.Uncheck);
+                        AnnotationDictionary[PdfNames.IC] = new PdfCosArray(value.Components);
                     }
                     else
                     {
                         // A null color removes /IC, and the overlay rectangle is then drawn with
                         // no paint operator.
-                        DisposeClient[PdfNames.IC] = null;
+                        AnnotationDictionary[PdfNames.IC] = null;
                     }
 
-                    this.DeleteLine();
+                    this.RebuildAppearance();
                 }
             }
         }
@@ -112,10 +112,10 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfColor color = null;
 
-                PdfCosArray colArr = DisposeClient[PdfNames.C] as PdfCosArray;
+                PdfCosArray colArr = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (colArr != null)
                 {
-                    double[] comp = colArr.UnregisterDockingPane();
+                    double[] comp = colArr.ToDoubleArray();
 
                     // The entry's length decides the color space: 1 is gray, 3 is RGB and 4 is
                     // CMYK; any other length returns null.
@@ -148,15 +148,15 @@ namespace Mivoza.Pdf.Annotations
                         value.ColorSpace.Type != PdfColorSpaceType.Cmyk)
                         throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
 
-                    DisposeClient[PdfNames.C] = new PdfCosArray(value.Uncheck);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(value.Components);
                 }
                 else
                 {
-                    DisposeClient[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
 
                 // The appearance is rebuilt on every set, even when the value has not changed.
-                this.DeleteLine();
+                this.RebuildAppearance();
             }
         }
 
@@ -167,10 +167,10 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Without a /BS dictionary or a /W entry the width defaults to 1.
                 double width = 1;
-                PdfCosDictionary bs = DisposeClient[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary bs = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (bs != null)
                 {
-                    width = bs.CopyBitmap("/W", 1);
+                    width = bs.GetKeyValueAsNumber("/W", 1);
                 }
 
                 return width;
@@ -178,32 +178,32 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 // Negative widths are rejected; a width of zero is allowed and suppresses stroking
-                // in DeleteLine.
+                // in RebuildAppearance.
                 if (value < 0)
                     throw new ArgumentOutOfRangeException("BorderWidth");
 
                 if (value != this.BorderWidth)
                 {
-                    PdfCosDictionary bs = DisposeClient[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary bs = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (bs == null)
                     {
                         // A new /BS dictionary is created on first use, so later reads find the
                         // width that was written here.
                         bs = new PdfCosDictionary();
-                        DisposeClient[PdfNames.BS] = bs;
+                        AnnotationDictionary[PdfNames.BS] = bs;
                         bs[PdfNames.S] = PdfNames.S;
                     }
 
                     bs[PdfNames.W] = new PdfCosNumber(value);
 
-                    this.DeleteLine();
+                    this.RebuildAppearance();
                 }
             }
         }
 
         /// <summary>
         /// Setting this does not rebuild the appearance, so /AP /R and /D keep the previous overlay
-        /// until DeleteLine runs again.
+        /// until RebuildAppearance runs again.
         /// </summary>
         public PdfFormXObject OverlayAppearance
         {
@@ -213,30 +213,30 @@ namespace Mivoza.Pdf.Annotations
                 this.previousPropStore = value;
                 if (this.previousPropStore != null)
                 {
-                    DisposeClient[PdfNames.RO] = this.previousPropStore.ContentStreamContainer;
+                    AnnotationDictionary[PdfNames.RO] = this.previousPropStore.ContentStreamContainer;
                 }
                 else
                 {
-                    DisposeClient[PdfNames.RO] = null;
+                    AnnotationDictionary[PdfNames.RO] = null;
                 }
             }
         }
 
         #endregion
 
-        internal override PdfStandardRectangle ToggleServer
+        internal override PdfStandardRectangle Rectangle
         {
             get
             {
-                return base.ToggleServer;
+                return base.Rectangle;
             }
             set
             {
                 // Moving or resizing changes the BBox, so the appearance streams are regenerated
                 // right after.
-                base.ToggleServer = value;
+                base.Rectangle = value;
 
-                this.DeleteLine();
+                this.RebuildAppearance();
             }
         }
 
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Annotations
         /// Rebuilds /AP: /N draws the border and /R and /D share one overlay stream; the shared
         /// object means a change to one changes both.
         /// </summary>
-        internal override void DeleteLine()
+        internal override void RebuildAppearance()
         {
             PdfCosStream apNStream = new PdfCosStream();
             apNStream[PdfNames.Type] = PdfNames.XObject;
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Annotations
 
             apNStream[PdfNames.Resources] = apResources;
 
-            PdfStandardRectangle box = this.ToggleServer;
+            PdfStandardRectangle box = this.Rectangle;
             double width = box.Width;
             double height = box.Height;
 
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // The stroke color has to be set before the path; without a color only the width
                 // and rectangle are written and nothing is painted.
-                int descriptor = this.BorderColor.PublishDevice(doubleBuffer, 0);
+                int descriptor = this.BorderColor.GetComponents(doubleBuffer, 0);
                 PdfTokenWriter.WriteColor(apNStream.InternalStream, doubleBuffer, 0, descriptor, true);
 
                 apStateIndex = 2;
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Annotations
             dict[PdfNames.R] = downState;
             dict[PdfNames.D] = downState;
 
-            this.DisposeClient[PdfNames.AP] = dict;
+            this.AnnotationDictionary[PdfNames.AP] = dict;
 
             appearance = new PdfAnnotationAppearance(apNStream as PdfCosStream);
         }
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Annotations
 
             apNStream[PdfNames.Resources] = apResources;
 
-            PdfStandardRectangle box = this.ToggleServer;
+            PdfStandardRectangle box = this.Rectangle;
             double width = box.Width;
             double height = box.Height;
 
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Annotations
                 int apStateIndex = 0;
                 if (this.OverlayInteriorColor != null)
                 {
-                    int descriptor = this.OverlayInteriorColor.PublishDevice(doubleBuffer, 0);
+                    int descriptor = this.OverlayInteriorColor.GetComponents(doubleBuffer, 0);
                     PdfTokenWriter.WriteColor(apNStream.InternalStream, doubleBuffer, 0, descriptor, false);
                     apStateIndex++;
                 }

@@ -21,13 +21,13 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfRichMediaAnnotation()
         {
-            DisposeClient[PdfNames.Subtype] = PdfNames.RichMedia;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.RichMedia;
             this.annotationType = PdfAnnotationType.RichMedia;
             this.content = new PdfRichMediaContent();
-            DisposeClient[PdfNames.RichMediaContent] = this.content.ConnectRegistry;
+            AnnotationDictionary[PdfNames.RichMediaContent] = this.content.ContentDictionary;
 
             this.settings = new PdfRichMediaSettings();
-            DisposeClient[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
+            AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings.SettingsDictionary;
         }
 
         internal PdfRichMediaAnnotation(PdfCosDictionary dict)
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Annotations
         {
             this.annotationType = PdfAnnotationType.RichMedia;
 
-            PdfCosDictionary cosDict = DisposeClient[PdfNames.RichMediaSettings] as PdfCosDictionary;
+            PdfCosDictionary cosDict = AnnotationDictionary[PdfNames.RichMediaSettings] as PdfCosDictionary;
             if (cosDict != null)
             {
                 this.settings = new PdfRichMediaSettings(cosDict);
@@ -45,18 +45,18 @@ namespace Mivoza.Pdf.Annotations
                 // Missing settings are created and written back into the dictionary, so Settings
                 // is never null after loading.
                 this.settings = new PdfRichMediaSettings();
-                DisposeClient[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
+                AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings.SettingsDictionary;
             }
 
             // Content is only read here and is not created when missing; it stays null until
             // FlashPayload is set.
-            cosDict = DisposeClient[PdfNames.RichMediaContent] as PdfCosDictionary;
+            cosDict = AnnotationDictionary[PdfNames.RichMediaContent] as PdfCosDictionary;
             if (cosDict != null)
             {
                 this.content = new PdfRichMediaContent(cosDict);
             }
 
-            cosDict = DisposeClient[PdfNames.MK] as PdfCosDictionary;
+            cosDict = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
             if (cosDict != null)
             {
                 PdfCosStream cosStream = cosDict[PdfNames.I] as PdfCosStream;
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Annotations
                 }
             }
 
-            // A loaded appearance is kept as it is, so DeleteLine only updates its matrix and does
+            // A loaded appearance is kept as it is, so RebuildAppearance only updates its matrix and does
             // not redraw the placeholder.
             if (this.appearance != null)
             {
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
             internal set
             {
                 this.settings = value;
-                DisposeClient[PdfNames.RichMediaSettings] = this.settings != null ? this.settings.ConnectRegistry : null;
+                AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings != null ? this.settings.SettingsDictionary : null;
             }
         }
 
@@ -110,11 +110,11 @@ namespace Mivoza.Pdf.Annotations
                     {
                         if (this.content.Assets.Count > 0)
                         {
-                            if (this.content.Assets[0].DisconnectSelection != null)
+                            if (this.content.Assets[0].FileSpecification != null)
                             {
-                                if (this.content.Assets[0].DisconnectSelection.EmbeddedFiles != null)
+                                if (this.content.Assets[0].FileSpecification.EmbeddedFiles != null)
                                 {
-                                    payload = this.content.Assets[0].DisconnectSelection.EmbeddedFiles.EmbeddedFile.Data;
+                                    payload = this.content.Assets[0].FileSpecification.EmbeddedFiles.EmbeddedFile.Data;
                                 }
                             }
                         }
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.content == null)
                 {
                     this.content = new PdfRichMediaContent();
-                    DisposeClient[PdfNames.RichMediaContent] = this.content.ConnectRegistry;
+                    AnnotationDictionary[PdfNames.RichMediaContent] = this.content.ContentDictionary;
                 }
 
                 PdfRichMediaAsset asset = new PdfRichMediaAsset("FlashData", value);
@@ -165,11 +165,11 @@ namespace Mivoza.Pdf.Annotations
                     {
                         if (this.content.Assets.Count > 0)
                         {
-                            if (this.content.Assets[0].DisconnectSelection != null)
+                            if (this.content.Assets[0].FileSpecification != null)
                             {
-                                if (this.content.Assets[0].DisconnectSelection.EmbeddedFiles != null)
+                                if (this.content.Assets[0].FileSpecification.EmbeddedFiles != null)
                                 {
-                                    file = this.content.Assets[0].DisconnectSelection.FileName;
+                                    file = this.content.Assets[0].FileSpecification.FileName;
                                 }
                             }
                         }
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // Only the file name part is kept, so a directory path is removed. This needs an
                 // asset to exist, which means FlashPayload must be set first.
-                this.content.Assets[0].DisconnectSelection.FileName = System.IO.Path.GetFileName(value);
+                this.content.Assets[0].FileSpecification.FileName = System.IO.Path.GetFileName(value);
                 this.content.Assets[0].AssetName = System.IO.Path.GetFileName(value);
             }
         }
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.settings == null)
                 {
                     this.settings = new PdfRichMediaSettings();
-                    DisposeClient[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
+                    AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings.SettingsDictionary;
                 }
                 this.settings.MediaActivation.ActivationCondition = value;
             }
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Annotations
                 if (this.settings == null)
                 {
                     this.settings = new PdfRichMediaSettings();
-                    DisposeClient[PdfNames.RichMediaSettings] = this.settings.ConnectRegistry;
+                    AnnotationDictionary[PdfNames.RichMediaSettings] = this.settings.SettingsDictionary;
                 }
                 this.settings.MediaDeactivation.DeactivationCondition = value;
             }
@@ -253,18 +253,18 @@ namespace Mivoza.Pdf.Annotations
                     this.placeholder = value;
                     if (this.placeholder != null)
                     {
-                        PdfCosDictionary MK = DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                        PdfCosDictionary MK = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                         if (MK == null)
                         {
                             MK = new PdfCosDictionary();
-                            DisposeClient[PdfNames.MK] = MK;
+                            AnnotationDictionary[PdfNames.MK] = MK;
                         }
 
                         MK[PdfNames.I] = this.placeholder.ContentStreamContainer;
                     }
                     else
                     {
-                        PdfCosDictionary MK = DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                        PdfCosDictionary MK = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                         if (MK != null)
                         {
                             MK[PdfNames.I] = null;
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.Annotations
                             // dictionary is left behind.
                             if (MK.Count == 0)
                             {
-                                DisposeClient[PdfNames.MK] = null;
+                                AnnotationDictionary[PdfNames.MK] = null;
                             }
                         }
                     }
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Annotations
                     // Setting a placeholder switches to the generated look, replacing any
                     // appearance loaded with the file.
                     this.isStandardAppearance = true;
-                    this.DeleteLine();
+                    this.RebuildAppearance();
                 }
             }
         }
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Annotations
         /// normal appearance when none is set. For a loaded look it only refreshes the stream's
         /// Matrix.
         /// </summary>
-        internal override void DeleteLine()
+        internal override void RebuildAppearance()
         {
             if (this.isStandardAppearance)
             {
@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Annotations
             }
             else
             {
-                PdfCosArray matrix = this.UncheckTextFile();
+                PdfCosArray matrix = this.CreateRotationMatrix();
                 appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
             }
         }

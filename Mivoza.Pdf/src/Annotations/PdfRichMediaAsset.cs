@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Annotations
 			AssetName = assetName;
 		}
 
-		internal PdfFileSpecification DisconnectSelection
+		internal PdfFileSpecification FileSpecification
 		{
 			get
 			{

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A missing name reads as "/" and yields an empty string. The leading slash of the
                 // PDF name is stripped before decoding.
-                return PdfSyntaxHelper.UnescapeName(CosDictionary.AllocateControl("/Name", "/").Substring(1));
+                return PdfSyntaxHelper.UnescapeName(CosDictionary.GetKeyValueAsString("/Name", "/").Substring(1));
             }
             set
             {
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Annotations
                     if (PdfRubberStampAnnotationName.IsDefault(value))
                     {
                         CosDictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + value);
-                        DeleteLine();
+                        RebuildAppearance();
                     }
                     else
                     {
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Annotations
                     base.Opacity = value;
                     if (PdfRubberStampAnnotationName.IsDefault(StampName))
                     {
-                        DeleteLine();
+                        RebuildAppearance();
                     }
                 }
             }
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray colors = CosDictionary[PdfNames.C] as PdfCosArray;
                 if (colors != null)
                 {
-                    double[] compColors = colors.UnregisterDockingPane();
+                    double[] compColors = colors.ToDoubleArray();
                     switch (compColors.Length)
                     {
                         case 1:
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Annotations
                             }
                         }
                     }
-                    double[] comps = value.Uncheck;
+                    double[] comps = value.Components;
                     CosDictionary[PdfNames.C] = new PdfCosArray(comps);
                 }
                 else
@@ -149,33 +149,33 @@ namespace Mivoza.Pdf.Annotations
                 }
                 // The appearance is rebuilt even for a custom stamp name. With a null colour the
                 // rebuilt stream holds no frame or label.
-                DeleteLine();
+                RebuildAppearance();
             }
         }
-        internal override PdfStandardRectangle ToggleServer
+        internal override PdfStandardRectangle Rectangle
         {
             get
             {
-                return base.ToggleServer;
+                return base.Rectangle;
             }
             set
             {
-                base.ToggleServer = value;
+                base.Rectangle = value;
                 if (PdfRubberStampAnnotationName.IsDefault(StampName))
                 {
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
         internal override void 
-        DeleteLine()
+        RebuildAppearance()
         {
             isStandardAppearance = true;
             // The label is the stamp name in upper case, drawn centred in its own form so it can
             // be scaled to fill the frame.
             string stampText = (StampName ?? " ").ToUpper();
             PdfStandardFont titleFont = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 10);
-            PdfFormXObject headerGraphics = new PdfFormXObject(titleFont.FormatBookmark(stampText), titleFont.Size);
+            PdfFormXObject headerGraphics = new PdfFormXObject(titleFont.GetTextWidth(stampText), titleFont.Size);
             PdfStringAppearanceOptions options = new PdfStringAppearanceOptions();
             options.Font = titleFont;
             options.Brush = new PdfBrush(Color);
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Annotations
             cosStreamForm[PdfNames.Resources] = resourceDictionary;
             cosStreamForm.InternalStream = new PdfBlockStream();
             ContentStreamWriter.SetGraphicsState(cosStreamForm.InternalStream, gState);
-            double[] rectArr = ToggleServer.GetValues();
+            double[] rectArr = Rectangle.GetValues();
             // The box is taken from the absolute size of the rectangle, so it starts at the origin
             // whatever the corner order is.
             double[] bboxArr = new double[] { 0, 0, Math.Abs(rectArr[2] - rectArr[0]), Math.Abs(rectArr[3] - rectArr[1]) };
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Annotations
             // graphics state.
             if (Color != null)
             {
-                int len = Color.PublishDevice(doubleBuffer, 0);
+                int len = Color.GetComponents(doubleBuffer, 0);
                 ContentStreamWriter.SetFillColorSpace(cosStreamForm.InternalStream, Color.ColorSpace.FreePlugin);
                 ContentStreamWriter.SetFillColor(cosStreamForm.InternalStream, Color.ColorSpace, doubleBuffer, 0, len);
                 ContentStreamWriter.SetStrokeColorSpace(cosStreamForm.InternalStream, Color.ColorSpace.FreePlugin);

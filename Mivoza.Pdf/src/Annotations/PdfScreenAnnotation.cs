@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return CosDictionary.AllocateControl("/T", "");
+                return CosDictionary.GetKeyValueAsString("/T", "");
             }
             set
             {
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Annotations
                     // Setting a placeholder switches to a generated appearance, replacing any
                     // appearance that was loaded from the file.
                     isStandardAppearance = true;
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Annotations
             }
         }
 
-        internal override void DeleteLine()
+        internal override void RebuildAppearance()
         {
             if (isStandardAppearance)
             {
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A non-standard appearance keeps its content, and only its matrix is recomputed
                 // for the current rectangle and rotation.
-                PdfCosArray matrixArr = UncheckTextFile();
+                PdfCosArray matrixArr = CreateRotationMatrix();
                 appearance.ContentStreamContainer[PdfNames.Matrix] = matrixArr;
             }
         }

@@ -14,22 +14,22 @@ namespace Mivoza.Pdf.Annotations {
         private PdfCosStream childUri;
 
         public PdfSoundAnnotation() {
-            DisposeClient[PdfNames.Subtype] = PdfNames.Sound;
-            DisposeClient[PdfNames.Name] = PdfNames.Note;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Sound;
+            AnnotationDictionary[PdfNames.Name] = PdfNames.Note;
             // A fresh annotation is a 20 by 20 icon at the origin with a black colour array.
-            DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
-            DisposeClient[PdfNames.C] = new PdfCosArray(new double[] { 0, 0, 0 });
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 0, 0, 0 });
             // The sound stream is created and attached before any payload or format property can
             // be set, so the property accessors never see a null stream.
             childUri = new PdfCosStream();
-            DisposeClient[PdfNames.Sound] = childUri;
+            AnnotationDictionary[PdfNames.Sound] = childUri;
             childUri[PdfNames.Type] = PdfNames.Sound;
             annotationType = PdfAnnotationType.Sound;
             NoZoom = true;
             NoRotate = true;
             Print = true;
             // Regenerates the appearance only after every key it reads has been set.
-            DeleteLine();
+            RebuildAppearance();
         }
 
         internal PdfSoundAnnotation(PdfCosDictionary variableToken)
@@ -37,10 +37,10 @@ namespace Mivoza.Pdf.Annotations {
             annotationType = PdfAnnotationType.Sound;
             // A dictionary loaded from a file may lack the Sound entry or hold a non-stream there;
             // either way a new empty stream replaces it.
-            childUri = DisposeClient[PdfNames.Sound] as PdfCosStream;
+            childUri = AnnotationDictionary[PdfNames.Sound] as PdfCosStream;
             if (childUri == null) {
                 childUri = new PdfCosStream();
-                DisposeClient[PdfNames.Sound] = childUri;
+                AnnotationDictionary[PdfNames.Sound] = childUri;
             }
 
             // The Type is rewritten even on an existing stream, so a loaded stream always ends up
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Annotations {
             get {
                 // The stored name keeps its leading slash, so Substring(1) strips it; a missing
                 // Name falls back to "/", which yields an empty string before decoding.
-                return Foo.UnescapeName(DisposeClient.AllocateControl("/Name", "/").Substring(1));
+                return Foo.UnescapeName(AnnotationDictionary.GetKeyValueAsString("/Name", "/").Substring(1));
             }
 
             set {
@@ -66,12 +66,12 @@ namespace Mivoza.Pdf.Annotations {
                     // any other name goes through Foo.EscapeName and leaves the appearance as
                     // it is.
                     if (PdfTextAnnotationName.IsKnownName(value)) {
-                        DisposeClient[PdfNames.Name] = new PdfCosName("/" + value);
-                        DeleteLine();
+                        AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + value);
+                        RebuildAppearance();
                         return;
                     }
 
-                    DisposeClient[PdfNames.Name] = new PdfCosName("/" + Foo.EscapeName(value));
+                    AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + Foo.EscapeName(value));
                 }
             }
         }
@@ -81,9 +81,9 @@ namespace Mivoza.Pdf.Annotations {
                 PdfColor color = null;
                 // On this annotation InteriorColor is read from and written to the C key, which is
                 // the same key the constructor fills with black.
-                PdfCosArray array = DisposeClient[PdfNames.C] as PdfCosArray;
+                PdfCosArray array = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (array != null) {
-                    double[] componentAry = array.UnregisterDockingPane();
+                    double[] componentAry = array.ToDoubleArray();
                     switch (componentAry.Length) {
                         case 1:
                             color = new PdfGrayColor(componentAry[0]);
@@ -115,14 +115,14 @@ namespace Mivoza.Pdf.Annotations {
                         throw new System.ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                     }
 
-                    double[] doubleAry = value.Uncheck;
-                    DisposeClient[PdfNames.C] = new PdfCosArray(doubleAry);
+                    double[] doubleAry = value.Components;
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(doubleAry);
                 } else {
                     // Null removes the colour entry and is allowed, unlike OutlineColor.
-                    DisposeClient[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
 
-                DeleteLine();
+                RebuildAppearance();
             }
         }
 
@@ -132,9 +132,9 @@ namespace Mivoza.Pdf.Annotations {
                 // also leaves black rather than null.
                 PdfColor color = new PdfRgbColor(0, 0, 0);
                 // Kept under a private-prefixed key.
-                PdfCosArray array = DisposeClient["/XFPDF:OC"] as PdfCosArray;
+                PdfCosArray array = AnnotationDictionary["/XFPDF:OC"] as PdfCosArray;
                 if (array != null) {
-                    double[] componentAry = array.UnregisterDockingPane();
+                    double[] componentAry = array.ToDoubleArray();
                     switch (componentAry.Length) {
                         case 1:
                             color = new PdfGrayColor(componentAry[0]);
@@ -166,9 +166,9 @@ namespace Mivoza.Pdf.Annotations {
                     throw new System.ArgumentOutOfRangeException("OutlineColor", "OutlineColor must be Gray, RGB or CMYK.");
                 }
 
-                double[] doubleAry = value.Uncheck;
-                DisposeClient["/XFPDF:OC"] = new PdfCosArray(doubleAry);
-                DeleteLine();
+                double[] doubleAry = value.Components;
+                AnnotationDictionary["/XFPDF:OC"] = new PdfCosArray(doubleAry);
+                RebuildAppearance();
             }
         }
 
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Annotations {
                     if (appearance != null) {
                         PdfCosDictionary dict = new PdfCosDictionary();
                         dict[PdfNames.N] = appearance.ContentStreamContainer;
-                        DisposeClient[PdfNames.AP] = dict;
+                        AnnotationDictionary[PdfNames.AP] = dict;
                         // From here on the appearance is caller-supplied.
                         isStandardAppearance = false;
                         PdfVisualRectangle vRect = VisualRectangle;
@@ -196,11 +196,11 @@ namespace Mivoza.Pdf.Annotations {
                             vRect.Height = appearance.Height;
                             if (page != null) {
                                 PdfStandardRectangle rect = Bar.VisualToPageRectangle(vRect, page);
-                                DisposeClient[PdfNames.Rect] = rect.MediaBoxArray;
+                                AnnotationDictionary[PdfNames.Rect] = rect.MediaBoxArray;
                             }
                         }
                     } else {
-                        DisposeClient[PdfNames.AP] = null;
+                        AnnotationDictionary[PdfNames.AP] = null;
                     }
                 }
             }
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Annotations {
         public double SamplingRate {
             get {
                 // Reads /R from the sound stream and returns 0 when it is absent.
-                return childUri.CopyBitmap("/R", 0);
+                return childUri.GetKeyValueAsNumber("/R", 0);
             }
 
             set {
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Annotations {
         public int SoundChannels {
             get {
                 // Returns 0 when /C is absent, although the setter never stores less than 1.
-                return childUri.ConnectSymbol("/C", 0);
+                return childUri.GetKeyValueAsInt("/C", 0);
             }
 
             set {
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Annotations {
 
         public int BitsPerSample {
             get {
-                return childUri.ConnectSymbol("/B", 0);
+                return childUri.GetKeyValueAsInt("/B", 0);
             }
 
             set {
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Annotations {
             get {
                 // Missing or unrecognised /E values read back as Raw.
                 PdfSoundAnnotationDataEncoding encoding = PdfSoundAnnotationDataEncoding.Raw;
-                string str = childUri.AllocateControl("/E", "");
+                string str = childUri.GetKeyValueAsString("/E", "");
                 switch (str) {
                     case "/Raw":
                         encoding = PdfSoundAnnotationDataEncoding.Raw;

@@ -10,12 +10,12 @@ namespace Mivoza.Pdf.Annotations
     public class PdfSquareAnnotation : PdfMarkupAnnotation
     {
         public PdfSquareAnnotation() {
-            DisposeClient[PdfNames.Subtype] = PdfNames.Square;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Square;
             // A new square starts as a 1 by 1 rectangle with a red border colour.
-            DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            DisposeClient[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
             annotationType = PdfAnnotationType.Square;
-            DeleteLine();
+            RebuildAppearance();
         }
 
         /// <summary>
@@ -29,9 +29,9 @@ namespace Mivoza.Pdf.Annotations
         public PdfColor InteriorColor {
             get {
                 PdfColor color = null;
-                PdfCosArray array = DisposeClient[PdfNames.IC] as PdfCosArray;
+                PdfCosArray array = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
                 if (array != null) {
-                    double[] componentAry = array.UnregisterDockingPane();
+                    double[] componentAry = array.ToDoubleArray();
                     switch (componentAry.Length) {
                         case 1:
                             color = new PdfGrayColor(componentAry[0]);
@@ -63,13 +63,13 @@ namespace Mivoza.Pdf.Annotations
                             throw new System.ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                         }
 
-                        double[] doubleAry = value.Uncheck;
-                        DisposeClient[PdfNames.IC] = new PdfCosArray(doubleAry);
+                        double[] doubleAry = value.Components;
+                        AnnotationDictionary[PdfNames.IC] = new PdfCosArray(doubleAry);
                     } else {
-                        DisposeClient[PdfNames.IC] = null;
+                        AnnotationDictionary[PdfNames.IC] = null;
                     }
 
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
@@ -77,9 +77,9 @@ namespace Mivoza.Pdf.Annotations
         public PdfColor BorderColor {
             get {
                 PdfColor color = null;
-                PdfCosArray array = DisposeClient[PdfNames.C] as PdfCosArray;
+                PdfCosArray array = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (array != null) {
-                    double[] componentAry = array.UnregisterDockingPane();
+                    double[] componentAry = array.ToDoubleArray();
                     switch (componentAry.Length) {
                         case 1:
                             color = new PdfGrayColor(componentAry[0]);
@@ -108,22 +108,22 @@ namespace Mivoza.Pdf.Annotations
                         throw new System.ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
                     }
 
-                    double[] doubleAry = value.Uncheck;
-                    DisposeClient[PdfNames.C] = new PdfCosArray(doubleAry);
+                    double[] doubleAry = value.Components;
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(doubleAry);
                 } else {
-                    DisposeClient[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
 
-                DeleteLine();
+                RebuildAppearance();
             }
         }
 
         public double BorderWidth {
             get {
                 double width = 1;
-                PdfCosDictionary borderStyle = DisposeClient[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (borderStyle != null) {
-                    width = borderStyle.CopyBitmap("/W", 1);
+                    width = borderStyle.GetKeyValueAsNumber("/W", 1);
                 }
 
                 return width;
@@ -137,29 +137,29 @@ namespace Mivoza.Pdf.Annotations
                 // Width 1 is also the default, so setting 1 on an annotation with no BS creates
                 // nothing.
                 if (value != BorderWidth) {
-                    PdfCosDictionary borderStyle = DisposeClient[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (borderStyle == null) {
                         borderStyle = new PdfCosDictionary();
-                        DisposeClient[PdfNames.BS] = borderStyle;
+                        AnnotationDictionary[PdfNames.BS] = borderStyle;
                         // A newly created border style gets S as its style, i.e. a solid border.
                         borderStyle[PdfNames.S] = PdfNames.S;
                     }
 
                     borderStyle[PdfNames.W] = new PdfCosNumber(value);
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
 
-        internal override PdfStandardRectangle ToggleServer {
+        internal override PdfStandardRectangle Rectangle {
             get {
-                return base.ToggleServer;
+                return base.Rectangle;
             }
 
             set {
                 // Moving or resizing the rectangle redraws the appearance to fit it.
-                base.ToggleServer = value;
-                DeleteLine();
+                base.Rectangle = value;
+                RebuildAppearance();
             }
         }
 
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Annotations
         /// Rebuilds the whole normal appearance from the current colours, width, opacity, rectangle
         /// and rotation, replacing any custom AP.
         /// </summary>
-        internal override void DeleteLine() {
+        internal override void RebuildAppearance() {
             PdfCosStream stream = new PdfCosStream();
             stream[PdfNames.Type] = PdfNames.XObject;
             stream[PdfNames.Subtype] = PdfNames.Form;
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Annotations
             }
 
             stream[PdfNames.Resources] = resources;
-            PdfStandardRectangle rect = ToggleServer;
+            PdfStandardRectangle rect = Rectangle;
             double width = rect.Width;
             double height = rect.Height;
             int rotate = Rotation;
@@ -217,14 +217,14 @@ namespace Mivoza.Pdf.Annotations
             int spid;
             // A zero width suppresses the stroke even when a border colour is set.
             if (BorderColor != null && borderWidth > 0) {
-                spid = BorderColor.PublishDevice(doubleBuffer, 0);
+                spid = BorderColor.GetComponents(doubleBuffer, 0);
                 Foo.WriteColor(stream.InternalStream, doubleBuffer, 0, spid, true);
                 opid = 2;
             }
 
             int spid1;
             if (InteriorColor != null) {
-                spid1 = InteriorColor.PublishDevice(doubleBuffer, 0);
+                spid1 = InteriorColor.GetComponents(doubleBuffer, 0);
                 Foo.WriteColor(stream.InternalStream, doubleBuffer, 0, spid1, false);
                 opid++;
             }
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Annotations
             stream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary dict = new PdfCosDictionary();
             dict[PdfNames.N] = stream;
-            DisposeClient[PdfNames.AP] = dict;
+            AnnotationDictionary[PdfNames.AP] = dict;
             appearance = new PdfAnnotationAppearance(stream);
         }
     }

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Annotations
     {
         /// <summary>
         /// Each icon is a content-stream fragment drawn in a 20 by 20 unit space, matching the BBox
-        /// built in DeleteLine and the fixed 20 by 20 Rect. Changing the size of one of these means
+        /// built in RebuildAppearance and the fixed 20 by 20 Rect. Changing the size of one of these means
         /// changing all three together.
         /// </summary>
         private static string commentIconContent = " 0 i 0.60 w 4 M 1 j 0 J []0 d 19.62 7.52 m 19.62 5.72 18.12 4.26 16.28 4.26 c 9.07 4.25 l 4.93 0.32 l 6.03 4.26 l 3.70 4.26 l 1.86 4.26 0.36 5.72 0.36 7.52 c 0.36 14.37 l 0.36 16.17 1.86 17.63 3.70 17.63 c 16.28 17.63 l 18.12 17.63 19.62 16.17 19.62 14.37 c 19.62 7.52 l h B 0 g 3.87 14.41 m 3.70 14.41 3.57 14.28 3.57 14.11 c 3.57 13.95 3.70 13.81 3.87 13.81 c 16.10 13.81 l 16.27 13.81 16.41 13.95 16.41 14.11 c 16.41 14.28 16.27 14.41 16.10 14.41 c 3.87 14.41 l h f 3.87 11.23 m 3.70 11.23 3.57 11.10 3.57 10.93 c 3.57 10.76 3.70 10.63 3.87 10.63 c 16.10 10.63 l 16.27 10.63 16.41 10.76 16.41 10.93 c 16.41 11.10 16.27 11.23 16.10 11.23 c 3.87 11.23 l h f 3.87 8.05 m 3.70 8.05 3.57 7.91 3.57 7.75 c 3.57 7.58 3.70 7.45 3.87 7.45 c 12.84 7.45 l 13.01 7.45 13.15 7.58 13.15 7.75 c 13.15 7.91 13.01 8.05 12.84 8.05 c 3.87 8.05 l h f ";
@@ -37,19 +37,19 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfTextAnnotation()
         {
-            DisposeClient[PdfNames.Subtype] = PdfNames.Text;
-            DisposeClient[PdfNames.Name] = PdfNames.Note;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Text;
+            AnnotationDictionary[PdfNames.Name] = PdfNames.Note;
             // Default Rect and BBox are both 20 by 20, the size every icon is drawn for.
-            DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0d, 0d, 20d, 20d });
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0d, 0d, 20d, 20d });
             // /C holds the interior (fill) color here; white by default.
-            DisposeClient[PdfNames.C] = new PdfCosArray(new double[] { 1d, 1d, 1d });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1d, 1d, 1d });
             annotationType = PdfAnnotationType.Text;
             // The note keeps its size and orientation regardless of zoom and page rotation.
             NoZoom = true;
             NoRotate = true;
             Print = true;
             // Create appearance stream.
-            DeleteLine();
+            RebuildAppearance();
         }
 
         // Constructor for loading existing annotation.
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Annotations
             // Loaded annotations narrower or shorter than 20 units are widened to 20, and the
             // bottom edge is moved so the box is 20 high. The top edge stays put, so the icon
             // keeps its upper anchor. For example, URY 700 gives LLY 680.
-            PdfStandardRectangle standardRect = ToggleServer;
+            PdfStandardRectangle standardRect = Rectangle;
             if (standardRect.Width < 20d || standardRect.Height < 20d)
             {
                 standardRect.Width = 20d;
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
                 // None and "Marked" gives Unmarked. Then a recognised /State value overrides that
                 // default. If both entries are absent, the result is NoState.
                 PdfTextAnnotationState state = PdfTextAnnotationState.NoState;
-                string stateModel = DisposeClient.AllocateControl("/StateModel", "");
+                string stateModel = AnnotationDictionary.GetKeyValueAsString("/StateModel", "");
                 if (stateModel == "Review")
                 {
                     state = PdfTextAnnotationState.None;
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     state = PdfTextAnnotationState.Unmarked;
                 }
-                string innerState = DisposeClient.AllocateControl("/State", "");
+                string innerState = AnnotationDictionary.GetKeyValueAsString("/State", "");
                 if (innerState == "NoState")
                 {
                     state = PdfTextAnnotationState.NoState;
@@ -143,23 +143,23 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // NoState is represented by removing both entries rather than storing a
                         // name.
-                        DisposeClient[PdfNames.State] = null;
-                        DisposeClient[PdfNames.StateModel] = null;
+                        AnnotationDictionary[PdfNames.State] = null;
+                        AnnotationDictionary[PdfNames.StateModel] = null;
                     }
                     else
                     {
                         // The enum member name is stored directly as the state string, so renaming
                         // enum members changes what gets written to the file.
-                        DisposeClient[PdfNames.State] = new PdfCosString(value.ToString());
+                        AnnotationDictionary[PdfNames.State] = new PdfCosString(value.ToString());
                         // Marked and Unmarked belong to the "Marked" model. Every other state
                         // falls under "Review".
                         if (value == PdfTextAnnotationState.Marked || value == PdfTextAnnotationState.Unmarked)
                         {
-                            DisposeClient[PdfNames.StateModel] = new PdfCosString("Marked");
+                            AnnotationDictionary[PdfNames.StateModel] = new PdfCosString("Marked");
                         }
                         else
                         {
-                            DisposeClient[PdfNames.StateModel] = new PdfCosString("Review");
+                            AnnotationDictionary[PdfNames.StateModel] = new PdfCosString("Review");
                         }
                     }
                 }
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // The default "/" makes Substring(1) yield an empty string when /Name is absent,
                 // so the Substring call cannot throw on a missing entry.
-                string name = DisposeClient.AllocateControl("/Name", "/");
+                string name = AnnotationDictionary.GetKeyValueAsString("/Name", "/");
                 return PdfSyntaxHelper.UnescapeName(name.Substring(1));
             }
             set
@@ -190,12 +190,12 @@ namespace Mivoza.Pdf.Annotations
                     // it is.
                     if (PdfTextAnnotationName.IsKnownName(value))
                     {
-                        DisposeClient[PdfNames.Name] = new PdfCosName("/" + value);
-                        DeleteLine();
+                        AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + value);
+                        RebuildAppearance();
                     }
                     else
                     {
-                        DisposeClient[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(value));
+                        AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(value));
                     }
                 }
             }
@@ -209,9 +209,9 @@ namespace Mivoza.Pdf.Annotations
                 PdfColor color = null;
                 // Returns null when /C is missing or is not an array, and also when the array's
                 // length is not 1, 3 or 4.
-                if (DisposeClient[PdfNames.C] is PdfCosArray ca)
+                if (AnnotationDictionary[PdfNames.C] is PdfCosArray ca)
                 {
-                    double[] val = ca.UnregisterDockingPane();
+                    double[] val = ca.ToDoubleArray();
 
                     switch (val.Length)
                     {
@@ -244,15 +244,15 @@ namespace Mivoza.Pdf.Annotations
                     {
                         throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                     }
-                    double[] val = value.Uncheck;
-                    DisposeClient[PdfNames.C] = new PdfCosArray(val);
+                    double[] val = value.Components;
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(val);
                 }
                 else
                 {
-                    DisposeClient[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
                 // The appearance is rebuilt on every assignment, including assigning null.
-                DeleteLine();
+                RebuildAppearance();
             }
         }
 
@@ -266,11 +266,11 @@ namespace Mivoza.Pdf.Annotations
                 // Black is returned when the private /XFPDF:OC entry is absent, or when its length
                 // is not 1, 3 or 4.
                 PdfColor color = new PdfRgbColor(0, 0, 0);
-                PdfCosArray col = DisposeClient["/XFPDF:OC"] as PdfCosArray;
+                PdfCosArray col = AnnotationDictionary["/XFPDF:OC"] as PdfCosArray;
 
                 if (col != null)
                 {
-                    double[] val = col.UnregisterDockingPane();
+                    double[] val = col.ToDoubleArray();
 
                     switch (val.Length)
                     {
@@ -305,12 +305,12 @@ namespace Mivoza.Pdf.Annotations
                     throw new ArgumentOutOfRangeException("OutlineColor", "OutlineColor must be Gray, RGB or CMYK.");
                 }
 
-                double[] val = value.Uncheck;
+                double[] val = value.Components;
 
                 // The outline color is kept under a private key rather than a standard annotation
                 // entry, so only this code reads it back.
-                DisposeClient["/XFPDF:OC"] = new PdfCosArray(val);
-                DeleteLine();
+                AnnotationDictionary["/XFPDF:OC"] = new PdfCosArray(val);
+                RebuildAppearance();
             }
         }
 
@@ -319,12 +319,12 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return DisposeClient.ListPage("/Open", false);
+                return AnnotationDictionary.GetKeyValueAsBool("/Open", false);
             }
             set
             {
                 // Always writes an explicit boolean. The getter treats an absent entry as false.
-                DisposeClient[PdfNames.Open] = new PdfCosBoolean(value);
+                AnnotationDictionary[PdfNames.Open] = new PdfCosBoolean(value);
             }
         }
 
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Annotations
                             [PdfNames.N] = appearance.ContentStreamContainer
                         };
 
-                        DisposeClient[PdfNames.AP] = appearanceD;
+                        AnnotationDictionary[PdfNames.AP] = appearanceD;
                         isStandardAppearance = false;
                         // The annotation is resized to the appearance's width and height. Rect is
                         // recomputed only when the annotation is already attached to a page, since
@@ -362,13 +362,13 @@ namespace Mivoza.Pdf.Annotations
                             if (page != null)
                             {
                                 PdfStandardRectangle stdRect = PdfPageHelper.VisualToPageRectangle(visualRect, page);
-                                DisposeClient[PdfNames.Rect] = stdRect.MediaBoxArray;
+                                AnnotationDictionary[PdfNames.Rect] = stdRect.MediaBoxArray;
                             }
                         }
                     }
                     else
                     {
-                        DisposeClient[PdfNames.AP] = null;
+                        AnnotationDictionary[PdfNames.AP] = null;
                     }
                 }
             }
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.Annotations
         // Internal methods.
 
         // Creates the appearance stream of the annotation.
-        internal override void DeleteLine()
+        internal override void RebuildAppearance()
         {
             PdfCosStream appearanceStream = new PdfCosStream();
             appearanceStream[PdfNames.Type] = PdfNames.XObject;
@@ -461,13 +461,13 @@ namespace Mivoza.Pdf.Annotations
             // that follows; an empty string writes nothing.
             PdfTokenWriter.Write(appearanceStream.InternalStream, opacityContent);
             // Colors.
-            int res = OutlineColor.PublishDevice(doubleBuffer, 0);
+            int res = OutlineColor.GetComponents(doubleBuffer, 0);
             PdfTokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, res, true);
             // InteriorColor can be null after its setter receives null, and then no fill color is
             // emitted at all.
             if (InteriorColor != null)
             {
-                res = InteriorColor.PublishDevice(doubleBuffer, 0);
+                res = InteriorColor.GetComponents(doubleBuffer, 0);
                 PdfTokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, res, false);
             }
             // IconName is read back from the dictionary rather than passed in, so whatever the
@@ -545,8 +545,8 @@ namespace Mivoza.Pdf.Annotations
                 [PdfNames.N] = appearanceStream
             };
             // Writing /AP here overwrites any custom NormalAppearance set earlier. Every setter
-            // that calls DeleteLine therefore discards a custom appearance.
-            DisposeClient[PdfNames.AP] = appD;
+            // that calls RebuildAppearance therefore discards a custom appearance.
+            AnnotationDictionary[PdfNames.AP] = appD;
             appearance = new PdfAnnotationAppearance(appearanceStream);
         }
     }

@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Content
 			}
 
 			Mivoza.Pdf.Core.Cos.PdfCosObject pdfCosObject = null;
-			this.windowLength = new Mivoza.Pdf.NetStandard.PdfObjectParser(stream);
+			this.streamParser = new Mivoza.Pdf.NetStandard.PdfObjectParser(stream);
 			while(!endOfContent)
 			{
 				if(this.stopRequested)
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Content
 					break;
 				}
 				Mivoza.Pdf.NetStandard.ConnectionStack connectionStack;
-				tokenLength = this.windowLength.Lexer.ReadToken(this.workBuffer, out connectionStack);
+				tokenLength = this.streamParser.Lexer.ReadToken(this.workBuffer, out connectionStack);
 				if(tokenLength<0)
 				{
 					throw new Mivoza.Pdf.Core.Exceptions.PdfInvalidPageContentException("Invalid token in page content stream.");
@@ -206,11 +206,11 @@ namespace Mivoza.Pdf.Content
 						endOfContent = true;
 						break;
 					case Mivoza.Pdf.NetStandard.ConnectionStack.sessionCollection:
-						pdfCosObject = this.windowLength.ParseArray(this.workBuffer, 0L, 0);
+						pdfCosObject = this.streamParser.ParseArray(this.workBuffer, 0L, 0);
 						this.objectOperandList.Add(pdfCosObject);
 						break;
 					case Mivoza.Pdf.NetStandard.ConnectionStack.filterList:
-						pdfCosObject = this.windowLength.ParseDictionary(this.workBuffer, 0L, 0);
+						pdfCosObject = this.streamParser.ParseDictionary(this.workBuffer, 0L, 0);
 						this.objectOperandList.Add(pdfCosObject);
 						break;
 					case Mivoza.Pdf.NetStandard.ConnectionStack.reasonHeader:
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Content
 			{
 				this.HandleEndParsing();
 			}
-			this.windowLength = null;
+			this.streamParser = null;
 		}
 
 		/// <summary>
@@ -1162,20 +1162,20 @@ namespace Mivoza.Pdf.Content
 		{
 			if(imageDictionary == null)
 			{
-				imageDictionary = this.windowLength.ParseDictionary(this.workBuffer, 0L, 0);
+				imageDictionary = this.streamParser.ParseDictionary(this.workBuffer, 0L, 0);
 			}
 
-			int currentByte = this.windowLength.InputStream.Peek();
+			int currentByte = this.streamParser.InputStream.Peek();
 			if(currentByte == 13 || currentByte == 10 || currentByte == 32)
 			{
-				this.windowLength.InputStream.ReadByte();
-				if(this.windowLength.InputStream.Peek() == 10)
+				this.streamParser.InputStream.ReadByte();
+				if(this.streamParser.InputStream.Peek() == 10)
 				{
-					currentByte = this.windowLength.InputStream.ReadByte();
+					currentByte = this.streamParser.InputStream.ReadByte();
 				}
 			}
 
-			Mivoza.Pdf.Core.Cos.PdfCosStream pdfCosStream = imageDictionary.DetachRegistry();
+			Mivoza.Pdf.Core.Cos.PdfCosStream pdfCosStream = imageDictionary.ToStream();
 			if(pdfCosStream[Mivoza.Pdf.Core.PdfNames.CS] != null)
 			{
 				pdfCosStream[Mivoza.Pdf.Core.PdfNames.ColorSpace] = pdfCosStream[Mivoza.Pdf.Core.PdfNames.CS];
@@ -1230,16 +1230,16 @@ namespace Mivoza.Pdf.Content
 			PdfVisualImage result = null;
 			if(decodeImageData)
 			{
-				pdfCosStream.InternalStream = this.windowLength.InputStream;
-				pdfCosStream.DisposeClient = true;
-				long position = this.windowLength.InputStream.Position;
+				pdfCosStream.InternalStream = this.streamParser.InputStream;
+				pdfCosStream.IsInlineImage = true;
+				long position = this.streamParser.InputStream.Position;
 				result = Mivoza.Pdf.Imaging.PdfImageDecoder.Decode(pdfCosStream, true, true, false, imageDecoderContext);
-				long position2 = this.windowLength.InputStream.Position;
+				long position2 = this.streamParser.InputStream.Position;
 				if(position == position2)
 				{
-					this.windowLength.InputStream.Position = this.windowLength.InputStream.Position + result.ImageStream.Length;
+					this.streamParser.InputStream.Position = this.streamParser.InputStream.Position + result.ImageStream.Length;
 				}
-				currentByte = this.windowLength.InputStream.Peek();
+				currentByte = this.streamParser.InputStream.Peek();
 				if(currentByte == 73)
 				{
 					currentByte = 69;
@@ -1248,14 +1248,14 @@ namespace Mivoza.Pdf.Content
 				else if(currentByte == 69)
 				{
 					previousByte = 32;
-					this.windowLength.InputStream.ReadByte();
+					this.streamParser.InputStream.ReadByte();
 				}
 			}
 			else if(pdfCosStream[Mivoza.Pdf.Core.PdfNames.Filter] == null)
 			{
-				int width = pdfCosStream.ConnectSymbol(Mivoza.Pdf.Core.PdfNames.Width, 0);
-				int height = pdfCosStream.ConnectSymbol(Mivoza.Pdf.Core.PdfNames.Height, 0);
-				int bitsPerComponent = pdfCosStream.ConnectSymbol(Mivoza.Pdf.Core.PdfNames.BitsPerComponent, 0);
+				int width = pdfCosStream.GetKeyValueAsInt(Mivoza.Pdf.Core.PdfNames.Width, 0);
+				int height = pdfCosStream.GetKeyValueAsInt(Mivoza.Pdf.Core.PdfNames.Height, 0);
+				int bitsPerComponent = pdfCosStream.GetKeyValueAsInt(Mivoza.Pdf.Core.PdfNames.BitsPerComponent, 0);
 				int componentCount;
 				if(pdfCosStream[Mivoza.Pdf.Core.PdfNames.ColorSpace] != null)
 				{
@@ -1275,28 +1275,28 @@ namespace Mivoza.Pdf.Content
 						rowLength = width* componentCount;
 						break;
 				}
-				this.windowLength.InputStream.Position += (long)(height * rowLength);
+				this.streamParser.InputStream.Position += (long)(height * rowLength);
 				currentByte = 32;
 			}
 			while(currentByte != -1)
 			{
 				if(currentByte == 69)
 				{
-					currentByte = this.windowLength.InputStream.ReadByte();
-					if(currentByte == 73 && Mivoza.Pdf.NetStandard.PdfSyntaxHelper.IsWhiteSpace(this.windowLength.InputStream.Peek()) && (Mivoza.Pdf.NetStandard.PdfSyntaxHelper.IsWhiteSpace(previousByte) || previousByte == 62 || previousByte == 126))
+					currentByte = this.streamParser.InputStream.ReadByte();
+					if(currentByte == 73 && Mivoza.Pdf.NetStandard.PdfSyntaxHelper.IsWhiteSpace(this.streamParser.InputStream.Peek()) && (Mivoza.Pdf.NetStandard.PdfSyntaxHelper.IsWhiteSpace(previousByte) || previousByte == 62 || previousByte == 126))
 					{
 						break;
 					}
 				}
 				previousByte = currentByte;
-				currentByte = this.windowLength.InputStream.ReadByte();
+				currentByte = this.streamParser.InputStream.ReadByte();
 			}
 			return result;
 		}
 
 		protected System.Collections.Generic.Stack<PdfGraphicsState> graphicsState;
 
-		internal Mivoza.Pdf.NetStandard.PdfObjectParser windowLength;
+		internal Mivoza.Pdf.NetStandard.PdfObjectParser streamParser;
 
 		private volatile bool stopRequested;
 

@@ -147,11 +147,11 @@ namespace Mivoza.Pdf.Content
                     PdfCosStream contentStream = (contents[index] as PdfCosStream);
                     if (contentStream != null)
                     {
-                        // Streams with CheckPartition false are accumulated and parsed together,
+                        // Streams with Partition false are accumulated and parsed together,
                         // since one operator or block may span several of them; the run is merged
-                        // into a single Flate stream when the next stream with CheckPartition true
+                        // into a single Flate stream when the next stream with Partition true
                         // is reached, or after the last stream.
-                        if (!contentStream.CheckPartition)
+                        if (!contentStream.Partition)
                         {
                             if (firstPendingIndex == -1)
                             {
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Content
                     PdfCosDictionary applicationData = (pieceInfo[key] as PdfCosDictionary);
                     if (applicationData != null)
                     {
-                        if (applicationData.AllocateControl("/Private", "") == "/BatesN")
+                        if (applicationData.GetKeyValueAsString("/Private", "") == "/BatesN")
                         {
                             pieceInfo[key] = null;
                         }
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Content
                         PdfCosDictionary xObject = (xObjects[name] as PdfCosDictionary);
                         if (xObject != null)
                         {
-                            if (xObject.AllocateControl("/Subtype", "") == "/Form")
+                            if (xObject.GetKeyValueAsString("/Subtype", "") == "/Form")
                             {
                                 RemovePieceInfo(xObject);
                             }

@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         public int GetCosObjectCount()
         {
-            return this.SortTextFile.XrefEntries.Length;
+            return this.FileParser.XrefEntries.Length;
         }
 
         /// <summary>
@@ -242,20 +242,20 @@ namespace Mivoza.Pdf.Core
 
             // Numbers past the end of the table and free slots (null entries) return null instead
             // of throwing.
-            if (objectNumber < this.SortTextFile.XrefEntries.Length)
+            if (objectNumber < this.FileParser.XrefEntries.Length)
             {
-                PdfXrefEntry xrefEntry = this.SortTextFile.XrefEntries[objectNumber];
+                PdfXrefEntry xrefEntry = this.FileParser.XrefEntries[objectNumber];
                 if (xrefEntry != null)
                 {
                     cosObject = xrefEntry.ReferencedObject;
                     // An object is reloaded when it was never read, or when it is a stream whose
                     // content is not yet loaded and the caller asked for content. The result is
                     // cached on the xref entry.
-                    bool loadContent = (cosObject as PdfCosStream)?.RebuildResource == true && loadStreamContent;
+                    bool loadContent = (cosObject as PdfCosStream)?.DataNotLoaded == true && loadStreamContent;
                     if ((cosObject == null) || loadContent)
                     {
                         PdfCosIndirectReference indirectReference = new PdfCosIndirectReference((int)objectNumber, 0);
-                        cosObject = this.SortTextFile.AllocateControl(indirectReference, this.securityHandler, loadStreamContent, "");
+                        cosObject = this.FileParser.AllocateControl(indirectReference, this.securityHandler, loadStreamContent, "");
                         xrefEntry.ReferencedObject = cosObject;
                     }
                 }
@@ -287,10 +287,10 @@ namespace Mivoza.Pdf.Core
         {
             string xmpMetadata = null;
 
-            PdfCosStream metadataStream = this.SortTextFile.Catalog[PdfNames.Metadata] as PdfCosStream;
+            PdfCosStream metadataStream = this.FileParser.Catalog[PdfNames.Metadata] as PdfCosStream;
             if (metadataStream == null)
             {
-                PdfCosIndirectReference metadataReference = this.SortTextFile.Catalog[PdfNames.Metadata] as PdfCosIndirectReference;
+                PdfCosIndirectReference metadataReference = this.FileParser.Catalog[PdfNames.Metadata] as PdfCosIndirectReference;
                 if (metadataReference != null)
                 {
                     metadataStream = this.GetCosObjectByNumber((uint)metadataReference.ObjectNumber) as PdfCosStream;
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.Core
         /// <param name="includeFormFields">Specifies whenever form fields should be included in exctracted content.</param>
         public PdfPageContent ExtractPageContent(int pageNumber, PdfVisualRectangle clipRectangle, bool includeAnnotations = false, bool includeFormFields = false)
         {
-            PdfCosDictionary cosPageDictionary = this.SortTextFile.SortFunction(pageNumber);
+            PdfCosDictionary cosPageDictionary = this.FileParser.SortFunction(pageNumber);
 
             if (clipRectangle != null)
             {
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Core
                 double top = mediaBox.GetElementAsNumber(1);
                 double right = mediaBox.GetElementAsNumber(2);
                 double bottom = mediaBox.GetElementAsNumber(3);
-                int rotate = cosPageDictionary.ConnectSymbol(PdfNames.Rotate, 0);
+                int rotate = cosPageDictionary.GetKeyValueAsInt(PdfNames.Rotate, 0);
 
                 // The clip rectangle is mapped into page space using the box and the rotation, and
                 // then replaces the CropBox.
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Core
             PdfCosDictionary cosSeparationInfoDictionary = cosPageDictionary["/SeparationInfo"] as PdfCosDictionary;
             if (cosSeparationInfoDictionary != null)
             {
-                pageContent.SeparationInfo = new PdfSeparationInfo(cosSeparationInfoDictionary, this.SortTextFile);
+                pageContent.SeparationInfo = new PdfSeparationInfo(cosSeparationInfoDictionary, this.FileParser);
             }
 
             return pageContent;
@@ -505,12 +505,12 @@ namespace Mivoza.Pdf.Core
         /// <param name="pageNumber">Page number.</param>
         public string[] ExtractPageOptionalContentGroupNames(int pageNumber)
         {
-            if ((pageNumber < 0) || (pageNumber >= this.SortTextFile.PageCount))
+            if ((pageNumber < 0) || (pageNumber >= this.FileParser.PageCount))
             {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
 
-            PdfCosDictionary[] cosPages = this.SortTextFile.FreeDevice(new int[] { pageNumber }, true, false);
+            PdfCosDictionary[] cosPages = this.FileParser.FreeDevice(new int[] { pageNumber }, true, false);
             List<string> onContentGroupNames = new List<string>();
             PdfCosDictionary cosResourcesDictionary = cosPages[0][PdfNames.Resources] as PdfCosDictionary;
             if (cosResourcesDictionary != null)
@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.Core
         {
             PdfPageOptionalContent pageOptionalContent = null;
 
-            PdfCosDictionary cosPageDictionary = this.SortTextFile.SortFunction(pageNumber);
+            PdfCosDictionary cosPageDictionary = this.FileParser.SortFunction(pageNumber);
 
             PdfCosArray contentArray = cosPageDictionary[PdfNames.Contents] as PdfCosArray;
             if (contentArray == null)
@@ -615,12 +615,12 @@ namespace Mivoza.Pdf.Core
         /// <param name="pageNumber">Page number.</param>
         public PdfPage ExtractPage(int pageNumber)
         {
-            if ((pageNumber < 0) || (pageNumber >= this.SortTextFile.PageCount))
+            if ((pageNumber < 0) || (pageNumber >= this.FileParser.PageCount))
             {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
 
-            return this.InsertGroup(new int[] { pageNumber }, false)[0];
+            return this.GetPages(new int[] { pageNumber }, false)[0];
         }
 
         /// <summary>
@@ -630,12 +630,12 @@ namespace Mivoza.Pdf.Core
         /// <param name="toPage">To page.</param>
         public PdfPage[] ExtractPages(int fromPage, int toPage)
         {
-            if ((fromPage < 0) || (fromPage >= this.SortTextFile.PageCount))
+            if ((fromPage < 0) || (fromPage >= this.FileParser.PageCount))
             {
                 throw new ArgumentOutOfRangeException("fromPage");
             }
 
-            if ((toPage < 0) || (toPage >= this.SortTextFile.PageCount))
+            if ((toPage < 0) || (toPage >= this.FileParser.PageCount))
             {
                 throw new ArgumentOutOfRangeException("toPage");
             }
@@ -654,7 +654,7 @@ namespace Mivoza.Pdf.Core
                 pageNumbers[i] = fromPage + i;
             }
 
-            return this.InsertGroup(pageNumbers, false);
+            return this.GetPages(pageNumbers, false);
         }
 
         /// <summary>
@@ -663,24 +663,24 @@ namespace Mivoza.Pdf.Core
         /// <param name="pageNumber">Page number.</param>
         public PdfPageInfo ExtractPageInfo(int pageNumber)
         {
-            if ((pageNumber < 0) || (pageNumber >= this.SortTextFile.PageCount))
+            if ((pageNumber < 0) || (pageNumber >= this.FileParser.PageCount))
             {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
 
-            PdfCosDictionary[] cosPages = this.SortTextFile.FreeDevice(new int[] { pageNumber }, false, false);
+            PdfCosDictionary[] cosPages = this.FileParser.FreeDevice(new int[] { pageNumber }, false, false);
             PdfPageInfo pageInfo = new PdfPageInfo(cosPages[0]);
 
             PdfCosDictionary cosSeparationInfoDictionary = cosPages[0]["/SeparationInfo"] as PdfCosDictionary;
             if (cosSeparationInfoDictionary != null)
             {
-                pageInfo.SeparationInfo = new PdfSeparationInfo(cosSeparationInfoDictionary, this.SortTextFile);
+                pageInfo.SeparationInfo = new PdfSeparationInfo(cosSeparationInfoDictionary, this.FileParser);
             }
 
             return pageInfo;
         }
 
-        internal PdfPage[] InsertGroup(int[] pageNumbers, bool deepCopy)
+        internal PdfPage[] GetPages(int[] pageNumbers, bool deepCopy)
         {
             PdfCosDictionary[] cosPages = this.fileParser.FreeDevice(pageNumbers, true, deepCopy);
             PdfCosDictionary cosPageDictionary = null;
@@ -724,14 +724,14 @@ namespace Mivoza.Pdf.Core
                     PdfPageDirectDestination directDestination = link.Destination as PdfPageDirectDestination;
                     if (directDestination != null)
                     {
-                        PdfCosIndirectReference pageReference = directDestination.DisposeSymbol[0] as PdfCosIndirectReference;
+                        PdfCosIndirectReference pageReference = directDestination.DestinationArray[0] as PdfCosIndirectReference;
                         if (pageReference != null)
                         {
                             int pageIndex = this.fileParser.RemoveStub(pageReference.ObjectNumber);
                             if (pageIndex >= 0)
                             {
-                                directDestination.DisposeSymbol[0] = new PdfCosNumber((double)pageIndex);
-                                link.Destination = new PdfPageNumberDestination(directDestination.DisposeSymbol);
+                                directDestination.DestinationArray[0] = new PdfCosNumber((double)pageIndex);
+                                link.Destination = new PdfPageNumberDestination(directDestination.DestinationArray);
                             }
                         }
                     }
@@ -743,14 +743,14 @@ namespace Mivoza.Pdf.Core
                             directDestination = goToAction.Destination as PdfPageDirectDestination;
                             if (directDestination != null)
                             {
-                                PdfCosIndirectReference pageReference = directDestination.DisposeSymbol[0] as PdfCosIndirectReference;
+                                PdfCosIndirectReference pageReference = directDestination.DestinationArray[0] as PdfCosIndirectReference;
                                 if (pageReference != null)
                                 {
                                     int pageIndex = this.fileParser.RemoveStub(pageReference.ObjectNumber);
                                     if (pageIndex >= 0)
                                     {
-                                        directDestination.DisposeSymbol[0] = new PdfCosNumber((double)pageIndex);
-                                        goToAction.Destination = new PdfPageNumberDestination(directDestination.DisposeSymbol);
+                                        directDestination.DestinationArray[0] = new PdfCosNumber((double)pageIndex);
+                                        goToAction.Destination = new PdfPageNumberDestination(directDestination.DestinationArray);
                                     }
                                 }
                             }
@@ -794,14 +794,14 @@ namespace Mivoza.Pdf.Core
                 PdfPageDirectDestination directDestination = namedDestinations[i].Destination as PdfPageDirectDestination;
                 if (directDestination != null)
                 {
-                    PdfCosIndirectReference pageReference = directDestination.DisposeSymbol[0] as PdfCosIndirectReference;
+                    PdfCosIndirectReference pageReference = directDestination.DestinationArray[0] as PdfCosIndirectReference;
                     if (pageReference != null)
                     {
                         int pageIndex = this.fileParser.RemoveStub(pageReference.ObjectNumber);
                         if (pageIndex >= 0)
                         {
-                            directDestination.DisposeSymbol[0] = new PdfCosNumber((double)pageIndex);
-                            namedDestinations[i].Destination = new PdfPageNumberDestination(directDestination.DisposeSymbol);
+                            directDestination.DestinationArray[0] = new PdfCosNumber((double)pageIndex);
+                            namedDestinations[i].Destination = new PdfPageNumberDestination(directDestination.DestinationArray);
                         }
                     }
                 }
@@ -854,14 +854,14 @@ namespace Mivoza.Pdf.Core
                 PdfPageDirectDestination directDestination = item.Destination as PdfPageDirectDestination;
                 if (directDestination != null)
                 {
-                    PdfCosIndirectReference pageReference = directDestination.DisposeSymbol[0] as PdfCosIndirectReference;
+                    PdfCosIndirectReference pageReference = directDestination.DestinationArray[0] as PdfCosIndirectReference;
                     if (pageReference != null)
                     {
                         int pageIndex = this.fileParser.RemoveStub(pageReference.ObjectNumber);
                         if (pageIndex >= 0)
                         {
-                            directDestination.DisposeSymbol[0] = new PdfCosNumber((double)pageIndex);
-                            item.Destination = new PdfPageNumberDestination(directDestination.DisposeSymbol);
+                            directDestination.DestinationArray[0] = new PdfCosNumber((double)pageIndex);
+                            item.Destination = new PdfPageNumberDestination(directDestination.DestinationArray);
                         }
                     }
                 }
@@ -873,14 +873,14 @@ namespace Mivoza.Pdf.Core
                         directDestination = goToAction.Destination as PdfPageDirectDestination;
                         if (directDestination != null)
                         {
-                            PdfCosIndirectReference pageReference = directDestination.DisposeSymbol[0] as PdfCosIndirectReference;
+                            PdfCosIndirectReference pageReference = directDestination.DestinationArray[0] as PdfCosIndirectReference;
                             if (pageReference != null)
                             {
                                 int pageIndex = this.fileParser.RemoveStub(pageReference.ObjectNumber);
                                 if (pageIndex >= 0)
                                 {
-                                    directDestination.DisposeSymbol[0] = new PdfCosNumber((double)pageIndex);
-                                    goToAction.Destination = new PdfPageNumberDestination(directDestination.DisposeSymbol);
+                                    directDestination.DestinationArray[0] = new PdfCosNumber((double)pageIndex);
+                                    goToAction.Destination = new PdfPageNumberDestination(directDestination.DestinationArray);
                                 }
                             }
                         }
@@ -893,7 +893,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal PdfCatalog HideOptions
+        internal PdfCatalog Catalog
         {
             get
             {
@@ -901,7 +901,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal PdfCosDictionaryContainer RemoveConfig
+        internal PdfCosDictionaryContainer DocumentInfo
         {
             get
             {
@@ -913,7 +913,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal PdfCosDictionaryContainer ResolveMemory
+        internal PdfCosDictionaryContainer EncryptDictionary
         {
             get
             {
@@ -936,7 +936,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal PdfFileParser SortTextFile
+        internal PdfFileParser FileParser
         {
             get
             {
@@ -1111,13 +1111,13 @@ namespace Mivoza.Pdf.Core
 
                 // Clearing this flag after all catalog entries are handled changes how the loaded
                 // catalog is written later.
-                this.fileParser.Catalog.SearchDeployment = false;
+                this.fileParser.Catalog.IsModified = false;
             }
 
             return xrefOffset;
         }
 
-        internal void AttachStub(Stream stream, byte[] fileId, PdfSecurityHandler handler, bool useXrefStream)
+        internal void Save(Stream stream, byte[] fileId, PdfSecurityHandler handler, bool useXrefStream)
         {
             this.WriteHeader(stream);
             PdfSaveContext serializer = this.WriteObjects(stream, handler, useXrefStream);
@@ -1152,7 +1152,7 @@ namespace Mivoza.Pdf.Core
             }
             if (handler != null)
             {
-                this.encryptDictionary = handler.DisconnectNetwork();
+                this.encryptDictionary = handler.CreateEncryptDictionary();
                 objectNumber = this.encryptDictionary.ProcessDrive(serializer, objectNumber);
             }
 
@@ -1168,7 +1168,7 @@ namespace Mivoza.Pdf.Core
 
             if (this.documentInfo != null)
             {
-                this.documentInfo.Save(serializer, this.documentInfo.RegisterPane);
+                this.documentInfo.Save(serializer, this.documentInfo.ObjectNumber);
             }
             // The encryption dictionary itself must be written without encryption, so the handler
             // is swapped out temporarily and then restored.
@@ -1176,7 +1176,7 @@ namespace Mivoza.Pdf.Core
             {
                 writeHandler = serializer.SecurityHandler;
                 serializer.SecurityHandler = new PdfNullSecurityHandler();
-                this.encryptDictionary.Save(serializer, this.encryptDictionary.RegisterPane);
+                this.encryptDictionary.Save(serializer, this.encryptDictionary.ObjectNumber);
                 serializer.SecurityHandler = writeHandler;
             }
 
@@ -1329,7 +1329,7 @@ namespace Mivoza.Pdf.Core
 
             if (handler != null)
             {
-                this.encryptDictionary = handler.DisconnectNetwork();
+                this.encryptDictionary = handler.CreateEncryptDictionary();
             }
 
             Random serializerRandom = new Random();
@@ -1397,13 +1397,13 @@ namespace Mivoza.Pdf.Core
 
             if (this.documentInfo != null)
             {
-                this.documentInfo.Save(serializer, this.documentInfo.RegisterPane);
+                this.documentInfo.Save(serializer, this.documentInfo.ObjectNumber);
             }
             if (this.encryptDictionary != null)
             {
                 PdfSecurityHandler writeHandler = serializer.SecurityHandler;
                 serializer.SecurityHandler = new PdfNullSecurityHandler();
-                this.encryptDictionary.Save(serializer, this.encryptDictionary.RegisterPane);
+                this.encryptDictionary.Save(serializer, this.encryptDictionary.ObjectNumber);
                 serializer.SecurityHandler = writeHandler;
             }
 
@@ -1425,7 +1425,7 @@ namespace Mivoza.Pdf.Core
             this.WriteTrailer(serializer, xrefOffset, this.previousXrefOffset, fileId, false);
         }
 
-        internal void FormatBookmark(Stream stream, byte[] fileId, PdfSecurityHandler handler, long objectNumber)
+        internal void SaveIncremental(Stream stream, byte[] fileId, PdfSecurityHandler handler, long objectNumber)
         {
             // An incremental update is appended after the existing bytes. The newline keeps the
             // new objects apart from a trailing %%EOF.
@@ -1465,7 +1465,7 @@ namespace Mivoza.Pdf.Core
 
             if (this.documentInfo != null)
             {
-                this.documentInfo.Save(serializer, this.documentInfo.RegisterPane);
+                this.documentInfo.Save(serializer, this.documentInfo.ObjectNumber);
             }
 
             foreach (KeyValuePair<AddinEditor, bool> entry in objects)
@@ -1671,7 +1671,7 @@ namespace Mivoza.Pdf.Core
                 // object data, for example "12 0 13 57 ". /First is set to the header's length, so
                 // the offsets count from just after the header.
                 offsets.AppendFormat("{0} {1} ", objects[i].Number, objectData.Position);
-                (objects[i] as PdfCosDictionaryContainer).UnregisterFunction(objectSerializer, 0);
+                (objects[i] as PdfCosDictionaryContainer).WriteDictionary(objectSerializer, 0);
                 // An entry for an object stored inside an object stream is kept as a negative
                 // value of (stream number << 8) + index. For example, stream 40 with index 3 gives
                 // -((40 << 8) + 3) = -10243. CreateXrefStream later splits it back into a type 2

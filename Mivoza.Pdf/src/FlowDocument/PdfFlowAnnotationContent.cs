@@ -139,11 +139,11 @@ namespace Mivoza.Pdf.FlowDocument
                 PdfVisualRectangle[] rectangles = new PdfVisualRectangle[3] 
                 { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-                ToggleDisk(); // Resets counter
+                ResetLayout(); // Resets counter
 
                 // A very large height is passed so that only the width can make the trial layout
                 // fail.
-                SearchDeployment(0, 0, width,
+                Layout(0, 0, width,
                     999999999, rectangles, ref usedHeight);
                 // The counter is reset so the trial does not count as an attempt for real layout.
                 layoutCount = 0;
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.FlowDocument
             return contentHeight;
         }
 
-        internal override PdfFlowContent[] ToggleNode(double width, double height)
+        internal override PdfFlowContent[] Split(double width, double height)
         {
             PdfFlowContent[] result = new PdfFlowContent[2];
 
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.FlowDocument
             PdfVisualRectangle[] rectangles = new PdfVisualRectangle[3]
             { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-            int layout = SearchDeployment(0, 0, width, height,
+            int layout = Layout(0, 0, width, height,
                 rectangles, ref verticalOffset);
             if (1 == layout)
             {
@@ -187,12 +187,12 @@ namespace Mivoza.Pdf.FlowDocument
             return result;
         }
 
-        internal override void ToggleDisk()
+        internal override void ResetLayout()
         {
             layoutCount = 0;
         }
 
-        internal override int SearchDeployment(double x, double y, double width, double height,
+        internal override int Layout(double x, double y, double width, double height,
             PdfVisualRectangle[] rectangles, ref double usedHeight)
         {
             PdfPoint location = new PdfPoint();
@@ -339,10 +339,10 @@ namespace Mivoza.Pdf.FlowDocument
             return this.layoutResult;
         }
 
-        internal override void UnregisterActivity(PdfGraphics graphics, double x, double y, double width,
+        internal override void DrawContent(PdfGraphics graphics, double x, double y, double width,
             double height, PdfVisualRectangle[] rectangles)
         {
-            OnBeforeContentDraw((graphics as PdfPageGraphics).DisposeSymbol as PdfPage, rectangles);
+            OnBeforeContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, rectangles);
 
             if (Background != null)
             {
@@ -355,7 +355,7 @@ namespace Mivoza.Pdf.FlowDocument
                 graphics.EndMarkedContent();
             }
 
-            PdfPage page = graphics.DisposeSymbol as PdfPage;
+            PdfPage page = graphics.GraphicsContainer as PdfPage;
             if (null != page)
             {
                 // The annotation is added to the page on each draw; text and attachment
@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.FlowDocument
                 }
 
 
-                // The structure element exists only after CloseSolution ran; it then gets a
+                // The structure element exists only after AppendStructure ran; it then gets a
                 // reference to the annotation on this page.
                 if (null != structureElement)
                 {
@@ -390,11 +390,11 @@ namespace Mivoza.Pdf.FlowDocument
                 }
             }
 
-            OnAfterContentDraw((graphics as PdfPageGraphics).DisposeSymbol as PdfPage, rectangles);
+            OnAfterContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, rectangles);
         }
 
 
-        internal override void CloseSolution(Mivoza.Pdf.LogicalStructure.PdfStructureElement parent)
+        internal override void AppendStructure(Mivoza.Pdf.LogicalStructure.PdfStructureElement parent)
         {
             // The Annot structure element is created once and reused, but is appended to the
             // parent on every call.

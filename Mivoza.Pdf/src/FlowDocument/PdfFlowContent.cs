@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.FlowDocument
             return PdfGraphicAlign.Near;
         }
 
-        internal virtual void ToggleDisk()
+        internal virtual void ResetLayout()
         {
         }
 
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.FlowDocument
             }
         }
 
-		internal virtual int SearchDeployment(double left, double top, double userWidth, double clientHeight,
+		internal virtual int Layout(double left, double top, double userWidth, double clientHeight,
 			PdfVisualRectangle[] bounds,	ref double actualHeight)
         {
             // The base reports that content fits (1). Subclasses return -1 when the content must
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.FlowDocument
             return 1;
         }
 
-        internal virtual void UnregisterActivity(PdfGraphics graphics, double left, double top, double width,
+        internal virtual void DrawContent(PdfGraphics graphics, double left, double top, double width,
 			double height, PdfVisualRectangle[] bounds)
         {
         }
@@ -277,12 +277,12 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// The base returns null, so callers must handle content types that do not override this.
         /// </summary>
-        internal virtual PdfFlowContent[] ToggleNode(double clientWidth, double clientHeight)
+        internal virtual PdfFlowContent[] Split(double clientWidth, double clientHeight)
         {
             return null;
         }
 
-        internal virtual void CloseSolution(PdfStructureElement element)
+        internal virtual void AppendStructure(PdfStructureElement element)
         {
 		}
 	}

@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Exposes the top set flag; it can be cleared without clearing the pen.
         /// </summary>
-        internal bool NavigateMemory
+        internal bool TopSet
         {
             get { return _bTopSet; }
             set { _bTopSet = value; }
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Exposes the right set flag.
         /// </summary>
-        internal bool InsertGroup
+        internal bool RightSet
         {
             get { return _bRightSet; }
             set { _bRightSet = value; }
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Exposes the bottom set flag.
         /// </summary>
-        internal bool AllocateCommand
+        internal bool BottomSet
         {
             get { return _bBottomSet; }
             set { _bBottomSet = value; }
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Exposes the left set flag.
         /// </summary>
-        internal bool DetachDatabase
+        internal bool LeftSet
         {
             get { return _bLeftSet; }
             set { _bLeftSet = value; }

@@ -841,7 +841,7 @@ namespace Mivoza.Pdf.FlowDocument
 					{
 						if (m_fdoptions.EnableAutomaticTagging)
 						{
-							tocSettings.ContentsTitle.CloseSolution(pdfse);
+							tocSettings.ContentsTitle.AppendStructure(pdfse);
 
 							double h = tocSettings.ContentsTitle.GetContentHeight(999999, true);
 						}
@@ -921,7 +921,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 
 			if (rootSession)
-				flowContent.CloseSolution(m_cpse);
+				flowContent.AppendStructure(m_cpse);
 
 			bool dnset = false;
 			bool nset = false;
@@ -930,7 +930,7 @@ namespace Mivoza.Pdf.FlowDocument
 			// The three rectangles are content, inner and outer bounds, and
 			// GetPreferredDrawingRectangle fills them for each slice drawn.
 			PdfVisualRectangle[] rects = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-			flowContent.ToggleDisk();
+			flowContent.ResetLayout();
 			// The loop repeats on fresh pages until the content reports that it has drawn
 			// completely. Partial and no-space results both close the page first.
 			do
@@ -939,7 +939,7 @@ namespace Mivoza.Pdf.FlowDocument
 				// loop goes straight to a new page.
 				if (ContentHeight > 0d)
 				{
-					r = flowContent.SearchDeployment(m_cpoptions.Margins.Left, m_cy, ContentWidth, ContentHeight, rects, ref th);
+					r = flowContent.Layout(m_cpoptions.Margins.Left, m_cy, ContentWidth, ContentHeight, rects, ref th);
 				}
 				else
 				{
@@ -999,7 +999,7 @@ namespace Mivoza.Pdf.FlowDocument
 						m_content_before_draw(this, e);
 					}
 
-					flowContent.UnregisterActivity(
+					flowContent.DrawContent(
 						m_cp.Graphics,
 						m_cpoptions.Margins.Left,
 						m_cy,

@@ -145,10 +145,10 @@ namespace Mivoza.Pdf.FlowDocument
 
                 // Resets the attempt counter so the measurement below counts as a first attempt
                 // and can report no-fit.
-                ToggleDisk();
+                ResetLayout();
                 // A practically unbounded height makes the vertical test pass, so only width can
                 // fail here.
-                var orientation = SearchDeployment(0, 0, width, 999999999, markedContentBounds, ref localHeight);
+                var orientation = Layout(0, 0, width, 999999999, markedContentBounds, ref localHeight);
                 _iToggleCount = 0;
 
                 // Uses the outer box height, which includes all margins whatever the alignment.
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <param name="clientWidth">Width of the available client rectangle.</param>
         /// <param name="clientHeight">Height of the available client rectangle.</param>
         /// <returns>Toggled content.</returns>
-        internal override PdfFlowContent[] ToggleNode(double clientWidth, double clientHeight)
+        internal override PdfFlowContent[] Split(double clientWidth, double clientHeight)
         {
             PdfFlowContent[] container = new PdfFlowContent[2];
 
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.FlowDocument
 
             // The counter is zeroed only after a fit, so a piece that failed once is placed on the
             // next call instead of being pushed on forever.
-            var result = SearchDeployment(0, 0, clientWidth, clientHeight, bounds, ref actualHeight);
+            var result = Layout(0, 0, clientWidth, clientHeight, bounds, ref actualHeight);
             if (result == 1)
             {
                 _iToggleCount = 0;
@@ -195,15 +195,15 @@ namespace Mivoza.Pdf.FlowDocument
             return container;
         }
 
-        internal override void ToggleDisk()
+        internal override void ResetLayout()
         {
-            base.ToggleDisk();
+            base.ResetLayout();
 
             // clean temporary state
             _iToggleCount = 0;
         }
 
-        internal override int SearchDeployment(double left, double top, double userWidth, double availableHeight,
+        internal override int Layout(double left, double top, double userWidth, double availableHeight,
 			PdfVisualRectangle[] bounds, ref double actualHeight)
         {
             PdfPoint iPoint = new PdfPoint();
@@ -351,12 +351,12 @@ namespace Mivoza.Pdf.FlowDocument
             return _iToggleResult;
         }
 
-        internal override void UnregisterActivity(PdfGraphics graphics, double left, double top, double width,
+        internal override void DrawContent(PdfGraphics graphics, double left, double top, double width,
 			double height, PdfVisualRectangle[] bounds)
         {
             // Assumes a page graphics object. A different PdfGraphics would make the cast null and
             // fail here.
-            OnBeforeContentDraw((graphics as PdfPageGraphics).DisposeSymbol as PdfPage, bounds);
+            OnBeforeContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, bounds);
 
             if (base.Background != null)
             {
@@ -379,8 +379,8 @@ namespace Mivoza.Pdf.FlowDocument
                 PdfObjectReference objectReference = base.structureElement.Children as PdfObjectReference;
                 if (objectReference != null)
                 {
-                    (graphics.DisposeSymbol as PdfPage).Document.StructureTree.MapObjectReference(this._pFormXObject, base.structureElement);
-                    objectReference.Page = graphics.DisposeSymbol as PdfPage;
+                    (graphics.GraphicsContainer as PdfPage).Document.StructureTree.MapObjectReference(this._pFormXObject, base.structureElement);
+                    objectReference.Page = graphics.GraphicsContainer as PdfPage;
                 }
             }
 
@@ -393,10 +393,10 @@ namespace Mivoza.Pdf.FlowDocument
                 graphics.EndStructureElement();
             }
 
-            OnAfterContentDraw((graphics as PdfPageGraphics).DisposeSymbol as PdfPage, bounds);
+            OnAfterContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, bounds);
         }
 
-        internal override void CloseSolution(PdfStructureElement element)
+        internal override void AppendStructure(PdfStructureElement element)
         {
             // Prefers a structure element set by the caller, then the drawing's own, then a new
             // Figure element.

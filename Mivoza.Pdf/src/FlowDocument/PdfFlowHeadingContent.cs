@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.FlowDocument
 			}
 			set
 			{
-				// The accepted range 1 to 8 matches the structure tags built in CloseSolution, H1
+				// The accepted range 1 to 8 matches the structure tags built in AppendStructure, H1
 				// to H8.
 				if (value < 1 || value > 8)
 				{
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 		#region Internal Methods
 
-		internal override void CloseSolution(PdfStructureElement containerStructureElement)
+		internal override void AppendStructure(PdfStructureElement containerStructureElement)
 		{
 			// An existing structure element is kept. Otherwise one is tagged by level, for example
 			// "H2" for level 2.

@@ -10,12 +10,12 @@ namespace Mivoza.Pdf.FlowDocument
 	{
 		private PdfImage m_image;
 		/// <summary>
-		/// m_state holds the latest result of SearchDeployment: 1 means it fits and -1 means it
+		/// m_state holds the latest result of Layout: 1 means it fits and -1 means it
 		/// does not fit on the first try.
 		/// </summary>
 		private int m_state;
 		/// <summary>
-		/// m_line counts placement attempts since the last ToggleDisk. Only the first attempt can
+		/// m_line counts placement attempts since the last ResetLayout. Only the first attempt can
 		/// report a failure to fit.
 		/// </summary>
 		private int m_line;
@@ -160,12 +160,12 @@ namespace Mivoza.Pdf.FlowDocument
 				double dummy = 0;
 				PdfVisualRectangle[] contentRectangles = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-				ToggleDisk();
+				ResetLayout();
 
 				// The height limit is effectively unbounded, so only the width limits the measured
 				// size. The outer rectangle at index 2, which includes the margins, gives the
 				// height.
-				int contentMove = SearchDeployment(0, 0, width, 999999999, contentRectangles, ref dummy);
+				int contentMove = Layout(0, 0, width, 999999999, contentRectangles, ref dummy);
 
 				// The attempt counter is reset so that the next real placement counts as a first
 				// attempt again.
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.FlowDocument
 			return m_horizontalAlign;
 		}
 
-		internal override PdfFlowContent[] ToggleNode(double width, double height)
+		internal override PdfFlowContent[] Split(double width, double height)
 		{
 			// The image cannot be split. It moves whole into slot 0 when it fits, or is deferred
 			// whole to slot 1.
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.FlowDocument
 			double dummy = 0;
 			PdfVisualRectangle[] contentRectangles = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-			int contentMove = SearchDeployment(0, 0, width, height, contentRectangles, ref dummy);
+			int contentMove = Layout(0, 0, width, height, contentRectangles, ref dummy);
 
 			if (contentMove == 1)
 			{
@@ -205,12 +205,12 @@ namespace Mivoza.Pdf.FlowDocument
 			return contentDivision;
 		}
 
-		internal override void ToggleDisk()
+		internal override void ResetLayout()
 		{
 			m_line = 0;
 		}
 
-		internal override int SearchDeployment(double left, double top, double width, double height, PdfVisualRectangle[] contentRectangles, ref double placeHeightIncrements)
+		internal override int Layout(double left, double top, double width, double height, PdfVisualRectangle[] contentRectangles, ref double placeHeightIncrements)
 		{
 			PdfPoint location = new PdfPoint();
 			PdfSize imageSize = new PdfSize();
@@ -356,11 +356,11 @@ namespace Mivoza.Pdf.FlowDocument
 			return m_state;
 		}
 
-		internal override void UnregisterActivity(PdfGraphics graphics, double left, double top, double width, double height, PdfVisualRectangle[] contentRectangles)
+		internal override void DrawContent(PdfGraphics graphics, double left, double top, double width, double height, PdfVisualRectangle[] contentRectangles)
 		{
 			// This assumes the graphics object is page graphics. Any other kind makes the cast
 			// return null.
-			OnBeforeContentDraw((graphics as PdfPageGraphics).DisposeSymbol as PdfPage, contentRectangles);
+			OnBeforeContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, contentRectangles);
 
 			if (Background != null)
 			{
@@ -384,8 +384,8 @@ namespace Mivoza.Pdf.FlowDocument
 
 				if (refContent != null)
 				{
-					((graphics.DisposeSymbol as PdfPage)).Document.StructureTree.MapObjectReference(m_image, structureElement);
-					refContent.Page = graphics.DisposeSymbol as PdfPage;
+					((graphics.GraphicsContainer as PdfPage)).Document.StructureTree.MapObjectReference(m_image, structureElement);
+					refContent.Page = graphics.GraphicsContainer as PdfPage;
 				}
 			}
 
@@ -399,10 +399,10 @@ namespace Mivoza.Pdf.FlowDocument
 				}
 			}
 
-			OnAfterContentDraw((graphics as PdfPageGraphics).DisposeSymbol as PdfPage, contentRectangles);
+			OnAfterContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, contentRectangles);
 		}
 
-		internal override void CloseSolution(PdfStructureElement containerStructureElement)
+		internal override void AppendStructure(PdfStructureElement containerStructureElement)
 		{
 			// The element already set on the content comes first, then the image's own element,
 			// and finally a new "Figure" element.

@@ -530,7 +530,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// </summary>
         internal int GetIndex()
         {
-            return _row.Table.HideQueue(this);
+            return _row.Table.GetColumnIndex(this);
         }
 
         /// <summary>
@@ -543,7 +543,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 return _borders.Left;
             }
-            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Left == null && !_borders.DetachDatabase))
+            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Left == null && !_borders.LeftSet))
             {
                 if (_row != null && _row.Table != null)
                 {
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 return _borders.Top;
             }
-            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Top == null && !_borders.NavigateMemory))
+            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Top == null && !_borders.TopSet))
             {
                 if (_row != null && _row.Table != null)
                 {
@@ -583,7 +583,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 return _borders.Right;
             }
-            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Right == null && !_borders.InsertGroup))
+            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Right == null && !_borders.RightSet))
             {
                 if (_row != null && _row.Table != null)
                 {
@@ -603,7 +603,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 return _borders.Bottom;
             }
-            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Bottom == null && !_borders.AllocateCommand))
+            else if ((_borders == null && !_hasOwnBorders) || (_borders != null && _borders.Bottom == null && !_borders.BottomSet))
             {
                 if (_row != null && _row.Table != null)
                 {

@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// Returns the owning table for a header table, or null for the main table.
         /// </summary>
-        internal PdfFlowTableContent UnregisterFunction
+        internal PdfFlowTableContent RootTable
         {
             get
             {
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.FlowDocument
             internal set { tableColumns = value; }
         }
 
-        internal double[] AllocateGroup
+        internal double[] ColumnWidths
         {
             get
             {
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.FlowDocument
             }
         }
 
-        internal PdfFlowTableContent CopyPath
+        internal PdfFlowTableContent HeaderTable
         {
             get
             {
@@ -420,13 +420,13 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 cell.Borders = new PdfFlowContentBorders();
                 cell.Borders.Top = defaultCell.Borders.Top;
-                cell.Borders.NavigateMemory = defaultCell.Borders.NavigateMemory;
+                cell.Borders.TopSet = defaultCell.Borders.TopSet;
                 cell.Borders.Bottom = defaultCell.Borders.Bottom;
-                cell.Borders.AllocateCommand = defaultCell.Borders.AllocateCommand;
+                cell.Borders.BottomSet = defaultCell.Borders.BottomSet;
                 cell.Borders.Left = defaultCell.Borders.Left;
-                cell.Borders.DetachDatabase = defaultCell.Borders.DetachDatabase;
+                cell.Borders.LeftSet = defaultCell.Borders.LeftSet;
                 cell.Borders.Right = defaultCell.Borders.Right;
-                cell.Borders.InsertGroup = defaultCell.Borders.InsertGroup;
+                cell.Borders.RightSet = defaultCell.Borders.RightSet;
             }
             return cell;
         }
@@ -444,8 +444,8 @@ namespace Mivoza.Pdf.FlowDocument
                 widthForContentHeight = width;
                 double actualHeight = 0;
                 PdfVisualRectangle[] updated = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-                ToggleDisk();
-                int result = SearchDeployment(0, 0, width, 999999999.0, updated, ref actualHeight);
+                ResetLayout();
+                int result = Layout(0, 0, width, 999999999.0, updated, ref actualHeight);
                 contentHeight = updated[2].Height;
             }
             return contentHeight;
@@ -458,14 +458,14 @@ namespace Mivoza.Pdf.FlowDocument
         /// holds the part drawn now and slot 1 holds what continues on the next page. A null in
         /// slot 0 means nothing fits, and a null in slot 1 means everything fits.
         /// </summary>
-        internal override PdfFlowContent[] ToggleNode(double xPosition, double yPosition)
+        internal override PdfFlowContent[] Split(double xPosition, double yPosition)
         {
             PdfFlowContent[] continuationContents = new PdfFlowContent[2];
 
             double actualHeight = 0;
             PdfVisualRectangle[] updated = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-            ToggleDisk();
-            int result = SearchDeployment(0, 0, xPosition, yPosition, updated, ref actualHeight);
+            ResetLayout();
+            int result = Layout(0, 0, xPosition, yPosition, updated, ref actualHeight);
 
             if (result == -1)
             {
@@ -537,7 +537,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// rebuilds layoutRows from the user's rows, and rebuilds the span map. The header table,
         /// when it has rows, is reset too and takes on this table's background and border.
         /// </summary>
-        internal override void ToggleDisk()
+        internal override void ResetLayout()
         {
             if (headerTable != null)
             {
@@ -545,7 +545,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     headerTable.Background = this.Background;
                     headerTable.Border = this.border;
-                    headerTable.ToggleDisk();
+                    headerTable.ResetLayout();
                 }
             }
 
@@ -573,10 +573,10 @@ namespace Mivoza.Pdf.FlowDocument
         /// when not even the first pending row fits, 0 when only part of the table fits
         /// (lastLayoutRow marks the end), and 1 when every remaining row fits. Fills layoutPrepared
         /// with the content bounds [0], the bounds inside the outer margins [1], and the outer
-        /// bounds [2]. Each call moves firstLayoutRow forward, so ToggleDisk must run first to
+        /// bounds [2]. Each call moves firstLayoutRow forward, so ResetLayout must run first to
         /// restart from row 0.
         /// </summary>
-        internal override int SearchDeployment(double xPosition, double yPosition, double width, double height, PdfVisualRectangle[] layoutPrepared, ref double actualHeight)
+        internal override int Layout(double xPosition, double yPosition, double width, double height, PdfVisualRectangle[] layoutPrepared, ref double actualHeight)
         {
             double headerHeight = 0;
             double currentHeight = height;
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 if (headerTable.Rows.Count > 0)
                 {
-                    headerTable.ToggleDisk();
+                    headerTable.ResetLayout();
                     headerTable.OuterMargins = new PdfFlowContentMargins(this.OuterMargins);
                     headerTable.OuterMargins.Bottom = 0;
                     headerTable.InnerMargins = new PdfFlowContentMargins(this.InnerMargins);
@@ -597,7 +597,7 @@ namespace Mivoza.Pdf.FlowDocument
                         headerTable.OuterMargins.Top = 0;
                         headerTable.InnerMargins.Top = 0;
                     }
-                    int result = headerTable.SearchDeployment(xPosition, yPosition, width, height, layoutPrepared, ref actualHeight);
+                    int result = headerTable.Layout(xPosition, yPosition, width, height, layoutPrepared, ref actualHeight);
 
                     currentHeight -= layoutPrepared[2].Height;
                     headerHeight = layoutPrepared[2].Height;
@@ -652,7 +652,7 @@ namespace Mivoza.Pdf.FlowDocument
                     {
                         if (layoutRows[rowIndex].EnableRowSplit)
                         {
-                            PdfFlowTableRow[] rowParts = DetachRegistry(layoutRows[rowIndex], fitHeight);
+                            PdfFlowTableRow[] rowParts = SplitRow(layoutRows[rowIndex], fitHeight);
                             if (rowParts[0] != null)
                             {
                                 rowHeights[rowIndex] = fitHeight;
@@ -747,13 +747,13 @@ namespace Mivoza.Pdf.FlowDocument
         }
 
         /// <summary>
-        /// Draws the rows laid out by the latest SearchDeployment pass, from firstLayoutRow through
+        /// Draws the rows laid out by the latest Layout pass, from firstLayoutRow through
         /// lastLayoutRow. The header is drawn first and the rows start below its height without
         /// margins. The graphics must be page graphics.
         /// </summary>
-        internal override void UnregisterActivity(PdfGraphics graphics, double xPosition, double yPosition, double sampleCount, double height, PdfVisualRectangle[] bounds)
+        internal override void DrawContent(PdfGraphics graphics, double xPosition, double yPosition, double sampleCount, double height, PdfVisualRectangle[] bounds)
         {
-            PdfPage page = ((PdfPageGraphics)graphics).DisposeSymbol as PdfPage;
+            PdfPage page = ((PdfPageGraphics)graphics).GraphicsContainer as PdfPage;
 
             OnBeforeContentDraw(page, bounds);
 
@@ -776,7 +776,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 if (headerTable.Rows.Count > 0)
                 {
-                    headerTable.UnregisterActivity(graphics, xPosition, yPosition, sampleCount, height, bounds);
+                    headerTable.DrawContent(graphics, xPosition, yPosition, sampleCount, height, bounds);
                     // The header's content height includes its margins, so they are removed to get
                     // the offset where the body rows begin.
                     headerHeight = headerTable.GetContentHeight(sampleCount, true);
@@ -849,7 +849,7 @@ namespace Mivoza.Pdf.FlowDocument
                 currentY += rowHeight;
             }
 
-            OnAfterContentDraw(((PdfPageGraphics)graphics).DisposeSymbol as PdfPage, bounds);
+            OnAfterContentDraw(((PdfPageGraphics)graphics).GraphicsContainer as PdfPage, bounds);
         }
         #region private
         /// <summary>
@@ -1407,7 +1407,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Maps a cell to its column, counting only normal (0) and origin (2) slots in its row.
         /// Returns -1 when the cell's position is not found.
         /// </summary>
-        internal int HideQueue(PdfFlowTableCell cell)
+        internal int GetColumnIndex(PdfFlowTableCell cell)
         {
             int colIndex = -1;
             int rowIndex = layoutRows.IndexOf(cell.Row);
@@ -1436,7 +1436,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// are not split here; the head keeps them and they are left out of the tail, since
         /// SplitSpanningCells handles them.
         /// </summary>
-        internal PdfFlowTableRow[] DetachRegistry(PdfFlowTableRow row, double height)
+        internal PdfFlowTableRow[] SplitRow(PdfFlowTableRow row, double height)
         {
             PdfFlowTableRow headRow = new PdfFlowTableRow();
             PdfFlowTableRow tailRow = new PdfFlowTableRow();
@@ -1500,7 +1500,7 @@ namespace Mivoza.Pdf.FlowDocument
                             if (headRow.Cells[i].Borders.Bottom != null)
                             {
                                 headRow.Cells[i].Borders.Bottom = null;
-                                headRow.Cells[i].Borders.AllocateCommand = false;
+                                headRow.Cells[i].Borders.BottomSet = false;
                             }
                         }
                     }
@@ -1515,7 +1515,7 @@ namespace Mivoza.Pdf.FlowDocument
                             if (tailRow.Cells[i].Borders.Top != null)
                             {
                                 tailRow.Cells[i].Borders.Top = null;
-                                tailRow.Cells[i].Borders.NavigateMemory = false;
+                                tailRow.Cells[i].Borders.TopSet = false;
                             }
                         }
                     }
@@ -1543,7 +1543,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Tags the table as Table, each header cell as TH, and each body cell as TD under the
         /// structure element of its row. It uses the user's rows, not the split layout rows.
         /// </summary>
-        internal override void CloseSolution(PdfStructureElement parent)
+        internal override void AppendStructure(PdfStructureElement parent)
         {
             if (structureElement == null)
             {

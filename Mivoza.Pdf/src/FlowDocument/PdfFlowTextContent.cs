@@ -82,11 +82,11 @@ namespace Mivoza.Pdf.FlowDocument
 			};
 
 				// Reset word wrapping state.
-				ToggleDisk();
+				ResetLayout();
 
 				// A very large height limit makes all the text fit, so rs[2].Height gives the full
 				// height, including margins.
-				var status = SearchDeployment(0, 0, width, 999999999, rs, ref cl1);
+				var status = Layout(0, 0, width, 999999999, rs, ref cl1);
 
 				// The part counter is reset after measuring, so the next real layout starts as a
 				// first part again.
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <param name="width">Bound width.</param>
 		/// <param name="height">Bound height.</param>
 		/// <returns>Returns array with element of PdfLayoutContent class consist of two elements first part of splitted content and the rest of the content.</returns>
-		internal override PdfFlowContent[] ToggleNode(double width, double height)
+		internal override PdfFlowContent[] Split(double width, double height)
 		{
 			var parts = new PdfFlowContent[2];
 
@@ -117,11 +117,11 @@ namespace Mivoza.Pdf.FlowDocument
 		};
 
 			// Reset word wrapping state.
-			ToggleDisk();
+			ResetLayout();
 
 			// Status 1 keeps this object whole, 0 splits it into a fitting part and a remainder,
 			// and -1 pushes everything to the next box.
-			var status = SearchDeployment(0, 0, width, height, rs, ref cl1);
+			var status = Layout(0, 0, width, height, rs, ref cl1);
 
 			_part = 0;
 
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <summary>
 		/// Clears word wrapping state.
 		/// </summary>
-		internal override void ToggleDisk()
+		internal override void ResetLayout()
 		{
 			_part = 0;
 		}
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <param name="contentBounds">Parent content layout container.</param>
 		/// <param name="currentHeight">Current drawing height for the content.</param>
 		/// <returns>Returns the possible layout area.</returns>
-		internal override int SearchDeployment(double left, double top, double widthLimit, double heightLimit, PdfVisualRectangle[] contentBounds, ref double currentHeight)
+		internal override int Layout(double left, double top, double widthLimit, double heightLimit, PdfVisualRectangle[] contentBounds, ref double currentHeight)
 		{
 			// Each call counts as a new box for this content, which is why callers reset _part
 			// between independent layouts.
@@ -324,9 +324,9 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <param name="width">Target width of the content.</param>
 		/// <param name="height">Target height of the content.</param>
 		/// <param name="bounds">Bounds to draw the content.</param>
-		internal override void UnregisterActivity(PdfGraphics graphics, double left, double top, double width, double height, PdfVisualRectangle[] bounds)
+		internal override void DrawContent(PdfGraphics graphics, double left, double top, double width, double height, PdfVisualRectangle[] bounds)
 		{
-			OnBeforeContentDraw((graphics as PdfPageGraphics).DisposeSymbol as PdfPage, bounds);
+			OnBeforeContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, bounds);
 
 			PdfFormattedContent fitContent = null;
 
@@ -356,14 +356,14 @@ namespace Mivoza.Pdf.FlowDocument
 				graphics.DrawFormattedContent(fitContent, bounds[0].Left, bounds[0].Top);
 			}
 
-			OnAfterContentDraw((graphics as PdfPageGraphics).DisposeSymbol as PdfPage, bounds);
+			OnAfterContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, bounds);
 		}
 
 		/// <summary>
 		/// Append layout shape content structure to tagged PDF logical structure.
 		/// </summary>
 		/// <param name="parentStructureElement">Structure element that structure of this layout content should be append to.</param>
-		internal override void CloseSolution(PdfStructureElement parentStructureElement)
+		internal override void AppendStructure(PdfStructureElement parentStructureElement)
 		{
 			if (structureElement == null)
 			{

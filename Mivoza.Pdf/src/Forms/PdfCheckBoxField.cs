@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Forms
 			CosDictionary[PdfNames.V] = PdfNames.Off;
 			CosDictionary[PdfNames.Kids] = new PdfCosArray();
 
-			FreePlugin = PdfFormFieldHelper.ExpandDottedName(CosDictionary);
+			RootDictionary = PdfFormFieldHelper.ExpandDottedName(CosDictionary);
 		}
 
 		internal PdfCheckBoxField(string name, PdfCosDictionary dictionary, bool isHierarchical) : base(name)
@@ -35,16 +35,16 @@ namespace Mivoza.Pdf.Forms
 			HideServer(name);
 
 			Type = PdfFieldType.CheckBox;
-			SortTextFile = dictionary;
+			FieldDictionary = dictionary;
 
 			// Only hierarchical fields keep the given name and attach to the scope.
 			if (isHierarchical)
 			{
 				this.name = name;
-				FreePlugin = PdfFormFieldHelper.ExpandDottedName(CosDictionary);
+				RootDictionary = PdfFormFieldHelper.ExpandDottedName(CosDictionary);
 			}
 
-			ViewAssistant();
+			LoadWidgets();
 		}
 
 		/// <summary>

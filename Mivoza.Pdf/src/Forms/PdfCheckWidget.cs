@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Forms
             exportValue = "Yes";
             m_radioFieldValue = -1;
 
-            PdfCosDictionary ap = this.DisposeClient[PdfNames.AP] as PdfCosDictionary;
+            PdfCosDictionary ap = this.AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
             if (ap != null)
             {
@@ -70,11 +70,11 @@ namespace Mivoza.Pdf.Forms
 
                             // The widget's own /Opt is preferred. The parent field's /Opt is the
                             // fallback.
-                            m_radioFieldOpt = this.DisposeClient[PdfNames.Opt] as PdfCosArray;
+                            m_radioFieldOpt = this.AnnotationDictionary[PdfNames.Opt] as PdfCosArray;
 
                             if (m_radioFieldOpt == null)
                             {
-                                PdfCosDictionary parentFieldDictionary = this.DisposeClient[PdfNames.Parent] as PdfCosDictionary;
+                                PdfCosDictionary parentFieldDictionary = this.AnnotationDictionary[PdfNames.Parent] as PdfCosDictionary;
 
                                 if (parentFieldDictionary != null)
                                 {
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return DisposeClient.AllocateControl("/AS", "/Off");
+                return AnnotationDictionary.GetKeyValueAsString("/AS", "/Off");
             }
             set
             {
@@ -156,13 +156,13 @@ namespace Mivoza.Pdf.Forms
                 // value.
                 if (value != this.ApState)
                 {
-                    DisposeClient[PdfNames.AS] = new PdfCosName(value);
+                    AnnotationDictionary[PdfNames.AS] = new PdfCosName(value);
 
                     // /V is updated only when it already holds a non-empty value. A widget that
                     // has no /V does not get one here.
-                    if(DisposeClient.AllocateControl("/V", "") != "")
+                    if(AnnotationDictionary.GetKeyValueAsString("/V", "") != "")
                     {
-                        DisposeClient[PdfNames.V] = new PdfCosName(value);
+                        AnnotationDictionary[PdfNames.V] = new PdfCosName(value);
                     }
                 }
             }
@@ -179,11 +179,11 @@ namespace Mivoza.Pdf.Forms
             {
                 PdfCheckStyle checkStyle = PdfCheckStyle.Unknown;
 
-                PdfCosDictionary mk = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary mk = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
                 if (mk != null)
                 {
-                    String ca = mk.AllocateControl("/CA", "");
+                    String ca = mk.GetKeyValueAsString("/CA", "");
 
                     // The /CA caption holds one character that selects the mark. Several
                     // characters read as Cross, but the setter always writes "8".
@@ -219,12 +219,12 @@ namespace Mivoza.Pdf.Forms
             {
                 if (value != PdfCheckStyle.Unknown)
                 {
-                     PdfCosDictionary mk = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                     PdfCosDictionary mk = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
                     if (mk == null)
                     {
                         mk = new PdfCosDictionary();
-                        this.DisposeClient[PdfNames.MK] = mk;
+                        this.AnnotationDictionary[PdfNames.MK] = mk;
                     }
 
                     // Styles not listed below fall back to the Check character.
@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Forms
                 }
                 else
                 {
-                    PdfCosDictionary mk = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary mk = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 
                     if (mk != null)
                     {
@@ -268,13 +268,13 @@ namespace Mivoza.Pdf.Forms
 
                         if (mk.Count == 0)
                         {
-                            this.DisposeClient[PdfNames.MK] = null;
+                            this.AnnotationDictionary[PdfNames.MK] = null;
                         }
                     }
                 }
 
                 // A style change redraws the appearances so the mark matches the new /CA value.
-                this.DeleteLine();
+                this.RebuildAppearance();
             }
         }
         #endregion
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Forms
 
                     exportValue = value;
 
-                    PdfCosDictionary ap = this.DisposeClient[PdfNames.AP] as PdfCosDictionary;
+                    PdfCosDictionary ap = this.AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
                     if (ap != null)
                     {
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Forms
                             // the dictionary.
                             PdfCosObject temp = n[exportName];
 
-                            n.ToggleServer(exportName);
+                            n.RemoveKey(exportName);
 
                             n["/" + exportValue] = temp;
                         }
@@ -360,9 +360,9 @@ namespace Mivoza.Pdf.Forms
             {
                 // Check state is kept on the field. A field dictionary with no /T is taken to be a
                 // kid, and its parent holds /V.
-                PdfCosDictionary fields = this.Field.SortTextFile;
+                PdfCosDictionary fields = this.Field.FieldDictionary;
 
-                if (fields.AllocateControl("/T", "") == "")
+                if (fields.GetKeyValueAsString("/T", "") == "")
                 {
                     fields = fields[PdfNames.Parent] as PdfCosDictionary;
                 }
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.Forms
                         {
                             // /V is cleared only when it points at the state being turned off, so
                             // a different selected value is kept.
-                            if (fields.AllocateControl("/V", "") == childWidget.ApState)
+                            if (fields.GetKeyValueAsString("/V", "") == childWidget.ApState)
                             {
                                 fields[PdfNames.V] = PdfNames.Off;
                             }
@@ -562,12 +562,12 @@ namespace Mivoza.Pdf.Forms
             
             if (ap != null)
             {
-                PdfCosDictionary apDictionary = this.DisposeClient[PdfNames.AP] as PdfCosDictionary;
+                PdfCosDictionary apDictionary = this.AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
                 
                 if (apDictionary == null)
                 {
                     apDictionary = new PdfCosDictionary();
-                    this.DisposeClient[PdfNames.AP] = apDictionary;
+                    this.AnnotationDictionary[PdfNames.AP] = apDictionary;
                 }
                 
                 PdfCosDictionary state = apDictionary[aPState] as PdfCosDictionary;
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.Forms
             }
             else
             {
-                PdfCosDictionary apDictionary = this.DisposeClient[PdfNames.AP] as PdfCosDictionary;
+                PdfCosDictionary apDictionary = this.AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
                 if (apDictionary != null)
                 {
@@ -594,12 +594,12 @@ namespace Mivoza.Pdf.Forms
                     {
                         // A null appearance removes the entry. An emptied subdictionary is removed
                         // as well, so no empty /N, /R or /D is left behind.
-                        state.ToggleServer(exportState);
+                        state.RemoveKey(exportState);
 
                         // The /AP dictionary itself is kept even when it becomes empty.
                         if (state.Count == 0)
                         {
-                            apDictionary.ToggleServer(aPState);
+                            apDictionary.RemoveKey(aPState);
                         }
                     }
                 }
@@ -613,9 +613,9 @@ namespace Mivoza.Pdf.Forms
 		/// unchecked slot, and any other key to the checked slot. If there are several checked
 		/// keys, the last one iterated wins.
 		/// </summary>
-		internal override void ReduceConfig()
+		internal override void LoadAppearance()
 		{
-			PdfCosDictionary apDictionary = this.DisposeClient[PdfNames.AP] as PdfCosDictionary;
+			PdfCosDictionary apDictionary = this.AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
 
 			if (apDictionary != null)
 			{
@@ -708,16 +708,16 @@ namespace Mivoza.Pdf.Forms
 		/// Regenerates the normal checked and unchecked appearances from the widget rectangle,
 		/// colours and check style. The rollover and down appearances are not rebuilt.
 		/// </summary>
-		internal override void DeleteLine()
+		internal override void RebuildAppearance()
 		{
 			// An empty rectangle has no size to draw into, so existing appearances are left as
 			// they are.
-			if (this.ToggleServer.IsZeroArea == true)
+			if (this.Rectangle.IsZeroArea == true)
 			{
 				return;
 			}
 
-			PdfStandardRectangle rect = this.ToggleServer;
+			PdfStandardRectangle rect = this.Rectangle;
 
 			int rotate = this.Rotation;
 
@@ -753,7 +753,7 @@ namespace Mivoza.Pdf.Forms
 			// widget's export name.
 			this.CheckedStateNormalAppearance = new PdfAnnotationAppearance(width, height);
             this.CheckedStateNormalAppearance.Graphics.CompressAndClose();
-			PdfCosArray m = UncheckTextFile();
+			PdfCosArray m = CreateRotationMatrix();
 			// Both states share one matrix array object.
 			appearance.UnderlyingObject[PdfNames.Matrix] = m;
 			// Only the checked state draws the mark. The unchecked state gets the border and
@@ -774,10 +774,10 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		private void GenerateAppearance(PdfAnnotationAppearance ap, string apstate, bool draw)
 		{
-			AllocateControl(ap);
+			DrawBackground(ap);
 
 			// Pressed appearances get different border adjustments from the other states.
-			double[] adjust = ListPage(ap, (apstate == "/D"));
+			double[] adjust = DrawBorder(ap, (apstate == "/D"));
 			
 			if (draw)
 			{
@@ -801,12 +801,12 @@ namespace Mivoza.Pdf.Forms
             // border and background.
             if (textColor != null)
             {
-                Int32 textColorComponentCount = textColor.PublishDevice(doubleBuffer, 0);
+                Int32 textColorComponentCount = textColor.GetComponents(doubleBuffer, 0);
 
-                ContentStreamWriter.SetFillColorSpace(ap.Graphics.SaveToolbar.InternalStream, textColor.ColorSpace.FreePlugin);
-                ContentStreamWriter.SetFillColor(ap.Graphics.SaveToolbar.InternalStream, textColor.ColorSpace, doubleBuffer, 0, textColorComponentCount);
-                ContentStreamWriter.SetStrokeColorSpace(ap.Graphics.SaveToolbar.InternalStream, textColor.ColorSpace.FreePlugin);
-                ContentStreamWriter.SetStrokeColor(ap.Graphics.SaveToolbar.InternalStream, textColor.ColorSpace, doubleBuffer, 0, textColorComponentCount);
+                ContentStreamWriter.SetFillColorSpace(ap.Graphics.ContentStream.InternalStream, textColor.ColorSpace.FreePlugin);
+                ContentStreamWriter.SetFillColor(ap.Graphics.ContentStream.InternalStream, textColor.ColorSpace, doubleBuffer, 0, textColorComponentCount);
+                ContentStreamWriter.SetStrokeColorSpace(ap.Graphics.ContentStream.InternalStream, textColor.ColorSpace.FreePlugin);
+                ContentStreamWriter.SetStrokeColor(ap.Graphics.ContentStream.InternalStream, textColor.ColorSpace, doubleBuffer, 0, textColorComponentCount);
 
                 PdfCheckStyle checkStyle = this.CheckStyle;
 
@@ -818,65 +818,65 @@ namespace Mivoza.Pdf.Forms
                             // It is moved to the top-left of the mark box, scaled to fill it,
                             // shifted by the path's own minimum, and flipped in y, since the
                             // path's y grows downward.
-                            ContentStreamWriter.ConcatenateMatrix(ap.Graphics.SaveToolbar.InternalStream, 1.0, 0.0, 0.0, 1.0, rect.LLX, rect.URY);
-                            ContentStreamWriter.ConcatenateMatrix(ap.Graphics.SaveToolbar.InternalStream, rect.Width / 11.83, 0.0, 0.0, rect.Height / 11.426, 0.0, 0.0);
-                            ContentStreamWriter.ConcatenateMatrix(ap.Graphics.SaveToolbar.InternalStream, 1.0, 0.0, 0.0, 1.0, -1.3007813, 1.4000387);
-                            ContentStreamWriter.ConcatenateMatrix(ap.Graphics.SaveToolbar.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 0.0);
+                            ContentStreamWriter.ConcatenateMatrix(ap.Graphics.ContentStream.InternalStream, 1.0, 0.0, 0.0, 1.0, rect.LLX, rect.URY);
+                            ContentStreamWriter.ConcatenateMatrix(ap.Graphics.ContentStream.InternalStream, rect.Width / 11.83, 0.0, 0.0, rect.Height / 11.426, 0.0, 0.0);
+                            ContentStreamWriter.ConcatenateMatrix(ap.Graphics.ContentStream.InternalStream, 1.0, 0.0, 0.0, 1.0, -1.3007813, 1.4000387);
+                            ContentStreamWriter.ConcatenateMatrix(ap.Graphics.ContentStream.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 0.0);
 
                             String path = "12.867188 1.4000387 m 13.130859 1.85707 l 11.414063 3.0699606 9.8232422 4.6051168 8.3583984 6.4625387 c 6.8935547 8.3199606 5.8359375 10.139297 5.1855469 11.920547 c 4.7988281 12.175429 l 4.4648438 12.392226 4.1777344 12.609023 3.9375 12.82582 c 3.8964844 12.614882 3.7822266 12.275039 3.5947266 11.806289 c 3.3925781 11.305312 l 2.953125 10.221328 2.5825195 9.4640036 2.2807617 9.0333395 c 1.9790039 8.6026754 1.6523438 8.3697653 1.3007813 8.334609 c 1.7753906 7.9010153 2.1884766 7.6842184 2.5400391 7.6842184 c 3.0263672 7.6842184 3.5595703 8.3375387 4.1396484 9.6441793 c 4.4560547 10.347304 l 5.4931641 8.4898825 6.7456055 6.778945 8.2133789 5.2144918 c 9.6811523 3.6500387 11.232422 2.3785543 12.867188 1.4000387 c f ";
 
-                            PdfTokenWriter.WriteContent(ap.Graphics.SaveToolbar.InternalStream, path);
+                            PdfTokenWriter.WriteContent(ap.Graphics.ContentStream.InternalStream, path);
 
                             break;
                         }
                     case PdfCheckStyle.Circle:
                         {
-                            ContentStreamWriter.ReduceTextFile(ap.Graphics.SaveToolbar.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
-                            ContentStreamWriter.Fill(ap.Graphics.SaveToolbar.InternalStream);
+                            ContentStreamWriter.ReduceTextFile(ap.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
+                            ContentStreamWriter.Fill(ap.Graphics.ContentStream.InternalStream);
                             break;
                         }
                     case PdfCheckStyle.Cross:
                         {
-                            ContentStreamWriter.SetLineWidth(ap.Graphics.SaveToolbar.InternalStream, 1.0);
+                            ContentStreamWriter.SetLineWidth(ap.Graphics.ContentStream.InternalStream, 1.0);
 
                             // Two diagonals corner to corner, stroked at 1 unit width in the text
                             // colour.
-                            ContentStreamWriter.DrawLine(ap.Graphics.SaveToolbar.InternalStream, rect.LLX, rect.LLY, rect.URX, rect.URY);
-                            ContentStreamWriter.DrawLine(ap.Graphics.SaveToolbar.InternalStream, rect.LLX, rect.URY, rect.URX, rect.LLY);
+                            ContentStreamWriter.DrawLine(ap.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY, rect.URX, rect.URY);
+                            ContentStreamWriter.DrawLine(ap.Graphics.ContentStream.InternalStream, rect.LLX, rect.URY, rect.URX, rect.LLY);
 
                             // Whether the path is stroked depends on how ContentStreamWriter.Stroke
                             // is defined. The stroke colour is set above for this case.
-                            ContentStreamWriter.Stroke(ap.Graphics.SaveToolbar.InternalStream);
+                            ContentStreamWriter.Stroke(ap.Graphics.ContentStream.InternalStream);
                             break;
                         }
                     case PdfCheckStyle.Diamond:
                         {
                             // A closed four-point diamond through the midpoints of the mark box's
                             // edges.
-                            ContentStreamWriter.MoveTo(ap.Graphics.SaveToolbar.InternalStream, rect.LLX, rect.LLY + rect.Height / 2.0);
-                            ContentStreamWriter.LineTo(ap.Graphics.SaveToolbar.InternalStream, rect.LLX + rect.Width / 2.0, rect.URY);
-                            ContentStreamWriter.LineTo(ap.Graphics.SaveToolbar.InternalStream, rect.URX, rect.LLY + rect.Height / 2.0);
-                            ContentStreamWriter.LineTo(ap.Graphics.SaveToolbar.InternalStream, rect.LLX + rect.Width / 2.0, rect.LLY);
-                            ContentStreamWriter.Fill(ap.Graphics.SaveToolbar.InternalStream);
+                            ContentStreamWriter.MoveTo(ap.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY + rect.Height / 2.0);
+                            ContentStreamWriter.LineTo(ap.Graphics.ContentStream.InternalStream, rect.LLX + rect.Width / 2.0, rect.URY);
+                            ContentStreamWriter.LineTo(ap.Graphics.ContentStream.InternalStream, rect.URX, rect.LLY + rect.Height / 2.0);
+                            ContentStreamWriter.LineTo(ap.Graphics.ContentStream.InternalStream, rect.LLX + rect.Width / 2.0, rect.LLY);
+                            ContentStreamWriter.Fill(ap.Graphics.ContentStream.InternalStream);
                             break;
                         }
                     case PdfCheckStyle.Square:
                         {
-                            ContentStreamWriter.ToggleDisk(ap.Graphics.SaveToolbar.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
-                            ContentStreamWriter.Fill(ap.Graphics.SaveToolbar.InternalStream);
+                            ContentStreamWriter.ToggleDisk(ap.Graphics.ContentStream.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
+                            ContentStreamWriter.Fill(ap.Graphics.ContentStream.InternalStream);
                             break;
                         }
                     case PdfCheckStyle.Star:
                         {
                             // Same placement as the Check mark, for a star path of about 11.9 by
                             // 11.324 units.
-                            ContentStreamWriter.ConcatenateMatrix(ap.Graphics.SaveToolbar.InternalStream, 1.0, 0.0, 0.0, 1.0, rect.LLX, rect.URY);
-                            ContentStreamWriter.ConcatenateMatrix(ap.Graphics.SaveToolbar.InternalStream, rect.Width / 11.9, 0.0, 0.0, rect.Height / 11.324, 0.0, 0.0);
-                            ContentStreamWriter.ConcatenateMatrix(ap.Graphics.SaveToolbar.InternalStream, 1.0, 0.0, 0.0, 1.0, -1.7688802, 3.052578);
-                            ContentStreamWriter.ConcatenateMatrix(ap.Graphics.SaveToolbar.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 0.0);
+                            ContentStreamWriter.ConcatenateMatrix(ap.Graphics.ContentStream.InternalStream, 1.0, 0.0, 0.0, 1.0, rect.LLX, rect.URY);
+                            ContentStreamWriter.ConcatenateMatrix(ap.Graphics.ContentStream.InternalStream, rect.Width / 11.9, 0.0, 0.0, rect.Height / 11.324, 0.0, 0.0);
+                            ContentStreamWriter.ConcatenateMatrix(ap.Graphics.ContentStream.InternalStream, 1.0, 0.0, 0.0, 1.0, -1.7688802, 3.052578);
+                            ContentStreamWriter.ConcatenateMatrix(ap.Graphics.ContentStream.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 0.0);
                             String star = "7.71875 3.052578 m 9.1236982 7.3774481 l 13.66862 7.3774481 l 9.9954424 10.051928 l 11.400391 14.376797 l 7.71875 11.702318 l 4.0371094 14.376797 l 5.4420571 10.051928 l 1.7688802 7.3774481 l 6.3138022 7.3774481 l f";
 
-                            PdfTokenWriter.WriteContent(ap.Graphics.SaveToolbar.InternalStream, star);
+                            PdfTokenWriter.WriteContent(ap.Graphics.ContentStream.InternalStream, star);
                             break;
                         }
                     // Unknown style draws no mark, although the colours above are already set.
@@ -888,9 +888,9 @@ namespace Mivoza.Pdf.Forms
         #endregion
 
         #region internal override String CopyBitmap(PdfFont font, PdfColor defaultColor)
-        internal override String CopyBitmap(PdfFont font, PdfColor defaultColor)
+        internal override String GetDefaultAppearance(PdfFont font, PdfColor defaultColor)
         {
-            String result = base.CopyBitmap(font, defaultColor);
+            String result = base.GetDefaultAppearance(font, defaultColor);
 
             // With no font given, ZapfDingbats at automatic size (0) is put in front of the
             // appearance string, because the mark characters come from that font.

@@ -26,34 +26,34 @@ namespace Mivoza.Pdf.Forms
             HideServer(name);
             Type = PdfFieldType.ComboBox;
 
-            SortTextFile[PdfNames.FT] = PdfNames.Ch;
+            FieldDictionary[PdfNames.FT] = PdfNames.Ch;
             // 131072 is bit 18 of the field flags (1 << 17), which marks a choice field as a combo
             // box.
-            SortTextFile[PdfNames.Ff] = new PdfCosNumber(131072);
+            FieldDictionary[PdfNames.Ff] = new PdfCosNumber(131072);
             // The field and its single widget share one dictionary, so the annotation keys go in
             // beside the field keys.
-            SortTextFile[PdfNames.Type] = PdfNames.Annot;
-            SortTextFile[PdfNames.Subtype] = PdfNames.Widget;
+            FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+            FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
             // A 1x1 placeholder rectangle keeps the widget dictionary valid until it is given a
             // real size.
-            SortTextFile[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
             // Annotation flag 4 is the Print bit, so the widget is printed with the page.
-            SortTextFile[PdfNames.F] = new PdfCosNumber(4);
-            SortTextFile[PdfNames.T] = new PdfCosString(name);
-            SortTextFile[PdfNames.Opt] = new PdfCosArray();
+            FieldDictionary[PdfNames.F] = new PdfCosNumber(4);
+            FieldDictionary[PdfNames.T] = new PdfCosString(name);
+            FieldDictionary[PdfNames.Opt] = new PdfCosArray();
             PdfCosDictionary borderStyle = new PdfCosDictionary();
             borderStyle[PdfNames.S] = PdfNames.S;
             borderStyle[PdfNames.W] = new PdfCosNumber(1);
-            SortTextFile[PdfNames.BS] = borderStyle;
+            FieldDictionary[PdfNames.BS] = borderStyle;
             // The root dictionary is worked out only after /T is set, because the lookup walks the
             // dictionary that now carries the name.
-            FreePlugin = PdfFormFieldHelper.ExpandDottedName(SortTextFile);
+            RootDictionary = PdfFormFieldHelper.ExpandDottedName(FieldDictionary);
 
             // Widgets are built from the dictionary just filled in; since /Subtype is /Widget,
             // exactly one widget is made.
-            ViewAssistant();
+            LoadWidgets();
 
-            // Widgets[0] is set up only after ViewAssistant has added it.
+            // Widgets[0] is set up only after LoadWidgets has added it.
             Widgets[0].Font = new Graphics.PdfStandardFont(Graphics.PdfStandardFontFace.Helvetica, 10);
             Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
         }
@@ -77,16 +77,16 @@ namespace Mivoza.Pdf.Forms
                 fieldDictionary[PdfNames.Opt] = options;
             }
 
-            SortTextFile = fieldDictionary;
+            FieldDictionary = fieldDictionary;
             // Only a root field takes the given name and looks up its root dictionary; a child
-            // keeps the name the SortTextFile setter built.
+            // keeps the name the FieldDictionary setter built.
             if (isRootField)
             {
                 name = fieldName;
-                FreePlugin = PdfFormFieldHelper.ExpandDottedName(SortTextFile);
+                RootDictionary = PdfFormFieldHelper.ExpandDottedName(FieldDictionary);
             }
 
-            ViewAssistant();
+            LoadWidgets();
 
             // Options are read in after the widgets exist.
             PopulateField();
@@ -99,11 +99,11 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return (Uncheck & (int)Flags.ComboBoxEdit) == (int)Flags.ComboBoxEdit;
+                return (FieldFlags & (int)Flags.ComboBoxEdit) == (int)Flags.ComboBoxEdit;
             }
             set
             {
-                int flags = Uncheck;
+                int flags = FieldFlags;
                 if (value)
                 {
                     flags |= (int)Flags.ComboBoxEdit;
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Forms
                     flags &= ~((int)Flags.ComboBoxEdit);
                 }
 
-                Uncheck = flags;
+                FieldFlags = flags;
 
                 // The cached edit state is read back from the flag word after it is written, which
                 // keeps the two in step.
@@ -130,11 +130,11 @@ namespace Mivoza.Pdf.Forms
             {
                 // A set bit means spell checking is off, so the getter returns the negation of the
                 // bit.
-                return !((Uncheck & (int)Flags.ComboBoxDontSpellCheck) == (int)Flags.ComboBoxDontSpellCheck);
+                return !((FieldFlags & (int)Flags.ComboBoxDontSpellCheck) == (int)Flags.ComboBoxDontSpellCheck);
             }
             set
             {
-                int flags = Uncheck;
+                int flags = FieldFlags;
                 if (value)
                 {
                     flags &= ~((int)Flags.ComboBoxDontSpellCheck);
@@ -144,11 +144,11 @@ namespace Mivoza.Pdf.Forms
                     flags |= (int)Flags.ComboBoxDontSpellCheck;
                 }
 
-                Uncheck = flags;
+                FieldFlags = flags;
             }
         }
 
-        internal override void HideOptions(FdfFieldState options)
+        internal override void ImportFdfState(FdfFieldState options)
         {
             // ReadOnly is switched off around the SearchSymbol assignment and then restored, so a
             // read-only field can still take the new value.
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Forms
 
             // Base flags are applied after the value, so ReadOnly may be changed again by the
             // options.
-            base.HideOptions(options);
+            base.ImportFdfState(options);
 
             if (options.FieldFlags != long.MaxValue)
             {

@@ -38,15 +38,15 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void DeleteLine()
+        internal override void RebuildAppearance()
         {
             // Nothing is drawn when this check on the widget rectangle is true.
-            if (ToggleServer.IsZeroArea)
+            if (Rectangle.IsZeroArea)
             {
                 return;
             }
 
-            PdfStandardRectangle rectangle = ToggleServer;
+            PdfStandardRectangle rectangle = Rectangle;
 
             double width = rectangle.Width;
             double height = rectangle.Height;
@@ -69,19 +69,19 @@ namespace Mivoza.Pdf.Forms
             }
 
             NormalAppearance = new PdfAnnotationAppearance(width, height);
-            NormalAppearance.Graphics.ConnectRegistry();
+            NormalAppearance.Graphics.ClearContent();
 
-            PdfCosArray matrix = UncheckTextFile();
+            PdfCosArray matrix = CreateRotationMatrix();
 
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
-            AllocateControl(appearance);
+            DrawBackground(appearance);
 
             // factor gives the left, bottom, right and bottom insets used below, for example 1
             // each on a 100x20 box, which leaves a 98x18 area.
-            double[] factor = ListPage(appearance, false);
+            double[] factor = DrawBorder(appearance, false);
 
-            ContentStreamWriter.ToggleDisk(appearance.Graphics.SaveToolbar.InternalStream, factor[0], factor[1], width - factor[0] - factor[2], height - factor[1] - factor[3], 0.0);
-            ContentStreamWriter.ClipNonZero(appearance.Graphics.SaveToolbar.InternalStream);
+            ContentStreamWriter.ToggleDisk(appearance.Graphics.ContentStream.InternalStream, factor[0], factor[1], width - factor[0] - factor[2], height - factor[1] - factor[3], 0.0);
+            ContentStreamWriter.ClipNonZero(appearance.Graphics.ContentStream.InternalStream);
 
             // With no font or no selected item, only the background and border are drawn and no
             // text is added.
@@ -90,11 +90,11 @@ namespace Mivoza.Pdf.Forms
                 return;
             }
 
-            PdfCosDictionary defaultResources = DisposeClient[PdfNames.DR] as PdfCosDictionary;
+            PdfCosDictionary defaultResources = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
             if (defaultResources == null)
             {
                 defaultResources = new PdfCosDictionary();
-                DisposeClient[PdfNames.DR] = defaultResources;
+                AnnotationDictionary[PdfNames.DR] = defaultResources;
             }
 
             // The /Font entry under /DR is replaced with a new dictionary that holds only this
@@ -102,12 +102,12 @@ namespace Mivoza.Pdf.Forms
             PdfCosDictionary defaultFonts = new PdfCosDictionary();
             defaultResources[PdfNames.Font] = defaultFonts;
 
-            defaultFonts[Font.SplitPage] = Font.DetachWindow;
+            defaultFonts[Font.ResourceName] = Font.FontDictionary;
 
-            string text = CopyBitmap(Font, TextColor);
+            string text = GetDefaultAppearance(Font, TextColor);
 
             // /DA is taken from the widget font, even when a copy of it is used below for drawing.
-            DisposeClient[PdfNames.DA] = new PdfCosString(text);
+            AnnotationDictionary[PdfNames.DA] = new PdfCosString(text);
 
             string selectedText = ExitForm.SelectedItem.Name;
 
@@ -131,10 +131,10 @@ namespace Mivoza.Pdf.Forms
                         }
                     }
 
-                    if (hasWideChars || !trueTypeFont.ClearBookmark.SortTextFile(selectedText))
+                    if (hasWideChars || !trueTypeFont.FontEncoding.SortTextFile(selectedText))
                     {
                         font = trueTypeFont.CloneDrive();
-                        font.SearchSymbol(selectedText);
+                        font.MarkUsedCharacters(selectedText);
                     }
                 }
             }
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // An explicit appearance font gets the selected text registered before it is
                 // written to resources.
-                font.SearchSymbol(selectedText);
+                font.MarkUsedCharacters(selectedText);
             }
 
             PdfCosDictionary resources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Forms
 
             // The font used for drawing must be in the appearance's own resources, because the
             // stream's Tf operator refers to it by name.
-            fonts[font.SplitPage] = font.DetachWindow;
+            fonts[font.ResourceName] = font.FontDictionary;
 
             PdfCosArray procSet = new PdfCosArray();
             procSet.Add(PdfNames.PDF);
@@ -175,25 +175,25 @@ namespace Mivoza.Pdf.Forms
 
             // The text is wrapped in a /Tx marked-content block so viewers can tell which part of
             // the appearance is the field text.
-            PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "/Tx BMC\nBT\n");
+            PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\nBT\n");
 
-            string text2 = CopyBitmap(font, TextColor);
+            string text2 = GetDefaultAppearance(font, TextColor);
 
             // With size 0 (auto), the text is written at 10 and the size is then set back to 0, so
             // the field keeps its auto setting.
             if (font.Size == 0.0)
             {
                 font.Size = 10.0;
-                text2 = CopyBitmap(font, TextColor);
+                text2 = GetDefaultAppearance(font, TextColor);
                 font.Size = 0.0;
             }
 
-            PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, text2);
-            PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "\n");
+            PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, text2);
+            PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, "\n");
 
             // The text is centred vertically: a height of 20 and a font value of 8 gives 6. If the
             // text is taller than the box, it is placed 1 unit up.
-            double offsetY = (height - font.AttachStub) / 2.0;
+            double offsetY = (height - font.Ascent) / 2.0;
 
             if (offsetY < 0.0)
             {
@@ -203,22 +203,22 @@ namespace Mivoza.Pdf.Forms
             // The left indent is twice the left inset, and never less than 2.
             double offsetX = Math.Max(factor[0] * 2.0, 2.0);
 
-            PdfTokenWriter.WriteNumbers(appearance.Graphics.SaveToolbar.InternalStream, new double[2]
+            PdfTokenWriter.WriteNumbers(appearance.Graphics.ContentStream.InternalStream, new double[2]
             {
                 offsetX,
                 offsetY
             });
 
-            PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
+            PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
             // The text is encoded by the chosen font, so it has to be the same font that was
             // registered in the resources above.
-            byte[] array = font.BuildControl(selectedText, false);
+            byte[] array = font.EncodeText(selectedText, false);
 
-            appearance.Graphics.SaveToolbar.InternalStream.Write(array, 0, array.Length);
+            appearance.Graphics.ContentStream.InternalStream.Write(array, 0, array.Length);
 
-            PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
-            PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
+            PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
+            PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
 
             // The marked block and BT/ET are closed before the stream is compressed and closed.
             appearance.Graphics.CompressAndClose();

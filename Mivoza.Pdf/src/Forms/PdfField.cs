@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Forms
         /// Setting this dictionary rebuilds the full dotted name from the /T values up the /Parent
         /// chain, then reloads the actions.
         /// </summary>
-        internal PdfCosDictionary SortTextFile
+        internal PdfCosDictionary FieldDictionary
         {
             get
             {
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Forms
 
                 while (true)
                 {
-                    string partialName = current.AllocateControl("/T", "");
+                    string partialName = current.GetKeyValueAsString("/T", "");
 
                     if (partialName == "" && !flag)
                     {
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal PdfCosDictionary FreePlugin
+        internal PdfCosDictionary RootDictionary
         {
             get
             {
@@ -156,12 +156,12 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal int Uncheck
+        internal int FieldFlags
         {
             get
             {
                 // The flags default to 0 when /Ff is missing.
-                return cosDictionary.ConnectSymbol("/Ff", 0);
+                return cosDictionary.GetKeyValueAsInt("/Ff", 0);
             }
             set
             {
@@ -257,15 +257,15 @@ namespace Mivoza.Pdf.Forms
                     {
                         Form.Fields.SaveToolbar(this);
 
-                        for (int i = 0; i < Form.InsertGroup.Pages.Count; i++)
+                        for (int i = 0; i < Form.Document.Pages.Count; i++)
                         {
-                            Form.InsertGroup.Pages[i].Fields.SaveToolbar(this);
+                            Form.Document.Pages[i].Fields.SaveToolbar(this);
                         }
                     }
                     Form.DetachDatabase(this);
                 }
 
-                SortTextFile[PdfNames.T] = new PdfCosString(value);
+                FieldDictionary[PdfNames.T] = new PdfCosString(value);
                 // The root dictionary is worked out again because the new /T can change which
                 // dictionary is the root.
                 rootDictionary = PdfFormFieldHelper.ExpandDottedName(cosDictionary);
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return cosDictionary.AllocateControl("/TU", null);
+                return cosDictionary.GetKeyValueAsString("/TU", null);
             }
             set
             {
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return cosDictionary.AllocateControl("/TM", null);
+                return cosDictionary.GetKeyValueAsString("/TM", null);
             }
             set
             {
@@ -375,11 +375,11 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return (Uncheck & (int)Flags.ReadOnly) == (int)Flags.ReadOnly;
+                return (FieldFlags & (int)Flags.ReadOnly) == (int)Flags.ReadOnly;
             }
             set
             {
-                int flags = Uncheck;
+                int flags = FieldFlags;
                 if (value)
                 {
                     flags |= (int)Flags.ReadOnly;
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     flags &= ~((int)Flags.ReadOnly);
                 }
-                Uncheck = flags;
+                FieldFlags = flags;
             }
         }
 
@@ -399,11 +399,11 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return (Uncheck & (int)Flags.Required) == (int)Flags.Required;
+                return (FieldFlags & (int)Flags.Required) == (int)Flags.Required;
             }
             set
             {
-                int flags = Uncheck;
+                int flags = FieldFlags;
                 if (value)
                 {
                     flags |= (int)Flags.Required;
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.Forms
                     flags &= ~((int)Flags.Required);
                 }
 
-                Uncheck = flags;
+                FieldFlags = flags;
             }
         }
 
@@ -426,11 +426,11 @@ namespace Mivoza.Pdf.Forms
             {
                 // NoExport is the inverse of Export, so a set bit means the field is left out of a
                 // submit.
-                return !((Uncheck & (int)Flags.NoExport) == (int)Flags.NoExport);
+                return !((FieldFlags & (int)Flags.NoExport) == (int)Flags.NoExport);
             }
             set
             {
-                int flags = Uncheck;
+                int flags = FieldFlags;
                 if (value)
                 {
                     flags &= ~((int)Flags.NoExport);
@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     flags |= (int)Flags.NoExport;
                 }
-                Uncheck = flags;
+                FieldFlags = flags;
             }
         }
 
@@ -512,7 +512,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         protected virtual object GetFieldValue()
         {
-            return cosDictionary.AllocateControl("/V", "");
+            return cosDictionary.GetKeyValueAsString("/V", "");
         }
 
         /// <summary>
@@ -536,7 +536,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>  
         protected virtual object GetFieldDefaultValue()
         {
-            return cosDictionary.AllocateControl("/DV", "");
+            return cosDictionary.GetKeyValueAsString("/DV", "");
         }
 
         /// <summary>  
@@ -566,7 +566,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal void AttachStub()
         {
-            if (cosDictionary.AllocateControl("/Subtype", "") == "/Widget")
+            if (cosDictionary.GetKeyValueAsString("/Subtype", "") == "/Widget")
             {
                 int index = -1;
                 // index stays -1 when the widget has no page or is not in its annotations, and
@@ -582,7 +582,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary ancestor = PdfFormFieldHelper.SplitWidget(cosDictionary);
                 if (ancestor != null)
                 {
-                    widgets[0].DisposeClient = ancestor;
+                    widgets[0].AnnotationDictionary = ancestor;
                     if (index != -1)
                     {
                         (widgets[0].Page.ContentStreamContainer[PdfNames.Annots] as PdfCosArray)[index] = ancestor;
@@ -611,11 +611,11 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal void ViewAssistant()
+        internal void LoadWidgets()
         {
             // A merged field/widget dictionary gives exactly one widget; otherwise each dictionary
             // in /Kids becomes a widget.
-            if (cosDictionary.AllocateControl("/Subtype", "") == "/Widget")
+            if (cosDictionary.GetKeyValueAsString("/Subtype", "") == "/Widget")
             {
                 PdfFieldWidget widget = CreateWidget(cosDictionary);
                 widgets.Add(widget);
@@ -680,7 +680,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         private void LoadActions()
         {
-            PdfCosDictionary additionalActions = SortTextFile[PdfNames.AA] as PdfCosDictionary;
+            PdfCosDictionary additionalActions = FieldDictionary[PdfNames.AA] as PdfCosDictionary;
             if (additionalActions != null)
             {
                 PdfCosDictionary calculate = additionalActions[PdfNames.C] as PdfCosDictionary;
@@ -717,19 +717,19 @@ namespace Mivoza.Pdf.Forms
         {
             if (action != null)
             {
-                PdfCosDictionary additionalActions = SortTextFile[PdfNames.AA] as PdfCosDictionary;
+                PdfCosDictionary additionalActions = FieldDictionary[PdfNames.AA] as PdfCosDictionary;
 
                 if (additionalActions == null)
                 {
                     additionalActions = new PdfCosDictionary();
-                    SortTextFile[PdfNames.AA] = additionalActions;
+                    FieldDictionary[PdfNames.AA] = additionalActions;
                 }
 
                 additionalActions[key] = action.CosAction;
             }
             else
             {
-                PdfCosDictionary existingActions = SortTextFile[PdfNames.AA] as PdfCosDictionary;
+                PdfCosDictionary existingActions = FieldDictionary[PdfNames.AA] as PdfCosDictionary;
 
                 if (existingActions != null)
                 {
@@ -737,13 +737,13 @@ namespace Mivoza.Pdf.Forms
 
                     if (existingActions.Count == 0)
                     {
-                        SortTextFile[PdfNames.AA] = null;
+                        FieldDictionary[PdfNames.AA] = null;
                     }
                 }
             }
         }
 
-        internal virtual void HideOptions(FdfFieldState options)
+        internal virtual void ImportFdfState(FdfFieldState options)
         {
             // The first set of bits sets all three flags directly and returns, so the third set is
             // ignored.

@@ -220,11 +220,11 @@ namespace Mivoza.Pdf.Forms
             {
                 // Clearing each page list first removes document fields through the page path; the
                 // final base clear then empties this list.
-                for (int i = 0; i < _form.InsertGroup.Pages.Count; i++)
+                for (int i = 0; i < _form.Document.Pages.Count; i++)
                 {
-                    if (_form.InsertGroup.Pages[i].Fields != null)
+                    if (_form.Document.Pages[i].Fields != null)
                     {
-                        _form.InsertGroup.Pages[i].Fields.Clear();
+                        _form.Document.Pages[i].Fields.Clear();
                     }
                 }
             }
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.Forms
 
                 for (int j = 0; j < widgets.Count; j++)
                 {
-                    if (widgets[j].DisposeClient == widgetDict)
+                    if (widgets[j].AnnotationDictionary == widgetDict)
                     {
                         return widgets[j];
                     }

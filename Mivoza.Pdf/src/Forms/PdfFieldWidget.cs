@@ -29,12 +29,12 @@ namespace Mivoza.Pdf.Forms
         {
             // A new widget gets the Widget subtype and a border style of width 1, which is also
             // the width the getter reports when none is stored.
-            DisposeClient[PdfNames.Subtype] = PdfNames.Widget;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Widget;
 
             PdfCosDictionary bsDictionary = new PdfCosDictionary();
             bsDictionary[PdfNames.S] = PdfNames.S;
             bsDictionary[PdfNames.W] = new PdfCosNumber(1);
-            DisposeClient[PdfNames.BS] = bsDictionary;
+            AnnotationDictionary[PdfNames.BS] = bsDictionary;
 
             annotationType = PdfAnnotationType.Widget;
         }
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Forms
         {
             annotationType = PdfAnnotationType.Widget;
             // Loads the focus and blur actions from an existing additional-actions dictionary.
-            ConnectSymbol();
+            LoadActions();
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Forms
             {
                 this.focusAction = value;
                 // Writes the action under the focus key of the additional actions.
-                InsertDockingPane("/Fo", this.focusAction);
+                SetAdditionalAction("/Fo", this.focusAction);
             }
         }
 
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Forms
             set
             {
                 this.blurAction = value;
-                InsertDockingPane("/Bl", this.blurAction);
+                SetAdditionalAction("/Bl", this.blurAction);
             }
         }
 
@@ -107,14 +107,14 @@ namespace Mivoza.Pdf.Forms
             {
                 PdfColor color = null;
 
-                PdfCosDictionary characteristicsDictionary = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary characteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (characteristicsDictionary != null)
                 {
                     // Arrays with a component count other than 1, 3 or 4 yield a null colour.
-                    PdfCosArray bcArray = characteristicsDictionary.ReduceConfig("/BC", null);
+                    PdfCosArray bcArray = characteristicsDictionary.GetKeyValueAsArray("/BC", null);
                     if (bcArray != null)
                     {
-                        double[] colorComponents = bcArray.UnregisterDockingPane();
+                        double[] colorComponents = bcArray.ToDoubleArray();
                         switch (colorComponents.Length)
                         {
                             case 1:
@@ -144,18 +144,18 @@ namespace Mivoza.Pdf.Forms
                         throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
                     }
 
-                    PdfCosDictionary characteristicsDictionary = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary characteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (characteristicsDictionary == null)
                     {
                         characteristicsDictionary = new PdfCosDictionary();
-                        this.DisposeClient[PdfNames.MK] = characteristicsDictionary;
+                        this.AnnotationDictionary[PdfNames.MK] = characteristicsDictionary;
                     }
-                    PdfCosArray bcArray = new PdfCosArray(value.Uncheck);
+                    PdfCosArray bcArray = new PdfCosArray(value.Components);
                     characteristicsDictionary[PdfNames.BC] = bcArray;
                 }
                 else
                 {
-                    PdfCosDictionary characteristicsDictionary = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary characteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (characteristicsDictionary != null)
                     {
                         characteristicsDictionary[PdfNames.BC] = null;
@@ -163,13 +163,13 @@ namespace Mivoza.Pdf.Forms
                         // gone, so no empty dictionary is written.
                         if (characteristicsDictionary.Count == 0)
                         {
-                            this.DisposeClient[PdfNames.MK] = null;
+                            this.AnnotationDictionary[PdfNames.MK] = null;
                         }
                     }
                 }
 
                 // Appearance-affecting change; the stored appearance is refreshed afterwards.
-                DeleteLine();
+                RebuildAppearance();
             }
         }
 
@@ -184,10 +184,10 @@ namespace Mivoza.Pdf.Forms
                 // A missing border style dictionary or width entry means width 1.
                 double width = 1;
 
-                PdfCosDictionary borderStyleDictionary = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary borderStyleDictionary = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (borderStyleDictionary != null)
                 {
-                    width = borderStyleDictionary.CopyBitmap("/W", 1);
+                    width = borderStyleDictionary.GetKeyValueAsNumber("/W", 1);
                 }
 
                 return width;
@@ -204,17 +204,17 @@ namespace Mivoza.Pdf.Forms
                 // the appearance for no change.
                 if (value != this.BorderWidth)
                 {
-                    PdfCosDictionary borderStyleDictionary = this.DisposeClient[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary borderStyleDictionary = this.AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (borderStyleDictionary == null)
                     {
                         borderStyleDictionary = new PdfCosDictionary();
-                        this.DisposeClient[PdfNames.BS] = borderStyleDictionary;
+                        this.AnnotationDictionary[PdfNames.BS] = borderStyleDictionary;
                         // A newly created border style dictionary also receives the style entry,
                         // matching the constructor's defaults.
                         borderStyleDictionary[PdfNames.S] = PdfNames.S;
                     }
                     borderStyleDictionary[PdfNames.W] = new PdfCosNumber(value);
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
@@ -229,13 +229,13 @@ namespace Mivoza.Pdf.Forms
             {
                 PdfColor color = null;
 
-                PdfCosDictionary characteristicsDictionary = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary characteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (characteristicsDictionary != null)
                 {
-                    PdfCosArray bgArray = characteristicsDictionary.ReduceConfig("/BG", null);
+                    PdfCosArray bgArray = characteristicsDictionary.GetKeyValueAsArray("/BG", null);
                     if (bgArray != null)
                     {
-                        double[] colorComponents = bgArray.UnregisterDockingPane();
+                        double[] colorComponents = bgArray.ToDoubleArray();
                         switch (colorComponents.Length)
                         {
                             case 1:
@@ -263,29 +263,29 @@ namespace Mivoza.Pdf.Forms
                         throw new ArgumentOutOfRangeException("BackgroundColor", "BackgroundColor must be Gray, RGB or CMYK.");
                     }
 
-                    PdfCosDictionary characteristicsDictionary = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary characteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (characteristicsDictionary == null)
                     {
                         characteristicsDictionary = new PdfCosDictionary();
-                        this.DisposeClient[PdfNames.MK] = characteristicsDictionary;
+                        this.AnnotationDictionary[PdfNames.MK] = characteristicsDictionary;
                     }
-                    PdfCosArray bgArray = new PdfCosArray(value.Uncheck);
+                    PdfCosArray bgArray = new PdfCosArray(value.Components);
                     characteristicsDictionary[PdfNames.BG] = bgArray;
                 }
                 else
                 {
-                    PdfCosDictionary characteristicsDictionary = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary characteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (characteristicsDictionary != null)
                     {
                         characteristicsDictionary[PdfNames.BG] = null;
                         if (characteristicsDictionary.Count == 0)
                         {
-                            this.DisposeClient[PdfNames.MK] = null;
+                            this.AnnotationDictionary[PdfNames.MK] = null;
                         }
                     }
                 }
 
-                DeleteLine();
+                RebuildAppearance();
             }
         }
 
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Forms
 
                 // The text colour is read back from the default appearance string, scanning tokens
                 // from the end so the last colour operator wins.
-                string regionList = PdfFormFieldHelper.GetDefaultAppearance(DisposeClient);
+                string regionList = PdfFormFieldHelper.GetDefaultAppearance(AnnotationDictionary);
                 if (regionList != "")
                 {
                     string[] tokens = regionList.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -394,7 +394,7 @@ namespace Mivoza.Pdf.Forms
                 // The whole default appearance string is rebuilt from the current font and the new
                 // colour, so setting the colour keeps the font operator.
                 GenerateBitmap(this.font, value);
-                DeleteLine();
+                RebuildAppearance();
             }
         }
 
@@ -408,10 +408,10 @@ namespace Mivoza.Pdf.Forms
             {
                 int rotation = 0;
 
-                PdfCosDictionary characteristicsDictionary = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary characteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (characteristicsDictionary != null)
                 {
-                    rotation = characteristicsDictionary.ConnectSymbol("/R", 0);
+                    rotation = characteristicsDictionary.GetKeyValueAsInt("/R", 0);
                 }
 
                 return rotation;
@@ -428,14 +428,14 @@ namespace Mivoza.Pdf.Forms
 
                 if (value != this.Rotation)
                 {
-                    PdfCosDictionary characteristicsDictionary = this.DisposeClient[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary characteristicsDictionary = this.AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (characteristicsDictionary == null)
                     {
                         characteristicsDictionary = new PdfCosDictionary();
-                        this.DisposeClient[PdfNames.MK] = characteristicsDictionary;
+                        this.AnnotationDictionary[PdfNames.MK] = characteristicsDictionary;
                     }
                     characteristicsDictionary[PdfNames.R] = new PdfCosNumber(value);
-                    DeleteLine();
+                    RebuildAppearance();
                 }
             }
         }
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.Forms
                 // TextColor is read from the old appearance string before it is overwritten, so
                 // the colour survives a font change.
                 GenerateBitmap(this.font, this.TextColor);
-                DeleteLine();
+                RebuildAppearance();
             }
         }
 
@@ -537,7 +537,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // The enum value is written directly as the annotation flags, replacing every
                 // other flag bit.
-                this.DisposeClient[PdfNames.F] = new PdfCosNumber((int)value);
+                this.AnnotationDictionary[PdfNames.F] = new PdfCosNumber((int)value);
             }
         }
 
@@ -661,16 +661,16 @@ namespace Mivoza.Pdf.Forms
             this.page = null;
         }
 
-        internal override void ReduceConfig()
+        internal override void LoadAppearance()
         {
             string fontResourceName = "";
             double fontSize = 0;
 
             // Base state is loaded first; the font is then rebuilt from the default appearance
             // string.
-            base.ReduceConfig();
+            base.LoadAppearance();
 
-            string regionList = PdfFormFieldHelper.GetDefaultAppearance(DisposeClient);
+            string regionList = PdfFormFieldHelper.GetDefaultAppearance(AnnotationDictionary);
             if (regionList != "")
             {
                 string[] tokens = regionList.Split(new char[] { ' ', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
@@ -693,10 +693,10 @@ namespace Mivoza.Pdf.Forms
 
             if (fontResourceName != "")
             {
-                PdfCosDictionary fontDictionary = PdfFormFieldHelper.FindFontDictionary(DisposeClient, fontResourceName);
+                PdfCosDictionary fontDictionary = PdfFormFieldHelper.FindFontDictionary(AnnotationDictionary, fontResourceName);
                 if (fontDictionary != null)
                 {
-                    this.font = PdfFont.FreeDevice(fontDictionary);
+                    this.font = PdfFont.CreateFromDictionary(fontDictionary);
                     if (this.font != null)
                     {
                         // A failed size parse leaves the size at 0.
@@ -706,11 +706,11 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void ConnectSymbol()
+        internal override void LoadActions()
         {
-            base.ConnectSymbol();
+            base.LoadActions();
 
-            PdfCosDictionary aaDictionary = this.DisposeClient[PdfNames.AA] as PdfCosDictionary;
+            PdfCosDictionary aaDictionary = this.AnnotationDictionary[PdfNames.AA] as PdfCosDictionary;
             if (aaDictionary != null)
             {
                 InitAdditionalAction(aaDictionary, "/Fo", ref this.focusAction);
@@ -718,13 +718,13 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal virtual string CopyBitmap(PdfFont textFont, PdfColor textColor)
+        internal virtual string GetDefaultAppearance(PdfFont textFont, PdfColor textColor)
         {
             string determinedPattern = "";
             if (textFont != null)
             {
                 // Sizes print with up to six decimals in invariant culture, e.g. "/F1 12 Tf ".
-                determinedPattern = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", textFont.SplitPage, textFont.Size);
+                determinedPattern = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", textFont.ResourceName, textFont.Size);
             }
 
             string retStr = "";
@@ -732,7 +732,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // The returned component count picks the operator; other counts add no colour
                 // operator.
-                switch (textColor.PublishDevice(doubleBuffer, 0))
+                switch (textColor.GetComponents(doubleBuffer, 0))
                 {
                     case 1:
                         retStr = string.Format(CultureInfo.InvariantCulture, "{0:0.######} g ", doubleBuffer[0]);
@@ -753,21 +753,21 @@ namespace Mivoza.Pdf.Forms
 
         internal void GenerateBitmap(PdfFont textFont, PdfColor textColor)
         {
-            string input = CopyBitmap(textFont, textColor);
+            string input = GetDefaultAppearance(textFont, textColor);
 
-            DisposeClient[PdfNames.DA] = new PdfCosString(input);
+            AnnotationDictionary[PdfNames.DA] = new PdfCosString(input);
 
             if (textFont != null)
             {
-                PdfCosDictionary drDictionary = this.DisposeClient[PdfNames.DR] as PdfCosDictionary;
+                PdfCosDictionary drDictionary = this.AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
                 if (drDictionary == null)
                 {
                     drDictionary = new PdfCosDictionary();
-                    this.DisposeClient[PdfNames.DR] = drDictionary;
+                    this.AnnotationDictionary[PdfNames.DR] = drDictionary;
                 }
 
                 PdfCosDictionary tempList = new PdfCosDictionary();
-                tempList[textFont.SplitPage] = textFont.DetachWindow;
+                tempList[textFont.ResourceName] = textFont.FontDictionary;
                 // Replaces the font resources with only this font, dropping any earlier font
                 // entries.
                 drDictionary[PdfNames.Font] = tempList;
@@ -778,7 +778,7 @@ namespace Mivoza.Pdf.Forms
         /// Fills the whole appearance rectangle with the background colour; nothing is drawn when
         /// it is null.
         /// </summary>
-        internal virtual void AllocateControl(PdfAnnotationAppearance appearance)
+        internal virtual void DrawBackground(PdfAnnotationAppearance appearance)
         {
             PdfColor color = this.BackgroundColor;
             if (color != null)
@@ -786,16 +786,16 @@ namespace Mivoza.Pdf.Forms
                 double width = appearance.Width;
                 double height = appearance.Height;
 
-                ContentStreamWriter.MoveTo(appearance.Graphics.SaveToolbar.InternalStream, 0, 0);
-                ContentStreamWriter.LineTo(appearance.Graphics.SaveToolbar.InternalStream, width, 0);
-                ContentStreamWriter.LineTo(appearance.Graphics.SaveToolbar.InternalStream, width, height);
-                ContentStreamWriter.LineTo(appearance.Graphics.SaveToolbar.InternalStream, 0, height);
-                ContentStreamWriter.ClosePath(appearance.Graphics.SaveToolbar.InternalStream);
-                ContentStreamWriter.SetFillColorSpace(appearance.Graphics.SaveToolbar.InternalStream, color.ColorSpace.FreePlugin);
+                ContentStreamWriter.MoveTo(appearance.Graphics.ContentStream.InternalStream, 0, 0);
+                ContentStreamWriter.LineTo(appearance.Graphics.ContentStream.InternalStream, width, 0);
+                ContentStreamWriter.LineTo(appearance.Graphics.ContentStream.InternalStream, width, height);
+                ContentStreamWriter.LineTo(appearance.Graphics.ContentStream.InternalStream, 0, height);
+                ContentStreamWriter.ClosePath(appearance.Graphics.ContentStream.InternalStream);
+                ContentStreamWriter.SetFillColorSpace(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace.FreePlugin);
 
-                int componentCount = color.PublishDevice(doubleBuffer, 0);
-                ContentStreamWriter.SetFillColor(appearance.Graphics.SaveToolbar.InternalStream, color.ColorSpace, doubleBuffer, 0, componentCount);
-                ContentStreamWriter.Fill(appearance.Graphics.SaveToolbar.InternalStream);
+                int componentCount = color.GetComponents(doubleBuffer, 0);
+                ContentStreamWriter.SetFillColor(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, componentCount);
+                ContentStreamWriter.Fill(appearance.Graphics.ContentStream.InternalStream);
             }
         }
 
@@ -803,7 +803,7 @@ namespace Mivoza.Pdf.Forms
         /// Strokes the border along a path inset by half the width so the stroke stays inside the
         /// box.
         /// </summary>
-        internal virtual double[] ListPage(PdfAnnotationAppearance appearance, bool flag)
+        internal virtual double[] DrawBorder(PdfAnnotationAppearance appearance, bool flag)
         {
             PdfColor color = this.BorderColor;
             double width = this.BorderWidth;
@@ -817,17 +817,17 @@ namespace Mivoza.Pdf.Forms
                 double areaWidth = appearance.Width;
                 double areaHeight = appearance.Height;
 
-                ContentStreamWriter.MoveTo(appearance.Graphics.SaveToolbar.InternalStream, width / 2, width / 2);
-                ContentStreamWriter.LineTo(appearance.Graphics.SaveToolbar.InternalStream, areaWidth - width / 2, width / 2);
-                ContentStreamWriter.LineTo(appearance.Graphics.SaveToolbar.InternalStream, areaWidth - width / 2, areaHeight - width / 2);
-                ContentStreamWriter.LineTo(appearance.Graphics.SaveToolbar.InternalStream, width / 2, areaHeight - width / 2);
-                ContentStreamWriter.ClosePath(appearance.Graphics.SaveToolbar.InternalStream);
-                ContentStreamWriter.SetStrokeColorSpace(appearance.Graphics.SaveToolbar.InternalStream, color.ColorSpace.FreePlugin);
+                ContentStreamWriter.MoveTo(appearance.Graphics.ContentStream.InternalStream, width / 2, width / 2);
+                ContentStreamWriter.LineTo(appearance.Graphics.ContentStream.InternalStream, areaWidth - width / 2, width / 2);
+                ContentStreamWriter.LineTo(appearance.Graphics.ContentStream.InternalStream, areaWidth - width / 2, areaHeight - width / 2);
+                ContentStreamWriter.LineTo(appearance.Graphics.ContentStream.InternalStream, width / 2, areaHeight - width / 2);
+                ContentStreamWriter.ClosePath(appearance.Graphics.ContentStream.InternalStream);
+                ContentStreamWriter.SetStrokeColorSpace(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace.FreePlugin);
 
-                int componentCount = color.PublishDevice(doubleBuffer, 0);
-                ContentStreamWriter.SetStrokeColor(appearance.Graphics.SaveToolbar.InternalStream, color.ColorSpace, doubleBuffer, 0, componentCount);
-                ContentStreamWriter.SetLineWidth(appearance.Graphics.SaveToolbar.InternalStream, width);
-                ContentStreamWriter.Stroke(appearance.Graphics.SaveToolbar.InternalStream);
+                int componentCount = color.GetComponents(doubleBuffer, 0);
+                ContentStreamWriter.SetStrokeColor(appearance.Graphics.ContentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, componentCount);
+                ContentStreamWriter.SetLineWidth(appearance.Graphics.ContentStream.InternalStream, width);
+                ContentStreamWriter.Stroke(appearance.Graphics.ContentStream.InternalStream);
 
                 // Returns the inset on each side, the full border width; all zeros when no border
                 // is drawn. With width 2, a 100 by 20 box is stroked from (1,1) to (99,19) and the

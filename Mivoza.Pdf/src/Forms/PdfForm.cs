@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal PdfFixedDocument InsertGroup => document;
+		internal PdfFixedDocument Document => document;
 
 		public PdfFieldCollection Fields => fields;
 
@@ -153,11 +153,11 @@ namespace Mivoza.Pdf.Forms
 				for (int i = 0; i < fieldHierarchy.Count; i++)
 				{
 					bool flag = false;
-					string text = fieldHierarchy[i].AllocateControl("/T", "");
+					string text = fieldHierarchy[i].GetKeyValueAsString("/T", "");
 					for (int j = 0; j < pdfCosArray.Length; j++)
 					{
 						PdfCosDictionary pdfCosDictionary2 = pdfCosArray[j] as PdfCosDictionary;
-						if (pdfCosDictionary2.AllocateControl("/T", "") == text)
+						if (pdfCosDictionary2.GetKeyValueAsString("/T", "") == text)
 						{
 							flag = true;
 							pdfCosDictionary = pdfCosDictionary2;
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		internal void DetachDatabase(PdfField field)
 		{
-			PdfCosDictionary pdfCosDictionary = field.SortTextFile;
+			PdfCosDictionary pdfCosDictionary = field.FieldDictionary;
 			for (PdfCosDictionary pdfCosDictionary2 = pdfCosDictionary[PdfNames.Parent] as PdfCosDictionary; pdfCosDictionary2 != null; pdfCosDictionary2 = (pdfCosDictionary[PdfNames.Parent] as PdfCosDictionary))
 			{
 				PdfCosArray pdfCosArray = pdfCosDictionary2[PdfNames.Kids] as PdfCosArray;
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.Forms
 					if (pdfCosDictionary != null && pdfCosDictionary[PdfNames.Parent] == null)
 					{
 						pdfCosDictionary[PdfNames.Parent] = formDictionary;
-						pdfCosDictionary.SearchDeployment = false;
+						pdfCosDictionary.IsModified = false;
 					}
 				}
 				if (pdfCosArray != null)
@@ -289,25 +289,25 @@ namespace Mivoza.Pdf.Forms
 								PdfCosIndirectReference pdfCosIndirectReference = contentStreamContainer[PdfNames.Annots] as PdfCosIndirectReference;
 								if (pdfCosIndirectReference != null)
 								{
-									pdfCosArray2 = (document.CloneDrive.SortTextFile.AllocateControl(pdfCosIndirectReference, document.CloneDrive.SortTextFile.SecurityHandler, true, "") as PdfCosArray);
+									pdfCosArray2 = (document.PdfFile.FileParser.AllocateControl(pdfCosIndirectReference, document.PdfFile.FileParser.SecurityHandler, true, "") as PdfCosArray);
 								}
 							}
 							if (pdfCosArray2 != null)
 							{
-								if (pdfCosArray2.IndexOf(pdfField.Widgets[k].DisposeClient) != -1)
+								if (pdfCosArray2.IndexOf(pdfField.Widgets[k].AnnotationDictionary) != -1)
 								{
 									num = l;
 									break;
 								}
 								// A widget that is not found by identity is also matched by object
 								// number against indirect references in Annots.
-								if (pdfField.Widgets[k].DisposeClient is PdfCosDictionaryContainer pdfCosDictionaryContainer)
+								if (pdfField.Widgets[k].AnnotationDictionary is PdfCosDictionaryContainer pdfCosDictionaryContainer)
 								{
 									PdfCosIndirectReference pdfCosIndirectReference2 = null;
 									for (int m = 0; m < pdfCosArray2.Length; m++)
 									{
 										pdfCosIndirectReference2 = (pdfCosArray2[m] as PdfCosIndirectReference);
-										if (pdfCosIndirectReference2 != null && pdfCosIndirectReference2.ObjectNumber == pdfCosDictionaryContainer.RemoveStub)
+										if (pdfCosIndirectReference2 != null && pdfCosIndirectReference2.ObjectNumber == pdfCosDictionaryContainer.StubNumber)
 										{
 											num = l;
 										}
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Forms
 			fields.Clear();
 			formDictionary = new PdfCosDictionaryContainer();
 			formDictionary[PdfNames.Fields] = new PdfCosArray();
-			document.CloneDrive.HideOptions[PdfNames.AcroForm] = formDictionary;
+			document.PdfFile.Catalog[PdfNames.AcroForm] = formDictionary;
 		}
 
 		/// <summary>
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				if (acroFormFields[i] is PdfCosDictionary pdfCosDictionary && !processed.ContainsKey(pdfCosDictionary))
 				{
-					pdfCosDictionary.SearchDeployment = flag;
+					pdfCosDictionary.IsModified = flag;
 					processed[pdfCosDictionary] = true;
 					PdfCosArray pdfCosArray = pdfCosDictionary[PdfNames.Kids] as PdfCosArray;
 					if (pdfCosArray != null)
@@ -374,11 +374,11 @@ namespace Mivoza.Pdf.Forms
 					PdfCosDictionary pdfCosDictionary2 = pdfCosDictionary[PdfNames.AP] as PdfCosDictionary;
 					if (pdfCosDictionary2 != null)
 					{
-						pdfCosDictionary2.UnregisterActivity(flag, seed);
+						pdfCosDictionary2.SetModified(flag, seed);
 						if (pdfCosDictionary2[PdfNames.N] is PdfCosDictionary pdfCosDictionary3)
 						{
-							pdfCosDictionary3.SearchDeployment = flag;
-							pdfCosDictionary3.UnregisterActivity(flag, seed);
+							pdfCosDictionary3.IsModified = flag;
+							pdfCosDictionary3.SetModified(flag, seed);
 						}
 					}
 				}
@@ -440,7 +440,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					// A failure on one field is swallowed so that the remaining fields are still
 					// imported.
-					pdfField.HideOptions(item);
+					pdfField.ImportFdfState(item);
 				}
 				catch
 				{
@@ -696,8 +696,8 @@ namespace Mivoza.Pdf.Forms
 
 		private void HideServer(System.Xml.XmlWriter xmlWriter, PdfCosDictionary fdfDictionary)
 		{
-			string text = fdfDictionary.AllocateControl("/T", "");
-			string text2 = fdfDictionary.AllocateControl("/V", "");
+			string text = fdfDictionary.GetKeyValueAsString("/T", "");
+			string text2 = fdfDictionary.GetKeyValueAsString("/V", "");
 			PdfCosArray pdfCosArray = fdfDictionary[PdfNames.V] as PdfCosArray;
 			PdfCosArray pdfCosArray2 = fdfDictionary[PdfNames.Kids] as PdfCosArray;
 			// An entry is skipped only when it has no name and no kids, so an unnamed parent still
@@ -765,8 +765,8 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		private void BuildControl(System.Xml.XmlWriter xmlWriter, PdfCosDictionary xfdfDictionary)
 		{
-			string text = xfdfDictionary.AllocateControl("/T", "");
-			string text2 = xfdfDictionary.AllocateControl("/V", "");
+			string text = xfdfDictionary.GetKeyValueAsString("/T", "");
+			string text2 = xfdfDictionary.GetKeyValueAsString("/V", "");
 			PdfCosArray pdfCosArray = xfdfDictionary[PdfNames.V] as PdfCosArray;
 			PdfCosArray pdfCosArray2 = xfdfDictionary[PdfNames.Kids] as PdfCosArray;
 			if (!(text != ""))

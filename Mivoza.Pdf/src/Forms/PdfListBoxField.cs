@@ -26,32 +26,32 @@ namespace Mivoza.Pdf.Forms
 
 			this.Type = PdfFieldType.ListBox;
 
-			SortTextFile[PdfNames.FT] = PdfNames.Ch;
-			SortTextFile[PdfNames.Type] = PdfNames.Annot;
-			SortTextFile[PdfNames.Subtype] = PdfNames.Widget;
+			FieldDictionary[PdfNames.FT] = PdfNames.Ch;
+			FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+			FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
 			// The one-point rectangle is only a placeholder size until the widget is placed on a
 			// page.
-			SortTextFile[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 			// A flag value of 4 marks the annotation as printable.
-			SortTextFile[PdfNames.F] = new PdfCosNumber(4);
-			SortTextFile[PdfNames.T] = new PdfCosString(name);
+			FieldDictionary[PdfNames.F] = new PdfCosNumber(4);
+			FieldDictionary[PdfNames.T] = new PdfCosString(name);
 			PdfCosArray opt = new PdfCosArray();
 			// An empty option array is created up front because the item collection writes into
 			// Opt and expects it to be present.
-			SortTextFile[PdfNames.Opt] = opt;
+			FieldDictionary[PdfNames.Opt] = opt;
 
 			PdfCosDictionary bs = new PdfCosDictionary();
 			bs[PdfNames.S] = PdfNames.S;
 			bs[PdfNames.W] = new PdfCosNumber(1);
-			SortTextFile[PdfNames.BS] = bs;
+			FieldDictionary[PdfNames.BS] = bs;
 
 			// FreePlugin is derived from the finished dictionary, so it has to come after every
 			// entry above is set.
-			this.FreePlugin = PdfFormFieldHelper.ExpandDottedName(this.SortTextFile);
+			this.RootDictionary = PdfFormFieldHelper.ExpandDottedName(this.FieldDictionary);
 
 			// Widgets[0] is only used after this call, which is why the font and color settings
 			// come last.
-			this.ViewAssistant();
+			this.LoadWidgets();
 
 			this.Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
 			this.Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
@@ -74,16 +74,16 @@ namespace Mivoza.Pdf.Forms
 				opt = new PdfCosArray();
 				dictionary[PdfNames.Opt] = opt;
 			}
-			this.SortTextFile = dictionary;
+			this.FieldDictionary = dictionary;
 
 			if (assignName)
 			{
 				this.name = name;
 				// FreePlugin is only derived when the caller asks for the name to be assigned.
-				this.FreePlugin = PdfFormFieldHelper.ExpandDottedName(this.SortTextFile);
+				this.RootDictionary = PdfFormFieldHelper.ExpandDottedName(this.FieldDictionary);
 			}
 
-			this.ViewAssistant();
+			this.LoadWidgets();
 			// Items and selection are read from the dictionary only after the widgets exist.
 			this.PopulateField();
 		}
@@ -100,11 +100,11 @@ namespace Mivoza.Pdf.Forms
 			{
 				// Bit 0x200000 of the field flags controls multi selection. The sort and commit
 				// bits are kept in the same flags word.
-				return (this.Uncheck & 0x200000) == 0x200000;
+				return (this.FieldFlags & 0x200000) == 0x200000;
 			}
 			set
 			{
-				int flags = this.Uncheck;
+				int flags = this.FieldFlags;
 				if (value)
 				{
 					flags |= 0x200000;
@@ -113,11 +113,11 @@ namespace Mivoza.Pdf.Forms
 				{
 					flags &= ~0x200000;
 				}
-				this.Uncheck = flags;
+				this.FieldFlags = flags;
 			}
 		}
 
-		internal override void HideOptions(FdfFieldState fieldData)
+		internal override void ImportFdfState(FdfFieldState fieldData)
 		{
 			var readOnly = this.ReadOnly;
 			// ReadOnly is lifted for the import, because SearchSymbol ignores writes while the
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Forms
 				int selectedIndex = -1;
 				for (int i = 0; i < fieldData.Values.Length; i++)
 				{
-					selectedIndex = this.parentQuery.ConnectRegistry(fieldData.Values[i]);
+					selectedIndex = this.items.ConnectRegistry(fieldData.Values[i]);
 					if (selectedIndex != -1)
 					{
 						selectedIndexList.Add(selectedIndex);
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Forms
 				}
 			}
 			this.ReadOnly = readOnly;
-			base.HideOptions(fieldData);
+			base.ImportFdfState(fieldData);
 
 			// long.MaxValue means the value is absent, so each flag source is applied only when it
 			// is present.

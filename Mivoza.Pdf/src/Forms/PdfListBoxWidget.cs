@@ -39,13 +39,13 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void DeleteLine()
+		internal override void RebuildAppearance()
 		{
-			if (this.ToggleServer.IsZeroArea)
+			if (this.Rectangle.IsZeroArea)
 			{
 				return;
 			}
-			PdfStandardRectangle mediaBox = this.ToggleServer;
+			PdfStandardRectangle mediaBox = this.Rectangle;
 			// At 90 or 270 degrees the appearance box is built with width and height swapped. For
 			// example, a 100x20 box becomes 20x100.
 			int rotation = this.Rotation;
@@ -72,40 +72,40 @@ namespace Mivoza.Pdf.Forms
 			}
 
 			this.NormalAppearance = new PdfAnnotationAppearance(width, height);
-			this.NormalAppearance.Graphics.ConnectRegistry();
+			this.NormalAppearance.Graphics.ClearContent();
 
-			PdfCosArray translateMatrix = this.UncheckTextFile();
+			PdfCosArray translateMatrix = this.CreateRotationMatrix();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = translateMatrix; 
 
-			this.AllocateControl(appearance);
+			this.DrawBackground(appearance);
 
 			// The margins come back as left, bottom, right, top. The text area is the box minus
 			// these, and is passed along as x, y, width, height.
-			double[] cropBoxMargins = this.ListPage(this.appearance, false);
+			double[] cropBoxMargins = this.DrawBorder(this.appearance, false);
 
-			ContentStreamWriter.ToggleDisk(this.appearance.Graphics.SaveToolbar.InternalStream, cropBoxMargins[0], cropBoxMargins[1], width - cropBoxMargins[0] - cropBoxMargins[2], height - cropBoxMargins[1] - cropBoxMargins[3], 0);
+			ContentStreamWriter.ToggleDisk(this.appearance.Graphics.ContentStream.InternalStream, cropBoxMargins[0], cropBoxMargins[1], width - cropBoxMargins[0] - cropBoxMargins[2], height - cropBoxMargins[1] - cropBoxMargins[3], 0);
 
-			ContentStreamWriter.ClipNonZero(this.appearance.Graphics.SaveToolbar.InternalStream);
+			ContentStreamWriter.ClipNonZero(this.appearance.Graphics.ContentStream.InternalStream);
 
 			if (this.Font != null)
 			{
 				// The font is registered both in DR under DisposeClient and in the appearance's
 				// own resources, so that the name used in DA resolves in both places.
-				PdfCosDictionary document = this.DisposeClient[PdfNames.DR] as PdfCosDictionary;
+				PdfCosDictionary document = this.AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
 				if (document == null)
 				{
 					document = new PdfCosDictionary();
-					this.DisposeClient[PdfNames.DR] = document;
+					this.AnnotationDictionary[PdfNames.DR] = document;
 				}
 
 				PdfCosDictionary dictionary = new PdfCosDictionary();
 				// This replaces any existing font dictionary under DR.
 				document[PdfNames.Font] = dictionary;
 
-				dictionary[this.Font.SplitPage] = this.Font.DetachWindow;
-				string fontColor = this.CopyBitmap(this.Font, this.TextColor);
+				dictionary[this.Font.ResourceName] = this.Font.FontDictionary;
+				string fontColor = this.GetDefaultAppearance(this.Font, this.TextColor);
 
-				this.DisposeClient[PdfNames.DA] = new PdfCosString(fontColor);
+				this.AnnotationDictionary[PdfNames.DA] = new PdfCosString(fontColor);
 
 				PdfCosDictionary appearanceResources = this.appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
 				if (appearanceResources == null)
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Forms
 					appearanceResources[PdfNames.Font] = fonts;
 				}
 
-				fonts[this.Font.SplitPage] = this.Font.DetachWindow;
+				fonts[this.Font.ResourceName] = this.Font.FontDictionary;
 
 				PdfCosArray procSet = new PdfCosArray();
 				procSet.Add(PdfNames.PDF);
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Forms
 					}
 				}
 
-				PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "/Tx BMC\n");
+				PdfTokenWriter.Write(this.appearance.Graphics.ContentStream.InternalStream, "/Tx BMC\n");
 
 				int[] selectedOptions = this.ListBoxField.SelectedIndexes;
 				if (selectedOptions == null)
@@ -195,11 +195,11 @@ namespace Mivoza.Pdf.Forms
 					}
 				}
 
-				PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "BT\n");
+				PdfTokenWriter.Write(this.appearance.Graphics.ContentStream.InternalStream, "BT\n");
 
-				string opiColor = this.CopyBitmap(this.Font, this.TextColor);
-				PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, opiColor);
-				PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "\n");
+				string opiColor = this.GetDefaultAppearance(this.Font, this.TextColor);
+				PdfTokenWriter.Write(this.appearance.Graphics.ContentStream.InternalStream, opiColor);
+				PdfTokenWriter.Write(this.appearance.Graphics.ContentStream.InternalStream, "\n");
 
 				double nextYPos = yPos;
 				// The first Td is absolute from the text origin, with at least 2 pt of inset. Each
@@ -208,18 +208,18 @@ namespace Mivoza.Pdf.Forms
 
 				for (int i = startIndex; i <= lastIndex; i++)
 				{
-					PdfTokenWriter.WriteNumbers(this.appearance.Graphics.SaveToolbar.InternalStream, new[] { nextXPos, nextYPos });
-					PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
-					byte[] itemTokenData = this.Font.BuildControl(this.ListBoxField.Items[i].Name, false);
-					this.appearance.Graphics.SaveToolbar.InternalStream.Write(itemTokenData, 0, itemTokenData.Length);
-					PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
+					PdfTokenWriter.WriteNumbers(this.appearance.Graphics.ContentStream.InternalStream, new[] { nextXPos, nextYPos });
+					PdfTokenWriter.Write(this.appearance.Graphics.ContentStream.InternalStream, "Td\n");
+					byte[] itemTokenData = this.Font.EncodeText(this.ListBoxField.Items[i].Name, false);
+					this.appearance.Graphics.ContentStream.InternalStream.Write(itemTokenData, 0, itemTokenData.Length);
+					PdfTokenWriter.Write(this.appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 					nextXPos = 0;
 					// Td offsets are relative, so every later line moves down by exactly one row
 					// pitch.
 					nextYPos = -this.Font.Size * lineHeight;
 				}
 
-				PdfTokenWriter.Write(this.appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
+				PdfTokenWriter.Write(this.appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
 				this.appearance.Graphics.CompressAndClose();
 			}
 		}

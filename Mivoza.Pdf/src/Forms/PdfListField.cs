@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		protected bool isUnlistedValue;
 		protected bool edit;
-		internal PdfListItemCollection parentQuery;
+		internal PdfListItemCollection items;
 		protected int selectedIndex;
 		protected int[] selectedIndexes;
 		/// <summary>
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			this.edit = false;
 			this.isUnlistedValue = false;
-			this.parentQuery = new PdfListItemCollection(this);
+			this.items = new PdfListItemCollection(this);
 			this.selectedIndex = -1;
 			this.selectedIndexes = null;
 		}
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return this.parentQuery;
+				return this.items;
 			}
 		}
 
@@ -56,11 +56,11 @@ namespace Mivoza.Pdf.Forms
 			{
 				// Bit 0x80000 is the sort flag. It is stored in the field flags only, and the
 				// items themselves are not reordered here.
-				return (this.Uncheck & 0x80000) == 0x80000;
+				return (this.FieldFlags & 0x80000) == 0x80000;
 			}
 			set
 			{
-				int flags = this.Uncheck;
+				int flags = this.FieldFlags;
 				if (value)
 				{
 					flags |= 0x80000;
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					flags &= ~0x80000;
 				}
-				this.Uncheck = flags;
+				this.FieldFlags = flags;
 			}
 		}
 
@@ -81,11 +81,11 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// Bit 0x4000000 is the commit-on-selection-change flag.
-				return (this.Uncheck & 0x4000000) == 0x4000000;
+				return (this.FieldFlags & 0x4000000) == 0x4000000;
 			}
 			set
 			{
-				int flags = this.Uncheck;
+				int flags = this.FieldFlags;
 				if (value)
 				{
 					flags |= 0x4000000;
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					flags &= ~0x4000000;
 				}
-				this.Uncheck = flags;
+				this.FieldFlags = flags;
 			}
 		}
 
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Forms
 
 					for (int i = 0; i < this.Widgets.Count; i++)
 					{
-						this.Widgets[i].DeleteLine();
+						this.Widgets[i].RebuildAppearance();
 					}
 				}
 			}
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				// -1 is allowed and clears the selection. Any other value must index an existing
 				// item.
-				if (value < -1 || value >= this.parentQuery.Count)
+				if (value < -1 || value >= this.items.Count)
 				{
 					throw new ArgumentOutOfRangeException("SelectedIndex", "SelectedIndex can not be lower than -1 or greater than or equal to Items.Count");
 				}
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Forms
 					selectedIndexes = new PdfCosArray(new[] { (double)this.selectedIndex });
 				}
 
-				this.SortTextFile[PdfNames.I] = selectedIndexes;
+				this.FieldDictionary[PdfNames.I] = selectedIndexes;
 			}
 		}
 
@@ -183,10 +183,10 @@ namespace Mivoza.Pdf.Forms
 					{
 						if (value[i] >= 0)
 						{
-							if (value[i] < this.parentQuery.Count)
+							if (value[i] < this.items.Count)
 							{
 								selectedIndexes.Add(new PdfCosNumber(value[i]));
-								selectedValues.Add(new PdfCosString(this.parentQuery[value[i]].Value));
+								selectedValues.Add(new PdfCosString(this.items[value[i]].Value));
 								selectedIndexList.Add(value[i]);
 							}
 						}
@@ -218,12 +218,12 @@ namespace Mivoza.Pdf.Forms
 					this.selectedIndexes = null;
 				}
 
-				this.SortTextFile[PdfNames.I] = selectedIndexes;
-				this.SortTextFile[PdfNames.V] = selectedValues;
+				this.FieldDictionary[PdfNames.I] = selectedIndexes;
+				this.FieldDictionary[PdfNames.V] = selectedValues;
 
 				for (int i = 0; i < this.Widgets.Count; i++)
 				{
-					this.Widgets[i].DeleteLine();
+					this.Widgets[i].RebuildAppearance();
 				}
 			}
 		}
@@ -239,13 +239,13 @@ namespace Mivoza.Pdf.Forms
 				{
 					return null;
 				}
-				return this.parentQuery[this.selectedIndex];
+				return this.items[this.selectedIndex];
 			}
 			set
 			{
 				// Null is accepted and yields index -1, which clears the selection. An item that
 				// is not in the list throws.
-				int index = this.parentQuery.IndexOf(value);
+				int index = this.items.IndexOf(value);
 				if (index == -1)
 				{
 					if (value != null)
@@ -276,7 +276,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					return null;
 				}
-				return this.parentQuery[this.selectedIndex].Value;
+				return this.items[this.selectedIndex].Value;
 			}
 			set
 			{
@@ -291,11 +291,11 @@ namespace Mivoza.Pdf.Forms
 					}
 
 					bool found = false;
-					for (int i = 0; i < this.parentQuery.Count; i++)
+					for (int i = 0; i < this.items.Count; i++)
 					{
 						// The first item whose value matches exactly wins, so duplicate values
 						// always select the earliest one.
-						if (this.parentQuery[i].Value == value)
+						if (this.items[i].Value == value)
 						{
 							this.SelectedIndex = i;
 							found = true;
@@ -331,14 +331,14 @@ namespace Mivoza.Pdf.Forms
 
 			// V may be a single string or an array of strings. Only the single-string form sets
 			// fieldValue.
-			PdfCosString sValue = this.SortTextFile[PdfNames.V] as PdfCosString;
+			PdfCosString sValue = this.FieldDictionary[PdfNames.V] as PdfCosString;
 			if (sValue != null)
 			{
 				fieldValue = sValue.Value;
 				values.Add(fieldValue);
 			}
 
-			PdfCosArray svArray = this.SortTextFile[PdfNames.V] as PdfCosArray;
+			PdfCosArray svArray = this.FieldDictionary[PdfNames.V] as PdfCosArray;
 			if (svArray != null)
 			{
 				nullValue = false;
@@ -352,11 +352,11 @@ namespace Mivoza.Pdf.Forms
 				}
 			}
 
-			PdfCosArray selectedIndexes = this.SortTextFile[PdfNames.I] as PdfCosArray;
+			PdfCosArray selectedIndexes = this.FieldDictionary[PdfNames.I] as PdfCosArray;
 			if (selectedIndexes != null)
 			{
 				nullValue = false;
-				indexes.AddRange(selectedIndexes.UpdateWindow());
+				indexes.AddRange(selectedIndexes.ToIntArray());
 			}
 
 			// Indexes are used only when they pair one-to-one with the values. Otherwise the
@@ -367,18 +367,18 @@ namespace Mivoza.Pdf.Forms
 			}
 
 			// Bit 0x40000 marks the field as editable, which allows free-text values.
-			this.edit = (this.Uncheck & 0x40000) == 0x40000;
+			this.edit = (this.FieldFlags & 0x40000) == 0x40000;
 
 			// Sync is suspended so that adding the loaded items does not write them back into Opt.
-			this.parentQuery.BatchBuildMenu = true;
+			this.items.BatchBuildMenu = true;
 			
-			PdfCosArray options = this.SortTextFile[PdfNames.Opt] as PdfCosArray;
+			PdfCosArray options = this.FieldDictionary[PdfNames.Opt] as PdfCosArray;
 			if (options != null)
 			{
 				for (int i = 0; i < options.Length; i++)
 				{
 					PdfListItem item = null;
-					PdfCosArray array = (options.CloseSolution(i) as PdfCosArray);
+					PdfCosArray array = (options.GetElement(i) as PdfCosArray);
 					if (array != null)
 					{
 						// Export value and item name
@@ -386,14 +386,14 @@ namespace Mivoza.Pdf.Forms
 						string itemName = null;
 
 						// get export value
-						PdfCosString cosString = array.CloseSolution(0) as PdfCosString;
+						PdfCosString cosString = array.GetElement(0) as PdfCosString;
 						if (cosString != null)
 						{
 							exportValue = cosString.Value;
 						}
 
 						// get item name if available
-						cosString = array.CloseSolution(1) as PdfCosString;
+						cosString = array.GetElement(1) as PdfCosString;
 						if (cosString != null)
 						{
 							itemName = cosString.Value;
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.Forms
 					}
 					else
 					{
-						PdfCosString exportValue = options.CloseSolution(i) as PdfCosString;
+						PdfCosString exportValue = options.GetElement(i) as PdfCosString;
 						if (exportValue != null)
 						{
 							item = new PdfListItem(exportValue.Value, exportValue.Value);
@@ -431,18 +431,18 @@ namespace Mivoza.Pdf.Forms
 					}
 					if (item != null)
 					{
-						this.parentQuery.Add(item);
+						this.items.Add(item);
 					}
 				}
 			}
 
-			for (int i = 0; i < this.parentQuery.Count; i++)
+			for (int i = 0; i < this.items.Count; i++)
 			{
 				// This path applies only when V is a plain string and there is no I. In that case
 				// the last item matching the value becomes the single selection.
 				if (nullValue)
 				{
-					if (this.parentQuery[i].Value == fieldValue)
+					if (this.items[i].Value == fieldValue)
 					{
 						this.selectedIndex = i;
 						continue;
@@ -453,7 +453,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					selectedList.Add(i);
 				}
-				else if (values.Contains(this.parentQuery[i].Value))
+				else if (values.Contains(this.items[i].Value))
 				{
 					if (indexes.Count == 0)
 					{
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.Forms
 				this.selectedIndexes = selectedList.ToArray();
 			}
 
-			this.parentQuery.BatchBuildMenu = false;
+			this.items.BatchBuildMenu = false;
 		}
 
 		/// <summary>
@@ -512,7 +512,7 @@ namespace Mivoza.Pdf.Forms
 				int selectedIndex = -1;
 				for (int i = 0; i < fieldData.SaveToolbar.Length; i++)
 				{
-					selectedIndex = this.parentQuery.ConnectRegistry(fieldData.SaveToolbar[i]);
+					selectedIndex = this.items.ConnectRegistry(fieldData.SaveToolbar[i]);
 					if (selectedIndex != -1)
 					{
 						selectedIndexList.Add(selectedIndex);
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.Forms
 			int selectedIndex = -1;
 			for (int i = 0; i < values.Length; i++)
 			{
-				selectedIndex = this.parentQuery.ConnectRegistry(values[i]);
+				selectedIndex = this.items.ConnectRegistry(values[i]);
 				if (selectedIndex != -1)
 				{
 					selectedIndexList.Add(selectedIndex);

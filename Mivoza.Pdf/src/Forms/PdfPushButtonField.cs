@@ -23,29 +23,29 @@ namespace Mivoza.Pdf.Forms
 
 			this.Type = PdfFieldType.PushButton;
 
-			SortTextFile[PdfNames.FT] = PdfNames.Btn;
+			FieldDictionary[PdfNames.FT] = PdfNames.Btn;
 			// Bit 1 << 16 in Ff marks the button field as a push button.
-			SortTextFile[PdfNames.Ff] = new PdfCosNumber(1 << 16);
-			SortTextFile[PdfNames.Type] = PdfNames.Annot;
-			SortTextFile[PdfNames.Subtype] = PdfNames.Widget;
+			FieldDictionary[PdfNames.Ff] = new PdfCosNumber(1 << 16);
+			FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+			FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
 			// Highlight mode is set to the name I.
-			SortTextFile[PdfNames.H] = PdfNames.I;
-			SortTextFile[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-			SortTextFile[PdfNames.F] = new PdfCosNumber(4);
-			SortTextFile[PdfNames.T] = new PdfCosString(name);
+			FieldDictionary[PdfNames.H] = PdfNames.I;
+			FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			FieldDictionary[PdfNames.F] = new PdfCosNumber(4);
+			FieldDictionary[PdfNames.T] = new PdfCosString(name);
 
 			PdfCosDictionary bs = new PdfCosDictionary();
 			bs[PdfNames.S] = PdfNames.S;
 			bs[PdfNames.W] = new PdfCosNumber(1);
-			SortTextFile[PdfNames.BS] = bs;
+			FieldDictionary[PdfNames.BS] = bs;
 
 			// FreePlugin is derived from the finished dictionary, so it has to come after every
 			// entry above is set.
-			this.FreePlugin = PdfFormFieldHelper.ExpandDottedName(this.SortTextFile);
+			this.RootDictionary = PdfFormFieldHelper.ExpandDottedName(this.FieldDictionary);
 
-			this.ViewAssistant();
+			this.LoadWidgets();
 
-			// Widgets[0] exists only after ViewAssistant has run.
+			// Widgets[0] exists only after LoadWidgets has run.
 			this.Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
 			this.Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
 		}
@@ -60,15 +60,15 @@ namespace Mivoza.Pdf.Forms
 		{
 			this.Type = PdfFieldType.PushButton;
 
-			this.SortTextFile = dictionary;
+			this.FieldDictionary = dictionary;
 
 			if (assignName)
 			{
 				this.name = name;
-				this.FreePlugin = PdfFormFieldHelper.ExpandDottedName(this.SortTextFile);
+				this.RootDictionary = PdfFormFieldHelper.ExpandDottedName(this.FieldDictionary);
 			}
 
-			this.ViewAssistant();
+			this.LoadWidgets();
 		}
 
 		/// <summary>

@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Forms
 				PdfPushButtonHighlightMode result = PdfPushButtonHighlightMode.None;
 
 				string mode = null;
-				mode = CosDictionary.AllocateControl("/H", "");
+				mode = CosDictionary.GetKeyValueAsString("/H", "");
 
 				switch (mode)
 				{
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Forms
 				PdfCosDictionary mkDict = CosDictionary[PdfNames.MK] as PdfCosDictionary;
 				if (mkDict != null)
 				{
-					result = mkDict.AllocateControl("/CA", "");
+					result = mkDict.GetKeyValueAsString("/CA", "");
 				}
 
 				return result;
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Forms
 				}
 
 				// The look is redrawn even when the caption is unchanged.
-				DeleteLine();
+				RebuildAppearance();
 			}
 		}
 
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Forms
 						}
 					}
 
-					DeleteLine();
+					RebuildAppearance();
 				}
 			}
 		}
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Forms
 				if (mIconSize != value)
 				{
 					mIconSize = value;
-					DeleteLine();
+					RebuildAppearance();
 				}
 			}
 		}
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					// A missing /TP reads as layout 0; the enum value is written and read back as
 					// the raw number.
-					result = (PdfPushButtonIconLayout)mkDictionary.ConnectSymbol("/TP", 0);
+					result = (PdfPushButtonIconLayout)mkDictionary.GetKeyValueAsInt("/TP", 0);
 				}
 
 				return result;
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.Forms
 
 					mkDictionary[PdfNames.TP] = new PdfCosNumber((int)value);
 
-					DeleteLine();
+					RebuildAppearance();
 				}
 			}
 		}
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// A missing /Q reads as 1.
-				return (PdfStringHorizontalAlign)CosDictionary.ConnectSymbol("/Q", 1);
+				return (PdfStringHorizontalAlign)CosDictionary.GetKeyValueAsInt("/Q", 1);
 			}
 
 			set
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					CosDictionary[PdfNames.Q] = new PdfCosNumber((int)value);
 
-					DeleteLine();
+					RebuildAppearance();
 				}
 			}
 		}
@@ -362,9 +362,9 @@ namespace Mivoza.Pdf.Forms
 		/// Rebuilds the cached appearance and icon objects from the /AP and /MK entries of a loaded
 		/// dictionary, so the getters match the file contents.
 		/// </summary>
-		internal override void ReduceConfig()
+		internal override void LoadAppearance()
 		{
-			base.ReduceConfig();
+			base.LoadAppearance();
 
 			PdfCosDictionary apDict = CosDictionary[PdfNames.AP] as PdfCosDictionary;
 			if (apDict != null)
@@ -400,18 +400,18 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void DeleteLine()
+		internal override void RebuildAppearance()
 		{	
 			// Does nothing while this condition holds, and the existing appearance stays as it is.
-			if (ToggleServer.IsZeroArea)
+			if (Rectangle.IsZeroArea)
 			{
 				return;
 			}
 
 			int rot = Rotation;
 
-			double width = ToggleServer.Width;
-			double height = ToggleServer.Height;
+			double width = Rectangle.Width;
+			double height = Rectangle.Height;
 
 			// At a quarter or three-quarter turn, width and height swap, so a 100 by 20 rectangle
 			// gets a 20 by 100 appearance box.
@@ -425,9 +425,9 @@ namespace Mivoza.Pdf.Forms
 			// Only the normal (/N) look is regenerated; the rollover and down looks are kept as
 			// they are.
 			NormalAppearance = new PdfAnnotationAppearance(width, height);
-			NormalAppearance.Graphics.ConnectRegistry();
+			NormalAppearance.Graphics.ClearContent();
 
-			var matrix = UncheckTextFile();
+			var matrix = CreateRotationMatrix();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
 			GenerateApperanceStream(appearance, "/N");
@@ -438,9 +438,9 @@ namespace Mivoza.Pdf.Forms
 			double width = appearance.Width;
 			double height = appearance.Height;
 
-			AllocateControl(appearance);
+			DrawBackground(appearance);
 			// The fourth argument is true only for the /D look.
-			double[] borders = ListPage(appearance, as1 == "/D");
+			double[] borders = DrawBorder(appearance, as1 == "/D");
 
 			// The four values are insets in the order left, bottom, right, top, and they shrink
 			// the drawn box, for example to width - left - right.
@@ -449,8 +449,8 @@ namespace Mivoza.Pdf.Forms
 			double right = borders[2];
 			double top = borders[3];
 
-			ContentStreamWriter.ToggleDisk(appearance.Graphics.SaveToolbar.InternalStream, left, bottom, width - left - right, height - bottom - top, 0);
-			ContentStreamWriter.ClipNonZero(appearance.Graphics.SaveToolbar.InternalStream);
+			ContentStreamWriter.ToggleDisk(appearance.Graphics.ContentStream.InternalStream, left, bottom, width - left - right, height - bottom - top, 0);
+			ContentStreamWriter.ClipNonZero(appearance.Graphics.ContentStream.InternalStream);
 
 			string caption = Caption;
 			// With no font or no caption, only the background and border are drawn, and no text
@@ -462,7 +462,7 @@ namespace Mivoza.Pdf.Forms
 
 			// The appearance font, when it is set, is used for the caption in place of Font.
 			PdfFont captionFont = appearanceFont != null ? appearanceFont : Font;
-			captionFont.SearchSymbol(caption);
+			captionFont.MarkUsedCharacters(caption);
 
 			// register resources
 			PdfCosDictionary resources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.Forms
 
 			// The font must be registered in the stream resources before the text operators refer
 			// to it by name.
-			fonts[captionFont.SplitPage] = captionFont.DetachWindow;
+			fonts[captionFont.ResourceName] = captionFont.FontDictionary;
 
 			PdfCosArray procSet = new PdfCosArray();
 			procSet.Add(PdfNames.PDF);
@@ -491,33 +491,33 @@ namespace Mivoza.Pdf.Forms
 			procSet.Add(PdfNames.ImageI);
 			resources[PdfNames.ProcSet] = procSet;
 
-			PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "BT\n");
+			PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, "BT\n");
 
-			string tc = CopyBitmap(captionFont, TextColor);
+			string tc = GetDefaultAppearance(captionFont, TextColor);
 
 			// A font size of 0 is replaced by 10, and the color command is built again so that it
 			// uses the new size.
 			if (captionFont.Size == 0)
 			{
 				captionFont.Size = 10;
-				tc = CopyBitmap(captionFont, TextColor);
+				tc = GetDefaultAppearance(captionFont, TextColor);
 			}
 
-			PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, tc + "\n");
+			PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, tc + "\n");
 
 			// Calculate start point
 			double y = 0;
 
-			// The caption is centred vertically on Font.AttachStub; when the text is taller than the
+			// The caption is centred vertically on Font.Ascent; when the text is taller than the
 			// box, y is clamped to 1.
-			y = (height - Font.AttachStub) / 2;
+			y = (height - Font.Ascent) / 2;
 			if (y < 0)
 			{
 				y = 1;
 			}
 
 			// This default x is only kept when Align matches none of the cases below.
-			double x = (width - (left + 2) - (bottom + 2) - Font.FormatBookmark(caption)) / 2;
+			double x = (width - (left + 2) - (bottom + 2) - Font.GetTextWidth(caption)) / 2;
 
 			switch (Align)
 			{
@@ -528,11 +528,11 @@ namespace Mivoza.Pdf.Forms
 					break;
 
 				case PdfStringHorizontalAlign.Center:
-					x = (width - Font.FormatBookmark(caption)) / 2;
+					x = (width - Font.GetTextWidth(caption)) / 2;
 					break;
 
 				case PdfStringHorizontalAlign.Right:
-					x = (width - (right + 2) - Font.FormatBookmark(caption));
+					x = (width - (right + 2) - Font.GetTextWidth(caption));
 					break;
 
 				default:
@@ -553,20 +553,20 @@ namespace Mivoza.Pdf.Forms
 							// The icon and the caption are centred together as one block: with a
 							// height of 40, a point size of 10 and an icon 20 high, the icon sits
 							// at y = 5 and the text baseline at 36.
-							double iY = (height - Font.AttachStub - mIconSize.Height) / 2;
+							double iY = (height - Font.Ascent - mIconSize.Height) / 2;
 
 							appearance.Graphics.DrawFormXObject(mIcon, (appearance.Width - mIconSize.Width) / 2, iY, mIconSize.Width, mIconSize.Height);
-							y = iY + mIconSize.Height + Font.AttachStub + 1;
+							y = iY + mIconSize.Height + Font.Ascent + 1;
 						}
 
 						break;
 
 					case PdfPushButtonIconLayout.IconBottom:
 						{
-							double iY = (height - Font.AttachStub - mIconSize.Height) / 2 + Font.AttachStub + 1;
+							double iY = (height - Font.Ascent - mIconSize.Height) / 2 + Font.Ascent + 1;
 
 							appearance.Graphics.DrawFormXObject(mIcon, (appearance.Width - mIconSize.Width) / 2, iY, mIconSize.Width, mIconSize.Height);
-							y = iY - Font.AttachStub;
+							y = iY - Font.Ascent;
 						}
 
 						break;
@@ -609,17 +609,17 @@ namespace Mivoza.Pdf.Forms
 							{
 								case PdfStringHorizontalAlign.Left:
 								case PdfStringHorizontalAlign.Justified:
-									appearance.Graphics.DrawFormXObject(mIcon, x + Font.FormatBookmark(caption) + 1, iY, mIconSize.Width, mIconSize.Height);
+									appearance.Graphics.DrawFormXObject(mIcon, x + Font.GetTextWidth(caption) + 1, iY, mIconSize.Width, mIconSize.Height);
 									break;
 
 								case PdfStringHorizontalAlign.Center:
 									x -= (mIconSize.Width / 2);
-									appearance.Graphics.DrawFormXObject(mIcon, x + Font.FormatBookmark(caption) + 1, iY, mIconSize.Width, mIconSize.Height);
+									appearance.Graphics.DrawFormXObject(mIcon, x + Font.GetTextWidth(caption) + 1, iY, mIconSize.Width, mIconSize.Height);
 									break;
 
 								case PdfStringHorizontalAlign.Right:
 									x -= mIconSize.Width;
-									appearance.Graphics.DrawFormXObject(mIcon, x + Font.FormatBookmark(caption) + 1, iY, mIconSize.Width, mIconSize.Height);
+									appearance.Graphics.DrawFormXObject(mIcon, x + Font.GetTextWidth(caption) + 1, iY, mIconSize.Width, mIconSize.Height);
 									break;
 
 								default:
@@ -643,16 +643,16 @@ namespace Mivoza.Pdf.Forms
 
 			if (IconLayout != PdfPushButtonIconLayout.IconOnly)
 			{
-				PdfTokenWriter.WriteNumbers(appearance.Graphics.SaveToolbar.InternalStream, new double[] { x, y });
-				PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
+				PdfTokenWriter.WriteNumbers(appearance.Graphics.ContentStream.InternalStream, new double[] { x, y });
+				PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
 				// The caption bytes come from the font's encoding and are written raw, placed
 				// between Td and Tj.
-				byte[] shBmp = captionFont.BuildControl(caption, false);
-				appearance.Graphics.SaveToolbar.InternalStream.Write(shBmp, 0, shBmp.Length);
+				byte[] shBmp = captionFont.EncodeText(caption, false);
+				appearance.Graphics.ContentStream.InternalStream.Write(shBmp, 0, shBmp.Length);
 
-				PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
-				PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "ET\n");
+				PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
+				PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, "ET\n");
 			}
 
 			appearance.Graphics.CompressAndClose();

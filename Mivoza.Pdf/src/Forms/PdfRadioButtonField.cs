@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Forms
 			CosDictionary[PdfNames.Kids] = new PdfCosArray();
 			CosDictionary[PdfNames.Ff] = new PdfCosNumber((int)32768);   // radio button
 
-			FreePlugin = PdfFormFieldHelper.ExpandDottedName(CosDictionary);
+			RootDictionary = PdfFormFieldHelper.ExpandDottedName(CosDictionary);
 		}
 
 		internal PdfRadioButtonField(string name, PdfCosDictionary dictionary, bool isHierarchical) : base(name)
@@ -37,16 +37,16 @@ namespace Mivoza.Pdf.Forms
 			HideServer(name);
 
 			Type = PdfFieldType.RadioButton;
-			SortTextFile = dictionary;
+			FieldDictionary = dictionary;
 
 			// Only hierarchical fields keep the given name and attach to the scope.
 			if (isHierarchical)
 			{
 				this.name = name;
-				FreePlugin = PdfFormFieldHelper.ExpandDottedName(CosDictionary);
+				RootDictionary = PdfFormFieldHelper.ExpandDottedName(CosDictionary);
 			}
 
-			ViewAssistant();
+			LoadWidgets();
 		}
 
 		/// <summary>
@@ -57,12 +57,12 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// Bit 14 (0x4000) is the NoToggleToOff flag.
-				return ((Uncheck & (1 << 14)) == (1 << 14));
+				return ((FieldFlags & (1 << 14)) == (1 << 14));
 			}
 
 			set
 			{
-				int flags = Uncheck;
+				int flags = FieldFlags;
 
 				if (value)
 				{
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Forms
 					flags &= ~(1 << 14);
 				}
 
-				Uncheck = flags;
+				FieldFlags = flags;
 			}
 		}
 
@@ -85,12 +85,12 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// Bit 25 is the RadiosInUnison flag.
-				return ((Uncheck & (1 << 25)) == (1 << 25));
+				return ((FieldFlags & (1 << 25)) == (1 << 25));
 			}
 
 			set
 			{
-				int flags = Uncheck;
+				int flags = FieldFlags;
 
 				if (value)
 				{
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Forms
 					flags &= ~(1 << 25);
 				}
 
-				Uncheck = flags;
+				FieldFlags = flags;
 			}
 		}
 
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void HideOptions(FdfFieldState formFillingData)
+		internal override void ImportFdfState(FdfFieldState formFillingData)
 		{
 			// ReadOnly is lifted for the duration of the assignment and restored afterwards.
 			bool tmpReadOnly = ReadOnly;
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Forms
 			}
 
 			ReadOnly = tmpReadOnly;
-			base.HideOptions(formFillingData);
+			base.ImportFdfState(formFillingData);
 
 			if (formFillingData.FieldFlags != long.MaxValue)
 			{

@@ -20,25 +20,25 @@ namespace Mivoza.Pdf.Forms
         public PdfRadioButtonWidget()
         {
             // Initialize Constants.
-            DisposeClient[PdfNames.Type] = PdfNames.Annot;
-            DisposeClient[PdfNames.Subtype] = PdfNames.Widget;
+            AnnotationDictionary[PdfNames.Type] = PdfNames.Annot;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Widget;
 
-            DisposeClient[PdfNames.H] = PdfNames.I;
-            DisposeClient[PdfNames.AS] = PdfNames.Off;
+            AnnotationDictionary[PdfNames.H] = PdfNames.I;
+            AnnotationDictionary[PdfNames.AS] = PdfNames.Off;
 
             // Placeholder 1x1 rectangle; the matching 1x1 appearances below share that size.
-            DisposeClient[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            DisposeClient[PdfNames.F] = new PdfCosNumber((double)4);
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            AnnotationDictionary[PdfNames.F] = new PdfCosNumber((double)4);
 
             PdfCosDictionary AP = new PdfCosDictionary();
             // The normal appearance starts with a Yes entry holding a null placeholder, and the
             // appearance state starts as Off, so a new button is unchecked.
-            AP[PdfNames.Yes] = PdfCosNull.SaveImage;
+            AP[PdfNames.Yes] = PdfCosNull.Instance;
 
             PdfCosDictionary N = new PdfCosDictionary();
             N[PdfNames.N] = AP;
 
-            DisposeClient[PdfNames.AP] = N;
+            AnnotationDictionary[PdfNames.AP] = N;
 
             // ZapfDingbats at size 1 is the default glyph font for the check mark.
             Font = new PdfStandardFont(PdfStandardFontFace.ZapfDingbats, 1);
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Forms
         // internal methods
         #region internal methods
 
-        internal override void AllocateControl(PdfAnnotationAppearance Appearance)
+        internal override void DrawBackground(PdfAnnotationAppearance Appearance)
         {
             // A null background color leaves the background unpainted.
             PdfColor backgroundColor = BackgroundColor;
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Forms
         /// Strokes the border and returns the inset it consumed as {left, bottom, right, top}; all
         /// four are zero when no border is drawn.
         /// </summary>
-        internal override double[] ListPage(PdfAnnotationAppearance Appearance, bool uncheck)
+        internal override double[] DrawBorder(PdfAnnotationAppearance Appearance, bool uncheck)
         {
             PdfColor borderColor = BorderColor;
 

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Forms
         // internal
         #region internal
 
-        internal PdfSignatureField RebuildResource
+        internal PdfSignatureField SignatureField
         {
             get
             {
@@ -42,14 +42,14 @@ namespace Mivoza.Pdf.Forms
         /// Builds the visible block only when the owning field has a signature; otherwise the
         /// existing appearance is left unchanged.
         /// </summary>
-        internal override void DeleteLine()
+        internal override void RebuildAppearance()
         {
-            if (RebuildResource.Signature == null)
+            if (SignatureField.Signature == null)
             {
                 return;
             }
 
-            PdfStandardRectangle widgetRectangle = ToggleServer;
+            PdfStandardRectangle widgetRectangle = Rectangle;
 
             int rotation = Rotation;
 
@@ -78,9 +78,9 @@ namespace Mivoza.Pdf.Forms
                 return;
             }
 
-            PdfCosArray matrixArray = UncheckTextFile();
+            PdfCosArray matrixArray = CreateRotationMatrix();
 
-            // The matrix from UncheckTextFile goes into the appearance stream so the content
+            // The matrix from CreateRotationMatrix goes into the appearance stream so the content
             // follows the widget rotation.
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrixArray;
             
@@ -90,24 +90,24 @@ namespace Mivoza.Pdf.Forms
 
             // Each line is left out when its value is null or empty, so the block contains only
             // the details that are present.
-            string contactString = string.IsNullOrEmpty(RebuildResource.Signature.ContactInfo) ? "" : "Digitally signed by " + RebuildResource.Signature.ContactInfo;
-            string reasonString = string.IsNullOrEmpty(RebuildResource.Signature.Reason) ? "" : "Reason: " + RebuildResource.Signature.Reason;
-            string locationString = string.IsNullOrEmpty(RebuildResource.Signature.Location) ? "" : "Location: " + RebuildResource.Signature.Location;
+            string contactString = string.IsNullOrEmpty(SignatureField.Signature.ContactInfo) ? "" : "Digitally signed by " + SignatureField.Signature.ContactInfo;
+            string reasonString = string.IsNullOrEmpty(SignatureField.Signature.Reason) ? "" : "Reason: " + SignatureField.Signature.Reason;
+            string locationString = string.IsNullOrEmpty(SignatureField.Signature.Location) ? "" : "Location: " + SignatureField.Signature.Location;
 
             string dateString = "";
 
-            PdfCosString dateObject = RebuildResource.Signature.SaveToolbar[PdfNames.M] as PdfCosString;
+            PdfCosString dateObject = SignatureField.Signature.Signature[PdfNames.M] as PdfCosString;
 
             if (dateObject != null)
             {
                 dateString = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}", PdfTokenConverter.ParseDate(dateObject.Value));
             }
 
-            double contactStringWidth = signatureFont.FormatBookmark(contactString);
-            double reasonStringWidth = signatureFont.FormatBookmark(reasonString);
+            double contactStringWidth = signatureFont.GetTextWidth(contactString);
+            double reasonStringWidth = signatureFont.GetTextWidth(reasonString);
             
-            double locationStringWidth = signatureFont.FormatBookmark(locationString);
-            double dateStringWidth = signatureFont.FormatBookmark(dateString);
+            double locationStringWidth = signatureFont.GetTextWidth(locationString);
+            double dateStringWidth = signatureFont.GetTextWidth(dateString);
 
             // The text layer is as wide as the longest line plus 2, giving the 1-unit left offset
             // room on both sides.

@@ -23,28 +23,28 @@ namespace Mivoza.Pdf.Forms
             Type = PdfFieldType.TextBox;
 
             // Initialize Constants.
-            SortTextFile[PdfNames.FT] = PdfNames.Tx;
-            SortTextFile[PdfNames.Type] = PdfNames.Annot;
-            SortTextFile[PdfNames.Subtype] = PdfNames.Widget;
-            SortTextFile[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            SortTextFile[PdfNames.F] = new PdfCosNumber((double)4);
-            SortTextFile[PdfNames.T] = new PdfCosString(name);
+            FieldDictionary[PdfNames.FT] = PdfNames.Tx;
+            FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+            FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
+            FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            FieldDictionary[PdfNames.F] = new PdfCosNumber((double)4);
+            FieldDictionary[PdfNames.T] = new PdfCosString(name);
 
             PdfCosDictionary borderStyle = new PdfCosDictionary();
             borderStyle[PdfNames.S] = PdfNames.S;
             borderStyle[PdfNames.W] = new PdfCosNumber((double)1);
-            SortTextFile[PdfNames.BS] = borderStyle;
+            FieldDictionary[PdfNames.BS] = borderStyle;
 
             // Scroll is on and every other flag stays clear, so a new box is single-line, plain
             // text and scrollable.
             Scroll = true;
             ReadOnly = false;
 
-            FreePlugin = PdfFormFieldHelper.ExpandDottedName(SortTextFile);
+            RootDictionary = PdfFormFieldHelper.ExpandDottedName(FieldDictionary);
 
-            ViewAssistant();
+            LoadWidgets();
 
-            // Font and color go on the first widget, so they are set only after ViewAssistant has
+            // Font and color go on the first widget, so they are set only after LoadWidgets has
             // built the widget list.
             Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
             Widgets[0].TextColor = new PdfRgbColor((byte)0, (byte)0, (byte)0);
@@ -55,19 +55,19 @@ namespace Mivoza.Pdf.Forms
         {
             Type = PdfFieldType.TextBox;
 
-            SortTextFile = fieldModel;
+            FieldDictionary = fieldModel;
 
             if (createWidget)
             {
                 this.name = name;
 
-                FreePlugin = PdfFormFieldHelper.ExpandDottedName(SortTextFile);
+                RootDictionary = PdfFormFieldHelper.ExpandDottedName(FieldDictionary);
 
                 // The widget's Parent is taken from the model's AcroForm entry.
-                FreePlugin[PdfNames.Parent] = fieldModel[PdfNames.AcroForm];
+                RootDictionary[PdfNames.Parent] = fieldModel[PdfNames.AcroForm];
             }
             
-            ViewAssistant();
+            LoadWidgets();
         }
      
         /// <summary>
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return SortTextFile.AllocateControl("/V", null);
+                return FieldDictionary.GetKeyValueAsString("/V", null);
             }
             set
             {
@@ -94,11 +94,11 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 // 4096 is flag bit 13, Multiline.
-                return (Uncheck & 4096) == 4096;
+                return (FieldFlags & 4096) == 4096;
             }
             set
             {
-                int setflag = Uncheck;
+                int setflag = FieldFlags;
 
                 if (value)
                 {
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Forms
                     setflag &= ~4096;
                 }
 
-                Uncheck = setflag;
+                FieldFlags = setflag;
 
                 // Multiline, Password and Comb exclude each other; turning one on clears the
                 // others, and each setter only clears flags the others own.
@@ -130,12 +130,12 @@ namespace Mivoza.Pdf.Forms
             {
                 // Bit 24 (8388608) is a do-not-scroll flag, so a clear bit means scrolling is on
                 // and the setter inverts the value.
-                return !((Uncheck & 8388608) == 8388608);
+                return !((FieldFlags & 8388608) == 8388608);
             }
             set
             {
 
-                int setflag = Uncheck;
+                int setflag = FieldFlags;
 
                 if (value)
                 {
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Forms
                     setflag |= 8388608;
                 }
 
-                Uncheck = setflag;
+                FieldFlags = setflag;
             }
         }
 
@@ -159,12 +159,12 @@ namespace Mivoza.Pdf.Forms
             {
                 // Bit 23 (4194304) is a do-not-spell-check flag, inverted in the same way as
                 // Scroll.
-                return !((Uncheck & 4194304) == 4194304);
+                return !((FieldFlags & 4194304) == 4194304);
             }
             set
             {
 
-                int setflag = Uncheck;
+                int setflag = FieldFlags;
 
                 if (value)
                 {
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Forms
                     setflag |= 4194304;
                 }
 
-                Uncheck = setflag;
+                FieldFlags = setflag;
             }
         }
 
@@ -186,12 +186,12 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return (Uncheck & 8192) == 8192;
+                return (FieldFlags & 8192) == 8192;
             }
             set
             {
 
-                int setflag = Uncheck;
+                int setflag = FieldFlags;
 
                 if (value)
                 {
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Forms
                     setflag &= ~8192;
                 }
 
-                Uncheck = setflag;
+                FieldFlags = setflag;
 
                 if (Password)
                 {
@@ -220,12 +220,12 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 // 16777216 is bit 25, Comb.
-                return (Uncheck & 16777216) == 16777216;
+                return (FieldFlags & 16777216) == 16777216;
             }
             set
             {
 
-                int setflag = Uncheck;
+                int setflag = FieldFlags;
 
                 if (value)
                 {
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Forms
                     setflag &= ~16777216;
                 }
 
-                Uncheck = setflag;
+                FieldFlags = setflag;
 
                 // Unlike Multiline and Password, this tests the requested value rather than
                 // reading the flag back; both give the same result.
@@ -257,12 +257,12 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return (Uncheck & 1048576) == 1048576;
+                return (FieldFlags & 1048576) == 1048576;
             }
             set
             {
 
-                int setflag = Uncheck;
+                int setflag = FieldFlags;
 
                 if (value)
                 {
@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.Forms
                     setflag &= ~1048576;
                 }
 
-                Uncheck = setflag;
+                FieldFlags = setflag;
 
                 // File select forces single-line, unmasked, scrollable input with spell check off.
                 if (FileSelect)
@@ -293,11 +293,11 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 // 33554432 is bit 26, the rich-text flag.
-                return (Uncheck & 33554432) == 33554432;
+                return (FieldFlags & 33554432) == 33554432;
             }
             set
             {
-                int setflag = Uncheck;
+                int setflag = FieldFlags;
 
                 if (value)
                 {
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Forms
                     setflag &= ~33554432;
                 }
 
-                Uncheck = setflag;
+                FieldFlags = setflag;
             }
         }
 
@@ -320,13 +320,13 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 // Reads 0 when MaxLen is absent; writing the current value again adds no entry.
-                return SortTextFile.ConnectSymbol("/MaxLen", 0);
+                return FieldDictionary.GetKeyValueAsInt("/MaxLen", 0);
             }
             set
             {
                 if (MaxLength != value)
                 {
-                    SortTextFile[PdfNames.MaxLen] = new PdfCosNumber((double)value);
+                    FieldDictionary[PdfNames.MaxLen] = new PdfCosNumber((double)value);
                 }
             }
         }
@@ -339,17 +339,17 @@ namespace Mivoza.Pdf.Forms
             {
                 if (value != null)
                 {
-                    SortTextFile[PdfNames.V] = new PdfCosString(value.ToString());
+                    FieldDictionary[PdfNames.V] = new PdfCosString(value.ToString());
                 }
                 else
                 {
-                    SortTextFile[PdfNames.V] = null;
+                    FieldDictionary[PdfNames.V] = null;
                 }
 
                 // Each widget redraws so the visible text matches the new V.
                 for(int i = 0;i < Widgets.Count;i++)
                 {
-                    Widgets[i].DeleteLine();
+                    Widgets[i].RebuildAppearance();
                 }
             }
         }
@@ -358,7 +358,7 @@ namespace Mivoza.Pdf.Forms
         /// ReadOnly is lifted while the value is assigned and then put back, so import works on
         /// locked fields.
         /// </summary>
-        internal override void HideOptions(FdfFieldState fieldData)
+        internal override void ImportFdfState(FdfFieldState fieldData)
         {
             bool readOnly = ReadOnly;
 
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.Forms
 
             ReadOnly = readOnly;
 
-            base.HideOptions(fieldData);
+            base.ImportFdfState(fieldData);
 
             // long.MaxValue means the value is not set. A full flag word wins and ends the method;
             // otherwise a set-flags word applies next and then a clear-flags word.
@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Forms
         }
         
         /// <summary>
-        /// Imports only the value; ReadOnly is lifted and restored the same way as in HideOptions.
+        /// Imports only the value; ReadOnly is lifted and restored the same way as in ImportFdfState.
         /// </summary>
         internal override void RemoveConfig(XfdfField fieldData)
         {

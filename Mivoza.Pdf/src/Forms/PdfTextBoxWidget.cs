@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Forms
         /// Null when the attached field is not a text box field; the appearance code below reads it
         /// without a check.
         /// </summary>
-        internal PdfTextBoxField CheckPartition => Field as PdfTextBoxField;
+        internal PdfTextBoxField TextBoxField => Field as PdfTextBoxField;
 
         /// <summary>
         /// Gets and stets the text alignment of the widget.
@@ -39,13 +39,13 @@ namespace Mivoza.Pdf.Forms
             {
                 // The alignment is inherited: the widget's own Q entry wins, otherwise the nearest
                 // ancestor in the Parent chain that has one.
-                PdfCosDictionary parent = DisposeClient[PdfNames.Parent] as PdfCosDictionary;
-                int align = DisposeClient.ConnectSymbol(PdfNames.Q, -1);
+                PdfCosDictionary parent = AnnotationDictionary[PdfNames.Parent] as PdfCosDictionary;
+                int align = AnnotationDictionary.GetKeyValueAsInt(PdfNames.Q, -1);
 
                 while ((-1 == align) &&
                     (null != parent))
                 {
-                    align = parent.ConnectSymbol(PdfNames.Q, -1);
+                    align = parent.GetKeyValueAsInt(PdfNames.Q, -1);
                     parent = parent[PdfNames.Parent] as PdfCosDictionary;
                 }
 
@@ -64,21 +64,21 @@ namespace Mivoza.Pdf.Forms
                 // setting the same value twice costs nothing.
                 if (value != Align)
                 {
-                    DisposeClient[PdfNames.Q] = new PdfCosNumber((int)value);
-                    DeleteLine();
+                    AnnotationDictionary[PdfNames.Q] = new PdfCosNumber((int)value);
+                    RebuildAppearance();
                 }
             }
         }
 
-        internal override void DeleteLine()
+        internal override void RebuildAppearance()
         {
             // Nothing is drawn when the widget rectangle reports this state.
-            if (ToggleServer.IsZeroArea)
+            if (Rectangle.IsZeroArea)
             {
                 return;
             }
 
-            PdfStandardRectangle rectangle = ToggleServer;
+            PdfStandardRectangle rectangle = Rectangle;
             int rotation = Rotation;
 
             double width = rectangle.Width;
@@ -99,39 +99,39 @@ namespace Mivoza.Pdf.Forms
             }
 
             NormalAppearance = new PdfAnnotationAppearance(width, height);
-            NormalAppearance.Graphics.ConnectRegistry();
+            NormalAppearance.Graphics.ClearContent();
 
-            // The matrix from UncheckTextFile is stored on the appearance stream so that its
+            // The matrix from CreateRotationMatrix is stored on the appearance stream so that its
             // content is mapped into the rotated widget rectangle.
-            PdfCosArray matrix = UncheckTextFile();
+            PdfCosArray matrix = CreateRotationMatrix();
 
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
-            AllocateControl(appearance);
+            DrawBackground(appearance);
 
             // Padding is read as left, bottom, right, top; the inner rectangle drawn next is the
             // box shrunk by these four values.
-            double[] padding = ListPage(appearance, false);
+            double[] padding = DrawBorder(appearance, false);
 
-            Mivoza.Pdf.NetStandard.ContentStreamWriter.ToggleDisk(appearance.Graphics.SaveToolbar.InternalStream, padding[0], padding[1],
+            Mivoza.Pdf.NetStandard.ContentStreamWriter.ToggleDisk(appearance.Graphics.ContentStream.InternalStream, padding[0], padding[1],
                 width - padding[0] - padding[2], height - padding[1] - padding[3], 0);
-            Mivoza.Pdf.NetStandard.ContentStreamWriter.ClipNonZero(appearance.Graphics.SaveToolbar.InternalStream);
+            Mivoza.Pdf.NetStandard.ContentStreamWriter.ClipNonZero(appearance.Graphics.ContentStream.InternalStream);
 
             double cellWidth = 0;
 
             // Comb fields split the width into MaxLength equal cells, e.g. 100 wide with MaxLength
             // 5 gives 20 per cell; MaxLength must be non-zero here.
-            if (CheckPartition.Comb)
+            if (TextBoxField.Comb)
             {
-                cellWidth = width / CheckPartition.MaxLength;
+                cellWidth = width / TextBoxField.MaxLength;
 
                 // Cell divider lines are drawn only when the /XFld entry exists and there is a
                 // left padding, at every inner cell boundary (MaxLength - 1 lines).
-                if ((CheckPartition.SortTextFile["/XFld"] != null) && (padding[0] > 0))
+                if ((TextBoxField.FieldDictionary["/XFld"] != null) && (padding[0] > 0))
                 {
                     PdfPen pen = new PdfPen(BorderColor, 1);
 
-                    for (int i = 1; i < CheckPartition.MaxLength; ++i)
+                    for (int i = 1; i < TextBoxField.MaxLength; ++i)
                     {
                         appearance.Graphics.DrawLine(pen, i * cellWidth, 0, i * cellWidth, height);
                     }
@@ -145,11 +145,11 @@ namespace Mivoza.Pdf.Forms
                 return;
             }
 
-            PdfCosDictionary defaultResources = DisposeClient[PdfNames.DR] as PdfCosDictionary;
+            PdfCosDictionary defaultResources = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
             if (null == defaultResources)
             {
                 defaultResources = new PdfCosDictionary();
-                DisposeClient[PdfNames.DR] = defaultResources;
+                AnnotationDictionary[PdfNames.DR] = defaultResources;
             }
 
             PdfCosDictionary fontResources = new PdfCosDictionary();
@@ -158,14 +158,14 @@ namespace Mivoza.Pdf.Forms
             // font.
             defaultResources[PdfNames.Font] = fontResources;
 
-            fontResources[Font.SplitPage] = Font.DetachWindow;
+            fontResources[Font.ResourceName] = Font.FontDictionary;
 
-            string defaultAppearance = CopyBitmap(Font, TextColor);
+            string defaultAppearance = GetDefaultAppearance(Font, TextColor);
 
-            DisposeClient[PdfNames.DA] = new PdfCosString(defaultAppearance);
+            AnnotationDictionary[PdfNames.DA] = new PdfCosString(defaultAppearance);
 
             // A null field value is drawn as empty text.
-            string text = CheckPartition.Text ?? "";
+            string text = TextBoxField.Text ?? "";
 
             PdfFont font = appearanceFont ?? Font;
 
@@ -188,17 +188,17 @@ namespace Mivoza.Pdf.Forms
                     }
 
                     // The clone is also used when the font reports it cannot show the text, so the
-                    // shared Font is not altered by SearchSymbol.
-                    if (isUnicodeText || !trueTypeFont.ClearBookmark.SortTextFile(text))
+                    // shared Font is not altered by MarkUsedCharacters.
+                    if (isUnicodeText || !trueTypeFont.FontEncoding.SortTextFile(text))
                     {
                         font = trueTypeFont.CloneDrive();
-                        font.SearchSymbol(text);
+                        font.MarkUsedCharacters(text);
                     }
                 }
             }
             else
             {
-                font.SearchSymbol(text);
+                font.MarkUsedCharacters(text);
             }
 
             PdfCosDictionary annotResources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Forms
 
             // Registers the font actually used for drawing, which may be the clone and differ from
             // the one in DR.
-            fonts[font.SplitPage] = font.DetachWindow;
+            fonts[font.ResourceName] = font.FontDictionary;
 
             PdfCosArray procSet = new PdfCosArray();
             procSet.Add(PdfNames.PDF);
@@ -228,10 +228,10 @@ namespace Mivoza.Pdf.Forms
 
             annotResources[PdfNames.ProcSet] = procSet;
 
-            Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream,
+            Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream,
                 "/Tx BMC\nBT\n0 Tr\n0 Tc\n");
 
-            string fontOperator = CopyBitmap(font, TextColor);
+            string fontOperator = GetDefaultAppearance(font, TextColor);
 
             // Font size 0 means auto size: a 10 pt start, then for single-line text a scale to fit
             // width minus 4, with a floor of 4 pt.
@@ -240,11 +240,11 @@ namespace Mivoza.Pdf.Forms
             {
                 font.Size = 10;
 
-                if (!CheckPartition.Multiline)
+                if (!TextBoxField.Multiline)
                 {
                     if (text != "")
                     {
-                        double textWidth = font.FormatBookmark(text);
+                        double textWidth = font.GetTextWidth(text);
                         // E.g. a 96-wide box and text 46 wide at 10 pt give scale 2 and a 20 pt
                         // font.
                         double scale = (width - 4) / textWidth;
@@ -270,11 +270,11 @@ namespace Mivoza.Pdf.Forms
 
                 // The font operator is rebuilt because the size has changed since it was first
                 // made.
-                fontOperator = CopyBitmap(font, TextColor);
+                fontOperator = GetDefaultAppearance(font, TextColor);
             }
 
-            Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, fontOperator);
-            Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "\n");
+            Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, fontOperator);
+            Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, "\n");
 
             bool hasXfa = Field.Form == null ? false : Field.Form.CosDictionary[PdfNames.XFA] != null;
 
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Forms
             double initialLineOffset = 0;
             double lineHeight = 1.2F;
 
-            if (CheckPartition.Multiline)
+            if (TextBoxField.Multiline)
             {
                 PdfStringLayoutOptions layoutOptions = new PdfStringLayoutOptions();
 
@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.Forms
                 }
                 else
                 {
-                    initialLineOffset = height - 1 - font.AttachStub;
+                    initialLineOffset = height - 1 - font.Ascent;
                 }
             }
             else
@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.Forms
 
                 // Single-line text is centered vertically, then raised if needed so descenders
                 // stay inside the box.
-                initialLineOffset = (height - font.AttachStub) / 2;
+                initialLineOffset = (height - font.Ascent) / 2;
 
                 if (null != font.Metrics)
                 {
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Forms
             double lineX = padding[0] * 2;
             double previousX = 0;
 
-            if (false == CheckPartition.Comb)
+            if (false == TextBoxField.Comb)
             {
                 for (int i = 0; i < lines.Count; ++i)
                 {
@@ -367,22 +367,22 @@ namespace Mivoza.Pdf.Forms
                             lineX = Math.Max(padding[0] * 2, 2);
                             break;
                         case PdfStringHorizontalAlign.Center:
-                            lineX = (width - font.FormatBookmark(lines[i])) / 2;
+                            lineX = (width - font.GetTextWidth(lines[i])) / 2;
                             break;
                         case PdfStringHorizontalAlign.Right:
-                            lineX = width - (padding[2] + 2) - font.FormatBookmark(lines[i]);
+                            lineX = width - (padding[2] + 2) - font.GetTextWidth(lines[i]);
                             break;
                     }
 
                     // Td moves are relative, so x is given as the difference from the previous
                     // line and y after the first line is minus one line height.
-                    Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteNumbers(appearance.Graphics.SaveToolbar.InternalStream, lineX - previousX, lineY);
-                    Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
+                    Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteNumbers(appearance.Graphics.ContentStream.InternalStream, lineX - previousX, lineY);
+                    Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
-                    byte[] chars = font.BuildControl(lines[i].TrimEnd(new char[] { '\r', '\n' }), false);
+                    byte[] chars = font.EncodeText(lines[i].TrimEnd(new char[] { '\r', '\n' }), false);
 
-                    appearance.Graphics.SaveToolbar.InternalStream.Write(chars, 0, chars.Length);
-                    Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
+                    appearance.Graphics.ContentStream.InternalStream.Write(chars, 0, chars.Length);
+                    Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
                     previousX = lineX;
                     lineY = -font.Size * lineHeight;
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Forms
                     case PdfStringHorizontalAlign.Right:
                         // Right-aligned comb text fills the last cells; text longer than MaxLength
                         // gives a negative first cell.
-                        firstCell = CheckPartition.MaxLength - text.Length;
+                        firstCell = TextBoxField.MaxLength - text.Length;
                         break;
                 }
 
@@ -408,9 +408,9 @@ namespace Mivoza.Pdf.Forms
 
                 for (int n = 0; n < text.Length; ++n)
                 {
-                    string textInChar = CheckPartition.Text.Substring(n, 1);
+                    string textInChar = TextBoxField.Text.Substring(n, 1);
 
-                    double charWidth = font.FormatBookmark(textInChar);
+                    double charWidth = font.GetTextWidth(textInChar);
 
                     // Each character is centered in its cell, e.g. cell 20, glyph 8, third
                     // character: 2*20 + 6 = 46.
@@ -418,13 +418,13 @@ namespace Mivoza.Pdf.Forms
 
                     double dif = charDistance - previousPosition;
 
-                    Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteNumbers(appearance.Graphics.SaveToolbar.InternalStream, dif, lineY);
-                    Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "Td\n");
+                    Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteNumbers(appearance.Graphics.ContentStream.InternalStream, dif, lineY);
+                    Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, "Td\n");
 
-                    byte[] chars = font.BuildControl(text.Substring(n, 1), false);
+                    byte[] chars = font.EncodeText(text.Substring(n, 1), false);
 
-                    appearance.Graphics.SaveToolbar.InternalStream.Write(chars, 0, chars.Length);
-                    Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, " Tj\n");
+                    appearance.Graphics.ContentStream.InternalStream.Write(chars, 0, chars.Length);
+                    Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, " Tj\n");
 
                     previousPosition = charDistance;
                     // After the first Td all comb characters stay on the same baseline.
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.Forms
                 }
             }
 
-            Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.SaveToolbar.InternalStream, "ET\nEMC\n");
+            Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(appearance.Graphics.ContentStream.InternalStream, "ET\nEMC\n");
 
             appearance.Graphics.CompressAndClose();
         }

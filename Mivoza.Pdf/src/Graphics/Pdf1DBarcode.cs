@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Graphics
 
     protected string allowedSymbols;
 
-    internal Dictionary<char, BarcodeSymbol> previousPropStore;
+    internal Dictionary<char, BarcodeSymbol> symbolTable;
 
     public Pdf1DBarcode()
     {
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics
       startSymbol = '\0';
       stopSymbol = '\0';
       allowedSymbols = "";
-      previousPropStore = new Dictionary<char, BarcodeSymbol>();
+      symbolTable = new Dictionary<char, BarcodeSymbol>();
       barWidthReduction = 0;
       // This runs last so the subclass override can overwrite the defaults set above and fill the
       // symbol table.
@@ -107,40 +107,40 @@ namespace Mivoza.Pdf.Graphics
       set { showCheckSum = value; }
     }
 
-    internal int[] SelectDisk
+    internal int[] RequiredLength
     {
       get { return requiredLength; }
       set { requiredLength = value; }
     }
 
-    internal char captionHandle
+    internal char StartSymbol
     {
       get { return startSymbol; }
       set { startSymbol = value; }
     }
 
-    internal char urlHandle
+    internal char StopSymbol
     {
       get { return stopSymbol; }
       set { stopSymbol = value; }
     }
 
-    internal double AllocateMethod
+    internal double IntercharacterGapSize
     {
       get { return intercharacterGapSize; }
       set { intercharacterGapSize = value; }
     }
 
-    internal string EnableStub
+    internal string AllowedSymbols
     {
       get { return allowedSymbols; }
       set { allowedSymbols = value; }
     }
 
-    internal Dictionary<char, BarcodeSymbol> ResolveAddin
+    internal Dictionary<char, BarcodeSymbol> SymbolTable
     {
-      get { return previousPropStore; }
-      set { previousPropStore = value; }
+      get { return symbolTable; }
+      set { symbolTable = value; }
     }
 
     /// <summary>
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Graphics
     protected override double GetActualHeight()
     {
       // Top and bottom quiet zones are in modules and get scaled; yDimension is already in points.
-      var barcodeHeight = yDimension + (DisposeAddin + NavigateMenu) * xDimension;
+      var barcodeHeight = yDimension + (QuietZoneTop + QuietZoneBottom) * xDimension;
       if (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.Bottom)
       {
         if (font != null)
@@ -227,11 +227,11 @@ namespace Mivoza.Pdf.Graphics
       double textFontHeight = 0;
       var barcodeHeight = Height;
       var barcodeWidth1 = Width;
-      var top = activeUrl + DisposeAddin * xDimension;
+      var top = activeUrl + QuietZoneTop * xDimension;
       var barcodeText = GetBarcodeText();
       if (barcodeTextPosition != PdfBarcodeTextPosition.None)
       {
-        textWidth = font.FormatBookmark(barcodeText);
+        textWidth = font.GetTextWidth(barcodeText);
         textFontHeight = font.Size;
       }
       if (backgroundColor != null)
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Graphics
         addressMap.FillRectangle(left, activeUrl, barcodeWidth1, barcodeHeight, backgroundColor);
       }
       // From here on, barcodeHeight means the height inside the top and bottom quiet zones.
-      barcodeHeight -= (DisposeAddin + NavigateMenu) * xDimension;
+      barcodeHeight -= (QuietZoneTop + QuietZoneBottom) * xDimension;
       var barHeight = barcodeHeight;
       if (barcodeTextPosition != PdfBarcodeTextPosition.None)
       {
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Graphics
           }
         }
       }
-      var unit = SortMemory * xDimension;
+      var unit = QuietZoneLeft * xDimension;
       for (var l = 0; l < symbols.Length; l++)
       {
         // The offset is relative to left; UnregisterDockingPane adds left itself.
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Graphics
         var valign = barcodeTextPosition == PdfBarcodeTextPosition.Top ||
                      barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ?
                    PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
-        addressMap.DrawText(barcodeText, font, left, activeUrl + DisposeAddin * xDimension, barcodeWidth,
+        addressMap.DrawText(barcodeText, font, left, activeUrl + QuietZoneTop * xDimension, barcodeWidth,
           barcodeHeight, textWidth, valign, textColor, backgroundColor);
       }
     }
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Graphics
     {
       // The indexer throws for any symbol without an entry, so every allowed, start, stop and
       // check symbol needs one.
-      var deviceContext = previousPropStore[symbol];
+      var deviceContext = symbolTable[symbol];
       var unitX = x;
       x = left + x;
       if (deviceContext != null)
@@ -306,10 +306,10 @@ namespace Mivoza.Pdf.Graphics
     internal virtual double FormatTemplate(char symbol)
     {
       double encodedSymbolWidth = 0;
-      if (previousPropStore.ContainsKey(symbol))
+      if (symbolTable.ContainsKey(symbol))
       {
         // A ratio of 1 returns the plain sum of the module widths.
-        encodedSymbolWidth = previousPropStore[symbol].GetWidth(1);
+        encodedSymbolWidth = symbolTable[symbol].GetWidth(1);
       }
       return encodedSymbolWidth;
     }
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     protected internal virtual double GetBarcodeWidth()
     {
-      double barcodeWidth = SortMemory;
+      double barcodeWidth = QuietZoneLeft;
       var symbols = GetBarcodeSymbols();
       for (var i = 0; i < symbols.Length; i++)
       {
@@ -330,13 +330,13 @@ namespace Mivoza.Pdf.Graphics
           barcodeWidth += intercharacterGapSize;
         }
       }
-      barcodeWidth += FreeStore;
+      barcodeWidth += QuietZoneRight;
       return barcodeWidth;
     }
 
     protected char GetSymbolByValue(int checkValue)
     {
-      foreach (var keyValuePair in previousPropStore)
+      foreach (var keyValuePair in symbolTable)
       {
         if (keyValuePair.Value.SymbolValue == checkValue)
         {

@@ -46,22 +46,22 @@ namespace Mivoza.Pdf.Graphics
       set { addressMap.Graphics = value; }
     }
 
-    internal double SortMemory
+    internal double QuietZoneLeft
     {
       get { return quietZones.Left; }
     }
 
-    internal double FreeStore
+    internal double QuietZoneRight
     {
       get { return quietZones.Right; }
     }
 
-    internal double DisposeAddin
+    internal double QuietZoneTop
     {
       get { return quietZones.Top; }
     }
 
-    internal double NavigateMenu
+    internal double QuietZoneBottom
     {
       get { return quietZones.Bottom; }
     }

@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Graphics
                 // Returns null when the dictionary has no WhitePoint array.
                 PdfCosArray cosArrayTmp = (this.Uncheck[1] as PdfCosDictionary)[PdfNames.WhitePoint] as PdfCosArray;
                 if (cosArrayTmp != null)
-                    whitePoint = cosArrayTmp.UnregisterDockingPane();
+                    whitePoint = cosArrayTmp.ToDoubleArray();
 
                 return whitePoint;
             }
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
                 double[] blackPoint = null;
                 PdfCosArray cosArrayTmp = (this.Uncheck[1] as PdfCosDictionary)[PdfNames.BlackPoint] as PdfCosArray;
                 if (cosArrayTmp != null)
-                    blackPoint = cosArrayTmp.UnregisterDockingPane();
+                    blackPoint = cosArrayTmp.ToDoubleArray();
 
                 return blackPoint;
             }
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 // A missing Gamma entry reads as 1.
-                return (this.Uncheck[1] as PdfCosDictionary).CopyBitmap("/Gamma", 1);
+                return (this.Uncheck[1] as PdfCosDictionary).GetKeyValueAsNumber("/Gamma", 1);
             }
             set
             {
@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Graphics
             dc[doffset] = ((((grayvec[index] >> 16) & 0xFF) + ((grayvec[index] >> 8) & 0xFF) + (grayvec[index] & 0xFF)) / 3) / (double)255;
         }
 
-        internal override PdfColor SortTextFile(double[] deviceContext)
+        internal override PdfColor CreateColor(double[] deviceContext)
         {
             // The Gray setter throws if the value falls outside 0-1.
             return new PdfCalGrayColor(this) { Gray = deviceContext[0] };

@@ -66,12 +66,12 @@ namespace Mivoza.Pdf.Graphics
 				// This recomputes the same sum as GetDataToEncode, seeding it with the start
 				// symbol's value and weighting each symbol by its 1-based position, including set
 				// switch and shift symbols.
-				int weightedSum = previousPropStore[startSymbol].SymbolValue;
+				int weightedSum = symbolTable[startSymbol].SymbolValue;
 				for (int i = 0; i < dataToEncode.Length; i++)
 				{
-					if (previousPropStore.ContainsKey(dataToEncode[i]))
+					if (symbolTable.ContainsKey(dataToEncode[i]))
 					{
-						weightedSum += previousPropStore[dataToEncode[i]].SymbolValue * (i+1);
+						weightedSum += symbolTable[dataToEncode[i]].SymbolValue * (i+1);
 					}
 				}
 
@@ -118,19 +118,19 @@ namespace Mivoza.Pdf.Graphics
 
 			// The table is rebuilt on every call, so entries from an earlier call can never
 			// collide with this data's virtual symbols.
-			previousPropStore.Clear();
+			symbolTable.Clear();
 
 			// Empty data still gets set A start and stop symbols, so the barcode is drawn with no
 			// data symbols.
 			if (string.IsNullOrEmpty(originalData))
 			{
-				startSymbol = aBarcode.captionHandle;
-				previousPropStore[aBarcode.captionHandle] = aBarcode.ResolveAddin[aBarcode.captionHandle];
+				startSymbol = aBarcode.StartSymbol;
+				symbolTable[aBarcode.StartSymbol] = aBarcode.SymbolTable[aBarcode.StartSymbol];
 
-				stopSymbol = aBarcode.urlHandle;
-				previousPropStore[aBarcode.urlHandle] = aBarcode.ResolveAddin[aBarcode.urlHandle];
+				stopSymbol = aBarcode.StopSymbol;
+				symbolTable[aBarcode.StopSymbol] = aBarcode.SymbolTable[aBarcode.StopSymbol];
 
-				previousPropStore['\0'] = aBarcode.ResolveAddin['\0'];
+				symbolTable['\0'] = aBarcode.SymbolTable['\0'];
 
 				return "";
 			}
@@ -138,18 +138,18 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// A single character is encoded directly, with no set switch: set A if that set
 				// contains it, otherwise set B.
-				if (aBarcode.EnableStub.IndexOf(originalData[0]) != -1)
+				if (aBarcode.AllowedSymbols.IndexOf(originalData[0]) != -1)
 				{
 					weightedSum = 103;
 
-					startSymbol = aBarcode.captionHandle;
-					previousPropStore[aBarcode.captionHandle] = aBarcode.ResolveAddin[aBarcode.captionHandle];
+					startSymbol = aBarcode.StartSymbol;
+					symbolTable[aBarcode.StartSymbol] = aBarcode.SymbolTable[aBarcode.StartSymbol];
 
-					stopSymbol = aBarcode.urlHandle;
-					previousPropStore[aBarcode.urlHandle] = aBarcode.ResolveAddin[aBarcode.urlHandle];
+					stopSymbol = aBarcode.StopSymbol;
+					symbolTable[aBarcode.StopSymbol] = aBarcode.SymbolTable[aBarcode.StopSymbol];
 
-					previousPropStore[originalData[0]] = aBarcode.ResolveAddin[originalData[0]];
-					symbol = aBarcode.ResolveAddin[originalData[0]];
+					symbolTable[originalData[0]] = aBarcode.SymbolTable[originalData[0]];
+					symbol = aBarcode.SymbolTable[originalData[0]];
 					weightedSum = (weightedSum + symbol.SymbolValue) % 103;
 
 					char symbol1 = aBarcode.GetSymbolByValue(weightedSum);
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics
 					// slot again from the plain sum.
 					char mIndex = GetVirtualSymbol((char)(weightedSum));
 					checkSumOffset = (int)mIndex - weightedSum;
-					previousPropStore[mIndex] = aBarcode.ResolveAddin[symbol1];
+					symbolTable[mIndex] = aBarcode.SymbolTable[symbol1];
 
 					return originalData;
 				}
@@ -167,21 +167,21 @@ namespace Mivoza.Pdf.Graphics
 				{
 					weightedSum = 104;
 
-					startSymbol = bBarcode.captionHandle;
-					previousPropStore[bBarcode.captionHandle] = bBarcode.ResolveAddin[bBarcode.captionHandle];
+					startSymbol = bBarcode.StartSymbol;
+					symbolTable[bBarcode.StartSymbol] = bBarcode.SymbolTable[bBarcode.StartSymbol];
 
-					stopSymbol = bBarcode.urlHandle;
-					previousPropStore[bBarcode.urlHandle] = bBarcode.ResolveAddin[bBarcode.urlHandle];
+					stopSymbol = bBarcode.StopSymbol;
+					symbolTable[bBarcode.StopSymbol] = bBarcode.SymbolTable[bBarcode.StopSymbol];
 
-					previousPropStore[originalData[0]] = bBarcode.ResolveAddin[originalData[0]];
-					symbol = bBarcode.ResolveAddin[originalData[0]];
+					symbolTable[originalData[0]] = bBarcode.SymbolTable[originalData[0]];
+					symbol = bBarcode.SymbolTable[originalData[0]];
 					weightedSum = (weightedSum + symbol.SymbolValue) % 103;
 
 					char symbol1 = bBarcode.GetSymbolByValue(weightedSum);
 
 					char mIndex = GetVirtualSymbol((char)(weightedSum));
 					checkSumOffset = (int)mIndex - weightedSum;
-					previousPropStore[mIndex] = bBarcode.ResolveAddin[symbol1];
+					symbolTable[mIndex] = bBarcode.SymbolTable[symbol1];
 
 					return originalData;
 				}
@@ -201,8 +201,8 @@ namespace Mivoza.Pdf.Graphics
 				barcodetype = "C";
 				weightedSum = 105;
 
-				startSymbol = cBarcode.captionHandle;
-				previousPropStore[cBarcode.captionHandle] = cBarcode.ResolveAddin[cBarcode.captionHandle];
+				startSymbol = cBarcode.StartSymbol;
+				symbolTable[cBarcode.StartSymbol] = cBarcode.SymbolTable[cBarcode.StartSymbol];
 
 				// Two ASCII digits become one set C value, so "47" gives (52-48)*10 + (55-48) =
 				// 47.
@@ -211,76 +211,76 @@ namespace Mivoza.Pdf.Graphics
 				// occurrence gets its own key in the shared table. That keeps its pattern and
 				// value apart from the others.
 				char pIndex = GetVirtualSymbol(digitPair);
-				previousPropStore[pIndex] = cBarcode.ResolveAddin[digitPair];
+				symbolTable[pIndex] = cBarcode.SymbolTable[digitPair];
 				dataToEncode.Append(pIndex);
 
 				position += 2;
-				symbol = cBarcode.ResolveAddin[digitPair];
+				symbol = cBarcode.SymbolTable[digitPair];
 				weightedSum += symbol.SymbolValue * index;
 				index++;
 			}
-			else if (bBarcode.EnableStub.IndexOf(originalData[0]) != -1 && bBarcode.EnableStub.IndexOf(originalData[1]) != -1)
+			else if (bBarcode.AllowedSymbols.IndexOf(originalData[0]) != -1 && bBarcode.AllowedSymbols.IndexOf(originalData[1]) != -1)
 			{
 				barcodetype = "B";
 				weightedSum = 104;
 
-				startSymbol = bBarcode.captionHandle;
-				previousPropStore[bBarcode.captionHandle] = bBarcode.ResolveAddin[bBarcode.captionHandle];
+				startSymbol = bBarcode.StartSymbol;
+				symbolTable[bBarcode.StartSymbol] = bBarcode.SymbolTable[bBarcode.StartSymbol];
 
 				char pIndex = GetVirtualSymbol(originalData[0]);
-				previousPropStore[pIndex] = bBarcode.ResolveAddin[originalData[0]];
+				symbolTable[pIndex] = bBarcode.SymbolTable[originalData[0]];
 				dataToEncode.Append(pIndex);
 
 				pIndex = GetVirtualSymbol(originalData[1]);
-				previousPropStore[pIndex] = bBarcode.ResolveAddin[originalData[1]];
+				symbolTable[pIndex] = bBarcode.SymbolTable[originalData[1]];
 				dataToEncode.Append(pIndex);
 
 				position += 2;
-				symbol = bBarcode.ResolveAddin[originalData[0]];
+				symbol = bBarcode.SymbolTable[originalData[0]];
 				weightedSum += symbol.SymbolValue * index;
 				index++;
-				symbol = bBarcode.ResolveAddin[originalData[1]];
+				symbol = bBarcode.SymbolTable[originalData[1]];
 				weightedSum += symbol.SymbolValue * index;
 				index++;
 			}
-			else if (aBarcode.EnableStub.IndexOf(originalData[0]) != -1 && aBarcode.EnableStub.IndexOf(originalData[1]) != -1)
+			else if (aBarcode.AllowedSymbols.IndexOf(originalData[0]) != -1 && aBarcode.AllowedSymbols.IndexOf(originalData[1]) != -1)
 			{
 				barcodetype = "A";
 				weightedSum = 103;
 
-				startSymbol = aBarcode.captionHandle;
-				previousPropStore[aBarcode.captionHandle] = aBarcode.ResolveAddin[aBarcode.captionHandle];
+				startSymbol = aBarcode.StartSymbol;
+				symbolTable[aBarcode.StartSymbol] = aBarcode.SymbolTable[aBarcode.StartSymbol];
 
 				char pIndex = GetVirtualSymbol(originalData[0]);
-				previousPropStore[pIndex] = aBarcode.ResolveAddin[originalData[0]];
+				symbolTable[pIndex] = aBarcode.SymbolTable[originalData[0]];
 				dataToEncode.Append(pIndex);
 
 				pIndex = GetVirtualSymbol(originalData[1]);
-				previousPropStore[pIndex] = aBarcode.ResolveAddin[originalData[1]];
+				symbolTable[pIndex] = aBarcode.SymbolTable[originalData[1]];
 				dataToEncode.Append(pIndex);
 
 				position += 2;
-				symbol = aBarcode.ResolveAddin[originalData[0]];
+				symbol = aBarcode.SymbolTable[originalData[0]];
 				weightedSum += symbol.SymbolValue * index;
 				index++;
-				symbol = aBarcode.ResolveAddin[originalData[1]];
+				symbol = aBarcode.SymbolTable[originalData[1]];
 				weightedSum += symbol.SymbolValue * index;
 				index++;
 			}
-			else if (bBarcode.EnableStub.IndexOf(originalData[0]) != -1)
+			else if (bBarcode.AllowedSymbols.IndexOf(originalData[0]) != -1)
 			{
 				barcodetype = "B";
 				weightedSum = 104;
 
-				startSymbol = bBarcode.captionHandle;
-				previousPropStore[bBarcode.captionHandle] = bBarcode.ResolveAddin[bBarcode.captionHandle];
+				startSymbol = bBarcode.StartSymbol;
+				symbolTable[bBarcode.StartSymbol] = bBarcode.SymbolTable[bBarcode.StartSymbol];
 
 				char pIndex = GetVirtualSymbol(originalData[0]);
-				previousPropStore[pIndex] = bBarcode.ResolveAddin[originalData[0]];
+				symbolTable[pIndex] = bBarcode.SymbolTable[originalData[0]];
 				dataToEncode.Append(pIndex);
 
 				position++;
-				symbol = bBarcode.ResolveAddin[originalData[0]];
+				symbol = bBarcode.SymbolTable[originalData[0]];
 				weightedSum += symbol.SymbolValue * index;
 				index++;
 			}
@@ -289,15 +289,15 @@ namespace Mivoza.Pdf.Graphics
 				barcodetype = "A";
 				weightedSum = 103;
 
-				startSymbol = aBarcode.captionHandle;
-				previousPropStore[aBarcode.captionHandle] = aBarcode.ResolveAddin[aBarcode.captionHandle];
+				startSymbol = aBarcode.StartSymbol;
+				symbolTable[aBarcode.StartSymbol] = aBarcode.SymbolTable[aBarcode.StartSymbol];
 
 				char pIndex = GetVirtualSymbol(originalData[0]);
-				previousPropStore[pIndex] = aBarcode.ResolveAddin[originalData[0]];
+				symbolTable[pIndex] = aBarcode.SymbolTable[originalData[0]];
 				dataToEncode.Append(pIndex);
 
 				position++;
-				symbol = aBarcode.ResolveAddin[originalData[0]];
+				symbol = aBarcode.SymbolTable[originalData[0]];
 				weightedSum += symbol.SymbolValue * index;
 				index++;
 			}
@@ -328,38 +328,38 @@ namespace Mivoza.Pdf.Graphics
 					{
 						barcodetype = "C";
 						dataToEncode.Append('ü');
-						previousPropStore['ü'] = aBarcode.ResolveAddin['ü'];
+						symbolTable['ü'] = aBarcode.SymbolTable['ü'];
 
-						symbol = aBarcode.ResolveAddin['ü'];
+						symbol = aBarcode.SymbolTable['ü'];
 						weightedSum += symbol.SymbolValue * index;
 						index++;
 
 						continue;
 					}
-					else if (aBarcode.EnableStub.IndexOf(originalData[position]) != -1)
+					else if (aBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 					{
 						char pIndex = GetVirtualSymbol(originalData[position]);
 						dataToEncode.Append(pIndex);
-						previousPropStore[pIndex] = aBarcode.ResolveAddin[originalData[position]];
+						symbolTable[pIndex] = aBarcode.SymbolTable[originalData[position]];
 
-						symbol = aBarcode.ResolveAddin[originalData[position]];
+						symbol = aBarcode.SymbolTable[originalData[position]];
 						weightedSum += symbol.SymbolValue * index;
 						index++;
 
 						position++;
 					}
-					else if (bBarcode.EnableStub.IndexOf(originalData[position]) != -1)
+					else if (bBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 					{
 						// If the next character also needs set B, the code switches to set B. A
 						// lone set B character is sent through the one-symbol shift instead, and
 						// the encoder stays in set A.
-						if (position + 1 < originalData.Length && bBarcode.EnableStub.IndexOf(originalData[position + 1]) != -1)
+						if (position + 1 < originalData.Length && bBarcode.AllowedSymbols.IndexOf(originalData[position + 1]) != -1)
 						{
 							barcodetype = "B";
 							dataToEncode.Append('û');
-							previousPropStore['û'] = aBarcode.ResolveAddin['û'];
+							symbolTable['û'] = aBarcode.SymbolTable['û'];
 
-							symbol = aBarcode.ResolveAddin['û'];
+							symbol = aBarcode.SymbolTable['û'];
 							weightedSum += symbol.SymbolValue * index;
 							index++;
 
@@ -369,16 +369,16 @@ namespace Mivoza.Pdf.Graphics
 						// The shift symbol is followed by a set B character, but barcodetype stays
 						// "A", so the next character is still read from set A.
 						dataToEncode.Append('ô');
-						previousPropStore['ô'] = aBarcode.ResolveAddin['ô'];
+						symbolTable['ô'] = aBarcode.SymbolTable['ô'];
 
 						char pIndex = GetVirtualSymbol(originalData[position]);
 						dataToEncode.Append(pIndex);
-						previousPropStore[pIndex] = bBarcode.ResolveAddin[originalData[position]];
+						symbolTable[pIndex] = bBarcode.SymbolTable[originalData[position]];
 
-						symbol = aBarcode.ResolveAddin['ô'];
+						symbol = aBarcode.SymbolTable['ô'];
 						weightedSum += symbol.SymbolValue * index;
 						index++;
-						symbol = bBarcode.ResolveAddin[originalData[position]];
+						symbol = bBarcode.SymbolTable[originalData[position]];
 						weightedSum += symbol.SymbolValue * index;
 						index++;
 
@@ -405,35 +405,35 @@ namespace Mivoza.Pdf.Graphics
 					{
 						barcodetype = "C";
 						dataToEncode.Append('ü');
-						previousPropStore['ü'] = bBarcode.ResolveAddin['ü'];
+						symbolTable['ü'] = bBarcode.SymbolTable['ü'];
 
-						symbol = bBarcode.ResolveAddin['ü'];
+						symbol = bBarcode.SymbolTable['ü'];
 						weightedSum += symbol.SymbolValue * index;
 						index++;
 
 						continue;
 					}
-					else if (bBarcode.EnableStub.IndexOf(originalData[position]) != -1)
+					else if (bBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 					{
 						char pIndex = GetVirtualSymbol(originalData[position]);
 						dataToEncode.Append(pIndex);
-						previousPropStore[pIndex] = bBarcode.ResolveAddin[originalData[position]];
+						symbolTable[pIndex] = bBarcode.SymbolTable[originalData[position]];
 
-						symbol = bBarcode.ResolveAddin[originalData[position]];
+						symbol = bBarcode.SymbolTable[originalData[position]];
 						weightedSum += symbol.SymbolValue * index;
 						index++;
 
 						position++;
 					}
-					else if (aBarcode.EnableStub.IndexOf(originalData[position]) != -1)
+					else if (aBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 					{
-						if (position + 1 < originalData.Length && aBarcode.EnableStub.IndexOf(originalData[position + 1]) != -1)
+						if (position + 1 < originalData.Length && aBarcode.AllowedSymbols.IndexOf(originalData[position + 1]) != -1)
 						{
 							barcodetype = "A";
 							dataToEncode.Append('ú');
-							previousPropStore['ú'] = bBarcode.ResolveAddin['ú'];
+							symbolTable['ú'] = bBarcode.SymbolTable['ú'];
 
-							symbol = bBarcode.ResolveAddin['ú'];
+							symbol = bBarcode.SymbolTable['ú'];
 							weightedSum += symbol.SymbolValue * index;
 							index++;
 
@@ -441,16 +441,16 @@ namespace Mivoza.Pdf.Graphics
 						}
 
 						dataToEncode.Append('ô');
-						previousPropStore['ô'] = bBarcode.ResolveAddin['ô'];
+						symbolTable['ô'] = bBarcode.SymbolTable['ô'];
 
 						char pIndex = GetVirtualSymbol(originalData[position]);
 						dataToEncode.Append(pIndex);
-						previousPropStore[pIndex] = aBarcode.ResolveAddin[originalData[position]];
+						symbolTable[pIndex] = aBarcode.SymbolTable[originalData[position]];
 
-						symbol = bBarcode.ResolveAddin['ô'];
+						symbol = bBarcode.SymbolTable['ô'];
 						weightedSum += symbol.SymbolValue * index;
 						index++;
-						symbol = aBarcode.ResolveAddin[originalData[position]];
+						symbol = aBarcode.SymbolTable[originalData[position]];
 						weightedSum += symbol.SymbolValue * index;
 						index++;
 
@@ -465,37 +465,37 @@ namespace Mivoza.Pdf.Graphics
 					{
 						char digitPair = (char)(((int)originalData[position] - 48) * 10 + (int)originalData[position+1] - 48);
 						char pIndex = GetVirtualSymbol(digitPair);
-						previousPropStore[pIndex] = cBarcode.ResolveAddin[digitPair];
+						symbolTable[pIndex] = cBarcode.SymbolTable[digitPair];
 						dataToEncode.Append(pIndex);
 
 						position += 2;
-						symbol = cBarcode.ResolveAddin[digitPair];
+						symbol = cBarcode.SymbolTable[digitPair];
 						weightedSum += symbol.SymbolValue * index;
 						index++;
 
 						continue;
 					}
 
-					if (position + 1 < originalData.Length && bBarcode.EnableStub.IndexOf(originalData[position]) != -1 && bBarcode.EnableStub.IndexOf(originalData[position + 1]) != -1)
+					if (position + 1 < originalData.Length && bBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1 && bBarcode.AllowedSymbols.IndexOf(originalData[position + 1]) != -1)
 					{
 						barcodetype = "B";
 						dataToEncode.Append('û');
-						previousPropStore['û'] = cBarcode.ResolveAddin['û'];
+						symbolTable['û'] = cBarcode.SymbolTable['û'];
 
-						symbol = cBarcode.ResolveAddin['û'];
+						symbol = cBarcode.SymbolTable['û'];
 						weightedSum += symbol.SymbolValue * index;
 						index++;
 
 						continue;
 					}
 
-					if (position + 1 < originalData.Length && aBarcode.EnableStub.IndexOf(originalData[position]) != -1 && aBarcode.EnableStub.IndexOf(originalData[position]) != -1)
+					if (position + 1 < originalData.Length && aBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1 && aBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 					{
 						barcodetype = "A";
 						dataToEncode.Append('ú');
-						previousPropStore['ú'] = cBarcode.ResolveAddin['ú'];
+						symbolTable['ú'] = cBarcode.SymbolTable['ú'];
 
-						symbol = cBarcode.ResolveAddin['ú'];
+						symbol = cBarcode.SymbolTable['ú'];
 						weightedSum += symbol.SymbolValue * index;
 						index++;
 
@@ -505,13 +505,13 @@ namespace Mivoza.Pdf.Graphics
 					// With only one character left, or with two characters that no single set can
 					// pair, one switch is made based on the current character, and the next pass
 					// encodes it.
-					if (bBarcode.EnableStub.IndexOf(originalData[position]) != -1)
+					if (bBarcode.AllowedSymbols.IndexOf(originalData[position]) != -1)
 					{
 						barcodetype = "B";
 						dataToEncode.Append('û');
-						previousPropStore['û'] = cBarcode.ResolveAddin['û'];
+						symbolTable['û'] = cBarcode.SymbolTable['û'];
 
-						symbol = cBarcode.ResolveAddin['û'];
+						symbol = cBarcode.SymbolTable['û'];
 						weightedSum += symbol.SymbolValue * index;
 						index++;
 					}
@@ -519,9 +519,9 @@ namespace Mivoza.Pdf.Graphics
 					{
 						barcodetype = "A";
 						dataToEncode.Append('ú');
-						previousPropStore['ú'] = cBarcode.ResolveAddin['ú'];
+						symbolTable['ú'] = cBarcode.SymbolTable['ú'];
 
-						symbol = cBarcode.ResolveAddin['ú'];
+						symbol = cBarcode.SymbolTable['ú'];
 						weightedSum += symbol.SymbolValue * index;
 						index++;
 					}
@@ -535,10 +535,10 @@ namespace Mivoza.Pdf.Graphics
 			char checkSymbol = aBarcode.GetSymbolByValue(weightedSum);
 			char gIndex = GetVirtualSymbol((char)(weightedSum));
 			checkSumOffset = (int)gIndex - weightedSum;
-			previousPropStore[gIndex] = aBarcode.ResolveAddin[checkSymbol];
+			symbolTable[gIndex] = aBarcode.SymbolTable[checkSymbol];
 
-			stopSymbol = aBarcode.urlHandle;
-			previousPropStore[aBarcode.urlHandle] = aBarcode.ResolveAddin[aBarcode.urlHandle];
+			stopSymbol = aBarcode.StopSymbol;
+			symbolTable[aBarcode.StopSymbol] = aBarcode.SymbolTable[aBarcode.StopSymbol];
 
 			return dataToEncode.ToString();
 		}
@@ -552,7 +552,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Adding 256 moves the key above every real symbol, and the step repeats until it
 			// finds a free slot. A key is therefore never reused within one call.
-			while (previousPropStore.ContainsKey(realSymbol))
+			while (symbolTable.ContainsKey(realSymbol))
 			{
 				realSymbol += (char)256;
 			}

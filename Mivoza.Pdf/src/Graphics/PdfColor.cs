@@ -27,15 +27,15 @@ namespace Mivoza.Pdf.Graphics
         }
 
 		/// <summary>
-		/// The buffer is sized from the space's component count, and PublishDevice must write no
+		/// The buffer is sized from the space's component count, and GetComponents must write no
 		/// more than that many values.
 		/// </summary>
-		internal double[] Uncheck
+		internal double[] Components
 		{
 			get
 			{
 				double[] color = new double[colorSpace.ColorComponentCount];
-				int count = this.PublishDevice(color, 0);
+				int count = this.GetComponents(color, 0);
 
 				return color;
 			}
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics
 			return base.GetHashCode();
 		}
 
-		internal virtual int PublishDevice(double[] color, int colorOffset)
+		internal virtual int GetComponents(double[] color, int colorOffset)
 		{
 			return 0;
 		}
@@ -63,11 +63,11 @@ namespace Mivoza.Pdf.Graphics
 
 		/// <summary>
 		/// Conversion is delegated to the colour space, using the components produced by
-		/// PublishDevice.
+		/// GetComponents.
 		/// </summary>
 		public virtual PdfRgbColor ToRgbColor()
 		{
-			return colorSpace.PublishDevice(this.Uncheck);
+			return colorSpace.ToRgbColor(this.Components);
 		}
 
 		public virtual PdfColor Copy()

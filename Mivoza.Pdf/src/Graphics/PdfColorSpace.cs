@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Graphics
 			this.strokeOperator = "SC";
 			this.fillOperator = "sc";
 
-			// Byte buffer for PublishDevice. A fresh PdfRgbColor is built from it each time, so
+			// Byte buffer for ToRgbColor. A fresh PdfRgbColor is built from it each time, so
 			// later calls do not change results already returned.
 			this.workBuffer = new byte[8];
 		}
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
 			get { return PdfColorSpaceType.Gray; }
 		}
 
-		internal virtual PdfRgbColor PublishDevice(double[] color)
+		internal virtual PdfRgbColor ToRgbColor(double[] color)
 		{
 			this.ConvertToRgb(color, 0, this.workBuffer, 0);
 
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 		}
 
-		internal virtual PdfColor SortTextFile(double[] color)
+		internal virtual PdfColor CreateColor(double[] color)
 		{
 			return null;
 		}

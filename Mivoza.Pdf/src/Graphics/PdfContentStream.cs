@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Graphics
 
         private Stream Stream
         {
-            get { return this.graphics.SaveToolbar.InternalStream; }
+            get { return this.graphics.ContentStream.InternalStream; }
         }
 
         /// <summary>
@@ -37,8 +37,8 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         internal void SetFillColor(double[] components)
         {
-            PdfBrush brush = new PdfBrush(this.fillColorSpace.SortTextFile(components));
-            this.graphics.JoinProcess.ToggleNode(this.Stream, brush, this.graphics.DisposeSymbol);
+            PdfBrush brush = new PdfBrush(this.fillColorSpace.CreateColor(components));
+            this.graphics.CurrentGraphicsState.WriteBrushChanges(this.Stream, brush, this.graphics.GraphicsContainer);
         }
 
         /// <summary>

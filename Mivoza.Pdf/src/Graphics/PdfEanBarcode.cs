@@ -277,47 +277,47 @@ namespace Mivoza.Pdf.Graphics
             // Keys 0 to 9 and 16 to 25 are digit values plus the parity offset 0 or 16; each pair
             // of entries with the same digit holds the same widths in reverse order. The leading 0
             // width keeps the first element a space, so the first drawn element is a bar.
-            this.previousPropStore['\0'] = new BarcodeSymbol('\0', 0, new byte[] { 0, 3, 2, 1, 1 });
-            this.previousPropStore['\u0001'] = new BarcodeSymbol('\u0001', 1, new byte[] { 0, 2, 2, 2, 1 });
-            this.previousPropStore['\u0002'] = new BarcodeSymbol('\u0002', 2, new byte[] { 0, 2, 1, 2, 2 });
-            this.previousPropStore['\u0003'] = new BarcodeSymbol('\u0003', 3, new byte[] { 0, 1, 4, 1, 1 });
-            this.previousPropStore['\u0004'] = new BarcodeSymbol('\u0004', 4, new byte[] { 0, 1, 1, 3, 2 });
-            this.previousPropStore['\u0005'] = new BarcodeSymbol('\u0005', 5, new byte[] { 0, 1, 2, 3, 1 });
-            this.previousPropStore['\u0006'] = new BarcodeSymbol('\u0006', 6, new byte[] { 0, 1, 1, 1, 4 });
-            this.previousPropStore['\u0007'] = new BarcodeSymbol('\u0007', 7, new byte[] { 0, 1, 3, 1, 2 });
-            this.previousPropStore['\u0008'] = new BarcodeSymbol('\u0008', 8, new byte[] { 0, 1, 2, 1, 3 });
-            this.previousPropStore['\t'] = new BarcodeSymbol('\t', 9, new byte[] { 0, 3, 1, 1, 2 });
-            this.previousPropStore['\u0010'] = new BarcodeSymbol('\u0010', 0, new byte[] { 0, 1, 1, 2, 3 });
-            this.previousPropStore['\u0011'] = new BarcodeSymbol('\u0011', 1, new byte[] { 0, 1, 2, 2, 2 });
-            this.previousPropStore['\u0012'] = new BarcodeSymbol('\u0012', 2, new byte[] { 0, 2, 2, 1, 2 });
-            this.previousPropStore['\u0013'] = new BarcodeSymbol('\u0013', 3, new byte[] { 0, 1, 1, 4, 1 });
-            this.previousPropStore['\u0014'] = new BarcodeSymbol('\u0014', 4, new byte[] { 0, 2, 3, 1, 1 });
-            this.previousPropStore['\u0015'] = new BarcodeSymbol('\u0015', 5, new byte[] { 0, 1, 3, 2, 1 });
-            this.previousPropStore['\u0016'] = new BarcodeSymbol('\u0016', 6, new byte[] { 0, 4, 1, 1, 1 });
-            this.previousPropStore['\u0017'] = new BarcodeSymbol('\u0017', 7, new byte[] { 0, 2, 1, 3, 1 });
-            this.previousPropStore['\u0018'] = new BarcodeSymbol('\u0018', 8, new byte[] { 0, 3, 1, 2, 1 });
-            this.previousPropStore['\u0019'] = new BarcodeSymbol('\u0019', 9, new byte[] { 0, 2, 1, 1, 3 });
+            this.symbolTable['\0'] = new BarcodeSymbol('\0', 0, new byte[] { 0, 3, 2, 1, 1 });
+            this.symbolTable['\u0001'] = new BarcodeSymbol('\u0001', 1, new byte[] { 0, 2, 2, 2, 1 });
+            this.symbolTable['\u0002'] = new BarcodeSymbol('\u0002', 2, new byte[] { 0, 2, 1, 2, 2 });
+            this.symbolTable['\u0003'] = new BarcodeSymbol('\u0003', 3, new byte[] { 0, 1, 4, 1, 1 });
+            this.symbolTable['\u0004'] = new BarcodeSymbol('\u0004', 4, new byte[] { 0, 1, 1, 3, 2 });
+            this.symbolTable['\u0005'] = new BarcodeSymbol('\u0005', 5, new byte[] { 0, 1, 2, 3, 1 });
+            this.symbolTable['\u0006'] = new BarcodeSymbol('\u0006', 6, new byte[] { 0, 1, 1, 1, 4 });
+            this.symbolTable['\u0007'] = new BarcodeSymbol('\u0007', 7, new byte[] { 0, 1, 3, 1, 2 });
+            this.symbolTable['\u0008'] = new BarcodeSymbol('\u0008', 8, new byte[] { 0, 1, 2, 1, 3 });
+            this.symbolTable['\t'] = new BarcodeSymbol('\t', 9, new byte[] { 0, 3, 1, 1, 2 });
+            this.symbolTable['\u0010'] = new BarcodeSymbol('\u0010', 0, new byte[] { 0, 1, 1, 2, 3 });
+            this.symbolTable['\u0011'] = new BarcodeSymbol('\u0011', 1, new byte[] { 0, 1, 2, 2, 2 });
+            this.symbolTable['\u0012'] = new BarcodeSymbol('\u0012', 2, new byte[] { 0, 2, 2, 1, 2 });
+            this.symbolTable['\u0013'] = new BarcodeSymbol('\u0013', 3, new byte[] { 0, 1, 1, 4, 1 });
+            this.symbolTable['\u0014'] = new BarcodeSymbol('\u0014', 4, new byte[] { 0, 2, 3, 1, 1 });
+            this.symbolTable['\u0015'] = new BarcodeSymbol('\u0015', 5, new byte[] { 0, 1, 3, 2, 1 });
+            this.symbolTable['\u0016'] = new BarcodeSymbol('\u0016', 6, new byte[] { 0, 4, 1, 1, 1 });
+            this.symbolTable['\u0017'] = new BarcodeSymbol('\u0017', 7, new byte[] { 0, 2, 1, 3, 1 });
+            this.symbolTable['\u0018'] = new BarcodeSymbol('\u0018', 8, new byte[] { 0, 3, 1, 2, 1 });
+            this.symbolTable['\u0019'] = new BarcodeSymbol('\u0019', 9, new byte[] { 0, 2, 1, 1, 3 });
             // The plain digit keys are used for the right half, which GetDataToEncode copies
             // without any offset; these patterns begin with a bar.
-            this.previousPropStore['0'] = new BarcodeSymbol('0', 0, new byte[] { 3, 2, 1, 1 });
-            this.previousPropStore['1'] = new BarcodeSymbol('1', 1, new byte[] { 2, 2, 2, 1 });
-            this.previousPropStore['2'] = new BarcodeSymbol('2', 2, new byte[] { 2, 1, 2, 2 });
-            this.previousPropStore['3'] = new BarcodeSymbol('3', 3, new byte[] { 1, 4, 1, 1 });
-            this.previousPropStore['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 1, 3, 2 });
-            this.previousPropStore['5'] = new BarcodeSymbol('5', 5, new byte[] { 1, 2, 3, 1 });
-            this.previousPropStore['6'] = new BarcodeSymbol('6', 6, new byte[] { 1, 1, 1, 4 });
-            this.previousPropStore['7'] = new BarcodeSymbol('7', 7, new byte[] { 1, 3, 1, 2 });
-            this.previousPropStore['8'] = new BarcodeSymbol('8', 8, new byte[] { 1, 2, 1, 3 });
-            this.previousPropStore['9'] = new BarcodeSymbol('9', 9, new byte[] { 3, 1, 1, 2 });
+            this.symbolTable['0'] = new BarcodeSymbol('0', 0, new byte[] { 3, 2, 1, 1 });
+            this.symbolTable['1'] = new BarcodeSymbol('1', 1, new byte[] { 2, 2, 2, 1 });
+            this.symbolTable['2'] = new BarcodeSymbol('2', 2, new byte[] { 2, 1, 2, 2 });
+            this.symbolTable['3'] = new BarcodeSymbol('3', 3, new byte[] { 1, 4, 1, 1 });
+            this.symbolTable['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 1, 3, 2 });
+            this.symbolTable['5'] = new BarcodeSymbol('5', 5, new byte[] { 1, 2, 3, 1 });
+            this.symbolTable['6'] = new BarcodeSymbol('6', 6, new byte[] { 1, 1, 1, 4 });
+            this.symbolTable['7'] = new BarcodeSymbol('7', 7, new byte[] { 1, 3, 1, 2 });
+            this.symbolTable['8'] = new BarcodeSymbol('8', 8, new byte[] { 1, 2, 1, 3 });
+            this.symbolTable['9'] = new BarcodeSymbol('9', 9, new byte[] { 3, 1, 1, 2 });
             // The supplement start symbol and the one-module separator that GetSupplementSymbols
             // places between supplement digits.
-            this.previousPropStore['ð'] = new BarcodeSymbol('ð', 0, new byte[] { 1, 1, 2 });
-            this.previousPropStore['ñ'] = new BarcodeSymbol('ñ', 1, new byte[] { 0, 1, 1 });
-            this.previousPropStore['ý'] = new BarcodeSymbol('ý', 0, new byte[] { 1, 1, 1 });
+            this.symbolTable['ð'] = new BarcodeSymbol('ð', 0, new byte[] { 1, 1, 2 });
+            this.symbolTable['ñ'] = new BarcodeSymbol('ñ', 1, new byte[] { 0, 1, 1 });
+            this.symbolTable['ý'] = new BarcodeSymbol('ý', 0, new byte[] { 1, 1, 1 });
             // The middle guard begins with a zero width so that its first drawn element is a
             // space.
-            this.previousPropStore['þ'] = new BarcodeSymbol('þ', 0, new byte[] { 0, 1, 1, 1, 1, 1 });
-            this.previousPropStore['ÿ'] = new BarcodeSymbol('ÿ', 0, new byte[] { 1, 1, 1 });
+            this.symbolTable['þ'] = new BarcodeSymbol('þ', 0, new byte[] { 0, 1, 1, 1, 1, 1 });
+            this.symbolTable['ÿ'] = new BarcodeSymbol('ÿ', 0, new byte[] { 1, 1, 1 });
         }
 
         /// <summary>
@@ -346,14 +346,14 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // The first digit is printed outside the bars on the left, so its text width
                     // is added to the barcode width.
-                    actualWidth += this.font.FormatBookmark(firstDigit);
+                    actualWidth += this.font.GetTextWidth(firstDigit);
                 }
 
                 if (this.separateCheckDigit)
                 {
                     // calculate space for the separeted check digit
                     char[] checkSumSymbols = this.GetCheckSumSymbols();
-                    actualWidth += this.font.FormatBookmark(new string(checkSumSymbols));
+                    actualWidth += this.font.GetTextWidth(new string(checkSumSymbols));
                 }
                 else
                 {
@@ -362,7 +362,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         // The width of the first digit is added a second time to keep the right
                         // margin as wide as the left one.
-                        actualWidth += this.font.FormatBookmark(firstDigit);
+                        actualWidth += this.font.GetTextWidth(firstDigit);
                     }
                 }
             }
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The height is the bar height plus the space above and below the symbol; both are
             // counted in modules, so they are multiplied by xDimension.
-            double actualHeight = this.yDimension + (this.DisposeAddin + this.NavigateMenu) * this.xDimension;
+            double actualHeight = this.yDimension + (this.QuietZoneTop + this.QuietZoneBottom) * this.xDimension;
 
             if (this.barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
@@ -536,7 +536,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 int digit = originalData[index] - 48;
                 // Adding 16 turns the digit into a key from the second set of left-half patterns
-                // in previousPropStore.
+                // in symbolTable.
                 digit += parityPattern[index - 1];
                 sb.Append((char)digit);
             }
@@ -617,7 +617,7 @@ namespace Mivoza.Pdf.Graphics
 
                     for (int i = 0; i < symbol.Length; i++)
                     {
-                        BarcodeSymbol dContextSymbol = this.previousPropStore[symbol[i]];
+                        BarcodeSymbol dContextSymbol = this.symbolTable[symbol[i]];
                         // Each symbol width is counted in modules and then multiplied by
                         // xDimension.
                         width += dContextSymbol.GetWidth(1.0) * this.xDimension;
@@ -625,7 +625,7 @@ namespace Mivoza.Pdf.Graphics
 
                     // The gap and the right quiet zone are added only when a supplement is
                     // present; without one the width stays 0.
-                    width = width + (this.supplementGap * this.xDimension) + (this.FreeStore * this.xDimension);
+                    width = width + (this.supplementGap * this.xDimension) + (this.QuietZoneRight * this.xDimension);
                 }
             }
 
@@ -646,7 +646,7 @@ namespace Mivoza.Pdf.Graphics
             double textWidth = 0;
             double fontHeight = 0;
             string barcodeText = this.GetBarcodeText();   // barcode human readable text, without leading UPC-0 for example
-            textWidth = this.font.FormatBookmark(barcodeText);
+            textWidth = this.font.GetTextWidth(barcodeText);
             fontHeight = this.font.Size;
 
             if (this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded
@@ -661,7 +661,7 @@ namespace Mivoza.Pdf.Graphics
                     return;
                 }
 
-                double actualTop = this.activeUrl + (this.DisposeAddin * actualXDimension);
+                double actualTop = this.activeUrl + (this.QuietZoneTop * actualXDimension);
 
                 if (this.backgroundColor != null)
                 {
@@ -670,10 +670,10 @@ namespace Mivoza.Pdf.Graphics
 
                 // From here on actualHeight leaves out the margins above and below, so the text
                 // areas match the bar area.
-                actualHeight -= (this.DisposeAddin + this.NavigateMenu) * actualXDimension;
+                actualHeight -= (this.QuietZoneTop + this.QuietZoneBottom) * actualXDimension;
 
                 // calculate space for the first digit
-                double firstDigitSpace = this.font.FormatBookmark(this.GetFirstDigit());
+                double firstDigitSpace = this.font.GetTextWidth(this.GetFirstDigit());
 
                 // calculate space for the last digit
                 double lastDigitSpace = 0;
@@ -681,10 +681,10 @@ namespace Mivoza.Pdf.Graphics
                 if (this.separateCheckDigit)
                 {
                     output = this.GetCheckSumSymbols();
-                    lastDigitSpace = this.font.FormatBookmark(new string(output));
+                    lastDigitSpace = this.font.GetTextWidth(new string(output));
                 }
 
-                double actualLeft = this.SortMemory * actualXDimension + firstDigitSpace;
+                double actualLeft = this.QuietZoneLeft * actualXDimension + firstDigitSpace;
 
                 // iterate through barcode symbols and render each of them
                 double symbolWidth = 0;
@@ -724,7 +724,7 @@ namespace Mivoza.Pdf.Graphics
                     // bars and not under them.
                     double top = this.firstDigitOnSameBaseline ? actualTop : (actualTop + fontHeight / 2);
                     double height = this.firstDigitOnSameBaseline ? actualHeight : (actualHeight - (fontHeight));
-                    this.addressMap.DrawText(this.GetFirstDigit(), this.font, this.left + (this.SortMemory * actualXDimension), top, firstDigitSpace, height, firstDigitSpace, PdfStringHorizontalAlign.Left, verticalAlign, this.textColor, null);
+                    this.addressMap.DrawText(this.GetFirstDigit(), this.font, this.left + (this.QuietZoneLeft * actualXDimension), top, firstDigitSpace, height, firstDigitSpace, PdfStringHorizontalAlign.Left, verticalAlign, this.textColor, null);
                 }
 
                 // The left guard is 3 modules wide, so the text starts after it.
@@ -739,9 +739,9 @@ namespace Mivoza.Pdf.Graphics
                     // For ISBN, groupOffset skips the first prefix digit, and the two groups each
                     // take 6 of the 12 remaining characters before the check digit is counted.
                     string firstGroup = barcodeText.Substring(groupOffset, this.groupDisplayCount);
-                    textWidth = this.font.FormatBookmark(firstGroup);
+                    textWidth = this.font.GetTextWidth(firstGroup);
 
-                    this.addressMap.DrawText(firstGroup, this.font, this.left + (this.SortMemory * actualXDimension) + firstDigitSpace + sideGuardAdjustment, actualTop, sideGuardWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
+                    this.addressMap.DrawText(firstGroup, this.font, this.left + (this.QuietZoneLeft * actualXDimension) + firstDigitSpace + sideGuardAdjustment, actualTop, sideGuardWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
 
                     string secondGroup = barcodeText.Substring(this.groupDisplayCount + groupOffset);
                     if (this.separateCheckDigit)
@@ -749,11 +749,11 @@ namespace Mivoza.Pdf.Graphics
                         secondGroup = secondGroup.Substring(0, secondGroup.Length - 1);
                     }
 
-                    textWidth = this.font.FormatBookmark(secondGroup);
+                    textWidth = this.font.GetTextWidth(secondGroup);
 
                     // The second group starts after the left guard, the first group and a 4-module
                     // middle offset made up of two side adjustments and one extra module.
-                    this.addressMap.DrawText(secondGroup, this.font, this.left + (this.SortMemory * actualXDimension) + firstDigitSpace + sideGuardAdjustment + sideGuardWidth + sideGuardAdjustment + actualXDimension, actualTop, sideGuardWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
+                    this.addressMap.DrawText(secondGroup, this.font, this.left + (this.QuietZoneLeft * actualXDimension) + firstDigitSpace + sideGuardAdjustment + sideGuardWidth + sideGuardAdjustment + actualXDimension, actualTop, sideGuardWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
                 }
                 else
                 {
@@ -772,7 +772,7 @@ namespace Mivoza.Pdf.Graphics
                         humanReadableText = humanReadableText.Substring(0, humanReadableText.Length - 1);
                     }
 
-                    this.addressMap.DrawText(humanReadableText, this.font, this.left + (this.SortMemory * actualXDimension) + firstDigitSpace + 1 + sideGuardAdjustment, actualTop, textWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
+                    this.addressMap.DrawText(humanReadableText, this.font, this.left + (this.QuietZoneLeft * actualXDimension) + firstDigitSpace + 1 + sideGuardAdjustment, actualTop, textWidth, actualHeight, textWidth, verticalAlign, this.textColor, null);
                 }
 
                 // Add check digit
@@ -781,9 +781,9 @@ namespace Mivoza.Pdf.Graphics
                     PdfStringVerticalAlign verticalAlignSupplement = (this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
                     // The check digit box is placed right after the bars of the base symbol, with
                     // the quiet zones removed.
-                    double checkDigitAdjustment = base.GetActualWidth() - ((this.SortMemory + this.FreeStore) * actualXDimension);
+                    double checkDigitAdjustment = base.GetActualWidth() - ((this.QuietZoneLeft + this.QuietZoneRight) * actualXDimension);
                     string checkDigit = barcodeText.Substring(barcodeText.Length - 1);
-                    this.addressMap.DrawText(checkDigit, this.font, this.left + (this.SortMemory * actualXDimension) + firstDigitSpace + checkDigitAdjustment, actualTop + fontHeight / 2, lastDigitSpace, actualHeight - fontHeight, lastDigitSpace, PdfStringHorizontalAlign.Right, verticalAlignSupplement, this.textColor, null);
+                    this.addressMap.DrawText(checkDigit, this.font, this.left + (this.QuietZoneLeft * actualXDimension) + firstDigitSpace + checkDigitAdjustment, actualTop + fontHeight / 2, lastDigitSpace, actualHeight - fontHeight, lastDigitSpace, PdfStringHorizontalAlign.Right, verticalAlignSupplement, this.textColor, null);
                 }
             }
             else
@@ -794,7 +794,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Add supplement
             bool heightReduced = this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded || this.barcodeTextPosition == PdfBarcodeTextPosition.BottomEmbedded;
-            this.RenderSupplement(heightReduced ? actualHeight : actualHeight - (this.DisposeAddin + this.NavigateMenu) * actualXDimension, fontHeight);
+            this.RenderSupplement(heightReduced ? actualHeight : actualHeight - (this.QuietZoneTop + this.QuietZoneBottom) * actualXDimension, fontHeight);
         }
 
         /// <inheritdoc />
@@ -860,7 +860,7 @@ namespace Mivoza.Pdf.Graphics
                     break;
             }
 
-            BarcodeSymbol deviceContext = this.previousPropStore[symbol];
+            BarcodeSymbol deviceContext = this.symbolTable[symbol];
 
             double startLeft = symbolLeft;
             symbolLeft = this.left + symbolLeft;
@@ -918,7 +918,7 @@ namespace Mivoza.Pdf.Graphics
                     double symbolWidth = 0;
                     // The supplement block, bars plus text, is centred vertically within the
                     // height of the main bars.
-                    double actualTop = this.activeUrl + (this.DisposeAddin * actualXDimension) + ((barsHeight - supplementTextSpace) / 2);
+                    double actualTop = this.activeUrl + (this.QuietZoneTop * actualXDimension) + ((barsHeight - supplementTextSpace) / 2);
                     double supplementTop = actualTop;
                     if (this.supplementTextPosition == PdfBarcodeTextPosition.Top || this.supplementTextPosition == PdfBarcodeTextPosition.TopEmbedded)
                     {
@@ -936,7 +936,7 @@ namespace Mivoza.Pdf.Graphics
                     if (this.supplementTextPosition != PdfBarcodeTextPosition.None)
                     {
                         PdfStringVerticalAlign verticalAlign = (this.supplementTextPosition == PdfBarcodeTextPosition.TopEmbedded || this.supplementTextPosition == PdfBarcodeTextPosition.Top ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
-                        double supplementTextWidth = this.font.FormatBookmark(this.supplement);
+                        double supplementTextWidth = this.font.GetTextWidth(this.supplement);
                         this.addressMap.DrawText(this.supplement, this.font, this.left + this.Width - supplementWidth, actualTop, supplementWidth, supplementTextSpace, supplementTextWidth, verticalAlign, this.textColor, null);
                     }
                 }

@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// The font dictionary.
 		/// </summary>
-		internal PdfCosDictionary DetachWindow
+		internal PdfCosDictionary FontDictionary
 		{
 			get { return fontDictionary; }
 			set { fontDictionary = value; }
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// The encoding of the font.
 		/// </summary>
-		internal PdfEncoding ClearBookmark
+		internal PdfEncoding FontEncoding
 		{
 			get { return encoding; }
 		}
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Resource name under which the font is listed in default resources (for example a
 		/// form's /DR) and in default appearance strings.
 		/// </summary>
-		internal string SplitPage
+		internal string ResourceName
 		{
 			get
 			{
@@ -154,22 +154,22 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Height of the font above the baseline at the current size.
 		/// </summary>
-		internal abstract double AttachStub { get; }
+		internal abstract double Ascent { get; }
 
 		/// <summary>
 		/// Distance between two baselines at the current size.
 		/// </summary>
-		internal abstract double HideServer { get; }
+		internal abstract double LineSpacing { get; }
 
 		/// <summary>
 		/// True for a simple (one byte per character) font.
 		/// </summary>
-		internal abstract bool ViewAssistant { get; }
+		internal abstract bool IsSimpleFont { get; }
 
 		/// <summary>
 		/// True when the font applies kerning to drawn text.
 		/// </summary>
-		internal virtual bool SearchView
+		internal virtual bool AppliesKerning
 		{
 			get { return false; }
 		}
@@ -177,22 +177,22 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Width of a character in thousandths of the font size.
 		/// </summary>
-		internal abstract double ListDevice(char character);
+		internal abstract double GetCharWidth(char character);
 
 		/// <summary>
 		/// Encodes text as a string operand of a text showing operator.
 		/// </summary>
-		internal abstract byte[] BuildControl(string text, bool kerning);
+		internal abstract byte[] EncodeText(string text, bool kerning);
 
 		/// <summary>
 		/// Width of the text at the current size.
 		/// </summary>
-		internal virtual double FormatBookmark(string text)
+		internal virtual double GetTextWidth(string text)
 		{
 			double width = 0;
 			for (int i = 0; i < text.Length; i++)
 			{
-				width += ListDevice(text[i]);
+				width += GetCharWidth(text[i]);
 			}
 			return width * size / 1000;
 		}
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Encodes text as the elements of a TJ array stretched to the given width: the
 		/// missing width is spread over the spaces.
 		/// </summary>
-		internal virtual byte[] RebuildTreeNode(string text, double width, bool kerning)
+		internal virtual byte[] EncodeJustifiedText(string text, double width, bool kerning)
 		{
 			int spaceCount = 0;
 			for (int i = 0; i < text.Length; i++)
@@ -214,10 +214,10 @@ namespace Mivoza.Pdf.Graphics
 
 			if ((spaceCount == 0) || (size == 0))
 			{
-				return BuildControl(text, kerning);
+				return EncodeText(text, kerning);
 			}
 
-			double adjustment = (1000 * (width - FormatBookmark(text))) / spaceCount / size;
+			double adjustment = (1000 * (width - GetTextWidth(text))) / spaceCount / size;
 			string separator = string.Format(CultureInfo.InvariantCulture, ") {0:0.######} (", -adjustment);
 			StringBuilder sb = new StringBuilder("(");
 			string[] words = text.Split(' ');
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Graphics
 					sb.Append(' ');
 					sb.Append(separator);
 				}
-				sb.Append(ClearGroup(words[i]));
+				sb.Append(EscapeLiteralString(words[i]));
 			}
 			sb.Append(')');
 			return (encoding ?? PdfWinAnsiEncoding.FreePlugin).DetachDatabase(sb.ToString());
@@ -239,13 +239,13 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public virtual byte[] EncodeString(string text)
 		{
-			return BuildControl(text, false);
+			return EncodeText(text, false);
 		}
 
 		/// <summary>
 		/// Records the characters of text as used, so an embedded subset includes them.
 		/// </summary>
-		internal virtual void SearchSymbol(string text)
+		internal virtual void MarkUsedCharacters(string text)
 		{
 		}
 
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Graphics
 					return ((i + 1 < text.Length) && (text[i + 1] == '\n')) ? i + 2 : i + 1;
 				}
 
-				lineWidth += ListDevice(c) * size / 1000 + characterSpacing;
+				lineWidth += GetCharWidth(c) * size / 1000 + characterSpacing;
 				if ((lineWidth > width) && (c != ' '))
 				{
 					if (lastSpace >= 0)
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Escapes the characters with a meaning inside a literal string: \ ( ).
 		/// </summary>
-		internal static string ClearGroup(string text)
+		internal static string EscapeLiteralString(string text)
 		{
 			if (text == null)
 			{
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Creates the font object for a font dictionary read from a file.
 		/// </summary>
-		internal static PdfFont FreeDevice(PdfCosDictionary fontDictionary)
+		internal static PdfFont CreateFromDictionary(PdfCosDictionary fontDictionary)
 		{
 			string subtype = fontDictionary.GetKeyValueAsString(PdfNames.Subtype, "");
 			switch (subtype)

@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			PdfFontMetrics result = null;
 
-			string name = dictionary.AllocateControl("/BaseFont", "");
+			string name = dictionary.GetKeyValueAsString("/BaseFont", "");
 
 			if (dictionary.GetKeyValueAsString(PdfNames.Subtype, "") == "/Type3")
 			{
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray fontBBoxArray = dictionary[PdfNames.FontBBox] as PdfCosArray;
 				if ((fontBBoxArray != null) && (fontBBoxArray.Length == 4))
 				{
-					double[] fontBBoxLLURArray = fontBBoxArray.UnregisterDockingPane();
+					double[] fontBBoxLLURArray = fontBBoxArray.ToDoubleArray();
 					width = Math.Abs(fontBBoxLLURArray[3] - fontBBoxLLURArray[1])*fontMatrixScaleY*1000;
 					ascent = width;
 				}
@@ -155,15 +155,15 @@ namespace Mivoza.Pdf.Graphics
 				if (widthsArray != null)
 				{
 					standardFontWidthTable = new int[widthsArray.Length];
-					double[] widthsLLURArray = widthsArray.UnregisterDockingPane();
+					double[] widthsLLURArray = widthsArray.ToDoubleArray();
 					for (int i = 0; i < standardFontWidthTable.Length; i++)
 					{
 						standardFontWidthTable[i] = (int)(widthsLLURArray[i] * fontMatrixScaleX * 1000 + 0.5);
 					}
 				}
 
-				int firstChar = dictionary.ConnectSymbol("/FirstChar", 0);
-				int lastChar = dictionary.ConnectSymbol("/LastChar", 255);
+				int firstChar = dictionary.GetKeyValueAsInt("/FirstChar", 0);
+				int lastChar = dictionary.GetKeyValueAsInt("/LastChar", 255);
 
 				for (int i = 0; i < standardFontMetrics.CharWidthTable.Length; i++)
 				{
@@ -245,9 +245,9 @@ namespace Mivoza.Pdf.Graphics
 					}
 					else
 					{
-						double ascent = fontDescriptor.CopyBitmap("/Ascent", 750);
-						double descent = fontDescriptor.CopyBitmap("/Descent", -250);
-						double capHeight = fontDescriptor.CopyBitmap("/CapHeight", 750);
+						double ascent = fontDescriptor.GetKeyValueAsNumber("/Ascent", 750);
+						double descent = fontDescriptor.GetKeyValueAsNumber("/Descent", -250);
+						double capHeight = fontDescriptor.GetKeyValueAsNumber("/CapHeight", 750);
 						var standardFontMetrics = new SimpleFontMetrics(name, ascent, descent, 0, capHeight, 0, 0,
 							0, 0, 0, new double[4]);
 
@@ -258,11 +258,11 @@ namespace Mivoza.Pdf.Graphics
 						PdfCosArray widthsArray = dictionary[PdfNames.Widths] as PdfCosArray;
 						if (widthsArray != null)
 						{
-							standardFontWidthTable = widthsArray.UpdateWindow();
+							standardFontWidthTable = widthsArray.ToIntArray();
 						}
 
-						int firstChar = dictionary.ConnectSymbol("/FirstChar", 0);
-						int lastChar = dictionary.ConnectSymbol("/LastChar", 255);
+						int firstChar = dictionary.GetKeyValueAsInt("/FirstChar", 0);
+						int lastChar = dictionary.GetKeyValueAsInt("/LastChar", 255);
 
 						for (int i = 0; i < standardFontMetrics.CharWidthTable.Length; i++)
 						{
@@ -292,14 +292,14 @@ namespace Mivoza.Pdf.Graphics
 						{
 							fontDescriptor = cidDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 
-							double ascent = fontDescriptor.CopyBitmap("/Ascent", 750);
-							double descent = fontDescriptor.CopyBitmap("/Descent", -250);
-							double capHeight = fontDescriptor.CopyBitmap("/CapHeight", 750);
+							double ascent = fontDescriptor.GetKeyValueAsNumber("/Ascent", 750);
+							double descent = fontDescriptor.GetKeyValueAsNumber("/Descent", -250);
+							double capHeight = fontDescriptor.GetKeyValueAsNumber("/CapHeight", 750);
 
 							var cidFontMetrics = new CidFontMetrics(name, ascent, descent, 0, capHeight, 0, 
 								0, 0, 0, 0, new double[4])
 							{
-								DefaultWidth = cidDictionary.CopyBitmap("/DW", 1000),
+								DefaultWidth = cidDictionary.GetKeyValueAsNumber("/DW", 1000),
 								Encoding = encoding
 							};
 
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Graphics
 											var nextValue = widthsArray[i + 1] as PdfCosArray;
 											if (nextValue != null)
 											{
-												double[] nextItems = nextValue.UnregisterDockingPane();
+												double[] nextItems = nextValue.ToDoubleArray();
 												for (int j = 0; j < nextItems.Length; j++)
 												{
 													cidFontMetrics.CharWidthTable[cidBaseValue + j] = (nextItems[j]);

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
 				case PdfImageOrientation.LeftBottom: matrix = new double[] { 0, h, -w, 0, w, 0 }; break;
 				default: matrix = new double[] { w, 0, 0, h, 0, 0 }; break;
 			}
-			string imageName = SortFunction(image.DetachDatabase);
+			string imageName = SortFunction(image.ImageStream);
 			System.IO.Stream content = UnderlyingObject.InternalStream;
 			Mivoza.Pdf.NetStandard.PdfTokenWriter.Write(content, "q\n");
 			Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteNumbers(content, matrix);
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				PdfCosArray cosMatrix = ContentStreamContainer[PdfNames.Matrix] as PdfCosArray;
-				return cosMatrix != null ? new PdfMatrix(cosMatrix.UnregisterDockingPane()) : null;
+				return cosMatrix != null ? new PdfMatrix(cosMatrix.ToDoubleArray()) : null;
 			}
 		}
 
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics
 				if (graphics == null)
 				{
 					graphics = new PdfGraphics(this);
-					graphics.SaveToolbar = UnderlyingObject;
+					graphics.ContentStream = UnderlyingObject;
 				}
 				return graphics;
 			}

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal PdfGraphics (PdfContentStreamContainer container)
 		{
-			// The stack always holds at least one state, the bottom one. JoinProcess reads the top
+			// The stack always holds at least one state, the bottom one. CurrentGraphicsState reads the top
 			// state.
 			this.graphicsContainer = container;
 			this.graphicsState = new Stack<PdfGraphicsState> ();
@@ -42,14 +42,14 @@ namespace Mivoza.Pdf.Graphics
 			this.contentStream = new PdfCosStream ();
 			this.contentStream.InternalStream = new PdfBlockStream ();
 			// The content is kept in a PdfBlockStream until CompressAndClose replaces it.
-			this.contentStream.CheckPartition = true;
+			this.contentStream.Partition = true;
 		}
 
         /// <summary>
         /// Next marked-content identifier. It is shared with anything else writing to this
         /// container's content and must not repeat within the page.
         /// </summary>
-        internal int UpdateActivator
+        internal int McidCount
         {
             get
             {
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-		internal PdfContentStreamContainer DisposeSymbol
+		internal PdfContentStreamContainer GraphicsContainer
 		{
 			get
 			{
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal PdfCosStream SaveToolbar
+		internal PdfCosStream ContentStream
 		{
 			get
 			{
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal PdfGraphicsState JoinProcess 
+		internal PdfGraphicsState CurrentGraphicsState 
 		{
 			get { return this.graphicsState.Peek (); }
 		}
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Empties the content but keeps the stream object, so references to it stay valid. The
 		/// filter is removed because the rewritten content starts uncompressed.
 		/// </summary>
-		internal virtual void ConnectRegistry ()
+		internal virtual void ClearContent ()
 		{
 			this.contentStream[PdfNames.Filter] = null;
 			if (this.contentStream.InternalStream != null) {
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null) {
 				// The pen is written through the current state, so it is emitted before the path
 				// that uses it.
-				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
 				ContentStreamWriter.DrawLine (this.contentStream.InternalStream, x1, y1, x2, y2);
 				ContentStreamWriter.Stroke (this.contentStream.InternalStream);
 			}
@@ -217,8 +217,8 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// With neither pen nor brush nothing is written, not even the path.
 			if (pen != null || brush != null) {
-				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
-				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WriteBrushChanges ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
 				ContentStreamWriter.ToggleDisk (this.contentStream.InternalStream, x, y, width, height, rotation);
 
 				// Pen and brush together, pen alone and brush alone each finish the path with a
@@ -326,8 +326,8 @@ namespace Mivoza.Pdf.Graphics
         public void DrawRoundRectangle(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double ellipseWidth, double ellipseHeight, double rotation)
 		{
 			if (pen != null || brush != null) {
-				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
-				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WriteBrushChanges ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
 				ContentStreamWriter.UnregisterActivity (this.contentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
 
 				if (pen != null && brush != null) {
@@ -395,8 +395,8 @@ namespace Mivoza.Pdf.Graphics
 				throw new ArgumentNullException ("path", "path cannot be null.");
 			}
 			if (pen != null || brush != null) {
-				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
-				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WriteBrushChanges ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
 
 				// The path's buffered content is copied as-is. The path object is not changed, so
 				// it can be drawn again or used for clipping.
@@ -503,8 +503,8 @@ namespace Mivoza.Pdf.Graphics
         public void DrawEllipse(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double rotation)
 		{
 			if (pen != null || brush != null) {
-				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
-				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WriteBrushChanges ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
 				ContentStreamWriter.ReduceTextFile (this.contentStream.InternalStream, x, y, width, height, rotation);
 
 				if (pen != null && brush != null) {
@@ -610,8 +610,8 @@ namespace Mivoza.Pdf.Graphics
         public void DrawArc(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double startAngle, double sweepAngle, double rotation)
 		{
 			if (pen != null || brush != null) {
-				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
-				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WriteBrushChanges ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
 				// The final argument selects the shape: 0 for an arc, 1 for a pie, 2 for a chord.
 				ContentStreamWriter.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 0);
 
@@ -718,8 +718,8 @@ namespace Mivoza.Pdf.Graphics
         public void DrawPie(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double startAngle, double sweepAngle, double rotation)
 		{
 			if (pen != null || brush != null) {
-				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
-				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WriteBrushChanges ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
 				ContentStreamWriter.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 1);
 
 				if (pen != null && brush != null) {
@@ -825,8 +825,8 @@ namespace Mivoza.Pdf.Graphics
         public void DrawChord(PdfPen pen, PdfBrush brush, double x, double y, double width, double height, double startAngle, double sweepAngle, double rotation)
 		{
 			if (pen != null || brush != null) {
-				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
-				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WriteBrushChanges ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
 				ContentStreamWriter.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 2);
 
 				if (pen != null && brush != null) {
@@ -867,7 +867,7 @@ namespace Mivoza.Pdf.Graphics
         public void DrawBezier(PdfPen pen, double x1, double y1, double x2, double y2, double x3, double y3, double x4, double y4)
 		{
 			if (pen != null) {
-				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
 				ContentStreamWriter.UnregisterDockingPane (contentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
 				ContentStreamWriter.Stroke (contentStream.InternalStream);
 			}
@@ -984,7 +984,7 @@ namespace Mivoza.Pdf.Graphics
                 // orientation.
                 case PdfImageOrientation.TopLeft:
                     {
-                        string ixoName = this.graphicsContainer.SortFunction(image.DetachDatabase);
+                        string ixoName = this.graphicsContainer.SortFunction(image.ImageStream);
 
                         // A flag selects -1 to mirror that axis and 1 to leave it.
                         int vflip = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip ? -1 : 1;
@@ -1072,8 +1072,8 @@ namespace Mivoza.Pdf.Graphics
 
             // The mask's pixel size gives the aspect ratio used by the negative and zero size
             // rules below. These rules are the same as in DrawImage.
-            double maskWidth = formXObjectToken.CopyBitmap("/Width", 0);
-            double maskHeight = formXObjectToken.CopyBitmap("/Height", 0);            
+            double maskWidth = formXObjectToken.GetKeyValueAsNumber("/Width", 0);
+            double maskHeight = formXObjectToken.GetKeyValueAsNumber("/Height", 0);            
 
             PdfSize result = new PdfSize(width, height);
 
@@ -1114,7 +1114,7 @@ namespace Mivoza.Pdf.Graphics
             int hflip = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip ? -1 : 1;
 
             // The brush colour is written before the mask is placed, so the mask is painted in it.
-            JoinProcess.ToggleNode((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
+            CurrentGraphicsState.WriteBrushChanges((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
             ContentStreamWriter.DrawXObject(contentStream.InternalStream, ixoName, x, y, width, height, rotation, width, height, vflip, hflip);
 
             return result;
@@ -1252,8 +1252,8 @@ namespace Mivoza.Pdf.Graphics
 			// With neither pen nor brush the colours in effect are kept.
 			if(pen != null || brush != null)
 			{
-				this.JoinProcess.ToggleNode (this.contentStream.InternalStream, pen, this.graphicsContainer);
-				this.JoinProcess.ToggleNode (this.contentStream.InternalStream, brush, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges (this.contentStream.InternalStream, pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WriteBrushChanges (this.contentStream.InternalStream, brush, this.graphicsContainer);
 			}
 
 			string fontToken = this.graphicsContainer.CloneDrive (font);
@@ -1263,13 +1263,13 @@ namespace Mivoza.Pdf.Graphics
 			PdfTrueTypeFont trueTypeFont = font as PdfTrueTypeFont;
 			if(trueTypeFont != null)
 			{
-				PdfCosNullHolder fontData = font.DetachWindow[PdfLibraryNames.TrueTypeParser] as PdfCosNullHolder;
+				PdfCosNullHolder fontData = font.FontDictionary[PdfLibraryNames.TrueTypeParser] as PdfCosNullHolder;
 				if(fontData != null)
 				{
-					trueTypeFont.OpenProject = fontData.Value as OtfFont;
+					trueTypeFont.OpenTypeFont = fontData.Value as OtfFont;
 				}
 
-				trueTypeFont.SearchSymbol (text);
+				trueTypeFont.MarkUsedCharacters (text);
 			}
 
 			int textRenderingOp = (int)font.TextRenderingMode;
@@ -1278,7 +1278,7 @@ namespace Mivoza.Pdf.Graphics
 				textRenderingOp = TextLayoutHelper.DisconnectSelection (pen ,brush);
 			}
 
-			byte[] encodedText = font.BuildControl (text, font.SearchView);
+			byte[] encodedText = font.EncodeText (text, font.AppliesKerning);
 
 
 			// Adjusts x and y in place for the alignments, so the decorations below start from the
@@ -1301,8 +1301,8 @@ namespace Mivoza.Pdf.Graphics
 					this.BeginArtifactMarkedContent ();
 				}
 
-				double letterIWidth = font.FormatBookmark ("i");
-				double letterMWidth = font.FormatBookmark ("m");
+				double letterIWidth = font.GetTextWidth ("i");
+				double letterMWidth = font.GetTextWidth ("m");
 
 				double lineWidth = letterIWidth == letterMWidth ? letterIWidth / 10 : letterIWidth / 3;
 
@@ -1319,7 +1319,7 @@ namespace Mivoza.Pdf.Graphics
 
 					// Both ends are computed unrotated, then turned around (x, y) by
 					// ToggleToolbox.
-					double x2 = x1 + font.FormatBookmark (text);
+					double x2 = x1 + font.GetTextWidth (text);
 					double y2 = y + lineWidth;
 
 					ContentStreamWriter.RotatePoint (x, y, x1, y1, rotation, out x1, out y1);
@@ -1331,16 +1331,16 @@ namespace Mivoza.Pdf.Graphics
 				if (font.Strikethrough) {
 
 					double x1 = x;
-					double x2 = x1 + font.FormatBookmark (text);
+					double x2 = x1 + font.GetTextWidth (text);
 
 					double y1 = y;
 					double y2 = y;
 
 					// A StrikethroughOffset of zero means none was set. The line is then placed
-					// half of AttachStub above the baseline and nudged down by one base width.
+					// half of Ascent above the baseline and nudged down by one base width.
 					if (font.StrikethroughOffset == 0) {
-						y1 = y1 - font.AttachStub / 2 + lineWidth;
-						y2 = y2 - font.AttachStub / 2 + lineWidth;
+						y1 = y1 - font.Ascent / 2 + lineWidth;
+						y2 = y2 - font.Ascent / 2 + lineWidth;
 					} else {
 						y1 -= font.StrikethroughOffset;
 						y2 -= font.StrikethroughOffset;
@@ -1370,8 +1370,8 @@ namespace Mivoza.Pdf.Graphics
             // effect.
             if((appearanceOptions.Pen != null && appearanceOptions.Pen.Color != null) || (appearanceOptions.Brush != null && appearanceOptions.Brush.Color != null))
             {
-				this.JoinProcess.ToggleNode (this.contentStream.InternalStream, appearanceOptions.Pen, this.graphicsContainer);
-				this.JoinProcess.ToggleNode (this.contentStream.InternalStream, appearanceOptions.Brush, this.graphicsContainer);
+				this.CurrentGraphicsState.WritePenChanges (this.contentStream.InternalStream, appearanceOptions.Pen, this.graphicsContainer);
+				this.CurrentGraphicsState.WriteBrushChanges (this.contentStream.InternalStream, appearanceOptions.Brush, this.graphicsContainer);
             }
 
             string fontToken = this.graphicsContainer.CloneDrive(appearanceOptions.Font);
@@ -1379,12 +1379,12 @@ namespace Mivoza.Pdf.Graphics
             PdfTrueTypeFont trueTypeFont = appearanceOptions.Font as PdfTrueTypeFont;
 			if(trueTypeFont != null)
             {
-				PdfCosNullHolder fontData = appearanceOptions.Font.DetachWindow[PdfLibraryNames.TrueTypeParser] as PdfCosNullHolder;
+				PdfCosNullHolder fontData = appearanceOptions.Font.FontDictionary[PdfLibraryNames.TrueTypeParser] as PdfCosNullHolder;
 				if(fontData != null)
                 {
-					trueTypeFont.OpenProject = fontData.Value as OtfFont;
+					trueTypeFont.OpenTypeFont = fontData.Value as OtfFont;
 				}
-				trueTypeFont.SearchSymbol (text);
+				trueTypeFont.MarkUsedCharacters (text);
 			}
 
             int textRenderingOp = (int)appearanceOptions.Font.TextRenderingMode;
@@ -1425,7 +1425,7 @@ namespace Mivoza.Pdf.Graphics
 					bool isEndsWithBreak = lines[i].EndsWith ("\r") || lines [i].EndsWith ("\n");
 					string lineText = lines [i].TrimEnd (new char[]{ '\r', '\n', ' ' });
 					double xPos = 0;
-					double lineWidth = appearanceOptions.Font.FormatBookmark (lineText);
+					double lineWidth = appearanceOptions.Font.GetTextWidth (lineText);
 
 					if ((int)layoutOptions.HorizontalAlign == 0)
                     {
@@ -1454,12 +1454,12 @@ namespace Mivoza.Pdf.Graphics
                     {
 						if (i != lines.Count - 1)
                         {
-							encodedLineText = appearanceOptions.Font.RebuildTreeNode (lineText, layoutOptions.Width, appearanceOptions.Font.SearchView);
+							encodedLineText = appearanceOptions.Font.EncodeJustifiedText (lineText, layoutOptions.Width, appearanceOptions.Font.AppliesKerning);
 						} else {
-							encodedLineText = appearanceOptions.Font.BuildControl (lineText, appearanceOptions.Font.SearchView);
+							encodedLineText = appearanceOptions.Font.EncodeText (lineText, appearanceOptions.Font.AppliesKerning);
 						}
 					} else {
-                        encodedLineText = appearanceOptions.Font.BuildControl(lineText, appearanceOptions.Font.SearchView);
+                        encodedLineText = appearanceOptions.Font.EncodeText(lineText, appearanceOptions.Font.AppliesKerning);
 					}
 					ContentStreamWriter.ShowGlyphArray (this.contentStream.InternalStream, encodedLineText);
 
@@ -1467,10 +1467,10 @@ namespace Mivoza.Pdf.Graphics
 					lineInfoData.Add (yStart + first_base_line_pos);
 					lineInfoData.Add (lineWidth);
 
-					// yPrev is stored negative for the next relative move. A HideServer of 12 with
+					// yPrev is stored negative for the next relative move. A LineSpacing of 12 with
 					// an adjustment of 2 gives -14, and the recorded baseline then advances by
 					// +14.
-					yPrev = -(appearanceOptions.Font.HideServer + layoutOptions.LineSpacingAdjustment);
+					yPrev = -(appearanceOptions.Font.LineSpacing + layoutOptions.LineSpacingAdjustment);
 					xPrev = xPos;
 
 					first_base_line_pos -= yPrev;
@@ -1489,8 +1489,8 @@ namespace Mivoza.Pdf.Graphics
 						this.BeginArtifactMarkedContent ();
 					}
 
-					double letterIWidth = appearanceOptions.Font.FormatBookmark ("i");
-					double letterMWidth = appearanceOptions.Font.FormatBookmark ("m");
+					double letterIWidth = appearanceOptions.Font.GetTextWidth ("i");
+					double letterMWidth = appearanceOptions.Font.GetTextWidth ("m");
 
                     double lineWidth = letterIWidth == letterMWidth ? letterIWidth / 10 : letterIWidth / 3;
 
@@ -1517,10 +1517,10 @@ namespace Mivoza.Pdf.Graphics
 						if (appearanceOptions.Font.Strikethrough) {
 
 							double x1 = lineInfoData [i];
-							double y1 = lineInfoData [i + 1] - appearanceOptions.Font.AttachStub / 2;
+							double y1 = lineInfoData [i + 1] - appearanceOptions.Font.Ascent / 2;
 
 							double x2 = x1 + lineInfoData [i + 2];
-							double y2 = lineInfoData [i + 1] - appearanceOptions.Font.AttachStub / 2;
+							double y2 = lineInfoData [i + 1] - appearanceOptions.Font.Ascent / 2;
 
 							ContentStreamWriter.RotatePoint (xStart, yStart, x1, y1, layoutOptions.Rotation, out x1, out y1);
 							ContentStreamWriter.RotatePoint (xStart, yStart, x2, y2, layoutOptions.Rotation, out x2, out y2);
@@ -1633,7 +1633,7 @@ namespace Mivoza.Pdf.Graphics
 			// The pushed copy keeps the state stack in step with the ViewAssistant/BuildControl
 			// bracket, as in SaveGraphicsState and RestoreGraphicsState. Colour changes made
 			// inside the block are dropped when it is popped.
-			PdfGraphicsState state = new PdfGraphicsState(this.JoinProcess);
+			PdfGraphicsState state = new PdfGraphicsState(this.CurrentGraphicsState);
 			this.graphicsState.Push(state);
 
 			ContentStreamWriter.SaveGraphicsState(this.contentStream.InternalStream);
@@ -1706,7 +1706,7 @@ namespace Mivoza.Pdf.Graphics
 
 					if (lines[i].Paragraph.BackgroundColor != null) {
 						if (lines[i].Paragraph.BackgroundColor.Color != null) {
-							this.JoinProcess.ToggleNode (this.contentStream.InternalStream, lines [i].Paragraph.BackgroundColor, this.graphicsContainer);
+							this.CurrentGraphicsState.WriteBrushChanges (this.contentStream.InternalStream, lines [i].Paragraph.BackgroundColor, this.graphicsContainer);
 
 							// The height is negative so the rectangle extends upward from the
 							// paragraph bottom to beginY.
@@ -1780,7 +1780,7 @@ namespace Mivoza.Pdf.Graphics
 
 					if (block.BackgroundColor != null) {
 						if (block.BackgroundColor.Color != null) {
-							this.JoinProcess.ToggleNode (this.contentStream.InternalStream, block.BackgroundColor, this.graphicsContainer);
+							this.CurrentGraphicsState.WriteBrushChanges (this.contentStream.InternalStream, block.BackgroundColor, this.graphicsContainer);
 
 							ContentStreamWriter.ToggleDisk (this.contentStream.InternalStream, startX, startY - block.BackgroundBaselineOffset, width, -lines [i].NavigateMemory, 0);
 							ContentStreamWriter.Fill (this.contentStream.InternalStream);
@@ -1810,7 +1810,7 @@ namespace Mivoza.Pdf.Graphics
 
 							if (scriptBlock.BackgroundColor != null) {
 								if (scriptBlock.BackgroundColor.Color != null) {
-									this.JoinProcess.ToggleNode (this.contentStream.InternalStream, scriptBlock.BackgroundColor, this.graphicsContainer);
+									this.CurrentGraphicsState.WriteBrushChanges (this.contentStream.InternalStream, scriptBlock.BackgroundColor, this.graphicsContainer);
 
 									ContentStreamWriter.ToggleDisk (this.contentStream.InternalStream, m_start_x, -m_d + startY, block_width, -scriptBlock.DetachDatabase, 0);
 									ContentStreamWriter.Fill (this.contentStream.InternalStream);
@@ -1910,7 +1910,7 @@ namespace Mivoza.Pdf.Graphics
 
 					if (block.TextColor != null) {
 						if (block.TextColor.Color != null) {
-							this.JoinProcess.ToggleNode (this.contentStream.InternalStream, block.TextColor, this.graphicsContainer);
+							this.CurrentGraphicsState.WriteBrushChanges (this.contentStream.InternalStream, block.TextColor, this.graphicsContainer);
 						}
 					}
 
@@ -1930,12 +1930,12 @@ namespace Mivoza.Pdf.Graphics
 
 					PdfTrueTypeFont trueTypeFont = block.Font as PdfTrueTypeFont;
 					if (trueTypeFont != null) {
-						PdfCosNullHolder fontData = block.Font.DetachWindow [PdfLibraryNames.TrueTypeParser] as PdfCosNullHolder;
+						PdfCosNullHolder fontData = block.Font.FontDictionary [PdfLibraryNames.TrueTypeParser] as PdfCosNullHolder;
 						if (fontData != null) {
-							trueTypeFont.OpenProject = fontData.Value as OtfFont;
+							trueTypeFont.OpenTypeFont = fontData.Value as OtfFont;
 						}
 
-						trueTypeFont.SearchSymbol (blockText);
+						trueTypeFont.MarkUsedCharacters (blockText);
 					}
 
 					ContentStreamWriter.SetFont (this.contentStream.InternalStream, fontToken, block.Font.Size);
@@ -1947,10 +1947,10 @@ namespace Mivoza.Pdf.Graphics
 					if (lines [i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified &&
                         (!lines[i].IsLastInLine && !lines[i].IsLastLine)) {
                             block_width = block.RemoveConfig;
-							encodedBlockText = block.Font.RebuildTreeNode (blockText, block_width, block.Font.SearchView);
+							encodedBlockText = block.Font.EncodeJustifiedText (blockText, block_width, block.Font.AppliesKerning);
 					} else {
 						block_width = block.HideOptions;
-						encodedBlockText = block.Font.BuildControl (blockText, block.Font.SearchView);
+						encodedBlockText = block.Font.EncodeText (blockText, block.Font.AppliesKerning);
 					}
 
 					// block_width excludes the script gap. The cursor moves by block_width, the
@@ -1966,7 +1966,7 @@ namespace Mivoza.Pdf.Graphics
 						if (field_block.AttachStub != 0) {
 							char fillChar = field_block.AttachStub;
 
-							double fillCharWidth = block.Font.FormatBookmark (fillChar.ToString ());
+							double fillCharWidth = block.Font.GetTextWidth (fillChar.ToString ());
 							// Only whole characters fit. For example, a gap of 50 with a 6-wide
 							// fill character gives 8 characters (48). The 2 left over are skipped
 							// first, so the fill ends flush against the field text.
@@ -1975,7 +1975,7 @@ namespace Mivoza.Pdf.Graphics
 							if (fillCharCount > 0) {
 								ContentStreamWriter.MoveTextPosition (this.contentStream.InternalStream, fieldWidth - fillCharCount * fillCharWidth, 0);
 								string str = "".PadLeft (fillCharCount, field_block.AttachStub);
-								byte[] stringBytes = field_block.Font.BuildControl (str, false);
+								byte[] stringBytes = field_block.Font.EncodeText (str, false);
 
 								// Fill characters are padding, so they are tagged as an artifact
 								// and not as content.
@@ -2103,7 +2103,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         if (block.TextColor.Color != null)
                         {
-                            this.JoinProcess.ToggleNode(this.contentStream.InternalStream, block.TextColor, this.graphicsContainer);
+                            this.CurrentGraphicsState.WriteBrushChanges(this.contentStream.InternalStream, block.TextColor, this.graphicsContainer);
                         }
                     }
 
@@ -2121,13 +2121,13 @@ namespace Mivoza.Pdf.Graphics
                     PdfTrueTypeFont trueTypeFont = block.Font as PdfTrueTypeFont;
                     if (trueTypeFont != null)
                     {
-                        PdfCosNullHolder fontData = block.Font.DetachWindow[PdfLibraryNames.TrueTypeParser] as PdfCosNullHolder;
+                        PdfCosNullHolder fontData = block.Font.FontDictionary[PdfLibraryNames.TrueTypeParser] as PdfCosNullHolder;
                         if (fontData != null)
                         {
-                            trueTypeFont.OpenProject = fontData.Value as OtfFont;
+                            trueTypeFont.OpenTypeFont = fontData.Value as OtfFont;
                         }
 
-                        trueTypeFont.SearchSymbol(block.Text);
+                        trueTypeFont.MarkUsedCharacters(block.Text);
                     }
 
                     ContentStreamWriter.SetFont(this.contentStream.InternalStream, fontToken, block.Font.Size);
@@ -2137,7 +2137,7 @@ namespace Mivoza.Pdf.Graphics
                     double max_asc_desc = System.Math.Max(block.BuildControl, block.HideServer);
 
                     block_width = block.HideOptions;
-                    encodedBlockText = block.Font.BuildControl(block.Text, block.Font.SearchView);
+                    encodedBlockText = block.Font.EncodeText(block.Text, block.Font.AppliesKerning);
 
                     block_width -= max_asc_desc;
 
@@ -2222,8 +2222,8 @@ namespace Mivoza.Pdf.Graphics
                         {
                             if (block.Font.Underline || block.Font.Strikethrough)
                             {
-                                double letterIWidth = block.Font.FormatBookmark("i");
-                                double letterMWidth = block.Font.FormatBookmark("m");
+                                double letterIWidth = block.Font.GetTextWidth("i");
+                                double letterMWidth = block.Font.GetTextWidth("m");
 
                                 // When 'i' and 'm' measure the same width the stroke is 1/10 of
                                 // 'i', otherwise 1/3. For example, i=3 and m=9 give a 1.0 base and
@@ -2232,7 +2232,7 @@ namespace Mivoza.Pdf.Graphics
 
                                 PdfPen decorationPen = new PdfPen(block.TextColor.Color, lineWidth * 0.75);
 
-                                this.JoinProcess.ToggleNode(this.contentStream.InternalStream, decorationPen, this.graphicsContainer);
+                                this.CurrentGraphicsState.WritePenChanges(this.contentStream.InternalStream, decorationPen, this.graphicsContainer);
 
                                 if (block.Font.Underline)
                                 {
@@ -2245,8 +2245,8 @@ namespace Mivoza.Pdf.Graphics
                                 if (block.Font.Strikethrough)
                                 {
                                     // A StrikethroughOffset of zero falls back to half of the
-                                    // font's AttachStub value.
-                                    double offset = block.Font.StrikethroughOffset == 0 ? block.Font.AttachStub / 2 : block.Font.StrikethroughOffset;
+                                    // font's Ascent value.
+                                    double offset = block.Font.StrikethroughOffset == 0 ? block.Font.Ascent / 2 : block.Font.StrikethroughOffset;
 
                                     ContentStreamWriter.MoveTo(this.contentStream.InternalStream, startX, startY - offset);
                                     ContentStreamWriter.LineTo(this.contentStream.InternalStream, startX + width, startY - offset);
@@ -2289,14 +2289,14 @@ namespace Mivoza.Pdf.Graphics
                                 {
                                     if (mb.Font.Underline || mb.Font.Strikethrough)
                                     {
-                                        double letterIWidth = mb.Font.FormatBookmark("i");
-                                        double letterMWidth = mb.Font.FormatBookmark("m");
+                                        double letterIWidth = mb.Font.GetTextWidth("i");
+                                        double letterMWidth = mb.Font.GetTextWidth("m");
 
                                         double lineWidth = letterIWidth == letterMWidth ? letterIWidth / 10 : letterIWidth / 3;
 
                                         PdfPen decorationPen = new PdfPen(mb.TextColor.Color, lineWidth * 0.75);
 
-                                        this.JoinProcess.ToggleNode(this.contentStream.InternalStream, decorationPen, this.graphicsContainer);
+                                        this.CurrentGraphicsState.WritePenChanges(this.contentStream.InternalStream, decorationPen, this.graphicsContainer);
 
                                         if (mb.Font.Underline)
                                         {
@@ -2307,10 +2307,10 @@ namespace Mivoza.Pdf.Graphics
                                         if (mb.Font.Strikethrough)
                                         {
 
-                                            // Script strikethroughs always use half of AttachStub
+                                            // Script strikethroughs always use half of Ascent
                                             // and ignore StrikethroughOffset.
-                                            ContentStreamWriter.MoveTo(this.contentStream.InternalStream, m_start_x, -m_d + startY - (mb.Font.AttachStub / 2));
-                                            ContentStreamWriter.LineTo(this.contentStream.InternalStream, m_start_x + block_width, -m_d + startY - (mb.Font.AttachStub / 2));
+                                            ContentStreamWriter.MoveTo(this.contentStream.InternalStream, m_start_x, -m_d + startY - (mb.Font.Ascent / 2));
+                                            ContentStreamWriter.LineTo(this.contentStream.InternalStream, m_start_x + block_width, -m_d + startY - (mb.Font.Ascent / 2));
 
                                         }
 
@@ -2600,7 +2600,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// The new state copies the current one, so changes after the save can be dropped on
 			// restore.
-			PdfGraphicsState state = new PdfGraphicsState (this.JoinProcess);
+			PdfGraphicsState state = new PdfGraphicsState (this.CurrentGraphicsState);
 			this.graphicsState.Push (state);
 
 			ContentStreamWriter.SaveGraphicsState (this.contentStream.InternalStream);
@@ -2625,7 +2625,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void CompressAndClose()
 		{
-			// The stream is replaced by a compressed one and marked FlateDecode. ConnectRegistry
+			// The stream is replaced by a compressed one and marked FlateDecode. ClearContent
 			// clears both the filter and the content again.
 			this.contentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 			this.contentStream.InternalStream = PdfStreamFilters.Compress (this.contentStream.InternalStream);
@@ -2886,7 +2886,7 @@ namespace Mivoza.Pdf.Graphics
 
             // A caller-supplied MCID is kept and does not advance the counter. Only a missing one
             // takes the next value, which avoids clashes with later automatic identifiers.
-            int mcid = properties.ConnectSymbol(PdfNames.MCID, -1);
+            int mcid = properties.GetKeyValueAsInt(PdfNames.MCID, -1);
             if(mcid == -1)
             {
                 mcid = this.mcidCount++;

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
 
         /// <summary>
         /// The defaults are the values a page starts with: black in DeviceGray, line width 1, miter
-        /// limit 10, no dash and identity matrices. The colour and line checks in ToggleNode
+        /// limit 10, no dash and identity matrices. The colour and line checks in WritePenChanges and WriteBrushChanges
         /// compare against these fields, so a changed default changes which operators the first pen
         /// or brush writes.
         /// </summary>
@@ -178,9 +178,9 @@ namespace Mivoza.Pdf.Graphics
 
             blendMode = source.BlendMode;
 
-            // The tag name is copied through the internal RegisterPane property, not through a
+            // The tag name is copied through the internal TagName property, not through a
             // public one.
-            tagName = source.RegisterPane;
+            tagName = source.TagName;
 
             pathVisualObject = source.pathVisualObject;
         }
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Graphics
 
         #region Internal properties
 
-        internal Mivoza.Pdf.Content.PdfPathVisualObject CloneDrive
+        internal Mivoza.Pdf.Content.PdfPathVisualObject PathVisualObject
         {
             get
             {
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal string RegisterPane
+        internal string TagName
         {
             get
             {
@@ -676,7 +676,7 @@ namespace Mivoza.Pdf.Graphics
         /// new values. Writing the same value again would only add redundant operators to the
         /// content stream. A null pen writes nothing.
         /// </summary>
-        internal void ToggleNode(Stream stream, PdfPen strokePen, PdfContentStreamContainer container)
+        internal void WritePenChanges(Stream stream, PdfPen strokePen, PdfContentStreamContainer container)
         {
             if (strokePen == null)
             {
@@ -706,7 +706,7 @@ namespace Mivoza.Pdf.Graphics
                             throw new ArgumentException("The pattern pen uses an uncolored pattern but it does not specify a color for painting the pattern.");
                         }
 
-                        tilecolor = pen.UncoloredPatternPaintColor.Uncheck;
+                        tilecolor = pen.UncoloredPatternPaintColor.Components;
                         string patCS = container.ProcessDrive(pen.UncoloredPatternPaintColor.ColorSpace);
                         patColor = container.ProcessDrive(strokePen.Color.ColorSpace);
                         (strokePen.Color.ColorSpace as PdfPatternColorSpace).FormatBookmark[1] = new PdfCosName(patCS);
@@ -735,7 +735,7 @@ namespace Mivoza.Pdf.Graphics
                         ContentStreamWriter.SetStrokeColorSpace(stream, patColor);
                     }
 
-                    strokeColor = strokePen.Color.Uncheck;
+                    strokeColor = strokePen.Color.Components;
                     strokeColorSpace = strokePen.Color.ColorSpace;
                     // Without a pattern ID the components are written directly. With one, the
                     // pattern name is written, plus the tint components for an uncoloured pattern.
@@ -792,7 +792,7 @@ namespace Mivoza.Pdf.Graphics
         /// This is the fill counterpart of the pen overload. A brush carries only a colour, so no
         /// line settings are written. A null brush, or a brush without a colour, writes nothing.
         /// </summary>
-        internal void ToggleNode(Stream stream, PdfBrush fillBrush, PdfContentStreamContainer container)
+        internal void WriteBrushChanges(Stream stream, PdfBrush fillBrush, PdfContentStreamContainer container)
         {
             if ((fillBrush == null) || (fillBrush.Color == null))
             {
@@ -818,7 +818,7 @@ namespace Mivoza.Pdf.Graphics
                         throw new ArgumentException("The pattern brush uses an uncolored pattern but it does not specify a color for painting the pattern.");
                     }
 
-                    tilecolor = brush.UncoloredPatternPaintColor.Uncheck;
+                    tilecolor = brush.UncoloredPatternPaintColor.Components;
                     string patCS = container.ProcessDrive(brush.UncoloredPatternPaintColor.ColorSpace);
                     patColor = container.ProcessDrive(fillBrush.Color.ColorSpace);
                     (fillBrush.Color.ColorSpace as PdfPatternColorSpace).FormatBookmark[1] = new PdfCosName(patCS);
@@ -843,7 +843,7 @@ namespace Mivoza.Pdf.Graphics
                     ContentStreamWriter.SetFillColorSpace(stream, patColor);
                 }
 
-                fillColor = fillBrush.Color.Uncheck;
+                fillColor = fillBrush.Color.Components;
                 fillColorSpace = fillBrush.Color.ColorSpace;
                 if (patID == null)
                 {
@@ -867,13 +867,13 @@ namespace Mivoza.Pdf.Graphics
         /// Returns the active font's base name, without a subset prefix or a leading slash. It
         /// returns an empty string when no font is set or the dictionary has no BaseFont entry.
         /// </summary>
-        internal string ToggleDisk()
+        internal string GetFontBaseName()
         {
             string fontName = "";
 
             if (fontDictionary != null)
             {
-                fontName = fontDictionary.AllocateControl("/BaseFont", "");
+                fontName = fontDictionary.GetKeyValueAsString("/BaseFont", "");
                 int plusSignIndex = fontName.IndexOf("+");
 
                 // A subset name such as "/ABCDEF+Arial" becomes "Arial". Everything up to and

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // Without an alternate, /N picks gray, RGB or CMYK; any other value leaves the
                 // alternate null.
-                int componetnsCount = stream.ConnectSymbol("/N", 0);
+                int componetnsCount = stream.GetKeyValueAsInt("/N", 0);
                 switch (componetnsCount)
                 {
                     case 1:
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 // A missing /N reads as 0.
-                return (this.Array[1] as PdfCosStream).ConnectSymbol("/N", 0);
+                return (this.Array[1] as PdfCosStream).GetKeyValueAsInt("/N", 0);
             }
             set
             {
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Graphics
                 if (arr != null)
                 {
                     // Returns null when /Range is absent, rather than the default [0, 1] pairs.
-                    range = arr.UnregisterDockingPane();
+                    range = arr.ToDoubleArray();
                 }
                 return range;
             }
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Graphics
             m_alternateColorSpace.ResolveMemory(color, colorOffset, outColor, outColorOffset);
         }
 
-        internal override PdfColor SortTextFile(double[] colorComponents)
+        internal override PdfColor CreateColor(double[] colorComponents)
         {
             PdfIccColor color = new PdfIccColor(this);
             color.ColorComponents = new double[this.ColorComponents];

@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Graphics
     {
     }
 
-    internal PdfCosStream DetachDatabase
+    internal PdfCosStream ImageStream
     {
       get { return imageStream; }
       set { imageStream = value; }
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     public int BitsPerComponent
     {
-      get { return imageStream.ConnectSymbol("/BitsPerComponent", 8); }
+      get { return imageStream.GetKeyValueAsInt("/BitsPerComponent", 8); }
     }
 
     /// <summary>
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Graphics
       set
       {
         mask = value;
-        imageStream[PdfNames.SMask] = value != null ? value.DetachDatabase : null;
+        imageStream[PdfNames.SMask] = value != null ? value.MaskStream : null;
       }
     }
 
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Graphics
       {
         return new PdfBmpImage(stream);
       }
-      if (PdfJpegImage.FreePlugin(stream))
+      if (PdfJpegImage.IsJpeg(stream))
       {
         return new PdfJpegImage(stream);
       }

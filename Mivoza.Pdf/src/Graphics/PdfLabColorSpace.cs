@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
         {
           // Returns a new double array built from the stored entry, or null when the key is
           // absent.
-          result = value.UnregisterDockingPane();
+          result = value.ToDoubleArray();
         }
 
         return result;
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
 
         if (value != null)
         {
-          result = value.UnregisterDockingPane();
+          result = value.ToDoubleArray();
         }
 
         return result;
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Graphics
 
         if (value != null)
         {
-          result = value.UnregisterDockingPane();
+          result = value.ToDoubleArray();
         }
 
         return result;
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Graphics
       rgb[rgbOffset + 2] = Math.Sqrt(blue < 0 ? 0 : blue > 1 ? 1 : blue);
     }
 
-    internal override PdfColor SortTextFile(double[] color)
+    internal override PdfColor CreateColor(double[] color)
     {
       // Takes the first three values as L*, a* and b*. Shorter arrays throw.
       return new PdfLabColor(this)

@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Graphics
 			// The rotation is normalized into 0..359. For example, -90 % 360 is -90, and adding
 			// 360 gives 270. A value that is not a multiple of 90 matches no case and leaves the
 			// matrix null.
-			int rotation = pageDictionary.ConnectSymbol("/Rotate", 0);
+			int rotation = pageDictionary.GetKeyValueAsInt("/Rotate", 0);
 			rotation %= 360;
 
 			if (rotation < 0)
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				// Returns the post-rotation width stored during loading, not the BBox width.
-				return contentStreamContainer.CopyBitmap("/XFSPDF:SourceWidth", 0);
+				return contentStreamContainer.GetKeyValueAsNumber("/XFSPDF:SourceWidth", 0);
 			}
 		}
 
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return contentStreamContainer.CopyBitmap("/XFSPDF:SourceHeight", 0);
+				return contentStreamContainer.GetKeyValueAsNumber("/XFSPDF:SourceHeight", 0);
 			}
 		}
 

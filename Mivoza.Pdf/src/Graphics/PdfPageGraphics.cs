@@ -26,10 +26,10 @@ namespace Mivoza.Pdf.Graphics
         {
             m_SetupStream = new PdfCosStream();
             m_SetupStream.InternalStream = new PdfBlockStream();
-            m_SetupStream.CheckPartition = true;
+            m_SetupStream.Partition = true;
             m_CloseStream = new PdfCosStream();
             m_CloseStream.InternalStream = new PdfBlockStream();
-            m_CloseStream.CheckPartition = true;
+            m_CloseStream.Partition = true;
             // Must pair with the q written in StartContent; without it the saved graphics state
             // stays open.
             PdfTokenWriter.Write(m_CloseStream.InternalStream, " Q\n");
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Graphics
             ContentStreamWriter.WritePageTransform(m_SetupStream.InternalStream, area.LLX, area.LLY, area.URX, area.URY, rotation);
         }
 
-        internal override void ConnectRegistry()
+        internal override void ClearContent()
         {
             (this.graphicsContainer as PdfPage).NeedsXfaCollation = false;
 
@@ -85,10 +85,10 @@ namespace Mivoza.Pdf.Graphics
             var contents = this.graphicsContainer.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
             contents.Clear();
 
-            this.SaveToolbar = new PdfCosStream();
-            this.SaveToolbar.InternalStream = new PdfBlockStream();
-            this.SaveToolbar.CheckPartition = true;
-            contents.Add(SaveToolbar);
+            this.ContentStream = new PdfCosStream();
+            this.ContentStream.InternalStream = new PdfBlockStream();
+            this.ContentStream.Partition = true;
+            contents.Add(ContentStream);
         }
 
         /// <summary>
@@ -98,20 +98,20 @@ namespace Mivoza.Pdf.Graphics
         {
             // The filter entry is set first so the dictionary names the encoding that the
             // compressed data now uses.
-            this.SaveToolbar[PdfNames.Filter] = PdfNames.FlateDecode;
+            this.ContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
-            this.SaveToolbar.InternalStream = PdfStreamFilters.Compress(this.SaveToolbar.InternalStream);
+            this.ContentStream.InternalStream = PdfStreamFilters.Compress(this.ContentStream.InternalStream);
 
             var contents = this.graphicsContainer.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
 
             // The compressed stream keeps its slot and a new empty body stream goes just after it,
             // so later drawing lands after the compressed content in page order.
-            int index = contents.IndexOf(this.SaveToolbar);
+            int index = contents.IndexOf(this.ContentStream);
 
-            this.SaveToolbar = new PdfCosStream();
-            this.SaveToolbar.InternalStream = new PdfBlockStream();
-            this.SaveToolbar.CheckPartition = true;
-            contents.Insert(index + 1, this.SaveToolbar);
+            this.ContentStream = new PdfCosStream();
+            this.ContentStream.InternalStream = new PdfBlockStream();
+            this.ContentStream.Partition = true;
+            contents.Insert(index + 1, this.ContentStream);
         }
 
         /// <summary>
@@ -133,24 +133,24 @@ namespace Mivoza.Pdf.Graphics
             // The graphics state stack ends up holding only this sentinel state.
             graphicsState.Push(state);
 
-            this.SaveToolbar = new PdfCosStream();
-            this.SaveToolbar.InternalStream = new PdfBlockStream();
-            this.SaveToolbar.CheckPartition = true;
+            this.ContentStream = new PdfCosStream();
+            this.ContentStream.InternalStream = new PdfBlockStream();
+            this.ContentStream.Partition = true;
 
             var arr = new PdfCosArray();
             graphicsContainer.ContentStreamContainer[PdfNames.Contents] = arr;
 
             m_SetupStream = new PdfCosStream();
             m_SetupStream.InternalStream = new PdfBlockStream();
-            m_SetupStream.CheckPartition = true;
+            m_SetupStream.Partition = true;
             m_CloseStream = new PdfCosStream();
             m_CloseStream.InternalStream = new PdfBlockStream();
-            m_CloseStream.CheckPartition = true;
+            m_CloseStream.Partition = true;
             PdfTokenWriter.Write(m_CloseStream.InternalStream, " Q\n");
 
             // Order is setup, body, close, so the body draws inside the q ... Q pair.
             arr.Add(m_SetupStream);
-            arr.Add(this.SaveToolbar);
+            arr.Add(this.ContentStream);
             arr.Add(m_CloseStream);
         }
 
@@ -188,11 +188,11 @@ namespace Mivoza.Pdf.Graphics
             // The page's Properties resource maps the group name to its object, which the
             // marked-content operator written below refers to.
             string resourceName = "/" + PdfSyntaxHelper.EscapeName(ocg.Name);
-            props[resourceName] = ocg.UpdateActivator;
+            props[resourceName] = ocg.GroupDictionary;
 
             // Added to the document list on each call; only the page list is checked for
             // duplicates.
-            page.Document.OptionalContentProperties.JoinProcess.Add(ocg);
+            page.Document.OptionalContentProperties.Groups.Add(ocg);
 
             // avoid duplicate ocgs on the same page when painting a page copy.
             if (page.OptionalContentGroups.IndexOf(ocg) == -1)
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Opens a marked content section for the group; it must be closed by
             // EndOptionalContentGroup, otherwise the stream stays unbalanced.
-            ContentStreamWriter.BeginOptionalContent(this.SaveToolbar.InternalStream, resourceName);
+            ContentStreamWriter.BeginOptionalContent(this.ContentStream.InternalStream, resourceName);
         }
 
         /// <summary>
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void EndOptionalContentGroup()
         {
-            ContentStreamWriter.EndMarkedContent(this.SaveToolbar.InternalStream);
+            ContentStreamWriter.EndMarkedContent(this.ContentStream.InternalStream);
         }
     }
 }

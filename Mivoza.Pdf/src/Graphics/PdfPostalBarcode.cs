@@ -52,14 +52,14 @@ namespace Mivoza.Pdf.Graphics
             double textWidth = 0;
             double fontHeight = 0;
             double actualHeight = this.Height;
-            double actualBarHeight = actualHeight - (this.DisposeAddin + this.NavigateMenu) * this.xDimension;
+            double actualBarHeight = actualHeight - (this.QuietZoneTop + this.QuietZoneBottom) * this.xDimension;
             double actualWidth = this.Width;
-            double actualTop = this.activeUrl + (this.DisposeAddin * this.xDimension);
+            double actualTop = this.activeUrl + (this.QuietZoneTop * this.xDimension);
             string barcodeText = this.GetBarcodeText();   // barcode human readable text, without leading UPC-0 for example
 
             if (this.barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
-                textWidth = this.font.FormatBookmark(barcodeText);
+                textWidth = this.font.GetTextWidth(barcodeText);
                 fontHeight = this.font.Size;
                 // The bars give up the font height plus 1 point of padding between the bars and
                 // the text.
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (this.barcodeTextPosition == PdfBarcodeTextPosition.Top || this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded)
                 {
-                    actualTop = this.activeUrl + (this.DisposeAddin * this.xDimension) + fontHeight + 1; // padding 1 is between text and bars
+                    actualTop = this.activeUrl + (this.QuietZoneTop * this.xDimension) + fontHeight + 1; // padding 1 is between text and bars
                 }
             }
 
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Graphics
                 this.addressMap.FillRectangle(this.left, this.activeUrl, actualWidth, actualHeight, this.backgroundColor);
             }
 
-            double actualLeft = this.SortMemory * this.xDimension;
+            double actualLeft = this.QuietZoneLeft * this.xDimension;
 
             // iterate through barcode symbols and render each of then
             for (int i = 0; i < barcodeChars.Length; i++)
@@ -90,16 +90,16 @@ namespace Mivoza.Pdf.Graphics
             {
                 // calculate text position - top/bottom
                 PdfStringVerticalAlign verticalAlign = this.barcodeTextPosition == PdfBarcodeTextPosition.Top || this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
-                this.addressMap.DrawText(barcodeText, this.font, this.left, this.activeUrl + (this.DisposeAddin * this.xDimension), this.Width, actualHeight - (this.DisposeAddin + this.NavigateMenu) * this.xDimension, textWidth, verticalAlign, this.textColor, this.backgroundColor);
+                this.addressMap.DrawText(barcodeText, this.font, this.left, this.activeUrl + (this.QuietZoneTop * this.xDimension), this.Width, actualHeight - (this.QuietZoneTop + this.QuietZoneBottom) * this.xDimension, textWidth, verticalAlign, this.textColor, this.backgroundColor);
             }
         }
 
         /// <inheritdoc />
         internal override double UnregisterDockingPane(char symbol, double symbolLeft, double symbolTop, double barHeight, double moduleWidth)
         {
-            // The cast assumes every entry in previousPropStore for a postal barcode is a
+            // The cast assumes every entry in symbolTable for a postal barcode is a
             // PostalBarcodeSymbol; any other type throws an InvalidCastException.
-            PostalBarcodeSymbol deviceContext = (PostalBarcodeSymbol)this.previousPropStore[symbol];
+            PostalBarcodeSymbol deviceContext = (PostalBarcodeSymbol)this.symbolTable[symbol];
 
             double startLeft = symbolLeft;
             symbolLeft = this.left + symbolLeft;

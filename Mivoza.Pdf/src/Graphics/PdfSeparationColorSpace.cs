@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // The array layout is [/Separation, colorant, alternate space, tint function]; indexes
             // 1 to 3 are relied on by the properties below.
-            Core.Cos.PdfCosObject alternateObject = Content.CloseSolution(2);
+            Core.Cos.PdfCosObject alternateObject = Content.GetElement(2);
             alternateColorSpace = CreateFromCosColorSpace(alternateObject);
 
             Core.Cos.PdfCosDictionary funcDict = Content[3] as Core.Cos.PdfCosDictionary;
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics
             tintTransform.Range = new double[] { 0, 1, 0, 1, 0, 1, 0, 1 };
             ((tintTransform as PdfFunctions.PdfPostScriptFunction)).PostScript = System.Text.Encoding.ASCII.GetBytes("{dup dup dup}");
 
-            Content.Add(tintTransform.SaveToolbar);
+            Content.Add(tintTransform.FunctionDictionary);
 
             type = PdfColorSpaceType.Separation;
             strokeOperator = "SCN";
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics
 
                 tintTransform = value;
                 // The array slot is updated along with the field so the stored content matches.
-                Content[3] = tintTransform.SaveToolbar;
+                Content[3] = tintTransform.FunctionDictionary;
             }
         }
 
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Graphics
             alternateColorSpace.ResolveMemory(destKeyId, 0, userDataLength, propStoreMap);
         }
 
-        internal override PdfColor SortTextFile(double[] variableToken)
+        internal override PdfColor CreateColor(double[] variableToken)
         {
             // The tint setter clamps the first value to 0..1.
             return new PdfSeparationColor(this) { Tint = variableToken[0] };

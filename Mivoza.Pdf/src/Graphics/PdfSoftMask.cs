@@ -17,13 +17,13 @@ namespace Mivoza.Pdf.Graphics
     /// <param name="image">8-bit gray image giving the opacity.</param>
     public PdfSoftMask(PdfImage image)
     {
-      maskStream = image.DetachDatabase;
+      maskStream = image.ImageStream;
       maskStream[PdfNames.Type] = PdfNames.XObject;
       maskStream[PdfNames.Subtype] = PdfNames.Image;
       maskStream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
     }
 
-    internal PdfCosStream DetachDatabase
+    internal PdfCosStream MaskStream
     {
       get { return maskStream; }
     }
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     public double StrokeAlpha
     {
-      get { return graphicState.CopyBitmap("/CA", 1); }
+      get { return graphicState.GetKeyValueAsNumber("/CA", 1); }
       set { graphicState[PdfNames.CA] = new PdfCosNumber(value); }
     }
 
@@ -81,11 +81,11 @@ namespace Mivoza.Pdf.Graphics
     /// </summary>
     public double FillAlpha
     {
-      get { return graphicState.CopyBitmap("/ca", 1); }
+      get { return graphicState.GetKeyValueAsNumber("/ca", 1); }
       set { graphicState[PdfNames.ca] = new PdfCosNumber(value); }
     }
 
-    internal PdfCosDictionary DisconnectSelection
+    internal PdfCosDictionary GraphicStateDictionary
     {
       get { return graphicState; }
     }

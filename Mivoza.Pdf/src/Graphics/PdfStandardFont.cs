@@ -12,9 +12,9 @@ namespace Mivoza.Pdf.Graphics
 
 		internal PdfStandardFont(PdfCosDictionary dictionary)
 		{
-			DetachWindow = dictionary;
+			FontDictionary = dictionary;
 
-			string baseFont = dictionary.AllocateControl("/BaseFont", null);
+			string baseFont = dictionary.GetKeyValueAsString("/BaseFont", null);
 
 			if (baseFont == "/Helvetica")
 			{
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics
 			Underline = false;
 			Strikethrough = false;
 
-			DetachWindow = CreateFontDictionary();
+			FontDictionary = CreateFontDictionary();
 		}
 
 		public PdfStandardFont(PdfStandardFont font)
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Graphics
 			Underline = font.Underline;
 			Strikethrough = font.Strikethrough;
 
-			DetachWindow = CreateFontDictionary();
+			FontDictionary = CreateFontDictionary();
 		}
 
 		public PdfStandardFontFace FontFace
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics
 				if (_fontFace != value)
 				{
 					_fontFace = value;
-					DetachWindow = CreateFontDictionary();
+					FontDictionary = CreateFontDictionary();
 				}
 			}
 		}
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override double ListDevice(char charValue)
+		internal override double GetCharWidth(char charValue)
 		{
 
 			if (_embeddedType1Font == null)
@@ -317,27 +317,27 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override double AttachStub
+		internal override double Ascent
 		{
 			get
 			{
-				return _embeddedType1Font == null ? Size  * StandardFontMetrics.CapHeight[(int)_fontFace] / 1000 : _embeddedType1Font.AttachStub;
+				return _embeddedType1Font == null ? Size  * StandardFontMetrics.CapHeight[(int)_fontFace] / 1000 : _embeddedType1Font.Ascent;
 			}
 		}
 
-		internal override double HideServer
+		internal override double LineSpacing
 		{
 			get
 			{
-				return _embeddedType1Font == null ? Size : _embeddedType1Font.HideServer;
+				return _embeddedType1Font == null ? Size : _embeddedType1Font.LineSpacing;
 			}
 		}
 
-		internal override bool ViewAssistant
+		internal override bool IsSimpleFont
 		{
 			get
 			{
-				return _embeddedType1Font == null ? true : _embeddedType1Font.ViewAssistant;
+				return _embeddedType1Font == null ? true : _embeddedType1Font.IsSimpleFont;
 			}
 		}
 
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Graphics
 			else
 			{
 				_embeddedType1Font = new PdfStandardCjkFont(_fontFace, Size);
-				dictionary = _embeddedType1Font.DetachWindow as PdfCosDictionaryContainer;
+				dictionary = _embeddedType1Font.FontDictionary as PdfCosDictionaryContainer;
 				encoding = new Ucs2Encoding();
 			}
 
@@ -400,16 +400,16 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override byte[] BuildControl(string text, bool attach)
+		internal override byte[] EncodeText(string text, bool attach)
 		{
 			if (_embeddedType1Font == null)
 			{
-				text = "(" + ClearGroup(text) + ")";
+				text = "(" + EscapeLiteralString(text) + ")";
 				return PdfWinAnsiEncoding.FreePlugin.DetachDatabase(text);
 			}
 			else
 			{
-				return _embeddedType1Font.BuildControl(text, attach);
+				return _embeddedType1Font.EncodeText(text, attach);
 			}
 		}
 	}

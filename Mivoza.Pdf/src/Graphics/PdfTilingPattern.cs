@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				// Falls back to 0 when /XStep is absent.
-				return this.patternContainer.ContentStreamContainer.CopyBitmap("/XStep", 0);
+				return this.patternContainer.ContentStreamContainer.GetKeyValueAsNumber("/XStep", 0);
 			}
 			set
 			{
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return this.patternContainer.ContentStreamContainer.CopyBitmap("/YStep", 0);
+				return this.patternContainer.ContentStreamContainer.GetKeyValueAsNumber("/YStep", 0);
 			}
 			set
 			{
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Graphics
 				PdfCosArray cosMatrix = this.patternContainer.ContentStreamContainer[PdfNames.Matrix] as PdfCosArray;
 				if (cosMatrix != null)
 				{
-					matrix = new PdfMatrix(cosMatrix.UnregisterDockingPane());
+					matrix = new PdfMatrix(cosMatrix.ToDoubleArray());
 				}
 
 				return matrix;

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
 		OtfFont otfFont;
 		internal OtfFeatureOptions parentGenerator;
 		/// <summary>
-		/// Flat triples (first code, last code, width); ListDevice steps through them three at a
+		/// Flat triples (first code, last code, width); GetCharWidth steps through them three at a
 		/// time.
 		/// </summary>
 		private ushort[] widthRanges;
@@ -39,10 +39,10 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// A default context that carries no custom table tags.
 			parentGenerator = new OtfFeatureOptions();
-			DetachWindow = fontDictionary;
+			FontDictionary = fontDictionary;
 
 			/// load descriptor
-			var descriptor = DetachWindow[PdfNames.FontDescriptor] as PdfCosDictionary;
+			var descriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 			if (descriptor != null)
 			{
 				PdfCosStream fontFile = descriptor[PdfNames.FontFile2] as PdfCosStream;
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 				else
 				{
-					fontName = fontDictionary.AllocateControl(PdfNames.BaseFont, "/").Substring(1);
+					fontName = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "/").Substring(1);
 					int plusIndex = fontName.IndexOf("+");
 					if (plusIndex != -1)
 					{
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Graphics
 			encoding = PdfEncoding.HideServer(baseEncoding);
 
 			enableTextCopy = true;
-			// Must run after DetachWindow is set, because widths and metrics are read from it.
+			// Must run after FontDictionary is set, because widths and metrics are read from it.
 			InitializeMetrics();
 		}
 
@@ -109,11 +109,11 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfTrueTypeFont(PdfTrueTypeFont font)
 		{
 			Size = font.Size;
-			otfFont = font.OpenProject;
-			DetachWindow = font.DetachWindow;
+			otfFont = font.OpenTypeFont;
+			FontDictionary = font.FontDictionary;
 			fontMetrics = font.fontMetrics;
 			widthRanges = font.widthRanges;
-			encoding = font.ClearBookmark;
+			encoding = font.FontEncoding;
 			enableTextCopy = font.enableTextCopy;
 			// The clone gets a new default context instead of sharing the source's; kerning
 			// therefore depends on that default context.
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// OpenType font which is loaded if options permit.
 		/// </summary>
-		internal OtfFont OpenProject
+		internal OtfFont OpenTypeFont
 		{
 			get { return otfFont; }
 			set { otfFont = value; }
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// True if this font has kerning information and requested to apply this information.
 		/// </summary>
-		internal override bool SearchView => parentGenerator != null && parentGenerator.HasKern && otfFont != null && otfFont.Tables.ContainsKey(OtfTableTag.Kern);
+		internal override bool AppliesKerning => parentGenerator != null && parentGenerator.HasKern && otfFont != null && otfFont.Tables.ContainsKey(OtfTableTag.Kern);
 
 		internal bool JoinPackage
 		{
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics
 					if (!subsetEnabled)
 					{
 						// update names to subset name.
-						string baseFont = DetachWindow.AllocateControl(PdfNames.BaseFont, string.Empty);
+						string baseFont = FontDictionary.GetKeyValueAsString(PdfNames.BaseFont, string.Empty);
 						// truncate 'subset' prefix:
 						int plusIndex = baseFont.IndexOf("+");
 						if (plusIndex >= 0)
@@ -159,8 +159,8 @@ namespace Mivoza.Pdf.Graphics
 							// and not "Family".
 							baseFont = "/" + baseFont.Substring(plusIndex + 1);
 						}
-						DetachWindow[PdfNames.BaseFont] = new PdfCosName(baseFont);
-						DetachWindow[PdfNames.Name] = new PdfCosName(baseFont);
+						FontDictionary[PdfNames.BaseFont] = new PdfCosName(baseFont);
+						FontDictionary[PdfNames.Name] = new PdfCosName(baseFont);
 					}
 				}
 			}
@@ -170,29 +170,29 @@ namespace Mivoza.Pdf.Graphics
 		/// Ascent scaled to Size, tried in this order: Ascent, CapHeight, then 750 units. For
 		/// example, Size 10 with Ascent 900 gives 9.
 		/// </summary>
-		internal override double AttachStub
+		internal override double Ascent
 		{
 			get
 			{
 				double ascent = 750;
 
 				PdfCosDictionary descriptor = null;
-				if (ViewAssistant)
+				if (IsSimpleFont)
 				{
-					descriptor = DetachWindow[PdfNames.FontDescriptor] as PdfCosDictionary;
+					descriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 				}
 				else
 				{
 					// Type0 fonts keep the descriptor on the first descendant; this throws if that
 					// chain is missing.
-					descriptor = (((DetachWindow[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary);
+					descriptor = (((FontDictionary[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary);
 				}
 
-				ascent = descriptor.CopyBitmap(PdfNames.Ascent, -1);
+				ascent = descriptor.GetKeyValueAsNumber(PdfNames.Ascent, -1);
 
 				if (ascent < 0)
 				{
-					ascent = descriptor.CopyBitmap(PdfNames.CapHeight, -1);
+					ascent = descriptor.GetKeyValueAsNumber(PdfNames.CapHeight, -1);
 
 					if (ascent < 0)
 					{
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override double HideServer
+		internal override double LineSpacing
 		{
 			get
 			{
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// True only for the simple TrueType subtype; Type0 fonts return false.
 		/// </summary>
-		internal override bool ViewAssistant => DetachWindow.AllocateControl(PdfNames.Subtype, "") == PdfNames.TrueType;
+		internal override bool IsSimpleFont => FontDictionary.GetKeyValueAsString(PdfNames.Subtype, "") == PdfNames.TrueType;
 
 		public string Name => fontName;
 
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			OtfStreamParser parser = new OtfStreamParser(stream, index, tableTags);
 			// Must run before InitializeFromOtfFont, which reads otfFont.
-			this.otfFont = parser.UpdateActivator(parentGenerator, isUnicode);
+			this.otfFont = parser.LoadFont(parentGenerator, isUnicode);
 
 			InitializeFromOtfFont(embed, isUnicode);
 		}
@@ -266,14 +266,14 @@ namespace Mivoza.Pdf.Graphics
 		// fully open font
 		private void InitializeFromOtfFont(bool embed, bool isUnicode)
 		{
-			// New fonts start with subsetting on, so only the glyphs recorded through SearchSymbol
+			// New fonts start with subsetting on, so only the glyphs recorded through MarkUsedCharacters
 			// get embedded.
 			subsetEnabled = true;
 			enableTextCopy = true;
 			encoding = PdfWinAnsiEncoding.FreePlugin;
 			fontName = otfFont.Family;
 
-			DetachWindow = otfFont.CreateFontDictionary(embed, isUnicode);
+			FontDictionary = otfFont.CreateFontDictionary(embed, isUnicode);
 			InitializeMetrics();
 		}
 
@@ -283,11 +283,11 @@ namespace Mivoza.Pdf.Graphics
 			// the first descendant's descriptor.
 			LoadWidths();
 			/// mount widths
-			PdfCosDictionary descriptor = DetachWindow[PdfNames.FontDescriptor] as PdfCosDictionary;
+			PdfCosDictionary descriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 
 			if (descriptor == null)
 			{
-				var descendantFonts = DetachWindow[PdfNames.DescendantFonts] as PdfCosArray;
+				var descendantFonts = FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 				if (descendantFonts != null)
 				{
 					PdfCosDictionary cidFont = descendantFonts[0] as PdfCosDictionary;
@@ -300,23 +300,23 @@ namespace Mivoza.Pdf.Graphics
 
 			if (descriptor != null)
 			{
-				var descriptorFontName = PdfSyntaxHelper.UnescapeName(descriptor.AllocateControl(PdfNames.FontName, "/").Substring(1));
+				var descriptorFontName = PdfSyntaxHelper.UnescapeName(descriptor.GetKeyValueAsString(PdfNames.FontName, "/").Substring(1));
 				var bbox = descriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (bbox == null)
 				{
 					bbox = new PdfCosArray(new double[] { 0, 0, 0, 0 });
 				}
 
-				double ascent = descriptor.CopyBitmap(PdfNames.Ascent, 0);
-				double descent = descriptor.CopyBitmap(PdfNames.Descent, 0);
-				double leading = descriptor.CopyBitmap(PdfNames.Leading, 0);
-				double capHeight = descriptor.CopyBitmap(PdfNames.CapHeight, 0);
-				double xHeight = descriptor.CopyBitmap(PdfNames.XHeight, 0);
-				double stemV = descriptor.CopyBitmap(PdfNames.StemV, 0);
-				double stemH = descriptor.CopyBitmap(PdfNames.StemH, 0);
-				double avgWidth = descriptor.CopyBitmap(PdfNames.AvgWidth, 0);
-				double maxWidth = descriptor.CopyBitmap(PdfNames.MaxWidth, 0);
-				fontMetrics = new PdfFontMetrics(descriptorFontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bbox.UnregisterDockingPane());
+				double ascent = descriptor.GetKeyValueAsNumber(PdfNames.Ascent, 0);
+				double descent = descriptor.GetKeyValueAsNumber(PdfNames.Descent, 0);
+				double leading = descriptor.GetKeyValueAsNumber(PdfNames.Leading, 0);
+				double capHeight = descriptor.GetKeyValueAsNumber(PdfNames.CapHeight, 0);
+				double xHeight = descriptor.GetKeyValueAsNumber(PdfNames.XHeight, 0);
+				double stemV = descriptor.GetKeyValueAsNumber(PdfNames.StemV, 0);
+				double stemH = descriptor.GetKeyValueAsNumber(PdfNames.StemH, 0);
+				double avgWidth = descriptor.GetKeyValueAsNumber(PdfNames.AvgWidth, 0);
+				double maxWidth = descriptor.GetKeyValueAsNumber(PdfNames.MaxWidth, 0);
+				fontMetrics = new PdfFontMetrics(descriptorFontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bbox.ToDoubleArray());
 			}
 		}
 
@@ -327,12 +327,12 @@ namespace Mivoza.Pdf.Graphics
 			PdfCosArray cidWidths = null;
 			PdfCosNumber defaultWidth = null;
 			// simple font subtype
-			PdfCosArray simpleWidths = DetachWindow[PdfNames.Widths] as PdfCosArray;
+			PdfCosArray simpleWidths = FontDictionary[PdfNames.Widths] as PdfCosArray;
 
 			// fetch CompositeFont
 			if (simpleWidths == null)
 			{
-				var descendantFonts = DetachWindow[PdfNames.DescendantFonts] as PdfCosArray;
+				var descendantFonts = FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 				if (descendantFonts != null)
 				{
 					PdfCosDictionary cidFont = descendantFonts[0] as PdfCosDictionary;
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (simpleWidths != null)
 			{
-				int code = DetachWindow.ConnectSymbol(PdfNames.FirstChar, 0);
+				int code = FontDictionary.GetKeyValueAsInt(PdfNames.FirstChar, 0);
 				for (int i = 0; i < simpleWidths.Length; i++)
 				{
 					double width = simpleWidths.GetElementAsNumber(i);
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.Graphics
 			if (otfFont == null)
 			{
 				/// load descriptor
-				PdfCosDictionary descriptor = DetachWindow[PdfNames.FontDescriptor] as PdfCosDictionary;
+				PdfCosDictionary descriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 				if (descriptor != null)
 				{
 					PdfCosStream fontFile = descriptor[PdfNames.FontFile2] as PdfCosStream;
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Graphics
 					else
 					{
 						// load stand 14 types here
-						Stream fontStream = OtfParser.SaveToolbar(SplitPage, 0);
+						Stream fontStream = OtfParser.SaveToolbar(ResourceName, 0);
 						if (fontStream != null)
 						{
 							OtfStreamParser parser = new OtfStreamParser(fontStream);
@@ -438,11 +438,11 @@ namespace Mivoza.Pdf.Graphics
 
 			if (otfFont != null)
 			{
-				clone = new PdfTrueTypeFont(this.DetachWindow, false);
+				clone = new PdfTrueTypeFont(this.FontDictionary, false);
 				clone.otfFont = otfFont;
 				// The clone is rebuilt as a composite font with embedding on, so it can address
 				// glyphs by identifier.
-				clone.DetachWindow = otfFont.CreateFontDictionary(true, true);
+				clone.FontDictionary = otfFont.CreateFontDictionary(true, true);
 				clone.Size = this.Size;
 				// init widths and glyphs
 				clone.InitializeMetrics();
@@ -455,9 +455,9 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		/// <param name="text">Text for width calculation.</param>
 		/// <returns>Text width.</returns>
-		internal override double FormatBookmark(string text)
+		internal override double GetTextWidth(string text)
 		{
-			if (SearchView)
+			if (AppliesKerning)
 			{
 				double width = 0;
 				// get initial glyph
@@ -465,10 +465,10 @@ namespace Mivoza.Pdf.Graphics
 				short kerning;
 				if (text != null)
 				{
-					// A single character takes the ListDevice path, so no kerning lookup is made.
+					// A single character takes the GetCharWidth path, so no kerning lookup is made.
 					if (text.Length == 1)
 					{
-						width = ListDevice(text[0]);
+						width = GetCharWidth(text[0]);
 					}
 					else
 					{
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			else
 			{
-				return base.FormatBookmark(text);
+				return base.GetTextWidth(text);
 			}
 		}
 
@@ -511,9 +511,9 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			byte[] bytes = null;
-			if (ViewAssistant)
+			if (IsSimpleFont)
 			{
-				text = ClearGroup(text);
+				text = EscapeLiteralString(text);
 				bytes = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(text);
 			}
 			else if (otfFont != null)
@@ -539,13 +539,13 @@ namespace Mivoza.Pdf.Graphics
 			return bytes;
 		}
 
-		internal override byte[] BuildControl(string text, bool kerning)
+		internal override byte[] EncodeText(string text, bool kerning)
 		{
 			byte[] bytes = null;
 
-			if (ViewAssistant)
+			if (IsSimpleFont)
 			{
-				text = $"({ClearGroup(text)})";
+				text = $"({EscapeLiteralString(text)})";
 				bytes = encoding.DetachDatabase(text);
 			}
 			else
@@ -554,8 +554,8 @@ namespace Mivoza.Pdf.Graphics
 
 				if (otfFont != null)
 				{
-					int[] codePoints = SearchDeployment(text);
-					// Code points go through SearchDeployment, so surrogate pairs become one code
+					int[] codePoints = ToCodePoints(text);
+					// Code points go through ToCodePoints, so surrogate pairs become one code
 					// point and one glyph each.
 					int[] glyphs = otfFont.GetGlyphIndices(codePoints, parentGenerator);
 					if (kerning && glyphs.Length > 1)
@@ -585,7 +585,7 @@ namespace Mivoza.Pdf.Graphics
 						// no need for advide correction
 						for (int i = 0; i < glyphs.Length; i++)
 						{
-							// Glyphs below zero are left out here, while RebuildTreeNode writes
+							// Glyphs below zero are left out here, while EncodeJustifiedText writes
 							// them as glyph 0.
 							if (glyphs[i] >= 0)
 							{
@@ -613,13 +613,13 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 		// serializes the fonts string in right encoding
-		internal override byte[] RebuildTreeNode(string text, double width, bool kerning)
+		internal override byte[] EncodeJustifiedText(string text, double width, bool kerning)
 		{
 			byte[] bytes = null;
 
-			if (ViewAssistant)
+			if (IsSimpleFont)
 			{
-				bytes = base.RebuildTreeNode(text, width, false);
+				bytes = base.EncodeJustifiedText(text, width, false);
 			}
 			else
 			{
@@ -637,7 +637,7 @@ namespace Mivoza.Pdf.Graphics
 					// Spreads the extra width over the spaces in thousandths of text space. Width
 					// 100, measured 88, 3 spaces and Size 12 give 1000 * 12 / 3 / 12 ≈ 333.33,
 					// written as ">-333.333333<".
-					double adjustment = (1000 * (width - FormatBookmark(text))) / spaceCount / Size;
+					double adjustment = (1000 * (width - GetTextWidth(text))) / spaceCount / Size;
 					spaceAdjustment = string.Format(CultureInfo.InvariantCulture, ">{0:0.######}<", -adjustment);
 				}
 
@@ -697,14 +697,14 @@ namespace Mivoza.Pdf.Graphics
 		/// Records glyphs for subsetting and, for composite fonts, adds a W entry for each glyph
 		/// not yet covered.
 		/// </summary>
-		internal void RegisterPane(int[] glyphs)
+		internal void RecordGlyphs(int[] glyphs)
 		{
 			// use for widths, that means it is called always after hte encode_char
 			otfFont.MarkUsed(glyphs);
-			if (!ViewAssistant)
+			if (!IsSimpleFont)
 			{
 				// update width and glyphs
-				PdfCosArray widths = (((DetachWindow[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.W] as PdfCosArray);
+				PdfCosArray widths = (((FontDictionary[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.W] as PdfCosArray);
 				for (int i = 0; i < glyphs.Length; i++)
 				{
 					bool found = false;
@@ -717,7 +717,7 @@ namespace Mivoza.Pdf.Graphics
 							double first = widths.GetElementAsNumber(j);
 							// A number after the first value means the "first last width" form, so
 							// j moves past three entries in total.
-							PdfCosNumber last = widths.CloseSolution(j + 1) as PdfCosNumber;
+							PdfCosNumber last = widths.GetElement(j + 1) as PdfCosNumber;
 							if (null != last)
 							{
 								double lastValue = last.Value;
@@ -766,14 +766,14 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 		// useful for subseting
-		internal override void SearchSymbol(string text)
+		internal override void MarkUsedCharacters(string text)
 		{
 			if (otfFont != null)
 			{
-				int[] codePoints = SearchDeployment(text);
+				int[] codePoints = ToCodePoints(text);
 				int[] glyphs = otfFont.GetGlyphIndices(codePoints, parentGenerator);
 
-				RegisterPane(glyphs);
+				RecordGlyphs(glyphs);
 
 				// Records the text too, so the subset can map glyphs back to their characters.
 				if (enableTextCopy)
@@ -781,7 +781,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal ushort ToggleNode(int glyph)
+		internal ushort GetGlyphWidth(int glyph)
 		{
 			ushort width = 0;
 			if (otfFont != null)
@@ -793,12 +793,12 @@ namespace Mivoza.Pdf.Graphics
 			return width;
 		}
 
-		internal int ToggleDisk(int[] glyphs)
+		internal int GetGlyphsWidth(int[] glyphs)
 		{
 			int width = 0;
 			for (int i = 0; i < glyphs.Length; i++)
 			{
-				width += ToggleNode(glyphs[i]);
+				width += GetGlyphWidth(glyphs[i]);
 			}
 
 			return width;
@@ -828,7 +828,7 @@ namespace Mivoza.Pdf.Graphics
 		public void UpdateCharsSubset(char[] chars)
 		{
 			string text = new string(chars);
-			SearchSymbol(text);
+			MarkUsedCharacters(text);
 		}
 
 		/// <summary>
@@ -838,11 +838,11 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="glyphs">Array of glyph indexes</param>
 		public void UpdateGlyphsSubset(int[] glyphs)
 		{
-			RegisterPane(glyphs);
+			RecordGlyphs(glyphs);
 		}
 
 		// get glyph width in PdfFont.TextSpaceScale units
-		internal override double ListDevice(char ch)
+		internal override double GetCharWidth(char ch)
 		{
 			double width = 0;
 
@@ -876,7 +876,7 @@ namespace Mivoza.Pdf.Graphics
 			return width;
 		}
 
-		internal int[] SearchDeployment(string text)
+		internal int[] ToCodePoints(string text)
 		{
 			// use ucs-4 string as helper for conversion
 			byte[] bytes = Encoding.UTF32.GetBytes(text);

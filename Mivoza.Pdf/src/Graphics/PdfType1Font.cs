@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics
                 afmInfo = pfmData.DisconnectSelection(metricsStream);
             }
 
-            DetachWindow = DisconnectNetwork(afmInfo, embed ? fontStream : null);
+            FontDictionary = InitFontDictionaries(afmInfo, embed ? fontStream : null);
 
             encoding = PdfWinAnsiEncoding.FreePlugin;
 
@@ -50,13 +50,13 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="fontDictionary">A PDF Dictionary object which represents the font dictionary of a content stream.</param>
         internal PdfType1Font(PdfCosDictionary fontDictionary)
         {
-            DetachWindow = fontDictionary;
+            FontDictionary = fontDictionary;
             PdfCosArray mywidths = fontDictionary[PdfNames.Widths] as PdfCosArray;
             if (mywidths != null)
             {
-                double[] myarray = mywidths.UnregisterDockingPane();
-                int mystart = fontDictionary.ConnectSymbol("/FirstChar", 0);
-                int myend = fontDictionary.ConnectSymbol("/LastChar", 255);
+                double[] myarray = mywidths.ToDoubleArray();
+                int mystart = fontDictionary.GetKeyValueAsInt("/FirstChar", 0);
+                int myend = fontDictionary.GetKeyValueAsInt("/LastChar", 255);
                 widths = new double[256];
                 for (int i = Math.Max(mystart, 0); i <= myend && i < widths.Length; i++)
                 {
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="afmInfo">Font metrics.</param>
         /// <param name="fontStream">Stream of font file.  Supply null if it is not needed.</param>
         /// <returns></returns>
-        private PdfCosDictionaryContainer DisconnectNetwork(AfmFontInfo afmInfo, Stream fontStream)
+        private PdfCosDictionaryContainer InitFontDictionaries(AfmFontInfo afmInfo, Stream fontStream)
         {
             widths = new double[256];
             for (int k = 0; k < 256; ++k)
@@ -194,46 +194,46 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         void FontClosed()
         {
-            PdfCosDictionary fontDescriptorDict = DetachWindow[PdfNames.FontDescriptor] as PdfCosDictionary;
+            PdfCosDictionary fontDescriptorDict = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 
             if (fontDescriptorDict != null)
             {
-                string fontName = PdfSyntaxHelper.UnescapeName(fontDescriptorDict.AllocateControl("/FontName", "/").Substring(1));
+                string fontName = PdfSyntaxHelper.UnescapeName(fontDescriptorDict.GetKeyValueAsString("/FontName", "/").Substring(1));
 
                 PdfCosArray fontBBox = fontDescriptorDict[PdfNames.FontBBox] as PdfCosArray;
                 if (fontBBox == null)
                     fontBBox = new PdfCosArray(new double[4]);
 
-                double fontAscent = fontDescriptorDict.CopyBitmap("/Ascent", 0);
-                double fontDescent = fontDescriptorDict.CopyBitmap("/Descent", 0);
-                double fontLeading = fontDescriptorDict.CopyBitmap("/Leading", 0);
-                double fontCapHeight = fontDescriptorDict.CopyBitmap("/CapHeight", 0);
-                double fontXHeight = fontDescriptorDict.CopyBitmap("/XHeight", 0);
-                double stemV = fontDescriptorDict.CopyBitmap("/StemV", 0);
-                double stemH = fontDescriptorDict.CopyBitmap("/StemH", 0);
-                double avgWidth = fontDescriptorDict.CopyBitmap("/AvgWidth", 0);
-                double maxWidth = fontDescriptorDict.CopyBitmap("/MaxWidth", 0);
+                double fontAscent = fontDescriptorDict.GetKeyValueAsNumber("/Ascent", 0);
+                double fontDescent = fontDescriptorDict.GetKeyValueAsNumber("/Descent", 0);
+                double fontLeading = fontDescriptorDict.GetKeyValueAsNumber("/Leading", 0);
+                double fontCapHeight = fontDescriptorDict.GetKeyValueAsNumber("/CapHeight", 0);
+                double fontXHeight = fontDescriptorDict.GetKeyValueAsNumber("/XHeight", 0);
+                double stemV = fontDescriptorDict.GetKeyValueAsNumber("/StemV", 0);
+                double stemH = fontDescriptorDict.GetKeyValueAsNumber("/StemH", 0);
+                double avgWidth = fontDescriptorDict.GetKeyValueAsNumber("/AvgWidth", 0);
+                double maxWidth = fontDescriptorDict.GetKeyValueAsNumber("/MaxWidth", 0);
 
                 fontMetrics = new PdfFontMetrics(fontName, fontAscent, fontDescent, fontLeading,
                     fontCapHeight, fontXHeight, stemV, stemH, avgWidth,
-                    maxWidth, fontBBox.UnregisterDockingPane());
+                    maxWidth, fontBBox.ToDoubleArray());
             }
         }
 
-        internal override double AttachStub
+        internal override double Ascent
         {
             get 
             {
                 double fontAscent = 750;
 
-                PdfCosDictionary fontDescriptorDict = DetachWindow[PdfNames.FontDescriptor] as PdfCosDictionary;
+                PdfCosDictionary fontDescriptorDict = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
                 // Try capHeight first, if it is not found try ascent.
                 if (fontDescriptorDict != null)
-                    fontAscent = fontDescriptorDict.CopyBitmap("/CapHeight", -1);
+                    fontAscent = fontDescriptorDict.GetKeyValueAsNumber("/CapHeight", -1);
 
                 if (fontAscent < 0)
                 {
-                    fontAscent = fontDescriptorDict.CopyBitmap("/Ascent", -1);
+                    fontAscent = fontDescriptorDict.GetKeyValueAsNumber("/Ascent", -1);
                     if (fontAscent < 0)
                         fontAscent = 750;
                 }
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override double HideServer
+        internal override double LineSpacing
         {
             get
             {
@@ -250,7 +250,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override bool ViewAssistant
+        internal override bool IsSimpleFont
         {
             get
             {
@@ -259,13 +259,13 @@ namespace Mivoza.Pdf.Graphics
         }
 
 
-        internal override byte[] BuildControl(string text, bool isSelectedEncoding)
+        internal override byte[] EncodeText(string text, bool isSelectedEncoding)
         {
-            text = "(" + ClearGroup(text) + ")";
+            text = "(" + EscapeLiteralString(text) + ")";
             return encoding.DetachDatabase(text);
         }
 
-        internal override double ListDevice(char charCode)
+        internal override double GetCharWidth(char charCode)
         {
             byte[] bytes = PdfWinAnsiEncoding.FreePlugin.DetachDatabase(charCode.ToString());
             double v = 0;

@@ -43,8 +43,8 @@ namespace Mivoza.Pdf.Graphics
             this.yDimension = 72;
             this.intercharacterGapSize = 0;
 
-            this.previousPropStore['1'] = new BarcodeSymbol('1', 1, new byte[] { 1, 1 });
-            this.previousPropStore['E'] = new BarcodeSymbol('E', 1, new byte[] { 1 });
+            this.symbolTable['1'] = new BarcodeSymbol('1', 1, new byte[] { 1, 1 });
+            this.symbolTable['E'] = new BarcodeSymbol('E', 1, new byte[] { 1 });
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // With the bars rotated, the width is the bar length plus two quiet-zone sides
             // measured in xDimension units. Text at the top or bottom adds one font size.
-            double width_ = this.yDimension + (this.DisposeAddin + this.NavigateMenu) * this.xDimension;
+            double width_ = this.yDimension + (this.QuietZoneTop + this.QuietZoneBottom) * this.xDimension;
             if (this.barcodeTextPosition == PdfBarcodeTextPosition.Top || this.barcodeTextPosition == PdfBarcodeTextPosition.Bottom)
             {
                 if (this.font != null)
@@ -92,18 +92,18 @@ namespace Mivoza.Pdf.Graphics
             double text_height_ = 0;
             double actualHeight = this.Height;
             double actualTotalWidth = this.Width;
-            double currentX = this.activeUrl + this.DisposeAddin * xDimension;
+            double currentX = this.activeUrl + this.QuietZoneTop * xDimension;
             string barcodeText = this.GetBarcodeText();
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
-                text_width_ = font.FormatBookmark(barcodeText);
+                text_width_ = font.GetTextWidth(barcodeText);
                 text_height_ = font.Size;
             }
             if (this.backgroundColor != null)
                 this.addressMap.FillRectangle(this.left, this.activeUrl, actualTotalWidth, actualHeight, this.backgroundColor);
 
             // The quiet-zone margins are removed from the height available for the text area.
-            actualHeight -= (this.DisposeAddin + this.NavigateMenu) * this.xDimension;
+            actualHeight -= (this.QuietZoneTop + this.QuietZoneBottom) * this.xDimension;
 
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Here the horizontal start is called currentY and the vertical position currentX,
             // because the barcode is drawn rotated.
-            double currentY = this.left + this.SortMemory * this.xDimension;
+            double currentY = this.left + this.QuietZoneLeft * this.xDimension;
 
             for (int i = 0; i < barcodeData.Length; i++)
             {
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 PdfStringVerticalAlign textVerAlign = this.barcodeTextPosition == PdfBarcodeTextPosition.Top || this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
 
-                this.addressMap.DrawText(barcodeText, this.font, this.left, this.activeUrl + this.DisposeAddin * this.xDimension, actualWidth, actualHeight, text_width_, textVerAlign, this.textColor, this.backgroundColor);
+                this.addressMap.DrawText(barcodeText, this.font, this.left, this.activeUrl + this.QuietZoneTop * this.xDimension, actualWidth, actualHeight, text_width_, textVerAlign, this.textColor, this.backgroundColor);
 
             }
         }

@@ -35,12 +35,12 @@ namespace Mivoza.Pdf.Imaging
 
             bool alignStrideTo4Bytes = context != null && context.AlignStrideTo4Bytes && forNextGen;
 
-            int imageWidth = imageObject.ConnectSymbol(PdfNames.Width, 0);
+            int imageWidth = imageObject.GetKeyValueAsInt(PdfNames.Width, 0);
 
-            int imageHeight = imageObject.ConnectSymbol(PdfNames.Height, 0);
+            int imageHeight = imageObject.GetKeyValueAsInt(PdfNames.Height, 0);
 
             // Explicitly specified bits per component
-            int bitsPerComponent = imageObject.ConnectSymbol(PdfNames.BitsPerComponent, 8);
+            int bitsPerComponent = imageObject.GetKeyValueAsInt(PdfNames.BitsPerComponent, 8);
 
             // Determined color component count for uncompressed image
             int colorComponentCount = 0;
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Imaging
             if (isJPX)
             {
                 // For JPX image, SMaskInData indicates the JPX color/alpha decoding
-                sMaskInData = imageObject.ConnectSymbol("/SMaskInData", 0);
+                sMaskInData = imageObject.GetKeyValueAsInt("/SMaskInData", 0);
             }
 
             // Keep JPEG images encoded when they are not to be decoded
@@ -435,7 +435,7 @@ namespace Mivoza.Pdf.Imaging
         {
             PdfStream dataStream = imageObject.InternalStream.Clone();
 
-            if (imageObject.DisposeClient == false)
+            if (imageObject.IsInlineImage == false)
             {
                 dataStream.Position = 0;
             }
@@ -446,14 +446,14 @@ namespace Mivoza.Pdf.Imaging
 
             PdfStreamFilters.GetImageFilters(imageObject, filters, filterParams);
 
-            if (imageObject.DisposeClient)
+            if (imageObject.IsInlineImage)
             {
                 dataStream.Position = imageObject.InternalStream.Position;
             }
 
-            PdfImageStream imageStream = PdfStreamFilters.DecodeImageData(dataStream, filters, filterParams, decodeJpeg, imageObject.DisposeClient, noSMaskInData, scanLineLength, ref width, ref height);
+            PdfImageStream imageStream = PdfStreamFilters.DecodeImageData(dataStream, filters, filterParams, decodeJpeg, imageObject.IsInlineImage, noSMaskInData, scanLineLength, ref width, ref height);
 
-            if (imageObject.DisposeClient)
+            if (imageObject.IsInlineImage)
             {
                 imageObject.InternalStream.Position = dataStream.Position;
             }
@@ -469,7 +469,7 @@ namespace Mivoza.Pdf.Imaging
 
             if (decodeArray != null)
             {
-                double[] array = decodeArray.UnregisterDockingPane();
+                double[] array = decodeArray.ToDoubleArray();
 
                 for (int k = Math.Min(componentCount * 2, array.Length), i = 0; i < k; i++)
                 {
@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.Imaging
 
             if (array != null)
             {
-                int[] mask = array.UpdateWindow();
+                int[] mask = array.ToIntArray();
 
                 int count = Math.Min(mask.Length, componentCount * 2);
 
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.Imaging
 
         private static bool CanDecodeRgbJpeg(PdfCosStream imageObject)
         {
-            int bitsPerComponent = imageObject.ConnectSymbol(PdfNames.BitsPerComponent, 0);
+            int bitsPerComponent = imageObject.GetKeyValueAsInt(PdfNames.BitsPerComponent, 0);
 
             string colorSpace = imageObject.GetKeyValueAsString(PdfNames.ColorSpace, "");
 

@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.LogicalStructure
 		{
 			get
 			{
-				return cosDictionary.ConnectSymbol(PdfNames.ParentTreeNextKey, 0);
+				return cosDictionary.GetKeyValueAsInt(PdfNames.ParentTreeNextKey, 0);
 			}
 			set
 			{
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				else
 				{
 					// Get parent tree key if already defined.
-					parentTreeKey = dictionary.ConnectSymbol(PdfNames.StructParents, 0);
+					parentTreeKey = dictionary.GetKeyValueAsInt(PdfNames.StructParents, 0);
 				}
 
 				var parentTreeArray = EnsureParentTree().Get(parentTreeKey) as PdfCosArray;
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				for (var i = 0; i < structParents.Length; i += 2)
 				{
 					var index = structParents[i] as PdfCosNumber;
-					parentTreeArray.ReduceTextFile((int)index.Value, structParents[i + 1], true);
+					parentTreeArray.SetElement((int)index.Value, structParents[i + 1], true);
 				}
 
 				parentTree.Add(parentTreeKey, parentTreeArray);

@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     // Only form XObjects carry content streams that can hold nested Bates numbers;
                     // images are ignored.
-                    if (xObject.AllocateControl("/Subtype", "") == "/Form")
+                    if (xObject.GetKeyValueAsString("/Subtype", "") == "/Form")
                     {
                         BatesNumberParser formParser = new BatesNumberParser();
                         // The form gets a temporary Parent so resource lookups inside it can fall
@@ -135,12 +135,12 @@ namespace Mivoza.Pdf.NetStandard
 
                 // Inline image data is raw bytes that the operator parser cannot tokenize, so it
                 // is skipped by hand up to the EI keyword.
-                PdfCosDictionary inlineImageDictionary = windowLength.ParseDictionary(workBuffer, 0, 0);
-                int currentByte = windowLength.InputStream.ReadByte();
+                PdfCosDictionary inlineImageDictionary = streamParser.ParseDictionary(workBuffer, 0, 0);
+                int currentByte = streamParser.InputStream.ReadByte();
                 // A CR LF pair after ID counts as one separator and is consumed together.
-                if (currentByte == 13 && windowLength.InputStream.Peek() == 10)
+                if (currentByte == 13 && streamParser.InputStream.Peek() == 10)
                 {
-                    currentByte = windowLength.InputStream.ReadByte();
+                    currentByte = streamParser.InputStream.ReadByte();
                 }
 
                 int previousByte = 0;
@@ -151,10 +151,10 @@ namespace Mivoza.Pdf.NetStandard
                     // two bytes inside binary image data do not end it early.
                     if (currentByte == 69)
                     {
-                        currentByte = windowLength.InputStream.ReadByte();
+                        currentByte = streamParser.InputStream.ReadByte();
                         if (currentByte == 73)
                         {
-                            if (PdfSyntaxHelper.IsWhiteSpace(windowLength.InputStream.Peek()))
+                            if (PdfSyntaxHelper.IsWhiteSpace(streamParser.InputStream.Peek()))
                             {
                                 if (PdfSyntaxHelper.IsWhiteSpace(previousByte) || previousByte == 62 || previousByte == 126)
                                 {
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
                     previousByte = currentByte;
-                    currentByte = windowLength.InputStream.ReadByte();
+                    currentByte = streamParser.InputStream.ReadByte();
                 }
             }
             else if (operatorType == PdfContentStreamOperatorType.BeginMarkedContentPropertyList)
@@ -174,9 +174,9 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosDictionary properties = objectOperands[1] as PdfCosDictionary;
                     // Only BDC blocks whose property list has Subtype /BatesN count; an empty
                     // /Contents is not recorded.
-                    if (properties != null && properties.AllocateControl("/Subtype", "") == "/BatesN")
+                    if (properties != null && properties.GetKeyValueAsString("/Subtype", "") == "/BatesN")
                     {
-                        string batesNumber = properties.AllocateControl("/Contents", "");
+                        string batesNumber = properties.GetKeyValueAsString("/Contents", "");
                         if (batesNumber != "")
                         {
                             _batesNumbers.Add(batesNumber);
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosDictionary properties = objectOperands[1] as PdfCosDictionary;
                     if (properties != null)
                     {
-                        if (properties.AllocateControl("/Subtype", "") == "/BatesN")
+                        if (properties.GetKeyValueAsString("/Subtype", "") == "/BatesN")
                         {
                             _markedContentDepth++;
                             _batesStartIndex = operatorStartIndex;
@@ -237,11 +237,11 @@ namespace Mivoza.Pdf.NetStandard
                     base.HandleOperator(operatorType, doubleOperands, objectOperands);
                     // The operator is copied verbatim from its source bytes instead of being
                     // re-serialized, so untouched content keeps its exact bytes.
-                    windowLength.InputStream.Position = operatorStartIndex;
+                    streamParser.InputStream.Position = operatorStartIndex;
                     while (operatorLength > 0)
                     {
                         int bytesRead = (int)Math.Min(operatorLength, _copyBuffer.Length);
-                        bytesRead = windowLength.InputStream.Read(_copyBuffer, 0, bytesRead);
+                        bytesRead = streamParser.InputStream.Read(_copyBuffer, 0, bytesRead);
                         _outputStream.Write(_copyBuffer, 0, bytesRead);
                         operatorLength -= bytesRead;
                     }

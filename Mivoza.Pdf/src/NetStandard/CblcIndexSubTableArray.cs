@@ -37,9 +37,9 @@ namespace Mivoza.Pdf.NetStandard
         internal static CblcIndexSubTableArray ReadTable(Stream stream, UInt32 tableLength, uint offset)
         {
             CblcIndexSubTableArray table = new CblcIndexSubTableArray();
-            table._firstGlyphIndex = ClearStream(stream, ref table.isValid);
-            table._lastGlyphIndex = ClearStream(stream, ref table.isValid);
-            table._additionalOffsetToIndexSubtable = ListQueue(stream, ref table.isValid);
+            table._firstGlyphIndex = ReadUInt16(stream, ref table.isValid);
+            table._lastGlyphIndex = ReadUInt16(stream, ref table.isValid);
+            table._additionalOffsetToIndexSubtable = ReadUInt32(stream, ref table.isValid);
 
             if (table.isValid)
             {
@@ -79,20 +79,20 @@ namespace Mivoza.Pdf.NetStandard
         internal static CblcIndexSubTable ReadTable(Stream stream, ushort firstGlyph, ushort lastGlyph)
         {
             CblcIndexSubTable table = new CblcIndexSubTable();
-            table._header.IndexFormat = ClearStream(stream, ref table.isValid);
-            table._header.ImageFormat = ClearStream(stream, ref table.isValid);
-            table._header.ImageDataOffset = ListQueue(stream, ref table.isValid);
+            table._header.IndexFormat = ReadUInt16(stream, ref table.isValid);
+            table._header.ImageFormat = ReadUInt16(stream, ref table.isValid);
+            table._header.ImageDataOffset = ReadUInt32(stream, ref table.isValid);
             int count = Math.Max(0, lastGlyph - firstGlyph + 1);
 
             switch (table._header.IndexFormat)
             {
                 case 1:
                     table._offsets = new uint[count + 1];
-                    DisableMemory(stream, table._offsets, ref table.isValid);
+                    ReadUInt32Array(stream, table._offsets, ref table.isValid);
                     break;
                 case 3:
                     ushort[] shortOffsets = new ushort[count + 1];
-                    BuildAssembly(stream, shortOffsets, ref table.isValid);
+                    ReadUInt16Values(stream, shortOffsets, ref table.isValid);
                     table._offsets = new uint[count + 1];
                     for (int i = 0; i < shortOffsets.Length; i++)
                     {
@@ -100,29 +100,29 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     break;
                 case 2:
-                    table._imageSize = ListQueue(stream, ref table.isValid);
+                    table._imageSize = ReadUInt32(stream, ref table.isValid);
                     // Big glyph metrics (8 bytes) shared by all glyphs follow.
                     stream.Seek(8, SeekOrigin.Current);
                     break;
                 case 4:
                 {
-                    uint numGlyphs = ListQueue(stream, ref table.isValid);
+                    uint numGlyphs = ReadUInt32(stream, ref table.isValid);
                     table._glyphIds = new ushort[numGlyphs + 1];
                     table._offsets = new uint[numGlyphs + 1];
                     for (int i = 0; i <= numGlyphs && table.isValid; i++)
                     {
-                        table._glyphIds[i] = ClearStream(stream, ref table.isValid);
-                        table._offsets[i] = ClearStream(stream, ref table.isValid);
+                        table._glyphIds[i] = ReadUInt16(stream, ref table.isValid);
+                        table._offsets[i] = ReadUInt16(stream, ref table.isValid);
                     }
                     break;
                 }
                 case 5:
                 {
-                    table._imageSize = ListQueue(stream, ref table.isValid);
+                    table._imageSize = ReadUInt32(stream, ref table.isValid);
                     stream.Seek(8, SeekOrigin.Current);
-                    uint numGlyphs = ListQueue(stream, ref table.isValid);
+                    uint numGlyphs = ReadUInt32(stream, ref table.isValid);
                     table._glyphIds = new ushort[numGlyphs];
-                    BuildAssembly(stream, table._glyphIds, ref table.isValid);
+                    ReadUInt16Values(stream, table._glyphIds, ref table.isValid);
                     break;
                 }
             }

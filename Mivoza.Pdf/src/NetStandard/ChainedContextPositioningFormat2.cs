@@ -27,16 +27,16 @@ internal class ChainedContextPositioningFormat2 : OtfChainContextPosTable
     {
         long position = variableToken.Position;
         var topicToken = new ChainedContextPositioningFormat2();
-        topicToken.generatorLength = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
-        ushort offset2 = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
-        ushort offset3 = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
-        ushort offset4 = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
-        ushort setCount = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
+        topicToken.generatorLength = OtfTable.ReadUInt16(variableToken, ref topicToken.isValid);
+        ushort offset = OtfTable.ReadUInt16(variableToken, ref topicToken.isValid);
+        ushort offset2 = OtfTable.ReadUInt16(variableToken, ref topicToken.isValid);
+        ushort offset3 = OtfTable.ReadUInt16(variableToken, ref topicToken.isValid);
+        ushort offset4 = OtfTable.ReadUInt16(variableToken, ref topicToken.isValid);
+        ushort setCount = OtfTable.ReadUInt16(variableToken, ref topicToken.isValid);
         ushort[] array = new ushort[(int)setCount];
         // Class set offsets are read in the header, before any seek, because later seeks lose the
         // header position.
-        OtfTable.BuildAssembly(variableToken, array, ref topicToken.isValid);
+        OtfTable.ReadUInt16Values(variableToken, array, ref topicToken.isValid);
         if (offset > 0)
         {
             variableToken.Seek(position + offset, SeekOrigin.Begin);
@@ -69,9 +69,9 @@ internal class ChainedContextPositioningFormat2 : OtfChainContextPosTable
             if (array[i] != 0)
             {
                 variableToken.Seek(position + array[i], SeekOrigin.Begin);
-                ushort ruleCount = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
+                ushort ruleCount = OtfTable.ReadUInt16(variableToken, ref topicToken.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
-                OtfTable.BuildAssembly(variableToken, array2, ref topicToken.isValid);
+                OtfTable.ReadUInt16Values(variableToken, array2, ref topicToken.isValid);
                 topicToken.fontHeader[i] = new ChainedSequenceRule[(int)ruleCount];
                 for (int j = 0; j < ruleCount; j++)
                 {

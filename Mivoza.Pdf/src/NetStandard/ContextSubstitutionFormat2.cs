@@ -25,12 +25,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             long offset = variableToken.Position;
             ContextSubstitutionFormat2 retval = new ContextSubstitutionFormat2();
-            retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort statHandler = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort iconConfig = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort iconManager = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.generatorLength = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort statHandler = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort iconConfig = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort iconManager = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort[] pathLength = new ushort[iconManager];
-            OtfTable.BuildAssembly(variableToken, pathLength, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, pathLength, ref retval.isValid);
             if (statHandler > 0)
             {
                 variableToken.Seek(offset + statHandler, SeekOrigin.Begin);
@@ -47,9 +47,9 @@ namespace Mivoza.Pdf.NetStandard
                 if (pathLength[i] != 0)
                 {
                     variableToken.Seek(offset + pathLength[i], SeekOrigin.Begin);
-                    ushort securityContext = OtfTable.ClearStream(variableToken, ref retval.isValid);
+                    ushort securityContext = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
                     ushort[] directoryPath = new ushort[securityContext];
-                    OtfTable.BuildAssembly(variableToken, directoryPath, ref retval.isValid);
+                    OtfTable.ReadUInt16Values(variableToken, directoryPath, ref retval.isValid);
                     retval.timerCount[i] = new SequenceRule[securityContext];
                     for (int j = 0; j < securityContext; ++j)
                     {

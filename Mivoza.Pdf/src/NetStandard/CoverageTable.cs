@@ -22,12 +22,12 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			CoverageTable coverage = new CoverageTable();
 			bool isValid = true;
-			ushort format = OtfTable.ClearStream(stream, ref isValid);
-			ushort count = OtfTable.ClearStream(stream, ref isValid);
+			ushort format = OtfTable.ReadUInt16(stream, ref isValid);
+			ushort count = OtfTable.ReadUInt16(stream, ref isValid);
 			if (format == 1)
 			{
 				coverage.glyphs = new ushort[count];
-				OtfTable.BuildAssembly(stream, coverage.glyphs, ref isValid);
+				OtfTable.ReadUInt16Values(stream, coverage.glyphs, ref isValid);
 			}
 			else if (format == 2)
 			{
@@ -36,9 +36,9 @@ namespace Mivoza.Pdf.NetStandard
 				coverage.rangeStartIndexes = new ushort[count];
 				for (int i = 0; i < count; i++)
 				{
-					coverage.rangeStarts[i] = OtfTable.ClearStream(stream, ref isValid);
-					coverage.rangeEnds[i] = OtfTable.ClearStream(stream, ref isValid);
-					coverage.rangeStartIndexes[i] = OtfTable.ClearStream(stream, ref isValid);
+					coverage.rangeStarts[i] = OtfTable.ReadUInt16(stream, ref isValid);
+					coverage.rangeEnds[i] = OtfTable.ReadUInt16(stream, ref isValid);
+					coverage.rangeStartIndexes[i] = OtfTable.ReadUInt16(stream, ref isValid);
 				}
 			}
 			return coverage;

@@ -26,14 +26,14 @@ internal class CursiveAttachmentSubtable : PositioningSubtable
     {
         long position = variableToken.Position;
         var dockingPaneList = new CursiveAttachmentSubtable();
-        dockingPaneList.generatorLength = OtfTable.ClearStream(variableToken, ref dockingPaneList.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref dockingPaneList.isValid);
-        ushort entryCount = OtfTable.ClearStream(variableToken, ref dockingPaneList.isValid);
+        dockingPaneList.generatorLength = OtfTable.ReadUInt16(variableToken, ref dockingPaneList.isValid);
+        ushort offset = OtfTable.ReadUInt16(variableToken, ref dockingPaneList.isValid);
+        ushort entryCount = OtfTable.ReadUInt16(variableToken, ref dockingPaneList.isValid);
         // The entry and exit offsets of every record are kept flat: index 2n is entry and 2n+1 is
         // exit, so 4 records give 8 slots.
         dockingPaneList.containerInitialized = new OtfAnchorTable[(int)entryCount * 2];
         ushort[] array = new ushort[(int)entryCount * 2];
-        OtfTable.BuildAssembly(variableToken, array, ref dockingPaneList.isValid);
+        OtfTable.ReadUInt16Values(variableToken, array, ref dockingPaneList.isValid);
         if (offset > 0)
         {
             variableToken.Seek(position + offset, SeekOrigin.Begin);

@@ -75,8 +75,8 @@ namespace Mivoza.Pdf.NetStandard {
 			if (rootSession > 0)
 				table.IsValid = (originalPos + rootSession <= variableToken.Length);
 
-			table.currentOptions = (FeatureTag)ListQueue( variableToken, ref table.isValid);
-			table.rootUserData = ClearStream( variableToken, ref table.isValid);
+			table.currentOptions = (FeatureTag)ReadUInt32( variableToken, ref table.isValid);
+			table.rootUserData = ReadUInt16( variableToken, ref table.isValid);
 
 			if (
 				(table.currentOptions == FeatureTag.containerInitialized && propStoreMap.HasLang)

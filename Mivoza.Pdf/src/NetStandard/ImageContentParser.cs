@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.NetStandard
         if (s != null)
         {
           PdfGraphicsState newGraphicsState = graphicsState.Peek();
-          string subType = s.AllocateControl("/Subtype", "");
+          string subType = s.GetKeyValueAsString("/Subtype", "");
           if (subType == "/Image")
           {
             PdfVisualImage image = null;
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
             else
             {
               image = new PdfVisualImage();
-              image.BitsPerComponent = s.ConnectSymbol(PdfNames.BitsPerComponent, 0);
+              image.BitsPerComponent = s.GetKeyValueAsInt(PdfNames.BitsPerComponent, 0);
               PdfCosObject c = s[PdfNames.ColorSpace];
               if (c != null)
               {
@@ -97,8 +97,8 @@ namespace Mivoza.Pdf.NetStandard
             newGraphicsState.CTM.TransformPoints(corners);
 
             image.ImageCorners = corners;
-            image.Width = s.ConnectSymbol("/Width", 0);
-            image.Height = s.ConnectSymbol("/Height", 0);
+            image.Width = s.GetKeyValueAsInt("/Width", 0);
+            image.Height = s.GetKeyValueAsInt("/Height", 0);
 
             if (image.DisplayWidth != 0)
             {
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosArray matrix = s[PdfNames.Matrix] as PdfCosArray;
             if (matrix != null)
             {
-              PdfMatrix m = new PdfMatrix(matrix.UnregisterDockingPane());
+              PdfMatrix m = new PdfMatrix(matrix.ToDoubleArray());
               newGraphicsState = new PdfGraphicsState(newGraphicsState);
               newGraphicsState.CTM.Multiply(m);
             }
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.NetStandard
       else
       if (op == PdfContentStreamOperatorType.BeginImage)
       {
-        PdfCosDictionary imageDictionary = windowLength.ParseDictionary(workBuffer, 0, 0);
+        PdfCosDictionary imageDictionary = streamParser.ParseDictionary(workBuffer, 0, 0);
 
         PdfVisualImage image = new PdfVisualImage();
         image.ImageID = null;
@@ -175,17 +175,17 @@ namespace Mivoza.Pdf.NetStandard
 
         image.ImageCorners = corners;
 
-        image.Width = imageDictionary.ConnectSymbol("/Width", 0);
+        image.Width = imageDictionary.GetKeyValueAsInt("/Width", 0);
         if (image.Width == 0)
         {
-          image.Width = imageDictionary.ConnectSymbol("/W", 0);
+          image.Width = imageDictionary.GetKeyValueAsInt("/W", 0);
         }
 
-        image.Height = imageDictionary.ConnectSymbol("/Height", 0);
+        image.Height = imageDictionary.GetKeyValueAsInt("/Height", 0);
 
         if (image.Height == 0)
         {
-          image.Height = imageDictionary.ConnectSymbol("/H", 0);
+          image.Height = imageDictionary.GetKeyValueAsInt("/H", 0);
         }
 
         if (image.DisplayWidth != 0)
@@ -199,10 +199,10 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         // must be carefull here to exclude the newline char introduced by BI operator.
-        char c = (char)windowLength.InputStream.ReadByte();
-        if (c == 0x0D && windowLength.InputStream.Peek() == 0x0A)
+        char c = (char)streamParser.InputStream.ReadByte();
+        if (c == 0x0D && streamParser.InputStream.Peek() == 0x0A)
         {
-          int b = windowLength.InputStream.ReadByte();
+          int b = streamParser.InputStream.ReadByte();
         }
 
         PdfVisualImage decoded = HandleInlineImage(new PdfContentStreamContainer(context as Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer),
@@ -225,10 +225,10 @@ namespace Mivoza.Pdf.NetStandard
           {
             image.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(colorObject);
           }
-          image.BitsPerComponent = imageDictionary.ConnectSymbol(PdfNames.BitsPerComponent, 0);
+          image.BitsPerComponent = imageDictionary.GetKeyValueAsInt(PdfNames.BitsPerComponent, 0);
           if (image.BitsPerComponent == 0)
           {
-            image.BitsPerComponent = imageDictionary.ConnectSymbol("/BPC", 0);
+            image.BitsPerComponent = imageDictionary.GetKeyValueAsInt("/BPC", 0);
           }
         }
         _pdfVisualImages.Add(image);

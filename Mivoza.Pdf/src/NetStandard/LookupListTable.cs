@@ -65,11 +65,11 @@ namespace Mivoza.Pdf.NetStandard {
 			if (rootSession > 0)
 				table.IsValid = (originalPos + rootSession <= variableToken.Length);
 
-			table.variableHandle = ClearStream(variableToken, ref  table.isValid);
+			table.variableHandle = ReadUInt16(variableToken, ref  table.isValid);
 
 			// Device tables
 			table.filterCount = new ushort[table.variableHandle];
-			BuildAssembly(variableToken, table.filterCount, ref  table.isValid);
+			ReadUInt16Values(variableToken, table.filterCount, ref  table.isValid);
 
 			table.idEnabled = new LookupTable[table.variableHandle];
 

@@ -119,19 +119,19 @@ namespace Mivoza.Pdf.NetStandard {
 		/// </summary>
 		internal static void HidePage(LookupTable variableToken, Stream rootSession)
 		{
-			variableToken.queryID = ClearStream(rootSession, ref variableToken.isValid);
-			variableToken.addressID = (LookupFlags)ClearStream(rootSession, ref  variableToken.isValid);
+			variableToken.queryID = ReadUInt16(rootSession, ref variableToken.isValid);
+			variableToken.addressID = (LookupFlags)ReadUInt16(rootSession, ref  variableToken.isValid);
 
-			variableToken.optionsCache = ClearStream(rootSession, ref  variableToken.isValid);
+			variableToken.optionsCache = ReadUInt16(rootSession, ref  variableToken.isValid);
 			// The array length is taken from the largest-size field as read, so a zero value gives
 			// an empty array.
 			variableToken.rootQuery = new ushort[variableToken.optionsCache];
-			BuildAssembly(rootSession, variableToken.rootQuery, ref  variableToken.isValid);
+			ReadUInt16Values(rootSession, variableToken.rootQuery, ref  variableToken.isValid);
 
 			// The trailing field is read only when the format carries the generatorAvailable flag.
 			if ((variableToken.UpdateBitmap & LookupFlags.generatorAvailable) == LookupFlags.generatorAvailable)
 			{
-				variableToken.pathPosition = ClearStream( rootSession, ref  variableToken.isValid);
+				variableToken.pathPosition = ReadUInt16( rootSession, ref  variableToken.isValid);
 			}
 		}
 	}

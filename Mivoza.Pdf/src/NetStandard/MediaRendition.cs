@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
     {
       get
       {
-        return dictionary.AllocateControl("/N", "");
+        return dictionary.GetKeyValueAsString("/N", "");
       }
       set
       {
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
         bool flag = false;
         // Reports false when the P or BE dictionary is missing.
         if (dictionary[Core.PdfNames.P] is PdfCosDictionary cosDictionary && cosDictionary[Core.PdfNames.BE] is PdfCosDictionary pdfCosDictionary)
-          flag = pdfCosDictionary.ListPage("/C", false);
+          flag = pdfCosDictionary.GetKeyValueAsBool("/C", false);
         return flag;
       }
       set
@@ -109,11 +109,11 @@ namespace Mivoza.Pdf.NetStandard
           PdfCosDictionary cosDictionary2 = cosDictionary1[Core.PdfNames.BE] as PdfCosDictionary;
           if (cosDictionary2 != null && cosDictionary2[Core.PdfNames.D] is PdfCosDictionary pdfCosDictionary)
           {
-            string durationType = pdfCosDictionary.AllocateControl("/S", "");
+            string durationType = pdfCosDictionary.GetKeyValueAsString("/S", "");
             if (durationType == "/T")
             {
               if (pdfCosDictionary[Core.PdfNames.T] is PdfCosDictionary cosDictionary3)
-                num = cosDictionary3.CopyBitmap("/V", -1.0);
+                num = cosDictionary3.GetKeyValueAsNumber("/V", -1.0);
             }
             else if (durationType == "/F")
             {
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.NetStandard
           // Once the D entry is removed there is nothing left to fill, so the method returns
           // below.
           cosDictionary3 = null;
-          cosDictionary2.ToggleServer("/D");
+          cosDictionary2.RemoveKey("/D");
         }
         if (cosDictionary3 == null)
           return;

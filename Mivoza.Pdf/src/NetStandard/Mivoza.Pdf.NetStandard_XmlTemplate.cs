@@ -54,9 +54,9 @@ namespace Mivoza.Pdf.NetStandard
                 test.IsValid = (startPosition + rootSession > variableToken.Length) ? false : true;
             }
 
-            test.colorCollection = ClearStream(variableToken, ref test.isValid);
-            test.keywordsCollection = ClearStream(variableToken, ref test.isValid);
-            uint publishProxy = ListQueue(variableToken, ref test.isValid);
+            test.colorCollection = ReadUInt16(variableToken, ref test.isValid);
+            test.keywordsCollection = ReadUInt16(variableToken, ref test.isValid);
+            uint publishProxy = ReadUInt32(variableToken, ref test.isValid);
 
             long dummy = variableToken.Seek(userDataLength + publishProxy, SeekOrigin.Begin);
 
@@ -113,9 +113,9 @@ namespace Mivoza.Pdf.NetStandard
                 categoryObject.IsValid = (startPosition + rootSession > variableToken.Length) ? false : true;
             }
 
-            categoryObject.timerHandle = ClearStream(variableToken, ref categoryObject.isValid);
-            categoryObject.activeSession = ClearStream(variableToken, ref categoryObject.isValid);
-            categoryObject.propStoreCache = ListQueue(variableToken, ref categoryObject.isValid);
+            categoryObject.timerHandle = ReadUInt16(variableToken, ref categoryObject.isValid);
+            categoryObject.activeSession = ReadUInt16(variableToken, ref categoryObject.isValid);
+            categoryObject.propStoreCache = ReadUInt32(variableToken, ref categoryObject.isValid);
 
             return categoryObject;
         }
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.NetStandard
 
             stub.rootFont = new uint[rootSession];
 
-            DisableMemory(variableToken, stub.rootFont, ref stub.isValid);
+            ReadUInt32Array(variableToken, stub.rootFont, ref stub.isValid);
 
             return stub;
         }
@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             ComponentTree stub = new ComponentTree();
 
-            stub.rootPath = ListQueue(variableToken, ref stub.isValid);
+            stub.rootPath = ReadUInt32(variableToken, ref stub.isValid);
 
             stub.keywordsAvailable = EditorSettings.CheckTreeNode(variableToken, 0);
 
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.NetStandard
 
             stub.rootFont = new ushort[rootSession];
 
-            BuildAssembly(variableToken, stub.rootFont, ref stub.isValid);
+            ReadUInt16Values(variableToken, stub.rootFont, ref stub.isValid);
 
             return stub;
         }
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             ProcessList stub = new ProcessList();
 
-            long entryCount = (long)ListQueue(variableToken, ref stub.isValid) + 1;
+            long entryCount = (long)ReadUInt32(variableToken, ref stub.isValid) + 1;
             long available = Math.Max(0L, variableToken.Length - variableToken.Position);
 
             if (entryCount * 4 > available)
@@ -300,7 +300,7 @@ namespace Mivoza.Pdf.NetStandard
 
             ushort[] tempLayer = new ushort[entryCount * 2];
 
-            BuildAssembly(variableToken, tempLayer, ref stub.isValid);
+            ReadUInt16Values(variableToken, tempLayer, ref stub.isValid);
 
             stub.parentUrl = new Dictionary<ushort, ushort>();
 
@@ -337,11 +337,11 @@ namespace Mivoza.Pdf.NetStandard
         {
             QueueSite stub = new QueueSite();
 
-            stub.rootPath = ListQueue(variableToken, ref stub.isValid);
+            stub.rootPath = ReadUInt32(variableToken, ref stub.isValid);
 
             stub.keywordsAvailable = EditorSettings.CheckTreeNode(variableToken, 0);
 
-            uint itemCount = ListQueue(variableToken, ref stub.isValid);
+            uint itemCount = ReadUInt32(variableToken, ref stub.isValid);
             long available = Math.Max(0L, variableToken.Length - variableToken.Position);
 
             if ((long)itemCount * 2 > available)
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.NetStandard
 
             stub.categoryMap = new ushort[itemCount];
 
-            BuildAssembly(variableToken, stub.categoryMap, ref stub.isValid);
+            ReadUInt16Values(variableToken, stub.categoryMap, ref stub.isValid);
 
             return stub;
         }

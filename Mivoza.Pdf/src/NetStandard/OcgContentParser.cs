@@ -254,18 +254,18 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // The inline image dictionary is parsed before the ID keyword; its data is then
                 // read straight from the underlying stream.
-                PdfCosDictionary dict = this.windowLength.ParseDictionary(this.workBuffer, 0L, 0);
+                PdfCosDictionary dict = this.streamParser.ParseDictionary(this.workBuffer, 0L, 0);
 
                 if (filterList > 0)
                 {
                     // write inline image
                     PdfTokenWriter.Write(this.nextVersion, "\nBI\n");
-                    dict.AllocateGroup(this.sessionCollection, 0L);
+                    dict.WriteEntries(this.sessionCollection, 0L);
                     PdfTokenWriter.Write(this.nextVersion, "\nID");
                 }
 
                 // next byte must be whitespace
-                int b = this.windowLength.InputStream.ReadByte();
+                int b = this.streamParser.InputStream.ReadByte();
 
                 if (filterList > 0)
                 {
@@ -274,9 +274,9 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (b == '\r')
                 {
-                    if (this.windowLength.InputStream.Peek() == '\n')
+                    if (this.streamParser.InputStream.Peek() == '\n')
                     {
-                        b = this.windowLength.InputStream.ReadByte();
+                        b = this.streamParser.InputStream.ReadByte();
 
                         if (filterList > 0)
                         {
@@ -289,10 +289,10 @@ namespace Mivoza.Pdf.NetStandard
                 // Gray or mask. For example W=10, H=4 at 1 bpc gives ((10+7)/8)*4 = 8 bytes. Any
                 // other case falls back to scanning for EI.
                 long totalBytes = 0;
-                int w = dict.ConnectSymbol(PdfNames.W, 0);
-                int h = dict.ConnectSymbol(PdfNames.H, 0);
-                int bpc = dict.ConnectSymbol("/BPC", 0);
-                string cs = dict.AllocateControl("/CS", "/Mask");
+                int w = dict.GetKeyValueAsInt(PdfNames.W, 0);
+                int h = dict.GetKeyValueAsInt(PdfNames.H, 0);
+                int bpc = dict.GetKeyValueAsInt("/BPC", 0);
+                string cs = dict.GetKeyValueAsString("/CS", "/Mask");
 
                 if (w > 0 && h > 0 && bpc != 0 && dict["/F"] == null && dict["/Filter"] == null)
                 {
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     while (remaining > 0)
                     {
-                        int read = this.windowLength.InputStream.Read(data, 0, (int)Math.Min(remaining, (long)data.Length));
+                        int read = this.streamParser.InputStream.Read(data, 0, (int)Math.Min(remaining, (long)data.Length));
 
                         if (read <= 0)
                         {
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.NetStandard
                 else
                 {
                     // skip to next EI
-                    b = this.windowLength.InputStream.ReadByte();
+                    b = this.streamParser.InputStream.ReadByte();
 
                     if (filterList > 0)
                     {
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (b == 'E')
                     {
-                        b = this.windowLength.InputStream.ReadByte();
+                        b = this.streamParser.InputStream.ReadByte();
 
                         if (filterList > 0)
                         {
@@ -379,7 +379,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (b == 'I')
                         {
-                            if (PdfSyntaxHelper.IsWhiteSpace(this.windowLength.InputStream.Peek()))
+                            if (PdfSyntaxHelper.IsWhiteSpace(this.streamParser.InputStream.Peek()))
                             {
                                 if (PdfSyntaxHelper.IsWhiteSpace(lastByte) || (lastByte == '>') || (lastByte == '~'))
                                 {
@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     lastByte = b;
-                    b = this.windowLength.InputStream.ReadByte();
+                    b = this.streamParser.InputStream.ReadByte();
 
                     if (filterList > 0)
                     {
@@ -485,7 +485,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (mcNameWork.Value == "/OC" && propsDict != null)
                 {
-                    string ocgName = propsDict.AllocateControl("/Name", string.Empty);
+                    string ocgName = propsDict.GetKeyValueAsString("/Name", string.Empty);
 
                     if (ocgName == this.generatorLength)
                     {

@@ -31,12 +31,12 @@ namespace Mivoza.Pdf.NetStandard
         internal static OtfAnchorTable CheckTreeNode(Stream variableToken)
         {
             OtfAnchorTable anchor = new OtfAnchorTable();
-            anchor.anchorFormat = ClearStream(variableToken, ref anchor.isValid);
-            anchor.xCoordinate = LoadDeployment(variableToken, ref anchor.isValid);
-            anchor.yCoordinate = LoadDeployment(variableToken, ref anchor.isValid);
+            anchor.anchorFormat = ReadUInt16(variableToken, ref anchor.isValid);
+            anchor.xCoordinate = ReadInt16(variableToken, ref anchor.isValid);
+            anchor.yCoordinate = ReadInt16(variableToken, ref anchor.isValid);
             if (anchor.anchorFormat == 2)
             {
-                anchor.anchorPoint = ClearStream(variableToken, ref anchor.isValid);
+                anchor.anchorPoint = ReadUInt16(variableToken, ref anchor.isValid);
             }
             return anchor;
         }

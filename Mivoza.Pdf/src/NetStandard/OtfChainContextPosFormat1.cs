@@ -24,13 +24,13 @@ internal class OtfChainContextPosFormat1 : OtfChainContextPosTable
     {
         long position = variableToken.Position;
         var nodeInfo = new OtfChainContextPosFormat1();
-        nodeInfo.generatorLength = OtfTable.ClearStream(variableToken, ref nodeInfo.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref nodeInfo.isValid);
-        ushort setCount = OtfTable.ClearStream(variableToken, ref nodeInfo.isValid);
+        nodeInfo.generatorLength = OtfTable.ReadUInt16(variableToken, ref nodeInfo.isValid);
+        ushort offset = OtfTable.ReadUInt16(variableToken, ref nodeInfo.isValid);
+        ushort setCount = OtfTable.ReadUInt16(variableToken, ref nodeInfo.isValid);
         ushort[] array = new ushort[(int)setCount];
         // The set offsets are read before any seek, since seeking moves the stream away from the
         // header.
-        OtfTable.BuildAssembly(variableToken, array, ref nodeInfo.isValid);
+        OtfTable.ReadUInt16Values(variableToken, array, ref nodeInfo.isValid);
         if (offset > 0)
         {
             variableToken.Seek(position + offset, SeekOrigin.Begin);
@@ -45,9 +45,9 @@ internal class OtfChainContextPosFormat1 : OtfChainContextPosTable
             if (array[i] != 0)
             {
                 variableToken.Seek(position + array[i], SeekOrigin.Begin);
-                ushort ruleCount = OtfTable.ClearStream(variableToken, ref nodeInfo.isValid);
+                ushort ruleCount = OtfTable.ReadUInt16(variableToken, ref nodeInfo.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
-                OtfTable.BuildAssembly(variableToken, array2, ref nodeInfo.isValid);
+                OtfTable.ReadUInt16Values(variableToken, array2, ref nodeInfo.isValid);
                 nodeInfo.logCache[i] = new OtfChainRule[(int)ruleCount];
                 for (int j = 0; j < ruleCount; j++)
                 {

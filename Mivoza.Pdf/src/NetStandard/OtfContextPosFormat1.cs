@@ -23,12 +23,12 @@ internal class OtfContextPosFormat1 : OtfContextPosTable
     {
         long position = variableToken.Position;
         var projectToken = new OtfContextPosFormat1();
-        projectToken.generatorLength = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
-        ushort setCount = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
+        projectToken.generatorLength = OtfTable.ReadUInt16(variableToken, ref projectToken.isValid);
+        ushort offset = OtfTable.ReadUInt16(variableToken, ref projectToken.isValid);
+        ushort setCount = OtfTable.ReadUInt16(variableToken, ref projectToken.isValid);
         ushort[] array = new ushort[(int)setCount];
         // The whole offset array is read before seeking, because the seeks leave the header.
-        OtfTable.BuildAssembly(variableToken, array, ref projectToken.isValid);
+        OtfTable.ReadUInt16Values(variableToken, array, ref projectToken.isValid);
         if (offset > 0)
         {
             variableToken.Seek(position + offset, SeekOrigin.Begin);
@@ -42,9 +42,9 @@ internal class OtfContextPosFormat1 : OtfContextPosTable
             if (array[i] != 0)
             {
                 variableToken.Seek(position + array[i], SeekOrigin.Begin);
-                ushort ruleCount = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
+                ushort ruleCount = OtfTable.ReadUInt16(variableToken, ref projectToken.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
-                OtfTable.BuildAssembly(variableToken, array2, ref projectToken.isValid);
+                OtfTable.ReadUInt16Values(variableToken, array2, ref projectToken.isValid);
                 projectToken.timerCount[i] = new SequenceRule[(int)ruleCount];
                 for (int j = 0; j < ruleCount; j++)
                 {

@@ -25,13 +25,13 @@ internal class OtfContextPosFormat2 : OtfContextPosTable
     {
         long position = variableToken.Position;
         var projectQueue = new OtfContextPosFormat2();
-        projectQueue.generatorLength = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
-        ushort offset2 = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
-        ushort setCount = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
+        projectQueue.generatorLength = OtfTable.ReadUInt16(variableToken, ref projectQueue.isValid);
+        ushort offset = OtfTable.ReadUInt16(variableToken, ref projectQueue.isValid);
+        ushort offset2 = OtfTable.ReadUInt16(variableToken, ref projectQueue.isValid);
+        ushort setCount = OtfTable.ReadUInt16(variableToken, ref projectQueue.isValid);
         ushort[] array = new ushort[(int)setCount];
         // The class set offsets are read before any seek, since seeking moves past the header.
-        OtfTable.BuildAssembly(variableToken, array, ref projectQueue.isValid);
+        OtfTable.ReadUInt16Values(variableToken, array, ref projectQueue.isValid);
         if (offset > 0)
         {
             variableToken.Seek(position + offset, SeekOrigin.Begin);
@@ -52,9 +52,9 @@ internal class OtfContextPosFormat2 : OtfContextPosTable
             if (array[i] != 0)
             {
                 variableToken.Seek(position + array[i], SeekOrigin.Begin);
-                ushort ruleCount = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
+                ushort ruleCount = OtfTable.ReadUInt16(variableToken, ref projectQueue.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
-                OtfTable.BuildAssembly(variableToken, array2, ref projectQueue.isValid);
+                OtfTable.ReadUInt16Values(variableToken, array2, ref projectQueue.isValid);
                 projectQueue.timerCount[i] = new SequenceRule[(int)ruleCount];
                 for (int j = 0; j < ruleCount; j++)
                 {

@@ -28,14 +28,14 @@ namespace Mivoza.Pdf.NetStandard
         {
             long offset = variableToken.Position;
             OtfContextSubstFormat3 retval = new OtfContextSubstFormat3();
-            retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort backdrop = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort dataView = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.generatorLength = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort backdrop = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort dataView = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             ushort[] lastRequest = new ushort[backdrop];
-            OtfTable.BuildAssembly(variableToken, lastRequest, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, lastRequest, ref retval.isValid);
             retval.syncObjectEnabled = new CoverageTable[backdrop];
             retval.lastCancel = new ushort[dataView * 2];
-            OtfTable.BuildAssembly(variableToken, retval.lastCancel, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, retval.lastCancel, ref retval.isValid);
             for (int i = 0; i < lastRequest.Length; ++i)
             {
                 if (lastRequest[i] > 0)

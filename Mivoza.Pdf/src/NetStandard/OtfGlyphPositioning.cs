@@ -26,13 +26,13 @@ namespace Mivoza.Pdf.NetStandard
             OtfMarkMarkPosTable table = new OtfMarkMarkPosTable();
             // All six header fields are read in order before any Seek. Moving a Seek earlier would
             // lose the stream position the next field depends on.
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort firstCoverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort secondCoverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort firstCoverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort secondCoverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             // The number of columns in the anchor matrix read below.
-            ushort classCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort firstArrayOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort secondArrayOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            ushort classCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort firstArrayOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort secondArrayOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
 
             if (firstCoverageOffset > 0)
             {
@@ -60,9 +60,9 @@ namespace Mivoza.Pdf.NetStandard
                 // The matrix has recordCount rows and classCount columns, stored row by row as
                 // flat offsets. With 2 records and 3 classes, 6 offsets are read, and row 1,
                 // column 2 sits at 1 * 3 + 2 = 5.
-                ushort recordCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+                ushort recordCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
                 ushort[] anchorOffsets = new ushort[recordCount * classCount];
-                Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, anchorOffsets, ref table.isValid);
+                Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16Values(variableToken, anchorOffsets, ref table.isValid);
                 table.versionLength = new OtfAnchorTable[(int)recordCount][];
 
                 for (int row = 0; row < recordCount; row++)
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             OtfPairPosTable table = null;
             bool isValid = true;
-            ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref isValid);
+            ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref isValid);
             if (isValid)
             {
                 // Steps back over the two-byte format word so the format-specific reader starts at
@@ -148,22 +148,22 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = variableToken.Position;
             OtfPairPosFormat1 table = new OtfPairPosFormat1();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             // The two value format words decide whether each pair carries a first and a second
             // value record. Zero means that record is not present in the stream at all.
-            table.nameDisposed = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.activeGenerator = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.nameDisposed = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            table.activeGenerator = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             ushort[] setOffsets = new ushort[(int)setCount];
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, setOffsets, ref table.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16Values(variableToken, setOffsets, ref table.isValid);
             table.valuesSet = new OtfPairValueRecord[(int)setCount][];
             // Each pair set is read at its offset from the subtable start. Each one is a count
             // followed by that many pair records.
             for (int set = 0; set < setCount; set++)
             {
                 variableToken.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
-                ushort pairCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+                ushort pairCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
                 table.valuesSet[set] = new OtfPairValueRecord[(int)pairCount];
                 for (int pair = 0; pair < pairCount; pair++)
                     table.valuesSet[set][pair] = OtfPairValueRecord.CheckTreeNode(variableToken, true, table.nameDisposed, table.activeGenerator);
@@ -200,14 +200,14 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = variableToken.Position;
             OtfPairPosFormat2 table = new OtfPairPosFormat2();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.nameDisposed = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.activeGenerator = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort firstClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort secondClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort firstClassCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort secondClassCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            table.nameDisposed = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            table.activeGenerator = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort firstClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort secondClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort firstClassCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort secondClassCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             // With 3 first classes and 4 second classes, 12 cells are read row by row.
             table.pathCache = new OtfPairValueRecord[(int)firstClassCount][];
 
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.NetStandard
             // Only format 1 pair records begin with the second glyph id.
             if (rootSession)
             {
-                record.lastId = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref record.isValid);
+                record.lastId = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref record.isValid);
             }
 
             // A zero format word means the first value record is absent, so nothing is read and
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             OtfSinglePosTable table = null;
             bool isValid = true;
-            ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref isValid);
+            ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref isValid);
             if (isValid)
             {
                 // Rewinds over the format word so the format reader sees the whole subtable from
@@ -337,9 +337,9 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = variableToken.Position;
             OtfSinglePosFormat1 table = new OtfSinglePosFormat1();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.nodePosition = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            table.nodePosition = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             // The value record directly follows the header. Coverage is read only afterwards,
             // because the Seek would move past it.
             table.parentFilter = OtfValueRecord.CheckTreeNode(variableToken);
@@ -371,10 +371,10 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = variableToken.Position;
             OtfSinglePosFormat2 table = new OtfSinglePosFormat2();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.nodePosition = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort valueCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            table.nodePosition = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort valueCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             table.rootOutput = new OtfValueRecord[(int)valueCount];
 
             for (int index = 0; index < valueCount; index++)
@@ -411,17 +411,17 @@ namespace Mivoza.Pdf.NetStandard
         internal static OtfValueRecord CheckTreeNode(System.IO.Stream variableToken)
         {
             OtfValueRecord value = new OtfValueRecord();
-            value.nodeInitialized = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(variableToken, ref value.isValid);
-            value.idHandle = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(variableToken, ref value.isValid);
-            value.optionsSet = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(variableToken, ref value.isValid);
-            value.colorList = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(variableToken, ref value.isValid);
+            value.nodeInitialized = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadInt16(variableToken, ref value.isValid);
+            value.idHandle = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadInt16(variableToken, ref value.isValid);
+            value.optionsSet = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadInt16(variableToken, ref value.isValid);
+            value.colorList = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadInt16(variableToken, ref value.isValid);
             // The four unsigned values are read and discarded. Removing these reads would leave
             // the stream eight bytes short, and the next record would be parsed from the wrong
             // place.
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref value.isValid);
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref value.isValid);
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref value.isValid);
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref value.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref value.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref value.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref value.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref value.isValid);
             return value;
         }
     }
@@ -449,13 +449,13 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = variableToken.Position;
             OtfAlternateSubstTable table = new OtfAlternateSubstTable();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.logHeader = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            table.logHeader = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             // Set offsets are relative to the subtable start and are all read before the Seek to
             // coverage.
             ushort[] setOffsets = new ushort[(int)setCount];
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, setOffsets, ref table.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16Values(variableToken, setOffsets, ref table.isValid);
             if (table.logHeader > 0)
             {
                 variableToken.Seek(start + table.logHeader, System.IO.SeekOrigin.Begin);
@@ -468,9 +468,9 @@ namespace Mivoza.Pdf.NetStandard
                 // Unlike the chaining readers, a zero set offset is not skipped here. It seeks to
                 // the subtable start.
                 variableToken.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
-                ushort glyphCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+                ushort glyphCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
                 table.handlerInitialized[set] = new ushort[(int)glyphCount];
-                Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, table.handlerInitialized[set], ref table.isValid);
+                Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16Values(variableToken, table.handlerInitialized[set], ref table.isValid);
             }
             return table;
         }
@@ -532,7 +532,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             OtfChainContextSubstTable table = null;
             bool isValid = true;
-            ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref isValid);
+            ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref isValid);
             if (isValid)
             {
                 // Rewinds over the format word so each reader's start position is the subtable
@@ -591,11 +591,11 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = variableToken.Position;
             OtfChainContextSubstFormat1 table = new OtfChainContextSubstFormat1();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             ushort[] setOffsets = new ushort[(int)setCount];
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, setOffsets, ref table.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16Values(variableToken, setOffsets, ref table.isValid);
             if (coverageOffset > 0)
             {
                 variableToken.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
@@ -608,9 +608,9 @@ namespace Mivoza.Pdf.NetStandard
                 if (setOffsets[set] != 0)
                 {
                     variableToken.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
-                    ushort ruleCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+                    ushort ruleCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
                     ushort[] ruleOffsets = new ushort[(int)ruleCount];
-                    Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, ruleOffsets, ref table.isValid);
+                    Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16Values(variableToken, ruleOffsets, ref table.isValid);
                     table.logCache[set] = new OtfChainRule[(int)ruleCount];
                     for (int rule = 0; rule < ruleCount; rule++)
                     {
@@ -758,14 +758,14 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = variableToken.Position;
             OtfChainContextSubstFormat2 table = new OtfChainContextSubstFormat2();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort backtrackClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort inputClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort lookaheadClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort backtrackClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort inputClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort lookaheadClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
+            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
             ushort[] setOffsets = new ushort[(int)setCount];
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, setOffsets, ref table.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16Values(variableToken, setOffsets, ref table.isValid);
 
             // Coverage and the three class definitions are all read before the rule sets. Each one
             // is skipped when its offset is zero.
@@ -799,9 +799,9 @@ namespace Mivoza.Pdf.NetStandard
                 if (setOffsets[set] != 0)
                 {
                     variableToken.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
-                    ushort ruleCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+                    ushort ruleCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(variableToken, ref table.isValid);
                     ushort[] ruleOffsets = new ushort[(int)ruleCount];
-                    Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, ruleOffsets, ref table.isValid);
+                    Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16Values(variableToken, ruleOffsets, ref table.isValid);
                     table.fontHeader[set] = new ChainedSequenceRule[(int)ruleCount];
                     for (int rule = 0; rule < ruleCount; rule++)
                     {

@@ -46,10 +46,10 @@ namespace Mivoza.Pdf.NetStandard
         internal static OtfLigature CheckTreeNode(Stream variableToken)
         {
             OtfLigature retval = new OtfLigature();
-            retval.queryCache = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort statHandler = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.queryCache = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort statHandler = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             retval.pathLength = new ushort[statHandler - 1];
-            OtfTable.BuildAssembly(variableToken, retval.pathLength, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, retval.pathLength, ref retval.isValid);
             return retval;
         }
     }

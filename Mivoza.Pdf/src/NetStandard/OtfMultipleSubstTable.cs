@@ -87,16 +87,16 @@ namespace Mivoza.Pdf.NetStandard {
 		   long originalPos = variableToken.Position;
 		   OtfMultipleSubstTable table = new OtfMultipleSubstTable();
 
-		   table.generatorLength = ClearStream(variableToken, ref  table.isValid);
+		   table.generatorLength = ReadUInt16(variableToken, ref  table.isValid);
 
-		   table.logHeader = ClearStream(variableToken, ref table.isValid);
+		   table.logHeader = ReadUInt16(variableToken, ref table.isValid);
 		   // Number of substitute sequences; one offset per covered glyph follows.
-		   ushort rangeCount = ClearStream(variableToken, ref  table.isValid);
+		   ushort rangeCount = ReadUInt16(variableToken, ref  table.isValid);
 
 		   ushort[] rangeOffsets = new ushort[rangeCount];
 		   // All offsets are read before any seek, because the seeks below move the stream away
 		   // from this offset array.
-		   BuildAssembly(variableToken, rangeOffsets, ref  table.isValid);
+		   ReadUInt16Values(variableToken, rangeOffsets, ref  table.isValid);
 
 
 		   // A zero coverage offset leaves the coverage table null, and then ReduceDomain returns
@@ -116,12 +116,12 @@ namespace Mivoza.Pdf.NetStandard {
 			   // does not matter.
 			   variableToken.Seek(originalPos + rangeOffsets[rangeIndex], System.IO.SeekOrigin.Begin);
 
-			   ushort glyphCount = ClearStream(variableToken, ref  table.isValid);
+			   ushort glyphCount = ReadUInt16(variableToken, ref  table.isValid);
 
 			   // A glyph count of zero gives an empty sequence, so that glyph is deleted from the
 			   // output.
 			   table.rootUri[rangeIndex] = new ushort[glyphCount];
-			   BuildAssembly(variableToken, table.rootUri[rangeIndex], ref  table.isValid);
+			   ReadUInt16Values(variableToken, table.rootUri[rangeIndex], ref  table.isValid);
 		   }
 
 		   return table;

@@ -33,14 +33,14 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", new object[]
 			{
-				this.RegisterPane,
-				this.ToggleNode,
+				this.ObjectNumber,
+				this.SecondaryNumber,
 				base.ToString()
 			});
 		}
 		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			if (SearchDeployment || !saveContext.Incremental)
+			if (IsModified || !saveContext.Incremental)
 			{
 				if (saveContext.ContextId != this.saveContextID)
 				{
@@ -53,22 +53,22 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			PdfSaveContext queueSerializer = saveContextObj as PdfSaveContext;
 			this.saveContextID = queueSerializer.ContextId;
-			queueSerializer.Offsets[this.RegisterPane] = queueSerializer.Output.Position;
+			queueSerializer.Offsets[this.ObjectNumber] = queueSerializer.Output.Position;
 			PdfTokenWriter.WriteIntegers(queueSerializer.Output, new long[]
 			{
-				this.RegisterPane
+				this.ObjectNumber
 			});
-			queueSerializer.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.parentValues, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.lastWrapper);
-			this.UnregisterFunction(queueSerializer, this.RegisterPane);
-			queueSerializer.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.windowLength, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.versionHandle);
+			queueSerializer.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.objKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.objKeywordLength);
+			this.WriteDictionary(queueSerializer, this.ObjectNumber);
+			queueSerializer.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.streamKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.streamKeywordLength);
 			long position = queueSerializer.Output.Position;
 			if (this.activeHandler != null)
 			{
-				this.activeHandler(this.urlHandle, queueSerializer, this.RegisterPane);
+				this.activeHandler(this.urlHandle, queueSerializer, this.ObjectNumber);
 			}
 			long endPosition = queueSerializer.Output.Position;
-			queueSerializer.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.activeId, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.variableInitialized);
-			queueSerializer.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.colorDisposed, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.colorSet);
+			queueSerializer.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.endstreamKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.endstreamKeywordLength);
+			queueSerializer.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.endobjKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.endobjKeywordLength);
 			((this[PdfNames.Length] as PdfIndirectObject).CloneDrive as PdfCosNumber).Value = (double)(endPosition - position);
 			if (this.propStoreInstance)
 			{

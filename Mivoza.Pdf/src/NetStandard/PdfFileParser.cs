@@ -113,9 +113,9 @@ namespace Mivoza.Pdf.NetStandard
                 throw new PdfInvalidDataException("Root object is missing in Pdf file.");
             }
             catalog = new PdfCatalog(root);
-            catalog.RemoveStub = root.RemoveStub;
-            catalog.OriginalObjectNumber = root.RemoveStub;
-            xrefEntries[root.RemoveStub].ReferencedObject = catalog;
+            catalog.StubNumber = root.StubNumber;
+            catalog.OriginalObjectNumber = root.StubNumber;
+            xrefEntries[root.StubNumber].ReferencedObject = catalog;
         }
 
         internal void AttachStub()
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.NetStandard
             if (pagesObject.Type == PdfCosObjectType.Dictionary)
             {
                 pagesRoot = new PdfCosDictionaryContainer(pagesObject as PdfCosDictionary);
-                pagesRoot.RemoveStub = pagesReference.ObjectNumber;
+                pagesRoot.StubNumber = pagesReference.ObjectNumber;
                 pagesRoot.OriginalObjectNumber = pagesReference.ObjectNumber;
             }
             else
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            pageCount = pagesRoot.ConnectSymbol("/Count", 0);
+            pageCount = pagesRoot.GetKeyValueAsInt("/Count", 0);
             return pagesRoot;
         }
 
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.NetStandard
                 return;
             }
 
-            node["/Visited"] = PdfCosNull.SaveImage;
+            node["/Visited"] = PdfCosNull.Instance;
             PdfCosArray kids = node[PdfNames.Kids] as PdfCosArray;
             if (kids == null)
             {
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            int count = node.ConnectSymbol("/Count", 0);
+            int count = node.GetKeyValueAsInt("/Count", 0);
             if (kids != null)
             {
                 if (kids.Length != count)
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                         }
                     }
-                    kids.SearchDeployment = false;
+                    kids.IsModified = false;
                 }
                 else
                 {
@@ -340,8 +340,8 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
             }
-            node.ToggleServer("/Visited");
-            node.SearchDeployment = false;
+            node.RemoveKey("/Visited");
+            node.IsModified = false;
         }
 
         internal void ClearGroup(PdfCosDictionary node)
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.NetStandard
                 return;
             }
 
-            node["/Visited"] = PdfCosNull.SaveImage;
+            node["/Visited"] = PdfCosNull.Instance;
             PdfCosArray kids = node[PdfNames.Kids] as PdfCosArray;
             if (kids == null)
             {
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosDictionary nextAncestor = node;
                         while (ancestor != null)
                         {
-                            int count = ancestor.ConnectSymbol(PdfNames.Count, 0);
+                            int count = ancestor.GetKeyValueAsInt(PdfNames.Count, 0);
                             if (count != 0)
                             {
                                 count--;
@@ -412,15 +412,15 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
                 }
-                kids.SearchDeployment = false;
+                kids.IsModified = false;
             }
             else
             {
                 pages.Add(node);
                 pageObjectNumbers.Add((node as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
-            node.ToggleServer("/Visited");
-            node.SearchDeployment = false;
+            node.RemoveKey("/Visited");
+            node.IsModified = false;
         }
 
         internal void SearchSymbol()
@@ -435,7 +435,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 return;
             }
-            node["/Visited"] = PdfCosNull.SaveImage;
+            node["/Visited"] = PdfCosNull.Instance;
             PdfCosArray kids = node[PdfNames.Kids] as PdfCosArray;
             if (kids == null)
             {
@@ -464,14 +464,14 @@ namespace Mivoza.Pdf.NetStandard
                         ClearGroup(kid as PdfCosDictionaryContainer);
                     }
                 }
-                kids.SearchDeployment = false;
+                kids.IsModified = false;
             }
             else
             {
                 pageObjectNumbers.Add((node as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
-            node.ToggleServer("/Visited");
-            node.SearchDeployment = false;
+            node.RemoveKey("/Visited");
+            node.IsModified = false;
         }
 
         internal void FormatBookmark()
@@ -494,7 +494,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 continue;
                             }
-                            if (stream.AllocatePackage <= 0)
+                            if (stream.DataOffset <= 0)
                             {
                                 continue;
                             }
@@ -510,18 +510,18 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosNumber length = AllocateControl(lengthReference, this.securityHandler) as PdfCosNumber;
                             if (length == null)
                             {
-                                int width = stream.ConnectSymbol(PdfNames.Width, 0);
-                                int height = stream.ConnectSymbol(PdfNames.Height, 0);
+                                int width = stream.GetKeyValueAsInt(PdfNames.Width, 0);
+                                int height = stream.GetKeyValueAsInt(PdfNames.Height, 0);
                                 length = new PdfCosNumber(width * height * 3);
                             }
                             if (length == null)
                             {
                                 continue;
                             }
-                            input.Seek(stream.AllocatePackage, SeekOrigin.Begin);
+                            input.Seek(stream.DataOffset, SeekOrigin.Begin);
                             int streamLength = (int)length.Value;
-                            stream.InternalStream = parser.ReadStreamData(streamLength, (int)stream.RemoveStub,
-                            (int)stream.ToggleNode, this.securityHandler, buffer);
+                            stream.InternalStream = parser.ReadStreamData(streamLength, (int)stream.StubNumber,
+                            (int)stream.SecondaryNumber, this.securityHandler, buffer);
                             continue;
 
                         case 'o':
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.NetStandard
                             continue;
 
                         case 'f':
-                            xrefEntries[objectNumber].ReferencedObject = PdfCosNull.SaveImage;
+                            xrefEntries[objectNumber].ReferencedObject = PdfCosNull.Instance;
                             continue;
 
                         default:
@@ -566,7 +566,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 continue;
                             }
-                            if (stream.AllocatePackage <= 0)
+                            if (stream.DataOffset <= 0)
                             {
                                 continue;
                             }
@@ -595,10 +595,10 @@ namespace Mivoza.Pdf.NetStandard
                                     PdfCosNumber length = AllocateControl(lengthReference, this.securityHandler) as PdfCosNumber;
                                     if (length != null)
                                     {
-                                        long streamPosition = input.Seek(objectStream.AllocatePackage, SeekOrigin.Begin);
+                                        long streamPosition = input.Seek(objectStream.DataOffset, SeekOrigin.Begin);
                                         int streamLength = (int)length.Value;
                                         objectStream.InternalStream = parser.ReadStreamData(streamLength,
-                                        (int)objectStream.RemoveStub, (int)objectStream.ToggleNode, this.securityHandler, buffer);
+                                        (int)objectStream.StubNumber, (int)objectStream.SecondaryNumber, this.securityHandler, buffer);
                                         bool removed = pendingStreams.Remove((int)objectStream.OriginalObjectNumber);
                                     }
                                 }
@@ -611,7 +611,7 @@ namespace Mivoza.Pdf.NetStandard
                             continue;
 
                         case 'f':
-                            xrefEntries[objectNumber].ReferencedObject = PdfCosNull.SaveImage;
+                            xrefEntries[objectNumber].ReferencedObject = PdfCosNull.Instance;
                             continue;
 
                         default:
@@ -625,7 +625,7 @@ namespace Mivoza.Pdf.NetStandard
                 foreach (KeyValuePair<int, PdfCosStream> pending in pendingStreams)
                 {
                     PdfCosStream pendingStream = pending.Value;
-                    string subtype = pendingStream.AllocateControl("/Subtype", "");
+                    string subtype = pendingStream.GetKeyValueAsString("/Subtype", "");
                     PdfCosNumber pendingLength = null;
                     PdfCosIndirectReference pendingLengthReference = pendingStream[PdfNames.Length] as PdfCosIndirectReference;
                     if (pendingLengthReference != null)
@@ -643,7 +643,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (pendingLength != null)
                     {
                         bool lengthGuessed = false;
-                        this.input.Seek(pendingStream.AllocatePackage, SeekOrigin.Begin);
+                        this.input.Seek(pendingStream.DataOffset, SeekOrigin.Begin);
                         int dataLength = (int)pendingLength.Value;
                         if (dataLength == 0)
                         {
@@ -656,11 +656,11 @@ namespace Mivoza.Pdf.NetStandard
                                     ;
                                 if (offsetIndex == sortedOffsets.Length)
                                 {
-                                    dataLength = (int)(parser.InputStream.Length - pendingStream.AllocatePackage);
+                                    dataLength = (int)(parser.InputStream.Length - pendingStream.DataOffset);
                                 }
                                 else
                                 {
-                                    dataLength = (int)(sortedOffsets[offsetIndex] - pendingStream.AllocatePackage);
+                                    dataLength = (int)(sortedOffsets[offsetIndex] - pendingStream.DataOffset);
                                 }
 
                                 lengthGuessed = true;
@@ -668,8 +668,8 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         if (dataLength > 0)
                         {
-                            pendingStream.InternalStream = parser.ReadStreamData(dataLength, (int)pendingStream.RemoveStub,
-                            (int)pendingStream.ToggleNode, securityHandler, buffer);
+                            pendingStream.InternalStream = parser.ReadStreamData(dataLength, (int)pendingStream.StubNumber,
+                            (int)pendingStream.SecondaryNumber, securityHandler, buffer);
                             if (subtype != "/Image" & lengthGuessed)
                             {
                                 byte[] endStreamKeyword = new byte[] {
@@ -976,7 +976,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             resourcesDictionary[PdfNames.Properties] = AllocateControl(propertiesReference, this.securityHandler);
                         }
-                        resourcesDictionary.SearchDeployment = false;
+                        resourcesDictionary.IsModified = false;
                         continue;
 
                     default:
@@ -989,7 +989,7 @@ namespace Mivoza.Pdf.NetStandard
                         continue;
                 }
             }
-            page.SearchDeployment = false;
+            page.IsModified = false;
             return page;
         }
 
@@ -1272,7 +1272,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (resources.Type == PdfCosObjectType.Cos)
                 {
-                    resources = new PdfCosDictionary(resources.CheckAssembly);
+                    resources = new PdfCosDictionary(resources.Items);
                 }
                 page[PdfNames.Resources] = resources;
             }
@@ -1477,7 +1477,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 PdfCosStream trailer = trailers[trailers.Count -
                 1];
-                long xrefStreamOffset = (long)trailer.CopyBitmap("/XRefStm", -1);
+                long xrefStreamOffset = (long)trailer.GetKeyValueAsNumber("/XRefStm", -1);
                 if (xrefStreamOffset > 0)
                 {
                     if (!CloneReference(tokenBuffer, xrefStreamOffset, headerOffset))
@@ -1485,7 +1485,7 @@ namespace Mivoza.Pdf.NetStandard
                         return false;
                     }
                 }
-                long previousOffset = (long)trailer.CopyBitmap("/Prev", -1);
+                long previousOffset = (long)trailer.GetKeyValueAsNumber("/Prev", -1);
                 if (previousOffset > 0)
                 {
                     if (previousOffset == xrefOffset)
@@ -1628,7 +1628,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 return false;
             }
-            PdfCosStream trailer = trailerDictionary.DetachRegistry();
+            PdfCosStream trailer = trailerDictionary.ToStream();
             trailers.Add(trailer);
             return true;
         }
@@ -1640,22 +1640,22 @@ namespace Mivoza.Pdf.NetStandard
             if (xrefStream != null)
             {
                 trailers.Add(xrefStream);
-                int size = xrefStream.ConnectSymbol("/Size", 0);
-                if (size < 0 || size > this.input.Length || xrefStream.RemoveStub < 0 || xrefStream.RemoveStub >= this.input.Length)
+                int size = xrefStream.GetKeyValueAsInt("/Size", 0);
+                if (size < 0 || size > this.input.Length || xrefStream.StubNumber < 0 || xrefStream.StubNumber >= this.input.Length)
                 {
                     return false;
                 }
                 EnsureXrefCapacity(size);
-                if (xrefStream.RemoveStub >= xrefEntries.Length)
+                if (xrefStream.StubNumber >= xrefEntries.Length)
                 {
-                    EnsureXrefCapacity(xrefStream.RemoveStub + 1);
+                    EnsureXrefCapacity(xrefStream.StubNumber + 1);
                 }
                 PdfCosArray fieldWidths = xrefStream["/W"] as PdfCosArray;
                 if (fieldWidths != null)
                 {
-                    int typeWidth = fieldWidths.TestNetwork(0);
-                    int offsetWidth = fieldWidths.TestNetwork(1);
-                    int generationWidth = fieldWidths.TestNetwork(2);
+                    int typeWidth = fieldWidths.GetElementAsInt(0);
+                    int offsetWidth = fieldWidths.GetElementAsInt(1);
+                    int generationWidth = fieldWidths.GetElementAsInt(2);
                     PdfBlockStream entryData = xrefStream.DecodedStream as PdfBlockStream;
                     PdfCosArray subsections = xrefStream["/Index"] as PdfCosArray;
                     if (subsections == null)
@@ -1666,8 +1666,8 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         for (int subsectionIndex = 0; subsectionIndex + 1 < subsections.Length; subsectionIndex += 2)
                         {
-                            int firstObject = subsections.TestNetwork(subsectionIndex);
-                            int objectCount = subsections.TestNetwork(subsectionIndex + 1);
+                            int firstObject = subsections.GetElementAsInt(subsectionIndex);
+                            int objectCount = subsections.GetElementAsInt(subsectionIndex + 1);
                             loaded = ConnectSymbol(entryData, firstObject, objectCount, typeWidth, offsetWidth, generationWidth, offsetShift);
                             if (!loaded)
                             {
@@ -1748,7 +1748,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     result = entry.ReferencedObject;
                     PdfCosStream cachedStream = result as PdfCosStream;
-                    bool reload = (cachedStream != null && cachedStream.RebuildResource) && loadStream;
+                    bool reload = (cachedStream != null && cachedStream.DataNotLoaded) && loadStream;
                     if (result == null || reload)
                     {
                         switch (entry.Type)
@@ -1757,7 +1757,7 @@ namespace Mivoza.Pdf.NetStandard
                                 this.input.Seek(entry.Offset, SeekOrigin.Begin);
                                 result = this.parser.ParseIndirectObject(buffer, loadStream, expectedType);
                                 PdfCosStream stream = result as PdfCosStream;
-                                if ((stream != null && stream.AllocatePackage > 0) && loadStream && stream.InternalStream == null)
+                                if ((stream != null && stream.DataOffset > 0) && loadStream && stream.InternalStream == null)
                                 {
                                     PdfCosIndirectReference lengthReference = stream[PdfNames.Length] as PdfCosIndirectReference;
                                     if (lengthReference != null)
@@ -1765,9 +1765,9 @@ namespace Mivoza.Pdf.NetStandard
                                         PdfCosNumber length = AllocateControl(lengthReference, handler, loadStream, "number") as PdfCosNumber;
                                         if (length != null)
                                         {
-                                            long position = this.input.Seek(stream.AllocatePackage, SeekOrigin.Begin);
+                                            long position = this.input.Seek(stream.DataOffset, SeekOrigin.Begin);
                                             stream.InternalStream = this.parser.ReadStreamData((int)length.Value,
-                                            (int)stream.RemoveStub, (int)stream.ToggleNode, handler, buffer);
+                                            (int)stream.StubNumber, (int)stream.SecondaryNumber, handler, buffer);
                                         }
                                     }
                                 }
@@ -1784,7 +1784,7 @@ namespace Mivoza.Pdf.NetStandard
                                     if (dictionary != null)
                                     {
                                         PdfCosDictionaryContainer container = new PdfCosDictionaryContainer(dictionary);
-                                        container.RemoveStub = objectNumber;
+                                        container.StubNumber = objectNumber;
                                         container.OriginalObjectNumber = objectNumber;
                                         xrefEntries[objectNumber].ReferencedObject = container;
                                         result = container;
@@ -1793,7 +1793,7 @@ namespace Mivoza.Pdf.NetStandard
                                 break;
 
                             case 'f':
-                                result = PdfCosNull.SaveImage;
+                                result = PdfCosNull.Instance;
                                 break;
                         }
 
@@ -1806,8 +1806,8 @@ namespace Mivoza.Pdf.NetStandard
 
         void LoadObjectStream(PdfCosStream objectStream, int objectNumber)
         {
-            int objectCount = objectStream.ConnectSymbol("/N", 0);
-            int firstOffset = objectStream.ConnectSymbol("/First", 0);
+            int objectCount = objectStream.GetKeyValueAsInt("/N", 0);
+            int firstOffset = objectStream.GetKeyValueAsInt("/First", 0);
             PdfBlockStream data = objectStream.DecodedStream as PdfBlockStream;
             if (objectCount < 0 || objectCount > data.Length)
             {
@@ -1841,7 +1841,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosObject loadedObject = streamParser.ParseValue(buffer, objectNumbers[objectIndex]);
                 if (xrefEntries[objectNumbers[objectIndex]].Type == 'o')
                 {
-                    if (xrefEntries[objectNumbers[objectIndex]].Offset == objectStream.RemoveStub)
+                    if (xrefEntries[objectNumbers[objectIndex]].Offset == objectStream.StubNumber)
                     {
                         xrefEntries[objectNumbers[objectIndex]].ReferencedObject = loadedObject;
                     }
@@ -1889,7 +1889,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosObject value = AllocateControl(dictionary[key] as PdfCosIndirectReference, this.securityHandler);
                         if (value == null)
                         {
-                            value = PdfCosNull.SaveImage;
+                            value = PdfCosNull.Instance;
                         }
                         dictionary[key] = value;
                         break;
@@ -1916,7 +1916,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosObject item = AllocateControl(array[itemIndex] as PdfCosIndirectReference, this.securityHandler);
                         if (item == null)
                         {
-                            item = PdfCosNull.SaveImage;
+                            item = PdfCosNull.Instance;
                         }
                         array[itemIndex] = item;
                         break;
@@ -1950,14 +1950,14 @@ namespace Mivoza.Pdf.NetStandard
 
         PdfCosDictionary FindPage(PdfCosDictionary node, int pageIndex, ref int pagesBefore)
         {
-            if (node.AllocateControl("/Type", "") == "/Page" || node[PdfNames.Kids] == null)
+            if (node.GetKeyValueAsString("/Type", "") == "/Page" || node[PdfNames.Kids] == null)
             {
                 if (pageIndex == pagesBefore)
                 {
                     return node;
                 }
             }
-            int count = node.ConnectSymbol("/Count", 1);
+            int count = node.GetKeyValueAsInt("/Count", 1);
             if (pageIndex >= pagesBefore && pageIndex < pagesBefore + count)
             {
                 PdfCosArray kids = node[PdfNames.Kids] as PdfCosArray;
@@ -2015,8 +2015,8 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (detach)
                             {
-                                (current as PdfCosDictionaryContainer).RemoveStub = 0;
-                                (current as PdfCosDictionaryContainer).SearchDeployment = true;
+                                (current as PdfCosDictionaryContainer).StubNumber = 0;
+                                (current as PdfCosDictionaryContainer).IsModified = true;
                             }
                         }
                         PdfCosDictionary dictionary = current as PdfCosDictionary;
@@ -2037,7 +2037,7 @@ namespace Mivoza.Pdf.NetStandard
                                     {
                                         current = current as PdfCosDictionaryContainer;
                                         valueType = PdfCosObjectType.Dictionary;
-                                        string objectType = (current as PdfCosDictionary).AllocateControl("/Type", "");
+                                        string objectType = (current as PdfCosDictionary).GetKeyValueAsString("/Type", "");
                                         if (objectType == "/Page" || objectType == "/Pages")
                                         {
                                             valueType = PdfCosObjectType.IndirectReference;
@@ -2051,7 +2051,7 @@ namespace Mivoza.Pdf.NetStandard
                                 pending.Push(current);
                             }
                         }
-                        dictionary.SearchDeployment = false;
+                        dictionary.IsModified = false;
                         continue;
 
                     case PdfCosObjectType.Array:
@@ -2067,7 +2067,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     if (current.Type == PdfCosObjectType.Cos)
                                     {
-                                        if ((current as PdfCosDictionary).AllocateControl("/Type", "") != "/Page")
+                                        if ((current as PdfCosDictionary).GetKeyValueAsString("/Type", "") != "/Page")
                                         {
                                             array[itemIndex] = current;
                                             itemType = PdfCosObjectType.Dictionary;
@@ -2085,7 +2085,7 @@ namespace Mivoza.Pdf.NetStandard
                                 pending.Push(current);
                             }
                         }
-                        array.SearchDeployment = false;
+                        array.IsModified = false;
                         continue;
                 }
             }
@@ -2241,7 +2241,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     throw new PdfInvalidDataException("Cannot parse dictionary.");
                 }
-                if (dictionary.AllocateControl("/Type", "") == "/XRef")
+                if (dictionary.GetKeyValueAsString("/Type", "") == "/XRef")
                 {
                     if (dictionary[PdfNames.Encrypt] != null)
                     {
@@ -2252,8 +2252,8 @@ namespace Mivoza.Pdf.NetStandard
                         id = dictionary[PdfNames.ID];
                     }
                 }
-                string subtype = dictionary.AllocateControl("/Subtype", "");
-                streamLength = dictionary.ConnectSymbol("/Length", 0);
+                string subtype = dictionary.GetKeyValueAsString("/Subtype", "");
+                streamLength = dictionary.GetKeyValueAsInt("/Length", 0);
                 if (streamLength == 0 && ((dictionary[PdfNames.Length] is PdfCosIndirectReference) ||
                 subtype == "/Image"))
                 {

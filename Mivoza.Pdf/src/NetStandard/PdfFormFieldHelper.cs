@@ -26,8 +26,8 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static PdfCosDictionary SplitWidget(PdfCosDictionary variableToken)
 		{
-			string keyValueAsString = variableToken.AllocateControl("/Subtype", "");
-			string keyValueAsString2 = variableToken.AllocateControl("/FT", "");
+			string keyValueAsString = variableToken.GetKeyValueAsString("/Subtype", "");
+			string keyValueAsString2 = variableToken.GetKeyValueAsString("/FT", "");
 			PdfCosDictionaryContainer pdfCosDictionaryContainer = null;
 			PdfCosArray pdfCosArray = variableToken[PdfNames.Kids] as PdfCosArray;
 			if (pdfCosArray == null && keyValueAsString == "/Widget" && keyValueAsString2 == "")
@@ -78,10 +78,10 @@ namespace Mivoza.Pdf.NetStandard
 		internal static string GetDefaultAppearance(PdfCosDictionary variableToken)
 		{
 			PdfCosDictionary pdfCosDictionary = variableToken[PdfNames.Parent] as PdfCosDictionary;
-			string text = variableToken.AllocateControl("/DA", "");
+			string text = variableToken.GetKeyValueAsString("/DA", "");
 			while (text == "" && pdfCosDictionary != null)
 			{
-				text = pdfCosDictionary.AllocateControl("/DA", "");
+				text = pdfCosDictionary.GetKeyValueAsString("/DA", "");
 				pdfCosDictionary = (pdfCosDictionary[PdfNames.Parent] as PdfCosDictionary);
 			}
 			return text;
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.NetStandard
 						PdfCosDictionary pdfCosDictionary8 = pdfCosDictionary7[PdfNames.Font] as PdfCosDictionary;
 						if (pdfCosDictionary8 != null)
 						{
-							pdfCosDictionary = (pdfCosDictionary8.DeleteLine(array[num], null) as PdfCosDictionary);
+							pdfCosDictionary = (pdfCosDictionary8.GetKeyValueAsDictionary(array[num], null) as PdfCosDictionary);
 						}
 					}
 					if (pdfCosDictionary != null)
@@ -183,24 +183,24 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			PdfCosDictionaryContainer pdfCosDictionaryContainer = new PdfCosDictionaryContainer(variableToken);
 			pdfCosDictionaryContainer[PdfNames.Parent] = null;
-			string text = variableToken.AllocateControl("/T", "");
-			string text2 = variableToken.AllocateControl("/FT", "");
+			string text = variableToken.GetKeyValueAsString("/T", "");
+			string text2 = variableToken.GetKeyValueAsString("/FT", "");
 			// /FT is checked both before and after the /T test, so an untitled ancestor can still
 			// supply the type before the walk stops.
 			for (PdfCosDictionary pdfCosDictionary = variableToken[PdfNames.Parent] as PdfCosDictionary; pdfCosDictionary != null; pdfCosDictionary = (pdfCosDictionary[PdfNames.Parent] as PdfCosDictionary))
 			{
 				if (text2 == "")
 				{
-					text2 = pdfCosDictionary.AllocateControl("/FT", "");
+					text2 = pdfCosDictionary.GetKeyValueAsString("/FT", "");
 				}
-				string text3 = pdfCosDictionary.AllocateControl("/T", "");
+				string text3 = pdfCosDictionary.GetKeyValueAsString("/T", "");
 				if (text3 == "")
 				{
 					break;
 				}
 				if (text2 == "")
 				{
-					text2 = pdfCosDictionary.AllocateControl("/FT", "");
+					text2 = pdfCosDictionary.GetKeyValueAsString("/FT", "");
 				}
 				text = ((text != "") ? (text3 + "." + text) : text3);
 				using (IEnumerator<string> enumerator = ((IEnumerable<string>)pdfCosDictionary.Keys).GetEnumerator())
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								if (pdfCosDictionaryContainer[text4] == null)
 								{
-									pdfCosDictionaryContainer[text4] = pdfCosDictionary[text4].SaveDialog();
+									pdfCosDictionaryContainer[text4] = pdfCosDictionary[text4].Copy();
 								}
 								else if (text4 == "/AA" || pdfCosDictionary[PdfNames.AA] != null)
 								{
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.NetStandard
 									PdfCosDictionary pdfCosDictionary3 = pdfCosDictionary[PdfNames.AA] as PdfCosDictionary;
 									foreach (string text5 in pdfCosDictionary3.Keys)
 									{
-										pdfCosDictionary2[text5] = pdfCosDictionary3[text5].SaveDialog();
+										pdfCosDictionary2[text5] = pdfCosDictionary3[text5].Copy();
 									}
 									if (pdfCosDictionary2.Count > 0)
 									{
@@ -267,8 +267,8 @@ namespace Mivoza.Pdf.NetStandard
 						PdfCosDictionary pdfCosDictionary2 = pdfCosArray[0] as PdfCosDictionary;
 						if (pdfCosDictionary2 != null)
 						{
-							string keyValueAsString = pdfCosDictionary2.AllocateControl("/Subtype", "");
-							string keyValueAsString2 = pdfCosDictionary2.AllocateControl("/T", "");
+							string keyValueAsString = pdfCosDictionary2.GetKeyValueAsString("/Subtype", "");
+							string keyValueAsString2 = pdfCosDictionary2.GetKeyValueAsString("/T", "");
 							if (keyValueAsString == "/Widget" && keyValueAsString2.Length == 0)
 							{
 								flag = false;
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static PdfCosDictionary ExpandDottedName(PdfCosDictionary variableToken)
 		{
-			string[] array = variableToken.AllocateControl("/T", "").Split(new char[]
+			string[] array = variableToken.GetKeyValueAsString("/T", "").Split(new char[]
 			{
 				'.'
 			});
@@ -324,18 +324,18 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal static PdfField CreateField(PdfCosDictionary variableToken, bool rootSession)
 		{
-			string keyValueAsString = variableToken.AllocateControl("/T", "");
-			string keyValueAsString2 = variableToken.AllocateControl("/FT", "");
-			int num = variableToken.ConnectSymbol("/Ff", 0);
+			string keyValueAsString = variableToken.GetKeyValueAsString("/T", "");
+			string keyValueAsString2 = variableToken.GetKeyValueAsString("/FT", "");
+			int num = variableToken.GetKeyValueAsInt("/Ff", 0);
 			PdfFieldType pdfFieldType = PdfFormFieldHelper.GetFieldType(keyValueAsString2, num);
 			if (pdfFieldType == PdfFieldType.Unknown && variableToken[PdfNames.Parent] != null)
 			{
 				PdfCosDictionary pdfCosDictionary = variableToken[PdfNames.Parent] as PdfCosDictionary;
 				if (pdfCosDictionary != null)
 				{
-					keyValueAsString = pdfCosDictionary.AllocateControl("/T", "");
-					string keyValueAsString3 = pdfCosDictionary.AllocateControl("/FT", "");
-					num = pdfCosDictionary.ConnectSymbol("/Ff", 0);
+					keyValueAsString = pdfCosDictionary.GetKeyValueAsString("/T", "");
+					string keyValueAsString3 = pdfCosDictionary.GetKeyValueAsString("/FT", "");
+					num = pdfCosDictionary.GetKeyValueAsInt("/Ff", 0);
 					pdfFieldType = PdfFormFieldHelper.GetFieldType(keyValueAsString3, num);
 				}
 			}
@@ -462,23 +462,23 @@ namespace Mivoza.Pdf.NetStandard
 					else
 					{
 						PdfTrueTypeFont pdfTrueTypeFont = variableToken as PdfTrueTypeFont;
-						if (pdfTrueTypeFont != null && pdfTrueTypeFont.ViewAssistant)
+						if (pdfTrueTypeFont != null && pdfTrueTypeFont.IsSimpleFont)
 						{
-							if (userDataLength.ContainsKey("Font:" + pdfTrueTypeFont.SplitPage))
+							if (userDataLength.ContainsKey("Font:" + pdfTrueTypeFont.ResourceName))
 							{
-								pdfFont = (userDataLength["Font:" + pdfTrueTypeFont.SplitPage] as PdfTrueTypeFont);
+								pdfFont = (userDataLength["Font:" + pdfTrueTypeFont.ResourceName] as PdfTrueTypeFont);
 							}
 							else
 							{
 								pdfFont = pdfTrueTypeFont.CloneDrive();
-								userDataLength["Font:" + pdfTrueTypeFont.SplitPage] = pdfFont;
+								userDataLength["Font:" + pdfTrueTypeFont.ResourceName] = pdfFont;
 							}
 						}
 					}
 				}
 				else if (num == 3)
 				{
-					if (variableToken.ClearBookmark != null && variableToken.ClearBookmark is Ucs2Encoding)
+					if (variableToken.FontEncoding != null && variableToken.FontEncoding is Ucs2Encoding)
 					{
 						pdfFont = variableToken;
 					}
@@ -494,7 +494,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else if (num == 4)
 				{
-					if (variableToken.ClearBookmark != null && variableToken.ClearBookmark is Ucs2Encoding)
+					if (variableToken.FontEncoding != null && variableToken.FontEncoding is Ucs2Encoding)
 					{
 						pdfFont = variableToken;
 					}
@@ -510,7 +510,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else if (num == 2)
 				{
-					if (variableToken.ClearBookmark != null && variableToken.ClearBookmark is Ucs2Encoding)
+					if (variableToken.FontEncoding != null && variableToken.FontEncoding is Ucs2Encoding)
 					{
 						pdfFont = variableToken;
 					}
@@ -539,7 +539,7 @@ namespace Mivoza.Pdf.NetStandard
 			PdfCosDictionary pdfCosDictionary = rootSession[PdfNames.AP] as PdfCosDictionary;
 			if (pdfCosDictionary == null && variableToken != null)
 			{
-				variableToken.DeleteLine();
+				variableToken.RebuildAppearance();
 				pdfCosDictionary = (rootSession[PdfNames.AP] as PdfCosDictionary);
 			}
 			if (pdfCosDictionary != null)
@@ -677,7 +677,7 @@ namespace Mivoza.Pdf.NetStandard
 				PdfCosArray pdfCosArray4 = pdfCosStream[PdfNames.Matrix] as PdfCosArray;
 				if (pdfCosArray4 != null)
 				{
-					array = pdfCosArray4.UnregisterDockingPane();
+					array = pdfCosArray4.ToDoubleArray();
 					// A short /Matrix is zero-padded to six entries and written back, so the
 					// PdfMatrix constructor below never indexes past the end. The padded entries
 					// are 0, not identity values.
@@ -704,7 +704,7 @@ namespace Mivoza.Pdf.NetStandard
 					});
 					pdfCosStream[PdfNames.BBox] = pdfCosArray5;
 				}
-				double[] array2 = pdfCosArray5.UnregisterDockingPane();
+				double[] array2 = pdfCosArray5.ToDoubleArray();
 				double[] array3 = pdfMatrix.TransformRectangle(array2[0], array2[1], array2[2], array2[3]);
 				// Scale maps the transformed BBox width onto the widget rect width; for example, a
 				// rect 100 wide with a BBox of 0..50 gives a scale of 2. A degenerate BBox gives a

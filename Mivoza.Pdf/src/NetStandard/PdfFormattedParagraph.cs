@@ -565,13 +565,13 @@ namespace Mivoza.Pdf.Graphics.FormattedContent {
         /// <summary>
         /// Gets height of the block
         /// </summary>
-        internal override double AllocateCommand => font == null ? 0 : font.HideServer;
+        internal override double AllocateCommand => font == null ? 0 : font.LineSpacing;
 
         /// <summary>
         /// The constructor that takes a font accepts null. With no font, both this and
         /// AllocateCommand read 0.
         /// </summary>
-        internal override double DetachDatabase => font == null ? 0 : font.AttachStub;
+        internal override double DetachDatabase => font == null ? 0 : font.Ascent;
 
         /// <summary>
         /// Gets width of the block
@@ -582,7 +582,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent {
                 // With no font, the width is only the script width.
                 if (font != null && text != null)
                 {
-                    result = font.FormatBookmark(text);
+                    result = font.GetTextWidth(text);
                 }
 
                 // Superscripts and subscripts share one position after the text, so only the wider
@@ -924,11 +924,11 @@ namespace Mivoza.Pdf.NetStandard {
             if (length > 0)
                 table.IsValid = stream.Position + length <= stream.Length;
 
-            table.majorVersion = Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
-            table.minorVersion = Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            table.majorVersion = Graphics.Fonts.Otf.OtfTable.ReadUInt16(stream, ref table.isValid);
+            table.minorVersion = Graphics.Fonts.Otf.OtfTable.ReadUInt16(stream, ref table.isValid);
 
-            table.reserved = Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
-            table.axisCount = Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid); // (Number of axes)
+            table.reserved = Graphics.Fonts.Otf.OtfTable.ReadUInt16(stream, ref table.isValid);
+            table.axisCount = Graphics.Fonts.Otf.OtfTable.ReadUInt16(stream, ref table.isValid); // (Number of axes)
 
             // An axis count of 0 gives an empty array, and no segment maps are read.
             table.segmentMaps = new OtfAvarSegmentMap[table.axisCount];
@@ -966,7 +966,7 @@ namespace Mivoza.Pdf.NetStandard {
             if (length > 0)
                 table.IsValid = stream.Position + length <= stream.Length;
 
-            table.positionMapCount = Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            table.positionMapCount = Graphics.Fonts.Otf.OtfTable.ReadUInt16(stream, ref table.isValid);
 
             table.axisValueMaps = new OtfAvarAxisValueMap[table.positionMapCount];
 
@@ -1000,8 +1000,8 @@ namespace Mivoza.Pdf.NetStandard {
 
             // Per the 'avar' layout, each pair maps a normalized input coordinate to the output
             // coordinate used in its place.
-            table.fromCoordinate = Graphics.Fonts.Otf.OtfTable.ListRegistry(stream, ref table.isValid);
-            table.toCoordinate = Graphics.Fonts.Otf.OtfTable.ListRegistry(stream, ref table.isValid);
+            table.fromCoordinate = Graphics.Fonts.Otf.OtfTable.ReadF2Dot14(stream, ref table.isValid);
+            table.toCoordinate = Graphics.Fonts.Otf.OtfTable.ReadF2Dot14(stream, ref table.isValid);
 
             return table;
         }

@@ -96,9 +96,9 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					this.rootSession
 				});
-				saveContext.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.parentValues, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.lastWrapper);
+				saveContext.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.objKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.objKeywordLength);
 				this.CloneDrive.Save(saveContext, this.rootSession);
-				saveContext.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.colorDisposed, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.colorSet);
+				saveContext.Output.Write(Mivoza.Pdf.Core.Cos.PdfCosObject.endobjKeywordBytes, 0, Mivoza.Pdf.Core.Cos.PdfCosObject.endobjKeywordLength);
 			}
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]

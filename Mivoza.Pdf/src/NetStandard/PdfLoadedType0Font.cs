@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal PdfLoadedType0Font(PdfCosDictionary fontDictionary)
 		{
-			DetachWindow = fontDictionary;
+			FontDictionary = fontDictionary;
 			widths = new Dictionary<int, int>();
 			// Used until the descendant's DW entry is read; also the fallback when DW is missing.
 			defaultWidth = 1000;
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Ascent scaled to Size: CapHeight is tried first, then Ascent, then 750 units. For Size
 		/// 12 and CapHeight 700 this is 12 * 700 / 1000 = 8.4.
 		/// </summary>
-		internal override double AttachStub
+		internal override double Ascent
 		{
 			get
 			{
@@ -43,14 +43,14 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					// Assumes a Type0 dictionary with a DescendantFonts array whose first entry
 					// carries a FontDescriptor; any other shape throws here.
-					descriptor = (((DetachWindow[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary);
+					descriptor = (((FontDictionary[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary);
 				}
 
-				ascent = descriptor.CopyBitmap(PdfNames.CapHeight, -1);
+				ascent = descriptor.GetKeyValueAsNumber(PdfNames.CapHeight, -1);
 
 				if (ascent < 0)
 				{
-					ascent = descriptor.CopyBitmap(PdfNames.Ascent, -1);
+					ascent = descriptor.GetKeyValueAsNumber(PdfNames.Ascent, -1);
 
 					if (ascent < 0)
 					{
@@ -65,12 +65,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Line height is simply the font size, with no metric-based scaling.
 		/// </summary>
-		internal override double HideServer => Size;
+		internal override double LineSpacing => Size;
 
 		/// <summary>
 		/// Always false, so this font never takes the simple TrueType code paths.
 		/// </summary>
-		internal override bool ViewAssistant => false;
+		internal override bool IsSimpleFont => false;
 
 		/// <summary>
 		/// Reads DW and W from the first descendant font, then builds font metrics from its
@@ -80,13 +80,13 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			/// mount widths
 			PdfCosDictionary descriptor = null;
-			PdfCosArray descendantFonts = DetachWindow[PdfNames.DescendantFonts] as PdfCosArray;
+			PdfCosArray descendantFonts = FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 			if (descendantFonts != null)
 			{
 				PdfCosDictionary cidFont = descendantFonts[0] as PdfCosDictionary;
 				if (cidFont != null)
 				{
-					defaultWidth = cidFont.ConnectSymbol(PdfNames.DW, 1000);
+					defaultWidth = cidFont.GetKeyValueAsInt(PdfNames.DW, 1000);
 					PdfCosArray widthArray = cidFont[PdfNames.W] as PdfCosArray;
 					if (widthArray != null)
 					{
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.NetStandard
 								// widths are looked up by character code, so only that range is kept
 								int lastCode = Math.Min((int)widthArray.GetElementAsNumber(index + 1), (int)char.MaxValue);
 								// Ranges are clamped to the char domain, so a range like 0..100000
-								// fills only 0..65535 and never loops past what ListDevice can ask
+								// fills only 0..65535 and never loops past what GetCharWidth can ask
 								// for.
 								var width = (int)widthArray.GetElementAsNumber(index + 2);
 								for (int j = Math.Max(firstCode, (int)char.MinValue); j <= lastCode; j++)
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				// FontName is stored with its leading slash; the default "/" gives an empty name
 				// after Substring(1).
-				var fontName = PdfSyntaxHelper.UnescapeName(descriptor.AllocateControl(PdfNames.FontName, "/").Substring(1));
+				var fontName = PdfSyntaxHelper.UnescapeName(descriptor.GetKeyValueAsString(PdfNames.FontName, "/").Substring(1));
 				var bbox = descriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (bbox == null)
 				{
@@ -145,28 +145,28 @@ namespace Mivoza.Pdf.NetStandard
 					bbox = new PdfCosArray(new double[] { 0, 0, 0, 0 });
 				}
 
-				double ascent = descriptor.CopyBitmap(PdfNames.Ascent, 0);
-				double descent = descriptor.CopyBitmap(PdfNames.Descent, 0);
-				double leading = descriptor.CopyBitmap(PdfNames.Leading, 0);
-				double capHeight = descriptor.CopyBitmap(PdfNames.CapHeight, 0);
-				double xHeight = descriptor.CopyBitmap(PdfNames.XHeight, 0);
-				double stemV = descriptor.CopyBitmap(PdfNames.StemV, 0);
-				double stemH = descriptor.CopyBitmap(PdfNames.StemH, 0);
-				double avgWidth = descriptor.CopyBitmap(PdfNames.AvgWidth, 0);
-				double maxWidth = descriptor.CopyBitmap(PdfNames.MaxWidth, 0);
-				fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bbox.UnregisterDockingPane());
+				double ascent = descriptor.GetKeyValueAsNumber(PdfNames.Ascent, 0);
+				double descent = descriptor.GetKeyValueAsNumber(PdfNames.Descent, 0);
+				double leading = descriptor.GetKeyValueAsNumber(PdfNames.Leading, 0);
+				double capHeight = descriptor.GetKeyValueAsNumber(PdfNames.CapHeight, 0);
+				double xHeight = descriptor.GetKeyValueAsNumber(PdfNames.XHeight, 0);
+				double stemV = descriptor.GetKeyValueAsNumber(PdfNames.StemV, 0);
+				double stemH = descriptor.GetKeyValueAsNumber(PdfNames.StemH, 0);
+				double avgWidth = descriptor.GetKeyValueAsNumber(PdfNames.AvgWidth, 0);
+				double maxWidth = descriptor.GetKeyValueAsNumber(PdfNames.MaxWidth, 0);
+				fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bbox.ToDoubleArray());
 			}
 		}
 
-		internal override byte[] BuildControl(string text, bool kerning)
+		internal override byte[] EncodeText(string text, bool kerning)
 		{
 			// The text goes into a literal string in parentheses and is encoded with one fixed
 			// encoding; kerning is ignored.
-			text = $"({ClearGroup(text)})";
+			text = $"({EscapeLiteralString(text)})";
 			return Ucs2Encoding.FreePlugin.DetachDatabase(text);
 		}
 
-		internal override double ListDevice(char ch)
+		internal override double GetCharWidth(char ch)
 		{
 			int result = defaultWidth;
 			// TryGetValue sets result to 0 when the key is missing, so defaultWidth has to be

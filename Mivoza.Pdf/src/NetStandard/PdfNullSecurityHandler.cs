@@ -10,27 +10,27 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal class PdfNullSecurityHandler : PdfSecurityHandler
 	{
-		internal override byte[] SearchView(byte[] data, int objectNumber, int generationNumber)
+		internal override byte[] Encrypt(byte[] data, int objectNumber, int generationNumber)
 		{
 			return data;
 		}
 
-		internal override byte[] ClearGroup(byte[] data, int objectNumber, int generationNumber)
+		internal override byte[] Decrypt(byte[] data, int objectNumber, int generationNumber)
 		{
 			return data;
 		}
 
-		internal override Stream SearchView(Stream data, int objectNumber, int generationNumber)
+		internal override Stream Encrypt(Stream data, int objectNumber, int generationNumber)
 		{
 			return data;
 		}
 
-		internal override Stream ClearGroup(Stream data, int objectNumber, int generationNumber)
+		internal override Stream Decrypt(Stream data, int objectNumber, int generationNumber)
 		{
 			return data;
 		}
 
-		internal override PdfCosDictionaryContainer DisconnectNetwork()
+		internal override PdfCosDictionaryContainer CreateEncryptDictionary()
 		{
 			return null;
 		}

@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.NetStandard
 				switch (tokenType)
 				{
 				case ConnectionStack.nextVersion:
-					pdfCosArray.SearchDeployment = false;
+					pdfCosArray.IsModified = false;
 					return pdfCosArray;
 				case ConnectionStack.variableToken:
 					if (pendingNumbers == 0)
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.NetStandard
 					// The string is decrypted with the owning object's number and generation; a
 					// null result becomes an empty byte array, so the array still gets a string
 					// item.
-					data = securityHandler.ClearGroup(data, (int)objectNumber, generation);
+					data = securityHandler.Decrypt(data, (int)objectNumber, generation);
 					if (data == null)
 					{
 						data = new byte[0];
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.NetStandard
 					pdfCosArray.Add(new PdfCosBoolean(false));
 					break;
 				case ConnectionStack.activeHandler:
-					pdfCosArray.Add(PdfCosNull.SaveImage);
+					pdfCosArray.Add(PdfCosNull.Instance);
 					break;
 				default:
 					return null;
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						byte[] data = new byte[tokenLength];
 						Array.Copy(buffer, data, tokenLength);
-						data = securityHandler.ClearGroup(data, (int)objectNumber, generation);
+						data = securityHandler.Decrypt(data, (int)objectNumber, generation);
 						// Unlike arrays, a failed decryption here stores a string built with no
 						// data.
 						node = ((data == null) ? ((PdfCosObject)new PdfCosString()) : ((PdfCosObject)new PdfCosString(PdfTokenConverter.DecodeTextString(data, 0, data.Length)) { BinaryValue = data }));
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.NetStandard
 						node = new PdfCosBoolean(false);
 						break;
 					case ConnectionStack.activeHandler:
-						node = PdfCosNull.SaveImage;
+						node = PdfCosNull.Instance;
 						break;
 					case ConnectionStack.variableToken:
 					{
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.NetStandard
 					return null;
 				}
 				PdfCosDictionaryContainer container = new PdfCosDictionaryContainer(dictionary);
-				container.RemoveStub = objectNumber;
+				container.StubNumber = objectNumber;
 				container.OriginalObjectNumber = objectNumber;
 				pdfCosObject = container;
 				break;
@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				byte[] data = new byte[tokenLength];
 				Array.Copy(buffer, data, tokenLength);
-				data = securityHandler.ClearGroup(data, (int)objectNumber, generation);
+				data = securityHandler.Decrypt(data, (int)objectNumber, generation);
 				if (data != null)
 				{
 					pdfCosObject = new PdfCosString(PdfTokenConverter.DecodeTextString(data, 0, data.Length))
@@ -486,7 +486,7 @@ namespace Mivoza.Pdf.NetStandard
 				else
 				{
 					// Here a failed decryption yields the null object rather than an empty string.
-					pdfCosObject = PdfCosNull.SaveImage;
+					pdfCosObject = PdfCosNull.Instance;
 				}
 				break;
 			}
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.NetStandard
 				pdfCosObject = new PdfCosBoolean(false);
 				break;
 			case ConnectionStack.activeHandler:
-				pdfCosObject = PdfCosNull.SaveImage;
+				pdfCosObject = PdfCosNull.Instance;
 				break;
 			case ConnectionStack.variableToken:
 			{
@@ -532,7 +532,7 @@ namespace Mivoza.Pdf.NetStandard
 				return null;
 			}
 			case ConnectionStack.propStoreInstance:
-				pdfCosObject = PdfCosNull.SaveImage;
+				pdfCosObject = PdfCosNull.Instance;
 				nextTokenRead = true;
 				break;
 			default:
@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.NetStandard
 				streamOffset = stream.Position;
 				// A missing /Length gives -1, and then no data is loaded; the offset is still
 				// recorded for later reading.
-				int streamLength = ((PdfCosDictionary)pdfCosObject).ConnectSymbol("/Length", -1);
+				int streamLength = ((PdfCosDictionary)pdfCosObject).GetKeyValueAsInt("/Length", -1);
 				if (streamLength >= 0 && loadStreamData)
 				{
 					pdfBlockStream = ReadStreamData(streamLength, (int)objectNumber, generation, securityHandler, buffer);
@@ -582,20 +582,20 @@ namespace Mivoza.Pdf.NetStandard
 				// flagged for later reading when loadStreamData is false.
 				if (streamOffset > 0)
 				{
-					container = ((PdfCosDictionary)pdfCosObject).DetachRegistry();
+					container = ((PdfCosDictionary)pdfCosObject).ToStream();
 					((PdfCosStream)container).InternalStream = pdfBlockStream;
-					((PdfCosStream)container).AllocatePackage = streamOffset;
-					((PdfCosStream)container).RebuildResource = !loadStreamData;
+					((PdfCosStream)container).DataOffset = streamOffset;
+					((PdfCosStream)container).DataNotLoaded = !loadStreamData;
 				}
 				else
 				{
-					container = ((PdfCosDictionary)pdfCosObject).HideQueue();
+					container = ((PdfCosDictionary)pdfCosObject).ToContainer();
 				}
 				// Both number fields get the header's object number so the container keeps its
 				// identity from the file.
-				container.RemoveStub = objectNumber;
+				container.StubNumber = objectNumber;
 				container.OriginalObjectNumber = objectNumber;
-				container.ToggleNode = generation;
+				container.SecondaryNumber = generation;
 				pdfCosObject = container;
 			}
 			return pdfCosObject;
@@ -623,7 +623,7 @@ namespace Mivoza.Pdf.NetStandard
 			// Rewound before decryption so the handler sees the data from the start.
 			pdfBlockStream.Position = 0L;
 			// The "as" cast gives null if the handler returns a stream of another type.
-			pdfBlockStream = handler.ClearGroup(pdfBlockStream, objectNumber, generation) as PdfBlockStream;
+			pdfBlockStream = handler.Decrypt(pdfBlockStream, objectNumber, generation) as PdfBlockStream;
 			return pdfBlockStream;
 		}
 	}

@@ -65,12 +65,12 @@ namespace Mivoza.Pdf.NetStandard
 			PdfSaveContext saveContext = saveContextObj as PdfSaveContext;
 
 			saveContextID = saveContext.ContextId;
-			saveContext.Offsets[RegisterPane] = saveContext.Output.Position;
-			PdfTokenWriter.WriteIntegers(saveContext.Output, new long[] { RegisterPane });
-			saveContext.Output.Write(parentValues, 0, lastWrapper);
+			saveContext.Offsets[ObjectNumber] = saveContext.Output.Position;
+			PdfTokenWriter.WriteIntegers(saveContext.Output, new long[] { ObjectNumber });
+			saveContext.Output.Write(objKeywordBytes, 0, objKeywordLength);
 
 			PdfTokenWriter.Write(saveContext.Output, "<<");
-			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in CheckAssembly)
+			foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in Items)
 			{
 				PdfTokenWriter.Write(saveContext.Output, PdfSyntaxHelper.EscapeName(pair.Key.Value, true));
 				saveContext.Output.WriteByte((byte)' ');
@@ -88,22 +88,22 @@ namespace Mivoza.Pdf.NetStandard
 				if (pair.Key.Equals(PdfNames.Contents))
 				{
 					contentsStart = saveContext.Output.Position;
-					pair.Value.Save(saveContext, RegisterPane);
+					pair.Value.Save(saveContext, ObjectNumber);
 					contentsEnd = saveContext.Output.Position;
 				}
 				else if (pair.Key.Equals(PdfNames.ByteRange))
 				{
 					byteRangeOffset = saveContext.Output.Position;
-					pair.Value.Save(saveContext, RegisterPane);
+					pair.Value.Save(saveContext, ObjectNumber);
 				}
 				else
 				{
-					pair.Value.Save(saveContext, RegisterPane);
+					pair.Value.Save(saveContext, ObjectNumber);
 				}
 			}
 			PdfTokenWriter.Write(saveContext.Output, ">>");
 
-			saveContext.Output.Write(colorDisposed, 0, colorSet);
+			saveContext.Output.Write(endobjKeywordBytes, 0, endobjKeywordLength);
 		}
 	}
 }

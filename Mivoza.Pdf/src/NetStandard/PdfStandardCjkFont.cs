@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
 			font[PdfNames.BaseFont] = new PdfCosName(baseFont + "-" + cmaps[index].Substring(1));
 			font[PdfNames.Encoding] = new PdfCosName(cmaps[index]);
 			font[PdfNames.DescendantFonts] = descendants;
-			DetachWindow = font;
+			FontDictionary = font;
 
 			encoding = Ucs2Encoding.FreePlugin;
 			fontMetrics = new PdfFontMetrics(baseFonts[index] + styles[style], 880, -120, 0, 700, 500, 80, 0, 1000, 1000, new double[] { -100, -150, 1100, 900 });
@@ -83,22 +83,22 @@ namespace Mivoza.Pdf.NetStandard
 			return character < 0x7F ? 500 : 1000;
 		}
 
-		internal override double ListDevice(char character)
+		internal override double GetCharWidth(char character)
 		{
 			return OpenDialog(character);
 		}
 
-		internal override double AttachStub
+		internal override double Ascent
 		{
 			get { return Size * 700 / 1000; }
 		}
 
-		internal override double HideServer
+		internal override double LineSpacing
 		{
 			get { return Size; }
 		}
 
-		internal override bool ViewAssistant
+		internal override bool IsSimpleFont
 		{
 			get { return false; }
 		}
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The text as a hex string of UCS-2 codes.
 		/// </summary>
-		internal override byte[] BuildControl(string text, bool kerning)
+		internal override byte[] EncodeText(string text, bool kerning)
 		{
 			StringBuilder sb = new StringBuilder("<");
 			for (int i = 0; i < text.Length; i++)

@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard {
                 PdfCosStream xobject = FindXObjectInResources(resources, objectName);
                 if (xobject != null)
                 {
-                    var typeName = xobject.AllocateControl("/Subtype", "");
+                    var typeName = xobject.GetKeyValueAsString("/Subtype", "");
                     if (typeName == "/Image")
                     {
                         RedactImage(graphicsState.Peek(), context as RedactionContext, xobject);
@@ -72,11 +72,11 @@ namespace Mivoza.Pdf.NetStandard {
                 base.HandleOperator(op, doubleOperands, objectOperands);
                 // Any operator not rewritten here is copied byte for byte from the source stream
                 // into SplitOptions, in chunks no larger than buffer.
-                windowLength.InputStream.Position = operatorStartIndex;
+                streamParser.InputStream.Position = operatorStartIndex;
                 while (length > 0)
                 {
                     var toRead = (int)Math.Min(length, buffer.Length);
-                    toRead = windowLength.InputStream.Read(buffer, 0, toRead);
+                    toRead = streamParser.InputStream.Read(buffer, 0, toRead);
                     SplitOptions.Write(buffer, 0, toRead);
                     length -= toRead;
                 }
@@ -100,12 +100,12 @@ namespace Mivoza.Pdf.NetStandard {
             }
             else
             {
-                windowLength.InputStream.Position = operatorStartIndex;
+                streamParser.InputStream.Position = operatorStartIndex;
                 var length = operatorEndIndex - operatorStartIndex;
                 while (length > 0)
                 {
                     var toRead = (int)Math.Min(length, buffer.Length);
-                    toRead = windowLength.InputStream.Read(buffer, 0, toRead);
+                    toRead = streamParser.InputStream.Read(buffer, 0, toRead);
                     SplitOptions.Write(buffer, 0, toRead);
                     length -= toRead;
                 }
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.NetStandard {
                 // use. Everything else is written back with Flate.
                 if (img.IsImageMask || ((img.BitsPerComponent * img.ColorSpace.ColorComponentCount) == 1))
                 {
-                    var filterName = imageStream.AllocateControl("/Filter", "");
+                    var filterName = imageStream.GetKeyValueAsString("/Filter", "");
                     if (filterName.IndexOf("CCITT") != -1 || filterName.IndexOf("CCF") != -1)
                     {
                         CcittEncoder ccittEncoder = new CcittEncoder(img.Width, img.Height, img.ImageStream, true);
@@ -648,7 +648,7 @@ namespace Mivoza.Pdf.NetStandard {
             var matrix = form[PdfNames.Matrix] as PdfCosArray;
             if (matrix != null)
             {
-                PdfMatrix m = new PdfMatrix(matrix.UnregisterDockingPane());
+                PdfMatrix m = new PdfMatrix(matrix.ToDoubleArray());
                 state = new PdfGraphicsState(state);
                 state.CTM.Multiply(m);
             }

@@ -43,12 +43,12 @@ namespace Mivoza.Pdf.NetStandard
         internal static SequenceRule CheckTreeNode(Stream variableToken)
         {
             SequenceRule retval = new SequenceRule();
-            retval.queryList = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort dataView = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.queryList = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort dataView = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
             retval.rootMessage = new ushort[retval.queryList - 1];
-            OtfTable.BuildAssembly(variableToken, retval.rootMessage, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, retval.rootMessage, ref retval.isValid);
             retval.lastCancel = new ushort[dataView * 2];
-            OtfTable.BuildAssembly(variableToken, retval.lastCancel, ref retval.isValid);
+            OtfTable.ReadUInt16Values(variableToken, retval.lastCancel, ref retval.isValid);
             return retval;
         }
     }

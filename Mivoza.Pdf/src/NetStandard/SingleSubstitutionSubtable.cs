@@ -118,22 +118,22 @@ namespace Mivoza.Pdf.NetStandard {
 			long originalPos = variableToken.Position;
 			SingleSubstitutionSubtable table = new SingleSubstitutionSubtable();
 
-			table.generatorLength = ClearStream(variableToken, ref  table.isValid);
+			table.generatorLength = ReadUInt16(variableToken, ref  table.isValid);
 
-			table.logHeader = ClearStream(variableToken, ref  table.isValid);
+			table.logHeader = ReadUInt16(variableToken, ref  table.isValid);
 
 			// Format 1 stores a signed delta and format 2 stores a glyph array; any other format
 			// marks the table invalid but still reads the coverage.
 			switch (table.generatorLength)
 			{
 				case 1:
-					table.outputCollection = LoadDeployment(variableToken, ref  table.isValid);
+					table.outputCollection = ReadInt16(variableToken, ref  table.isValid);
 					break;
 
 				case 2:
-					table.queryList = ClearStream(variableToken, ref  table.isValid);
+					table.queryList = ReadUInt16(variableToken, ref  table.isValid);
 					table.firstWindow = new ushort[table.queryList];
-					BuildAssembly(variableToken, table.firstWindow, ref  table.isValid);
+					ReadUInt16Values(variableToken, table.firstWindow, ref  table.isValid);
 					break;
 
 				default:

@@ -41,8 +41,8 @@ namespace Mivoza.Pdf.NetStandard
             if (tableLength > 0)
                 table.IsValid = (start + tableLength) <= stream.Length;
 
-            table.version = ClearStream(stream, ref table.isValid);
-            uint documentListOffset = ListQueue(stream, ref table.isValid);
+            table.version = ReadUInt16(stream, ref table.isValid);
+            uint documentListOffset = ReadUInt32(stream, ref table.isValid);
             if (!table.isValid || documentListOffset == 0)
             {
                 return table;
@@ -50,22 +50,22 @@ namespace Mivoza.Pdf.NetStandard
 
             long listStart = start + documentListOffset;
             stream.Position = listStart;
-            ushort count = ClearStream(stream, ref table.isValid);
+            ushort count = ReadUInt16(stream, ref table.isValid);
             uint[] offsets = new uint[count];
             uint[] lengths = new uint[count];
             for (int i = 0; i < count && table.isValid; i++)
             {
-                table.startGlyphs.Add(ClearStream(stream, ref table.isValid));
-                table.endGlyphs.Add(ClearStream(stream, ref table.isValid));
-                offsets[i] = ListQueue(stream, ref table.isValid);
-                lengths[i] = ListQueue(stream, ref table.isValid);
+                table.startGlyphs.Add(ReadUInt16(stream, ref table.isValid));
+                table.endGlyphs.Add(ReadUInt16(stream, ref table.isValid));
+                offsets[i] = ReadUInt32(stream, ref table.isValid);
+                lengths[i] = ReadUInt32(stream, ref table.isValid);
             }
             for (int i = 0; i < table.startGlyphs.Count && table.isValid; i++)
             {
                 // Document offsets count from the start of the document list.
                 stream.Position = listStart + offsets[i];
                 byte[] document = new byte[lengths[i]];
-                ChangeComponent(stream, document, ref table.isValid);
+                ReadBytes(stream, document, ref table.isValid);
                 table.documents.Add(document);
             }
             return table;

@@ -116,14 +116,14 @@ namespace Mivoza.Pdf.NetStandard
                     // Only Form XObjects are descended into. ActiveForms.Add returns false for a
                     // form that is already being processed higher up, which stops self-referencing
                     // forms from recursing forever.
-                    if (XObject.AllocateControl(@"/Subtype", "") == @"/Form" && contextLocal.ActiveForms.Add(XObject))
+                    if (XObject.GetKeyValueAsString(@"/Subtype", "") == @"/Form" && contextLocal.ActiveForms.Add(XObject))
                     {
                         //Contains a 3x3 matrix to apply to all points in the Form XObject
                         PdfCosArray objMatrix = XObject[Mivoza.Pdf.Core.PdfNames.Matrix] as PdfCosArray;
 
                         if (objMatrix != null)
                         {
-                            PdfMatrix matrix = new PdfMatrix(objMatrix.UnregisterDockingPane());
+                            PdfMatrix matrix = new PdfMatrix(objMatrix.ToDoubleArray());
 
                             // The form matrix is applied to a copy of the state, so the caller's
                             // CTM stays unchanged after the form is processed.
@@ -276,7 +276,7 @@ namespace Mivoza.Pdf.NetStandard
                         // Tm, giving the size as it appears on the page.
                         fragment.TransformedFontSize = graphicsState.FontSize * currentPointScale.Y;
 
-                        fragment.PostScriptFontName = graphicsState.ToggleDisk();
+                        fragment.PostScriptFontName = graphicsState.GetFontBaseName();
 
                         fragment.FontDictionary = graphicsState.FontDictionary;
 
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     fragment.TransformedFontSize = state.FontSize * currentPointScale.Y;
 
-                    fragment.PostScriptFontName = state.ToggleDisk();
+                    fragment.PostScriptFontName = state.GetFontBaseName();
 
                     fragment.FontDictionary = state.FontDictionary;
 
@@ -729,9 +729,9 @@ namespace Mivoza.Pdf.NetStandard
                     if (state.FillColor != null)
                     {
                         if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
-                            fragment.Brush = new PdfPatternBrush(state.FillColorSpace.SortTextFile(state.FillColor) as PdfPatternColor);
+                            fragment.Brush = new PdfPatternBrush(state.FillColorSpace.CreateColor(state.FillColor) as PdfPatternColor);
                         else                
-                            fragment.Brush = new PdfBrush(state.FillColorSpace.SortTextFile(state.FillColor));
+                            fragment.Brush = new PdfBrush(state.FillColorSpace.CreateColor(state.FillColor));
                     }
                 }
             }
@@ -743,9 +743,9 @@ namespace Mivoza.Pdf.NetStandard
                     if (state.StrokeColor != null)
                     {
                         if (state.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
-                            fragment.Pen = new PdfPatternPen(state.StrokeColorSpace.SortTextFile(state.StrokeColor) as PdfPatternColor, state.LineWidth);
+                            fragment.Pen = new PdfPatternPen(state.StrokeColorSpace.CreateColor(state.StrokeColor) as PdfPatternColor, state.LineWidth);
                         else                        
-                            fragment.Pen = new PdfPen(state.StrokeColorSpace.SortTextFile(state.StrokeColor), state.LineWidth);
+                            fragment.Pen = new PdfPen(state.StrokeColorSpace.CreateColor(state.StrokeColor), state.LineWidth);
 
                         fragment.Pen.LineCap = state.LineCap;
 

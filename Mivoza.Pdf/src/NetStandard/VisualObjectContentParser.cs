@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.NetStandard
 								// markedContentId is replaced only when it is -1. A nested MCID
 								// does not override its parent's, and a value passed in by the
 								// constructor is never replaced.
-								int mcid = pdfCosDictionary.ConnectSymbol(PdfNames.MCID, -1);
+								int mcid = pdfCosDictionary.GetKeyValueAsInt(PdfNames.MCID, -1);
 								if (mcid != -1 && markedContentId == -1)
 								{
 									markedContentId = mcid;
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.NetStandard
 							if (pdfCosName2 != null && flag)
 							{
 								string name = pdfCosName2.Value;
-								pdfOptionalContentGroup = contentContainer.SearchForm(name);
+								pdfOptionalContentGroup = contentContainer.GetOptionalContentGroup(name);
 							}
 						}
 						// Depth is counted only once an MCID is known, so EndMarkedContent can
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.NetStandard
 				case PdfContentStreamOperatorType.SetGraphicsState:
 					{
 						PdfCosName pdfCosName5 = objectOperands[0] as PdfCosName;
-						pdfGraphicsState.RegisterPane = pdfCosName5.Value;
+						pdfGraphicsState.TagName = pdfCosName5.Value;
 						PdfCosDictionary pdfCosDictionary3 = FindExtGStateInResources((context as XmlFileOptions).Resources, pdfCosName5);
 						if (pdfCosDictionary3 != null)
 						{
@@ -334,7 +334,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							break;
 						}
-						string subtype = pdfCosStream.AllocateControl("/Subtype", "");
+						string subtype = pdfCosStream.GetKeyValueAsString("/Subtype", "");
 						if (subtype == "/Image")
 						{
 							// Pixel data is decoded only when Uncheck is set. Otherwise an empty
@@ -353,8 +353,8 @@ namespace Mivoza.Pdf.NetStandard
 							};
 							pdfGraphicsState.CTM.TransformPoints(points);
 							pdfVisualImage.ImageCorners = points;
-							pdfVisualImage.Width = pdfCosStream.ConnectSymbol(PdfNames.Width, 0);
-							pdfVisualImage.Height = pdfCosStream.ConnectSymbol(PdfNames.Height, 0);
+							pdfVisualImage.Width = pdfCosStream.GetKeyValueAsInt(PdfNames.Width, 0);
+							pdfVisualImage.Height = pdfCosStream.GetKeyValueAsInt(PdfNames.Height, 0);
 							// The DPI is the pixel count per inch of displayed size at 72 units
 							// per inch. An image 300 pixels wide shown 72 units wide gives 300
 							// DPI. A zero display size leaves the DPI unset rather than dividing
@@ -367,7 +367,7 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								pdfVisualImage.DpiY = pdfVisualImage.Height * 72 / pdfVisualImage.DisplayHeight;
 							}
-							pdfVisualImage.BitsPerComponent = pdfCosStream.ConnectSymbol(PdfNames.BitsPerComponent, 0);
+							pdfVisualImage.BitsPerComponent = pdfCosStream.GetKeyValueAsInt(PdfNames.BitsPerComponent, 0);
 							if (pdfCosStream[PdfNames.ColorSpace] != null)
 							{
 								pdfVisualImage.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(pdfCosStream[PdfNames.ColorSpace]);
@@ -375,10 +375,10 @@ namespace Mivoza.Pdf.NetStandard
 							PdfVisualObject pdfVisualObject = new PdfImageVisualObject(pdfVisualImage, contentContainer);
 							pdfVisualObject.CTM = new PdfMatrix(pdfGraphicsState.CTM);
 							pdfVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-							pdfVisualObject.GraphicsState.ClippingPath = pdfGraphicsState.CloneDrive;
+							pdfVisualObject.GraphicsState.ClippingPath = pdfGraphicsState.PathVisualObject;
 							pdfVisualObject.GraphicsState.FillAlpha = pdfGraphicsState.FillAlpha;
 							pdfVisualObject.GraphicsState.StrokeAlpha = pdfGraphicsState.StrokeAlpha;
-							pdfVisualObject.GraphicsState.UpdateActivator = pdfGraphicsState.RegisterPane;
+							pdfVisualObject.GraphicsState.UpdateActivator = pdfGraphicsState.TagName;
 							pdfVisualObject.ResourceKey = markedContentId;
 							pdfVisualObject.OptionalContentGroup = CurrentOptionalContentGroup;
 							visualObjects.Add(pdfVisualObject);
@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.NetStandard
 							PdfCosArray pdfCosArray6 = pdfCosStream[PdfNames.Matrix] as PdfCosArray;
 							if (pdfCosArray6 != null)
 							{
-								PdfMatrix matrix = new PdfMatrix(pdfCosArray6.UnregisterDockingPane());
+								PdfMatrix matrix = new PdfMatrix(pdfCosArray6.ToDoubleArray());
 								// The state is copied before the form Matrix is applied, so the
 								// caller's graphics state on the stack keeps its CTM. The copy is
 								// also what the form visual object records below. With a Matrix of
@@ -447,7 +447,7 @@ namespace Mivoza.Pdf.NetStandard
 								// both zero.
 								if (pdfCosArray7 != null)
 								{
-									double[] bbox = pdfCosArray7.UnregisterDockingPane();
+									double[] bbox = pdfCosArray7.ToDoubleArray();
 									// Min and Max put the corners in order, so a BBox written as
 									// [100 50 0 0] still gives left 0, bottom 0, right 100, top
 									// 50. The Width is then 100 and the Height 50.
@@ -476,8 +476,8 @@ namespace Mivoza.Pdf.NetStandard
 								pdfFormXObjectVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
 								pdfFormXObjectVisualObject.GraphicsState.FillAlpha = pdfGraphicsState.FillAlpha;
 								pdfFormXObjectVisualObject.GraphicsState.StrokeAlpha = pdfGraphicsState.StrokeAlpha;
-								pdfFormXObjectVisualObject.GraphicsState.ClippingPath = pdfGraphicsState.CloneDrive;
-								pdfFormXObjectVisualObject.GraphicsState.UpdateActivator = pdfGraphicsState.RegisterPane;
+								pdfFormXObjectVisualObject.GraphicsState.ClippingPath = pdfGraphicsState.PathVisualObject;
+								pdfFormXObjectVisualObject.GraphicsState.UpdateActivator = pdfGraphicsState.TagName;
 								pdfFormXObjectVisualObject.FormXObjectCorners = points2;
 								pdfFormXObjectVisualObject.Width = right - left;
 								pdfFormXObjectVisualObject.Height = top - bottom;
@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						// This reads the dictionary of the inline image from the current parse
 						// buffer. The image data itself comes from HandleInlineImage below.
-						PdfCosDictionary pdfCosDictionary = windowLength.ParseDictionary(workBuffer, 0L, 0);
+						PdfCosDictionary pdfCosDictionary = streamParser.ParseDictionary(workBuffer, 0L, 0);
 						PdfVisualImage pdfVisualImage2 = new PdfVisualImage();
 						pdfVisualImage2.ImageID = null;
 						PdfPoint[] points3 = new PdfPoint[4]
@@ -517,18 +517,18 @@ namespace Mivoza.Pdf.NetStandard
 						};
 						pdfGraphicsState.CTM.TransformPoints(points3);
 						pdfVisualImage2.ImageCorners = points3;
-						pdfVisualImage2.Width = pdfCosDictionary.ConnectSymbol("/Width", 0);
+						pdfVisualImage2.Width = pdfCosDictionary.GetKeyValueAsInt("/Width", 0);
 						// Inline image dictionaries may use the abbreviated keys /W and /H. The
 						// full keys are tried first, and the short ones only when the full key
 						// gives zero.
 						if (pdfVisualImage2.Width == 0)
 						{
-							pdfVisualImage2.Width = pdfCosDictionary.ConnectSymbol("/W", 0);
+							pdfVisualImage2.Width = pdfCosDictionary.GetKeyValueAsInt("/W", 0);
 						}
-						pdfVisualImage2.Height = pdfCosDictionary.ConnectSymbol("/Height", 0);
+						pdfVisualImage2.Height = pdfCosDictionary.GetKeyValueAsInt("/Height", 0);
 						if (pdfVisualImage2.Height == 0)
 						{
-							pdfVisualImage2.Height = pdfCosDictionary.ConnectSymbol("/H", 0);
+							pdfVisualImage2.Height = pdfCosDictionary.GetKeyValueAsInt("/H", 0);
 						}
 						if (pdfVisualImage2.DisplayWidth != 0.0)
 						{
@@ -550,10 +550,10 @@ namespace Mivoza.Pdf.NetStandard
 						PdfVisualObject pdfVisualObject2 = new PdfImageVisualObject(pdfVisualImage2, contentContainer);
 						pdfVisualObject2.CTM = new PdfMatrix(pdfGraphicsState.CTM);
 						pdfVisualObject2.GraphicsState = new PdfVisualObjectGraphicsState();
-						pdfVisualObject2.GraphicsState.ClippingPath = pdfGraphicsState.CloneDrive;
+						pdfVisualObject2.GraphicsState.ClippingPath = pdfGraphicsState.PathVisualObject;
 						pdfVisualObject2.GraphicsState.FillAlpha = pdfGraphicsState.FillAlpha;
 						pdfVisualObject2.GraphicsState.StrokeAlpha = pdfGraphicsState.StrokeAlpha;
-						pdfVisualObject2.GraphicsState.UpdateActivator = pdfGraphicsState.RegisterPane;
+						pdfVisualObject2.GraphicsState.UpdateActivator = pdfGraphicsState.TagName;
 						pdfVisualObject2.ResourceKey = markedContentId;
 						pdfVisualObject2.OptionalContentGroup = CurrentOptionalContentGroup;
 						visualObjects.Add(pdfVisualObject2);
@@ -640,10 +640,10 @@ namespace Mivoza.Pdf.NetStandard
 									CTM = new PdfMatrix(pdfGraphicsState.CTM),
 									GraphicsState = new PdfVisualObjectGraphicsState()
 									{
-										ClippingPath = pdfGraphicsState.CloneDrive,
+										ClippingPath = pdfGraphicsState.PathVisualObject,
 										FillAlpha = pdfGraphicsState.FillAlpha,
 										StrokeAlpha = pdfGraphicsState.StrokeAlpha,
-										UpdateActivator = pdfGraphicsState.RegisterPane
+										UpdateActivator = pdfGraphicsState.TagName
 									},
 									ResourceKey = markedContentId,
 									OptionalContentGroup = CurrentOptionalContentGroup
@@ -718,10 +718,10 @@ namespace Mivoza.Pdf.NetStandard
 								TextMatrix = new PdfMatrix(pdfGraphicsState.Tm),
 								GraphicsState = new PdfVisualObjectGraphicsState()
 								{
-									ClippingPath = pdfGraphicsState.CloneDrive,
+									ClippingPath = pdfGraphicsState.PathVisualObject,
 									FillAlpha = pdfGraphicsState.FillAlpha,
 									StrokeAlpha = pdfGraphicsState.StrokeAlpha,
-									UpdateActivator = pdfGraphicsState.RegisterPane
+									UpdateActivator = pdfGraphicsState.TagName
 								},
 								CharacterSpacing = pdfGraphicsState.CharacterSpacing,
 								WordSpacing = pdfGraphicsState.WordSpacing,
@@ -749,11 +749,11 @@ namespace Mivoza.Pdf.NetStandard
 			// stroke colour to a solid pen with the current width and dash settings.
 			if (state.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
 			{
-				pathObject.Pen = new PdfPatternPen(state.StrokeColorSpace.SortTextFile(state.StrokeColor) as PdfPatternColor, state.LineWidth);
+				pathObject.Pen = new PdfPatternPen(state.StrokeColorSpace.CreateColor(state.StrokeColor) as PdfPatternColor, state.LineWidth);
 			}
 			else
 			{
-				pathObject.Pen = new PdfPen(state.StrokeColorSpace.SortTextFile(state.StrokeColor), state.LineWidth);
+				pathObject.Pen = new PdfPen(state.StrokeColorSpace.CreateColor(state.StrokeColor), state.LineWidth);
 			}
 			pathObject.Pen.LineCap = state.LineCap;
 			pathObject.Pen.LineJoin = state.LineJoin;
@@ -791,10 +791,10 @@ namespace Mivoza.Pdf.NetStandard
 			SetPen(state, pdfPathVisualObject);
 			pdfPathVisualObject.CTM = new PdfMatrix(state.CTM);
 			pdfPathVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-			pdfPathVisualObject.GraphicsState.ClippingPath = state.CloneDrive;
+			pdfPathVisualObject.GraphicsState.ClippingPath = state.PathVisualObject;
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
+			pdfPathVisualObject.GraphicsState.UpdateActivator = state.TagName;
 			pdfPathVisualObject.ResourceKey = markedContentId;
 			pdfPathVisualObject.OptionalContentGroup = CurrentOptionalContentGroup;
 			visualObjects.Add(pdfPathVisualObject);
@@ -812,18 +812,18 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.FillMode = ((op == PdfContentStreamOperatorType.FillOddEven) ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding);
 			if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
 			{
-				pdfPathVisualObject.Brush = new PdfPatternBrush(state.FillColorSpace.SortTextFile(state.FillColor) as PdfPatternColor);
+				pdfPathVisualObject.Brush = new PdfPatternBrush(state.FillColorSpace.CreateColor(state.FillColor) as PdfPatternColor);
 			}
 			else
 			{
-				pdfPathVisualObject.Brush = new PdfBrush(state.FillColorSpace.SortTextFile(state.FillColor));
+				pdfPathVisualObject.Brush = new PdfBrush(state.FillColorSpace.CreateColor(state.FillColor));
 			}
 			pdfPathVisualObject.CTM = new PdfMatrix(state.CTM);
 			pdfPathVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-			pdfPathVisualObject.GraphicsState.ClippingPath = state.CloneDrive;
+			pdfPathVisualObject.GraphicsState.ClippingPath = state.PathVisualObject;
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
+			pdfPathVisualObject.GraphicsState.UpdateActivator = state.TagName;
 			pdfPathVisualObject.ResourceKey = markedContentId;
 			pdfPathVisualObject.OptionalContentGroup = CurrentOptionalContentGroup;
 			visualObjects.Add(pdfPathVisualObject);
@@ -841,18 +841,18 @@ namespace Mivoza.Pdf.NetStandard
 			SetPen(state, pdfPathVisualObject);
 			if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
 			{
-				pdfPathVisualObject.Brush = new PdfPatternBrush(state.FillColorSpace.SortTextFile(state.FillColor) as PdfPatternColor);
+				pdfPathVisualObject.Brush = new PdfPatternBrush(state.FillColorSpace.CreateColor(state.FillColor) as PdfPatternColor);
 			}
 			else
 			{
-				pdfPathVisualObject.Brush = new PdfBrush(state.FillColorSpace.SortTextFile(state.FillColor));
+				pdfPathVisualObject.Brush = new PdfBrush(state.FillColorSpace.CreateColor(state.FillColor));
 			}
 			pdfPathVisualObject.CTM = new PdfMatrix(state.CTM);
 			pdfPathVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-			pdfPathVisualObject.GraphicsState.ClippingPath = state.CloneDrive;
+			pdfPathVisualObject.GraphicsState.ClippingPath = state.PathVisualObject;
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
+			pdfPathVisualObject.GraphicsState.UpdateActivator = state.TagName;
 			pdfPathVisualObject.ResourceKey = markedContentId;
 			pdfPathVisualObject.OptionalContentGroup = CurrentOptionalContentGroup;
 			visualObjects.Add(pdfPathVisualObject);
@@ -868,17 +868,17 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.IsClippingPath = true;
 			pdfPathVisualObject.CTM = new PdfMatrix(state.CTM);
 			pdfPathVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-			pdfPathVisualObject.GraphicsState.ClippingPath = state.CloneDrive;
+			pdfPathVisualObject.GraphicsState.ClippingPath = state.PathVisualObject;
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
+			pdfPathVisualObject.GraphicsState.UpdateActivator = state.TagName;
 			pdfPathVisualObject.ResourceKey = markedContentId;
 			pdfPathVisualObject.OptionalContentGroup = CurrentOptionalContentGroup;
 			visualObjects.Add(pdfPathVisualObject);
 			// The clip is stored in the current state, so later items reference it and a Q
 			// restores the earlier clip. The current path is deliberately kept so that a following
 			// paint or n can consume it.
-			state.CloneDrive = pdfPathVisualObject;
+			state.PathVisualObject = pdfPathVisualObject;
 		}
 
 		private void AddEndPath(PdfGraphicsState state)
@@ -906,10 +906,10 @@ namespace Mivoza.Pdf.NetStandard
 			pdfPathVisualObject.PathItems = new PdfPathItemCollection(list);
 			pdfPathVisualObject.CTM = new PdfMatrix(state.CTM);
 			pdfPathVisualObject.GraphicsState = new PdfVisualObjectGraphicsState();
-			pdfPathVisualObject.GraphicsState.ClippingPath = state.CloneDrive;
+			pdfPathVisualObject.GraphicsState.ClippingPath = state.PathVisualObject;
 			pdfPathVisualObject.GraphicsState.FillAlpha = state.FillAlpha;
 			pdfPathVisualObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			pdfPathVisualObject.GraphicsState.UpdateActivator = state.RegisterPane;
+			pdfPathVisualObject.GraphicsState.UpdateActivator = state.TagName;
 			pdfPathVisualObject.ResourceKey = markedContentId;
 			pdfPathVisualObject.OptionalContentGroup = CurrentOptionalContentGroup;
 			visualObjects.Add(pdfPathVisualObject);

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.PdfFunctions
             _cosDictionary = new PdfCosDictionaryContainer();
         }
 
-        internal PdfCosDictionary SaveToolbar
+        internal PdfCosDictionary FunctionDictionary
         {
             get
             {
@@ -73,11 +73,11 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 double[] domain = null;
 
-                PdfCosArray domainArray = SaveToolbar[PdfNames.Domain] as PdfCosArray;
+                PdfCosArray domainArray = FunctionDictionary[PdfNames.Domain] as PdfCosArray;
 
                 if (domainArray != null)
                 {
-                    domain = domainArray.UnregisterDockingPane();
+                    domain = domainArray.ToDoubleArray();
                 }
 
                 return domain;
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     throw new System.ArgumentNullException("Domain");
                 }
 
-                SaveToolbar[PdfNames.Domain] = new PdfCosArray(value);
+                FunctionDictionary[PdfNames.Domain] = new PdfCosArray(value);
             }
         }
 
@@ -105,11 +105,11 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 double[] range = null;
 
-                PdfCosArray rangeArray = SaveToolbar[PdfNames.Range] as PdfCosArray;
+                PdfCosArray rangeArray = FunctionDictionary[PdfNames.Range] as PdfCosArray;
 
                 if (rangeArray != null)
                 {
-                    range = rangeArray.UnregisterDockingPane();
+                    range = rangeArray.ToDoubleArray();
                 }
 
                 return range;
@@ -119,11 +119,11 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 if (value != null)
                 {
-                    SaveToolbar[PdfNames.Range] = new PdfCosArray(value);
+                    FunctionDictionary[PdfNames.Range] = new PdfCosArray(value);
                 }
                 else
                 {
-                    SaveToolbar[PdfNames.Range] = null;
+                    FunctionDictionary[PdfNames.Range] = null;
                 }
             }
         }
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.PdfFunctions
             PdfFunction function = null;
 
             // A missing /FunctionType gives -1, which matches no case, and null is returned.
-            int functiontype = cosFunction.ConnectSymbol("/FunctionType", -1);
+            int functiontype = cosFunction.GetKeyValueAsInt("/FunctionType", -1);
 
             switch (functiontype)
             {

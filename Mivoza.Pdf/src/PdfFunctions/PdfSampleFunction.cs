@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				PdfCosArray sizeArray = _cosDictionary[PdfNames.Size] as PdfCosArray;
 
 				if (sizeArray != null)
-					size = sizeArray.UpdateWindow();
+					size = sizeArray.ToIntArray();
 
 				return size;
 			}
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				PdfCosArray encodeArray = _cosDictionary[PdfNames.Encode] as PdfCosArray;
 
 				if (encodeArray != null)
-					encode = encodeArray.UnregisterDockingPane();
+					encode = encodeArray.ToDoubleArray();
 
 				return encode;
 			}
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.PdfFunctions
 				PdfCosArray decodeArray = _cosDictionary[PdfNames.Decode] as PdfCosArray;
 
 				if (decodeArray != null)
-					decode = decodeArray.UnregisterDockingPane();
+					decode = decodeArray.ToDoubleArray();
 
 				return decode;
 			}
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			get
 			{
-				return _cosDictionary.ConnectSymbol("/BitsPerSample", 0);
+				return _cosDictionary.GetKeyValueAsInt("/BitsPerSample", 0);
 			}
 			set
 			{
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
 			get
 			{
-				return (PdfFunctionInterpolationMode)_cosDictionary.ConnectSymbol("/Order", 1);
+				return (PdfFunctionInterpolationMode)_cosDictionary.GetKeyValueAsInt("/Order", 1);
 			}
 			set
 			{

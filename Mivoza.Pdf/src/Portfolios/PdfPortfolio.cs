@@ -103,30 +103,30 @@ namespace Mivoza.Pdf.Portfolios
 			VersionExtension = versionExtension;
 			// Opening in attachments mode makes viewers show the embedded files instead of only
 			// the cover page.
-			file.HideOptions[PdfNames.PageMode] = PdfNames.UseAttachments;
-			file.HideOptions[PdfNames.Perms] = null;
+			file.Catalog[PdfNames.PageMode] = PdfNames.UseAttachments;
+			file.Catalog[PdfNames.Perms] = null;
 
 			InitCoverPage();
 			InitCollection();
 
 			// This runs after InitCoverPage, which reads SortTextFile when the file already has
 			// pages.
-			pdfFile.SortTextFile = null;
+			pdfFile.FileParser = null;
 		}
 
 		private void InitCoverPage()
 		{
-			var pagesDictionary = pdfFile.HideOptions[PdfNames.Pages] as PdfCosDictionary;
+			var pagesDictionary = pdfFile.Catalog[PdfNames.Pages] as PdfCosDictionary;
 			if (pagesDictionary == null)
 			{
 				pagesDictionary = new PdfCosDictionaryContainer();
 				pagesDictionary[PdfNames.Type] = PdfNames.Pages;
-				pdfFile.HideOptions[PdfNames.Pages] = pagesDictionary;
+				pdfFile.Catalog[PdfNames.Pages] = pagesDictionary;
 			}
 
 			// A portfolio with no pages gets one blank 612x792 page (8.5x11 in at 72 units per
 			// inch) to act as the cover page.
-			if (pagesDictionary.ConnectSymbol("/Count", 0) == 0)
+			if (pagesDictionary.GetKeyValueAsInt("/Count", 0) == 0)
 			{
 				pagesDictionary[PdfNames.Count] = new PdfCosNumber(1);
 				var kidsArray = new PdfCosArray();
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Portfolios
 			else
 			{
 				// If pages exist, the first entry is taken as the cover page.
-				_coverPage = new PdfPage((pdfFile.SortTextFile.Pages[0] as PdfCosDictionaryContainer), 3, true, true);
+				_coverPage = new PdfPage((pdfFile.FileParser.Pages[0] as PdfCosDictionaryContainer), 3, true, true);
 			}
 			// The parent is kept so the CoverPage setter can swap entries in its /Kids array.
 			_pagesDictionary = _coverPage.CosDictionary[PdfNames.Parent] as PdfCosDictionary;
@@ -152,16 +152,16 @@ namespace Mivoza.Pdf.Portfolios
 
 		private void InitCollection()
 		{
-			_items = new PdfPortfolioItemCollection(pdfFile.HideOptions);
+			_items = new PdfPortfolioItemCollection(pdfFile.Catalog);
 
-			var collectionDictionary = pdfFile.HideOptions[PdfNames.Collection] as PdfCosDictionary;
+			var collectionDictionary = pdfFile.Catalog[PdfNames.Collection] as PdfCosDictionary;
 			if (collectionDictionary != null)
 			{
 				_collection = new PdfCollectionDictionary(collectionDictionary);
 
 				// /D names the startup file. It is matched against the name entries in the name
 				// array, which sit at even indexes, with item i/2 owning entry i.
-				var initialDocument = _collection.Dictionary.AllocateControl("/D", "");
+				var initialDocument = _collection.Dictionary.GetKeyValueAsString("/D", "");
 				if (initialDocument != "")
 				{
 					for (int i = 0; i < _items.NamesArray.Length; i += 2)
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Portfolios
 				// A new collection starts in Details display mode.
 				_collection = new PdfCollectionDictionary();
 				_collection.View = PdfPortfolioDisplayMode.Details;
-				pdfFile.HideOptions[PdfNames.Collection] = _collection.Dictionary;
+				pdfFile.Catalog[PdfNames.Collection] = _collection.Dictionary;
 			}
 		}
 
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Portfolios
 			get
 			{
 				var result = PdfVersion.Unknown;
-				var version = CloneDrive.HideOptions.AllocateControl("/Version", "");
+				var version = PdfFile.Catalog.GetKeyValueAsString("/Version", "");
 				switch (version)
 				{
 					case "/1.0":
@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Portfolios
 						break;
 				}
 
-				CloneDrive.HideOptions[PdfNames.Version] = new PdfCosName(version);
+				PdfFile.Catalog[PdfNames.Version] = new PdfCosName(version);
 			}
 		}
 
@@ -306,11 +306,11 @@ namespace Mivoza.Pdf.Portfolios
 
 					if (_versionExtension != null)
 					{
-						var extensionsDictionary = CloneDrive.HideOptions[PdfNames.Extensions] as PdfCosDictionary;
+						var extensionsDictionary = PdfFile.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 						if (extensionsDictionary == null)
 						{
 							extensionsDictionary = new PdfCosDictionary();
-							CloneDrive.HideOptions[PdfNames.Extensions] = extensionsDictionary;
+							PdfFile.Catalog[PdfNames.Extensions] = extensionsDictionary;
 						}
 						var extensionDictionary = extensionsDictionary[PdfNames.ADBE] as PdfCosDictionary;
 						if (extensionDictionary == null)
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.Portfolios
 					}
 					else
 					{
-						var extensionsDictionary = CloneDrive.HideOptions[PdfNames.Extensions] as PdfCosDictionary;
+						var extensionsDictionary = PdfFile.Catalog[PdfNames.Extensions] as PdfCosDictionary;
 						if (extensionsDictionary != null)
 						{
 							var extensionDictionary = extensionsDictionary[PdfNames.ADBE] as PdfCosDictionary;
@@ -469,11 +469,11 @@ namespace Mivoza.Pdf.Portfolios
 			{
 				if (_items.Count > 0)
 				{
-					var namesDict = CloneDrive.HideOptions[PdfNames.Names] as PdfCosDictionary;
+					var namesDict = PdfFile.Catalog[PdfNames.Names] as PdfCosDictionary;
 					if (namesDict == null)
 					{
 						namesDict = new PdfCosDictionary();
-						CloneDrive.HideOptions[PdfNames.Names] = namesDict;
+						PdfFile.Catalog[PdfNames.Names] = namesDict;
 					}
 					var embeddedFilesDict = namesDict[PdfNames.EmbeddedFiles] as PdfCosDictionary;
 					if (embeddedFilesDict == null)
@@ -526,7 +526,7 @@ namespace Mivoza.Pdf.Portfolios
 		{
 			// File attachments are written back into the catalog before the file is serialized.
 			UpdateFileAttachments();
-			pdfFile.AttachStub(stream, id, securityHandler, enableObjectCompression);
+			pdfFile.Save(stream, id, securityHandler, enableObjectCompression);
 		}
 
 		#endregion

@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Redaction
 				var redactionAnnotation = redactedPage.Annotations[annotationIndex] as PdfRedactionAnnotation;
 				if (redactionAnnotation != null)
 				{
-					annotationAreas.Add(redactionAnnotation.ToggleServer);
+					annotationAreas.Add(redactionAnnotation.Rectangle);
 					annotationColors.Add(null);
 					annotationRedactTypes.Add(PdfContentRedactType.Text | PdfContentRedactType.Image);
 					annotationPartialCharacters.Add(true);
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Redaction
 				throw new ArgumentException("The redaction annotation does not belong to current page.");
 
 			var annotationAreas = new List<PdfStandardRectangle>();
-			annotationAreas.Add(redactionAnnotation.ToggleServer);
+			annotationAreas.Add(redactionAnnotation.Rectangle);
 
 			var annotationColors = new List<PdfColor>();
 			annotationColors.Add(null);
@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.Redaction
 						// Streams without the partition flag are joined into one buffer, with a
 						// space between them, so that an operator split across two streams is
 						// parsed as a whole. A flagged stream or the end of the array closes the run.
-						if (!atEnd && !contentStream.CheckPartition && contentsArray != null)
+						if (!atEnd && !contentStream.Partition && contentsArray != null)
 						{
 							if (previousPartitionIndex == -1)
 								previousPartitionIndex = streamIndex;
@@ -295,8 +295,8 @@ namespace Mivoza.Pdf.Redaction
 			// Fill rectangles are appended at the end of the page graphics so they are painted
 			// over any remaining content. The space keeps them from joining the previous last
 			// token.
-			var contentStreamPosition = redactedPage.Graphics.SaveToolbar.InternalStream.Seek(0, SeekOrigin.End);
-			redactedPage.Graphics.SaveToolbar.InternalStream.WriteByte((byte)' ');
+			var contentStreamPosition = redactedPage.Graphics.ContentStream.InternalStream.Seek(0, SeekOrigin.End);
+			redactedPage.Graphics.ContentStream.InternalStream.WriteByte((byte)' ');
 			for (int rectIndex = 0; rectIndex < areas.Count; rectIndex++)
 			{
 				// A null colour means the area is cleared but not filled.

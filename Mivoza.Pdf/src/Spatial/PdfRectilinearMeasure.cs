@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Spatial
 			get
 			{
 				// Returns null when /R is absent.
-				return cosMeasure.AllocateControl("/R", null);
+				return cosMeasure.GetKeyValueAsString("/R", null);
 			}
 			set
 			{
@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Spatial
 
 				if (cosOrigin != null)
 				{
-					double[] origin = cosOrigin.UnregisterDockingPane();
+					double[] origin = cosOrigin.ToDoubleArray();
 
 					// An /O array with any length other than two gives null, as does a missing
 					// one.
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Spatial
 			get
 			{
 				// Returns 0 when /CXY is absent.
-				return cosMeasure.CopyBitmap("/CXY", 0d);
+				return cosMeasure.GetKeyValueAsNumber("/CXY", 0d);
 			}
 			set
 			{

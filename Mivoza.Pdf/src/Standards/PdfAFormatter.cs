@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Standards
         public static void Save(PdfFixedDocument document, Stream stream, PdfAFormat format)
         {
             var formatter = new PdfAFormatter(format);
-            document.TestNetwork();
+            document.DetachPagesFromDocument();
             formatter.VerifyDocument(document.CosDictionary, true);
             if (formatter.errors.Count > 0)
             {
@@ -106,32 +106,32 @@ namespace Mivoza.Pdf.Standards
             switch (targetFormat)
             {
                 case PdfAFormat.PdfA1b:
-                    document.XmpMetadata.HideOptions = "1";
-                    document.XmpMetadata.RemoveConfig = "B";
+                    document.XmpMetadata.Part = "1";
+                    document.XmpMetadata.Conformance = "B";
                     break;
                 case PdfAFormat.PdfA2a:
-                    document.XmpMetadata.HideOptions = "2";
-                    document.XmpMetadata.RemoveConfig = "A";
+                    document.XmpMetadata.Part = "2";
+                    document.XmpMetadata.Conformance = "A";
                     break;
                 case PdfAFormat.PdfA2b:
-                    document.XmpMetadata.HideOptions = "2";
-                    document.XmpMetadata.RemoveConfig = "B";
+                    document.XmpMetadata.Part = "2";
+                    document.XmpMetadata.Conformance = "B";
                     break;
                 case PdfAFormat.PdfA2u:
-                    document.XmpMetadata.HideOptions = "2";
-                    document.XmpMetadata.RemoveConfig = "U";
+                    document.XmpMetadata.Part = "2";
+                    document.XmpMetadata.Conformance = "U";
                     break;
                 case PdfAFormat.PdfA3a:
-                    document.XmpMetadata.HideOptions = "3";
-                    document.XmpMetadata.RemoveConfig = "A";
+                    document.XmpMetadata.Part = "3";
+                    document.XmpMetadata.Conformance = "A";
                     break;
                 case PdfAFormat.PdfA3b:
-                    document.XmpMetadata.HideOptions = "3";
-                    document.XmpMetadata.RemoveConfig = "B";
+                    document.XmpMetadata.Part = "3";
+                    document.XmpMetadata.Conformance = "B";
                     break;
                 case PdfAFormat.PdfA3u:
-                    document.XmpMetadata.HideOptions = "3";
-                    document.XmpMetadata.RemoveConfig = "U";
+                    document.XmpMetadata.Part = "3";
+                    document.XmpMetadata.Conformance = "U";
                     break;
             }
         }
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Standards
             var openAction = catalog[PdfNames.OpenAction] as PdfCosDictionary;
             if (openAction != null)
             {
-                var actionType = openAction.AllocateControl("/S", "");
+                var actionType = openAction.GetKeyValueAsString("/S", "");
                 if (IsActionTypeNotAllowed(actionType))
                 {
                     errors.Add(new PdfAException(PdfAError.DocumentOpenActionTypeIsNotAllowed, "Document: The type of the document's open action is not allowed in a " + standardName + " document."));
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Standards
             if (acroForm != null)
             {
                 // A missing /NeedAppearances counts as false, which passes.
-                if (acroForm.ListPage("/NeedAppearances", false))
+                if (acroForm.GetKeyValueAsBool("/NeedAppearances", false))
                 {
                     errors.Add(new PdfAException(PdfAError.DocumentAcroFormNeedAppearancesKeyIsNotAllowed, "Document: The /NeedAppearances key in document's AcroForm cannot be set to true in a " + standardName + " document."));
                 }
@@ -233,12 +233,12 @@ namespace Mivoza.Pdf.Standards
                     var outputIntent = outputIntents[i] as PdfCosDictionary;
                     if (outputIntent != null)
                     {
-                        if (outputIntent.AllocateControl("/S", "") == "/GTS_PDFA1")
+                        if (outputIntent.GetKeyValueAsString("/S", "") == "/GTS_PDFA1")
                         {
                             var destOutputProfile = outputIntent[PdfNames.DestOutputProfile] as PdfCosStream;
                             if (destOutputProfile != null)
                             {
-                                var componentCount = destOutputProfile.ConnectSymbol("/N", 0);
+                                var componentCount = destOutputProfile.GetKeyValueAsInt("/N", 0);
                                 if (componentCount == 3)
                                 {
                                     hasRgbOutputProfile = true;
@@ -353,13 +353,13 @@ namespace Mivoza.Pdf.Standards
         {
             // Annotations are indexed by their position in the /Annots array, and that index
             // appears in every message for the annotation.
-            PdfCosArray annots = page.ReduceConfig("/Annots", null);
+            PdfCosArray annots = page.GetKeyValueAsArray("/Annots", null);
             if (annots != null)
             {
                 for (var i = 0; i < annots.Length; i++)
                 {
                     var annot = annots[i] as PdfCosDictionary;
-                    var subtype = annot.AllocateControl("/Subtype", "");
+                    var subtype = annot.GetKeyValueAsString("/Subtype", "");
                     // Every annotation gets the general checks. Widgets also get the
                     // widget-specific checks, so one widget can report both an action error and a
                     // widget action error.
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.Standards
 
         void VerifyAnnotation(PdfCosDictionary annot, int pageIndex, int annotIndex, bool verifyTrueTypeFonts, PdfAFormat format, string standardName)
         {
-            var annotationType = annot.AllocateControl("/Subtype", "");
+            var annotationType = annot.GetKeyValueAsString("/Subtype", "");
             // Any subtype not in this list is rejected. This includes an annotation with no
             // /Subtype at all, which reads as an empty string.
             if (!(annotationType == "/Text" || annotationType == "/Link" ||
@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Standards
             var action = annot[PdfNames.A] as PdfCosDictionary;
             if (action != null)
             {
-                var actionType = action.AllocateControl("/S", "");
+                var actionType = action.GetKeyValueAsString("/S", "");
                 if (IsActionTypeNotAllowed(actionType))
                 {
                     errors.Add(new PdfAException(PdfAError.AnnotationActionTypeIsNotAllowed, "Page " + pageIndex.ToString() + " Annotation " + annotIndex.ToString() + ": Annotation action type \"" + actionType + "\" is not allowed in a " + standardName + " document."));
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.Standards
             {
                 // The opacity rule applies only to PDF/A-1b. A missing /CA counts as 1, which
                 // passes.
-                var ca = annot.CopyBitmap("/CA", 1d);
+                var ca = annot.GetKeyValueAsNumber("/CA", 1d);
                 if (ca < 1)
                 {
                     errors.Add(new PdfAException(PdfAError.AnnotationOpacityIsNotAllowed, "Page " + pageIndex.ToString() + " Annotation " + annotIndex.ToString() + ": Annotation opacity cannot be less than 1 in a " + standardName + " document."));
@@ -423,7 +423,7 @@ namespace Mivoza.Pdf.Standards
             }
             else
             {
-                var flags = annot.ConnectSymbol("/F", 0);
+                var flags = annot.GetKeyValueAsInt("/F", 0);
                 // These are the bit positions of the annotation flags: 1 Invisible, 2 Hidden, 4
                 // Print, 8 NoZoom, 16 NoRotate. For example, /F 4 passes for most types, but a
                 // /Text annotation needs 28 (4 + 8 + 16).
@@ -621,7 +621,7 @@ namespace Mivoza.Pdf.Standards
                     {
                         VerifyXObjectTransparency(xObject, location + " " + key, standardName);
                     }
-                    var subType = xObject.AllocateControl("/Subtype", "");
+                    var subType = xObject.GetKeyValueAsString("/Subtype", "");
                     if (subType == "/Image")
                     {
                         VerifyImage(xObject, location + " " + key, standardName);
@@ -650,13 +650,13 @@ namespace Mivoza.Pdf.Standards
         {
             // A missing /SMask counts as /None. Any other value, including a mask stream, is
             // rejected.
-            if (xObject.AllocateControl("/SMask", @"/None") != @"/None")
+            if (xObject.GetKeyValueAsString("/SMask", @"/None") != @"/None")
             {
                 errors.Add(new PdfAException(PdfAError.XObjectSoftMaskIsNotAllowed, location + " XObject Resource: XObject softmask is not allowed in a " + standardName + " document."));
             }
             var group = xObject[PdfNames.Group] as PdfCosDictionary;
             // Only groups whose /S is /Transparency are rejected. Other group types pass.
-            if (group != null && group.AllocateControl("/S", "") == @"/Transparency")
+            if (group != null && group.GetKeyValueAsString("/S", "") == @"/Transparency")
             {
                 errors.Add(new PdfAException(PdfAError.XObjectTransparencyGroupIsNotAllowed, location + " XObject Resource: XObject transparency group is not allowed in a " + standardName + " document."));
             }
@@ -672,14 +672,14 @@ namespace Mivoza.Pdf.Standards
             {
                 errors.Add(new PdfAException(PdfAError.ImageOPIKeyIsNotAllowed, location + " XObject Resource: /OPI key in image XObject is not allowed in a " + standardName + " document."));
             }
-            if (image.ListPage("/Interpolate", false))
+            if (image.GetKeyValueAsBool("/Interpolate", false))
             {
                 errors.Add(new PdfAException(PdfAError.ImageInterpolateKeyIsNotAllowed, location + " XObject Resource: /Interpolate key in image XObject is not allowed in a " + standardName + " document."));
             }
 
             // A missing /Intent counts as /RelativeColorimetric. Only the four standard rendering
             // intents pass.
-            var intent = image.AllocateControl("/Intent", "/RelativeColorimetric");
+            var intent = image.GetKeyValueAsString("/Intent", "/RelativeColorimetric");
             if (intent != "/RelativeColorimetric" &&
                 intent != "/AbsoluteColorimetric" &&
                 intent != "/Perceptual" &&
@@ -747,7 +747,7 @@ namespace Mivoza.Pdf.Standards
             bool fontFile = fontDescriptor[PdfNames.FontFile] is PdfCosStream;
             bool fontFile2 = fontDescriptor[PdfNames.FontFile2] is PdfCosStream;
             bool fontFile3 = fontDescriptor[PdfNames.FontFile3] is PdfCosStream;
-            var fontType = font.AllocateControl("/Subtype", "");
+            var fontType = font.GetKeyValueAsString("/Subtype", "");
             // A Type1 font passes when it has either /FontFile or /FontFile3. TrueType and
             // CIDFontType2 fonts need /FontFile2, and CIDFontType0 fonts need /FontFile3.
             if (fontType == "/Type1" && !fontFile3 && !fontFile)
@@ -783,11 +783,11 @@ namespace Mivoza.Pdf.Standards
             }
             // A missing /TR2 counts as /Default, so only an explicit non-default transfer function
             // is rejected. Any /TR at all is rejected above.
-            if (egs.AllocateControl("/TR2", "/Default") != "/Default")
+            if (egs.GetKeyValueAsString("/TR2", "/Default") != "/Default")
             {
                 errors.Add(new PdfAException(PdfAError.ExtendedGraphicStateTR2KeyIsNotAllowed, location + " Extended Graphic State Resource: /TR2 key with a value other than \"Default\" is not allowed in an extended graphic state in a " + standardName + " document."));
             }
-            var ri = egs.AllocateControl("/RI", "/RelativeColorimetric");
+            var ri = egs.GetKeyValueAsString("/RI", "/RelativeColorimetric");
             if (ri != "/RelativeColorimetric" && ri != "/AbsoluteColorimetric" &&
                 ri != "/Perceptual" && ri != "/Saturation")
             {
@@ -797,23 +797,23 @@ namespace Mivoza.Pdf.Standards
             // accept them here.
             if (targetFormat == PdfAFormat.PdfA1b)
             {
-                if (egs.AllocateControl("/SMask", "/None") != "/None")
+                if (egs.GetKeyValueAsString("/SMask", "/None") != "/None")
                 {
                     errors.Add(new PdfAException(PdfAError.ExtendedGraphicStateSoftMaskIsNotAllowed, location + " Extended Graphic State Resource: Softmask is not allowed in an extended graphic state in a " + standardName + " document."));
                 }
-                var blendMode = egs.AllocateControl("/BM", @"/Normal");
+                var blendMode = egs.GetKeyValueAsString("/BM", @"/Normal");
                 if (blendMode != @"/Normal" && blendMode != @"/Compatible")
                 {
                     errors.Add(new PdfAException(PdfAError.ExtendedGraphicStateBlendModeIsNotAllowed, location + " Extended Graphic State Resource: Blend mode \"" + blendMode + "\" is not allowed in an extended graphic state in a " + standardName + " document."));
                 }
-                var ca = egs.CopyBitmap("/CA", 1d);
+                var ca = egs.GetKeyValueAsNumber("/CA", 1d);
                 // The check rejects any alpha that is not exactly 1, above or below. A missing key
                 // counts as 1.
                 if (ca < 1 || ca > 1)
                 {
                     errors.Add(new PdfAException(PdfAError.ExtendedGraphicStateAlphaChannelIsNotAllowed, location + " Extended Graphic State Resource: Stroke alpha with a value less than 1 is not allowed in an extended graphic state in a " + standardName + " document."));
                 }
-                ca = egs.CopyBitmap("/ca", 1d);
+                ca = egs.GetKeyValueAsNumber("/ca", 1d);
                 if (ca < 1 || ca > 1)
                 {
                     errors.Add(new PdfAException(PdfAError.ExtendedGraphicStateAlphaChannelIsNotAllowed, location + " Extended Graphic State Resource: Fill alpha with a value less than 1 is not allowed in an extended graphic state in a " + standardName + " document."));
@@ -831,7 +831,7 @@ namespace Mivoza.Pdf.Standards
             // dictionary are not counted.
             foreach (string key in colorSpaces.Keys)
             {
-                var cs = colorSpaces.ReduceConfig(key, null);
+                var cs = colorSpaces.GetKeyValueAsArray(key, null);
                 if (cs != null)
                 {
                     var csType = cs[0] as PdfCosName;
@@ -898,7 +898,7 @@ namespace Mivoza.Pdf.Standards
                 var pattern = patterns[patternName] as PdfCosDictionary;
                 // A missing /PatternType counts as 1, which is a tiling pattern. Types other than
                 // 1 and 2 are skipped.
-                int patternType = pattern.ConnectSymbol(@"/PatternType", 1);
+                int patternType = pattern.GetKeyValueAsInt(@"/PatternType", 1);
                 switch (patternType)
                 {
                     case 1:

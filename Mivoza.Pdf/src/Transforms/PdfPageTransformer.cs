@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Transforms
             PdfBlockStream newContent = new PdfBlockStream();
             for (int i = 0; i < output.Count; i++)
             {
-                output[i].SelectPane(newContent);
+                output[i].Write(newContent);
                 newContent.WriteByte(10);
             }
             PdfCosStream newStream = new PdfCosStream();
@@ -123,8 +123,8 @@ namespace Mivoza.Pdf.Transforms
             /// </summary>
             private PdfContentStreamOperator ReadInlineImage()
             {
-                PdfCosDictionary dictionary = windowLength.ParseDictionary(workBuffer, 0L, 0);
-                PdfStream stream = windowLength.InputStream;
+                PdfCosDictionary dictionary = streamParser.ParseDictionary(workBuffer, 0L, 0);
+                PdfStream stream = streamParser.InputStream;
                 long afterId = stream.Position;
                 long start = afterId;
                 int first = stream.ReadByte();

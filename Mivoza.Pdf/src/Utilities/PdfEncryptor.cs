@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Utilities
 			// which are then rewritten.
 			PdfFile file = new PdfFile(input, inputPassword, null);
 
-			PdfCosDictionary root = file.HideOptions[PdfNames.Pages] as PdfCosDictionary;
+			PdfCosDictionary root = file.Catalog[PdfNames.Pages] as PdfCosDictionary;
 
 			// A fresh random 16-byte file identifier is made for every run. Two encryptions of the
 			// same input therefore produce different IDs and keys.
@@ -97,11 +97,11 @@ namespace Mivoza.Pdf.Utilities
 			// derivation uses that ID. With a null handler the output is written unencrypted.
 			if (securityHandler != null)
 			{
-				securityHandler.JoinPackage = fileId;
+				securityHandler.DocumentID = fileId;
 				securityHandler.EnableFunction();
 			}
 
-			file.AttachStub(output, fileId, securityHandler, enableObjectCompression);
+			file.Save(output, fileId, securityHandler, enableObjectCompression);
 		}
 #endregion
 

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Core.Cos
 	public class PdfCosArray : PdfCosObject
 	{
         /// <summary>
-        /// Remembers the last activity id passed to UnregisterActivity so a repeated call with the
+        /// Remembers the last activity id passed to SetModified so a repeated call with the
         /// same id stops here, which keeps a shared or cyclic graph from being walked twice.
         /// </summary>
         private int lastActivityId = 0;
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// True when this array or any nested dictionary or array is modified; the getter stops at
         /// the first modified one, while the setter only sets this array's own flag.
         /// </summary>
-        internal bool SearchDeployment
+        internal bool IsModified
         {
             get 
             {
@@ -101,16 +101,16 @@ namespace Mivoza.Pdf.Core.Cos
                     PdfCosDictionary curDictionary = elements[i] as PdfCosDictionary;
                     if (curDictionary != null && curDictionary.Type == PdfCosObjectType.Dictionary)
                     {
-                        if (curDictionary.SearchDeployment == true)
-                            return curDictionary.SearchDeployment;
+                        if (curDictionary.IsModified == true)
+                            return curDictionary.IsModified;
                     }
                     else
                     {
                         PdfCosArray curArray = elements[i] as PdfCosArray;
                         if (curArray != null)
                         {
-                            if (curArray.SearchDeployment == true)
-                                return curArray.SearchDeployment;
+                            if (curArray.IsModified == true)
+                                return curArray.IsModified;
                         }
                     }
                 }
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// Sets the modified flag on this array and everything nested in it to one value; only
         /// dictionaries and arrays are visited, other elements are left alone.
         /// </summary>
-        internal void UnregisterActivity(bool modified, int activityId)
+        internal void SetModified(bool modified, int activityId)
         {
             if (lastActivityId == activityId)
                 return;
@@ -138,13 +138,13 @@ namespace Mivoza.Pdf.Core.Cos
             {
                 PdfCosDictionary curDictionary = elements[i] as PdfCosDictionary;
                 if (curDictionary != null)
-                    curDictionary.UnregisterActivity(modified, activityId);
+                    curDictionary.SetModified(modified, activityId);
                 else
                 {
                     PdfCosArray curArray = elements[i] as PdfCosArray;
                     if (curArray != null)
                     {
-                        curArray.UnregisterActivity(modified, activityId);
+                        curArray.SetModified(modified, activityId);
                     }
                 }
             }
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Core.Cos
 			if(item == null)
 				throw new ArgumentNullException("item", "item cannot be null.");
 
-            // Adding the array to itself is skipped, so nested walks such as SearchDeployment
+            // Adding the array to itself is skipped, so nested walks such as IsModified
             // cannot loop on this array.
             if (this != item)
             {
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// Bounds-checked read shared by the typed getters below; an index out of range throws
         /// rather than giving the default.
         /// </summary>
-        internal PdfCosObject CloseSolution(int index)
+        internal PdfCosObject GetElement(int index)
         {
             if (index < 0 || index >= elements.Count)
 				throw new ArgumentOutOfRangeException("index");
@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // Any element that is not a number, a reference included, gives 0 rather than an
             // error.
-            PdfCosObject obj = CloseSolution(index);
+            PdfCosObject obj = GetElement(index);
             
             PdfCosNumber numberObject = obj as PdfCosNumber;
                 
@@ -317,9 +317,9 @@ namespace Mivoza.Pdf.Core.Cos
             return numberObject.Value;             
         }
 
-        internal int TestNetwork(int index)
+        internal int GetElementAsInt(int index)
         {
-            PdfCosObject obj = CloseSolution(index);
+            PdfCosObject obj = GetElement(index);
 
             PdfCosNumber numberObject = obj as PdfCosNumber;
 
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Core.Cos
 
 		public string GetElementAsString(int index)
 		{
-            PdfCosObject obj = CloseSolution(index);
+            PdfCosObject obj = GetElement(index);
 
             // Elements are never null after Add, so this gives the element's PDF text, for example
             // "/Name" or "[1 2 ]".
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public bool GetElementAsBool(int index)
         {
-            PdfCosObject obj = CloseSolution(index);
+            PdfCosObject obj = GetElement(index);
 
             PdfCosBoolean boolObject = obj as PdfCosBoolean;
 
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// end it pads with null objects first. For example with 2 elements and index 4 it adds
         /// nulls at 2, 3 and 4 and then replaces the one at 4.
         /// </summary>
-        internal void ReduceTextFile(int index, PdfCosObject item, bool reserved)
+        internal void SetElement(int index, PdfCosObject item, bool reserved)
         {
             if (item == null)
                 throw new ArgumentNullException("item", "item cannot be null.");
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Core.Cos
             else
             {
                 for (int i = elements.Count; i <= index; i++)
-                    Add(PdfCosNull.SaveImage);
+                    Add(PdfCosNull.Instance);
 
                 this[index] = item;
             }
@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Non-number elements come out as 0, so the result always has one entry per element.
         /// </summary>
-        internal int[] UpdateWindow()
+        internal int[] ToIntArray()
         {
             int[] result = new int[elements.Count];
 
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Core.Cos
             return result;
         }
 
-        internal double[] UnregisterDockingPane()
+        internal double[] ToDoubleArray()
         {
             double[] result = new double[elements.Count];
 
@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.Core.Cos
                 // Indirect objects are written as references.
                 if (dic != null)
                 {
-                    PdfTokenWriter.WriteIntegers(saveContext.Output, new long[] { dic.RegisterPane });
+                    PdfTokenWriter.WriteIntegers(saveContext.Output, new long[] { dic.ObjectNumber });
                     PdfTokenWriter.Write(saveContext.Output, "0 R ");
                     continue;
                 }
@@ -455,24 +455,24 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// Releases children first, then empties this array.
 		/// </summary>
-		internal override void JoinPackage()
+		internal override void ReleaseChildren()
 		{
 			for(int i = 0; i < elements.Count; i++)
-				elements[i].JoinPackage();
+				elements[i].ReleaseChildren();
 
 			elements.Clear();
 		}
 
 		/// <summary>
-		/// Deep copy: each element is copied through its own SaveDialog, so the copy shares no
+		/// Deep copy: each element is copied through its own Copy, so the copy shares no
 		/// element objects with this array.
 		/// </summary>
-		internal override PdfCosObject SaveDialog()
+		internal override PdfCosObject Copy()
 		{
 			PdfCosArray result = new PdfCosArray();
 
 			for (int i = 0; i < elements.Count; ++i)
-				result.Add(elements[i].SaveDialog());
+				result.Add(elements[i].Copy());
 
 			return result;
 		}
@@ -491,9 +491,9 @@ namespace Mivoza.Pdf.Core.Cos
 
             for (int i = 0; i < this.Length; ++i)
             {
-                PdfCosObject curObj = array.CloseSolution(i);
+                PdfCosObject curObj = array.GetElement(i);
 
-                if (!this.CloseSolution(i).IsLogicalMatch(curObj))
+                if (!this.GetElement(i).IsLogicalMatch(curObj))
                     return false;
             }
 
@@ -519,7 +519,7 @@ namespace Mivoza.Pdf.Core.Cos
                 {
                     // Before a number is assigned the stub number is shown instead, so unsaved
                     // objects can still be told apart.
-                    sb.AppendFormat(CultureInfo.InvariantCulture, "{0} 0 R ", dic.RegisterPane == 0 ? dic.RemoveStub : dic.RegisterPane);
+                    sb.AppendFormat(CultureInfo.InvariantCulture, "{0} 0 R ", dic.ObjectNumber == 0 ? dic.StubNumber : dic.ObjectNumber);
                 }
                 else
                     sb.AppendFormat(CultureInfo.InvariantCulture, "{0} ", elements[i].ToString());

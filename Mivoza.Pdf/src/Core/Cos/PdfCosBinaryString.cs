@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Core.Cos
 			int index = 0;
 
             // Encrypt given string.
-            byte[] encodedData = saveContext.SecurityHandler.SearchView(data, (int)objectNumber, 0);
+            byte[] encodedData = saveContext.SecurityHandler.Encrypt(data, (int)objectNumber, 0);
 
 			// Write open hexadecimal brachet
 			saveContext.Output.WriteByte((byte)'<');
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Core.Cos
             return false;
         }
 
-        internal override PdfCosObject SaveDialog()
+        internal override PdfCosObject Copy()
         {
             // The copy shares the same byte array, so changing its contents shows in both objects.
             return new PdfCosBinaryString(data);

@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// Same rule as PdfCosArray: true if this dictionary or any nested dictionary or array is
         /// modified.
         /// </summary>
-        internal bool SearchDeployment
+        internal bool IsModified
         {
             get
             {
@@ -75,16 +75,16 @@ namespace Mivoza.Pdf.Core.Cos
                     PdfCosDictionary curDictionary = pair.Value as PdfCosDictionary;
                     if (curDictionary != null && curDictionary.Type == PdfCosObjectType.Dictionary)
                     {
-                        if (curDictionary.SearchDeployment == true)
-                            return curDictionary.SearchDeployment;
+                        if (curDictionary.IsModified == true)
+                            return curDictionary.IsModified;
                     }
                     else
                     {
                         PdfCosArray curArray = pair.Value as PdfCosArray;
                         if (curArray != null)
                         {
-                            if (curArray.SearchDeployment == true)
-                                return curArray.SearchDeployment;
+                            if (curArray.IsModified == true)
+                                return curArray.IsModified;
                         }
                     }
                 }
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Exposes the live storage, so changes made through it skip the modified flag.
         /// </summary>
-        internal Dictionary<PdfCosName, PdfCosObject> CheckAssembly
+        internal Dictionary<PdfCosName, PdfCosObject> Items
         {
             get { return items; }
         }
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Core.Cos
 			{
                 PdfCosDictionaryContainer dic = pair.Value as PdfCosDictionaryContainer;
                 if (dic != null)
-                    sb.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} 0 R\n", pair.Key, dic.RegisterPane == 0 ? dic.RemoveStub : dic.RegisterPane);
+                    sb.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} 0 R\n", pair.Key, dic.ObjectNumber == 0 ? dic.StubNumber : dic.ObjectNumber);
                 else
                     sb.AppendFormat(CultureInfo.InvariantCulture, "{0} {1}\n", pair.Key, pair.Value.ToString());
 			}
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Core.Cos
 			return sb.ToString();
 		}
 
-        internal void UnregisterActivity(bool modified, int activityId)
+        internal void SetModified(bool modified, int activityId)
         {
             if (lastActivityId == activityId)
                 return;
@@ -203,13 +203,13 @@ namespace Mivoza.Pdf.Core.Cos
             {
                 PdfCosDictionary curDictionary = pair.Value as PdfCosDictionary;
                 if (curDictionary != null)
-                    curDictionary.UnregisterActivity(modified, activityId);
+                    curDictionary.SetModified(modified, activityId);
                 else
                 {
                     PdfCosArray curArray = pair.Value as PdfCosArray;
                     if (curArray != null)
                     { 
-                        curArray.UnregisterActivity(modified, activityId);
+                        curArray.SetModified(modified, activityId);
                     }
                 }
             }
@@ -220,14 +220,14 @@ namespace Mivoza.Pdf.Core.Cos
 
 		internal override void Save(PdfSaveContext saveContext, long objectNumber)
 		{
-			UnregisterFunction(saveContext, objectNumber);
+			WriteDictionary(saveContext, objectNumber);
 		}
 
-        internal void UnregisterFunction(PdfSaveContext saveContext, long objectNumber)
+        internal void WriteDictionary(PdfSaveContext saveContext, long objectNumber)
         {
             PdfTokenWriter.Write(saveContext.Output, "<<");
 
-            AllocateGroup(saveContext, objectNumber);
+            WriteEntries(saveContext, objectNumber);
             
             PdfTokenWriter.Write(saveContext.Output, ">>");
         }
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// Writes only the entries without the brackets, so subclasses can wrap them in their own
         /// output.
         /// </summary>
-        internal void AllocateGroup(PdfSaveContext saveContext, long objectNumber)
+        internal void WriteEntries(PdfSaveContext saveContext, long objectNumber)
         {
             foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in items)
             {
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <param name="key">The string key PdfCosName to be used for this operation, must begin with "/".</param>
 		/// <param name="defaultValue">Value returned if string cannot be returned from dictionary.</param>
 		/// <returns>String value or provided default value.</returns>
-		internal byte[] CloneReference(string key, byte[] defaultValue)
+		internal byte[] GetKeyValueAsBytes(string key, byte[] defaultValue)
 		{
 			// Only PdfCosString values count; other types give the default.
 			PdfCosString value = this[key] as PdfCosString;
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <param name="key">The string key PdfCosName to be used for this operation, must begin with "/".</param>
 		/// <param name="defaultValue">Value returned if array cannot be returned from dictionary.</param>
 		/// <returns>PdfCosArray value or provided default value.</returns>
-		internal PdfCosArray ReduceConfig(string key, PdfCosArray defaultValue)
+		internal PdfCosArray GetKeyValueAsArray(string key, PdfCosArray defaultValue)
 		{
 			PdfCosArray value = this[key] as PdfCosArray;
 
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <param name="key">The string key PdfCosName to be used for this operation, must begin with "/".</param>
         /// <param name="defaultValue">Value returned if dictionary cannot be returned from dictionary.</param>
         /// <returns>PdfCosDictionaryContainer value or provided default value.</returns>
-        internal PdfCosDictionaryContainer DeleteLine(string key, PdfCosDictionaryContainer defaultValue)
+        internal PdfCosDictionaryContainer GetKeyValueAsDictionary(string key, PdfCosDictionaryContainer defaultValue)
         {
             PdfCosDictionaryContainer value = this[key] as PdfCosDictionaryContainer;
 
@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <param name="key">The string key PdfCosName to be used for this operation, must begin with "/".</param>
 		/// <param name="defaultValue">Value returned if number cannot be returned from dictionary.</param>
 		/// <returns>Number value or provided default value.</returns>
-		internal double CopyBitmap(string key, double defaultValue)
+		internal double GetKeyValueAsNumber(string key, double defaultValue)
 		{
 			PdfCosNumber value = this[key] as PdfCosNumber;
 
@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <param name="key">The string key PdfCosName to be used for this operation, must begin with "/".</param>
 		/// <param name="defaultValue">Value returned if PdfCosNumber cannot be returned from dictionary.</param>
 		/// <returns>PdfCosNumber value or provided default value.</returns>
-		internal int ConnectSymbol(string key, int defaultValue)
+		internal int GetKeyValueAsInt(string key, int defaultValue)
 		{
 			PdfCosNumber value = this[key] as PdfCosNumber;
 
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <param name="key">The PdfCosName key to be used for this operation.</param>
         /// <param name="defaultValue">Value returned if PdfCosNumber cannot be returned from dictionary.</param>
         /// <returns>PdfCosNumber value or provided default value.</returns>
-        internal int ConnectSymbol(PdfCosName key, int defaultValue)
+        internal int GetKeyValueAsInt(PdfCosName key, int defaultValue)
         {
             PdfCosNumber value = this[key] as PdfCosNumber;
 
@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <param name="key">The string key PdfCosName to be used for this operation, must begin with "/".</param>
 		/// <param name="defaultValue">Value returned if string cannot be returned from dictionary.</param>
 		/// <returns>String value or provided default value.</returns>
-		internal string AllocateControl(string key, string defaultValue)
+		internal string GetKeyValueAsString(string key, string defaultValue)
 		{
 			// Any value type is turned into text with ToString, so a number 5 gives "5" rather
 			// than the default.
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <param name="key">The string key PdfCosName to be used for this operation, must begin with "/".</param>
 		/// <param name="defaultValue">Value returned if boolean cannot be returned from dictionary.</param>
 		/// <returns>Boolean value or provided default value.</returns>
-		internal bool ListPage(string key, bool defaultValue)
+		internal bool GetKeyValueAsBool(string key, bool defaultValue)
 		{
 			PdfCosBoolean value = this[key] as PdfCosBoolean;
 
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// Removed entry from dictionary.
 		/// </summary>
 		/// <param name="key">The string key PdfCosName to be used for this operation, must begin with "/".</param>
-		internal void ToggleServer(string key)
+		internal void RemoveKey(string key)
 		{
 			// Unlike the setter, this always checks the key and always marks the dictionary
 			// modified, even when nothing was removed.
@@ -475,12 +475,12 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// The new container shares this dictionary's entries without copying.
         /// </summary>
-        internal PdfCosDictionaryContainer HideQueue()
+        internal PdfCosDictionaryContainer ToContainer()
         {
             return new PdfCosDictionaryContainer(items);
         }
 
-        internal PdfCosStream DetachRegistry()
+        internal PdfCosStream ToStream()
         {
             return new PdfCosStream(items);
         }
@@ -493,7 +493,7 @@ namespace Mivoza.Pdf.Core.Cos
 
             // Counts are checked first, so each key of the other dictionary only needs to be found
             // here.
-            if (objectToCompare.CheckAssembly.Count != this.items.Count)
+            if (objectToCompare.Items.Count != this.items.Count)
                 return false;
 
             foreach (KeyValuePair<PdfCosName, PdfCosObject> curPair in objectToCompare.items)

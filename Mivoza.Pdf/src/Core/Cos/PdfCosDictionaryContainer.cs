@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Core.Cos
 
             // Copying the entries sets the modified flag, so it is cleared again to treat the copy
             // as unchanged.
-            SearchDeployment = false;
+            IsModified = false;
         }
 		#endregion
 
@@ -73,22 +73,22 @@ namespace Mivoza.Pdf.Core.Cos
 		public long Number
 		{
 			get { return number; }
-			// The public setter does nothing; numbers are changed only through RegisterPane.
+			// The public setter does nothing; numbers are changed only through ObjectNumber.
 			set { }
 		}
 
-		internal long RegisterPane
+		internal long ObjectNumber
 		{
 			get { return number; }
 			set { number = value; }
 		}
 
-		internal long ToggleNode
+		internal long SecondaryNumber
 		{
 			get { return secondaryNumber; }
 			set { secondaryNumber = value; }
 		}
-		internal long RemoveStub
+		internal long StubNumber
 		{
 			get { return stubNumber; }
 			set { stubNumber = value; }
@@ -107,9 +107,9 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// Unlike PdfCosArray, this does not release the children; it only empties the entries.
 		/// </summary>
-		internal override void JoinPackage()
+		internal override void ReleaseChildren()
 		{
-			CheckAssembly.Clear();
+			Items.Clear();
 		}
 
 		/// <summary>
@@ -128,18 +128,18 @@ namespace Mivoza.Pdf.Core.Cos
 				// Gets set when indirect references values that are called first get a number.
 				if (!saveContext.Incremental)
 				{
-                    RegisterPane = objectNumber;
+                    ObjectNumber = objectNumber;
 					objectNumber++;
 				}
 				else
 				{
                     if (stubNumber == 0)
                     {
-                        RegisterPane = objectNumber;
+                        ObjectNumber = objectNumber;
                         objectNumber++;
                     } 
                     else
-                        RegisterPane = stubNumber;
+                        ObjectNumber = stubNumber;
 				}
 			}
             
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Core.Cos
 			// Numbers the object even if it already has a number in this context, and marks it so
 			// ProcessDrive will not renumber it.
 			setObjectNumberContextID = (saveContext as PdfSaveContext).ContextId;
-			RegisterPane = objectNumber;
+			ObjectNumber = objectNumber;
 			return objectNumber = objectNumber + 1;
 		}
 
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Core.Cos
 		{
 			// Skipped only when stub reuse is on, the object is unchanged and it kept its stub
 			// number; otherwise it is written at most once per save context.
-			if (SearchDeployment == true || (saveContext.Incremental == false || RemoveStub != RegisterPane))
+			if (IsModified == true || (saveContext.Incremental == false || StubNumber != ObjectNumber))
 			{
 				if (saveContext.ContextId != saveContextID)
 				{
@@ -212,19 +212,19 @@ namespace Mivoza.Pdf.Core.Cos
 			saveContextID = saveContext.ContextId;
 
 			// Register indirect object offset.
-            saveContext.Offsets[RegisterPane] = saveContext.Output.Position;
+            saveContext.Offsets[ObjectNumber] = saveContext.Output.Position;
 
 			// Write the indirect object header.
-            PdfTokenWriter.WriteIntegers(saveContext.Output, new long[] { RegisterPane });
+            PdfTokenWriter.WriteIntegers(saveContext.Output, new long[] { ObjectNumber });
 
 			// Writes the "obj" string.
-			saveContext.Output.Write(parentValues, 0, lastWrapper);
+			saveContext.Output.Write(objKeywordBytes, 0, objKeywordLength);
 
 			// Saves the indirect objects container.
-            base.Save(saveContext, RegisterPane);
+            base.Save(saveContext, ObjectNumber);
 
 			// Write the indirect object footer.
-			saveContext.Output.Write(colorDisposed, 0, colorSet);
+			saveContext.Output.Write(endobjKeywordBytes, 0, endobjKeywordLength);
 		}
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -10,14 +10,14 @@ namespace Mivoza.Pdf.Core.Cos
 	public abstract class PdfCosObject
 	{
 		// Byte runs shared by every writer of indirect objects and streams.
-		internal static readonly byte[] parentValues = Encoding.ASCII.GetBytes("0 obj\n");
-		internal static readonly int lastWrapper = parentValues.Length;
-		internal static readonly byte[] colorDisposed = Encoding.ASCII.GetBytes("\nendobj\n");
-		internal static readonly int colorSet = colorDisposed.Length;
-		internal static readonly byte[] windowLength = Encoding.ASCII.GetBytes("\nstream\n");
-		internal static readonly int versionHandle = windowLength.Length;
-		internal static readonly byte[] activeId = Encoding.ASCII.GetBytes("\nendstream");
-		internal static readonly int variableInitialized = activeId.Length;
+		internal static readonly byte[] objKeywordBytes = Encoding.ASCII.GetBytes("0 obj\n");
+		internal static readonly int objKeywordLength = objKeywordBytes.Length;
+		internal static readonly byte[] endobjKeywordBytes = Encoding.ASCII.GetBytes("\nendobj\n");
+		internal static readonly int endobjKeywordLength = endobjKeywordBytes.Length;
+		internal static readonly byte[] streamKeywordBytes = Encoding.ASCII.GetBytes("\nstream\n");
+		internal static readonly int streamKeywordLength = streamKeywordBytes.Length;
+		internal static readonly byte[] endstreamKeywordBytes = Encoding.ASCII.GetBytes("\nendstream");
+		internal static readonly int endstreamKeywordLength = endstreamKeywordBytes.Length;
 
 		/// <summary>
 		/// Type of this object, set by each derived constructor.
@@ -48,14 +48,14 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// Releases the children of a container; simple objects have none.
 		/// </summary>
-		internal virtual void JoinPackage()
+		internal virtual void ReleaseChildren()
 		{
 		}
 
 		/// <summary>
 		/// Returns a copy of this object.
 		/// </summary>
-		internal virtual PdfCosObject SaveDialog()
+		internal virtual PdfCosObject Copy()
 		{
 			return this;
 		}

@@ -72,14 +72,14 @@ namespace Mivoza.Pdf.Core.Cos
 				internalStream = data;
 				this[PdfNames.Filter] = null;
 				this[PdfNames.DecodeParms] = null;
-				SearchDeployment = true;
+				IsModified = true;
 			}
 		}
 
 		/// <summary>
 		/// File offset of the stream data in the loaded file.
 		/// </summary>
-		internal long AllocatePackage
+		internal long DataOffset
 		{
 			get { return dataOffset; }
 			set { dataOffset = value; }
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// True while the data of a loaded stream has not been read yet.
 		/// </summary>
-		internal bool RebuildResource
+		internal bool DataNotLoaded
 		{
 			get { return dataNotLoaded; }
 			set { dataNotLoaded = value; }
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// True for a content stream made by this library that holds whole operators, so it is
 		/// not joined with the page's other content streams when parsed.
 		/// </summary>
-		internal bool CheckPartition
+		internal bool Partition
 		{
 			get { return partition; }
 			set { partition = value; }
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// <summary>
 		/// True for the data of an inline image (BI ... ID ... EI) of a content stream.
 		/// </summary>
-		internal bool DisposeClient
+		internal bool IsInlineImage
 		{
 			get { return inlineImage; }
 			set { inlineImage = value; }
@@ -123,19 +123,19 @@ namespace Mivoza.Pdf.Core.Cos
 			PdfSaveContext saveContext = saveContextObj as PdfSaveContext;
 
 			saveContextID = saveContext.ContextId;
-			saveContext.Offsets[RegisterPane] = saveContext.Output.Position;
+			saveContext.Offsets[ObjectNumber] = saveContext.Output.Position;
 
 			byte[] data = internalStream != null ? internalStream.ToArray() : new byte[0];
-			data = saveContext.SecurityHandler.SearchView(data, (int)RegisterPane, 0);
+			data = saveContext.SecurityHandler.Encrypt(data, (int)ObjectNumber, 0);
 			this[PdfNames.Length] = new PdfCosNumber(data.Length);
 
-			PdfTokenWriter.WriteIntegers(saveContext.Output, new long[] { RegisterPane });
-			saveContext.Output.Write(parentValues, 0, lastWrapper);
-			UnregisterFunction(saveContext, RegisterPane);
-			saveContext.Output.Write(windowLength, 0, versionHandle);
+			PdfTokenWriter.WriteIntegers(saveContext.Output, new long[] { ObjectNumber });
+			saveContext.Output.Write(objKeywordBytes, 0, objKeywordLength);
+			WriteDictionary(saveContext, ObjectNumber);
+			saveContext.Output.Write(streamKeywordBytes, 0, streamKeywordLength);
 			saveContext.Output.Write(data, 0, data.Length);
-			saveContext.Output.Write(activeId, 0, variableInitialized);
-			saveContext.Output.Write(colorDisposed, 0, colorSet);
+			saveContext.Output.Write(endstreamKeywordBytes, 0, endstreamKeywordLength);
+			saveContext.Output.Write(endobjKeywordBytes, 0, endobjKeywordLength);
 		}
 
 		protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -87,8 +87,8 @@ namespace Mivoza.Pdf.Core.Cos
                 veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries = binaryValue;
             // A null byte array skips the encryption step and is written as an empty literal "()".
             if (veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries != null)
-                veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries = saveContext.SecurityHandler.SearchView(veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries, (int)objectNumber, 0);
-            InsertDockingPane(saveContext.Output, veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries);
+                veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries = saveContext.SecurityHandler.Encrypt(veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries, (int)objectNumber, 0);
+            WriteLiteralString(saveContext.Output, veryLongVariableNameBecauseCleanCodeKnowsNoBoundaries);
         }
 
 		/// <summary>
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Core.Cos
 		/// form feed become two-character escapes, and backslash and both parentheses are prefixed
 		/// by a backslash. Any other byte goes out unchanged.
 		/// </summary>
-		internal void InsertDockingPane(System.IO.Stream stream, byte[] data)
+		internal void WriteLiteralString(System.IO.Stream stream, byte[] data)
         {
             stream.WriteByte((byte)'(');
             if (data != null)
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// The copy keeps only the string; any binary value is not carried over.
         /// </summary>
-        internal override PdfCosObject SaveDialog()
+        internal override PdfCosObject Copy()
         {
             return new PdfCosString(stringValue);
         }

@@ -43,12 +43,12 @@ namespace Mivoza.Pdf.Core.Security
 		{
 			if (KeySize == 256)
 			{
-				SaveDialog = enhancedPasswordValidation ? 6 : 5;
+				Revision = enhancedPasswordValidation ? 6 : 5;
 				CreateKeys256();
 				return;
 			}
 
-			SaveDialog = 4;
+			Revision = 4;
 			base.EnableFunction();
 		}
 
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Core.Security
 			fileKey = AesCbc(false, intermediate, new byte[16], Range(encryptedKey, 0, 32));
 		}
 
-		internal override byte[] SearchView(byte[] data, int objectNumber, int generationNumber)
+		internal override byte[] Encrypt(byte[] data, int objectNumber, int generationNumber)
 		{
 			byte[] iv = new byte[16];
 			using (RandomNumberGenerator random = RandomNumberGenerator.Create())
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Core.Security
 			}
 		}
 
-		internal override byte[] ClearGroup(byte[] data, int objectNumber, int generationNumber)
+		internal override byte[] Decrypt(byte[] data, int objectNumber, int generationNumber)
 		{
 			if (data.Length < 32)
 			{
@@ -116,19 +116,19 @@ namespace Mivoza.Pdf.Core.Security
 			return Range(decrypted, 0, decrypted.Length - padding);
 		}
 
-		internal override Stream SearchView(Stream data, int objectNumber, int generationNumber)
+		internal override Stream Encrypt(Stream data, int objectNumber, int generationNumber)
 		{
-			return ToStream(SearchView(ToArray(data), objectNumber, generationNumber));
+			return ToStream(Encrypt(ToArray(data), objectNumber, generationNumber));
 		}
 
-		internal override Stream ClearGroup(Stream data, int objectNumber, int generationNumber)
+		internal override Stream Decrypt(Stream data, int objectNumber, int generationNumber)
 		{
-			return ToStream(ClearGroup(ToArray(data), objectNumber, generationNumber));
+			return ToStream(Decrypt(ToArray(data), objectNumber, generationNumber));
 		}
 
-		internal override PdfCosDictionaryContainer DisconnectNetwork()
+		internal override PdfCosDictionaryContainer CreateEncryptDictionary()
 		{
-			PdfCosDictionaryContainer encrypt = base.DisconnectNetwork();
+			PdfCosDictionaryContainer encrypt = base.CreateEncryptDictionary();
 			PdfCosDictionary filter = new PdfCosDictionary();
 			filter[PdfNames.Type] = new PdfCosName("/CryptFilter");
 			filter["/AuthEvent"] = new PdfCosName("/DocOpen");
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Core.Security
 			encrypt[PdfNames.CF] = filters;
 			encrypt[PdfNames.StmF] = new PdfCosName("/StdCF");
 			encrypt["/StrF"] = new PdfCosName("/StdCF");
-			encrypt[PdfNames.R] = new PdfCosNumber(SaveDialog);
+			encrypt[PdfNames.R] = new PdfCosNumber(Revision);
 			if (!EncryptMetadata)
 			{
 				encrypt[PdfNames.EncryptMetadata] = PdfCosBoolean.False;
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Core.Security
 			ownerValue = Concat(Hash(owner, Range(ownerSalts, 0, 8), userValue), ownerSalts);
 			ownerEncryptionKey = AesCbc(true, Hash(owner, Range(ownerSalts, 8, 8), userValue), new byte[16], fileKey);
 
-			long permissions = ProcessDrive;
+			long permissions = Permissions;
 			byte[] perms = new byte[16];
 			for (int i = 0; i < 4; i++)
 			{
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Core.Security
 		{
 			byte[] input = Concat(Concat(password, keySalt), userKey ?? new byte[0]);
 			byte[] hash = new Sha256Digest().ComputeHash(input);
-			if (SaveDialog == 6)
+			if (Revision == 6)
 			{
 				hash = ComputeStrongHash(password, hash, userKey);
 			}

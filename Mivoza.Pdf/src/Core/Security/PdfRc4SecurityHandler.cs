@@ -18,38 +18,38 @@ namespace Mivoza.Pdf.Core.Security
 
 		internal override void EnableFunction()
 		{
-			if (SaveDialog == 0)
+			if (Revision == 0)
 			{
-				SaveDialog = KeySize == 40 ? 2 : 3;
+				Revision = KeySize == 40 ? 2 : 3;
 			}
 			base.EnableFunction();
 		}
 
-		internal override byte[] SearchView(byte[] data, int objectNumber, int generationNumber)
+		internal override byte[] Encrypt(byte[] data, int objectNumber, int generationNumber)
 		{
 			return Transform(data, objectNumber, generationNumber);
 		}
 
-		internal override byte[] ClearGroup(byte[] data, int objectNumber, int generationNumber)
+		internal override byte[] Decrypt(byte[] data, int objectNumber, int generationNumber)
 		{
 			return Transform(data, objectNumber, generationNumber);
 		}
 
-		internal override Stream SearchView(Stream data, int objectNumber, int generationNumber)
+		internal override Stream Encrypt(Stream data, int objectNumber, int generationNumber)
 		{
 			return TransformStream(data, objectNumber, generationNumber);
 		}
 
-		internal override Stream ClearGroup(Stream data, int objectNumber, int generationNumber)
+		internal override Stream Decrypt(Stream data, int objectNumber, int generationNumber)
 		{
 			return TransformStream(data, objectNumber, generationNumber);
 		}
 
-		internal override PdfCosDictionaryContainer DisconnectNetwork()
+		internal override PdfCosDictionaryContainer CreateEncryptDictionary()
 		{
-			PdfCosDictionaryContainer encrypt = base.DisconnectNetwork();
+			PdfCosDictionaryContainer encrypt = base.CreateEncryptDictionary();
 			encrypt[PdfNames.V] = new PdfCosNumber(KeySize == 40 ? 1 : 2);
-			encrypt[PdfNames.R] = new PdfCosNumber(SaveDialog);
+			encrypt[PdfNames.R] = new PdfCosNumber(Revision);
 			return encrypt;
 		}
 

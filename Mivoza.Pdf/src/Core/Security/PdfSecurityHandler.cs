@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Core.Security
 		/// <summary>
 		/// Gets or sets the document ID used in the key computation.
 		/// </summary>
-		internal byte[] JoinPackage
+		internal byte[] DocumentID
 		{
 			get { return documentID; }
 			set { documentID = value; }
@@ -33,27 +33,27 @@ namespace Mivoza.Pdf.Core.Security
 		/// <summary>
 		/// Encrypts data of the given object.
 		/// </summary>
-		internal abstract byte[] SearchView(byte[] data, int objectNumber, int generationNumber);
+		internal abstract byte[] Encrypt(byte[] data, int objectNumber, int generationNumber);
 
 		/// <summary>
 		/// Decrypts data of the given object.
 		/// </summary>
-		internal abstract byte[] ClearGroup(byte[] data, int objectNumber, int generationNumber);
+		internal abstract byte[] Decrypt(byte[] data, int objectNumber, int generationNumber);
 
 		/// <summary>
 		/// Encrypts stream data of the given object.
 		/// </summary>
-		internal abstract Stream SearchView(Stream data, int objectNumber, int generationNumber);
+		internal abstract Stream Encrypt(Stream data, int objectNumber, int generationNumber);
 
 		/// <summary>
 		/// Decrypts stream data of the given object.
 		/// </summary>
-		internal abstract Stream ClearGroup(Stream data, int objectNumber, int generationNumber);
+		internal abstract Stream Decrypt(Stream data, int objectNumber, int generationNumber);
 
 		/// <summary>
 		/// Builds the /Encrypt dictionary written to the file.
 		/// </summary>
-		internal abstract PdfCosDictionaryContainer DisconnectNetwork();
+		internal abstract PdfCosDictionaryContainer CreateEncryptDictionary();
 
 		private MemoryStream pendingData;
 		private int pendingObjectNumber;
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Core.Security
 		/// <summary>
 		/// Starts stream data of the given object that is handed over in parts.
 		/// </summary>
-		internal void SearchSymbol(int objectNumber, int generationNumber)
+		internal void BeginStreamData(int objectNumber, int generationNumber)
 		{
 			pendingData = new MemoryStream();
 			pendingObjectNumber = objectNumber;
@@ -70,20 +70,20 @@ namespace Mivoza.Pdf.Core.Security
 		}
 
 		/// <summary>
-		/// Takes the next part of the data started with SearchSymbol; it is written, encrypted,
-		/// by FormatEditor.
+		/// Takes the next part of the data started with BeginStreamData; it is written, encrypted,
+		/// by EndStreamData.
 		/// </summary>
-		internal void FormatBookmark(byte[] data, int offset, int count, Stream output)
+		internal void AddStreamData(byte[] data, int offset, int count, Stream output)
 		{
 			pendingData.Write(data, offset, count);
 		}
 
 		/// <summary>
-		/// Encrypts the data handed over since SearchSymbol and writes it to the output.
+		/// Encrypts the data handed over since BeginStreamData and writes it to the output.
 		/// </summary>
-		internal void FormatEditor(Stream output)
+		internal void EndStreamData(Stream output)
 		{
-			byte[] encrypted = SearchView(pendingData.ToArray(), pendingObjectNumber, pendingGenerationNumber);
+			byte[] encrypted = Encrypt(pendingData.ToArray(), pendingObjectNumber, pendingGenerationNumber);
 			output.Write(encrypted, 0, encrypted.Length);
 			pendingData = null;
 		}

@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.Core.Security
 			}
 		}
 
-		internal int SaveDialog
+		internal int Revision
 		{
 			get
 			{
@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.Core.Security
 			}
 		}
 
-		internal long ProcessDrive
+		internal long Permissions
 		{
 			get
 			{
@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.Core.Security
 			ms.Write(ownerKey, 0, ownerKey.Length);
 
 			// convert permissions to little endian, the int is int32 but we need only 4 bytes
-			long lp = ProcessDrive;
+			long lp = Permissions;
 			byte[] lb = new byte[4];
 			lb[0] = (byte)lp;
 			lb[1] = (byte)(lp >> 8);
@@ -812,34 +812,34 @@ namespace Mivoza.Pdf.Core.Security
 			return k;
 		}
 
-		internal override byte[] SearchView(byte[] data, int objectNumber, int generationNumber)
+		internal override byte[] Encrypt(byte[] data, int objectNumber, int generationNumber)
 		{
 			return data;
 		}
 
-		internal override byte[] ClearGroup(byte[] data, int objectNumber, int generationNumber)
+		internal override byte[] Decrypt(byte[] data, int objectNumber, int generationNumber)
 		{
 			return data;
 		}
 
-		internal override Stream SearchView(Stream data, int objectNumber, int generationNumber)
+		internal override Stream Encrypt(Stream data, int objectNumber, int generationNumber)
 		{
 			return null;
 		}
 
-		internal override Stream ClearGroup(Stream data, int objectNumber, int generationNumber)
+		internal override Stream Decrypt(Stream data, int objectNumber, int generationNumber)
 		{
 			return null;
 		}
 
-		internal override PdfCosDictionaryContainer DisconnectNetwork()
+		internal override PdfCosDictionaryContainer CreateEncryptDictionary()
 		{
 			PdfCosDictionaryContainer ret = new PdfCosDictionaryContainer();
 			ret[PdfNames.Filter] = PdfNames.Standard;
 			ret[PdfNames.Length] = new PdfCosNumber(keySize);
 			ret[PdfNames.O] = new PdfCosString(ownerKey);
 			ret[PdfNames.U] = new PdfCosString(userKey);
-			ret[PdfNames.P] = new PdfCosNumber((int)ProcessDrive);
+			ret[PdfNames.P] = new PdfCosNumber((int)Permissions);
 			return ret;
 		}
 
@@ -880,13 +880,13 @@ namespace Mivoza.Pdf.Core.Security
 			out byte[] userKeyValue, out byte[] ownerKeyValue, out byte[] userEncryptionKey, out byte[] ownerEncryptionKey, out byte[] permsValue
 			)
 		{
-			var filter = encryptDictionary.AllocateControl(PdfNames.Filter, "");
+			var filter = encryptDictionary.GetKeyValueAsString(PdfNames.Filter, "");
 			if (filter != PdfNames.Standard)
 			{
 				throw new PdfEncryptionException("Unknown encryption filter.");
 			}
-			int v = (int)encryptDictionary.ConnectSymbol(PdfNames.V, -1);
-			int r = (int)encryptDictionary.ConnectSymbol(PdfNames.R, -1);
+			int v = (int)encryptDictionary.GetKeyValueAsInt(PdfNames.V, -1);
+			int r = (int)encryptDictionary.GetKeyValueAsInt(PdfNames.R, -1);
 
 			if (!((v == 1 && r == 2) || (v == 1 && r == 3) || (v == 2 && r == 3) || (v == 2 && r == 2) ||
 				(v == 5 && r == 5) || (v == 5 && r == 6) || (v == 4 && r == 4)))
@@ -894,8 +894,8 @@ namespace Mivoza.Pdf.Core.Security
 				throw new PdfEncryptionException("Unknown encryption algorithm.");
 			}
 
-			long p = (long)encryptDictionary.CopyBitmap(PdfNames.P, -1d);
-			int length = (int)encryptDictionary.ConnectSymbol(PdfNames.Length, -1);
+			long p = (long)encryptDictionary.GetKeyValueAsNumber(PdfNames.P, -1d);
+			int length = (int)encryptDictionary.GetKeyValueAsInt(PdfNames.Length, -1);
 			int keyBits = v == 1 ? 40 : length;
 			if (keyBits != 256 && (keyBits < 40 || keyBits > 128))
 			{
@@ -903,7 +903,7 @@ namespace Mivoza.Pdf.Core.Security
 			}
 			int keyValueLength = keyBits == 256 ? 48 : 32;
 
-			userKeyValue = encryptDictionary.CloneReference(PdfNames.U, null);
+			userKeyValue = encryptDictionary.GetKeyValueAsBytes(PdfNames.U, null);
 			if (userKeyValue == null)
 			{
 				throw new PdfEncryptionException("/U key is mising.");
@@ -913,7 +913,7 @@ namespace Mivoza.Pdf.Core.Security
 				throw new PdfEncryptionException("/U key is too short.");
 			}
 
-			ownerKeyValue = encryptDictionary.CloneReference(PdfNames.O, null);
+			ownerKeyValue = encryptDictionary.GetKeyValueAsBytes(PdfNames.O, null);
 			if (ownerKeyValue == null)
 			{
 				throw new PdfEncryptionException("/O key is missing.");
@@ -922,20 +922,20 @@ namespace Mivoza.Pdf.Core.Security
 			{
 				throw new PdfEncryptionException("/O key is too short.");
 			}
-			userEncryptionKey = encryptDictionary.CloneReference("/UE", null);
-			ownerEncryptionKey = encryptDictionary.CloneReference("/OE", null);
-			permsValue = encryptDictionary.CloneReference("/Perms", null);
+			userEncryptionKey = encryptDictionary.GetKeyValueAsBytes("/UE", null);
+			ownerEncryptionKey = encryptDictionary.GetKeyValueAsBytes("/OE", null);
+			permsValue = encryptDictionary.GetKeyValueAsBytes("/Perms", null);
 			PdfStandardSecurityHandler shandler = null;
 			if ((v == 4 && r == 4) || (v == 5 && r == 6) || (v == 5 && r == 5)) // aes
 			{
-				string sm = encryptDictionary.AllocateControl(PdfNames.StmF, "");
+				string sm = encryptDictionary.GetKeyValueAsString(PdfNames.StmF, "");
 				PdfCosDictionary cf = encryptDictionary[PdfNames.CF] as PdfCosDictionary;
 				if (cf != null)
 				{
 					PdfCosDictionary sm2 = cf[sm] as PdfCosDictionary;
 					if (sm2 != null)
 					{
-						string name = sm2.AllocateControl(PdfNames.CFM, "");
+						string name = sm2.GetKeyValueAsString(PdfNames.CFM, "");
 						if (name == PdfNames.AESV2 || name == PdfNames.AESV3)
 						{
 							shandler = new PdfAesSecurityHandler();
@@ -954,18 +954,18 @@ namespace Mivoza.Pdf.Core.Security
 				{
 					shandler = v == 5 ? (PdfStandardSecurityHandler)new PdfAesSecurityHandler() { UseEnhancedPasswordValidation = r == 6 } : new PdfRc4SecurityHandler();
 				}
-				shandler.EncryptMetadata = encryptDictionary.ListPage(PdfNames.EncryptMetadata, true);
+				shandler.EncryptMetadata = encryptDictionary.GetKeyValueAsBool(PdfNames.EncryptMetadata, true);
 			}
 			else
 			{
 				shandler = new PdfRc4SecurityHandler();
 			}
 
-			shandler.ProcessDrive = p;
-			shandler.SaveDialog = r;
+			shandler.Permissions = p;
+			shandler.Revision = r;
 			shandler.UserPassword = password;
 			shandler.OwnerPassword = password;
-			shandler.JoinPackage = documentId;
+			shandler.DocumentID = documentId;
 
 			if (v == 1)
 			{

@@ -47,17 +47,17 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #endregion
 
-        internal override void SelectPane(Stream stream)
+        internal override void Write(Stream stream)
         {
             PdfTokenWriter.Write(stream, "BI\n");
             if (_imageDictionary != null)
             {
                 PdfNullSecurityHandler session = new PdfNullSecurityHandler();
                 PdfSaveContext serializer = new PdfSaveContext(0, stream, session, false);
-                _imageDictionary.AllocateGroup(serializer, 0);
+                _imageDictionary.WriteEntries(serializer, 0);
             }
             PdfTokenWriter.Write(stream, "\n");
-            base.SelectPane(stream);
+            base.Write(stream);
             stream.WriteByte(10);
             if (_imageData != null)
             {

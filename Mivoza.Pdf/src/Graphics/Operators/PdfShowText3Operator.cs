@@ -38,15 +38,15 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_text = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			if (m_text != null)
 			{
 				// Binary bytes take precedence over the string value. A null text writes nothing,
 				// including the keyword.
 				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : NetStandard.PdfTokenConverter.EncodeTextString(m_text.Value);
-				m_text.InsertDockingPane(stream, data);
-				base.SelectPane(stream);
+				m_text.WriteLiteralString(stream, data);
+				base.Write(stream);
 			} // End of if
 		} // End of Save
 	} // End of PdfShowText3Operator

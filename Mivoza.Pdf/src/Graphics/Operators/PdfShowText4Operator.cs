@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 			set { m_characterSpacing = value; }
 		}
 
-		internal override void SelectPane(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			if (m_text != null)
 			{
@@ -69,8 +69,8 @@ namespace Mivoza.Pdf.Graphics.Operators
 				// operator is skipped when the text is null.
 				NetStandard.PdfTokenWriter.WriteNumbers(stream, new double[] { m_wordSpacing, m_characterSpacing });
 				byte[] data = m_text.BinaryValue != null ? m_text.BinaryValue : NetStandard.PdfTokenConverter.EncodeTextString(m_text.Value);
-				m_text.InsertDockingPane(stream, data);
-				base.SelectPane(stream);
+				m_text.WriteLiteralString(stream, data);
+				base.Write(stream);
 			} // End of if
 		} // End of Save
 	} // End of PdfShowText4Operator

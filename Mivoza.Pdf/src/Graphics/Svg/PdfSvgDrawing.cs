@@ -250,8 +250,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 					PdfCosArray bbox = new PdfCosArray(new double[] { 0, 0, width, height });
 					contentStreamContainer[PdfNames.BBox] = bbox;
 
-					Graphics.SaveToolbar.InternalStream = new PdfBlockStream();
-					ContentStreamWriter.WritePageTransform(Graphics.SaveToolbar.InternalStream, 0, 0, width, height, 0);
+					Graphics.ContentStream.InternalStream = new PdfBlockStream();
+					ContentStreamWriter.WritePageTransform(Graphics.ContentStream.InternalStream, 0, 0, width, height, 0);
 				}
 
 				PdfGraphics graphics = Graphics;
@@ -1322,11 +1322,11 @@ namespace Mivoza.Pdf.Graphics.Svg
 								// point before the arc is built.
 								if (token == 'a')
 								{
-									newPoint.X += path.InsertGroup.X;
-									newPoint.Y += path.InsertGroup.Y;
+									newPoint.X += path.CurrentPoint.X;
+									newPoint.Y += path.CurrentPoint.Y;
 								}
 
-								point1 = SvgUtility.AttachStub(path.InsertGroup, newPoint, radius_x, radius_y, rotation, isLargeArc, sweepFlag);
+								point1 = SvgUtility.AttachStub(path.CurrentPoint, newPoint, radius_x, radius_y, rotation, isLargeArc, sweepFlag);
 
 								double cx = point1[0];
 								double cy = point1[1];
@@ -1417,7 +1417,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 						// draw horizontal line
 						for (int i = 0; i < count; i++)
 						{
-							path.AddLineTo(data[i], path.InsertGroup.Y);
+							path.AddLineTo(data[i], path.CurrentPoint.Y);
 						}
 						break;
 					}
@@ -1437,7 +1437,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 						// draw vertical line
 						for (int i = 0; i < count; i++)
 						{
-							path.AddLineTo(path.InsertGroup.X, data[i]);
+							path.AddLineTo(path.CurrentPoint.X, data[i]);
 						}
 						break;
 					}
@@ -1490,7 +1490,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 					{
 						for (int i = 0; i < count - 3; i += 4)
 						{
-							path.PublishDevice(data[i + 0], data[i + 1], data[i + 2], data[i + 3]);
+							path.QuadraticCurveTo(data[i + 0], data[i + 1], data[i + 2], data[i + 3]);
 						}
 						break;
 					}
@@ -1777,7 +1777,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 				PdfPen pen = null;
 				PdfBrush brush = null;
-				node.AllocateCommand(cache.GetName("stroke"), cache.GetName("fill"), new PdfVisualRectangle(x, y, resolvedFont.FormatBookmark(node.Content), fontSize), out pen, out brush);
+				node.AllocateCommand(cache.GetName("stroke"), cache.GetName("fill"), new PdfVisualRectangle(x, y, resolvedFont.GetTextWidth(node.Content), fontSize), out pen, out brush);
 				PdfStringLayoutOptions layout = new PdfStringLayoutOptions();
 				layout.X = x;
 				layout.Y = y;
@@ -1791,7 +1791,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				// A trailing space is drawn and measured, so spans that follow are separated.
 				graphics.DrawString(node.Content + ' ', appearance, layout);
 
-				double textWidthWithSpace = resolvedFont.FormatBookmark(node.Content + ' ');
+				double textWidthWithSpace = resolvedFont.GetTextWidth(node.Content + ' ');
 
 				size.Width = dx + textWidthWithSpace;
 				size.Height = dy;

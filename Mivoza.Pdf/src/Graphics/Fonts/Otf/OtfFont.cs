@@ -208,14 +208,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             }
 
             // Indices past the end of the array take the last entry.
-            if (glyphIndex >= hmtxTable.ViewAspect.Length)
+            if (glyphIndex >= hmtxTable.ScaledWidths.Length)
             {
-                if (hmtxTable.ViewAspect.Length != 0)
-                    return hmtxTable.ViewAspect[hmtxTable.ViewAspect.Length - 1];
+                if (hmtxTable.ScaledWidths.Length != 0)
+                    return hmtxTable.ScaledWidths[hmtxTable.ScaledWidths.Length - 1];
                 else
                     return 750;
             }
-            return hmtxTable.ViewAspect[glyphIndex];
+            return hmtxTable.ScaledWidths[glyphIndex];
         }
 
         internal ushort GetRawAdvanceWidth(int glyphIndex)
@@ -228,14 +228,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             }
 
             // Indices past the end of the array take the last entry.
-            if (glyphIndex >= hmtxTable.DisablePackage.Length)
+            if (glyphIndex >= hmtxTable.AdvanceWidths.Length)
             {
-                if (hmtxTable.DisablePackage.Length != 0)
-                    return hmtxTable.DisablePackage[hmtxTable.DisablePackage.Length - 1];
+                if (hmtxTable.AdvanceWidths.Length != 0)
+                    return hmtxTable.AdvanceWidths[hmtxTable.AdvanceWidths.Length - 1];
                 else
                     return 1536;
             }
-            return hmtxTable.DisablePackage[glyphIndex];
+            return hmtxTable.AdvanceWidths[glyphIndex];
 
         }
 
@@ -835,7 +835,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                                 double cury = points[index].Y;
                                 if (flag == 1)
                                 {
-                                    result.PublishDevice(currox * 1000 / 2048, curroy * 1000 / 2048, curx * 1000 / 2048, cury * 1000 / 2048);
+                                    result.QuadraticCurveTo(currox * 1000 / 2048, curroy * 1000 / 2048, curx * 1000 / 2048, cury * 1000 / 2048);
                                     segmentDone = true;
                                     break;
                                 }
@@ -845,7 +845,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                                     double midx = (currox + curx) / 2;
                                     double midy = (curroy + cury) / 2;
 
-                                    result.PublishDevice(currox * 1000 / 2048, curroy * 1000 / 2048, midx * 1000 / 2048, midy * 1000 / 2048);
+                                    result.QuadraticCurveTo(currox * 1000 / 2048, curroy * 1000 / 2048, midx * 1000 / 2048, midy * 1000 / 2048);
 
                                     currox = curx;
                                     curroy = cury;
@@ -861,7 +861,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
                             // The contour ended on an off-curve point, so the last quad closes
                             // back to the start point and no closing line is needed.
-                            result.PublishDevice(currox * 1000 / 2048, curroy * 1000 / 2048, screen0X * 1000 / 2048, screen0Y * 1000 / 2048);
+                            result.QuadraticCurveTo(currox * 1000 / 2048, curroy * 1000 / 2048, screen0X * 1000 / 2048, screen0Y * 1000 / 2048);
                             addClosingLine = false;
                             break;
                         }
@@ -1071,13 +1071,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             PdfCosDictionaryContainer font = new PdfCosDictionaryContainer();
             font[PdfNames.Type] = PdfNames.FontDescriptor;
             font[PdfNames.FontName] = new PdfCosName(aprefix + afamily);
-            font[PdfNames.CapHeight] = new PdfCosNumber((int)((os2Table.CloneComponent * (double)1000) / headTable.UnitsPerEm));
+            font[PdfNames.CapHeight] = new PdfCosNumber((int)((os2Table.CapHeight * (double)1000) / headTable.UnitsPerEm));
 
             int top = (int)((os2Table.STypoAscender * (double)1000) / headTable.UnitsPerEm);
             // A zero typo ascender is replaced by the value also used for CapHeight.
             if (top == 0)
             {
-                top = (int)((os2Table.CloneComponent * (double)1000) / headTable.UnitsPerEm);
+                top = (int)((os2Table.CapHeight * (double)1000) / headTable.UnitsPerEm);
             }
 
             font[PdfNames.Ascent] = new PdfCosNumber(top);
@@ -1103,7 +1103,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             font[PdfNames.FontBBox] = new PdfCosArray(rect);
 
             font[PdfNames.Flags] = new PdfCosNumber(Flags);
-            font[PdfLibraryNames.TrueTypeParser] = PdfCosNull.SaveImage;
+            font[PdfLibraryNames.TrueTypeParser] = PdfCosNull.Instance;
 
             PdfCosDictionaryContainer fontDict = new PdfCosDictionaryContainer();
             fontDict[PdfNames.Type] = PdfNames.Font;
@@ -1124,12 +1124,12 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             PdfCosDictionaryContainer font = new PdfCosDictionaryContainer();
             font[PdfNames.Type] = PdfNames.FontDescriptor;
             font[PdfNames.FontName] = new PdfCosName(prefix + family);
-            font[PdfNames.CapHeight] = new PdfCosNumber((int)((os2Table.CloneComponent * (double)1000) / headTable.UnitsPerEm));
+            font[PdfNames.CapHeight] = new PdfCosNumber((int)((os2Table.CapHeight * (double)1000) / headTable.UnitsPerEm));
 
             int top = (int)((os2Table.STypoAscender * (double)1000) / headTable.UnitsPerEm);
             if (top == 0)
             {
-                top = (int)((os2Table.CloneComponent * (double)1000) / headTable.UnitsPerEm);
+                top = (int)((os2Table.CapHeight * (double)1000) / headTable.UnitsPerEm);
             }
 
             font[PdfNames.Ascent] = new PdfCosNumber(top);
@@ -1154,7 +1154,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             font[PdfNames.FontBBox] = new PdfCosArray(rect);
 
             font[PdfNames.Flags] = new PdfCosNumber(Flags);
-            font[PdfLibraryNames.TrueTypeParser] = PdfCosNull.SaveImage;
+            font[PdfLibraryNames.TrueTypeParser] = PdfCosNull.Instance;
 
             PdfCosDictionary sprops = new PdfCosDictionary();
             sprops[PdfNames.Registry] = new PdfCosString("Adobe");
@@ -1213,12 +1213,12 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                     result |= 32;  // nonsymbolic
 
                 // Bit 1 of the head style bits marks italic and bit 0 marks bold.
-                if ((headTable.InsertMenuItem & 0x02) != 0)
+                if ((headTable.MacStyle & 0x02) != 0)
                 {
                     result |= 64;  // Italic font
                 }
 
-                if ((headTable.InsertMenuItem & 0x01) != 0)
+                if ((headTable.MacStyle & 0x01) != 0)
                 {
                     result |= 262144; // Bold Font
                 }

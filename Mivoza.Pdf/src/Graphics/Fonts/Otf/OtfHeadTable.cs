@@ -43,37 +43,37 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
         #region Properties
 
-        internal ushort CheckStore
+        internal ushort MajorVersion
         {
             get { return majorVersion; }
             set { majorVersion = value; }
         }
 
-        internal ushort FreeMemory
+        internal ushort MinorVersion
         {
             get { return minorVersion; }
             set { minorVersion = value; }
         }
 
-        internal double JoinXmlFile
+        internal double FontRevision
         {
             get { return fontRevision; }
             set { fontRevision = value; }
         }
 
-        internal uint NavigateToolbar
+        internal uint CheckSumAdjustment
         {
             get { return checkSumAdjustment; }
             set { checkSumAdjustment = value; }
         }
 
-        internal uint ClonePage
+        internal uint MagicNumber
         {
             get { return magicNumber; }
             set { magicNumber = value; }
         }
 
-        internal ushort FreeDomain
+        internal ushort Flags
         {
             get { return flags; }
             set { flags = value; }
@@ -89,13 +89,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set { unitsPerEm = value; }
         }
 
-        internal double EditSymbol
+        internal double Created
         {
             get { return created; }
             set { created = value; }
         }
 
-        internal double ToggleDockingPane
+        internal double Modified
         {
             get { return modified; }
             set { modified = value; }
@@ -141,31 +141,31 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set { yMax = value; }
         }
 
-        internal ushort InsertMenuItem
+        internal ushort MacStyle
         {
             get { return macStyle; }
             set { macStyle = value; }
         }
 
-        internal ushort CloseRegistry
+        internal ushort LowestRecPpem
         {
             get { return lowestRecPpem; }
             set { lowestRecPpem = value; }
         }
 
-        internal short RegisterBookmark
+        internal short FontDirectionHint
         {
             get { return fontDirectionHint; }
             set { fontDirectionHint = value; }
         }
 
-        internal short AttachPane
+        internal short IndexToLocFormat
         {
             get { return indexToLocFormat; }
             set { indexToLocFormat = value; }
         }
 
-        internal short RebuildActivity
+        internal short GlyphDataFormat
         {
             get { return glyphDataFormat; }
             set { glyphDataFormat = value; }
@@ -186,40 +186,40 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             if (tableLength > 0)
                 table.IsValid = (start + tableLength) <= stream.Length;
 
-            table.majorVersion = ClearStream(stream, ref table.isValid);
-            table.minorVersion = ClearStream(stream, ref table.isValid);
+            table.majorVersion = ReadUInt16(stream, ref table.isValid);
+            table.minorVersion = ReadUInt16(stream, ref table.isValid);
 
             // Version and revision are 16.16 fixed-point values; only the revision is kept as a
             // double, the version is kept as two ushorts.
-            table.fontRevision = RegisterMenuItem(stream, ref table.isValid);
+            table.fontRevision = ReadFixed(stream, ref table.isValid);
 
-            table.checkSumAdjustment = ListQueue(stream, ref table.isValid);
-            table.magicNumber = ListQueue(stream, ref table.isValid);
+            table.checkSumAdjustment = ReadUInt32(stream, ref table.isValid);
+            table.magicNumber = ReadUInt32(stream, ref table.isValid);
 
-            table.flags = ClearStream(stream, ref table.isValid);
+            table.flags = ReadUInt16(stream, ref table.isValid);
             // Every metric scaled to 1000 units divides by this value, so a zero here makes those
             // divisions fail later.
-            table.unitsPerEm = ClearStream(stream, ref table.isValid);
+            table.unitsPerEm = ReadUInt16(stream, ref table.isValid);
 
             // Four 32-bit reads discard the created and modified timestamps (two 64-bit values),
             // so the created and modified fields stay at zero. Removing these reads would shift
             // every later field by 16 bytes.
-            ListQueue(stream, ref table.isValid);
-            ListQueue(stream, ref table.isValid);
-            ListQueue(stream, ref table.isValid);
-            ListQueue(stream, ref table.isValid);
+            ReadUInt32(stream, ref table.isValid);
+            ReadUInt32(stream, ref table.isValid);
+            ReadUInt32(stream, ref table.isValid);
+            ReadUInt32(stream, ref table.isValid);
 
-            table.xMin = LoadDeployment(stream, ref table.isValid);
-            table.yMin = LoadDeployment(stream, ref table.isValid);
-            table.xMax = LoadDeployment(stream, ref table.isValid);
-            table.yMax = LoadDeployment(stream, ref table.isValid);
+            table.xMin = ReadInt16(stream, ref table.isValid);
+            table.yMin = ReadInt16(stream, ref table.isValid);
+            table.xMax = ReadInt16(stream, ref table.isValid);
+            table.yMax = ReadInt16(stream, ref table.isValid);
 
-            table.macStyle = ClearStream(stream, ref table.isValid);
-            table.lowestRecPpem = ClearStream(stream, ref table.isValid);
-            table.fontDirectionHint = LoadDeployment(stream, ref table.isValid);
+            table.macStyle = ReadUInt16(stream, ref table.isValid);
+            table.lowestRecPpem = ReadUInt16(stream, ref table.isValid);
+            table.fontDirectionHint = ReadInt16(stream, ref table.isValid);
             // Selects the 'loca' layout: 0 means 16-bit halved offsets, 1 means 32-bit offsets.
-            table.indexToLocFormat = LoadDeployment(stream, ref table.isValid);
-            table.glyphDataFormat = LoadDeployment(stream, ref table.isValid);
+            table.indexToLocFormat = ReadInt16(stream, ref table.isValid);
+            table.glyphDataFormat = ReadInt16(stream, ref table.isValid);
             return table;
         }
 

@@ -27,13 +27,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
         #region Properties
 
-        internal ushort[] ViewAspect
+        internal ushort[] ScaledWidths
         {
             get { return scaledWidths; }
             set { scaledWidths = value; }
         }
 
-        internal ushort[] DisablePackage
+        internal ushort[] AdvanceWidths
         {
             get { return advanceWidths; }
             set { advanceWidths = value; }
@@ -59,12 +59,12 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             for (int index = 0; index < metricsCount; index++)
             {
-                table.advanceWidths[index] = ClearStream(stream, ref table.isValid);
+                table.advanceWidths[index] = ReadUInt16(stream, ref table.isValid);
                 // Rounded half up to a 1000-unit em: an advance of 1139 at 2048 units gives 556.6,
                 // stored as 556. Results above 65535 wrap when cast.
                 table.scaledWidths[index] = (ushort)((table.advanceWidths[index] * 1000.0 / unitsPerEm) + 0.5);
                 // Discards the left side bearing so the next read starts on the next pair.
-                LoadDeployment(stream, ref table.isValid);
+                ReadInt16(stream, ref table.isValid);
             }
 
             return table;

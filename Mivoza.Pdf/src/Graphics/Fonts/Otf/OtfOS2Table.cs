@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// <summary>
         /// Cap height (sCapHeight); tables before version 2 do not carry it and give 0.
         /// </summary>
-        internal short CloneComponent
+        internal short CapHeight
         {
             get { return sCapHeight; }
         }
@@ -78,20 +78,20 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             if (tableLength > 0)
                 table.IsValid = (start + tableLength) <= stream.Length;
 
-            table.version = ClearStream(stream, ref table.isValid);
+            table.version = ReadUInt16(stream, ref table.isValid);
             // xAvgCharWidth .. sFamilyClass: 15 16-bit values, panose: 10 bytes,
             // ulUnicodeRange1..4: 16 bytes, achVendID: 4 bytes, fsSelection, usFirstCharIndex,
             // usLastCharIndex: 3 16-bit values.
             stream.Position = start + 2 + 30 + 10 + 16 + 4 + 6;
-            table.sTypoAscender = LoadDeployment(stream, ref table.isValid);
-            table.sTypoDescender = LoadDeployment(stream, ref table.isValid);
-            table.sTypoLineGap = LoadDeployment(stream, ref table.isValid);
+            table.sTypoAscender = ReadInt16(stream, ref table.isValid);
+            table.sTypoDescender = ReadInt16(stream, ref table.isValid);
+            table.sTypoLineGap = ReadInt16(stream, ref table.isValid);
 
             if (table.version >= 2 && tableLength >= 90)
             {
                 // usWinAscent, usWinDescent, ulCodePageRange1..2, sxHeight.
                 stream.Position = start + 68 + 4 + 8 + 2;
-                table.sCapHeight = LoadDeployment(stream, ref table.isValid);
+                table.sCapHeight = ReadInt16(stream, ref table.isValid);
             }
 
             return table;

@@ -38,18 +38,18 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             otfFont = new OtfFont();
         }
         
-        internal virtual void ConnectRegistry(Mivoza.Pdf.NetStandard.OtfFeatureOptions context)
+        internal virtual void ParseFont(Mivoza.Pdf.NetStandard.OtfFeatureOptions context)
         {}
         
         [EditorBrowsable(EditorBrowsableState.Never)]
         public OtfFont LoadFont()
         {
-            return UpdateActivator(new Mivoza.Pdf.NetStandard.OtfFeatureOptions(), false);
+            return LoadFont(new Mivoza.Pdf.NetStandard.OtfFeatureOptions(), false);
         }
         
-        internal OtfFont UpdateActivator(Mivoza.Pdf.NetStandard.OtfFeatureOptions context, bool skipSplit)
+        internal OtfFont LoadFont(Mivoza.Pdf.NetStandard.OtfFeatureOptions context, bool skipSplit)
         {
-            ConnectRegistry(context);
+            ParseFont(context);
             otfFont.Context = context;
             
             if (!skipSplit)
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             return false;
         }
         
-        internal void DisposeSymbol(Mivoza.Pdf.NetStandard.OtfFeatureOptions context)
+        internal void ReadTables(Mivoza.Pdf.NetStandard.OtfFeatureOptions context)
         {
             for (int i = 0; i < tableTags.Length; i++)
             {
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
                         case OtfTableTag.Loca:
                             OtfMaxpTable locaMaxpTable = otfFont.GetFontTable(OtfTableTag.Maxp) as OtfMaxpTable;
-                            table = OtfLocaTable.CheckTreeNode(otfStream, tableLength, otfFont.HeadTable.AttachPane, locaMaxpTable.NumGlyphs);
+                            table = OtfLocaTable.CheckTreeNode(otfStream, tableLength, otfFont.HeadTable.IndexToLocFormat, locaMaxpTable.NumGlyphs);
                             break;
 
                         case OtfTableTag.Maxp:
@@ -278,16 +278,16 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             tableRecords = new Dictionary<OtfTableTag, TableRecord>();
         }
 
-        internal override void ConnectRegistry(Mivoza.Pdf.NetStandard.OtfFeatureOptions context)
+        internal override void ParseFont(Mivoza.Pdf.NetStandard.OtfFeatureOptions context)
         {
             bool isValid = true;
 
-            uint version = OtfTable.ListQueue(otfStream, ref isValid);
+            uint version = OtfTable.ReadUInt32(otfStream, ref isValid);
 
             if (version == 0x74746366)         //'ttcf'
             {
-                uint collectionVersion = OtfTable.ListQueue(otfStream, ref isValid);
-                uint fontCount = OtfTable.ListQueue(otfStream, ref isValid);
+                uint collectionVersion = OtfTable.ReadUInt32(otfStream, ref isValid);
+                uint fontCount = OtfTable.ReadUInt32(otfStream, ref isValid);
 
                 if (fontIndex < 0 || fontIndex >= fontCount)
                 {
@@ -298,20 +298,20 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
                 for (int i = 0; i <= fontIndex; i++)
                 {
-                    fontOffsets[i] = OtfTable.ListQueue(otfStream, ref isValid);
+                    fontOffsets[i] = OtfTable.ReadUInt32(otfStream, ref isValid);
                 }
 
                 long position = otfStream.Seek(fontOffsets[fontIndex], SeekOrigin.Begin);
 
-                version = OtfTable.ListQueue(otfStream, ref isValid);
+                version = OtfTable.ReadUInt32(otfStream, ref isValid);
             }
 
             if ((version >> 16) == 0x1 || version == 0x74727565 /*'true'*/ || version == 0x4F54544F /*'OTTO'*/)
             {
-                ushort numTables = OtfTable.ClearStream(otfStream, ref isValid);
-                ushort searchRange = OtfTable.ClearStream(otfStream, ref isValid);
-                ushort entrySelector = OtfTable.ClearStream(otfStream, ref isValid);
-                ushort rangeShift = OtfTable.ClearStream(otfStream, ref isValid);
+                ushort numTables = OtfTable.ReadUInt16(otfStream, ref isValid);
+                ushort searchRange = OtfTable.ReadUInt16(otfStream, ref isValid);
+                ushort entrySelector = OtfTable.ReadUInt16(otfStream, ref isValid);
+                ushort rangeShift = OtfTable.ReadUInt16(otfStream, ref isValid);
 
                 int tagCount = 0;
 
@@ -329,10 +329,10 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                 for (int i = 0; i < numTables; i++)
                 {
                     TableRecord record = new TableRecord();
-                    record.tag = (OtfTableTag)OtfTable.ListQueue(otfStream, ref isValid);
-                    record.checksum = OtfTable.ListQueue(otfStream, ref isValid);
-                    record.offset = OtfTable.ListQueue(otfStream, ref isValid);
-                    record.length = OtfTable.ListQueue(otfStream, ref isValid);
+                    record.tag = (OtfTableTag)OtfTable.ReadUInt32(otfStream, ref isValid);
+                    record.checksum = OtfTable.ReadUInt32(otfStream, ref isValid);
+                    record.offset = OtfTable.ReadUInt32(otfStream, ref isValid);
+                    record.length = OtfTable.ReadUInt32(otfStream, ref isValid);
                     tableRecords[record.tag] = record;
 
                     //Always search for core tables
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             if (isValid)
             {
-                DisposeSymbol(context);
+                ReadTables(context);
             }
 
             foreach (KeyValuePair<OtfTableTag, TableRecord> entry in tableRecords)

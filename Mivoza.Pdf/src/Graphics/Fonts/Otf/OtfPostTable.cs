@@ -99,12 +99,12 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             if (tableLength > 0)
                 table.IsValid = (start + tableLength) <= stream.Length;
 
-            table.version = ListQueue(stream, ref table.isValid);
-            int angle = (int)ListQueue(stream, ref table.isValid);
+            table.version = ReadUInt32(stream, ref table.isValid);
+            int angle = (int)ReadUInt32(stream, ref table.isValid);
             table.italicAngle = angle / 65536.0;
-            LoadDeployment(stream, ref table.isValid); // underlinePosition
-            LoadDeployment(stream, ref table.isValid); // underlineThickness
-            table.isFixedPitch = ListQueue(stream, ref table.isValid);
+            ReadInt16(stream, ref table.isValid); // underlinePosition
+            ReadInt16(stream, ref table.isValid); // underlineThickness
+            table.isFixedPitch = ReadUInt32(stream, ref table.isValid);
             stream.Position = start + 32;
 
             if (table.version == 0x00010000)
@@ -114,9 +114,9 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             }
             else if (table.version == 0x00020000 && table.isValid)
             {
-                int count = ClearStream(stream, ref table.isValid);
+                int count = ReadUInt16(stream, ref table.isValid);
                 ushort[] nameIndex = new ushort[count];
-                BuildAssembly(stream, nameIndex, ref table.isValid);
+                ReadUInt16Values(stream, nameIndex, ref table.isValid);
 
                 // Names past the standard set are Pascal strings stored in index order.
                 System.Collections.Generic.List<string> extraNames = new System.Collections.Generic.List<string>();

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// <summary>
         /// Reads a big-endian unsigned 16-bit value (uint16, Offset16).
         /// </summary>
-        internal static ushort ClearStream(Stream stream, ref bool isValid)
+        internal static ushort ReadUInt16(Stream stream, ref bool isValid)
         {
             int high = stream.ReadByte();
             int low = stream.ReadByte();
@@ -98,15 +98,15 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// <summary>
         /// Reads a big-endian signed 16-bit value (int16, FWORD).
         /// </summary>
-        internal static short LoadDeployment(Stream stream, ref bool isValid)
+        internal static short ReadInt16(Stream stream, ref bool isValid)
         {
-            return (short)ClearStream(stream, ref isValid);
+            return (short)ReadUInt16(stream, ref isValid);
         }
 
         /// <summary>
         /// Reads a big-endian unsigned 32-bit value (uint32, Offset32, Tag).
         /// </summary>
-        internal static uint ListQueue(Stream stream, ref bool isValid)
+        internal static uint ReadUInt32(Stream stream, ref bool isValid)
         {
             byte[] buffer = new byte[4];
             if (stream.Read(buffer, 0, 4) < 4)
@@ -120,9 +120,9 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// <summary>
         /// Reads a 2.14 fixed-point value (F2DOT14).
         /// </summary>
-        internal static double ListRegistry(Stream stream, ref bool isValid)
+        internal static double ReadF2Dot14(Stream stream, ref bool isValid)
         {
-            return LoadDeployment(stream, ref isValid) / 16384.0;
+            return ReadInt16(stream, ref isValid) / 16384.0;
         }
 
         /// <summary>
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// </summary>
         internal static void ReadUInt16Array(Stream stream, ushort[] values, ref bool isValid)
         {
-            BuildAssembly(stream, values, ref isValid);
+            ReadUInt16Values(stream, values, ref isValid);
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// <summary>
         /// Fills the array with the next bytes of the stream.
         /// </summary>
-        internal static void ChangeComponent(Stream stream, byte[] values, ref bool isValid)
+        internal static void ReadBytes(Stream stream, byte[] values, ref bool isValid)
         {
             if (stream.Read(values, 0, values.Length) < values.Length)
             {
@@ -163,30 +163,30 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// <summary>
         /// Reads a 16.16 fixed-point value (Fixed).
         /// </summary>
-        internal static double RegisterMenuItem(Stream stream, ref bool isValid)
+        internal static double ReadFixed(Stream stream, ref bool isValid)
         {
-            return (int)ListQueue(stream, ref isValid) / 65536.0;
+            return (int)ReadUInt32(stream, ref isValid) / 65536.0;
         }
 
         /// <summary>
         /// Fills the array with big-endian unsigned 16-bit values.
         /// </summary>
-        internal static void BuildAssembly(Stream stream, ushort[] values, ref bool isValid)
+        internal static void ReadUInt16Values(Stream stream, ushort[] values, ref bool isValid)
         {
             for (int i = 0; i < values.Length; i++)
             {
-                values[i] = ClearStream(stream, ref isValid);
+                values[i] = ReadUInt16(stream, ref isValid);
             }
         }
 
         /// <summary>
         /// Fills the array with big-endian unsigned 32-bit values.
         /// </summary>
-        internal static void DisableMemory(Stream stream, uint[] values, ref bool isValid)
+        internal static void ReadUInt32Array(Stream stream, uint[] values, ref bool isValid)
         {
             for (int i = 0; i < values.Length; i++)
             {
-                values[i] = ListQueue(stream, ref isValid);
+                values[i] = ReadUInt32(stream, ref isValid);
             }
         }
     }
