@@ -1,9 +1,7 @@
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
-using Foo = Mivoza.Pdf.NetStandard.PdfSyntaxHelper;
-using Bar = Mivoza.Pdf.NetStandard.PdfPageHelper;
-using Baz = Mivoza.Pdf.NetStandard.PdfStreamFilters;
+using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Annotations {
     /// <summary>
@@ -52,7 +50,7 @@ namespace Mivoza.Pdf.Annotations {
             get {
                 // The stored name keeps its leading slash, so Substring(1) strips it; a missing
                 // Name falls back to "/", which yields an empty string before decoding.
-                return Foo.UnescapeName(AnnotationDictionary.GetKeyValueAsString("/Name", "/").Substring(1));
+                return PdfSyntaxHelper.UnescapeName(AnnotationDictionary.GetKeyValueAsString("/Name", "/").Substring(1));
             }
 
             set {
@@ -63,7 +61,7 @@ namespace Mivoza.Pdf.Annotations {
 
                 if (value != IconName) {
                     // Recognised icon names are stored verbatim and trigger an appearance rebuild;
-                    // any other name goes through Foo.EscapeName and leaves the appearance as
+                    // any other name goes through PdfSyntaxHelper.EscapeName and leaves the appearance as
                     // it is.
                     if (PdfTextAnnotationName.IsKnownName(value)) {
                         AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + value);
@@ -71,7 +69,7 @@ namespace Mivoza.Pdf.Annotations {
                         return;
                     }
 
-                    AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + Foo.EscapeName(value));
+                    AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(value));
                 }
             }
         }
@@ -195,7 +193,7 @@ namespace Mivoza.Pdf.Annotations {
                             vRect.Width = appearance.Width;
                             vRect.Height = appearance.Height;
                             if (page != null) {
-                                PdfStandardRectangle rect = Bar.VisualToPageRectangle(vRect, page);
+                                PdfStandardRectangle rect = PdfPageHelper.VisualToPageRectangle(vRect, page);
                                 AnnotationDictionary[PdfNames.Rect] = rect.MediaBoxArray;
                             }
                         }
@@ -315,7 +313,7 @@ namespace Mivoza.Pdf.Annotations {
                 System.IO.MemoryStream destination = new System.IO.MemoryStream(value);
                 // The payload is compressed before storage, and the Filter entry is set to match
                 // it; changing either without the other leaves the data unreadable.
-                childUri.InternalStream = Baz.Compress(destination);
+                childUri.InternalStream = PdfStreamFilters.Compress(destination);
                 childUri[PdfNames.Filter] = PdfNames.FlateDecode;
                 destination.Dispose();
                 destination = null;

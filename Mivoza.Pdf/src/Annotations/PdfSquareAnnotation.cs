@@ -1,9 +1,7 @@
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
-using Foo = Mivoza.Pdf.NetStandard.PdfTokenWriter;
-using Bar = Mivoza.Pdf.NetStandard.PdfStreamFilters;
-using Baz = Mivoza.Pdf.NetStandard.ContentStreamWriter;
+using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Annotations
 {
@@ -205,10 +203,10 @@ namespace Mivoza.Pdf.Annotations
 
             double[] boxo = { 0, 0, width, height };
             stream[PdfNames.BBox] = new PdfCosArray(boxo);
-            double[] matrix = Baz.PageRotationMatrix(boxo, rotate);
+            double[] matrix = ContentStreamWriter.PageRotationMatrix(boxo, rotate);
             stream[PdfNames.Matrix] = new PdfCosArray(matrix);
             stream.InternalStream = new PdfBlockStream();
-            Foo.Write(stream.InternalStream, extGState);
+            PdfTokenWriter.Write(stream.InternalStream, extGState);
             double borderWidth = BorderWidth;
             // opid picks the paint operator: 0 none, 1 fill, 2 stroke, 3 fill and stroke. Border
             // adds 2 and interior adds 1.
@@ -218,32 +216,32 @@ namespace Mivoza.Pdf.Annotations
             // A zero width suppresses the stroke even when a border colour is set.
             if (BorderColor != null && borderWidth > 0) {
                 spid = BorderColor.GetComponents(doubleBuffer, 0);
-                Foo.WriteColor(stream.InternalStream, doubleBuffer, 0, spid, true);
+                PdfTokenWriter.WriteColor(stream.InternalStream, doubleBuffer, 0, spid, true);
                 opid = 2;
             }
 
             int spid1;
             if (InteriorColor != null) {
                 spid1 = InteriorColor.GetComponents(doubleBuffer, 0);
-                Foo.WriteColor(stream.InternalStream, doubleBuffer, 0, spid1, false);
+                PdfTokenWriter.WriteColor(stream.InternalStream, doubleBuffer, 0, spid1, false);
                 opid++;
             }
 
             if (borderWidth > 0) {
-                Foo.WriteNumbers(stream.InternalStream, new double[] { borderWidth });
-                Foo.Write(stream.InternalStream, "w\n");
+                PdfTokenWriter.WriteNumbers(stream.InternalStream, new double[] { borderWidth });
+                PdfTokenWriter.Write(stream.InternalStream, "w\n");
             }
 
             // The rectangle is inset by half the border width so the stroke stays inside the box;
             // e.g. width 2 on 100x40 gives 1 1 98 38.
-            Foo.WriteNumbers(stream.InternalStream, new double[] { borderWidth / 2.0, borderWidth / 2.0, width - borderWidth, height - borderWidth });
-            Foo.Write(stream.InternalStream, "re\n");
+            PdfTokenWriter.WriteNumbers(stream.InternalStream, new double[] { borderWidth / 2.0, borderWidth / 2.0, width - borderWidth, height - borderWidth });
+            PdfTokenWriter.Write(stream.InternalStream, "re\n");
 
             // With neither colour present the path is left unpainted.
-            Foo.Write(stream.InternalStream, ops[opid] + "\n");
+            PdfTokenWriter.Write(stream.InternalStream, ops[opid] + "\n");
             // The content is compressed last, after all operators have been written, and the
             // Filter entry is set to match.
-            stream.InternalStream = Bar.Compress(stream.InternalStream);
+            stream.InternalStream = PdfStreamFilters.Compress(stream.InternalStream);
             stream[PdfNames.Filter] = PdfNames.FlateDecode;
             PdfCosDictionary dict = new PdfCosDictionary();
             dict[PdfNames.N] = stream;
