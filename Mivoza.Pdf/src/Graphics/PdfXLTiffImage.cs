@@ -140,11 +140,11 @@ namespace Mivoza.Pdf.Graphics
 
       if (frame.Tags.ContainsKey(ActivityAttribute.captionHandle))
       {
-        TiffCompression photometricInterpretation = (TiffCompression) (int) frame.Tags[ActivityAttribute.captionHandle].JoinProcess;
+        TiffCompression compression = (TiffCompression) (int) frame.Tags[ActivityAttribute.captionHandle].JoinProcess;
         // These three TiffCompression values are refused for the frame.
-        if (photometricInterpretation == TiffCompression.captionHandle ||
-            photometricInterpretation == TiffCompression.urlHandle ||
-            photometricInterpretation == TiffCompression.parentQuery)
+        if (compression == TiffCompression.captionHandle ||
+            compression == TiffCompression.urlHandle ||
+            compression == TiffCompression.parentQuery)
         {
           throw new TiffDecodeException("Unsupported compression mode in TIFF image.");
         }
