@@ -421,340 +421,340 @@ namespace Mivoza.Pdf.NetStandard
 		/// captionHandle degrees. The translation is written first because each cm applies before
 		/// what is already set. Angles other than 0, 90, 180, 270 and -90 write nothing.
 		/// </summary>
-		internal static void WritePageTransform(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, int captionHandle)
+		internal static void WritePageTransform(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, int captionHandle)
 		{
 			//Coordinate system coincides with PDF (top-left)
 			if (captionHandle == 0)
 			{
-				PdfTokenWriter.Write(variableToken, "1 0 0 1 ");
+				PdfTokenWriter.Write(stream, "1 0 0 1 ");
 
-				PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, generatorAvailable });
+				PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession, generatorAvailable });
 
-				PdfTokenWriter.Write(variableToken, "cm\n");
+				PdfTokenWriter.Write(stream, "cm\n");
 
-				PdfTokenWriter.Write(variableToken, "1 0 0 -1 0 0 cm\n");
+				PdfTokenWriter.Write(stream, "1 0 0 -1 0 0 cm\n");
 			}
 
 			//Coordinate system rotated clockwise by 90 degree
 			if (captionHandle == 90)
 			{
-				PdfTokenWriter.Write(variableToken, "1 0 0 1 ");
+				PdfTokenWriter.Write(stream, "1 0 0 1 ");
 
-				PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength });
+				PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession, userDataLength });
 
-				PdfTokenWriter.Write(variableToken, "cm\n");
+				PdfTokenWriter.Write(stream, "cm\n");
 
-				PdfTokenWriter.Write(variableToken, "0 1 -1 0 0 0 cm\n");
+				PdfTokenWriter.Write(stream, "0 1 -1 0 0 0 cm\n");
 
-				PdfTokenWriter.Write(variableToken, "1 0 0 -1 0 0 cm\n");
+				PdfTokenWriter.Write(stream, "1 0 0 -1 0 0 cm\n");
 			}
 
 			//Coordinate system rotated clockwise by 180 degree
 			if (captionHandle == 180)
 			{
-				PdfTokenWriter.Write(variableToken, "1 0 0 1 ");
+				PdfTokenWriter.Write(stream, "1 0 0 1 ");
 
-				PdfTokenWriter.WriteNumbers(variableToken, new double[] { propStoreMap, userDataLength });
+				PdfTokenWriter.WriteNumbers(stream, new double[] { propStoreMap, userDataLength });
 
-				PdfTokenWriter.Write(variableToken, "cm\n");
+				PdfTokenWriter.Write(stream, "cm\n");
 
 				// -1 0 0 1 equals a 180-degree turn followed by the y flip, so this case needs no
 				// separate flip line.
-				PdfTokenWriter.Write(variableToken, "-1 0 0 1 0 0 cm\n");
+				PdfTokenWriter.Write(stream, "-1 0 0 1 0 0 cm\n");
 			}
 
 			//Coordinate system rotated clockwise by 270 degree
 			if (captionHandle == 270 || captionHandle == -90)
 			{
-				PdfTokenWriter.Write(variableToken, "1 0 0 1 ");
+				PdfTokenWriter.Write(stream, "1 0 0 1 ");
 
-				PdfTokenWriter.WriteNumbers(variableToken, new double[] { propStoreMap, generatorAvailable });
+				PdfTokenWriter.WriteNumbers(stream, new double[] { propStoreMap, generatorAvailable });
 
-				PdfTokenWriter.Write(variableToken, "cm\n");
+				PdfTokenWriter.Write(stream, "cm\n");
 
-				PdfTokenWriter.Write(variableToken, "0 -1 1 0 0 0 cm\n");
+				PdfTokenWriter.Write(stream, "0 -1 1 0 0 0 cm\n");
 
-				PdfTokenWriter.Write(variableToken, "1 0 0 -1 0 0 cm\n");
+				PdfTokenWriter.Write(stream, "1 0 0 -1 0 0 cm\n");
 			}
 		}
 
 		/// <summary>
 		/// Line width, w.
 		/// </summary>
-		internal static void SetLineWidth(System.IO.Stream variableToken, double rootSession)
+		internal static void SetLineWidth(System.IO.Stream stream, double rootSession)
 		{
-			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession });
 
-			PdfTokenWriter.Write(variableToken, "w\n");
+			PdfTokenWriter.Write(stream, "w\n");
 		}
 
 		/// <summary>
 		/// Miter limit, M.
 		/// </summary>
-		internal static void SetMiterLimit(System.IO.Stream variableToken, double rootSession)
+		internal static void SetMiterLimit(System.IO.Stream stream, double rootSession)
 		{
-			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession });
 
-			PdfTokenWriter.Write(variableToken, "M\n");
+			PdfTokenWriter.Write(stream, "M\n");
 		}
 
 		/// <summary>
 		/// Line cap style, J.
 		/// </summary>
-		internal static void SetLineCap(System.IO.Stream variableToken, int rootSession)
+		internal static void SetLineCap(System.IO.Stream stream, int rootSession)
 		{
-			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession });
 
-			PdfTokenWriter.Write(variableToken, "J\n");
+			PdfTokenWriter.Write(stream, "J\n");
 		}
 
 		/// <summary>
 		/// Line join style, j.
 		/// </summary>
-		internal static void SetLineJoin(System.IO.Stream variableToken, int rootSession)
+		internal static void SetLineJoin(System.IO.Stream stream, int rootSession)
 		{
-			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession });
 
-			PdfTokenWriter.Write(variableToken, "j\n");
+			PdfTokenWriter.Write(stream, "j\n");
 		}
 
 		/// <summary>
 		/// Dash pattern, d. A null array writes the solid-line form [] 0 d.
 		/// </summary>
-		internal static void SetDashPattern(System.IO.Stream variableToken, double[] rootSession, double userDataLength)
+		internal static void SetDashPattern(System.IO.Stream stream, double[] rootSession, double userDataLength)
 		{
 			if (rootSession == null)
 			{
-				PdfTokenWriter.Write(variableToken, "[] 0 d\n");
+				PdfTokenWriter.Write(stream, "[] 0 d\n");
 			}
 			else
 			{
-				PdfTokenWriter.Write(variableToken, "[");
+				PdfTokenWriter.Write(stream, "[");
 
-				PdfTokenWriter.WriteNumbers(variableToken, rootSession);
+				PdfTokenWriter.WriteNumbers(stream, rootSession);
 
-				PdfTokenWriter.Write(variableToken, "] ");
+				PdfTokenWriter.Write(stream, "] ");
 
-				PdfTokenWriter.WriteNumbers(variableToken, new double[] { userDataLength });
+				PdfTokenWriter.WriteNumbers(stream, new double[] { userDataLength });
 
-				PdfTokenWriter.Write(variableToken, "d\n");
+				PdfTokenWriter.Write(stream, "d\n");
 			}
 		}
 
 		/// <summary>
 		/// Concatenates the six matrix values onto the current transform with cm.
 		/// </summary>
-		internal static void ConcatenateMatrix(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle)
+		internal static void ConcatenateMatrix(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle)
 		{
-			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
 
-			PdfTokenWriter.Write(variableToken, "cm\n");
+			PdfTokenWriter.Write(stream, "cm\n");
 		}
 
 		/// <summary>
 		/// Applies the named graphics state dictionary with gs. rootSession must already be a
 		/// resource name.
 		/// </summary>
-		internal static void SetGraphicsState(System.IO.Stream variableToken, string rootSession)
+		internal static void SetGraphicsState(System.IO.Stream stream, string rootSession)
 		{
-			PdfTokenWriter.Write(variableToken, rootSession);
+			PdfTokenWriter.Write(stream, rootSession);
 
-			PdfTokenWriter.Write(variableToken, " gs\n");
+			PdfTokenWriter.Write(stream, " gs\n");
 		}
 
 		/// <summary>
 		/// Saves the graphics state. Each q must be matched by a later Q in the same stream.
 		/// </summary>
-		internal static void SaveGraphicsState(System.IO.Stream variableToken)
+		internal static void SaveGraphicsState(System.IO.Stream stream)
 		{
-			PdfTokenWriter.Write(variableToken, "q\n");
+			PdfTokenWriter.Write(stream, "q\n");
 		}
 
-		internal static void RestoreGraphicsState(System.IO.Stream variableToken)
+		internal static void RestoreGraphicsState(System.IO.Stream stream)
 		{
-			PdfTokenWriter.Write(variableToken, "Q\n");
+			PdfTokenWriter.Write(stream, "Q\n");
 		}
 
 		/// <summary>
 		/// Intersects the clip with the current path using the nonzero rule. n then ends the path
 		/// without painting it.
 		/// </summary>
-		internal static void ClipNonZero(System.IO.Stream variableToken)
+		internal static void ClipNonZero(System.IO.Stream stream)
 		{
-			PdfTokenWriter.Write(variableToken, "W\nn\n");
+			PdfTokenWriter.Write(stream, "W\nn\n");
 		}
 
 		/// <summary>
 		/// Same as ClipNonZero but with the even-odd rule.
 		/// </summary>
-		internal static void ClipEvenOdd(System.IO.Stream variableToken)
+		internal static void ClipEvenOdd(System.IO.Stream stream)
 		{
-			PdfTokenWriter.Write(variableToken, "W*\nn\n");
+			PdfTokenWriter.Write(stream, "W*\nn\n");
 		}
 
-		internal static void SetStrokeColorSpace(System.IO.Stream variableToken, string rootSession)
+		internal static void SetStrokeColorSpace(System.IO.Stream stream, string rootSession)
 		{
-			PdfTokenWriter.Write(variableToken, rootSession);
+			PdfTokenWriter.Write(stream, rootSession);
 
-			PdfTokenWriter.Write(variableToken, " CS\n");
+			PdfTokenWriter.Write(stream, " CS\n");
 		}
 
-		internal static void SetFillColorSpace(System.IO.Stream variableToken, string rootSession)
+		internal static void SetFillColorSpace(System.IO.Stream stream, string rootSession)
 		{
-			PdfTokenWriter.Write(variableToken, rootSession);
+			PdfTokenWriter.Write(stream, rootSession);
 
-			PdfTokenWriter.Write(variableToken, " cs\n");
+			PdfTokenWriter.Write(stream, " cs\n");
 		}
 
-		internal static void SetStrokeColor(System.IO.Stream variableToken, PdfColorSpace rootSession, double[] userDataLength, int propStoreMap, int generatorAvailable)
+		internal static void SetStrokeColor(System.IO.Stream stream, PdfColorSpace rootSession, double[] userDataLength, int propStoreMap, int generatorAvailable)
 		{
-			PdfTokenWriter.WriteNumbers(variableToken, userDataLength, propStoreMap, generatorAvailable);
+			PdfTokenWriter.WriteNumbers(stream, userDataLength, propStoreMap, generatorAvailable);
 
-			PdfTokenWriter.Write(variableToken, rootSession.AttachStub + "\n");
+			PdfTokenWriter.Write(stream, rootSession.AttachStub + "\n");
 		}
 
 		/// <summary>
 		/// Stroke colour with SCN. The components are written first, then the pattern name if one
 		/// is given, because the operands must come before the operator.
 		/// </summary>
-		internal static void SetStrokeColorWithPattern(System.IO.Stream variableToken, PdfColorSpace rootSession, string userDataLength, double[] propStoreMap, int generatorAvailable, int captionHandle)
+		internal static void SetStrokeColorWithPattern(System.IO.Stream stream, PdfColorSpace rootSession, string userDataLength, double[] propStoreMap, int generatorAvailable, int captionHandle)
 		{
 			if (propStoreMap != null)
 			{
-				PdfTokenWriter.WriteNumbers(variableToken, propStoreMap, generatorAvailable, captionHandle);
+				PdfTokenWriter.WriteNumbers(stream, propStoreMap, generatorAvailable, captionHandle);
 			}
 
 			if (userDataLength != null)
 			{
-				PdfTokenWriter.Write(variableToken, userDataLength + " ");
+				PdfTokenWriter.Write(stream, userDataLength + " ");
 			}
 
-			PdfTokenWriter.Write(variableToken, "SCN\n");
+			PdfTokenWriter.Write(stream, "SCN\n");
 		}
 
-		internal static void SetFillColor(System.IO.Stream variableToken, PdfColorSpace rootSession, double[] userDataLength, int propStoreMap, int generatorAvailable)
+		internal static void SetFillColor(System.IO.Stream stream, PdfColorSpace rootSession, double[] userDataLength, int propStoreMap, int generatorAvailable)
 		{
-			PdfTokenWriter.WriteNumbers(variableToken, userDataLength, propStoreMap, generatorAvailable);
+			PdfTokenWriter.WriteNumbers(stream, userDataLength, propStoreMap, generatorAvailable);
 
-			PdfTokenWriter.Write(variableToken, rootSession.HideServer + "\n");
+			PdfTokenWriter.Write(stream, rootSession.HideServer + "\n");
 		}
 
 		/// <summary>
 		/// Fill colour counterpart of SetStrokeColorWithPattern, using scn.
 		/// </summary>
-		internal static void SetFillColorWithPattern(System.IO.Stream variableToken, PdfColorSpace rootSession, string userDataLength, double[] propStoreMap, int generatorAvailable, int captionHandle)
+		internal static void SetFillColorWithPattern(System.IO.Stream stream, PdfColorSpace rootSession, string userDataLength, double[] propStoreMap, int generatorAvailable, int captionHandle)
 		{
 			if (propStoreMap != null)
 			{
-				PdfTokenWriter.WriteNumbers(variableToken, propStoreMap, generatorAvailable, captionHandle);
+				PdfTokenWriter.WriteNumbers(stream, propStoreMap, generatorAvailable, captionHandle);
 			}
 
 			if (userDataLength != null)
 			{
-				PdfTokenWriter.Write(variableToken, userDataLength + " ");
+				PdfTokenWriter.Write(stream, userDataLength + " ");
 			}
 
-			PdfTokenWriter.Write(variableToken, "scn\n");
+			PdfTokenWriter.Write(stream, "scn\n");
 		}
 
 		/// <summary>
 		/// The painting operators below each end the current path.
 		/// </summary>
-		internal static void Stroke(System.IO.Stream variableToken)
+		internal static void Stroke(System.IO.Stream stream)
 		{
-			PdfTokenWriter.Write(variableToken, "S\n");
+			PdfTokenWriter.Write(stream, "S\n");
 		}
 
-		internal static void Fill(System.IO.Stream variableToken)
+		internal static void Fill(System.IO.Stream stream)
 		{
-			PdfTokenWriter.Write(variableToken, "f\n");
+			PdfTokenWriter.Write(stream, "f\n");
 		}
 
-		internal static void FillEvenOdd(System.IO.Stream variableToken)
+		internal static void FillEvenOdd(System.IO.Stream stream)
 		{
-			PdfTokenWriter.Write(variableToken, "f*\n");
+			PdfTokenWriter.Write(stream, "f*\n");
 		}
 
-		internal static void FillAndStroke(System.IO.Stream variableToken)
+		internal static void FillAndStroke(System.IO.Stream stream)
 		{
-			PdfTokenWriter.Write(variableToken, "B\n");
+			PdfTokenWriter.Write(stream, "B\n");
 		}
 
-		internal static void FillAndStrokeEvenOdd(System.IO.Stream variableToken)
+		internal static void FillAndStrokeEvenOdd(System.IO.Stream stream)
 		{
-			PdfTokenWriter.Write(variableToken, "B*\n");
+			PdfTokenWriter.Write(stream, "B*\n");
 		}
 
-		internal static void EndPath(System.IO.Stream variableToken)
+		internal static void EndPath(System.IO.Stream stream)
 		{
-			PdfTokenWriter.Write(variableToken, "n\n");
+			PdfTokenWriter.Write(stream, "n\n");
 		}
 
-		internal static void PaintShading(System.IO.Stream variableToken, string rootSession)
+		internal static void PaintShading(System.IO.Stream stream, string rootSession)
 		{
-			PdfTokenWriter.Write(variableToken, rootSession);
+			PdfTokenWriter.Write(stream, rootSession);
 
-			PdfTokenWriter.Write(variableToken, " sh\n");
+			PdfTokenWriter.Write(stream, " sh\n");
 		}
 
-		internal static void ClosePath(System.IO.Stream variableToken)
+		internal static void ClosePath(System.IO.Stream stream)
 		{
-			PdfTokenWriter.Write(variableToken, "h\n");
+			PdfTokenWriter.Write(stream, "h\n");
 		}
 
 		/// <summary>
 		/// m starts a new subpath. l, c, v and y below all extend the current one.
 		/// </summary>
-		internal static void MoveTo(System.IO.Stream variableToken, double rootSession, double userDataLength)
+		internal static void MoveTo(System.IO.Stream stream, double rootSession, double userDataLength)
 		{
-			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession, userDataLength });
 
-			PdfTokenWriter.Write(variableToken, "m\n");
+			PdfTokenWriter.Write(stream, "m\n");
 		}
 
-		internal static void LineTo(System.IO.Stream variableToken, double rootSession, double userDataLength)
+		internal static void LineTo(System.IO.Stream stream, double rootSession, double userDataLength)
 		{
-			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession, userDataLength });
 
-			PdfTokenWriter.Write(variableToken, "l\n");
+			PdfTokenWriter.Write(stream, "l\n");
 		}
 
-		internal static void CurveTo(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle)
+		internal static void CurveTo(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle)
 		{
-			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
 
-			PdfTokenWriter.Write(variableToken, "c\n");
+			PdfTokenWriter.Write(stream, "c\n");
 		}
 
 		/// <summary>
 		/// v curve: the first control point is the current point, so only the second control point
 		/// and the end point are written.
 		/// </summary>
-		internal static void CurveToV(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
+		internal static void CurveToV(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
 		{
-			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
 
-			PdfTokenWriter.Write(variableToken, "v\n");
+			PdfTokenWriter.Write(stream, "v\n");
 		}
 
 		/// <summary>
 		/// y curve: the second control point is the end point itself.
 		/// </summary>
-		internal static void CurveToY(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
+		internal static void CurveToY(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
 		{
-			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
 
-			PdfTokenWriter.Write(variableToken, "y\n");
+			PdfTokenWriter.Write(stream, "y\n");
 		}
 
 		/// <summary>
 		/// A single straight segment, written as move then line.
 		/// </summary>
-		internal static void DrawLine(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
+		internal static void DrawLine(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
 		{
-			MoveTo(variableToken, rootSession, userDataLength);
+			MoveTo(stream, rootSession, userDataLength);
 
-			LineTo(variableToken, propStoreMap, generatorAvailable);
+			LineTo(stream, propStoreMap, generatorAvailable);
 		}
 
 		/// <summary>
@@ -762,7 +762,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// generatorAvailable, turned captionHandle degrees about its top-left corner. The top-left
 		/// corner needs no rotation, so it is written directly.
 		/// </summary>
-		internal static void ToggleDisk(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle)
+		internal static void ToggleDisk(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle)
 		{
 			double nonStyleX, nonStyleY;
 
@@ -776,15 +776,15 @@ namespace Mivoza.Pdf.NetStandard
 
 			RotatePoint(rootSession, userDataLength, rootSession, userDataLength + generatorAvailable, captionHandle, out railsConfig, out screenHeader);
 
-			MoveTo(variableToken, rootSession, userDataLength);
+			MoveTo(stream, rootSession, userDataLength);
 
-			LineTo(variableToken, nonStyleX, nonStyleY);
+			LineTo(stream, nonStyleX, nonStyleY);
 
-			LineTo(variableToken, deferredComparer, viewAssistant);
+			LineTo(stream, deferredComparer, viewAssistant);
 
-			LineTo(variableToken, railsConfig, screenHeader);
+			LineTo(stream, railsConfig, screenHeader);
 
-			ClosePath(variableToken);
+			ClosePath(stream);
 		}
 
 		/// <summary>
@@ -793,7 +793,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// one y curve whose control point is the box corner itself. All points are computed
 		/// unrotated first and then rotated in place.
 		/// </summary>
-		internal static void SearchDeployment(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance)
+		internal static void SearchDeployment(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance)
 		{
 			double cawxLocator = rootSession;
 
@@ -867,30 +867,30 @@ namespace Mivoza.Pdf.NetStandard
 
 			// The path starts just right of the top-left corner and goes clockwise on the page.
 			// The last y curve ends back at this start point, so no h is written.
-			MoveTo(variableToken, userHost, railsConfig);
+			MoveTo(stream, userHost, railsConfig);
 
-			LineTo(variableToken, clientData, sqlCaption);
+			LineTo(stream, clientData, sqlCaption);
 
-			CurveToY(variableToken, dataAvailable, nonStyleY, jsonStringify, monitorPassword);
+			CurveToY(stream, dataAvailable, nonStyleY, jsonStringify, monitorPassword);
 
-			LineTo(variableToken, parseTree, nuunitAttribute);
+			LineTo(stream, parseTree, nuunitAttribute);
 
-			CurveToY(variableToken, deferredComparer, viewAssistant, qsqlResult, errorPackets);
+			CurveToY(stream, deferredComparer, viewAssistant, qsqlResult, errorPackets);
 
-			LineTo(variableToken, clsCompound, plotType);
+			LineTo(stream, clsCompound, plotType);
 
-			CurveToY(variableToken, captionSession, screenHeader, captionService, formatError);
+			CurveToY(stream, captionSession, screenHeader, captionService, formatError);
 
-			LineTo(variableToken, smqAttribute, keyboardRow);
+			LineTo(stream, smqAttribute, keyboardRow);
 
-			CurveToY(variableToken, rootSession, userDataLength, userHost, railsConfig);
+			CurveToY(stream, rootSession, userDataLength, userHost, railsConfig);
 		}
 
 		/// <summary>
 		/// Rounded rectangle with c curves. 0.55 is close to the 0.5523 quarter-circle constant, so
 		/// each corner comes out close to an elliptical quarter.
 		/// </summary>
-		internal static void UnregisterActivity(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance)
+		internal static void UnregisterActivity(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance)
 		{
 			double objWrapper = 0.55;
 
@@ -1003,49 +1003,49 @@ namespace Mivoza.Pdf.NetStandard
 			// Order: start after the top-left radius, top edge, top-right curve, then right,
 			// bottom and left edges, each followed by its corner. The last curve returns to the
 			// start, and no h is written.
-			MoveTo(variableToken, plotLimits, plotModule);
+			MoveTo(stream, plotLimits, plotModule);
 
-			LineTo(variableToken, xlsWorkbook, xlsFormat);
+			LineTo(stream, xlsWorkbook, xlsFormat);
 
-			CurveTo(variableToken, xlsxStyle, pstStyle, tinySlider, gridConstant, mtxMatrix, cachConnected);
+			CurveTo(stream, xlsxStyle, pstStyle, tinySlider, gridConstant, mtxMatrix, cachConnected);
 
-			LineTo(variableToken, zoomFactor, menuPage);
+			LineTo(stream, zoomFactor, menuPage);
 
-			CurveTo(variableToken, myspreadModule, freebsdDirective, credentialsParameters, msqMemory, vttClient, dgramBase);
+			CurveTo(stream, myspreadModule, freebsdDirective, credentialsParameters, msqMemory, vttClient, dgramBase);
 
-			LineTo(variableToken, formatCaption, openDocument);
+			LineTo(stream, formatCaption, openDocument);
 
-			CurveTo(variableToken, myfilesEngine, unixClient, environmentCmd, tablesName, sqliteToken, sqlserverFilter);
+			CurveTo(stream, myfilesEngine, unixClient, environmentCmd, tablesName, sqliteToken, sqlserverFilter);
 
-			LineTo(variableToken, pgroupsGlue, oracleParser);
+			LineTo(stream, pgroupsGlue, oracleParser);
 
-			CurveTo(variableToken, sskNumber, tcpClient, sshPacket, userEvent, rtfContent, propStoreCore);
+			CurveTo(stream, sskNumber, tcpClient, sshPacket, userEvent, rtfContent, propStoreCore);
 		}
 
 		/// <summary>
 		/// Closed polygon from a flat array of x,y pairs. The array needs at least one pair and an
 		/// even length, or the loop reads past the end.
 		/// </summary>
-		internal static void CloseSolution(System.IO.Stream variableToken, double[] rootSession)
+		internal static void CloseSolution(System.IO.Stream stream, double[] rootSession)
 		{
-			MoveTo(variableToken, rootSession[0], rootSession[1]);
+			MoveTo(stream, rootSession[0], rootSession[1]);
 
 			for (int i = 2; i < rootSession.Length; i = i + 2)
 			{
-				LineTo(variableToken, rootSession[i], rootSession[i + 1]);
+				LineTo(stream, rootSession[i], rootSession[i + 1]);
 			}
 
-			ClosePath(variableToken);
+			ClosePath(stream);
 		}
 
 		/// <summary>
 		/// One closed subpath per polygon. With the even-odd fill these can form holes.
 		/// </summary>
-		internal static void TestNetwork(System.IO.Stream variableToken, double[][] rootSession)
+		internal static void TestNetwork(System.IO.Stream stream, double[][] rootSession)
 		{
 			for (int i = 0; i < rootSession.Length; i++)
 			{
-				CloseSolution(variableToken, rootSession[i]);
+				CloseSolution(stream, rootSession[i]);
 			}
 		}
 
@@ -1055,7 +1055,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// degrees about the box's top-left corner. No h is written, but the last curve ends at the
 		/// start point.
 		/// </summary>
-		internal static void ReduceTextFile(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle)
+		internal static void ReduceTextFile(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle)
 		{
 			double matcherResult = 0.55;
 
@@ -1141,15 +1141,15 @@ namespace Mivoza.Pdf.NetStandard
 
 			RotatePoint(rootSession, userDataLength, carouselToolbar, netlistName, captionHandle, out carouselToolbar, out netlistName);
 
-			MoveTo(variableToken, convCoords, convServer);
+			MoveTo(stream, convCoords, convServer);
 
-			CurveTo(variableToken, viewRobot, faxDocument, socketFilter, identifierSession, brandManager, sendcharHelper);
+			CurveTo(stream, viewRobot, faxDocument, socketFilter, identifierSession, brandManager, sendcharHelper);
 
-			CurveTo(variableToken, indexMax, billCount, engineOn, quitParent, escapeParsed, extractColor);
+			CurveTo(stream, indexMax, billCount, engineOn, quitParent, escapeParsed, extractColor);
 
-			CurveTo(variableToken, escapeChild, extractArray, appAccess, userPassword, responseData, responseCur);
+			CurveTo(stream, escapeChild, extractArray, appAccess, userPassword, responseData, responseCur);
 
-			CurveTo(variableToken, calloutCurrent, anchorArgument, shmSegment, factoryImage, carouselToolbar, netlistName);
+			CurveTo(stream, calloutCurrent, anchorArgument, shmSegment, factoryImage, carouselToolbar, netlistName);
 		}
 
 		/// <summary>
@@ -1157,7 +1157,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// activeHandler 0 draws an open arc, 1 a pie slice from the centre, and 2 a chord closed
 		/// by h. Segments are split as in EllipticalArcToBeziers.
 		/// </summary>
-		internal static void UpdateWindow(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, int activeHandler)
+		internal static void UpdateWindow(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, int activeHandler)
 		{
 			double maxCount;
 
@@ -1247,14 +1247,14 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						case 0:
 						case 2:
-							MoveTo(variableToken, sourceRow[0], sourceRow[1]);
+							MoveTo(stream, sourceRow[0], sourceRow[1]);
 
 							break;
 
 						case 1:
-							MoveTo(variableToken, backupState, drawData);
+							MoveTo(stream, backupState, drawData);
 
-							LineTo(variableToken, sourceRow[0], sourceRow[1]);
+							LineTo(stream, sourceRow[0], sourceRow[1]);
 
 							break;
 					}
@@ -1262,41 +1262,41 @@ namespace Mivoza.Pdf.NetStandard
 					portalUrl = false;
 				}
 
-				CurveTo(variableToken, sourceRow[2], sourceRow[3], sourceRow[4], sourceRow[5], sourceRow[6], sourceRow[7]);
+				CurveTo(stream, sourceRow[2], sourceRow[3], sourceRow[4], sourceRow[5], sourceRow[6], sourceRow[7]);
 			}
 
 			// Mode 1 closes from the arc end back to the centre. Mode 2 closes straight back to
 			// the arc start.
 			if (activeHandler == 1 || activeHandler == 2)
 			{
-				ClosePath(variableToken);
+				ClosePath(stream);
 			}
 		}
 
 		/// <summary>
 		/// One cubic curve from (rootSession, userDataLength), written as its own subpath.
 		/// </summary>
-		internal static void UnregisterDockingPane(System.IO.Stream variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, double activeHandler)
+		internal static void UnregisterDockingPane(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, double activeHandler)
 		{
-			MoveTo(variableToken, rootSession, userDataLength);
+			MoveTo(stream, rootSession, userDataLength);
 
-			CurveTo(variableToken, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler);
+			CurveTo(stream, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler);
 		}
 
 		/// <summary>
 		/// Closed path of curves from a flat array: a start pair, then groups of six values. The
 		/// length must be 2 + 6k.
 		/// </summary>
-		internal static void FormatTemplate(System.IO.Stream variableToken, double[] rootSession)
+		internal static void FormatTemplate(System.IO.Stream stream, double[] rootSession)
 		{
-			MoveTo(variableToken, rootSession[0], rootSession[1]);
+			MoveTo(stream, rootSession[0], rootSession[1]);
 
 			for (int i = 2; i < rootSession.Length; i = i + 6)
 			{
-				CurveTo(variableToken, rootSession[i], rootSession[i + 1], rootSession[i + 2], rootSession[i + 3], rootSession[i + 4], rootSession[i + 5]);
+				CurveTo(stream, rootSession[i], rootSession[i + 1], rootSession[i + 2], rootSession[i + 3], rootSession[i + 4], rootSession[i + 5]);
 			}
 
-			ClosePath(variableToken);
+			ClosePath(stream);
 		}
 
 		/// <summary>
@@ -1305,7 +1305,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// dataAvailable multiply the scale, so -1 mirrors the image along that axis. The image is
 		/// wrapped in q/Q so the matrices do not leak to later content.
 		/// </summary>
-		internal static void DrawXObject(System.IO.Stream variableToken, string rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, double activeHandler, int parentQuery, int dataAvailable)
+		internal static void DrawXObject(System.IO.Stream stream, string rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, double activeHandler, int parentQuery, int dataAvailable)
 		{
 			// The angle is negated because the page y axis points down, so a positive caller angle
 			// turns the same way as RotatePoint.
@@ -1340,34 +1340,34 @@ namespace Mivoza.Pdf.NetStandard
 				RotatePoint(userDataLength, propStoreMap, userDataLength + generatorAvailable, propStoreMap + captionHandle, -urlHandle, out builderOf, out sessionFormat);
 			}
 
-			PdfTokenWriter.Write(variableToken, "q\n");
+			PdfTokenWriter.Write(stream, "q\n");
 
-			PdfTokenWriter.WriteNumbers(variableToken, new double[] { browserElement, yahooValidator, -yahooValidator, browserElement, builderOf, sessionFormat });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { browserElement, yahooValidator, -yahooValidator, browserElement, builderOf, sessionFormat });
 
-			PdfTokenWriter.Write(variableToken, "cm\n");
+			PdfTokenWriter.Write(stream, "cm\n");
 
 			// Scales the unit square to width and height, applying the mirror signs. The height is
 			// negated so the image is not upside down in the y-down system.
-			PdfTokenWriter.WriteNumbers(variableToken, new double[] { propStoreInstance * dataAvailable, 0, 0, -activeHandler * parentQuery, 0, 0 });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { propStoreInstance * dataAvailable, 0, 0, -activeHandler * parentQuery, 0, 0 });
 
-			PdfTokenWriter.Write(variableToken, "cm\n");
+			PdfTokenWriter.Write(stream, "cm\n");
 
-			PdfTokenWriter.Write(variableToken, rootSession + " Do\nQ\n");
+			PdfTokenWriter.Write(stream, rootSession + " Do\nQ\n");
 		}
 
 		/// <summary>
 		/// Complete text run: BT and the text matrix, then font and size, then the glyph array,
 		/// then ET. Tf must come before TJ.
 		/// </summary>
-		internal static void UnregisterFunction(System.IO.Stream variableToken, byte[] rootSession, string userDataLength, double propStoreMap, int generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, double activeHandler)
+		internal static void UnregisterFunction(System.IO.Stream stream, byte[] rootSession, string userDataLength, double propStoreMap, int generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, double activeHandler)
 		{
-			BeginTextObject(variableToken, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler);
+			BeginTextObject(stream, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler);
 
-			SetFont(variableToken, userDataLength, propStoreMap);
+			SetFont(stream, userDataLength, propStoreMap);
 
-			ShowGlyphArray(variableToken, rootSession);
+			ShowGlyphArray(stream, rootSession);
 
-			EndText(variableToken);
+			EndText(stream);
 		}
 
 		/// <summary>
@@ -1375,7 +1375,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// glyphs stay upright in the flipped system. It also sets render mode and character
 		/// spacing. The text object stays open until EndText writes ET.
 		/// </summary>
-		internal static void BeginTextObject(System.IO.Stream variableToken, int rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle)
+		internal static void BeginTextObject(System.IO.Stream stream, int rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle)
 		{
 			captionHandle = -captionHandle;
 
@@ -1383,126 +1383,126 @@ namespace Mivoza.Pdf.NetStandard
 
 			double browserElement = System.Math.Cos(System.Math.PI * captionHandle / 180);
 
-			PdfTokenWriter.Write(variableToken, "BT\n");
+			PdfTokenWriter.Write(stream, "BT\n");
 
-			PdfTokenWriter.WriteNumbers(variableToken, new double[] { browserElement, yahooValidator, yahooValidator, -browserElement, propStoreMap, generatorAvailable });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { browserElement, yahooValidator, yahooValidator, -browserElement, propStoreMap, generatorAvailable });
 
-			PdfTokenWriter.Write(variableToken, "Tm\n");
+			PdfTokenWriter.Write(stream, "Tm\n");
 
-			PdfTokenWriter.Write(variableToken, rootSession.ToString() + " Tr\n");
+			PdfTokenWriter.Write(stream, rootSession.ToString() + " Tr\n");
 
-			SetCharacterSpacing(variableToken, userDataLength);
+			SetCharacterSpacing(stream, userDataLength);
 		}
 
 		/// <summary>
 		/// Render mode only, written as an integer.
 		/// </summary>
-		internal static void SetTextRenderMode(System.IO.Stream variableToken, int rootSession)
+		internal static void SetTextRenderMode(System.IO.Stream stream, int rootSession)
 		{
-			PdfTokenWriter.WriteIntegers(variableToken, new long[] { rootSession });
+			PdfTokenWriter.WriteIntegers(stream, new long[] { rootSession });
 
-			PdfTokenWriter.Write(variableToken, "Tr\n");
+			PdfTokenWriter.Write(stream, "Tr\n");
 		}
 
 		/// <summary>
 		/// Writes '[' and then the bytes as they are. rootSession must already hold encoded TJ
 		/// array contents.
 		/// </summary>
-		internal static void ShowGlyphArray(System.IO.Stream variableToken, byte[] rootSession)
+		internal static void ShowGlyphArray(System.IO.Stream stream, byte[] rootSession)
 		{
-			variableToken.WriteByte((byte)(91));
+			stream.WriteByte((byte)(91));
 
-			variableToken.Write(rootSession, 0, rootSession.Length);
+			stream.Write(rootSession, 0, rootSession.Length);
 
-			PdfTokenWriter.Write(variableToken, "] TJ\n");
+			PdfTokenWriter.Write(stream, "] TJ\n");
 		}
 
-		internal static void SetWordSpacing(System.IO.Stream variableToken, double rootSession)
+		internal static void SetWordSpacing(System.IO.Stream stream, double rootSession)
 		{
-			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession });
 
-			PdfTokenWriter.Write(variableToken, "Tw\n");
+			PdfTokenWriter.Write(stream, "Tw\n");
 		}
 
-		internal static void MoveTextPosition(System.IO.Stream variableToken, double rootSession, double userDataLength)
+		internal static void MoveTextPosition(System.IO.Stream stream, double rootSession, double userDataLength)
 		{
-			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession, userDataLength });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession, userDataLength });
 
-			PdfTokenWriter.Write(variableToken, "Td\n");
+			PdfTokenWriter.Write(stream, "Td\n");
 		}
 
-		internal static void SetFont(System.IO.Stream variableToken, string rootSession, double userDataLength)
+		internal static void SetFont(System.IO.Stream stream, string rootSession, double userDataLength)
 		{
-			PdfTokenWriter.Write(variableToken, rootSession + " ");
+			PdfTokenWriter.Write(stream, rootSession + " ");
 
-			PdfTokenWriter.WriteNumbers(variableToken, new double[] { userDataLength });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { userDataLength });
 
-			PdfTokenWriter.Write(variableToken, "Tf\n");
+			PdfTokenWriter.Write(stream, "Tf\n");
 		}
 
-		internal static void EndText(System.IO.Stream variableToken)
+		internal static void EndText(System.IO.Stream stream)
 		{
-			PdfTokenWriter.Write(variableToken, "ET\n");
+			PdfTokenWriter.Write(stream, "ET\n");
 		}
 
 		/// <summary>
 		/// Character spacing, Tc.
 		/// </summary>
-		internal static void SetCharacterSpacing(System.IO.Stream variableToken, double rootSession)
+		internal static void SetCharacterSpacing(System.IO.Stream stream, double rootSession)
 		{
-			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession });
 
-			PdfTokenWriter.Write(variableToken, "Tc\n");
+			PdfTokenWriter.Write(stream, "Tc\n");
 		}
 
 		/// <summary>
 		/// Horizontal scaling, Tz, as a percentage.
 		/// </summary>
-		internal static void SetHorizontalScaling(System.IO.Stream variableToken, double rootSession)
+		internal static void SetHorizontalScaling(System.IO.Stream stream, double rootSession)
 		{
-			PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession });
 
-			PdfTokenWriter.Write(variableToken, "Tz\n");
+			PdfTokenWriter.Write(stream, "Tz\n");
 		}
 
 		/// <summary>
 		/// Begins a marked-content sequence with BMC. It must be closed by EndMarkedContent.
 		/// </summary>
-		internal static void BeginMarkedContent(System.IO.Stream variableToken, string rootSession)
+		internal static void BeginMarkedContent(System.IO.Stream stream, string rootSession)
 		{
 			string gridRow = PdfSyntaxHelper.EscapeName(rootSession, rootSession.StartsWith("/"));
 
-			PdfTokenWriter.Write(variableToken, gridRow + " BMC\n");
+			PdfTokenWriter.Write(stream, gridRow + " BMC\n");
 		}
 
 		/// <summary>
 		/// Same as above with a properties dictionary written inline before BDC, so the dictionary
 		/// is serialized straight into this stream.
 		/// </summary>
-		internal static void BeginMarkedContent(System.IO.Stream variableToken, string rootSession, Core.Cos.PdfCosDictionary userDataLength)
+		internal static void BeginMarkedContent(System.IO.Stream stream, string rootSession, Core.Cos.PdfCosDictionary userDataLength)
 		{
 			string inTransit = PdfSyntaxHelper.EscapeName(rootSession, rootSession.StartsWith("/"));
 
-			PdfTokenWriter.Write(variableToken, inTransit + " ");
+			PdfTokenWriter.Write(stream, inTransit + " ");
 
-			PdfSaveContext mockIndex = new PdfSaveContext(0, variableToken, new PdfNullSecurityHandler(), false);
+			PdfSaveContext mockIndex = new PdfSaveContext(0, stream, new PdfNullSecurityHandler(), false);
 
 			userDataLength.Save(mockIndex, 0);
 
-			PdfTokenWriter.Write(variableToken, " BDC\n");
+			PdfTokenWriter.Write(stream, " BDC\n");
 		}
 
 		/// <summary>
 		/// Optional content marked by a properties resource name. It must be closed with EMC.
 		/// </summary>
-		internal static void BeginOptionalContent(System.IO.Stream variableToken, string rootSession)
+		internal static void BeginOptionalContent(System.IO.Stream stream, string rootSession)
 		{
-			PdfTokenWriter.Write(variableToken, "/OC " + rootSession + " BDC\n");
+			PdfTokenWriter.Write(stream, "/OC " + rootSession + " BDC\n");
 		}
 
-		internal static void EndMarkedContent(System.IO.Stream variableToken)
+		internal static void EndMarkedContent(System.IO.Stream stream)
 		{
-			PdfTokenWriter.Write(variableToken, "EMC\n");
+			PdfTokenWriter.Write(stream, "EMC\n");
 		}
 	}
 }
