@@ -625,7 +625,7 @@ namespace Mivoza.Pdf.Annotations
 			double[] team = this.DrawBorder(this.appearance, false);
 			// The clip rectangle is inset by the border on each side. With width 100, height 50
 			// and a border of 1, the clip is at (1,1) with size 98 x 48.
-			ContentStreamWriter.ToggleDisk(this.appearance.Graphics.SaveToolbar.InternalStream, team[0], team[1], width - team[0] - team[2], height - team[1] - team[3], 0d);
+			ContentStreamWriter.DrawRectangle(this.appearance.Graphics.SaveToolbar.InternalStream, team[0], team[1], width - team[0] - team[2], height - team[1] - team[3], 0d);
 			ContentStreamWriter.ClipNonZero(this.appearance.Graphics.SaveToolbar.InternalStream);
 
 			// fill color bounding

@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Annotations
                 ContentStreamWriter.SetLineWidth(cosStreamForm.InternalStream, 1);
                 // The frame is inset one unit and drawn with a one-unit line, so the stroke stays
                 // inside the box.
-                ContentStreamWriter.UnregisterActivity(cosStreamForm.InternalStream, 1, 1, bboxArr[2] - 2, bboxArr[3] - 2, 5, 5, 0);
+                ContentStreamWriter.DrawRoundedRectangle(cosStreamForm.InternalStream, 1, 1, bboxArr[2] - 2, bboxArr[3] - 2, 5, 5, 0);
                 ContentStreamWriter.Stroke(cosStreamForm.InternalStream);
                 // This flips the y axis for the label form that follows. The 10 matches the
                 // 10-point title font size.

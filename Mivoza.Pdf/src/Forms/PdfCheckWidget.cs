@@ -831,7 +831,7 @@ namespace Mivoza.Pdf.Forms
                         }
                     case PdfCheckStyle.Circle:
                         {
-                            ContentStreamWriter.ReduceTextFile(ap.Graphics.SaveToolbar.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
+                            ContentStreamWriter.DrawEllipse(ap.Graphics.SaveToolbar.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
                             ContentStreamWriter.Fill(ap.Graphics.SaveToolbar.InternalStream);
                             break;
                         }
@@ -862,7 +862,7 @@ namespace Mivoza.Pdf.Forms
                         }
                     case PdfCheckStyle.Square:
                         {
-                            ContentStreamWriter.ToggleDisk(ap.Graphics.SaveToolbar.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
+                            ContentStreamWriter.DrawRectangle(ap.Graphics.SaveToolbar.InternalStream, rect.LLX, rect.LLY, rect.Width, rect.Height, 0);
                             ContentStreamWriter.Fill(ap.Graphics.SaveToolbar.InternalStream);
                             break;
                         }

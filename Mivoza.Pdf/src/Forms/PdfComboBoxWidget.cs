@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Forms
             // each on a 100x20 box, which leaves a 98x18 area.
             double[] factor = ListPage(appearance, false);
 
-            ContentStreamWriter.ToggleDisk(appearance.Graphics.SaveToolbar.InternalStream, factor[0], factor[1], width - factor[0] - factor[2], height - factor[1] - factor[3], 0.0);
+            ContentStreamWriter.DrawRectangle(appearance.Graphics.SaveToolbar.InternalStream, factor[0], factor[1], width - factor[0] - factor[2], height - factor[1] - factor[3], 0.0);
             ContentStreamWriter.ClipNonZero(appearance.Graphics.SaveToolbar.InternalStream);
 
             // With no font or no selected item, only the background and border are drawn and no

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Forms
 			// these, and is passed along as x, y, width, height.
 			double[] cropBoxMargins = this.ListPage(this.appearance, false);
 
-			ContentStreamWriter.ToggleDisk(this.appearance.Graphics.SaveToolbar.InternalStream, cropBoxMargins[0], cropBoxMargins[1], width - cropBoxMargins[0] - cropBoxMargins[2], height - cropBoxMargins[1] - cropBoxMargins[3], 0);
+			ContentStreamWriter.DrawRectangle(this.appearance.Graphics.SaveToolbar.InternalStream, cropBoxMargins[0], cropBoxMargins[1], width - cropBoxMargins[0] - cropBoxMargins[2], height - cropBoxMargins[1] - cropBoxMargins[3], 0);
 
 			ContentStreamWriter.ClipNonZero(this.appearance.Graphics.SaveToolbar.InternalStream);
 

@@ -449,7 +449,7 @@ namespace Mivoza.Pdf.Forms
 			double right = borders[2];
 			double top = borders[3];
 
-			ContentStreamWriter.ToggleDisk(appearance.Graphics.SaveToolbar.InternalStream, left, bottom, width - left - right, height - bottom - top, 0);
+			ContentStreamWriter.DrawRectangle(appearance.Graphics.SaveToolbar.InternalStream, left, bottom, width - left - right, height - bottom - top, 0);
 			ContentStreamWriter.ClipNonZero(appearance.Graphics.SaveToolbar.InternalStream);
 
 			string caption = Caption;

@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Forms
             // box shrunk by these four values.
             double[] padding = ListPage(appearance, false);
 
-            Mivoza.Pdf.NetStandard.ContentStreamWriter.ToggleDisk(appearance.Graphics.SaveToolbar.InternalStream, padding[0], padding[1],
+            Mivoza.Pdf.NetStandard.ContentStreamWriter.DrawRectangle(appearance.Graphics.SaveToolbar.InternalStream, padding[0], padding[1],
                 width - padding[0] - padding[2], height - padding[1] - padding[3], 0);
             Mivoza.Pdf.NetStandard.ContentStreamWriter.ClipNonZero(appearance.Graphics.SaveToolbar.InternalStream);
 

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         internal void Rectangle(double x, double y, double width, double height)
         {
-            ContentStreamWriter.ToggleDisk(this.Stream, x, y, width, height, 0);
+            ContentStreamWriter.DrawRectangle(this.Stream, x, y, width, height, 0);
         }
 
         /// <summary>

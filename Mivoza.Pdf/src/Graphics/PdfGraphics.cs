@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null || brush != null) {
 				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
 				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
-				ContentStreamWriter.ToggleDisk (this.contentStream.InternalStream, x, y, width, height, rotation);
+				ContentStreamWriter.DrawRectangle (this.contentStream.InternalStream, x, y, width, height, rotation);
 
 				// Pen and brush together, pen alone and brush alone each finish the path with a
 				// different call. The same three-way choice appears in every shape method below.
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null || brush != null) {
 				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
 				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
-				ContentStreamWriter.UnregisterActivity (this.contentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
+				ContentStreamWriter.DrawRoundedRectangle (this.contentStream.InternalStream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
 
 				if (pen != null && brush != null) {
 					ContentStreamWriter.FillAndStroke (this.contentStream.InternalStream);
@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null || brush != null) {
 				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, pen, this.graphicsContainer);
 				this.JoinProcess.ToggleNode ((Stream)this.contentStream.InternalStream, brush, this.graphicsContainer);
-				ContentStreamWriter.ReduceTextFile (this.contentStream.InternalStream, x, y, width, height, rotation);
+				ContentStreamWriter.DrawEllipse (this.contentStream.InternalStream, x, y, width, height, rotation);
 
 				if (pen != null && brush != null) {
 					ContentStreamWriter.FillAndStroke (this.contentStream.InternalStream);
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.Graphics
 				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
 				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
 				// The final argument selects the shape: 0 for an arc, 1 for a pie, 2 for a chord.
-				ContentStreamWriter.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 0);
+				ContentStreamWriter.DrawArc (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 0);
 
 				if (pen != null && brush != null) {
 					ContentStreamWriter.FillAndStroke (contentStream.InternalStream);
@@ -720,7 +720,7 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null || brush != null) {
 				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
 				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
-				ContentStreamWriter.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 1);
+				ContentStreamWriter.DrawArc (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 1);
 
 				if (pen != null && brush != null) {
 					ContentStreamWriter.FillAndStroke (contentStream.InternalStream);
@@ -827,7 +827,7 @@ namespace Mivoza.Pdf.Graphics
 			if (pen != null || brush != null) {
 				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
 				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, brush, this.graphicsContainer);
-				ContentStreamWriter.UpdateWindow (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 2);
+				ContentStreamWriter.DrawArc (contentStream.InternalStream, x, y, width, height, startAngle, sweepAngle, rotation, 2);
 
 				if (pen != null && brush != null) {
 					ContentStreamWriter.FillAndStroke (contentStream.InternalStream);
@@ -868,7 +868,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			if (pen != null) {
 				this.JoinProcess.ToggleNode ((Stream)contentStream.InternalStream, pen, this.graphicsContainer);
-				ContentStreamWriter.UnregisterDockingPane (contentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
+				ContentStreamWriter.DrawBezier (contentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
 				ContentStreamWriter.Stroke (contentStream.InternalStream);
 			}
 		}
@@ -1288,7 +1288,7 @@ namespace Mivoza.Pdf.Graphics
 			if (structureElement != null) {
 				this.BeginStructureElement (structureElement);
 			}
-			ContentStreamWriter.UnregisterFunction (this.contentStream.InternalStream, encodedText, fontToken, font.Size, textRenderingOp, font.CharacterSpacing, x, y, rotation);
+			ContentStreamWriter.WriteTextRun (this.contentStream.InternalStream, encodedText, fontToken, font.Size, textRenderingOp, font.CharacterSpacing, x, y, rotation);
 			if (structureElement != null) {
 				this.EndStructureElement ();
 			}
@@ -1710,7 +1710,7 @@ namespace Mivoza.Pdf.Graphics
 
 							// The height is negative so the rectangle extends upward from the
 							// paragraph bottom to beginY.
-							ContentStreamWriter.ToggleDisk (this.contentStream.InternalStream, 0, yPos - lines [i].Paragraph.BackgroundBaselineOffset,
+							ContentStreamWriter.DrawRectangle (this.contentStream.InternalStream, 0, yPos - lines [i].Paragraph.BackgroundBaselineOffset,
 								contentWidth, -(yPos - beginY + topSpacing), 0);
 							ContentStreamWriter.Fill (this.contentStream.InternalStream);
 						}
@@ -1782,7 +1782,7 @@ namespace Mivoza.Pdf.Graphics
 						if (block.BackgroundColor.Color != null) {
 							this.JoinProcess.ToggleNode (this.contentStream.InternalStream, block.BackgroundColor, this.graphicsContainer);
 
-							ContentStreamWriter.ToggleDisk (this.contentStream.InternalStream, startX, startY - block.BackgroundBaselineOffset, width, -lines [i].NavigateMemory, 0);
+							ContentStreamWriter.DrawRectangle (this.contentStream.InternalStream, startX, startY - block.BackgroundBaselineOffset, width, -lines [i].NavigateMemory, 0);
 							ContentStreamWriter.Fill (this.contentStream.InternalStream);
 						}
 					}
@@ -1812,7 +1812,7 @@ namespace Mivoza.Pdf.Graphics
 								if (scriptBlock.BackgroundColor.Color != null) {
 									this.JoinProcess.ToggleNode (this.contentStream.InternalStream, scriptBlock.BackgroundColor, this.graphicsContainer);
 
-									ContentStreamWriter.ToggleDisk (this.contentStream.InternalStream, m_start_x, -m_d + startY, block_width, -scriptBlock.DetachDatabase, 0);
+									ContentStreamWriter.DrawRectangle (this.contentStream.InternalStream, m_start_x, -m_d + startY, block_width, -scriptBlock.DetachDatabase, 0);
 									ContentStreamWriter.Fill (this.contentStream.InternalStream);
 								}
 							}

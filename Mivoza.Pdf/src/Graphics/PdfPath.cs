@@ -210,21 +210,21 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public void AddArc(double left, double top, double width, double height, double startAngle, double sweepAngle)
 		{
-			ContentStreamWriter.UpdateWindow(this.pathStream, left, top, width, height, startAngle, sweepAngle, 0, 0);
+			ContentStreamWriter.DrawArc(this.pathStream, left, top, width, height, startAngle, sweepAngle, 0, 0);
 			this.UpdateBounds(left, top);
 			this.UpdateBounds(left + width, top + height);
 		}
 
 		public void AddRectangle(double left, double top, double width, double height)
 		{
-			ContentStreamWriter.ToggleDisk(this.pathStream, left, top, width, height, 0);
+			ContentStreamWriter.DrawRectangle(this.pathStream, left, top, width, height, 0);
 			this.UpdateBounds(left, top);
 			this.UpdateBounds(left + width, top + height);
 		}
 
 		public void AddRoundRectangle(double left, double top, double width, double height, double ellipseWidth, double ellipseHeight)
 		{
-			ContentStreamWriter.SearchDeployment(this.pathStream, left, top, width, height, ellipseWidth, ellipseHeight, 0);
+			ContentStreamWriter.DrawRoundedRectangleWithYCurves(this.pathStream, left, top, width, height, ellipseWidth, ellipseHeight, 0);
 			this.UpdateBounds(left, top);
 			this.UpdateBounds(left + width, top + height);
 		}
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Graphics
 
 		public void AddEllipse(double left, double top, double width, double height)
 		{
-			ContentStreamWriter.ReduceTextFile(this.pathStream, left, top, width, height, 0);
+			ContentStreamWriter.DrawEllipse(this.pathStream, left, top, width, height, 0);
 			
 			this.UpdateBounds(left, top);
 			this.UpdateBounds(left + width, top + height);

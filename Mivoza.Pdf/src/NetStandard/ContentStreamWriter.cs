@@ -762,7 +762,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// generatorAvailable, turned captionHandle degrees about its top-left corner. The top-left
 		/// corner needs no rotation, so it is written directly.
 		/// </summary>
-		internal static void ToggleDisk(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle)
+		internal static void DrawRectangle(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle)
 		{
 			double nonStyleX, nonStyleY;
 
@@ -793,7 +793,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// one y curve whose control point is the box corner itself. All points are computed
 		/// unrotated first and then rotated in place.
 		/// </summary>
-		internal static void SearchDeployment(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance)
+		internal static void DrawRoundedRectangleWithYCurves(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance)
 		{
 			double cawxLocator = rootSession;
 
@@ -890,7 +890,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Rounded rectangle with c curves. 0.55 is close to the 0.5523 quarter-circle constant, so
 		/// each corner comes out close to an elliptical quarter.
 		/// </summary>
-		internal static void UnregisterActivity(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance)
+		internal static void DrawRoundedRectangle(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance)
 		{
 			double objWrapper = 0.55;
 
@@ -1026,7 +1026,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Closed polygon from a flat array of x,y pairs. The array needs at least one pair and an
 		/// even length, or the loop reads past the end.
 		/// </summary>
-		internal static void CloseSolution(System.IO.Stream stream, double[] rootSession)
+		internal static void DrawPolygon(System.IO.Stream stream, double[] rootSession)
 		{
 			MoveTo(stream, rootSession[0], rootSession[1]);
 
@@ -1041,11 +1041,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// One closed subpath per polygon. With the even-odd fill these can form holes.
 		/// </summary>
-		internal static void TestNetwork(System.IO.Stream stream, double[][] rootSession)
+		internal static void DrawPolygons(System.IO.Stream stream, double[][] rootSession)
 		{
 			for (int i = 0; i < rootSession.Length; i++)
 			{
-				CloseSolution(stream, rootSession[i]);
+				DrawPolygon(stream, rootSession[i]);
 			}
 		}
 
@@ -1055,7 +1055,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// degrees about the box's top-left corner. No h is written, but the last curve ends at the
 		/// start point.
 		/// </summary>
-		internal static void ReduceTextFile(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle)
+		internal static void DrawEllipse(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle)
 		{
 			double matcherResult = 0.55;
 
@@ -1157,7 +1157,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// activeHandler 0 draws an open arc, 1 a pie slice from the centre, and 2 a chord closed
 		/// by h. Segments are split as in EllipticalArcToBeziers.
 		/// </summary>
-		internal static void UpdateWindow(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, int activeHandler)
+		internal static void DrawArc(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, int activeHandler)
 		{
 			double maxCount;
 
@@ -1276,7 +1276,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// One cubic curve from (rootSession, userDataLength), written as its own subpath.
 		/// </summary>
-		internal static void UnregisterDockingPane(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, double activeHandler)
+		internal static void DrawBezier(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, double activeHandler)
 		{
 			MoveTo(stream, rootSession, userDataLength);
 
@@ -1287,7 +1287,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Closed path of curves from a flat array: a start pair, then groups of six values. The
 		/// length must be 2 + 6k.
 		/// </summary>
-		internal static void FormatTemplate(System.IO.Stream stream, double[] rootSession)
+		internal static void DrawClosedCurve(System.IO.Stream stream, double[] rootSession)
 		{
 			MoveTo(stream, rootSession[0], rootSession[1]);
 
@@ -1359,7 +1359,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Complete text run: BT and the text matrix, then font and size, then the glyph array,
 		/// then ET. Tf must come before TJ.
 		/// </summary>
-		internal static void UnregisterFunction(System.IO.Stream stream, byte[] rootSession, string userDataLength, double propStoreMap, int generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, double activeHandler)
+		internal static void WriteTextRun(System.IO.Stream stream, byte[] rootSession, string userDataLength, double propStoreMap, int generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, double activeHandler)
 		{
 			BeginTextObject(stream, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler);
 
