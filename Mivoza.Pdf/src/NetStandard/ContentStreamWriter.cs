@@ -481,9 +481,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Line width, w.
 		/// </summary>
-		internal static void SetLineWidth(System.IO.Stream stream, double rootSession)
+		internal static void SetLineWidth(System.IO.Stream stream, double width)
 		{
-			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { width });
 
 			PdfTokenWriter.Write(stream, "w\n");
 		}
@@ -491,9 +491,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Miter limit, M.
 		/// </summary>
-		internal static void SetMiterLimit(System.IO.Stream stream, double rootSession)
+		internal static void SetMiterLimit(System.IO.Stream stream, double miterLimit)
 		{
-			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { miterLimit });
 
 			PdfTokenWriter.Write(stream, "M\n");
 		}
@@ -501,9 +501,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Line cap style, J.
 		/// </summary>
-		internal static void SetLineCap(System.IO.Stream stream, int rootSession)
+		internal static void SetLineCap(System.IO.Stream stream, int lineCap)
 		{
-			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { lineCap });
 
 			PdfTokenWriter.Write(stream, "J\n");
 		}
@@ -511,9 +511,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Line join style, j.
 		/// </summary>
-		internal static void SetLineJoin(System.IO.Stream stream, int rootSession)
+		internal static void SetLineJoin(System.IO.Stream stream, int lineJoin)
 		{
-			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { lineJoin });
 
 			PdfTokenWriter.Write(stream, "j\n");
 		}
@@ -521,9 +521,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Dash pattern, d. A null array writes the solid-line form [] 0 d.
 		/// </summary>
-		internal static void SetDashPattern(System.IO.Stream stream, double[] rootSession, double userDataLength)
+		internal static void SetDashPattern(System.IO.Stream stream, double[] dashArray, double dashPhase)
 		{
-			if (rootSession == null)
+			if (dashArray == null)
 			{
 				PdfTokenWriter.Write(stream, "[] 0 d\n");
 			}
@@ -531,11 +531,11 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				PdfTokenWriter.Write(stream, "[");
 
-				PdfTokenWriter.WriteNumbers(stream, rootSession);
+				PdfTokenWriter.WriteNumbers(stream, dashArray);
 
 				PdfTokenWriter.Write(stream, "] ");
 
-				PdfTokenWriter.WriteNumbers(stream, new double[] { userDataLength });
+				PdfTokenWriter.WriteNumbers(stream, new double[] { dashPhase });
 
 				PdfTokenWriter.Write(stream, "d\n");
 			}
@@ -544,20 +544,20 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Concatenates the six matrix values onto the current transform with cm.
 		/// </summary>
-		internal static void ConcatenateMatrix(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle)
+		internal static void ConcatenateMatrix(System.IO.Stream stream, double a, double b, double c, double d, double e, double f)
 		{
-			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { a, b, c, d, e, f });
 
 			PdfTokenWriter.Write(stream, "cm\n");
 		}
 
 		/// <summary>
-		/// Applies the named graphics state dictionary with gs. rootSession must already be a
+		/// Applies the named graphics state dictionary with gs. stateName must already be a
 		/// resource name.
 		/// </summary>
-		internal static void SetGraphicsState(System.IO.Stream stream, string rootSession)
+		internal static void SetGraphicsState(System.IO.Stream stream, string stateName)
 		{
-			PdfTokenWriter.Write(stream, rootSession);
+			PdfTokenWriter.Write(stream, stateName);
 
 			PdfTokenWriter.Write(stream, " gs\n");
 		}
@@ -592,66 +592,66 @@ namespace Mivoza.Pdf.NetStandard
 			PdfTokenWriter.Write(stream, "W*\nn\n");
 		}
 
-		internal static void SetStrokeColorSpace(System.IO.Stream stream, string rootSession)
+		internal static void SetStrokeColorSpace(System.IO.Stream stream, string colorSpaceName)
 		{
-			PdfTokenWriter.Write(stream, rootSession);
+			PdfTokenWriter.Write(stream, colorSpaceName);
 
 			PdfTokenWriter.Write(stream, " CS\n");
 		}
 
-		internal static void SetFillColorSpace(System.IO.Stream stream, string rootSession)
+		internal static void SetFillColorSpace(System.IO.Stream stream, string colorSpaceName)
 		{
-			PdfTokenWriter.Write(stream, rootSession);
+			PdfTokenWriter.Write(stream, colorSpaceName);
 
 			PdfTokenWriter.Write(stream, " cs\n");
 		}
 
-		internal static void SetStrokeColor(System.IO.Stream stream, PdfColorSpace rootSession, double[] userDataLength, int propStoreMap, int generatorAvailable)
+		internal static void SetStrokeColor(System.IO.Stream stream, PdfColorSpace colorSpace, double[] components, int offset, int count)
 		{
-			PdfTokenWriter.WriteNumbers(stream, userDataLength, propStoreMap, generatorAvailable);
+			PdfTokenWriter.WriteNumbers(stream, components, offset, count);
 
-			PdfTokenWriter.Write(stream, rootSession.AttachStub + "\n");
+			PdfTokenWriter.Write(stream, colorSpace.AttachStub + "\n");
 		}
 
 		/// <summary>
 		/// Stroke colour with SCN. The components are written first, then the pattern name if one
 		/// is given, because the operands must come before the operator.
 		/// </summary>
-		internal static void SetStrokeColorWithPattern(System.IO.Stream stream, PdfColorSpace rootSession, string userDataLength, double[] propStoreMap, int generatorAvailable, int captionHandle)
+		internal static void SetStrokeColorWithPattern(System.IO.Stream stream, PdfColorSpace colorSpace, string patternName, double[] components, int offset, int count)
 		{
-			if (propStoreMap != null)
+			if (components != null)
 			{
-				PdfTokenWriter.WriteNumbers(stream, propStoreMap, generatorAvailable, captionHandle);
+				PdfTokenWriter.WriteNumbers(stream, components, offset, count);
 			}
 
-			if (userDataLength != null)
+			if (patternName != null)
 			{
-				PdfTokenWriter.Write(stream, userDataLength + " ");
+				PdfTokenWriter.Write(stream, patternName + " ");
 			}
 
 			PdfTokenWriter.Write(stream, "SCN\n");
 		}
 
-		internal static void SetFillColor(System.IO.Stream stream, PdfColorSpace rootSession, double[] userDataLength, int propStoreMap, int generatorAvailable)
+		internal static void SetFillColor(System.IO.Stream stream, PdfColorSpace colorSpace, double[] components, int offset, int count)
 		{
-			PdfTokenWriter.WriteNumbers(stream, userDataLength, propStoreMap, generatorAvailable);
+			PdfTokenWriter.WriteNumbers(stream, components, offset, count);
 
-			PdfTokenWriter.Write(stream, rootSession.HideServer + "\n");
+			PdfTokenWriter.Write(stream, colorSpace.HideServer + "\n");
 		}
 
 		/// <summary>
 		/// Fill colour counterpart of SetStrokeColorWithPattern, using scn.
 		/// </summary>
-		internal static void SetFillColorWithPattern(System.IO.Stream stream, PdfColorSpace rootSession, string userDataLength, double[] propStoreMap, int generatorAvailable, int captionHandle)
+		internal static void SetFillColorWithPattern(System.IO.Stream stream, PdfColorSpace colorSpace, string patternName, double[] components, int offset, int count)
 		{
-			if (propStoreMap != null)
+			if (components != null)
 			{
-				PdfTokenWriter.WriteNumbers(stream, propStoreMap, generatorAvailable, captionHandle);
+				PdfTokenWriter.WriteNumbers(stream, components, offset, count);
 			}
 
-			if (userDataLength != null)
+			if (patternName != null)
 			{
-				PdfTokenWriter.Write(stream, userDataLength + " ");
+				PdfTokenWriter.Write(stream, patternName + " ");
 			}
 
 			PdfTokenWriter.Write(stream, "scn\n");
@@ -690,9 +690,9 @@ namespace Mivoza.Pdf.NetStandard
 			PdfTokenWriter.Write(stream, "n\n");
 		}
 
-		internal static void PaintShading(System.IO.Stream stream, string rootSession)
+		internal static void PaintShading(System.IO.Stream stream, string shadingName)
 		{
-			PdfTokenWriter.Write(stream, rootSession);
+			PdfTokenWriter.Write(stream, shadingName);
 
 			PdfTokenWriter.Write(stream, " sh\n");
 		}
@@ -705,23 +705,23 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// m starts a new subpath. l, c, v and y below all extend the current one.
 		/// </summary>
-		internal static void MoveTo(System.IO.Stream stream, double rootSession, double userDataLength)
+		internal static void MoveTo(System.IO.Stream stream, double x, double y)
 		{
-			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession, userDataLength });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { x, y });
 
 			PdfTokenWriter.Write(stream, "m\n");
 		}
 
-		internal static void LineTo(System.IO.Stream stream, double rootSession, double userDataLength)
+		internal static void LineTo(System.IO.Stream stream, double x, double y)
 		{
-			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession, userDataLength });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { x, y });
 
 			PdfTokenWriter.Write(stream, "l\n");
 		}
 
-		internal static void CurveTo(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle)
+		internal static void CurveTo(System.IO.Stream stream, double x1, double y1, double x2, double y2, double x3, double y3)
 		{
-			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { x1, y1, x2, y2, x3, y3 });
 
 			PdfTokenWriter.Write(stream, "c\n");
 		}
@@ -730,9 +730,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// v curve: the first control point is the current point, so only the second control point
 		/// and the end point are written.
 		/// </summary>
-		internal static void CurveToV(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
+		internal static void CurveToV(System.IO.Stream stream, double x2, double y2, double x3, double y3)
 		{
-			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { x2, y2, x3, y3 });
 
 			PdfTokenWriter.Write(stream, "v\n");
 		}
@@ -740,9 +740,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// y curve: the second control point is the end point itself.
 		/// </summary>
-		internal static void CurveToY(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
+		internal static void CurveToY(System.IO.Stream stream, double x1, double y1, double x3, double y3)
 		{
-			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession, userDataLength, propStoreMap, generatorAvailable });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { x1, y1, x3, y3 });
 
 			PdfTokenWriter.Write(stream, "y\n");
 		}
@@ -750,11 +750,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// A single straight segment, written as move then line.
 		/// </summary>
-		internal static void DrawLine(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable)
+		internal static void DrawLine(System.IO.Stream stream, double x1, double y1, double x2, double y2)
 		{
-			MoveTo(stream, rootSession, userDataLength);
+			MoveTo(stream, x1, y1);
 
-			LineTo(stream, propStoreMap, generatorAvailable);
+			LineTo(stream, x2, y2);
 		}
 
 		/// <summary>
@@ -1359,13 +1359,13 @@ namespace Mivoza.Pdf.NetStandard
 		/// Complete text run: BT and the text matrix, then font and size, then the glyph array,
 		/// then ET. Tf must come before TJ.
 		/// </summary>
-		internal static void WriteTextRun(System.IO.Stream stream, byte[] rootSession, string userDataLength, double propStoreMap, int generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, double activeHandler)
+		internal static void WriteTextRun(System.IO.Stream stream, byte[] encodedText, string fontName, double fontSize, int renderMode, double characterSpacing, double x, double y, double angle)
 		{
-			BeginTextObject(stream, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler);
+			BeginTextObject(stream, renderMode, characterSpacing, x, y, angle);
 
-			SetFont(stream, userDataLength, propStoreMap);
+			SetFont(stream, fontName, fontSize);
 
-			ShowGlyphArray(stream, rootSession);
+			ShowGlyphArray(stream, encodedText);
 
 			EndText(stream);
 		}
@@ -1375,67 +1375,67 @@ namespace Mivoza.Pdf.NetStandard
 		/// glyphs stay upright in the flipped system. It also sets render mode and character
 		/// spacing. The text object stays open until EndText writes ET.
 		/// </summary>
-		internal static void BeginTextObject(System.IO.Stream stream, int rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle)
+		internal static void BeginTextObject(System.IO.Stream stream, int renderMode, double characterSpacing, double x, double y, double angle)
 		{
-			captionHandle = -captionHandle;
+			angle = -angle;
 
-			double yahooValidator = System.Math.Sin(System.Math.PI * captionHandle / 180);
+			double sin = System.Math.Sin(System.Math.PI * angle / 180);
 
-			double browserElement = System.Math.Cos(System.Math.PI * captionHandle / 180);
+			double cos = System.Math.Cos(System.Math.PI * angle / 180);
 
 			PdfTokenWriter.Write(stream, "BT\n");
 
-			PdfTokenWriter.WriteNumbers(stream, new double[] { browserElement, yahooValidator, yahooValidator, -browserElement, propStoreMap, generatorAvailable });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { cos, sin, sin, -cos, x, y });
 
 			PdfTokenWriter.Write(stream, "Tm\n");
 
-			PdfTokenWriter.Write(stream, rootSession.ToString() + " Tr\n");
+			PdfTokenWriter.Write(stream, renderMode.ToString() + " Tr\n");
 
-			SetCharacterSpacing(stream, userDataLength);
+			SetCharacterSpacing(stream, characterSpacing);
 		}
 
 		/// <summary>
 		/// Render mode only, written as an integer.
 		/// </summary>
-		internal static void SetTextRenderMode(System.IO.Stream stream, int rootSession)
+		internal static void SetTextRenderMode(System.IO.Stream stream, int renderMode)
 		{
-			PdfTokenWriter.WriteIntegers(stream, new long[] { rootSession });
+			PdfTokenWriter.WriteIntegers(stream, new long[] { renderMode });
 
 			PdfTokenWriter.Write(stream, "Tr\n");
 		}
 
 		/// <summary>
-		/// Writes '[' and then the bytes as they are. rootSession must already hold encoded TJ
+		/// Writes '[' and then the bytes as they are. encodedText must already hold encoded TJ
 		/// array contents.
 		/// </summary>
-		internal static void ShowGlyphArray(System.IO.Stream stream, byte[] rootSession)
+		internal static void ShowGlyphArray(System.IO.Stream stream, byte[] encodedText)
 		{
 			stream.WriteByte((byte)(91));
 
-			stream.Write(rootSession, 0, rootSession.Length);
+			stream.Write(encodedText, 0, encodedText.Length);
 
 			PdfTokenWriter.Write(stream, "] TJ\n");
 		}
 
-		internal static void SetWordSpacing(System.IO.Stream stream, double rootSession)
+		internal static void SetWordSpacing(System.IO.Stream stream, double wordSpacing)
 		{
-			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { wordSpacing });
 
 			PdfTokenWriter.Write(stream, "Tw\n");
 		}
 
-		internal static void MoveTextPosition(System.IO.Stream stream, double rootSession, double userDataLength)
+		internal static void MoveTextPosition(System.IO.Stream stream, double tx, double ty)
 		{
-			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession, userDataLength });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { tx, ty });
 
 			PdfTokenWriter.Write(stream, "Td\n");
 		}
 
-		internal static void SetFont(System.IO.Stream stream, string rootSession, double userDataLength)
+		internal static void SetFont(System.IO.Stream stream, string fontName, double fontSize)
 		{
-			PdfTokenWriter.Write(stream, rootSession + " ");
+			PdfTokenWriter.Write(stream, fontName + " ");
 
-			PdfTokenWriter.WriteNumbers(stream, new double[] { userDataLength });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { fontSize });
 
 			PdfTokenWriter.Write(stream, "Tf\n");
 		}
@@ -1448,9 +1448,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Character spacing, Tc.
 		/// </summary>
-		internal static void SetCharacterSpacing(System.IO.Stream stream, double rootSession)
+		internal static void SetCharacterSpacing(System.IO.Stream stream, double characterSpacing)
 		{
-			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { characterSpacing });
 
 			PdfTokenWriter.Write(stream, "Tc\n");
 		}
@@ -1458,9 +1458,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Horizontal scaling, Tz, as a percentage.
 		/// </summary>
-		internal static void SetHorizontalScaling(System.IO.Stream stream, double rootSession)
+		internal static void SetHorizontalScaling(System.IO.Stream stream, double scale)
 		{
-			PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { scale });
 
 			PdfTokenWriter.Write(stream, "Tz\n");
 		}
@@ -1468,26 +1468,26 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Begins a marked-content sequence with BMC. It must be closed by EndMarkedContent.
 		/// </summary>
-		internal static void BeginMarkedContent(System.IO.Stream stream, string rootSession)
+		internal static void BeginMarkedContent(System.IO.Stream stream, string tag)
 		{
-			string gridRow = PdfSyntaxHelper.EscapeName(rootSession, rootSession.StartsWith("/"));
+			string name = PdfSyntaxHelper.EscapeName(tag, tag.StartsWith("/"));
 
-			PdfTokenWriter.Write(stream, gridRow + " BMC\n");
+			PdfTokenWriter.Write(stream, name + " BMC\n");
 		}
 
 		/// <summary>
 		/// Same as above with a properties dictionary written inline before BDC, so the dictionary
 		/// is serialized straight into this stream.
 		/// </summary>
-		internal static void BeginMarkedContent(System.IO.Stream stream, string rootSession, Core.Cos.PdfCosDictionary userDataLength)
+		internal static void BeginMarkedContent(System.IO.Stream stream, string tag, Core.Cos.PdfCosDictionary properties)
 		{
-			string inTransit = PdfSyntaxHelper.EscapeName(rootSession, rootSession.StartsWith("/"));
+			string name = PdfSyntaxHelper.EscapeName(tag, tag.StartsWith("/"));
 
-			PdfTokenWriter.Write(stream, inTransit + " ");
+			PdfTokenWriter.Write(stream, name + " ");
 
-			PdfSaveContext mockIndex = new PdfSaveContext(0, stream, new PdfNullSecurityHandler(), false);
+			PdfSaveContext saveContext = new PdfSaveContext(0, stream, new PdfNullSecurityHandler(), false);
 
-			userDataLength.Save(mockIndex, 0);
+			properties.Save(saveContext, 0);
 
 			PdfTokenWriter.Write(stream, " BDC\n");
 		}
@@ -1495,9 +1495,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Optional content marked by a properties resource name. It must be closed with EMC.
 		/// </summary>
-		internal static void BeginOptionalContent(System.IO.Stream stream, string rootSession)
+		internal static void BeginOptionalContent(System.IO.Stream stream, string propertiesName)
 		{
-			PdfTokenWriter.Write(stream, "/OC " + rootSession + " BDC\n");
+			PdfTokenWriter.Write(stream, "/OC " + propertiesName + " BDC\n");
 		}
 
 		internal static void EndMarkedContent(System.IO.Stream stream)
