@@ -8,427 +8,427 @@ namespace Mivoza.Pdf.NetStandard
 	internal class ContentStreamWriter
 	{
 		/// <summary>
-		/// Rotates the point (userDataLength, propStoreMap) about the centre (variableToken,
-		/// rootSession) by generatorAvailable degrees and returns the result through the out
+		/// Rotates the point (x, y) about the centre (centerX,
+		/// centerY) by angle degrees and returns the result through the out
 		/// parameters. The y axis points down, so the angle is measured with y negated. For
 		/// example, centre (0,0), point (10,0) and 90 degrees give (0,-10).
 		/// </summary>
-		internal static void RotatePoint(double variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, out double captionHandle, out double urlHandle)
+		internal static void RotatePoint(double centerX, double centerY, double x, double y, double angle, out double rotatedX, out double rotatedY)
 		{
 			// The out values are assigned first because C# requires every out parameter to be set
 			// before the method returns.
-			captionHandle = userDataLength;
+			rotatedX = x;
 
-			urlHandle = propStoreMap;
+			rotatedY = y;
 
 			// Distance from the centre. It stays the same under rotation, so only the angle
 			// changes.
-			double dllHandler = System.Math.Sqrt((userDataLength - variableToken) * (userDataLength - variableToken) + (propStoreMap - rootSession) * (propStoreMap - rootSession));
+			double radius = System.Math.Sqrt((x - centerX) * (x - centerX) + (y - centerY) * (y - centerY));
 
 			// Atan2 takes (centreY - pointY) so that the angle is counted upward on a page whose y
 			// grows downward. The angle is converted to degrees so the caller's angle can be added
 			// to it directly.
-			double variableServer = System.Math.Atan2(rootSession - propStoreMap, userDataLength - variableToken) * 180d / System.Math.PI;
+			double pointAngle = System.Math.Atan2(centerY - y, x - centerX) * 180d / System.Math.PI;
 
-			variableServer += generatorAvailable;
+			pointAngle += angle;
 
-			captionHandle = variableToken + dllHandler * System.Math.Cos(variableServer * System.Math.PI / 180d);
+			rotatedX = centerX + radius * System.Math.Cos(pointAngle * System.Math.PI / 180d);
 
 			// The sine term is subtracted to map the y-up angle back into y-down coordinates.
-			urlHandle = rootSession - dllHandler * System.Math.Sin(variableServer * System.Math.PI / 180d);
+			rotatedY = centerY - radius * System.Math.Sin(pointAngle * System.Math.PI / 180d);
 		}
 
-		internal static double MatrixExpansion(double[] variableToken)
+		internal static double MatrixExpansion(double[] matrixValues)
 		{
-			PdfMatrix objDesigner = new PdfMatrix(variableToken);
+			PdfMatrix matrix = new PdfMatrix(matrixValues);
 
-			return objDesigner.Expansion;
+			return matrix.Expansion;
 		}
 
 		/// <summary>
 		/// Builds a six-value matrix for a rotation of 0, 90, 180 or 270 degrees, using elements 0
-		/// to 3 of variableToken as translation terms. Any other angle leaves the result null, so
+		/// to 3 of box as translation terms. Any other angle leaves the result null, so
 		/// callers must handle a null return.
 		/// </summary>
-		internal static double[] PageRotationMatrix(double[] variableToken, int rootSession)
+		internal static double[] PageRotationMatrix(double[] box, int rotation)
 		{
-			double[] dbWorkspace = null;
+			double[] matrix = null;
 
-			switch (rootSession)
+			switch (rotation)
 			{
 				case 0:
-					dbWorkspace = new double[] { 1, 0, 0, 1, - variableToken[0], - variableToken[1] };
+					matrix = new double[] { 1, 0, 0, 1, - box[0], - box[1] };
 					break;
 
 				case 90:
-					dbWorkspace = new double[] { 0, 1, -1, 0, variableToken[3], - variableToken[0] };
+					matrix = new double[] { 0, 1, -1, 0, box[3], - box[0] };
 					break;
 
 				case 180:
-					dbWorkspace = new double[] { -1, 0, 0, -1, variableToken[2], variableToken[3] };
+					matrix = new double[] { -1, 0, 0, -1, box[2], box[3] };
 					break;
 
 				case 270:
-					dbWorkspace = new double[] { 0, -1, 1, 0, - variableToken[1], variableToken[2] };
+					matrix = new double[] { 0, -1, 1, 0, - box[1], box[2] };
 					break;
 			}
 
-			return dbWorkspace;
+			return matrix;
 		}
 
 		/// <summary>
 		/// True only if every point lies inside the rectangle. An empty point array gives true.
 		/// </summary>
-		internal static bool ContainsAllPoints(PdfStandardRectangle variableToken, PdfPoint[] rootSession)
+		internal static bool ContainsAllPoints(PdfStandardRectangle rectangle, PdfPoint[] points)
 		{
 			bool result = true;
 
-			for (int i = 0; i < rootSession.Length; i++)
+			for (int i = 0; i < points.Length; i++)
 			{
-				result = result && variableToken.IsPointInRectangle(rootSession[i]);
+				result = result && rectangle.IsPointInRectangle(points[i]);
 			}
 
 			return result;
 		}
 
-		internal static bool IntersectsPolygon(PdfStandardRectangle variableToken, PdfPoint[] rootSession)
+		internal static bool IntersectsPolygon(PdfStandardRectangle rectangle, PdfPoint[] points)
 		{
-			return ClipPolygonToRectangle(new PdfPoint[] { variableToken.LL, variableToken.UR }, rootSession).Length > 0;
+			return ClipPolygonToRectangle(new PdfPoint[] { rectangle.LL, rectangle.UR }, points).Length > 0;
 		}
 
 		/// <summary>
-		/// Clips the polygon rootSession to the rectangle whose opposite corners are
-		/// variableToken[0] (lower bound) and variableToken[1] (upper bound). It clips against one
-		/// edge at a time, and each pass feeds its output to the next. variableToken needs at least
+		/// Clips the polygon polygon to the rectangle whose opposite corners are
+		/// bounds[0] (lower bound) and bounds[1] (upper bound). It clips against one
+		/// edge at a time, and each pass feeds its output to the next. bounds needs at least
 		/// two points. A polygon entirely outside the rectangle comes back empty.
 		/// </summary>
-		internal static PdfPoint[] ClipPolygonToRectangle(PdfPoint[] variableToken, PdfPoint[] rootSession)
+		internal static PdfPoint[] ClipPolygonToRectangle(PdfPoint[] bounds, PdfPoint[] polygon)
 		{
 			//Split using horizontal rectangle line
-			List<PdfPoint> dictMetric = ClipToMaxY(variableToken[1].Y, new List<PdfPoint>(rootSession));
+			List<PdfPoint> clipped = ClipToMaxY(bounds[1].Y, new List<PdfPoint>(polygon));
 
 			//Split using vertical rectangle line
-			dictMetric = ClipToMaxX(variableToken[1].X, dictMetric);
+			clipped = ClipToMaxX(bounds[1].X, clipped);
 
 			//Split using horizontal rectangle line
-			dictMetric = ClipToMinY(variableToken[0].Y, dictMetric);
+			clipped = ClipToMinY(bounds[0].Y, clipped);
 
 			//Split using vertical rectangle line
-			dictMetric = ClipToMinX(variableToken[0].X, dictMetric);
+			clipped = ClipToMinX(bounds[0].X, clipped);
 
-			return dictMetric.ToArray();
+			return clipped.ToArray();
 		}
 
 		/// <summary>
 		/// Keeps the part of the polygon with Y &lt;= the line. Consecutive points are edges, and
 		/// the last point wraps to the first to close the polygon.
 		/// </summary>
-		private static List<PdfPoint> ClipToMaxY(double variableToken, List<PdfPoint> rootSession)
+		private static List<PdfPoint> ClipToMaxY(double line, List<PdfPoint> polygon)
 		{
 			//Clip polygon over horizontal line
-			List<PdfPoint> pathQueue = new List<PdfPoint>();
+			List<PdfPoint> clipped = new List<PdfPoint>();
 
-			for (int i = 0; i < rootSession.Count; i++)
+			for (int i = 0; i < polygon.Count; i++)
 			{
-				PdfPoint navForm = rootSession[i];
-				PdfPoint mailMessage = i == rootSession.Count - 1 ? rootSession[0] : rootSession[i + 1];
+				PdfPoint point = polygon[i];
+				PdfPoint nextPoint = i == polygon.Count - 1 ? polygon[0] : polygon[i + 1];
 
 				// A vertex lying exactly on the line counts as inside and is kept.
-				if (navForm.Y <= variableToken)
+				if (point.Y <= line)
 				{
-					pathQueue.Add(navForm);
+					clipped.Add(point);
 				}
 
 				// The crossing test is strict on both sides, so an edge that only touches the line
 				// adds no extra intersection point.
-				if (navForm.Y < variableToken && mailMessage.Y > variableToken || navForm.Y > variableToken && mailMessage.Y < variableToken)
+				if (point.Y < line && nextPoint.Y > line || point.Y > line && nextPoint.Y < line)
 				{
 					// A vertical edge has no finite slope. Its crossing point is taken directly so
 					// that IntersectHorizontal is never asked to divide by an infinite slope.
-					if (navForm.X == mailMessage.X)
+					if (point.X == nextPoint.X)
 					{
-						pathQueue.Add(new PdfPoint(navForm.X, variableToken));
+						clipped.Add(new PdfPoint(point.X, line));
 					}
 					else
 					{
-						PdfPoint pdfData = IntersectHorizontal(variableToken, navForm, mailMessage);
+						PdfPoint crossing = IntersectHorizontal(line, point, nextPoint);
 
-						pathQueue.Add(pdfData);
+						clipped.Add(crossing);
 					}
 				}
 			}
 
-			return pathQueue;
+			return clipped;
 		}
 
 		/// <summary>
 		/// Keeps the part of the polygon with X &lt;= the line. This is the vertical counterpart of
 		/// ClipToMaxY.
 		/// </summary>
-		private static List<PdfPoint> ClipToMaxX(double variableToken, List<PdfPoint> rootSession)
+		private static List<PdfPoint> ClipToMaxX(double line, List<PdfPoint> polygon)
 		{
 			//Clip polygon over vertical line
-			List<PdfPoint> pathQueue = new List<PdfPoint>();
+			List<PdfPoint> clipped = new List<PdfPoint>();
 
-			for (int i = 0; i < rootSession.Count; i++)
+			for (int i = 0; i < polygon.Count; i++)
 			{
-				PdfPoint navForm = rootSession[i];
-				PdfPoint mailMessage = i == rootSession.Count - 1 ? rootSession[0] : rootSession[i + 1];
+				PdfPoint point = polygon[i];
+				PdfPoint nextPoint = i == polygon.Count - 1 ? polygon[0] : polygon[i + 1];
 
-				if (navForm.X <= variableToken)
+				if (point.X <= line)
 				{
-					pathQueue.Add(navForm);
+					clipped.Add(point);
 				}
 
-				if ((navForm.X < variableToken && mailMessage.X > variableToken) || (navForm.X > variableToken && mailMessage.X < variableToken))
+				if ((point.X < line && nextPoint.X > line) || (point.X > line && nextPoint.X < line))
 				{
 					// A horizontal edge crosses at its own Y, so the slope calculation is skipped
 					// for it.
-					if (navForm.Y == mailMessage.Y)
+					if (point.Y == nextPoint.Y)
 					{
-						pathQueue.Add(new PdfPoint(variableToken, navForm.Y));
+						clipped.Add(new PdfPoint(line, point.Y));
 					}
 					else
 					{
-						PdfPoint pdfData = IntersectVertical(variableToken, navForm, mailMessage);
+						PdfPoint crossing = IntersectVertical(line, point, nextPoint);
 
-						pathQueue.Add(pdfData);
+						clipped.Add(crossing);
 					}
 				}
 			}
 
-			return pathQueue;
+			return clipped;
 		}
 
 		/// <summary>
 		/// Keeps the part of the polygon with Y &gt;= the line, for the opposite rectangle edge.
 		/// </summary>
-		private static List<PdfPoint> ClipToMinY(double variableToken, List<PdfPoint> rootSession)
+		private static List<PdfPoint> ClipToMinY(double line, List<PdfPoint> polygon)
 		{
 			//Clip polygon over horizontal line
-			List<PdfPoint> pathQueue = new List<PdfPoint>();
+			List<PdfPoint> clipped = new List<PdfPoint>();
 
-			for (int i = 0; i < rootSession.Count; i++)
+			for (int i = 0; i < polygon.Count; i++)
 			{
-				PdfPoint navForm = rootSession[i];
-				PdfPoint mailMessage = i == rootSession.Count - 1 ? rootSession[0] : rootSession[i + 1];
+				PdfPoint point = polygon[i];
+				PdfPoint nextPoint = i == polygon.Count - 1 ? polygon[0] : polygon[i + 1];
 
-				if (navForm.Y >= variableToken)
+				if (point.Y >= line)
 				{
-					pathQueue.Add(navForm);
+					clipped.Add(point);
 				}
 
-				if (navForm.Y > variableToken && mailMessage.Y < variableToken || navForm.Y < variableToken && mailMessage.Y > variableToken)
+				if (point.Y > line && nextPoint.Y < line || point.Y < line && nextPoint.Y > line)
 				{
-					if (navForm.X == mailMessage.X)
+					if (point.X == nextPoint.X)
 					{
-						pathQueue.Add(new PdfPoint(navForm.X, variableToken));
+						clipped.Add(new PdfPoint(point.X, line));
 					}
 					else
 					{
 
-						PdfPoint pdfData = IntersectHorizontal(variableToken, navForm, mailMessage);
+						PdfPoint crossing = IntersectHorizontal(line, point, nextPoint);
 
-						pathQueue.Add(pdfData);
+						clipped.Add(crossing);
 					}
 				}
 			}
 
-			return pathQueue;
+			return clipped;
 		}
 
 		/// <summary>
 		/// Keeps the part of the polygon with X &gt;= the line.
 		/// </summary>
-		private static List<PdfPoint> ClipToMinX(double variableToken, List<PdfPoint> rootSession)
+		private static List<PdfPoint> ClipToMinX(double line, List<PdfPoint> polygon)
 		{
 			//Clip polygon over vertical line
-			List<PdfPoint> pathQueue = new List<PdfPoint>();
+			List<PdfPoint> clipped = new List<PdfPoint>();
 
-			for (int i = 0; i < rootSession.Count; i++)
+			for (int i = 0; i < polygon.Count; i++)
 			{
-				PdfPoint navForm = rootSession[i];
-				PdfPoint mailMessage = i == rootSession.Count - 1 ? rootSession[0] : rootSession[i + 1];
+				PdfPoint point = polygon[i];
+				PdfPoint nextPoint = i == polygon.Count - 1 ? polygon[0] : polygon[i + 1];
 
-				if (navForm.X >= variableToken)
+				if (point.X >= line)
 				{
-					pathQueue.Add(navForm);
+					clipped.Add(point);
 				}
 
-				if ((navForm.X < variableToken && mailMessage.X > variableToken) || (navForm.X > variableToken && mailMessage.X < variableToken))
+				if ((point.X < line && nextPoint.X > line) || (point.X > line && nextPoint.X < line))
 				{
-					if (navForm.Y == mailMessage.Y)
+					if (point.Y == nextPoint.Y)
 					{
-						pathQueue.Add(new PdfPoint(variableToken, navForm.Y));
+						clipped.Add(new PdfPoint(line, point.Y));
 					}
 					else
 					{
-						PdfPoint pdfData = IntersectVertical(variableToken, navForm, mailMessage);
+						PdfPoint crossing = IntersectVertical(line, point, nextPoint);
 
-						pathQueue.Add(pdfData);
+						clipped.Add(crossing);
 					}
 				}
 			}
 
-			return pathQueue;
+			return clipped;
 		}
 
 		/// <summary>
-		/// Point where the edge through rootSession and userDataLength meets the vertical line x =
-		/// variableToken. The callers only reach this when the edge's X values differ, so the slope
+		/// Point where the edge through point1 and point2 meets the vertical line x =
+		/// x. The callers only reach this when the edge's X values differ, so the slope
 		/// is finite.
 		/// </summary>
-		private static PdfPoint IntersectVertical(double variableToken, PdfPoint rootSession, PdfPoint userDataLength)
+		private static PdfPoint IntersectVertical(double x, PdfPoint point1, PdfPoint point2)
 		{
-			double queueListener, overrideHash;
+			double slope, intercept;
 
-			SlopeIntercept(rootSession, userDataLength, out queueListener, out overrideHash);
+			SlopeIntercept(point1, point2, out slope, out intercept);
 
-			return new PdfPoint { X = variableToken, Y = queueListener * variableToken + overrideHash };
+			return new PdfPoint { X = x, Y = slope * x + intercept };
 		}
 
 		/// <summary>
-		/// Point where the edge meets the horizontal line y = variableToken, found by solving y =
+		/// Point where the edge meets the horizontal line y = y, found by solving y =
 		/// m*x + b for x. A crossing edge is never horizontal, so m is not zero.
 		/// </summary>
-		private static PdfPoint IntersectHorizontal(double variableToken, PdfPoint rootSession, PdfPoint userDataLength)
+		private static PdfPoint IntersectHorizontal(double y, PdfPoint point1, PdfPoint point2)
 		{
-			double queueListener, overrideHash;
+			double slope, intercept;
 
-			SlopeIntercept(rootSession, userDataLength, out queueListener, out overrideHash);
+			SlopeIntercept(point1, point2, out slope, out intercept);
 
-			return new PdfPoint { X = (variableToken - overrideHash) / queueListener, Y = variableToken };
+			return new PdfPoint { X = (y - intercept) / slope, Y = y };
 		}
 
 		/// <summary>
 		/// Slope and intercept of the line through two points. For example, (0,0) and (2,4) give
 		/// slope 2 and intercept 0. The two X values must differ.
 		/// </summary>
-		private static void SlopeIntercept(PdfPoint variableToken, PdfPoint rootSession, out double userDataLength, out double propStoreMap)
+		private static void SlopeIntercept(PdfPoint point1, PdfPoint point2, out double slope, out double intercept)
 		{
-			userDataLength = (rootSession.Y - variableToken.Y) / (rootSession.X - variableToken.X);
+			slope = (point2.Y - point1.Y) / (point2.X - point1.X);
 
-			propStoreMap = (variableToken.Y * rootSession.X - rootSession.Y * variableToken.X) / (rootSession.X - variableToken.X);
+			intercept = (point1.Y * point2.X - point2.Y * point1.X) / (point2.X - point1.X);
 		}
 
 		/// <summary>
 		/// Approximates an elliptical arc with cubic Bezier segments. The ellipse fills the box at
-		/// (variableToken, rootSession) with size userDataLength x propStoreMap. The arc starts at
-		/// generatorAvailable degrees and sweeps captionHandle degrees. Each segment adds 8 values:
+		/// (x, y) with size width x height. The arc starts at
+		/// startAngle degrees and sweeps sweepAngle degrees. Each segment adds 8 values:
 		/// start point, two control points and end point.
 		/// </summary>
-		internal static double[] EllipticalArcToBeziers(double variableToken, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle)
+		internal static double[] EllipticalArcToBeziers(double x, double y, double width, double height, double startAngle, double sweepAngle)
 		{
-			double maxCount;
+			double segmentSweep;
 
-			int cacheManager;
+			int segmentCount;
 
 			// Sweeps over 90 degrees are split into equal parts of at most 90 degrees, because one
 			// cubic segment fits a longer arc poorly. For example, 200 degrees gives
 			// ceiling(200/90) = 3 segments of about 66.67 degrees.
-			if (System.Math.Abs(captionHandle) <= 90)
+			if (System.Math.Abs(sweepAngle) <= 90)
 			{
-				maxCount = captionHandle;
+				segmentSweep = sweepAngle;
 
-				cacheManager = 1;
+				segmentCount = 1;
 			}
 			else
 			{
-				cacheManager = (int)System.Math.Ceiling(System.Math.Abs(captionHandle) / 90);
+				segmentCount = (int)System.Math.Ceiling(System.Math.Abs(sweepAngle) / 90);
 
-				maxCount = captionHandle / cacheManager;
+				segmentSweep = sweepAngle / segmentCount;
 			}
 
-			double[] producerQueue = new double[cacheManager * 8];
+			double[] points = new double[segmentCount * 8];
 
-			double objDesigner = userDataLength / 2;
+			double radiusX = width / 2;
 
-			double pointerValidator = propStoreMap / 2;
+			double radiusY = height / 2;
 
 			// Half the segment angle, in radians.
-			double tmwParaMix = (double)(maxCount * System.Math.PI / 360);
+			double halfSegmentAngle = (double)(segmentSweep * System.Math.PI / 360);
 
 			// Control-point distance for one segment, equal to 4/3*tan(angle/4) in another form. A
 			// 90-degree segment gives about 0.5523. Abs makes it unsigned, so the sign branch
 			// below decides which way the control points lean.
-			double objBuilder = tmwParaMix == 0 ? 0 : (double)System.Math.Abs((4 * (1 - System.Math.Cos(tmwParaMix))) / (3 * System.Math.Sin(tmwParaMix)));
+			double controlFactor = halfSegmentAngle == 0 ? 0 : (double)System.Math.Abs((4 * (1 - System.Math.Cos(halfSegmentAngle))) / (3 * System.Math.Sin(halfSegmentAngle)));
 
-			for (int i = 0; i < cacheManager; i++)
+			for (int i = 0; i < segmentCount; i++)
 			{
-				double totalRead = variableToken + userDataLength / 2;
+				double centerX = x + width / 2;
 
-				double mouseData = rootSession + propStoreMap / 2;
+				double centerY = y + height / 2;
 
-				double nptCount = (double)((generatorAvailable + i * maxCount) * System.Math.PI / 180);
+				double segmentStart = (double)((startAngle + i * segmentSweep) * System.Math.PI / 180);
 
-				double appInstance = (double)((generatorAvailable + (i + 1) * maxCount) * System.Math.PI / 180);
+				double segmentEnd = (double)((startAngle + (i + 1) * segmentSweep) * System.Math.PI / 180);
 
-				double mathBuilder = (double)System.Math.Cos(nptCount);
+				double cosStart = (double)System.Math.Cos(segmentStart);
 
-				double ssdXml = (double)System.Math.Cos(appInstance);
+				double cosEnd = (double)System.Math.Cos(segmentEnd);
 
-				double poSymbol = (double)System.Math.Sin(nptCount);
+				double sinStart = (double)System.Math.Sin(segmentStart);
 
-				double errorSearch = (double)System.Math.Sin(appInstance);
+				double sinEnd = (double)System.Math.Sin(segmentEnd);
 
 				// For a negative sweep the arc runs the other way, so the tangent terms change
 				// sign. Start and end points use the same formula in both branches.
-				if (maxCount > 0)
+				if (segmentSweep > 0)
 				{
-					producerQueue[8 * i] = totalRead + objDesigner * mathBuilder;
+					points[8 * i] = centerX + radiusX * cosStart;
 
 					// The sine term is subtracted so that angles increase counterclockwise on a
 					// y-down page.
-					producerQueue[8 * i + 1] = mouseData - pointerValidator * poSymbol;
+					points[8 * i + 1] = centerY - radiusY * sinStart;
 
-					producerQueue[8 * i + 2] = totalRead + objDesigner * (mathBuilder - objBuilder * poSymbol);
+					points[8 * i + 2] = centerX + radiusX * (cosStart - controlFactor * sinStart);
 
-					producerQueue[8 * i + 3] = mouseData - pointerValidator * (poSymbol + objBuilder * mathBuilder);
+					points[8 * i + 3] = centerY - radiusY * (sinStart + controlFactor * cosStart);
 
-					producerQueue[8 * i + 4] = totalRead + objDesigner * (ssdXml + objBuilder * errorSearch);
+					points[8 * i + 4] = centerX + radiusX * (cosEnd + controlFactor * sinEnd);
 
-					producerQueue[8 * i + 5] = mouseData - pointerValidator * (errorSearch - objBuilder * ssdXml);
+					points[8 * i + 5] = centerY - radiusY * (sinEnd - controlFactor * cosEnd);
 
-					producerQueue[8 * i + 6] = totalRead + objDesigner * ssdXml;
+					points[8 * i + 6] = centerX + radiusX * cosEnd;
 
-					producerQueue[8 * i + 7] = mouseData - pointerValidator * errorSearch;
+					points[8 * i + 7] = centerY - radiusY * sinEnd;
 				}
 				else
 				{
-					producerQueue[8 * i] = totalRead + objDesigner * mathBuilder;
+					points[8 * i] = centerX + radiusX * cosStart;
 
-					producerQueue[8 * i + 1] = mouseData - pointerValidator * poSymbol;
+					points[8 * i + 1] = centerY - radiusY * sinStart;
 
-					producerQueue[8 * i + 2] = totalRead + objDesigner * (mathBuilder + objBuilder * poSymbol);
+					points[8 * i + 2] = centerX + radiusX * (cosStart + controlFactor * sinStart);
 
-					producerQueue[8 * i + 3] = mouseData - pointerValidator * (poSymbol - objBuilder * mathBuilder);
+					points[8 * i + 3] = centerY - radiusY * (sinStart - controlFactor * cosStart);
 
-					producerQueue[8 * i + 4] = totalRead + objDesigner * (ssdXml - objBuilder * errorSearch);
+					points[8 * i + 4] = centerX + radiusX * (cosEnd - controlFactor * sinEnd);
 
-					producerQueue[8 * i + 5] = mouseData - pointerValidator * (errorSearch + objBuilder * ssdXml);
+					points[8 * i + 5] = centerY - radiusY * (sinEnd + controlFactor * cosEnd);
 
-					producerQueue[8 * i + 6] = totalRead + objDesigner * ssdXml;
+					points[8 * i + 6] = centerX + radiusX * cosEnd;
 
-					producerQueue[8 * i + 7] = mouseData - pointerValidator * errorSearch;
+					points[8 * i + 7] = centerY - radiusY * sinEnd;
 				}
 			}
 
-			return producerQueue;
+			return points;
 		}
 
 		/// <summary>
 		/// Writes cm operators that set up a top-left, y-down system for a page turned by
-		/// captionHandle degrees. The translation is written first because each cm applies before
+		/// rotation degrees. The translation is written first because each cm applies before
 		/// what is already set. Angles other than 0, 90, 180, 270 and -90 write nothing.
 		/// </summary>
-		internal static void WritePageTransform(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, int captionHandle)
+		internal static void WritePageTransform(System.IO.Stream stream, double llx, double lly, double urx, double ury, int rotation)
 		{
 			//Coordinate system coincides with PDF (top-left)
-			if (captionHandle == 0)
+			if (rotation == 0)
 			{
 				PdfTokenWriter.Write(stream, "1 0 0 1 ");
 
-				PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession, generatorAvailable });
+				PdfTokenWriter.WriteNumbers(stream, new double[] { llx, ury });
 
 				PdfTokenWriter.Write(stream, "cm\n");
 
@@ -436,11 +436,11 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			//Coordinate system rotated clockwise by 90 degree
-			if (captionHandle == 90)
+			if (rotation == 90)
 			{
 				PdfTokenWriter.Write(stream, "1 0 0 1 ");
 
-				PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession, userDataLength });
+				PdfTokenWriter.WriteNumbers(stream, new double[] { llx, lly });
 
 				PdfTokenWriter.Write(stream, "cm\n");
 
@@ -450,11 +450,11 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			//Coordinate system rotated clockwise by 180 degree
-			if (captionHandle == 180)
+			if (rotation == 180)
 			{
 				PdfTokenWriter.Write(stream, "1 0 0 1 ");
 
-				PdfTokenWriter.WriteNumbers(stream, new double[] { propStoreMap, userDataLength });
+				PdfTokenWriter.WriteNumbers(stream, new double[] { urx, lly });
 
 				PdfTokenWriter.Write(stream, "cm\n");
 
@@ -464,11 +464,11 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			//Coordinate system rotated clockwise by 270 degree
-			if (captionHandle == 270 || captionHandle == -90)
+			if (rotation == 270 || rotation == -90)
 			{
 				PdfTokenWriter.Write(stream, "1 0 0 1 ");
 
-				PdfTokenWriter.WriteNumbers(stream, new double[] { propStoreMap, generatorAvailable });
+				PdfTokenWriter.WriteNumbers(stream, new double[] { urx, ury });
 
 				PdfTokenWriter.Write(stream, "cm\n");
 
@@ -758,11 +758,11 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Closed rectangle at (rootSession, userDataLength) with width propStoreMap and height
-		/// generatorAvailable, turned captionHandle degrees about its top-left corner. The top-left
+		/// Closed rectangle at (x, y) with width width and height
+		/// height, turned angle degrees about its top-left corner. The top-left
 		/// corner needs no rotation, so it is written directly.
 		/// </summary>
-		internal static void DrawRectangle(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle)
+		internal static void DrawRectangle(System.IO.Stream stream, double x, double y, double width, double height, double angle)
 		{
 			double nonStyleX, nonStyleY;
 
@@ -770,13 +770,13 @@ namespace Mivoza.Pdf.NetStandard
 
 			double railsConfig, screenHeader;
 
-			RotatePoint(rootSession, userDataLength, rootSession + propStoreMap, userDataLength, captionHandle, out nonStyleX, out nonStyleY);
+			RotatePoint(x, y, x + width, y, angle, out nonStyleX, out nonStyleY);
 
-			RotatePoint(rootSession, userDataLength, rootSession + propStoreMap, userDataLength + generatorAvailable, captionHandle, out deferredComparer, out viewAssistant);
+			RotatePoint(x, y, x + width, y + height, angle, out deferredComparer, out viewAssistant);
 
-			RotatePoint(rootSession, userDataLength, rootSession, userDataLength + generatorAvailable, captionHandle, out railsConfig, out screenHeader);
+			RotatePoint(x, y, x, y + height, angle, out railsConfig, out screenHeader);
 
-			MoveTo(stream, rootSession, userDataLength);
+			MoveTo(stream, x, y);
 
 			LineTo(stream, nonStyleX, nonStyleY);
 
@@ -788,82 +788,82 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Rounded rectangle with horizontal corner radius captionHandle/2 and vertical radius
-		/// urlHandle/2, turned propStoreInstance degrees about the top-left corner. Each corner is
+		/// Rounded rectangle with horizontal corner radius cornerWidth/2 and vertical radius
+		/// cornerHeight/2, turned angle degrees about the top-left corner. Each corner is
 		/// one y curve whose control point is the box corner itself. All points are computed
 		/// unrotated first and then rotated in place.
 		/// </summary>
-		internal static void DrawRoundedRectangleWithYCurves(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance)
+		internal static void DrawRoundedRectangleWithYCurves(System.IO.Stream stream, double x, double y, double width, double height, double cornerWidth, double cornerHeight, double angle)
 		{
-			double cawxLocator = rootSession;
+			double cawxLocator = x;
 
-			double nonStyleX = userDataLength;
+			double nonStyleX = y;
 
-			double dataAvailable = rootSession + propStoreMap;
+			double dataAvailable = x + width;
 
-			double nonStyleY = userDataLength;
+			double nonStyleY = y;
 
-			double deferredComparer = rootSession + propStoreMap;
+			double deferredComparer = x + width;
 
-			double viewAssistant = userDataLength + generatorAvailable;
+			double viewAssistant = y + height;
 
-			double captionSession = rootSession;
+			double captionSession = x;
 
-			double screenHeader = userDataLength + generatorAvailable;
+			double screenHeader = y + height;
 
-			double userHost = cawxLocator + captionHandle / 2;
+			double userHost = cawxLocator + cornerWidth / 2;
 
 			double railsConfig = nonStyleX;
 
-			double clientData = dataAvailable - captionHandle / 2;
+			double clientData = dataAvailable - cornerWidth / 2;
 
 			double sqlCaption = nonStyleY;
 
 			double jsonStringify = dataAvailable;
 
-			double monitorPassword = nonStyleY + urlHandle / 2;
+			double monitorPassword = nonStyleY + cornerHeight / 2;
 
 			double parseTree = deferredComparer;
 
-			double nuunitAttribute = viewAssistant - urlHandle / 2;
+			double nuunitAttribute = viewAssistant - cornerHeight / 2;
 
-			double qsqlResult = deferredComparer - captionHandle / 2;
+			double qsqlResult = deferredComparer - cornerWidth / 2;
 
 			double errorPackets = viewAssistant;
 
-			double clsCompound = captionSession + captionHandle / 2;
+			double clsCompound = captionSession + cornerWidth / 2;
 
 			double plotType = screenHeader;
 
 			double captionService = captionSession;
 
-			double formatError = screenHeader - urlHandle / 2;
+			double formatError = screenHeader - cornerHeight / 2;
 
 			double smqAttribute = cawxLocator;
 
-			double keyboardRow = nonStyleX + urlHandle / 2;
+			double keyboardRow = nonStyleX + cornerHeight / 2;
 
-			RotatePoint(rootSession, userDataLength, dataAvailable, nonStyleY, propStoreInstance, out dataAvailable, out nonStyleY);
+			RotatePoint(x, y, dataAvailable, nonStyleY, angle, out dataAvailable, out nonStyleY);
 
-			RotatePoint(rootSession, userDataLength, deferredComparer, viewAssistant, propStoreInstance, out deferredComparer, out viewAssistant);
+			RotatePoint(x, y, deferredComparer, viewAssistant, angle, out deferredComparer, out viewAssistant);
 
-			RotatePoint(rootSession, userDataLength, captionSession, screenHeader, propStoreInstance, out captionSession, out screenHeader);
+			RotatePoint(x, y, captionSession, screenHeader, angle, out captionSession, out screenHeader);
 
-			RotatePoint(rootSession, userDataLength, userHost, railsConfig, propStoreInstance, out userHost, out railsConfig);
+			RotatePoint(x, y, userHost, railsConfig, angle, out userHost, out railsConfig);
 
-			RotatePoint(rootSession, userDataLength, clientData, sqlCaption, propStoreInstance, out clientData, out sqlCaption);
+			RotatePoint(x, y, clientData, sqlCaption, angle, out clientData, out sqlCaption);
 
-			RotatePoint(rootSession, userDataLength, jsonStringify, monitorPassword, propStoreInstance, out jsonStringify, out monitorPassword);
+			RotatePoint(x, y, jsonStringify, monitorPassword, angle, out jsonStringify, out monitorPassword);
 
-			RotatePoint(rootSession, userDataLength, parseTree, nuunitAttribute, propStoreInstance, out parseTree, out nuunitAttribute);
+			RotatePoint(x, y, parseTree, nuunitAttribute, angle, out parseTree, out nuunitAttribute);
 
-			RotatePoint(rootSession, userDataLength, qsqlResult, errorPackets, propStoreInstance, out qsqlResult, out errorPackets);
+			RotatePoint(x, y, qsqlResult, errorPackets, angle, out qsqlResult, out errorPackets);
 
-			RotatePoint(rootSession, userDataLength, clsCompound, plotType, propStoreInstance, out clsCompound, out plotType);
+			RotatePoint(x, y, clsCompound, plotType, angle, out clsCompound, out plotType);
 
-			RotatePoint(rootSession, userDataLength, captionService, formatError, propStoreInstance, out captionService, out formatError);
+			RotatePoint(x, y, captionService, formatError, angle, out captionService, out formatError);
 
-			RotatePoint(rootSession, userDataLength, smqAttribute, keyboardRow, propStoreInstance, out smqAttribute, out keyboardRow);
+			RotatePoint(x, y, smqAttribute, keyboardRow, angle, out smqAttribute, out keyboardRow);
 
 			// The path starts just right of the top-left corner and goes clockwise on the page.
 			// The last y curve ends back at this start point, so no h is written.
@@ -883,122 +883,122 @@ namespace Mivoza.Pdf.NetStandard
 
 			LineTo(stream, smqAttribute, keyboardRow);
 
-			CurveToY(stream, rootSession, userDataLength, userHost, railsConfig);
+			CurveToY(stream, x, y, userHost, railsConfig);
 		}
 
 		/// <summary>
 		/// Rounded rectangle with c curves. 0.55 is close to the 0.5523 quarter-circle constant, so
 		/// each corner comes out close to an elliptical quarter.
 		/// </summary>
-		internal static void DrawRoundedRectangle(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance)
+		internal static void DrawRoundedRectangle(System.IO.Stream stream, double x, double y, double width, double height, double cornerWidth, double cornerHeight, double angle)
 		{
 			double objWrapper = 0.55;
 
-			double clientService = captionHandle / 2;
+			double clientService = cornerWidth / 2;
 
-			double sidClient = urlHandle / 2;
+			double sidClient = cornerHeight / 2;
 
-			double plotLimits = rootSession + clientService;
+			double plotLimits = x + clientService;
 
-			double plotModule = userDataLength;
+			double plotModule = y;
 
-			double xlsWorkbook = rootSession + propStoreMap - clientService;
+			double xlsWorkbook = x + width - clientService;
 
-			double xlsFormat = userDataLength;
+			double xlsFormat = y;
 
 			double xlsxStyle = xlsWorkbook + objWrapper * clientService;
 
-			double pstStyle = userDataLength;
+			double pstStyle = y;
 
-			double tinySlider = rootSession + propStoreMap;
+			double tinySlider = x + width;
 
-			double gridConstant = userDataLength + sidClient - objWrapper * sidClient;
+			double gridConstant = y + sidClient - objWrapper * sidClient;
 
-			double mtxMatrix = rootSession + propStoreMap;
+			double mtxMatrix = x + width;
 
-			double cachConnected = userDataLength + sidClient;
+			double cachConnected = y + sidClient;
 
-			double zoomFactor = rootSession + propStoreMap;
+			double zoomFactor = x + width;
 
-			double menuPage = userDataLength + generatorAvailable - sidClient;
+			double menuPage = y + height - sidClient;
 
-			double myspreadModule = rootSession + propStoreMap;
+			double myspreadModule = x + width;
 
 			double freebsdDirective = menuPage + objWrapper * sidClient;
 
-			double credentialsParameters = rootSession + propStoreMap - clientService + objWrapper * clientService;
+			double credentialsParameters = x + width - clientService + objWrapper * clientService;
 
-			double msqMemory = userDataLength + generatorAvailable;
+			double msqMemory = y + height;
 
-			double vttClient = rootSession + propStoreMap - clientService;
+			double vttClient = x + width - clientService;
 
-			double dgramBase = userDataLength + generatorAvailable;
+			double dgramBase = y + height;
 
-			double formatCaption = rootSession + clientService;
+			double formatCaption = x + clientService;
 
-			double openDocument = userDataLength + generatorAvailable;
+			double openDocument = y + height;
 
 			double myfilesEngine = formatCaption - objWrapper * clientService;
 
-			double unixClient = userDataLength + generatorAvailable;
+			double unixClient = y + height;
 
-			double environmentCmd = rootSession;
+			double environmentCmd = x;
 
-			double tablesName = userDataLength + generatorAvailable - sidClient + objWrapper * sidClient;
+			double tablesName = y + height - sidClient + objWrapper * sidClient;
 
-			double sqliteToken = rootSession;
+			double sqliteToken = x;
 
-			double sqlserverFilter = userDataLength + generatorAvailable - sidClient;
+			double sqlserverFilter = y + height - sidClient;
 
-			double pgroupsGlue = rootSession;
+			double pgroupsGlue = x;
 
-			double oracleParser = userDataLength + sidClient;
+			double oracleParser = y + sidClient;
 
-			double sskNumber = rootSession;
+			double sskNumber = x;
 
-			double tcpClient = userDataLength + sidClient - objWrapper * sidClient;
+			double tcpClient = y + sidClient - objWrapper * sidClient;
 
-			double sshPacket = rootSession + clientService - objWrapper * clientService;
+			double sshPacket = x + clientService - objWrapper * clientService;
 
-			double userEvent = userDataLength;
+			double userEvent = y;
 
 			double rtfContent = formatCaption;
 
-			double propStoreCore = userDataLength;
+			double propStoreCore = y;
 
-			RotatePoint(rootSession, userDataLength, plotLimits, plotModule, propStoreInstance, out plotLimits, out plotModule);
+			RotatePoint(x, y, plotLimits, plotModule, angle, out plotLimits, out plotModule);
 
-			RotatePoint(rootSession, userDataLength, xlsWorkbook, xlsFormat, propStoreInstance, out xlsWorkbook, out xlsFormat);
+			RotatePoint(x, y, xlsWorkbook, xlsFormat, angle, out xlsWorkbook, out xlsFormat);
 
-			RotatePoint(rootSession, userDataLength, xlsxStyle, pstStyle, propStoreInstance, out xlsxStyle, out pstStyle);
+			RotatePoint(x, y, xlsxStyle, pstStyle, angle, out xlsxStyle, out pstStyle);
 
-			RotatePoint(rootSession, userDataLength, tinySlider, gridConstant, propStoreInstance, out tinySlider, out gridConstant);
+			RotatePoint(x, y, tinySlider, gridConstant, angle, out tinySlider, out gridConstant);
 
-			RotatePoint(rootSession, userDataLength, mtxMatrix, cachConnected, propStoreInstance, out mtxMatrix, out cachConnected);
+			RotatePoint(x, y, mtxMatrix, cachConnected, angle, out mtxMatrix, out cachConnected);
 
-			RotatePoint(rootSession, userDataLength, zoomFactor, menuPage, propStoreInstance, out zoomFactor, out menuPage);
+			RotatePoint(x, y, zoomFactor, menuPage, angle, out zoomFactor, out menuPage);
 
-			RotatePoint(rootSession, userDataLength, myspreadModule, freebsdDirective, propStoreInstance, out myspreadModule, out freebsdDirective);
+			RotatePoint(x, y, myspreadModule, freebsdDirective, angle, out myspreadModule, out freebsdDirective);
 
-			RotatePoint(rootSession, userDataLength, credentialsParameters, msqMemory, propStoreInstance, out credentialsParameters, out msqMemory);
+			RotatePoint(x, y, credentialsParameters, msqMemory, angle, out credentialsParameters, out msqMemory);
 
-			RotatePoint(rootSession, userDataLength, vttClient, dgramBase, propStoreInstance, out vttClient, out dgramBase);
+			RotatePoint(x, y, vttClient, dgramBase, angle, out vttClient, out dgramBase);
 
-			RotatePoint(rootSession, userDataLength, formatCaption, openDocument, propStoreInstance, out formatCaption, out openDocument);
+			RotatePoint(x, y, formatCaption, openDocument, angle, out formatCaption, out openDocument);
 
-			RotatePoint(rootSession, userDataLength, myfilesEngine, unixClient, propStoreInstance, out myfilesEngine, out unixClient);
+			RotatePoint(x, y, myfilesEngine, unixClient, angle, out myfilesEngine, out unixClient);
 
-			RotatePoint(rootSession, userDataLength, environmentCmd, tablesName, propStoreInstance, out environmentCmd, out tablesName);
+			RotatePoint(x, y, environmentCmd, tablesName, angle, out environmentCmd, out tablesName);
 
-			RotatePoint(rootSession, userDataLength, sqliteToken, sqlserverFilter, propStoreInstance, out sqliteToken, out sqlserverFilter);
+			RotatePoint(x, y, sqliteToken, sqlserverFilter, angle, out sqliteToken, out sqlserverFilter);
 
-			RotatePoint(rootSession, userDataLength, pgroupsGlue, oracleParser, propStoreInstance, out pgroupsGlue, out oracleParser);
+			RotatePoint(x, y, pgroupsGlue, oracleParser, angle, out pgroupsGlue, out oracleParser);
 
-			RotatePoint(rootSession, userDataLength, sskNumber, tcpClient, propStoreInstance, out sskNumber, out tcpClient);
+			RotatePoint(x, y, sskNumber, tcpClient, angle, out sskNumber, out tcpClient);
 
-			RotatePoint(rootSession, userDataLength, sshPacket, userEvent, propStoreInstance, out sshPacket, out userEvent);
+			RotatePoint(x, y, sshPacket, userEvent, angle, out sshPacket, out userEvent);
 
-			RotatePoint(rootSession, userDataLength, rtfContent, propStoreCore, propStoreInstance, out rtfContent, out propStoreCore);
+			RotatePoint(x, y, rtfContent, propStoreCore, angle, out rtfContent, out propStoreCore);
 
 			// Order: start after the top-left radius, top edge, top-right curve, then right,
 			// bottom and left edges, each followed by its corner. The last curve returns to the
@@ -1026,13 +1026,13 @@ namespace Mivoza.Pdf.NetStandard
 		/// Closed polygon from a flat array of x,y pairs. The array needs at least one pair and an
 		/// even length, or the loop reads past the end.
 		/// </summary>
-		internal static void DrawPolygon(System.IO.Stream stream, double[] rootSession)
+		internal static void DrawPolygon(System.IO.Stream stream, double[] points)
 		{
-			MoveTo(stream, rootSession[0], rootSession[1]);
+			MoveTo(stream, points[0], points[1]);
 
-			for (int i = 2; i < rootSession.Length; i = i + 2)
+			for (int i = 2; i < points.Length; i = i + 2)
 			{
-				LineTo(stream, rootSession[i], rootSession[i + 1]);
+				LineTo(stream, points[i], points[i + 1]);
 			}
 
 			ClosePath(stream);
@@ -1041,105 +1041,105 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// One closed subpath per polygon. With the even-odd fill these can form holes.
 		/// </summary>
-		internal static void DrawPolygons(System.IO.Stream stream, double[][] rootSession)
+		internal static void DrawPolygons(System.IO.Stream stream, double[][] polygons)
 		{
-			for (int i = 0; i < rootSession.Length; i++)
+			for (int i = 0; i < polygons.Length; i++)
 			{
-				DrawPolygon(stream, rootSession[i]);
+				DrawPolygon(stream, polygons[i]);
 			}
 		}
 
 		/// <summary>
-		/// Ellipse in the box (rootSession, userDataLength, propStoreMap, generatorAvailable) drawn
-		/// as four c curves. It starts at the right middle point and is turned captionHandle
+		/// Ellipse in the box (x, y, width, height) drawn
+		/// as four c curves. It starts at the right middle point and is turned angle
 		/// degrees about the box's top-left corner. No h is written, but the last curve ends at the
 		/// start point.
 		/// </summary>
-		internal static void DrawEllipse(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle)
+		internal static void DrawEllipse(System.IO.Stream stream, double x, double y, double width, double height, double angle)
 		{
 			double matcherResult = 0.55;
 
-			double searchWord = propStoreMap / 2;
+			double searchWord = width / 2;
 
-			double searchForm = generatorAvailable / 2;
+			double searchForm = height / 2;
 
-			double convCoords = rootSession + propStoreMap;
+			double convCoords = x + width;
 
-			double convServer = userDataLength + searchForm;
+			double convServer = y + searchForm;
 
-			double viewRobot = rootSession + propStoreMap;
+			double viewRobot = x + width;
 
-			double faxDocument = userDataLength + searchForm + matcherResult * searchForm;
+			double faxDocument = y + searchForm + matcherResult * searchForm;
 
-			double socketFilter = rootSession + searchWord + matcherResult * searchWord;
+			double socketFilter = x + searchWord + matcherResult * searchWord;
 
-			double identifierSession = userDataLength + generatorAvailable;
+			double identifierSession = y + height;
 
-			double brandManager = rootSession + searchWord;
+			double brandManager = x + searchWord;
 
-			double sendcharHelper = userDataLength + generatorAvailable;
+			double sendcharHelper = y + height;
 
-			double indexMax = rootSession + searchWord - matcherResult * searchWord;
+			double indexMax = x + searchWord - matcherResult * searchWord;
 
-			double billCount = userDataLength + generatorAvailable;
+			double billCount = y + height;
 
-			double engineOn = rootSession;
+			double engineOn = x;
 
-			double quitParent = userDataLength + searchForm + matcherResult * searchForm;
+			double quitParent = y + searchForm + matcherResult * searchForm;
 
-			double escapeParsed = rootSession;
+			double escapeParsed = x;
 
-			double extractColor = userDataLength + searchForm;
+			double extractColor = y + searchForm;
 
-			double escapeChild = rootSession;
+			double escapeChild = x;
 
-			double extractArray = userDataLength + searchForm - matcherResult * searchForm;
+			double extractArray = y + searchForm - matcherResult * searchForm;
 
-			double appAccess = rootSession + searchWord - matcherResult * searchWord;
+			double appAccess = x + searchWord - matcherResult * searchWord;
 
-			double userPassword = userDataLength;
+			double userPassword = y;
 
-			double responseData = rootSession + searchWord;
+			double responseData = x + searchWord;
 
-			double responseCur = userDataLength;
+			double responseCur = y;
 
-			double calloutCurrent = rootSession + searchWord + matcherResult * searchWord;
+			double calloutCurrent = x + searchWord + matcherResult * searchWord;
 
-			double anchorArgument = userDataLength;
+			double anchorArgument = y;
 
-			double shmSegment = rootSession + propStoreMap;
+			double shmSegment = x + width;
 
-			double factoryImage = userDataLength + searchForm - matcherResult * searchForm;
+			double factoryImage = y + searchForm - matcherResult * searchForm;
 
-			double carouselToolbar = rootSession + propStoreMap;
+			double carouselToolbar = x + width;
 
-			double netlistName = userDataLength + searchForm;
+			double netlistName = y + searchForm;
 
-			RotatePoint(rootSession, userDataLength, convCoords, convServer, captionHandle, out convCoords, out convServer);
+			RotatePoint(x, y, convCoords, convServer, angle, out convCoords, out convServer);
 
-			RotatePoint(rootSession, userDataLength, viewRobot, faxDocument, captionHandle, out viewRobot, out faxDocument);
+			RotatePoint(x, y, viewRobot, faxDocument, angle, out viewRobot, out faxDocument);
 
-			RotatePoint(rootSession, userDataLength, socketFilter, identifierSession, captionHandle, out socketFilter, out identifierSession);
+			RotatePoint(x, y, socketFilter, identifierSession, angle, out socketFilter, out identifierSession);
 
-			RotatePoint(rootSession, userDataLength, brandManager, sendcharHelper, captionHandle, out brandManager, out sendcharHelper);
+			RotatePoint(x, y, brandManager, sendcharHelper, angle, out brandManager, out sendcharHelper);
 
-			RotatePoint(rootSession, userDataLength, indexMax, billCount, captionHandle, out indexMax, out billCount);
+			RotatePoint(x, y, indexMax, billCount, angle, out indexMax, out billCount);
 
-			RotatePoint(rootSession, userDataLength, engineOn, quitParent, captionHandle, out engineOn, out quitParent);
+			RotatePoint(x, y, engineOn, quitParent, angle, out engineOn, out quitParent);
 
-			RotatePoint(rootSession, userDataLength, escapeParsed, extractColor, captionHandle, out escapeParsed, out extractColor);
+			RotatePoint(x, y, escapeParsed, extractColor, angle, out escapeParsed, out extractColor);
 
-			RotatePoint(rootSession, userDataLength, escapeChild, extractArray, captionHandle, out escapeChild, out extractArray);
+			RotatePoint(x, y, escapeChild, extractArray, angle, out escapeChild, out extractArray);
 
-			RotatePoint(rootSession, userDataLength, appAccess, userPassword, captionHandle, out appAccess, out userPassword);
+			RotatePoint(x, y, appAccess, userPassword, angle, out appAccess, out userPassword);
 
-			RotatePoint(rootSession, userDataLength, responseData, responseCur, captionHandle, out responseData, out responseCur);
+			RotatePoint(x, y, responseData, responseCur, angle, out responseData, out responseCur);
 
-			RotatePoint(rootSession, userDataLength, calloutCurrent, anchorArgument, captionHandle, out calloutCurrent, out anchorArgument);
+			RotatePoint(x, y, calloutCurrent, anchorArgument, angle, out calloutCurrent, out anchorArgument);
 
-			RotatePoint(rootSession, userDataLength, shmSegment, factoryImage, captionHandle, out shmSegment, out factoryImage);
+			RotatePoint(x, y, shmSegment, factoryImage, angle, out shmSegment, out factoryImage);
 
-			RotatePoint(rootSession, userDataLength, carouselToolbar, netlistName, captionHandle, out carouselToolbar, out netlistName);
+			RotatePoint(x, y, carouselToolbar, netlistName, angle, out carouselToolbar, out netlistName);
 
 			MoveTo(stream, convCoords, convServer);
 
@@ -1153,32 +1153,32 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Elliptical arc turned propStoreInstance degrees about (rootSession, userDataLength).
-		/// activeHandler 0 draws an open arc, 1 a pie slice from the centre, and 2 a chord closed
+		/// Elliptical arc turned angle degrees about (x, y).
+		/// arcKind 0 draws an open arc, 1 a pie slice from the centre, and 2 a chord closed
 		/// by h. Segments are split as in EllipticalArcToBeziers.
 		/// </summary>
-		internal static void DrawArc(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, int activeHandler)
+		internal static void DrawArc(System.IO.Stream stream, double x, double y, double width, double height, double startAngle, double sweepAngle, double angle, int arcKind)
 		{
 			double maxCount;
 
 			int cacheManager;
 
-			if (System.Math.Abs(urlHandle) <= 90)
+			if (System.Math.Abs(sweepAngle) <= 90)
 			{
-				maxCount = urlHandle;
+				maxCount = sweepAngle;
 
 				cacheManager = 1;
 			}
 			else
 			{
-				cacheManager = (int)System.Math.Ceiling(System.Math.Abs(urlHandle) / 90);
+				cacheManager = (int)System.Math.Ceiling(System.Math.Abs(sweepAngle) / 90);
 
-				maxCount = urlHandle / cacheManager;
+				maxCount = sweepAngle / cacheManager;
 			}
 
-			double singleParse = propStoreMap / 2;
+			double singleParse = width / 2;
 
-			double themeBuilder = generatorAvailable / 2;
+			double themeBuilder = height / 2;
 
 			double tmwParaMix = (double)(maxCount * System.Math.PI / 360);
 
@@ -1188,13 +1188,13 @@ namespace Mivoza.Pdf.NetStandard
 
 			for (int i = 0; i < cacheManager; i++)
 			{
-				double backupState = rootSession + propStoreMap / 2;
+				double backupState = x + width / 2;
 
-				double drawData = userDataLength + generatorAvailable / 2;
+				double drawData = y + height / 2;
 
-				double fileManual = (double)((captionHandle + i * maxCount) * System.Math.PI / 180);
+				double fileManual = (double)((startAngle + i * maxCount) * System.Math.PI / 180);
 
-				double sourceTable = (double)((captionHandle + (i + 1) * maxCount) * System.Math.PI / 180);
+				double sourceTable = (double)((startAngle + (i + 1) * maxCount) * System.Math.PI / 180);
 
 				double sourceChart = (double)System.Math.Cos(fileManual);
 
@@ -1229,21 +1229,21 @@ namespace Mivoza.Pdf.NetStandard
 
 				// The centre is rotated on every pass, although only mode 1 uses it, and only on
 				// the first segment.
-				RotatePoint(rootSession, userDataLength, backupState, drawData, propStoreInstance, out backupState, out drawData);
+				RotatePoint(x, y, backupState, drawData, angle, out backupState, out drawData);
 
-				RotatePoint(rootSession, userDataLength, sourceRow[0], sourceRow[1], propStoreInstance, out sourceRow[0], out sourceRow[1]);
+				RotatePoint(x, y, sourceRow[0], sourceRow[1], angle, out sourceRow[0], out sourceRow[1]);
 
-				RotatePoint(rootSession, userDataLength, sourceRow[2], sourceRow[3], propStoreInstance, out sourceRow[2], out sourceRow[3]);
+				RotatePoint(x, y, sourceRow[2], sourceRow[3], angle, out sourceRow[2], out sourceRow[3]);
 
-				RotatePoint(rootSession, userDataLength, sourceRow[4], sourceRow[5], propStoreInstance, out sourceRow[4], out sourceRow[5]);
+				RotatePoint(x, y, sourceRow[4], sourceRow[5], angle, out sourceRow[4], out sourceRow[5]);
 
-				RotatePoint(rootSession, userDataLength, sourceRow[6], sourceRow[7], propStoreInstance, out sourceRow[6], out sourceRow[7]);
+				RotatePoint(x, y, sourceRow[6], sourceRow[7], angle, out sourceRow[6], out sourceRow[7]);
 
 				// Only the first segment begins a subpath. Later segments continue from the
 				// previous end point, which equals their start.
 				if (portalUrl)
 				{
-					switch (activeHandler)
+					switch (arcKind)
 					{
 						case 0:
 						case 2:
@@ -1267,92 +1267,92 @@ namespace Mivoza.Pdf.NetStandard
 
 			// Mode 1 closes from the arc end back to the centre. Mode 2 closes straight back to
 			// the arc start.
-			if (activeHandler == 1 || activeHandler == 2)
+			if (arcKind == 1 || arcKind == 2)
 			{
 				ClosePath(stream);
 			}
 		}
 
 		/// <summary>
-		/// One cubic curve from (rootSession, userDataLength), written as its own subpath.
+		/// One cubic curve from (x1, y1), written as its own subpath.
 		/// </summary>
-		internal static void DrawBezier(System.IO.Stream stream, double rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, double activeHandler)
+		internal static void DrawBezier(System.IO.Stream stream, double x1, double y1, double x2, double y2, double x3, double y3, double x4, double y4)
 		{
-			MoveTo(stream, rootSession, userDataLength);
+			MoveTo(stream, x1, y1);
 
-			CurveTo(stream, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler);
+			CurveTo(stream, x2, y2, x3, y3, x4, y4);
 		}
 
 		/// <summary>
 		/// Closed path of curves from a flat array: a start pair, then groups of six values. The
 		/// length must be 2 + 6k.
 		/// </summary>
-		internal static void DrawClosedCurve(System.IO.Stream stream, double[] rootSession)
+		internal static void DrawClosedCurve(System.IO.Stream stream, double[] points)
 		{
-			MoveTo(stream, rootSession[0], rootSession[1]);
+			MoveTo(stream, points[0], points[1]);
 
-			for (int i = 2; i < rootSession.Length; i = i + 6)
+			for (int i = 2; i < points.Length; i = i + 6)
 			{
-				CurveTo(stream, rootSession[i], rootSession[i + 1], rootSession[i + 2], rootSession[i + 3], rootSession[i + 4], rootSession[i + 5]);
+				CurveTo(stream, points[i], points[i + 1], points[i + 2], points[i + 3], points[i + 4], points[i + 5]);
 			}
 
 			ClosePath(stream);
 		}
 
 		/// <summary>
-		/// Draws the XObject rootSession inside a box at (userDataLength, propStoreMap) of size
-		/// generatorAvailable x captionHandle, turned urlHandle degrees. parentQuery and
-		/// dataAvailable multiply the scale, so -1 mirrors the image along that axis. The image is
+		/// Draws the XObject name inside a box at (x, y) of size
+		/// width x height, turned angle degrees. flipY and
+		/// flipX multiply the scale, so -1 mirrors the image along that axis. The image is
 		/// wrapped in q/Q so the matrices do not leak to later content.
 		/// </summary>
-		internal static void DrawXObject(System.IO.Stream stream, string rootSession, double userDataLength, double propStoreMap, double generatorAvailable, double captionHandle, double urlHandle, double propStoreInstance, double activeHandler, int parentQuery, int dataAvailable)
+		internal static void DrawXObject(System.IO.Stream stream, string name, double x, double y, double width, double height, double angle, double scaleX, double scaleY, int flipY, int flipX)
 		{
 			// The angle is negated because the page y axis points down, so a positive caller angle
 			// turns the same way as RotatePoint.
-			urlHandle = -urlHandle;
+			angle = -angle;
 
-			double yahooValidator = System.Math.Sin(System.Math.PI * urlHandle / 180);
+			double sin = System.Math.Sin(System.Math.PI * angle / 180);
 
-			double browserElement = System.Math.Cos(System.Math.PI * urlHandle / 180);
+			double cos = System.Math.Cos(System.Math.PI * angle / 180);
 
 			// Default origin is the box's lower edge (y + height on the page), rotated about the
 			// top-left corner. The image unit square is placed from there using the negative y
 			// scale below.
-			double builderOf = userDataLength - captionHandle * yahooValidator;
+			double originX = x - height * sin;
 
-			double sessionFormat = propStoreMap + captionHandle * browserElement;
+			double originY = y + height * cos;
 
 			// When the image is mirrored, the origin moves to the opposite corner so that the
 			// mirrored image still covers the same box. RotatePoint turns that corner by the
 			// original angle.
-			if (parentQuery == -1 && dataAvailable == -1)
+			if (flipY == -1 && flipX == -1)
 			{
-				RotatePoint(userDataLength, propStoreMap, userDataLength + generatorAvailable, propStoreMap, -urlHandle, out builderOf, out sessionFormat);
+				RotatePoint(x, y, x + width, y, -angle, out originX, out originY);
 			}
-			else if (parentQuery == -1)
+			else if (flipY == -1)
 			{
-				builderOf = userDataLength;
+				originX = x;
 
-				sessionFormat = propStoreMap;
+				originY = y;
 			}
-			else if (dataAvailable == -1)
+			else if (flipX == -1)
 			{
-				RotatePoint(userDataLength, propStoreMap, userDataLength + generatorAvailable, propStoreMap + captionHandle, -urlHandle, out builderOf, out sessionFormat);
+				RotatePoint(x, y, x + width, y + height, -angle, out originX, out originY);
 			}
 
 			PdfTokenWriter.Write(stream, "q\n");
 
-			PdfTokenWriter.WriteNumbers(stream, new double[] { browserElement, yahooValidator, -yahooValidator, browserElement, builderOf, sessionFormat });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { cos, sin, -sin, cos, originX, originY });
 
 			PdfTokenWriter.Write(stream, "cm\n");
 
 			// Scales the unit square to width and height, applying the mirror signs. The height is
 			// negated so the image is not upside down in the y-down system.
-			PdfTokenWriter.WriteNumbers(stream, new double[] { propStoreInstance * dataAvailable, 0, 0, -activeHandler * parentQuery, 0, 0 });
+			PdfTokenWriter.WriteNumbers(stream, new double[] { scaleX * flipX, 0, 0, -scaleY * flipY, 0, 0 });
 
 			PdfTokenWriter.Write(stream, "cm\n");
 
-			PdfTokenWriter.Write(stream, rootSession + " Do\nQ\n");
+			PdfTokenWriter.Write(stream, name + " Do\nQ\n");
 		}
 
 		/// <summary>
