@@ -12,35 +12,35 @@ namespace Mivoza.Pdf.NetStandard
 		/// (21 vowels times 28 trailing slots), the leading, vowel and trailing jamo bases, and the
 		/// jamo counts 19, 21 and 28.
 		/// </summary>
-		private const int variableToken = 44032;
-		private static readonly int propStoreInstance = 588;
-		private static readonly int activeHandler = 19 * propStoreInstance;
-		private const int rootSession = 4352;
-		private const int userDataLength = 4449;
-		private const int propStoreMap = 4519;
-		private const int generatorAvailable = 19;
-		private const int captionHandle = 21;
-		private const int urlHandle = 28;
+		private const int SyllableBase = 44032;
+		private static readonly int SyllablesPerLeading = 588;
+		private static readonly int SyllableCount = 19 * SyllablesPerLeading;
+		private const int LeadingBase = 4352;
+		private const int VowelBase = 4449;
+		private const int TrailingBase = 4519;
+		private const int LeadingCount = 19;
+		private const int VowelCount = 21;
+		private const int TrailingCount = 28;
 
 		//Decompose a string, reorder its jamos and recombine them where possible.
-		internal static String NormalizeNfkc(String variableToken)
+		internal static String NormalizeNfkc(String text)
 		{
 			StringBuilder a = new StringBuilder();
 
 			//Find hangul syllables and break them into their onset, nucleus, and coda.
-			for (int i = 0; i < variableToken.Length; ++i)
+			for (int i = 0; i < text.Length; ++i)
 			{
-				char ch = variableToken[i];
+				char ch = text[i];
 
-				// The range reaches past the last syllable (44032 + 11172 - 1); SortTextFile
+				// The range reaches past the last syllable (44032 + 11172 - 1); DecomposeHangul
 				// returns the extra characters unchanged.
-				if (ch >= UnicodeNormalizer.variableToken && ch <= '\uD7AF')
+				if (ch >= UnicodeNormalizer.SyllableBase && ch <= '\uD7AF')
 				{
-					a.Append(SortTextFile(ch));
+					a.Append(DecomposeHangul(ch));
 					continue;
 				}
 
-				int loc = AllocateCommand(ch);
+				int loc = FindDecomposition(ch);
 
 				if (loc == -1)
 					a.Append(ch); //No change.
@@ -48,14 +48,14 @@ namespace Mivoza.Pdf.NetStandard
 					a.Append(CompatibilityDecompositions.variableToken[loc]);
 			}
 
-			HideOptions(a); //Reorder characters.
+			ReorderByCombiningClass(a); //Reorder characters.
 
 			//Recombine adjacent characters.
 			int p = 0;
 			int c1 = 0;
 			for (int i = 0; i < a.Length; ++i)
 			{
-				int nc = DetachDatabase(a[i]);
+				int nc = GetCombiningClass(a[i]);
 
 				// A mark may join the last starter only if nothing between them has the same
 				// nonzero priority, so equal-priority marks block each other.
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.NetStandard
 					char ch1 = a[c1];
 					char ch2 = a[i];
 
-					int com = ResolveMemory(ch1, ch2); //Special combinational hangul.
+					int com = Compose(ch1, ch2); //Special combinational hangul.
 
 					if (com != -1)
 					{
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							// After removal, the previous character's priority decides whether the
 							// next one is blocked.
-							p = DetachDatabase(a[i - 1]);
+							p = GetCombiningClass(a[i - 1]);
 						}
 						continue;
 					}
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		//Look up the decomposition index of a character; return -1 when not found.
-		private static int AllocateCommand(char variableToken)
+		private static int FindDecomposition(char c)
 		{
 			//Binary search
 			int lb = 0;
@@ -116,14 +116,14 @@ namespace Mivoza.Pdf.NetStandard
 
 				int wc = CompatibilityDecompositionIndex.variableToken[nb * 2];
 
-				if (variableToken == wc)
+				if (c == wc)
 					return CompatibilityDecompositionIndex.variableToken[nb * 2 + 1];
 
 				// The window has shrunk to one pair that did not match.
 				if (nb == lb)
 					return -1; //Not found.
 
-				if (variableToken > wc)
+				if (c > wc)
 				{
 					lb = nb;
 					continue;
@@ -134,10 +134,10 @@ namespace Mivoza.Pdf.NetStandard
 
 		//Returns the ordering priority of a character.
 		//Return 0 for no priority.
-		private static int DetachDatabase(char variableToken)
+		private static int GetCombiningClass(char c)
 		{
-			int hb = variableToken >> 8;
-			int lb = variableToken & 0xFF;
+			int hb = c >> 8;
+			int lb = c & 0xFF;
 
 			int se = CombiningClasses.rootSession[hb];
 
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		//Reorders characters by their priority.
-		private static void HideOptions(StringBuilder variableToken)
+		private static void ReorderByCombiningClass(StringBuilder text)
 		{
 			bool ov = false;
 			// Passes repeat until one makes no swap; priority-0 characters are never moved and
@@ -157,28 +157,28 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				ov = true;
 				int lv = 0;
-				if (variableToken.Length > 0)
-					lv = DetachDatabase(variableToken[0]);
+				if (text.Length > 0)
+					lv = GetCombiningClass(text[0]);
 
-				for (int lom = 0; lom < variableToken.Length - 1; ++lom)
+				for (int lom = 0; lom < text.Length - 1; ++lom)
 				{
-					int il = DetachDatabase(variableToken[lom + 1]);
+					int il = GetCombiningClass(text[lom + 1]);
 
 					if (il != 0 && lv > il)
 					{
 						//Reordering is needed.
 						for (int wi = lom + 1; wi > 0; --wi)
 						{
-							if (DetachDatabase(variableToken[wi - 1]) <= il)
+							if (GetCombiningClass(text[wi - 1]) <= il)
 							{
 								//Order is now correct.
 								break;
 							}
 
 							//Swap.
-							char temp = variableToken[wi];
-							variableToken[wi] = variableToken[wi - 1];
-							variableToken[wi - 1] = temp;
+							char temp = text[wi];
+							text[wi] = text[wi - 1];
+							text[wi - 1] = temp;
 							ov = false;
 						}
 
@@ -192,35 +192,35 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		//Returns the type of a compatibility jamo, or -1 for no match.
-		private static int RemoveConfig(char variableToken)
+		private static int GetJamoType(char c)
 		{
 			//Get the block.
-			if (variableToken >> 8 >= CompositionTables.urlHandle.Length)
+			if (c >> 8 >= CompositionTables.urlHandle.Length)
 				return -1;
 
-			int bl = CompositionTables.urlHandle[variableToken >> 8];
+			int bl = CompositionTables.urlHandle[c >> 8];
 
 			if (bl == -1) return -1; //Not loaded.
 
-			return CompositionTables.propStoreInstance[bl, variableToken & 0xFF];
+			return CompositionTables.propStoreInstance[bl, c & 0xFF];
 		}
 
 		//Attempt to combine two consecutive hangul characters into a precomposed hangul character.
 		//Return -1 for failure.
-		private static int ResolveMemory(char variableToken, char rootSession)
+		private static int Compose(char first, char second)
 		{
-			int net = FreePlugin(variableToken, rootSession);
+			int net = ComposeHangul(first, second);
 
 			if (net != -1) return net;
 
-			int ep = RemoveConfig(variableToken);
-			int mx = RemoveConfig(rootSession);
+			int ep = GetJamoType(first);
+			int mx = GetJamoType(second);
 
 			// Types from generatorAvailable up to captionHandle only combine with one fixed second
 			// character from their table row.
 			if (ep >= CompositionTables.generatorAvailable && ep < CompositionTables.captionHandle)
 			{
-				if (rootSession == CompositionTables.rootSession[ep - CompositionTables.generatorAvailable, 0])
+				if (second == CompositionTables.rootSession[ep - CompositionTables.generatorAvailable, 0])
 				{
 					return CompositionTables.rootSession[ep - CompositionTables.generatorAvailable, 1];
 				}
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (mx >= CompositionTables.captionHandle)
 			{
-				if (variableToken == CompositionTables.userDataLength[mx - CompositionTables.captionHandle, 0])
+				if (first == CompositionTables.userDataLength[mx - CompositionTables.captionHandle, 0])
 				{
 					return CompositionTables.userDataLength[mx - CompositionTables.captionHandle, 1];
 				}
@@ -255,55 +255,55 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		//Returns the jamos of a precomposed hangul syllable.
-		private static String SortTextFile(char variableToken)
+		private static String DecomposeHangul(char c)
 		{
-			int idx = variableToken - UnicodeNormalizer.variableToken;
-			if (idx < 0 || idx >= activeHandler)
-				return variableToken.ToString(); //Unaffected.
+			int idx = c - UnicodeNormalizer.SyllableBase;
+			if (idx < 0 || idx >= SyllableCount)
+				return c.ToString(); //Unaffected.
 
 			StringBuilder res = new StringBuilder();
 			// For 44033, idx 1 gives leading 4352, vowel 4449 and trailing 4520.
-			int en = UnicodeNormalizer.rootSession + idx / propStoreInstance;
-			int va = UnicodeNormalizer.userDataLength + idx % propStoreInstance / urlHandle;
-			int stc = UnicodeNormalizer.propStoreMap + idx % urlHandle;
+			int en = UnicodeNormalizer.LeadingBase + idx / SyllablesPerLeading;
+			int va = UnicodeNormalizer.VowelBase + idx % SyllablesPerLeading / TrailingCount;
+			int stc = UnicodeNormalizer.TrailingBase + idx % TrailingCount;
 
 			res.Append((char)en);
 			res.Append((char)va);
 
 			// A trailing value equal to the base means there is no final consonant, so it is left
 			// out.
-			if (stc != UnicodeNormalizer.propStoreMap)
+			if (stc != UnicodeNormalizer.TrailingBase)
 				res.Append((char)stc);
 
 			return res.ToString();
 		}
 
 		//Try to find a precomposed hangul character from two jamos; return -1 on failure.
-		private static int FreePlugin(char variableToken, char rootSession)
+		private static int ComposeHangul(char first, char second)
 		{
-			int em = variableToken - UnicodeNormalizer.rootSession;
+			int em = first - UnicodeNormalizer.LeadingBase;
 			if (0 <= em)
 			{
-				if (em < generatorAvailable)
+				if (em < LeadingCount)
 				{
-					int mm = rootSession - userDataLength;
-					if (0 <= mm && mm < captionHandle)
+					int mm = second - VowelBase;
+					if (0 <= mm && mm < VowelCount)
 					{
 						// For example, leading 4352 and vowel 4449 give 44032.
-						return UnicodeNormalizer.variableToken + (em * captionHandle + mm) * urlHandle;
+						return UnicodeNormalizer.SyllableBase + (em * VowelCount + mm) * TrailingCount;
 					}
 				}
 			}
 
-			int li = variableToken - UnicodeNormalizer.variableToken;
+			int li = first - UnicodeNormalizer.SyllableBase;
 			// Only syllables with no final consonant take a trailing jamo.
-			if (0 <= li && li < UnicodeNormalizer.activeHandler && li % UnicodeNormalizer.urlHandle == 0)
+			if (0 <= li && li < UnicodeNormalizer.SyllableCount && li % UnicodeNormalizer.TrailingCount == 0)
 			{
-				int lst = rootSession - propStoreMap;
+				int lst = second - TrailingBase;
 
-				if (0 <= lst && lst <= urlHandle)
+				if (0 <= lst && lst <= TrailingCount)
 				{
-					return variableToken + lst;
+					return first + lst;
 				}
 			}
 
