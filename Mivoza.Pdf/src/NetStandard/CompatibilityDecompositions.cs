@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>Full compatibility decompositions (NFKD) of the BMP characters that have one.</summary>
 	internal static class CompatibilityDecompositions
 	{
-		internal static readonly string[] variableToken = new string[]
+		internal static readonly string[] Decompositions = new string[]
 		{
 			"\u0020", "\u0020\u0308", "\u0061", "\u0020\u0304", "\u0032", "\u0033", "\u0020\u0301", "\u03BC",
 			"\u0020\u0327", "\u0031", "\u006F", "\u0031\u2044\u0034", "\u0031\u2044\u0032", "\u0033\u2044\u0034", "\u0041\u0300", "\u0041\u0301",
@@ -459,10 +459,10 @@ namespace Mivoza.Pdf.NetStandard
 		};
 	}
 
-	/// <summary>Pairs of character and index into CompatibilityDecompositions.variableToken, sorted by character.</summary>
+	/// <summary>Pairs of character and index into CompatibilityDecompositions.Decompositions, sorted by character.</summary>
 	internal static class CompatibilityDecompositionIndex
 	{
-		internal static readonly int[] variableToken = new int[]
+		internal static readonly int[] Entries = new int[]
 		{
 			160, 0, 168, 1, 170, 2, 175, 3, 178, 4, 179, 5, 180, 6, 181, 7,
 			184, 8, 185, 9, 186, 10, 188, 11, 189, 12, 190, 13, 192, 14, 193, 15,
@@ -918,12 +918,12 @@ namespace Mivoza.Pdf.NetStandard
 	}
 
 	/// <summary>
-	/// Canonical combining classes: rootSession maps the high byte of a character to a row of
-	/// variableToken (or -1 when every class in the block is 0); the low byte picks the column.
+	/// Canonical combining classes: BlockRows maps the high byte of a character to a row of
+	/// Classes (or -1 when every class in the block is 0); the low byte picks the column.
 	/// </summary>
 	internal static class CombiningClasses
 	{
-		internal static readonly int[] rootSession = new int[]
+		internal static readonly int[] BlockRows = new int[]
 		{
 			-1, -1, -1, 0, 1, 2, 3, 4, -1, 5, 6, 7, 8, 9, 10, 11,
 			12, -1, -1, -1, -1, -1, -1, 13, 14, -1, -1, -1, -1, -1, -1, -1,
@@ -943,7 +943,7 @@ namespace Mivoza.Pdf.NetStandard
 			-1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, 17, -1, -1, 18, -1,
 		};
 
-		internal static readonly int[,] variableToken = new int[,]
+		internal static readonly int[,] Classes = new int[,]
 		{
 			{ 230, 230, 230, 230, 230, 230, 230, 230, 230, 230, 230, 230, 230, 230, 230, 230, 230, 230, 230, 230, 230, 232, 220, 220, 220, 220, 232, 216, 220, 220, 220, 220, 220, 202, 202, 220, 220, 220, 220, 202, 202, 220, 220, 220, 220, 220, 220, 220, 220, 220, 220, 220, 1, 1, 1, 1, 1, 220, 220, 220, 220, 230, 230, 230, 230, 230, 230, 230, 230, 240, 230, 220, 220, 220, 230, 230, 230, 220, 220, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 234, 234, 233, 230, 230, 230, 230, 230, 230, 230, 230, 230, 230, 230, 230, 230, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 },
 			{ 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 230, 230, 230, 230, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 },
@@ -968,19 +968,19 @@ namespace Mivoza.Pdf.NetStandard
 	}
 
 	/// <summary>
-	/// Tables for joining compatibility jamo. No block is loaded (urlHandle is empty), so every
+	/// Tables for joining compatibility jamo. No block is loaded (BlockIndex is empty), so every
 	/// lookup reports no match and only the conjoining-jamo rules of UnicodeNormalizer apply; the
 	/// compatibility jamo themselves reach those rules through their decompositions.
 	/// </summary>
 	internal static class CompositionTables
 	{
-		internal static readonly int[] urlHandle = new int[0];
-		internal static readonly int[,] propStoreInstance = new int[0, 256];
+		internal static readonly int[] BlockIndex = new int[0];
+		internal static readonly int[,] JamoTypes = new int[0, 256];
 		internal const int propStoreMap = 0;
 		internal const int generatorAvailable = 0;
 		internal const int captionHandle = 0;
 		internal static readonly int[,] rootSession = new int[0, 2];
 		internal static readonly int[,] userDataLength = new int[0, 2];
-		internal static readonly char[][] variableToken = new char[0][];
+		internal static readonly char[][] CombinationGrid = new char[0][];
 	}
 }

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
 				if (loc == -1)
 					a.Append(ch); //No change.
 				else
-					a.Append(CompatibilityDecompositions.variableToken[loc]);
+					a.Append(CompatibilityDecompositions.Decompositions[loc]);
 			}
 
 			ReorderByCombiningClass(a); //Reorder characters.
@@ -107,17 +107,17 @@ namespace Mivoza.Pdf.NetStandard
 			int lb = 0;
 			// The table holds pairs of character and index sorted by character, so the search runs
 			// over pair numbers.
-			int rb = CompatibilityDecompositionIndex.variableToken.Length / 2;
+			int rb = CompatibilityDecompositionIndex.Entries.Length / 2;
 			int nb;
 
 			while (true)
 			{
 				nb = (lb + rb) / 2;
 
-				int wc = CompatibilityDecompositionIndex.variableToken[nb * 2];
+				int wc = CompatibilityDecompositionIndex.Entries[nb * 2];
 
 				if (c == wc)
-					return CompatibilityDecompositionIndex.variableToken[nb * 2 + 1];
+					return CompatibilityDecompositionIndex.Entries[nb * 2 + 1];
 
 				// The window has shrunk to one pair that did not match.
 				if (nb == lb)
@@ -139,10 +139,10 @@ namespace Mivoza.Pdf.NetStandard
 			int hb = c >> 8;
 			int lb = c & 0xFF;
 
-			int se = CombiningClasses.rootSession[hb];
+			int se = CombiningClasses.BlockRows[hb];
 
 			if (se > -1)
-				return CombiningClasses.variableToken[se, lb];
+				return CombiningClasses.Classes[se, lb];
 
 			return 0;
 		}
@@ -195,14 +195,14 @@ namespace Mivoza.Pdf.NetStandard
 		private static int GetJamoType(char c)
 		{
 			//Get the block.
-			if (c >> 8 >= CompositionTables.urlHandle.Length)
+			if (c >> 8 >= CompositionTables.BlockIndex.Length)
 				return -1;
 
-			int bl = CompositionTables.urlHandle[c >> 8];
+			int bl = CompositionTables.BlockIndex[c >> 8];
 
 			if (bl == -1) return -1; //Not loaded.
 
-			return CompositionTables.propStoreInstance[bl, c & 0xFF];
+			return CompositionTables.JamoTypes[bl, c & 0xFF];
 		}
 
 		//Attempt to combine two consecutive hangul characters into a precomposed hangul character.
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.NetStandard
 			// through a lookup grid where 0 means no combination.
 			if (ep >= 0 && ep < CompositionTables.propStoreMap && mx >= CompositionTables.propStoreMap && mx < CompositionTables.generatorAvailable)
 			{
-				char[] arr = CompositionTables.variableToken[ep];
+				char[] arr = CompositionTables.CombinationGrid[ep];
 
 				if (mx - CompositionTables.propStoreMap < arr.Length)
 				{
