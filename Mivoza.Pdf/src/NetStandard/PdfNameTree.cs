@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
             this.root = root;
         }
 
-        internal PdfCosDictionary DisconnectSelection
+        internal PdfCosDictionary Root
         {
             get
             {
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard
         /// limits on the whole path are widened first, and then the pair is inserted in order.
         /// Duplicate keys are not merged and are stored again.
         /// </summary>
-        internal void BatchBuildMenu(string key, PdfCosObject value)
+        internal void Add(string key, PdfCosObject value)
         {
             if (root[PdfNames.Names] != null)
             {
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
             InsertName(names, key, value);
         }
 
-        internal void ConnectRegistry(string key)
+        internal void Remove(string key)
         {
             if (root[PdfNames.Names] != null)
             {
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PdfCosObject UpdateActivator(string key)
+        internal PdfCosObject Find(string key)
         {
             PdfCosObject retval = null;
             if (root[PdfNames.Names] != null)
@@ -116,14 +116,14 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Appends the other tree's flat names after this one's without sorting, so SortTextFile is
+        /// Appends the other tree's flat names after this one's without sorting, so Sort is
         /// needed before ordered use. When this root has no flat names, it takes the other's array
         /// by reference.
         /// </summary>
-        internal void DisposeSymbol(PdfNameTree other)
+        internal void Append(PdfNameTree other)
         {
             PdfCosArray save = root[PdfNames.Names] as PdfCosArray;
-            PdfCosArray toIns = other.DisconnectSelection[PdfNames.Names] as PdfCosArray;
+            PdfCosArray toIns = other.Root[PdfNames.Names] as PdfCosArray;
             if (toIns != null)
             {
                 if (save == null)
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Flattens every pair in the tree into a root "Names" array, which switches later calls to
         /// flat mode. Pairs whose value is not a dictionary are dropped.
         /// </summary>
-        internal void HideOptions()
+        internal void Flatten()
         {
             PdfCosArray names = new PdfCosArray();
             CollectNames(names, root);
@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Valid only after the root has a "Names" array; otherwise the cast gives null.
         /// </summary>
-        internal bool ResolveMemory()
+        internal bool HasNames()
         {
             return ((root[PdfNames.Names] as PdfCosArray).Length > 0);
         }
@@ -345,7 +345,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Bubble sort by ordinal key that moves each value together with its key; it stops after a
         /// pass with no swap.
         /// </summary>
-        internal void SortTextFile()
+        internal void Sort()
         {
             PdfCosArray names = root[PdfNames.Names] as PdfCosArray;
             bool stop = false;
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.NetStandard
         /// maxNodeSize at a time until one root remains. For example 7 pairs with size 3 give
         /// leaves of 3,3,1 and then one parent over them. maxNodeSize must be positive.
         /// </summary>
-        internal void FreePlugin(int maxNodeSize)
+        internal void BuildTree(int maxNodeSize)
         {
             PdfCosArray names = root[PdfNames.Names] as PdfCosArray;
             int count = names.Length / 2;
