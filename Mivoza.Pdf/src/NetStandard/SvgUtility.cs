@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Looks up a defs child whose id matches the url(#id) or #id reference, searching from the
 		/// parent upward.
 		/// </summary>
-		internal static XmlNode ToggleToolbox(this XmlNode variableToken, XmlName rootSession)
+		internal static XmlNode FindDefinition(this XmlNode variableToken, XmlName rootSession)
 		{
 			XmlNode gradientNode = null;
 
@@ -87,13 +87,13 @@ namespace Mivoza.Pdf.NetStandard
 		/// direct children at any ancestor level or inside defs. The reference is read through
 		/// style resolution, not only the attribute.
 		/// </summary>
-		internal static XmlNode DisconnectSelection(this XmlNode variableToken, XmlName rootSession, string userDataLength)
+		internal static XmlNode FindReferencedElement(this XmlNode variableToken, XmlName rootSession, string userDataLength)
 		{
 			XmlNode groupNode = null;
 
 			XmlName idAttName = new XmlName("id");
 
-			string href = ListDevice(variableToken, rootSession);
+			string href = GetStyleValue(variableToken, rootSession);
 			if (!string.IsNullOrEmpty(href))
 			{
 				if (href.StartsWith("url("))
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Finds a clipPath by id, either directly under an ancestor or inside its defs. The
 		/// nearest ancestor level wins.
 		/// </summary>
-		internal static XmlNode BatchBuildMenu(this XmlNode variableToken, XmlName rootSession)
+		internal static XmlNode FindClipPath(this XmlNode variableToken, XmlName rootSession)
 		{
 			XmlNode clipPathNode = null;
 
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Loads a PNG or JPEG image from a base64 data URI or a local file. Other references,
 		/// including http ones, give null. A mask that points to an image becomes a soft mask.
 		/// </summary>
-		internal static PdfImage ConnectRegistry(this XmlNode variableToken, XmlName rootSession, string userDataLength)
+		internal static PdfImage LoadImage(this XmlNode variableToken, XmlName rootSession, string userDataLength)
 		{
 			PdfImage image = null;
 
@@ -293,14 +293,14 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (image != null)
 			{
-				XmlNode groupNode = SvgUtility.DisconnectSelection(variableToken, new XmlName("mask"), "mask");
+				XmlNode groupNode = SvgUtility.FindReferencedElement(variableToken, new XmlName("mask"), "mask");
 				if (groupNode != null)
 				{
 					if (groupNode.ChildNodes.Count > 0)
 					{
 						if (groupNode.ChildNodes[0].Name.Value == "image")
 						{
-							PdfImage stencilImage = SvgUtility.ConnectRegistry(groupNode.ChildNodes[0], rootSession, userDataLength);
+							PdfImage stencilImage = SvgUtility.LoadImage(groupNode.ChildNodes[0], rootSession, userDataLength);
 							if (stencilImage != null)
 							{
 								// A soft mask is used only when the mask image is 8-bit with a
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Finds a linear or radial gradient by id. Each level checks direct children and the
 		/// children of any defs. The nearest ancestor level that matches wins.
 		/// </summary>
-		internal static XmlNode UpdateActivator(this XmlNode variableToken, XmlName rootSession)
+		internal static XmlNode FindGradient(this XmlNode variableToken, XmlName rootSession)
 		{
 			XmlNode gradientNode = null;
 
@@ -421,10 +421,10 @@ namespace Mivoza.Pdf.NetStandard
                 XmlName hrefAttName = new XmlName("xlink:href");
                 if (gradientNode.Attributes.ContainsKey(hrefAttName))
                 {
-                    XmlNode orgNode = UpdateActivator(gradientNode, hrefAttName);
+                    XmlNode orgNode = FindGradient(gradientNode, hrefAttName);
                     if (orgNode != null)
                     {
-                        DisposeSymbol(gradientNode, orgNode, new string[] { "gradientUnits", "x1", "y1", "x2", "y2", "cx", "cy", "r", "fx", "fy" });
+                        CopyAttributes(gradientNode, orgNode, new string[] { "gradientUnits", "x1", "y1", "x2", "y2", "cx", "cy", "r", "fx", "fy" });
                     }
                     gradientNode = orgNode;
                 }
@@ -437,7 +437,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Copies each listed attribute present on the source onto the target, overwriting it. The
 		/// target node is modified in place.
 		/// </summary>
-		private static void DisposeSymbol(XmlNode variableToken, XmlNode rootSession, string[] userDataLength)
+		private static void CopyAttributes(XmlNode variableToken, XmlNode rootSession, string[] userDataLength)
 		{
 			for (int i = 0; i < userDataLength.Length; i++)
 			{
@@ -453,21 +453,21 @@ namespace Mivoza.Pdf.NetStandard
 		/// Returns a gradient pattern colour for a url() reference, or the fallback when no linear
 		/// or radial gradient with that id is found.
 		/// </summary>
-		internal static PdfColor SaveToolbar(this XmlNode variableToken, XmlName rootSession, PdfVisualRectangle userDataLength, PdfColor propStoreMap)
+		internal static PdfColor GetGradientColor(this XmlNode variableToken, XmlName rootSession, PdfVisualRectangle userDataLength, PdfColor propStoreMap)
 		{
 			PdfColor color = propStoreMap;
 
-			XmlNode gradientNode = UpdateActivator(variableToken, rootSession);
+			XmlNode gradientNode = FindGradient(variableToken, rootSession);
 
 			if (gradientNode != null)
 			{
 				if (gradientNode.Name.Value == "linearGradient")
 				{
-					color = JoinProcess(gradientNode, userDataLength);
+					color = CreateLinearGradient(gradientNode, userDataLength);
 				}
 				if (gradientNode.Name.Value == "radialGradient")
 				{
-					color = NavigateMemory(gradientNode, userDataLength);
+					color = CreateRadialGradient(gradientNode, userDataLength);
 				}
 			}
 			return color;
@@ -478,12 +478,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// the box unless gradientUnits says otherwise. The start and end are extended so the area
 		/// outside the line takes the end colours.
 		/// </summary>
-		private static PdfColor JoinProcess(XmlNode variableToken, PdfVisualRectangle rootSession)
+		private static PdfColor CreateLinearGradient(XmlNode variableToken, PdfVisualRectangle rootSession)
 		{
-			double x1 = ResolveMemory(variableToken, new XmlName("x1"), 0);
-			double y1 = ResolveMemory(variableToken, new XmlName("y1"), 0);
-			double x2 = ResolveMemory(variableToken, new XmlName("x2"), 1);
-			double y2 = ResolveMemory(variableToken, new XmlName("y2"), 1);
+			double x1 = GetLength(variableToken, new XmlName("x1"), 0);
+			double y1 = GetLength(variableToken, new XmlName("y1"), 0);
+			double x2 = GetLength(variableToken, new XmlName("x2"), 1);
+			double y2 = GetLength(variableToken, new XmlName("y2"), 1);
 
 			string units = "objectBoundingBox";
 			if (!variableToken.Attributes.TryGetValue(new XmlName("gradientUnits"), out units))
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.NetStandard
 				y2 = rootSession.Top + rootSession.Height * y2;
 			}
 
-			PdfFunction function = InsertGroup(variableToken);
+			PdfFunction function = CreateStopFunction(variableToken);
 
 			return new PdfPatternColor(new PdfPatternColorSpace(new PdfShadingPattern(new PdfAxialShading() { ExtendStart = true, ExtendEnd = true, ColorSpace = new PdfRgbColorSpace(), Function = function, StartPoint = new PdfPoint(x1, y1), EndPoint = new PdfPoint(x2, y2) })));
 		}
@@ -508,13 +508,13 @@ namespace Mivoza.Pdf.NetStandard
 		/// Builds a radial shading pattern. It starts with a zero-radius circle at (fx, fy) and
 		/// ends with the circle at (cx, cy) of radius r.
 		/// </summary>
-		private static PdfColor NavigateMemory(XmlNode variableToken, PdfVisualRectangle rootSession)
+		private static PdfColor CreateRadialGradient(XmlNode variableToken, PdfVisualRectangle rootSession)
 		{
-			double cx = ResolveMemory(variableToken, new XmlName("cx"), 0);
-			double cy = ResolveMemory(variableToken, new XmlName("cy"), 0);
-			double r = ResolveMemory(variableToken, new XmlName("r"), 0.5);
-			double fx = ResolveMemory(variableToken, new XmlName("fx"), 1);
-			double fy = ResolveMemory(variableToken, new XmlName("fy"), 1);
+			double cx = GetLength(variableToken, new XmlName("cx"), 0);
+			double cy = GetLength(variableToken, new XmlName("cy"), 0);
+			double r = GetLength(variableToken, new XmlName("r"), 0.5);
+			double fx = GetLength(variableToken, new XmlName("fx"), 1);
+			double fy = GetLength(variableToken, new XmlName("fy"), 1);
 
 			string units = "objectBoundingBox";
 			if (!variableToken.Attributes.TryGetValue(new XmlName("gradientUnits"), out units))
@@ -530,7 +530,7 @@ namespace Mivoza.Pdf.NetStandard
 				fx = rootSession.Top + rootSession.Height * fx;
 			}
 
-			PdfFunction function = InsertGroup(variableToken);
+			PdfFunction function = CreateStopFunction(variableToken);
 
 			return new PdfPatternColor(new PdfPatternColorSpace(new PdfShadingPattern(new PdfRadialShading() { ExtendStart = true, ExtendEnd = true, ColorSpace = new PdfRgbColorSpace(), Function = function, StartCircleCenter = new PdfPoint(fx, fy), StartCircleRadius = 0, EndCircleCenter = new PdfPoint(cx, cy), EndCircleRadius = r })));
 		}
@@ -541,7 +541,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// one linear exponential function. More points become a stitching function of linear
 		/// pieces.
 		/// </summary>
-		private static PdfFunction InsertGroup(XmlNode variableToken)
+		private static PdfFunction CreateStopFunction(XmlNode variableToken)
 		{
 			PdfFunction function = null;
 
@@ -553,7 +553,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				XmlNode stopNode = variableToken.ChildNodes[i];
 				// A percentage offset is divided by 100. Example: "50%" becomes 0.5.
-				double offset = ResolveMemory(stopNode, new XmlName("offset"), 0, out usePercents);
+				double offset = GetLength(stopNode, new XmlName("offset"), 0, out usePercents);
 				if (usePercents)
 				{
 					offset = offset / 100;
@@ -561,7 +561,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				domain.Add(offset);
 
-				PdfColor color = SortTextFile(stopNode, new XmlName("stop-color"), PdfRgbColor.Black);
+				PdfColor color = GetColor(stopNode, new XmlName("stop-color"), PdfRgbColor.Black);
 				colors.Add(color);
 			}
 
@@ -633,48 +633,48 @@ namespace Mivoza.Pdf.NetStandard
 		/// to none and fill defaults to black. A zero stroke width or a zero fill opacity leaves
 		/// the pen or the brush null.
 		/// </summary>
-		internal static void AllocateCommand(this XmlNode variableToken, XmlName rootSession, XmlName userDataLength, PdfVisualRectangle propStoreMap, out PdfPen generatorAvailable, out PdfBrush captionHandle)
+		internal static void GetPenAndBrush(this XmlNode variableToken, XmlName rootSession, XmlName userDataLength, PdfVisualRectangle propStoreMap, out PdfPen generatorAvailable, out PdfBrush captionHandle)
 		{
 			PdfColor strokeColor = null;
-			string strokeHref = ListDevice(variableToken, rootSession);
+			string strokeHref = GetStyleValue(variableToken, rootSession);
 			if (strokeHref.StartsWith("url"))
 			{
-				strokeColor = SaveToolbar(variableToken, rootSession, propStoreMap, null);
+				strokeColor = GetGradientColor(variableToken, rootSession, propStoreMap, null);
 			}
 			else
 			{
-				strokeColor = FreePlugin(strokeHref, null);
+				strokeColor = ParseColor(strokeHref, null);
 			}
 
-			string lineWidth = ((string)ListDevice(variableToken, new XmlName("stroke-width")));
+			string lineWidth = ((string)GetStyleValue(variableToken, new XmlName("stroke-width")));
 			double strokeWidth = 1.0;
 			if (lineWidth.Length > 0)
 			{
-				strokeWidth = RemoveConfig(lineWidth, strokeWidth);
+				strokeWidth = ParseLength(lineWidth, strokeWidth);
 			}
 
-			string lineCapStr = ((string)ListDevice(variableToken, new XmlName("stroke-linecap")));
+			string lineCapStr = ((string)GetStyleValue(variableToken, new XmlName("stroke-linecap")));
 			PdfLineCap strokeCap = PdfLineCap.Flat;
 			if (lineCapStr.Length > 0)
 			{
-				strokeCap = DetachDatabase(lineCapStr, strokeCap);
+				strokeCap = ParseLineCap(lineCapStr, strokeCap);
 			}
 
-			string lineJoinStr = ((string)ListDevice(variableToken, new XmlName("stroke-linejoin")));
+			string lineJoinStr = ((string)GetStyleValue(variableToken, new XmlName("stroke-linejoin")));
 			PdfLineJoin strokeJoin = PdfLineJoin.Miter;
 			if (lineJoinStr.Length > 0)
 			{
-				strokeJoin = HideOptions(lineJoinStr, strokeJoin);
+				strokeJoin = ParseLineJoin(lineJoinStr, strokeJoin);
 			}
 
-			string lineDashOffsetStr = ((string)ListDevice(variableToken, new XmlName("stroke-dashoffset")));
+			string lineDashOffsetStr = ((string)GetStyleValue(variableToken, new XmlName("stroke-dashoffset")));
 			double dashOffset = 0.0;
 			if (lineDashOffsetStr.Length > 0)
 			{
 				double.TryParse(lineDashOffsetStr, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dashOffset);
 			}
 
-			string strokeDashArrayStr = ((string)ListDevice(variableToken, new XmlName("stroke-dasharray")));
+			string strokeDashArrayStr = ((string)GetStyleValue(variableToken, new XmlName("stroke-dasharray")));
 			double[] dashPattern = null;
 			if (strokeDashArrayStr.Length > 0)
 			{
@@ -698,17 +698,17 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			PdfColor fillColor = PdfRgbColor.Black;
-			string fillHref = ListDevice(variableToken, userDataLength);
+			string fillHref = GetStyleValue(variableToken, userDataLength);
 			if (fillHref.StartsWith("url"))
 			{
-				fillColor = SaveToolbar(variableToken, userDataLength, propStoreMap, null);
+				fillColor = GetGradientColor(variableToken, userDataLength, propStoreMap, null);
 			}
 			else
 			{
-				fillColor = FreePlugin(fillHref, PdfRgbColor.Black);
+				fillColor = ParseColor(fillHref, PdfRgbColor.Black);
 			}
 
-			string fillOpacityStr = ListDevice(variableToken, new XmlName("fill-opacity"));
+			string fillOpacityStr = GetStyleValue(variableToken, new XmlName("fill-opacity"));
 			double fillOpacity = 1;
 			if (fillOpacityStr.Length > 0)
 			{
@@ -737,7 +737,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal static PdfLineCap DetachDatabase(string variableToken, PdfLineCap rootSession)
+		internal static PdfLineCap ParseLineCap(string variableToken, PdfLineCap rootSession)
 		{
 			switch (variableToken)
 			{
@@ -750,7 +750,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			return rootSession;
 		}
-		internal static PdfLineJoin HideOptions(string variableToken, PdfLineJoin rootSession)
+		internal static PdfLineJoin ParseLineJoin(string variableToken, PdfLineJoin rootSession)
 		{
 			switch (variableToken)
 			{
@@ -768,10 +768,10 @@ namespace Mivoza.Pdf.NetStandard
 		/// The default argument is not forwarded; 0 is passed instead, so unparsable text returns
 		/// 0.
 		/// </summary>
-		internal static double RemoveConfig(this string variableToken, double rootSession)
+		internal static double ParseLength(this string variableToken, double rootSession)
 		{
 			bool usePercents;
-			return RemoveConfig(variableToken, 0, out usePercents);
+			return ParseLength(variableToken, 0, out usePercents);
 		}
 
 		/// <summary>
@@ -779,7 +779,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// flag without scaling. cm, mm and in are converted at 72 points per inch, and pt, px and
 		/// em are taken as-is. Example: "2.54cm" gives 72. Text that fails to parse gives 0.
 		/// </summary>
-		internal static double RemoveConfig(this string variableToken, double rootSession, out bool userDataLength)
+		internal static double ParseLength(this string variableToken, double rootSession, out bool userDataLength)
 		{
 			userDataLength = false;
 			double result = rootSession;
@@ -817,17 +817,17 @@ namespace Mivoza.Pdf.NetStandard
 			return result * scale;
 		}
 
-		internal static double ResolveMemory(this XmlNode variableToken, XmlName rootSession, double userDataLength)
+		internal static double GetLength(this XmlNode variableToken, XmlName rootSession, double userDataLength)
 		{
 			bool usePercent;
-			return ResolveMemory(variableToken, rootSession, userDataLength, out usePercent);
+			return GetLength(variableToken, rootSession, userDataLength, out usePercent);
 		}
 
 		/// <summary>
 		/// Reads a length attribute. The default is returned only when the attribute is missing,
 		/// and the out flag reports a percentage.
 		/// </summary>
-		internal static double ResolveMemory(this XmlNode variableToken, XmlName rootSession, double userDataLength, out bool propStoreMap)
+		internal static double GetLength(this XmlNode variableToken, XmlName rootSession, double userDataLength, out bool propStoreMap)
 		{
 			propStoreMap = false;
 
@@ -835,20 +835,20 @@ namespace Mivoza.Pdf.NetStandard
 			string lenghtStr = null;
 			if (variableToken.Attributes.TryGetValue(rootSession, out lenghtStr))
 			{
-				result = RemoveConfig(lenghtStr, userDataLength, out propStoreMap);
+				result = ParseLength(lenghtStr, userDataLength, out propStoreMap);
 			}
 
 			return result;
 		}
 
-		internal static PdfColor SortTextFile(this XmlNode variableToken, XmlName rootSession, PdfColor userDataLength)
+		internal static PdfColor GetColor(this XmlNode variableToken, XmlName rootSession, PdfColor userDataLength)
 		{
 			PdfColor color = userDataLength;
 
 			string href = null;
 			if (variableToken.Attributes.TryGetValue(rootSession, out href))
 			{
-				color = FreePlugin(href, color);
+				color = ParseColor(href, color);
 			}
 
 			return color;
@@ -858,7 +858,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Parses a paint value. "none" gives null, meaning no paint. Empty or unrecognised text
 		/// returns the fallback. Hex, rgb() and named keywords produce RGB colours.
 		/// </summary>
-		internal static PdfColor FreePlugin(string variableToken, PdfColor rootSession)
+		internal static PdfColor ParseColor(string variableToken, PdfColor rootSession)
 		{
 			PdfColor color = rootSession;
 
@@ -1514,7 +1514,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Splits a "key: value; key: value" string into a dictionary. Later duplicates overwrite
 		/// earlier ones, and blank segments such as a trailing ';' are skipped.
 		/// </summary>
-		internal static Dictionary<string, string> PublishDevice(string variableToken)
+		internal static Dictionary<string, string> ParseStyle(string variableToken)
 		{
 			Dictionary<string, string> result = new Dictionary<string, string>();
 
@@ -1538,7 +1538,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// the parentheses leaves alternating names and argument strings, so each step reads a
 		/// pair. Unknown operations are skipped, and null is returned when the attribute is absent.
 		/// </summary>
-		internal static PdfMatrix Uncheck(this XmlNode variableToken, XmlName rootSession)
+		internal static PdfMatrix GetTransform(this XmlNode variableToken, XmlName rootSession)
 		{
 			PdfMatrix matrix = null;
 
@@ -1614,7 +1614,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// style, then the ".class" CSS rule, then the element-name rule. If none is found the
 		/// search goes up through the ancestors. Returns "" and never null when nothing matches.
 		/// </summary>
-		internal static string ListDevice(this XmlNode variableToken, XmlName rootSession)
+		internal static string GetStyleValue(this XmlNode variableToken, XmlName rootSession)
 		{
 			string result = "";
 			Dictionary<string, string> style = new Dictionary<string, string>();
@@ -1706,7 +1706,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			Center parameterization per http://www.w3.org/TR/SVG/implnote.html#ArcImplementationNotes
 		 */
-		internal static double[] AttachStub(PdfPoint variableToken, PdfPoint rootSession, double userDataLength, double propStoreMap, double generatorAvailable, bool captionHandle, bool urlHandle)
+		internal static double[] ArcCenterParameters(PdfPoint variableToken, PdfPoint rootSession, double userDataLength, double propStoreMap, double generatorAvailable, bool captionHandle, bool urlHandle)
 		{
 			double[] result = new double[6];
 

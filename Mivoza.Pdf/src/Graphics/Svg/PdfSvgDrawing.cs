@@ -196,8 +196,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 			// first try to get width and height attributes
 			bool unevaluatedWidth;
 			bool unevaluatedHeight;
-			double width = SvgUtility.ResolveMemory(node, cache.GetName("width"), 0, out unevaluatedWidth);
-			double height = SvgUtility.ResolveMemory(node, cache.GetName("height"), 0, out unevaluatedHeight);
+			double width = SvgUtility.GetLength(node, cache.GetName("width"), 0, out unevaluatedWidth);
+			double height = SvgUtility.GetLength(node, cache.GetName("height"), 0, out unevaluatedHeight);
 
 			string viewBoxString = "";
 			node.Attributes.TryGetValue(cache.GetName("viewBox"), out viewBoxString);
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			{
 				// A <use> element is replaced by the node it references. When nothing is found,
 				// the node is null and nothing is drawn.
-				node = node.ToggleToolbox(cache.GetName("xlink:href"));
+				node = node.FindDefinition(cache.GetName("xlink:href"));
 			}
 
 			if (node != null)
@@ -437,13 +437,13 @@ namespace Mivoza.Pdf.Graphics.Svg
 		{
 			graphics.SaveGraphicsState();
 
-			PdfMatrix transform = node.Uncheck(cache.GetName("transform"));
+			PdfMatrix transform = node.GetTransform(cache.GetName("transform"));
 			if (transform != null)
 			{
 				graphics.MultiplyTransform(transform.M11, transform.M12, transform.M21, transform.M22, transform.TX, transform.TY);
 			}
 
-			XmlNode clipPathContainer = node.BatchBuildMenu(cache.GetName("clip-path"));
+			XmlNode clipPathContainer = node.FindClipPath(cache.GetName("clip-path"));
 			if (clipPathContainer != null)
 			{
 				SetClip(graphics, node, clipPathContainer);
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 		{
 			graphics.SaveGraphicsState();
 
-			XmlNode clipPathContainer = node.BatchBuildMenu(cache.GetName("clip-path"));
+			XmlNode clipPathContainer = node.FindClipPath(cache.GetName("clip-path"));
 			if (clipPathContainer != null)
 			{
 				SetClip(graphics, node, clipPathContainer);
@@ -473,8 +473,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 		private PdfSize Data_Svg(PdfGraphics graphics, XmlNode node)
 		{
 			// get width and height attributes and set new clipping area
-			double width = node.ResolveMemory(cache.GetName("width"), 0);
-			double height = node.ResolveMemory(cache.GetName("height"), 0);
+			double width = node.GetLength(cache.GetName("width"), 0);
+			double height = node.GetLength(cache.GetName("height"), 0);
 			PdfPath clipPath = new PdfPath();
 			clipPath.AddRectangle(0, 0, width, height);
 			graphics.SetClip(clipPath);
@@ -677,39 +677,39 @@ namespace Mivoza.Pdf.Graphics.Svg
 		{
 			// get attributes
 			bool unevaluatedX;
-			double x = node.ResolveMemory(cache.GetName("x"), 0, out unevaluatedX);
+			double x = node.GetLength(cache.GetName("x"), 0, out unevaluatedX);
 			if (unevaluatedX)
 			{
 				x = x * viewSize.Width / 100;
 			}
 
 			bool unevaluatedY;
-			double y = node.ResolveMemory(cache.GetName("y"), 0, out unevaluatedY);
+			double y = node.GetLength(cache.GetName("y"), 0, out unevaluatedY);
 			if (unevaluatedY)
 			{
 				y = y * viewSize.Height / 100;
 			}
 
 			bool unevaluatedWidth;
-			double width = node.ResolveMemory(cache.GetName("width"), 0, out unevaluatedWidth);
+			double width = node.GetLength(cache.GetName("width"), 0, out unevaluatedWidth);
 			if (unevaluatedWidth)
 			{
 				width = width * viewSize.Width / 100;
 			}
 
 			bool unevaluatedHeight;
-			double height = node.ResolveMemory(cache.GetName("height"), 0, out unevaluatedHeight);
+			double height = node.GetLength(cache.GetName("height"), 0, out unevaluatedHeight);
 			if (unevaluatedHeight)
 			{
 				height = height * viewSize.Height / 100;
 			}
 
-			double radiusX = node.ResolveMemory(cache.GetName("rx"), 0);
-			double radiusY = node.ResolveMemory(cache.GetName("ry"), 0);
+			double radiusX = node.GetLength(cache.GetName("rx"), 0);
+			double radiusY = node.GetLength(cache.GetName("ry"), 0);
 
 			PdfPen pen = null;
 			PdfBrush brush = null;
-			node.AllocateCommand(cache.GetName("stroke"), cache.GetName("fill"), new PdfVisualRectangle(x, y, width, height), out pen, out brush);
+			node.GetPenAndBrush(cache.GetName("stroke"), cache.GetName("fill"), new PdfVisualRectangle(x, y, width, height), out pen, out brush);
 
 			if (width > 0 && height > 0)
 			{
@@ -781,8 +781,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 		private void Data_Image(PdfGraphics graphics, XmlNode node)
 		{
 			// get width and height attributes and set new viewport
-			double width = node.ResolveMemory(cache.GetName("width"), 1);
-			double height = node.ResolveMemory(cache.GetName("height"), 1);
+			double width = node.GetLength(cache.GetName("width"), 1);
+			double height = node.GetLength(cache.GetName("height"), 1);
 
 			double displayedWidth = width;
 			double displayedHeight = height;
@@ -793,7 +793,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			graphics.SetClip(clipPath);
 
 			// load image
-			PdfImage image = node.ConnectRegistry(cache.GetName("xlink:href"), directory);
+			PdfImage image = node.LoadImage(cache.GetName("xlink:href"), directory);
 
 			if (image != null)
 			{
@@ -947,10 +947,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void Data_Line(PdfGraphics graphics, XmlNode node)
 		{
-			double x1 = node.ResolveMemory(cache.GetName("x1"), 0);
-			double y1 = node.ResolveMemory(cache.GetName("y1"), 0);
-			double x2 = node.ResolveMemory(cache.GetName("x2"), 0);
-			double y2 = node.ResolveMemory(cache.GetName("y2"), 0);
+			double x1 = node.GetLength(cache.GetName("x1"), 0);
+			double y1 = node.GetLength(cache.GetName("y1"), 0);
+			double x2 = node.GetLength(cache.GetName("x2"), 0);
+			double y2 = node.GetLength(cache.GetName("y2"), 0);
 
 			// For line visual bounds compute treat line as rectangle.
 			double left = Math.Min(x1, x2);
@@ -959,7 +959,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			double bottom = Math.Max(y1, y2);
 			PdfPen pen = null;
 			PdfBrush brush = null;
-			node.AllocateCommand(cache.GetName("stroke"), cache.GetName("fill"), new PdfVisualRectangle(left, top, right - left, bottom - top), out pen, out brush);
+			node.GetPenAndBrush(cache.GetName("stroke"), cache.GetName("fill"), new PdfVisualRectangle(left, top, right - left, bottom - top), out pen, out brush);
 			graphics.DrawLine(pen, x1, y1, x2, y2);
 		}
 
@@ -975,13 +975,13 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void Data_Ellipse(PdfGraphics graphics, XmlNode node)
 		{
-			double cx = node.ResolveMemory(cache.GetName("cx"), 0);
-			double cy = node.ResolveMemory(cache.GetName("cy"), 0);
-			double rx = node.ResolveMemory(cache.GetName("rx"), 0);
-			double ry = node.ResolveMemory(cache.GetName("ry"), 0);
+			double cx = node.GetLength(cache.GetName("cx"), 0);
+			double cy = node.GetLength(cache.GetName("cy"), 0);
+			double rx = node.GetLength(cache.GetName("rx"), 0);
+			double ry = node.GetLength(cache.GetName("ry"), 0);
 			PdfPen pen = null;
 			PdfBrush brush = null;
-			node.AllocateCommand(cache.GetName("stroke"), cache.GetName("fill"), new PdfVisualRectangle(cx - rx, cy - ry, 2 * rx, 2 * ry), out pen, out brush);
+			node.GetPenAndBrush(cache.GetName("stroke"), cache.GetName("fill"), new PdfVisualRectangle(cx - rx, cy - ry, 2 * rx, 2 * ry), out pen, out brush);
 			// Paint is resolved even when the ellipse is not drawn. Only a positive rx draws, and
 			// ry is not checked.
 			if (rx > 0)
@@ -1003,26 +1003,26 @@ namespace Mivoza.Pdf.Graphics.Svg
 		private void Data_Path(PdfGraphics graphics, XmlNode node)
 		{
 			// Opacity values may be fractions or percentages. For example, 50% becomes 0.5.
-			string strokeOpacityString = node.ListDevice(cache.GetName("stroke-opacity"));
+			string strokeOpacityString = node.GetStyleValue(cache.GetName("stroke-opacity"));
 			double strokeOpacity = 1;
 			bool strokeOpacityPercent;
 			if (strokeOpacityString.Length > 0)
 			{
 				strokeOpacityPercent = false;
-				strokeOpacity = strokeOpacityString.RemoveConfig(strokeOpacity, out strokeOpacityPercent);
+				strokeOpacity = strokeOpacityString.ParseLength(strokeOpacity, out strokeOpacityPercent);
 				if (strokeOpacityPercent)
 				{
 					strokeOpacity /= 100;
 				}
 			}
 
-			string fillOpacityString = node.ListDevice(cache.GetName("fill-opacity"));
+			string fillOpacityString = node.GetStyleValue(cache.GetName("fill-opacity"));
 			double fillOpacity = 1;
 			bool fillOpacityPercent;
 			if (fillOpacityString.Length > 0)
 			{
 				fillOpacityPercent = false;
-				fillOpacity = fillOpacityString.RemoveConfig(fillOpacity, out fillOpacityPercent);
+				fillOpacity = fillOpacityString.ParseLength(fillOpacity, out fillOpacityPercent);
 				if (fillOpacityPercent)
 				{
 					fillOpacity /= 100;
@@ -1055,7 +1055,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			ParsePathData(path, pathData);
 			PdfPen pen = null;
 			PdfBrush brush = null;
-			node.AllocateCommand(cache.GetName("stroke"), cache.GetName("fill"), path.AllocateCommand, out pen, out brush);
+			node.GetPenAndBrush(cache.GetName("stroke"), cache.GetName("fill"), path.AllocateCommand, out pen, out brush);
 
 			if (graphicState != null)
 			{
@@ -1326,7 +1326,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 									newPoint.Y += path.InsertGroup.Y;
 								}
 
-								point1 = SvgUtility.AttachStub(path.InsertGroup, newPoint, radius_x, radius_y, rotation, isLargeArc, sweepFlag);
+								point1 = SvgUtility.ArcCenterParameters(path.InsertGroup, newPoint, radius_x, radius_y, rotation, isLargeArc, sweepFlag);
 
 								double cx = point1[0];
 								double cy = point1[1];
@@ -1593,7 +1593,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			}
 			PdfPen pen = null;
 			PdfBrush brush = null;
-			node.AllocateCommand(cache.GetName("stroke"), cache.GetName("fill"), path.AllocateCommand, out pen, out brush);
+			node.GetPenAndBrush(cache.GetName("stroke"), cache.GetName("fill"), path.AllocateCommand, out pen, out brush);
 			graphics.DrawPath(pen, brush, path);
 		}
 
@@ -1609,12 +1609,12 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 		private void Data_Circle(PdfGraphics graphics, XmlNode node)
 		{
-			double cx = node.ResolveMemory(cache.GetName("cx"), 0);
-			double cy = node.ResolveMemory(cache.GetName("cy"), 0);
-			double r = node.ResolveMemory(cache.GetName("r"), 0);
+			double cx = node.GetLength(cache.GetName("cx"), 0);
+			double cy = node.GetLength(cache.GetName("cy"), 0);
+			double r = node.GetLength(cache.GetName("r"), 0);
 			PdfPen pen = null;
 			PdfBrush brush = null;
-			node.AllocateCommand(cache.GetName("stroke"), cache.GetName("fill"), new PdfVisualRectangle(cx - r, cy - r, 2 * r, 2 * r), out pen, out brush);
+			node.GetPenAndBrush(cache.GetName("stroke"), cache.GetName("fill"), new PdfVisualRectangle(cx - r, cy - r, 2 * r, 2 * r), out pen, out brush);
 			// Only a positive radius draws.
 			if (r > 0)
 			{
@@ -1639,14 +1639,14 @@ namespace Mivoza.Pdf.Graphics.Svg
 		private void Data_Text(PdfGraphics graphics, XmlNode node, PdfSize viewSize)
 		{
 			bool unevaluatedX;
-			double x = node.ResolveMemory(cache.GetName("x"), 0, out unevaluatedX);
+			double x = node.GetLength(cache.GetName("x"), 0, out unevaluatedX);
 			if (unevaluatedX)
 			{
 				x = x * viewSize.Width / 100;
 			}
 
 			bool unevaluatedY;
-			double y = node.ResolveMemory(cache.GetName("y"), 0, out unevaluatedY);
+			double y = node.GetLength(cache.GetName("y"), 0, out unevaluatedY);
 			if (unevaluatedY)
 			{
 				y = y * viewSize.Height / 100;
@@ -1667,7 +1667,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// </summary>
 		private PdfSize DrawTextSpan(PdfGraphics graphics, XmlNode node, double x, double y)
 		{
-			PdfMatrix transform = node.Uncheck(cache.GetName("transform"));
+			PdfMatrix transform = node.GetTransform(cache.GetName("transform"));
 			if (transform != null)
 			{
 				graphics.SaveGraphicsState();
@@ -1675,24 +1675,24 @@ namespace Mivoza.Pdf.Graphics.Svg
 			}
 
 			PdfSize size = new PdfSize(0, 0);
-			x = node.ResolveMemory(cache.GetName("x"), x);
-			y = node.ResolveMemory(cache.GetName("y"), y);
-			double dx = node.ResolveMemory(cache.GetName("dx"), 0);
-			double dy = node.ResolveMemory(cache.GetName("dy"), 0);
+			x = node.GetLength(cache.GetName("x"), x);
+			y = node.GetLength(cache.GetName("y"), y);
+			double dx = node.GetLength(cache.GetName("dx"), 0);
+			double dy = node.GetLength(cache.GetName("dy"), 0);
 			x = x + dx;
 			y = y + dy;
 
-			string prezentationAttr = node.ListDevice(cache.GetName("font-size"));
+			string prezentationAttr = node.GetStyleValue(cache.GetName("font-size"));
 			double fontSize = 0;
 			if (prezentationAttr.Length > 0)
 			{
-				fontSize = prezentationAttr.RemoveConfig(fontSize);
+				fontSize = prezentationAttr.ParseLength(fontSize);
 			}
 
 			if (fontSize > 0)
 			{
 				PdfStringHorizontalAlign xAlign = PdfStringHorizontalAlign.Left;
-				prezentationAttr = node.ListDevice(cache.GetName("text-anchor"));
+				prezentationAttr = node.GetStyleValue(cache.GetName("text-anchor"));
 				switch (prezentationAttr)
 				{
 					case "start":
@@ -1709,10 +1709,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 				PdfStringVerticalAlign yAlign = PdfStringVerticalAlign.Bottom;
 				// dominant-baseline takes precedence, and alignment-baseline is used only when it
 				// is empty.
-				prezentationAttr = node.ListDevice(cache.GetName("dominant-baseline"));
+				prezentationAttr = node.GetStyleValue(cache.GetName("dominant-baseline"));
 				if (prezentationAttr == "")
 				{
-					prezentationAttr = node.ListDevice(cache.GetName("alignment-baseline"));
+					prezentationAttr = node.GetStyleValue(cache.GetName("alignment-baseline"));
 				}
 				switch (prezentationAttr)
 				{
@@ -1730,12 +1730,12 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 				PdfFont resolvedFont = regular;
 				// resolve style
-				string prezentationStyle = node.ListDevice(cache.GetName("font-style"));
+				string prezentationStyle = node.GetStyleValue(cache.GetName("font-style"));
 				// Only "italic" and "oblique" select the italic font. Only "bold", "bolder" and
 				// 600 to 900 select the bold font.
 				bool italicFlag = (prezentationStyle == "italic"
 					|| prezentationStyle == "oblique");
-				string prezentationWeight = node.ListDevice(cache.GetName("font-weight"));
+				string prezentationWeight = node.GetStyleValue(cache.GetName("font-weight"));
 				bool boldFlag = (prezentationWeight == "bold"
 					|| prezentationWeight == "bolder"
 					|| prezentationWeight == "600"
@@ -1763,7 +1763,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 				resolvedFont.Size = fontSize;
 
 				// add text decoration to the font
-				prezentationAttr = node.ListDevice(cache.GetName("text-decoration"));
+				prezentationAttr = node.GetStyleValue(cache.GetName("text-decoration"));
 				switch (prezentationAttr)
 				{
 					case "underline":
@@ -1777,7 +1777,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
 				PdfPen pen = null;
 				PdfBrush brush = null;
-				node.AllocateCommand(cache.GetName("stroke"), cache.GetName("fill"), new PdfVisualRectangle(x, y, resolvedFont.FormatBookmark(node.Content), fontSize), out pen, out brush);
+				node.GetPenAndBrush(cache.GetName("stroke"), cache.GetName("fill"), new PdfVisualRectangle(x, y, resolvedFont.FormatBookmark(node.Content), fontSize), out pen, out brush);
 				PdfStringLayoutOptions layout = new PdfStringLayoutOptions();
 				layout.X = x;
 				layout.Y = y;
@@ -1821,8 +1821,8 @@ namespace Mivoza.Pdf.Graphics.Svg
 		/// </summary>
 		private void BeginElement(PdfGraphics graphics, XmlNode node)
 		{
-			PdfMatrix matrix = node.Uncheck(cache.GetName("transform"));
-			XmlNode clipPathContainer = node.BatchBuildMenu(cache.GetName("clip-path"));
+			PdfMatrix matrix = node.GetTransform(cache.GetName("transform"));
+			XmlNode clipPathContainer = node.FindClipPath(cache.GetName("clip-path"));
 			if (matrix != null || clipPathContainer != null)
 			{
 				graphics.SaveGraphicsState();
@@ -1863,12 +1863,12 @@ namespace Mivoza.Pdf.Graphics.Svg
 				}
 				if (child.Name.Value == "rect")
 				{
-					double x = child.ResolveMemory(cache.GetName("x"), 0);
-					double y = child.ResolveMemory(cache.GetName("y"), 0);
-					double width = child.ResolveMemory(cache.GetName("width"), 0);
-					double height = child.ResolveMemory(cache.GetName("height"), 0);
-					double radiusX = child.ResolveMemory(cache.GetName("rx"), 0);
-					double radiusY = child.ResolveMemory(cache.GetName("ry"), 0);
+					double x = child.GetLength(cache.GetName("x"), 0);
+					double y = child.GetLength(cache.GetName("y"), 0);
+					double width = child.GetLength(cache.GetName("width"), 0);
+					double height = child.GetLength(cache.GetName("height"), 0);
+					double radiusX = child.GetLength(cache.GetName("rx"), 0);
+					double radiusY = child.GetLength(cache.GetName("ry"), 0);
 
 					if (width > 0 && height > 0)
 					{
@@ -1909,7 +1909,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 			// If local clip-rule attribute does not exist use global clip rule
 			if (clipRule == null)
 			{
-				clipRule = node.ListDevice(cache.GetName("clip-rule"));
+				clipRule = node.GetStyleValue(cache.GetName("clip-rule"));
 			}
 
 			// "evenodd" selects the even-odd rule. Anything else, including no value, uses nonzero
