@@ -15,13 +15,13 @@ namespace Mivoza.Pdf.NetStandard
 		/// Looks up a defs child whose id matches the url(#id) or #id reference, searching from the
 		/// parent upward.
 		/// </summary>
-		internal static XmlNode FindDefinition(this XmlNode variableToken, XmlName rootSession)
+		internal static XmlNode FindDefinition(this XmlNode node, XmlName attributeName)
 		{
 			XmlNode gradientNode = null;
 
 			XmlName idAttName = new XmlName("id");
 			string href = null;
-			if (variableToken.Attributes.TryGetValue(rootSession, out href))
+			if (node.Attributes.TryGetValue(attributeName, out href))
 			{
 				if (href.StartsWith("url("))
 				{
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard
 					href = href.Substring(1);
 				}
 
-				XmlNode rootNode = variableToken.ParentNode;
+				XmlNode rootNode = node.ParentNode;
 
 				while (rootNode != null)
 				{
@@ -70,14 +70,14 @@ namespace Mivoza.Pdf.NetStandard
 			XmlName maskAttName = new XmlName("mask");
 			// The referencing node's mask and transform are copied onto the found node in place,
 			// so the found node keeps them for every later user.
-			if (variableToken.Attributes.ContainsKey(maskAttName))
+			if (node.Attributes.ContainsKey(maskAttName))
 			{
-				gradientNode.Attributes[maskAttName] = variableToken.Attributes[maskAttName];
+				gradientNode.Attributes[maskAttName] = node.Attributes[maskAttName];
 			}
 			XmlName transformAttName = new XmlName("transform");
-			if (variableToken.Attributes.ContainsKey(transformAttName))
+			if (node.Attributes.ContainsKey(transformAttName))
 			{
-				gradientNode.Attributes[transformAttName] = variableToken.Attributes[transformAttName];
+				gradientNode.Attributes[transformAttName] = node.Attributes[transformAttName];
 			}
 			return gradientNode;
 		}
@@ -87,13 +87,13 @@ namespace Mivoza.Pdf.NetStandard
 		/// direct children at any ancestor level or inside defs. The reference is read through
 		/// style resolution, not only the attribute.
 		/// </summary>
-		internal static XmlNode FindReferencedElement(this XmlNode variableToken, XmlName rootSession, string userDataLength)
+		internal static XmlNode FindReferencedElement(this XmlNode node, XmlName attributeName, string elementName)
 		{
 			XmlNode groupNode = null;
 
 			XmlName idAttName = new XmlName("id");
 
-			string href = GetStyleValue(variableToken, rootSession);
+			string href = GetStyleValue(node, attributeName);
 			if (!string.IsNullOrEmpty(href))
 			{
 				if (href.StartsWith("url("))
@@ -105,12 +105,12 @@ namespace Mivoza.Pdf.NetStandard
 					href = href.Substring(1);
 				}
 
-				XmlNode rootNode = variableToken.ParentNode;
+				XmlNode rootNode = node.ParentNode;
 				while (rootNode != null)
 				{
 					for (int i = 0; i < rootNode.ChildNodes.Count; i++)
 					{
-						if (rootNode.ChildNodes[i].Name.Value == userDataLength)
+						if (rootNode.ChildNodes[i].Name.Value == elementName)
 						{
 							string id = null;
 							if (rootNode.ChildNodes[i].Attributes.TryGetValue(idAttName, out id))
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.NetStandard
 								string id = null;
 								if (defsNode.ChildNodes[j].Attributes.TryGetValue(idAttName, out id))
 								{
-									if (defsNode.ChildNodes[j].Name.Value == userDataLength)
+									if (defsNode.ChildNodes[j].Name.Value == elementName)
 									{
 										if (id == href)
 										{
@@ -160,13 +160,13 @@ namespace Mivoza.Pdf.NetStandard
 		/// Finds a clipPath by id, either directly under an ancestor or inside its defs. The
 		/// nearest ancestor level wins.
 		/// </summary>
-		internal static XmlNode FindClipPath(this XmlNode variableToken, XmlName rootSession)
+		internal static XmlNode FindClipPath(this XmlNode node, XmlName attributeName)
 		{
 			XmlNode clipPathNode = null;
 
 			XmlName idAttName = new XmlName("id");
 			string clipPathHref = null;
-			if (variableToken.Attributes.TryGetValue(rootSession, out clipPathHref))
+			if (node.Attributes.TryGetValue(attributeName, out clipPathHref))
 			{
 				if (clipPathHref.StartsWith("url("))
 				{
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.NetStandard
 					clipPathHref = clipPathHref.Substring(1);
 				}
 
-				XmlNode rootNode = variableToken.ParentNode;
+				XmlNode rootNode = node.ParentNode;
 
 				while (rootNode != null)
 				{
@@ -233,13 +233,13 @@ namespace Mivoza.Pdf.NetStandard
 		/// Loads a PNG or JPEG image from a base64 data URI or a local file. Other references,
 		/// including http ones, give null. A mask that points to an image becomes a soft mask.
 		/// </summary>
-		internal static PdfImage LoadImage(this XmlNode variableToken, XmlName rootSession, string userDataLength)
+		internal static PdfImage LoadImage(this XmlNode node, XmlName attributeName, string basePath)
 		{
 			PdfImage image = null;
 
 			XmlName idAttName = new XmlName("id");
 			string href = null;
-			if (variableToken.Attributes.TryGetValue(rootSession, out href))
+			if (node.Attributes.TryGetValue(attributeName, out href))
 			{
 				if (href.StartsWith("data"))
 				{
@@ -268,12 +268,12 @@ namespace Mivoza.Pdf.NetStandard
 				else if (!href.StartsWith("http"))
 				{
 					bool insideBase = true;
-					if (userDataLength != null)
+					if (basePath != null)
 					{
 						// Relative paths are resolved against the base folder. The file is read
 						// only if the combined path stays inside that folder after normalisation.
-						href = userDataLength + href;
-						insideBase = IsInsideFolder(userDataLength, href);
+						href = basePath + href;
+						insideBase = IsInsideFolder(basePath, href);
 					}
 					if (insideBase && File.Exists(href))
 					{
@@ -293,14 +293,14 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (image != null)
 			{
-				XmlNode groupNode = SvgUtility.FindReferencedElement(variableToken, new XmlName("mask"), "mask");
+				XmlNode groupNode = SvgUtility.FindReferencedElement(node, new XmlName("mask"), "mask");
 				if (groupNode != null)
 				{
 					if (groupNode.ChildNodes.Count > 0)
 					{
 						if (groupNode.ChildNodes[0].Name.Value == "image")
 						{
-							PdfImage stencilImage = SvgUtility.LoadImage(groupNode.ChildNodes[0], rootSession, userDataLength);
+							PdfImage stencilImage = SvgUtility.LoadImage(groupNode.ChildNodes[0], attributeName, basePath);
 							if (stencilImage != null)
 							{
 								// A soft mask is used only when the mask image is 8-bit with a
@@ -346,13 +346,13 @@ namespace Mivoza.Pdf.NetStandard
 		/// Finds a linear or radial gradient by id. Each level checks direct children and the
 		/// children of any defs. The nearest ancestor level that matches wins.
 		/// </summary>
-		internal static XmlNode FindGradient(this XmlNode variableToken, XmlName rootSession)
+		internal static XmlNode FindGradient(this XmlNode node, XmlName attributeName)
 		{
 			XmlNode gradientNode = null;
 
 			XmlName idAttName = new XmlName("id");
 			string href = null;
-			if (variableToken.Attributes.TryGetValue(rootSession, out href))
+			if (node.Attributes.TryGetValue(attributeName, out href))
 			{
 				if (href.StartsWith("url("))
 				{
@@ -363,7 +363,7 @@ namespace Mivoza.Pdf.NetStandard
 					href = href.Substring(1);
 				}
 
-				XmlNode rootNode = variableToken.ParentNode;
+				XmlNode rootNode = node.ParentNode;
 
 				while (rootNode != null)
 				{
@@ -437,14 +437,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// Copies each listed attribute present on the source onto the target, overwriting it. The
 		/// target node is modified in place.
 		/// </summary>
-		private static void CopyAttributes(XmlNode variableToken, XmlNode rootSession, string[] userDataLength)
+		private static void CopyAttributes(XmlNode source, XmlNode target, string[] attributeNames)
 		{
-			for (int i = 0; i < userDataLength.Length; i++)
+			for (int i = 0; i < attributeNames.Length; i++)
 			{
-				XmlName name = new XmlName(userDataLength[i]);
-				if (variableToken.Attributes.ContainsKey(name))
+				XmlName name = new XmlName(attributeNames[i]);
+				if (source.Attributes.ContainsKey(name))
 				{
-					rootSession.Attributes[name] = variableToken.Attributes[name];
+					target.Attributes[name] = source.Attributes[name];
 				}
 			}
 		}
@@ -453,21 +453,21 @@ namespace Mivoza.Pdf.NetStandard
 		/// Returns a gradient pattern colour for a url() reference, or the fallback when no linear
 		/// or radial gradient with that id is found.
 		/// </summary>
-		internal static PdfColor GetGradientColor(this XmlNode variableToken, XmlName rootSession, PdfVisualRectangle userDataLength, PdfColor propStoreMap)
+		internal static PdfColor GetGradientColor(this XmlNode node, XmlName attributeName, PdfVisualRectangle bounds, PdfColor fallback)
 		{
-			PdfColor color = propStoreMap;
+			PdfColor color = fallback;
 
-			XmlNode gradientNode = FindGradient(variableToken, rootSession);
+			XmlNode gradientNode = FindGradient(node, attributeName);
 
 			if (gradientNode != null)
 			{
 				if (gradientNode.Name.Value == "linearGradient")
 				{
-					color = CreateLinearGradient(gradientNode, userDataLength);
+					color = CreateLinearGradient(gradientNode, bounds);
 				}
 				if (gradientNode.Name.Value == "radialGradient")
 				{
-					color = CreateRadialGradient(gradientNode, userDataLength);
+					color = CreateRadialGradient(gradientNode, bounds);
 				}
 			}
 			return color;
@@ -478,28 +478,28 @@ namespace Mivoza.Pdf.NetStandard
 		/// the box unless gradientUnits says otherwise. The start and end are extended so the area
 		/// outside the line takes the end colours.
 		/// </summary>
-		private static PdfColor CreateLinearGradient(XmlNode variableToken, PdfVisualRectangle rootSession)
+		private static PdfColor CreateLinearGradient(XmlNode gradientNode, PdfVisualRectangle bounds)
 		{
-			double x1 = GetLength(variableToken, new XmlName("x1"), 0);
-			double y1 = GetLength(variableToken, new XmlName("y1"), 0);
-			double x2 = GetLength(variableToken, new XmlName("x2"), 1);
-			double y2 = GetLength(variableToken, new XmlName("y2"), 1);
+			double x1 = GetLength(gradientNode, new XmlName("x1"), 0);
+			double y1 = GetLength(gradientNode, new XmlName("y1"), 0);
+			double x2 = GetLength(gradientNode, new XmlName("x2"), 1);
+			double y2 = GetLength(gradientNode, new XmlName("y2"), 1);
 
 			string units = "objectBoundingBox";
-			if (!variableToken.Attributes.TryGetValue(new XmlName("gradientUnits"), out units))
+			if (!gradientNode.Attributes.TryGetValue(new XmlName("gradientUnits"), out units))
 			{
 				units = "objectBoundingBox";
 			}
 
 			if (units == "objectBoundingBox")
 			{
-				x1 = rootSession.Left + rootSession.Left * x1;
-				y1 = rootSession.Top + rootSession.Top * y1;
-				x2 = rootSession.Left + rootSession.Width * x2;
-				y2 = rootSession.Top + rootSession.Height * y2;
+				x1 = bounds.Left + bounds.Left * x1;
+				y1 = bounds.Top + bounds.Top * y1;
+				x2 = bounds.Left + bounds.Width * x2;
+				y2 = bounds.Top + bounds.Height * y2;
 			}
 
-			PdfFunction function = CreateStopFunction(variableToken);
+			PdfFunction function = CreateStopFunction(gradientNode);
 
 			return new PdfPatternColor(new PdfPatternColorSpace(new PdfShadingPattern(new PdfAxialShading() { ExtendStart = true, ExtendEnd = true, ColorSpace = new PdfRgbColorSpace(), Function = function, StartPoint = new PdfPoint(x1, y1), EndPoint = new PdfPoint(x2, y2) })));
 		}
@@ -508,29 +508,29 @@ namespace Mivoza.Pdf.NetStandard
 		/// Builds a radial shading pattern. It starts with a zero-radius circle at (fx, fy) and
 		/// ends with the circle at (cx, cy) of radius r.
 		/// </summary>
-		private static PdfColor CreateRadialGradient(XmlNode variableToken, PdfVisualRectangle rootSession)
+		private static PdfColor CreateRadialGradient(XmlNode gradientNode, PdfVisualRectangle bounds)
 		{
-			double cx = GetLength(variableToken, new XmlName("cx"), 0);
-			double cy = GetLength(variableToken, new XmlName("cy"), 0);
-			double r = GetLength(variableToken, new XmlName("r"), 0.5);
-			double fx = GetLength(variableToken, new XmlName("fx"), 1);
-			double fy = GetLength(variableToken, new XmlName("fy"), 1);
+			double cx = GetLength(gradientNode, new XmlName("cx"), 0);
+			double cy = GetLength(gradientNode, new XmlName("cy"), 0);
+			double r = GetLength(gradientNode, new XmlName("r"), 0.5);
+			double fx = GetLength(gradientNode, new XmlName("fx"), 1);
+			double fy = GetLength(gradientNode, new XmlName("fy"), 1);
 
 			string units = "objectBoundingBox";
-			if (!variableToken.Attributes.TryGetValue(new XmlName("gradientUnits"), out units))
+			if (!gradientNode.Attributes.TryGetValue(new XmlName("gradientUnits"), out units))
 			{
 				units = "objectBoundingBox";
 			}
 
 			if (units == "objectBoundingBox")
 			{
-				cx = rootSession.Left + rootSession.Left * cx;
-				cy = rootSession.Top + rootSession.Top * cy;
-				r = rootSession.Left + rootSession.Width * r;
-				fx = rootSession.Top + rootSession.Height * fx;
+				cx = bounds.Left + bounds.Left * cx;
+				cy = bounds.Top + bounds.Top * cy;
+				r = bounds.Left + bounds.Width * r;
+				fx = bounds.Top + bounds.Height * fx;
 			}
 
-			PdfFunction function = CreateStopFunction(variableToken);
+			PdfFunction function = CreateStopFunction(gradientNode);
 
 			return new PdfPatternColor(new PdfPatternColorSpace(new PdfShadingPattern(new PdfRadialShading() { ExtendStart = true, ExtendEnd = true, ColorSpace = new PdfRgbColorSpace(), Function = function, StartCircleCenter = new PdfPoint(fx, fy), StartCircleRadius = 0, EndCircleCenter = new PdfPoint(cx, cy), EndCircleRadius = r })));
 		}
@@ -541,7 +541,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// one linear exponential function. More points become a stitching function of linear
 		/// pieces.
 		/// </summary>
-		private static PdfFunction CreateStopFunction(XmlNode variableToken)
+		private static PdfFunction CreateStopFunction(XmlNode gradientNode)
 		{
 			PdfFunction function = null;
 
@@ -549,9 +549,9 @@ namespace Mivoza.Pdf.NetStandard
 			List<PdfColor> colors = new List<PdfColor>();
 
 			bool usePercents = false;
-			for (int i = 0; i < variableToken.ChildNodes.Count; i++)
+			for (int i = 0; i < gradientNode.ChildNodes.Count; i++)
 			{
-				XmlNode stopNode = variableToken.ChildNodes[i];
+				XmlNode stopNode = gradientNode.ChildNodes[i];
 				// A percentage offset is divided by 100. Example: "50%" becomes 0.5.
 				double offset = GetLength(stopNode, new XmlName("offset"), 0, out usePercents);
 				if (usePercents)
@@ -633,48 +633,48 @@ namespace Mivoza.Pdf.NetStandard
 		/// to none and fill defaults to black. A zero stroke width or a zero fill opacity leaves
 		/// the pen or the brush null.
 		/// </summary>
-		internal static void GetPenAndBrush(this XmlNode variableToken, XmlName rootSession, XmlName userDataLength, PdfVisualRectangle propStoreMap, out PdfPen generatorAvailable, out PdfBrush captionHandle)
+		internal static void GetPenAndBrush(this XmlNode node, XmlName strokeName, XmlName fillName, PdfVisualRectangle bounds, out PdfPen pen, out PdfBrush brush)
 		{
 			PdfColor strokeColor = null;
-			string strokeHref = GetStyleValue(variableToken, rootSession);
+			string strokeHref = GetStyleValue(node, strokeName);
 			if (strokeHref.StartsWith("url"))
 			{
-				strokeColor = GetGradientColor(variableToken, rootSession, propStoreMap, null);
+				strokeColor = GetGradientColor(node, strokeName, bounds, null);
 			}
 			else
 			{
 				strokeColor = ParseColor(strokeHref, null);
 			}
 
-			string lineWidth = ((string)GetStyleValue(variableToken, new XmlName("stroke-width")));
+			string lineWidth = ((string)GetStyleValue(node, new XmlName("stroke-width")));
 			double strokeWidth = 1.0;
 			if (lineWidth.Length > 0)
 			{
 				strokeWidth = ParseLength(lineWidth, strokeWidth);
 			}
 
-			string lineCapStr = ((string)GetStyleValue(variableToken, new XmlName("stroke-linecap")));
+			string lineCapStr = ((string)GetStyleValue(node, new XmlName("stroke-linecap")));
 			PdfLineCap strokeCap = PdfLineCap.Flat;
 			if (lineCapStr.Length > 0)
 			{
 				strokeCap = ParseLineCap(lineCapStr, strokeCap);
 			}
 
-			string lineJoinStr = ((string)GetStyleValue(variableToken, new XmlName("stroke-linejoin")));
+			string lineJoinStr = ((string)GetStyleValue(node, new XmlName("stroke-linejoin")));
 			PdfLineJoin strokeJoin = PdfLineJoin.Miter;
 			if (lineJoinStr.Length > 0)
 			{
 				strokeJoin = ParseLineJoin(lineJoinStr, strokeJoin);
 			}
 
-			string lineDashOffsetStr = ((string)GetStyleValue(variableToken, new XmlName("stroke-dashoffset")));
+			string lineDashOffsetStr = ((string)GetStyleValue(node, new XmlName("stroke-dashoffset")));
 			double dashOffset = 0.0;
 			if (lineDashOffsetStr.Length > 0)
 			{
 				double.TryParse(lineDashOffsetStr, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dashOffset);
 			}
 
-			string strokeDashArrayStr = ((string)GetStyleValue(variableToken, new XmlName("stroke-dasharray")));
+			string strokeDashArrayStr = ((string)GetStyleValue(node, new XmlName("stroke-dasharray")));
 			double[] dashPattern = null;
 			if (strokeDashArrayStr.Length > 0)
 			{
@@ -698,17 +698,17 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			PdfColor fillColor = PdfRgbColor.Black;
-			string fillHref = GetStyleValue(variableToken, userDataLength);
+			string fillHref = GetStyleValue(node, fillName);
 			if (fillHref.StartsWith("url"))
 			{
-				fillColor = GetGradientColor(variableToken, userDataLength, propStoreMap, null);
+				fillColor = GetGradientColor(node, fillName, bounds, null);
 			}
 			else
 			{
 				fillColor = ParseColor(fillHref, PdfRgbColor.Black);
 			}
 
-			string fillOpacityStr = GetStyleValue(variableToken, new XmlName("fill-opacity"));
+			string fillOpacityStr = GetStyleValue(node, new XmlName("fill-opacity"));
 			double fillOpacity = 1;
 			if (fillOpacityStr.Length > 0)
 			{
@@ -725,53 +725,53 @@ namespace Mivoza.Pdf.NetStandard
 
 			// Pattern colours need the pattern brush and pen types; plain colours use the ordinary
 			// ones.
-			captionHandle = fillColor != null ? (fillColor.ColorSpace.Type != PdfColorSpaceType.Pattern ? new PdfBrush(fillColor) : new PdfPatternBrush(fillColor as PdfPatternColor)) : null;
+			brush = fillColor != null ? (fillColor.ColorSpace.Type != PdfColorSpaceType.Pattern ? new PdfBrush(fillColor) : new PdfPatternBrush(fillColor as PdfPatternColor)) : null;
 
-			generatorAvailable = ((strokeColor != null) && (strokeWidth != 0)) ? (strokeColor.ColorSpace.Type != PdfColorSpaceType.Pattern ? new PdfPen(strokeColor, strokeWidth) : new PdfPatternPen(strokeColor as PdfPatternColor, strokeWidth)) : null;
-			if (generatorAvailable != null)
+			pen = ((strokeColor != null) && (strokeWidth != 0)) ? (strokeColor.ColorSpace.Type != PdfColorSpaceType.Pattern ? new PdfPen(strokeColor, strokeWidth) : new PdfPatternPen(strokeColor as PdfPatternColor, strokeWidth)) : null;
+			if (pen != null)
 			{
-				generatorAvailable.LineCap = strokeCap;
-				generatorAvailable.LineJoin = strokeJoin;
-				generatorAvailable.DashOffset = dashOffset;
-				generatorAvailable.DashPattern = dashPattern;
+				pen.LineCap = strokeCap;
+				pen.LineJoin = strokeJoin;
+				pen.DashOffset = dashOffset;
+				pen.DashPattern = dashPattern;
 			}
 		}
 
-		internal static PdfLineCap ParseLineCap(string variableToken, PdfLineCap rootSession)
+		internal static PdfLineCap ParseLineCap(string value, PdfLineCap fallback)
 		{
-			switch (variableToken)
+			switch (value)
 			{
 				case "round":
-					rootSession = PdfLineCap.Round;
+					fallback = PdfLineCap.Round;
 					break;
 				case "square":
-					rootSession = PdfLineCap.Square;
+					fallback = PdfLineCap.Square;
 					break;
 			}
-			return rootSession;
+			return fallback;
 		}
-		internal static PdfLineJoin ParseLineJoin(string variableToken, PdfLineJoin rootSession)
+		internal static PdfLineJoin ParseLineJoin(string value, PdfLineJoin fallback)
 		{
-			switch (variableToken)
+			switch (value)
 			{
 				case "round":
-					rootSession = PdfLineJoin.Round;
+					fallback = PdfLineJoin.Round;
 					break;
 				case "bevel":
-					rootSession = PdfLineJoin.Bevel;
+					fallback = PdfLineJoin.Bevel;
 					break;
 			}
-			return rootSession;
+			return fallback;
 		}
 
 		/// <summary>
 		/// The default argument is not forwarded; 0 is passed instead, so unparsable text returns
 		/// 0.
 		/// </summary>
-		internal static double ParseLength(this string variableToken, double rootSession)
+		internal static double ParseLength(this string text, double fallback)
 		{
 			bool usePercents;
-			return ParseLength(variableToken, 0, out usePercents);
+			return ParseLength(text, 0, out usePercents);
 		}
 
 		/// <summary>
@@ -779,74 +779,74 @@ namespace Mivoza.Pdf.NetStandard
 		/// flag without scaling. cm, mm and in are converted at 72 points per inch, and pt, px and
 		/// em are taken as-is. Example: "2.54cm" gives 72. Text that fails to parse gives 0.
 		/// </summary>
-		internal static double ParseLength(this string variableToken, double rootSession, out bool userDataLength)
+		internal static double ParseLength(this string text, double fallback, out bool isPercent)
 		{
-			userDataLength = false;
-			double result = rootSession;
+			isPercent = false;
+			double result = fallback;
 			double scale = 1;
 
-			variableToken = variableToken.Trim();
-			if (variableToken.EndsWith("%"))
+			text = text.Trim();
+			if (text.EndsWith("%"))
 			{
-				userDataLength = true;
-				variableToken = variableToken.Substring(0, variableToken.Length - 1);
+				isPercent = true;
+				text = text.Substring(0, text.Length - 1);
 			}
-			if (variableToken.EndsWith("cm"))
+			if (text.EndsWith("cm"))
 			{
 				scale = 28.346456692913385;//72 / 2.54 => dpi/cm
-				variableToken = variableToken.Substring(0, variableToken.Length - 2);
+				text = text.Substring(0, text.Length - 2);
 			}
-			else if (variableToken.EndsWith("mm"))
+			else if (text.EndsWith("mm"))
 			{
 				scale = 2.834645669291339;//72 / 25.4 => dpi/mm
-				variableToken = variableToken.Substring(0, variableToken.Length - 2);
+				text = text.Substring(0, text.Length - 2);
 			}
-			else if (variableToken.EndsWith("in"))
+			else if (text.EndsWith("in"))
 			{
 				scale = 72.0;//72 => dpi/in
-				variableToken = variableToken.Substring(0, variableToken.Length - 2);
+				text = text.Substring(0, text.Length - 2);
 			}
-			else if (variableToken.EndsWith("pt") || variableToken.EndsWith("px") || variableToken.EndsWith("em"))
+			else if (text.EndsWith("pt") || text.EndsWith("px") || text.EndsWith("em"))
 			{
-				variableToken = variableToken.Substring(0, variableToken.Length - 2);
+				text = text.Substring(0, text.Length - 2);
 			}
 
 			// TryParse sets result to 0 on failure, so the default passed in is overwritten here.
-			double.TryParse(variableToken, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result);
+			double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out result);
 
 			return result * scale;
 		}
 
-		internal static double GetLength(this XmlNode variableToken, XmlName rootSession, double userDataLength)
+		internal static double GetLength(this XmlNode node, XmlName attributeName, double fallback)
 		{
 			bool usePercent;
-			return GetLength(variableToken, rootSession, userDataLength, out usePercent);
+			return GetLength(node, attributeName, fallback, out usePercent);
 		}
 
 		/// <summary>
 		/// Reads a length attribute. The default is returned only when the attribute is missing,
 		/// and the out flag reports a percentage.
 		/// </summary>
-		internal static double GetLength(this XmlNode variableToken, XmlName rootSession, double userDataLength, out bool propStoreMap)
+		internal static double GetLength(this XmlNode node, XmlName attributeName, double fallback, out bool isPercent)
 		{
-			propStoreMap = false;
+			isPercent = false;
 
-			double result = userDataLength;
+			double result = fallback;
 			string lenghtStr = null;
-			if (variableToken.Attributes.TryGetValue(rootSession, out lenghtStr))
+			if (node.Attributes.TryGetValue(attributeName, out lenghtStr))
 			{
-				result = ParseLength(lenghtStr, userDataLength, out propStoreMap);
+				result = ParseLength(lenghtStr, fallback, out isPercent);
 			}
 
 			return result;
 		}
 
-		internal static PdfColor GetColor(this XmlNode variableToken, XmlName rootSession, PdfColor userDataLength)
+		internal static PdfColor GetColor(this XmlNode node, XmlName attributeName, PdfColor fallback)
 		{
-			PdfColor color = userDataLength;
+			PdfColor color = fallback;
 
 			string href = null;
-			if (variableToken.Attributes.TryGetValue(rootSession, out href))
+			if (node.Attributes.TryGetValue(attributeName, out href))
 			{
 				color = ParseColor(href, color);
 			}
@@ -858,19 +858,19 @@ namespace Mivoza.Pdf.NetStandard
 		/// Parses a paint value. "none" gives null, meaning no paint. Empty or unrecognised text
 		/// returns the fallback. Hex, rgb() and named keywords produce RGB colours.
 		/// </summary>
-		internal static PdfColor ParseColor(string variableToken, PdfColor rootSession)
+		internal static PdfColor ParseColor(string text, PdfColor fallback)
 		{
-			PdfColor color = rootSession;
+			PdfColor color = fallback;
 
-			variableToken = variableToken.Trim();
-			if (variableToken == "none")
+			text = text.Trim();
+			if (text == "none")
 			{
 				color = null;
 			}
-			else if (variableToken == "")
+			else if (text == "")
 			{
 			}
-			else if (variableToken.StartsWith("#"))
+			else if (text.StartsWith("#"))
 			{
 				int r = 0;
 				int g = 0;
@@ -878,10 +878,10 @@ namespace Mivoza.Pdf.NetStandard
 
 				// Seven characters means #rrggbb; any other length is read as #rgb, one hex digit
 				// per channel.
-				int step = variableToken.Length == 7 ? 2 : 1;
-				int.TryParse(variableToken.Substring(1, step), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out r);
-				int.TryParse(variableToken.Substring(1 + step, step), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out g);
-				int.TryParse(variableToken.Substring(1 + 2 * step, step), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out b);
+				int step = text.Length == 7 ? 2 : 1;
+				int.TryParse(text.Substring(1, step), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out r);
+				int.TryParse(text.Substring(1 + step, step), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out g);
+				int.TryParse(text.Substring(1 + 2 * step, step), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out b);
 
 				if (step == 1)
 				{
@@ -894,15 +894,15 @@ namespace Mivoza.Pdf.NetStandard
 
 				color = new PdfRgbColor((byte)r, (byte)g, (byte)b);
 			}
-			else if (variableToken.StartsWith("rgb"))
+			else if (text.StartsWith("rgb"))
 			{
 				// Drops "rgb" and the parentheses, leaving "r,g,b". Only integer channels are
 				// parsed, so percentages or decimals fail and read as 0.
-				variableToken = variableToken.Substring(3);
-				variableToken = variableToken.Replace("(", "");
-				variableToken = variableToken.Replace(")", "");
+				text = text.Substring(3);
+				text = text.Replace("(", "");
+				text = text.Replace(")", "");
 
-				string[] rgb = variableToken.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+				string[] rgb = text.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 				if (rgb.Length == 3)
 				{
 					int r = 0;
@@ -918,591 +918,591 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 			//named colors http://www.w3.org/TR/SVG/types.html#ColorKeywords
-			else if (variableToken == "aliceblue")
+			else if (text == "aliceblue")
 			{
 				color = new PdfRgbColor(240, 248, 255);
 			}
-			else if (variableToken == "antiquewhite")
+			else if (text == "antiquewhite")
 			{
 				color = new PdfRgbColor(250, 235, 215);
 			}
-			else if (variableToken == "aqua")
+			else if (text == "aqua")
 			{
 				color = new PdfRgbColor(0, 255, 255);
 			}
-			else if (variableToken == "aquamarine")
+			else if (text == "aquamarine")
 			{
 				color = new PdfRgbColor(127, 255, 212);
 			}
-			else if (variableToken == "azure")
+			else if (text == "azure")
 			{
 				color = new PdfRgbColor(240, 255, 255);
 			}
-			else if (variableToken == "beige")
+			else if (text == "beige")
 			{
 				color = new PdfRgbColor(245, 245, 220);
 			}
-			else if (variableToken == "bisque")
+			else if (text == "bisque")
 			{
 				color = new PdfRgbColor(255, 228, 196);
 			}
-			else if (variableToken == "black")
+			else if (text == "black")
 			{
 				color = new PdfRgbColor(0, 0, 0);
 			}
-			else if (variableToken == "blanchedalmond")
+			else if (text == "blanchedalmond")
 			{
 				color = new PdfRgbColor(255, 235, 205);
 			}
-			else if (variableToken == "blue")
+			else if (text == "blue")
 			{
 				color = new PdfRgbColor(0, 0, 255);
 			}
-			else if (variableToken == "blueviolet")
+			else if (text == "blueviolet")
 			{
 				color = new PdfRgbColor(138, 43, 226);
 			}
-			else if (variableToken == "brown")
+			else if (text == "brown")
 			{
 				color = new PdfRgbColor(165, 42, 42);
 			}
-			else if (variableToken == "burlywood")
+			else if (text == "burlywood")
 			{
 				color = new PdfRgbColor(222, 184, 135);
 			}
-			else if (variableToken == "cadetblue")
+			else if (text == "cadetblue")
 			{
 				color = new PdfRgbColor(95, 158, 160);
 			}
-			else if (variableToken == "chartreuse")
+			else if (text == "chartreuse")
 			{
 				color = new PdfRgbColor(127, 255, 0);
 			}
-			else if (variableToken == "chocolate")
+			else if (text == "chocolate")
 			{
 				color = new PdfRgbColor(210, 105, 30);
 			}
-			else if (variableToken == "coral")
+			else if (text == "coral")
 			{
 				color = new PdfRgbColor(255, 127, 80);
 			}
-			else if (variableToken == "cornflowerblue")
+			else if (text == "cornflowerblue")
 			{
 				color = new PdfRgbColor(100, 149, 237);
 			}
-			else if (variableToken == "cornsilk")
+			else if (text == "cornsilk")
 			{
 				color = new PdfRgbColor(255, 248, 220);
 			}
-			else if (variableToken == "crimson")
+			else if (text == "crimson")
 			{
 				color = new PdfRgbColor(220, 20, 60);
 			}
-			else if (variableToken == "cyan")
+			else if (text == "cyan")
 			{
 				color = new PdfRgbColor(0, 255, 255);
 			}
-			else if (variableToken == "darkblue")
+			else if (text == "darkblue")
 			{
 				color = new PdfRgbColor(0, 0, 139);
 			}
-			else if (variableToken == "darkcyan")
+			else if (text == "darkcyan")
 			{
 				color = new PdfRgbColor(0, 139, 139);
 			}
-			else if (variableToken == "darkgoldenrod")
+			else if (text == "darkgoldenrod")
 			{
 				color = new PdfRgbColor(184, 134, 11);
 			}
-			else if (variableToken == "darkgray")
+			else if (text == "darkgray")
 			{
 				color = new PdfRgbColor(169, 169, 169);
 			}
-			else if (variableToken == "darkgreen")
+			else if (text == "darkgreen")
 			{
 				color = new PdfRgbColor(0, 100, 0);
 			}
-			else if (variableToken == "darkgrey")
+			else if (text == "darkgrey")
 			{
 				color = new PdfRgbColor(169, 169, 169);
 			}
-			else if (variableToken == "darkkhaki")
+			else if (text == "darkkhaki")
 			{
 				color = new PdfRgbColor(189, 183, 107);
 			}
-			else if (variableToken == "darkmagenta")
+			else if (text == "darkmagenta")
 			{
 				color = new PdfRgbColor(139, 0, 139);
 			}
-			else if (variableToken == "darkolivegreen")
+			else if (text == "darkolivegreen")
 			{
 				color = new PdfRgbColor(85, 107, 47);
 			}
-			else if (variableToken == "darkorange")
+			else if (text == "darkorange")
 			{
 				color = new PdfRgbColor(255, 140, 0);
 			}
-			else if (variableToken == "darkorchid")
+			else if (text == "darkorchid")
 			{
 				color = new PdfRgbColor(153, 50, 204);
 			}
-			else if (variableToken == "darkred")
+			else if (text == "darkred")
 			{
 				color = new PdfRgbColor(139, 0, 0);
 			}
-			else if (variableToken == "darksalmon")
+			else if (text == "darksalmon")
 			{
 				color = new PdfRgbColor(233, 150, 122);
 			}
-			else if (variableToken == "darkseagreen")
+			else if (text == "darkseagreen")
 			{
 				color = new PdfRgbColor(143, 188, 143);
 			}
-			else if (variableToken == "darkslateblue")
+			else if (text == "darkslateblue")
 			{
 				color = new PdfRgbColor(72, 61, 139);
 			}
-			else if (variableToken == "darkslategray")
+			else if (text == "darkslategray")
 			{
 				color = new PdfRgbColor(47, 79, 79);
 			}
-			else if (variableToken == "darkslategrey")
+			else if (text == "darkslategrey")
 			{
 				color = new PdfRgbColor(47, 79, 79);
 			}
-			else if (variableToken == "darkturquoise")
+			else if (text == "darkturquoise")
 			{
 				color = new PdfRgbColor(0, 206, 209);
 			}
-			else if (variableToken == "darkviolet")
+			else if (text == "darkviolet")
 			{
 				color = new PdfRgbColor(148, 0, 211);
 			}
-			else if (variableToken == "deeppink")
+			else if (text == "deeppink")
 			{
 				color = new PdfRgbColor(255, 20, 147);
 			}
-			else if (variableToken == "deepskyblue")
+			else if (text == "deepskyblue")
 			{
 				color = new PdfRgbColor(0, 191, 255);
 			}
-			else if (variableToken == "dimgray")
+			else if (text == "dimgray")
 			{
 				color = new PdfRgbColor(105, 105, 105);
 			}
-			else if (variableToken == "dimgrey")
+			else if (text == "dimgrey")
 			{
 				color = new PdfRgbColor(105, 105, 105);
 			}
-			else if (variableToken == "dodgerblue")
+			else if (text == "dodgerblue")
 			{
 				color = new PdfRgbColor(30, 144, 255);
 			}
-			else if (variableToken == "firebrick")
+			else if (text == "firebrick")
 			{
 				color = new PdfRgbColor(178, 34, 34);
 			}
-			else if (variableToken == "floralwhite")
+			else if (text == "floralwhite")
 			{
 				color = new PdfRgbColor(255, 250, 240);
 			}
-			else if (variableToken == "forestgreen")
+			else if (text == "forestgreen")
 			{
 				color = new PdfRgbColor(34, 139, 34);
 			}
-			else if (variableToken == "fuchsia")
+			else if (text == "fuchsia")
 			{
 				color = new PdfRgbColor(255, 0, 255);
 			}
-			else if (variableToken == "gainsboro")
+			else if (text == "gainsboro")
 			{
 				color = new PdfRgbColor(220, 220, 220);
 			}
-			else if (variableToken == "ghostwhite")
+			else if (text == "ghostwhite")
 			{
 				color = new PdfRgbColor(248, 248, 255);
 			}
-			else if (variableToken == "gold")
+			else if (text == "gold")
 			{
 				color = new PdfRgbColor(255, 215, 0);
 			}
-			else if (variableToken == "goldenrod")
+			else if (text == "goldenrod")
 			{
 				color = new PdfRgbColor(218, 165, 32);
 			}
-			else if (variableToken == "gray")
+			else if (text == "gray")
 			{
 				color = new PdfRgbColor(128, 128, 128);
 			}
-			else if (variableToken == "green")
+			else if (text == "green")
 			{
 				color = new PdfRgbColor(0, 128, 0);
 			}
-			else if (variableToken == "greenyellow")
+			else if (text == "greenyellow")
 			{
 				color = new PdfRgbColor(173, 255, 47);
 			}
-			else if (variableToken == "grey")
+			else if (text == "grey")
 			{
 				color = new PdfRgbColor(128, 128, 128);
 			}
-			else if (variableToken == "honeydew")
+			else if (text == "honeydew")
 			{
 				color = new PdfRgbColor(240, 255, 240);
 			}
-			else if (variableToken == "hotpink")
+			else if (text == "hotpink")
 			{
 				color = new PdfRgbColor(255, 105, 180);
 			}
-			else if (variableToken == "indianred")
+			else if (text == "indianred")
 			{
 				color = new PdfRgbColor(205, 92, 92);
 			}
-			else if (variableToken == "indigo")
+			else if (text == "indigo")
 			{
 				color = new PdfRgbColor(75, 0, 130);
 			}
-			else if (variableToken == "ivory")
+			else if (text == "ivory")
 			{
 				color = new PdfRgbColor(255, 255, 240);
 			}
-			else if (variableToken == "khaki")
+			else if (text == "khaki")
 			{
 				color = new PdfRgbColor(240, 230, 140);
 			}
-			else if (variableToken == "lavender")
+			else if (text == "lavender")
 			{
 				color = new PdfRgbColor(230, 230, 250);
 			}
-			else if (variableToken == "lavenderblush")
+			else if (text == "lavenderblush")
 			{
 				color = new PdfRgbColor(255, 240, 245);
 			}
-			else if (variableToken == "lawngreen")
+			else if (text == "lawngreen")
 			{
 				color = new PdfRgbColor(124, 252, 0);
 			}
-			else if (variableToken == "lemonchiffon")
+			else if (text == "lemonchiffon")
 			{
 				color = new PdfRgbColor(255, 250, 205);
 			}
-			else if (variableToken == "lightblue")
+			else if (text == "lightblue")
 			{
 				color = new PdfRgbColor(173, 216, 230);
 			}
-			else if (variableToken == "lightcoral")
+			else if (text == "lightcoral")
 			{
 				color = new PdfRgbColor(240, 128, 128);
 			}
-			else if (variableToken == "lightcyan")
+			else if (text == "lightcyan")
 			{
 				color = new PdfRgbColor(224, 255, 255);
 			}
-			else if (variableToken == "lightgoldenrodyellow")
+			else if (text == "lightgoldenrodyellow")
 			{
 				color = new PdfRgbColor(250, 250, 210);
 			}
-			else if (variableToken == "lightgray")
+			else if (text == "lightgray")
 			{
 				color = new PdfRgbColor(211, 211, 211);
 			}
-			else if (variableToken == "lightgreen")
+			else if (text == "lightgreen")
 			{
 				color = new PdfRgbColor(144, 238, 144);
 			}
-			else if (variableToken == "lightgrey")
+			else if (text == "lightgrey")
 			{
 				color = new PdfRgbColor(211, 211, 211);
 			}
-			else if (variableToken == "lightpink")
+			else if (text == "lightpink")
 			{
 				color = new PdfRgbColor(255, 182, 193);
 			}
-			else if (variableToken == "lightsalmon")
+			else if (text == "lightsalmon")
 			{
 				color = new PdfRgbColor(255, 160, 122);
 			}
-			else if (variableToken == "lightseagreen")
+			else if (text == "lightseagreen")
 			{
 				color = new PdfRgbColor(32, 178, 170);
 			}
-			else if (variableToken == "lightskyblue")
+			else if (text == "lightskyblue")
 			{
 				color = new PdfRgbColor(135, 206, 250);
 			}
-			else if (variableToken == "lightslategray")
+			else if (text == "lightslategray")
 			{
 				color = new PdfRgbColor(119, 136, 153);
 			}
-			else if (variableToken == "lightslategrey")
+			else if (text == "lightslategrey")
 			{
 				color = new PdfRgbColor(119, 136, 153);
 			}
-			else if (variableToken == "lightsteelblue")
+			else if (text == "lightsteelblue")
 			{
 				color = new PdfRgbColor(176, 196, 222);
 			}
-			else if (variableToken == "lightyellow")
+			else if (text == "lightyellow")
 			{
 				color = new PdfRgbColor(255, 255, 224);
 			}
-			else if (variableToken == "lime")
+			else if (text == "lime")
 			{
 				color = new PdfRgbColor(0, 255, 0);
 			}
-			else if (variableToken == "limegreen")
+			else if (text == "limegreen")
 			{
 				color = new PdfRgbColor(50, 205, 50);
 			}
-			else if (variableToken == "linen")
+			else if (text == "linen")
 			{
 				color = new PdfRgbColor(250, 240, 230);
 			}
-			else if (variableToken == "magenta")
+			else if (text == "magenta")
 			{
 				color = new PdfRgbColor(255, 0, 255);
 			}
-			else if (variableToken == "maroon")
+			else if (text == "maroon")
 			{
 				color = new PdfRgbColor(128, 0, 0);
 			}
-			else if (variableToken == "mediumaquamarine")
+			else if (text == "mediumaquamarine")
 			{
 				color = new PdfRgbColor(102, 205, 170);
 			}
-			else if (variableToken == "mediumblue")
+			else if (text == "mediumblue")
 			{
 				color = new PdfRgbColor(0, 0, 205);
 			}
-			else if (variableToken == "mediumorchid")
+			else if (text == "mediumorchid")
 			{
 				color = new PdfRgbColor(186, 85, 211);
 			}
-			else if (variableToken == "mediumpurple")
+			else if (text == "mediumpurple")
 			{
 				color = new PdfRgbColor(147, 112, 219);
 			}
-			else if (variableToken == "mediumseagreen")
+			else if (text == "mediumseagreen")
 			{
 				color = new PdfRgbColor(60, 179, 113);
 			}
-			else if (variableToken == "mediumslateblue")
+			else if (text == "mediumslateblue")
 			{
 				color = new PdfRgbColor(123, 104, 238);
 			}
-			else if (variableToken == "mediumspringgreen")
+			else if (text == "mediumspringgreen")
 			{
 				color = new PdfRgbColor(0, 250, 154);
 			}
-			else if (variableToken == "mediumturquoise")
+			else if (text == "mediumturquoise")
 			{
 				color = new PdfRgbColor(72, 209, 204);
 			}
-			else if (variableToken == "mediumvioletred")
+			else if (text == "mediumvioletred")
 			{
 				color = new PdfRgbColor(199, 21, 133);
 			}
-			else if (variableToken == "midnightblue")
+			else if (text == "midnightblue")
 			{
 				color = new PdfRgbColor(25, 25, 112);
 			}
-			else if (variableToken == "mintcream")
+			else if (text == "mintcream")
 			{
 				color = new PdfRgbColor(245, 255, 250);
 			}
-			else if (variableToken == "mistyrose")
+			else if (text == "mistyrose")
 			{
 				color = new PdfRgbColor(255, 228, 225);
 			}
-			else if (variableToken == "moccasin")
+			else if (text == "moccasin")
 			{
 				color = new PdfRgbColor(255, 228, 181);
 			}
-			else if (variableToken == "navajowhite")
+			else if (text == "navajowhite")
 			{
 				color = new PdfRgbColor(255, 222, 173);
 			}
-			else if (variableToken == "navy")
+			else if (text == "navy")
 			{
 				color = new PdfRgbColor(0, 0, 128);
 			}
-			else if (variableToken == "oldlace")
+			else if (text == "oldlace")
 			{
 				color = new PdfRgbColor(253, 245, 230);
 			}
-			else if (variableToken == "olive")
+			else if (text == "olive")
 			{
 				color = new PdfRgbColor(128, 128, 0);
 			}
-			else if (variableToken == "olivedrab")
+			else if (text == "olivedrab")
 			{
 				color = new PdfRgbColor(107, 142, 35);
 			}
-			else if (variableToken == "orange")
+			else if (text == "orange")
 			{
 				color = new PdfRgbColor(255, 165, 0);
 			}
-			else if (variableToken == "orangered")
+			else if (text == "orangered")
 			{
 				color = new PdfRgbColor(255, 69, 0);
 			}
-			else if (variableToken == "orchid")
+			else if (text == "orchid")
 			{
 				color = new PdfRgbColor(218, 112, 214);
 			}
-			else if (variableToken == "palegoldenrod")
+			else if (text == "palegoldenrod")
 			{
 				color = new PdfRgbColor(238, 232, 170);
 			}
-			else if (variableToken == "palegreen")
+			else if (text == "palegreen")
 			{
 				color = new PdfRgbColor(152, 251, 152);
 			}
-			else if (variableToken == "paleturquoise")
+			else if (text == "paleturquoise")
 			{
 				color = new PdfRgbColor(175, 238, 238);
 			}
-			else if (variableToken == "palevioletred")
+			else if (text == "palevioletred")
 			{
 				color = new PdfRgbColor(219, 112, 147);
 			}
-			else if (variableToken == "papayawhip")
+			else if (text == "papayawhip")
 			{
 				color = new PdfRgbColor(255, 239, 213);
 			}
-			else if (variableToken == "peachpuff")
+			else if (text == "peachpuff")
 			{
 				color = new PdfRgbColor(255, 218, 185);
 			}
-			else if (variableToken == "peru")
+			else if (text == "peru")
 			{
 				color = new PdfRgbColor(205, 133, 63);
 			}
-			else if (variableToken == "pink")
+			else if (text == "pink")
 			{
 				color = new PdfRgbColor(255, 192, 203);
 			}
-			else if (variableToken == "plum")
+			else if (text == "plum")
 			{
 				color = new PdfRgbColor(221, 160, 221);
 			}
-			else if (variableToken == "powderblue")
+			else if (text == "powderblue")
 			{
 				color = new PdfRgbColor(176, 224, 230);
 			}
-			else if (variableToken == "purple")
+			else if (text == "purple")
 			{
 				color = new PdfRgbColor(128, 0, 128);
 			}
-			else if (variableToken == "red")
+			else if (text == "red")
 			{
 				color = new PdfRgbColor(255, 0, 0);
 			}
-			else if (variableToken == "rosybrown")
+			else if (text == "rosybrown")
 			{
 				color = new PdfRgbColor(188, 143, 143);
 			}
-			else if (variableToken == "royalblue")
+			else if (text == "royalblue")
 			{
 				color = new PdfRgbColor(65, 105, 225);
 			}
-			else if (variableToken == "saddlebrown")
+			else if (text == "saddlebrown")
 			{
 				color = new PdfRgbColor(139, 69, 19);
 			}
-			else if (variableToken == "salmon")
+			else if (text == "salmon")
 			{
 				color = new PdfRgbColor(250, 128, 114);
 			}
-			else if (variableToken == "sandybrown")
+			else if (text == "sandybrown")
 			{
 				color = new PdfRgbColor(244, 164, 96);
 			}
-			else if (variableToken == "seagreen")
+			else if (text == "seagreen")
 			{
 				color = new PdfRgbColor(46, 139, 87);
 			}
-			else if (variableToken == "seashell")
+			else if (text == "seashell")
 			{
 				color = new PdfRgbColor(255, 245, 238);
 			}
-			else if (variableToken == "sienna")
+			else if (text == "sienna")
 			{
 				color = new PdfRgbColor(160, 82, 45);
 			}
-			else if (variableToken == "silver")
+			else if (text == "silver")
 			{
 				color = new PdfRgbColor(192, 192, 192);
 			}
-			else if (variableToken == "skyblue")
+			else if (text == "skyblue")
 			{
 				color = new PdfRgbColor(135, 206, 235);
 			}
-			else if (variableToken == "slateblue")
+			else if (text == "slateblue")
 			{
 				color = new PdfRgbColor(106, 90, 205);
 			}
-			else if (variableToken == "slategray")
+			else if (text == "slategray")
 			{
 				color = new PdfRgbColor(112, 128, 144);
 			}
-			else if (variableToken == "slategrey")
+			else if (text == "slategrey")
 			{
 				color = new PdfRgbColor(112, 128, 144);
 			}
-			else if (variableToken == "snow")
+			else if (text == "snow")
 			{
 				color = new PdfRgbColor(255, 250, 250);
 			}
-			else if (variableToken == "springgreen")
+			else if (text == "springgreen")
 			{
 				color = new PdfRgbColor(0, 255, 127);
 			}
-			else if (variableToken == "steelblue")
+			else if (text == "steelblue")
 			{
 				color = new PdfRgbColor(70, 130, 180);
 			}
-			else if (variableToken == "tan")
+			else if (text == "tan")
 			{
 				color = new PdfRgbColor(210, 180, 140);
 			}
-			else if (variableToken == "teal")
+			else if (text == "teal")
 			{
 				color = new PdfRgbColor(0, 128, 128);
 			}
-			else if (variableToken == "thistle")
+			else if (text == "thistle")
 			{
 				color = new PdfRgbColor(216, 191, 216);
 			}
-			else if (variableToken == "tomato")
+			else if (text == "tomato")
 			{
 				color = new PdfRgbColor(255, 99, 71);
 			}
-			else if (variableToken == "turquoise")
+			else if (text == "turquoise")
 			{
 				color = new PdfRgbColor(64, 224, 208);
 			}
-			else if (variableToken == "violet")
+			else if (text == "violet")
 			{
 				color = new PdfRgbColor(238, 130, 238);
 			}
-			else if (variableToken == "wheat")
+			else if (text == "wheat")
 			{
 				color = new PdfRgbColor(245, 222, 179);
 			}
-			else if (variableToken == "white")
+			else if (text == "white")
 			{
 				color = new PdfRgbColor(255, 255, 255);
 			}
-			else if (variableToken == "whitesmoke")
+			else if (text == "whitesmoke")
 			{
 				color = new PdfRgbColor(245, 245, 245);
 			}
-			else if (variableToken == "yellow")
+			else if (text == "yellow")
 			{
 				color = new PdfRgbColor(255, 255, 0);
 			}
-			else if (variableToken == "yellowgreen")
+			else if (text == "yellowgreen")
 			{
 				color = new PdfRgbColor(154, 205, 50);
 			}
@@ -1514,11 +1514,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// Splits a "key: value; key: value" string into a dictionary. Later duplicates overwrite
 		/// earlier ones, and blank segments such as a trailing ';' are skipped.
 		/// </summary>
-		internal static Dictionary<string, string> ParseStyle(string variableToken)
+		internal static Dictionary<string, string> ParseStyle(string style)
 		{
 			Dictionary<string, string> result = new Dictionary<string, string>();
 
-			string[] parts = variableToken.Split(new char[] { ';' });
+			string[] parts = style.Split(new char[] { ';' });
 			string key = "";
 			for (int i = 0; i < parts.Length; i++)
 			{
@@ -1538,12 +1538,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// the parentheses leaves alternating names and argument strings, so each step reads a
 		/// pair. Unknown operations are skipped, and null is returned when the attribute is absent.
 		/// </summary>
-		internal static PdfMatrix GetTransform(this XmlNode variableToken, XmlName rootSession)
+		internal static PdfMatrix GetTransform(this XmlNode node, XmlName attributeName)
 		{
 			PdfMatrix matrix = null;
 
 			string transform = null;
-			if (variableToken.Attributes.TryGetValue(rootSession, out transform))
+			if (node.Attributes.TryGetValue(attributeName, out transform))
 			{
 				matrix = new PdfMatrix();
 				string[] parts = transform.Split(new char[] { '(', ')' }, StringSplitOptions.RemoveEmptyEntries);
@@ -1614,20 +1614,20 @@ namespace Mivoza.Pdf.NetStandard
 		/// style, then the ".class" CSS rule, then the element-name rule. If none is found the
 		/// search goes up through the ancestors. Returns "" and never null when nothing matches.
 		/// </summary>
-		internal static string GetStyleValue(this XmlNode variableToken, XmlName rootSession)
+		internal static string GetStyleValue(this XmlNode node, XmlName propertyName)
 		{
 			string result = "";
 			Dictionary<string, string> style = new Dictionary<string, string>();
 
 			XmlName classAttName = new XmlName("class");
-			XmlNode styleNode = variableToken;
+			XmlNode styleNode = node;
 			while (styleNode != null)
 			{
-				if (styleNode.Attributes.TryGetValue(rootSession, out result))
+				if (styleNode.Attributes.TryGetValue(propertyName, out result))
 				{
 					// The attribute is written unconditionally, so on each node it overrides
 					// inline style values merged from ancestors visited earlier.
-					style[rootSession.Value] = result;
+					style[propertyName.Value] = result;
 				}
 
 				Dictionary<string, string> styleStyle = styleNode.Style;
@@ -1675,7 +1675,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				// The walk stops at the first node that supplies the property, so inherited values
 				// come from the nearest ancestor.
-				if (style.TryGetValue(rootSession.Value, out result))
+				if (style.TryGetValue(propertyName.Value, out result))
 				{
 					break;
 				}
