@@ -1706,21 +1706,21 @@ namespace Mivoza.Pdf.NetStandard
 
 			Center parameterization per http://www.w3.org/TR/SVG/implnote.html#ArcImplementationNotes
 		 */
-		internal static double[] ArcCenterParameters(PdfPoint variableToken, PdfPoint rootSession, double userDataLength, double propStoreMap, double generatorAvailable, bool captionHandle, bool urlHandle)
+		internal static double[] ArcCenterParameters(PdfPoint startPoint, PdfPoint endPoint, double radiusX, double radiusY, double rotation, bool largeArc, bool sweep)
 		{
 			double[] result = new double[6];
 
-			double x1 = variableToken.X;
-			double y1 = variableToken.Y;
-			double x2 = rootSession.X;
-			double y2 = rootSession.Y;
+			double x1 = startPoint.X;
+			double y1 = startPoint.Y;
+			double x2 = endPoint.X;
+			double y2 = endPoint.Y;
 
 			// Step 1: Compute (x1', y1')
 			var dx2 = (x1 - x2) / 2.0;
 			var dy2 = (y1 - y2) / 2.0;
 			// The rotation arrives in degrees and is converted to radians for Math.Cos and
 			// Math.Sin.
-			double angle = generatorAvailable * System.Math.PI / 180.0;
+			double angle = rotation * System.Math.PI / 180.0;
 
 			var cosAngle = System.Math.Cos(angle);
 			var sinAngle = System.Math.Sin(angle);
@@ -1731,8 +1731,8 @@ namespace Mivoza.Pdf.NetStandard
 			var y1_ = (-sinAngle * dx2) + (cosAngle * dy2);
 
 			// Step 2: Compute (cx', cy')
-			var rx = System.Math.Abs(userDataLength);
-			var ry = System.Math.Abs(propStoreMap);
+			var rx = System.Math.Abs(radiusX);
+			var ry = System.Math.Abs(radiusY);
 
 			var rxx = rx * rx;
 			var ryy = ry * ry;
@@ -1751,7 +1751,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			// Equal large-arc and sweep flags pick the negative root, placing the centre on the
 			// side that yields the requested arc of the two candidate ellipses.
-			double sign = (captionHandle == urlHandle) ? -1 : 1;
+			double sign = (largeArc == sweep) ? -1 : 1;
 			// Squared-radius form of the centre solve; radii were already grown above, so a
 			// negative value comes only from rounding and is clamped to zero before the square
 			// root.
@@ -1797,11 +1797,11 @@ namespace Mivoza.Pdf.NetStandard
 			angleEnd = angleEnd * 180 / System.Math.PI;
 			// Forces the sweep to agree with the sweep flag: negative when it is false, positive
 			// when it is true. Example: a 90 degree sweep with the flag false becomes -270.
-			if (!urlHandle && angleEnd > 0)
+			if (!sweep && angleEnd > 0)
 			{
 				angleEnd -= 360;
 			}
-			else if (urlHandle && angleEnd < 0)
+			else if (sweep && angleEnd < 0)
 			{
 				angleEnd += 360;
 			}
