@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard {
             return (short)((data[offset] << 8) | data[offset + 1]);
         }
         /// <summary>
-        /// Reads an XYZ number: three 16.16 fixed-point ints, IccXyzNumber.variableToken bytes in all.
+        /// Reads an XYZ number: three 16.16 fixed-point ints, IccXyzNumber.Size bytes in all.
         /// </summary>
         internal static IccXyzNumber ReduceTextFile(byte[] data, int offset) {
             return new IccXyzNumber(CopyPath(data, offset), CopyPath(data, offset + 4), CopyPath(data, offset + 8));
