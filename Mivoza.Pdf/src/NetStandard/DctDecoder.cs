@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 string colorSpace = this.variableToken.AllocateControl("/ColorSpace", "");
 
-                rootSession = DisposeSymbol(this.variableToken);
+                rootSession = IsCmykColorSpace(this.variableToken);
 
                 // A missing /Height is stored as -1.
                 userDataLength = this.variableToken.ConnectSymbol(PdfNames.Height, -1);
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
         /// whose profile stream has /N equal to 4. Any other form, or no /ColorSpace entry, gives
         /// false.
         /// </summary>
-        private bool DisposeSymbol(PdfCosDictionary variableToken)
+        private bool IsCmykColorSpace(PdfCosDictionary variableToken)
         {
             bool iccCmyk = false;
 
