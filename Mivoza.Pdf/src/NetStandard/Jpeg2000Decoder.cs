@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			this.variableToken = DateTime.Now;
 			ServerEditor reader = new Jpeg2000StreamReader(input);
-			Jpeg2000DecoderOptions parameters = new Jpeg2000DecoderOptions(this.DisposeSymbol());
+			Jpeg2000DecoderOptions parameters = new Jpeg2000DecoderOptions(this.CreateOptions());
 			Jp2FileFormatReader fileFormat = new Jp2FileFormatReader(reader);
 			fileFormat.JoinProcess();
 			if (fileFormat.variableToken)
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			this.variableToken = DateTime.Now;
 			ServerEditor reader = new Jpeg2000StreamReader(input);
-			Jpeg2000DecoderOptions parameters = new Jpeg2000DecoderOptions(this.DisposeSymbol());
+			Jpeg2000DecoderOptions parameters = new Jpeg2000DecoderOptions(this.CreateOptions());
 			Jp2FileFormatReader fileFormat = new Jp2FileFormatReader(reader);
 			fileFormat.JoinProcess();
 			if (fileFormat.variableToken)
@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// A new option set is built for each call, so one decode's parameters never carry over to
 		/// the next.
 		/// </summary>
-		internal Jpeg2000DecoderOptions DisposeSymbol()
+		internal Jpeg2000DecoderOptions CreateOptions()
 		{
 			return new Jpeg2000DecoderOptions
 			{
