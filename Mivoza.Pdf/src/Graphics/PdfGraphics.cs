@@ -1397,7 +1397,7 @@ namespace Mivoza.Pdf.Graphics
             // baseline. An empty result writes nothing at all, not even a structure element.
             List<string> lines = TextLayoutHelper.UpdateActivator (text, appearanceOptions.Font, layoutOptions);
 			double topOffsetFirstLine = 0.0;
-			lines = TextLayoutHelper.DisposeSymbol (lines, appearanceOptions, layoutOptions, out topOffsetFirstLine);
+			lines = TextLayoutHelper.FitLinesToHeight (lines, appearanceOptions, layoutOptions, out topOffsetFirstLine);
 
 			if (lines.Count > 0) {
 				double xStart = layoutOptions.X;

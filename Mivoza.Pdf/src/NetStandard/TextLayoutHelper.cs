@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Keeps the lines that fit layout.Height under the given vertical alignment and gives the
         /// first baseline. A height of zero or less keeps every line.
         /// </summary>
-        internal static List<string> DisposeSymbol(List<string> lines, PdfStringAppearanceOptions appearance, PdfStringLayoutOptions layout, out double firstBaseline)
+        internal static List<string> FitLinesToHeight(List<string> lines, PdfStringAppearanceOptions appearance, PdfStringLayoutOptions layout, out double firstBaseline)
         {
             firstBaseline = double.NaN;
 
