@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Graphics
       bmpDecoder.SaveToolbar(stream);
       // The decoder supplies the whole image dictionary, so Width, Height and ColorSpace below all
       // read from it.
-      DetachDatabase = bmpDecoder.JoinProcess();
+      DetachDatabase = bmpDecoder.ToImageStream();
 
       colorSpace = PdfColorSpace.CreateFromCosColorSpace(DetachDatabase[PdfNames.ColorSpace]);
     }
