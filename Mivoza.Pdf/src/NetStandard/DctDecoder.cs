@@ -6,26 +6,26 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal class DctDecoder
     {
-        private PdfCosDictionary variableToken;
-        private bool rootSession;
-        private int userDataLength;
+        private PdfCosDictionary dictionary;
+        private bool isCmyk;
+        private int height;
         private bool propStoreMap;
 
         /// <summary>
         /// With a null dictionary the CMYK flag stays false and the height stays 0.
         /// </summary>
-        internal DctDecoder(PdfCosDictionary variableToken)
+        internal DctDecoder(PdfCosDictionary dictionary)
         {
-            this.variableToken = variableToken;
-            if (this.variableToken != null)
+            this.dictionary = dictionary;
+            if (this.dictionary != null)
             {
 
-                string colorSpace = this.variableToken.AllocateControl("/ColorSpace", "");
+                string colorSpace = this.dictionary.AllocateControl("/ColorSpace", "");
 
-                rootSession = IsCmykColorSpace(this.variableToken);
+                isCmyk = IsCmykColorSpace(this.dictionary);
 
                 // A missing /Height is stored as -1.
-                userDataLength = this.variableToken.ConnectSymbol(PdfNames.Height, -1);
+                height = this.dictionary.ConnectSymbol(PdfNames.Height, -1);
             }
         }
 
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.NetStandard
 
             // Uses the CMYK flag and height captured at construction, not the method parameters of
             // the same names.
-            bool colorSpaceSpecified = converter.UnregisterFunction(this.rootSession, this.userDataLength);
+            bool colorSpaceSpecified = converter.UnregisterFunction(this.isCmyk, this.height);
 
             converter.AllocateGroup(rootSession, userDataLength);
         }
