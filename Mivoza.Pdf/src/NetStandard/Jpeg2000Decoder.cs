@@ -36,10 +36,10 @@ namespace Mivoza.Pdf.NetStandard
 			ServerEditor reader = new Jpeg2000StreamReader(input);
 			Jpeg2000DecoderOptions parameters = new Jpeg2000DecoderOptions(this.CreateOptions());
 			Jp2FileFormatReader fileFormat = new Jp2FileFormatReader(reader);
-			fileFormat.JoinProcess();
-			if (fileFormat.variableToken)
+			fileFormat.ReadFileFormat();
+			if (fileFormat.IsJp2)
 			{
-				reader.FreeDevice(fileFormat.DisposeSymbol);
+				reader.FreeDevice(fileFormat.CodestreamOffset);
 			}
 			DecoderSpecifications decoderSpecs = new DecoderSpecifications();
 			CodestreamMainHeader header;
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.NetStandard
 			ActivatorType processed;
 			// The colour stages run only when Jp2FileFormatReader set its flag and "nocolorspace" is
 			// still "Off", which is its default in DisposeSymbol.
-			if (fileFormat.variableToken && parameters.ConnectRegistry("nocolorspace").Equals("Off"))
+			if (fileFormat.IsJp2 && parameters.ConnectRegistry("nocolorspace").Equals("Off"))
 			{
 				try
 				{
@@ -164,10 +164,10 @@ namespace Mivoza.Pdf.NetStandard
 			ServerEditor reader = new Jpeg2000StreamReader(input);
 			Jpeg2000DecoderOptions parameters = new Jpeg2000DecoderOptions(this.CreateOptions());
 			Jp2FileFormatReader fileFormat = new Jp2FileFormatReader(reader);
-			fileFormat.JoinProcess();
-			if (fileFormat.variableToken)
+			fileFormat.ReadFileFormat();
+			if (fileFormat.IsJp2)
 			{
-				reader.FreeDevice(fileFormat.DisposeSymbol);
+				reader.FreeDevice(fileFormat.CodestreamOffset);
 			}
 			DecoderSpecifications decoderSpecs = new DecoderSpecifications();
 			CodestreamMainHeader header;
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.NetStandard
 			ActivatorType step2;
 			ActivatorType step3;
 			ActivatorType processed;
-			if (fileFormat.variableToken && parameters.ConnectRegistry("nocolorspace").Equals("Off"))
+			if (fileFormat.IsJp2 && parameters.ConnectRegistry("nocolorspace").Equals("Off"))
 			{
 				try
 				{
