@@ -773,7 +773,7 @@ namespace Mivoza.Pdf.Forms
 
         internal virtual void RemoveConfig(XfdfField data)
         {
-            Value = data.DisposeSymbol;
+            Value = data.Value;
         }
 
         internal virtual void ResolveMemory(string[] values)

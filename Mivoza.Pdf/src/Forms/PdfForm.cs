@@ -450,14 +450,14 @@ namespace Mivoza.Pdf.Forms
 
 		internal void SortTextFile(XfdfDocument formData)
 		{
-			XfdfFieldCollection fieldList = formData.SaveToolbar;
+			XfdfFieldCollection fieldList = formData.Fields;
 			if (fieldList == null)
 			{
 				return;
 			}
 			for (int i = 0; i < fieldList.Count; i++)
 			{
-				PdfField pdfField = fields[fieldList[i].UpdateActivator];
+				PdfField pdfField = fields[fieldList[i].Name];
 				if (pdfField == null)
 				{
 					continue;

@@ -502,17 +502,17 @@ namespace Mivoza.Pdf.Forms
 		{
 			var readOnly = this.ReadOnly;
 			this.ReadOnly = false;
-			if (fieldData.SaveToolbar == null)
+			if (fieldData.Values == null)
 			{
-				this.SearchSymbol = fieldData.DisposeSymbol;
+				this.SearchSymbol = fieldData.Value;
 			}
 			else
 			{
 				var selectedIndexList = new List<int>();
 				int selectedIndex = -1;
-				for (int i = 0; i < fieldData.SaveToolbar.Length; i++)
+				for (int i = 0; i < fieldData.Values.Length; i++)
 				{
-					selectedIndex = this.parentQuery.ConnectRegistry(fieldData.SaveToolbar[i]);
+					selectedIndex = this.parentQuery.ConnectRegistry(fieldData.Values[i]);
 					if (selectedIndex != -1)
 					{
 						selectedIndexList.Add(selectedIndex);

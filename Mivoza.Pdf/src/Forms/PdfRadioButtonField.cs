@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Forms
 
 			ReadOnly = false;
 
-			SelectedValue = formFillingData.DisposeSymbol;
+			SelectedValue = formFillingData.Value;
 
 			ReadOnly = tmpReadOnly;
 		}

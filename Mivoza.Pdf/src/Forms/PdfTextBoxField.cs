@@ -413,8 +413,8 @@ namespace Mivoza.Pdf.Forms
 
             ReadOnly = false;
             
-            Value = fieldData.DisposeSymbol;
-            Text = fieldData.DisposeSymbol;
+            Value = fieldData.Value;
+            Text = fieldData.Value;
 
             ReadOnly = readOnly;
         }

@@ -21,25 +21,25 @@ namespace Mivoza.Pdf.NetStandard
             this.values = values;
         }
 
-        internal string UpdateActivator
+        internal string Name
         {
             get { return name; }
             set { name = value; }
         }
 
-        internal string DisposeSymbol
+        internal string Value
         {
             get { return value; }
             set { this.value = value; }
         }
 
-        internal string[] SaveToolbar
+        internal string[] Values
         {
             get { return values; }
             set { values = value; }
         }
 
-        internal XfdfFieldCollection JoinProcess
+        internal XfdfFieldCollection Children
         {
             get { return children; }
             set { children = value; }
@@ -77,18 +77,18 @@ namespace Mivoza.Pdf.NetStandard
             DetachDatabase(stream);
         }
 
-        internal string UpdateActivator
+        internal string Name
         {
             get { return name; }
             set { name = value; }
         }
 
-        internal string DisposeSymbol
+        internal string FileReference
         {
             get { return fileReference; }
         }
 
-        internal XfdfFieldCollection SaveToolbar
+        internal XfdfFieldCollection Fields
         {
             get { return fields; }
         }
@@ -156,11 +156,11 @@ namespace Mivoza.Pdf.NetStandard
             document.Load(stream);
 
             XfdfReader reader = new XfdfReader(document);
-            reader.DisposeSymbol();
+            reader.Read();
 
             // Both values stay null when the XML has no f or fields element.
-            fields = reader.ConnectRegistry;
-            fileReference = reader.UpdateActivator;
+            fields = reader.Fields;
+            fileReference = reader.FileReference;
         }
     }
 
@@ -176,17 +176,17 @@ namespace Mivoza.Pdf.NetStandard
             this.document = document;
         }
 
-        internal XfdfFieldCollection ConnectRegistry
+        internal XfdfFieldCollection Fields
         {
             get { return fields; }
         }
 
-        internal string UpdateActivator
+        internal string FileReference
         {
             get { return fileReference; }
         }
 
-        internal void DisposeSymbol()
+        internal void Read()
         {
             XmlNode root = document.Root;
             XmlNode fileNode = root.SelectSingleNode("f");
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.NetStandard
                     // ignored.
                     if (childNodes.Count > 0)
                     {
-                        field.JoinProcess = ReadFields(childNodes);
+                        field.Children = ReadFields(childNodes);
                     }
                     else
                     {
@@ -267,11 +267,11 @@ namespace Mivoza.Pdf.NetStandard
                                     values[x] = valueNodes[x].Content;
                                 }
 
-                                field.SaveToolbar = values;
+                                field.Values = values;
                             }
                             else
                             {
-                                field.DisposeSymbol = valueNodes[0].Content;
+                                field.Value = valueNodes[0].Content;
                             }
                         }
                     }
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.NetStandard
 
             for (int x = 0; x < fields.Count; ++x)
             {
-                AddField(result, fields[x].UpdateActivator, fields[x]);
+                AddField(result, fields[x].Name, fields[x]);
             }
 
             return result;
@@ -297,19 +297,19 @@ namespace Mivoza.Pdf.NetStandard
         {
             // Only leaves are emitted, e.g. a/b with value 1 becomes one entry named a.b with that
             // value; an empty group emits nothing.
-            if (field.JoinProcess != null &&
-                field.JoinProcess.Count > 0)
+            if (field.Children != null &&
+                field.Children.Count > 0)
             {
-                for (int x = 0; x < field.JoinProcess.Count; ++x)
+                for (int x = 0; x < field.Children.Count; ++x)
                 {
-                    this.AddField(result, fullName + "." + field.JoinProcess[x].UpdateActivator,
-                        field.JoinProcess[x]);
+                    this.AddField(result, fullName + "." + field.Children[x].Name,
+                        field.Children[x]);
                 }
             }
             else
             {
                 XfdfField flatField = new XfdfField(fullName,
-                    field.DisposeSymbol, field.SaveToolbar);
+                    field.Value, field.Values);
                 result.Add(flatField);
             }
         }
