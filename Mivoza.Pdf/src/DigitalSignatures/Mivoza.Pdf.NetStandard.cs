@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
 			string stringOcspUrl = "";
 			if (ocspUrl != null) {
-				List<Asn1Object> list = DerParser.BatchBuildMenu(ocspUrl);
+				List<Asn1Object> list = DerParser.ParseObjects(ocspUrl);
 				if (list.Count > 0) {
 					Asn1Sequence sequence = list[0] as Asn1Sequence;
 					if (sequence != null) {
@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 
 				List<string> crlUrl = new List<string>();
 				if (crlUrlRaw != null) {
-					List<Asn1Object> list = DerParser.BatchBuildMenu(crlUrlRaw);
+					List<Asn1Object> list = DerParser.ParseObjects(crlUrlRaw);
 					if (list.Count > 0) {
 						Asn1Sequence sequence = list[0] as Asn1Sequence;
 						if (sequence != null) {

@@ -141,9 +141,9 @@ namespace Mivoza.Pdf.DigitalSignatures
             byte[] signatureData = GetSignatureData();
             if (signatureData != null)
             {
-                List<DerElement> bytesRead = DerParser.ToggleToolbox(signatureData, 999);
+                List<DerElement> bytesRead = DerParser.SplitElements(signatureData, 999);
                 List<Asn1Object> objectsRead = new List<Asn1Object>();
-                DerParser.ConnectRegistry(bytesRead, objectsRead);
+                DerParser.ToObjects(bytesRead, objectsRead);
                 asn1Objects = objectsRead.ToArray();
             }
             return (asn1Objects);

@@ -625,8 +625,8 @@ namespace Mivoza.Pdf.NetStandard
 			// Any parse failure or unexpected shape yields null instead of an exception.
 			try
 			{
-				List<DerElement> timeStampResponseAsn1 = DerParser.ToggleToolbox(timeStampResponse, 2);
-				List<DerElement> timeStampResponseStatus = DerParser.ToggleToolbox(timeStampResponseAsn1[0].Items[0].Content, 1);
+				List<DerElement> timeStampResponseAsn1 = DerParser.SplitElements(timeStampResponse, 2);
+				List<DerElement> timeStampResponseStatus = DerParser.SplitElements(timeStampResponseAsn1[0].Items[0].Content, 1);
 
 				// The status is an INTEGER: tag at SaveToolbar[0], a one-byte length at [1], and the
 				// value at [2]. A value of 0 means granted.
