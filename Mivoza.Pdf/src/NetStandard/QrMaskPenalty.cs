@@ -16,16 +16,16 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Rule 1 (same-value runs), summed over rows and then columns.
         /// </summary>
-        internal static int ToggleToolbox(QrModuleMatrix symbol)
+        internal static int ApplyRule1(QrModuleMatrix symbol)
         {
-            return DisposeSymbol(symbol, true) + DisposeSymbol(symbol, false);
+            return ApplyRule1InDirection(symbol, true) + ApplyRule1InDirection(symbol, false);
         }
 
         /// <summary>
         /// Rule 2: each 2x2 block of one value adds 3. Blocks overlap, so a 3x3 area of one value
         /// holds four blocks and scores 12.
         /// </summary>
-        internal static int DisconnectSelection(QrModuleMatrix symbol)
+        internal static int ApplyRule2(QrModuleMatrix symbol)
         {
             int num = 0;
 
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Rule 3: the run 1,0,1,1,1,0,1 with four 0 cells on either side adds 40, checked along
         /// rows and along columns.
         /// </summary>
-        internal static int BatchBuildMenu(QrModuleMatrix symbol)
+        internal static int ApplyRule3(QrModuleMatrix symbol)
         {
             int num = 0;
             sbyte[][] matrix = symbol.GetModules();
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Rule 4: 10 points for each full 5% that the share of 1 cells lies away from 50%.
         /// </summary>
-        internal static int ConnectRegistry(QrModuleMatrix symbol)
+        internal static int ApplyRule4(QrModuleMatrix symbol)
         {
             int num = 0;
             sbyte[][] matrix = symbol.GetModules();
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Returns true when the mask condition for the pattern holds at this cell. A pattern
         /// rejected by QrMaskPatternCheck.DetachWindow, or any pattern outside 0..7, never holds.
         /// </summary>
-        internal static bool UpdateActivator(int maskPattern, int column, int row)
+        internal static bool IsMasked(int maskPattern, int column, int row)
         {
             if (!QrMaskPatternCheck.DetachWindow(maskPattern))
             {
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.NetStandard
         /// In horizontal mode each row is scanned left to right. Otherwise each column is scanned
         /// top to bottom.
         /// </summary>
-        private static int DisposeSymbol(QrModuleMatrix symbol, bool horizontal)
+        private static int ApplyRule1InDirection(QrModuleMatrix symbol, bool horizontal)
         {
             int num = 0;
             int num2 = 0;
