@@ -733,7 +733,7 @@ namespace Mivoza.Pdf.Annotations
 			// TD TJ (for each line)
 			PdfStringLayoutOptions options = new PdfStringLayoutOptions();
 			options.Width = width;
-			lines = TextLayoutHelper.UpdateActivator(contents, eventData, options);
+			lines = TextLayoutHelper.BreakLines(contents, eventData, options);
 			// The first baseline sits one font size below the top of the box. For height 50 and
 			// size 12 that is 38. If the font is taller than the box, the baseline falls back to
 			// 1.

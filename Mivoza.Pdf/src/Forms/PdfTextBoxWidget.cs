@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Forms
 
                 layoutOptions.ForceLongWordsWrap = true;
 
-                lines = Mivoza.Pdf.NetStandard.TextLayoutHelper.UpdateActivator(text, font, layoutOptions);
+                lines = Mivoza.Pdf.NetStandard.TextLayoutHelper.BreakLines(text, font, layoutOptions);
 
                 if (!hasXfa)
                 {

@@ -1275,7 +1275,7 @@ namespace Mivoza.Pdf.Graphics
 			int textRenderingOp = (int)font.TextRenderingMode;
 			if(textRenderingOp == -1)
 			{
-				textRenderingOp = TextLayoutHelper.DisconnectSelection (pen ,brush);
+				textRenderingOp = TextLayoutHelper.GetDrawingMode (pen ,brush);
 			}
 
 			byte[] encodedText = font.BuildControl (text, font.SearchView);
@@ -1283,7 +1283,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// Adjusts x and y in place for the alignments, so the decorations below start from the
 			// adjusted origin.
-			TextLayoutHelper.BatchBuildMenu (text, font, horizontalAlign, verticalAlign, ref x, ref y, rotation);
+			TextLayoutHelper.AlignTextOrigin (text, font, horizontalAlign, verticalAlign, ref x, ref y, rotation);
 
 			if (structureElement != null) {
 				this.BeginStructureElement (structureElement);
@@ -1390,12 +1390,12 @@ namespace Mivoza.Pdf.Graphics
             int textRenderingOp = (int)appearanceOptions.Font.TextRenderingMode;
             if(textRenderingOp == -1)
 			{
-				textRenderingOp = TextLayoutHelper.DisconnectSelection(appearanceOptions.Pen, appearanceOptions.Brush);
+				textRenderingOp = TextLayoutHelper.GetDrawingMode(appearanceOptions.Pen, appearanceOptions.Brush);
 			}
 
             // DisposeSymbol may drop lines that do not fit and reports the offset of the first
             // baseline. An empty result writes nothing at all, not even a structure element.
-            List<string> lines = TextLayoutHelper.UpdateActivator (text, appearanceOptions.Font, layoutOptions);
+            List<string> lines = TextLayoutHelper.BreakLines (text, appearanceOptions.Font, layoutOptions);
 			double topOffsetFirstLine = 0.0;
 			lines = TextLayoutHelper.FitLinesToHeight (lines, appearanceOptions, layoutOptions, out topOffsetFirstLine);
 
@@ -1408,7 +1408,7 @@ namespace Mivoza.Pdf.Graphics
 				double x = layoutOptions.X;
 				double y = layoutOptions.Y;
 
-				TextLayoutHelper.ConnectRegistry (ref x, ref y, 0, topOffsetFirstLine, layoutOptions.Rotation);
+				TextLayoutHelper.ApplyRotatedOffset (ref x, ref y, 0, topOffsetFirstLine, layoutOptions.Rotation);
                 if(structureElement != null)
                 {
                     this.BeginStructureElement(structureElement);
@@ -1918,7 +1918,7 @@ namespace Mivoza.Pdf.Graphics
 					// from the text colour alone.
 					ttp = (int)block.Font.TextRenderingMode;
 					if (ttp == -1) {
-						ttp = TextLayoutHelper.DisconnectSelection (null, block.TextColor);
+						ttp = TextLayoutHelper.GetDrawingMode (null, block.TextColor);
 					} 
 
 					ContentStreamWriter.SetTextRenderMode (this.contentStream.InternalStream, ttp);
@@ -2110,7 +2110,7 @@ namespace Mivoza.Pdf.Graphics
                     ttp = (int)block.Font.TextRenderingMode;
                     if (ttp == -1)
                     {
-                        ttp = TextLayoutHelper.DisconnectSelection(null, block.TextColor);
+                        ttp = TextLayoutHelper.GetDrawingMode(null, block.TextColor);
                     }
 
                     ContentStreamWriter.SetTextRenderMode(this.contentStream.InternalStream, ttp);

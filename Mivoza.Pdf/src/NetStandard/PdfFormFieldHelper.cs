@@ -423,7 +423,7 @@ namespace Mivoza.Pdf.NetStandard
 			PdfFont pdfFont = variableToken;
 			if (!string.IsNullOrEmpty(rootSession))
 			{
-				int num = TextLayoutHelper.ToggleToolbox(rootSession);
+				int num = TextLayoutHelper.DetectScript(rootSession);
 				if (num == 1)
 				{
 					PdfStandardFont pdfStandardFont = variableToken as PdfStandardFont;

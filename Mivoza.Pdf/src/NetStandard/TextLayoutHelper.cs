@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Guesses the script of the text: 0 when every char is at most 255, 1 for other non-Latin,
         /// 2 Hangul, 3 CJK ideographs, 4 kana.
         /// </summary>
-        internal static int ToggleToolbox(string text)
+        internal static int DetectScript(string text)
         {
             int script = 0;
 
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Drawing mode from which of pen and brush have a color: 2 both, 1 pen only, 0 brush only,
         /// 3 neither.
         /// </summary>
-        internal static int DisconnectSelection(PdfPen pen, PdfBrush brush)
+        internal static int GetDrawingMode(PdfPen pen, PdfBrush brush)
         {
             int mode = 3;
 
@@ -70,16 +70,16 @@ namespace Mivoza.Pdf.NetStandard
             return mode;
         }
 
-        internal static void BatchBuildMenu(string text, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
+        internal static void AlignTextOrigin(string text, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
         {
-            TextLayoutHelper.BatchBuildMenu(font.FormatBookmark(text), font, horizontalAlign, verticalAlign, ref x, ref y, angle);
+            TextLayoutHelper.AlignTextOrigin(font.FormatBookmark(text), font, horizontalAlign, verticalAlign, ref x, ref y, angle);
         }
 
         /// <summary>
         /// Moves (x, y) so text drawn from the returned point lines up as requested, with the shift
         /// rotated by the angle.
         /// </summary>
-        internal static void BatchBuildMenu(double textWidth, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
+        internal static void AlignTextOrigin(double textWidth, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
         {
             double offsetX = 0;
             double offsetY = 0;
@@ -115,10 +115,10 @@ namespace Mivoza.Pdf.NetStandard
                 offsetX = textWidth;
             }
 
-            TextLayoutHelper.ConnectRegistry(ref x, ref y, offsetX, offsetY, angle);
+            TextLayoutHelper.ApplyRotatedOffset(ref x, ref y, offsetX, offsetY, angle);
         }
 
-        internal static void ConnectRegistry(ref double x, ref double y, double offsetX, double offsetY, double angle)
+        internal static void ApplyRotatedOffset(ref double x, ref double y, double offsetX, double offsetY, double angle)
         {
             double shiftedX = x - offsetX;
             double shiftedY = y + offsetY;
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Breaks text into lines that fit layout.Width. Tabs become single spaces first so they
         /// are measured like spaces.
         /// </summary>
-        internal static List<string> UpdateActivator(string text, PdfFont font, PdfStringLayoutOptions layout)
+        internal static List<string> BreakLines(string text, PdfFont font, PdfStringLayoutOptions layout)
         {
             List<string> lines = new List<string>();
 
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Counts how often a character occurs; null text counts as 0.
         /// </summary>
-        internal static int SaveToolbar(string text, char character)
+        internal static int CountCharacter(string text, char character)
         {
             int count = 0;
 

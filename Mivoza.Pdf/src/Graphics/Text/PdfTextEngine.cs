@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics.Text
 
             // The helper splits on the layout width; with forceLongWordsWrap false, a word wider
             // than the width may be left on a line that is wider than the width.
-            List<string> linesArray = TextLayoutHelper.UpdateActivator(s, font, stringFormat);
+            List<string> linesArray = TextLayoutHelper.BreakLines(s, font, stringFormat);
 
             for (int i = 0; i < linesArray.Count; i++)
             {
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Graphics.Text
             stringFormat.Width = width;
             stringFormat.ForceLongWordsWrap = forceLongWordsWrap;
 
-            List<string> linesArray = TextLayoutHelper.UpdateActivator(s, font, stringFormat);
+            List<string> linesArray = TextLayoutHelper.BreakLines(s, font, stringFormat);
             // Only whole lines are kept: with a height of 40 and a font height of 12, 40 / 12 =
             // 3.33 is truncated to 3 lines. A height below one font height, or a negative height,
             // keeps none and returns an empty string, since the loop does not run for a count of 0
