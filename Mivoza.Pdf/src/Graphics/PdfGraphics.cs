@@ -1275,7 +1275,7 @@ namespace Mivoza.Pdf.Graphics
 			int textRenderingOp = (int)font.TextRenderingMode;
 			if(textRenderingOp == -1)
 			{
-				textRenderingOp = TextLayoutHelper.GetDrawingMode (pen ,brush);
+				textRenderingOp = TextLayoutHelper.GetTextRenderingMode (pen ,brush);
 			}
 
 			byte[] encodedText = font.BuildControl (text, font.SearchView);
@@ -1390,7 +1390,7 @@ namespace Mivoza.Pdf.Graphics
             int textRenderingOp = (int)appearanceOptions.Font.TextRenderingMode;
             if(textRenderingOp == -1)
 			{
-				textRenderingOp = TextLayoutHelper.GetDrawingMode(appearanceOptions.Pen, appearanceOptions.Brush);
+				textRenderingOp = TextLayoutHelper.GetTextRenderingMode(appearanceOptions.Pen, appearanceOptions.Brush);
 			}
 
             // DisposeSymbol may drop lines that do not fit and reports the offset of the first
@@ -1918,7 +1918,7 @@ namespace Mivoza.Pdf.Graphics
 					// from the text colour alone.
 					ttp = (int)block.Font.TextRenderingMode;
 					if (ttp == -1) {
-						ttp = TextLayoutHelper.GetDrawingMode (null, block.TextColor);
+						ttp = TextLayoutHelper.GetTextRenderingMode (null, block.TextColor);
 					} 
 
 					ContentStreamWriter.SetTextRenderMode (this.contentStream.InternalStream, ttp);
@@ -2110,7 +2110,7 @@ namespace Mivoza.Pdf.Graphics
                     ttp = (int)block.Font.TextRenderingMode;
                     if (ttp == -1)
                     {
-                        ttp = TextLayoutHelper.GetDrawingMode(null, block.TextColor);
+                        ttp = TextLayoutHelper.GetTextRenderingMode(null, block.TextColor);
                     }
 
                     ContentStreamWriter.SetTextRenderMode(this.contentStream.InternalStream, ttp);

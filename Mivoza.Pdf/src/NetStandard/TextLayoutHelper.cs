@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Drawing mode from which of pen and brush have a color: 2 both, 1 pen only, 0 brush only,
         /// 3 neither.
         /// </summary>
-        internal static int GetDrawingMode(PdfPen pen, PdfBrush brush)
+        internal static int GetTextRenderingMode(PdfPen pen, PdfBrush brush)
         {
             int mode = 3;
 
