@@ -24,35 +24,35 @@ namespace Mivoza.Pdf.NetStandard
 		/// keys are moved onto it and removed from the field. Note that any existing /Kids array is
 		/// replaced by the new one.
 		/// </summary>
-		internal static PdfCosDictionary SplitWidget(PdfCosDictionary variableToken)
+		internal static PdfCosDictionary SplitWidget(PdfCosDictionary field)
 		{
-			string keyValueAsString = variableToken.AllocateControl("/Subtype", "");
-			string keyValueAsString2 = variableToken.AllocateControl("/FT", "");
+			string keyValueAsString = field.AllocateControl("/Subtype", "");
+			string keyValueAsString2 = field.AllocateControl("/FT", "");
 			PdfCosDictionaryContainer pdfCosDictionaryContainer = null;
-			PdfCosArray pdfCosArray = variableToken[PdfNames.Kids] as PdfCosArray;
+			PdfCosArray pdfCosArray = field[PdfNames.Kids] as PdfCosArray;
 			if (pdfCosArray == null && keyValueAsString == "/Widget" && keyValueAsString2 == "")
 			{
-				pdfCosDictionaryContainer = (variableToken as PdfCosDictionaryContainer);
+				pdfCosDictionaryContainer = (field as PdfCosDictionaryContainer);
 			}
 			else
 			{
 				pdfCosArray = new PdfCosArray();
-				variableToken[PdfNames.Kids] = pdfCosArray;
+				field[PdfNames.Kids] = pdfCosArray;
 				pdfCosDictionaryContainer = new PdfCosDictionaryContainer();
 				pdfCosDictionaryContainer[PdfNames.Type] = PdfNames.Annot;
 				pdfCosDictionaryContainer[PdfNames.Subtype] = PdfNames.Widget;
-				pdfCosDictionaryContainer[PdfNames.Parent] = variableToken;
+				pdfCosDictionaryContainer[PdfNames.Parent] = field;
 				pdfCosArray.Add(pdfCosDictionaryContainer);
-				PdfFormFieldHelper.MoveKey("/Type", variableToken, pdfCosDictionaryContainer);
-				PdfFormFieldHelper.MoveKey("/Subtype", variableToken, pdfCosDictionaryContainer);
-				PdfFormFieldHelper.MoveKey("/Rect", variableToken, pdfCosDictionaryContainer);
-				PdfFormFieldHelper.MoveKey("/AP", variableToken, pdfCosDictionaryContainer);
-				PdfFormFieldHelper.MoveKey("/AA", variableToken, pdfCosDictionaryContainer);
-				PdfFormFieldHelper.MoveKey("/AS", variableToken, pdfCosDictionaryContainer);
-				PdfFormFieldHelper.MoveKey("/F", variableToken, pdfCosDictionaryContainer);
-				PdfFormFieldHelper.MoveKey("/MK", variableToken, pdfCosDictionaryContainer);
-				PdfFormFieldHelper.MoveKey("/BS", variableToken, pdfCosDictionaryContainer);
-				PdfFormFieldHelper.MoveKey("/P", variableToken, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/Type", field, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/Subtype", field, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/Rect", field, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/AP", field, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/AA", field, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/AS", field, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/F", field, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/MK", field, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/BS", field, pdfCosDictionaryContainer);
+				PdfFormFieldHelper.MoveKey("/P", field, pdfCosDictionaryContainer);
 			}
 			return pdfCosDictionaryContainer;
 		}
@@ -61,13 +61,13 @@ namespace Mivoza.Pdf.NetStandard
 		/// Moves a key from the first dictionary to the second, but only when it is present, so
 		/// absent keys are never written as nulls.
 		/// </summary>
-		private static void MoveKey(string variableToken, PdfCosDictionary rootSession, PdfCosDictionary userDataLength)
+		private static void MoveKey(string key, PdfCosDictionary source, PdfCosDictionary target)
 		{
-			PdfCosObject pdfCosObject = rootSession[variableToken];
+			PdfCosObject pdfCosObject = source[key];
 			if (pdfCosObject != null)
 			{
-				rootSession[variableToken] = null;
-				userDataLength[variableToken] = pdfCosObject;
+				source[key] = null;
+				target[key] = pdfCosObject;
 			}
 		}
 
@@ -75,10 +75,10 @@ namespace Mivoza.Pdf.NetStandard
 		/// /DA is inheritable, so this walks up /Parent until a non-empty value is found. It
 		/// returns "" when no ancestor has one.
 		/// </summary>
-		internal static string GetDefaultAppearance(PdfCosDictionary variableToken)
+		internal static string GetDefaultAppearance(PdfCosDictionary field)
 		{
-			PdfCosDictionary pdfCosDictionary = variableToken[PdfNames.Parent] as PdfCosDictionary;
-			string text = variableToken.AllocateControl("/DA", "");
+			PdfCosDictionary pdfCosDictionary = field[PdfNames.Parent] as PdfCosDictionary;
+			string text = field.AllocateControl("/DA", "");
 			while (text == "" && pdfCosDictionary != null)
 			{
 				text = pdfCosDictionary.AllocateControl("/DA", "");
@@ -93,10 +93,10 @@ namespace Mivoza.Pdf.NetStandard
 		/// /Helvetica. Failing all of these, a Type1 WinAnsi Helvetica or Courier dictionary is
 		/// synthesised for a few known names. Any other name returns null.
 		/// </summary>
-		internal static PdfCosDictionary FindFontDictionary(PdfCosDictionary variableToken, string rootSession)
+		internal static PdfCosDictionary FindFontDictionary(PdfCosDictionary widget, string fontName)
 		{
 			PdfCosDictionary pdfCosDictionary = null;
-			PdfCosDictionary pdfCosDictionary2 = variableToken[PdfNames.AP] as PdfCosDictionary;
+			PdfCosDictionary pdfCosDictionary2 = widget[PdfNames.AP] as PdfCosDictionary;
 			if (pdfCosDictionary2 != null)
 			{
 				PdfCosDictionary pdfCosDictionary3 = pdfCosDictionary2[PdfNames.N] as PdfCosDictionary;
@@ -108,21 +108,21 @@ namespace Mivoza.Pdf.NetStandard
 						PdfCosDictionary pdfCosDictionary5 = pdfCosDictionary4[PdfNames.Font] as PdfCosDictionary;
 						if (pdfCosDictionary5 != null)
 						{
-							pdfCosDictionary = (pdfCosDictionary5[rootSession] as PdfCosDictionary);
+							pdfCosDictionary = (pdfCosDictionary5[fontName] as PdfCosDictionary);
 						}
 					}
 				}
 			}
 			string[] array = new string[]
 			{
-				rootSession,
+				fontName,
 				"/Helv",
 				"/Helvetica"
 			};
 			int num = 0;
 			do
 			{
-				PdfCosDictionary pdfCosDictionary6 = variableToken;
+				PdfCosDictionary pdfCosDictionary6 = widget;
 				while (pdfCosDictionary == null && pdfCosDictionary6 != null)
 				{
 					PdfCosDictionary pdfCosDictionary7 = pdfCosDictionary6[PdfNames.DR] as PdfCosDictionary;
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.NetStandard
 			while (num != array.Length);
 			if (pdfCosDictionary == null)
 			{
-				if (rootSession == "/Arial" || rootSession == "/ArialMT" || rootSession == "/Helv" || rootSession == "/Helvetica")
+				if (fontName == "/Arial" || fontName == "/ArialMT" || fontName == "/Helv" || fontName == "/Helvetica")
 				{
 					pdfCosDictionary = new PdfCosDictionaryContainer();
 					pdfCosDictionary[PdfNames.Type] = PdfNames.Font;
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.NetStandard
 					pdfCosDictionary[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
 					pdfCosDictionary[PdfNames.BaseFont] = PdfNames.Helvetica;
 				}
-				else if (rootSession == "/Cour" || rootSession == "/Courier")
+				else if (fontName == "/Cour" || fontName == "/Courier")
 				{
 					pdfCosDictionary = new PdfCosDictionaryContainer();
 					pdfCosDictionary[PdfNames.Type] = PdfNames.Font;
@@ -175,19 +175,19 @@ namespace Mivoza.Pdf.NetStandard
 		/// already on the child win, except /AA entries, which are merged from ancestors. Returns
 		/// null when no /FT is found on the node or on any ancestor it visited.
 		/// </summary>
-		internal static PdfCosDictionary GetQualifiedCopy(PdfCosDictionary variableToken)
+		internal static PdfCosDictionary GetQualifiedCopy(PdfCosDictionary field)
 		{
-			if (variableToken == null)
+			if (field == null)
 			{
 				return null;
 			}
-			PdfCosDictionaryContainer pdfCosDictionaryContainer = new PdfCosDictionaryContainer(variableToken);
+			PdfCosDictionaryContainer pdfCosDictionaryContainer = new PdfCosDictionaryContainer(field);
 			pdfCosDictionaryContainer[PdfNames.Parent] = null;
-			string text = variableToken.AllocateControl("/T", "");
-			string text2 = variableToken.AllocateControl("/FT", "");
+			string text = field.AllocateControl("/T", "");
+			string text2 = field.AllocateControl("/FT", "");
 			// /FT is checked both before and after the /T test, so an untitled ancestor can still
 			// supply the type before the walk stops.
-			for (PdfCosDictionary pdfCosDictionary = variableToken[PdfNames.Parent] as PdfCosDictionary; pdfCosDictionary != null; pdfCosDictionary = (pdfCosDictionary[PdfNames.Parent] as PdfCosDictionary))
+			for (PdfCosDictionary pdfCosDictionary = field[PdfNames.Parent] as PdfCosDictionary; pdfCosDictionary != null; pdfCosDictionary = (pdfCosDictionary[PdfNames.Parent] as PdfCosDictionary))
 			{
 				if (text2 == "")
 				{
@@ -253,11 +253,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// Recurses into /Kids unless the first kid is an untitled widget. In that case the node is
 		/// a terminal field whose kids are its widgets, and it is added as one field.
 		/// </summary>
-		internal static void CollectFields(PdfCosArray variableToken, PdfFieldCollection rootSession)
+		internal static void CollectFields(PdfCosArray kids, PdfFieldCollection fields)
 		{
-			for (int i = 0; i < variableToken.Length; i++)
+			for (int i = 0; i < kids.Length; i++)
 			{
-				PdfCosDictionary pdfCosDictionary = variableToken[i] as PdfCosDictionary;
+				PdfCosDictionary pdfCosDictionary = kids[i] as PdfCosDictionary;
 				if (pdfCosDictionary != null)
 				{
 					PdfCosArray pdfCosArray = pdfCosDictionary[PdfNames.Kids] as PdfCosArray;
@@ -281,12 +281,12 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					if (flag)
 					{
-						PdfFormFieldHelper.CollectFields(pdfCosArray, rootSession);
+						PdfFormFieldHelper.CollectFields(pdfCosArray, fields);
 					}
 					else
 					{
 						PdfField value = PdfFormFieldHelper.CreateField(pdfCosDictionary, false);
-						rootSession.JoinProcess(value);
+						fields.JoinProcess(value);
 					}
 				}
 			}
@@ -297,14 +297,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// kid "c". The returned value is the top node. A name without dots returns the input
 		/// dictionary unchanged.
 		/// </summary>
-		internal static PdfCosDictionary ExpandDottedName(PdfCosDictionary variableToken)
+		internal static PdfCosDictionary ExpandDottedName(PdfCosDictionary field)
 		{
-			string[] array = variableToken.AllocateControl("/T", "").Split(new char[]
+			string[] array = field.AllocateControl("/T", "").Split(new char[]
 			{
 				'.'
 			});
-			PdfCosDictionary pdfCosDictionary = variableToken;
-			variableToken[PdfNames.T] = new PdfCosString(array[array.Length - 1]);
+			PdfCosDictionary pdfCosDictionary = field;
+			field[PdfNames.T] = new PdfCosString(array[array.Length - 1]);
 			for (int i = array.Length - 2; i >= 0; i--)
 			{
 				PdfCosDictionaryContainer pdfCosDictionaryContainer = new PdfCosDictionaryContainer();
@@ -322,15 +322,15 @@ namespace Mivoza.Pdf.NetStandard
 		/// When the widget has no resolvable type, the type, flags and name come from its immediate
 		/// parent only. An empty name is replaced with a random GUID so the field still has a key.
 		/// </summary>
-		internal static PdfField CreateField(PdfCosDictionary variableToken, bool rootSession)
+		internal static PdfField CreateField(PdfCosDictionary dictionary, bool rootSession)
 		{
-			string keyValueAsString = variableToken.AllocateControl("/T", "");
-			string keyValueAsString2 = variableToken.AllocateControl("/FT", "");
-			int num = variableToken.ConnectSymbol("/Ff", 0);
+			string keyValueAsString = dictionary.AllocateControl("/T", "");
+			string keyValueAsString2 = dictionary.AllocateControl("/FT", "");
+			int num = dictionary.ConnectSymbol("/Ff", 0);
 			PdfFieldType pdfFieldType = PdfFormFieldHelper.GetFieldType(keyValueAsString2, num);
-			if (pdfFieldType == PdfFieldType.Unknown && variableToken[PdfNames.Parent] != null)
+			if (pdfFieldType == PdfFieldType.Unknown && dictionary[PdfNames.Parent] != null)
 			{
-				PdfCosDictionary pdfCosDictionary = variableToken[PdfNames.Parent] as PdfCosDictionary;
+				PdfCosDictionary pdfCosDictionary = dictionary[PdfNames.Parent] as PdfCosDictionary;
 				if (pdfCosDictionary != null)
 				{
 					keyValueAsString = pdfCosDictionary.AllocateControl("/T", "");
@@ -348,25 +348,25 @@ namespace Mivoza.Pdf.NetStandard
 			switch (pdfFieldType)
 			{
 			case PdfFieldType.TextBox:
-				result = new PdfTextBoxField(keyValueAsString, variableToken, rootSession);
+				result = new PdfTextBoxField(keyValueAsString, dictionary, rootSession);
 				break;
 			case PdfFieldType.PushButton:
-				result = new PdfPushButtonField(keyValueAsString, variableToken, rootSession);
+				result = new PdfPushButtonField(keyValueAsString, dictionary, rootSession);
 				break;
 			case PdfFieldType.CheckBox:
-				result = new PdfCheckBoxField(keyValueAsString, variableToken, rootSession);
+				result = new PdfCheckBoxField(keyValueAsString, dictionary, rootSession);
 				break;
 			case PdfFieldType.RadioButton:
-				result = new PdfRadioButtonField(keyValueAsString, variableToken, rootSession);
+				result = new PdfRadioButtonField(keyValueAsString, dictionary, rootSession);
 				break;
 			case PdfFieldType.ComboBox:
-				result = new PdfComboBoxField(keyValueAsString, variableToken, rootSession);
+				result = new PdfComboBoxField(keyValueAsString, dictionary, rootSession);
 				break;
 			case PdfFieldType.ListBox:
-				result = new PdfListBoxField(keyValueAsString, variableToken, rootSession);
+				result = new PdfListBoxField(keyValueAsString, dictionary, rootSession);
 				break;
 			case PdfFieldType.Signature:
-				result = new PdfSignatureField(keyValueAsString, variableToken, rootSession);
+				result = new PdfSignatureField(keyValueAsString, dictionary, rootSession);
 				break;
 			case PdfFieldType.Unknown:
 				result = new PdfField(keyValueAsString);
@@ -380,34 +380,34 @@ namespace Mivoza.Pdf.NetStandard
 		/// the button is a checkbox. Choice flag bit 18 (131072) means combo; otherwise it is a
 		/// list. The flag values are the bit positions defined by the PDF form field specification.
 		/// </summary>
-		private static PdfFieldType GetFieldType(string variableToken, int rootSession)
+		private static PdfFieldType GetFieldType(string fieldType, int flags)
 		{
 			PdfFieldType result = PdfFieldType.Unknown;
-			if (variableToken == "/Tx")
+			if (fieldType == "/Tx")
 			{
 				result = PdfFieldType.TextBox;
 			}
-			if (variableToken == "/Btn" && (rootSession & 65536) == 65536)
+			if (fieldType == "/Btn" && (flags & 65536) == 65536)
 			{
 				result = PdfFieldType.PushButton;
 			}
-			if (variableToken == "/Btn" && (rootSession & 65536) != 65536 && (rootSession & 32768) != 32768)
+			if (fieldType == "/Btn" && (flags & 65536) != 65536 && (flags & 32768) != 32768)
 			{
 				result = PdfFieldType.CheckBox;
 			}
-			if (variableToken == "/Btn" && (rootSession & 65536) != 65536 && (rootSession & 32768) == 32768)
+			if (fieldType == "/Btn" && (flags & 65536) != 65536 && (flags & 32768) == 32768)
 			{
 				result = PdfFieldType.RadioButton;
 			}
-			if (variableToken == "/Ch" && (rootSession & 131072) == 131072)
+			if (fieldType == "/Ch" && (flags & 131072) == 131072)
 			{
 				result = PdfFieldType.ComboBox;
 			}
-			if (variableToken == "/Ch" && (rootSession & 131072) != 131072)
+			if (fieldType == "/Ch" && (flags & 131072) != 131072)
 			{
 				result = PdfFieldType.ListBox;
 			}
-			if (variableToken == "/Sig")
+			if (fieldType == "/Sig")
 			{
 				result = PdfFieldType.Signature;
 			}
@@ -418,15 +418,15 @@ namespace Mivoza.Pdf.NetStandard
 		/// The dictionary caches replacement fonts under "Font:" plus a name, so every field
 		/// sharing a script reuses one instance. When no case matches, the input font is returned.
 		/// </summary>
-		internal static PdfFont GetSubstituteFont(PdfFont variableToken, string rootSession, Dictionary<string, object> userDataLength)
+		internal static PdfFont GetSubstituteFont(PdfFont font, string value, Dictionary<string, object> fontCache)
 		{
-			PdfFont pdfFont = variableToken;
-			if (!string.IsNullOrEmpty(rootSession))
+			PdfFont pdfFont = font;
+			if (!string.IsNullOrEmpty(value))
 			{
-				int num = TextLayoutHelper.DetectScript(rootSession);
+				int num = TextLayoutHelper.DetectScript(value);
 				if (num == 1)
 				{
-					PdfStandardFont pdfStandardFont = variableToken as PdfStandardFont;
+					PdfStandardFont pdfStandardFont = font as PdfStandardFont;
 					if (pdfStandardFont != null)
 					{
 						string text = "Arial";
@@ -442,9 +442,9 @@ namespace Mivoza.Pdf.NetStandard
 							text = "Times New Roman";
 							break;
 						}
-						if (userDataLength.ContainsKey("Font:" + text))
+						if (fontCache.ContainsKey("Font:" + text))
 						{
-							pdfFont = (userDataLength["Font:" + text] as PdfTrueTypeFont);
+							pdfFont = (fontCache["Font:" + text] as PdfTrueTypeFont);
 						}
 						else
 						{
@@ -454,74 +454,74 @@ namespace Mivoza.Pdf.NetStandard
 								// A loaded TrueType replacement takes on the original size before
 								// it is cached.
 								pdfFont = new PdfTrueTypeFont(stream, 0, 10.0, true, true, null);
-								pdfFont.Size = variableToken.Size;
-								userDataLength["Font:" + text] = pdfFont;
+								pdfFont.Size = font.Size;
+								fontCache["Font:" + text] = pdfFont;
 							}
 						}
 					}
 					else
 					{
-						PdfTrueTypeFont pdfTrueTypeFont = variableToken as PdfTrueTypeFont;
+						PdfTrueTypeFont pdfTrueTypeFont = font as PdfTrueTypeFont;
 						if (pdfTrueTypeFont != null && pdfTrueTypeFont.ViewAssistant)
 						{
-							if (userDataLength.ContainsKey("Font:" + pdfTrueTypeFont.SplitPage))
+							if (fontCache.ContainsKey("Font:" + pdfTrueTypeFont.SplitPage))
 							{
-								pdfFont = (userDataLength["Font:" + pdfTrueTypeFont.SplitPage] as PdfTrueTypeFont);
+								pdfFont = (fontCache["Font:" + pdfTrueTypeFont.SplitPage] as PdfTrueTypeFont);
 							}
 							else
 							{
 								pdfFont = pdfTrueTypeFont.CloneDrive();
-								userDataLength["Font:" + pdfTrueTypeFont.SplitPage] = pdfFont;
+								fontCache["Font:" + pdfTrueTypeFont.SplitPage] = pdfFont;
 							}
 						}
 					}
 				}
 				else if (num == 3)
 				{
-					if (variableToken.ClearBookmark != null && variableToken.ClearBookmark is Ucs2Encoding)
+					if (font.ClearBookmark != null && font.ClearBookmark is Ucs2Encoding)
 					{
-						pdfFont = variableToken;
+						pdfFont = font;
 					}
-					else if (userDataLength.ContainsKey("Font:SinoTypeSongLight"))
+					else if (fontCache.ContainsKey("Font:SinoTypeSongLight"))
 					{
-						pdfFont = (userDataLength["Font:SinoTypeSongLight"] as PdfStandardCjkFont);
+						pdfFont = (fontCache["Font:SinoTypeSongLight"] as PdfStandardCjkFont);
 					}
 					else
 					{
-						pdfFont = new PdfStandardCjkFont(PdfStandardFontFace.SinoTypeSongLight, variableToken.Size);
-						userDataLength["Font:SinoTypeSongLight"] = pdfFont;
+						pdfFont = new PdfStandardCjkFont(PdfStandardFontFace.SinoTypeSongLight, font.Size);
+						fontCache["Font:SinoTypeSongLight"] = pdfFont;
 					}
 				}
 				else if (num == 4)
 				{
-					if (variableToken.ClearBookmark != null && variableToken.ClearBookmark is Ucs2Encoding)
+					if (font.ClearBookmark != null && font.ClearBookmark is Ucs2Encoding)
 					{
-						pdfFont = variableToken;
+						pdfFont = font;
 					}
-					else if (userDataLength.ContainsKey("Font:KozMinProVIRegular"))
+					else if (fontCache.ContainsKey("Font:KozMinProVIRegular"))
 					{
-						pdfFont = (userDataLength["Font:KozMinProVIRegular"] as PdfStandardCjkFont);
+						pdfFont = (fontCache["Font:KozMinProVIRegular"] as PdfStandardCjkFont);
 					}
 					else
 					{
-						pdfFont = new PdfStandardCjkFont(PdfStandardFontFace.KozMinProVIRegular, variableToken.Size);
-						userDataLength["Font:KozMinProVIRegular"] = pdfFont;
+						pdfFont = new PdfStandardCjkFont(PdfStandardFontFace.KozMinProVIRegular, font.Size);
+						fontCache["Font:KozMinProVIRegular"] = pdfFont;
 					}
 				}
 				else if (num == 2)
 				{
-					if (variableToken.ClearBookmark != null && variableToken.ClearBookmark is Ucs2Encoding)
+					if (font.ClearBookmark != null && font.ClearBookmark is Ucs2Encoding)
 					{
-						pdfFont = variableToken;
+						pdfFont = font;
 					}
-					else if (userDataLength.ContainsKey("Font:HanyangSystemsGothicMedium"))
+					else if (fontCache.ContainsKey("Font:HanyangSystemsGothicMedium"))
 					{
-						pdfFont = (userDataLength["Font:HanyangSystemsGothicMedium"] as PdfStandardCjkFont);
+						pdfFont = (fontCache["Font:HanyangSystemsGothicMedium"] as PdfStandardCjkFont);
 					}
 					else
 					{
-						pdfFont = new PdfStandardCjkFont(PdfStandardFontFace.HanyangSystemsGothicMedium, variableToken.Size);
-						userDataLength["Font:HanyangSystemsGothicMedium"] = pdfFont;
+						pdfFont = new PdfStandardCjkFont(PdfStandardFontFace.HanyangSystemsGothicMedium, font.Size);
+						fontCache["Font:HanyangSystemsGothicMedium"] = pdfFont;
 					}
 				}
 			}
@@ -533,19 +533,19 @@ namespace Mivoza.Pdf.NetStandard
 		/// again. With an /AS state, the appearance is taken from the state sub-dictionary of /N.
 		/// The stream is marked as a Form XObject so that it can be drawn with Do.
 		/// </summary>
-		internal static PdfCosStream GetAppearanceStream(PdfAnnotation variableToken, PdfCosDictionary rootSession)
+		internal static PdfCosStream GetAppearanceStream(PdfAnnotation annotation, PdfCosDictionary dictionary)
 		{
 			PdfCosStream pdfCosStream = null;
-			PdfCosDictionary pdfCosDictionary = rootSession[PdfNames.AP] as PdfCosDictionary;
-			if (pdfCosDictionary == null && variableToken != null)
+			PdfCosDictionary pdfCosDictionary = dictionary[PdfNames.AP] as PdfCosDictionary;
+			if (pdfCosDictionary == null && annotation != null)
 			{
-				variableToken.DeleteLine();
-				pdfCosDictionary = (rootSession[PdfNames.AP] as PdfCosDictionary);
+				annotation.DeleteLine();
+				pdfCosDictionary = (dictionary[PdfNames.AP] as PdfCosDictionary);
 			}
 			if (pdfCosDictionary != null)
 			{
 				PdfCosDictionary pdfCosDictionary2 = pdfCosDictionary[PdfNames.N] as PdfCosDictionary;
-				string keyValueAsString = rootSession.GetKeyValueAsString(PdfNames.AS, "");
+				string keyValueAsString = dictionary.GetKeyValueAsString(PdfNames.AS, "");
 				if (keyValueAsString != "" && pdfCosDictionary2 != null)
 				{
 					pdfCosDictionary2 = (pdfCosDictionary2[keyValueAsString] as PdfCosDictionary);
@@ -559,7 +559,7 @@ namespace Mivoza.Pdf.NetStandard
 			return pdfCosStream;
 		}
 
-		internal static void DetachDatabase(PdfAnnotation variableToken, PdfCosDictionary rootSession, Stream userDataLength, bool propStoreMap)
+		internal static void DetachDatabase(PdfAnnotation annotation, PdfCosDictionary dictionary, Stream stream, bool propStoreMap)
 		{
 			// When this filter is on, a text field with no value and no /MK background or border
 			// colour has nothing visible to draw and is skipped.
@@ -567,13 +567,13 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				string text = "";
 				bool flag = false;
-				if (rootSession[PdfNames.FT] != null)
+				if (dictionary[PdfNames.FT] != null)
 				{
-					text = rootSession.GetKeyValueAsString(PdfNames.FT, "");
+					text = dictionary.GetKeyValueAsString(PdfNames.FT, "");
 				}
 				else
 				{
-					PdfCosDictionary pdfCosDictionary = rootSession[PdfNames.Parent] as PdfCosDictionary;
+					PdfCosDictionary pdfCosDictionary = dictionary[PdfNames.Parent] as PdfCosDictionary;
 					if (pdfCosDictionary != null)
 					{
 						text = pdfCosDictionary.GetKeyValueAsString(PdfNames.FT, "");
@@ -583,23 +583,23 @@ namespace Mivoza.Pdf.NetStandard
 				if (text == "/Tx")
 				{
 					string text2 = "";
-					if (rootSession[PdfNames.V] != null)
+					if (dictionary[PdfNames.V] != null)
 					{
-						text2 = rootSession.GetKeyValueAsString(PdfNames.V, "");
+						text2 = dictionary.GetKeyValueAsString(PdfNames.V, "");
 						// An empty /V on a widget whose field type comes from its parent falls
 						// back to the parent's /V.
 						if (text2 == "" & flag)
 						{
-							text2 = (rootSession[PdfNames.Parent] as PdfCosDictionary).GetKeyValueAsString(PdfNames.V, "");
+							text2 = (dictionary[PdfNames.Parent] as PdfCosDictionary).GetKeyValueAsString(PdfNames.V, "");
 						}
 					}
 					else if (flag)
 					{
-						text2 = (rootSession[PdfNames.Parent] as PdfCosDictionary).GetKeyValueAsString(PdfNames.V, "");
+						text2 = (dictionary[PdfNames.Parent] as PdfCosDictionary).GetKeyValueAsString(PdfNames.V, "");
 					}
 					if (text2 == "")
 					{
-						PdfCosDictionary pdfCosDictionary2 = rootSession[PdfNames.MK] as PdfCosDictionary;
+						PdfCosDictionary pdfCosDictionary2 = dictionary[PdfNames.MK] as PdfCosDictionary;
 						if (pdfCosDictionary2 == null)
 						{
 							return;
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 				}
 			}
-			PdfCosArray pdfCosArray3 = rootSession[PdfNames.Rect] as PdfCosArray;
+			PdfCosArray pdfCosArray3 = dictionary[PdfNames.Rect] as PdfCosArray;
 			if (pdfCosArray3 == null || pdfCosArray3.Length != 4)
 			{
 				return;
@@ -629,10 +629,10 @@ namespace Mivoza.Pdf.NetStandard
 			double num2 = Math.Min(elementAsNumber2, elementAsNumber4);
 			double num3 = Math.Abs(elementAsNumber3 - elementAsNumber);
 			double num4 = Math.Abs(elementAsNumber4 - elementAsNumber2);
-			PdfCosStream pdfCosStream = PdfFormFieldHelper.GetAppearanceStream(variableToken, rootSession);
+			PdfCosStream pdfCosStream = PdfFormFieldHelper.GetAppearanceStream(annotation, dictionary);
 			if (pdfCosStream != null && num3 > 0.0 && num4 > 0.0)
 			{
-				PdfCosDictionary pdfCosDictionary3 = rootSession[PdfNames.P] as PdfCosDictionary;
+				PdfCosDictionary pdfCosDictionary3 = dictionary[PdfNames.P] as PdfCosDictionary;
 				// A widget without a /P page reference has no page resources to write into, so
 				// it is not drawn.
 				if (pdfCosDictionary3 == null)
@@ -718,9 +718,9 @@ namespace Mivoza.Pdf.NetStandard
 				double num8 = num2 - array3[1] * num6;
 				// Appends to the end of the page content stream. The widget is drawn inside q/Q so
 				// that the cm transform does not leak into later content.
-				userDataLength.Seek(0L, SeekOrigin.End);
-				PdfTokenWriter.Write(userDataLength, "q ");
-				PdfTokenWriter.WriteNumbers(userDataLength, new double[]
+				stream.Seek(0L, SeekOrigin.End);
+				PdfTokenWriter.Write(stream, "q ");
+				PdfTokenWriter.WriteNumbers(stream, new double[]
 				{
 					num5,
 					0.0,
@@ -729,7 +729,7 @@ namespace Mivoza.Pdf.NetStandard
 					num7,
 					num8
 				});
-				PdfTokenWriter.Write(userDataLength, " cm ");
+				PdfTokenWriter.Write(stream, " cm ");
 				// The XObject name is the first free /An1, /An2, ... in the resource dictionary,
 				// so an existing form XObject is never overwritten. If /An1 and /An2 are taken,
 				// /An3 is used.
@@ -740,7 +740,7 @@ namespace Mivoza.Pdf.NetStandard
 					num9++;
 					text3 = "/An" + num9.ToString();
 				}
-				PdfTokenWriter.Write(userDataLength, text3 + " Do Q\n");
+				PdfTokenWriter.Write(stream, text3 + " Do Q\n");
 				pdfCosDictionary7[text3] = pdfCosStream;
 			}
 		}
