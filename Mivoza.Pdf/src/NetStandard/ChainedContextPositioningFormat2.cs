@@ -23,43 +23,43 @@ internal class ChainedContextPositioningFormat2 : OtfChainContextPosTable
     /// All offsets are relative to the stream position on entry; the header fields must be read in
     /// the order shown.
     /// </summary>
-    internal static ChainedContextPositioningFormat2 AllocateSelection(Stream variableToken)
+    internal static ChainedContextPositioningFormat2 AllocateSelection(Stream stream)
     {
-        long position = variableToken.Position;
+        long position = stream.Position;
         var topicToken = new ChainedContextPositioningFormat2();
-        topicToken.generatorLength = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
-        ushort offset2 = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
-        ushort offset3 = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
-        ushort offset4 = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
-        ushort setCount = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
+        topicToken.generatorLength = OtfTable.ClearStream(stream, ref topicToken.isValid);
+        ushort offset = OtfTable.ClearStream(stream, ref topicToken.isValid);
+        ushort offset2 = OtfTable.ClearStream(stream, ref topicToken.isValid);
+        ushort offset3 = OtfTable.ClearStream(stream, ref topicToken.isValid);
+        ushort offset4 = OtfTable.ClearStream(stream, ref topicToken.isValid);
+        ushort setCount = OtfTable.ClearStream(stream, ref topicToken.isValid);
         ushort[] array = new ushort[(int)setCount];
         // Class set offsets are read in the header, before any seek, because later seeks lose the
         // header position.
-        OtfTable.BuildAssembly(variableToken, array, ref topicToken.isValid);
+        OtfTable.BuildAssembly(stream, array, ref topicToken.isValid);
         if (offset > 0)
         {
-            variableToken.Seek(position + offset, SeekOrigin.Begin);
-            topicToken.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+            stream.Seek(position + offset, SeekOrigin.Begin);
+            topicToken.containerHeader = CoverageTable.CheckTreeNode(stream);
         }
 
         // Each class definition is optional; a zero offset leaves its field null.
         if (offset2 > 0)
         {
-            variableToken.Seek(position + offset2, SeekOrigin.Begin);
-            topicToken.nextLock = ClassDefinitionTable.CheckTreeNode(variableToken);
+            stream.Seek(position + offset2, SeekOrigin.Begin);
+            topicToken.nextLock = ClassDefinitionTable.CheckTreeNode(stream);
         }
 
         if (offset3 > 0)
         {
-            variableToken.Seek(position + offset3, SeekOrigin.Begin);
-            topicToken.lastUserData = ClassDefinitionTable.CheckTreeNode(variableToken);
+            stream.Seek(position + offset3, SeekOrigin.Begin);
+            topicToken.lastUserData = ClassDefinitionTable.CheckTreeNode(stream);
         }
 
         if (offset4 > 0)
         {
-            variableToken.Seek(position + offset4, SeekOrigin.Begin);
-            topicToken.queryCount = ClassDefinitionTable.CheckTreeNode(variableToken);
+            stream.Seek(position + offset4, SeekOrigin.Begin);
+            topicToken.queryCount = ClassDefinitionTable.CheckTreeNode(stream);
         }
 
         topicToken.fontHeader = new ChainedSequenceRule[(int)setCount][];
@@ -68,17 +68,17 @@ internal class ChainedContextPositioningFormat2 : OtfChainContextPosTable
             // A zero class set offset means no rules for that class, so that entry stays null.
             if (array[i] != 0)
             {
-                variableToken.Seek(position + array[i], SeekOrigin.Begin);
-                ushort ruleCount = OtfTable.ClearStream(variableToken, ref topicToken.isValid);
+                stream.Seek(position + array[i], SeekOrigin.Begin);
+                ushort ruleCount = OtfTable.ClearStream(stream, ref topicToken.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
-                OtfTable.BuildAssembly(variableToken, array2, ref topicToken.isValid);
+                OtfTable.BuildAssembly(stream, array2, ref topicToken.isValid);
                 topicToken.fontHeader[i] = new ChainedSequenceRule[(int)ruleCount];
                 for (int j = 0; j < ruleCount; j++)
                 {
                     // Class rule offsets are relative to their class set, so both offsets are
                     // added to the subtable start.
-                    variableToken.Seek(position + array[i] + array2[j], SeekOrigin.Begin);
-                    topicToken.fontHeader[i][j] = ChainedSequenceRule.CheckTreeNode(variableToken);
+                    stream.Seek(position + array[i] + array2[j], SeekOrigin.Begin);
+                    topicToken.fontHeader[i][j] = ChainedSequenceRule.CheckTreeNode(stream);
                 }
             }
         }

@@ -22,27 +22,27 @@ internal class ChainedContextPositioningFormat3 : OtfChainContextPosTable
     /// The counts and offset arrays sit back to back, so each count has to be read before its array
     /// and in this order.
     /// </summary>
-    internal static ChainedContextPositioningFormat3 UpdateStub(Stream variableToken)
+    internal static ChainedContextPositioningFormat3 UpdateStub(Stream stream)
     {
-        long position = variableToken.Position;
+        long position = stream.Position;
         var deploymentSet = new ChainedContextPositioningFormat3();
-        deploymentSet.generatorLength = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
-        ushort backtrackCount = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
+        deploymentSet.generatorLength = OtfTable.ClearStream(stream, ref deploymentSet.isValid);
+        ushort backtrackCount = OtfTable.ClearStream(stream, ref deploymentSet.isValid);
         ushort[] array = new ushort[(int)backtrackCount];
-        OtfTable.BuildAssembly(variableToken, array, ref deploymentSet.isValid);
+        OtfTable.BuildAssembly(stream, array, ref deploymentSet.isValid);
         deploymentSet.lastKeywords = new CoverageTable[(int)backtrackCount];
-        ushort inputCount = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
+        ushort inputCount = OtfTable.ClearStream(stream, ref deploymentSet.isValid);
         ushort[] array2 = new ushort[(int)inputCount];
-        OtfTable.BuildAssembly(variableToken, array2, ref deploymentSet.isValid);
+        OtfTable.BuildAssembly(stream, array2, ref deploymentSet.isValid);
         deploymentSet.parentLine = new CoverageTable[(int)inputCount];
-        ushort lookaheadCount = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
+        ushort lookaheadCount = OtfTable.ClearStream(stream, ref deploymentSet.isValid);
         ushort[] array3 = new ushort[(int)lookaheadCount];
-        OtfTable.BuildAssembly(variableToken, array3, ref deploymentSet.isValid);
+        OtfTable.BuildAssembly(stream, array3, ref deploymentSet.isValid);
         deploymentSet.lastHandler = new CoverageTable[(int)lookaheadCount];
-        ushort lookupCount = OtfTable.ClearStream(variableToken, ref deploymentSet.isValid);
+        ushort lookupCount = OtfTable.ClearStream(stream, ref deploymentSet.isValid);
         // Each lookup record is two ushorts, so 3 records take 6 entries, stored flat as read.
         deploymentSet.lastCancel = new ushort[(int)lookupCount * 2];
-        OtfTable.BuildAssembly(variableToken, deploymentSet.lastCancel, ref deploymentSet.isValid);
+        OtfTable.BuildAssembly(stream, deploymentSet.lastCancel, ref deploymentSet.isValid);
         // Coverage tables are parsed only after the whole header is read, since every seek moves
         // away from it.
         for (int i = 0; i < backtrackCount; i++)
@@ -50,8 +50,8 @@ internal class ChainedContextPositioningFormat3 : OtfChainContextPosTable
             // A zero offset leaves that coverage null.
             if (array[i] > 0)
             {
-                variableToken.Seek(position + array[i], SeekOrigin.Begin);
-                deploymentSet.lastKeywords[i] = CoverageTable.CheckTreeNode(variableToken);
+                stream.Seek(position + array[i], SeekOrigin.Begin);
+                deploymentSet.lastKeywords[i] = CoverageTable.CheckTreeNode(stream);
             }
         }
 
@@ -59,8 +59,8 @@ internal class ChainedContextPositioningFormat3 : OtfChainContextPosTable
         {
             if (array2[j] > 0)
             {
-                variableToken.Seek(position + array2[j], SeekOrigin.Begin);
-                deploymentSet.parentLine[j] = CoverageTable.CheckTreeNode(variableToken);
+                stream.Seek(position + array2[j], SeekOrigin.Begin);
+                deploymentSet.parentLine[j] = CoverageTable.CheckTreeNode(stream);
             }
         }
 
@@ -68,8 +68,8 @@ internal class ChainedContextPositioningFormat3 : OtfChainContextPosTable
         {
             if (array3[k] > 0)
             {
-                variableToken.Seek(position + array3[k], SeekOrigin.Begin);
-                deploymentSet.lastHandler[k] = CoverageTable.CheckTreeNode(variableToken);
+                stream.Seek(position + array3[k], SeekOrigin.Begin);
+                deploymentSet.lastHandler[k] = CoverageTable.CheckTreeNode(stream);
             }
         }
 

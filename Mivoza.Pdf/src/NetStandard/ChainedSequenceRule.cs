@@ -60,21 +60,21 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static ChainedSequenceRule CheckTreeNode(Stream variableToken)
+        internal static ChainedSequenceRule CheckTreeNode(Stream stream)
         {
             ChainedSequenceRule retval = new ChainedSequenceRule();
-            ushort backdrop = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort backdrop = OtfTable.ClearStream(stream, ref retval.isValid);
             retval.containerList = new ushort[backdrop];
-            OtfTable.BuildAssembly(variableToken, retval.containerList, ref retval.isValid);
-            retval.queryList = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            OtfTable.BuildAssembly(stream, retval.containerList, ref retval.isValid);
+            retval.queryList = OtfTable.ClearStream(stream, ref retval.isValid);
             retval.rootMessage = new ushort[retval.queryList - 1];
-            OtfTable.BuildAssembly(variableToken, retval.rootMessage, ref retval.isValid);
-            ushort thumbnailPath = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            OtfTable.BuildAssembly(stream, retval.rootMessage, ref retval.isValid);
+            ushort thumbnailPath = OtfTable.ClearStream(stream, ref retval.isValid);
             retval.categoryCache = new ushort[thumbnailPath];
-            OtfTable.BuildAssembly(variableToken, retval.categoryCache, ref retval.isValid);
-            ushort dataView = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            OtfTable.BuildAssembly(stream, retval.categoryCache, ref retval.isValid);
+            ushort dataView = OtfTable.ClearStream(stream, ref retval.isValid);
             retval.lastCancel = new ushort[dataView * 2];
-            OtfTable.BuildAssembly(variableToken, retval.lastCancel, ref retval.isValid);
+            OtfTable.BuildAssembly(stream, retval.lastCancel, ref retval.isValid);
             return retval;
         }
     }

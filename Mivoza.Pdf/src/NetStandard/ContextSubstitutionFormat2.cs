@@ -21,40 +21,40 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static ContextSubstitutionFormat2 AllocateSelection(Stream variableToken)
+        internal static ContextSubstitutionFormat2 AllocateSelection(Stream stream)
         {
-            long offset = variableToken.Position;
+            long offset = stream.Position;
             ContextSubstitutionFormat2 retval = new ContextSubstitutionFormat2();
-            retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort statHandler = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort iconConfig = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort iconManager = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.generatorLength = OtfTable.ClearStream(stream, ref retval.isValid);
+            ushort statHandler = OtfTable.ClearStream(stream, ref retval.isValid);
+            ushort iconConfig = OtfTable.ClearStream(stream, ref retval.isValid);
+            ushort iconManager = OtfTable.ClearStream(stream, ref retval.isValid);
             ushort[] pathLength = new ushort[iconManager];
-            OtfTable.BuildAssembly(variableToken, pathLength, ref retval.isValid);
+            OtfTable.BuildAssembly(stream, pathLength, ref retval.isValid);
             if (statHandler > 0)
             {
-                variableToken.Seek(offset + statHandler, SeekOrigin.Begin);
-                retval.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+                stream.Seek(offset + statHandler, SeekOrigin.Begin);
+                retval.containerHeader = CoverageTable.CheckTreeNode(stream);
             }
             if (iconConfig > 0)
             {
-                variableToken.Seek(offset + iconConfig, SeekOrigin.Begin);
-                retval.logLength = ClassDefinitionTable.CheckTreeNode(variableToken);
+                stream.Seek(offset + iconConfig, SeekOrigin.Begin);
+                retval.logLength = ClassDefinitionTable.CheckTreeNode(stream);
             }
             retval.timerCount = new SequenceRule[iconManager][];
             for (int i = 0; i < iconManager; ++i)
             {
                 if (pathLength[i] != 0)
                 {
-                    variableToken.Seek(offset + pathLength[i], SeekOrigin.Begin);
-                    ushort securityContext = OtfTable.ClearStream(variableToken, ref retval.isValid);
+                    stream.Seek(offset + pathLength[i], SeekOrigin.Begin);
+                    ushort securityContext = OtfTable.ClearStream(stream, ref retval.isValid);
                     ushort[] directoryPath = new ushort[securityContext];
-                    OtfTable.BuildAssembly(variableToken, directoryPath, ref retval.isValid);
+                    OtfTable.BuildAssembly(stream, directoryPath, ref retval.isValid);
                     retval.timerCount[i] = new SequenceRule[securityContext];
                     for (int j = 0; j < securityContext; ++j)
                     {
-                        variableToken.Seek(offset + pathLength[i] + directoryPath[j], SeekOrigin.Begin);
-                        retval.timerCount[i][j] = SequenceRule.CheckTreeNode(variableToken);
+                        stream.Seek(offset + pathLength[i] + directoryPath[j], SeekOrigin.Begin);
+                        retval.timerCount[i][j] = SequenceRule.CheckTreeNode(stream);
                     }
                 }
             }

@@ -43,25 +43,25 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static ContextSubstitutionSubtable CheckTreeNode(Stream variableToken, OtfGsubTable rootSession)
+        internal static ContextSubstitutionSubtable CheckTreeNode(Stream stream, OtfGsubTable rootSession)
         {
-            long cacheSize = variableToken.Position;
+            long cacheSize = stream.Position;
             ContextSubstitutionSubtable bannerFrame = null;
             bool isValid = true;
-            ushort symbolGenerator = OtfTable.ClearStream(variableToken, ref isValid);
+            ushort symbolGenerator = OtfTable.ClearStream(stream, ref isValid);
             if (isValid)
             {
-                variableToken.Seek(-2, System.IO.SeekOrigin.Current);
+                stream.Seek(-2, System.IO.SeekOrigin.Current);
                 switch (symbolGenerator)
                 {
                     case 1:
-                        bannerFrame = OtfContextSubstFormat1.ReduceForm(variableToken);
+                        bannerFrame = OtfContextSubstFormat1.ReduceForm(stream);
                         break;
                     case 2:
-                        bannerFrame = ContextSubstitutionFormat2.AllocateSelection(variableToken);
+                        bannerFrame = ContextSubstitutionFormat2.AllocateSelection(stream);
                         break;
                     case 3:
-                        bannerFrame = OtfContextSubstFormat3.UpdateStub(variableToken);
+                        bannerFrame = OtfContextSubstFormat3.UpdateStub(stream);
                         break;
                 }
             }

@@ -22,22 +22,22 @@ internal class CursiveAttachmentSubtable : PositioningSubtable
         set { generatorLength = value; }
     }
 
-    internal new static CursiveAttachmentSubtable CheckTreeNode(Stream variableToken)
+    internal new static CursiveAttachmentSubtable CheckTreeNode(Stream stream)
     {
-        long position = variableToken.Position;
+        long position = stream.Position;
         var dockingPaneList = new CursiveAttachmentSubtable();
-        dockingPaneList.generatorLength = OtfTable.ClearStream(variableToken, ref dockingPaneList.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref dockingPaneList.isValid);
-        ushort entryCount = OtfTable.ClearStream(variableToken, ref dockingPaneList.isValid);
+        dockingPaneList.generatorLength = OtfTable.ClearStream(stream, ref dockingPaneList.isValid);
+        ushort offset = OtfTable.ClearStream(stream, ref dockingPaneList.isValid);
+        ushort entryCount = OtfTable.ClearStream(stream, ref dockingPaneList.isValid);
         // The entry and exit offsets of every record are kept flat: index 2n is entry and 2n+1 is
         // exit, so 4 records give 8 slots.
         dockingPaneList.containerInitialized = new OtfAnchorTable[(int)entryCount * 2];
         ushort[] array = new ushort[(int)entryCount * 2];
-        OtfTable.BuildAssembly(variableToken, array, ref dockingPaneList.isValid);
+        OtfTable.BuildAssembly(stream, array, ref dockingPaneList.isValid);
         if (offset > 0)
         {
-            variableToken.Seek(position + offset, SeekOrigin.Begin);
-            dockingPaneList.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+            stream.Seek(position + offset, SeekOrigin.Begin);
+            dockingPaneList.containerHeader = CoverageTable.CheckTreeNode(stream);
         }
 
         for (int i = 0; i < array.Length; i++)
@@ -45,8 +45,8 @@ internal class CursiveAttachmentSubtable : PositioningSubtable
             // A glyph without an entry or exit anchor has a zero offset, so its slot stays null.
             if (array[i] != 0)
             {
-                variableToken.Seek(position + array[i], SeekOrigin.Begin);
-                dockingPaneList.containerInitialized[i] = OtfAnchorTable.CheckTreeNode(variableToken);
+                stream.Seek(position + array[i], SeekOrigin.Begin);
+                dockingPaneList.containerInitialized[i] = OtfAnchorTable.CheckTreeNode(stream);
             }
         }
 

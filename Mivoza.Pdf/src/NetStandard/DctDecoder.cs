@@ -83,17 +83,17 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Creates a new block stream, fills it through the overload below and returns it.
         /// </summary>
-        internal PdfStream SaveToolbar(Stream variableToken, bool rootSession, bool userDataLength)
+        internal PdfStream SaveToolbar(Stream stream, bool rootSession, bool userDataLength)
         {
             PdfBlockStream newStream = new PdfBlockStream();
-            SaveToolbar(variableToken, newStream, rootSession, userDataLength);
+            SaveToolbar(stream, newStream, rootSession, userDataLength);
             return newStream;
         }
 
-        internal void SaveToolbar(Stream variableToken, PdfStream rootSession,
+        internal void SaveToolbar(Stream stream, PdfStream rootSession,
             bool userDataLength, bool propStoreMap)
         {
-            JpegDecoder converter = new JpegDecoder(variableToken);
+            JpegDecoder converter = new JpegDecoder(stream);
 
             // Uses the CMYK flag and height captured at construction, not the method parameters of
             // the same names.

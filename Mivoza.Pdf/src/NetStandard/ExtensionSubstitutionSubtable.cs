@@ -12,28 +12,28 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static SubstitutionSubtable CheckTreeNode(Stream variableToken, OtfGsubTable rootSession, out ushort userDataLength)
+        internal static SubstitutionSubtable CheckTreeNode(Stream stream, OtfGsubTable rootSession, out ushort userDataLength)
         {
-            long offset = variableToken.Position;
+            long offset = stream.Position;
             bool eventBinder = true;
-            ushort allocateSelection = OtfTable.ClearStream(variableToken, ref eventBinder);
-            userDataLength = OtfTable.ClearStream(variableToken, ref eventBinder);
-            uint allocateFile = OtfTable.ListQueue(variableToken, ref eventBinder);
-            long lastOffset = variableToken.Seek(offset + allocateFile, SeekOrigin.Begin);
+            ushort allocateSelection = OtfTable.ClearStream(stream, ref eventBinder);
+            userDataLength = OtfTable.ClearStream(stream, ref eventBinder);
+            uint allocateFile = OtfTable.ListQueue(stream, ref eventBinder);
+            long lastOffset = stream.Seek(offset + allocateFile, SeekOrigin.Begin);
             switch (userDataLength)
             {
                 case 1:
-                    return SingleSubstitutionSubtable.CheckTreeNode(variableToken);
+                    return SingleSubstitutionSubtable.CheckTreeNode(stream);
                 case 2:
-                    return OtfMultipleSubstTable.CheckTreeNode(variableToken);
+                    return OtfMultipleSubstTable.CheckTreeNode(stream);
                 case 3:
-                    return OtfAlternateSubstTable.CheckTreeNode(variableToken);
+                    return OtfAlternateSubstTable.CheckTreeNode(stream);
                 case 4:
-                    return OtfLigatureSubstTable.CheckTreeNode(variableToken);
+                    return OtfLigatureSubstTable.CheckTreeNode(stream);
                 case 5:
-                    return ContextSubstitutionSubtable.CheckTreeNode(variableToken, rootSession);
+                    return ContextSubstitutionSubtable.CheckTreeNode(stream, rootSession);
                 case 6:
-                    return OtfChainContextSubstTable.CheckTreeNode(variableToken, rootSession);
+                    return OtfChainContextSubstTable.CheckTreeNode(stream, rootSession);
                 case 7:
                     return null;
                 case 8:

@@ -48,17 +48,17 @@ namespace Mivoza.Pdf.NetStandard {
 		/// Entries whose type is not enabled in userDataLength come back null and are skipped, so
 		/// the list count can be smaller than handlerID.
 		/// </summary>
-		internal static FeatureListTable CheckTreeNode(Stream variableToken, int rootSession, OtfFeatureOptions userDataLength)
+		internal static FeatureListTable CheckTreeNode(Stream stream, int rootSession, OtfFeatureOptions userDataLength)
 		{
-			long originalPos = variableToken.Position;
+			long originalPos = stream.Position;
 			FeatureListTable table = new FeatureListTable();
 
 			if (rootSession > 0)
-				table.IsValid = (originalPos + rootSession <= variableToken.Length);
+				table.IsValid = (originalPos + rootSession <= stream.Length);
 
 
 		   
-			table.handlerID = ClearStream( variableToken, ref  table.isValid);
+			table.handlerID = ClearStream( stream, ref  table.isValid);
 
 			table.urlMap = new List<FeatureRecord>();
 
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.NetStandard {
 			{
 				// Records are read one after another; each one restores the stream position after
 				// following its own offset, which keeps the loop in step.
-				FeatureRecord deviceTable = FeatureRecord.CheckTreeNode(variableToken, 0, originalPos, userDataLength);
+				FeatureRecord deviceTable = FeatureRecord.CheckTreeNode(stream, 0, originalPos, userDataLength);
 
 				if (deviceTable != null)
 				{

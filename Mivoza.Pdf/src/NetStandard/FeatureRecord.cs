@@ -67,16 +67,16 @@ namespace Mivoza.Pdf.NetStandard {
 		/// userDataLength is the absolute base that the record's offset is added to, not a length.
 		/// The record returns null when its type is not enabled in propStoreMap.
 		/// </summary>
-		internal static FeatureRecord CheckTreeNode(Stream variableToken, int rootSession, long userDataLength, OtfFeatureOptions propStoreMap)
+		internal static FeatureRecord CheckTreeNode(Stream stream, int rootSession, long userDataLength, OtfFeatureOptions propStoreMap)
 		{
-			long originalPos = variableToken.Position;
+			long originalPos = stream.Position;
 			FeatureRecord table = new FeatureRecord();
 
 			if (rootSession > 0)
-				table.IsValid = (originalPos + rootSession <= variableToken.Length);
+				table.IsValid = (originalPos + rootSession <= stream.Length);
 
-			table.currentOptions = (FeatureTag)ListQueue( variableToken, ref table.isValid);
-			table.rootUserData = ClearStream( variableToken, ref table.isValid);
+			table.currentOptions = (FeatureTag)ListQueue( stream, ref table.isValid);
+			table.rootUserData = ClearStream( stream, ref table.isValid);
 
 			if (
 				(table.currentOptions == FeatureTag.containerInitialized && propStoreMap.HasLang)
@@ -90,12 +90,12 @@ namespace Mivoza.Pdf.NetStandard {
 			{
 								// The position is saved so the caller can continue with the next
 								// sequential record after the seek below.
-								long currItemPos = variableToken.Position;
-				variableToken.Seek(userDataLength + table.rootUserData, System.IO.SeekOrigin.Begin);
+								long currItemPos = stream.Position;
+				stream.Seek(userDataLength + table.rootUserData, System.IO.SeekOrigin.Begin);
 
-				table.parentPath = FeatureTable.CheckTreeNode( variableToken, 0);
+				table.parentPath = FeatureTable.CheckTreeNode( stream, 0);
 
-				variableToken.Position = currItemPos;
+				stream.Position = currItemPos;
 			}
 			else
 			{

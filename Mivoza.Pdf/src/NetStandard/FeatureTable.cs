@@ -75,21 +75,21 @@ namespace Mivoza.Pdf.NetStandard {
         /// Reads the two fields and then the descriptor array at the current position. A positive
         /// rootSession is checked as a length against the end of the stream.
         /// </summary>
-        internal static FeatureTable CheckTreeNode(Stream variableToken, int rootSession)
+        internal static FeatureTable CheckTreeNode(Stream stream, int rootSession)
         {
-            long originalPos = variableToken.Position;
+            long originalPos = stream.Position;
             FeatureTable table = new FeatureTable();
 
             if (rootSession > 0)
-                table.IsValid = (originalPos + rootSession <= variableToken.Length);
+                table.IsValid = (originalPos + rootSession <= stream.Length);
 
-            table.outputInitialized = ClearStream(variableToken, ref  table.isValid);
-            table.cancelCount = ClearStream(variableToken, ref  table.isValid);
+            table.outputInitialized = ClearStream(stream, ref  table.isValid);
+            table.cancelCount = ClearStream(stream, ref  table.isValid);
 
             // A count of zero gives an empty array, and nothing is read after the two fields.
             table.firstUserData = new ushort[table.cancelCount];
 
-            BuildAssembly(variableToken, table.firstUserData, ref  table.isValid);
+            BuildAssembly(stream, table.firstUserData, ref  table.isValid);
 
             return table;
         }

@@ -9,23 +9,23 @@ namespace Mivoza.Pdf.NetStandard
         private FlateCoder rootSession;
         private byte[] userDataLength = new byte[16 * 1024];
 
-        internal FlateCompressor(System.IO.Stream variableToken)
+        internal FlateCompressor(System.IO.Stream stream)
         {
-            this.variableToken = variableToken;
-            rootSession = new FlateCoder(variableToken, DeflateMode.Compress, ZlibCompressionLevel.activeHandler);
+            this.variableToken = stream;
+            rootSession = new FlateCoder(stream, DeflateMode.Compress, ZlibCompressionLevel.activeHandler);
         }
 
         /// <summary>
         /// Copies the input in 16 KB chunks until Read returns 0, handing each chunk's actual byte
         /// count to the encoder.
         /// </summary>
-        internal void Compress(System.IO.Stream variableToken)
+        internal void Compress(System.IO.Stream stream)
         {
-            int bytesRead = variableToken.Read(userDataLength, 0, userDataLength.Length);
+            int bytesRead = stream.Read(userDataLength, 0, userDataLength.Length);
             while (bytesRead > 0)
             {
                 int result = rootSession.Write(userDataLength, 0, bytesRead);
-                bytesRead = variableToken.Read(userDataLength, 0, userDataLength.Length);
+                bytesRead = stream.Read(userDataLength, 0, userDataLength.Length);
             }
         }
 

@@ -57,19 +57,19 @@ namespace Mivoza.Pdf.NetStandard {
 		/// Offsets are relative to the entry position. A positive rootSession is treated as the
 		/// table length and is checked against the stream length.
 		/// </summary>
-		internal static LookupListTable CheckTreeNode(Stream variableToken, int rootSession, OtfGsubTable userDataLength, OtfGposTable propStoreMap)
+		internal static LookupListTable CheckTreeNode(Stream stream, int rootSession, OtfGsubTable userDataLength, OtfGposTable propStoreMap)
 		{
-			long originalPos = variableToken.Position;
+			long originalPos = stream.Position;
 			LookupListTable table = new LookupListTable();
 
 			if (rootSession > 0)
-				table.IsValid = (originalPos + rootSession <= variableToken.Length);
+				table.IsValid = (originalPos + rootSession <= stream.Length);
 
-			table.variableHandle = ClearStream(variableToken, ref  table.isValid);
+			table.variableHandle = ClearStream(stream, ref  table.isValid);
 
 			// Device tables
 			table.filterCount = new ushort[table.variableHandle];
-			BuildAssembly(variableToken, table.filterCount, ref  table.isValid);
+			BuildAssembly(stream, table.filterCount, ref  table.isValid);
 
 			table.idEnabled = new LookupTable[table.variableHandle];
 
@@ -81,16 +81,16 @@ namespace Mivoza.Pdf.NetStandard {
 				{
 					// The offset array was read first, because each seek here leaves the stream
 					// inside a device table.
-					variableToken.Seek(originalPos + table.filterCount[tableIndex], System.IO.SeekOrigin.Begin);
-					table.idEnabled[tableIndex] = SubstitutionLookup.CheckTreeNode(variableToken, 0, userDataLength);
+					stream.Seek(originalPos + table.filterCount[tableIndex], System.IO.SeekOrigin.Begin);
+					table.idEnabled[tableIndex] = SubstitutionLookup.CheckTreeNode(stream, 0, userDataLength);
 				}
 			}
 			else if (propStoreMap != null)
 			{
 				for (int tableIndex = 0; tableIndex < table.variableHandle; tableIndex++)
 				{
-					variableToken.Seek(originalPos + table.filterCount[tableIndex], System.IO.SeekOrigin.Begin);
-					table.idEnabled[tableIndex] = PositioningLookup.CheckTreeNode(variableToken, 0, propStoreMap);
+					stream.Seek(originalPos + table.filterCount[tableIndex], System.IO.SeekOrigin.Begin);
+					table.idEnabled[tableIndex] = PositioningLookup.CheckTreeNode(stream, 0, propStoreMap);
 				}
 			}
 

@@ -15,20 +15,20 @@ internal class MarkRecord : OtfTable
     {
     }
 
-    internal static MarkRecord CheckTreeNode(Stream variableToken, uint rootSession)
+    internal static MarkRecord CheckTreeNode(Stream stream, uint rootSession)
     {
         var editorContext = new MarkRecord();
-        editorContext.pathInitialized = OtfTable.ClearStream(variableToken, ref editorContext.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref editorContext.isValid);
+        editorContext.pathInitialized = OtfTable.ClearStream(stream, ref editorContext.isValid);
+        ushort offset = OtfTable.ClearStream(stream, ref editorContext.isValid);
         // A zero anchor offset leaves the anchor null.
         if (offset != 0)
         {
-            long position = variableToken.Position;
-            variableToken.Seek(rootSession + offset, SeekOrigin.Begin);
-            editorContext.childFont = OtfAnchorTable.CheckTreeNode(variableToken);
+            long position = stream.Position;
+            stream.Seek(rootSession + offset, SeekOrigin.Begin);
+            editorContext.childFont = OtfAnchorTable.CheckTreeNode(stream);
             // The position is restored after reading the anchor so that the next record is read in
             // sequence.
-            variableToken.Position = position;
+            stream.Position = position;
         }
 
         return editorContext;

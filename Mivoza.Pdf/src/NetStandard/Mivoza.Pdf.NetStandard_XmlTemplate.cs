@@ -43,24 +43,24 @@ namespace Mivoza.Pdf.NetStandard
 
 
 
-        internal static FileToken CheckTreeNode(Stream variableToken, uint rootSession, uint userDataLength)
+        internal static FileToken CheckTreeNode(Stream stream, uint rootSession, uint userDataLength)
         {
-            long startPosition = variableToken.Position;
+            long startPosition = stream.Position;
 
             FileToken test = new FileToken();
 
             if (rootSession > 0)
             {
-                test.IsValid = (startPosition + rootSession > variableToken.Length) ? false : true;
+                test.IsValid = (startPosition + rootSession > stream.Length) ? false : true;
             }
 
-            test.colorCollection = ClearStream(variableToken, ref test.isValid);
-            test.keywordsCollection = ClearStream(variableToken, ref test.isValid);
-            uint publishProxy = ListQueue(variableToken, ref test.isValid);
+            test.colorCollection = ClearStream(stream, ref test.isValid);
+            test.keywordsCollection = ClearStream(stream, ref test.isValid);
+            uint publishProxy = ListQueue(stream, ref test.isValid);
 
-            long dummy = variableToken.Seek(userDataLength + publishProxy, SeekOrigin.Begin);
+            long dummy = stream.Seek(userDataLength + publishProxy, SeekOrigin.Begin);
 
-            test.captionDisposed = PageLoader.CheckTreeNode(variableToken, (uint)test.keywordsCollection - (uint)test.colorCollection + 2U);
+            test.captionDisposed = PageLoader.CheckTreeNode(stream, (uint)test.keywordsCollection - (uint)test.colorCollection + 2U);
 
             return test;
         }
@@ -102,20 +102,20 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        internal static XmlFileFactory CheckTreeNode(Stream variableToken, uint rootSession)
+        internal static XmlFileFactory CheckTreeNode(Stream stream, uint rootSession)
         {
-            long startPosition = variableToken.Position;
+            long startPosition = stream.Position;
 
             XmlFileFactory categoryObject = new XmlFileFactory();
 
             if (rootSession > 0)
             {
-                categoryObject.IsValid = (startPosition + rootSession > variableToken.Length) ? false : true;
+                categoryObject.IsValid = (startPosition + rootSession > stream.Length) ? false : true;
             }
 
-            categoryObject.timerHandle = ClearStream(variableToken, ref categoryObject.isValid);
-            categoryObject.activeSession = ClearStream(variableToken, ref categoryObject.isValid);
-            categoryObject.propStoreCache = ListQueue(variableToken, ref categoryObject.isValid);
+            categoryObject.timerHandle = ClearStream(stream, ref categoryObject.isValid);
+            categoryObject.activeSession = ClearStream(stream, ref categoryObject.isValid);
+            categoryObject.propStoreCache = ListQueue(stream, ref categoryObject.isValid);
 
             return categoryObject;
         }
@@ -138,37 +138,37 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        static internal PageLoader CheckTreeNode(Stream variableToken, uint rootSession)
+        static internal PageLoader CheckTreeNode(Stream stream, uint rootSession)
         {
             PageLoader stub = null;
 
-            XmlFileFactory header = XmlFileFactory.CheckTreeNode(variableToken, 0);
+            XmlFileFactory header = XmlFileFactory.CheckTreeNode(stream, 0);
 
             switch (header.DeleteAddin)
             {
                 case 1:
                     {
-                        stub = ResourceCollection.CheckTreeNode(variableToken, rootSession); break;
+                        stub = ResourceCollection.CheckTreeNode(stream, rootSession); break;
                     }
 
                 case 2:
                     {
-                        stub = ComponentTree.CheckTreeNode(variableToken); break;
+                        stub = ComponentTree.CheckTreeNode(stream); break;
                     }
 
                 case 3:
                     {
-                        stub = PathSettings.CheckTreeNode(variableToken, rootSession); break;
+                        stub = PathSettings.CheckTreeNode(stream, rootSession); break;
                     }
 
                 case 4:
                     {
-                        stub = ProcessList.CheckTreeNode(variableToken); break;
+                        stub = ProcessList.CheckTreeNode(stream); break;
                     }
 
                 case 5:
                     {
-                        stub = QueueSite.CheckTreeNode(variableToken); break;
+                        stub = QueueSite.CheckTreeNode(stream); break;
                     }
             }
 
@@ -195,13 +195,13 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        static internal ResourceCollection CheckTreeNode(Stream variableToken, uint rootSession)
+        static internal ResourceCollection CheckTreeNode(Stream stream, uint rootSession)
         {
             ResourceCollection stub = new ResourceCollection();
 
             stub.rootFont = new uint[rootSession];
 
-            DisableMemory(variableToken, stub.rootFont, ref stub.isValid);
+            DisableMemory(stream, stub.rootFont, ref stub.isValid);
 
             return stub;
         }
@@ -228,13 +228,13 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        static internal ComponentTree CheckTreeNode(Stream variableToken)
+        static internal ComponentTree CheckTreeNode(Stream stream)
         {
             ComponentTree stub = new ComponentTree();
 
-            stub.rootPath = ListQueue(variableToken, ref stub.isValid);
+            stub.rootPath = ListQueue(stream, ref stub.isValid);
 
-            stub.keywordsAvailable = EditorSettings.CheckTreeNode(variableToken, 0);
+            stub.keywordsAvailable = EditorSettings.CheckTreeNode(stream, 0);
 
             return stub;
         }
@@ -254,13 +254,13 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        static internal PathSettings CheckTreeNode(Stream variableToken, uint rootSession)
+        static internal PathSettings CheckTreeNode(Stream stream, uint rootSession)
         {
             PathSettings stub = new PathSettings();
 
             stub.rootFont = new ushort[rootSession];
 
-            BuildAssembly(variableToken, stub.rootFont, ref stub.isValid);
+            BuildAssembly(stream, stub.rootFont, ref stub.isValid);
 
             return stub;
         }
@@ -285,12 +285,12 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        static internal ProcessList CheckTreeNode(Stream variableToken)
+        static internal ProcessList CheckTreeNode(Stream stream)
         {
             ProcessList stub = new ProcessList();
 
-            long entryCount = (long)ListQueue(variableToken, ref stub.isValid) + 1;
-            long available = Math.Max(0L, variableToken.Length - variableToken.Position);
+            long entryCount = (long)ListQueue(stream, ref stub.isValid) + 1;
+            long available = Math.Max(0L, stream.Length - stream.Position);
 
             if (entryCount * 4 > available)
             {
@@ -300,7 +300,7 @@ namespace Mivoza.Pdf.NetStandard
 
             ushort[] tempLayer = new ushort[entryCount * 2];
 
-            BuildAssembly(variableToken, tempLayer, ref stub.isValid);
+            BuildAssembly(stream, tempLayer, ref stub.isValid);
 
             stub.parentUrl = new Dictionary<ushort, ushort>();
 
@@ -333,16 +333,16 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        static internal QueueSite CheckTreeNode(Stream variableToken)
+        static internal QueueSite CheckTreeNode(Stream stream)
         {
             QueueSite stub = new QueueSite();
 
-            stub.rootPath = ListQueue(variableToken, ref stub.isValid);
+            stub.rootPath = ListQueue(stream, ref stub.isValid);
 
-            stub.keywordsAvailable = EditorSettings.CheckTreeNode(variableToken, 0);
+            stub.keywordsAvailable = EditorSettings.CheckTreeNode(stream, 0);
 
-            uint itemCount = ListQueue(variableToken, ref stub.isValid);
-            long available = Math.Max(0L, variableToken.Length - variableToken.Position);
+            uint itemCount = ListQueue(stream, ref stub.isValid);
+            long available = Math.Max(0L, stream.Length - stream.Position);
 
             if ((long)itemCount * 2 > available)
             {
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.NetStandard
 
             stub.categoryMap = new ushort[itemCount];
 
-            BuildAssembly(variableToken, stub.categoryMap, ref stub.isValid);
+            BuildAssembly(stream, stub.categoryMap, ref stub.isValid);
 
             return stub;
         }
@@ -445,25 +445,25 @@ namespace Mivoza.Pdf.NetStandard
             tag = OtfTableTag.Cblc;
         }
 
-        internal static EditorSettings CheckTreeNode(Stream variableToken, uint rootSession)
+        internal static EditorSettings CheckTreeNode(Stream stream, uint rootSession)
         {
-            long startPosition = variableToken.Position;
+            long startPosition = stream.Position;
 
             EditorSettings test = new EditorSettings();
 
             if (rootSession > 0)
             {
-                test.IsValid = (startPosition + rootSession > variableToken.Length) ? false : true;
+                test.IsValid = (startPosition + rootSession > stream.Length) ? false : true;
             }
 
-            test.previousFilter = ReadByte(variableToken, ref test.isValid);
-            test.nodeInstance = ReadByte(variableToken, ref test.isValid);
-            test.rootUrl = (sbyte)ReadByte(variableToken, ref test.isValid);
-            test.versionMap = (sbyte)ReadByte(variableToken, ref test.isValid);
-            test.reasonInstance = ReadByte(variableToken, ref test.isValid);
-            test.userDataCount = (sbyte)ReadByte(variableToken, ref test.isValid);
-            test.parentReason = (sbyte)ReadByte(variableToken, ref test.isValid);
-            test.firstVersion = ReadByte(variableToken, ref test.isValid);
+            test.previousFilter = ReadByte(stream, ref test.isValid);
+            test.nodeInstance = ReadByte(stream, ref test.isValid);
+            test.rootUrl = (sbyte)ReadByte(stream, ref test.isValid);
+            test.versionMap = (sbyte)ReadByte(stream, ref test.isValid);
+            test.reasonInstance = ReadByte(stream, ref test.isValid);
+            test.userDataCount = (sbyte)ReadByte(stream, ref test.isValid);
+            test.parentReason = (sbyte)ReadByte(stream, ref test.isValid);
+            test.firstVersion = ReadByte(stream, ref test.isValid);
 
             return test;
         }
@@ -522,22 +522,22 @@ namespace Mivoza.Pdf.NetStandard
             tag = OtfTableTag.Cblc;
         }
 
-        internal static PageConverter CheckTreeNode(Stream variableToken, uint rootSession)
+        internal static PageConverter CheckTreeNode(Stream stream, uint rootSession)
         {
-            long startPosition = variableToken.Position;
+            long startPosition = stream.Position;
 
             PageConverter test = new PageConverter();
 
             if (rootSession > 0)
             {
-                test.IsValid = (startPosition + rootSession > variableToken.Length) ? false : true;
+                test.IsValid = (startPosition + rootSession > stream.Length) ? false : true;
             }
 
-            test.previousFilter = ReadByte(variableToken, ref test.isValid);
-            test.nodeInstance = ReadByte(variableToken, ref test.isValid);
-            test.currentCancel = (sbyte)ReadByte(variableToken, ref test.isValid);
-            test.firstVariable = (sbyte)ReadByte(variableToken, ref test.isValid);
-            test.containerAvailable = ReadByte(variableToken, ref test.isValid);
+            test.previousFilter = ReadByte(stream, ref test.isValid);
+            test.nodeInstance = ReadByte(stream, ref test.isValid);
+            test.currentCancel = (sbyte)ReadByte(stream, ref test.isValid);
+            test.firstVariable = (sbyte)ReadByte(stream, ref test.isValid);
+            test.containerAvailable = ReadByte(stream, ref test.isValid);
 
             return test;
         }

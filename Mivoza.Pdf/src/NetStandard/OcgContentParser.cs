@@ -644,63 +644,63 @@ namespace Mivoza.Pdf.NetStandard
         /// and fill color spaces with their colors, dash pattern, then font, render mode and text
         /// matrix inside its own BT/ET.
         /// </summary>
-        private void CloseWindow(Stream variableToken, PdfGraphicsState rootSession)
+        private void CloseWindow(Stream stream, PdfGraphicsState rootSession)
         {
             // restore CTM
-            ContentStreamWriter.ConcatenateMatrix(variableToken, rootSession.CTM.M11, rootSession.CTM.M12, rootSession.CTM.M21, rootSession.CTM.M22,
+            ContentStreamWriter.ConcatenateMatrix(stream, rootSession.CTM.M11, rootSession.CTM.M12, rootSession.CTM.M21, rootSession.CTM.M22,
                 rootSession.CTM.TX, rootSession.CTM.TY);
 
-            ContentStreamWriter.SetLineCap(variableToken, (int)rootSession.LineCap);
-            ContentStreamWriter.SetLineJoin(variableToken, (int)rootSession.LineJoin);
-            ContentStreamWriter.SetLineWidth(variableToken, rootSession.LineWidth);
-            ContentStreamWriter.SetMiterLimit(variableToken, rootSession.MiterLimit);
+            ContentStreamWriter.SetLineCap(stream, (int)rootSession.LineCap);
+            ContentStreamWriter.SetLineJoin(stream, (int)rootSession.LineJoin);
+            ContentStreamWriter.SetLineWidth(stream, rootSession.LineWidth);
+            ContentStreamWriter.SetMiterLimit(stream, rootSession.MiterLimit);
 
             // restore stroke colorspace and color
-            ContentStreamWriter.SetStrokeColorSpace(variableToken, rootSession.StrokeColorSpaceID);
+            ContentStreamWriter.SetStrokeColorSpace(stream, rootSession.StrokeColorSpaceID);
 
             // Pattern color spaces take a pattern name together with their components, so they go
             // through separate writers.
             if (rootSession.StrokeColorSpaceID == "/Pattern" ||
                 (rootSession.StrokeColorSpace != null && rootSession.StrokeColorSpace.Type == PdfColorSpaceType.Pattern))
             {
-                ContentStreamWriter.SetStrokeColorWithPattern(variableToken, rootSession.StrokeColorSpace, rootSession.StrokePatternColorID,
+                ContentStreamWriter.SetStrokeColorWithPattern(stream, rootSession.StrokeColorSpace, rootSession.StrokePatternColorID,
                     rootSession.StrokeColor, 0, rootSession.StrokeColor.Length);
             }
             else
             {
-                ContentStreamWriter.SetStrokeColor(variableToken, rootSession.StrokeColorSpace, rootSession.StrokeColor, 0, rootSession.StrokeColor.Length);
+                ContentStreamWriter.SetStrokeColor(stream, rootSession.StrokeColorSpace, rootSession.StrokeColor, 0, rootSession.StrokeColor.Length);
             }
 
             // restore fill colorspace and color
-            ContentStreamWriter.SetFillColorSpace(variableToken, rootSession.FillColorSpaceID);
+            ContentStreamWriter.SetFillColorSpace(stream, rootSession.FillColorSpaceID);
             if (rootSession.FillColorSpaceID == "/Pattern" ||
                     (rootSession.FillColorSpace != null && rootSession.FillColorSpace.Type == PdfColorSpaceType.Pattern))
             {
-                ContentStreamWriter.SetFillColorWithPattern(variableToken, rootSession.FillColorSpace, rootSession.FillPatternColorID, rootSession.FillColor, 0, rootSession.FillColor.Length);
+                ContentStreamWriter.SetFillColorWithPattern(stream, rootSession.FillColorSpace, rootSession.FillPatternColorID, rootSession.FillColor, 0, rootSession.FillColor.Length);
             }
             else
             {
-                ContentStreamWriter.SetFillColor(variableToken, rootSession.FillColorSpace, rootSession.FillColor, 0, rootSession.FillColor.Length);
+                ContentStreamWriter.SetFillColor(stream, rootSession.FillColorSpace, rootSession.FillColor, 0, rootSession.FillColor.Length);
             }
 
             // restore line dash settings
-            ContentStreamWriter.SetDashPattern(variableToken, rootSession.DashPattern, rootSession.DashPhase);
+            ContentStreamWriter.SetDashPattern(stream, rootSession.DashPattern, rootSession.DashPhase);
 
             // restore text settings
 
-            PdfTokenWriter.Write(variableToken, "BT\n");
+            PdfTokenWriter.Write(stream, "BT\n");
 
             if (!string.IsNullOrEmpty(rootSession.FontDictionaryID))
             {
-                PdfTokenWriter.Write(variableToken, rootSession.FontDictionaryID + " ");
-                PdfTokenWriter.WriteNumbers(variableToken, new double[] { rootSession.FontSize });
-                PdfTokenWriter.Write(variableToken, "Tf\n");
+                PdfTokenWriter.Write(stream, rootSession.FontDictionaryID + " ");
+                PdfTokenWriter.WriteNumbers(stream, new double[] { rootSession.FontSize });
+                PdfTokenWriter.Write(stream, "Tf\n");
             }
 
-            PdfTokenWriter.WriteIntegers(variableToken, new long[] { (int)rootSession.TextRenderingMode });
-            PdfTokenWriter.Write(variableToken, "Tr\n");
+            PdfTokenWriter.WriteIntegers(stream, new long[] { (int)rootSession.TextRenderingMode });
+            PdfTokenWriter.Write(stream, "Tr\n");
 
-            PdfTokenWriter.WriteNumbers(variableToken, new double[] {
+            PdfTokenWriter.WriteNumbers(stream, new double[] {
                 rootSession.Tm.M11,
                 rootSession.Tm.M12,
                 rootSession.Tm.M21,
@@ -708,9 +708,9 @@ namespace Mivoza.Pdf.NetStandard
                 rootSession.Tm.TX,
                 rootSession.Tm.TY });
 
-            PdfTokenWriter.Write(variableToken, "Tm\n");
+            PdfTokenWriter.Write(stream, "Tm\n");
 
-            PdfTokenWriter.Write(variableToken, "ET\n");
+            PdfTokenWriter.Write(stream, "ET\n");
         }
     }
 }

@@ -28,15 +28,15 @@ namespace Mivoza.Pdf.NetStandard
             get { return yCoordinate; }
         }
 
-        internal static OtfAnchorTable CheckTreeNode(Stream variableToken)
+        internal static OtfAnchorTable CheckTreeNode(Stream stream)
         {
             OtfAnchorTable anchor = new OtfAnchorTable();
-            anchor.anchorFormat = ClearStream(variableToken, ref anchor.isValid);
-            anchor.xCoordinate = LoadDeployment(variableToken, ref anchor.isValid);
-            anchor.yCoordinate = LoadDeployment(variableToken, ref anchor.isValid);
+            anchor.anchorFormat = ClearStream(stream, ref anchor.isValid);
+            anchor.xCoordinate = LoadDeployment(stream, ref anchor.isValid);
+            anchor.yCoordinate = LoadDeployment(stream, ref anchor.isValid);
             if (anchor.anchorFormat == 2)
             {
-                anchor.anchorPoint = ClearStream(variableToken, ref anchor.isValid);
+                anchor.anchorPoint = ClearStream(stream, ref anchor.isValid);
             }
             return anchor;
         }

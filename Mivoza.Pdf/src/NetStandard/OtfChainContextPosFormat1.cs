@@ -20,21 +20,21 @@ internal class OtfChainContextPosFormat1 : OtfChainContextPosTable
     /// The stream must sit at the subtable start, because every offset read here is added to that
     /// saved position.
     /// </summary>
-    internal static OtfChainContextPosFormat1 ReduceForm(Stream variableToken)
+    internal static OtfChainContextPosFormat1 ReduceForm(Stream stream)
     {
-        long position = variableToken.Position;
+        long position = stream.Position;
         var nodeInfo = new OtfChainContextPosFormat1();
-        nodeInfo.generatorLength = OtfTable.ClearStream(variableToken, ref nodeInfo.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref nodeInfo.isValid);
-        ushort setCount = OtfTable.ClearStream(variableToken, ref nodeInfo.isValid);
+        nodeInfo.generatorLength = OtfTable.ClearStream(stream, ref nodeInfo.isValid);
+        ushort offset = OtfTable.ClearStream(stream, ref nodeInfo.isValid);
+        ushort setCount = OtfTable.ClearStream(stream, ref nodeInfo.isValid);
         ushort[] array = new ushort[(int)setCount];
         // The set offsets are read before any seek, since seeking moves the stream away from the
         // header.
-        OtfTable.BuildAssembly(variableToken, array, ref nodeInfo.isValid);
+        OtfTable.BuildAssembly(stream, array, ref nodeInfo.isValid);
         if (offset > 0)
         {
-            variableToken.Seek(position + offset, SeekOrigin.Begin);
-            nodeInfo.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+            stream.Seek(position + offset, SeekOrigin.Begin);
+            nodeInfo.containerHeader = CoverageTable.CheckTreeNode(stream);
         }
 
         nodeInfo.logCache = new OtfChainRule[(int)setCount][];
@@ -44,17 +44,17 @@ internal class OtfChainContextPosFormat1 : OtfChainContextPosTable
             // start.
             if (array[i] != 0)
             {
-                variableToken.Seek(position + array[i], SeekOrigin.Begin);
-                ushort ruleCount = OtfTable.ClearStream(variableToken, ref nodeInfo.isValid);
+                stream.Seek(position + array[i], SeekOrigin.Begin);
+                ushort ruleCount = OtfTable.ClearStream(stream, ref nodeInfo.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
-                OtfTable.BuildAssembly(variableToken, array2, ref nodeInfo.isValid);
+                OtfTable.BuildAssembly(stream, array2, ref nodeInfo.isValid);
                 nodeInfo.logCache[i] = new OtfChainRule[(int)ruleCount];
                 for (int j = 0; j < ruleCount; j++)
                 {
                     // Rule offsets are relative to their rule set, so both offsets are added to
                     // the subtable start, e.g. 100 + 20 + 6 = 126.
-                    variableToken.Seek(position + array[i] + array2[j], SeekOrigin.Begin);
-                    nodeInfo.logCache[i][j] = OtfChainRule.CheckTreeNode(variableToken);
+                    stream.Seek(position + array[i] + array2[j], SeekOrigin.Begin);
+                    nodeInfo.logCache[i][j] = OtfChainRule.CheckTreeNode(stream);
                 }
             }
         }

@@ -28,26 +28,26 @@ internal class OtfChainContextPosTable : PositioningSubtable
         set { timerInstance = value; }
     }
 
-    internal static OtfChainContextPosTable CheckTreeNode(Stream variableToken, OtfGposTable rootSession)
+    internal static OtfChainContextPosTable CheckTreeNode(Stream stream, OtfGposTable rootSession)
     {
         OtfChainContextPosTable xmlFileInfo = null;
         bool formatValid = true;
         // The format is only peeked at; the stream is stepped back 2 bytes so the chosen parser
         // reads it again as its own first field.
-        ushort format = OtfTable.ClearStream(variableToken, ref formatValid);
+        ushort format = OtfTable.ClearStream(stream, ref formatValid);
         if (formatValid)
         {
-            variableToken.Seek(-2L, SeekOrigin.Current);
+            stream.Seek(-2L, SeekOrigin.Current);
             switch (format)
             {
                 case 1:
-                    xmlFileInfo = OtfChainContextPosFormat1.ReduceForm(variableToken);
+                    xmlFileInfo = OtfChainContextPosFormat1.ReduceForm(stream);
                     break;
                 case 2:
-                    xmlFileInfo = ChainedContextPositioningFormat2.AllocateSelection(variableToken);
+                    xmlFileInfo = ChainedContextPositioningFormat2.AllocateSelection(stream);
                     break;
                 case 3:
-                    xmlFileInfo = ChainedContextPositioningFormat3.UpdateStub(variableToken);
+                    xmlFileInfo = ChainedContextPositioningFormat3.UpdateStub(stream);
                     break;
             }
         }

@@ -24,48 +24,48 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static OtfChainContextSubstFormat3 UpdateStub(Stream variableToken)
+        internal static OtfChainContextSubstFormat3 UpdateStub(Stream stream)
         {
-            long offset = variableToken.Position;
+            long offset = stream.Position;
             OtfChainContextSubstFormat3 retval = new OtfChainContextSubstFormat3();
-            retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort backdrop = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.generatorLength = OtfTable.ClearStream(stream, ref retval.isValid);
+            ushort backdrop = OtfTable.ClearStream(stream, ref retval.isValid);
             ushort[] lastRequest = new ushort[backdrop];
-            OtfTable.BuildAssembly(variableToken, lastRequest, ref retval.isValid);
+            OtfTable.BuildAssembly(stream, lastRequest, ref retval.isValid);
             retval.lastKeywords = new CoverageTable[backdrop];
-            ushort scenarioReader = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort scenarioReader = OtfTable.ClearStream(stream, ref retval.isValid);
             ushort[] cacheKey = new ushort[scenarioReader];
-            OtfTable.BuildAssembly(variableToken, cacheKey, ref retval.isValid);
+            OtfTable.BuildAssembly(stream, cacheKey, ref retval.isValid);
             retval.parentLine = new CoverageTable[scenarioReader];
-            ushort relationshipTree = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort relationshipTree = OtfTable.ClearStream(stream, ref retval.isValid);
             ushort[] procedureStack = new ushort[relationshipTree];
-            OtfTable.BuildAssembly(variableToken, procedureStack, ref retval.isValid);
+            OtfTable.BuildAssembly(stream, procedureStack, ref retval.isValid);
             retval.lastHandler = new CoverageTable[relationshipTree];
-            ushort queueManager = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            ushort queueManager = OtfTable.ClearStream(stream, ref retval.isValid);
             retval.lastCancel = new ushort[queueManager * 2];
-            OtfTable.BuildAssembly(variableToken, retval.lastCancel, ref retval.isValid);
+            OtfTable.BuildAssembly(stream, retval.lastCancel, ref retval.isValid);
             for (int i = 0; i < backdrop; ++i)
             {
                 if (lastRequest[i] > 0)
                 {
-                    variableToken.Seek(offset + lastRequest[i], SeekOrigin.Begin);
-                    retval.lastKeywords[i] = CoverageTable.CheckTreeNode(variableToken);
+                    stream.Seek(offset + lastRequest[i], SeekOrigin.Begin);
+                    retval.lastKeywords[i] = CoverageTable.CheckTreeNode(stream);
                 }
             }
             for (int i = 0; i < scenarioReader; ++i)
             {
                 if (cacheKey[i] > 0)
                 {
-                    variableToken.Seek(offset + cacheKey[i], SeekOrigin.Begin);
-                    retval.parentLine[i] = CoverageTable.CheckTreeNode(variableToken);
+                    stream.Seek(offset + cacheKey[i], SeekOrigin.Begin);
+                    retval.parentLine[i] = CoverageTable.CheckTreeNode(stream);
                 }
             }
             for (int i = 0; i < relationshipTree; ++i)
             {
                 if (procedureStack[i] > 0)
                 {
-                    variableToken.Seek(offset + procedureStack[i], SeekOrigin.Begin);
-                    retval.lastHandler[i] = CoverageTable.CheckTreeNode(variableToken);
+                    stream.Seek(offset + procedureStack[i], SeekOrigin.Begin);
+                    retval.lastHandler[i] = CoverageTable.CheckTreeNode(stream);
                 }
             }
             return retval;

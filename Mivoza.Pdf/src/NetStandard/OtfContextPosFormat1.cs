@@ -19,20 +19,20 @@ internal class OtfContextPosFormat1 : OtfContextPosTable
     /// Offsets are taken relative to the stream position on entry, which must be the subtable
     /// start.
     /// </summary>
-    internal static OtfContextPosFormat1 ReduceForm(Stream variableToken)
+    internal static OtfContextPosFormat1 ReduceForm(Stream stream)
     {
-        long position = variableToken.Position;
+        long position = stream.Position;
         var projectToken = new OtfContextPosFormat1();
-        projectToken.generatorLength = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
-        ushort setCount = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
+        projectToken.generatorLength = OtfTable.ClearStream(stream, ref projectToken.isValid);
+        ushort offset = OtfTable.ClearStream(stream, ref projectToken.isValid);
+        ushort setCount = OtfTable.ClearStream(stream, ref projectToken.isValid);
         ushort[] array = new ushort[(int)setCount];
         // The whole offset array is read before seeking, because the seeks leave the header.
-        OtfTable.BuildAssembly(variableToken, array, ref projectToken.isValid);
+        OtfTable.BuildAssembly(stream, array, ref projectToken.isValid);
         if (offset > 0)
         {
-            variableToken.Seek(position + offset, SeekOrigin.Begin);
-            projectToken.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+            stream.Seek(position + offset, SeekOrigin.Begin);
+            projectToken.containerHeader = CoverageTable.CheckTreeNode(stream);
         }
 
         projectToken.timerCount = new SequenceRule[(int)setCount][];
@@ -41,17 +41,17 @@ internal class OtfContextPosFormat1 : OtfContextPosTable
             // A zero rule set offset leaves that slot null.
             if (array[i] != 0)
             {
-                variableToken.Seek(position + array[i], SeekOrigin.Begin);
-                ushort ruleCount = OtfTable.ClearStream(variableToken, ref projectToken.isValid);
+                stream.Seek(position + array[i], SeekOrigin.Begin);
+                ushort ruleCount = OtfTable.ClearStream(stream, ref projectToken.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
-                OtfTable.BuildAssembly(variableToken, array2, ref projectToken.isValid);
+                OtfTable.BuildAssembly(stream, array2, ref projectToken.isValid);
                 projectToken.timerCount[i] = new SequenceRule[(int)ruleCount];
                 for (int j = 0; j < ruleCount; j++)
                 {
                     // Rule offsets are relative to their rule set, e.g. subtable 200 + set 30 +
                     // rule 4 = 234.
-                    variableToken.Seek(position + array[i] + array2[j], SeekOrigin.Begin);
-                    projectToken.timerCount[i][j] = SequenceRule.CheckTreeNode(variableToken);
+                    stream.Seek(position + array[i] + array2[j], SeekOrigin.Begin);
+                    projectToken.timerCount[i][j] = SequenceRule.CheckTreeNode(stream);
                 }
             }
         }

@@ -21,28 +21,28 @@ internal class OtfContextPosFormat2 : OtfContextPosTable
     /// All offsets are measured from the stream position on entry, which must be the subtable
     /// start.
     /// </summary>
-    internal static OtfContextPosFormat2 AllocateSelection(Stream variableToken)
+    internal static OtfContextPosFormat2 AllocateSelection(Stream stream)
     {
-        long position = variableToken.Position;
+        long position = stream.Position;
         var projectQueue = new OtfContextPosFormat2();
-        projectQueue.generatorLength = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
-        ushort offset2 = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
-        ushort setCount = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
+        projectQueue.generatorLength = OtfTable.ClearStream(stream, ref projectQueue.isValid);
+        ushort offset = OtfTable.ClearStream(stream, ref projectQueue.isValid);
+        ushort offset2 = OtfTable.ClearStream(stream, ref projectQueue.isValid);
+        ushort setCount = OtfTable.ClearStream(stream, ref projectQueue.isValid);
         ushort[] array = new ushort[(int)setCount];
         // The class set offsets are read before any seek, since seeking moves past the header.
-        OtfTable.BuildAssembly(variableToken, array, ref projectQueue.isValid);
+        OtfTable.BuildAssembly(stream, array, ref projectQueue.isValid);
         if (offset > 0)
         {
-            variableToken.Seek(position + offset, SeekOrigin.Begin);
-            projectQueue.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+            stream.Seek(position + offset, SeekOrigin.Begin);
+            projectQueue.containerHeader = CoverageTable.CheckTreeNode(stream);
         }
 
         // A zero class definition offset leaves that field null.
         if (offset2 > 0)
         {
-            variableToken.Seek(position + offset2, SeekOrigin.Begin);
-            projectQueue.logLength = ClassDefinitionTable.CheckTreeNode(variableToken);
+            stream.Seek(position + offset2, SeekOrigin.Begin);
+            projectQueue.logLength = ClassDefinitionTable.CheckTreeNode(stream);
         }
 
         projectQueue.timerCount = new SequenceRule[(int)setCount][];
@@ -51,17 +51,17 @@ internal class OtfContextPosFormat2 : OtfContextPosTable
             // Classes without rules have a zero offset and stay null.
             if (array[i] != 0)
             {
-                variableToken.Seek(position + array[i], SeekOrigin.Begin);
-                ushort ruleCount = OtfTable.ClearStream(variableToken, ref projectQueue.isValid);
+                stream.Seek(position + array[i], SeekOrigin.Begin);
+                ushort ruleCount = OtfTable.ClearStream(stream, ref projectQueue.isValid);
                 ushort[] array2 = new ushort[(int)ruleCount];
-                OtfTable.BuildAssembly(variableToken, array2, ref projectQueue.isValid);
+                OtfTable.BuildAssembly(stream, array2, ref projectQueue.isValid);
                 projectQueue.timerCount[i] = new SequenceRule[(int)ruleCount];
                 for (int j = 0; j < ruleCount; j++)
                 {
                     // Rule offsets are relative to their class set, so two offsets are added to
                     // the subtable start.
-                    variableToken.Seek(position + array[i] + array2[j], SeekOrigin.Begin);
-                    projectQueue.timerCount[i][j] = SequenceRule.CheckTreeNode(variableToken);
+                    stream.Seek(position + array[i] + array2[j], SeekOrigin.Begin);
+                    projectQueue.timerCount[i][j] = SequenceRule.CheckTreeNode(stream);
                 }
             }
         }

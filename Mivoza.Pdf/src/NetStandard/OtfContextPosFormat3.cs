@@ -16,28 +16,28 @@ internal class OtfContextPosFormat3 : OtfContextPosTable
     {
     }
 
-    internal static OtfContextPosFormat3 UpdateStub(Stream variableToken)
+    internal static OtfContextPosFormat3 UpdateStub(Stream stream)
     {
-        long position = variableToken.Position;
+        long position = stream.Position;
         var vectorInfo = new OtfContextPosFormat3();
-        vectorInfo.generatorLength = OtfTable.ClearStream(variableToken, ref vectorInfo.isValid);
+        vectorInfo.generatorLength = OtfTable.ClearStream(stream, ref vectorInfo.isValid);
         // The two counts come before both arrays, so the lookup count is read before the coverage
         // offsets.
-        ushort glyphCount = OtfTable.ClearStream(variableToken, ref vectorInfo.isValid);
-        ushort lookupCount = OtfTable.ClearStream(variableToken, ref vectorInfo.isValid);
+        ushort glyphCount = OtfTable.ClearStream(stream, ref vectorInfo.isValid);
+        ushort lookupCount = OtfTable.ClearStream(stream, ref vectorInfo.isValid);
         ushort[] array = new ushort[(int)glyphCount];
-        OtfTable.BuildAssembly(variableToken, array, ref vectorInfo.isValid);
+        OtfTable.BuildAssembly(stream, array, ref vectorInfo.isValid);
         vectorInfo.syncObjectEnabled = new CoverageTable[(int)glyphCount];
         // Each lookup record is two ushorts, so the flat array holds twice the lookup count.
         vectorInfo.lastCancel = new ushort[(int)lookupCount * 2];
-        OtfTable.BuildAssembly(variableToken, vectorInfo.lastCancel, ref vectorInfo.isValid);
+        OtfTable.BuildAssembly(stream, vectorInfo.lastCancel, ref vectorInfo.isValid);
         for (int i = 0; i < array.Length; i++)
         {
             // A zero offset leaves that coverage null.
             if (array[i] > 0)
             {
-                variableToken.Seek(position + array[i], SeekOrigin.Begin);
-                vectorInfo.syncObjectEnabled[i] = CoverageTable.CheckTreeNode(variableToken);
+                stream.Seek(position + array[i], SeekOrigin.Begin);
+                vectorInfo.syncObjectEnabled[i] = CoverageTable.CheckTreeNode(stream);
             }
         }
 

@@ -27,26 +27,26 @@ internal class OtfContextPosTable : PositioningSubtable
         set { timerInstance = value; }
     }
 
-    internal new static OtfContextPosTable CheckTreeNode(Stream variableToken, OtfGposTable rootSession)
+    internal new static OtfContextPosTable CheckTreeNode(Stream stream, OtfGposTable rootSession)
     {
         OtfContextPosTable projectScope = null;
         bool formatValid = true;
         // The format is only peeked at; the stream is stepped back 2 bytes so the chosen parser
         // reads it again as its own first field.
-        ushort format = OtfTable.ClearStream(variableToken, ref formatValid);
+        ushort format = OtfTable.ClearStream(stream, ref formatValid);
         if (formatValid)
         {
-            variableToken.Seek(-2L, SeekOrigin.Current);
+            stream.Seek(-2L, SeekOrigin.Current);
             switch (format)
             {
                 case 1:
-                    projectScope = OtfContextPosFormat1.ReduceForm(variableToken);
+                    projectScope = OtfContextPosFormat1.ReduceForm(stream);
                     break;
                 case 2:
-                    projectScope = OtfContextPosFormat2.AllocateSelection(variableToken);
+                    projectScope = OtfContextPosFormat2.AllocateSelection(stream);
                     break;
                 case 3:
-                    projectScope = OtfContextPosFormat3.UpdateStub(variableToken);
+                    projectScope = OtfContextPosFormat3.UpdateStub(stream);
                     break;
             }
         }

@@ -18,34 +18,34 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static OtfContextSubstFormat1 ReduceForm(Stream variableToken)
+        internal static OtfContextSubstFormat1 ReduceForm(Stream stream)
         {
-            long offset = variableToken.Position;
+            long offset = stream.Position;
             OtfContextSubstFormat1 retval = new OtfContextSubstFormat1();
-            retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort statHandler = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort cacheKey = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.generatorLength = OtfTable.ClearStream(stream, ref retval.isValid);
+            ushort statHandler = OtfTable.ClearStream(stream, ref retval.isValid);
+            ushort cacheKey = OtfTable.ClearStream(stream, ref retval.isValid);
             ushort[] pathLength = new ushort[cacheKey];
-            OtfTable.BuildAssembly(variableToken, pathLength, ref retval.isValid);
+            OtfTable.BuildAssembly(stream, pathLength, ref retval.isValid);
             if (statHandler > 0)
             {
-                variableToken.Seek(offset + statHandler, SeekOrigin.Begin);
-                retval.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+                stream.Seek(offset + statHandler, SeekOrigin.Begin);
+                retval.containerHeader = CoverageTable.CheckTreeNode(stream);
             }
             retval.timerCount = new SequenceRule[cacheKey][];
             for (int i = 0; i < cacheKey; ++i)
             {
                 if (pathLength[i] != 0)
                 {
-                    variableToken.Seek(offset + pathLength[i], SeekOrigin.Begin);
-                    ushort securityContext = OtfTable.ClearStream(variableToken, ref retval.isValid);
+                    stream.Seek(offset + pathLength[i], SeekOrigin.Begin);
+                    ushort securityContext = OtfTable.ClearStream(stream, ref retval.isValid);
                     ushort[] directoryPath = new ushort[securityContext];
-                    OtfTable.BuildAssembly(variableToken, directoryPath, ref retval.isValid);
+                    OtfTable.BuildAssembly(stream, directoryPath, ref retval.isValid);
                     retval.timerCount[i] = new SequenceRule[securityContext];
                     for (int j = 0; j < securityContext; ++j)
                     {
-                        variableToken.Seek(offset + pathLength[i] + directoryPath[j], SeekOrigin.Begin);
-                        retval.timerCount[i][j] = SequenceRule.CheckTreeNode(variableToken);
+                        stream.Seek(offset + pathLength[i] + directoryPath[j], SeekOrigin.Begin);
+                        retval.timerCount[i][j] = SequenceRule.CheckTreeNode(stream);
                     }
                 }
             }

@@ -24,24 +24,24 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static OtfContextSubstFormat3 UpdateStub(Stream variableToken)
+        internal static OtfContextSubstFormat3 UpdateStub(Stream stream)
         {
-            long offset = variableToken.Position;
+            long offset = stream.Position;
             OtfContextSubstFormat3 retval = new OtfContextSubstFormat3();
-            retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort backdrop = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort dataView = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.generatorLength = OtfTable.ClearStream(stream, ref retval.isValid);
+            ushort backdrop = OtfTable.ClearStream(stream, ref retval.isValid);
+            ushort dataView = OtfTable.ClearStream(stream, ref retval.isValid);
             ushort[] lastRequest = new ushort[backdrop];
-            OtfTable.BuildAssembly(variableToken, lastRequest, ref retval.isValid);
+            OtfTable.BuildAssembly(stream, lastRequest, ref retval.isValid);
             retval.syncObjectEnabled = new CoverageTable[backdrop];
             retval.lastCancel = new ushort[dataView * 2];
-            OtfTable.BuildAssembly(variableToken, retval.lastCancel, ref retval.isValid);
+            OtfTable.BuildAssembly(stream, retval.lastCancel, ref retval.isValid);
             for (int i = 0; i < lastRequest.Length; ++i)
             {
                 if (lastRequest[i] > 0)
                 {
-                    variableToken.Seek(offset + lastRequest[i], SeekOrigin.Begin);
-                    retval.syncObjectEnabled[i] = CoverageTable.CheckTreeNode(variableToken);
+                    stream.Seek(offset + lastRequest[i], SeekOrigin.Begin);
+                    retval.syncObjectEnabled[i] = CoverageTable.CheckTreeNode(stream);
                 }
             }
             return retval;

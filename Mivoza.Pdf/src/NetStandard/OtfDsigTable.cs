@@ -69,25 +69,25 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static OtfDsigTable CheckTreeNode(Stream variableToken, uint rootSession)
+        internal static OtfDsigTable CheckTreeNode(Stream stream, uint rootSession)
         {
             OtfDsigTable test = new OtfDsigTable();
 
             if (rootSession > 0)
             {
-                test.IsValid = ((variableToken.Position + rootSession > variableToken.Length) ? false : true);
+                test.IsValid = ((stream.Position + rootSession > stream.Length) ? false : true);
             }
 
-            long dataPosition = variableToken.Position;
-            test.parentQuery = ListQueue(variableToken, ref test.isValid);
-            test.windowID = ClearStream(variableToken, ref test.isValid);
-            test.namesMap = ClearStream(variableToken, ref test.isValid);
+            long dataPosition = stream.Position;
+            test.parentQuery = ListQueue(stream, ref test.isValid);
+            test.windowID = ClearStream(stream, ref test.isValid);
+            test.namesMap = ClearStream(stream, ref test.isValid);
 
             test.fontCollection = new OtfSignatureRecord[test.windowID];
 
             for (int i = 0; i < test.windowID; i++)
             {
-                test.fontCollection[i] = OtfSignatureRecord.CheckTreeNode(variableToken, 0, dataPosition);
+                test.fontCollection[i] = OtfSignatureRecord.CheckTreeNode(stream, 0, dataPosition);
             }
 
             return test;
@@ -158,24 +158,24 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static OtfSignatureRecord CheckTreeNode(Stream variableToken, int rootSession, long userDataLength)
+        internal static OtfSignatureRecord CheckTreeNode(Stream stream, int rootSession, long userDataLength)
         {
             OtfSignatureRecord test = new OtfSignatureRecord();
 
             if (rootSession > 0)
             {
-                test.IsValid = ((variableToken.Position + rootSession > variableToken.Length) ? false : true);
+                test.IsValid = ((stream.Position + rootSession > stream.Length) ? false : true);
             }
 
-            test.generatorLength = ListQueue(variableToken, ref test.isValid);
-            test.childPropStore = ListQueue(variableToken, ref test.isValid);
-            test.managerAvailable = ListQueue(variableToken, ref test.isValid);
+            test.generatorLength = ListQueue(stream, ref test.isValid);
+            test.childPropStore = ListQueue(stream, ref test.isValid);
+            test.managerAvailable = ListQueue(stream, ref test.isValid);
 
-            long recordEnd = variableToken.Position;
-            long dummy = variableToken.Seek(userDataLength + test.managerAvailable, SeekOrigin.Begin);
+            long recordEnd = stream.Position;
+            long dummy = stream.Seek(userDataLength + test.managerAvailable, SeekOrigin.Begin);
 
-            test.firstCancel = OtfSignatureBlock.CheckTreeNode(variableToken, 0);
-            variableToken.Seek(recordEnd, SeekOrigin.Begin);
+            test.firstCancel = OtfSignatureBlock.CheckTreeNode(stream, 0);
+            stream.Seek(recordEnd, SeekOrigin.Begin);
 
             return test;
         }
@@ -245,27 +245,27 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        internal static OtfSignatureBlock CheckTreeNode(Stream variableToken, int rootSession)
+        internal static OtfSignatureBlock CheckTreeNode(Stream stream, int rootSession)
         {
             OtfSignatureBlock test = new OtfSignatureBlock();
 
             if (rootSession > 0)
             {
-                test.IsValid = ((variableToken.Position + rootSession > variableToken.Length) ? false : true);
+                test.IsValid = ((stream.Position + rootSession > stream.Length) ? false : true);
             }
 
-            test.syncObjectList = ClearStream(variableToken, ref test.isValid);
-            test.dataDisposed = ClearStream(variableToken, ref test.isValid);
-            test.reasonID = ListQueue(variableToken, ref test.isValid);
+            test.syncObjectList = ClearStream(stream, ref test.isValid);
+            test.dataDisposed = ClearStream(stream, ref test.isValid);
+            test.reasonID = ListQueue(stream, ref test.isValid);
             uint dataLength = test.reasonID;
-            long available = Math.Max(0L, variableToken.Length - variableToken.Position);
+            long available = Math.Max(0L, stream.Length - stream.Position);
             if (dataLength > available)
             {
                 test.IsValid = false;
                 dataLength = (uint)available;
             }
             test.valuesList = new byte[dataLength]; ;
-            ChangeComponent(variableToken, test.valuesList, ref test.isValid);
+            ChangeComponent(stream, test.valuesList, ref test.isValid);
 
             return test;
         }

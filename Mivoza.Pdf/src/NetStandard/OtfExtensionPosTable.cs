@@ -13,35 +13,35 @@ internal class OtfExtensionPosTable : SubstitutionSubtable
     {
     }
 
-    internal static PositioningSubtable CheckTreeNode(Stream variableToken, OtfGposTable rootSession, out ushort userDataLength)
+    internal static PositioningSubtable CheckTreeNode(Stream stream, OtfGposTable rootSession, out ushort userDataLength)
     {
-        long position = variableToken.Position;
+        long position = stream.Position;
         bool generatorAvailable = true;
         // The format word is read only to skip over it.
-        OtfTable.ClearStream(variableToken, ref generatorAvailable);
-        userDataLength = OtfTable.ClearStream(variableToken, ref generatorAvailable);
+        OtfTable.ClearStream(stream, ref generatorAvailable);
+        userDataLength = OtfTable.ClearStream(stream, ref generatorAvailable);
         // The offset is 32 bits, unlike the 16-bit offsets elsewhere, and counts from the start of
         // this subtable.
-        uint offset = OtfTable.ListQueue(variableToken, ref generatorAvailable);
-        variableToken.Seek(position + offset, SeekOrigin.Begin);
+        uint offset = OtfTable.ListQueue(stream, ref generatorAvailable);
+        stream.Seek(position + offset, SeekOrigin.Begin);
         switch (userDataLength)
         {
             case 1:
-                return OtfSinglePosTable.CheckTreeNode(variableToken);
+                return OtfSinglePosTable.CheckTreeNode(stream);
             case 2:
-                return OtfPairPosTable.CheckTreeNode(variableToken);
+                return OtfPairPosTable.CheckTreeNode(stream);
             case 3:
-                return CursiveAttachmentSubtable.CheckTreeNode(variableToken);
+                return CursiveAttachmentSubtable.CheckTreeNode(stream);
             case 4:
-                return OtfMarkBasePosTable.CheckTreeNode(variableToken);
+                return OtfMarkBasePosTable.CheckTreeNode(stream);
             case 5:
-                return OtfMarkLigPosTable.CheckTreeNode(variableToken);
+                return OtfMarkLigPosTable.CheckTreeNode(stream);
             case 6:
-                return OtfMarkMarkPosTable.CheckTreeNode(variableToken);
+                return OtfMarkMarkPosTable.CheckTreeNode(stream);
             case 7:
-                return OtfContextPosTable.CheckTreeNode(variableToken, rootSession);
+                return OtfContextPosTable.CheckTreeNode(stream, rootSession);
             case 8:
-                return OtfChainContextPosTable.CheckTreeNode(variableToken, rootSession);
+                return OtfChainContextPosTable.CheckTreeNode(stream, rootSession);
             // An unknown wrapped type returns null, while the type is still passed out.
             default:
                 return null;

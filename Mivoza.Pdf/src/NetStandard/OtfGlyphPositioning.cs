@@ -19,50 +19,50 @@ namespace Mivoza.Pdf.NetStandard
 
         internal ushort AllocateFile { get => generatorLength; set => generatorLength = value; }
 
-        internal static OtfMarkMarkPosTable CheckTreeNode(System.IO.Stream variableToken)
+        internal static OtfMarkMarkPosTable CheckTreeNode(System.IO.Stream stream)
         {
             // Saved before any read, because every later Seek adds an offset to this position.
-            long start = variableToken.Position;
+            long start = stream.Position;
             OtfMarkMarkPosTable table = new OtfMarkMarkPosTable();
             // All six header fields are read in order before any Seek. Moving a Seek earlier would
             // lose the stream position the next field depends on.
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort firstCoverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort secondCoverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort firstCoverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort secondCoverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
             // The number of columns in the anchor matrix read below.
-            ushort classCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort firstArrayOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort secondArrayOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            ushort classCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort firstArrayOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort secondArrayOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
 
             if (firstCoverageOffset > 0)
             {
-                variableToken.Seek(start + firstCoverageOffset, System.IO.SeekOrigin.Begin);
+                stream.Seek(start + firstCoverageOffset, System.IO.SeekOrigin.Begin);
                 // Coverage of the first (attaching) mark.
-                table.filterSet = CoverageTable.CheckTreeNode(variableToken);
+                table.filterSet = CoverageTable.CheckTreeNode(stream);
             }
 
             if (secondCoverageOffset > 0)
             {
-                variableToken.Seek(start + secondCoverageOffset, System.IO.SeekOrigin.Begin);
+                stream.Seek(start + secondCoverageOffset, System.IO.SeekOrigin.Begin);
                 // Coverage of the base mark that the first mark attaches to.
-                table.lockHeader = CoverageTable.CheckTreeNode(variableToken);
+                table.lockHeader = CoverageTable.CheckTreeNode(stream);
             }
 
             if (firstArrayOffset > 0)
             {
-                variableToken.Seek(start + firstArrayOffset, System.IO.SeekOrigin.Begin);
-                table.nodeHandle = OtfMarkArray.CheckTreeNode(variableToken);
+                stream.Seek(start + firstArrayOffset, System.IO.SeekOrigin.Begin);
+                table.nodeHandle = OtfMarkArray.CheckTreeNode(stream);
             }
 
             if (secondArrayOffset > 0)
             {
-                variableToken.Seek(start + secondArrayOffset, System.IO.SeekOrigin.Begin);
+                stream.Seek(start + secondArrayOffset, System.IO.SeekOrigin.Begin);
                 // The matrix has recordCount rows and classCount columns, stored row by row as
                 // flat offsets. With 2 records and 3 classes, 6 offsets are read, and row 1,
                 // column 2 sits at 1 * 3 + 2 = 5.
-                ushort recordCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+                ushort recordCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
                 ushort[] anchorOffsets = new ushort[recordCount * classCount];
-                Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, anchorOffsets, ref table.isValid);
+                Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(stream, anchorOffsets, ref table.isValid);
                 table.versionLength = new OtfAnchorTable[(int)recordCount][];
 
                 for (int row = 0; row < recordCount; row++)
@@ -76,8 +76,8 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             // Anchor offsets are relative to the start of this array, not to the
                             // subtable, so both offsets are added to start.
-                            variableToken.Seek(start + secondArrayOffset + anchorOffsets[row * classCount + column], System.IO.SeekOrigin.Begin);
-                            table.versionLength[row][column] = OtfAnchorTable.CheckTreeNode(variableToken);
+                            stream.Seek(start + secondArrayOffset + anchorOffsets[row * classCount + column], System.IO.SeekOrigin.Begin);
+                            table.versionLength[row][column] = OtfAnchorTable.CheckTreeNode(stream);
                         }
                     }
                 }
@@ -109,23 +109,23 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads a pair adjustment subtable of either format. It returns null when the format field
         /// cannot be read or is neither 1 nor 2.
         /// </summary>
-        internal static OtfPairPosTable CheckTreeNode(System.IO.Stream variableToken)
+        internal static OtfPairPosTable CheckTreeNode(System.IO.Stream stream)
         {
             OtfPairPosTable table = null;
             bool isValid = true;
-            ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref isValid);
+            ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref isValid);
             if (isValid)
             {
                 // Steps back over the two-byte format word so the format-specific reader starts at
                 // the subtable start and its relative offsets line up.
-                variableToken.Seek(-2, System.IO.SeekOrigin.Current);
+                stream.Seek(-2, System.IO.SeekOrigin.Current);
                 switch (format)
                 {
                     case 1:
-                        table = OtfPairPosFormat1.ReduceForm(variableToken);
+                        table = OtfPairPosFormat1.ReduceForm(stream);
                         break;
                     case 2:
-                        table = OtfPairPosFormat2.AllocateSelection(variableToken);
+                        table = OtfPairPosFormat2.AllocateSelection(stream);
                         break;
                 }
             }
@@ -144,35 +144,35 @@ namespace Mivoza.Pdf.NetStandard
         /// Format 1 has pair sets keyed by the first glyph's coverage index. Each pair holds a
         /// second glyph and up to two value records.
         /// </summary>
-        internal static OtfPairPosFormat1 ReduceForm(System.IO.Stream variableToken)
+        internal static OtfPairPosFormat1 ReduceForm(System.IO.Stream stream)
         {
-            long start = variableToken.Position;
+            long start = stream.Position;
             OtfPairPosFormat1 table = new OtfPairPosFormat1();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
             // The two value format words decide whether each pair carries a first and a second
             // value record. Zero means that record is not present in the stream at all.
-            table.nameDisposed = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.activeGenerator = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.nameDisposed = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            table.activeGenerator = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
             ushort[] setOffsets = new ushort[(int)setCount];
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, setOffsets, ref table.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(stream, setOffsets, ref table.isValid);
             table.valuesSet = new OtfPairValueRecord[(int)setCount][];
             // Each pair set is read at its offset from the subtable start. Each one is a count
             // followed by that many pair records.
             for (int set = 0; set < setCount; set++)
             {
-                variableToken.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
-                ushort pairCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+                stream.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
+                ushort pairCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
                 table.valuesSet[set] = new OtfPairValueRecord[(int)pairCount];
                 for (int pair = 0; pair < pairCount; pair++)
-                    table.valuesSet[set][pair] = OtfPairValueRecord.CheckTreeNode(variableToken, true, table.nameDisposed, table.activeGenerator);
+                    table.valuesSet[set][pair] = OtfPairValueRecord.CheckTreeNode(stream, true, table.nameDisposed, table.activeGenerator);
             }
             // Coverage is read last because it needs a Seek away from the sequential pair data.
             if (coverageOffset > 0)
             {
-                variableToken.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
-                table.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+                stream.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
+                table.containerHeader = CoverageTable.CheckTreeNode(stream);
             }
             return table;
         }
@@ -196,18 +196,18 @@ namespace Mivoza.Pdf.NetStandard
         /// Format 2 has a class matrix with firstClassCount rows and secondClassCount columns. Each
         /// cell holds the value records for one pair of classes.
         /// </summary>
-        internal static OtfPairPosFormat2 AllocateSelection(System.IO.Stream variableToken)
+        internal static OtfPairPosFormat2 AllocateSelection(System.IO.Stream stream)
         {
-            long start = variableToken.Position;
+            long start = stream.Position;
             OtfPairPosFormat2 table = new OtfPairPosFormat2();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.nameDisposed = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.activeGenerator = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort firstClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort secondClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort firstClassCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort secondClassCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            table.nameDisposed = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            table.activeGenerator = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort firstClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort secondClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort firstClassCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort secondClassCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
             // With 3 first classes and 4 second classes, 12 cells are read row by row.
             table.pathCache = new OtfPairValueRecord[(int)firstClassCount][];
 
@@ -215,27 +215,27 @@ namespace Mivoza.Pdf.NetStandard
             {
                 table.pathCache[row] = new OtfPairValueRecord[(int)secondClassCount];
                 for (int column = 0; column < secondClassCount; column++)
-                    table.pathCache[row][column] = OtfPairValueRecord.CheckTreeNode(variableToken, false, table.nameDisposed, table.activeGenerator);
+                    table.pathCache[row][column] = OtfPairValueRecord.CheckTreeNode(stream, false, table.nameDisposed, table.activeGenerator);
             }
 
             // The coverage table and both class definitions are read after the matrix because each
             // one needs a Seek.
             if (coverageOffset > 0)
             {
-                variableToken.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
-                table.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+                stream.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
+                table.containerHeader = CoverageTable.CheckTreeNode(stream);
             }
 
             if (firstClassOffset > 0)
             {
-                variableToken.Seek(start + firstClassOffset, System.IO.SeekOrigin.Begin);
-                table.childId = ClassDefinitionTable.CheckTreeNode(variableToken);
+                stream.Seek(start + firstClassOffset, System.IO.SeekOrigin.Begin);
+                table.childId = ClassDefinitionTable.CheckTreeNode(stream);
             }
 
             if (secondClassOffset > 0)
             {
-                variableToken.Seek(start + secondClassOffset, System.IO.SeekOrigin.Begin);
-                table.nameHandle = ClassDefinitionTable.CheckTreeNode(variableToken);
+                stream.Seek(start + secondClassOffset, System.IO.SeekOrigin.Begin);
+                table.nameHandle = ClassDefinitionTable.CheckTreeNode(stream);
             }
             return table;
         }
@@ -260,25 +260,25 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads one pair value entry. The stream must sit at the entry start, and how many bytes
         /// it consumes depends on the three arguments.
         /// </summary>
-        internal static OtfPairValueRecord CheckTreeNode(System.IO.Stream variableToken, bool rootSession, ushort userDataLength, ushort propStoreMap)
+        internal static OtfPairValueRecord CheckTreeNode(System.IO.Stream stream, bool rootSession, ushort userDataLength, ushort propStoreMap)
         {
             OtfPairValueRecord record = new OtfPairValueRecord();
             // Only format 1 pair records begin with the second glyph id.
             if (rootSession)
             {
-                record.lastId = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref record.isValid);
+                record.lastId = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref record.isValid);
             }
 
             // A zero format word means the first value record is absent, so nothing is read and
             // the field stays null.
             if (userDataLength != 0)
             {
-                record.variableEnabled = OtfValueRecord.CheckTreeNode(variableToken);
+                record.variableEnabled = OtfValueRecord.CheckTreeNode(stream);
             }
 
             if (propStoreMap != 0)
             {
-                record.generatorEnabled = OtfValueRecord.CheckTreeNode(variableToken);
+                record.generatorEnabled = OtfValueRecord.CheckTreeNode(stream);
             }
             return record;
         }
@@ -299,23 +299,23 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads a single adjustment subtable of either format. It returns null when the format
         /// cannot be read or is not recognised.
         /// </summary>
-        internal static OtfSinglePosTable CheckTreeNode(System.IO.Stream variableToken)
+        internal static OtfSinglePosTable CheckTreeNode(System.IO.Stream stream)
         {
             OtfSinglePosTable table = null;
             bool isValid = true;
-            ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref isValid);
+            ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref isValid);
             if (isValid)
             {
                 // Rewinds over the format word so the format reader sees the whole subtable from
                 // its start.
-                variableToken.Seek(-2, System.IO.SeekOrigin.Current);
+                stream.Seek(-2, System.IO.SeekOrigin.Current);
                 switch (format)
                 {
                     case 1:
-                        table = OtfSinglePosFormat1.ReduceForm(variableToken);
+                        table = OtfSinglePosFormat1.ReduceForm(stream);
                         break;
                     case 2:
-                        table = OtfSinglePosFormat2.AllocateSelection(variableToken);
+                        table = OtfSinglePosFormat2.AllocateSelection(stream);
                         break;
                 }
             }
@@ -333,20 +333,20 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Format 1 applies one value record to every covered glyph.
         /// </summary>
-        internal static OtfSinglePosFormat1 ReduceForm(System.IO.Stream variableToken)
+        internal static OtfSinglePosFormat1 ReduceForm(System.IO.Stream stream)
         {
-            long start = variableToken.Position;
+            long start = stream.Position;
             OtfSinglePosFormat1 table = new OtfSinglePosFormat1();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.nodePosition = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            table.nodePosition = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
             // The value record directly follows the header. Coverage is read only afterwards,
             // because the Seek would move past it.
-            table.parentFilter = OtfValueRecord.CheckTreeNode(variableToken);
+            table.parentFilter = OtfValueRecord.CheckTreeNode(stream);
             if (coverageOffset > 0)
             {
-                variableToken.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
-                table.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+                stream.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
+                table.containerHeader = CoverageTable.CheckTreeNode(stream);
             }
             return table;
         }
@@ -367,23 +367,23 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Format 2 has one value record for each coverage index, in coverage order.
         /// </summary>
-        internal static OtfSinglePosFormat2 AllocateSelection(System.IO.Stream variableToken)
+        internal static OtfSinglePosFormat2 AllocateSelection(System.IO.Stream stream)
         {
-            long start = variableToken.Position;
+            long start = stream.Position;
             OtfSinglePosFormat2 table = new OtfSinglePosFormat2();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.nodePosition = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort valueCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            table.nodePosition = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort valueCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
             table.rootOutput = new OtfValueRecord[(int)valueCount];
 
             for (int index = 0; index < valueCount; index++)
-                table.rootOutput[index] = OtfValueRecord.CheckTreeNode(variableToken);
+                table.rootOutput[index] = OtfValueRecord.CheckTreeNode(stream);
 
             if (coverageOffset > 0)
             {
-                variableToken.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
-                table.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+                stream.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
+                table.containerHeader = CoverageTable.CheckTreeNode(stream);
             }
             return table;
         }
@@ -408,20 +408,20 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Reads a fixed-size value record of four signed values followed by four unsigned values.
         /// </summary>
-        internal static OtfValueRecord CheckTreeNode(System.IO.Stream variableToken)
+        internal static OtfValueRecord CheckTreeNode(System.IO.Stream stream)
         {
             OtfValueRecord value = new OtfValueRecord();
-            value.nodeInitialized = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(variableToken, ref value.isValid);
-            value.idHandle = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(variableToken, ref value.isValid);
-            value.optionsSet = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(variableToken, ref value.isValid);
-            value.colorList = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(variableToken, ref value.isValid);
+            value.nodeInitialized = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(stream, ref value.isValid);
+            value.idHandle = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(stream, ref value.isValid);
+            value.optionsSet = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(stream, ref value.isValid);
+            value.colorList = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.LoadDeployment(stream, ref value.isValid);
             // The four unsigned values are read and discarded. Removing these reads would leave
             // the stream eight bytes short, and the next record would be parsed from the wrong
             // place.
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref value.isValid);
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref value.isValid);
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref value.isValid);
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref value.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref value.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref value.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref value.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref value.isValid);
             return value;
         }
     }
@@ -445,21 +445,21 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads an alternate substitution subtable, which has one alternate set for each coverage
         /// index.
         /// </summary>
-        internal static OtfAlternateSubstTable CheckTreeNode(System.IO.Stream variableToken)
+        internal static OtfAlternateSubstTable CheckTreeNode(System.IO.Stream stream)
         {
-            long start = variableToken.Position;
+            long start = stream.Position;
             OtfAlternateSubstTable table = new OtfAlternateSubstTable();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            table.logHeader = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            table.logHeader = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
             // Set offsets are relative to the subtable start and are all read before the Seek to
             // coverage.
             ushort[] setOffsets = new ushort[(int)setCount];
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, setOffsets, ref table.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(stream, setOffsets, ref table.isValid);
             if (table.logHeader > 0)
             {
-                variableToken.Seek(start + table.logHeader, System.IO.SeekOrigin.Begin);
-                table.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+                stream.Seek(start + table.logHeader, System.IO.SeekOrigin.Begin);
+                table.containerHeader = CoverageTable.CheckTreeNode(stream);
             }
             table.handlerInitialized = new ushort[(int)setCount][];
 
@@ -467,10 +467,10 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Unlike the chaining readers, a zero set offset is not skipped here. It seeks to
                 // the subtable start.
-                variableToken.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
-                ushort glyphCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+                stream.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
+                ushort glyphCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
                 table.handlerInitialized[set] = new ushort[(int)glyphCount];
-                Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, table.handlerInitialized[set], ref table.isValid);
+                Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(stream, table.handlerInitialized[set], ref table.isValid);
             }
             return table;
         }
@@ -528,26 +528,26 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads a chaining context subtable of format 1, 2 or 3. Any other format, or an
         /// unreadable format word, gives null.
         /// </summary>
-        internal static OtfChainContextSubstTable CheckTreeNode(System.IO.Stream variableToken, OtfGsubTable rootSession)
+        internal static OtfChainContextSubstTable CheckTreeNode(System.IO.Stream stream, OtfGsubTable rootSession)
         {
             OtfChainContextSubstTable table = null;
             bool isValid = true;
-            ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref isValid);
+            ushort format = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref isValid);
             if (isValid)
             {
                 // Rewinds over the format word so each reader's start position is the subtable
                 // start.
-                variableToken.Seek(-2, System.IO.SeekOrigin.Current);
+                stream.Seek(-2, System.IO.SeekOrigin.Current);
                 switch (format)
                 {
                     case 1:
-                        table = OtfChainContextSubstFormat1.ReduceForm(variableToken);
+                        table = OtfChainContextSubstFormat1.ReduceForm(stream);
                         break;
                     case 2:
-                        table = OtfChainContextSubstFormat2.AllocateSelection(variableToken);
+                        table = OtfChainContextSubstFormat2.AllocateSelection(stream);
                         break;
                     case 3:
-                        table = OtfChainContextSubstFormat3.UpdateStub(variableToken);
+                        table = OtfChainContextSubstFormat3.UpdateStub(stream);
                         break;
                 }
             }
@@ -587,19 +587,19 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Format 1 has rule sets keyed by coverage index. Each rule matches literal glyph ids.
         /// </summary>
-        internal static OtfChainContextSubstFormat1 ReduceForm(System.IO.Stream variableToken)
+        internal static OtfChainContextSubstFormat1 ReduceForm(System.IO.Stream stream)
         {
-            long start = variableToken.Position;
+            long start = stream.Position;
             OtfChainContextSubstFormat1 table = new OtfChainContextSubstFormat1();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
             ushort[] setOffsets = new ushort[(int)setCount];
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, setOffsets, ref table.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(stream, setOffsets, ref table.isValid);
             if (coverageOffset > 0)
             {
-                variableToken.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
-                table.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+                stream.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
+                table.containerHeader = CoverageTable.CheckTreeNode(stream);
             }
             table.logCache = new OtfChainRule[(int)setCount][];
             for (int set = 0; set < setCount; set++)
@@ -607,17 +607,17 @@ namespace Mivoza.Pdf.NetStandard
                 // A zero set offset leaves that set null.
                 if (setOffsets[set] != 0)
                 {
-                    variableToken.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
-                    ushort ruleCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+                    stream.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
+                    ushort ruleCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
                     ushort[] ruleOffsets = new ushort[(int)ruleCount];
-                    Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, ruleOffsets, ref table.isValid);
+                    Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(stream, ruleOffsets, ref table.isValid);
                     table.logCache[set] = new OtfChainRule[(int)ruleCount];
                     for (int rule = 0; rule < ruleCount; rule++)
                     {
                         // Rule offsets are relative to their rule set, so both offsets are added
                         // to start.
-                        variableToken.Seek(start + setOffsets[set] + ruleOffsets[rule], System.IO.SeekOrigin.Begin);
-                        table.logCache[set][rule] = OtfChainRule.CheckTreeNode(variableToken);
+                        stream.Seek(start + setOffsets[set] + ruleOffsets[rule], System.IO.SeekOrigin.Begin);
+                        table.logCache[set][rule] = OtfChainRule.CheckTreeNode(stream);
                     }
                 }
             }
@@ -754,43 +754,43 @@ namespace Mivoza.Pdf.NetStandard
         /// Format 2 matches glyph classes instead of glyph ids, using separate class definitions
         /// for backtrack, input and lookahead.
         /// </summary>
-        internal static OtfChainContextSubstFormat2 AllocateSelection(System.IO.Stream variableToken)
+        internal static OtfChainContextSubstFormat2 AllocateSelection(System.IO.Stream stream)
         {
-            long start = variableToken.Position;
+            long start = stream.Position;
             OtfChainContextSubstFormat2 table = new OtfChainContextSubstFormat2();
-            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort backtrackClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort inputClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort lookaheadClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
-            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+            table.generatorLength = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort coverageOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort backtrackClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort inputClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort lookaheadClassOffset = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
+            ushort setCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
             ushort[] setOffsets = new ushort[(int)setCount];
-            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, setOffsets, ref table.isValid);
+            Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(stream, setOffsets, ref table.isValid);
 
             // Coverage and the three class definitions are all read before the rule sets. Each one
             // is skipped when its offset is zero.
             if (coverageOffset > 0)
             {
-                variableToken.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
-                table.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+                stream.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
+                table.containerHeader = CoverageTable.CheckTreeNode(stream);
             }
 
             if (backtrackClassOffset > 0)
             {
-                variableToken.Seek(start + backtrackClassOffset, System.IO.SeekOrigin.Begin);
-                table.nextLock = ClassDefinitionTable.CheckTreeNode(variableToken);
+                stream.Seek(start + backtrackClassOffset, System.IO.SeekOrigin.Begin);
+                table.nextLock = ClassDefinitionTable.CheckTreeNode(stream);
             }
 
             if (inputClassOffset > 0)
             {
-                variableToken.Seek(start + inputClassOffset, System.IO.SeekOrigin.Begin);
-                table.lastUserData = ClassDefinitionTable.CheckTreeNode(variableToken);
+                stream.Seek(start + inputClassOffset, System.IO.SeekOrigin.Begin);
+                table.lastUserData = ClassDefinitionTable.CheckTreeNode(stream);
             }
 
             if (lookaheadClassOffset > 0)
             {
-                variableToken.Seek(start + lookaheadClassOffset, System.IO.SeekOrigin.Begin);
-                table.queryCount = ClassDefinitionTable.CheckTreeNode(variableToken);
+                stream.Seek(start + lookaheadClassOffset, System.IO.SeekOrigin.Begin);
+                table.queryCount = ClassDefinitionTable.CheckTreeNode(stream);
             }
             table.fontHeader = new ChainedSequenceRule[(int)setCount][];
 
@@ -798,15 +798,15 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (setOffsets[set] != 0)
                 {
-                    variableToken.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
-                    ushort ruleCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(variableToken, ref table.isValid);
+                    stream.Seek(start + setOffsets[set], System.IO.SeekOrigin.Begin);
+                    ushort ruleCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ClearStream(stream, ref table.isValid);
                     ushort[] ruleOffsets = new ushort[(int)ruleCount];
-                    Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(variableToken, ruleOffsets, ref table.isValid);
+                    Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.BuildAssembly(stream, ruleOffsets, ref table.isValid);
                     table.fontHeader[set] = new ChainedSequenceRule[(int)ruleCount];
                     for (int rule = 0; rule < ruleCount; rule++)
                     {
-                        variableToken.Seek(start + setOffsets[set] + ruleOffsets[rule], System.IO.SeekOrigin.Begin);
-                        table.fontHeader[set][rule] = ChainedSequenceRule.CheckTreeNode(variableToken);
+                        stream.Seek(start + setOffsets[set] + ruleOffsets[rule], System.IO.SeekOrigin.Begin);
+                        table.fontHeader[set][rule] = ChainedSequenceRule.CheckTreeNode(stream);
                     }
                 }
             }

@@ -142,29 +142,29 @@ namespace Mivoza.Pdf.NetStandard
             childFilter = new List<int>();
         }
 
-        internal static OtfGsubTable CheckTreeNode(Stream variableToken, uint rootSession, OtfFeatureOptions userDataLength)
+        internal static OtfGsubTable CheckTreeNode(Stream stream, uint rootSession, OtfFeatureOptions userDataLength)
         {
-            long initialPosition = variableToken.Position;
+            long initialPosition = stream.Position;
             OtfGsubTable test = new OtfGsubTable();
 
             if (rootSession > 0)
             {
-                test.IsValid = ((initialPosition + rootSession > variableToken.Length) ? false : true);
+                test.IsValid = ((initialPosition + rootSession > stream.Length) ? false : true);
             }
 
-            test.variableToken = ClearStream(variableToken, ref test.isValid);
-            test.rootSession = ClearStream(variableToken, ref test.isValid);
-            test.lastCategory = ClearStream(variableToken, ref test.isValid);
-            test.currentWrapper = ClearStream(variableToken, ref test.isValid);
-            test.lineMap = ClearStream(variableToken, ref test.isValid);
+            test.variableToken = ClearStream(stream, ref test.isValid);
+            test.rootSession = ClearStream(stream, ref test.isValid);
+            test.lastCategory = ClearStream(stream, ref test.isValid);
+            test.currentWrapper = ClearStream(stream, ref test.isValid);
+            test.lineMap = ClearStream(stream, ref test.isValid);
 
-            long dataPosition = variableToken.Seek(initialPosition + test.lastCategory, SeekOrigin.Begin);
+            long dataPosition = stream.Seek(initialPosition + test.lastCategory, SeekOrigin.Begin);
 
-            test.idCollection = OtfScriptListTable.CheckTreeNode(variableToken, 0);
+            test.idCollection = OtfScriptListTable.CheckTreeNode(stream, 0);
 
-            dataPosition = variableToken.Seek(initialPosition + test.currentWrapper, SeekOrigin.Begin);
+            dataPosition = stream.Seek(initialPosition + test.currentWrapper, SeekOrigin.Begin);
 
-            test.lastData = FeatureListTable.CheckTreeNode(variableToken, 0, userDataLength);
+            test.lastData = FeatureListTable.CheckTreeNode(stream, 0, userDataLength);
 
             if (userDataLength.HasLang)
             {
@@ -206,9 +206,9 @@ namespace Mivoza.Pdf.NetStandard
                 test.ReduceStream(test.childFilter, FeatureTag.pathAvailable);
             }
 
-            dataPosition = variableToken.Seek(initialPosition + test.lineMap, SeekOrigin.Begin);
+            dataPosition = stream.Seek(initialPosition + test.lineMap, SeekOrigin.Begin);
 
-            test.previousUri = LookupListTable.CheckTreeNode(variableToken, 0, test, null);
+            test.previousUri = LookupListTable.CheckTreeNode(stream, 0, test, null);
 
             return test;
         }

@@ -43,13 +43,13 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static OtfLigature CheckTreeNode(Stream variableToken)
+        internal static OtfLigature CheckTreeNode(Stream stream)
         {
             OtfLigature retval = new OtfLigature();
-            retval.queryCache = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort statHandler = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.queryCache = OtfTable.ClearStream(stream, ref retval.isValid);
+            ushort statHandler = OtfTable.ClearStream(stream, ref retval.isValid);
             retval.pathLength = new ushort[statHandler - 1];
-            OtfTable.BuildAssembly(variableToken, retval.pathLength, ref retval.isValid);
+            OtfTable.BuildAssembly(stream, retval.pathLength, ref retval.isValid);
             return retval;
         }
     }

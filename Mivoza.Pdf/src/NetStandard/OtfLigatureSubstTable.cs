@@ -78,32 +78,32 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static OtfLigatureSubstTable CheckTreeNode(Stream variableToken)
+        internal static OtfLigatureSubstTable CheckTreeNode(Stream stream)
         {
-            long offset = variableToken.Position;
+            long offset = stream.Position;
             OtfLigatureSubstTable retval = new OtfLigatureSubstTable();
-            retval.generatorLength = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            retval.logHeader = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort cacheKey = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.generatorLength = OtfTable.ClearStream(stream, ref retval.isValid);
+            retval.logHeader = OtfTable.ClearStream(stream, ref retval.isValid);
+            ushort cacheKey = OtfTable.ClearStream(stream, ref retval.isValid);
             ushort[] pathLength = new ushort[cacheKey];
-            OtfTable.BuildAssembly(variableToken, pathLength, ref retval.isValid);
+            OtfTable.BuildAssembly(stream, pathLength, ref retval.isValid);
             if (retval.logHeader > 0)
             {
-                variableToken.Seek(offset + retval.logHeader, SeekOrigin.Begin);
-                retval.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+                stream.Seek(offset + retval.logHeader, SeekOrigin.Begin);
+                retval.containerHeader = CoverageTable.CheckTreeNode(stream);
             }
             retval.lastOutput = new OtfLigature[cacheKey][];
             for (int i = 0; i < cacheKey; ++i)
             {
-                variableToken.Seek(offset + pathLength[i], SeekOrigin.Begin);
-                ushort securityContext = OtfTable.ClearStream(variableToken, ref retval.isValid);
+                stream.Seek(offset + pathLength[i], SeekOrigin.Begin);
+                ushort securityContext = OtfTable.ClearStream(stream, ref retval.isValid);
                 ushort[] directoryPath = new ushort[securityContext];
-                OtfTable.BuildAssembly(variableToken, directoryPath, ref retval.isValid);
+                OtfTable.BuildAssembly(stream, directoryPath, ref retval.isValid);
                 retval.lastOutput[i] = new OtfLigature[securityContext];
                 for (int j = 0; j < securityContext; ++j)
                 {
-                    variableToken.Seek(offset + pathLength[i] + directoryPath[j], SeekOrigin.Begin);
-                    retval.lastOutput[i][j] = OtfLigature.CheckTreeNode(variableToken);
+                    stream.Seek(offset + pathLength[i] + directoryPath[j], SeekOrigin.Begin);
+                    retval.lastOutput[i][j] = OtfLigature.CheckTreeNode(stream);
                 }
             }
             return retval;

@@ -12,18 +12,18 @@ internal class OtfMarkArray : OtfTable
     {
     }
 
-    internal static MarkRecord[] CheckTreeNode(Stream variableToken)
+    internal static MarkRecord[] CheckTreeNode(Stream stream)
     {
         MarkRecord[] array = null;
         var generatorAvailable = true;
         // Anchor offsets in the records are relative to the array start, so it is passed to each
         // record.
-        uint start = (uint)variableToken.Position;
-        ushort count = OtfTable.ClearStream(variableToken, ref generatorAvailable);
+        uint start = (uint)stream.Position;
+        ushort count = OtfTable.ClearStream(stream, ref generatorAvailable);
         array = new MarkRecord[(int)count];
         for (ushort i = 0; i < count; i++)
         {
-            array[(int)i] = MarkRecord.CheckTreeNode(variableToken, start);
+            array[(int)i] = MarkRecord.CheckTreeNode(stream, start);
         }
 
         return array;

@@ -24,45 +24,45 @@ internal class OtfMarkBasePosTable : PositioningSubtable
         set { generatorLength = value; }
     }
 
-    internal new static OtfMarkBasePosTable CheckTreeNode(Stream variableToken)
+    internal new static OtfMarkBasePosTable CheckTreeNode(Stream stream)
     {
         // Every top-level offset is relative to this starting position.
-        long position = variableToken.Position;
+        long position = stream.Position;
         var viewEditor = new OtfMarkBasePosTable();
-        viewEditor.generatorLength = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
-        ushort markCoverageOffset = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
-        ushort baseCoverageOffset = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
-        ushort classCount = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
-        ushort baseArrayOffset = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
+        viewEditor.generatorLength = OtfTable.ClearStream(stream, ref viewEditor.isValid);
+        ushort markCoverageOffset = OtfTable.ClearStream(stream, ref viewEditor.isValid);
+        ushort baseCoverageOffset = OtfTable.ClearStream(stream, ref viewEditor.isValid);
+        ushort classCount = OtfTable.ClearStream(stream, ref viewEditor.isValid);
+        ushort offset = OtfTable.ClearStream(stream, ref viewEditor.isValid);
+        ushort baseArrayOffset = OtfTable.ClearStream(stream, ref viewEditor.isValid);
         if (markCoverageOffset > 0)
         {
-            variableToken.Seek(position + markCoverageOffset, SeekOrigin.Begin);
-            viewEditor.cancelHandle = CoverageTable.CheckTreeNode(variableToken);
+            stream.Seek(position + markCoverageOffset, SeekOrigin.Begin);
+            viewEditor.cancelHandle = CoverageTable.CheckTreeNode(stream);
         }
 
         if (baseCoverageOffset > 0)
         {
-            variableToken.Seek(position + baseCoverageOffset, SeekOrigin.Begin);
-            viewEditor.generatorInstance = CoverageTable.CheckTreeNode(variableToken);
+            stream.Seek(position + baseCoverageOffset, SeekOrigin.Begin);
+            viewEditor.generatorInstance = CoverageTable.CheckTreeNode(stream);
         }
 
         if (offset > 0)
         {
-            variableToken.Seek(position + offset, SeekOrigin.Begin);
-            viewEditor.valuesCache = OtfMarkArray.CheckTreeNode(variableToken);
+            stream.Seek(position + offset, SeekOrigin.Begin);
+            viewEditor.valuesCache = OtfMarkArray.CheckTreeNode(stream);
         }
 
         // The base array holds a base count and then baseCount by classCount anchor offsets,
         // row-major per base.
         if (baseArrayOffset > 0)
         {
-            variableToken.Seek(position + baseArrayOffset, SeekOrigin.Begin);
-            ushort baseCount = OtfTable.ClearStream(variableToken, ref viewEditor.isValid);
+            stream.Seek(position + baseArrayOffset, SeekOrigin.Begin);
+            ushort baseCount = OtfTable.ClearStream(stream, ref viewEditor.isValid);
             // For example, 3 bases and 2 classes give 6 offsets, and base 1, class 0 is at index
             // 2.
             ushort[] array = new ushort[(int)baseCount * (int)classCount];
-            OtfTable.BuildAssembly(variableToken, array, ref viewEditor.isValid);
+            OtfTable.BuildAssembly(stream, array, ref viewEditor.isValid);
             viewEditor.previousColor = new OtfAnchorTable[(int)baseCount][];
             for (int i = 0; i < baseCount; i++)
             {
@@ -73,8 +73,8 @@ internal class OtfMarkBasePosTable : PositioningSubtable
                     {
                         // Anchor offsets are relative to the base array, not to the subtable
                         // start.
-                        variableToken.Seek(position + baseArrayOffset + array[i * (int)classCount + j], SeekOrigin.Begin);
-                        viewEditor.previousColor[i][j] = OtfAnchorTable.CheckTreeNode(variableToken);
+                        stream.Seek(position + baseArrayOffset + array[i * (int)classCount + j], SeekOrigin.Begin);
+                        viewEditor.previousColor[i][j] = OtfAnchorTable.CheckTreeNode(stream);
                     }
                 }
             }

@@ -24,54 +24,54 @@ internal class OtfMarkLigPosTable : PositioningSubtable
         set { generatorLength = value; }
     }
 
-    internal new static OtfMarkLigPosTable CheckTreeNode(Stream variableToken)
+    internal new static OtfMarkLigPosTable CheckTreeNode(Stream stream)
     {
         // Every top-level offset is relative to this starting position.
-        long position = variableToken.Position;
+        long position = stream.Position;
         var streamSerializer = new OtfMarkLigPosTable();
-        streamSerializer.generatorLength = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
-        ushort markCoverageOffset = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
-        ushort ligatureCoverageOffset = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
-        ushort classCount = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
-        ushort offset = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
-        ushort ligatureArrayOffset = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
+        streamSerializer.generatorLength = OtfTable.ClearStream(stream, ref streamSerializer.isValid);
+        ushort markCoverageOffset = OtfTable.ClearStream(stream, ref streamSerializer.isValid);
+        ushort ligatureCoverageOffset = OtfTable.ClearStream(stream, ref streamSerializer.isValid);
+        ushort classCount = OtfTable.ClearStream(stream, ref streamSerializer.isValid);
+        ushort offset = OtfTable.ClearStream(stream, ref streamSerializer.isValid);
+        ushort ligatureArrayOffset = OtfTable.ClearStream(stream, ref streamSerializer.isValid);
         if (markCoverageOffset > 0)
         {
-            variableToken.Seek(position + markCoverageOffset, SeekOrigin.Begin);
-            streamSerializer.cancelHandle = CoverageTable.CheckTreeNode(variableToken);
+            stream.Seek(position + markCoverageOffset, SeekOrigin.Begin);
+            streamSerializer.cancelHandle = CoverageTable.CheckTreeNode(stream);
         }
 
         if (ligatureCoverageOffset > 0)
         {
-            variableToken.Seek(position + ligatureCoverageOffset, SeekOrigin.Begin);
-            streamSerializer.queryCollection = CoverageTable.CheckTreeNode(variableToken);
+            stream.Seek(position + ligatureCoverageOffset, SeekOrigin.Begin);
+            streamSerializer.queryCollection = CoverageTable.CheckTreeNode(stream);
         }
 
         if (offset > 0)
         {
-            variableToken.Seek(position + offset, SeekOrigin.Begin);
-            streamSerializer.valuesCache = OtfMarkArray.CheckTreeNode(variableToken);
+            stream.Seek(position + offset, SeekOrigin.Begin);
+            streamSerializer.valuesCache = OtfMarkArray.CheckTreeNode(stream);
         }
 
         if (ligatureArrayOffset > 0)
         {
-            variableToken.Seek(position + ligatureArrayOffset, SeekOrigin.Begin);
-            ushort ligatureCount = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
+            stream.Seek(position + ligatureArrayOffset, SeekOrigin.Begin);
+            ushort ligatureCount = OtfTable.ClearStream(stream, ref streamSerializer.isValid);
             ushort[] array = new ushort[(int)ligatureCount];
-            OtfTable.BuildAssembly(variableToken, array, ref streamSerializer.isValid);
+            OtfTable.BuildAssembly(stream, array, ref streamSerializer.isValid);
             // Indexed by ligature, then component, then mark class.
             streamSerializer.firstData = new OtfAnchorTable[(int)ligatureCount][][];
             for (int i = 0; i < ligatureCount; i++)
             {
                 // A ligature attach table offset is relative to the ligature array; a zero offset
                 // is not skipped here.
-                variableToken.Seek(position + ligatureArrayOffset + array[i], SeekOrigin.Begin);
-                ushort componentCount = OtfTable.ClearStream(variableToken, ref streamSerializer.isValid);
+                stream.Seek(position + ligatureArrayOffset + array[i], SeekOrigin.Begin);
+                ushort componentCount = OtfTable.ClearStream(stream, ref streamSerializer.isValid);
                 streamSerializer.firstData[i] = new OtfAnchorTable[(int)componentCount][];
                 // Anchors are row-major by component, so component j and class k are at index j
                 // times classCount plus k.
                 ushort[] array2 = new ushort[(int)componentCount * (int)classCount];
-                OtfTable.BuildAssembly(variableToken, array2, ref streamSerializer.isValid);
+                OtfTable.BuildAssembly(stream, array2, ref streamSerializer.isValid);
                 for (int j = 0; j < componentCount; j++)
                 {
                     streamSerializer.firstData[i][j] = new OtfAnchorTable[(int)classCount];
@@ -82,8 +82,8 @@ internal class OtfMarkLigPosTable : PositioningSubtable
                         {
                             // Anchor offsets are relative to their ligature attach table, so three
                             // offsets are added to the subtable start.
-                            variableToken.Seek(position + ligatureArrayOffset + array[i] + array2[j * (int)classCount + k], SeekOrigin.Begin);
-                            streamSerializer.firstData[i][j][k] = OtfAnchorTable.CheckTreeNode(variableToken);
+                            stream.Seek(position + ligatureArrayOffset + array[i] + array2[j * (int)classCount + k], SeekOrigin.Begin);
+                            streamSerializer.firstData[i][j][k] = OtfAnchorTable.CheckTreeNode(stream);
                         }
                     }
                 }

@@ -82,30 +82,30 @@ namespace Mivoza.Pdf.NetStandard {
 	   /// Reads the subtable starting at the stream's current position; every offset in it is
 	   /// relative to that start, so the position is captured before any read.
 	   /// </summary>
-	   internal static OtfMultipleSubstTable CheckTreeNode(Stream variableToken)
+	   internal static OtfMultipleSubstTable CheckTreeNode(Stream stream)
 	   {
-		   long originalPos = variableToken.Position;
+		   long originalPos = stream.Position;
 		   OtfMultipleSubstTable table = new OtfMultipleSubstTable();
 
-		   table.generatorLength = ClearStream(variableToken, ref  table.isValid);
+		   table.generatorLength = ClearStream(stream, ref  table.isValid);
 
-		   table.logHeader = ClearStream(variableToken, ref table.isValid);
+		   table.logHeader = ClearStream(stream, ref table.isValid);
 		   // Number of substitute sequences; one offset per covered glyph follows.
-		   ushort rangeCount = ClearStream(variableToken, ref  table.isValid);
+		   ushort rangeCount = ClearStream(stream, ref  table.isValid);
 
 		   ushort[] rangeOffsets = new ushort[rangeCount];
 		   // All offsets are read before any seek, because the seeks below move the stream away
 		   // from this offset array.
-		   BuildAssembly(variableToken, rangeOffsets, ref  table.isValid);
+		   BuildAssembly(stream, rangeOffsets, ref  table.isValid);
 
 
 		   // A zero coverage offset leaves the coverage table null, and then ReduceDomain returns
 		   // its input unchanged.
 		   if (table.logHeader > 0)
 		   {
-			   variableToken.Seek(originalPos + table.logHeader, System.IO.SeekOrigin.Begin);
+			   stream.Seek(originalPos + table.logHeader, System.IO.SeekOrigin.Begin);
 
-			   table.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+			   table.containerHeader = CoverageTable.CheckTreeNode(stream);
 		   }
 
 		   table.rootUri = new ushort[rangeCount][];
@@ -114,14 +114,14 @@ namespace Mivoza.Pdf.NetStandard {
 		   {
 			   // Each sequence is read from its own offset, so the order of sequences in the data
 			   // does not matter.
-			   variableToken.Seek(originalPos + rangeOffsets[rangeIndex], System.IO.SeekOrigin.Begin);
+			   stream.Seek(originalPos + rangeOffsets[rangeIndex], System.IO.SeekOrigin.Begin);
 
-			   ushort glyphCount = ClearStream(variableToken, ref  table.isValid);
+			   ushort glyphCount = ClearStream(stream, ref  table.isValid);
 
 			   // A glyph count of zero gives an empty sequence, so that glyph is deleted from the
 			   // output.
 			   table.rootUri[rangeIndex] = new ushort[glyphCount];
-			   BuildAssembly(variableToken, table.rootUri[rangeIndex], ref  table.isValid);
+			   BuildAssembly(stream, table.rootUri[rangeIndex], ref  table.isValid);
 		   }
 
 		   return table;

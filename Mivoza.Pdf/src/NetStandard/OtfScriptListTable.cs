@@ -31,41 +31,41 @@ namespace Mivoza.Pdf.NetStandard
             get { return scripts; }
         }
 
-        internal static OtfScriptListTable CheckTreeNode(Stream variableToken, int rootSession)
+        internal static OtfScriptListTable CheckTreeNode(Stream stream, int rootSession)
         {
-            long originalPos = variableToken.Position;
+            long originalPos = stream.Position;
             OtfScriptListTable table = new OtfScriptListTable();
 
             if (rootSession > 0)
-                table.IsValid = (originalPos + rootSession <= variableToken.Length);
+                table.IsValid = (originalPos + rootSession <= stream.Length);
 
-            table.scriptCount = ClearStream(variableToken, ref table.isValid);
+            table.scriptCount = ClearStream(stream, ref table.isValid);
             uint[] tags = new uint[table.scriptCount];
             ushort[] offsets = new ushort[table.scriptCount];
             for (int i = 0; i < table.scriptCount && table.isValid; i++)
             {
-                tags[i] = ListQueue(variableToken, ref table.isValid);
-                offsets[i] = ClearStream(variableToken, ref table.isValid);
+                tags[i] = ListQueue(stream, ref table.isValid);
+                offsets[i] = ClearStream(stream, ref table.isValid);
             }
 
             for (int i = 0; i < table.scriptCount && table.isValid; i++)
             {
                 long scriptStart = originalPos + offsets[i];
-                variableToken.Position = scriptStart;
-                ushort defaultLangSysOffset = ClearStream(variableToken, ref table.isValid);
+                stream.Position = scriptStart;
+                ushort defaultLangSysOffset = ClearStream(stream, ref table.isValid);
                 ushort[] featureIndices = new ushort[0];
                 if (defaultLangSysOffset != 0)
                 {
                     // LangSys: lookupOrder, requiredFeatureIndex, featureIndexCount, indices.
-                    variableToken.Position = scriptStart + defaultLangSysOffset + 4;
-                    ushort featureCount = ClearStream(variableToken, ref table.isValid);
+                    stream.Position = scriptStart + defaultLangSysOffset + 4;
+                    ushort featureCount = ClearStream(stream, ref table.isValid);
                     featureIndices = new ushort[featureCount];
-                    BuildAssembly(variableToken, featureIndices, ref table.isValid);
+                    BuildAssembly(stream, featureIndices, ref table.isValid);
                 }
                 table.scripts[tags[i]] = featureIndices;
             }
 
-            variableToken.Position = originalPos;
+            stream.Position = originalPos;
             return table;
         }
     }

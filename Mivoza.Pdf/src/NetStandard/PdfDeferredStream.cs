@@ -11,9 +11,9 @@ namespace Mivoza.Pdf.NetStandard
 		protected Stream urlHandle;
 		private bool propStoreInstance;
 		internal ConfigStack activeHandler;
-		internal PdfDeferredStream(Stream variableToken, bool rootSession)
+		internal PdfDeferredStream(Stream stream, bool rootSession)
 		{
-			this.urlHandle = variableToken;
+			this.urlHandle = stream;
 			this.propStoreInstance = rootSession;
 			PdfIndirectObject domainFactory = new PdfIndirectObject(new PdfCosNumber());
 			this[PdfNames.Length] = domainFactory;

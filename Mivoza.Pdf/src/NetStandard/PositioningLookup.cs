@@ -19,57 +19,57 @@ internal class PositioningLookup : LookupTable
         get { return captionInitialized; }
     }
 
-    internal new static PositioningLookup CheckTreeNode(Stream variableToken, int rootSession, OtfGposTable userDataLength)
+    internal new static PositioningLookup CheckTreeNode(Stream stream, int rootSession, OtfGposTable userDataLength)
     {
-        long position = variableToken.Position;
+        long position = stream.Position;
         var componentEventArgs = new PositioningLookup();
         // A positive length marks the lookup invalid when it would run past the end of the stream;
         // zero or less skips the check.
         if (rootSession > 0)
         {
-            componentEventArgs.IsValid = position + rootSession <= variableToken.Length;
+            componentEventArgs.IsValid = position + rootSession <= stream.Length;
         }
 
         // Fills in the lookup type and subtable offsets used by the loop below.
-        LookupTable.HidePage(componentEventArgs, variableToken);
+        LookupTable.HidePage(componentEventArgs, stream);
         componentEventArgs.captionInitialized = new PositioningSubtable[componentEventArgs.rootQuery.Length];
         for (int i = 0; i < componentEventArgs.rootQuery.Length; i++)
         {
             // Subtable offsets are relative to the lookup start.
-            variableToken.Seek(position + componentEventArgs.rootQuery[i], SeekOrigin.Begin);
+            stream.Seek(position + componentEventArgs.rootQuery[i], SeekOrigin.Begin);
             ushort queryID = componentEventArgs.queryID;
             switch (queryID)
             {
                 case 1:
-                    componentEventArgs.captionInitialized[i] = OtfSinglePosTable.CheckTreeNode(variableToken);
+                    componentEventArgs.captionInitialized[i] = OtfSinglePosTable.CheckTreeNode(stream);
                     break;
                 case 2:
-                    componentEventArgs.captionInitialized[i] = OtfPairPosTable.CheckTreeNode(variableToken);
+                    componentEventArgs.captionInitialized[i] = OtfPairPosTable.CheckTreeNode(stream);
                     break;
                 case 3:
-                    componentEventArgs.captionInitialized[i] = CursiveAttachmentSubtable.CheckTreeNode(variableToken);
+                    componentEventArgs.captionInitialized[i] = CursiveAttachmentSubtable.CheckTreeNode(stream);
                     break;
                 case 4:
-                    componentEventArgs.captionInitialized[i] = OtfMarkBasePosTable.CheckTreeNode(variableToken);
+                    componentEventArgs.captionInitialized[i] = OtfMarkBasePosTable.CheckTreeNode(stream);
                     break;
                 case 5:
-                    componentEventArgs.captionInitialized[i] = OtfMarkLigPosTable.CheckTreeNode(variableToken);
+                    componentEventArgs.captionInitialized[i] = OtfMarkLigPosTable.CheckTreeNode(stream);
                     break;
                 case 6:
-                    componentEventArgs.captionInitialized[i] = OtfMarkMarkPosTable.CheckTreeNode(variableToken);
+                    componentEventArgs.captionInitialized[i] = OtfMarkMarkPosTable.CheckTreeNode(stream);
                     break;
                 case 7:
-                    componentEventArgs.captionInitialized[i] = OtfContextPosTable.CheckTreeNode(variableToken, userDataLength);
+                    componentEventArgs.captionInitialized[i] = OtfContextPosTable.CheckTreeNode(stream, userDataLength);
                     break;
                 case 8:
-                    componentEventArgs.captionInitialized[i] = OtfChainContextPosTable.CheckTreeNode(variableToken, userDataLength);
+                    componentEventArgs.captionInitialized[i] = OtfChainContextPosTable.CheckTreeNode(stream, userDataLength);
                     break;
                 // Type 9 unwraps an extension subtable; the wrapped type returned through the out
                 // value is not used.
                 case 9:
                     {
                         ushort extensionType;
-                        componentEventArgs.captionInitialized[i] = OtfExtensionPosTable.CheckTreeNode(variableToken, userDataLength, out extensionType);
+                        componentEventArgs.captionInitialized[i] = OtfExtensionPosTable.CheckTreeNode(stream, userDataLength, out extensionType);
                         break;
                     }
             }

@@ -40,15 +40,15 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static SequenceRule CheckTreeNode(Stream variableToken)
+        internal static SequenceRule CheckTreeNode(Stream stream)
         {
             SequenceRule retval = new SequenceRule();
-            retval.queryList = OtfTable.ClearStream(variableToken, ref retval.isValid);
-            ushort dataView = OtfTable.ClearStream(variableToken, ref retval.isValid);
+            retval.queryList = OtfTable.ClearStream(stream, ref retval.isValid);
+            ushort dataView = OtfTable.ClearStream(stream, ref retval.isValid);
             retval.rootMessage = new ushort[retval.queryList - 1];
-            OtfTable.BuildAssembly(variableToken, retval.rootMessage, ref retval.isValid);
+            OtfTable.BuildAssembly(stream, retval.rootMessage, ref retval.isValid);
             retval.lastCancel = new ushort[dataView * 2];
-            OtfTable.BuildAssembly(variableToken, retval.lastCancel, ref retval.isValid);
+            OtfTable.BuildAssembly(stream, retval.lastCancel, ref retval.isValid);
             return retval;
         }
     }

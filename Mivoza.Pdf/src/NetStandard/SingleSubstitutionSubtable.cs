@@ -113,27 +113,27 @@ namespace Mivoza.Pdf.NetStandard {
 		/// <summary>
 		/// Offsets are relative to the stream position on entry, which is captured before any read.
 		/// </summary>
-		internal static SingleSubstitutionSubtable CheckTreeNode(Stream variableToken)
+		internal static SingleSubstitutionSubtable CheckTreeNode(Stream stream)
 		{
-			long originalPos = variableToken.Position;
+			long originalPos = stream.Position;
 			SingleSubstitutionSubtable table = new SingleSubstitutionSubtable();
 
-			table.generatorLength = ClearStream(variableToken, ref  table.isValid);
+			table.generatorLength = ClearStream(stream, ref  table.isValid);
 
-			table.logHeader = ClearStream(variableToken, ref  table.isValid);
+			table.logHeader = ClearStream(stream, ref  table.isValid);
 
 			// Format 1 stores a signed delta and format 2 stores a glyph array; any other format
 			// marks the table invalid but still reads the coverage.
 			switch (table.generatorLength)
 			{
 				case 1:
-					table.outputCollection = LoadDeployment(variableToken, ref  table.isValid);
+					table.outputCollection = LoadDeployment(stream, ref  table.isValid);
 					break;
 
 				case 2:
-					table.queryList = ClearStream(variableToken, ref  table.isValid);
+					table.queryList = ClearStream(stream, ref  table.isValid);
 					table.firstWindow = new ushort[table.queryList];
-					BuildAssembly(variableToken, table.firstWindow, ref  table.isValid);
+					BuildAssembly(stream, table.firstWindow, ref  table.isValid);
 					break;
 
 				default:
@@ -145,9 +145,9 @@ namespace Mivoza.Pdf.NetStandard {
 			// fields.
 			if (table.logHeader > 0)
 			{
-				variableToken.Seek(originalPos + table.logHeader, System.IO.SeekOrigin.Begin);
+				stream.Seek(originalPos + table.logHeader, System.IO.SeekOrigin.Begin);
 
-				table.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+				table.containerHeader = CoverageTable.CheckTreeNode(stream);
 			}
 
 			return table;

@@ -25,44 +25,44 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static SubstitutionLookup CheckTreeNode(Stream variableToken, int rootSession, OtfGsubTable userDataLength)
+        internal static SubstitutionLookup CheckTreeNode(Stream stream, int rootSession, OtfGsubTable userDataLength)
         {
-            long offset = variableToken.Position;
+            long offset = stream.Position;
             SubstitutionLookup retval = new SubstitutionLookup();
             if (rootSession > 0)
             {
-                retval.IsValid = offset + rootSession <= variableToken.Length;
+                retval.IsValid = offset + rootSession <= stream.Length;
             }
-            LookupTable.HidePage(retval, variableToken);
+            LookupTable.HidePage(retval, stream);
             retval.captionInitialized = new SubstitutionSubtable[retval.rootQuery.Length];
             for (int i = 0; i < retval.rootQuery.Length; ++i)
             {
-                long lastOffset = variableToken.Seek(offset + retval.rootQuery[i], SeekOrigin.Begin);
+                long lastOffset = stream.Seek(offset + retval.rootQuery[i], SeekOrigin.Begin);
                 switch (retval.queryID)
                 {
                     case QueueProvider.propStoreInstance:
                         continue;
                     case QueueProvider.variableToken: // Simple
-                        retval.captionInitialized[i] = SingleSubstitutionSubtable.CheckTreeNode(variableToken);
+                        retval.captionInitialized[i] = SingleSubstitutionSubtable.CheckTreeNode(stream);
                         continue;
                     case QueueProvider.rootSession: // Multiple
-                        retval.captionInitialized[i] = OtfMultipleSubstTable.CheckTreeNode(variableToken);
+                        retval.captionInitialized[i] = OtfMultipleSubstTable.CheckTreeNode(stream);
                         continue;
                     case QueueProvider.userDataLength: // Alternate
-                        retval.captionInitialized[i] = OtfAlternateSubstTable.CheckTreeNode(variableToken);
+                        retval.captionInitialized[i] = OtfAlternateSubstTable.CheckTreeNode(stream);
                         continue;
                     case QueueProvider.propStoreMap: // Ligature
-                        retval.captionInitialized[i] = OtfLigatureSubstTable.CheckTreeNode(variableToken);
+                        retval.captionInitialized[i] = OtfLigatureSubstTable.CheckTreeNode(stream);
                         continue;
                     case QueueProvider.generatorAvailable: // Context
-                        retval.captionInitialized[i] = ContextSubstitutionSubtable.CheckTreeNode(variableToken, userDataLength);
+                        retval.captionInitialized[i] = ContextSubstitutionSubtable.CheckTreeNode(stream, userDataLength);
                         continue;
                     case QueueProvider.captionHandle: // ChainingContext
-                        retval.captionInitialized[i] = OtfChainContextSubstTable.CheckTreeNode(variableToken, userDataLength);
+                        retval.captionInitialized[i] = OtfChainContextSubstTable.CheckTreeNode(stream, userDataLength);
                         continue;
                     case QueueProvider.urlHandle: // ExtensionSubstitution
                         ushort eventStream;
-                        retval.captionInitialized[i] = ExtensionSubstitutionSubtable.CheckTreeNode(variableToken, userDataLength, out eventStream);
+                        retval.captionInitialized[i] = ExtensionSubstitutionSubtable.CheckTreeNode(stream, userDataLength, out eventStream);
                         continue;
                 }
             }
