@@ -40,18 +40,18 @@ namespace Mivoza.Pdf.NetStandard
         /// whose profile stream has /N equal to 4. Any other form, or no /ColorSpace entry, gives
         /// false.
         /// </summary>
-        private bool IsCmykColorSpace(PdfCosDictionary variableToken)
+        private bool IsCmykColorSpace(PdfCosDictionary dictionary)
         {
             bool iccCmyk = false;
 
-            PdfCosName nameToken = variableToken[PdfNames.ColorSpace] as PdfCosName;
+            PdfCosName nameToken = dictionary[PdfNames.ColorSpace] as PdfCosName;
             if (nameToken != null)
             {
                 iccCmyk = (nameToken.Value == "/DeviceCMYK" || nameToken.Value == "/CMYK");
             }
             else
             {
-                PdfCosArray colorSpaceArray = variableToken[PdfNames.ColorSpace] as PdfCosArray;
+                PdfCosArray colorSpaceArray = dictionary[PdfNames.ColorSpace] as PdfCosArray;
                 if (colorSpaceArray != null)
                 {
                     if (colorSpaceArray.Length > 0)
