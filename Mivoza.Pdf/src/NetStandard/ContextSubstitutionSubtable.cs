@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static ContextSubstitutionSubtable CheckTreeNode(Stream stream, OtfGsubTable rootSession)
+        internal static ContextSubstitutionSubtable CheckTreeNode(Stream stream, OtfGsubTable gsubTable)
         {
             long cacheSize = stream.Position;
             ContextSubstitutionSubtable bannerFrame = null;
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             if (bannerFrame != null)
             {
-                bannerFrame.timerInstance = rootSession;
+                bannerFrame.timerInstance = gsubTable;
             }
             return bannerFrame;
         }

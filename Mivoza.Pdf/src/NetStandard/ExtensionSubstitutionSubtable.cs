@@ -12,15 +12,15 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static SubstitutionSubtable CheckTreeNode(Stream stream, OtfGsubTable rootSession, out ushort userDataLength)
+        internal static SubstitutionSubtable CheckTreeNode(Stream stream, OtfGsubTable gsubTable, out ushort extensionLookupType)
         {
             long offset = stream.Position;
             bool eventBinder = true;
             ushort allocateSelection = OtfTable.ClearStream(stream, ref eventBinder);
-            userDataLength = OtfTable.ClearStream(stream, ref eventBinder);
+            extensionLookupType = OtfTable.ClearStream(stream, ref eventBinder);
             uint allocateFile = OtfTable.ListQueue(stream, ref eventBinder);
             long lastOffset = stream.Seek(offset + allocateFile, SeekOrigin.Begin);
-            switch (userDataLength)
+            switch (extensionLookupType)
             {
                 case 1:
                     return SingleSubstitutionSubtable.CheckTreeNode(stream);
@@ -31,9 +31,9 @@ namespace Mivoza.Pdf.NetStandard
                 case 4:
                     return OtfLigatureSubstTable.CheckTreeNode(stream);
                 case 5:
-                    return ContextSubstitutionSubtable.CheckTreeNode(stream, rootSession);
+                    return ContextSubstitutionSubtable.CheckTreeNode(stream, gsubTable);
                 case 6:
-                    return OtfChainContextSubstTable.CheckTreeNode(stream, rootSession);
+                    return OtfChainContextSubstTable.CheckTreeNode(stream, gsubTable);
                 case 7:
                     return null;
                 case 8:

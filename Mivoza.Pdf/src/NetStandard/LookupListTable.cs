@@ -54,16 +54,16 @@ namespace Mivoza.Pdf.NetStandard {
 		}
 
 		/// <summary>
-		/// Offsets are relative to the entry position. A positive rootSession is treated as the
+		/// Offsets are relative to the entry position. A positive tableLength is treated as the
 		/// table length and is checked against the stream length.
 		/// </summary>
-		internal static LookupListTable CheckTreeNode(Stream stream, int rootSession, OtfGsubTable userDataLength, OtfGposTable propStoreMap)
+		internal static LookupListTable CheckTreeNode(Stream stream, int tableLength, OtfGsubTable gsubTable, OtfGposTable gposTable)
 		{
 			long originalPos = stream.Position;
 			LookupListTable table = new LookupListTable();
 
-			if (rootSession > 0)
-				table.IsValid = (originalPos + rootSession <= stream.Length);
+			if (tableLength > 0)
+				table.IsValid = (originalPos + tableLength <= stream.Length);
 
 			table.variableHandle = ClearStream(stream, ref  table.isValid);
 
@@ -73,24 +73,24 @@ namespace Mivoza.Pdf.NetStandard {
 
 			table.idEnabled = new LookupTable[table.variableHandle];
 
-			// Only one of the two readers is used, and userDataLength takes precedence. If both
+			// Only one of the two readers is used, and gsubTable takes precedence. If both
 			// are null, the array keeps null entries.
-			if (userDataLength != null)
+			if (gsubTable != null)
 			{
 				for (int tableIndex = 0; tableIndex < table.variableHandle; tableIndex++)
 				{
 					// The offset array was read first, because each seek here leaves the stream
 					// inside a device table.
 					stream.Seek(originalPos + table.filterCount[tableIndex], System.IO.SeekOrigin.Begin);
-					table.idEnabled[tableIndex] = SubstitutionLookup.CheckTreeNode(stream, 0, userDataLength);
+					table.idEnabled[tableIndex] = SubstitutionLookup.CheckTreeNode(stream, 0, gsubTable);
 				}
 			}
-			else if (propStoreMap != null)
+			else if (gposTable != null)
 			{
 				for (int tableIndex = 0; tableIndex < table.variableHandle; tableIndex++)
 				{
 					stream.Seek(originalPos + table.filterCount[tableIndex], System.IO.SeekOrigin.Begin);
-					table.idEnabled[tableIndex] = PositioningLookup.CheckTreeNode(stream, 0, propStoreMap);
+					table.idEnabled[tableIndex] = PositioningLookup.CheckTreeNode(stream, 0, gposTable);
 				}
 			}
 

@@ -28,7 +28,7 @@ internal class OtfChainContextPosTable : PositioningSubtable
         set { timerInstance = value; }
     }
 
-    internal static OtfChainContextPosTable CheckTreeNode(Stream stream, OtfGposTable rootSession)
+    internal static OtfChainContextPosTable CheckTreeNode(Stream stream, OtfGposTable gposTable)
     {
         OtfChainContextPosTable xmlFileInfo = null;
         bool formatValid = true;
@@ -54,7 +54,7 @@ internal class OtfChainContextPosTable : PositioningSubtable
 
         if (xmlFileInfo != null)
         {
-            xmlFileInfo.timerInstance = rootSession;
+            xmlFileInfo.timerInstance = gposTable;
         }
 
         return xmlFileInfo;

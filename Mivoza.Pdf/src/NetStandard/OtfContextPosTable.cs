@@ -27,7 +27,7 @@ internal class OtfContextPosTable : PositioningSubtable
         set { timerInstance = value; }
     }
 
-    internal new static OtfContextPosTable CheckTreeNode(Stream stream, OtfGposTable rootSession)
+    internal new static OtfContextPosTable CheckTreeNode(Stream stream, OtfGposTable gposTable)
     {
         OtfContextPosTable projectScope = null;
         bool formatValid = true;
@@ -55,7 +55,7 @@ internal class OtfContextPosTable : PositioningSubtable
         // unset.
         if (projectScope != null)
         {
-            projectScope.timerInstance = rootSession;
+            projectScope.timerInstance = gposTable;
         }
 
         return projectScope;

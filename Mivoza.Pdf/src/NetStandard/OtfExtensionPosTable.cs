@@ -13,18 +13,18 @@ internal class OtfExtensionPosTable : SubstitutionSubtable
     {
     }
 
-    internal static PositioningSubtable CheckTreeNode(Stream stream, OtfGposTable rootSession, out ushort userDataLength)
+    internal static PositioningSubtable CheckTreeNode(Stream stream, OtfGposTable gposTable, out ushort extensionLookupType)
     {
         long position = stream.Position;
         bool generatorAvailable = true;
         // The format word is read only to skip over it.
         OtfTable.ClearStream(stream, ref generatorAvailable);
-        userDataLength = OtfTable.ClearStream(stream, ref generatorAvailable);
+        extensionLookupType = OtfTable.ClearStream(stream, ref generatorAvailable);
         // The offset is 32 bits, unlike the 16-bit offsets elsewhere, and counts from the start of
         // this subtable.
         uint offset = OtfTable.ListQueue(stream, ref generatorAvailable);
         stream.Seek(position + offset, SeekOrigin.Begin);
-        switch (userDataLength)
+        switch (extensionLookupType)
         {
             case 1:
                 return OtfSinglePosTable.CheckTreeNode(stream);
@@ -39,9 +39,9 @@ internal class OtfExtensionPosTable : SubstitutionSubtable
             case 6:
                 return OtfMarkMarkPosTable.CheckTreeNode(stream);
             case 7:
-                return OtfContextPosTable.CheckTreeNode(stream, rootSession);
+                return OtfContextPosTable.CheckTreeNode(stream, gposTable);
             case 8:
-                return OtfChainContextPosTable.CheckTreeNode(stream, rootSession);
+                return OtfChainContextPosTable.CheckTreeNode(stream, gposTable);
             // An unknown wrapped type returns null, while the type is still passed out.
             default:
                 return null;

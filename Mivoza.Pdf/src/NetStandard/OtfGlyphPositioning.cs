@@ -528,7 +528,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads a chaining context subtable of format 1, 2 or 3. Any other format, or an
         /// unreadable format word, gives null.
         /// </summary>
-        internal static OtfChainContextSubstTable CheckTreeNode(System.IO.Stream stream, OtfGsubTable rootSession)
+        internal static OtfChainContextSubstTable CheckTreeNode(System.IO.Stream stream, OtfGsubTable gsubTable)
         {
             OtfChainContextSubstTable table = null;
             bool isValid = true;
@@ -555,7 +555,7 @@ namespace Mivoza.Pdf.NetStandard
             // lookups by index.
             if (table != null)
             {
-                table.timerInstance = rootSession;
+                table.timerInstance = gsubTable;
             }
             return table;
         }

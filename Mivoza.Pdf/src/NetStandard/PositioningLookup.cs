@@ -19,15 +19,15 @@ internal class PositioningLookup : LookupTable
         get { return captionInitialized; }
     }
 
-    internal new static PositioningLookup CheckTreeNode(Stream stream, int rootSession, OtfGposTable userDataLength)
+    internal new static PositioningLookup CheckTreeNode(Stream stream, int tableLength, OtfGposTable gposTable)
     {
         long position = stream.Position;
         var componentEventArgs = new PositioningLookup();
         // A positive length marks the lookup invalid when it would run past the end of the stream;
         // zero or less skips the check.
-        if (rootSession > 0)
+        if (tableLength > 0)
         {
-            componentEventArgs.IsValid = position + rootSession <= stream.Length;
+            componentEventArgs.IsValid = position + tableLength <= stream.Length;
         }
 
         // Fills in the lookup type and subtable offsets used by the loop below.
@@ -59,17 +59,17 @@ internal class PositioningLookup : LookupTable
                     componentEventArgs.captionInitialized[i] = OtfMarkMarkPosTable.CheckTreeNode(stream);
                     break;
                 case 7:
-                    componentEventArgs.captionInitialized[i] = OtfContextPosTable.CheckTreeNode(stream, userDataLength);
+                    componentEventArgs.captionInitialized[i] = OtfContextPosTable.CheckTreeNode(stream, gposTable);
                     break;
                 case 8:
-                    componentEventArgs.captionInitialized[i] = OtfChainContextPosTable.CheckTreeNode(stream, userDataLength);
+                    componentEventArgs.captionInitialized[i] = OtfChainContextPosTable.CheckTreeNode(stream, gposTable);
                     break;
                 // Type 9 unwraps an extension subtable; the wrapped type returned through the out
                 // value is not used.
                 case 9:
                     {
                         ushort extensionType;
-                        componentEventArgs.captionInitialized[i] = OtfExtensionPosTable.CheckTreeNode(stream, userDataLength, out extensionType);
+                        componentEventArgs.captionInitialized[i] = OtfExtensionPosTable.CheckTreeNode(stream, gposTable, out extensionType);
                         break;
                     }
             }

@@ -25,13 +25,13 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static SubstitutionLookup CheckTreeNode(Stream stream, int rootSession, OtfGsubTable userDataLength)
+        internal static SubstitutionLookup CheckTreeNode(Stream stream, int tableLength, OtfGsubTable gsubTable)
         {
             long offset = stream.Position;
             SubstitutionLookup retval = new SubstitutionLookup();
-            if (rootSession > 0)
+            if (tableLength > 0)
             {
-                retval.IsValid = offset + rootSession <= stream.Length;
+                retval.IsValid = offset + tableLength <= stream.Length;
             }
             LookupTable.HidePage(retval, stream);
             retval.captionInitialized = new SubstitutionSubtable[retval.rootQuery.Length];
@@ -55,14 +55,14 @@ namespace Mivoza.Pdf.NetStandard
                         retval.captionInitialized[i] = OtfLigatureSubstTable.CheckTreeNode(stream);
                         continue;
                     case QueueProvider.generatorAvailable: // Context
-                        retval.captionInitialized[i] = ContextSubstitutionSubtable.CheckTreeNode(stream, userDataLength);
+                        retval.captionInitialized[i] = ContextSubstitutionSubtable.CheckTreeNode(stream, gsubTable);
                         continue;
                     case QueueProvider.captionHandle: // ChainingContext
-                        retval.captionInitialized[i] = OtfChainContextSubstTable.CheckTreeNode(stream, userDataLength);
+                        retval.captionInitialized[i] = OtfChainContextSubstTable.CheckTreeNode(stream, gsubTable);
                         continue;
                     case QueueProvider.urlHandle: // ExtensionSubstitution
                         ushort eventStream;
-                        retval.captionInitialized[i] = ExtensionSubstitutionSubtable.CheckTreeNode(stream, userDataLength, out eventStream);
+                        retval.captionInitialized[i] = ExtensionSubstitutionSubtable.CheckTreeNode(stream, gsubTable, out eventStream);
                         continue;
                 }
             }
