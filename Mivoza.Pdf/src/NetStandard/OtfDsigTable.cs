@@ -69,13 +69,13 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static OtfDsigTable CheckTreeNode(Stream stream, uint rootSession)
+        internal static OtfDsigTable CheckTreeNode(Stream stream, uint tableLength)
         {
             OtfDsigTable test = new OtfDsigTable();
 
-            if (rootSession > 0)
+            if (tableLength > 0)
             {
-                test.IsValid = ((stream.Position + rootSession > stream.Length) ? false : true);
+                test.IsValid = ((stream.Position + tableLength > stream.Length) ? false : true);
             }
 
             long dataPosition = stream.Position;

@@ -7,14 +7,14 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal class OtfGsubTable : OtfTable
     {
-        private ushort variableToken;
-        private ushort rootSession;
-        private ushort lastCategory;
-        private ushort currentWrapper;
-        private ushort lineMap;
-        private OtfScriptListTable idCollection;
-        private FeatureListTable lastData;
-        private LookupListTable previousUri;
+        private ushort majorVersion;
+        private ushort minorVersion;
+        private ushort scriptListOffset;
+        private ushort featureListOffset;
+        private ushort lookupListOffset;
+        private OtfScriptListTable scriptList;
+        private FeatureListTable featureList;
+        private LookupListTable lookupList;
         private List<int> nextTimer;
         private List<int> nextReason;
         private List<int> outputInstance;
@@ -28,12 +28,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             get
             {
-                return variableToken;
+                return majorVersion;
             }
 
             set
             {
-                variableToken = value;
+                majorVersion = value;
             }
         }
 
@@ -41,12 +41,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             get
             {
-                return rootSession;
+                return minorVersion;
             }
 
             set
             {
-                rootSession = value;
+                minorVersion = value;
             }
         }
 
@@ -54,12 +54,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             get
             {
-                return lastCategory;
+                return scriptListOffset;
             }
 
             set
             {
-                lastCategory = value;
+                scriptListOffset = value;
             }
         }
 
@@ -67,12 +67,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             get
             {
-                return currentWrapper;
+                return featureListOffset;
             }
 
             set
             {
-                currentWrapper = value;
+                featureListOffset = value;
             }
         }
 
@@ -80,12 +80,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             get
             {
-                return lineMap;
+                return lookupListOffset;
             }
 
             set
             {
-                lineMap = value;
+                lookupListOffset = value;
             }
         }
 
@@ -93,12 +93,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             get
             {
-                return idCollection;
+                return scriptList;
             }
 
             set
             {
-                idCollection = value;
+                scriptList = value;
             }
         }
 
@@ -106,12 +106,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             get
             {
-                return lastData;
+                return featureList;
             }
 
             set
             {
-                lastData = value;
+                featureList = value;
             }
         }
 
@@ -119,12 +119,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             get
             {
-                return previousUri;
+                return lookupList;
             }
 
             set
             {
-                previousUri = value;
+                lookupList = value;
             }
         }
 
@@ -142,114 +142,114 @@ namespace Mivoza.Pdf.NetStandard
             childFilter = new List<int>();
         }
 
-        internal static OtfGsubTable CheckTreeNode(Stream stream, uint rootSession, OtfFeatureOptions userDataLength)
+        internal static OtfGsubTable CheckTreeNode(Stream stream, uint tableLength, OtfFeatureOptions context)
         {
             long initialPosition = stream.Position;
             OtfGsubTable test = new OtfGsubTable();
 
-            if (rootSession > 0)
+            if (tableLength > 0)
             {
-                test.IsValid = ((initialPosition + rootSession > stream.Length) ? false : true);
+                test.IsValid = ((initialPosition + tableLength > stream.Length) ? false : true);
             }
 
-            test.variableToken = ClearStream(stream, ref test.isValid);
-            test.rootSession = ClearStream(stream, ref test.isValid);
-            test.lastCategory = ClearStream(stream, ref test.isValid);
-            test.currentWrapper = ClearStream(stream, ref test.isValid);
-            test.lineMap = ClearStream(stream, ref test.isValid);
+            test.majorVersion = ClearStream(stream, ref test.isValid);
+            test.minorVersion = ClearStream(stream, ref test.isValid);
+            test.scriptListOffset = ClearStream(stream, ref test.isValid);
+            test.featureListOffset = ClearStream(stream, ref test.isValid);
+            test.lookupListOffset = ClearStream(stream, ref test.isValid);
 
-            long dataPosition = stream.Seek(initialPosition + test.lastCategory, SeekOrigin.Begin);
+            long dataPosition = stream.Seek(initialPosition + test.scriptListOffset, SeekOrigin.Begin);
 
-            test.idCollection = OtfScriptListTable.CheckTreeNode(stream, 0);
+            test.scriptList = OtfScriptListTable.CheckTreeNode(stream, 0);
 
-            dataPosition = stream.Seek(initialPosition + test.currentWrapper, SeekOrigin.Begin);
+            dataPosition = stream.Seek(initialPosition + test.featureListOffset, SeekOrigin.Begin);
 
-            test.lastData = FeatureListTable.CheckTreeNode(stream, 0, userDataLength);
+            test.featureList = FeatureListTable.CheckTreeNode(stream, 0, context);
 
-            if (userDataLength.HasLang)
+            if (context.HasLang)
             {
                 test.ReduceStream(test.nextTimer, FeatureTag.containerInitialized);
             }
 
-            if (userDataLength.HasSalt)
+            if (context.HasSalt)
             {
                 test.ReduceStream(test.nextReason, FeatureTag.handlerDisposed);
             }
 
-            if (userDataLength.HasDlig)
+            if (context.HasDlig)
             {
                 test.ReduceStream(test.outputInstance, FeatureTag.fontMap);
             }
 
-            if (userDataLength.HasRclt)
+            if (context.HasRclt)
             {
                 test.ReduceStream(test.optionsHandle, FeatureTag.activeTimer);
             }
 
-            if (userDataLength.HasRlig)
+            if (context.HasRlig)
             {
                 test.ReduceStream(test.colorInstance, FeatureTag.parentLine);
             }
 
-            if (userDataLength.HasCalt)
+            if (context.HasCalt)
             {
                 test.ReduceStream(test.versionCache, FeatureTag.firstKeywords);
             }
 
-            if (userDataLength.HasLiga)
+            if (context.HasLiga)
             {
                 test.ReduceStream(test.timerDisposed, FeatureTag.dataCount);
             }
 
-            if (userDataLength.HasCswh)
+            if (context.HasCswh)
             {
                 test.ReduceStream(test.childFilter, FeatureTag.pathAvailable);
             }
 
-            dataPosition = stream.Seek(initialPosition + test.lineMap, SeekOrigin.Begin);
+            dataPosition = stream.Seek(initialPosition + test.lookupListOffset, SeekOrigin.Begin);
 
-            test.previousUri = LookupListTable.CheckTreeNode(stream, 0, test, null);
+            test.lookupList = LookupListTable.CheckTreeNode(stream, 0, test, null);
 
             return test;
         }
 
-        internal void AttachView(List<FeatureRecord> variableToken, FeatureTag rootSession)
+        internal void AttachView(List<FeatureRecord> records, FeatureTag tag)
         {
-            for (int i = 0; i < lastData.ProcessMenu.Count; i++)
+            for (int i = 0; i < featureList.ProcessMenu.Count; i++)
             {
-                if (lastData.ProcessMenu[i].RemoveConnection == rootSession)
+                if (featureList.ProcessMenu[i].RemoveConnection == tag)
                 {
-                    variableToken.Add(lastData.ProcessMenu[i]);
+                    records.Add(featureList.ProcessMenu[i]);
                 }
             }
         }
 
-        internal void ReduceStream(List<int> variableToken, FeatureTag rootSession)
+        internal void ReduceStream(List<int> lookupIndexes, FeatureTag tag)
         {
             HashSet<int> tempSet = new HashSet<int>();
 
             int i = 0;
-            while (i < lastData.ProcessMenu.Count)
+            while (i < featureList.ProcessMenu.Count)
             {
-                if (lastData.ProcessMenu[i].RemoveConnection == rootSession)
+                if (featureList.ProcessMenu[i].RemoveConnection == tag)
                 {
                     int j = 0;
-                    while (j < lastData.ProcessMenu[i].PrintStub.PublishControl.Length)
+                    while (j < featureList.ProcessMenu[i].PrintStub.PublishControl.Length)
                     {
-                        bool dummy = tempSet.Add(lastData.ProcessMenu[i].PrintStub.PublishControl[j]);
+                        bool dummy = tempSet.Add(featureList.ProcessMenu[i].PrintStub.PublishControl[j]);
                         j++;
                     }
                 }
                 i++;
             }
 
-            variableToken.AddRange(tempSet);
-            variableToken.Sort();
+            lookupIndexes.AddRange(tempSet);
+            lookupIndexes.Sort();
         }
 
-        internal int ProcessStream (int variableToken)
+        internal int ProcessStream (int glyph)
         {
-            int hashIndex = variableToken;
+            int hashIndex = glyph;
             int i = 0;
 
             while (i < nextTimer.Count)
@@ -257,9 +257,9 @@ namespace Mivoza.Pdf.NetStandard
                 int colorIndex = nextTimer[i];
                 if (colorIndex >= 0)
                 {
-                    if (colorIndex < previousUri.ViewDeployment.Length)
+                    if (colorIndex < lookupList.ViewDeployment.Length)
                     {
-                        hashIndex = (previousUri.ViewDeployment[colorIndex] as SubstitutionLookup).CheckNode(hashIndex);
+                        hashIndex = (lookupList.ViewDeployment[colorIndex] as SubstitutionLookup).CheckNode(hashIndex);
                     }
                 }
 
@@ -269,18 +269,18 @@ namespace Mivoza.Pdf.NetStandard
             return hashIndex;
         }
 
-        internal int UnregisterStream(int variableToken)
+        internal int UnregisterStream(int glyph)
         {
-            int hashIndex = variableToken;
+            int hashIndex = glyph;
             int i = 0;
             while (i < nextReason.Count)
             {
                 int colorIndex = nextReason[i];
                 if (colorIndex >= 0)
                 {
-                    if (colorIndex < previousUri.ViewDeployment.Length)
+                    if (colorIndex < lookupList.ViewDeployment.Length)
                     {
-                        hashIndex = (previousUri.ViewDeployment[colorIndex] as SubstitutionLookup).CheckNode(hashIndex);
+                        hashIndex = (lookupList.ViewDeployment[colorIndex] as SubstitutionLookup).CheckNode(hashIndex);
                     }
                 }
 
@@ -290,9 +290,9 @@ namespace Mivoza.Pdf.NetStandard
             return hashIndex;
         }
 
-        internal int GenerateQueue(int variableToken)
+        internal int GenerateQueue(int glyph)
         {
-            int hashIndex = variableToken;
+            int hashIndex = glyph;
             int i = 0;
 
             while (i < outputInstance.Count)
@@ -300,9 +300,9 @@ namespace Mivoza.Pdf.NetStandard
                 int colorIndex = outputInstance[i];
                 if (colorIndex >= 0)
                 {
-                    if (colorIndex < previousUri.ViewDeployment.Length)
+                    if (colorIndex < lookupList.ViewDeployment.Length)
                     {
-                        hashIndex = (previousUri.ViewDeployment[colorIndex] as SubstitutionLookup).CheckNode(hashIndex);
+                        hashIndex = (lookupList.ViewDeployment[colorIndex] as SubstitutionLookup).CheckNode(hashIndex);
                     }
                 }
 
@@ -312,9 +312,9 @@ namespace Mivoza.Pdf.NetStandard
             return hashIndex;
         }
 
-        internal int ExtractDisk(int variableToken)
+        internal int ExtractDisk(int glyph)
         {
-            int hashIndex = variableToken;
+            int hashIndex = glyph;
             int i = 0;
 
             while (i < optionsHandle.Count)
@@ -322,9 +322,9 @@ namespace Mivoza.Pdf.NetStandard
                 int colorIndex = optionsHandle[i];
                 if (colorIndex >= 0)
                 {
-                    if (colorIndex < previousUri.ViewDeployment.Length)
+                    if (colorIndex < lookupList.ViewDeployment.Length)
                     {
-                        hashIndex = (previousUri.ViewDeployment[colorIndex] as SubstitutionLookup).CheckNode(hashIndex);
+                        hashIndex = (lookupList.ViewDeployment[colorIndex] as SubstitutionLookup).CheckNode(hashIndex);
                     }
                 }
                 i++;
@@ -333,24 +333,24 @@ namespace Mivoza.Pdf.NetStandard
             return hashIndex;
         }
 
-        internal int DisposeConfig(int variableToken)
+        internal int DisposeConfig(int glyph)
         {
-            int hashIndex = variableToken;
+            int hashIndex = glyph;
             for (int i = 0; i < colorInstance.Count; i++)
             {
                 int colorIndex = colorInstance[i];
-                if ((colorIndex >= 0) && (colorIndex < previousUri.ViewDeployment.Length))
+                if ((colorIndex >= 0) && (colorIndex < lookupList.ViewDeployment.Length))
                 {
-                    hashIndex = (previousUri.ViewDeployment[colorIndex] as SubstitutionLookup).CheckNode(hashIndex);
+                    hashIndex = (lookupList.ViewDeployment[colorIndex] as SubstitutionLookup).CheckNode(hashIndex);
                 }
             }
 
             return hashIndex;
         }
 
-        internal int ShowCommand(int variableToken)
+        internal int ShowCommand(int glyph)
         {
-            int hashIndex = variableToken;
+            int hashIndex = glyph;
             int i = 0;
 
             while (i < versionCache.Count)
@@ -358,9 +358,9 @@ namespace Mivoza.Pdf.NetStandard
                 int colorIndex = versionCache[i];
                 if (colorIndex >= 0)
                 {
-                    if (colorIndex < previousUri.ViewDeployment.Length)
+                    if (colorIndex < lookupList.ViewDeployment.Length)
                     {
-                        hashIndex = (previousUri.ViewDeployment[colorIndex] as SubstitutionLookup).CheckNode(hashIndex);
+                        hashIndex = (lookupList.ViewDeployment[colorIndex] as SubstitutionLookup).CheckNode(hashIndex);
                     }
                 }
                 i++;
@@ -369,9 +369,9 @@ namespace Mivoza.Pdf.NetStandard
             return hashIndex;
         }
 
-        internal ushort[] AttachOptions(ushort[] variableToken)
+        internal ushort[] AttachOptions(ushort[] glyphs)
         {
-            ushort[] hashSet = variableToken;
+            ushort[] hashSet = glyphs;
             int i = 0;
 
             while (i < timerDisposed.Count)
@@ -379,9 +379,9 @@ namespace Mivoza.Pdf.NetStandard
                 int colorIndex = timerDisposed[i];
                 if (colorIndex >= 0)
                 {
-                    if (colorIndex < previousUri.ViewDeployment.Length)
+                    if (colorIndex < lookupList.ViewDeployment.Length)
                     {
-                        hashSet = (previousUri.ViewDeployment[colorIndex] as SubstitutionLookup).ReduceDomain(hashSet);
+                        hashSet = (lookupList.ViewDeployment[colorIndex] as SubstitutionLookup).ReduceDomain(hashSet);
                     }
                 }
                 i++;
@@ -390,18 +390,18 @@ namespace Mivoza.Pdf.NetStandard
             return hashSet;
         }
 
-        internal ushort[] QuoteAction(ushort[] variableToken)
+        internal ushort[] QuoteAction(ushort[] glyphs)
         {
-            ushort[] hashSet = variableToken;
+            ushort[] hashSet = glyphs;
             int i = 0;
             while (i < childFilter.Count)
             {
                 int colorIndex = childFilter[i];
                 if (colorIndex >= 0)
                 {
-                    if (colorIndex < previousUri.ViewDeployment.Length)
+                    if (colorIndex < lookupList.ViewDeployment.Length)
                     {
-                        hashSet = (previousUri.ViewDeployment[colorIndex] as SubstitutionLookup).ReduceDomain(hashSet);
+                        hashSet = (lookupList.ViewDeployment[colorIndex] as SubstitutionLookup).ReduceDomain(hashSet);
                     }
                 }
                 i++;
