@@ -6,10 +6,10 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal class OtfDsigTable : OtfTable
     {
-        private uint parentQuery;
-        private ushort windowID;
-        private ushort namesMap;
-        private OtfSignatureRecord[] fontCollection;
+        private uint version;
+        private ushort signatureCount;
+        private ushort flags;
+        private OtfSignatureRecord[] signatureRecords;
 
 
         internal OtfDsigTable()
@@ -17,55 +17,55 @@ namespace Mivoza.Pdf.NetStandard
             tag = OtfTableTag.Dsig;
         }
 
-        internal uint OrderFunction
+        internal uint Version
         {
             get
             {
-                return parentQuery;
+                return version;
             }
 
             set
             {
-                parentQuery = value;
+                version = value;
             }
         }
 
-        internal ushort ResolveCommand
+        internal ushort SignatureCount
         {
             get
             {
-                return windowID;
+                return signatureCount;
             }
 
             set
             {
-                windowID = value;
+                signatureCount = value;
             }
         }
 
-        internal ushort FreeDomain
+        internal ushort Flags
         {
             get
             {
-                return namesMap;
+                return flags;
             }
 
             set
             {
-                namesMap= value;
+                flags= value;
             }
         }
 
-        internal OtfSignatureRecord[] EnableMemory
+        internal OtfSignatureRecord[] SignatureRecords
         {
             get
             {
-                return fontCollection;
+                return signatureRecords;
             }
 
             set
             {
-                fontCollection = value;
+                signatureRecords = value;
             }
         }
 
@@ -79,15 +79,15 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             long dataPosition = stream.Position;
-            test.parentQuery = ListQueue(stream, ref test.isValid);
-            test.windowID = ClearStream(stream, ref test.isValid);
-            test.namesMap = ClearStream(stream, ref test.isValid);
+            test.version = ListQueue(stream, ref test.isValid);
+            test.signatureCount = ClearStream(stream, ref test.isValid);
+            test.flags = ClearStream(stream, ref test.isValid);
 
-            test.fontCollection = new OtfSignatureRecord[test.windowID];
+            test.signatureRecords = new OtfSignatureRecord[test.signatureCount];
 
-            for (int i = 0; i < test.windowID; i++)
+            for (int i = 0; i < test.signatureCount; i++)
             {
-                test.fontCollection[i] = OtfSignatureRecord.CheckTreeNode(stream, 0, dataPosition);
+                test.signatureRecords[i] = OtfSignatureRecord.CheckTreeNode(stream, 0, dataPosition);
             }
 
             return test;
