@@ -96,85 +96,85 @@ namespace Mivoza.Pdf.NetStandard
 
     internal class OtfSignatureRecord : OtfTable
     {
-        private uint generatorLength;
-        private uint childPropStore;
-        private uint managerAvailable;
-        private OtfSignatureBlock firstCancel;
+        private uint format;
+        private uint length;
+        private uint offset;
+        private OtfSignatureBlock signatureBlock;
 
         internal OtfSignatureRecord()
         {
 
         }
 
-        internal uint AllocateFile
+        internal uint Format
         {
             get
             {
-                return generatorLength;
+                return format;
             }
 
             set
             {
-                generatorLength = value;
+                format = value;
             }
         }
 
-        internal uint OpenPane
+        internal uint Length
         {
             get
             {
-                return childPropStore;
+                return length;
             }
 
             set
             {
-                childPropStore = value;
+                length = value;
             }
         }
 
-        internal uint DisconnectPartition
+        internal uint Offset
         {
             get
             {
-                return managerAvailable;
+                return offset;
             }
 
             set
             {
-                managerAvailable = value;
+                offset = value;
             }
         }
 
-        internal OtfSignatureBlock ChangeDevice
+        internal OtfSignatureBlock SignatureBlock
         {
             get
             {
-                return firstCancel;
+                return signatureBlock;
             }
 
             set
             {
-                firstCancel = value;
+                signatureBlock = value;
             }
         }
 
-        internal static OtfSignatureRecord CheckTreeNode(Stream stream, int rootSession, long userDataLength)
+        internal static OtfSignatureRecord CheckTreeNode(Stream stream, int tableLength, long tableStart)
         {
             OtfSignatureRecord test = new OtfSignatureRecord();
 
-            if (rootSession > 0)
+            if (tableLength > 0)
             {
-                test.IsValid = ((stream.Position + rootSession > stream.Length) ? false : true);
+                test.IsValid = ((stream.Position + tableLength > stream.Length) ? false : true);
             }
 
-            test.generatorLength = ListQueue(stream, ref test.isValid);
-            test.childPropStore = ListQueue(stream, ref test.isValid);
-            test.managerAvailable = ListQueue(stream, ref test.isValid);
+            test.format = ListQueue(stream, ref test.isValid);
+            test.length = ListQueue(stream, ref test.isValid);
+            test.offset = ListQueue(stream, ref test.isValid);
 
             long recordEnd = stream.Position;
-            long dummy = stream.Seek(userDataLength + test.managerAvailable, SeekOrigin.Begin);
+            long dummy = stream.Seek(tableStart + test.offset, SeekOrigin.Begin);
 
-            test.firstCancel = OtfSignatureBlock.CheckTreeNode(stream, 0);
+            test.signatureBlock = OtfSignatureBlock.CheckTreeNode(stream, 0);
             stream.Seek(recordEnd, SeekOrigin.Begin);
 
             return test;
@@ -183,60 +183,60 @@ namespace Mivoza.Pdf.NetStandard
 
     internal class OtfSignatureBlock : OtfTable
     {
-        private ushort syncObjectList;
-        private ushort dataDisposed;
-        private uint reasonID;
-        private byte[] valuesList;
+        private ushort reserved1;
+        private ushort reserved2;
+        private uint signatureLength;
+        private byte[] signature;
 
-        internal ushort DeleteBookmark
+        internal ushort Reserved1
         {
             get
             {
-                return syncObjectList;
+                return reserved1;
             }
 
             set
             {
-                syncObjectList = value;
+                reserved1 = value;
             }
         }
 
-        internal ushort ShowConnection
+        internal ushort Reserved2
         {
             get
             {
-                return dataDisposed;
+                return reserved2;
             }
 
             set
             {
-                dataDisposed = value;
+                reserved2 = value;
             }
         }
 
-        internal uint CheckStream
+        internal uint SignatureLength
         {
             get
             {
-                return reasonID;
+                return signatureLength;
             }
 
             set
             {
-                reasonID = value;
+                signatureLength = value;
             }
         }
 
-        internal byte[] SelectControl
+        internal byte[] Signature
         {
             get
             {
-                return valuesList;
+                return signature;
             }
 
             set
             {
-                valuesList = value;
+                signature = value;
             }
         }
 
@@ -245,27 +245,27 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        internal static OtfSignatureBlock CheckTreeNode(Stream stream, int rootSession)
+        internal static OtfSignatureBlock CheckTreeNode(Stream stream, int tableLength)
         {
             OtfSignatureBlock test = new OtfSignatureBlock();
 
-            if (rootSession > 0)
+            if (tableLength > 0)
             {
-                test.IsValid = ((stream.Position + rootSession > stream.Length) ? false : true);
+                test.IsValid = ((stream.Position + tableLength > stream.Length) ? false : true);
             }
 
-            test.syncObjectList = ClearStream(stream, ref test.isValid);
-            test.dataDisposed = ClearStream(stream, ref test.isValid);
-            test.reasonID = ListQueue(stream, ref test.isValid);
-            uint dataLength = test.reasonID;
+            test.reserved1 = ClearStream(stream, ref test.isValid);
+            test.reserved2 = ClearStream(stream, ref test.isValid);
+            test.signatureLength = ListQueue(stream, ref test.isValid);
+            uint dataLength = test.signatureLength;
             long available = Math.Max(0L, stream.Length - stream.Position);
             if (dataLength > available)
             {
                 test.IsValid = false;
                 dataLength = (uint)available;
             }
-            test.valuesList = new byte[dataLength]; ;
-            ChangeComponent(stream, test.valuesList, ref test.isValid);
+            test.signature = new byte[dataLength]; ;
+            ChangeComponent(stream, test.signature, ref test.isValid);
 
             return test;
         }
