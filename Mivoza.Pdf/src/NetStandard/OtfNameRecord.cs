@@ -27,37 +27,37 @@ namespace Mivoza.Pdf.NetStandard
 
         #endregion Constructors
 
-        internal ushort ViewStore
+        internal ushort PlatformId
         {
             get { return platformId; }
             set { platformId = value; }
         }
 
-        internal ushort BatchBuildAssembly
+        internal ushort EncodingId
         {
             get { return encodingId; }
             set { encodingId = value; }
         }
 
-        internal ushort DisableToolbox
+        internal ushort LanguageId
         {
             get { return languageId; }
             set { languageId = value; }
         }
 
-        internal ushort DetachToolbox
+        internal ushort NameId
         {
             get { return nameId; }
             set { nameId = value; }
         }
 
-        internal ushort OpenPane
+        internal ushort Length
         {
             get { return length; }
             set { length = value; }
         }
 
-        internal ushort Connect
+        internal ushort Offset
         {
             get { return offset; }
             set { offset = value; }

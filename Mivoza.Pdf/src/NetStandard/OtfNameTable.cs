@@ -34,37 +34,37 @@ namespace Mivoza.Pdf.NetStandard
 
         #region Properties
 
-        internal string DetachVector
+        internal string PostScriptName
         {
             get { return postScriptName; }
             set { postScriptName = value; }
         }
 
-        internal string UncheckSymbol
+        internal string FamilyName
         {
             get { return familyName; }
             set { familyName = value; }
         }
 
-        internal ushort OrderFunction
+        internal ushort Format
         {
             get { return format; }
             set { format = value; }
         }
 
-        internal ushort DetachStream
+        internal ushort Count
         {
             get { return count; }
             set { count = value; }
         }
 
-        internal ushort DisposePartition
+        internal ushort StringOffset
         {
             get { return stringOffset; }
             set { stringOffset = value; }
         }
 
-        internal OtfNameRecord[] CheckFunction
+        internal OtfNameRecord[] NameRecords
         {
             get { return nameRecords; }
             set { nameRecords = value; }
@@ -97,10 +97,10 @@ namespace Mivoza.Pdf.NetStandard
 
             for (int index = 0; index < table.count; index++)
             {
-                int platformID = table.nameRecords[index].ViewStore;
-                ushort nameID = table.nameRecords[index].DetachToolbox;
-                int length = table.nameRecords[index].OpenPane;
-                int offset = table.nameRecords[index].Connect;
+                int platformID = table.nameRecords[index].PlatformId;
+                ushort nameID = table.nameRecords[index].NameId;
+                int length = table.nameRecords[index].Length;
+                int offset = table.nameRecords[index].Offset;
 
                 // Record offsets are relative to the string storage, not to the table.
                 stream.Seek(start + table.stringOffset + offset, SeekOrigin.Begin);

@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                 OtfNameTable nameTable = GetFontTable(OtfTableTag.Name) as OtfNameTable;
 
                 if (nameTable != null)
-                    return nameTable.UncheckSymbol;
+                    return nameTable.FamilyName;
 
                 return "Unknown";
             }
@@ -1021,7 +1021,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
             OtfNameTable nametable = GetFontTable(OtfTableTag.Name) as OtfNameTable;
             if (nametable != null)
-                afamily = nametable.DetachVector;
+                afamily = nametable.PostScriptName;
 
             PdfCosDictionaryContainer result;
 
