@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
 
         #region Properties
 
-        internal Dictionary<uint, short> AllocateStore
+        internal Dictionary<uint, short> KerningPairs
         {
             get { return kerningPairs; }
             set { kerningPairs = value; }
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
                     value = (short)((value * 1000.0 / unitsPerEm) + 0.5);
                     // Key packs left glyph in the high 16 bits and right in the low 16; a
                     // duplicate pair overwrites the earlier value.
-                    table.AllocateStore[((uint)leftClass << 16) + rightClass] = value;
+                    table.KerningPairs[((uint)leftClass << 16) + rightClass] = value;
                 }
             }
 

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
 
         #region Properties
 
-        internal KernSubtable[] DisableIcon
+        internal KernSubtable[] Subtables
         {
             get { return subtables; }
         }

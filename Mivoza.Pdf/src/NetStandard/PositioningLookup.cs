@@ -14,7 +14,7 @@ internal class PositioningLookup : LookupTable
     {
     }
 
-    internal PositioningSubtable[] DisableIcon
+    internal PositioningSubtable[] Subtables
     {
         get { return captionInitialized; }
     }

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal SubstitutionSubtable[] DisableIcon
+        internal SubstitutionSubtable[] Subtables
         {
             get
             {

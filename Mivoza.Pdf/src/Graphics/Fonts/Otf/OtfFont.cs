@@ -188,9 +188,9 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                 return 0;
             // Subtables are searched in order and the first one that holds the pair wins; a pair
             // found in none has zero kerning.
-            for (int i = 0; i < kerningTable.DisableIcon.Length; i++)
+            for (int i = 0; i < kerningTable.Subtables.Length; i++)
             {
-                if (kerningTable.DisableIcon[i].AllocateStore.TryGetValue(tag, out result))
+                if (kerningTable.Subtables[i].KerningPairs.TryGetValue(tag, out result))
                 {
                     return result;
                 }
