@@ -24,9 +24,9 @@ namespace Mivoza.Pdf.NetStandard {
 		protected ushort optionsCache;
 
 		/// <summary>
-		/// Array of compressed data
+		/// Offsets of the subtables from the start of the lookup
 		/// </summary>
-		protected ushort[] rootQuery;
+		protected ushort[] subtableOffsets;
 
 		/// <summary>
 		/// VariationIndex table containing delta-set index pair.
@@ -83,17 +83,17 @@ namespace Mivoza.Pdf.NetStandard {
 		}
 
 		/// <summary>
-		/// Array of compressed data
+		/// Offsets of the subtables from the start of the lookup
 		/// </summary>
-		internal ushort[] GenerateLine
+		internal ushort[] SubtableOffsets
 		{
 			get
 			{
-				return rootQuery;
+				return subtableOffsets;
 			}
 			set
 			{
-				rootQuery = value;
+				subtableOffsets = value;
 			}
 		}
 
@@ -125,8 +125,8 @@ namespace Mivoza.Pdf.NetStandard {
 			variableToken.optionsCache = ClearStream(rootSession, ref  variableToken.isValid);
 			// The array length is taken from the largest-size field as read, so a zero value gives
 			// an empty array.
-			variableToken.rootQuery = new ushort[variableToken.optionsCache];
-			BuildAssembly(rootSession, variableToken.rootQuery, ref  variableToken.isValid);
+			variableToken.subtableOffsets = new ushort[variableToken.optionsCache];
+			BuildAssembly(rootSession, variableToken.subtableOffsets, ref  variableToken.isValid);
 
 			// The trailing field is read only when the format carries the generatorAvailable flag.
 			if ((variableToken.UpdateBitmap & LookupFlags.generatorAvailable) == LookupFlags.generatorAvailable)

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard;
 /// </summary>
 internal class PositioningLookup : LookupTable
 {
-    private PositioningSubtable[] captionInitialized;
+    private PositioningSubtable[] subtables;
 
     internal PositioningLookup()
     {
@@ -16,7 +16,7 @@ internal class PositioningLookup : LookupTable
 
     internal PositioningSubtable[] Subtables
     {
-        get { return captionInitialized; }
+        get { return subtables; }
     }
 
     internal new static PositioningLookup CheckTreeNode(Stream stream, int tableLength, OtfGposTable gposTable)
@@ -32,44 +32,44 @@ internal class PositioningLookup : LookupTable
 
         // Fills in the lookup type and subtable offsets used by the loop below.
         LookupTable.HidePage(componentEventArgs, stream);
-        componentEventArgs.captionInitialized = new PositioningSubtable[componentEventArgs.rootQuery.Length];
-        for (int i = 0; i < componentEventArgs.rootQuery.Length; i++)
+        componentEventArgs.subtables = new PositioningSubtable[componentEventArgs.subtableOffsets.Length];
+        for (int i = 0; i < componentEventArgs.subtableOffsets.Length; i++)
         {
             // Subtable offsets are relative to the lookup start.
-            stream.Seek(position + componentEventArgs.rootQuery[i], SeekOrigin.Begin);
+            stream.Seek(position + componentEventArgs.subtableOffsets[i], SeekOrigin.Begin);
             ushort queryID = componentEventArgs.queryID;
             switch (queryID)
             {
                 case 1:
-                    componentEventArgs.captionInitialized[i] = OtfSinglePosTable.CheckTreeNode(stream);
+                    componentEventArgs.subtables[i] = OtfSinglePosTable.CheckTreeNode(stream);
                     break;
                 case 2:
-                    componentEventArgs.captionInitialized[i] = OtfPairPosTable.CheckTreeNode(stream);
+                    componentEventArgs.subtables[i] = OtfPairPosTable.CheckTreeNode(stream);
                     break;
                 case 3:
-                    componentEventArgs.captionInitialized[i] = CursiveAttachmentSubtable.CheckTreeNode(stream);
+                    componentEventArgs.subtables[i] = CursiveAttachmentSubtable.CheckTreeNode(stream);
                     break;
                 case 4:
-                    componentEventArgs.captionInitialized[i] = OtfMarkBasePosTable.CheckTreeNode(stream);
+                    componentEventArgs.subtables[i] = OtfMarkBasePosTable.CheckTreeNode(stream);
                     break;
                 case 5:
-                    componentEventArgs.captionInitialized[i] = OtfMarkLigPosTable.CheckTreeNode(stream);
+                    componentEventArgs.subtables[i] = OtfMarkLigPosTable.CheckTreeNode(stream);
                     break;
                 case 6:
-                    componentEventArgs.captionInitialized[i] = OtfMarkMarkPosTable.CheckTreeNode(stream);
+                    componentEventArgs.subtables[i] = OtfMarkMarkPosTable.CheckTreeNode(stream);
                     break;
                 case 7:
-                    componentEventArgs.captionInitialized[i] = OtfContextPosTable.CheckTreeNode(stream, gposTable);
+                    componentEventArgs.subtables[i] = OtfContextPosTable.CheckTreeNode(stream, gposTable);
                     break;
                 case 8:
-                    componentEventArgs.captionInitialized[i] = OtfChainContextPosTable.CheckTreeNode(stream, gposTable);
+                    componentEventArgs.subtables[i] = OtfChainContextPosTable.CheckTreeNode(stream, gposTable);
                     break;
                 // Type 9 unwraps an extension subtable; the wrapped type returned through the out
                 // value is not used.
                 case 9:
                     {
                         ushort extensionType;
-                        componentEventArgs.captionInitialized[i] = OtfExtensionPosTable.CheckTreeNode(stream, gposTable, out extensionType);
+                        componentEventArgs.subtables[i] = OtfExtensionPosTable.CheckTreeNode(stream, gposTable, out extensionType);
                         break;
                     }
             }

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
     internal class SubstitutionLookup : LookupTable
     {
         /// <remarks/>
-        private SubstitutionSubtable[] captionInitialized;
+        private SubstitutionSubtable[] subtables;
 
         /// <remarks/>
         internal SubstitutionLookup()
@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             get
             {
-                return this.captionInitialized;
+                return this.subtables;
             }
         }
 
@@ -34,35 +34,35 @@ namespace Mivoza.Pdf.NetStandard
                 retval.IsValid = offset + tableLength <= stream.Length;
             }
             LookupTable.HidePage(retval, stream);
-            retval.captionInitialized = new SubstitutionSubtable[retval.rootQuery.Length];
-            for (int i = 0; i < retval.rootQuery.Length; ++i)
+            retval.subtables = new SubstitutionSubtable[retval.subtableOffsets.Length];
+            for (int i = 0; i < retval.subtableOffsets.Length; ++i)
             {
-                long lastOffset = stream.Seek(offset + retval.rootQuery[i], SeekOrigin.Begin);
+                long lastOffset = stream.Seek(offset + retval.subtableOffsets[i], SeekOrigin.Begin);
                 switch (retval.queryID)
                 {
                     case QueueProvider.propStoreInstance:
                         continue;
                     case QueueProvider.variableToken: // Simple
-                        retval.captionInitialized[i] = SingleSubstitutionSubtable.CheckTreeNode(stream);
+                        retval.subtables[i] = SingleSubstitutionSubtable.CheckTreeNode(stream);
                         continue;
                     case QueueProvider.rootSession: // Multiple
-                        retval.captionInitialized[i] = OtfMultipleSubstTable.CheckTreeNode(stream);
+                        retval.subtables[i] = OtfMultipleSubstTable.CheckTreeNode(stream);
                         continue;
                     case QueueProvider.userDataLength: // Alternate
-                        retval.captionInitialized[i] = OtfAlternateSubstTable.CheckTreeNode(stream);
+                        retval.subtables[i] = OtfAlternateSubstTable.CheckTreeNode(stream);
                         continue;
                     case QueueProvider.propStoreMap: // Ligature
-                        retval.captionInitialized[i] = OtfLigatureSubstTable.CheckTreeNode(stream);
+                        retval.subtables[i] = OtfLigatureSubstTable.CheckTreeNode(stream);
                         continue;
                     case QueueProvider.generatorAvailable: // Context
-                        retval.captionInitialized[i] = ContextSubstitutionSubtable.CheckTreeNode(stream, gsubTable);
+                        retval.subtables[i] = ContextSubstitutionSubtable.CheckTreeNode(stream, gsubTable);
                         continue;
                     case QueueProvider.captionHandle: // ChainingContext
-                        retval.captionInitialized[i] = OtfChainContextSubstTable.CheckTreeNode(stream, gsubTable);
+                        retval.subtables[i] = OtfChainContextSubstTable.CheckTreeNode(stream, gsubTable);
                         continue;
                     case QueueProvider.urlHandle: // ExtensionSubstitution
                         ushort eventStream;
-                        retval.captionInitialized[i] = ExtensionSubstitutionSubtable.CheckTreeNode(stream, gsubTable, out eventStream);
+                        retval.subtables[i] = ExtensionSubstitutionSubtable.CheckTreeNode(stream, gsubTable, out eventStream);
                         continue;
                 }
             }
@@ -73,9 +73,9 @@ namespace Mivoza.Pdf.NetStandard
         internal int CheckNode(int variableToken)
         {
             int rootMessage = variableToken;
-            for (int i = 0; i < this.captionInitialized.Length; ++i)
+            for (int i = 0; i < this.subtables.Length; ++i)
             {
-                rootMessage = this.captionInitialized[i].CheckNode(rootMessage);
+                rootMessage = this.subtables[i].CheckNode(rootMessage);
             }
             return rootMessage;
         }
@@ -84,9 +84,9 @@ namespace Mivoza.Pdf.NetStandard
         internal ushort[] ReduceDomain(ushort[] variableToken)
         {
             ushort[] lastCancel = variableToken;
-            for (int i = 0; i < this.captionInitialized.Length; ++i)
+            for (int i = 0; i < this.subtables.Length; ++i)
             {
-                lastCancel = this.captionInitialized[i].ReduceDomain(lastCancel);
+                lastCancel = this.subtables[i].ReduceDomain(lastCancel);
             }
             return lastCancel;
         }
