@@ -4,24 +4,24 @@ using System.IO ;
 namespace Mivoza.Pdf.NetStandard {
 
 	/// <summary>
-	/// Table 54 DeviceOrVariationIndex subtable
+	/// Lookup table of GSUB or GPOS: its type, flag, subtable offsets and mark filtering set
 	/// </summary>
 	internal class LookupTable : OtfTable
 	{
 		/// <summary>
-		/// Smallest size to correct, in ppem
+		/// Lookup type
 		/// </summary>
-		protected ushort queryID;
+		protected ushort lookupType;
 
 		/// <summary>
-		/// Format, = 1, 2, or 3
+		/// Lookup flag
 		/// </summary>
-		protected LookupFlags addressID;
+		protected LookupFlags lookupFlag;
 
 		/// <summary>
-		/// Largest size to correct, in ppem
+		/// Number of subtables
 		/// </summary>
-		protected ushort optionsCache;
+		protected ushort subtableCount;
 
 		/// <summary>
 		/// Offsets of the subtables from the start of the lookup
@@ -29,56 +29,56 @@ namespace Mivoza.Pdf.NetStandard {
 		protected ushort[] subtableOffsets;
 
 		/// <summary>
-		/// VariationIndex table containing delta-set index pair.
+		/// Mark filtering set, present when the lookup flag asks for it
 		/// </summary>
-		protected ushort pathPosition;
+		protected ushort markFilteringSet;
 
 		internal LookupTable()
 		{
 		}
 
 		/// <summary>
-		/// Smallest size to correct, in ppem
+		/// Lookup type
 		/// </summary>
-		internal ushort ConnectConnection
+		internal ushort LookupType
 		{
 			get
 			{
-				return queryID;
+				return lookupType;
 			}
 			set
 			{
-				queryID = value;
+				lookupType = value;
 			}
 		}
 
 		/// <summary>
-		/// Format, = 1, 2, or 3
+		/// Lookup flag
 		/// </summary>
-		internal LookupFlags UpdateBitmap
+		internal LookupFlags LookupFlag
 		{
 			get
 			{
-				return addressID;
+				return lookupFlag;
 			}
 			set
 			{
-				addressID = value;
+				lookupFlag = value;
 			}
 		}
 
 		/// <summary>
-		/// Largest size to correct, in ppem
+		/// Number of subtables
 		/// </summary>
-		internal ushort DisconnectNode
+		internal ushort SubtableCount
 		{
 			get
 			{
-				return optionsCache;
+				return subtableCount;
 			}
 			set
 			{
-				optionsCache = value;
+				subtableCount = value;
 			}
 		}
 
@@ -99,17 +99,17 @@ namespace Mivoza.Pdf.NetStandard {
 
 
 		/// <summary>
-		/// VariationIndex table containing delta-set index pair.
+		/// Mark filtering set, present when the lookup flag asks for it
 		/// </summary>
-		internal ushort DetachQueue
+		internal ushort MarkFilteringSet
 		{
 			get
 			{
-				return pathPosition;
+				return markFilteringSet;
 			}
 			set
 			{
-				pathPosition = value;
+				markFilteringSet = value;
 			}
 		}
 
@@ -119,19 +119,19 @@ namespace Mivoza.Pdf.NetStandard {
 		/// </summary>
 		internal static void HidePage(LookupTable variableToken, Stream rootSession)
 		{
-			variableToken.queryID = ClearStream(rootSession, ref variableToken.isValid);
-			variableToken.addressID = (LookupFlags)ClearStream(rootSession, ref  variableToken.isValid);
+			variableToken.lookupType = ClearStream(rootSession, ref variableToken.isValid);
+			variableToken.lookupFlag = (LookupFlags)ClearStream(rootSession, ref  variableToken.isValid);
 
-			variableToken.optionsCache = ClearStream(rootSession, ref  variableToken.isValid);
-			// The array length is taken from the largest-size field as read, so a zero value gives
+			variableToken.subtableCount = ClearStream(rootSession, ref  variableToken.isValid);
+			// The array length is taken from the subtable count as read, so a zero value gives
 			// an empty array.
-			variableToken.subtableOffsets = new ushort[variableToken.optionsCache];
+			variableToken.subtableOffsets = new ushort[variableToken.subtableCount];
 			BuildAssembly(rootSession, variableToken.subtableOffsets, ref  variableToken.isValid);
 
 			// The trailing field is read only when the format carries the generatorAvailable flag.
-			if ((variableToken.UpdateBitmap & LookupFlags.generatorAvailable) == LookupFlags.generatorAvailable)
+			if ((variableToken.LookupFlag & LookupFlags.generatorAvailable) == LookupFlags.generatorAvailable)
 			{
-				variableToken.pathPosition = ClearStream( rootSession, ref  variableToken.isValid);
+				variableToken.markFilteringSet = ClearStream( rootSession, ref  variableToken.isValid);
 			}
 		}
 	}

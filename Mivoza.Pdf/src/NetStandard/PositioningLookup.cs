@@ -37,8 +37,8 @@ internal class PositioningLookup : LookupTable
         {
             // Subtable offsets are relative to the lookup start.
             stream.Seek(position + componentEventArgs.subtableOffsets[i], SeekOrigin.Begin);
-            ushort queryID = componentEventArgs.queryID;
-            switch (queryID)
+            ushort lookupType = componentEventArgs.lookupType;
+            switch (lookupType)
             {
                 case 1:
                     componentEventArgs.subtables[i] = OtfSinglePosTable.CheckTreeNode(stream);

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
             for (int i = 0; i < retval.subtableOffsets.Length; ++i)
             {
                 long lastOffset = stream.Seek(offset + retval.subtableOffsets[i], SeekOrigin.Begin);
-                switch (retval.queryID)
+                switch (retval.lookupType)
                 {
                     case QueueProvider.propStoreInstance:
                         continue;
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.NetStandard
         public virtual string AddAspect()
         {
             string retval = "Unknown lookup type";
-            switch (queryID)
+            switch (lookupType)
             {
                 case QueueProvider.variableToken:
                     retval = "Single";
