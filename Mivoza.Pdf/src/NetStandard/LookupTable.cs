@@ -117,21 +117,21 @@ namespace Mivoza.Pdf.NetStandard {
 		/// Fills an existing instance from the stream's current position, so the caller chooses
 		/// where reading starts.
 		/// </summary>
-		internal static void HidePage(LookupTable variableToken, Stream rootSession)
+		internal static void ReadHeader(LookupTable lookup, Stream stream)
 		{
-			variableToken.lookupType = ClearStream(rootSession, ref variableToken.isValid);
-			variableToken.lookupFlag = (LookupFlags)ClearStream(rootSession, ref  variableToken.isValid);
+			lookup.lookupType = ClearStream(stream, ref lookup.isValid);
+			lookup.lookupFlag = (LookupFlags)ClearStream(stream, ref  lookup.isValid);
 
-			variableToken.subtableCount = ClearStream(rootSession, ref  variableToken.isValid);
+			lookup.subtableCount = ClearStream(stream, ref  lookup.isValid);
 			// The array length is taken from the subtable count as read, so a zero value gives
 			// an empty array.
-			variableToken.subtableOffsets = new ushort[variableToken.subtableCount];
-			BuildAssembly(rootSession, variableToken.subtableOffsets, ref  variableToken.isValid);
+			lookup.subtableOffsets = new ushort[lookup.subtableCount];
+			BuildAssembly(stream, lookup.subtableOffsets, ref  lookup.isValid);
 
 			// The trailing field is read only when the format carries the generatorAvailable flag.
-			if ((variableToken.LookupFlag & LookupFlags.generatorAvailable) == LookupFlags.generatorAvailable)
+			if ((lookup.LookupFlag & LookupFlags.generatorAvailable) == LookupFlags.generatorAvailable)
 			{
-				variableToken.markFilteringSet = ClearStream( rootSession, ref  variableToken.isValid);
+				lookup.markFilteringSet = ClearStream( stream, ref  lookup.isValid);
 			}
 		}
 	}

@@ -31,7 +31,7 @@ internal class PositioningLookup : LookupTable
         }
 
         // Fills in the lookup type and subtable offsets used by the loop below.
-        LookupTable.HidePage(componentEventArgs, stream);
+        LookupTable.ReadHeader(componentEventArgs, stream);
         componentEventArgs.subtables = new PositioningSubtable[componentEventArgs.subtableOffsets.Length];
         for (int i = 0; i < componentEventArgs.subtableOffsets.Length; i++)
         {

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 retval.IsValid = offset + tableLength <= stream.Length;
             }
-            LookupTable.HidePage(retval, stream);
+            LookupTable.ReadHeader(retval, stream);
             retval.subtables = new SubstitutionSubtable[retval.subtableOffsets.Length];
             for (int i = 0; i < retval.subtableOffsets.Length; ++i)
             {
