@@ -6,47 +6,47 @@ namespace Mivoza.Pdf.NetStandard {
 
 	internal class FeatureListTable : OtfTable
 	{
-		private ushort handlerID;           
+		private ushort featureCount;           
 
 		/// <summary>
 		/// Device tables
 		/// </summary>
-		private List<FeatureRecord> urlMap;
+		private List<FeatureRecord> featureRecords;
 		
 		internal FeatureListTable()
 		{
 		}
 
-		internal ushort CheckConnection
+		internal ushort FeatureCount
 		{
 			get
 			{
-				return handlerID;
+				return featureCount;
 			}
 			set
 			{
-				handlerID = value;
+				featureCount = value;
 			}
 		}
 		
 		/// <summary>
 		/// Device tables
 		/// </summary>
-		internal List<FeatureRecord> ProcessMenu
+		internal List<FeatureRecord> FeatureRecords
 		{
 			get
 			{
-				return urlMap;
+				return featureRecords;
 			}
 			set
 			{
-				urlMap = value;
+				featureRecords = value;
 			}
 		}
 
 		/// <summary>
 		/// Entries whose type is not enabled in userDataLength come back null and are skipped, so
-		/// the list count can be smaller than handlerID.
+		/// the list count can be smaller than featureCount.
 		/// </summary>
 		internal static FeatureListTable CheckTreeNode(Stream stream, int rootSession, OtfFeatureOptions userDataLength)
 		{
@@ -58,11 +58,11 @@ namespace Mivoza.Pdf.NetStandard {
 
 
 		   
-			table.handlerID = ClearStream( stream, ref  table.isValid);
+			table.featureCount = ClearStream( stream, ref  table.isValid);
 
-			table.urlMap = new List<FeatureRecord>();
+			table.featureRecords = new List<FeatureRecord>();
 
-			for (int i = 0; i < table.handlerID; i++)
+			for (int i = 0; i < table.featureCount; i++)
 			{
 				// Records are read one after another; each one restores the stream position after
 				// following its own offset, which keeps the loop in step.
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.NetStandard {
 
 				if (deviceTable != null)
 				{
-					table.urlMap.Add(deviceTable);
+					table.featureRecords.Add(deviceTable);
 				}
 			}
 

@@ -11,55 +11,55 @@ namespace Mivoza.Pdf.NetStandard {
 		/// <summary>
 		/// Format, = 1, 2, or 3
 		/// </summary>
-		private FeatureTag currentOptions;
+		private FeatureTag featureTag;
 
 		/// <summary>
 		/// VariationIndex table containing delta-set index pair.
 		/// </summary>
-		private ushort rootUserData;
+		private ushort featureOffset;
 
-		private FeatureTable parentPath;
+		private FeatureTable feature;
 
 		internal FeatureRecord()
 		{
 		}
 
-		internal FeatureTag RemoveConnection
+		internal FeatureTag FeatureTag
 		{
 			get
 			{
-				return currentOptions;
+				return featureTag;
 			}
 			set
 			{
-				currentOptions = value;
+				featureTag = value;
 			}
 		}
 
 		/// <summary>
 		/// VariationIndex table containing delta-set index pair.
 		/// </summary>
-		internal ushort ReplaceRegistry
+		internal ushort FeatureOffset
 		{
 			get
 			{
-				return rootUserData;
+				return featureOffset;
 			}
 			set
 			{
-				rootUserData = value;
+				featureOffset = value;
 			}
 		}
 
-		internal FeatureTable PrintStub
+		internal FeatureTable Feature
 		{
 			get
 			{
-				return parentPath;
+				return feature;
 			}
 			set
 			{
-				parentPath = value;
+				feature = value;
 			}
 		}
 
@@ -75,25 +75,25 @@ namespace Mivoza.Pdf.NetStandard {
 			if (rootSession > 0)
 				table.IsValid = (originalPos + rootSession <= stream.Length);
 
-			table.currentOptions = (FeatureTag)ListQueue( stream, ref table.isValid);
-			table.rootUserData = ClearStream( stream, ref table.isValid);
+			table.featureTag = (FeatureTag)ListQueue( stream, ref table.isValid);
+			table.featureOffset = ClearStream( stream, ref table.isValid);
 
 			if (
-				(table.currentOptions == FeatureTag.containerInitialized && propStoreMap.HasLang)
-				|| (table.currentOptions == FeatureTag.handlerDisposed && propStoreMap.HasSalt)
-				|| (table.currentOptions == FeatureTag.fontMap && propStoreMap.HasDlig)
-				|| (table.currentOptions == FeatureTag.activeTimer && propStoreMap.HasRclt)
-				|| (table.currentOptions == FeatureTag.parentLine && propStoreMap.HasRlig)
-				|| (table.currentOptions == FeatureTag.firstKeywords && propStoreMap.HasCalt)
-				|| (table.currentOptions == FeatureTag.dataCount && propStoreMap.HasLiga)
-				|| table.currentOptions == FeatureTag.pathAvailable && propStoreMap.HasCswh)
+				(table.featureTag == FeatureTag.containerInitialized && propStoreMap.HasLang)
+				|| (table.featureTag == FeatureTag.handlerDisposed && propStoreMap.HasSalt)
+				|| (table.featureTag == FeatureTag.fontMap && propStoreMap.HasDlig)
+				|| (table.featureTag == FeatureTag.activeTimer && propStoreMap.HasRclt)
+				|| (table.featureTag == FeatureTag.parentLine && propStoreMap.HasRlig)
+				|| (table.featureTag == FeatureTag.firstKeywords && propStoreMap.HasCalt)
+				|| (table.featureTag == FeatureTag.dataCount && propStoreMap.HasLiga)
+				|| table.featureTag == FeatureTag.pathAvailable && propStoreMap.HasCswh)
 			{
 								// The position is saved so the caller can continue with the next
 								// sequential record after the seek below.
 								long currItemPos = stream.Position;
-				stream.Seek(userDataLength + table.rootUserData, System.IO.SeekOrigin.Begin);
+				stream.Seek(userDataLength + table.featureOffset, System.IO.SeekOrigin.Begin);
 
-				table.parentPath = FeatureTable.CheckTreeNode( stream, 0);
+				table.feature = FeatureTable.CheckTreeNode( stream, 0);
 
 				stream.Position = currItemPos;
 			}
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.NetStandard {
 		}
 		
 		public virtual string AddAspect() {
-			return currentOptions.ToString();
+			return featureTag.ToString();
 		}
 	}
 }

@@ -10,17 +10,17 @@ namespace Mivoza.Pdf.NetStandard {
         /// <summary>
         /// VariationIndex table containing delta-set index pair.
         /// </summary>
-        private ushort outputInitialized;
+        private ushort featureParamsOffset;
 
         /// <summary>
         /// Number of delta-set index pairs (“subVariationDescriptors”).
         /// </summary>
-        private ushort cancelCount;
+        private ushort lookupIndexCount;
 
         /// <summary>
         /// Array of subVariationDescriptors, length = J
         /// </summary>
-        private ushort[] firstUserData;
+        private ushort[] lookupListIndices;
         
         internal FeatureTable()
         {
@@ -29,45 +29,45 @@ namespace Mivoza.Pdf.NetStandard {
         /// <summary>
         /// VariationIndex table containing delta-set index pair.
         /// </summary>
-        internal ushort RemoveAddin
+        internal ushort FeatureParamsOffset
         {
             get
             {
-                return outputInitialized;
+                return featureParamsOffset;
             }
             set
             {
-                outputInitialized = value;
+                featureParamsOffset = value;
             }
         }
 
         /// <summary>
         /// Number of delta-set index pairs (“subVariationDescriptors”).
         /// </summary>
-        internal ushort FindMenuItem
+        internal ushort LookupIndexCount
         {
             get
             {
-                return cancelCount;
+                return lookupIndexCount;
             }
             set
             {
-                cancelCount = value;
+                lookupIndexCount = value;
             }
         }
 
         /// <summary>
         /// Array of subVariationDescriptors, length = J
         /// </summary>
-        internal ushort[] PublishControl
+        internal ushort[] LookupListIndices
         {
             get
             {
-                return firstUserData;
+                return lookupListIndices;
             }
             set
             {
-                firstUserData = value;
+                lookupListIndices = value;
             }
         }
         
@@ -83,13 +83,13 @@ namespace Mivoza.Pdf.NetStandard {
             if (rootSession > 0)
                 table.IsValid = (originalPos + rootSession <= stream.Length);
 
-            table.outputInitialized = ClearStream(stream, ref  table.isValid);
-            table.cancelCount = ClearStream(stream, ref  table.isValid);
+            table.featureParamsOffset = ClearStream(stream, ref  table.isValid);
+            table.lookupIndexCount = ClearStream(stream, ref  table.isValid);
 
             // A count of zero gives an empty array, and nothing is read after the two fields.
-            table.firstUserData = new ushort[table.cancelCount];
+            table.lookupListIndices = new ushort[table.lookupIndexCount];
 
-            BuildAssembly(stream, table.firstUserData, ref  table.isValid);
+            BuildAssembly(stream, table.lookupListIndices, ref  table.isValid);
 
             return table;
         }

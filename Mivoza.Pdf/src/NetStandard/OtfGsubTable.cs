@@ -215,11 +215,11 @@ namespace Mivoza.Pdf.NetStandard
 
         internal void AttachView(List<FeatureRecord> records, FeatureTag tag)
         {
-            for (int i = 0; i < featureList.ProcessMenu.Count; i++)
+            for (int i = 0; i < featureList.FeatureRecords.Count; i++)
             {
-                if (featureList.ProcessMenu[i].RemoveConnection == tag)
+                if (featureList.FeatureRecords[i].FeatureTag == tag)
                 {
-                    records.Add(featureList.ProcessMenu[i]);
+                    records.Add(featureList.FeatureRecords[i]);
                 }
             }
         }
@@ -229,14 +229,14 @@ namespace Mivoza.Pdf.NetStandard
             HashSet<int> tempSet = new HashSet<int>();
 
             int i = 0;
-            while (i < featureList.ProcessMenu.Count)
+            while (i < featureList.FeatureRecords.Count)
             {
-                if (featureList.ProcessMenu[i].RemoveConnection == tag)
+                if (featureList.FeatureRecords[i].FeatureTag == tag)
                 {
                     int j = 0;
-                    while (j < featureList.ProcessMenu[i].PrintStub.PublishControl.Length)
+                    while (j < featureList.FeatureRecords[i].Feature.LookupListIndices.Length)
                     {
-                        bool dummy = tempSet.Add(featureList.ProcessMenu[i].PrintStub.PublishControl[j]);
+                        bool dummy = tempSet.Add(featureList.FeatureRecords[i].Feature.LookupListIndices[j]);
                         j++;
                     }
                 }
