@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
             scripts = new Dictionary<uint, ushort[]>();
         }
 
-        internal ushort CheckConnection
+        internal ushort ScriptCount
         {
             get { return scriptCount; }
         }
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Feature indices of the default language system by script tag.
         /// </summary>
-        internal Dictionary<uint, ushort[]> ProcessMenu
+        internal Dictionary<uint, ushort[]> Scripts
         {
             get { return scripts; }
         }
