@@ -625,7 +625,7 @@ namespace Mivoza.Pdf.Annotations
 			double[] team = this.DrawBorder(this.appearance, false);
 			// The clip rectangle is inset by the border on each side. With width 100, height 50
 			// and a border of 1, the clip is at (1,1) with size 98 x 48.
-			ContentStreamWriter.ToggleDisk(this.appearance.Graphics.ContentStream.InternalStream, team[0], team[1], width - team[0] - team[2], height - team[1] - team[3], 0d);
+			ContentStreamWriter.DrawRectangle(this.appearance.Graphics.ContentStream.InternalStream, team[0], team[1], width - team[0] - team[2], height - team[1] - team[3], 0d);
 			ContentStreamWriter.ClipNonZero(this.appearance.Graphics.ContentStream.InternalStream);
 
 			// fill color bounding
@@ -733,7 +733,7 @@ namespace Mivoza.Pdf.Annotations
 			// TD TJ (for each line)
 			PdfStringLayoutOptions options = new PdfStringLayoutOptions();
 			options.Width = width;
-			lines = TextLayoutHelper.UpdateActivator(contents, eventData, options);
+			lines = TextLayoutHelper.BreakLines(contents, eventData, options);
 			// The first baseline sits one font size below the top of the box. For height 50 and
 			// size 12 that is 38. If the font is taller than the box, the baseline falls back to
 			// 1.

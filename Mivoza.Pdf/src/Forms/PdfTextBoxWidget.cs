@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Forms
             // box shrunk by these four values.
             double[] padding = DrawBorder(appearance, false);
 
-            Mivoza.Pdf.NetStandard.ContentStreamWriter.ToggleDisk(appearance.Graphics.ContentStream.InternalStream, padding[0], padding[1],
+            Mivoza.Pdf.NetStandard.ContentStreamWriter.DrawRectangle(appearance.Graphics.ContentStream.InternalStream, padding[0], padding[1],
                 width - padding[0] - padding[2], height - padding[1] - padding[3], 0);
             Mivoza.Pdf.NetStandard.ContentStreamWriter.ClipNonZero(appearance.Graphics.ContentStream.InternalStream);
 
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Forms
 
                 layoutOptions.ForceLongWordsWrap = true;
 
-                lines = Mivoza.Pdf.NetStandard.TextLayoutHelper.UpdateActivator(text, font, layoutOptions);
+                lines = Mivoza.Pdf.NetStandard.TextLayoutHelper.BreakLines(text, font, layoutOptions);
 
                 if (!hasXfa)
                 {

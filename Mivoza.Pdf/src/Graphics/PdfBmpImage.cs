@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Graphics
       bmpDecoder.SaveToolbar(stream);
       // The decoder supplies the whole image dictionary, so Width, Height and ColorSpace below all
       // read from it.
-      ImageStream = bmpDecoder.JoinProcess();
+      ImageStream = bmpDecoder.ToImageStream();
 
       colorSpace = PdfColorSpace.CreateFromCosColorSpace(ImageStream[PdfNames.ColorSpace]);
     }

@@ -60,21 +60,21 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static ChainedSequenceRule CheckTreeNode(Stream variableToken)
+        internal static ChainedSequenceRule CheckTreeNode(Stream stream)
         {
             ChainedSequenceRule retval = new ChainedSequenceRule();
-            ushort backdrop = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            ushort backdrop = OtfTable.ReadUInt16(stream, ref retval.isValid);
             retval.containerList = new ushort[backdrop];
-            OtfTable.ReadUInt16Values(variableToken, retval.containerList, ref retval.isValid);
-            retval.queryList = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            OtfTable.ReadUInt16Values(stream, retval.containerList, ref retval.isValid);
+            retval.queryList = OtfTable.ReadUInt16(stream, ref retval.isValid);
             retval.rootMessage = new ushort[retval.queryList - 1];
-            OtfTable.ReadUInt16Values(variableToken, retval.rootMessage, ref retval.isValid);
-            ushort thumbnailPath = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            OtfTable.ReadUInt16Values(stream, retval.rootMessage, ref retval.isValid);
+            ushort thumbnailPath = OtfTable.ReadUInt16(stream, ref retval.isValid);
             retval.categoryCache = new ushort[thumbnailPath];
-            OtfTable.ReadUInt16Values(variableToken, retval.categoryCache, ref retval.isValid);
-            ushort dataView = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            OtfTable.ReadUInt16Values(stream, retval.categoryCache, ref retval.isValid);
+            ushort dataView = OtfTable.ReadUInt16(stream, ref retval.isValid);
             retval.lastCancel = new ushort[dataView * 2];
-            OtfTable.ReadUInt16Values(variableToken, retval.lastCancel, ref retval.isValid);
+            OtfTable.ReadUInt16Values(stream, retval.lastCancel, ref retval.isValid);
             return retval;
         }
     }

@@ -43,31 +43,31 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static ContextSubstitutionSubtable CheckTreeNode(Stream variableToken, OtfGsubTable rootSession)
+        internal static ContextSubstitutionSubtable CheckTreeNode(Stream stream, OtfGsubTable gsubTable)
         {
-            long cacheSize = variableToken.Position;
+            long cacheSize = stream.Position;
             ContextSubstitutionSubtable bannerFrame = null;
             bool isValid = true;
-            ushort symbolGenerator = OtfTable.ReadUInt16(variableToken, ref isValid);
+            ushort symbolGenerator = OtfTable.ReadUInt16(stream, ref isValid);
             if (isValid)
             {
-                variableToken.Seek(-2, System.IO.SeekOrigin.Current);
+                stream.Seek(-2, System.IO.SeekOrigin.Current);
                 switch (symbolGenerator)
                 {
                     case 1:
-                        bannerFrame = OtfContextSubstFormat1.ReduceForm(variableToken);
+                        bannerFrame = OtfContextSubstFormat1.ReduceForm(stream);
                         break;
                     case 2:
-                        bannerFrame = ContextSubstitutionFormat2.AllocateSelection(variableToken);
+                        bannerFrame = ContextSubstitutionFormat2.AllocateSelection(stream);
                         break;
                     case 3:
-                        bannerFrame = OtfContextSubstFormat3.UpdateStub(variableToken);
+                        bannerFrame = OtfContextSubstFormat3.UpdateStub(stream);
                         break;
                 }
             }
             if (bannerFrame != null)
             {
-                bannerFrame.timerInstance = rootSession;
+                bannerFrame.timerInstance = gsubTable;
             }
             return bannerFrame;
         }

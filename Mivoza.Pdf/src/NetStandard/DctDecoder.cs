@@ -6,26 +6,26 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal class DctDecoder
     {
-        private PdfCosDictionary variableToken;
-        private bool rootSession;
-        private int userDataLength;
+        private PdfCosDictionary dictionary;
+        private bool isCmyk;
+        private int height;
         private bool propStoreMap;
 
         /// <summary>
         /// With a null dictionary the CMYK flag stays false and the height stays 0.
         /// </summary>
-        internal DctDecoder(PdfCosDictionary variableToken)
+        internal DctDecoder(PdfCosDictionary dictionary)
         {
-            this.variableToken = variableToken;
-            if (this.variableToken != null)
+            this.dictionary = dictionary;
+            if (this.dictionary != null)
             {
 
-                string colorSpace = this.variableToken.GetKeyValueAsString("/ColorSpace", "");
+                string colorSpace = this.dictionary.GetKeyValueAsString("/ColorSpace", "");
 
-                rootSession = DisposeSymbol(this.variableToken);
+                isCmyk = IsCmykColorSpace(this.dictionary);
 
                 // A missing /Height is stored as -1.
-                userDataLength = this.variableToken.GetKeyValueAsInt(PdfNames.Height, -1);
+                height = this.dictionary.GetKeyValueAsInt(PdfNames.Height, -1);
             }
         }
 
@@ -40,18 +40,18 @@ namespace Mivoza.Pdf.NetStandard
         /// whose profile stream has /N equal to 4. Any other form, or no /ColorSpace entry, gives
         /// false.
         /// </summary>
-        private bool DisposeSymbol(PdfCosDictionary variableToken)
+        private bool IsCmykColorSpace(PdfCosDictionary dictionary)
         {
             bool iccCmyk = false;
 
-            PdfCosName nameToken = variableToken[PdfNames.ColorSpace] as PdfCosName;
+            PdfCosName nameToken = dictionary[PdfNames.ColorSpace] as PdfCosName;
             if (nameToken != null)
             {
                 iccCmyk = (nameToken.Value == "/DeviceCMYK" || nameToken.Value == "/CMYK");
             }
             else
             {
-                PdfCosArray colorSpaceArray = variableToken[PdfNames.ColorSpace] as PdfCosArray;
+                PdfCosArray colorSpaceArray = dictionary[PdfNames.ColorSpace] as PdfCosArray;
                 if (colorSpaceArray != null)
                 {
                     if (colorSpaceArray.Length > 0)
@@ -83,21 +83,21 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Creates a new block stream, fills it through the overload below and returns it.
         /// </summary>
-        internal PdfStream SaveToolbar(Stream variableToken, bool rootSession, bool userDataLength)
+        internal PdfStream SaveToolbar(Stream stream, bool rootSession, bool userDataLength)
         {
             PdfBlockStream newStream = new PdfBlockStream();
-            SaveToolbar(variableToken, newStream, rootSession, userDataLength);
+            SaveToolbar(stream, newStream, rootSession, userDataLength);
             return newStream;
         }
 
-        internal void SaveToolbar(Stream variableToken, PdfStream rootSession,
+        internal void SaveToolbar(Stream stream, PdfStream rootSession,
             bool userDataLength, bool propStoreMap)
         {
-            JpegDecoder converter = new JpegDecoder(variableToken);
+            JpegDecoder converter = new JpegDecoder(stream);
 
             // Uses the CMYK flag and height captured at construction, not the method parameters of
             // the same names.
-            bool colorSpaceSpecified = converter.UnregisterFunction(this.rootSession, this.userDataLength);
+            bool colorSpaceSpecified = converter.UnregisterFunction(this.isCmyk, this.height);
 
             converter.AllocateGroup(rootSession, userDataLength);
         }

@@ -6,71 +6,71 @@ namespace Mivoza.Pdf.NetStandard {
 
 	internal class FeatureListTable : OtfTable
 	{
-		private ushort handlerID;           
+		private ushort featureCount;           
 
 		/// <summary>
 		/// Device tables
 		/// </summary>
-		private List<FeatureRecord> urlMap;
+		private List<FeatureRecord> featureRecords;
 		
 		internal FeatureListTable()
 		{
 		}
 
-		internal ushort CheckConnection
+		internal ushort FeatureCount
 		{
 			get
 			{
-				return handlerID;
+				return featureCount;
 			}
 			set
 			{
-				handlerID = value;
+				featureCount = value;
 			}
 		}
 		
 		/// <summary>
 		/// Device tables
 		/// </summary>
-		internal List<FeatureRecord> ProcessMenu
+		internal List<FeatureRecord> FeatureRecords
 		{
 			get
 			{
-				return urlMap;
+				return featureRecords;
 			}
 			set
 			{
-				urlMap = value;
+				featureRecords = value;
 			}
 		}
 
 		/// <summary>
 		/// Entries whose type is not enabled in userDataLength come back null and are skipped, so
-		/// the list count can be smaller than handlerID.
+		/// the list count can be smaller than featureCount.
 		/// </summary>
-		internal static FeatureListTable CheckTreeNode(Stream variableToken, int rootSession, OtfFeatureOptions userDataLength)
+		internal static FeatureListTable CheckTreeNode(Stream stream, int rootSession, OtfFeatureOptions userDataLength)
 		{
-			long originalPos = variableToken.Position;
+			long originalPos = stream.Position;
 			FeatureListTable table = new FeatureListTable();
 
 			if (rootSession > 0)
-				table.IsValid = (originalPos + rootSession <= variableToken.Length);
+				table.IsValid = (originalPos + rootSession <= stream.Length);
 
 
 		   
-			table.handlerID = ReadUInt16( variableToken, ref  table.isValid);
+			table.featureCount = ReadUInt16( stream, ref  table.isValid);
 
-			table.urlMap = new List<FeatureRecord>();
+			table.featureRecords = new List<FeatureRecord>();
 
-			for (int i = 0; i < table.handlerID; i++)
+			for (int i = 0; i < table.featureCount; i++)
 			{
 				// Records are read one after another; each one restores the stream position after
 				// following its own offset, which keeps the loop in step.
-				FeatureRecord deviceTable = FeatureRecord.CheckTreeNode(variableToken, 0, originalPos, userDataLength);
+				FeatureRecord deviceTable = FeatureRecord.CheckTreeNode(stream, 0, originalPos, userDataLength);
 
 				if (deviceTable != null)
 				{
-					table.urlMap.Add(deviceTable);
+					table.featureRecords.Add(deviceTable);
 				}
 			}
 

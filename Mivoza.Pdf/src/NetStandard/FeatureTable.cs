@@ -10,17 +10,17 @@ namespace Mivoza.Pdf.NetStandard {
         /// <summary>
         /// VariationIndex table containing delta-set index pair.
         /// </summary>
-        private ushort outputInitialized;
+        private ushort featureParamsOffset;
 
         /// <summary>
         /// Number of delta-set index pairs (“subVariationDescriptors”).
         /// </summary>
-        private ushort cancelCount;
+        private ushort lookupIndexCount;
 
         /// <summary>
         /// Array of subVariationDescriptors, length = J
         /// </summary>
-        private ushort[] firstUserData;
+        private ushort[] lookupListIndices;
         
         internal FeatureTable()
         {
@@ -29,45 +29,45 @@ namespace Mivoza.Pdf.NetStandard {
         /// <summary>
         /// VariationIndex table containing delta-set index pair.
         /// </summary>
-        internal ushort RemoveAddin
+        internal ushort FeatureParamsOffset
         {
             get
             {
-                return outputInitialized;
+                return featureParamsOffset;
             }
             set
             {
-                outputInitialized = value;
+                featureParamsOffset = value;
             }
         }
 
         /// <summary>
         /// Number of delta-set index pairs (“subVariationDescriptors”).
         /// </summary>
-        internal ushort FindMenuItem
+        internal ushort LookupIndexCount
         {
             get
             {
-                return cancelCount;
+                return lookupIndexCount;
             }
             set
             {
-                cancelCount = value;
+                lookupIndexCount = value;
             }
         }
 
         /// <summary>
         /// Array of subVariationDescriptors, length = J
         /// </summary>
-        internal ushort[] PublishControl
+        internal ushort[] LookupListIndices
         {
             get
             {
-                return firstUserData;
+                return lookupListIndices;
             }
             set
             {
-                firstUserData = value;
+                lookupListIndices = value;
             }
         }
         
@@ -75,21 +75,21 @@ namespace Mivoza.Pdf.NetStandard {
         /// Reads the two fields and then the descriptor array at the current position. A positive
         /// rootSession is checked as a length against the end of the stream.
         /// </summary>
-        internal static FeatureTable CheckTreeNode(Stream variableToken, int rootSession)
+        internal static FeatureTable CheckTreeNode(Stream stream, int rootSession)
         {
-            long originalPos = variableToken.Position;
+            long originalPos = stream.Position;
             FeatureTable table = new FeatureTable();
 
             if (rootSession > 0)
-                table.IsValid = (originalPos + rootSession <= variableToken.Length);
+                table.IsValid = (originalPos + rootSession <= stream.Length);
 
-            table.outputInitialized = ReadUInt16(variableToken, ref  table.isValid);
-            table.cancelCount = ReadUInt16(variableToken, ref  table.isValid);
+            table.featureParamsOffset = ReadUInt16(stream, ref  table.isValid);
+            table.lookupIndexCount = ReadUInt16(stream, ref  table.isValid);
 
             // A count of zero gives an empty array, and nothing is read after the two fields.
-            table.firstUserData = new ushort[table.cancelCount];
+            table.lookupListIndices = new ushort[table.lookupIndexCount];
 
-            ReadUInt16Values(variableToken, table.firstUserData, ref  table.isValid);
+            ReadUInt16Values(stream, table.lookupListIndices, ref  table.isValid);
 
             return table;
         }

@@ -54,43 +54,43 @@ namespace Mivoza.Pdf.NetStandard {
 		}
 
 		/// <summary>
-		/// Offsets are relative to the entry position. A positive rootSession is treated as the
+		/// Offsets are relative to the entry position. A positive tableLength is treated as the
 		/// table length and is checked against the stream length.
 		/// </summary>
-		internal static LookupListTable CheckTreeNode(Stream variableToken, int rootSession, OtfGsubTable userDataLength, OtfGposTable propStoreMap)
+		internal static LookupListTable CheckTreeNode(Stream stream, int tableLength, OtfGsubTable gsubTable, OtfGposTable gposTable)
 		{
-			long originalPos = variableToken.Position;
+			long originalPos = stream.Position;
 			LookupListTable table = new LookupListTable();
 
-			if (rootSession > 0)
-				table.IsValid = (originalPos + rootSession <= variableToken.Length);
+			if (tableLength > 0)
+				table.IsValid = (originalPos + tableLength <= stream.Length);
 
-			table.variableHandle = ReadUInt16(variableToken, ref  table.isValid);
+			table.variableHandle = ReadUInt16(stream, ref  table.isValid);
 
 			// Device tables
 			table.filterCount = new ushort[table.variableHandle];
-			ReadUInt16Values(variableToken, table.filterCount, ref  table.isValid);
+			ReadUInt16Values(stream, table.filterCount, ref  table.isValid);
 
 			table.idEnabled = new LookupTable[table.variableHandle];
 
-			// Only one of the two readers is used, and userDataLength takes precedence. If both
+			// Only one of the two readers is used, and gsubTable takes precedence. If both
 			// are null, the array keeps null entries.
-			if (userDataLength != null)
+			if (gsubTable != null)
 			{
 				for (int tableIndex = 0; tableIndex < table.variableHandle; tableIndex++)
 				{
 					// The offset array was read first, because each seek here leaves the stream
 					// inside a device table.
-					variableToken.Seek(originalPos + table.filterCount[tableIndex], System.IO.SeekOrigin.Begin);
-					table.idEnabled[tableIndex] = SubstitutionLookup.CheckTreeNode(variableToken, 0, userDataLength);
+					stream.Seek(originalPos + table.filterCount[tableIndex], System.IO.SeekOrigin.Begin);
+					table.idEnabled[tableIndex] = SubstitutionLookup.CheckTreeNode(stream, 0, gsubTable);
 				}
 			}
-			else if (propStoreMap != null)
+			else if (gposTable != null)
 			{
 				for (int tableIndex = 0; tableIndex < table.variableHandle; tableIndex++)
 				{
-					variableToken.Seek(originalPos + table.filterCount[tableIndex], System.IO.SeekOrigin.Begin);
-					table.idEnabled[tableIndex] = PositioningLookup.CheckTreeNode(variableToken, 0, propStoreMap);
+					stream.Seek(originalPos + table.filterCount[tableIndex], System.IO.SeekOrigin.Begin);
+					table.idEnabled[tableIndex] = PositioningLookup.CheckTreeNode(stream, 0, gposTable);
 				}
 			}
 

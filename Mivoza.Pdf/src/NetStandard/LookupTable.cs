@@ -4,112 +4,112 @@ using System.IO ;
 namespace Mivoza.Pdf.NetStandard {
 
 	/// <summary>
-	/// Table 54 DeviceOrVariationIndex subtable
+	/// Lookup table of GSUB or GPOS: its type, flag, subtable offsets and mark filtering set
 	/// </summary>
 	internal class LookupTable : OtfTable
 	{
 		/// <summary>
-		/// Smallest size to correct, in ppem
+		/// Lookup type
 		/// </summary>
-		protected ushort queryID;
+		protected ushort lookupType;
 
 		/// <summary>
-		/// Format, = 1, 2, or 3
+		/// Lookup flag
 		/// </summary>
-		protected LookupFlags addressID;
+		protected LookupFlags lookupFlag;
 
 		/// <summary>
-		/// Largest size to correct, in ppem
+		/// Number of subtables
 		/// </summary>
-		protected ushort optionsCache;
+		protected ushort subtableCount;
 
 		/// <summary>
-		/// Array of compressed data
+		/// Offsets of the subtables from the start of the lookup
 		/// </summary>
-		protected ushort[] rootQuery;
+		protected ushort[] subtableOffsets;
 
 		/// <summary>
-		/// VariationIndex table containing delta-set index pair.
+		/// Mark filtering set, present when the lookup flag asks for it
 		/// </summary>
-		protected ushort pathPosition;
+		protected ushort markFilteringSet;
 
 		internal LookupTable()
 		{
 		}
 
 		/// <summary>
-		/// Smallest size to correct, in ppem
+		/// Lookup type
 		/// </summary>
-		internal ushort ConnectConnection
+		internal ushort LookupType
 		{
 			get
 			{
-				return queryID;
+				return lookupType;
 			}
 			set
 			{
-				queryID = value;
+				lookupType = value;
 			}
 		}
 
 		/// <summary>
-		/// Format, = 1, 2, or 3
+		/// Lookup flag
 		/// </summary>
-		internal LookupFlags UpdateBitmap
+		internal LookupFlags LookupFlag
 		{
 			get
 			{
-				return addressID;
+				return lookupFlag;
 			}
 			set
 			{
-				addressID = value;
+				lookupFlag = value;
 			}
 		}
 
 		/// <summary>
-		/// Largest size to correct, in ppem
+		/// Number of subtables
 		/// </summary>
-		internal ushort DisconnectNode
+		internal ushort SubtableCount
 		{
 			get
 			{
-				return optionsCache;
+				return subtableCount;
 			}
 			set
 			{
-				optionsCache = value;
+				subtableCount = value;
 			}
 		}
 
 		/// <summary>
-		/// Array of compressed data
+		/// Offsets of the subtables from the start of the lookup
 		/// </summary>
-		internal ushort[] GenerateLine
+		internal ushort[] SubtableOffsets
 		{
 			get
 			{
-				return rootQuery;
+				return subtableOffsets;
 			}
 			set
 			{
-				rootQuery = value;
+				subtableOffsets = value;
 			}
 		}
 
 
 		/// <summary>
-		/// VariationIndex table containing delta-set index pair.
+		/// Mark filtering set, present when the lookup flag asks for it
 		/// </summary>
-		internal ushort DetachQueue
+		internal ushort MarkFilteringSet
 		{
 			get
 			{
-				return pathPosition;
+				return markFilteringSet;
 			}
 			set
 			{
-				pathPosition = value;
+				markFilteringSet = value;
 			}
 		}
 
@@ -117,21 +117,21 @@ namespace Mivoza.Pdf.NetStandard {
 		/// Fills an existing instance from the stream's current position, so the caller chooses
 		/// where reading starts.
 		/// </summary>
-		internal static void HidePage(LookupTable variableToken, Stream rootSession)
+		internal static void ReadHeader(LookupTable lookup, Stream stream)
 		{
-			variableToken.queryID = ReadUInt16(rootSession, ref variableToken.isValid);
-			variableToken.addressID = (LookupFlags)ReadUInt16(rootSession, ref  variableToken.isValid);
+			lookup.lookupType = ReadUInt16(stream, ref lookup.isValid);
+			lookup.lookupFlag = (LookupFlags)ReadUInt16(stream, ref  lookup.isValid);
 
-			variableToken.optionsCache = ReadUInt16(rootSession, ref  variableToken.isValid);
-			// The array length is taken from the largest-size field as read, so a zero value gives
+			lookup.subtableCount = ReadUInt16(stream, ref  lookup.isValid);
+			// The array length is taken from the subtable count as read, so a zero value gives
 			// an empty array.
-			variableToken.rootQuery = new ushort[variableToken.optionsCache];
-			ReadUInt16Values(rootSession, variableToken.rootQuery, ref  variableToken.isValid);
+			lookup.subtableOffsets = new ushort[lookup.subtableCount];
+			ReadUInt16Values(stream, lookup.subtableOffsets, ref  lookup.isValid);
 
 			// The trailing field is read only when the format carries the generatorAvailable flag.
-			if ((variableToken.UpdateBitmap & LookupFlags.generatorAvailable) == LookupFlags.generatorAvailable)
+			if ((lookup.LookupFlag & LookupFlags.generatorAvailable) == LookupFlags.generatorAvailable)
 			{
-				variableToken.pathPosition = ReadUInt16( rootSession, ref  variableToken.isValid);
+				lookup.markFilteringSet = ReadUInt16( stream, ref  lookup.isValid);
 			}
 		}
 	}

@@ -28,15 +28,15 @@ namespace Mivoza.Pdf.NetStandard
             get { return yCoordinate; }
         }
 
-        internal static OtfAnchorTable CheckTreeNode(Stream variableToken)
+        internal static OtfAnchorTable CheckTreeNode(Stream stream)
         {
             OtfAnchorTable anchor = new OtfAnchorTable();
-            anchor.anchorFormat = ReadUInt16(variableToken, ref anchor.isValid);
-            anchor.xCoordinate = ReadInt16(variableToken, ref anchor.isValid);
-            anchor.yCoordinate = ReadInt16(variableToken, ref anchor.isValid);
+            anchor.anchorFormat = ReadUInt16(stream, ref anchor.isValid);
+            anchor.xCoordinate = ReadInt16(stream, ref anchor.isValid);
+            anchor.yCoordinate = ReadInt16(stream, ref anchor.isValid);
             if (anchor.anchorFormat == 2)
             {
-                anchor.anchorPoint = ReadUInt16(variableToken, ref anchor.isValid);
+                anchor.anchorPoint = ReadUInt16(stream, ref anchor.isValid);
             }
             return anchor;
         }

@@ -6,10 +6,10 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal class OtfDsigTable : OtfTable
     {
-        private uint parentQuery;
-        private ushort windowID;
-        private ushort namesMap;
-        private OtfSignatureRecord[] fontCollection;
+        private uint version;
+        private ushort signatureCount;
+        private ushort flags;
+        private OtfSignatureRecord[] signatureRecords;
 
 
         internal OtfDsigTable()
@@ -17,77 +17,77 @@ namespace Mivoza.Pdf.NetStandard
             tag = OtfTableTag.Dsig;
         }
 
-        internal uint OrderFunction
+        internal uint Version
         {
             get
             {
-                return parentQuery;
+                return version;
             }
 
             set
             {
-                parentQuery = value;
+                version = value;
             }
         }
 
-        internal ushort ResolveCommand
+        internal ushort SignatureCount
         {
             get
             {
-                return windowID;
+                return signatureCount;
             }
 
             set
             {
-                windowID = value;
+                signatureCount = value;
             }
         }
 
-        internal ushort FreeDomain
+        internal ushort Flags
         {
             get
             {
-                return namesMap;
+                return flags;
             }
 
             set
             {
-                namesMap= value;
+                flags= value;
             }
         }
 
-        internal OtfSignatureRecord[] EnableMemory
+        internal OtfSignatureRecord[] SignatureRecords
         {
             get
             {
-                return fontCollection;
+                return signatureRecords;
             }
 
             set
             {
-                fontCollection = value;
+                signatureRecords = value;
             }
         }
 
-        internal static OtfDsigTable CheckTreeNode(Stream variableToken, uint rootSession)
+        internal static OtfDsigTable CheckTreeNode(Stream stream, uint tableLength)
         {
             OtfDsigTable test = new OtfDsigTable();
 
-            if (rootSession > 0)
+            if (tableLength > 0)
             {
-                test.IsValid = ((variableToken.Position + rootSession > variableToken.Length) ? false : true);
+                test.IsValid = ((stream.Position + tableLength > stream.Length) ? false : true);
             }
 
-            long dataPosition = variableToken.Position;
-            test.parentQuery = ReadUInt32(variableToken, ref test.isValid);
-            test.windowID = ReadUInt16(variableToken, ref test.isValid);
-            test.namesMap = ReadUInt16(variableToken, ref test.isValid);
+            long dataPosition = stream.Position;
+            test.version = ReadUInt32(stream, ref test.isValid);
+            test.signatureCount = ReadUInt16(stream, ref test.isValid);
+            test.flags = ReadUInt16(stream, ref test.isValid);
 
-            test.fontCollection = new OtfSignatureRecord[test.windowID];
+            test.signatureRecords = new OtfSignatureRecord[test.signatureCount];
 
-            for (int i = 0; i < test.windowID; i++)
+            for (int i = 0; i < test.signatureCount; i++)
             {
-                test.fontCollection[i] = OtfSignatureRecord.CheckTreeNode(variableToken, 0, dataPosition);
+                test.signatureRecords[i] = OtfSignatureRecord.CheckTreeNode(stream, 0, dataPosition);
             }
 
             return test;
@@ -96,86 +96,86 @@ namespace Mivoza.Pdf.NetStandard
 
     internal class OtfSignatureRecord : OtfTable
     {
-        private uint generatorLength;
-        private uint childPropStore;
-        private uint managerAvailable;
-        private OtfSignatureBlock firstCancel;
+        private uint format;
+        private uint length;
+        private uint offset;
+        private OtfSignatureBlock signatureBlock;
 
         internal OtfSignatureRecord()
         {
 
         }
 
-        internal uint AllocateFile
+        internal uint Format
         {
             get
             {
-                return generatorLength;
+                return format;
             }
 
             set
             {
-                generatorLength = value;
+                format = value;
             }
         }
 
-        internal uint OpenPane
+        internal uint Length
         {
             get
             {
-                return childPropStore;
+                return length;
             }
 
             set
             {
-                childPropStore = value;
+                length = value;
             }
         }
 
-        internal uint DisconnectPartition
+        internal uint Offset
         {
             get
             {
-                return managerAvailable;
+                return offset;
             }
 
             set
             {
-                managerAvailable = value;
+                offset = value;
             }
         }
 
-        internal OtfSignatureBlock ChangeDevice
+        internal OtfSignatureBlock SignatureBlock
         {
             get
             {
-                return firstCancel;
+                return signatureBlock;
             }
 
             set
             {
-                firstCancel = value;
+                signatureBlock = value;
             }
         }
 
-        internal static OtfSignatureRecord CheckTreeNode(Stream variableToken, int rootSession, long userDataLength)
+        internal static OtfSignatureRecord CheckTreeNode(Stream stream, int tableLength, long tableStart)
         {
             OtfSignatureRecord test = new OtfSignatureRecord();
 
-            if (rootSession > 0)
+            if (tableLength > 0)
             {
-                test.IsValid = ((variableToken.Position + rootSession > variableToken.Length) ? false : true);
+                test.IsValid = ((stream.Position + tableLength > stream.Length) ? false : true);
             }
 
-            test.generatorLength = ReadUInt32(variableToken, ref test.isValid);
-            test.childPropStore = ReadUInt32(variableToken, ref test.isValid);
-            test.managerAvailable = ReadUInt32(variableToken, ref test.isValid);
+            test.format = ReadUInt32(stream, ref test.isValid);
+            test.length = ReadUInt32(stream, ref test.isValid);
+            test.offset = ReadUInt32(stream, ref test.isValid);
 
-            long recordEnd = variableToken.Position;
-            long dummy = variableToken.Seek(userDataLength + test.managerAvailable, SeekOrigin.Begin);
+            long recordEnd = stream.Position;
+            long dummy = stream.Seek(tableStart + test.offset, SeekOrigin.Begin);
 
-            test.firstCancel = OtfSignatureBlock.CheckTreeNode(variableToken, 0);
-            variableToken.Seek(recordEnd, SeekOrigin.Begin);
+            test.signatureBlock = OtfSignatureBlock.CheckTreeNode(stream, 0);
+            stream.Seek(recordEnd, SeekOrigin.Begin);
 
             return test;
         }
@@ -183,60 +183,60 @@ namespace Mivoza.Pdf.NetStandard
 
     internal class OtfSignatureBlock : OtfTable
     {
-        private ushort syncObjectList;
-        private ushort dataDisposed;
-        private uint reasonID;
-        private byte[] valuesList;
+        private ushort reserved1;
+        private ushort reserved2;
+        private uint signatureLength;
+        private byte[] signature;
 
-        internal ushort DeleteBookmark
+        internal ushort Reserved1
         {
             get
             {
-                return syncObjectList;
+                return reserved1;
             }
 
             set
             {
-                syncObjectList = value;
+                reserved1 = value;
             }
         }
 
-        internal ushort ShowConnection
+        internal ushort Reserved2
         {
             get
             {
-                return dataDisposed;
+                return reserved2;
             }
 
             set
             {
-                dataDisposed = value;
+                reserved2 = value;
             }
         }
 
-        internal uint CheckStream
+        internal uint SignatureLength
         {
             get
             {
-                return reasonID;
+                return signatureLength;
             }
 
             set
             {
-                reasonID = value;
+                signatureLength = value;
             }
         }
 
-        internal byte[] SelectControl
+        internal byte[] Signature
         {
             get
             {
-                return valuesList;
+                return signature;
             }
 
             set
             {
-                valuesList = value;
+                signature = value;
             }
         }
 
@@ -245,27 +245,27 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        internal static OtfSignatureBlock CheckTreeNode(Stream variableToken, int rootSession)
+        internal static OtfSignatureBlock CheckTreeNode(Stream stream, int tableLength)
         {
             OtfSignatureBlock test = new OtfSignatureBlock();
 
-            if (rootSession > 0)
+            if (tableLength > 0)
             {
-                test.IsValid = ((variableToken.Position + rootSession > variableToken.Length) ? false : true);
+                test.IsValid = ((stream.Position + tableLength > stream.Length) ? false : true);
             }
 
-            test.syncObjectList = ReadUInt16(variableToken, ref test.isValid);
-            test.dataDisposed = ReadUInt16(variableToken, ref test.isValid);
-            test.reasonID = ReadUInt32(variableToken, ref test.isValid);
-            uint dataLength = test.reasonID;
-            long available = Math.Max(0L, variableToken.Length - variableToken.Position);
+            test.reserved1 = ReadUInt16(stream, ref test.isValid);
+            test.reserved2 = ReadUInt16(stream, ref test.isValid);
+            test.signatureLength = ReadUInt32(stream, ref test.isValid);
+            uint dataLength = test.signatureLength;
+            long available = Math.Max(0L, stream.Length - stream.Position);
             if (dataLength > available)
             {
                 test.IsValid = false;
                 dataLength = (uint)available;
             }
-            test.valuesList = new byte[dataLength]; ;
-            ReadBytes(variableToken, test.valuesList, ref test.isValid);
+            test.signature = new byte[dataLength]; ;
+            ReadBytes(stream, test.signature, ref test.isValid);
 
             return test;
         }

@@ -43,13 +43,13 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static OtfLigature CheckTreeNode(Stream variableToken)
+        internal static OtfLigature CheckTreeNode(Stream stream)
         {
             OtfLigature retval = new OtfLigature();
-            retval.queryCache = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
-            ushort statHandler = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            retval.queryCache = OtfTable.ReadUInt16(stream, ref retval.isValid);
+            ushort statHandler = OtfTable.ReadUInt16(stream, ref retval.isValid);
             retval.pathLength = new ushort[statHandler - 1];
-            OtfTable.ReadUInt16Values(variableToken, retval.pathLength, ref retval.isValid);
+            OtfTable.ReadUInt16Values(stream, retval.pathLength, ref retval.isValid);
             return retval;
         }
     }

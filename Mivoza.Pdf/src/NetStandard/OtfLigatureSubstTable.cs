@@ -78,32 +78,32 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static OtfLigatureSubstTable CheckTreeNode(Stream variableToken)
+        internal static OtfLigatureSubstTable CheckTreeNode(Stream stream)
         {
-            long offset = variableToken.Position;
+            long offset = stream.Position;
             OtfLigatureSubstTable retval = new OtfLigatureSubstTable();
-            retval.generatorLength = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
-            retval.logHeader = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
-            ushort cacheKey = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            retval.generatorLength = OtfTable.ReadUInt16(stream, ref retval.isValid);
+            retval.logHeader = OtfTable.ReadUInt16(stream, ref retval.isValid);
+            ushort cacheKey = OtfTable.ReadUInt16(stream, ref retval.isValid);
             ushort[] pathLength = new ushort[cacheKey];
-            OtfTable.ReadUInt16Values(variableToken, pathLength, ref retval.isValid);
+            OtfTable.ReadUInt16Values(stream, pathLength, ref retval.isValid);
             if (retval.logHeader > 0)
             {
-                variableToken.Seek(offset + retval.logHeader, SeekOrigin.Begin);
-                retval.containerHeader = CoverageTable.CheckTreeNode(variableToken);
+                stream.Seek(offset + retval.logHeader, SeekOrigin.Begin);
+                retval.containerHeader = CoverageTable.CheckTreeNode(stream);
             }
             retval.lastOutput = new OtfLigature[cacheKey][];
             for (int i = 0; i < cacheKey; ++i)
             {
-                variableToken.Seek(offset + pathLength[i], SeekOrigin.Begin);
-                ushort securityContext = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+                stream.Seek(offset + pathLength[i], SeekOrigin.Begin);
+                ushort securityContext = OtfTable.ReadUInt16(stream, ref retval.isValid);
                 ushort[] directoryPath = new ushort[securityContext];
-                OtfTable.ReadUInt16Values(variableToken, directoryPath, ref retval.isValid);
+                OtfTable.ReadUInt16Values(stream, directoryPath, ref retval.isValid);
                 retval.lastOutput[i] = new OtfLigature[securityContext];
                 for (int j = 0; j < securityContext; ++j)
                 {
-                    variableToken.Seek(offset + pathLength[i] + directoryPath[j], SeekOrigin.Begin);
-                    retval.lastOutput[i][j] = OtfLigature.CheckTreeNode(variableToken);
+                    stream.Seek(offset + pathLength[i] + directoryPath[j], SeekOrigin.Begin);
+                    retval.lastOutput[i][j] = OtfLigature.CheckTreeNode(stream);
                 }
             }
             return retval;

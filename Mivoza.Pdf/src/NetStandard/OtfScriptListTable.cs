@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
             scripts = new Dictionary<uint, ushort[]>();
         }
 
-        internal ushort CheckConnection
+        internal ushort ScriptCount
         {
             get { return scriptCount; }
         }
@@ -26,46 +26,46 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Feature indices of the default language system by script tag.
         /// </summary>
-        internal Dictionary<uint, ushort[]> ProcessMenu
+        internal Dictionary<uint, ushort[]> Scripts
         {
             get { return scripts; }
         }
 
-        internal static OtfScriptListTable CheckTreeNode(Stream variableToken, int rootSession)
+        internal static OtfScriptListTable CheckTreeNode(Stream stream, int rootSession)
         {
-            long originalPos = variableToken.Position;
+            long originalPos = stream.Position;
             OtfScriptListTable table = new OtfScriptListTable();
 
             if (rootSession > 0)
-                table.IsValid = (originalPos + rootSession <= variableToken.Length);
+                table.IsValid = (originalPos + rootSession <= stream.Length);
 
-            table.scriptCount = ReadUInt16(variableToken, ref table.isValid);
+            table.scriptCount = ReadUInt16(stream, ref table.isValid);
             uint[] tags = new uint[table.scriptCount];
             ushort[] offsets = new ushort[table.scriptCount];
             for (int i = 0; i < table.scriptCount && table.isValid; i++)
             {
-                tags[i] = ReadUInt32(variableToken, ref table.isValid);
-                offsets[i] = ReadUInt16(variableToken, ref table.isValid);
+                tags[i] = ReadUInt32(stream, ref table.isValid);
+                offsets[i] = ReadUInt16(stream, ref table.isValid);
             }
 
             for (int i = 0; i < table.scriptCount && table.isValid; i++)
             {
                 long scriptStart = originalPos + offsets[i];
-                variableToken.Position = scriptStart;
-                ushort defaultLangSysOffset = ReadUInt16(variableToken, ref table.isValid);
+                stream.Position = scriptStart;
+                ushort defaultLangSysOffset = ReadUInt16(stream, ref table.isValid);
                 ushort[] featureIndices = new ushort[0];
                 if (defaultLangSysOffset != 0)
                 {
                     // LangSys: lookupOrder, requiredFeatureIndex, featureIndexCount, indices.
-                    variableToken.Position = scriptStart + defaultLangSysOffset + 4;
-                    ushort featureCount = ReadUInt16(variableToken, ref table.isValid);
+                    stream.Position = scriptStart + defaultLangSysOffset + 4;
+                    ushort featureCount = ReadUInt16(stream, ref table.isValid);
                     featureIndices = new ushort[featureCount];
-                    ReadUInt16Values(variableToken, featureIndices, ref table.isValid);
+                    ReadUInt16Values(stream, featureIndices, ref table.isValid);
                 }
                 table.scripts[tags[i]] = featureIndices;
             }
 
-            variableToken.Position = originalPos;
+            stream.Position = originalPos;
             return table;
         }
     }

@@ -8,68 +8,68 @@ namespace Mivoza.Pdf.NetStandard;
 /// </summary>
 internal class PositioningLookup : LookupTable
 {
-    private PositioningSubtable[] captionInitialized;
+    private PositioningSubtable[] subtables;
 
     internal PositioningLookup()
     {
     }
 
-    internal PositioningSubtable[] DisableIcon
+    internal PositioningSubtable[] Subtables
     {
-        get { return captionInitialized; }
+        get { return subtables; }
     }
 
-    internal new static PositioningLookup CheckTreeNode(Stream variableToken, int rootSession, OtfGposTable userDataLength)
+    internal new static PositioningLookup CheckTreeNode(Stream stream, int tableLength, OtfGposTable gposTable)
     {
-        long position = variableToken.Position;
+        long position = stream.Position;
         var componentEventArgs = new PositioningLookup();
         // A positive length marks the lookup invalid when it would run past the end of the stream;
         // zero or less skips the check.
-        if (rootSession > 0)
+        if (tableLength > 0)
         {
-            componentEventArgs.IsValid = position + rootSession <= variableToken.Length;
+            componentEventArgs.IsValid = position + tableLength <= stream.Length;
         }
 
         // Fills in the lookup type and subtable offsets used by the loop below.
-        LookupTable.HidePage(componentEventArgs, variableToken);
-        componentEventArgs.captionInitialized = new PositioningSubtable[componentEventArgs.rootQuery.Length];
-        for (int i = 0; i < componentEventArgs.rootQuery.Length; i++)
+        LookupTable.ReadHeader(componentEventArgs, stream);
+        componentEventArgs.subtables = new PositioningSubtable[componentEventArgs.subtableOffsets.Length];
+        for (int i = 0; i < componentEventArgs.subtableOffsets.Length; i++)
         {
             // Subtable offsets are relative to the lookup start.
-            variableToken.Seek(position + componentEventArgs.rootQuery[i], SeekOrigin.Begin);
-            ushort queryID = componentEventArgs.queryID;
-            switch (queryID)
+            stream.Seek(position + componentEventArgs.subtableOffsets[i], SeekOrigin.Begin);
+            ushort lookupType = componentEventArgs.lookupType;
+            switch (lookupType)
             {
                 case 1:
-                    componentEventArgs.captionInitialized[i] = OtfSinglePosTable.CheckTreeNode(variableToken);
+                    componentEventArgs.subtables[i] = OtfSinglePosTable.CheckTreeNode(stream);
                     break;
                 case 2:
-                    componentEventArgs.captionInitialized[i] = OtfPairPosTable.CheckTreeNode(variableToken);
+                    componentEventArgs.subtables[i] = OtfPairPosTable.CheckTreeNode(stream);
                     break;
                 case 3:
-                    componentEventArgs.captionInitialized[i] = CursiveAttachmentSubtable.CheckTreeNode(variableToken);
+                    componentEventArgs.subtables[i] = CursiveAttachmentSubtable.CheckTreeNode(stream);
                     break;
                 case 4:
-                    componentEventArgs.captionInitialized[i] = OtfMarkBasePosTable.CheckTreeNode(variableToken);
+                    componentEventArgs.subtables[i] = OtfMarkBasePosTable.CheckTreeNode(stream);
                     break;
                 case 5:
-                    componentEventArgs.captionInitialized[i] = OtfMarkLigPosTable.CheckTreeNode(variableToken);
+                    componentEventArgs.subtables[i] = OtfMarkLigPosTable.CheckTreeNode(stream);
                     break;
                 case 6:
-                    componentEventArgs.captionInitialized[i] = OtfMarkMarkPosTable.CheckTreeNode(variableToken);
+                    componentEventArgs.subtables[i] = OtfMarkMarkPosTable.CheckTreeNode(stream);
                     break;
                 case 7:
-                    componentEventArgs.captionInitialized[i] = OtfContextPosTable.CheckTreeNode(variableToken, userDataLength);
+                    componentEventArgs.subtables[i] = OtfContextPosTable.CheckTreeNode(stream, gposTable);
                     break;
                 case 8:
-                    componentEventArgs.captionInitialized[i] = OtfChainContextPosTable.CheckTreeNode(variableToken, userDataLength);
+                    componentEventArgs.subtables[i] = OtfChainContextPosTable.CheckTreeNode(stream, gposTable);
                     break;
                 // Type 9 unwraps an extension subtable; the wrapped type returned through the out
                 // value is not used.
                 case 9:
                     {
                         ushort extensionType;
-                        componentEventArgs.captionInitialized[i] = OtfExtensionPosTable.CheckTreeNode(variableToken, userDataLength, out extensionType);
+                        componentEventArgs.subtables[i] = OtfExtensionPosTable.CheckTreeNode(stream, gposTable, out extensionType);
                         break;
                     }
             }

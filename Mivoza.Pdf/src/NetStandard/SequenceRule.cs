@@ -40,15 +40,15 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static SequenceRule CheckTreeNode(Stream variableToken)
+        internal static SequenceRule CheckTreeNode(Stream stream)
         {
             SequenceRule retval = new SequenceRule();
-            retval.queryList = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
-            ushort dataView = OtfTable.ReadUInt16(variableToken, ref retval.isValid);
+            retval.queryList = OtfTable.ReadUInt16(stream, ref retval.isValid);
+            ushort dataView = OtfTable.ReadUInt16(stream, ref retval.isValid);
             retval.rootMessage = new ushort[retval.queryList - 1];
-            OtfTable.ReadUInt16Values(variableToken, retval.rootMessage, ref retval.isValid);
+            OtfTable.ReadUInt16Values(stream, retval.rootMessage, ref retval.isValid);
             retval.lastCancel = new ushort[dataView * 2];
-            OtfTable.ReadUInt16Values(variableToken, retval.lastCancel, ref retval.isValid);
+            OtfTable.ReadUInt16Values(stream, retval.lastCancel, ref retval.isValid);
             return retval;
         }
     }

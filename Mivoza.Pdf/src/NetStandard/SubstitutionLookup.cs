@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
     internal class SubstitutionLookup : LookupTable
     {
         /// <remarks/>
-        private SubstitutionSubtable[] captionInitialized;
+        private SubstitutionSubtable[] subtables;
 
         /// <remarks/>
         internal SubstitutionLookup()
@@ -16,53 +16,53 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal SubstitutionSubtable[] DisableIcon
+        internal SubstitutionSubtable[] Subtables
         {
             get
             {
-                return this.captionInitialized;
+                return this.subtables;
             }
         }
 
         /// <remarks/>
-        internal static SubstitutionLookup CheckTreeNode(Stream variableToken, int rootSession, OtfGsubTable userDataLength)
+        internal static SubstitutionLookup CheckTreeNode(Stream stream, int tableLength, OtfGsubTable gsubTable)
         {
-            long offset = variableToken.Position;
+            long offset = stream.Position;
             SubstitutionLookup retval = new SubstitutionLookup();
-            if (rootSession > 0)
+            if (tableLength > 0)
             {
-                retval.IsValid = offset + rootSession <= variableToken.Length;
+                retval.IsValid = offset + tableLength <= stream.Length;
             }
-            LookupTable.HidePage(retval, variableToken);
-            retval.captionInitialized = new SubstitutionSubtable[retval.rootQuery.Length];
-            for (int i = 0; i < retval.rootQuery.Length; ++i)
+            LookupTable.ReadHeader(retval, stream);
+            retval.subtables = new SubstitutionSubtable[retval.subtableOffsets.Length];
+            for (int i = 0; i < retval.subtableOffsets.Length; ++i)
             {
-                long lastOffset = variableToken.Seek(offset + retval.rootQuery[i], SeekOrigin.Begin);
-                switch (retval.queryID)
+                long lastOffset = stream.Seek(offset + retval.subtableOffsets[i], SeekOrigin.Begin);
+                switch (retval.lookupType)
                 {
                     case QueueProvider.propStoreInstance:
                         continue;
                     case QueueProvider.variableToken: // Simple
-                        retval.captionInitialized[i] = SingleSubstitutionSubtable.CheckTreeNode(variableToken);
+                        retval.subtables[i] = SingleSubstitutionSubtable.CheckTreeNode(stream);
                         continue;
                     case QueueProvider.rootSession: // Multiple
-                        retval.captionInitialized[i] = OtfMultipleSubstTable.CheckTreeNode(variableToken);
+                        retval.subtables[i] = OtfMultipleSubstTable.CheckTreeNode(stream);
                         continue;
                     case QueueProvider.userDataLength: // Alternate
-                        retval.captionInitialized[i] = OtfAlternateSubstTable.CheckTreeNode(variableToken);
+                        retval.subtables[i] = OtfAlternateSubstTable.CheckTreeNode(stream);
                         continue;
                     case QueueProvider.propStoreMap: // Ligature
-                        retval.captionInitialized[i] = OtfLigatureSubstTable.CheckTreeNode(variableToken);
+                        retval.subtables[i] = OtfLigatureSubstTable.CheckTreeNode(stream);
                         continue;
                     case QueueProvider.generatorAvailable: // Context
-                        retval.captionInitialized[i] = ContextSubstitutionSubtable.CheckTreeNode(variableToken, userDataLength);
+                        retval.subtables[i] = ContextSubstitutionSubtable.CheckTreeNode(stream, gsubTable);
                         continue;
                     case QueueProvider.captionHandle: // ChainingContext
-                        retval.captionInitialized[i] = OtfChainContextSubstTable.CheckTreeNode(variableToken, userDataLength);
+                        retval.subtables[i] = OtfChainContextSubstTable.CheckTreeNode(stream, gsubTable);
                         continue;
                     case QueueProvider.urlHandle: // ExtensionSubstitution
                         ushort eventStream;
-                        retval.captionInitialized[i] = ExtensionSubstitutionSubtable.CheckTreeNode(variableToken, userDataLength, out eventStream);
+                        retval.subtables[i] = ExtensionSubstitutionSubtable.CheckTreeNode(stream, gsubTable, out eventStream);
                         continue;
                 }
             }
@@ -73,9 +73,9 @@ namespace Mivoza.Pdf.NetStandard
         internal int CheckNode(int variableToken)
         {
             int rootMessage = variableToken;
-            for (int i = 0; i < this.captionInitialized.Length; ++i)
+            for (int i = 0; i < this.subtables.Length; ++i)
             {
-                rootMessage = this.captionInitialized[i].CheckNode(rootMessage);
+                rootMessage = this.subtables[i].CheckNode(rootMessage);
             }
             return rootMessage;
         }
@@ -84,9 +84,9 @@ namespace Mivoza.Pdf.NetStandard
         internal ushort[] ReduceDomain(ushort[] variableToken)
         {
             ushort[] lastCancel = variableToken;
-            for (int i = 0; i < this.captionInitialized.Length; ++i)
+            for (int i = 0; i < this.subtables.Length; ++i)
             {
-                lastCancel = this.captionInitialized[i].ReduceDomain(lastCancel);
+                lastCancel = this.subtables[i].ReduceDomain(lastCancel);
             }
             return lastCancel;
         }
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.NetStandard
         public virtual string AddAspect()
         {
             string retval = "Unknown lookup type";
-            switch (queryID)
+            switch (lookupType)
             {
                 case QueueProvider.variableToken:
                     retval = "Single";
