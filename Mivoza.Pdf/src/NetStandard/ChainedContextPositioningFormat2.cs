@@ -40,26 +40,26 @@ internal class ChainedContextPositioningFormat2 : OtfChainContextPosTable
         if (offset > 0)
         {
             stream.Seek(position + offset, SeekOrigin.Begin);
-            topicToken.containerHeader = CoverageTable.CheckTreeNode(stream);
+            topicToken.containerHeader = CoverageTable.Read(stream);
         }
 
         // Each class definition is optional; a zero offset leaves its field null.
         if (offset2 > 0)
         {
             stream.Seek(position + offset2, SeekOrigin.Begin);
-            topicToken.nextLock = ClassDefinitionTable.CheckTreeNode(stream);
+            topicToken.nextLock = ClassDefinitionTable.Read(stream);
         }
 
         if (offset3 > 0)
         {
             stream.Seek(position + offset3, SeekOrigin.Begin);
-            topicToken.lastUserData = ClassDefinitionTable.CheckTreeNode(stream);
+            topicToken.lastUserData = ClassDefinitionTable.Read(stream);
         }
 
         if (offset4 > 0)
         {
             stream.Seek(position + offset4, SeekOrigin.Begin);
-            topicToken.queryCount = ClassDefinitionTable.CheckTreeNode(stream);
+            topicToken.queryCount = ClassDefinitionTable.Read(stream);
         }
 
         topicToken.fontHeader = new ChainedSequenceRule[(int)setCount][];
@@ -78,7 +78,7 @@ internal class ChainedContextPositioningFormat2 : OtfChainContextPosTable
                     // Class rule offsets are relative to their class set, so both offsets are
                     // added to the subtable start.
                     stream.Seek(position + array[i] + array2[j], SeekOrigin.Begin);
-                    topicToken.fontHeader[i][j] = ChainedSequenceRule.CheckTreeNode(stream);
+                    topicToken.fontHeader[i][j] = ChainedSequenceRule.Read(stream);
                 }
             }
         }

@@ -51,7 +51,7 @@ internal class ChainedContextPositioningFormat3 : OtfChainContextPosTable
             if (array[i] > 0)
             {
                 stream.Seek(position + array[i], SeekOrigin.Begin);
-                deploymentSet.lastKeywords[i] = CoverageTable.CheckTreeNode(stream);
+                deploymentSet.lastKeywords[i] = CoverageTable.Read(stream);
             }
         }
 
@@ -60,7 +60,7 @@ internal class ChainedContextPositioningFormat3 : OtfChainContextPosTable
             if (array2[j] > 0)
             {
                 stream.Seek(position + array2[j], SeekOrigin.Begin);
-                deploymentSet.parentLine[j] = CoverageTable.CheckTreeNode(stream);
+                deploymentSet.parentLine[j] = CoverageTable.Read(stream);
             }
         }
 
@@ -69,7 +69,7 @@ internal class ChainedContextPositioningFormat3 : OtfChainContextPosTable
             if (array3[k] > 0)
             {
                 stream.Seek(position + array3[k], SeekOrigin.Begin);
-                deploymentSet.lastHandler[k] = CoverageTable.CheckTreeNode(stream);
+                deploymentSet.lastHandler[k] = CoverageTable.Read(stream);
             }
         }
 

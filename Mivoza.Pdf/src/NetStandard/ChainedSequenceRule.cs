@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static ChainedSequenceRule CheckTreeNode(Stream stream)
+        internal static ChainedSequenceRule Read(Stream stream)
         {
             ChainedSequenceRule retval = new ChainedSequenceRule();
             ushort backdrop = OtfTable.ReadUInt16(stream, ref retval.isValid);

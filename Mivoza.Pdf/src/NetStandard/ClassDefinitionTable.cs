@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Reads a class definition table at the current position.
 		/// </summary>
-		internal static ClassDefinitionTable CheckTreeNode(Stream stream)
+		internal static ClassDefinitionTable Read(Stream stream)
 		{
 			ClassDefinitionTable classDef = new ClassDefinitionTable();
 			bool isValid = true;

@@ -34,12 +34,12 @@ namespace Mivoza.Pdf.NetStandard
             if (statHandler > 0)
             {
                 stream.Seek(offset + statHandler, SeekOrigin.Begin);
-                retval.containerHeader = CoverageTable.CheckTreeNode(stream);
+                retval.containerHeader = CoverageTable.Read(stream);
             }
             if (iconConfig > 0)
             {
                 stream.Seek(offset + iconConfig, SeekOrigin.Begin);
-                retval.logLength = ClassDefinitionTable.CheckTreeNode(stream);
+                retval.logLength = ClassDefinitionTable.Read(stream);
             }
             retval.timerCount = new SequenceRule[iconManager][];
             for (int i = 0; i < iconManager; ++i)
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
                     for (int j = 0; j < securityContext; ++j)
                     {
                         stream.Seek(offset + pathLength[i] + directoryPath[j], SeekOrigin.Begin);
-                        retval.timerCount[i][j] = SequenceRule.CheckTreeNode(stream);
+                        retval.timerCount[i][j] = SequenceRule.Read(stream);
                     }
                 }
             }

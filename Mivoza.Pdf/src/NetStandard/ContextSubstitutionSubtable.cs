@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static ContextSubstitutionSubtable CheckTreeNode(Stream stream, OtfGsubTable gsubTable)
+        internal static ContextSubstitutionSubtable Read(Stream stream, OtfGsubTable gsubTable)
         {
             long cacheSize = stream.Position;
             ContextSubstitutionSubtable bannerFrame = null;

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Reads a coverage table at the current position.
 		/// </summary>
-		internal static CoverageTable CheckTreeNode(Stream stream)
+		internal static CoverageTable Read(Stream stream)
 		{
 			CoverageTable coverage = new CoverageTable();
 			bool isValid = true;

@@ -22,7 +22,7 @@ internal class CursiveAttachmentSubtable : PositioningSubtable
         set { generatorLength = value; }
     }
 
-    internal new static CursiveAttachmentSubtable CheckTreeNode(Stream stream)
+    internal new static CursiveAttachmentSubtable Read(Stream stream)
     {
         long position = stream.Position;
         var dockingPaneList = new CursiveAttachmentSubtable();
@@ -37,7 +37,7 @@ internal class CursiveAttachmentSubtable : PositioningSubtable
         if (offset > 0)
         {
             stream.Seek(position + offset, SeekOrigin.Begin);
-            dockingPaneList.containerHeader = CoverageTable.CheckTreeNode(stream);
+            dockingPaneList.containerHeader = CoverageTable.Read(stream);
         }
 
         for (int i = 0; i < array.Length; i++)
@@ -46,7 +46,7 @@ internal class CursiveAttachmentSubtable : PositioningSubtable
             if (array[i] != 0)
             {
                 stream.Seek(position + array[i], SeekOrigin.Begin);
-                dockingPaneList.containerInitialized[i] = OtfAnchorTable.CheckTreeNode(stream);
+                dockingPaneList.containerInitialized[i] = OtfAnchorTable.Read(stream);
             }
         }
 

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static SubstitutionSubtable CheckTreeNode(Stream stream, OtfGsubTable gsubTable, out ushort extensionLookupType)
+        internal static SubstitutionSubtable Read(Stream stream, OtfGsubTable gsubTable, out ushort extensionLookupType)
         {
             long offset = stream.Position;
             bool eventBinder = true;
@@ -23,17 +23,17 @@ namespace Mivoza.Pdf.NetStandard
             switch (extensionLookupType)
             {
                 case 1:
-                    return SingleSubstitutionSubtable.CheckTreeNode(stream);
+                    return SingleSubstitutionSubtable.Read(stream);
                 case 2:
-                    return OtfMultipleSubstTable.CheckTreeNode(stream);
+                    return OtfMultipleSubstTable.Read(stream);
                 case 3:
-                    return OtfAlternateSubstTable.CheckTreeNode(stream);
+                    return OtfAlternateSubstTable.Read(stream);
                 case 4:
-                    return OtfLigatureSubstTable.CheckTreeNode(stream);
+                    return OtfLigatureSubstTable.Read(stream);
                 case 5:
-                    return ContextSubstitutionSubtable.CheckTreeNode(stream, gsubTable);
+                    return ContextSubstitutionSubtable.Read(stream, gsubTable);
                 case 6:
-                    return OtfChainContextSubstTable.CheckTreeNode(stream, gsubTable);
+                    return OtfChainContextSubstTable.Read(stream, gsubTable);
                 case 7:
                     return null;
                 case 8:

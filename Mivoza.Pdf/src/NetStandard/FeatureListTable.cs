@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// Entries whose type is not enabled in userDataLength come back null and are skipped, so
 		/// the list count can be smaller than featureCount.
 		/// </summary>
-		internal static FeatureListTable CheckTreeNode(Stream stream, int rootSession, OtfFeatureOptions userDataLength)
+		internal static FeatureListTable Read(Stream stream, int rootSession, OtfFeatureOptions userDataLength)
 		{
 			long originalPos = stream.Position;
 			FeatureListTable table = new FeatureListTable();
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.NetStandard {
 			{
 				// Records are read one after another; each one restores the stream position after
 				// following its own offset, which keeps the loop in step.
-				FeatureRecord deviceTable = FeatureRecord.CheckTreeNode(stream, 0, originalPos, userDataLength);
+				FeatureRecord deviceTable = FeatureRecord.Read(stream, 0, originalPos, userDataLength);
 
 				if (deviceTable != null)
 				{

@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// userDataLength is the absolute base that the record's offset is added to, not a length.
 		/// The record returns null when its type is not enabled in propStoreMap.
 		/// </summary>
-		internal static FeatureRecord CheckTreeNode(Stream stream, int rootSession, long userDataLength, OtfFeatureOptions propStoreMap)
+		internal static FeatureRecord Read(Stream stream, int rootSession, long userDataLength, OtfFeatureOptions propStoreMap)
 		{
 			long originalPos = stream.Position;
 			FeatureRecord table = new FeatureRecord();
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard {
 								long currItemPos = stream.Position;
 				stream.Seek(userDataLength + table.featureOffset, System.IO.SeekOrigin.Begin);
 
-				table.feature = FeatureTable.CheckTreeNode( stream, 0);
+				table.feature = FeatureTable.Read( stream, 0);
 
 				stream.Position = currItemPos;
 			}

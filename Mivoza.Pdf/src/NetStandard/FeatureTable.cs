@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// Reads the two fields and then the descriptor array at the current position. A positive
         /// rootSession is checked as a length against the end of the stream.
         /// </summary>
-        internal static FeatureTable CheckTreeNode(Stream stream, int rootSession)
+        internal static FeatureTable Read(Stream stream, int rootSession)
         {
             long originalPos = stream.Position;
             FeatureTable table = new FeatureTable();

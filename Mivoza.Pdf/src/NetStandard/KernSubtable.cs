@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Parses one kern subtable; only format 0 yields pairs, other formats return an empty
         /// dictionary with the stream left after the coverage field.
         /// </summary>
-        internal static KernSubtable CheckTreeNode(Stream stream, uint tableLength, ushort unitsPerEm)
+        internal static KernSubtable Read(Stream stream, uint tableLength, ushort unitsPerEm)
         {
             long start = stream.Position;
             KernSubtable table = new KernSubtable();

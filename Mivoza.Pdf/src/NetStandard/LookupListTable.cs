@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// Offsets are relative to the entry position. A positive tableLength is treated as the
 		/// table length and is checked against the stream length.
 		/// </summary>
-		internal static LookupListTable CheckTreeNode(Stream stream, int tableLength, OtfGsubTable gsubTable, OtfGposTable gposTable)
+		internal static LookupListTable Read(Stream stream, int tableLength, OtfGsubTable gsubTable, OtfGposTable gposTable)
 		{
 			long originalPos = stream.Position;
 			LookupListTable table = new LookupListTable();
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.NetStandard {
 					// The offset array was read first, because each seek here leaves the stream
 					// inside a device table.
 					stream.Seek(originalPos + table.filterCount[tableIndex], System.IO.SeekOrigin.Begin);
-					table.idEnabled[tableIndex] = SubstitutionLookup.CheckTreeNode(stream, 0, gsubTable);
+					table.idEnabled[tableIndex] = SubstitutionLookup.Read(stream, 0, gsubTable);
 				}
 			}
 			else if (gposTable != null)
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.NetStandard {
 				for (int tableIndex = 0; tableIndex < table.variableHandle; tableIndex++)
 				{
 					stream.Seek(originalPos + table.filterCount[tableIndex], System.IO.SeekOrigin.Begin);
-					table.idEnabled[tableIndex] = PositioningLookup.CheckTreeNode(stream, 0, gposTable);
+					table.idEnabled[tableIndex] = PositioningLookup.Read(stream, 0, gposTable);
 				}
 			}
 

@@ -15,7 +15,7 @@ internal class MarkRecord : OtfTable
     {
     }
 
-    internal static MarkRecord CheckTreeNode(Stream stream, uint rootSession)
+    internal static MarkRecord Read(Stream stream, uint rootSession)
     {
         var editorContext = new MarkRecord();
         editorContext.pathInitialized = OtfTable.ReadUInt16(stream, ref editorContext.isValid);
@@ -25,7 +25,7 @@ internal class MarkRecord : OtfTable
         {
             long position = stream.Position;
             stream.Seek(rootSession + offset, SeekOrigin.Begin);
-            editorContext.childFont = OtfAnchorTable.CheckTreeNode(stream);
+            editorContext.childFont = OtfAnchorTable.Read(stream);
             // The position is restored after reading the anchor so that the next record is read in
             // sequence.
             stream.Position = position;

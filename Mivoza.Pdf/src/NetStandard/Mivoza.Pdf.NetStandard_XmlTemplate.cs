@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
 
 
 
-        internal static FileToken CheckTreeNode(Stream stream, uint rootSession, uint userDataLength)
+        internal static FileToken Read(Stream stream, uint rootSession, uint userDataLength)
         {
             long startPosition = stream.Position;
 
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.NetStandard
 
             long dummy = stream.Seek(userDataLength + publishProxy, SeekOrigin.Begin);
 
-            test.captionDisposed = PageLoader.CheckTreeNode(stream, (uint)test.keywordsCollection - (uint)test.colorCollection + 2U);
+            test.captionDisposed = PageLoader.Read(stream, (uint)test.keywordsCollection - (uint)test.colorCollection + 2U);
 
             return test;
         }
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        internal static XmlFileFactory CheckTreeNode(Stream stream, uint rootSession)
+        internal static XmlFileFactory Read(Stream stream, uint rootSession)
         {
             long startPosition = stream.Position;
 
@@ -138,37 +138,37 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        static internal PageLoader CheckTreeNode(Stream stream, uint rootSession)
+        static internal PageLoader Read(Stream stream, uint rootSession)
         {
             PageLoader stub = null;
 
-            XmlFileFactory header = XmlFileFactory.CheckTreeNode(stream, 0);
+            XmlFileFactory header = XmlFileFactory.Read(stream, 0);
 
             switch (header.DeleteAddin)
             {
                 case 1:
                     {
-                        stub = ResourceCollection.CheckTreeNode(stream, rootSession); break;
+                        stub = ResourceCollection.Read(stream, rootSession); break;
                     }
 
                 case 2:
                     {
-                        stub = ComponentTree.CheckTreeNode(stream); break;
+                        stub = ComponentTree.Read(stream); break;
                     }
 
                 case 3:
                     {
-                        stub = PathSettings.CheckTreeNode(stream, rootSession); break;
+                        stub = PathSettings.Read(stream, rootSession); break;
                     }
 
                 case 4:
                     {
-                        stub = ProcessList.CheckTreeNode(stream); break;
+                        stub = ProcessList.Read(stream); break;
                     }
 
                 case 5:
                     {
-                        stub = QueueSite.CheckTreeNode(stream); break;
+                        stub = QueueSite.Read(stream); break;
                     }
             }
 
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        static internal ResourceCollection CheckTreeNode(Stream stream, uint rootSession)
+        static internal ResourceCollection Read(Stream stream, uint rootSession)
         {
             ResourceCollection stub = new ResourceCollection();
 
@@ -228,13 +228,13 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        static internal ComponentTree CheckTreeNode(Stream stream)
+        static internal ComponentTree Read(Stream stream)
         {
             ComponentTree stub = new ComponentTree();
 
             stub.rootPath = ReadUInt32(stream, ref stub.isValid);
 
-            stub.keywordsAvailable = EditorSettings.CheckTreeNode(stream, 0);
+            stub.keywordsAvailable = EditorSettings.Read(stream, 0);
 
             return stub;
         }
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        static internal PathSettings CheckTreeNode(Stream stream, uint rootSession)
+        static internal PathSettings Read(Stream stream, uint rootSession)
         {
             PathSettings stub = new PathSettings();
 
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        static internal ProcessList CheckTreeNode(Stream stream)
+        static internal ProcessList Read(Stream stream)
         {
             ProcessList stub = new ProcessList();
 
@@ -333,13 +333,13 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        static internal QueueSite CheckTreeNode(Stream stream)
+        static internal QueueSite Read(Stream stream)
         {
             QueueSite stub = new QueueSite();
 
             stub.rootPath = ReadUInt32(stream, ref stub.isValid);
 
-            stub.keywordsAvailable = EditorSettings.CheckTreeNode(stream, 0);
+            stub.keywordsAvailable = EditorSettings.Read(stream, 0);
 
             uint itemCount = ReadUInt32(stream, ref stub.isValid);
             long available = Math.Max(0L, stream.Length - stream.Position);
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.NetStandard
             tag = OtfTableTag.Cblc;
         }
 
-        internal static EditorSettings CheckTreeNode(Stream stream, uint rootSession)
+        internal static EditorSettings Read(Stream stream, uint rootSession)
         {
             long startPosition = stream.Position;
 
@@ -522,7 +522,7 @@ namespace Mivoza.Pdf.NetStandard
             tag = OtfTableTag.Cblc;
         }
 
-        internal static PageConverter CheckTreeNode(Stream stream, uint rootSession)
+        internal static PageConverter Read(Stream stream, uint rootSession)
         {
             long startPosition = stream.Position;
 

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
             get { return yCoordinate; }
         }
 
-        internal static OtfAnchorTable CheckTreeNode(Stream stream)
+        internal static OtfAnchorTable Read(Stream stream)
         {
             OtfAnchorTable anchor = new OtfAnchorTable();
             anchor.anchorFormat = ReadUInt16(stream, ref anchor.isValid);

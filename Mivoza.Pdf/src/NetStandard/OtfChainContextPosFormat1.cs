@@ -34,7 +34,7 @@ internal class OtfChainContextPosFormat1 : OtfChainContextPosTable
         if (offset > 0)
         {
             stream.Seek(position + offset, SeekOrigin.Begin);
-            nodeInfo.containerHeader = CoverageTable.CheckTreeNode(stream);
+            nodeInfo.containerHeader = CoverageTable.Read(stream);
         }
 
         nodeInfo.logCache = new OtfChainRule[(int)setCount][];
@@ -54,7 +54,7 @@ internal class OtfChainContextPosFormat1 : OtfChainContextPosTable
                     // Rule offsets are relative to their rule set, so both offsets are added to
                     // the subtable start, e.g. 100 + 20 + 6 = 126.
                     stream.Seek(position + array[i] + array2[j], SeekOrigin.Begin);
-                    nodeInfo.logCache[i][j] = OtfChainRule.CheckTreeNode(stream);
+                    nodeInfo.logCache[i][j] = OtfChainRule.Read(stream);
                 }
             }
         }

@@ -28,7 +28,7 @@ internal class OtfChainContextPosTable : PositioningSubtable
         set { timerInstance = value; }
     }
 
-    internal static OtfChainContextPosTable CheckTreeNode(Stream stream, OtfGposTable gposTable)
+    internal static OtfChainContextPosTable Read(Stream stream, OtfGposTable gposTable)
     {
         OtfChainContextPosTable xmlFileInfo = null;
         bool formatValid = true;

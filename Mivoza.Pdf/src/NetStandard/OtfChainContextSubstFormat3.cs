@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (lastRequest[i] > 0)
                 {
                     stream.Seek(offset + lastRequest[i], SeekOrigin.Begin);
-                    retval.lastKeywords[i] = CoverageTable.CheckTreeNode(stream);
+                    retval.lastKeywords[i] = CoverageTable.Read(stream);
                 }
             }
             for (int i = 0; i < scenarioReader; ++i)
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (cacheKey[i] > 0)
                 {
                     stream.Seek(offset + cacheKey[i], SeekOrigin.Begin);
-                    retval.parentLine[i] = CoverageTable.CheckTreeNode(stream);
+                    retval.parentLine[i] = CoverageTable.Read(stream);
                 }
             }
             for (int i = 0; i < relationshipTree; ++i)
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (procedureStack[i] > 0)
                 {
                     stream.Seek(offset + procedureStack[i], SeekOrigin.Begin);
-                    retval.lastHandler[i] = CoverageTable.CheckTreeNode(stream);
+                    retval.lastHandler[i] = CoverageTable.Read(stream);
                 }
             }
             return retval;

@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static OtfChainRule CheckTreeNode(Stream stream)
+        internal static OtfChainRule Read(Stream stream)
         {
             OtfChainRule retval = new OtfChainRule();
             ushort backdrop = OtfTable.ReadUInt16(stream, ref retval.isValid);

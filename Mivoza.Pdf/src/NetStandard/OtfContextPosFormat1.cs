@@ -32,7 +32,7 @@ internal class OtfContextPosFormat1 : OtfContextPosTable
         if (offset > 0)
         {
             stream.Seek(position + offset, SeekOrigin.Begin);
-            projectToken.containerHeader = CoverageTable.CheckTreeNode(stream);
+            projectToken.containerHeader = CoverageTable.Read(stream);
         }
 
         projectToken.timerCount = new SequenceRule[(int)setCount][];
@@ -51,7 +51,7 @@ internal class OtfContextPosFormat1 : OtfContextPosTable
                     // Rule offsets are relative to their rule set, e.g. subtable 200 + set 30 +
                     // rule 4 = 234.
                     stream.Seek(position + array[i] + array2[j], SeekOrigin.Begin);
-                    projectToken.timerCount[i][j] = SequenceRule.CheckTreeNode(stream);
+                    projectToken.timerCount[i][j] = SequenceRule.Read(stream);
                 }
             }
         }

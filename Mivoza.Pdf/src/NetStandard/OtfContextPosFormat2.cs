@@ -35,14 +35,14 @@ internal class OtfContextPosFormat2 : OtfContextPosTable
         if (offset > 0)
         {
             stream.Seek(position + offset, SeekOrigin.Begin);
-            projectQueue.containerHeader = CoverageTable.CheckTreeNode(stream);
+            projectQueue.containerHeader = CoverageTable.Read(stream);
         }
 
         // A zero class definition offset leaves that field null.
         if (offset2 > 0)
         {
             stream.Seek(position + offset2, SeekOrigin.Begin);
-            projectQueue.logLength = ClassDefinitionTable.CheckTreeNode(stream);
+            projectQueue.logLength = ClassDefinitionTable.Read(stream);
         }
 
         projectQueue.timerCount = new SequenceRule[(int)setCount][];
@@ -61,7 +61,7 @@ internal class OtfContextPosFormat2 : OtfContextPosTable
                     // Rule offsets are relative to their class set, so two offsets are added to
                     // the subtable start.
                     stream.Seek(position + array[i] + array2[j], SeekOrigin.Begin);
-                    projectQueue.timerCount[i][j] = SequenceRule.CheckTreeNode(stream);
+                    projectQueue.timerCount[i][j] = SequenceRule.Read(stream);
                 }
             }
         }

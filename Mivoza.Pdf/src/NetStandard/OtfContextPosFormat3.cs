@@ -37,7 +37,7 @@ internal class OtfContextPosFormat3 : OtfContextPosTable
             if (array[i] > 0)
             {
                 stream.Seek(position + array[i], SeekOrigin.Begin);
-                vectorInfo.syncObjectEnabled[i] = CoverageTable.CheckTreeNode(stream);
+                vectorInfo.syncObjectEnabled[i] = CoverageTable.Read(stream);
             }
         }
 

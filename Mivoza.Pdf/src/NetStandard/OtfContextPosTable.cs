@@ -27,7 +27,7 @@ internal class OtfContextPosTable : PositioningSubtable
         set { timerInstance = value; }
     }
 
-    internal new static OtfContextPosTable CheckTreeNode(Stream stream, OtfGposTable gposTable)
+    internal new static OtfContextPosTable Read(Stream stream, OtfGposTable gposTable)
     {
         OtfContextPosTable projectScope = null;
         bool formatValid = true;

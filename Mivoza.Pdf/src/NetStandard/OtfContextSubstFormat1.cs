@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
             if (statHandler > 0)
             {
                 stream.Seek(offset + statHandler, SeekOrigin.Begin);
-                retval.containerHeader = CoverageTable.CheckTreeNode(stream);
+                retval.containerHeader = CoverageTable.Read(stream);
             }
             retval.timerCount = new SequenceRule[cacheKey][];
             for (int i = 0; i < cacheKey; ++i)
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
                     for (int j = 0; j < securityContext; ++j)
                     {
                         stream.Seek(offset + pathLength[i] + directoryPath[j], SeekOrigin.Begin);
-                        retval.timerCount[i][j] = SequenceRule.CheckTreeNode(stream);
+                        retval.timerCount[i][j] = SequenceRule.Read(stream);
                     }
                 }
             }

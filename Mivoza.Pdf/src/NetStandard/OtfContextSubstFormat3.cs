@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (lastRequest[i] > 0)
                 {
                     stream.Seek(offset + lastRequest[i], SeekOrigin.Begin);
-                    retval.syncObjectEnabled[i] = CoverageTable.CheckTreeNode(stream);
+                    retval.syncObjectEnabled[i] = CoverageTable.Read(stream);
                 }
             }
             return retval;

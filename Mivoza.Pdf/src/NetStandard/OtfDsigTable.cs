@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static OtfDsigTable CheckTreeNode(Stream stream, uint tableLength)
+        internal static OtfDsigTable Read(Stream stream, uint tableLength)
         {
             OtfDsigTable test = new OtfDsigTable();
 
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.NetStandard
 
             for (int i = 0; i < test.signatureCount; i++)
             {
-                test.signatureRecords[i] = OtfSignatureRecord.CheckTreeNode(stream, 0, dataPosition);
+                test.signatureRecords[i] = OtfSignatureRecord.Read(stream, 0, dataPosition);
             }
 
             return test;
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static OtfSignatureRecord CheckTreeNode(Stream stream, int tableLength, long tableStart)
+        internal static OtfSignatureRecord Read(Stream stream, int tableLength, long tableStart)
         {
             OtfSignatureRecord test = new OtfSignatureRecord();
 
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.NetStandard
             long recordEnd = stream.Position;
             long dummy = stream.Seek(tableStart + test.offset, SeekOrigin.Begin);
 
-            test.signatureBlock = OtfSignatureBlock.CheckTreeNode(stream, 0);
+            test.signatureBlock = OtfSignatureBlock.Read(stream, 0);
             stream.Seek(recordEnd, SeekOrigin.Begin);
 
             return test;
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        internal static OtfSignatureBlock CheckTreeNode(Stream stream, int tableLength)
+        internal static OtfSignatureBlock Read(Stream stream, int tableLength)
         {
             OtfSignatureBlock test = new OtfSignatureBlock();
 

@@ -13,7 +13,7 @@ internal class OtfExtensionPosTable : SubstitutionSubtable
     {
     }
 
-    internal static PositioningSubtable CheckTreeNode(Stream stream, OtfGposTable gposTable, out ushort extensionLookupType)
+    internal static PositioningSubtable Read(Stream stream, OtfGposTable gposTable, out ushort extensionLookupType)
     {
         long position = stream.Position;
         bool generatorAvailable = true;
@@ -27,21 +27,21 @@ internal class OtfExtensionPosTable : SubstitutionSubtable
         switch (extensionLookupType)
         {
             case 1:
-                return OtfSinglePosTable.CheckTreeNode(stream);
+                return OtfSinglePosTable.Read(stream);
             case 2:
-                return OtfPairPosTable.CheckTreeNode(stream);
+                return OtfPairPosTable.Read(stream);
             case 3:
-                return CursiveAttachmentSubtable.CheckTreeNode(stream);
+                return CursiveAttachmentSubtable.Read(stream);
             case 4:
-                return OtfMarkBasePosTable.CheckTreeNode(stream);
+                return OtfMarkBasePosTable.Read(stream);
             case 5:
-                return OtfMarkLigPosTable.CheckTreeNode(stream);
+                return OtfMarkLigPosTable.Read(stream);
             case 6:
-                return OtfMarkMarkPosTable.CheckTreeNode(stream);
+                return OtfMarkMarkPosTable.Read(stream);
             case 7:
-                return OtfContextPosTable.CheckTreeNode(stream, gposTable);
+                return OtfContextPosTable.Read(stream, gposTable);
             case 8:
-                return OtfChainContextPosTable.CheckTreeNode(stream, gposTable);
+                return OtfChainContextPosTable.Read(stream, gposTable);
             // An unknown wrapped type returns null, while the type is still passed out.
             default:
                 return null;

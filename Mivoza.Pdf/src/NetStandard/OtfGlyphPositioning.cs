@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal ushort AllocateFile { get => generatorLength; set => generatorLength = value; }
 
-        internal static OtfMarkMarkPosTable CheckTreeNode(System.IO.Stream stream)
+        internal static OtfMarkMarkPosTable Read(System.IO.Stream stream)
         {
             // Saved before any read, because every later Seek adds an offset to this position.
             long start = stream.Position;
@@ -38,20 +38,20 @@ namespace Mivoza.Pdf.NetStandard
             {
                 stream.Seek(start + firstCoverageOffset, System.IO.SeekOrigin.Begin);
                 // Coverage of the first (attaching) mark.
-                table.filterSet = CoverageTable.CheckTreeNode(stream);
+                table.filterSet = CoverageTable.Read(stream);
             }
 
             if (secondCoverageOffset > 0)
             {
                 stream.Seek(start + secondCoverageOffset, System.IO.SeekOrigin.Begin);
                 // Coverage of the base mark that the first mark attaches to.
-                table.lockHeader = CoverageTable.CheckTreeNode(stream);
+                table.lockHeader = CoverageTable.Read(stream);
             }
 
             if (firstArrayOffset > 0)
             {
                 stream.Seek(start + firstArrayOffset, System.IO.SeekOrigin.Begin);
-                table.nodeHandle = OtfMarkArray.CheckTreeNode(stream);
+                table.nodeHandle = OtfMarkArray.Read(stream);
             }
 
             if (secondArrayOffset > 0)
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.NetStandard
                             // Anchor offsets are relative to the start of this array, not to the
                             // subtable, so both offsets are added to start.
                             stream.Seek(start + secondArrayOffset + anchorOffsets[row * classCount + column], System.IO.SeekOrigin.Begin);
-                            table.versionLength[row][column] = OtfAnchorTable.CheckTreeNode(stream);
+                            table.versionLength[row][column] = OtfAnchorTable.Read(stream);
                         }
                     }
                 }
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads a pair adjustment subtable of either format. It returns null when the format field
         /// cannot be read or is neither 1 nor 2.
         /// </summary>
-        internal static OtfPairPosTable CheckTreeNode(System.IO.Stream stream)
+        internal static OtfPairPosTable Read(System.IO.Stream stream)
         {
             OtfPairPosTable table = null;
             bool isValid = true;
@@ -166,13 +166,13 @@ namespace Mivoza.Pdf.NetStandard
                 ushort pairCount = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(stream, ref table.isValid);
                 table.valuesSet[set] = new OtfPairValueRecord[(int)pairCount];
                 for (int pair = 0; pair < pairCount; pair++)
-                    table.valuesSet[set][pair] = OtfPairValueRecord.CheckTreeNode(stream, true, table.nameDisposed, table.activeGenerator);
+                    table.valuesSet[set][pair] = OtfPairValueRecord.Read(stream, true, table.nameDisposed, table.activeGenerator);
             }
             // Coverage is read last because it needs a Seek away from the sequential pair data.
             if (coverageOffset > 0)
             {
                 stream.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
-                table.containerHeader = CoverageTable.CheckTreeNode(stream);
+                table.containerHeader = CoverageTable.Read(stream);
             }
             return table;
         }
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 table.pathCache[row] = new OtfPairValueRecord[(int)secondClassCount];
                 for (int column = 0; column < secondClassCount; column++)
-                    table.pathCache[row][column] = OtfPairValueRecord.CheckTreeNode(stream, false, table.nameDisposed, table.activeGenerator);
+                    table.pathCache[row][column] = OtfPairValueRecord.Read(stream, false, table.nameDisposed, table.activeGenerator);
             }
 
             // The coverage table and both class definitions are read after the matrix because each
@@ -223,19 +223,19 @@ namespace Mivoza.Pdf.NetStandard
             if (coverageOffset > 0)
             {
                 stream.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
-                table.containerHeader = CoverageTable.CheckTreeNode(stream);
+                table.containerHeader = CoverageTable.Read(stream);
             }
 
             if (firstClassOffset > 0)
             {
                 stream.Seek(start + firstClassOffset, System.IO.SeekOrigin.Begin);
-                table.childId = ClassDefinitionTable.CheckTreeNode(stream);
+                table.childId = ClassDefinitionTable.Read(stream);
             }
 
             if (secondClassOffset > 0)
             {
                 stream.Seek(start + secondClassOffset, System.IO.SeekOrigin.Begin);
-                table.nameHandle = ClassDefinitionTable.CheckTreeNode(stream);
+                table.nameHandle = ClassDefinitionTable.Read(stream);
             }
             return table;
         }
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads one pair value entry. The stream must sit at the entry start, and how many bytes
         /// it consumes depends on the three arguments.
         /// </summary>
-        internal static OtfPairValueRecord CheckTreeNode(System.IO.Stream stream, bool rootSession, ushort userDataLength, ushort propStoreMap)
+        internal static OtfPairValueRecord Read(System.IO.Stream stream, bool rootSession, ushort userDataLength, ushort propStoreMap)
         {
             OtfPairValueRecord record = new OtfPairValueRecord();
             // Only format 1 pair records begin with the second glyph id.
@@ -273,12 +273,12 @@ namespace Mivoza.Pdf.NetStandard
             // the field stays null.
             if (userDataLength != 0)
             {
-                record.variableEnabled = OtfValueRecord.CheckTreeNode(stream);
+                record.variableEnabled = OtfValueRecord.Read(stream);
             }
 
             if (propStoreMap != 0)
             {
-                record.generatorEnabled = OtfValueRecord.CheckTreeNode(stream);
+                record.generatorEnabled = OtfValueRecord.Read(stream);
             }
             return record;
         }
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads a single adjustment subtable of either format. It returns null when the format
         /// cannot be read or is not recognised.
         /// </summary>
-        internal static OtfSinglePosTable CheckTreeNode(System.IO.Stream stream)
+        internal static OtfSinglePosTable Read(System.IO.Stream stream)
         {
             OtfSinglePosTable table = null;
             bool isValid = true;
@@ -342,11 +342,11 @@ namespace Mivoza.Pdf.NetStandard
             table.nodePosition = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadUInt16(stream, ref table.isValid);
             // The value record directly follows the header. Coverage is read only afterwards,
             // because the Seek would move past it.
-            table.parentFilter = OtfValueRecord.CheckTreeNode(stream);
+            table.parentFilter = OtfValueRecord.Read(stream);
             if (coverageOffset > 0)
             {
                 stream.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
-                table.containerHeader = CoverageTable.CheckTreeNode(stream);
+                table.containerHeader = CoverageTable.Read(stream);
             }
             return table;
         }
@@ -378,12 +378,12 @@ namespace Mivoza.Pdf.NetStandard
             table.rootOutput = new OtfValueRecord[(int)valueCount];
 
             for (int index = 0; index < valueCount; index++)
-                table.rootOutput[index] = OtfValueRecord.CheckTreeNode(stream);
+                table.rootOutput[index] = OtfValueRecord.Read(stream);
 
             if (coverageOffset > 0)
             {
                 stream.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
-                table.containerHeader = CoverageTable.CheckTreeNode(stream);
+                table.containerHeader = CoverageTable.Read(stream);
             }
             return table;
         }
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Reads a fixed-size value record of four signed values followed by four unsigned values.
         /// </summary>
-        internal static OtfValueRecord CheckTreeNode(System.IO.Stream stream)
+        internal static OtfValueRecord Read(System.IO.Stream stream)
         {
             OtfValueRecord value = new OtfValueRecord();
             value.nodeInitialized = Mivoza.Pdf.Graphics.Fonts.Otf.OtfTable.ReadInt16(stream, ref value.isValid);
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads an alternate substitution subtable, which has one alternate set for each coverage
         /// index.
         /// </summary>
-        internal static OtfAlternateSubstTable CheckTreeNode(System.IO.Stream stream)
+        internal static OtfAlternateSubstTable Read(System.IO.Stream stream)
         {
             long start = stream.Position;
             OtfAlternateSubstTable table = new OtfAlternateSubstTable();
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.NetStandard
             if (table.logHeader > 0)
             {
                 stream.Seek(start + table.logHeader, System.IO.SeekOrigin.Begin);
-                table.containerHeader = CoverageTable.CheckTreeNode(stream);
+                table.containerHeader = CoverageTable.Read(stream);
             }
             table.handlerInitialized = new ushort[(int)setCount][];
 
@@ -528,7 +528,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads a chaining context subtable of format 1, 2 or 3. Any other format, or an
         /// unreadable format word, gives null.
         /// </summary>
-        internal static OtfChainContextSubstTable CheckTreeNode(System.IO.Stream stream, OtfGsubTable gsubTable)
+        internal static OtfChainContextSubstTable Read(System.IO.Stream stream, OtfGsubTable gsubTable)
         {
             OtfChainContextSubstTable table = null;
             bool isValid = true;
@@ -599,7 +599,7 @@ namespace Mivoza.Pdf.NetStandard
             if (coverageOffset > 0)
             {
                 stream.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
-                table.containerHeader = CoverageTable.CheckTreeNode(stream);
+                table.containerHeader = CoverageTable.Read(stream);
             }
             table.logCache = new OtfChainRule[(int)setCount][];
             for (int set = 0; set < setCount; set++)
@@ -617,7 +617,7 @@ namespace Mivoza.Pdf.NetStandard
                         // Rule offsets are relative to their rule set, so both offsets are added
                         // to start.
                         stream.Seek(start + setOffsets[set] + ruleOffsets[rule], System.IO.SeekOrigin.Begin);
-                        table.logCache[set][rule] = OtfChainRule.CheckTreeNode(stream);
+                        table.logCache[set][rule] = OtfChainRule.Read(stream);
                     }
                 }
             }
@@ -772,25 +772,25 @@ namespace Mivoza.Pdf.NetStandard
             if (coverageOffset > 0)
             {
                 stream.Seek(start + coverageOffset, System.IO.SeekOrigin.Begin);
-                table.containerHeader = CoverageTable.CheckTreeNode(stream);
+                table.containerHeader = CoverageTable.Read(stream);
             }
 
             if (backtrackClassOffset > 0)
             {
                 stream.Seek(start + backtrackClassOffset, System.IO.SeekOrigin.Begin);
-                table.nextLock = ClassDefinitionTable.CheckTreeNode(stream);
+                table.nextLock = ClassDefinitionTable.Read(stream);
             }
 
             if (inputClassOffset > 0)
             {
                 stream.Seek(start + inputClassOffset, System.IO.SeekOrigin.Begin);
-                table.lastUserData = ClassDefinitionTable.CheckTreeNode(stream);
+                table.lastUserData = ClassDefinitionTable.Read(stream);
             }
 
             if (lookaheadClassOffset > 0)
             {
                 stream.Seek(start + lookaheadClassOffset, System.IO.SeekOrigin.Begin);
-                table.queryCount = ClassDefinitionTable.CheckTreeNode(stream);
+                table.queryCount = ClassDefinitionTable.Read(stream);
             }
             table.fontHeader = new ChainedSequenceRule[(int)setCount][];
 
@@ -806,7 +806,7 @@ namespace Mivoza.Pdf.NetStandard
                     for (int rule = 0; rule < ruleCount; rule++)
                     {
                         stream.Seek(start + setOffsets[set] + ruleOffsets[rule], System.IO.SeekOrigin.Begin);
-                        table.fontHeader[set][rule] = ChainedSequenceRule.CheckTreeNode(stream);
+                        table.fontHeader[set][rule] = ChainedSequenceRule.Read(stream);
                     }
                 }
             }

@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.NetStandard
         /// the table start, so the stream must be positioned at the table start on entry. The
         /// stream is left wherever the lookup list parse ends, not after the header.
         /// </summary>
-        internal static OtfGposTable CheckTreeNode(Stream stream, uint tableLength, OtfFeatureOptions context)
+        internal static OtfGposTable Read(Stream stream, uint tableLength, OtfFeatureOptions context)
         {
             long start = stream.Position;
             OtfGposTable table = new OtfGposTable();
@@ -108,15 +108,15 @@ namespace Mivoza.Pdf.NetStandard
             // Offsets are 16-bit, so every list must lie within 65535 bytes of the table start.
             // The seeks happen even when the header read already marked the table invalid.
             stream.Seek(start + table.scriptListOffset, SeekOrigin.Begin);
-            table.scriptList = OtfScriptListTable.CheckTreeNode(stream, 0);
+            table.scriptList = OtfScriptListTable.Read(stream, 0);
 
             stream.Seek(start + table.featureListOffset, SeekOrigin.Begin);
-            table.featureList = FeatureListTable.CheckTreeNode(stream, 0, context);
+            table.featureList = FeatureListTable.Read(stream, 0, context);
 
             stream.Seek(start + table.lookupListOffset, SeekOrigin.Begin);
             // The lookup list receives this table as its owner, so the three lists must be read in
             // this order with the header fields already set.
-            table.lookupList = LookupListTable.CheckTreeNode(stream, 0, null, table);
+            table.lookupList = LookupListTable.Read(stream, 0, null, table);
             return table;
         }
 

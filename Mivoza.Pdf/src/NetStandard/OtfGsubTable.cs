@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.NetStandard
             childFilter = new List<int>();
         }
 
-        internal static OtfGsubTable CheckTreeNode(Stream stream, uint tableLength, OtfFeatureOptions context)
+        internal static OtfGsubTable Read(Stream stream, uint tableLength, OtfFeatureOptions context)
         {
             long initialPosition = stream.Position;
             OtfGsubTable test = new OtfGsubTable();
@@ -160,11 +160,11 @@ namespace Mivoza.Pdf.NetStandard
 
             long dataPosition = stream.Seek(initialPosition + test.scriptListOffset, SeekOrigin.Begin);
 
-            test.scriptList = OtfScriptListTable.CheckTreeNode(stream, 0);
+            test.scriptList = OtfScriptListTable.Read(stream, 0);
 
             dataPosition = stream.Seek(initialPosition + test.featureListOffset, SeekOrigin.Begin);
 
-            test.featureList = FeatureListTable.CheckTreeNode(stream, 0, context);
+            test.featureList = FeatureListTable.Read(stream, 0, context);
 
             if (context.HasLang)
             {
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.NetStandard
 
             dataPosition = stream.Seek(initialPosition + test.lookupListOffset, SeekOrigin.Begin);
 
-            test.lookupList = LookupListTable.CheckTreeNode(stream, 0, test, null);
+            test.lookupList = LookupListTable.Read(stream, 0, test, null);
 
             return test;
         }

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads the kern header version and subtable count, then each subtable in sequence; each
         /// subtable leaves the stream at the end of its own pairs.
         /// </summary>
-        internal static OtfKernTable CheckTreeNode(Stream stream, uint tableLength, ushort unitsPerEm)
+        internal static OtfKernTable Read(Stream stream, uint tableLength, ushort unitsPerEm)
         {
             long start = stream.Position;
             OtfKernTable table = new OtfKernTable();
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
 
             for (int index = 0; index < n; index++)
             {
-                table.subtables[index] = KernSubtable.CheckTreeNode(stream, 0, unitsPerEm);
+                table.subtables[index] = KernSubtable.Read(stream, 0, unitsPerEm);
             }
 
             return table;

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static OtfLigature CheckTreeNode(Stream stream)
+        internal static OtfLigature Read(Stream stream)
         {
             OtfLigature retval = new OtfLigature();
             retval.queryCache = OtfTable.ReadUInt16(stream, ref retval.isValid);

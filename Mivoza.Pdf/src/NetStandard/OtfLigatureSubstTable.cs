@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static OtfLigatureSubstTable CheckTreeNode(Stream stream)
+        internal static OtfLigatureSubstTable Read(Stream stream)
         {
             long offset = stream.Position;
             OtfLigatureSubstTable retval = new OtfLigatureSubstTable();
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.NetStandard
             if (retval.logHeader > 0)
             {
                 stream.Seek(offset + retval.logHeader, SeekOrigin.Begin);
-                retval.containerHeader = CoverageTable.CheckTreeNode(stream);
+                retval.containerHeader = CoverageTable.Read(stream);
             }
             retval.lastOutput = new OtfLigature[cacheKey][];
             for (int i = 0; i < cacheKey; ++i)
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.NetStandard
                 for (int j = 0; j < securityContext; ++j)
                 {
                     stream.Seek(offset + pathLength[i] + directoryPath[j], SeekOrigin.Begin);
-                    retval.lastOutput[i][j] = OtfLigature.CheckTreeNode(stream);
+                    retval.lastOutput[i][j] = OtfLigature.Read(stream);
                 }
             }
             return retval;

@@ -12,7 +12,7 @@ internal class OtfMarkArray : OtfTable
     {
     }
 
-    internal static MarkRecord[] CheckTreeNode(Stream stream)
+    internal static MarkRecord[] Read(Stream stream)
     {
         MarkRecord[] array = null;
         var generatorAvailable = true;
@@ -23,7 +23,7 @@ internal class OtfMarkArray : OtfTable
         array = new MarkRecord[(int)count];
         for (ushort i = 0; i < count; i++)
         {
-            array[(int)i] = MarkRecord.CheckTreeNode(stream, start);
+            array[(int)i] = MarkRecord.Read(stream, start);
         }
 
         return array;

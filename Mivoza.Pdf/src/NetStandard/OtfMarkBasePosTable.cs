@@ -24,7 +24,7 @@ internal class OtfMarkBasePosTable : PositioningSubtable
         set { generatorLength = value; }
     }
 
-    internal new static OtfMarkBasePosTable CheckTreeNode(Stream stream)
+    internal new static OtfMarkBasePosTable Read(Stream stream)
     {
         // Every top-level offset is relative to this starting position.
         long position = stream.Position;
@@ -38,19 +38,19 @@ internal class OtfMarkBasePosTable : PositioningSubtable
         if (markCoverageOffset > 0)
         {
             stream.Seek(position + markCoverageOffset, SeekOrigin.Begin);
-            viewEditor.cancelHandle = CoverageTable.CheckTreeNode(stream);
+            viewEditor.cancelHandle = CoverageTable.Read(stream);
         }
 
         if (baseCoverageOffset > 0)
         {
             stream.Seek(position + baseCoverageOffset, SeekOrigin.Begin);
-            viewEditor.generatorInstance = CoverageTable.CheckTreeNode(stream);
+            viewEditor.generatorInstance = CoverageTable.Read(stream);
         }
 
         if (offset > 0)
         {
             stream.Seek(position + offset, SeekOrigin.Begin);
-            viewEditor.valuesCache = OtfMarkArray.CheckTreeNode(stream);
+            viewEditor.valuesCache = OtfMarkArray.Read(stream);
         }
 
         // The base array holds a base count and then baseCount by classCount anchor offsets,
@@ -74,7 +74,7 @@ internal class OtfMarkBasePosTable : PositioningSubtable
                         // Anchor offsets are relative to the base array, not to the subtable
                         // start.
                         stream.Seek(position + baseArrayOffset + array[i * (int)classCount + j], SeekOrigin.Begin);
-                        viewEditor.previousColor[i][j] = OtfAnchorTable.CheckTreeNode(stream);
+                        viewEditor.previousColor[i][j] = OtfAnchorTable.Read(stream);
                     }
                 }
             }

@@ -24,7 +24,7 @@ internal class OtfMarkLigPosTable : PositioningSubtable
         set { generatorLength = value; }
     }
 
-    internal new static OtfMarkLigPosTable CheckTreeNode(Stream stream)
+    internal new static OtfMarkLigPosTable Read(Stream stream)
     {
         // Every top-level offset is relative to this starting position.
         long position = stream.Position;
@@ -38,19 +38,19 @@ internal class OtfMarkLigPosTable : PositioningSubtable
         if (markCoverageOffset > 0)
         {
             stream.Seek(position + markCoverageOffset, SeekOrigin.Begin);
-            streamSerializer.cancelHandle = CoverageTable.CheckTreeNode(stream);
+            streamSerializer.cancelHandle = CoverageTable.Read(stream);
         }
 
         if (ligatureCoverageOffset > 0)
         {
             stream.Seek(position + ligatureCoverageOffset, SeekOrigin.Begin);
-            streamSerializer.queryCollection = CoverageTable.CheckTreeNode(stream);
+            streamSerializer.queryCollection = CoverageTable.Read(stream);
         }
 
         if (offset > 0)
         {
             stream.Seek(position + offset, SeekOrigin.Begin);
-            streamSerializer.valuesCache = OtfMarkArray.CheckTreeNode(stream);
+            streamSerializer.valuesCache = OtfMarkArray.Read(stream);
         }
 
         if (ligatureArrayOffset > 0)
@@ -83,7 +83,7 @@ internal class OtfMarkLigPosTable : PositioningSubtable
                             // Anchor offsets are relative to their ligature attach table, so three
                             // offsets are added to the subtable start.
                             stream.Seek(position + ligatureArrayOffset + array[i] + array2[j * (int)classCount + k], SeekOrigin.Begin);
-                            streamSerializer.firstData[i][j][k] = OtfAnchorTable.CheckTreeNode(stream);
+                            streamSerializer.firstData[i][j][k] = OtfAnchorTable.Read(stream);
                         }
                     }
                 }

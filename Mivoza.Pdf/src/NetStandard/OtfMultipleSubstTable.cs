@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.NetStandard {
 	   /// Reads the subtable starting at the stream's current position; every offset in it is
 	   /// relative to that start, so the position is captured before any read.
 	   /// </summary>
-	   internal static OtfMultipleSubstTable CheckTreeNode(Stream stream)
+	   internal static OtfMultipleSubstTable Read(Stream stream)
 	   {
 		   long originalPos = stream.Position;
 		   OtfMultipleSubstTable table = new OtfMultipleSubstTable();
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.NetStandard {
 		   {
 			   stream.Seek(originalPos + table.logHeader, System.IO.SeekOrigin.Begin);
 
-			   table.containerHeader = CoverageTable.CheckTreeNode(stream);
+			   table.containerHeader = CoverageTable.Read(stream);
 		   }
 
 		   table.rootUri = new ushort[rangeCount][];

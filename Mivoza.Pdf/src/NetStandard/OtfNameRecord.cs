@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads one fixed 12-byte name record of six ushorts; string bytes are read later by the
         /// name table.
         /// </summary>
-        internal static OtfNameRecord CheckTreeNode(Stream stream, int tableLength)
+        internal static OtfNameRecord Read(Stream stream, int tableLength)
         {
             long start = stream.Position;
             OtfNameRecord record = new OtfNameRecord();

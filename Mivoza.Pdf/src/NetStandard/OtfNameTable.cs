@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Reads all name records first, then seeks to each string at table start plus stringOffset
         /// plus record offset, so records must be read before any string.
         /// </summary>
-        internal static OtfNameTable CheckTreeNode(Stream stream, uint tableLength)
+        internal static OtfNameTable Read(Stream stream, uint tableLength)
         {
             long start = stream.Position;
             OtfNameTable table = new OtfNameTable();
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.NetStandard
 
             for (int index = 0; index < table.count; index++)
             {
-                table.nameRecords[index] = OtfNameRecord.CheckTreeNode(stream, 0);
+                table.nameRecords[index] = OtfNameRecord.Read(stream, 0);
             }
 
             for (int index = 0; index < table.count; index++)

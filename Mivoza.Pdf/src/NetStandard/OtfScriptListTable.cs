@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.NetStandard
             get { return scripts; }
         }
 
-        internal static OtfScriptListTable CheckTreeNode(Stream stream, int rootSession)
+        internal static OtfScriptListTable Read(Stream stream, int rootSession)
         {
             long originalPos = stream.Position;
             OtfScriptListTable table = new OtfScriptListTable();

@@ -917,7 +917,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// map per axis. A nonzero length only sets IsValid from whether the table fits in the
         /// stream, and reading goes ahead either way.
         /// </summary>
-        internal static OtfAvarTable CheckTreeNode(System.IO.Stream stream, uint length) {
+        internal static OtfAvarTable Read(System.IO.Stream stream, uint length) {
             var table = new OtfAvarTable ();
 
             // Position is a long, so adding a uint length cannot overflow.
@@ -935,7 +935,7 @@ namespace Mivoza.Pdf.NetStandard {
 
             for (var i = 0; i < table.axisCount; i++) {
                 // Nested maps are read with length 0, which skips their up-front size check.
-                table.segmentMaps[i] = OtfAvarSegmentMap.CheckTreeNode(stream, 0);
+                table.segmentMaps[i] = OtfAvarSegmentMap.Read(stream, 0);
             }
 
             return table;
@@ -960,7 +960,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// <summary>
         /// Reads a 16-bit count followed by that many coordinate pairs.
         /// </summary>
-        internal static OtfAvarSegmentMap CheckTreeNode(System.IO.Stream stream, int length) {
+        internal static OtfAvarSegmentMap Read(System.IO.Stream stream, int length) {
             var table = new OtfAvarSegmentMap();
 
             if (length > 0)
@@ -971,7 +971,7 @@ namespace Mivoza.Pdf.NetStandard {
             table.axisValueMaps = new OtfAvarAxisValueMap[table.positionMapCount];
 
             for (var i = 0; i < table.positionMapCount; i++) {
-                table.axisValueMaps[i] = OtfAvarAxisValueMap.CheckTreeNode(stream, 0);
+                table.axisValueMaps[i] = OtfAvarAxisValueMap.Read(stream, 0);
             }
 
             return table;
@@ -992,7 +992,7 @@ namespace Mivoza.Pdf.NetStandard {
 
         internal double SplitDevice { get => toCoordinate; set => toCoordinate = value; }
 
-        internal static OtfAvarAxisValueMap CheckTreeNode(System.IO.Stream stream, int length) {
+        internal static OtfAvarAxisValueMap Read(System.IO.Stream stream, int length) {
             var table = new OtfAvarAxisValueMap();
 
             if (length > 0)

@@ -19,7 +19,7 @@ internal class PositioningLookup : LookupTable
         get { return subtables; }
     }
 
-    internal new static PositioningLookup CheckTreeNode(Stream stream, int tableLength, OtfGposTable gposTable)
+    internal new static PositioningLookup Read(Stream stream, int tableLength, OtfGposTable gposTable)
     {
         long position = stream.Position;
         var componentEventArgs = new PositioningLookup();
@@ -41,35 +41,35 @@ internal class PositioningLookup : LookupTable
             switch (lookupType)
             {
                 case 1:
-                    componentEventArgs.subtables[i] = OtfSinglePosTable.CheckTreeNode(stream);
+                    componentEventArgs.subtables[i] = OtfSinglePosTable.Read(stream);
                     break;
                 case 2:
-                    componentEventArgs.subtables[i] = OtfPairPosTable.CheckTreeNode(stream);
+                    componentEventArgs.subtables[i] = OtfPairPosTable.Read(stream);
                     break;
                 case 3:
-                    componentEventArgs.subtables[i] = CursiveAttachmentSubtable.CheckTreeNode(stream);
+                    componentEventArgs.subtables[i] = CursiveAttachmentSubtable.Read(stream);
                     break;
                 case 4:
-                    componentEventArgs.subtables[i] = OtfMarkBasePosTable.CheckTreeNode(stream);
+                    componentEventArgs.subtables[i] = OtfMarkBasePosTable.Read(stream);
                     break;
                 case 5:
-                    componentEventArgs.subtables[i] = OtfMarkLigPosTable.CheckTreeNode(stream);
+                    componentEventArgs.subtables[i] = OtfMarkLigPosTable.Read(stream);
                     break;
                 case 6:
-                    componentEventArgs.subtables[i] = OtfMarkMarkPosTable.CheckTreeNode(stream);
+                    componentEventArgs.subtables[i] = OtfMarkMarkPosTable.Read(stream);
                     break;
                 case 7:
-                    componentEventArgs.subtables[i] = OtfContextPosTable.CheckTreeNode(stream, gposTable);
+                    componentEventArgs.subtables[i] = OtfContextPosTable.Read(stream, gposTable);
                     break;
                 case 8:
-                    componentEventArgs.subtables[i] = OtfChainContextPosTable.CheckTreeNode(stream, gposTable);
+                    componentEventArgs.subtables[i] = OtfChainContextPosTable.Read(stream, gposTable);
                     break;
                 // Type 9 unwraps an extension subtable; the wrapped type returned through the out
                 // value is not used.
                 case 9:
                     {
                         ushort extensionType;
-                        componentEventArgs.subtables[i] = OtfExtensionPosTable.CheckTreeNode(stream, gposTable, out extensionType);
+                        componentEventArgs.subtables[i] = OtfExtensionPosTable.Read(stream, gposTable, out extensionType);
                         break;
                     }
             }

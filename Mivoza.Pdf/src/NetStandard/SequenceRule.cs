@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static SequenceRule CheckTreeNode(Stream stream)
+        internal static SequenceRule Read(Stream stream)
         {
             SequenceRule retval = new SequenceRule();
             retval.queryList = OtfTable.ReadUInt16(stream, ref retval.isValid);

@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.NetStandard {
 		/// <summary>
 		/// Offsets are relative to the stream position on entry, which is captured before any read.
 		/// </summary>
-		internal static SingleSubstitutionSubtable CheckTreeNode(Stream stream)
+		internal static SingleSubstitutionSubtable Read(Stream stream)
 		{
 			long originalPos = stream.Position;
 			SingleSubstitutionSubtable table = new SingleSubstitutionSubtable();
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.NetStandard {
 			{
 				stream.Seek(originalPos + table.logHeader, System.IO.SeekOrigin.Begin);
 
-				table.containerHeader = CoverageTable.CheckTreeNode(stream);
+				table.containerHeader = CoverageTable.Read(stream);
 			}
 
 			return table;

@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <remarks/>
-        internal static SubstitutionLookup CheckTreeNode(Stream stream, int tableLength, OtfGsubTable gsubTable)
+        internal static SubstitutionLookup Read(Stream stream, int tableLength, OtfGsubTable gsubTable)
         {
             long offset = stream.Position;
             SubstitutionLookup retval = new SubstitutionLookup();
@@ -43,26 +43,26 @@ namespace Mivoza.Pdf.NetStandard
                     case QueueProvider.propStoreInstance:
                         continue;
                     case QueueProvider.variableToken: // Simple
-                        retval.subtables[i] = SingleSubstitutionSubtable.CheckTreeNode(stream);
+                        retval.subtables[i] = SingleSubstitutionSubtable.Read(stream);
                         continue;
                     case QueueProvider.rootSession: // Multiple
-                        retval.subtables[i] = OtfMultipleSubstTable.CheckTreeNode(stream);
+                        retval.subtables[i] = OtfMultipleSubstTable.Read(stream);
                         continue;
                     case QueueProvider.userDataLength: // Alternate
-                        retval.subtables[i] = OtfAlternateSubstTable.CheckTreeNode(stream);
+                        retval.subtables[i] = OtfAlternateSubstTable.Read(stream);
                         continue;
                     case QueueProvider.propStoreMap: // Ligature
-                        retval.subtables[i] = OtfLigatureSubstTable.CheckTreeNode(stream);
+                        retval.subtables[i] = OtfLigatureSubstTable.Read(stream);
                         continue;
                     case QueueProvider.generatorAvailable: // Context
-                        retval.subtables[i] = ContextSubstitutionSubtable.CheckTreeNode(stream, gsubTable);
+                        retval.subtables[i] = ContextSubstitutionSubtable.Read(stream, gsubTable);
                         continue;
                     case QueueProvider.captionHandle: // ChainingContext
-                        retval.subtables[i] = OtfChainContextSubstTable.CheckTreeNode(stream, gsubTable);
+                        retval.subtables[i] = OtfChainContextSubstTable.Read(stream, gsubTable);
                         continue;
                     case QueueProvider.urlHandle: // ExtensionSubstitution
                         ushort eventStream;
-                        retval.subtables[i] = ExtensionSubstitutionSubtable.CheckTreeNode(stream, gsubTable, out eventStream);
+                        retval.subtables[i] = ExtensionSubstitutionSubtable.Read(stream, gsubTable, out eventStream);
                         continue;
                 }
             }

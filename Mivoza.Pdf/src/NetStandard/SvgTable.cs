@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Returns the SVG document that holds the glyph, or null when no record covers it.
         /// </summary>
-        internal byte[] CheckTreeNode(int glyphId)
+        internal byte[] Read(int glyphId)
         {
             for (int i = 0; i < startGlyphs.Count; i++)
             {
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard
             return null;
         }
 
-        internal static SvgTable CheckTreeNode(Stream stream, uint tableLength)
+        internal static SvgTable Read(Stream stream, uint tableLength)
         {
             long start = stream.Position;
             SvgTable table = new SvgTable();

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             tag = OtfTableTag.Cff;
         }
 
-        internal static OtfCffTable CheckTreeNode(Stream variableToken, uint rootSession)
+        internal static OtfCffTable Read(Stream variableToken, uint rootSession)
         {
             long initialPosition = variableToken.Position;
 

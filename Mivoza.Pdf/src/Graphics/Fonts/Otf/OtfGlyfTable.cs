@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             tag = OtfTableTag.Glyf;
         }
 
-        internal static OtfGlyfTable CheckTreeNode(Stream variableToken, uint rootSession)
+        internal static OtfGlyfTable Read(Stream variableToken, uint rootSession)
         {
             long initialPosition = variableToken.Position;
 

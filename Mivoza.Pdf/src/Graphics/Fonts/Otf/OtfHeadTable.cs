@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// Reads the fixed-layout 'head' table field by field in file order; the stream must start
         /// at the table and ends just after glyphDataFormat.
         /// </summary>
-        internal static OtfHeadTable CheckTreeNode(Stream stream, uint tableLength)
+        internal static OtfHeadTable Read(Stream stream, uint tableLength)
         {
             long start = stream.Position;
             OtfHeadTable table = new OtfHeadTable();

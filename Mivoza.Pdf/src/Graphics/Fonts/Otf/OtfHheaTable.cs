@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// Reads the 36-byte hhea table in file order; the reserved and format fields must still be
         /// read to keep later fields aligned.
         /// </summary>
-        internal static OtfHheaTable CheckTreeNode(Stream stream, uint tableLength, int unitsPerEm)
+        internal static OtfHheaTable Read(Stream stream, uint tableLength, int unitsPerEm)
         {
             long start = stream.Position;
             OtfHheaTable table = new OtfHheaTable(unitsPerEm);

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// metricsCount must be the hhea metric count; glyphs beyond it, which share the last
         /// advance, are not read here.
         /// </summary>
-        internal static OtfHmtxTable CheckTreeNode(Stream stream, uint tableLength, int metricsCount, int unitsPerEm)
+        internal static OtfHmtxTable Read(Stream stream, uint tableLength, int metricsCount, int unitsPerEm)
         {
             long start = stream.Position;
             OtfHmtxTable table = new OtfHmtxTable();

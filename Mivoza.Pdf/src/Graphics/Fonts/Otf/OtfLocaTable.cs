@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// glyphCount must come from maxp; the result always has glyphCount + 1 entries so glyph i
         /// spans offsets[i] to offsets[i+1].
         /// </summary>
-        internal static OtfLocaTable CheckTreeNode(Stream stream, uint tableLength, int indexToLocFormat, int glyphCount)
+        internal static OtfLocaTable Read(Stream stream, uint tableLength, int indexToLocFormat, int glyphCount)
         {
             long start = stream.Position;
             OtfLocaTable table = new OtfLocaTable();

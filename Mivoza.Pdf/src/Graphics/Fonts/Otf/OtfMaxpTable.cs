@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// Reads only version and glyph count; the remaining maxp fields are skipped and the stream
         /// stops after numGlyphs.
         /// </summary>
-        internal static OtfMaxpTable CheckTreeNode(Stream stream, uint tableLength)
+        internal static OtfMaxpTable Read(Stream stream, uint tableLength)
         {
             long start = stream.Position;
             OtfMaxpTable table = new OtfMaxpTable();

@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
         #region Methods
 
-        internal static OtfOS2Table CheckTreeNode(Stream stream, uint tableLength, int unitsPerEm)
+        internal static OtfOS2Table Read(Stream stream, uint tableLength, int unitsPerEm)
         {
             long start = stream.Position;
             OtfOS2Table table = new OtfOS2Table(unitsPerEm);

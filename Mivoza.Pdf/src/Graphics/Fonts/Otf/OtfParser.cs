@@ -82,15 +82,15 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                     switch (tableTags[i])
                     {
                         case OtfTableTag.Avar:
-                            table = Mivoza.Pdf.NetStandard.OtfAvarTable.CheckTreeNode(otfStream, tableLength);
+                            table = Mivoza.Pdf.NetStandard.OtfAvarTable.Read(otfStream, tableLength);
                             break;
 
                         case OtfTableTag.Cff:
-                            table = OtfCffTable.CheckTreeNode(otfStream, tableLength);
+                            table = OtfCffTable.Read(otfStream, tableLength);
                             break;
 
                         case OtfTableTag.Cvt:
-                            table = OtfTable.CheckTreeNode(otfStream, tableLength);
+                            table = OtfTable.Read(otfStream, tableLength);
                             break;
 
                         case OtfTableTag.Cbdt:
@@ -115,73 +115,73 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
                             break;
 
                         case OtfTableTag.Dsig:
-                            table = Mivoza.Pdf.NetStandard.OtfDsigTable.CheckTreeNode(otfStream, tableLength);
+                            table = Mivoza.Pdf.NetStandard.OtfDsigTable.Read(otfStream, tableLength);
                             break;
 
                         case OtfTableTag.Fpgm:
-                            table = OtfTable.CheckTreeNode(otfStream, tableLength);
+                            table = OtfTable.Read(otfStream, tableLength);
                             break;
 
                         case OtfTableTag.Glyf:
-                            table = OtfGlyfTable.CheckTreeNode(otfStream, tableLength);
+                            table = OtfGlyfTable.Read(otfStream, tableLength);
                             break;
                             
                         case OtfTableTag.Gsub:
-                            table = Mivoza.Pdf.NetStandard.OtfGsubTable.CheckTreeNode(otfStream, tableLength, context);
+                            table = Mivoza.Pdf.NetStandard.OtfGsubTable.Read(otfStream, tableLength, context);
                             otfFont.OwnerDocument = table as Mivoza.Pdf.NetStandard.OtfGsubTable;
                             break;
 
                         case OtfTableTag.Head:
-                            table = OtfHeadTable.CheckTreeNode(otfStream, tableLength);
+                            table = OtfHeadTable.Read(otfStream, tableLength);
                             otfFont.HeadTable = table as OtfHeadTable;
                             break;
 
                         case OtfTableTag.Hhea:
-                            table = OtfHheaTable.CheckTreeNode(otfStream, tableLength, otfFont.HeadTable.UnitsPerEm);
+                            table = OtfHheaTable.Read(otfStream, tableLength, otfFont.HeadTable.UnitsPerEm);
                             otfFont.HheaTable = table as OtfHheaTable;
                             break;
 
                         case OtfTableTag.Hmtx:
                             OtfHheaTable hheaTable = otfFont.GetFontTable(OtfTableTag.Hhea) as OtfHheaTable;
-                            table = OtfHmtxTable.CheckTreeNode(otfStream, tableLength, hheaTable.OpenQueue, otfFont.HeadTable.UnitsPerEm);
+                            table = OtfHmtxTable.Read(otfStream, tableLength, hheaTable.OpenQueue, otfFont.HeadTable.UnitsPerEm);
                             otfFont.HmtxTable = table as OtfHmtxTable;
                             break;
 
                         case OtfTableTag.Kern:
-                            table = Mivoza.Pdf.NetStandard.OtfKernTable.CheckTreeNode(otfStream, tableLength, otfFont.HeadTable.UnitsPerEm);
+                            table = Mivoza.Pdf.NetStandard.OtfKernTable.Read(otfStream, tableLength, otfFont.HeadTable.UnitsPerEm);
                             break;
 
                         case OtfTableTag.Loca:
                             OtfMaxpTable locaMaxpTable = otfFont.GetFontTable(OtfTableTag.Maxp) as OtfMaxpTable;
-                            table = OtfLocaTable.CheckTreeNode(otfStream, tableLength, otfFont.HeadTable.IndexToLocFormat, locaMaxpTable.NumGlyphs);
+                            table = OtfLocaTable.Read(otfStream, tableLength, otfFont.HeadTable.IndexToLocFormat, locaMaxpTable.NumGlyphs);
                             break;
 
                         case OtfTableTag.Maxp:
-                            table = OtfMaxpTable.CheckTreeNode(otfStream, tableLength);
+                            table = OtfMaxpTable.Read(otfStream, tableLength);
                             otfFont.MaxpTable = table as OtfMaxpTable;
                             break;
 
                         case OtfTableTag.Name:
-                            table = Mivoza.Pdf.NetStandard.OtfNameTable.CheckTreeNode(otfStream, tableLength);
+                            table = Mivoza.Pdf.NetStandard.OtfNameTable.Read(otfStream, tableLength);
                             break;
 
                         case OtfTableTag.Os2:
-                            table = OtfOS2Table.CheckTreeNode(otfStream, tableLength, otfFont.HeadTable.UnitsPerEm);
+                            table = OtfOS2Table.Read(otfStream, tableLength, otfFont.HeadTable.UnitsPerEm);
                             otfFont.Os2Table = table as OtfOS2Table;
                             break;
 
                         case OtfTableTag.Post:
                             OtfMaxpTable postMaxpTable = otfFont.GetFontTable(OtfTableTag.Maxp) as OtfMaxpTable;
-                            table = OtfPostTable.CheckTreeNode(otfStream, tableLength, postMaxpTable.NumGlyphs);
+                            table = OtfPostTable.Read(otfStream, tableLength, postMaxpTable.NumGlyphs);
                             otfFont.PostTable = table as OtfPostTable;
                             break;
 
                         case OtfTableTag.Prep:
-                            table = OtfTable.CheckTreeNode(otfStream, tableLength);
+                            table = OtfTable.Read(otfStream, tableLength);
                             break;
 
                         case OtfTableTag.Svg:
-                            table = Mivoza.Pdf.NetStandard.SvgTable.CheckTreeNode(otfStream, tableLength);
+                            table = Mivoza.Pdf.NetStandard.SvgTable.Read(otfStream, tableLength);
                             break;
 
                     }

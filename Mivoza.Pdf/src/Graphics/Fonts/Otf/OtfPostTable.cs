@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
         #region Methods
 
-        internal static OtfPostTable CheckTreeNode(Stream stream, uint tableLength, int numGlyphs)
+        internal static OtfPostTable Read(Stream stream, uint tableLength, int numGlyphs)
         {
             long start = stream.Position;
             OtfPostTable table = new OtfPostTable();

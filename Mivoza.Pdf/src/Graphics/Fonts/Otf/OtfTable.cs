@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
         /// <summary>
         /// Reads a table the library keeps only as raw data.
         /// </summary>
-        internal static OtfTable CheckTreeNode(Stream stream, uint tableLength)
+        internal static OtfTable Read(Stream stream, uint tableLength)
         {
             OtfTable table = new OtfTable();
             table.isValid = stream.Position + tableLength <= stream.Length;
