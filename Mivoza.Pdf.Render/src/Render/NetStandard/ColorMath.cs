@@ -11,21 +11,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 		}
 
-		internal static int ToggleToolbox(int value)
+		internal static int Widen(int value)
 		{
 			// Widens an 8-bit value so 255 maps to 256, letting later ">> 8" divisions keep full
 			// intensity; for example 255 becomes 256 and 128 becomes 129.
 			return value + (value >> 7);
 		}
 
-		internal static int DisconnectSelection(int value, int alpha)
+		internal static int Scale(int value, int alpha)
 		{
 			// Scales a component by an alpha in the 0..256 range; with alpha 256 the value is
 			// returned unchanged, with alpha 128 the value 200 becomes 100.
 			return value*alpha >> 8;
 		}
 
-		internal static int BatchBuildMenu(int value1, int alpha1, int value2, int alpha2)
+		internal static int ScaleSum(int value1, int alpha1, int value2, int alpha2)
 		{
 			// Each term is truncated separately, so the sum can be one lower than scaling the
 			// exact total.
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Mixes two packed ARGB colors channel by channel; each channel sum is cast to byte, so a
 		/// sum above 255 wraps rather than clamps, and the weights should add up to at most 256.
 		/// </summary>
-		internal static int ConnectRegistry(int color1, int alpha1, int color2, int alpha2)
+		internal static int MixArgb(int color1, int alpha1, int color2, int alpha2)
 		{
 			byte alpha = (byte)(((color1 >> 24 & 0xff) * alpha1 >> 8) + ((color2 >> 24 & 0xff) * alpha2 >> 8));
 			byte red = (byte)(((color1 >> 16 & 0xff) * alpha1 >> 8) + ((color2 >> 16 & 0xff) * alpha2 >> 8));
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return (alpha << 24) + (red << 16) + (green << 8) + blue;
 		}
 
-		internal static int DisposeSymbol(int source, int backdrop, int alpha)
+		internal static int Lerp(int source, int backdrop, int alpha)
 		{
 			// Linear interpolation from backdrop toward source by alpha out of 256; alpha 0 yields
 			// the backdrop and alpha 256 yields the source.
@@ -68,37 +68,37 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// then product &gt;&gt; 8 corrects the /256 bias, so 255*255 gives 255 and 128*128 gives
 		/// 64.
 		/// </summary>
-		internal static int SaveToolbar(int first, int second)
+		internal static int Multiply(int first, int second)
 		{
 			int product = first*second + 128;
 			return ((product + (product >> 8)) >> 8);
 		}
 
-		internal static int JoinProcess(int first, int second)
+		internal static int Screen(int first, int second)
 		{
 			// Screen blend, first + second minus their product, so the result is never darker than
 			// either input.
-			return first + second - SaveToolbar(first, second);
+			return first + second - Multiply(first, second);
 		}
 
 		/// <summary>
 		/// Hard light: the source is doubled and used to multiply when dark and to screen when
 		/// light; above 127 the screen takes the doubled source less 255.
 		/// </summary>
-		internal static int NavigateMemory(int backdrop, int source)
+		internal static int HardLight(int backdrop, int source)
 		{
 			int amt2 = source << 1;
 			if(source <= 127)
 			{
-				return SaveToolbar(backdrop, amt2);
+				return Multiply(backdrop, amt2);
 			}
 			else
 			{
-				return JoinProcess(backdrop, amt2 - 255);
+				return Screen(backdrop, amt2 - 255);
 			}
 		}
 
-		internal static int InsertGroup(int backdrop, int source)
+		internal static int ColorDodge(int backdrop, int source)
 		{
 			// Color dodge on the inverted source; when the backdrop reaches the inverted source
 			// the result saturates at 255, and the +source term rounds the division to nearest.
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal static int AllocateCommand(int backdrop, int source)
+		internal static int ColorBurn(int backdrop, int source)
 		{
 			// Color burn on the inverted backdrop; a white backdrop stays 255, and the division is
 			// rounded to nearest through the +source term.
@@ -141,49 +141,49 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// toward a curve given by a polynomial for backdrop below 64 and by the square root of
 		/// backdrop*255 otherwise.
 		/// </summary>
-		internal static int DetachDatabase(int backdrop, int source)
+		internal static int SoftLight(int backdrop, int source)
 		{
 			if(source < 128)
 			{
-				int amt = SaveToolbar(255 - (source << 1), backdrop);
-				return backdrop - SaveToolbar(amt, 255 - backdrop);
+				int amt = Multiply(255 - (source << 1), backdrop);
+				return backdrop - Multiply(amt, 255 - backdrop);
 			}
 			else
 			{
 				int visibility;
 				if(backdrop < 64)
 				{
-					visibility = SaveToolbar(SaveToolbar((backdrop << 4) - 12*255, backdrop) + 4*255, backdrop);
+					visibility = Multiply(Multiply((backdrop << 4) - 12*255, backdrop) + 4*255, backdrop);
 				}
 				else
 				{
 					visibility = (int)Math.Sqrt(backdrop*255);
 				}
 
-				return backdrop + SaveToolbar((source << 1) - 255, visibility - backdrop);
+				return backdrop + Multiply((source << 1) - 255, visibility - backdrop);
 			}
 		}
 
-		internal static void HideOptions(int red1, int green1, int blue1, int red2, int green2, int blue2, out int resultRed, out int resultGreen, out int resultBlue)
+		internal static void Color(int red1, int green1, int blue1, int red2, int green2, int blue2, out int resultRed, out int resultGreen, out int resultBlue)
 		{
 			// Color keeps the hue and saturation of the second color and the luminance of the
 			// first, so the arguments are swapped here.
-			ResolveMemory(red2, green2, blue2, red1, green1, blue1, out resultRed, out resultGreen, out resultBlue);
+			SetLuminosity(red2, green2, blue2, red1, green1, blue1, out resultRed, out resultGreen, out resultBlue);
 			return;		
 		}
 
-		internal static void RemoveConfig(int red1, int green1, int blue1, int red2, int green2, int blue2, out int resultRed, out int resultGreen, out int resultBlue)
+		internal static void Hue(int red1, int green1, int blue1, int red2, int green2, int blue2, out int resultRed, out int resultGreen, out int resultBlue)
 		{
 			int lumRed, lumGreen, lumBlue;
 
 			// The hue result keeps the luminance of the first color first, then its saturation is
 			// applied.
-			ResolveMemory(red2, green2, blue2, red1, green1, blue1, out lumRed, out lumGreen, out lumBlue);  
-			SortTextFile(lumRed, lumGreen, lumBlue, red1, green1, blue1, out resultRed, out resultGreen, out resultBlue);
+			SetLuminosity(red2, green2, blue2, red1, green1, blue1, out lumRed, out lumGreen, out lumBlue);  
+			SetSaturation(lumRed, lumGreen, lumBlue, red1, green1, blue1, out resultRed, out resultGreen, out resultBlue);
 			return;
 		}
 
-		internal static void ResolveMemory(int sourceRed, int sourceGreen, int sourceBlue, int lumRed, int lumGreen, int lumBlue, out int resultRed, out int resultGreen, out int resultBlue)
+		internal static void SetLuminosity(int sourceRed, int sourceGreen, int sourceBlue, int lumRed, int lumGreen, int lumBlue, out int resultRed, out int resultGreen, out int resultBlue)
 		{			
 			// Luminance difference uses weights 77, 151 and 28 out of 256, about 0.30, 0.59 and
 			// 0.11, with 128 for rounding.
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return;
 		}
 
-		internal static void SortTextFile(int sourceRed, int sourceGreen, int sourceBlue, int satRed, int satGreen, int satBlue, out int resultRed, out int resultGreen, out int resultBlue)
+		internal static void SetSaturation(int sourceRed, int sourceGreen, int sourceBlue, int satRed, int satGreen, int satBlue, out int resultRed, out int resultGreen, out int resultBlue)
 		{
 			int outRed1, outGreen1, outBlue1;
 

@@ -258,9 +258,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 					variableToken.GetSpan(0, loop, rootSession, inBuffer, 0);
 					for (Int32 loop1 = 0; loop1 < rootSession; loop1++)
 					{
-						r = ColorMath.SaveToolbar(inBuffer[5 * loop1 + 0], 77);
-						g = ColorMath.SaveToolbar(inBuffer[5 * loop1 + 1], 150);
-						b = ColorMath.SaveToolbar(inBuffer[5 * loop1 + 2], 28);
+						r = ColorMath.Multiply(inBuffer[5 * loop1 + 0], 77);
+						g = ColorMath.Multiply(inBuffer[5 * loop1 + 1], 150);
+						b = ColorMath.Multiply(inBuffer[5 * loop1 + 2], 28);
 						// Gray is 255 minus the weighted ink coverage plus black, clamped so heavy
 						// ink never goes below zero; e.g. C=M=Y=0, K=255 gives 0.
 						outBuffer[2 * loop1 + 0] = (Byte)(255 - Math.Min(r + g + b + inBuffer[5 * loop1 + 3], 255));

@@ -103,14 +103,14 @@ namespace Mivoza.Pdf.Render.NetStandard {
                                 // Alpha is interpolated once, before the channel loop, so every
                                 // channel is weighted by the same coverage.
                                 interval = DisconnectSelection(containers[availableTransfer - 1], subtables[availableTransfer - 1], oldToken[availableTransfer - 1], entities[availableTransfer - 1], assetHandle, localLock);
-                                dependencyFilter = 255 - ColorMath.SaveToolbar(interval, parentQuery);
+                                dependencyFilter = 255 - ColorMath.Multiply(interval, parentQuery);
                                 for (currentFormat = 0; currentFormat < availableTransfer; currentFormat++) {
                                     interval = DisconnectSelection(containers[currentFormat], subtables[currentFormat], oldToken[currentFormat], entities[currentFormat], assetHandle, localLock);
                                     // The colour channels are not multiplied by alpha here, only
                                     // by opacity, so this is correct only for source data that is
                                     // already premultiplied. The alpha channel itself is updated
                                     // by the same formula.
-                                    userInfo[currentFormat] = (byte)(ColorMath.SaveToolbar(interval, parentQuery) + ColorMath.SaveToolbar(userInfo[currentFormat], dependencyFilter));
+                                    userInfo[currentFormat] = (byte)(ColorMath.Multiply(interval, parentQuery) + ColorMath.Multiply(userInfo[currentFormat], dependencyFilter));
                                 }
                                 variableToken.SetNthPixel(nextPosition, userInfo, 0);
                             }
@@ -160,15 +160,15 @@ namespace Mivoza.Pdf.Render.NetStandard {
                                 // Channel 1 of the source is alpha. Its opacity-scaled value sets
                                 // how much of the old destination survives.
                                 dependencyFilter = DisconnectSelection(containers[1], subtables[1], oldToken[1], entities[1], assetHandle, localLock);
-                                interval = 255 - ColorMath.SaveToolbar(dependencyFilter, parentQuery);
+                                interval = 255 - ColorMath.Multiply(dependencyFilter, parentQuery);
                                 loadingItems = DisconnectSelection(containers[0], subtables[0], oldToken[0], entities[0], assetHandle, localLock);
-                                loadingItems = ColorMath.SaveToolbar(loadingItems, parentQuery);
-                                userInfo[0] = (byte)(loadingItems + ColorMath.SaveToolbar(userInfo[0], interval));
-                                userInfo[1] = (byte)(loadingItems + ColorMath.SaveToolbar(userInfo[1], interval));
-                                userInfo[2] = (byte)(loadingItems + ColorMath.SaveToolbar(userInfo[2], interval));
+                                loadingItems = ColorMath.Multiply(loadingItems, parentQuery);
+                                userInfo[0] = (byte)(loadingItems + ColorMath.Multiply(userInfo[0], interval));
+                                userInfo[1] = (byte)(loadingItems + ColorMath.Multiply(userInfo[1], interval));
+                                userInfo[2] = (byte)(loadingItems + ColorMath.Multiply(userInfo[2], interval));
                                 // The destination alpha gets the scaled source alpha plus what is
                                 // left of the old alpha.
-                                userInfo[3] = (byte)(ColorMath.SaveToolbar(dependencyFilter, parentQuery) + ColorMath.SaveToolbar(userInfo[3], interval));
+                                userInfo[3] = (byte)(ColorMath.Multiply(dependencyFilter, parentQuery) + ColorMath.Multiply(userInfo[3], interval));
                                 variableToken.SetNthPixel(nextPosition, userInfo, 0);
                             }
                         }
@@ -247,12 +247,12 @@ namespace Mivoza.Pdf.Render.NetStandard {
                             if (mediaHandle < tempSession) {
                                 variableToken.GetNthPixel(nextPosition, userInfo, 0);
                                 int resourceObject = propStoreMap.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
-                                loadingItems = 255 - ColorMath.SaveToolbar(containers[1], parentQuery);
-                                interval = ColorMath.SaveToolbar(containers[0], parentQuery);
-                                userInfo[0] = (byte)(interval + ColorMath.SaveToolbar(userInfo[0], loadingItems));
-                                userInfo[1] = (byte)(interval + ColorMath.SaveToolbar(userInfo[1], loadingItems));
-                                userInfo[2] = (byte)(interval + ColorMath.SaveToolbar(userInfo[2], loadingItems));
-                                userInfo[3] = (byte)(ColorMath.SaveToolbar(containers[1], parentQuery) + ColorMath.SaveToolbar(userInfo[3], loadingItems));
+                                loadingItems = 255 - ColorMath.Multiply(containers[1], parentQuery);
+                                interval = ColorMath.Multiply(containers[0], parentQuery);
+                                userInfo[0] = (byte)(interval + ColorMath.Multiply(userInfo[0], loadingItems));
+                                userInfo[1] = (byte)(interval + ColorMath.Multiply(userInfo[1], loadingItems));
+                                userInfo[2] = (byte)(interval + ColorMath.Multiply(userInfo[2], loadingItems));
+                                userInfo[3] = (byte)(ColorMath.Multiply(containers[1], parentQuery) + ColorMath.Multiply(userInfo[3], loadingItems));
                                 variableToken.SetNthPixel(nextPosition, userInfo, 0);
                             }
                         }
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
                                 loadingItems = 255 - DisconnectSelection(containers[availableTransfer - 1], subtables[availableTransfer - 1], oldToken[availableTransfer - 1], entities[availableTransfer - 1], assetHandle, localLock);
                                 for (currentFormat = 0; currentFormat < availableTransfer; currentFormat++) {
                                     interval = DisconnectSelection(containers[currentFormat], subtables[currentFormat], oldToken[currentFormat], entities[currentFormat], assetHandle, localLock);
-                                    userInfo[currentFormat] = (byte)(interval + ColorMath.SaveToolbar(userInfo[currentFormat], loadingItems));
+                                    userInfo[currentFormat] = (byte)(interval + ColorMath.Multiply(userInfo[currentFormat], loadingItems));
                                 }
                                 variableToken.SetNthPixel(nextPosition, userInfo, 0);
                             }
@@ -346,10 +346,10 @@ namespace Mivoza.Pdf.Render.NetStandard {
                                 interval = DisconnectSelection(containers[1], subtables[1], oldToken[1], entities[1], assetHandle, localLock);
                                 loadingItems = 255 - interval;
                                 condition = DisconnectSelection(containers[0], subtables[0], oldToken[0], entities[0], assetHandle, localLock);
-                                userInfo[0] = (byte)(condition + ColorMath.SaveToolbar(userInfo[0], loadingItems));
-                                userInfo[1] = (byte)(condition + ColorMath.SaveToolbar(userInfo[1], loadingItems));
-                                userInfo[2] = (byte)(condition + ColorMath.SaveToolbar(userInfo[2], loadingItems));
-                                userInfo[3] = (byte)(interval + ColorMath.SaveToolbar(userInfo[3], loadingItems));
+                                userInfo[0] = (byte)(condition + ColorMath.Multiply(userInfo[0], loadingItems));
+                                userInfo[1] = (byte)(condition + ColorMath.Multiply(userInfo[1], loadingItems));
+                                userInfo[2] = (byte)(condition + ColorMath.Multiply(userInfo[2], loadingItems));
+                                userInfo[3] = (byte)(interval + ColorMath.Multiply(userInfo[3], loadingItems));
                                 variableToken.SetNthPixel(nextPosition, userInfo, 0);
                             }
                         }
@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
                                 }
                                 else if (interval < 255) {
                                     for (currentFormat = 0; currentFormat < availableTransfer; currentFormat++) {
-                                        addValue = containers[currentFormat] + ColorMath.SaveToolbar(propStoreParts[propertyRespond + currentFormat], interval);
+                                        addValue = containers[currentFormat] + ColorMath.Multiply(propStoreParts[propertyRespond + currentFormat], interval);
                                         propStoreParts[propertyRespond + currentFormat] = (byte)addValue;
                                     }
                                 }
@@ -438,10 +438,10 @@ namespace Mivoza.Pdf.Render.NetStandard {
                                 variableToken.GetNthPixel(nextPosition, userInfo, 0);
                                 int tabsOptions = propStoreMap.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
                                 interval = 255 - containers[1];
-                                userInfo[0] = (byte)(containers[0] + ColorMath.SaveToolbar(userInfo[0], interval));
-                                userInfo[1] = (byte)(containers[0] + ColorMath.SaveToolbar(userInfo[1], interval));
-                                userInfo[2] = (byte)(containers[0] + ColorMath.SaveToolbar(userInfo[2], interval));
-                                userInfo[3] = (byte)(containers[1] + ColorMath.SaveToolbar(userInfo[3], interval));
+                                userInfo[0] = (byte)(containers[0] + ColorMath.Multiply(userInfo[0], interval));
+                                userInfo[1] = (byte)(containers[0] + ColorMath.Multiply(userInfo[1], interval));
+                                userInfo[2] = (byte)(containers[0] + ColorMath.Multiply(userInfo[2], interval));
+                                userInfo[3] = (byte)(containers[1] + ColorMath.Multiply(userInfo[3], interval));
                                 variableToken.SetNthPixel(nextPosition, userInfo, 0);
                             }
                         }
@@ -483,16 +483,16 @@ namespace Mivoza.Pdf.Render.NetStandard {
                         BatchBuildMenu(propStoreMap, mapControl, tempSession, 1, mediaBlock + 1, mediaHandle, containers, 1);
                         BatchBuildMenu(propStoreMap, mapControl, tempSession, 1, mediaBlock, mediaHandle + 1, containers, 2);
                         BatchBuildMenu(propStoreMap, mapControl, tempSession, 1, mediaBlock + 1, mediaHandle + 1, containers, 3);
-                        previousRoot = ColorMath.DisconnectSelection(
-                            ColorMath.ToggleToolbox(DisconnectSelection(containers[0], containers[1], containers[2], containers[3], assetHandle, localLock)), loadFrame);
+                        previousRoot = ColorMath.Scale(
+                            ColorMath.Widen(DisconnectSelection(containers[0], containers[1], containers[2], containers[3], assetHandle, localLock)), loadFrame);
 
                         // Colour channels move toward the mask colour. The last destination
                         // channel is handled after the loop with 255 as its target, so alpha
                         // builds up toward opaque.
                         for (currentFormat = 0; currentFormat < availableTransfer - 1; currentFormat++) {
-                            userInfo[currentFormat] = (byte)ColorMath.DisposeSymbol(parentQuery[dataAvailable + currentFormat], userInfo[currentFormat], previousRoot);
+                            userInfo[currentFormat] = (byte)ColorMath.Lerp(parentQuery[dataAvailable + currentFormat], userInfo[currentFormat], previousRoot);
                         }
-                        userInfo[currentFormat] = (byte)ColorMath.DisposeSymbol(255, userInfo[currentFormat], previousRoot);
+                        userInfo[currentFormat] = (byte)ColorMath.Lerp(255, userInfo[currentFormat], previousRoot);
                         variableToken.SetNthPixel(nextPosition, userInfo, 0);
                     }
                 }
@@ -529,15 +529,15 @@ namespace Mivoza.Pdf.Render.NetStandard {
                         if (mediaHandle >= 0) {
                             if (mediaHandle < tempSession) {
                                 int extractedProp = propStoreMap.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
-                                categoryHandle = ColorMath.DisconnectSelection(
-                                    ColorMath.ToggleToolbox(containers[0]), loadFrame);
+                                categoryHandle = ColorMath.Scale(
+                                    ColorMath.Widen(containers[0]), loadFrame);
                                 // Colour channels are tinted toward the mask colour. The channel
                                 // left at the loop's end index is the alpha, which moves toward
                                 // 255.
                                 for (currentFormat = 0; currentFormat < availableTransfer - 1; currentFormat++) {
-                                    propStoreParts[propertyRespond + currentFormat] = (byte)ColorMath.DisposeSymbol(parentQuery[dataAvailable + currentFormat], propStoreParts[propertyRespond + currentFormat], categoryHandle);
+                                    propStoreParts[propertyRespond + currentFormat] = (byte)ColorMath.Lerp(parentQuery[dataAvailable + currentFormat], propStoreParts[propertyRespond + currentFormat], categoryHandle);
                                 }
-                                propStoreParts[propertyRespond + currentFormat] = (byte)ColorMath.DisposeSymbol(255, propStoreParts[propertyRespond + currentFormat], categoryHandle);
+                                propStoreParts[propertyRespond + currentFormat] = (byte)ColorMath.Lerp(255, propStoreParts[propertyRespond + currentFormat], categoryHandle);
                             }
                         }
                     }

@@ -96,10 +96,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                         i = 0;
                         surface.GetPixel(x - surface.X, y - surface.Y, source, 0);
                         int index = source[0];
-                        int alpha = ColorMath.SaveToolbar(source[1], functionLut[index][patternSurface.BuildControl - 1]);
+                        int alpha = ColorMath.Multiply(source[1], functionLut[index][patternSurface.BuildControl - 1]);
                         for (j = 0; j < patternSurface.BuildControl - 1; j++)
                         {
-                            target[i++] = (byte)ColorMath.SaveToolbar(functionLut[index][j], alpha);
+                            target[i++] = (byte)ColorMath.Multiply(functionLut[index][j], alpha);
                         }
                         target[i] = (byte)alpha;
                         patternSurface.SetPixel(x - patternSurface.Bounds.X1, y - patternSurface.Bounds.Y1, target, 0);

@@ -279,8 +279,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			while (j < captionHandle)
 			{
 				// The single component is read as the alpha before the index is advanced.
-				ba = ColorMath.ToggleToolbox(255 - propStoreMap[generatorAvailable]);
-				urlHandle[j] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.DisconnectSelection(urlHandle[j], ba));
+				ba = ColorMath.Widen(255 - propStoreMap[generatorAvailable]);
+				urlHandle[j] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.Scale(urlHandle[j], ba));
 				j++;
 			}
 
@@ -298,10 +298,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// For 2-component pixels the alpha is the second byte of each pair. It is read
 				// before the two increments move the index past it.
-				ba = ColorMath.ToggleToolbox(255 - propStoreMap[generatorAvailable + 1]);
+				ba = ColorMath.Widen(255 - propStoreMap[generatorAvailable + 1]);
 
-				urlHandle[2 * i] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.DisconnectSelection(urlHandle[2 * i], ba));
-				urlHandle[2 * i + 1] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.DisconnectSelection(urlHandle[2 * i + 1], ba));
+				urlHandle[2 * i] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.Scale(urlHandle[2 * i], ba));
+				urlHandle[2 * i + 1] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.Scale(urlHandle[2 * i + 1], ba));
 				i++;
 			}
 
@@ -318,11 +318,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// For 4-component pixels the alpha is the fourth byte. All four channels share the
 				// factor computed from it.
-				ba = ColorMath.ToggleToolbox(255 - propStoreMap[generatorAvailable + 3]);
-				urlHandle[4 * j] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.DisconnectSelection(urlHandle[4 * j], ba));
-				urlHandle[4 * j + 1] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.DisconnectSelection(urlHandle[4 * j + 1], ba));
-				urlHandle[4 * j + 2] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.DisconnectSelection(urlHandle[4 * j + 2], ba));
-				urlHandle[4 * j + 3] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.DisconnectSelection(urlHandle[4 * j + 3], ba));
+				ba = ColorMath.Widen(255 - propStoreMap[generatorAvailable + 3]);
+				urlHandle[4 * j] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.Scale(urlHandle[4 * j], ba));
+				urlHandle[4 * j + 1] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.Scale(urlHandle[4 * j + 1], ba));
+				urlHandle[4 * j + 2] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.Scale(urlHandle[4 * j + 2], ba));
+				urlHandle[4 * j + 3] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.Scale(urlHandle[4 * j + 3], ba));
 
 				j++;
 			}
@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			while (urlHandle-- > 0)
 			{
 				// The last component of each n-component pixel is taken as its alpha.
-				ba = ColorMath.ToggleToolbox(255 - propStoreMap[generatorAvailable + captionHandle - 1]);
+				ba = ColorMath.Widen(255 - propStoreMap[generatorAvailable + captionHandle - 1]);
 
 				k = 0;
 
@@ -348,7 +348,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				while (k < captionHandle)
 				{
-					propStoreInstance[k] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.DisconnectSelection(propStoreInstance[128 + k], ba));
+					propStoreInstance[k] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.Scale(propStoreInstance[128 + k], ba));
 					k++;
 				}
 
@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		static public void DetachDatabase(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
 		{
 			// The opacity is transformed once here, not once per pixel.
-			urlHandle = ColorMath.ToggleToolbox(urlHandle);
+			urlHandle = ColorMath.Widen(urlHandle);
 
 			int ba = 0;
 
@@ -368,12 +368,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// The per-pixel factor combines the source alpha (second byte) with the
 				// transformed opacity.
-				ba = ColorMath.DisconnectSelection(propStoreMap[generatorAvailable + 1], urlHandle);
+				ba = ColorMath.Scale(propStoreMap[generatorAvailable + 1], urlHandle);
 
 				int apm = variableToken.GetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
 
-				propStoreInstance[0] = (byte)ColorMath.DisposeSymbol(propStoreMap[generatorAvailable++], propStoreInstance[0], ba);
-				propStoreInstance[1] = (byte)ColorMath.DisposeSymbol(propStoreMap[generatorAvailable++], propStoreInstance[1], ba);
+				propStoreInstance[0] = (byte)ColorMath.Lerp(propStoreMap[generatorAvailable++], propStoreInstance[0], ba);
+				propStoreInstance[1] = (byte)ColorMath.Lerp(propStoreMap[generatorAvailable++], propStoreInstance[1], ba);
 
 				variableToken.SetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
 				rootSession++;
@@ -382,19 +382,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		static public void HideOptions(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
 		{
-			urlHandle = ColorMath.ToggleToolbox(urlHandle);
+			urlHandle = ColorMath.Widen(urlHandle);
 
 			int ba = 0;
 
 			while (captionHandle-- > 0)
 			{
-				ba = ColorMath.DisconnectSelection(propStoreMap[generatorAvailable + 3], urlHandle);
+				ba = ColorMath.Scale(propStoreMap[generatorAvailable + 3], urlHandle);
 				int apm = variableToken.GetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
 
-				propStoreInstance[0] = (byte)ColorMath.DisposeSymbol(propStoreMap[generatorAvailable++], propStoreInstance[0], ba);
-				propStoreInstance[1] = (byte)ColorMath.DisposeSymbol(propStoreMap[generatorAvailable++], propStoreInstance[1], ba);
-				propStoreInstance[2] = (byte)ColorMath.DisposeSymbol(propStoreMap[generatorAvailable++], propStoreInstance[2], ba);
-				propStoreInstance[3] = (byte)ColorMath.DisposeSymbol(propStoreMap[generatorAvailable++], propStoreInstance[3], ba);
+				propStoreInstance[0] = (byte)ColorMath.Lerp(propStoreMap[generatorAvailable++], propStoreInstance[0], ba);
+				propStoreInstance[1] = (byte)ColorMath.Lerp(propStoreMap[generatorAvailable++], propStoreInstance[1], ba);
+				propStoreInstance[2] = (byte)ColorMath.Lerp(propStoreMap[generatorAvailable++], propStoreInstance[2], ba);
+				propStoreInstance[3] = (byte)ColorMath.Lerp(propStoreMap[generatorAvailable++], propStoreInstance[3], ba);
 
 				variableToken.SetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
 				rootSession++;
@@ -406,13 +406,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int k = 0;
 
 			// The opacity is transformed once, before the loop.
-			propStoreInstance = ColorMath.ToggleToolbox(propStoreInstance);
+			propStoreInstance = ColorMath.Widen(propStoreInstance);
 
 			int ba = 0;
 
 			while (urlHandle-- > 0)
 			{
-				ba = ColorMath.DisconnectSelection(propStoreMap[generatorAvailable + captionHandle - 1], propStoreInstance);
+				ba = ColorMath.Scale(propStoreMap[generatorAvailable + captionHandle - 1], propStoreInstance);
 
 				k = 0;
 
@@ -420,7 +420,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				while (k < captionHandle)
 				{
-					activeHandler[k] = (byte)ColorMath.DisposeSymbol(propStoreMap[generatorAvailable++], activeHandler[128 + k], ba);
+					activeHandler[k] = (byte)ColorMath.Lerp(propStoreMap[generatorAvailable++], activeHandler[128 + k], ba);
 					k++;
 				}
 
@@ -491,17 +491,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				int ba = sa[0];
 
-				ba = ColorMath.ToggleToolbox(ba);
+				ba = ColorMath.Widen(ba);
 
 				// The inverse factor is derived from the source alpha after scaling it by the
 				// mask, which gives the Over operator with a masked source.
-				int ga = ColorMath.DisconnectSelection(cb[1], ba); ga = 255 - ga;
+				int ga = ColorMath.Scale(cb[1], ba); ga = 255 - ga;
 
-				ga = ColorMath.ToggleToolbox(ga);
+				ga = ColorMath.Widen(ga);
 				// The alpha byte is computed before the colour byte. Both use the source values
 				// read for this pixel, so the order does not change the result.
-				bb[1] = (byte)ColorMath.BatchBuildMenu(cb[1], ba, bb[1], ga);
-				bb[0] = (byte)ColorMath.BatchBuildMenu(cb[0], ba, bb[0], ga);
+				bb[1] = (byte)ColorMath.ScaleSum(cb[1], ba, bb[1], ga);
+				bb[0] = (byte)ColorMath.ScaleSum(cb[0], ba, bb[0], ga);
 
 				variableToken.SetPixel(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, bb, 0);
 
@@ -549,15 +549,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}//source alpha*mask and apply Over operator
 					else
 					{
-						ga = ColorMath.ToggleToolbox(ga);
+						ga = ColorMath.Widen(ga);
 
-						int ba = ColorMath.DisconnectSelection(a[i + 3], ga); ba = 255 - ba;
-						ba = ColorMath.ToggleToolbox(ba);
+						int ba = ColorMath.Scale(a[i + 3], ga); ba = 255 - ba;
+						ba = ColorMath.Widen(ba);
 
-						b[m + 3] = (byte)ColorMath.BatchBuildMenu(a[i + 3], ga, b[m + 3], ba);
-						b[m] = (byte)ColorMath.BatchBuildMenu(a[i], ga, b[m], ba);
-						b[m + 1] = (byte)ColorMath.BatchBuildMenu(a[i + 1], ga, b[m + 1], ba);
-						b[m + 2] = (byte)ColorMath.BatchBuildMenu(a[i + 2], ga, b[m + 2], ba);
+						b[m + 3] = (byte)ColorMath.ScaleSum(a[i + 3], ga, b[m + 3], ba);
+						b[m] = (byte)ColorMath.ScaleSum(a[i], ga, b[m], ba);
+						b[m + 1] = (byte)ColorMath.ScaleSum(a[i + 1], ga, b[m + 1], ba);
+						b[m + 2] = (byte)ColorMath.ScaleSum(a[i + 2], ga, b[m + 2], ba);
 					}
 				}
 
@@ -589,18 +589,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				int ga = beckoningToken[0];
 
-				ga = ColorMath.ToggleToolbox(ga);
+				ga = ColorMath.Widen(ga);
 				// The last byte of the source pixel is treated as alpha, whatever the component
 				// count.
-				int orderData = ColorMath.DisconnectSelection(sa[sa.Length - 1], ga);
+				int orderData = ColorMath.Scale(sa[sa.Length - 1], ga);
 
 				orderData = 255 - orderData;
 
-				orderData = ColorMath.ToggleToolbox(orderData);
+				orderData = ColorMath.Widen(orderData);
 
 				while (a < captionHandle)
 				{
-					ra[a] = (byte)ColorMath.BatchBuildMenu(sa[a], ga, ra[a], orderData);
+					ra[a] = (byte)ColorMath.ScaleSum(sa[a], ga, ra[a], orderData);
 					a++;
 				}
 
@@ -672,7 +672,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				//alpha
 				int sa = propStoreMap[generatorAvailable + dca];
 				int da = propStoreInstance[j + dca];
-				int a = ColorMath.SaveToolbar(sa, da);
+				int a = ColorMath.Multiply(sa, da);
 
 				// Reciprocal in 8.8 fixed point, used to un-premultiply. For example, sa = 128
 				// gives 510, and a colour of 64 becomes 64 * 510 >> 8 = 127. A zero alpha gives 0,
@@ -695,16 +695,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 							break;
 
 						case PdfBlendMode.Multiply:
-							bm = ColorMath.SaveToolbar(dcm, scm);//Multiply
+							bm = ColorMath.Multiply(dcm, scm);//Multiply
 							break;
 
 						case PdfBlendMode.Screen:
-							bm = ColorMath.JoinProcess(dcm, scm);//Screen
+							bm = ColorMath.Screen(dcm, scm);//Screen
 							break;
 
 						case PdfBlendMode.Overlay:
 
-							bm = ColorMath.NavigateMemory(scm, dcm);//Overlay
+							bm = ColorMath.HardLight(scm, dcm);//Overlay
 							break;
 
 						case PdfBlendMode.Darken:
@@ -719,22 +719,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 						case PdfBlendMode.ColorDodge:
 
-							bm = ColorMath.InsertGroup(dcm, scm);//ColorDodge
+							bm = ColorMath.ColorDodge(dcm, scm);//ColorDodge
 							break;
 
 						case PdfBlendMode.ColorBurn:
 
-							bm = ColorMath.AllocateCommand(dcm, scm);//ColorBurn
+							bm = ColorMath.ColorBurn(dcm, scm);//ColorBurn
 							break;
 
 						case PdfBlendMode.HardLight:
 
-							bm = ColorMath.NavigateMemory(dcm, scm);//HardLight
+							bm = ColorMath.HardLight(dcm, scm);//HardLight
 							break;
 
 						case PdfBlendMode.SoftLight:
 
-							bm = ColorMath.DetachDatabase(dcm, scm);//SoftLight
+							bm = ColorMath.SoftLight(dcm, scm);//SoftLight
 							break;
 
 						case PdfBlendMode.Difference:
@@ -744,13 +744,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 						case PdfBlendMode.Exclusion:
 							// Exclusion: d + s - 2ds.
-							bm = dcm + scm - (ColorMath.SaveToolbar(dcm, scm) << 1);
+							bm = dcm + scm - (ColorMath.Multiply(dcm, scm) << 1);
 							break;
 					}
 
 					// Composite formula: (1 - sa) * dst + (1 - da) * src + a * B, where a is the
 					// product of the two alphas and B is the blended colour.
-					propStoreInstance[j + i] = (byte)(ColorMath.SaveToolbar(255 - sa, propStoreInstance[j + i]) + ColorMath.SaveToolbar(255 - da, propStoreMap[generatorAvailable + i]) + ColorMath.SaveToolbar(a, bm));
+					propStoreInstance[j + i] = (byte)(ColorMath.Multiply(255 - sa, propStoreInstance[j + i]) + ColorMath.Multiply(255 - da, propStoreMap[generatorAvailable + i]) + ColorMath.Multiply(a, bm));
 
 					i++;
 
@@ -791,7 +791,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				//alpha
 				int sa = propStoreMap[generatorAvailable + 3];
 				int da = propStoreInstance[j + 3];
-				int a = ColorMath.SaveToolbar(sa, da);
+				int a = ColorMath.Multiply(sa, da);
 
 				int isa = sa != 0 ? 0x00FF00 / sa : 0;
 				int ida = da != 0 ? 0x00FF00 / da : 0;
@@ -808,27 +808,27 @@ namespace Mivoza.Pdf.Render.NetStandard
 				switch (urlHandle)
 				{
 					case PdfBlendMode.Saturation:
-						ColorMath.SortTextFile(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
+						ColorMath.SetSaturation(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
 						break;
 
 					case PdfBlendMode.Color:
-						ColorMath.HideOptions(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
+						ColorMath.Color(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
 						break;
 
 					case PdfBlendMode.Luminosity:
-						ColorMath.ResolveMemory(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
+						ColorMath.SetLuminosity(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
 						break;
 
 					case PdfBlendMode.Hue:
 					// Any mode not matched above falls through to Hue.
 					default:
-						ColorMath.RemoveConfig(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
+						ColorMath.Hue(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
 						break;
 				}
 
-				propStoreInstance[j + 2] = (byte)(ColorMath.SaveToolbar(255 - sa, propStoreInstance[j + 2]) + ColorMath.SaveToolbar(255 - da, propStoreMap[generatorAvailable + 2]) + ColorMath.SaveToolbar(a, psy));
-				propStoreInstance[j + 1] = (byte)(ColorMath.SaveToolbar(255 - sa, propStoreInstance[j + 1]) + ColorMath.SaveToolbar(255 - da, propStoreMap[generatorAvailable + 1]) + ColorMath.SaveToolbar(a, o));
-				propStoreInstance[j] = (byte)(ColorMath.SaveToolbar(255 - sa, propStoreInstance[j]) + ColorMath.SaveToolbar(255 - da, propStoreMap[generatorAvailable]) + ColorMath.SaveToolbar(a, p));
+				propStoreInstance[j + 2] = (byte)(ColorMath.Multiply(255 - sa, propStoreInstance[j + 2]) + ColorMath.Multiply(255 - da, propStoreMap[generatorAvailable + 2]) + ColorMath.Multiply(a, psy));
+				propStoreInstance[j + 1] = (byte)(ColorMath.Multiply(255 - sa, propStoreInstance[j + 1]) + ColorMath.Multiply(255 - da, propStoreMap[generatorAvailable + 1]) + ColorMath.Multiply(a, o));
+				propStoreInstance[j] = (byte)(ColorMath.Multiply(255 - sa, propStoreInstance[j]) + ColorMath.Multiply(255 - da, propStoreMap[generatorAvailable]) + ColorMath.Multiply(a, p));
 
 				// The alpha is written last, because the channel formulas above still need the
 				// original da through its local copy and the unmodified source alpha.
