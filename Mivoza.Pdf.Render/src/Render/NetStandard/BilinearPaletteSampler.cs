@@ -16,9 +16,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Bilinear sampler for indexed images. Each index selects a four-byte entry in palette.
 		/// </summary>
-		internal BilinearPaletteSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte[] palette, byte opacity) : base(image, emulatorTable, opacity)
+		internal BilinearPaletteSampler(PdfVisualImage image, SpanInterpolator interpolator, byte[] palette, byte opacity) : base(image, interpolator, opacity)
 		{
-			row = 1;
+			bytesPerPixel = 1;
 			this.palette = palette;
 		}
 
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal override void Draw(int[] buffer, int offset, int dstx, int dsty, int count)
 		{
-			emulatorTable.SaveToolbar(dstx + height, dsty + average, count);
+			interpolator.SaveToolbar(dstx + centerOffsetX, dsty + centerOffsetY, count);
 
 			var w = image.Width;
 			var h = image.Height;
@@ -44,12 +44,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				int fx = 0;
 				int fy = 0;
-				emulatorTable.InsertGroup(ref fx, ref fy);
+				interpolator.InsertGroup(ref fx, ref fy);
 
 				// Subtracting half a pixel makes the integer part name the top-left of the four
 				// neighbours and the fraction weight them.
-				fx -= xdiv;
-				fy -= ydiv;
+				fx -= halfPixelX;
+				fy -= halfPixelY;
 
 				// The arithmetic shift floors, so a position just left of or below the image
 				// becomes -1 and is then clamped to 0.
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// Entry bytes 0, 1 and 2 go to bits 16, 8 and 0.
 				buffer[offset++] = ((255 + (m[3] >> 16) * opacity >> 8) << 24) + (m[0] >> 16 << 16) + (m[1] >> 16 << 8) + (m[2] >> 16);
 
-				emulatorTable = SpanInterpolator.NavigateMemory(emulatorTable);
+				interpolator = SpanInterpolator.NavigateMemory(interpolator);
 				// The do-while writes one pixel before testing, so count must be at least 1.
 				--count;
 			}

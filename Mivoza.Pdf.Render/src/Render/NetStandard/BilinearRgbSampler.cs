@@ -16,9 +16,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Bilinear sampler over three bytes per pixel. The image carries no alpha, so opacity
 		/// alone sets it.
 		/// </summary>
-		internal BilinearRgbSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte opacity) : base(image, emulatorTable, opacity)
+		internal BilinearRgbSampler(PdfVisualImage image, SpanInterpolator interpolator, byte opacity) : base(image, interpolator, opacity)
 		{
-			row = 3;
+			bytesPerPixel = 3;
 		}
 
 		#endregion
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal override void Draw(int[] buffer, int offset, int dstx, int dsty, int count)
 		{
-			emulatorTable.SaveToolbar(dstx + height, dsty + average, count);
+			interpolator.SaveToolbar(dstx + centerOffsetX, dsty + centerOffsetY, count);
 
 			var palette = ((PdfImageStream)image.ImageStream).Strips[0];
 			var w = image.Width;
@@ -40,10 +40,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				int fx = 0;
 				int fy = 0;
-				emulatorTable.InsertGroup(ref fx, ref fy);
+				interpolator.InsertGroup(ref fx, ref fy);
 
-				fx -= xdiv;
-				fy -= ydiv;
+				fx -= halfPixelX;
+				fy -= halfPixelY;
 
 				var x = fx >> I;
 				var y = fy >> I;
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (y0 < 0) y0 = 0;
 				if (y0 >= h) y0 = h - 1;
 				// The stored row is flipped from bottom-up y, at three bytes per pixel.
-				idx = ((image.Height - y0 - 1) * w + x0) * row;
+				idx = ((image.Height - y0 - 1) * w + x0) * bytesPerPixel;
 				var s = (maxval - fx) * (maxval - fy);
 				m[0] += s * palette[idx++];
 				m[1] += s * palette[idx++];
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				x0 = x + 1;
 				if (x0 < 0) x0 = 0;
 				if (x0 >= w) x0 = w - 1;
-				idx = ((image.Height - y0 - 1) * w + x0) * row;
+				idx = ((image.Height - y0 - 1) * w + x0) * bytesPerPixel;
 				s = fx * (maxval - fy);
 				m[0] += s * palette[idx++];
 				m[1] += s * palette[idx++];
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (y0 < 0) y0 = 0;
 				if (y0 >= h) y0 = h - 1;
 				if (y0 >= h) y0 = h - 1;
-				idx = ((image.Height - y0 - 1) * w + x0) * row;
+				idx = ((image.Height - y0 - 1) * w + x0) * bytesPerPixel;
 				s = (maxval - fx) * (fy);
 				m[0] += s * palette[idx++];
 				m[1] += s * palette[idx++];
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				x0 = x + 1;
 				if (x0 < 0) x0 = 0;
 				if (x0 >= w) x0 = w - 1;
-				idx = ((image.Height - y0 - 1) * w + x0) * row;
+				idx = ((image.Height - y0 - 1) * w + x0) * bytesPerPixel;
 				s = fx * fy;
 				m[0] += s * palette[idx++];
 				m[1] += s * palette[idx++];
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// bits 16, 8 and 0.
 				buffer[offset++] = (opacity << 24) + (m[0] >> 16 << 16) + (m[1] >> 16 << 8) + (m[2] >> 16);
 
-				emulatorTable = SpanInterpolator.NavigateMemory(emulatorTable);
+				interpolator = SpanInterpolator.NavigateMemory(interpolator);
 				--count;
 			}
 			while (count > 0);

@@ -17,9 +17,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Bilinear sampler over four bytes per pixel read straight from the strip. It can take an
 		/// optional subset whose output replaces alpha.
 		/// </summary>
-		internal BilinearRgbaSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte opacity, ImageSampler subset) : base(image, emulatorTable, opacity)
+		internal BilinearRgbaSampler(PdfVisualImage image, SpanInterpolator interpolator, byte opacity, ImageSampler subset) : base(image, interpolator, opacity)
 		{
-			row = 4;
+			bytesPerPixel = 4;
 			this.sub = subset;
 		}
 
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal override void Draw(int[] buffer, int offset, int dstx, int dsty, int count)
 		{
-			emulatorTable.SaveToolbar(dstx + height, dsty + average, count);
+			interpolator.SaveToolbar(dstx + centerOffsetX, dsty + centerOffsetY, count);
 
 			var palette = ((PdfImageStream)image.ImageStream).Strips[0];
 			var w = image.Width;
@@ -49,10 +49,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				int fx = 0;
 				int fy = 0;
-				emulatorTable.InsertGroup(ref fx, ref fy);
+				interpolator.InsertGroup(ref fx, ref fy);
 
-				fx -= xdiv;
-				fy -= ydiv;
+				fx -= halfPixelX;
+				fy -= halfPixelY;
 
 				var x = fx >> I;
 				var y = fy >> I;
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (y0 < 0) y0 = 0;
 				if (y0 >= h) y0 = h - 1;
 				// Bottom-up y is flipped to the stored row, then scaled by four bytes per pixel.
-				idx = ((image.Height - y0 - 1) * w + x0) * row;
+				idx = ((image.Height - y0 - 1) * w + x0) * bytesPerPixel;
 				var s = (maxval - fx) * (maxval - fy);
 				m[0] += s * palette[idx++];
 				m[1] += s * palette[idx++];
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				x0 = x + 1;
 				if (x0 < 0) x0 = 0;
 				if (x0 >= w) x0 = w - 1;
-				idx = ((image.Height - y0 - 1) * w + x0) * row;
+				idx = ((image.Height - y0 - 1) * w + x0) * bytesPerPixel;
 				s = fx * (maxval - fy);
 				m[0] += s * palette[idx++];
 				m[1] += s * palette[idx++];
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (y0 < 0) y0 = 0;
 				if (y0 >= h) y0 = h - 1;
 				if (y0 >= h) y0 = h - 1;
-				idx = ((image.Height - y0 - 1) * w + x0) * row;
+				idx = ((image.Height - y0 - 1) * w + x0) * bytesPerPixel;
 				s = (maxval - fx) * (fy);
 				m[0] += s * palette[idx++];
 				m[1] += s * palette[idx++];
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				x0 = x + 1;
 				if (x0 < 0) x0 = 0;
 				if (x0 >= w) x0 = w - 1;
-				idx = ((image.Height - y0 - 1) * w + x0) * row;
+				idx = ((image.Height - y0 - 1) * w + x0) * bytesPerPixel;
 				s = fx * fy;
 				m[0] += s * palette[idx++];
 				m[1] += s * palette[idx++];
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// Alpha is a * opacity / 255. For example a = 255, opacity = 128 gives 128.
 				buffer[offset++] = ((m[3] >> 16) * opacity / maxcomp << 24) + (m[0] >> 16 << 16) + (m[1] >> 16 << 8) + (m[2] >> 16);
 
-				emulatorTable = SpanInterpolator.NavigateMemory(emulatorTable);
+				interpolator = SpanInterpolator.NavigateMemory(interpolator);
 				--count;
 			}
 			while (count > 0);

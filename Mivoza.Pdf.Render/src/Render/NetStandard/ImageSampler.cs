@@ -13,21 +13,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 		#region Constructors
 
 		/// <summary>
-		/// Base for the image samplers. Each subclass sets row to the number of bytes it reads per
+		/// Base for the image samplers. Each subclass sets bytesPerPixel to the number of bytes it reads per
 		/// pixel.
 		/// </summary>
-		internal ImageSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte opacity)
+		internal ImageSampler(PdfVisualImage image, SpanInterpolator interpolator, byte opacity)
 		{
 			this.image = image;
-			this.emulatorTable = emulatorTable;
+			this.interpolator = interpolator;
 			this.opacity = opacity;
 
 			// Draw adds 0.5 to the span start, so each sample lands on the centre of its
 			// destination pixel.
-			height = average = 0.5;
+			centerOffsetX = centerOffsetY = 0.5;
 			// 128 is half a pixel in SpanInterpolator's fixed point, which has 8 fraction bits. Only
 			// the bilinear samplers subtract it.
-			xdiv = ydiv = maxval / 2;
+			halfPixelX = halfPixelY = maxval / 2;
 		}
 
 		#endregion
@@ -51,8 +51,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal SpanInterpolator SpanInterpolator
 		{
-			get { return emulatorTable; }
-			set { emulatorTable = value; }
+			get { return interpolator; }
+			set { interpolator = value; }
 		}
 
 		internal PdfVisualImage Image
@@ -64,13 +64,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		#region Instance Data
 
-		protected SpanInterpolator emulatorTable;
+		protected SpanInterpolator interpolator;
 		protected PdfVisualImage image;
-		protected int xdiv;
-		protected int ydiv;
-		protected double height;
-		protected double average;
-		protected int row;
+		protected int halfPixelX;
+		protected int halfPixelY;
+		protected double centerOffsetX;
+		protected double centerOffsetY;
+		protected int bytesPerPixel;
 		protected byte opacity;
 		protected const int maxval = 256;
 		protected const int I = 8;
@@ -82,9 +82,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 	internal class BilinearIndexedByteSampler : BilinearPaletteSampler
 	{
-		internal BilinearIndexedByteSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte opacity) : base(image, emulatorTable, image.Palette, opacity)
+		internal BilinearIndexedByteSampler(PdfVisualImage image, SpanInterpolator interpolator, byte opacity) : base(image, interpolator, image.Palette, opacity)
 		{
-			row = 1;
+			bytesPerPixel = 1;
 		}
 
 		/// <summary>

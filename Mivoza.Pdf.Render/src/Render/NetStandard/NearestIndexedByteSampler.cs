@@ -15,9 +15,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Nearest palette sampler with one index byte per pixel.
 		/// </summary>
-		internal NearestIndexedByteSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte opacity) : base(image, emulatorTable, image.Palette, opacity)
+		internal NearestIndexedByteSampler(PdfVisualImage image, SpanInterpolator interpolator, byte opacity) : base(image, interpolator, image.Palette, opacity)
 		{
-			row = 1;
+			bytesPerPixel = 1;
 		}
 
 		#endregion

@@ -15,9 +15,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Palette sampler for packed 1-, 2- or 4-bit indices.
 		/// </summary>
-		internal NearestPackedIndexSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte[] palette, byte opacity) : base(image, emulatorTable, palette, opacity)
+		internal NearestPackedIndexSampler(PdfVisualImage image, SpanInterpolator interpolator, byte[] palette, byte opacity) : base(image, interpolator, palette, opacity)
 		{
-			row = 1;
+			bytesPerPixel = 1;
 
 			bp = image.BitsPerComponent;
 			// Samples per byte: 8, 4 or 2 for those depths. This assumes bp divides 8.

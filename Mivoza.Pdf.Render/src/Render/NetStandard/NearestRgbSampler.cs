@@ -12,9 +12,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	{
 		#region Constructors
 
-		internal NearestRgbSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte opacity) : base(image, emulatorTable, opacity)
+		internal NearestRgbSampler(PdfVisualImage image, SpanInterpolator interpolator, byte opacity) : base(image, interpolator, opacity)
 		{
-			row = 3;
+			bytesPerPixel = 3;
 		}
 
 		#endregion
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal override void Draw(int[] buffer, int offset, int dstx, int dsty, int count)
 		{
-			emulatorTable.SaveToolbar(dstx + height, dsty + average, count);
+			interpolator.SaveToolbar(dstx + centerOffsetX, dsty + centerOffsetY, count);
 
 			var palette = ((PdfImageStream)image.ImageStream).Strips[0];
 			var w = image.Width;
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				int fx = 0;
 				int fy = 0;
-				emulatorTable.InsertGroup(ref fx, ref fy);
+				interpolator.InsertGroup(ref fx, ref fy);
 
 				var x = fx >> I;
 				var y = fy >> I;
@@ -47,12 +47,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (y < 0) y = 0;
 				if (y >= h) y = h - 1;
 
-				var idx = ((image.Height - y - 1) * w + x) * row;
+				var idx = ((image.Height - y - 1) * w + x) * bytesPerPixel;
 
 				// Component bytes 0, 1 and 2 go to bits 16, 8 and 0 beneath a constant alpha.
 				buffer[offset++] = (opacity << 24) + (palette[idx] << 16) + (palette[idx + 1] << 8) + (palette[idx + 2]);
 
-				emulatorTable = SpanInterpolator.NavigateMemory(emulatorTable);
+				interpolator = SpanInterpolator.NavigateMemory(interpolator);
 				--count;
 			}
 			while (count > 0);

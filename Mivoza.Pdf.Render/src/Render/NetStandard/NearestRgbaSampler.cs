@@ -12,9 +12,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	{
 		#region Constructors
 
-		internal NearestRgbaSampler(PdfVisualImage image, SpanInterpolator emulatorTable, byte opacity) : base(image, emulatorTable, opacity)
+		internal NearestRgbaSampler(PdfVisualImage image, SpanInterpolator interpolator, byte opacity) : base(image, interpolator, opacity)
 		{
-			row = 4;
+			bytesPerPixel = 4;
 		}
 
 		#endregion
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal override void Draw(int[] buffer, int offset, int dstx, int dsty, int count)
 		{
-			emulatorTable.SaveToolbar(dstx + height, dsty + average, count);
+			interpolator.SaveToolbar(dstx + centerOffsetX, dsty + centerOffsetY, count);
 
 			var palette = ((PdfImageStream)image.ImageStream).Strips[0];
 			var w = image.Width;
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				int idx;
 				int fx = 0;
 				int fy = 0;
-				emulatorTable.InsertGroup(ref fx, ref fy);
+				interpolator.InsertGroup(ref fx, ref fy);
 
 				var x = fx >> I;
 				var y = fy >> I;
@@ -51,10 +51,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				// The stored row is flipped from bottom-up y and multiplied by four bytes per
 				// pixel.
-				idx = ((image.Height - y - 1) * w + x) * row;
+				idx = ((image.Height - y - 1) * w + x) * bytesPerPixel;
 				buffer[offset++] = (palette[idx + 3] << 24) + (palette[idx] << 16) + (palette[idx + 1] << 8) + palette[idx + 2];
 
-				emulatorTable = SpanInterpolator.NavigateMemory(emulatorTable);
+				interpolator = SpanInterpolator.NavigateMemory(interpolator);
 				--count;
 			}
 			while (count > 0);
