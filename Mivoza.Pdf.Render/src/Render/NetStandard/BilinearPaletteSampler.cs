@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal override void Draw(int[] buffer, int offset, int dstx, int dsty, int count)
 		{
-			interpolator.SaveToolbar(dstx + centerOffsetX, dsty + centerOffsetY, count);
+			interpolator.BeginSpan(dstx + centerOffsetX, dsty + centerOffsetY, count);
 
 			var w = image.Width;
 			var h = image.Height;
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				int fx = 0;
 				int fy = 0;
-				interpolator.InsertGroup(ref fx, ref fy);
+				interpolator.GetPosition(ref fx, ref fy);
 
 				// Subtracting half a pixel makes the integer part name the top-left of the four
 				// neighbours and the fraction weight them.
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// Entry bytes 0, 1 and 2 go to bits 16, 8 and 0.
 				buffer[offset++] = ((255 + (m[3] >> 16) * opacity >> 8) << 24) + (m[0] >> 16 << 16) + (m[1] >> 16 << 8) + (m[2] >> 16);
 
-				interpolator = SpanInterpolator.NavigateMemory(interpolator);
+				interpolator = SpanInterpolator.Next(interpolator);
 				// The do-while writes one pixel before testing, so count must be at least 1.
 				--count;
 			}

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal override void Draw(int[] buffer, int offset, int dstx, int dsty, int count)
 		{
-			interpolator.SaveToolbar(dstx + centerOffsetX, dsty + centerOffsetY, count);
+			interpolator.BeginSpan(dstx + centerOffsetX, dsty + centerOffsetY, count);
 
 			var palette = ((PdfImageStream)image.ImageStream).Strips[0];
 			var w = image.Width;
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				int fx = 0;
 				int fy = 0;
-				interpolator.InsertGroup(ref fx, ref fy);
+				interpolator.GetPosition(ref fx, ref fy);
 
 				fx -= halfPixelX;
 				fy -= halfPixelY;
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// bits 16, 8 and 0.
 				buffer[offset++] = (opacity << 24) + (m[0] >> 16 << 16) + (m[1] >> 16 << 8) + (m[2] >> 16);
 
-				interpolator = SpanInterpolator.NavigateMemory(interpolator);
+				interpolator = SpanInterpolator.Next(interpolator);
 				--count;
 			}
 			while (count > 0);

@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Steps an integer from y1 to y2 in count equal steps without division per step: the whole
 	/// part of (y2 - y1) / count is added every step and the remainder is carried as an error term
-	/// (Bresenham). NavigateMemory is the current value.
+	/// (Bresenham). Value is the current value.
 	/// </summary>
 	internal class BresenhamStepper
 	{
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.error -= this.count;
 		}
 
-		internal int NavigateMemory
+		internal int Value
 		{
 			get { return value; }
 		}
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Advances the stepper one step in place and returns it.
 		/// </summary>
-		internal static BresenhamStepper InsertGroup(BresenhamStepper stepper)
+		internal static BresenhamStepper Next(BresenhamStepper stepper)
 		{
 			stepper.error += stepper.remainder;
 			stepper.value += stepper.left;

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal override void Draw(int[] buffer, int offset, int dstx, int dsty, int count)
 		{
-			interpolator.SaveToolbar(dstx + centerOffsetX, dsty + centerOffsetY, count);
+			interpolator.BeginSpan(dstx + centerOffsetX, dsty + centerOffsetY, count);
 
 			var w = image.Width;
 			var h = image.Height;
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				int fx = 0;
 				int fy = 0;
-				interpolator.InsertGroup(ref fx, ref fy);
+				interpolator.GetPosition(ref fx, ref fy);
 
 				// There is no half-pixel subtraction here. The 0.5 added in SaveToolbar already
 				// centres the sample, so flooring picks the texel that contains it.
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// 0.
 				buffer[offset++] = (palette[idx * 4 + 3] << 24) + (palette[idx * 4 + 0] << 16) + (palette[idx * 4 + 1] << 8) + palette[idx * 4 + 2];
 
-				interpolator = SpanInterpolator.NavigateMemory(interpolator);
+				interpolator = SpanInterpolator.Next(interpolator);
 				--count;
 			}
 			while (count > 0);

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal override void Draw(int[] buffer, int offset, int dstx, int dsty, int count)
 		{
-			interpolator.SaveToolbar(dstx + centerOffsetX, dsty + centerOffsetY, count);
+			interpolator.BeginSpan(dstx + centerOffsetX, dsty + centerOffsetY, count);
 
 			var palette = ((PdfImageStream)image.ImageStream).Strips[0];
 			var w = image.Width;
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				int fx = 0;
 				int fy = 0;
-				interpolator.InsertGroup(ref fx, ref fy);
+				interpolator.GetPosition(ref fx, ref fy);
 
 				var x = fx >> I;
 				var y = fy >> I;
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// Component bytes 0, 1 and 2 go to bits 16, 8 and 0 beneath a constant alpha.
 				buffer[offset++] = (opacity << 24) + (palette[idx] << 16) + (palette[idx + 1] << 8) + (palette[idx + 2]);
 
-				interpolator = SpanInterpolator.NavigateMemory(interpolator);
+				interpolator = SpanInterpolator.Next(interpolator);
 				--count;
 			}
 			while (count > 0);

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private SpanInterpolator(PdfMatrix xform, double dstx, double dsty, int ih) : this(xform)
 		{
-			SaveToolbar(dstx, dsty, ih);
+			BeginSpan(dstx, dsty, ih);
 		}
 
 		#endregion
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// transformed. The steppers interpolate between them in ih steps, which assumes xform is
 		/// affine.
 		/// </summary>
-		internal void SaveToolbar(double dstx, double dsty, int ih)
+		internal void BeginSpan(double dstx, double dsty, int ih)
 		{
 			var ex = dstx;
 			var ey = dsty;
@@ -57,22 +57,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Continues both steppers from their current positions towards a new end point over ih
 		/// steps.
 		/// </summary>
-		internal void JoinProcess(double dstx, double dsty, int ih)
+		internal void ContinueSpan(double dstx, double dsty, int ih)
 		{
 			var x = dstx;
 			var y = dsty;
 			xform.TransformPoint(ref x, ref y);
-			xmap = new BresenhamStepper(xmap.NavigateMemory, (int) (x * maxval + (double) 0.5), ih);
-			ymap = new BresenhamStepper(ymap.NavigateMemory, (int) (y * maxval + (double) 0.5), ih);
+			xmap = new BresenhamStepper(xmap.Value, (int) (x * maxval + (double) 0.5), ih);
+			ymap = new BresenhamStepper(ymap.Value, (int) (y * maxval + (double) 0.5), ih);
 		}
 
 		/// <summary>
 		/// Reads the current position without advancing it.
 		/// </summary>
-		internal void InsertGroup(ref int x, ref int y)
+		internal void GetPosition(ref int x, ref int y)
 		{
-			x = xmap.NavigateMemory;
-			y = ymap.NavigateMemory;
+			x = xmap.Value;
+			y = ymap.Value;
 		}
 
 		#endregion
@@ -89,12 +89,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 		#region Static Method
 
 		// reference will be modified in this method
-		public static SpanInterpolator NavigateMemory(SpanInterpolator e)
+		public static SpanInterpolator Next(SpanInterpolator e)
 		{
 			// Both steppers advance in place, so the returned table is the same instance the
 			// caller passed in.
-			e.xmap = BresenhamStepper.InsertGroup(e.xmap);
-			e.ymap = BresenhamStepper.InsertGroup(e.ymap);
+			e.xmap = BresenhamStepper.Next(e.xmap);
+			e.ymap = BresenhamStepper.Next(e.ymap);
 			return e;
 		}
 
