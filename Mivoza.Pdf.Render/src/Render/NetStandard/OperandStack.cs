@@ -23,12 +23,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.flag = flag;
         }
 
-        internal int UpdateActivator
+        internal int Count
         {
             get { return top - bottom + 1; }
         }
 
-        internal void DisposeSymbol(double value)
+        internal void Push(double value)
         {
             // Grows by 128 slots; slots below bottom are never reclaimed until the stack empties.
             if (top + 1 >= items.Length)
@@ -41,48 +41,48 @@ namespace Mivoza.Pdf.Render.NetStandard
             items[top] = value;
         }
 
-        internal double SaveToolbar()
+        internal double Peek()
         {
             // An empty stack yields 0 rather than throwing.
-            if (UpdateActivator == 0)
+            if (Count == 0)
             {
                 return 0;
             }
             return items[top];
         }
 
-        internal double JoinProcess()
+        internal double Pop()
         {
-            if (UpdateActivator == 0)
+            if (Count == 0)
             {
                 return 0;
             }
             double result = items[top];
             top--;
-            // Resetting once empty lets DisposeSymbol reuse the slots that NavigateMemory has passed.
-            if (UpdateActivator == 0)
+            // Resetting once empty lets Push reuse the slots that PopBottom has passed.
+            if (Count == 0)
             {
-                InsertGroup();
+                Clear();
             }
             return result;
         }
 
-        internal double NavigateMemory()
+        internal double PopBottom()
         {
-            if (UpdateActivator == 0)
+            if (Count == 0)
             {
                 return 0;
             }
             double result = items[bottom];
             bottom++;
-            if (UpdateActivator == 0)
+            if (Count == 0)
             {
-                InsertGroup();
+                Clear();
             }
             return result;
         }
 
-        internal void InsertGroup()
+        internal void Clear()
         {
             top = -1;
             bottom = 0;
@@ -99,9 +99,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// count. With [a,b,c], shift 1 gives [c,a,b] and shift -1 gives [b,c,a]. Does nothing when
         /// count is out of range or the shift is a whole number of turns.
         /// </summary>
-        internal void DetachDatabase(int count, int shift)
+        internal void Roll(int count, int shift)
         {
-            if (count <= 0 || count > UpdateActivator || shift == 0 || shift % count == 0)
+            if (count <= 0 || count > Count || shift == 0 || shift % count == 0)
             {
                 return;
             }

@@ -410,8 +410,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         protected override GlyphDefinition DisposeAddin(int variableToken)
         {
-            var browseCommand = new Type1Interpreter(this);
-            return browseCommand.NavigateMemory(variableToken);
+            var interpreter = new Type1Interpreter(this);
+            return interpreter.GetGlyph(variableToken);
         }
 
         /// <summary>

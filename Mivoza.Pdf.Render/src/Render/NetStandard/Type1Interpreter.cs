@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// font has no charstring for it. Callers get an object back in every case and need not
         /// check for null.
         /// </summary>
-        internal GlyphDefinition NavigateMemory(int glyphCode)
+        internal GlyphDefinition GetGlyph(int glyphCode)
         {
             GlyphDefinition glyph = new GlyphDefinition();
 
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // A single byte from 32 to 246 encodes a value from -107 to 107; for example,
                     // 139 gives 0 and 246 gives 107.
                     operand = code - 139;
-                    operands.DisposeSymbol(operand);
+                    operands.Push(operand);
                 }
                 else if (code >= 247 && code <= 250)
                 {
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // Two-byte positive form giving 108 to 1131; for example, bytes 247 and 0
                         // give 108, and 250 and 255 give 1131.
                         operand = ((code - 247) * 256) + next + 108;
-                        operands.DisposeSymbol(operand);
+                        operands.Push(operand);
                         i++;
                         continue;
                     }
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         // A number cut off at the end of the data ends this charstring and drops
                         // whatever was pending on the stack.
-                        operands.InsertGroup();
+                        operands.Clear();
                         return;
                     }
                 }
@@ -131,13 +131,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // Two-byte negative form giving -108 to -1131, mirroring the positive
                         // range.
                         operand = -((code - 251) * 256) - next - 108;
-                        operands.DisposeSymbol(operand);
+                        operands.Push(operand);
                         i++;
                         continue;
                     }
                     else
                     {
-                        operands.InsertGroup();
+                        operands.Clear();
                         return;
                     }
                 }
@@ -209,10 +209,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                                     // Unlike the shorter forms, a truncated value here clears the
                                     // stack but does not end the charstring, so the remaining
                                     // bytes are read as commands.
-                                    operands.InsertGroup();
+                                    operands.Clear();
                                     continue;
                                 }
-                                operands.DisposeSymbol(operand);
+                                operands.Push(operand);
                                 i += 4;
                                 continue;
                             }
@@ -223,13 +223,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                                     // The cast to short sign-extends the 16-bit value, so bytes FF
                                     // FF give -1 rather than 65535.
                                     operand = (short)((charString[i + 1] << 8) + charString[i + 2]);
-                                    operands.DisposeSymbol(operand);
+                                    operands.Push(operand);
                                     i += 2;
                                     continue;
                                 }
                                 else
                                 {
-                                    operands.InsertGroup();
+                                    operands.Clear();
                                     continue;
                                 }
                             }
@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                                 }
                                 else
                                 {
-                                    operands.InsertGroup();
+                                    operands.Clear();
                                 }
                                 continue;
                             }
@@ -390,38 +390,38 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         void ProcessHStem(OperandStack operands)
         {
-            double dy = operands.JoinProcess();
-            double y = operands.JoinProcess();
-            operands.InsertGroup();
+            double dy = operands.Pop();
+            double y = operands.Pop();
+            operands.Clear();
         }
 
         void ProcessHStem3(OperandStack operands)
         {
-            double dy2 = operands.JoinProcess();
-            double y2 = operands.JoinProcess();
-            double dy1 = operands.JoinProcess();
-            double y1 = operands.JoinProcess();
-            double dy0 = operands.JoinProcess();
-            double y0 = operands.JoinProcess();
-            operands.InsertGroup();
+            double dy2 = operands.Pop();
+            double y2 = operands.Pop();
+            double dy1 = operands.Pop();
+            double y1 = operands.Pop();
+            double dy0 = operands.Pop();
+            double y0 = operands.Pop();
+            operands.Clear();
         }
 
         void ProcessVStem(OperandStack operands)
         {
-            double dx = operands.JoinProcess();
-            double x = operands.JoinProcess();
-            operands.InsertGroup();
+            double dx = operands.Pop();
+            double x = operands.Pop();
+            operands.Clear();
         }
 
         void ProcessVStem3(OperandStack operands)
         {
-            double dx2 = operands.JoinProcess();
-            double x2 = operands.JoinProcess();
-            double dx1 = operands.JoinProcess();
-            double x1 = operands.JoinProcess();
-            double dx0 = operands.JoinProcess();
-            double x0 = operands.JoinProcess();
-            operands.InsertGroup();
+            double dx2 = operands.Pop();
+            double x2 = operands.Pop();
+            double dx1 = operands.Pop();
+            double x1 = operands.Pop();
+            double dx0 = operands.Pop();
+            double x0 = operands.Pop();
+            operands.Clear();
         }
 
         /// <summary>
@@ -433,7 +433,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             int maskByteCount = 0;
 
-            if (operands.UpdateActivator > 0)
+            if (operands.Count > 0)
             {
                 ProcessVStem(operands);
             }
@@ -443,7 +443,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 maskByteCount = ((hintCount - 1) / 8) + 1;
             }
 
-            operands.InsertGroup();
+            operands.Clear();
             return maskByteCount;
         }
 
@@ -451,7 +451,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             int maskByteCount = 0;
 
-            if (operands.UpdateActivator > 0)
+            if (operands.Count > 0)
             {
                 ProcessVStem(operands);
             }
@@ -461,7 +461,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 maskByteCount = ((hintCount - 1) / 8) + 1;
             }
 
-            operands.InsertGroup();
+            operands.Clear();
             return maskByteCount;
         }
 
@@ -470,9 +470,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         void ProcessSetCurrentPoint(OperandStack operands, GraphicPath path)
         {
-            double y = operands.JoinProcess();
-            double x = operands.JoinProcess();
-            operands.InsertGroup();
+            double y = operands.Pop();
+            double x = operands.Pop();
+            operands.Clear();
         }
 
         /// <summary>
@@ -481,20 +481,20 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         void ProcessHsbw(OperandStack operands, GraphicPath path)
         {
-            double width = operands.JoinProcess();
-            double sideBearingX = operands.JoinProcess();
+            double width = operands.Pop();
+            double sideBearingX = operands.Pop();
             path.SortTextFile(sideBearingX, 0);
-            operands.InsertGroup();
+            operands.Clear();
         }
 
         void ProcessSbw(OperandStack operands, GraphicPath path)
         {
-            double widthY = operands.JoinProcess();
-            double widthX = operands.JoinProcess();
-            double sideBearingY = operands.JoinProcess();
-            double sideBearingX = operands.JoinProcess();
+            double widthY = operands.Pop();
+            double widthX = operands.Pop();
+            double sideBearingY = operands.Pop();
+            double sideBearingX = operands.Pop();
             path.SortTextFile(sideBearingX, sideBearingY);
-            operands.InsertGroup();
+            operands.Clear();
         }
 
         /// <summary>
@@ -503,8 +503,8 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         void ProcessRMoveTo(OperandStack operands, GraphicPath path, ref bool firstMove)
         {
-            double dy = operands.JoinProcess();
-            double dx = operands.JoinProcess();
+            double dy = operands.Pop();
+            double dx = operands.Pop();
 
             if (flexActive && flexPointCount >= 0)
             {
@@ -513,18 +513,18 @@ namespace Mivoza.Pdf.Render.NetStandard
                     flexPoints[flexPointCount] = new PdfPoint();
                     flexPoints[flexPointCount].X = dx;
                     flexPoints[flexPointCount].Y = dy;
-                    operands.InsertGroup();
+                    operands.Clear();
                     return;
                 }
             }
 
             path.PublishDevice(dx, dy);
-            operands.InsertGroup();
+            operands.Clear();
         }
 
         void ProcessHMoveTo(OperandStack operands, GraphicPath path, ref bool firstMove)
         {
-            double dx = operands.JoinProcess();
+            double dx = operands.Pop();
 
             if (flexActive)
             {
@@ -535,18 +535,18 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // coordinates.
                     flexPoints[flexPointCount].X = (float)dx;
                     flexPoints[flexPointCount].Y = 0;
-                    operands.InsertGroup();
+                    operands.Clear();
                     return;
                 }
             }
 
             path.PublishDevice(dx, 0);
-            operands.InsertGroup();
+            operands.Clear();
         }
 
         void ProcessVMoveTo(OperandStack operands, GraphicPath path, ref bool firstMove)
         {
-            double dy = operands.JoinProcess();
+            double dy = operands.Pop();
 
             if (flexActive)
             {
@@ -555,28 +555,28 @@ namespace Mivoza.Pdf.Render.NetStandard
                     flexPoints[flexPointCount] = new PdfPoint();
                     flexPoints[flexPointCount].X = 0;
                     flexPoints[flexPointCount].Y = dy;
-                    operands.InsertGroup();
+                    operands.Clear();
                     return;
                 }
             }
 
             path.PublishDevice(0, dy);
-            operands.InsertGroup();
+            operands.Clear();
         }
 
         void ProcessRLineTo(OperandStack operands, GraphicPath path)
         {
-            double dy = operands.JoinProcess();
-            double dx = operands.JoinProcess();
+            double dy = operands.Pop();
+            double dx = operands.Pop();
             path.ListDevice(dx, dy);
-            operands.InsertGroup();
+            operands.Clear();
         }
 
         void ProcessHLineTo(OperandStack operands, GraphicPath path)
         {
-            double dx = operands.JoinProcess();
+            double dx = operands.Pop();
             path.ListDevice(dx, 0);
-            operands.InsertGroup();
+            operands.Clear();
         }
 
         /// <summary>
@@ -585,66 +585,66 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         void ProcessVLineTo(OperandStack operands, GraphicPath path)
         {
-            double dy = operands.JoinProcess();
+            double dy = operands.Pop();
             path.ListDevice(0, dy);
         }
 
         void ProcessRRCurveTo(OperandStack operands, GraphicPath path)
         {
-            double dy3 = operands.JoinProcess();
-            double dx3 = operands.JoinProcess();
-            double dy2 = operands.JoinProcess();
-            double dx2 = operands.JoinProcess();
-            double dy1 = operands.JoinProcess();
-            double dx1 = operands.JoinProcess();
+            double dy3 = operands.Pop();
+            double dx3 = operands.Pop();
+            double dy2 = operands.Pop();
+            double dx2 = operands.Pop();
+            double dy1 = operands.Pop();
+            double dx1 = operands.Pop();
             path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
-            operands.InsertGroup();
+            operands.Clear();
         }
 
         /// <summary>
         /// These Type 2 style handlers read operands from the bottom of the stack with
-        /// NavigateMemory rather than popping from the top. The dispatcher never calls them.
+        /// PopBottom rather than popping from the top. The dispatcher never calls them.
         /// </summary>
         void ProcessRCurveLine(OperandStack operands, GraphicPath path)
         {
             double dx, dy;
 
-            while (operands.UpdateActivator >= 8)
+            while (operands.Count >= 8)
             {
-                double dx1 = operands.NavigateMemory();
-                double dy1 = operands.NavigateMemory();
-                double dx2 = operands.NavigateMemory();
-                double dy2 = operands.NavigateMemory();
-                double dx3 = operands.NavigateMemory();
-                double dy3 = operands.NavigateMemory();
+                double dx1 = operands.PopBottom();
+                double dy1 = operands.PopBottom();
+                double dx2 = operands.PopBottom();
+                double dy2 = operands.PopBottom();
+                double dx3 = operands.PopBottom();
+                double dy3 = operands.PopBottom();
                 path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
             }
 
-            dx = operands.NavigateMemory();
-            dy = operands.NavigateMemory();
+            dx = operands.PopBottom();
+            dy = operands.PopBottom();
             path.ListDevice(dx, dy);
-            operands.InsertGroup();
+            operands.Clear();
         }
 
         void ProcessRLineCurve(OperandStack operands, GraphicPath path)
         {
             double dx1, dy1, dx2, dy2, dx3, dy3;
 
-            while (operands.UpdateActivator >= 8)
+            while (operands.Count >= 8)
             {
-                double dx = operands.NavigateMemory();
-                double dy = operands.NavigateMemory();
+                double dx = operands.PopBottom();
+                double dy = operands.PopBottom();
                 path.ListDevice(dx, dy);
             }
 
-            dx1 = operands.NavigateMemory();
-            dy1 = operands.NavigateMemory();
-            dx2 = operands.NavigateMemory();
-            dy2 = operands.NavigateMemory();
-            dx3 = operands.NavigateMemory();
-            dy3 = operands.NavigateMemory();
+            dx1 = operands.PopBottom();
+            dy1 = operands.PopBottom();
+            dx2 = operands.PopBottom();
+            dy2 = operands.PopBottom();
+            dx3 = operands.PopBottom();
+            dy3 = operands.PopBottom();
             path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
-            operands.InsertGroup();
+            operands.Clear();
         }
 
         void ProcessVVCurveTo(OperandStack operands, GraphicPath path)
@@ -653,117 +653,117 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // An odd operand count means there is an extra leading delta, which applies only to
             // the first curve and is zeroed after it.
-            if (operands.UpdateActivator % 2 == 1)
+            if (operands.Count % 2 == 1)
             {
-                dx1 = operands.NavigateMemory();
+                dx1 = operands.PopBottom();
             }
 
-            while (operands.UpdateActivator >= 4)
+            while (operands.Count >= 4)
             {
-                double dya = operands.NavigateMemory();
-                double dxb = operands.NavigateMemory();
-                double dyb = operands.NavigateMemory();
-                double dyc = operands.NavigateMemory();
+                double dya = operands.PopBottom();
+                double dxb = operands.PopBottom();
+                double dyb = operands.PopBottom();
+                double dyc = operands.PopBottom();
                 path.HideServer(dx1, dya, dxb, dyb, 0, dyc);
                 dx1 = 0;
             }
 
-            operands.InsertGroup();
+            operands.Clear();
         }
 
         void ProcessHHCurveTo(OperandStack operands, GraphicPath path)
         {
             double dy1 = 0;
 
-            if (operands.UpdateActivator % 2 == 1)
+            if (operands.Count % 2 == 1)
             {
-                dy1 = operands.NavigateMemory();
+                dy1 = operands.PopBottom();
             }
 
-            while (operands.UpdateActivator >= 4)
+            while (operands.Count >= 4)
             {
-                double dxa = operands.NavigateMemory();
-                double dxb = operands.NavigateMemory();
-                double dyb = operands.NavigateMemory();
-                double dxc = operands.NavigateMemory();
+                double dxa = operands.PopBottom();
+                double dxb = operands.PopBottom();
+                double dyb = operands.PopBottom();
+                double dxc = operands.PopBottom();
                 path.HideServer(dxa, dy1, dxb, dyb, dxc, 0);
                 dy1 = 0;
             }
 
-            operands.InsertGroup();
+            operands.Clear();
         }
 
         void ProcessVHCurveTo(OperandStack operands, GraphicPath path)
         {
-            double dx3 = operands.JoinProcess();
-            double dy2 = operands.JoinProcess();
-            double dx2 = operands.JoinProcess();
-            double dy1 = operands.JoinProcess();
+            double dx3 = operands.Pop();
+            double dy2 = operands.Pop();
+            double dx2 = operands.Pop();
+            double dy1 = operands.Pop();
             path.HideServer(0, dy1, dx2, dy2, dx3, 0);
-            operands.InsertGroup();
+            operands.Clear();
         }
 
         void ProcessHVCurveTo(OperandStack operands, GraphicPath path)
         {
-            double dy3 = operands.JoinProcess();
-            double dy2 = operands.JoinProcess();
-            double dx2 = operands.JoinProcess();
-            double dx1 = operands.JoinProcess();
+            double dy3 = operands.Pop();
+            double dy2 = operands.Pop();
+            double dx2 = operands.Pop();
+            double dx1 = operands.Pop();
             path.HideServer(dx1, 0, dx2, dy2, 0, dy3);
-            operands.InsertGroup();
+            operands.Clear();
         }
 
         void ProcessFlex(OperandStack operands, GraphicPath path)
         {
-            double dx1 = operands.NavigateMemory();
-            double dy1 = operands.NavigateMemory();
-            double dx2 = operands.NavigateMemory();
-            double dy2 = operands.NavigateMemory();
-            double dx3 = operands.NavigateMemory();
-            double dy3 = operands.NavigateMemory();
+            double dx1 = operands.PopBottom();
+            double dy1 = operands.PopBottom();
+            double dx2 = operands.PopBottom();
+            double dy2 = operands.PopBottom();
+            double dx3 = operands.PopBottom();
+            double dy3 = operands.PopBottom();
             path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
 
-            dx1 = operands.NavigateMemory();
-            dy1 = operands.NavigateMemory();
-            dx2 = operands.NavigateMemory();
-            dy2 = operands.NavigateMemory();
-            dx3 = operands.NavigateMemory();
-            dy3 = operands.NavigateMemory();
+            dx1 = operands.PopBottom();
+            dy1 = operands.PopBottom();
+            dx2 = operands.PopBottom();
+            dy2 = operands.PopBottom();
+            dx3 = operands.PopBottom();
+            dy3 = operands.PopBottom();
             path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
-            operands.InsertGroup();
+            operands.Clear();
         }
 
         void ProcessHFlex(OperandStack operands, GraphicPath path)
         {
-            double dx1 = operands.NavigateMemory();
-            double dx2 = operands.NavigateMemory();
-            double dy2 = operands.NavigateMemory();
-            double dx3 = operands.NavigateMemory();
-            double dx4 = operands.NavigateMemory();
-            double dx5 = operands.NavigateMemory();
-            double dx6 = operands.NavigateMemory();
+            double dx1 = operands.PopBottom();
+            double dx2 = operands.PopBottom();
+            double dy2 = operands.PopBottom();
+            double dx3 = operands.PopBottom();
+            double dx4 = operands.PopBottom();
+            double dx5 = operands.PopBottom();
+            double dx6 = operands.PopBottom();
             path.HideServer(dx1, 0, dx2, dy2, dx3, 0);
             path.HideServer(dx4, 0, dx5, 0, dx6, 0);
-            operands.InsertGroup();
+            operands.Clear();
         }
 
         void ProcessFlex1(OperandStack operands, GraphicPath path)
         {
-            double dx1 = operands.NavigateMemory();
-            double dy1 = operands.NavigateMemory();
-            double dx2 = operands.NavigateMemory();
-            double dy2 = operands.NavigateMemory();
-            double dx3 = operands.NavigateMemory();
-            double dy3 = operands.NavigateMemory();
-            double dx4 = operands.NavigateMemory();
-            double dy4 = operands.NavigateMemory();
-            double dx5 = operands.NavigateMemory();
-            double dy5 = operands.NavigateMemory();
+            double dx1 = operands.PopBottom();
+            double dy1 = operands.PopBottom();
+            double dx2 = operands.PopBottom();
+            double dy2 = operands.PopBottom();
+            double dx3 = operands.PopBottom();
+            double dy3 = operands.PopBottom();
+            double dx4 = operands.PopBottom();
+            double dy4 = operands.PopBottom();
+            double dx5 = operands.PopBottom();
+            double dy5 = operands.PopBottom();
             // The last delta goes along whichever axis moved more over the first five points. For
             // example, sums of 300 in x and 20 in y make d6 an x delta.
             double sumX = dx1 + dx2 + dx3 + dx4 + dx5;
             double sumY = dy1 + dy2 + dy3 + dy4 + dy5;
-            double d6 = operands.NavigateMemory();
+            double d6 = operands.PopBottom();
             double dx6 = 0;
             double dy6 = 0;
 
@@ -778,23 +778,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
             path.HideServer(dx4, dy4, dx5, dy5, dx6, dy6);
-            operands.InsertGroup();
+            operands.Clear();
         }
 
         void ProcessHFlex1(OperandStack operands, GraphicPath path)
         {
-            double dx1 = operands.NavigateMemory();
-            double dy1 = operands.NavigateMemory();
-            double dx2 = operands.NavigateMemory();
-            double dy2 = operands.NavigateMemory();
-            double dx3 = operands.NavigateMemory();
-            double dx4 = operands.NavigateMemory();
-            double dx5 = operands.NavigateMemory();
-            double dy5 = operands.NavigateMemory();
-            double dx6 = operands.NavigateMemory();
+            double dx1 = operands.PopBottom();
+            double dy1 = operands.PopBottom();
+            double dx2 = operands.PopBottom();
+            double dy2 = operands.PopBottom();
+            double dx3 = operands.PopBottom();
+            double dx4 = operands.PopBottom();
+            double dx5 = operands.PopBottom();
+            double dy5 = operands.PopBottom();
+            double dx6 = operands.PopBottom();
             path.HideServer(dx1, dy1, dx2, dy2, dx3, 0);
             path.HideServer(dx4, 0, dx5, dy5, dx6, 0);
-            operands.InsertGroup();
+            operands.Clear();
         }
 
         void ProcessClosePath(OperandStack operands, GraphicPath path)
@@ -849,17 +849,17 @@ namespace Mivoza.Pdf.Render.NetStandard
             accentX = accentY = 0;
             accentCharString = baseCharString = null;
 
-            if (operands.UpdateActivator >= 4)
+            if (operands.Count >= 4)
             {
-                while (operands.UpdateActivator >= 5)
+                while (operands.Count >= 5)
                 {
-                    double skipped = operands.NavigateMemory();
+                    double skipped = operands.PopBottom();
                 }
 
-                accentX = operands.NavigateMemory();
-                accentY = operands.NavigateMemory();
-                baseCode = (int)operands.NavigateMemory();
-                accentCode = (int)operands.NavigateMemory();
+                accentX = operands.PopBottom();
+                accentY = operands.PopBottom();
+                baseCode = (int)operands.PopBottom();
+                accentCode = (int)operands.PopBottom();
                 baseCharString = font.ClearToolbox(baseCode);
                 accentCharString = font.ClearToolbox(accentCode);
             }
@@ -871,7 +871,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         void ProcessCallSubr(int depth, OperandStack operands, OperandStack otherSubrResults, GraphicPath path, Dictionary<int, int> activeSubrs)
         {
-            int index = (int)operands.JoinProcess();
+            int index = (int)operands.Pop();
 
             // A subroutine that is already running is not entered again, which stops direct and
             // indirect recursion. The index is removed after the call, so sequential calls to it
@@ -899,8 +899,8 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         void ProcessCallOtherSubr(OperandStack operands, OperandStack otherSubrResults, GraphicPath path)
         {
-            int otherSubrNumber = (int)operands.JoinProcess();
-            double argumentCount = operands.JoinProcess();
+            int otherSubrNumber = (int)operands.Pop();
+            double argumentCount = operands.Pop();
 
             switch (otherSubrNumber)
             {
@@ -910,9 +910,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                 case 0:
                     {
-                        int endY = (int)operands.JoinProcess();
-                        int endX = (int)operands.JoinProcess();
-                        double flexHeight = operands.JoinProcess();
+                        int endY = (int)operands.Pop();
+                        int endX = (int)operands.Pop();
+                        double flexHeight = operands.Pop();
 
                         // Flex is drawn only after exactly seven points were collected. Point 0 is
                         // the reference point, and its offset is added into the first delta so the
@@ -941,8 +941,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                         flexPointCount = 0;
                         // The end point is queued for later pop operators, which are expected to
                         // read it back as the flex result.
-                        otherSubrResults.DisposeSymbol(endY);
-                        otherSubrResults.DisposeSymbol(endX);
+                        otherSubrResults.Push(endY);
+                        otherSubrResults.Push(endX);
                         return;
                     }
                 case 1:
@@ -960,7 +960,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         // Othersubr 3, hint replacement, returns 3, so a following pop and
                         // callsubr runs subroutine 3.
-                        otherSubrResults.DisposeSymbol(3);
+                        otherSubrResults.Push(3);
                         return;
                     }
             }
@@ -970,89 +970,89 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             // Pop takes values from the othersubr results and pushes 0 when there are none, so a
             // mismatched number of pops never fails.
-            if (otherSubrResults.UpdateActivator > 0)
+            if (otherSubrResults.Count > 0)
             {
-                double value = otherSubrResults.JoinProcess();
-                operands.DisposeSymbol(value);
+                double value = otherSubrResults.Pop();
+                operands.Push(value);
                 return;
             }
 
-            operands.DisposeSymbol(0);
+            operands.Push(0);
         }
 
         void ProcessAnd(OperandStack operands)
         {
-            double first = operands.JoinProcess();
+            double first = operands.Pop();
 
-            if (operands.JoinProcess() != 0)
+            if (operands.Pop() != 0)
             {
                 if (first != 0)
                 {
-                    operands.DisposeSymbol(1);
+                    operands.Push(1);
                     return;
                 }
             }
 
-            operands.DisposeSymbol(0);
+            operands.Push(0);
         }
 
         void ProcessOr(OperandStack operands)
         {
-            double first = operands.JoinProcess();
+            double first = operands.Pop();
 
-            if (operands.JoinProcess() != 0 || first != 0)
+            if (operands.Pop() != 0 || first != 0)
             {
-                operands.DisposeSymbol(1);
+                operands.Push(1);
                 return;
             }
 
-            operands.DisposeSymbol(0);
+            operands.Push(0);
         }
 
         void ProcessNot(OperandStack operands)
         {
-            if (operands.JoinProcess() != 0)
+            if (operands.Pop() != 0)
             {
-                operands.DisposeSymbol(0);
+                operands.Push(0);
                 return;
             }
 
-            operands.DisposeSymbol(1);
+            operands.Push(1);
         }
 
         void ProcessEq(OperandStack operands)
         {
-            double first = operands.JoinProcess();
+            double first = operands.Pop();
 
-            if (operands.JoinProcess() == first)
+            if (operands.Pop() == first)
             {
-                operands.DisposeSymbol(1);
+                operands.Push(1);
                 return;
             }
 
-            operands.DisposeSymbol(0);
+            operands.Push(0);
         }
 
         void ProcessIfElse(OperandStack operands)
         {
-            double value2 = operands.JoinProcess();
-            double value1 = operands.JoinProcess();
-            double result2 = operands.JoinProcess();
-            double result1 = operands.JoinProcess();
+            double value2 = operands.Pop();
+            double value1 = operands.Pop();
+            double result2 = operands.Pop();
+            double result1 = operands.Pop();
 
             if (value1 <= value2)
             {
-                operands.DisposeSymbol(result1);
+                operands.Push(result1);
                 return;
             }
 
-            operands.DisposeSymbol(result2);
+            operands.Push(result2);
         }
 
         void ProcessPut(OperandStack operands)
         {
-            int index = (int)operands.JoinProcess();
-            double value = operands.JoinProcess();
+            int index = (int)operands.Pop();
+            double value = operands.Pop();
 
             if (index >= 0)
             {
@@ -1065,56 +1065,56 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         void ProcessGet(OperandStack operands)
         {
-            int index = (int)operands.JoinProcess();
+            int index = (int)operands.Pop();
 
             if (index >= 0)
             {
                 if (index < transientArray.Length)
                 {
-                    operands.DisposeSymbol(transientArray[index]);
+                    operands.Push(transientArray[index]);
                 }
             }
         }
 
         void ProcessAbs(OperandStack operands)
         {
-            double value = operands.JoinProcess();
-            operands.DisposeSymbol(Math.Abs(value));
+            double value = operands.Pop();
+            operands.Push(Math.Abs(value));
         }
 
         void ProcessAdd(OperandStack operands)
         {
-            double second = operands.JoinProcess();
-            double first = operands.JoinProcess();
-            operands.DisposeSymbol(first + second);
+            double second = operands.Pop();
+            double first = operands.Pop();
+            operands.Push(first + second);
         }
 
         void ProcessSub(OperandStack operands)
         {
-            double second = operands.JoinProcess();
-            double first = operands.JoinProcess();
-            operands.DisposeSymbol(first - second);
+            double second = operands.Pop();
+            double first = operands.Pop();
+            operands.Push(first - second);
         }
 
         void ProcessDiv(OperandStack operands)
         {
-            double divisor = operands.JoinProcess();
-            double dividend = operands.JoinProcess();
+            double divisor = operands.Pop();
+            double dividend = operands.Pop();
 
             // Division by zero yields 0 instead of infinity or NaN, keeping coordinates finite.
             if (divisor == 0)
             {
-                operands.DisposeSymbol(0);
+                operands.Push(0);
                 return;
             }
 
-            operands.DisposeSymbol(dividend / divisor);
+            operands.Push(dividend / divisor);
         }
 
         void ProcessNeg(OperandStack operands)
         {
-            double value = operands.JoinProcess();
-            operands.DisposeSymbol(-value);
+            double value = operands.Pop();
+            operands.Push(-value);
         }
 
         void ProcessRandom(OperandStack operands)
@@ -1127,68 +1127,68 @@ namespace Mivoza.Pdf.Render.NetStandard
                 value = 1;
             }
 
-            operands.DisposeSymbol(value);
+            operands.Push(value);
         }
 
         void ProcessMul(OperandStack operands)
         {
-            double second = operands.JoinProcess();
-            double first = operands.JoinProcess();
-            operands.DisposeSymbol(first * second);
+            double second = operands.Pop();
+            double first = operands.Pop();
+            operands.Push(first * second);
         }
 
         void ProcessSqrt(OperandStack operands)
         {
-            double value = operands.JoinProcess();
+            double value = operands.Pop();
 
             if (value < 0)
             {
                 value = 0;
             }
 
-            operands.DisposeSymbol((float)Math.Sqrt(value));
+            operands.Push((float)Math.Sqrt(value));
         }
 
         void ProcessDrop(OperandStack operands)
         {
-            double value = operands.JoinProcess();
+            double value = operands.Pop();
         }
 
         void ProcessExch(OperandStack operands)
         {
-            double top = operands.JoinProcess();
-            double below = operands.JoinProcess();
-            operands.DisposeSymbol(top);
-            operands.DisposeSymbol(below);
+            double top = operands.Pop();
+            double below = operands.Pop();
+            operands.Push(top);
+            operands.Push(below);
         }
 
         void ProcessIndex(OperandStack operands)
         {
-            int index = (int)operands.JoinProcess();
+            int index = (int)operands.Pop();
 
             // An index outside the stack falls back to 0, which duplicates the top entry.
-            if (index < 0 || index >= operands.UpdateActivator)
+            if (index < 0 || index >= operands.Count)
             {
                 index = 0;
             }
 
-            operands.DisposeSymbol(operands[operands.UpdateActivator - index - 1]);
+            operands.Push(operands[operands.Count - index - 1]);
         }
 
         void ProcessRoll(OperandStack operands)
         {
-            int shift = (int)operands.JoinProcess();
-            int count = (int)operands.JoinProcess();
+            int shift = (int)operands.Pop();
+            int count = (int)operands.Pop();
 
             if (count > 0)
             {
-                operands.DetachDatabase(count, shift);
+                operands.Roll(count, shift);
             }
         }
 
         void ProcessDup(OperandStack operands)
         {
-            operands.DisposeSymbol(operands.SaveToolbar());
+            operands.Push(operands.Peek());
         }
 
         Dictionary<int, int> activeSubroutines;
