@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			double[] matrix = top.ContainsKey(1207) ? top[1207] : new double[] { 0.001, 0, 0, 0.001, 0, 0 };
 			this.fontMatrix = new PdfMatrix(matrix[0], matrix[1], matrix[2], matrix[3], matrix[4], matrix[5]);
-			this.CloseResource = (ushort)Math.Max(1, Math.Round(1 / Math.Abs(matrix[0] == 0 ? 0.001 : matrix[0])));
+			this.UnitsPerEm = (ushort)Math.Max(1, Math.Round(1 / Math.Abs(matrix[0] == 0 ? 0.001 : matrix[0])));
 
 			int charStringsOffset = (int)top[17][0];
 			this.charStrings = ReadIndex(this.data, ref charStringsOffset);

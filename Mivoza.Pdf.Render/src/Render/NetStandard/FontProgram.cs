@@ -34,9 +34,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		protected string[] windowLength;
 
-		protected BoundingBox versionHandle;
+		protected BoundingBox fontBBox;
 
-		protected ushort activeId;
+		protected ushort unitsPerEm;
 
 		protected short variableInitialized;
 
@@ -199,24 +199,24 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Получает или задает bounding box.
 		/// </summary>
-		internal BoundingBox TestBookmark {
+		internal BoundingBox FontBBox {
 			get {
-				return this.versionHandle;
+				return this.fontBBox;
 			}
 			set {
-				this.versionHandle = value;
+				this.fontBBox = value;
 			}
 		}
 
-		internal ushort CloseResource
+		internal ushort UnitsPerEm
 		{
 			get
 			{
-				return this.activeId;
+				return this.unitsPerEm;
 			}
 			set
 			{
-				this.activeId = value;
+				this.unitsPerEm = value;
 			}
 		}
 

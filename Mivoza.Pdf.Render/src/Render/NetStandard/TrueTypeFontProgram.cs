@@ -78,10 +78,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 				this.glyphOffsets = loca.Offsets;
 			}
 
-			this.CloseResource = this.font.HeadTable != null && this.font.HeadTable.UnitsPerEm > 0 ? this.font.HeadTable.UnitsPerEm : (ushort)1000;
+			this.UnitsPerEm = this.font.HeadTable != null && this.font.HeadTable.UnitsPerEm > 0 ? this.font.HeadTable.UnitsPerEm : (ushort)1000;
 			if (this.font.HeadTable != null)
 			{
-				this.TestBookmark = new BoundingBox(this.font.HeadTable.XMin, this.font.HeadTable.YMin, this.font.HeadTable.XMax, this.font.HeadTable.YMax);
+				this.FontBBox = new BoundingBox(this.font.HeadTable.XMin, this.font.HeadTable.YMin, this.font.HeadTable.XMax, this.font.HeadTable.YMax);
 			}
 			if (this.font.MaxpTable != null)
 			{
@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				reader.GetGlyphPath(stream, this.glyphOffsets, glyphIndex, glyph, null);
 			}
 
-			PdfMatrix scale = new PdfMatrix(1.0 / this.CloseResource, 0, 0, 1.0 / this.CloseResource, 0, 0);
+			PdfMatrix scale = new PdfMatrix(1.0 / this.UnitsPerEm, 0, 0, 1.0 / this.UnitsPerEm, 0, 0);
 			foreach (GraphicPath path in glyph.DisconnectSelection)
 			{
 				if (path != null)

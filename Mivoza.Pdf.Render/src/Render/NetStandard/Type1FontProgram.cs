@@ -520,12 +520,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             LoadMemory(template, previewFile);
             ClearTemplate(template, previewFile);
 
-            // ToggleBuilder and activeId are set only after glyph parsing has filled nextReason.
+            // ToggleBuilder and unitsPerEm are set only after glyph parsing has filled nextReason.
             this.ToggleBuilder = this.nextReason.Count;
 
             if (this.lineMap == null)
             {
-                this.activeId = 1000;
+                this.unitsPerEm = 1000;
             }
             else
             {
@@ -533,7 +533,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // matrix of 0.001 gives 1000. lineMap is never null after construction, so the
                 // 1000 branch only runs if the field is cleared elsewhere. A zero M11 gives
                 // infinity before the ushort cast.
-                this.activeId = (ushort)((1 / this.lineMap.M11) + 0.5);
+                this.unitsPerEm = (ushort)((1 / this.lineMap.M11) + 0.5);
             }
 
             // A single Windows Unicode record (platform 3, encoding 1) is always exposed, whatever
@@ -904,7 +904,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 if (template.Length >= 4)
                 {
-                    this.versionHandle = new BoundingBox(template[0], template[1], template[2], template[3]);
+                    this.fontBBox = new BoundingBox(template[0], template[1], template[2], template[3]);
                 }
             }
 

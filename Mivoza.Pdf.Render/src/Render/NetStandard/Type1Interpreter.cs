@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 // Charstring coordinates are in font units. Dividing by the unit count maps them
                 // into a unit em; with 1000 units, a point at 500 ends up at 0.5.
-                PdfMatrix scale = new PdfMatrix(1.0d / font.CloseResource, 0, 0, 1.0d / font.CloseResource, 0, 0);
+                PdfMatrix scale = new PdfMatrix(1.0d / font.UnitsPerEm, 0, 0, 1.0d / font.UnitsPerEm, 0, 0);
 
                 path.BuildControl(scale);
 
