@@ -563,7 +563,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-		public void Uncheck(PdfRenderNode renderNode, PdfMatrix renderingMatrix)
+		public void RenderInlineImageMask(PdfRenderNode renderNode, PdfMatrix renderingMatrix)
 		{
 			GraphicImage inlineImage = renderNode.DisplayItem as GraphicImage;
 			if (inlineImage.Image.width == 0 || inlineImage.Image.height == 0)
