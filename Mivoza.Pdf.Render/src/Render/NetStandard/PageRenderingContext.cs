@@ -446,19 +446,19 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             PdfMatrix ctm = new PdfMatrix(graphicsState.CTM);
             ctm.Multiply(resultingMatrix, true);
-            renderStateService.DisposeSymbol(graphicsState, ctm);
+            renderStateService.SaveGraphicsState(graphicsState, ctm);
         }
 
         private void RenderFillAndStrokeEvent(PdfRenderingGraphicsState graphicsState)
         {
             PdfMatrix ctm = new PdfMatrix(graphicsState.CTM);
             ctm.Multiply(resultingMatrix, true);
-            renderStateService.SaveToolbar(graphicsState, ctm);
+            renderStateService.RestoreGraphicsState(graphicsState, ctm);
         }
 
         private void RenderFillEvent(PdfRenderingGraphicsState graphicsState)
         {
-            renderStateService.JoinProcess(graphicsState);
+            renderStateService.SetBlendMode(graphicsState);
         }
 
         private void RenderStrokeEvent(GraphicPath path, PdfRenderingGraphicsState graphicsState, bool clip)
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     if (graphicsState.StrokePattern.Shading != null)
                     {
-                        double[] pathBounds = renderStateService.SplitPage(path, graphicsState, ctm, true);
+                        double[] pathBounds = renderStateService.ComputePathBounds(path, graphicsState, ctm, true);
 
                         // A stroke whose device bounds have no area is skipped, so no empty
                         // shading region is set up.
@@ -484,27 +484,27 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // The shading is painted inside a group clipped to the stroked outline.
                         // Save, clip, paint, restore and close must stay in this order, and the
                         // clip depth is lowered by one to match the clip that the restore removes.
-                        renderStateService.SearchView(pathBounds, graphicsState);
-                        renderStateService.DisposeSymbol(graphicsState, ctm);
-                        renderStateService.HideOptions(path, graphicsState, ctm);
-                        renderStateService.ResolveMemory(graphicsState.StrokePattern.Shading, graphicsState, resultingMatrix, false, true);
-                        renderStateService.RemoveConfig();
+                        renderStateService.BeginGroup(pathBounds, graphicsState);
+                        renderStateService.SaveGraphicsState(graphicsState, ctm);
+                        renderStateService.ClipStrokePath(path, graphicsState, ctm);
+                        renderStateService.FillShading(graphicsState.StrokePattern.Shading, graphicsState, resultingMatrix, false, true);
+                        renderStateService.EndClip();
                         graphicsState.ClipDepth--;
-                        renderStateService.SaveToolbar(graphicsState, ctm);
-                        renderStateService.ClearGroup(graphicsState);
+                        renderStateService.RestoreGraphicsState(graphicsState, ctm);
+                        renderStateService.EndGroup(graphicsState);
                     }
                     else
                     {
-                        renderStateService.DisposeSymbol(graphicsState, ctm);
-                        renderStateService.HideOptions(path, graphicsState, ctm);
-                        renderStateService.HideServer(path, graphicsState, resultingMatrix, true);
-                        renderStateService.RemoveConfig();
+                        renderStateService.SaveGraphicsState(graphicsState, ctm);
+                        renderStateService.ClipStrokePath(path, graphicsState, ctm);
+                        renderStateService.RenderPattern(path, graphicsState, resultingMatrix, true);
+                        renderStateService.EndClip();
                         graphicsState.ClipDepth--;
-                        renderStateService.SaveToolbar(graphicsState, ctm);
+                        renderStateService.RestoreGraphicsState(graphicsState, ctm);
                     }
                 }
                 else
-                    renderStateService.NavigateMemory(path, graphicsState, ctm, clip);
+                    renderStateService.StrokePath(path, graphicsState, ctm, clip);
             }
         }
 
@@ -519,30 +519,30 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     if (graphicsState.FillPattern.Shading != null)
                     {
-                        double[] pathBounds = renderStateService.SplitPage(path, graphicsState, ctm, clip);
-                        renderStateService.SearchView(pathBounds, graphicsState);
-                        renderStateService.DisposeSymbol(graphicsState, ctm);
-                        renderStateService.DetachDatabase(path, graphicsState, ctm, fillMode, clip);
-                        renderStateService.ResolveMemory(graphicsState.FillPattern.Shading, graphicsState, resultingMatrix, clip, false);
-                        renderStateService.RemoveConfig();
+                        double[] pathBounds = renderStateService.ComputePathBounds(path, graphicsState, ctm, clip);
+                        renderStateService.BeginGroup(pathBounds, graphicsState);
+                        renderStateService.SaveGraphicsState(graphicsState, ctm);
+                        renderStateService.ClipPath(path, graphicsState, ctm, fillMode, clip);
+                        renderStateService.FillShading(graphicsState.FillPattern.Shading, graphicsState, resultingMatrix, clip, false);
+                        renderStateService.EndClip();
                         // Same clip, shade and restore sequence as for stroking, except that empty
                         // fill bounds are not checked here.
                         graphicsState.ClipDepth = graphicsState.ClipDepth - 1;
-                        renderStateService.SaveToolbar(graphicsState, ctm);
-                        renderStateService.ClearGroup(graphicsState);
+                        renderStateService.RestoreGraphicsState(graphicsState, ctm);
+                        renderStateService.EndGroup(graphicsState);
                     }
                     else
                     {
-                        renderStateService.DisposeSymbol(graphicsState, ctm);
-                        renderStateService.DetachDatabase(path, graphicsState, ctm, fillMode, clip);
-                        renderStateService.HideServer(path, graphicsState, resultingMatrix, clip);
-                        renderStateService.RemoveConfig();
+                        renderStateService.SaveGraphicsState(graphicsState, ctm);
+                        renderStateService.ClipPath(path, graphicsState, ctm, fillMode, clip);
+                        renderStateService.RenderPattern(path, graphicsState, resultingMatrix, clip);
+                        renderStateService.EndClip();
                         graphicsState.ClipDepth = graphicsState.ClipDepth - 1;
-                        renderStateService.SaveToolbar(graphicsState, ctm);
+                        renderStateService.RestoreGraphicsState(graphicsState, ctm);
                     }
                 }
                 else
-                    renderStateService.InsertGroup(path, graphicsState, ctm, fillMode, clip);
+                    renderStateService.FillPath(path, graphicsState, ctm, fillMode, clip);
             }
         }
 
@@ -559,19 +559,19 @@ namespace Mivoza.Pdf.Render.NetStandard
             ctm.Multiply(resultingMatrix, true);
             // The path is finished before it is used as a clip.
             path.RemoveConfig();
-            renderStateService.DetachDatabase(path, graphicsState, ctm, fillMode, clip);
+            renderStateService.ClipPath(path, graphicsState, ctm, fillMode, clip);
         }
 
         private void EndPathEvent()
         {
-            renderStateService.RemoveConfig();
+            renderStateService.EndClip();
         }
 
         private void PaintShadingEvent(GraphicShading shading, PdfRenderingGraphicsState graphicsState)
         {
             PdfMatrix ctm = new PdfMatrix(graphicsState.CTM);
             ctm.Multiply(resultingMatrix, true);
-            renderStateService.ResolveMemory(shading, graphicsState, ctm, true, false);
+            renderStateService.FillShading(shading, graphicsState, ctm, true, false);
         }
 
         private void RenderImageEvent(GraphicImage image, PdfRenderingGraphicsState graphicsState)
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             double m11 = graphicsState.CTM.M11, m12 = graphicsState.CTM.M12, m21 = graphicsState.CTM.M21, m22 = graphicsState.CTM.M22, tx = graphicsState.CTM.TX, ty = graphicsState.CTM.TY;
             graphicsState.CTM.Multiply(resultingMatrix, true);
 
-            renderStateService.SortTextFile(image, graphicsState, ctm);
+            renderStateService.FillImage(image, graphicsState, ctm);
 
             graphicsState.CTM.M11 = m11;
             graphicsState.CTM.M12 = m12;
@@ -601,7 +601,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             double m11 = graphicsState.CTM.M11, m12 = graphicsState.CTM.M12, m21 = graphicsState.CTM.M21, m22 = graphicsState.CTM.M22, tx = graphicsState.CTM.TX, ty = graphicsState.CTM.TY;
             graphicsState.CTM.Multiply(resultingMatrix, true);
 
-            renderStateService.PublishDevice(image, graphicsState, ctm);
+            renderStateService.FillImageWithMask(image, graphicsState, ctm);
 
             graphicsState.CTM.M11 = m11;
             graphicsState.CTM.M12 = m12;
@@ -618,7 +618,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             double m11 = graphicsState.CTM.M11, m12 = graphicsState.CTM.M12, m21 = graphicsState.CTM.M21, m22 = graphicsState.CTM.M22, tx = graphicsState.CTM.TX, ty = graphicsState.CTM.TY;
             graphicsState.CTM.Multiply(resultingMatrix, true);
 
-            renderStateService.Uncheck(image, graphicsState, ctm);
+            renderStateService.FillImageMask(image, graphicsState, ctm);
 
             graphicsState.CTM.M11 = m11;
             graphicsState.CTM.M12 = m12;
@@ -779,7 +779,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     graphicsState.CTM = maskAppearanceCTM;
                 }
 
-                renderStateService.ViewAssistant(maskboundingBox, graphicsState);
+                renderStateService.BeginSoftMask(maskboundingBox, graphicsState);
 
                 graphicsState.CTM = pageCTM;
 
@@ -799,10 +799,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                 ExecuteXObjectOperator(graphicsState.UnregisterActivity.Mask.CosDictionary as PdfCosStream, softMaskGraphicsState, false);
                 graphicsState.UnregisterActivity.Mask.TransparencyGroup = mgo;
 
-                renderStateService.BuildControl(graphicsState);
+                renderStateService.EndSoftMask(graphicsState);
             }
 
-            renderStateService.RebuildTreeNode(graphicsState);
+            renderStateService.SetSoftMask(graphicsState);
         }
 
         private GraphicPath CreateBoundingBoxGraphicsPath(double[] bBox)
@@ -846,12 +846,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             PdfMatrix ctm = new PdfMatrix(graphicsState.CTM);
             ctm.Multiply(resultingMatrix, true);
-            renderStateService.ListDevice(tilingPattern, graphicsState, ctm);
+            renderStateService.BeginPatternTile(tilingPattern, graphicsState, ctm);
         }
 
         private void EndTilingPattern(GraphicPattern tilingPattern)
         {
-            renderStateService.AttachStub(tilingPattern);
+            renderStateService.EndPatternTile(tilingPattern);
         }
 
         private void SetPatternEvent(PdfCosDictionary cosObject, PdfRenderingGraphicsState graphicsState, bool stroke)
@@ -1154,12 +1154,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             Array.Copy(xobjectBbox, paintingBbox, xobjectBbox.Length);
             MatrixHelper.TransformBox(resultingMatrix, paintingBbox);
 
-            renderStateService.SearchSymbol(xobjectBbox, paintingBbox, graphicsState, ctm, groupDictionary);
+            renderStateService.BeginTransparencyGroup(xobjectBbox, paintingBbox, graphicsState, ctm, groupDictionary);
         }
 
         private void EndTransparencyGroup(PdfRenderingGraphicsState graphicsState, PdfTransparencyGroup groupDictionary)
         {
-            renderStateService.FormatBookmark(graphicsState, groupDictionary);
+            renderStateService.EndTransparencyGroup(graphicsState, groupDictionary);
         }
 
         private void BeginBlendGroup(double[] xobjectBbox, PdfRenderingGraphicsState graphicsState)
@@ -1168,12 +1168,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             Array.Copy(xobjectBbox, paintingBbox, xobjectBbox.Length);
             MatrixHelper.TransformBox(resultingMatrix, paintingBbox);
 
-            renderStateService.SearchView(paintingBbox, graphicsState);
+            renderStateService.BeginGroup(paintingBbox, graphicsState);
         }
 
         private void EndBlendGroup(PdfRenderingGraphicsState graphicsState)
         {
-            renderStateService.ClearGroup(graphicsState);
+            renderStateService.EndGroup(graphicsState);
         }
     }
 }

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal double[] SplitPage(GraphicPath variableToken, PdfGraphicsState rootSession, PdfMatrix userDataLength, bool propStoreMap)
+		internal double[] ComputePathBounds(GraphicPath variableToken, PdfGraphicsState rootSession, PdfMatrix userDataLength, bool propStoreMap)
 		{
 			double num = MatrixHelper.GetScale(userDataLength);
 			// The flattening tolerance is scaled so that tolerance times num stays 0.3. For
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void DisposeSymbol(PdfRenderingGraphicsState variableToken, PdfMatrix rootSession)
+		internal virtual void SaveGraphicsState(PdfRenderingGraphicsState variableToken, PdfMatrix rootSession)
 		{
 			// The save node takes the stroke colour, alpha and pattern, not the fill ones.
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.SaveGraphicsState);
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void SaveToolbar(PdfRenderingGraphicsState variableToken, PdfMatrix rootSession)
+		internal virtual void RestoreGraphicsState(PdfRenderingGraphicsState variableToken, PdfMatrix rootSession)
 		{
 			// Same fields as the save node, taken from the state passed in at restore time.
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.RestoreGraphicsState);
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void JoinProcess(PdfRenderingGraphicsState variableToken)
+		internal virtual void SetBlendMode(PdfRenderingGraphicsState variableToken)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.SetBlendMode);
 			pdfRenderNode.CTM = new PdfMatrix(variableToken.CTM);
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void NavigateMemory(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, bool propStoreMap)
+		internal virtual void StrokePath(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, bool propStoreMap)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.StrokePath);
 			variableToken.JoinProcess(ref pdfRenderNode.LLX, ref pdfRenderNode.LLY, ref pdfRenderNode.URX, ref pdfRenderNode.URY);
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void InsertGroup(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, PdfFillMode propStoreMap, bool generatorAvailable)
+		internal virtual void FillPath(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, PdfFillMode propStoreMap, bool generatorAvailable)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.FillPath);
 			variableToken.JoinProcess(ref pdfRenderNode.LLX, ref pdfRenderNode.LLY, ref pdfRenderNode.URX, ref pdfRenderNode.URY);
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void DetachDatabase(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, PdfFillMode propStoreMap, bool generatorAvailable)
+		internal virtual void ClipPath(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, PdfFillMode propStoreMap, bool generatorAvailable)
 		{
 			// The clip depth is raised on the caller's state before the node is recorded. Each
 			// clip call adds one.
@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void HideOptions(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
+		internal virtual void ClipStrokePath(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
 		{
 			// A stroke clip raises the clip depth like a fill clip, but it takes its colour and
 			// stroke settings from the stroke side of the state.
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void RemoveConfig()
+		internal virtual void EndClip()
 		{
 			// Carries no state; only a fresh rendering matrix is set.
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndClip);
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void ResolveMemory(GraphicShading variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, bool propStoreMap, bool generatorAvailable)
+		internal virtual void FillShading(GraphicShading variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, bool propStoreMap, bool generatorAvailable)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.FillShading);
 			pdfRenderNode.DisplayItem = variableToken;
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void SortTextFile(GraphicImage variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
+		internal virtual void FillImage(GraphicImage variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.FillImage);
 			pdfRenderNode.DisplayItem = variableToken;
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void FreePlugin(GraphicImage variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
+		internal virtual void ClipImageMask(GraphicImage variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.ClipImageMask);
 			pdfRenderNode.DisplayItem = variableToken;
@@ -394,7 +394,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void PublishDevice(GraphicImage variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
+		internal virtual void FillImageWithMask(GraphicImage variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
 		{
 			// variableToken.Image must be an ImageRenderingSurface. Otherwise the as-cast yields
 			// null and the next member access throws. The mask is wrapped as its own GraphicImage
@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void Uncheck(GraphicImage variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
+		internal virtual void FillImageMask(GraphicImage variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.FillImageMask);
 			pdfRenderNode.DisplayItem = variableToken;
@@ -433,7 +433,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void ListDevice(GraphicPattern variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
+		internal virtual void BeginPatternTile(GraphicPattern variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.BeginPatternTile);
 			pdfRenderNode.DisplayItem = variableToken;
@@ -444,9 +444,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void AttachStub(GraphicPattern variableToken)
+		internal virtual void EndPatternTile(GraphicPattern variableToken)
 		{
-			// Closes the tile opened by ListDevice, using fresh matrices rather than the state's.
+			// Closes the tile opened by BeginPatternTile, using fresh matrices rather than the state's.
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndPatternTile);
 			pdfRenderNode.RenderingMatrix = new PdfMatrix();
 			pdfRenderNode.DisplayItem = variableToken;
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void HideServer(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, bool propStoreMap)
+		internal virtual void RenderPattern(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, bool propStoreMap)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.RenderPattern);
 			// Slot 0 is the path and slot 1 is the pattern.
@@ -489,9 +489,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void ViewAssistant(double[] variableToken, PdfRenderingGraphicsState rootSession)
+		internal virtual void BeginSoftMask(double[] variableToken, PdfRenderingGraphicsState rootSession)
 		{
-			// Nothing is appended without a soft mask. BuildControl uses the same check, so begin
+			// Nothing is appended without a soft mask. EndSoftMask uses the same check, so begin
 			// and end nodes pair only when both see the same mask.
 			if (rootSession.UnregisterActivity != null)
 			{
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void BuildControl(PdfRenderingGraphicsState variableToken)
+		internal virtual void EndSoftMask(PdfRenderingGraphicsState variableToken)
 		{
 			if (variableToken.UnregisterActivity != null)
 			{
@@ -523,7 +523,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void RebuildTreeNode(PdfRenderingGraphicsState variableToken)
+		internal virtual void SetSoftMask(PdfRenderingGraphicsState variableToken)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.SetSoftMask);
 			pdfRenderNode.RenderingMatrix = new PdfMatrix();
@@ -534,7 +534,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void SearchView(double[] variableToken, PdfRenderingGraphicsState rootSession)
+		internal virtual void BeginGroup(double[] variableToken, PdfRenderingGraphicsState rootSession)
 		{
 			bool flag = false;
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.BeginGroup);
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void ClearGroup(PdfRenderingGraphicsState variableToken)
+		internal virtual void EndGroup(PdfRenderingGraphicsState variableToken)
 		{
 			bool flag = false;
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndGroup);
@@ -575,7 +575,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				flag = true;
 			}
 			
-			// Uses the same test as SearchView, so a Begin and End made from the same state are
+			// Uses the same test as BeginGroup, so a Begin and End made from the same state are
 			// either both appended or both skipped.
 			if (variableToken.BlendMode != PdfBlendMode.Normal)
 			{
@@ -594,7 +594,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void SearchSymbol(double[] variableToken, double[] rootSession, PdfRenderingGraphicsState userDataLength, PdfMatrix propStoreMap, PdfTransparencyGroup generatorAvailable)
+		internal virtual void BeginTransparencyGroup(double[] variableToken, double[] rootSession, PdfRenderingGraphicsState userDataLength, PdfMatrix propStoreMap, PdfTransparencyGroup generatorAvailable)
 		{
 			// Records the group's own alpha and blend mode in the node, then resets the caller's
 			// state to alpha 1.0, Normal blend and no soft mask, so content drawn inside the group
@@ -621,10 +621,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void FormatBookmark(PdfRenderingGraphicsState variableToken, PdfTransparencyGroup rootSession)
+		internal virtual void EndTransparencyGroup(PdfRenderingGraphicsState variableToken, PdfTransparencyGroup rootSession)
 		{
 			// Alpha and blend mode come from the state passed here. If that is the same object
-			// SearchSymbol reset, they read 1.0 and Normal unless the caller restored them first.
+			// BeginTransparencyGroup reset, they read 1.0 and Normal unless the caller restored them first.
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndTransparencyGroup);
 			pdfRenderNode.DisplayItem = rootSession;
 			pdfRenderNode.RenderingMatrix = new PdfMatrix();
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.tail = pdfRenderNode;
 		}
 		
-		internal virtual void FormatEditor(PdfRenderingGraphicsState variableToken, PdfMatrix rootSession)
+		internal virtual void RenderType3Text(PdfRenderingGraphicsState variableToken, PdfMatrix rootSession)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.RenderType3Text);
 			pdfRenderNode.RenderingMatrix = rootSession;
@@ -655,7 +655,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual int OpenDialog(PdfStream variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, PdfMatrix propStoreMap)
+		internal virtual int BeginType3Glyph(PdfStream variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, PdfMatrix propStoreMap)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.BeginType3Glyph);
 			pdfRenderNode.RenderingMatrix = userDataLength;
@@ -676,7 +676,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void DisconnectNetwork(GlyphDisplayContext variableToken)
+		internal virtual void EndType3Glyph(GlyphDisplayContext variableToken)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndType3Glyph);
 			pdfRenderNode.RenderingMatrix = new PdfMatrix();

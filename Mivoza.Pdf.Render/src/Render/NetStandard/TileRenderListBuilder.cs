@@ -31,9 +31,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void DisposeSymbol(PdfRenderingGraphicsState state, PdfMatrix matrix)
+		internal override void SaveGraphicsState(PdfRenderingGraphicsState state, PdfMatrix matrix)
 		{
-			base.DisposeSymbol(state, matrix);
+			base.SaveGraphicsState(state, matrix);
 			// The hand-off comes after the base call so it sees whatever the base step left in
 			// tail. Moving it earlier would pass on the value as it stood before this step.
 			tileRenderer.NavigateMemory(this.tail, settings);
@@ -43,162 +43,162 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void SaveToolbar(PdfRenderingGraphicsState state, PdfMatrix matrix)
+		internal override void RestoreGraphicsState(PdfRenderingGraphicsState state, PdfMatrix matrix)
 		{
-			base.SaveToolbar(state, matrix);
+			base.RestoreGraphicsState(state, matrix);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void JoinProcess(PdfRenderingGraphicsState state)
+		internal override void SetBlendMode(PdfRenderingGraphicsState state)
 		{
-			base.JoinProcess(state);
+			base.SetBlendMode(state);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void NavigateMemory(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, bool flag)
+		internal override void StrokePath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, bool flag)
 		{
-			base.NavigateMemory(path, state, matrix, flag);
+			base.StrokePath(path, state, matrix, flag);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void InsertGroup(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfFillMode fillMode, bool flag)
+		internal override void FillPath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfFillMode fillMode, bool flag)
 		{
-			base.InsertGroup(path, state, matrix, fillMode, flag);
+			base.FillPath(path, state, matrix, fillMode, flag);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void DetachDatabase(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfFillMode fillMode, bool flag)
+		internal override void ClipPath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfFillMode fillMode, bool flag)
 		{
-			base.DetachDatabase(path, state, matrix, fillMode, flag);
+			base.ClipPath(path, state, matrix, fillMode, flag);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void HideOptions(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix)
+		internal override void ClipStrokePath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix)
 		{
-			base.HideOptions(path, state, matrix);
+			base.ClipStrokePath(path, state, matrix);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void RemoveConfig()
+		internal override void EndClip()
 		{
-			base.RemoveConfig();
+			base.EndClip();
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void ResolveMemory(GraphicShading shading, PdfRenderingGraphicsState state, PdfMatrix matrix, bool flag, bool otherFlag)
+		internal override void FillShading(GraphicShading shading, PdfRenderingGraphicsState state, PdfMatrix matrix, bool flag, bool otherFlag)
 		{
-			base.ResolveMemory(shading, state, matrix, flag, otherFlag);
+			base.FillShading(shading, state, matrix, flag, otherFlag);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void SortTextFile(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
+		internal override void FillImage(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
 		{
-			base.SortTextFile(image, state, matrix);
+			base.FillImage(image, state, matrix);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void FreePlugin(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
+		internal override void ClipImageMask(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
 		{
-			base.FreePlugin(image, state, matrix);
+			base.ClipImageMask(image, state, matrix);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void PublishDevice(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
+		internal override void FillImageWithMask(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
 		{
-			base.PublishDevice(image, state, matrix);
+			base.FillImageWithMask(image, state, matrix);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void Uncheck(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
+		internal override void FillImageMask(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
 		{
-			base.Uncheck(image, state, matrix);
+			base.FillImageMask(image, state, matrix);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void ListDevice(GraphicPattern pattern, PdfRenderingGraphicsState state, PdfMatrix matrix)
+		internal override void BeginPatternTile(GraphicPattern pattern, PdfRenderingGraphicsState state, PdfMatrix matrix)
 		{
-			base.ListDevice(pattern, state, matrix);
+			base.BeginPatternTile(pattern, state, matrix);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void AttachStub(GraphicPattern pattern)
+		internal override void EndPatternTile(GraphicPattern pattern)
 		{
-			base.AttachStub(pattern);
+			base.EndPatternTile(pattern);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void HideServer(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, bool flag)
+		internal override void RenderPattern(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, bool flag)
 		{
-			base.HideServer(path, state, matrix, flag);
+			base.RenderPattern(path, state, matrix, flag);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void ViewAssistant(double[] values, PdfRenderingGraphicsState state)
+		internal override void BeginSoftMask(double[] values, PdfRenderingGraphicsState state)
 		{
 			// With no UnregisterActivity on the state, neither the base step nor the hand-off
 			// runs, and tail is left as it was.
 			if (state.UnregisterActivity != null)
 			{
-				base.ViewAssistant(values, state);
+				base.BeginSoftMask(values, state);
 				tileRenderer.NavigateMemory(this.tail, settings);
 				this.tail = this.head;
 			}
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void BuildControl(PdfRenderingGraphicsState state)
+		internal override void EndSoftMask(PdfRenderingGraphicsState state)
 		{
-			// Same guard as ViewAssistant.
+			// Same guard as BeginSoftMask.
 			if (state.UnregisterActivity != null)
 			{
-				base.BuildControl(state);
+				base.EndSoftMask(state);
 				tileRenderer.NavigateMemory(this.tail, settings);
 				this.tail = this.head;
 			}
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void RebuildTreeNode(PdfRenderingGraphicsState state)
+		internal override void SetSoftMask(PdfRenderingGraphicsState state)
 		{
-			base.RebuildTreeNode(state);
+			base.SetSoftMask(state);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void SearchView(double[] values, PdfRenderingGraphicsState state)
+		internal override void BeginGroup(double[] values, PdfRenderingGraphicsState state)
 		{
-			base.SearchView(values, state);
+			base.BeginGroup(values, state);
 			// Unlike most overrides, the hand-off here is skipped while tail is still the
 			// reset value. The casts to object make this a plain reference comparison that no
 			// overloaded operator can change.
@@ -210,10 +210,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void ClearGroup(PdfRenderingGraphicsState state)
+		internal override void EndGroup(PdfRenderingGraphicsState state)
 		{
-			base.ClearGroup(state);
-			// Same reference check as SearchView.
+			base.EndGroup(state);
+			// Same reference check as BeginGroup.
 			if ((object)this.tail != (object)this.head)
 			{
 				tileRenderer.NavigateMemory(this.tail, settings);
@@ -222,42 +222,42 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void SearchSymbol(double[] values, double[] otherValues, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfTransparencyGroup group)
+		internal override void BeginTransparencyGroup(double[] values, double[] otherValues, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfTransparencyGroup group)
 		{
-			base.SearchSymbol(values, otherValues, state, matrix, group);
+			base.BeginTransparencyGroup(values, otherValues, state, matrix, group);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void FormatBookmark(PdfRenderingGraphicsState state, PdfTransparencyGroup group)
+		internal override void EndTransparencyGroup(PdfRenderingGraphicsState state, PdfTransparencyGroup group)
 		{
-			base.FormatBookmark(state, group);
+			base.EndTransparencyGroup(state, group);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
-		internal override void FormatEditor(PdfRenderingGraphicsState state, PdfMatrix matrix)
+		internal override void RenderType3Text(PdfRenderingGraphicsState state, PdfMatrix matrix)
 		{
-			base.FormatEditor(state, matrix);
+			base.RenderType3Text(state, matrix);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override int OpenDialog(PdfStream stream, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfMatrix otherMatrix)
+		internal override int BeginType3Glyph(PdfStream stream, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfMatrix otherMatrix)
 		{
 			// The base result is kept so the hand-off and reset still run before it is returned.
-			int num = base.OpenDialog(stream, state, matrix, otherMatrix);
+			int num = base.BeginType3Glyph(stream, state, matrix, otherMatrix);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 			return num;
 		}
 
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
-		internal override void DisconnectNetwork(GlyphDisplayContext context)
+		internal override void EndType3Glyph(GlyphDisplayContext context)
 		{
-			base.DisconnectNetwork(context);
+			base.EndType3Glyph(context);
 			tileRenderer.NavigateMemory(this.tail, settings);
 			this.tail = this.head;
 		}
