@@ -58,18 +58,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal double[] ComputePathBounds(GraphicPath variableToken, PdfGraphicsState rootSession, PdfMatrix userDataLength, bool propStoreMap)
+		internal double[] ComputePathBounds(GraphicPath path, PdfGraphicsState state, PdfMatrix matrix, bool isStroke)
 		{
-			double num = MatrixHelper.GetScale(userDataLength);
+			double num = MatrixHelper.GetScale(matrix);
 			// The flattening tolerance is scaled so that tolerance times num stays 0.3. For
 			// example, num 2 gives 0.15.
 			double iyoFlattenLength = 0.3 / num;
 			Rasterizer processEditor = new Rasterizer();
 			// The editor gets a ±999999 bounding box before any path segments are passed to it.
 			processEditor.BeginPath(new BoundingBox(-999999.0, -999999.0, 999999.0, 999999.0));
-			if (propStoreMap)
+			if (isStroke)
 			{
-				double pixelAdjustedWidth = rootSession.LineWidth;
+				double pixelAdjustedWidth = state.LineWidth;
 				// Any width whose product with num is under 0.3, zero included, is replaced by
 				// 1/num so that product becomes 1. For example, width 0.1 with num 2 gives 0.2, so
 				// the width becomes 0.5.
@@ -80,20 +80,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 				
 				// Only a non-null, non-empty dash array takes the dashed branch. An empty array is
 				// stroked as a solid line.
-				if (rootSession.DashPattern != null && rootSession.DashPattern.Length != 0)
+				if (state.DashPattern != null && state.DashPattern.Length != 0)
 				{
-					processEditor.AddDashedStroke(variableToken.Start, rootSession, userDataLength, iyoFlattenLength, pixelAdjustedWidth);
+					processEditor.AddDashedStroke(path.Start, state, matrix, iyoFlattenLength, pixelAdjustedWidth);
 				}
 				else
 				{
-					processEditor.AddStroke(variableToken.Start, rootSession, userDataLength, iyoFlattenLength, pixelAdjustedWidth);
+					processEditor.AddStroke(path.Start, state, matrix, iyoFlattenLength, pixelAdjustedWidth);
 				}
 			}
 			else
 			{
 				// When not stroking, the path is only flattened. Line width and graphics state are
 				// not used.
-				processEditor.AddFill(variableToken.Start, userDataLength, iyoFlattenLength);
+				processEditor.AddFill(path.Start, matrix, iyoFlattenLength);
 			}
 			// This runs after the path has been fed in and before SaveToolbar is read.
 			processEditor.EndPath();
@@ -101,134 +101,134 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void SaveGraphicsState(PdfRenderingGraphicsState variableToken, PdfMatrix rootSession)
+		internal virtual void SaveGraphicsState(PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
 		{
 			// The save node takes the stroke colour, alpha and pattern, not the fill ones.
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.SaveGraphicsState);
-			pdfRenderNode.DisplayItem = variableToken.SearchDeployment;
-			pdfRenderNode.CTM = new PdfMatrix(variableToken.CTM);
-			pdfRenderNode.RenderingMatrix = rootSession;
-			pdfRenderNode.ColorSpace = variableToken.StrokeColorSpace;
-			pdfRenderNode.Color = variableToken.StrokeColor;
-			pdfRenderNode.Alpha = variableToken.StrokeAlpha;
-			pdfRenderNode.Pattern = variableToken.StrokePattern;
-			pdfRenderNode.BlendMode = variableToken.BlendMode;
-			pdfRenderNode.SoftMask = variableToken.UnregisterActivity;
+			pdfRenderNode.DisplayItem = state.SearchDeployment;
+			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
+			pdfRenderNode.RenderingMatrix = renderingMatrix;
+			pdfRenderNode.ColorSpace = state.StrokeColorSpace;
+			pdfRenderNode.Color = state.StrokeColor;
+			pdfRenderNode.Alpha = state.StrokeAlpha;
+			pdfRenderNode.Pattern = state.StrokePattern;
+			pdfRenderNode.BlendMode = state.BlendMode;
+			pdfRenderNode.SoftMask = state.UnregisterActivity;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void RestoreGraphicsState(PdfRenderingGraphicsState variableToken, PdfMatrix rootSession)
+		internal virtual void RestoreGraphicsState(PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
 		{
 			// Same fields as the save node, taken from the state passed in at restore time.
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.RestoreGraphicsState);
-			pdfRenderNode.DisplayItem = variableToken.SearchDeployment;
-			pdfRenderNode.CTM = new PdfMatrix(variableToken.CTM);
-			pdfRenderNode.RenderingMatrix = rootSession;
-			pdfRenderNode.ColorSpace = variableToken.StrokeColorSpace;
-			pdfRenderNode.Color = variableToken.StrokeColor;
-			pdfRenderNode.Alpha = variableToken.StrokeAlpha;
-			pdfRenderNode.Pattern = variableToken.StrokePattern;
-			pdfRenderNode.BlendMode = variableToken.BlendMode;
-			pdfRenderNode.SoftMask = variableToken.UnregisterActivity;
+			pdfRenderNode.DisplayItem = state.SearchDeployment;
+			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
+			pdfRenderNode.RenderingMatrix = renderingMatrix;
+			pdfRenderNode.ColorSpace = state.StrokeColorSpace;
+			pdfRenderNode.Color = state.StrokeColor;
+			pdfRenderNode.Alpha = state.StrokeAlpha;
+			pdfRenderNode.Pattern = state.StrokePattern;
+			pdfRenderNode.BlendMode = state.BlendMode;
+			pdfRenderNode.SoftMask = state.UnregisterActivity;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void SetBlendMode(PdfRenderingGraphicsState variableToken)
+		internal virtual void SetBlendMode(PdfRenderingGraphicsState state)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.SetBlendMode);
-			pdfRenderNode.CTM = new PdfMatrix(variableToken.CTM);
-			pdfRenderNode.BlendMode = variableToken.BlendMode;
+			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
+			pdfRenderNode.BlendMode = state.BlendMode;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void StrokePath(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, bool propStoreMap)
+		internal virtual void StrokePath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool clip)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.StrokePath);
-			variableToken.JoinProcess(ref pdfRenderNode.LLX, ref pdfRenderNode.LLY, ref pdfRenderNode.URX, ref pdfRenderNode.URY);
+			path.JoinProcess(ref pdfRenderNode.LLX, ref pdfRenderNode.LLY, ref pdfRenderNode.URX, ref pdfRenderNode.URY);
 			// Before transforming, the path box grows by half the line width on every side so the
 			// stroke's outer edge is included. For example, width 2 on a 0,0 to 10,10 path gives
 			// -1,-1 to 11,11.
-			double num = rootSession.LineWidth / 2.0;
+			double num = state.LineWidth / 2.0;
 			pdfRenderNode.LLX -= num;
 			pdfRenderNode.LLY -= num;
 			pdfRenderNode.URX += num;
 			pdfRenderNode.URY += num;
 			// Only two corners are transformed, and the box is their min and max.
-			PdfPoint pdfPoint = rootSession.CTM.TransformPoint(pdfRenderNode.LLX, pdfRenderNode.LLY);
-			PdfPoint pdfPoint2 = rootSession.CTM.TransformPoint(pdfRenderNode.URX, pdfRenderNode.URY);
+			PdfPoint pdfPoint = state.CTM.TransformPoint(pdfRenderNode.LLX, pdfRenderNode.LLY);
+			PdfPoint pdfPoint2 = state.CTM.TransformPoint(pdfRenderNode.URX, pdfRenderNode.URY);
 			pdfRenderNode.LLX = Math.Min(pdfPoint.X, pdfPoint2.X);
 			pdfRenderNode.LLY = Math.Min(pdfPoint.Y, pdfPoint2.Y);
 			pdfRenderNode.URX = Math.Max(pdfPoint.X, pdfPoint2.X);
 			pdfRenderNode.URY = Math.Max(pdfPoint.Y, pdfPoint2.Y);
-			pdfRenderNode.DisplayItem = variableToken;
-			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
-			pdfRenderNode.RenderingMatrix = userDataLength;
-			if (propStoreMap)
+			pdfRenderNode.DisplayItem = path;
+			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
+			pdfRenderNode.RenderingMatrix = renderingMatrix;
+			if (clip)
 			{
 				// Flag value 1 is set only when requested. Otherwise the flags keep their initial
 				// value.
 				pdfRenderNode.Flags = 1U;
 			}
-			pdfRenderNode.ColorSpace = rootSession.StrokeColorSpace;
-			pdfRenderNode.Color = rootSession.StrokeColor;
-			pdfRenderNode.Alpha = rootSession.StrokeAlpha;
-			pdfRenderNode.Pattern = rootSession.StrokePattern;
+			pdfRenderNode.ColorSpace = state.StrokeColorSpace;
+			pdfRenderNode.Color = state.StrokeColor;
+			pdfRenderNode.Alpha = state.StrokeAlpha;
+			pdfRenderNode.Pattern = state.StrokePattern;
 			pdfRenderNode.StrokeCtx = new StrokeContext();
-			pdfRenderNode.StrokeCtx.Ctm = userDataLength;
-			pdfRenderNode.StrokeCtx.LineJoin = rootSession.LineJoin;
-			pdfRenderNode.StrokeCtx.LineCap = rootSession.LineCap;
-			pdfRenderNode.StrokeCtx.LineWidth = rootSession.LineWidth;
-			pdfRenderNode.StrokeCtx.MiterLimit = rootSession.MiterLimit;
+			pdfRenderNode.StrokeCtx.Ctm = renderingMatrix;
+			pdfRenderNode.StrokeCtx.LineJoin = state.LineJoin;
+			pdfRenderNode.StrokeCtx.LineCap = state.LineCap;
+			pdfRenderNode.StrokeCtx.LineWidth = state.LineWidth;
+			pdfRenderNode.StrokeCtx.MiterLimit = state.MiterLimit;
 			// Dash counters and toggles start at zero on each new stroke node.
 			pdfRenderNode.StrokeCtx.Sn = 0;
 			pdfRenderNode.StrokeCtx.Bn = 0;
 			pdfRenderNode.StrokeCtx.IsDot = false;
-			pdfRenderNode.StrokeCtx.DashPattern = rootSession.DashPattern;
-			pdfRenderNode.StrokeCtx.DashPhase = rootSession.DashPhase;
+			pdfRenderNode.StrokeCtx.DashPattern = state.DashPattern;
+			pdfRenderNode.StrokeCtx.DashPhase = state.DashPhase;
 			pdfRenderNode.StrokeCtx.Toggle = false;
 			pdfRenderNode.StrokeCtx.Offset = 0;
 			pdfRenderNode.StrokeCtx.Phase = 0.0;
-			pdfRenderNode.BlendMode = rootSession.BlendMode;
-			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+			pdfRenderNode.BlendMode = state.BlendMode;
+			pdfRenderNode.SoftMask = state.UnregisterActivity;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void FillPath(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, PdfFillMode propStoreMap, bool generatorAvailable)
+		internal virtual void FillPath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool clip)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.FillPath);
-			variableToken.JoinProcess(ref pdfRenderNode.LLX, ref pdfRenderNode.LLY, ref pdfRenderNode.URX, ref pdfRenderNode.URY);
-			PdfPoint pdfPoint = rootSession.CTM.TransformPoint(pdfRenderNode.LLX, pdfRenderNode.LLY);
-			PdfPoint pdfPoint2 = rootSession.CTM.TransformPoint(pdfRenderNode.URX, pdfRenderNode.URY);
+			path.JoinProcess(ref pdfRenderNode.LLX, ref pdfRenderNode.LLY, ref pdfRenderNode.URX, ref pdfRenderNode.URY);
+			PdfPoint pdfPoint = state.CTM.TransformPoint(pdfRenderNode.LLX, pdfRenderNode.LLY);
+			PdfPoint pdfPoint2 = state.CTM.TransformPoint(pdfRenderNode.URX, pdfRenderNode.URY);
 			pdfRenderNode.LLX = Math.Min(pdfPoint.X, pdfPoint2.X);
 			pdfRenderNode.LLY = Math.Min(pdfPoint.Y, pdfPoint2.Y);
 			pdfRenderNode.URX = Math.Max(pdfPoint.X, pdfPoint2.X);
 			pdfRenderNode.URY = Math.Max(pdfPoint.Y, pdfPoint2.Y);
-			pdfRenderNode.DisplayItem = variableToken;
-			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
-			pdfRenderNode.RenderingMatrix = userDataLength;
-			pdfRenderNode.ColorSpace = rootSession.FillColorSpace;
-			pdfRenderNode.Color = rootSession.FillColor;
-			pdfRenderNode.Alpha = rootSession.FillAlpha;
-			pdfRenderNode.Pattern = rootSession.FillPattern;
-			pdfRenderNode.BlendMode = rootSession.BlendMode;
-			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+			pdfRenderNode.DisplayItem = path;
+			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
+			pdfRenderNode.RenderingMatrix = renderingMatrix;
+			pdfRenderNode.ColorSpace = state.FillColorSpace;
+			pdfRenderNode.Color = state.FillColor;
+			pdfRenderNode.Alpha = state.FillAlpha;
+			pdfRenderNode.Pattern = state.FillPattern;
+			pdfRenderNode.BlendMode = state.BlendMode;
+			pdfRenderNode.SoftMask = state.UnregisterActivity;
 			pdfRenderNode.Flags = 0U;
-			// Bit value 1 is generatorAvailable and bit value 2 is even-odd winding, so nonzero
+			// Bit value 1 is clip and bit value 2 is even-odd winding, so nonzero
 			// winding leaves bit 2 clear. Both together give 3.
-			if (generatorAvailable)
+			if (clip)
 			{
 				pdfRenderNode.Flags += 1U;
 			}
 			
-			if (propStoreMap == PdfFillMode.EvenOdd)
+			if (fillMode == PdfFillMode.EvenOdd)
 			{
 				pdfRenderNode.Flags += 2U;
 			}
@@ -238,39 +238,39 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void AllocateCommand(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, PdfFillMode propStoreMap, bool generatorAvailable)
+		internal virtual void AllocateCommand(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfFillMode fillMode, bool clip)
 		{
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void ClipPath(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, PdfFillMode propStoreMap, bool generatorAvailable)
+		internal virtual void ClipPath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool clip)
 		{
 			// The clip depth is raised on the caller's state before the node is recorded. Each
 			// clip call adds one.
-			rootSession.ClipDepth = rootSession.ClipDepth + 1;
+			state.ClipDepth = state.ClipDepth + 1;
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.ClipPath);
-			pdfRenderNode.DisplayItem = variableToken;
-			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
-			pdfRenderNode.RenderingMatrix = userDataLength;
-			pdfRenderNode.ColorSpace = rootSession.FillColorSpace;
-			pdfRenderNode.Color = rootSession.FillColor;
-			pdfRenderNode.Alpha = rootSession.FillAlpha;
-			pdfRenderNode.BlendMode = rootSession.BlendMode;
-			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+			pdfRenderNode.DisplayItem = path;
+			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
+			pdfRenderNode.RenderingMatrix = renderingMatrix;
+			pdfRenderNode.ColorSpace = state.FillColorSpace;
+			pdfRenderNode.Color = state.FillColor;
+			pdfRenderNode.Alpha = state.FillAlpha;
+			pdfRenderNode.BlendMode = state.BlendMode;
+			pdfRenderNode.SoftMask = state.UnregisterActivity;
 			pdfRenderNode.Flags = 0U;
-			if (propStoreMap == PdfFillMode.EvenOdd)
+			if (fillMode == PdfFillMode.EvenOdd)
 			{
 				pdfRenderNode.Flags += 2U;
 			}
 			
-			if (generatorAvailable)
+			if (clip)
 			{
 				pdfRenderNode.Flags += 1U;
 				// Only the low 8 bits of TestNetwork are kept and moved into bits 24 to 31,
 				// leaving bits 0 and 1 for the winding and flag bits. For example, TestNetwork
 				// 0x1234 with even-odd gives 0x34000003. The parts never overlap, so += here acts
 				// like a bitwise OR.
-				uint num = (uint)(rootSession.TestNetwork & 255);
+				uint num = (uint)(state.TestNetwork & 255);
 				pdfRenderNode.Flags += (num << 24);
 			}
 			
@@ -279,34 +279,34 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void ClipStrokePath(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
+		internal virtual void ClipStrokePath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
 		{
 			// A stroke clip raises the clip depth like a fill clip, but it takes its colour and
 			// stroke settings from the stroke side of the state.
-			rootSession.ClipDepth = rootSession.ClipDepth + 1;
+			state.ClipDepth = state.ClipDepth + 1;
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.ClipStrokePath);
-			pdfRenderNode.DisplayItem = variableToken;
-			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
-			pdfRenderNode.RenderingMatrix = userDataLength;
-			pdfRenderNode.ColorSpace = rootSession.StrokeColorSpace;
-			pdfRenderNode.Color = rootSession.StrokeColor;
-			pdfRenderNode.Alpha = rootSession.StrokeAlpha;
+			pdfRenderNode.DisplayItem = path;
+			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
+			pdfRenderNode.RenderingMatrix = renderingMatrix;
+			pdfRenderNode.ColorSpace = state.StrokeColorSpace;
+			pdfRenderNode.Color = state.StrokeColor;
+			pdfRenderNode.Alpha = state.StrokeAlpha;
 			pdfRenderNode.StrokeCtx = new StrokeContext();
-			pdfRenderNode.StrokeCtx.Ctm = userDataLength;
-			pdfRenderNode.StrokeCtx.LineJoin = rootSession.LineJoin;
-			pdfRenderNode.StrokeCtx.LineCap = rootSession.LineCap;
-			pdfRenderNode.StrokeCtx.LineWidth = rootSession.LineWidth;
-			pdfRenderNode.StrokeCtx.MiterLimit = rootSession.MiterLimit;
+			pdfRenderNode.StrokeCtx.Ctm = renderingMatrix;
+			pdfRenderNode.StrokeCtx.LineJoin = state.LineJoin;
+			pdfRenderNode.StrokeCtx.LineCap = state.LineCap;
+			pdfRenderNode.StrokeCtx.LineWidth = state.LineWidth;
+			pdfRenderNode.StrokeCtx.MiterLimit = state.MiterLimit;
 			pdfRenderNode.StrokeCtx.Sn = 0;
 			pdfRenderNode.StrokeCtx.Bn = 0;
 			pdfRenderNode.StrokeCtx.IsDot = false;
-			pdfRenderNode.StrokeCtx.DashPattern = rootSession.DashPattern;
-			pdfRenderNode.StrokeCtx.DashPhase = rootSession.DashPhase;
+			pdfRenderNode.StrokeCtx.DashPattern = state.DashPattern;
+			pdfRenderNode.StrokeCtx.DashPhase = state.DashPhase;
 			pdfRenderNode.StrokeCtx.Toggle = false;
 			pdfRenderNode.StrokeCtx.Offset = 0;
 			pdfRenderNode.StrokeCtx.Phase = 0.0;
-			pdfRenderNode.BlendMode = rootSession.BlendMode;
-			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+			pdfRenderNode.BlendMode = state.BlendMode;
+			pdfRenderNode.SoftMask = state.UnregisterActivity;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
@@ -322,17 +322,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void FillShading(GraphicShading variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, bool propStoreMap, bool generatorAvailable)
+		internal virtual void FillShading(GraphicShading shading, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool propStoreMap, bool generatorAvailable)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.FillShading);
-			pdfRenderNode.DisplayItem = variableToken;
-			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
-			pdfRenderNode.RenderingMatrix = userDataLength;
+			pdfRenderNode.DisplayItem = shading;
+			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
+			pdfRenderNode.RenderingMatrix = renderingMatrix;
 			// A stroke use of the shading takes the stroke alpha; otherwise the fill alpha is
 			// used.
-			pdfRenderNode.Alpha = ((!generatorAvailable) ? rootSession.FillAlpha : rootSession.StrokeAlpha);
-			pdfRenderNode.BlendMode = rootSession.BlendMode;
-			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+			pdfRenderNode.Alpha = ((!generatorAvailable) ? state.FillAlpha : state.StrokeAlpha);
+			pdfRenderNode.BlendMode = state.BlendMode;
+			pdfRenderNode.SoftMask = state.UnregisterActivity;
 			if (propStoreMap)
 			{
 				// 4 is added to whatever flags the node was created with.
@@ -343,13 +343,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void FillImage(GraphicImage variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
+		internal virtual void FillImage(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix ctm)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.FillImage);
-			pdfRenderNode.DisplayItem = variableToken;
+			pdfRenderNode.DisplayItem = image;
 			// For image nodes, CTM holds the image matrix and RenderingMatrix holds the state's
 			// CTM. Path nodes use the two fields the other way round.
-			pdfRenderNode.CTM = new PdfMatrix(userDataLength);
+			pdfRenderNode.CTM = new PdfMatrix(ctm);
 			// Unit-square corners as x,y pairs. The image matrix maps them in place, and the box
 			// covers all four corners so rotated images are bounded too. For example, a scale of
 			// 100 by 50 plus a translate of 10,20 gives 10,20 to 110,70.
@@ -364,15 +364,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 				0.0,
 				1.0
 			};
-			userDataLength.TransformPoints(array);
+			ctm.TransformPoints(array);
 			pdfRenderNode.LLX = Math.Min(Math.Min(array[0], array[2]), Math.Min(array[4], array[6]));
 			pdfRenderNode.LLY = Math.Min(Math.Min(array[1], array[3]), Math.Min(array[5], array[7]));
 			pdfRenderNode.URX = Math.Max(Math.Max(array[0], array[2]), Math.Max(array[4], array[6]));
 			pdfRenderNode.URY = Math.Max(Math.Max(array[1], array[3]), Math.Max(array[5], array[7]));
-			pdfRenderNode.RenderingMatrix = new PdfMatrix(rootSession.CTM);
-			pdfRenderNode.Alpha = rootSession.FillAlpha;
-			pdfRenderNode.BlendMode = rootSession.BlendMode;
-			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+			pdfRenderNode.RenderingMatrix = new PdfMatrix(state.CTM);
+			pdfRenderNode.Alpha = state.FillAlpha;
+			pdfRenderNode.BlendMode = state.BlendMode;
+			pdfRenderNode.SoftMask = state.UnregisterActivity;
 			// Marks image-fill nodes with bit value 16. Other bits set at construction are kept.
 			pdfRenderNode.Flags |= 16U;
 			this.tail.Next = pdfRenderNode;
@@ -380,178 +380,178 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void ClipImageMask(GraphicImage variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
+		internal virtual void ClipImageMask(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix ctm)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.ClipImageMask);
-			pdfRenderNode.DisplayItem = variableToken;
-			pdfRenderNode.CTM = new PdfMatrix(userDataLength);
-			pdfRenderNode.RenderingMatrix = new PdfMatrix(rootSession.CTM);
-			pdfRenderNode.Alpha = rootSession.FillAlpha;
-			pdfRenderNode.BlendMode = rootSession.BlendMode;
-			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+			pdfRenderNode.DisplayItem = image;
+			pdfRenderNode.CTM = new PdfMatrix(ctm);
+			pdfRenderNode.RenderingMatrix = new PdfMatrix(state.CTM);
+			pdfRenderNode.Alpha = state.FillAlpha;
+			pdfRenderNode.BlendMode = state.BlendMode;
+			pdfRenderNode.SoftMask = state.UnregisterActivity;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void FillImageWithMask(GraphicImage variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
+		internal virtual void FillImageWithMask(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix ctm)
 		{
-			// variableToken.Image must be an ImageRenderingSurface. Otherwise the as-cast yields
+			// image.Image must be an ImageRenderingSurface. Otherwise the as-cast yields
 			// null and the next member access throws. The mask is wrapped as its own GraphicImage
 			// and stored second, after the source image.
-			GraphicImage displayItem = new GraphicImage(new ImageRenderingSurface((variableToken.Image as ImageRenderingSurface).PixelProvider.Image.Mask, true));
+			GraphicImage displayItem = new GraphicImage(new ImageRenderingSurface((image.Image as ImageRenderingSurface).PixelProvider.Image.Mask, true));
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.FillImageWithMask);
 			pdfRenderNode.DisplayItem = new object[]
 			{
-				variableToken,
+				image,
 				displayItem
 			};
-			pdfRenderNode.CTM = new PdfMatrix(userDataLength);
-			pdfRenderNode.RenderingMatrix = new PdfMatrix(rootSession.CTM);
-			pdfRenderNode.Alpha = rootSession.FillAlpha;
-			pdfRenderNode.BlendMode = rootSession.BlendMode;
-			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+			pdfRenderNode.CTM = new PdfMatrix(ctm);
+			pdfRenderNode.RenderingMatrix = new PdfMatrix(state.CTM);
+			pdfRenderNode.Alpha = state.FillAlpha;
+			pdfRenderNode.BlendMode = state.BlendMode;
+			pdfRenderNode.SoftMask = state.UnregisterActivity;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void FillImageMask(GraphicImage variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
+		internal virtual void FillImageMask(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix ctm)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.FillImageMask);
-			pdfRenderNode.DisplayItem = variableToken;
-			pdfRenderNode.CTM = new PdfMatrix(userDataLength);
-			pdfRenderNode.RenderingMatrix = new PdfMatrix(rootSession.CTM);
-			pdfRenderNode.ColorSpace = rootSession.FillColorSpace;
-			pdfRenderNode.Color = rootSession.FillColor;
-			pdfRenderNode.Alpha = rootSession.FillAlpha;
-			pdfRenderNode.Pattern = rootSession.FillPattern;
-			pdfRenderNode.BlendMode = rootSession.BlendMode;
-			pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+			pdfRenderNode.DisplayItem = image;
+			pdfRenderNode.CTM = new PdfMatrix(ctm);
+			pdfRenderNode.RenderingMatrix = new PdfMatrix(state.CTM);
+			pdfRenderNode.ColorSpace = state.FillColorSpace;
+			pdfRenderNode.Color = state.FillColor;
+			pdfRenderNode.Alpha = state.FillAlpha;
+			pdfRenderNode.Pattern = state.FillPattern;
+			pdfRenderNode.BlendMode = state.BlendMode;
+			pdfRenderNode.SoftMask = state.UnregisterActivity;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void BeginPatternTile(GraphicPattern variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength)
+		internal virtual void BeginPatternTile(GraphicPattern pattern, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.BeginPatternTile);
-			pdfRenderNode.DisplayItem = variableToken;
-			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
-			pdfRenderNode.RenderingMatrix = userDataLength;
+			pdfRenderNode.DisplayItem = pattern;
+			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
+			pdfRenderNode.RenderingMatrix = renderingMatrix;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void EndPatternTile(GraphicPattern variableToken)
+		internal virtual void EndPatternTile(GraphicPattern pattern)
 		{
 			// Closes the tile opened by BeginPatternTile, using fresh matrices rather than the state's.
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndPatternTile);
 			pdfRenderNode.RenderingMatrix = new PdfMatrix();
-			pdfRenderNode.DisplayItem = variableToken;
+			pdfRenderNode.DisplayItem = pattern;
 			pdfRenderNode.CTM = new PdfMatrix();
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void RenderPattern(GraphicPath variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, bool propStoreMap)
+		internal virtual void RenderPattern(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool propStoreMap)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.RenderPattern);
 			// Slot 0 is the path and slot 1 is the pattern.
 			object[] displayItems = new object[2];
-			displayItems[0] = variableToken;
+			displayItems[0] = path;
 			int num = 1;
 			GraphicPattern graphicPattern;
 			if (!propStoreMap)
 			{
-				graphicPattern = rootSession.FillPattern;
+				graphicPattern = state.FillPattern;
 			}
 			else
 			{
-				graphicPattern = rootSession.StrokePattern;
+				graphicPattern = state.StrokePattern;
 			}
 			displayItems[num] = graphicPattern;
 			pdfRenderNode.DisplayItem = displayItems;
-			pdfRenderNode.RenderingMatrix = userDataLength;
-			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
+			pdfRenderNode.RenderingMatrix = renderingMatrix;
+			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
 			// Stroke use selects the stroke pattern, flag 8 and the stroke alpha; fill use selects
 			// the fill pattern, flag 0 and the fill alpha. Only width and miter limit go into the
 			// stroke context.
 			pdfRenderNode.Flags = ((!propStoreMap) ? 0U : 8U);
 			pdfRenderNode.StrokeCtx = new StrokeContext();
-			pdfRenderNode.StrokeCtx.LineWidth = rootSession.LineWidth;
-			pdfRenderNode.StrokeCtx.MiterLimit = rootSession.MiterLimit;
-			pdfRenderNode.Alpha = ((!propStoreMap) ? rootSession.FillAlpha : rootSession.StrokeAlpha);
+			pdfRenderNode.StrokeCtx.LineWidth = state.LineWidth;
+			pdfRenderNode.StrokeCtx.MiterLimit = state.MiterLimit;
+			pdfRenderNode.Alpha = ((!propStoreMap) ? state.FillAlpha : state.StrokeAlpha);
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void BeginSoftMask(double[] variableToken, PdfRenderingGraphicsState rootSession)
+		internal virtual void BeginSoftMask(double[] bbox, PdfRenderingGraphicsState state)
 		{
 			// Nothing is appended without a soft mask. EndSoftMask uses the same check, so begin
 			// and end nodes pair only when both see the same mask.
-			if (rootSession.UnregisterActivity != null)
+			if (state.UnregisterActivity != null)
 			{
 				PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.BeginSoftMask);
 				pdfRenderNode.RenderingMatrix = new PdfMatrix();
 				pdfRenderNode.DisplayItem = new object[]
 				{
-					rootSession.UnregisterActivity,
-					variableToken
+					state.UnregisterActivity,
+					bbox
 				};
-				pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
+				pdfRenderNode.CTM = new PdfMatrix(state.CTM);
 				this.tail.Next = pdfRenderNode;
 				this.tail = pdfRenderNode;
 			}
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void EndSoftMask(PdfRenderingGraphicsState variableToken)
+		internal virtual void EndSoftMask(PdfRenderingGraphicsState state)
 		{
-			if (variableToken.UnregisterActivity != null)
+			if (state.UnregisterActivity != null)
 			{
 				PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndSoftMask);
 				pdfRenderNode.RenderingMatrix = new PdfMatrix();
-				pdfRenderNode.DisplayItem = variableToken.UnregisterActivity;
-				pdfRenderNode.CTM = new PdfMatrix(variableToken.CTM);
+				pdfRenderNode.DisplayItem = state.UnregisterActivity;
+				pdfRenderNode.CTM = new PdfMatrix(state.CTM);
 				this.tail.Next = pdfRenderNode;
 				this.tail = pdfRenderNode;
 			}
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void SetSoftMask(PdfRenderingGraphicsState variableToken)
+		internal virtual void SetSoftMask(PdfRenderingGraphicsState state)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.SetSoftMask);
 			pdfRenderNode.RenderingMatrix = new PdfMatrix();
-			pdfRenderNode.DisplayItem = variableToken.UnregisterActivity;
-			pdfRenderNode.CTM = new PdfMatrix(variableToken.CTM);
+			pdfRenderNode.DisplayItem = state.UnregisterActivity;
+			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void BeginGroup(double[] variableToken, PdfRenderingGraphicsState rootSession)
+		internal virtual void BeginGroup(double[] bbox, PdfRenderingGraphicsState state)
 		{
 			bool flag = false;
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.BeginGroup);
 			pdfRenderNode.RenderingMatrix = new PdfMatrix();
-			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
-			pdfRenderNode.DisplayItem = variableToken;
-			if (rootSession.UnregisterActivity != null)
+			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
+			pdfRenderNode.DisplayItem = bbox;
+			if (state.UnregisterActivity != null)
 			{
-				pdfRenderNode.SoftMask = rootSession.UnregisterActivity;
+				pdfRenderNode.SoftMask = state.UnregisterActivity;
 				flag = true;
 			}
 			
 			// A group is needed only for a soft mask, or for a blend mode other than Normal and
 			// other than the -1 value. With neither, the node is dropped and nothing is appended.
-			if (rootSession.BlendMode != PdfBlendMode.Normal && rootSession.BlendMode != (PdfBlendMode)(-1))
+			if (state.BlendMode != PdfBlendMode.Normal && state.BlendMode != (PdfBlendMode)(-1))
 			{
-				pdfRenderNode.BlendMode = rootSession.BlendMode;
+				pdfRenderNode.BlendMode = state.BlendMode;
 				flag = true;
 			}
 			
@@ -563,25 +563,25 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void EndGroup(PdfRenderingGraphicsState variableToken)
+		internal virtual void EndGroup(PdfRenderingGraphicsState state)
 		{
 			bool flag = false;
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndGroup);
 			pdfRenderNode.RenderingMatrix = new PdfMatrix();
-			pdfRenderNode.CTM = new PdfMatrix(variableToken.CTM);
-			if (variableToken.UnregisterActivity != null)
+			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
+			if (state.UnregisterActivity != null)
 			{
-				pdfRenderNode.SoftMask = variableToken.UnregisterActivity;
+				pdfRenderNode.SoftMask = state.UnregisterActivity;
 				flag = true;
 			}
 			
 			// Uses the same test as BeginGroup, so a Begin and End made from the same state are
 			// either both appended or both skipped.
-			if (variableToken.BlendMode != PdfBlendMode.Normal)
+			if (state.BlendMode != PdfBlendMode.Normal)
 			{
-				if (variableToken.BlendMode != (PdfBlendMode)(-1))
+				if (state.BlendMode != (PdfBlendMode)(-1))
 				{
-					pdfRenderNode.BlendMode = variableToken.BlendMode;
+					pdfRenderNode.BlendMode = state.BlendMode;
 					flag = true;
 				}
 			}
@@ -594,7 +594,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void BeginTransparencyGroup(double[] variableToken, double[] rootSession, PdfRenderingGraphicsState userDataLength, PdfMatrix propStoreMap, PdfTransparencyGroup generatorAvailable)
+		internal virtual void BeginTransparencyGroup(double[] bbox, double[] paintingBbox, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfTransparencyGroup group)
 		{
 			// Records the group's own alpha and blend mode in the node, then resets the caller's
 			// state to alpha 1.0, Normal blend and no soft mask, so content drawn inside the group
@@ -604,71 +604,71 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.BeginTransparencyGroup);
 			pdfRenderNode.DisplayItem = new object[]
 			{
-				generatorAvailable,
-				rootSession,
-				variableToken
+				group,
+				paintingBbox,
+				bbox
 			};
-			pdfRenderNode.RenderingMatrix = propStoreMap;
-			pdfRenderNode.CTM = new PdfMatrix(userDataLength.CTM);
-			pdfRenderNode.Alpha = userDataLength.FillAlpha;
-			pdfRenderNode.BlendMode = userDataLength.BlendMode;
+			pdfRenderNode.RenderingMatrix = renderingMatrix;
+			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
+			pdfRenderNode.Alpha = state.FillAlpha;
+			pdfRenderNode.BlendMode = state.BlendMode;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
-			userDataLength.FillAlpha = 1.0;
-			userDataLength.StrokeAlpha = 1.0;
-			userDataLength.BlendMode = PdfBlendMode.Normal;
-			userDataLength.UnregisterActivity = null;
+			state.FillAlpha = 1.0;
+			state.StrokeAlpha = 1.0;
+			state.BlendMode = PdfBlendMode.Normal;
+			state.UnregisterActivity = null;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void EndTransparencyGroup(PdfRenderingGraphicsState variableToken, PdfTransparencyGroup rootSession)
+		internal virtual void EndTransparencyGroup(PdfRenderingGraphicsState state, PdfTransparencyGroup group)
 		{
 			// Alpha and blend mode come from the state passed here. If that is the same object
 			// BeginTransparencyGroup reset, they read 1.0 and Normal unless the caller restored them first.
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndTransparencyGroup);
-			pdfRenderNode.DisplayItem = rootSession;
+			pdfRenderNode.DisplayItem = group;
 			pdfRenderNode.RenderingMatrix = new PdfMatrix();
 			pdfRenderNode.CTM = new PdfMatrix();
-			pdfRenderNode.Alpha = variableToken.FillAlpha;
-			pdfRenderNode.BlendMode = variableToken.BlendMode;
+			pdfRenderNode.Alpha = state.FillAlpha;
+			pdfRenderNode.BlendMode = state.BlendMode;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
 		
-		internal virtual void RenderType3Text(PdfRenderingGraphicsState variableToken, PdfMatrix rootSession)
+		internal virtual void RenderType3Text(PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.RenderType3Text);
-			pdfRenderNode.RenderingMatrix = rootSession;
-			pdfRenderNode.CTM = new PdfMatrix(variableToken.CTM);
+			pdfRenderNode.RenderingMatrix = renderingMatrix;
+			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
 			// Holds three values taken from the state. Their order must match what the reader of
 			// this command expects.
 			object[] displayItems = new object[3];
-			displayItems[0] = variableToken.ReduceTextFile.SharedProgram.Program;
-			displayItems[1] = variableToken.UpdateWindow;
-			displayItems[2] = variableToken.FormatTemplate;
+			displayItems[0] = state.ReduceTextFile.SharedProgram.Program;
+			displayItems[1] = state.UpdateWindow;
+			displayItems[2] = state.FormatTemplate;
 			pdfRenderNode.DisplayItem = displayItems;
-			pdfRenderNode.ColorSpace = variableToken.FillColorSpace;
-			pdfRenderNode.Color = variableToken.FillColor;
-			pdfRenderNode.Alpha = variableToken.FillAlpha;
+			pdfRenderNode.ColorSpace = state.FillColorSpace;
+			pdfRenderNode.Color = state.FillColor;
+			pdfRenderNode.Alpha = state.FillAlpha;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual int BeginType3Glyph(PdfStream variableToken, PdfRenderingGraphicsState rootSession, PdfMatrix userDataLength, PdfMatrix propStoreMap)
+		internal virtual int BeginType3Glyph(PdfStream stream, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfMatrix matrix)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.BeginType3Glyph);
-			pdfRenderNode.RenderingMatrix = userDataLength;
-			pdfRenderNode.CTM = new PdfMatrix(rootSession.CTM);
+			pdfRenderNode.RenderingMatrix = renderingMatrix;
+			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
 			// Slot 0 is the glyph stream, slot 1 the font dictionary and slot 2 the extra matrix.
 			object[] displayItems = new object[3];
-			displayItems[0] = variableToken;
-			displayItems[1] = rootSession.FontDictionary;
-			displayItems[2] = propStoreMap;
+			displayItems[0] = stream;
+			displayItems[1] = state.FontDictionary;
+			displayItems[2] = matrix;
 			pdfRenderNode.DisplayItem = displayItems;
-			pdfRenderNode.ColorSpace = rootSession.FillColorSpace;
-			pdfRenderNode.Color = rootSession.FillColor;
-			pdfRenderNode.Alpha = rootSession.FillAlpha;
+			pdfRenderNode.ColorSpace = state.FillColorSpace;
+			pdfRenderNode.Color = state.FillColor;
+			pdfRenderNode.Alpha = state.FillAlpha;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 			// Always returns 0.
@@ -676,12 +676,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		internal virtual void EndType3Glyph(GlyphDisplayContext variableToken)
+		internal virtual void EndType3Glyph(GlyphDisplayContext context)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndType3Glyph);
 			pdfRenderNode.RenderingMatrix = new PdfMatrix();
 			pdfRenderNode.CTM = new PdfMatrix();
-			pdfRenderNode.DisplayItem = variableToken;
+			pdfRenderNode.DisplayItem = context;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
