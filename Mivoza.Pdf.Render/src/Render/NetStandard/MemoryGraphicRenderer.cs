@@ -741,7 +741,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// inclusive, so a tile that only touches an edge is still composited.
 					if (im.Bounds.Y2 >= surfaceBBox.Y1 && im.Bounds.Y1 <= surfaceBBox.Y2 && im.Bounds.X2 >= surfaceBBox.X1 && im.Bounds.X1 <= surfaceBBox.X2)
 					{
-						SurfaceCompositor.BatchBuildMenu(this.currentSurface, im, (int)(node.Alpha * 255.0 + 0.5), surfaceBBox, colorBuffer);
+						SurfaceCompositor.CompositeClipped(this.currentSurface, im, (int)(node.Alpha * 255.0 + 0.5), surfaceBBox, colorBuffer);
 					}
 				}
 			}
@@ -995,7 +995,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					y = (int)Math.Floor(transform.TY);
 
 					if (glyphs[i].BitmapGlyph != null)
-						SurfaceCompositor.DisconnectSelection(this.currentSurface, glyphs[i].BitmapGlyph, x, y, this.colorBuffer);
+						SurfaceCompositor.CompositeAtOffset(this.currentSurface, glyphs[i].BitmapGlyph, x, y, this.colorBuffer);
 				}
 			}
 		}

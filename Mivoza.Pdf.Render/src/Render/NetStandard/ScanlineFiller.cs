@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else
             {
-                SurfaceCompositor.SaveToolbar(surface, x, cy, bitmap, offset, 1, width, 255, scanLine);
+                SurfaceCompositor.CompositeSpan(surface, x, cy, bitmap, offset, 1, width, 255, scanLine);
             }
         }
     }

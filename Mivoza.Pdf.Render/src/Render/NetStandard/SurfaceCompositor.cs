@@ -36,13 +36,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				rootSession.GetSpan(x - rootSession.X, y - rootSession.Y, width, variableMap, 0);
 
-				SaveToolbar(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, userDataLength, propStoreMap);
+				CompositeSpan(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, userDataLength, propStoreMap);
 
 				y++;
 			}
 		}
 
-		static public void DisconnectSelection(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, int propStoreMap, byte[] generatorAvailable)
+		static public void CompositeAtOffset(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, int propStoreMap, byte[] generatorAvailable)
 		{
 			// The source bounds are moved by the offset into destination space, and only then
 			// clipped against the destination.
@@ -78,13 +78,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				else
 				{
-					SaveToolbar(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, 255, generatorAvailable);
+					CompositeSpan(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, 255, generatorAvailable);
 				}
 				y++;
 			}
 		}
 
-		static public void BatchBuildMenu(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, BoundingBox propStoreMap, byte[] generatorAvailable)
+		static public void CompositeClipped(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, BoundingBox propStoreMap, byte[] generatorAvailable)
 		{
 			// The clip rectangle is narrowed to the part that lies inside both surfaces before the
 			// extents are taken from it.
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				rootSession.GetSpan(x - rootSession.X, y - rootSession.Y, width, variableMap, 0);
 
-				SaveToolbar(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, userDataLength, generatorAvailable);
+				CompositeSpan(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, userDataLength, generatorAvailable);
 
 				y++;
 			}
@@ -122,17 +122,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			if (captionHandle == 4)
 			{
-				DisposeSymbol(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance);
+				FillSpanRgba(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance);
 			}
 			else if (captionHandle == 2)
 			{
-				UpdateActivator(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance);
+				FillSpanGrayAlpha(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance);
 			}
 			else
 				throw new NotImplementedException();
 		}
 
-		static public void UpdateActivator(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		static public void FillSpanGrayAlpha(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
 		{
 			// Adding the top bit maps 0..255 onto 0..256, so that 255 becomes exactly 256 and ">>
 			// 8" acts as a division by 256 with no loss at full value. For example, 255 -> 256,
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, variableMap, 0);
 		}
 
-		static public void DisposeSymbol(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		static public void FillSpanRgba(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
 		{
 			int a = urlHandle[3] + (urlHandle[3] >> 7);
 			int r = urlHandle[0];
@@ -230,25 +230,25 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// 4 or n components. Between 1 and 254 the scaled routines are used. At 0, or below,
 		/// nothing is written.
 		/// </summary>
-		static public void SaveToolbar(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, byte[] activeHandler)
+		static public void CompositeSpan(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, byte[] activeHandler)
 		{
 			if (propStoreInstance == 255)
 			{
 				if (captionHandle == 1)
 				{
-					JoinProcess(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, activeHandler);
+					CompositeOpaqueGray(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, activeHandler);
 				}
 				else if (captionHandle == 2)
 				{
-					NavigateMemory(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, activeHandler);
+					CompositeOpaqueGrayAlpha(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, activeHandler);
 				}
 				else if (captionHandle == 4)
 				{
-					InsertGroup(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, activeHandler);
+					CompositeOpaqueRgba(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, activeHandler);
 				}
 				else
 				{
-					AllocateCommand(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, activeHandler);
+					CompositeOpaqueAny(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, activeHandler);
 				}
 			}
 			else
@@ -256,20 +256,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (captionHandle == 2)
 				{
-					DetachDatabase(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance, activeHandler);
+					CompositeScaledGrayAlpha(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance, activeHandler);
 				}
 				else if (captionHandle == 4)
 				{
-					HideOptions(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance, activeHandler);
+					CompositeScaledRgba(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance, activeHandler);
 				}
 				else
 				{
-					RemoveConfig(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler);
+					CompositeScaledAny(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler);
 				}
 			}
 		}
 
-		static public void JoinProcess(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		static public void CompositeOpaqueGray(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
 		{
 			int ba = 0;
 			int j = 0;
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
 		}
 
-		static public void NavigateMemory(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		static public void CompositeOpaqueGrayAlpha(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
 		{
 			int ba = 0;
 			int i = 0;
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
 		}
 
-		static public void InsertGroup(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		static public void CompositeOpaqueRgba(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
 		{
 			int ba = 0;
 			int j = 0;
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
 		}
 
-		static public void AllocateCommand(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
+		static public void CompositeOpaqueAny(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
 		{
 			int ba = 0;
 			int k = 0;
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		static public void DetachDatabase(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
+		static public void CompositeScaledGrayAlpha(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
 		{
 			// The opacity is transformed once here, not once per pixel.
 			urlHandle = ColorMath.Widen(urlHandle);
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		static public void HideOptions(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
+		static public void CompositeScaledRgba(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
 		{
 			urlHandle = ColorMath.Widen(urlHandle);
 
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		static public void RemoveConfig(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, byte[] activeHandler)
+		static public void CompositeScaledAny(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, byte[] activeHandler)
 		{
 			int k = 0;
 
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			while (height-- > 0)
 			{
-				SortTextFile(variableToken, rootSession, userDataLength, x, y, storageInfo, width);
+				CompositeMaskedSpan(variableToken, rootSession, userDataLength, x, y, storageInfo, width);
 
 				y++;
 			}
@@ -461,23 +461,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Dispatch by the source component count: 2, 4, or general n.
 		/// </summary>
-		static public void SortTextFile(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle, int urlHandle)
+		static public void CompositeMaskedSpan(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle, int urlHandle)
 		{
 			if (captionHandle == 2)
 			{
-				FreePlugin(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle);
+				CompositeMaskedGrayAlpha(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle);
 			}
 			else if (captionHandle == 4)
 			{
-				PublishDevice(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle);
+				CompositeMaskedRgba(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle);
 			}
 			else
 			{
-				Uncheck(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle);
+				CompositeMaskedAny(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle);
 			}
 		}
 
-		static public void FreePlugin(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle)
+		static public void CompositeMaskedGrayAlpha(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle)
 		{
 			byte[] cb = new byte[2];
 			byte[] bb = new byte[2];
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		static public void PublishDevice(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle)
+		static public void CompositeMaskedRgba(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle)
 		{
 			int fa = variableToken.BuildControl;
 
@@ -571,7 +571,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			variableToken.SetSpan(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, captionHandle, b, 0);
 		}
 
-		static public void Uncheck(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle, int urlHandle)
+		static public void CompositeMaskedAny(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle, int urlHandle)
 		{
 			byte[] sa;
 			sa = new byte[rootSession.BuildControl];
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					rootSession.GetSpan(x - rootSession.X, y - rootSession.Y, width, sa, 0);
 
-					HideServer(variableToken, x, y, sa, 0, width, generatorAvailable, propStoreMap);
+					BlendSpanNonSeparable(variableToken, x, y, sa, 0, width, generatorAvailable, propStoreMap);
 
 					y++;
 				}
@@ -646,13 +646,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				rootSession.GetSpan(x - rootSession.X, y - rootSession.Y, width, sa, 0);
 
-				AttachStub(variableToken, x, y, sa, 0, width, generatorAvailable, propStoreMap);
+				BlendSpanSeparable(variableToken, x, y, sa, 0, width, generatorAvailable, propStoreMap);
 
 				y++;
 			}
 		}
 
-		static public void AttachStub(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, PdfBlendMode urlHandle, byte[] propStoreInstance)
+		static public void BlendSpanSeparable(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, PdfBlendMode urlHandle, byte[] propStoreInstance)
 		{
 			// The last destination component is alpha, so dca is both its index and the number of
 			// colour components.
@@ -772,7 +772,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Non-separable blending for 4-byte pixels. Bytes 0, 1 and 2 are passed as the third,
 		/// second and first colour arguments, and byte 3 is alpha.
 		/// </summary>
-		static public void HideServer(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, PdfBlendMode urlHandle, byte[] propStoreInstance)
+		static public void BlendSpanNonSeparable(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, PdfBlendMode urlHandle, byte[] propStoreInstance)
 		{
 			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, propStoreInstance, 0);
 
