@@ -14,9 +14,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Composites the source surface onto the destination with a constant opacity, one row at a
 		/// time, over the area where the two surfaces overlap.
 		/// </summary>
-		static public void Composite(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, byte[] propStoreMap)
+		static public void Composite(PdfRenderingSurface destination, PdfRenderingSurface source, int opacity, byte[] buffer)
 		{
-			BoundingBox b = BoundingBox.Intersect(variableToken.Bounds, rootSession.Bounds);
+			BoundingBox b = BoundingBox.Intersect(destination.Bounds, source.Bounds);
 
 			int x = b.X1;
 			int y = b.Y1;
@@ -30,29 +30,29 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// One row buffer is allocated once and reused for every row. It is sized from the
 			// source's component count because GetSpan fills it from the source.
-			byte[] variableMap = new byte[width * rootSession.BuildControl];
+			byte[] variableMap = new byte[width * source.BuildControl];
 
 			while (height-- > 0)
 			{
-				rootSession.GetSpan(x - rootSession.X, y - rootSession.Y, width, variableMap, 0);
+				source.GetSpan(x - source.X, y - source.Y, width, variableMap, 0);
 
-				CompositeSpan(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, userDataLength, propStoreMap);
+				CompositeSpan(destination, x, y, variableMap, 0, destination.BuildControl, width, opacity, buffer);
 
 				y++;
 			}
 		}
 
-		static public void CompositeAtOffset(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, int propStoreMap, byte[] generatorAvailable)
+		static public void CompositeAtOffset(PdfRenderingSurface destination, PdfRenderingSurface source, int offsetX, int offsetY, byte[] colorBuffer)
 		{
 			// The source bounds are moved by the offset into destination space, and only then
 			// clipped against the destination.
-			BoundingBox b = new BoundingBox(rootSession.Bounds);
+			BoundingBox b = new BoundingBox(source.Bounds);
 
-			b.X1 += userDataLength;
-			b.Y1 += propStoreMap;
-			b.X2 += userDataLength;
-			b.Y2 += propStoreMap;
-			b = BoundingBox.Intersect(b, variableToken.Bounds);
+			b.X1 += offsetX;
+			b.Y1 += offsetY;
+			b.X2 += offsetX;
+			b.Y2 += offsetY;
+			b = BoundingBox.Intersect(b, destination.Bounds);
 
 			int x = b.X1;
 			int y = b.Y1;
@@ -62,53 +62,53 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (width == 0 || height == 0)
 				return;
 
-			byte[] variableMap = new byte[width * rootSession.BuildControl];
+			byte[] variableMap = new byte[width * source.BuildControl];
 
 			while (height-- > 0)
 			{
 				// The offset is subtracted again so the read uses the source's own coordinates for
 				// the same destination pixel.
-				rootSession.GetSpan(x - rootSession.X - userDataLength, y - rootSession.Y - propStoreMap, width, variableMap, 0);
+				source.GetSpan(x - source.X - offsetX, y - source.Y - offsetY, width, variableMap, 0);
 
 				// Without a colour space the source is composited at full opacity (255). With one,
 				// the bytes are used as coverage for the fill colour.
-				if (variableToken.ColorSpace != null)
+				if (destination.ColorSpace != null)
 				{
-					FillSpan(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, generatorAvailable);
+					FillSpan(destination, x, y, variableMap, 0, destination.BuildControl, width, colorBuffer);
 				}
 				else
 				{
-					CompositeSpan(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, 255, generatorAvailable);
+					CompositeSpan(destination, x, y, variableMap, 0, destination.BuildControl, width, 255, colorBuffer);
 				}
 				y++;
 			}
 		}
 
-		static public void CompositeClipped(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, BoundingBox propStoreMap, byte[] generatorAvailable)
+		static public void CompositeClipped(PdfRenderingSurface destination, PdfRenderingSurface source, int opacity, BoundingBox clipBounds, byte[] colorBuffer)
 		{
 			// The clip rectangle is narrowed to the part that lies inside both surfaces before the
 			// extents are taken from it.
-			BoundingBox.Intersect(propStoreMap, variableToken.Bounds, ref propStoreMap);
+			BoundingBox.Intersect(clipBounds, destination.Bounds, ref clipBounds);
 
-			BoundingBox.Intersect(propStoreMap, rootSession.Bounds, ref propStoreMap);
+			BoundingBox.Intersect(clipBounds, source.Bounds, ref clipBounds);
 
-			int x = propStoreMap.X1;
-			int y = propStoreMap.Y1;
+			int x = clipBounds.X1;
+			int y = clipBounds.Y1;
 
-			int width = propStoreMap.X2 - propStoreMap.X1;
-			int height = propStoreMap.Y2 - propStoreMap.Y1;
+			int width = clipBounds.X2 - clipBounds.X1;
+			int height = clipBounds.Y2 - clipBounds.Y1;
 
 			if (width == 0 || height == 0)
 				return;
 
-			byte[] variableMap = new byte[width * rootSession.BuildControl];
+			byte[] variableMap = new byte[width * source.BuildControl];
 
 
 			while (height-- > 0)
 			{
-				rootSession.GetSpan(x - rootSession.X, y - rootSession.Y, width, variableMap, 0);
+				source.GetSpan(x - source.X, y - source.Y, width, variableMap, 0);
 
-				CompositeSpan(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, userDataLength, generatorAvailable);
+				CompositeSpan(destination, x, y, variableMap, 0, destination.BuildControl, width, opacity, colorBuffer);
 
 				y++;
 			}
@@ -118,36 +118,36 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Fills with a solid colour through a coverage span. Only 4-component and 2-component
 		/// destinations are handled; any other count throws.
 		/// </summary>
-		static public void FillSpan(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
+		static public void FillSpan(PdfRenderingSurface destination, int x, int y, byte[] coverage, int coverageOffset, int components, int width, byte[] color)
 		{
-			if (captionHandle == 4)
+			if (components == 4)
 			{
-				FillSpanRgba(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance);
+				FillSpanRgba(destination, x, y, coverage, coverageOffset, width, color);
 			}
-			else if (captionHandle == 2)
+			else if (components == 2)
 			{
-				FillSpanGrayAlpha(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance);
+				FillSpanGrayAlpha(destination, x, y, coverage, coverageOffset, width, color);
 			}
 			else
 				throw new NotImplementedException();
 		}
 
-		static public void FillSpanGrayAlpha(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		static public void FillSpanGrayAlpha(PdfRenderingSurface destination, int x, int y, byte[] coverage, int coverageOffset, int width, byte[] color)
 		{
 			// Adding the top bit maps 0..255 onto 0..256, so that 255 becomes exactly 256 and ">>
 			// 8" acts as a division by 256 with no loss at full value. For example, 255 -> 256,
 			// 128 -> 129 and 127 -> 127.
-			int la = urlHandle[1] + (urlHandle[1] >> 7);
-			int source = urlHandle[0];
+			int la = color[1] + (color[1] >> 7);
+			int source = color[0];
 			int ta = 0;
 
-			byte[] variableMap = new byte[captionHandle * 2];
+			byte[] variableMap = new byte[width * 2];
 
-			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, variableMap, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, width, variableMap, 0);
 
-			for (int i = 0; i < captionHandle; i++)
+			for (int i = 0; i < width; i++)
 			{
-				ta = propStoreMap[generatorAvailable++];
+				ta = coverage[coverageOffset++];
 
 				// Coverage and colour alpha are combined into the same 0..256 range. The result
 				// reaches 256 only when both are 255, because (255 + 1) * 256 >> 8 = 256.
@@ -174,25 +174,25 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 			}
 
-			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, variableMap, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, width, variableMap, 0);
 		}
 
-		static public void FillSpanRgba(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		static public void FillSpanRgba(PdfRenderingSurface destination, int x, int y, byte[] coverage, int coverageOffset, int width, byte[] color)
 		{
-			int a = urlHandle[3] + (urlHandle[3] >> 7);
-			int r = urlHandle[0];
-			int g = urlHandle[1];
-			int b = urlHandle[2];
+			int a = color[3] + (color[3] >> 7);
+			int r = color[0];
+			int g = color[1];
+			int b = color[2];
 
 			int ta = 0;
 
-			byte[] variableMap = new byte[captionHandle * 4];
+			byte[] variableMap = new byte[width * 4];
 
-			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, variableMap, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, width, variableMap, 0);
 
-			for (int i = 0; i < captionHandle; i++)
+			for (int i = 0; i < width; i++)
 			{
-				ta = propStoreMap[generatorAvailable++];
+				ta = coverage[coverageOffset++];
 
 				ta = (ta + (ta >> 7)) * a >> 8;
 
@@ -214,15 +214,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 						// At full coverage the colour bytes are copied directly instead of
 						// interpolated.
-						variableMap[4 * i] = urlHandle[0];
-						variableMap[4 * i + 1] = urlHandle[1];
-						variableMap[4 * i + 2] = urlHandle[2];
+						variableMap[4 * i] = color[0];
+						variableMap[4 * i + 1] = color[1];
+						variableMap[4 * i + 2] = color[2];
 						variableMap[4 * i + 3] = (byte)255;
 					}
 				}
 			}
 
-			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, variableMap, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, width, variableMap, 0);
 		}
 
 		/// <summary>
@@ -230,202 +230,202 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// 4 or n components. Between 1 and 254 the scaled routines are used. At 0, or below,
 		/// nothing is written.
 		/// </summary>
-		static public void CompositeSpan(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, byte[] activeHandler)
+		static public void CompositeSpan(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int components, int width, int opacity, byte[] buffer)
 		{
-			if (propStoreInstance == 255)
+			if (opacity == 255)
 			{
-				if (captionHandle == 1)
+				if (components == 1)
 				{
-					CompositeOpaqueGray(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, activeHandler);
+					CompositeOpaqueGray(destination, x, y, source, sourceOffset, width, buffer);
 				}
-				else if (captionHandle == 2)
+				else if (components == 2)
 				{
-					CompositeOpaqueGrayAlpha(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, activeHandler);
+					CompositeOpaqueGrayAlpha(destination, x, y, source, sourceOffset, width, buffer);
 				}
-				else if (captionHandle == 4)
+				else if (components == 4)
 				{
-					CompositeOpaqueRgba(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, activeHandler);
+					CompositeOpaqueRgba(destination, x, y, source, sourceOffset, width, buffer);
 				}
 				else
 				{
-					CompositeOpaqueAny(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, activeHandler);
+					CompositeOpaqueAny(destination, x, y, source, sourceOffset, components, width, buffer);
 				}
 			}
 			else
-				if (propStoreInstance > 0)
+				if (opacity > 0)
 			{
-				if (captionHandle == 2)
+				if (components == 2)
 				{
-					CompositeScaledGrayAlpha(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance, activeHandler);
+					CompositeScaledGrayAlpha(destination, x, y, source, sourceOffset, width, opacity, buffer);
 				}
-				else if (captionHandle == 4)
+				else if (components == 4)
 				{
-					CompositeScaledRgba(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance, activeHandler);
+					CompositeScaledRgba(destination, x, y, source, sourceOffset, width, opacity, buffer);
 				}
 				else
 				{
-					CompositeScaledAny(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler);
+					CompositeScaledAny(destination, x, y, source, sourceOffset, components, width, opacity, buffer);
 				}
 			}
 		}
 
-		static public void CompositeOpaqueGray(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		static public void CompositeOpaqueGray(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int width, byte[] buffer)
 		{
 			int ba = 0;
 			int j = 0;
 
-			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 
-			while (j < captionHandle)
+			while (j < width)
 			{
 				// The single component is read as the alpha before the index is advanced.
-				ba = ColorMath.Widen(255 - propStoreMap[generatorAvailable]);
-				urlHandle[j] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.Scale(urlHandle[j], ba));
+				ba = ColorMath.Widen(255 - source[sourceOffset]);
+				buffer[j] = (byte)(source[sourceOffset++] + ColorMath.Scale(buffer[j], ba));
 				j++;
 			}
 
-			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 		}
 
-		static public void CompositeOpaqueGrayAlpha(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		static public void CompositeOpaqueGrayAlpha(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int width, byte[] buffer)
 		{
 			int ba = 0;
 			int i = 0;
 
-			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 
-			while (i < captionHandle)
+			while (i < width)
 			{
 				// For 2-component pixels the alpha is the second byte of each pair. It is read
 				// before the two increments move the index past it.
-				ba = ColorMath.Widen(255 - propStoreMap[generatorAvailable + 1]);
+				ba = ColorMath.Widen(255 - source[sourceOffset + 1]);
 
-				urlHandle[2 * i] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.Scale(urlHandle[2 * i], ba));
-				urlHandle[2 * i + 1] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.Scale(urlHandle[2 * i + 1], ba));
+				buffer[2 * i] = (byte)(source[sourceOffset++] + ColorMath.Scale(buffer[2 * i], ba));
+				buffer[2 * i + 1] = (byte)(source[sourceOffset++] + ColorMath.Scale(buffer[2 * i + 1], ba));
 				i++;
 			}
 
-			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 		}
 
-		static public void CompositeOpaqueRgba(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		static public void CompositeOpaqueRgba(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int width, byte[] buffer)
 		{
 			int ba = 0;
 			int j = 0;
-			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 
-			while (j < captionHandle)
+			while (j < width)
 			{
 				// For 4-component pixels the alpha is the fourth byte. All four channels share the
 				// factor computed from it.
-				ba = ColorMath.Widen(255 - propStoreMap[generatorAvailable + 3]);
-				urlHandle[4 * j] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.Scale(urlHandle[4 * j], ba));
-				urlHandle[4 * j + 1] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.Scale(urlHandle[4 * j + 1], ba));
-				urlHandle[4 * j + 2] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.Scale(urlHandle[4 * j + 2], ba));
-				urlHandle[4 * j + 3] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.Scale(urlHandle[4 * j + 3], ba));
+				ba = ColorMath.Widen(255 - source[sourceOffset + 3]);
+				buffer[4 * j] = (byte)(source[sourceOffset++] + ColorMath.Scale(buffer[4 * j], ba));
+				buffer[4 * j + 1] = (byte)(source[sourceOffset++] + ColorMath.Scale(buffer[4 * j + 1], ba));
+				buffer[4 * j + 2] = (byte)(source[sourceOffset++] + ColorMath.Scale(buffer[4 * j + 2], ba));
+				buffer[4 * j + 3] = (byte)(source[sourceOffset++] + ColorMath.Scale(buffer[4 * j + 3], ba));
 
 				j++;
 			}
 
-			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 		}
 
-		static public void CompositeOpaqueAny(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
+		static public void CompositeOpaqueAny(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int components, int width, byte[] buffer)
 		{
 			int ba = 0;
 			int k = 0;
-			while (urlHandle-- > 0)
+			while (width-- > 0)
 			{
 				// The last component of each n-component pixel is taken as its alpha.
-				ba = ColorMath.Widen(255 - propStoreMap[generatorAvailable + captionHandle - 1]);
+				ba = ColorMath.Widen(255 - source[sourceOffset + components - 1]);
 
 				k = 0;
 
 				// The pixel is read into the scratch buffer at offset 128 and the result is
 				// written from offset 0. The buffer must therefore hold at least 128 +
 				// component-count bytes, and the two areas must not overlap.
-				int apm = variableToken.GetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 128);
+				int apm = destination.GetPixel(x - destination.X, y - destination.Y, buffer, 128);
 
-				while (k < captionHandle)
+				while (k < components)
 				{
-					propStoreInstance[k] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.Scale(propStoreInstance[128 + k], ba));
+					buffer[k] = (byte)(source[sourceOffset++] + ColorMath.Scale(buffer[128 + k], ba));
 					k++;
 				}
 
-				variableToken.SetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
-				rootSession++;
+				destination.SetPixel(x - destination.X, y - destination.Y, buffer, 0);
+				x++;
 			}
 		}
 
-		static public void CompositeScaledGrayAlpha(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
+		static public void CompositeScaledGrayAlpha(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int width, int opacity, byte[] buffer)
 		{
 			// The opacity is transformed once here, not once per pixel.
-			urlHandle = ColorMath.Widen(urlHandle);
+			opacity = ColorMath.Widen(opacity);
 
 			int ba = 0;
 
-			while (captionHandle-- > 0)
+			while (width-- > 0)
 			{
 				// The per-pixel factor combines the source alpha (second byte) with the
 				// transformed opacity.
-				ba = ColorMath.Scale(propStoreMap[generatorAvailable + 1], urlHandle);
+				ba = ColorMath.Scale(source[sourceOffset + 1], opacity);
 
-				int apm = variableToken.GetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
+				int apm = destination.GetPixel(x - destination.X, y - destination.Y, buffer, 0);
 
-				propStoreInstance[0] = (byte)ColorMath.Lerp(propStoreMap[generatorAvailable++], propStoreInstance[0], ba);
-				propStoreInstance[1] = (byte)ColorMath.Lerp(propStoreMap[generatorAvailable++], propStoreInstance[1], ba);
+				buffer[0] = (byte)ColorMath.Lerp(source[sourceOffset++], buffer[0], ba);
+				buffer[1] = (byte)ColorMath.Lerp(source[sourceOffset++], buffer[1], ba);
 
-				variableToken.SetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
-				rootSession++;
+				destination.SetPixel(x - destination.X, y - destination.Y, buffer, 0);
+				x++;
 			}
 		}
 
-		static public void CompositeScaledRgba(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
+		static public void CompositeScaledRgba(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int width, int opacity, byte[] buffer)
 		{
-			urlHandle = ColorMath.Widen(urlHandle);
+			opacity = ColorMath.Widen(opacity);
 
 			int ba = 0;
 
-			while (captionHandle-- > 0)
+			while (width-- > 0)
 			{
-				ba = ColorMath.Scale(propStoreMap[generatorAvailable + 3], urlHandle);
-				int apm = variableToken.GetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
+				ba = ColorMath.Scale(source[sourceOffset + 3], opacity);
+				int apm = destination.GetPixel(x - destination.X, y - destination.Y, buffer, 0);
 
-				propStoreInstance[0] = (byte)ColorMath.Lerp(propStoreMap[generatorAvailable++], propStoreInstance[0], ba);
-				propStoreInstance[1] = (byte)ColorMath.Lerp(propStoreMap[generatorAvailable++], propStoreInstance[1], ba);
-				propStoreInstance[2] = (byte)ColorMath.Lerp(propStoreMap[generatorAvailable++], propStoreInstance[2], ba);
-				propStoreInstance[3] = (byte)ColorMath.Lerp(propStoreMap[generatorAvailable++], propStoreInstance[3], ba);
+				buffer[0] = (byte)ColorMath.Lerp(source[sourceOffset++], buffer[0], ba);
+				buffer[1] = (byte)ColorMath.Lerp(source[sourceOffset++], buffer[1], ba);
+				buffer[2] = (byte)ColorMath.Lerp(source[sourceOffset++], buffer[2], ba);
+				buffer[3] = (byte)ColorMath.Lerp(source[sourceOffset++], buffer[3], ba);
 
-				variableToken.SetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
-				rootSession++;
+				destination.SetPixel(x - destination.X, y - destination.Y, buffer, 0);
+				x++;
 			}
 		}
 
-		static public void CompositeScaledAny(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, byte[] activeHandler)
+		static public void CompositeScaledAny(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int components, int width, int opacity, byte[] buffer)
 		{
 			int k = 0;
 
 			// The opacity is transformed once, before the loop.
-			propStoreInstance = ColorMath.Widen(propStoreInstance);
+			opacity = ColorMath.Widen(opacity);
 
 			int ba = 0;
 
-			while (urlHandle-- > 0)
+			while (width-- > 0)
 			{
-				ba = ColorMath.Scale(propStoreMap[generatorAvailable + captionHandle - 1], propStoreInstance);
+				ba = ColorMath.Scale(source[sourceOffset + components - 1], opacity);
 
 				k = 0;
 
-				int apm = variableToken.GetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, activeHandler, 128);
+				int apm = destination.GetPixel(x - destination.X, y - destination.Y, buffer, 128);
 
-				while (k < captionHandle)
+				while (k < components)
 				{
-					activeHandler[k] = (byte)ColorMath.Lerp(propStoreMap[generatorAvailable++], activeHandler[128 + k], ba);
+					buffer[k] = (byte)ColorMath.Lerp(source[sourceOffset++], buffer[128 + k], ba);
 					k++;
 				}
 
-				variableToken.SetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, activeHandler, 0);
-				rootSession++;
+				destination.SetPixel(x - destination.X, y - destination.Y, buffer, 0);
+				x++;
 			}
 		}
 
@@ -433,11 +433,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Composites the source onto the destination through a third surface that holds a one-byte
 		/// mask per pixel. Only the area shared by all three surfaces is processed.
 		/// </summary>
-		static public void CompositeMasked(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength)
+		static public void CompositeMasked(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask)
 		{
-			BoundingBox b = BoundingBox.Intersect(variableToken.Bounds, rootSession.Bounds);
+			BoundingBox b = BoundingBox.Intersect(destination.Bounds, source.Bounds);
 
-			b = BoundingBox.Intersect(b, userDataLength.Bounds);
+			b = BoundingBox.Intersect(b, mask.Bounds);
 
 			int x = b.X1;
 			int y = b.Y1;
@@ -448,11 +448,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (width == 0 || height == 0)
 				return;
 
-			int storageInfo = rootSession.BuildControl;
+			int storageInfo = source.BuildControl;
 
 			while (height-- > 0)
 			{
-				CompositeMaskedSpan(variableToken, rootSession, userDataLength, x, y, storageInfo, width);
+				CompositeMaskedSpan(destination, source, mask, x, y, storageInfo, width);
 
 				y++;
 			}
@@ -461,33 +461,33 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Dispatch by the source component count: 2, 4, or general n.
 		/// </summary>
-		static public void CompositeMaskedSpan(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle, int urlHandle)
+		static public void CompositeMaskedSpan(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int components, int width)
 		{
-			if (captionHandle == 2)
+			if (components == 2)
 			{
-				CompositeMaskedGrayAlpha(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle);
+				CompositeMaskedGrayAlpha(destination, source, mask, x, y, width);
 			}
-			else if (captionHandle == 4)
+			else if (components == 4)
 			{
-				CompositeMaskedRgba(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle);
+				CompositeMaskedRgba(destination, source, mask, x, y, width);
 			}
 			else
 			{
-				CompositeMaskedAny(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle);
+				CompositeMaskedAny(destination, source, mask, x, y, components, width);
 			}
 		}
 
-		static public void CompositeMaskedGrayAlpha(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle)
+		static public void CompositeMaskedGrayAlpha(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int width)
 		{
 			byte[] cb = new byte[2];
 			byte[] bb = new byte[2];
 			byte[] sa = new byte[1];
 
-			while (captionHandle-- > 0)
+			while (width-- > 0)
 			{
-				int apm = rootSession.GetPixel(propStoreMap - rootSession.X, generatorAvailable - rootSession.Y, cb, 0);
-				int apm2 = variableToken.GetPixel(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, bb, 0);
-				int apm3 = userDataLength.GetPixel(propStoreMap - userDataLength.X, generatorAvailable - userDataLength.Y, sa, 0);
+				int apm = source.GetPixel(x - source.X, y - source.Y, cb, 0);
+				int apm2 = destination.GetPixel(x - destination.X, y - destination.Y, bb, 0);
+				int apm3 = mask.GetPixel(x - mask.X, y - mask.Y, sa, 0);
 
 				int ba = sa[0];
 
@@ -503,30 +503,30 @@ namespace Mivoza.Pdf.Render.NetStandard
 				bb[1] = (byte)ColorMath.ScaleSum(cb[1], ba, bb[1], ga);
 				bb[0] = (byte)ColorMath.ScaleSum(cb[0], ba, bb[0], ga);
 
-				variableToken.SetPixel(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, bb, 0);
+				destination.SetPixel(x - destination.X, y - destination.Y, bb, 0);
 
-				propStoreMap++;
+				x++;
 			}
 		}
 
-		static public void CompositeMaskedRgba(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle)
+		static public void CompositeMaskedRgba(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int width)
 		{
-			int fa = variableToken.BuildControl;
+			int fa = destination.BuildControl;
 
-			byte[] a = new byte[captionHandle * rootSession.BuildControl];
-			byte[] b = new byte[captionHandle * fa];
-			byte[] sa = new byte[captionHandle];
+			byte[] a = new byte[width * source.BuildControl];
+			byte[] b = new byte[width * fa];
+			byte[] sa = new byte[width];
 
-			rootSession.GetSpan(propStoreMap - rootSession.X, generatorAvailable - rootSession.Y, captionHandle, a, 0);
+			source.GetSpan(x - source.X, y - source.Y, width, a, 0);
 			int i = 0;
 
-			variableToken.GetSpan(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, captionHandle, b, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, width, b, 0);
 			int m = 0;
 
-			userDataLength.GetSpan(propStoreMap - userDataLength.X, generatorAvailable - userDataLength.Y, captionHandle, sa, 0);
+			mask.GetSpan(x - mask.X, y - mask.Y, width, sa, 0);
 			int n = 0;
 
-			int captionIndex = captionHandle;
+			int captionIndex = width;
 
 			int ga;
 
@@ -568,24 +568,24 @@ namespace Mivoza.Pdf.Render.NetStandard
 				m += 4;
 			}
 
-			variableToken.SetSpan(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, captionHandle, b, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, width, b, 0);
 		}
 
-		static public void CompositeMaskedAny(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle, int urlHandle)
+		static public void CompositeMaskedAny(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int components, int width)
 		{
 			byte[] sa;
-			sa = new byte[rootSession.BuildControl];
+			sa = new byte[source.BuildControl];
 			byte[] ra;
-			ra = new byte[variableToken.BuildControl];
+			ra = new byte[destination.BuildControl];
 			byte[] beckoningToken = new byte[1];
 			int a = 0;
 
-			while (urlHandle-- > 0)
+			while (width-- > 0)
 			{
 				a = 0;
-				int apm = rootSession.GetPixel(propStoreMap - rootSession.X, generatorAvailable - rootSession.Y, sa, 0);
-				int apm2 = variableToken.GetPixel(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, ra, 0);
-				int apm3 = userDataLength.GetPixel(propStoreMap - userDataLength.X, generatorAvailable - userDataLength.Y, beckoningToken, 0);
+				int apm = source.GetPixel(x - source.X, y - source.Y, sa, 0);
+				int apm2 = destination.GetPixel(x - destination.X, y - destination.Y, ra, 0);
+				int apm3 = mask.GetPixel(x - mask.X, y - mask.Y, beckoningToken, 0);
 
 				int ga = beckoningToken[0];
 
@@ -598,14 +598,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				orderData = ColorMath.Widen(orderData);
 
-				while (a < captionHandle)
+				while (a < components)
 				{
 					ra[a] = (byte)ColorMath.ScaleSum(sa[a], ga, ra[a], orderData);
 					a++;
 				}
 
-				variableToken.SetPixel(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, ra, 0);
-				propStoreMap++;
+				destination.SetPixel(x - destination.X, y - destination.Y, ra, 0);
+				x++;
 			}
 		}
 
@@ -613,9 +613,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Composites with a blend mode. Non-separable modes are handled only for 4-component
 		/// sources; every other case takes the separable path.
 		/// </summary>
-		static public void CompositeBlended(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, byte[] propStoreMap, PdfBlendMode generatorAvailable)
+		static public void CompositeBlended(PdfRenderingSurface destination, PdfRenderingSurface source, int opacity, byte[] buffer, PdfBlendMode blendMode)
 		{
-			BoundingBox b = BoundingBox.Intersect(variableToken.Bounds, rootSession.Bounds);
+			BoundingBox b = BoundingBox.Intersect(destination.Bounds, source.Bounds);
 
 			int x = b.X1;
 			int y = b.Y1;
@@ -625,17 +625,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if ((width | height) == 0)
 				return;
 
-			byte[] sa = new byte[width * rootSession.BuildControl];
+			byte[] sa = new byte[width * source.BuildControl];
 
 			// This relies on the enum order: every mode from Hue onward is treated as
 			// non-separable.
-			if (rootSession.BuildControl == 4 && generatorAvailable >= PdfBlendMode.Hue)
+			if (source.BuildControl == 4 && blendMode >= PdfBlendMode.Hue)
 			{
 				while (height-- > 0)
 				{
-					rootSession.GetSpan(x - rootSession.X, y - rootSession.Y, width, sa, 0);
+					source.GetSpan(x - source.X, y - source.Y, width, sa, 0);
 
-					BlendSpanNonSeparable(variableToken, x, y, sa, 0, width, generatorAvailable, propStoreMap);
+					BlendSpanNonSeparable(destination, x, y, sa, 0, width, blendMode, buffer);
 
 					y++;
 				}
@@ -644,34 +644,34 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			while (height-- > 0)
 			{
-				rootSession.GetSpan(x - rootSession.X, y - rootSession.Y, width, sa, 0);
+				source.GetSpan(x - source.X, y - source.Y, width, sa, 0);
 
-				BlendSpanSeparable(variableToken, x, y, sa, 0, width, generatorAvailable, propStoreMap);
+				BlendSpanSeparable(destination, x, y, sa, 0, width, blendMode, buffer);
 
 				y++;
 			}
 		}
 
-		static public void BlendSpanSeparable(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, PdfBlendMode urlHandle, byte[] propStoreInstance)
+		static public void BlendSpanSeparable(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int width, PdfBlendMode blendMode, byte[] buffer)
 		{
 			// The last destination component is alpha, so dca is both its index and the number of
 			// colour components.
-			int ema = variableToken.BuildControl; // dst components number
+			int ema = destination.BuildControl; // dst components number
 
-			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, propStoreInstance, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 
 			int j = 0;
 			int i;
 
 			int dca = ema - 1;
 
-			int pixelCount = captionHandle;
+			int pixelCount = width;
 
 			while (pixelCount-- > 0)
 			{
 				//alpha
-				int sa = propStoreMap[generatorAvailable + dca];
-				int da = propStoreInstance[j + dca];
+				int sa = source[sourceOffset + dca];
+				int da = buffer[j + dca];
 				int a = ColorMath.Multiply(sa, da);
 
 				// Reciprocal in 8.8 fixed point, used to un-premultiply. For example, sa = 128
@@ -683,12 +683,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 				i = 0;
 				while (i < dca)
 				{
-					int scm = (propStoreMap[generatorAvailable + i] * isa) >> 8;
-					int dcm = (propStoreInstance[j + i] * ida) >> 8;
+					int scm = (source[sourceOffset + i] * isa) >> 8;
+					int dcm = (buffer[j + i] * ida) >> 8;
 					// Any mode not listed below leaves the blend result at 255.
 					int bm = 255;
 
-					switch (urlHandle)
+					switch (blendMode)
 					{
 						case PdfBlendMode.Normal:
 							bm = scm;//Normal
@@ -750,31 +750,31 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					// Composite formula: (1 - sa) * dst + (1 - da) * src + a * B, where a is the
 					// product of the two alphas and B is the blended colour.
-					propStoreInstance[j + i] = (byte)(ColorMath.Multiply(255 - sa, propStoreInstance[j + i]) + ColorMath.Multiply(255 - da, propStoreMap[generatorAvailable + i]) + ColorMath.Multiply(a, bm));
+					buffer[j + i] = (byte)(ColorMath.Multiply(255 - sa, buffer[j + i]) + ColorMath.Multiply(255 - da, source[sourceOffset + i]) + ColorMath.Multiply(a, bm));
 
 					i++;
 
 				}
 
 				//alpha
-				propStoreInstance[j + i] = (byte)(da + sa - a);
+				buffer[j + i] = (byte)(da + sa - a);
 
 				// Both spans advance by the destination component count, so source and destination
 				// are assumed to share a layout.
-				generatorAvailable += ema;
+				sourceOffset += ema;
 				j += ema;
 			}
 
-			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, propStoreInstance, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 		}
 
 		/// <summary>
 		/// Non-separable blending for 4-byte pixels. Bytes 0, 1 and 2 are passed as the third,
 		/// second and first colour arguments, and byte 3 is alpha.
 		/// </summary>
-		static public void BlendSpanNonSeparable(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, PdfBlendMode urlHandle, byte[] propStoreInstance)
+		static public void BlendSpanNonSeparable(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int width, PdfBlendMode blendMode, byte[] buffer)
 		{
-			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, propStoreInstance, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 
 			int j = 0;
 
@@ -784,28 +784,28 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int o = 255;
 			int p = 255;
 
-			int pixelCount = captionHandle;
+			int pixelCount = width;
 
 			while (pixelCount-- > 0)
 			{
 				//alpha
-				int sa = propStoreMap[generatorAvailable + 3];
-				int da = propStoreInstance[j + 3];
+				int sa = source[sourceOffset + 3];
+				int da = buffer[j + 3];
 				int a = ColorMath.Multiply(sa, da);
 
 				int isa = sa != 0 ? 0x00FF00 / sa : 0;
 				int ida = da != 0 ? 0x00FF00 / da : 0;
 
-				int scrr = (propStoreMap[generatorAvailable + 2] * isa) >> 8;
-				int scrg = (propStoreMap[generatorAvailable + 1] * isa) >> 8;
-				int scrb = (propStoreMap[generatorAvailable + 0] * isa) >> 8;
+				int scrr = (source[sourceOffset + 2] * isa) >> 8;
+				int scrg = (source[sourceOffset + 1] * isa) >> 8;
+				int scrb = (source[sourceOffset + 0] * isa) >> 8;
 
-				int dcrr = (propStoreInstance[j + 2] * ida) >> 8;
-				int dcrg = (propStoreInstance[j + 1] * ida) >> 8;
-				int dcrb = (propStoreInstance[j + 0] * ida) >> 8;
+				int dcrr = (buffer[j + 2] * ida) >> 8;
+				int dcrg = (buffer[j + 1] * ida) >> 8;
+				int dcrb = (buffer[j + 0] * ida) >> 8;
 
 
-				switch (urlHandle)
+				switch (blendMode)
 				{
 					case PdfBlendMode.Saturation:
 						ColorMath.SetSaturation(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
@@ -826,20 +826,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 						break;
 				}
 
-				propStoreInstance[j + 2] = (byte)(ColorMath.Multiply(255 - sa, propStoreInstance[j + 2]) + ColorMath.Multiply(255 - da, propStoreMap[generatorAvailable + 2]) + ColorMath.Multiply(a, psy));
-				propStoreInstance[j + 1] = (byte)(ColorMath.Multiply(255 - sa, propStoreInstance[j + 1]) + ColorMath.Multiply(255 - da, propStoreMap[generatorAvailable + 1]) + ColorMath.Multiply(a, o));
-				propStoreInstance[j] = (byte)(ColorMath.Multiply(255 - sa, propStoreInstance[j]) + ColorMath.Multiply(255 - da, propStoreMap[generatorAvailable]) + ColorMath.Multiply(a, p));
+				buffer[j + 2] = (byte)(ColorMath.Multiply(255 - sa, buffer[j + 2]) + ColorMath.Multiply(255 - da, source[sourceOffset + 2]) + ColorMath.Multiply(a, psy));
+				buffer[j + 1] = (byte)(ColorMath.Multiply(255 - sa, buffer[j + 1]) + ColorMath.Multiply(255 - da, source[sourceOffset + 1]) + ColorMath.Multiply(a, o));
+				buffer[j] = (byte)(ColorMath.Multiply(255 - sa, buffer[j]) + ColorMath.Multiply(255 - da, source[sourceOffset]) + ColorMath.Multiply(a, p));
 
 				// The alpha is written last, because the channel formulas above still need the
 				// original da through its local copy and the unmodified source alpha.
-				propStoreInstance[j + 3] = (byte)(da + sa - a);
+				buffer[j + 3] = (byte)(da + sa - a);
 
-				generatorAvailable += 4;
+				sourceOffset += 4;
 				j += 4;
 
 			}
 
-			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, propStoreInstance, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 		}
 	}
 }
