@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Linear interpolation in 16.16 fixed point: the weight is a fraction in [0, 65535]. For
         /// example, from 100 to 200 with weight 32768 gives 100 + (100 * 32768 &gt;&gt; 16) = 150.
         /// </summary>
-        private static int ToggleToolbox (int variableToken, int rootSession, int userDataLength) {
+        private static int Lerp16 (int variableToken, int rootSession, int userDataLength) {
             return variableToken + ((rootSession - variableToken) * userDataLength >> 16);
         }
 
@@ -34,15 +34,15 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// horizontal fraction, then blends the two results down by the vertical fraction. Inputs
         /// are byte values, so the result stays within 0..255.
         /// </summary>
-        private static int DisconnectSelection (int variableToken, int rootSession, int userDataLength, int propStoreMap, int generatorAvailable, int captionHandle) {
-            return ToggleToolbox(ToggleToolbox(variableToken, rootSession, generatorAvailable), ToggleToolbox(userDataLength, propStoreMap, generatorAvailable), captionHandle);
+        private static int Bilerp (int variableToken, int rootSession, int userDataLength, int propStoreMap, int generatorAvailable, int captionHandle) {
+            return Lerp16(Lerp16(variableToken, rootSession, generatorAvailable), Lerp16(userDataLength, propStoreMap, generatorAvailable), captionHandle);
         }
 
         /// <summary>
         /// Overload that writes the fetched channels at the start of the buffer.
         /// </summary>
-        private static void BatchBuildMenu (PdfRenderingSurface variableToken, int rootSession, int userDataLength, int propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle) {
-            BatchBuildMenu(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, 0);
+        private static void GetClampedPixel (PdfRenderingSurface variableToken, int rootSession, int userDataLength, int propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle) {
+            GetClampedPixel(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, 0);
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// column or row: it gets the edge pixel again instead of reading past the end. Width and
         /// height must be at least 1, or the clamp yields -1.
         /// </summary>
-        private static void BatchBuildMenu (PdfRenderingSurface variableToken, int rootSession, int userDataLength, int propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle, int propStoreInstance) {
+        private static void GetClampedPixel (PdfRenderingSurface variableToken, int rootSession, int userDataLength, int propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle, int propStoreInstance) {
             if (generatorAvailable < 0) { generatorAvailable = 0; }
             if (captionHandle < 0) { captionHandle = 0; }
             if (generatorAvailable >= rootSession) { generatorAvailable = rootSession - 1; }
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// last channel is taken as alpha. Each destination channel becomes the sampled value
         /// scaled by opacity, plus the old value scaled by what remains of the alpha.
         /// </summary>
-        private static void ConnectRegistry (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, bool dataAvailable) {
+        private static void DrawSmoothColorWithOpacity (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, bool dataAvailable) {
             int currentFormat;
             int availableTransfer = variableToken.BuildControl;
             byte[] containers = new byte[availableTransfer];
@@ -96,16 +96,16 @@ namespace Mivoza.Pdf.Render.NetStandard {
                                 int browserTracking = variableToken.GetNthPixel(nextPosition, userInfo, 0);
                                 assetHandle = generatorAvailable & 0xFFFF;
                                 localLock = captionHandle & 0xFFFF;
-                                BatchBuildMenu(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle, containers);
-                                BatchBuildMenu(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle, subtables);
-                                BatchBuildMenu(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle + 1, oldToken);
-                                BatchBuildMenu(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle + 1, entities);
+                                GetClampedPixel(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle, containers);
+                                GetClampedPixel(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle, subtables);
+                                GetClampedPixel(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle + 1, oldToken);
+                                GetClampedPixel(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle + 1, entities);
                                 // Alpha is interpolated once, before the channel loop, so every
                                 // channel is weighted by the same coverage.
-                                interval = DisconnectSelection(containers[availableTransfer - 1], subtables[availableTransfer - 1], oldToken[availableTransfer - 1], entities[availableTransfer - 1], assetHandle, localLock);
+                                interval = Bilerp(containers[availableTransfer - 1], subtables[availableTransfer - 1], oldToken[availableTransfer - 1], entities[availableTransfer - 1], assetHandle, localLock);
                                 dependencyFilter = 255 - ColorMath.Multiply(interval, parentQuery);
                                 for (currentFormat = 0; currentFormat < availableTransfer; currentFormat++) {
-                                    interval = DisconnectSelection(containers[currentFormat], subtables[currentFormat], oldToken[currentFormat], entities[currentFormat], assetHandle, localLock);
+                                    interval = Bilerp(containers[currentFormat], subtables[currentFormat], oldToken[currentFormat], entities[currentFormat], assetHandle, localLock);
                                     // The colour channels are not multiplied by alpha here, only
                                     // by opacity, so this is correct only for source data that is
                                     // already premultiplied. The alpha channel itself is updated
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Smoothed two-channel source (grey plus alpha) blended onto a four-channel destination at
         /// partial opacity. The single grey value is copied into the first three channels.
         /// </summary>
-        private static void UpdateActivator (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, bool dataAvailable) {
+        private static void DrawSmoothGrayAlphaWithOpacity (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, bool dataAvailable) {
             int availableTransfer = variableToken.BuildControl;
             byte[] containers = new byte[2];
             byte[] subtables = new byte[2];
@@ -153,15 +153,15 @@ namespace Mivoza.Pdf.Render.NetStandard {
                                 variableToken.GetNthPixel(nextPosition, userInfo, 0);
                                 assetHandle = generatorAvailable & 0xFFFF;
                                 localLock = captionHandle & 0xFFFF;
-                                BatchBuildMenu(propStoreMap, mapControl, tempSession, 2, mediaBlock, mediaHandle, containers);
-                                BatchBuildMenu(propStoreMap, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle, subtables);
-                                BatchBuildMenu(propStoreMap, mapControl, tempSession, 2, mediaBlock, mediaHandle + 1, oldToken);
-                                BatchBuildMenu(propStoreMap, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle + 1, entities);
+                                GetClampedPixel(propStoreMap, mapControl, tempSession, 2, mediaBlock, mediaHandle, containers);
+                                GetClampedPixel(propStoreMap, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle, subtables);
+                                GetClampedPixel(propStoreMap, mapControl, tempSession, 2, mediaBlock, mediaHandle + 1, oldToken);
+                                GetClampedPixel(propStoreMap, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle + 1, entities);
                                 // Channel 1 of the source is alpha. Its opacity-scaled value sets
                                 // how much of the old destination survives.
-                                dependencyFilter = DisconnectSelection(containers[1], subtables[1], oldToken[1], entities[1], assetHandle, localLock);
+                                dependencyFilter = Bilerp(containers[1], subtables[1], oldToken[1], entities[1], assetHandle, localLock);
                                 interval = 255 - ColorMath.Multiply(dependencyFilter, parentQuery);
-                                loadingItems = DisconnectSelection(containers[0], subtables[0], oldToken[0], entities[0], assetHandle, localLock);
+                                loadingItems = Bilerp(containers[0], subtables[0], oldToken[0], entities[0], assetHandle, localLock);
                                 loadingItems = ColorMath.Multiply(loadingItems, parentQuery);
                                 userInfo[0] = (byte)(loadingItems + ColorMath.Multiply(userInfo[0], interval));
                                 userInfo[1] = (byte)(loadingItems + ColorMath.Multiply(userInfo[1], interval));
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Unsmoothed sampling at partial opacity. It uses the nearest source pixel and a
         /// floating-point blend.
         /// </summary>
-        private static void DisposeSymbol (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, bool dataAvailable) {
+        private static void DrawColorWithOpacity (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, bool dataAvailable) {
             int currentFormat;
             int availableTransfer = variableToken.BuildControl;
             byte[] containers = new byte[availableTransfer];
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Unsmoothed grey-plus-alpha source onto a four-channel destination at partial opacity.
         /// The mixing matches the smoothed two-channel routine.
         /// </summary>
-        private static void SaveToolbar (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, bool dataAvailable) {
+        private static void DrawGrayAlphaWithOpacity (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, bool dataAvailable) {
             byte[] containers = new byte[2];
             byte[] userInfo = new byte[4];
             int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Smoothed sampling at full opacity. Each destination channel becomes the sampled value
         /// plus the old value scaled by (255 - alpha), as premultiplied source-over.
         /// </summary>
-        private static void JoinProcess (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, bool parentQuery) {
+        private static void DrawSmoothColorOpaque (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, bool parentQuery) {
             int currentFormat;
             int availableTransfer = variableToken.BuildControl;
             byte[] containers = new byte[availableTransfer];
@@ -293,15 +293,15 @@ namespace Mivoza.Pdf.Render.NetStandard {
                                 int compactColumns = variableToken.GetNthPixel(nextPosition, userInfo, 0);
                                 assetHandle = generatorAvailable & 0xFFFF;
                                 localLock = captionHandle & 0xFFFF;
-                                BatchBuildMenu(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle, containers);
-                                BatchBuildMenu(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle, subtables);
-                                BatchBuildMenu(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle + 1, oldToken);
-                                BatchBuildMenu(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle + 1, entities);
+                                GetClampedPixel(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle, containers);
+                                GetClampedPixel(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle, subtables);
+                                GetClampedPixel(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle + 1, oldToken);
+                                GetClampedPixel(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle + 1, entities);
                                 // At full opacity, alpha is used unscaled, so the old pixel
                                 // survives only where coverage is below 255.
-                                loadingItems = 255 - DisconnectSelection(containers[availableTransfer - 1], subtables[availableTransfer - 1], oldToken[availableTransfer - 1], entities[availableTransfer - 1], assetHandle, localLock);
+                                loadingItems = 255 - Bilerp(containers[availableTransfer - 1], subtables[availableTransfer - 1], oldToken[availableTransfer - 1], entities[availableTransfer - 1], assetHandle, localLock);
                                 for (currentFormat = 0; currentFormat < availableTransfer; currentFormat++) {
-                                    interval = DisconnectSelection(containers[currentFormat], subtables[currentFormat], oldToken[currentFormat], entities[currentFormat], assetHandle, localLock);
+                                    interval = Bilerp(containers[currentFormat], subtables[currentFormat], oldToken[currentFormat], entities[currentFormat], assetHandle, localLock);
                                     userInfo[currentFormat] = (byte)(interval + ColorMath.Multiply(userInfo[currentFormat], loadingItems));
                                 }
                                 variableToken.SetNthPixel(nextPosition, userInfo, 0);
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// <summary>
         /// Smoothed grey-plus-alpha source onto a four-channel destination at full opacity.
         /// </summary>
-        private static void NavigateMemory (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, bool parentQuery) {
+        private static void DrawSmoothGrayAlphaOpaque (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, bool parentQuery) {
             byte[] containers = new byte[2];
             byte[] subtables = new byte[2];
             byte[] oldToken = new byte[2];
@@ -339,13 +339,13 @@ namespace Mivoza.Pdf.Render.NetStandard {
                                 int outputQuery = variableToken.GetNthPixel(nextPosition, userInfo, 0);
                                 assetHandle = generatorAvailable & 0xFFFF;
                                 localLock = captionHandle & 0xFFFF;
-                                BatchBuildMenu(propStoreMap, mapControl, tempSession, 2, mediaBlock, mediaHandle, containers);
-                                BatchBuildMenu(propStoreMap, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle, subtables);
-                                BatchBuildMenu(propStoreMap, mapControl, tempSession, 2, mediaBlock, mediaHandle + 1, oldToken);
-                                BatchBuildMenu(propStoreMap, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle + 1, entities);
-                                interval = DisconnectSelection(containers[1], subtables[1], oldToken[1], entities[1], assetHandle, localLock);
+                                GetClampedPixel(propStoreMap, mapControl, tempSession, 2, mediaBlock, mediaHandle, containers);
+                                GetClampedPixel(propStoreMap, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle, subtables);
+                                GetClampedPixel(propStoreMap, mapControl, tempSession, 2, mediaBlock, mediaHandle + 1, oldToken);
+                                GetClampedPixel(propStoreMap, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle + 1, entities);
+                                interval = Bilerp(containers[1], subtables[1], oldToken[1], entities[1], assetHandle, localLock);
                                 loadingItems = 255 - interval;
-                                condition = DisconnectSelection(containers[0], subtables[0], oldToken[0], entities[0], assetHandle, localLock);
+                                condition = Bilerp(containers[0], subtables[0], oldToken[0], entities[0], assetHandle, localLock);
                                 userInfo[0] = (byte)(condition + ColorMath.Multiply(userInfo[0], loadingItems));
                                 userInfo[1] = (byte)(condition + ColorMath.Multiply(userInfo[1], loadingItems));
                                 userInfo[2] = (byte)(condition + ColorMath.Multiply(userInfo[2], loadingItems));
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Unsmoothed sampling at full opacity. It reads the whole destination row once, edits it
         /// in a buffer and writes it back, rather than working pixel by pixel.
         /// </summary>
-        private static void InsertGroup (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, bool parentQuery) {
+        private static void DrawColorOpaque (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, bool parentQuery) {
             int currentFormat;
             int availableTransfer = variableToken.BuildControl;
             // The source buffer is sized by the source channel count, but only the destination
@@ -421,7 +421,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// <summary>
         /// Unsmoothed grey-plus-alpha source onto a four-channel destination at full opacity.
         /// </summary>
-        private static void AllocateCommand (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, bool parentQuery) {
+        private static void DrawGrayAlphaOpaque (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, bool parentQuery) {
             byte[] containers = new byte[2];
             byte[] userInfo = new byte[4];
             int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
@@ -457,7 +457,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Smoothed stencil-mask path. Only the first channel of each source pixel is read as
         /// coverage, and the destination is tinted toward the mask colour by that coverage.
         /// </summary>
-        private static void DetachDatabase (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, byte[] parentQuery, int dataAvailable, bool nextContainer) {
+        private static void DrawSmoothMask (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, byte[] parentQuery, int dataAvailable, bool nextContainer) {
             int currentFormat;
             int availableTransfer = variableToken.BuildControl;
             // The last entry of the mask colour, read at the given offset, scales the coverage.
@@ -479,12 +479,12 @@ namespace Mivoza.Pdf.Render.NetStandard {
                         localLock = captionHandle & 0xFFFF;
                         // Each neighbour is fetched as a single channel into its own slot of one
                         // four-byte buffer.
-                        BatchBuildMenu(propStoreMap, mapControl, tempSession, 1, mediaBlock, mediaHandle, containers, 0);
-                        BatchBuildMenu(propStoreMap, mapControl, tempSession, 1, mediaBlock + 1, mediaHandle, containers, 1);
-                        BatchBuildMenu(propStoreMap, mapControl, tempSession, 1, mediaBlock, mediaHandle + 1, containers, 2);
-                        BatchBuildMenu(propStoreMap, mapControl, tempSession, 1, mediaBlock + 1, mediaHandle + 1, containers, 3);
+                        GetClampedPixel(propStoreMap, mapControl, tempSession, 1, mediaBlock, mediaHandle, containers, 0);
+                        GetClampedPixel(propStoreMap, mapControl, tempSession, 1, mediaBlock + 1, mediaHandle, containers, 1);
+                        GetClampedPixel(propStoreMap, mapControl, tempSession, 1, mediaBlock, mediaHandle + 1, containers, 2);
+                        GetClampedPixel(propStoreMap, mapControl, tempSession, 1, mediaBlock + 1, mediaHandle + 1, containers, 3);
                         previousRoot = ColorMath.Scale(
-                            ColorMath.Widen(DisconnectSelection(containers[0], containers[1], containers[2], containers[3], assetHandle, localLock)), loadFrame);
+                            ColorMath.Widen(Bilerp(containers[0], containers[1], containers[2], containers[3], assetHandle, localLock)), loadFrame);
 
                         // Colour channels move toward the mask colour. The last destination
                         // channel is handled after the loop with 255 as its target, so alpha
@@ -506,7 +506,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Unsmoothed stencil-mask path. Like the other row-buffer routine, it reads the span,
         /// tints it in place and writes it back in one call.
         /// </summary>
-        private static void HideOptions (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, byte[] parentQuery, int dataAvailable, bool nextContainer) {
+        private static void DrawMask (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, byte[] parentQuery, int dataAvailable, bool nextContainer) {
             int currentFormat;
             int availableTransfer = variableToken.BuildControl;
             int loadFrame = parentQuery[dataAvailable + availableTransfer - 1];
@@ -555,14 +555,14 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Dispatch for smoothed colour sources. Opacity 255 takes the cheaper full-opacity path,
         /// and opacity 0 draws nothing.
         /// </summary>
-        private static void RemoveConfig (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
+        private static void DrawSmoothColorRow (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
             if (parentQuery == 0xFF)
             {
-                JoinProcess(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, categoryHandle);
+                DrawSmoothColorOpaque(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, categoryHandle);
             }
             else if (parentQuery > 0)
             {
-                ConnectRegistry(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, parentQuery, categoryHandle);
+                DrawSmoothColorWithOpacity(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, parentQuery, categoryHandle);
             }
         }
 
@@ -570,14 +570,14 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Dispatch for smoothed grey-plus-alpha sources on a four-channel destination. Opacity 255
         /// and 0 are treated as in the colour dispatch.
         /// </summary>
-        private static void ResolveMemory (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
+        private static void DrawSmoothGrayAlphaRow (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
             if (parentQuery == 0xFF)
             {
-                NavigateMemory(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, categoryHandle);
+                DrawSmoothGrayAlphaOpaque(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, categoryHandle);
             }
             else if (parentQuery > 0)
             {
-                UpdateActivator(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, parentQuery, categoryHandle);
+                DrawSmoothGrayAlphaWithOpacity(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, parentQuery, categoryHandle);
             }
         }
 
@@ -585,40 +585,40 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Dispatch for unsmoothed colour sources. Opacity 255 and 0 are treated as in the other
         /// dispatch routines.
         /// </summary>
-        private static void SortTextFile (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
+        private static void DrawColorRow (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
             if (parentQuery == 0xFF)
             {
-                InsertGroup(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, categoryHandle);
+                DrawColorOpaque(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, categoryHandle);
             }
             else if (parentQuery > 0)
             {
-                DisposeSymbol(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, parentQuery, categoryHandle);
+                DrawColorWithOpacity(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, parentQuery, categoryHandle);
             }
         }
 
         /// <summary>
         /// Dispatch for unsmoothed grey-plus-alpha sources.
         /// </summary>
-        private static void FreePlugin (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
+        private static void DrawGrayAlphaRow (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
             if (parentQuery == 0xFF)
             {
-                AllocateCommand(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, categoryHandle);
+                DrawGrayAlphaOpaque(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, categoryHandle);
             }
             else if (parentQuery > 0)
             {
-                SaveToolbar(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, parentQuery, categoryHandle);
+                DrawGrayAlphaWithOpacity(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, parentQuery, categoryHandle);
             }
         }
 
         /// <summary>
         /// The mask paths ignore opacity.
         /// </summary>
-        private static void PublishDevice (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
-            DetachDatabase(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, dataAvailable, nextContainer, categoryHandle);
+        private static void DrawSmoothMaskRow (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
+            DrawSmoothMask(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, dataAvailable, nextContainer, categoryHandle);
         }
 
-        private static void Uncheck (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
-            HideOptions(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, dataAvailable, nextContainer, categoryHandle);
+        private static void DrawMaskRow (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
+            DrawMask(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, dataAvailable, nextContainer, categoryHandle);
         }
 
         #endregion
@@ -699,27 +699,27 @@ namespace Mivoza.Pdf.Render.NetStandard {
             if (rootSession.BuildControl == 4) {
                 if (variableToken.Image.BuildControl == 2) {
                     if (localState) {
-                        setupNode = ResolveMemory;
+                        setupNode = DrawSmoothGrayAlphaRow;
                     }
                     else {
-                        setupNode = FreePlugin;
+                        setupNode = DrawGrayAlphaRow;
                     }
                 }
                 else {
                     if (localState) {
                         if (generatorAvailable == null) {
-                            setupNode = RemoveConfig;
+                            setupNode = DrawSmoothColorRow;
                         }
                         else {
-                            setupNode = PublishDevice;
+                            setupNode = DrawSmoothMaskRow;
                         }
                     }
                     else {
                         if (generatorAvailable == null) {
-                            setupNode = SortTextFile;
+                            setupNode = DrawColorRow;
                         }
                         else {
-                            setupNode = Uncheck;
+                            setupNode = DrawMaskRow;
                         }
                     }
                 }
@@ -727,18 +727,18 @@ namespace Mivoza.Pdf.Render.NetStandard {
             else {
                 if (localState) {
                     if (generatorAvailable == null) {
-                        setupNode = RemoveConfig;
+                        setupNode = DrawSmoothColorRow;
                     }
                     else {
-                        setupNode = PublishDevice;
+                        setupNode = DrawSmoothMaskRow;
                     }
                 }
                 else {
                     if (generatorAvailable == null) {
-                        setupNode = SortTextFile;
+                        setupNode = DrawColorRow;
                     }
                     else {
-                        setupNode = Uncheck;
+                        setupNode = DrawMaskRow;
                     }
                 }
             }
