@@ -25,8 +25,8 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Linear interpolation in 16.16 fixed point: the weight is a fraction in [0, 65535]. For
         /// example, from 100 to 200 with weight 32768 gives 100 + (100 * 32768 &gt;&gt; 16) = 150.
         /// </summary>
-        private static int Lerp16 (int variableToken, int rootSession, int userDataLength) {
-            return variableToken + ((rootSession - variableToken) * userDataLength >> 16);
+        private static int Lerp16 (int start, int end, int weight) {
+            return start + ((end - start) * weight >> 16);
         }
 
         /// <summary>
@@ -34,15 +34,15 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// horizontal fraction, then blends the two results down by the vertical fraction. Inputs
         /// are byte values, so the result stays within 0..255.
         /// </summary>
-        private static int Bilerp (int variableToken, int rootSession, int userDataLength, int propStoreMap, int generatorAvailable, int captionHandle) {
-            return Lerp16(Lerp16(variableToken, rootSession, generatorAvailable), Lerp16(userDataLength, propStoreMap, generatorAvailable), captionHandle);
+        private static int Bilerp (int topLeft, int topRight, int bottomLeft, int bottomRight, int fractionX, int fractionY) {
+            return Lerp16(Lerp16(topLeft, topRight, fractionX), Lerp16(bottomLeft, bottomRight, fractionX), fractionY);
         }
 
         /// <summary>
         /// Overload that writes the fetched channels at the start of the buffer.
         /// </summary>
-        private static void GetClampedPixel (PdfRenderingSurface variableToken, int rootSession, int userDataLength, int propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle) {
-            GetClampedPixel(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, 0);
+        private static void GetClampedPixel (PdfRenderingSurface image, int width, int height, int components, int column, int row, byte[] pixel) {
+            GetClampedPixel(image, width, height, components, column, row, pixel, 0);
         }
 
         /// <summary>
@@ -51,13 +51,13 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// column or row: it gets the edge pixel again instead of reading past the end. Width and
         /// height must be at least 1, or the clamp yields -1.
         /// </summary>
-        private static void GetClampedPixel (PdfRenderingSurface variableToken, int rootSession, int userDataLength, int propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle, int propStoreInstance) {
-            if (generatorAvailable < 0) { generatorAvailable = 0; }
-            if (captionHandle < 0) { captionHandle = 0; }
-            if (generatorAvailable >= rootSession) { generatorAvailable = rootSession - 1; }
-            if (captionHandle >= userDataLength) { captionHandle = userDataLength - 1; }
+        private static void GetClampedPixel (PdfRenderingSurface image, int width, int height, int components, int column, int row, byte[] pixel, int offset) {
+            if (column < 0) { column = 0; }
+            if (row < 0) { row = 0; }
+            if (column >= width) { column = width - 1; }
+            if (row >= height) { row = height - 1; }
             // The pixel index is row-major: row times width plus column.
-            int locked = variableToken.GetNthPixel(captionHandle * rootSession + generatorAvailable, urlHandle, propStoreInstance);
+            int locked = image.GetNthPixel(row * width + column, pixel, offset);
         }
 
         /// <summary>
@@ -65,9 +65,9 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// last channel is taken as alpha. Each destination channel becomes the sampled value
         /// scaled by opacity, plus the old value scaled by what remains of the alpha.
         /// </summary>
-        private static void DrawSmoothColorWithOpacity (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, bool dataAvailable) {
+        private static void DrawSmoothColorWithOpacity (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, int opacity, bool isRectilinear) {
             int currentFormat;
-            int availableTransfer = variableToken.BuildControl;
+            int availableTransfer = destination.BuildControl;
             byte[] containers = new byte[availableTransfer];
             byte[] subtables = new byte[availableTransfer];
             byte[] oldToken = new byte[availableTransfer];
@@ -75,44 +75,44 @@ namespace Mivoza.Pdf.Render.NetStandard {
             byte[] userInfo = new byte[availableTransfer];
             // Index of the first destination pixel in this row, relative to the surface's own
             // origin, so the surface need not start at zero.
-            int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
+            int nextPosition = ((y - destination.Y) * destination.Width) + (x - destination.X);
             int interval;
             int dependencyFilter;
             int localLock, mediaBlock, mediaHandle, assetHandle;
 
-            int mapControl = propStoreMap.Width;
-            int tempSession = propStoreMap.Height;
+            int mapControl = image.Width;
+            int tempSession = image.Height;
             // The source coordinates are 16.16 fixed point. The integer part selects the pixel and
             // the low 16 bits are the fraction used for interpolation.
-            while (activeHandler-- > 0) {
-                mediaBlock = generatorAvailable >> 16;
-                mediaHandle = captionHandle >> 16;
+            while (count-- > 0) {
+                mediaBlock = sourceX >> 16;
+                mediaHandle = sourceY >> 16;
                 // Destination pixels whose source point falls outside the picture are left
                 // untouched, but the position and coordinates still advance.
                 if (mediaBlock >= 0) {
                     if (mediaBlock < mapControl) {
                         if (mediaHandle >= 0) {
                             if (mediaHandle < tempSession) {
-                                int browserTracking = variableToken.GetNthPixel(nextPosition, userInfo, 0);
-                                assetHandle = generatorAvailable & 0xFFFF;
-                                localLock = captionHandle & 0xFFFF;
-                                GetClampedPixel(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle, containers);
-                                GetClampedPixel(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle, subtables);
-                                GetClampedPixel(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle + 1, oldToken);
-                                GetClampedPixel(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle + 1, entities);
+                                int browserTracking = destination.GetNthPixel(nextPosition, userInfo, 0);
+                                assetHandle = sourceX & 0xFFFF;
+                                localLock = sourceY & 0xFFFF;
+                                GetClampedPixel(image, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle, containers);
+                                GetClampedPixel(image, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle, subtables);
+                                GetClampedPixel(image, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle + 1, oldToken);
+                                GetClampedPixel(image, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle + 1, entities);
                                 // Alpha is interpolated once, before the channel loop, so every
                                 // channel is weighted by the same coverage.
                                 interval = Bilerp(containers[availableTransfer - 1], subtables[availableTransfer - 1], oldToken[availableTransfer - 1], entities[availableTransfer - 1], assetHandle, localLock);
-                                dependencyFilter = 255 - ColorMath.Multiply(interval, parentQuery);
+                                dependencyFilter = 255 - ColorMath.Multiply(interval, opacity);
                                 for (currentFormat = 0; currentFormat < availableTransfer; currentFormat++) {
                                     interval = Bilerp(containers[currentFormat], subtables[currentFormat], oldToken[currentFormat], entities[currentFormat], assetHandle, localLock);
                                     // The colour channels are not multiplied by alpha here, only
                                     // by opacity, so this is correct only for source data that is
                                     // already premultiplied. The alpha channel itself is updated
                                     // by the same formula.
-                                    userInfo[currentFormat] = (byte)(ColorMath.Multiply(interval, parentQuery) + ColorMath.Multiply(userInfo[currentFormat], dependencyFilter));
+                                    userInfo[currentFormat] = (byte)(ColorMath.Multiply(interval, opacity) + ColorMath.Multiply(userInfo[currentFormat], dependencyFilter));
                                 }
-                                variableToken.SetNthPixel(nextPosition, userInfo, 0);
+                                destination.SetNthPixel(nextPosition, userInfo, 0);
                             }
                         }
                     }
@@ -120,8 +120,8 @@ namespace Mivoza.Pdf.Render.NetStandard {
                 // These three always advance together so that the destination index and the source
                 // point stay in step, even for skipped pixels.
                 nextPosition++;
-                generatorAvailable += urlHandle;
-                captionHandle += propStoreInstance;
+                sourceX += stepX;
+                sourceY += stepY;
             }
         }
 
@@ -129,8 +129,8 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Smoothed two-channel source (grey plus alpha) blended onto a four-channel destination at
         /// partial opacity. The single grey value is copied into the first three channels.
         /// </summary>
-        private static void DrawSmoothGrayAlphaWithOpacity (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, bool dataAvailable) {
-            int availableTransfer = variableToken.BuildControl;
+        private static void DrawSmoothGrayAlphaWithOpacity (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, int opacity, bool isRectilinear) {
+            int availableTransfer = destination.BuildControl;
             byte[] containers = new byte[2];
             byte[] subtables = new byte[2];
             byte[] oldToken = new byte[2];
@@ -138,45 +138,45 @@ namespace Mivoza.Pdf.Render.NetStandard {
             // The buffer is sized from the destination channel count, but indices 0 to 3 are
             // written below, so this path assumes a four-channel destination.
             byte[] userInfo = new byte[availableTransfer];
-            int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
+            int nextPosition = ((y - destination.Y) * destination.Width) + (x - destination.X);
             int interval, loadingItems, dependencyFilter;
             int mediaBlock, mediaHandle, assetHandle, localLock;
 
-            int mapControl = propStoreMap.Width;
-            int tempSession = propStoreMap.Height;
-            while (activeHandler-- > 0) {
-                mediaBlock = generatorAvailable >> 16; mediaHandle = captionHandle >> 16;
+            int mapControl = image.Width;
+            int tempSession = image.Height;
+            while (count-- > 0) {
+                mediaBlock = sourceX >> 16; mediaHandle = sourceY >> 16;
                 if (mediaBlock >= 0) {
                     if (mediaBlock < mapControl) {
                         if (mediaHandle >= 0) {
                             if (mediaHandle < tempSession) {
-                                variableToken.GetNthPixel(nextPosition, userInfo, 0);
-                                assetHandle = generatorAvailable & 0xFFFF;
-                                localLock = captionHandle & 0xFFFF;
-                                GetClampedPixel(propStoreMap, mapControl, tempSession, 2, mediaBlock, mediaHandle, containers);
-                                GetClampedPixel(propStoreMap, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle, subtables);
-                                GetClampedPixel(propStoreMap, mapControl, tempSession, 2, mediaBlock, mediaHandle + 1, oldToken);
-                                GetClampedPixel(propStoreMap, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle + 1, entities);
+                                destination.GetNthPixel(nextPosition, userInfo, 0);
+                                assetHandle = sourceX & 0xFFFF;
+                                localLock = sourceY & 0xFFFF;
+                                GetClampedPixel(image, mapControl, tempSession, 2, mediaBlock, mediaHandle, containers);
+                                GetClampedPixel(image, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle, subtables);
+                                GetClampedPixel(image, mapControl, tempSession, 2, mediaBlock, mediaHandle + 1, oldToken);
+                                GetClampedPixel(image, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle + 1, entities);
                                 // Channel 1 of the source is alpha. Its opacity-scaled value sets
                                 // how much of the old destination survives.
                                 dependencyFilter = Bilerp(containers[1], subtables[1], oldToken[1], entities[1], assetHandle, localLock);
-                                interval = 255 - ColorMath.Multiply(dependencyFilter, parentQuery);
+                                interval = 255 - ColorMath.Multiply(dependencyFilter, opacity);
                                 loadingItems = Bilerp(containers[0], subtables[0], oldToken[0], entities[0], assetHandle, localLock);
-                                loadingItems = ColorMath.Multiply(loadingItems, parentQuery);
+                                loadingItems = ColorMath.Multiply(loadingItems, opacity);
                                 userInfo[0] = (byte)(loadingItems + ColorMath.Multiply(userInfo[0], interval));
                                 userInfo[1] = (byte)(loadingItems + ColorMath.Multiply(userInfo[1], interval));
                                 userInfo[2] = (byte)(loadingItems + ColorMath.Multiply(userInfo[2], interval));
                                 // The destination alpha gets the scaled source alpha plus what is
                                 // left of the old alpha.
-                                userInfo[3] = (byte)(ColorMath.Multiply(dependencyFilter, parentQuery) + ColorMath.Multiply(userInfo[3], interval));
-                                variableToken.SetNthPixel(nextPosition, userInfo, 0);
+                                userInfo[3] = (byte)(ColorMath.Multiply(dependencyFilter, opacity) + ColorMath.Multiply(userInfo[3], interval));
+                                destination.SetNthPixel(nextPosition, userInfo, 0);
                             }
                         }
                     }
                 }
                 nextPosition++;
-                generatorAvailable += urlHandle;
-                captionHandle += propStoreInstance;
+                sourceX += stepX;
+                sourceY += stepY;
             }
         }
 
@@ -184,46 +184,46 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Unsmoothed sampling at partial opacity. It uses the nearest source pixel and a
         /// floating-point blend.
         /// </summary>
-        private static void DrawColorWithOpacity (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, bool dataAvailable) {
+        private static void DrawColorWithOpacity (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, int opacity, bool isRectilinear) {
             int currentFormat;
-            int availableTransfer = variableToken.BuildControl;
+            int availableTransfer = destination.BuildControl;
             byte[] containers = new byte[availableTransfer];
             byte[] userInfo = new byte[availableTransfer];
-            int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
+            int nextPosition = ((y - destination.Y) * destination.Width) + (x - destination.X);
             int mediaBlock, mediaHandle;
 
-            int mapControl = propStoreMap.Width;
-            int tempSession = propStoreMap.Height;
-            while (activeHandler-- > 0) {
-                mediaBlock = generatorAvailable >> 16; mediaHandle = captionHandle >> 16;
+            int mapControl = image.Width;
+            int tempSession = image.Height;
+            while (count-- > 0) {
+                mediaBlock = sourceX >> 16; mediaHandle = sourceY >> 16;
                 if (mediaBlock >= 0) {
                     if (mediaBlock < mapControl) {
                         if (mediaHandle >= 0) {
                             if (mediaHandle < tempSession) {
-                                int visualUser = variableToken.GetNthPixel(nextPosition, userInfo, 0);
-                                int browserTracking = propStoreMap.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
+                                int visualUser = destination.GetNthPixel(nextPosition, userInfo, 0);
+                                int browserTracking = image.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
                                 // Pixels that are fully transparent are skipped, so the
                                 // destination is never rewritten for them.
                                 if (containers[availableTransfer - 1] > 0) {
                                     // The effective weight combines opacity and pixel alpha. With
                                     // integer division first, opacity 128 and alpha 255 give 128 *
                                     // 255 / 255 = 128, then 128 / 255.0 ≈ 0.502.
-                                    double localSession = (parentQuery * containers[availableTransfer - 1] / 255) / 255.0;
+                                    double localSession = (opacity * containers[availableTransfer - 1] / 255) / 255.0;
                                     for (currentFormat = 0; currentFormat < availableTransfer; currentFormat++) {
                                         // Straight, not premultiplied, mixing: source times weight
                                         // plus destination times (1 - weight). The cast truncates
                                         // toward zero.
                                         userInfo[currentFormat] = (byte)(containers[currentFormat] * localSession + userInfo[currentFormat] * (1.0 - localSession));
                                     }
-                                    variableToken.SetNthPixel(nextPosition, userInfo, 0);
+                                    destination.SetNthPixel(nextPosition, userInfo, 0);
                                 }
                             }
                         }
                     }
                 }
                 nextPosition++;
-                generatorAvailable += urlHandle;
-                captionHandle += propStoreInstance;
+                sourceX += stepX;
+                sourceY += stepY;
             }
         }
 
@@ -231,36 +231,36 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Unsmoothed grey-plus-alpha source onto a four-channel destination at partial opacity.
         /// The mixing matches the smoothed two-channel routine.
         /// </summary>
-        private static void DrawGrayAlphaWithOpacity (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, bool dataAvailable) {
+        private static void DrawGrayAlphaWithOpacity (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, int opacity, bool isRectilinear) {
             byte[] containers = new byte[2];
             byte[] userInfo = new byte[4];
-            int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
+            int nextPosition = ((y - destination.Y) * destination.Width) + (x - destination.X);
             int interval, loadingItems, mediaBlock, mediaHandle;
 
-            int mapControl = propStoreMap.Width;
-            int tempSession = propStoreMap.Height;
-            while (activeHandler-- > 0) {
-                mediaBlock = generatorAvailable >> 16; mediaHandle = captionHandle >> 16;
+            int mapControl = image.Width;
+            int tempSession = image.Height;
+            while (count-- > 0) {
+                mediaBlock = sourceX >> 16; mediaHandle = sourceY >> 16;
                 if (mediaBlock >= 0) {
                     if (mediaBlock < mapControl) {
                         if (mediaHandle >= 0) {
                             if (mediaHandle < tempSession) {
-                                variableToken.GetNthPixel(nextPosition, userInfo, 0);
-                                int resourceObject = propStoreMap.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
-                                loadingItems = 255 - ColorMath.Multiply(containers[1], parentQuery);
-                                interval = ColorMath.Multiply(containers[0], parentQuery);
+                                destination.GetNthPixel(nextPosition, userInfo, 0);
+                                int resourceObject = image.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
+                                loadingItems = 255 - ColorMath.Multiply(containers[1], opacity);
+                                interval = ColorMath.Multiply(containers[0], opacity);
                                 userInfo[0] = (byte)(interval + ColorMath.Multiply(userInfo[0], loadingItems));
                                 userInfo[1] = (byte)(interval + ColorMath.Multiply(userInfo[1], loadingItems));
                                 userInfo[2] = (byte)(interval + ColorMath.Multiply(userInfo[2], loadingItems));
-                                userInfo[3] = (byte)(ColorMath.Multiply(containers[1], parentQuery) + ColorMath.Multiply(userInfo[3], loadingItems));
-                                variableToken.SetNthPixel(nextPosition, userInfo, 0);
+                                userInfo[3] = (byte)(ColorMath.Multiply(containers[1], opacity) + ColorMath.Multiply(userInfo[3], loadingItems));
+                                destination.SetNthPixel(nextPosition, userInfo, 0);
                             }
                         }
                     }
                 }
                 nextPosition++;
-                generatorAvailable += urlHandle;
-                captionHandle += propStoreInstance;
+                sourceX += stepX;
+                sourceY += stepY;
             }
         }
 
@@ -268,35 +268,35 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Smoothed sampling at full opacity. Each destination channel becomes the sampled value
         /// plus the old value scaled by (255 - alpha), as premultiplied source-over.
         /// </summary>
-        private static void DrawSmoothColorOpaque (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, bool parentQuery) {
+        private static void DrawSmoothColorOpaque (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, bool isRectilinear) {
             int currentFormat;
-            int availableTransfer = variableToken.BuildControl;
+            int availableTransfer = destination.BuildControl;
             byte[] containers = new byte[availableTransfer];
             byte[] subtables = new byte[availableTransfer];
             byte[] oldToken = new byte[availableTransfer];
             byte[] entities = new byte[availableTransfer];
             byte[] userInfo = new byte[availableTransfer];
-            int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
+            int nextPosition = ((y - destination.Y) * destination.Width) + (x - destination.X);
             int interval;
             int loadingItems;
             int localLock, mediaBlock, mediaHandle, assetHandle;
 
-            int mapControl = propStoreMap.Width;
-            int tempSession = propStoreMap.Height;
-            while (activeHandler-- > 0) {
-                mediaBlock = generatorAvailable >> 16;
-                mediaHandle = captionHandle >> 16;
+            int mapControl = image.Width;
+            int tempSession = image.Height;
+            while (count-- > 0) {
+                mediaBlock = sourceX >> 16;
+                mediaHandle = sourceY >> 16;
                 if (mediaBlock >= 0) {
                     if (mediaBlock < mapControl) {
                         if (mediaHandle >= 0) {
                             if (mediaHandle < tempSession) {
-                                int compactColumns = variableToken.GetNthPixel(nextPosition, userInfo, 0);
-                                assetHandle = generatorAvailable & 0xFFFF;
-                                localLock = captionHandle & 0xFFFF;
-                                GetClampedPixel(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle, containers);
-                                GetClampedPixel(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle, subtables);
-                                GetClampedPixel(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle + 1, oldToken);
-                                GetClampedPixel(propStoreMap, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle + 1, entities);
+                                int compactColumns = destination.GetNthPixel(nextPosition, userInfo, 0);
+                                assetHandle = sourceX & 0xFFFF;
+                                localLock = sourceY & 0xFFFF;
+                                GetClampedPixel(image, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle, containers);
+                                GetClampedPixel(image, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle, subtables);
+                                GetClampedPixel(image, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle + 1, oldToken);
+                                GetClampedPixel(image, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle + 1, entities);
                                 // At full opacity, alpha is used unscaled, so the old pixel
                                 // survives only where coverage is below 255.
                                 loadingItems = 255 - Bilerp(containers[availableTransfer - 1], subtables[availableTransfer - 1], oldToken[availableTransfer - 1], entities[availableTransfer - 1], assetHandle, localLock);
@@ -304,45 +304,45 @@ namespace Mivoza.Pdf.Render.NetStandard {
                                     interval = Bilerp(containers[currentFormat], subtables[currentFormat], oldToken[currentFormat], entities[currentFormat], assetHandle, localLock);
                                     userInfo[currentFormat] = (byte)(interval + ColorMath.Multiply(userInfo[currentFormat], loadingItems));
                                 }
-                                variableToken.SetNthPixel(nextPosition, userInfo, 0);
+                                destination.SetNthPixel(nextPosition, userInfo, 0);
                             }
                         }
                     }
                 }
                 nextPosition++;
-                generatorAvailable += urlHandle;
-                captionHandle += propStoreInstance;
+                sourceX += stepX;
+                sourceY += stepY;
             }
         }
 
         /// <summary>
         /// Smoothed grey-plus-alpha source onto a four-channel destination at full opacity.
         /// </summary>
-        private static void DrawSmoothGrayAlphaOpaque (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, bool parentQuery) {
+        private static void DrawSmoothGrayAlphaOpaque (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, bool isRectilinear) {
             byte[] containers = new byte[2];
             byte[] subtables = new byte[2];
             byte[] oldToken = new byte[2];
             byte[] entities = new byte[2];
             byte[] userInfo = new byte[4];
-            int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
+            int nextPosition = ((y - destination.Y) * destination.Width) + (x - destination.X);
             int interval, condition, loadingItems;
             int mediaBlock, mediaHandle, assetHandle, localLock;
 
-            int mapControl = propStoreMap.Width;
-            int tempSession = propStoreMap.Height;
-            while (activeHandler-- > 0) {
-                mediaBlock = generatorAvailable >> 16; mediaHandle = captionHandle >> 16;
+            int mapControl = image.Width;
+            int tempSession = image.Height;
+            while (count-- > 0) {
+                mediaBlock = sourceX >> 16; mediaHandle = sourceY >> 16;
                 if (mediaBlock >= 0) {
                     if (mediaBlock < mapControl) {
                         if (mediaHandle >= 0) {
                             if (mediaHandle < tempSession) {
-                                int outputQuery = variableToken.GetNthPixel(nextPosition, userInfo, 0);
-                                assetHandle = generatorAvailable & 0xFFFF;
-                                localLock = captionHandle & 0xFFFF;
-                                GetClampedPixel(propStoreMap, mapControl, tempSession, 2, mediaBlock, mediaHandle, containers);
-                                GetClampedPixel(propStoreMap, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle, subtables);
-                                GetClampedPixel(propStoreMap, mapControl, tempSession, 2, mediaBlock, mediaHandle + 1, oldToken);
-                                GetClampedPixel(propStoreMap, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle + 1, entities);
+                                int outputQuery = destination.GetNthPixel(nextPosition, userInfo, 0);
+                                assetHandle = sourceX & 0xFFFF;
+                                localLock = sourceY & 0xFFFF;
+                                GetClampedPixel(image, mapControl, tempSession, 2, mediaBlock, mediaHandle, containers);
+                                GetClampedPixel(image, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle, subtables);
+                                GetClampedPixel(image, mapControl, tempSession, 2, mediaBlock, mediaHandle + 1, oldToken);
+                                GetClampedPixel(image, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle + 1, entities);
                                 interval = Bilerp(containers[1], subtables[1], oldToken[1], entities[1], assetHandle, localLock);
                                 loadingItems = 255 - interval;
                                 condition = Bilerp(containers[0], subtables[0], oldToken[0], entities[0], assetHandle, localLock);
@@ -350,14 +350,14 @@ namespace Mivoza.Pdf.Render.NetStandard {
                                 userInfo[1] = (byte)(condition + ColorMath.Multiply(userInfo[1], loadingItems));
                                 userInfo[2] = (byte)(condition + ColorMath.Multiply(userInfo[2], loadingItems));
                                 userInfo[3] = (byte)(interval + ColorMath.Multiply(userInfo[3], loadingItems));
-                                variableToken.SetNthPixel(nextPosition, userInfo, 0);
+                                destination.SetNthPixel(nextPosition, userInfo, 0);
                             }
                         }
                     }
                 }
                 nextPosition++;
-                generatorAvailable += urlHandle;
-                captionHandle += propStoreInstance;
+                sourceX += stepX;
+                sourceY += stepY;
             }
         }
 
@@ -365,29 +365,29 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Unsmoothed sampling at full opacity. It reads the whole destination row once, edits it
         /// in a buffer and writes it back, rather than working pixel by pixel.
         /// </summary>
-        private static void DrawColorOpaque (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, bool parentQuery) {
+        private static void DrawColorOpaque (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, bool isRectilinear) {
             int currentFormat;
-            int availableTransfer = variableToken.BuildControl;
+            int availableTransfer = destination.BuildControl;
             // The source buffer is sized by the source channel count, but only the destination
             // channel count is read from it below. The two counts are expected to match on this
             // path.
-            byte[] containers = new byte[propStoreMap.BuildControl];
-            byte[] propStoreParts = new byte[availableTransfer * activeHandler];
+            byte[] containers = new byte[image.BuildControl];
+            byte[] propStoreParts = new byte[availableTransfer * count];
             int propertyRespond = 0;
-            variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, activeHandler, propStoreParts, 0);
+            destination.GetSpan(x - destination.X, y - destination.Y, count, propStoreParts, 0);
             int interval, mediaBlock, mediaHandle;
 
-            int flagsAdapter = activeHandler;
-            int mapControl = propStoreMap.Width;
-            int tempSession = propStoreMap.Height;
+            int flagsAdapter = count;
+            int mapControl = image.Width;
+            int tempSession = image.Height;
             int addValue = 0;
             while (flagsAdapter-- > 0) {
-                mediaBlock = generatorAvailable >> 16; mediaHandle = captionHandle >> 16;
+                mediaBlock = sourceX >> 16; mediaHandle = sourceY >> 16;
                 if (mediaBlock >= 0) {
                     if (mediaBlock < mapControl) {
                         if (mediaHandle >= 0) {
                             if (mediaHandle < tempSession) {
-                                int stackOverview = propStoreMap.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
+                                int stackOverview = image.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
                                 // Inverse coverage: 0 means the source pixel is opaque and 255
                                 // means it is fully transparent.
                                 interval = 255 - containers[availableTransfer - 1];
@@ -410,46 +410,46 @@ namespace Mivoza.Pdf.Render.NetStandard {
                 // The offset moves by one pixel's worth of channels each step, including for
                 // skipped pixels, so it stays aligned with the row buffer.
                 propertyRespond += availableTransfer;
-                generatorAvailable += urlHandle;
-                captionHandle += propStoreInstance;
+                sourceX += stepX;
+                sourceY += stepY;
             }
             // Writes the whole row back, so pixels outside the source keep the values read at the
             // start.
-            variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, activeHandler, propStoreParts, 0);
+            destination.SetSpan(x - destination.X, y - destination.Y, count, propStoreParts, 0);
         }
 
         /// <summary>
         /// Unsmoothed grey-plus-alpha source onto a four-channel destination at full opacity.
         /// </summary>
-        private static void DrawGrayAlphaOpaque (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, bool parentQuery) {
+        private static void DrawGrayAlphaOpaque (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, bool isRectilinear) {
             byte[] containers = new byte[2];
             byte[] userInfo = new byte[4];
-            int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
+            int nextPosition = ((y - destination.Y) * destination.Width) + (x - destination.X);
             int interval, mediaBlock, mediaHandle;
 
-            int mapControl = propStoreMap.Width;
-            int tempSession = propStoreMap.Height;
-            while (activeHandler-- > 0) {
-                mediaBlock = generatorAvailable >> 16; mediaHandle = captionHandle >> 16;
+            int mapControl = image.Width;
+            int tempSession = image.Height;
+            while (count-- > 0) {
+                mediaBlock = sourceX >> 16; mediaHandle = sourceY >> 16;
                 if (mediaBlock >= 0) {
                     if (mediaBlock < mapControl) {
                         if (mediaHandle >= 0) {
                             if (mediaHandle < tempSession) {
-                                variableToken.GetNthPixel(nextPosition, userInfo, 0);
-                                int tabsOptions = propStoreMap.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
+                                destination.GetNthPixel(nextPosition, userInfo, 0);
+                                int tabsOptions = image.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
                                 interval = 255 - containers[1];
                                 userInfo[0] = (byte)(containers[0] + ColorMath.Multiply(userInfo[0], interval));
                                 userInfo[1] = (byte)(containers[0] + ColorMath.Multiply(userInfo[1], interval));
                                 userInfo[2] = (byte)(containers[0] + ColorMath.Multiply(userInfo[2], interval));
                                 userInfo[3] = (byte)(containers[1] + ColorMath.Multiply(userInfo[3], interval));
-                                variableToken.SetNthPixel(nextPosition, userInfo, 0);
+                                destination.SetNthPixel(nextPosition, userInfo, 0);
                             }
                         }
                     }
                 }
                 nextPosition++;
-                generatorAvailable += urlHandle;
-                captionHandle += propStoreInstance;
+                sourceX += stepX;
+                sourceY += stepY;
             }
         }
 
@@ -457,32 +457,32 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Smoothed stencil-mask path. Only the first channel of each source pixel is read as
         /// coverage, and the destination is tinted toward the mask colour by that coverage.
         /// </summary>
-        private static void DrawSmoothMask (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, byte[] parentQuery, int dataAvailable, bool nextContainer) {
+        private static void DrawSmoothMask (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, byte[] maskColor, int maskColorOffset, bool isRectilinear) {
             int currentFormat;
-            int availableTransfer = variableToken.BuildControl;
+            int availableTransfer = destination.BuildControl;
             // The last entry of the mask colour, read at the given offset, scales the coverage.
-            int loadFrame = parentQuery[dataAvailable + availableTransfer - 1];
+            int loadFrame = maskColor[maskColorOffset + availableTransfer - 1];
             byte[] containers = new byte[4];
             byte[] userInfo = new byte[availableTransfer];
-            int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
+            int nextPosition = ((y - destination.Y) * destination.Width) + (x - destination.X);
             int previousRoot;
             int localLock, mediaBlock, mediaHandle, assetHandle;
 
-            int mapControl = propStoreMap.Width;
-            int tempSession = propStoreMap.Height;
-            while (activeHandler-- > 0) {
-                mediaBlock = generatorAvailable >> 16; mediaHandle = captionHandle >> 16;
+            int mapControl = image.Width;
+            int tempSession = image.Height;
+            while (count-- > 0) {
+                mediaBlock = sourceX >> 16; mediaHandle = sourceY >> 16;
                 if ((mediaBlock >= 0) && (mediaBlock < mapControl)) {
                     if ((mediaHandle >= 0) && (mediaHandle < tempSession)) {
-                        int compactColumns = variableToken.GetNthPixel(nextPosition, userInfo, 0);
-                        assetHandle = generatorAvailable & 0xFFFF;
-                        localLock = captionHandle & 0xFFFF;
+                        int compactColumns = destination.GetNthPixel(nextPosition, userInfo, 0);
+                        assetHandle = sourceX & 0xFFFF;
+                        localLock = sourceY & 0xFFFF;
                         // Each neighbour is fetched as a single channel into its own slot of one
                         // four-byte buffer.
-                        GetClampedPixel(propStoreMap, mapControl, tempSession, 1, mediaBlock, mediaHandle, containers, 0);
-                        GetClampedPixel(propStoreMap, mapControl, tempSession, 1, mediaBlock + 1, mediaHandle, containers, 1);
-                        GetClampedPixel(propStoreMap, mapControl, tempSession, 1, mediaBlock, mediaHandle + 1, containers, 2);
-                        GetClampedPixel(propStoreMap, mapControl, tempSession, 1, mediaBlock + 1, mediaHandle + 1, containers, 3);
+                        GetClampedPixel(image, mapControl, tempSession, 1, mediaBlock, mediaHandle, containers, 0);
+                        GetClampedPixel(image, mapControl, tempSession, 1, mediaBlock + 1, mediaHandle, containers, 1);
+                        GetClampedPixel(image, mapControl, tempSession, 1, mediaBlock, mediaHandle + 1, containers, 2);
+                        GetClampedPixel(image, mapControl, tempSession, 1, mediaBlock + 1, mediaHandle + 1, containers, 3);
                         previousRoot = ColorMath.Scale(
                             ColorMath.Widen(Bilerp(containers[0], containers[1], containers[2], containers[3], assetHandle, localLock)), loadFrame);
 
@@ -490,15 +490,15 @@ namespace Mivoza.Pdf.Render.NetStandard {
                         // channel is handled after the loop with 255 as its target, so alpha
                         // builds up toward opaque.
                         for (currentFormat = 0; currentFormat < availableTransfer - 1; currentFormat++) {
-                            userInfo[currentFormat] = (byte)ColorMath.Lerp(parentQuery[dataAvailable + currentFormat], userInfo[currentFormat], previousRoot);
+                            userInfo[currentFormat] = (byte)ColorMath.Lerp(maskColor[maskColorOffset + currentFormat], userInfo[currentFormat], previousRoot);
                         }
                         userInfo[currentFormat] = (byte)ColorMath.Lerp(255, userInfo[currentFormat], previousRoot);
-                        variableToken.SetNthPixel(nextPosition, userInfo, 0);
+                        destination.SetNthPixel(nextPosition, userInfo, 0);
                     }
                 }
                 nextPosition++;
-                generatorAvailable += urlHandle;
-                captionHandle += propStoreInstance;
+                sourceX += stepX;
+                sourceY += stepY;
             }
         }
 
@@ -506,36 +506,36 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Unsmoothed stencil-mask path. Like the other row-buffer routine, it reads the span,
         /// tints it in place and writes it back in one call.
         /// </summary>
-        private static void DrawMask (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, byte[] parentQuery, int dataAvailable, bool nextContainer) {
+        private static void DrawMask (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, byte[] maskColor, int maskColorOffset, bool isRectilinear) {
             int currentFormat;
-            int availableTransfer = variableToken.BuildControl;
-            int loadFrame = parentQuery[dataAvailable + availableTransfer - 1];
+            int availableTransfer = destination.BuildControl;
+            int loadFrame = maskColor[maskColorOffset + availableTransfer - 1];
             byte[] containers = new byte[availableTransfer];
-            byte[] propStoreParts = new byte[availableTransfer * activeHandler];
+            byte[] propStoreParts = new byte[availableTransfer * count];
             int propertyRespond = 0;
-            int nextPosition = ((userDataLength - variableToken.Y) * variableToken.Width) + (rootSession - variableToken.X);
+            int nextPosition = ((y - destination.Y) * destination.Width) + (x - destination.X);
             int mediaBlock, mediaHandle, categoryHandle;
 
-            int flagsAdapter = activeHandler;
-            int mapControl = propStoreMap.Width;
-            int tempSession = propStoreMap.Height;
+            int flagsAdapter = count;
+            int mapControl = image.Width;
+            int tempSession = image.Height;
 
-            variableToken.GetNthPixels(nextPosition, activeHandler, propStoreParts, 0);
+            destination.GetNthPixels(nextPosition, count, propStoreParts, 0);
 
             while (flagsAdapter-- > 0) {
-                mediaBlock = generatorAvailable >> 16; mediaHandle = captionHandle >> 16;
+                mediaBlock = sourceX >> 16; mediaHandle = sourceY >> 16;
                 if (mediaBlock >= 0) {
                     if (mediaBlock < mapControl) {
                         if (mediaHandle >= 0) {
                             if (mediaHandle < tempSession) {
-                                int extractedProp = propStoreMap.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
+                                int extractedProp = image.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
                                 categoryHandle = ColorMath.Scale(
                                     ColorMath.Widen(containers[0]), loadFrame);
                                 // Colour channels are tinted toward the mask colour. The channel
                                 // left at the loop's end index is the alpha, which moves toward
                                 // 255.
                                 for (currentFormat = 0; currentFormat < availableTransfer - 1; currentFormat++) {
-                                    propStoreParts[propertyRespond + currentFormat] = (byte)ColorMath.Lerp(parentQuery[dataAvailable + currentFormat], propStoreParts[propertyRespond + currentFormat], categoryHandle);
+                                    propStoreParts[propertyRespond + currentFormat] = (byte)ColorMath.Lerp(maskColor[maskColorOffset + currentFormat], propStoreParts[propertyRespond + currentFormat], categoryHandle);
                                 }
                                 propStoreParts[propertyRespond + currentFormat] = (byte)ColorMath.Lerp(255, propStoreParts[propertyRespond + currentFormat], categoryHandle);
                             }
@@ -543,26 +543,26 @@ namespace Mivoza.Pdf.Render.NetStandard {
                     }
                 }
                 propertyRespond += availableTransfer;
-                generatorAvailable += urlHandle;
-                captionHandle += propStoreInstance;
+                sourceX += stepX;
+                sourceY += stepY;
             }
             // The pixel count written back equals the count read at the start, because the buffer
             // holds exactly that many pixels.
-            variableToken.SetNthPixels(nextPosition, propStoreParts.Length / availableTransfer, propStoreParts, 0);
+            destination.SetNthPixels(nextPosition, propStoreParts.Length / availableTransfer, propStoreParts, 0);
         }
 
         /// <summary>
         /// Dispatch for smoothed colour sources. Opacity 255 takes the cheaper full-opacity path,
         /// and opacity 0 draws nothing.
         /// </summary>
-        private static void DrawSmoothColorRow (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
-            if (parentQuery == 0xFF)
+        private static void DrawSmoothColorRow (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, int opacity, byte[] maskColor, int maskColorOffset, bool isRectilinear) {
+            if (opacity == 0xFF)
             {
-                DrawSmoothColorOpaque(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, categoryHandle);
+                DrawSmoothColorOpaque(destination, x, y, image, sourceX, sourceY, stepX, stepY, count, isRectilinear);
             }
-            else if (parentQuery > 0)
+            else if (opacity > 0)
             {
-                DrawSmoothColorWithOpacity(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, parentQuery, categoryHandle);
+                DrawSmoothColorWithOpacity(destination, x, y, image, sourceX, sourceY, stepX, stepY, count, opacity, isRectilinear);
             }
         }
 
@@ -570,14 +570,14 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Dispatch for smoothed grey-plus-alpha sources on a four-channel destination. Opacity 255
         /// and 0 are treated as in the colour dispatch.
         /// </summary>
-        private static void DrawSmoothGrayAlphaRow (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
-            if (parentQuery == 0xFF)
+        private static void DrawSmoothGrayAlphaRow (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, int opacity, byte[] maskColor, int maskColorOffset, bool isRectilinear) {
+            if (opacity == 0xFF)
             {
-                DrawSmoothGrayAlphaOpaque(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, categoryHandle);
+                DrawSmoothGrayAlphaOpaque(destination, x, y, image, sourceX, sourceY, stepX, stepY, count, isRectilinear);
             }
-            else if (parentQuery > 0)
+            else if (opacity > 0)
             {
-                DrawSmoothGrayAlphaWithOpacity(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, parentQuery, categoryHandle);
+                DrawSmoothGrayAlphaWithOpacity(destination, x, y, image, sourceX, sourceY, stepX, stepY, count, opacity, isRectilinear);
             }
         }
 
@@ -585,40 +585,40 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Dispatch for unsmoothed colour sources. Opacity 255 and 0 are treated as in the other
         /// dispatch routines.
         /// </summary>
-        private static void DrawColorRow (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
-            if (parentQuery == 0xFF)
+        private static void DrawColorRow (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, int opacity, byte[] maskColor, int maskColorOffset, bool isRectilinear) {
+            if (opacity == 0xFF)
             {
-                DrawColorOpaque(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, categoryHandle);
+                DrawColorOpaque(destination, x, y, image, sourceX, sourceY, stepX, stepY, count, isRectilinear);
             }
-            else if (parentQuery > 0)
+            else if (opacity > 0)
             {
-                DrawColorWithOpacity(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, parentQuery, categoryHandle);
+                DrawColorWithOpacity(destination, x, y, image, sourceX, sourceY, stepX, stepY, count, opacity, isRectilinear);
             }
         }
 
         /// <summary>
         /// Dispatch for unsmoothed grey-plus-alpha sources.
         /// </summary>
-        private static void DrawGrayAlphaRow (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
-            if (parentQuery == 0xFF)
+        private static void DrawGrayAlphaRow (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, int opacity, byte[] maskColor, int maskColorOffset, bool isRectilinear) {
+            if (opacity == 0xFF)
             {
-                DrawGrayAlphaOpaque(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, categoryHandle);
+                DrawGrayAlphaOpaque(destination, x, y, image, sourceX, sourceY, stepX, stepY, count, isRectilinear);
             }
-            else if (parentQuery > 0)
+            else if (opacity > 0)
             {
-                DrawGrayAlphaWithOpacity(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, parentQuery, categoryHandle);
+                DrawGrayAlphaWithOpacity(destination, x, y, image, sourceX, sourceY, stepX, stepY, count, opacity, isRectilinear);
             }
         }
 
         /// <summary>
         /// The mask paths ignore opacity.
         /// </summary>
-        private static void DrawSmoothMaskRow (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
-            DrawSmoothMask(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, dataAvailable, nextContainer, categoryHandle);
+        private static void DrawSmoothMaskRow (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, int opacity, byte[] maskColor, int maskColorOffset, bool isRectilinear) {
+            DrawSmoothMask(destination, x, y, image, sourceX, sourceY, stepX, stepY, count, maskColor, maskColorOffset, isRectilinear);
         }
 
-        private static void DrawMaskRow (PdfRenderingSurface variableToken, int rootSession, int userDataLength, PdfRenderingSurface propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, int activeHandler, int parentQuery, byte[] dataAvailable, int nextContainer, bool categoryHandle) {
-            DrawMask(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler, dataAvailable, nextContainer, categoryHandle);
+        private static void DrawMaskRow (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, int opacity, byte[] maskColor, int maskColorOffset, bool isRectilinear) {
+            DrawMask(destination, x, y, image, sourceX, sourceY, stepX, stepY, count, maskColor, maskColorOffset, isRectilinear);
         }
 
         #endregion
@@ -630,41 +630,41 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// Draws the picture through the given matrix, clipped to the given box, using the mask
         /// colour (if any) and opacity.
         /// </summary>
-        internal static void Draw (GraphicImage variableToken, PdfRenderingSurface rootSession, BoundingBox userDataLength, PdfMatrix propStoreMap, byte[] generatorAvailable, int captionHandle, int urlHandle) {
+        internal static void Draw (GraphicImage image, PdfRenderingSurface destination, BoundingBox clipBounds, PdfMatrix matrix, byte[] maskColor, int maskColorOffset, int opacity) {
             // When the test passes, the matrix is rounded outward on its scale terms and its
             // translation is floored, so the picture lands on whole pixels without a gap or a
             // one-pixel shrink.
-            if (MatrixHelper.IsRectilinear(propStoreMap)) {
-                propStoreMap.M11 = propStoreMap.M11 < 0.0 ? Math.Floor(propStoreMap.M11) : Math.Ceiling(propStoreMap.M11);
-                propStoreMap.M12 = propStoreMap.M12 < 0.0 ? Math.Floor(propStoreMap.M12) : Math.Ceiling(propStoreMap.M12);
-                propStoreMap.M21 = propStoreMap.M21 < 0.0 ? Math.Floor(propStoreMap.M21) : Math.Ceiling(propStoreMap.M21);
-                propStoreMap.M22 = propStoreMap.M22 < 0.0 ? Math.Floor(propStoreMap.M22) : Math.Ceiling(propStoreMap.M22);
-                propStoreMap.TX = Math.Floor(propStoreMap.TX);
-                propStoreMap.TY = Math.Floor(propStoreMap.TY);
+            if (MatrixHelper.IsRectilinear(matrix)) {
+                matrix.M11 = matrix.M11 < 0.0 ? Math.Floor(matrix.M11) : Math.Ceiling(matrix.M11);
+                matrix.M12 = matrix.M12 < 0.0 ? Math.Floor(matrix.M12) : Math.Ceiling(matrix.M12);
+                matrix.M21 = matrix.M21 < 0.0 ? Math.Floor(matrix.M21) : Math.Ceiling(matrix.M21);
+                matrix.M22 = matrix.M22 < 0.0 ? Math.Floor(matrix.M22) : Math.Ceiling(matrix.M22);
+                matrix.TX = Math.Floor(matrix.TX);
+                matrix.TY = Math.Floor(matrix.TY);
             }
 
             // Set only for a pure axis-aligned scale without rotation or skew.
-            bool localCase = ((propStoreMap.M11 != 0.0 && propStoreMap.M12 == 0.0 && propStoreMap.M21 == 0.0 && propStoreMap.M22 != 0.0));
+            bool localCase = ((matrix.M11 != 0.0 && matrix.M12 == 0.0 && matrix.M21 == 0.0 && matrix.M22 != 0.0));
             bool localState = false;
             // Smoothing is chosen when the matrix fails the test above, or when the picture is
             // drawn larger than its pixel size.
-            if (!MatrixHelper.IsRectilinear(propStoreMap)) { localState = true; }
-            if (Math.Sqrt(propStoreMap.M11 * propStoreMap.M11 + propStoreMap.M12 * propStoreMap.M12) > variableToken.Image.Width) { localState = true; }
-            if (Math.Sqrt(propStoreMap.M21 * propStoreMap.M21 + propStoreMap.M22 * propStoreMap.M22) > variableToken.Image.Height) { localState = true; }
+            if (!MatrixHelper.IsRectilinear(matrix)) { localState = true; }
+            if (Math.Sqrt(matrix.M11 * matrix.M11 + matrix.M12 * matrix.M12) > image.Image.Width) { localState = true; }
+            if (Math.Sqrt(matrix.M21 * matrix.M21 + matrix.M22 * matrix.M22) > image.Image.Height) { localState = true; }
 
             // A picture marked as not to be smoothed is still smoothed at up to twice its size.
             // Beyond that, pixels are kept sharp, so strong enlargement shows blocks rather than
             // blur.
-            if (!variableToken.Interpolate) {
-                if (Math.Sqrt(propStoreMap.M11 * propStoreMap.M11 + propStoreMap.M12 * propStoreMap.M12) > variableToken.Image.Width * 2) { localState = false; }
-                if (Math.Sqrt(propStoreMap.M21 * propStoreMap.M21 + propStoreMap.M22 * propStoreMap.M22) > variableToken.Image.Height * 2) { localState = false; }
+            if (!image.Interpolate) {
+                if (Math.Sqrt(matrix.M11 * matrix.M11 + matrix.M12 * matrix.M12) > image.Image.Width * 2) { localState = false; }
+                if (Math.Sqrt(matrix.M21 * matrix.M21 + matrix.M22 * matrix.M22) > image.Image.Height * 2) { localState = false; }
             }
 
             // Maps the unit square (picture space) to device space and clips it, giving the rows
             // and columns that are actually written.
-            double[] bounding = propStoreMap.TransformRectangle(0.0, 0.0, 1.0, 1.0);
+            double[] bounding = matrix.TransformRectangle(0.0, 0.0, 1.0, 1.0);
             BoundingBox queryFilter = new BoundingBox(bounding[0], bounding[1], bounding[2], bounding[3]);
-            queryFilter = BoundingBox.Intersect(queryFilter, userDataLength);
+            queryFilter = BoundingBox.Intersect(queryFilter, clipBounds);
 
             int fileQuery = queryFilter.X1;
             int screenData = queryFilter.Y1;
@@ -675,9 +675,9 @@ namespace Mivoza.Pdf.Render.NetStandard {
             // unit square and flipped vertically (row 0 at the top), then the drawing matrix is
             // applied. Inverting this gives device-to-picture for sampling.
             PdfMatrix tempStorage = new PdfMatrix();
-            tempStorage.Scale(1.0 / variableToken.Image.Width, -1.0 / variableToken.Image.Height);
+            tempStorage.Scale(1.0 / image.Image.Width, -1.0 / image.Image.Height);
             tempStorage.Multiply(new PdfMatrix(1.0, 0.0, 0.0, 1.0, 0.0, 1.0), true);
-            tempStorage.Multiply(propStoreMap, true);
+            tempStorage.Multiply(matrix, true);
             tempStorage.Invert();
 
             // The inverse terms are turned into 16.16 fixed-point steps: moving one device pixel
@@ -696,8 +696,8 @@ namespace Mivoza.Pdf.Render.NetStandard {
             ImageRowDrawer setupNode = null;
             // Grey-plus-alpha routines need a four-channel destination. Any other destination uses
             // the general routines.
-            if (rootSession.BuildControl == 4) {
-                if (variableToken.Image.BuildControl == 2) {
+            if (destination.BuildControl == 4) {
+                if (image.Image.BuildControl == 2) {
                     if (localState) {
                         setupNode = DrawSmoothGrayAlphaRow;
                     }
@@ -707,7 +707,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
                 }
                 else {
                     if (localState) {
-                        if (generatorAvailable == null) {
+                        if (maskColor == null) {
                             setupNode = DrawSmoothColorRow;
                         }
                         else {
@@ -715,7 +715,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
                         }
                     }
                     else {
-                        if (generatorAvailable == null) {
+                        if (maskColor == null) {
                             setupNode = DrawColorRow;
                         }
                         else {
@@ -726,7 +726,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
             }
             else {
                 if (localState) {
-                    if (generatorAvailable == null) {
+                    if (maskColor == null) {
                         setupNode = DrawSmoothColorRow;
                     }
                     else {
@@ -734,7 +734,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
                     }
                 }
                 else {
-                    if (generatorAvailable == null) {
+                    if (maskColor == null) {
                         setupNode = DrawColorRow;
                     }
                     else {
@@ -743,13 +743,13 @@ namespace Mivoza.Pdf.Render.NetStandard {
                 }
             }
 
-            PdfRenderingSurface renderTask = variableToken.Image;
+            PdfRenderingSurface renderTask = image.Image;
 
             // Each row starts at the saved fixed-point point. Moving down a row advances it by the
             // vertical step, and the routine then walks across the row by the horizontal step.
             while (globalMapping-- > 0) {
 
-                setupNode(rootSession, fileQuery, screenData, renderTask, trackingItem, resourceObject, requestUser, requestLb, userSession, urlHandle, generatorAvailable, captionHandle, localCase);
+                setupNode(destination, fileQuery, screenData, renderTask, trackingItem, resourceObject, requestUser, requestLb, userSession, opacity, maskColor, maskColorOffset, localCase);
 
                 screenData++;
                 trackingItem += requestAuto;
