@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					fontStream.Position = position;
 
-					if (Type1FontProgram.PublishImage(fontStream))
+					if (Type1FontProgram.IsType1Font(fontStream))
 					{
 						fontStream.Position = position;
 						Type1FontProgram cffTable = new Type1FontProgram();

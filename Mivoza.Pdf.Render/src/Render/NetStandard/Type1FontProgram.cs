@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             this.sessionCollection = FontProgramKind.rootSession;
 
-            SelectActivator();
+            InitStandardEncoding();
             CleanResource();
         }
 
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// from the stream. A shorter stream leaves zero bytes, which are decoded along with the
         /// rest.
         /// </summary>
-        internal static bool PublishImage(Stream variableToken)
+        internal static bool IsType1Font(Stream variableToken)
         {
 
             var rootSession = new byte[24];
@@ -69,9 +69,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         /// <summary>
         /// These are the default StandardEncoding glyph names for codes 0 to 255. Unassigned codes
-        /// are ".notdef". A custom /Encoding overwrites entries in HideResource.
+        /// are ".notdef". A custom /Encoding overwrites entries in ParseClearText.
         /// </summary>
-        private void SelectActivator()
+        private void InitStandardEncoding()
         {
             this.generatorLength = new string[256];
 
@@ -446,7 +446,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// This looks up a glyph program by code through the windowLength name table. Codes outside
         /// 0 to 255, or names with no CharStrings entry, give null.
         /// </summary>
-        internal byte[] JoinFunction(int variableToken)
+        internal byte[] GetCharString(int variableToken)
         {
             byte[] taskItem = null;
 
@@ -479,7 +479,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// This gets a decrypted subroutine by its index, or null if it is absent.
         /// </summary>
-        internal byte[] SplitAssistant(int variableToken)
+        internal byte[] GetSubroutine(int variableToken)
         {
             this.nextTimer.TryGetValue(variableToken, out byte[] taskItem);
             return taskItem;
@@ -489,11 +489,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             var manager = new byte[16384];
 
-            int activeData = EnableAction(variableToken, manager);
+            int activeData = ReadClearText(variableToken, manager);
 
             byte[] template = new byte[256000];
 
-            int previewFile = InsertDeployment(variableToken, template);
+            int previewFile = ReadEncryptedPart(variableToken, template);
             int aTransform = 0;
 
             // A first byte of 128 followed by a segment type of 1 or 2 marks a binary segment
@@ -509,16 +509,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // 55665 is the key for the encrypted private section. The 4 leading random bytes are
             // discarded, which is why previewFile drops by 4 on the next line.
-            template = AttachBitmap(template, aTransform, previewFile, 55665, 4);
+            template = Decrypt(template, aTransform, previewFile, 55665, 4);
             previewFile -= 4;
 
             // Order matters here. The clear header is parsed before lenIV is read, and lenIV is
             // read before Subrs and CharStrings, because those decrypt with this.lastData as the
             // number of bytes to skip.
-            HideResource(manager, activeData);
-            DisconnectPage(template, previewFile);
-            LoadMemory(template, previewFile);
-            ClearTemplate(template, previewFile);
+            ParseClearText(manager, activeData);
+            ReadLenIV(template, previewFile);
+            ReadSubrs(template, previewFile);
+            ReadCharStrings(template, previewFile);
 
             // ToggleBuilder and unitsPerEm are set only after glyph parsing has filled nextReason.
             this.ToggleBuilder = this.nextReason.Count;
@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// or until the stream or the buffer ends. It returns the number of bytes stored. On a
         /// match, the final 'c' is not counted, and the stream is left just past it.
         /// </summary>
-        private int EnableAction(Stream variableToken, byte[] rootSession)
+        private int ReadClearText(Stream variableToken, byte[] rootSession)
         {
             int aTransform = 0;
 
@@ -612,7 +612,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// back one byte so the first non-blank byte is kept. Data beyond 256000 bytes is silently
         /// cut off.
         /// </summary>
-        private int InsertDeployment(Stream variableToken, byte[] rootSession)
+        private int ReadEncryptedPart(Stream variableToken, byte[] rootSession)
         {
             int immutableKey = variableToken.ReadByte();
 
@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// bytes are dropped, so the result has userDataLength minus that many bytes, and never
         /// fewer than zero. A negative skip count means plain copy with no decryption.
         /// </summary>
-        private byte[] AttachBitmap(byte[] variableToken, int rootSession, int userDataLength, int propStoreMap, int generatorAvailable)
+        private byte[] Decrypt(byte[] variableToken, int rootSession, int userDataLength, int propStoreMap, int generatorAvailable)
         {
             byte[] taskItem = null;
 
@@ -683,7 +683,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// rootSession and userDataLength are not used, so the whole array is searched, even past
         /// the valid data length.
         /// </summary>
-        private int ReduceDrive(byte[] variableToken, int rootSession, int userDataLength, string propStoreMap)
+        private int FindKey(byte[] variableToken, int rootSession, int userDataLength, string propStoreMap)
         {
             int applicationSession = 0;
 
@@ -743,7 +743,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// and LF. It returns the position after the token and gives its length in
         /// generatorAvailable. It gives 0 at end of data. Tokens longer than the buffer are split.
         /// </summary>
-        private int TestStore(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, out int generatorAvailable)
+        private int ReadToken(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, out int generatorAvailable)
         {
             int menuSource = 0;
 
@@ -772,11 +772,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         /// <summary>
-        /// Like TestStore, but the token is converted to a non-negative decimal integer by hand,
+        /// Like ReadToken, but the token is converted to a non-negative decimal integer by hand,
         /// digit by digit. Non-digit bytes are not rejected and add skewed values. "256" gives 6 +
         /// 50 + 200 = 256.
         /// </summary>
-        private int FreeToolbox(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, out int generatorAvailable)
+        private int ReadInteger(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, out int generatorAvailable)
         {
             int menuSource = 0;
 
@@ -813,7 +813,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// bracket standing alone as its own token ends the list without adding a value. A bracket
         /// separated only by spaces is read as a token of its own.
         /// </summary>
-        private double[] LoadActivator(byte[] variableToken, int rootSession, int userDataLength, char propStoreMap, char generatorAvailable)
+        private double[] ReadNumbers(byte[] variableToken, int rootSession, int userDataLength, char propStoreMap, char generatorAvailable)
         {
             var zQueue = new List<double>();
             int hBrush = 0;
@@ -832,7 +832,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 while (true)
                 {
-                    rootSession = TestStore(variableToken, rootSession, userDataLength, this.variableToken, out hBrush);
+                    rootSession = ReadToken(variableToken, rootSession, userDataLength, this.variableToken, out hBrush);
 
                     if ((hBrush == 0) || (rootSession >= userDataLength))
                         break;
@@ -862,7 +862,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// This is an exact byte-to-char comparison of the first rootSession bytes in the token
         /// buffer. The length must match, so "dup" does not match "duplicate".
         /// </summary>
-        private bool RegisterResource(byte[] variableToken, int rootSession, string userDataLength)
+        private bool TokenEquals(byte[] variableToken, int rootSession, string userDataLength)
         {
             if (rootSession != userDataLength.Length)
                 return false;
@@ -876,7 +876,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return true;
         }
 
-        private void HideResource(byte[] variableToken, int rootSession)
+        private void ParseClearText(byte[] variableToken, int rootSession)
         {
             int userDataLength = 0;
             int propStoreMap = 0;
@@ -884,11 +884,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // Each keyword is searched from the start of the clear header, so the order of entries
             // in the font does not matter. A keyword that is missing leaves the defaults.
-            generatorAvailable = ReduceDrive(variableToken, 0, rootSession, "/FontMatrix");
+            generatorAvailable = FindKey(variableToken, 0, rootSession, "/FontMatrix");
 
             if (generatorAvailable != -1)
             {
-                double[] template = LoadActivator(variableToken, generatorAvailable + "/FontMatrix".Length, rootSession, '[', ']');
+                double[] template = ReadNumbers(variableToken, generatorAvailable + "/FontMatrix".Length, rootSession, '[', ']');
 
                 if (template.Length >= 6)
                 {
@@ -896,11 +896,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            generatorAvailable = ReduceDrive(variableToken, 0, rootSession, "/FontBBox");
+            generatorAvailable = FindKey(variableToken, 0, rootSession, "/FontBBox");
 
             if (generatorAvailable != -1)
             {
-                double[] template = LoadActivator(variableToken, generatorAvailable + "/FontBBox".Length, rootSession, '[', ']');
+                double[] template = ReadNumbers(variableToken, generatorAvailable + "/FontBBox".Length, rootSession, '[', ']');
 
                 if (template.Length >= 4)
                 {
@@ -908,18 +908,18 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            generatorAvailable = ReduceDrive(variableToken, 0, rootSession, "/Encoding");
+            generatorAvailable = FindKey(variableToken, 0, rootSession, "/Encoding");
 
             if (generatorAvailable != -1)
             {
-                propStoreMap = TestStore(variableToken, generatorAvailable + "/Encoding".Length, rootSession, this.variableToken, out userDataLength);
+                propStoreMap = ReadToken(variableToken, generatorAvailable + "/Encoding".Length, rootSession, this.variableToken, out userDataLength);
 
                 int zView = -1;
                 int propertyGrid = 0;
 
                 // RemovePackage reports whether the font uses StandardEncoding. If so, the
                 // built-in tables from the constructor stay as they are.
-                this.currentWrapper = RegisterResource(this.variableToken, userDataLength, "StandardEncoding");
+                this.currentWrapper = TokenEquals(this.variableToken, userDataLength, "StandardEncoding");
 
                 if (!this.currentWrapper)
                 {
@@ -935,12 +935,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                         {
                             while (true)
                             {
-                                propStoreMap = TestStore(variableToken, propStoreMap, rootSession, this.variableToken, out userDataLength);
+                                propStoreMap = ReadToken(variableToken, propStoreMap, rootSession, this.variableToken, out userDataLength);
 
                                 if ((userDataLength == 0) || (propStoreMap >= rootSession))
                                     break;
 
-                                if (RegisterResource(this.variableToken, userDataLength, "dup"))
+                                if (TokenEquals(this.variableToken, userDataLength, "dup"))
                                 {
                                     zView = 1;
                                     continue;
@@ -966,7 +966,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                                     zView = -1;
                                     continue;
                                 }
-                                else if (RegisterResource(this.variableToken, userDataLength, "readonly"))
+                                else if (TokenEquals(this.variableToken, userDataLength, "readonly"))
                                 {
                                     break;
                                 }
@@ -981,9 +981,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// The magic number 6 is the length of "/lenIV" in this document. When the key or its value
         /// is missing, the default of 4 skip bytes from the constructor stays.
         /// </summary>
-        private void DisconnectPage(byte[] variableToken, int rootSession)
+        private void ReadLenIV(byte[] variableToken, int rootSession)
         {
-            int activeData = ReduceDrive(variableToken, 0, rootSession, "/lenIV");
+            int activeData = FindKey(variableToken, 0, rootSession, "/lenIV");
 
             if (activeData == -1)
                 return;
@@ -992,7 +992,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             int previewFile = 0;
 
-            int template = TestStore(variableToken, activeData, rootSession, this.variableToken, out previewFile);
+            int template = ReadToken(variableToken, activeData, rootSession, this.variableToken, out previewFile);
 
             if (previewFile > 0)
             {
@@ -1000,9 +1000,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void LoadMemory(byte[] variableToken, int rootSession)
+        private void ReadSubrs(byte[] variableToken, int rootSession)
         {
-            int generatorAvailable = ReduceDrive(variableToken, 0, rootSession, "/Subrs");
+            int generatorAvailable = FindKey(variableToken, 0, rootSession, "/Subrs");
 
             if (generatorAvailable == -1)
                 return;
@@ -1013,31 +1013,31 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             int previewFile = 0;
 
-            generatorAvailable = FreeToolbox(variableToken, generatorAvailable, rootSession, this.variableToken, out previewFile);
+            generatorAvailable = ReadInteger(variableToken, generatorAvailable, rootSession, this.variableToken, out previewFile);
 
             int template = 0;
             bool isDone = false;
 
             do
             {
-                generatorAvailable = TestStore(variableToken, generatorAvailable, rootSession, this.variableToken, out template);
+                generatorAvailable = ReadToken(variableToken, generatorAvailable, rootSession, this.variableToken, out template);
 
                 if ((template == 0) || (generatorAvailable >= rootSession))
                     break;
 
-                isDone = RegisterResource(this.variableToken, template, "dup");
+                isDone = TokenEquals(this.variableToken, template, "dup");
             }
             while (!isDone);
 
             if (isDone)
             {
-                // This steps back over "dup" so that SearchLine can read it again as the start of
+                // This steps back over "dup" so that ReadSubr can read it again as the start of
                 // the first entry.
                 generatorAvailable -= 3;
 
                 for (int index = 0; (index < previewFile) && (generatorAvailable < rootSession); index++)
                 {
-                    SearchLine(variableToken, rootSession, ref generatorAvailable);
+                    ReadSubr(variableToken, rootSession, ref generatorAvailable);
                 }
             }
         }
@@ -1047,38 +1047,38 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// into nextTimer under its index, then moves to the end of the line. If the first token is
         /// not "dup", the position is still advanced, so the loop can move on.
         /// </summary>
-        private void SearchLine(byte[] variableToken, int rootSession, ref int userDataLength)
+        private void ReadSubr(byte[] variableToken, int rootSession, ref int userDataLength)
         {
             int previewFile = 0;
 
-            userDataLength = TestStore(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+            userDataLength = ReadToken(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
 
             if ((previewFile == 0) || (userDataLength >= rootSession))
                 return;
 
-            if (!RegisterResource(this.variableToken, previewFile, "dup"))
+            if (!TokenEquals(this.variableToken, previewFile, "dup"))
                 return;
 
             int template = 0;
 
-            userDataLength = FreeToolbox(variableToken, userDataLength, rootSession, this.variableToken, out template);
+            userDataLength = ReadInteger(variableToken, userDataLength, rootSession, this.variableToken, out template);
 
             if (template >= 0)
             {
                 int aTransform = 0;
 
-                userDataLength = FreeToolbox(variableToken, userDataLength, rootSession, this.variableToken, out aTransform);
+                userDataLength = ReadInteger(variableToken, userDataLength, rootSession, this.variableToken, out aTransform);
 
                 if (aTransform > 0)
                 {
-                    userDataLength = TestStore(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+                    userDataLength = ReadToken(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
 
                     // This skips the single space between the RD token and the binary data. The
                     // binary bytes are counted by length, not scanned, because they can contain
                     // spaces and line breaks.
                     userDataLength = userDataLength + 1;
 
-                    byte[] taskItem = AttachBitmap(variableToken, userDataLength, aTransform, 4330, this.lastData);
+                    byte[] taskItem = Decrypt(variableToken, userDataLength, aTransform, 4330, this.lastData);
                     this.nextTimer[template] = taskItem;
 
                     userDataLength = (int)Math.Min((long)userDataLength + aTransform, rootSession);
@@ -1091,9 +1091,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void ClearTemplate(byte[] variableToken, int rootSession)
+        private void ReadCharStrings(byte[] variableToken, int rootSession)
         {
-            int generatorAvailable = ReduceDrive(variableToken, 0, rootSession, "/CharStrings");
+            int generatorAvailable = FindKey(variableToken, 0, rootSession, "/CharStrings");
 
             if (generatorAvailable == -1)
                 return;
@@ -1104,7 +1104,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             int previewFile = 0;
 
-            generatorAvailable = FreeToolbox(variableToken, generatorAvailable, rootSession, this.variableToken, out previewFile);
+            generatorAvailable = ReadInteger(variableToken, generatorAvailable, rootSession, this.variableToken, out previewFile);
 
             while ((generatorAvailable < rootSession) && (generatorAvailable < variableToken.Length) && (variableToken[generatorAvailable] != '/'))
             {
@@ -1113,7 +1113,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             for (int index = 0; (index < previewFile) && (generatorAvailable < rootSession); index++)
             {
-                BuildContext(variableToken, rootSession, ref generatorAvailable);
+                ReadCharString(variableToken, rootSession, ref generatorAvailable);
             }
         }
 
@@ -1123,7 +1123,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// earlier entry. It returns without moving if the position is not at a '/', so the
         /// caller's loop can end early.
         /// </summary>
-        private void BuildContext(byte[] variableToken, int rootSession, ref int userDataLength)
+        private void ReadCharString(byte[] variableToken, int rootSession, ref int userDataLength)
         {
             if ((userDataLength >= variableToken.Length) || (userDataLength >= rootSession))
                 return;
@@ -1133,19 +1133,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             int previewFile = 0;
 
-            userDataLength = TestStore(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+            userDataLength = ReadToken(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
 
             string igpAssemblyQualifiedName = Encoding.UTF8.GetString(this.variableToken, 0, previewFile);
             igpAssemblyQualifiedName = igpAssemblyQualifiedName.Substring(1);
 
             int template = 0;
 
-            userDataLength = FreeToolbox(variableToken, userDataLength, rootSession, this.variableToken, out template);
-            userDataLength = TestStore(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+            userDataLength = ReadInteger(variableToken, userDataLength, rootSession, this.variableToken, out template);
+            userDataLength = ReadToken(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
 
             userDataLength = userDataLength + 1;
 
-            byte[] taskItem = AttachBitmap(variableToken, userDataLength, template, 4330, this.lastData);
+            byte[] taskItem = Decrypt(variableToken, userDataLength, template, 4330, this.lastData);
             this.nextReason[igpAssemblyQualifiedName] = taskItem;
 
             // A negative length is treated as 0, and the position is clamped to the data end so
@@ -1154,7 +1154,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // This consumes the token after the binary data (such as ND) before skipping the
             // blanks up to the next name.
-            userDataLength = TestStore(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+            userDataLength = ReadToken(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
 
             while ((userDataLength < rootSession) && (userDataLength < variableToken.Length) && ((variableToken[userDataLength] == ' ') || (variableToken[userDataLength] == '\r') || (variableToken[userDataLength] == '\n')))
             {

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 return glyph;
             }
 
-            byte[] charString = font.JoinFunction(glyphCode);
+            byte[] charString = font.GetCharString(glyphCode);
 
             if (charString != null)
             {
@@ -883,7 +883,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             activeSubrs[index] = index;
 
-            byte[] subroutine = font.SplitAssistant(index);
+            byte[] subroutine = font.GetSubroutine(index);
 
             if (subroutine != null)
             {
