@@ -14,24 +14,24 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal class Type1FontProgram : FontProgram
     {
         private bool currentWrapper;
-        private PdfMatrix lineMap;
+        private PdfMatrix fontMatrix;
         private byte[] variableToken;
         private string[] idCollection;
-        private string[] generatorLength;
-        private int lastData;
+        private string[] encodingNames;
+        private int lenIV;
         private int[] previousUri;
-        private Dictionary<int, byte[]> nextTimer;
-        private Dictionary<string, byte[]> nextReason;
+        private Dictionary<int, byte[]> subrs;
+        private Dictionary<string, byte[]> charStrings;
         private OtfEncodingRecordTable[] filterList;
 
         internal Type1FontProgram()
         {
-            this.lineMap = new PdfMatrix();
+            this.fontMatrix = new PdfMatrix();
             this.variableToken = new byte[1024];
             this.previousUri = new int[256];
-            this.lastData = 4;
-            this.nextTimer = new Dictionary<int, byte[]>();
-            this.nextReason = new Dictionary<string, byte[]>();
+            this.lenIV = 4;
+            this.subrs = new Dictionary<int, byte[]>();
+            this.charStrings = new Dictionary<string, byte[]>();
 
             this.sessionCollection = FontProgramKind.rootSession;
 
@@ -73,169 +73,169 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         private void InitStandardEncoding()
         {
-            this.generatorLength = new string[256];
+            this.encodingNames = new string[256];
 
-            for (int immutableKey = 0; immutableKey < this.generatorLength.Length; immutableKey++)
+            for (int immutableKey = 0; immutableKey < this.encodingNames.Length; immutableKey++)
             {
-                this.generatorLength[immutableKey] = ".notdef";
+                this.encodingNames[immutableKey] = ".notdef";
             }
 
-            this.generatorLength[32] = "space";
-            this.generatorLength[33] = "exclam";
-            this.generatorLength[34] = "quotedbl";
-            this.generatorLength[35] = "numbersign";
-            this.generatorLength[36] = "dollar";
-            this.generatorLength[37] = "percent";
-            this.generatorLength[38] = "ampersand";
-            this.generatorLength[39] = "quoteright";
-            this.generatorLength[40] = "parenleft";
-            this.generatorLength[41] = "parenright";
-            this.generatorLength[42] = "asterisk";
-            this.generatorLength[43] = "plus";
-            this.generatorLength[44] = "comma";
-            this.generatorLength[45] = "hyphen";
-            this.generatorLength[46] = "period";
-            this.generatorLength[47] = "slash";
-            this.generatorLength[48] = "zero";
-            this.generatorLength[49] = "one";
-            this.generatorLength[50] = "two";
-            this.generatorLength[51] = "three";
-            this.generatorLength[52] = "four";
-            this.generatorLength[53] = "five";
-            this.generatorLength[54] = "six";
-            this.generatorLength[55] = "seven";
-            this.generatorLength[56] = "eight";
-            this.generatorLength[57] = "nine";
-            this.generatorLength[58] = "colon";
-            this.generatorLength[59] = "semicolon";
-            this.generatorLength[60] = "less";
-            this.generatorLength[61] = "equal";
-            this.generatorLength[62] = "greater";
-            this.generatorLength[63] = "question";
-            this.generatorLength[64] = "at";
-            this.generatorLength[65] = "A";
-            this.generatorLength[66] = "B";
-            this.generatorLength[67] = "C";
-            this.generatorLength[68] = "D";
-            this.generatorLength[69] = "E";
-            this.generatorLength[70] = "F";
-            this.generatorLength[71] = "G";
-            this.generatorLength[72] = "H";
-            this.generatorLength[73] = "I";
-            this.generatorLength[74] = "J";
-            this.generatorLength[75] = "K";
-            this.generatorLength[76] = "L";
-            this.generatorLength[77] = "M";
-            this.generatorLength[78] = "N";
-            this.generatorLength[79] = "O";
-            this.generatorLength[80] = "P";
-            this.generatorLength[81] = "Q";
-            this.generatorLength[82] = "R";
-            this.generatorLength[83] = "S";
-            this.generatorLength[84] = "T";
-            this.generatorLength[85] = "U";
-            this.generatorLength[86] = "V";
-            this.generatorLength[87] = "W";
-            this.generatorLength[88] = "X";
-            this.generatorLength[89] = "Y";
-            this.generatorLength[90] = "Z";
-            this.generatorLength[91] = "bracketleft";
-            this.generatorLength[92] = "backslash";
-            this.generatorLength[93] = "bracketright";
-            this.generatorLength[94] = "asciicircum";
-            this.generatorLength[95] = "underscore";
-            this.generatorLength[96] = "quoteleft";
-            this.generatorLength[97] = "a";
-            this.generatorLength[98] = "b";
-            this.generatorLength[99] = "c";
-            this.generatorLength[100] = "d";
-            this.generatorLength[101] = "e";
-            this.generatorLength[102] = "f";
-            this.generatorLength[103] = "g";
-            this.generatorLength[104] = "h";
-            this.generatorLength[105] = "i";
-            this.generatorLength[106] = "j";
-            this.generatorLength[107] = "k";
-            this.generatorLength[108] = "l";
-            this.generatorLength[109] = "m";
-            this.generatorLength[110] = "n";
-            this.generatorLength[111] = "o";
-            this.generatorLength[112] = "p";
-            this.generatorLength[113] = "q";
-            this.generatorLength[114] = "r";
-            this.generatorLength[115] = "s";
-            this.generatorLength[116] = "t";
-            this.generatorLength[117] = "u";
-            this.generatorLength[118] = "v";
-            this.generatorLength[119] = "w";
-            this.generatorLength[120] = "x";
-            this.generatorLength[121] = "y";
-            this.generatorLength[122] = "z";
-            this.generatorLength[123] = "braceleft";
-            this.generatorLength[124] = "bar";
-            this.generatorLength[125] = "braceright";
-            this.generatorLength[126] = "asciitilde";
-            this.generatorLength[161] = "exclamdown";
-            this.generatorLength[162] = "cent";
-            this.generatorLength[163] = "sterling";
-            this.generatorLength[164] = "fraction";
-            this.generatorLength[165] = "yen";
-            this.generatorLength[166] = "florin";
-            this.generatorLength[167] = "section";
-            this.generatorLength[168] = "currency1";
-            this.generatorLength[169] = "quotesingle";
-            this.generatorLength[170] = "quotedblleft";
-            this.generatorLength[171] = "guillemotleft";
-            this.generatorLength[172] = "guilsinglleft";
-            this.generatorLength[173] = "guilsinglright";
-            this.generatorLength[174] = "fi";
-            this.generatorLength[175] = "fl";
-            this.generatorLength[177] = "endash";
-            this.generatorLength[178] = "dagger";
-            this.generatorLength[179] = "daggerdbl";
-            this.generatorLength[180] = "periodcentered";
-            this.generatorLength[182] = "paragraph";
-            this.generatorLength[183] = "bullet";
-            this.generatorLength[184] = "quotesinglbase";
-            this.generatorLength[185] = "quotedblbase";
-            this.generatorLength[186] = "quotedblright";
-            this.generatorLength[187] = "guillemotright";
-            this.generatorLength[188] = "ellipsis";
-            this.generatorLength[189] = "perthousand";
-            this.generatorLength[191] = "questiondown";
-            this.generatorLength[193] = "grave";
-            this.generatorLength[194] = "acute";
-            this.generatorLength[195] = "circumflex";
-            this.generatorLength[196] = "tilde";
-            this.generatorLength[197] = "macron";
-            this.generatorLength[198] = "breve";
-            this.generatorLength[199] = "dotaccent";
-            this.generatorLength[200] = "dieresis";
-            this.generatorLength[202] = "ring";
-            this.generatorLength[203] = "cedilla";
-            this.generatorLength[205] = "hungarumlaut";
-            this.generatorLength[206] = "ogonek";
-            this.generatorLength[207] = "caron";
-            this.generatorLength[208] = "emdash";
-            this.generatorLength[225] = "AE";
-            this.generatorLength[227] = "ordfeminine";
-            this.generatorLength[232] = "Lslash";
-            this.generatorLength[233] = "Oslash";
-            this.generatorLength[234] = "OE";
-            this.generatorLength[235] = "ordmasculine";
-            this.generatorLength[241] = "ae";
-            this.generatorLength[245] = "dotlessi";
-            this.generatorLength[248] = "lslash";
-            this.generatorLength[249] = "oslash";
-            this.generatorLength[250] = "oe";
-            this.generatorLength[251] = "germandbls";
+            this.encodingNames[32] = "space";
+            this.encodingNames[33] = "exclam";
+            this.encodingNames[34] = "quotedbl";
+            this.encodingNames[35] = "numbersign";
+            this.encodingNames[36] = "dollar";
+            this.encodingNames[37] = "percent";
+            this.encodingNames[38] = "ampersand";
+            this.encodingNames[39] = "quoteright";
+            this.encodingNames[40] = "parenleft";
+            this.encodingNames[41] = "parenright";
+            this.encodingNames[42] = "asterisk";
+            this.encodingNames[43] = "plus";
+            this.encodingNames[44] = "comma";
+            this.encodingNames[45] = "hyphen";
+            this.encodingNames[46] = "period";
+            this.encodingNames[47] = "slash";
+            this.encodingNames[48] = "zero";
+            this.encodingNames[49] = "one";
+            this.encodingNames[50] = "two";
+            this.encodingNames[51] = "three";
+            this.encodingNames[52] = "four";
+            this.encodingNames[53] = "five";
+            this.encodingNames[54] = "six";
+            this.encodingNames[55] = "seven";
+            this.encodingNames[56] = "eight";
+            this.encodingNames[57] = "nine";
+            this.encodingNames[58] = "colon";
+            this.encodingNames[59] = "semicolon";
+            this.encodingNames[60] = "less";
+            this.encodingNames[61] = "equal";
+            this.encodingNames[62] = "greater";
+            this.encodingNames[63] = "question";
+            this.encodingNames[64] = "at";
+            this.encodingNames[65] = "A";
+            this.encodingNames[66] = "B";
+            this.encodingNames[67] = "C";
+            this.encodingNames[68] = "D";
+            this.encodingNames[69] = "E";
+            this.encodingNames[70] = "F";
+            this.encodingNames[71] = "G";
+            this.encodingNames[72] = "H";
+            this.encodingNames[73] = "I";
+            this.encodingNames[74] = "J";
+            this.encodingNames[75] = "K";
+            this.encodingNames[76] = "L";
+            this.encodingNames[77] = "M";
+            this.encodingNames[78] = "N";
+            this.encodingNames[79] = "O";
+            this.encodingNames[80] = "P";
+            this.encodingNames[81] = "Q";
+            this.encodingNames[82] = "R";
+            this.encodingNames[83] = "S";
+            this.encodingNames[84] = "T";
+            this.encodingNames[85] = "U";
+            this.encodingNames[86] = "V";
+            this.encodingNames[87] = "W";
+            this.encodingNames[88] = "X";
+            this.encodingNames[89] = "Y";
+            this.encodingNames[90] = "Z";
+            this.encodingNames[91] = "bracketleft";
+            this.encodingNames[92] = "backslash";
+            this.encodingNames[93] = "bracketright";
+            this.encodingNames[94] = "asciicircum";
+            this.encodingNames[95] = "underscore";
+            this.encodingNames[96] = "quoteleft";
+            this.encodingNames[97] = "a";
+            this.encodingNames[98] = "b";
+            this.encodingNames[99] = "c";
+            this.encodingNames[100] = "d";
+            this.encodingNames[101] = "e";
+            this.encodingNames[102] = "f";
+            this.encodingNames[103] = "g";
+            this.encodingNames[104] = "h";
+            this.encodingNames[105] = "i";
+            this.encodingNames[106] = "j";
+            this.encodingNames[107] = "k";
+            this.encodingNames[108] = "l";
+            this.encodingNames[109] = "m";
+            this.encodingNames[110] = "n";
+            this.encodingNames[111] = "o";
+            this.encodingNames[112] = "p";
+            this.encodingNames[113] = "q";
+            this.encodingNames[114] = "r";
+            this.encodingNames[115] = "s";
+            this.encodingNames[116] = "t";
+            this.encodingNames[117] = "u";
+            this.encodingNames[118] = "v";
+            this.encodingNames[119] = "w";
+            this.encodingNames[120] = "x";
+            this.encodingNames[121] = "y";
+            this.encodingNames[122] = "z";
+            this.encodingNames[123] = "braceleft";
+            this.encodingNames[124] = "bar";
+            this.encodingNames[125] = "braceright";
+            this.encodingNames[126] = "asciitilde";
+            this.encodingNames[161] = "exclamdown";
+            this.encodingNames[162] = "cent";
+            this.encodingNames[163] = "sterling";
+            this.encodingNames[164] = "fraction";
+            this.encodingNames[165] = "yen";
+            this.encodingNames[166] = "florin";
+            this.encodingNames[167] = "section";
+            this.encodingNames[168] = "currency1";
+            this.encodingNames[169] = "quotesingle";
+            this.encodingNames[170] = "quotedblleft";
+            this.encodingNames[171] = "guillemotleft";
+            this.encodingNames[172] = "guilsinglleft";
+            this.encodingNames[173] = "guilsinglright";
+            this.encodingNames[174] = "fi";
+            this.encodingNames[175] = "fl";
+            this.encodingNames[177] = "endash";
+            this.encodingNames[178] = "dagger";
+            this.encodingNames[179] = "daggerdbl";
+            this.encodingNames[180] = "periodcentered";
+            this.encodingNames[182] = "paragraph";
+            this.encodingNames[183] = "bullet";
+            this.encodingNames[184] = "quotesinglbase";
+            this.encodingNames[185] = "quotedblbase";
+            this.encodingNames[186] = "quotedblright";
+            this.encodingNames[187] = "guillemotright";
+            this.encodingNames[188] = "ellipsis";
+            this.encodingNames[189] = "perthousand";
+            this.encodingNames[191] = "questiondown";
+            this.encodingNames[193] = "grave";
+            this.encodingNames[194] = "acute";
+            this.encodingNames[195] = "circumflex";
+            this.encodingNames[196] = "tilde";
+            this.encodingNames[197] = "macron";
+            this.encodingNames[198] = "breve";
+            this.encodingNames[199] = "dotaccent";
+            this.encodingNames[200] = "dieresis";
+            this.encodingNames[202] = "ring";
+            this.encodingNames[203] = "cedilla";
+            this.encodingNames[205] = "hungarumlaut";
+            this.encodingNames[206] = "ogonek";
+            this.encodingNames[207] = "caron";
+            this.encodingNames[208] = "emdash";
+            this.encodingNames[225] = "AE";
+            this.encodingNames[227] = "ordfeminine";
+            this.encodingNames[232] = "Lslash";
+            this.encodingNames[233] = "Oslash";
+            this.encodingNames[234] = "OE";
+            this.encodingNames[235] = "ordmasculine";
+            this.encodingNames[241] = "ae";
+            this.encodingNames[245] = "dotlessi";
+            this.encodingNames[248] = "lslash";
+            this.encodingNames[249] = "oslash";
+            this.encodingNames[250] = "oe";
+            this.encodingNames[251] = "germandbls";
         }
 
         internal override string[] GlyphNames
         {
             get
             {
-                return this.generatorLength;
+                return this.encodingNames;
             }
         }
 
@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 string immutableKey = this.windowLength[variableToken];
 
                 if (immutableKey != null)
-                    this.nextReason.TryGetValue(immutableKey, out taskItem);
+                    this.charStrings.TryGetValue(immutableKey, out taskItem);
             }
 
             return taskItem;
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 string immutableKey = this.idCollection[variableToken];
 
                 if (immutableKey != null)
-                    this.nextReason.TryGetValue(immutableKey, out taskItem);
+                    this.charStrings.TryGetValue(immutableKey, out taskItem);
             }
 
             return taskItem;
@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal byte[] GetSubroutine(int variableToken)
         {
-            this.nextTimer.TryGetValue(variableToken, out byte[] taskItem);
+            this.subrs.TryGetValue(variableToken, out byte[] taskItem);
             return taskItem;
         }
 
@@ -513,27 +513,27 @@ namespace Mivoza.Pdf.Render.NetStandard
             previewFile -= 4;
 
             // Order matters here. The clear header is parsed before lenIV is read, and lenIV is
-            // read before Subrs and CharStrings, because those decrypt with this.lastData as the
+            // read before Subrs and CharStrings, because those decrypt with this.lenIV as the
             // number of bytes to skip.
             ParseClearText(manager, activeData);
             ReadLenIV(template, previewFile);
             ReadSubrs(template, previewFile);
             ReadCharStrings(template, previewFile);
 
-            // ToggleBuilder and unitsPerEm are set only after glyph parsing has filled nextReason.
-            this.ToggleBuilder = this.nextReason.Count;
+            // ToggleBuilder and unitsPerEm are set only after glyph parsing has filled charStrings.
+            this.ToggleBuilder = this.charStrings.Count;
 
-            if (this.lineMap == null)
+            if (this.fontMatrix == null)
             {
                 this.unitsPerEm = 1000;
             }
             else
             {
                 // Units per em are taken as the reciprocal of the first matrix entry, rounded. A
-                // matrix of 0.001 gives 1000. lineMap is never null after construction, so the
+                // matrix of 0.001 gives 1000. fontMatrix is never null after construction, so the
                 // 1000 branch only runs if the field is cleared elsewhere. A zero M11 gives
                 // infinity before the ushort cast.
-                this.unitsPerEm = (ushort)((1 / this.lineMap.M11) + 0.5);
+                this.unitsPerEm = (ushort)((1 / this.fontMatrix.M11) + 0.5);
             }
 
             // A single Windows Unicode record (platform 3, encoding 1) is always exposed, whatever
@@ -892,7 +892,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 if (template.Length >= 6)
                 {
-                    this.lineMap = new PdfMatrix(template[0], template[1], template[2], template[3], template[4], template[5]);
+                    this.fontMatrix = new PdfMatrix(template[0], template[1], template[2], template[3], template[4], template[5]);
                 }
             }
 
@@ -957,10 +957,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                                 {
                                     // Codes outside 0 to 255 are skipped. The leading '/' of the
                                     // name is stripped, and both name tables are updated together.
-                                    if ((propertyGrid >= 0) && (propertyGrid < this.generatorLength.Length) && (propertyGrid < this.idCollection.Length))
+                                    if ((propertyGrid >= 0) && (propertyGrid < this.encodingNames.Length) && (propertyGrid < this.idCollection.Length))
                                     {
                                         fileItem = Encoding.UTF8.GetString(this.variableToken, 0, userDataLength);
-                                        this.generatorLength[propertyGrid] = fileItem.Substring(1);
+                                        this.encodingNames[propertyGrid] = fileItem.Substring(1);
                                         this.idCollection[propertyGrid] = fileItem.Substring(1);
                                     }
                                     zView = -1;
@@ -996,7 +996,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (previewFile > 0)
             {
-                int.TryParse(Encoding.UTF8.GetString(this.variableToken, 0, previewFile), NumberStyles.Float, CultureInfo.InvariantCulture, out this.lastData);
+                int.TryParse(Encoding.UTF8.GetString(this.variableToken, 0, previewFile), NumberStyles.Float, CultureInfo.InvariantCulture, out this.lenIV);
             }
         }
 
@@ -1044,7 +1044,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         /// <summary>
         /// This reads one "dup index length RD &lt;binary&gt;" entry, decrypts it with key 4330
-        /// into nextTimer under its index, then moves to the end of the line. If the first token is
+        /// into subrs under its index, then moves to the end of the line. If the first token is
         /// not "dup", the position is still advanced, so the loop can move on.
         /// </summary>
         private void ReadSubr(byte[] variableToken, int rootSession, ref int userDataLength)
@@ -1078,8 +1078,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // spaces and line breaks.
                     userDataLength = userDataLength + 1;
 
-                    byte[] taskItem = Decrypt(variableToken, userDataLength, aTransform, 4330, this.lastData);
-                    this.nextTimer[template] = taskItem;
+                    byte[] taskItem = Decrypt(variableToken, userDataLength, aTransform, 4330, this.lenIV);
+                    this.subrs[template] = taskItem;
 
                     userDataLength = (int)Math.Min((long)userDataLength + aTransform, rootSession);
 
@@ -1119,7 +1119,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         /// <summary>
         /// This reads one "/name length RD &lt;binary&gt; ND" entry and stores the decrypted glyph
-        /// program in nextReason under the name without its '/'. A repeated name overwrites the
+        /// program in charStrings under the name without its '/'. A repeated name overwrites the
         /// earlier entry. It returns without moving if the position is not at a '/', so the
         /// caller's loop can end early.
         /// </summary>
@@ -1145,8 +1145,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             userDataLength = userDataLength + 1;
 
-            byte[] taskItem = Decrypt(variableToken, userDataLength, template, 4330, this.lastData);
-            this.nextReason[igpAssemblyQualifiedName] = taskItem;
+            byte[] taskItem = Decrypt(variableToken, userDataLength, template, 4330, this.lenIV);
+            this.charStrings[igpAssemblyQualifiedName] = taskItem;
 
             // A negative length is treated as 0, and the position is clamped to the data end so
             // that a length too large cannot overrun.
