@@ -15,11 +15,11 @@ namespace Mivoza.Pdf.Render.NetStandard
     {
         private bool currentWrapper;
         private PdfMatrix fontMatrix;
-        private byte[] variableToken;
+        private byte[] tokenBuffer;
         private string[] idCollection;
         private string[] encodingNames;
         private int lenIV;
-        private int[] previousUri;
+        private int[] shiftTable;
         private Dictionary<int, byte[]> subrs;
         private Dictionary<string, byte[]> charStrings;
         private OtfEncodingRecordTable[] filterList;
@@ -27,8 +27,8 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal Type1FontProgram()
         {
             this.fontMatrix = new PdfMatrix();
-            this.variableToken = new byte[1024];
-            this.previousUri = new int[256];
+            this.tokenBuffer = new byte[1024];
+            this.shiftTable = new int[256];
             this.lenIV = 4;
             this.subrs = new Dictionary<int, byte[]>();
             this.charStrings = new Dictionary<string, byte[]>();
@@ -52,12 +52,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// from the stream. A shorter stream leaves zero bytes, which are decoded along with the
         /// rest.
         /// </summary>
-        internal static bool IsType1Font(Stream variableToken)
+        internal static bool IsType1Font(Stream stream)
         {
 
-            var rootSession = new byte[24];
-            int zCoverageHandle = variableToken.Read(rootSession, 0, rootSession.Length);
-            string dbIndex = System.Text.Encoding.UTF8.GetString(rootSession, 0, rootSession.Length);
+            var header = new byte[24];
+            int zCoverageHandle = stream.Read(header, 0, header.Length);
+            string dbIndex = System.Text.Encoding.UTF8.GetString(header, 0, header.Length);
 
             if (dbIndex.IndexOf("%!FontType") != -1)
                 return true;
@@ -446,13 +446,13 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// This looks up a glyph program by code through the windowLength name table. Codes outside
         /// 0 to 255, or names with no CharStrings entry, give null.
         /// </summary>
-        internal byte[] GetCharString(int variableToken)
+        internal byte[] GetCharString(int code)
         {
             byte[] taskItem = null;
 
-            if ((variableToken >= 0) && (variableToken < 256))
+            if ((code >= 0) && (code < 256))
             {
-                string immutableKey = this.windowLength[variableToken];
+                string immutableKey = this.windowLength[code];
 
                 if (immutableKey != null)
                     this.charStrings.TryGetValue(immutableKey, out taskItem);
@@ -461,13 +461,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             return taskItem;
         }
 
-        internal byte[] ClearToolbox(int variableToken)
+        internal byte[] ClearToolbox(int code)
         {
             byte[] taskItem = null;
 
-            if ((variableToken >= 0) && (variableToken < 256))
+            if ((code >= 0) && (code < 256))
             {
-                string immutableKey = this.idCollection[variableToken];
+                string immutableKey = this.idCollection[code];
 
                 if (immutableKey != null)
                     this.charStrings.TryGetValue(immutableKey, out taskItem);
@@ -479,21 +479,21 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// This gets a decrypted subroutine by its index, or null if it is absent.
         /// </summary>
-        internal byte[] GetSubroutine(int variableToken)
+        internal byte[] GetSubroutine(int index)
         {
-            this.subrs.TryGetValue(variableToken, out byte[] taskItem);
+            this.subrs.TryGetValue(index, out byte[] taskItem);
             return taskItem;
         }
 
-        internal void AttachCommand(Stream variableToken)
+        internal void AttachCommand(Stream stream)
         {
             var manager = new byte[16384];
 
-            int activeData = ReadClearText(variableToken, manager);
+            int activeData = ReadClearText(stream, manager);
 
             byte[] template = new byte[256000];
 
-            int previewFile = ReadEncryptedPart(variableToken, template);
+            int previewFile = ReadEncryptedPart(stream, template);
             int aTransform = 0;
 
             // A first byte of 128 followed by a segment type of 1 or 2 marks a binary segment
@@ -550,27 +550,27 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         /// <summary>
-        /// This copies clear-text bytes into rootSession until the word "eexec" has just been read,
+        /// This copies clear-text bytes into buffer until the word "eexec" has just been read,
         /// or until the stream or the buffer ends. It returns the number of bytes stored. On a
         /// match, the final 'c' is not counted, and the stream is left just past it.
         /// </summary>
-        private int ReadClearText(Stream variableToken, byte[] rootSession)
+        private int ReadClearText(Stream stream, byte[] buffer)
         {
             int aTransform = 0;
 
             for (; ;)
             {
-                if (aTransform >= rootSession.Length)
+                if (aTransform >= buffer.Length)
                     break;
 
-                int nextByte = variableToken.ReadByte();
+                int nextByte = stream.ReadByte();
 
                 if (nextByte == -1)
                     break;
 
-                rootSession[aTransform] = (byte)nextByte;
+                buffer[aTransform] = (byte)nextByte;
 
-                if (rootSession[aTransform] == 'c')
+                if (buffer[aTransform] == 'c')
                 {
                     string dbIndex = "eexec";
                     int immutableKey = 4;
@@ -583,7 +583,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // above 0, so the check after the loop rejects the match.
                     while ((rootMenu >= 0) && (immutableKey >= 0))
                     {
-                        if (rootSession[rootMenu] != dbIndex[immutableKey])
+                        if (buffer[rootMenu] != dbIndex[immutableKey])
                         {
                             isMatch = false;
                             break;
@@ -608,99 +608,99 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         /// <summary>
         /// This skips the spaces and line breaks after "eexec", then reads the rest of the stream,
-        /// up to the buffer size, into rootSession. The stream must be seekable, because it steps
+        /// up to the buffer size, into buffer. The stream must be seekable, because it steps
         /// back one byte so the first non-blank byte is kept. Data beyond 256000 bytes is silently
         /// cut off.
         /// </summary>
-        private int ReadEncryptedPart(Stream variableToken, byte[] rootSession)
+        private int ReadEncryptedPart(Stream stream, byte[] buffer)
         {
-            int immutableKey = variableToken.ReadByte();
+            int immutableKey = stream.ReadByte();
 
             while ((immutableKey == ' ') || (immutableKey == '\n') || (immutableKey == '\r'))
             {
-                immutableKey = variableToken.ReadByte();
+                immutableKey = stream.ReadByte();
             }
 
-            variableToken.Position--;
+            stream.Position--;
 
-            int previewFile = (int)(variableToken.Length - variableToken.Position);
+            int previewFile = (int)(stream.Length - stream.Position);
 
-            return variableToken.Read(rootSession, 0, Math.Min(previewFile, rootSession.Length));
+            return stream.Read(buffer, 0, Math.Min(previewFile, buffer.Length));
         }
 
         /// <summary>
-        /// Decrypts a Type 1 eexec-style stream starting at offset rootSession with initial key
-        /// propStoreMap, using the constants 52845 and 22719. The first generatorAvailable plain
-        /// bytes are dropped, so the result has userDataLength minus that many bytes, and never
+        /// Decrypts a Type 1 eexec-style stream starting at offset offset with initial key
+        /// key, using the constants 52845 and 22719. The first skip plain
+        /// bytes are dropped, so the result has length minus that many bytes, and never
         /// fewer than zero. A negative skip count means plain copy with no decryption.
         /// </summary>
-        private byte[] Decrypt(byte[] variableToken, int rootSession, int userDataLength, int propStoreMap, int generatorAvailable)
+        private byte[] Decrypt(byte[] data, int offset, int length, int key, int skip)
         {
             byte[] taskItem = null;
 
-            if (rootSession < 0)
-                rootSession = 0;
+            if (offset < 0)
+                offset = 0;
 
             // This clamps the length so the loop never reads past the array. With a start of 6 in
             // a 100-byte buffer and a requested 200, the length becomes 94.
-            userDataLength = Math.Max(0, Math.Min(userDataLength, variableToken.Length - rootSession));
+            length = Math.Max(0, Math.Min(length, data.Length - offset));
 
-            if (generatorAvailable >= 0)
+            if (skip >= 0)
             {
-                taskItem = new byte[Math.Max(0, userDataLength - generatorAvailable)];
+                taskItem = new byte[Math.Max(0, length - skip)];
 
                 int immutableKey = 52845;
                 int rootMenu = 22719;
-                long zCoverageHandle = propStoreMap;
+                long zCoverageHandle = key;
 
-                for (int index = rootSession; index < (rootSession + userDataLength); index++)
+                for (int index = offset; index < (offset + length); index++)
                 {
-                    if ((index - rootSession) >= generatorAvailable)
+                    if ((index - offset) >= skip)
                     {
-                        taskItem[index - rootSession - generatorAvailable] = (byte)(variableToken[index] ^ (zCoverageHandle >> 8));
+                        taskItem[index - offset - skip] = (byte)(data[index] ^ (zCoverageHandle >> 8));
                     }
 
                     // The key is advanced from the cipher byte, not the plain byte, so the skipped
                     // leading bytes still have to be fed through to get later bytes right. The
                     // long keeps the product from overflowing int, and only bits 8 to 15 are used,
                     // through the byte cast on the XOR.
-                    zCoverageHandle = ((variableToken[index] + zCoverageHandle) * immutableKey) + rootMenu;
+                    zCoverageHandle = ((data[index] + zCoverageHandle) * immutableKey) + rootMenu;
                 }
             }
             else
             {
-                taskItem = new byte[userDataLength];
-                Buffer.BlockCopy(variableToken, rootSession, taskItem, 0, userDataLength);
+                taskItem = new byte[length];
+                Buffer.BlockCopy(data, offset, taskItem, 0, length);
             }
 
             return taskItem;
         }
 
         /// <summary>
-        /// This is a Boyer-Moore-Horspool style search for propStoreMap. It returns the offset just
+        /// This is a Boyer-Moore-Horspool style search for key. It returns the offset just
         /// before the last byte of the first match, not the match start, and -1 when the pattern is
         /// not found. Callers add the pattern length to reach the text after the keyword.
-        /// rootSession and userDataLength are not used, so the whole array is searched, even past
+        /// start and end are not used, so the whole array is searched, even past
         /// the valid data length.
         /// </summary>
-        private int FindKey(byte[] variableToken, int rootSession, int userDataLength, string propStoreMap)
+        private int FindKey(byte[] data, int start, int end, string key)
         {
             int applicationSession = 0;
 
             for (int index = 0; index < 256; index++)
             {
-                this.previousUri[index] = propStoreMap.Length;
+                this.shiftTable[index] = key.Length;
             }
 
-            for (int index = 1; index <= propStoreMap.Length; index++)
+            for (int index = 1; index <= key.Length; index++)
             {
                 // Pattern characters are used as indexes into the 256-entry shift table, so the
                 // keywords must be ASCII.
-                this.previousUri[propStoreMap[index - 1]] = propStoreMap.Length - index;
+                this.shiftTable[key[index - 1]] = key.Length - index;
             }
 
-            int immutableKey = propStoreMap.Length;
-            int rootMenu = variableToken.Length;
+            int immutableKey = key.Length;
+            int rootMenu = data.Length;
 
             if (immutableKey > rootMenu)
                 return -1;
@@ -710,20 +710,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             do
             {
-                if (variableToken[applicationSession - 1] == propStoreMap[propertyGrid - 1])
+                if (data[applicationSession - 1] == key[propertyGrid - 1])
                 {
                     applicationSession--;
                     propertyGrid--;
                 }
                 else
                 {
-                    if (immutableKey - propertyGrid + 1 > this.previousUri[variableToken[applicationSession - 1]])
+                    if (immutableKey - propertyGrid + 1 > this.shiftTable[data[applicationSession - 1]])
                     {
                         applicationSession += immutableKey - propertyGrid + 1;
                     }
                     else
                     {
-                        applicationSession += this.previousUri[variableToken[applicationSession - 1]];
+                        applicationSession += this.shiftTable[data[applicationSession - 1]];
                     }
 
                     propertyGrid = immutableKey;
@@ -739,36 +739,36 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         /// <summary>
-        /// This reads one whitespace-delimited token into propStoreMap, skipping leading spaces, CR
+        /// This reads one whitespace-delimited token into token, skipping leading spaces, CR
         /// and LF. It returns the position after the token and gives its length in
-        /// generatorAvailable. It gives 0 at end of data. Tokens longer than the buffer are split.
+        /// length. It gives 0 at end of data. Tokens longer than the buffer are split.
         /// </summary>
-        private int ReadToken(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, out int generatorAvailable)
+        private int ReadToken(byte[] data, int position, int end, byte[] token, out int length)
         {
             int menuSource = 0;
 
-            while (rootSession < userDataLength)
+            while (position < end)
             {
-                if ((variableToken[rootSession] == ' ') || (variableToken[rootSession] == '\r') || (variableToken[rootSession] == '\n'))
+                if ((data[position] == ' ') || (data[position] == '\r') || (data[position] == '\n'))
                 {
-                    rootSession++;
+                    position++;
                     continue;
                 }
 
                 break;
             }
 
-            while ((rootSession < userDataLength) && (menuSource < propStoreMap.Length) && (variableToken[rootSession] != ' ') && (variableToken[rootSession] != '\r') && (variableToken[rootSession] != '\n'))
+            while ((position < end) && (menuSource < token.Length) && (data[position] != ' ') && (data[position] != '\r') && (data[position] != '\n'))
             {
-                propStoreMap[menuSource] = variableToken[rootSession];
+                token[menuSource] = data[position];
 
-                rootSession++;
+                position++;
                 menuSource++;
             }
 
-            generatorAvailable = menuSource;
+            length = menuSource;
 
-            return rootSession;
+            return position;
         }
 
         /// <summary>
@@ -776,68 +776,68 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// digit by digit. Non-digit bytes are not rejected and add skewed values. "256" gives 6 +
         /// 50 + 200 = 256.
         /// </summary>
-        private int ReadInteger(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, out int generatorAvailable)
+        private int ReadInteger(byte[] data, int position, int end, byte[] token, out int value)
         {
             int menuSource = 0;
 
-            while ((rootSession < userDataLength) && ((variableToken[rootSession] == ' ') || (variableToken[rootSession] == '\r') || (variableToken[rootSession] == '\n')))
+            while ((position < end) && ((data[position] == ' ') || (data[position] == '\r') || (data[position] == '\n')))
             {
-                rootSession++;
+                position++;
             }
 
-            while ((rootSession < userDataLength) && (menuSource < propStoreMap.Length) && (variableToken[rootSession] != ' ') && (variableToken[rootSession] != '\r') && (variableToken[rootSession] != '\n'))
+            while ((position < end) && (menuSource < token.Length) && (data[position] != ' ') && (data[position] != '\r') && (data[position] != '\n'))
             {
-                propStoreMap[menuSource] = variableToken[rootSession];
+                token[menuSource] = data[position];
 
-                rootSession++;
+                position++;
                 menuSource++;
             }
 
-            generatorAvailable = 0;
+            value = 0;
             int userCollection = menuSource;
             userCollection--;
             int objList = 1;
 
             for (; userCollection >= 0; userCollection--)
             {
-                generatorAvailable = generatorAvailable + ((propStoreMap[userCollection] - '0') * objList);
+                value = value + ((token[userCollection] - '0') * objList);
                 objList *= 10;
             }
 
-            return rootSession;
+            return position;
         }
 
         /// <summary>
-        /// This reads numbers after an optional opening propStoreMap character and stops once a
-        /// token ends with generatorAvailable. Tokens that fail to parse are added as 0. A closing
+        /// This reads numbers after an optional opening open character and stops once a
+        /// token ends with close. Tokens that fail to parse are added as 0. A closing
         /// bracket standing alone as its own token ends the list without adding a value. A bracket
         /// separated only by spaces is read as a token of its own.
         /// </summary>
-        private double[] ReadNumbers(byte[] variableToken, int rootSession, int userDataLength, char propStoreMap, char generatorAvailable)
+        private double[] ReadNumbers(byte[] data, int position, int end, char open, char close)
         {
             var zQueue = new List<double>();
             int hBrush = 0;
             double taskItem = 0;
             bool includeMode = false;
 
-            while ((rootSession < userDataLength) && (rootSession < variableToken.Length) && ((variableToken[rootSession] == ' ') || (variableToken[rootSession] == '\r') || (variableToken[rootSession] == '\n')))
+            while ((position < end) && (position < data.Length) && ((data[position] == ' ') || (data[position] == '\r') || (data[position] == '\n')))
             {
-                rootSession++;
+                position++;
             }
 
-            if ((rootSession < userDataLength) && (rootSession < variableToken.Length))
+            if ((position < end) && (position < data.Length))
             {
-                if (variableToken[rootSession] == propStoreMap)
-                    rootSession++;
+                if (data[position] == open)
+                    position++;
 
                 while (true)
                 {
-                    rootSession = ReadToken(variableToken, rootSession, userDataLength, this.variableToken, out hBrush);
+                    position = ReadToken(data, position, end, this.tokenBuffer, out hBrush);
 
-                    if ((hBrush == 0) || (rootSession >= userDataLength))
+                    if ((hBrush == 0) || (position >= end))
                         break;
 
-                    if (this.variableToken[hBrush - 1] == generatorAvailable)
+                    if (this.tokenBuffer[hBrush - 1] == close)
                     {
                         hBrush--;
 
@@ -847,7 +847,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         includeMode = true;
                     }
 
-                    bool isDone = double.TryParse(Encoding.UTF8.GetString(this.variableToken, 0, hBrush), NumberStyles.Float, CultureInfo.InvariantCulture, out taskItem);
+                    bool isDone = double.TryParse(Encoding.UTF8.GetString(this.tokenBuffer, 0, hBrush), NumberStyles.Float, CultureInfo.InvariantCulture, out taskItem);
                     zQueue.Add(taskItem);
 
                     if (includeMode)
@@ -859,36 +859,36 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         /// <summary>
-        /// This is an exact byte-to-char comparison of the first rootSession bytes in the token
+        /// This is an exact byte-to-char comparison of the first length bytes in the token
         /// buffer. The length must match, so "dup" does not match "duplicate".
         /// </summary>
-        private bool TokenEquals(byte[] variableToken, int rootSession, string userDataLength)
+        private bool TokenEquals(byte[] token, int length, string text)
         {
-            if (rootSession != userDataLength.Length)
+            if (length != text.Length)
                 return false;
 
-            for (int index = 0; index < rootSession; index++)
+            for (int index = 0; index < length; index++)
             {
-                if (variableToken[index] != userDataLength[index])
+                if (token[index] != text[index])
                     return false;
             }
 
             return true;
         }
 
-        private void ParseClearText(byte[] variableToken, int rootSession)
+        private void ParseClearText(byte[] data, int length)
         {
-            int userDataLength = 0;
-            int propStoreMap = 0;
-            int generatorAvailable = -1;
+            int tokenLength = 0;
+            int position = 0;
+            int keyPosition = -1;
 
             // Each keyword is searched from the start of the clear header, so the order of entries
             // in the font does not matter. A keyword that is missing leaves the defaults.
-            generatorAvailable = FindKey(variableToken, 0, rootSession, "/FontMatrix");
+            keyPosition = FindKey(data, 0, length, "/FontMatrix");
 
-            if (generatorAvailable != -1)
+            if (keyPosition != -1)
             {
-                double[] template = ReadNumbers(variableToken, generatorAvailable + "/FontMatrix".Length, rootSession, '[', ']');
+                double[] template = ReadNumbers(data, keyPosition + "/FontMatrix".Length, length, '[', ']');
 
                 if (template.Length >= 6)
                 {
@@ -896,11 +896,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            generatorAvailable = FindKey(variableToken, 0, rootSession, "/FontBBox");
+            keyPosition = FindKey(data, 0, length, "/FontBBox");
 
-            if (generatorAvailable != -1)
+            if (keyPosition != -1)
             {
-                double[] template = ReadNumbers(variableToken, generatorAvailable + "/FontBBox".Length, rootSession, '[', ']');
+                double[] template = ReadNumbers(data, keyPosition + "/FontBBox".Length, length, '[', ']');
 
                 if (template.Length >= 4)
                 {
@@ -908,18 +908,18 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            generatorAvailable = FindKey(variableToken, 0, rootSession, "/Encoding");
+            keyPosition = FindKey(data, 0, length, "/Encoding");
 
-            if (generatorAvailable != -1)
+            if (keyPosition != -1)
             {
-                propStoreMap = ReadToken(variableToken, generatorAvailable + "/Encoding".Length, rootSession, this.variableToken, out userDataLength);
+                position = ReadToken(data, keyPosition + "/Encoding".Length, length, this.tokenBuffer, out tokenLength);
 
                 int zView = -1;
                 int propertyGrid = 0;
 
                 // RemovePackage reports whether the font uses StandardEncoding. If so, the
                 // built-in tables from the constructor stay as they are.
-                this.currentWrapper = TokenEquals(this.variableToken, userDataLength, "StandardEncoding");
+                this.currentWrapper = TokenEquals(this.tokenBuffer, tokenLength, "StandardEncoding");
 
                 if (!this.currentWrapper)
                 {
@@ -929,25 +929,25 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // A custom encoding starts with an array size. Entries are then read as "dup
                     // code /name put" until "readonly". The "put" token falls into no state and is
                     // ignored.
-                    if (int.TryParse(Encoding.UTF8.GetString(this.variableToken, 0, userDataLength), NumberStyles.Float, CultureInfo.InvariantCulture, out methodHandle))
+                    if (int.TryParse(Encoding.UTF8.GetString(this.tokenBuffer, 0, tokenLength), NumberStyles.Float, CultureInfo.InvariantCulture, out methodHandle))
                     {
                         if (methodHandle > 0)
                         {
                             while (true)
                             {
-                                propStoreMap = ReadToken(variableToken, propStoreMap, rootSession, this.variableToken, out userDataLength);
+                                position = ReadToken(data, position, length, this.tokenBuffer, out tokenLength);
 
-                                if ((userDataLength == 0) || (propStoreMap >= rootSession))
+                                if ((tokenLength == 0) || (position >= length))
                                     break;
 
-                                if (TokenEquals(this.variableToken, userDataLength, "dup"))
+                                if (TokenEquals(this.tokenBuffer, tokenLength, "dup"))
                                 {
                                     zView = 1;
                                     continue;
                                 }
                                 else if (zView == 1)
                                 {
-                                    if (int.TryParse(Encoding.UTF8.GetString(this.variableToken, 0, userDataLength), NumberStyles.Float, CultureInfo.InvariantCulture, out propertyGrid))
+                                    if (int.TryParse(Encoding.UTF8.GetString(this.tokenBuffer, 0, tokenLength), NumberStyles.Float, CultureInfo.InvariantCulture, out propertyGrid))
                                     {
                                         zView = 2;
                                         continue;
@@ -959,14 +959,14 @@ namespace Mivoza.Pdf.Render.NetStandard
                                     // name is stripped, and both name tables are updated together.
                                     if ((propertyGrid >= 0) && (propertyGrid < this.encodingNames.Length) && (propertyGrid < this.idCollection.Length))
                                     {
-                                        fileItem = Encoding.UTF8.GetString(this.variableToken, 0, userDataLength);
+                                        fileItem = Encoding.UTF8.GetString(this.tokenBuffer, 0, tokenLength);
                                         this.encodingNames[propertyGrid] = fileItem.Substring(1);
                                         this.idCollection[propertyGrid] = fileItem.Substring(1);
                                     }
                                     zView = -1;
                                     continue;
                                 }
-                                else if (TokenEquals(this.variableToken, userDataLength, "readonly"))
+                                else if (TokenEquals(this.tokenBuffer, tokenLength, "readonly"))
                                 {
                                     break;
                                 }
@@ -981,9 +981,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// The magic number 6 is the length of "/lenIV" in this document. When the key or its value
         /// is missing, the default of 4 skip bytes from the constructor stays.
         /// </summary>
-        private void ReadLenIV(byte[] variableToken, int rootSession)
+        private void ReadLenIV(byte[] data, int length)
         {
-            int activeData = FindKey(variableToken, 0, rootSession, "/lenIV");
+            int activeData = FindKey(data, 0, length, "/lenIV");
 
             if (activeData == -1)
                 return;
@@ -992,40 +992,40 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             int previewFile = 0;
 
-            int template = ReadToken(variableToken, activeData, rootSession, this.variableToken, out previewFile);
+            int template = ReadToken(data, activeData, length, this.tokenBuffer, out previewFile);
 
             if (previewFile > 0)
             {
-                int.TryParse(Encoding.UTF8.GetString(this.variableToken, 0, previewFile), NumberStyles.Float, CultureInfo.InvariantCulture, out this.lenIV);
+                int.TryParse(Encoding.UTF8.GetString(this.tokenBuffer, 0, previewFile), NumberStyles.Float, CultureInfo.InvariantCulture, out this.lenIV);
             }
         }
 
-        private void ReadSubrs(byte[] variableToken, int rootSession)
+        private void ReadSubrs(byte[] data, int length)
         {
-            int generatorAvailable = FindKey(variableToken, 0, rootSession, "/Subrs");
+            int position = FindKey(data, 0, length, "/Subrs");
 
-            if (generatorAvailable == -1)
+            if (position == -1)
                 return;
 
             // This skips past "/Subrs", the 6 characters of the keyword. The subroutine count
             // follows and bounds the loop below.
-            generatorAvailable += 6;
+            position += 6;
 
             int previewFile = 0;
 
-            generatorAvailable = ReadInteger(variableToken, generatorAvailable, rootSession, this.variableToken, out previewFile);
+            position = ReadInteger(data, position, length, this.tokenBuffer, out previewFile);
 
             int template = 0;
             bool isDone = false;
 
             do
             {
-                generatorAvailable = ReadToken(variableToken, generatorAvailable, rootSession, this.variableToken, out template);
+                position = ReadToken(data, position, length, this.tokenBuffer, out template);
 
-                if ((template == 0) || (generatorAvailable >= rootSession))
+                if ((template == 0) || (position >= length))
                     break;
 
-                isDone = TokenEquals(this.variableToken, template, "dup");
+                isDone = TokenEquals(this.tokenBuffer, template, "dup");
             }
             while (!isDone);
 
@@ -1033,11 +1033,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // This steps back over "dup" so that ReadSubr can read it again as the start of
                 // the first entry.
-                generatorAvailable -= 3;
+                position -= 3;
 
-                for (int index = 0; (index < previewFile) && (generatorAvailable < rootSession); index++)
+                for (int index = 0; (index < previewFile) && (position < length); index++)
                 {
-                    ReadSubr(variableToken, rootSession, ref generatorAvailable);
+                    ReadSubr(data, length, ref position);
                 }
             }
         }
@@ -1047,73 +1047,73 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// into subrs under its index, then moves to the end of the line. If the first token is
         /// not "dup", the position is still advanced, so the loop can move on.
         /// </summary>
-        private void ReadSubr(byte[] variableToken, int rootSession, ref int userDataLength)
+        private void ReadSubr(byte[] data, int end, ref int position)
         {
             int previewFile = 0;
 
-            userDataLength = ReadToken(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+            position = ReadToken(data, position, end, this.tokenBuffer, out previewFile);
 
-            if ((previewFile == 0) || (userDataLength >= rootSession))
+            if ((previewFile == 0) || (position >= end))
                 return;
 
-            if (!TokenEquals(this.variableToken, previewFile, "dup"))
+            if (!TokenEquals(this.tokenBuffer, previewFile, "dup"))
                 return;
 
             int template = 0;
 
-            userDataLength = ReadInteger(variableToken, userDataLength, rootSession, this.variableToken, out template);
+            position = ReadInteger(data, position, end, this.tokenBuffer, out template);
 
             if (template >= 0)
             {
                 int aTransform = 0;
 
-                userDataLength = ReadInteger(variableToken, userDataLength, rootSession, this.variableToken, out aTransform);
+                position = ReadInteger(data, position, end, this.tokenBuffer, out aTransform);
 
                 if (aTransform > 0)
                 {
-                    userDataLength = ReadToken(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+                    position = ReadToken(data, position, end, this.tokenBuffer, out previewFile);
 
                     // This skips the single space between the RD token and the binary data. The
                     // binary bytes are counted by length, not scanned, because they can contain
                     // spaces and line breaks.
-                    userDataLength = userDataLength + 1;
+                    position = position + 1;
 
-                    byte[] taskItem = Decrypt(variableToken, userDataLength, aTransform, 4330, this.lenIV);
+                    byte[] taskItem = Decrypt(data, position, aTransform, 4330, this.lenIV);
                     this.subrs[template] = taskItem;
 
-                    userDataLength = (int)Math.Min((long)userDataLength + aTransform, rootSession);
+                    position = (int)Math.Min((long)position + aTransform, end);
 
-                    while ((userDataLength < rootSession) && (userDataLength < variableToken.Length) && (variableToken[userDataLength] != '\n') && (variableToken[userDataLength] != '\r'))
+                    while ((position < end) && (position < data.Length) && (data[position] != '\n') && (data[position] != '\r'))
                     {
-                        userDataLength = userDataLength + 1;
+                        position = position + 1;
                     }
                 }
             }
         }
 
-        private void ReadCharStrings(byte[] variableToken, int rootSession)
+        private void ReadCharStrings(byte[] data, int length)
         {
-            int generatorAvailable = FindKey(variableToken, 0, rootSession, "/CharStrings");
+            int position = FindKey(data, 0, length, "/CharStrings");
 
-            if (generatorAvailable == -1)
+            if (position == -1)
                 return;
 
             // This skips the 12 characters of "/CharStrings". Then the glyph count is read and the
             // position moves forward to the first glyph name.
-            generatorAvailable += 12;
+            position += 12;
 
             int previewFile = 0;
 
-            generatorAvailable = ReadInteger(variableToken, generatorAvailable, rootSession, this.variableToken, out previewFile);
+            position = ReadInteger(data, position, length, this.tokenBuffer, out previewFile);
 
-            while ((generatorAvailable < rootSession) && (generatorAvailable < variableToken.Length) && (variableToken[generatorAvailable] != '/'))
+            while ((position < length) && (position < data.Length) && (data[position] != '/'))
             {
-                generatorAvailable++;
+                position++;
             }
 
-            for (int index = 0; (index < previewFile) && (generatorAvailable < rootSession); index++)
+            for (int index = 0; (index < previewFile) && (position < length); index++)
             {
-                ReadCharString(variableToken, rootSession, ref generatorAvailable);
+                ReadCharString(data, length, ref position);
             }
         }
 
@@ -1123,42 +1123,42 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// earlier entry. It returns without moving if the position is not at a '/', so the
         /// caller's loop can end early.
         /// </summary>
-        private void ReadCharString(byte[] variableToken, int rootSession, ref int userDataLength)
+        private void ReadCharString(byte[] data, int end, ref int position)
         {
-            if ((userDataLength >= variableToken.Length) || (userDataLength >= rootSession))
+            if ((position >= data.Length) || (position >= end))
                 return;
 
-            if (variableToken[userDataLength] != '/')
+            if (data[position] != '/')
                 return;
 
             int previewFile = 0;
 
-            userDataLength = ReadToken(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+            position = ReadToken(data, position, end, this.tokenBuffer, out previewFile);
 
-            string igpAssemblyQualifiedName = Encoding.UTF8.GetString(this.variableToken, 0, previewFile);
+            string igpAssemblyQualifiedName = Encoding.UTF8.GetString(this.tokenBuffer, 0, previewFile);
             igpAssemblyQualifiedName = igpAssemblyQualifiedName.Substring(1);
 
             int template = 0;
 
-            userDataLength = ReadInteger(variableToken, userDataLength, rootSession, this.variableToken, out template);
-            userDataLength = ReadToken(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+            position = ReadInteger(data, position, end, this.tokenBuffer, out template);
+            position = ReadToken(data, position, end, this.tokenBuffer, out previewFile);
 
-            userDataLength = userDataLength + 1;
+            position = position + 1;
 
-            byte[] taskItem = Decrypt(variableToken, userDataLength, template, 4330, this.lenIV);
+            byte[] taskItem = Decrypt(data, position, template, 4330, this.lenIV);
             this.charStrings[igpAssemblyQualifiedName] = taskItem;
 
             // A negative length is treated as 0, and the position is clamped to the data end so
             // that a length too large cannot overrun.
-            userDataLength = (int)Math.Min((long)userDataLength + Math.Max(template, 0), rootSession);
+            position = (int)Math.Min((long)position + Math.Max(template, 0), end);
 
             // This consumes the token after the binary data (such as ND) before skipping the
             // blanks up to the next name.
-            userDataLength = ReadToken(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+            position = ReadToken(data, position, end, this.tokenBuffer, out previewFile);
 
-            while ((userDataLength < rootSession) && (userDataLength < variableToken.Length) && ((variableToken[userDataLength] == ' ') || (variableToken[userDataLength] == '\r') || (variableToken[userDataLength] == '\n')))
+            while ((position < end) && (position < data.Length) && ((data[position] == ' ') || (data[position] == '\r') || (data[position] == '\n')))
             {
-                userDataLength = userDataLength + 1;
+                position = position + 1;
             }
         }
     }
