@@ -13,28 +13,28 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Packed ARGB overload; zero mask or zero masked alpha leaves the pixel unchanged.
         /// </summary>
-        internal override void Blend(int[] variableToken, int rootSession, int userDataLength, int[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
+        internal override void Blend(int[] destination, int destinationOffset, int count, int[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte alpha, red, green, blue;
             byte sa, sr, sg, sb;
             byte sr_, sg_, sb_;
-            for (int index = 0; index < userDataLength; index++)
+            for (int index = 0; index < count; index++)
             {
-                if (captionHandle[urlHandle + index] != 0)
+                if (mask[maskOffset + index] != 0)
                 {
-                    sa = (byte)((propStoreMap[generatorAvailable + index] >> 24) & 0xff); // c_alpha
-                    sr = (byte)((propStoreMap[generatorAvailable + index] >> 16) & 0xff); // c_red
-                    sg = (byte)((propStoreMap[generatorAvailable + index] >> 8) & 0xff); // c_green
-                    sb = (byte)((propStoreMap[generatorAvailable + index]) & 0xff); // c_blue
+                    sa = (byte)((source[sourceOffset + index] >> 24) & 0xff); // c_alpha
+                    sr = (byte)((source[sourceOffset + index] >> 16) & 0xff); // c_red
+                    sg = (byte)((source[sourceOffset + index] >> 8) & 0xff); // c_green
+                    sb = (byte)((source[sourceOffset + index]) & 0xff); // c_blue
 
                     // Mask scales colour and alpha; colour is then premultiplied by the masked
                     // alpha.
-                    if (captionHandle[urlHandle + index] < 255)
+                    if (mask[maskOffset + index] < 255)
                     {
-                        sr = (byte)(((sr * captionHandle[urlHandle + index]) + 255) >> 8);
-                        sg = (byte)(((sg * captionHandle[urlHandle + index]) + 255) >> 8);
-                        sb = (byte)(((sb * captionHandle[urlHandle + index]) + 255) >> 8);
-                        sa = (byte)(((sa * captionHandle[urlHandle + index]) + 255) >> 8);
+                        sr = (byte)(((sr * mask[maskOffset + index]) + 255) >> 8);
+                        sg = (byte)(((sg * mask[maskOffset + index]) + 255) >> 8);
+                        sb = (byte)(((sb * mask[maskOffset + index]) + 255) >> 8);
+                        sa = (byte)(((sa * mask[maskOffset + index]) + 255) >> 8);
                     }
 
                     if (sa != 0)
@@ -42,10 +42,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                         sr_ = (byte)(((sr * sa) + 255) >> 8);
                         sg_ = (byte)(((sg * sa) + 255) >> 8);
                         sb_ = (byte)(((sb * sa) + 255) >> 8);
-                        alpha = (byte)((variableToken[rootSession + index] >> 24) & 0xff);
-                        red = (byte)((variableToken[rootSession + index] >> 16) & 0xff);
-                        green = (byte)((variableToken[rootSession + index] >> 8) & 0xff);
-                        blue = (byte)((variableToken[rootSession + index]) & 0xff);
+                        alpha = (byte)((destination[destinationOffset + index] >> 24) & 0xff);
+                        red = (byte)((destination[destinationOffset + index] >> 16) & 0xff);
+                        green = (byte)((destination[destinationOffset + index] >> 8) & 0xff);
+                        blue = (byte)((destination[destinationOffset + index]) & 0xff);
                         byte cr = (byte)(((red * alpha) + 255) >> 8);
                         byte cg = (byte)(((green * alpha) + 255) >> 8);
                         byte cb = (byte)(((blue * alpha) + 255) >> 8);
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         red = (byte)System.Math.Min(255, (red * 255 + alpha / 2) / alpha);
                         green = (byte)System.Math.Min(255, (green * 255 + alpha / 2) / alpha);
                         blue = (byte)System.Math.Min(255, (blue * 255 + alpha / 2) / alpha);
-                        variableToken[rootSession + index] = ((alpha << 24) + (red << 16) + (green << 8) + blue);
+                        destination[destinationOffset + index] = ((alpha << 24) + (red << 16) + (green << 8) + blue);
                     }
                 }
             }
@@ -69,26 +69,26 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Byte overload with R, G, B, A per pixel and one mask byte per pixel.
         /// </summary>
-        internal override void Blend(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
+        internal override void Blend(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte alpha, red, green, blue;
             byte sa, sr, sg, sb;
             byte sr_, sg_, sb_;
-            for (int index = 0; index < userDataLength; index++)
+            for (int index = 0; index < count; index++)
             {
-                if (captionHandle[urlHandle + index] != 0)
+                if (mask[maskOffset + index] != 0)
                 {
-                    sr = propStoreMap[generatorAvailable + 4 * index]; // c_red
-                    sg = propStoreMap[generatorAvailable + 4 * index + 1]; // c_green
-                    sb = propStoreMap[generatorAvailable + 4 * index + 2]; // c_blue
-                    sa = propStoreMap[generatorAvailable + 4 * index + 3]; // c_alpha
+                    sr = source[sourceOffset + 4 * index]; // c_red
+                    sg = source[sourceOffset + 4 * index + 1]; // c_green
+                    sb = source[sourceOffset + 4 * index + 2]; // c_blue
+                    sa = source[sourceOffset + 4 * index + 3]; // c_alpha
 
-                    if (captionHandle[urlHandle + index] < 255)
+                    if (mask[maskOffset + index] < 255)
                     {
-                        sr = (byte)(((sr * captionHandle[urlHandle + index]) + 255) >> 8);
-                        sg = (byte)(((sg * captionHandle[urlHandle + index]) + 255) >> 8);
-                        sb = (byte)(((sb * captionHandle[urlHandle + index]) + 255) >> 8);
-                        sa = (byte)(((sa * captionHandle[urlHandle + index]) + 255) >> 8);
+                        sr = (byte)(((sr * mask[maskOffset + index]) + 255) >> 8);
+                        sg = (byte)(((sg * mask[maskOffset + index]) + 255) >> 8);
+                        sb = (byte)(((sb * mask[maskOffset + index]) + 255) >> 8);
+                        sa = (byte)(((sa * mask[maskOffset + index]) + 255) >> 8);
                     }
 
                     if (sa != 0)
@@ -97,10 +97,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                         sg_ = (byte)(((sg * sa) + 255) >> 8);
                         sb_ = (byte)(((sb * sa) + 255) >> 8);
 
-                        red = variableToken[rootSession + 4 * index];
-                        green = variableToken[rootSession + 4 * index + 1];
-                        blue = variableToken[rootSession + 4 * index + 2];
-                        alpha = variableToken[rootSession + 4 * index + 3];
+                        red = destination[destinationOffset + 4 * index];
+                        green = destination[destinationOffset + 4 * index + 1];
+                        blue = destination[destinationOffset + 4 * index + 2];
+                        alpha = destination[destinationOffset + 4 * index + 3];
 
                         byte cr = (byte)(((red * alpha) + 255) >> 8);
                         byte cg = (byte)(((green * alpha) + 255) >> 8);
@@ -114,10 +114,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                         green = (byte)System.Math.Min(255, (green * 255 + alpha / 2) / alpha);
                         blue = (byte)System.Math.Min(255, (blue * 255 + alpha / 2) / alpha);
 
-                        variableToken[rootSession + 4 * index] = red;
-                        variableToken[rootSession + 4 * index + 1] = green;
-                        variableToken[rootSession + 4 * index + 2] = blue;
-                        variableToken[rootSession + 4 * index + 3] = alpha;
+                        destination[destinationOffset + 4 * index] = red;
+                        destination[destinationOffset + 4 * index + 1] = green;
+                        destination[destinationOffset + 4 * index + 2] = blue;
+                        destination[destinationOffset + 4 * index + 3] = alpha;
                     }
                 }
             }

@@ -15,31 +15,31 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Packed ARGB overload, updating the backdrop in place.
         /// </summary>
-        internal override void Blend(int[] variableToken, int rootSession, int userDataLength, int[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
+        internal override void Blend(int[] destination, int destinationOffset, int count, int[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte alpha, red, green, blue;
             byte sa, sr, sg, sb;
-            for (int index = 0; index < userDataLength; index++)
+            for (int index = 0; index < count; index++)
             {
-                if (captionHandle[urlHandle + index] != 0)
+                if (mask[maskOffset + index] != 0)
                 {
-                    sa = (byte)((propStoreMap[generatorAvailable + index] >> 24) & 0xff); // c_alpha
-                    sr = (byte)((propStoreMap[generatorAvailable + index] >> 16) & 0xff); // c_red
-                    sg = (byte)((propStoreMap[generatorAvailable + index] >> 8) & 0xff); // c_green
-                    sb = (byte)((propStoreMap[generatorAvailable + index]) & 0xff); // c_blue
+                    sa = (byte)((source[sourceOffset + index] >> 24) & 0xff); // c_alpha
+                    sr = (byte)((source[sourceOffset + index] >> 16) & 0xff); // c_red
+                    sg = (byte)((source[sourceOffset + index] >> 8) & 0xff); // c_green
+                    sb = (byte)((source[sourceOffset + index]) & 0xff); // c_blue
                     // Source channel times mask over 255*255 gives a 0..1 value: 255 at full mask
                     // gives 1.0, 255 at mask 128 gives about 0.5.
-                    double sp = (sr * captionHandle[urlHandle + index]) / (255.0 * 255.0);
-                    double sq = (sg * captionHandle[urlHandle + index]) / (255.0 * 255.0);
-                    double ss = (sb * captionHandle[urlHandle + index]) / (255.0 * 255.0);
-                    double sc = (sa * captionHandle[urlHandle + index]) / (255.0 * 255.0);
+                    double sp = (sr * mask[maskOffset + index]) / (255.0 * 255.0);
+                    double sq = (sg * mask[maskOffset + index]) / (255.0 * 255.0);
+                    double ss = (sb * mask[maskOffset + index]) / (255.0 * 255.0);
+                    double sc = (sa * mask[maskOffset + index]) / (255.0 * 255.0);
                     // Zero source alpha after masking means no change, so the pixel is skipped.
                     if (sc > 0)
                     {
-                        alpha = (byte)((variableToken[rootSession + index] >> 24) & 0xff);
-                        red = (byte)((variableToken[rootSession + index] >> 16) & 0xff);
-                        green = (byte)((variableToken[rootSession + index] >> 8) & 0xff);
-                        blue = (byte)((variableToken[rootSession + index]) & 0xff);
+                        alpha = (byte)((destination[destinationOffset + index] >> 24) & 0xff);
+                        red = (byte)((destination[destinationOffset + index] >> 16) & 0xff);
+                        green = (byte)((destination[destinationOffset + index] >> 8) & 0xff);
+                        blue = (byte)((destination[destinationOffset + index]) & 0xff);
 
                         double r, g, b, cr, cg, cb;
                         r = red / 255.0;
@@ -51,9 +51,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                         double a_backdrop = (alpha != 0 ? alpha : 1) / 255.0;
                         // The byte sa is masked here only for the alpha union below; the colour
                         // maths uses sc.
-                        if (captionHandle[urlHandle + index] < 255)
+                        if (mask[maskOffset + index] < 255)
                         {
-                            sa = (byte)(((sa * captionHandle[urlHandle + index]) + 255) >> 8);
+                            sa = (byte)(((sa * mask[maskOffset + index]) + 255) >> 8);
                         }
 
                         // First case (2*sp < sc) darkens; second (8*r <= a_backdrop) uses the
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // Alpha union in integer form; 255 source alpha always yields 255.
                         alpha = (byte)(sa + alpha - ((sa * alpha + 255) >> 8));
 
-                        variableToken[rootSession + index] = ((alpha << 24) + (red << 16) + (green << 8) + blue);
+                        destination[destinationOffset + index] = ((alpha << 24) + (red << 16) + (green << 8) + blue);
                     }
                 }
             }
@@ -90,28 +90,28 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Byte overload in R, G, B, A order, four bytes per pixel, same soft-light maths.
         /// </summary>
-        internal override void Blend(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, byte[] captionHandle, int urlHandle)
+        internal override void Blend(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte alpha, red, green, blue;
             byte sr, sg, sb, sa;
-            for (int index = 0; index < userDataLength; index++)
+            for (int index = 0; index < count; index++)
             {
-                if (captionHandle[urlHandle + index] != 0)
+                if (mask[maskOffset + index] != 0)
                 {
-                    sr = propStoreMap[generatorAvailable + 4 * index]; // c_red
-                    sg = propStoreMap[generatorAvailable + 4 * index + 1]; // c_green
-                    sb = propStoreMap[generatorAvailable + 4 * index + 2]; // c_blue
-                    sa = propStoreMap[generatorAvailable + 4 * index + 3]; // c_alpha
-                    double sp = (sr * captionHandle[urlHandle + index]) / (255.0 * 255.0);
-                    double sq = (sg * captionHandle[urlHandle + index]) / (255.0 * 255.0);
-                    double ss = (sb * captionHandle[urlHandle + index]) / (255.0 * 255.0);
-                    double sc = (sa * captionHandle[urlHandle + index]) / (255.0 * 255.0);
+                    sr = source[sourceOffset + 4 * index]; // c_red
+                    sg = source[sourceOffset + 4 * index + 1]; // c_green
+                    sb = source[sourceOffset + 4 * index + 2]; // c_blue
+                    sa = source[sourceOffset + 4 * index + 3]; // c_alpha
+                    double sp = (sr * mask[maskOffset + index]) / (255.0 * 255.0);
+                    double sq = (sg * mask[maskOffset + index]) / (255.0 * 255.0);
+                    double ss = (sb * mask[maskOffset + index]) / (255.0 * 255.0);
+                    double sc = (sa * mask[maskOffset + index]) / (255.0 * 255.0);
                     if (sc > 0)
                     {
-                        red = variableToken[rootSession + 4 * index];
-                        green = variableToken[rootSession + 4 * index + 1];
-                        blue = variableToken[rootSession + 4 * index + 2];
-                        alpha = variableToken[rootSession + 4 * index + 3];
+                        red = destination[destinationOffset + 4 * index];
+                        green = destination[destinationOffset + 4 * index + 1];
+                        blue = destination[destinationOffset + 4 * index + 2];
+                        alpha = destination[destinationOffset + 4 * index + 3];
 
                         double r, g, b, cr, cg, cb;
                         r = red / 255.0;
@@ -120,9 +120,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                         // Zero alpha is treated as 1/255 to avoid dividing by zero.
                         double a_backdrop = (alpha != 0 ? alpha : 1) / 255.0;
-                        if (captionHandle[urlHandle + index] < 255)
+                        if (mask[maskOffset + index] < 255)
                         {
-                            sa = (byte)(((sa * captionHandle[urlHandle + index]) + 255) >> 8);
+                            sa = (byte)(((sa * mask[maskOffset + index]) + 255) >> 8);
                         }
 
                         var t_r = 2 * sp < sc ? r * (sc + (1 - r / a_backdrop) * (2 * sp - sc)) + sp * (1 - a_backdrop) + r * (1 - sc) : (8 * r <= a_backdrop ? r * (sc + (1 - r / a_backdrop) * (2 * sp - sc) * (3 - 8 * r / a_backdrop)) +
@@ -145,10 +145,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                         blue = (byte)(cb * 255 + 0.5);
                         alpha = (byte)(sa + alpha - ((sa * alpha + 255) >> 8));
 
-                        variableToken[rootSession + 4 * index] = red;
-                        variableToken[rootSession + 4 * index + 1] = green;
-                        variableToken[rootSession + 4 * index + 2] = blue;
-                        variableToken[rootSession + 4 * index + 3] = alpha;
+                        destination[destinationOffset + 4 * index] = red;
+                        destination[destinationOffset + 4 * index + 1] = green;
+                        destination[destinationOffset + 4 * index + 2] = blue;
+                        destination[destinationOffset + 4 * index + 3] = alpha;
                     }
                 }
             }
