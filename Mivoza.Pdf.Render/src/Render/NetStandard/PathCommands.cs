@@ -40,22 +40,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// True only when the whole value, with 0x80 cleared, is 1 to 14, so any set bit from 0x10
 		/// up makes it false.
 		/// </summary>
-		internal static bool RemoveConfig(int variableToken)
+		internal static bool RemoveConfig(int command)
 		{
-			variableToken &= -129;
-			if (variableToken >= 1)
+			command &= -129;
+			if (command >= 1)
 			{
-				return variableToken < 15;
+				return command < 15;
 			}
 			return false;
 		}
 
-		internal static bool ResolveMemory(int variableToken)
+		internal static bool ResolveMemory(int command)
 		{
-			variableToken &= -129;
-			if (variableToken >= 2)
+			command &= -129;
+			if (command >= 2)
 			{
-				return variableToken < 15;
+				return command < 15;
 			}
 			return false;
 		}
@@ -63,124 +63,124 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Value 0 ends the loop in ConfigLoader.ListDevice.
 		/// </summary>
-		internal static bool SortTextFile(int variableToken)
+		internal static bool SortTextFile(int command)
 		{
-			variableToken &= -129;
-			return variableToken == 0;
+			command &= -129;
+			return command == 0;
 		}
 
-		internal static bool FreePlugin(int variableToken)
+		internal static bool FreePlugin(int command)
 		{
-			variableToken &= -129;
-			return variableToken == 1;
+			command &= -129;
+			return command == 1;
 		}
 
-		internal static bool PublishDevice(int variableToken)
+		internal static bool PublishDevice(int command)
 		{
-			variableToken &= -129;
-			return variableToken == 2;
+			command &= -129;
+			return command == 2;
 		}
 
-		internal static bool Uncheck(int variableToken)
+		internal static bool Uncheck(int command)
 		{
-			variableToken &= -129;
-			if (variableToken != 3)
+			command &= -129;
+			if (command != 3)
 			{
-				return variableToken == 4;
+				return command == 4;
 			}
 			return true;
 		}
 
-		internal static bool ListDevice(int variableToken)
+		internal static bool ListDevice(int command)
 		{
-			variableToken &= -129;
-			return variableToken == 3;
+			command &= -129;
+			return command == 3;
 		}
 
-		internal static bool AttachStub(int variableToken)
+		internal static bool AttachStub(int command)
 		{
-			variableToken &= -129;
-			return variableToken == 4;
+			command &= -129;
+			return command == 4;
 		}
 
-		internal static bool HideServer(int variableToken)
+		internal static bool HideServer(int command)
 		{
-			variableToken &= -129;
-			return (variableToken & 15) == 15;
+			command &= -129;
+			return (command & 15) == 15;
 		}
 
 		/// <summary>
 		/// -49 clears bits 0x10 and 0x20, so this matches 79 (0x40 | 15) with or without them.
 		/// </summary>
-		internal static bool ViewAssistant(int variableToken)
+		internal static bool ViewAssistant(int command)
 		{
-			variableToken &= -129;
-			return (variableToken & -49) == 79;
+			command &= -129;
+			return (command & -49) == 79;
 		}
 
 		/// <summary>
 		/// Low command 15 counts here even when bits 0x10 to 0x40 are set.
 		/// </summary>
-		internal static bool BuildControl(int variableToken)
+		internal static bool BuildControl(int command)
 		{
-			variableToken &= -129;
-			if (!SortTextFile(variableToken) && !FreePlugin(variableToken))
+			command &= -129;
+			if (!SortTextFile(command) && !FreePlugin(command))
 			{
-				return HideServer(variableToken);
+				return HideServer(command);
 			}
 			return true;
 		}
 
-		internal static bool RebuildTreeNode(int variableToken)
+		internal static bool RebuildTreeNode(int command)
 		{
-			variableToken &= -129;
-			return (variableToken & 0x20) != 0;
+			command &= -129;
+			return (command & 0x20) != 0;
 		}
 
-		internal static bool SearchView(int variableToken)
+		internal static bool SearchView(int command)
 		{
-			variableToken &= -129;
-			return (variableToken & 0x10) != 0;
+			command &= -129;
+			return (command & 0x10) != 0;
 		}
 
-		internal static bool ClearGroup(int variableToken)
+		internal static bool ClearGroup(int command)
 		{
-			variableToken &= -129;
-			return (variableToken & 0x30) != 0;
+			command &= -129;
+			return (command & 0x30) != 0;
 		}
 
-		internal static bool SearchSymbol(int variableToken)
+		internal static bool SearchSymbol(int command)
 		{
-			variableToken &= -129;
-			return (variableToken & 0x40) != 0;
+			command &= -129;
+			return (command & 0x40) != 0;
 		}
 
-		internal static int FormatBookmark(int variableToken)
+		internal static int FormatBookmark(int command)
 		{
-			variableToken &= -129;
-			return variableToken & 0x40;
+			command &= -129;
+			return command & 0x40;
 		}
 
-		internal static int FormatEditor(int variableToken)
+		internal static int FormatEditor(int command)
 		{
-			variableToken &= -129;
-			return variableToken & -49;
+			command &= -129;
+			return command & -49;
 		}
 
-		internal static int OpenDialog(int variableToken)
+		internal static int OpenDialog(int command)
 		{
-			variableToken &= -129;
-			return variableToken & 0x30;
+			command &= -129;
+			return command & 0x30;
 		}
 
 		/// <summary>
 		/// Keeps every bit except 0x10, 0x20 and 0x80, then ORs in the given bits.
 		/// </summary>
-		internal static int DisconnectNetwork(int variableToken, int rootSession)
+		internal static int DisconnectNetwork(int command, int flags)
 		{
-			variableToken &= -129;
-			int num = FormatEditor(variableToken);
-			return num | rootSession;
+			command &= -129;
+			int num = FormatEditor(command);
+			return num | flags;
 		}
 	}
 }
