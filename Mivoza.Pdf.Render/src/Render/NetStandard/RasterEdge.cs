@@ -5,14 +5,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// </summary>
 	internal class RasterEdge
 	{
-		internal int variableToken;
-		internal int rootSession;
-		internal int userDataLength;
-		internal int propStoreMap;
-		internal int generatorAvailable;
-		internal int captionHandle;
-		internal int urlHandle;
-		internal int propStoreInstance;
-		internal int activeHandler;
+		internal int x;
+		internal int firstRow;
+		internal int endRow;
+		internal int minX;
+		internal int stepFraction;
+		internal int maxX;
+		internal int xFraction;
+		internal int step;
+		internal int direction;
 	}
 }

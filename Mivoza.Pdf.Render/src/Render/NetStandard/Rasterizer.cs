@@ -23,17 +23,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Sub-pixel bounds of all edges (X in 1/17, Y in 1/15 of a pixel).
 		/// </summary>
-		internal BoundingBox rootSession;
+		internal BoundingBox subPixelBounds;
 
 		/// <summary>
 		/// All edges, sorted by their first sub-pixel row after EndPath.
 		/// </summary>
-		internal List<RasterEdge> userDataLength;
+		internal List<RasterEdge> edges;
 
 		/// <summary>
 		/// Edges crossing the current row, sorted by x.
 		/// </summary>
-		internal List<RasterEdge> propStoreMap;
+		internal List<RasterEdge> activeEdges;
 
 		private BoundingBox clipBounds;
 
@@ -47,9 +47,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal Rasterizer()
 		{
-			this.userDataLength = new List<RasterEdge>();
-			this.propStoreMap = new List<RasterEdge>();
-			this.rootSession = new BoundingBox(0, 0, 0, 0);
+			this.edges = new List<RasterEdge>();
+			this.activeEdges = new List<RasterEdge>();
+			this.subPixelBounds = new BoundingBox(0, 0, 0, 0);
 			this.pixelBounds = new BoundingBox(0, 0, 0, 0);
 			this.clipBounds = new BoundingBox(0, 0, 0, 0);
 		}
@@ -77,9 +77,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal void BeginPath(BoundingBox clip)
 		{
 			this.clipBounds = new BoundingBox(clip.X1, clip.Y1, clip.X2, clip.Y2);
-			this.userDataLength.Clear();
-			this.propStoreMap.Clear();
-			this.rootSession = new BoundingBox(0, 0, 0, 0);
+			this.edges.Clear();
+			this.activeEdges.Clear();
+			this.subPixelBounds = new BoundingBox(0, 0, 0, 0);
 			this.pixelBounds = new BoundingBox(0, 0, 0, 0);
 			this.isRectangle = false;
 			this.verticalEdges = 0;
@@ -135,27 +135,27 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal void EndPath()
 		{
-			this.userDataLength.Sort((a, b) => a.rootSession.CompareTo(b.rootSession));
-			this.propStoreMap.Clear();
+			this.edges.Sort((a, b) => a.firstRow.CompareTo(b.firstRow));
+			this.activeEdges.Clear();
 
-			if (this.userDataLength.Count == 0)
+			if (this.edges.Count == 0)
 			{
-				this.rootSession = new BoundingBox(0, 0, 0, 0);
+				this.subPixelBounds = new BoundingBox(0, 0, 0, 0);
 				this.pixelBounds = new BoundingBox(0, 0, 0, 0);
 				this.isRectangle = false;
 				return;
 			}
 
 			int x1 = int.MaxValue, y1 = int.MaxValue, x2 = int.MinValue, y2 = int.MinValue;
-			foreach (RasterEdge edge in this.userDataLength)
+			foreach (RasterEdge edge in this.edges)
 			{
-				x1 = Math.Min(x1, Math.Min(edge.propStoreMap, edge.captionHandle));
-				x2 = Math.Max(x2, Math.Max(edge.propStoreMap, edge.captionHandle));
-				y1 = Math.Min(y1, edge.rootSession);
-				y2 = Math.Max(y2, edge.userDataLength);
+				x1 = Math.Min(x1, Math.Min(edge.minX, edge.maxX));
+				x2 = Math.Max(x2, Math.Max(edge.minX, edge.maxX));
+				y1 = Math.Min(y1, edge.firstRow);
+				y2 = Math.Max(y2, edge.endRow);
 			}
 
-			this.rootSession = new BoundingBox(x1, y1, x2, y2);
+			this.subPixelBounds = new BoundingBox(x1, y1, x2, y2);
 			this.pixelBounds = new BoundingBox(FloorDiv(x1, SubX), FloorDiv(y1, SubY), FloorDiv(x2, SubX) + 1, FloorDiv(y2 - 1, SubY) + 1);
 			this.isRectangle = this.slopedEdges == 0 && this.verticalEdges == 2;
 		}
@@ -166,34 +166,34 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal void MoveToRow(int y, ref int edgeIndex)
 		{
-			for (int i = this.propStoreMap.Count - 1; i >= 0; i--)
+			for (int i = this.activeEdges.Count - 1; i >= 0; i--)
 			{
-				if (this.propStoreMap[i].userDataLength <= y)
+				if (this.activeEdges[i].endRow <= y)
 				{
-					this.propStoreMap.RemoveAt(i);
+					this.activeEdges.RemoveAt(i);
 				}
 			}
 
-			while (edgeIndex < this.userDataLength.Count && this.userDataLength[edgeIndex].rootSession <= y)
+			while (edgeIndex < this.edges.Count && this.edges[edgeIndex].firstRow <= y)
 			{
-				RasterEdge edge = this.userDataLength[edgeIndex++];
-				if (edge.userDataLength > y)
+				RasterEdge edge = this.edges[edgeIndex++];
+				if (edge.endRow > y)
 				{
-					this.propStoreMap.Add(edge);
+					this.activeEdges.Add(edge);
 				}
 			}
 
 			// Insertion sort: the order changes little from one row to the next.
-			for (int i = 1; i < this.propStoreMap.Count; i++)
+			for (int i = 1; i < this.activeEdges.Count; i++)
 			{
-				RasterEdge edge = this.propStoreMap[i];
+				RasterEdge edge = this.activeEdges[i];
 				int j = i - 1;
-				while (j >= 0 && this.propStoreMap[j].variableToken > edge.variableToken)
+				while (j >= 0 && this.activeEdges[j].x > edge.x)
 				{
-					this.propStoreMap[j + 1] = this.propStoreMap[j];
+					this.activeEdges[j + 1] = this.activeEdges[j];
 					j--;
 				}
-				this.propStoreMap[j + 1] = edge;
+				this.activeEdges[j + 1] = edge;
 			}
 		}
 
@@ -202,24 +202,24 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal void StepRow()
 		{
-			for (int i = 0; i < this.propStoreMap.Count; i++)
+			for (int i = 0; i < this.activeEdges.Count; i++)
 			{
-				RasterEdge edge = this.propStoreMap[i];
-				edge.variableToken += edge.propStoreInstance;
-				edge.urlHandle += edge.generatorAvailable;
-				if (edge.urlHandle >= Denominator)
+				RasterEdge edge = this.activeEdges[i];
+				edge.x += edge.step;
+				edge.xFraction += edge.stepFraction;
+				if (edge.xFraction >= Denominator)
 				{
-					edge.variableToken++;
-					edge.urlHandle -= Denominator;
+					edge.x++;
+					edge.xFraction -= Denominator;
 				}
 				// Rounding of the step never carries x past the edge's own span.
-				if (edge.variableToken < edge.propStoreMap)
+				if (edge.x < edge.minX)
 				{
-					edge.variableToken = edge.propStoreMap;
+					edge.x = edge.minX;
 				}
-				else if (edge.variableToken > edge.captionHandle)
+				else if (edge.x > edge.maxX)
 				{
-					edge.variableToken = edge.captionHandle;
+					edge.x = edge.maxX;
 				}
 			}
 		}
@@ -376,10 +376,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		/// <summary>
-		/// Adds one edge, in device pixels, as a sub-pixel DDA record: rows rootSession up to (not
-		/// including) userDataLength, x in variableToken stepped by propStoreInstance plus
-		/// generatorAvailable / 2^20 per row (urlHandle holds the fraction); propStoreMap and
-		/// captionHandle bound x, activeHandler is +1 for a downward edge and -1 for an upward one.
+		/// Adds one edge, in device pixels, as a sub-pixel DDA record: rows firstRow up to (not
+		/// including) endRow, x stepped by step plus
+		/// stepFraction / 2^20 per row (xFraction holds the fraction); minX and
+		/// maxX bound x, direction is +1 for a downward edge and -1 for an upward one.
 		/// </summary>
 		private void AddEdge(double x0, double y0, double x1, double y1)
 		{
@@ -433,16 +433,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 			long stepFixed = (long)Math.Round(slope * Denominator);
 
 			RasterEdge edge = new RasterEdge();
-			edge.rootSession = firstRow;
-			edge.userDataLength = lastRow;
-			edge.activeHandler = direction;
-			edge.variableToken = (int)Math.Floor(xAtFirst);
-			edge.urlHandle = (int)Math.Floor((xAtFirst - Math.Floor(xAtFirst)) * Denominator);
-			edge.propStoreInstance = (int)FloorDivLong(stepFixed, Denominator);
-			edge.generatorAvailable = (int)(stepFixed - (long)edge.propStoreInstance * Denominator);
-			edge.propStoreMap = (int)Math.Floor(Math.Min(xAtFirst, xAtLast));
-			edge.captionHandle = (int)Math.Ceiling(Math.Max(xAtFirst, xAtLast));
-			this.userDataLength.Add(edge);
+			edge.firstRow = firstRow;
+			edge.endRow = lastRow;
+			edge.direction = direction;
+			edge.x = (int)Math.Floor(xAtFirst);
+			edge.xFraction = (int)Math.Floor((xAtFirst - Math.Floor(xAtFirst)) * Denominator);
+			edge.step = (int)FloorDivLong(stepFixed, Denominator);
+			edge.stepFraction = (int)(stepFixed - (long)edge.step * Denominator);
+			edge.minX = (int)Math.Floor(Math.Min(xAtFirst, xAtLast));
+			edge.maxX = (int)Math.Ceiling(Math.Max(xAtFirst, xAtLast));
+			this.edges.Add(edge);
 		}
 
 		private static long FloorDivLong(long a, long b)

@@ -32,15 +32,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             int y, cellY, edgeIndex;
             byte[] scanLine = new byte[256 * 256];
             // r_xStart
-            int xStart = editor.rootSession.X1 < 0 ? (editor.rootSession.X1 - 17 + 1) / 17 : editor.rootSession.X1 / 17;
+            int xStart = editor.subPixelBounds.X1 < 0 ? (editor.subPixelBounds.X1 - 17 + 1) / 17 : editor.subPixelBounds.X1 / 17;
             // r_xEnd
-            int xEnd = (editor.rootSession.X2 < 0 ? (editor.rootSession.X2 - 17 + 1) / 17 : editor.rootSession.X2 / 17) + 1;
+            int xEnd = (editor.subPixelBounds.X2 < 0 ? (editor.subPixelBounds.X2 - 17 + 1) / 17 : editor.subPixelBounds.X2 / 17) + 1;
 
             // r_xStartFixed
             int xStartFixed = xStart * 17;
             int offset = bounds.X1 - xStart;
             int width = bounds.X2 - bounds.X1;
-            if (editor.userDataLength.Count == 0)
+            if (editor.edges.Count == 0)
             {
                 return;
             }
@@ -50,13 +50,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte[] coverage = new byte[xEnd - xStart + 1];
             int[] deltas = new int[xEnd - xStart + 1];
             edgeIndex = 0;
-            y = editor.userDataLength[0].rootSession;
+            y = editor.edges[0].firstRow;
             // Floor division by 15, so negative y still maps to the row below zero rather than
             // rounding toward it.
             cellY = y < 0 ? (y - 15 + 1) / 15 : y / 15;
             // Runs while edges are active or edges remain to be activated, so rows with no active
             // edges end the loop once all edges are consumed.
-            while (editor.propStoreMap.Count > 0 || edgeIndex < editor.userDataLength.Count)
+            while (editor.activeEdges.Count > 0 || edgeIndex < editor.edges.Count)
             {
                 int row = y < 0 ? (y - 15 + 1) / 15 : y / 15;
                 // A pixel row is flushed only when y crosses into a new row, and only if that row
@@ -85,13 +85,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                 editor.StepRow();
                 // With active edges, every sub-pixel row is stepped through. Otherwise y jumps
                 // straight to the next edge's start, skipping empty rows.
-                if (editor.propStoreMap.Count > 0)
+                if (editor.activeEdges.Count > 0)
                 {
                     y++;
                 }
-                else if (edgeIndex < editor.userDataLength.Count)
+                else if (edgeIndex < editor.edges.Count)
                 {
-                    y = editor.userDataLength[edgeIndex].rootSession;
+                    y = editor.edges[edgeIndex].firstRow;
                 }
             }
             // The last row never sees a row change inside the loop, so it is flushed here.
@@ -110,23 +110,23 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             int winding = 0;
             int spanStart = 0;
-            for (int index = 0; index < editor.propStoreMap.Count; index++)
+            for (int index = 0; index < editor.activeEdges.Count; index++)
             {
                 if (winding == 0)
                 {
-                    if ((winding + editor.propStoreMap[index].activeHandler) != 0)
+                    if ((winding + editor.activeEdges[index].direction) != 0)
                     {
-                        spanStart = editor.propStoreMap[index].variableToken;
+                        spanStart = editor.activeEdges[index].x;
                     }
                 }
-                if ((winding != 0) && ((winding + editor.propStoreMap[index].activeHandler) == 0))
+                if ((winding != 0) && ((winding + editor.activeEdges[index].direction) == 0))
                 {
                     int startCell;
                     int startRemainder;
                     int endCell;
                     int endRemainder;
                     int x0 = spanStart;
-                    int x1 = editor.propStoreMap[index].variableToken;
+                    int x1 = editor.activeEdges[index].x;
                     if (x0 != x1)
                     {
                         x0 -= x_start;
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                     }
                 }
-                winding += editor.propStoreMap[index].activeHandler;
+                winding += editor.activeEdges[index].direction;
             }
         }
 
@@ -165,11 +165,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             bool inside = false;
             int spanStart = 0;
-            for (int index = 0; index < editor.propStoreMap.Count; index++)
+            for (int index = 0; index < editor.activeEdges.Count; index++)
             {
                 if (!inside)
                 {
-                    spanStart = editor.propStoreMap[index].variableToken;
+                    spanStart = editor.activeEdges[index].x;
                 }
                 else
                 {
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     int endCell;
                     int endRemainder;
                     int x0 = spanStart;
-                    int x1 = editor.propStoreMap[index].variableToken;
+                    int x1 = editor.activeEdges[index].x;
                     if (x0 != x1)
                     {
                         x0 -= x_start;
