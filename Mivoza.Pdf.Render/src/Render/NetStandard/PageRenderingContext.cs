@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     {
         private bool tiledRendering;
 
-        private PdfPage rootSession;
+        private PdfPage page;
         private int pageIndex;
         private List<PdfRenderingError> renderingErrors;
 
@@ -38,9 +38,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         private bool isDisposed;
 
-        internal PageRenderingContext(PdfPage rootSession, int pageIndex, List<PdfRenderingError> renderingErrors)
+        internal PageRenderingContext(PdfPage page, int pageIndex, List<PdfRenderingError> renderingErrors)
         {
-            this.rootSession = rootSession;
+            this.page = page;
             this.internalContentParsers = new List<RenderingContentParser>();
             isDisposed = false;
 
@@ -53,10 +53,10 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             // The CropBox is used when present and otherwise the MediaBox; both are normalized
             // through a bounding box before the transform is built.
-            PdfStandardRectangle visibleBox = rootSession.CropBox;
+            PdfStandardRectangle visibleBox = page.CropBox;
             if (visibleBox == null)
             {
-                visibleBox = rootSession.MediaBox;
+                visibleBox = page.MediaBox;
             }
 
             BoundingBox rootBounds = new BoundingBox(visibleBox.LLX, visibleBox.LLY, visibleBox.URX, visibleBox.URY);
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // it grows downward, and then applies the page rotation.
             resultingMatrix.Translate(-visibleBox.LLX, -visibleBox.URY);
             resultingMatrix.Multiply(PdfMatrix.ScaledMatrix(scaleX, -scaleY), true);
-            resultingMatrix.Multiply(PdfMatrix.RotatedMatrix(rootSession.Rotation), true);
+            resultingMatrix.Multiply(PdfMatrix.RotatedMatrix(page.Rotation), true);
 
             // Either option turns on tiled rendering. RenderContent later resets the flag from the
             // Quadrifoglio option alone.
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     // With a tile renderer in tiled mode, the renderer supplies the page matrix
                     // and the one built above is replaced.
-                    resultingMatrix = tileRenderer.GraphicRenderer.GetRenderingMatrix(visibleBox.LLX, visibleBox.LLY, visibleBox.URX, visibleBox.URY, rootSession.Rotation);
+                    resultingMatrix = tileRenderer.GraphicRenderer.GetRenderingMatrix(visibleBox.LLX, visibleBox.LLY, visibleBox.URX, visibleBox.URY, page.Rotation);
                 }
             }
 
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             imageDecoderContext.AlignStrideTo4Bytes = renderOptions.ContainsKey("AlignStrideTo4Bytes");
 
             PdfStream contentStream = null;
-            PdfCosArray contentsArray = rootSession.CosDictionary[PdfNames.Contents] as PdfCosArray;
+            PdfCosArray contentsArray = page.CosDictionary[PdfNames.Contents] as PdfCosArray;
 
             if (contentsArray != null)
             {
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else
             {
-                PdfCosStream pageCosStream = rootSession.CosDictionary[PdfNames.Contents] as PdfCosStream;
+                PdfCosStream pageCosStream = page.CosDictionary[PdfNames.Contents] as PdfCosStream;
                 if (pageCosStream != null)
                 {
                     contentStream = pageCosStream.DecodedStream;
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     RenderingContentParser contentParser = new RenderingContentParser(freeVectorGlyphsMap, pageIndex, renderingErrors);
                     contentParser.currentReason = fontSubstitution;
                     contentParser.RebuildView = imageDecoderContext;
-                    contentParser.Context = rootSession;
+                    contentParser.Context = page;
                     contentParser.EnableNode = errorHandling;
                     internalContentParsers.Add(contentParser);
 
@@ -222,28 +222,28 @@ namespace Mivoza.Pdf.Render.NetStandard
                 renderingSettings.RenderImages = true;
                 renderingSettings.RenderGraphics = true;
 
-                for (int i = 0; i < rootSession.Annotations.Count; i++)
+                for (int i = 0; i < page.Annotations.Count; i++)
                 {
                     if (isDisposed)
                     {
                         return contentServices.Head;
                     }
 
-                    if (rootSession.Annotations[i].Type == PdfAnnotationType.Widget)
+                    if (page.Annotations[i].Type == PdfAnnotationType.Widget)
                     {
                         // A widget is skipped when it is marked invisible or when form fields are
                         // off; the annotation Hidden and Invisible flags only apply to annotations
                         // that are not widgets.
-                        if (PdfFieldWidgetVisibility.Hidden == (rootSession.Annotations[i] as PdfFieldWidget).Visibility || !renderingSettings.RenderFormFields)
+                        if (PdfFieldWidgetVisibility.Hidden == (page.Annotations[i] as PdfFieldWidget).Visibility || !renderingSettings.RenderFormFields)
                             continue;
                     }
                     else
                     {
-                        if (!renderingSettings.RenderAnnotations || rootSession.Annotations[i].Hidden || rootSession.Annotations[i].Invisible)
+                        if (!renderingSettings.RenderAnnotations || page.Annotations[i].Hidden || page.Annotations[i].Invisible)
                             continue;
                     }
 
-                    RenderAnnotation(rootSession.Annotations[i]);
+                    RenderAnnotation(page.Annotations[i]);
                 }
 
                 // These flags are not restored when an exception leaves the try block or when a
@@ -1078,7 +1078,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // procedures can still resolve named objects.
             if (graphicsState.FontDictionary[PdfNames.Resources] == null)
             {
-                graphicsState.FontDictionary[PdfNames.Resources] = rootSession.CosDictionary[PdfNames.Resources];
+                graphicsState.FontDictionary[PdfNames.Resources] = page.CosDictionary[PdfNames.Resources];
             }
 
             graphicsState = new PdfRenderingGraphicsState(graphicsState);
