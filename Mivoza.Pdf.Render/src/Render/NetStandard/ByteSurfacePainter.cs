@@ -361,22 +361,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal LineSegment BatchBuildMenu(int x1, int y1, int x2, int y2)
 		{
-			LineSegment result = this.current.captionHandle;
+			LineSegment result = this.current.nextInPool;
 			if (result == null)
 			{
 				result = new LineSegment(x1, y1, x2, y2);
-				this.current.captionHandle = result;
+				this.current.nextInPool = result;
 			}
 			else
 			{
-				result.variableToken = x1;
-				result.rootSession = y1;
-				result.userDataLength = x2;
-				result.propStoreMap = y2;
+				result.x1 = x1;
+				result.y1 = y1;
+				result.x2 = x2;
+				result.y2 = y2;
 				result.generatorAvailable = null;
 				result.urlHandle = null;
 			}
-			this.current = this.current.captionHandle;
+			this.current = this.current.nextInPool;
 			return result;
 		}
 
