@@ -21,8 +21,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// </summary>
 	internal class RenderingContentParser : PdfContentParser
 	{
-	    private int namesMap;
-	    private List<PdfRenderingError> timerSet;
+	    private int pageIndex;
+	    private List<PdfRenderingError> renderingErrors;
 		/// <summary>
 		/// Each instance gets a random identifier.
 		/// </summary>
@@ -53,9 +53,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal SetPatternHandler setPattern;
         internal ProcessTextHandler processText;
         private readonly Dictionary<string, object> reasonInstance;
-        private readonly Dictionary<long, object> userDataCount;
+        private readonly Dictionary<long, object> fontCache;
 
-        internal RenderingContentParser(Dictionary<long, object> variableToken, int rootSession, List<PdfRenderingError> userDataLength)
+        internal RenderingContentParser(Dictionary<long, object> fontCache, int pageIndex, List<PdfRenderingError> renderingErrors)
         {
             // The base class's initial state is replaced with a rendering state, so the casts to
             // PdfRenderingGraphicsState in this class hold.
@@ -63,33 +63,33 @@ namespace Mivoza.Pdf.Render.NetStandard
             graphicsState.Push(new PdfRenderingGraphicsState());
             EditBuilder();
             reasonInstance = new Dictionary<string, object>();
-            userDataCount = variableToken;
+            this.fontCache = fontCache;
             // This is a scratch buffer of 64 slots, filled by DetachWindow for each glyph, with
             // the advance in slot 2.
             categoryEnabled = new double[64];
             dataInstance = 0;
             lockEnabled = 0;
             handlerLength = PdfRenderingErrorHandling.IgnorePageContentErrors;
-            namesMap = rootSession;
-            timerSet = userDataLength;
+            this.pageIndex = pageIndex;
+            this.renderingErrors = renderingErrors;
         }
 
-        internal RenderingContentParser(PdfRenderingGraphicsState variableToken, Dictionary<long, object> rootSession, int userDataLength, List<PdfRenderingError> propStoreMap)
-            : base(variableToken)
+        internal RenderingContentParser(PdfRenderingGraphicsState state, Dictionary<long, object> fontCache, int pageIndex, List<PdfRenderingError> renderingErrors)
+            : base(state)
         {
             graphicsState.Pop();
-            graphicsState.Push(new PdfRenderingGraphicsState(variableToken));
+            graphicsState.Push(new PdfRenderingGraphicsState(state));
             EditBuilder();
             reasonInstance = new Dictionary<string, object>();
-            userDataCount = rootSession;
+            this.fontCache = fontCache;
             categoryEnabled = new double[64];
             // A nested parser inherits the clip depth and text-object counter of the state it was
             // given. Clips below that depth are left for the outer parser.
-            dataInstance = variableToken.ClipDepth;
-            lockEnabled = variableToken.TestNetwork;
+            dataInstance = state.ClipDepth;
+            lockEnabled = state.TestNetwork;
             handlerLength = PdfRenderingErrorHandling.IgnorePageContentErrors;
-            namesMap = userDataLength;
-            timerSet = propStoreMap;
+            this.pageIndex = pageIndex;
+            this.renderingErrors = renderingErrors;
         }
 
 	    internal int AttachCommand
@@ -150,9 +150,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 					throw new PdfInvalidPageContentException(message);
 				}
 
-				PdfRenderingError renderingError = new PdfRenderingError(namesMap, PdfRenderingErrorType.InvalidPageContentOperator, message);
+				PdfRenderingError renderingError = new PdfRenderingError(pageIndex, PdfRenderingErrorType.InvalidPageContentOperator, message);
 
-				timerSet.Add(renderingError);
+				renderingErrors.Add(renderingError);
 
 				if (handlerLength == PdfRenderingErrorHandling.IgnorePageContentErrors || handlerLength == PdfRenderingErrorHandling.IgnoreAllErrors)
 				{
@@ -199,8 +199,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 						throw new PdfInvalidPageContentException("Invalid page content. Too many restore graphics state operations");
 					}
 
-					PdfRenderingError renderingError = new PdfRenderingError(namesMap, PdfRenderingErrorType.TooManyGraphicsStateRestores, "Invalid page content. Too many restore graphics state operations");
-					timerSet.Add(renderingError);
+					PdfRenderingError renderingError = new PdfRenderingError(pageIndex, PdfRenderingErrorType.TooManyGraphicsStateRestores, "Invalid page content. Too many restore graphics state operations");
+					renderingErrors.Add(renderingError);
 
 					if (handlerLength == PdfRenderingErrorHandling.IgnorePageContentErrors || handlerLength == PdfRenderingErrorHandling.IgnoreAllErrors)
 					{
@@ -685,8 +685,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 							case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 							case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 								{
-									PdfRenderingError renderingError = new PdfRenderingError(namesMap, PdfRenderingErrorType.InvalidObjectType, "XObject " + resName.Value + " is not a stream object");
-									timerSet.Add(renderingError);
+									PdfRenderingError renderingError = new PdfRenderingError(pageIndex, PdfRenderingErrorType.InvalidObjectType, "XObject " + resName.Value + " is not a stream object");
+									renderingErrors.Add(renderingError);
 									
 									if (handlerLength == PdfRenderingErrorHandling.IgnoreAllErrors)
 									{
@@ -716,8 +716,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 							case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 							case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 								{
-									PdfRenderingError renderingError = new PdfRenderingError(namesMap, PdfRenderingErrorType.MissingImageData, "Missing data for XObject " + resName.Value);
-									timerSet.Add(renderingError);
+									PdfRenderingError renderingError = new PdfRenderingError(pageIndex, PdfRenderingErrorType.MissingImageData, "Missing data for XObject " + resName.Value);
+									renderingErrors.Add(renderingError);
 									
 									if (handlerLength == PdfRenderingErrorHandling.IgnoreAllErrors)
 									{
@@ -780,8 +780,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 									case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 									case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 										{
-											PdfRenderingError renderingError = new PdfRenderingError(namesMap, PdfRenderingErrorType.MissingImageData, "Data for XObject " + resName.Value + " could not be decoded");
-											timerSet.Add(renderingError);
+											PdfRenderingError renderingError = new PdfRenderingError(pageIndex, PdfRenderingErrorType.MissingImageData, "Data for XObject " + resName.Value + " could not be decoded");
+											renderingErrors.Add(renderingError);
 										
 											if (handlerLength == PdfRenderingErrorHandling.IgnoreAllErrors)
 											{
@@ -825,8 +825,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 						case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 						case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 							{
-								PdfRenderingError renderingError = new PdfRenderingError(namesMap, PdfRenderingErrorType.MissingObject, "XObject " + resName.Value + " could not be found");
-								timerSet.Add(renderingError);
+								PdfRenderingError renderingError = new PdfRenderingError(pageIndex, PdfRenderingErrorType.MissingObject, "XObject " + resName.Value + " could not be found");
+								renderingErrors.Add(renderingError);
 								
 								if (handlerLength == PdfRenderingErrorHandling.IgnoreAllErrors)
 								{
@@ -880,8 +880,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 						case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 						case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 							{
-								PdfRenderingError renderingError = new PdfRenderingError(namesMap, PdfRenderingErrorType.MissingImageData, "Data for inline image could not be decoded");
-								timerSet.Add(renderingError);
+								PdfRenderingError renderingError = new PdfRenderingError(pageIndex, PdfRenderingErrorType.MissingImageData, "Data for inline image could not be decoded");
+								renderingErrors.Add(renderingError);
 								
 								if (handlerLength == PdfRenderingErrorHandling.IgnoreAllErrors)
 								{
@@ -1030,8 +1030,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 					case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 					case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 						{
-							PdfRenderingError renderingError = new PdfRenderingError(namesMap, PdfRenderingErrorType.InvalidPageContentToken, errorMessage);
-							timerSet.Add(renderingError);
+							PdfRenderingError renderingError = new PdfRenderingError(pageIndex, PdfRenderingErrorType.InvalidPageContentToken, errorMessage);
+							renderingErrors.Add(renderingError);
 
 							if (handlerLength == PdfRenderingErrorHandling.IgnoreAllErrors || handlerLength == PdfRenderingErrorHandling.IgnorePageContentErrors)
 							{
@@ -1184,8 +1184,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 					case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 					case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 						{
-							PdfRenderingError renderingError = new PdfRenderingError(namesMap, PdfRenderingErrorType.MissingObject, message);
-							timerSet.Add(renderingError);
+							PdfRenderingError renderingError = new PdfRenderingError(pageIndex, PdfRenderingErrorType.MissingObject, message);
+							renderingErrors.Add(renderingError);
 							
 							if (handlerLength == PdfRenderingErrorHandling.IgnoreAllErrors)
 							{
@@ -1230,9 +1230,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// built below, so it never enters the shared cache.
 			if (dictionaryNumber != 0)
 			{
-				if (userDataCount.ContainsKey(dictionaryNumber))
+				if (fontCache.ContainsKey(dictionaryNumber))
 				{
-					return (RenderFont)userDataCount[dictionaryNumber];
+					return (RenderFont)fontCache[dictionaryNumber];
 				}
 			}
 
@@ -1309,7 +1309,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (dictionaryNumber != 0)
 				{
-					userDataCount[dictionaryNumber] = font;
+					fontCache[dictionaryNumber] = font;
 				}
 			}
 
