@@ -1089,38 +1089,38 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 
 			PaintedBoundsCollector boundsCollector = new PaintedBoundsCollector(matrix);
-			RenderingContentParser renderData = new RenderingContentParser(new Dictionary<long, object>(), -1, (List<PdfRenderingError>)null)
+			RenderingContentParser contentParser = new RenderingContentParser(new Dictionary<long, object>(), -1, (List<PdfRenderingError>)null)
 			{
 				Context = container
 			};
 			// The parser callbacks are attached only for this one parse and are removed afterward.
-			renderData.renderStroke += boundsCollector.RenderStrokeEvent;
-			renderData.paintPath += boundsCollector.PaintPathEvent;
-			renderData.fillAndStrokePath += boundsCollector.FillAndStrokePathEvent;
-			renderData.clipPath += boundsCollector.ClipPathEvent;
-			renderData.endPath += boundsCollector.EndPathEvent;
-			renderData.paintShading += boundsCollector.PaintShadingEvent;
-			renderData.renderImage += boundsCollector.RenderImageEvent;
-			renderData.renderImageMask += boundsCollector.RenderImageMaskEvent;
-			renderData.renderInlineImage += boundsCollector.RenderInlineImageEvent;
-			renderData.executeXObject += boundsCollector.ExecuteXObjectOperator;
-			renderData.setPattern += boundsCollector.SetPatternEvent;
-			renderData.processText += boundsCollector.ProcessTextEvent;
-			renderData.renderClipping += boundsCollector.RenderClippingEvent;
-			renderData.renderFillAndStroke += boundsCollector.RenderFillAndStrokeEvent;
-			renderData.ParseContent(contentStream, true, true);
-			renderData.renderStroke -= boundsCollector.RenderStrokeEvent;
-			renderData.paintPath -= boundsCollector.PaintPathEvent;
-			renderData.fillAndStrokePath -= boundsCollector.FillAndStrokePathEvent;
-			renderData.clipPath -= boundsCollector.ClipPathEvent;
-			renderData.endPath -= boundsCollector.EndPathEvent;
-			renderData.paintShading -= boundsCollector.PaintShadingEvent;
-			renderData.renderImage -= boundsCollector.RenderImageEvent;
-			renderData.renderImageMask -= boundsCollector.RenderImageMaskEvent;
-			renderData.renderInlineImage -= boundsCollector.RenderInlineImageEvent;
-			renderData.executeXObject -= boundsCollector.ExecuteXObjectOperator;
-			renderData.setPattern -= boundsCollector.SetPatternEvent;
-			renderData.processText -= boundsCollector.ProcessTextEvent;
+			contentParser.renderStroke += boundsCollector.RenderStrokeEvent;
+			contentParser.paintPath += boundsCollector.PaintPathEvent;
+			contentParser.fillAndStrokePath += boundsCollector.FillAndStrokePathEvent;
+			contentParser.clipPath += boundsCollector.ClipPathEvent;
+			contentParser.endPath += boundsCollector.EndPathEvent;
+			contentParser.paintShading += boundsCollector.PaintShadingEvent;
+			contentParser.renderImage += boundsCollector.RenderImageEvent;
+			contentParser.renderImageMask += boundsCollector.RenderImageMaskEvent;
+			contentParser.renderInlineImage += boundsCollector.RenderInlineImageEvent;
+			contentParser.executeXObject += boundsCollector.ExecuteXObjectOperator;
+			contentParser.setPattern += boundsCollector.SetPatternEvent;
+			contentParser.processText += boundsCollector.ProcessTextEvent;
+			contentParser.renderClipping += boundsCollector.RenderClippingEvent;
+			contentParser.renderFillAndStroke += boundsCollector.RenderFillAndStrokeEvent;
+			contentParser.ParseContent(contentStream, true, true);
+			contentParser.renderStroke -= boundsCollector.RenderStrokeEvent;
+			contentParser.paintPath -= boundsCollector.PaintPathEvent;
+			contentParser.fillAndStrokePath -= boundsCollector.FillAndStrokePathEvent;
+			contentParser.clipPath -= boundsCollector.ClipPathEvent;
+			contentParser.endPath -= boundsCollector.EndPathEvent;
+			contentParser.paintShading -= boundsCollector.PaintShadingEvent;
+			contentParser.renderImage -= boundsCollector.RenderImageEvent;
+			contentParser.renderImageMask -= boundsCollector.RenderImageMaskEvent;
+			contentParser.renderInlineImage -= boundsCollector.RenderInlineImageEvent;
+			contentParser.executeXObject -= boundsCollector.ExecuteXObjectOperator;
+			contentParser.setPattern -= boundsCollector.SetPatternEvent;
+			contentParser.processText -= boundsCollector.ProcessTextEvent;
 
 			return boundsCollector.BoundaryBox;
 		}
