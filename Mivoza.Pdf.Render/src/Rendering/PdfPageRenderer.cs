@@ -206,9 +206,9 @@ namespace Mivoza.Pdf.Rendering
 
             PdfTileRenderer renderer = new PdfTileRenderer(settings.EnableRenderingCache);
             renderer.GraphicRenderer = this.graphicRenderer;
-            // Rendering is set up here, and JoinProcess below waits for it to finish before the
+            // Rendering is set up here, and EndRender below waits for it to finish before the
             // surface is encoded.
-            renderer.SaveToolbar(surface, box, rect, rect, settings, this._page.Rotation);
+            renderer.BeginRender(surface, box, rect, rect, settings, this._page.Rotation);
 
             List<PdfRenderingError> renderingErrors = new List<PdfRenderingError>();
 
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Rendering
 
             // Blocks until drawing ends; writing the stream before this would encode a partly
             // drawn surface.
-            renderer.JoinProcess();
+            renderer.EndRender();
 
             if (stream == null && settings.RenderingSurface != null && settings.RenderingSurface.Type == PdfRenderingSurfaceType.BlackWhite)
             {

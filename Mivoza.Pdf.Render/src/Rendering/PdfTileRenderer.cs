@@ -103,11 +103,11 @@ namespace Mivoza.Pdf.Rendering
     [EditorBrowsable(EditorBrowsableState.Never)]
     public void RenderSurface(PdfRenderingSurface rs, BoundingBox pageImageBounds, PdfStandardRectangle pageBox, PdfStandardRectangle visibleBox, PdfRendererSettings settings, PdfRenderList renderList, int rotation)
     {
-      // The order matters: SaveToolbar initialises the graphic renderer, NavigateMemory draws, and
-      // JoinProcess releases it.
-      this.SaveToolbar(rs, pageImageBounds, pageBox, visibleBox, settings, rotation);
-      this.NavigateMemory(renderList.Root, settings);
-      this.JoinProcess();
+      // The order matters: BeginRender initialises the graphic renderer, RenderNodes draws, and
+      // EndRender releases it.
+      this.BeginRender(rs, pageImageBounds, pageBox, visibleBox, settings, rotation);
+      this.RenderNodes(renderList.Root, settings);
+      this.EndRender();
     }
 
     /// <summary>
@@ -161,9 +161,9 @@ namespace Mivoza.Pdf.Rendering
       // The rendering scale is passed as both X and Y scale, and grid snapping is always on for
       // tiles.
       this.graphicRenderer.Init(surface, render_matrix, pageImageBounds, pageBox, renderList.RootRotation, scale, scale, true);
-      // Scale is turned back into DPI, because NavigateMemory divides by 72. For example, scale
+      // Scale is turned back into DPI, because RenderNodes divides by 72. For example, scale
       // 2.0 gives 144 DPI.
-      this.NavigateMemory(renderList.Root, new PdfRendererSettings(scale * 72, scale * 72));
+      this.RenderNodes(renderList.Root, new PdfRendererSettings(scale * 72, scale * 72));
       this.graphicRenderer.Release();
     }
 
@@ -177,10 +177,10 @@ namespace Mivoza.Pdf.Rendering
     }
 
     /// <summary>
-    /// Clears the surface and initialises the graphic renderer for a whole-page render. JoinProcess
+    /// Clears the surface and initialises the graphic renderer for a whole-page render. EndRender
     /// must be called afterwards to release it.
     /// </summary>
-    internal void SaveToolbar(PdfRenderingSurface rs, BoundingBox pageImageBounds, PdfStandardRectangle pageBox, PdfStandardRectangle visibleBox, PdfRendererSettings settings, int rotation)
+    internal void BeginRender(PdfRenderingSurface rs, BoundingBox pageImageBounds, PdfStandardRectangle pageBox, PdfStandardRectangle visibleBox, PdfRendererSettings settings, int rotation)
     {
       this.pageBoxBeforeClipping = new double[] { visibleBox.LLX, visibleBox.LLY, visibleBox.URX, visibleBox.URY };
 
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Rendering
       this.graphicRenderer.Init(rs, render_matrix, pageImageBounds, pageBox, rotation, settings.DpiX / 72, settings.DpiY / 72, settings.SnapRectanglesToGrid);
     }
 
-    internal void JoinProcess()
+    internal void EndRender()
     {
       this.graphicRenderer.Release();
     }
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Rendering
     /// Walks the linked render list in order and sends each command to the graphic renderer. It
     /// stops early when cancelled, leaving the rest of the page undrawn.
     /// </summary>
-    internal void NavigateMemory(PdfRenderNode renderNode, PdfRendererSettings settings)
+    internal void RenderNodes(PdfRenderNode renderNode, PdfRendererSettings settings)
     {
       PdfMatrix display_matrix;
       PdfMatrix image_matrix = null;

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			base.SaveGraphicsState(state, matrix);
 			// The hand-off comes after the base call so it sees whatever the base step left in
 			// tail. Moving it earlier would pass on the value as it stood before this step.
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			// Resetting after each hand-off means a later hand-off passes the same object again
 			// only if a base step puts it back.
 			this.tail = this.head;
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void RestoreGraphicsState(PdfRenderingGraphicsState state, PdfMatrix matrix)
 		{
 			base.RestoreGraphicsState(state, matrix);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void SetBlendMode(PdfRenderingGraphicsState state)
 		{
 			base.SetBlendMode(state);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void StrokePath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, bool flag)
 		{
 			base.StrokePath(path, state, matrix, flag);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void FillPath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfFillMode fillMode, bool flag)
 		{
 			base.FillPath(path, state, matrix, fillMode, flag);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void ClipPath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfFillMode fillMode, bool flag)
 		{
 			base.ClipPath(path, state, matrix, fillMode, flag);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void ClipStrokePath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix)
 		{
 			base.ClipStrokePath(path, state, matrix);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void EndClip()
 		{
 			base.EndClip();
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void FillShading(GraphicShading shading, PdfRenderingGraphicsState state, PdfMatrix matrix, bool flag, bool otherFlag)
 		{
 			base.FillShading(shading, state, matrix, flag, otherFlag);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void FillImage(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
 		{
 			base.FillImage(image, state, matrix);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void ClipImageMask(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
 		{
 			base.ClipImageMask(image, state, matrix);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void FillImageWithMask(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
 		{
 			base.FillImageWithMask(image, state, matrix);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void FillImageMask(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix matrix)
 		{
 			base.FillImageMask(image, state, matrix);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void BeginPatternTile(GraphicPattern pattern, PdfRenderingGraphicsState state, PdfMatrix matrix)
 		{
 			base.BeginPatternTile(pattern, state, matrix);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void EndPatternTile(GraphicPattern pattern)
 		{
 			base.EndPatternTile(pattern);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void RenderPattern(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, bool flag)
 		{
 			base.RenderPattern(path, state, matrix, flag);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (state.UnregisterActivity != null)
 			{
 				base.BeginSoftMask(values, state);
-				tileRenderer.NavigateMemory(this.tail, settings);
+				tileRenderer.RenderNodes(this.tail, settings);
 				this.tail = this.head;
 			}
 		}
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (state.UnregisterActivity != null)
 			{
 				base.EndSoftMask(state);
-				tileRenderer.NavigateMemory(this.tail, settings);
+				tileRenderer.RenderNodes(this.tail, settings);
 				this.tail = this.head;
 			}
 		}
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void SetSoftMask(PdfRenderingGraphicsState state)
 		{
 			base.SetSoftMask(state);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// overloaded operator can change.
 			if ((object)this.tail != (object)this.head)
 			{
-				tileRenderer.NavigateMemory(this.tail, settings);
+				tileRenderer.RenderNodes(this.tail, settings);
 				this.tail = this.head;
 			}
 		}
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// Same reference check as BeginGroup.
 			if ((object)this.tail != (object)this.head)
 			{
-				tileRenderer.NavigateMemory(this.tail, settings);
+				tileRenderer.RenderNodes(this.tail, settings);
 				this.tail = this.head;
 			}
 		}
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void BeginTransparencyGroup(double[] values, double[] otherValues, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfTransparencyGroup group)
 		{
 			base.BeginTransparencyGroup(values, otherValues, state, matrix, group);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
@@ -233,14 +233,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void EndTransparencyGroup(PdfRenderingGraphicsState state, PdfTransparencyGroup group)
 		{
 			base.EndTransparencyGroup(state, group);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
 		internal override void RenderType3Text(PdfRenderingGraphicsState state, PdfMatrix matrix)
 		{
 			base.RenderType3Text(state, matrix);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// The base result is kept so the hand-off and reset still run before it is returned.
 			int num = base.BeginType3Glyph(stream, state, matrix, otherMatrix);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 			return num;
 		}
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void EndType3Glyph(GlyphDisplayContext context)
 		{
 			base.EndType3Glyph(context);
-			tileRenderer.NavigateMemory(this.tail, settings);
+			tileRenderer.RenderNodes(this.tail, settings);
 			this.tail = this.head;
 		}
 	}
