@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal CffFontProgram()
 		{
-			this.sessionCollection = FontProgramKind.userDataLength;
+			this.kind = FontProgramKind.userDataLength;
 		}
 
 		/// <summary>
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			int charStringsOffset = (int)top[17][0];
 			this.charStrings = ReadIndex(this.data, ref charStringsOffset);
-			this.ToggleBuilder = this.charStrings.Count;
+			this.GlyphCount = this.charStrings.Count;
 
 			if (this.isCidFont)
 			{
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Glyph ID of a code in the font's built-in encoding.
 		/// </summary>
-		internal override int NavigateMenu(int code)
+		internal override int MapCodeToGlyphId(int code)
 		{
 			if (this.codeToGid != null && code >= 0 && code < this.codeToGid.Length)
 			{
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Glyph ID of a glyph name from the charset, or 0.
 		/// </summary>
-		internal override int DisposePane(string name)
+		internal override int GetGlyphIdByName(string name)
 		{
 			int gid;
 			if (name != null && this.gidByName != null && this.gidByName.TryGetValue(name, out gid))
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// The outline of a glyph (a CID for CID-keyed fonts) in a unit em.
 		/// </summary>
-		protected override GlyphDefinition DisposeAddin(int glyphCode)
+		protected override GlyphDefinition LoadGlyph(int glyphCode)
 		{
 			GlyphDefinition glyph = new GlyphDefinition();
 			int gid = glyphCode;
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				string[] standardNames = EncodingGlyphNames.generatorAvailable;
 				for (int code = 0; code < 256; code++)
 				{
-					this.codeToGid[code] = this.DisposePane(standardNames[code]);
+					this.codeToGid[code] = this.GetGlyphIdByName(standardNames[code]);
 				}
 				return;
 			}
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					int code = this.data[p];
 					string name = StringOf(Card16(this.data, p + 1), strings);
-					this.codeToGid[code] = this.DisposePane(name);
+					this.codeToGid[code] = this.GetGlyphIdByName(name);
 					p += 3;
 				}
 			}
@@ -734,7 +734,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					return;
 				}
-				int gid = this.font.DisposePane(EncodingGlyphNames.generatorAvailable[standardCode]);
+				int gid = this.font.GetGlyphIdByName(EncodingGlyphNames.generatorAvailable[standardCode]);
 				if (gid <= 0 || gid >= this.font.charStrings.Count)
 				{
 					return;

@@ -275,22 +275,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // The first record is the default when none of the preferred platform/encoding pairs
             // is found.
-            if (fontProgram.FreeStore != null && fontProgram.FreeStore.Length > 0)
+            if (fontProgram.EncodingRecords != null && fontProgram.EncodingRecords.Length > 0)
             {
-                encodingTable = fontProgram.FreeStore[0];
+                encodingTable = fontProgram.EncodingRecords[0];
             }
 
             var fontKind = fontProgram.Kind;
 
-            if (fontProgram.FreeStore != null)
+            if (fontProgram.EncodingRecords != null)
             {
                 index = 0;
 
                 // There is no break in this loop, so the last matching record wins. For example, a
                 // (1,0) record followed by a (3,1) record selects (3,1).
-                while (index < fontProgram.FreeStore.Length)
+                while (index < fontProgram.EncodingRecords.Length)
                 {
-                    var record = fontProgram.FreeStore[index];
+                    var record = fontProgram.EncodingRecords[index];
 
                     // Platform IDs 3/1, 1/0 and 3/0 are the standard TrueType cmap pairs (Windows
                     // Unicode, Macintosh Roman, Windows Symbol). Platform 7 is accepted only for
@@ -487,7 +487,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     if (glyphNames[index] != null)
                     {
-                        glyphIds[index] = (ushort)fontProgram.DisposePane(glyphNames[index]);
+                        glyphIds[index] = (ushort)fontProgram.GetGlyphIdByName(glyphNames[index]);
                     }
                 }
             }
@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                             if (code <= 0)
                             {
-                                glyphIds[index] = (ushort)fontProgram.DisposePane(glyphNames[index]);
+                                glyphIds[index] = (ushort)fontProgram.GetGlyphIdByName(glyphNames[index]);
                             }
                             else
                             {
@@ -548,7 +548,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         if (glyphNames[index] != null)
                         {
-                            glyphIds[index] = (ushort)fontProgram.DisposePane(glyphNames[index]);
+                            glyphIds[index] = (ushort)fontProgram.GetGlyphIdByName(glyphNames[index]);
                             // When the name lookup fails, the raw code is used against the cmap.
                             if (glyphIds[index] == 0)
                             {

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Builds the outline of one glyph; each font program kind overrides it. The base program
 		/// has no glyphs.
 		/// </summary>
-		protected virtual GlyphDefinition DisposeAddin(int glyphCode)
+		protected virtual GlyphDefinition LoadGlyph(int glyphCode)
 		{
 			return null;
 		}
@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// The program's character-to-glyph tables; the base program has none.
 		/// </summary>
-		internal virtual OtfEncodingRecordTable[] FreeStore
+		internal virtual OtfEncodingRecordTable[] EncodingRecords
 		{
 			get { return null; }
 		}

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	{
 		private RenderFont firstUri;
 
-		protected FontProgramKind sessionCollection;
+		protected FontProgramKind kind;
 
 		private int nextVersion;
 
@@ -55,14 +55,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Cache from glyph code to glyph definition, filled by GetGlyph.
 		/// </summary>
-		private System.Collections.Generic.Dictionary<int, GlyphDefinition> childHandler;
+		private System.Collections.Generic.Dictionary<int, GlyphDefinition> glyphCache;
 
 		/// <summary>
 		/// Конструктор по умолчанию.
 		/// </summary>
 		internal FontProgram()
 		{
-			this.childHandler = new System.Collections.Generic.Dictionary<int, GlyphDefinition>();
+			this.glyphCache = new System.Collections.Generic.Dictionary<int, GlyphDefinition>();
 		}
 
 		internal RenderFont CloneDockingPane
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			get
 			{
-				return this.sessionCollection;
+				return this.kind;
 			}
 		}
 
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal int ToggleBuilder
+		internal int GlyphCount
 		{
 			get
 			{
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// The base version resolves no names and always returns 0.
 		/// </summary>
-		internal virtual int DisposePane(string name) {
+		internal virtual int GetGlyphIdByName(string name) {
 			return 0;
 		}
 		/// <summary>
@@ -427,7 +427,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <returns>Идентификатор глифа или 0.</returns>
 		internal int GetGlyphId(int charCode)
 		{
-			int lastItem = NavigateMenu(charCode);
+			int lastItem = MapCodeToGlyphId(charCode);
 
 			// A zero result means no mapping, so only then is the fallback tried; a real glyph id
 			// is never replaced.
@@ -435,14 +435,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// Symbol fonts often map their codes into the 0xF000 private range, so code 0x41
 				// is retried as 0xF041.
-				lastItem = NavigateMenu(0xF000 + charCode);
+				lastItem = MapCodeToGlyphId(0xF000 + charCode);
 			}
 
 			// Code 0x22F7 has no glyph of its own in some fonts; the ellipsis 0x2026 is drawn in
 			// its place.
 			if (lastItem == 0 && charCode == 0x22F7)
 			{
-				lastItem = NavigateMenu(0x2026);
+				lastItem = MapCodeToGlyphId(0x2026);
 			}
 
 			return lastItem;
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		/// <param name="charCode">код символа.</param>
 		/// <returns>идентификатор глифа или 0.</returns>
-		internal virtual int NavigateMenu(int charCode)
+		internal virtual int MapCodeToGlyphId(int charCode)
 		{
 			// With no table chosen, every code maps to glyph 0.
 			if (colorSet != null)
@@ -477,16 +477,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// Glyphs are cached by glyph code for the life of this object, so each outline is
 			// built only once. The stream is stored before the lookup, so it is updated even on a
 			// cache hit.
-			if (childHandler.ContainsKey(glyphCode))
+			if (glyphCache.ContainsKey(glyphCode))
 			{
-				return childHandler[glyphCode];
+				return glyphCache[glyphCode];
 			}
 			else
 			{
-				Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition glyph = DisposeAddin(glyphCode);
+				Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition glyph = LoadGlyph(glyphCode);
 				// The result is cached even when it is null, so a code without a glyph is not
 				// looked up again.
-				childHandler[glyphCode] = glyph;
+				glyphCache[glyphCode] = glyph;
 				return glyph;
 			}
 		}
@@ -499,21 +499,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// Two passes over the mapping tables, both from the last table back to the first, so a
 			// later table wins a tie. Pass one takes only a symbol table with platform 3 /
 			// encoding 10 or platform 0 / encoding 4; pass two takes any non-empty symbol table.
-			if (this.FreeStore != null)
+			if (this.EncodingRecords != null)
 			{
-                for (int i = this.FreeStore.Length - 1; i >= 0; i--)
+                for (int i = this.EncodingRecords.Length - 1; i >= 0; i--)
 				{
-					if (this.FreeStore[i] != null)
+					if (this.EncodingRecords[i] != null)
 					{
-                        if (this.FreeStore[i].Encoding == PdfFontEncoding.MicrosoftSymbol)
+                        if (this.EncodingRecords[i].Encoding == PdfFontEncoding.MicrosoftSymbol)
 						{
-							if ((this.FreeStore[i].PlatformID == 3 && this.FreeStore[i].EncodingID == 10) || (this.FreeStore[i].PlatformID == 0 && this.FreeStore[i].EncodingID == 4))
+							if ((this.EncodingRecords[i].PlatformID == 3 && this.EncodingRecords[i].EncodingID == 10) || (this.EncodingRecords[i].PlatformID == 0 && this.EncodingRecords[i].EncodingID == 4))
 							{
 								// An empty map would turn every code into glyph 0, so such tables
 								// are skipped.
-								if (this.FreeStore[i].EncodingMap.Count > 0)
+								if (this.EncodingRecords[i].EncodingMap.Count > 0)
 								{
-									this.colorSet = this.FreeStore[i];
+									this.colorSet = this.EncodingRecords[i];
 									return;
 								}
 							}
@@ -523,15 +523,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 // Reached only when no preferred table was found; if this pass finds none too, the
                 // current table is left as it was.
-                for (int i = this.FreeStore.Length - 1; i >= 0; i--)
+                for (int i = this.EncodingRecords.Length - 1; i >= 0; i--)
 				{
-					if (this.FreeStore[i] != null)
+					if (this.EncodingRecords[i] != null)
 					{
-                        if (this.FreeStore[i].Encoding == PdfFontEncoding.MicrosoftSymbol)
+                        if (this.EncodingRecords[i].Encoding == PdfFontEncoding.MicrosoftSymbol)
 						{
-							if (this.FreeStore[i].EncodingMap.Count > 0)
+							if (this.EncodingRecords[i].EncodingMap.Count > 0)
 							{
-								this.colorSet = this.FreeStore[i];
+								this.colorSet = this.EncodingRecords[i];
 								return;
 							}
 						}

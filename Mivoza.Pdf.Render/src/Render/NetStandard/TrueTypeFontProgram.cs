@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal TrueTypeFontProgram()
 		{
-			this.sessionCollection = FontProgramKind.variableToken;
+			this.kind = FontProgramKind.variableToken;
 		}
 
 		/// <summary>
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			if (this.font.MaxpTable != null)
 			{
-				this.ToggleBuilder = this.font.MaxpTable.NumGlyphs;
+				this.GlyphCount = this.font.MaxpTable.NumGlyphs;
 			}
 			if (this.font.PostTable != null)
 			{
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 
 			// Windows Unicode first, then Macintosh Roman, then whatever table comes first.
-			OtfEncodingRecordTable[] records = this.FreeStore;
+			OtfEncodingRecordTable[] records = this.EncodingRecords;
 			if (records != null && records.Length > 0)
 			{
 				this.colorSet = records[0];
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return null;
 		}
 
-		internal override OtfEncodingRecordTable[] FreeStore
+		internal override OtfEncodingRecordTable[] EncodingRecords
 		{
 			get { return this.font != null && this.font.CmapTable != null ? this.font.CmapTable.EncodingRecords : null; }
 		}
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Glyph ID of a glyph name from the post table, or 0.
 		/// </summary>
-		internal override int DisposePane(string name)
+		internal override int GetGlyphIdByName(string name)
 		{
 			if (this.glyphNames != null)
 			{
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// The outline of a glyph in a unit em; an empty glyph (a space) has no paths.
 		/// </summary>
-		protected override GlyphDefinition DisposeAddin(int glyphIndex)
+		protected override GlyphDefinition LoadGlyph(int glyphIndex)
 		{
 			GlyphDefinition glyph = new GlyphDefinition();
 			if (this.glyphData == null || glyphIndex < 0 || glyphIndex + 1 >= this.glyphOffsets.Length)

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.subrs = new Dictionary<int, byte[]>();
             this.charStrings = new Dictionary<string, byte[]>();
 
-            this.sessionCollection = FontProgramKind.rootSession;
+            this.kind = FontProgramKind.rootSession;
 
             InitStandardEncoding();
             CleanResource();
@@ -403,28 +403,28 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.idCollection[251] = "germandbls";
         }
 
-        internal override int NavigateMenu(int variableToken)
+        internal override int MapCodeToGlyphId(int code)
         {
-            return variableToken;
+            return code;
         }
 
-        protected override GlyphDefinition DisposeAddin(int variableToken)
+        protected override GlyphDefinition LoadGlyph(int code)
         {
             var interpreter = new Type1Interpreter(this);
-            return interpreter.GetGlyph(variableToken);
+            return interpreter.GetGlyph(code);
         }
 
         /// <summary>
         /// This returns the first code whose name matches. An unknown name gives 0, the same as
         /// code 0.
         /// </summary>
-        internal override int DisposePane(string variableToken)
+        internal override int GetGlyphIdByName(string name)
         {
             int rootMenu = 0;
 
             for (int immutableKey = 0; immutableKey < this.windowLength.Length; immutableKey++)
             {
-                if (this.windowLength[immutableKey] == variableToken)
+                if (this.windowLength[immutableKey] == name)
                 {
                     rootMenu = immutableKey;
                     break;
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return rootMenu;
         }
 
-        internal override OtfEncodingRecordTable[] FreeStore
+        internal override OtfEncodingRecordTable[] EncodingRecords
         {
             get
             {
@@ -520,8 +520,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             ReadSubrs(template, previewFile);
             ReadCharStrings(template, previewFile);
 
-            // ToggleBuilder and unitsPerEm are set only after glyph parsing has filled charStrings.
-            this.ToggleBuilder = this.charStrings.Count;
+            // GlyphCount and unitsPerEm are set only after glyph parsing has filled charStrings.
+            this.GlyphCount = this.charStrings.Count;
 
             if (this.fontMatrix == null)
             {

@@ -9,14 +9,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
     /// Glyph map for Type 3 fonts, whose glyphs are content streams looked up by code through the
-    /// CharProcs dictionary. It uses no glyph programs or names: DisposeAddin returns null and
-    /// DisposePane returns -1.
+    /// CharProcs dictionary. It uses no glyph programs or names: LoadGlyph returns null and
+    /// GetGlyphIdByName returns -1.
     /// </summary>
     internal class Type3FontProgram : FontProgram
     {
         internal Type3FontProgram()
         {
-            sessionCollection = FontProgramKind.generatorAvailable;
+            kind = FontProgramKind.generatorAvailable;
 
             fontMatrix = new PdfMatrix();
 
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal override OtfEncodingRecordTable[] FreeStore
+        internal override OtfEncodingRecordTable[] EncodingRecords
         {
             get
             {
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return stream;
         }
 
-        internal override int NavigateMenu(int code)
+        internal override int MapCodeToGlyphId(int code)
         {
             // Symbol-range code 0xF000 maps to 0, and every other code passes through unchanged.
             if (code == 0xF000)
@@ -86,12 +86,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             return code;
         }
 
-        protected override GlyphDefinition DisposeAddin(int code)
+        protected override GlyphDefinition LoadGlyph(int code)
         {
             return null;
         }
 
-        internal override int DisposePane(string glyphName)
+        internal override int GetGlyphIdByName(string glyphName)
         {
             return -1;
         }
