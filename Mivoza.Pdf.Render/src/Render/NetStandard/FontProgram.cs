@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		protected OtfEncodingRecordTable colorSet;
 
-		protected string[] windowLength;
+		protected string[] glyphNames;
 
 		protected BoundingBox fontBBox;
 
@@ -189,11 +189,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			get
 			{
-				return this.windowLength;
+				return this.glyphNames;
 			}
 			set
 			{
-				this.windowLength = value;
+				this.glyphNames = value;
 			}
 		}
 		/// <summary>

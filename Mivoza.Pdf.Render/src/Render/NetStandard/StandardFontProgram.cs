@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 			}
 
-			this.windowLength = (string[])base.GlyphNames.Clone();
+			this.glyphNames = (string[])base.GlyphNames.Clone();
 		}
 
 		/// <summary>
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal override string[] GlyphNames
 		{
-			get { return this.windowLength; }
+			get { return this.glyphNames; }
 		}
 
 		/// <summary>

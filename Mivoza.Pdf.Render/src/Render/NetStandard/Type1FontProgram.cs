@@ -422,9 +422,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             int rootMenu = 0;
 
-            for (int immutableKey = 0; immutableKey < this.windowLength.Length; immutableKey++)
+            for (int immutableKey = 0; immutableKey < this.glyphNames.Length; immutableKey++)
             {
-                if (this.windowLength[immutableKey] == name)
+                if (this.glyphNames[immutableKey] == name)
                 {
                     rootMenu = immutableKey;
                     break;
@@ -443,7 +443,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         /// <summary>
-        /// This looks up a glyph program by code through the windowLength name table. Codes outside
+        /// This looks up a glyph program by code through the glyphNames name table. Codes outside
         /// 0 to 255, or names with no CharStrings entry, give null.
         /// </summary>
         internal byte[] GetCharString(int code)
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if ((code >= 0) && (code < 256))
             {
-                string immutableKey = this.windowLength[code];
+                string immutableKey = this.glyphNames[code];
 
                 if (immutableKey != null)
                     this.charStrings.TryGetValue(immutableKey, out taskItem);

@@ -103,11 +103,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal void ExitConfig(PdfCosDictionary charProcs)
         {
-            for (int code = 0; code < windowLength.Length; code++)
+            for (int code = 0; code < glyphNames.Length; code++)
             {
-                if (windowLength[code] != null)
+                if (glyphNames[code] != null)
                 {
-                    PdfCosStream stream = charProcs["/" + windowLength[code]] as PdfCosStream;
+                    PdfCosStream stream = charProcs["/" + glyphNames[code]] as PdfCosStream;
 
                     if (stream != null)
                     {
