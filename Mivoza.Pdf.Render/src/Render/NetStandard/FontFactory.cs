@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             if (encodingTable != null)
             {
                
-                fontProgram.GenerateConfig = encodingTable;
+                fontProgram.CurrentEncodingRecord = encodingTable;
             }
 
             var code = 0;
@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // A non-symbolic font with a Unicode (3,x) cmap maps each name to Unicode through
                 // the Adobe glyph list. An unknown name gives glyph 0 (.notdef).
-                if (!isSymbolic && fontProgram.GenerateConfig != null && fontProgram.GenerateConfig.PlatformID == 3)
+                if (!isSymbolic && fontProgram.CurrentEncodingRecord != null && fontProgram.CurrentEncodingRecord.PlatformID == 3)
                 {
                     index = 0;
 
@@ -516,7 +516,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                     }
                 }
-                else if (!isSymbolic && fontProgram.GenerateConfig != null && fontProgram.GenerateConfig.PlatformID == 1)
+                else if (!isSymbolic && fontProgram.CurrentEncodingRecord != null && fontProgram.CurrentEncodingRecord.PlatformID == 1)
                 {
                     index = 0;
 
@@ -540,7 +540,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                     }
                 }
-                else if (fontProgram.GenerateConfig == null || fontProgram.GenerateConfig.Encoding != PdfFontEncoding.MicrosoftSymbol)
+                else if (fontProgram.CurrentEncodingRecord == null || fontProgram.CurrentEncodingRecord.Encoding != PdfFontEncoding.MicrosoftSymbol)
                 {
                     index = 0;
 

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private int colorDisposed;
 
-		protected OtfEncodingRecordTable colorSet;
+		protected OtfEncodingRecordTable currentEncodingRecord;
 
 		protected string[] glyphNames;
 
@@ -174,12 +174,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Получает или задает текущую таблицу.
 		/// </summary>
-		internal virtual OtfEncodingRecordTable GenerateConfig {
+		internal virtual OtfEncodingRecordTable CurrentEncodingRecord {
 			get {
-				return this.colorSet;
+				return this.currentEncodingRecord;
 			}
 			set {
-				this.colorSet = value;
+				this.currentEncodingRecord = value;
 			}
 		}
 		/// <summary>
@@ -455,11 +455,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal virtual int MapCodeToGlyphId(int charCode)
 		{
 			// With no table chosen, every code maps to glyph 0.
-			if (colorSet != null)
+			if (currentEncodingRecord != null)
 			{
 				// The code is cast to ushort, so values above 0xFFFF wrap around. For example,
 				// 0x1F041 is looked up as 0xF041.
-				return colorSet.EncodingMap.ContainsKey((ushort)charCode) ? colorSet.EncodingMap[(ushort)charCode] : 0;
+				return currentEncodingRecord.EncodingMap.ContainsKey((ushort)charCode) ? currentEncodingRecord.EncodingMap[(ushort)charCode] : 0;
 			}
 
 			return 0;
@@ -513,7 +513,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 								// are skipped.
 								if (this.EncodingRecords[i].EncodingMap.Count > 0)
 								{
-									this.colorSet = this.EncodingRecords[i];
+									this.currentEncodingRecord = this.EncodingRecords[i];
 									return;
 								}
 							}
@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						{
 							if (this.EncodingRecords[i].EncodingMap.Count > 0)
 							{
-								this.colorSet = this.EncodingRecords[i];
+								this.currentEncodingRecord = this.EncodingRecords[i];
 								return;
 							}
 						}

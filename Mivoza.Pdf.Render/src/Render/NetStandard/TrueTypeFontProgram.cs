@@ -96,17 +96,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 			OtfEncodingRecordTable[] records = this.EncodingRecords;
 			if (records != null && records.Length > 0)
 			{
-				this.colorSet = records[0];
+				this.currentEncodingRecord = records[0];
 				foreach (OtfEncodingRecordTable record in records)
 				{
 					if (record != null && record.PlatformID == 3 && record.EncodingID == 1)
 					{
-						this.colorSet = record;
+						this.currentEncodingRecord = record;
 						break;
 					}
 					if (record != null && record.PlatformID == 1 && record.EncodingID == 0)
 					{
-						this.colorSet = record;
+						this.currentEncodingRecord = record;
 					}
 				}
 			}

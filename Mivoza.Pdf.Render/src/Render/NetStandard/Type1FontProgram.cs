@@ -546,7 +546,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             userData.Encoding = PdfFontEncoding.Unicode;
             this.filterList[0] = userData;
 
-            this.colorSet = userData;
+            this.currentEncodingRecord = userData;
         }
 
         /// <summary>
