@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (font.SharedProgram.Program != null)
             {
-                font.Flags = font.SharedProgram.Program.PrintAddin;
+                font.Flags = font.SharedProgram.Program.Flags;
             }
         }
 

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private int captionInstance;
 
-		private int activeAddress;
+		private int flags;
 
 		private int reasonHeader;
 
@@ -102,12 +102,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal int PrintAddin {
+		internal int Flags {
 			get {
-				return this.activeAddress;
+				return this.flags;
 			}
 			set {
-				this.activeAddress = value;
+				this.flags = value;
 			}
 		}
 
