@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			this.SortFile = face == 12 ? "Symbol" : (face == 13 ? "ZapfDingbats" : StandardFontMetrics.FontNames[face].Substring(1));
 			// Font descriptor flags: 4 symbolic, 32 non-symbolic.
-			this.PrintAddin = face >= 12 ? 4 : 32;
+			this.Flags = face >= 12 ? 4 : 32;
 
 			string path = FindFontFile(fontFiles[face]);
 			if (path != null)
