@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.codeToGid = new int[256];
 			if (offset <= 1)
 			{
-				string[] standardNames = EncodingGlyphNames.generatorAvailable;
+				string[] standardNames = EncodingGlyphNames.StandardNames;
 				for (int code = 0; code < 256; code++)
 				{
 					this.codeToGid[code] = this.GetGlyphIdByName(standardNames[code]);
@@ -734,7 +734,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					return;
 				}
-				int gid = this.font.GetGlyphIdByName(EncodingGlyphNames.generatorAvailable[standardCode]);
+				int gid = this.font.GetGlyphIdByName(EncodingGlyphNames.StandardNames[standardCode]);
 				if (gid <= 0 || gid >= this.font.charStrings.Count)
 				{
 					return;

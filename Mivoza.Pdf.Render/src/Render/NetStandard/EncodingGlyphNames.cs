@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// MacRomanEncoding names by code.
 		/// </summary>
-		internal static string[] userDataLength
+		internal static string[] MacRomanNames
 		{
 			get { return Table("/MacRomanEncoding"); }
 		}
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// StandardEncoding names by code, the default names of codes the encoding leaves unnamed.
 		/// </summary>
-		internal static string[] generatorAvailable
+		internal static string[] StandardNames
 		{
 			get { return Table("/StandardEncoding"); }
 		}
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// A copy of the names of the encoding, which the caller may change. An unknown encoding
 		/// gives StandardEncoding.
 		/// </summary>
-		internal static string[] JoinProcess(string encodingName)
+		internal static string[] GetNames(string encodingName)
 		{
 			return (string[])Table(encodingName).Clone();
 		}

@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // A named encoding replaces the whole table. In an encoding dictionary,
                 // Differences are applied on top of BaseEncoding.
-                glyphNames = EncodingGlyphNames.JoinProcess(encodingName.Value);
+                glyphNames = EncodingGlyphNames.GetNames(encodingName.Value);
             }
             else
             {
@@ -359,11 +359,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (baseEncoding != null)
                     {
-                        glyphNames = EncodingGlyphNames.JoinProcess(baseEncoding.Value);
+                        glyphNames = EncodingGlyphNames.GetNames(baseEncoding.Value);
                     }
                     else if (!font.IsEmbedded && !isSymbolic)
                     {
-                        glyphNames = EncodingGlyphNames.JoinProcess("/StandardEncoding");
+                        glyphNames = EncodingGlyphNames.GetNames("/StandardEncoding");
                     }
 
                     var differences = encodingDictionary[PdfNames.Differences] as PdfCosArray;
@@ -408,15 +408,15 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                     else if (!font.IsEmbedded && !isSymbolic)
                     {
-                        glyphNames = EncodingGlyphNames.JoinProcess("/StandardEncoding");
+                        glyphNames = EncodingGlyphNames.GetNames("/StandardEncoding");
                     }
                     else if (font.SharedProgram.Program.SortFile == "Symbol")
                     {
-                        glyphNames = EncodingGlyphNames.JoinProcess("/Symbol");
+                        glyphNames = EncodingGlyphNames.GetNames("/Symbol");
                     }
                     else if (font.SharedProgram.Program.SortFile == "ZapfDingbats")
                     {
-                        glyphNames = EncodingGlyphNames.JoinProcess("/ZapfDingbats");
+                        glyphNames = EncodingGlyphNames.GetNames("/ZapfDingbats");
                     }
                 }
             }
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             // For a Mac cmap, the name's index in that 256-name table is used as
                             // the code. Index 0 or a missing name falls back to a lookup by glyph
                             // name.
-                            code = Array.IndexOf(EncodingGlyphNames.userDataLength, glyphNames[index]);
+                            code = Array.IndexOf(EncodingGlyphNames.MacRomanNames, glyphNames[index]);
 
                             if (code <= 0)
                             {
@@ -576,7 +576,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                     }
 
-                    glyphNames[index] = EncodingGlyphNames.generatorAvailable[index];
+                    glyphNames[index] = EncodingGlyphNames.StandardNames[index];
                 }
             }
 
