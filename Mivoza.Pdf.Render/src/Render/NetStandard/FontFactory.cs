@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Loads a simple font. Returns null when no font program could be loaded, so callers must
         /// handle a missing font.
         /// </summary>
-        internal static RenderFont ToggleToolbox(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
+        internal static RenderFont LoadSimpleFont(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
         {
             var baseFont = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Loads a composite (Type 0) font through its first descendant CID font. Returns null when
         /// the descendant is missing or is not CIDFontType0 or CIDFontType2.
         /// </summary>
-        internal static RenderFont DisconnectSelection(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
+        internal static RenderFont LoadCompositeFont(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
         {
             
             //Type 0(composite) fonts must have DescendantFonts.
@@ -918,7 +918,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         /// <param name="fontDictionary">Font dictionary</param>
         /// <returns></returns>
-        internal static RenderFont InsertGroup(PdfCosDictionary fontDictionary)
+        internal static RenderFont LoadType3Font(PdfCosDictionary fontDictionary)
         {
             var font = new RenderFont { SharedProgram = SharedFontProgram.Load(null, "/Type3", "", 0, false, false, false) };
 

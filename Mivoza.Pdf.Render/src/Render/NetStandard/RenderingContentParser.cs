@@ -1247,35 +1247,35 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (subtypeName.Value == "/Type0")
 				{
-					font = FontFactory.DisconnectSelection(fontDictionary, currentReason);
+					font = FontFactory.LoadCompositeFont(fontDictionary, currentReason);
 				}
 				else
 				{
 					if (subtypeName.Value == "/Type1")
 					{
-						font = FontFactory.ToggleToolbox(fontDictionary, currentReason);
+						font = FontFactory.LoadSimpleFont(fontDictionary, currentReason);
 					}
 					else
 					{
 						if (subtypeName.Value == "/MMType1")
 						{
-							font = FontFactory.ToggleToolbox(fontDictionary, currentReason);
+							font = FontFactory.LoadSimpleFont(fontDictionary, currentReason);
 						}
 						else
 						{
 							if (subtypeName.Value == "/TrueType")
 							{
-								font = FontFactory.ToggleToolbox(fontDictionary, currentReason);
+								font = FontFactory.LoadSimpleFont(fontDictionary, currentReason);
 							}
 							else
 							{
 								if (subtypeName.Value == "/Type3")
 								{
-									font = FontFactory.InsertGroup(fontDictionary);
+									font = FontFactory.LoadType3Font(fontDictionary);
 								}
 								else
 								{
-									font = FontFactory.ToggleToolbox(fontDictionary, currentReason);
+									font = FontFactory.LoadSimpleFont(fontDictionary, currentReason);
 								}
 							}
 						}
@@ -1286,17 +1286,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (charProcsObject != null)
 				{
-					font = FontFactory.InsertGroup(fontDictionary);
+					font = FontFactory.LoadType3Font(fontDictionary);
 				}
 				else
 				{
 					if (descendantFontsObject != null)
 					{
-						font = FontFactory.DisconnectSelection(fontDictionary, currentReason);
+						font = FontFactory.LoadCompositeFont(fontDictionary, currentReason);
 					}
 					else
 					{
-						font = FontFactory.ToggleToolbox(fontDictionary, currentReason);
+						font = FontFactory.LoadSimpleFont(fontDictionary, currentReason);
 					}
 				}
 			}
