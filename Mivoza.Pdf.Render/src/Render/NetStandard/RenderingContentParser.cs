@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // PdfRenderingGraphicsState in this class hold.
             graphicsState.Pop();
             graphicsState.Push(new PdfRenderingGraphicsState());
-            EditBuilder();
+            NewPath();
             reasonInstance = new Dictionary<string, object>();
             this.fontCache = fontCache;
             // This is a scratch buffer of 64 slots, filled by DetachWindow for each glyph, with
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             graphicsState.Pop();
             graphicsState.Push(new PdfRenderingGraphicsState(state));
-            EditBuilder();
+            NewPath();
             reasonInstance = new Dictionary<string, object>();
             this.fontCache = fontCache;
             categoryEnabled = new double[64];
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	        set { handlerLength = value; }
 	    }
 
-        private void EditBuilder()
+        private void NewPath()
         {
             // A new path starts with one moveto (command 1) at the origin. The first m or re
             // replaces its point instead of adding a second moveto.
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// CS: sets the stroke colour space, looked up in the resources of the content being drawn.
         /// </summary>
-        private void CopyPage(PdfCosName colorSpaceName)
+        private void SetStrokeColorSpace(PdfCosName colorSpaceName)
         {
             HandleSetStrokeColorSpace(graphicsState.Peek(), (context as PdfContentStreamContainer).ContentStreamContainer, colorSpaceName);
         }
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// cs: sets the fill colour space, looked up in the resources of the content being drawn.
         /// </summary>
-        private void DeployGroup(PdfCosName colorSpaceName)
+        private void SetFillColorSpace(PdfCosName colorSpaceName)
         {
             HandleSetFillColorSpace(graphicsState.Peek(), (context as PdfContentStreamContainer).ContentStreamContainer, colorSpaceName);
         }
@@ -213,17 +213,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 			else if (op == PdfContentStreamOperatorType.SetGraphicsState)
 			{
 				PdfCosName resName = objectOperands[0] as PdfCosName;
-				ConnectWindow(resName, this.graphicsState.Peek());
+				ApplyGraphicsState(resName, this.graphicsState.Peek());
 			}
 			else if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)
 			{
 				PdfCosName resName = objectOperands[0] as PdfCosName;
-				CopyPage(resName);
+				SetStrokeColorSpace(resName);
 			}
 			else if (op == PdfContentStreamOperatorType.SetFillColorSpace)
 			{
 				PdfCosName resName = objectOperands[0] as PdfCosName;
-				DeployGroup(resName);
+				SetFillColorSpace(resName);
 			}
 			else if (op == PdfContentStreamOperatorType.SetStrokeColor)
 			{
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 							{
 							    (currState as PdfRenderingGraphicsState).StrokePattern = new GraphicPattern
 							    {
-							        Shading = GenerateActivity(currState, patternDictionary)
+							        Shading = LoadShading(currState, patternDictionary)
 							    };
 							}
 						}
@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 							{
 							    (currState as PdfRenderingGraphicsState).FillPattern = new GraphicPattern
 							    {
-							        Shading = GenerateActivity(currState, patternDictionary)
+							        Shading = LoadShading(currState, patternDictionary)
 							    };
 							}
 						}
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// The RG, K and G operators set the stroke color space before copying components,
 				// so the component count matches the new space: 3, 4 or 1.
-				CopyPage(PdfNames.DeviceRGB);
+				SetStrokeColorSpace(PdfNames.DeviceRGB);
 				PdfGraphicsState currState = this.graphicsState.Peek();
 				double[] colorComponents = new double[currState.StrokeColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.SetRgbFill)
 			{
-				DeployGroup(PdfNames.DeviceRGB);
+				SetFillColorSpace(PdfNames.DeviceRGB);
 				PdfGraphicsState currState = this.graphicsState.Peek();
 				double[] colorComponents = new double[currState.FillColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
@@ -362,7 +362,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.SetCmykStroke)
 			{
-				CopyPage(PdfNames.DeviceCMYK);
+				SetStrokeColorSpace(PdfNames.DeviceCMYK);
 				PdfGraphicsState currState = this.graphicsState.Peek();
 				double[] colorComponents = new double[currState.StrokeColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.SetCmykFill)
 			{
-				DeployGroup(PdfNames.DeviceCMYK);
+				SetFillColorSpace(PdfNames.DeviceCMYK);
 				PdfGraphicsState currState = this.graphicsState.Peek();
 				double[] colorComponents = new double[currState.FillColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.SetGrayStroke)
 			{
-				CopyPage(PdfNames.DeviceGray);
+				SetStrokeColorSpace(PdfNames.DeviceGray);
 				PdfGraphicsState currState = this.graphicsState.Peek();
 				double[] colorComponents = new double[currState.StrokeColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
@@ -386,7 +386,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.SetGrayFill)
 			{
-				DeployGroup(PdfNames.DeviceGray);
+				SetFillColorSpace(PdfNames.DeviceGray);
 				PdfGraphicsState currState = this.graphicsState.Peek();
 				double[] colorComponents = new double[currState.FillColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
@@ -500,7 +500,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				// Every path-ending operator starts a new path that holds a single moveto
 				// placeholder.
-				EditBuilder();
+				NewPath();
 			}
 			else if (op == PdfContentStreamOperatorType.SetLineWidth)
 			{
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					childGenerator = null;
 				}
 
-				EditBuilder();
+				NewPath();
 			}
 			else if (op == PdfContentStreamOperatorType.CloseStroke)
 			{
@@ -551,7 +551,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     childGenerator = null;
                 }
 
-                EditBuilder();
+                NewPath();
 			}
 			else if (op == PdfContentStreamOperatorType.FillNonZero || op == PdfContentStreamOperatorType.FillNonZero2)
 			{
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     childGenerator = null;
                 }
 
-                EditBuilder();
+                NewPath();
 			}
 			else if (op == PdfContentStreamOperatorType.FillOddEven)
 			{
@@ -575,7 +575,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     childGenerator = null;
                 }
 
-                EditBuilder();
+                NewPath();
 			}
 			else if (op == PdfContentStreamOperatorType.CloseFillNonZeroStroke)
 			{
@@ -589,7 +589,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     childGenerator = null;
                 }
 
-                EditBuilder();
+                NewPath();
 			}
 			else if (op == PdfContentStreamOperatorType.CloseFillEvenOddStroke)
 			{
@@ -603,7 +603,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     childGenerator = null;
                 }
 
-                EditBuilder();
+                NewPath();
 			}
 			else if (op == PdfContentStreamOperatorType.FillNonZeroStroke)
 			{
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     childGenerator = null;
                 }
 
-                EditBuilder();
+                NewPath();
 			}
 			else if (op == PdfContentStreamOperatorType.FillEvenOddStroke)
 			{
@@ -627,7 +627,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     childGenerator = null;
                 }
 
-                EditBuilder();
+                NewPath();
 			}
 			else if (op == PdfContentStreamOperatorType.SetClipNonZero)
 			{
@@ -660,7 +660,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			else if (op == PdfContentStreamOperatorType.SetShading)
 			{
 				PdfCosName dictName = objectOperands[0] as PdfCosName;
-				GraphicShading activity = GenerateActivity(this.graphicsState.Peek(), dictName);
+				GraphicShading activity = LoadShading(this.graphicsState.Peek(), dictName);
                 this.paintShading(activity, this.graphicsState.Peek() as PdfRenderingGraphicsState);
 			}
 			else if (op == PdfContentStreamOperatorType.DisplayXObject)
@@ -988,12 +988,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 				double size = doubleOperands[1];
 
 				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState)this.graphicsState.Peek();
-				state.ReduceTextFile = InsertConnection(state, fontName);
+				state.ReduceTextFile = LoadFont(state, fontName);
 				state.FontSize = size;
 			}
 			else if (op == PdfContentStreamOperatorType.ShowText || op == PdfContentStreamOperatorType.ShowText2)
 			{
-				BatchBuildToolbox(objectOperands[0]);
+				ShowText(objectOperands[0]);
 			}
 			else if (op == PdfContentStreamOperatorType.ShowText3)
 			{
@@ -1001,7 +1001,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				state.Tlm.Translate(0, -state.TextLeading);
 				state.Tm = new PdfMatrix(state.Tlm);
 				state.CheckAssembly = new PdfMatrix(state.Tlm);
-				BatchBuildToolbox(objectOperands[0]);
+				ShowText(objectOperands[0]);
 			}
 			else if (op == PdfContentStreamOperatorType.ShowText4)
 			{
@@ -1013,7 +1013,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				state.Tlm.Translate(0, -state.TextLeading);
 				state.Tm = new PdfMatrix(state.Tlm);
 				state.CheckAssembly = new PdfMatrix(state.Tlm);
-				BatchBuildToolbox(objectOperands[0]);
+				ShowText(objectOperands[0]);
 			}
 			else if (!Enum.IsDefined(typeof(PdfContentStreamOperatorType), op))
 			{
@@ -1058,7 +1058,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private void ConnectWindow(PdfCosName resName, PdfGraphicsState graphicsState)
+		private void ApplyGraphicsState(PdfCosName resName, PdfGraphicsState graphicsState)
 		{
 			PdfCosDictionary gsDictionary = (context as PdfContentStreamContainer).GetGraphicsStateResource(resName);
 
@@ -1106,13 +1106,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private GraphicShading GenerateActivity(PdfGraphicsState graphicsState, PdfCosName resName)
+		private GraphicShading LoadShading(PdfGraphicsState graphicsState, PdfCosName resName)
 		{
 			PdfCosDictionary shadingDictionary = (context as PdfContentStreamContainer).GetShadingResource(resName);
-			return GenerateActivity(graphicsState, shadingDictionary);
+			return LoadShading(graphicsState, shadingDictionary);
 		}
 
-		private GraphicShading GenerateActivity(PdfGraphicsState graphicsState, PdfCosDictionary shadingDictionary)
+		private GraphicShading LoadShading(PdfGraphicsState graphicsState, PdfCosDictionary shadingDictionary)
 		{
 			GraphicShading shading = null;
 			PdfMatrix matrix = null;
@@ -1161,7 +1161,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return shading;
 		}
 
-		private RenderFont InsertConnection(PdfGraphicsState graphicsState, PdfCosName fontName)
+		private RenderFont LoadFont(PdfGraphicsState graphicsState, PdfCosName fontName)
 		{
 			RenderFont font = null;
 			string fontKey = "F:" + fontName.Value;
@@ -1316,7 +1316,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return font;
 		}
 
-		private void BatchBuildToolbox(PdfCosObject textCommand)
+		private void ShowText(PdfCosObject textCommand)
 		{
 			PdfRenderingGraphicsState graphicsState = this.graphicsState.Peek() as PdfRenderingGraphicsState;
 
@@ -1349,7 +1349,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					if (array[i].Type == PdfCosObjectType.String)
 					{
-						QuotePath(graphicsState, (PdfCosString)array[i]);
+						ShowString(graphicsState, (PdfCosString)array[i]);
 					}
 					else
 					{
@@ -1358,7 +1358,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 							// TJ array numbers are adjustments in thousandths of text space and
 							// are subtracted from the advance. For example, 250 at size 12 shifts
 							// the pen by -3.
-							JoinFunction(graphicsState, -((PdfCosNumber)array[i]).Value*graphicsState.FontSize*0.001);
+							ApplySpaceShift(graphicsState, -((PdfCosNumber)array[i]).Value*graphicsState.FontSize*0.001);
 						}
 					}
 				}
@@ -1368,14 +1368,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (textCommand.Type == PdfCosObjectType.String)
 				{
 					PdfCosString text = textCommand as PdfCosString;
-					QuotePath(graphicsState, text);
+					ShowString(graphicsState, text);
 				}
 			}
 
 		    this.processText(graphicsState);
 		}
 
-		private void QuotePath(PdfRenderingGraphicsState graphicsState, PdfCosString text)
+		private void ShowString(PdfRenderingGraphicsState graphicsState, PdfCosString text)
 		{
 			byte[] textBytes = text.BinaryValue;
 			int index = 0;
@@ -1393,20 +1393,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// still checked for it.
 				if (cid >= 0)
 				{
-					DisposeNetwork(graphicsState, cid);
+					ShowGlyph(graphicsState, cid);
 				}
 				// Word spacing applies only to a single-byte code 32. A multi-byte code that
 				// happens to equal 32 does not receive it.
 				if (code == (int)' ' && codeLength == 1)
 				{
-					JoinFunction(graphicsState, graphicsState.WordSpacing);
+					ApplySpaceShift(graphicsState, graphicsState.WordSpacing);
 				}
 
 				index += codeLength;
 			}
 		}
 
-		private void JoinFunction(PdfRenderingGraphicsState graphicsState, double spaceShift)
+		private void ApplySpaceShift(PdfRenderingGraphicsState graphicsState, double spaceShift)
 		{
 			if (graphicsState.ReduceTextFile.IsHorizontal)
 			{
@@ -1420,7 +1420,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private void DisposeNetwork(PdfRenderingGraphicsState graphicsState, int cid)
+		private void ShowGlyph(PdfRenderingGraphicsState graphicsState, int cid)
 		{
 			// Font space is scaled by font size, with horizontal scaling on X and text rise added
 			// to Y. For example, size 10 with scaling 0.5 gives a matrix of (5, 0, 0, 10, 0,
