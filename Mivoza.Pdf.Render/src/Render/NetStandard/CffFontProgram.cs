@@ -152,12 +152,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			interpreter.Run(this.charStrings[gid], 0);
 			if (interpreter.Open)
 			{
-				path.RemoveConfig();
+				path.ClosePath();
 			}
-			path.DetachDatabase();
+			path.RemoveFirstItem();
 
 			// The font matrix maps glyph space to a unit em.
-			path.BuildControl(new PdfMatrix(this.fontMatrix));
+			path.Transform(new PdfMatrix(this.fontMatrix));
 			glyph.DisconnectSelection.Add(path);
 			return glyph;
 		}
@@ -486,11 +486,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (this.Open)
 				{
-					this.path.RemoveConfig();
+					this.path.ClosePath();
 				}
 				this.x += dx;
 				this.y += dy;
-				this.path.FreePlugin(this.x, this.y);
+				this.path.MoveTo(this.x, this.y);
 				this.Open = true;
 			}
 
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				this.x += dx;
 				this.y += dy;
-				this.path.Uncheck(this.x, this.y);
+				this.path.LineTo(this.x, this.y);
 			}
 
 			private void CurveTo(double dxa, double dya, double dxb, double dyb, double dxc, double dyc)
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				double xb = xa + dxb, yb = ya + dyb;
 				this.x = xb + dxc;
 				this.y = yb + dyc;
-				this.path.AttachStub(xa, ya, xb, yb, this.x, this.y);
+				this.path.CurveTo(xa, ya, xb, yb, this.x, this.y);
 			}
 
 			/// <summary>
@@ -741,7 +741,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				if (this.Open)
 				{
-					this.path.RemoveConfig();
+					this.path.ClosePath();
 					this.Open = false;
 				}
 				Type2Interpreter part = new Type2Interpreter(this.font, this.localSubrs, this.path);
@@ -751,7 +751,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				part.Run(this.font.charStrings[gid], level + 1);
 				if (part.Open)
 				{
-					this.path.RemoveConfig();
+					this.path.ClosePath();
 				}
 			}
 

@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.Render.NetStandard
           routeStart--;
         } //if
 
-        path.FreePlugin(sndpX, sndpY);
+        path.MoveTo(sndpX, sndpY);
 
         while (routeStart < routeEnd)
         {
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Render.NetStandard
           ctlFlags = (byte)(flags[routeStart] & 0x03);
           if (ctlFlags == 0x01) // On curve
           {
-            path.Uncheck(points[routeStart].X, points[routeStart].Y);
+            path.LineTo(points[routeStart].X, points[routeStart].Y);
           }
           else if (ctlFlags == 0x00) // off curve
           {
@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
               if (ctlFlags == 0x01) // On curve
               {
-                path.ViewAssistant(currentX, currentY, x, y);
+                path.QuadCurveTo(currentX, currentY, x, y);
                 notContinue = true;
                 break;
               }
@@ -341,7 +341,7 @@ namespace Mivoza.Pdf.Render.NetStandard
               double cx = (currentX + x) / 2;
               double cy = (currentY + y) / 2;
 
-              path.ViewAssistant(currentX, currentY, cx, cy);
+              path.QuadCurveTo(currentX, currentY, cx, cy);
 
               currentX = x;
               currentY = y;
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             if (notContinue)
               continue;
 
-            path.ViewAssistant(currentX, currentY, sndpX, sndpY);
+            path.QuadCurveTo(currentX, currentY, sndpX, sndpY);
             route = false;
             break;
           }
@@ -371,11 +371,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
               double x = points[routeStart].X;
               double y = points[routeStart].Y;
-              path.AttachStub(crtlpX1, crtlpY1, crtlpX2, crtlpY2, x, y);
+              path.CurveTo(crtlpX1, crtlpY1, crtlpX2, crtlpY2, x, y);
             }
             else
             {
-              path.AttachStub(crtlpX1, crtlpY1, crtlpX2, crtlpY2, sndpX, sndpY);
+              path.CurveTo(crtlpX1, crtlpY1, crtlpX2, crtlpY2, sndpX, sndpY);
               route = false;
               break;
             } //if
@@ -383,13 +383,13 @@ namespace Mivoza.Pdf.Render.NetStandard
         } //while
 
         if (route)
-          path.Uncheck(sndpX, sndpY);
+          path.LineTo(sndpX, sndpY);
 
         routeStart = endPtsOfContours[i] + 1;
       } //for
 
-      path.RemoveConfig();
-      path.DetachDatabase();
+      path.ClosePath();
+      path.RemoveFirstItem();
 
       return path;
     } //CreateGlyphPath

@@ -558,7 +558,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             PdfMatrix ctm = new PdfMatrix(graphicsState.CTM);
             ctm.Multiply(resultingMatrix, true);
             // The path is finished before it is used as a clip.
-            path.RemoveConfig();
+            path.ClosePath();
             renderStateService.ClipPath(path, graphicsState, ctm, fillMode, clip);
         }
 
@@ -819,25 +819,25 @@ namespace Mivoza.Pdf.Render.NetStandard
             item2.ItemCommand = 2;
             item2.Points = new double[] { bBox[2], bBox[1] };
 
-            group.AllocateCommand(item2);
+            group.AddItem(item2);
 
             GraphicPathItem item3 = new GraphicPathItem();
             item3.ItemCommand = 2;
             item3.Points = new double[] { bBox[2], bBox[3] };
 
-            group.AllocateCommand(item3);
+            group.AddItem(item3);
 
             GraphicPathItem item4 = new GraphicPathItem();
             item4.ItemCommand = 2;
             item4.Points = new double[] { bBox[0], bBox[3] };
 
-            group.AllocateCommand(item4);
+            group.AddItem(item4);
 
             GraphicPathItem item5 = new GraphicPathItem();
             item5.ItemCommand = 6;
             item5.Points = new double[] { };
 
-            group.AllocateCommand(item5);
+            group.AddItem(item5);
 
             return group;
         }
@@ -1007,15 +1007,15 @@ namespace Mivoza.Pdf.Render.NetStandard
                             // Each glyph outline is copied before it is transformed, so the shared
                             // glyph outline is never changed by its placement on the page.
                             GraphicPath gp = new GraphicPath(graphicsState.UpdateWindow[i].VectorGlyph.DisconnectSelection[j]);
-                            gp.BuildControl(textMatrix);
-                            gp.HideOptions(textMatrix.TX, textMatrix.TY);
-                            gp.RemoveConfig();
-                            textGp.InsertGroup(gp);
+                            gp.Transform(textMatrix);
+                            gp.PrependMoveTo(textMatrix.TX, textMatrix.TY);
+                            gp.ClosePath();
+                            textGp.Append(gp);
                         }
                     }
                 }
 
-                textGp.DetachDatabase();
+                textGp.RemoveFirstItem();
 
                 // A pending text clip is applied before any text mode that does not clip, and then
                 // cleared. Clip-mode text only adds its outlines to the pending path.
@@ -1058,7 +1058,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     case PdfTextRenderingMode.ClipText:
                         if (graphicsState.UnregisterDockingPane != null)
                         {
-                            graphicsState.UnregisterDockingPane.InsertGroup(textGp);
+                            graphicsState.UnregisterDockingPane.Append(textGp);
                         }
                         else
                             graphicsState.UnregisterDockingPane = textGp;

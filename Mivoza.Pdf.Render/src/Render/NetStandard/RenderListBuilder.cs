@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal virtual void StrokePath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool clip)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.StrokePath);
-			path.JoinProcess(ref pdfRenderNode.LLX, ref pdfRenderNode.LLY, ref pdfRenderNode.URX, ref pdfRenderNode.URY);
+			path.GetBounds(ref pdfRenderNode.LLX, ref pdfRenderNode.LLY, ref pdfRenderNode.URX, ref pdfRenderNode.URY);
 			// Before transforming, the path box grows by half the line width on every side so the
 			// stroke's outer edge is included. For example, width 2 on a 0,0 to 10,10 path gives
 			// -1,-1 to 11,11.
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal virtual void FillPath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool clip)
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.FillPath);
-			path.JoinProcess(ref pdfRenderNode.LLX, ref pdfRenderNode.LLY, ref pdfRenderNode.URX, ref pdfRenderNode.URY);
+			path.GetBounds(ref pdfRenderNode.LLX, ref pdfRenderNode.LLY, ref pdfRenderNode.URX, ref pdfRenderNode.URY);
 			PdfPoint pdfPoint = state.CTM.TransformPoint(pdfRenderNode.LLX, pdfRenderNode.LLY);
 			PdfPoint pdfPoint2 = state.CTM.TransformPoint(pdfRenderNode.URX, pdfRenderNode.URY);
 			pdfRenderNode.LLX = Math.Min(pdfPoint.X, pdfPoint2.X);

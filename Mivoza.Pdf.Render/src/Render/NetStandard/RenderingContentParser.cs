@@ -403,20 +403,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
                 // Repeated movetos replace the pending one, so a path never contains two movetos
                 // in a row.
-                if (childUri.SaveToolbar.ItemCommand == 1)
+                if (childUri.End.ItemCommand == 1)
                 {
-                    childUri.SaveToolbar.Points = new double[2] { doubleOperands[1], doubleOperands[2] };
+                    childUri.End.Points = new double[2] { doubleOperands[1], doubleOperands[2] };
                 }
                 else
                 {
                     GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 1, Points = new double[2] { doubleOperands[1], doubleOperands[2] } };
-                    childUri.AllocateCommand(graphicsPathItem);
+                    childUri.AddItem(graphicsPathItem);
                 }
 			}
 			else if (op == PdfContentStreamOperatorType.LineTo)
 			{
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 2, Points = new double[2] { doubleOperands[1], doubleOperands[2] } };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 			}
 			else if (op == PdfContentStreamOperatorType.Rectangle)
 			{
@@ -427,35 +427,35 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 GraphicPathItem graphicsPathItem = null;
 
-                if (childUri.SaveToolbar.ItemCommand == 1)
+                if (childUri.End.ItemCommand == 1)
 				{
-                    childUri.SaveToolbar.Points = new double[2] { x, y };
+                    childUri.End.Points = new double[2] { x, y };
 				}
 				else
 				{
                     graphicsPathItem = new GraphicPathItem { ItemCommand = 1, Points = new double[2] { x, y } };
-                    childUri.AllocateCommand(graphicsPathItem);
+                    childUri.AddItem(graphicsPathItem);
 				}
 			    
                 // The rectangle is built as moveto, three linetos and closepath (command 6),
                 // followed by a moveto back to the corner. For example, x=10, y=20, w=5, h=3 gives
                 // corners (10,20), (15,20), (15,23) and (10,23).
                 graphicsPathItem = new GraphicPathItem { ItemCommand = 2, Points = new double[2] { x + width, y } };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 
                 graphicsPathItem = new GraphicPathItem { ItemCommand = 2, Points = new double[2] { x + width, y + height } };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 
                 graphicsPathItem = new GraphicPathItem { ItemCommand = 2, Points = new double[2] { x, y + height } };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 
                 graphicsPathItem = new GraphicPathItem { ItemCommand = 6, Points = new double[0] };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 
                 // The trailing moveto leaves the current point at the rectangle's origin for the
                 // next segment.
                 graphicsPathItem = new GraphicPathItem { ItemCommand = 1, Points = new double[2] { x, y } };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 			}
 			else if (op == PdfContentStreamOperatorType.CCurveTo)
 			{
@@ -469,7 +469,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                 };
 
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 			}
 			else if (op == PdfContentStreamOperatorType.VCurveTo)
 			{
@@ -477,17 +477,17 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // current point, and uses command 4. The y operator uses command 5 with the second
                 // control point equal to the end point.
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 4, Points = new double[4] { doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4] } };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 			}
 			else if (op == PdfContentStreamOperatorType.YCurveTo)
 			{
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 5, Points = new double[4] { doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4] } };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 			}
 			else if (op == PdfContentStreamOperatorType.CloseSubpath)
 			{
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 6, Points = new double[0] };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 			}
 			else if (op == PdfContentStreamOperatorType.EndPath)
 			{
@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // The s, b and b* operators close the subpath before painting. S, B and B* paint
                 // the path as it is.
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 6, Points = new double[0] };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 				this.renderStroke(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), false);
 
                 if (childGenerator != null)
@@ -580,7 +580,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			else if (op == PdfContentStreamOperatorType.CloseFillNonZeroStroke)
 			{
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 6, Points = new double[0] };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 				this.fillAndStrokePath(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.NonZeroWinding, false);
 
                 if (childGenerator != null)
@@ -594,7 +594,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			else if (op == PdfContentStreamOperatorType.CloseFillEvenOddStroke)
 			{
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 6, Points = new double[0] };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 				this.fillAndStrokePath(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.EvenOdd, false);
 
                 if (childGenerator != null)

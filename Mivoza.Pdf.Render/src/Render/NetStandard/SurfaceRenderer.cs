@@ -385,11 +385,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             // The unit square under the current matrix is the area the image covers on the page.
             // Only the pixels inside it are scanned.
             Mivoza.Pdf.Rendering.Core.GraphicPath unitSquare = new Mivoza.Pdf.Rendering.Core.GraphicPath();
-            unitSquare.FreePlugin(0.0d, 0.0d);
-            unitSquare.Uncheck(1.0d, 0.0d);
-            unitSquare.Uncheck(1.0d, 1.0d);
-            unitSquare.Uncheck(0.0d, 1.0d);
-            unitSquare.RemoveConfig();
+            unitSquare.MoveTo(0.0d, 0.0d);
+            unitSquare.LineTo(1.0d, 0.0d);
+            unitSquare.LineTo(1.0d, 1.0d);
+            unitSquare.LineTo(0.0d, 1.0d);
+            unitSquare.ClosePath();
             ConfigLoader flattener = new ConfigLoader(1.0d);
             flattener.HideServer(unitSquare.Start, this.currentMatrix, false);
             GraphicsStateEntry state = this.stateStack.Peek();

@@ -365,11 +365,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// Unit square in image space; the current transform places it on the page and it is
 			// filled with the image.
 			GraphicPath graphicPath = new GraphicPath();
-			graphicPath.FreePlugin(0.0, 0.0);
-			graphicPath.Uncheck(1.0, 0.0);
-			graphicPath.Uncheck(1.0, 1.0);
-			graphicPath.Uncheck(0.0, 1.0);
-			graphicPath.RemoveConfig();
+			graphicPath.MoveTo(0.0, 0.0);
+			graphicPath.LineTo(1.0, 0.0);
+			graphicPath.LineTo(1.0, 1.0);
+			graphicPath.LineTo(0.0, 1.0);
+			graphicPath.ClosePath();
 			ConfigLoader configLoader = new ConfigLoader(1.0);
 			configLoader.HideServer(graphicPath.Start, this.transform, false);
 			GraphicsStateEntry nodeProvider = this.states.Peek();

@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (path != null)
 				{
-					path.BuildControl(scale);
+					path.Transform(scale);
 				}
 			}
 			glyph.DisconnectSelection.RemoveAll(path => path == null);

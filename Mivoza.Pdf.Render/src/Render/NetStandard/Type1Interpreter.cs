@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // into a unit em; with 1000 units, a point at 500 ends up at 0.5.
                 PdfMatrix scale = new PdfMatrix(1.0d / font.UnitsPerEm, 0, 0, 1.0d / font.UnitsPerEm, 0, 0);
 
-                path.BuildControl(scale);
+                path.Transform(scale);
 
                 glyph.DisconnectSelection.Add(path);
             }
@@ -483,7 +483,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             double width = operands.Pop();
             double sideBearingX = operands.Pop();
-            path.SortTextFile(sideBearingX, 0);
+            path.SetLastPoint(sideBearingX, 0);
             operands.Clear();
         }
 
@@ -493,7 +493,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             double widthX = operands.Pop();
             double sideBearingY = operands.Pop();
             double sideBearingX = operands.Pop();
-            path.SortTextFile(sideBearingX, sideBearingY);
+            path.SetLastPoint(sideBearingX, sideBearingY);
             operands.Clear();
         }
 
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            path.PublishDevice(dx, dy);
+            path.RelativeMoveTo(dx, dy);
             operands.Clear();
         }
 
@@ -540,7 +540,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            path.PublishDevice(dx, 0);
+            path.RelativeMoveTo(dx, 0);
             operands.Clear();
         }
 
@@ -560,7 +560,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            path.PublishDevice(0, dy);
+            path.RelativeMoveTo(0, dy);
             operands.Clear();
         }
 
@@ -568,14 +568,14 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             double dy = operands.Pop();
             double dx = operands.Pop();
-            path.ListDevice(dx, dy);
+            path.RelativeLineTo(dx, dy);
             operands.Clear();
         }
 
         void ProcessHLineTo(OperandStack operands, GraphicPath path)
         {
             double dx = operands.Pop();
-            path.ListDevice(dx, 0);
+            path.RelativeLineTo(dx, 0);
             operands.Clear();
         }
 
@@ -586,7 +586,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         void ProcessVLineTo(OperandStack operands, GraphicPath path)
         {
             double dy = operands.Pop();
-            path.ListDevice(0, dy);
+            path.RelativeLineTo(0, dy);
         }
 
         void ProcessRRCurveTo(OperandStack operands, GraphicPath path)
@@ -597,7 +597,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             double dx2 = operands.Pop();
             double dy1 = operands.Pop();
             double dx1 = operands.Pop();
-            path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
+            path.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, dy3);
             operands.Clear();
         }
 
@@ -617,12 +617,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                 double dy2 = operands.PopBottom();
                 double dx3 = operands.PopBottom();
                 double dy3 = operands.PopBottom();
-                path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
+                path.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, dy3);
             }
 
             dx = operands.PopBottom();
             dy = operands.PopBottom();
-            path.ListDevice(dx, dy);
+            path.RelativeLineTo(dx, dy);
             operands.Clear();
         }
 
@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 double dx = operands.PopBottom();
                 double dy = operands.PopBottom();
-                path.ListDevice(dx, dy);
+                path.RelativeLineTo(dx, dy);
             }
 
             dx1 = operands.PopBottom();
@@ -643,7 +643,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             dy2 = operands.PopBottom();
             dx3 = operands.PopBottom();
             dy3 = operands.PopBottom();
-            path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
+            path.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, dy3);
             operands.Clear();
         }
 
@@ -664,7 +664,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 double dxb = operands.PopBottom();
                 double dyb = operands.PopBottom();
                 double dyc = operands.PopBottom();
-                path.HideServer(dx1, dya, dxb, dyb, 0, dyc);
+                path.RelativeCurveTo(dx1, dya, dxb, dyb, 0, dyc);
                 dx1 = 0;
             }
 
@@ -686,7 +686,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 double dxb = operands.PopBottom();
                 double dyb = operands.PopBottom();
                 double dxc = operands.PopBottom();
-                path.HideServer(dxa, dy1, dxb, dyb, dxc, 0);
+                path.RelativeCurveTo(dxa, dy1, dxb, dyb, dxc, 0);
                 dy1 = 0;
             }
 
@@ -699,7 +699,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             double dy2 = operands.Pop();
             double dx2 = operands.Pop();
             double dy1 = operands.Pop();
-            path.HideServer(0, dy1, dx2, dy2, dx3, 0);
+            path.RelativeCurveTo(0, dy1, dx2, dy2, dx3, 0);
             operands.Clear();
         }
 
@@ -709,7 +709,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             double dy2 = operands.Pop();
             double dx2 = operands.Pop();
             double dx1 = operands.Pop();
-            path.HideServer(dx1, 0, dx2, dy2, 0, dy3);
+            path.RelativeCurveTo(dx1, 0, dx2, dy2, 0, dy3);
             operands.Clear();
         }
 
@@ -721,7 +721,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             double dy2 = operands.PopBottom();
             double dx3 = operands.PopBottom();
             double dy3 = operands.PopBottom();
-            path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
+            path.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, dy3);
 
             dx1 = operands.PopBottom();
             dy1 = operands.PopBottom();
@@ -729,7 +729,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             dy2 = operands.PopBottom();
             dx3 = operands.PopBottom();
             dy3 = operands.PopBottom();
-            path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
+            path.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, dy3);
             operands.Clear();
         }
 
@@ -742,8 +742,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             double dx4 = operands.PopBottom();
             double dx5 = operands.PopBottom();
             double dx6 = operands.PopBottom();
-            path.HideServer(dx1, 0, dx2, dy2, dx3, 0);
-            path.HideServer(dx4, 0, dx5, 0, dx6, 0);
+            path.RelativeCurveTo(dx1, 0, dx2, dy2, dx3, 0);
+            path.RelativeCurveTo(dx4, 0, dx5, 0, dx6, 0);
             operands.Clear();
         }
 
@@ -776,8 +776,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                 dy6 = d6;
             }
 
-            path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
-            path.HideServer(dx4, dy4, dx5, dy5, dx6, dy6);
+            path.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, dy3);
+            path.RelativeCurveTo(dx4, dy4, dx5, dy5, dx6, dy6);
             operands.Clear();
         }
 
@@ -792,19 +792,19 @@ namespace Mivoza.Pdf.Render.NetStandard
             double dx5 = operands.PopBottom();
             double dy5 = operands.PopBottom();
             double dx6 = operands.PopBottom();
-            path.HideServer(dx1, dy1, dx2, dy2, dx3, 0);
-            path.HideServer(dx4, 0, dx5, dy5, dx6, 0);
+            path.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, 0);
+            path.RelativeCurveTo(dx4, 0, dx5, dy5, dx6, 0);
             operands.Clear();
         }
 
         void ProcessClosePath(OperandStack operands, GraphicPath path)
         {
-            path.RemoveConfig();
+            path.ClosePath();
         }
 
         void ProcessEndChar(OperandStack operands, GraphicPath path)
         {
-            path.RemoveConfig();
+            path.ClosePath();
         }
 
         /// <summary>
@@ -830,7 +830,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // Both parts run at depth 0 and share the active subroutine set and the operand
                 // stack with the outer charstring.
                 ExecuteCharString(baseCharString, 0, operands, otherSubrResults, path, activeSubrs);
-                path.FreePlugin(accentX, accentY);
+                path.MoveTo(accentX, accentY);
                 ExecuteCharString(accentCharString, 0, operands, otherSubrResults, path, activeSubrs);
             }
 
@@ -927,14 +927,14 @@ namespace Mivoza.Pdf.Render.NetStandard
                             double dy2 = flexPoints[2].Y;
                             double dx3 = flexPoints[3].X;
                             double dy3 = flexPoints[3].Y;
-                            path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
+                            path.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, dy3);
                             dx1 = flexPoints[4].X;
                             dy1 = flexPoints[4].Y;
                             dx2 = flexPoints[5].X;
                             dy2 = flexPoints[5].Y;
                             dx3 = flexPoints[6].X;
                             dy3 = flexPoints[6].Y;
-                            path.HideServer(dx1, dy1, dx2, dy2, dx3, dy3);
+                            path.RelativeCurveTo(dx1, dy1, dx2, dy2, dx3, dy3);
                         }
 
                         flexActive = false;

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Rendering.Core
             GraphicPathItem graphicPathItem = path.firstItem.Next;
             while (graphicPathItem != null)
             {
-                this.AllocateCommand(new GraphicPathItem(graphicPathItem));
+                this.AddItem(new GraphicPathItem(graphicPathItem));
                 graphicPathItem = graphicPathItem.Next;
             }
 
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Rendering.Core
             }
         }
 
-        internal GraphicPathItem SaveToolbar
+        internal GraphicPathItem End
         {
             get
             {
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Rendering.Core
         /// odd length would index past the end. A path whose items hold no points leaves the
         /// sentinels, giving min 999999 above max -999999.
         /// </summary>
-        internal void JoinProcess(ref double minX, ref double minY, ref double maxX, ref double maxY)
+        internal void GetBounds(ref double minX, ref double minY, ref double maxX, ref double maxY)
         {
 
             // Sentinels instead of infinities mean coordinates beyond plus or minus 999999 are
@@ -163,10 +163,10 @@ namespace Mivoza.Pdf.Rendering.Core
         /// Links the other path's items in place rather than copying them, so both paths then share
         /// those nodes and later changes to either show in both.
         /// </summary>
-        internal void InsertGroup(GraphicPath path)
+        internal void Append(GraphicPath path)
         {
             this.lastItem.Next = path.Start;
-            this.lastItem = path.SaveToolbar;
+            this.lastItem = path.End;
             this.PointCount = this.PointCount + path.PointCount;
 
             this.OperatorCount = this.OperatorCount + path.OperatorCount;
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Rendering.Core
             return;
         }
 
-        internal void AllocateCommand(GraphicPathItem item)
+        internal void AddItem(GraphicPathItem item)
         {
             this.lastItem.Next = item;
             this.lastItem = item;
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Rendering.Core
         /// Never removes the only item, which keeps firstItem non-null. lastItem is not touched,
         /// which holds because more than one item exists whenever the removal happens.
         /// </summary>
-        internal void DetachDatabase()
+        internal void RemoveFirstItem()
         {
             if (this.firstItem.Next != null)
             {
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Rendering.Core
         /// <summary>
         /// Adds 2 to PointCount because the move holds one x,y pair, two doubles.
         /// </summary>
-        internal void HideOptions(double x, double y)
+        internal void PrependMoveTo(double x, double y)
         {
             GraphicPathItem graphicPathItem = new GraphicPathItem();
             graphicPathItem.ItemCommand = 1;
@@ -219,28 +219,28 @@ namespace Mivoza.Pdf.Rendering.Core
         /// <summary>
         /// A close step has an empty Points array, so it adds nothing to PointCount or to bounds.
         /// </summary>
-        internal void RemoveConfig()
+        internal void ClosePath()
         {
             GraphicPathItem graphicPathItem = new GraphicPathItem();
             graphicPathItem.ItemCommand = 6;
             graphicPathItem.Points = new double[0];
-            this.AllocateCommand(graphicPathItem);
+            this.AddItem(graphicPathItem);
             return;
         }
 
-        internal void SortTextFile(double x, double y)
+        internal void SetLastPoint(double x, double y)
         {
             this.lastPointX = x;
             this.lastPointY = y;
             return;
         }
 
-        internal void FreePlugin(double x, double y)
+        internal void MoveTo(double x, double y)
         {
             GraphicPathItem graphicPathItem = new GraphicPathItem();
             graphicPathItem.ItemCommand = 1;
             graphicPathItem.Points = new double[] { x, y };
-            this.AllocateCommand(graphicPathItem);
+            this.AddItem(graphicPathItem);
             this.currentPointX = x;
             this.currentPointY = y;
             return;
@@ -251,43 +251,43 @@ namespace Mivoza.Pdf.Rendering.Core
         /// move does not add it again. Example: current (10,5), last (2,0), control (1,1) moves to
         /// (13,6).
         /// </summary>
-        internal void PublishDevice(double ControlX, double ControlY)
+        internal void RelativeMoveTo(double ControlX, double ControlY)
         {
             double x;
             double y;
             this.GetCurrentPoint(out x, out y);
-            this.FreePlugin((this.lastPointX + x) + ControlX, (this.lastPointY + y) + ControlY);
+            this.MoveTo((this.lastPointX + x) + ControlX, (this.lastPointY + y) + ControlY);
             lastPointX = lastPointY = 0d;
             return;
         }
 
-        internal void Uncheck(double x, double y)
+        internal void LineTo(double x, double y)
         {
             GraphicPathItem graphicPathItem = new GraphicPathItem();
             graphicPathItem.ItemCommand = 2;
             graphicPathItem.Points = new double[] { x, y };
-            this.AllocateCommand(graphicPathItem);
+            this.AddItem(graphicPathItem);
             this.currentPointX = x;
             this.currentPointY = y;
             return;
         }
 
-        internal void ListDevice(double x, double y)
+        internal void RelativeLineTo(double x, double y)
         {
             double x1;
             double y1;
 
             this.GetCurrentPoint(out x1, out y1);
-            this.Uncheck(x1 + x, y1 + y);
+            this.LineTo(x1 + x, y1 + y);
             return;
         }
 
-        internal void AttachStub(double x1, double y1, double x2, double y2, double x3, double y3)
+        internal void CurveTo(double x1, double y1, double x2, double y2, double x3, double y3)
         {
             GraphicPathItem graphicPathItem = new GraphicPathItem();
             graphicPathItem.ItemCommand = 3;
             graphicPathItem.Points = new double[] { x1, y1, x2, y2, x3, y3 };
-            this.AllocateCommand(graphicPathItem);
+            this.AddItem(graphicPathItem);
             this.currentPointX = x3;
             this.currentPointY = y3;
             return;
@@ -297,12 +297,12 @@ namespace Mivoza.Pdf.Rendering.Core
         /// Each control point is relative to the one before, not to the start. Example: from (0,0)
         /// with steps (1,0),(1,0),(1,0) the points are (1,0),(2,0),(3,0).
         /// </summary>
-        internal void HideServer(double x1, double y1, double x2, double y2, double x3, double y3)
+        internal void RelativeCurveTo(double x1, double y1, double x2, double y2, double x3, double y3)
         {
             double currentPointX;
             double currentPointY;
             this.GetCurrentPoint(out currentPointX, out currentPointY);
-            this.AttachStub(currentPointX + x1, currentPointY + y1, (currentPointX + x1) + x2, (currentPointY + y1) + y2, ((currentPointX + x1) + x2) + x3, ((currentPointY + y1) + y2) + y3);
+            this.CurveTo(currentPointX + x1, currentPointY + y1, (currentPointX + x1) + x2, (currentPointY + y1) + y2, ((currentPointX + x1) + x2) + x3, ((currentPointY + y1) + y2) + y3);
             return;
         }
 
@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.Rendering.Core
         /// from an end point toward the quadratic control. Example: start (0,0), control (3,3), end
         /// (6,0) give (2,2) and (4,2).
         /// </summary>
-        internal void ViewAssistant(double x2, double y2, double x32, double y32)
+        internal void QuadCurveTo(double x2, double y2, double x32, double y32)
         {
             double item = 0;
             double item1 = 0;
@@ -333,15 +333,15 @@ namespace Mivoza.Pdf.Rendering.Core
             double y1 = (item1 + 2 * y2) / 3;
             double x21 = (x32 + 2 * x2) / 3;
             double y21 = (y32 + 2 * y2) / 3;
-            this.AttachStub(x1, y1, x21, y21, x32, y32);
+            this.CurveTo(x1, y1, x21, y21, x32, y32);
             return;
         }
 
         /// <summary>
-        /// Changes the points in place, so every path sharing these items through InsertGroup sees
+        /// Changes the points in place, so every path sharing these items through Append sees
         /// the change too.
         /// </summary>
-        internal void BuildControl(PdfMatrix matrix)
+        internal void Transform(PdfMatrix matrix)
         {
             GraphicPathItem graphicPathItem = this.firstItem;
             while (graphicPathItem != null)
