@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// The font matrix maps glyph space to a unit em.
 			path.Transform(new PdfMatrix(this.fontMatrix));
-			glyph.DisconnectSelection.Add(path);
+			glyph.Paths.Add(path);
 			return glyph;
 		}
 

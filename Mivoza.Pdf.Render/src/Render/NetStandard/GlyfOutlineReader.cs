@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       try
       {
         var glyphPath = CreateGlyphPath(endPtsOfContours, points, flags);
-        glyph.DisconnectSelection.Add(glyphPath);
+        glyph.Paths.Add(glyphPath);
       }
       catch
       {

@@ -1002,11 +1002,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (graphicsState.UpdateWindow[i].VectorGlyph != null)
                     {
-                        for (int j = 0; j < graphicsState.UpdateWindow[i].VectorGlyph.DisconnectSelection.Count; j++)
+                        for (int j = 0; j < graphicsState.UpdateWindow[i].VectorGlyph.Paths.Count; j++)
                         {
                             // Each glyph outline is copied before it is transformed, so the shared
                             // glyph outline is never changed by its placement on the page.
-                            GraphicPath gp = new GraphicPath(graphicsState.UpdateWindow[i].VectorGlyph.DisconnectSelection[j]);
+                            GraphicPath gp = new GraphicPath(graphicsState.UpdateWindow[i].VectorGlyph.Paths[j]);
                             gp.Transform(textMatrix);
                             gp.PrependMoveTo(textMatrix.TX, textMatrix.TY);
                             gp.ClosePath();

@@ -167,14 +167,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 
 			PdfMatrix scale = new PdfMatrix(1.0 / this.UnitsPerEm, 0, 0, 1.0 / this.UnitsPerEm, 0, 0);
-			foreach (GraphicPath path in glyph.DisconnectSelection)
+			foreach (GraphicPath path in glyph.Paths)
 			{
 				if (path != null)
 				{
 					path.Transform(scale);
 				}
 			}
-			glyph.DisconnectSelection.RemoveAll(path => path == null);
+			glyph.Paths.RemoveAll(path => path == null);
 			return glyph;
 		}
 	}

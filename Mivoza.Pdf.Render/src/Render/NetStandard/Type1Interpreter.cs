@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 path.Transform(scale);
 
-                glyph.DisconnectSelection.Add(path);
+                glyph.Paths.Add(path);
             }
 
             return glyph;

@@ -19,12 +19,12 @@ namespace Mivoza.Pdf.Rendering.Core.Fonts
         public GlyphDefinition()
         {
             // The list is created here and its property has no setter, so it is never null.
-            DisconnectSelection = new List<GraphicPath>();
+            Paths = new List<GraphicPath>();
         }
 
         /// <summary>
         /// Get list of paths.
         /// </summary>
-        internal List<GraphicPath> DisconnectSelection { get; }
+        internal List<GraphicPath> Paths { get; }
     }
 }
