@@ -645,7 +645,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // changes made inside the form never reach the caller's state.
             appearanceGraphicsState.CloseSolution = true;
             appearanceGraphicsState.CTM = previousCTM;
-            appearanceGraphicsState.SearchDeployment = "FormXObjectGS";
+            appearanceGraphicsState.CurrentName = "FormXObjectGS";
 
             PdfCosArray boundingBoxArray = xobject[PdfNames.BBox] as PdfCosArray;
             if (boundingBoxArray != null)
@@ -668,7 +668,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // A blend group is opened when the caller's state uses a non-Normal blend mode
                     // or a soft mask. The same test at the end closes it, so both checks must stay
                     // identical or the group stack goes out of balance.
-                    if (graphicsState.BlendMode != PdfBlendMode.Normal || graphicsState.UnregisterActivity != null)
+                    if (graphicsState.BlendMode != PdfBlendMode.Normal || graphicsState.SoftMask != null)
                     {
                         if (!tiledRendering)
                         {
@@ -743,7 +743,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         EndTransparencyGroup(graphicsState, groupDictionary);
                     }
 
-                    if (graphicsState.BlendMode != PdfBlendMode.Normal || graphicsState.UnregisterActivity != null)
+                    if (graphicsState.BlendMode != PdfBlendMode.Normal || graphicsState.SoftMask != null)
                     {
                         EndBlendGroup(graphicsState);
                     }
@@ -753,17 +753,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         private void ApplySoftMaskEvent(PdfRenderingGraphicsState graphicsState)
         {
-            if (graphicsState.UnregisterActivity != null)
+            if (graphicsState.SoftMask != null)
             {
-                double[] maskboundingBox = CosNumberArray.ToDoubles(graphicsState.UnregisterActivity.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
+                double[] maskboundingBox = CosNumberArray.ToDoubles(graphicsState.SoftMask.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
 
                 PdfMatrix maskAppearanceCTM = new PdfMatrix(graphicsState.CTM);
 
                 PdfMatrix pageCTM = graphicsState.CTM;
 
-                if (graphicsState.UnregisterActivity.Mask.Matrix != null)
+                if (graphicsState.SoftMask.Mask.Matrix != null)
                 {
-                    maskAppearanceCTM.Multiply(graphicsState.UnregisterActivity.Mask.Matrix, false);
+                    maskAppearanceCTM.Multiply(graphicsState.SoftMask.Mask.Matrix, false);
                 }
 
                 // Outside tiled rendering the mask BBox is passed through the mask CTM and then
@@ -786,7 +786,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // The mask content is drawn with no soft mask, Normal blending and full opacity,
                 // so the mask values come only from the mask form's own content.
                 PdfRenderingGraphicsState softMaskGraphicsState = new PdfRenderingGraphicsState(graphicsState);
-                softMaskGraphicsState.UnregisterActivity = null;
+                softMaskGraphicsState.SoftMask = null;
                 softMaskGraphicsState.BlendMode = PdfBlendMode.Normal;
                 softMaskGraphicsState.FillAlpha = 1;
                 softMaskGraphicsState.StrokeAlpha = 1;
@@ -794,10 +794,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // The mask's transparency group is detached while the mask form is drawn so that
                 // it is not opened as a second group inside the soft mask pass; it is reattached
                 // afterwards.
-                PdfGroupXObject mgo = graphicsState.UnregisterActivity.Mask.TransparencyGroup;
-                graphicsState.UnregisterActivity.Mask.TransparencyGroup = null;
-                ExecuteXObjectOperator(graphicsState.UnregisterActivity.Mask.CosDictionary as PdfCosStream, softMaskGraphicsState, false);
-                graphicsState.UnregisterActivity.Mask.TransparencyGroup = mgo;
+                PdfGroupXObject mgo = graphicsState.SoftMask.Mask.TransparencyGroup;
+                graphicsState.SoftMask.Mask.TransparencyGroup = null;
+                ExecuteXObjectOperator(graphicsState.SoftMask.Mask.CosDictionary as PdfCosStream, softMaskGraphicsState, false);
+                graphicsState.SoftMask.Mask.TransparencyGroup = mgo;
 
                 renderStateService.EndSoftMask(graphicsState);
             }
@@ -985,7 +985,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             PdfMatrix ctm = new PdfMatrix(graphicsState.CTM);
             ctm.Multiply(resultingMatrix, true);
 
-            if (graphicsState.ReduceTextFile.SharedProgram.Program.Kind == FontProgramKind.generatorAvailable)
+            if (graphicsState.Font.SharedProgram.Program.Kind == FontProgramKind.generatorAvailable)
             {
                 RenderGlyphProcedures(graphicsState);
             }
@@ -994,19 +994,19 @@ namespace Mivoza.Pdf.Render.NetStandard
                 PdfMatrix textMatrix = null;
                 GraphicPath textGp = new GraphicPath();
 
-                for (int i = 0; i < graphicsState.UpdateWindow.Count; i++)
+                for (int i = 0; i < graphicsState.ActiveGlyphs.Count; i++)
                 {
                     textMatrix = new PdfMatrix(graphicsState.FormatTemplate);
-                    textMatrix.TX = graphicsState.UpdateWindow[i].X;
-                    textMatrix.TY = graphicsState.UpdateWindow[i].Y;
+                    textMatrix.TX = graphicsState.ActiveGlyphs[i].X;
+                    textMatrix.TY = graphicsState.ActiveGlyphs[i].Y;
 
-                    if (graphicsState.UpdateWindow[i].VectorGlyph != null)
+                    if (graphicsState.ActiveGlyphs[i].VectorGlyph != null)
                     {
-                        for (int j = 0; j < graphicsState.UpdateWindow[i].VectorGlyph.Paths.Count; j++)
+                        for (int j = 0; j < graphicsState.ActiveGlyphs[i].VectorGlyph.Paths.Count; j++)
                         {
                             // Each glyph outline is copied before it is transformed, so the shared
                             // glyph outline is never changed by its placement on the page.
-                            GraphicPath gp = new GraphicPath(graphicsState.UpdateWindow[i].VectorGlyph.Paths[j]);
+                            GraphicPath gp = new GraphicPath(graphicsState.ActiveGlyphs[i].VectorGlyph.Paths[j]);
                             gp.Transform(textMatrix);
                             gp.PrependMoveTo(textMatrix.TX, textMatrix.TY);
                             gp.ClosePath();
@@ -1021,10 +1021,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // cleared. Clip-mode text only adds its outlines to the pending path.
                 if (graphicsState.TextRenderingMode != PdfTextRenderingMode.ClipText)
                 {
-                    if (graphicsState.UnregisterDockingPane != null)
+                    if (graphicsState.ClippingPath != null)
                     {
-                        ClipPathEvent(graphicsState.UnregisterDockingPane, graphicsState, PdfFillMode.NonZeroWinding, false);
-                        graphicsState.UnregisterDockingPane = null;
+                        ClipPathEvent(graphicsState.ClippingPath, graphicsState, PdfFillMode.NonZeroWinding, false);
+                        graphicsState.ClippingPath = null;
                     }
                 }
 
@@ -1056,12 +1056,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // Clip-only text builds up outlines across text operations into one pending
                     // path instead of clipping at once.
                     case PdfTextRenderingMode.ClipText:
-                        if (graphicsState.UnregisterDockingPane != null)
+                        if (graphicsState.ClippingPath != null)
                         {
-                            graphicsState.UnregisterDockingPane.Append(textGp);
+                            graphicsState.ClippingPath.Append(textGp);
                         }
                         else
-                            graphicsState.UnregisterDockingPane = textGp;
+                            graphicsState.ClippingPath = textGp;
                         break;
                 }
             }
@@ -1072,7 +1072,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             PdfMatrix initialCtm = new PdfMatrix(graphicsState.CTM);
             PdfMatrix textMatrix = null;
 
-            Type3FontProgram vectorFontGlyph = graphicsState.ReduceTextFile.SharedProgram.Program as Type3FontProgram;
+            Type3FontProgram vectorFontGlyph = graphicsState.Font.SharedProgram.Program as Type3FontProgram;
 
             // A Type 3 font without its own Resources borrows the page resources so that its glyph
             // procedures can still resolve named objects.
@@ -1090,11 +1090,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             double[] advanceWidth = new double[3];
 
-            for (int i = 0; i < graphicsState.UpdateWindow.Count; i++)
+            for (int i = 0; i < graphicsState.ActiveGlyphs.Count; i++)
             {
                 textMatrix = new PdfMatrix(graphicsState.FormatTemplate);
-                textMatrix.TX = graphicsState.UpdateWindow[i].X;
-                textMatrix.TY = graphicsState.UpdateWindow[i].Y;
+                textMatrix.TX = graphicsState.ActiveGlyphs[i].X;
+                textMatrix.TY = graphicsState.ActiveGlyphs[i].Y;
 
                 // Each glyph starts from the CTM saved at entry, so one glyph's transform never
                 // builds on the previous glyph's.
@@ -1102,10 +1102,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                 graphicsState.CTM.Multiply(textMatrix);
 
                 PdfMatrix glyphMatrix = vectorFontGlyph.JoinEditor; // glyph matrix
-                PdfStream glyphCosStream = vectorFontGlyph.RebuildRegistry(graphicsState.UpdateWindow[i].GlyphIndex);
+                PdfStream glyphCosStream = vectorFontGlyph.RebuildRegistry(graphicsState.ActiveGlyphs[i].GlyphIndex);
                 if (glyphCosStream != null)
                 {
-                    graphicsState.ReduceTextFile.GetMetrics(graphicsState.UpdateWindow[i].GlyphIndex, advanceWidth);
+                    graphicsState.Font.GetMetrics(graphicsState.ActiveGlyphs[i].GlyphIndex, advanceWidth);
                     if (advanceWidth[2] == 0)
                         advanceWidth[2] = 10;
 

@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// The save node takes the stroke colour, alpha and pattern, not the fill ones.
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.SaveGraphicsState);
-			pdfRenderNode.DisplayItem = state.SearchDeployment;
+			pdfRenderNode.DisplayItem = state.CurrentName;
 			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
 			pdfRenderNode.RenderingMatrix = renderingMatrix;
 			pdfRenderNode.ColorSpace = state.StrokeColorSpace;
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.Alpha = state.StrokeAlpha;
 			pdfRenderNode.Pattern = state.StrokePattern;
 			pdfRenderNode.BlendMode = state.BlendMode;
-			pdfRenderNode.SoftMask = state.UnregisterActivity;
+			pdfRenderNode.SoftMask = state.SoftMask;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// Same fields as the save node, taken from the state passed in at restore time.
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.RestoreGraphicsState);
-			pdfRenderNode.DisplayItem = state.SearchDeployment;
+			pdfRenderNode.DisplayItem = state.CurrentName;
 			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
 			pdfRenderNode.RenderingMatrix = renderingMatrix;
 			pdfRenderNode.ColorSpace = state.StrokeColorSpace;
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.Alpha = state.StrokeAlpha;
 			pdfRenderNode.Pattern = state.StrokePattern;
 			pdfRenderNode.BlendMode = state.BlendMode;
-			pdfRenderNode.SoftMask = state.UnregisterActivity;
+			pdfRenderNode.SoftMask = state.SoftMask;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.StrokeCtx.Offset = 0;
 			pdfRenderNode.StrokeCtx.Phase = 0.0;
 			pdfRenderNode.BlendMode = state.BlendMode;
-			pdfRenderNode.SoftMask = state.UnregisterActivity;
+			pdfRenderNode.SoftMask = state.SoftMask;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.Alpha = state.FillAlpha;
 			pdfRenderNode.Pattern = state.FillPattern;
 			pdfRenderNode.BlendMode = state.BlendMode;
-			pdfRenderNode.SoftMask = state.UnregisterActivity;
+			pdfRenderNode.SoftMask = state.SoftMask;
 			pdfRenderNode.Flags = 0U;
 			// Bit value 1 is clip and bit value 2 is even-odd winding, so nonzero
 			// winding leaves bit 2 clear. Both together give 3.
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.Color = state.FillColor;
 			pdfRenderNode.Alpha = state.FillAlpha;
 			pdfRenderNode.BlendMode = state.BlendMode;
-			pdfRenderNode.SoftMask = state.UnregisterActivity;
+			pdfRenderNode.SoftMask = state.SoftMask;
 			pdfRenderNode.Flags = 0U;
 			if (fillMode == PdfFillMode.EvenOdd)
 			{
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.StrokeCtx.Offset = 0;
 			pdfRenderNode.StrokeCtx.Phase = 0.0;
 			pdfRenderNode.BlendMode = state.BlendMode;
-			pdfRenderNode.SoftMask = state.UnregisterActivity;
+			pdfRenderNode.SoftMask = state.SoftMask;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// used.
 			pdfRenderNode.Alpha = ((!generatorAvailable) ? state.FillAlpha : state.StrokeAlpha);
 			pdfRenderNode.BlendMode = state.BlendMode;
-			pdfRenderNode.SoftMask = state.UnregisterActivity;
+			pdfRenderNode.SoftMask = state.SoftMask;
 			if (propStoreMap)
 			{
 				// 4 is added to whatever flags the node was created with.
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.RenderingMatrix = new PdfMatrix(state.CTM);
 			pdfRenderNode.Alpha = state.FillAlpha;
 			pdfRenderNode.BlendMode = state.BlendMode;
-			pdfRenderNode.SoftMask = state.UnregisterActivity;
+			pdfRenderNode.SoftMask = state.SoftMask;
 			// Marks image-fill nodes with bit value 16. Other bits set at construction are kept.
 			pdfRenderNode.Flags |= 16U;
 			this.tail.Next = pdfRenderNode;
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.RenderingMatrix = new PdfMatrix(state.CTM);
 			pdfRenderNode.Alpha = state.FillAlpha;
 			pdfRenderNode.BlendMode = state.BlendMode;
-			pdfRenderNode.SoftMask = state.UnregisterActivity;
+			pdfRenderNode.SoftMask = state.SoftMask;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.RenderingMatrix = new PdfMatrix(state.CTM);
 			pdfRenderNode.Alpha = state.FillAlpha;
 			pdfRenderNode.BlendMode = state.BlendMode;
-			pdfRenderNode.SoftMask = state.UnregisterActivity;
+			pdfRenderNode.SoftMask = state.SoftMask;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
@@ -427,7 +427,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.Alpha = state.FillAlpha;
 			pdfRenderNode.Pattern = state.FillPattern;
 			pdfRenderNode.BlendMode = state.BlendMode;
-			pdfRenderNode.SoftMask = state.UnregisterActivity;
+			pdfRenderNode.SoftMask = state.SoftMask;
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
 		}
@@ -493,13 +493,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// Nothing is appended without a soft mask. EndSoftMask uses the same check, so begin
 			// and end nodes pair only when both see the same mask.
-			if (state.UnregisterActivity != null)
+			if (state.SoftMask != null)
 			{
 				PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.BeginSoftMask);
 				pdfRenderNode.RenderingMatrix = new PdfMatrix();
 				pdfRenderNode.DisplayItem = new object[]
 				{
-					state.UnregisterActivity,
+					state.SoftMask,
 					bbox
 				};
 				pdfRenderNode.CTM = new PdfMatrix(state.CTM);
@@ -511,11 +511,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		internal virtual void EndSoftMask(PdfRenderingGraphicsState state)
 		{
-			if (state.UnregisterActivity != null)
+			if (state.SoftMask != null)
 			{
 				PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndSoftMask);
 				pdfRenderNode.RenderingMatrix = new PdfMatrix();
-				pdfRenderNode.DisplayItem = state.UnregisterActivity;
+				pdfRenderNode.DisplayItem = state.SoftMask;
 				pdfRenderNode.CTM = new PdfMatrix(state.CTM);
 				this.tail.Next = pdfRenderNode;
 				this.tail = pdfRenderNode;
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.SetSoftMask);
 			pdfRenderNode.RenderingMatrix = new PdfMatrix();
-			pdfRenderNode.DisplayItem = state.UnregisterActivity;
+			pdfRenderNode.DisplayItem = state.SoftMask;
 			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
 			this.tail.Next = pdfRenderNode;
 			this.tail = pdfRenderNode;
@@ -541,9 +541,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			pdfRenderNode.RenderingMatrix = new PdfMatrix();
 			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
 			pdfRenderNode.DisplayItem = bbox;
-			if (state.UnregisterActivity != null)
+			if (state.SoftMask != null)
 			{
-				pdfRenderNode.SoftMask = state.UnregisterActivity;
+				pdfRenderNode.SoftMask = state.SoftMask;
 				flag = true;
 			}
 			
@@ -569,9 +569,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfRenderNode pdfRenderNode = new PdfRenderNode(PdfRenderCommand.EndGroup);
 			pdfRenderNode.RenderingMatrix = new PdfMatrix();
 			pdfRenderNode.CTM = new PdfMatrix(state.CTM);
-			if (state.UnregisterActivity != null)
+			if (state.SoftMask != null)
 			{
-				pdfRenderNode.SoftMask = state.UnregisterActivity;
+				pdfRenderNode.SoftMask = state.SoftMask;
 				flag = true;
 			}
 			
@@ -617,7 +617,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			state.FillAlpha = 1.0;
 			state.StrokeAlpha = 1.0;
 			state.BlendMode = PdfBlendMode.Normal;
-			state.UnregisterActivity = null;
+			state.SoftMask = null;
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -643,8 +643,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// Holds three values taken from the state. Their order must match what the reader of
 			// this command expects.
 			object[] displayItems = new object[3];
-			displayItems[0] = state.ReduceTextFile.SharedProgram.Program;
-			displayItems[1] = state.UpdateWindow;
+			displayItems[0] = state.Font.SharedProgram.Program;
+			displayItems[1] = state.ActiveGlyphs;
 			displayItems[2] = state.FormatTemplate;
 			pdfRenderNode.DisplayItem = displayItems;
 			pdfRenderNode.ColorSpace = state.FillColorSpace;

@@ -913,11 +913,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
                 var state = this.graphicsState.Peek() as PdfRenderingGraphicsState;
 
-                if (state.UnregisterDockingPane != null)
+                if (state.ClippingPath != null)
 				{
                     // A text clip gathered during the text object is applied with the nonzero rule
                     // when the text object ends.
-                    this.clipPath.Invoke(state.UnregisterDockingPane, state, PdfFillMode.NonZeroWinding, true);
+                    this.clipPath.Invoke(state.ClippingPath, state, PdfFillMode.NonZeroWinding, true);
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.SetTextMatrix)
@@ -988,7 +988,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				double size = doubleOperands[1];
 
 				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState)this.graphicsState.Peek();
-				state.ReduceTextFile = LoadFont(state, fontName);
+				state.Font = LoadFont(state, fontName);
 				state.FontSize = size;
 			}
 			else if (op == PdfContentStreamOperatorType.ShowText || op == PdfContentStreamOperatorType.ShowText2)
@@ -1072,7 +1072,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (smaskDictionary != null)
 				{
-					(graphicsState as PdfRenderingGraphicsState).UnregisterActivity = GraphicSoftMask.NavigateMemory(smaskDictionary);
+					(graphicsState as PdfRenderingGraphicsState).SoftMask = GraphicSoftMask.NavigateMemory(smaskDictionary);
 				}
 				else
 				{
@@ -1082,7 +1082,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 						if (smaskName.Value == "/None")
 						{
-							(graphicsState as PdfRenderingGraphicsState).UnregisterActivity = null;
+							(graphicsState as PdfRenderingGraphicsState).SoftMask = null;
 						}
 					}
 				}
@@ -1322,16 +1322,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// If no font has been selected with Tf, the text operator draws nothing and the pen
 			// does not move.
-			if (graphicsState.ReduceTextFile == null)
+			if (graphicsState.Font == null)
 			{
 				return;
 			}
 
 			// Every show operation starts a new glyph list. The list is handed to versionMap only
 			// after all strings and adjustments have been processed.
-			graphicsState.UpdateWindow = new List<GlyphDisplayContext>();
+			graphicsState.ActiveGlyphs = new List<GlyphDisplayContext>();
 
-			if (!graphicsState.ReduceTextFile.IsHorizontal)
+			if (!graphicsState.Font.IsHorizontal)
 			{
 				// Fonts that are not horizontal move their origin left by half the font size and
 				// down by 0.88 of it before the glyphs are laid out. At size 10 the shift is (-5,
@@ -1387,8 +1387,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// Codes can take one or more bytes, so the index advances by the length the
 				// encoding reports rather than by one.
-				code = graphicsState.ReduceTextFile.EncodingCMap.CodespaceMap(textBytes, index, out codeLength);
-				cid = graphicsState.ReduceTextFile.EncodingCMap.MappingIndex(code);
+				code = graphicsState.Font.EncodingCMap.CodespaceMap(textBytes, index, out codeLength);
+				cid = graphicsState.Font.EncodingCMap.MappingIndex(code);
 				// A negative CID means the code has no glyph. It is skipped, but word spacing is
 				// still checked for it.
 				if (cid >= 0)
@@ -1408,7 +1408,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private void ApplySpaceShift(PdfRenderingGraphicsState graphicsState, double spaceShift)
 		{
-			if (graphicsState.ReduceTextFile.IsHorizontal)
+			if (graphicsState.Font.IsHorizontal)
 			{
 				// In horizontal mode the shift is multiplied by horizontal scaling. In vertical
 				// mode it moves the pen down without scaling.
@@ -1427,7 +1427,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// rise).
 			PdfMatrix fontMatrix = new PdfMatrix(graphicsState.FontSize*graphicsState.HorizontalScaling, 0, 0, graphicsState.FontSize, 0, graphicsState.TextRise);
 
-			int glyphIndex = graphicsState.ReduceTextFile.GetGlyphId(cid);
+			int glyphIndex = graphicsState.Font.GetGlyphId(cid);
 			// The glyph matrix starts from a copy so that multiplying by the font matrix does not
 			// move the pen position kept in CheckAssembly.
 			PdfMatrix glyphMatrix = new PdfMatrix(graphicsState.CheckAssembly);
@@ -1435,7 +1435,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// Only the first glyph of a show operation records the shared glyph transform. Its
 			// translation is zeroed so that each glyph's own X and Y hold its position.
-			if (graphicsState.UpdateWindow.Count == 0)
+			if (graphicsState.ActiveGlyphs.Count == 0)
 			{
 				graphicsState.FormatTemplate = new PdfMatrix(glyphMatrix);
 				graphicsState.FormatTemplate.TX = 0;
@@ -1447,27 +1447,27 @@ namespace Mivoza.Pdf.Render.NetStandard
 			glyphSpec.X = glyphMatrix.TX;
 			glyphSpec.Y = glyphMatrix.TY;
 
-			graphicsState.UpdateWindow.Add(glyphSpec);
+			graphicsState.ActiveGlyphs.Add(glyphSpec);
 
 			// The font writes this glyph's metrics into the shared 64-slot buffer, and slot 2
 			// holds the advance in glyph units. Scaling by 0.001 gives text-space units, so an
 			// advance of 600 becomes 0.6.
-			graphicsState.ReduceTextFile.GetMetrics(cid, categoryEnabled);
+			graphicsState.Font.GetMetrics(cid, categoryEnabled);
 
 			double glyphAdvance = categoryEnabled[2]*0.001;
 
-			if (graphicsState.ReduceTextFile.SharedProgram.Program.Kind != FontProgramKind.generatorAvailable)
+			if (graphicsState.Font.SharedProgram.Program.Kind != FontProgramKind.generatorAvailable)
 			{
 				// A space (code 32) that maps to glyph 0 under WinAnsiEncoding gets no outline, so
 				// it only advances the pen.
-				if (cid != 32 || glyphIndex != 0 || graphicsState.ReduceTextFile.EncodingCMap.Name != "/WinAnsiEncoding")
+				if (cid != 32 || glyphIndex != 0 || graphicsState.Font.EncodingCMap.Name != "/WinAnsiEncoding")
 				{
-					GlyphDefinition definition = graphicsState.ReduceTextFile.SharedProgram.Program.GetGlyph(glyphIndex, graphicsState.ReduceTextFile);
+					GlyphDefinition definition = graphicsState.Font.SharedProgram.Program.GetGlyph(glyphIndex, graphicsState.Font);
 					glyphSpec.VectorGlyph = definition;
 				}
 			}
 
-			if (graphicsState.ReduceTextFile.IsHorizontal)
+			if (graphicsState.Font.IsHorizontal)
 			{
 				// For horizontal fonts the pen moves by (advance × size + character spacing) ×
 				// horizontal scaling. For example, advance 0.6, size 10, spacing 1 and scaling 1

@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// With no UnregisterActivity on the state, neither the base step nor the hand-off
 			// runs, and tail is left as it was.
-			if (state.UnregisterActivity != null)
+			if (state.SoftMask != null)
 			{
 				base.BeginSoftMask(values, state);
 				tileRenderer.RenderNodes(this.tail, settings);
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void EndSoftMask(PdfRenderingGraphicsState state)
 		{
 			// Same guard as BeginSoftMask.
-			if (state.UnregisterActivity != null)
+			if (state.SoftMask != null)
 			{
 				base.EndSoftMask(state);
 				tileRenderer.RenderNodes(this.tail, settings);

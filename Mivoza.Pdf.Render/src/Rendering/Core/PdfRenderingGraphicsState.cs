@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Rendering.Core
             this.currentForm = state.currentForm;
 
             this.activeGlyphs = new List<GlyphDisplayContext>();
-            this.activeGlyphs.AddRange(state.UpdateWindow); 
+            this.activeGlyphs.AddRange(state.ActiveGlyphs); 
 
             // The current name, clipping path and temporary matrix are not copied, so a copied
             // state starts with them null.
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Rendering.Core
             this.level = state.level;
         }
 
-        internal string SearchDeployment
+        internal string CurrentName
         {
             get { return this.currentName; }
             set { this.currentName = value; }
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
         /// <summary>Gets or sets current soft mask.</summary>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal GraphicSoftMask UnregisterActivity
+        internal GraphicSoftMask SoftMask
         {
             get { return this.softMask; }
             set { this.softMask = value; }
@@ -127,19 +127,19 @@ namespace Mivoza.Pdf.Rendering.Core
             set { this.level = value; }
         }
 
-        internal RenderFont ReduceTextFile
+        internal RenderFont Font
         {
             get { return this.currentForm; }
             set { this.currentForm = value; }
         }
 
-        internal List<GlyphDisplayContext> UpdateWindow
+        internal List<GlyphDisplayContext> ActiveGlyphs
         {
             get { return this.activeGlyphs; }
             set { this.activeGlyphs = value; }
         }
 
-        internal GraphicPath UnregisterDockingPane
+        internal GraphicPath ClippingPath
         {
             get { return this.clippingPath; }
             set { this.clippingPath = value; }
