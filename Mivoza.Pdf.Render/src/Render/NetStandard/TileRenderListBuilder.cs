@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
 		internal override void BeginSoftMask(double[] values, PdfRenderingGraphicsState state)
 		{
-			// With no UnregisterActivity on the state, neither the base step nor the hand-off
+			// With no SoftMask on the state, neither the base step nor the hand-off
 			// runs, and tail is left as it was.
 			if (state.SoftMask != null)
 			{
