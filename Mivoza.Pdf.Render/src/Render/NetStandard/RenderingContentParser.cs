@@ -1072,7 +1072,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (smaskDictionary != null)
 				{
-					(graphicsState as PdfRenderingGraphicsState).SoftMask = GraphicSoftMask.NavigateMemory(smaskDictionary);
+					(graphicsState as PdfRenderingGraphicsState).SoftMask = GraphicSoftMask.FromDictionary(smaskDictionary);
 				}
 				else
 				{

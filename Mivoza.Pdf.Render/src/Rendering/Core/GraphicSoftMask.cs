@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		}
 
 		// Extract soft mask information from cosDictionary
-		internal static GraphicSoftMask NavigateMemory(PdfCosDictionary cosDictionary)
+		internal static GraphicSoftMask FromDictionary(PdfCosDictionary cosDictionary)
 		{
 			GraphicSoftMask softMask = null;
 
