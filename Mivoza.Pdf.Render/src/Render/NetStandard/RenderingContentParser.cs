@@ -1138,7 +1138,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (shadingDictionary != null)
 				{
-					shading = Rendering.Core.GraphicShading.ResolveMemory(shadingDictionary);
+					shading = Rendering.Core.GraphicShading.FromDictionary(shadingDictionary);
 				}
 			}
 

@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			return output;
 		}
 
-		internal static GraphicShading ResolveMemory(PdfCosDictionary dictionary)
+		internal static GraphicShading FromDictionary(PdfCosDictionary dictionary)
 		{
 			List<PdfFunction> functionList = new List<PdfFunction>();
 			GraphicShading shading = new GraphicShading(dictionary);
@@ -311,27 +311,27 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 			else if (type == 2)
 			{
-				FreePlugin(dictionary, shading, functionList);
+				BuildAxialMesh(dictionary, shading, functionList);
 			}
 			else if (type == 3)
 			{
-				PublishDevice(dictionary, shading, functionList);
+				BuildRadialMesh(dictionary, shading, functionList);
 			}
 			else if (type == 4)
 			{
-				Uncheck(dictionary, shading, functionList, decodedStream);
+				BuildFreeFormTriangleMesh(dictionary, shading, functionList, decodedStream);
 			}
 			else if (type == 5)
 			{
-				ListDevice(dictionary, shading, functionList, decodedStream);
+				BuildLatticeTriangleMesh(dictionary, shading, functionList, decodedStream);
 			}
 			else if (type == 6)
 			{
-				AttachStub(dictionary, shading, functionList, decodedStream);
+				BuildCoonsPatchMesh(dictionary, shading, functionList, decodedStream);
 			}
 			else if (type == 7)
 			{
-				HideServer(dictionary, shading, functionList, decodedStream);
+				BuildTensorPatchMesh(dictionary, shading, functionList, decodedStream);
 			}
 
 			return shading;
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void FreePlugin(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList)
+		internal static void BuildAxialMesh(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList)
 		{
 			double x0 = 0;
 			double y0 = 0;
@@ -483,7 +483,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			AddVertex(shading, p1);
 		}
 
-		internal static void PublishDevice(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList)
+		internal static void BuildRadialMesh(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList)
 		{
 			double x0 = 0;
 			double y0 = 0;
@@ -557,7 +557,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			AddVertex(shading, p1);
 		}
 
-		internal static void Uncheck(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
+		internal static void BuildFreeFormTriangleMesh(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
 		{
 			int term, edgeFlag, index;
 			MeshShadingParameters bits = FormatBookmark(dictionary);
@@ -631,7 +631,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void ListDevice(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
+		internal static void BuildLatticeTriangleMesh(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
 		{
 			int term, index, i;
 			MeshShadingParameters bits = FormatBookmark(dictionary);
@@ -700,7 +700,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void AttachStub(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
+		internal static void BuildCoonsPatchMesh(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
 		{
 			bool hasNext;
 			bool isInit = false;
@@ -826,7 +826,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void HideServer(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
+		internal static void BuildTensorPatchMesh(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
 		{
 			bool hasNext;
 			bool isInit = false;
