@@ -560,7 +560,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		internal static void BuildFreeFormTriangleMesh(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
 		{
 			int term, edgeFlag, index;
-			MeshShadingParameters bits = FormatBookmark(dictionary);
+			MeshShadingParameters bits = ReadMeshParameters(dictionary);
 
 			if (functionList.Count > 0)
 			{
@@ -582,12 +582,12 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				p3 = new MeshVertex();
 				edgeFlag = stream.ReadBits(bits.bitsPerFlag);
-				p3.x = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
-				p3.y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
+				p3.x = ReadDecoded(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+				p3.y = ReadDecoded(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 				for (index = 0; index < term; index++)
 				{
-					p3.components[index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
+					p3.components[index] = ReadDecoded(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 				}
 
 				switch (edgeFlag)
@@ -596,21 +596,21 @@ namespace Mivoza.Pdf.Rendering.Core
 						{
 							p0 = p3;
 							int flag = stream.ReadBits(bits.bitsPerFlag);
-							p1.x = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
-							p1.y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
+							p1.x = ReadDecoded(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+							p1.y = ReadDecoded(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 							for (index = 0; index < term; index++)
 							{
-								p1.components[index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
+								p1.components[index] = ReadDecoded(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 							}
 
 							int nextFlag = stream.ReadBits(bits.bitsPerFlag);
-							p2.x = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
-							p2.y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
+							p2.x = ReadDecoded(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+							p2.y = ReadDecoded(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 							for (index = 0; index < term; index++)
 							{
-								p2.components[index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
+								p2.components[index] = ReadDecoded(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 							}
 
 							AddTriangle(shading, p0, p1, p2);
@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		internal static void BuildLatticeTriangleMesh(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
 		{
 			int term, index, i;
-			MeshShadingParameters bits = FormatBookmark(dictionary);
+			MeshShadingParameters bits = ReadMeshParameters(dictionary);
 
 			if (functionList.Count > 0)
 			{
@@ -675,12 +675,12 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				for (index = 0; index < bits.verticesPerRow; index++)
 				{
-					cbuf[index].x = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
-					cbuf[index].y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
+					cbuf[index].x = ReadDecoded(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+					cbuf[index].y = ReadDecoded(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 					for (i = 0; i < term; ++i)
 					{
-						cbuf[index].components[i] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[i], bits.componentMax[i]);
+						cbuf[index].components[i] = ReadDecoded(stream, bits.bitsPerComponent, bits.componentMin[i], bits.componentMax[i]);
 					}
 				}
 
@@ -713,7 +713,7 @@ namespace Mivoza.Pdf.Rendering.Core
 				prev[i] = new PatchControlPoint();
 			}
 
-			MeshShadingParameters bits = FormatBookmark(dictionary);
+			MeshShadingParameters bits = ReadMeshParameters(dictionary);
 
 			if (functionList.Count > 0)
 			{
@@ -753,15 +753,15 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				for (i = end; i < 12; ++i)
 				{
-					args[i].X = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
-					args[i].Y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
+					args[i].X = ReadDecoded(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+					args[i].Y = ReadDecoded(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 				}
 
 				for (i = start; i < 4; ++i)
 				{
 					for (index = 0; index < term; ++index)
 					{
-						item[i][index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
+						item[i][index] = ReadDecoded(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 					}
 				}
 
@@ -804,7 +804,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				if (hasNext)
 				{
-					TensorPatch buf = OpenDialog(6, args);
+					TensorPatch buf = NewTensorPatch(6, args);
 
 					for (index = 0; index < 4; ++index)
 					{
@@ -839,7 +839,7 @@ namespace Mivoza.Pdf.Rendering.Core
 				prev[i] = new PatchControlPoint();
 			}
 
-			MeshShadingParameters bits = FormatBookmark(dictionary);
+			MeshShadingParameters bits = ReadMeshParameters(dictionary);
 
 			if (functionList.Count > 0)
 			{
@@ -879,15 +879,15 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				for (i = end; i < 16; ++i)
 				{
-					args[i].X = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
-					args[i].Y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
+					args[i].X = ReadDecoded(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+					args[i].Y = ReadDecoded(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 				}
 
 				for (i = start; i < 4; ++i)
 				{
 					for (index = 0; index < term; ++index)
 					{
-						item[i][index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
+						item[i][index] = ReadDecoded(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 					}
 				}
 
@@ -930,7 +930,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				if (hasNext)
 				{
-					TensorPatch buf = OpenDialog(7, args);
+					TensorPatch buf = NewTensorPatch(7, args);
 
 					for (index = 0; index < 4; ++index)
 					{
@@ -1024,7 +1024,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static MeshShadingParameters FormatBookmark(PdfCosDictionary dictionary)
+		internal static MeshShadingParameters ReadMeshParameters(PdfCosDictionary dictionary)
 		{
 			int i, decodeLength;
 
@@ -1083,13 +1083,13 @@ namespace Mivoza.Pdf.Rendering.Core
 			return bits;
 		}
 
-		internal static double FormatEditor(BitStreamReader reader, int bitCount, double min, double max)
+		internal static double ReadDecoded(BitStreamReader reader, int bitCount, double min, double max)
 		{
 			double mask = 1.0 / (System.Math.Pow(2.0, bitCount) - 1);
 			return min + reader.ReadBits(bitCount) * (max - min) * mask; 
 		}
 
-		internal static TensorPatch OpenDialog(int patchType, PatchControlPoint[] points)
+		internal static TensorPatch NewTensorPatch(int patchType, PatchControlPoint[] points)
 		{
 			TensorPatch buf = new TensorPatch();
 
