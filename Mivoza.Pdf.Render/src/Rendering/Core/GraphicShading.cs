@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Rendering.Core
 				}
 			}
 
-			SearchView(shading, functionList, t0, t1);
+			SampleFunctions(shading, functionList, t0, t1);
 			shading.Type = 0;
 			shading.Extend[0] = extend0;
 			shading.Extend[1] = extend1;
@@ -539,7 +539,7 @@ namespace Mivoza.Pdf.Rendering.Core
 				}
 			}
 
-			SearchView(shading, functionList, t0, t1);
+			SampleFunctions(shading, functionList, t0, t1);
 			shading.Type = 1;
 			shading.Extend[0] = extend0;
 			shading.Extend[1] = extend1;
@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			if (functionList.Count > 0)
 			{
 				term = 1;
-				SearchView(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
+				SampleFunctions(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
 			}
 			else
 			{
@@ -639,7 +639,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			if (functionList.Count > 0)
 			{
 				term = 1;
-				SearchView(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
+				SampleFunctions(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
 			}
 			else
 			{
@@ -718,7 +718,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			if (functionList.Count > 0)
 			{
 				term = 1;
-				SearchView(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
+				SampleFunctions(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
 			}
 			else
 			{
@@ -844,7 +844,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			if (functionList.Count > 0)
 			{
 				term = 1;
-				SearchView(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
+				SampleFunctions(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
 			}
 			else
 			{
@@ -977,21 +977,21 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void SearchView(GraphicShading shading, List<PdfFunction> functionList, double t0, double t1)
+		internal static void SampleFunctions(GraphicShading shading, List<PdfFunction> functionList, double t0, double t1)
 		{
 			shading.UseFunction = true;
 
 			if (functionList.Count == 1)
 			{
-				ClearGroup(shading, functionList[0], t0, t1);
+				SampleSingleFunction(shading, functionList[0], t0, t1);
 			}
 			else
 			{
-				SearchSymbol(shading, functionList, t0, t1);
+				SamplePerComponentFunctions(shading, functionList, t0, t1);
 			}
 		}
 
-		internal static void ClearGroup(GraphicShading shading, PdfFunction function, double t0, double t1)
+		internal static void SampleSingleFunction(GraphicShading shading, PdfFunction function, double t0, double t1)
 		{
 			int i;
 			double[] input = { 0 };
@@ -1005,7 +1005,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void SearchSymbol(GraphicShading shading, List<PdfFunction> functionList, double t0, double t1)
+		internal static void SamplePerComponentFunctions(GraphicShading shading, List<PdfFunction> functionList, double t0, double t1)
 		{
 			int i, j;
 			double[] input = { 0 };
