@@ -810,7 +810,7 @@ namespace Mivoza.Pdf.Rendering.Core
 					{
 						System.Array.Copy(item[index], buf.colors[index], term);
 					}
-					EnableFunction(shading, buf, 3, 3);
+					SubdivideAlongRows(shading, buf, 3, 3);
 
 					for(index = 0;index < 12;index++)
 					{
@@ -936,7 +936,7 @@ namespace Mivoza.Pdf.Rendering.Core
 					{
 						System.Array.Copy(item[index], buf.colors[index], term);
 					}
-					EnableFunction(shading, buf, 3, 3);
+					SubdivideAlongRows(shading, buf, 3, 3);
 
 					for (index = 0; index < 16; index++)
 					{
@@ -1107,10 +1107,10 @@ namespace Mivoza.Pdf.Rendering.Core
 				buf.points[3][0] = points[9];
 				buf.points[2][0] = points[10];
 				buf.points[1][0] = points[11];
-				buf.points[1][1] = DisconnectNetwork(buf.points[0][0], buf.points[0][1], buf.points[1][0], buf.points[0][3], buf.points[3][0], buf.points[3][1], buf.points[1][3], buf.points[3][3]);
-				buf.points[1][2] = DisconnectNetwork(buf.points[0][3], buf.points[0][2], buf.points[1][3], buf.points[0][0], buf.points[3][3], buf.points[3][2], buf.points[1][0], buf.points[3][0]);
-				buf.points[2][1] = DisconnectNetwork(buf.points[3][0], buf.points[3][1], buf.points[2][0], buf.points[3][3], buf.points[0][0], buf.points[0][1], buf.points[2][3], buf.points[0][3]);
-				buf.points[2][2] = DisconnectNetwork(buf.points[3][3], buf.points[3][2], buf.points[2][3], buf.points[3][0], buf.points[0][3], buf.points[0][2], buf.points[2][0], buf.points[0][0]);
+				buf.points[1][1] = CoonsInteriorPoint(buf.points[0][0], buf.points[0][1], buf.points[1][0], buf.points[0][3], buf.points[3][0], buf.points[3][1], buf.points[1][3], buf.points[3][3]);
+				buf.points[1][2] = CoonsInteriorPoint(buf.points[0][3], buf.points[0][2], buf.points[1][3], buf.points[0][0], buf.points[3][3], buf.points[3][2], buf.points[1][0], buf.points[3][0]);
+				buf.points[2][1] = CoonsInteriorPoint(buf.points[3][0], buf.points[3][1], buf.points[2][0], buf.points[3][3], buf.points[0][0], buf.points[0][1], buf.points[2][3], buf.points[0][3]);
+				buf.points[2][2] = CoonsInteriorPoint(buf.points[3][3], buf.points[3][2], buf.points[2][3], buf.points[3][0], buf.points[0][3], buf.points[0][2], buf.points[2][0], buf.points[0][0]);
 			}
 			else if (patchType == 7)
 			{
@@ -1134,7 +1134,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			return buf;
 		}
 
-		internal static PatchControlPoint DisconnectNetwork(PatchControlPoint p0, PatchControlPoint p1, PatchControlPoint p2, PatchControlPoint p3, PatchControlPoint p4, PatchControlPoint p5, PatchControlPoint p6, PatchControlPoint p7)
+		internal static PatchControlPoint CoonsInteriorPoint(PatchControlPoint p0, PatchControlPoint p1, PatchControlPoint p2, PatchControlPoint p3, PatchControlPoint p4, PatchControlPoint p5, PatchControlPoint p6, PatchControlPoint p7)
 		{
 			PatchControlPoint result = new PatchControlPoint();
 			result.X = -4 * p0.X;
@@ -1155,34 +1155,34 @@ namespace Mivoza.Pdf.Rendering.Core
 			return result;
 		}
 
-		internal static void EnableFunction(GraphicShading shading, TensorPatch patch, int depth, int subDepth)
+		internal static void SubdivideAlongRows(GraphicShading shading, TensorPatch patch, int depth, int subDepth)
 		{
 			TensorPatch item0 = new TensorPatch();
 			TensorPatch item1 = new TensorPatch();
-			ClearBookmark(patch, item0, item1);
+			SplitAlongRows(patch, item0, item1);
 			depth = depth - 1;
 
 			if (depth == 0)
 			{
-				SearchForm(item0, shading, subDepth);
-				SearchForm(item1, shading, subDepth);
+				SubdivideAlongColumns(item0, shading, subDepth);
+				SubdivideAlongColumns(item1, shading, subDepth);
 			}
 			else
 			{
-                EnableFunction(shading, item0, depth, subDepth);
-                EnableFunction(shading, item1, depth, subDepth);
+                SubdivideAlongRows(shading, item0, depth, subDepth);
+                SubdivideAlongRows(shading, item1, depth, subDepth);
 			}
 		}
 
-		internal static void ClearBookmark(TensorPatch source, TensorPatch first, TensorPatch second)
+		internal static void SplitAlongRows(TensorPatch source, TensorPatch first, TensorPatch second)
 		{
-			SplitPage(source.points[0], first.points[0], second.points[0], 1);
-			SplitPage(source.points[1], first.points[1], second.points[1], 1);
-			SplitPage(source.points[2], first.points[2], second.points[2], 1); 
-			SplitPage(source.points[3], first.points[3], second.points[3], 1);
+			SplitCubic(source.points[0], first.points[0], second.points[0], 1);
+			SplitCubic(source.points[1], first.points[1], second.points[1], 1);
+			SplitCubic(source.points[2], first.points[2], second.points[2], 1); 
+			SplitCubic(source.points[3], first.points[3], second.points[3], 1);
 			Array.Copy(source.colors[0], first.colors[0], source.colors[0].Length);
-			DetachWindow(first.colors[1], source.colors[0], source.colors[1]);
-			DetachWindow(first.colors[2], source.colors[2], source.colors[3]);
+			Average(first.colors[1], source.colors[0], source.colors[1]);
+			Average(first.colors[2], source.colors[2], source.colors[3]);
 			Array.Copy(source.colors[3], first.colors[3], source.colors[3].Length);
 			Array.Copy(first.colors[1], second.colors[0], first.colors[1].Length);
 			Array.Copy(source.colors[1], second.colors[1], source.colors[1].Length);
@@ -1190,7 +1190,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			Array.Copy(first.colors[2], second.colors[3], first.colors[2].Length);
 		}
 
-		internal static void DetachWindow(double[] target, double[] first, double[] second)
+		internal static void Average(double[] target, double[] first, double[] second)
 		{
 			int i;
 
@@ -1200,7 +1200,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void SplitPage(PatchControlPoint[] source, PatchControlPoint[] first, PatchControlPoint[] second, int step)
+		internal static void SplitCubic(PatchControlPoint[] source, PatchControlPoint[] first, PatchControlPoint[] second, int step)
 		{
 			double p = (source[step].X + source[2 * step].X) * 0.5;
 			double q = (source[step].Y + source[2 * step].Y) * 0.5;
@@ -1222,35 +1222,35 @@ namespace Mivoza.Pdf.Rendering.Core
 			second[3 * step].Y = source[3 * step].Y;
 		}
 
-		internal static void SearchForm(TensorPatch patch, GraphicShading shading, int depth)
+		internal static void SubdivideAlongColumns(TensorPatch patch, GraphicShading shading, int depth)
 		{
 			TensorPatch item0 = new TensorPatch();
 			TensorPatch item1 = new TensorPatch();
-			FreeDevice(patch, item0, item1);
+			SplitAlongColumns(patch, item0, item1);
 			depth = depth - 1;
 
 			if (depth == 0)
 			{
-				OpenProject(item0, shading);
-				OpenProject(item1, shading);
+				AddPatchQuad(item0, shading);
+				AddPatchQuad(item1, shading);
 			}
 			else
 			{
-				SearchForm(item0, shading, depth);
-				SearchForm(item1, shading, depth);
+				SubdivideAlongColumns(item0, shading, depth);
+				SubdivideAlongColumns(item1, shading, depth);
 			}
 		}
 
-		internal static void FreeDevice(TensorPatch source, TensorPatch first, TensorPatch second)
+		internal static void SplitAlongColumns(TensorPatch source, TensorPatch first, TensorPatch second)
 		{
-			SplitPage(Column(source, 0), Column(first, 0), Column(second, 0), 1);
-			SplitPage(Column(source, 1), Column(first, 1), Column(second, 1), 1);
-			SplitPage(Column(source, 2), Column(first, 2), Column(second, 2), 1);
-			SplitPage(Column(source, 3), Column(first, 3), Column(second, 3), 1);
+			SplitCubic(Column(source, 0), Column(first, 0), Column(second, 0), 1);
+			SplitCubic(Column(source, 1), Column(first, 1), Column(second, 1), 1);
+			SplitCubic(Column(source, 2), Column(first, 2), Column(second, 2), 1);
+			SplitCubic(Column(source, 3), Column(first, 3), Column(second, 3), 1);
 			Array.Copy(source.colors[0], first.colors[0], source.colors[0].Length);
 			Array.Copy(source.colors[1], first.colors[1], source.colors[1].Length);
-			DetachWindow(first.colors[2], source.colors[1], source.colors[2]); 
-			DetachWindow(first.colors[3], source.colors[0], source.colors[3]);
+			Average(first.colors[2], source.colors[1], source.colors[2]); 
+			Average(first.colors[3], source.colors[0], source.colors[3]);
 			Array.Copy(first.colors[3], second.colors[0], first.colors[3].Length); 
 			Array.Copy(first.colors[2], second.colors[1], first.colors[2].Length);
 			Array.Copy(source.colors[2], second.colors[2], source.colors[2].Length);
@@ -1262,7 +1262,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			return new PatchControlPoint[] { patch.points[0][column], patch.points[1][column], patch.points[2][column], patch.points[3][column] };
 		}
 
-		internal static void OpenProject(TensorPatch patch, GraphicShading shading)
+		internal static void AddPatchQuad(TensorPatch patch, GraphicShading shading)
 		{
 			MeshVertex p0 = new MeshVertex();
 			MeshVertex p1 = new MeshVertex();
