@@ -67,59 +67,59 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// </summary>
         private static void DrawSmoothColorWithOpacity (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, int opacity, bool isRectilinear) {
             int currentFormat;
-            int availableTransfer = destination.BuildControl;
-            byte[] containers = new byte[availableTransfer];
-            byte[] subtables = new byte[availableTransfer];
-            byte[] oldToken = new byte[availableTransfer];
-            byte[] entities = new byte[availableTransfer];
-            byte[] userInfo = new byte[availableTransfer];
+            int components = destination.BuildControl;
+            byte[] containers = new byte[components];
+            byte[] subtables = new byte[components];
+            byte[] oldToken = new byte[components];
+            byte[] entities = new byte[components];
+            byte[] destinationPixel = new byte[components];
             // Index of the first destination pixel in this row, relative to the surface's own
             // origin, so the surface need not start at zero.
-            int nextPosition = ((y - destination.Y) * destination.Width) + (x - destination.X);
+            int destinationIndex = ((y - destination.Y) * destination.Width) + (x - destination.X);
             int interval;
             int dependencyFilter;
-            int localLock, mediaBlock, mediaHandle, assetHandle;
+            int fractionY, sourceColumn, sourceRow, fractionX;
 
-            int mapControl = image.Width;
-            int tempSession = image.Height;
+            int imageWidth = image.Width;
+            int imageHeight = image.Height;
             // The source coordinates are 16.16 fixed point. The integer part selects the pixel and
             // the low 16 bits are the fraction used for interpolation.
             while (count-- > 0) {
-                mediaBlock = sourceX >> 16;
-                mediaHandle = sourceY >> 16;
+                sourceColumn = sourceX >> 16;
+                sourceRow = sourceY >> 16;
                 // Destination pixels whose source point falls outside the picture are left
                 // untouched, but the position and coordinates still advance.
-                if (mediaBlock >= 0) {
-                    if (mediaBlock < mapControl) {
-                        if (mediaHandle >= 0) {
-                            if (mediaHandle < tempSession) {
-                                int browserTracking = destination.GetNthPixel(nextPosition, userInfo, 0);
-                                assetHandle = sourceX & 0xFFFF;
-                                localLock = sourceY & 0xFFFF;
-                                GetClampedPixel(image, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle, containers);
-                                GetClampedPixel(image, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle, subtables);
-                                GetClampedPixel(image, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle + 1, oldToken);
-                                GetClampedPixel(image, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle + 1, entities);
+                if (sourceColumn >= 0) {
+                    if (sourceColumn < imageWidth) {
+                        if (sourceRow >= 0) {
+                            if (sourceRow < imageHeight) {
+                                int browserTracking = destination.GetNthPixel(destinationIndex, destinationPixel, 0);
+                                fractionX = sourceX & 0xFFFF;
+                                fractionY = sourceY & 0xFFFF;
+                                GetClampedPixel(image, imageWidth, imageHeight, components, sourceColumn, sourceRow, containers);
+                                GetClampedPixel(image, imageWidth, imageHeight, components, sourceColumn + 1, sourceRow, subtables);
+                                GetClampedPixel(image, imageWidth, imageHeight, components, sourceColumn, sourceRow + 1, oldToken);
+                                GetClampedPixel(image, imageWidth, imageHeight, components, sourceColumn + 1, sourceRow + 1, entities);
                                 // Alpha is interpolated once, before the channel loop, so every
                                 // channel is weighted by the same coverage.
-                                interval = Bilerp(containers[availableTransfer - 1], subtables[availableTransfer - 1], oldToken[availableTransfer - 1], entities[availableTransfer - 1], assetHandle, localLock);
+                                interval = Bilerp(containers[components - 1], subtables[components - 1], oldToken[components - 1], entities[components - 1], fractionX, fractionY);
                                 dependencyFilter = 255 - ColorMath.Multiply(interval, opacity);
-                                for (currentFormat = 0; currentFormat < availableTransfer; currentFormat++) {
-                                    interval = Bilerp(containers[currentFormat], subtables[currentFormat], oldToken[currentFormat], entities[currentFormat], assetHandle, localLock);
+                                for (currentFormat = 0; currentFormat < components; currentFormat++) {
+                                    interval = Bilerp(containers[currentFormat], subtables[currentFormat], oldToken[currentFormat], entities[currentFormat], fractionX, fractionY);
                                     // The colour channels are not multiplied by alpha here, only
                                     // by opacity, so this is correct only for source data that is
                                     // already premultiplied. The alpha channel itself is updated
                                     // by the same formula.
-                                    userInfo[currentFormat] = (byte)(ColorMath.Multiply(interval, opacity) + ColorMath.Multiply(userInfo[currentFormat], dependencyFilter));
+                                    destinationPixel[currentFormat] = (byte)(ColorMath.Multiply(interval, opacity) + ColorMath.Multiply(destinationPixel[currentFormat], dependencyFilter));
                                 }
-                                destination.SetNthPixel(nextPosition, userInfo, 0);
+                                destination.SetNthPixel(destinationIndex, destinationPixel, 0);
                             }
                         }
                     }
                 }
                 // These three always advance together so that the destination index and the source
                 // point stay in step, even for skipped pixels.
-                nextPosition++;
+                destinationIndex++;
                 sourceX += stepX;
                 sourceY += stepY;
             }
@@ -130,51 +130,51 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// partial opacity. The single grey value is copied into the first three channels.
         /// </summary>
         private static void DrawSmoothGrayAlphaWithOpacity (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, int opacity, bool isRectilinear) {
-            int availableTransfer = destination.BuildControl;
+            int components = destination.BuildControl;
             byte[] containers = new byte[2];
             byte[] subtables = new byte[2];
             byte[] oldToken = new byte[2];
             byte[] entities = new byte[2];
             // The buffer is sized from the destination channel count, but indices 0 to 3 are
             // written below, so this path assumes a four-channel destination.
-            byte[] userInfo = new byte[availableTransfer];
-            int nextPosition = ((y - destination.Y) * destination.Width) + (x - destination.X);
+            byte[] destinationPixel = new byte[components];
+            int destinationIndex = ((y - destination.Y) * destination.Width) + (x - destination.X);
             int interval, loadingItems, dependencyFilter;
-            int mediaBlock, mediaHandle, assetHandle, localLock;
+            int sourceColumn, sourceRow, fractionX, fractionY;
 
-            int mapControl = image.Width;
-            int tempSession = image.Height;
+            int imageWidth = image.Width;
+            int imageHeight = image.Height;
             while (count-- > 0) {
-                mediaBlock = sourceX >> 16; mediaHandle = sourceY >> 16;
-                if (mediaBlock >= 0) {
-                    if (mediaBlock < mapControl) {
-                        if (mediaHandle >= 0) {
-                            if (mediaHandle < tempSession) {
-                                destination.GetNthPixel(nextPosition, userInfo, 0);
-                                assetHandle = sourceX & 0xFFFF;
-                                localLock = sourceY & 0xFFFF;
-                                GetClampedPixel(image, mapControl, tempSession, 2, mediaBlock, mediaHandle, containers);
-                                GetClampedPixel(image, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle, subtables);
-                                GetClampedPixel(image, mapControl, tempSession, 2, mediaBlock, mediaHandle + 1, oldToken);
-                                GetClampedPixel(image, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle + 1, entities);
+                sourceColumn = sourceX >> 16; sourceRow = sourceY >> 16;
+                if (sourceColumn >= 0) {
+                    if (sourceColumn < imageWidth) {
+                        if (sourceRow >= 0) {
+                            if (sourceRow < imageHeight) {
+                                destination.GetNthPixel(destinationIndex, destinationPixel, 0);
+                                fractionX = sourceX & 0xFFFF;
+                                fractionY = sourceY & 0xFFFF;
+                                GetClampedPixel(image, imageWidth, imageHeight, 2, sourceColumn, sourceRow, containers);
+                                GetClampedPixel(image, imageWidth, imageHeight, 2, sourceColumn + 1, sourceRow, subtables);
+                                GetClampedPixel(image, imageWidth, imageHeight, 2, sourceColumn, sourceRow + 1, oldToken);
+                                GetClampedPixel(image, imageWidth, imageHeight, 2, sourceColumn + 1, sourceRow + 1, entities);
                                 // Channel 1 of the source is alpha. Its opacity-scaled value sets
                                 // how much of the old destination survives.
-                                dependencyFilter = Bilerp(containers[1], subtables[1], oldToken[1], entities[1], assetHandle, localLock);
+                                dependencyFilter = Bilerp(containers[1], subtables[1], oldToken[1], entities[1], fractionX, fractionY);
                                 interval = 255 - ColorMath.Multiply(dependencyFilter, opacity);
-                                loadingItems = Bilerp(containers[0], subtables[0], oldToken[0], entities[0], assetHandle, localLock);
+                                loadingItems = Bilerp(containers[0], subtables[0], oldToken[0], entities[0], fractionX, fractionY);
                                 loadingItems = ColorMath.Multiply(loadingItems, opacity);
-                                userInfo[0] = (byte)(loadingItems + ColorMath.Multiply(userInfo[0], interval));
-                                userInfo[1] = (byte)(loadingItems + ColorMath.Multiply(userInfo[1], interval));
-                                userInfo[2] = (byte)(loadingItems + ColorMath.Multiply(userInfo[2], interval));
+                                destinationPixel[0] = (byte)(loadingItems + ColorMath.Multiply(destinationPixel[0], interval));
+                                destinationPixel[1] = (byte)(loadingItems + ColorMath.Multiply(destinationPixel[1], interval));
+                                destinationPixel[2] = (byte)(loadingItems + ColorMath.Multiply(destinationPixel[2], interval));
                                 // The destination alpha gets the scaled source alpha plus what is
                                 // left of the old alpha.
-                                userInfo[3] = (byte)(ColorMath.Multiply(dependencyFilter, opacity) + ColorMath.Multiply(userInfo[3], interval));
-                                destination.SetNthPixel(nextPosition, userInfo, 0);
+                                destinationPixel[3] = (byte)(ColorMath.Multiply(dependencyFilter, opacity) + ColorMath.Multiply(destinationPixel[3], interval));
+                                destination.SetNthPixel(destinationIndex, destinationPixel, 0);
                             }
                         }
                     }
                 }
-                nextPosition++;
+                destinationIndex++;
                 sourceX += stepX;
                 sourceY += stepY;
             }
@@ -186,42 +186,42 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// </summary>
         private static void DrawColorWithOpacity (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, int opacity, bool isRectilinear) {
             int currentFormat;
-            int availableTransfer = destination.BuildControl;
-            byte[] containers = new byte[availableTransfer];
-            byte[] userInfo = new byte[availableTransfer];
-            int nextPosition = ((y - destination.Y) * destination.Width) + (x - destination.X);
-            int mediaBlock, mediaHandle;
+            int components = destination.BuildControl;
+            byte[] containers = new byte[components];
+            byte[] destinationPixel = new byte[components];
+            int destinationIndex = ((y - destination.Y) * destination.Width) + (x - destination.X);
+            int sourceColumn, sourceRow;
 
-            int mapControl = image.Width;
-            int tempSession = image.Height;
+            int imageWidth = image.Width;
+            int imageHeight = image.Height;
             while (count-- > 0) {
-                mediaBlock = sourceX >> 16; mediaHandle = sourceY >> 16;
-                if (mediaBlock >= 0) {
-                    if (mediaBlock < mapControl) {
-                        if (mediaHandle >= 0) {
-                            if (mediaHandle < tempSession) {
-                                int visualUser = destination.GetNthPixel(nextPosition, userInfo, 0);
-                                int browserTracking = image.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
+                sourceColumn = sourceX >> 16; sourceRow = sourceY >> 16;
+                if (sourceColumn >= 0) {
+                    if (sourceColumn < imageWidth) {
+                        if (sourceRow >= 0) {
+                            if (sourceRow < imageHeight) {
+                                int visualUser = destination.GetNthPixel(destinationIndex, destinationPixel, 0);
+                                int browserTracking = image.GetNthPixel((sourceRow * imageWidth) + sourceColumn, containers, 0);
                                 // Pixels that are fully transparent are skipped, so the
                                 // destination is never rewritten for them.
-                                if (containers[availableTransfer - 1] > 0) {
+                                if (containers[components - 1] > 0) {
                                     // The effective weight combines opacity and pixel alpha. With
                                     // integer division first, opacity 128 and alpha 255 give 128 *
                                     // 255 / 255 = 128, then 128 / 255.0 ≈ 0.502.
-                                    double localSession = (opacity * containers[availableTransfer - 1] / 255) / 255.0;
-                                    for (currentFormat = 0; currentFormat < availableTransfer; currentFormat++) {
+                                    double localSession = (opacity * containers[components - 1] / 255) / 255.0;
+                                    for (currentFormat = 0; currentFormat < components; currentFormat++) {
                                         // Straight, not premultiplied, mixing: source times weight
                                         // plus destination times (1 - weight). The cast truncates
                                         // toward zero.
-                                        userInfo[currentFormat] = (byte)(containers[currentFormat] * localSession + userInfo[currentFormat] * (1.0 - localSession));
+                                        destinationPixel[currentFormat] = (byte)(containers[currentFormat] * localSession + destinationPixel[currentFormat] * (1.0 - localSession));
                                     }
-                                    destination.SetNthPixel(nextPosition, userInfo, 0);
+                                    destination.SetNthPixel(destinationIndex, destinationPixel, 0);
                                 }
                             }
                         }
                     }
                 }
-                nextPosition++;
+                destinationIndex++;
                 sourceX += stepX;
                 sourceY += stepY;
             }
@@ -233,32 +233,32 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// </summary>
         private static void DrawGrayAlphaWithOpacity (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, int opacity, bool isRectilinear) {
             byte[] containers = new byte[2];
-            byte[] userInfo = new byte[4];
-            int nextPosition = ((y - destination.Y) * destination.Width) + (x - destination.X);
-            int interval, loadingItems, mediaBlock, mediaHandle;
+            byte[] destinationPixel = new byte[4];
+            int destinationIndex = ((y - destination.Y) * destination.Width) + (x - destination.X);
+            int interval, loadingItems, sourceColumn, sourceRow;
 
-            int mapControl = image.Width;
-            int tempSession = image.Height;
+            int imageWidth = image.Width;
+            int imageHeight = image.Height;
             while (count-- > 0) {
-                mediaBlock = sourceX >> 16; mediaHandle = sourceY >> 16;
-                if (mediaBlock >= 0) {
-                    if (mediaBlock < mapControl) {
-                        if (mediaHandle >= 0) {
-                            if (mediaHandle < tempSession) {
-                                destination.GetNthPixel(nextPosition, userInfo, 0);
-                                int resourceObject = image.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
+                sourceColumn = sourceX >> 16; sourceRow = sourceY >> 16;
+                if (sourceColumn >= 0) {
+                    if (sourceColumn < imageWidth) {
+                        if (sourceRow >= 0) {
+                            if (sourceRow < imageHeight) {
+                                destination.GetNthPixel(destinationIndex, destinationPixel, 0);
+                                int resourceObject = image.GetNthPixel((sourceRow * imageWidth) + sourceColumn, containers, 0);
                                 loadingItems = 255 - ColorMath.Multiply(containers[1], opacity);
                                 interval = ColorMath.Multiply(containers[0], opacity);
-                                userInfo[0] = (byte)(interval + ColorMath.Multiply(userInfo[0], loadingItems));
-                                userInfo[1] = (byte)(interval + ColorMath.Multiply(userInfo[1], loadingItems));
-                                userInfo[2] = (byte)(interval + ColorMath.Multiply(userInfo[2], loadingItems));
-                                userInfo[3] = (byte)(ColorMath.Multiply(containers[1], opacity) + ColorMath.Multiply(userInfo[3], loadingItems));
-                                destination.SetNthPixel(nextPosition, userInfo, 0);
+                                destinationPixel[0] = (byte)(interval + ColorMath.Multiply(destinationPixel[0], loadingItems));
+                                destinationPixel[1] = (byte)(interval + ColorMath.Multiply(destinationPixel[1], loadingItems));
+                                destinationPixel[2] = (byte)(interval + ColorMath.Multiply(destinationPixel[2], loadingItems));
+                                destinationPixel[3] = (byte)(ColorMath.Multiply(containers[1], opacity) + ColorMath.Multiply(destinationPixel[3], loadingItems));
+                                destination.SetNthPixel(destinationIndex, destinationPixel, 0);
                             }
                         }
                     }
                 }
-                nextPosition++;
+                destinationIndex++;
                 sourceX += stepX;
                 sourceY += stepY;
             }
@@ -270,46 +270,46 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// </summary>
         private static void DrawSmoothColorOpaque (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, bool isRectilinear) {
             int currentFormat;
-            int availableTransfer = destination.BuildControl;
-            byte[] containers = new byte[availableTransfer];
-            byte[] subtables = new byte[availableTransfer];
-            byte[] oldToken = new byte[availableTransfer];
-            byte[] entities = new byte[availableTransfer];
-            byte[] userInfo = new byte[availableTransfer];
-            int nextPosition = ((y - destination.Y) * destination.Width) + (x - destination.X);
+            int components = destination.BuildControl;
+            byte[] containers = new byte[components];
+            byte[] subtables = new byte[components];
+            byte[] oldToken = new byte[components];
+            byte[] entities = new byte[components];
+            byte[] destinationPixel = new byte[components];
+            int destinationIndex = ((y - destination.Y) * destination.Width) + (x - destination.X);
             int interval;
             int loadingItems;
-            int localLock, mediaBlock, mediaHandle, assetHandle;
+            int fractionY, sourceColumn, sourceRow, fractionX;
 
-            int mapControl = image.Width;
-            int tempSession = image.Height;
+            int imageWidth = image.Width;
+            int imageHeight = image.Height;
             while (count-- > 0) {
-                mediaBlock = sourceX >> 16;
-                mediaHandle = sourceY >> 16;
-                if (mediaBlock >= 0) {
-                    if (mediaBlock < mapControl) {
-                        if (mediaHandle >= 0) {
-                            if (mediaHandle < tempSession) {
-                                int compactColumns = destination.GetNthPixel(nextPosition, userInfo, 0);
-                                assetHandle = sourceX & 0xFFFF;
-                                localLock = sourceY & 0xFFFF;
-                                GetClampedPixel(image, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle, containers);
-                                GetClampedPixel(image, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle, subtables);
-                                GetClampedPixel(image, mapControl, tempSession, availableTransfer, mediaBlock, mediaHandle + 1, oldToken);
-                                GetClampedPixel(image, mapControl, tempSession, availableTransfer, mediaBlock + 1, mediaHandle + 1, entities);
+                sourceColumn = sourceX >> 16;
+                sourceRow = sourceY >> 16;
+                if (sourceColumn >= 0) {
+                    if (sourceColumn < imageWidth) {
+                        if (sourceRow >= 0) {
+                            if (sourceRow < imageHeight) {
+                                int compactColumns = destination.GetNthPixel(destinationIndex, destinationPixel, 0);
+                                fractionX = sourceX & 0xFFFF;
+                                fractionY = sourceY & 0xFFFF;
+                                GetClampedPixel(image, imageWidth, imageHeight, components, sourceColumn, sourceRow, containers);
+                                GetClampedPixel(image, imageWidth, imageHeight, components, sourceColumn + 1, sourceRow, subtables);
+                                GetClampedPixel(image, imageWidth, imageHeight, components, sourceColumn, sourceRow + 1, oldToken);
+                                GetClampedPixel(image, imageWidth, imageHeight, components, sourceColumn + 1, sourceRow + 1, entities);
                                 // At full opacity, alpha is used unscaled, so the old pixel
                                 // survives only where coverage is below 255.
-                                loadingItems = 255 - Bilerp(containers[availableTransfer - 1], subtables[availableTransfer - 1], oldToken[availableTransfer - 1], entities[availableTransfer - 1], assetHandle, localLock);
-                                for (currentFormat = 0; currentFormat < availableTransfer; currentFormat++) {
-                                    interval = Bilerp(containers[currentFormat], subtables[currentFormat], oldToken[currentFormat], entities[currentFormat], assetHandle, localLock);
-                                    userInfo[currentFormat] = (byte)(interval + ColorMath.Multiply(userInfo[currentFormat], loadingItems));
+                                loadingItems = 255 - Bilerp(containers[components - 1], subtables[components - 1], oldToken[components - 1], entities[components - 1], fractionX, fractionY);
+                                for (currentFormat = 0; currentFormat < components; currentFormat++) {
+                                    interval = Bilerp(containers[currentFormat], subtables[currentFormat], oldToken[currentFormat], entities[currentFormat], fractionX, fractionY);
+                                    destinationPixel[currentFormat] = (byte)(interval + ColorMath.Multiply(destinationPixel[currentFormat], loadingItems));
                                 }
-                                destination.SetNthPixel(nextPosition, userInfo, 0);
+                                destination.SetNthPixel(destinationIndex, destinationPixel, 0);
                             }
                         }
                     }
                 }
-                nextPosition++;
+                destinationIndex++;
                 sourceX += stepX;
                 sourceY += stepY;
             }
@@ -323,39 +323,39 @@ namespace Mivoza.Pdf.Render.NetStandard {
             byte[] subtables = new byte[2];
             byte[] oldToken = new byte[2];
             byte[] entities = new byte[2];
-            byte[] userInfo = new byte[4];
-            int nextPosition = ((y - destination.Y) * destination.Width) + (x - destination.X);
+            byte[] destinationPixel = new byte[4];
+            int destinationIndex = ((y - destination.Y) * destination.Width) + (x - destination.X);
             int interval, condition, loadingItems;
-            int mediaBlock, mediaHandle, assetHandle, localLock;
+            int sourceColumn, sourceRow, fractionX, fractionY;
 
-            int mapControl = image.Width;
-            int tempSession = image.Height;
+            int imageWidth = image.Width;
+            int imageHeight = image.Height;
             while (count-- > 0) {
-                mediaBlock = sourceX >> 16; mediaHandle = sourceY >> 16;
-                if (mediaBlock >= 0) {
-                    if (mediaBlock < mapControl) {
-                        if (mediaHandle >= 0) {
-                            if (mediaHandle < tempSession) {
-                                int outputQuery = destination.GetNthPixel(nextPosition, userInfo, 0);
-                                assetHandle = sourceX & 0xFFFF;
-                                localLock = sourceY & 0xFFFF;
-                                GetClampedPixel(image, mapControl, tempSession, 2, mediaBlock, mediaHandle, containers);
-                                GetClampedPixel(image, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle, subtables);
-                                GetClampedPixel(image, mapControl, tempSession, 2, mediaBlock, mediaHandle + 1, oldToken);
-                                GetClampedPixel(image, mapControl, tempSession, 2, mediaBlock + 1, mediaHandle + 1, entities);
-                                interval = Bilerp(containers[1], subtables[1], oldToken[1], entities[1], assetHandle, localLock);
+                sourceColumn = sourceX >> 16; sourceRow = sourceY >> 16;
+                if (sourceColumn >= 0) {
+                    if (sourceColumn < imageWidth) {
+                        if (sourceRow >= 0) {
+                            if (sourceRow < imageHeight) {
+                                int outputQuery = destination.GetNthPixel(destinationIndex, destinationPixel, 0);
+                                fractionX = sourceX & 0xFFFF;
+                                fractionY = sourceY & 0xFFFF;
+                                GetClampedPixel(image, imageWidth, imageHeight, 2, sourceColumn, sourceRow, containers);
+                                GetClampedPixel(image, imageWidth, imageHeight, 2, sourceColumn + 1, sourceRow, subtables);
+                                GetClampedPixel(image, imageWidth, imageHeight, 2, sourceColumn, sourceRow + 1, oldToken);
+                                GetClampedPixel(image, imageWidth, imageHeight, 2, sourceColumn + 1, sourceRow + 1, entities);
+                                interval = Bilerp(containers[1], subtables[1], oldToken[1], entities[1], fractionX, fractionY);
                                 loadingItems = 255 - interval;
-                                condition = Bilerp(containers[0], subtables[0], oldToken[0], entities[0], assetHandle, localLock);
-                                userInfo[0] = (byte)(condition + ColorMath.Multiply(userInfo[0], loadingItems));
-                                userInfo[1] = (byte)(condition + ColorMath.Multiply(userInfo[1], loadingItems));
-                                userInfo[2] = (byte)(condition + ColorMath.Multiply(userInfo[2], loadingItems));
-                                userInfo[3] = (byte)(interval + ColorMath.Multiply(userInfo[3], loadingItems));
-                                destination.SetNthPixel(nextPosition, userInfo, 0);
+                                condition = Bilerp(containers[0], subtables[0], oldToken[0], entities[0], fractionX, fractionY);
+                                destinationPixel[0] = (byte)(condition + ColorMath.Multiply(destinationPixel[0], loadingItems));
+                                destinationPixel[1] = (byte)(condition + ColorMath.Multiply(destinationPixel[1], loadingItems));
+                                destinationPixel[2] = (byte)(condition + ColorMath.Multiply(destinationPixel[2], loadingItems));
+                                destinationPixel[3] = (byte)(interval + ColorMath.Multiply(destinationPixel[3], loadingItems));
+                                destination.SetNthPixel(destinationIndex, destinationPixel, 0);
                             }
                         }
                     }
                 }
-                nextPosition++;
+                destinationIndex++;
                 sourceX += stepX;
                 sourceY += stepY;
             }
@@ -367,38 +367,38 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// </summary>
         private static void DrawColorOpaque (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, bool isRectilinear) {
             int currentFormat;
-            int availableTransfer = destination.BuildControl;
+            int components = destination.BuildControl;
             // The source buffer is sized by the source channel count, but only the destination
             // channel count is read from it below. The two counts are expected to match on this
             // path.
             byte[] containers = new byte[image.BuildControl];
-            byte[] propStoreParts = new byte[availableTransfer * count];
+            byte[] propStoreParts = new byte[components * count];
             int propertyRespond = 0;
             destination.GetSpan(x - destination.X, y - destination.Y, count, propStoreParts, 0);
-            int interval, mediaBlock, mediaHandle;
+            int interval, sourceColumn, sourceRow;
 
             int flagsAdapter = count;
-            int mapControl = image.Width;
-            int tempSession = image.Height;
+            int imageWidth = image.Width;
+            int imageHeight = image.Height;
             int addValue = 0;
             while (flagsAdapter-- > 0) {
-                mediaBlock = sourceX >> 16; mediaHandle = sourceY >> 16;
-                if (mediaBlock >= 0) {
-                    if (mediaBlock < mapControl) {
-                        if (mediaHandle >= 0) {
-                            if (mediaHandle < tempSession) {
-                                int stackOverview = image.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
+                sourceColumn = sourceX >> 16; sourceRow = sourceY >> 16;
+                if (sourceColumn >= 0) {
+                    if (sourceColumn < imageWidth) {
+                        if (sourceRow >= 0) {
+                            if (sourceRow < imageHeight) {
+                                int stackOverview = image.GetNthPixel((sourceRow * imageWidth) + sourceColumn, containers, 0);
                                 // Inverse coverage: 0 means the source pixel is opaque and 255
                                 // means it is fully transparent.
-                                interval = 255 - containers[availableTransfer - 1];
+                                interval = 255 - containers[components - 1];
                                 if (interval == 0) {
                                     // An opaque pixel replaces the destination outright, and a
                                     // fully transparent one (255) leaves it unchanged. Only
                                     // partial coverage needs the blend.
-                                    Array.Copy(containers, 0, propStoreParts, propertyRespond, availableTransfer);
+                                    Array.Copy(containers, 0, propStoreParts, propertyRespond, components);
                                 }
                                 else if (interval < 255) {
-                                    for (currentFormat = 0; currentFormat < availableTransfer; currentFormat++) {
+                                    for (currentFormat = 0; currentFormat < components; currentFormat++) {
                                         addValue = containers[currentFormat] + ColorMath.Multiply(propStoreParts[propertyRespond + currentFormat], interval);
                                         propStoreParts[propertyRespond + currentFormat] = (byte)addValue;
                                     }
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
                 }
                 // The offset moves by one pixel's worth of channels each step, including for
                 // skipped pixels, so it stays aligned with the row buffer.
-                propertyRespond += availableTransfer;
+                propertyRespond += components;
                 sourceX += stepX;
                 sourceY += stepY;
             }
@@ -423,31 +423,31 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// </summary>
         private static void DrawGrayAlphaOpaque (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, bool isRectilinear) {
             byte[] containers = new byte[2];
-            byte[] userInfo = new byte[4];
-            int nextPosition = ((y - destination.Y) * destination.Width) + (x - destination.X);
-            int interval, mediaBlock, mediaHandle;
+            byte[] destinationPixel = new byte[4];
+            int destinationIndex = ((y - destination.Y) * destination.Width) + (x - destination.X);
+            int interval, sourceColumn, sourceRow;
 
-            int mapControl = image.Width;
-            int tempSession = image.Height;
+            int imageWidth = image.Width;
+            int imageHeight = image.Height;
             while (count-- > 0) {
-                mediaBlock = sourceX >> 16; mediaHandle = sourceY >> 16;
-                if (mediaBlock >= 0) {
-                    if (mediaBlock < mapControl) {
-                        if (mediaHandle >= 0) {
-                            if (mediaHandle < tempSession) {
-                                destination.GetNthPixel(nextPosition, userInfo, 0);
-                                int tabsOptions = image.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
+                sourceColumn = sourceX >> 16; sourceRow = sourceY >> 16;
+                if (sourceColumn >= 0) {
+                    if (sourceColumn < imageWidth) {
+                        if (sourceRow >= 0) {
+                            if (sourceRow < imageHeight) {
+                                destination.GetNthPixel(destinationIndex, destinationPixel, 0);
+                                int tabsOptions = image.GetNthPixel((sourceRow * imageWidth) + sourceColumn, containers, 0);
                                 interval = 255 - containers[1];
-                                userInfo[0] = (byte)(containers[0] + ColorMath.Multiply(userInfo[0], interval));
-                                userInfo[1] = (byte)(containers[0] + ColorMath.Multiply(userInfo[1], interval));
-                                userInfo[2] = (byte)(containers[0] + ColorMath.Multiply(userInfo[2], interval));
-                                userInfo[3] = (byte)(containers[1] + ColorMath.Multiply(userInfo[3], interval));
-                                destination.SetNthPixel(nextPosition, userInfo, 0);
+                                destinationPixel[0] = (byte)(containers[0] + ColorMath.Multiply(destinationPixel[0], interval));
+                                destinationPixel[1] = (byte)(containers[0] + ColorMath.Multiply(destinationPixel[1], interval));
+                                destinationPixel[2] = (byte)(containers[0] + ColorMath.Multiply(destinationPixel[2], interval));
+                                destinationPixel[3] = (byte)(containers[1] + ColorMath.Multiply(destinationPixel[3], interval));
+                                destination.SetNthPixel(destinationIndex, destinationPixel, 0);
                             }
                         }
                     }
                 }
-                nextPosition++;
+                destinationIndex++;
                 sourceX += stepX;
                 sourceY += stepY;
             }
@@ -459,44 +459,44 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// </summary>
         private static void DrawSmoothMask (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, byte[] maskColor, int maskColorOffset, bool isRectilinear) {
             int currentFormat;
-            int availableTransfer = destination.BuildControl;
+            int components = destination.BuildControl;
             // The last entry of the mask colour, read at the given offset, scales the coverage.
-            int loadFrame = maskColor[maskColorOffset + availableTransfer - 1];
+            int loadFrame = maskColor[maskColorOffset + components - 1];
             byte[] containers = new byte[4];
-            byte[] userInfo = new byte[availableTransfer];
-            int nextPosition = ((y - destination.Y) * destination.Width) + (x - destination.X);
+            byte[] destinationPixel = new byte[components];
+            int destinationIndex = ((y - destination.Y) * destination.Width) + (x - destination.X);
             int previousRoot;
-            int localLock, mediaBlock, mediaHandle, assetHandle;
+            int fractionY, sourceColumn, sourceRow, fractionX;
 
-            int mapControl = image.Width;
-            int tempSession = image.Height;
+            int imageWidth = image.Width;
+            int imageHeight = image.Height;
             while (count-- > 0) {
-                mediaBlock = sourceX >> 16; mediaHandle = sourceY >> 16;
-                if ((mediaBlock >= 0) && (mediaBlock < mapControl)) {
-                    if ((mediaHandle >= 0) && (mediaHandle < tempSession)) {
-                        int compactColumns = destination.GetNthPixel(nextPosition, userInfo, 0);
-                        assetHandle = sourceX & 0xFFFF;
-                        localLock = sourceY & 0xFFFF;
+                sourceColumn = sourceX >> 16; sourceRow = sourceY >> 16;
+                if ((sourceColumn >= 0) && (sourceColumn < imageWidth)) {
+                    if ((sourceRow >= 0) && (sourceRow < imageHeight)) {
+                        int compactColumns = destination.GetNthPixel(destinationIndex, destinationPixel, 0);
+                        fractionX = sourceX & 0xFFFF;
+                        fractionY = sourceY & 0xFFFF;
                         // Each neighbour is fetched as a single channel into its own slot of one
                         // four-byte buffer.
-                        GetClampedPixel(image, mapControl, tempSession, 1, mediaBlock, mediaHandle, containers, 0);
-                        GetClampedPixel(image, mapControl, tempSession, 1, mediaBlock + 1, mediaHandle, containers, 1);
-                        GetClampedPixel(image, mapControl, tempSession, 1, mediaBlock, mediaHandle + 1, containers, 2);
-                        GetClampedPixel(image, mapControl, tempSession, 1, mediaBlock + 1, mediaHandle + 1, containers, 3);
+                        GetClampedPixel(image, imageWidth, imageHeight, 1, sourceColumn, sourceRow, containers, 0);
+                        GetClampedPixel(image, imageWidth, imageHeight, 1, sourceColumn + 1, sourceRow, containers, 1);
+                        GetClampedPixel(image, imageWidth, imageHeight, 1, sourceColumn, sourceRow + 1, containers, 2);
+                        GetClampedPixel(image, imageWidth, imageHeight, 1, sourceColumn + 1, sourceRow + 1, containers, 3);
                         previousRoot = ColorMath.Scale(
-                            ColorMath.Widen(Bilerp(containers[0], containers[1], containers[2], containers[3], assetHandle, localLock)), loadFrame);
+                            ColorMath.Widen(Bilerp(containers[0], containers[1], containers[2], containers[3], fractionX, fractionY)), loadFrame);
 
                         // Colour channels move toward the mask colour. The last destination
                         // channel is handled after the loop with 255 as its target, so alpha
                         // builds up toward opaque.
-                        for (currentFormat = 0; currentFormat < availableTransfer - 1; currentFormat++) {
-                            userInfo[currentFormat] = (byte)ColorMath.Lerp(maskColor[maskColorOffset + currentFormat], userInfo[currentFormat], previousRoot);
+                        for (currentFormat = 0; currentFormat < components - 1; currentFormat++) {
+                            destinationPixel[currentFormat] = (byte)ColorMath.Lerp(maskColor[maskColorOffset + currentFormat], destinationPixel[currentFormat], previousRoot);
                         }
-                        userInfo[currentFormat] = (byte)ColorMath.Lerp(255, userInfo[currentFormat], previousRoot);
-                        destination.SetNthPixel(nextPosition, userInfo, 0);
+                        destinationPixel[currentFormat] = (byte)ColorMath.Lerp(255, destinationPixel[currentFormat], previousRoot);
+                        destination.SetNthPixel(destinationIndex, destinationPixel, 0);
                     }
                 }
-                nextPosition++;
+                destinationIndex++;
                 sourceX += stepX;
                 sourceY += stepY;
             }
@@ -508,33 +508,33 @@ namespace Mivoza.Pdf.Render.NetStandard {
         /// </summary>
         private static void DrawMask (PdfRenderingSurface destination, int x, int y, PdfRenderingSurface image, int sourceX, int sourceY, int stepX, int stepY, int count, byte[] maskColor, int maskColorOffset, bool isRectilinear) {
             int currentFormat;
-            int availableTransfer = destination.BuildControl;
-            int loadFrame = maskColor[maskColorOffset + availableTransfer - 1];
-            byte[] containers = new byte[availableTransfer];
-            byte[] propStoreParts = new byte[availableTransfer * count];
+            int components = destination.BuildControl;
+            int loadFrame = maskColor[maskColorOffset + components - 1];
+            byte[] containers = new byte[components];
+            byte[] propStoreParts = new byte[components * count];
             int propertyRespond = 0;
-            int nextPosition = ((y - destination.Y) * destination.Width) + (x - destination.X);
-            int mediaBlock, mediaHandle, categoryHandle;
+            int destinationIndex = ((y - destination.Y) * destination.Width) + (x - destination.X);
+            int sourceColumn, sourceRow, categoryHandle;
 
             int flagsAdapter = count;
-            int mapControl = image.Width;
-            int tempSession = image.Height;
+            int imageWidth = image.Width;
+            int imageHeight = image.Height;
 
-            destination.GetNthPixels(nextPosition, count, propStoreParts, 0);
+            destination.GetNthPixels(destinationIndex, count, propStoreParts, 0);
 
             while (flagsAdapter-- > 0) {
-                mediaBlock = sourceX >> 16; mediaHandle = sourceY >> 16;
-                if (mediaBlock >= 0) {
-                    if (mediaBlock < mapControl) {
-                        if (mediaHandle >= 0) {
-                            if (mediaHandle < tempSession) {
-                                int extractedProp = image.GetNthPixel((mediaHandle * mapControl) + mediaBlock, containers, 0);
+                sourceColumn = sourceX >> 16; sourceRow = sourceY >> 16;
+                if (sourceColumn >= 0) {
+                    if (sourceColumn < imageWidth) {
+                        if (sourceRow >= 0) {
+                            if (sourceRow < imageHeight) {
+                                int extractedProp = image.GetNthPixel((sourceRow * imageWidth) + sourceColumn, containers, 0);
                                 categoryHandle = ColorMath.Scale(
                                     ColorMath.Widen(containers[0]), loadFrame);
                                 // Colour channels are tinted toward the mask colour. The channel
                                 // left at the loop's end index is the alpha, which moves toward
                                 // 255.
-                                for (currentFormat = 0; currentFormat < availableTransfer - 1; currentFormat++) {
+                                for (currentFormat = 0; currentFormat < components - 1; currentFormat++) {
                                     propStoreParts[propertyRespond + currentFormat] = (byte)ColorMath.Lerp(maskColor[maskColorOffset + currentFormat], propStoreParts[propertyRespond + currentFormat], categoryHandle);
                                 }
                                 propStoreParts[propertyRespond + currentFormat] = (byte)ColorMath.Lerp(255, propStoreParts[propertyRespond + currentFormat], categoryHandle);
@@ -542,13 +542,13 @@ namespace Mivoza.Pdf.Render.NetStandard {
                         }
                     }
                 }
-                propertyRespond += availableTransfer;
+                propertyRespond += components;
                 sourceX += stepX;
                 sourceY += stepY;
             }
             // The pixel count written back equals the count read at the start, because the buffer
             // holds exactly that many pixels.
-            destination.SetNthPixels(nextPosition, propStoreParts.Length / availableTransfer, propStoreParts, 0);
+            destination.SetNthPixels(destinationIndex, propStoreParts.Length / components, propStoreParts, 0);
         }
 
         /// <summary>
