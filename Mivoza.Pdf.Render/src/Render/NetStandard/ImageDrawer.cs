@@ -644,116 +644,116 @@ namespace Mivoza.Pdf.Render.NetStandard {
             }
 
             // Set only for a pure axis-aligned scale without rotation or skew.
-            bool localCase = ((matrix.M11 != 0.0 && matrix.M12 == 0.0 && matrix.M21 == 0.0 && matrix.M22 != 0.0));
-            bool localState = false;
+            bool isRectilinear = ((matrix.M11 != 0.0 && matrix.M12 == 0.0 && matrix.M21 == 0.0 && matrix.M22 != 0.0));
+            bool smooth = false;
             // Smoothing is chosen when the matrix fails the test above, or when the picture is
             // drawn larger than its pixel size.
-            if (!MatrixHelper.IsRectilinear(matrix)) { localState = true; }
-            if (Math.Sqrt(matrix.M11 * matrix.M11 + matrix.M12 * matrix.M12) > image.Image.Width) { localState = true; }
-            if (Math.Sqrt(matrix.M21 * matrix.M21 + matrix.M22 * matrix.M22) > image.Image.Height) { localState = true; }
+            if (!MatrixHelper.IsRectilinear(matrix)) { smooth = true; }
+            if (Math.Sqrt(matrix.M11 * matrix.M11 + matrix.M12 * matrix.M12) > image.Image.Width) { smooth = true; }
+            if (Math.Sqrt(matrix.M21 * matrix.M21 + matrix.M22 * matrix.M22) > image.Image.Height) { smooth = true; }
 
             // A picture marked as not to be smoothed is still smoothed at up to twice its size.
             // Beyond that, pixels are kept sharp, so strong enlargement shows blocks rather than
             // blur.
             if (!image.Interpolate) {
-                if (Math.Sqrt(matrix.M11 * matrix.M11 + matrix.M12 * matrix.M12) > image.Image.Width * 2) { localState = false; }
-                if (Math.Sqrt(matrix.M21 * matrix.M21 + matrix.M22 * matrix.M22) > image.Image.Height * 2) { localState = false; }
+                if (Math.Sqrt(matrix.M11 * matrix.M11 + matrix.M12 * matrix.M12) > image.Image.Width * 2) { smooth = false; }
+                if (Math.Sqrt(matrix.M21 * matrix.M21 + matrix.M22 * matrix.M22) > image.Image.Height * 2) { smooth = false; }
             }
 
             // Maps the unit square (picture space) to device space and clips it, giving the rows
             // and columns that are actually written.
             double[] bounding = matrix.TransformRectangle(0.0, 0.0, 1.0, 1.0);
-            BoundingBox queryFilter = new BoundingBox(bounding[0], bounding[1], bounding[2], bounding[3]);
-            queryFilter = BoundingBox.Intersect(queryFilter, clipBounds);
+            BoundingBox drawBounds = new BoundingBox(bounding[0], bounding[1], bounding[2], bounding[3]);
+            drawBounds = BoundingBox.Intersect(drawBounds, clipBounds);
 
-            int fileQuery = queryFilter.X1;
-            int screenData = queryFilter.Y1;
-            int userSession = queryFilter.X2 - queryFilter.X1;
-            int globalMapping = queryFilter.Y2 - queryFilter.Y1;
+            int x = drawBounds.X1;
+            int y = drawBounds.Y1;
+            int width = drawBounds.X2 - drawBounds.X1;
+            int height = drawBounds.Y2 - drawBounds.Y1;
 
             // Builds the map from picture pixels to device pixels. The picture is scaled to the
             // unit square and flipped vertically (row 0 at the top), then the drawing matrix is
             // applied. Inverting this gives device-to-picture for sampling.
-            PdfMatrix tempStorage = new PdfMatrix();
-            tempStorage.Scale(1.0 / image.Image.Width, -1.0 / image.Image.Height);
-            tempStorage.Multiply(new PdfMatrix(1.0, 0.0, 0.0, 1.0, 0.0, 1.0), true);
-            tempStorage.Multiply(matrix, true);
-            tempStorage.Invert();
+            PdfMatrix deviceToImage = new PdfMatrix();
+            deviceToImage.Scale(1.0 / image.Image.Width, -1.0 / image.Image.Height);
+            deviceToImage.Multiply(new PdfMatrix(1.0, 0.0, 0.0, 1.0, 0.0, 1.0), true);
+            deviceToImage.Multiply(matrix, true);
+            deviceToImage.Invert();
 
             // The inverse terms are turned into 16.16 fixed-point steps: moving one device pixel
             // right or down adds these amounts to the source coordinates.
-            int requestUser = (int)(tempStorage.M11 * 65536.0);
-            int requestLb = (int)(tempStorage.M12 * 65536.0);
-            int requestAuto = (int)(tempStorage.M21 * 65536.0);
-            int requestAdmin = (int)(tempStorage.M22 * 65536.0);
+            int stepX = (int)(deviceToImage.M11 * 65536.0);
+            int stepY = (int)(deviceToImage.M12 * 65536.0);
+            int rowStepX = (int)(deviceToImage.M21 * 65536.0);
+            int rowStepY = (int)(deviceToImage.M22 * 65536.0);
 
             // Source coordinate for the first pixel of the first row. Adding half a step in each
             // direction samples at pixel centres. For example, with a step of 65536 the offset is
             // (65536 + 0) >> 1 = 32768, which is half a source pixel.
-            int trackingItem = (int)((requestUser * fileQuery) + (requestAuto * screenData) + (tempStorage.TX * 65536.0) + ((requestUser + requestAuto) >> 1));
-            int resourceObject = (int)((requestLb * fileQuery) + (requestAdmin * screenData) + (tempStorage.TY * 65536.0) + ((requestLb + requestAdmin) >> 1));
+            int sourceX = (int)((stepX * x) + (rowStepX * y) + (deviceToImage.TX * 65536.0) + ((stepX + rowStepX) >> 1));
+            int sourceY = (int)((stepY * x) + (rowStepY * y) + (deviceToImage.TY * 65536.0) + ((stepY + rowStepY) >> 1));
 
-            ImageRowDrawer setupNode = null;
+            ImageRowDrawer drawRow = null;
             // Grey-plus-alpha routines need a four-channel destination. Any other destination uses
             // the general routines.
             if (destination.BuildControl == 4) {
                 if (image.Image.BuildControl == 2) {
-                    if (localState) {
-                        setupNode = DrawSmoothGrayAlphaRow;
+                    if (smooth) {
+                        drawRow = DrawSmoothGrayAlphaRow;
                     }
                     else {
-                        setupNode = DrawGrayAlphaRow;
+                        drawRow = DrawGrayAlphaRow;
                     }
                 }
                 else {
-                    if (localState) {
+                    if (smooth) {
                         if (maskColor == null) {
-                            setupNode = DrawSmoothColorRow;
+                            drawRow = DrawSmoothColorRow;
                         }
                         else {
-                            setupNode = DrawSmoothMaskRow;
+                            drawRow = DrawSmoothMaskRow;
                         }
                     }
                     else {
                         if (maskColor == null) {
-                            setupNode = DrawColorRow;
+                            drawRow = DrawColorRow;
                         }
                         else {
-                            setupNode = DrawMaskRow;
+                            drawRow = DrawMaskRow;
                         }
                     }
                 }
             }
             else {
-                if (localState) {
+                if (smooth) {
                     if (maskColor == null) {
-                        setupNode = DrawSmoothColorRow;
+                        drawRow = DrawSmoothColorRow;
                     }
                     else {
-                        setupNode = DrawSmoothMaskRow;
+                        drawRow = DrawSmoothMaskRow;
                     }
                 }
                 else {
                     if (maskColor == null) {
-                        setupNode = DrawColorRow;
+                        drawRow = DrawColorRow;
                     }
                     else {
-                        setupNode = DrawMaskRow;
+                        drawRow = DrawMaskRow;
                     }
                 }
             }
 
-            PdfRenderingSurface renderTask = image.Image;
+            PdfRenderingSurface imageSurface = image.Image;
 
             // Each row starts at the saved fixed-point point. Moving down a row advances it by the
             // vertical step, and the routine then walks across the row by the horizontal step.
-            while (globalMapping-- > 0) {
+            while (height-- > 0) {
 
-                setupNode(destination, fileQuery, screenData, renderTask, trackingItem, resourceObject, requestUser, requestLb, userSession, opacity, maskColor, maskColorOffset, localCase);
+                drawRow(destination, x, y, imageSurface, sourceX, sourceY, stepX, stepY, width, opacity, maskColor, maskColorOffset, isRectilinear);
 
-                screenData++;
-                trackingItem += requestAuto;
-                resourceObject += requestAdmin;
+                y++;
+                sourceX += rowStepX;
+                sourceY += rowStepY;
             }
         }
 
