@@ -30,13 +30,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// One row buffer is allocated once and reused for every row. It is sized from the
 			// source's component count because GetSpan fills it from the source.
-			byte[] variableMap = new byte[width * source.BuildControl];
+			byte[] span = new byte[width * source.BuildControl];
 
 			while (height-- > 0)
 			{
-				source.GetSpan(x - source.X, y - source.Y, width, variableMap, 0);
+				source.GetSpan(x - source.X, y - source.Y, width, span, 0);
 
-				CompositeSpan(destination, x, y, variableMap, 0, destination.BuildControl, width, opacity, buffer);
+				CompositeSpan(destination, x, y, span, 0, destination.BuildControl, width, opacity, buffer);
 
 				y++;
 			}
@@ -62,23 +62,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (width == 0 || height == 0)
 				return;
 
-			byte[] variableMap = new byte[width * source.BuildControl];
+			byte[] span = new byte[width * source.BuildControl];
 
 			while (height-- > 0)
 			{
 				// The offset is subtracted again so the read uses the source's own coordinates for
 				// the same destination pixel.
-				source.GetSpan(x - source.X - offsetX, y - source.Y - offsetY, width, variableMap, 0);
+				source.GetSpan(x - source.X - offsetX, y - source.Y - offsetY, width, span, 0);
 
 				// Without a colour space the source is composited at full opacity (255). With one,
 				// the bytes are used as coverage for the fill colour.
 				if (destination.ColorSpace != null)
 				{
-					FillSpan(destination, x, y, variableMap, 0, destination.BuildControl, width, colorBuffer);
+					FillSpan(destination, x, y, span, 0, destination.BuildControl, width, colorBuffer);
 				}
 				else
 				{
-					CompositeSpan(destination, x, y, variableMap, 0, destination.BuildControl, width, 255, colorBuffer);
+					CompositeSpan(destination, x, y, span, 0, destination.BuildControl, width, 255, colorBuffer);
 				}
 				y++;
 			}
@@ -101,14 +101,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (width == 0 || height == 0)
 				return;
 
-			byte[] variableMap = new byte[width * source.BuildControl];
+			byte[] span = new byte[width * source.BuildControl];
 
 
 			while (height-- > 0)
 			{
-				source.GetSpan(x - source.X, y - source.Y, width, variableMap, 0);
+				source.GetSpan(x - source.X, y - source.Y, width, span, 0);
 
-				CompositeSpan(destination, x, y, variableMap, 0, destination.BuildControl, width, opacity, colorBuffer);
+				CompositeSpan(destination, x, y, span, 0, destination.BuildControl, width, opacity, colorBuffer);
 
 				y++;
 			}
@@ -141,9 +141,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int source = color[0];
 			int ta = 0;
 
-			byte[] variableMap = new byte[width * 2];
+			byte[] span = new byte[width * 2];
 
-			destination.GetSpan(x - destination.X, y - destination.Y, width, variableMap, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, width, span, 0);
 
 			for (int i = 0; i < width; i++)
 			{
@@ -161,20 +161,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 						// Linear interpolation from the destination toward the colour: d + (s - d)
 						// * t / 256. For example, s = 200, d = 100, t = 128 gives (100 * 128 +
 						// 25600) >> 8 = 150.
-						variableMap[2 * i] = (byte)(((source - variableMap[2 * i]) * ta + (variableMap[2 * i] << 8)) >> 8);
+						span[2 * i] = (byte)(((source - span[2 * i]) * ta + (span[2 * i] << 8)) >> 8);
 
 						// Alpha is interpolated toward fully opaque in the same way.
-						variableMap[2 * i + 1] = (byte)(((255 - variableMap[2 * i + 1]) * ta + (variableMap[2 * i + 1] << 8)) >> 8);
+						span[2 * i + 1] = (byte)(((255 - span[2 * i + 1]) * ta + (span[2 * i + 1] << 8)) >> 8);
 					}
 					else
 					{
-						variableMap[2 * i] = (byte)source;
-						variableMap[2 * i + 1] = (byte)255;
+						span[2 * i] = (byte)source;
+						span[2 * i + 1] = (byte)255;
 					}
 				}
 			}
 
-			destination.SetSpan(x - destination.X, y - destination.Y, width, variableMap, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, width, span, 0);
 		}
 
 		static public void FillSpanRgba(PdfRenderingSurface destination, int x, int y, byte[] coverage, int coverageOffset, int width, byte[] color)
@@ -186,9 +186,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			int ta = 0;
 
-			byte[] variableMap = new byte[width * 4];
+			byte[] span = new byte[width * 4];
 
-			destination.GetSpan(x - destination.X, y - destination.Y, width, variableMap, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, width, span, 0);
 
 			for (int i = 0; i < width; i++)
 			{
@@ -202,27 +202,27 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// 256" test used in the 2-component fill.
 					if (ta < 256)
 					{
-						variableMap[4 * i] = (byte)(((r - variableMap[4 * i]) * ta + (variableMap[4 * i] << 8)) >> 8);
+						span[4 * i] = (byte)(((r - span[4 * i]) * ta + (span[4 * i] << 8)) >> 8);
 
-						variableMap[4 * i + 1] = (byte)(((g - variableMap[4 * i + 1]) * ta + (variableMap[4 * i + 1] << 8)) >> 8);
+						span[4 * i + 1] = (byte)(((g - span[4 * i + 1]) * ta + (span[4 * i + 1] << 8)) >> 8);
 
-						variableMap[4 * i + 2] = (byte)(((b - variableMap[4 * i + 2]) * ta + (variableMap[4 * i + 2] << 8)) >> 8);
+						span[4 * i + 2] = (byte)(((b - span[4 * i + 2]) * ta + (span[4 * i + 2] << 8)) >> 8);
 
-						variableMap[4 * i + 3] = (byte)(((255 - variableMap[4 * i + 3]) * ta + (variableMap[4 * i + 3] << 8)) >> 8);
+						span[4 * i + 3] = (byte)(((255 - span[4 * i + 3]) * ta + (span[4 * i + 3] << 8)) >> 8);
 					}
 					else
 					{
 						// At full coverage the colour bytes are copied directly instead of
 						// interpolated.
-						variableMap[4 * i] = color[0];
-						variableMap[4 * i + 1] = color[1];
-						variableMap[4 * i + 2] = color[2];
-						variableMap[4 * i + 3] = (byte)255;
+						span[4 * i] = color[0];
+						span[4 * i + 1] = color[1];
+						span[4 * i + 2] = color[2];
+						span[4 * i + 3] = (byte)255;
 					}
 				}
 			}
 
-			destination.SetSpan(x - destination.X, y - destination.Y, width, variableMap, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, width, span, 0);
 		}
 
 		/// <summary>
