@@ -16,13 +16,13 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Entry point that forwards unchanged to FillScanlines.
         /// </summary>
-        internal static void Fill(Rasterizer editor, PdfFillMode fillMode,
+        internal static void Fill(Rasterizer rasterizer, PdfFillMode fillMode,
             BoundingBox bounds, PdfRenderingSurface surface, byte[] color, bool fillFull)
         {
-            FillScanlines(editor, fillMode, bounds, surface, color, fillFull);
+            FillScanlines(rasterizer, fillMode, bounds, surface, color, fillFull);
         }
 
-        internal static void FillScanlines(Rasterizer editor,
+        internal static void FillScanlines(Rasterizer rasterizer,
           PdfFillMode fillMode,
             BoundingBox bounds,
               PdfRenderingSurface surface,
@@ -32,15 +32,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             int y, cellY, edgeIndex;
             byte[] scanLine = new byte[256 * 256];
             // r_xStart
-            int xStart = editor.subPixelBounds.X1 < 0 ? (editor.subPixelBounds.X1 - 17 + 1) / 17 : editor.subPixelBounds.X1 / 17;
+            int xStart = rasterizer.subPixelBounds.X1 < 0 ? (rasterizer.subPixelBounds.X1 - 17 + 1) / 17 : rasterizer.subPixelBounds.X1 / 17;
             // r_xEnd
-            int xEnd = (editor.subPixelBounds.X2 < 0 ? (editor.subPixelBounds.X2 - 17 + 1) / 17 : editor.subPixelBounds.X2 / 17) + 1;
+            int xEnd = (rasterizer.subPixelBounds.X2 < 0 ? (rasterizer.subPixelBounds.X2 - 17 + 1) / 17 : rasterizer.subPixelBounds.X2 / 17) + 1;
 
             // r_xStartFixed
             int xStartFixed = xStart * 17;
             int offset = bounds.X1 - xStart;
             int width = bounds.X2 - bounds.X1;
-            if (editor.edges.Count == 0)
+            if (rasterizer.edges.Count == 0)
             {
                 return;
             }
@@ -50,55 +50,55 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte[] coverage = new byte[xEnd - xStart + 1];
             int[] deltas = new int[xEnd - xStart + 1];
             edgeIndex = 0;
-            y = editor.edges[0].firstRow;
+            y = rasterizer.edges[0].firstRow;
             // Floor division by 15, so negative y still maps to the row below zero rather than
             // rounding toward it.
             cellY = y < 0 ? (y - 15 + 1) / 15 : y / 15;
             // Runs while edges are active or edges remain to be activated, so rows with no active
             // edges end the loop once all edges are consumed.
-            while (editor.activeEdges.Count > 0 || edgeIndex < editor.edges.Count)
+            while (rasterizer.activeEdges.Count > 0 || edgeIndex < rasterizer.edges.Count)
             {
                 int row = y < 0 ? (y - 15 + 1) / 15 : y / 15;
                 // A pixel row is flushed only when y crosses into a new row, and only if that row
                 // lies inside the vertical bounds.
                 if ((row != cellY) && ((cellY >= bounds.Y1) && (cellY < bounds.Y2)))
                 {
-                    UpdateActivator(coverage, deltas, offset + width, fillFull);
-                    DisposeSymbol(surface, xStart + offset, cellY, coverage, offset, width, color, scanLine);
+                    AccumulateCoverage(coverage, deltas, offset + width, fillFull);
+                    PaintRow(surface, xStart + offset, cellY, coverage, offset, width, color, scanLine);
                     // Only the used prefix is cleared, because later rows accumulate into the same
                     // array.
                     System.Array.Clear(deltas, 0, offset + width);
                 }
                 cellY = row;
-                editor.MoveToRow(y, ref edgeIndex);
+                rasterizer.MoveToRow(y, ref edgeIndex);
                 if ((cellY >= bounds.Y1) && (cellY < bounds.Y2))
                 {
                     if (fillMode == PdfFillMode.EvenOdd)
                     {
-                        ConnectRegistry(editor, deltas, xStartFixed);
+                        AddEvenOddSpans(rasterizer, deltas, xStartFixed);
                     }
                     else
                     {
-                        BatchBuildMenu(editor, deltas, xStartFixed);
+                        AddNonZeroSpans(rasterizer, deltas, xStartFixed);
                     }
                 }
-                editor.StepRow();
+                rasterizer.StepRow();
                 // With active edges, every sub-pixel row is stepped through. Otherwise y jumps
                 // straight to the next edge's start, skipping empty rows.
-                if (editor.activeEdges.Count > 0)
+                if (rasterizer.activeEdges.Count > 0)
                 {
                     y++;
                 }
-                else if (edgeIndex < editor.edges.Count)
+                else if (edgeIndex < rasterizer.edges.Count)
                 {
-                    y = editor.edges[edgeIndex].firstRow;
+                    y = rasterizer.edges[edgeIndex].firstRow;
                 }
             }
             // The last row never sees a row change inside the loop, so it is flushed here.
             if ((cellY >= bounds.Y1) && (cellY < bounds.Y2))
             {
-                UpdateActivator(coverage, deltas, offset + width, fillFull);
-                DisposeSymbol(surface, xStart + offset, cellY, coverage, offset, width, color, scanLine);
+                AccumulateCoverage(coverage, deltas, offset + width, fillFull);
+                PaintRow(surface, xStart + offset, cellY, coverage, offset, width, color, scanLine);
             }
         }
 
@@ -106,27 +106,27 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Nonzero winding: a span opens when the winding leaves zero and closes when it returns to
         /// zero.
         /// </summary>
-        internal static void BatchBuildMenu(Rasterizer editor, int[] delta, int x_start)
+        internal static void AddNonZeroSpans(Rasterizer rasterizer, int[] delta, int x_start)
         {
             int winding = 0;
             int spanStart = 0;
-            for (int index = 0; index < editor.activeEdges.Count; index++)
+            for (int index = 0; index < rasterizer.activeEdges.Count; index++)
             {
                 if (winding == 0)
                 {
-                    if ((winding + editor.activeEdges[index].direction) != 0)
+                    if ((winding + rasterizer.activeEdges[index].direction) != 0)
                     {
-                        spanStart = editor.activeEdges[index].x;
+                        spanStart = rasterizer.activeEdges[index].x;
                     }
                 }
-                if ((winding != 0) && ((winding + editor.activeEdges[index].direction) == 0))
+                if ((winding != 0) && ((winding + rasterizer.activeEdges[index].direction) == 0))
                 {
                     int startCell;
                     int startRemainder;
                     int endCell;
                     int endRemainder;
                     int x0 = spanStart;
-                    int x1 = editor.activeEdges[index].x;
+                    int x1 = rasterizer.activeEdges[index].x;
                     if (x0 != x1)
                     {
                         x0 -= x_start;
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                     }
                 }
-                winding += editor.activeEdges[index].direction;
+                winding += rasterizer.activeEdges[index].direction;
             }
         }
 
@@ -161,15 +161,15 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Even-odd rule: crossings pair up in order, each odd crossing closing the span opened by
         /// the one before.
         /// </summary>
-        internal static void ConnectRegistry(Rasterizer editor, int[] delta, int x_start)
+        internal static void AddEvenOddSpans(Rasterizer rasterizer, int[] delta, int x_start)
         {
             bool inside = false;
             int spanStart = 0;
-            for (int index = 0; index < editor.activeEdges.Count; index++)
+            for (int index = 0; index < rasterizer.activeEdges.Count; index++)
             {
                 if (!inside)
                 {
-                    spanStart = editor.activeEdges[index].x;
+                    spanStart = rasterizer.activeEdges[index].x;
                 }
                 else
                 {
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     int endCell;
                     int endRemainder;
                     int x0 = spanStart;
-                    int x1 = editor.activeEdges[index].x;
+                    int x1 = rasterizer.activeEdges[index].x;
                     if (x0 != x1)
                     {
                         x0 -= x_start;
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Prefix-sums the deltas into coverage bytes. The cast to byte wraps any sum above 255.
         /// </summary>
-        internal static void UpdateActivator(byte[] target, int[] delta, int n, bool fillFull)
+        internal static void AccumulateCoverage(byte[] target, int[] delta, int n, bool fillFull)
         {
             int sum = 0;
             int deltaIndex = 0;
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal static void DisposeSymbol(PdfRenderingSurface surface, int x, int cy,
+        internal static void PaintRow(PdfRenderingSurface surface, int x, int cy,
             byte[] bitmap, int offset, int width,
             byte[] color, byte[] scanLine)
         {
