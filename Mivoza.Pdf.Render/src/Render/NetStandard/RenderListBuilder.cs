@@ -63,10 +63,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double num = MatrixHelper.GetScale(matrix);
 			// The flattening tolerance is scaled so that tolerance times num stays 0.3. For
 			// example, num 2 gives 0.15.
-			double iyoFlattenLength = 0.3 / num;
-			Rasterizer processEditor = new Rasterizer();
+			double flatness = 0.3 / num;
+			Rasterizer rasterizer = new Rasterizer();
 			// The editor gets a ±999999 bounding box before any path segments are passed to it.
-			processEditor.BeginPath(new BoundingBox(-999999.0, -999999.0, 999999.0, 999999.0));
+			rasterizer.BeginPath(new BoundingBox(-999999.0, -999999.0, 999999.0, 999999.0));
 			if (isStroke)
 			{
 				double pixelAdjustedWidth = state.LineWidth;
@@ -82,22 +82,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// stroked as a solid line.
 				if (state.DashPattern != null && state.DashPattern.Length != 0)
 				{
-					processEditor.AddDashedStroke(path.Start, state, matrix, iyoFlattenLength, pixelAdjustedWidth);
+					rasterizer.AddDashedStroke(path.Start, state, matrix, flatness, pixelAdjustedWidth);
 				}
 				else
 				{
-					processEditor.AddStroke(path.Start, state, matrix, iyoFlattenLength, pixelAdjustedWidth);
+					rasterizer.AddStroke(path.Start, state, matrix, flatness, pixelAdjustedWidth);
 				}
 			}
 			else
 			{
 				// When not stroking, the path is only flattened. Line width and graphics state are
 				// not used.
-				processEditor.AddFill(path.Start, matrix, iyoFlattenLength);
+				rasterizer.AddFill(path.Start, matrix, flatness);
 			}
 			// This runs after the path has been fed in and before SaveToolbar is read.
-			processEditor.EndPath();
-			return processEditor.PixelBounds.ToArray();
+			rasterizer.EndPath();
+			return rasterizer.PixelBounds.ToArray();
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
