@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// not used.
 				rasterizer.AddFill(path.Start, matrix, flatness);
 			}
-			// This runs after the path has been fed in and before SaveToolbar is read.
+			// This runs after the path has been fed in and before PixelBounds is read.
 			rasterizer.EndPath();
 			return rasterizer.PixelBounds.ToArray();
 		}
