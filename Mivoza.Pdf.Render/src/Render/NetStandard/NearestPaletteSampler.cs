@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				int fy = 0;
 				interpolator.GetPosition(ref fx, ref fy);
 
-				// There is no half-pixel subtraction here. The 0.5 added in SaveToolbar already
+				// There is no half-pixel subtraction here. The 0.5 added in BeginSpan already
 				// centres the sample, so flooring picks the texel that contains it.
 				var x = fx >> I;
 				var y = fy >> I;

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Drawing pass that passes each finished drawing step on to the tile renderer. Every override
 	/// keeps the same order: run the base step, hand tail and the stored settings to
-	/// tileRenderer.NavigateMemory, then reset tail to head.
+	/// tileRenderer.RenderNodes, then reset tail to head.
 	/// </summary>
 	internal class TileRenderListBuilder : RenderListBuilder
 	{

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Rendering.Core
 	internal static class GraphicPathCommand
 	{
 		/// <summary>
-		/// A placeholder first item with no points; it draws nothing and DetachDatabase drops it
+		/// A placeholder first item with no points; it draws nothing and RemoveFirstItem drops it
 		/// once the real items follow.
 		/// </summary>
 		internal const byte Unknown = GraphicPathItem.CmdStop;
