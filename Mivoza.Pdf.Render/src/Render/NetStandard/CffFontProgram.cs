@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal CffFontProgram()
 		{
-			this.sessionCollection = FontProgramKind.userDataLength;
+			this.kind = FontProgramKind.userDataLength;
 		}
 
 		/// <summary>
@@ -67,11 +67,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			double[] matrix = top.ContainsKey(1207) ? top[1207] : new double[] { 0.001, 0, 0, 0.001, 0, 0 };
 			this.fontMatrix = new PdfMatrix(matrix[0], matrix[1], matrix[2], matrix[3], matrix[4], matrix[5]);
-			this.CloseResource = (ushort)Math.Max(1, Math.Round(1 / Math.Abs(matrix[0] == 0 ? 0.001 : matrix[0])));
+			this.UnitsPerEm = (ushort)Math.Max(1, Math.Round(1 / Math.Abs(matrix[0] == 0 ? 0.001 : matrix[0])));
 
 			int charStringsOffset = (int)top[17][0];
 			this.charStrings = ReadIndex(this.data, ref charStringsOffset);
-			this.ToggleBuilder = this.charStrings.Count;
+			this.GlyphCount = this.charStrings.Count;
 
 			if (this.isCidFont)
 			{
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Glyph ID of a code in the font's built-in encoding.
 		/// </summary>
-		internal override int NavigateMenu(int code)
+		internal override int MapCodeToGlyphId(int code)
 		{
 			if (this.codeToGid != null && code >= 0 && code < this.codeToGid.Length)
 			{
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Glyph ID of a glyph name from the charset, or 0.
 		/// </summary>
-		internal override int DisposePane(string name)
+		internal override int GetGlyphIdByName(string name)
 		{
 			int gid;
 			if (name != null && this.gidByName != null && this.gidByName.TryGetValue(name, out gid))
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// The outline of a glyph (a CID for CID-keyed fonts) in a unit em.
 		/// </summary>
-		protected override GlyphDefinition DisposeAddin(int glyphCode)
+		protected override GlyphDefinition LoadGlyph(int glyphCode)
 		{
 			GlyphDefinition glyph = new GlyphDefinition();
 			int gid = glyphCode;
@@ -152,13 +152,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			interpreter.Run(this.charStrings[gid], 0);
 			if (interpreter.Open)
 			{
-				path.RemoveConfig();
+				path.ClosePath();
 			}
-			path.DetachDatabase();
+			path.RemoveFirstItem();
 
 			// The font matrix maps glyph space to a unit em.
-			path.BuildControl(new PdfMatrix(this.fontMatrix));
-			glyph.DisconnectSelection.Add(path);
+			path.Transform(new PdfMatrix(this.fontMatrix));
+			glyph.Paths.Add(path);
 			return glyph;
 		}
 
@@ -283,10 +283,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.codeToGid = new int[256];
 			if (offset <= 1)
 			{
-				string[] standardNames = EncodingGlyphNames.generatorAvailable;
+				string[] standardNames = EncodingGlyphNames.StandardNames;
 				for (int code = 0; code < 256; code++)
 				{
-					this.codeToGid[code] = this.DisposePane(standardNames[code]);
+					this.codeToGid[code] = this.GetGlyphIdByName(standardNames[code]);
 				}
 				return;
 			}
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					int code = this.data[p];
 					string name = StringOf(Card16(this.data, p + 1), strings);
-					this.codeToGid[code] = this.DisposePane(name);
+					this.codeToGid[code] = this.GetGlyphIdByName(name);
 					p += 3;
 				}
 			}
@@ -486,11 +486,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (this.Open)
 				{
-					this.path.RemoveConfig();
+					this.path.ClosePath();
 				}
 				this.x += dx;
 				this.y += dy;
-				this.path.FreePlugin(this.x, this.y);
+				this.path.MoveTo(this.x, this.y);
 				this.Open = true;
 			}
 
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				this.x += dx;
 				this.y += dy;
-				this.path.Uncheck(this.x, this.y);
+				this.path.LineTo(this.x, this.y);
 			}
 
 			private void CurveTo(double dxa, double dya, double dxb, double dyb, double dxc, double dyc)
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				double xb = xa + dxb, yb = ya + dyb;
 				this.x = xb + dxc;
 				this.y = yb + dyc;
-				this.path.AttachStub(xa, ya, xb, yb, this.x, this.y);
+				this.path.CurveTo(xa, ya, xb, yb, this.x, this.y);
 			}
 
 			/// <summary>
@@ -734,14 +734,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					return;
 				}
-				int gid = this.font.DisposePane(EncodingGlyphNames.generatorAvailable[standardCode]);
+				int gid = this.font.GetGlyphIdByName(EncodingGlyphNames.StandardNames[standardCode]);
 				if (gid <= 0 || gid >= this.font.charStrings.Count)
 				{
 					return;
 				}
 				if (this.Open)
 				{
-					this.path.RemoveConfig();
+					this.path.ClosePath();
 					this.Open = false;
 				}
 				Type2Interpreter part = new Type2Interpreter(this.font, this.localSubrs, this.path);
@@ -751,7 +751,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				part.Run(this.font.charStrings[gid], level + 1);
 				if (part.Open)
 				{
-					this.path.RemoveConfig();
+					this.path.ClosePath();
 				}
 			}
 

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Loads a simple font. Returns null when no font program could be loaded, so callers must
         /// handle a missing font.
         /// </summary>
-        internal static RenderFont ToggleToolbox(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
+        internal static RenderFont LoadSimpleFont(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
         {
             var baseFont = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Loads a composite (Type 0) font through its first descendant CID font. Returns null when
         /// the descendant is missing or is not CIDFontType0 or CIDFontType2.
         /// </summary>
-        internal static RenderFont DisconnectSelection(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
+        internal static RenderFont LoadCompositeFont(PdfCosDictionary fontDictionary, PdfFontSubstitution substitution)
         {
             
             //Type 0(composite) fonts must have DescendantFonts.
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (font.SharedProgram.Program != null)
             {
-                font.Flags = font.SharedProgram.Program.PrintAddin;
+                font.Flags = font.SharedProgram.Program.Flags;
             }
         }
 
@@ -275,22 +275,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // The first record is the default when none of the preferred platform/encoding pairs
             // is found.
-            if (fontProgram.FreeStore != null && fontProgram.FreeStore.Length > 0)
+            if (fontProgram.EncodingRecords != null && fontProgram.EncodingRecords.Length > 0)
             {
-                encodingTable = fontProgram.FreeStore[0];
+                encodingTable = fontProgram.EncodingRecords[0];
             }
 
             var fontKind = fontProgram.Kind;
 
-            if (fontProgram.FreeStore != null)
+            if (fontProgram.EncodingRecords != null)
             {
                 index = 0;
 
                 // There is no break in this loop, so the last matching record wins. For example, a
                 // (1,0) record followed by a (3,1) record selects (3,1).
-                while (index < fontProgram.FreeStore.Length)
+                while (index < fontProgram.EncodingRecords.Length)
                 {
-                    var record = fontProgram.FreeStore[index];
+                    var record = fontProgram.EncodingRecords[index];
 
                     // Platform IDs 3/1, 1/0 and 3/0 are the standard TrueType cmap pairs (Windows
                     // Unicode, Macintosh Roman, Windows Symbol). Platform 7 is accepted only for
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             if (encodingTable != null)
             {
                
-                fontProgram.GenerateConfig = encodingTable;
+                fontProgram.CurrentEncodingRecord = encodingTable;
             }
 
             var code = 0;
@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // A named encoding replaces the whole table. In an encoding dictionary,
                 // Differences are applied on top of BaseEncoding.
-                glyphNames = EncodingGlyphNames.JoinProcess(encodingName.Value);
+                glyphNames = EncodingGlyphNames.GetNames(encodingName.Value);
             }
             else
             {
@@ -359,11 +359,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (baseEncoding != null)
                     {
-                        glyphNames = EncodingGlyphNames.JoinProcess(baseEncoding.Value);
+                        glyphNames = EncodingGlyphNames.GetNames(baseEncoding.Value);
                     }
                     else if (!font.IsEmbedded && !isSymbolic)
                     {
-                        glyphNames = EncodingGlyphNames.JoinProcess("/StandardEncoding");
+                        glyphNames = EncodingGlyphNames.GetNames("/StandardEncoding");
                     }
 
                     var differences = encodingDictionary[PdfNames.Differences] as PdfCosArray;
@@ -408,15 +408,15 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                     else if (!font.IsEmbedded && !isSymbolic)
                     {
-                        glyphNames = EncodingGlyphNames.JoinProcess("/StandardEncoding");
+                        glyphNames = EncodingGlyphNames.GetNames("/StandardEncoding");
                     }
                     else if (font.SharedProgram.Program.SortFile == "Symbol")
                     {
-                        glyphNames = EncodingGlyphNames.JoinProcess("/Symbol");
+                        glyphNames = EncodingGlyphNames.GetNames("/Symbol");
                     }
                     else if (font.SharedProgram.Program.SortFile == "ZapfDingbats")
                     {
-                        glyphNames = EncodingGlyphNames.JoinProcess("/ZapfDingbats");
+                        glyphNames = EncodingGlyphNames.GetNames("/ZapfDingbats");
                     }
                 }
             }
@@ -487,7 +487,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     if (glyphNames[index] != null)
                     {
-                        glyphIds[index] = (ushort)fontProgram.DisposePane(glyphNames[index]);
+                        glyphIds[index] = (ushort)fontProgram.GetGlyphIdByName(glyphNames[index]);
                     }
                 }
             }
@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // A non-symbolic font with a Unicode (3,x) cmap maps each name to Unicode through
                 // the Adobe glyph list. An unknown name gives glyph 0 (.notdef).
-                if (!isSymbolic && fontProgram.GenerateConfig != null && fontProgram.GenerateConfig.PlatformID == 3)
+                if (!isSymbolic && fontProgram.CurrentEncodingRecord != null && fontProgram.CurrentEncodingRecord.PlatformID == 3)
                 {
                     index = 0;
 
@@ -516,7 +516,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                     }
                 }
-                else if (!isSymbolic && fontProgram.GenerateConfig != null && fontProgram.GenerateConfig.PlatformID == 1)
+                else if (!isSymbolic && fontProgram.CurrentEncodingRecord != null && fontProgram.CurrentEncodingRecord.PlatformID == 1)
                 {
                     index = 0;
 
@@ -527,11 +527,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                             // For a Mac cmap, the name's index in that 256-name table is used as
                             // the code. Index 0 or a missing name falls back to a lookup by glyph
                             // name.
-                            code = Array.IndexOf(EncodingGlyphNames.userDataLength, glyphNames[index]);
+                            code = Array.IndexOf(EncodingGlyphNames.MacRomanNames, glyphNames[index]);
 
                             if (code <= 0)
                             {
-                                glyphIds[index] = (ushort)fontProgram.DisposePane(glyphNames[index]);
+                                glyphIds[index] = (ushort)fontProgram.GetGlyphIdByName(glyphNames[index]);
                             }
                             else
                             {
@@ -540,7 +540,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                     }
                 }
-                else if (fontProgram.GenerateConfig == null || fontProgram.GenerateConfig.Encoding != PdfFontEncoding.MicrosoftSymbol)
+                else if (fontProgram.CurrentEncodingRecord == null || fontProgram.CurrentEncodingRecord.Encoding != PdfFontEncoding.MicrosoftSymbol)
                 {
                     index = 0;
 
@@ -548,7 +548,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     {
                         if (glyphNames[index] != null)
                         {
-                            glyphIds[index] = (ushort)fontProgram.DisposePane(glyphNames[index]);
+                            glyphIds[index] = (ushort)fontProgram.GetGlyphIdByName(glyphNames[index]);
                             // When the name lookup fails, the raw code is used against the cmap.
                             if (glyphIds[index] == 0)
                             {
@@ -576,7 +576,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                     }
 
-                    glyphNames[index] = EncodingGlyphNames.generatorAvailable[index];
+                    glyphNames[index] = EncodingGlyphNames.StandardNames[index];
                 }
             }
 
@@ -918,7 +918,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         /// <param name="fontDictionary">Font dictionary</param>
         /// <returns></returns>
-        internal static RenderFont InsertGroup(PdfCosDictionary fontDictionary)
+        internal static RenderFont LoadType3Font(PdfCosDictionary fontDictionary)
         {
             var font = new RenderFont { SharedProgram = SharedFontProgram.Load(null, "/Type3", "", 0, false, false, false) };
 

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     {
         private bool tiledRendering;
 
-        private PdfPage rootSession;
+        private PdfPage page;
         private int pageIndex;
         private List<PdfRenderingError> renderingErrors;
 
@@ -38,9 +38,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         private bool isDisposed;
 
-        internal PageRenderingContext(PdfPage rootSession, int pageIndex, List<PdfRenderingError> renderingErrors)
+        internal PageRenderingContext(PdfPage page, int pageIndex, List<PdfRenderingError> renderingErrors)
         {
-            this.rootSession = rootSession;
+            this.page = page;
             this.internalContentParsers = new List<RenderingContentParser>();
             isDisposed = false;
 
@@ -53,10 +53,10 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             // The CropBox is used when present and otherwise the MediaBox; both are normalized
             // through a bounding box before the transform is built.
-            PdfStandardRectangle visibleBox = rootSession.CropBox;
+            PdfStandardRectangle visibleBox = page.CropBox;
             if (visibleBox == null)
             {
-                visibleBox = rootSession.MediaBox;
+                visibleBox = page.MediaBox;
             }
 
             BoundingBox rootBounds = new BoundingBox(visibleBox.LLX, visibleBox.LLY, visibleBox.URX, visibleBox.URY);
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // it grows downward, and then applies the page rotation.
             resultingMatrix.Translate(-visibleBox.LLX, -visibleBox.URY);
             resultingMatrix.Multiply(PdfMatrix.ScaledMatrix(scaleX, -scaleY), true);
-            resultingMatrix.Multiply(PdfMatrix.RotatedMatrix(rootSession.Rotation), true);
+            resultingMatrix.Multiply(PdfMatrix.RotatedMatrix(page.Rotation), true);
 
             // Either option turns on tiled rendering. RenderContent later resets the flag from the
             // Quadrifoglio option alone.
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     // With a tile renderer in tiled mode, the renderer supplies the page matrix
                     // and the one built above is replaced.
-                    resultingMatrix = tileRenderer.GraphicRenderer.GetRenderingMatrix(visibleBox.LLX, visibleBox.LLY, visibleBox.URX, visibleBox.URY, rootSession.Rotation);
+                    resultingMatrix = tileRenderer.GraphicRenderer.GetRenderingMatrix(visibleBox.LLX, visibleBox.LLY, visibleBox.URX, visibleBox.URY, page.Rotation);
                 }
             }
 
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             imageDecoderContext.AlignStrideTo4Bytes = renderOptions.ContainsKey("AlignStrideTo4Bytes");
 
             PdfStream contentStream = null;
-            PdfCosArray contentsArray = rootSession.CosDictionary[PdfNames.Contents] as PdfCosArray;
+            PdfCosArray contentsArray = page.CosDictionary[PdfNames.Contents] as PdfCosArray;
 
             if (contentsArray != null)
             {
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else
             {
-                PdfCosStream pageCosStream = rootSession.CosDictionary[PdfNames.Contents] as PdfCosStream;
+                PdfCosStream pageCosStream = page.CosDictionary[PdfNames.Contents] as PdfCosStream;
                 if (pageCosStream != null)
                 {
                     contentStream = pageCosStream.DecodedStream;
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     RenderingContentParser contentParser = new RenderingContentParser(freeVectorGlyphsMap, pageIndex, renderingErrors);
                     contentParser.currentReason = fontSubstitution;
                     contentParser.RebuildView = imageDecoderContext;
-                    contentParser.Context = rootSession;
+                    contentParser.Context = page;
                     contentParser.EnableNode = errorHandling;
                     internalContentParsers.Add(contentParser);
 
@@ -222,28 +222,28 @@ namespace Mivoza.Pdf.Render.NetStandard
                 renderingSettings.RenderImages = true;
                 renderingSettings.RenderGraphics = true;
 
-                for (int i = 0; i < rootSession.Annotations.Count; i++)
+                for (int i = 0; i < page.Annotations.Count; i++)
                 {
                     if (isDisposed)
                     {
                         return contentServices.Head;
                     }
 
-                    if (rootSession.Annotations[i].Type == PdfAnnotationType.Widget)
+                    if (page.Annotations[i].Type == PdfAnnotationType.Widget)
                     {
                         // A widget is skipped when it is marked invisible or when form fields are
                         // off; the annotation Hidden and Invisible flags only apply to annotations
                         // that are not widgets.
-                        if (PdfFieldWidgetVisibility.Hidden == (rootSession.Annotations[i] as PdfFieldWidget).Visibility || !renderingSettings.RenderFormFields)
+                        if (PdfFieldWidgetVisibility.Hidden == (page.Annotations[i] as PdfFieldWidget).Visibility || !renderingSettings.RenderFormFields)
                             continue;
                     }
                     else
                     {
-                        if (!renderingSettings.RenderAnnotations || rootSession.Annotations[i].Hidden || rootSession.Annotations[i].Invisible)
+                        if (!renderingSettings.RenderAnnotations || page.Annotations[i].Hidden || page.Annotations[i].Invisible)
                             continue;
                     }
 
-                    RenderAnnotation(rootSession.Annotations[i]);
+                    RenderAnnotation(page.Annotations[i]);
                 }
 
                 // These flags are not restored when an exception leaves the try block or when a
@@ -446,19 +446,19 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             PdfMatrix ctm = new PdfMatrix(graphicsState.CTM);
             ctm.Multiply(resultingMatrix, true);
-            renderStateService.DisposeSymbol(graphicsState, ctm);
+            renderStateService.SaveGraphicsState(graphicsState, ctm);
         }
 
         private void RenderFillAndStrokeEvent(PdfRenderingGraphicsState graphicsState)
         {
             PdfMatrix ctm = new PdfMatrix(graphicsState.CTM);
             ctm.Multiply(resultingMatrix, true);
-            renderStateService.SaveToolbar(graphicsState, ctm);
+            renderStateService.RestoreGraphicsState(graphicsState, ctm);
         }
 
         private void RenderFillEvent(PdfRenderingGraphicsState graphicsState)
         {
-            renderStateService.JoinProcess(graphicsState);
+            renderStateService.SetBlendMode(graphicsState);
         }
 
         private void RenderStrokeEvent(GraphicPath path, PdfRenderingGraphicsState graphicsState, bool clip)
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     if (graphicsState.StrokePattern.Shading != null)
                     {
-                        double[] pathBounds = renderStateService.SplitPage(path, graphicsState, ctm, true);
+                        double[] pathBounds = renderStateService.ComputePathBounds(path, graphicsState, ctm, true);
 
                         // A stroke whose device bounds have no area is skipped, so no empty
                         // shading region is set up.
@@ -484,27 +484,27 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // The shading is painted inside a group clipped to the stroked outline.
                         // Save, clip, paint, restore and close must stay in this order, and the
                         // clip depth is lowered by one to match the clip that the restore removes.
-                        renderStateService.SearchView(pathBounds, graphicsState);
-                        renderStateService.DisposeSymbol(graphicsState, ctm);
-                        renderStateService.HideOptions(path, graphicsState, ctm);
-                        renderStateService.ResolveMemory(graphicsState.StrokePattern.Shading, graphicsState, resultingMatrix, false, true);
-                        renderStateService.RemoveConfig();
+                        renderStateService.BeginGroup(pathBounds, graphicsState);
+                        renderStateService.SaveGraphicsState(graphicsState, ctm);
+                        renderStateService.ClipStrokePath(path, graphicsState, ctm);
+                        renderStateService.FillShading(graphicsState.StrokePattern.Shading, graphicsState, resultingMatrix, false, true);
+                        renderStateService.EndClip();
                         graphicsState.ClipDepth--;
-                        renderStateService.SaveToolbar(graphicsState, ctm);
-                        renderStateService.ClearGroup(graphicsState);
+                        renderStateService.RestoreGraphicsState(graphicsState, ctm);
+                        renderStateService.EndGroup(graphicsState);
                     }
                     else
                     {
-                        renderStateService.DisposeSymbol(graphicsState, ctm);
-                        renderStateService.HideOptions(path, graphicsState, ctm);
-                        renderStateService.HideServer(path, graphicsState, resultingMatrix, true);
-                        renderStateService.RemoveConfig();
+                        renderStateService.SaveGraphicsState(graphicsState, ctm);
+                        renderStateService.ClipStrokePath(path, graphicsState, ctm);
+                        renderStateService.RenderPattern(path, graphicsState, resultingMatrix, true);
+                        renderStateService.EndClip();
                         graphicsState.ClipDepth--;
-                        renderStateService.SaveToolbar(graphicsState, ctm);
+                        renderStateService.RestoreGraphicsState(graphicsState, ctm);
                     }
                 }
                 else
-                    renderStateService.NavigateMemory(path, graphicsState, ctm, clip);
+                    renderStateService.StrokePath(path, graphicsState, ctm, clip);
             }
         }
 
@@ -519,30 +519,30 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     if (graphicsState.FillPattern.Shading != null)
                     {
-                        double[] pathBounds = renderStateService.SplitPage(path, graphicsState, ctm, clip);
-                        renderStateService.SearchView(pathBounds, graphicsState);
-                        renderStateService.DisposeSymbol(graphicsState, ctm);
-                        renderStateService.DetachDatabase(path, graphicsState, ctm, fillMode, clip);
-                        renderStateService.ResolveMemory(graphicsState.FillPattern.Shading, graphicsState, resultingMatrix, clip, false);
-                        renderStateService.RemoveConfig();
+                        double[] pathBounds = renderStateService.ComputePathBounds(path, graphicsState, ctm, clip);
+                        renderStateService.BeginGroup(pathBounds, graphicsState);
+                        renderStateService.SaveGraphicsState(graphicsState, ctm);
+                        renderStateService.ClipPath(path, graphicsState, ctm, fillMode, clip);
+                        renderStateService.FillShading(graphicsState.FillPattern.Shading, graphicsState, resultingMatrix, clip, false);
+                        renderStateService.EndClip();
                         // Same clip, shade and restore sequence as for stroking, except that empty
                         // fill bounds are not checked here.
                         graphicsState.ClipDepth = graphicsState.ClipDepth - 1;
-                        renderStateService.SaveToolbar(graphicsState, ctm);
-                        renderStateService.ClearGroup(graphicsState);
+                        renderStateService.RestoreGraphicsState(graphicsState, ctm);
+                        renderStateService.EndGroup(graphicsState);
                     }
                     else
                     {
-                        renderStateService.DisposeSymbol(graphicsState, ctm);
-                        renderStateService.DetachDatabase(path, graphicsState, ctm, fillMode, clip);
-                        renderStateService.HideServer(path, graphicsState, resultingMatrix, clip);
-                        renderStateService.RemoveConfig();
+                        renderStateService.SaveGraphicsState(graphicsState, ctm);
+                        renderStateService.ClipPath(path, graphicsState, ctm, fillMode, clip);
+                        renderStateService.RenderPattern(path, graphicsState, resultingMatrix, clip);
+                        renderStateService.EndClip();
                         graphicsState.ClipDepth = graphicsState.ClipDepth - 1;
-                        renderStateService.SaveToolbar(graphicsState, ctm);
+                        renderStateService.RestoreGraphicsState(graphicsState, ctm);
                     }
                 }
                 else
-                    renderStateService.InsertGroup(path, graphicsState, ctm, fillMode, clip);
+                    renderStateService.FillPath(path, graphicsState, ctm, fillMode, clip);
             }
         }
 
@@ -558,20 +558,20 @@ namespace Mivoza.Pdf.Render.NetStandard
             PdfMatrix ctm = new PdfMatrix(graphicsState.CTM);
             ctm.Multiply(resultingMatrix, true);
             // The path is finished before it is used as a clip.
-            path.RemoveConfig();
-            renderStateService.DetachDatabase(path, graphicsState, ctm, fillMode, clip);
+            path.ClosePath();
+            renderStateService.ClipPath(path, graphicsState, ctm, fillMode, clip);
         }
 
         private void EndPathEvent()
         {
-            renderStateService.RemoveConfig();
+            renderStateService.EndClip();
         }
 
         private void PaintShadingEvent(GraphicShading shading, PdfRenderingGraphicsState graphicsState)
         {
             PdfMatrix ctm = new PdfMatrix(graphicsState.CTM);
             ctm.Multiply(resultingMatrix, true);
-            renderStateService.ResolveMemory(shading, graphicsState, ctm, true, false);
+            renderStateService.FillShading(shading, graphicsState, ctm, true, false);
         }
 
         private void RenderImageEvent(GraphicImage image, PdfRenderingGraphicsState graphicsState)
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             double m11 = graphicsState.CTM.M11, m12 = graphicsState.CTM.M12, m21 = graphicsState.CTM.M21, m22 = graphicsState.CTM.M22, tx = graphicsState.CTM.TX, ty = graphicsState.CTM.TY;
             graphicsState.CTM.Multiply(resultingMatrix, true);
 
-            renderStateService.SortTextFile(image, graphicsState, ctm);
+            renderStateService.FillImage(image, graphicsState, ctm);
 
             graphicsState.CTM.M11 = m11;
             graphicsState.CTM.M12 = m12;
@@ -601,7 +601,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             double m11 = graphicsState.CTM.M11, m12 = graphicsState.CTM.M12, m21 = graphicsState.CTM.M21, m22 = graphicsState.CTM.M22, tx = graphicsState.CTM.TX, ty = graphicsState.CTM.TY;
             graphicsState.CTM.Multiply(resultingMatrix, true);
 
-            renderStateService.PublishDevice(image, graphicsState, ctm);
+            renderStateService.FillImageWithMask(image, graphicsState, ctm);
 
             graphicsState.CTM.M11 = m11;
             graphicsState.CTM.M12 = m12;
@@ -618,7 +618,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             double m11 = graphicsState.CTM.M11, m12 = graphicsState.CTM.M12, m21 = graphicsState.CTM.M21, m22 = graphicsState.CTM.M22, tx = graphicsState.CTM.TX, ty = graphicsState.CTM.TY;
             graphicsState.CTM.Multiply(resultingMatrix, true);
 
-            renderStateService.Uncheck(image, graphicsState, ctm);
+            renderStateService.FillImageMask(image, graphicsState, ctm);
 
             graphicsState.CTM.M11 = m11;
             graphicsState.CTM.M12 = m12;
@@ -645,7 +645,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // changes made inside the form never reach the caller's state.
             appearanceGraphicsState.CloseSolution = true;
             appearanceGraphicsState.CTM = previousCTM;
-            appearanceGraphicsState.SearchDeployment = "FormXObjectGS";
+            appearanceGraphicsState.CurrentName = "FormXObjectGS";
 
             PdfCosArray boundingBoxArray = xobject[PdfNames.BBox] as PdfCosArray;
             if (boundingBoxArray != null)
@@ -668,7 +668,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // A blend group is opened when the caller's state uses a non-Normal blend mode
                     // or a soft mask. The same test at the end closes it, so both checks must stay
                     // identical or the group stack goes out of balance.
-                    if (graphicsState.BlendMode != PdfBlendMode.Normal || graphicsState.UnregisterActivity != null)
+                    if (graphicsState.BlendMode != PdfBlendMode.Normal || graphicsState.SoftMask != null)
                     {
                         if (!tiledRendering)
                         {
@@ -743,7 +743,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         EndTransparencyGroup(graphicsState, groupDictionary);
                     }
 
-                    if (graphicsState.BlendMode != PdfBlendMode.Normal || graphicsState.UnregisterActivity != null)
+                    if (graphicsState.BlendMode != PdfBlendMode.Normal || graphicsState.SoftMask != null)
                     {
                         EndBlendGroup(graphicsState);
                     }
@@ -753,17 +753,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         private void ApplySoftMaskEvent(PdfRenderingGraphicsState graphicsState)
         {
-            if (graphicsState.UnregisterActivity != null)
+            if (graphicsState.SoftMask != null)
             {
-                double[] maskboundingBox = CosNumberArray.ToDoubles(graphicsState.UnregisterActivity.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
+                double[] maskboundingBox = CosNumberArray.ToDoubles(graphicsState.SoftMask.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
 
                 PdfMatrix maskAppearanceCTM = new PdfMatrix(graphicsState.CTM);
 
                 PdfMatrix pageCTM = graphicsState.CTM;
 
-                if (graphicsState.UnregisterActivity.Mask.Matrix != null)
+                if (graphicsState.SoftMask.Mask.Matrix != null)
                 {
-                    maskAppearanceCTM.Multiply(graphicsState.UnregisterActivity.Mask.Matrix, false);
+                    maskAppearanceCTM.Multiply(graphicsState.SoftMask.Mask.Matrix, false);
                 }
 
                 // Outside tiled rendering the mask BBox is passed through the mask CTM and then
@@ -779,14 +779,14 @@ namespace Mivoza.Pdf.Render.NetStandard
                     graphicsState.CTM = maskAppearanceCTM;
                 }
 
-                renderStateService.ViewAssistant(maskboundingBox, graphicsState);
+                renderStateService.BeginSoftMask(maskboundingBox, graphicsState);
 
                 graphicsState.CTM = pageCTM;
 
                 // The mask content is drawn with no soft mask, Normal blending and full opacity,
                 // so the mask values come only from the mask form's own content.
                 PdfRenderingGraphicsState softMaskGraphicsState = new PdfRenderingGraphicsState(graphicsState);
-                softMaskGraphicsState.UnregisterActivity = null;
+                softMaskGraphicsState.SoftMask = null;
                 softMaskGraphicsState.BlendMode = PdfBlendMode.Normal;
                 softMaskGraphicsState.FillAlpha = 1;
                 softMaskGraphicsState.StrokeAlpha = 1;
@@ -794,15 +794,15 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // The mask's transparency group is detached while the mask form is drawn so that
                 // it is not opened as a second group inside the soft mask pass; it is reattached
                 // afterwards.
-                PdfGroupXObject mgo = graphicsState.UnregisterActivity.Mask.TransparencyGroup;
-                graphicsState.UnregisterActivity.Mask.TransparencyGroup = null;
-                ExecuteXObjectOperator(graphicsState.UnregisterActivity.Mask.CosDictionary as PdfCosStream, softMaskGraphicsState, false);
-                graphicsState.UnregisterActivity.Mask.TransparencyGroup = mgo;
+                PdfGroupXObject mgo = graphicsState.SoftMask.Mask.TransparencyGroup;
+                graphicsState.SoftMask.Mask.TransparencyGroup = null;
+                ExecuteXObjectOperator(graphicsState.SoftMask.Mask.CosDictionary as PdfCosStream, softMaskGraphicsState, false);
+                graphicsState.SoftMask.Mask.TransparencyGroup = mgo;
 
-                renderStateService.BuildControl(graphicsState);
+                renderStateService.EndSoftMask(graphicsState);
             }
 
-            renderStateService.RebuildTreeNode(graphicsState);
+            renderStateService.SetSoftMask(graphicsState);
         }
 
         private GraphicPath CreateBoundingBoxGraphicsPath(double[] bBox)
@@ -819,25 +819,25 @@ namespace Mivoza.Pdf.Render.NetStandard
             item2.ItemCommand = 2;
             item2.Points = new double[] { bBox[2], bBox[1] };
 
-            group.AllocateCommand(item2);
+            group.AddItem(item2);
 
             GraphicPathItem item3 = new GraphicPathItem();
             item3.ItemCommand = 2;
             item3.Points = new double[] { bBox[2], bBox[3] };
 
-            group.AllocateCommand(item3);
+            group.AddItem(item3);
 
             GraphicPathItem item4 = new GraphicPathItem();
             item4.ItemCommand = 2;
             item4.Points = new double[] { bBox[0], bBox[3] };
 
-            group.AllocateCommand(item4);
+            group.AddItem(item4);
 
             GraphicPathItem item5 = new GraphicPathItem();
             item5.ItemCommand = 6;
             item5.Points = new double[] { };
 
-            group.AllocateCommand(item5);
+            group.AddItem(item5);
 
             return group;
         }
@@ -846,12 +846,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             PdfMatrix ctm = new PdfMatrix(graphicsState.CTM);
             ctm.Multiply(resultingMatrix, true);
-            renderStateService.ListDevice(tilingPattern, graphicsState, ctm);
+            renderStateService.BeginPatternTile(tilingPattern, graphicsState, ctm);
         }
 
         private void EndTilingPattern(GraphicPattern tilingPattern)
         {
-            renderStateService.AttachStub(tilingPattern);
+            renderStateService.EndPatternTile(tilingPattern);
         }
 
         private void SetPatternEvent(PdfCosDictionary cosObject, PdfRenderingGraphicsState graphicsState, bool stroke)
@@ -985,7 +985,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             PdfMatrix ctm = new PdfMatrix(graphicsState.CTM);
             ctm.Multiply(resultingMatrix, true);
 
-            if (graphicsState.ReduceTextFile.SharedProgram.Program.Kind == FontProgramKind.generatorAvailable)
+            if (graphicsState.Font.SharedProgram.Program.Kind == FontProgramKind.generatorAvailable)
             {
                 RenderGlyphProcedures(graphicsState);
             }
@@ -994,37 +994,37 @@ namespace Mivoza.Pdf.Render.NetStandard
                 PdfMatrix textMatrix = null;
                 GraphicPath textGp = new GraphicPath();
 
-                for (int i = 0; i < graphicsState.UpdateWindow.Count; i++)
+                for (int i = 0; i < graphicsState.ActiveGlyphs.Count; i++)
                 {
                     textMatrix = new PdfMatrix(graphicsState.FormatTemplate);
-                    textMatrix.TX = graphicsState.UpdateWindow[i].X;
-                    textMatrix.TY = graphicsState.UpdateWindow[i].Y;
+                    textMatrix.TX = graphicsState.ActiveGlyphs[i].X;
+                    textMatrix.TY = graphicsState.ActiveGlyphs[i].Y;
 
-                    if (graphicsState.UpdateWindow[i].VectorGlyph != null)
+                    if (graphicsState.ActiveGlyphs[i].VectorGlyph != null)
                     {
-                        for (int j = 0; j < graphicsState.UpdateWindow[i].VectorGlyph.DisconnectSelection.Count; j++)
+                        for (int j = 0; j < graphicsState.ActiveGlyphs[i].VectorGlyph.Paths.Count; j++)
                         {
                             // Each glyph outline is copied before it is transformed, so the shared
                             // glyph outline is never changed by its placement on the page.
-                            GraphicPath gp = new GraphicPath(graphicsState.UpdateWindow[i].VectorGlyph.DisconnectSelection[j]);
-                            gp.BuildControl(textMatrix);
-                            gp.HideOptions(textMatrix.TX, textMatrix.TY);
-                            gp.RemoveConfig();
-                            textGp.InsertGroup(gp);
+                            GraphicPath gp = new GraphicPath(graphicsState.ActiveGlyphs[i].VectorGlyph.Paths[j]);
+                            gp.Transform(textMatrix);
+                            gp.PrependMoveTo(textMatrix.TX, textMatrix.TY);
+                            gp.ClosePath();
+                            textGp.Append(gp);
                         }
                     }
                 }
 
-                textGp.DetachDatabase();
+                textGp.RemoveFirstItem();
 
                 // A pending text clip is applied before any text mode that does not clip, and then
                 // cleared. Clip-mode text only adds its outlines to the pending path.
                 if (graphicsState.TextRenderingMode != PdfTextRenderingMode.ClipText)
                 {
-                    if (graphicsState.UnregisterDockingPane != null)
+                    if (graphicsState.ClippingPath != null)
                     {
-                        ClipPathEvent(graphicsState.UnregisterDockingPane, graphicsState, PdfFillMode.NonZeroWinding, false);
-                        graphicsState.UnregisterDockingPane = null;
+                        ClipPathEvent(graphicsState.ClippingPath, graphicsState, PdfFillMode.NonZeroWinding, false);
+                        graphicsState.ClippingPath = null;
                     }
                 }
 
@@ -1056,12 +1056,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // Clip-only text builds up outlines across text operations into one pending
                     // path instead of clipping at once.
                     case PdfTextRenderingMode.ClipText:
-                        if (graphicsState.UnregisterDockingPane != null)
+                        if (graphicsState.ClippingPath != null)
                         {
-                            graphicsState.UnregisterDockingPane.InsertGroup(textGp);
+                            graphicsState.ClippingPath.Append(textGp);
                         }
                         else
-                            graphicsState.UnregisterDockingPane = textGp;
+                            graphicsState.ClippingPath = textGp;
                         break;
                 }
             }
@@ -1072,13 +1072,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             PdfMatrix initialCtm = new PdfMatrix(graphicsState.CTM);
             PdfMatrix textMatrix = null;
 
-            Type3FontProgram vectorFontGlyph = graphicsState.ReduceTextFile.SharedProgram.Program as Type3FontProgram;
+            Type3FontProgram vectorFontGlyph = graphicsState.Font.SharedProgram.Program as Type3FontProgram;
 
             // A Type 3 font without its own Resources borrows the page resources so that its glyph
             // procedures can still resolve named objects.
             if (graphicsState.FontDictionary[PdfNames.Resources] == null)
             {
-                graphicsState.FontDictionary[PdfNames.Resources] = rootSession.CosDictionary[PdfNames.Resources];
+                graphicsState.FontDictionary[PdfNames.Resources] = page.CosDictionary[PdfNames.Resources];
             }
 
             graphicsState = new PdfRenderingGraphicsState(graphicsState);
@@ -1090,11 +1090,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             double[] advanceWidth = new double[3];
 
-            for (int i = 0; i < graphicsState.UpdateWindow.Count; i++)
+            for (int i = 0; i < graphicsState.ActiveGlyphs.Count; i++)
             {
                 textMatrix = new PdfMatrix(graphicsState.FormatTemplate);
-                textMatrix.TX = graphicsState.UpdateWindow[i].X;
-                textMatrix.TY = graphicsState.UpdateWindow[i].Y;
+                textMatrix.TX = graphicsState.ActiveGlyphs[i].X;
+                textMatrix.TY = graphicsState.ActiveGlyphs[i].Y;
 
                 // Each glyph starts from the CTM saved at entry, so one glyph's transform never
                 // builds on the previous glyph's.
@@ -1102,10 +1102,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                 graphicsState.CTM.Multiply(textMatrix);
 
                 PdfMatrix glyphMatrix = vectorFontGlyph.JoinEditor; // glyph matrix
-                PdfStream glyphCosStream = vectorFontGlyph.RebuildRegistry(graphicsState.UpdateWindow[i].GlyphIndex);
+                PdfStream glyphCosStream = vectorFontGlyph.RebuildRegistry(graphicsState.ActiveGlyphs[i].GlyphIndex);
                 if (glyphCosStream != null)
                 {
-                    graphicsState.ReduceTextFile.GetMetrics(graphicsState.UpdateWindow[i].GlyphIndex, advanceWidth);
+                    graphicsState.Font.GetMetrics(graphicsState.ActiveGlyphs[i].GlyphIndex, advanceWidth);
                     if (advanceWidth[2] == 0)
                         advanceWidth[2] = 10;
 
@@ -1154,12 +1154,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             Array.Copy(xobjectBbox, paintingBbox, xobjectBbox.Length);
             MatrixHelper.TransformBox(resultingMatrix, paintingBbox);
 
-            renderStateService.SearchSymbol(xobjectBbox, paintingBbox, graphicsState, ctm, groupDictionary);
+            renderStateService.BeginTransparencyGroup(xobjectBbox, paintingBbox, graphicsState, ctm, groupDictionary);
         }
 
         private void EndTransparencyGroup(PdfRenderingGraphicsState graphicsState, PdfTransparencyGroup groupDictionary)
         {
-            renderStateService.FormatBookmark(graphicsState, groupDictionary);
+            renderStateService.EndTransparencyGroup(graphicsState, groupDictionary);
         }
 
         private void BeginBlendGroup(double[] xobjectBbox, PdfRenderingGraphicsState graphicsState)
@@ -1168,12 +1168,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             Array.Copy(xobjectBbox, paintingBbox, xobjectBbox.Length);
             MatrixHelper.TransformBox(resultingMatrix, paintingBbox);
 
-            renderStateService.SearchView(paintingBbox, graphicsState);
+            renderStateService.BeginGroup(paintingBbox, graphicsState);
         }
 
         private void EndBlendGroup(PdfRenderingGraphicsState graphicsState)
         {
-            renderStateService.ClearGroup(graphicsState);
+            renderStateService.EndGroup(graphicsState);
         }
     }
 }

@@ -21,8 +21,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// </summary>
 	internal class RenderingContentParser : PdfContentParser
 	{
-	    private int namesMap;
-	    private List<PdfRenderingError> timerSet;
+	    private int pageIndex;
+	    private List<PdfRenderingError> renderingErrors;
 		/// <summary>
 		/// Each instance gets a random identifier.
 		/// </summary>
@@ -53,43 +53,43 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal SetPatternHandler setPattern;
         internal ProcessTextHandler processText;
         private readonly Dictionary<string, object> reasonInstance;
-        private readonly Dictionary<long, object> userDataCount;
+        private readonly Dictionary<long, object> fontCache;
 
-        internal RenderingContentParser(Dictionary<long, object> variableToken, int rootSession, List<PdfRenderingError> userDataLength)
+        internal RenderingContentParser(Dictionary<long, object> fontCache, int pageIndex, List<PdfRenderingError> renderingErrors)
         {
             // The base class's initial state is replaced with a rendering state, so the casts to
             // PdfRenderingGraphicsState in this class hold.
             graphicsState.Pop();
             graphicsState.Push(new PdfRenderingGraphicsState());
-            EditBuilder();
+            NewPath();
             reasonInstance = new Dictionary<string, object>();
-            userDataCount = variableToken;
+            this.fontCache = fontCache;
             // This is a scratch buffer of 64 slots, filled by DetachWindow for each glyph, with
             // the advance in slot 2.
             categoryEnabled = new double[64];
             dataInstance = 0;
             lockEnabled = 0;
             handlerLength = PdfRenderingErrorHandling.IgnorePageContentErrors;
-            namesMap = rootSession;
-            timerSet = userDataLength;
+            this.pageIndex = pageIndex;
+            this.renderingErrors = renderingErrors;
         }
 
-        internal RenderingContentParser(PdfRenderingGraphicsState variableToken, Dictionary<long, object> rootSession, int userDataLength, List<PdfRenderingError> propStoreMap)
-            : base(variableToken)
+        internal RenderingContentParser(PdfRenderingGraphicsState state, Dictionary<long, object> fontCache, int pageIndex, List<PdfRenderingError> renderingErrors)
+            : base(state)
         {
             graphicsState.Pop();
-            graphicsState.Push(new PdfRenderingGraphicsState(variableToken));
-            EditBuilder();
+            graphicsState.Push(new PdfRenderingGraphicsState(state));
+            NewPath();
             reasonInstance = new Dictionary<string, object>();
-            userDataCount = rootSession;
+            this.fontCache = fontCache;
             categoryEnabled = new double[64];
             // A nested parser inherits the clip depth and text-object counter of the state it was
             // given. Clips below that depth are left for the outer parser.
-            dataInstance = variableToken.ClipDepth;
-            lockEnabled = variableToken.TestNetwork;
+            dataInstance = state.ClipDepth;
+            lockEnabled = state.TestNetwork;
             handlerLength = PdfRenderingErrorHandling.IgnorePageContentErrors;
-            namesMap = userDataLength;
-            timerSet = propStoreMap;
+            this.pageIndex = pageIndex;
+            this.renderingErrors = renderingErrors;
         }
 
 	    internal int AttachCommand
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	        set { handlerLength = value; }
 	    }
 
-        private void EditBuilder()
+        private void NewPath()
         {
             // A new path starts with one moveto (command 1) at the origin. The first m or re
             // replaces its point instead of adding a second moveto.
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// CS: sets the stroke colour space, looked up in the resources of the content being drawn.
         /// </summary>
-        private void CopyPage(PdfCosName colorSpaceName)
+        private void SetStrokeColorSpace(PdfCosName colorSpaceName)
         {
             HandleSetStrokeColorSpace(graphicsState.Peek(), (context as PdfContentStreamContainer).ContentStreamContainer, colorSpaceName);
         }
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// cs: sets the fill colour space, looked up in the resources of the content being drawn.
         /// </summary>
-        private void DeployGroup(PdfCosName colorSpaceName)
+        private void SetFillColorSpace(PdfCosName colorSpaceName)
         {
             HandleSetFillColorSpace(graphicsState.Peek(), (context as PdfContentStreamContainer).ContentStreamContainer, colorSpaceName);
         }
@@ -150,9 +150,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 					throw new PdfInvalidPageContentException(message);
 				}
 
-				PdfRenderingError renderingError = new PdfRenderingError(namesMap, PdfRenderingErrorType.InvalidPageContentOperator, message);
+				PdfRenderingError renderingError = new PdfRenderingError(pageIndex, PdfRenderingErrorType.InvalidPageContentOperator, message);
 
-				timerSet.Add(renderingError);
+				renderingErrors.Add(renderingError);
 
 				if (handlerLength == PdfRenderingErrorHandling.IgnorePageContentErrors || handlerLength == PdfRenderingErrorHandling.IgnoreAllErrors)
 				{
@@ -199,8 +199,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 						throw new PdfInvalidPageContentException("Invalid page content. Too many restore graphics state operations");
 					}
 
-					PdfRenderingError renderingError = new PdfRenderingError(namesMap, PdfRenderingErrorType.TooManyGraphicsStateRestores, "Invalid page content. Too many restore graphics state operations");
-					timerSet.Add(renderingError);
+					PdfRenderingError renderingError = new PdfRenderingError(pageIndex, PdfRenderingErrorType.TooManyGraphicsStateRestores, "Invalid page content. Too many restore graphics state operations");
+					renderingErrors.Add(renderingError);
 
 					if (handlerLength == PdfRenderingErrorHandling.IgnorePageContentErrors || handlerLength == PdfRenderingErrorHandling.IgnoreAllErrors)
 					{
@@ -213,17 +213,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 			else if (op == PdfContentStreamOperatorType.SetGraphicsState)
 			{
 				PdfCosName resName = objectOperands[0] as PdfCosName;
-				ConnectWindow(resName, this.graphicsState.Peek());
+				ApplyGraphicsState(resName, this.graphicsState.Peek());
 			}
 			else if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)
 			{
 				PdfCosName resName = objectOperands[0] as PdfCosName;
-				CopyPage(resName);
+				SetStrokeColorSpace(resName);
 			}
 			else if (op == PdfContentStreamOperatorType.SetFillColorSpace)
 			{
 				PdfCosName resName = objectOperands[0] as PdfCosName;
-				DeployGroup(resName);
+				SetFillColorSpace(resName);
 			}
 			else if (op == PdfContentStreamOperatorType.SetStrokeColor)
 			{
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 							{
 							    (currState as PdfRenderingGraphicsState).StrokePattern = new GraphicPattern
 							    {
-							        Shading = GenerateActivity(currState, patternDictionary)
+							        Shading = LoadShading(currState, patternDictionary)
 							    };
 							}
 						}
@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 							{
 							    (currState as PdfRenderingGraphicsState).FillPattern = new GraphicPattern
 							    {
-							        Shading = GenerateActivity(currState, patternDictionary)
+							        Shading = LoadShading(currState, patternDictionary)
 							    };
 							}
 						}
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// The RG, K and G operators set the stroke color space before copying components,
 				// so the component count matches the new space: 3, 4 or 1.
-				CopyPage(PdfNames.DeviceRGB);
+				SetStrokeColorSpace(PdfNames.DeviceRGB);
 				PdfGraphicsState currState = this.graphicsState.Peek();
 				double[] colorComponents = new double[currState.StrokeColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.SetRgbFill)
 			{
-				DeployGroup(PdfNames.DeviceRGB);
+				SetFillColorSpace(PdfNames.DeviceRGB);
 				PdfGraphicsState currState = this.graphicsState.Peek();
 				double[] colorComponents = new double[currState.FillColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
@@ -362,7 +362,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.SetCmykStroke)
 			{
-				CopyPage(PdfNames.DeviceCMYK);
+				SetStrokeColorSpace(PdfNames.DeviceCMYK);
 				PdfGraphicsState currState = this.graphicsState.Peek();
 				double[] colorComponents = new double[currState.StrokeColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.SetCmykFill)
 			{
-				DeployGroup(PdfNames.DeviceCMYK);
+				SetFillColorSpace(PdfNames.DeviceCMYK);
 				PdfGraphicsState currState = this.graphicsState.Peek();
 				double[] colorComponents = new double[currState.FillColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.SetGrayStroke)
 			{
-				CopyPage(PdfNames.DeviceGray);
+				SetStrokeColorSpace(PdfNames.DeviceGray);
 				PdfGraphicsState currState = this.graphicsState.Peek();
 				double[] colorComponents = new double[currState.StrokeColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
@@ -386,7 +386,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.SetGrayFill)
 			{
-				DeployGroup(PdfNames.DeviceGray);
+				SetFillColorSpace(PdfNames.DeviceGray);
 				PdfGraphicsState currState = this.graphicsState.Peek();
 				double[] colorComponents = new double[currState.FillColorSpace.ColorComponentCount];
 				Array.Copy(doubleOperands, 1, colorComponents, 0, colorComponents.Length);
@@ -403,20 +403,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
                 // Repeated movetos replace the pending one, so a path never contains two movetos
                 // in a row.
-                if (childUri.SaveToolbar.ItemCommand == 1)
+                if (childUri.End.ItemCommand == 1)
                 {
-                    childUri.SaveToolbar.Points = new double[2] { doubleOperands[1], doubleOperands[2] };
+                    childUri.End.Points = new double[2] { doubleOperands[1], doubleOperands[2] };
                 }
                 else
                 {
                     GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 1, Points = new double[2] { doubleOperands[1], doubleOperands[2] } };
-                    childUri.AllocateCommand(graphicsPathItem);
+                    childUri.AddItem(graphicsPathItem);
                 }
 			}
 			else if (op == PdfContentStreamOperatorType.LineTo)
 			{
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 2, Points = new double[2] { doubleOperands[1], doubleOperands[2] } };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 			}
 			else if (op == PdfContentStreamOperatorType.Rectangle)
 			{
@@ -427,35 +427,35 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 GraphicPathItem graphicsPathItem = null;
 
-                if (childUri.SaveToolbar.ItemCommand == 1)
+                if (childUri.End.ItemCommand == 1)
 				{
-                    childUri.SaveToolbar.Points = new double[2] { x, y };
+                    childUri.End.Points = new double[2] { x, y };
 				}
 				else
 				{
                     graphicsPathItem = new GraphicPathItem { ItemCommand = 1, Points = new double[2] { x, y } };
-                    childUri.AllocateCommand(graphicsPathItem);
+                    childUri.AddItem(graphicsPathItem);
 				}
 			    
                 // The rectangle is built as moveto, three linetos and closepath (command 6),
                 // followed by a moveto back to the corner. For example, x=10, y=20, w=5, h=3 gives
                 // corners (10,20), (15,20), (15,23) and (10,23).
                 graphicsPathItem = new GraphicPathItem { ItemCommand = 2, Points = new double[2] { x + width, y } };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 
                 graphicsPathItem = new GraphicPathItem { ItemCommand = 2, Points = new double[2] { x + width, y + height } };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 
                 graphicsPathItem = new GraphicPathItem { ItemCommand = 2, Points = new double[2] { x, y + height } };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 
                 graphicsPathItem = new GraphicPathItem { ItemCommand = 6, Points = new double[0] };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 
                 // The trailing moveto leaves the current point at the rectangle's origin for the
                 // next segment.
                 graphicsPathItem = new GraphicPathItem { ItemCommand = 1, Points = new double[2] { x, y } };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 			}
 			else if (op == PdfContentStreamOperatorType.CCurveTo)
 			{
@@ -469,7 +469,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                 };
 
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 			}
 			else if (op == PdfContentStreamOperatorType.VCurveTo)
 			{
@@ -477,17 +477,17 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // current point, and uses command 4. The y operator uses command 5 with the second
                 // control point equal to the end point.
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 4, Points = new double[4] { doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4] } };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 			}
 			else if (op == PdfContentStreamOperatorType.YCurveTo)
 			{
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 5, Points = new double[4] { doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4] } };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 			}
 			else if (op == PdfContentStreamOperatorType.CloseSubpath)
 			{
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 6, Points = new double[0] };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 			}
 			else if (op == PdfContentStreamOperatorType.EndPath)
 			{
@@ -500,7 +500,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				// Every path-ending operator starts a new path that holds a single moveto
 				// placeholder.
-				EditBuilder();
+				NewPath();
 			}
 			else if (op == PdfContentStreamOperatorType.SetLineWidth)
 			{
@@ -535,14 +535,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 					childGenerator = null;
 				}
 
-				EditBuilder();
+				NewPath();
 			}
 			else if (op == PdfContentStreamOperatorType.CloseStroke)
 			{
                 // The s, b and b* operators close the subpath before painting. S, B and B* paint
                 // the path as it is.
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 6, Points = new double[0] };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 				this.renderStroke(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), false);
 
                 if (childGenerator != null)
@@ -551,7 +551,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     childGenerator = null;
                 }
 
-                EditBuilder();
+                NewPath();
 			}
 			else if (op == PdfContentStreamOperatorType.FillNonZero || op == PdfContentStreamOperatorType.FillNonZero2)
 			{
@@ -563,7 +563,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     childGenerator = null;
                 }
 
-                EditBuilder();
+                NewPath();
 			}
 			else if (op == PdfContentStreamOperatorType.FillOddEven)
 			{
@@ -575,12 +575,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                     childGenerator = null;
                 }
 
-                EditBuilder();
+                NewPath();
 			}
 			else if (op == PdfContentStreamOperatorType.CloseFillNonZeroStroke)
 			{
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 6, Points = new double[0] };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 				this.fillAndStrokePath(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.NonZeroWinding, false);
 
                 if (childGenerator != null)
@@ -589,12 +589,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                     childGenerator = null;
                 }
 
-                EditBuilder();
+                NewPath();
 			}
 			else if (op == PdfContentStreamOperatorType.CloseFillEvenOddStroke)
 			{
                 GraphicPathItem graphicsPathItem = new GraphicPathItem { ItemCommand = 6, Points = new double[0] };
-                childUri.AllocateCommand(graphicsPathItem);
+                childUri.AddItem(graphicsPathItem);
 				this.fillAndStrokePath(childUri, (PdfRenderingGraphicsState)this.graphicsState.Peek(), PdfFillMode.EvenOdd, false);
 
                 if (childGenerator != null)
@@ -603,7 +603,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     childGenerator = null;
                 }
 
-                EditBuilder();
+                NewPath();
 			}
 			else if (op == PdfContentStreamOperatorType.FillNonZeroStroke)
 			{
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     childGenerator = null;
                 }
 
-                EditBuilder();
+                NewPath();
 			}
 			else if (op == PdfContentStreamOperatorType.FillEvenOddStroke)
 			{
@@ -627,7 +627,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     childGenerator = null;
                 }
 
-                EditBuilder();
+                NewPath();
 			}
 			else if (op == PdfContentStreamOperatorType.SetClipNonZero)
 			{
@@ -660,7 +660,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			else if (op == PdfContentStreamOperatorType.SetShading)
 			{
 				PdfCosName dictName = objectOperands[0] as PdfCosName;
-				GraphicShading activity = GenerateActivity(this.graphicsState.Peek(), dictName);
+				GraphicShading activity = LoadShading(this.graphicsState.Peek(), dictName);
                 this.paintShading(activity, this.graphicsState.Peek() as PdfRenderingGraphicsState);
 			}
 			else if (op == PdfContentStreamOperatorType.DisplayXObject)
@@ -685,8 +685,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 							case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 							case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 								{
-									PdfRenderingError renderingError = new PdfRenderingError(namesMap, PdfRenderingErrorType.InvalidObjectType, "XObject " + resName.Value + " is not a stream object");
-									timerSet.Add(renderingError);
+									PdfRenderingError renderingError = new PdfRenderingError(pageIndex, PdfRenderingErrorType.InvalidObjectType, "XObject " + resName.Value + " is not a stream object");
+									renderingErrors.Add(renderingError);
 									
 									if (handlerLength == PdfRenderingErrorHandling.IgnoreAllErrors)
 									{
@@ -716,8 +716,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 							case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 							case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 								{
-									PdfRenderingError renderingError = new PdfRenderingError(namesMap, PdfRenderingErrorType.MissingImageData, "Missing data for XObject " + resName.Value);
-									timerSet.Add(renderingError);
+									PdfRenderingError renderingError = new PdfRenderingError(pageIndex, PdfRenderingErrorType.MissingImageData, "Missing data for XObject " + resName.Value);
+									renderingErrors.Add(renderingError);
 									
 									if (handlerLength == PdfRenderingErrorHandling.IgnoreAllErrors)
 									{
@@ -780,8 +780,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 									case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 									case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 										{
-											PdfRenderingError renderingError = new PdfRenderingError(namesMap, PdfRenderingErrorType.MissingImageData, "Data for XObject " + resName.Value + " could not be decoded");
-											timerSet.Add(renderingError);
+											PdfRenderingError renderingError = new PdfRenderingError(pageIndex, PdfRenderingErrorType.MissingImageData, "Data for XObject " + resName.Value + " could not be decoded");
+											renderingErrors.Add(renderingError);
 										
 											if (handlerLength == PdfRenderingErrorHandling.IgnoreAllErrors)
 											{
@@ -825,8 +825,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 						case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 						case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 							{
-								PdfRenderingError renderingError = new PdfRenderingError(namesMap, PdfRenderingErrorType.MissingObject, "XObject " + resName.Value + " could not be found");
-								timerSet.Add(renderingError);
+								PdfRenderingError renderingError = new PdfRenderingError(pageIndex, PdfRenderingErrorType.MissingObject, "XObject " + resName.Value + " could not be found");
+								renderingErrors.Add(renderingError);
 								
 								if (handlerLength == PdfRenderingErrorHandling.IgnoreAllErrors)
 								{
@@ -880,8 +880,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 						case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 						case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 							{
-								PdfRenderingError renderingError = new PdfRenderingError(namesMap, PdfRenderingErrorType.MissingImageData, "Data for inline image could not be decoded");
-								timerSet.Add(renderingError);
+								PdfRenderingError renderingError = new PdfRenderingError(pageIndex, PdfRenderingErrorType.MissingImageData, "Data for inline image could not be decoded");
+								renderingErrors.Add(renderingError);
 								
 								if (handlerLength == PdfRenderingErrorHandling.IgnoreAllErrors)
 								{
@@ -913,11 +913,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
                 var state = this.graphicsState.Peek() as PdfRenderingGraphicsState;
 
-                if (state.UnregisterDockingPane != null)
+                if (state.ClippingPath != null)
 				{
                     // A text clip gathered during the text object is applied with the nonzero rule
                     // when the text object ends.
-                    this.clipPath.Invoke(state.UnregisterDockingPane, state, PdfFillMode.NonZeroWinding, true);
+                    this.clipPath.Invoke(state.ClippingPath, state, PdfFillMode.NonZeroWinding, true);
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.SetTextMatrix)
@@ -988,12 +988,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 				double size = doubleOperands[1];
 
 				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState)this.graphicsState.Peek();
-				state.ReduceTextFile = InsertConnection(state, fontName);
+				state.Font = LoadFont(state, fontName);
 				state.FontSize = size;
 			}
 			else if (op == PdfContentStreamOperatorType.ShowText || op == PdfContentStreamOperatorType.ShowText2)
 			{
-				BatchBuildToolbox(objectOperands[0]);
+				ShowText(objectOperands[0]);
 			}
 			else if (op == PdfContentStreamOperatorType.ShowText3)
 			{
@@ -1001,7 +1001,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				state.Tlm.Translate(0, -state.TextLeading);
 				state.Tm = new PdfMatrix(state.Tlm);
 				state.CheckAssembly = new PdfMatrix(state.Tlm);
-				BatchBuildToolbox(objectOperands[0]);
+				ShowText(objectOperands[0]);
 			}
 			else if (op == PdfContentStreamOperatorType.ShowText4)
 			{
@@ -1013,7 +1013,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				state.Tlm.Translate(0, -state.TextLeading);
 				state.Tm = new PdfMatrix(state.Tlm);
 				state.CheckAssembly = new PdfMatrix(state.Tlm);
-				BatchBuildToolbox(objectOperands[0]);
+				ShowText(objectOperands[0]);
 			}
 			else if (!Enum.IsDefined(typeof(PdfContentStreamOperatorType), op))
 			{
@@ -1030,8 +1030,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 					case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 					case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 						{
-							PdfRenderingError renderingError = new PdfRenderingError(namesMap, PdfRenderingErrorType.InvalidPageContentToken, errorMessage);
-							timerSet.Add(renderingError);
+							PdfRenderingError renderingError = new PdfRenderingError(pageIndex, PdfRenderingErrorType.InvalidPageContentToken, errorMessage);
+							renderingErrors.Add(renderingError);
 
 							if (handlerLength == PdfRenderingErrorHandling.IgnoreAllErrors || handlerLength == PdfRenderingErrorHandling.IgnorePageContentErrors)
 							{
@@ -1058,7 +1058,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private void ConnectWindow(PdfCosName resName, PdfGraphicsState graphicsState)
+		private void ApplyGraphicsState(PdfCosName resName, PdfGraphicsState graphicsState)
 		{
 			PdfCosDictionary gsDictionary = (context as PdfContentStreamContainer).GetGraphicsStateResource(resName);
 
@@ -1072,7 +1072,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (smaskDictionary != null)
 				{
-					(graphicsState as PdfRenderingGraphicsState).UnregisterActivity = GraphicSoftMask.NavigateMemory(smaskDictionary);
+					(graphicsState as PdfRenderingGraphicsState).SoftMask = GraphicSoftMask.FromDictionary(smaskDictionary);
 				}
 				else
 				{
@@ -1082,7 +1082,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 						if (smaskName.Value == "/None")
 						{
-							(graphicsState as PdfRenderingGraphicsState).UnregisterActivity = null;
+							(graphicsState as PdfRenderingGraphicsState).SoftMask = null;
 						}
 					}
 				}
@@ -1106,13 +1106,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private GraphicShading GenerateActivity(PdfGraphicsState graphicsState, PdfCosName resName)
+		private GraphicShading LoadShading(PdfGraphicsState graphicsState, PdfCosName resName)
 		{
 			PdfCosDictionary shadingDictionary = (context as PdfContentStreamContainer).GetShadingResource(resName);
-			return GenerateActivity(graphicsState, shadingDictionary);
+			return LoadShading(graphicsState, shadingDictionary);
 		}
 
-		private GraphicShading GenerateActivity(PdfGraphicsState graphicsState, PdfCosDictionary shadingDictionary)
+		private GraphicShading LoadShading(PdfGraphicsState graphicsState, PdfCosDictionary shadingDictionary)
 		{
 			GraphicShading shading = null;
 			PdfMatrix matrix = null;
@@ -1138,7 +1138,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (shadingDictionary != null)
 				{
-					shading = Rendering.Core.GraphicShading.ResolveMemory(shadingDictionary);
+					shading = Rendering.Core.GraphicShading.FromDictionary(shadingDictionary);
 				}
 			}
 
@@ -1161,7 +1161,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return shading;
 		}
 
-		private RenderFont InsertConnection(PdfGraphicsState graphicsState, PdfCosName fontName)
+		private RenderFont LoadFont(PdfGraphicsState graphicsState, PdfCosName fontName)
 		{
 			RenderFont font = null;
 			string fontKey = "F:" + fontName.Value;
@@ -1184,8 +1184,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 					case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 					case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 						{
-							PdfRenderingError renderingError = new PdfRenderingError(namesMap, PdfRenderingErrorType.MissingObject, message);
-							timerSet.Add(renderingError);
+							PdfRenderingError renderingError = new PdfRenderingError(pageIndex, PdfRenderingErrorType.MissingObject, message);
+							renderingErrors.Add(renderingError);
 							
 							if (handlerLength == PdfRenderingErrorHandling.IgnoreAllErrors)
 							{
@@ -1230,9 +1230,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// built below, so it never enters the shared cache.
 			if (dictionaryNumber != 0)
 			{
-				if (userDataCount.ContainsKey(dictionaryNumber))
+				if (fontCache.ContainsKey(dictionaryNumber))
 				{
-					return (RenderFont)userDataCount[dictionaryNumber];
+					return (RenderFont)fontCache[dictionaryNumber];
 				}
 			}
 
@@ -1247,35 +1247,35 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (subtypeName.Value == "/Type0")
 				{
-					font = FontFactory.DisconnectSelection(fontDictionary, currentReason);
+					font = FontFactory.LoadCompositeFont(fontDictionary, currentReason);
 				}
 				else
 				{
 					if (subtypeName.Value == "/Type1")
 					{
-						font = FontFactory.ToggleToolbox(fontDictionary, currentReason);
+						font = FontFactory.LoadSimpleFont(fontDictionary, currentReason);
 					}
 					else
 					{
 						if (subtypeName.Value == "/MMType1")
 						{
-							font = FontFactory.ToggleToolbox(fontDictionary, currentReason);
+							font = FontFactory.LoadSimpleFont(fontDictionary, currentReason);
 						}
 						else
 						{
 							if (subtypeName.Value == "/TrueType")
 							{
-								font = FontFactory.ToggleToolbox(fontDictionary, currentReason);
+								font = FontFactory.LoadSimpleFont(fontDictionary, currentReason);
 							}
 							else
 							{
 								if (subtypeName.Value == "/Type3")
 								{
-									font = FontFactory.InsertGroup(fontDictionary);
+									font = FontFactory.LoadType3Font(fontDictionary);
 								}
 								else
 								{
-									font = FontFactory.ToggleToolbox(fontDictionary, currentReason);
+									font = FontFactory.LoadSimpleFont(fontDictionary, currentReason);
 								}
 							}
 						}
@@ -1286,17 +1286,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (charProcsObject != null)
 				{
-					font = FontFactory.InsertGroup(fontDictionary);
+					font = FontFactory.LoadType3Font(fontDictionary);
 				}
 				else
 				{
 					if (descendantFontsObject != null)
 					{
-						font = FontFactory.DisconnectSelection(fontDictionary, currentReason);
+						font = FontFactory.LoadCompositeFont(fontDictionary, currentReason);
 					}
 					else
 					{
-						font = FontFactory.ToggleToolbox(fontDictionary, currentReason);
+						font = FontFactory.LoadSimpleFont(fontDictionary, currentReason);
 					}
 				}
 			}
@@ -1309,29 +1309,29 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (dictionaryNumber != 0)
 				{
-					userDataCount[dictionaryNumber] = font;
+					fontCache[dictionaryNumber] = font;
 				}
 			}
 
 			return font;
 		}
 
-		private void BatchBuildToolbox(PdfCosObject textCommand)
+		private void ShowText(PdfCosObject textCommand)
 		{
 			PdfRenderingGraphicsState graphicsState = this.graphicsState.Peek() as PdfRenderingGraphicsState;
 
 			// If no font has been selected with Tf, the text operator draws nothing and the pen
 			// does not move.
-			if (graphicsState.ReduceTextFile == null)
+			if (graphicsState.Font == null)
 			{
 				return;
 			}
 
 			// Every show operation starts a new glyph list. The list is handed to versionMap only
 			// after all strings and adjustments have been processed.
-			graphicsState.UpdateWindow = new List<GlyphDisplayContext>();
+			graphicsState.ActiveGlyphs = new List<GlyphDisplayContext>();
 
-			if (!graphicsState.ReduceTextFile.IsHorizontal)
+			if (!graphicsState.Font.IsHorizontal)
 			{
 				// Fonts that are not horizontal move their origin left by half the font size and
 				// down by 0.88 of it before the glyphs are laid out. At size 10 the shift is (-5,
@@ -1349,7 +1349,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					if (array[i].Type == PdfCosObjectType.String)
 					{
-						QuotePath(graphicsState, (PdfCosString)array[i]);
+						ShowString(graphicsState, (PdfCosString)array[i]);
 					}
 					else
 					{
@@ -1358,7 +1358,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 							// TJ array numbers are adjustments in thousandths of text space and
 							// are subtracted from the advance. For example, 250 at size 12 shifts
 							// the pen by -3.
-							JoinFunction(graphicsState, -((PdfCosNumber)array[i]).Value*graphicsState.FontSize*0.001);
+							ApplySpaceShift(graphicsState, -((PdfCosNumber)array[i]).Value*graphicsState.FontSize*0.001);
 						}
 					}
 				}
@@ -1368,14 +1368,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (textCommand.Type == PdfCosObjectType.String)
 				{
 					PdfCosString text = textCommand as PdfCosString;
-					QuotePath(graphicsState, text);
+					ShowString(graphicsState, text);
 				}
 			}
 
 		    this.processText(graphicsState);
 		}
 
-		private void QuotePath(PdfRenderingGraphicsState graphicsState, PdfCosString text)
+		private void ShowString(PdfRenderingGraphicsState graphicsState, PdfCosString text)
 		{
 			byte[] textBytes = text.BinaryValue;
 			int index = 0;
@@ -1387,28 +1387,28 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// Codes can take one or more bytes, so the index advances by the length the
 				// encoding reports rather than by one.
-				code = graphicsState.ReduceTextFile.EncodingCMap.CodespaceMap(textBytes, index, out codeLength);
-				cid = graphicsState.ReduceTextFile.EncodingCMap.MappingIndex(code);
+				code = graphicsState.Font.EncodingCMap.CodespaceMap(textBytes, index, out codeLength);
+				cid = graphicsState.Font.EncodingCMap.MappingIndex(code);
 				// A negative CID means the code has no glyph. It is skipped, but word spacing is
 				// still checked for it.
 				if (cid >= 0)
 				{
-					DisposeNetwork(graphicsState, cid);
+					ShowGlyph(graphicsState, cid);
 				}
 				// Word spacing applies only to a single-byte code 32. A multi-byte code that
 				// happens to equal 32 does not receive it.
 				if (code == (int)' ' && codeLength == 1)
 				{
-					JoinFunction(graphicsState, graphicsState.WordSpacing);
+					ApplySpaceShift(graphicsState, graphicsState.WordSpacing);
 				}
 
 				index += codeLength;
 			}
 		}
 
-		private void JoinFunction(PdfRenderingGraphicsState graphicsState, double spaceShift)
+		private void ApplySpaceShift(PdfRenderingGraphicsState graphicsState, double spaceShift)
 		{
-			if (graphicsState.ReduceTextFile.IsHorizontal)
+			if (graphicsState.Font.IsHorizontal)
 			{
 				// In horizontal mode the shift is multiplied by horizontal scaling. In vertical
 				// mode it moves the pen down without scaling.
@@ -1420,14 +1420,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private void DisposeNetwork(PdfRenderingGraphicsState graphicsState, int cid)
+		private void ShowGlyph(PdfRenderingGraphicsState graphicsState, int cid)
 		{
 			// Font space is scaled by font size, with horizontal scaling on X and text rise added
 			// to Y. For example, size 10 with scaling 0.5 gives a matrix of (5, 0, 0, 10, 0,
 			// rise).
 			PdfMatrix fontMatrix = new PdfMatrix(graphicsState.FontSize*graphicsState.HorizontalScaling, 0, 0, graphicsState.FontSize, 0, graphicsState.TextRise);
 
-			int glyphIndex = graphicsState.ReduceTextFile.GetGlyphId(cid);
+			int glyphIndex = graphicsState.Font.GetGlyphId(cid);
 			// The glyph matrix starts from a copy so that multiplying by the font matrix does not
 			// move the pen position kept in CheckAssembly.
 			PdfMatrix glyphMatrix = new PdfMatrix(graphicsState.CheckAssembly);
@@ -1435,7 +1435,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// Only the first glyph of a show operation records the shared glyph transform. Its
 			// translation is zeroed so that each glyph's own X and Y hold its position.
-			if (graphicsState.UpdateWindow.Count == 0)
+			if (graphicsState.ActiveGlyphs.Count == 0)
 			{
 				graphicsState.FormatTemplate = new PdfMatrix(glyphMatrix);
 				graphicsState.FormatTemplate.TX = 0;
@@ -1447,27 +1447,27 @@ namespace Mivoza.Pdf.Render.NetStandard
 			glyphSpec.X = glyphMatrix.TX;
 			glyphSpec.Y = glyphMatrix.TY;
 
-			graphicsState.UpdateWindow.Add(glyphSpec);
+			graphicsState.ActiveGlyphs.Add(glyphSpec);
 
 			// The font writes this glyph's metrics into the shared 64-slot buffer, and slot 2
 			// holds the advance in glyph units. Scaling by 0.001 gives text-space units, so an
 			// advance of 600 becomes 0.6.
-			graphicsState.ReduceTextFile.GetMetrics(cid, categoryEnabled);
+			graphicsState.Font.GetMetrics(cid, categoryEnabled);
 
 			double glyphAdvance = categoryEnabled[2]*0.001;
 
-			if (graphicsState.ReduceTextFile.SharedProgram.Program.Kind != FontProgramKind.generatorAvailable)
+			if (graphicsState.Font.SharedProgram.Program.Kind != FontProgramKind.generatorAvailable)
 			{
 				// A space (code 32) that maps to glyph 0 under WinAnsiEncoding gets no outline, so
 				// it only advances the pen.
-				if (cid != 32 || glyphIndex != 0 || graphicsState.ReduceTextFile.EncodingCMap.Name != "/WinAnsiEncoding")
+				if (cid != 32 || glyphIndex != 0 || graphicsState.Font.EncodingCMap.Name != "/WinAnsiEncoding")
 				{
-					GlyphDefinition definition = graphicsState.ReduceTextFile.SharedProgram.Program.GetGlyph(glyphIndex, graphicsState.ReduceTextFile);
+					GlyphDefinition definition = graphicsState.Font.SharedProgram.Program.GetGlyph(glyphIndex, graphicsState.Font);
 					glyphSpec.VectorGlyph = definition;
 				}
 			}
 
-			if (graphicsState.ReduceTextFile.IsHorizontal)
+			if (graphicsState.Font.IsHorizontal)
 			{
 				// For horizontal fonts the pen moves by (advance × size + character spacing) ×
 				// horizontal scaling. For example, advance 0.6, size 10, spacing 1 and scaling 1

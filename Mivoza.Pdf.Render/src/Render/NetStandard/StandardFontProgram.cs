@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			this.SortFile = face == 12 ? "Symbol" : (face == 13 ? "ZapfDingbats" : StandardFontMetrics.FontNames[face].Substring(1));
 			// Font descriptor flags: 4 symbolic, 32 non-symbolic.
-			this.PrintAddin = face >= 12 ? 4 : 32;
+			this.Flags = face >= 12 ? 4 : 32;
 
 			string path = FindFontFile(fontFiles[face]);
 			if (path != null)
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 			}
 
-			this.windowLength = (string[])base.GlyphNames.Clone();
+			this.glyphNames = (string[])base.GlyphNames.Clone();
 		}
 
 		/// <summary>
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal override string[] GlyphNames
 		{
-			get { return this.windowLength; }
+			get { return this.glyphNames; }
 		}
 
 		/// <summary>

@@ -14,9 +14,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Composites the source surface onto the destination with a constant opacity, one row at a
 		/// time, over the area where the two surfaces overlap.
 		/// </summary>
-		static public void Composite(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, byte[] propStoreMap)
+		static public void Composite(PdfRenderingSurface destination, PdfRenderingSurface source, int opacity, byte[] buffer)
 		{
-			BoundingBox b = BoundingBox.Intersect(variableToken.Bounds, rootSession.Bounds);
+			BoundingBox b = BoundingBox.Intersect(destination.Bounds, source.Bounds);
 
 			int x = b.X1;
 			int y = b.Y1;
@@ -30,29 +30,29 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// One row buffer is allocated once and reused for every row. It is sized from the
 			// source's component count because GetSpan fills it from the source.
-			byte[] variableMap = new byte[width * rootSession.BuildControl];
+			byte[] span = new byte[width * source.BuildControl];
 
 			while (height-- > 0)
 			{
-				rootSession.GetSpan(x - rootSession.X, y - rootSession.Y, width, variableMap, 0);
+				source.GetSpan(x - source.X, y - source.Y, width, span, 0);
 
-				SaveToolbar(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, userDataLength, propStoreMap);
+				CompositeSpan(destination, x, y, span, 0, destination.BuildControl, width, opacity, buffer);
 
 				y++;
 			}
 		}
 
-		static public void DisconnectSelection(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, int propStoreMap, byte[] generatorAvailable)
+		static public void CompositeAtOffset(PdfRenderingSurface destination, PdfRenderingSurface source, int offsetX, int offsetY, byte[] colorBuffer)
 		{
 			// The source bounds are moved by the offset into destination space, and only then
 			// clipped against the destination.
-			BoundingBox b = new BoundingBox(rootSession.Bounds);
+			BoundingBox b = new BoundingBox(source.Bounds);
 
-			b.X1 += userDataLength;
-			b.Y1 += propStoreMap;
-			b.X2 += userDataLength;
-			b.Y2 += propStoreMap;
-			b = BoundingBox.Intersect(b, variableToken.Bounds);
+			b.X1 += offsetX;
+			b.Y1 += offsetY;
+			b.X2 += offsetX;
+			b.Y2 += offsetY;
+			b = BoundingBox.Intersect(b, destination.Bounds);
 
 			int x = b.X1;
 			int y = b.Y1;
@@ -62,53 +62,53 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (width == 0 || height == 0)
 				return;
 
-			byte[] variableMap = new byte[width * rootSession.BuildControl];
+			byte[] span = new byte[width * source.BuildControl];
 
 			while (height-- > 0)
 			{
 				// The offset is subtracted again so the read uses the source's own coordinates for
 				// the same destination pixel.
-				rootSession.GetSpan(x - rootSession.X - userDataLength, y - rootSession.Y - propStoreMap, width, variableMap, 0);
+				source.GetSpan(x - source.X - offsetX, y - source.Y - offsetY, width, span, 0);
 
 				// Without a colour space the source is composited at full opacity (255). With one,
 				// the bytes are used as coverage for the fill colour.
-				if (variableToken.ColorSpace != null)
+				if (destination.ColorSpace != null)
 				{
-					FillSpan(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, generatorAvailable);
+					FillSpan(destination, x, y, span, 0, destination.BuildControl, width, colorBuffer);
 				}
 				else
 				{
-					SaveToolbar(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, 255, generatorAvailable);
+					CompositeSpan(destination, x, y, span, 0, destination.BuildControl, width, 255, colorBuffer);
 				}
 				y++;
 			}
 		}
 
-		static public void BatchBuildMenu(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, BoundingBox propStoreMap, byte[] generatorAvailable)
+		static public void CompositeClipped(PdfRenderingSurface destination, PdfRenderingSurface source, int opacity, BoundingBox clipBounds, byte[] colorBuffer)
 		{
 			// The clip rectangle is narrowed to the part that lies inside both surfaces before the
 			// extents are taken from it.
-			BoundingBox.Intersect(propStoreMap, variableToken.Bounds, ref propStoreMap);
+			BoundingBox.Intersect(clipBounds, destination.Bounds, ref clipBounds);
 
-			BoundingBox.Intersect(propStoreMap, rootSession.Bounds, ref propStoreMap);
+			BoundingBox.Intersect(clipBounds, source.Bounds, ref clipBounds);
 
-			int x = propStoreMap.X1;
-			int y = propStoreMap.Y1;
+			int x = clipBounds.X1;
+			int y = clipBounds.Y1;
 
-			int width = propStoreMap.X2 - propStoreMap.X1;
-			int height = propStoreMap.Y2 - propStoreMap.Y1;
+			int width = clipBounds.X2 - clipBounds.X1;
+			int height = clipBounds.Y2 - clipBounds.Y1;
 
 			if (width == 0 || height == 0)
 				return;
 
-			byte[] variableMap = new byte[width * rootSession.BuildControl];
+			byte[] span = new byte[width * source.BuildControl];
 
 
 			while (height-- > 0)
 			{
-				rootSession.GetSpan(x - rootSession.X, y - rootSession.Y, width, variableMap, 0);
+				source.GetSpan(x - source.X, y - source.Y, width, span, 0);
 
-				SaveToolbar(variableToken, x, y, variableMap, 0, variableToken.BuildControl, width, userDataLength, generatorAvailable);
+				CompositeSpan(destination, x, y, span, 0, destination.BuildControl, width, opacity, colorBuffer);
 
 				y++;
 			}
@@ -118,36 +118,36 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Fills with a solid colour through a coverage span. Only 4-component and 2-component
 		/// destinations are handled; any other count throws.
 		/// </summary>
-		static public void FillSpan(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
+		static public void FillSpan(PdfRenderingSurface destination, int x, int y, byte[] coverage, int coverageOffset, int components, int width, byte[] color)
 		{
-			if (captionHandle == 4)
+			if (components == 4)
 			{
-				DisposeSymbol(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance);
+				FillSpanRgba(destination, x, y, coverage, coverageOffset, width, color);
 			}
-			else if (captionHandle == 2)
+			else if (components == 2)
 			{
-				UpdateActivator(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance);
+				FillSpanGrayAlpha(destination, x, y, coverage, coverageOffset, width, color);
 			}
 			else
 				throw new NotImplementedException();
 		}
 
-		static public void UpdateActivator(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		static public void FillSpanGrayAlpha(PdfRenderingSurface destination, int x, int y, byte[] coverage, int coverageOffset, int width, byte[] color)
 		{
 			// Adding the top bit maps 0..255 onto 0..256, so that 255 becomes exactly 256 and ">>
 			// 8" acts as a division by 256 with no loss at full value. For example, 255 -> 256,
 			// 128 -> 129 and 127 -> 127.
-			int la = urlHandle[1] + (urlHandle[1] >> 7);
-			int source = urlHandle[0];
+			int la = color[1] + (color[1] >> 7);
+			int source = color[0];
 			int ta = 0;
 
-			byte[] variableMap = new byte[captionHandle * 2];
+			byte[] span = new byte[width * 2];
 
-			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, variableMap, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, width, span, 0);
 
-			for (int i = 0; i < captionHandle; i++)
+			for (int i = 0; i < width; i++)
 			{
-				ta = propStoreMap[generatorAvailable++];
+				ta = coverage[coverageOffset++];
 
 				// Coverage and colour alpha are combined into the same 0..256 range. The result
 				// reaches 256 only when both are 255, because (255 + 1) * 256 >> 8 = 256.
@@ -161,38 +161,38 @@ namespace Mivoza.Pdf.Render.NetStandard
 						// Linear interpolation from the destination toward the colour: d + (s - d)
 						// * t / 256. For example, s = 200, d = 100, t = 128 gives (100 * 128 +
 						// 25600) >> 8 = 150.
-						variableMap[2 * i] = (byte)(((source - variableMap[2 * i]) * ta + (variableMap[2 * i] << 8)) >> 8);
+						span[2 * i] = (byte)(((source - span[2 * i]) * ta + (span[2 * i] << 8)) >> 8);
 
 						// Alpha is interpolated toward fully opaque in the same way.
-						variableMap[2 * i + 1] = (byte)(((255 - variableMap[2 * i + 1]) * ta + (variableMap[2 * i + 1] << 8)) >> 8);
+						span[2 * i + 1] = (byte)(((255 - span[2 * i + 1]) * ta + (span[2 * i + 1] << 8)) >> 8);
 					}
 					else
 					{
-						variableMap[2 * i] = (byte)source;
-						variableMap[2 * i + 1] = (byte)255;
+						span[2 * i] = (byte)source;
+						span[2 * i + 1] = (byte)255;
 					}
 				}
 			}
 
-			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, variableMap, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, width, span, 0);
 		}
 
-		static public void DisposeSymbol(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		static public void FillSpanRgba(PdfRenderingSurface destination, int x, int y, byte[] coverage, int coverageOffset, int width, byte[] color)
 		{
-			int a = urlHandle[3] + (urlHandle[3] >> 7);
-			int r = urlHandle[0];
-			int g = urlHandle[1];
-			int b = urlHandle[2];
+			int a = color[3] + (color[3] >> 7);
+			int r = color[0];
+			int g = color[1];
+			int b = color[2];
 
 			int ta = 0;
 
-			byte[] variableMap = new byte[captionHandle * 4];
+			byte[] span = new byte[width * 4];
 
-			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, variableMap, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, width, span, 0);
 
-			for (int i = 0; i < captionHandle; i++)
+			for (int i = 0; i < width; i++)
 			{
-				ta = propStoreMap[generatorAvailable++];
+				ta = coverage[coverageOffset++];
 
 				ta = (ta + (ta >> 7)) * a >> 8;
 
@@ -202,27 +202,27 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// 256" test used in the 2-component fill.
 					if (ta < 256)
 					{
-						variableMap[4 * i] = (byte)(((r - variableMap[4 * i]) * ta + (variableMap[4 * i] << 8)) >> 8);
+						span[4 * i] = (byte)(((r - span[4 * i]) * ta + (span[4 * i] << 8)) >> 8);
 
-						variableMap[4 * i + 1] = (byte)(((g - variableMap[4 * i + 1]) * ta + (variableMap[4 * i + 1] << 8)) >> 8);
+						span[4 * i + 1] = (byte)(((g - span[4 * i + 1]) * ta + (span[4 * i + 1] << 8)) >> 8);
 
-						variableMap[4 * i + 2] = (byte)(((b - variableMap[4 * i + 2]) * ta + (variableMap[4 * i + 2] << 8)) >> 8);
+						span[4 * i + 2] = (byte)(((b - span[4 * i + 2]) * ta + (span[4 * i + 2] << 8)) >> 8);
 
-						variableMap[4 * i + 3] = (byte)(((255 - variableMap[4 * i + 3]) * ta + (variableMap[4 * i + 3] << 8)) >> 8);
+						span[4 * i + 3] = (byte)(((255 - span[4 * i + 3]) * ta + (span[4 * i + 3] << 8)) >> 8);
 					}
 					else
 					{
 						// At full coverage the colour bytes are copied directly instead of
 						// interpolated.
-						variableMap[4 * i] = urlHandle[0];
-						variableMap[4 * i + 1] = urlHandle[1];
-						variableMap[4 * i + 2] = urlHandle[2];
-						variableMap[4 * i + 3] = (byte)255;
+						span[4 * i] = color[0];
+						span[4 * i + 1] = color[1];
+						span[4 * i + 2] = color[2];
+						span[4 * i + 3] = (byte)255;
 					}
 				}
 			}
 
-			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, variableMap, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, width, span, 0);
 		}
 
 		/// <summary>
@@ -230,202 +230,202 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// 4 or n components. Between 1 and 254 the scaled routines are used. At 0, or below,
 		/// nothing is written.
 		/// </summary>
-		static public void SaveToolbar(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, byte[] activeHandler)
+		static public void CompositeSpan(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int components, int width, int opacity, byte[] buffer)
 		{
-			if (propStoreInstance == 255)
+			if (opacity == 255)
 			{
-				if (captionHandle == 1)
+				if (components == 1)
 				{
-					JoinProcess(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, activeHandler);
+					CompositeOpaqueGray(destination, x, y, source, sourceOffset, width, buffer);
 				}
-				else if (captionHandle == 2)
+				else if (components == 2)
 				{
-					NavigateMemory(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, activeHandler);
+					CompositeOpaqueGrayAlpha(destination, x, y, source, sourceOffset, width, buffer);
 				}
-				else if (captionHandle == 4)
+				else if (components == 4)
 				{
-					InsertGroup(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, activeHandler);
+					CompositeOpaqueRgba(destination, x, y, source, sourceOffset, width, buffer);
 				}
 				else
 				{
-					AllocateCommand(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, activeHandler);
+					CompositeOpaqueAny(destination, x, y, source, sourceOffset, components, width, buffer);
 				}
 			}
 			else
-				if (propStoreInstance > 0)
+				if (opacity > 0)
 			{
-				if (captionHandle == 2)
+				if (components == 2)
 				{
-					DetachDatabase(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance, activeHandler);
+					CompositeScaledGrayAlpha(destination, x, y, source, sourceOffset, width, opacity, buffer);
 				}
-				else if (captionHandle == 4)
+				else if (components == 4)
 				{
-					HideOptions(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle, propStoreInstance, activeHandler);
+					CompositeScaledRgba(destination, x, y, source, sourceOffset, width, opacity, buffer);
 				}
 				else
 				{
-					RemoveConfig(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle, propStoreInstance, activeHandler);
+					CompositeScaledAny(destination, x, y, source, sourceOffset, components, width, opacity, buffer);
 				}
 			}
 		}
 
-		static public void JoinProcess(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		static public void CompositeOpaqueGray(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int width, byte[] buffer)
 		{
 			int ba = 0;
 			int j = 0;
 
-			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 
-			while (j < captionHandle)
+			while (j < width)
 			{
 				// The single component is read as the alpha before the index is advanced.
-				ba = ColorMath.ToggleToolbox(255 - propStoreMap[generatorAvailable]);
-				urlHandle[j] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.DisconnectSelection(urlHandle[j], ba));
+				ba = ColorMath.Widen(255 - source[sourceOffset]);
+				buffer[j] = (byte)(source[sourceOffset++] + ColorMath.Scale(buffer[j], ba));
 				j++;
 			}
 
-			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 		}
 
-		static public void NavigateMemory(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		static public void CompositeOpaqueGrayAlpha(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int width, byte[] buffer)
 		{
 			int ba = 0;
 			int i = 0;
 
-			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 
-			while (i < captionHandle)
+			while (i < width)
 			{
 				// For 2-component pixels the alpha is the second byte of each pair. It is read
 				// before the two increments move the index past it.
-				ba = ColorMath.ToggleToolbox(255 - propStoreMap[generatorAvailable + 1]);
+				ba = ColorMath.Widen(255 - source[sourceOffset + 1]);
 
-				urlHandle[2 * i] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.DisconnectSelection(urlHandle[2 * i], ba));
-				urlHandle[2 * i + 1] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.DisconnectSelection(urlHandle[2 * i + 1], ba));
+				buffer[2 * i] = (byte)(source[sourceOffset++] + ColorMath.Scale(buffer[2 * i], ba));
+				buffer[2 * i + 1] = (byte)(source[sourceOffset++] + ColorMath.Scale(buffer[2 * i + 1], ba));
 				i++;
 			}
 
-			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 		}
 
-		static public void InsertGroup(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, byte[] urlHandle)
+		static public void CompositeOpaqueRgba(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int width, byte[] buffer)
 		{
 			int ba = 0;
 			int j = 0;
-			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 
-			while (j < captionHandle)
+			while (j < width)
 			{
 				// For 4-component pixels the alpha is the fourth byte. All four channels share the
 				// factor computed from it.
-				ba = ColorMath.ToggleToolbox(255 - propStoreMap[generatorAvailable + 3]);
-				urlHandle[4 * j] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.DisconnectSelection(urlHandle[4 * j], ba));
-				urlHandle[4 * j + 1] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.DisconnectSelection(urlHandle[4 * j + 1], ba));
-				urlHandle[4 * j + 2] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.DisconnectSelection(urlHandle[4 * j + 2], ba));
-				urlHandle[4 * j + 3] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.DisconnectSelection(urlHandle[4 * j + 3], ba));
+				ba = ColorMath.Widen(255 - source[sourceOffset + 3]);
+				buffer[4 * j] = (byte)(source[sourceOffset++] + ColorMath.Scale(buffer[4 * j], ba));
+				buffer[4 * j + 1] = (byte)(source[sourceOffset++] + ColorMath.Scale(buffer[4 * j + 1], ba));
+				buffer[4 * j + 2] = (byte)(source[sourceOffset++] + ColorMath.Scale(buffer[4 * j + 2], ba));
+				buffer[4 * j + 3] = (byte)(source[sourceOffset++] + ColorMath.Scale(buffer[4 * j + 3], ba));
 
 				j++;
 			}
 
-			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, urlHandle, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 		}
 
-		static public void AllocateCommand(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
+		static public void CompositeOpaqueAny(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int components, int width, byte[] buffer)
 		{
 			int ba = 0;
 			int k = 0;
-			while (urlHandle-- > 0)
+			while (width-- > 0)
 			{
 				// The last component of each n-component pixel is taken as its alpha.
-				ba = ColorMath.ToggleToolbox(255 - propStoreMap[generatorAvailable + captionHandle - 1]);
+				ba = ColorMath.Widen(255 - source[sourceOffset + components - 1]);
 
 				k = 0;
 
 				// The pixel is read into the scratch buffer at offset 128 and the result is
 				// written from offset 0. The buffer must therefore hold at least 128 +
 				// component-count bytes, and the two areas must not overlap.
-				int apm = variableToken.GetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 128);
+				int apm = destination.GetPixel(x - destination.X, y - destination.Y, buffer, 128);
 
-				while (k < captionHandle)
+				while (k < components)
 				{
-					propStoreInstance[k] = (byte)(propStoreMap[generatorAvailable++] + ColorMath.DisconnectSelection(propStoreInstance[128 + k], ba));
+					buffer[k] = (byte)(source[sourceOffset++] + ColorMath.Scale(buffer[128 + k], ba));
 					k++;
 				}
 
-				variableToken.SetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
-				rootSession++;
+				destination.SetPixel(x - destination.X, y - destination.Y, buffer, 0);
+				x++;
 			}
 		}
 
-		static public void DetachDatabase(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
+		static public void CompositeScaledGrayAlpha(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int width, int opacity, byte[] buffer)
 		{
 			// The opacity is transformed once here, not once per pixel.
-			urlHandle = ColorMath.ToggleToolbox(urlHandle);
+			opacity = ColorMath.Widen(opacity);
 
 			int ba = 0;
 
-			while (captionHandle-- > 0)
+			while (width-- > 0)
 			{
 				// The per-pixel factor combines the source alpha (second byte) with the
 				// transformed opacity.
-				ba = ColorMath.DisconnectSelection(propStoreMap[generatorAvailable + 1], urlHandle);
+				ba = ColorMath.Scale(source[sourceOffset + 1], opacity);
 
-				int apm = variableToken.GetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
+				int apm = destination.GetPixel(x - destination.X, y - destination.Y, buffer, 0);
 
-				propStoreInstance[0] = (byte)ColorMath.DisposeSymbol(propStoreMap[generatorAvailable++], propStoreInstance[0], ba);
-				propStoreInstance[1] = (byte)ColorMath.DisposeSymbol(propStoreMap[generatorAvailable++], propStoreInstance[1], ba);
+				buffer[0] = (byte)ColorMath.Lerp(source[sourceOffset++], buffer[0], ba);
+				buffer[1] = (byte)ColorMath.Lerp(source[sourceOffset++], buffer[1], ba);
 
-				variableToken.SetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
-				rootSession++;
+				destination.SetPixel(x - destination.X, y - destination.Y, buffer, 0);
+				x++;
 			}
 		}
 
-		static public void HideOptions(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, byte[] propStoreInstance)
+		static public void CompositeScaledRgba(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int width, int opacity, byte[] buffer)
 		{
-			urlHandle = ColorMath.ToggleToolbox(urlHandle);
+			opacity = ColorMath.Widen(opacity);
 
 			int ba = 0;
 
-			while (captionHandle-- > 0)
+			while (width-- > 0)
 			{
-				ba = ColorMath.DisconnectSelection(propStoreMap[generatorAvailable + 3], urlHandle);
-				int apm = variableToken.GetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
+				ba = ColorMath.Scale(source[sourceOffset + 3], opacity);
+				int apm = destination.GetPixel(x - destination.X, y - destination.Y, buffer, 0);
 
-				propStoreInstance[0] = (byte)ColorMath.DisposeSymbol(propStoreMap[generatorAvailable++], propStoreInstance[0], ba);
-				propStoreInstance[1] = (byte)ColorMath.DisposeSymbol(propStoreMap[generatorAvailable++], propStoreInstance[1], ba);
-				propStoreInstance[2] = (byte)ColorMath.DisposeSymbol(propStoreMap[generatorAvailable++], propStoreInstance[2], ba);
-				propStoreInstance[3] = (byte)ColorMath.DisposeSymbol(propStoreMap[generatorAvailable++], propStoreInstance[3], ba);
+				buffer[0] = (byte)ColorMath.Lerp(source[sourceOffset++], buffer[0], ba);
+				buffer[1] = (byte)ColorMath.Lerp(source[sourceOffset++], buffer[1], ba);
+				buffer[2] = (byte)ColorMath.Lerp(source[sourceOffset++], buffer[2], ba);
+				buffer[3] = (byte)ColorMath.Lerp(source[sourceOffset++], buffer[3], ba);
 
-				variableToken.SetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, propStoreInstance, 0);
-				rootSession++;
+				destination.SetPixel(x - destination.X, y - destination.Y, buffer, 0);
+				x++;
 			}
 		}
 
-		static public void RemoveConfig(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, int urlHandle, int propStoreInstance, byte[] activeHandler)
+		static public void CompositeScaledAny(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int components, int width, int opacity, byte[] buffer)
 		{
 			int k = 0;
 
 			// The opacity is transformed once, before the loop.
-			propStoreInstance = ColorMath.ToggleToolbox(propStoreInstance);
+			opacity = ColorMath.Widen(opacity);
 
 			int ba = 0;
 
-			while (urlHandle-- > 0)
+			while (width-- > 0)
 			{
-				ba = ColorMath.DisconnectSelection(propStoreMap[generatorAvailable + captionHandle - 1], propStoreInstance);
+				ba = ColorMath.Scale(source[sourceOffset + components - 1], opacity);
 
 				k = 0;
 
-				int apm = variableToken.GetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, activeHandler, 128);
+				int apm = destination.GetPixel(x - destination.X, y - destination.Y, buffer, 128);
 
-				while (k < captionHandle)
+				while (k < components)
 				{
-					activeHandler[k] = (byte)ColorMath.DisposeSymbol(propStoreMap[generatorAvailable++], activeHandler[128 + k], ba);
+					buffer[k] = (byte)ColorMath.Lerp(source[sourceOffset++], buffer[128 + k], ba);
 					k++;
 				}
 
-				variableToken.SetPixel(rootSession - variableToken.X, userDataLength - variableToken.Y, activeHandler, 0);
-				rootSession++;
+				destination.SetPixel(x - destination.X, y - destination.Y, buffer, 0);
+				x++;
 			}
 		}
 
@@ -433,11 +433,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Composites the source onto the destination through a third surface that holds a one-byte
 		/// mask per pixel. Only the area shared by all three surfaces is processed.
 		/// </summary>
-		static public void CompositeMasked(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength)
+		static public void CompositeMasked(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask)
 		{
-			BoundingBox b = BoundingBox.Intersect(variableToken.Bounds, rootSession.Bounds);
+			BoundingBox b = BoundingBox.Intersect(destination.Bounds, source.Bounds);
 
-			b = BoundingBox.Intersect(b, userDataLength.Bounds);
+			b = BoundingBox.Intersect(b, mask.Bounds);
 
 			int x = b.X1;
 			int y = b.Y1;
@@ -448,11 +448,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (width == 0 || height == 0)
 				return;
 
-			int storageInfo = rootSession.BuildControl;
+			int storageInfo = source.BuildControl;
 
 			while (height-- > 0)
 			{
-				SortTextFile(variableToken, rootSession, userDataLength, x, y, storageInfo, width);
+				CompositeMaskedSpan(destination, source, mask, x, y, storageInfo, width);
 
 				y++;
 			}
@@ -461,72 +461,72 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Dispatch by the source component count: 2, 4, or general n.
 		/// </summary>
-		static public void SortTextFile(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle, int urlHandle)
+		static public void CompositeMaskedSpan(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int components, int width)
 		{
-			if (captionHandle == 2)
+			if (components == 2)
 			{
-				FreePlugin(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle);
+				CompositeMaskedGrayAlpha(destination, source, mask, x, y, width);
 			}
-			else if (captionHandle == 4)
+			else if (components == 4)
 			{
-				PublishDevice(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, urlHandle);
+				CompositeMaskedRgba(destination, source, mask, x, y, width);
 			}
 			else
 			{
-				Uncheck(variableToken, rootSession, userDataLength, propStoreMap, generatorAvailable, captionHandle, urlHandle);
+				CompositeMaskedAny(destination, source, mask, x, y, components, width);
 			}
 		}
 
-		static public void FreePlugin(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle)
+		static public void CompositeMaskedGrayAlpha(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int width)
 		{
 			byte[] cb = new byte[2];
 			byte[] bb = new byte[2];
 			byte[] sa = new byte[1];
 
-			while (captionHandle-- > 0)
+			while (width-- > 0)
 			{
-				int apm = rootSession.GetPixel(propStoreMap - rootSession.X, generatorAvailable - rootSession.Y, cb, 0);
-				int apm2 = variableToken.GetPixel(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, bb, 0);
-				int apm3 = userDataLength.GetPixel(propStoreMap - userDataLength.X, generatorAvailable - userDataLength.Y, sa, 0);
+				int apm = source.GetPixel(x - source.X, y - source.Y, cb, 0);
+				int apm2 = destination.GetPixel(x - destination.X, y - destination.Y, bb, 0);
+				int apm3 = mask.GetPixel(x - mask.X, y - mask.Y, sa, 0);
 
 				int ba = sa[0];
 
-				ba = ColorMath.ToggleToolbox(ba);
+				ba = ColorMath.Widen(ba);
 
 				// The inverse factor is derived from the source alpha after scaling it by the
 				// mask, which gives the Over operator with a masked source.
-				int ga = ColorMath.DisconnectSelection(cb[1], ba); ga = 255 - ga;
+				int ga = ColorMath.Scale(cb[1], ba); ga = 255 - ga;
 
-				ga = ColorMath.ToggleToolbox(ga);
+				ga = ColorMath.Widen(ga);
 				// The alpha byte is computed before the colour byte. Both use the source values
 				// read for this pixel, so the order does not change the result.
-				bb[1] = (byte)ColorMath.BatchBuildMenu(cb[1], ba, bb[1], ga);
-				bb[0] = (byte)ColorMath.BatchBuildMenu(cb[0], ba, bb[0], ga);
+				bb[1] = (byte)ColorMath.ScaleSum(cb[1], ba, bb[1], ga);
+				bb[0] = (byte)ColorMath.ScaleSum(cb[0], ba, bb[0], ga);
 
-				variableToken.SetPixel(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, bb, 0);
+				destination.SetPixel(x - destination.X, y - destination.Y, bb, 0);
 
-				propStoreMap++;
+				x++;
 			}
 		}
 
-		static public void PublishDevice(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle)
+		static public void CompositeMaskedRgba(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int width)
 		{
-			int fa = variableToken.BuildControl;
+			int fa = destination.BuildControl;
 
-			byte[] a = new byte[captionHandle * rootSession.BuildControl];
-			byte[] b = new byte[captionHandle * fa];
-			byte[] sa = new byte[captionHandle];
+			byte[] a = new byte[width * source.BuildControl];
+			byte[] b = new byte[width * fa];
+			byte[] sa = new byte[width];
 
-			rootSession.GetSpan(propStoreMap - rootSession.X, generatorAvailable - rootSession.Y, captionHandle, a, 0);
+			source.GetSpan(x - source.X, y - source.Y, width, a, 0);
 			int i = 0;
 
-			variableToken.GetSpan(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, captionHandle, b, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, width, b, 0);
 			int m = 0;
 
-			userDataLength.GetSpan(propStoreMap - userDataLength.X, generatorAvailable - userDataLength.Y, captionHandle, sa, 0);
+			mask.GetSpan(x - mask.X, y - mask.Y, width, sa, 0);
 			int n = 0;
 
-			int captionIndex = captionHandle;
+			int captionIndex = width;
 
 			int ga;
 
@@ -549,15 +549,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}//source alpha*mask and apply Over operator
 					else
 					{
-						ga = ColorMath.ToggleToolbox(ga);
+						ga = ColorMath.Widen(ga);
 
-						int ba = ColorMath.DisconnectSelection(a[i + 3], ga); ba = 255 - ba;
-						ba = ColorMath.ToggleToolbox(ba);
+						int ba = ColorMath.Scale(a[i + 3], ga); ba = 255 - ba;
+						ba = ColorMath.Widen(ba);
 
-						b[m + 3] = (byte)ColorMath.BatchBuildMenu(a[i + 3], ga, b[m + 3], ba);
-						b[m] = (byte)ColorMath.BatchBuildMenu(a[i], ga, b[m], ba);
-						b[m + 1] = (byte)ColorMath.BatchBuildMenu(a[i + 1], ga, b[m + 1], ba);
-						b[m + 2] = (byte)ColorMath.BatchBuildMenu(a[i + 2], ga, b[m + 2], ba);
+						b[m + 3] = (byte)ColorMath.ScaleSum(a[i + 3], ga, b[m + 3], ba);
+						b[m] = (byte)ColorMath.ScaleSum(a[i], ga, b[m], ba);
+						b[m + 1] = (byte)ColorMath.ScaleSum(a[i + 1], ga, b[m + 1], ba);
+						b[m + 2] = (byte)ColorMath.ScaleSum(a[i + 2], ga, b[m + 2], ba);
 					}
 				}
 
@@ -568,44 +568,44 @@ namespace Mivoza.Pdf.Render.NetStandard
 				m += 4;
 			}
 
-			variableToken.SetSpan(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, captionHandle, b, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, width, b, 0);
 		}
 
-		static public void Uncheck(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, PdfRenderingSurface userDataLength, int propStoreMap, int generatorAvailable, int captionHandle, int urlHandle)
+		static public void CompositeMaskedAny(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int components, int width)
 		{
 			byte[] sa;
-			sa = new byte[rootSession.BuildControl];
+			sa = new byte[source.BuildControl];
 			byte[] ra;
-			ra = new byte[variableToken.BuildControl];
+			ra = new byte[destination.BuildControl];
 			byte[] beckoningToken = new byte[1];
 			int a = 0;
 
-			while (urlHandle-- > 0)
+			while (width-- > 0)
 			{
 				a = 0;
-				int apm = rootSession.GetPixel(propStoreMap - rootSession.X, generatorAvailable - rootSession.Y, sa, 0);
-				int apm2 = variableToken.GetPixel(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, ra, 0);
-				int apm3 = userDataLength.GetPixel(propStoreMap - userDataLength.X, generatorAvailable - userDataLength.Y, beckoningToken, 0);
+				int apm = source.GetPixel(x - source.X, y - source.Y, sa, 0);
+				int apm2 = destination.GetPixel(x - destination.X, y - destination.Y, ra, 0);
+				int apm3 = mask.GetPixel(x - mask.X, y - mask.Y, beckoningToken, 0);
 
 				int ga = beckoningToken[0];
 
-				ga = ColorMath.ToggleToolbox(ga);
+				ga = ColorMath.Widen(ga);
 				// The last byte of the source pixel is treated as alpha, whatever the component
 				// count.
-				int orderData = ColorMath.DisconnectSelection(sa[sa.Length - 1], ga);
+				int orderData = ColorMath.Scale(sa[sa.Length - 1], ga);
 
 				orderData = 255 - orderData;
 
-				orderData = ColorMath.ToggleToolbox(orderData);
+				orderData = ColorMath.Widen(orderData);
 
-				while (a < captionHandle)
+				while (a < components)
 				{
-					ra[a] = (byte)ColorMath.BatchBuildMenu(sa[a], ga, ra[a], orderData);
+					ra[a] = (byte)ColorMath.ScaleSum(sa[a], ga, ra[a], orderData);
 					a++;
 				}
 
-				variableToken.SetPixel(propStoreMap - variableToken.X, generatorAvailable - variableToken.Y, ra, 0);
-				propStoreMap++;
+				destination.SetPixel(x - destination.X, y - destination.Y, ra, 0);
+				x++;
 			}
 		}
 
@@ -613,9 +613,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Composites with a blend mode. Non-separable modes are handled only for 4-component
 		/// sources; every other case takes the separable path.
 		/// </summary>
-		static public void CompositeBlended(PdfRenderingSurface variableToken, PdfRenderingSurface rootSession, int userDataLength, byte[] propStoreMap, PdfBlendMode generatorAvailable)
+		static public void CompositeBlended(PdfRenderingSurface destination, PdfRenderingSurface source, int opacity, byte[] buffer, PdfBlendMode blendMode)
 		{
-			BoundingBox b = BoundingBox.Intersect(variableToken.Bounds, rootSession.Bounds);
+			BoundingBox b = BoundingBox.Intersect(destination.Bounds, source.Bounds);
 
 			int x = b.X1;
 			int y = b.Y1;
@@ -625,17 +625,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if ((width | height) == 0)
 				return;
 
-			byte[] sa = new byte[width * rootSession.BuildControl];
+			byte[] sa = new byte[width * source.BuildControl];
 
 			// This relies on the enum order: every mode from Hue onward is treated as
 			// non-separable.
-			if (rootSession.BuildControl == 4 && generatorAvailable >= PdfBlendMode.Hue)
+			if (source.BuildControl == 4 && blendMode >= PdfBlendMode.Hue)
 			{
 				while (height-- > 0)
 				{
-					rootSession.GetSpan(x - rootSession.X, y - rootSession.Y, width, sa, 0);
+					source.GetSpan(x - source.X, y - source.Y, width, sa, 0);
 
-					HideServer(variableToken, x, y, sa, 0, width, generatorAvailable, propStoreMap);
+					BlendSpanNonSeparable(destination, x, y, sa, 0, width, blendMode, buffer);
 
 					y++;
 				}
@@ -644,35 +644,35 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			while (height-- > 0)
 			{
-				rootSession.GetSpan(x - rootSession.X, y - rootSession.Y, width, sa, 0);
+				source.GetSpan(x - source.X, y - source.Y, width, sa, 0);
 
-				AttachStub(variableToken, x, y, sa, 0, width, generatorAvailable, propStoreMap);
+				BlendSpanSeparable(destination, x, y, sa, 0, width, blendMode, buffer);
 
 				y++;
 			}
 		}
 
-		static public void AttachStub(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, PdfBlendMode urlHandle, byte[] propStoreInstance)
+		static public void BlendSpanSeparable(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int width, PdfBlendMode blendMode, byte[] buffer)
 		{
 			// The last destination component is alpha, so dca is both its index and the number of
 			// colour components.
-			int ema = variableToken.BuildControl; // dst components number
+			int ema = destination.BuildControl; // dst components number
 
-			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, propStoreInstance, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 
 			int j = 0;
 			int i;
 
 			int dca = ema - 1;
 
-			int pixelCount = captionHandle;
+			int pixelCount = width;
 
 			while (pixelCount-- > 0)
 			{
 				//alpha
-				int sa = propStoreMap[generatorAvailable + dca];
-				int da = propStoreInstance[j + dca];
-				int a = ColorMath.SaveToolbar(sa, da);
+				int sa = source[sourceOffset + dca];
+				int da = buffer[j + dca];
+				int a = ColorMath.Multiply(sa, da);
 
 				// Reciprocal in 8.8 fixed point, used to un-premultiply. For example, sa = 128
 				// gives 510, and a colour of 64 becomes 64 * 510 >> 8 = 127. A zero alpha gives 0,
@@ -683,28 +683,28 @@ namespace Mivoza.Pdf.Render.NetStandard
 				i = 0;
 				while (i < dca)
 				{
-					int scm = (propStoreMap[generatorAvailable + i] * isa) >> 8;
-					int dcm = (propStoreInstance[j + i] * ida) >> 8;
+					int scm = (source[sourceOffset + i] * isa) >> 8;
+					int dcm = (buffer[j + i] * ida) >> 8;
 					// Any mode not listed below leaves the blend result at 255.
 					int bm = 255;
 
-					switch (urlHandle)
+					switch (blendMode)
 					{
 						case PdfBlendMode.Normal:
 							bm = scm;//Normal
 							break;
 
 						case PdfBlendMode.Multiply:
-							bm = ColorMath.SaveToolbar(dcm, scm);//Multiply
+							bm = ColorMath.Multiply(dcm, scm);//Multiply
 							break;
 
 						case PdfBlendMode.Screen:
-							bm = ColorMath.JoinProcess(dcm, scm);//Screen
+							bm = ColorMath.Screen(dcm, scm);//Screen
 							break;
 
 						case PdfBlendMode.Overlay:
 
-							bm = ColorMath.NavigateMemory(scm, dcm);//Overlay
+							bm = ColorMath.HardLight(scm, dcm);//Overlay
 							break;
 
 						case PdfBlendMode.Darken:
@@ -719,22 +719,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 						case PdfBlendMode.ColorDodge:
 
-							bm = ColorMath.InsertGroup(dcm, scm);//ColorDodge
+							bm = ColorMath.ColorDodge(dcm, scm);//ColorDodge
 							break;
 
 						case PdfBlendMode.ColorBurn:
 
-							bm = ColorMath.AllocateCommand(dcm, scm);//ColorBurn
+							bm = ColorMath.ColorBurn(dcm, scm);//ColorBurn
 							break;
 
 						case PdfBlendMode.HardLight:
 
-							bm = ColorMath.NavigateMemory(dcm, scm);//HardLight
+							bm = ColorMath.HardLight(dcm, scm);//HardLight
 							break;
 
 						case PdfBlendMode.SoftLight:
 
-							bm = ColorMath.DetachDatabase(dcm, scm);//SoftLight
+							bm = ColorMath.SoftLight(dcm, scm);//SoftLight
 							break;
 
 						case PdfBlendMode.Difference:
@@ -744,37 +744,37 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 						case PdfBlendMode.Exclusion:
 							// Exclusion: d + s - 2ds.
-							bm = dcm + scm - (ColorMath.SaveToolbar(dcm, scm) << 1);
+							bm = dcm + scm - (ColorMath.Multiply(dcm, scm) << 1);
 							break;
 					}
 
 					// Composite formula: (1 - sa) * dst + (1 - da) * src + a * B, where a is the
 					// product of the two alphas and B is the blended colour.
-					propStoreInstance[j + i] = (byte)(ColorMath.SaveToolbar(255 - sa, propStoreInstance[j + i]) + ColorMath.SaveToolbar(255 - da, propStoreMap[generatorAvailable + i]) + ColorMath.SaveToolbar(a, bm));
+					buffer[j + i] = (byte)(ColorMath.Multiply(255 - sa, buffer[j + i]) + ColorMath.Multiply(255 - da, source[sourceOffset + i]) + ColorMath.Multiply(a, bm));
 
 					i++;
 
 				}
 
 				//alpha
-				propStoreInstance[j + i] = (byte)(da + sa - a);
+				buffer[j + i] = (byte)(da + sa - a);
 
 				// Both spans advance by the destination component count, so source and destination
 				// are assumed to share a layout.
-				generatorAvailable += ema;
+				sourceOffset += ema;
 				j += ema;
 			}
 
-			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, propStoreInstance, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 		}
 
 		/// <summary>
 		/// Non-separable blending for 4-byte pixels. Bytes 0, 1 and 2 are passed as the third,
 		/// second and first colour arguments, and byte 3 is alpha.
 		/// </summary>
-		static public void HideServer(PdfRenderingSurface variableToken, int rootSession, int userDataLength, byte[] propStoreMap, int generatorAvailable, int captionHandle, PdfBlendMode urlHandle, byte[] propStoreInstance)
+		static public void BlendSpanNonSeparable(PdfRenderingSurface destination, int x, int y, byte[] source, int sourceOffset, int width, PdfBlendMode blendMode, byte[] buffer)
 		{
-			variableToken.GetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, propStoreInstance, 0);
+			destination.GetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 
 			int j = 0;
 
@@ -784,62 +784,62 @@ namespace Mivoza.Pdf.Render.NetStandard
 			int o = 255;
 			int p = 255;
 
-			int pixelCount = captionHandle;
+			int pixelCount = width;
 
 			while (pixelCount-- > 0)
 			{
 				//alpha
-				int sa = propStoreMap[generatorAvailable + 3];
-				int da = propStoreInstance[j + 3];
-				int a = ColorMath.SaveToolbar(sa, da);
+				int sa = source[sourceOffset + 3];
+				int da = buffer[j + 3];
+				int a = ColorMath.Multiply(sa, da);
 
 				int isa = sa != 0 ? 0x00FF00 / sa : 0;
 				int ida = da != 0 ? 0x00FF00 / da : 0;
 
-				int scrr = (propStoreMap[generatorAvailable + 2] * isa) >> 8;
-				int scrg = (propStoreMap[generatorAvailable + 1] * isa) >> 8;
-				int scrb = (propStoreMap[generatorAvailable + 0] * isa) >> 8;
+				int scrr = (source[sourceOffset + 2] * isa) >> 8;
+				int scrg = (source[sourceOffset + 1] * isa) >> 8;
+				int scrb = (source[sourceOffset + 0] * isa) >> 8;
 
-				int dcrr = (propStoreInstance[j + 2] * ida) >> 8;
-				int dcrg = (propStoreInstance[j + 1] * ida) >> 8;
-				int dcrb = (propStoreInstance[j + 0] * ida) >> 8;
+				int dcrr = (buffer[j + 2] * ida) >> 8;
+				int dcrg = (buffer[j + 1] * ida) >> 8;
+				int dcrb = (buffer[j + 0] * ida) >> 8;
 
 
-				switch (urlHandle)
+				switch (blendMode)
 				{
 					case PdfBlendMode.Saturation:
-						ColorMath.SortTextFile(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
+						ColorMath.SetSaturation(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
 						break;
 
 					case PdfBlendMode.Color:
-						ColorMath.HideOptions(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
+						ColorMath.Color(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
 						break;
 
 					case PdfBlendMode.Luminosity:
-						ColorMath.ResolveMemory(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
+						ColorMath.SetLuminosity(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
 						break;
 
 					case PdfBlendMode.Hue:
 					// Any mode not matched above falls through to Hue.
 					default:
-						ColorMath.RemoveConfig(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
+						ColorMath.Hue(dcrr, dcrg, dcrb, scrr, scrg, scrb, out psy, out o, out p);
 						break;
 				}
 
-				propStoreInstance[j + 2] = (byte)(ColorMath.SaveToolbar(255 - sa, propStoreInstance[j + 2]) + ColorMath.SaveToolbar(255 - da, propStoreMap[generatorAvailable + 2]) + ColorMath.SaveToolbar(a, psy));
-				propStoreInstance[j + 1] = (byte)(ColorMath.SaveToolbar(255 - sa, propStoreInstance[j + 1]) + ColorMath.SaveToolbar(255 - da, propStoreMap[generatorAvailable + 1]) + ColorMath.SaveToolbar(a, o));
-				propStoreInstance[j] = (byte)(ColorMath.SaveToolbar(255 - sa, propStoreInstance[j]) + ColorMath.SaveToolbar(255 - da, propStoreMap[generatorAvailable]) + ColorMath.SaveToolbar(a, p));
+				buffer[j + 2] = (byte)(ColorMath.Multiply(255 - sa, buffer[j + 2]) + ColorMath.Multiply(255 - da, source[sourceOffset + 2]) + ColorMath.Multiply(a, psy));
+				buffer[j + 1] = (byte)(ColorMath.Multiply(255 - sa, buffer[j + 1]) + ColorMath.Multiply(255 - da, source[sourceOffset + 1]) + ColorMath.Multiply(a, o));
+				buffer[j] = (byte)(ColorMath.Multiply(255 - sa, buffer[j]) + ColorMath.Multiply(255 - da, source[sourceOffset]) + ColorMath.Multiply(a, p));
 
 				// The alpha is written last, because the channel formulas above still need the
 				// original da through its local copy and the unmodified source alpha.
-				propStoreInstance[j + 3] = (byte)(da + sa - a);
+				buffer[j + 3] = (byte)(da + sa - a);
 
-				generatorAvailable += 4;
+				sourceOffset += 4;
 				j += 4;
 
 			}
 
-			variableToken.SetSpan(rootSession - variableToken.X, userDataLength - variableToken.Y, captionHandle, propStoreInstance, 0);
+			destination.SetSpan(x - destination.X, y - destination.Y, width, buffer, 0);
 		}
 	}
 }

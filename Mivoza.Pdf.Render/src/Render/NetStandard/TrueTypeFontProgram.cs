@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal TrueTypeFontProgram()
 		{
-			this.sessionCollection = FontProgramKind.variableToken;
+			this.kind = FontProgramKind.variableToken;
 		}
 
 		/// <summary>
@@ -78,14 +78,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 				this.glyphOffsets = loca.Offsets;
 			}
 
-			this.CloseResource = this.font.HeadTable != null && this.font.HeadTable.UnitsPerEm > 0 ? this.font.HeadTable.UnitsPerEm : (ushort)1000;
+			this.UnitsPerEm = this.font.HeadTable != null && this.font.HeadTable.UnitsPerEm > 0 ? this.font.HeadTable.UnitsPerEm : (ushort)1000;
 			if (this.font.HeadTable != null)
 			{
-				this.TestBookmark = new BoundingBox(this.font.HeadTable.XMin, this.font.HeadTable.YMin, this.font.HeadTable.XMax, this.font.HeadTable.YMax);
+				this.FontBBox = new BoundingBox(this.font.HeadTable.XMin, this.font.HeadTable.YMin, this.font.HeadTable.XMax, this.font.HeadTable.YMax);
 			}
 			if (this.font.MaxpTable != null)
 			{
-				this.ToggleBuilder = this.font.MaxpTable.NumGlyphs;
+				this.GlyphCount = this.font.MaxpTable.NumGlyphs;
 			}
 			if (this.font.PostTable != null)
 			{
@@ -93,20 +93,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 
 			// Windows Unicode first, then Macintosh Roman, then whatever table comes first.
-			OtfEncodingRecordTable[] records = this.FreeStore;
+			OtfEncodingRecordTable[] records = this.EncodingRecords;
 			if (records != null && records.Length > 0)
 			{
-				this.colorSet = records[0];
+				this.currentEncodingRecord = records[0];
 				foreach (OtfEncodingRecordTable record in records)
 				{
 					if (record != null && record.PlatformID == 3 && record.EncodingID == 1)
 					{
-						this.colorSet = record;
+						this.currentEncodingRecord = record;
 						break;
 					}
 					if (record != null && record.PlatformID == 1 && record.EncodingID == 0)
 					{
-						this.colorSet = record;
+						this.currentEncodingRecord = record;
 					}
 				}
 			}
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return null;
 		}
 
-		internal override OtfEncodingRecordTable[] FreeStore
+		internal override OtfEncodingRecordTable[] EncodingRecords
 		{
 			get { return this.font != null && this.font.CmapTable != null ? this.font.CmapTable.EncodingRecords : null; }
 		}
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Glyph ID of a glyph name from the post table, or 0.
 		/// </summary>
-		internal override int DisposePane(string name)
+		internal override int GetGlyphIdByName(string name)
 		{
 			if (this.glyphNames != null)
 			{
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// The outline of a glyph in a unit em; an empty glyph (a space) has no paths.
 		/// </summary>
-		protected override GlyphDefinition DisposeAddin(int glyphIndex)
+		protected override GlyphDefinition LoadGlyph(int glyphIndex)
 		{
 			GlyphDefinition glyph = new GlyphDefinition();
 			if (this.glyphData == null || glyphIndex < 0 || glyphIndex + 1 >= this.glyphOffsets.Length)
@@ -166,15 +166,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 				reader.GetGlyphPath(stream, this.glyphOffsets, glyphIndex, glyph, null);
 			}
 
-			PdfMatrix scale = new PdfMatrix(1.0 / this.CloseResource, 0, 0, 1.0 / this.CloseResource, 0, 0);
-			foreach (GraphicPath path in glyph.DisconnectSelection)
+			PdfMatrix scale = new PdfMatrix(1.0 / this.UnitsPerEm, 0, 0, 1.0 / this.UnitsPerEm, 0, 0);
+			foreach (GraphicPath path in glyph.Paths)
 			{
 				if (path != null)
 				{
-					path.BuildControl(scale);
+					path.Transform(scale);
 				}
 			}
-			glyph.DisconnectSelection.RemoveAll(path => path == null);
+			glyph.Paths.RemoveAll(path => path == null);
 			return glyph;
 		}
 	}

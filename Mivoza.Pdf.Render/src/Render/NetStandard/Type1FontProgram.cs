@@ -14,28 +14,28 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal class Type1FontProgram : FontProgram
     {
         private bool currentWrapper;
-        private PdfMatrix lineMap;
-        private byte[] variableToken;
+        private PdfMatrix fontMatrix;
+        private byte[] tokenBuffer;
         private string[] idCollection;
-        private string[] generatorLength;
-        private int lastData;
-        private int[] previousUri;
-        private Dictionary<int, byte[]> nextTimer;
-        private Dictionary<string, byte[]> nextReason;
+        private string[] encodingNames;
+        private int lenIV;
+        private int[] shiftTable;
+        private Dictionary<int, byte[]> subrs;
+        private Dictionary<string, byte[]> charStrings;
         private OtfEncodingRecordTable[] filterList;
 
         internal Type1FontProgram()
         {
-            this.lineMap = new PdfMatrix();
-            this.variableToken = new byte[1024];
-            this.previousUri = new int[256];
-            this.lastData = 4;
-            this.nextTimer = new Dictionary<int, byte[]>();
-            this.nextReason = new Dictionary<string, byte[]>();
+            this.fontMatrix = new PdfMatrix();
+            this.tokenBuffer = new byte[1024];
+            this.shiftTable = new int[256];
+            this.lenIV = 4;
+            this.subrs = new Dictionary<int, byte[]>();
+            this.charStrings = new Dictionary<string, byte[]>();
 
-            this.sessionCollection = FontProgramKind.rootSession;
+            this.kind = FontProgramKind.rootSession;
 
-            SelectActivator();
+            InitStandardEncoding();
             CleanResource();
         }
 
@@ -52,12 +52,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// from the stream. A shorter stream leaves zero bytes, which are decoded along with the
         /// rest.
         /// </summary>
-        internal static bool PublishImage(Stream variableToken)
+        internal static bool IsType1Font(Stream stream)
         {
 
-            var rootSession = new byte[24];
-            int zCoverageHandle = variableToken.Read(rootSession, 0, rootSession.Length);
-            string dbIndex = System.Text.Encoding.UTF8.GetString(rootSession, 0, rootSession.Length);
+            var header = new byte[24];
+            int zCoverageHandle = stream.Read(header, 0, header.Length);
+            string dbIndex = System.Text.Encoding.UTF8.GetString(header, 0, header.Length);
 
             if (dbIndex.IndexOf("%!FontType") != -1)
                 return true;
@@ -69,173 +69,173 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         /// <summary>
         /// These are the default StandardEncoding glyph names for codes 0 to 255. Unassigned codes
-        /// are ".notdef". A custom /Encoding overwrites entries in HideResource.
+        /// are ".notdef". A custom /Encoding overwrites entries in ParseClearText.
         /// </summary>
-        private void SelectActivator()
+        private void InitStandardEncoding()
         {
-            this.generatorLength = new string[256];
+            this.encodingNames = new string[256];
 
-            for (int immutableKey = 0; immutableKey < this.generatorLength.Length; immutableKey++)
+            for (int immutableKey = 0; immutableKey < this.encodingNames.Length; immutableKey++)
             {
-                this.generatorLength[immutableKey] = ".notdef";
+                this.encodingNames[immutableKey] = ".notdef";
             }
 
-            this.generatorLength[32] = "space";
-            this.generatorLength[33] = "exclam";
-            this.generatorLength[34] = "quotedbl";
-            this.generatorLength[35] = "numbersign";
-            this.generatorLength[36] = "dollar";
-            this.generatorLength[37] = "percent";
-            this.generatorLength[38] = "ampersand";
-            this.generatorLength[39] = "quoteright";
-            this.generatorLength[40] = "parenleft";
-            this.generatorLength[41] = "parenright";
-            this.generatorLength[42] = "asterisk";
-            this.generatorLength[43] = "plus";
-            this.generatorLength[44] = "comma";
-            this.generatorLength[45] = "hyphen";
-            this.generatorLength[46] = "period";
-            this.generatorLength[47] = "slash";
-            this.generatorLength[48] = "zero";
-            this.generatorLength[49] = "one";
-            this.generatorLength[50] = "two";
-            this.generatorLength[51] = "three";
-            this.generatorLength[52] = "four";
-            this.generatorLength[53] = "five";
-            this.generatorLength[54] = "six";
-            this.generatorLength[55] = "seven";
-            this.generatorLength[56] = "eight";
-            this.generatorLength[57] = "nine";
-            this.generatorLength[58] = "colon";
-            this.generatorLength[59] = "semicolon";
-            this.generatorLength[60] = "less";
-            this.generatorLength[61] = "equal";
-            this.generatorLength[62] = "greater";
-            this.generatorLength[63] = "question";
-            this.generatorLength[64] = "at";
-            this.generatorLength[65] = "A";
-            this.generatorLength[66] = "B";
-            this.generatorLength[67] = "C";
-            this.generatorLength[68] = "D";
-            this.generatorLength[69] = "E";
-            this.generatorLength[70] = "F";
-            this.generatorLength[71] = "G";
-            this.generatorLength[72] = "H";
-            this.generatorLength[73] = "I";
-            this.generatorLength[74] = "J";
-            this.generatorLength[75] = "K";
-            this.generatorLength[76] = "L";
-            this.generatorLength[77] = "M";
-            this.generatorLength[78] = "N";
-            this.generatorLength[79] = "O";
-            this.generatorLength[80] = "P";
-            this.generatorLength[81] = "Q";
-            this.generatorLength[82] = "R";
-            this.generatorLength[83] = "S";
-            this.generatorLength[84] = "T";
-            this.generatorLength[85] = "U";
-            this.generatorLength[86] = "V";
-            this.generatorLength[87] = "W";
-            this.generatorLength[88] = "X";
-            this.generatorLength[89] = "Y";
-            this.generatorLength[90] = "Z";
-            this.generatorLength[91] = "bracketleft";
-            this.generatorLength[92] = "backslash";
-            this.generatorLength[93] = "bracketright";
-            this.generatorLength[94] = "asciicircum";
-            this.generatorLength[95] = "underscore";
-            this.generatorLength[96] = "quoteleft";
-            this.generatorLength[97] = "a";
-            this.generatorLength[98] = "b";
-            this.generatorLength[99] = "c";
-            this.generatorLength[100] = "d";
-            this.generatorLength[101] = "e";
-            this.generatorLength[102] = "f";
-            this.generatorLength[103] = "g";
-            this.generatorLength[104] = "h";
-            this.generatorLength[105] = "i";
-            this.generatorLength[106] = "j";
-            this.generatorLength[107] = "k";
-            this.generatorLength[108] = "l";
-            this.generatorLength[109] = "m";
-            this.generatorLength[110] = "n";
-            this.generatorLength[111] = "o";
-            this.generatorLength[112] = "p";
-            this.generatorLength[113] = "q";
-            this.generatorLength[114] = "r";
-            this.generatorLength[115] = "s";
-            this.generatorLength[116] = "t";
-            this.generatorLength[117] = "u";
-            this.generatorLength[118] = "v";
-            this.generatorLength[119] = "w";
-            this.generatorLength[120] = "x";
-            this.generatorLength[121] = "y";
-            this.generatorLength[122] = "z";
-            this.generatorLength[123] = "braceleft";
-            this.generatorLength[124] = "bar";
-            this.generatorLength[125] = "braceright";
-            this.generatorLength[126] = "asciitilde";
-            this.generatorLength[161] = "exclamdown";
-            this.generatorLength[162] = "cent";
-            this.generatorLength[163] = "sterling";
-            this.generatorLength[164] = "fraction";
-            this.generatorLength[165] = "yen";
-            this.generatorLength[166] = "florin";
-            this.generatorLength[167] = "section";
-            this.generatorLength[168] = "currency1";
-            this.generatorLength[169] = "quotesingle";
-            this.generatorLength[170] = "quotedblleft";
-            this.generatorLength[171] = "guillemotleft";
-            this.generatorLength[172] = "guilsinglleft";
-            this.generatorLength[173] = "guilsinglright";
-            this.generatorLength[174] = "fi";
-            this.generatorLength[175] = "fl";
-            this.generatorLength[177] = "endash";
-            this.generatorLength[178] = "dagger";
-            this.generatorLength[179] = "daggerdbl";
-            this.generatorLength[180] = "periodcentered";
-            this.generatorLength[182] = "paragraph";
-            this.generatorLength[183] = "bullet";
-            this.generatorLength[184] = "quotesinglbase";
-            this.generatorLength[185] = "quotedblbase";
-            this.generatorLength[186] = "quotedblright";
-            this.generatorLength[187] = "guillemotright";
-            this.generatorLength[188] = "ellipsis";
-            this.generatorLength[189] = "perthousand";
-            this.generatorLength[191] = "questiondown";
-            this.generatorLength[193] = "grave";
-            this.generatorLength[194] = "acute";
-            this.generatorLength[195] = "circumflex";
-            this.generatorLength[196] = "tilde";
-            this.generatorLength[197] = "macron";
-            this.generatorLength[198] = "breve";
-            this.generatorLength[199] = "dotaccent";
-            this.generatorLength[200] = "dieresis";
-            this.generatorLength[202] = "ring";
-            this.generatorLength[203] = "cedilla";
-            this.generatorLength[205] = "hungarumlaut";
-            this.generatorLength[206] = "ogonek";
-            this.generatorLength[207] = "caron";
-            this.generatorLength[208] = "emdash";
-            this.generatorLength[225] = "AE";
-            this.generatorLength[227] = "ordfeminine";
-            this.generatorLength[232] = "Lslash";
-            this.generatorLength[233] = "Oslash";
-            this.generatorLength[234] = "OE";
-            this.generatorLength[235] = "ordmasculine";
-            this.generatorLength[241] = "ae";
-            this.generatorLength[245] = "dotlessi";
-            this.generatorLength[248] = "lslash";
-            this.generatorLength[249] = "oslash";
-            this.generatorLength[250] = "oe";
-            this.generatorLength[251] = "germandbls";
+            this.encodingNames[32] = "space";
+            this.encodingNames[33] = "exclam";
+            this.encodingNames[34] = "quotedbl";
+            this.encodingNames[35] = "numbersign";
+            this.encodingNames[36] = "dollar";
+            this.encodingNames[37] = "percent";
+            this.encodingNames[38] = "ampersand";
+            this.encodingNames[39] = "quoteright";
+            this.encodingNames[40] = "parenleft";
+            this.encodingNames[41] = "parenright";
+            this.encodingNames[42] = "asterisk";
+            this.encodingNames[43] = "plus";
+            this.encodingNames[44] = "comma";
+            this.encodingNames[45] = "hyphen";
+            this.encodingNames[46] = "period";
+            this.encodingNames[47] = "slash";
+            this.encodingNames[48] = "zero";
+            this.encodingNames[49] = "one";
+            this.encodingNames[50] = "two";
+            this.encodingNames[51] = "three";
+            this.encodingNames[52] = "four";
+            this.encodingNames[53] = "five";
+            this.encodingNames[54] = "six";
+            this.encodingNames[55] = "seven";
+            this.encodingNames[56] = "eight";
+            this.encodingNames[57] = "nine";
+            this.encodingNames[58] = "colon";
+            this.encodingNames[59] = "semicolon";
+            this.encodingNames[60] = "less";
+            this.encodingNames[61] = "equal";
+            this.encodingNames[62] = "greater";
+            this.encodingNames[63] = "question";
+            this.encodingNames[64] = "at";
+            this.encodingNames[65] = "A";
+            this.encodingNames[66] = "B";
+            this.encodingNames[67] = "C";
+            this.encodingNames[68] = "D";
+            this.encodingNames[69] = "E";
+            this.encodingNames[70] = "F";
+            this.encodingNames[71] = "G";
+            this.encodingNames[72] = "H";
+            this.encodingNames[73] = "I";
+            this.encodingNames[74] = "J";
+            this.encodingNames[75] = "K";
+            this.encodingNames[76] = "L";
+            this.encodingNames[77] = "M";
+            this.encodingNames[78] = "N";
+            this.encodingNames[79] = "O";
+            this.encodingNames[80] = "P";
+            this.encodingNames[81] = "Q";
+            this.encodingNames[82] = "R";
+            this.encodingNames[83] = "S";
+            this.encodingNames[84] = "T";
+            this.encodingNames[85] = "U";
+            this.encodingNames[86] = "V";
+            this.encodingNames[87] = "W";
+            this.encodingNames[88] = "X";
+            this.encodingNames[89] = "Y";
+            this.encodingNames[90] = "Z";
+            this.encodingNames[91] = "bracketleft";
+            this.encodingNames[92] = "backslash";
+            this.encodingNames[93] = "bracketright";
+            this.encodingNames[94] = "asciicircum";
+            this.encodingNames[95] = "underscore";
+            this.encodingNames[96] = "quoteleft";
+            this.encodingNames[97] = "a";
+            this.encodingNames[98] = "b";
+            this.encodingNames[99] = "c";
+            this.encodingNames[100] = "d";
+            this.encodingNames[101] = "e";
+            this.encodingNames[102] = "f";
+            this.encodingNames[103] = "g";
+            this.encodingNames[104] = "h";
+            this.encodingNames[105] = "i";
+            this.encodingNames[106] = "j";
+            this.encodingNames[107] = "k";
+            this.encodingNames[108] = "l";
+            this.encodingNames[109] = "m";
+            this.encodingNames[110] = "n";
+            this.encodingNames[111] = "o";
+            this.encodingNames[112] = "p";
+            this.encodingNames[113] = "q";
+            this.encodingNames[114] = "r";
+            this.encodingNames[115] = "s";
+            this.encodingNames[116] = "t";
+            this.encodingNames[117] = "u";
+            this.encodingNames[118] = "v";
+            this.encodingNames[119] = "w";
+            this.encodingNames[120] = "x";
+            this.encodingNames[121] = "y";
+            this.encodingNames[122] = "z";
+            this.encodingNames[123] = "braceleft";
+            this.encodingNames[124] = "bar";
+            this.encodingNames[125] = "braceright";
+            this.encodingNames[126] = "asciitilde";
+            this.encodingNames[161] = "exclamdown";
+            this.encodingNames[162] = "cent";
+            this.encodingNames[163] = "sterling";
+            this.encodingNames[164] = "fraction";
+            this.encodingNames[165] = "yen";
+            this.encodingNames[166] = "florin";
+            this.encodingNames[167] = "section";
+            this.encodingNames[168] = "currency1";
+            this.encodingNames[169] = "quotesingle";
+            this.encodingNames[170] = "quotedblleft";
+            this.encodingNames[171] = "guillemotleft";
+            this.encodingNames[172] = "guilsinglleft";
+            this.encodingNames[173] = "guilsinglright";
+            this.encodingNames[174] = "fi";
+            this.encodingNames[175] = "fl";
+            this.encodingNames[177] = "endash";
+            this.encodingNames[178] = "dagger";
+            this.encodingNames[179] = "daggerdbl";
+            this.encodingNames[180] = "periodcentered";
+            this.encodingNames[182] = "paragraph";
+            this.encodingNames[183] = "bullet";
+            this.encodingNames[184] = "quotesinglbase";
+            this.encodingNames[185] = "quotedblbase";
+            this.encodingNames[186] = "quotedblright";
+            this.encodingNames[187] = "guillemotright";
+            this.encodingNames[188] = "ellipsis";
+            this.encodingNames[189] = "perthousand";
+            this.encodingNames[191] = "questiondown";
+            this.encodingNames[193] = "grave";
+            this.encodingNames[194] = "acute";
+            this.encodingNames[195] = "circumflex";
+            this.encodingNames[196] = "tilde";
+            this.encodingNames[197] = "macron";
+            this.encodingNames[198] = "breve";
+            this.encodingNames[199] = "dotaccent";
+            this.encodingNames[200] = "dieresis";
+            this.encodingNames[202] = "ring";
+            this.encodingNames[203] = "cedilla";
+            this.encodingNames[205] = "hungarumlaut";
+            this.encodingNames[206] = "ogonek";
+            this.encodingNames[207] = "caron";
+            this.encodingNames[208] = "emdash";
+            this.encodingNames[225] = "AE";
+            this.encodingNames[227] = "ordfeminine";
+            this.encodingNames[232] = "Lslash";
+            this.encodingNames[233] = "Oslash";
+            this.encodingNames[234] = "OE";
+            this.encodingNames[235] = "ordmasculine";
+            this.encodingNames[241] = "ae";
+            this.encodingNames[245] = "dotlessi";
+            this.encodingNames[248] = "lslash";
+            this.encodingNames[249] = "oslash";
+            this.encodingNames[250] = "oe";
+            this.encodingNames[251] = "germandbls";
         }
 
         internal override string[] GlyphNames
         {
             get
             {
-                return this.generatorLength;
+                return this.encodingNames;
             }
         }
 
@@ -403,28 +403,28 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.idCollection[251] = "germandbls";
         }
 
-        internal override int NavigateMenu(int variableToken)
+        internal override int MapCodeToGlyphId(int code)
         {
-            return variableToken;
+            return code;
         }
 
-        protected override GlyphDefinition DisposeAddin(int variableToken)
+        protected override GlyphDefinition LoadGlyph(int code)
         {
-            var browseCommand = new Type1Interpreter(this);
-            return browseCommand.NavigateMemory(variableToken);
+            var interpreter = new Type1Interpreter(this);
+            return interpreter.GetGlyph(code);
         }
 
         /// <summary>
         /// This returns the first code whose name matches. An unknown name gives 0, the same as
         /// code 0.
         /// </summary>
-        internal override int DisposePane(string variableToken)
+        internal override int GetGlyphIdByName(string name)
         {
             int rootMenu = 0;
 
-            for (int immutableKey = 0; immutableKey < this.windowLength.Length; immutableKey++)
+            for (int immutableKey = 0; immutableKey < this.glyphNames.Length; immutableKey++)
             {
-                if (this.windowLength[immutableKey] == variableToken)
+                if (this.glyphNames[immutableKey] == name)
                 {
                     rootMenu = immutableKey;
                     break;
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return rootMenu;
         }
 
-        internal override OtfEncodingRecordTable[] FreeStore
+        internal override OtfEncodingRecordTable[] EncodingRecords
         {
             get
             {
@@ -443,34 +443,34 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         /// <summary>
-        /// This looks up a glyph program by code through the windowLength name table. Codes outside
+        /// This looks up a glyph program by code through the glyphNames name table. Codes outside
         /// 0 to 255, or names with no CharStrings entry, give null.
         /// </summary>
-        internal byte[] JoinFunction(int variableToken)
+        internal byte[] GetCharString(int code)
         {
             byte[] taskItem = null;
 
-            if ((variableToken >= 0) && (variableToken < 256))
+            if ((code >= 0) && (code < 256))
             {
-                string immutableKey = this.windowLength[variableToken];
+                string immutableKey = this.glyphNames[code];
 
                 if (immutableKey != null)
-                    this.nextReason.TryGetValue(immutableKey, out taskItem);
+                    this.charStrings.TryGetValue(immutableKey, out taskItem);
             }
 
             return taskItem;
         }
 
-        internal byte[] ClearToolbox(int variableToken)
+        internal byte[] ClearToolbox(int code)
         {
             byte[] taskItem = null;
 
-            if ((variableToken >= 0) && (variableToken < 256))
+            if ((code >= 0) && (code < 256))
             {
-                string immutableKey = this.idCollection[variableToken];
+                string immutableKey = this.idCollection[code];
 
                 if (immutableKey != null)
-                    this.nextReason.TryGetValue(immutableKey, out taskItem);
+                    this.charStrings.TryGetValue(immutableKey, out taskItem);
             }
 
             return taskItem;
@@ -479,21 +479,21 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// This gets a decrypted subroutine by its index, or null if it is absent.
         /// </summary>
-        internal byte[] SplitAssistant(int variableToken)
+        internal byte[] GetSubroutine(int index)
         {
-            this.nextTimer.TryGetValue(variableToken, out byte[] taskItem);
+            this.subrs.TryGetValue(index, out byte[] taskItem);
             return taskItem;
         }
 
-        internal void AttachCommand(Stream variableToken)
+        internal void AttachCommand(Stream stream)
         {
             var manager = new byte[16384];
 
-            int activeData = EnableAction(variableToken, manager);
+            int activeData = ReadClearText(stream, manager);
 
             byte[] template = new byte[256000];
 
-            int previewFile = InsertDeployment(variableToken, template);
+            int previewFile = ReadEncryptedPart(stream, template);
             int aTransform = 0;
 
             // A first byte of 128 followed by a segment type of 1 or 2 marks a binary segment
@@ -509,31 +509,31 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // 55665 is the key for the encrypted private section. The 4 leading random bytes are
             // discarded, which is why previewFile drops by 4 on the next line.
-            template = AttachBitmap(template, aTransform, previewFile, 55665, 4);
+            template = Decrypt(template, aTransform, previewFile, 55665, 4);
             previewFile -= 4;
 
             // Order matters here. The clear header is parsed before lenIV is read, and lenIV is
-            // read before Subrs and CharStrings, because those decrypt with this.lastData as the
+            // read before Subrs and CharStrings, because those decrypt with this.lenIV as the
             // number of bytes to skip.
-            HideResource(manager, activeData);
-            DisconnectPage(template, previewFile);
-            LoadMemory(template, previewFile);
-            ClearTemplate(template, previewFile);
+            ParseClearText(manager, activeData);
+            ReadLenIV(template, previewFile);
+            ReadSubrs(template, previewFile);
+            ReadCharStrings(template, previewFile);
 
-            // ToggleBuilder and activeId are set only after glyph parsing has filled nextReason.
-            this.ToggleBuilder = this.nextReason.Count;
+            // GlyphCount and unitsPerEm are set only after glyph parsing has filled charStrings.
+            this.GlyphCount = this.charStrings.Count;
 
-            if (this.lineMap == null)
+            if (this.fontMatrix == null)
             {
-                this.activeId = 1000;
+                this.unitsPerEm = 1000;
             }
             else
             {
                 // Units per em are taken as the reciprocal of the first matrix entry, rounded. A
-                // matrix of 0.001 gives 1000. lineMap is never null after construction, so the
+                // matrix of 0.001 gives 1000. fontMatrix is never null after construction, so the
                 // 1000 branch only runs if the field is cleared elsewhere. A zero M11 gives
                 // infinity before the ushort cast.
-                this.activeId = (ushort)((1 / this.lineMap.M11) + 0.5);
+                this.unitsPerEm = (ushort)((1 / this.fontMatrix.M11) + 0.5);
             }
 
             // A single Windows Unicode record (platform 3, encoding 1) is always exposed, whatever
@@ -546,31 +546,31 @@ namespace Mivoza.Pdf.Render.NetStandard
             userData.Encoding = PdfFontEncoding.Unicode;
             this.filterList[0] = userData;
 
-            this.colorSet = userData;
+            this.currentEncodingRecord = userData;
         }
 
         /// <summary>
-        /// This copies clear-text bytes into rootSession until the word "eexec" has just been read,
+        /// This copies clear-text bytes into buffer until the word "eexec" has just been read,
         /// or until the stream or the buffer ends. It returns the number of bytes stored. On a
         /// match, the final 'c' is not counted, and the stream is left just past it.
         /// </summary>
-        private int EnableAction(Stream variableToken, byte[] rootSession)
+        private int ReadClearText(Stream stream, byte[] buffer)
         {
             int aTransform = 0;
 
             for (; ;)
             {
-                if (aTransform >= rootSession.Length)
+                if (aTransform >= buffer.Length)
                     break;
 
-                int nextByte = variableToken.ReadByte();
+                int nextByte = stream.ReadByte();
 
                 if (nextByte == -1)
                     break;
 
-                rootSession[aTransform] = (byte)nextByte;
+                buffer[aTransform] = (byte)nextByte;
 
-                if (rootSession[aTransform] == 'c')
+                if (buffer[aTransform] == 'c')
                 {
                     string dbIndex = "eexec";
                     int immutableKey = 4;
@@ -583,7 +583,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // above 0, so the check after the loop rejects the match.
                     while ((rootMenu >= 0) && (immutableKey >= 0))
                     {
-                        if (rootSession[rootMenu] != dbIndex[immutableKey])
+                        if (buffer[rootMenu] != dbIndex[immutableKey])
                         {
                             isMatch = false;
                             break;
@@ -608,99 +608,99 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         /// <summary>
         /// This skips the spaces and line breaks after "eexec", then reads the rest of the stream,
-        /// up to the buffer size, into rootSession. The stream must be seekable, because it steps
+        /// up to the buffer size, into buffer. The stream must be seekable, because it steps
         /// back one byte so the first non-blank byte is kept. Data beyond 256000 bytes is silently
         /// cut off.
         /// </summary>
-        private int InsertDeployment(Stream variableToken, byte[] rootSession)
+        private int ReadEncryptedPart(Stream stream, byte[] buffer)
         {
-            int immutableKey = variableToken.ReadByte();
+            int immutableKey = stream.ReadByte();
 
             while ((immutableKey == ' ') || (immutableKey == '\n') || (immutableKey == '\r'))
             {
-                immutableKey = variableToken.ReadByte();
+                immutableKey = stream.ReadByte();
             }
 
-            variableToken.Position--;
+            stream.Position--;
 
-            int previewFile = (int)(variableToken.Length - variableToken.Position);
+            int previewFile = (int)(stream.Length - stream.Position);
 
-            return variableToken.Read(rootSession, 0, Math.Min(previewFile, rootSession.Length));
+            return stream.Read(buffer, 0, Math.Min(previewFile, buffer.Length));
         }
 
         /// <summary>
-        /// Decrypts a Type 1 eexec-style stream starting at offset rootSession with initial key
-        /// propStoreMap, using the constants 52845 and 22719. The first generatorAvailable plain
-        /// bytes are dropped, so the result has userDataLength minus that many bytes, and never
+        /// Decrypts a Type 1 eexec-style stream starting at offset offset with initial key
+        /// key, using the constants 52845 and 22719. The first skip plain
+        /// bytes are dropped, so the result has length minus that many bytes, and never
         /// fewer than zero. A negative skip count means plain copy with no decryption.
         /// </summary>
-        private byte[] AttachBitmap(byte[] variableToken, int rootSession, int userDataLength, int propStoreMap, int generatorAvailable)
+        private byte[] Decrypt(byte[] data, int offset, int length, int key, int skip)
         {
             byte[] taskItem = null;
 
-            if (rootSession < 0)
-                rootSession = 0;
+            if (offset < 0)
+                offset = 0;
 
             // This clamps the length so the loop never reads past the array. With a start of 6 in
             // a 100-byte buffer and a requested 200, the length becomes 94.
-            userDataLength = Math.Max(0, Math.Min(userDataLength, variableToken.Length - rootSession));
+            length = Math.Max(0, Math.Min(length, data.Length - offset));
 
-            if (generatorAvailable >= 0)
+            if (skip >= 0)
             {
-                taskItem = new byte[Math.Max(0, userDataLength - generatorAvailable)];
+                taskItem = new byte[Math.Max(0, length - skip)];
 
                 int immutableKey = 52845;
                 int rootMenu = 22719;
-                long zCoverageHandle = propStoreMap;
+                long zCoverageHandle = key;
 
-                for (int index = rootSession; index < (rootSession + userDataLength); index++)
+                for (int index = offset; index < (offset + length); index++)
                 {
-                    if ((index - rootSession) >= generatorAvailable)
+                    if ((index - offset) >= skip)
                     {
-                        taskItem[index - rootSession - generatorAvailable] = (byte)(variableToken[index] ^ (zCoverageHandle >> 8));
+                        taskItem[index - offset - skip] = (byte)(data[index] ^ (zCoverageHandle >> 8));
                     }
 
                     // The key is advanced from the cipher byte, not the plain byte, so the skipped
                     // leading bytes still have to be fed through to get later bytes right. The
                     // long keeps the product from overflowing int, and only bits 8 to 15 are used,
                     // through the byte cast on the XOR.
-                    zCoverageHandle = ((variableToken[index] + zCoverageHandle) * immutableKey) + rootMenu;
+                    zCoverageHandle = ((data[index] + zCoverageHandle) * immutableKey) + rootMenu;
                 }
             }
             else
             {
-                taskItem = new byte[userDataLength];
-                Buffer.BlockCopy(variableToken, rootSession, taskItem, 0, userDataLength);
+                taskItem = new byte[length];
+                Buffer.BlockCopy(data, offset, taskItem, 0, length);
             }
 
             return taskItem;
         }
 
         /// <summary>
-        /// This is a Boyer-Moore-Horspool style search for propStoreMap. It returns the offset just
+        /// This is a Boyer-Moore-Horspool style search for key. It returns the offset just
         /// before the last byte of the first match, not the match start, and -1 when the pattern is
         /// not found. Callers add the pattern length to reach the text after the keyword.
-        /// rootSession and userDataLength are not used, so the whole array is searched, even past
+        /// start and end are not used, so the whole array is searched, even past
         /// the valid data length.
         /// </summary>
-        private int ReduceDrive(byte[] variableToken, int rootSession, int userDataLength, string propStoreMap)
+        private int FindKey(byte[] data, int start, int end, string key)
         {
             int applicationSession = 0;
 
             for (int index = 0; index < 256; index++)
             {
-                this.previousUri[index] = propStoreMap.Length;
+                this.shiftTable[index] = key.Length;
             }
 
-            for (int index = 1; index <= propStoreMap.Length; index++)
+            for (int index = 1; index <= key.Length; index++)
             {
                 // Pattern characters are used as indexes into the 256-entry shift table, so the
                 // keywords must be ASCII.
-                this.previousUri[propStoreMap[index - 1]] = propStoreMap.Length - index;
+                this.shiftTable[key[index - 1]] = key.Length - index;
             }
 
-            int immutableKey = propStoreMap.Length;
-            int rootMenu = variableToken.Length;
+            int immutableKey = key.Length;
+            int rootMenu = data.Length;
 
             if (immutableKey > rootMenu)
                 return -1;
@@ -710,20 +710,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             do
             {
-                if (variableToken[applicationSession - 1] == propStoreMap[propertyGrid - 1])
+                if (data[applicationSession - 1] == key[propertyGrid - 1])
                 {
                     applicationSession--;
                     propertyGrid--;
                 }
                 else
                 {
-                    if (immutableKey - propertyGrid + 1 > this.previousUri[variableToken[applicationSession - 1]])
+                    if (immutableKey - propertyGrid + 1 > this.shiftTable[data[applicationSession - 1]])
                     {
                         applicationSession += immutableKey - propertyGrid + 1;
                     }
                     else
                     {
-                        applicationSession += this.previousUri[variableToken[applicationSession - 1]];
+                        applicationSession += this.shiftTable[data[applicationSession - 1]];
                     }
 
                     propertyGrid = immutableKey;
@@ -739,105 +739,105 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         /// <summary>
-        /// This reads one whitespace-delimited token into propStoreMap, skipping leading spaces, CR
+        /// This reads one whitespace-delimited token into token, skipping leading spaces, CR
         /// and LF. It returns the position after the token and gives its length in
-        /// generatorAvailable. It gives 0 at end of data. Tokens longer than the buffer are split.
+        /// length. It gives 0 at end of data. Tokens longer than the buffer are split.
         /// </summary>
-        private int TestStore(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, out int generatorAvailable)
+        private int ReadToken(byte[] data, int position, int end, byte[] token, out int length)
         {
             int menuSource = 0;
 
-            while (rootSession < userDataLength)
+            while (position < end)
             {
-                if ((variableToken[rootSession] == ' ') || (variableToken[rootSession] == '\r') || (variableToken[rootSession] == '\n'))
+                if ((data[position] == ' ') || (data[position] == '\r') || (data[position] == '\n'))
                 {
-                    rootSession++;
+                    position++;
                     continue;
                 }
 
                 break;
             }
 
-            while ((rootSession < userDataLength) && (menuSource < propStoreMap.Length) && (variableToken[rootSession] != ' ') && (variableToken[rootSession] != '\r') && (variableToken[rootSession] != '\n'))
+            while ((position < end) && (menuSource < token.Length) && (data[position] != ' ') && (data[position] != '\r') && (data[position] != '\n'))
             {
-                propStoreMap[menuSource] = variableToken[rootSession];
+                token[menuSource] = data[position];
 
-                rootSession++;
+                position++;
                 menuSource++;
             }
 
-            generatorAvailable = menuSource;
+            length = menuSource;
 
-            return rootSession;
+            return position;
         }
 
         /// <summary>
-        /// Like TestStore, but the token is converted to a non-negative decimal integer by hand,
+        /// Like ReadToken, but the token is converted to a non-negative decimal integer by hand,
         /// digit by digit. Non-digit bytes are not rejected and add skewed values. "256" gives 6 +
         /// 50 + 200 = 256.
         /// </summary>
-        private int FreeToolbox(byte[] variableToken, int rootSession, int userDataLength, byte[] propStoreMap, out int generatorAvailable)
+        private int ReadInteger(byte[] data, int position, int end, byte[] token, out int value)
         {
             int menuSource = 0;
 
-            while ((rootSession < userDataLength) && ((variableToken[rootSession] == ' ') || (variableToken[rootSession] == '\r') || (variableToken[rootSession] == '\n')))
+            while ((position < end) && ((data[position] == ' ') || (data[position] == '\r') || (data[position] == '\n')))
             {
-                rootSession++;
+                position++;
             }
 
-            while ((rootSession < userDataLength) && (menuSource < propStoreMap.Length) && (variableToken[rootSession] != ' ') && (variableToken[rootSession] != '\r') && (variableToken[rootSession] != '\n'))
+            while ((position < end) && (menuSource < token.Length) && (data[position] != ' ') && (data[position] != '\r') && (data[position] != '\n'))
             {
-                propStoreMap[menuSource] = variableToken[rootSession];
+                token[menuSource] = data[position];
 
-                rootSession++;
+                position++;
                 menuSource++;
             }
 
-            generatorAvailable = 0;
+            value = 0;
             int userCollection = menuSource;
             userCollection--;
             int objList = 1;
 
             for (; userCollection >= 0; userCollection--)
             {
-                generatorAvailable = generatorAvailable + ((propStoreMap[userCollection] - '0') * objList);
+                value = value + ((token[userCollection] - '0') * objList);
                 objList *= 10;
             }
 
-            return rootSession;
+            return position;
         }
 
         /// <summary>
-        /// This reads numbers after an optional opening propStoreMap character and stops once a
-        /// token ends with generatorAvailable. Tokens that fail to parse are added as 0. A closing
+        /// This reads numbers after an optional opening open character and stops once a
+        /// token ends with close. Tokens that fail to parse are added as 0. A closing
         /// bracket standing alone as its own token ends the list without adding a value. A bracket
         /// separated only by spaces is read as a token of its own.
         /// </summary>
-        private double[] LoadActivator(byte[] variableToken, int rootSession, int userDataLength, char propStoreMap, char generatorAvailable)
+        private double[] ReadNumbers(byte[] data, int position, int end, char open, char close)
         {
             var zQueue = new List<double>();
             int hBrush = 0;
             double taskItem = 0;
             bool includeMode = false;
 
-            while ((rootSession < userDataLength) && (rootSession < variableToken.Length) && ((variableToken[rootSession] == ' ') || (variableToken[rootSession] == '\r') || (variableToken[rootSession] == '\n')))
+            while ((position < end) && (position < data.Length) && ((data[position] == ' ') || (data[position] == '\r') || (data[position] == '\n')))
             {
-                rootSession++;
+                position++;
             }
 
-            if ((rootSession < userDataLength) && (rootSession < variableToken.Length))
+            if ((position < end) && (position < data.Length))
             {
-                if (variableToken[rootSession] == propStoreMap)
-                    rootSession++;
+                if (data[position] == open)
+                    position++;
 
                 while (true)
                 {
-                    rootSession = TestStore(variableToken, rootSession, userDataLength, this.variableToken, out hBrush);
+                    position = ReadToken(data, position, end, this.tokenBuffer, out hBrush);
 
-                    if ((hBrush == 0) || (rootSession >= userDataLength))
+                    if ((hBrush == 0) || (position >= end))
                         break;
 
-                    if (this.variableToken[hBrush - 1] == generatorAvailable)
+                    if (this.tokenBuffer[hBrush - 1] == close)
                     {
                         hBrush--;
 
@@ -847,7 +847,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         includeMode = true;
                     }
 
-                    bool isDone = double.TryParse(Encoding.UTF8.GetString(this.variableToken, 0, hBrush), NumberStyles.Float, CultureInfo.InvariantCulture, out taskItem);
+                    bool isDone = double.TryParse(Encoding.UTF8.GetString(this.tokenBuffer, 0, hBrush), NumberStyles.Float, CultureInfo.InvariantCulture, out taskItem);
                     zQueue.Add(taskItem);
 
                     if (includeMode)
@@ -859,67 +859,67 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         /// <summary>
-        /// This is an exact byte-to-char comparison of the first rootSession bytes in the token
+        /// This is an exact byte-to-char comparison of the first length bytes in the token
         /// buffer. The length must match, so "dup" does not match "duplicate".
         /// </summary>
-        private bool RegisterResource(byte[] variableToken, int rootSession, string userDataLength)
+        private bool TokenEquals(byte[] token, int length, string text)
         {
-            if (rootSession != userDataLength.Length)
+            if (length != text.Length)
                 return false;
 
-            for (int index = 0; index < rootSession; index++)
+            for (int index = 0; index < length; index++)
             {
-                if (variableToken[index] != userDataLength[index])
+                if (token[index] != text[index])
                     return false;
             }
 
             return true;
         }
 
-        private void HideResource(byte[] variableToken, int rootSession)
+        private void ParseClearText(byte[] data, int length)
         {
-            int userDataLength = 0;
-            int propStoreMap = 0;
-            int generatorAvailable = -1;
+            int tokenLength = 0;
+            int position = 0;
+            int keyPosition = -1;
 
             // Each keyword is searched from the start of the clear header, so the order of entries
             // in the font does not matter. A keyword that is missing leaves the defaults.
-            generatorAvailable = ReduceDrive(variableToken, 0, rootSession, "/FontMatrix");
+            keyPosition = FindKey(data, 0, length, "/FontMatrix");
 
-            if (generatorAvailable != -1)
+            if (keyPosition != -1)
             {
-                double[] template = LoadActivator(variableToken, generatorAvailable + "/FontMatrix".Length, rootSession, '[', ']');
+                double[] template = ReadNumbers(data, keyPosition + "/FontMatrix".Length, length, '[', ']');
 
                 if (template.Length >= 6)
                 {
-                    this.lineMap = new PdfMatrix(template[0], template[1], template[2], template[3], template[4], template[5]);
+                    this.fontMatrix = new PdfMatrix(template[0], template[1], template[2], template[3], template[4], template[5]);
                 }
             }
 
-            generatorAvailable = ReduceDrive(variableToken, 0, rootSession, "/FontBBox");
+            keyPosition = FindKey(data, 0, length, "/FontBBox");
 
-            if (generatorAvailable != -1)
+            if (keyPosition != -1)
             {
-                double[] template = LoadActivator(variableToken, generatorAvailable + "/FontBBox".Length, rootSession, '[', ']');
+                double[] template = ReadNumbers(data, keyPosition + "/FontBBox".Length, length, '[', ']');
 
                 if (template.Length >= 4)
                 {
-                    this.versionHandle = new BoundingBox(template[0], template[1], template[2], template[3]);
+                    this.fontBBox = new BoundingBox(template[0], template[1], template[2], template[3]);
                 }
             }
 
-            generatorAvailable = ReduceDrive(variableToken, 0, rootSession, "/Encoding");
+            keyPosition = FindKey(data, 0, length, "/Encoding");
 
-            if (generatorAvailable != -1)
+            if (keyPosition != -1)
             {
-                propStoreMap = TestStore(variableToken, generatorAvailable + "/Encoding".Length, rootSession, this.variableToken, out userDataLength);
+                position = ReadToken(data, keyPosition + "/Encoding".Length, length, this.tokenBuffer, out tokenLength);
 
                 int zView = -1;
                 int propertyGrid = 0;
 
                 // RemovePackage reports whether the font uses StandardEncoding. If so, the
                 // built-in tables from the constructor stay as they are.
-                this.currentWrapper = RegisterResource(this.variableToken, userDataLength, "StandardEncoding");
+                this.currentWrapper = TokenEquals(this.tokenBuffer, tokenLength, "StandardEncoding");
 
                 if (!this.currentWrapper)
                 {
@@ -929,25 +929,25 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // A custom encoding starts with an array size. Entries are then read as "dup
                     // code /name put" until "readonly". The "put" token falls into no state and is
                     // ignored.
-                    if (int.TryParse(Encoding.UTF8.GetString(this.variableToken, 0, userDataLength), NumberStyles.Float, CultureInfo.InvariantCulture, out methodHandle))
+                    if (int.TryParse(Encoding.UTF8.GetString(this.tokenBuffer, 0, tokenLength), NumberStyles.Float, CultureInfo.InvariantCulture, out methodHandle))
                     {
                         if (methodHandle > 0)
                         {
                             while (true)
                             {
-                                propStoreMap = TestStore(variableToken, propStoreMap, rootSession, this.variableToken, out userDataLength);
+                                position = ReadToken(data, position, length, this.tokenBuffer, out tokenLength);
 
-                                if ((userDataLength == 0) || (propStoreMap >= rootSession))
+                                if ((tokenLength == 0) || (position >= length))
                                     break;
 
-                                if (RegisterResource(this.variableToken, userDataLength, "dup"))
+                                if (TokenEquals(this.tokenBuffer, tokenLength, "dup"))
                                 {
                                     zView = 1;
                                     continue;
                                 }
                                 else if (zView == 1)
                                 {
-                                    if (int.TryParse(Encoding.UTF8.GetString(this.variableToken, 0, userDataLength), NumberStyles.Float, CultureInfo.InvariantCulture, out propertyGrid))
+                                    if (int.TryParse(Encoding.UTF8.GetString(this.tokenBuffer, 0, tokenLength), NumberStyles.Float, CultureInfo.InvariantCulture, out propertyGrid))
                                     {
                                         zView = 2;
                                         continue;
@@ -957,16 +957,16 @@ namespace Mivoza.Pdf.Render.NetStandard
                                 {
                                     // Codes outside 0 to 255 are skipped. The leading '/' of the
                                     // name is stripped, and both name tables are updated together.
-                                    if ((propertyGrid >= 0) && (propertyGrid < this.generatorLength.Length) && (propertyGrid < this.idCollection.Length))
+                                    if ((propertyGrid >= 0) && (propertyGrid < this.encodingNames.Length) && (propertyGrid < this.idCollection.Length))
                                     {
-                                        fileItem = Encoding.UTF8.GetString(this.variableToken, 0, userDataLength);
-                                        this.generatorLength[propertyGrid] = fileItem.Substring(1);
+                                        fileItem = Encoding.UTF8.GetString(this.tokenBuffer, 0, tokenLength);
+                                        this.encodingNames[propertyGrid] = fileItem.Substring(1);
                                         this.idCollection[propertyGrid] = fileItem.Substring(1);
                                     }
                                     zView = -1;
                                     continue;
                                 }
-                                else if (RegisterResource(this.variableToken, userDataLength, "readonly"))
+                                else if (TokenEquals(this.tokenBuffer, tokenLength, "readonly"))
                                 {
                                     break;
                                 }
@@ -981,9 +981,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// The magic number 6 is the length of "/lenIV" in this document. When the key or its value
         /// is missing, the default of 4 skip bytes from the constructor stays.
         /// </summary>
-        private void DisconnectPage(byte[] variableToken, int rootSession)
+        private void ReadLenIV(byte[] data, int length)
         {
-            int activeData = ReduceDrive(variableToken, 0, rootSession, "/lenIV");
+            int activeData = FindKey(data, 0, length, "/lenIV");
 
             if (activeData == -1)
                 return;
@@ -992,173 +992,173 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             int previewFile = 0;
 
-            int template = TestStore(variableToken, activeData, rootSession, this.variableToken, out previewFile);
+            int template = ReadToken(data, activeData, length, this.tokenBuffer, out previewFile);
 
             if (previewFile > 0)
             {
-                int.TryParse(Encoding.UTF8.GetString(this.variableToken, 0, previewFile), NumberStyles.Float, CultureInfo.InvariantCulture, out this.lastData);
+                int.TryParse(Encoding.UTF8.GetString(this.tokenBuffer, 0, previewFile), NumberStyles.Float, CultureInfo.InvariantCulture, out this.lenIV);
             }
         }
 
-        private void LoadMemory(byte[] variableToken, int rootSession)
+        private void ReadSubrs(byte[] data, int length)
         {
-            int generatorAvailable = ReduceDrive(variableToken, 0, rootSession, "/Subrs");
+            int position = FindKey(data, 0, length, "/Subrs");
 
-            if (generatorAvailable == -1)
+            if (position == -1)
                 return;
 
             // This skips past "/Subrs", the 6 characters of the keyword. The subroutine count
             // follows and bounds the loop below.
-            generatorAvailable += 6;
+            position += 6;
 
             int previewFile = 0;
 
-            generatorAvailable = FreeToolbox(variableToken, generatorAvailable, rootSession, this.variableToken, out previewFile);
+            position = ReadInteger(data, position, length, this.tokenBuffer, out previewFile);
 
             int template = 0;
             bool isDone = false;
 
             do
             {
-                generatorAvailable = TestStore(variableToken, generatorAvailable, rootSession, this.variableToken, out template);
+                position = ReadToken(data, position, length, this.tokenBuffer, out template);
 
-                if ((template == 0) || (generatorAvailable >= rootSession))
+                if ((template == 0) || (position >= length))
                     break;
 
-                isDone = RegisterResource(this.variableToken, template, "dup");
+                isDone = TokenEquals(this.tokenBuffer, template, "dup");
             }
             while (!isDone);
 
             if (isDone)
             {
-                // This steps back over "dup" so that SearchLine can read it again as the start of
+                // This steps back over "dup" so that ReadSubr can read it again as the start of
                 // the first entry.
-                generatorAvailable -= 3;
+                position -= 3;
 
-                for (int index = 0; (index < previewFile) && (generatorAvailable < rootSession); index++)
+                for (int index = 0; (index < previewFile) && (position < length); index++)
                 {
-                    SearchLine(variableToken, rootSession, ref generatorAvailable);
+                    ReadSubr(data, length, ref position);
                 }
             }
         }
 
         /// <summary>
         /// This reads one "dup index length RD &lt;binary&gt;" entry, decrypts it with key 4330
-        /// into nextTimer under its index, then moves to the end of the line. If the first token is
+        /// into subrs under its index, then moves to the end of the line. If the first token is
         /// not "dup", the position is still advanced, so the loop can move on.
         /// </summary>
-        private void SearchLine(byte[] variableToken, int rootSession, ref int userDataLength)
+        private void ReadSubr(byte[] data, int end, ref int position)
         {
             int previewFile = 0;
 
-            userDataLength = TestStore(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+            position = ReadToken(data, position, end, this.tokenBuffer, out previewFile);
 
-            if ((previewFile == 0) || (userDataLength >= rootSession))
+            if ((previewFile == 0) || (position >= end))
                 return;
 
-            if (!RegisterResource(this.variableToken, previewFile, "dup"))
+            if (!TokenEquals(this.tokenBuffer, previewFile, "dup"))
                 return;
 
             int template = 0;
 
-            userDataLength = FreeToolbox(variableToken, userDataLength, rootSession, this.variableToken, out template);
+            position = ReadInteger(data, position, end, this.tokenBuffer, out template);
 
             if (template >= 0)
             {
                 int aTransform = 0;
 
-                userDataLength = FreeToolbox(variableToken, userDataLength, rootSession, this.variableToken, out aTransform);
+                position = ReadInteger(data, position, end, this.tokenBuffer, out aTransform);
 
                 if (aTransform > 0)
                 {
-                    userDataLength = TestStore(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+                    position = ReadToken(data, position, end, this.tokenBuffer, out previewFile);
 
                     // This skips the single space between the RD token and the binary data. The
                     // binary bytes are counted by length, not scanned, because they can contain
                     // spaces and line breaks.
-                    userDataLength = userDataLength + 1;
+                    position = position + 1;
 
-                    byte[] taskItem = AttachBitmap(variableToken, userDataLength, aTransform, 4330, this.lastData);
-                    this.nextTimer[template] = taskItem;
+                    byte[] taskItem = Decrypt(data, position, aTransform, 4330, this.lenIV);
+                    this.subrs[template] = taskItem;
 
-                    userDataLength = (int)Math.Min((long)userDataLength + aTransform, rootSession);
+                    position = (int)Math.Min((long)position + aTransform, end);
 
-                    while ((userDataLength < rootSession) && (userDataLength < variableToken.Length) && (variableToken[userDataLength] != '\n') && (variableToken[userDataLength] != '\r'))
+                    while ((position < end) && (position < data.Length) && (data[position] != '\n') && (data[position] != '\r'))
                     {
-                        userDataLength = userDataLength + 1;
+                        position = position + 1;
                     }
                 }
             }
         }
 
-        private void ClearTemplate(byte[] variableToken, int rootSession)
+        private void ReadCharStrings(byte[] data, int length)
         {
-            int generatorAvailable = ReduceDrive(variableToken, 0, rootSession, "/CharStrings");
+            int position = FindKey(data, 0, length, "/CharStrings");
 
-            if (generatorAvailable == -1)
+            if (position == -1)
                 return;
 
             // This skips the 12 characters of "/CharStrings". Then the glyph count is read and the
             // position moves forward to the first glyph name.
-            generatorAvailable += 12;
+            position += 12;
 
             int previewFile = 0;
 
-            generatorAvailable = FreeToolbox(variableToken, generatorAvailable, rootSession, this.variableToken, out previewFile);
+            position = ReadInteger(data, position, length, this.tokenBuffer, out previewFile);
 
-            while ((generatorAvailable < rootSession) && (generatorAvailable < variableToken.Length) && (variableToken[generatorAvailable] != '/'))
+            while ((position < length) && (position < data.Length) && (data[position] != '/'))
             {
-                generatorAvailable++;
+                position++;
             }
 
-            for (int index = 0; (index < previewFile) && (generatorAvailable < rootSession); index++)
+            for (int index = 0; (index < previewFile) && (position < length); index++)
             {
-                BuildContext(variableToken, rootSession, ref generatorAvailable);
+                ReadCharString(data, length, ref position);
             }
         }
 
         /// <summary>
         /// This reads one "/name length RD &lt;binary&gt; ND" entry and stores the decrypted glyph
-        /// program in nextReason under the name without its '/'. A repeated name overwrites the
+        /// program in charStrings under the name without its '/'. A repeated name overwrites the
         /// earlier entry. It returns without moving if the position is not at a '/', so the
         /// caller's loop can end early.
         /// </summary>
-        private void BuildContext(byte[] variableToken, int rootSession, ref int userDataLength)
+        private void ReadCharString(byte[] data, int end, ref int position)
         {
-            if ((userDataLength >= variableToken.Length) || (userDataLength >= rootSession))
+            if ((position >= data.Length) || (position >= end))
                 return;
 
-            if (variableToken[userDataLength] != '/')
+            if (data[position] != '/')
                 return;
 
             int previewFile = 0;
 
-            userDataLength = TestStore(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+            position = ReadToken(data, position, end, this.tokenBuffer, out previewFile);
 
-            string igpAssemblyQualifiedName = Encoding.UTF8.GetString(this.variableToken, 0, previewFile);
+            string igpAssemblyQualifiedName = Encoding.UTF8.GetString(this.tokenBuffer, 0, previewFile);
             igpAssemblyQualifiedName = igpAssemblyQualifiedName.Substring(1);
 
             int template = 0;
 
-            userDataLength = FreeToolbox(variableToken, userDataLength, rootSession, this.variableToken, out template);
-            userDataLength = TestStore(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+            position = ReadInteger(data, position, end, this.tokenBuffer, out template);
+            position = ReadToken(data, position, end, this.tokenBuffer, out previewFile);
 
-            userDataLength = userDataLength + 1;
+            position = position + 1;
 
-            byte[] taskItem = AttachBitmap(variableToken, userDataLength, template, 4330, this.lastData);
-            this.nextReason[igpAssemblyQualifiedName] = taskItem;
+            byte[] taskItem = Decrypt(data, position, template, 4330, this.lenIV);
+            this.charStrings[igpAssemblyQualifiedName] = taskItem;
 
             // A negative length is treated as 0, and the position is clamped to the data end so
             // that a length too large cannot overrun.
-            userDataLength = (int)Math.Min((long)userDataLength + Math.Max(template, 0), rootSession);
+            position = (int)Math.Min((long)position + Math.Max(template, 0), end);
 
             // This consumes the token after the binary data (such as ND) before skipping the
             // blanks up to the next name.
-            userDataLength = TestStore(variableToken, userDataLength, rootSession, this.variableToken, out previewFile);
+            position = ReadToken(data, position, end, this.tokenBuffer, out previewFile);
 
-            while ((userDataLength < rootSession) && (userDataLength < variableToken.Length) && ((variableToken[userDataLength] == ' ') || (variableToken[userDataLength] == '\r') || (variableToken[userDataLength] == '\n')))
+            while ((position < end) && (position < data.Length) && ((data[position] == ' ') || (data[position] == '\r') || (data[position] == '\n')))
             {
-                userDataLength = userDataLength + 1;
+                position = position + 1;
             }
         }
     }

@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			return output;
 		}
 
-		internal static GraphicShading ResolveMemory(PdfCosDictionary dictionary)
+		internal static GraphicShading FromDictionary(PdfCosDictionary dictionary)
 		{
 			List<PdfFunction> functionList = new List<PdfFunction>();
 			GraphicShading shading = new GraphicShading(dictionary);
@@ -311,27 +311,27 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 			else if (type == 2)
 			{
-				FreePlugin(dictionary, shading, functionList);
+				BuildAxialMesh(dictionary, shading, functionList);
 			}
 			else if (type == 3)
 			{
-				PublishDevice(dictionary, shading, functionList);
+				BuildRadialMesh(dictionary, shading, functionList);
 			}
 			else if (type == 4)
 			{
-				Uncheck(dictionary, shading, functionList, decodedStream);
+				BuildFreeFormTriangleMesh(dictionary, shading, functionList, decodedStream);
 			}
 			else if (type == 5)
 			{
-				ListDevice(dictionary, shading, functionList, decodedStream);
+				BuildLatticeTriangleMesh(dictionary, shading, functionList, decodedStream);
 			}
 			else if (type == 6)
 			{
-				AttachStub(dictionary, shading, functionList, decodedStream);
+				BuildCoonsPatchMesh(dictionary, shading, functionList, decodedStream);
 			}
 			else if (type == 7)
 			{
-				HideServer(dictionary, shading, functionList, decodedStream);
+				BuildTensorPatchMesh(dictionary, shading, functionList, decodedStream);
 			}
 
 			return shading;
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void FreePlugin(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList)
+		internal static void BuildAxialMesh(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList)
 		{
 			double x0 = 0;
 			double y0 = 0;
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Rendering.Core
 				}
 			}
 
-			SearchView(shading, functionList, t0, t1);
+			SampleFunctions(shading, functionList, t0, t1);
 			shading.Type = 0;
 			shading.Extend[0] = extend0;
 			shading.Extend[1] = extend1;
@@ -483,7 +483,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			AddVertex(shading, p1);
 		}
 
-		internal static void PublishDevice(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList)
+		internal static void BuildRadialMesh(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList)
 		{
 			double x0 = 0;
 			double y0 = 0;
@@ -539,7 +539,7 @@ namespace Mivoza.Pdf.Rendering.Core
 				}
 			}
 
-			SearchView(shading, functionList, t0, t1);
+			SampleFunctions(shading, functionList, t0, t1);
 			shading.Type = 1;
 			shading.Extend[0] = extend0;
 			shading.Extend[1] = extend1;
@@ -557,15 +557,15 @@ namespace Mivoza.Pdf.Rendering.Core
 			AddVertex(shading, p1);
 		}
 
-		internal static void Uncheck(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
+		internal static void BuildFreeFormTriangleMesh(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
 		{
 			int term, edgeFlag, index;
-			MeshShadingParameters bits = FormatBookmark(dictionary);
+			MeshShadingParameters bits = ReadMeshParameters(dictionary);
 
 			if (functionList.Count > 0)
 			{
 				term = 1;
-				SearchView(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
+				SampleFunctions(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
 			}
 			else
 			{
@@ -582,12 +582,12 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				p3 = new MeshVertex();
 				edgeFlag = stream.ReadBits(bits.bitsPerFlag);
-				p3.x = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
-				p3.y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
+				p3.x = ReadDecoded(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+				p3.y = ReadDecoded(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 				for (index = 0; index < term; index++)
 				{
-					p3.components[index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
+					p3.components[index] = ReadDecoded(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 				}
 
 				switch (edgeFlag)
@@ -596,21 +596,21 @@ namespace Mivoza.Pdf.Rendering.Core
 						{
 							p0 = p3;
 							int flag = stream.ReadBits(bits.bitsPerFlag);
-							p1.x = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
-							p1.y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
+							p1.x = ReadDecoded(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+							p1.y = ReadDecoded(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 							for (index = 0; index < term; index++)
 							{
-								p1.components[index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
+								p1.components[index] = ReadDecoded(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 							}
 
 							int nextFlag = stream.ReadBits(bits.bitsPerFlag);
-							p2.x = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
-							p2.y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
+							p2.x = ReadDecoded(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+							p2.y = ReadDecoded(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 							for (index = 0; index < term; index++)
 							{
-								p2.components[index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
+								p2.components[index] = ReadDecoded(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 							}
 
 							AddTriangle(shading, p0, p1, p2);
@@ -631,15 +631,15 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void ListDevice(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
+		internal static void BuildLatticeTriangleMesh(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
 		{
 			int term, index, i;
-			MeshShadingParameters bits = FormatBookmark(dictionary);
+			MeshShadingParameters bits = ReadMeshParameters(dictionary);
 
 			if (functionList.Count > 0)
 			{
 				term = 1;
-				SearchView(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
+				SampleFunctions(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
 			}
 			else
 			{
@@ -675,12 +675,12 @@ namespace Mivoza.Pdf.Rendering.Core
 			{
 				for (index = 0; index < bits.verticesPerRow; index++)
 				{
-					cbuf[index].x = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
-					cbuf[index].y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
+					cbuf[index].x = ReadDecoded(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+					cbuf[index].y = ReadDecoded(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 
 					for (i = 0; i < term; ++i)
 					{
-						cbuf[index].components[i] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[i], bits.componentMax[i]);
+						cbuf[index].components[i] = ReadDecoded(stream, bits.bitsPerComponent, bits.componentMin[i], bits.componentMax[i]);
 					}
 				}
 
@@ -700,7 +700,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void AttachStub(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
+		internal static void BuildCoonsPatchMesh(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
 		{
 			bool hasNext;
 			bool isInit = false;
@@ -713,12 +713,12 @@ namespace Mivoza.Pdf.Rendering.Core
 				prev[i] = new PatchControlPoint();
 			}
 
-			MeshShadingParameters bits = FormatBookmark(dictionary);
+			MeshShadingParameters bits = ReadMeshParameters(dictionary);
 
 			if (functionList.Count > 0)
 			{
 				term = 1;
-				SearchView(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
+				SampleFunctions(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
 			}
 			else
 			{
@@ -753,15 +753,15 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				for (i = end; i < 12; ++i)
 				{
-					args[i].X = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
-					args[i].Y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
+					args[i].X = ReadDecoded(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+					args[i].Y = ReadDecoded(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 				}
 
 				for (i = start; i < 4; ++i)
 				{
 					for (index = 0; index < term; ++index)
 					{
-						item[i][index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
+						item[i][index] = ReadDecoded(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 					}
 				}
 
@@ -804,13 +804,13 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				if (hasNext)
 				{
-					TensorPatch buf = OpenDialog(6, args);
+					TensorPatch buf = NewTensorPatch(6, args);
 
 					for (index = 0; index < 4; ++index)
 					{
 						System.Array.Copy(item[index], buf.colors[index], term);
 					}
-					EnableFunction(shading, buf, 3, 3);
+					SubdivideAlongRows(shading, buf, 3, 3);
 
 					for(index = 0;index < 12;index++)
 					{
@@ -826,7 +826,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void HideServer(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
+		internal static void BuildTensorPatchMesh(PdfCosDictionary dictionary, GraphicShading shading, List<PdfFunction> functionList, Stream decodedStream)
 		{
 			bool hasNext;
 			bool isInit = false;
@@ -839,12 +839,12 @@ namespace Mivoza.Pdf.Rendering.Core
 				prev[i] = new PatchControlPoint();
 			}
 
-			MeshShadingParameters bits = FormatBookmark(dictionary);
+			MeshShadingParameters bits = ReadMeshParameters(dictionary);
 
 			if (functionList.Count > 0)
 			{
 				term = 1;
-				SearchView(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
+				SampleFunctions(shading, functionList, bits.componentMin[0], bits.componentMax[0]);
 			}
 			else
 			{
@@ -879,15 +879,15 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				for (i = end; i < 16; ++i)
 				{
-					args[i].X = FormatEditor(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
-					args[i].Y = FormatEditor(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
+					args[i].X = ReadDecoded(stream, bits.bitsPerCoordinate, bits.xMin, bits.xMax);
+					args[i].Y = ReadDecoded(stream, bits.bitsPerCoordinate, bits.yMin, bits.yMax);
 				}
 
 				for (i = start; i < 4; ++i)
 				{
 					for (index = 0; index < term; ++index)
 					{
-						item[i][index] = FormatEditor(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
+						item[i][index] = ReadDecoded(stream, bits.bitsPerComponent, bits.componentMin[index], bits.componentMax[index]);
 					}
 				}
 
@@ -930,13 +930,13 @@ namespace Mivoza.Pdf.Rendering.Core
 
 				if (hasNext)
 				{
-					TensorPatch buf = OpenDialog(7, args);
+					TensorPatch buf = NewTensorPatch(7, args);
 
 					for (index = 0; index < 4; ++index)
 					{
 						System.Array.Copy(item[index], buf.colors[index], term);
 					}
-					EnableFunction(shading, buf, 3, 3);
+					SubdivideAlongRows(shading, buf, 3, 3);
 
 					for (index = 0; index < 16; index++)
 					{
@@ -977,21 +977,21 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void SearchView(GraphicShading shading, List<PdfFunction> functionList, double t0, double t1)
+		internal static void SampleFunctions(GraphicShading shading, List<PdfFunction> functionList, double t0, double t1)
 		{
 			shading.UseFunction = true;
 
 			if (functionList.Count == 1)
 			{
-				ClearGroup(shading, functionList[0], t0, t1);
+				SampleSingleFunction(shading, functionList[0], t0, t1);
 			}
 			else
 			{
-				SearchSymbol(shading, functionList, t0, t1);
+				SamplePerComponentFunctions(shading, functionList, t0, t1);
 			}
 		}
 
-		internal static void ClearGroup(GraphicShading shading, PdfFunction function, double t0, double t1)
+		internal static void SampleSingleFunction(GraphicShading shading, PdfFunction function, double t0, double t1)
 		{
 			int i;
 			double[] input = { 0 };
@@ -1005,7 +1005,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void SearchSymbol(GraphicShading shading, List<PdfFunction> functionList, double t0, double t1)
+		internal static void SamplePerComponentFunctions(GraphicShading shading, List<PdfFunction> functionList, double t0, double t1)
 		{
 			int i, j;
 			double[] input = { 0 };
@@ -1024,7 +1024,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static MeshShadingParameters FormatBookmark(PdfCosDictionary dictionary)
+		internal static MeshShadingParameters ReadMeshParameters(PdfCosDictionary dictionary)
 		{
 			int i, decodeLength;
 
@@ -1083,13 +1083,13 @@ namespace Mivoza.Pdf.Rendering.Core
 			return bits;
 		}
 
-		internal static double FormatEditor(BitStreamReader reader, int bitCount, double min, double max)
+		internal static double ReadDecoded(BitStreamReader reader, int bitCount, double min, double max)
 		{
 			double mask = 1.0 / (System.Math.Pow(2.0, bitCount) - 1);
 			return min + reader.ReadBits(bitCount) * (max - min) * mask; 
 		}
 
-		internal static TensorPatch OpenDialog(int patchType, PatchControlPoint[] points)
+		internal static TensorPatch NewTensorPatch(int patchType, PatchControlPoint[] points)
 		{
 			TensorPatch buf = new TensorPatch();
 
@@ -1107,10 +1107,10 @@ namespace Mivoza.Pdf.Rendering.Core
 				buf.points[3][0] = points[9];
 				buf.points[2][0] = points[10];
 				buf.points[1][0] = points[11];
-				buf.points[1][1] = DisconnectNetwork(buf.points[0][0], buf.points[0][1], buf.points[1][0], buf.points[0][3], buf.points[3][0], buf.points[3][1], buf.points[1][3], buf.points[3][3]);
-				buf.points[1][2] = DisconnectNetwork(buf.points[0][3], buf.points[0][2], buf.points[1][3], buf.points[0][0], buf.points[3][3], buf.points[3][2], buf.points[1][0], buf.points[3][0]);
-				buf.points[2][1] = DisconnectNetwork(buf.points[3][0], buf.points[3][1], buf.points[2][0], buf.points[3][3], buf.points[0][0], buf.points[0][1], buf.points[2][3], buf.points[0][3]);
-				buf.points[2][2] = DisconnectNetwork(buf.points[3][3], buf.points[3][2], buf.points[2][3], buf.points[3][0], buf.points[0][3], buf.points[0][2], buf.points[2][0], buf.points[0][0]);
+				buf.points[1][1] = CoonsInteriorPoint(buf.points[0][0], buf.points[0][1], buf.points[1][0], buf.points[0][3], buf.points[3][0], buf.points[3][1], buf.points[1][3], buf.points[3][3]);
+				buf.points[1][2] = CoonsInteriorPoint(buf.points[0][3], buf.points[0][2], buf.points[1][3], buf.points[0][0], buf.points[3][3], buf.points[3][2], buf.points[1][0], buf.points[3][0]);
+				buf.points[2][1] = CoonsInteriorPoint(buf.points[3][0], buf.points[3][1], buf.points[2][0], buf.points[3][3], buf.points[0][0], buf.points[0][1], buf.points[2][3], buf.points[0][3]);
+				buf.points[2][2] = CoonsInteriorPoint(buf.points[3][3], buf.points[3][2], buf.points[2][3], buf.points[3][0], buf.points[0][3], buf.points[0][2], buf.points[2][0], buf.points[0][0]);
 			}
 			else if (patchType == 7)
 			{
@@ -1134,7 +1134,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			return buf;
 		}
 
-		internal static PatchControlPoint DisconnectNetwork(PatchControlPoint p0, PatchControlPoint p1, PatchControlPoint p2, PatchControlPoint p3, PatchControlPoint p4, PatchControlPoint p5, PatchControlPoint p6, PatchControlPoint p7)
+		internal static PatchControlPoint CoonsInteriorPoint(PatchControlPoint p0, PatchControlPoint p1, PatchControlPoint p2, PatchControlPoint p3, PatchControlPoint p4, PatchControlPoint p5, PatchControlPoint p6, PatchControlPoint p7)
 		{
 			PatchControlPoint result = new PatchControlPoint();
 			result.X = -4 * p0.X;
@@ -1155,34 +1155,34 @@ namespace Mivoza.Pdf.Rendering.Core
 			return result;
 		}
 
-		internal static void EnableFunction(GraphicShading shading, TensorPatch patch, int depth, int subDepth)
+		internal static void SubdivideAlongRows(GraphicShading shading, TensorPatch patch, int depth, int subDepth)
 		{
 			TensorPatch item0 = new TensorPatch();
 			TensorPatch item1 = new TensorPatch();
-			ClearBookmark(patch, item0, item1);
+			SplitAlongRows(patch, item0, item1);
 			depth = depth - 1;
 
 			if (depth == 0)
 			{
-				SearchForm(item0, shading, subDepth);
-				SearchForm(item1, shading, subDepth);
+				SubdivideAlongColumns(item0, shading, subDepth);
+				SubdivideAlongColumns(item1, shading, subDepth);
 			}
 			else
 			{
-                EnableFunction(shading, item0, depth, subDepth);
-                EnableFunction(shading, item1, depth, subDepth);
+                SubdivideAlongRows(shading, item0, depth, subDepth);
+                SubdivideAlongRows(shading, item1, depth, subDepth);
 			}
 		}
 
-		internal static void ClearBookmark(TensorPatch source, TensorPatch first, TensorPatch second)
+		internal static void SplitAlongRows(TensorPatch source, TensorPatch first, TensorPatch second)
 		{
-			SplitPage(source.points[0], first.points[0], second.points[0], 1);
-			SplitPage(source.points[1], first.points[1], second.points[1], 1);
-			SplitPage(source.points[2], first.points[2], second.points[2], 1); 
-			SplitPage(source.points[3], first.points[3], second.points[3], 1);
+			SplitCubic(source.points[0], first.points[0], second.points[0], 1);
+			SplitCubic(source.points[1], first.points[1], second.points[1], 1);
+			SplitCubic(source.points[2], first.points[2], second.points[2], 1); 
+			SplitCubic(source.points[3], first.points[3], second.points[3], 1);
 			Array.Copy(source.colors[0], first.colors[0], source.colors[0].Length);
-			DetachWindow(first.colors[1], source.colors[0], source.colors[1]);
-			DetachWindow(first.colors[2], source.colors[2], source.colors[3]);
+			Average(first.colors[1], source.colors[0], source.colors[1]);
+			Average(first.colors[2], source.colors[2], source.colors[3]);
 			Array.Copy(source.colors[3], first.colors[3], source.colors[3].Length);
 			Array.Copy(first.colors[1], second.colors[0], first.colors[1].Length);
 			Array.Copy(source.colors[1], second.colors[1], source.colors[1].Length);
@@ -1190,7 +1190,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			Array.Copy(first.colors[2], second.colors[3], first.colors[2].Length);
 		}
 
-		internal static void DetachWindow(double[] target, double[] first, double[] second)
+		internal static void Average(double[] target, double[] first, double[] second)
 		{
 			int i;
 
@@ -1200,7 +1200,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal static void SplitPage(PatchControlPoint[] source, PatchControlPoint[] first, PatchControlPoint[] second, int step)
+		internal static void SplitCubic(PatchControlPoint[] source, PatchControlPoint[] first, PatchControlPoint[] second, int step)
 		{
 			double p = (source[step].X + source[2 * step].X) * 0.5;
 			double q = (source[step].Y + source[2 * step].Y) * 0.5;
@@ -1222,35 +1222,35 @@ namespace Mivoza.Pdf.Rendering.Core
 			second[3 * step].Y = source[3 * step].Y;
 		}
 
-		internal static void SearchForm(TensorPatch patch, GraphicShading shading, int depth)
+		internal static void SubdivideAlongColumns(TensorPatch patch, GraphicShading shading, int depth)
 		{
 			TensorPatch item0 = new TensorPatch();
 			TensorPatch item1 = new TensorPatch();
-			FreeDevice(patch, item0, item1);
+			SplitAlongColumns(patch, item0, item1);
 			depth = depth - 1;
 
 			if (depth == 0)
 			{
-				OpenProject(item0, shading);
-				OpenProject(item1, shading);
+				AddPatchQuad(item0, shading);
+				AddPatchQuad(item1, shading);
 			}
 			else
 			{
-				SearchForm(item0, shading, depth);
-				SearchForm(item1, shading, depth);
+				SubdivideAlongColumns(item0, shading, depth);
+				SubdivideAlongColumns(item1, shading, depth);
 			}
 		}
 
-		internal static void FreeDevice(TensorPatch source, TensorPatch first, TensorPatch second)
+		internal static void SplitAlongColumns(TensorPatch source, TensorPatch first, TensorPatch second)
 		{
-			SplitPage(Column(source, 0), Column(first, 0), Column(second, 0), 1);
-			SplitPage(Column(source, 1), Column(first, 1), Column(second, 1), 1);
-			SplitPage(Column(source, 2), Column(first, 2), Column(second, 2), 1);
-			SplitPage(Column(source, 3), Column(first, 3), Column(second, 3), 1);
+			SplitCubic(Column(source, 0), Column(first, 0), Column(second, 0), 1);
+			SplitCubic(Column(source, 1), Column(first, 1), Column(second, 1), 1);
+			SplitCubic(Column(source, 2), Column(first, 2), Column(second, 2), 1);
+			SplitCubic(Column(source, 3), Column(first, 3), Column(second, 3), 1);
 			Array.Copy(source.colors[0], first.colors[0], source.colors[0].Length);
 			Array.Copy(source.colors[1], first.colors[1], source.colors[1].Length);
-			DetachWindow(first.colors[2], source.colors[1], source.colors[2]); 
-			DetachWindow(first.colors[3], source.colors[0], source.colors[3]);
+			Average(first.colors[2], source.colors[1], source.colors[2]); 
+			Average(first.colors[3], source.colors[0], source.colors[3]);
 			Array.Copy(first.colors[3], second.colors[0], first.colors[3].Length); 
 			Array.Copy(first.colors[2], second.colors[1], first.colors[2].Length);
 			Array.Copy(source.colors[2], second.colors[2], source.colors[2].Length);
@@ -1262,7 +1262,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			return new PatchControlPoint[] { patch.points[0][column], patch.points[1][column], patch.points[2][column], patch.points[3][column] };
 		}
 
-		internal static void OpenProject(TensorPatch patch, GraphicShading shading)
+		internal static void AddPatchQuad(TensorPatch patch, GraphicShading shading)
 		{
 			MeshVertex p0 = new MeshVertex();
 			MeshVertex p1 = new MeshVertex();
