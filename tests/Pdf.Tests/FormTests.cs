@@ -6,6 +6,7 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Forms;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.NetStandard;
 using Xunit;
 
 namespace Pdf.Tests
@@ -156,6 +157,25 @@ namespace Pdf.Tests
             PdfPushButtonWidget loaded = (PdfPushButtonWidget)saved.Pages[0].Fields[0].Widgets[0];
             loaded.Caption = "Print";
             Assert.Equal("Print", loaded.Caption);
+        }
+    
+
+        private static T ImportFlags<T>(T field, FdfFieldState state) where T : PdfField
+        {
+            field.Widgets.Add(field is PdfListBoxField ? (PdfFieldWidget)new PdfListBoxWidget() : new PdfTextBoxWidget());
+            new PdfFixedDocument().Pages.Add().Fields.Add(field);
+            field.Required = true;
+            state.Value = "x";
+            field.ImportFdfState(state);
+            return field;
+        }
+
+        [Fact]
+        public void ImportedNoExportBitLeavesFieldOutOfSubmit()
+        {
+            Assert.False(ImportFlags(new PdfTextBoxField("note"), new FdfFieldState { FieldFlags = 4 }).Export);
+            Assert.False(ImportFlags(new PdfTextBoxField("note"), new FdfFieldState { SetFieldFlags = 4 }).Export);
+            Assert.True(ImportFlags(new PdfTextBoxField("note") { Export = false }, new FdfFieldState { ClearFieldFlags = 4 }).Export);
         }
     }
 }

@@ -751,23 +751,23 @@ namespace Mivoza.Pdf.Forms
             {
                 ReadOnly = (options.FieldFlags & (int)Flags.ReadOnly) == (int)Flags.ReadOnly;
                 Required = (options.FieldFlags & (int)Flags.Required) == (int)Flags.Required;
-                // Export is set to true when the NoExport bit is set.
-                Export = (options.FieldFlags & (int)Flags.NoExport) == (int)Flags.NoExport;
+                // Export is set to false when the NoExport bit is set.
+                Export = !((options.FieldFlags & (int)Flags.NoExport) == (int)Flags.NoExport);
                 return;
             }
             else if (options.SetFieldFlags != long.MaxValue)
             {
                 ReadOnly = (options.SetFieldFlags & (int)Flags.ReadOnly) == (int)Flags.ReadOnly;
                 Required = (options.SetFieldFlags & (int)Flags.Required) == (int)Flags.Required;
-                Export = (options.SetFieldFlags & (int)Flags.NoExport) == (int)Flags.NoExport;
+                Export = !((options.SetFieldFlags & (int)Flags.NoExport) == (int)Flags.NoExport);
             }
             // The third set is inverted: a set bit clears ReadOnly and Required, and sets Export
-            // to false.
+            // to true.
             if (options.ClearFieldFlags != long.MaxValue)
             {
                 ReadOnly = !((options.ClearFieldFlags & (int)Flags.ReadOnly) == (int)Flags.ReadOnly);
                 Required = !((options.ClearFieldFlags & (int)Flags.Required) == (int)Flags.Required);
-                Export = !((options.ClearFieldFlags & (int)Flags.NoExport) == (int)Flags.NoExport);
+                Export = (options.ClearFieldFlags & (int)Flags.NoExport) == (int)Flags.NoExport;
             }
         }
 
