@@ -177,5 +177,14 @@ namespace Pdf.Tests
             Assert.False(ImportFlags(new PdfTextBoxField("note"), new FdfFieldState { SetFieldFlags = 4 }).Export);
             Assert.True(ImportFlags(new PdfTextBoxField("note") { Export = false }, new FdfFieldState { ClearFieldFlags = 4 }).Export);
         }
+
+        [Fact]
+        public void ImportedSetOrClearFlagsAloneDecideListAndTextFlags()
+        {
+            PdfListBoxField sorted = ImportFlags(new PdfListBoxField("list"), new FdfFieldState { SetFieldFlags = 524288 });
+            Assert.True(sorted.Sort);
+            Assert.False(sorted.CommitOnSelectionChange);
+            Assert.True(ImportFlags(new PdfTextBoxField("note") { Multiline = true }, new FdfFieldState { ClearFieldFlags = 8192 | 16777216 }).Multiline);
+        }
     }
 }

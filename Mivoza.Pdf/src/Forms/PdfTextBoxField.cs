@@ -392,15 +392,13 @@ namespace Mivoza.Pdf.Forms
                 Comb = (fieldData.SetFieldFlags & 16777216) == 16777216;
             }
 
-            // This branch checks SortTextFile but reads its bits from RemoveConfig, which only
-            // reaches here when RemoveConfig is long.MaxValue.
             if (fieldData.ClearFieldFlags != long.MaxValue)
             {
-                Multiline = !((fieldData.FieldFlags & 4096) == 4096);
-                Password = !((fieldData.FieldFlags & 8192) == 8192);
-                SpellCheck = (fieldData.FieldFlags & 4194304) == 4194304;
-                Scroll = (fieldData.FieldFlags & 8388608) == 8388608;
-                Comb = !((fieldData.FieldFlags & 16777216) == 16777216);
+                Multiline = !((fieldData.ClearFieldFlags & 4096) == 4096);
+                Password = !((fieldData.ClearFieldFlags & 8192) == 8192);
+                SpellCheck = (fieldData.ClearFieldFlags & 4194304) == 4194304;
+                Scroll = (fieldData.ClearFieldFlags & 8388608) == 8388608;
+                Comb = !((fieldData.ClearFieldFlags & 16777216) == 16777216);
             }
         }
         
