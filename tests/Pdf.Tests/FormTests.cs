@@ -186,5 +186,15 @@ namespace Pdf.Tests
             Assert.False(sorted.CommitOnSelectionChange);
             Assert.True(ImportFlags(new PdfTextBoxField("note") { Multiline = true }, new FdfFieldState { ClearFieldFlags = 8192 | 16777216 }).Multiline);
         }
+
+        [Fact]
+        public void ImportedSetAndClearFlagsKeepTheOtherFlags()
+        {
+            PdfTextBoxField set = ImportFlags(new PdfTextBoxField("note") { Multiline = true }, new FdfFieldState { SetFieldFlags = 4 });
+            Assert.True(set.Required && set.Multiline);
+            PdfTextBoxField cleared = ImportFlags(new PdfTextBoxField("note"), new FdfFieldState { ClearFieldFlags = 4 });
+            Assert.True(cleared.Required);
+            Assert.False(cleared.ReadOnly || cleared.Multiline);
+        }
     }
 }

@@ -175,20 +175,20 @@ namespace Mivoza.Pdf.Forms
             }
             else if (options.SetFieldFlags != long.MaxValue)
             {
-                Editable = (options.SetFieldFlags & (int)Flags.ComboBoxEdit) == (int)Flags.ComboBoxEdit;
-                Sort = (options.SetFieldFlags & (int)Flags.ComboBoxSort) == (int)Flags.ComboBoxSort;
-                EnableSpellCheck = !((options.SetFieldFlags & (int)Flags.ComboBoxDontSpellCheck) == (int)Flags.ComboBoxDontSpellCheck);
-                CommitOnSelectionChange = (options.SetFieldFlags & (int)Flags.ComboBoxCommitOnChange) == (int)Flags.ComboBoxCommitOnChange;
+                Editable |= (options.SetFieldFlags & (int)Flags.ComboBoxEdit) == (int)Flags.ComboBoxEdit;
+                Sort |= (options.SetFieldFlags & (int)Flags.ComboBoxSort) == (int)Flags.ComboBoxSort;
+                EnableSpellCheck &= !((options.SetFieldFlags & (int)Flags.ComboBoxDontSpellCheck) == (int)Flags.ComboBoxDontSpellCheck);
+                CommitOnSelectionChange |= (options.SetFieldFlags & (int)Flags.ComboBoxCommitOnChange) == (int)Flags.ComboBoxCommitOnChange;
             }
 
             // This set is inverted: a set bit turns Editable, Sort and commit-on-change off, and
-            // turns spell checking on.
+            // turns spell checking on; like the set flags, it leaves the flags whose bits it lacks.
             if (options.ClearFieldFlags != long.MaxValue)
             {
-                Editable = !((options.ClearFieldFlags & (int)Flags.ComboBoxEdit) == (int)Flags.ComboBoxEdit);
-                Sort = !((options.ClearFieldFlags & (int)Flags.ComboBoxSort) == (int)Flags.ComboBoxSort);
-                EnableSpellCheck = (options.ClearFieldFlags & (int)Flags.ComboBoxDontSpellCheck) == (int)Flags.ComboBoxDontSpellCheck;
-                CommitOnSelectionChange = !((options.ClearFieldFlags & (int)Flags.ComboBoxCommitOnChange) == (int)Flags.ComboBoxCommitOnChange);
+                Editable &= !((options.ClearFieldFlags & (int)Flags.ComboBoxEdit) == (int)Flags.ComboBoxEdit);
+                Sort &= !((options.ClearFieldFlags & (int)Flags.ComboBoxSort) == (int)Flags.ComboBoxSort);
+                EnableSpellCheck |= (options.ClearFieldFlags & (int)Flags.ComboBoxDontSpellCheck) == (int)Flags.ComboBoxDontSpellCheck;
+                CommitOnSelectionChange &= !((options.ClearFieldFlags & (int)Flags.ComboBoxCommitOnChange) == (int)Flags.ComboBoxCommitOnChange);
             }
         }
     }

@@ -757,17 +757,17 @@ namespace Mivoza.Pdf.Forms
             }
             else if (options.SetFieldFlags != long.MaxValue)
             {
-                ReadOnly = (options.SetFieldFlags & (int)Flags.ReadOnly) == (int)Flags.ReadOnly;
-                Required = (options.SetFieldFlags & (int)Flags.Required) == (int)Flags.Required;
-                Export = !((options.SetFieldFlags & (int)Flags.NoExport) == (int)Flags.NoExport);
+                ReadOnly |= (options.SetFieldFlags & (int)Flags.ReadOnly) == (int)Flags.ReadOnly;
+                Required |= (options.SetFieldFlags & (int)Flags.Required) == (int)Flags.Required;
+                Export &= !((options.SetFieldFlags & (int)Flags.NoExport) == (int)Flags.NoExport);
             }
-            // The third set is inverted: a set bit clears ReadOnly and Required, and sets Export
-            // to true.
+            // The second and third sets change only the flags whose bits they hold; in the third a
+            // set bit clears ReadOnly and Required, and sets Export to true.
             if (options.ClearFieldFlags != long.MaxValue)
             {
-                ReadOnly = !((options.ClearFieldFlags & (int)Flags.ReadOnly) == (int)Flags.ReadOnly);
-                Required = !((options.ClearFieldFlags & (int)Flags.Required) == (int)Flags.Required);
-                Export = (options.ClearFieldFlags & (int)Flags.NoExport) == (int)Flags.NoExport;
+                ReadOnly &= !((options.ClearFieldFlags & (int)Flags.ReadOnly) == (int)Flags.ReadOnly);
+                Required &= !((options.ClearFieldFlags & (int)Flags.Required) == (int)Flags.Required);
+                Export |= (options.ClearFieldFlags & (int)Flags.NoExport) == (int)Flags.NoExport;
             }
         }
 

@@ -160,13 +160,13 @@ namespace Mivoza.Pdf.Forms
 			}
 			else if (fieldData.SetFieldFlags != long.MaxValue)
 			{
-				this.Sort = (fieldData.SetFieldFlags & 0x80000) == 0x80000;
-				this.CommitOnSelectionChange = (fieldData.SetFieldFlags & 0x4000000) == 0x4000000;
+				this.Sort |= (fieldData.SetFieldFlags & 0x80000) == 0x80000;
+				this.CommitOnSelectionChange |= (fieldData.SetFieldFlags & 0x4000000) == 0x4000000;
 			}
 			if (fieldData.ClearFieldFlags != long.MaxValue)
 			{
-				this.Sort = !((fieldData.ClearFieldFlags & 0x80000) == 0x80000);
-				this.CommitOnSelectionChange = !((fieldData.ClearFieldFlags & 0x4000000) == 0x4000000);
+				this.Sort &= !((fieldData.ClearFieldFlags & 0x80000) == 0x80000);
+				this.CommitOnSelectionChange &= !((fieldData.ClearFieldFlags & 0x4000000) == 0x4000000);
 			}
 		}
 	}

@@ -307,16 +307,16 @@ namespace Mivoza.Pdf.Forms
 			}
 			else
 			{
-				// When both bounds are given, the max bound is applied last and decides the
-				// result.
+				// When both bounds are given, the max bound is applied last, so a bit in both
+				// ends cleared.
 				if (formFillingData.SetFieldFlags != long.MaxValue)
 				{
-					NoToggleToOff = ((formFillingData.SetFieldFlags & 0x4000) == 0x4000);
+					NoToggleToOff |= ((formFillingData.SetFieldFlags & 0x4000) == 0x4000);
 				}
 
 				if (formFillingData.ClearFieldFlags != long.MaxValue)
 				{
-					NoToggleToOff = !((formFillingData.ClearFieldFlags & 0x4000) == 0x4000);
+					NoToggleToOff &= !((formFillingData.ClearFieldFlags & 0x4000) == 0x4000);
 				}
 			}
 		}

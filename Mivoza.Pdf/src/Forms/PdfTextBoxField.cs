@@ -385,20 +385,20 @@ namespace Mivoza.Pdf.Forms
 
             if (fieldData.SetFieldFlags != long.MaxValue)
             {
-                Multiline = (fieldData.SetFieldFlags & 4096) == 4096;
-                Password = (fieldData.SetFieldFlags & 8192) == 8192;
-                SpellCheck = !((fieldData.SetFieldFlags & 4194304) == 4194304);
-                Scroll = !((fieldData.SetFieldFlags & 8388608) == 8388608);
-                Comb = (fieldData.SetFieldFlags & 16777216) == 16777216;
+                Multiline |= (fieldData.SetFieldFlags & 4096) == 4096;
+                Password |= (fieldData.SetFieldFlags & 8192) == 8192;
+                SpellCheck &= !((fieldData.SetFieldFlags & 4194304) == 4194304);
+                Scroll &= !((fieldData.SetFieldFlags & 8388608) == 8388608);
+                Comb |= (fieldData.SetFieldFlags & 16777216) == 16777216;
             }
 
             if (fieldData.ClearFieldFlags != long.MaxValue)
             {
-                Multiline = !((fieldData.ClearFieldFlags & 4096) == 4096);
-                Password = !((fieldData.ClearFieldFlags & 8192) == 8192);
-                SpellCheck = (fieldData.ClearFieldFlags & 4194304) == 4194304;
-                Scroll = (fieldData.ClearFieldFlags & 8388608) == 8388608;
-                Comb = !((fieldData.ClearFieldFlags & 16777216) == 16777216);
+                Multiline &= !((fieldData.ClearFieldFlags & 4096) == 4096);
+                Password &= !((fieldData.ClearFieldFlags & 8192) == 8192);
+                SpellCheck |= (fieldData.ClearFieldFlags & 4194304) == 4194304;
+                Scroll |= (fieldData.ClearFieldFlags & 8388608) == 8388608;
+                Comb &= !((fieldData.ClearFieldFlags & 16777216) == 16777216);
             }
         }
         
