@@ -158,7 +158,23 @@ namespace Pdf.Tests
             loaded.Caption = "Print";
             Assert.Equal("Print", loaded.Caption);
         }
-    
+
+        [Fact]
+        public void LoadedFormListsItsCalculatedFields()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfTextBoxField total = new PdfTextBoxField("total");
+            total.Widgets.Add(new PdfTextBoxWidget());
+            document.Pages.Add().Fields.Add(total);
+            document.Form.CalculatedFields.Add(total);
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal(new[] { saved.Form.Fields["total"] }, saved.Form.CalculatedFields);
+            saved.Form.CalculatedFields.RemoveAt(0);
+            Assert.Equal(0, ((PdfCosArray)saved.Form.CosDictionary["/CO"]).Length);
+        }
 
         private static T ImportFlags<T>(T field, FdfFieldState state) where T : PdfField
         {

@@ -24,6 +24,18 @@ namespace Mivoza.Pdf.Forms
 					parentForm.CosDictionary[PdfNames.CO] = coArray;
 				}
 
+				// Fields already listed in the calculation order are taken in without being
+				// added to the array a second time.
+				for (int i = 0; i < coArray.Length; i++)
+				{
+					for (int j = 0; j < parentForm.Fields.Count; j++)
+					{
+						if (parentForm.Fields[j].CosDictionary == coArray[i])
+						{
+							Items.Add(parentForm.Fields[j]);
+						}
+					}
+				}
 			}
 		}
 

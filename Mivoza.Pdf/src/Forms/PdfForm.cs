@@ -269,6 +269,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					PdfFormFieldHelper.CollectFields(pdfCosArray, fields);
 				}
+				calculatedfields = new PdfCalculatedFieldCollection(this);
 				int j = 0;
 				while (j < fields.Count)
 				{
