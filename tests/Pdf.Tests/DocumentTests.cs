@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Mivoza.Pdf;
+using Mivoza.Pdf.Annotations;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Exceptions;
@@ -371,6 +372,30 @@ namespace Pdf.Tests
 
             Assert.Contains("/Subtype /text#2Fxml", Encoding.GetEncoding(28591).GetString(saved));
             Assert.Equal("text/xml", new PdfFile(new MemoryStream(saved)).ExtractFileAttachments()[0].MimeType);
+        }
+
+        /// <summary>
+        /// A rich media configuration and an instance inserted at the front and the item after
+        /// them removed: the saved annotation keeps the inserted ones.
+        /// </summary>
+        [Fact]
+        public void RichMediaInsertAtFrontThenRemoveKeepsInsertedItems()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfRichMediaAnnotation annotation = new PdfRichMediaAnnotation();
+            document.Pages.Add().Annotations.Add(annotation);
+            PdfRichMediaConfigurationCollection configurations = annotation.RichMediaContent.Configurations;
+            configurations.Add(new PdfRichMediaConfiguration());
+            configurations.Insert(0, new PdfRichMediaConfiguration { MediaType = PdfRichMediaType.Video });
+            configurations.RemoveAt(1);
+            configurations[0].Instances.Add(new PdfRichMediaInstance());
+            configurations[0].Instances.Insert(0, new PdfRichMediaInstance { MediaType = PdfRichMediaType.Sound });
+            configurations[0].Instances.RemoveAt(1);
+
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(Save(document, false)));
+            PdfRichMediaConfiguration configuration = ((PdfRichMediaAnnotation)saved.Pages[0].Annotations[0]).RichMediaContent.Configurations.Single();
+            Assert.Equal(PdfRichMediaType.Video, configuration.MediaType);
+            Assert.Equal(PdfRichMediaType.Sound, configuration.Instances.Single().MediaType);
         }
     }
 }

@@ -66,10 +66,9 @@ namespace Mivoza.Pdf.Annotations
 
 				base.InsertItem(index, item);
 
-				// The dictionary is appended to the end of the array whatever index was given. An
-				// insert in the middle therefore leaves the array in a different order from the
-				// collection.
-				configurations.Add(item.ConfigurationDictionary);
+				// The dictionary goes to the same index in the array, so the array keeps the
+				// collection's order.
+				configurations.Insert(index, item.ConfigurationDictionary);
 			}
 		}
 

@@ -66,8 +66,8 @@ namespace Mivoza.Pdf.Annotations
 
 				base.InsertItem(index, item);
 
-				// The dictionary is appended to the end of the array whatever index was given.
-				instances.Add(item.ConnectRegistry);
+				// The dictionary goes to the same index in the array as in the collection.
+				instances.Insert(index, item.ConnectRegistry);
 			}
 		}
 
