@@ -397,5 +397,16 @@ namespace Pdf.Tests
             Assert.Equal(PdfRichMediaType.Video, configuration.MediaType);
             Assert.Equal(PdfRichMediaType.Sound, configuration.Instances.Single().MediaType);
         }
+
+        /// <summary>
+        /// A page number destination made in code is shifted the way an inserted file shifts one.
+        /// </summary>
+        [Fact]
+        public void NewPageNumberDestinationShiftsFromFirstPage()
+        {
+            Mivoza.Pdf.Destinations.PdfPageNumberDestination destination = new Mivoza.Pdf.Destinations.PdfPageNumberDestination();
+            destination.PageNumber += 2;
+            Assert.Equal(2, destination.PageNumber);
+        }
     }
 }

@@ -37,9 +37,10 @@ namespace Mivoza.Pdf.Destinations
         {
             get
             {
-                // Throws if the first slot is not a number, for example after the default
-                // constructor, which leaves a null page there.
-                return (int)((DestinationArray[0] as PdfCosNumber).Value);
+                // A first slot that is not a number, as after the default constructor, which
+                // leaves a null page there, reads as page 0, the number the setter starts from.
+                PdfCosNumber pageNumber = DestinationArray[0] as PdfCosNumber;
+                return pageNumber != null ? (int)pageNumber.Value : 0;
             }
             set
             {
