@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Annotations {
                     // Recognised icon names are stored verbatim and trigger an appearance rebuild;
                     // any other name goes through PdfSyntaxHelper.EscapeName and leaves the appearance as
                     // it is.
-                    if (PdfTextAnnotationName.IsKnownName(value)) {
+                    if (PdfSoundAnnotationName.ToggleToolbox(value)) {
                         AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + value);
                         RebuildAppearance();
                         return;
