@@ -199,7 +199,7 @@ namespace cyravik.AutoProfiler.Logic
                             }
 
                             //Script CALLs for content parsing
-                            ScriptCaller.CallScriptsForAutoProfiler(_apWorker.ProfilerSettings, _nSourceFile.FullName, _currentDocFilename, _currentPageFields, _currentPageText, AutoProfilerScriptType.PerPage);
+                            ScriptCaller.CallScriptsForAutoProfiler(_apWorker.ProfilerSettings, _nSourceFile.FullName, ref _currentDocFilename, _currentPageFields, _currentPageText, AutoProfilerScriptType.PerPage);
 
                             if (_currentPageFields != null && _currentPageFields.Count > 0)
                             {
@@ -547,7 +547,7 @@ namespace cyravik.AutoProfiler.Logic
             {
                 string xmlString = null;
                 DispatcherCaller dipatcherCaller = new DispatcherCaller(_apWorker);
-                DispatcherResult dsResult = dipatcherCaller.GetDispatcherResult(_nSourceFile.FullName, _currentDocFilename, _currentDocFields);
+                DispatcherResult dsResult = dipatcherCaller.GetDispatcherResult(_nSourceFile.FullName, ref _currentDocFilename, _currentDocFields);
                 // DELETE and BACKUP are returned as marker strings that FinishDocument compares
                 // against, not as XML.
                 if (dsResult.Action == DispatcherAction.Delete)

@@ -151,6 +151,26 @@ namespace AutoProfiler.Tests
             }
         }
 
+        [Fact]
+        public void PythonScriptSetsAnotherExistingDocumentFile()
+        {
+            using (var host = new AutoProfilerHost())
+            {
+                File.WriteAllText(Path.Combine(host.Folder("in"), "INV_4711_2024.pdf"), "%PDF-1.4 test");
+                File.WriteAllText(Path.Combine(host.Folder("in"), "signed.pdf"), "%PDF-1.4 signed");
+                var ap = host.Profile("script", @"^INV_(?<INVOICENO>\d+)_(?<YEAR>\d{4})\.pdf$", "<object type=\"Invoice\" doc.filename=\"@@Filename@@\" />");
+                ap.ProfilerMode = AutoProfilerSettings.ProfilerOperationMode.ParseFilename;
+                ap.Scripts = new List<ScriptSettings>
+                {
+                    new ScriptSettings { Name = "rename", Enabled = true, ScriptType = ScriptSettings.AutoProfilerScriptType.PerDocument, ScriptCode = "docFilename = docFilename.replace('INV_4711_2024.pdf', 'signed.pdf')" }
+                };
+
+                host.RunCycle(ap);
+
+                Assert.Equal("signed.pdf", (string)XDocument.Parse(host.DvImport()).Root.Element("data").Element("object").Attribute("doc.filename"));
+            }
+        }
+
         // The .dvsettings names of the three condition engines (034's dvConditionEvaluator).
         [Theory]
         [InlineData("DynamicExpressoEvaluator")]

@@ -29,7 +29,7 @@ namespace cyravik.AutoProfiler.Logic.Dispatcher
         /// <param name="sourceFilename">current filename (if existing. that is the parameter $(FILENAME) )</param>
         /// <param name="destinationFilename">the current destination filename (if existing, the parameter $(DESTINATION) )</param>
         /// <returns></returns>
-        public DispatcherResult GetDispatcherResult(string sourceFilename, string destinationFilename, Dictionary<string, string> dictFields)
+        public DispatcherResult GetDispatcherResult(string sourceFilename, ref string destinationFilename, Dictionary<string, string> dictFields)
         {
             // first integrate the DataLookups
             DataLookup.DataLookupCaller datalookupcaller = new DataLookup.DataLookupCaller(_apSettings);
@@ -45,7 +45,7 @@ namespace cyravik.AutoProfiler.Logic.Dispatcher
 
             string txt = null;
 
-            Scripting.ScriptCaller.CallScriptsForAutoProfiler(_apSettings, sourceFilename, destinationFilename, dictFields, txt, Contract.Configuration.AutoProfiler.ScriptSettings.AutoProfilerScriptType.PerDocument);
+            Scripting.ScriptCaller.CallScriptsForAutoProfiler(_apSettings, sourceFilename, ref destinationFilename, dictFields, txt, Contract.Configuration.AutoProfiler.ScriptSettings.AutoProfilerScriptType.PerDocument);
 
             if (_apSettings.DocContentParser == cyravik.Contract.Configuration.AutoProfiler.AutoProfilerSettings.DocContentParsers.JsonContentParser)
             {

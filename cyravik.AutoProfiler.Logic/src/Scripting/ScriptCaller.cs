@@ -38,7 +38,7 @@ namespace cyravik.AutoProfiler.Logic.Scripting
         /// <summary>
         /// Calls all scripts configured in auto profiler settings for the specified operation
         /// </summary>
-        public static void CallScriptsForAutoProfiler(AutoProfilerSettings apSettings, string sourceFilename, string destinationFilename, Dictionary<string, string> dictFields, string pageText, ScriptSettings.AutoProfilerScriptType callOrigin)
+        public static void CallScriptsForAutoProfiler(AutoProfilerSettings apSettings, string sourceFilename, ref string destinationFilename, Dictionary<string, string> dictFields, string pageText, ScriptSettings.AutoProfilerScriptType callOrigin)
         {
             // Scripts run in configured order; only those whose type matches callOrigin and that
             // are enabled are considered.
