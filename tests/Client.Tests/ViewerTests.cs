@@ -95,6 +95,15 @@ namespace Client.Tests
         }
 
         [Fact]
+        public void MailViewer_LabelsItsToAndCcLines()
+        {
+            ctlMailViewer viewer = Show(new ctlMailViewer());
+
+            Assert.Equal("To:", Find(viewer, "lblTo").Text);
+            Assert.Equal("Cc:", Find(viewer, "lblCC").Text);
+        }
+
+        [Fact]
         public void Viewer_ShowsPngInImageViewerWithOnePage()
         {
             string png = Path.Combine(_dir, "picture.png");

@@ -386,8 +386,8 @@ namespace cyravik.Client.Viewer.MailViewer
             Thread.Sleep(500);
             this.txtBody.Dock = DockStyle.Fill;
             this.lblFrom.Text = this.myHelper.RS("lblFrom");
-            this.lblTo.Text = this.myHelper.RS("");
-            this.lblCC.Text = this.myHelper.RS("");
+            this.lblTo.Text = this.myHelper.RS("lblTo");
+            this.lblCC.Text = this.myHelper.RS("lblCC");
             this.lblSubject.Text = this.myHelper.RS("lblSubject");
             this.btnShowInOutlook.Text = this.myHelper.RS("btnShowInOutlook");
         }
