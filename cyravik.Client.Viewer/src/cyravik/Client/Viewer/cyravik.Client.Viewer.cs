@@ -1090,7 +1090,7 @@ namespace cyravik.Client.Viewer
 							// Waits until the process has finished executing, 
 							// so the /pt process is removed 
 							// when the process is closed
-							proc.WaitForExit();
+							if (proc != null) proc.WaitForExit();
 						}
 					}
 				}
