@@ -176,9 +176,9 @@ namespace dratelor.zenralia.AutoProfilerDispatcher
 		{
 			
 			List<CKPatient> retVal = new List<CKPatient>();
-			// Instance and database names come from the global settings, not from the per-system
-			// settings.
-			string constr = string.Format("Server={0};Database={1};User Id=ckpu;Password=<password>;Application Name=dratelor;", _settings.CKDbInstance, _settings.CKDbName);
+			// Instance, database, user and password come from the global settings, not from the
+			// per-system settings.
+			string constr = string.Format("Server={0};Database={1};User Id={2};Password={3};Application Name=dratelor;", _settings.CKDbInstance, _settings.CKDbName, _settings.CKDbUser, _settings.CKDbPassword);
 			SqlConnection con = new SqlConnection(constr);
 			con.Open();
 			try

@@ -29,6 +29,22 @@ namespace dratelor.zenralia.Common.Settings
       set { _ckDbName = value; }
     }
     #endregion
+    #region Property CKDbUser
+    private string _ckDbUser = "ckpu";
+    public string CKDbUser
+    {
+      get { return _ckDbUser; }
+      set { _ckDbUser = value; }
+    }
+    #endregion
+    #region Property CKDbPassword
+    private string _ckDbPassword = "<password>";
+    public string CKDbPassword
+    {
+      get { return _ckDbPassword; }
+      set { _ckDbPassword = value; }
+    }
+    #endregion
     #region Property CKDbInstitutionPassword
     private string _ckDbInstitutionPassword = "<CK_DB_INSTITUTION_PASSWORD>";
     public string CKDbInstitutionPassword
