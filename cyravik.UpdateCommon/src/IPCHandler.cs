@@ -14,6 +14,8 @@ namespace cyravik.UpdateCommon
        
         public static string _MMF_FILE = @"Global\cyravikMMFFile";
         public static string _MMF_MUTEX = @"Global\cyravikMMFMutex";
+        // Everyone may wait on the mutex, so a holder that never releases it must not block Send or Read for good.
+        public static int _MMF_MUTEX_TIMEOUT = 5000;
 
         public static Mutex mFileLock;
         public static MemoryMappedFile mmfIPC;
@@ -104,9 +106,8 @@ namespace cyravik.UpdateCommon
                 }catch(Exception) { }
             }
 
-            if (mFileLock != null)
+            if (mFileLock != null && mFileLock.WaitOne(_MMF_MUTEX_TIMEOUT))
             {
-                mFileLock.WaitOne();
                 try
                 {
                     if (mmfIPC == null)
@@ -140,9 +141,8 @@ namespace cyravik.UpdateCommon
                 catch (Exception) { }
             }
 
-            if (mFileLock != null)
+            if (mFileLock != null && mFileLock.WaitOne(_MMF_MUTEX_TIMEOUT))
             {
-                mFileLock.WaitOne();
                 try
                 {
                     if (mmfIPC == null)

@@ -1,3 +1,5 @@
+using System.Threading;
+using System.Threading.Tasks;
 using cyravik.UpdateCommon;
 using Xunit;
 
@@ -20,6 +22,25 @@ public class UpdateCommonTests
             Assert.Equal(40, read.Progress);
             Assert.Equal("2.1", read.Message);
             Assert.NotEqual(0, read.Timestamp);
+        }
+    }
+
+    [Fact]
+    public void ReadGivesUpWhileAnotherProcessHoldsTheMutex()
+    {
+        using (var service = new IPCHandler(UpdateUnit.Service))
+        {
+            service.Connect();
+            var held = new ManualResetEventSlim(); var release = new ManualResetEventSlim();
+            var holder = new Thread(() => { using (var m = Mutex.OpenExisting(IPCHandler._MMF_MUTEX)) { m.WaitOne(); held.Set(); release.Wait(); m.ReleaseMutex(); } });
+            holder.Start();
+            held.Wait();
+            var read = Task.Run(() => service.Read());
+            bool returned = read.Wait(20000);
+            release.Set();
+            holder.Join();
+            Assert.True(returned);
+            Assert.Null(read.Result);
         }
     }
 }
