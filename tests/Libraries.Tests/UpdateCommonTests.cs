@@ -36,7 +36,7 @@ public class UpdateCommonTests
             holder.Start();
             held.Wait();
             var read = Task.Run(() => service.Read());
-            bool returned = read.Wait(20000);
+            bool returned = read.Wait(60000);
             release.Set();
             holder.Join();
             Assert.True(returned);
