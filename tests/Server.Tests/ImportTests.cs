@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -7,6 +8,8 @@ using System.Threading;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.Import;
 using cyravik.Contract.Operations.ImportAdmin;
+using cyravik.Contract.Operations.WorkflowConfiguration;
+using cyravik.Contract.WorkflowModel;
 using cyravik.Services.BackgroundTasks;
 using Xunit;
 
@@ -70,6 +73,25 @@ namespace Server.Tests
                 Assert.Equal(401, refused.StatusCode);
                 Assert.Equal(0L, _host.Scalar("select count(*) from dwadmin.batchimports where name = 'refused'"));
             }
+        }
+
+        /// <summary>An element whose workflow name is a model's numeric id starts that (enabled) model on the imported object.</summary>
+        [Fact]
+        public void WorkflowGivenByModelIdIsStarted()
+        {
+            StartImportQueue();
+            var admin = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                var tasks = new List<TaskTemplate> { new TaskTemplate { TaskTemplateName = "START", TaskTemplateType = dvTaskTemplateTypes.Start, TaskTransitions = new List<TaskTransitionTemplate> { new TaskTransitionTemplate { IsDefaultTransition = true, DestinationTask = "END" } } }, new TaskTemplate { TaskTemplateName = "END", TaskTemplateType = dvTaskTemplateTypes.End } };
+                int model = client.Send<WorkflowAdmin_SetWorkflowModelResponse>(new WorkflowAdmin_SetWorkflowModel { SessionGuid = admin, WorkflowModelEntry = new dtoWorkflowmodel { Name = "H3_IMPORT_WF", Displayname = "H3", Enabled = true, Workflowmodelguid = Guid.NewGuid() }, WorkflowModel = new WorkflowTemplate { TaskTemplates = tasks } }).WorkflowModel.Workflowmodelid;
+                client.Send<ImportAdmin_SetImportUserResponse>(new ImportAdmin_SetImportUser { SessionGuid = admin, ImportUser = new dtoBatchimportusers { Username = "h3workflow", NewPassword = "Imp0rt!Passw0rd#", Allowlogin = true, Systemreference = 1 } });
+                var upload = client.Send<ImportAPI_UploadImportSetResponse>(new ImportAPI_UploadImportSet { UserName = "h3workflow", Password = "Imp0rt!Passw0rd#", SystemReference = 1, ImportName = "H3 workflow set", ImportTagName = "h3", BatchImportGuid = Guid.NewGuid().ToString(), StartImportAfterUpload = true });
+                Post(upload.UploadGuid, ImportSet("<import><data><object type=\"Folder\" obj.name=\"H3 workflow folder\" workflowname=\"" + model + "\" /></data></import>"));
+
+                ServerHost.WaitFor(() => client.Send<ImportAdmin_GetImportListResponse>(new ImportAdmin_GetImportList { SessionGuid = admin, ImportStatusMask = 0x7FFF, PageSize = 50 }).ImportList.Any(x => x.Batchimportid == upload.BatchImport.Batchimportid && x.Status >= 128));
+            }
+            Assert.Equal(1L, _host.Scalar("select count(*) from dwadmin.workflowobject wo join dwadmin.objects o on o.objectid = wo.object where o.name = 'H3 workflow folder'"));
         }
 
         /// <summary>As 044's background tasks run it: one consumer of the batch import queue.</summary>

@@ -1338,10 +1338,16 @@ namespace cyravik.Services.BatchImportAPI
 													{
 														// A non-numeric name is resolved through the
 														// workflow configuration, which also reports whether
-														// the model is enabled.
+														// the model is enabled; a numeric id names the model
+														// itself, and StartWorkflow reports a missing one.
 														if (!int.TryParse(strWorkflowName, out workflowModelId))
 														{
 															workflowModelId = workflowConfiguration.GetWorkflowModelByNameForDvImport(strWorkflowName, out isWorkflowEnabled);
+														}
+														else
+														{
+															Data.Dal.Workflowmodel workflowModel = session.Get<Data.Dal.Workflowmodel>(workflowModelId);
+															isWorkflowEnabled = workflowModel == null || workflowModel.Enabled;
 														}
 														if (isWorkflowEnabled)
 														{
