@@ -94,6 +94,15 @@ namespace Server.Tests
             Assert.Equal(1L, _host.Scalar("select count(*) from dwadmin.workflowobject wo join dwadmin.objects o on o.objectid = wo.object where o.name = 'H3 workflow folder'"));
         }
 
+        /// <summary>An import user's network list is refused when any entry is malformed, an IPv6 one too.</summary>
+        [Fact]
+        public void MalformedNetworkListIsRefused()
+        {
+            var admin = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+                Assert.Throws<ServiceStack.WebServiceException>(() => client.Send<ImportAdmin_SetImportUserResponse>(new ImportAdmin_SetImportUser { SessionGuid = admin, ImportUser = new dtoBatchimportusers { Username = "h3networks", NewPassword = "Imp0rt!Passw0rd#", Allowlogin = true, Systemreference = 1, Allowednetworks = "10.0.0.0/8,fe80::/x" } }));
+        }
+
         /// <summary>As 044's background tasks run it: one consumer of the batch import queue.</summary>
         internal static void StartImportQueue()
         {

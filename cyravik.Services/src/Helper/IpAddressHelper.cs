@@ -194,14 +194,18 @@ namespace cyravik.Services.Helper
         {
             if (!string.IsNullOrEmpty(subnetList))
             {
-                // Any IPv4 address serves as a probe. Only exceptions count, and the boolean
-                // result is ignored.
+                // Any IPv4 address and any IPv6 address serve as probes of each entry. Only
+                // exceptions count, and the boolean results are ignored.
                 IPAddress subNetToValidate = new IPAddress(0x7F000001);
 
                 try
                 {
-                    //Test, if the list is valid is by passing an address...
-                    IsInSubnetList(subNetToValidate, subnetList, true);
+                    //Test, if the list is valid is by passing an address of each family to each entry...
+                    foreach (string subNet in clsHelper.GetListFromCommaSeparatedString(subnetList))
+                    {
+                        IsInSubnet(subNetToValidate, subNet);
+                        IsInSubnet(IPAddress.IPv6Loopback, subNet);
+                    }
                 }
                 catch (Exception)
                 {
