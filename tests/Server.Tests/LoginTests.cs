@@ -1,7 +1,12 @@
 using System;
 using System.Diagnostics;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using cyravik.Contract.Dto;
+using cyravik.Contract.Operations.AuthenticationModule;
 using cyravik.Contract.Operations.UserManagement;
+using cyravik.Contract.Plugins.AuthenticationModulePlugin;
 using ServiceStack;
 using Xunit;
 
@@ -58,6 +63,26 @@ namespace Server.Tests
 
                 Assert.Equal("LoginRejectedException", blocked.ErrorCode);
                 Assert.Equal("Create session: login rejected exception: user blocked (Nobody)", blocked.ErrorMessage);
+            }
+        }
+
+        /// <summary>The Windows login screen of a configuration without a domain list (the setting is optional: all domains) offers a free domain field.</summary>
+        [Fact]
+        public void WindowsLoginWithoutDomainListOffersAFreeDomainField()
+        {
+            var session = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                var saved = client.Send<Admin_SetAuthenticationModuleResponse>(new Admin_SetAuthenticationModule { SessionGuid = session, AuthenticationModuleConfiguration = new dtoAuthenticationmoduleconfiguration { Systemreference = 1, Authenticationmoduleclass = "cyravik.AuthenticationModule.Windows", Authenticationmodulename = "Windows", Isactive = 1, Position = 9 }, ConfigurationPropertyList = new List<AuthenticationModuleConfigurationValue>() }).SavedConfiguration;
+                try
+                {
+                    var information = client.Send<GetAuthenticationInformationResponse>(new GetAuthenticationInformation { AuthenticationModuleConfigurationId = saved.Configurationid, ClientType = 1 }).AuthenticationInformation;
+                    Assert.False(information.Values.Single(v => v.FieldName == "Domain").LookupValuesOnly);
+                }
+                finally
+                {
+                    client.Send<Admin_DeleteAuthenticationModuleResponse>(new Admin_DeleteAuthenticationModule { SessionGuid = session, AuthenticationModuleConfigurationId = new List<int> { saved.Configurationid } });
+                }
             }
         }
 

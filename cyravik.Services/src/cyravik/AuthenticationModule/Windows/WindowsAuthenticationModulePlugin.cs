@@ -273,14 +273,18 @@ namespace cyravik.AuthenticationModule.Windows
                 FieldDescription = res.GetString("DomainFieldDescription", ci),
                 FieldPrompt = res.GetString("DomainFieldPrompt", ci),
                 FieldType = "S",
-                LookupValuesOnly = true,
+                LookupValuesOnly = !string.IsNullOrEmpty(AvailableLogonDomains),
                 Position = 2,
                 Required = true,
                 Masked = false,
                 Visible = true,
             };
-            domainInfo.LookupValues = AvailableLogonDomains.Split(new[] { ';', ',' }).ToArray();
-            domainInfo.FieldValueString = domainInfo.LookupValues[0];
+            // Without a configured list every domain is allowed: the domain is typed in freely.
+            if (!string.IsNullOrEmpty(AvailableLogonDomains))
+            {
+                domainInfo.LookupValues = AvailableLogonDomains.Split(new[] { ';', ',' }).ToArray();
+                domainInfo.FieldValueString = domainInfo.LookupValues[0];
+            }
 
             tmp.Values.Add(domainInfo);
 
