@@ -167,7 +167,7 @@ namespace cyravik.AuthenticationModule.Windows
                 }
 
                 SystemHelper helper = new SystemHelper();
-                identity = helper.IsValidWindowsLogin(username, domain, password);
+                identity = helper.IsValidWindowsLogin(username, password, domain);
 
                 if (identity != null)
                 {
