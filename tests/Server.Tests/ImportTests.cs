@@ -84,14 +84,14 @@ namespace Server.Tests
             using (var client = _host.Client())
             {
                 var tasks = new List<TaskTemplate> { new TaskTemplate { TaskTemplateName = "START", TaskTemplateType = dvTaskTemplateTypes.Start, TaskTransitions = new List<TaskTransitionTemplate> { new TaskTransitionTemplate { IsDefaultTransition = true, DestinationTask = "END" } } }, new TaskTemplate { TaskTemplateName = "END", TaskTemplateType = dvTaskTemplateTypes.End } };
-                int model = client.Send<WorkflowAdmin_SetWorkflowModelResponse>(new WorkflowAdmin_SetWorkflowModel { SessionGuid = admin, WorkflowModelEntry = new dtoWorkflowmodel { Name = "H3_IMPORT_WF", Displayname = "H3", Enabled = true, Workflowmodelguid = Guid.NewGuid() }, WorkflowModel = new WorkflowTemplate { TaskTemplates = tasks } }).WorkflowModel.Workflowmodelid;
-                client.Send<ImportAdmin_SetImportUserResponse>(new ImportAdmin_SetImportUser { SessionGuid = admin, ImportUser = new dtoBatchimportusers { Username = "h3workflow", NewPassword = "Imp0rt!Passw0rd#", Allowlogin = true, Systemreference = 1 } });
-                var upload = client.Send<ImportAPI_UploadImportSetResponse>(new ImportAPI_UploadImportSet { UserName = "h3workflow", Password = "Imp0rt!Passw0rd#", SystemReference = 1, ImportName = "H3 workflow set", ImportTagName = "h3", BatchImportGuid = Guid.NewGuid().ToString(), StartImportAfterUpload = true });
-                Post(upload.UploadGuid, ImportSet("<import><data><object type=\"Folder\" obj.name=\"H3 workflow folder\" workflowname=\"" + model + "\" /></data></import>"));
+                int model = client.Send<WorkflowAdmin_SetWorkflowModelResponse>(new WorkflowAdmin_SetWorkflowModel { SessionGuid = admin, WorkflowModelEntry = new dtoWorkflowmodel { Name = "IMPORT_BY_ID", Displayname = "Import by id", Enabled = true, Workflowmodelguid = Guid.NewGuid() }, WorkflowModel = new WorkflowTemplate { TaskTemplates = tasks } }).WorkflowModel.Workflowmodelid;
+                client.Send<ImportAdmin_SetImportUserResponse>(new ImportAdmin_SetImportUser { SessionGuid = admin, ImportUser = new dtoBatchimportusers { Username = "workflowimport", NewPassword = "Imp0rt!Passw0rd#", Allowlogin = true, Systemreference = 1 } });
+                var upload = client.Send<ImportAPI_UploadImportSetResponse>(new ImportAPI_UploadImportSet { UserName = "workflowimport", Password = "Imp0rt!Passw0rd#", SystemReference = 1, ImportName = "Workflow id set", ImportTagName = "workflowid", BatchImportGuid = Guid.NewGuid().ToString(), StartImportAfterUpload = true });
+                Post(upload.UploadGuid, ImportSet("<import><data><object type=\"Folder\" obj.name=\"Workflow id folder\" workflowname=\"" + model + "\" /></data></import>"));
 
                 ServerHost.WaitFor(() => client.Send<ImportAdmin_GetImportListResponse>(new ImportAdmin_GetImportList { SessionGuid = admin, ImportStatusMask = 0x7FFF, PageSize = 50 }).ImportList.Any(x => x.Batchimportid == upload.BatchImport.Batchimportid && x.Status >= 128));
             }
-            Assert.Equal(1L, _host.Scalar("select count(*) from dwadmin.workflowobject wo join dwadmin.objects o on o.objectid = wo.object where o.name = 'H3 workflow folder'"));
+            Assert.Equal(1L, _host.Scalar("select count(*) from dwadmin.workflowobject wo join dwadmin.objects o on o.objectid = wo.object where o.name = 'Workflow id folder'"));
         }
 
         /// <summary>An import user's network list is refused when any entry is malformed, an IPv6 one too.</summary>
@@ -100,7 +100,7 @@ namespace Server.Tests
         {
             var admin = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
             using (var client = _host.Client())
-                Assert.Throws<ServiceStack.WebServiceException>(() => client.Send<ImportAdmin_SetImportUserResponse>(new ImportAdmin_SetImportUser { SessionGuid = admin, ImportUser = new dtoBatchimportusers { Username = "h3networks", NewPassword = "Imp0rt!Passw0rd#", Allowlogin = true, Systemreference = 1, Allowednetworks = "10.0.0.0/8,fe80::/x" } }));
+                Assert.Throws<ServiceStack.WebServiceException>(() => client.Send<ImportAdmin_SetImportUserResponse>(new ImportAdmin_SetImportUser { SessionGuid = admin, ImportUser = new dtoBatchimportusers { Username = "networkimport", NewPassword = "Imp0rt!Passw0rd#", Allowlogin = true, Systemreference = 1, Allowednetworks = "10.0.0.0/8,fe80::/x" } }));
         }
 
         /// <summary>As 044's background tasks run it: one consumer of the batch import queue.</summary>
