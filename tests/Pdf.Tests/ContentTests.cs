@@ -139,6 +139,33 @@ namespace Pdf.Tests
             Assert.Equal("Public text", new PdfContentExtractor(saved.Pages[0]).ExtractText().Trim());
         }
 
+        [Fact]
+        public void RedactedNextLineTextKeepsFollowingLinePlace()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawString("Title", new PdfStandardFont(PdfStandardFontFace.Helvetica, 18), new PdfBrush(new PdfRgbColor(0, 0, 0)), 72, 400);
+            MemoryStream output = new MemoryStream();
+            document.Save(output, true);
+
+            // The first line, shown with ", falls in the area; the second, shown with ', does not.
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            PdfPage page = saved.Pages[0];
+            string font = ((page.CosDictionary[PdfNames.Resources] as Mivoza.Pdf.Core.Cos.PdfCosDictionary)[PdfNames.Font] as Mivoza.Pdf.Core.Cos.PdfCosDictionary).Keys[0];
+            Mivoza.Pdf.Core.Cos.PdfCosStream text = new Mivoza.Pdf.Core.Cos.PdfCosStream();
+            text.InternalStream = new PdfBlockStream(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("BT " + font + " 18 Tf 40 TL 72 700 Td 7 0 (Hidden) \" (Next one) ' ET\n")));
+            (page.CosDictionary[PdfNames.Contents] as Mivoza.Pdf.Core.Cos.PdfCosArray).Add(text);
+            PdfVisualRectangle before = new PdfContentExtractor(page).ExtractTextFragments()[2].VisualBounds;
+
+            PdfContentRedactor redactor = new PdfContentRedactor(page);
+            redactor.BeginRedaction();
+            redactor.RedactArea(new PdfVisualRectangle(60, 100, 300, 40));
+            redactor.ApplyRedaction();
+            PdfTextFragmentCollection after = new PdfContentExtractor(page).ExtractTextFragments();
+            Assert.Equal("Next one", after[after.Count - 1].Text);
+            Assert.Equal(before.Top, after[after.Count - 1].VisualBounds.Top, 3);
+            Assert.Equal(before.Width, after[after.Count - 1].VisualBounds.Width, 3);
+        }
+
         /// <summary>
         /// A Bates number written on a loaded page, after its unpartitioned content streams, is
         /// removed again.

@@ -86,14 +86,23 @@ namespace Mivoza.Pdf.NetStandard {
         }
 
         /// <summary>
-        /// A single shown string with matches is written as a TJ array. With no matches, the
-        /// original operator bytes are copied instead.
+        /// A single shown string with matches is written as a TJ array, after the spacing and the
+        /// line move that ' and " imply. With no matches, the original operator bytes are copied
+        /// instead.
         /// </summary>
         protected internal override void ShowTextString(PdfGraphicsState state, TextExtractionContext contentStream, PdfCosString text, PdfContentStreamOperatorType textOperator)
         {
             var redacted = RedactText(state, contentStream, text, 0);
             if (redacted != null)
             {
+                if (textOperator == PdfContentStreamOperatorType.ShowText4)
+                {
+                    PdfTokenWriter.Write(SplitOptions, "\n" + PdfTokenWriter.FormatNumber(state.WordSpacing) + " Tw " + PdfTokenWriter.FormatNumber(state.CharacterSpacing) + " Tc");
+                }
+                if (textOperator != PdfContentStreamOperatorType.ShowText)
+                {
+                    PdfTokenWriter.Write(SplitOptions, "\nT*\n");
+                }
                 var writer = new PdfSaveContext(0, SplitOptions, new PdfNullSecurityHandler(), false);
                 redacted.Save(writer, 0);
                 PdfTokenWriter.Write(SplitOptions, "TJ\n");

@@ -206,9 +206,9 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Word spacing and character spacing are set before moving to the next line and
                 // showing the string, so they already apply to this text.
-                graphicsState.WordSpacing = doubleOperands[0];
+                graphicsState.WordSpacing = doubleOperands[1];
 
-                graphicsState.CharacterSpacing = doubleOperands[1];
+                graphicsState.CharacterSpacing = doubleOperands[2];
 
                 HandleMoveStartNextTextLine(graphicsState);
 
