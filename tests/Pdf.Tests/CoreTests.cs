@@ -242,5 +242,24 @@ namespace Pdf.Tests
 
             Assert.Equal("ABCDEFG", Latin1(decoded.ToArray()));
         }
+
+        /// <summary>
+        /// An array of a loaded document that is only cleared is written by an incremental save.
+        /// </summary>
+        [Fact]
+        public void ClearedArrayIsSavedIncrementally()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().CosDictionary["/dvTags"] = new PdfCosArray(1, 2);
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(output.ToArray()), new PdfDocumentFeatures());
+            ((PdfCosArray)loaded.Pages[0].CosDictionary["/dvTags"]).Clear();
+            loaded.Save(output);
+
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal(0, ((PdfCosArray)saved.Pages[0].CosDictionary["/dvTags"]).Length);
+        }
     }
 }

@@ -341,6 +341,14 @@ namespace Pdf.Tests
         }
 
         [Fact]
+        public void PortfolioWithoutFoldersListsNoFolders()
+        {
+            MemoryStream output = new MemoryStream();
+            new PdfPortfolio().Save(output);
+            Assert.Empty(new PdfPortfolio(new MemoryStream(output.ToArray())).Folders);
+        }
+
+        [Fact]
         public void LoadsViewportsAfterOtherEntryAndSavesReplacedViewport()
         {
             PdfFixedDocument document = new PdfFixedDocument();

@@ -160,6 +160,24 @@ namespace Pdf.Tests
         }
 
         [Fact]
+        public void IconOnlyButtonWithoutCaptionDrawsItsIcon()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPushButtonField print = new PdfPushButtonField("print");
+            document.Pages.Add().Fields.Add(print);
+            PdfPushButtonWidget button = (PdfPushButtonWidget)print.Widgets[0];
+            button.VisualRectangle = new PdfVisualRectangle(72, 72, 30, 30);
+            button.Icon = new PdfFormXObject(16, 16);
+            button.IconLayout = PdfPushButtonIconLayout.IconOnly;
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+
+            PdfFixedDocument saved = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            PdfCosStream normal = (PdfCosStream)((PdfCosDictionary)saved.Pages[0].Annotations[0].CosDictionary["/AP"])["/N"];
+            Assert.Contains(" Do", System.Text.Encoding.ASCII.GetString(normal.Stream));
+        }
+
+        [Fact]
         public void LoadedFormListsItsCalculatedFields()
         {
             PdfFixedDocument document = new PdfFixedDocument();

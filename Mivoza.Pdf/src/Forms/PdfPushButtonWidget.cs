@@ -453,10 +453,16 @@ namespace Mivoza.Pdf.Forms
 			ContentStreamWriter.ClipNonZero(appearance.Graphics.ContentStream.InternalStream);
 
 			string caption = Caption;
-			// With no font or no caption, only the background and border are drawn, and no text
-			// object is written.
+			// With no font or no caption, no text object is written, and an icon that the layout
+			// shows is centred in the box.
 			if (Font == null || string.IsNullOrEmpty(caption))
 			{
+				if ((mIcon != null) && (mIconSize.Width > 0) && (mIconSize.Height > 0) && (IconLayout != PdfPushButtonIconLayout.NoIcon))
+				{
+					appearance.Graphics.DrawFormXObject(mIcon, (appearance.Width - mIconSize.Width) / 2, (appearance.Height - mIconSize.Height) / 2, mIconSize.Width, mIconSize.Height);
+				}
+
+				appearance.Graphics.CompressAndClose();
 				return;
 			}
 

@@ -445,8 +445,8 @@ namespace Mivoza.Pdf.Portfolios
 		{
 			get
 			{
-				// Folders throws when the collection has no folders object.
-				return _collection.RootFolder.Folders;
+				// A collection with no folders object has no folders, so the collection is empty.
+				return _collection.RootFolder != null ? _collection.RootFolder.Folders : new PdfPortfolioFolderCollection(new PdfCosDictionary());
 			}
 		}
 		#endregion

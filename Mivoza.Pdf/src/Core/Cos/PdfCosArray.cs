@@ -247,8 +247,8 @@ namespace Mivoza.Pdf.Core.Cos
 		/// </summary>
 		public void Clear()
 		{
-			// Does not set the modified flag, unlike RemoveAt and Remove.
 			elements.Clear();
+			isModified = true;
 		}
 		/// <summary>
 		/// Removes an Object from the array at specific position.
