@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using cyravik.Contract.Common;
 using cyravik.Contract.Dto;
 using cyravik.Contract.Operations.Configuration;
 using cyravik.Contract.Operations.SecurityFunctions;
@@ -115,6 +116,23 @@ namespace Server.Tests
                 type.Displayname = "Customized again";
                 client.Send<Admin_SetSystemCustomizationResponse>(new Admin_SetSystemCustomization { SessionGuid = session, SystemReferenceId = 1, ServerCustomization = customization });
                 Assert.Equal("Customized again", _host.Scalar("select displayname from dwadmin.objecttypes where objecttypeid = @p0", typeId));
+            }
+        }
+
+        /// <summary>An imported extended rule whose group the import does not list (a group deleted since) is skipped; the rest is written.</summary>
+        [Fact]
+        public void ImportSkipsAnExtendedRuleOfAnUnlistedGroup()
+        {
+            int typeId = TestTypes.Create(_host, "Ruled type", "C");
+            var session = Guid.Parse(_host.LoginAdministrator().Usersession.Sessionguid);
+            using (var client = _host.Client())
+            {
+                var customization = client.Send<Admin_GetSystemCustomizationResponse>(new Admin_GetSystemCustomization { SessionGuid = session, FilterByRegisteredSystemIds = new List<int> { 1 }, FilterByObjectTypeIds = new List<int> { typeId } }).ServerCustomization;
+                customization.ObjecttypeList.Single(t => t.Objecttypeid == typeId).Displayname = "Ruled again";
+                customization.ExtendedRules = new List<dvExtendedRule> { new dvExtendedRule { RuleElement = new dtoConstr { Constraintname = "Rule of a deleted group", Constrainttype = "E", Systemreference = 1 }, UserOrGroup = int.MaxValue, ObjectTypeAccessRightList = new List<dvExtendedRuleObjectTypeAccessRight>() } };
+
+                client.Send<Admin_SetSystemCustomizationResponse>(new Admin_SetSystemCustomization { SessionGuid = session, SystemReferenceId = 1, ServerCustomization = customization });
+                Assert.Equal("Ruled again", _host.Scalar("select displayname from dwadmin.objecttypes where objecttypeid = @p0", typeId));
             }
         }
 

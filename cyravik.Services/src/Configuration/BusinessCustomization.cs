@@ -1304,7 +1304,7 @@ namespace cyravik.Services.Configuration
                             // Extended rules use _systemReferenceId, which falls back to 1, unlike
                             // standard rules, which use the request value as it stands.
                             rule.RuleElement.Systemreference = _systemReferenceId;
-                            int userid = sourceAndDestUserIdDict[rule.UserOrGroup];
+                            sourceAndDestUserIdDict.TryGetValue(rule.UserOrGroup, out int userid);
                             if (userid > 0)
                             {
 

@@ -269,9 +269,7 @@ namespace cyravik.Services.DownloadFunctions
                 callerUrl = internalRegisteredSystem.Systemurl;
             }
 
-            // Failures from here on, including the save, are only logged and the unsaved entity is
-            // still returned, so callers cannot tell from the return value alone whether the share
-            // exists.
+            // Failures from here on, including the save, are logged and passed on to the caller.
             try
             {
                 List<string> mailRecipientsName = new List<string>();
@@ -374,6 +372,7 @@ namespace cyravik.Services.DownloadFunctions
             {
 
                 aku.Error("Could not create download permission record and send e-mails.", ex);
+                throw;
             }
 
             return newDownload;

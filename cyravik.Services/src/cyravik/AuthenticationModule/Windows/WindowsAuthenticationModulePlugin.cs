@@ -90,12 +90,12 @@ namespace cyravik.AuthenticationModule.Windows
         public void Init(AuthenticationModuleConfig configuration)
         {
             _config = configuration;
+            _dvSsoChannelModuleInstances++;
 
             if (_dvSsoChannel == null &&
                 SingleSignOnServicePort > 0)
             {
                 RemotingConfiguration.RegisterWellKnownServiceType(typeof(SingleSignOnService), "dvSsoServiceURI", WellKnownObjectMode.SingleCall);
-                _dvSsoChannelModuleInstances++;
                 _dvSsoChannel = new TcpChannel(SingleSignOnServicePort);
                 ChannelServices.RegisterChannel(_dvSsoChannel, true);
             }
@@ -107,6 +107,7 @@ namespace cyravik.AuthenticationModule.Windows
                 _dvSsoChannelModuleInstances == 1)
             {
                 ChannelServices.UnregisterChannel(_dvSsoChannel);
+                _dvSsoChannel = null;
                 _dvSsoChannelModuleInstances--;
             }
             else
