@@ -67,6 +67,17 @@ namespace Pdf.Tests
         }
 
         /// <summary>
+        /// A box lower than the first line takes no part of the content, which stays for the next box.
+        /// </summary>
+        [Fact]
+        public void SplitByBoxLowerThanLineGivesNull()
+        {
+            PdfFormattedContent content = new PdfFormattedContent("Workflow log");
+            Assert.Null(content.SplitByBox(300, 1));
+            Assert.NotNull(content.SplitByBox(300, 100));
+        }
+
+        /// <summary>
         /// An annotation taller than a page, in a table cell, is moved on once and then placed.
         /// </summary>
         [Fact]

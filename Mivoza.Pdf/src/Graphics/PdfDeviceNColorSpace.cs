@@ -163,7 +163,9 @@ namespace Mivoza.Pdf.Graphics
                     }
                 }
                 m_attributes = value;
-                if (m_attributes != null) { this.Array[4] = m_attributes.DisconnectSelection; }
+                // A four-item array gets the attributes appended as its fifth item.
+                if (m_attributes != null && this.Array.Length == 4) { this.Array.Add(m_attributes.DisconnectSelection); }
+                else if (m_attributes != null) { this.Array[4] = m_attributes.DisconnectSelection; }
             }
         }
 

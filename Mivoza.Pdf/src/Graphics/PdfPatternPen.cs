@@ -26,6 +26,7 @@ namespace Mivoza.Pdf.Graphics
         public PdfPatternPen(PdfPatternPen pen)
             : base(pen)
         {
+            this.m_UncoloredPaintColor = pen.UncoloredPatternPaintColor;
         }
 
         /// <summary>

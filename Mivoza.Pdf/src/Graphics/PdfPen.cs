@@ -53,9 +53,9 @@ namespace Mivoza.Pdf.Graphics
             {
                 throw new ArgumentNullException("pen");
             }
-            // Pattern pens are refused; a PdfPatternPen is copied with its own constructor, which
-            // goes through base(pen) and so hits this check.
-            if (pen is PdfPatternPen)
+            // A plain pen cannot take a pattern pen's color; a PdfPatternPen is copied with its own
+            // constructor, which goes through base(pen) and passes this check.
+            if (pen is PdfPatternPen && !(this is PdfPatternPen))
             {
                 throw new ArgumentException("A pen cannot created from a pattern pen.");
             }

@@ -480,10 +480,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		private static PdfColor CreateLinearGradient(XmlNode gradientNode, PdfVisualRectangle bounds)
 		{
-			double x1 = GetLength(gradientNode, new XmlName("x1"), 0);
-			double y1 = GetLength(gradientNode, new XmlName("y1"), 0);
-			double x2 = GetLength(gradientNode, new XmlName("x2"), 1);
-			double y2 = GetLength(gradientNode, new XmlName("y2"), 1);
+			// A percentage is divided by 100, so "100%" is one box width.
+			bool isPercent;
+			double x1 = GetLength(gradientNode, new XmlName("x1"), 0, out isPercent) / (isPercent ? 100 : 1);
+			double y1 = GetLength(gradientNode, new XmlName("y1"), 0, out isPercent) / (isPercent ? 100 : 1);
+			double x2 = GetLength(gradientNode, new XmlName("x2"), 1, out isPercent) / (isPercent ? 100 : 1);
+			double y2 = GetLength(gradientNode, new XmlName("y2"), 0, out isPercent) / (isPercent ? 100 : 1);
 
 			string units = "objectBoundingBox";
 			if (!gradientNode.Attributes.TryGetValue(new XmlName("gradientUnits"), out units))
@@ -493,8 +495,8 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (units == "objectBoundingBox")
 			{
-				x1 = bounds.Left + bounds.Left * x1;
-				y1 = bounds.Top + bounds.Top * y1;
+				x1 = bounds.Left + bounds.Width * x1;
+				y1 = bounds.Top + bounds.Height * y1;
 				x2 = bounds.Left + bounds.Width * x2;
 				y2 = bounds.Top + bounds.Height * y2;
 			}
@@ -510,11 +512,13 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		private static PdfColor CreateRadialGradient(XmlNode gradientNode, PdfVisualRectangle bounds)
 		{
-			double cx = GetLength(gradientNode, new XmlName("cx"), 0);
-			double cy = GetLength(gradientNode, new XmlName("cy"), 0);
-			double r = GetLength(gradientNode, new XmlName("r"), 0.5);
-			double fx = GetLength(gradientNode, new XmlName("fx"), 1);
-			double fy = GetLength(gradientNode, new XmlName("fy"), 1);
+			// A percentage is divided by 100; the focus defaults to the centre, the centre to the box's middle.
+			bool isPercent;
+			double cx = GetLength(gradientNode, new XmlName("cx"), 0.5, out isPercent) / (isPercent ? 100 : 1);
+			double cy = GetLength(gradientNode, new XmlName("cy"), 0.5, out isPercent) / (isPercent ? 100 : 1);
+			double r = GetLength(gradientNode, new XmlName("r"), 0.5, out isPercent) / (isPercent ? 100 : 1);
+			double fx = GetLength(gradientNode, new XmlName("fx"), cx, out isPercent) / (isPercent ? 100 : 1);
+			double fy = GetLength(gradientNode, new XmlName("fy"), cy, out isPercent) / (isPercent ? 100 : 1);
 
 			string units = "objectBoundingBox";
 			if (!gradientNode.Attributes.TryGetValue(new XmlName("gradientUnits"), out units))
@@ -524,10 +528,11 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (units == "objectBoundingBox")
 			{
-				cx = bounds.Left + bounds.Left * cx;
-				cy = bounds.Top + bounds.Top * cy;
-				r = bounds.Left + bounds.Width * r;
-				fx = bounds.Top + bounds.Height * fx;
+				cx = bounds.Left + bounds.Width * cx;
+				cy = bounds.Top + bounds.Height * cy;
+				r = bounds.Width * r;
+				fx = bounds.Left + bounds.Width * fx;
+				fy = bounds.Top + bounds.Height * fy;
 			}
 
 			PdfFunction function = CreateStopFunction(gradientNode);

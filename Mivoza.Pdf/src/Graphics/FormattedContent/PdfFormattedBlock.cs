@@ -374,6 +374,11 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				m_lines.RemoveAt(0);
 			} // End of for
 
+			if (mf.Count == 0)
+			{
+				return null;
+			} // End of if
+
 			if (updateParagraphs)
 			{
 				UpdateParagraphs();

@@ -106,10 +106,13 @@ namespace Mivoza.Pdf.Imaging.Gif
                             case 0x01:
                                 // Plain Text Extension ignored
                                 transparentColorIndex = -1;
-                                break;
+                                goto default;
                             case 0xFF: // Application Extension
                             case 0xFE: // Comment Extension
                             default:
+                                // The data sub-blocks are skipped up to the zero-size block terminator.
+                                for (int size = input.ReadByte(); size > 0; size = input.ReadByte())
+                                    input.Read(this.buffer, 0, size);
                                 continue;
                         }
                         break;            

@@ -371,14 +371,10 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
                 tmp = ownerDocument.AttachOptions(tmp);
 
-                // The result is rebuilt only when the length changed; an equal-length result
-                // leaves the original array as it was.
-                if (tmp.Length != result.Length)
-                {
-                    result = new int[tmp.Length];
-                    for (int i = 0; i < result.Length; i++)
-                        result[i] = tmp[i];
-                }
+                // The result is rebuilt from the substituted glyphs, whether or not the length changed.
+                result = new int[tmp.Length];
+                for (int i = 0; i < result.Length; i++)
+                    result[i] = tmp[i];
             }
 
             if (state.HasCswh)
@@ -390,12 +386,9 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
                 tmp = ownerDocument.QuoteAction(tmp);
 
-                if (tmp.Length != result.Length)
-                {
-                    result = new int[tmp.Length];
-                    for (int i = 0; i < result.Length; i++)
-                        result[i] = tmp[i];
-                }
+                result = new int[tmp.Length];
+                for (int i = 0; i < result.Length; i++)
+                    result[i] = tmp[i];
             }
 
             return result;
