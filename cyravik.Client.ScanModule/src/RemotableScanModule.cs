@@ -120,12 +120,12 @@ namespace cyravik.Client.ScanModule
             set
             {
                 string tmplgMsg = $"Importmode-Enter[SET]:ENTER:CurrentImportMode={CurrentMainWindowViewModel?.CurrentImportMode} ;value={value} ;cfg={ScanModuleConfiguration?.ImportMode}";
-                OnLog(new LogEventArgs { Mode = LogMode.Debug, Message = tmplgMsg });
+                OnLog?.Invoke(new LogEventArgs { Mode = LogMode.Debug, Message = tmplgMsg });
 
                 if (ScanModuleConfiguration == null || CurrentMainWindowViewModel == null)
                 {
                     tmplgMsg = $"Importmode-Enter[SET]:CurrentMainWindowViewModel is null={CurrentMainWindowViewModel == null} ;ScanModuleConfiguration is null={ScanModuleConfiguration == null}";
-                    OnLog(new LogEventArgs { Mode = LogMode.Error, Message = tmplgMsg });
+                    OnLog?.Invoke(new LogEventArgs { Mode = LogMode.Error, Message = tmplgMsg });
                 }
                 else
                 {
@@ -136,7 +136,7 @@ namespace cyravik.Client.ScanModule
                     if (ScanModuleConfiguration.ImportMode == ImportMode.ServiceExtension && CurrentMainWindowViewModel.CurrentImportMode == ImportMode.ServiceExtension)
                     {
                         tmplgMsg = $"Importmode-Enter[SET]:NOCHANGE:ServiceExtension=true;CurrentImportMode={CurrentMainWindowViewModel.CurrentImportMode} ;value={value} ;cfg={ScanModuleConfiguration.ImportMode}";
-                        OnLog(new LogEventArgs { Mode = LogMode.Debug, Message = tmplgMsg });
+                        OnLog?.Invoke(new LogEventArgs { Mode = LogMode.Debug, Message = tmplgMsg });
                     }
                     else
                     {
@@ -148,13 +148,13 @@ namespace cyravik.Client.ScanModule
                         else
                         {
                             tmplgMsg = $"Importmode-Enter[SET]:NOCHANGE:AllowChangingParentObject=false;CurrentImportMode={CurrentMainWindowViewModel.CurrentImportMode} ;value={value} ;cfg={ScanModuleConfiguration.ImportMode}";
-                            OnLog(new LogEventArgs { Mode = LogMode.Debug, Message = tmplgMsg });
+                            OnLog?.Invoke(new LogEventArgs { Mode = LogMode.Debug, Message = tmplgMsg });
                         }
                     }
                     
                 }
                 tmplgMsg = $"Importmode-Enter[SET]:LEAVE:AllowChangingParentObject=false;CurrentImportMode={CurrentMainWindowViewModel?.CurrentImportMode} ;value={value} ;cfg={ScanModuleConfiguration?.ImportMode}";
-                OnLog(new LogEventArgs { Mode = LogMode.Debug, Message = tmplgMsg });
+                OnLog?.Invoke(new LogEventArgs { Mode = LogMode.Debug, Message = tmplgMsg });
             }
         }
 
