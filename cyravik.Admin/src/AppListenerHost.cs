@@ -133,12 +133,16 @@ namespace cyravik.Admin
             {
                 try
                 {
-                    // An HttpError keeps its own status code. Any other exception leaves the
-                    // current response status unchanged.
+                    // An HttpError keeps its own status code. Any other exception turns a
+                    // response still at the default 200 into a server error.
                     if (ex is HttpError httpError)
                     {
                         res.StatusCode = (int)httpError.StatusCode;
                         res.StatusDescription = httpError.StatusDescription ?? httpError.StatusCode.ToString();
+                    }
+                    else if (res.StatusCode == (int)HttpStatusCode.OK)
+                    {
+                        res.StatusCode = (int)HttpStatusCode.InternalServerError;
                     }
                     string exceptionMessage = "UKNOWN ERROR TYPE";
                     try

@@ -1,7 +1,9 @@
+using System;
 using System.IO;
 using System.Net;
 using cyravik.Admin;
 using cyravik.Admin.Branding;
+using ServiceStack;
 using Xunit;
 
 namespace Admin.Tests
@@ -29,6 +31,22 @@ namespace Admin.Tests
                 Assert.Contains("<h1>" + WebUtility.HtmlEncode(AdminBrandManager.GlobalProfile.ProductName) + "</h1>", page);
                 Assert.Contains("data-url-prefix=\"/admin/services\"", page);
                 Assert.Contains("Version " + typeof(Program).Assembly.GetName().Version, page);
+            }
+        }
+
+        /// <summary>A request that fails outside a service, before anything set its status, is answered as a server error.</summary>
+        [Fact]
+        public void RequestFailingOutsideAServiceGetsAServerError()
+        {
+            HostContext.AppHost.RawHandlers["/failing"] = (req, res) => throw new InvalidOperationException("failed");
+            try
+            {
+                var ex = Assert.Throws<WebException>(() => WebRequest.Create(_host.BaseUrl + "/failing").GetResponse().Dispose());
+                Assert.Equal(HttpStatusCode.InternalServerError, ((HttpWebResponse)ex.Response).StatusCode);
+            }
+            finally
+            {
+                HostContext.AppHost.RawHandlers.Remove("/failing");
             }
         }
     }
