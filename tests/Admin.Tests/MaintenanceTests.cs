@@ -107,6 +107,17 @@ namespace Admin.Tests
             Assert.True(_product.GetInfoClient().ServerEventsConnected);
         }
 
+        /// <summary>When the server refuses the admin's session (another maintenance login replaced it), the client logs in again.</summary>
+        [Fact]
+        public void RefusedSessionIsReplacedByANewLogin()
+        {
+            using (var client = new ServiceStack.JsonServiceClient("http://localhost:" + _server.Port + "/cyravik/services"))
+                client.Send<cyravik.Contract.Operations.Maintenance.MaintenanceLoginResponse>(new cyravik.Contract.Operations.Maintenance.MaintenanceLogin { Username = "Administrator", Password = Server.Tests.ServerHost.MaintenancePassword });
+            Assert.Null(_product.GetInfoClient().GetDatabaseInformation());
+            Server.Tests.ServerHost.WaitFor(() => _product.GetInfoClient().Connected);
+            Assert.True(_product.GetInfoClient().Connected);
+        }
+
         public void Dispose()
         {
             File.Delete(_exe);

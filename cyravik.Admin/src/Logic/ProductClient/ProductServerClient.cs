@@ -112,7 +112,7 @@ namespace cyravik.Admin.Logic.ProductClient
                     }
                 },
                 OnHeartbeat = () => {
-                    if (!_connected)
+                    if (!_connected && _session != null)
                     {
                         _connected = true;
                         _connecting = false;
@@ -273,6 +273,7 @@ namespace cyravik.Admin.Logic.ProductClient
                     _session = null;
                     _connected = false;
                     _connecting = false;
+                    _connectionChecker.Start();
                 }
                 _log.Error("ProductServerClient:GetDatabaseInformation->Error", wex);
                 return null;
