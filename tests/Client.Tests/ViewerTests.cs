@@ -144,6 +144,20 @@ namespace Client.Tests
         }
 
         [Fact]
+        public void Viewer_LaysOutTheNextFileAfterALoadWithoutFileName()
+        {
+            string txt = Path.Combine(_dir, "notes.txt");
+            File.WriteAllText(txt, "text");
+
+            ctlViewer viewer = Show(new ctlViewer());
+            Assert.False(viewer.fncLoadFile(true));
+            viewer.FileName = txt;
+            Assert.True(viewer.fncLoadFile(true));
+
+            Assert.Equal(viewer.ClientSize.Width, Find(viewer, "_lblText").Width);
+        }
+
+        [Fact]
         public void ImageViewer_PagesThroughMultiPageTiffWithinItsPages()
         {
             string tif = Path.Combine(_dir, "scan.tif");

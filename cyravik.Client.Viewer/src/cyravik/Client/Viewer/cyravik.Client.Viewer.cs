@@ -868,6 +868,7 @@ namespace cyravik.Client.Viewer
 			}
 			else
 			{
+				this.ResumeLayout();
 				this.Cursor = Cursors.Default;
                 _isLoading = false;
 
