@@ -116,6 +116,7 @@ namespace cyravik.Admin.Logic.ProductClient
                     {
                         _connected = true;
                         _connecting = false;
+                        _connectionChecker.Stop();
                         SendConnectionState("CONNECTED");
                     }
                     _lastConnected = DateTime.Now;
